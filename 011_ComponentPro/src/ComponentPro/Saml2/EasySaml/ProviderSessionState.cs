@@ -1,0 +1,28 @@
+using System;
+using System.Text;
+
+using ComponentPro.Saml;
+using ComponentPro.Saml.Diagnostics;
+
+namespace ComponentPro.Saml2.EasySaml
+{
+  [Serializable]
+  internal class ProviderSessionState : State
+  {
+		/// <exclude />
+    internal void LogId(string sessionId)
+    {
+      if (SamlTrace.LogLevel < LogLevel.Debug)
+        return;
+
+      StringBuilder log = new StringBuilder();
+      log.AppendFormat("Service provider session ({0}) state:", sessionId);
+      if (!string.IsNullOrEmpty(this.ToString()))
+      {
+        log.AppendLine();
+        log.Append(this.ToString());
+      }
+			SamlTrace.Log(LogLevel.Debug, log.ToString());
+    }
+  }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using ComponentPro.Net.Dns;
+
+namespace ComponentPro.Net {
+	class DnsRecordHelper {
+		/// <summary>
+		/// Reads one resource record and advances index and count past it. Throws before reading
+		/// when the buffer is null or empty or the range falls outside it.
+		/// </summary>
+		public static void ReadRecord (byte[] buffer, ref int index, ref int count, ref string name, ref DnsRecordType type, ref c_ZE recordClass, ref int ttl, ref byte[] rawData)
+		{
+			if (buffer == null || buffer.Length <= 0) {
+				throw new ArgumentNullException ("buffer");
+			} else if (index < 0) {
+				throw new ArgumentOutOfRangeException ("index");
+			} else if (count < 0) {
+				throw new ArgumentOutOfRangeException ("count");
+			} else if (index + count > buffer.Length) {
+				throw new ArgumentException ("IndexOutOfRange");
+			}
+
+			name = c_P.c_XGA (buffer, ref index, ref count);
+
+			type = (DnsRecordType)c_O.c_CGA (buffer, ref index, ref count);
+			recordClass = (c_ZE)c_O.c_CGA (buffer, ref index, ref count);
+
+			ttl = (int)c_O.c_FGA (buffer, ref index, ref count);
+
+			int length = c_O.c_CGA (buffer, ref index, ref count);
+			// The data length comes from the reply itself, so it is checked against both the bytes
+			// left and the buffer end before copying.
+			if (length < 0 || length > count || index + length > buffer.Length) {
+				throw new ArgumentException ("IndexOutOfRange");
+			}
+			rawData = new byte[length];
+			Buffer.BlockCopy (buffer, index, rawData, 0, length);
+
+			index = index + length;
+			count = count - length;
+		}
+
+		public static string FormatRecord (c_DF record)
+		{
+			return string.Format (null, "Name={0}, TTL={1}", new object[]{ record.Name, record.TTL });
+		}
+
+		/// <summary>
+		/// Peeks at the type with a scratch cursor so the record's constructor starts again at the
+		/// name. Types other than MX return null with the cursor left unmoved, so the caller must
+		/// skip them some other way.
+		/// </summary>
+		internal static c_DF CreateRecord (byte[] buffer, ref int index, ref int count)
+		{
+			int position = index;
+			int remaining = count;
+			c_P.c_XGA (buffer, ref position, ref remaining);
+
+			DnsRecordType type;
+			using (BinaryReader reader = new BinaryReader (new MemoryStream (buffer, position, remaining))) {
+				type = (DnsRecordType)c_O.c_CGA (reader);
+			}
+
+			switch (type) {
+			case DnsRecordType.MX:
+				return new MailExchangeRecord (buffer, ref index, ref count);
+
+			default:
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace ComponentPro.Net.Mail
+{
+	public enum ProxyHttpConnectAuthMethod
+	{
+		/// <summary>
+		/// Basic is 0, the default value of this type.
+		/// </summary>
+		Basic,
+		Ntlm,
+		Digest,
+	}
+}

@@ -1,0 +1,38 @@
+using ComponentPro.IO.LongPath;
+using System.ComponentModel;
+
+namespace ComponentPro.IO
+{
+    /// <summary>
+    /// The useFullPath flag selects between creating from the full path with c_ACM, and the base
+    /// working-directory handling followed by c_KGM.
+    /// </summary>
+    internal sealed class CreateDirectoryOperation : SinglePathOperation
+    {
+        /// <summary>
+        /// The confirm reason passed here is EmptyDirectoryDeletionFailed, even though this
+        /// operation creates a directory.
+        /// </summary>
+        public CreateDirectoryOperation(string path, bool isSource, AsyncOperation asyncOperation, FileSystem fileSystem, ProgressFileItem progressItem, bool useFullPath) : base(path, "Unable to create empty directory '{0}'.", false, isSource, asyncOperation, fileSystem, progressItem, TransferConfirmNextActions.Rename, TransferState.CreatingDirectory, TransferState.DirectoryCreated, TransferState.DirectoryCreationFailed, TransferConfirmReason.EmptyDirectoryDeletionFailed, FileSystemExceptionStatus.CannotCreateDirectory)
+        {
+            this.useFullPath = useFullPath;
+        }
+
+        public override bool Execute()
+        {
+            if (useFullPath)
+            {
+                workingPath = itemPath;
+                OwnerFileSystem.c_ACM(workingPath, ProgressItem, AsyncOperation);
+            }
+            else
+            {
+                base.Execute();
+                OwnerFileSystem.c_KGM(workingPath, ProgressItem, AsyncOperation);
+            }
+            return true;
+        }
+
+        private bool useFullPath;
+    }
+}

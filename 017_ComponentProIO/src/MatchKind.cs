@@ -1,0 +1,4 @@
+namespace ComponentPro.IO
+{
+    internal enum MatchKind : int { First, Second, Third, Fourth, Fifth, Sixth, Seventh, Eighth }
+}

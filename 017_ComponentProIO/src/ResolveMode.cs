@@ -1,0 +1,11 @@
+using ComponentPro.IO.LongPath;
+
+namespace ComponentPro.IO
+{
+    internal enum ResolveMode
+    {
+        First,
+        Second,
+        Third
+    }
+}

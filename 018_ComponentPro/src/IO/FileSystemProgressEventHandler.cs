@@ -1,0 +1,11 @@
+using System;
+
+namespace ComponentPro.IO
+{
+    /// <summary>
+    /// Represents the methods that will handle the <see cref="E:ComponentPro.IO.FileSystem.Progress"/> event.
+    /// </summary>
+    /// <param name="sender">The event source.</param>
+    /// <param name="e">The event data.</param>
+    public delegate void FileSystemProgressEventHandler(object sender, FileSystemProgressEventArgs e);
+}

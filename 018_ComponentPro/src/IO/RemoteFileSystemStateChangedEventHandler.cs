@@ -1,0 +1,9 @@
+namespace ComponentPro.IO
+{
+    /// <summary>
+    /// Represents the methods that will handle the <see cref="E:ComponentPro.IO.RemoteFileSystem.StateChanged"/> event.
+    /// </summary>
+    /// <param name="sender">The event source.</param>
+    /// <param name="e">The event data.</param>
+    public delegate void RemoteFileSystemStateChangedEventHandler(object sender, RemoteFileSystemStateChangedEventArgs e);
+}

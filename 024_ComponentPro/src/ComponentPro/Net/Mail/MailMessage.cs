@@ -1,0 +1,3176 @@
+namespace ComponentPro.Net.Mail
+{
+    using System;
+    using System.Collections;
+    using System.Security.Cryptography.X509Certificates;
+    using System.IO;
+    using System.Collections.Generic;
+    using System.Text;
+    using ComponentPro.Security.Cryptography.Pkcs;
+
+    public class MailMessage
+    {
+        /// <summary>
+        /// These are config flags used only inside this class. NoOutlookPlainText suppresses the
+        /// plain-text body when an MSG is built. StopAfterHeaders makes the parser read only the
+        /// header block.
+        /// </summary>
+        private const c_BX NoOutlookPlainText = (c_BX)8388608L;
+        private const c_BX StopAfterHeaders = (c_BX)4194304L;
+        /// <summary>
+        /// This is an inverse mask that clears several config flags from parts parsed out of
+        /// secured content. All other flags pass through.
+        /// </summary>
+        private const c_BX SecuredPartConfigMask = (c_BX)(-229635L);
+
+        internal global::c_ZL c_WL
+        {
+            get { return this.logger; }
+            set
+            {
+                // An unchanged logger is not passed on again to the enveloped part.
+                if (this.logger == value)
+                    return;
+
+                this.logger = value;
+                if (this.envelopedPart != null)
+                    this.envelopedPart.c_WL = this.logger;
+            }
+        }
+
+        public bool Silent
+        {
+            get { return this.silent; }
+            set { this.silent = value; }
+        }
+
+        public bool ReadOnly
+        {
+            get
+            {
+                // A message that is encrypted or signed in any way is read-only. Its content
+                // collections cannot be changed until the protection is removed.
+                return this.state != SecurityState.None;
+            }
+        }
+        /// <summary>
+        /// The new message gets its own copies of the header part, attachments, alternate views and
+        /// linked resources. recipients, signers and signedPart are shared with the source by
+        /// reference.
+        /// </summary>
+        public MailMessage Clone()
+        {
+            MailMessage message = new MailMessage();
+            message.config = this.config;
+            message.defaultCharset = this.defaultCharset;
+            message.isReport = this.isReport;
+            message.headerPart = this.headerPart.c_T0G();
+            message.attachments = this.attachments.c_YGA();
+            // The cloned attachment collection is pointed back at the new message, not at the
+            // source.
+            message.attachments.c_UAE = message;
+            message.alternateViews = this.alternateViews.c_YGA();
+            message.linkedResources = this.linkedResources.c_YGA();
+            message.state = this.state;
+            message.previousState = this.previousState;
+            // In the SignedEncrypted and Reserved states the enveloped part is not copied, so the
+            // clone has none.
+            if ((this.state != SecurityState.SignedEncrypted) && (this.state != SecurityState.Reserved))
+            {
+                if (this.envelopedPart != null)
+                    message.envelopedPart = this.envelopedPart.c_YGA();
+            }
+            if (this.signedPart != null)
+                message.signedPart = this.signedPart;
+
+            message.recipients = this.recipients;
+            message.signers = this.signers;
+            message.silent = this.silent;
+            message.logger = this.logger;
+            return message;
+        }
+
+        public MailMessage CreateReply(MailAddress sender, ReplyBodyTransformation transformation)
+        {
+            return this.CreateReply(sender, transformation, false);
+        }
+
+        public MailMessage CreateReply(MailAddress sender, ReplyBodyTransformation transformation, bool replyToAll)
+        {
+            if (sender == null)
+                throw new ArgumentNullException("sender");
+
+            MailMessage message = new MailMessage();
+            switch (transformation)
+            {
+                // Keep body as it is.
+                case ReplyBodyTransformation.KeepOriginal:
+                    if (this.HasBodyText)
+                        message.BodyText = this.BodyText;
+                    if (this.HasBodyHtml)
+                        message.BodyHtml = this.BodyHtml;
+                    break;
+                // Attach original message.
+                case ReplyBodyTransformation.Attachment:
+                    message.Attachments.Add(new Attachment(this));
+                    break;
+                case ReplyBodyTransformation.None:
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException("transformation");
+            }
+
+            message.MessageIdentifier = new MessageIdentifier();
+            if (this.MessageIdentifier != null)
+            {
+                // Set the new message's In-Reply-To header value to the original
+                // message's Message-ID header value.
+                message.InReplyTo.c_TNB(this.MessageIdentifier);
+                // Copy the original message's References header value, if any,
+                // drop identifiers after the first while there are more than nine,
+                // then append the original message's Message-ID header value.
+                MessageIdentifierCollection references;
+                // A References header whose value is not an identifier collection leaves
+                // references null. A present but non-collection value therefore fails at the Count
+                // check below.
+                Header referencesHeader = this.Headers["References"];
+                if (referencesHeader != null)
+                {
+                    references = referencesHeader.Value as MessageIdentifierCollection;
+                    if (references != null)
+                        references = (MessageIdentifierCollection)references.Clone();
+                }
+                else
+                {
+                    references = new MessageIdentifierCollection();
+                }
+                // The first identifier (the thread root) is kept, and those after it are dropped.
+                // For example, 12 ids shrink to the root plus the last 8, and the appended
+                // original id makes at most 10.
+                while (references.Count > 9)
+                    references.RemoveAt(1);
+                // The original's Message-ID is appended only when it is not already listed,
+                // comparing by Id.
+                bool newMessageIdentifierFound = true;
+                for (int i = 0; i < references.Count; i++)
+                {
+                    if (references[i].Id == this.MessageIdentifier.Id)
+                    {
+                        newMessageIdentifierFound = false;
+                        break;
+                    }
+                }
+                if (newMessageIdentifierFound)
+                    references.c_TNB(this.MessageIdentifier);
+                message.Headers.Add(new Header("References", references));
+            }
+
+            message.From = sender;
+
+            // Reply-all targets From, Reply-To and To together. A plain reply prefers Reply-To and
+            // falls back to From.
+            MailAddressCollection addresses = new MailAddressCollection();
+            if (replyToAll)
+            {
+                addresses.AddRange(this.From);
+                addresses.AddRange(this.ReplyTo);
+                addresses.AddRange(this.To);
+            }
+            else if ((this.ReplyTo != null) && (this.ReplyTo.Count > 0))
+            {
+                addresses.AddRange(this.ReplyTo);
+            }
+            else
+            {
+                addresses.AddRange(this.From);
+            }
+
+            MailAddressCollection cc = this.Cc;
+            // Addresses are compared in lower case using the invariant culture, so the comparison
+            // does not depend on the thread culture.
+            string senderAddress = sender.Address.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            for (int i = 0; i < addresses.Count; i++)
+            {
+                int j = 0;
+                string address = addresses[i].Address.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                // The sender's own address is removed wherever it appears. Any address seen more
+                // than once keeps only its first occurrence; for example, [a, B, A] becomes [a,
+                // B].
+                for (int k = 0; k < addresses.Count; k++)
+                {
+                    string compareAddress = addresses[k].Address.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                    if (senderAddress == compareAddress)
+                    {
+                        addresses.RemoveAt(k);
+                        // k-- re-examines the index after RemoveAt shifts the list.
+                        k--;
+                    }
+                    else if (address == compareAddress)
+                    {
+                        j++;
+                        if (j > 1)
+                        {
+                            addresses.RemoveAt(k);
+                            k--;
+                        }
+                    }
+                }
+                // Cc entries equal to the sender or to any To address are removed. Each person
+                // then appears once, with To taking precedence.
+                for (int k = 0; k < cc.Count; k++)
+                {
+                    string compareAddress = cc[k].Address.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                    if (senderAddress == compareAddress)
+                    {
+                        cc.RemoveAt(k);
+                        k--;
+                    }
+                    else if (address == compareAddress)
+                    {
+                        // Remove recipient from CC if it will be on To.
+                        cc.RemoveAt(k);
+                        k--;
+                    }
+                }
+            }
+            // Cc is carried over only for reply-all. A plain reply gets no Cc, even though the
+            // cleanup above ran.
+            if (replyToAll)
+                message.Cc = cc;
+            message.To = addresses;
+            // Trim removes the trailing space when the original subject is empty, so that case
+            // gives "RE:".
+            message.Subject = ("RE: " + this.Subject).Trim();
+
+            return message;
+        }
+
+        public MailMessage()
+        {
+            this.silent = true;
+            this.logger = global::c_WL.c_HHB;
+            this.Initialize();
+            // New messages start with a fresh Message-ID and the current local time as Date. Load
+            // replaces both with the values from the loaded input.
+            this.headerPart.c_NQG = new MessageIdentifier();
+            this.headerPart.c_LQG = new MailDateTime(DateTime.Now);
+        }
+
+        public MailMessage(string fileName)
+            : this()
+        {
+            // The license check runs before the file is loaded.
+            ComponentPro.Licensing.Mail.UltimateLicenseManager.c_G3E();
+            this.Load(fileName);
+        }
+
+        public MailMessage(Stream stream)
+            : this()
+        {
+            this.Load(stream);
+        }
+
+        internal MailMessage(c_UW message)
+            : this()
+        {
+            if (message == null)
+                throw new ArgumentNullException("message");
+
+            this.LoadFrom(message);
+            // silent and logger are taken from the source part after LoadFrom. LoadFrom itself
+            // does not touch them.
+            this.silent = message.c_T4D;
+            this.logger = message.c_WL;
+        }
+
+        /// <summary> 
+        /// Initialize internal variables.
+        /// </summary>
+        private void Initialize()
+        {
+            this.headerPart = new c_UW();
+
+            this.attachments = new AttachmentCollection();
+            this.attachments.c_UAE = this;
+            this.alternateViews = new AlternateViewCollection();
+            this.linkedResources = new LinkedResourceCollection();
+
+            this.isReport = false;
+
+            this.recipients = new SubjectInfoCollection();
+            this.signers = new SubjectInfoCollection();
+
+            this.unparsedContent = null;
+            this.state = SecurityState.None;
+            this.previousState = SecurityState.None;
+            this.signedPart = null;
+
+            this.protectedPart = null;
+            this.envelopedPart = null;
+        }
+
+        internal static MailMessage c_K4G(c_UW message)
+        {
+            return new MailMessage(message);
+        }
+
+        public string EnvelopeId
+        {
+            get { return this.headerPart.c_T3G; }
+            set { this.headerPart.c_T3G = value; }
+        }
+
+        public MailPriority Priority
+        {
+            get { return (MailPriority)this.headerPart.c_U3G; }
+            set { this.headerPart.c_U3G = (c_EX)value; }
+        }
+
+        /// <summary>
+        /// Importance is read from Importance or else from X-Importance. Any value containing "low"
+        /// maps to A, and any containing "hi" maps to C. Otherwise the value maps to B.
+        /// </summary>
+        internal c_WV c_V3G
+        {
+            get
+            {
+                Header header = this.headerPart.c_HTG["Importance"];
+                if (header == null)
+                    header = this.headerPart.c_HTG["X-Importance"];
+
+                if (header == null)
+                    return c_WV.B;
+
+                string value = header.Raw.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                if (value.IndexOf("low") >= 0)
+                    return c_WV.A;
+                else if (value.IndexOf("hi") >= 0)
+                    return c_WV.C;
+                else if (value.Length == 1)
+                {
+                    // A single-character value is read as a numeric importance code.
+                    int importance = value[0];
+                    if (importance == '2')
+                        return c_WV.C;
+                    else if (importance == '1')
+                        return c_WV.C;
+                }
+
+                return c_WV.B;
+            }
+            set
+            {
+                string importanceValue;
+                switch (value)
+                {
+                    case c_WV.A:
+                        importanceValue = "Low";
+                        break;
+                    case c_WV.B:
+                        importanceValue = "Normal";
+                        break;
+                    case c_WV.C:
+                        importanceValue = "High";
+                        break;
+                    default:
+                        throw c_W1.c_ELG("value", value, "Invalid importance.");
+                }
+                // Writing stores the value in Importance and removes X-Importance, so reading it
+                // back cannot pick up a stale X-Importance value.
+                this.headerPart.c_HTG["Importance"] = new Header("Importance", importanceValue);
+                this.headerPart.c_HTG.Remove("X-Importance");
+            }
+        }
+
+        private Attachment FindAttachment(string mediaType, string fileName)
+        {
+            foreach (Attachment item in this.Attachments)
+            {
+                if (item.ContentType.MediaType == mediaType)
+                {
+                    if ((fileName == null) || (item.FileName == fileName))
+                        return item;
+                }
+            }
+
+            return null;
+        }
+
+        private AlternateView FindAlternateView(string mediaType)
+        {
+            int index;
+            return this.FindAlternateView(mediaType, out index);
+        }
+
+        private AlternateView FindAlternateView(string mediaType, out int index)
+        {
+            index = 0;
+            while (index < this.AlternateViews.Count)
+            {
+                if (this.AlternateViews[index].ContentType.MediaType == mediaType)
+                {
+                    return this.AlternateViews[index];
+                }
+                index++;
+            }
+            return null;
+        }
+
+        private AttachmentBase FindRtfBody()
+        {
+            int index;
+            return this.FindRtfBody(out index);
+        }
+
+        /// <summary>
+        /// An RTF body is searched in this order: a text/rtf view, then an application/rtf view,
+        /// then an application/rtf attachment. index is -1 when the body is an attachment or is not
+        /// found.
+        /// </summary>
+        private AttachmentBase FindRtfBody(out int index)
+        {
+            index = -1;
+            AttachmentBase rtf = this.FindAlternateView("text/rtf", out index);
+            if (rtf == null)
+                rtf = this.FindAlternateView("application/rtf", out index);
+            if (rtf == null)
+                rtf = this.FindAttachment("application/rtf", null);
+            return rtf;
+        }
+
+        public bool HasBodyHtml
+        {
+            get
+            {
+                AlternateView view = this.FindAlternateView("text/html");
+                return (view != null);
+            }
+        }
+
+        public bool HasBodyText
+        {
+            get
+            {
+                AlternateView view = this.FindAlternateView("text/plain");
+                return (view != null);
+            }
+        }
+
+        public string BodyHtml
+        {
+            get
+            {
+                AlternateView bodyHtml = this.FindAlternateView("text/html");
+                if (bodyHtml == null)
+                    return "";
+                return bodyHtml.ContentString;
+            }
+            set
+            {
+                // A message whose multipart structure was kept unparsed has no editable view list.
+                // Changing the body would be silently ignored, so it throws.
+                if (unparsedContent != null)
+                    throw new MailException("Modifying message content is not possible for messages loaded without parsing the MIME tree.");
+
+                AlternateView alternateView = this.FindAlternateView("text/html");
+                // null or "" removes the HTML view. An empty HTML body is never stored.
+                if ((value == null) || value.Length == 0)
+                {
+                    if (alternateView != null)
+                        this.AlternateViews.c_A4D.Remove(alternateView);
+                    return;
+                }
+                else if (alternateView == null)
+                {
+                    c_RW messagePart = new c_RW();
+                    alternateView = new AlternateView(messagePart);
+                    this.AlternateViews.Add(alternateView);
+                }
+                value = NormalizeLineBreaks(value);
+                if (defaultCharset != null)
+                    alternateView.SetContent(value, "text/html", defaultCharset);
+                else
+                    alternateView.SetContent(value, "text/html");
+                // The part remembers the default charset, which may be null, so that saving
+                // encodes the content the same way.
+                alternateView.c_RJB.c_A4G = defaultCharset;
+            }
+        }
+        public string BodyText
+        {
+            get
+            {
+                AlternateView bodyText = this.FindAlternateView("text/plain");
+                if (bodyText == null)
+                    return "";
+                return bodyText.ContentString;
+            }
+            set
+            {
+                if (unparsedContent != null)
+                    throw new MailException("Modifying message content is not possible for messages loaded without parsing the MIME tree.");
+
+                AlternateView alternateView = this.FindAlternateView("text/plain");
+                // Only null removes the plain view. An empty string keeps an empty text/plain
+                // view.
+                if (value == null)
+                {
+                    if (alternateView != null)
+                        AlternateViews.c_A4D.Remove(alternateView);
+                    return;
+                }
+                else if (alternateView == null)
+                {
+                    c_RW messagePart = new c_RW();
+                    alternateView = new AlternateView(messagePart);
+                    // A new plain view is inserted first, so text/plain comes before richer views
+                    // in multipart/alternative.
+                    this.AlternateViews.Insert(0, alternateView);
+                }
+                value = NormalizeLineBreaks(value);
+                if (defaultCharset != null)
+                    alternateView.SetContent(value, "text/plain", defaultCharset);
+                else
+                    alternateView.SetContent(value, "text/plain");
+                alternateView.c_RJB.c_A4G = defaultCharset;
+            }
+        }
+
+        /// <summary>
+        /// LF becomes CRLF. CR, DEL and other control characters except tab are dropped, so
+        /// "a\r\nb" stays "a\r\nb" and "a\rb" becomes "ab".
+        /// </summary>
+        private static string NormalizeLineBreaks(string text)
+        {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if ((c >= ' ') && (c != '\x007f'))
+                {
+                    builder.Append(c);
+                }
+                else
+                {
+                    switch (c)
+                    {
+                        case '\t':
+                            builder.Append(c);
+                            break;
+
+                        case '\n':
+                            builder.Append("\r\n");
+                            break;
+                    }
+                }
+            }
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Removes every header whose name does not start with "content-". The part can then be
+        /// nested without carrying message-level headers.
+        /// </summary>
+        private static void KeepContentHeaders(c_RW part)
+        {
+            for (int i = 0; i < part.c_HTG.Count; i++)
+            {
+                Header header = part.c_HTG[i];
+                string str = header.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                if (!str.StartsWith("content-"))
+                {
+                    part.c_HTG.RemoveAt(i);
+                    i--;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Every content header in the target is replaced by the source's. Other headers are
+        /// appended, not merged, so a name present in both ends up twice.
+        /// </summary>
+        private static void CopyHeaders(c_RW source, c_RW target, bool skipContentHeaders)
+        {
+            int i;
+
+            // Remove headers that start with "content-" from the target.
+
+            for (i = 0; i < target.c_HTG.Count; i++)
+            {
+                Header header = target.c_HTG[i];
+                string str = header.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                if (str.StartsWith("content-"))
+                {
+                    target.c_HTG.RemoveAt(i);
+                    i--;
+                }
+            }
+
+            // Insert headers from the source into the target.
+
+            for (i = 0; i < source.c_HTG.Count; i++)
+            {
+                Header header = source.c_HTG[i];
+                string str = header.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                // A clone is stored, so later edits to the source part do not change the target.
+                header = header.Clone();
+
+                if (str.StartsWith("content-"))
+                {
+                    if (!skipContentHeaders)
+                        target.c_HTG[str] = header;
+                }
+                else
+                {
+                    target.c_HTG.Add(header);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The top-level part type needs a full message-part copy. Nested parts use the generic
+        /// part copy.
+        /// </summary>
+        private static c_RW ClonePart(AlternateView view, Type partType)
+        {
+            if (partType == typeof(c_UW))
+                return view.c_RJB.c_T0G();
+            return view.c_RJB.c_YGA();
+        }
+        /// <summary>
+        /// With no views, an empty part is created. A single view is used as it is, except for a
+        /// top-level non-plain view without flag T, which is wrapped in multipart/alternative.
+        /// Signing and encryption always use the single view as it is.
+        /// </summary>
+        private c_RW CreateAlternativePart(Type partType, bool topLevel, bool forSecuring)
+        {
+            switch (this.alternateViews.Count)
+            {
+                case 0:
+                    return (c_RW)Activator.CreateInstance(partType);
+
+                case 1:
+                    bool flag = (this.config & c_BX.T) != 0;
+                    if (((!flag && !forSecuring) && topLevel) && (this.alternateViews[0].ContentType.MediaType != "text/plain"))
+                        break;
+                    return MailMessage.ClonePart(this.alternateViews[0], partType);
+            }
+
+            c_RW containerMessagePart = (c_RW)Activator.CreateInstance(partType);
+            // An empty value here blanks that field on the container, so it does not take one over
+            // from a view.
+            containerMessagePart.c_W4G = "";
+            containerMessagePart.c_NKB = new ContentType("multipart/alternative");
+            for (int i = 0; i < this.AlternateViews.Count; i++)
+            {
+                containerMessagePart.c_X4G.c_TNB(MailMessage.ClonePart(this.AlternateViews[i], typeof(c_RW)));
+            }
+            return containerMessagePart;
+        }
+
+        /// <summary>
+        /// Linked resources need a multipart/related wrapper. Its "type" parameter names the media
+        /// type of the first (root) child.
+        /// </summary>
+        private c_RW CreateRelatedPart(Type partType, bool topLevel, bool forSecuring)
+        {
+            if (this.LinkedResources.Count == 0)
+                return this.CreateAlternativePart(partType, topLevel, forSecuring);
+
+            // The inner alternative part is never top-level, so a single view is not wrapped a
+            // second time.
+            c_RW childPart = this.CreateAlternativePart(typeof(c_RW), false, forSecuring);
+            c_RW containerMessagePart = (c_RW)Activator.CreateInstance(partType);
+            containerMessagePart.c_NKB = new ContentType("multipart/related");
+            containerMessagePart.c_NKB.Parameters["type"] = childPart.c_NKB.MediaType;
+            containerMessagePart.c_X4G.c_TNB(childPart);
+            for (int i = 0; i < this.LinkedResources.Count; i++)
+            {
+                containerMessagePart.c_X4G.c_TNB(this.LinkedResources[i].c_RJB.c_YGA());
+            }
+            return containerMessagePart;
+
+        }
+
+        internal c_UW c_FTG()
+        {
+            return this.c_FTG(true);
+        }
+
+        /// <summary>
+        /// Unparsed content is written back exactly as loaded. This means edits to views and
+        /// attachments never reach the output.
+        /// </summary>
+        private c_RW CreateContentPart(Type partType, bool forSecuring)
+        {
+            if (this.unparsedContent != null)
+                return this.unparsedContent.c_YGA();
+
+            if (this.Attachments.Count > 0)
+            {
+                c_RW containerMessagePart = this.CreateRelatedPart(typeof(c_RW), false, forSecuring);
+
+                c_RW mixedPart = (c_RW)Activator.CreateInstance(partType);
+                // multipart/report is used only for a report with exactly one view and at least
+                // one attachment. Any other mix is saved as multipart/mixed.
+                if ((this.isReport && (this.AlternateViews.Count == 1)) && (this.Attachments.Count >= 1))
+                    mixedPart.c_NKB = new ContentType("multipart/report");
+                else
+                    mixedPart.c_NKB = new ContentType("multipart/mixed");
+                mixedPart.c_X4G.c_TNB(containerMessagePart);
+                for (int i = 0; i < this.Attachments.Count; i++)
+                {
+                    mixedPart.c_X4G.c_TNB(this.Attachments[i].c_V0G());
+                }
+                return mixedPart;
+            }
+
+            return this.CreateRelatedPart(partType, true, forSecuring);
+        }
+
+        /// <summary>
+        /// A protected message is saved from its stored protected part, not rebuilt. Clearing the
+        /// signature pointer without setting this part makes save fail, which keeps the signed
+        /// bytes from being re-created.
+        /// </summary>
+        private c_UW c_FTG(bool includeHeaders)
+        {
+            c_UW parentPart;
+            if (this.state == SecurityState.None)
+                parentPart = (c_UW)this.CreateContentPart(typeof(c_UW), false);
+            else
+            {
+                if (this.protectedPart == null)
+                    throw new MailException("Cannot save or encrypt the message because the signed content has been modified. Remove the signature first.");
+
+                parentPart = this.protectedPart.c_T0G();
+                // Only the protected part's content headers are kept, and the message headers are
+                // laid over them below.
+                MailMessage.KeepContentHeaders(parentPart);
+            }
+
+            if (includeHeaders)
+            {
+                MailMessage.CopyHeaders(this.headerPart, parentPart, false);
+                parentPart.c_T3G = this.headerPart.c_T3G;
+                // These fields are copied from the header part only when the target's c_USB is
+                // false.
+                if (!parentPart.c_USB)
+                {
+                    parentPart.c_W4G = this.headerPart.c_W4G;
+                    parentPart.c_D5G = this.headerPart.c_D5G;
+                }
+            }
+
+            parentPart.c_G7 = this.config;
+            parentPart.c_A4G = this.defaultCharset;
+            return parentPart;
+        }
+
+        /// <summary>
+        /// A FileStream that reports end of stream once the first blank line (LF LF, or LF CR LF)
+        /// has been returned. Parsing then sees only the header block.
+        /// </summary>
+        private class HeaderFileStream : FileStream
+        {
+            /// <summary>
+            /// Four bytes are enough to hold the longest terminator, CR LF CR LF, when it spans two
+            /// reads.
+            /// </summary>
+            private const int TailLength = 4;
+
+            public HeaderFileStream(string path)
+                : base(path, FileMode.Open)
+            {
+                this.tail = new byte[4];
+            }
+
+            /// <summary>
+            /// A negative index reaches back into the previous read. For example, -1 maps to
+            /// tail[3], the last byte of the earlier buffer.
+            /// </summary>
+            private byte GetByte(byte[] buffer, int index)
+            {
+                return (index < 0) ? this.tail[4 + index] : buffer[index];
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (this.endOfHeaders)
+                    return 0;
+
+                int read = base.Read(buffer, offset, count);
+                if (read == 0)
+                    return read;
+
+                for (int i = 0; i < read; i++)
+                {
+                    if (buffer[i] == 10)
+                    {
+                        int position = i - 1;
+                        byte previous = this.GetByte(buffer, position);
+                        if (previous == 13)
+                        {
+                            position--;
+                            previous = this.GetByte(buffer, position);
+                        }
+                        if (previous == 10)
+                        {
+                            // The returned count is cut just after the terminating LF. The caller
+                            // never sees body bytes, and later reads return 0.
+                            read = i + 1;
+                            this.endOfHeaders = true;
+                            break;
+                        }
+                    }
+                }
+                // tail keeps the last four bytes seen, so the next read can find a blank line that
+                // started in this one.
+                if (!this.endOfHeaders)
+                {
+                    if (read >= 4)
+                    {
+                        Array.Copy(buffer, (offset + read) - 4, this.tail, 0, 4);
+                    }
+                    else
+                    {
+                        // On a short read, the older tail bytes shift left by read positions and
+                        // the new bytes fill the end. For example, with read = 1, tail[1..2] moves
+                        // to tail[0..1], and buffer[0] lands in tail[3].
+                        Array.Copy(this.tail, read, this.tail, 0, 3 - read);
+                        Array.Copy(buffer, 0, this.tail, 4 - read, read);
+                    }
+                }
+                this.BytesRead += read;
+                return read;
+            }
+
+            public long BytesRead;
+            private bool endOfHeaders;
+            private readonly byte[] tail;
+        }
+
+        public SubjectInfoCollection Recipients
+        {
+            get { return this.recipients; }
+        }
+
+        public SubjectInfoCollection Signers
+        {
+            get { return this.signers; }
+        }
+
+        public bool IsEncrypted
+        {
+            get
+            {
+                switch (this.state)
+                {
+                    case SecurityState.Encrypted:
+                    case SecurityState.EncryptedSigned:
+                    case SecurityState.SignedEncrypted:
+                        return true;
+
+                    case SecurityState.Signed:
+                        return false;
+                }
+
+                return false;
+            }
+        }
+
+        public bool IsSigned
+        {
+            get
+            {
+                switch (this.state)
+                {
+                    case SecurityState.Signed:
+                    case SecurityState.SignedEncrypted:
+                        return true;
+
+                    case SecurityState.EncryptedSigned:
+                        return false;
+                }
+
+                return false;
+            }
+        }
+
+        public bool Decryptable
+        {
+            get
+            {
+                if (!this.IsEncrypted)
+                    return false;
+
+                if (this.envelopedPart == null)
+                    return false;
+
+                if (this.envelopedPart.c_Q3G == null)
+                    throw new MailException("Missing enveloped content info. This should never happen.");
+
+                return this.envelopedPart.c_Q3G.c_AKB;
+            }
+        }
+
+        public MessageEncryptionAlgorithm EncryptionAlgorithm
+        {
+            get
+            {
+                if ((!this.IsEncrypted) || (this.envelopedPart == null))
+                    return MessageEncryptionAlgorithm.None;
+                // Each standard algorithm OID from the CMS content-encryption info is mapped to
+                // the enum. Any other OID reports Unsupported.
+                switch (this.envelopedPart.c_Q3G.c_Y3D.c_YNC.c_ZNC)
+                {
+                    case "2.16.840.1.101.3.4.1.2": return MessageEncryptionAlgorithm.AES128;
+                    case "2.16.840.1.101.3.4.1.22": return MessageEncryptionAlgorithm.AES192;
+                    case "2.16.840.1.101.3.4.1.42": return MessageEncryptionAlgorithm.AES256;
+                    case "1.2.840.113549.3.7": return MessageEncryptionAlgorithm.TripleDES;
+                    case "1.3.14.3.2.7": return MessageEncryptionAlgorithm.DES;
+                    case "1.2.840.113549.3.2": return MessageEncryptionAlgorithm.RC2;
+                    case "1.2.643.2.2.21": return MessageEncryptionAlgorithm.GOST_28147_89;
+                    default: return MessageEncryptionAlgorithm.Unsupported;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The three content collections always change read-only state together.
+        /// </summary>
+        private void SetReadOnly(bool readOnly)
+        {
+            this.attachments.c_USB = readOnly;
+            this.alternateViews.c_USB = readOnly;
+            this.linkedResources.c_USB = readOnly;
+        }
+
+        public MailDateTime Date
+        {
+            get
+            {
+                MailDateTime date = this.headerPart.c_LQG;
+                if (date == null)
+                    date = this.ReceivedDate;
+                // A date more than ten years after the current year is treated as invalid, and
+                // null is returned.
+                if ((date == null) || (date.UniversalTime.Year > (DateTime.Now.Year + 10)))
+                    return null;
+                return date;
+            }
+            set { this.headerPart.c_LQG = value; }
+        }
+
+        public MailDateTime ReceivedDate
+        {
+            get
+            {
+                MailDateTime date = null;
+                // The first Received header is used. The date is the text after its last ';', and
+                // a parse failure gives null.
+                string raw = this.Headers.GetRaw("received");
+                if (raw != null)
+                {
+                    int index = raw.LastIndexOf(';');
+                    if (index >= 0)
+                        raw = raw.Substring(index + 1);
+                    try
+                    {
+                        Header header = new Header("date", raw);
+                        date = header.Value as MailDateTime;
+                    }
+                    catch
+                    {
+                    }
+                }
+                if ((date == null) || (date.UniversalTime.Year > (DateTime.Now.Year + 10)))
+                    return null;
+                return date;
+            }
+        }
+
+        public MailAddressCollection From
+        {
+            get { return this.headerPart.c_PTF; }
+            set { this.headerPart.c_PTF = value; }
+        }
+
+        public MailAddress Sender
+        {
+            get { return this.headerPart.c_POA; }
+            set { this.headerPart.c_POA = value; }
+        }
+
+        public MailAddressCollection ReplyTo
+        {
+            get { return this.headerPart.c_DWG; }
+            set { this.headerPart.c_DWG = value; }
+        }
+
+        public MailAddressCollection To
+        {
+            get { return this.headerPart.c_RTF; }
+            set { this.headerPart.c_RTF = value; }
+        }
+
+        public MailAddressCollection Cc
+        {
+            get { return this.headerPart.c_EWG; }
+            set { this.headerPart.c_EWG = value; }
+        }
+
+        public MailAddressCollection Bcc
+        {
+            get { return this.headerPart.c_FWG; }
+            set { this.headerPart.c_FWG = value; }
+        }
+
+        public MessageIdentifier MessageIdentifier
+        {
+            get { return this.headerPart.c_NQG; }
+            set { this.headerPart.c_NQG = value; }
+        }
+
+        public MessageIdentifierCollection InReplyTo
+        {
+            get { return this.headerPart.c_GWG; }
+            set { this.headerPart.c_GWG = value; }
+        }
+
+        public string Subject
+        {
+            // Tabs left by header unfolding become spaces in the subject that callers see.
+            get { return this.headerPart.c_N1D.Replace('\t', ' '); }
+            set { this.headerPart.c_N1D = value; }
+        }
+
+        public HeaderCollection Headers
+        {
+            get { return this.headerPart.c_HTG; }
+        }
+
+        public AttachmentCollection Attachments
+        {
+            get { return this.attachments; }
+        }
+
+        public AlternateViewCollection AlternateViews
+        {
+            get { return this.alternateViews; }
+        }
+
+        public LinkedResourceCollection LinkedResources
+        {
+            get { return this.linkedResources; }
+        }
+
+        public System.Text.Encoding DefaultCharset
+        {
+            get { return this.defaultCharset; }
+            set { this.defaultCharset = value; }
+        }
+
+        internal c_BX c_G7
+        {
+            get { return this.config; }
+            set { this.config = value; }
+        }
+
+        public MailMessageConfig Config
+        {
+            get { return (MailMessageConfig)this.config; }
+            set { this.config = (c_BX)value; }
+        }
+
+        public event MimeUnparsableHeaderEventHandler UnparsableHeader
+        {
+            add { this.unparsableHeader += value; }
+            remove { this.unparsableHeader -= value; }
+        }
+
+        public void Load(Stream input)
+        {
+            // The first eight bytes are read in a loop, because a stream may return fewer bytes
+            // than asked for even before its end.
+            byte[] buffer = new byte[8];
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int read = input.Read(buffer, offset, buffer.Length - offset);
+                if (read == 0)
+                    break;
+                offset += read;
+            }
+            // The eight bytes are compared, as one little-endian Int64, against the compound-file
+            // signature used by MSG files. Shorter input always takes the MIME path.
+            if ((offset == buffer.Length) && (BitConverter.ToInt64(buffer, 0) == -2226271756974174256L))
+            {
+                c_YZ msg = new c_YZ();
+                // The MSG reader starts again at position 0, so the stream must support seeking.
+                // The bytes already peeked are not replayed here.
+                if (!input.CanSeek)
+                    throw new NotSupportedException("Only seekable streams are supported for loading MSG files.");
+                input.Position = 0L;
+                try
+                {
+                    // Bit 0x200000 of the config is passed on to the MSG reader as two reader
+                    // options.
+                    if ((((long)this.c_G7) & 0x200000L) == 0x200000L)
+                    {
+                        msg.c_G7.c_F5G = true;
+                        msg.c_G7.c_G5G = true;
+                    }
+
+                    msg.c_WNC(input);
+                    this.LoadFrom(msg);
+                }
+                catch (c_FW exception)
+                {
+                    throw new MailException("Error while parsing compound MSG file.", exception);
+                }
+                catch (c_B0 exception2)
+                {
+                    throw new MailException("Error while parsing compound MSG file.", exception2);
+                }
+            }
+            else
+            {
+                c_UW part = new c_UW();
+                part.c_G7 = this.config;
+                part.c_A4G = this.defaultCharset;
+                part.UnparsableHeader += unparsableHeader;
+                part.c_T4D = this.silent;
+                part.c_WL = this.logger;
+                // The peeked bytes are handed back in front of the rest of the input. This means
+                // non-seekable streams are parsed from their first byte.
+                part.c_WNC(new c_AZ(buffer, input, offset));
+                this.LoadFrom(part);
+            }
+        }
+
+        public void Load(string fileName)
+        {
+            if (fileName == null)
+                throw new ArgumentNullException("fileName");
+
+            if (fileName.Length == 0)
+                throw new ArgumentException("Argument cannot be empty.", "fileName");
+
+            // The file is opened read-only and closed after parsing, even when Load throws.
+            using (Stream stream = File.OpenRead(fileName))
+            {
+                this.Load(stream);
+            }
+        }
+
+        public void Load(byte[] data)
+        {
+            // The array is wrapped without copying and marked non-writable. Changing data during
+            // Load changes what gets parsed.
+            MemoryStream stream = new MemoryStream(data, false);
+            this.Load(stream);
+        }
+
+        /// <summary>
+        /// A single part goes to the views if it is text, or to the attachments otherwise. A signed
+        /// part of type D contributes its content as the body and its extra part as attachments.
+        /// </summary>
+        private void AddBodyPart(c_RW part)
+        {
+            if (!part.c_K5G)
+            {
+                if ((part.c_GCC == c_DX.D) && (part.c_O0G != null))
+                {
+                    this.AddBodyPart(part.c_O0G);
+                    if (part.c_YNB != null)
+                        this.AddAttachments(part.c_YNB);
+                }
+                else if (part.c_NKB.MediaType.StartsWith("text/"))
+                {
+                    this.AlternateViews.Add(new AlternateView(part));
+                }
+                else
+                {
+                    this.Attachments.Add(new Attachment(part, this.attachments));
+                }
+            }
+            else
+            {
+                switch (part.c_NKB.MediaType)
+                {
+                    case "multipart/mixed":
+                    case "multipart/signed":
+                    case "multipart/report":
+                    case "multipart/specific":
+                        // In mixed-style containers, the first child of type B or the first child
+                        // not marked "attachment" becomes the body. Every later child is added as
+                        // an attachment, nested parts included.
+                        if (part.c_X4G.c_YJB > 0)
+                        {
+                            bool bodyFound = false;
+                            for (int i = 0; i < part.c_X4G.c_YJB; i++)
+                            {
+                                c_RW child = part.c_X4G[i];
+                                if (!bodyFound)
+                                {
+                                    if (child.c_GCC == c_DX.B)
+                                    {
+                                        this.AddBodyPart(child);
+                                        bodyFound = true;
+                                        continue;
+                                    }
+                                    ContentDisposition contentDisposition = child.c_F1G;
+                                    if ((contentDisposition == null) || (contentDisposition.Disposition != "attachment"))
+                                    {
+                                        this.AddBodyPart(child);
+                                        bodyFound = true;
+                                        continue;
+                                    }
+                                }
+                                this.AddAttachments(child);
+                            }
+                        }
+                        else if (part.c_O0G != null)
+                        {
+                            this.AddBodyPart(part.c_O0G);
+                        }
+                        return;
+
+                    case "multipart/alternative":
+                        for (int j = 0; j < part.c_X4G.c_YJB; j++)
+                        {
+                            this.AddBodyPart(part.c_X4G[j]);
+                        }
+                        return;
+
+                    case "multipart/related":
+                        this.AddRelatedParts(part);
+                        return;
+                }
+                // Multipart types not listed above are flattened into attachments.
+                this.AddAttachments(part);
+            }
+        }
+        /// <summary>
+        /// The root is the part whose Content-ID equals the "start" parameter. Failing that, it is
+        /// the first part matching the "type" parameter, and otherwise the first part.
+        /// </summary>
+        private void AddRelatedParts(c_RW container)
+        {
+            c_RW bodyPart = null;
+
+            if (container.c_X4G.c_YJB == 0)
+                return;
+
+            string start = container.c_NKB.Parameters["start"];
+            if (start != null)
+            {
+                foreach (c_RW part in container.c_X4G)
+                {
+                    string id = part.c_G1G != null ? part.c_G1G.ToString() : null;
+                    if (id == start)
+                    {
+                        bodyPart = part;
+                        break;
+                    }
+                }
+            }
+
+            if (bodyPart == null)
+            {
+                bodyPart = container.c_X4G[0];
+                string type = container.c_NKB.Parameters["type"];
+                if (type != null)
+                {
+                    foreach (c_RW part in container.c_X4G)
+                    {
+                        if (part.c_NKB.MediaType == type)
+                        {
+                            bodyPart = part;
+                            break;
+                        }
+                    }
+                }
+            }
+
+            // Only a text root or a multipart/alternative root is understood. For any other root
+            // the whole container is kept as attachments.
+            if (bodyPart.c_K5G)
+            {
+                if (bodyPart.c_NKB.MediaType != "multipart/alternative")
+                {
+                    this.AddAttachments(container);
+                    return;
+                }
+                this.AddBodyPart(bodyPart);
+            }
+            else if (bodyPart.c_NKB.MediaType.StartsWith("text/"))
+            {
+                this.AddBodyPart(bodyPart);
+            }
+            else // must be truly related, because we don't know how to handle other cases.
+            {
+                this.AddAttachments(container);
+                return;
+            }
+
+            for (int i = 0; i < container.c_X4G.c_YJB; i++)
+            {
+                c_RW part = container.c_X4G[i];
+                if (part == bodyPart)
+                    continue;
+                // A sibling whose type is not A is wrapped as an attached message and keeps its
+                // name.
+                if (part.c_GCC != c_DX.A)
+                {
+                    Attachment attachment = new Attachment(c_K4G(part.c_T0G()), part.c_MS, this.attachments);
+                    this.Attachments.Add(attachment);
+                }
+                else
+                {
+                    ContentDisposition contentDisposition = part.c_F1G;
+                    // An "attachment" part with neither Content-Location nor Content-ID cannot be
+                    // referenced from the body, so it stays an ordinary attachment.
+                    if ((contentDisposition != null) && (contentDisposition.Disposition == "attachment") &&
+                         (part.c_HTG["Content-Location"] == null) && (part.c_HTG["Content-ID"] == null))
+                    {
+                        Attachment attachment = new Attachment(part, this.attachments);
+                        this.Attachments.Add(attachment);
+                    }
+                    else
+                    {
+                        LinkedResource linkedResource = new LinkedResource(part);
+                        this.LinkedResources.Add(linkedResource);
+                    }
+                }
+            }
+
+        }
+        /// <summary>
+        /// Nested multiparts are flattened depth-first, and each leaf becomes an attachment.
+        /// </summary>
+        private void AddAttachments(c_RW part)
+        {
+            if (!part.c_K5G)
+            {
+                this.Attachments.Add(new Attachment(part, this.attachments));
+            }
+            else
+            {
+                for (int i = 0; i < part.c_X4G.c_YJB; i++)
+                {
+                    this.AddAttachments(part.c_X4G[i]);
+                }
+            }
+        }
+        /// <summary>
+        /// All previous content and security state is reset before loading. Content headers are
+        /// left out of the header part, because they belong to the body structure.
+        /// </summary>
+        private void LoadFrom(c_UW message)
+        {
+            this.Initialize();
+            this.isReport = message.c_NKB.MediaType == "multipart/report";
+            MailMessage.CopyHeaders(message, this.headerPart, true);
+            this.headerPart.c_W4G = message.c_W4G;
+            this.headerPart.c_D5G = message.c_D5G;
+            this.headerPart.c_T3G = message.c_T3G;
+            this.ProcessContent(message);
+        }
+
+        private void ProcessContent(c_RW part)
+        {
+            ExtractContent(part);
+
+            // TNEF expansion, RTF-to-HTML conversion and uuencode expansion are all skipped when
+            // config flag B or J is set.
+            if ((this.config & (c_BX.B | c_BX.J)) == 0)
+            {
+                // Post-processing changes the collections. Read-only state is lifted for that time
+                // and restored afterwards.
+                bool wasReadOnly = this.attachments.c_USB;
+                if (wasReadOnly)
+                    this.SetReadOnly(false);
+
+                try { c_BW.c_CZA(this, false); }
+                catch (Exception exception) { if ((this.config & c_BX.O) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
+
+                this.c_W5G(false);
+                this.ExpandUuencodedAttachments();
+
+                if (wasReadOnly)
+                    this.SetReadOnly(true);
+            }
+        }
+
+        const string RtfImagePrefix = "<img border=0 src=\"cid:embedded-rtf-attachment-id";
+        /// <summary>
+        /// Both RTF image constants match the placeholders the RTF-to-HTML conversion writes for
+        /// embedded pictures. A placeholder is found by prefix first and then resolved per
+        /// attachment with RtfImageFormat.
+        /// </summary>
+        const string RtfImageFormat = "<img border=0 src=\"cid:{0}\">";
+        /// <summary>
+        /// Builds an HTML view from an RTF body when none exists. With force set, it instead
+        /// re-scans an existing HTML view for attachments it references. Either way, referenced
+        /// attachments that hold an OLE-wrapped stream are moved into LinkedResources.
+        /// </summary>
+        internal void c_W5G(bool force)
+        {
+            int pos;
+            AlternateView plain;
+            AlternateView html = FindAlternateView("text/html");
+            AttachmentBase rtf = FindRtfBody(out pos);
+            string body;
+            bool rtfBody = false;
+            if (html != null)
+            {
+                // Without force, an existing HTML view is taken as authoritative, and nothing is
+                // converted or moved.
+                if (!force)
+                    return; // suppose original html is already in the alternate views
+
+                body = html.ContentString;
+                if (body == null)
+                    return;
+                rtfBody = true;
+            }
+            else if (rtf != null)
+            {
+                Encoding rtfEncoding = c_BB.c_KHB("eightbit");
+                string rtfText = rtf.c_RJB.c_F6G(rtfEncoding, false);
+                c_Q0 rtfParser = new c_Q0(rtfText);
+                // RTF that carries encapsulated HTML is unwrapped directly. That result is then
+                // scanned for cid references like any HTML body.
+                if (rtfParser.c_G6G)
+                {
+                    body = rtfParser.c_H6G();
+                    rtfBody = true;
+                }
+                else if ((config & c_BX.W) == 0)
+                {
+                    body = rtfParser.c_J6G();
+                    if (body == null)
+                        return;
+
+                    if (body.IndexOf(RtfImagePrefix, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        for (int i = 0; i < this.Attachments.Count; i++)
+                        {
+                            Attachment attachment = this.Attachments[i];
+                            string contentId = attachment.c_RJB.c_HTG.GetRaw("X-Content-ID");
+                            if (contentId == null)
+                                continue;
+
+                            // X-Content-ID is removed before the attachment is examined. A second
+                            // pass therefore never handles the same attachment again.
+                            attachment.c_RJB.c_HTG.Remove("X-Content-ID");
+
+                            bool wrappedByOleStream;
+                            using (Stream stream = attachment.GetContentStream())
+                            {
+                                wrappedByOleStream = c_VY.c_M6G(stream);
+                            }
+
+                            if (wrappedByOleStream)
+                            {
+                                if (body.IndexOf(string.Format(RtfImageFormat, contentId), StringComparison.OrdinalIgnoreCase) >= 0)
+                                {
+                                    this.AddLinkedResource(attachment, contentId);
+                                    // The i-- keeps the loop on the element that slides into the
+                                    // removed slot.
+                                    this.Attachments.RemoveAt(i--);
+                                }
+                            }
+                            else
+                            {
+                                // When the attachment is not OLE-wrapped, the image placeholder is
+                                // replaced with a visible name. For example, a placeholder for
+                                // "pic.png" becomes " <<pic.png>> " in the rendered HTML.
+                                body = body.Replace(string.Format(RtfImageFormat, contentId), string.Format(" &lt;&lt;{0}&gt;&gt; ", attachment.FileName));
+                            }
+                        }
+                    }
+                }
+                else return;
+
+                plain = new AlternateView();
+                plain.SetContent(body, "text/html", Encoding.UTF8);
+                // pos is the index of the RTF alternate view. The new HTML view takes that slot,
+                // so view order is kept; when the RTF came from an attachment, pos is negative and
+                // the view is appended.
+                if (pos < 0)
+                    alternateViews.Add(plain);
+                else
+                    alternateViews.Insert(pos, plain);
+            }
+            else
+            {
+                return;
+            }
+            if (rtfBody)
+            {
+                pos = 0;
+                int bodyPos = 0;
+                // Only attachments whose Content-ID appears as "cid:<id>" in the body are
+                // candidates. An empty id is skipped, because "cid:" alone would match any
+                // reference.
+                while (pos < this.Attachments.Count)
+                {
+                    Attachment attachment = this.Attachments[pos];
+                    if (attachment.ContentIdentifier != null)
+                    {
+                        string cid = attachment.ContentIdentifier.Id;
+                        if ((cid != null) && (cid.Length > 0) && (body.IndexOf("cid:" + cid, StringComparison.Ordinal) >= 0))
+                        {
+                            bool wrappedByOleStream;
+                            using (Stream stream = attachment.GetContentStream())
+                            {
+                                wrappedByOleStream = c_VY.c_M6G(stream);
+                            }
+
+                            if (wrappedByOleStream)
+                            {
+                                this.AddLinkedResource(attachment, cid);
+                                // pos-- offsets the pos++ below, so the element moved into this
+                                // slot is not skipped.
+                                this.Attachments.RemoveAt(pos--);
+                            }
+                        }
+                    }
+                    pos++;
+                    bodyPos++;
+                }
+            }
+        }
+
+        private void AddLinkedResource(Attachment attachment, string contentId)
+        {
+            LinkedResource lr = new LinkedResource();
+            lr.c_G7 = c_BX.G;
+            lr.c_T3D(attachment.GetContentStream(), attachment.FileName, attachment.MediaType);
+            lr.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
+            this.LinkedResources.Add(lr);
+        }
+
+        private void ExpandUuencodedAttachments()
+        {
+            int i;
+            for (i = 0; i < this.attachments.Count; i++)
+            {
+                Attachment attach = this.attachments[i];
+                c_RW child = attach.c_RJB;
+                if (child == null)
+                    continue;
+
+                // Only attachments with uuencode transfer encoding are expanded. The second call
+                // is a fallback used only when the first call finds no parts.
+                if (child.c_LX.ToString() != "uuencode")
+                    continue;
+
+                c_RW[] parts = c_DW.c_QWC(child, false);
+                if (parts.Length == 0)
+                    parts = c_DW.c_QWC(child, true);
+                if (parts.Length > 0)
+                {
+                    // The encoded attachment is replaced by its decoded parts, and i-- re-checks
+                    // the slot the removal shifted into.
+                    this.attachments.RemoveAt(i);
+                    i--;
+                    for (int j = 0; j < parts.Length; j++)
+                    {
+                        this.attachments.Add(new Attachment(parts[j], this.attachments));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Security layers are walked from the outside in. The first layer of either kind becomes
+        /// protectedPart, and the content below is parsed only for signed data.
+        /// </summary>
+        private void ExtractContent(c_RW part)
+        {
+            switch (part.c_GCC)
+            {
+                case c_DX.E:
+                    if (this.protectedPart == null)
+                        this.protectedPart = part;
+                    if (this.envelopedPart == null)
+                    {
+                        this.SetReadOnly(true);
+                        this.envelopedPart = part;
+                        this.recipients = new SubjectInfoCollection(envelopedPart.c_Q3G.c_W4D);
+                        // Encryption found inside a signature gives SignedEncrypted. Otherwise the
+                        // state is Encrypted, and nothing further is parsed until Decrypt runs.
+                        if (this.state == SecurityState.Signed)
+                            this.state = SecurityState.SignedEncrypted;
+                        else
+                            this.state = SecurityState.Encrypted;
+                        return;
+                    }
+                    break;
+
+                case c_DX.D:
+                    if (this.protectedPart == null)
+                        this.protectedPart = part;
+                    if (this.signedPart == null)
+                    {
+                        this.signedPart = part;
+                        this.signers = new SubjectInfoCollection(signedPart.c_A1G.c_BCE);
+                        this.state = SecurityState.Signed;
+                    }
+                    this.ExtractContent(part.c_O0G);
+                    return;
+            }
+
+            if (part.c_K5G)
+            {
+                this.AddBodyPart(part);
+            }
+            else
+            {
+                ContentDisposition contentDisposition = part.c_F1G;
+                string disposition = (contentDisposition != null) ? contentDisposition.Disposition : null;
+                string mediaType = part.c_NKB.MediaType;
+                // A multipart that is not understood is kept whole as unparsed content. The
+                // collections are locked so edits cannot be lost on save.
+                if (mediaType.StartsWith("multipart/"))
+                {
+                    // Structure to scrape.
+                    this.unparsedContent = part.c_YGA();
+                    MailMessage.KeepContentHeaders(this.unparsedContent);
+                    this.alternateViews.c_USB = true;
+                    this.linkedResources.c_USB = true;
+                    this.attachments.c_USB = true;
+                }
+                else if (mediaType.StartsWith("text/") && ((disposition == null) || (disposition == "inline")))
+                {
+                    // Text bodies are checked for embedded encoded blocks, and any found are added
+                    // as attachments beside the view.
+                    c_RW[] tnefParts = c_DW.c_QWC(part, false);
+                    this.AlternateViews.Add(new AlternateView(part));
+                    for (int i = 0; i < tnefParts.Length; i++)
+                    {
+                        this.Attachments.Add(new Attachment(tnefParts[i], this.attachments));
+                    }
+                }
+                else
+                {
+                    this.Attachments.Add(new Attachment(part, this.attachments));
+                }
+            }
+
+            // A signed message stays read-only, so its content matches what was signed.
+            if (this.signedPart != null)
+                this.SetReadOnly(true);
+        }
+
+        public void Save(Stream output)
+        {
+            this.Save(output, MailFormat.Mime);
+        }
+
+        public void Save(string fileName)
+        {
+            this.Save(fileName, MailFormat.Mime);
+        }
+
+        public void Save(Stream output, MailFormat format)
+        {
+            if (output == null)
+                throw new ArgumentNullException("output");
+
+            switch (format)
+            {
+                case MailFormat.Mime:
+                    c_UW parentPart = this.c_FTG();
+                    parentPart.c_A4G = this.defaultCharset;
+                    parentPart.c_EOC(output);
+                    break;
+
+                case MailFormat.OutlookMsg:
+                case MailFormat.OutlookTnef:
+                    SaveMsg(output, format);
+                    break;
+
+                default:
+                    throw c_W1.c_ELG("format", format, "Invalid message format.");
+            }
+        }
+
+        public void Save(string fileName, MailFormat format)
+        {
+            if (fileName == null)
+                throw new ArgumentNullException("fileName");
+
+            c_UW parentPart;
+            switch (format)
+            {
+                case MailFormat.Mime:
+                    parentPart = this.c_FTG();
+                    parentPart.c_A4G = this.defaultCharset;
+                    break;
+
+                case MailFormat.OutlookMsg:
+                case MailFormat.OutlookTnef:
+                    parentPart = null;
+                    break;
+
+                default:
+                    throw c_W1.c_ELG("format", format, "Invalid message format.");
+            }
+
+            // The file is opened only after the format has been checked. An invalid format
+            // therefore never creates or truncates the file.
+            Stream output = c_OA.c_U4A(fileName, c_UV.c_KRG);
+            try
+            {
+                if (parentPart == null)
+                    SaveMsg(output, format);
+                else
+                    parentPart.c_EOC(output);
+            }
+            finally
+            {
+                if (output != null)
+                    output.Dispose();
+            }
+        }
+
+        private void SaveMsg(Stream output, MailFormat format)
+        {
+            try
+            {
+                c_YZ msg = this.CreateMsg(format);
+                msg.c_EOC(output);
+            }
+            catch (c_FW exception)
+            {
+                throw new MailException("Error while constructing compound MSG file.", exception);
+            }
+            catch (c_B0 exception2)
+            {
+                throw new MailException("Error while constructing compound MSG file.", exception2);
+            }
+        }
+
+        private c_YZ CreateMsg(MailFormat format)
+        {
+            c_YZ msg = new c_YZ();
+            if (format == MailFormat.OutlookMsg)
+                msg.c_S6G = true;
+
+            c_UW entityModel = this.c_FTG(false);
+
+            if (this.protectedPart != null)
+            {
+                // For this signature form the clear MIME body is stored, together with the
+                // protected part's Content-Type.
+                if ((this.protectedPart.c_GCC == c_DX.D) && this.protectedPart.c_A1G.c_DCE)
+                {
+                    entityModel.c_A4G = this.defaultCharset;
+                    StringWriter sw = new StringWriter();
+                    this.protectedPart.c_NKB.Encode(sw);
+                    msg.c_T6G(entityModel.c_U6G(), sw.ToString());
+                }
+                else
+                {
+                    // Other protected content is written as the raw CMS structure, along with its
+                    // Content-Type and transfer encoding.
+                    c_RY protectedStream = new c_RY();
+                    switch (this.protectedPart.c_GCC)
+                    {
+                        case c_DX.E:
+                            this.protectedPart.c_Q3G.c_EOC(protectedStream);
+                            break;
+
+                        case c_DX.D:
+                            this.protectedPart.c_A1G.c_EOC(protectedStream);
+                            break;
+
+                        default:
+                            throw new InvalidOperationException("Invalid message structure.");
+                    }
+                    StringWriter sw = new StringWriter();
+                    this.protectedPart.c_NKB.Encode(sw);
+                    msg.c_V6G(protectedStream, sw.ToString(), this.protectedPart.c_LX.ToString());
+                }
+            }
+            else
+            {
+                string messageClass = this.Headers.GetRaw("X-Outlook-MessageClass");
+                if (messageClass != null)
+                {
+                    // Only these message classes are carried over from X-Outlook-MessageClass. Any
+                    // other value leaves the default class.
+                    if (messageClass.Equals("IPM.Post", StringComparison.InvariantCultureIgnoreCase)
+                        || messageClass.Equals("REPORT.IPM.Note.IPNRN", StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        msg.c_X6G = messageClass;
+                    }
+                }
+
+                AlternateView textPart = this.FindAlternateView("text/plain");
+                AlternateView htmlPart = this.FindAlternateView("text/html");
+                AttachmentBase rtfPart = this.FindRtfBody();
+
+                // The charset is taken from the first of the HTML, RTF and plain views that has
+                // one.
+                if (htmlPart != null && htmlPart.Charset != null)
+                    SetMsgCharset(msg, htmlPart.Charset);
+                else if (rtfPart != null && rtfPart.Charset != null)
+                    SetMsgCharset(msg, rtfPart.Charset);
+                else if (textPart != null && textPart.Charset != null)
+                    SetMsgCharset(msg, textPart.Charset);
+
+                if (htmlPart != null && htmlPart.ContentIdentifier != null)
+                    msg.c_A7G.c_B7G<string>(c_GZ.DD, htmlPart.ContentIdentifier.Id);
+                else if (rtfPart != null && rtfPart.ContentIdentifier != null)
+                    msg.c_A7G.c_B7G<string>(c_GZ.DD, rtfPart.ContentIdentifier.Id);
+                else if (textPart != null && textPart.ContentIdentifier != null)
+                    msg.c_A7G.c_B7G<string>(c_GZ.DD, textPart.ContentIdentifier.Id);
+                if (htmlPart != null && htmlPart.ContentLocation != null)
+                    msg.c_A7G.c_B7G<string>(c_GZ.ED, htmlPart.ContentLocation);
+                else if (rtfPart != null && rtfPart.ContentLocation != null)
+                    msg.c_A7G.c_B7G<string>(c_GZ.ED, rtfPart.ContentLocation);
+                else if (textPart != null && textPart.ContentLocation != null)
+                    msg.c_A7G.c_B7G<string>(c_GZ.ED, textPart.ContentLocation);
+
+                if (textPart != null)
+                {
+                    // Plain text is the main body only when it is the sole body. Otherwise it is
+                    // stored as the secondary plain-text copy.
+                    if (htmlPart == null && rtfPart == null)
+                        msg.c_C7G(textPart.ContentString);
+                    else
+                        msg.c_D7G = textPart.ContentString;
+                }
+                if (htmlPart != null)
+                    msg.c_E7G(htmlPart.ContentString);
+
+                if ((this.config & NoOutlookPlainText) != 0)
+                    msg.c_D7G = null;
+
+                if (rtfPart != null)
+                {
+                    if (htmlPart == null)
+                    {
+                        if (textPart == null)
+                            msg.c_D7G = String.Empty;
+                        if (rtfPart.MediaType == "text/rtf")
+                            msg.c_F7G = rtfPart.ContentString;
+                        else
+                        {
+                            // application/rtf bytes are read fully and decoded byte for byte.
+                            // Stream.Read may return fewer bytes than asked for.
+                            int rtfTextLength = (int)rtfPart.GetContentLength();
+                            using (Stream stream = rtfPart.GetContentStream())
+                            {
+                                byte[] rtfText = new byte[rtfTextLength];
+                                while (rtfTextLength > 0)
+                                    rtfTextLength -= stream.Read(rtfText, rtfText.Length - rtfTextLength, rtfTextLength);
+                                msg.c_F7G = c_BB.c_KHB("eightbit").GetString(rtfText, 0, rtfText.Length);
+                            }
+                        }
+                    }
+                }
+
+                foreach (LinkedResource lr in this.LinkedResources)
+                {
+                    this.AddMsgAttachment(msg, lr, lr.FileName, null);
+                }
+
+                foreach (Attachment at in this.Attachments)
+                {
+                    // The RTF attachment already went into the RTF body property, so it is not
+                    // added as an attachment a second time.
+                    if (at != rtfPart)
+                    {
+                        string title = at.Name;
+                        MailMessage embeddedMsg = at.ContentMessage;
+                        if (embeddedMsg != null)
+                        {
+                            // Attached messages are converted recursively. Their title falls back
+                            // to the name, then the subject, then the description.
+                            c_YZ embeddedPstMsg = embeddedMsg.CreateMsg(format);
+                            if (String.IsNullOrEmpty(title))
+                            {
+                                title = embeddedPstMsg.c_N1D;
+                                if (String.IsNullOrEmpty(title))
+                                    title = at.ContentDescription;
+                            }
+                            c_VY embeddedMessage = msg.c_K7G.c_TNB(embeddedPstMsg, title);
+                            if (!at.c_S0G)
+                                embeddedMessage.c_A7G.c_TNB(c_GZ.AC, at.FileName);
+                        }
+                        else
+                        {
+                            if (at.c_S0G || String.IsNullOrEmpty(title))
+                                title = null;
+                            this.AddMsgAttachment(msg, at, at.FileName, title);
+                        }
+                    }
+                }
+            }
+            if (this.MessageIdentifier != null)
+                msg.c_NQG = this.MessageIdentifier.Id;
+            if (this.Headers["subject"] != null)
+                msg.c_N1D = this.Subject;
+            if ((this.Headers["date"] != null) && (this.Date != null))
+                msg.c_N7G = this.Date.UniversalTime;
+            // Delivery time comes from X-Outlook-MessageDeliveryDate when that parses. Otherwise
+            // the Received date is used.
+            if (!CopyDateHeaderToProperty(msg, c_GZ.GL, "X-Outlook-MessageDeliveryDate")
+                && (this.Headers["received"] != null) && (this.ReceivedDate != null))
+                msg.c_P7G = this.ReceivedDate.UniversalTime;
+            if (this.Sender != null)
+            {
+                msg.c_Q7G = this.Sender.Address;
+                // An empty display name is replaced by the address, so the property is never
+                // blank.
+                msg.c_R7G = (this.Sender.DisplayName.Length == 0) ? this.Sender.Address : this.Sender.DisplayName;
+            }
+            else if (this.From.Count > 0)
+            {
+                msg.c_Q7G = this.From[0].Address;
+                msg.c_R7G = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
+            }
+            else
+            {
+                this.CopyHeaderToProperty(msg, c_GZ.MV, "X-Outlook-SenderName");
+                this.CopyHeaderToProperty(msg, c_GZ.FV, "X-Outlook-SenderAddressType");
+                this.CopyHeaderToProperty(msg, c_GZ.GV, "X-Outlook-SenderEmailAddress");
+            }
+            if (this.From.Count > 0)
+            {
+                msg.c_T7G = this.From[0].Address;
+                msg.c_U7G = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
+            }
+            else
+            {
+                this.CopyHeaderToProperty(msg, c_GZ.YV, "X-Outlook-SentRepresentingName");
+                this.CopyHeaderToProperty(msg, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
+                this.CopyHeaderToProperty(msg, c_GZ.VV, "X-Outlook-SentRepresentingEmailAddress");
+            }
+            for (int i = 0; i < this.To.Count; i++)
+            {
+                msg.c_V7G.c_TNB(c_EZ.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
+            }
+            for (int i = 0; i < this.Cc.Count; i++)
+            {
+                msg.c_V7G.c_TNB(c_EZ.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
+            }
+            for (int i = 0; i < this.Bcc.Count; i++)
+            {
+                msg.c_V7G.c_TNB(c_EZ.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
+            }
+
+            MemoryStream memory = new MemoryStream();
+            // The transport headers are a copy of the message headers without X-Outlook-* and
+            // X-Unsent, because those are written as MSG properties instead.
+            c_RW rw = this.headerPart.c_YGA();
+            for (int i = 0; i < rw.c_HTG.Count; i++)
+            {
+                string name = rw.c_HTG[i].Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                if (name.StartsWith("x-outlook-", StringComparison.Ordinal))
+                {
+                    rw.c_HTG.RemoveAt(i--);
+                    continue;
+                }
+                switch (name)
+                {
+                    case "x-unsent":
+                        rw.c_HTG.RemoveAt(i--);
+                        continue;
+                }
+            }
+            foreach (Header h in entityModel.c_HTG)
+            {
+                if (h.Name.StartsWith("content-", StringComparison.InvariantCultureIgnoreCase))
+                    rw.c_HTG[h.Name] = h.Clone();
+            }
+            rw.c_NKB = entityModel.c_NKB;
+            rw.c_A4G = this.defaultCharset;
+            rw.c_EOC(memory);
+            string transportMessageHeaders = c_BB.c_HHB.GetString(memory.GetBuffer(), 0, (int)memory.Length);
+            int index = transportMessageHeaders.IndexOf("\r\n\r\n");
+            // Only the header block is kept. index + 4 keeps the closing CRLF CRLF.
+            if (index >= 0)
+                transportMessageHeaders = transportMessageHeaders.Substring(0, index + 4);
+            msg.c_Y7G = transportMessageHeaders;
+            msg.c_U3G = (c_RZ)this.Priority;
+            msg.c_V3G = (c_SZ)this.c_V3G;
+            msg.c_Z7G = (this.Headers.GetRaw("X-Unsent") == "1");
+
+            this.CopyIntHeaderToProperty(msg, c_GZ.MM, "X-Outlook-LastVerbExecuted");
+            this.CopyDateHeaderToProperty(msg, c_GZ.LM, "X-Outlook-LastVerbExecutionTime");
+            this.CopyIntHeaderToProperty(msg, c_GZ.HJ, "X-Outlook-IconIndex");
+            this.CopyHeaderToProperty(msg, c_GZ.PO, "X-Outlook-OriginalSubject");
+            this.CopyHeaderToProperty(msg, c_GZ.AS, "X-Outlook-ReportText");
+            this.CopyDateHeaderToProperty(msg, c_GZ.BS, "X-Outlook-ReportTime");
+            this.CopyDateHeaderToProperty(msg, c_GZ.QO, "X-Outlook-OriginalSubmitTime");
+            this.CopyDateHeaderToProperty(msg, c_GZ.UN, "X-Outlook-OriginalDeliveryTime");
+            this.CopyHeaderToProperty(msg, c_GZ.YN, "X-Outlook-OriginalDisplayTo");
+            this.CopyHeaderToProperty(msg, c_GZ.WN, "X-Outlook-OriginalDisplayCc");
+            this.CopyHeaderToProperty(msg, c_GZ.VN, "X-Outlook-OriginalDisplayBcc");
+            this.CopyHeaderToProperty(msg, c_GZ.XN, "X-Outlook-OriginalDisplayName");
+            this.CopyHeaderToProperty(msg, c_GZ.NO, "X-Outlook-OriginalSentRepresentingName");
+            this.CopyHeaderToProperty(msg, c_GZ.KO, "X-Outlook-OriginalRepresentingAddressType");
+            this.CopyHeaderToProperty(msg, c_GZ.MO, "X-Outlook-OriginalRepresentingEmailAddress");
+            this.CopyHeaderToProperty(msg, c_GZ.GO, "X-Outlook-OriginalSenderName");
+            this.CopyHeaderToProperty(msg, c_GZ.DO, "X-Outlook-OriginalSenderAddressType");
+            this.CopyHeaderToProperty(msg, c_GZ.EO, "X-Outlook-OriginalSenderEmailAddress");
+
+            if (this.Headers["Keywords"] != null && this.Headers["Keywords"].Value != null)
+            {
+                string keywordText = this.Headers["Keywords"].Value.ToString();
+                // Both ", " and "," separate keywords, and empty entries are dropped. For example,
+                // "a, b,,c" gives [a, b, c].
+                string[] keywords = keywordText.Split(new string[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
+                if (keywords.Length > 0)
+                    msg.c_B8G("Keywords", c_KZ.C, keywords);
+            }
+            return msg;
+        }
+
+        private void CopyHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        {
+            string value = this.Headers.GetRaw(headerName);
+            if (value != null)
+                msg.c_A7G.c_TNB(tag, value);
+        }
+
+        private void CopyIntHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        {
+            int value;
+            // A missing or non-numeric header is skipped. TryParse returns false for null.
+            if (int.TryParse(this.Headers.GetRaw(headerName), out value))
+                msg.c_A7G.c_TNB(tag, value);
+        }
+
+        private bool CopyDateHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        {
+            DateTime value;
+            if (DateTime.TryParse(this.Headers.GetRaw(headerName), out value))
+            {
+                msg.c_A7G.c_C8G(tag, value);
+                return true;
+            }
+            return false;
+        }
+
+        private void AddMsgAttachment(c_YZ msg, AttachmentBase attachment, string fileName, string displayName)
+        {
+            string mediaType = attachment.MediaType;
+            string charset = attachment.ContentType.CharSet;
+            string contentId = attachment.ContentIdentifier == null ? null : attachment.ContentIdentifier.Id;
+            string contentLocation = attachment.ContentLocation;
+            using (Stream stream = attachment.GetContentStream())
+            {
+                // Linked images, CSS and scripts that have a Content-ID or Content-Location are
+                // stored as inline resources. Everything else is stored as a normal attachment.
+                if ((attachment is LinkedResource) && (contentId != null || contentLocation != null))
+                {
+                    if (mediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase)
+                        || mediaType.Equals("text/css", StringComparison.OrdinalIgnoreCase)
+                        || mediaType.Equals("text/javascript", StringComparison.OrdinalIgnoreCase)
+                        || mediaType.Equals("application/javascript", StringComparison.OrdinalIgnoreCase))
+                    {
+                        msg.c_K7G.c_F8G(stream, fileName, mediaType, charset, contentId, contentLocation);
+                        return;
+                    }
+                }
+                msg.c_K7G.c_TNB(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
+            }
+        }
+
+        private void SetMsgCharset(c_YZ msg, Encoding charset)
+        {
+            // For the Outlook MSG format the charset is stored as a code page, and for TNEF as an
+            // Encoding.
+            if (msg.c_S6G)
+            {
+                msg.c_G8G(charset.CodePage);
+                return;
+            }
+            msg.c_RHC = charset;
+        }
+
+        public byte[] ToByteArray()
+        {
+            MemoryStream stream = new MemoryStream();
+            this.Save(stream);
+            return stream.ToArray();
+        }
+
+        private c_RW ParseSecuredPart(string headers, byte[] data, string transferEncoding)
+        {
+            // The synthetic header block is placed in front of the secured bytes. The binary CMS
+            // data can then be parsed as a MIME part.
+            byte[] headerBytes = c_BB.c_GHB.GetBytes(headers);
+            c_AZ stream = new c_AZ(headerBytes, new MemoryStream(data, false), 0L);
+            c_RW part = this.ParseMimePart(stream);
+            // Base64 is used unless the MSG gives a transfer encoding the parser recognizes.
+            TransferEncoding encoding = TransferEncoding.Base64;
+            if (transferEncoding != null)
+            {
+                Header header = new Header("content-transfer-encoding", transferEncoding);
+                c_LX value = header.Value as c_LX;
+                if (value != null)
+                    encoding = value.c_RHC;
+            }
+            part.c_E1G = encoding;
+            this.headerPart.c_W4G = null;
+            this.headerPart.c_D5G = null;
+            return part;
+        }
+
+        private c_RW ParseMimePart(Stream input)
+        {
+            c_RW part = new c_RW();
+            part.c_T4D = this.silent;
+            part.c_WL = this.logger;
+            part.c_G7 = this.config & SecuredPartConfigMask;
+            part.c_A4G = this.defaultCharset;
+            part.UnparsableHeader += unparsableHeader;
+            part.c_WNC(input);
+            return part;
+        }
+
+        private void LoadFrom(c_YZ msg)
+        {
+            this.Initialize();
+            string messageClass = null;
+            // The message class decides the loading path, compared case-insensitively.
+            string lowerClass = msg.c_X6G.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+
+            if (lowerClass == "ipm.note.smime" || lowerClass == "ipm.note.secure")
+            {
+                c_VY securedAttachment = this.FindSecuredAttachment(msg);
+                byte[] securedData = (byte[])securedAttachment.c_PUD;
+                string transferEncoding = msg.c_A7G.c_Q8G<string>("content-transfer-encoding");
+                // The attachment is checked for signed data first and then for enveloped data.
+                // Anything else is rejected.
+                if (c_ZN.c_JCE(securedData, 0, securedData.Length))
+                {
+                    string signedHeaders = "Content-Type: application/pkcs7-mime; name=smime.p7m; smime-type=signed-data\r\nContent-Transfer-Encoding: binary\r\n\r\n";
+                    this.protectedPart = this.signedPart = this.ParseSecuredPart(signedHeaders, securedData, transferEncoding);
+                    this.signers = new SubjectInfoCollection(this.signedPart.c_A1G.c_BCE);
+                    this.state = SecurityState.Signed;
+                    this.ExtractContent(this.signedPart.c_O0G);
+                }
+                else if (c_UL.c_G5D(securedData, 0, securedData.Length))
+                {
+                    string envelopedHeaders = "Content-Type: application/pkcs7-mime; name=smime.p7m; smime-type=enveloped-data\r\nContent-Transfer-Encoding: binary\r\n\r\n";
+                    this.protectedPart = this.envelopedPart = this.ParseSecuredPart(envelopedHeaders, securedData, transferEncoding);
+                    this.recipients = new SubjectInfoCollection(this.envelopedPart.c_Q3G.c_W4D);
+                    this.state = SecurityState.Encrypted;
+                    this.SetReadOnly(true);
+                }
+                else
+                {
+                    throw new MailException("Secured content was not recognized.");
+                }
+                this.ApplyMsgHeaders(msg);
+            }
+            else if (lowerClass == "ipm.note.secure.sign" || lowerClass == "ipm.note.smime.multipartsigned")
+            {
+                c_VY signedAttachment = this.FindSecuredAttachment(msg);
+                MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.c_PUD, false);
+                c_RW signedContent = this.ParseMimePart(signedStream);
+                this.ProcessContent(signedContent);
+                this.ApplyMsgHeaders(msg);
+            }
+            else
+            {
+                if (lowerClass == "report.ipm.note.ipnrn" && (this.config & c_BX.U) == c_BX.U)
+                {
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.PO, "X-Outlook-OriginalSubject");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.AS, "X-Outlook-ReportText");
+                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.BS, "X-Outlook-ReportTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.QO, "X-Outlook-OriginalSubmitTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.UN, "X-Outlook-OriginalDeliveryTime");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YN, "X-Outlook-OriginalDisplayTo");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.WN, "X-Outlook-OriginalDisplayCc");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.VN, "X-Outlook-OriginalDisplayBcc");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.XN, "X-Outlook-OriginalDisplayName");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.NO, "X-Outlook-OriginalSentRepresentingName");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.KO, "X-Outlook-OriginalRepresentingAddressType");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.MO, "X-Outlook-OriginalRepresentingEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GO, "X-Outlook-OriginalSenderName");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.DO, "X-Outlook-OriginalSenderAddressType");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.EO, "X-Outlook-OriginalSenderEmailAddress");
+                }
+                if (lowerClass != "ipm.note")
+                    messageClass = msg.c_X6G;
+
+                // Body text uses the MSG's body encoding. UTF-8 is used when that encoding fails
+                // the c_U8G check.
+                Encoding bodyEncoding = msg.c_T8G(true);
+                if (!c_S1.c_U8G(bodyEncoding))
+                    bodyEncoding = Encoding.UTF8;
+                this.ApplyMsgHeaders(msg);
+
+                string text = msg.c_D7G;
+                // Fallbacks run when the plain text is missing or when the format is not MSG.
+                if (!msg.c_S6G || text == null)
+                {
+                    if (msg.c_A7G.c_V8G<bool>(c_GZ.QS) && msg.c_W8G() != null)
+                    {
+                        text = msg.c_W8G();
+                    }
+                    else
+                    {
+                        byte[] internetBody = msg.c_A7G.c_Q8G<byte[]>("Internet Charset Body");
+                        if (internetBody != null)
+                            text = msg.c_T8G(false).GetString(internetBody, 0, internetBody.Length);
+                    }
+                }
+                if (text != null)
+                    this.AddAlternateView(this.alternateViews, msg, text, "text/plain", bodyEncoding);
+
+                Dictionary<int, int> rtfOrder = null;
+                string html = string.Empty;
+                if (msg.c_A9G != null)
+                {
+                    html = msg.c_A9G;
+                }
+                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & c_BX.W) == 0)
+                {
+                    html = msg.c_Q0.c_J6G();
+                    if (html == null)
+                        html = string.Empty;
+                    else
+                        rtfOrder = GetRtfAttachmentOrder(msg);
+                }
+
+                if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && msg.c_C9G() == null)
+                {
+                    if (msg.c_Q0.c_D9G)
+                    {
+                        // RTF is kept as an application/rtf attachment unless flag X asks for it
+                        // as an alternate view.
+                        if ((this.config & c_BX.X) == 0)
+                        {
+                            this.AddAttachment(this.attachments, new MemoryStream(c_BB.c_KHB("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.c_P1G(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(c_GZ.DD), msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                        }
+                        else
+                        {
+                            AlternateView rtfView = new AlternateView(new MemoryStream(c_BB.c_KHB("eightbit").GetBytes(msg.c_F7G), false), "application/rtf");
+                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
+                                rtfView.ContentIdentifier = MessageIdentifier.c_AMB(msg.c_A7G.c_V8G<string>(c_GZ.DD));
+                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
+                                rtfView.ContentLocation = c_MY.c_E9G(msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                            this.alternateViews.Add(rtfView);
+                        }
+                    }
+                    else
+                    {
+                        this.AddAlternateView(this.alternateViews, msg, msg.c_F7G, "text/rtf", bodyEncoding);
+                    }
+                }
+
+                int attachmentIndex = 0;
+                for (int i = 0; i < msg.c_K7G.c_YJB; i++)
+                {
+                    c_VY item = msg.c_K7G[i];
+                    if (!item.c_G9G)
+                    {
+                        if (item.c_H9G != c_JZ.U)
+                        {
+                            // Attachments of type B, or of type M with no data, are skipped. Any
+                            // other non-binary attachment is an error.
+                            if (item.c_H9G == c_JZ.B || (item.c_H9G == c_JZ.M && item.c_PUD == null))
+                                continue;
+                            if (item.c_H9G != c_JZ.M || !(item.c_PUD is byte[]))
+                                throw new MailException("Attachment content is not binary.");
+                        }
+
+                        byte[] data = (byte[])item.c_PUD;
+                        bool inline = item.c_A7G.c_V8G<bool>(c_GZ.GC);
+                        string contentId = item.c_A7G.c_V8G<string>(c_GZ.UB);
+                        string contentLocation = item.c_A7G.c_V8G<string>(c_GZ.VB);
+                        if (contentLocation != null)
+                            contentLocation = c_MY.c_E9G(contentLocation);
+                        string mimeTag = item.c_A7G.c_V8G<string>(c_GZ.MC);
+                        ContentType contentType = mimeTag == null ? null : new Header("Content-type", mimeTag).Value as ContentType;
+                        // A missing or invalid MIME tag becomes application/octet-stream.
+                        if (contentType == null)
+                            contentType = new ContentType("application/octet-stream");
+                        else if (!ContentType.c_ZYD(contentType.MediaType))
+                            contentType.c_M9G("application", "octet-stream");
+
+                        string mediaType = contentType.MediaType;
+                        string charset = item.c_A7G.c_V8G<string>(c_GZ.KX);
+                        if (charset != null)
+                        {
+                            contentType.CharSet = charset;
+                        }
+                        else if (mediaType.StartsWith("text/"))
+                        {
+                            bool ascii = true;
+                            for (int j = 0; j < data.Length; j++)
+                            {
+                                // Text containing any byte of 127 or above needs a charset. Pure
+                                // ASCII gets none.
+                                if (data[j] >= 127)
+                                {
+                                    ascii = false;
+                                    break;
+                                }
+                            }
+                            if (!ascii)
+                            {
+                                // A UTF-8 byte-order mark wins. After that comes the default
+                                // charset, and then the component's own default.
+                                if (data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF)
+                                    contentType.CharSet = "utf-8";
+                                else if (this.defaultCharset != null)
+                                    contentType.CharSet = this.defaultCharset.WebName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                                else
+                                    contentType.CharSet = c_BB.c_HHB.WebName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                            }
+                        }
+
+                        string fileName = GetAttachmentFileName(item.c_A7G, true);
+                        if (string.IsNullOrEmpty(fileName))
+                            fileName = "Untitled";
+                        else
+                            contentType.Parameters["name"] = fileName;
+
+                        if (rtfOrder != null)
+                        {
+                            contentId = string.Format("embedded-rtf-attachment-id{0}@componentpro.net", rtfOrder[i]);
+                            if (!item.c_N9G)
+                                html = html.Replace(string.Format(RtfImageFormat, contentId), string.Format(" &lt;&lt;{0}&gt;&gt; ", fileName));
+                        }
+                        else if (string.IsNullOrEmpty(contentId))
+                        {
+                            string generatedId = string.Format("ATT-{0}-{1}", attachmentIndex, fileName);
+                            int position = html.IndexOf(generatedId);
+                            if (position > 0)
+                            {
+                                contentId = generatedId;
+                                if (html[position - 1] != ':')
+                                    html = html.Replace(contentId, string.Format("cid:{0}", contentId));
+                            }
+                        }
+
+                        // Attachments marked inline, or referenced as cid:<id> in the HTML, become
+                        // linked resources. Other attachments stay ordinary attachments.
+                        if (inline || (!string.IsNullOrEmpty(contentId) && html.IndexOf("cid:" + contentId) >= 0))
+                        {
+                            LinkedResource resource = new LinkedResource();
+                            resource.c_T3D(new MemoryStream(data, false), fileName, "application/octet-stream");
+                            resource.c_RJB.c_NKB = contentType;
+                            if (!string.IsNullOrEmpty(contentId))
+                                resource.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
+                            if (!string.IsNullOrEmpty(contentLocation))
+                                resource.ContentLocation = contentLocation;
+                            if (resource.ContentDisposition == null)
+                                resource.c_RJB.c_F1G = new ContentDisposition("inline");
+                            else
+                                resource.ContentDisposition.Inline = true;
+                            this.linkedResources.Add(resource);
+                        }
+                        else
+                        {
+                            this.AddAttachment(this.attachments, new MemoryStream(data, false), contentType, fileName, contentId, contentLocation);
+                        }
+                    }
+                    else
+                    {
+                        MailMessage embeddedMessage = new MailMessage();
+                        embeddedMessage.LoadFrom(item.c_P9G());
+                        string displayName = GetAttachmentDisplayName(item.c_A7G);
+                        if (displayName != null)
+                        {
+                            string baseName = displayName;
+                            // A display name equal to the embedded subject, with or without
+                            // ".eml", is dropped, so the subject is used instead.
+                            if (baseName.EndsWith(".eml", StringComparison.OrdinalIgnoreCase))
+                                baseName = baseName.Substring(0, baseName.Length - 4);
+                            if (baseName.Equals(embeddedMessage.Subject, StringComparison.OrdinalIgnoreCase))
+                                displayName = null;
+                        }
+                        Attachment embeddedAttachment = new Attachment(embeddedMessage, displayName, this.attachments);
+                        if (!embeddedAttachment.c_S0G)
+                            embeddedAttachment.c_RJB.c_MS = embeddedAttachment.FileName;
+                        this.attachments.Add(embeddedAttachment);
+                    }
+                    attachmentIndex++;
+                }
+
+                // The HTML view is added last. Every cid rewrite made in the attachment loop is
+                // therefore included in it.
+                if (!string.IsNullOrEmpty(html))
+                    this.AddAlternateView(this.alternateViews, msg, html, "text/html", bodyEncoding);
+            }
+
+            if (this.Headers["X-Outlook-MessageClass"] == null && messageClass != null)
+                this.Headers["X-Outlook-MessageClass"] = new Header("X-Outlook-MessageClass", new c_CY(messageClass));
+
+            if (msg.c_Z7G)
+                this.Headers["X-Unsent"] = new Header("X-Unsent", "1");
+            else
+                this.Headers.Remove("X-Unsent");
+
+            this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.MM, "X-Outlook-LastVerbExecuted");
+            this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
+            // An icon index of -1 is treated as absent and produces no header.
+            this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.HJ, "X-Outlook-IconIndex", (object)(-1));
+
+            if ((this.config & c_BX.U) == c_BX.U)
+            {
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YV, "X-Outlook-SentRepresentingName");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.VV, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.MV, "X-Outlook-SenderName");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.FV, "X-Outlook-SenderAddressType");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GV, "X-Outlook-SenderEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.OV, "X-Outlook-SenderSmtpAddress");
+
+                for (int i = 0; i < msg.c_V7G.c_YJB; i++)
+                {
+                    c_F0 recipient = msg.c_V7G[i];
+                    string key = string.Format("X-Outlook-Recipient{0}-Type", i);
+                    this.Headers[key] = new Header(key, new c_CY(this.RecipientTypeName(recipient.c_EZ)));
+
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
+                }
+            }
+
+            if (this.Headers["Keywords"] == null)
+            {
+                string[] keywords = msg.c_A7G.c_Q8G<string[]>("Keywords");
+                if (keywords != null)
+                {
+                    StringBuilder headerValue = new StringBuilder();
+                    foreach (string keyword in keywords)
+                    {
+                        if (headerValue.Length > 0)
+                            headerValue.Append(", ");
+                        headerValue.Append(keyword);
+                    }
+                    this.Headers["Keywords"] = new Header("Keywords", headerValue.ToString());
+                }
+            }
+
+            // Named string properties that do not clash with existing or content headers become
+            // headers. Names containing ':' are skipped, because they cannot form a valid header
+            // line.
+            foreach (c_D0 property in msg.c_A7G)
+            {
+                if ((property.c_GCC == c_FZ.C) && (property.c_S9G.c_T9G == c_KZ.D))
+                {
+                    string header = property.c_MS.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                    if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
+                    {
+                        switch (property.c_H9G)
+                        {
+                            case c_JZ.N:
+                            case c_JZ.O:
+                                this.Headers[header] = new Header(header, new c_CY(property.c_ZNC.ToString()));
+                                break;
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Maps attachment index to zero-based rendering position. Attachments without a position
+        /// sort last, in index order, using keys from int.MaxValue - count upward; for example,
+        /// with 3 attachments the keys are MaxValue-3 to MaxValue-1, which never overflows. If two
+        /// attachments share a key, the later one replaces the earlier.
+        /// </summary>
+        private static Dictionary<int, int> GetRtfAttachmentOrder(c_YZ msg)
+        {
+            int defaultPosition = int.MaxValue - msg.c_K7G.c_YJB;
+            SortedList<int, int> list = new SortedList<int, int>();
+            for (int j = 0; j < msg.c_K7G.c_YJB; j++)
+            {
+                c_VY item = msg.c_K7G[j];
+                int key = item.c_A7G.c_V8G<int>(c_GZ.PR, defaultPosition++);
+                list[key] = j;
+            }
+            Dictionary<int, int> dictionary = new Dictionary<int, int>();
+            int order = 0;
+            foreach (int index in list.Values)
+            {
+                dictionary[index] = order;
+                order++;
+            }
+            return dictionary;
+        }
+        private void ApplyMsgHeaders(c_YZ msg)
+        {
+            if (msg.c_Y7G != null)
+            {
+                // Transport headers are parsed as UTF-8 in header-only mode, and only non-content
+                // headers are taken over.
+                byte[] bytes = c_BB.c_KHB("utf-8").GetBytes(msg.c_Y7G);
+                c_UW headerMessage = new c_UW();
+                headerMessage.c_T4D = this.silent;
+                headerMessage.c_WL = this.logger;
+                headerMessage.c_G7 = this.config | c_BX.J | c_BX.D | StopAfterHeaders;
+                headerMessage.c_A4G = c_BB.c_KHB("utf-8");
+                headerMessage.UnparsableHeader += unparsableHeader;
+                headerMessage.c_WNC(new MemoryStream(bytes, false));
+                MailMessage.CopyHeaders(headerMessage, this.headerPart, true);
+            }
+            // When the represented sender is missing or equal to the sender, only From is set.
+            // Otherwise both From and Sender are set. Headers already present are never
+            // overwritten.
+            if ((msg.c_T7G == null) || msg.c_T7G.Equals(msg.c_Q7G, StringComparison.InvariantCultureIgnoreCase))
+            {
+                if (this.Headers["from"] == null)
+                {
+                    if (msg.c_Q7G != null)
+                    {
+                        this.From = new MailAddress(msg.c_Q7G, msg.c_R7G);
+                    }
+                    else
+                    {
+                        string owner = msg.c_A7G.c_V8G<string>(c_GZ.JM);
+                        if ((owner != null) && (owner.IndexOf('@') > 0))
+                            this.From = new MailAddress(owner);
+                    }
+                }
+            }
+            else
+            {
+                if (this.Headers["from"] == null)
+                    this.From = new MailAddress(msg.c_T7G, msg.c_U7G);
+                if (this.Headers["sender"] == null)
+                    this.Sender = new MailAddress(msg.c_Q7G, msg.c_R7G);
+            }
+
+            // Recipients from the MSG fill only the address headers that the transport headers did
+            // not provide.
+            bool hasTo = Headers["to"] != null;
+            bool hasCc = Headers["cc"] != null;
+            bool hasBcc = Headers["bcc"] != null;
+
+            foreach (c_F0 recipient in msg.c_V7G)
+            {
+                MailAddress address = new MailAddress(recipient.c_DAH, recipient.c_EAH);
+
+                switch (recipient.c_EZ)
+                {
+                    case c_EZ.B:
+                        if (!hasTo)
+                            this.To.c_TNB(address);
+                        break;
+
+                    case c_EZ.C:
+                        if (!hasCc)
+                            this.Cc.c_TNB(address);
+                        break;
+
+                    case c_EZ.D:
+                        if (!hasBcc)
+                            this.Bcc.c_TNB(address);
+                        break;
+                }
+            }
+
+            if ((Headers["subject"] == null) && (msg.c_N1D != null))
+                this.Subject = CleanSubject(msg.c_N1D);
+            if ((Headers["date"] == null) && (msg.c_N7G != null))
+                this.Date = new MailDateTime(msg.c_N7G.Value.ToLocalTime());
+            if ((Headers["received"] == null) && (msg.c_P7G != null))
+                this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
+            if ((Headers["message-id"] == null) && (msg.c_NQG != null))
+                this.MessageIdentifier = MessageIdentifier.c_AMB(msg.c_NQG);
+            this.Priority = (MailPriority)msg.c_U3G;
+            this.c_V3G = (c_WV)msg.c_V3G;
+        }
+        private string CleanSubject(string subject)
+        {
+            if (subject == null)
+                return null;
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            for (int i = 0; i < subject.Length; i++)
+            {
+                char c = subject[i];
+                // Control characters are dropped except tab. LF becomes a space, so "a\r\nb"
+                // becomes "a b".
+                if ((c == '\t') || (c >= ' '))
+                    builder.Append(c);
+                if (c == '\n')
+                    builder.Append(' ');
+            }
+            return builder.ToString().Trim();
+        }
+        private string RecipientTypeName(c_EZ type)
+        {
+            switch (type)
+            {
+                case c_EZ.B:
+                    return "To";
+
+                case c_EZ.C:
+                    return "Cc";
+
+                case c_EZ.D:
+                    return "Bcc";
+            }
+            // An unknown recipient type is written as its number.
+            return ((int)type).ToString();
+        }
+        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName)
+        {
+            this.CopyPropertyToHeader<T>(properties, tag, headerName, "{0}", null);
+        }
+        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, object ignoredValue)
+        {
+            this.CopyPropertyToHeader<T>(properties, tag, headerName, "{0}", ignoredValue);
+        }
+        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, string format)
+        {
+            this.CopyPropertyToHeader<T>(properties, tag, headerName, format, null);
+        }
+        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, string format, object ignoredValue)
+        {
+            T local = properties.c_V8G<T>(tag);
+            // A missing value, or one equal to ignoredValue, adds no header.
+            if ((local != null) && !local.Equals(ignoredValue))
+                this.Headers[headerName] = new Header(headerName, new c_CY(string.Format(format, local)));
+        }
+        private AlternateView AddAlternateView(AlternateViewCollection views, c_YZ msg, string content, string mediaType, Encoding encoding)
+        {
+            AlternateView item = new AlternateView();
+            // Trailing NUL characters from the MSG string are removed.
+            item.SetContent(content.TrimEnd(new char[1]), mediaType, encoding);
+            // A plain view does not take the body Content-ID or Content-Location when an HTML body
+            // is present, because they belong to the HTML view.
+            if ((mediaType != "text/plain") || (msg.c_A9G == null))
+            {
+                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
+                    item.ContentIdentifier = MessageIdentifier.c_AMB(msg.c_A7G.c_V8G<string>(c_GZ.DD));
+                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
+                    item.ContentLocation = c_MY.c_E9G(msg.c_A7G.c_V8G<string>(c_GZ.ED));
+            }
+            views.Add(item);
+            return item;
+        }
+        private void AddAttachment(AttachmentCollection collection, Stream content, ContentType contentType, string fileName, string contentId, string contentLocation)
+        {
+            Attachment item = new Attachment();
+            item.c_RJB.c_G7 |= c_BX.G;
+            item.SetContent(content, fileName, contentType.MediaType);
+            item.c_RJB.c_NKB = contentType;
+            if (!string.IsNullOrEmpty(contentId))
+                item.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
+            if (!string.IsNullOrEmpty(contentLocation))
+                item.ContentLocation = contentLocation;
+            collection.Add(item);
+        }
+        private c_VY FindSecuredAttachment(c_YZ msg)
+        {
+            if (msg.c_K7G.c_YJB == 0)
+                throw new MailException("Secured content not found.");
+            c_VY item = null;
+            // A single attachment is taken as the secured part. Among several, the first binary
+            // part tagged pkcs7-mime or multipart/signed wins. Failing that, the last binary part
+            // with no tag is used.
+            if (msg.c_K7G.c_YJB == 1)
+            {
+                item = msg.c_K7G[0];
+            }
+            else
+            {
+                foreach (c_VY candidate in msg.c_K7G)
+                {
+                    if (candidate.c_H9G == c_JZ.U)
+                    {
+                        string mimeTag = candidate.c_A7G.c_V8G<string>(c_GZ.MC);
+                        if (mimeTag != null)
+                        {
+                            if (mimeTag.Equals("application/pkcs7-mime", StringComparison.InvariantCultureIgnoreCase) || mimeTag.Equals("multipart/signed", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                item = candidate;
+                                break;
+                            }
+                        }
+                        else
+                        {
+                            item = candidate;
+                        }
+                    }
+                }
+                if (item == null)
+                    throw new MailException("Secured content not found.");
+            }
+            if (item.c_H9G != c_JZ.U)
+                throw new MailException("Secured content is not binary.");
+            return item;
+        }
+        private static string GetAttachmentFileName(c_C0 properties, bool useDisplayName)
+        {
+            string fileName = MailMessage.GetRawAttachmentFileName(properties, useDisplayName);
+            if (fileName == null)
+                return null;
+            return fileName.Trim();
+        }
+        private static string GetRawAttachmentFileName(c_C0 properties, bool useDisplayName)
+        {
+            c_D0 prop = properties[c_GZ.CC];
+            if (prop != null)
+                return (string)prop.c_ZNC;
+            prop = properties[c_GZ.DC];
+            if (prop != null)
+                return Path.GetFileName((string)prop.c_ZNC);
+            prop = properties[c_GZ.AC];
+            if (prop != null)
+                return (string)prop.c_ZNC;
+            prop = properties[c_GZ.NC];
+            if (prop != null)
+                return Path.GetFileName((string)prop.c_ZNC);
+            prop = properties[c_GZ.TC];
+            if (prop != null)
+                return Path.GetFileName((string)prop.c_ZNC);
+            if (useDisplayName)
+                return MailMessage.GetAttachmentDisplayName(properties);
+            return null;
+        }
+        private static string GetAttachmentDisplayName(c_C0 properties)
+        {
+            string attachmentFriendlyName = MailMessage.GetRawAttachmentDisplayName(properties);
+            if (attachmentFriendlyName == null)
+                return null;
+            return attachmentFriendlyName.Trim();
+        }
+        private static string GetRawAttachmentDisplayName(c_C0 properties)
+        {
+            c_D0 prop = properties[c_GZ.QF];
+            if (prop == null)
+                return null;
+            string name = ((string)prop.c_ZNC).Trim();
+            // A trailing size such as " (12 kB)" is removed. For example, "report.pdf (12 kB)"
+            // becomes "report.pdf". A result of only whitespace becomes null.
+            if (name.EndsWith(" B)") || name.EndsWith(" kB)") || name.EndsWith(" KB)") || name.EndsWith(" MB)"))
+            {
+                int index = name.LastIndexOf(" (");
+                if (index < 0)
+                    return name;
+                name = name.Substring(0, index);
+            }
+            if (name.Length == 0)
+                return null;
+            return name;
+        }
+
+        public void Decrypt()
+        {
+            if (this.envelopedPart == null)
+                throw new MailException("The message is not encrypted.");
+
+            c_RW messagePart;
+            // Decryption repeats while processing finds another enveloped layer, so nested
+            // encryption is removed completely.
+            do
+            {
+                SetReadOnly(false);
+                this.envelopedPart.c_WL = logger;
+                this.envelopedPart.c_FPB();
+                messagePart = this.envelopedPart.c_O0G;
+                this.envelopedPart = null;
+                this.protectedPart = null;
+                this.ProcessContent(messagePart);
+            } while (envelopedPart != null);
+
+            switch (this.state)
+            {
+                case SecurityState.SignedEncrypted:
+                    this.previousState = this.state;
+                    this.state = SecurityState.Signed;
+                    this.protectedPart = null;
+                    this.SetReadOnly(true);
+                    break;
+
+                case SecurityState.Encrypted:
+                case SecurityState.EncryptedSigned:
+                    // A signature that was inside the encryption stays in effect. A message that
+                    // was signed and then encrypted is no longer treated as signed once decrypted.
+                    if ((this.signedPart == null) || (this.previousState == SecurityState.SignedEncrypted))
+                    {
+                        this.previousState = this.state;
+                        this.state = SecurityState.None;
+                        this.protectedPart = null;
+                        this.SetReadOnly(false);
+                    }
+                    else
+                    {
+                        this.previousState = this.state;
+                        this.state = SecurityState.Signed;
+                        this.protectedPart = this.signedPart;
+                        this.SetReadOnly(true);
+                    }
+                    break;
+
+                case SecurityState.Signed:
+                    break;
+            }
+        }
+
+        public void RemoveSignature()
+        {
+            if (this.signedPart == null)
+                throw new MailException("The message is not signed.");
+
+            this.previousState = this.state;
+
+            // Removing the signature from an encrypted message leaves the message encrypted and
+            // read-only.
+            if (this.envelopedPart != null)
+            {
+                this.protectedPart = this.envelopedPart;
+                this.state = SecurityState.Encrypted;
+            }
+            else
+            {
+                this.protectedPart = null;
+                this.state = SecurityState.None;
+                this.SetReadOnly(false);
+            }
+
+            this.signedPart = null;
+            this.signers = new SubjectInfoCollection();
+        }
+
+        public void Encrypt(IEnumerable<X509Certificate2> recipients)
+        {
+            if (recipients == null)
+                throw new ArgumentNullException("recipients");
+
+            List<X509Certificate2> recipientList = new List<X509Certificate2>(recipients);
+            this.Encrypt(recipientList.ToArray());
+        }
+
+        public void Encrypt(params X509Certificate2[] recipients)
+        {
+            if (recipients == null)
+                throw new ArgumentNullException("recipients");
+
+            // TripleDES is the default. GOST is chosen only when no non-null certificate is
+            // present, and that case is then rejected by the overload this call leads to.
+            MessageEncryptionAlgorithm encryptionAlgorithm = MessageEncryptionAlgorithm.TripleDES;
+            bool testedGost = true;
+            foreach (X509Certificate2 recipient in recipients)
+            {
+                if (recipient == null)
+                    continue;
+
+                new ComponentPro.Security.Certificates.c_KJ(recipient.GetRawCertData());
+
+                testedGost = false;
+                break;
+            }
+            if (testedGost)
+                encryptionAlgorithm = MessageEncryptionAlgorithm.GOST_28147_89;
+
+            this.Encrypt(encryptionAlgorithm, recipients);
+        }
+
+        public void Encrypt(MessageEncryptionAlgorithm encryptionAlgorithm, IEnumerable<X509Certificate2> recipients)
+        {
+            if (recipients == null)
+                throw new ArgumentNullException("recipients");
+
+            List<X509Certificate2> recipientList = new List<X509Certificate2>(recipients);
+            this.Encrypt(encryptionAlgorithm, recipientList.ToArray());
+        }
+
+        public void Encrypt(MessageEncryptionAlgorithm encryptionAlgorithm, params X509Certificate2[] recipients)
+        {
+            string algorithmId;
+            switch (encryptionAlgorithm)
+            {
+                case MessageEncryptionAlgorithm.AES128: algorithmId = "2.16.840.1.101.3.4.1.2"; break;
+                case MessageEncryptionAlgorithm.AES192: algorithmId = "2.16.840.1.101.3.4.1.22"; break;
+                case MessageEncryptionAlgorithm.AES256: algorithmId = "2.16.840.1.101.3.4.1.42"; break;
+                case MessageEncryptionAlgorithm.TripleDES: algorithmId = "1.2.840.113549.3.7"; break;
+                case MessageEncryptionAlgorithm.DES: algorithmId = "1.3.14.3.2.7"; break;
+                case MessageEncryptionAlgorithm.RC2: algorithmId = "1.2.840.113549.3.2"; break;
+                case MessageEncryptionAlgorithm.GOST_28147_89: algorithmId = "1.2.643.2.2.21"; break;
+                default:
+                    throw new ArgumentException("Invalid encryption algorithm.", "encryptionAlgorithm");
+            }
+
+            if (recipients == null)
+                throw new ArgumentNullException("recipients");
+            if (recipients.Length == 0)
+                throw new ArgumentException("One or more recipients have to be specified to be able to encrypt the message.", "recipients");
+            if (Array.IndexOf(recipients, null, 0, recipients.Length) >= 0)
+                throw new ArgumentException("Null item is present in the collection.", "recipients");
+            if ((this.envelopedPart != null) || this.IsEncrypted)
+                throw new MailException("The message has already been encrypted.");
+            // A signature with no protected part means the signed content was changed after
+            // signing. Encrypting now would not match the signature.
+            if ((this.signedPart != null) && (this.protectedPart == null))
+                throw new MailException("Cannot save or encrypt the message because the signed content has been modified. Remove the signature first.");
+
+            this.envelopedPart = new c_RW();
+            this.envelopedPart.c_T4D = this.silent;
+            this.envelopedPart.c_WL = this.logger;
+            ComponentPro.Security.Certificates.c_KJ[] recipientCertificates = new ComponentPro.Security.Certificates.c_KJ[recipients.Length];
+            for (int i = 0; i < recipients.Length; i++)
+            {
+                recipientCertificates[i] = new ComponentPro.Security.Certificates.c_KJ(recipients[i].GetRawCertData());
+            }
+
+            // An unsigned message encrypts freshly built content. A signed message wraps the
+            // existing signed part, which keeps the signature bytes intact.
+            if (this.signedPart == null)
+            {
+                c_RW container = CreateContentPart(typeof(c_RW), true);
+                this.envelopedPart.c_WAH(container, algorithmId, recipientCertificates);
+                this.envelopedPart.c_DPB();
+                SetReadOnly(true);
+                this.previousState = this.state;
+                this.state = SecurityState.Encrypted;
+            }
+            else
+            {
+                this.envelopedPart.c_WAH(signedPart, algorithmId, recipientCertificates);
+                this.envelopedPart.c_DPB();
+                this.previousState = this.state;
+                this.state = SecurityState.EncryptedSigned;
+            }
+
+            this.signedPart = null;
+
+            this.protectedPart = this.envelopedPart;
+            this.recipients = new SubjectInfoCollection(envelopedPart.c_Q3G.c_W4D);
+            this.signers = new SubjectInfoCollection();
+            // The clear content is discarded, so only the encrypted form remains. Decrypt brings
+            // it back.
+            this.attachments.c_A4D.Clear();
+            this.alternateViews.c_A4D.Clear();
+            this.linkedResources.c_A4D.Clear();
+        }
+
+        public void Sign(IEnumerable<X509Certificate2> signers)
+        {
+            if (signers == null)
+                throw new ArgumentNullException("signers");
+
+            List<X509Certificate2> signerList = new List<X509Certificate2>(signers);
+            this.Sign(signerList.ToArray());
+        }
+
+        public void Sign(params X509Certificate2[] signers)
+        {
+            if (signers == null)
+                throw new ArgumentNullException("signers");
+
+            // Detached is the default signature style.
+            ComponentPro.Security.Certificates.HashAlgorithmType algorithm = (ComponentPro.Security.Certificates.HashAlgorithmType)1;
+            this.Sign(algorithm, MailSignatureStyle.Detached, signers);
+        }
+
+        public void Sign(ComponentPro.Security.Certificates.HashAlgorithmType algorithm, IEnumerable<X509Certificate2> signers)
+        {
+            if (signers == null)
+                throw new ArgumentNullException("signers");
+
+            List<X509Certificate2> signerList = new List<X509Certificate2>(signers);
+            this.Sign(algorithm, signerList.ToArray());
+        }
+
+        public void Sign(ComponentPro.Security.Certificates.HashAlgorithmType algorithm, params X509Certificate2[] signers)
+        {
+            this.Sign(algorithm, MailSignatureStyle.Detached, signers);
+        }
+
+        public void Sign(ComponentPro.Security.Certificates.HashAlgorithmType algorithm, MailSignatureStyle style, IEnumerable<X509Certificate2> signers)
+        {
+            if (signers == null)
+                throw new ArgumentNullException("signers");
+
+            List<X509Certificate2> signerList = new List<X509Certificate2>(signers);
+            this.Sign(algorithm, style, signerList.ToArray());
+        }
+
+        public void Sign(ComponentPro.Security.Certificates.HashAlgorithmType algorithm, MailSignatureStyle style, params X509Certificate2[] signers)
+        {
+            if (signers == null)
+                throw new ArgumentNullException("signers");
+            if (signers.Length == 0)
+                throw new ArgumentException("One or more signers have to be specified to be able to sign the message.", "signers");
+            if (Array.IndexOf(signers, null, 0, signers.Length) >= 0)
+                throw new ArgumentException("Null item is present in the collection.", "signers");
+            // A message that is already signed in any state is rejected. EncryptedSigned is
+            // included because its signed part has been cleared.
+            if ((this.signedPart != null) || IsSigned || this.state == SecurityState.EncryptedSigned)
+                throw new MailException("The message has already been signed.");
+
+            switch (style)
+            {
+                case MailSignatureStyle.Detached:
+                case MailSignatureStyle.Enveloped:
+                    this.signedPart = new c_RW();
+                    // The signed part keeps only the config flags M, L and N.
+                    this.signedPart.c_G7 = this.config
+                                     & (c_BX.M | c_BX.L | c_BX.N);
+                    this.signedPart.c_T4D = this.silent;
+                    this.signedPart.c_WL = this.logger;
+
+                    ComponentPro.Security.Certificates.c_KJ[] signingCertificates =
+                        new ComponentPro.Security.Certificates.c_KJ[signers.Length];
+                    for (int i = 0; i < signers.Length; i++)
+                    {
+                        signingCertificates[i] = new ComponentPro.Security.Certificates.c_KJ(signers[i].GetRawCertData());
+                    }
+
+                    if (this.envelopedPart == null)
+                    {
+                        c_RW container = CreateContentPart(typeof(c_RW), true);
+                        this.signedPart.c_ABH(container, (c_CX)style, algorithm, signingCertificates);
+                        this.signedPart.c_T6B();
+                        SetReadOnly(true);
+                        this.previousState = this.state;
+                        this.state = SecurityState.Signed;
+                    }
+                    else
+                    {
+                        // Signing an encrypted message signs the enveloped part with style C.
+                        this.signedPart.c_ABH(this.envelopedPart, c_CX.C, algorithm, signingCertificates);
+                        this.signedPart.c_T6B();
+                        this.previousState = this.state;
+                        this.state = SecurityState.SignedEncrypted;
+                    }
+
+                    this.protectedPart = this.signedPart;
+                    this.signers = new SubjectInfoCollection(signedPart.c_A1G.c_BCE);
+                    break;
+
+                default:
+                    throw new ArgumentException("Invalid signature style.", "style");
+            }
+        }
+
+        public MailSignatureValidationResult ValidateSignature()
+        {
+            return this.c_BBH(false, default(ComponentPro.Security.Certificates.c_TK), c_QJ.c_UMD);
+        }
+
+        internal MailSignatureValidationResult c_BBH(bool offline, ComponentPro.Security.Certificates.c_TK options)
+        {
+            return this.c_BBH(offline, options, c_QJ.c_UMD);
+        }
+
+        internal MailSignatureValidationResult c_BBH(bool offline, ComponentPro.Security.Certificates.c_TK options, c_RJ validator)
+        {
+            if (this.signedPart == null)
+                throw new MailException("Cannot validate a message that is not signed.");
+
+            this.signedPart.c_WL = this.logger;
+            SignatureValidationResult innerResult = this.signedPart.c_BBH(offline, options, validator);
+            MailSignatureStatus localSecurity = MailSignatureStatus.OK;
+            ArrayList list = new ArrayList();
+            // Unless flag P is set, every From and Sender address must appear among the e-mail
+            // addresses in a signer certificate. The addresses not found are returned, and with no
+            // sender at all the status is MissingSender.
+            if ((config & c_BX.P) == 0)
+            {
+                int fromCount = headerPart.c_PTF.Count;
+                int senderCount = headerPart.c_POA == null ? 0 : 1;
+                MailAddress[] addressArray = new MailAddress[fromCount + senderCount];
+                headerPart.c_PTF.CopyTo(addressArray, 0);
+                if (headerPart.c_POA != null) addressArray[addressArray.Length - 1] = headerPart.c_POA;
+
+                if (addressArray.Length == 0)
+                {
+                    localSecurity |= MailSignatureStatus.MissingSender;
+                }
+
+                foreach (MailAddress address in addressArray)
+                {
+                    bool wasFound = false;
+                    foreach (SubjectInfo info in Signers)
+                    {
+                        if (info.Certificate != null)
+                        {
+                            foreach (string email in info.c_GBH.c_WKD())
+                            {
+                                if (String.Compare(email, address.Address, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+                                {
+                                    wasFound = true;
+                                    break;
+                                }
+                            }
+                            if (wasFound) break;
+                        }
+                    }
+                    if (!wasFound)
+                    {
+                        list.Add(address.Address);
+                    }
+                }
+
+            }
+            return new MailSignatureValidationResult(innerResult, (string[])list.ToArray(typeof(string)), localSecurity);
+        }
+
+        [NonSerialized]
+        private c_BX config;
+        [NonSerialized]
+        private Encoding defaultCharset;
+        [NonSerialized]
+        private MimeUnparsableHeaderEventHandler unparsableHeader;
+        [NonSerialized]
+        private bool isReport;
+        [NonSerialized]
+        private c_RW unparsedContent;
+        [NonSerialized]
+        private c_UW headerPart;
+        [NonSerialized]
+        private AttachmentCollection attachments;
+        [NonSerialized]
+        private AlternateViewCollection alternateViews;
+        [NonSerialized]
+        private LinkedResourceCollection linkedResources;
+        [NonSerialized]
+        private c_RW protectedPart;
+        [NonSerialized]
+        private c_RW envelopedPart;
+        [NonSerialized]
+        private c_RW signedPart;
+        [NonSerialized]
+        private SubjectInfoCollection recipients;
+        [NonSerialized]
+        private SubjectInfoCollection signers;
+        [NonSerialized]
+        private SecurityState state;
+        [NonSerialized]
+        private SecurityState previousState;
+        [NonSerialized]
+        private global::c_ZL logger;
+        [NonSerialized]
+        private bool silent;
+
+        internal enum c_WV
+        {
+            A = 0,
+            B = 1,
+            C = 2
+        }
+
+        private enum SecurityState
+        {
+            None = 0,
+            Encrypted = 1,
+            Signed = 2,
+            EncryptedSigned = 3,
+            SignedEncrypted = 4,
+            Reserved = 5
+        }
+    }
+}

@@ -1,0 +1,304 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using ComponentPro.Net;
+using ComponentPro.Net.Mail;
+
+/// <summary>
+/// One SMTP connection. Once StartTls succeeds, all I/O goes through the secure socket.
+/// </summary>
+internal class SmtpChannel
+{
+    public c_SA BaseSocket
+    {
+        get
+        {
+            return _socket;
+        }
+    }
+
+    public EndPoint LocalEndPoint
+    {
+        get
+        {
+            return _socket.c_CEB;
+        }
+    }
+
+    public EndPoint RemoteEndPoint
+    {
+        get
+        {
+            return _remoteEndPoint;
+        }
+    }
+
+    public c_ZC SecureSocket
+    {
+        get
+        {
+            return _secureSocket;
+        }
+    }
+
+    /// <summary>
+    /// Limit in characters on buffered, not yet parsed reply text.
+    /// </summary>
+    private const int MaxResponseLength = 65536;
+
+    private const int BufferSize = 4096;
+
+    private byte[] _buffer = new byte[BufferSize];
+
+    /// <summary>
+    /// Holds decoded text after the last CRLF read.
+    /// </summary>
+    private string _pending = "";
+
+    private ComponentPro.Net.Mail.SmtpResponse _response = new ComponentPro.Net.Mail.SmtpResponse();
+
+    private bool _disposed;
+
+    private c_SA _socket;
+
+    private EndPoint _remoteEndPoint;
+
+    private string _responseText;
+
+    private int _firstLineEnd;
+
+    private string _lastLinePrefix;
+
+    /// <summary>
+    /// 0 = start a new reply, 1 = first line read, 2 = multi-line reply waiting for its last line.
+    /// The state is kept between calls, so a ReadResponse that returned null resumes where it
+    /// stopped.
+    /// </summary>
+    private int _state;
+
+    private ComponentPro.Net.Mail.Smtp _client;
+
+    private c_ZC _secureSocket;
+
+    /// <summary>
+    /// The client's Timeout is applied to the socket before c_QDB(host, port) is called.
+    /// </summary>
+    public SmtpChannel(ComponentPro.Net.Mail.Smtp client, c_RA socketFactory, string host, int port)
+    {
+        socketFactory = c_QG.c_P3C(socketFactory);
+        _client = client;
+        c_SA socket = socketFactory.c_NDB();
+        socket.c_Q7A = _client.Timeout;
+        socket.c_QDB(host, port);
+        _remoteEndPoint = socket.c_DEB;
+        _socket = socket;
+    }
+
+    /// <summary>
+    /// Closes the TLS layer if one is active, otherwise the plain socket. A second call does
+    /// nothing.
+    /// </summary>
+    public void Close()
+    {
+        if (_disposed)
+        {
+            return;
+        }
+        if (_secureSocket != null)
+        {
+            _secureSocket.c_ZDB();
+            _disposed = true;
+            GC.SuppressFinalize(this);
+        }
+        else
+        {
+            _socket.c_ZDB();
+            _disposed = true;
+            GC.SuppressFinalize(this);
+        }
+    }
+
+    /// <summary>
+    /// If the handshake fails, the wrapper is closed and cleared before rethrowing, so later calls
+    /// see no TLS layer.
+    /// </summary>
+    public void StartTls(SslConfig sslConfig)
+    {
+        _secureSocket = new c_ZC(_socket);
+        _secureSocket.c_QJB = sslConfig;
+        _secureSocket.c_Q7A = _client.Timeout;
+        try
+        {
+            _secureSocket.c_CWB();
+        }
+        catch
+        {
+            _secureSocket.c_ZDB();
+            _secureSocket = null;
+            throw;
+        }
+    }
+
+    /// <summary>
+    /// Checks for completion about once a millisecond and calls the client's c_VBC each time.
+    /// </summary>
+    private void WaitForCompletion(IAsyncResult asyncResult)
+    {
+        while (!asyncResult.IsCompleted)
+        {
+            _client.c_VBC();
+            System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>
+    /// Loops because one send call may accept fewer bytes than requested.
+    /// </summary>
+    public void Send(byte[] data, int offset, int count)
+    {
+        byte[] buffer = data;
+        while (count > 0)
+        {
+            int sent;
+            if (_secureSocket != null)
+            {
+                sent = _secureSocket.c_UDB(buffer, offset, count, SocketFlags.None);
+            }
+            else
+            {
+                sent = _socket.c_UDB(buffer, offset, count, SocketFlags.None);
+            }
+            offset += sent;
+            count -= sent;
+        }
+    }
+
+    private int Receive()
+    {
+        int received;
+        if (_secureSocket != null)
+        {
+            received = _secureSocket.c_WDB(_buffer, 0, _buffer.Length, SocketFlags.None);
+        }
+        else
+        {
+            received = _socket.c_WDB(_buffer, 0, _buffer.Length, SocketFlags.None);
+        }
+        // Zero bytes read means the peer closed the connection.
+        if (received == 0)
+        {
+            throw new ComponentPro.Net.Mail.SmtpException("The server has closed the connection.", MailClientExceptionStatus.ConnectionClosed);
+        }
+        return received;
+    }
+
+    private bool Poll()
+    {
+        c_SA socket = _socket;
+        if (_secureSocket != null)
+        {
+            socket = _secureSocket;
+        }
+        return socket.c_ODB(1000, SelectMode.SelectRead);
+    }
+
+    /// <summary>
+    /// Adds one CRLF-terminated line to response. Returns false if Poll reports nothing readable.
+    /// Throws once more than MaxResponseLength characters are buffered without a complete line.
+    /// </summary>
+    private bool ReadLine(ref string response)
+    {
+        do
+        {
+            int lineEnd;
+            string line;
+            if (_pending.Length > 0)
+            {
+                lineEnd = _pending.IndexOf("\r\n");
+                if (lineEnd >= 0)
+                {
+                    line = _pending.Substring(0, lineEnd);
+                    _client.c_NSE(line);
+                    response = response + line + "\r\n";
+                    _pending = _pending.Substring(lineEnd + 2);
+                    // The first line of a reply moves the state from 0 to 1.
+                    if (_state == 0)
+                    {
+                        _state = 1;
+                    }
+                    return true;
+                }
+            }
+            if (!Poll())
+            {
+                return false;
+            }
+            int bytesRead = Receive();
+            _pending += _client.Encoding.GetString(_buffer, 0, bytesRead);
+        }
+        while (_pending.Length <= MaxResponseLength);
+        throw new ComponentPro.Net.Mail.SmtpException("Response from the server is too long.", MailClientExceptionStatus.InvalidResponse);
+    }
+
+    public ComponentPro.Net.Mail.SmtpResponse ReadResponse()
+    {
+        if (_state == 0)
+        {
+            _responseText = "";
+            _firstLineEnd = 0;
+            _lastLinePrefix = null;
+            _response.c_AZA();
+        }
+        int lastLineStart;
+        while (true)
+        {
+            if (!ReadLine(ref _responseText))
+            {
+                return null;
+            }
+            if (_state == 1)
+            {
+                _firstLineEnd = _responseText.IndexOf("\r\n");
+                // A line needs at least a 3-digit code and a separator before CRLF.
+                if (_firstLineEnd < 4)
+                {
+                    throw new ComponentPro.Net.Mail.SmtpException("Invalid response.", MailClientExceptionStatus.InvalidResponse);
+                }
+                _response.c_C7E(_responseText, _firstLineEnd);
+                // "250 " ends the reply. "250-" means more lines follow, and the reply ends at the
+                // first line starting "250 ".
+                switch (_responseText[3])
+                {
+                    case ' ':
+                        {
+                            _state = 0;
+                            return _response;
+                        }
+                    case '-':
+                        {
+                            _lastLinePrefix = "\r\n" + _response.Code + " ";
+                            _state = 2;
+                            break;
+                        }
+                    default:
+                        {
+                            throw new ComponentPro.Net.Mail.SmtpException("Invalid response.", MailClientExceptionStatus.InvalidResponse);
+                        }
+                }
+            }
+            if (_state == 2)
+            {
+                // The search starts at the end of the first line. Example: "250-A\r\n250 B\r\n"
+                // has _firstLineEnd 5 and a match at 5, so the last line starts at 7.
+                lastLineStart = _responseText.IndexOf(_lastLinePrefix, _firstLineEnd);
+                if (lastLineStart >= 0)
+                {
+                    break;
+                }
+            }
+        }
+        _state = 0;
+        _response.c_E7E(_responseText, lastLineStart + 2);
+        return _response;
+    }
+}

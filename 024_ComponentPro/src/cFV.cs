@@ -1,0 +1,574 @@
+using System;
+using System.Net.Sockets;
+using ComponentPro.Net;
+using ComponentPro.Net.Mail;
+
+internal class ImapChannel
+{
+	/// <summary>
+	/// Initializes a new instance of the ImapChannel class.
+	/// </summary>
+	/// <param name="ownerImap">The instance of Imap component.</param>
+	/// <param name="connectionParams">The connection parameters.</param>
+	/// <param name="server">The server to connect to.</param>
+	/// <param name="port">The port of the server to connect to.</param>
+	public ImapChannel(Imap ownerImap, c_RA connectionParams, string server, int port)
+	{
+		// The parameters are replaced by the result of c_P3C before a socket is made from them.
+		connectionParams = c_QG.c_P3C(connectionParams);
+		
+		owner = ownerImap;
+		
+		c_SA sock = connectionParams.c_NDB();
+		// The owner's timeout is set before c_QDB so it also applies while connecting.
+		sock.c_Q7A = owner.Timeout;
+		sock.c_QDB(server, port);
+		remoteEndPoint = sock.c_DEB;
+		socket = sock;
+		
+		owner.c_TUB(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection established.");
+	}
+	
+	public c_SA Socket
+	{
+		get
+		{
+			return this.socket;
+		}
+	}
+	
+	public System.Net.EndPoint LocalEndPoint
+	{
+		get
+		{
+			return this.socket.c_CEB;
+		}
+	}
+	
+	public System.Net.EndPoint RemoteEndPoint
+	{
+		get
+		{
+			return this.remoteEndPoint;
+		}
+	}
+	
+	public c_ZC SecureSocket {
+		get {
+			return this.secureSocket;
+		}
+	}
+	
+	/// <summary>
+	/// Idempotent; closes the secured wrapper when present, otherwise the plain socket.
+	/// </summary>
+	public void Close()
+	{
+		if (!this.closed) {
+			if (this.secureSocket != null) {
+				this.secureSocket.c_ZDB();
+				this.closed = true;
+				GC.SuppressFinalize(this);
+			} else {
+				this.socket.c_ZDB();
+				this.closed = true;
+				GC.SuppressFinalize(this);
+			}
+		}
+	}
+	
+	public void Secure(ComponentPro.Net.SslConfig sslConfig)
+	{
+		// On a failed handshake the wrapper is closed and cleared before rethrowing, so later I/O
+		// never uses a half-built secure socket.
+		this.secureSocket = new c_ZC(this.socket);
+		this.secureSocket.c_QJB = sslConfig;
+		this.secureSocket.c_Q7A = owner.Timeout;
+		try {
+			this.secureSocket.c_CWB();
+		} catch {
+			this.secureSocket.c_ZDB();
+			this.secureSocket = null;
+			throw;
+		}
+		
+		owner.c_TUB(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection secured.");
+	}
+	
+	void WaitForCompletion(IAsyncResult asyncResult)
+	{
+		// Busy-waits with a 1 ms sleep, calling owner.c_VBC on each pass.
+		while (!asyncResult.IsCompleted) {
+			owner.c_VBC();
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+	
+	internal bool Poll(int microseconds)
+	{
+		c_SA sock = this.socket;
+		if (this.secureSocket != null) {
+			sock = this.secureSocket;
+		}
+		
+		return sock.c_ODB(microseconds, System.Net.Sockets.SelectMode.SelectRead);
+	}
+
+	/// <summary>
+	/// bytesRead counts only bytes newly received from the network, not bytes already buffered.
+	/// Bytes after the CRLF stay in the buffer for the next ReadLine or Read.
+	/// </summary>
+	public string ReadLine(out int bytesRead)
+	{
+		bytesRead = 0;
+		
+		int endPos = FindLineEnd(this.buffer, 0, this.bufferedCount);
+		while (endPos < 0) {
+			int received = Receive(this.buffer, this.bufferedCount, this.buffer.Length - this.bufferedCount);
+			
+			this.bufferedCount += received;
+			bytesRead += received;
+			
+			endPos = FindLineEnd(this.buffer, 0, this.bufferedCount);
+			
+			if (endPos >= 0)
+				break;
+			
+			// A full buffer with no CRLF doubles in size, so a line is never limited by the
+			// initial 32768 bytes.
+			if (this.bufferedCount >= this.buffer.Length) {			
+				byte[] temp = new byte[this.buffer.Length * 2];
+				this.buffer.CopyTo(temp, 0);
+				this.buffer = temp;
+			}
+		}
+		
+		System.String line;
+		// endPos points past the LF, so endPos - 2 excludes the CRLF from the returned string.
+		line = this.owner.Encoding.GetString(this.buffer, 0, endPos - 2);
+		this.bufferedCount -= endPos;
+		Array.Copy(this.buffer, endPos, this.buffer, 0, this.bufferedCount);
+		
+		return line;
+	}
+	
+	/// <summary>
+	/// Returns the index just past the first CRLF, or -1. Starts at offset + 1 so data[i - 1] stays
+	/// in range.
+	/// </summary>
+	static int FindLineEnd(byte[] data, int offset, int count)
+	{
+		int end = offset + count;
+		for (int i = offset + 1; i < end; i++) {
+			if (data[i] == '\n' && data[i - 1] == '\r') {
+				return i + 1;
+			}
+		}
+		return -1;
+	}
+	
+	/// <summary>
+	/// 2 * 0x4000 is 32768 bytes.
+	/// </summary>
+	private const int InitialBufferSize = 2 * 0x4000;
+	private byte[] buffer = new byte[InitialBufferSize];
+	private bool closed;
+	private c_SA socket;
+	private System.Net.EndPoint remoteEndPoint;
+	private int bufferedCount;
+	private Imap owner;
+	private c_ZC secureSocket;
+
+	c_WF outputFilter;
+	c_YF inputFilter;
+	
+	byte[] inputFilterBuffer;
+	byte[] outputFilterBuffer;
+	
+	public void EnableFilters()
+	{
+		this.outputFilter = new c_WF();
+		this.inputFilter = new c_YF();
+		this.inputFilterBuffer = new byte[6 * 0x2000];
+		this.outputFilterBuffer = new byte[0x1000];
+	}
+	
+	/// <summary>
+	/// Buffered bytes left over from ReadLine are returned first; the network is read only when the
+	/// buffer is empty.
+	/// </summary>
+	public int Read(byte[] data, int offset, int count)
+	{
+		int numGot = Math.Min(count, this.bufferedCount);
+		if (numGot > 0) {
+			Array.Copy(this.buffer, 0, data, offset, numGot);
+			this.bufferedCount -= numGot;
+			Array.Copy(this.buffer, numGot, this.buffer, 0, this.bufferedCount);
+			return numGot;
+		}
+		
+		return this.Receive(data, offset, count);
+	}
+
+	int Receive(byte[] data, int offset, int count)
+	{
+		int received;			
+		
+		while (true) {
+			// Polling is skipped while the input filter already reports state c_FM, so data it
+			// holds is returned without waiting on the socket.
+			if (this.inputFilter == null || this.inputFilter.c_EM != c_DG.c_FM) {
+				bool readReady;
+				while (true) {
+					// Polls in one-second steps, calling owner.c_VBC between them, until data is
+					// readable.
+					readReady = Poll(1 * 1000 * 1000);
+					if (readReady) {
+						break;
+					}
+					owner.c_VBC();
+				}
+			}
+			
+			if (this.inputFilter == null) {
+				if (this.secureSocket != null) {
+					received = this.secureSocket.c_WDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+				} else {
+					received = this.socket.c_WDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+				}
+				break;
+			} else if (this.inputFilter.c_EM == c_DG.c_TM) {
+				// Feeds raw socket data to the filter until its state leaves c_TM or the socket
+				// reports 0 bytes.
+				while (true) {
+					if (this.secureSocket != null) {
+						received = this.secureSocket.c_WDB(this.inputFilterBuffer, 0, this.inputFilterBuffer.Length, System.Net.Sockets.SocketFlags.None);
+					} else {
+						received = this.socket.c_WDB(this.inputFilterBuffer, 0, this.inputFilterBuffer.Length, System.Net.Sockets.SocketFlags.None);
+					}
+					
+					if (received == 0) 
+						break;
+					
+					this.inputFilter.c_B3B(this.inputFilterBuffer, 0, received, c_CG.c_AN);
+					
+					if (this.inputFilter.c_EM != c_DG.c_TM) {
+						break;
+					}
+					owner.c_VBC();
+				}
+			}
+			
+			// In the else-if branch the filter is non-null here, since the null case has already
+			// left the loop.
+			if (this.inputFilter.c_EM == c_DG.c_FM) {
+				received = this.inputFilter.c_CZA(data, offset, count);
+				break;
+			}
+			// A filter still in c_TM means the socket returned 0; this becomes the
+			// connection-closed error below.
+			if (this.inputFilter.c_EM == c_DG.c_TM) {
+				received = 0;
+				break;
+			}
+			
+			// Any other filter state releases and removes the filter, and the loop retries with
+			// unfiltered reads.
+			this.inputFilter.c_ZBB();
+			this.inputFilter = null;
+		}
+		
+		// A 0-byte receive always means the peer closed; it is turned into a ConnectionClosed
+		// exception instead of being returned.
+		if (received == 0) {
+			owner.c_TUB(ComponentPro.Diagnostics.TraceEventType.Information, 0, "This connection has been closed.");
+			throw new ImapException("The server has closed the connection.", MailClientExceptionStatus.ConnectionClosed);
+		}
+		
+		return received;
+	}
+	
+	public void Write(byte[] data, int offset, int count)
+	{
+		if (this.outputFilter == null) {
+			this.Send(data, offset, count);
+			return;
+		}
+		
+		this.outputFilter.c_B3B(data, offset, count, c_CG.c_DH);
+		// Drains every output the filter can produce in outputFilterBuffer-sized chunks before
+		// returning.
+		while (this.outputFilter.c_EM == c_DG.c_FM) {
+			int numRead = this.outputFilter.c_CZA(this.outputFilterBuffer, 0, this.outputFilterBuffer.Length);
+			Send(this.outputFilterBuffer, 0, numRead);
+		}
+	}
+	
+	private void Send(byte[] data, int offset, int count)
+	{
+		// Loops until every byte is sent, since one send call may accept only part of the data.
+		while (count > 0) {
+			int sent;
+			if (this.secureSocket != null) {
+				sent = this.secureSocket.c_UDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+			} else {
+				sent = this.socket.c_UDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+			}
+			
+			offset += sent;
+			count -= sent;
+		}
+	}
+}
+
+/// <summary>
+/// Parsed IMAP list: items are strings, byte[] literals, nested ImapList instances or null for NIL.
+/// </summary>
+internal class ImapList
+{
+	private readonly System.Collections.ArrayList items;
+	private readonly System.Text.Encoding encoding;
+	
+	#region Public API
+	public int Count
+	{
+		get { return this.items.Count; }
+	}
+
+	public object GetItem(int index)
+	{
+		return this.items[index];
+	}
+
+	public string GetString(int index)
+	{
+		return ToText(this.items[index], this.encoding);
+	}
+
+	public string GetString(int index, bool decodeHeader)
+	{
+		string result = this.GetString(index);
+		if (decodeHeader && (result != null))
+			result = ComponentPro.Net.Mail.Header.DecodeMimeHeader(result);
+		return result;
+	}
+
+	/// <summary>
+	/// Literals are decoded with the given encoding; nested lists and NIL both yield null.
+	/// </summary>
+	public static string ToText(object value, System.Text.Encoding textEncoding)
+	{
+		string text = value as string;
+		if (text != null) {
+			return text;
+		}
+		
+		byte[] data = value as byte[];
+		if (data != null) {
+			return textEncoding.GetString(data, 0, data.Length);
+		}
+		
+		return null;
+	}
+	
+	#endregion
+	
+	public static ImapList Parse(
+		string text,
+		ImapResponse response,
+		System.Text.Encoding textEncoding)
+	{
+		return new ImapList(new ImapListReader(text), response, false, textEncoding);
+	}
+
+	private ImapList(
+		ImapListReader reader,
+		ImapResponse response,
+		bool nested,
+		System.Text.Encoding textEncoding)
+	{
+		// A nested list must start at "(" and ends at its matching ")"; the top-level list runs to
+		// the end of text and rejects a stray ")".
+		if (nested) {
+			if (reader.Current != '(') {
+				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+			}
+			reader.Advance();
+		}
+		reader.SkipSpaces();
+		
+		items = new System.Collections.ArrayList();
+		encoding = textEncoding;
+		
+		while (!reader.IsEnd) {
+			switch (reader.Current) {
+				case ')':
+					if (!nested) {
+						throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+					}
+					reader.Advance();						
+					return;
+				case '(':
+					ImapList arr = new ImapList(reader, response, true, this.encoding);
+					items.Add(arr);
+					break;
+				case '{':
+					int literalSize = reader.ReadLiteralSize();
+					// The number in "{n}" is used as an index into the response's literals, not as
+					// a byte count.
+					byte[] literalData = response.GetLiteral(literalSize);
+					items.Add(literalData);
+					break;
+				case '\"':
+					string tempStr = reader.ReadQuotedString();
+					items.Add(tempStr);
+					break;
+				default:
+					string word = reader.ReadAtom();
+					// An ordinal, case-sensitive compare, so only uppercase "NIL" becomes null.
+					if (string.Compare(word, "NIL") == 0) {
+						items.Add(null);
+					} else {
+						items.Add(word);
+					}
+					break;
+			}
+			reader.SkipSpaces();
+		}
+		
+		// Reaching the end of text inside a nested list means a ")" is missing.
+		if (nested) {
+			throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+		}
+	}
+}
+
+internal class ImapListReader
+{
+	private readonly string text;
+	private int position;
+
+	public ImapListReader(string text)
+	{
+		this.text = text;
+	}
+
+	/// <summary>
+	/// Throws IndexOutOfRangeException when IsEnd is true; callers check IsEnd first.
+	/// </summary>
+	public char Current
+	{
+		get { return this.text[this.position]; }
+	}
+
+	public void Advance()
+	{
+		if (this.IsEnd) {
+			throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+		}
+		this.position++;
+	}
+
+	// quoted-string ::= DQUOTE *QUOTED-CHAR DQUOTE
+	public string ReadQuotedString()
+	{
+		// position is on the opening quote. A backslash makes the next character literal, as in
+		// "a\"b" giving a"b.
+		int i = position + 1;
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+		while (true) {
+			if (i >= text.Length) {
+				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+			}
+
+			char c = text[i];
+			if ((c == '"')) {
+				position = i + 1;
+				return sb.ToString();
+			} else if (c == '\\') {
+				if (text.Length <= (i + 1)) {
+					throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+				}
+				sb.Append(text[i + 1]);
+				++i;
+			} else {
+				sb.Append(text[i]);
+			}
+
+			++i;
+		}
+	}
+	
+	int ReadNumber()
+	{
+		int end = this.position;
+		while (end < text.Length && char.IsNumber(text, end)) {
+			end++;
+		}
+		
+		// c_KZD is passed -1, and ReadLiteralSize rejects negative values, so an empty number is
+		// refused there.
+		int value = c_JV.c_KZD(this.text.Substring(this.position, end - this.position), -1);
+
+		this.position = end;
+		return value;
+	}
+
+	public bool IsEnd
+	{
+		get { return this.position >= this.text.Length; }
+	}
+
+	public void SkipSpaces()
+	{
+		if (this.position >= this.text.Length) {
+			return;
+		}
+		
+		while (this.text[this.position] == ' ') {
+			this.position++;
+			if (this.position >= this.text.Length) {
+				return;
+			}
+		}
+	}
+
+	public int ReadLiteralSize()
+	{
+		this.position++;
+		if (this.position >= this.text.Length) {
+			throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+		}
+
+		int value = this.ReadNumber();
+		if (this.position >= this.text.Length) {
+			throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+		}
+		
+		if (this.text[this.position] != '}') {
+			throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+		}
+
+		this.position++;
+		if (value < 0) {
+			throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
+		}
+		
+		return value;
+	}
+
+	public string ReadAtom()
+	{
+		// An atom ends at a space, a parenthesis or "{", or at the end of text; a closing quote
+		// does not end it.
+		int end = this.text.IndexOfAny(new char[] {' ', ')', '{', '('}, this.position);
+		if (end < 0) {
+			end = this.text.Length;
+		}
+
+		string atom = this.text.Substring(this.position, end - this.position);
+		this.position = end;
+		return atom;
+	}
+}

@@ -1,0 +1,488 @@
+using System;
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace ComponentPro.Net
+{
+	/// <summary>
+	/// Adds TLS on top of an inner c_SA. Before Secure and after Unprotect, every call goes
+	/// straight to the inner socket.
+	/// </summary>
+	internal class TlsSocket : c_SA
+	{
+		public TlsSocket() : this(AddressFamily.InterNetwork)
+		{
+		}
+
+		public TlsSocket(AddressFamily addressFamily) : this(new Socket(addressFamily, SocketType.Stream, ProtocolType.Tcp))
+		{
+		}
+
+		/// <summary>
+		/// The chained constructor builds the c_MH wrapper before these checks run.
+		/// </summary>
+		public TlsSocket(Socket socket) : this(new c_MH(socket))
+		{
+			if (socket.SocketType != SocketType.Stream)
+			{
+				throw new ArgumentException("Only stream sockets are supported.", "socket");
+			}
+			if (!socket.Blocking)
+			{
+				throw new ArgumentException("Non-blocking sockets are not supported.", "socket");
+			}
+			if (socket.ProtocolType != ProtocolType.Tcp)
+			{
+				throw new ArgumentException("Only TCP sockets are supported.", "socket");
+			}
+		}
+
+		public TlsSocket(c_SA inner)
+		{
+			this._inner = inner;
+			this._parameters = new SslConfig();
+		}
+
+		public Socket UnderlyingSocket
+		{
+			get
+			{
+				c_MH socketWrapper = this._inner as c_MH;
+				if (socketWrapper == null)
+				{
+					return null;
+				}
+				return socketWrapper.c_OUB;
+			}
+		}
+
+		public int Timeout
+		{
+			get
+			{
+				// int.MaxValue is how "no timeout" is stored, and it is reported back as -1.
+				if (this._timeout == 2147483647)
+				{
+					return -1;
+				}
+				return this._timeout;
+			}
+			set
+			{
+				if (value < -1)
+				{
+					throw new ArgumentOutOfRangeException("value", value, "Timeout is out of range of valid values.");
+				}
+				// -1 and 0 mean no timeout. Positive values under one second are raised, so 250
+				// becomes 1000.
+				if (value < 1)
+				{
+					value = int.MaxValue;
+				}
+				else if (value < 1000)
+				{
+					value = 1000;
+				}
+				this._timeout = value;
+				c_XC core = this._core;
+				if (core == null)
+				{
+					return;
+				}
+				// A secured socket takes the new value at once. Otherwise Secure applies it later.
+				core.c_Q7A = this._timeout;
+			}
+		}
+
+		public EndPoint c_DEB
+		{
+			get
+			{
+				return this._inner.c_DEB;
+			}
+		}
+
+		public EndPoint c_CEB
+		{
+			get
+			{
+				return this._inner.c_CEB;
+			}
+		}
+
+		public bool c_BEB
+		{
+			get
+			{
+				c_XC core = this._core;
+				if (core == null)
+				{
+					return this._inner.c_BEB;
+				}
+				return core.c_BEB;
+			}
+		}
+
+		public bool c_ODB(int microSeconds, SelectMode mode)
+		{
+			c_XC core = this._core;
+			if (core == null)
+			{
+				return this._inner.c_ODB(microSeconds, mode);
+			}
+			// Returns false only when polling the inner socket fails. The c_GD.D break returns
+			// true even if core.c_SUB is still not positive.
+			while (core.c_SUB <= 0)
+			{
+				if (!core.c_RUB)
+				{
+					if (core.c_EM == c_GD.D)
+					{
+						break;
+					}
+					if (!this._inner.c_ODB(microSeconds, mode))
+					{
+						return false;
+					}
+				}
+				core.c_CZA();
+			}
+			return true;
+		}
+
+		public TlsSession Session
+		{
+			get
+			{
+				c_XC core = this._core;
+				if (core == null)
+				{
+					return null;
+				}
+				return core.c_JYB();
+			}
+		}
+
+		public c_VC Cipher
+		{
+			get
+			{
+				c_XC core = this._core;
+				if (core != null)
+				{
+					return core.c_F6;
+				}
+				return c_VC.c_VWB;
+			}
+		}
+
+		public c_QJ LocalCertificate
+		{
+			get
+			{
+				c_XC core = this._core;
+				if (core == null)
+				{
+					return null;
+				}
+				return core.c_GYB;
+			}
+		}
+
+		public c_QJ RemoteCertificate
+		{
+			get
+			{
+				c_XC core = this._core;
+				if (core == null)
+				{
+					return null;
+				}
+				return core.c_HYB;
+			}
+		}
+
+		public bool IsSecure
+		{
+			get
+			{
+				return this._core != null;
+			}
+		}
+
+		public c_CD Entity
+		{
+			get
+			{
+				return this._parameters.c_RJB;
+			}
+		}
+
+		public c_ED Mode
+		{
+			get
+			{
+				return c_ED.A;
+			}
+		}
+
+		public SslConfig Parameters
+		{
+			get
+			{
+				return this._parameters;
+			}
+			set
+			{
+				// The current configuration cannot be swapped while c_USB reports it in use.
+				if (this._parameters.c_USB)
+				{
+					throw new InvalidOperationException("Cannot change parameters that are being used for a socket at the moment.");
+				}
+				if (value == null)
+				{
+					value = new SslConfig();
+				}
+				// An in-use configuration is not stored itself. The result of its GetSslConfig is
+				// kept instead.
+				if (value.c_USB)
+				{
+					this._parameters = value.GetSslConfig();
+					return;
+				}
+				this._parameters = value;
+			}
+		}
+
+		private void FormatEvent(c_KB eventId, c_MB direction, c_LB level)
+		{
+			// The upper 16 bits of an event id carry its category, so 0x00020001 gives category 2.
+			c_JB category = (c_JB)((int)eventId >> 16);
+			StringBuilder stringBuilder = new StringBuilder();
+			switch (category)
+			{
+			case c_JB.A:
+				stringBuilder.Append("Info ");
+				break;
+			case c_JB.C:
+				stringBuilder.Append("Alert ");
+				break;
+			case c_JB.D:
+				stringBuilder.Append("State ");
+				break;
+			}
+			stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}:{1}", new object[]
+			{
+				category,
+				eventId
+			});
+			switch (direction)
+			{
+			case c_MB.B:
+				stringBuilder.Append(" was sent.");
+				break;
+			case c_MB.C:
+				stringBuilder.Append(" was received.");
+				break;
+			}
+			c_KB current = eventId;
+			if (current != c_KB.R)
+			{
+				return;
+			}
+			_ = this._core.c_CYB;
+		}
+
+		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level)
+		{
+		}
+
+		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level, c_WB message)
+		{
+		}
+
+		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level, byte[] buffer, int offset, int count)
+		{
+		}
+
+		public int c_UDB(byte[] buffer)
+		{
+			return this.c_UDB(buffer, 0, buffer.Length, SocketFlags.None);
+		}
+
+		public int c_UDB(byte[] buffer, SocketFlags flags)
+		{
+			return this.c_UDB(buffer, 0, buffer.Length, flags);
+		}
+
+		public int c_UDB(byte[] buffer, int size, SocketFlags flags)
+		{
+			return this.c_UDB(buffer, 0, size, flags);
+		}
+
+		public int c_WDB(byte[] buffer)
+		{
+			return this.c_WDB(buffer, 0, buffer.Length, SocketFlags.None);
+		}
+
+		public int c_WDB(byte[] buffer, SocketFlags flags)
+		{
+			return this.c_WDB(buffer, 0, buffer.Length, flags);
+		}
+
+		public int c_WDB(byte[] buffer, int size, SocketFlags flags)
+		{
+			return this.c_WDB(buffer, 0, size, flags);
+		}
+
+		public void Secure()
+		{
+			if (this._core != null)
+			{
+				throw new InvalidOperationException("Socket is already secured.");
+			}
+			// The checks below apply to the c_CTB result, not to the object that was set earlier.
+			this._parameters = this._parameters.c_CTB();
+			// When the entity is c_CD.B and the c_BTB policy is anything but c_FD.A, a non-empty
+			// c_ATB list is required.
+			if (this._parameters.c_RJB == c_CD.B && this._parameters.c_BTB != c_FD.A && (this._parameters.c_ATB == null || this._parameters.c_ATB.Length == 0))
+			{
+				throw new InvalidOperationException("Certificate policy set to request client certificate, but no accepted certificate authorities were specified.");
+			}
+			// _core is assigned before c_CWB runs, so IsSecure is already true during that call.
+			c_XC core = (this._core = new c_XC(this, this._inner, this._parameters));
+			core.c_Q7A = this._timeout;
+			core.c_CWB();
+		}
+
+		public void Unprotect()
+		{
+			c_XC core = this._core;
+			// The field is cleared before c_DWB, so the socket falls back to the inner connection
+			// even if c_DWB throws.
+			this._core = null;
+			if (core == null)
+			{
+				throw new InvalidOperationException("Socket has not been secured yet.");
+			}
+			core.c_DWB();
+		}
+
+		public c_RA Factory
+		{
+			get
+			{
+				return TlsSocket.s_factory;
+			}
+		}
+
+		public void c_QDB(EndPoint remoteEP)
+		{
+			this._inner.c_QDB(remoteEP);
+		}
+
+		public void c_QDB(string host, int port)
+		{
+			this._inner.c_QDB(host, port);
+		}
+
+		public int c_UDB(byte[] buffer, int offset, int size, SocketFlags flags)
+		{
+			c_XC core = this._core;
+			if (core == null)
+			{
+				return this._inner.c_UDB(buffer, offset, size, flags);
+			}
+			// core.c_UDB returns no count, so the full size is reported as sent.
+			core.c_UDB(buffer, offset, size);
+			return size;
+		}
+
+		public int c_WDB(byte[] buffer, int offset, int size, SocketFlags flags)
+		{
+			c_XC core = this._core;
+			if (core == null)
+			{
+				return this._inner.c_WDB(buffer, offset, size, flags);
+			}
+			return core.c_WDB(buffer, offset, size);
+		}
+
+		/// <summary>
+		/// Returns null when not secured, for keys that are not strings, and for unknown names.
+		/// </summary>
+		public object GetOption(object key)
+		{
+			c_XC core = this._core;
+			if (core == null)
+			{
+				return null;
+			}
+			string text = key as string;
+			if (text != null)
+			{
+				if (text == "ReadStateCipher")
+				{
+					return core.c_KQB.c_F6;
+				}
+				if (text == "WriteStateCipher")
+				{
+					return core.c_JQB.c_F6;
+				}
+			}
+			return null;
+		}
+
+		public void c_XDB(SocketShutdown how)
+		{
+			this._inner.c_XDB(how);
+		}
+
+		public void c_ZDB()
+		{
+			// Repeated calls do nothing. When secured, only the core's c_ZDB is called, not the
+			// inner socket's.
+			if (this._closed)
+			{
+				return;
+			}
+			this._closed = true;
+			c_XC core = this._core;
+			this._core = null;
+			if (core != null)
+			{
+				core.c_ZDB();
+				return;
+			}
+			this._inner.c_ZDB();
+		}
+
+		private readonly c_SA _inner;
+
+		/// <summary>
+		/// 60 seconds, in milliseconds.
+		/// </summary>
+		private int _timeout = 60000;
+
+		private c_XC _core;
+
+		private bool _closed;
+
+		private static TlsSocket.SocketFactory s_factory = new TlsSocket.SocketFactory();
+
+		private SslConfig _parameters;
+
+		/// <summary>
+		/// One shared factory. Every socket it makes is a default IPv4 TCP TlsSocket.
+		/// </summary>
+		private class SocketFactory : c_RA
+		{
+			public c_SA c_NDB()
+			{
+				return new TlsSocket();
+			}
+		}
+	}
+}

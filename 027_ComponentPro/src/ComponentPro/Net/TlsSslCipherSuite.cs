@@ -1,0 +1,53 @@
+using ComponentPro.Security.Cryptography;
+using ComponentPro.Security.Cryptography.X509Certificates;
+
+namespace ComponentPro.Net
+{
+	[System.Flags]
+	public enum TlsSslCipherSuite : long
+	{
+		None = 0L,
+		RSA_EXPORT_WITH_RC4_40_MD5 = 1L,
+		RSA_WITH_RC4_128_MD5 = 2L,
+		RSA_WITH_RC4_128_SHA = 4L,
+		RSA_EXPORT_WITH_RC2_CBC_40_MD5 = 8L,
+		RSA_EXPORT_WITH_DES40_CBC_SHA = 16L,
+		RSA_WITH_DES_CBC_SHA = 32L,
+		RSA_WITH_3DES_EDE_CBC_SHA = 64L,
+		RSA_EXPORT1024_WITH_DES_CBC_SHA = 128L,
+		RSA_EXPORT1024_WITH_RC4_56_SHA = 256L,
+		RSA_WITH_AES_128_CBC_SHA = 512L,
+		RSA_WITH_AES_256_CBC_SHA = 1024L,
+		DHE_DSS_EXPORT_WITH_DES40_CBC_SHA = 2048L,
+		DHE_DSS_WITH_DES_CBC_SHA = 4096L,
+		DHE_DSS_WITH_3DES_EDE_CBC_SHA = 8192L,
+		DHE_DSS_WITH_AES_128_CBC_SHA = 16384L,
+		DHE_DSS_WITH_AES_256_CBC_SHA = 32768L,
+		DHE_DSS_EXPORT1024_WITH_DES_CBC_SHA = 65536L,
+		DHE_DSS_EXPORT1024_WITH_RC4_56_SHA = 131072L,
+		DHE_DSS_WITH_RC4_128_SHA = 262144L,
+		DHE_RSA_EXPORT_WITH_DES40_CBC_SHA = 524288L,
+		DHE_RSA_WITH_DES_CBC_SHA = 1048576L,
+		DHE_RSA_WITH_3DES_EDE_CBC_SHA = 2097152L,
+		DHE_RSA_WITH_AES_128_CBC_SHA = 4194304L,
+		DHE_RSA_WITH_AES_256_CBC_SHA = 8388608L,
+		DH_anon_WITH_RC4_128_MD5 = 4611686018427387904L,
+		DH_anon_WITH_3DES_EDE_CBC_SHA = 2305843009213693952L,
+		DH_anon_WITH_DES_CBC_SHA = 1152921504606846976L,
+		DH_anon_EXPORT_WITH_RC4_40_MD5 = 576460752303423488L,
+		DH_anon_EXPORT_WITH_DES40_CBC_SHA = 288230376151711744L,
+		/// <summary>
+		/// Secure is 15001156, the OR of eleven suites, for example 4 + 64 + 512 + 1024; it
+		/// includes no MD5, export or single-DES suite.
+		/// </summary>
+		Secure = 15001156L,
+		/// <summary>
+		/// Anonymous is the five DH_anon bits, 58 to 62, ORed together.
+		/// </summary>
+		Anonymous = 8935141660703064064L,
+		/// <summary>
+		/// All is 2^31 - 1, which covers bits 0 to 30 and so includes no DH_anon bit.
+		/// </summary>
+		All = 2147483647L
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.ComponentModel;
+namespace ComponentPro.Net { using ComponentPro.Threading;
+    class c_GH : c_CH, ComponentPro.c_SU {
+        Socket listenerSocket;
+        AsyncOperation ComponentPro.c_SU.c_FAA {
+            get {
+                return null;
+            }
+            set {
+            }
+        }
+        IAsyncResult StartAsyncCall(AsyncCallback callback, object state, string methodName, Delegate method, params object[] args) {
+            // A null argument array becomes a one-element array holding null, so the handler
+            // receives one null argument rather than none.
+            args = args ?? new object[] { null };
+            c_QF result = new c_QF(methodName, method, callback, state, args);
+            result.c_M9A();
+            return result;
+        }
+        object EndAsyncCall(IAsyncResult asyncResult, string methodName) {
+            c_QF result = asyncResult as c_QF;
+            // The stored method name must match, so a result from one Begin call cannot be ended
+            // by another End call.
+            if (result == null || result.c_MS != methodName)
+                throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", methodName), "asyncResult");
+            c_Q8C(result);
+            object returnValue = result.c_ZBB();
+            Exception error = returnValue as Exception;
+            if (error != null) {
+                // A ProxySocketException raised by the handler is rethrown with its status and
+                // error code kept; any other exception becomes AsyncError.
+                ProxySocketException proxyError = error as ProxySocketException;
+                if (proxyError != null)
+                    throw new ProxySocketException(proxyError.Message, proxyError.Status, proxyError.ErrorCode, proxyError);
+                else
+                    throw new ProxySocketException("Asynchronous call exception.", ProxySocketExceptionStatus.AsyncError, error);
+            }
+            return returnValue;
+        }
+        /// <summary>
+        /// The host overload passes IPAddress.None, which c_QDB ignores because the host is
+        /// non-null; the endpoint overload passes a null host so that c_QDB uses the address as
+        /// given.
+        /// </summary>
+        public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(c_QDB), new object[] { host, IPAddress.None, port }); } public override IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(c_QDB), new object[] { null, remoteEndPoint.Address, remoteEndPoint.Port }); }
+        public override IAsyncResult c_W8C(AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Accept", new AcceptHandler(c_CKC)); }
+        public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Listen", new ListenHandler(c_AKC), new object[] { controlSocket }); }
+        public override void c_X8C(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Connect"); }
+        public override void c_Z8C(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Accept"); }
+        public override IPEndPoint c_Y8C(IAsyncResult asyncResult) { return (IPEndPoint)EndAsyncCall(asyncResult, "Listen"); }
+        delegate void ConnectHandler(string host, IPAddress address, int port); delegate void AcceptHandler(); delegate IPEndPoint ListenHandler(c_CH controlSocket);
+        internal void c_QDB(string host, IPAddress address, int port) {
+            IPEndPoint endPoint;
+            if (host != null) {
+                IPHostEntry hostEntry;
+                // Failures from c_MH.c_S9C and from the DNS lookup are both reported as
+                // UnknownHost.
+                try {
+                    host = c_MH.c_S9C(host);
+                    hostEntry = Dns.GetHostEntry(host);
+                } catch (Exception ex) {
+                    throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.UnknownHost, ex);
+                }
+                endPoint = c_MH.c_S3C(hostEntry, port);
+            } else {
+                endPoint = new IPEndPoint(address, port);
+            }
+            // The socket is created only after resolution, so its address family matches the
+            // endpoint being connected.
+            c_J8C(c_NDB(endPoint.AddressFamily), true);
+            try {
+                c_OUB.Connect(endPoint);
+            } catch (SocketException socketError) {
+                throw new ProxySocketException(socketError, ProxySocketExceptionStatus.ConnectionFailed);
+            } catch (Exception ex) {
+                throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.ConnectionFailed, ex);
+            }
+        }
+        public IPEndPoint c_AKC(c_CH controlSocket) {
+            try {
+                // The listener uses the same local address as the control socket.
+                IPEndPoint localEndPoint = (IPEndPoint)controlSocket.c_OUB.LocalEndPoint;
+                listenerSocket = c_NDB(localEndPoint.AddressFamily);
+                c_B8C.c_M8C(listenerSocket, localEndPoint.Address);
+                listenerSocket.Listen(0);
+                // The bound endpoint is returned, so the caller learns the port in use.
+                return (IPEndPoint)listenerSocket.LocalEndPoint;
+            } catch (SocketException socketError) {
+                throw new ProxySocketException(socketError);
+            }
+        }
+        public void c_CKC() {
+            try {
+                // c_AKC must run first to set listenerSocket; only one connection is accepted,
+                // then the listener is closed.
+                Socket acceptedSocket = listenerSocket.Accept();
+                c_J8C(acceptedSocket, false);
+                listenerSocket.Close();
+            } catch (SocketException socketError) {
+                throw new ProxySocketException(socketError);
+            }
+        }
+        public override void c_ZDB() {
+            // listenerSocket is set only after a Listen call.
+            if (listenerSocket != null) listenerSocket.Close();
+        }
+    }
+}

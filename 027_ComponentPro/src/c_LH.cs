@@ -1,0 +1,36 @@
+internal class c_LH {
+    public const string c_DCD= "Control socket is not connected.";
+    public const string c_QBD= "Socket is not connected.";
+    public const string c_NNB= "Unsupported protocol.";
+    public const string c_K1C= "Socket is already connected.";
+    public const string c_ECD= "Operation is not allowed in the current state.";
+    public const string c_Y9C= "Unable to resolve hostname.";
+    public const string c_CCD= "A socket of a same socket type and settings must be used as a control sockat.";
+    public const string c_N1B= "Only stream sockets are supported.";
+    public const string c_O1B= "Non-blocking sockets are not supported.";
+    public const string c_P1B= "Only TCP sockets are supported.";
+    public const string c_YBD= "Unsupported address family.";
+    public const string c_FCD= "Socks4/Socks5 does not support IPv6 protocol.";
+    public const string c_GCD= "Socks4 request failed with code {0}.";
+    public const string c_HCD= "General server failure.";
+    public const string c_JCD= "Connection not allowed by ruleset.";
+    public const string c_KCD= "Network unreachable.";
+    public const string c_MCD= "Host unreachable.";
+    public const string c_LCD= "Connection refused.";
+    public const string c_NCD= "TTL expired.";
+    public const string c_OCD= "Command not supported.";
+    public const string c_PCD= "Address type not supported.";
+    public const string c_QCD= "Unknown error.";
+    public const string c_RCD= "Server returned domain name, but IPv4 address was expected.";
+    public const string c_SCD= "Server returned IPv6 address, which is not supported yet.";
+    public const string c_TCD= "Unknown address type.";
+    public const string c_UCD= "Invalid Socks5 response.";
+    public const string c_VCD= "Authentication failed.";
+    public const string c_WCD= "No acceptable authentication method found.";
+    public const string c_XCD= "Socks5 not supported by the Socks server.";
+    public const string c_RAD= "This method is not supported by a HTTP proxy.";
+    public const string c_BAD= "Invalid HTTP response.";
+    public const string c_QAD= "Error {1} returned by a HTTP proxy ({0}).";
+    public const string c_UBD= "An incomplete block of data was sent.";
+    public const string c_Q7A= "An operation timed out.";
+}

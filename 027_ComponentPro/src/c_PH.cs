@@ -1,0 +1,240 @@
+using System;
+using System.Net;
+using System.Threading;
+using System.Net.Sockets;
+using ComponentPro.Net;
+
+internal abstract class c_PH: c_CH {
+    private IPEndPoint boundEndPoint;
+    private bool resolveRemotely;
+    private byte command;
+    private int destinationPort;
+    private long destinationAddress= 0x1000000;
+    private string destinationHost;
+    public c_PH(bool resolveOnServer): base() {
+        resolveRemotely= resolveOnServer;
+    }
+    public override IAsyncResult c_T8C(string serverName, int serverPort, AsyncCallback callback, object state) {
+        if (destinationHost != null) {
+            throw new ArgumentNullException("serverName");
+        }
+        command= 0x01;
+        destinationAddress= 0x1000000;
+        destinationPort= serverPort;
+        destinationHost= serverName;
+        c_P8C("Connect", callback, state);
+        try {
+            IPEndPoint proxyEndPoint= c_MH.c_S3C(c_Z7C, c_A8C);
+            if (proxyEndPoint != null) {
+                if (!resolveRemotely) {
+                    // Resolve IDN punycode before calling DNS methods.
+                    string hostNameToResolve= serverName;
+                    hostNameToResolve= c_MH.c_S9C(hostNameToResolve);
+                    Dns.BeginGetHostEntry(hostNameToResolve, OnServerHostResolved, proxyEndPoint);
+                } else {
+                    c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                    c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+                }
+            } else {
+                // Resolve IDN punycode before calling DNS methods.
+                string hostNameToResolve= c_Z7C;
+                hostNameToResolve= c_MH.c_S9C(hostNameToResolve);
+                // Resolve the hostname of the proxy.
+                Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
+            }
+            return c_E8C;
+        } catch (Exception excp) {
+            throw c_R8C(excp);
+        }
+    }
+    public override IAsyncResult c_T8C(IPEndPoint remoteEP, AsyncCallback callback, object state) {
+        if (remoteEP.AddressFamily != AddressFamily.InterNetwork) {
+            throw new NotSupportedException(c_LH.c_FCD);
+        }
+        command= 0x01;
+        destinationAddress= c_MH.c_ACD(remoteEP.Address);
+        destinationPort= remoteEP.Port;
+        destinationHost= null;
+        c_P8C("Connect", callback, state);
+        try {
+            IPEndPoint proxyEndPoint= c_MH.c_S3C(c_Z7C, c_A8C);
+            if (proxyEndPoint != null) {
+                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+            } else {
+                // Resolve IDN punycode before calling DNS methods.
+                string hostNameToResolve= c_Z7C;
+                hostNameToResolve= c_MH.c_S9C(hostNameToResolve);
+                // Resolve the hostname of the proxy.
+                Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
+            }
+            return c_E8C;
+        } catch (Exception excp) {
+            throw c_R8C(excp);
+        }
+    }
+    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) {
+        c_PH controlChannel= (c_PH) controlSocket;
+        if (controlChannel.boundEndPoint.AddressFamily != AddressFamily.InterNetwork) {
+            throw new NotSupportedException(c_LH.c_FCD);
+        }
+        long serverAddress= c_MH.c_ACD(controlChannel.boundEndPoint.Address);
+        if ((serverAddress & 0xFFFFFF) != 0) {
+            command= 0x02;
+            destinationAddress= serverAddress;
+            destinationPort= controlChannel.boundEndPoint.Port;
+            destinationHost= null;
+        } else {
+            command= 0x02;
+            destinationAddress= 0x1000000;
+            destinationPort= controlChannel.boundEndPoint.Port;
+            destinationHost= controlChannel.destinationHost;
+        }
+        c_P8C("Listen", callback, state);
+        try {
+            IPEndPoint proxyEndPoint= (IPEndPoint) controlSocket.c_OUB.RemoteEndPoint;
+            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+            return c_E8C;
+        } catch (Exception excp) {
+            throw c_R8C(excp);
+        }
+    }
+    public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
+        c_P8C("Accept", callback, state);
+        try {
+            BeginReceiveReply();
+            return c_E8C;
+        } catch (Exception excp) {
+            throw c_R8C(excp);
+        }
+    }
+    private void OnProxyHostResolved(IAsyncResult asyncResult) {
+        try {
+            IPHostEntry hostEntry;
+            try {
+                hostEntry= Dns.EndGetHostEntry(asyncResult);
+            } catch (SocketException excp) {
+                throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, excp);
+            }
+            IPEndPoint proxyEndPoint= c_MH.c_S3C(hostEntry, c_A8C);
+            if (!resolveRemotely && destinationHost != null) {
+                try {
+                    // Resolve IDN punycode before calling DNS methods.
+                    string serverName= destinationHost;
+                    serverName= c_MH.c_S9C(serverName);
+                    Dns.BeginGetHostEntry(serverName, OnServerHostResolved, proxyEndPoint);
+                } catch (SocketException excp) {
+                    throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
+                }
+                return;
+            }
+            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+        } catch (Exception excp) {
+            c_V7C(excp);
+            c_ZBB();
+        }
+    }
+    private void OnServerHostResolved(IAsyncResult asyncResult) {
+        try {
+            IPEndPoint proxyEndPoint= (IPEndPoint) asyncResult.AsyncState;
+            IPHostEntry hostEntry;
+            try {
+                hostEntry= Dns.EndGetHostEntry(asyncResult);
+            } catch (SocketException excp) {
+                throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
+            }
+            IPEndPoint serverEndPoint= c_MH.c_S3C(hostEntry, 1);
+            if (serverEndPoint.AddressFamily != AddressFamily.InterNetwork) {
+                throw new NotSupportedException(c_LH.c_FCD);
+            }
+            destinationAddress= c_MH.c_ACD(serverEndPoint.Address);
+            destinationHost= null;
+            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+        } catch (Exception excp) {
+            c_V7C(excp);
+            c_ZBB();
+        }
+    }
+    private void OnConnected(IAsyncResult asyncResult) {
+        try {
+            try {
+                c_OUB.EndConnect(asyncResult);
+            } catch (Exception excp) {
+                throw new ProxySocketException(excp.Message, ProxySocketExceptionStatus.ConnectionFailed, excp);
+            }
+            SendRequest();
+            BeginReceiveReply();
+        } catch (Exception excp) {
+            c_V7C(excp);
+            c_ZBB();
+        }
+    }
+    private void SendRequest() {
+        int packetLength= 9 + c_W7C.Length;
+        if (destinationHost != null) {
+            packetLength+= destinationHost.Length + 1;
+        }
+        byte[] packet= new byte[packetLength];
+        // Build a packet.
+        packet[0]= 0x04;
+        packet[1]= command;
+        // Destination port.
+        packet[2]= (byte) (destinationPort >> 8);
+        packet[3]= (byte) (destinationPort & 255);
+        // Destination IP address.
+        packet[4]= (byte) (destinationAddress & 255);
+        packet[5]= (byte) ((destinationAddress >> 8) & 255);
+        packet[6]= (byte) ((destinationAddress >> 16) & 255);
+        packet[7]= (byte) ((destinationAddress >> 24) & 255);
+        c_M9B.GetBytes(c_W7C, 0, c_W7C.Length, packet, 8);
+        if (destinationHost != null) {
+            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, packet, c_W7C.Length + 9);
+        }
+        c_OUB.Send(packet);
+    }
+    private void BeginReceiveReply() {
+        byte[] packet= new byte[8];
+        c_OUB.BeginReceive(packet, 0, 8, SocketFlags.None, OnReplyReceived, packet);
+    }
+    private void OnReplyReceived(IAsyncResult asyncResult) {
+        try {
+            try {
+                byte[] packet= (byte[]) asyncResult.AsyncState;
+                int dataRead= c_OUB.EndReceive(asyncResult);
+                while (dataRead < 8) {
+                    while (c_SUB == 0) {
+                        Thread.Sleep(1);
+                    }
+                    dataRead+= c_OUB.Receive(packet, dataRead, 8 - dataRead, SocketFlags.None);
+                }
+                if (packet[1] != 0x5A) {
+                    throw new ProxySocketException(string.Format(c_LH.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
+                }
+                boundEndPoint= ParseEndPoint(packet, 2);
+                c_U7C(boundEndPoint);
+            } catch (Exception excp) {
+                c_V7C(excp);
+            }
+        } finally {
+            c_ZBB();
+        }
+    }
+    private IPEndPoint ParseEndPoint(byte[] buffer, int offset) {
+        int port= (buffer[offset] << 8) + buffer[offset + 1];
+        long address= (uint) (
+        (buffer[offset + 5] << 24) +
+        (buffer[offset + 4] << 16) +
+        (buffer[offset + 3] << 8) +
+        buffer[offset + 2]);
+        if (address == 0) {
+            address= destinationAddress;
+        }
+        if (port == 0) {
+            port= destinationPort;
+        }
+        return new IPEndPoint(address, port);
+    }
+}

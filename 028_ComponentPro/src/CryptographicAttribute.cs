@@ -1,0 +1,144 @@
+internal class CryptographicAttribute : c_W0G
+{
+    private c_V6G attributeType;
+
+    private readonly AttributeValueCollection values = new AttributeValueCollection();
+
+    internal CryptographicAttribute()
+    {
+    }
+
+    public CryptographicAttribute(ComponentPro.Security.Cryptography.ObjectIdentifier oid, System.Collections.ICollection values) : this(oid, CryptographicAttribute.ToByteArrays(values))
+    {
+    }
+
+    /// <summary>
+    /// Each value must be one complete DER element; it is parsed here, so malformed bytes fail at
+    /// construction.
+    /// </summary>
+    public CryptographicAttribute(ComponentPro.Security.Cryptography.ObjectIdentifier oid, params byte[][] values)
+    {
+        if (oid == null)
+        {
+            throw new System.ArgumentNullException("oid");
+        }
+        if (values == null)
+        {
+            throw new System.ArgumentNullException("values");
+        }
+        this.attributeType = new c_V6G(oid);
+        for (int i = 0; i < values.Length; i++)
+        {
+            c_AYG item = new c_AYG();
+            c_WYG.c_C3D(item, values[i]);
+            this.values.c_OE(item);
+        }
+    }
+
+    /// <summary>
+    /// The attribute type is shared with the copy; only the value wrappers are new.
+    /// </summary>
+    internal CryptographicAttribute Clone()
+    {
+        CryptographicAttribute copy = new CryptographicAttribute();
+        copy.attributeType = this.attributeType;
+        for (int i = 0; i < this.values.Count; i++)
+        {
+            byte[] value = this.values[i];
+            copy.values.c_OE(new c_AYG(value));
+        }
+        return copy;
+    }
+
+    void c_W0G.c_TKA(c_X0G tag, bool constructed, int index)
+    {
+        c_WYG.c_A7G(c_X0G.c_Z6G, tag, constructed);
+    }
+
+    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    {
+        switch (index)
+        {
+            case 0:
+                this.attributeType = new c_V6G();
+                return this.attributeType;
+            case 1:
+                return this.values;
+            default:
+                return null;
+        }
+    }
+
+    void c_W0G.c_RY()
+    {
+        if (this.attributeType == null)
+        {
+            throw new System.Security.Cryptography.CryptographicException("Cryptographic attribute does not contain a type.");
+        }
+    }
+
+    void c_W0G.c_Z0G(byte[] buffer, int offset, int count)
+    {
+    }
+
+    void c_W0G.c_FVD(c_A1G writer)
+    {
+        writer.c_C7G(new c_W0G[]
+        {
+            this.attributeType,
+            this.values
+        });
+    }
+
+    /// <summary>
+    /// Every element must be a byte array; the check runs before anything is copied.
+    /// </summary>
+    private static byte[][] ToByteArrays(System.Collections.ICollection values)
+    {
+        byte[][] array = new byte[values.Count][];
+        foreach (object obj in values)
+        {
+            if (!(obj is byte[]))
+            {
+                throw new System.ArgumentException("The collection contains a value that is not an array of bytes.", "values");
+            }
+        }
+        values.CopyTo(array, 0);
+        return array;
+    }
+
+    /// <summary>
+    /// Returns an empty array rather than null when there are no values.
+    /// </summary>
+    internal byte[] FirstValue
+    {
+        get
+        {
+            if (this.values.Count == 0)
+            {
+                return new byte[0];
+            }
+            return this.values[0];
+        }
+    }
+
+    public ComponentPro.Security.Cryptography.ObjectIdentifier Oid
+    {
+        get
+        {
+            if (this.attributeType == null)
+            {
+                return null;
+            }
+            return this.attributeType.c_N7G;
+        }
+    }
+
+    public AttributeValueCollection Values
+    {
+        get
+        {
+            return this.values;
+        }
+    }
+}

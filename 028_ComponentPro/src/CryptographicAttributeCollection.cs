@@ -1,0 +1,90 @@
+internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_W0G
+{
+    internal CryptographicAttributeCollection() : base(c_X0G.c_L3)
+    {
+    }
+
+    public void Add(CryptographicAttribute attribute)
+    {
+        if (attribute == null)
+        {
+            throw new System.ArgumentNullException("attribute");
+        }
+        base.c_OE(attribute);
+    }
+
+    public void CopyTo(CryptographicAttribute[] array, int index)
+    {
+        base.CopyTo(array, index);
+    }
+
+    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    {
+        c_W0G attribute = new CryptographicAttribute();
+        base.c_OE(attribute);
+        return attribute;
+    }
+
+    public void Remove(CryptographicAttribute attribute)
+    {
+        if (attribute == null)
+        {
+            throw new System.ArgumentNullException("attribute");
+        }
+        base.c_EF(attribute);
+    }
+
+    /// <summary>
+    /// Removes every attribute with this OID; the index steps back after each removal so the next
+    /// element is not skipped.
+    /// </summary>
+    internal void Remove(string oid)
+    {
+        if (oid == null)
+        {
+            throw new System.ArgumentNullException("oid");
+        }
+        for (int i = 0; i < this.Count; i++)
+        {
+            if (this[i].Oid.Value == oid)
+            {
+                this.c_U9G(i);
+                i--;
+            }
+        }
+    }
+
+    public CryptographicAttribute this[int index]
+    {
+        get
+        {
+            return (CryptographicAttribute)base[index];
+        }
+        set
+        {
+            base[index] = value;
+        }
+    }
+
+    /// <summary>
+    /// Returns the first match, or null if none matches.
+    /// </summary>
+    public CryptographicAttribute this[string oid]
+    {
+        get
+        {
+            if (oid == null)
+            {
+                throw new System.ArgumentNullException("oid");
+            }
+            foreach (CryptographicAttribute attribute in this)
+            {
+                if (attribute.Oid.Value == oid)
+                {
+                    return attribute;
+                }
+            }
+            return null;
+        }
+    }
+}

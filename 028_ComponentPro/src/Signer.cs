@@ -1,0 +1,103 @@
+/// <summary>
+/// Hashes data and signs it with either a certificate's key or a raw key, using one fixed signature
+/// algorithm.
+/// </summary>
+internal class Signer
+{
+    private readonly ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier algorithm;
+
+    private readonly c_ZXG key;
+
+    private readonly c_S0C certificate;
+
+    private Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm)
+    {
+        this.algorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, keyAlgorithm);
+    }
+
+    /// <summary>
+    /// Throws ArgumentNullException for a null key before the algorithm identifier is built.
+    /// </summary>
+    public Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, c_ZXG key) : this(hashAlgorithm, GetKeyAlgorithm(key))
+    {
+        this.key = key;
+    }
+
+    public Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, c_S0C certificate) : this(hashAlgorithm, certificate.c_O7D)
+    {
+        this.certificate = certificate;
+    }
+
+    /// <summary>
+    /// Generates a fresh key of the given size; only RSA and DSA are accepted.
+    /// </summary>
+    public Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm, int keySize) : this(hashAlgorithm, keyAlgorithm)
+    {
+        this.key = new c_ZXG();
+        c_RBH algorithmKind;
+        switch (keyAlgorithm)
+        {
+            case ComponentPro.Security.Certificates.KeyAlgorithm.RSA:
+                algorithmKind = c_RBH.c_FCH;
+                break;
+            case ComponentPro.Security.Certificates.KeyAlgorithm.DSA:
+                algorithmKind = c_RBH.c_ECH;
+                break;
+            default:
+                throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
+        }
+        this.key.c_QDH(algorithmKind, keySize);
+    }
+
+    private static ComponentPro.Security.Certificates.KeyAlgorithm GetKeyAlgorithm(c_ZXG key)
+    {
+        if (key == null)
+        {
+            throw new System.ArgumentNullException("key");
+        }
+        switch (key.c_UDH)
+        {
+            case c_RBH.c_FCH:
+                return ComponentPro.Security.Certificates.KeyAlgorithm.RSA;
+            case c_RBH.c_ECH:
+                return ComponentPro.Security.Certificates.KeyAlgorithm.DSA;
+            default:
+                throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
+        }
+    }
+
+    /// <summary>
+    /// A certificate, when given, takes precedence over a key.
+    /// </summary>
+    public byte[] Sign(byte[] data)
+    {
+        byte[] hash = c_V9B.c_JUC(this.algorithm.c_C0H(), data);
+        ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm = this.algorithm.c_VVE();
+        if (this.certificate != null)
+        {
+            return this.certificate.c_Q4G(hash, hashAlgorithm, true);
+        }
+        return this.key.c_Q4G(hash, hashAlgorithm);
+    }
+
+    /// <summary>
+    /// Only valid for signers built from a key; for a certificate-based signer the key is null.
+    /// </summary>
+    public c_DYG GetPrivateKey()
+    {
+        return this.key.c_HZG();
+    }
+
+    public c_LCH GetPublicKey()
+    {
+        return this.key.c_VJG();
+    }
+
+    public ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier Algorithm
+    {
+        get
+        {
+            return this.algorithm;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+internal enum c_BTH
+{
+    c_ETH,
+    c_CTH
+}

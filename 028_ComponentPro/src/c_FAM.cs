@@ -1,0 +1,5 @@
+internal enum c_FAM
+{
+    c_BEM,
+    c_JAM
+}

@@ -1,0 +1,7 @@
+internal enum c_FS
+{
+    Info,
+    Command,
+    Response,
+    Proxy
+}

@@ -1,0 +1,5 @@
+internal enum c_LPK
+{
+    c_PKK,
+    c_NPK
+}

@@ -1,0 +1,4 @@
+internal interface c_MWC
+{
+    c_UNC c_C4();
+}

@@ -1,0 +1,491 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using ComponentPro.Security.Cryptography;
+using ComponentPro.Security.Cryptography.Pkcs;
+using ComponentPro;
+
+internal class EnvelopedMessage: PkcsCore, c_A1B {
+      [NonSerialized]
+      private c_MFD content;
+      [NonSerialized]
+      private bool encrypted;
+      [NonSerialized]
+      private c_WGD encryptedContentInfo;
+      [NonSerialized]
+      private AlgorithmIdentifier contentEncryptionAlgorithm;
+      [NonSerialized]
+      private c_LBD recipientMatching;
+      [NonSerialized]
+      private c_MJD originatorInfo;
+      [NonSerialized]
+      private c_KJD contentInfo;
+      [NonSerialized]
+      private byte[] contentEncryptionKey;
+      [NonSerialized]
+      private c_LJD recipients;
+      [NonSerialized]
+      private bool useKeyStore;
+      [NonSerialized]
+      private c_RED unprotectedAttributes;
+      [NonSerialized]
+      private c_BYB version;
+
+      /// <summary>
+      /// With no content and no cipher, this builds an empty message with the default cipher and a
+      /// newly generated key.
+      /// </summary>
+      public EnvelopedMessage() : this(null, null) {
+      }
+
+      /// <summary>
+      /// The copy gets fresh collections holding copies of each certificate list entry, recipient
+      /// and attribute, so changing one message leaves the other alone. The content field is not
+      /// copied, because Content rebuilds it from the content info. Version starts at 0 because
+      /// writing always recomputes it.
+      /// </summary>
+      private EnvelopedMessage(EnvelopedMessage source) {
+            version = new c_BYB(0);
+            contentInfo = new c_KJD (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
+            originatorInfo = new c_MJD();
+            foreach(c_HXB certificate in source.originatorInfo.c_V7B)
+                  originatorInfo.c_V7B.c_KE(certificate);
+            foreach(c_BDD crl in source.originatorInfo.c_BKD)
+                  originatorInfo.c_BKD.c_KE(crl);
+            recipients = new c_LJD(this);
+            foreach(c_NJD recipient in source.recipients)
+                  recipients.c_KE(recipient.c_L7C());
+            if (source.encryptedContentInfo != null)
+                  encryptedContentInfo = source.encryptedContentInfo.c_L7C();
+            unprotectedAttributes = new c_RED();
+            foreach(c_OED attribute in source.unprotectedAttributes)
+                  unprotectedAttributes.c_KE(attribute.c_L7C());
+            if (source.contentEncryptionKey != null)
+                  contentEncryptionKey = (byte[]) source.contentEncryptionKey.Clone();
+            encrypted = source.encrypted;
+            // This matching setting is shared by reference, not copied.
+            recipientMatching = source.recipientMatching;
+            useKeyStore = source.useKeyStore;
+      }
+
+      public EnvelopedMessage(c_MFD content) : this(content,
+                                 new ObjectIdentifier (
+                                 "1.2.840.113549.3.7")) {
+      }
+
+      public EnvelopedMessage(c_MFD content, 
+                     ObjectIdentifier algorithm) : this(content, 
+                                              algorithm, 0) {
+      }
+
+      public EnvelopedMessage(c_MFD content, 
+            ObjectIdentifier algorithm, 
+            int keyLength) {
+            // These two fields are set before Reset because Reset leaves them alone and
+            // initialises everything else.
+            useKeyStore = true;
+            recipientMatching = c_KBD.c_XYA;
+            Reset(null);
+            if (content == null)
+                  content = new c_MFD(new byte[0]);
+            if (algorithm == null)
+                  algorithm = new ObjectIdentifier("1.2.840.113549.3.7");
+            string algorithmOid = algorithm.Value;
+            using(c_T6C cipher = new c_T6C(algorithmOid)) {
+                  // Only this cipher takes the key length. For any other cipher keyLength is
+                  // ignored, and 0 keeps the cipher's default.
+                  if (algorithmOid == "1.2.840.113549.3.2" && 
+                  keyLength > 0)
+                        cipher.c_J7C = keyLength;
+                  cipher.c_EHD();
+                  cipher.c_VGC();
+                  AlgorithmIdentifier algorithmIdentifier = new AlgorithmIdentifier(cipher);
+                  // The key is taken out before the using block disposes the cipher. The message
+                  // stays unencrypted until Encrypt is called.
+                  contentEncryptionKey = cipher.c_W3C();
+                  this.content = content;
+                  encryptedContentInfo = new c_WGD(this.content, algorithmIdentifier);
+            }
+      }
+      public bool CanDecryptKey() {
+            foreach(Object item in recipients)
+                  if (((c_NJD) item).c_OJD(useKeyStore))
+                        return true;
+            return false;
+      }
+
+      public EnvelopedMessage Clone() {
+            return new EnvelopedMessage(this);
+      }
+      private Stream CreateDecoderStream() {
+            // Decoding always starts from a cleared message, dropping recipients, keys and
+            // attributes from the previous one.
+            Reset(null);
+            return new c_LYB(contentInfo);
+      }
+
+      public void Decode(byte[] encodedMessage) {
+            if (encodedMessage == null)
+                  throw new ArgumentNullException("encodedMessage");
+            Stream stream = CreateDecoderStream();
+            // Closing the stream finishes parsing and triggers the final checks in c_KLB.
+            stream.Write(encodedMessage, 0, encodedMessage.Length);
+            stream.Close();
+      }
+
+      public void Decrypt() {
+            if (!encrypted)
+                  throw new CryptographicException(
+                  "The message is already decrypted.");
+            byte[] data;
+            using(c_T6C cipher = GetCipher()) {
+                  if (cipher == null)
+                        throw new CryptographicException(
+                        "Cannot retrieve the symmetric key.");
+                  using(ICryptoTransform transform = cipher.c_RJD()) {
+                        // If the transform throws, the stored data and the encrypted flag stay as
+                        // they were.
+                        data = encryptedContentInfo.c_TQA;
+                        data = transform.TransformFinalBlock(
+                        data, 0, data.Length);
+                  }
+            }
+            encryptedContentInfo.c_TQA = data;
+            // Clearing content makes the Content getter rebuild it from the plaintext bytes.
+            content = null;
+            encrypted = false;
+      }
+
+      public byte[] GetEncoded() {
+            c_SJD stream = new c_SJD();
+            Save(stream);
+            return stream.c_TJD();
+      }
+
+      public void Encrypt() {
+            if (encrypted)
+                  throw new CryptographicException(
+                    "The message is already encrypted.");
+            using(c_T6C cipher = GetCipher()) {
+                  if (cipher == null)
+                        throw new CryptographicException(
+                          "Cannot retrieve the symmetric key.");
+                  using(ICryptoTransform transform = cipher.c_HHD()) {
+                        byte[] data = encryptedContentInfo.c_TQA;
+                        data = transform.TransformFinalBlock(data,
+                                 0, data.Length);
+                        encryptedContentInfo.c_TQA = data;
+                        // Clearing content makes the Content getter rebuild it from the
+                        // ciphertext.
+                        content = null;
+                        encrypted = true;
+                        return;
+                  }
+            }
+      }
+
+      public SymmetricAlgorithm GetSymmetricAlgorithm() {
+            c_T6C cipher = GetCipher();
+            if (cipher == null)
+                  return null;
+            return cipher.c_UJD();
+      }
+
+      public byte[] GetContentEncryptionKey() {
+            // The first recipient that yields a key wins, and that key is cached. Later calls
+            // return the same array without asking recipients again.
+            if (contentEncryptionKey != null)
+                  return contentEncryptionKey;
+            foreach(Object item in recipients) {
+                  byte[] key =
+                  ((c_NJD) item).c_CZB(useKeyStore);
+                  if (key != null) {
+                        contentEncryptionKey = key;
+                        return key;
+                  }
+            }
+            return null;
+      }
+
+      internal c_T6C GetCipher() {
+            // The key is checked first, so no key gives null, while a key with no loaded content
+            // info throws.
+            byte[] key = GetContentEncryptionKey();
+            if (key == null)
+                  return null;
+            if (encryptedContentInfo == null)
+                  throw new 
+                    CryptographicException(
+                    "No message has been loaded yet.");
+            c_T6C cipher = encryptedContentInfo.c_BHD();
+            cipher.c_Z3C(key);
+            return cipher;
+      }
+
+      internal void Reset(c_KJD info) {
+            if (info == null) {
+                  info = new c_KJD(this,
+                        new ObjectIdentifier("1.2.840.113549.1.7.3"));
+            }
+            if (recipients != null) {
+                  // Old recipients are detached from this message before the list is replaced.
+                  // Reading sets c_SVB(this) again.
+                  for(int i = 0; 
+                        i < recipients.Count; 
+                        i++)
+                        recipients[i].c_SVB(null);
+            }
+            
+            version = new c_BYB(0);
+            originatorInfo = new c_MJD();
+            recipients = new c_LJD(this);
+            encryptedContentInfo = null;
+            contentEncryptionAlgorithm = null;
+            unprotectedAttributes = new c_RED();
+            contentEncryptionKey = null;
+            encrypted = false;
+            content = null;
+            
+            contentInfo = info;
+      }
+
+      public static bool IsEnvelopedData(byte[] data, 
+                                 int offset, 
+                                 int count) {
+            // Data that fails this check returns false before any parsing is tried.
+            if (!c_LYB.c_L9C (data, offset, count))
+                  return false;
+            c_KJD info = new c_KJD(true);
+            c_LYB.c_NYB(info, data, offset, count);
+            return info.c_PFD.Value ==
+                               "1.2.840.113549.1.7.3";
+      }
+
+      public void Load(Stream input) {
+            if (input == null)
+                  throw new ArgumentNullException("input");
+            Stream stream = CreateDecoderStream();
+            c_WJD(input, stream);
+            stream.Close();
+            // The caller's stream is closed here as well.
+            input.Close();
+      }
+
+      void c_A1B.c_XRA(c_B1B tag, 
+                       bool constructed, 
+                       int index) {
+            c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+      }
+
+      c_A1B c_A1B.c_C1B(c_B1B tag, 
+                        bool constructed, 
+                        int index) {
+            // Indexes 0 to 2 are the untagged fields in order. 0x10000 and 0x10001 are the fields
+            // tagged 0 and 1, matching the tags used when writing.
+            switch(index) {
+                  case 0 : return version;
+                  case 1 : return recipients;
+                  // A new instance is made on each decode, so c_KLB can tell whether the field was
+                  // present at all.
+                  case 2 :encryptedContentInfo = new c_WGD();
+                               return encryptedContentInfo;
+                  case 0x10000 : return originatorInfo;
+                  case 0x10001 :
+                        return new c_DAD(unprotectedAttributes, 1, 
+                              c_B1B.c_HSA);
+                  default: return null;
+            }
+      }
+
+      void c_A1B.c_KLB() {
+            if (encryptedContentInfo == null)
+                  throw new 
+                    CryptographicException(
+                    "Enveloped data does not contain " +
+                    "an encrypted content info.");
+            // Negative versions mark content saved unencrypted, using the same folding as the
+            // writer. For example, -3 gives -1 - (-3) = 2.
+            int versionNumber = version.c_LKC();
+            if (versionNumber < 0) {
+                  versionNumber = -1 - versionNumber;
+                  version = new c_BYB(versionNumber);
+                  encrypted = false;
+            }
+            else
+                  encrypted = true;
+            // Recipients are attached to this message and matched against the originator
+            // certificates only after the whole structure is decoded.
+            using(c_NXB certificates = new 
+                  c_NXB(originatorInfo.c_V7B)) {
+                  foreach(c_NJD recipient in recipients) {
+                        recipient.c_SVB(this);
+                        recipient.c_XJD(certificates, recipientMatching);
+                  }
+            }
+      }
+
+      void c_A1B.c_D1B(byte[] data, 
+                         int offset, 
+                         int count) {
+      }
+
+      void c_A1B.c_H1B(c_E1B writer) {
+            int versionNumber;
+            // Version is 3 if the recipient list reports c_WKD. It is 2 only when originator info
+            // is written, unprotected attributes exist and some recipient has a nonzero c_TA.
+            // Otherwise it is 0.
+            if (recipients.c_WKD)
+                  versionNumber = 3;
+            else if (!originatorInfo.c_XKD && unprotectedAttributes.Count > 0) {
+                  versionNumber = 0;
+                  IEnumerator enumerator = recipients.GetEnumerator();
+                  while(enumerator.MoveNext() )
+                        if(((c_NJD) enumerator.Current).c_TA != 0) {
+                              versionNumber = 2;
+                              break;
+                        }
+            }
+            else
+                  versionNumber = 0;
+            // Unencrypted content is marked by folding the version below zero. For example, 2
+            // becomes -1 - 2 = -3, and reading it back restores 2.
+            if (!encrypted)
+                  versionNumber = -1 - versionNumber;
+            version = new c_BYB(versionNumber);
+            ArrayList array = new ArrayList();
+            array.Add(version);
+            if (!originatorInfo.c_XKD)
+                  array.Add(new c_DAD(originatorInfo, 0, 
+                        c_B1B.c_Y8B));
+            array.Add(recipients);
+            array.Add(encryptedContentInfo);
+            if (unprotectedAttributes.Count > 0)
+                  array.Add(new c_DAD(unprotectedAttributes, 1, 
+                        c_B1B.c_HSA));
+            
+            writer.c_K0C(c_B1B.c_Y8B, array);
+      }
+
+      public void Save(Stream output) {
+            if (output == null)
+                  throw new ArgumentNullException("output");
+            // Only encrypted messages can be saved, so Encrypt must run first.
+            if (!encrypted)
+                  throw new CryptographicException(
+                    "The message is not encrypted. " +
+                    "Call the Encrypt method first.");
+            c_E1B writer = new c_E1B(output);
+            writer.c_JW(contentInfo);
+            writer.c_E0C();
+      }
+
+      // 
+      // public properties
+      //
+      public c_LBD RecipientMatching {
+            get {
+                  return recipientMatching;
+            }
+            set {
+                  // Setting the same reference again does nothing. A different value re-matches
+                  // every recipient against the originator certificates.
+                  if ((object)recipientMatching == (object)value)
+                        return;
+                  recipientMatching = value;
+                  using(c_NXB certificates = new 
+                        c_NXB(originatorInfo.c_V7B)) {
+                        foreach(Object item in recipients) {
+                              ((c_NJD) item).
+                                    c_XJD(certificates, recipientMatching);
+                        }
+                  }
+            }
+      }
+
+      public c_GED Crls {
+            get {
+                  return originatorInfo.c_BKD;
+            }
+      }
+
+      public c_O8B Certificates {
+            get {
+                  return originatorInfo.c_V7B;
+            }
+      }
+
+      public AlgorithmIdentifier ContentEncryptionAlgorithm {
+            get {
+                  // This returns null until some content info with an algorithm exists.
+                  if (encryptedContentInfo != null &&
+                        encryptedContentInfo.c_HZC != null) {
+                        contentEncryptionAlgorithm = encryptedContentInfo.c_HZC.c_L7C();
+                        return contentEncryptionAlgorithm;
+                  }
+                  return null;
+            }
+      }
+
+      public c_MFD Content {
+            get {
+                  if (encryptedContentInfo == null)
+                        return null;
+                  if (content == null) {
+                        content = new 
+                              c_MFD(encryptedContentInfo.c_PFD.c_O9B,
+                              encryptedContentInfo.c_TQA);
+                  }
+                  return content;
+            }
+            set {
+                  if (encrypted)
+                        throw new CryptographicException(
+                          "Cannot change content of an " +
+                          "encrypted message, derypt it first.");
+                  content = value;
+                  // New content keeps the current cipher algorithm and is stored unencrypted.
+                  AlgorithmIdentifier algorithm =
+                        encryptedContentInfo.c_HZC;
+                  encryptedContentInfo = new c_WGD(content, algorithm);
+            }
+      }
+
+      public bool IsKeyAvailable {
+            get {
+                  foreach(Object item in recipients)
+                        if (((c_NJD) item).c_W0B)
+                              return true;
+                  return false;
+            }
+      }
+
+      public bool IsEncrypted {
+            get {
+                  return encrypted;
+            }
+      }
+
+      public c_LJD Recipients {
+            get {
+                  return recipients;
+            }
+      }
+
+      public bool UseKeyStore {
+            get {
+                  return useKeyStore;
+            }
+            set {
+                  useKeyStore = value;
+            }
+      }
+
+      public c_RED UnprotectedAttributes {
+            get {
+                  return unprotectedAttributes;
+            }
+      }
+}

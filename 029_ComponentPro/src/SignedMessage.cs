@@ -1,0 +1,542 @@
+using System;
+using System.IO;
+using System.Collections;
+using System.Security.Cryptography;
+using ComponentPro.Security.Certificates;
+using ComponentPro.Security.Cryptography;
+using ComponentPro.Security.Cryptography.Pkcs;
+
+/// <summary>
+/// Signed message; the constructors use WholeChain as the certificate include option.
+/// </summary>
+internal class SignedMessage : PkcsCore, c_A1B
+{
+	[NonSerialized]
+	private c_O8B certificates;
+	[NonSerialized]
+	private c_MFD content;
+	[NonSerialized]
+	private c_GED crls;
+	[NonSerialized]
+	private bool detached;
+	[NonSerialized]
+	private c_Z7C digestAlgorithms;
+	[NonSerialized]
+	private ArrayList digests;
+	[NonSerialized]
+	private c_SGD encapsulatedContent;
+	[NonSerialized]
+	private c_LBD signerIdentifierType;
+	[NonSerialized]
+	private CertIncludeOption includeOption;
+	[NonSerialized]
+	private c_KJD contentInfo;
+	[NonSerialized]
+	private c_JTD signers;
+	[NonSerialized]
+	private bool extendedMode;
+	[NonSerialized]
+	private c_BYB version;
+
+	public SignedMessage() : this(null, false)
+	{
+	}
+
+	public SignedMessage(c_MFD messageContent) : this(messageContent, false)
+	{
+	}
+
+	public SignedMessage(c_MFD messageContent, bool isDetached)
+	{
+		includeOption = CertIncludeOption.WholeChain;
+		signerIdentifierType = c_KBD.c_XYA;
+		// Reset leaves content untouched, so content is assigned after it.
+		Reset(null);
+		content = messageContent;
+		encapsulatedContent = new c_SGD(content, isDetached);
+		detached = isDetached;
+	}
+
+	public SignedMessage Clone()
+	{
+		SignedMessage copy = new SignedMessage();
+		// The copy starts from Reset's empty collections; signers are rebound to the copy, and
+		// digest arrays are shared by reference.
+		foreach (c_HXB certificate in certificates)
+		{
+			copy.certificates.c_KE(certificate);
+		}
+		copy.includeOption = includeOption;
+		copy.crls = crls.c_L7C();
+		copy.encapsulatedContent = encapsulatedContent.c_L7C();
+		if (content != null)
+		{
+			if (encapsulatedContent.c_TQA != null)
+			{
+				// Encapsulated bytes come from the copy's own encapsulated content; detached bytes
+				// are cloned.
+				copy.content = new c_MFD(content.c_PFD, copy.encapsulatedContent.c_TQA);
+			}
+			else
+			{
+				copy.content = new c_MFD(content.c_PFD, (byte[])content.c_TQA.Clone());
+			}
+		}
+		foreach (c_KTD signer in signers)
+		{
+			copy.signers.c_FK.Add(signer.c_L7C(copy));
+		}
+		copy.detached = detached;
+		copy.signerIdentifierType = signerIdentifierType;
+		copy.extendedMode = extendedMode;
+		foreach (AlgorithmIdentifier value in digestAlgorithms)
+		{
+			copy.digestAlgorithms.c_KE(value);
+		}
+		foreach (byte[] value2 in digests)
+		{
+			copy.digests.Add(value2);
+		}
+		return copy;
+	}
+
+	private Stream CreateDecodingStream()
+	{
+		// Decoding always starts from a fresh state, so nothing from an earlier decode or build
+		// survives.
+		Reset(null);
+		return new c_LYB(contentInfo);
+	}
+
+	public void Decode(byte[] encodedMessage)
+	{
+		if (encodedMessage == null)
+		{
+			throw new ArgumentNullException("encodedMessage");
+		}
+		Stream stream = CreateDecodingStream();
+		stream.Write(encodedMessage, 0, encodedMessage.Length);
+		stream.Close();
+	}
+
+	public byte[] Encode()
+	{
+		c_SJD output = new c_SJD();
+		Encode(output);
+		return output.c_TJD();
+	}
+
+	internal byte[] GetContentDigest(AlgorithmIdentifier algorithm)
+	{
+		// digests[i] belongs to digestAlgorithms[i]; the first entry with the same OID is
+		// returned, even a null one.
+		int i = 0;
+		while (i < digestAlgorithms.Count)
+		{
+			if (algorithm.Oid.Value != digestAlgorithms[i].Oid.Value)
+			{
+				i++;
+				continue;
+			}
+			return (byte[])digests[i];
+		}
+		algorithm = new AlgorithmIdentifier(algorithm.Oid, new c_C7C().c_X8B());
+		c_P2C hashAlgorithm = algorithm.c_T7C();
+		byte[] result;
+		// No hash implementation gives a null digest, which is still cached so the two lists stay
+		// the same length.
+		if (hashAlgorithm != null)
+		{
+			byte[] data = content.c_TQA;
+			result = hashAlgorithm.c_A3C(data, 0, data.Length);
+		}
+		else
+		{
+			result = null;
+		}
+		digestAlgorithms.c_KE(algorithm);
+		digests.Add(result);
+		return result;
+	}
+
+	internal void Reset(c_KJD info)
+	{
+		if (info == null)
+		{
+			info = new c_KJD(this, new ObjectIdentifier("1.2.840.113549.1.7.2"));
+		}
+		// Signers being replaced are unbound from this message first.
+		if (signers != null)
+		{
+			for (int i = 0; i < signers.Count; i++)
+			{
+				signers[i].c_SVB(null);
+			}
+		}
+		version = new c_BYB(0);
+		signers = new c_JTD(this);
+		digestAlgorithms = new c_Z7C();
+		digests = new ArrayList();
+		crls = new c_GED();
+		certificates = new c_O8B();
+		contentInfo = info;
+	}
+
+	public static bool IsSignedData(byte[] data, int offset, int count)
+	{
+		if (!c_LYB.c_L9C(data, offset, count))
+		{
+			return false;
+		}
+		// Only the outer content type is decoded and compared; the inner signed data is not
+		// parsed.
+		c_KJD info = new c_KJD(true);
+		c_LYB.c_NYB(info, data, offset, count);
+		return info.c_PFD.Value == "1.2.840.113549.1.7.2";
+	}
+
+	public void Decode(Stream input)
+	{
+		if (input == null)
+		{
+			throw new ArgumentNullException("input");
+		}
+		Stream stream = CreateDecodingStream();
+		PkcsCore.c_WJD(input, stream);
+		stream.Close();
+		// The caller's input stream is closed as well.
+		input.Close();
+	}
+
+	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		switch (index)
+		{
+		case 0:
+			return version;
+		case 1:
+			return digestAlgorithms;
+		case 2:
+			return encapsulatedContent = new c_SGD();
+		case 3:
+			return signers;
+		default:
+			switch (index)
+			{
+			// These indexes carry the certificate and CRL sets, tagged 0 and 1 as Encode writes
+			// them; the CRL set is replaced, while certificates are filled in place.
+			case 65536:
+				return new c_DAD(certificates, 0, c_B1B.c_HSA);
+			case 65537:
+				return new c_DAD(crls = new c_GED(), 1, c_B1B.c_HSA);
+			default:
+				return null;
+			}
+		}
+	}
+
+	void c_A1B.c_KLB()
+	{
+		// Empty encapsulated content means detached: content set beforehand is kept (empty if
+		// none) and its type must match the encapsulated type.
+		if (encapsulatedContent.c_TQA == null)
+		{
+			if (content == null)
+			{
+				content = new c_MFD(new byte[0]);
+			}
+			if (content.c_PFD.Value != encapsulatedContent.c_PFD.c_O9B.Value)
+			{
+				throw new CryptographicException("Detached content type does not correspond to encapsulated content type.");
+			}
+			detached = true;
+		}
+		else
+		{
+			detached = false;
+			content = new c_MFD(encapsulatedContent.c_PFD.c_O9B, encapsulatedContent.c_TQA);
+		}
+		// Digests are computed in digestAlgorithms order so their indexes line up.
+		for (int i = 0; i < digestAlgorithms.Count; i++)
+		{
+			c_P2C hashAlgorithm = digestAlgorithms[i].c_T7C();
+			byte[] value;
+			if (hashAlgorithm != null)
+			{
+				byte[] data = content.c_TQA;
+				value = hashAlgorithm.c_A3C(data, 0, data.Length);
+			}
+			else
+			{
+				value = null;
+			}
+			digests.Add(value);
+		}
+		// Signers are bound to this message and resolved against the message's own certificates.
+		using (c_NXB certificateStore = new c_NXB(certificates))
+		{
+			foreach (c_KTD signer in signers)
+			{
+				signer.c_SVB(this);
+				signer.c_XJD(certificateStore, signerIdentifierType);
+			}
+		}
+	}
+
+	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	{
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		int versionNumber;
+		// Version is 1 only for plain data content with no signer reporting version 3; otherwise
+		// 3.
+		if (encapsulatedContent.c_PFD.c_O9B.Value != "1.2.840.113549.1.7.1")
+		{
+			versionNumber = 3;
+		}
+		else
+		{
+			versionNumber = 1;
+			IEnumerator enumerator = signers.GetEnumerator();
+			try
+			{
+				while (enumerator.MoveNext())
+				{
+					if (((c_KTD)enumerator.Current).c_TA == 3)
+					{
+						versionNumber = 3;
+						break;
+					}
+				}
+			}
+			finally
+			{
+				IDisposable disposable = enumerator as IDisposable;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+		}
+		version = new c_BYB(versionNumber);
+		// Encapsulated bytes are written only when the message is not detached and has content.
+		if (!detached && content != null)
+		{
+			encapsulatedContent.c_TQA = content.c_TQA;
+		}
+		else
+		{
+			encapsulatedContent.c_TQA = null;
+		}
+		ArrayList arrayList = new ArrayList();
+		arrayList.Add(version);
+		arrayList.Add(digestAlgorithms);
+		arrayList.Add(encapsulatedContent);
+		// Empty certificate or CRL sets are left out of the encoding entirely.
+		if (certificates != null && certificates.Count > 0)
+		{
+			arrayList.Add(new c_DAD(certificates, 0, c_B1B.c_HSA));
+		}
+		if (crls != null && crls.Count > 0)
+		{
+			arrayList.Add(new c_DAD(crls, 1, c_B1B.c_HSA));
+		}
+		arrayList.Add(signers);
+		writer.c_K0C(c_B1B.c_Y8B, arrayList);
+	}
+
+	public void Encode(Stream output)
+	{
+		if (output == null)
+		{
+			throw new ArgumentNullException("output");
+		}
+		// Every signer must be signed before anything, including the certificate set, is changed.
+		for (int i = 0; i < signers.Count; i++)
+		{
+			c_KTD signer = signers[i];
+			if (!signer.c_VTD)
+			{
+				throw new CryptographicException("Some of the signers don't have a signature. Please call the Sign method prior to encoding the data.");
+			}
+		}
+		// With no signers the certificate set is kept; None clears it and adds nothing back.
+		if (includeOption != CertIncludeOption.LeaveExisting && signers.Count > 0)
+		{
+			certificates.c_TE();
+			if (includeOption != CertIncludeOption.None)
+			{
+				for (int j = 0; j < signers.Count; j++)
+				{
+					signers[j].c_MTD(certificates, includeOption);
+				}
+			}
+		}
+		// Algorithms no signer uses are removed; k is stepped back to recheck the entry shifted
+		// into place.
+		for (int k = 0; k < digestAlgorithms.Count; k++)
+		{
+			AlgorithmIdentifier algorithm = digestAlgorithms[k];
+			bool flag = false;
+			for (int l = 0; l < signers.Count; l++)
+			{
+				if (signers[l].c_LTD(algorithm))
+				{
+					flag = true;
+					break;
+				}
+			}
+			if (!flag)
+			{
+				digestAlgorithms.c_A8C(k);
+				k--;
+			}
+		}
+		c_E1B writer = new c_E1B(output);
+		writer.c_JW(contentInfo);
+		writer.c_E0C();
+	}
+
+	public void Sign() { Sign(SigningFlags.None); }
+	public void Sign(SigningFlags flags)
+	{
+		// Already-signed signers are skipped, so a second call signs only those added since.
+		for (int i = 0; i < signers.Count; i++)
+		{
+			c_KTD signer = signers[i];
+			if (!signer.c_VTD)
+			{
+				signer.c_OAD(flags);
+			}
+		}
+	}
+
+	public SignatureValidationResult Verify()
+	{
+		return Verify(false, VerificationFlags.None, c_S1B.c_S6B);
+	}
+
+	public SignatureValidationResult Verify(bool signatureOnly, VerificationFlags flags)
+	{
+		return Verify(signatureOnly, flags, c_S1B.c_S6B);
+	}
+
+	public SignatureValidationResult Verify(bool signatureOnly, VerificationFlags flags, CertificateChainEngine chainEngine)
+	{
+		// All signers are checked and their results merged; there is no early exit on failure.
+		if (signers.Count == 0)
+		{
+			throw new CryptographicException("The message is not signed by any signers.");
+		}
+		SignatureValidationResult signatureValidationResult = new SignatureValidationResult();
+		IEnumerator enumerator = signers.GetEnumerator();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				c_KTD signer = (c_KTD)enumerator.Current;
+				SignatureValidationResult signatureValidationResult2 = signer.c_JJB(signatureOnly, flags, chainEngine);
+				signatureValidationResult.c_GTD(signatureValidationResult2);
+			}
+		}
+		finally
+		{
+			IDisposable disposable = enumerator as IDisposable;
+			if (disposable != null)
+			{
+				disposable.Dispose();
+			}
+		}
+		return signatureValidationResult;
+	}
+
+	public c_LBD SignerIdentifierType
+	{
+		get { return signerIdentifierType; }
+		set
+		{
+			// Reference comparison: assigning the current instance does nothing, anything else
+			// re-resolves every signer.
+			if ((object)signerIdentifierType == (object)value)
+			{
+				return;
+			}
+			signerIdentifierType = value;
+			using (c_NXB certificateStore = new c_NXB(certificates))
+			{
+				foreach (c_KTD signer in signers)
+				{
+					signer.c_XJD(certificateStore, signerIdentifierType);
+				}
+			}
+		}
+	}
+
+	public c_GED Crls
+	{
+		get { return crls; }
+	}
+
+	public c_O8B Certificates
+	{
+		get { return certificates; }
+	}
+
+	public c_MFD Content
+	{
+		get { return content; }
+		set
+		{
+			// Content is locked once any signer has signed; cached digests are dropped because
+			// they belonged to the old content.
+			for (int i = 0; i < signers.Count; i++)
+			{
+				c_KTD signer = signers[i];
+				if (signer.c_VTD)
+				{
+					throw new CryptographicException("Cannot change content of a message that was already signed.");
+				}
+			}
+			encapsulatedContent = new c_SGD(value, detached);
+			content = value;
+			digestAlgorithms.c_FK.Clear();
+			digests.Clear();
+		}
+	}
+
+	internal ObjectIdentifier ContentType
+	{
+		get { return encapsulatedContent.c_PFD.c_O9B; }
+	}
+
+	public bool Detached
+	{
+		get { return detached; }
+		// Only the next encode reads this flag; the encapsulated content is not rebuilt here.
+		set { detached = value; }
+	}
+
+	public CertIncludeOption CertificateIncludeOption
+	{
+		get { return includeOption; }
+		set { includeOption = value; }
+	}
+
+	public c_JTD Signers
+	{
+		get { return signers; }
+	}
+
+	public bool ExtendedMode
+	{
+		get { return extendedMode; }
+		set { extendedMode = value; }
+	}
+}

@@ -1,0 +1,140 @@
+/// <summary>
+/// Recipient list for one message. Recipients are created per index while reading; entries of
+/// unknown kinds are kept raw in _others so they can be written back.
+/// </summary>
+internal class c_LJD : c_P8B, c_A1B
+{
+	public c_LJD() : base(c_B1B.c_HSA)
+	{
+		c_UYB();
+	}
+
+	internal c_LJD(c_JJD owner) : base(c_B1B.c_HSA)
+	{
+		_owner = owner;
+	}
+
+	public void c_KE(c_NJD recipientInfo)
+	{
+		if (recipientInfo == null)
+		{
+			throw new System.ArgumentNullException("recipientInfo");
+		}
+		// Rejects recipients already tied to a message. With the public constructor, _owner is
+		// null, so added recipients stay unowned.
+		if (recipientInfo.c_YRD != null)
+		{
+			throw new System.Security.Cryptography.CryptographicException(
+				"The recipient was already associated with another message.");
+		}
+		
+		base.c_KE(recipientInfo);
+		
+		recipientInfo.c_SVB(_owner);
+	}
+
+	public void c_GYB(c_NJD[] array, int index)
+	{
+		CopyTo(array, index);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		c_A1B result;
+		if (index < 65536)
+		{
+			result = new c_TLD();
+			
+			// Reading adds through the base list, so the owner check and owner assignment are
+			// skipped.
+			base.c_KE(result);
+		}
+		else if (index == 65537)
+		{
+			result = new c_VMD();
+			
+			base.c_KE(result);
+		}
+		else
+		{
+			// These two indexes raise c_WKD but are still stored raw.
+			if (index == 65539 || index == 65540)
+			{
+				_hasSpecialRecipients = true;
+			}
+			result = new c_LXB();
+			_others.Add(result);
+		}
+		return result;
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		writer.c_E7C();
+		// Known recipients come first and raw entries after, so on write the raw entries move
+		// after all known ones whatever their original order.
+		c_A1B[] array = new c_A1B[Count + _others.Count];
+		CopyTo(array, 0);
+		for (int i = 0; i < Count; i++)
+		{
+			if (array[i] is c_VMD)
+			{
+				// Replaces only the array slot, and the stored recipient stays unwrapped.
+				array[i] = new c_DAD(array[i], 1, c_B1B.c_Y8B);
+			}
+		}
+		_others.CopyTo(array, Count);
+		writer.c_K0C(c_B1B.c_HSA, array);
+		writer.c_F7C();
+	}
+
+	public void c_AF(c_NJD recipientInfo)
+	{
+		if (recipientInfo == null)
+			throw new System.ArgumentNullException("recipientInfo");
+		
+		if (recipientInfo.c_YRD != _owner)
+			throw new System.Security.Cryptography.CryptographicException("The signer info is associated with another message.");
+		
+		for (int i = 0; i < Count; i++)
+		{
+			if (base[i] == recipientInfo)
+			{
+				c_NCC(i);
+				// Steps back after removing, so the element that shifted into this slot is still
+				// checked. Every occurrence gets removed.
+				i--;
+				recipientInfo.c_SVB(null);
+			}
+		}
+	}
+
+	public void c_A8C(int index)
+	{
+		// An index out of range throws here, before anything is removed.
+		c_NJD recipientInfo = this[index];
+		c_NCC(index);
+
+		recipientInfo.c_SVB(null);
+	}
+
+	internal bool c_WKD
+	{
+		get
+		{
+			return _hasSpecialRecipients;
+		}
+	}
+
+	public c_NJD this[int index]
+	{
+		get
+		{
+			return (c_NJD)base[index];
+		}
+	}
+
+	private readonly c_JJD _owner;
+	private bool _hasSpecialRecipients;
+	private readonly System.Collections.ArrayList _others = new System.Collections.ArrayList();
+}

@@ -1,0 +1,148 @@
+/// <summary>
+/// Keeps an element as raw bytes without interpreting it. While it is being read, content goes into
+/// a stream; once it ends, the stream becomes the stored array.
+/// </summary>
+internal class c_LXB : System.IComparable<c_LXB>, c_A1B, c_JXB
+{
+	public void c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		// Each read starts a fresh stream, so bytes from an earlier read are dropped.
+		_stream = new System.IO.MemoryStream();
+	}
+
+	public c_LXB c_L7C()
+	{
+		c_LXB copy = new c_LXB();
+		if (_data != null)
+			copy._data = (System.Byte[])_data.Clone();
+		return copy;
+	}
+
+	public virtual void c_KLB()
+	{
+		// Freezes the collected bytes and releases the stream and handler. After this, c_ZEA
+		// returns the stored array.
+		_data = _stream.ToArray();
+		_stream = null;
+		_handler = null;
+	}
+
+	/// <summary>
+	/// One shared handler serves every nested level, so all inner bytes land in this element's
+	/// single stream, in arrival order.
+	/// </summary>
+	public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		if (_handler == null)
+			_handler = new PassThroughHandler(this);
+		return _handler;
+	}
+
+	public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	{
+		_stream.Write(buffer, offset, count);
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		writer.c_BAD(_data);
+	}
+
+	/// <summary>
+	/// The array is kept, not copied, so later changes by the caller show through.
+	/// </summary>
+	public c_LXB(System.Byte[] data)
+	{
+		if (data == null)
+		{
+			throw new System.ArgumentNullException("data");
+		}
+		_data = data;
+	}
+
+	/// <summary>
+	/// Null sorts first, then bytes compare one by one and a shorter prefix sorts first. For
+	/// example, {1,2} is below {1,2,0}, and {2} is above {1,9}.
+	/// </summary>
+	int System.IComparable<c_LXB>.CompareTo(c_LXB other)
+	{
+		byte[] thisArray = this.c_ZEA;
+		byte[] otherArray = other?.c_ZEA;
+
+		if (thisArray == null)
+			return otherArray == null ? 0 : -1;
+		else if (otherArray == null)
+			return 1;
+
+		int thisLength = thisArray.Length;
+		int otherLength = otherArray.Length;
+
+		int shortest = System.Math.Min(thisLength, otherLength);
+
+		for (int i = 0; i < shortest; ++i)
+		{
+			int c = thisArray[i].CompareTo(otherArray[i]);
+
+			if (c != 0)
+				return c;
+		}
+
+		return thisLength.CompareTo(otherLength);
+	}
+
+	internal c_LXB()
+	{
+	}
+
+	public System.Byte[] c_ZEA
+	{
+		get
+		{
+			// While reading, this returns a fresh snapshot of the bytes so far rather than the
+			// stored array.
+			return _stream != null
+				? _stream.ToArray()
+				: _data;
+		}
+	}
+
+	private System.IO.MemoryStream _stream;
+	private c_JXB _handler;
+	private System.Byte[] _data;
+
+	/// <summary>
+	/// Accepts any nested element and forwards its bytes to the owner, so nested content is
+	/// captured without being parsed.
+	/// </summary>
+	private class PassThroughHandler : c_A1B, c_JXB
+	{
+		public void c_XRA(c_B1B tag, System.Boolean constructed, System.Int32 index)
+		{
+		}
+
+		public c_A1B c_C1B(c_B1B tag, System.Boolean constructed, System.Int32 index)
+		{
+			return this;
+		}
+
+		public void c_KLB()
+		{
+		}
+
+		public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+		{
+			_owner.c_D1B(buffer, offset, count);
+		}
+
+		void c_A1B.c_H1B(c_E1B writer)
+		{
+		}
+
+		public PassThroughHandler(c_LXB owner)
+		{
+			_owner = owner;
+		}
+
+		private readonly c_LXB _owner;
+	}
+}

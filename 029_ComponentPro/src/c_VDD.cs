@@ -1,0 +1,54 @@
+/// <summary>
+/// Revocation entry list. Public add and remove reject null; reading adds each child as a new entry
+/// without that check.
+/// </summary>
+internal class c_VDD : c_P8B, c_A1B
+{
+	public c_VDD() : base(c_B1B.c_Y8B)
+	{
+	}
+
+	public void c_KE(c_UDD certificate)
+	{
+		if (certificate == null)
+		{
+			throw new System.ArgumentNullException("certificate");
+		}
+		base.c_KE(certificate);
+	}
+
+	public void c_TE()
+	{
+		// Removes every entry.
+		c_Q8B();
+	}
+
+	public void c_GYB(c_UDD[] array, int index)
+	{
+		CopyTo(array, index);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		c_A1B value = new c_UDD();
+		base.c_KE(value);
+		return value;
+	}
+
+	public void c_AF(c_UDD certificate)
+	{
+		if (certificate == null)
+		{
+			throw new System.ArgumentNullException("certificate");
+		}
+		base.c_AF(certificate);
+	}
+
+	public c_UDD this[int index]
+	{
+		get
+		{
+			return (c_UDD)base[index];
+		}
+	}
+}

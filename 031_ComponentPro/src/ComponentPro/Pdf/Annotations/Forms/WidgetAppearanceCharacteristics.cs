@@ -1,0 +1,84 @@
+using ComponentPro.IO;
+using ComponentPro.Pdf.Graphics;
+using ComponentPro.Pdf.Forms;
+using ComponentPro.Pdf.Annotations;
+
+namespace ComponentPro.Pdf.Annotations.Forms
+{
+	/// <summary>
+	/// Represents an MK dictionary for presenting the annotation on the page.
+	/// </summary>
+	internal class WidgetAppearanceCharacteristics:c_S5L
+	{
+		private PdfColor _borderColor = new PdfColor(0,0,0);
+		private PdfColor _backgroundColor = new PdfColor(255,255,255);
+		private string _caption = string.Empty;
+		private c_T5L _dictionary = new c_T5L();
+
+		/// <summary>
+		/// Gets or sets border color of the widget annotation.
+		/// </summary>
+		public PdfColor BorderColor
+		{
+			get{ return _borderColor; }
+			set
+			{
+				if(_borderColor != value)
+				{
+					_borderColor = value;
+					_dictionary.c_W5L("BC",_borderColor.c_YEA());
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets background color of the widget annotation.
+		/// </summary>
+		public PdfColor BackgroundColor
+		{
+			get{	return _backgroundColor; }
+			set
+			{
+				if(_backgroundColor != value)
+				{
+					_backgroundColor = value;
+					_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the text to be displayed in the annotation presentation.
+		/// </summary>
+		public string Caption
+		{
+			get{	return _caption; }
+			set
+			{
+				// CA stays absent until the caption first differs from the empty default.
+				if(_caption != value)
+				{
+					_caption = value;
+					_dictionary.c_ZXH("CA",_caption);
+				}
+			}
+		}
+
+		public WidgetAppearanceCharacteristics()
+		{
+			// Setters write only on a change. The default black border and white background are
+			// therefore written here so they are present from the start.
+			_dictionary.c_W5L("BC",_borderColor.c_YEA());
+			_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
+		}
+		
+		#region c_S5L Members
+
+		c_Z5L c_S5L.c_D6L
+		{
+			get { return _dictionary; }
+		}
+
+		#endregion
+	}
+}

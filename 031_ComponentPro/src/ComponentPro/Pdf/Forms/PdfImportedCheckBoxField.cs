@@ -1,0 +1,108 @@
+using System;
+using ComponentPro.Pdf.Xfa;
+using ComponentPro.Pdf.Objects;
+
+namespace ComponentPro.Pdf.Forms
+{
+    /// <summary>
+    /// Represents the check box form field in the document.
+    /// </summary>
+    public class PdfImportedCheckBoxField : PdfImportedStateField
+    {
+        /// <summary>
+        /// Not used in the code shown.
+        /// </summary>
+        private const string CheckSymbol = "4";
+
+        /// <summary>
+        /// Gets or sets the value indicating whether the check box field is checked or not.
+        /// </summary>
+        /// <value>
+        /// 	A <see cref="System.Boolean"/> value that represents check box value. If it set to <c>true</c>,
+        /// check box is shown as checked, if it set to <c>false</c> check box is shown as unchecked.
+        /// </value>
+        /// <seealso cref="PdfImportedFormField.ReadOnly">PdfImportedFormField.ReadOnly property</seealso>
+        public bool Checked
+        {
+            get
+            {
+                bool isChecked = false;
+                // Reads the item at c_M1S, which is assumed to be in range; with no items, the
+                // result is false.
+                if (Items.Count > 0) { isChecked = Items[c_M1S].Checked; }
+                return isChecked;
+            }
+            set
+            {
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)c_Z8) == 0)
+                {
+                    // With items present, the item's setter also syncs the siblings; otherwise the
+                    // field dictionary is edited directly.
+                    if (Items.Count > 0) { Items[c_M1S].Checked = value; }
+                    else { SetCheckedStatus(value); }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets check box items (widget).
+        /// </summary>
+        /// <value>A collection of <see cref="PdfImportedCheckBoxItem"/> that represent check box items.</value>
+        public new PdfImportedCheckBoxItemCollection Items { get { return base.Items as PdfImportedCheckBoxItemCollection; } }
+
+        internal PdfImportedCheckBoxField(c_T5L dictionary, c_GSN crossTable)
+            : base(dictionary, crossTable, new PdfImportedCheckBoxItemCollection())
+        { }
+
+        internal override PdfImportedStateItem c_DVF(int index, c_T5L widget)
+        {
+            PdfImportedCheckBoxItem item = new PdfImportedCheckBoxItem(this, index, widget); return item;
+        }
+
+        /// <summary>
+        /// Draws each widget's current checked state onto its own page, or the field's single state
+        /// when there are no kids.
+        /// </summary>
+        internal override void c_PYN()
+        {
+            base.c_PYN();
+            c_E6L kids = c_GVN;
+            if (kids != null)
+            {
+                for (int i = 0; i < kids.c_OE; i++)
+                {
+                    PdfImportedCheckBoxItem item = Items[i];
+                    c_XDP state = (item.Checked ? c_XDP.c_AEP : c_XDP.c_ZDP);
+                    c_T0S(item.Page.Graphics, state, item);
+                }
+            }
+            else
+            {
+                c_XDP fieldState = (Checked ? c_XDP.c_AEP : c_XDP.c_ZDP);
+                c_T0S(Page.Graphics, fieldState, null);
+            }
+        }
+
+        /// <summary>
+        /// Fills in any missing N or D appearances for each kid widget, or for the field's widget.
+        /// </summary>
+        internal override void c_Q6L()
+        {
+            base.c_Q6L();
+            c_E6L kids = c_GVN;
+            if (kids != null)
+            {
+                for (int i = 0; i < kids.c_OE; i++)
+                {
+                    c_T5L kidWidget = c_DVN.c_GSE(kids[i]) as c_T5L;
+                    c_K0S(kidWidget, Items[i]);
+                }
+            }
+            else
+            {
+                c_T5L widget = c_FJP(c_C6L, c_DVN);
+                c_K0S(widget, null);
+            }
+        }
+    }//end_class PdfImportedCheckBoxField
+}//end_namespace ComponentPro.Pdf.Forms

@@ -1,0 +1,22 @@
+using ComponentPro.Pdf.Objects;
+
+namespace ComponentPro.Pdf.Forms
+{
+    /// <summary>
+    /// Represents the collection of PdfImportedCheckBoxItem objects (widgets).
+    /// </summary>
+    public class PdfImportedCheckBoxItemCollection : PdfImportedStateItemCollection
+    {
+        /// <summary>
+        /// Gets the <see cref="PdfImportedCheckBoxItem"/> at the specified index.
+        /// </summary>
+        public new PdfImportedCheckBoxItem this[int index]
+        {
+            // Returns null when the stored item is not a check box item.
+            get { return base[index] as PdfImportedCheckBoxItem; }
+        }
+
+        internal int c_TJK(PdfImportedCheckBoxItem item) { return base.c_TJK(item); }
+        internal void c_WD(PdfImportedCheckBoxItem item) { base.c_WD(item); }
+    }//end_class PdfImportedCheckBoxItemCollection
+}//end_namespace ComponentPro.Pdf.Forms

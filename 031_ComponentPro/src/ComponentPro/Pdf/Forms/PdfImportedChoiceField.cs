@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using ComponentPro.Pdf.Implementation;
+
+namespace ComponentPro.Pdf.Forms
+{
+	/// <summary>
+	/// Represents base class for list box and combo box fields.
+	/// </summary>
+	public class PdfImportedChoiceField : PdfImportedStyledField
+	{
+        #region Public Properties
+
+        #region Values
+        /// <summary>
+        /// Gets the collection of items contained.
+        /// </summary>
+        public PdfImportedListItemCollection Values
+        {
+            get { return GetItems(); }
+        }
+        #endregion
+
+        #region SelectedIndex
+        /// <summary>
+        /// Gets or sets the index of the selected items. The value is zero-based
+        /// index. To select all items within a multiselect ListBox set 
+        /// the array's values which are the indices of all items to select. 
+        /// If there is no selected item this property value is -1.
+        /// </summary>
+        public int[] SelectedIndex
+        {
+            // Never returns an empty array. See GetSelectedIndices.
+            get { return GetSelectedIndices(); }
+            set { SetSelectedIndices(value); }
+        }
+        #endregion
+
+        #region SelectedValue
+        /// <summary>
+        /// Gets or sets the selected item values. To select all items within a
+        /// multiselect ListBox set the array's values which are the values of all
+        /// items to select.
+        /// </summary>
+        public string[] SelectedValue
+        {
+            get { return GetSelectedValues(); }
+            set { SetSelectedValues(value); }
+        }
+        #endregion
+
+        #region SelectedItem
+        /// <summary>
+        /// Gets the selected items. If no item is selected, the returned
+        /// collection is empty.
+        /// </summary>
+        public PdfImportedListItemCollection SelectedItem
+        {
+            get
+            {
+                PdfImportedListItemCollection selectedItems = new PdfImportedListItemCollection(this);
+                foreach (int i in this.SelectedIndex)
+                {
+                    if (i > -1)
+                        selectedItems.Add(this.Values[i]);
+                }
+                return selectedItems;
+            }
+        }
+        #endregion
+
+        #endregion
+
+        #region Internal Constructor
+
+        internal PdfImportedChoiceField(c_T5L field, c_GSN owner)
+            : base(field, owner)
+        {
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        #region private int[] GetSelectedIndices()
+        private int[] GetSelectedIndices()
+        {
+            System.Collections.Generic.List<int> result = new System.Collections.Generic.List<int>();
+            if (c_C6L.c_ZD("I"))
+            {
+                c_E6L indices = c_DVN.c_GSE(c_C6L["I"]) as c_E6L;
+
+                if (indices.c_OE > 0)
+                {
+                    for (int i = 0; i < indices.c_OE; i++)
+                    {
+                        c_W8L number = c_DVN.c_GSE(indices[i]) as c_W8L;
+                        result.Add(number.c_N3O);
+                    }
+                }
+            }
+            // "No selection" is reported as a one-element array holding -1, so callers skip
+            // negative entries rather than test for an empty array.
+            if (result.Count == 0)
+                result.Add(-1);
+
+            return result.ToArray();
+        }
+        #endregion
+
+        #region private void SetSelectedIndices(int[] indices)
+        private void SetSelectedIndices(int[] indices)
+        {
+            // Rejects an empty array and more indices than there are items. Repeated indices are
+            // not rejected.
+            if (indices.Length == 0 || indices.Length > Values.Count)
+            {
+                throw new ArgumentOutOfRangeException("SelectedIndex");
+            }
+            foreach (int index in indices)
+            {
+                if (index < 0 || index >= Values.Count)
+                    throw new ArgumentOutOfRangeException("SelectedIndex");
+            }
+            // A read-only field ignores the assignment without throwing.
+            if (!this.ReadOnly)
+            {
+                // "I" must be written before SetSelectedValues runs, so its equality check sees
+                // the new indices and does not call back here.
+                this.c_C6L.c_W5L("I", new c_E6L(indices));
+                List<string> selectedValues = new List<string>();
+                foreach (int i in indices)
+                {
+                    selectedValues.Add(Values[i].Value);
+                }
+                SetSelectedValues(selectedValues.ToArray());
+                this.c_CVS = true;
+            }
+        }
+        #endregion
+
+        #region private string[] GetSelectedValues()
+        private string[] GetSelectedValues()
+        {
+            System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
+            // "V" may hold a single string or an array of strings. Without it, the values are
+            // derived from the selected indices.
+            if (c_C6L.c_ZD("V"))
+            {
+                c_Z5L value = c_DVN.c_GSE(c_C6L["V"]);
+                if (value is c_T6L)
+                    result.Add((value as c_T6L).c_OMA);
+                else
+                {
+                    c_E6L array = value as c_E6L;
+                    for (int i = 0; i < array.c_OE; i++)
+                    {
+                        c_T6L str = array[i] as c_T6L;
+                        result.Add(str.c_OMA);
+                    }
+                }
+            }
+            else
+            {
+                foreach (int i in this.SelectedIndex)
+                {
+                    if (i > -1)
+                        result.Add(this.Values[i].Value);
+                }
+            }
+            return result.ToArray();
+        }
+        #endregion
+
+        #region private void SetSelectedValues(string[] values)
+        private void SetSelectedValues(string[] values)
+        {
+            List<int> indices = new List<int>();
+            List<string> visitedValues = new List<string>();
+            PdfImportedListItemCollection items = this.Values;
+            int index;
+            foreach (string s in values)
+            {
+                index = 0;
+                foreach (PdfImportedListItem item in items)
+                {
+                    visitedValues.Add(item.Value);
+                    // A duplicate item value resolves to the first matching position.
+                    if (item.Value == s)
+                    {
+                        indices.Add(index);
+                        break;
+                    }
+                    index++;
+                }
+                // visitedValues keeps every item value seen so far, so this throws only when s
+                // matches no item. With an empty item list it always throws.
+                if (!visitedValues.Contains(s))
+                    throw new ArgumentOutOfRangeException("index");
+            }
+
+            // Equality with the stored indices stops the mutual call with SetSelectedIndices: that
+            // method writes "I" first and then calls back here, where the indices now match, so it
+            // does not recurse again.
+            int[] selectedIndex = GetSelectedIndices();
+            bool isEqual = false;
+            if (selectedIndex.Length == indices.Count)
+            {
+                for (int i = 0; i < selectedIndex.Length; i++)
+                {
+                    // The comparison is order-sensitive. With items A, B, C and values {"C", "A"},
+                    // indices are {2, 0}, and a stored {0, 2} still counts as different.
+                    isEqual = selectedIndex[i] == indices[i];
+                    if (!isEqual)
+                        break;
+                }
+            }
+
+            if (!isEqual && indices.Count > 0)
+                SetSelectedIndices(indices.ToArray());
+
+            if (this.c_C6L.c_ZD("V"))
+            {
+                c_Z5L value = c_DVN.c_GSE(this.c_C6L["V"]);
+
+                // When the stored value is a single string, only the first value is written back.
+                if (value == null || value is c_T6L)
+                    this.c_C6L.c_ZXH("V", values[0]);
+                else
+                {
+                    c_E6L array = value as c_E6L;
+                    // The existing array is cleared and refilled in place, so its entries match
+                    // values in the same order.
+                    array.c_FE();
+                    foreach (string s in values)
+                    {
+                        array.c_WD(new c_T6L(s));
+                    }
+                    this.c_C6L.c_W5L("V", array);
+                }
+            }
+            else
+            {
+                c_E6L array = new c_E6L();
+                foreach (string s in values)
+                {
+                    array.c_WD(new c_T6L(s));
+                }
+                c_C6L.c_W5L("V", array);
+            }
+            this.c_CVS = true;
+        }
+        #endregion
+
+        #endregion
+
+        #region Internal Methods
+
+        #region internal PdfImportedListItemCollection GetItems()
+        internal PdfImportedListItemCollection GetItems()
+        {
+            PdfImportedListItemCollection items = new PdfImportedListItemCollection(this);
+            c_E6L array = PdfImportedField.c_U8(c_C6L, c_DVN, "Opt", true) as c_E6L;
+            for (int i = 0, count = array.c_OE; i < count; i++)
+            {
+                c_Z5L o = c_DVN.c_GSE(array[i]);
+                PdfImportedListItem newItem = null;
+                // An option is either a plain string, used as display text with a null export
+                // value, or a two-element array of export value then display text.
+                if (o is c_T6L)
+                {
+                    c_T6L str = o as c_T6L;
+                    newItem = new PdfImportedListItem(str.c_OMA, null, this, c_DVN);
+                }
+                else
+                {
+                    c_E6L pair = o as c_E6L;
+                    c_T6L exportValue = c_DVN.c_GSE(pair[0]) as c_T6L;
+                    c_T6L displayText = c_DVN.c_GSE(pair[1]) as c_T6L;
+                    newItem = new PdfImportedListItem(displayText.c_OMA, exportValue.c_OMA, this, c_DVN);
+                }
+                items.c_T0L(newItem);
+            }
+            return items;
+        }
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,356 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using ComponentPro.Pdf.Xfa;
+using ComponentPro.Pdf.Objects;
+using ComponentPro.Pdf.Graphics;
+using System.ComponentModel;
+
+namespace ComponentPro.Pdf.Forms
+{
+    /// <summary>
+    /// Abstract class for external state fields.
+    /// </summary>
+    public abstract class PdfImportedStateField : PdfImportedStyledField
+    {
+        #region Fields
+        private PdfImportedStateItemCollection stateItems;
+        /// <summary>
+        /// Set while c_B1S updates sibling items, so that Checked setters called from inside the
+        /// loop do not start another pass.
+        /// </summary>
+        private bool isSyncingItems; // no recursive calls for internal itteration and changing state
+        #endregion
+
+        #region Abstract Methods
+        internal abstract PdfImportedStateItem c_DVF(int index, c_T5L widget);
+        #endregion
+
+        #region Public/Protected Properties
+
+        /// <summary>
+        /// Gets a collection of <see cref="PdfImportedStateItem"/> states of the field.
+        /// </summary>
+        /// <value>
+        /// A collection of <see cref="PdfImportedStateItem"/> states of the field.
+        /// </value>
+        public PdfImportedStateItemCollection Items { get { return stateItems; } }
+        #endregion
+
+        #region .ctor
+
+        /// <summary>
+        /// Unlike button fields, a state field always has at least one item: when there are no
+        /// kids, the field dictionary itself becomes item 0.
+        /// </summary>
+        internal PdfImportedStateField(c_T5L dictionary, c_GSN crossTable, PdfImportedStateItemCollection items)
+            : base(dictionary, crossTable)
+        {
+            #region Input Validation
+            if (crossTable == null) { throw new ArgumentNullException("crossTable"); }
+            if (dictionary == null) { throw new ArgumentNullException("dictionary"); }
+            if (items == null) { throw new ArgumentNullException("items"); }
+            #endregion
+            c_E6L kids = c_GVN; stateItems = items;
+            if (kids != null)
+            {
+                for (int i = 0; i < kids.c_OE; i++)
+                {
+                    c_T5L kidWidget = crossTable.c_GSE(kids[i]) as c_T5L;
+                    PdfImportedStateItem item = c_DVF(i, kidWidget);
+                    stateItems.c_WD(item);
+                }
+            }
+            else
+            {
+                PdfImportedStateItem singleItem = c_DVF(0, dictionary);
+                stateItems.c_WD(singleItem);
+            }
+        }//end_ctor
+        #endregion
+
+        #region Private/Internal Methods
+
+        /// <summary>
+        /// Returns the stored on-state or Off appearance stream for the widget, or null when that
+        /// state has no stream. Missing AP or N entries are not handled here.
+        /// </summary>
+        private PdfTemplate GetStateTemplate(c_XDP state, PdfImportedStateItem item)
+        {
+            c_T5L widget = (item != null ? item.c_C6L : c_C6L);
+            // Only c_AEP selects the on-state name; every other state draws the Off stream.
+            string stateName = (state == c_XDP.c_AEP ? c_S0S(widget, c_DVN) : "Off");
+            c_T5L appearance = c_GSN.c_B4O(widget["AP"]) as c_T5L;
+            c_T5L normal = c_GSN.c_B4O(appearance["N"]) as c_T5L;
+            c_NON stream = c_GSN.c_B4O(normal[stateName]) as c_NON;
+            PdfTemplate template = null;
+            if (stream != null) { template = new PdfTemplate(stream); }
+            return template;
+        }
+
+        /// <summary>
+        /// Sets (checks/unchaeck) check box and radio buttons according to status value.
+        /// </summary>
+        /// <param name="value"> Status of button field status. </param>
+        protected void SetCheckedStatus(bool value)
+        {
+            // Field-level set used when there are no items: writes V and AS together, or removes V
+            // and sets AS to Off.
+            bool isChecked = value;
+            if (isChecked)
+            {
+                string stateName = c_S0S(c_C6L, c_DVN);
+                c_C6L.c_B7L("V", stateName);
+                c_C6L.c_W5L("AS", new c_V5L(stateName));
+            }
+            else
+            {
+                c_C6L.c_NE("V");
+                c_C6L.c_W5L("AS", new c_V5L("Off"));
+            }
+            c_CVS = true;
+        }
+
+        /// <summary>
+        /// Finds the widget's on-state name: first a non-Off AS, then the first non-Off key of the
+        /// normal appearance dictionary. Returns an empty string when neither exists.
+        /// </summary>
+        internal static string c_S0S(c_T5L dictionary, c_GSN crossTable)
+        {
+            string stateName = string.Empty;
+            c_V5L name = null;
+            if (dictionary.c_ZD("AS"))
+            {
+                name = crossTable.c_GSE(dictionary["AS"]) as c_V5L;
+                // An Off AS is skipped so the on-name can still be found from the appearance keys.
+                if (name != null && name.c_OMA != "Off") { stateName = name.c_OMA; }
+            }
+            if (stateName == string.Empty && dictionary.c_ZD("AP"))
+            {
+                c_T5L appearance = crossTable.c_GSE(dictionary["AP"]) as c_T5L;
+                if (appearance.c_ZD("N"))
+                {
+                    c_T5O normalReference = crossTable.c_TUS(appearance["N"]);
+                    c_T5L normal = crossTable.c_GSE(normalReference) as c_T5L; List<object> names = new List<object>();
+                    // Keys are copied into a list first, and the first non-Off key wins, so the
+                    // result depends on the dictionary's key order.
+                    foreach (c_V5L key in normal.c_ZSS) { names.Add(key); }
+                    for (int i = 0, count = names.Count; i < count; i++)
+                    {
+                        name = names[i] as c_V5L;
+                        if (name.c_OMA != "Off") { stateName = name.c_OMA; break; }
+                    }
+                }
+            }
+            return stateName;
+        }
+
+        /// <summary>
+        /// Keeps sibling widgets in step: those sharing the on-state name take the new checked
+        /// value, and all others are unchecked.
+        /// </summary>
+        internal void c_B1S(PdfImportedStateItem source, string stateName, bool isChecked)
+        {
+            if (!isSyncingItems)
+            {
+                isSyncingItems = true;
+                for (int i = 0, count = Items.Count; i < count; i++)
+                {
+                    PdfImportedStateItem item = Items[i];
+                    if (item != source)
+                    {
+                        bool sameState = (c_S0S(item.c_C6L, c_DVN) == stateName);
+                        // Sibling setters respect ReadOnly and skip the change when the value is
+                        // already equal.
+                        item.Checked = !sameState ? false : isChecked;
+                    }
+                }
+                isSyncingItems = false;
+            }
+        }
+
+        /// <summary>
+        /// Builds the N and D appearance dictionaries only when they are missing; existing ones are
+        /// kept. The pair is keyed as Off plus the widget's on-state name.
+        /// </summary>
+        internal void c_K0S(c_T5L widget, PdfImportedCheckBoxItem item)
+        {
+            if (widget != null && widget.c_ZD("AP"))
+            {
+                c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
+                if (appearance != null && appearance.c_ZD("N"))
+                {
+                    string stateName = string.Empty;
+                    if (item != null)
+                    {
+                        stateName = c_S0S(item.c_C6L, item.c_DVN);
+                    }
+                    else
+                    {
+                        stateName = c_S0S(c_C6L, c_DVN);
+                    }
+
+                    RectangleF bounds = (item == null ? Bounds : item.Bounds);
+                    c_Z5L entry = c_GSN.c_B4O(appearance["N"]);
+                    c_T5L normal = entry as c_T5L; PdfTemplate normalOn; PdfTemplate normalOff;
+                    if (normal == null)
+                    {
+                        normal = new c_T5L();
+                        normalOn = new PdfTemplate(bounds.Size);
+                        normalOff = new PdfTemplate(bounds.Size);
+                        c_T0S(normalOn.Graphics, c_XDP.c_AEP, item);
+                        c_T0S(normalOff.Graphics, c_XDP.c_ZDP, item);
+                        normal.c_W5L("Off", new c_X5L(normalOff));
+                        // With an empty on-state name, the on appearance is stored under an empty
+                        // key.
+                        normal.c_W5L(stateName, new c_X5L(normalOn));
+                        appearance["N"] = new c_X5L(normal);
+                    }
+                    entry = c_GSN.c_B4O(appearance["D"]);
+                    c_T5L down = entry as c_T5L;
+                    if (down == null)
+                    {
+                        down = new c_T5L();
+                        PdfTemplate downOn = new PdfTemplate(bounds.Size);
+                        PdfTemplate downOff = new PdfTemplate(bounds.Size);
+                        c_T0S(downOn.Graphics, c_XDP.c_BEP, item);
+                        c_T0S(downOff.Graphics, c_XDP.c_CEP, item);
+                        down.c_W5L("Off", new c_X5L(downOff));
+                        down.c_W5L(stateName, new c_X5L(downOn));
+                        appearance["D"] = new c_X5L(down);
+                    }
+                }
+                // The AP dictionary is written back whenever the widget has one, even when nothing
+                // was created.
+                widget.c_W5L("AP", appearance);
+            }
+        }
+
+        /// <summary>
+        /// Draws the stored appearance stream for the given state onto the graphics at the item's
+        /// or field's location. Nothing is drawn when the state has no stream.
+        /// </summary>
+        internal void c_T0S(PdfGraphics graphics, c_XDP state, PdfImportedStateItem item)
+        {
+            PdfImportedStyledField.c_M0S properties; GetGraphicsProperties(out properties, item);
+            if (!Flatten) { properties.c_OSS.Location = PointF.Empty; }
+            c_SDP itemProperties = new c_SDP(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
+            graphics.c_G1S.c_V0S(c_U0S.c_APB);
+            PdfTemplate template = GetStateTemplate(state, item);
+            if (template != null)
+            {
+                RectangleF bounds = (item == null ? Bounds : item.Bounds);
+                graphics.DrawPdfTemplate(template, bounds.Location);
+            }
+        }
+        #endregion
+    }//end_class PdfImportedStateField
+
+    #region Child Class
+
+    /// <summary>
+    /// Represents check box and radio button state items (widget).
+    /// </summary>
+    public class PdfImportedStateItem : PdfImportedFieldItem
+    {
+        /// <summary>
+        /// Gets or sets the value indicating whether the check field item is checked or not.
+        /// </summary>
+        /// <value>
+        /// 	A <see cref="System.Boolean"/> value that represents check box value. If it set to <c>true</c>,
+        /// check box is shown as checked, if it set to <c>false</c> check box is shown as unchecked.
+        /// </value>
+        /// <seealso cref="PdfImportedFormField.ReadOnly">PdfImportedFormField.ReadOnly property</seealso>
+        public bool Checked
+        {
+            // AS wins when present, and any value other than Off means checked. Without AS, the
+            // inherited field V is compared with this widget's on-state name.
+            get
+            {
+                bool isChecked = false;
+                c_V5L appearanceState = c_GSN.c_B4O(c_C6L["AS"]) as c_V5L;
+                if (appearanceState == null)
+                {
+                    c_V5L fieldValue = PdfImportedField.c_U8(c_LAC.c_C6L, c_LAC.c_DVN, "V", false) as c_V5L;
+                    if (fieldValue != null) { isChecked = fieldValue.c_OMA == PdfImportedStateField.c_S0S(c_C6L, c_DVN); }
+                }
+                else { isChecked = appearanceState.c_OMA != "Off"; }
+                return isChecked;
+            }
+            set
+            {
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Field.c_Z8) == 0)
+                {
+                    // Skips the write when the value is unchanged, which also ends the recursion
+                    // from sibling syncing.
+                    if (value != Checked) { SetChecked(value); }
+                }
+            }
+        }
+
+        internal PdfImportedStateItem(PdfImportedStyledField field, int index, c_T5L dictionary) : base(field, index, dictionary) { }
+
+        /// <summary>
+        /// Syncs the siblings first, then writes this widget. The on-name falls back to Yes when
+        /// none is found.
+        /// </summary>
+        private void SetChecked(bool value)
+        {
+            bool isChecked = value;
+            string stateName = PdfImportedStateField.c_S0S(c_C6L, c_DVN);
+            (c_LAC as PdfImportedStateField).c_B1S(this, stateName, value);
+            if (isChecked)
+            {
+                // The fallback only applies to AS and V here; c_B1S has already been given the
+                // empty name.
+                if (stateName == null || stateName == string.Empty) { stateName = "Yes"; }
+                c_LAC.c_C6L.c_B7L("V", stateName);
+                c_C6L.c_W5L("AS", new c_V5L(stateName));
+                c_C6L.c_W5L("V", new c_V5L(stateName));
+            }
+            else
+            {
+                c_V5L fieldValue = c_GSN.c_B4O(c_LAC.c_C6L["V"]) as c_V5L;
+                // Clears the field V only when it names this widget's state, so a sibling that is
+                // still checked keeps its value.
+                if (fieldValue != null && stateName == fieldValue.c_OMA) { c_LAC.c_C6L.c_NE("V"); }
+                c_C6L.c_W5L("AS", new c_V5L("Off"));
+            }
+            c_LAC.c_CVS = true;
+        }
+    }//end_class PdfImportedStateItem
+
+    /// <summary>
+    /// Represents the collection of PdfImportedStateItem objects (widgets).
+    /// </summary>
+    public class PdfImportedStateItemCollection : PdfCollectionBase
+    {
+        /// <summary>
+        /// Gets the <see cref="PdfImportedStateItem"/> at the specified index.
+        /// </summary>
+        public PdfImportedStateItem this[int index]
+        {
+            get
+            {
+                if (index < 0 || index >= Count) { throw new IndexOutOfRangeException("index"); }
+                return List[index] as PdfImportedStateItem;
+            }
+        }
+
+        /// <summary>
+        /// Determines the index of a specific widget in the collection.
+        /// </summary>
+        /// <param name="item"><see cref="PdfImportedStateItem"/> to locate.</param>
+        /// <returns>The index of <paramref name="item"/> if found in the collection; otherwise, -1.</returns>
+        internal int c_TJK(PdfImportedStateItem item) { return List.IndexOf(item); }
+        /// <summary>
+        /// Null items are rejected in the same way as in the button collection.
+        /// </summary>
+        internal void c_WD(PdfImportedStateItem item)
+        {
+            if (item == null) { throw new NullReferenceException("item"); }
+            List.Add(item);
+        }//end_c_WD
+    }//end_class PdfImportedStateItemCollection
+    #endregion
+}//end_namespace ComponentPro.Pdf.Forms

@@ -1,0 +1,9 @@
+namespace ComponentPro.Pdf.Layout;
+
+/// <summary>
+/// Wraps a single int by value.
+/// </summary>
+internal struct ValueHolder
+{
+	public int Value;
+}

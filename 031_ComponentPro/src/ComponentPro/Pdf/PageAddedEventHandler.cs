@@ -1,0 +1,4 @@
+namespace ComponentPro.Pdf
+{
+  public delegate void PageAddedEventHandler(object sender, PageAddedEventArgs args);
+}

@@ -1,0 +1,1 @@
+internal delegate void ConverterEventHandler(object sender, c_ATO e);

@@ -1,0 +1,23 @@
+using System;
+
+
+using System.Collections.Generic;
+
+
+/// <summary>
+/// Statement with a caller-chosen name and any number of argument expressions.
+/// </summary>
+internal sealed class CustomStatement : c_z
+{
+  readonly List<c_y> expressions;
+public CustomStatement(int pos,int line,int column,String name,List<c_y> expressions) : base(pos,line,column,c_n.p,name)
+ {
+this.expressions = expressions;
+}
+[global::System.Runtime.CompilerServices.SpecialName]
+public List<c_y> get_Expressions(
+)
+ {
+    return this.expressions;
+    }
+}

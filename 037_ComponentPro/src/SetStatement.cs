@@ -1,0 +1,17 @@
+/// <summary>
+/// Set statement node wrapping one expression, fixed at construction.
+/// </summary>
+internal sealed class SetStatement : c_z
+{
+  readonly c_y expression;
+public SetStatement(int pos,int line,int column,c_y expression) : base(pos,line,column,c_n.k,"set")
+ {
+this.expression = expression;
+}
+[global::System.Runtime.CompilerServices.SpecialName]
+public c_y get_Expression(
+)
+ {
+    return this.expression;
+    }
+}

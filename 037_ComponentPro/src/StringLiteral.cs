@@ -1,0 +1,21 @@
+using System;
+
+
+
+/// <summary>
+/// String constant node. data holds the literal text as given.
+/// </summary>
+internal sealed class StringLiteral : c_y
+{
+  readonly String data;
+public StringLiteral(int pos,int line,int column,String data) : base(pos,line,column,c_o.n)
+ {
+this.data = data;
+}
+[global::System.Runtime.CompilerServices.SpecialName]
+public String get_Data(
+)
+ {
+    return this.data;
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+
+
+/// <summary>
+/// Holds a run of literal template text, stored exactly as given.
+/// </summary>
+internal sealed class TextElement : c_d
+{
+  readonly String data;
+public TextElement(int pos,int line,int column,String data) : base(pos,line,column,c_n.a)
+ {
+this.data = data;
+}
+[global::System.Runtime.CompilerServices.SpecialName]
+public String get_Data(
+)
+ {
+    return this.data;
+    }
+}

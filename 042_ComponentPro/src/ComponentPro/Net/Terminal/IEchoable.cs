@@ -1,0 +1,10 @@
+namespace ComponentPro.Net.Terminal
+{
+    internal interface IEchoable
+    {
+        /// <summary>
+        /// Gets or sets whether echo is on.
+        /// </summary>
+        bool Echo { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ComponentPro.Net.Terminal
+{
+    internal interface IKeyboardHandler
+    {
+        /// <summary>
+        /// Handles one KeyboardEvent.
+        /// </summary>
+        void HandleKey(KeyboardEvent keyEvent);
+    }
+}

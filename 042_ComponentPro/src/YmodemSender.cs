@@ -1,0 +1,516 @@
+using System;
+using ComponentPro.Diagnostics;
+using ComponentPro.Net.Terminal;
+
+internal class YmodemSender : YmodemTransfer
+{
+    private bool eotSent;
+
+    private int retryCount;
+
+    private readonly byte[] buffer;
+
+    private byte blockNumber;
+
+    private int finishAttempts;
+
+    private int fileCount;
+
+    private long fileBytes;
+
+    private bool endOfFile;
+
+    private string fileName;
+
+    protected readonly c_v handler;
+
+    private long? fileLength;
+
+    private readonly bool largeBlocks;
+
+    private int bufferLength;
+
+    private int cancelCount;
+
+    private bool streaming;
+
+    private long totalBytes;
+
+    private DateTime? lastWriteTime;
+
+    public YmodemSender(c_ca connectionType, c_h output, c_i input, c_v handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
+        : base(connectionType, output, input, trace, useResendTimer)
+    {
+        this.handler = handler;
+        this.largeBlocks = largeBlocks;
+        buffer = new byte[1024];
+    }
+
+    /// <summary>
+    /// Scans only the newly read bytes for the cancel byte 24. Two in a row, even across reads,
+    /// mark the transfer as cancelled by the peer.
+    /// </summary>
+    private void CheckCancel(int count)
+    {
+        for (int i = Math.Max(0, bufferLength - count); i < bufferLength; ++i)
+        {
+            if (buffer[i] == 24)
+            {
+                ++cancelCount;
+                if (cancelCount >= 2)
+                {
+                    cancelledByPeer = true;
+                    cancelRequested = true;
+                    return;
+                }
+            }
+            else
+                cancelCount = 0;
+        }
+    }
+
+    private c_w CreateEvent(c_x type, c_cc action)
+    {
+        return new c_w(type, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
+    }
+
+    protected override void OnCancelled()
+    {
+        Raise(CreateEvent(c_x.d, c_cc.b));
+    }
+
+    /// <summary>
+    /// Like the receiver's wait, but with a fixed 9000 ms resend interval. resend is set once that
+    /// much time has passed since the last send.
+    /// </summary>
+    private int WaitForInput(ref int remaining, out bool resend)
+    {
+        resend = false;
+        int wait;
+        if (useResendTimer)
+        {
+            int left = 9000 - (Environment.TickCount - writer.LastSend);
+            wait = remaining > 0 && left > 0 ? c_c.c_502a2dba(100, remaining, left) * 1000 : 1;
+        }
+        else
+            wait = remaining <= 0 ? 1 : Math.Min(100, remaining) * 1000;
+        int result = reader.c_47a4a80e(wait);
+        if (result < 0)
+        {
+            state = TransferState.Finished;
+            return -1;
+        }
+        if (result == 0 && useResendTimer)
+            resend = Environment.TickCount - writer.LastSend >= 9000;
+        remaining = processTimeout - (Environment.TickCount - processStarted);
+        return result;
+    }
+
+    protected override void OnFailed(Exception error)
+    {
+        Raise(CreateEvent(c_x.f, c_cc.b));
+    }
+
+    /// <summary>
+    /// Returns 1 on ACK, 0 on timeout or wrong reply, and -1 when the input has ended. Streaming
+    /// data blocks are treated as ACKed with no reading.
+    /// </summary>
+    private int ReadAck(ref int remaining, out bool resend, bool allowTrailing, bool lastHeader)
+    {
+        if (streaming && !eotSent)
+        {
+            resend = false;
+            return 1;
+        }
+        int length = ReadInput(ref remaining, out resend);
+        if (length <= 0)
+            return length;
+        bufferLength = 0;
+        // After the final empty header, the receiver may already be back in terminal mode, so a
+        // leading ACK or other known byte counts as the reply. The bytes after it are pushed back
+        // into the input. On connection type c, repeated 242 bytes are skipped first.
+        if (lastHeader &&
+                (buffer[0] == 6 ||
+                 buffer[0] == 1 ||
+                 buffer[0] == 7 ||
+                 buffer[0] == 255 ||
+                  connectionType == c_ca.c &&
+                  buffer[0] == 242))
+        {
+            --length;
+            int offset = 1;
+            if (connectionType == c_ca.c)
+            {
+                for (; length > 0 && offset < buffer.Length; ++offset, --length)
+                    if (buffer[offset] != 242)
+                        break;
+            }
+            if (length > 0)
+                reader.c_29a694b6(buffer, offset, length);
+            return 1;
+        }
+        if (buffer[length - 1] == 6)
+            return 1;
+        // An ACK followed by one more byte, such as the next request byte, is accepted. The
+        // trailing byte is kept as the start of the buffer for the next read.
+        if (allowTrailing && length >= 2 && buffer[length - 2] == 6)
+        {
+            buffer[0] = buffer[length - 1];
+            bufferLength = 1;
+            return 1;
+        }
+        resend = true;
+        return 0;
+    }
+
+    private void Raise(c_w args)
+    {
+        InvokeUnlocked(delegate { handler.c_2e644393(args); });
+    }
+
+    /// <summary>
+    /// Reads whatever is available into the 1024-byte buffer, or adds to bytes kept from before.
+    /// When the buffer is full, only the last two bytes are kept so a trailing ACK and request can
+    /// still be found.
+    /// </summary>
+    private int ReadInput(ref int remaining, out bool resend)
+    {
+        if (bufferLength == 0)
+        {
+            int available;
+            do
+            {
+                available = WaitForInput(ref remaining, out resend);
+                if (available < 0)
+                    return -1;
+            } while (available == 0 && remaining > 0 && !resend);
+            if (available == 0)
+                return 0;
+            bufferLength = reader.c_210d955d(buffer, 0, buffer.Length);
+            CheckCancel(bufferLength);
+        }
+        else
+        {
+            resend = false;
+            int available = reader.c_47a4a80e(1);
+            if (available < 0)
+                return -1;
+            if (available == 0)
+                return bufferLength;
+            if (bufferLength < buffer.Length)
+            {
+                int read;
+                if ((read = reader.c_210d955d(buffer, bufferLength, buffer.Length - bufferLength)) > 0)
+                {
+                    bufferLength += read;
+                    CheckCancel(read);
+                }
+            }
+        }
+        if (cancelledByPeer)
+            return 0;
+        while (bufferLength == buffer.Length)
+        {
+            int more = reader.c_47a4a80e(1);
+            if (more <= 0) break;
+            System.Buffer.BlockCopy(buffer, buffer.Length - 2, buffer, 0, 2);
+            int read = reader.c_210d955d(buffer, 2, buffer.Length - 2);
+            if (read > 0)
+            {
+                bufferLength = 2 + read;
+                CheckCancel(read);
+                if (cancelledByPeer)
+                    return 0;
+            }
+        }
+        return bufferLength;
+    }
+
+    protected override int ProcessCore(int remaining)
+    {
+        while (true)
+        {
+            bool resend;
+            switch (state)
+            {
+                case TransferState.Data:
+                    byte number = blockNumber;
+                    blockNumber++;
+                    int read = packet.c_a871ba84(stream, number, largeBlocks, out endOfFile);
+                    fileBytes += read;
+                    totalBytes += read;
+                    // A cancel during a file cuts it short by sending end-of-file at once, so the
+                    // receiver closes its file instead of waiting.
+                    if (cancelRequested && !endOfFile)
+                    {
+                        CloseStream();
+                        endOfFile = true;
+                        packet.c_6baa6b2d();
+                        packet.c_e9de93cc(writer);
+                        eotSent = true;
+                        state = TransferState.DataAck;
+                        return 1;
+                    }
+                    if (endOfFile)
+                        CloseStream();
+                    packet.c_e9de93cc(writer);
+                    state = TransferState.DataAck;
+                    c_w block = CreateEvent(c_x.b, c_cc.b);
+                    Raise(block);
+                    switch (block.Action)
+                    {
+                        case c_cc.b:
+                            return 1;
+                        case c_cc.a:
+                            cancelRequested = true;
+                            return 1;
+                        default:
+                            throw new InvalidOperationException("Invalid action.");
+                    }
+                case TransferState.Start:
+                    int request = ReadRequest(ref remaining, out resend);
+                    if (request < 0)
+                        return -1;
+                    if (cancelledByPeer)
+                        return 1;
+                    if (request == 0)
+                    {
+                        if (remaining <= 0)
+                            return 0;
+                        // Resends the last packet only after a file has been sent. Before that,
+                        // the sender just waits for the first request.
+                        if (resend && fileCount > 0)
+                            packet.c_e9de93cc(writer);
+                        continue;
+                    }
+                    fileName = null;
+                    fileLength = default(long?);
+                    lastWriteTime = default(DateTime?);
+                    fileBytes = 0;
+                    c_w newFile = null;
+                    // The default is to skip. A skipped or cancelled file is sent as the empty
+                    // header, which ends the batch at the receiver.
+                    bool skip = true;
+                    if (!cancelRequested)
+                    {
+                        newFile = CreateEvent(c_x.a, c_cc.a);
+                        try
+                        {
+                            Raise(newFile);
+                            if (cancelRequested)
+                                return 1;
+                        }
+                        catch
+                        {
+                            stream = newFile.InputStream;
+                            ownsStream = newFile.StreamOwner;
+                            throw;
+                        }
+                        switch (newFile.Action)
+                        {
+                            case c_cc.a:
+                                cancelRequested = true;
+                                skip = true;
+                                break;
+                            case c_cc.b:
+                                skip = false;
+                                break;
+                            case c_cc.c:
+                                skip = true;
+                                break;
+                            default:
+                                throw new InvalidOperationException("Invalid action.");
+                        }
+                    }
+                    if (!skip && !cancelRequested)
+                    {
+                        stream = newFile.InputStream;
+                        ownsStream = newFile.StreamOwner;
+                        fileName = newFile.FileName;
+                        fileLength = newFile.Length;
+                        lastWriteTime = newFile.LastWriteTime;
+                        packet.c_759a07c9(fileName, fileLength, lastWriteTime);
+                    }
+                    else
+                    {
+                        stream = null;
+                        fileName = null;
+                        fileLength = default(long?);
+                        lastWriteTime = default(DateTime?);
+                        packet.c_9e2639c9();
+                    }
+                    // Data blocks start at 1 because block 0 is the header.
+                    blockNumber = 1;
+                    packet.c_e9de93cc(writer);
+                    state = TransferState.Header;
+                    continue;
+                case TransferState.Finished:
+                    return 1;
+                case TransferState.DataRequest:
+                    int dataRequest = ReadRequest(ref remaining, out resend);
+                    if (dataRequest < 0)
+                        return -1;
+                    if (cancelledByPeer)
+                        return 1;
+                    if (dataRequest != 0)
+                    {
+                        retryCount = 0;
+                        state = TransferState.Data;
+                        return 1;
+                    }
+                    if (remaining <= 0)
+                        return 0;
+                    if (!resend)
+                        continue;
+                    if (++retryCount >= 10)
+                        throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Receiver didn’t ACKed the Ymodem packet for {0} consecutive attempts.", 10));
+                    packet.c_e9de93cc(writer);
+                    // When the data request is not answered, the header is sent again and its ACK
+                    // awaited once more.
+                    state = TransferState.Header;
+                    continue;
+                case TransferState.DataAck:
+                    int ack = ReadAck(ref remaining, out resend, eotSent, false);
+                    if (ack < 0)
+                        return -1;
+                    if (cancelledByPeer)
+                        return 1;
+                    if (ack == 0)
+                    {
+                        if (remaining <= 0)
+                            return 0;
+                        if (!resend)
+                            continue;
+                        if (++retryCount >= 10)
+                            throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Receiver didn’t ACKed the Ymodem packet for {0} consecutive attempts.", 10));
+                        packet.c_e9de93cc(writer);
+                        continue;
+                    }
+                    retryCount = 0;
+                    if (!endOfFile)
+                    {
+                        state = TransferState.Data;
+                        return 1;
+                    }
+                    if (!eotSent)
+                    {
+                        // End-of-file is sent only after the last data block is ACKed. Its own ACK
+                        // completes the file on the next pass.
+                        packet.c_6baa6b2d();
+                        packet.c_e9de93cc(writer);
+                        eotSent = true;
+                        return 1;
+                    }
+                    ++fileCount;
+                    eotSent = false;
+                    state = TransferState.Start;
+                    if (cancelRequested)
+                        return 1;
+                    c_w transferred = CreateEvent(c_x.c, c_cc.b);
+                    Raise(transferred);
+                    switch (transferred.Action)
+                    {
+                        case c_cc.b:
+                            return 1;
+                        case c_cc.a:
+                            cancelRequested = true;
+                            return 1;
+                        default:
+                            throw new InvalidOperationException("Invalid action.");
+                    }
+                case TransferState.Header:
+                    // A null stream means the empty header that ends the batch was sent. For it,
+                    // any early reply, or the input ending, finishes the transfer.
+                    int headerAck = ReadAck(ref remaining, out resend, true, stream == null);
+                    if (headerAck < 0)
+                    {
+                        if (stream == null)
+                        {
+                            state = TransferState.Finished;
+                            if (!cancelRequested)
+                                Raise(CreateEvent(c_x.e, c_cc.c));
+                        }
+                        return -1;
+                    }
+                    if (cancelledByPeer)
+                        return 1;
+                    if (headerAck != 0)
+                    {
+                        if (stream == null)
+                        {
+                            state = TransferState.Finished;
+                            if (!cancelRequested)
+                                Raise(CreateEvent(c_x.e, c_cc.c));
+                        }
+                        else
+                            state = TransferState.DataRequest;
+                        return 1;
+                    }
+                    if (remaining <= 0)
+                        return 0;
+                    if (resend)
+                    {
+                        // Only resends of the final empty header are capped at 15. Resends of file
+                        // headers are not counted.
+                        if (stream == null && ++finishAttempts >= 15)
+                            throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Receiver didn’t finish the Ymodem transfer after {0} attempts.", 15));
+                        packet.c_e9de93cc(writer);
+                    }
+                    continue;
+                default:
+                    throw new InvalidOperationException("Invalid state.");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Drives the state machine in 1000 ms slices so the current file ends with end-of-file and the
+    /// empty header. The raw cancel is sent only after 5500 ms with no progress.
+    /// </summary>
+    protected override void SendCancel()
+    {
+        int lastActivity = Environment.TickCount;
+        while (!cancelledByPeer)
+        {
+            if (state == TransferState.Finished)
+                return;
+            processStarted = Environment.TickCount;
+            processTimeout = 1000;
+            if (ProcessCore(processTimeout) == 0)
+            {
+                if (Environment.TickCount - lastActivity > 5500)
+                {
+                    writer.c_31c59141();
+                    return;
+                }
+            }
+            else
+                lastActivity = Environment.TickCount;
+        }
+    }
+
+    /// <summary>
+    /// Only the last byte read counts. 67 asks for acknowledged blocks and 71 for streaming.
+    /// Anything else sets resend.
+    /// </summary>
+    private int ReadRequest(ref int remaining, out bool resend)
+    {
+        int length = ReadInput(ref remaining, out resend);
+        if (length <= 0)
+            return length;
+        bufferLength = 0;
+        byte last = buffer[length - 1];
+        if (last == 67)
+        {
+            streaming = false;
+            return 1;
+        }
+        if (last == 71)
+        {
+            streaming = true;
+            return 1;
+        }
+        resend = true;
+        return 0;
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+using System.Drawing;
+
+namespace ComponentPro.Word
+{
+    public class BookmarkEnd : ParagraphItem, c_E2A, c_C2A
+    {
+        private bool m_isCellGroupBookmark;
+        private bool m_pendingRegistration;
+
+        #region Public Members
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.BookmarkEnd; }
+        }
+
+        public string Name
+        {
+            get { return m_name; }
+        }
+
+        internal bool c_TVW
+        {
+            get { return m_isCellGroupBookmark; }
+            set { m_isCellGroupBookmark = value; }
+        }
+
+        #endregion //Public Members
+
+        private string m_name = "";
+
+        internal BookmarkEnd(WordDocument doc)
+            : this(doc, "")
+        {
+        }
+
+        public BookmarkEnd(WordDocument document, string name)
+            : base(document)
+        {
+            c_YYM(name);
+        }
+
+        internal void c_YYM(string name)
+        {
+            // Hyphens become underscores, so "a-b" and "a_b" give the same name. A null name
+            // throws here.
+            m_name = name.Replace('-', '_');
+        }
+
+        /// <summary>
+        /// With c_UNW set, registration is deferred until c_XNW. Otherwise the end registers with
+        /// the document's bookmarks at once.
+        /// </summary>
+        internal override void c_VPW(Paragraph owner, int index)
+        {
+            base.c_VPW(owner, index);
+            if (!c_UNW)
+            {
+                Document.Bookmarks.c_XLW(this);
+                m_pendingRegistration = false;
+            }
+            else
+            {
+                m_pendingRegistration = true;
+            }
+        }
+
+        internal override void c_WPW()
+        {
+            base.c_WPW();
+            if (!c_UNW)
+            {
+                var bookmarks = Document.Bookmarks;
+                Bookmark bookmark = bookmarks.FindByName(Name);
+                if (bookmark != null)
+                {
+                    // Only the end marker is detached. The bookmark stays in the collection;
+                    // removing the start is what removes it.
+                    bookmark.c_ANW(null);
+                }
+            }
+        }
+
+        internal override void c_XNW()
+        {
+            if (m_pendingRegistration)
+            {
+                Document.Bookmarks.c_XLW(this);
+                m_pendingRegistration = false;
+            }
+        }
+
+        internal override object c_NV1()
+        {
+            BookmarkEnd clone = (BookmarkEnd)base.c_NV1();
+            // A clone always registers later through c_XNW, never at the moment it is copied.
+            clone.m_pendingRegistration = true;
+            return clone;
+        }
+
+        internal override void c_EU1(c_C1A writer)
+        {
+            base.c_EU1(writer);
+            writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
+            writer.c_FU1("BookmarkName", m_name);
+            if (c_TVW)
+            {
+                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+            }
+        }
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            base.c_XT1(reader);
+            // The stored name is taken as it is, without going through c_YYM again. It is
+            // registered right away, whatever c_UNW says.
+            m_name = reader.c_YHE("BookmarkName");
+            Document.Bookmarks.c_XLW(this);
+            // The flag is written only when true, so a missing key leaves it false.
+            if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }
+        }
+
+        #region Write plan conversion
+        #region Create Layout Info Node
+        protected override void CreateLayoutInfo()
+        {
+            c_T41 = new c_N2A(c_Q3A.A);
+        }
+
+        #endregion Create Layout Info Node
+        SizeF c_E2A.c_K4S(c_J0A measurer)
+        {
+            // The size has zero width and the height of one space in the paragraph-break font.
+            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font).Height };
+        }
+
+        #endregion
+    }
+}

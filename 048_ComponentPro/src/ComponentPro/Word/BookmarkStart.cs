@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace ComponentPro.Word
+{
+    public class BookmarkStart : ParagraphItem, c_E2A, c_C2A
+    {
+        private bool m_isCellGroupBookmark;
+        private bool m_pendingRegistration;
+
+        #region Public Members
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.BookmarkStart; }
+        }
+
+        public string Name
+        {
+            get { return m_name; }
+        }
+
+        internal bool c_TVW
+        {
+            get { return m_isCellGroupBookmark; }
+            set { m_isCellGroupBookmark = value; }
+        }
+
+        internal int c_LRW
+        {
+            get { return m_offset; }
+            set { m_offset = value; }
+        }
+
+        internal int c_NRW
+        {
+            get { return m_length; }
+            set { m_length = value; }
+        }
+
+        #endregion //Public Members
+
+        private string m_name = "";
+        /// <summary>
+        /// Both fields start at -1 until something assigns them through c_LRW and c_NRW.
+        /// </summary>
+        private int m_offset = -1;
+        private int m_length = -1;
+
+        internal BookmarkStart(WordDocument document)
+            : this(document, "")
+        {
+        }
+        public BookmarkStart(WordDocument doc, string name)
+            : base(doc)
+        {
+            c_YYM(name);
+        }
+
+        internal void c_YYM(string name)
+        {
+            // Hyphens become underscores, matching BookmarkEnd, so a start and an end created with
+            // the same raw name still pair up by Name.
+            m_name = name.Replace('-', '_');
+        }
+
+        /// <summary>
+        /// With c_UNW set, registration is deferred until c_XNW. Otherwise the start registers with
+        /// the document's bookmarks at once.
+        /// </summary>
+        internal override void c_VPW(Paragraph owner, int index)
+        {
+            base.c_VPW(owner, index);
+            if (!c_UNW)
+            {
+                Document.Bookmarks.c_VLW(this);
+                m_pendingRegistration = false;
+            }
+            else
+            {
+                m_pendingRegistration = true;
+            }
+        }
+
+        internal override void c_WPW()
+        {
+            base.c_WPW();
+            if (!c_UNW)
+            {
+                BookmarkCollection bookmarks = Document.Bookmarks;
+                Bookmark bookmark = bookmarks.FindByName(Name);
+                if (bookmark != null)
+                {
+                    // The start is detached and the whole bookmark is removed from the collection.
+                    // Any end that is still present then has no entry to find.
+                    bookmark.c_UV1(null);
+                    bookmarks.Remove(bookmark);
+                }
+            }
+        }
+
+        internal override void c_XNW()
+        {
+            if (m_pendingRegistration)
+            {
+                Document.Bookmarks.c_VLW(this);
+                m_pendingRegistration = false;
+            }
+        }
+
+        internal override object c_NV1()
+        {
+            BookmarkStart clone = (BookmarkStart)base.c_NV1();
+            // A clone always registers later through c_XNW, never at the moment it is copied.
+            clone.m_pendingRegistration = true;
+            return clone;
+        }
+
+        internal override void c_EU1(c_C1A writer)
+        {
+            base.c_EU1(writer);
+            writer.c_FU1("type", ParagraphItemType.BookmarkStart);
+            writer.c_FU1("BookmarkName", m_name);
+            if (c_TVW)
+            {
+                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+            }
+        }
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            base.c_XT1(reader);
+            // The stored name is taken as it is, without going through c_YYM again. It is
+            // registered right away, whatever c_UNW says.
+            m_name = reader.c_YHE("BookmarkName");
+            Document.Bookmarks.c_VLW(this);
+            // The flag is written only when true, so a missing key leaves it false.
+            if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }
+        }
+
+        #region Write plan conversion
+
+        #region Create Layout Info Node
+        protected override void CreateLayoutInfo()
+        {
+            c_T41 = new c_N2A(c_Q3A.A);
+            // Unlike BookmarkEnd, the start marker's layout node also sets c_KF3.
+            c_T41.c_KF3 = true;
+        }
+
+        #endregion Create Layout Info Node
+        SizeF c_E2A.c_K4S(c_J0A measurer)
+        {
+            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font).Height };
+        }
+
+        #endregion
+    }
+}

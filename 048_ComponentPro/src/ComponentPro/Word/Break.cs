@@ -1,0 +1,134 @@
+using System;
+using System.Drawing;
+
+namespace ComponentPro.Word {
+  public class Break : ParagraphItem, c_E2A, c_C2A {
+    public override NodeType NodeType {
+      get { return NodeType.Break; }
+    }
+
+    public BreakType BreakType {
+      get { return m_breakType; }
+    }
+
+    internal TextRange c_C1W {
+      get { return m_textRange; }
+      set { m_textRange = value; }
+    }
+
+    internal override int c_UPW {
+      get {
+        // The break's own text length is added. m_textRange is created in the constructor and is
+        // null only if c_C1W is set to null.
+        return base.c_UPW + m_textRange.Text.Length;
+      }
+    }
+
+    public Break(WordDocument doc)
+      : this(doc, BreakType.LineBreak) {
+    }
+
+    public Break(WordDocument doc, BreakType breakType)
+      : base(doc) {
+      m_breakType = breakType;
+      m_textRange = new TextRange(doc);
+    }
+
+    internal override void c_VPW(Paragraph owner, int index) {
+      base.c_VPW(owner, index);
+      // Only line breaks push their text into the paragraph through c_DP1, at offset 0. Page and
+      // column breaks contribute nothing.
+      if (OwnerParagraph != null && m_breakType == BreakType.LineBreak) {
+        OwnerParagraph.c_DP1(this, 0, m_textRange.Text);
+      }
+    }
+
+    internal override void c_WPW() {
+      base.c_WPW();
+      if (OwnerParagraph != null && m_breakType == BreakType.LineBreak) {
+        // On removal, the previously inserted length is replaced by an empty string, undoing the
+        // insert made in c_VPW.
+        OwnerParagraph.c_DP1(this, m_textRange.Text.Length, string.Empty);
+      }
+    }
+
+    internal override void c_EU1(c_C1A writer) {
+      base.c_EU1(writer);
+      writer.c_FU1("type", ParagraphItemType.Break);
+      writer.c_FU1("BreakType", BreakType);
+    }
+
+    internal override void c_XT1(c_D1A reader) {
+      base.c_XT1(reader);
+      // Only the type is read. Layout info and the text range are not rebuilt here.
+      m_breakType = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
+    }
+
+    internal override void c_LU1() {
+      c_K1A.c_SNH("text-range", m_textRange);
+    }
+
+    #region Write plan conversion
+    #region Create Layout Info Node
+    protected override void CreateLayoutInfo() {
+      // Any other BreakType value leaves c_T41 as it was.
+      switch (m_breakType) {
+        case BreakType.PageBreak:
+          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41.c_PF3 = true;
+          break;
+        case BreakType.LineBreak:
+          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41.c_RP2 = true;
+          break;
+        case BreakType.ColumnBreak:
+          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41.c_PF3 = true;
+          break;
+      }
+    }
+
+    #endregion Create Layout Info Node
+
+    SizeF c_E2A.c_K4S(c_J0A measurer) {
+      SizeF size = new SizeF();
+      Paragraph paragraph = OwnerParagraph;
+      TextRange textRange = null;
+      int index = paragraph.Items.IndexOf(this);
+      if (index > 0) {
+        if (paragraph.Items[index - 1] is Break || paragraph.Items.Count == index + 1) {
+          Break previousBreak = paragraph.Items[index - 1] as Break;
+          // && binds tighter than ||. The condition holds when the previous item is a line break,
+          // or when this break is the last item.
+          if (previousBreak != null && previousBreak.BreakType == BreakType.LineBreak || paragraph.Items.Count == index + 1) {
+            // The loop starts at this break itself, which is not a TextRange, so the search
+            // effectively begins at the previous item.
+            for (int i = index; i >= 0; i--) {
+              if (paragraph.Items[i] is TextRange) {
+                textRange = paragraph.Items[i] as TextRange;
+                break;
+              }
+            }
+            if (textRange != null) {
+              size = measurer.c_RF3(textRange, ".");
+            }
+            else {
+              size = new SizeF();
+            }
+          }
+        }
+      }
+      // For a line break that is not the last item, at the paragraph start or right after another
+      // break, the height of one space in its own font replaces any measured height.
+      if (this != null && this.BreakType == BreakType.LineBreak && index < paragraph.Items.Count - 1) {
+        if (index == 0 || paragraph.Items[index - 1] is Break) {
+          size.Height = measurer.c_GF3(" ", c_C1W.CharacterFormat.Font).Height;
+        }
+      }
+      return size;
+    }
+    #endregion
+    BreakType m_breakType;
+    TextRange m_textRange;
+  }
+}

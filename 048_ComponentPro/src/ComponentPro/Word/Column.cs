@@ -1,0 +1,68 @@
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// 	<para>Represents a column in the section.</para>
+    /// 	<example>
+    /// 		This sample shows how to specify columns of the section.
+    /// 		<code source="..\..\Examples\ComponentPro.Word.CS\Columns.cs" lang="cs" title="[C#] Columns"/>
+    /// 		<code source="..\..\Examples\ComponentPro.Word.VB\Columns.vb" lang="vbnet" title="[VB.NET] Columns "/>
+    ///    </example>
+    /// </summary>
+    public class Column : SerializableNode
+    {
+        private float width;
+        private float space;
+
+        /// <summary>
+        /// 	<para>Gets or sets the width of the current column.</para>
+        /// </summary>
+        public float Width
+        {
+            get { return width; }
+            set { width = value; }
+        }
+
+        /// <summary>
+        /// 	<para>Gets or sets space width between the current column and the next column.</para>
+        /// </summary>
+        public float Space
+        {
+            get { return space; }
+            set { space = value; }
+        }
+
+        /// <summary>
+        /// 	<para>Creates a column.</para>
+        /// </summary>
+        /// <param name="doc">The document which contains the section.</param>
+        public Column(WordDocument doc)
+            : base(doc, null)
+        {
+
+        }
+
+        internal override void c_EU1(c_C1A writer)
+        {
+            // The base call runs before the column's own values are written, and c_XT1 keeps the
+            // same order when reading.
+            base.c_EU1(writer);
+            writer.c_FU1("Width", Width);
+            // Space is stored under the name "Spacing", not "Space"; c_XT1 reads the same key, so
+            // renaming either side alone would leave stored values unread.
+            writer.c_FU1("Spacing", Space);
+        }
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            base.c_XT1(reader);
+            Width = reader.c_RW1("Width");
+            Space = reader.c_RW1("Spacing");
+        }
+
+        internal Column CloneColumn()
+        {
+            // The cast only succeeds when the base call returns a Column.
+            return (Column)base.c_NV1();
+        }
+    }
+}

@@ -1,0 +1,1135 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+
+namespace ComponentPro.Word
+{
+	internal class EscherContainer : c_B8A
+	{
+		private EscherRecordList children;
+
+		internal EscherRecordList Children { get { return children; } }
+
+		internal EscherContainer()
+		{
+			this.children = new EscherRecordList();
+		}
+
+		internal EscherContainer(c_GBB id)
+		{
+			children = new EscherRecordList();
+			c_J5O.c_EE7 = true;
+			c_J5O.c_RJA = id;
+		}
+
+		/// <summary>
+		/// Depth-first removal of the first c_S9A whose id matches; stops at the first match and
+		/// returns whether anything was removed.
+		/// </summary>
+		internal static bool RemoveShape(EscherContainer container, int shape_id)
+		{
+			bool found = false;
+			c_B8A shape = null;
+			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
+			{
+				shape = container.Children[c] as c_B8A;
+				if (found) break;
+                if (shape is c_S9A)
+                {
+                    if (((c_S9A)shape).c_K0W.c_SZW != shape_id) continue;
+                    // Removing inside the loop is safe only because the loop breaks at once; the
+                    // cached count would otherwise run past the end.
+                    container.Children.Remove(shape);
+                    found = true;
+                    break;
+                }
+                if (shape is EscherContainer) found = EscherContainer.RemoveShape((EscherContainer)shape, shape_id);
+            }
+            return found;
+        }
+
+		internal void RenumberShapes(c_OWA bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int drawing_ptr, ref int bookmark_recno)
+		{
+			c_B8A e = null;
+			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
+			{
+                e = this.Children[c] as c_B8A;
+                // Ids are assigned before drawing pointers on the same level, and children are
+                // renumbered depth-first, so counter values follow document order.
+                if (e is c_R9A)
+                {
+                    c_R9A a = (c_R9A)e;
+                    this.AssignShapeId(a, bookmarks, ref sp_recno, ref textbox_scr_recno, ref bookmark_recno);
+                }
+                if (e is c_X8A) this.UpdateDrawingPointers((c_X8A)e, ref drawing_ptr);
+                if (e is c_P8A) ((c_P8A)e).c_QE7 = drawing_ptr;
+                if (e is EscherContainer) ((EscherContainer)e).RenumberShapes(bookmarks, ref sp_recno, ref textbox_scr_recno, ref drawing_ptr, ref bookmark_recno);
+            }
+        }
+
+		/// <summary>
+		/// Returns the id from the first c_R9A found depth-first, or 0 when none exists, so an id
+		/// of 0 cannot be told apart from no shape.
+		/// </summary>
+		internal int GetFirstShapeId()
+		{
+			int shape_id = 0;
+			c_B8A e = null;
+
+			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
+			{
+				e = this.Children[c] as c_B8A;
+				if (shape_id != 0) break;
+                if (e is c_R9A)
+                {
+                    shape_id = ((c_R9A)e).c_SZW;
+                    break;
+                }
+                if (e is EscherContainer) shape_id = ((EscherContainer)e).GetFirstShapeId();
+            }
+
+			return shape_id;
+		}
+
+		/// <summary>
+		/// Writes the id into the same record GetFirstShapeId reads, so a copied subtree takes the
+		/// new id on its first shape only.
+		/// </summary>
+		internal bool SetFirstShapeId(int new_id)
+		{
+			bool fixed_ = false;
+			c_B8A e = null;
+
+			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
+			{
+				e = this.Children[c] as c_B8A;
+				if (fixed_) break;
+                if (e is c_R9A)
+                {
+                    ((c_R9A)e).c_SZW = new_id;
+                    fixed_ = true;
+                    break;
+                }
+                if (e is EscherContainer) fixed_ = ((EscherContainer)e).SetFirstShapeId(new_id);
+            }
+
+			return fixed_;
+		}
+
+		internal c_B8A FindRecord(c_GBB recordType)
+		{
+			for(int x = 0; x < this.children.Count; x++)
+			{
+				c_B8A o = this.children[x] as c_B8A;
+				if (o.c_J5O.c_RJA == recordType) return o;
+			}
+
+			return null;
+		}
+
+        internal c_B8A FindRecordOfType(Type type)
+		{
+			for(int x = 0; x < this.children.Count; x++)
+			{
+				c_B8A o = this.children[x] as c_B8A;
+				if (o.GetType() == type) return o;
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// Returns the container directly holding the given one, searching depth-first, or null
+		/// when it is not below this one.
+		/// </summary>
+		internal EscherContainer FindParent(EscherContainer container)
+		{
+			for(int x = 0; x < this.children.Count; x++)
+			{
+				EscherContainer o = this.children[x] as EscherContainer;
+				if (o == container) return this;
+
+				if(o != null)
+				{
+					EscherContainer result = o.FindParent(container);
+					if(result != null) return result;
+				}
+			}
+
+			return null;
+
+		}
+
+		protected override void c_YE7(Stream data)
+		{
+			children.Read(data, c_J5O.c_QYB);
+		}
+
+		protected override void c_ZE7(Stream data)
+		{
+			children.Write(data);
+		}
+
+		/// <summary>
+		/// Each child is cloned through its own c_HBC; the header copy built in the loop is not
+		/// attached to the clone.
+		/// </summary>
+		internal override c_B8A c_HBC()
+		{
+			// clone construct independent part of the object like escher
+			c_B8A clone = c_J5O.c_CF7();
+			c_B8A e;
+			// get all subordinated records and clone them as well
+			foreach (object item in this.Children)
+			{
+				c_B8A o = item as c_B8A;
+				e = o.c_J5O.c_CF7();
+				e.c_J5O = o.c_J5O.c_HBC();
+				((EscherContainer)clone).Children.Add(o.c_HBC());
+			}
+			return clone;
+		}
+
+		internal void UpdateShapes()
+		{
+			c_B8A e = null;
+			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
+			{
+				e = this.Children[c] as c_B8A;
+                if (e is c_S9A)
+                {
+                    if (((c_S9A)e).c_K0W.c_FF7)
+                    {
+                        c_S9A a = (c_S9A)e;
+                        a.c_GF7();
+                    }
+                }
+                else if (e is EscherContainer)
+                    ((EscherContainer)e).UpdateShapes();
+            }
+        }
+
+		private void UpdateDrawingPointers(c_X8A properties, ref int drawing_ptr)
+		{
+			int prev = drawing_ptr;
+			EscherSimpleProperty pid = null;
+			if (properties.c_SMG.ContainsKey(0x0080))
+			{
+				pid = properties.c_SMG[0x0080] as EscherSimpleProperty;
+				// Each shape with property 0x0080 takes the next pointer value, stepping by
+				// 0x10000; starting from 0, successive shapes get 0x10000, 0x20000 and so on.
+				drawing_ptr = drawing_ptr + 0x10000; // spdata id scr
+				pid.Value = (uint)drawing_ptr;
+			}
+			// The cast to c_S9A yields null on other containers, so this branch assumes
+			// RenumberShapes runs on a c_S9A whenever 0x010B is present.
+			if (properties.c_SMG.ContainsKey(0x010B) && ((this as c_S9A).c_K0W.c_GXA == c_BAB.YC))
+			{
+				pid = properties.c_SMG[0x010B] as EscherSimpleProperty;
+				// Property 0x010B reuses the pointer just assigned to 0x0080 on the same shape,
+				// and takes a fresh step only when 0x0080 was absent.
+				if (prev == drawing_ptr) drawing_ptr = drawing_ptr + 0x10000; // spdata id scr
+				pid.Value = (uint)drawing_ptr;
+			}
+			if (properties.c_SMG.ContainsKey(0x008A))
+			{
+				pid = properties.c_SMG[0x008A] as EscherSimpleProperty;
+				properties.c_SMG.Remove(0x008A);
+			}
+		}
+
+		private void AssignShapeId(c_R9A data, c_OWA bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
+		{
+            // Shapes of type ZC draw ids from their own counter and never consume a bookmark slot.
+            if (data.c_GXA == c_BAB.ZC)
+            {
+                data.c_SZW = textbox_scr_recno;
+                textbox_scr_recno = textbox_scr_recno + 1;
+                return;
+            }
+            data.c_SZW = sp_recno;
+            sp_recno = sp_recno + 1;
+            // A bookmark slot is consumed only for a c_S9A that has a c_H0W record and either a
+            // non-null c_QE7 on it or type YC; bookmark_recno must stay below the bookmark count
+            // or the indexer fails.
+            if (bookmarks != null)
+                if (this is c_S9A && ((c_S9A)this).c_H0W != null)
+                    if (((c_S9A)this).c_H0W.c_QE7 != null || ((c_S9A)this).c_K0W.c_GXA == c_BAB.YC)
+                        if (bookmarks.Count > 0)
+                        {
+                            bookmarks[bookmark_recno].c_YUW = data.c_SZW;
+                            bookmark_recno = bookmark_recno + 1;
+                        }
+        }
+
+		internal override void c_ZNB()
+		{
+			// An empty child list is dropped to null, so later Children access on this container
+			// sees null.
+			if (this.children == null || this.children.Count == 0)
+			{
+				this.children = null;
+				return;
+			}
+
+			object e = null;
+			for (int c = 0, tmp = this.children.Count; c < tmp; c++)
+			{
+				e = this.children[c];
+				if (e is EscherContainer) (e as EscherContainer).c_ZNB();
+				else if (e is c_B8A) (e as c_B8A).c_ZNB();
+				else if (e is c_J7A) (e as c_J7A).c_ZNB();
+			}
+		}
+	}
+
+	internal class EscherRecordList : List<object>
+	{
+        internal EscherRecordList()
+		{}
+
+		// write to stream and return bytes written
+		internal int Write(Stream stream)
+		{
+			long pos = stream.Position;
+			foreach (c_B8A os in this)
+			{
+				os.c_CG3(stream);
+			}
+			return (int)(stream.Position - pos);
+		}
+
+		/// <summary>
+		/// Stops at the declared length or the end of the stream, whichever comes first; records
+		/// the factory returns as null are skipped.
+		/// </summary>
+		internal void Read(Stream stream, int length)
+		{
+			long read = stream.Position + length;
+			while (stream.Position < read && stream.Position < stream.Length)
+			{
+				c_B8A she = c_GAB.c_RF7(stream);
+				if (she != null) this.Add(she);
+			}
+		}
+	}
+
+	internal class EscherDrawingData
+	{
+		const int TYPE_MAIN = 0x1;
+		const int TYPE_HEADER = 0x2;
+		const int SPID_BLOCK = 0x400;
+		const int SPID_HEAD_DG = 0x800;
+		const int SPID_HEAD_DG_NEXT = SPID_HEAD_DG + 2;
+		const int SPID_MAX = SPID_HEAD_DG_NEXT + 1024;
+
+		private Dictionary<int, EscherContainer> shapesById;
+		internal c_T8A GroupContainer;
+		internal EscherRecordList Drawings;
+		private c_S9A firstShape;
+		internal Dictionary<int, EscherContainer> ShapesById
+		{
+			get
+			{
+				if (this.shapesById == null)
+				{
+					this.shapesById = new Dictionary<int, EscherContainer>();
+				}
+				return this.shapesById;
+			}
+		}
+
+		internal c_S9A FirstShape
+		{
+			get
+			{
+				if (firstShape == null) firstShape = this.GetFirstShape();
+				return firstShape;
+			}
+		}
+
+		internal EscherDrawingData()
+		{
+			this.Drawings = new EscherRecordList();
+			CreateDgg();
+		}
+
+		internal EscherDrawingData(Stream ms_mlcpy, Stream blipStream, int offset, int length)
+			: this()
+		{
+			// A zero length leaves the default group container and an empty drawing list.
+			ms_mlcpy.Position = offset;
+			if (length != 0)
+				this.Read(ms_mlcpy, length, blipStream);
+		}
+
+		internal void Read(Stream ms_mlcpy, int length, Stream blipStream)
+		{
+			long read_sofar_position = ms_mlcpy.Position + length;
+			// Process DGG Container
+			this.GroupContainer = c_GAB.c_RF7(ms_mlcpy) as c_T8A;
+			if (this.GroupContainer == null)
+				throw new ArgumentException("First Escher record is not DggContainer.");
+
+			// Process rest of content
+			while (ms_mlcpy.Position < read_sofar_position)
+			{
+				// Each drawing in the stream is preceded by one byte holding its drawing type;
+				// WriteDrawings writes the same byte back before each container, so the two must
+				// stay in step.
+				int di = ms_mlcpy.ReadByte();
+				c_R8A dg = c_GAB.c_RF7(ms_mlcpy) as c_R8A;
+				if (dg == null)
+					throw new ArgumentException("Expected DgContainer records only.");
+
+				dg.c_CAB = (c_CAB)di;
+				this.Drawings.Add(dg);
+			}
+
+			// Shapes are indexed before pictures are loaded, and both run only after every drawing
+			// has been read.
+			this.IndexShapes();
+			this.LoadBlips(blipStream);
+		}
+
+		internal void LoadBlips(Stream blipStream)
+		{
+			foreach (c_R8A subdraw in this.Drawings)
+			{
+				LoadBlips(subdraw, blipStream);
+			}
+		}
+
+		internal void WriteBlips(Stream data)
+		{
+			if (this.GroupContainer != null && this.GroupContainer.c_X7A != null)
+			{
+				c_B8A e = null;
+				for (int c = 0, tmp = this.GroupContainer.c_X7A.Children.Count; c < tmp; c++)
+				{
+					e = this.GroupContainer.c_X7A.Children[c] as c_B8A;
+					if (e is c_M8A) (e as c_M8A).c_FOB(data);
+					else e.c_CG3(data);
+				}
+			}
+		}
+
+		internal uint SaveDrawing(Stream stream)
+		{
+			if (this.GroupContainer == null) return 0;
+			long pos = stream.Position;
+
+			RebuildDgg();
+			WriteDgg(stream);
+			WriteDrawings(stream);
+
+			return (uint)(stream.Position - pos);
+		}
+
+		internal void AddShape(c_RDB documentPart, c_B8A shape)
+		{
+			// init drawing_dgg if its not set once
+			if (this.GroupContainer == null) this.CreateDgg();
+			this.EnsureDrawings();
+			c_CAB drawingType = GetDrawingType(documentPart);
+			c_R8A drawing = GetDrawing(drawingType);
+            drawing.c_PG7.Children.Add(shape);
+			this.RegisterBlips(shape as EscherContainer);
+            this.IndexShapes(shape as EscherContainer);
+        }
+
+        internal c_R8A GetDrawing(c_CAB drawingType)
+		{
+			c_R8A draw = null;
+			// iterate over all subordinated Drawings to find desired one
+			foreach (c_R8A drawing in this.Drawings)
+			{
+				if (drawing.c_CAB == drawingType)
+				{
+					draw = drawing;
+					break;
+				}
+			}
+
+			return draw;
+		}
+
+		internal void CheckHeaderDrawing()
+		{
+		}
+
+		internal void RemoveHeaderDrawing()
+		{
+			if (this.Drawings.Count > 1)
+			{
+				c_R8A draw = Drawings[1] as c_R8A;
+				if (draw.c_CAB == c_CAB.B)
+				{
+					this.Drawings.RemoveAt(1);
+				}
+				else
+					throw new ArgumentException("Expected header drawing, but got something else.");
+			}
+		}
+
+		internal EscherContainer FindParent(EscherContainer container)
+		{
+			EscherContainer result = null;
+			foreach(EscherContainer drawing in this.Drawings)
+			{
+				result = drawing.FindParent(container);
+				if(result != null) break;
+			}
+
+			return result;
+		}
+
+		internal int GetBreakCode(int id)
+		{
+			return FindShape(id).c_QE7;
+		}
+
+		internal void SetBreakCode(int id, int break_code)
+		{
+			c_S9A o = FindShape(id);
+			o.c_QE7 = break_code;
+		    c_P8A secondary = o.FindRecord(c_GBB.O) as c_P8A;
+			if (secondary != null) secondary.c_QE7 = break_code;
+		}
+
+		internal EscherContainer GetShape(int id)
+		{
+			c_S9A o = FindShape(id);
+			if (o == null) return null;
+
+			// check if its a canvas so return contained items else return item
+			if (o.c_K0W.c_GXA == 0 && o.c_K0W.c_QVG == true)
+				return FindParent(o);
+
+			return o;
+		}
+
+		internal c_S9A FindShape(int id)
+		{
+			c_S9A result = null;
+
+			foreach (EscherContainer dg in this.Drawings)
+			{
+				result = FindShapeIn(dg, id);
+				if (result != null) break;
+			}
+
+			return result;
+		}
+
+		internal c_BAB GetShapeType(c_S9A shape)
+		{
+			return shape.c_K0W.c_GXA;
+		}
+
+		internal int CopyShape(WordDocument wb, c_RDB pt, int ID, int MasterIDNew)
+		{
+			EscherContainer original = null;
+			if (wb.c_QWW.ShapesById.ContainsKey(MasterIDNew))
+			{
+				original = wb.c_QWW.ShapesById[MasterIDNew];
+			}
+
+			while (original != null)
+			{
+				if (!wb.c_QWW.ShapesById.ContainsKey(MasterIDNew)) break;
+				original = wb.c_QWW.ShapesById[MasterIDNew];
+				MasterIDNew++;
+			}
+
+			// Returns -1 when the source id is not indexed here; nothing is added to the target in
+			// that case.
+			if (!this.ShapesById.ContainsKey(ID)) return -1;
+
+            // The clone, not the indexed container, is renumbered and added, so the source
+            // document keeps its ids.
+            var master = (EscherContainer)this.ShapesById[ID].c_HBC();
+			master.SetFirstShapeId(MasterIDNew);
+			wb.c_QWW.AddShape(pt, master);
+
+			return MasterIDNew;
+		}
+
+		internal void UpdateShapes()
+		{
+			foreach (EscherContainer drawing in this.Drawings)
+			{
+				drawing.UpdateShapes();
+			}
+		}
+
+		// Unlink external drawing object
+		internal void RemoveShape(int id, bool headers)
+		{
+			c_R8A draw = GetDrawing((headers == false) ? c_CAB.A : c_CAB.B);
+			bool found = false;
+			c_B8A shape = null;
+			ShapesById.Remove(id);
+
+			// Only top-level c_S9A children are compared here; nested containers are searched
+			// through EscherContainer.RemoveShape.
+			for (int c = 0, tmp = draw.Children.Count; c < tmp; c++)
+			{
+				if (found == true)return;
+				shape = draw.Children[c] as c_B8A;
+                if (shape is c_S9A)
+                {
+                    if (((c_S9A)shape).c_K0W.c_SZW == id)
+                    {
+                        draw.Children.Remove(shape);
+                        found = true;
+                    }
+                }
+                else if (shape is EscherContainer)
+                    found = EscherContainer.RemoveShape((EscherContainer)shape, id);
+            }
+        }
+
+		internal void RemoveBlip(int id)
+		{
+			foreach (c_B8A shape in this.GroupContainer.Children)
+			{
+				// Picture ids are 1-based; id 1 is element 0 of the store.
+				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
+				{
+					(shape as c_L8A).Children.RemoveAt(id - 1);
+					break;
+				}
+			}
+		}
+
+		internal void ReplaceBlip(int id, c_M8A bse)
+		{
+			foreach (c_B8A shape in this.GroupContainer.Children)
+			{
+				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
+				{
+					(((c_L8A)shape).Children[id - 1] as c_M8A).c_W7A.c_T0W = bse.c_W7A.c_T0W;
+					break;
+				}
+			}
+		}
+
+		// Return the first top-level shape of the main drawing
+		internal c_S9A GetFirstShape()
+		{
+			c_R8A draw = GetDrawing(c_CAB.A);
+			if (draw != null)
+			{
+				foreach (c_B8A shape in draw.Children)
+				{
+                    if (shape is c_S9A)
+                        return (shape as c_S9A);
+                }
+			}
+			return null;
+        }
+
+		internal bool HasBlip(int id)
+		{
+			bool isPresent = false;
+
+			if (this.GroupContainer.c_X7A != null)
+			{
+				c_L8A List = this.GroupContainer.c_X7A;
+				// Assumes id is at least 1; an id of 0 would index -1.
+				if (List.Children.Count >= id)
+				{
+					c_M8A it = (c_M8A)List.Children[id - 1];
+					if (it.c_W7A != null)
+					{
+						isPresent = true;
+					}
+				}
+			}
+
+			return isPresent;
+		}
+
+		private void LoadBlips(EscherContainer container, Stream stream)
+		{
+			for (int i = 0; i < container.Children.Count; ++i)
+			{
+				c_B8A obj = container.Children[i] as c_B8A;
+				if (obj is c_S9A)
+				{
+					c_S9A shape = obj as c_S9A;
+					if (shape.c_K0W != null)
+					{
+						int idx = this.GetBlipIndex(shape);
+						// Property values are 1-based picture ids, so a stored 0 or a missing
+						// property gives a negative index and no picture is loaded.
+						if (idx >= 0)
+						{
+							// Each picture is loaded from the picture stream once for each shape
+							// that refers to it.
+							c_M8A bse = this.GroupContainer.c_X7A.Children[idx] as c_M8A;
+							// Load BLIP data
+							bse.c_TYB(stream);
+							shape.c_M0W = bse;
+						}
+					}
+				}
+				if (obj is EscherContainer)
+				{
+					this.LoadBlips(obj as EscherContainer, stream);
+				}
+			}
+		}
+
+		// Rebuild DGG
+		private void RebuildDgg()
+		{
+			c_S8A s = this.GroupContainer.c_SH7;
+			int Save = 0;
+			s.c_UH7.Clear();
+
+			for (int i = 0; i < Drawings.Count; i++)
+			{
+				c_R8A draw = Drawings[i] as c_R8A;
+				draw.c_HG7();
+				// Depends on the dg record having just been refreshed by the call above, so its
+				// shape count reflects the current children.
+				if (draw.c_CAB == c_CAB.B && draw.c_VH7.c_WH7 <= 1) // header drawing
+				{
+					RemoveShape(SPID_HEAD_DG, true);// remove from DG1
+					Drawings.RemoveAt(i);// table empty - don't save
+					// RemoveAt shifts the next drawing into slot i, so the index steps back to
+					// visit it; without this a drawing would be skipped and its ids would stay out
+					// of the cluster table.
+					i--; // step back, otherwise we're missing one iteration which leaves spids in dgg
+					Save--;
+				}
+				else
+				{
+					int cluster = CountShapes(draw.c_PG7);
+					// The cluster count is the shape count plus one, and the same amount is added
+					// to the running total written as the group's shape total below.
+					this.GroupContainer.c_SH7.c_UH7.Add(new EscherFileIdCluster(draw.c_VH7.c_ZH7, cluster + 1));
+					Save += cluster + 1;
+				}
+			}
+
+			s.c_AJ7 = Drawings.Count;
+			s.c_WH7 = Save;
+			// Derived from the surviving drawing count; with two drawings this is (2 + 1) * 0x400
+			// + 2 = 3074.
+			s.c_BJ7 = (Drawings.Count + 1) * SPID_BLOCK + 2;
+		}
+
+		private void WriteDgg(Stream stream)
+		{
+			this.GroupContainer.c_CG3(stream);
+		}
+
+		private void WriteDrawings(Stream stream)
+		{
+			foreach (c_R8A MainDrawing in this.Drawings)
+			{
+				stream.WriteByte((byte)MainDrawing.c_CAB);
+				MainDrawing.c_CG3(stream);
+			}
+		}
+
+		internal void EnsureDrawings()
+		{
+			if (GetDrawing(c_CAB.A) == null)
+				CreateDrawing(c_CAB.A, 1, SPID_BLOCK);
+			if (GetDrawing(c_CAB.B) == null)
+				CreateDrawing(c_CAB.B, 2, SPID_HEAD_DG);
+		}
+
+		private void CreateDgg()
+		{
+			this.GroupContainer = new c_T8A();
+			c_S8A dgg = new c_S8A();
+			this.GroupContainer.Children.Add(dgg);
+			this.GroupContainer.Children.Add(new c_L8A());
+		}
+
+		// New minimal drawing container
+		private void CreateDrawing(c_CAB drawingType, int count, int master_id)
+		{
+			c_R8A drawing = new c_R8A();
+			drawing.c_CAB = drawingType;
+			this.Drawings.Add(drawing);
+
+			c_Q8A dg = new c_Q8A();
+			dg.c_ZH7 = count;
+			dg.c_WH7 = 1;
+			dg.c_GJ7 = master_id;
+			drawing.Children.Add(dg);
+
+			c_U9A spgr = new c_U9A();
+			drawing.Children.Add(spgr);
+
+			c_S9A sp = new c_S9A();
+			spgr.Children.Add(sp);
+
+			c_T9A spd = new c_T9A();
+			sp.Children.Add(spd);
+
+			c_R9A prop = new c_R9A();
+			prop.c_SZW = master_id;
+			prop.c_QVG = true;
+			prop.c_KJ7 = true;
+			prop.c_GXA = c_BAB.OD;
+			sp.Children.Add(prop);
+
+			// The group shape is indexed under the master id so lookups find it before any child
+			// is added.
+			this.ShapesById.Add(sp.c_K0W.c_SZW, sp);
+
+			if (drawingType == 0)
+			{
+				c_S9A background = new c_S9A();
+				drawing.Children.Add(background.c_F6W());
+				// The background shape is indexed with the group shape as its value, not the
+				// background itself.
+				this.ShapesById.Add(background.c_K0W.c_SZW, sp);
+			}
+
+			// The c_Q9A record is appended last, after the group and any background.
+			drawing.Children.Add(new c_Q9A());
+		}
+
+		private static c_S9A FindShapeIn(EscherContainer container, int id)
+		{
+			c_B8A shape = null;
+
+			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
+			{
+				shape = container.Children[c] as c_B8A;
+                if (shape is c_R9A)
+                {
+                    c_R9A prop = shape as c_R9A;
+                    if (prop.c_SZW == id)
+                        return container as c_S9A;
+                }
+                else if (shape is EscherContainer)
+                {
+                    c_S9A result = FindShapeIn(shape as EscherContainer, id);
+                    if (result != null) return result;
+                }
+            }
+
+			return null;
+		}
+
+		// Add the shape's BLIP to the global picture store
+		private void RegisterBlip(c_S9A shape)
+		{
+			// A shape already holding a picture index is not added again, so the store gains no
+			// duplicate.
+			if (shape.c_F5Z && shape.c_NJ7 != -1)
+				return;
+
+			if (shape.c_M0W != null)
+			{
+				if (this.GroupContainer.c_X7A == null) this.GroupContainer.Children.Add(new c_L8A());
+				this.GroupContainer.c_X7A.Children.Add(shape.c_M0W);
+				if (shape.c_K0W.c_GXA == c_BAB.ZC)
+				{
+					// ZC shapes keep the 1-based store position on the shape; others store it in
+					// property 0x0186.
+					shape.c_NJ7 = this.GroupContainer.c_X7A.Children.Count;
+				}
+				else
+				{
+					EscherSimpleProperty xa = shape.c_H0W.c_SMG[0x0186] as EscherSimpleProperty;
+					if (xa != null) xa.Value = (uint)this.GroupContainer.c_X7A.Children.Count;
+				}
+			}
+		}
+
+		internal static c_CAB GetDrawingType(c_RDB documentPart)
+		{
+            switch(documentPart)
+            {
+                case c_RDB.A:
+                return c_CAB.A;
+                case c_RDB.C:
+                return c_CAB.B;
+                default:
+                throw new Exception("Windows.Media for " + documentPart.ToString() +" document is not available");
+			}
+		}
+
+		private void RegisterBlips(EscherContainer container)
+		{
+            if (container is c_S9A) this.RegisterBlip(container as c_S9A);
+            for (int c = 0; c < container.Children.Count; c++)
+			{
+				c_B8A e = container.Children[c] as c_B8A;
+                if (e is c_S9A)
+                    this.RegisterBlip(e as c_S9A);
+                else if (e is EscherContainer)
+                    this.RegisterBlips(e as EscherContainer);
+            }
+        }
+
+		private c_U8A CreateColorRecord()
+		{
+			c_U8A o = new c_U8A();
+			o.c_KMD = new byte[] {
+									255, 255, 0, 0,
+									0, 0, 255, 0,
+									128, 128, 128, 0,
+									247, 0, 0, 16};
+			return o;
+		}
+
+		private void AddFileIdCluster(int drawingId, int shapeIdCount)
+		{
+			EscherFileIdCluster entry = new EscherFileIdCluster(drawingId, shapeIdCount);
+			// Replaces the cluster for the same drawing id if present, otherwise appends one.
+			if (this.GroupContainer.c_SH7.c_UH7.Count == 0 || !this.ReplaceFileIdCluster(drawingId, entry))
+				this.GroupContainer.c_SH7.c_UH7.Add(entry);
+		}
+
+		private bool ReplaceFileIdCluster(int id, EscherFileIdCluster replacement)
+		{
+			int i = 0;
+			foreach (EscherFileIdCluster entry in this.GroupContainer.c_SH7.c_UH7)
+			{
+				if (entry.DrawingId == id)
+				{
+					this.GroupContainer.c_SH7.c_UH7[i] = replacement;
+					return true;
+				}
+				i++;
+			}
+			return false;
+		}
+
+		// Count children kids
+		private int CountShapes(EscherContainer container)
+		{
+			int n = 0;
+			foreach (c_B8A o in container.Children)
+			{
+                if (o is c_S9A)
+                    n++;
+                else if (o is EscherContainer)
+                    n += this.CountShapes(o as EscherContainer);
+            }
+			return n;
+		}
+
+		private int GetBlipIndex(c_S9A shape)
+		{
+			uint data;
+			data = shape.c_R6W(0x0186);      // filled fill.pib
+			// uint.MaxValue marks an absent property; the fill picture takes precedence over the
+			// line picture.
+			if (data != uint.MaxValue)
+				return (int)data - 1;
+			data = shape.c_R6W(0x0104);      // line stuff
+			if (data != uint.MaxValue)
+				return (int)data - 1;
+
+			return -1;
+		}
+
+		private void IndexShapes()
+		{
+			foreach (c_R8A tmp in this.Drawings)
+			{
+				this.IndexShapes((EscherContainer)tmp);
+			}
+		}
+
+		internal void IndexShapes(EscherContainer container)
+		{
+			if (container is c_S9A)
+			{
+				this.IndexShape(container as c_S9A);
+			}
+			else
+			{
+				c_U9A e;
+				foreach (c_B8A TempEscherRecord2 in container.Children)
+				{
+					if (TempEscherRecord2 is EscherContainer) this.IndexShapes(TempEscherRecord2 as EscherContainer);
+					if (TempEscherRecord2 is c_U9A)
+					{
+						e = (c_U9A)TempEscherRecord2;
+						// The first container indexed under an id wins; later ones with the same
+						// id are ignored.
+						if (false == this.ShapesById.ContainsKey(e.c_K0W.c_SZW))
+							this.ShapesById.Add(e.c_K0W.c_SZW, e);
+					}
+				}
+			}
+		}
+
+		private void IndexShape(c_S9A shape)
+		{
+		    if (false == this.ShapesById.ContainsKey(shape.c_K0W.c_SZW))
+		    {
+		        // Shapes with c_QVG set are indexed under their enclosing container.
+		        if (false == shape.c_K0W.c_QVG)
+		            this.ShapesById.Add(shape.c_K0W.c_SZW, shape);
+		        else
+		            this.ShapesById.Add(shape.c_K0W.c_SZW, this.FindParent(shape));
+		    }
+		}
+
+		internal void Release()
+		{
+			if (shapesById != null)
+			{
+				this.shapesById.Clear();
+				this.shapesById = null;
+			}
+			c_R8A drawing = null;
+			for (int c = 0, tmp = this.Drawings.Count; c < tmp; c++)
+			{
+				drawing = this.Drawings[c] as c_R8A;
+				drawing.c_ZNB();
+				drawing = (null);
+			}
+
+			if (this.GroupContainer != null) this.GroupContainer.c_ZNB();
+		}
+	}
+
+	internal class EscherBlipHeader : c_J7A
+	{
+		public const int UidLength = 16;
+		/// <summary>
+		/// 16 uid bytes plus four 4-byte fields and four single bytes give 36 bytes on disk.
+		/// </summary>
+		public const int HeaderLength = 16 + 4 + 4 + 4 + 4 + 4;
+		internal int BlipTypeWin32;
+		internal int BlipTypeMac;
+		internal byte[] Uid;
+		internal int Tag;
+		internal int Size;
+		internal int RefCount;
+		internal int Offset;
+		internal int Usage;
+		internal int NameLength;
+		internal int Unused2;
+		internal int Unused3;
+		public void Read(Stream stream)
+		{
+			BlipTypeWin32 = stream.ReadByte();
+			BlipTypeMac = stream.ReadByte();
+			Uid = this.c_VHE(stream, UidLength);
+			Tag = c_J7A.c_UKE(stream);
+			Size = c_J7A.c_SKE(stream);
+			RefCount = c_J7A.c_SKE(stream);
+			Offset = c_J7A.c_SKE(stream);
+			Usage = stream.ReadByte();
+			NameLength = stream.ReadByte();
+			Unused2 = stream.ReadByte();
+			Unused3 = stream.ReadByte();
+			// Named pictures are not supported; reading stops with an exception when a name length
+			// is present.
+			if (NameLength > 0) throw new NotImplementedException("A BLIP with a name was found.");
+		}
+
+		public void Write(Stream stream)
+		{
+			stream.WriteByte((byte)BlipTypeWin32);
+			stream.WriteByte((byte)BlipTypeMac);
+			stream.Write(Uid, 0, UidLength);
+			// Tag is written as 16 bits, matching the 2-byte read.
+			c_J7A.c_TKE(stream, (short)Tag);
+			c_J7A.c_KRC(stream, Size);
+			c_J7A.c_KRC(stream, RefCount);
+			c_J7A.c_KRC(stream, Offset);
+			stream.WriteByte((byte)Usage);
+			stream.WriteByte((byte)NameLength);
+			stream.WriteByte((byte)Unused2);
+			stream.WriteByte((byte)Unused3);
+		}
+
+		public EscherBlipHeader Clone()
+		{
+			EscherBlipHeader result = (EscherBlipHeader)MemberwiseClone();
+			// The uid array is copied so the clone does not share it with the source.
+			result.Uid = new byte[Uid.Length];
+			Uid.CopyTo(result.Uid, 0);
+			return result;
+		}
+	}
+
+	internal class EscherFileIdCluster : c_J7A
+	{
+		internal int DrawingId;
+		internal int ShapeIdCount;
+        internal EscherFileIdCluster(Stream stream)
+		{
+			Read(stream);
+		}
+
+		internal EscherFileIdCluster(int id, int count)
+		{
+			DrawingId = id;
+			ShapeIdCount = count;
+		}
+
+		internal void Write(Stream stream)
+		{
+			c_J7A.c_KRC(stream, this.DrawingId);
+			c_J7A.c_KRC(stream, this.ShapeIdCount);
+		}
+
+		internal void Read(Stream stream)
+		{
+			this.DrawingId = c_J7A.c_SKE(stream);
+			this.ShapeIdCount = c_J7A.c_SKE(stream);
+		}
+	}
+
+	internal abstract class EscherProperty : c_J7A
+	{
+		private int propertyId;
+		private bool isBlip;
+		internal int PropertyId { get { return this.propertyId; } set { this.propertyId = value; } }
+		internal bool IsBlip { get { return this.isBlip; } }
+
+		internal abstract void Write(Stream stream);
+		internal abstract EscherProperty Clone();
+
+		internal EscherProperty(int id, bool blip)
+		{
+			this.propertyId = id;
+			this.isBlip = blip;
+		}
+	}
+
+	internal class EscherSimpleProperty : EscherProperty
+	{
+		private uint value;
+		internal uint Value { get { return this.value; } set { this.value = value; } }
+
+		internal EscherSimpleProperty(int id, bool blip, uint propertyValue) : 
+			base(id, blip)
+		{
+			this.value = propertyValue;
+		}
+
+		internal override void Write(Stream stream)
+		{
+			int prop_flags = this.PropertyId;
+			// Bit 0x4000 marks a property whose value refers to a picture.
+			prop_flags |= (this.IsBlip == (bool)true) ? 0x4000 : 0x0000;
+			c_J7A.c_TKE(stream, (short)prop_flags);
+			c_J7A.c_UED(stream, this.value);
+		}
+
+		internal override EscherProperty Clone()
+		{
+			EscherSimpleProperty clone = new EscherSimpleProperty(this.PropertyId, this.IsBlip, this.Value);
+			return clone;
+		}
+	}
+}

@@ -1,0 +1,497 @@
+using System;
+using System.Collections.Generic;
+    using ComponentPro.Layout;
+    using ComponentPro.Serialization;
+
+namespace ComponentPro.Word
+    {
+       /// <summary>
+		/// Represents a row of a table in a Word document.
+		/// </summary>
+		public class TableRow : WidgetBase, ICompositeNode, INode, c_C2A
+		{
+        /// <summary>
+        /// Defaults to true, from the field initializer.
+        /// </summary>
+        internal bool Enabled
+        {
+            get { return enabled; }
+            set { enabled = value; }
+        }
+
+/// <summary>
+        /// Gets child nodes of this TableRow.
+        /// </summary>
+        public NodeCollection ChildNodes
+        {
+            get { return cells; }
+        }
+        
+        /// <summary>
+        /// Gets node type of this TableRow.
+        /// </summary>
+        public override NodeType NodeType
+        {
+            get { return NodeType.TableRow; }
+        }
+        
+        /// <summary>
+        /// Gets/Sets collection of cells in the row.
+        /// </summary>
+        public CellCollection Cells
+        {
+            get
+            {
+                return cells;
+            }
+            
+            set
+            {
+                cells = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets/Sets height type of the row.
+        /// </summary>
+        public TableRowHeightType HeightType
+        {
+            // Auto is never returned. A positive Height reads as AtLeast, and zero or a negative
+            // Height reads as Exactly.
+            get
+            {
+                if (heightType == TableRowHeightType.Auto)
+                {
+                    return (this.Height > 0 ? TableRowHeightType.AtLeast : TableRowHeightType.Exactly);
+                }
+                return heightType;
+            }
+
+            set
+            {
+                // Compares against the derived type, so setting Auto on a row that already reads
+                // as AtLeast or Exactly still changes the stored type.
+                if (this.HeightType !=value)
+                {
+                	// When c_CUW is set, the height sign is flipped and c_OYW is marked. This
+                	// keeps the sign in step with the AtLeast/Exactly rule in the getter.
+                	if(rowFormat.c_CUW != null)
+                	{
+                		rowFormat.c_OYW = true;
+                		Height *= -1;
+                	}
+
+                    heightType = value;
+                }
+            }
+        }
+        
+        /// <summary>
+        /// Gets RowFormat instance for setting/gettings formatting attributes of the TableRow.
+        /// </summary>
+        public RowFormat RowFormat
+        {
+            get
+            {
+                return rowFormat;
+            }
+        }
+
+        /// <summary>
+        /// Gets/Sets height of the row in points.
+        /// </summary>
+        public float Height
+        {            
+            get
+            {
+                return rowFormat.c_PYL;
+            }
+            set
+            {
+                rowFormat.c_PYL = value;
+            }
+        }
+        private bool isHeader;
+        /// <summary>
+        /// Specifies if this row is Header.
+        /// </summary>
+        public bool IsHeader
+        {
+        	get{ return isHeader; }
+        	set{ isHeader = value; }
+        }
+        
+        /// <summary>
+        /// Gets the Table object owning this Row.
+        /// </summary>
+        internal Table OwnerTable
+        {
+            get
+            {
+                return Owner as Table;
+            }
+        }
+        
+        private CellCollection cells;
+        private RowFormat rowFormat;
+        
+        private byte[] internalData;
+        internal byte[] InternalData 
+        {
+            get
+            {
+                return internalData;
+            }
+            set
+            {
+                internalData = value;
+            }
+        }
+        private TableRowHeightType heightType;
+        internal CharacterFormat RowCharacterFormat
+        {
+            get { return characterFormat; }
+        }
+        private CharacterFormat characterFormat;
+        /// <summary>
+        /// Initializes a new instance of the TableRow class, belonging to the given Word document.
+        /// </summary>
+        /// <param name="document">WordDocument Object.</param>
+        public TableRow(WordDocument document) : base(document, null)
+        {
+        	cells = new CellCollection(this);
+            characterFormat = new CharacterFormat(Document);
+            rowFormat = new RowFormat();
+            rowFormat.c_DNW(this);
+        }
+        /// <summary>
+        /// Creates a new node that is a clone of this node.
+        /// </summary>
+        /// <returns>Cloned TableRow.</returns>
+		public TableRow Clone()
+		{
+			return (TableRow)c_NV1();
+		}
+		
+		/// <summary>
+        /// Appends a cell to the end of this row.
+        /// </summary>  
+        /// <returns>New TableCell.</returns>     
+        public TableCell AddCell()
+        {
+        	return AddCell(true);
+        }
+
+        /// <summary>
+        /// Appends a cell to the end of this row.
+        /// </summary>
+        /// <param name="isCopyFormat">Determine is need to copy a previous Cell format to new cell.</param>     
+        /// <returns>New TableCell.</returns>      
+        public TableCell AddCell(bool isCopyFormat)
+        {
+            TableCell cell = new TableCell(Document);
+            TableRow previousRow = this.PreviousSibling as TableRow;
+            TableCell previousCell = null;
+            // The template is the cell at the same index in the previous row, and only if that row
+            // has enough cells.
+            if (previousRow != null && previousRow.Cells.Count > this.Cells.Count)
+            {
+                previousCell = previousRow.Cells[this.Cells.Count];
+            }
+			
+			//must do,cell in next row may different with this row either in number and format.
+			if (isCopyFormat && previousCell != null)
+			{
+                cell.CellFormat.c_MMW(previousCell.CellFormat);
+                cell.Width = previousCell.Width;
+			}
+			else if (isCopyFormat && previousCell == null)
+			{
+			    cell.CellFormat.c_MMW(this.rowFormat);
+			}
+			            
+            this.Cells.Add(cell);
+            return cell;
+        }
+
+        /// <summary>
+        /// Gets the row`s Index.
+        /// </summary>
+        /// <returns>Row`s index.</returns>
+        public int GetRowIndex()
+        {
+            return c_WMW();
+        }
+
+        /// <summary>
+        /// Creates a copy of object.
+        /// </summary>
+        /// <returns>Returns copy of this table row.</returns>
+        internal override object c_NV1()
+        {         
+            // Formats and internal data are rebuilt so that the clone and this row share no
+            // mutable state.
+            TableRow clone = (TableRow)base.c_NV1();           
+            clone.characterFormat = new CharacterFormat(Document);
+            clone.characterFormat.c_MMW(RowCharacterFormat);
+            clone.rowFormat = new RowFormat(Document);
+            clone.rowFormat.c_MMW(this.RowFormat);
+            // The owner is assigned after c_MMW so the clone's format ends up pointing at the
+            // clone.
+            clone.rowFormat.c_DNW(clone);
+            // The byte array is copied rather than shared, so later changes to either row's data
+            // stay separate.
+            if (InternalData != null)
+            {
+                clone.internalData = new byte[InternalData.Length];
+                InternalData.CopyTo(clone.internalData, 0);
+            }
+            clone.cells = new CellCollection(clone);
+            // The cells are copied into a new collection owned by the clone.
+            Cells.c_ENW(clone.cells);
+            return clone;
+        }
+        internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
+        {
+            Node node = null;
+            for (int i = 0, count = ChildNodes.Count; i < count; i++)
+            {
+                node = ChildNodes[i] ;
+                node.c_WNW(document, ownerHolder);
+            }
+        }
+
+        private void EnsureFormatOwner()
+        {
+            if ((object)this.RowFormat.c_NLW != (object)this)
+            {
+                this.RowFormat.c_DNW(this);
+            }
+        }
+
+        /// <summary>
+        /// Converts the state of revision
+        /// </summary>
+        internal void ApplyRevision()
+        {
+             // Runs only while c_QYW is set. Clearing c_QYW and c_CUW at the end makes a second
+             // call do nothing.
+             if (this.RowFormat.c_QYW != null)
+             {
+                 c_B0A.c_JP2(this.RowFormat.c_QYW, this);
+                 c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
+                 this.RowFormat.c_KP2();
+                 this.RowFormat.c_OYW = true;
+                 this.RowFormat.c_CUW = null;
+                 this.RowFormat.c_QYW = null;
+             }
+        }
+
+        /// <summary>
+        /// Releases all resources used by this row.
+        /// </summary>
+        internal void Release()
+        {
+            // Each cell releases its own formats and children before the collection itself is
+            // dropped.
+            if (cells != null && cells.Count > 0)
+            {
+                int count = cells.Count;
+                TableCell cell = null;
+                for (int i = 0; i < count; i++)
+                {
+                    cell = cells[i];
+                    cell.Release();
+                    cell = null;
+                }
+                cells.Clear();
+                cells = null;
+            }
+            if (rowFormat != null)
+            {
+                rowFormat.c_ZNB();
+                rowFormat = null;
+            }
+            if (characterFormat != null)
+            {
+                characterFormat.c_ZNB();
+                characterFormat = null;
+            }
+        }
+    
+        private bool primaryMark;
+        private bool secondaryMark;
+
+        internal bool PrimaryMark
+        {
+            get
+            {
+                // True when set directly or when the row's character format has c_O3W set.
+                // Clearing the field does not override the format.
+                return primaryMark || this.RowCharacterFormat.c_O3W;
+            }
+
+            set
+            {
+               primaryMark = value;
+            }
+        }
+
+        internal bool SecondaryMark
+        {
+            get
+            {
+                return secondaryMark || this.RowCharacterFormat.c_P3W;
+            }
+
+            set
+            {
+                secondaryMark = value;
+            }
+        }
+
+        private bool isMarked;
+        internal bool IsMarked
+        {
+            get
+            {
+                return isMarked;
+            }
+            set
+            {
+                isMarked = value;
+            }
+        }
+        internal RowFormat alternateRowFormat;
+        
+        internal RowFormat AlternateRowFormat
+        {
+            get
+            {
+                // Created on first use. Unlike the cell version, no owner is assigned here.
+                if (alternateRowFormat == null)
+                {
+                    alternateRowFormat = new RowFormat();
+                }
+                return alternateRowFormat;
+            }
+        }
+
+        internal bool enabled = true;
+
+        internal override void c_LU1()
+        {
+            this.c_K1A.c_SNH("cells", Cells);
+            this.c_K1A.c_SNH("character-format", RowCharacterFormat);
+            this.c_K1A.c_SNH("table-format", this.RowFormat);
+        }
+
+        internal override void c_GU1(c_E1A writer)
+        {
+            if (InternalData != null)
+                writer.c_HU1("internal-data", InternalData);
+        }
+
+        internal override bool c_JU1(c_F1A reader)
+        {
+            bool b = base.c_JU1(reader);
+            if (reader.c_KU1 == "internal-data")
+            {
+                InternalData = reader.c_MU1();
+                b= true;
+            }
+            return b;
+        }
+
+        internal override void c_EU1(c_C1A writer)
+        {
+            // IsHeader is written before the c_UN2 check, so it is kept even when the rest of the
+            // row format is skipped.
+            if (IsHeader)
+                writer.c_FU1("IsHeader", IsHeader);
+
+            if (rowFormat.c_UN2())
+                return;
+
+            // Only a positive height is written. HeightType is still written, so an exact height
+            // can be rebuilt from it.
+            if (this.Height > 0)
+            {
+                writer.c_FU1("RowHeight", this.Height);
+            }
+            writer.c_FU1("HeightType", this.HeightType);
+        }
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            // Height has to be read before HeightType, because the HeightType setter may negate
+            // the height that is already loaded.
+            if (reader.c_YT1("RowHeight"))
+            {
+                this.Height = reader.c_RW1("RowHeight");
+            }
+            if (reader.c_YT1("IsHeader"))
+            {
+                this.IsHeader = reader.c_SHE("IsHeader");
+            }
+            if (reader.c_YT1("HeightType"))
+            {
+                HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
+            }
+        }
+        
+        /// <summary>
+        /// Initialize layout information.
+        /// </summary>
+        protected override void CreateLayoutInfo()
+        {
+            // Only a stored Exactly counts as exact here. Auto is not converted the way the
+            // HeightType getter converts it.
+            c_T41 = new TableLayoutInfo(this.heightType == TableRowHeightType.Exactly, this.Height);
+
+            InitLayoutSpacing();
+        }
+        void c_C2A.c_PQL(c_J0A visitor, c_H2A context)
+        {
+            visitor.c_QP2(this, context);   
+        }
+
+        /// <summary>
+        /// A quarter of the cell spacing is added to half of each border width to get the padding.
+        /// Example: CellSpacing 2 and a 1 pt border give 0.5 + 0.5 = 1 pt. The margin gets the half
+        /// border alone.
+        /// </summary>
+        private void InitLayoutSpacing()
+        {
+            float spacing = this.RowFormat.CellSpacing / 4;
+            float leftIndent = this.RowFormat.LeftIndent;
+
+            // With a CellSpacing of -1 or less, the padding and margin are not set here.
+            if (this.RowFormat.CellSpacing > -1)
+            { 
+                BorderCollection borders = this.RowFormat.Borders;
+                float left = borders.Left.LineWidth/2;
+                float top = borders.Top.LineWidth/2;
+                float right = borders.Right.LineWidth/2;
+                float bottom = borders.Bottom.LineWidth/2;
+                c_M3A padding = c_T41.c_GDY;
+                padding.c_YBG = left + spacing;
+                padding.c_O5L = top + spacing;
+                padding.c_ZBG = right + spacing;
+                padding.c_P5L = bottom + spacing;
+
+                c_M3A margin = c_T41.c_WJ2;
+                margin.c_YBG = left;
+                margin.c_O5L = top;
+                margin.c_ZBG = right;
+                margin.c_P5L = bottom;
+            }      
+             
+            // The left indent is added to the left margin whether or not the spacing block ran.
+            c_T41.c_WJ2.c_YBG += leftIndent;
+            
+             c_T41.c_RP2 = true;
+        }
+		}
+            
+    }

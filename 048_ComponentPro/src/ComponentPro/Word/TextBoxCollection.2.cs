@@ -1,0 +1,52 @@
+using System;
+using System.Data.OleDb;
+using System.Data.SqlServerCe;
+
+namespace ComponentPro.Word
+{
+    class TextBoxCollection : NodeCollection
+    {
+        public int Add(TextBox currentText)
+        {
+            return c_ELW.Add(currentText);
+        }
+
+        /// <summary>
+        /// The context argument is ignored; each new item is a text box paragraph item created by
+        /// the owning document.
+        /// </summary>
+        internal override OwnerHolder c_SGT(c_C1A context)
+        {
+            return Document.CreateParagraphItem(ParagraphItemType.TextBox);
+        }
+
+        internal override string c_ZMW()
+        {
+            return "textboxes";
+        }
+
+        public TextBox this[int index]
+        {
+            // Throws InvalidCastException if the stored node at index is not a TextBox.
+            get { return (TextBox)c_ELW[index]; }
+        }
+
+        /// <summary>
+        /// Shared static array returned by TypesOfElement, so every collection reports the same
+        /// single element type.
+        /// </summary>
+        private static readonly Type[] ElementTypes = new Type[] { typeof(TextBox) };
+
+        protected override Type[] TypesOfElement
+        {
+            get { return ElementTypes; }
+        }
+
+        /// <summary>
+        /// The document is passed to the base constructor as both of its arguments.
+        /// </summary>
+        public TextBoxCollection(WordDocument doc)
+            : base(doc, doc)
+        { }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Drawing;
+
+#nullable disable
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Represents height-resizable graphics header.
+    /// </summary>
+    internal interface c_F2A : c_E2A, c_C2A
+    {
+        /// <summary>
+        /// Returns the graphics header pieces.
+        /// </summary>
+        /// <param name="unitsConvertor">The <c>UnitsConvertor</c> object.</param>
+        /// <param name="pageSize">The page size.</param>
+        /// <returns>An array of graphics header pieces.</returns>
+        c_F2A[] c_OY3(c_J0A unitsConvertor, SizeF pageSize);
+    }
+}

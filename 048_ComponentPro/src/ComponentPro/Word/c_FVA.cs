@@ -1,0 +1,16 @@
+#nullable disable
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Represents an internal object.
+    /// </summary>
+    internal interface c_FVA
+    {
+        /// <summary>
+        /// Flush is declared alongside c_ZX on this internal object.
+        /// </summary>
+        c_OVA c_ZX { get; }
+
+        void Flush();
+    }
+}

@@ -1,0 +1,16 @@
+#nullable disable
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The values are consecutive from 0 to 5.
+    /// </summary>
+    internal enum c_GXA
+    {
+        A = 0,
+        B = 1,
+        C = 2,
+        D = 3,
+        E = 4,
+        F = 5,
+    }
+}

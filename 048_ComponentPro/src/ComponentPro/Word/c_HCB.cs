@@ -1,0 +1,1224 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Text;
+
+namespace ComponentPro.Word
+{
+	/// <summary>
+	/// Internal use only.
+	/// </summary>
+	[CLSCompliant(false)]
+    abstract internal partial class c_HCB : c_MBB
+	{
+		public c_ECB   c_LE8;
+		public c_JBB   c_PE8;
+		protected c_LCB    c_NZ0;
+		protected c_QDB  c_DH8;
+		protected int        c_EH8;
+		protected string            c_CH8  = string.Empty;		
+
+		protected c_DCB  c_RE8;
+		protected c_RDB     c_Z1M;
+	
+		protected int        c_EG8;
+		protected int        c_FG8;
+
+		private const int   NotFound  = -1;
+		private const int   FibWord2000  =  544;
+		private const int   FibWord2002  =  594;
+		private const int   FibWord2003  =  616;
+
+		private c_G4A paragraphProperties;
+		private c_H5A pieceProperties;
+		private c_H5A styledPieceProperties;
+		private c_A4A[]  tableMarks;
+		private bool  positionSaved;
+		private long  savedPosition  = NotFound;
+
+		private c_A4A  currentMark;
+		private c_A4A  previousMark;
+		private bool   markAtStart;
+
+		private bool   tableCreated;
+
+		private int   tableLevel;
+		private bool   isRowEnd;
+
+		public c_HCB( c_ECB c_U07 )
+		{
+			c_LE8  = c_U07;
+		}
+
+		protected c_HCB()
+		{
+		}
+
+		/// <summary>
+		/// 获取此段落的FRSID.
+		/// </summary>
+		public int c_DUW { get { return c_EH8;   } }
+
+		/// <summary>
+		/// District 段落特性表的所有PHE(即复杂文件中的bin 表)
+		/// </summary>
+		public c_LCB c_MTW { get { return c_NZ0; } }
+
+		/// <summary>
+		/// 返回内容类型
+		/// </summary>
+		public c_QDB c_EBX  { get { return c_DH8;   } }
+
+		/// <summary>
+		/// 段落的文本.
+		/// </summary>
+		public string c_KBX { get { return c_CH8;   }
+                              set { c_CH8 = value; }
+        }
+
+		/// <summary>
+		/// 段落属性.
+		/// </summary>
+		public c_G4A c_G4A { get { return paragraphProperties; } }
+
+		/// <summary>
+		/// 获取piece表的piece属性.
+		/// </summary>
+		public c_H5A c_H5A{ get { return pieceProperties; } }
+
+		/// <summary>
+		/// 获取字符属性的piece表的piece属性.
+		/// </summary>
+		public c_H5A c_B27 { get { return styledPieceProperties; } }
+
+		/// <summary>
+		/// 获取word最末尾保存数据的PAPX FKP位置.
+		/// </summary>
+		public c_KNA c_KNA { get { return c_PE8.c_VGX.c_KNA; } }
+
+		/// <summary>
+		/// 指示段落属性是否为表格线.
+		/// </summary>
+		public bool c_FGX { get { return this.c_H5A.c_LVW; } }
+
+        /// <summary>
+        /// 获取或设置word文档最末尾保存数据的FSIB位置.
+        /// </summary>
+        public c_D8A c_QWW { get { return c_PE8.c_VGX.c_QWW; }
+                             set { c_PE8.c_VGX.c_QWW = value; }
+        }
+
+		public c_R4A c_R4A {
+			get { return c_PE8.c_VGX.c_R4A; }
+		}
+
+        /// <summary>
+        /// 返回FFA
+        /// </summary>
+        public c_FDB c_VGX { get { return c_PE8.c_VGX; } }
+
+		/// <summary>
+		/// 获取或设置内容在文件中的位置.
+		/// </summary>
+		public int c_BCX {
+			// Converts between the stream's file position and the CP held by c_VGX, in both
+			// directions.
+			get { int cp = (int) c_PE8.c_VGX.c_VH8( ( uint )c_LE8.c_D57.Position );
+				  return cp;
+				}
+			set { uint fc = c_PE8.c_VGX.c_L77( ( uint )value );
+				  c_LE8.c_D57.Position = fc;
+				} 
+
+		}
+
+		/// <summary>
+		/// 获取或设置长字符属性（CHPX）的在文档中的位置偏移
+		/// 返回数组，其中各项为 位置偏移,CHPX的FKP位置,偏移
+		/// </summary>
+		public c_A4A[] c_TKX { get 
+								{ if( tableMarks== null )
+								  { tableMarks = c_PE8.c_VGX.c_D27(); }
+                                  return tableMarks;
+                                  
+								}
+							   set { tableMarks = value; }
+								
+							 }
+
+		public c_A4A c_UAX {
+			get { return currentMark; }
+			set { currentMark = value; }
+		}
+
+		public c_A4A c_HBX {
+			get { return previousMark; }
+			set { previousMark = value; }
+		}
+
+		/// <summary>
+		/// 指示表格是否已创建.
+		/// </summary>
+		public bool c_JBX { 
+			get { return tableCreated; }
+			set { tableCreated = value; }
+		}
+
+		public bool c_WAX {
+			get { return markAtStart; }
+		}
+
+		public DocumentVersion c_HUD {
+			get { return GetDocumentVersion(); }
+		}
+		protected Encoding c_D3B {
+            get { return c_PE8.c_VGX.c_XH8(c_LE8.c_D57.Position); }
+		}
+
+		/// <summary>
+		/// 获取当前段落或piece的中文字符的长度.
+		/// </summary>
+		protected internal int c_T77 {
+			get { int charSize = 1 ;
+				  // Encodings other than ASCII, UTF8 and Unicode also count as one byte per
+				  // character.
+				  if ( c_D3B == Encoding.ASCII || c_D3B == Encoding.UTF8 ) {
+				  	charSize = 1 ;
+				  } else if ( c_D3B == Encoding.Unicode ) {
+				  	charSize = 2 ;
+				  }
+				  return charSize ;
+				}
+		}
+
+        /// <summary>
+        /// 获取当前段落对应的FRSID.
+        /// </summary>
+        protected c_MCB c_ZH8
+        {
+			get { return c_MTW.c_F4W( c_DUW ); }
+		}
+
+		/// <summary>
+		/// 获取内容在内存中(FileCache)的位置.
+		/// </summary>
+		internal int c_WJX {
+			get { return c_EG8; }
+		}
+		internal int c_WBX {
+			get { return c_FG8; }
+		}
+
+		/// <summary>
+		/// 移至下一段落
+		/// </summary>
+		/// <returns>返回当前piece的类型.
+		/// <para>如果返回DocEnd则表示没有找到文档.</para>
+		/// <para>如果返回piece，piece则表示无法找到下一个段落块.</para></returns>
+        public virtual c_QDB c_W9W() {
+            // Undoes any position saved by c_DG8 before reading, so the text is always read from
+            // the saved position.
+            c_LKX() ;		
+			c_DH8  = c_QDB.A ;
+			c_CH8  = string.Empty ;
+			int length = GetTextLength() ;
+			// A document end (F) or the end of the character runs (V) produces no read. The type
+			// set by GetTextLength is then returned as it is.
+			if ( c_DH8 != c_QDB.F && c_DH8 != c_QDB.V && length > 0 ) {
+				c_EG8 = c_FG8 ;
+				c_RE8.c_BCX += ReadText( length ) ;
+				// c_EG8 and c_FG8 bracket this text in character units. The end of one call
+				// becomes the start of the next.
+				c_FG8 = c_EG8 + c_CH8.Length ;
+				c_CJ8() ;
+			}
+			return c_DH8 ;
+        }
+
+		public virtual c_OBB c_HEX() {
+			return c_PE8.c_HEX( c_LE8 , this.c_G4A.c_UXW ) ;
+		}
+
+		public c_W9A c_DDX() {
+			c_LKX();
+			c_G8A fspa = c_ADX();
+            if (fspa == null)
+                return null;
+
+            c_W9A shape = null;
+			// An unknown shape id or an unhandled shape kind returns null.
+			if ( c_QWW.c_N6W.ContainsKey( fspa.c_RZW ) ){
+				c_S9A sdp = c_QWW.c_N6W[ fspa.c_RZW ] as c_S9A ;
+				if ( sdp != null ) {
+					switch( sdp.c_K0W.c_GXA ) {
+					case c_BAB.UE :
+						shape = CreateShape( sdp , fspa ) ;
+						break ;
+                    case c_BAB.ZC :
+						shape = CreatePicture( sdp , fspa ) ;
+						break ;
+					}
+				}
+			}
+			return shape ;
+		}
+
+        /// <summary>
+        /// 创建图片
+        /// </summary>
+        public c_V4A c_EEX(FieldType c_LHP)
+        {
+            c_LE8.c_ZCG.Position = c_G4A.c_UXW;
+			return new c_V4A(c_LHP, c_LE8.c_C6J);
+        }
+
+        /// <summary>
+        /// 判断为水印,以及识别其效果及种类
+        /// </summary>
+        public bool c_YCX(WordDocument c_TDN)
+        {
+            bool blnSucessful = false;
+            // Only a c_OCB is checked for watermarks. Every other instance returns false.
+            if (this is c_OCB)
+            {
+                c_LKX();
+                c_G8A fspa = c_ADX();
+                if (fspa == null)
+                    return false;
+
+                c_S9A sdp = null;
+                if (c_QWW.c_N6W.ContainsKey(fspa.c_RZW))
+                {
+                    sdp = c_QWW.c_N6W[fspa.c_RZW] as c_S9A;
+                }
+                if (sdp != null && IsWatermark(sdp))
+                {
+                    blnSucessful = true;
+                    // Only the first watermark found is loaded into the document. Any later
+                    // watermark shape is only passed to c_FE7 with true.
+                    if (c_TDN.Watermark.Type == WatermarkType.None)
+                    {
+                        if (sdp.c_K0W.c_GXA == c_BAB.DG)
+                        {
+                            LoadTextWatermark(sdp, c_TDN);
+                            (c_TDN.Watermark as TextWatermark).c_Y3X = fspa.c_PYL;
+                            (c_TDN.Watermark as TextWatermark).c_A4X = fspa.c_VQH;//传递宽度和高度
+                        }
+                        else if (sdp.c_K0W.c_GXA == c_BAB.ZC || sdp.c_K0W.c_GXA == c_BAB.EB)
+                        {
+                            LoadPictureWatermark(sdp, c_TDN, fspa);
+                        }
+                    }
+                    else
+                        c_QWW.c_FE7(sdp.c_K0W.c_SZW, true);
+                }
+            }
+            return blnSucessful;
+        }
+
+        /// <summary>
+        /// 返回段落属性FKP中CHPX的位置偏移数组[1]表示有多少个
+        /// </summary>
+        public c_A4A[] c_D27() {
+            tableMarks = c_PE8.c_VGX.c_D27();
+            return tableMarks;
+		}
+		
+		public bool c_HJ8() {
+			bool result = true ;
+			long position = c_LE8.c_D57.Position ;
+			if ( c_RE8.c_O97( position ) || c_KJ8( position ) < 0L ) {
+				result = false ;
+			}
+			return result ;
+		}
+		public virtual void c_DG8() {
+			// Only the first call saves a position. Later calls keep the earlier one until c_LKX
+			// restores it.
+			if ( ! positionSaved ) {
+				savedPosition   = c_LE8.c_D57.Position ;
+				positionSaved = true ;
+			}
+		}
+		public virtual void c_LKX() {
+			if ( positionSaved ) {
+				c_LE8.c_D57.Position = savedPosition ;
+				positionSaved  = false ;
+			}
+		}
+		public bool c_SFX() {
+			return c_PE8.c_VGX.c_SFX() ;
+		}
+		internal void c_SBX() {
+            if (currentMark == null) return;
+
+			// Writes the level and position of the copy handed out by TakeMark back into the
+			// shared array, onto the same end that TakeMark blanked.
+			int index = currentMark.c_W6G ;
+			if ( markAtStart ) {
+				tableMarks[ index ].c_DCX = currentMark.c_DCX ;
+				tableMarks[ index ].c_GCX = currentMark.c_GCX ;
+			} else {
+				tableMarks[ index ].c_UPW = currentMark.c_UPW ;
+				tableMarks[ index ].c_YBX = currentMark.c_YBX ;
+			}
+			currentMark  = null ;
+		}
+
+		protected void c_WE8() {
+			if ( tableMarks == null ) {
+				tableMarks = c_PE8.c_VGX.c_D27() ;
+			}
+		}
+        #region 段落处理  
+
+		/// <summary>
+		/// 确保帧集合存在并获取当前段落的FRSID.
+		/// </summary>
+		protected virtual void c_NE8() {
+			if ( c_NZ0 == null ) {
+				c_NZ0 = new c_LCB() ;
+			}
+			c_EH8 = c_NZ0.c_MJ8 ;
+		}
+
+		protected virtual long c_KJ8( long c_JJ8 ) {
+			// The formats are refreshed only when the position leaves the current range, so
+			// formats are rebuilt once per range and not once per read.
+			if ( ! c_RE8.c_N97( c_JJ8 ) ) {
+				c_GG8( c_JJ8 ) ;
+			}
+			return c_RE8.c_O77( c_JJ8 ) ;
+		}
+
+		protected virtual void c_GG8( long c_VS6 ) {
+			if ( c_RE8.c_M97( c_VS6 ) ) {
+				c_YE8() ;
+			} 
+			if ( c_RE8.c_L97( c_VS6 ) ) {
+				c_ZE8() ;
+			}
+		}
+        #endregion
+        #region 文字类型及获取文本
+		protected virtual void c_CJ8() {
+			// Text of more than one character is always plain text. Only a single character is
+			// classified.
+			if ( c_CH8.Length > 1 ) {
+				c_DH8 = c_QDB.A ;
+				return ;
+			} else if ( c_CH8.Length == 1 ) {
+				switch ( c_CH8[ 0 ] ) {
+				case '\x005' :
+					c_DH8 = c_QDB.R ;
+					break ;
+				case '\r' :
+					// When c_JVW is above 1, the flags on the piece decide between row end without
+					// a terminator (K), table end (M) and paragraph end (B).
+					if ( this.c_H5A.c_JVW > 1 ) {
+						if( this.c_H5A.c_MYW ) {
+							//当前piece是一个无结束符的单元格行 
+							c_DH8 = c_QDB.K ;
+						} else if( this.c_H5A.c_KYW ) {
+							c_DH8 = c_QDB.M ;
+						} else {
+							c_DH8 = c_QDB.B ;
+						}
+					} else {
+						//是单元内的段落 
+						if( Array.BinarySearch( c_PE8.c_VGX.c_J77.c_EZ5 , c_BCX ) > 0 && c_BCX != c_PE8.c_V07.c_E85 ) {
+							//是单元
+							//最后一个单元跟后续结束符是在同一个PCE中 
+							c_DH8 = c_QDB.C ;
+						} else {
+							c_DH8 = c_QDB.B ;
+						}
+					}
+					break ;
+				case '\x001' :
+					c_DH8 = c_QDB.G ;
+					break ;
+				case '\x008' :
+					c_DH8 = c_QDB.H ;
+					break ;
+				case '\f':
+					int[] fcClx = c_PE8.c_W07.c_H77.c_J77.c_EZ5;
+					// The '\f' is classed as C when the next piece boundary, converted back,
+					// equals the stream position. Otherwise it is D.
+					int pos = fcClx[ ( c_RE8 as c_WBB ).c_B77 + 1 ];
+					uint cpPos = c_PE8.c_W07.c_H77.c_L77( ( uint )pos );
+					
+					if( cpPos == c_LE8.c_D57.Position ) {
+						c_DH8 = c_QDB.C ;
+					} else {
+						c_DH8 = c_QDB.D ;
+					}
+					break ;
+				case '\x00E' :    //14
+					c_DH8 = c_QDB.E ;
+					break ;
+				case '\x007' :
+					//由于可能存在字段内嵌套的问题，因此不能判断字段的开始和结束 
+					if( this.c_H5A.c_JYW || this.c_H5A.c_CUW.c_HC3(29706)!=null ) {
+						//目录中有TOC域类型URL需要特别处理 
+						c_DH8 = c_QDB.K ;
+					} else if( this.c_H5A.c_LVW ) {
+						//域尾包含表格尾的情况 
+						c_DH8 = c_QDB.M ;
+					} else {
+						c_DH8 = c_QDB.J ;
+					}
+					break ;
+				case '\x002' :
+					//自动编号 
+					c_DH8 = c_QDB.L ;
+					break ;
+				case '\x013' :
+					c_DH8 = c_QDB.N ;
+					break ;
+				case '\x014' :
+					c_DH8 = c_QDB.O ;
+					break ;
+				case '\x015' :
+					c_DH8 = c_QDB.P ;
+					break ;
+				case '\v':
+					c_DH8 = c_QDB.S ;
+					break ;
+				case '\x028' :
+					//doc的注释问题 
+					if( this.c_G4A.c_CUW[27145] != null ) {
+						c_DH8 = c_QDB.T ;
+					} else {
+						c_DH8 = c_QDB.A ;
+					}
+					break ;
+				case '\0' :
+					c_DH8 = c_QDB.U ;
+					break ;
+				default :
+					c_DH8 = c_QDB.A ;
+					break ;
+				}
+			} else if( c_CH8.Length == 0  ) {
+                c_DH8  = c_QDB.A ;
+            }			
+		}
+
+        #endregion
+        #region 帧处理
+		protected void c_YE8() {
+			c_J4A sprms = c_RE8.c_U87 ;
+			paragraphProperties = new c_G4A( sprms, c_MTW);
+		}
+
+		protected void c_ZE8() {
+			c_K5A pieceSprms = c_RE8.c_W87 ;
+			c_K5A hugeSprms = null ;
+			_ = pieceSprms.c_NY2.c_XTY;
+
+            if (pieceSprms.c_NY2[26181] != null || pieceSprms.c_NY2[26182] != null )
+            {
+                byte[] bufPiecesGrpprl;
+                int sepxOffset;
+                short sepxLengthTemp;
+				{
+					bufPiecesGrpprl = pieceSprms.c_NY2.c_HC3(26182);
+					if ( bufPiecesGrpprl == null ) {
+						bufPiecesGrpprl = pieceSprms.c_NY2.c_HC3(26181);
+					}					
+					if ( bufPiecesGrpprl != null && bufPiecesGrpprl.Length >= 4 ) {
+						sepxOffset  = BitConverter.ToInt32(bufPiecesGrpprl, 0);
+						// The offset must leave room for the 2-byte length. The length must then
+						// fit in the rest of the stream; otherwise the piece's own sprms are used.
+						if ( sepxOffset >= 0 && sepxOffset <= c_LE8.c_ZCG.Length - 2 ) {
+							c_LE8.c_ZCG.Position = sepxOffset;
+							bufPiecesGrpprl = new byte[ 2 ] ;
+							int read = c_LE8.c_ZCG.Read( bufPiecesGrpprl , 0 , bufPiecesGrpprl.Length );
+							if ( read == bufPiecesGrpprl.Length ) {
+								sepxLengthTemp = BitConverter.ToInt16(bufPiecesGrpprl, 0);
+								if ( sepxLengthTemp >= 0 && sepxLengthTemp <= c_LE8.c_ZCG.Length - c_LE8.c_ZCG.Position ) {
+									hugeSprms = new c_K5A( c_LE8.c_ZCG , ( int )sepxLengthTemp , true ) ;
+								}
+							}
+						}
+					}
+
+				}
+			}
+			// If there is no usable external grpprl, the piece formats fall back to the sprms
+			// stored in the piece.
+			if ( hugeSprms == null ) {
+				hugeSprms = pieceSprms ;
+			}
+			c_EH8 = pieceSprms.c_AN6 ;
+			c_MCB fsFRSID = c_ZH8;
+			//piece格式表
+			pieceProperties = new c_H5A(hugeSprms);
+			//新建一个FRSID格式表的piece
+			styledPieceProperties = new c_H5A(hugeSprms,fsFRSID.c_H5A);
+		}
+
+        #endregion
+        #region 读取帧数据
+        /// <summary>
+        /// 获取该段落的文本
+        /// </summary>
+        /// <param name="c_KTB"></param>
+        protected void c_AK8(int c_KTB)
+        {
+            // Reads exactly c_KTB bytes and decodes them with the encoding of the current
+            // position.
+            if (c_KTB < 1)
+                throw new ArgumentOutOfRangeException("length must be larger than 0");
+
+            byte[] buf = new byte[c_KTB];
+            c_LE8.c_D57.Read(buf, 0, c_KTB);
+            c_CH8 = c_D3B.GetString(buf);
+        }
+		protected int c_BG8( int c_VUG , int c_KTB ) {
+			// Gives the CP distance from c_VUG to the current position, less c_KTB.
+			return ( int )( this.c_VGX.c_VH8( ( uint )c_LE8.c_D57.Position ) - this.c_VGX.c_VH8( ( uint )c_VUG ) - c_KTB );
+		}
+        #endregion
+        #region 水印
+
+        /// <summary>
+        /// 判断是否为水印
+        /// </summary>
+        /// <param name="sdp"></param>
+        private bool IsWatermark(c_S9A sdp)
+        {
+            bool IsWater = false;
+            byte[] wImage = sdp.c_WN7(896);
+            if (wImage != null)
+            {
+                string content = System.Text.Encoding.Unicode.GetString(wImage);
+                // The watermark is recognised by the Unicode text of property 896 starting with
+                // one of these two markers.
+                if (content.StartsWith("WordPictureWatermark") || content.StartsWith("PowerPlusWaterMarkObject"))
+                {
+                    IsWater = true;
+                }
+            }
+
+            return IsWater;
+        }
+        private c_Z9A CreateShape( c_S9A sdp , c_G8A fspa ) {
+			c_Z9A shape = new c_Z9A() ;
+            SetFloatingProperties(fspa, shape, sdp);
+            SetShapeFormat(shape, sdp);
+
+			return shape ;
+		}
+
+        private c_V9A CreatePicture(c_S9A sdp, c_G8A fspa)
+        {
+            c_AAB blip = c_S9A.c_XR7(sdp);
+            c_V9A picture = null;
+			if ( blip != null ) {
+				try {
+					// A blip of this kind with c_QGB equal to 0 is built from c_GN7, and c_KDX is
+					// set on the picture. All other blips use c_T0W.
+					if( blip is c_W8A && ( ( c_W8A )blip ).c_QGB == 0 ) {
+						//如果c_W8A.c_QGB == 0而c_W8A == c_AD2等，在引擎内部会去掉，图片的头，据说
+						//是怕有些图片不能用图片的头解码 
+						picture = new c_V9A( ( ( c_W8A )blip ).c_GN7 ) ;
+						picture.c_KDX  = true ;
+					} else {
+						picture = new c_V9A( blip.c_T0W ) ;
+					}
+                    picture.c_MDX = blip.c_FKB.Equals(c_YYA.C) || blip.c_FKB.Equals(c_YYA.G);
+				} catch(ArgumentException) {
+					throw new ArgumentException("Document image format is incorrect.");
+				}
+                SetFloatingProperties(fspa, picture,sdp);
+                SetPictureDescription(picture, sdp);
+            }
+			return picture ;
+		}
+
+
+       
+        /// <summary>
+        /// 设置浮动图形属性
+        /// </summary>
+        /// <param name="fspa"></param>
+        /// <param name="shape"></param>
+        /// <param name="sdp"></param>
+        private void SetFloatingProperties(c_G8A fspa, c_W9A shape , c_S9A sdp ) {
+			shape.c_NDX.c_PYL = fspa.c_PYL ;
+			shape.c_NDX.c_HZW = fspa.c_HZW ;
+			shape.c_NDX.c_JZW = fspa.c_JZW ;
+			shape.c_NDX.c_RZW = fspa.c_RZW ;
+			shape.c_NDX.c_OZW = fspa.c_OZW ;
+			shape.c_NDX.c_LZW = fspa.c_LZW ;
+			shape.c_NDX.c_VQH = fspa.c_VQH ;
+			shape.c_NDX.c_KZW = fspa.c_KZW ;
+			shape.c_NDX.c_YK7 = fspa.c_YK7 ;
+			shape.c_NDX.c_ZK7 = fspa.c_ZK7 ;
+			shape.c_NDX.c_MZW = fspa.c_MZW ;
+			shape.c_NDX.c_RZW = fspa.c_RZW ;
+			shape.c_NDX.c_BDX = ( this is c_OCB ) ? true : false ;
+			if( sdp.c_RDX != null ) {
+				// Values other than 1 to 3 leave the alignment unchanged.
+				switch( sdp.c_RDX.c_A63 ) {
+				case 1 :
+					shape.c_NDX.c_PZW = WordHorizontalAlignment.Left ;
+					break ;
+				case 2 :
+					shape.c_NDX.c_PZW = WordHorizontalAlignment.Center ;
+					break ;
+				case 3 :
+					shape.c_NDX.c_PZW = WordHorizontalAlignment.Right ;
+					break ;
+				default :
+					break ;
+				}
+			}
+			uint value = sdp.c_R6W( 959 ) ;
+			// Only bit 0x20 is used. A missing value gives false.
+			if( value != uint.MaxValue ) {
+				shape.c_NDX.c_NZW = ( value & 0x00000020 ) == 0x00000020 ;
+			} else {
+				shape.c_NDX.c_NZW = false ;
+			}
+		}
+
+        /// <summary>
+        /// 设置浮动图片的边线（如果图片有），大小，填充色等
+        /// </summary>
+        /// <param name="shape"></param>
+        /// <param name="sdp"></param>
+        private void SetShapeFormat(c_Z9A shape, c_S9A sdp) {
+            uint value = sdp.c_R6W(459);
+            if (value != uint.MaxValue)
+            {
+                // For example, a raw value of 25400 gives 2.0.
+                shape.c_BBB.c_Q53 = (float)value / 12700f;
+            }
+            value = sdp.c_R6W(461);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_P53 = (TextBoxLineStyle)value;
+            }
+            value = sdp.c_R6W(462);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_O53 = (DashStyle)value;
+            }
+            value = sdp.c_R6W(133);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_S53 = (WrapType)value;
+            }
+            value = sdp.c_R6W(385);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_N53 = c_KDB.c_A43(value);
+            }
+            value = sdp.c_R6W(448);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_JZ3 = c_KDB.c_A43(value);
+            }
+            value = sdp.c_R6W(447);
+            // A missing property returns uint.MaxValue, which has bit 0x10 set, so a shape with no
+            // value counts as filled.
+            bool filled = (value & 0x00000010) == 0x00000010;
+            if (!filled)
+            {
+                shape.c_BBB.c_N53 = System.Drawing.Color.Empty;
+            }
+            value = sdp.c_R6W(511);
+            if (value != uint.MaxValue)
+            {
+                // c_R53 is true when bit 0x08 is clear.
+                shape.c_BBB.c_R53 = (value & 0x00000008) == 0x00000000;
+            }
+            shape.c_BBB.c_T53 = sdp.c_R6W(128);
+            if (sdp.c_RDX != null)
+            {
+                if (sdp.c_RDX.c_A63 != uint.MaxValue)
+                {
+                    shape.c_BBB.c_PZW = (WordHorizontalAlignment)sdp.c_RDX.c_A63;
+                }
+                if (sdp.c_RDX.c_B63 != uint.MaxValue)
+                {
+                    shape.c_BBB.c_QZW = (WordVerticalAlignment)sdp.c_RDX.c_B63;
+                }
+                if (sdp.c_RDX.c_C63 != uint.MaxValue)
+                {
+                    shape.c_BBB.c_HZW = (HorizontalOrigin)sdp.c_RDX.c_C63;
+                }
+                if (sdp.c_RDX.c_D63 != uint.MaxValue)
+                {
+                    shape.c_BBB.c_JZW = (VerticalOrigin)sdp.c_RDX.c_D63;
+                }
+            }
+            value = sdp.c_R6W(129);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_M2Y = value;
+            }
+            value = sdp.c_R6W(131);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_L2Y = value;
+            }
+            value = sdp.c_R6W(130);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_N2Y = value;
+            }
+            value = sdp.c_R6W(132);
+            if (value != uint.MaxValue)
+            {
+                shape.c_BBB.c_O2Y = value;
+            }
+        }
+
+        private void LoadTextWatermark(c_S9A sdp, WordDocument document)
+        {
+            // 解决水印信息
+            document.c_LUW(WatermarkType.TextWatermark);
+            TextWatermark wwTextWatermark = document.Watermark as TextWatermark;
+            byte[] wImage = sdp.c_WN7(192);
+            if (wImage != null)
+            {
+                string text = System.Text.Encoding.Unicode.GetString(wImage);
+                wwTextWatermark.Text = text;
+            }
+            //<!--FontSize-->
+            uint wTemp = sdp.c_R6W(195);
+            if (wTemp != uint.MaxValue)
+            {
+                // The size is held in the high 16 bits. For example, 0x00240000 gives 36.
+                wwTextWatermark.Size = (float)(wTemp >> 16);
+            }
+            //<!--FontName-->
+            wImage = sdp.c_WN7(197);
+            if (wImage != null)
+            {
+                wwTextWatermark.FontName = System.Text.Encoding.Unicode.GetString(wImage);
+            }
+            //<!--Color-->
+            wTemp = sdp.c_R6W(385);
+            if (wTemp != uint.MaxValue)
+            {
+                wwTextWatermark.Color = c_KDB.c_A43(wTemp);
+            }
+            //<!--Semitransparent-->
+            wTemp = sdp.c_R6W(386);
+            if (wTemp == uint.MaxValue)
+                wwTextWatermark.Semitransparent = false;
+            //<!--Layout-->
+            wTemp = sdp.c_R6W(4);
+            if (wTemp == uint.MaxValue)
+                wwTextWatermark.Layout = WatermarkLayout.Horizontal;
+        }
+
+        private void LoadPictureWatermark(c_S9A sdp, WordDocument document, c_G8A fspa)
+        {
+            document.c_LUW(WatermarkType.PictureWatermark);
+            PictureWatermark wwPictureWatermark = document.Watermark as PictureWatermark;
+            //<!--picutre data-->
+            if (sdp.c_NJ7 > 0)
+            {
+                int nImageSegment = sdp.c_NJ7 - 1;
+                c_M8A wPicture = c_QWW.c_T6W.c_X7A.c_YCG[nImageSegment] as c_M8A;
+                if (wPicture != null && wPicture.c_W7A != null)
+                {
+                    wwPictureWatermark.Picture = wPicture.c_W7A.c_XYA;
+                    wwPictureWatermark.c_R01 = sdp.c_NJ7;
+                    UnitsConvertor convertor = c_RWA.c_S9W;
+                    _ = wwPictureWatermark.Picture;
+                    float imageHeight = 15;
+                    // The anchor size is divided by 15 to get pixels, which are then converted to
+                    // points. For example, 1500 gives 100 pixels.
+                    wwPictureWatermark.c_O3X.Height = convertor.ConvertFromPixels((float)fspa.c_PYL / imageHeight, PrintUnits.Point);
+                    wwPictureWatermark.c_O3X.Width = convertor.ConvertFromPixels((float)fspa.c_VQH / imageHeight, PrintUnits.Point);
+                }
+            }
+            //褪色
+            uint wTemp1 = sdp.c_R6W(265);
+            uint wTemp2 = sdp.c_R6W(264);
+            // Washout is true when either property 264 or 265 is present.
+            wwPictureWatermark.Washout = !(wTemp1 == uint.MaxValue && wTemp2 == uint.MaxValue);//有值就为真
+        }
+
+
+        private void SetPictureDescription(c_V9A picture , c_S9A sdp ) {
+			byte[] data;
+			data = sdp.c_WN7(897);
+            if (data != null)
+            {
+                // Null characters are removed from the description text.
+                picture.c_QDX.c_UZW = System.Text.Encoding.Unicode.GetString(data).Replace("\0", string.Empty);
+            }
+		}
+
+        #endregion
+
+        
+		#region 帧类型及大小
+		private int ReadText( int length ) {
+			//这个方法在读取一个段落
+			this.c_AK8( length ) ;
+			if ( c_CH8.Length > 1 ) {
+				int index  = -1 ;
+				//括号
+				if( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139] == null) {
+					c_CH8  = string.Empty ;
+					return length ;
+				}
+				//杠线
+				if( c_CH8.Length > 10 && IsRepeatedFiller()) {
+					c_CH8  = string.Empty ;
+					return length ;
+				}
+				
+				c_CH8 = c_CH8.Trim( '\0' ) ;
+				if ( ( index = c_CH8.IndexOfAny( c_ODB.c_KK8 ) ) > NotFound ) {
+					// A terminator in first place is kept as a one-character piece, so every call
+					// consumes at least one character and the walk always moves forward.
+					if( index == 0 ) {
+						index  = 1 ;
+					}
+					c_CH8  = c_CH8.Substring( 0 , index ) ;
+					// Moves the stream back so the next read starts at the terminator. The index
+					// counts characters and the length counts bytes, so the index is scaled by
+					// c_T77. For example, a 20-byte Unicode read with the terminator at index 3
+					// moves back by 20 - 3*2 = 14 bytes.
+					c_LE8.c_D57.Position -= length - index*c_T77 ;
+					return index ;
+				}
+			}
+			return length ;
+		}
+
+        /// <summary>
+        /// B8200范围内的结束符，
+        /// </summary>
+        /// <param name="length"></param>
+        private int TrimAtTerminator(int length)
+        {
+            int index = NotFound;
+            if ((index = c_CH8.IndexOfAny(c_ODB.c_KK8)) > NotFound)
+            {
+                if (index == 0)
+                {
+                    index = 1;
+                }
+                c_CH8 = c_CH8.Substring(0, index);
+                c_LE8.c_D57.Position -= length - index * c_T77;
+                length = index;
+            }
+            return length;
+        }
+
+		private bool IsRepeatedFiller() {
+			bool result = false ;
+			// The text is a filler only when it starts with '\0' and every later character is the
+			// same. For example, "\0----" qualifies and "\0-+-" does not.
+			if ( c_CH8[ 0 ] == '\x000' ) {
+				result = true ;
+				for ( int i = 1 ; i < c_CH8.Length - 1 ; i++ ) {
+					if ( c_CH8[ i ] != c_CH8[ i + 1 ] ) {
+						result = false ;
+						break ;
+					}
+				}
+			}
+			return result ;
+		}
+		#endregion
+
+        #region 获取段落类型，长度 
+        private int GetTextLength() {
+            //返回为段落的CP范围值，指向了文档的实体内容 
+            long lCurPos;
+            long lFCPos;
+            lCurPos = c_LE8.c_D57.Position ;
+            //如果判断开始位置为文档的末尾则返回，并判断类型为到达文档结尾，则开始尾和结束位置相等即数长度为0
+            if ( c_RE8.c_O97( lCurPos ) ) {
+				c_DH8  = c_QDB.F ;
+                return 0 ;
+			}
+            //取对应c_LE8开始位置的CP范围
+            lFCPos = c_KJ8( lCurPos ) ;
+            //当前CP范围文件开始位置为文档中CHP的末尾则返回，并判断类型为到达文档结尾，则开始尾和结束位置相等即数长度为0
+            if (c_RE8.c_E87(lCurPos))
+            {
+				c_DH8  = c_QDB.V ;
+                return 0 ;
+			}
+			if ( lFCPos < 0L ) {
+				c_DH8  = c_QDB.F ;
+                return 0 ;
+			}
+
+            // A c_NCB with c_LK8 set returns zero length and plain type without reading.
+            if ((object)this is c_NCB && ((object)this as c_NCB).c_LK8)
+            {
+                // detect whether this pce is the TOC-field end.
+                c_DH8 = c_QDB.A;
+                return 0;
+            }
+			
+			// Table marks, once loaded, can shorten the piece so that it stops at the nearest
+			// boundary.
+			if( tableMarks != null && tableMarks.Length > 0) {
+				return GetLengthToMark( ( int )lCurPos , ( int )lFCPos ) ;
+			} 
+            
+            //返回文件尾和文件头的间距
+			return( int )( lFCPos - lCurPos ) ;
+		}
+
+		private bool IsMarked() {
+			if ( this is c_RCB ) return ( ( c_RCB )this ).c_OK8 ;
+			else return( this is c_PCB && ( ( c_PCB )this ).c_OK8 );
+		}
+
+		//按钮 
+        private int GetControlLength(int start, int end)
+        {
+            int length = end - start;
+            c_EWA<int, c_Q4A> plcf = c_PE8.c_VGX.c_R4A.c_CH6(c_Z1M);
+            if (plcf != null)
+            {
+                int cp = c_BCX;
+                var keys = new System.Collections.Generic.List<int>();
+                foreach (int key in plcf.Keys)
+                {
+                    //前后大于当前位置的小节相同属性的段落
+                    if (key >= cp || key <= end)
+                        keys.Add(key);
+                }
+                if (keys.Count > 0)
+                {
+                    keys.Sort();
+                    length = keys[0] - cp;
+                    if (length == 0)
+                        length = 1;                    
+                }
+            }
+            
+            return length;
+        }
+		
+		private bool UpdateRowState( int length ) {
+			isRowEnd  = false ;
+			if( length < 0 ) {
+				return false ;
+			}
+			if ( c_DH8 == c_QDB.M ) {
+				tableLevel ++ ;
+				isRowEnd  = true ;
+			} else if ( c_DH8 == c_QDB.K ) {
+				tableLevel  = 0 ;
+			}
+			if ( c_CH8 == string.Empty || IsRepeatedFiller() || ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139]==null) ) {
+				c_CH8  = string.Empty ;
+				return false ;
+			}
+			return true ;
+		}
+		
+		private int GetMarkLength( int start , int limit ) {
+			int cp = markAtStart ? currentMark.c_DCX : currentMark.c_UPW ;
+			int markPos = ( int )c_PE8.c_VGX.c_L77( ( uint )cp ) ;
+			if( markPos > limit ) {
+				markPos  = limit ;
+			}
+			return markPos - start ;
+		}
+
+		private int GetLengthToMark( long start , long end ) {
+			currentMark  = null ;
+			int length = ( int )( end - start ) ;
+            int textLength = PeekTextLength(length);
+			if( textLength == NotFound ) {		//-1 
+				//当前piece不是结束符 
+				return length ;
+			}
+			int cpStart = c_BCX ;
+			int cpEnd = cpStart + textLength ;
+			if( c_FGX ) {
+				//修正文中的表格线 
+				FindTableBorderMark( cpStart , cpEnd ) ;
+				// When a table boundary is found, the table handling consumes the piece. A row end
+				// returns the full length, and any other boundary returns 0.
+				if( currentMark != null ) {
+					if( ! isRowEnd ) {
+						//表格处理时由表格处理解决 
+						return 0 ;
+					} else {
+						//表格处理时由表格处理解决 
+						return length ;
+					}
+				}
+			}		
+			FindNearestMark( cpStart , cpEnd ) ;
+			if( currentMark != null ) {
+				int cp = markAtStart ? currentMark.c_DCX : currentMark.c_UPW ;
+				int markPos = ( int )c_PE8.c_VGX.c_L77( ( uint )cp ) ;
+				// The mark's file position is clamped to the piece end, so the returned length
+				// never goes past the current piece.
+				if( markPos > end ) {
+					markPos  = ( int )end ;
+				}
+				length  = markPos - ( int )start ;
+		}		
+			return length ;
+		}
+		
+		private void FindTableBorderMark( int cp , int end ) {		//调整文中的表格边框 
+			int found  = -1 ;
+			c_A4A mark;
+			for( int i = 0 , count  = tableMarks.Length ; i < count ; i ++ ) {
+				mark  = tableMarks[ i ] ;
+				// A mark whose start level equals the current level matches only when cp lies in
+				// [c_DCX, c_UPW). A mark one level up matches on its end, either when that end
+				// equals the end of the range or when its start has already been used.
+				if ( mark.c_GCX == tableLevel && isRowEnd ) {
+					if ( mark.c_DCX > cp || mark.c_UPW <= cp )	{
+						continue ;
+					}
+					markAtStart  = true ;		//边框位置 
+					found  = i ;
+					break ;
+				} else if( mark.c_YBX == tableLevel - 1 && isRowEnd ) {
+					if( mark.c_UPW == end || mark.c_GCX == NotFound ) {
+						//要处理的c_YBX-1级别为PRM的表格尾 
+						markAtStart  = false ;
+						found  = i ;
+						break ;
+					}
+				}
+			}
+			TakeMark( found ) ;
+		}
+		
+		private void FindNearestMark( int start , int end ) {		//调整文中的非表格线（内嵌） 
+			int found  = -1 ;
+			int   nearest  = int.MaxValue ;
+			bool  useStart;
+			c_A4A mark;
+			for( int i = 0 ; i < tableMarks.Length ; i ++ ) {
+				mark  = tableMarks[ i ] ;		
+				useStart  = true ;
+				// Each mark is checked twice, first at its start and then at its end. markAtStart
+				// records which of the two was the nearest.
+				do {
+					int cp  = useStart ? mark.c_DCX : mark.c_UPW ;
+					// Only positions inside [start, end] are taken, and the smallest one wins.
+					// Ends that have already been used hold int.MaxValue and are skipped.
+					if( cp != int.MaxValue && cp >= start && cp < nearest && cp <= end ) {
+						nearest  = cp ;
+						found  = i ;
+						markAtStart  = useStart ;
+					}
+					if ( ! useStart ) {
+						break ;
+					}
+					useStart  = false ;
+				} while( true ) ;
+			}
+			TakeMark( found ) ;
+		}
+		
+		private void TakeMark( int index ) {
+			if ( index != NotFound ) {
+				c_A4A mark  = tableMarks[ index ] ;
+				// The caller gets a copy, and the end it used is then blanked in the shared array
+				// (int.MaxValue and NotFound). This means the same boundary is never returned
+				// twice in later searches.
+				currentMark  = mark.c_HBC() ;	// 防止外界修改
+				if ( markAtStart ) {
+					mark.c_DCX  = int.MaxValue ;
+					mark.c_GCX = NotFound ;
+				} else {
+					mark.c_UPW = int.MaxValue ;
+					mark.c_YBX = NotFound ;
+				}
+			} else {
+				currentMark  = null ;
+			}
+		}
+		
+		private int PeekTextLength( int length ) {
+			isRowEnd  = false ;
+			int textLength  = NotFound ;
+			if ( length < 1 ) {
+				return textLength ;
+			}
+			long lInitPos = c_LE8.c_D57.Position ;
+			c_AK8( length ) ;
+			c_CJ8() ;
+			if ( c_DH8 == c_QDB.M ) {
+				tableLevel ++ ;
+				isRowEnd  = true ;
+			} else if( c_DH8 == c_QDB.K ) {
+				tableLevel  = 0 ;
+			}
+			if ( c_CH8 == string.Empty || IsRepeatedFiller()
+				|| ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139]==null) ) {
+				textLength  = NotFound ;
+			} else {
+				TrimAtTerminator( length ) ;
+				textLength  = c_CH8.Length ;
+			}
+			c_CH8  = string.Empty ;
+			c_DH8  = c_QDB.A ;
+			// The peek restores the stream position and clears the text and type, so the read that
+			// follows starts from the same place. tableLevel and isRowEnd, however, keep the
+			// values set during the peek.
+			c_LE8.c_D57.Position = lInitPos ;
+			return textLength ;
+		}
+
+		//括号 
+		private int GetBracketLength( int length ) {
+			int result  = length ;
+			// When property 27145 is present and the text starts with '(', the length is cut to
+			// that single character. The stream position is restored afterwards.
+			if( this.c_G4A.c_CUW[27145] != null && length > 1 ) {
+				long position  = c_LE8.c_D57.Position ;
+				c_AK8( length ) ;
+				if( c_CH8[ 0 ] == '(' ) {
+					result  = 1 ;
+				}
+				c_LE8.c_D57.Position = position ;
+				c_CH8  = string.Empty ;
+			}
+			return result ;
+		}
+		#endregion
+
+        /// <summary>
+        /// Word版本的判断
+        /// </summary>
+        private DocumentVersion GetDocumentVersion() {
+			int fib  = c_PE8.c_V07.c_JB6 ;
+			// A FIB below 544 maps to Word97, exactly 544 to Word2000, up to 594 to Word2002, up
+			// to 616 to Word2003, and anything higher to Word2007.
+			if( fib < FibWord2000 ) {
+				return DocumentVersion.Word97 ;
+			}
+			if( fib == FibWord2000 ) {
+				return DocumentVersion.Word2000 ;
+			}
+			if( fib <= FibWord2002 ) {
+				return DocumentVersion.Word2002 ;
+			}
+			if( fib <= FibWord2003 ) {
+				return DocumentVersion.Word2003 ;
+			}
+			return DocumentVersion.Word2007 ;
+		}
+
+
+    }
+}

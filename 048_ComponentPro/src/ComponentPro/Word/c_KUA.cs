@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.InteropServices.ComTypes;
+
+#nullable disable
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The field order defines the native layout and must not change.
+    /// </summary>
+    [CLSCompliant(false)]
+    internal struct c_KUA
+    {
+        public FILETIME c_UCU;
+        public Guid c_VYV;
+        public FILETIME c_TZV;
+        public uint c_B0V;
+        public Guid c_C0V;
+        public uint c_KYV;
+        public FILETIME c_TCU;
+    }
+}

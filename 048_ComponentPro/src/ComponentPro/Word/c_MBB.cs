@@ -1,0 +1,48 @@
+using System;
+
+#nullable disable
+namespace ComponentPro.Word
+{
+    [CLSCompliant(false)]
+    internal interface c_MBB
+    {
+        /// <summary>
+        /// c_FGX comes first among these members.
+        /// </summary>
+        bool c_FGX { get; }
+
+        c_LCB c_MTW { get; }
+
+        int c_DUW { get; }
+
+        c_QDB c_EBX { get; }
+
+        string c_KBX { get; set; }
+
+        c_G4A c_G4A { get; }
+
+        c_H5A c_H5A { get; }
+
+        c_H5A c_B27 { get; }
+
+        int c_BCX { get; set; }
+
+        c_A4A[] c_TKX { get; }
+
+        c_QDB c_W9W();
+
+        c_OBB c_HEX();
+
+        c_W9A c_DDX();
+
+        /// <summary>
+        /// Returns a c_V4A for the given field type.
+        /// </summary>
+        c_V4A c_EEX(FieldType fieldType);
+
+        /// <summary>
+        /// Reports through a bool whether the call succeeded for the given document.
+        /// </summary>
+        bool c_YCX(WordDocument document);
+    }
+}

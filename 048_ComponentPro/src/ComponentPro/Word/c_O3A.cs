@@ -1,0 +1,15 @@
+#nullable disable
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The values are consecutive from 0 to 4.
+    /// </summary>
+    internal enum c_O3A
+    {
+        A = 0,
+        B = 1,
+        C = 2,
+        D = 3,
+        E = 4,
+    }
+}

@@ -1,0 +1,14 @@
+#nullable disable
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The values start at 1, so default 0 is not named.
+    /// </summary>
+    internal enum c_P7A
+    {
+        A = 1,
+        B = 2,
+        C = 3,
+        D = 4,
+    }
+}

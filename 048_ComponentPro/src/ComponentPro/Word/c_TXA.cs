@@ -1,0 +1,1111 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    class c_TXA : c_RXA
+    {
+        public c_TXA()
+        {
+        }
+
+        const string ChartsFolder = "word/charts/";
+
+        const string ThemeFolder = "word/theme/";
+
+        const string DiagramsFolder = "word/diagrams/";
+
+        const string ActiveXFolder = "word/activeX/";
+
+        const string EmbeddingsFolder = "word/embeddings/";
+
+        /// <summary>
+        /// The ZIP package being written.
+        /// </summary>
+        c_K4 zipFile;
+
+        /// <summary>
+        /// The XmlWrite of current wpml file.
+        /// </summary>
+        XmlWriter xmlWriter;
+
+        /// <summary>
+        /// The MemoryStream of current wpml file.
+        /// </summary>
+        MemoryStream partStream;
+
+        bool hasDrawings;
+
+        int drawingCount;
+
+        c_YXA partWriter = new c_YXA();
+
+        /// <summary>
+        /// Save the word document to the specified file.
+        /// </summary>
+        /// <param name="fileName">Specifies the document file name.</param>
+        /// <param name="document">Specifies the document structure.</param>	
+        internal void c_FOB(string fileName, WordDocument document)
+        {
+            FileStream fileStream = new FileStream(fileName,
+                FileMode.Create);
+            c_FOB(fileStream, document);
+            fileStream.Close();
+        }
+
+        /// <summary>
+        /// Save the word document to the specified stream.
+        /// </summary>
+        /// <param name="stream">Specifies the stream.</param>
+        /// <param name="document">Specifies the document structure.</param>	
+        internal void c_FOB(Stream stream, WordDocument document)
+        {
+            zipFile = new c_K4();
+            zipFile.c_YSB = c_X3.D;
+            WordDocument doc = document;
+            // Every partWriter flag and collection used below is filled while producing the main
+            // document, so this call must come before the other checks.
+            MemoryStream documentStream = partWriter.c_CWZ(doc);
+            AddEntry(c_PQZ, partWriter.c_DWZ(doc));
+            AddEntry(c_QQZ, partWriter.c_EWZ(doc));
+            AddEntry(c_RQZ, partWriter.c_FWZ(doc));
+            AddEntry(c_GRZ, partWriter.c_GWZ(doc.BuiltinDocumentProperties));
+            AddEntry(c_HRZ, partWriter.c_HWZ(doc.BuiltinDocumentProperties));
+
+            if (doc.CustomDocumentProperties != null && doc.CustomDocumentProperties.Count > 0)
+            {
+                AddEntry(c_JRZ, partWriter.c_JWZ(doc.CustomDocumentProperties));
+            }
+            if (partWriter.c_KWZ)
+            {
+                AddEntry(c_WQZ, partWriter.c_MWZ());
+                // The comments relationship part is written only when comments hold external links
+                // or pictures.
+                if (partWriter.c_EOY.Count > 0
+                    || partWriter.c_BPY.Count > 0)
+                {
+                    AddEntry(c_ARZ, CreateNoteRelationships(NodeType.Comment, false));
+                }
+            }
+            if (partWriter.c_TOY)
+            {
+                AddEntry(c_SQZ, partWriter.c_NWZ(false));
+                if (partWriter.c_GOY.Count > 0
+                    || partWriter.c_ZOY.Count > 0)
+                {
+                    AddEntry(c_BRZ, CreateNoteRelationships(NodeType.Footnote, false));
+                }
+            }
+            if (partWriter.c_UOY)
+            {
+                AddEntry(c_TQZ, partWriter.c_NWZ(true));
+                if (partWriter.c_HOY.Count > 0
+                    || partWriter.c_APY.Count > 0)
+                {
+                    AddEntry(c_CRZ, CreateNoteRelationships(NodeType.Footnote, true));
+                }
+            }
+            if (partWriter.c_OWZ)
+            {
+                CopyDiagrams(document.c_CTX);
+            }
+            if (partWriter.c_QWZ.Count > 0)
+            {
+                AddEntry(c_DRZ, CreatePictureRelationships());
+            }
+            AddHeadersFooters(doc);
+            if (partWriter.c_SOY)
+            {
+                AddEntry(c_KRZ, partWriter.c_TWZ());
+            }
+            // The main document stream is produced first (before styles, numbering and settings),
+            // because that pass fills in the flags and collections that later steps test. It is
+            // added to the archive only after the headers, footers and font table are in place.
+            AddEntry(c_OQZ, documentStream);
+            if (partWriter.c_AOY.Count > 0)
+            {
+                CopyCharts(document.c_CTX);
+            }
+            if (partWriter.c_ZNY.Count > 0)
+            {
+                CopyActiveX(document.c_CTX);
+            }
+            if (partWriter.c_UWZ)
+            {
+                CopyEmbeddings(document.c_CTX);
+            }
+            // Root and document relationships are built after every part has been added. Picture
+            // relationships add their image entries as they are written, and header/footer and
+            // note relationship ids must already be fixed.
+            AddEntry(c_YQZ, CreateRootRelationships(doc));
+            AddEntry(c_ZQZ, CreateDocumentRelationships(doc));
+            // Content types come last so that the counters filled while copying related parts
+            // (hasDrawings, drawingCount) and the embedding lists are complete.
+            AddEntry(c_MRZ, CreateContentTypes(doc));
+            // Runs after [Content_Types].xml has been built and just before the archive is
+            // written. It is the only source-package copy that comes after the content types.
+            CopySettingsRelationships(document.c_CTX);
+            zipFile.c_CBC(stream, false);
+        }
+
+        private void AddEntry(string entryName, Stream stream)
+        {
+            // Unlike the byte[] overload, this overload has no duplicate check, so callers adding
+            // streams must not add the same name twice.
+            zipFile.c_WTM(entryName, stream, true,
+                FileAttributes.Archive);
+        }
+
+        private void AddEntry(string entryName, byte[] data)
+        {
+            System.IO.MemoryStream dataStream = new MemoryStream(data);
+            // Duplicate guard: an entry already in the archive is left alone, so the first writer
+            // wins. Backslashes are normalised to "/" only for the lookup; the entry keeps its
+            // original name.
+            if (zipFile.c_UUD(entryName.Replace("\\", "/")) == -1)
+            {
+                zipFile.c_WTM(entryName, dataStream, true,
+                    FileAttributes.Archive);
+            }
+        }
+
+        private MemoryStream CreateRootRelationships(WordDocument document)
+        {
+            partStream = new MemoryStream();
+            xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
+            xmlWriter.WriteProcessingInstruction("xml",
+                "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+            xmlWriter.WriteStartElement(c_SRY, c_RPX);
+            WriteRelationship(partStream, c_QRZ,
+                c_OQZ, NextRelationshipId());
+            WriteRelationship(partStream, c_ASZ,
+                c_GRZ, NextRelationshipId());
+            WriteRelationship(partStream, c_BSZ,
+                c_HRZ, NextRelationshipId());
+            if (document.CustomDocumentProperties != null && document.CustomDocumentProperties.Count > 0)
+            {
+                WriteRelationship(partStream, c_CSZ,
+                    c_JRZ, NextRelationshipId());
+            }
+            xmlWriter.WriteEndElement();
+            xmlWriter.Flush();
+            partStream.Position = 0;
+            return partStream;
+        }
+
+        //word/_rels/document.xml.rels
+        private MemoryStream CreateDocumentRelationships(WordDocument document)
+        {
+            partStream = new MemoryStream();
+            xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
+            xmlWriter.WriteProcessingInstruction("xml",
+                "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+            xmlWriter.WriteStartElement(c_SRY, c_RPX);
+            WriteRelationship(partStream, c_RRZ,
+                "styles.xml", NextRelationshipId());
+            WriteRelationship(partStream, c_TRZ,
+                "settings.xml", NextRelationshipId());
+            if (partWriter.c_VOY)
+            {
+                WriteRelationship(partStream, c_SRZ,
+                    "numbering.xml", NextRelationshipId());
+            }
+            if (partWriter.c_TOY)
+            {
+                WriteRelationship(partStream, c_WRZ,
+                    "footnotes.xml", NextRelationshipId());
+            }
+            if (partWriter.c_UOY)
+            {
+                WriteRelationship(partStream, c_VRZ,
+                    "endnotes.xml", NextRelationshipId());
+            }
+            if (partWriter.c_KWZ)
+            {
+                WriteRelationship(partStream, c_XRZ,
+                    "comments.xml", NextRelationshipId());
+            }
+            if (partWriter.c_SOY)
+            {
+                WriteRelationship(partStream, c_DSZ,
+                    "fontTable.xml", NextRelationshipId());
+            }
+            if (partWriter.c_ANY)
+            {
+                WriteExternalRelationships(partStream, partWriter.c_FOY);
+            }
+            WriteHeaderFooterRelationships(partStream);
+            WriteImageRelationships(partStream, partWriter.c_COY);
+            WritePictureRelationships(partStream, partWriter.c_VKZ);
+            WriteTypedRelationships(partStream, partWriter.c_POY);
+            if (document.c_CTX != null)
+            {
+                WriteExtraRelationships(partStream, document.c_CTX);
+            }
+            xmlWriter.WriteEndElement();
+            xmlWriter.Flush();
+            partStream.Position = 0;
+            return partStream;
+        }
+
+        private void WriteRelationship(MemoryStream stream, string type, string target, string id)
+        {
+            xmlWriter.WriteStartElement(c_MTZ);
+            xmlWriter.WriteAttributeString(c_VRY, type);
+            // Part names inside the package use "/", so Windows-style separators are converted
+            // here and in WriteOverride.
+            xmlWriter.WriteAttributeString(c_URY, target.Replace("\\", "/"));
+            xmlWriter.WriteAttributeString(c_TRY, id);
+            // URL-like targets and hyperlink-type relationships get TargetMode="External", so
+            // consumers do not look for them as parts inside the package.
+            if (type == c_ZRZ
+                || target.StartsWith("http://")
+                || target.StartsWith("file:///"))
+            {
+                xmlWriter.WriteAttributeString(c_NTZ, "External");
+            }
+            xmlWriter.WriteEndElement();
+        }
+
+        private MemoryStream CreateNoteRelationships(NodeType nodeType, bool isEndnote)
+        {
+            partStream = new MemoryStream();
+            xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
+            xmlWriter.WriteProcessingInstruction("xml",
+                "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+            xmlWriter.WriteStartElement(c_SRY, c_RPX);
+
+            switch (nodeType)
+            {
+                case NodeType.Footnote:
+                    if (isEndnote)
+                    {
+                        WritePictureRelationships(partStream, partWriter.c_APY);
+                        WriteExternalRelationships(partStream, partWriter.c_HOY);
+                    }
+                    else
+                    {
+                        WritePictureRelationships(partStream, partWriter.c_ZOY);
+                        WriteExternalRelationships(partStream, partWriter.c_GOY);
+                    }
+                    break;
+                case NodeType.Comment:
+                    WritePictureRelationships(partStream, partWriter.c_BPY);
+                    WriteExternalRelationships(partStream, partWriter.c_EOY);
+                    break;
+                default:
+                    break;
+            }
+
+            xmlWriter.WriteEndElement();
+            xmlWriter.Flush();
+            partStream.Position = 0;
+            return partStream;
+        }
+
+        private MemoryStream CreatePictureRelationships()
+        {
+            partStream = new MemoryStream();
+            xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
+            xmlWriter.WriteProcessingInstruction("xml",
+                "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+            xmlWriter.WriteStartElement(c_SRY, c_RPX);
+
+            WritePictureRelationships(partStream, partWriter.c_QWZ);
+
+            xmlWriter.WriteEndElement();
+            xmlWriter.Flush();
+            partStream.Position = 0;
+            return partStream;
+        }
+
+        //[Content_Types].xml
+        private MemoryStream CreateContentTypes(WordDocument document)
+        {
+            partStream = new MemoryStream();
+            xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
+            xmlWriter.WriteProcessingInstruction("xml",
+                "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+            xmlWriter.WriteStartElement(c_LTZ, c_KTZ);
+            WriteDefault(partStream, "xml", c_KSZ);
+            WriteDefault(partStream, "rels", c_USZ);
+            WriteImageDefaults();
+            WriteEmbeddingDefaults();
+            WriteDiagramOverrides(document.c_CTX, partStream);
+            WriteOverride(partStream, c_OQZ, c_MSZ);
+            WriteOverride(partStream, c_PQZ, c_LSZ);
+            WriteOverride(partStream, c_RQZ, c_OSZ);
+            WriteOverride(partStream, c_GRZ, c_VSZ);
+            WriteOverride(partStream, c_HRZ, c_WSZ);
+            if (partWriter.c_VOY)
+            {
+                WriteOverride(partStream, c_QQZ, c_NSZ);
+            }
+            if (partWriter.c_TOY)
+            {
+                WriteOverride(partStream, c_SQZ, c_RSZ);
+            }
+            if (partWriter.c_UOY)
+            {
+                WriteOverride(partStream, c_TQZ, c_SSZ);
+            }
+            if (partWriter.c_KWZ)
+            {
+                WriteOverride(partStream, c_WQZ, c_TSZ);
+            }
+            if (partWriter.c_SOY)
+            {
+                WriteOverride(partStream, c_KRZ, c_YSZ);
+            }
+            if (document.CustomDocumentProperties != null && document.CustomDocumentProperties.Count > 0)
+            {
+                WriteOverride(partStream, c_JRZ, c_XSZ);
+            }
+            // Overrides are only correct when the source drawings are numbered from 1 without
+            // gaps, because the loop rebuilds the names from drawingCount alone. The backslash
+            // separator is turned into "/" by WriteOverride.
+            if (hasDrawings && drawingCount > 0)
+            {
+                char separator = '\\';
+                string drawingPrefix = "word" + separator + "drawings" + separator + "drawing";
+                for (int i = 1; i <= drawingCount; i++)
+                {
+                    WriteOverride(partStream, drawingPrefix + i.ToString() + ".xml", c_CTZ);
+                }
+            }
+            WriteHeaderFooterOverrides(partStream);
+            WriteEmbeddingOverrides(partStream);
+            if (document.c_CTX != null)
+            {
+                WriteExtraOverrides(partStream, document.c_CTX);
+            }
+            xmlWriter.WriteEndElement();
+            xmlWriter.Flush();
+            partStream.Position = 0;
+            return partStream;
+        }
+
+        private void WriteImageDefaults()
+        {
+            if (partWriter.c_SXZ)
+            {
+                WriteDefault(partStream, "wmf", "image/x-wmf");
+            }
+            if (partWriter.c_TXZ)
+            {
+                WriteDefault(partStream, "jpeg", "image/jpeg");
+            }
+        }
+
+        private void WriteEmbeddingDefaults()
+        {
+            if (partWriter.c_UWZ)
+            {
+                for (int i = 0, count = partWriter.c_OOY.Count; i < count; i++)
+                {
+                    string contentType = partWriter.c_OOY[i];
+                    // Maps each embedded object's content type to the extension it is stored
+                    // under. Unknown types fall back to "bin".
+                    switch (contentType)
+                    {
+                        case "application/vnd.ms-excel":
+                            WriteDefault(partStream, "xls", contentType);
+                            break;
+                        case c_ATZ:
+                            WriteDefault(partStream, "xlsx", contentType);
+                            break;
+                        case "application/vnd.ms-powerpoint":
+                            WriteDefault(partStream, "ppt", contentType);
+                            break;
+                        case "application/vnd.openxmlformats-officedocument.presentationml.presentation":
+                            WriteDefault(partStream, "pptx", contentType);
+                            break;
+                        case "application/msword":
+                            WriteDefault(partStream, "doc", contentType);
+                            break;
+                        case "application/vnd.openxmlformats-officedocument.wordprocessingml.document":
+                            WriteDefault(partStream, "docx", contentType);
+                            break;
+                        case "application/vnd.ms-word.document.macroEnabled.12":
+                            WriteDefault(partStream, "docm", contentType);
+                            break;
+                        case "application/vnd.ms-excel.sheet.binary.macroEnabled.12":
+                            WriteDefault(partStream, "xlsb", contentType);
+                            break;
+                        case "application/vnd.ms-excel.sheet.macroEnabled.12":
+                            WriteDefault(partStream, "xlsm", contentType);
+                            break;
+                        case "application/vnd.ms-powerpoint.presentation.macroEnabled.12":
+                            WriteDefault(partStream, "pptm", contentType);
+                            break;
+                        case "application/vnd.ms-powerpoint.slide.macroEnabled.12":
+                            WriteDefault(partStream, "sldm", contentType);
+                            break;
+                        case "application/vnd.openxmlformats-officedocument.presentationml.slide":
+                            WriteDefault(partStream, "sldx", contentType);
+                            break;
+                        default:
+                            WriteDefault(partStream, "bin", contentType);
+                            break;
+                    }
+                }
+            }
+        }
+
+        private void WriteDefault(MemoryStream stream, string extension, string contentType)
+        {
+            xmlWriter.WriteStartElement(c_PTZ);
+            xmlWriter.WriteAttributeString(c_RTZ, extension);
+            xmlWriter.WriteAttributeString(c_STZ, contentType);
+            xmlWriter.WriteEndElement();
+        }
+
+        private void WriteOverride(MemoryStream stream, string partName, string contentType)
+        {
+            xmlWriter.WriteStartElement(c_QTZ);
+            // Override PartName values must be absolute, hence the leading "/";
+            // "word\\document.xml" becomes "/word/document.xml".
+            xmlWriter.WriteAttributeString(c_TTZ, "/" + partName.Replace("\\", "/"));
+            xmlWriter.WriteAttributeString(c_STZ, contentType);
+            xmlWriter.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Ids come from partWriter's shared counter, so ids written here do not clash with the
+        /// rIds partWriter already assigned inside the document.
+        /// </summary>
+        private string NextRelationshipId()
+        {
+            return partWriter.c_UXZ();
+        }
+
+        private void WriteExternalRelationships(MemoryStream stream, Dictionary<string, string> targets)
+        {
+            if (targets != null)
+            {
+                string target = string.Empty;
+                foreach (String id in targets.Keys)
+                {
+                    target = targets[id];
+                    WriteRelationship(stream, c_ZRZ,
+                        target, id);
+                }
+            }
+        }
+
+        private void WriteImageRelationships(MemoryStream stream,
+            Dictionary<string, string> targets)
+        {
+            if (targets != null && targets.Count > 0)
+            {
+                string target;
+                foreach (String id in targets.Keys)
+                {
+                    target = targets[id];
+                    WriteRelationship(stream, c_YRZ,
+                        target, id);
+                }
+            }
+        }
+
+        private void WritePictureRelationships(MemoryStream stream,
+            Dictionary<string, Picture> pictures)
+        {
+            if (pictures != null)
+            {
+                string imagePath = string.Empty;
+                foreach (String id in pictures.Keys)
+                {
+                    Picture picture = pictures[id];
+                    // The image extension comes from the picture's format flag, and the file name
+                    // comes from the relationship id with "rId" removed, so "rId7" maps to c_XQZ +
+                    // "7.jpeg". Because the id is unique within the dictionary, the names do not
+                    // collide within one relationship part.
+                    if (picture.c_XYW)
+                    {
+                        imagePath = c_XQZ + id.Replace("rId", "") + ".wmf";
+                    }
+                    else
+                    {
+                        imagePath = c_XQZ + id.Replace("rId", "") + ".jpeg";
+                    }
+                    // picture.c_XYW is read before this null check runs.
+                    if (picture != null)
+                    {
+                        // Removing "word\\" makes the target relative to the word/ folder. Only
+                        // the backslash form is stripped, so a prefix written with "/" stays in
+                        // the target.
+                        WriteRelationship(stream, c_YRZ,
+                            imagePath.Replace("word\\", ""), id);
+                        // When the same image name is already in the archive, the byte[] overload
+                        // skips it instead of adding a duplicate.
+                        AddEntry(imagePath, picture.ImageBytes);
+                    }
+                }
+            }
+        }
+
+        private void WriteTypedRelationships(MemoryStream stream,
+            Dictionary<string, DictionaryEntry> relationships)
+        {
+            // Assumes a non-null dictionary; only empty is handled.
+            if (relationships.Count == 0)
+            {
+                return;
+            }
+
+            DictionaryEntry entry;
+            string target = string.Empty;
+            string type = string.Empty;
+            foreach (String id in relationships.Keys)
+            {
+                entry = relationships[id];
+                type = (string)entry.Key;
+                target = (string)entry.Value;
+                WriteRelationship(stream, type,
+                    target, id);
+            }
+        }
+
+        private void AddHeadersFooters(WordDocument document)
+        {
+            AddHeaderFooterParts(HeaderFooterType.EvenFooter, document);
+            AddHeaderFooterParts(HeaderFooterType.EvenHeader, document);
+            AddHeaderFooterParts(HeaderFooterType.FirstPageFooter, document);
+            AddHeaderFooterParts(HeaderFooterType.FirstPageHeader, document);
+            AddHeaderFooterParts(HeaderFooterType.OddFooter, document);
+            AddHeaderFooterParts(HeaderFooterType.OddHeader, document);
+        }
+
+        /// <summary>
+        /// Writes one header or footer part per entry of the given type. Each part is named from
+        /// its relationship id with "rId" removed, so "rId12" becomes header12.xml or footer12.xml.
+        /// The same names are used in WriteHeaderFooterOverrides and WriteHeaderFooterRelationships
+        /// and must stay in step with them.
+        /// </summary>
+        private void AddHeaderFooterParts(HeaderFooterType type, WordDocument document)
+        {
+            if (partWriter.c_YNY.Count == 0)
+            {
+                return;
+            }
+            string partName, relsName;
+            MemoryStream partData = new MemoryStream();
+            if (!partWriter.c_YNY.ContainsKey(type))
+            {
+                return;
+            }
+            Dictionary<string, HeaderFooter> headerFooters = partWriter.c_YNY[type];
+            HeaderFooter headerFooter = null;
+            MemoryStream relsStream;
+            foreach (String id in headerFooters.Keys)
+            {
+                headerFooter = headerFooters[id];
+                switch (type)
+                {
+                    case HeaderFooterType.EvenHeader:
+                    case HeaderFooterType.FirstPageHeader:
+                    case HeaderFooterType.OddHeader:
+                        partName = c_UQZ + id.Replace("rId", "") + ".xml";
+                        relsName = c_ERZ + id.Replace("rId", "") + ".xml.rels";
+                        // Headers are rendered with the document as context, and footers without
+                        // it.
+                        partData = partWriter.c_AYZ(headerFooter, document);
+                        break;
+                    default:
+                        partName = c_VQZ + id.Replace("rId", "") + ".xml";
+                        relsName = c_FRZ + id.Replace("rId", "") + ".xml.rels";
+                        partData = partWriter.c_BYZ(headerFooter);
+                        break;
+                }
+                // This rebuilds the shared partStream and xmlWriter fields. It is safe here only
+                // because no other part is being written at the same time.
+                relsStream = CreateHeaderFooterRelationships(id);
+                if (relsStream != null)
+                {
+                    AddEntry(relsName, relsStream);
+                }
+                AddEntry(partName, partData);
+            }
+        }
+
+        private void WriteHeaderFooterOverrides(MemoryStream stream)
+        {
+            WriteHeaderFooterOverrides(HeaderFooterType.EvenFooter, stream);
+            WriteHeaderFooterOverrides(HeaderFooterType.EvenHeader, stream);
+            WriteHeaderFooterOverrides(HeaderFooterType.FirstPageFooter, stream);
+            WriteHeaderFooterOverrides(HeaderFooterType.FirstPageHeader, stream);
+            WriteHeaderFooterOverrides(HeaderFooterType.OddFooter, stream);
+            WriteHeaderFooterOverrides(HeaderFooterType.OddHeader, stream);
+        }
+
+        private void WriteHeaderFooterOverrides(HeaderFooterType type, MemoryStream stream)
+        {
+            if (!partWriter.c_YNY.ContainsKey(type))
+            {
+                return;
+            }
+            string partName, contentType;
+            Dictionary<string, HeaderFooter> headerFooters = partWriter.c_YNY[type];
+            foreach (String id in headerFooters.Keys)
+            {
+                switch (type)
+                {
+                    case HeaderFooterType.EvenHeader:
+                    case HeaderFooterType.FirstPageHeader:
+                    case HeaderFooterType.OddHeader:
+                        {
+                            partName = c_UQZ + id.Replace("rId", "") + ".xml";
+                            contentType = c_QSZ;
+                        }
+                        break;
+                    default:
+                        {
+                            partName = c_VQZ + id.Replace("rId", "") + ".xml";
+                            contentType = c_PSZ;
+                        }
+                        break;
+                }
+                WriteOverride(stream, partName, contentType);
+            }
+        }
+
+        private void WriteHeaderFooterRelationships(MemoryStream stream)
+        {
+            WriteHeaderFooterRelationships(HeaderFooterType.EvenFooter, stream);
+            WriteHeaderFooterRelationships(HeaderFooterType.EvenHeader, stream);
+            WriteHeaderFooterRelationships(HeaderFooterType.FirstPageFooter, stream);
+            WriteHeaderFooterRelationships(HeaderFooterType.FirstPageHeader, stream);
+            WriteHeaderFooterRelationships(HeaderFooterType.OddFooter, stream);
+            WriteHeaderFooterRelationships(HeaderFooterType.OddHeader, stream);
+        }
+
+        private void WriteHeaderFooterRelationships(HeaderFooterType type, MemoryStream stream)
+        {
+            string target = string.Empty;
+            if (!partWriter.c_YNY.ContainsKey(type))
+            {
+                return;
+            }
+            string relationshipType, id;
+            Dictionary<string, HeaderFooter> headerFooters = partWriter.c_YNY[type];
+            foreach (String key in headerFooters.Keys)
+            {
+                switch (type)
+                {
+                    case HeaderFooterType.EvenHeader:
+                    case HeaderFooterType.FirstPageHeader:
+                    case HeaderFooterType.OddHeader:
+                        {
+                            target = "header" + key.Replace("rId", "") + ".xml";
+                            relationshipType = c_AHY;
+                        }
+                        break;
+                    default:
+                        {
+                            target = "footer" + key.Replace("rId", "") + ".xml";
+                            relationshipType = c_URZ;
+                        }
+                        break;
+                }
+                id = key;
+                WriteRelationship(stream, relationshipType, target, id);
+            }
+        }
+
+        // 构成header,foote的小xml结构, 
+        private MemoryStream CreateHeaderFooterRelationships(string id)
+        {
+            bool hasPictures = partWriter.c_CPY.ContainsKey(id);
+            bool hasExternal = partWriter.c_JOY.ContainsKey(id);
+            bool hasImages = partWriter.c_BOY.ContainsKey(id);
+
+            // A relationships part is produced only when there are pictures or external links.
+            // Image relationships or entry relationships alone do not cause one to be created.
+            if (hasPictures || hasExternal)
+            {
+                partStream = new MemoryStream();
+                xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
+                xmlWriter.WriteStartElement(c_SRY, c_RPX);
+                if (hasPictures)
+                {
+                    WritePictureRelationships(partStream, partWriter.c_CPY[id]);
+                }
+                else
+                {
+                    // Passing null writes nothing, because both writer helpers return early on
+                    // null.
+                    WritePictureRelationships(partStream, null);
+                }
+                if (hasExternal)
+                {
+                    WriteExternalRelationships(partStream, partWriter.c_JOY[id]);
+                }
+                else
+                {
+                    WriteExternalRelationships(partStream, null);
+                }
+
+                if (hasImages)
+                {
+                    WriteImageRelationships(partStream, partWriter.c_BOY[id]);
+                }
+                else
+                {
+                    WriteImageRelationships(partStream, null);
+                }
+
+                if (partWriter.c_WSX.ContainsKey(id))
+                {
+                    WriteEntryRelationships(partStream, partWriter.c_WSX[id]);
+                }
+                xmlWriter.WriteEndElement();
+                xmlWriter.Flush();
+                partStream.Position = 0;
+                return partStream;
+            }
+            return null;
+        }
+
+        private void WriteEntryRelationships(MemoryStream stream, Dictionary<string, DictionaryEntry> relationships)
+        {
+            string id;
+            DictionaryEntry value;
+            string type, target;
+            foreach (KeyValuePair<string, DictionaryEntry> kv in relationships)
+            {
+                id = kv.Key;
+                value = kv.Value;
+                type = (string)value.Key;
+                target = (string)value.Value;
+                WriteRelationship(stream, type,
+                    target, id);
+            }
+        }
+
+        //word/diagrams/
+        private void CopyDiagrams(c_TYA package)
+        {
+            if (package == null)
+            {
+                return;
+            }
+            c_VYA folder = package.c_HTX(DiagramsFolder);
+            if (folder != null)
+            {
+                string entryName;
+                foreach (c_UYA file in folder.c_JTX.Values)
+                {
+                    entryName = DiagramsFolder + file.c_OZ;
+                    if (zipFile.c_UUD(entryName) == -1 && file.c_ZCG != null)
+                    {
+                        AddEntry(entryName, file.c_ZCG as MemoryStream);
+                    }
+                }
+            }
+        }
+
+        private void WriteDiagramOverrides(c_TYA package, MemoryStream stream)
+        {
+            // package is used without a null check; callers reach this only when diagrams were
+            // found.
+            if (partWriter.c_OWZ)
+            {
+                c_VYA folder = package.c_HTX(DiagramsFolder);
+                if (folder != null)
+                {
+                    string partName, contentType;
+                    foreach (c_UYA file in folder.c_JTX.Values)
+                    {
+                        partName = DiagramsFolder + file.c_OZ;
+                        contentType = GetDiagramContentType(file.c_OZ);
+                        WriteOverride(stream, partName, contentType);
+                    }
+                }
+            }
+        }
+
+        private string GetDiagramContentType(string fileName)
+        {
+            // Checked by name prefix in order; anything that is not data, colors or quickStyle
+            // gets the layout type c_JTZ.
+            if (fileName.StartsWith("data"))
+            {
+                return c_HTZ;
+            }
+            if (fileName.StartsWith("colors"))
+            {
+                return c_GTZ;
+            }
+            if (fileName.StartsWith("quickStyle"))
+            {
+                return c_FTZ;
+            }
+            return c_JTZ;
+        }
+
+        //word/charts/chart?.xml
+        private void CopyCharts(c_TYA package)
+        {
+            CopyPackageFolder(package, ChartsFolder);
+        }
+
+        //word/activeX/
+        private void CopyActiveX(c_TYA package)
+        {
+            CopyPackageFolder(package, ActiveXFolder);
+        }
+
+        //word/embeddings/
+        private void CopyEmbeddings(c_TYA package)
+        {
+            string entryName = null;
+            if (partWriter.c_MOY.Count > 0)
+            {
+                foreach (KeyValuePair<string, Stream> kv in partWriter.c_MOY)
+                {
+                    // Streams produced during writing are added before the source package's
+                    // embeddings folder is copied. This matters for CopyFolder, which skips names
+                    // already present.
+                    entryName = c_NRZ + kv.Key;
+                    AddEntry(entryName, kv.Value);
+                }
+            }
+            CopyPackageFolder(package, EmbeddingsFolder);
+        }
+
+        private void CopyPackageFolder(c_TYA package, string folderName)
+        {
+            if (package == null)
+            {
+                return;
+            }
+            c_VYA folder = package.c_HTX(folderName);
+            if (folder != null)
+            {
+                CopyFolder(folder, "word/");
+                if (folder.c_WYA.Count > 0)
+                {
+                    CopyRelatedParts(package, folder);
+                }
+            }
+        }
+
+        // 相对地址处理
+        private void CopyRelatedParts(c_TYA package, c_VYA folder)
+        {
+            XmlTextReader reader = null;
+            Dictionary<string, DictionaryEntry> relationships = null;
+            c_WYA relationshipPart;
+            foreach (string key in folder.c_WYA.Keys)
+            {
+                relationshipPart = folder.c_WYA[key];
+                if (relationshipPart.c_ZCG != null && relationshipPart.c_ZCG.Length > 0)
+                {
+                    // Rewinds the stream, since it may have been read or copied before.
+                    relationshipPart.c_ZCG.Position = 0;
+                    reader = new XmlTextReader(relationshipPart.c_ZCG);
+                    // External DTDs and entities are not resolved while reading copied
+                    // relationship parts.
+                    reader.XmlResolver = null;
+                    relationships = new Dictionary<string, DictionaryEntry>();
+                    ReadRelationships(reader, relationships);
+                    if (relationships.Count > 0)
+                    {
+                        CopyRelationshipTargets(package, relationships);
+                    }
+                }
+            }
+        }
+
+        // 相对地址复制
+        private void CopyRelationshipTargets(c_TYA package, Dictionary<string, DictionaryEntry> relationships)
+        {
+            c_UYA file = null;
+            string target;
+            foreach (DictionaryEntry entry in relationships.Values)
+            {
+                target = (string)entry.Value;
+                if (target.IndexOf("file") == -1)
+                {
+                    target = target.Replace("..", "word");
+                    file = package.c_ZUX(target);
+                    if (file != null)
+                    {
+                        AddEntry(target, file.c_ZCG as MemoryStream);
+                    }
+                    // Each drawing target counted here later becomes a content-type override named
+                    // word/drawings/drawing1.xml through drawingN.xml. The overrides depend on the
+                    // count, not on the actual names, so three drawing targets produce drawing1 to
+                    // drawing3.
+                    if (target.IndexOf("drawing") != -1)
+                    {
+                        hasDrawings = true;
+                        drawingCount++;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Collects every element in the part that carries Id, Target and Type, up to the closing
+        /// root element. A duplicate Id throws from Dictionary.Add. If the root is not the
+        /// relationships element, its content is consumed and nothing is collected.
+        /// </summary>
+        private void ReadRelationships(XmlTextReader reader, Dictionary<string, DictionaryEntry> relationships)
+        {
+            reader.MoveToContent();
+            if (reader.LocalName != c_SRY)
+            {
+                reader.ReadInnerXml();
+                return;
+            }
+            DictionaryEntry entry;
+            string id = null;
+            string target = null;
+            string type = null;
+            do
+            {
+                reader.Read();
+                id = reader.GetAttribute(c_TRY);
+                target = reader.GetAttribute(c_URY);
+                type = reader.GetAttribute(c_VRY);
+                if (id != null && target != null && type != null)
+                {
+                    entry = new DictionaryEntry(type, target);
+                    relationships.Add(id, entry);
+                }
+            } while (reader.LocalName != c_SRY);
+        }
+
+        private void CopyPackage(c_TYA package)
+        {
+            if (package == null)
+            {
+                return;
+            }
+            CopyFolder(package, null);
+        }
+
+        /// <summary>
+        /// Entry names combine the prefix with the folder's own name. Subfolders are copied only
+        /// when charts exist, and only the word/, charts/ and embeddings/ subfolders are included.
+        /// </summary>
+        private void CopyFolder(c_VYA folder, string prefix)
+        {
+            prefix += folder.c_OZ;
+            string entryName;
+            foreach (c_UYA file in folder.c_JTX.Values)
+            {
+                entryName = prefix + file.c_OZ;
+                if (zipFile.c_UUD(entryName) == -1 && file.c_ZCG != null)
+                {
+                    AddEntry(entryName, file.c_ZCG as MemoryStream);
+                }
+            }
+            foreach (c_WYA relationshipPart in folder.c_WYA.Values)
+            {
+                // Relationship parts use their stored full name, not the prefix.
+                // numbering.xml.rels is excluded by ShouldCopyPart.
+                if (zipFile.c_UUD(relationshipPart.c_OZ) == -1 && relationshipPart.c_ZCG != null && ShouldCopyPart(relationshipPart.c_OZ))
+                {
+                    AddEntry(relationshipPart.c_OZ, relationshipPart.c_ZCG as MemoryStream);
+                }
+            }
+            foreach (c_VYA subFolder in folder.c_BSY.Values)
+            {
+                if (partWriter.c_AOY.Count > 0)
+                {
+                    if (subFolder.c_OZ == "word/"
+                        || subFolder.c_OZ == "charts/"
+                        || subFolder.c_OZ == "embeddings/")
+                    {
+                        CopyFolder(subFolder, prefix);
+                    }
+                }
+            }
+        }
+
+        //word/embeddings/?.(bin, xlsx), word/media/
+        private void WriteEmbeddingOverrides(MemoryStream stream)
+        {
+            // The xlsx Default is written here as well as possibly in WriteEmbeddingDefaults, so
+            // [Content_Types].xml can contain that extension twice.
+            if (partWriter.c_AOY.Count > 0)
+            {
+                WriteDefault(stream, "xlsx", c_ATZ);
+                for (int count = partWriter.c_AOY.Count, i = 0; i < count; i++)
+                {
+                    WriteOverride(stream, partWriter.c_AOY[i], c_ZSZ);
+                }
+            }
+            if (partWriter.c_ZNY.Count > 0)
+            {
+                WriteDefault(stream, "bin", c_ETZ);
+                for (int i = 0, count = partWriter.c_ZNY.Count; i < count; i++)
+                {
+                    WriteOverride(stream, partWriter.c_ZNY[i], c_DTZ);
+                }
+            }
+        }
+
+        private void WriteExtraRelationships(MemoryStream stream, c_TYA package)
+        {
+
+        }
+
+        private void WriteExtraOverrides(MemoryStream stream, c_TYA package)
+        {
+        }
+
+        /// <summary>
+        /// Returns null when the theme folder is missing or empty.
+        /// </summary>
+        private string[] GetThemeFileNames(c_TYA package)
+        {
+            string[] fileNames = null;
+            c_VYA folder = package.c_HTX(ThemeFolder);
+            if (folder != null && folder.c_JTX.Count > 0)
+            {
+                fileNames = new string[folder.c_JTX.Count];
+                folder.c_JTX.Keys.CopyTo(fileNames, 0);
+            }
+            return fileNames;
+        }
+
+        private bool ShouldCopyPart(string partName)
+        {
+            if (partName == "word/_rels/numbering.xml.rels")
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Adds word/_rels/settings.xml.rels from the source package. Assumes the source package
+        /// has a "word/" folder, since the folder is used without a null check. The part is added
+        /// last among the source-copied entries, so the two-argument AddEntry overload does not
+        /// apply a duplicate check here.
+        /// </summary>
+        private void CopySettingsRelationships(c_TYA package)
+        {
+            if (package == null)
+            {
+                return;
+            }
+            c_VYA folder = package.c_HTX("word/");
+            if (folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
+            {
+                c_WYA relationshipPart = folder.c_WYA["word/_rels/settings.xml.rels"];
+                // The relationship part's stream is passed as-is, without rewinding its position
+                // first.
+                AddEntry(c_PRZ, relationshipPart.c_ZCG);
+            }
+        }
+    }
+}

@@ -1,0 +1,653 @@
+using ComponentPro;
+
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Runtime.Versioning;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+
+namespace ComponentPro.Word
+{
+	/// <summary>
+	/// Lays out a collection of flow items one after another.
+	/// </summary>
+	internal class c_V2A : c_T2A
+	{
+
+		#region Internal Member
+
+		/// <summary>
+		/// The current FlowItems index.
+		/// </summary>
+		protected int c_XE5;
+		/// <summary>
+		/// The current FlowItem.
+		/// </summary>
+		protected c_H2A c_YE5;
+		/// <summary>
+		/// True if Page End has been layouted; otherwise, false.
+		/// </summary>
+		protected bool c_ZE5 = false;
+		// Used to mark the anchor position.
+		internal double c_AF5;
+		/// <summary>
+		/// These lists are shared by every instance and are always appended in pairs, so entry i of
+		/// c_KB4 pairs with the wrapping style at entry i of c_MB4.
+		/// </summary>
+		internal static List<RectangleF> c_KB4 = new List<RectangleF>();
+		internal static List<TextWrappingStyle> c_MB4 = new List<TextWrappingStyle>();
+		#endregion
+
+		#region Protected Property
+
+		internal HybridDictionary c_TZ0
+		{
+			get {
+				return (this.c_ME5 as c_K2A).c_TZ0;
+			}
+		}
+		/// <summary>
+		/// Gets the owner of the component ,which is a c_D2A object.
+		/// </summary>
+		protected c_D2A c_BF5
+		{
+			get
+			{
+				return this.c_LUN as c_D2A;
+			}
+		}
+
+		/// <summary>
+		/// Gets the current FlowItem, which is a c_C2A object, at the FlowItems collection.
+		/// </summary>
+		protected c_C2A c_CF5
+		{
+			get
+			{
+				// An index of -1 is the end marker set by c_JF5.
+				bool isInRange = (c_XE5 > -1) && (c_XE5 < c_BF5.Count);
+				if (!isInRange) {
+					return null;
+				}
+				return c_BF5[c_XE5];
+			}
+		}
+
+		#endregion
+
+		#region Constructor
+
+		/// <summary>
+		/// Initializes a new instance of c_V2A.
+		/// </summary>
+		/// <param name="owner" />
+		/// <param name="context" />
+		public c_V2A(c_D2A owner, c_U2A context) : base(owner, context)
+		{
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Layouts, and returns the layouted Node. 
+		/// </summary>
+		/// <param name="bounds">The current layouting place.</param>
+		/// <returns></returns>
+		public override c_H2A c_P0N(RectangleF bounds)
+		{
+			c_SE5(bounds);
+
+            c_TE5(bounds.Location);
+
+			// Items are laid out until a component leaves the state at something other than A.
+			do {
+				var component = c_FF5();
+				if (component == null) {
+					if (c_ZE5) {
+						c_GE5 = c_N3A.D;
+					}
+					break;
+				}
+
+				// Each child takes c_NDY from this layout before it is laid out.
+				component.c_N2A.c_NDY = this.c_N2A.c_NDY;
+				c_GF5(component);
+				c_HF5(component);
+			} while (c_QB == c_N3A.A);
+
+			c_RE5();
+			return c_TC4;
+		}
+
+
+		/// <summary>
+		/// Which Node does layout, and how many phrases do we need to the Node.
+		/// </summary>
+		/// <returns></returns>
+		protected virtual c_T2A c_FF5()
+		{
+			while (true) {
+				c_C2A item = c_CF5;
+
+				if (item == null)
+					break;
+
+				// Items whose format has c_VK3 set are skipped. Running past the end marks c_ZE5
+				// and returns null.
+				if (item.c_N2A != null && item.c_N2A.c_VK3) {
+					if (c_JF5()) {
+						continue;
+					} else {
+						c_ZE5 = true;
+						return null;
+					}
+				}
+
+				break;
+			}
+
+			var current = c_CF5;
+			if (current != null) {
+				if (current is TextRange) {
+					if ((current as TextRange).OwnerParagraph != null) {
+						// A text range inherits c_UJ2 from its owner paragraph, or from this
+						// layout when it has none.
+						current.c_N2A.c_UJ2 = ((c_C2A)(current as TextRange).OwnerParagraph).c_N2A.c_UJ2;
+					} else {
+						current.c_N2A.c_UJ2 = this.c_N2A.c_UJ2;
+					}
+				}
+				return c_T2A.c_WUB(current, this.c_ME5);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Update Necessary parameters when Node was split. 
+		/// </summary>
+		/// <param name="component"></param>
+		protected virtual void c_KF5(c_T2A component)
+		{
+			c_LE5 = component.c_QE5;
+
+			// The restart check runs first because it rewinds the index and sets the state itself.
+			if (TryRestartLine()) {
+				return;
+			}
+
+			if (c_ZE5) {
+				c_LF5(c_CF5);
+				c_GE5 = c_N3A.C;
+			} else {
+				c_GE5 = c_N3A.B;
+			}
+		}
+
+		/// <summary>
+		/// It is used internally. Returns true if the item is a break inside a table cell; otherwise, false.
+		/// </summary>
+		/// <param name="item"></param>
+		/// <returns></returns>
+		private bool IsBreakInCell(c_C2A item)
+		{
+			if (item is Break) {
+				Break breakItem = item as Break;
+				if (breakItem.OwnerParagraph != null) {
+                    Paragraph paragraph = breakItem.OwnerParagraph;
+					if (paragraph.IsInCell) {
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Update Necessary parameters when Node was split. 
+		/// </summary>
+		/// <param name="component"></param>
+		protected virtual void c_PF5(c_T2A component)
+		{
+			c_QF5(component);
+
+			c_JF5();
+
+			if (component.c_N2A.c_RP2 && c_CF5 != null) {
+				c_LF5(c_CF5);
+				c_GE5 = c_N3A.C;
+			}
+			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.c_P9M)) {
+				if (c_CF5 != null) {
+					c_LF5(c_CF5);
+				} else {
+					// c_JF5 has already set c_XE5 to -1 here, so the last valid index is given
+					// explicitly.
+					c_HE5 = new c_C3A(c_BF5, component.c_P9M, c_BF5.Count - 1);
+				}
+				c_GE5 = c_N3A.E;
+			} else {
+				if (!c_ZE5) {
+					c_ZE5 = true;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Update Necessary parameters when Node was split. 
+		/// </summary>
+		/// <param name="component"></param>
+		protected virtual void c_RF5(c_T2A component)
+		{
+			c_LE5 = component.c_QE5;	
+			c_Q2A lineFormat = this.c_N2A as c_Q2A;
+			if (lineFormat != null) {
+				// When c_X3N is positive, c_ND5 runs before c_MK2 is copied.
+				if (lineFormat.c_X3N > 0) {
+					lineFormat.c_ND5();
+				}
+				this.c_N2A.c_MK2 = lineFormat.c_MK2;
+			}
+
+			c_QF5(component);
+
+			// The saved position is the component's own c_LC5, not the current item.
+			c_LF5(component.c_LC5);
+
+			c_GE5 = c_N3A.C;
+		}
+
+		/// <summary>
+		/// Update Necessary parameters when Node was split. 
+		/// </summary>
+		/// <param name="component"></param>
+		protected virtual void c_SF5(c_T2A component)
+		{
+			c_QF5(component);
+            // c_QF5 has just appended c_YE5, so this list is never empty here.
+            c_H2A lastChild = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1];
+			if (lastChild != null) {
+                c_H2A lastGrandChild = lastChild.c_MJ2[lastChild.c_MJ2.Count - 1];
+				if (lastGrandChild != null) {				
+					// If the last grandchild's format has c_PF3 set, the index moves to that
+					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
+					// then steps forward from it.
+					c_XE5 = (lastGrandChild.c_P9M as c_C2A).c_N2A.c_PF3 ? (lastChild.c_MJ2.Count - 1) : c_XE5;
+				}
+			}
+
+			c_JF5();
+
+			if (c_CF5 != null) {
+				c_LF5(c_CF5);
+				c_GE5 = c_N3A.C;
+			} else {
+				c_GE5 = c_N3A.E;
+			}
+		}
+
+		/// <summary>
+		/// Record the anchor position for layouted component.
+		/// </summary>
+		protected virtual void c_GA5()
+		{
+			bool isCentered = false;
+			c_C2A item = c_YE5.c_P9M;
+			c_R2A alignment = item.c_N2A as c_R2A;
+
+			if (item is TextRange && (item as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.B && alignment == null) {
+				isCentered = true;
+			}
+
+			if (item is Picture) {
+                Picture picture = item as Picture;
+				// Floating pictures and tables do not move the anchor; only inline content does.
+				if (picture.TextWrappingStyle != TextWrappingStyle.Inline) {
+					return;
+				}
+			}
+
+			if (item is Table) {
+                var table = item as Table;
+				if (table.c_NM2) {
+                    var textBoxFormat = table.c_PM2;
+					if (textBoxFormat.TextWrappingStyle != TextWrappingStyle.Inline) {
+						return;
+					}
+				} else if ((item as c_B2A).c_FZA.c_XL2) {
+					return;
+				}
+			}
+
+            c_M3A margins = item.c_N2A.c_WJ2;
+			RectangleF content = c_YE5.c_XON;
+
+			// Adjust the content bounds to get the margins
+            content.X -= (float)margins.c_YBG;
+            content.Y -= (float)margins.c_O5L;
+            content.Width += (float)(margins.c_YBG + margins.c_ZBG);
+            content.Height += (float)(margins.c_O5L + margins.c_P5L);
+
+			switch (this.c_N2A.c_Q3A) {
+				case c_Q3A.A:
+					// The anchor goes at the right edge, or at the horizontal middle for centered
+					// text. For the rectangle above, that is 114 or 61.
+					c_KE5.c_LA5((isCentered == true) ? (content.Right - content.Width / 2.0f) : (content.Right));
+					break;
+				case c_Q3A.B:
+					c_KE5.c_NA5(content.Bottom);
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Called before the layout area is resized; does nothing by default.
+		/// </summary>
+		protected virtual void c_WF5()
+		{
+		}
+
+		/// <summary>
+		/// It is used in FlowItems Collection c_B2A. Actually, it mark the position of current(after break or something) at the FlowItems Collection.
+		/// </summary>
+		/// <returns></returns>
+		protected bool c_JF5()
+		{
+			// This advances only when a next item exists. Otherwise the index becomes -1, so c_CF5
+			// returns null and the run counts as finished.
+			if (c_XE5 > -1 && c_XE5 < c_BF5.Count - 1) {
+				c_XE5++;
+				return true;
+			}
+			c_XE5 = -1;
+			return false;
+		}
+
+		/// <summary>
+		/// It is used in FlowItems Collection c_B2A. Actually, it saves the current position at FlowItems Collection.
+		/// </summary>
+		/// <param name="item"></param>
+		protected void c_LF5(c_C2A item)
+		{
+			c_HE5 = new c_C3A(c_BF5, item, c_XE5);
+		}
+
+		/// <summary>
+		/// Judge the state of current FlowItem, and do necessary operation.
+		/// </summary>
+		/// <param name="component">The Component.</param>
+		protected void c_HF5(c_T2A component)
+		{
+			switch (component.c_QB) {
+				case c_N3A.A:
+					c_GE5 = c_N3A.A;
+					break;
+				case c_N3A.D:
+					c_PF5(component);
+					break;
+				case c_N3A.B:
+					c_KF5(component);
+					c_TC4.c_BPZ = "Splitted";
+					break;
+				case c_N3A.C:
+					c_RF5(component);
+					break;
+				case c_N3A.E:
+					c_SF5(component);
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Computes the rectangle bounds of the current Node.
+		/// </summary>
+		/// <param name="component">the Component.</param>
+		protected virtual void c_GF5(c_T2A component)
+		{
+			c_YE5 = component.c_P0N(c_KE5.c_MA5);
+		}
+
+		/// <summary>
+		/// Called during layout. Update parameters.
+		/// </summary>
+		/// <param name="component"></param>
+		protected void c_QF5(c_T2A component)
+		{
+			// This is appended first because c_SF5 and TryRestartLine read the last child.
+			c_TC4.c_MJ2.Add(c_YE5);
+
+			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no c_R2A
+			// format.
+			if ((c_YE5.c_P9M is TextRange && (c_YE5.c_P9M as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.C && !(c_YE5.c_P9M.c_N2A is c_R2A)) == false) {
+				c_GA5();
+			}
+			UpdateLayoutSize(component);
+		}
+
+		/// <summary>
+		/// It is used internally for sizing the layout area. 
+		/// </summary>
+		/// <param name="component"></param>
+		private void UpdateLayoutSize(c_T2A component)
+		{
+			float lineSpacing = 0f;
+            RectangleF bounds = c_TC4.c_XON;
+			// When c_JE5 is set, the component's extra width and height are ignored.
+			double extraWidth = c_JE5 ? 0 : component.c_OE5;
+			double extraHeight = c_JE5 ? 0.0f : component.c_PE5;
+
+			c_WF5();
+
+			if (component.c_P9M is Paragraph) {
+				Paragraph paragraph = component.c_P9M as Paragraph;
+				lineSpacing = GetLineSpacing(paragraph);
+				// An empty cell paragraph still needs at least one space's height, or it would
+				// collapse. c_EF4 also counts bookmarks, field marks and blank text as empty.
+				if (paragraph.IsInCell && paragraph.Text == string.Empty) {
+					if (c_EF4() == true) {
+						float height = c_J0A.c_GF3(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
+						if (height > c_YE5.c_XON.Height) {
+							c_YE5.c_XON = new RectangleF(c_YE5.c_XON.Location, new SizeF(c_YE5.c_XON.Width, height));
+						}
+
+						if (paragraph.Owner != null && paragraph.Owner is TableCell) {
+							if ((paragraph.Owner as TableCell).LastParagraph.Equals(paragraph)) {
+								// For the cell's last paragraph, the height from the cell's own
+								// font replaces the measured one, even if it is smaller.
+								height = c_J0A.c_GF3(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
+								c_YE5.c_XON = new RectangleF(c_YE5.c_XON.Location, new SizeF(c_YE5.c_XON.Width, height));
+							}
+						}
+					}
+				}
+			} else if (component.c_P9M is TextRange) {
+				TextRange textRange = component.c_P9M as TextRange;
+				if (textRange.Owner != null) {
+                    Paragraph ownerParagraph = textRange.Owner as Paragraph;
+					lineSpacing = GetLineSpacing(ownerParagraph);
+				}
+			}
+
+            RectangleF itemBounds = c_YE5.c_XON;
+			// The right edge only ever grows.
+			double right = Math.Max(itemBounds.Right + extraWidth, bounds.Right);
+			double bottom = 0.0;
+
+			// An item that starts right of the area's left edge and ends above its bottom leaves
+			// the bottom unchanged apart from the extra height.
+			if (bounds.Bottom > itemBounds.Bottom && bounds.X < itemBounds.X) {
+				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom);
+			} else if (this.c_N2A.c_MK2 != 0 && lineSpacing > bounds.Height && !component.c_P9M.c_N2A.c_RP2) {
+				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom + lineSpacing);
+			}
+			else if (lineSpacing > bounds.Height) {
+				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom + lineSpacing);
+			}
+			else {
+				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom);
+			}
+
+            var size = new SizeF((float)(right - bounds.Left), (float)(bottom - bounds.Top));
+
+			if (component.c_P9M is Paragraph) {
+                Paragraph borderedParagraph = component.c_P9M as Paragraph;
+                var paragraphStyle = borderedParagraph.GetStyle();
+
+				// A border on the paragraph, its style or the style's base style makes the item
+				// span the full available width.
+				if (borderedParagraph.ParagraphFormat.Borders.NoBorder == false || (paragraphStyle != null && paragraphStyle.ParagraphFormat != null && paragraphStyle.ParagraphFormat.Borders.NoBorder == false) || (paragraphStyle != null && paragraphStyle.BaseStyle != null && paragraphStyle.BaseStyle.ParagraphFormat != null && paragraphStyle.BaseStyle.ParagraphFormat.Borders.NoBorder == false)) {
+					RectangleF area = c_KE5.c_MA5;
+					size.Width = area.Width;
+				}
+			}
+
+			// Set height in some cases
+			if (component.c_P9M is Picture) {
+                var picture = component.c_P9M as Picture;
+				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline) && picture.TextWrappingStyle != TextWrappingStyle.Behind && picture.TextWrappingStyle != TextWrappingStyle.InFrontOfText) {
+					// This changes the document item itself: wrapped pictures inside a header or
+					// footer become InFrontOfText.
+					for (Node node = picture.Owner; node != null; node = node.Owner) {
+						if (node is HeaderFooter) {
+							picture.TextWrappingStyle = TextWrappingStyle.InFrontOfText;
+							break;
+						}
+					}
+				}
+
+				if ((picture.TextWrappingStyle == TextWrappingStyle.InFrontOfText) || (picture.TextWrappingStyle == TextWrappingStyle.Behind)) {
+                    var pictureParagraph = picture.OwnerParagraph;
+					// A lone picture in an empty area gets the height of one space in the
+					// paragraph style's font. Otherwise the area keeps its current height, so the
+					// picture adds none.
+					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && c_TC4.c_XON.Height == 0) {
+                        var style = pictureParagraph.GetStyle();
+						if (style != null) {
+							size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
+						}
+					}
+					else {
+						RectangleF layoutBounds = c_TC4.c_XON;
+						size.Height = layoutBounds.Height;
+					}
+				}
+
+				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline)) {
+					c_KB4.Add(c_YE5.c_XON);		// Save the page position
+					c_MB4.Add(picture.TextWrappingStyle);
+				}
+
+				// Handle anchored positions
+				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline) && picture.TextWrappingStyle != TextWrappingStyle.InFrontOfText && picture.TextWrappingStyle != TextWrappingStyle.Behind) {
+					// Wrapped pictures take their height from c_AF5, which still holds the
+					// previous item's bottom here. The height is clamped at zero. With c_AF5 120
+					// and a top of 100 it is 20. A zero result falls back to one space in the
+					// paragraph-break font.
+					size.Height = (float)c_AF5 - bounds.Y < 0 ? 0 : (float)c_AF5 - bounds.Y;
+					if (size.Height == 0) {
+						size.Height = c_J0A.c_GF3(" ", picture.OwnerParagraph.ParagraphBreakFormat.Font, null).Height;
+					}
+				}
+			}
+
+			// This must stay after the picture block so that the block reads the previous bottom,
+			// not this one.
+			c_AF5 = bottom;
+
+			if (component.c_P9M is Table) {
+                var table = component.c_P9M as Table;
+				if (table.c_NM2) {
+					if (table.c_PM2.TextWrappingStyle != TextWrappingStyle.Inline) {
+						// Store the anchor position
+						c_KB4.Add(c_YE5.c_XON);
+						c_MB4.Add((c_YE5.c_P9M as Table).c_PM2.TextWrappingStyle);
+
+						if (c_TC4.c_P9M is Paragraph) {
+							Paragraph masterParagraph = c_TC4.c_P9M as Paragraph;
+
+							if (masterParagraph != null && c_TC4.c_XON.Height == 0 && masterParagraph.Text == string.Empty) {
+                                var style = masterParagraph.GetStyle();
+								if (style != null) {
+									size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
+								}
+							} else {
+								size.Height = c_TC4.c_XON.Height;														
+							}
+						} else {
+							size.Height = c_TC4.c_XON.Height;
+						}
+					}
+				} else if ((component.c_P9M as c_B2A).c_FZA.c_XL2) {
+					c_KB4.Add(c_YE5.c_XON);				// Save the page position
+					c_MB4.Add(TextWrappingStyle.Square);
+				}
+			}
+
+			// The area keeps its location; only its size changes.
+			c_TC4.c_XON = new RectangleF(bounds.Location, size);
+		}
+
+		private float GetLineSpacing(Paragraph paragraph)
+		{
+			float lineSpacing = 0;
+			if (paragraph.ParagraphFormat.LineSpacingRule == LineSpacingRule.Multiple) {
+                var metrics = new c_K3A(paragraph.ParagraphBreakFormat.Font, c_J0A.c_U3O);
+				// A LineSpacing of 12 means one times the font's c_OAO plus c_PAO. With
+				// LineSpacing 18 and a sum of 14, the spacing is 21. Other rules use LineSpacing
+				// as is.
+				lineSpacing = (float)(metrics.c_OAO + metrics.c_PAO) * (paragraph.ParagraphFormat.LineSpacing / 12.0f);
+			} else {
+				lineSpacing = (paragraph.ParagraphFormat.LineSpacing);
+			}
+			return lineSpacing;
+		}
+
+		internal bool c_EF4()
+		{
+
+			if (c_YE5.c_P9M != null && c_YE5.c_MJ2.Count > 0) {
+				for (int i = 0; i < c_YE5.c_MJ2.Count; i++) {
+					if (!(c_YE5.c_MJ2[i].c_P9M is BookmarkStart) && !(c_YE5.c_MJ2[i].c_P9M is BookmarkEnd) && !(c_YE5.c_MJ2[i].c_P9M is FieldMark)) {
+						if (!((c_YE5.c_MJ2[i].c_P9M is TextRange && (c_YE5.c_MJ2[i].c_P9M as TextRange).Text.Trim() == string.Empty))) {
+							return false;
+						}
+					}
+				}
+			} else {
+				return true;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Judge if the current node is c_Q2A. If not, return false. If true, layout c_Q2A until out.
+		/// </summary>
+		/// <returns></returns>
+		private bool TryRestartLine()
+		{
+			if (c_TC4.c_MJ2.Count > 0) {
+                var item = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1].c_P9M;
+				c_Q2A lineFormat = item.c_N2A as c_Q2A;
+				// This applies only once the end of the run has been reached (c_ZE5). The last
+				// laid-out child is dropped and the index steps back, so that item is laid out
+				// again on the continuation.
+				if (lineFormat != null && lineFormat.c_KK2 && (c_ZE5 == true)) {
+					c_TC4.c_MJ2.RemoveAt(c_TC4.c_MJ2.Count - 1);
+					c_XE5--;
+
+					if (lineFormat.c_X3N < 0) {
+						lineFormat.c_ND5();
+					}
+					
+					c_LF5(item);
+					c_GE5 = c_N3A.C;
+					return true;
+				}
+			}
+			return false;
+		}
+		#endregion
+	}
+}

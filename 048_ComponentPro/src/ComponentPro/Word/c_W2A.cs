@@ -1,0 +1,494 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Drawing;
+namespace ComponentPro.Word
+{
+    internal class c_W2A:c_V2A
+    {
+        public c_W2A(c_D2A widget, c_U2A layouter)
+            : base(widget, layouter)
+        {
+            c_JE5 = true;
+        }
+        /// <summary>
+        /// Works out the area for a child line. The indents apply only while no child has been
+        /// placed yet, that is, for the first line of the widget.
+        /// </summary>
+        protected override void c_GF5(c_T2A childWidget)
+        {
+            RectangleF bounds = c_KE5.c_MA5;
+            c_Q2A lineInfo = c_N2A as c_Q2A;
+            bool Splitted = false;
+            if (lineInfo != null)
+            {
+                Splitted = lineInfo.c_X3N != 0;
+            }
+            // A non-list split continuation that is not a sub-widget is shifted by c_X3N, and its
+            // width is reduced to match.
+            if (c_TC4.c_MJ2.Count == 0 && Splitted && !(childWidget.c_P9M is c_C3A) && lineInfo.c_ZAY < 0)
+            {
+                bounds.X += lineInfo.c_X3N;
+                bounds.Width -= lineInfo.c_X3N;
+            }
+            if (c_TC4.c_MJ2.Count == 0 && lineInfo.c_ZAY<0)
+            {
+                bounds.X += lineInfo.c_ZJ2;
+                bounds.Width -= lineInfo.c_ZJ2;
+            }
+            // For a sub-widget, the c_ZJ2 offset applies only when its paragraph has a current
+            // list level.
+            if (c_TC4.c_MJ2.Count == 0 && lineInfo.c_ZAY != -1)
+            {
+                if (c_TC4.c_P9M is c_C3A)
+                {
+                    if ((c_TC4.c_P9M as c_C3A).c_DC4 is Paragraph)
+                    {
+                        Paragraph para = (c_TC4.c_P9M as c_C3A).c_DC4 as Paragraph;
+                        if (para.ListFormat != null && para.ListFormat.CurrentListLevel != null)
+                            bounds.X += lineInfo.c_ZJ2;
+                    }
+                }
+                else
+                    bounds.X += lineInfo.c_ZJ2;
+            }
+            // If a sub-widget starts right after a text-wrapping break, it is indented by c_X3N.
+            // The node is found by counting back from the paragraph end by the number of children
+            // the sub-widget holds.
+            if (c_TC4.c_MJ2.Count == 0 && childWidget.c_P9M is c_C3A && (childWidget.c_P9M as c_C3A).c_DC4 is Paragraph)
+            {
+                Paragraph para = (childWidget.c_P9M as c_C3A).c_DC4 as Paragraph;
+                int cn = para.ChildNodes.Count;
+                if (cn != (childWidget.c_P9M as c_C3A).Count)
+                {
+                    if (para.ChildNodes[cn-1-(childWidget.c_P9M as c_C3A).Count].NodeType.ToString() == "Break")
+                    {
+                        Node nd = para.ChildNodes[cn-1-(childWidget.c_P9M as c_C3A).Count];
+                        Break b = nd as Break;
+                        if (b.BreakType == BreakType.TextWrapping)
+                        {
+                            bounds.X += lineInfo.c_X3N;
+                            bounds.Width -= lineInfo.c_X3N;
+                        }
+
+                    }
+                }
+
+            }
+            // Per-line state is reset after each placement, so that it does not carry into the
+            // next line.
+            c_YE5 = childWidget.c_P0N(bounds);
+            c_X2A.c_GG5 = new c_R2A.c_S2A();
+            c_X2A.c_HG5 = 0;
+        }
+        protected override c_T2A c_FF5()
+        {
+            if (c_BF5 == null)
+            {
+                return null;
+            }
+            return new c_V2A(c_BF5, c_ME5);
+        }
+        /// <summary>
+        /// The state becomes C only when c_ZE5 is set and the line is not symmetric. Only in that
+        /// case is c_HE5 taken from the child.
+        /// </summary>
+        protected override void c_KF5(c_T2A childWidget)
+        {
+            c_LE5 = childWidget.c_QE5;
+            if (c_ZE5)
+            {
+                c_Q2A lineInfo = this.c_N2A as c_Q2A;
+                bool symmetric = lineInfo != null ? lineInfo.c_JK2 : false;
+                if (!symmetric)
+                {
+                    c_HE5 = childWidget.c_LC5;
+                    c_GE5 = c_N3A.C;
+                }
+                else
+                    c_GE5 = c_N3A.B;
+            }
+            else
+                c_GE5 = c_N3A.B;
+        }
+        /// <summary>
+        /// For right-to-left lines the client area is updated and the state becomes E instead of D.
+        /// </summary>
+        protected override void c_PF5(c_T2A childWidget)
+        {
+            c_QF5(childWidget);
+            c_GE5 = c_N3A.D;
+            c_Q2A lineInfo = childWidget.c_N2A as c_Q2A;
+            bool isRTL = lineInfo != null ? lineInfo.c_GK2 : false;
+            if (isRTL)
+            {
+                c_KE5.c_NA5();
+                c_GE5 = c_N3A.E;
+            }
+        }
+        protected override void c_RF5(c_T2A childWidget)
+        {
+            c_QF5(childWidget);
+            this.c_LUN = childWidget.c_LC5;
+            c_ZE5 = true;
+        }
+        /// <summary>
+        /// Advances the client area to the line bottom, less c_O5L, so that this spacing is not
+        /// counted into the next line's start.
+        /// </summary>
+        protected override void c_GA5()
+        {
+            RectangleF lineBounds = this.c_YE5.c_XON;
+            lineBounds.Height -= (float)this.c_YE5.c_P9M.c_N2A.c_WJ2.c_O5L;
+            c_KE5.c_NA5((double)lineBounds.Bottom);
+        }
+        /// <summary>
+        /// Aligns a finished line inside the client area. Free space is the client right edge minus
+        /// the rightmost item's right edge minus c_ZBG, and it is clamped at 0. For example, a
+        /// right edge of 500, items ending at 420 and c_ZBG of 10 give 70; centring then shifts the
+        /// line by 35.
+        /// </summary>
+        protected override void c_WF5()
+        {
+            this.c_YE5.c_EB5(this.c_J0A);
+            bool isJustified = false;
+            c_Q2A lineInfo = this.c_YE5.c_P9M.c_N2A as c_Q2A;
+
+            c_L3A alignment = (c_L3A)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
+            double lineSpace = 0;
+            float maxRight = 0;
+            // With several children, the last matching inline table, picture or text-like item
+            // sets the right edge. An item with negative width contributes its Left edge instead.
+            if (this.c_YE5.c_MJ2.Count > 1)
+            {
+                for (int i = 0; i < this.c_YE5.c_MJ2.Count; i++)
+                {
+                    if (this.c_YE5.c_MJ2[i].c_P9M is Table && (this.c_YE5.c_MJ2[i].c_P9M as Table).c_NM2 && ((this.c_YE5.c_MJ2[i].c_P9M as Table).c_PM2.TextWrappingStyle == TextWrappingStyle.Inline))
+                    {
+                        RectangleF tableBounds = this.c_YE5.c_MJ2[i].c_XON;
+                        maxRight = tableBounds.Right;
+                    }
+                    if (this.c_YE5.c_MJ2[i].c_P9M is Picture && ((this.c_YE5.c_MJ2[i].c_P9M as Picture).TextWrappingStyle == TextWrappingStyle.Inline))
+                    {
+                        RectangleF pictureBounds = this.c_YE5.c_MJ2[i].c_XON;
+                        maxRight = pictureBounds.Right;
+                    }
+                    if (this.c_YE5.c_MJ2[i].c_P9M is TextRange || this.c_YE5.c_MJ2[i].c_P9M is c_D3A || this.c_YE5.c_MJ2[i].c_P9M is OleObject)
+                    {
+                        RectangleF itemBounds = this.c_YE5.c_MJ2[i].c_XON;
+                        if (itemBounds.Width < 0)
+                        {
+                            RectangleF leftBounds = this.c_YE5.c_MJ2[i].c_XON;
+                            maxRight = leftBounds.Left;
+                        }
+                        else
+                        {
+                            RectangleF rightBounds = this.c_YE5.c_MJ2[i].c_XON;
+                            maxRight = rightBounds.Right;
+                        }
+                    }
+                }
+                RectangleF clientArea = c_KE5.c_MA5;
+                lineSpace = clientArea.Right - maxRight - lineInfo.c_WJ2.c_ZBG;
+            }
+            else
+            {
+                RectangleF clientArea = c_KE5.c_MA5;
+                lineSpace = clientArea.Right - c_YE5.c_XON.Right - lineInfo.c_WJ2.c_ZBG;
+            }
+            if (lineSpace < 0)
+            {
+                lineSpace = 0;
+            }
+            // The justified flag is set only for non-empty paragraph lines not tagged "Splitted".
+            // While the flag is set, the switch below is skipped, so D is distributed only on
+            // other lines.
+            if (this.c_YE5.c_P9M is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0 || this.c_YE5.c_P9M is c_C3A && (this.c_YE5.c_P9M as c_C3A).c_DC4 is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0)
+            {
+                if (this.c_YE5.c_MJ2.Count > 0)
+                {
+                    if (alignment == c_L3A.D)
+                    {
+                        isJustified = true;
+                    }
+                }
+            }
+            // Table-of-contents paragraphs keep their layout as placed and get no alignment shift.
+            if (!(this.c_YE5.c_P9M is Paragraph && c_RF4(this.c_YE5.c_P9M as Paragraph)))
+            {
+                if (!isJustified)
+                {
+                    switch (alignment)
+                    {
+                        case c_L3A.B:
+                            lineSpace /= 2;
+                            this.c_YE5.c_TD4(lineSpace, 0);
+                            break;
+                        case c_L3A.C:
+                            this.c_YE5.c_NB5(this.c_J0A, lineSpace);
+                            break;
+                        case c_L3A.D:
+                        case c_L3A.E:
+                            this.c_YE5.c_VB5(this.c_J0A, lineSpace);
+                            for (int i = 0; i < this.c_YE5.c_MJ2.Count; i++)
+                            {
+                                this.c_YE5.c_MJ2[i].c_KE4 = alignment;
+                                this.c_YE5.c_MJ2[i].c_XON = new RectangleF(this.c_YE5.c_MJ2[i].c_XON.X, this.c_YE5.c_MJ2[i].c_XON.Y, this.c_YE5.c_MJ2[i].c_XON.Width, this.c_YE5.c_MJ2[i].c_XON.Height);
+                                if (i < this.c_YE5.c_MJ2.Count - 1)
+                                    this.c_YE5.c_MJ2[i + 1].c_XON = new RectangleF(this.c_YE5.c_MJ2[i + 1].c_XON.Location.X, this.c_YE5.c_MJ2[i + 1].c_XON.Location.Y, this.c_YE5.c_MJ2[i + 1].c_XON.Width, this.c_YE5.c_MJ2[i + 1].c_XON.Height);
+
+                            }
+                            break;
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Treats a paragraph as a table-of-contents entry when its first child is a
+        /// TableOfContent, or a hyperlink field whose bookmark name starts with "_Toc".
+        /// </summary>
+        internal bool c_RF4(Paragraph paragraph)
+        {
+            if (paragraph != null)
+            {
+                if (paragraph.ChildNodes.FirstItem != null)
+                {
+                    if ((paragraph.ChildNodes.FirstItem) is TableOfContent)
+                    {
+                        return true;
+                    }
+                    else if ((paragraph.ChildNodes.FirstItem) is WordField && (paragraph.ChildNodes.FirstItem as WordField).FieldType == FieldType.FieldHyperlink)
+                    {
+                        if (new Hyperlink((paragraph.ChildNodes.FirstItem as WordField)).BookmarkName != null && new Hyperlink((paragraph.ChildNodes.FirstItem as WordField)).BookmarkName.StartsWith("_Toc"))
+                            return true;
+                    }
+                }
+            }
+            return false;
+
+        }
+
+        /// <summary>
+        /// Assigns a list number at most once per line info. c_MD5 records that a number was taken,
+        /// so a re-layout does not advance the counter again.
+        /// </summary>
+        protected override void c_RE5()
+        {
+            c_Q2A lineInfo = this.c_N2A as c_Q2A;
+            Paragraph para = null;
+            if (c_YE5.c_P9M is Paragraph)
+            {
+                para = c_YE5.c_P9M as Paragraph;
+
+            }
+            else if (c_YE5.c_P9M is c_C3A)
+            {
+                c_C3A sub = c_YE5.c_P9M as c_C3A;
+                if (sub.c_DC4 is Paragraph)
+                {
+                    para = sub.c_DC4 as Paragraph;
+                
+                }
+            }
+
+            bool isListParagraph = lineInfo != null ? lineInfo.c_ZAY > -1 : false;
+
+            // No numbering is taken when the state is c_N3A.B.
+            isListParagraph &= (c_QB != c_N3A.B);
+            if (isListParagraph && (!lineInfo.c_MD5))
+            {
+                if (para != null)
+                {
+                    // A restart resets every level. A level-0 item resets the deeper levels so
+                    // that their numbering begins again beneath it.
+                    if (para.ListFormat.RestartNumbering)
+                        this.ResetListLevels(para.ListFormat, true);
+                    else if (para.ListFormat.ListLevelNumber == 0)
+                        this.ResetListLevels(para.ListFormat, false);
+                    ParagraphStyle currStyle = para.Document.Styles.FindByName(para.StyleName) as ParagraphStyle;
+                    // If the paragraph has no list level of its own, the style's list numbering is
+                    // used instead. A paragraph that starts with a break takes no number and stays
+                    // unmarked.
+                    if (para.ListFormat.CurrentListLevel == null && currStyle.ListFormat != null && currStyle.ListFormat.CurrentListLevel != null)
+                    {
+                            if (para != null && para.ChildNodes.Count > 0 && para.ChildNodes[0] is Break)
+                            {
+                                lineInfo.c_MD5 = false;
+                            }
+                            else
+                            {
+                                lineInfo.c_CF4 = this.GetNextListValue(currStyle.ListFormat);
+                                lineInfo.c_MD5 = true;
+                            }
+                    }
+                    else
+                    {
+                        lineInfo.c_CF4 = this.GetNextListValue(para.ListFormat);
+                        lineInfo.c_MD5 = true;
+                    }
+                }
+            }
+            if ((this.c_ME5 as c_K2A).c_FC5)
+            {
+                this.AddHeadingForStyle(para);
+            }
+        }
+        /// <summary>
+        /// Compares style names case-insensitively and with spaces removed, so "Heading 1" matches
+        /// "heading1". A paragraph with no style name counts as "normal". Only widgets with a
+        /// positive width are added. A paragraph whose style matches several entries is added once
+        /// per match.
+        /// </summary>
+        private void AddHeadingForStyle(Paragraph paragraph)
+        {
+            if ((this.c_ME5 as c_K2A).c_RK3.Count > 0)
+            {
+                string styleName;
+                if (paragraph.StyleName != null)
+                {
+                    styleName = paragraph.StyleName.ToLower().Replace(" ", "");
+                }
+                else
+                {
+                    styleName = "normal";
+                }
+                string headingStyle;
+                foreach (KeyValuePair<int, string> entry in (this.c_ME5 as c_K2A).c_RK3)
+                {
+                    headingStyle
+                        = entry.Value.ToLower().Replace(" ", "");
+                    if (headingStyle == styleName)
+                    {
+                        if (this.c_TC4.c_XON.Width > 0)
+                        {
+                            this.c_ME5.c_PC5(this.c_TC4);
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Resets stored counters to StartAt. The next GetNextListValue then returns StartAt - 1,
+        /// the same as on first use. With restartAll every level is reset. Otherwise level 0 is
+        /// kept, and deeper levels are reset unless they are marked NoRestartByHigher. Lists with
+        /// no counters yet are left untouched.
+        /// </summary>
+        private void ResetListLevels(ListFormat listFormat, bool restartAll)
+        {
+            if (this.c_TZ0.Count == 0)
+            {
+                return;
+            }
+            c_MZA listOverride;
+            listOverride = null;
+            if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
+            {
+                listOverride = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
+            }
+            HybridDictionary levelValues = null;
+            if (listOverride == null)
+            {
+                levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
+            }
+            else
+            {
+                levelValues = this.c_TZ0[listFormat.c_U9X] as HybridDictionary;
+            }
+            if (levelValues == null)
+            {
+                return;
+            }
+            // The keys are copied into an array first, so that values can be written back without
+            // enumerating the live dictionary.
+            ICollection keys = levelValues.Keys;
+            System.Collections.IEnumerator enumerator = keys.GetEnumerator();
+            int keyCount = keys.Count;
+            int[] levels = new int[keyCount];
+            int index = 0;
+            while (enumerator.MoveNext())
+            {
+                levels[index] = (int)enumerator.Current;
+                index++;
+            }
+            for (int i = 0; i < keyCount; i++)
+            {
+                if (restartAll ||
+                    (levels[i] != 0 &&
+                     (!listFormat.CurrentListStyle.Levels[levels[i]].NoRestartByHigher)))
+                {
+                    levelValues[levels[i]] = listFormat.CurrentListStyle.Levels[levels[i]].StartAt;
+                }
+            }
+        }
+        /// <summary>
+        /// Returns the number for the current item and advances the stored counter. The counter is
+        /// kept two above the value returned. For example, with StartAt = 1 the first call stores 2
+        /// and returns 0, the next call stores 3 and returns 1, and so on. Counters are keyed by
+        /// the override id when that override defines levels, otherwise by CustomStyleName.
+        /// </summary>
+        private int GetNextListValue(ListFormat listFormat)
+        {
+            c_MZA listOverride;
+            listOverride = null;
+            if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
+            {
+                listOverride = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
+            }
+            HybridDictionary levelValues = null;
+            // An override with no levels falls back to the list style's counters. This keeps its
+            // numbering shared with the style's counters.
+            if (listOverride == null|| listOverride.c_FAY.Count==0)
+            {
+                levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
+            }
+            else
+            {
+                levelValues = this.c_TZ0[listFormat.c_U9X] as HybridDictionary;
+            }
+            HybridDictionary newValues = null;
+            ListLevel level;
+            if (levelValues == null)
+            {
+                newValues = new HybridDictionary();
+                if (listOverride == null || listOverride.c_FAY.Count == 0)
+                {
+                    this.c_TZ0.Add(listFormat.CustomStyleName, newValues);
+                    level = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
+                }
+                else
+                {
+                    this.c_TZ0.Add(listFormat.c_U9X, newValues);
+                    level = listOverride.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                }
+                // This is the first use of this list, so it starts a new counter table with this
+                // level only.
+                newValues.Add(listFormat.ListLevelNumber, level.StartAt + 1);
+                int firstValue = level.StartAt - 1;
+                return firstValue;
+            }
+            if (levelValues[listFormat.ListLevelNumber] != null)
+            {
+                int currentValue
+                    = (int)levelValues[listFormat.ListLevelNumber];
+                levelValues[listFormat.ListLevelNumber] = currentValue + 1;
+                // The stored value is two ahead of the returned one; see the example above.
+                return currentValue - 1;
+            }
+            ListLevel startLevel;
+            if (listOverride == null || listOverride.c_FAY.Count == 0)
+            {
+                startLevel = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
+            }
+            else
+            {
+                startLevel = listOverride.c_FAY[listFormat.ListLevelNumber].c_LAY;
+            }
+            // The list is known, but this level has not been used yet, so it starts from its own
+            // StartAt.
+            levelValues.Add(listFormat.ListLevelNumber, startLevel.StartAt + 1);
+            int startValue = startLevel.StartAt - 1;
+            return startValue;
+        }
+    }
+}

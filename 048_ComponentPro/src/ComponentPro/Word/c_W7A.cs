@@ -1,0 +1,34 @@
+using System.IO;
+using System.Drawing;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// OfficeArtBlip类型PictureData的基类
+    /// </summary>
+    internal abstract class c_W7A : c_J7A
+    {
+        public c_W7A()
+        {
+        }
+
+        /// <summary>
+        /// 读取图片
+        /// </summary>
+        /// <param name="stream"></param>
+        /// <param name="length"></param>
+        /// <param name="hasSecondHash"></param>
+        /// <returns></returns>
+        public abstract System.Drawing.Image c_TYB(System.IO.Stream stream, int length, bool hasSecondHash);
+
+
+        /// <summary>
+        /// 写入图片
+        /// </summary>
+        /// <param name="stream"></param>
+        /// <param name="imageStream"></param>
+        /// <param name="blipType"></param>
+        /// <param name="hash"></param>
+        internal abstract void c_FOB(System.IO.Stream stream, System.IO.MemoryStream imageStream, c_DBB blipType, byte[] hash);
+    }
+}

@@ -1,0 +1,130 @@
+using System.IO;
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// https://msdn.microsoft.com/en-us/library/dd940363(v=office.12).aspx
+    /// </summary>
+    class c_X7A : c_J7A
+    {
+        public c_X7A()
+        {
+            blipStoreEntry = new c_HAB();
+            pictureData = new c_V7A();
+        }
+        c_HAB blipStoreEntry;
+
+        internal c_HAB c_GC7
+        {
+            get { return blipStoreEntry; }
+            set { blipStoreEntry = value; }
+        }
+        c_V7A pictureData;
+
+        Image image;
+
+        public Image c_HC7
+        {
+            get { return image; }
+        }
+        c_W7A blip;
+
+        #region 读取
+        public void c_TYB(System.IO.Stream stream)
+        {
+            blipStoreEntry.c_TYB(stream);
+            c_OAB recordHeader = new c_OAB();
+            recordHeader.c_TYB(stream);
+            bool hasSecondHash = false;
+            // The record type minus the picture base type gives the blip type. Each blip type has
+            // its own instance value, and that value plus one (XOR yields 1) means a second
+            // 16-byte hash is present.
+            switch ((c_DBB)((int)recordHeader.c_RB7 - 0xF018))
+            {
+                case c_DBB.G:
+                    if ((recordHeader.c_SB7 ^ 1760u) == 1u)
+                    {
+                        hasSecondHash = true;
+                    }
+                    blip = new c_V7A();
+                    break;
+                case c_DBB.F:
+                    if ((recordHeader.c_SB7 ^ 1130u) == 1u)
+                    {
+                        hasSecondHash = true;
+                    }
+                    blip = new c_V7A();
+                    break;
+                case c_DBB.H:
+                    if ((recordHeader.c_SB7 ^ 1960u) == 1u)
+                    {
+                        hasSecondHash = true;
+                    }
+                    blip = new c_V7A();
+                    break;
+                case c_DBB.D:
+                    if ((recordHeader.c_SB7 ^ 534u) == 1u)
+                    {
+                        hasSecondHash = true;
+                    }
+                    blip = new c_NAB();
+                    break;
+                case c_DBB.C:
+                    if ((recordHeader.c_SB7 ^ 980u) == 1u)
+                    {
+                        hasSecondHash = true;
+                    }
+                    blip = new c_NAB();
+                    break;
+                case c_DBB.E:
+                    if ((recordHeader.c_SB7 ^ 1346u) == 1u)
+                    {
+                        hasSecondHash = true;
+                    }
+                    blip = new c_NAB();
+                    break;
+                // An unknown blip type leaves blip unset, or keeps it from an earlier call, so the
+                // call below can fail.
+                default:
+                    break;
+            }
+            image = blip.c_TYB(stream, (int)recordHeader.c_QYB, hasSecondHash);
+        }
+        #endregion
+        #region 写入
+        /// <summary>
+        /// Metafiles are written as the metafile blip type; everything else as the bitmap blip
+        /// type, whatever the image format of the bytes.
+        /// </summary>
+        internal void c_FOB(Stream stream, MemoryStream imageStream, byte[] hash, Image picture)
+        {
+            if (picture is System.Drawing.Imaging.Metafile)
+            {
+                blip = new c_NAB();
+                ((c_NAB)blip).c_ZYA = (Image)picture as System.Drawing.Imaging.Metafile;
+                blip.c_FOB(stream, imageStream, c_DBB.C, hash);
+            }
+            else
+            {
+                blip = new c_V7A();
+                blip.c_FOB(stream, imageStream, c_DBB.G, hash);
+            }
+        }
+        #endregion
+
+        internal override void c_ZNB()
+        {
+            if (image != null)
+            {
+                image.Dispose();
+                image = null;
+            }
+            if (blip != null)
+            {
+                blip.c_ZNB();
+            }
+        }
+    }
+}

@@ -1,0 +1,419 @@
+using System;
+using System.Linq;
+using System.IO;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// https://msdn.microsoft.com/en-us/library/dd926369(v=office.12).aspx
+    /// </summary>
+    [System.CLSCompliant(false)]
+    internal class c_Z7A : c_J7A
+    {
+        Stream documentStream;//文档流
+        c_EWA<c_RDB, c_EWA<int, c_G8A>> shapeAnchors;
+        c_EWA<c_RDB, c_EWA<int, c_G7A>> textBoxes;
+        c_EWA<c_RDB, c_EWA<int, c_D4A>> textBoxBreaks;
+        int mainLastPosition;
+        int headerLastPosition;
+
+        internal c_EWA<int, c_G8A> c_QC7
+        {
+            get
+            {
+                if (shapeAnchors.ContainsKey(c_RDB.A))
+                {
+                    return shapeAnchors[c_RDB.A];
+                }
+                return null;
+            }
+        }
+
+        internal c_EWA<int, c_G7A> c_ZMX
+        {
+            get
+            {
+                if (textBoxes.ContainsKey(c_RDB.A))
+                {
+                    return textBoxes[c_RDB.A];
+                }
+                return null;
+            }
+        }
+
+        internal c_EWA<int, c_D4A> c_RC7
+        {
+            get
+            {
+                if (textBoxBreaks.ContainsKey(c_RDB.A))
+                {
+                    return textBoxBreaks[c_RDB.A];
+                }
+                return null;
+            }
+        }
+
+        internal c_EWA<int, c_G8A> c_SC7
+        {
+            get
+            {
+                if (shapeAnchors.ContainsKey(c_RDB.C))
+                {
+                    return shapeAnchors[c_RDB.C];
+                }
+                return null;
+            }
+        }
+
+        internal c_EWA<int, c_G7A> c_ELX
+        {
+            get
+            {
+                if (textBoxes.ContainsKey(c_RDB.C))
+                {
+                    return textBoxes[c_RDB.C];
+                }
+                return null;
+            }
+        }
+
+        internal c_EWA<int, c_D4A> c_TC7
+        {
+            get
+            {
+                if (textBoxBreaks.ContainsKey(c_RDB.C))
+                {
+                    return textBoxBreaks[c_RDB.C];
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Total of shape anchors and text boxes for the main and header parts; break tables are
+        /// not counted.
+        /// </summary>
+        internal int c_UC7
+        {
+            get
+            {
+                int rs = c_QC7 == null ? 0 : c_QC7.Count;
+                rs += c_SC7 == null ? 0 : c_SC7.Count;
+                rs += c_ELX == null ? 0 : c_ELX.Count;
+                rs += c_ZMX == null ? 0 : c_ZMX.Count;
+                return rs;
+            }
+        }
+
+        internal c_Z7A(c_DDB fib, Stream stream)
+            : this()
+        {
+            c_TYB(stream, fib);
+        }
+
+        internal c_Z7A()
+        {
+            shapeAnchors = new c_EWA<c_RDB, c_EWA<int, c_G8A>>();
+            textBoxBreaks = new c_EWA<c_RDB, c_EWA<int, c_D4A>>();
+            textBoxes = new c_EWA<c_RDB, c_EWA<int, c_G7A>>();
+        }
+
+        #region count
+        /// <summary>
+        /// Throws if this part already has an anchor at the same position, because keys must be
+        /// unique.
+        /// </summary>
+        internal void c_VC7(c_G8A anchor, c_RDB documentPart, int position)
+        {
+            if (!shapeAnchors.ContainsKey(documentPart))
+            {
+                c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
+                shapeAnchors.Add(documentPart, shps);
+            }
+            shapeAnchors[documentPart].Add(position, anchor);
+        }
+
+        internal void c_WC7(c_RDB documentPart, c_G7A textBox, c_D4A textBoxBreak, int position)
+        {
+            if (!textBoxes.ContainsKey(documentPart))
+            {
+                c_EWA<int, c_G7A> shps = new c_EWA<int, c_G7A>();
+                textBoxes.Add(documentPart, shps);
+            }
+            textBoxes[documentPart].Add(position, textBox);
+            if (!textBoxBreaks.ContainsKey(documentPart))
+            {
+                c_EWA<int, c_D4A> shps = new c_EWA<int, c_D4A>();
+                textBoxBreaks.Add(documentPart, shps);
+            }
+            textBoxBreaks[documentPart].Add(position, textBoxBreak);
+            if (documentPart == c_RDB.A)
+            {
+                // The closing position of a table is the last position added plus 3; this assumes
+                // text boxes are added in ascending position order.
+                mainLastPosition = position + 3;
+            }
+            if (documentPart == c_RDB.C)
+            {
+                headerLastPosition = position + 3;
+            }
+        }
+        #endregion
+
+        #region 读取（文档读取时用）
+        /// <summary>
+        /// The tables are read in this order, and each read seeks to the offset stored in the fib,
+        /// so the order of these calls does not matter.
+        /// </summary>
+        internal void c_TYB(Stream stream, c_DDB fib)
+        {
+            documentStream = stream;
+            ReadShapeAnchors(c_RDB.A, fib.c_AC6, fib.c_BC6);
+            ReadShapeAnchors(c_RDB.C, fib.c_CC6, fib.c_DC6);
+            ReadTextBoxes(c_RDB.A, fib.c_HD6, fib.c_JD6);
+            ReadTextBoxes(c_RDB.C, fib.c_BD7, fib.c_CD7);
+            ReadTextBoxBreaks(c_RDB.A, fib.c_VE6, fib.c_WE6);
+            ReadTextBoxBreaks(c_RDB.C, fib.c_ED7, fib.c_FD7);
+        }
+        #endregion
+
+        #region 写入
+        /// <summary>
+        /// Each table is written at the current stream position, and its offset and length are
+        /// stored back into the fib, so the fib must be saved after this call.
+        /// </summary>
+        internal void c_FOB(Stream stream, c_DDB fib, int mainEnd, int headerEnd)
+        {
+            documentStream = stream;
+            WriteShapeAnchors(fib, mainEnd, headerEnd);
+            // Both text-box tables end at mainEnd; headerEnd is only used for the anchor tables.
+            WriteTextBoxes(fib, mainEnd);
+            WriteTextBoxBreaks(fib);
+        }
+        #endregion
+
+        /// <summary>
+        /// Gives the position of the text box at index; an index equal to the count gives the
+        /// closing position (last key + 3). An empty table gives -1 + 3 = 2.
+        /// </summary>
+        internal int c_LD7(bool isHeader, int index)
+        {
+            if (isHeader && c_ELX != null)
+            {
+                if (index != c_ELX.Count)
+                {
+                    return GetTextBoxKey(c_ELX, index);
+                }
+                return GetTextBoxKey(c_ELX, index - 1) + 3;
+            }
+            if (c_ZMX != null)
+            {
+                if (index != c_ZMX.Count)
+                {
+                    return GetTextBoxKey(c_ZMX, index);
+                }
+                return GetTextBoxKey(c_ZMX, index - 1) + 3;
+            }
+            return 0;
+        }
+        internal int c_CLX(c_RDB documentPart, int index)
+        {
+            c_G7A textBox;
+            if(documentPart == c_RDB.F)
+            {
+                textBox = GetTextBox(c_ZMX, index);
+            }
+            else
+            {
+                textBox = GetTextBox(c_ELX, index);
+            }
+            // Throws when the index is out of range, because GetTextBox returns null.
+            return textBox.c_A66;
+        }
+        internal c_G8A c_QD7(c_RDB documentPart,int key)
+        {
+            c_EWA<int, c_G8A> anchors = shapeAnchors[documentPart];
+            c_G8A anchor = anchors[key];
+            return anchor;
+        }
+        private void ReadShapeAnchors(c_RDB documentPart, int offset, int length)
+        {
+            documentStream.Position = offset;
+            c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
+            // The part always gets an entry, even when empty, so the getters return an empty table
+            // rather than null after reading.
+            shapeAnchors[documentPart] = shps;
+            if (length != 0)
+            {
+                // The table has n+1 positions followed by n records, so the last position only
+                // closes the range and gets no record.
+                int[] shpIds = ReadPositions(26, length);
+                for (int i = 0, len = shpIds.Length - 1; i < len; i++)
+                {
+                    c_G8A anchor = new c_G8A(documentStream);
+                    shps.Add(shpIds[i], anchor);
+                }
+            }
+        }
+        private void ReadTextBoxes(c_RDB documentPart, int offset, int length)
+        {
+            if (length > 0)
+            {
+                c_EWA<int, c_G7A> items = new c_EWA<int, c_G7A>();
+                textBoxes[documentPart] = items;
+                documentStream.Position = offset;
+                int[] shpIds = ReadPositions(c_G7A.c_R56, length);
+                for (int i = 0; i < shpIds.Length - 1; i++)
+                {
+                    c_G7A textBox = new c_G7A(documentStream);
+                    items.Add(shpIds[i], textBox);
+                }
+            }
+        }
+        private void ReadTextBoxBreaks(c_RDB documentPart, int offset, int length)
+        {
+            if (length > 0)
+            {
+                c_EWA<int, c_D4A> breaks = new c_EWA<int, c_D4A>();
+                textBoxBreaks[documentPart] = breaks;
+                documentStream.Position = offset;
+                int[] shpIds = ReadPositions(6, length);
+                for (int i = 0; i < shpIds.Length - 1; i++)
+                {
+                    c_D4A textBoxBreak = new c_D4A(documentStream);
+                    breaks.Add(shpIds[i], textBoxBreak);
+                }
+            }
+        }
+        private int[] ReadPositions(int itemSize, int length)
+        {
+            if (length < 0 || length > documentStream.Length - documentStream.Position)
+            {
+                throw new InvalidDataException("Invalid table length.");
+            }
+            // A table with n items holds (n+1) 4-byte positions and n items: length = 4 +
+            // n*(itemSize+4). For example 26-byte anchors with n = 2 give 64 bytes, and (64-4)/30
+            // + 1 = 3 positions.
+            int len = (length - 4) / (itemSize + 4) + 1;
+            int[] shpIds = new int[len];
+            for (int i = 0; i < len; i++)
+            {
+                shpIds[i] = (int)c_THE(documentStream);
+            }
+            return shpIds;
+        }
+        private void WriteShapeAnchors(c_DDB fib, int mainEnd, int headerEnd)
+        {
+            if (c_QC7 != null || c_SC7 != null)
+            {
+                if (c_QC7 != null)
+                {
+                    fib.c_AC6 = (int)documentStream.Position;
+                    WriteAnchorTable(c_QC7, mainEnd);
+                    fib.c_BC6 = (int)(documentStream.Position - fib.c_AC6);
+                }
+                if (c_SC7 != null)
+                {
+                    fib.c_CC6 = (int)documentStream.Position;
+                    WriteAnchorTable(c_SC7, headerEnd);
+                    fib.c_DC6 = (int)(documentStream.Position - fib.c_CC6);
+                }
+            }
+        }
+        private void WriteTextBoxes(c_DDB fib, int lastPosition)
+        {
+            if (c_ZMX != null || c_ELX != null)
+            {
+                if (c_ZMX != null)
+                {
+                    fib.c_HD6 = (int)documentStream.Position;
+                    WriteTextBoxTable(c_ZMX, lastPosition);
+                    fib.c_JD6 = (int)(documentStream.Position - fib.c_HD6);
+                }
+                if (c_ELX != null)
+                {
+                    fib.c_BD7 = (int)documentStream.Position;
+                    WriteTextBoxTable(c_ELX, lastPosition);
+                    fib.c_CD7 = (int)(documentStream.Position - fib.c_BD7);
+                }
+            }
+        }
+        private void WriteTextBoxBreaks(c_DDB fib)
+        {
+            if (c_RC7 != null || c_TC7 != null)
+            {
+                if (c_RC7 != null)
+                {
+                    fib.c_VE6 = (int)documentStream.Position;
+                    WriteBreakTable(c_RC7, mainLastPosition);
+                    fib.c_WE6 = (int)(documentStream.Position - fib.c_VE6);
+                }
+                if (c_TC7 != null)
+                {
+                    fib.c_ED7 = (int)documentStream.Position;
+                    WriteBreakTable(c_TC7, headerLastPosition);
+                    fib.c_FD7 = (int)(documentStream.Position - fib.c_ED7);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same layout as on read: all keys, the closing position, then the records in key order.
+        /// </summary>
+        private void WriteBreakTable(c_EWA<int, c_D4A> items, int lastPosition)
+        {
+            foreach (int key in items.Keys)
+            {
+                c_KRC(documentStream, key);
+            }
+            c_KRC(documentStream, lastPosition);
+            foreach (c_D4A obj in items.Values)
+            {
+                obj.c_FOB(documentStream);
+            }
+        }
+        private void WriteTextBoxTable(c_EWA<int, c_G7A> items, int lastPosition)
+        {
+            foreach (int key in items.Keys)
+            {
+                c_KRC(documentStream, key);
+            }
+            c_KRC(documentStream, lastPosition);
+            foreach (c_G7A obj in items.Values)
+            {
+                obj.c_FOB(documentStream);
+            }
+        }
+
+        private void WriteAnchorTable(c_EWA<int, c_G8A> items, int lastPosition)
+        {
+            foreach (int key in items.Keys)
+            {
+                c_KRC(documentStream, key);
+            }
+            c_KRC(documentStream, lastPosition);
+            foreach (c_G8A obj in items.Values)
+            {
+                obj.c_FOB(documentStream);
+            }
+        }
+
+        private c_G7A GetTextBox(c_EWA<int, c_G7A> items, int index)
+        {
+            if (index > items.Count - 1 || index < 0)
+            {
+                return null;
+            }
+            return items.Values[index];
+        }
+
+        private int GetTextBoxKey(c_EWA<int, c_G7A> items, int index)
+        {
+            if (index > items.Count - 1 || index < 0)
+            {
+                return -1;
+            }
+            return items.Keys[index];
+        }
+    }
+}

@@ -1,0 +1,198 @@
+using TableType = ComponentPro.Word.RtfTableType;
+
+/// <summary>
+/// Splits markup into tokens one character at a time; when readNext is false the next call reuses
+/// pendingChar instead of reading again.
+/// </summary>
+internal class RtfTokenReader
+{
+    #region Variables
+    char openBrace = '{';
+    char closeBrace = '}';
+    char backslash = '\\';
+    char space = ' ';
+    char carriageReturn = '\r';
+    char lineFeed = '\n';
+    char semicolon = ';';
+
+    TableType tableType;
+    c_RV reader;
+
+    string token = null;
+
+    bool readNext = true;
+
+    char pendingChar;
+    int firstIndex;
+    int secondIndex;
+    bool textMode = false;
+
+    ComponentPro.Word.c_R1A owner;
+    char currentChar;
+
+    #endregion
+
+    #region Constructor
+    public RtfTokenReader(c_RV reader)
+    {
+        this.reader = reader;
+    }
+    #endregion
+
+    #region Properties
+    public bool TextMode
+    {
+        get { return textMode; }
+        set { textMode = value; }
+    }
+
+    public TableType TableType
+    {
+        get { return tableType; }
+        set { tableType = value; }
+    }
+
+    public ComponentPro.Word.c_R1A Owner
+    {
+        get { return owner; }
+        set { owner = value; }
+    }
+    #endregion
+
+    #region Methods
+    public string NextToken()
+    {
+        token = null;
+
+        if (readNext)
+        {
+            currentChar = reader.c_GRG();
+        }
+        else
+        {
+            currentChar = pendingChar;
+        }
+
+        switch (currentChar)
+        {
+            case '\r':
+            case '\n':
+                readNext = true;
+                token = currentChar.ToString();
+                return token;
+            case '\\':
+                token = backslash.ToString();
+                // A control word keeps its leading backslash, so "\b0" comes back as one token.
+                token = ReadControlWord(token);
+                return token;
+            case ' ':
+                token = ' '.ToString();
+                token = ReadText(token);
+                return token;
+            case '}':
+                readNext = true;
+                return currentChar.ToString();
+            case '{':
+                readNext = true;
+                return currentChar.ToString();
+        }
+
+        if (TextMode)
+        {
+            token = currentChar.ToString() + reader.c_U60();
+            readNext = true;
+            return token;
+        }
+        else
+        {
+            readNext = true;
+            return currentChar.ToString();
+        }
+    }
+
+    string ReadControlWord(string token)
+    {
+        currentChar = reader.c_GRG();
+
+        // An escaped backslash or brace is a two-character token and ends at once.
+        if (currentChar == backslash || currentChar == openBrace ||
+            currentChar == closeBrace)
+        {
+            readNext = true;
+            return token + currentChar;
+        }
+
+        while (currentChar != ' ' && currentChar != closeBrace && currentChar != backslash &&
+               currentChar != openBrace && currentChar != ';' && currentChar != carriageReturn &&
+               currentChar != lineFeed)
+        {
+            token = token + currentChar;
+            currentChar = reader.c_GRG();
+        }
+
+        // The character that ended the word is held back and becomes the start of the next token.
+        pendingChar = currentChar;
+        readNext = false;
+
+        // Token always starts with a backslash here, so this branch is never taken.
+        if (token == null)
+        {
+            return currentChar.ToString();
+        }
+        else
+        {
+            return token;
+        }
+    }
+
+    string ReadText(string token)
+    {
+        // In text mode a space is followed by the rest of the run from c_U60 unless the next
+        // character starts a control word.
+        if (TextMode)
+        {
+            currentChar = reader.c_GRG();
+            if (currentChar != backslash)
+            {
+                token = currentChar.ToString();
+                token = token + reader.c_U60();
+                readNext = true;
+                return token;
+            }
+            else
+            {
+                // Returns just the space and keeps the backslash for the next call.
+                readNext = false;
+                pendingChar = currentChar;
+                return token;
+            }
+        }
+
+        currentChar = reader.c_GRG();
+
+        // Spaces stay inside a text run; only control characters, semicolons, braces and line
+        // breaks end it.
+        while (currentChar != backslash && currentChar != semicolon && currentChar != openBrace &&
+               currentChar != closeBrace && currentChar != carriageReturn && currentChar != lineFeed)
+        {
+            token = token + currentChar;
+            currentChar = reader.c_GRG();
+        }
+
+        pendingChar = currentChar;
+        readNext = false;
+        if (token == null)
+        {
+            if (pendingChar != backslash)
+            {
+                readNext = true;
+            }
+            return currentChar.ToString();
+        }
+        else
+        {
+            return token;
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,31 @@
+internal struct ValueComparison
+{
+	internal bool Flag;
+
+	internal int Current;
+
+	internal int Reference;
+
+	internal c_RWA.c_SWA Result;
+
+	internal ValueComparison(bool flag, int current, int reference)
+	{
+		Flag = flag;
+		Reference = reference;
+		Current = current;
+		// Result is B when Current exceeds Reference, C when it is lower, and A when they are
+		// equal. Flag is stored unchanged.
+		if (Current > Reference)
+		{
+			Result = c_RWA.c_SWA.B;
+		}
+		else if (Current < Reference)
+		{
+			Result = c_RWA.c_SWA.C;
+		}
+		else
+		{
+			Result = c_RWA.c_SWA.A;
+		}
+	}
+}

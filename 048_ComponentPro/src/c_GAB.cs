@@ -1,0 +1,186 @@
+internal class c_GAB : c_J7A
+{
+    // Properties
+    internal int c_XBG
+    {
+        get
+        {
+            return this.instance;
+        }
+        set
+        {
+            this.instance = value;
+            return;
+        }
+    }
+    
+    internal bool c_EE7
+    {
+        get
+        {
+            return this.version == c_DT7;
+        }
+        set
+        {
+            if (value)
+            {
+                this.version = c_DT7;
+            }
+            
+            return;
+        }
+    }
+    
+    internal int c_QYB
+    {
+        get
+        {
+            return this.length;
+        }
+        set
+        {
+            this.length = value;
+            return;
+        }
+    }
+    
+    internal c_GBB c_RJA
+    {
+        get
+        {
+            return (c_GBB)((int)this.type);
+        }
+        set
+        {
+            this.type = (int)value;
+            return;
+        }
+    }
+    
+    internal int c_HUD
+    {
+        get
+        {
+            return this.version;
+        }
+        set
+        {
+            this.version = value;
+            return;
+        }
+    }
+    
+    
+    // Methods
+    internal c_GAB()
+    {
+        return;
+    }
+    
+    internal c_GAB(System.IO.Stream stream)
+    {
+        this.c_TYB(stream);
+        return;
+    }
+    
+    internal void c_TYB(System.IO.Stream stream)
+    {
+        int value = c_J7A.c_SKE(stream);
+        this.version = value & 15;
+        this.instance = (value & 65520) >> 4;
+        this.type = (int)((value & 4294901760L) >> 16);
+        this.length = c_J7A.c_SKE(stream);
+        return;
+    }
+    
+    internal void c_FOB(System.IO.Stream stream)
+    {
+        int value = 0;
+        value |= this.version;
+        value |= this.instance << 4;
+        value |= this.type << 16;
+        c_J7A.c_KRC(stream, value);
+        c_J7A.c_KRC(stream, this.length);
+        return;
+    }
+    
+    internal c_B8A c_CF7()
+    {
+        switch (this.c_RJA)
+        {
+            case c_GBB.A:
+                return new c_T8A();
+            case c_GBB.B:
+                return new c_L8A();
+            case c_GBB.C:
+                return new c_R8A();
+            case c_GBB.D:
+                return new c_U9A();
+            case c_GBB.E:
+                return new c_S9A();
+            case c_GBB.F:
+                return new c_Q9A();
+            case c_GBB.G:
+                return new c_S8A();
+            case c_GBB.H:
+                return new c_M8A();
+            case c_GBB.J:
+                return new c_Q8A();
+            case c_GBB.K:
+                return new c_T9A();
+            case c_GBB.M:
+                return new c_R9A();
+            case c_GBB.L:
+                return new c_X8A();
+            case c_GBB.O:
+                return new c_P8A();
+            case c_GBB.R:
+                return new c_N8A();
+            case c_GBB.S:
+                return new c_O8A();
+            case c_GBB.AA:
+            case c_GBB.BA:
+                return new c_W8A();
+            case c_GBB.CA:
+            case c_GBB.DA:
+            case c_GBB.EA:
+                return new c_V8A();
+            case c_GBB.FA:
+                return new c_U8A();
+            case c_GBB.NA:
+                return new c_P9A();
+            default:
+                if (this.c_EE7)
+                {
+                    return new c_A8A();
+                }
+                
+                return new c_U8A();
+        }
+    }
+    
+    internal c_GAB c_HBC()
+    {
+        return ((c_GAB)this.MemberwiseClone());
+    }
+    
+    internal static c_B8A c_RF7(System.IO.Stream stream)
+    {
+        c_GAB header = new c_GAB(stream);
+        c_B8A record = header.c_CF7();
+        if (!record.c_OF7(header, stream))
+        {
+            return null;
+        }
+        
+        return record;
+    }
+    
+    
+    // Fields
+    internal const int c_DT7 = 15;
+    private int version;
+    private int instance;
+    private int type;
+    private int length;
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Drawing;
+using ComponentPro.Word;
+
+/// <summary>
+/// Flows one paragraph through the areas handed out by the page layouter and reports each laid-out
+/// leaf through LeafLayoutAfter.
+/// </summary>
+internal class c_K2A : c_U2A
+{
+    #region Variables
+    private c_J0A context;
+    private RectangleF currentBounds;
+    private HybridDictionary cache;
+
+    #endregion
+    #region Properties
+    public c_J0A c_J0A { get { return context; } }
+
+    internal RectangleF c_EC5 { get { return currentBounds; } }
+
+    /// <summary>
+    /// Created on first access.
+    /// </summary>
+    internal HybridDictionary c_TZ0
+    {
+        get
+        {
+            if (cache == null)
+                cache = new HybridDictionary();
+            return cache;
+        }
+    }
+    #endregion
+    #region Events
+    public delegate void c_M2A(object sender, c_H2A widget);
+
+    public event c_M2A LeafLayoutAfter;
+    /// <summary>
+    /// This and c_FC5 require a subscriber whose target is a c_G0A; otherwise they throw.
+    /// </summary>
+    internal Dictionary<int, string> c_RK3 { get { return (LeafLayoutAfter.Target as c_G0A).c_RK3; } }
+    internal bool c_FC5 { get { return (LeafLayoutAfter.Target as c_G0A).c_QA4; } }
+    #endregion
+    #region Public Static Methods
+    public static void c_EB4()
+    {
+        c_A3A.c_XBG.c_GC5();
+        if (global::c_J0A.c_TY0 != null) global::c_J0A.c_TY0.Clear();
+    }
+    #endregion
+
+    #region Public Methods
+    /// <summary>
+    /// Each pass lays out the current content in the next area. Non-continued results are committed
+    /// at once; continued ones are queued until the page layouter accepts what follows. A rejection
+    /// discards the result and restarts from the first queued paragraph.
+    /// </summary>
+    public void c_P0N(c_D2A paragraph, c_X1A pageLayouter, c_J0A context)
+    {
+        RectangleF area;
+        bool continued = false;
+        c_D2A current = paragraph;
+        List<c_D2A> paragraphs = new List<c_D2A>();
+        List<c_H2A> paragraphsLO = new List<c_H2A>();
+        this.context = context;
+        while (pageLayouter.c_FC4(out area, ref continued))
+        {
+            // An empty area ends layout with nothing committed for this pass.
+            if (area.Equals(RectangleF.Empty))
+            {
+                return;
+            }
+            this.currentBounds = area;
+            c_T2A widgetLayouter = c_T2A.c_WUB(current, this);
+            var layouted = widgetLayouter.c_P0N(area);
+
+            if (!continued)
+            {
+                paragraphs.Clear();
+                paragraphsLO.Clear();
+                pageLayouter.c_RC4(layouted);
+            }
+            else
+            {
+                paragraphs.Insert(paragraphs.Count, current);
+                paragraphsLO.Insert(paragraphsLO.Count, layouted);
+            }
+
+            if (widgetLayouter.c_MC5() ||
+                (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null && ((c_C3A)widgetLayouter.c_LC5)[0] is Section))
+            {
+                if (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null)
+                {
+                    (LeafLayoutAfter.Target as c_G0A).c_VA4 = true;
+                }
+                var next = widgetLayouter.c_LC5 as c_C3A;
+                var nextContinued = continued;
+                var accepted = pageLayouter.c_YC4(next, widgetLayouter.c_QB, layouted, ref nextContinued);
+                if (accepted)
+                {
+                    if (nextContinued == true && continued != false)
+                    {
+                        // The count is fixed before removal starts, and each step commits and
+                        // drops the head, so the queue is emptied in order.
+                        for (int i = paragraphsLO.Count, j = 0; j < i; ++j)
+                        {
+                            pageLayouter.c_RC4(paragraphsLO[0]);
+                            paragraphs.RemoveAt(0);
+                            paragraphsLO.RemoveAt(0);
+                        }
+                    }
+                    else if (continued)
+                        pageLayouter.c_JD4(layouted);
+                    current = next;
+                }
+                else
+                {
+                    pageLayouter.c_JD4(layouted);
+                    current = paragraphs[0];
+                }
+            }
+            else break;
+        }
+    }
+
+    /// <summary>
+    /// The event is raised only when it has subscribers.
+    /// </summary>
+    void c_U2A.c_PC5(c_H2A widget)
+    {
+        if (LeafLayoutAfter != null)
+            LeafLayoutAfter(this, widget);
+    }
+    #endregion
+}

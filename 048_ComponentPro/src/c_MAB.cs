@@ -1,0 +1,126 @@
+internal class c_MAB
+{
+    // Properties
+    internal System.IO.MemoryStream c_ZCG
+    {
+        get
+        {
+            return this.stream;
+        }
+    }
+    
+    internal c_M5A c_XT7
+    {
+        get
+        {
+            return this.header;
+        }
+    }
+    
+    
+    // Methods
+    internal c_MAB(System.IO.MemoryStream source)
+    {
+        c_M5A newHeader = new c_M5A();
+        this.header = newHeader;
+        this.stream = source;
+        return;
+    }
+    
+    internal int c_CWW(ComponentPro.Word.Picture picture, int height, int width)
+    {
+        long start;
+        int end;
+        c_S9A shape;
+        this.header.c_S0W(height, width, picture.HeightScale, picture.WidthScale);
+        this.header.c_ER6 = 0;
+        this.header.c_L8C = 100;
+        this.header.c_EQ6 = 8;
+        shape = new c_S9A();
+        shape.c_QR7(picture);
+        start = this.stream.Position;
+        this.stream.Position = this.stream.Position + 68;
+        shape.c_TR7(this.stream);
+        end = (int)this.stream.Position;
+        this.header.c_AK6 = (int)(end - start);
+        this.header.c_CQ6 = 68;
+        this.stream.Position = start;
+        this.header.c_FOB(this.stream);
+        this.stream.Position = end;
+        return end;
+    }
+    
+    internal int c_YT7(ComponentPro.Word.InlineShapeObject shapeObject)
+    {
+        c_S9A shape = shapeObject.c_J0W;
+        if (shape != null)
+        {
+            if (shapeObject.c_R0W.c_CQ6 == 68)
+            {
+                long start = this.stream.Position;
+                this.stream.Position = this.stream.Position + 68;
+                shape.c_TR7(this.stream);
+                int end = (int)this.stream.Position;
+                c_M5A shapeHeader = shapeObject.c_R0W;
+                shapeHeader.c_AK6 = (int)(end - start);
+                shapeHeader.c_CQ6 = 68;
+                this.stream.Position = start;
+                shapeHeader.c_FOB(this.stream);
+                this.stream.Position = end;
+            }
+            else
+            {
+                c_M5A shapeHeader = shapeObject.c_R0W;
+                shapeHeader.c_FOB(this.stream);
+                shape.c_TR7(this.stream);
+            }
+        }
+        else if (shapeObject.c_R0W != null && shapeObject.c_KEX != null)
+        {
+            long start = this.stream.Position;
+            this.stream.Position = this.stream.Position + 68;
+            System.IO.BinaryWriter writer = new System.IO.BinaryWriter(this.stream);
+            writer.Write(shapeObject.c_KEX);
+            int end = (int)this.stream.Position;
+            c_M5A shapeHeader = shapeObject.c_R0W;
+            shapeHeader.c_AK6 = (int)(end - start);
+            shapeHeader.c_CQ6 = 68;
+            this.stream.Position = start;
+            shapeHeader.c_FOB(this.stream);
+            this.stream.Position = end;
+        }
+        
+        return (int)this.stream.Position;
+    }
+    
+    internal int c_ZT7(ComponentPro.Word.TextBoxFormat textBox)
+    {
+        c_S9A shape;
+        int height;
+        int width;
+        int end;
+        int start;
+        shape = new c_S9A();
+        shape.c_UR7();
+        height = (int)System.Math.Round((double)(textBox.Height * ((float)20)));
+        width = (int)System.Math.Round((double)(textBox.Width * ((float)20)));
+        this.header.c_S0W(height, width, 100, 100);
+        start = (int)this.stream.Position;
+        this.stream.Position = this.stream.Position + 68;
+        shape.c_TR7(this.stream);
+        end = (int)this.stream.Position;
+        this.header.c_AK6 = (int)(end - start);
+        this.header.c_CQ6 = 68;
+        this.header.c_L8C = 100;
+        this.header.c_EQ6 = 2;
+        this.stream.Position = start;
+        this.header.c_FOB(this.stream);
+        this.stream.Position = end;
+        return (int)this.stream.Position;
+    }
+    
+    
+    // Fields
+    private System.IO.MemoryStream stream;
+    private c_M5A header;
+}

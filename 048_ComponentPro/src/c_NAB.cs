@@ -1,0 +1,173 @@
+internal class c_NAB : c_W7A
+{
+    // Properties
+    internal System.Drawing.Imaging.Metafile c_ZYA
+    {
+        get
+        {
+            return this.metafile;
+        }
+        set
+        {
+            this.metafile = value;
+            return;
+        }
+    }
+    
+    
+    // Methods
+    public c_NAB()
+    {
+        this.uid = new byte[16];
+        this.secondaryUid = new byte[16];
+        return;
+    }
+    
+    public override System.Drawing.Image c_TYB(System.IO.Stream stream, int length, bool flag)
+    {
+        for (int index = 0; index < 16; index++)
+        {
+            this.uid[index] = (byte)stream.ReadByte();
+        }
+        
+        this.uncompressedSize = c_J7A.c_SKE(stream);
+        this.boundsLeft = c_J7A.c_SKE(stream);
+        this.boundsTop = c_J7A.c_SKE(stream);
+        this.boundsRight = c_J7A.c_SKE(stream);
+        this.boundsBottom = c_J7A.c_SKE(stream);
+        this.widthEmu = c_J7A.c_SKE(stream);
+        this.heightEmu = c_J7A.c_SKE(stream);
+        this.compressedSize = c_J7A.c_THE(stream);
+        this.compression = (byte)stream.ReadByte();
+        this.filter = (byte)stream.ReadByte();
+        long available = stream.CanSeek ? System.Math.Max(0L, stream.Length - stream.Position) : (long)this.compressedSize;
+        this.compressedData = new byte[(int)System.Math.Min((long)this.compressedSize, available)];
+        stream.Read(this.compressedData, 0, this.compressedData.Length);
+        System.IO.MemoryStream dataStream = new System.IO.MemoryStream(this.compressedData);
+        if (((int)this.compression) == 0)
+        {
+            c_W3 inflater = new c_W3(dataStream);
+            System.IO.MemoryStream output = new System.IO.MemoryStream();
+            byte[] chunk = new byte[4096];
+            long limit = System.Math.Max(0, this.uncompressedSize);
+            while (output.Length < limit)
+            {
+                int read = inflater.c_TYB(chunk, 0, (int)System.Math.Min((long)chunk.Length, limit - output.Length));
+                if (read <= 0)
+                {
+                    break;
+                }
+                
+                output.Write(chunk, 0, read);
+            }
+            
+            output.Position = (long)0;
+            return new System.Drawing.Imaging.Metafile(output);
+        }
+        
+        return new System.Drawing.Imaging.Metafile(dataStream);
+    }
+    
+    internal override void c_FOB(System.IO.Stream stream, System.IO.MemoryStream data, c_DBB blipType, byte[] uidBytes)
+    {
+        System.Drawing.Rectangle bounds;
+        this.sourceData = data.ToArray();
+        this.uncompressedSize = this.sourceData.Length;
+        this.savedData = this.sourceData;
+        bounds = this.metafile.GetMetafileHeader().Bounds;
+        this.boundsLeft = bounds.Left;
+        this.boundsTop = bounds.Top;
+        this.boundsRight = bounds.Right;
+        this.boundsBottom = bounds.Bottom;
+        this.widthEmu = bounds.Width * 12700;
+        this.heightEmu = bounds.Height * 12700;
+        this.compressionKind = c_HBB.B;
+        this.filter = 254;
+        this.c_PB7(stream, this.uncompressedSize, uidBytes);
+        stream.Write(uidBytes, 0, uidBytes.Length);
+        c_J7A.c_KRC(stream, this.uncompressedSize);
+        c_J7A.c_KRC(stream, this.boundsLeft);
+        c_J7A.c_KRC(stream, this.boundsTop);
+        c_J7A.c_KRC(stream, this.boundsRight);
+        c_J7A.c_KRC(stream, this.boundsBottom);
+        c_J7A.c_KRC(stream, this.widthEmu);
+        c_J7A.c_KRC(stream, this.heightEmu);
+        c_J7A.c_KRC(stream, this.savedData.Length);
+        stream.WriteByte((byte)((int)this.compressionKind));
+        stream.WriteByte(this.filter);
+        stream.Write(this.savedData, 0, this.savedData.Length);
+        return;
+    }
+    
+    private void c_PB7(System.IO.Stream stream, long size, byte[] uidBytes)
+    {
+        c_OAB recordHeader;
+        c_HAB blipEntry;
+        recordHeader = new c_OAB();
+        recordHeader.c_RB7 = c_GBB.H;
+        recordHeader.c_SB7 = 2;
+        recordHeader.c_HUD = 2;
+        recordHeader.c_QYB = (uint)(size + ((long)94));
+        recordHeader.c_FOB(stream);
+        blipEntry = new c_HAB();
+        blipEntry.c_UB7 = c_DBB.C;
+        blipEntry.c_VB7 = c_DBB.E;
+        for (int index = 0; index < 16; index++)
+        {
+            blipEntry.c_WB7[index] = uidBytes[index];
+        }
+        
+        blipEntry.c_K3C = c_EBB.A;
+        blipEntry.c_OZ = 0;
+        blipEntry.c_RYL = (uint)(size + ((long)58));
+        blipEntry.c_XB7 = 68;
+        blipEntry.c_YB7 = 1;
+        blipEntry.c_VZ = 255;
+        blipEntry.c_ZB7 = 0;
+        blipEntry.c_AC7 = 0;
+        blipEntry.c_FOB(stream);
+        recordHeader = new c_OAB();
+        recordHeader.c_QYB = (uint)(size + ((long)50));
+        recordHeader.c_RB7 = c_GBB.AA;
+        recordHeader.c_SB7 = 980;
+        recordHeader.c_HUD = 0;
+        recordHeader.c_FOB(stream);
+        return;
+    }
+    
+    internal override void c_ZNB()
+    {
+        base.c_ZNB();
+        this.uid = null;
+        this.secondaryUid = null;
+        this.savedData = null;
+        this.sourceData = null;
+        if (this.metafile != null)
+        {
+            this.metafile.Dispose();
+            this.metafile = null;
+        }
+        
+        return;
+    }
+    
+    
+    // Fields
+    private byte[] uid;
+    private byte[] secondaryUid;
+    private uint compressedSize;
+    private byte compression;
+    private byte[] compressedData;
+    private int uncompressedSize;
+    private int boundsLeft;
+    private int boundsTop;
+    private int boundsRight;
+    private int boundsBottom;
+    private int widthEmu;
+    private int heightEmu;
+    private c_HBB compressionKind;
+    private byte filter;
+    private byte[] savedData;
+    private byte[] sourceData;
+    private System.Drawing.Imaging.Metafile metafile;
+}

@@ -1,0 +1,88 @@
+internal class c_OAB : c_J7A
+{
+    // Fields
+    private uint version;
+    private uint instance;
+    private c_GBB type;
+    private uint length;
+    
+    // Properties
+    public uint c_HUD
+    {
+        get
+        {
+            return this.version;
+        }
+        set
+        {
+            this.version = value;
+            return;
+        }
+    }
+    
+    public uint c_SB7
+    {
+        get
+        {
+            return this.instance;
+        }
+        set
+        {
+            this.instance = value;
+            return;
+        }
+    }
+    
+    internal c_GBB c_RB7
+    {
+        get
+        {
+            return this.type;
+        }
+        set
+        {
+            this.type = value;
+            return;
+        }
+    }
+    
+    public uint c_QYB
+    {
+        get
+        {
+            return this.length;
+        }
+        set
+        {
+            this.length = value;
+            return;
+        }
+    }
+    
+    
+    // Methods
+    public c_OAB()
+    {
+        return;
+    }
+    
+    public void c_TYB(System.IO.Stream stream)
+    {
+        uint value = c_J7A.c_THE(stream);
+        this.version = value & 15;
+        this.instance = (value & 65520) >> 4;
+        this.type = (c_GBB)((int)((value & 4294901760) >> 16));
+        this.length = c_J7A.c_THE(stream);
+        return;
+    }
+    
+    public void c_FOB(System.IO.Stream stream)
+    {
+        uint value = this.version;
+        value = value + (this.instance << 4);
+        value = value + (((uint)((int)this.type)) << 16);
+        c_J7A.c_UED(stream, value);
+        c_J7A.c_UED(stream, this.length);
+        return;
+    }
+}

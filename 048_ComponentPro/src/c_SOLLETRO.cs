@@ -1,0 +1,431 @@
+/// <summary>
+/// One typed property value with its numeric id, optional name, type tag (c_THW) and value (c_KMD);
+/// instances sort by id.
+/// </summary>
+internal class c_SOLLETRO : c_TVA, System.IComparable {
+	#region Constructors
+
+	internal c_SOLLETRO(){
+	}
+
+	public c_SOLLETRO(int id) {
+		c_QZB = (id);
+	}
+
+	#endregion
+
+	#region Parsing
+
+	/// <summary>
+	/// The first 4 bytes are the type tag; the K bit marks a vector of elements whose type is the
+	/// tag with K cleared.
+	/// </summary>
+	public void c_ZCC(System.IO.Stream stream, int size) {
+		byte[] buffer = new byte[4];
+		c_THW = (c_LU)c_AX.c_SKE(stream, buffer);
+		if ((c_THW & c_LU.K) != 0) {
+			c_KMD = ReadVector(stream, size);
+		} else {
+			c_KMD = ReadValue(c_THW, stream, size);
+		}
+	}
+
+	private System.Collections.IList ReadVector(System.IO.Stream stream, int size) {
+		byte[] buffer = new byte[4];
+		int count = c_AX.c_SKE(stream, buffer);
+		// A count can never exceed the bytes left, since each element takes at least one byte;
+		// this rejects corrupt counts before allocating.
+		if (count < 0 || count > stream.Length - stream.Position) {
+			throw new System.Exception();
+		}
+		c_LU elementType = (c_THW & ~c_LU.K);
+		System.Collections.IList list = CreateList(elementType, count);
+		for (int i = 0; i < count; i++) {
+			// The remaining size passed down drops the 4-byte count; only string readers use it.
+			list[i] = (ReadValue(elementType, stream, size - 4));
+		}
+		return (list);
+	}
+
+	/// <summary>
+	/// Typed arrays for the integer and string types, so callers can cast the list; other element
+	/// types go into object arrays.
+	/// </summary>
+	private System.Collections.IList CreateList(c_LU elementType, int count) {
+		switch (elementType) {
+		case c_LU.B:
+		case c_LU.C:
+			return (new int[count]);
+		case c_LU.F:
+		case c_LU.G:
+			return (new string[count]);
+		default:
+			return (new object[count]);
+		}
+	}
+
+	private object ReadValue(c_LU valueType, System.IO.Stream stream, int size) {
+		// Eight bytes, because the widest fixed-size value (a double or a file time) is read into
+		// this shared buffer.
+		byte[] buffer = new byte[8]; object value = null; 
+		switch (valueType) {
+		case c_LU.A:
+			value = (c_AX.c_SKE(stream, buffer)) != 0;
+			break;
+		case c_LU.B:
+		case c_LU.C:
+			value = c_AX.c_SKE(stream, buffer);
+			break;
+		case c_LU.D:
+			value = c_AX.c_UKE(stream, buffer);
+			// A 2-byte value fills a 4-byte slot, so the padding after it is skipped to keep the
+			// stream aligned.
+			stream.Position += (2);
+			break;
+		case c_LU.E:
+			value = (uint)c_AX.c_UKE(stream, buffer);
+			break;
+		case c_LU.F:
+			value = c_AX.c_KRR(stream, size - 4);
+			break;
+		case c_LU.G:
+			value = c_AX.c_ARR(stream, size - 4);
+			break;
+		case c_LU.H:
+			value = ReadFileTime(stream, buffer);
+			break;
+		case c_LU.J:
+			value = ReadBlob(stream, buffer);
+			break;
+		case c_LU.L:
+			value = c_AX.c_AJW(stream, buffer);
+			break;
+		case c_LU.M:
+			// The variant's own type tag takes 4 bytes, so 4 is taken from the size.
+			value = ReadVariant(stream, size - 4);
+			break;
+		case c_LU.N:
+		case c_LU.O:
+			// These types carry no data; nothing is read for them.
+			value = null;
+			break;
+		case c_LU.P:
+			value = ReadClipboardData(stream, buffer);
+			break;
+		default:
+			throw new System.NotImplementedException();
+		}
+		return (value);
+	}
+
+	/// <summary>
+	/// The stored value counts 100 ns intervals from 1601-01-01; adding 504911232000000000 ticks
+	/// moves it to DateTime's year-1 origin.
+	/// </summary>
+	private object ReadFileTime(System.IO.Stream stream, byte[] buffer) {
+		stream.Read(buffer, 0, 8);
+		long ticks = System.BitConverter.ToInt64(buffer, 0) + (504911232000000000);
+		System.DateTime value = new System.DateTime(ticks);
+		// Id 10 is kept as stored, with no local-time conversion; every other date is converted to
+		// local time, and the writer reverses this.
+		if (c_QZB != 10) {
+			value = value.ToLocalTime();
+		}
+		return (value);
+	}
+
+	private object ReadBlob(System.IO.Stream stream, byte[] buffer) {
+		int length = c_AX.c_SKE(stream, buffer);
+		// The stored length must fit within the bytes left, or allocating the array would be
+		// unbounded.
+		if (length < 0 || length > stream.Length - stream.Position) {
+			throw new System.Exception();
+		}
+		byte[] data = new byte[length];
+		if (stream.Read(data, 0, length) != length) {
+			throw new System.Exception();
+		}
+		return (data);
+	}
+
+	private object ReadClipboardData(System.IO.Stream stream, byte[] buffer) {
+		var clipboardData = new ComponentPro.Word.ClipboardData(); clipboardData.Parse(stream); return (clipboardData);
+	}
+
+	private object ReadVariant(System.IO.Stream stream, int size) {
+		byte[] buffer = new byte[4];
+		c_LU valueType = (c_LU)c_AX.c_SKE(stream, buffer);
+		return (ReadValue(valueType, stream, size - 4));
+	}
+
+	#endregion
+
+	#region Writing
+
+	/// <summary>
+	/// Writes a type tag, then the value. Only int, double, bool and string are mapped; the return
+	/// value includes the 4-byte tag.
+	/// </summary>
+	private int WriteVariant(System.IO.Stream stream, object value) {
+		c_LU valueType;
+		if (value is int) {
+			valueType = c_LU.C;
+		} else if (value is double) {
+			valueType = c_LU.L;
+		} else if (value is bool) {
+			valueType = c_LU.A;
+		} else if (value is string) {
+			valueType = c_LU.F;
+		} else {
+			throw new System.NotImplementedException(); 
+		}
+		c_AX.c_KRC(stream, (int)valueType);
+		return (WriteValue(stream, value, valueType) + 4);
+	}
+	
+	/// <summary>
+	/// Returns the bytes written, padded to a multiple of 4 except for type G, whose writer does
+	/// not pad.
+	/// </summary>
+	public int c_HPC(System.IO.Stream stream) {
+		int written = c_AX.c_KRC(stream, (int)c_THW);
+		if ((c_THW & c_LU.K) == c_LU.K) {
+			written += WriteVector(stream, (System.Collections.IList)c_KMD);
+		} else if (c_QZB == 0) {
+			// Id 0 is the name table, which has no type tag, so the tag just written is
+			// overwritten by the entry count.
+			stream.Position -= 4;
+			written += WriteDictionary(stream, (System.Collections.Generic.Dictionary<int, string>)c_KMD);			
+		} else {
+			written += WriteValue(stream, c_KMD, c_THW);
+		}
+
+		if (c_THW != c_LU.G) c_AX.c_UGD(stream, ref written);
+		return (written);
+	}
+	
+	private int WriteDictionary(System.IO.Stream stream, System.Collections.Generic.Dictionary<int, string> dictionary) {
+		int written = 0;
+		int count = dictionary.Count;
+		written += c_AX.c_KRC(stream, count);
+		foreach( System.Collections.Generic.KeyValuePair<int, string> entry in dictionary) {
+			written += c_AX.c_KRC(stream, entry.Key);
+			written += c_AX.c_HJW(stream, entry.Value, false);
+		}
+		return (written);
+	}
+
+	private int WriteVector(System.IO.Stream stream, System.Collections.IList list) {
+		int count = list.Count;
+		c_AX.c_KRC(stream, count);
+		// Starts at 4 to count the element count written above.
+		int written = 4;
+		c_LU elementType = c_THW & ~c_LU.K;
+		for (int i = 0; i < count; i++) {
+			written += WriteValue(stream, list[i], elementType);
+		}
+		return (written);
+	}
+
+	private int WriteValue(System.IO.Stream stream, object value, c_LU valueType) {
+		int written = 0;
+		switch (valueType) {
+		case c_LU.A:
+			bool boolValue = (bool)value;
+			written += c_AX.c_KRC(stream, boolValue ? 1 : 0);
+			break;
+
+		case c_LU.L:
+			double doubleValue = (double)value;
+			written += c_AX.c_NJW(stream, doubleValue);
+			break;
+		case c_LU.B:
+		case c_LU.C:
+			int intValue = (int)value;
+			written += c_AX.c_KRC(stream, intValue);			
+			break;
+
+		case c_LU.E:
+			uint uintValue = (uint)value;
+			written += c_AX.c_KRC(stream, (int)uintValue);
+			break;
+
+		case c_LU.D:
+			short shortValue = (short)value;
+			written += c_AX.c_TKE(stream, shortValue);
+			break;
+
+		case c_LU.M:
+			written += WriteVariant(stream, value);
+			break;
+
+		case c_LU.J:
+			byte[] blob = (byte[])value;
+			written += WriteBlob(stream, blob);
+			break;
+
+		case c_LU.F:
+			written += c_AX.c_OJW(stream, (string)value);
+			break;
+
+		case c_LU.G:
+			written += c_AX.c_HJW(stream, (string)value, false);
+			break;
+
+		case c_LU.H:
+			System.DateTime dateValue;
+			if (value is System.TimeSpan) {
+				System.TimeSpan timeSpan = (System.TimeSpan)value;
+				dateValue = System.DateTime.FromBinary(timeSpan.Ticks);
+			} else {
+				dateValue = (System.DateTime)value;
+			}
+			if (c_QZB != 10) {
+				dateValue = dateValue.ToUniversalTime();
+			}
+			// Inverse of the read: DateTime ticks minus the 1601 offset give the stored interval
+			// count. A date before 1601 would wrap when cast to ulong.
+			ulong fileTime = (ulong)dateValue.Ticks - 504911232000000000;
+			byte[] fileTimeBytes = System.BitConverter.GetBytes(fileTime);
+			stream.Write(fileTimeBytes, 0, fileTimeBytes.Length);
+			written += fileTimeBytes.Length;
+			break;
+
+
+		case c_LU.N:
+		case c_LU.O:
+			break; // Nothing to write.
+
+		case c_LU.P:
+			var clipboardData = (ComponentPro.Word.ClipboardData)value;
+			written += WriteClipboardData(stream, clipboardData);
+			break;
+		default:
+			throw new System.NotImplementedException(); 
+		}
+
+		return (written);
+	}
+
+	private int WriteClipboardData(System.IO.Stream stream, ComponentPro.Word.ClipboardData clipboardData) {
+		int written = clipboardData.Serialize(stream);
+		return (written);
+	}
+
+	private int WriteBlob(System.IO.Stream stream, byte[] value) {
+		int written = 0;
+		int length = value.Length;
+		written += c_AX.c_KRC(stream, length);
+		stream.Write(value, 0, length);
+		written += length;
+		return (written); 
+	}
+
+	#endregion
+
+	#region Convenient
+
+	/// <summary>
+	/// Accepts only the listed type tags; any other tag leaves the value unchanged and returns
+	/// false.
+	/// </summary>
+	public bool c_TMG(object value, c_LU valueType) {
+		switch (valueType) {
+			case c_LU.A:
+			case c_LU.B:
+			case c_LU.C:
+			case c_LU.D:
+			case c_LU.E:
+			case c_LU.F:
+			case c_LU.G:
+			case c_LU.H:
+			case c_LU.J:
+			case c_LU.K:
+			case c_LU.L:
+			case c_LU.M:
+			case c_LU.N:
+			case c_LU.O:
+			case c_LU.P:
+			case c_LU.Q:
+			case c_LU.R:
+			case c_LU.S:
+				c_GBC = value;
+				c_RJA = (System.Runtime.InteropServices.VarEnum)valueType;
+				return (true);
+			default:
+				return (false);
+		}
+	}
+
+	#endregion
+
+	#region New properties
+
+	public object c_GBC {
+		get { return c_KMD; }
+		set { c_KMD = value; }
+	}
+
+	public System.Runtime.InteropServices.VarEnum c_RJA {
+		get { return (System.Runtime.InteropServices.VarEnum)c_THW; }
+		set { c_THW = (c_LU)value; }
+	}
+
+	public string c_OZ {
+		get { return (m_name); }
+		set { m_name = value; }
+	}
+	#endregion
+
+
+
+	#region Property System members
+
+	// Return negative if less, 0 if equals, positive if greater than other
+	public int CompareTo(object other) {
+		c_SOLLETRO otherProperty = (c_SOLLETRO)other;
+		// Subtraction is enough for ordering only while the ids are far enough apart not to
+		// overflow an int.
+		return (c_QZB - otherProperty.c_QZB);
+	}
+	#endregion
+
+	/// <summary>
+	/// Bit 24 (0x1000000) marks a flagged id; c_V5V returns the id with this bit removed.
+	/// </summary>
+	private const int FlagBit = 0x1000000;			// If orFlag exist, 24 bit is used.
+	private const int NoFlag = 0;
+
+	#region Stored Property
+
+	private int m_id;
+	private string m_name;
+	#endregion
+
+	#region Calcurated members @{
+
+	public bool c_U5V {
+		get { return ((c_QZB & FlagBit) != 0); }
+	}
+
+	public int c_V5V {
+		get {
+			if(c_U5V) {
+				return (c_QZB - FlagBit);
+			} else {
+				return (c_QZB);
+			}
+		}
+
+	}
+
+
+	public int c_QZB {
+		get { return m_id; }
+		set { m_id = value; }
+	}
+
+	#endregion
+	public c_LU c_THW;
+	public object c_KMD;
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Drawing;
+
+using ComponentPro.Word;
+
+/// <summary>
+/// Base of the element layouters. c_LUN is the element being laid out; c_HE5 starts as the same
+/// element and is what c_LC5 hands on as the next content.
+/// </summary>
+internal abstract class c_T2A
+{
+    #region Variables
+    protected c_C2A c_HE5;
+    protected c_C2A c_LUN;
+    protected c_N3A c_GE5;
+    protected c_H2A c_TC4;
+    protected bool c_JE5;
+    protected c_G2A c_KE5;
+    protected c_U2A c_ME5;
+    protected bool c_LE5 = false;
+    #endregion
+    #region Properties
+    public c_C2A c_LC5
+    {
+        get
+        {
+            if (c_HE5 == null)
+                return null;
+            return c_HE5;
+        }
+    }
+    public c_N3A c_QB
+    {
+        get { return c_GE5; }
+    }
+    public c_P2A c_N2A
+    {
+        get { return c_LUN.c_N2A; }
+    }
+    public c_G2A c_G2A
+    {
+        get { return c_KE5; }
+    }
+    public c_J0A c_J0A
+    {
+        get { return c_ME5.c_J0A; }
+    }
+    /// <summary>
+    /// Right extent of c_GDY plus c_WJ2, as c_SE5 stores Right in c_ZBG. For example, 4 + 6 gives
+    /// 10. c_PE5 is the bottom counterpart.
+    /// </summary>
+    public double c_OE5
+    {
+        get
+        {
+            return c_LUN.c_N2A.c_GDY.c_ZBG + c_LUN.c_N2A.c_WJ2.c_ZBG;
+        }
+    }
+    public double c_PE5
+    {
+        get
+        {
+            return c_LUN.c_N2A.c_GDY.c_P5L + c_LUN.c_N2A.c_WJ2.c_P5L;
+        }
+    }
+    public c_C2A c_P9M
+    {
+        get { return c_LUN; }
+    }
+
+    public bool c_QE5
+    {
+        get { return c_LE5; }
+    }
+    #endregion
+    #region Constructors
+    public c_T2A(c_C2A widget, c_U2A owner)
+    {
+        this.c_LUN = widget;
+        this.c_HE5 = widget;
+        this.c_ME5 = owner;
+    }
+    #endregion
+    #region Methods
+    public abstract c_H2A c_P0N(RectangleF bounds);
+    
+    public bool c_MC5()
+    {
+        // True only in state C with content still left.
+        return c_QB == c_N3A.C && c_LC5 != null;
+    }
+    protected virtual void c_RE5()
+    {
+    }
+
+    protected void c_SE5(RectangleF bounds)
+    {
+        if (c_JE5)
+            c_KE5 = new c_G2A(bounds);
+        else
+            c_KE5 = new c_G2A(bounds, this.c_N2A);
+    }
+
+    /// <summary>
+    /// Overwrites c_GDY with the given paddings before building the area.
+    /// </summary>
+    protected void c_SE5(RectangleF bounds, Paddings paddings)
+    {
+        this.c_N2A.c_GDY.c_YBG = paddings.Left;
+        this.c_N2A.c_GDY.c_ZBG = paddings.Right;
+        this.c_N2A.c_GDY.c_O5L = paddings.Top;
+        this.c_N2A.c_GDY.c_P5L = paddings.Bottom;
+        c_KE5 = new c_G2A(bounds, this.c_N2A);
+    }
+
+    /// <summary>
+    /// Places the result node at location shifted by the c_WJ2 left and top values, with an empty
+    /// size. For example, (100, 50) with 10 and 5 gives (110, 55).
+    /// </summary>
+    protected void c_TE5(PointF location)
+    {
+        c_TC4 = new c_H2A(c_LUN);
+        RectangleF t = c_TC4.c_XON;
+        location.X += (float)this.c_N2A.c_WJ2.c_YBG;
+        location.Y += (float)this.c_N2A.c_WJ2.c_O5L;
+        t.Location = location;
+        c_TC4.c_XON = t;
+    }
+
+    /// <summary>
+    /// Picks the layouter for an element. Paragraphs are checked first, and a text box is converted
+    /// with c_CX3. Unknown types throw ArgumentException; a null widget throws on GetType.
+    /// </summary>
+    public static c_T2A c_WUB(c_C2A widget, c_U2A owner)
+    {
+        if (widget is c_D2A)
+        {
+            var paragraph = widget as c_D2A;
+            if (paragraph.c_N2A.c_OJ2)
+                return new c_W2A(paragraph, owner);
+            return new c_V2A(paragraph, owner);
+        }
+        if (widget is c_E2A)
+        {
+            return new c_X2A(widget as c_E2A, owner);
+        }
+
+        c_B2A tb = null;
+        if (widget is c_B2A)
+            tb = widget as c_B2A;
+        else if (widget is ComponentPro.Word.TextBox)
+            tb = (widget as ComponentPro.Word.TextBox).c_CX3();
+        
+        if (tb != null)
+        {
+            return new c_Y2A(tb, owner);
+        }
+
+        if (widget is c_B3A)
+        {
+            return new c_Y2A(widget as c_B3A, owner);
+        }
+
+
+        throw new ArgumentException("Invalid widget type: " + widget.GetType());
+    }
+    #endregion
+}

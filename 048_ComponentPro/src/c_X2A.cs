@@ -1,0 +1,1073 @@
+using System;
+using System.Drawing;
+using ComponentPro.Word;
+
+internal class c_X2A : c_T2A {
+    /// <summary>
+    /// Horizontal slack used both to test overlap with floats and as the minimum usable width
+    /// beside a float.
+    /// </summary>
+    private const float WrapTolerance = 10f;
+
+    public static c_R2A.c_S2A c_GG5 = new c_R2A.c_S2A();
+
+    /// <summary>
+    /// Static tab width written by ApplyTabWidth and read by FillTabLeader. ApplyTabWidth must run
+    /// before the leader fill, or the leader uses the previous tab's width.
+    /// </summary>
+    public static float c_HG5;
+
+    private bool tabAlignFlag;
+
+    public c_X2A(c_E2A item, c_U2A context)
+        : base(item, context) {
+    }
+
+    public c_E2A c_OF5 {
+        get { return c_LUN as c_E2A; }
+    }
+
+    /// <summary>
+    ///     Formats the specified _ source region and prepares a formatting result showing where
+    ///     to split the block.
+    /// </summary>
+    public override c_H2A c_P0N(RectangleF rect) {
+        c_SE5(rect);
+        SplitAtTab(c_OF5);
+        var item = c_OF5;
+        var size = item.c_K4S(c_J0A);
+        c_SG5(item, size, ref rect);
+        // Only text that does not fit inside a table cell gets the extra room. The table's right
+        // padding is added to the rect width.
+        ExtendForCellPadding(item, size, ref rect);
+
+        //如果段落结尾的textrange的宽度不够
+        if (c_OF5 is TextRange) {
+            c_TC4 = c_UG5(rect, size);
+            if (c_TC4 != null) {
+                return c_TC4;
+            }
+        }
+
+        var tab = item.c_N2A as c_R2A;
+
+        // 是不是tab
+        if (tab != null) {
+            //如果是tab，就替换成为「\t」，以便计算tab的位置
+            var x = rect.X;
+            ApplyTabWidth(x, ref size);
+            // With c_FC5 the tab stays a literal tab; otherwise its text is replaced by leader
+            // characters of the tab width.
+            if (((c_K2A)c_ME5).c_FC5) {
+                ((TextRange)item).Text = "\t";
+            }
+            else {
+                FillTabLeader();
+            }
+        }
+
+        FindItemIndex(item);
+
+        //如果能装在一行内
+        if (!c_YG5(size)) {
+            CreateFormattingResult(size, item);
+
+            var lineNode = c_N2A as c_Q2A;
+            var hasFlag = lineNode != null ? lineNode.c_GK2 : false;
+            if (!hasFlag) {
+                c_GE5 = c_N3A.D;
+            }
+            else {
+                c_GE5 = c_N3A.E;
+            }
+
+            // c_PF3 overrides the choice made from c_GK2.
+            if (c_N2A.c_PF3) {
+                c_GE5 = c_N3A.D;
+            }
+        }
+        else {
+            var splittable = c_OF5 as c_F2A;
+
+            if (splittable != null) {
+                //如果本身可以放下，那么就分割
+                if (size.Height <= c_KE5.c_KA5.Height) {
+                    SplitItem(splittable);
+                }
+                else {
+                    c_GE5 = c_N3A.B;
+                    // Always true in this branch, because the height already exceeds c_KA5.
+                    c_LE5 = size.Height > c_KE5.c_KA5.Height;
+                }
+            }
+            else {
+                c_GE5 = c_N3A.B;
+                c_LE5 = size.Height > c_KE5.c_KA5.Height;
+            }
+        }
+        // Passes the result to c_ME5 only when c_N2A is a c_L2A with c_FQ3 of -1 or more and a
+        // result exists.
+        c_RE5();
+
+        return c_TC4;
+    }
+
+    private void ApplyTabWidth(float x, ref SizeF size) {
+        var item = c_OF5;
+
+        var tab = item.c_N2A as c_R2A;
+        var leftIndent = 0f;
+        var inCell = c_DH5();
+        TableCell cell;
+
+        if (inCell && item is TextRange) {
+            cell = ((TextRange)item).OwnerParagraph.Owner as TableCell;
+            tab.c_AE5 = ((c_FZA)cell.c_T41).c_YD5;
+        }
+
+        // Casts unconditionally, so this requires a TextRange item with an owner paragraph.
+        leftIndent = ((TextRange)item).OwnerParagraph.ParagraphFormat.LeftIndent;
+        var width = (float)tab.c_BK2(x);
+        // When the tab stop falls before the left indent, the tab stretches to the indent.
+        // Example: leftIndent 36, c_AE5 0, x 10 gives width 36 - (10 - 0) = 26.
+        if (leftIndent != 0f && x < leftIndent + tab.c_AE5) {
+            width = leftIndent - (x - (float)tab.c_AE5);
+        }
+        c_HG5 = width;
+        // The measured width is replaced only when the tab fits in c_MA5, or when c_MA5 has zero
+        // width and the alignment is not C. Otherwise the item keeps its measured width.
+        if (width <= c_KE5.c_MA5.Width) {
+            size.Width = width;
+        }
+        else if (c_KE5.c_MA5.Width == 0f && c_GG5.c_LK2 != c_O3A.C) {
+            size.Width = width;
+        }
+
+        if (tab.c_CE5 != c_O3A.C) {
+            tabAlignFlag = false;
+        }
+        else {
+            tabAlignFlag = true;
+        }
+        c_GG5 = tab.c_ZD5;
+    }
+
+    private void FillTabLeader() {
+        var width = c_HG5;
+        var item = c_OF5;
+        var tab = item.c_N2A as c_R2A;
+        // These are independent ifs and each fill first clears the text, so the last one that
+        // applies wins. For example, an underlined run with a dot leader ends up filled with
+        // spaces.
+        if (tab.c_BE5 == c_P3A.B) {
+            FillWithDots(item, width);
+        }
+        if (tab.c_BE5 == c_P3A.D) {
+            FillWithUnderscores(item, width);
+        }
+        if (item is TextRange && ((TextRange)item).CharacterFormat != null &&
+            ((TextRange)item).CharacterFormat.Font.Underline) {
+            FillWithSpaces(item, width);
+        }
+        if (tab.c_BE5 == c_P3A.C) {
+            FillWithHyphens(item, width);
+        }
+    }
+
+    /// <summary>
+    /// Returns true when the item cannot be placed on the current line. Any line break forces true
+    /// even if the item would fit.
+    /// </summary>
+    internal bool c_YG5(SizeF size) {
+        var result = false;
+        var oversized = IsOversizedObject(size);
+
+        if (ContainsLineBreak()) {
+            result = true;
+            return true;
+        }
+
+        // Returns false, meaning place it here, if it fits the area, if it is oversized, if the
+        // current tab alignment is C, or if text fits c_VQH. Oversized objects are placed here
+        // rather than pushed on.
+        if (((c_OF5 is Picture) ? PictureFits(size) && c_KE5.c_VQH != 0 : c_KE5.c_OA5(size)) || oversized ||
+            c_GG5.c_LK2 == c_O3A.C ||
+            ((c_OF5 is TextRange || c_OF5 is c_D3A) ? FitsAvailableWidth(size) : false)) {
+            result = false;
+        }
+        else {
+            result = true;
+        }
+        return result;
+    }
+
+    private bool ContainsLineBreak() {
+        return (c_OF5 is TextRange && ((((TextRange)c_OF5).Text.Contains("\n") || ((TextRange)c_OF5).Text.Contains("\r")))) ||
+               (c_OF5 is c_D3A && (c_OF5 as c_D3A).c_UB5 != null &&
+                ((((c_D3A)c_OF5).c_UB5.Contains("\n") || (((c_D3A)c_OF5).c_UB5.Contains("\r")))));
+    }
+
+    private bool IsOversizedObject(SizeF size) {
+        var result = false;
+
+        // Only applies to non-text items when c_N2A.c_UJ2 is set and both c_PYL and c_VQH are
+        // non-zero. Under these conditions a non-picture item always counts as oversized.
+        if (c_N2A.c_UJ2 &&
+            !(c_OF5 is TextRange) && !(c_OF5 is c_D3A) && c_KE5.c_PYL != 0 && c_KE5.c_VQH != 0) {
+            if (c_OF5 is Picture) {
+                if (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
+                    if (size.Height > c_KE5.c_MA5.Height && ((c_C2A)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
+                        result = true;
+                    }
+
+                    if (size.Height <= c_KE5.c_MA5.Height && size.Width > c_KE5.c_MA5.Width) {
+                        result = true;
+                    }
+                }
+            }
+
+            if (!(c_OF5 is Picture)) {
+                result = true;
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Floating pictures always count as fitting. An inline picture in a section fits when each
+    /// dimension fits c_MA5 or exceeds the page body, because a picture larger than the page would
+    /// not fit on a later line either.
+    /// </summary>
+    private bool PictureFits(SizeF size) {
+        var result = false;
+        if (((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
+            var pageHeight = 0f;
+            var clientWidth = 0f;
+            var container = FindContainer(c_OF5 as Node);
+            if (container is Section) {
+                // Body height, e.g. page 842 with margins 72 and 72 gives 698.
+                pageHeight = ((Section)container).PageSetup.PageSize.Height
+                      - ((Section)container).PageSetup.Margins.Top - ((Section)container).PageSetup.Margins.Bottom;
+                if (((Section)container).Columns.Count == 1) {
+                    clientWidth = ((Section)container).PageSetup.ClientWidth;
+                }
+                else {
+                    clientWidth = GetColumnWidth((Section)container);
+                }
+
+                if (size.Height <= c_KE5.c_MA5.Height || size.Height > pageHeight) {
+                    if (size.Width <= c_KE5.c_MA5.Width || size.Width > clientWidth) {
+                        result = true;
+                    }
+                }
+            }
+            else if (container is Table) {
+                // Inside a table only the height is checked.
+                if (size.Height <= c_KE5.c_MA5.Height) {
+                    result = true;
+                }
+            }
+        }
+        else {
+            result = true;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Valid only for pictures, since c_OF5 is cast to Picture. It stops at a Section, at a Table
+    /// when the picture is inline or c_SDX, or at the root node when there is no Section.
+    /// </summary>
+    private Node FindContainer(Node node) {
+        var current = node;
+        while (!(current is Section)) {
+            if ((current is Table) && (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline)
+                || current.Owner == null) {
+                break;
+            }
+            current = current.Owner;
+        }
+        return current;
+    }
+
+    /// <summary>
+    /// Returns the width of the column holding c_KA5.X. Example: left margin 72, columns 200 wide
+    /// with 20 space, X 350: 278 exceeds 200, offset becomes 220, and 58 falls in the second
+    /// column. It returns 0 when X lies past every column.
+    /// </summary>
+    private float GetColumnWidth(Section section) {
+        var columns = section.Columns;
+        var width = 0f;
+        var offset = 0f;
+        for (var i = 0; i < columns.Count; i++) {
+            if (c_KE5.c_KA5.X - section.PageSetup.Margins.Left - offset <= columns[i].Width) {
+                width = columns[i].Width;
+                break;
+            }
+            offset += columns[i].Width + columns[i].Space;
+        }
+        return width;
+    }
+
+    private bool FitsAvailableWidth(SizeF size) {
+        var result = false;
+        if (c_N2A.c_UJ2 && size.Width <= c_KE5.c_VQH) {
+            result = true;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Keeps the last word of this run together with the next run. When this run fits alone but
+    /// this run plus the next one exceeds rect.Width, the run is split at its last space and the
+    /// last word goes to the next line. Otherwise c_TC4 is reset to null so the caller goes on with
+    /// normal placement.
+    /// </summary>
+    internal c_H2A c_UG5(RectangleF rect, SizeF size) {
+        TextRange next;
+        // The && chain is evaluated left to right, and c_TH5 must come before every NextSibling
+        // cast here and inside c_UH5, since those casts assume the next sibling is a TextRange.
+        if (size.Width != 0f && (!c_DH5() || ((TextRange)c_OF5).OwnerParagraph == null) && c_TH5() &&
+            !c_KMG(((TextRange)c_OF5).Text) && c_UH5(size, rect) &&
+            !c_KMG((next = (TextRange)((TextRange)c_OF5).NextSibling).Text) && size.Width <= rect.Width) {
+            var nextSize = c_J0A.c_RF3(next, next.Text);
+            if ((size + nextSize).Width > rect.Width) {
+                var splittable = c_OF5 as c_F2A;
+                c_XH5(splittable, size);
+                c_RE5();
+                return c_TC4;
+            }
+        }
+        return c_TC4 = null;
+    }
+
+    internal bool c_DH5() {
+        var result = false;
+        if (c_OF5 is TextRange && ((TextRange)c_OF5).OwnerParagraph != null && ((TextRange)c_OF5).OwnerParagraph.IsInCell) {
+            result = true;
+        }
+        return result;
+    }
+
+    internal bool c_TH5() {
+        var result = false;
+        if (c_OF5 is TextRange && ((TextRange)c_OF5).NextSibling != null && ((TextRange)c_OF5).NextSibling is TextRange) {
+            result = true;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Splits this run after its last space. Example: "one two three" gives "one two " and "three";
+    /// a run with no space gives an empty head and the whole text as the tail. A tab item is used
+    /// as both parts.
+    /// </summary>
+    internal void c_XH5(c_F2A item, SizeF size) {
+        if (item != null) {
+            if (size.Height <= c_KE5.c_KA5.Height) {
+                c_F2A[] parts;
+                if (c_N2A is c_R2A) {
+                    parts = new c_F2A[] {item, item};
+                }
+                else {
+                    var source = c_OF5 as c_Z1A;
+                    var head = "";
+
+                    var words = ((TextRange)c_OF5).Text.Split(' ');
+
+                    for (var i = 0; i < words.Length - 1; i++) {
+                        head = head + words[i] + " ";
+                    }
+
+                    parts = new c_F2A[] {
+                                        new c_D3A(source, head), new c_D3A(source, words[words.Length - 1])
+                                    };
+                }
+                c_GE5 = c_N3A.B;
+                if (parts != null) {
+                    size = parts[0].c_K4S(c_J0A);
+                    // A head still too wide for the area is clamped to the area width, so the
+                    // result never overflows c_KA5.
+                    if (!c_KE5.c_OA5(size)) {
+                        var area = c_KE5.c_KA5;
+                        size.Width = area.Width;
+                    }
+
+                    CreateFormattingResult(size, parts[0]);
+
+                    // Without c_NDY the tail is dropped and only the head is placed. With it, the
+                    // tail is kept in c_HE5 for the next line.
+                    if (!c_N2A.c_NDY) {
+                        c_GE5 = c_N3A.D;
+                    }
+                    else {
+                        c_HE5 = parts[1];
+                        c_GE5 = c_N3A.C;
+                    }
+                }
+            }
+            else {
+                c_GE5 = c_N3A.B;
+                c_LE5 = size.Height > c_KE5.c_KA5.Height;
+            }
+        }
+        else {
+            c_GE5 = c_N3A.B;
+            c_LE5 = size.Height > c_KE5.c_KA5.Height;
+        }
+    }
+
+    /// <summary>
+    /// True when any character is above 255, i.e. outside Latin-1. Empty text gives false.
+    /// </summary>
+    internal bool c_KMG(string text) {
+        var chars = text.ToCharArray();
+        var hasWideChar = false;
+        for (var i = 0; i < chars.Length; i++) {
+            if (chars[i] > 255) {
+                hasWideChar = true;
+                break;
+            }
+        }
+        return hasWideChar;
+    }
+
+    /// <summary>
+    /// Starts from the parameterless check. For 《…》 runs preceded by 《 or by nothing and followed
+    /// by another 《…》 run containing a space, the split is allowed only when this run fits but not
+    /// together with the next run's text up to and including its first space.
+    /// </summary>
+    internal bool c_UH5(SizeF size, RectangleF rect) {
+        var result = c_UH5();
+        if ((((TextRange)c_OF5).PreviousSibling != null && ((TextRange)c_OF5).PreviousSibling is TextRange &&
+             ((((TextRange)c_OF5).PreviousSibling as TextRange).Text.EndsWith("《")) || ((TextRange)c_OF5).PreviousSibling == null)) {
+            if (((TextRange)c_OF5).Text.StartsWith("《") && ((TextRange)c_OF5).Text.EndsWith("》") &&
+                ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith("《") &&
+                ((TextRange)((TextRange)c_OF5).NextSibling).Text.EndsWith("》")) {
+                var spaceIndex = ((TextRange)((TextRange)c_OF5).NextSibling).Text.IndexOf(" ");
+                if (spaceIndex != -1) {
+                    var next = (TextRange)((TextRange)c_OF5).NextSibling;
+                    var headSize = c_J0A.c_RF3(next, next.Text.Substring(0, next.Text.IndexOf(" ") + 1));
+                    if (size.Width <= rect.Width && (size + headSize).Width > rect.Width) {
+                        result = true;
+                    }
+                    else {
+                        result = false;
+                    }
+                }
+            }
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// False when there is already a natural break: this run ends, or the next one starts, with a
+    /// space, period or comma. It is also false for a 《…》 run after 《 whose next run is not itself
+    /// a complete 《…》.
+    /// </summary>
+    internal bool c_UH5() {
+        var result = true;
+        if (((TextRange)c_OF5).Text.EndsWith(" ")
+            || ((TextRange)c_OF5).Text.EndsWith(".") || ((TextRange)c_OF5).Text.EndsWith(",")
+            || ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith(" ")
+            || ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith(".")
+            || ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith(",") ||
+            ((((TextRange)c_OF5).PreviousSibling != null && ((TextRange)c_OF5).PreviousSibling is TextRange &&
+              ((((TextRange)c_OF5).PreviousSibling as TextRange).Text.EndsWith("《")) && ((TextRange)c_OF5).Text.StartsWith("《") &&
+              ((TextRange)c_OF5).Text.EndsWith("》")) &&
+             (!((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith("《") ||
+              !((TextRange)((TextRange)c_OF5).NextSibling).Text.EndsWith("》")))) {
+            result = false;
+        }
+        return result;
+    }
+
+    /// <summary>
+    ///     移动rect位置
+    /// </summary>
+    internal void c_SG5(c_E2A item, SizeF size, ref RectangleF rect) {
+        // c_KB4 holds the floating rectangles and c_MB4 holds their wrapping styles at the same
+        // index. Each step works on the rect left by the previous float, so the list order affects
+        // the result.
+        if (c_V2A.c_KB4.Count > 0) {
+            var lineRect = ((c_K2A)c_ME5).c_EC5;
+            for (var i = 0; i < c_V2A.c_KB4.Count; i++) {
+                // Floats whose horizontal span misses the line rectangle by more than
+                // WrapTolerance are ignored.
+                if (lineRect.X > c_V2A.c_KB4[i].Right + WrapTolerance) {
+                    continue;
+                }
+
+                if (lineRect.Right < c_V2A.c_KB4[i].X - WrapTolerance) {
+                    continue;
+                }
+
+                if (c_V2A.c_KB4.Count > 0) {
+                    // The item overlaps a float vertically when its top or its bottom lies in [Y,
+                    // Bottom).
+                    if (rect.Y >= c_V2A.c_KB4[i].Y && rect.Y < c_V2A.c_KB4[i].Bottom
+                        || rect.Y + size.Height >= c_V2A.c_KB4[i].Y
+                        && rect.Y + size.Height < c_V2A.c_KB4[i].Bottom) {
+                        if (c_V2A.c_MB4[i] != TextWrappingStyle.Inline
+                            && c_V2A.c_MB4[i] != TextWrappingStyle.TopAndBottom
+                            && c_V2A.c_MB4[i] != TextWrappingStyle.InFrontOfText
+                            && c_V2A.c_MB4[i] != TextWrappingStyle.Behind) {
+                            Node node = item as Node;
+                            while (!(node is Paragraph) && node != null) {
+                                if (node is Paragraph || node == null) {
+                                    break;
+                                }
+                                node = node.Owner;
+                            }
+                            if (node != null && node is Paragraph &&
+                                ((Paragraph)node).ParagraphFormat.HorizontalAlignment != HorizontalAlignment.Left) {
+                                // In non-left-aligned paragraphs, an item that would cross the
+                                // float's left edge moves below the float instead of narrowing.
+                                if (rect.X < c_V2A.c_KB4[i].X) {
+                                    if (rect.X + size.Width > c_V2A.c_KB4[i].X) {
+                                        rect.Y = c_V2A.c_KB4[i].Bottom;
+                                        rect.Height = rect.Height - c_V2A.c_KB4[i].Height;
+
+                                        c_SE5(rect);
+                                        continue;
+                                    }
+                                }
+                            }
+
+                            if (rect.X >= c_V2A.c_KB4[i].X) {
+                                if (rect.X < c_V2A.c_KB4[i].Right) {
+                                    // Item starts over the float, so it moves to the float's
+                                    // right. Example: rect X 100, width 400, float 50..150 gives
+                                    // width 350 at X 150.
+                                    rect.Width = rect.Width - (c_V2A.c_KB4[i].Right - rect.X);
+                                    // Less than WrapTolerance left: try the space from the float's
+                                    // right edge to c_MA5.Right, and if that is also too small
+                                    // move below the float.
+                                    if (rect.Width < WrapTolerance) {
+                                        rect.Width = c_KE5.c_MA5.Right - c_V2A.c_KB4[i].Right;
+
+                                        if (rect.Width < WrapTolerance) {
+                                            rect.Y = c_V2A.c_KB4[i].Bottom;
+                                            rect.Width = c_KE5.c_KA5.Width;
+                                            rect.Height = rect.Height - (c_V2A.c_KB4[i].Bottom - rect.Y);
+                                            c_SE5(rect);
+                                            continue;
+                                        }
+                                        else {
+                                            rect.X = c_V2A.c_KB4[i].Right;
+                                            c_SE5(rect);
+                                            continue;
+                                        }
+                                    }
+                                    else {
+                                        rect.X = c_V2A.c_KB4[i].Right;
+                                        c_SE5(rect);
+                                        continue;
+                                    }
+                                }
+                            }
+                            var floating = c_V2A.c_KB4[i];
+                            if (floating.X > rect.X) {
+                                // Float lies to the right of the item, so the width is cut at the
+                                // float's left edge.
+                                rect.Width = c_V2A.c_KB4[i].X - rect.X;
+
+                                if (rect.Width < WrapTolerance) {
+                                    rect.Width = c_KE5.c_MA5.Right - c_V2A.c_KB4[i].Right;
+
+                                    if (rect.Width < WrapTolerance) {
+                                        rect.Y = c_V2A.c_KB4[i].Bottom;
+                                        rect.Height = rect.Height - c_V2A.c_KB4[i].Height;
+                                        c_SE5(rect);
+                                        continue;
+                                    }
+                                    else {
+                                        continue;
+                                    }
+                                }
+                                else {
+                                    c_SE5(rect);
+                                    continue;
+                                }
+                            }
+                            else {
+                                if (rect.X > c_V2A.c_KB4[i].X) {
+                                    if (rect.X > c_V2A.c_KB4[i].Right) {
+                                        // Item starts beyond the float, so the full area width is
+                                        // restored.
+                                        rect.Width = c_KE5.c_KA5.Width;
+
+                                        c_SE5(rect);
+                                        continue;
+                                    }
+                                }
+
+                                if (rect.X > c_V2A.c_KB4[i].X) {
+                                    if (rect.X < c_V2A.c_KB4[i].Right) {
+                                        rect.Width = rect.Width - (c_V2A.c_KB4[i].Right - rect.X);
+                                        rect.X = c_V2A.c_KB4[i].Right;
+
+                                        c_SE5(rect);
+                                        continue;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // TopAndBottom floats always push the item below them, whatever its horizontal
+                // position.
+                if (c_V2A.c_KB4.Count > 0) {
+                    if (rect.Y >= c_V2A.c_KB4[i].Y) {
+                        if (rect.Y < c_V2A.c_KB4[i].Bottom) {
+                            if (rect.Y >= c_V2A.c_KB4[i].Y) {
+                                if (rect.Y < c_V2A.c_KB4[i].Bottom
+                                    && c_V2A.c_MB4[i] == TextWrappingStyle.TopAndBottom) {
+                                    rect.Y = c_V2A.c_KB4[i].Bottom;
+                                    rect.Height = rect.Height - c_V2A.c_KB4[i].Height;
+                                    c_SE5(rect);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    protected override void c_RE5() {
+        var isTracked = c_N2A is c_L2A && ((c_L2A)c_N2A).c_FQ3 > -1;
+        if (isTracked && c_TC4 != null) {
+            c_ME5.c_PC5(c_TC4);
+        }
+    }
+
+    private void ExtendForCellPadding(c_E2A item, SizeF size, ref RectangleF rect) {
+        if (size.Width > rect.Width && item is TextRange) {
+            var range = item as TextRange;
+            if (range.OwnerParagraph != null) {
+                var paragraph = range.OwnerParagraph;
+                if (paragraph.IsInCell && paragraph.Owner is TableCell) {
+                    // The cell's owner's owner is taken as the table.
+                    var padding = ((Table)paragraph.Owner.Owner.Owner).TableFormat.Paddings.Right;
+                    rect = new RectangleF(rect.X, rect.Y, rect.Width + padding, rect.Height);
+                    c_SE5(rect);
+                }
+            }
+        }
+    }
+
+    private void SplitAtTab(c_E2A item) {
+        if (c_OF5 is TextRange) {
+            var range = c_OF5 as TextRange;
+            var paragraph = range.OwnerParagraph;
+            var text = string.Empty;
+            if (range.Text.Contains("\t")) {
+                // Examples: "ab\tcd" keeps "ab" and inserts "\tcd"; "\tcd" becomes "\t" and
+                // inserts "cd". The inserted copy is formatted as its own item later.
+                var tabIndex = range.Text.IndexOf("\t");
+                text = range.Text;
+                var position = paragraph.Items.IndexOf(range);
+                var rest = text.Substring(tabIndex + 1);
+                var copy = range.Clone() as TextRange;
+                if (tabIndex > 0) {
+                    copy.Text = text.Substring(tabIndex);
+                    range.Text = text.Substring(0, tabIndex);
+                }
+                else if (rest != string.Empty) {
+                    copy.Text = rest;
+                    range.Text = "\t";
+                }
+                paragraph.Items.Insert(position + 1, copy);
+            }
+            return;
+        }
+    }
+
+    private void FillWithDots(c_E2A item, float width) {
+        if (item is TextRange) {
+            var range = item as TextRange;
+            range.Text = "";
+            if (range.OwnerParagraph.c_JZX == null) {
+                var style = range.Document.Styles.FindByName("Normal", StyleType.ParagraphStyle) as ParagraphStyle;
+                if (style == null) {
+                    style = (ParagraphStyle)Style.CreateBuiltinStyle(StyleIdentifier.Normal, range.Document);
+                }
+                // The leader takes the paragraph style's character format, or Normal, created when
+                // the document lacks it, so its glyphs match the paragraph rather than the tab
+                // run.
+                range.ApplyCharacterFormat(style.CharacterFormat);
+            }
+            else {
+                range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
+            }
+            var charSize = c_J0A.c_GF3(".", range.CharacterFormat.Font, null);
+            // Whole dots only. Example: width 50 with dot width 3 gives 16 dots, and a zero width
+            // leaves the text empty.
+            var count = (int)Math.Floor(width / charSize.Width);
+
+            for (var i = 0; i < count; i++) {
+                range.Text = range.Text + ".";
+            }
+            range.Text = range.Text;
+        }
+    }
+
+    private void FillWithUnderscores(c_E2A item, float width) {
+        if (item is TextRange) {
+            var range = item as TextRange;
+            range.Text = "";
+            if (range.OwnerParagraph.c_JZX == null) {
+                var style = range.Document.Styles.FindByName("Normal", StyleType.ParagraphStyle) as ParagraphStyle;
+                if (style == null) {
+                    style = (ParagraphStyle)Style.CreateBuiltinStyle(StyleIdentifier.Normal, range.Document);
+                }
+                range.ApplyCharacterFormat(style.CharacterFormat);
+            }
+            else {
+                range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
+            }
+            var charSize = c_J0A.c_GF3("_", range.CharacterFormat.Font, null);
+            var count = (int)Math.Floor(width / charSize.Width);
+
+            for (var i = 0; i < count; i++) {
+                range.Text = range.Text + "_";
+            }
+            range.Text = range.Text;
+        }
+    }
+
+    private void FillWithHyphens(c_E2A item, float width) {
+        if (item is TextRange) {
+            var range = item as TextRange;
+            range.Text = "";
+
+            if (range.OwnerParagraph.c_JZX == null) {
+                var style = range.Document.Styles.FindByName("Normal", StyleType.ParagraphStyle) as ParagraphStyle;
+                if (style == null) {
+                    style = (ParagraphStyle)Style.CreateBuiltinStyle(StyleIdentifier.Normal, range.Document);
+                }
+                range.ApplyCharacterFormat(style.CharacterFormat);
+            }
+            else {
+                range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
+            }
+            var charSize = c_J0A.c_GF3("-", range.CharacterFormat.Font, null);
+
+            var count = (int)Math.Floor(width / charSize.Width);
+            for (var i = 0; i < count; i++) {
+                range.Text = range.Text + "-";
+            }
+            range.Text = range.Text;
+        }
+    }
+
+    private void FillWithSpaces(c_E2A item, float width) {
+        if (item is TextRange) {
+            var range = item as TextRange;
+            range.Text = "";
+
+            // Adds spaces until the text is wider than the target, so the result overshoots by at
+            // most one space. A zero target still yields one space.
+            while (c_J0A.c_GF3(range.Text, range.CharacterFormat.Font, null).Width <= width) {
+                range.Text = range.Text + " ";
+            }
+        }
+    }
+
+    private void FindItemIndex(c_E2A item) {
+        TextRange range = null;
+        if (item is TextRange || item is c_D3A || item is Picture) {
+            if (item is TextRange) {
+                range = item as TextRange;
+                if (range.OwnerParagraph == null) {
+                    return;
+                }
+                range.OwnerParagraph.ChildNodes.IndexOf(range);
+            }
+            else if (item is c_D3A) {
+                range = ((c_D3A)item).c_MB5 as TextRange;
+                if (range.OwnerParagraph == null) {
+                    return;
+                }
+                range.OwnerParagraph.ChildNodes.IndexOf(range);
+            }
+            else if (item is Picture) {
+                var picture = item as Picture;
+                if (picture.OwnerParagraph == null) {
+                    return;
+                }
+                picture.OwnerParagraph.ChildNodes.IndexOf(picture);
+            }
+        }
+    }
+
+    private void CreateFormattingResult(SizeF size, c_C2A item) {
+        var widthLocked = false;
+        // Size includes c_GDY spacing on both sides (c_YBG and c_ZBG horizontally, c_O5L and c_P5L
+        // vertically). The position later subtracts the leading parts.
+        double width = size.Width + c_N2A.c_GDY.c_YBG + c_N2A.c_GDY.c_ZBG;
+        double height = size.Height + c_N2A.c_GDY.c_O5L + c_N2A.c_GDY.c_P5L;
+        var left = 0d;
+        var top = 0d;
+        var isFloating = false;
+        Picture picture = null;
+        if (item is Picture) {
+            //是图片
+            isFloating = true;
+            var marginTop = 0f;
+            Section section = null;
+            picture = item as Picture;
+            var pageWidth = 0f;
+            var pageHeight = 0f;
+            var clientWidth = 0f;
+            var areaHeight = 0f;
+            var singleColumn = true;
+            //根据图片相对定位的类型，计算图片的精确左上角坐标
+            if (picture.Owner != null) {
+                Node container = picture.Owner as Node;
+                while (!(container is Section)) {
+                    if (container is Table || container.Owner == null) {
+                        break;
+                    }
+                    container = container.Owner;
+                }
+                if (container is Section) {
+                    section = container as Section;
+                    // A zero top margin falls back to 36.
+                    marginTop = section.PageSetup.Margins.Top > 0f ? section.PageSetup.Margins.Top : 36f;
+                    pageHeight = section.PageSetup.PageSize.Height;
+
+                    pageWidth = section.PageSetup.PageSize.Width;
+                    clientWidth = section.PageSetup.ClientWidth;
+                    areaHeight = (float)c_KE5.c_PYL;
+                    if (section.Columns.Count > 1) {
+                        singleColumn = false;
+                    }
+                }
+            }
+            // Inline pictures keep left and top at 0, so they are placed at the area origin like
+            // text.
+            if (picture.TextWrappingStyle != TextWrappingStyle.Inline) {
+                switch (picture.VerticalOrigin) {
+                case VerticalOrigin.Page:
+                    top = picture.VerticalPosition;
+                    var verticalAlignment = picture.VerticalAlignment;
+                    switch (verticalAlignment) {
+                    case WordVerticalAlignment.Top:
+                        top = picture.VerticalPosition;
+                        break;
+                    case WordVerticalAlignment.Center:
+                        top = ((pageHeight - picture.Height) / 2f);
+                        break;
+                    case WordVerticalAlignment.Bottom:
+                        top = pageHeight - picture.Height;
+                        break;
+                    }
+                    break;
+                case VerticalOrigin.Paragraph:
+                    var paragraphArea = c_KE5.c_KA5;
+                    top = paragraphArea.Y + picture.VerticalPosition;
+                    break;
+                case VerticalOrigin.Margin:
+                    var marginArea = c_KE5.c_KA5;
+                    top = marginArea.Y + picture.VerticalPosition;
+                    switch (picture.VerticalAlignment) {
+                    case WordVerticalAlignment.Top:
+                        top = picture.VerticalPosition + marginTop - c_N2A.c_GDY.c_O5L;
+                        break;
+                    case WordVerticalAlignment.Center:
+                        top = marginTop + (areaHeight - picture.Height) / 2f - c_N2A.c_GDY.c_O5L;
+                        break;
+                    case WordVerticalAlignment.Bottom:
+                        top = areaHeight - picture.Height - c_N2A.c_GDY.c_O5L;
+                        break;
+                    }
+                    break;
+                default:
+                    var lineArea = c_KE5.c_KA5;
+                    top = lineArea.Y - c_N2A.c_GDY.c_O5L + picture.VerticalPosition;
+                    break;
+                }
+                switch (picture.HorizontalOrigin) {
+                case HorizontalOrigin.Page:
+                    left = picture.HorizontalPosition;
+                    var pageAlignment = picture.HorizontalAlignment;
+                    switch (pageAlignment) {
+                    case WordHorizontalAlignment.Center:
+                        left = (pageWidth - picture.Width) / 2f;
+                        break;
+
+                    case WordHorizontalAlignment.Left:
+                        var pageArea = c_KE5.c_KA5;
+                        left = pageArea.X;
+                        break;
+                    case WordHorizontalAlignment.Right:
+                        left = pageWidth - picture.Width;
+                        break;
+                    case WordHorizontalAlignment.None:
+                        left = picture.HorizontalPosition;
+                        break;
+                    }
+                    break;
+                case HorizontalOrigin.Column:
+                    if (picture.c_XYW) {
+                        if (section != null) {
+                            // Positions with c_XYW are scaled by 16891/12700. For example, 127
+                            // becomes about 168.9.
+                            left = section.PageSetup.Margins.Left + (picture.HorizontalPosition) * 16891f / 12700f;
+                        }
+                        else {
+                            var xyColumnArea = c_KE5.c_KA5;
+                            left = xyColumnArea.X + (picture.HorizontalPosition) * 16891f / 12700f;
+                        }
+                    }
+                    else {
+                        if (section != null) {
+                            left = section.PageSetup.Margins.Left + (picture.HorizontalPosition);
+                        }
+                        else {
+                            var plainColumnArea = c_KE5.c_KA5;
+                            left = plainColumnArea.X + (picture.HorizontalPosition);
+                        }
+                    }
+                    // With several columns the alignment is ignored and only the offset position
+                    // is used.
+                    if (!singleColumn) {
+                        break;
+                    }
+                    var columnAlignment = picture.HorizontalAlignment;
+                    switch (columnAlignment) {
+                    case WordHorizontalAlignment.Center:
+                        var centerColumnArea = c_KE5.c_KA5;
+                        left = centerColumnArea.X + (clientWidth - picture.Width) / 2f;
+                        break;
+                    case WordHorizontalAlignment.Left:
+                        var leftColumnArea = c_KE5.c_KA5;
+                        left = leftColumnArea.X;
+                        break;
+                    case WordHorizontalAlignment.Right:
+                        var rightColumnArea = c_KE5.c_KA5;
+                        left = rightColumnArea.X + clientWidth - picture.Width;
+                        break;
+                    case WordHorizontalAlignment.None:
+                        break;
+                    }
+                    break;
+                case HorizontalOrigin.Margin:
+
+                    if (picture.c_XYW) {
+                        if (section != null) {
+                            var xyMarginArea = c_KE5.c_KA5;
+                            left = xyMarginArea.X + section.PageSetup.Margins.Left + (picture.HorizontalPosition) * 16891f / 12700f;
+                        }
+                        else {
+                            var xyMarginFallback = c_KE5.c_KA5;
+                            left = xyMarginFallback.X + (picture.HorizontalPosition) * 16891f / 12700f;
+                        }
+                    }
+                    else {
+                        if (section != null) {
+                            var plainMarginArea = c_KE5.c_KA5;
+                            left = plainMarginArea.X + (picture.HorizontalPosition);
+                        }
+                        else {
+                            var plainMarginFallback = c_KE5.c_KA5;
+                            left = plainMarginFallback.X + (picture.HorizontalPosition);
+                        }
+                    }
+                    if (!singleColumn) {
+                        break;
+                    }
+                    var marginAlignment = picture.HorizontalAlignment;
+                    switch (marginAlignment) {
+                    case WordHorizontalAlignment.Center:
+                        var centerMarginArea = c_KE5.c_KA5;
+                        left = centerMarginArea.X + (clientWidth - picture.Width) / 2f;
+                        break;
+                    case WordHorizontalAlignment.Left:
+                        var leftMarginArea = c_KE5.c_KA5;
+                        left = leftMarginArea.X;
+                        break;
+                    case WordHorizontalAlignment.Right:
+                        var rightMarginArea = c_KE5.c_KA5;
+                        left = rightMarginArea.X + clientWidth - picture.Width;
+                        break;
+                    case WordHorizontalAlignment.None:
+                        break;
+                    }
+                    break;
+                default:
+                    var defaultArea = c_KE5.c_KA5;
+                    left = defaultArea.X + (picture.HorizontalPosition);
+                    break;
+                }
+            }
+            else {
+                isFloating = false;
+            }
+        }
+        if (!(item is Picture) || c_N2A.c_UJ2) {
+            // Width is clamped to the area except under tab alignment C. Pictures are clamped only
+            // when c_N2A.c_UJ2 is set.
+            if (width > c_KE5.c_KA5.Width && !widthLocked && c_GG5.c_LK2 != c_O3A.C) {
+                var fullArea = c_KE5.c_KA5;
+                width = fullArea.Width;
+            }
+        }
+        // Height is clamped for non-pictures and for inline or c_SDX pictures in a cell. Other
+        // pictures keep their full height.
+        if (!(item is Picture)
+            || (((item as Picture).OwnerParagraph.IsInCell) && (((Picture)item).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline))) {
+            if (height > c_KE5.c_KA5.Height) {
+                var heightArea = c_KE5.c_KA5;
+                height = heightArea.Height;
+            }
+        }
+        c_TC4 = new c_H2A(item);
+        if (!isFloating) {
+            c_TC4.c_XON = new RectangleF((float)(c_KE5.c_KA5.X - c_N2A.c_GDY.c_YBG + left),
+                                       (float)(c_KE5.c_KA5.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
+        }
+        else {
+            // Floating pictures use the absolute left and top computed above, not the area origin.
+            c_TC4.c_XON = new RectangleF((float)(left - c_N2A.c_GDY.c_YBG),
+                                       (float)(top - c_N2A.c_GDY.c_O5L), (float)width, (float)height);
+        }
+
+        // Records the alignment of the last tab formatted, which may belong to an earlier item.
+        c_TC4.c_PE4 = c_GG5.c_LK2;
+    }
+
+    private void SplitItem(c_F2A item) {
+        c_F2A[] parts;
+        if (c_N2A is c_R2A) {
+            parts = new c_F2A[] {item, item};
+        }
+        else {
+            // Tab items are not split: the same item is used as both parts. Other items are split
+            // to the area size, and a null result leaves state B.
+            parts = item.c_OY3(c_J0A, c_KE5.c_KA5.Size);
+        }
+
+        c_GE5 = c_N3A.B;
+        if (parts != null) {
+            var size = parts[0].c_K4S(c_J0A);
+            if (!c_KE5.c_OA5(size)) {
+                size.Width = c_KE5.c_KA5.Width;
+            }
+
+            CreateFormattingResult(size, parts[0]);
+
+            if (!c_N2A.c_NDY) {
+                c_GE5 = c_N3A.D;
+            }
+            else {
+                c_HE5 = parts[1];
+                c_GE5 = c_N3A.C;
+            }
+        }
+    }
+}

@@ -1,0 +1,1156 @@
+using System;
+using System.Collections;
+using System.Drawing;
+
+
+internal class c_Y2A : c_T2A
+{
+	private bool layoutHeader;
+
+	private double[] columnWidths;
+
+	private double[] columnOffsets;
+
+	private c_H2A rowLayout;
+
+	private c_H2A cellLayout;
+
+	private double[] pendingHeights;
+
+	protected bool
+		c_VJ5;
+
+	private c_C3A[] splitCells;
+
+	private c_N3A rowSplitState;
+
+	private c_B3A continuation;
+
+	private ComponentPro.Word.Table table;
+
+	private int gridColumnIndex;
+
+	private int spannedColumns;
+
+	private bool isContinuedTable;
+
+	private int mergeStartRow;
+
+	private bool mergeHandled;
+
+	private int headerRowIndex = -1;
+
+	private int rowIndex = -1;
+
+	private int cellIndex = -1;
+
+	public c_A2A c_FZA
+	{
+		get
+		{
+			return c_EK5.c_FZA;
+		}
+	}
+
+	public c_B2A c_EK5
+	{
+		get
+		{
+			return c_LUN as c_B2A;
+		}
+	}
+
+	public int c_GK5
+	{
+		get
+		{
+			if (layoutHeader)
+			{
+				return headerRowIndex;
+			}
+			return rowIndex;
+		}
+	}
+
+	public c_Y2A(c_B3A splitInfo, c_U2A context)
+		: base(splitInfo.c_EK5, context)
+	{
+		layoutHeader = true;
+		rowIndex = splitInfo.c_FK5 - 1;
+		continuation = splitInfo;
+		isContinuedTable = true;
+	}
+
+	public c_Y2A(c_B2A owner, c_U2A context)
+		: base(owner, context)
+	{
+	}
+
+	public override c_H2A c_P0N(RectangleF bounds)
+	{
+		table = c_LUN as ComponentPro.Word.Table;
+		ComponentPro.Word.MarginsF margins = GetSectionMargins();
+		if (c_FZA.c_XL2)
+		{
+			float originalTop = bounds.Y;
+			if (table.Owner != null && table.Owner.Owner != null && table.Owner.Owner.Owner != null && table.Owner.Owner.Owner is ComponentPro.Word.Table)
+			{
+				// A nested table wider than its space is flagged on the owner's format and the
+				// current result is returned without laying out rows.
+				if (table.Width > bounds.Width)
+				{
+					c_LUN.c_N2A.c_VK3 = true;
+					return c_TC4;
+				}
+				bounds.Y += table.TableFormat.Positioning.VertPosition;
+			}
+			else if (table.TableFormat.Positioning.VertRelationTo == ComponentPro.Word.RelativeVerticalPosition.Paragraph)
+			{
+				bounds.Y += table.TableFormat.Positioning.VertPosition;
+			}
+			else if (table.TableFormat.Positioning.VertRelationTo == default(ComponentPro.Word.RelativeVerticalPosition) && margins != null)
+			{
+				bounds.Y = margins.Top + table.TableFormat.Positioning.VertPosition;
+			}
+			else if (table.TableFormat.Positioning.VertPosition != 0f)
+			{
+				bounds.Y = table.TableFormat.Positioning.VertPosition;
+			}
+			if (table.TableFormat.Positioning.HorizRelationTo == default(ComponentPro.Word.RelativeHorizontalPosition))
+			{
+				bounds.X += table.TableFormat.Positioning.HorizPosition;
+			}
+			bool hasHorizontalOffset = table.TableFormat.Positioning.HorizPosition != 0f;
+			if (table.TableFormat.Positioning.HorizRelationTo != default(ComponentPro.Word.RelativeHorizontalPosition) && hasHorizontalOffset)
+			{
+				bounds.X = table.c_OM2 ? (bounds.X + table.TableFormat.Positioning.HorizPosition) : table.TableFormat.Positioning.HorizPosition;
+			}
+			// When positioning moved the table up, the height grows by the same amount so the
+			// bottom edge stays put.
+			if (originalTop > bounds.Y)
+			{
+				bounds.Height = bounds.Height + (originalTop - bounds.Y);
+			}
+			ComponentPro.Word.TextWrapping textWrapping = table.c_PM2.TextWrappingStyle;
+			// A wrapped table whose space is shorter than its first row is given that row's height
+			// plus top and bottom padding.
+			if (table.c_NM2 && textWrapping != default(ComponentPro.Word.TextWrapping) && bounds.Height < table.Rows[0].Height)
+			{
+				bounds.Height = table.Rows[0].Height + table.TableFormat.Paddings.Top + table.TableFormat.Paddings.Bottom;
+			}
+		}
+		PrepareTable(bounds);
+		InitColumnWidths();
+		c_TE5(bounds.Location);
+		// One pending height per cell of row c_XM2, indexed by cell position in later rows.
+		pendingHeights = new double[table.Rows[c_EK5.c_XM2].Cells.Count];
+		// Rows are laid out until none remain or a row sets a non-default state, which stops the
+		// table on this page.
+		while (true)
+		{
+			if (!MoveToNextRow())
+			{
+				if (c_VJ5)
+				{
+					c_GE5 = c_N3A.D;
+				}
+				break;
+			}
+			LayoutCells();
+			CommitRow();
+			if (c_GE5 != default(c_N3A))
+			{
+				break;
+			}
+		}
+		AlignCellContents();
+		return c_TC4;
+	}
+
+	private ComponentPro.Word.MarginsF GetSectionMargins()
+	{
+		ComponentPro.Word.Section section = null;
+		ComponentPro.Word.MarginsF margins = null;
+		ComponentPro.Word.INode node = table.Owner;
+		if (node != null)
+		{
+			while (node.NodeType != ComponentPro.Word.NodeType.Section && node.Owner != null)
+			{
+				node = node.Owner;
+			}
+			if (node.NodeType == ComponentPro.Word.NodeType.Section)
+			{
+				section = node as ComponentPro.Word.Section;
+				if (section != null)
+				{
+					margins = section.PageSetup.Margins;
+				}
+			}
+		}
+		return margins;
+	}
+
+	private void InitColumnWidths()
+	{
+		int columnCount = c_EK5.c_YM2;
+		columnWidths = new double[columnCount];
+		columnOffsets = new double[columnCount];
+		ArrayList boundaries = GetColumnBoundaries(table);
+		// Column widths are the gaps between consecutive sorted boundaries, e.g. boundaries 50,
+		// 120, 200 give widths 50, 70, 80. This needs at least as many boundaries as grid columns.
+		for (int i = columnWidths.Length - 1; i >= 1; i--)
+		{
+			columnWidths[i] = Convert.ToDouble(boundaries[i]) - Convert.ToDouble(boundaries[i - 1]);
+		}
+		// The first boundary is measured from the table's left edge, so it is the first column's
+		// width.
+		columnWidths[0] = Convert.ToDouble(boundaries[0]);
+	}
+
+	private bool MoveToNextRow()
+	{
+		if (c_GK5 + 1 < c_EK5.c_ZM2)
+		{
+			cellIndex = -1;
+			AdvanceRow();
+			rowLayout = new c_H2A(c_EK5.c_JL2(c_GK5));
+			rowLayout.c_XON = new RectangleF(c_KE5.c_MA5.Location, default(SizeF));
+			return true;
+		}
+		return false;
+	}
+
+	private void LayoutCells()
+	{
+		splitCells = new c_C3A[table.Rows[c_GK5].Cells.Count];
+		do
+		{
+			c_T2A cellLayouter = CreateNextCellLayouter();
+			c_G2A cellBounds = null;
+			if (cellLayouter == null)
+			{
+				break;
+			}
+			c_FZA cellFormat = cellLayouter.c_P9M.c_N2A as c_FZA;
+			cellBounds = GetCellBounds(cellFormat != null && cellFormat.c_DO2);
+			// A cell whose top lies below the free area's height cannot fit, so the row is marked
+			// as overflowing and no layout is attempted.
+			if (cellBounds.c_PYL > c_KE5.c_MA5.Height)
+			{
+				c_GE5 = c_N3A.B;
+			}
+			else
+			{
+				LayoutCell(cellLayouter, cellBounds.c_KA5);
+				HandleCellResult(cellLayouter);
+			}
+		}
+		while (c_QB == default(c_N3A));
+	}
+
+	private void CommitRow()
+	{
+		gridColumnIndex = 0;
+		spannedColumns = 0;
+		bool addRow = true;
+		ComponentPro.Word.TableRow tableRow = c_EK5.c_JL2(c_GK5) as ComponentPro.Word.TableRow;
+		if (c_GE5 == default(c_N3A) && c_VJ5)
+		{
+			UpdateRowBounds();
+			for (int i = 0; i < table.Rows[c_GK5].Cells.Count; i++)
+			{
+				ArrangeCell(i);
+			}
+			// A row that split: if it may break across pages the remaining cells continue on the
+			// next page; otherwise the whole row moves there and is not added here.
+			if (rowSplitState == c_N3A.C && tableRow.c_FP2)
+			{
+				if (tableRow.RowFormat.IsBreakAcrossPages)
+				{
+					c_HE5 = new c_B3A(c_EK5, c_GK5 + 1, splitCells);
+				}
+				else
+				{
+					c_HE5 = new c_B3A(c_EK5, c_GK5 + 1);
+					tableRow.c_FP2 = false;
+					addRow = false;
+				}
+				c_GE5 = c_N3A.C;
+			}
+			if (addRow)
+			{
+				c_TC4.c_MJ2.Add(rowLayout);
+				UpdateTableBounds();
+				ConsumeRowHeight();
+			}
+		}
+		else if (c_TC4.c_MJ2.Count > 0)
+		{
+			c_HE5 = new c_B3A(c_EK5, c_GK5 + 1);
+			c_GE5 = c_N3A.C;
+		}
+	}
+
+	private void ExtendRowBounds(c_T2A cellLayouter)
+	{
+		RectangleF rowBounds = rowLayout.c_XON;
+		RectangleF cellBounds = cellLayout.c_XON;
+		// Cell spacing is left out of the row size when c_JE5 is set.
+		double rightSpacing = (c_JE5 ? 0.0 : cellLayouter.c_OE5);
+		double bottomSpacing = (c_JE5 ? 0.0 : cellLayouter.c_PE5);
+		double right = Math.Max((double)cellBounds.Right + rightSpacing, rowBounds.Right);
+		double bottom = Math.Max((double)cellBounds.Bottom + bottomSpacing, rowBounds.Bottom);
+		SizeF size = new SizeF((float)(right - (double)rowBounds.Left), (float)(bottom - (double)rowBounds.Top));
+		rowLayout.c_XON = new RectangleF(rowBounds.Location, size);
+	}
+
+	private void AdvanceRow()
+	{
+		if (layoutHeader)
+		{
+			ComponentPro.Word.Table ownerTable = c_EK5 as ComponentPro.Word.Table;
+			ComponentPro.Word.TableRow firstRow = ownerTable.Rows[0];
+			if (firstRow.IsHeader)
+			{
+				headerRowIndex++;
+				if (rowIndex != headerRowIndex)
+				{
+					rowLayout = new c_H2A(c_EK5.c_JL2(c_GK5));
+					rowLayout.c_XON = new RectangleF(c_KE5.c_MA5.Location, default(SizeF));
+					for (int i = 0; i < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells.Count; i++)
+					{
+						for (int j = 0; j < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD.Count; j++)
+						{
+							if ((rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD[j] is ComponentPro.Word.Paragraph)
+							{
+								ComponentPro.Word.Paragraph paragraph = (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD[j] as ComponentPro.Word.Paragraph;
+								if (paragraph != null)
+								{
+									for (int k = 0; k < paragraph.Items.Count; k++)
+									{
+										if (paragraph.Items[k] is ComponentPro.Word.TextRange)
+										{
+											(paragraph.Items[k] as ComponentPro.Word.TextRange).c_BY3 = (paragraph.Items[k] as ComponentPro.Word.TextRange).Text;
+										}
+									}
+								}
+							}
+						}
+					}
+					LayoutCells();
+					CommitRow();
+					cellIndex = -1;
+					layoutHeader = false;
+				}
+				else
+				{
+					rowIndex++;
+				}
+			}
+			else
+			{
+				layoutHeader = false;
+			}
+		}
+		else
+		{
+			rowIndex++;
+		}
+	}
+
+	private void UpdateRowBounds()
+	{
+		RectangleF rowBounds = rowLayout.c_XON;
+		double maxVerticalPadding = 0.0;
+		for (int i = 0; i < rowLayout.c_MJ2.Count; i++)
+		{
+			c_H2A cell = rowLayout.c_MJ2[i];
+			c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
+			bool mergedWithPrevious = cellFormat.c_L3S;
+			bool cellContinued = false;
+			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.c_P9M.c_N2A.c_GDY.c_P5L + cell.c_P9M.c_N2A.c_GDY.c_O5L);
+			// The last row has no row below to continue the merge, so its cells always count as
+			// ending it.
+			if (c_GK5 != c_EK5.c_ZM2 - 1)
+			{
+				cellContinued = (c_EK5.c_HL2(c_GK5, i).c_N2A as c_FZA).c_L3S;
+			}
+			// The row that closes a vertical merge grows to hold whatever merged height is still
+			// pending.
+			if (mergedWithPrevious && !cellContinued)
+			{
+				rowBounds.Height = (float)Math.Max(pendingHeights[i], rowBounds.Height);
+			}
+		}
+		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+		// A negative row height is used as its absolute value.
+		if (rowFormat.c_BSH < 0.0)
+		{
+			rowFormat.c_BSH *= -1.0;
+		}
+		// Unless c_WD5 is set, the largest vertical cell padding in the row is added to the row
+		// height.
+		if (!rowFormat.c_WD5)
+		{
+			rowFormat.c_BSH += (float)maxVerticalPadding;
+		}
+		rowBounds.Width = c_KE5.c_MA5.Width;
+		// With c_WD5 and a positive height the row takes exactly that height; otherwise, outside
+		// headers and unsplit rows, the height is only a minimum.
+		if (rowFormat.c_WD5 && rowFormat.c_BSH > 0.0)
+		{
+			rowBounds.Height = (float)rowFormat.c_BSH;
+		}
+		else if (!layoutHeader && !rowFormat.c_XD5)
+		{
+			rowBounds.Height = (float)Math.Max(rowBounds.Height, rowFormat.c_BSH);
+		}
+		rowLayout.c_XON = rowBounds;
+	}
+
+	private void ArrangeCell(int column)
+	{
+		ArrangeCellWidth(column);
+		ArrangeCellHeight(column);
+	}
+
+	private void ArrangeCellWidth(int column)
+	{
+		c_H2A cell = rowLayout.c_MJ2[column];
+		RectangleF cellBounds = cell.c_XON;
+		cellIndex = column;
+		if (spannedColumns > 0)
+		{
+			column += spannedColumns;
+		}
+		if (column >= columnWidths.Length)
+		{
+			// A cell past the last grid column takes its own width only when it is the row's last
+			// cell.
+			if (column - spannedColumns == columnWidths.Length - 1)
+			{
+				cellBounds.Width = table.Rows[c_GK5].Cells[cellIndex].Width;
+			}
+		}
+		else
+		{
+			cellBounds.Width = (float)(columnWidths[column] + GetMergedWidth());
+		}
+		if (table.Rows[c_GK5].Cells[cellIndex].GridSpan > 1 && table.Rows[c_GK5].Cells[cellIndex].GridSpan <= columnWidths.Length && table.Rows[c_GK5].Cells.Count < columnWidths.Length)
+		{
+			cellBounds.Width = (float)GetSpannedWidth();
+		}
+		// A cell is never made narrower than its own width; a split cell uses its owner cell's
+		// width.
+		if (cell.c_P9M is ComponentPro.Word.TableCell tableCell && !(cellBounds.Width >= tableCell.Width))
+		{
+			cellBounds.Width = tableCell.Width;
+		}
+		else if (cell.c_P9M is c_C3A splitCell && splitCell.c_DC4 is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
+		{
+			cellBounds.Width = ownerCell.Width;
+		}
+		// Horizontal padding is subtracted after the minimum width is applied.
+		cellBounds.Width -= (float)(cell.c_P9M.c_N2A.c_WJ2.c_YBG + cell.c_P9M.c_N2A.c_WJ2.c_ZBG);
+		cell.c_XON = cellBounds;
+	}
+
+	private void ArrangeCellHeight(int column)
+	{
+		c_H2A cell = rowLayout.c_MJ2[column];
+		RectangleF cellBounds = cell.c_XON;
+		RectangleF rowBounds = rowLayout.c_XON;
+		bool continuesMerge = (cell.c_P9M.c_N2A as c_FZA).c_L3S;
+		// On a continued table the first merged cell is treated as a new start, because its
+		// starting row was laid out on the previous page.
+		if (isContinuedTable && !mergeHandled)
+		{
+			continuesMerge = false;
+			mergeHandled = true;
+		}
+		if (continuesMerge)
+		{
+			ExtendMergedCell(column);
+		}
+		cellBounds.Height = rowBounds.Height - (float)(cell.c_P9M.c_N2A.c_WJ2.c_O5L + cell.c_P9M.c_N2A.c_WJ2.c_P5L);
+		cell.c_XON = cellBounds;
+		// Carries the rest of a vertically merged cell's height into the next row: pending 90 and
+		// a 40-high row leave 50.
+		double remaining = pendingHeights[column] - (double)rowBounds.Height;
+		pendingHeights[column] = ((remaining > 0.0) ? remaining : 0.0);
+	}
+
+	private int FindMatchingCellIndex(int otherRow, int column)
+	{
+		float otherOffset = 0f;
+		float currentOffset = 0f;
+		if (column == 0)
+		{
+			return column;
+		}
+		for (int i = 0; i < column; i++)
+		{
+			currentOffset += table.Rows[c_GK5].Cells[i].Width;
+		}
+		for (int j = 0; j < table.Rows[otherRow].Cells.Count; j++)
+		{
+			otherOffset += table.Rows[otherRow].Cells[j].Width;
+			// Offsets are float sums, so they are compared at one decimal; with no match the
+			// column index is returned unchanged.
+			if (Math.Round(otherOffset, 1) == Math.Round(currentOffset, 1))
+			{
+				column = j + 1;
+				break;
+			}
+		}
+		return column;
+	}
+
+	private void ExtendMergedCell(int column)
+	{
+		int originalColumn = column;
+		int row = c_GK5 - 1;
+		int currentRow = 0;
+		RectangleF rowBounds = rowLayout.c_XON;
+		while (row > -1)
+		{
+			column = FindMatchingCellIndex(row, originalColumn);
+			c_FZA cellFormat = c_EK5.c_HL2(row, column).c_N2A as c_FZA;
+			// After the first continued merge, the earlier row is marked as the merge start and
+			// the search uses the first row on this page.
+			if (mergeHandled || (mergeStartRow == row && isContinuedTable))
+			{
+				cellFormat.c_N3S = true;
+				currentRow = c_GK5;
+				mergeStartRow = row;
+			}
+			if (cellFormat.c_N3S && c_TC4.c_MJ2.Count + currentRow > row)
+			{
+				if (c_TC4.c_MJ2.Count == 0)
+				{
+					break;
+				}
+				c_H2A mergeStart;
+				if (currentRow != 0)
+				{
+					mergeStart = c_TC4.c_MJ2[0].c_MJ2[column];
+				}
+				else
+				{
+					mergeStart = c_TC4.c_MJ2[row].c_MJ2[column];
+				}
+				RectangleF mergeBounds = mergeStart.c_XON;
+				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
+				mergeBounds.Height -= (float)mergeStart.c_P9M.c_N2A.c_WJ2.c_P5L;
+				mergeStart.c_XON = mergeBounds;
+				break;
+			}
+			if (cellFormat.c_N3S && c_TC4.c_MJ2.Count <= row)
+			{
+				c_H2A mergeStart = new c_H2A((c_C2A)c_EK5.c_HL2(row, column));
+				RectangleF mergeBounds = mergeStart.c_XON;
+				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
+				mergeBounds.Height -= (float)mergeStart.c_P9M.c_N2A.c_WJ2.c_P5L;
+				mergeStart.c_XON = mergeBounds;
+				break;
+			}
+			row--;
+		}
+	}
+
+	private void AlignCellContents()
+	{
+		for (int i = 0; i < c_TC4.c_MJ2.Count; i++)
+		{
+			c_H2A row = c_TC4.c_MJ2[i];
+			// Walks backwards so RemoveAt does not shift cells still to be visited.
+			for (int j = row.c_MJ2.Count - 1; j > -1; j--)
+			{
+				c_H2A cell = row.c_MJ2[j];
+				c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
+				bool hidden = cellFormat.c_EO2;
+				if (cellFormat.c_L3S || hidden)
+				{
+					// Cells covered by a merge above, and hidden cells, are dropped from the
+					// output; merge cells not covered stay but are not aligned.
+					if (IsCoveredByMergeAbove(i, j) || hidden)
+					{
+						c_TC4.c_MJ2[i].c_MJ2.RemoveAt(j);
+					}
+					continue;
+				}
+				if (cell.c_MJ2.Count <= 0)
+				{
+					continue;
+				}
+				RectangleF cellBounds = cell.c_XON;
+				c_H2A content = cell.c_MJ2[0];
+				float offset = 0f;
+				bool isHeader = cell.c_P9M is ComponentPro.Word.TableCell tableCell && tableCell.OwnerRow.IsHeader;
+				switch ((content.c_P9M.c_N2A as c_FZA).c_QZW)
+				{
+				case 1:
+				{
+					if (isContinuedTable && !isHeader)
+					{
+						if (content.c_MJ2.Count != 0 && content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
+						{
+							c_H2A firstLine = content.c_MJ2[0];
+							RectangleF contentBounds = content.c_XON;
+							// On a continued page only the first line is centred within the
+							// content, e.g. content 60 and line 20 give an offset of 20.
+							offset = (contentBounds.Height - firstLine.c_XON.Height) / 2f;
+						}
+						isContinuedTable = false;
+					}
+					else
+					{
+						// Centres content in the cell: cell 100 and content 40 give 30.
+						offset = (cellBounds.Height - content.c_XON.Height) / 2f;
+						isContinuedTable = false;
+					}
+					break;
+				}
+				case 2:
+				{
+					if (isContinuedTable && !isHeader)
+					{
+						if (content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
+						{
+							c_H2A firstLine = content.c_MJ2[0];
+							RectangleF contentBounds = content.c_XON;
+							offset = contentBounds.Height - firstLine.c_XON.Height;
+						}
+						isContinuedTable = false;
+					}
+					else
+					{
+						offset = cellBounds.Height - content.c_XON.Height;
+						isContinuedTable = false;
+					}
+					break;
+				}
+				}
+				if (offset > 0f)
+				{
+					content.c_TD4(0.0, offset);
+				}
+				// Content bounds are cleared once their position has been shifted.
+				RectangleF emptyBounds = RectangleF.Empty;
+				content.c_XON = emptyBounds;
+			}
+		}
+	}
+
+	private ArrayList GetColumnBoundaries(ComponentPro.Word.Table owner)
+	{
+		ArrayList boundaries = new ArrayList();
+		int i = 0;
+		int rowCount = owner.Rows.Count;
+		while (i < rowCount)
+		{
+			ComponentPro.Word.TableRow tableRow = owner.Rows[i];
+			float left = 0f;
+			int j = 0;
+			int cellCount = tableRow.Cells.Count;
+			while (j < cellCount)
+			{
+				ComponentPro.Word.TableCell tableCell = tableRow.Cells[j];
+				// Widths are divided by 20 unless c_JWX is 100, then rounded to one decimal so the
+				// same edge reached by different rows compares equal and is stored once.
+				float width = ((tableCell.c_JWX != 100f) ? ((float)Math.Round((double)(tableCell.Width / 20f), 1)) : ((float)Math.Round(tableCell.Width, 1)));
+				left = (float)Math.Round(left + width, 1);
+				// Contains compares boxed floats by value, so rounding above is what makes
+				// duplicates collapse.
+				if (!boundaries.Contains(left))
+				{
+					boundaries.Add(left);
+				}
+				j++;
+			}
+			i++;
+		}
+		boundaries.Sort();
+		return boundaries;
+	}
+
+	private void SetCellSpan(ArrayList boundaries, float start, ComponentPro.Word.TableCell cell)
+	{
+		int span = 1;
+		start = (float)Math.Round(start, 1);
+		float width = ((cell.c_JWX != 100f) ? ((float)Math.Round((double)(cell.Width / 20f), 1)) : ((float)Math.Round(cell.Width, 1)));
+		span = GetSpanCount(boundaries, start, width);
+		cell.c_RV0 = span;
+		if (span > 1)
+		{
+			cell.CellFormat.HorizontalMerge = ComponentPro.Word.CellMerge.Start;
+		}
+	}
+
+	private int GetSpanCount(ArrayList boundaries, float start, float width)
+	{
+		int index = -1;
+		for (int i = 4; i > 0; i--)
+		{
+			index = boundaries.IndexOf((float)Math.Round(start, 1));
+			if (index != -1)
+			{
+				break;
+			}
+		}
+		// A start of 0 that is not a boundary is allowed and leaves index at -1, so spans are then
+		// counted from the first boundary.
+		if (index < 0 && start > 0f)
+		{
+			throw new InvalidOperationException();
+		}
+		int span = 1;
+		float end = start + width;
+		if (boundaries.Count > index + span)
+		{
+			// Counts boundaries passed before the cell's end. E.g. start 50, width 150, boundaries
+			// 50, 120, 200: 120 is passed, 200 is within 0.005 of the end, so the span is 2.
+			while (boundaries.Count > index + span && end - (float)boundaries[index + span] > 0.005f)
+			{
+				span++;
+			}
+		}
+		return span;
+	}
+
+	private void PrepareTable(RectangleF bounds)
+	{
+		c_A2A format = c_FZA;
+		ArrayList boundaries = GetColumnBoundaries(table);
+		ComponentPro.Word.TableRow tableRow = null;
+		ComponentPro.Word.TableCell tableCell = null;
+		for (int i = 0; i < table.Rows.Count; i++)
+		{
+			tableRow = table.Rows[i];
+			float left = 0f;
+			for (int j = 0; j < tableRow.Cells.Count; j++)
+			{
+				tableCell = tableRow.Cells[j];
+				SetCellSpan(boundaries, left, tableCell);
+				left = ((tableCell.c_JWX != 100f) ? (left + (float)Math.Round((double)(tableCell.Width / 20f), 1)) : (left + (float)Math.Round(tableCell.Width, 1)));
+			}
+		}
+		ComponentPro.Word.Paddings paddings = ((c_LUN as ComponentPro.Word.Table).TableFormat.Paddings);
+		if (paddings.c_LVX && table.c_BVX.c_TWX != string.Empty)
+		{
+			paddings.Left = 5.4f;
+			paddings.Right = 5.4f;
+			paddings.Top = 0f;
+			paddings.Bottom = 0f;
+		}
+		AdjustTableBounds(ref bounds);
+		if (c_FZA.c_PYL > 0f && format.c_PYL < bounds.Height)
+		{
+			bounds.Height = format.c_PYL;
+		}
+		c_SE5(bounds, paddings);
+	}
+
+	private void LayoutCell(c_T2A cellLayouter, RectangleF cellBounds)
+	{
+		(cellLayouter.c_N2A as c_FZA).c_WD5 = (rowLayout.c_P9M.c_N2A as c_FZA).c_WD5;
+		(cellLayouter.c_N2A as c_FZA).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
+		c_H2A contentLayout = cellLayouter.c_P0N(cellBounds);
+		c_H2A wrapper = new c_H2A(cellLayouter.c_P9M, contentLayout.c_XON.Location);
+		wrapper.c_MJ2.Add(contentLayout);
+		wrapper.c_XON = contentLayout.c_XON;
+		cellLayout = wrapper;
+	}
+
+	private double GetMergedWidth()
+	{
+		double width = 0.0;
+		ComponentPro.Word.TableCell tableCell = table.Rows[c_GK5].Cells[cellIndex];
+		ComponentPro.Word.TableCell nextCell = null;
+		int next = cellIndex + 1;
+		if (cellIndex < table.Rows[c_GK5].Cells.Count - 1)
+		{
+			nextCell = table.Rows[c_GK5].Cells[next];
+		}
+		while (nextCell != null && nextCell.CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+		{
+			width += nextCell.Width;
+			next++;
+			if (next < table.Rows[c_GK5].Cells.Count)
+			{
+				nextCell = table.Rows[c_GK5].Cells[next];
+			}
+			else
+			{
+				nextCell = null;
+			}
+		}
+		if (tableCell.c_RV0 > 1)
+		{
+			width = 0.0;
+			// A cell spanning several grid columns restarts the width sum at the grid column after
+			// it and adds the following columns' widths.
+			gridColumnIndex = cellIndex + spannedColumns + 1;
+		}
+		for (int i = 0; i < tableCell.c_RV0 - 1; i++)
+		{
+			width += columnWidths[gridColumnIndex++];
+			spannedColumns++;
+		}
+		return width;
+	}
+
+	private c_T2A CreateNextCellLayouter()
+	{
+		if (cellIndex + 1 < table.Rows[c_GK5].Cells.Count)
+		{
+			cellIndex++;
+			c_D2A cell = null;
+			// Saved split cells replace the document cells only in the first row after a page
+			// break.
+			if (continuation != null && continuation.c_GL5 != null && c_GK5 == continuation.c_FK5 - 1)
+			{
+				cell = continuation.c_GL5[cellIndex];
+			}
+			if (cell == null)
+			{
+				cell = c_EK5.c_HL2(c_GK5, cellIndex);
+			}
+			return c_T2A.c_WUB(cell, c_ME5);
+		}
+		return null;
+	}
+
+	private void HandleCellResult(c_T2A cellLayouter)
+	{
+		switch (cellLayouter.c_QB)
+		{
+		case c_N3A.A:
+			rowLayout.c_MJ2.Add(cellLayout);
+			c_VJ5 = true;
+			break;
+		case c_N3A.B:
+			HandleCellOverflow(cellLayouter);
+			break;
+		case c_N3A.C:
+			HandleCellSplit(cellLayouter);
+			break;
+		case c_N3A.D:
+			AddCellLayout(cellLayouter);
+			break;
+		}
+	}
+
+	private void HandleCellSplit(c_T2A cellLayouter)
+	{
+		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+		if (rowFormat.c_WD5)
+		{
+			AddCellLayout(cellLayouter);
+			c_GE5 = c_N3A.A;
+			return;
+		}
+		(cellLayout.c_P9M.c_N2A as c_FZA).c_XD5 = true;
+		rowFormat.c_XD5 = true;
+		AddCellLayout(cellLayouter);
+		if (rowSplitState == default(c_N3A))
+		{
+			rowSplitState = c_N3A.C;
+		}
+	}
+
+	private void HandleCellOverflow(c_T2A cellLayouter)
+	{
+		if (cellLayouter.c_QE5)
+		{
+			c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+			if (rowFormat.c_WD5)
+			{
+				if (cellLayout.c_XON.Height == 0f)
+				{
+					RectangleF cellBounds = cellLayout.c_XON;
+					cellBounds.Height = (float)Math.Abs(rowFormat.c_BSH);
+					cellLayout.c_XON = cellBounds;
+				}
+				AddCellLayout(cellLayouter);
+			}
+			else
+			{
+				c_GE5 = c_N3A.B;
+			}
+		}
+		else if (c_GK5 < c_EK5.c_ZM2 - 1)
+		{
+			HandleCellSplit(cellLayouter);
+			c_GE5 = c_N3A.B;
+		}
+		else
+		{
+			c_GE5 = c_N3A.B;
+		}
+	}
+
+	private void AddCellLayout(c_T2A cellLayouter)
+	{
+		if (!(rowLayout.c_P9M.c_N2A as c_FZA).c_WD5)
+		{
+			splitCells[cellIndex] = ((cellLayouter.c_LC5 is c_C3A) ? (cellLayouter.c_LC5 as c_C3A) : new c_C3A(cellLayouter.c_P9M as c_D2A));
+			(splitCells[cellIndex].c_N2A as c_FZA).c_XD5 = true;
+		}
+		rowLayout.c_MJ2.Add(cellLayout);
+		c_FZA cellFormat = cellLayout.c_P9M.c_N2A as c_FZA;
+		if (cellFormat.c_N3S)
+		{
+			// The merge's first cell records its full content height plus padding, to be paid off
+			// row by row in ArrangeCellHeight.
+			pendingHeights[cellIndex] = (double)cellLayout.c_XON.Height + cellFormat.c_WJ2.c_P5L + cellFormat.c_GDY.c_P5L + cellFormat.c_GDY.c_O5L;
+		}
+		else if (!cellFormat.c_L3S)
+		{
+			ExtendRowBounds(cellLayouter);
+		}
+		c_VJ5 = true;
+	}
+
+	private void ConsumeRowHeight()
+	{
+		c_KE5.c_NA5(rowLayout.c_XON.Bottom);
+	}
+
+	private c_G2A GetCellBounds(bool mergeHorizontally)
+	{
+		RectangleF available = c_KE5.c_MA5;
+		available.X = AdjustForCellPadding(available.X);
+		float offset = 0f;
+		// Widths are divided by 20 unless the cell's c_JWX is 100.
+		float tableWidth = ((table.Rows[c_GK5].Cells[cellIndex].c_JWX != 100f) ? (table.Width / 20f) : table.Width);
+		double width = table.Rows[c_GK5].Cells[cellIndex].Width;
+		if (table.Rows[c_GK5].Cells[cellIndex].GridSpan > 1 && table.Rows[c_GK5].Cells[cellIndex].GridSpan <= columnWidths.Length && table.Rows[c_GK5].Cells.Count < columnWidths.Length)
+		{
+			width = GetSpannedWidth();
+		}
+		if (table.Rows[c_GK5].Cells[cellIndex].c_JWX != 100f)
+		{
+			width /= 20.0;
+		}
+		for (int i = 0; i < cellIndex; i++)
+		{
+			ComponentPro.Word.TableCell tableCell = table.Rows[c_GK5].Cells[i];
+			offset = ((table.Rows[c_GK5].Cells[i].c_JWX != 100f) ? (offset + tableCell.Width / 20f) : (offset + tableCell.Width));
+		}
+		double x;
+		// The first cell is placed by column offset; later cells by the sum of preceding cell
+		// widths.
+		if (offset == 0f)
+		{
+			x = (double)available.X + columnOffsets[cellIndex];
+		}
+		else
+		{
+			x = offset + available.X;
+			if (table.Rows[c_GK5].Cells.Count == cellIndex + 1)
+			{
+				if (table.Width < Convert.ToSingle(x) + Convert.ToSingle(width))
+				{
+					float growth = Convert.ToSingle(tableWidth - (offset + width));
+					width += growth;
+				}
+				if (table.Width > Convert.ToSingle(x) + Convert.ToSingle(width))
+				{
+					float shrink = Convert.ToSingle(tableWidth - (offset + width));
+					if (width > shrink)
+					{
+						width -= shrink;
+					}
+				}
+			}
+		}
+		double y = available.Y;
+		double height = available.Height;
+		if (mergeHorizontally)
+		{
+			if (table.Rows[c_GK5].Cells[cellIndex].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Start)
+			{
+				if (table.Rows[c_GK5].Cells.Count == cellIndex + 1)
+				{
+					float precedingWidth = 0f;
+					for (int j = 0; j < cellIndex; j++)
+					{
+						precedingWidth += table.Rows[c_GK5].Cells[j].Width;
+					}
+					// A last cell that starts a horizontal merge takes all width left in the free
+					// area plus the row's left and right padding, and this width is written back
+					// to the cell.
+					width = c_KE5.c_MA5.Width - precedingWidth + table.Rows[c_GK5].RowFormat.Paddings.Left + table.Rows[c_GK5].RowFormat.Paddings.Right;
+					table.Rows[c_GK5].Cells[cellIndex].Width = Convert.ToSingle(width);
+				}
+				else if (table.Rows[c_GK5].Cells[cellIndex + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+				{
+					int last = cellIndex;
+					float mergedWidth = 0f;
+					while (last + 1 < table.Rows[c_GK5].Cells.Count && table.Rows[c_GK5].Cells[last + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+					{
+						mergedWidth += table.Rows[c_GK5].Cells[last].Width;
+						last++;
+					}
+					if (table.Rows[c_GK5].Cells.Count > last && table.Rows[c_GK5].Cells[last].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+					{
+						mergedWidth += table.Rows[c_GK5].Cells[last].Width;
+					}
+					width = mergedWidth;
+				}
+				else
+				{
+					width = table.Rows[c_GK5].Cells[cellIndex].Width;
+				}
+			}
+			else
+			{
+				width = table.Rows[c_GK5].Cells[cellIndex].Width;
+			}
+		}
+		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+		bool exactHeight = rowFormat.c_WD5;
+		if (exactHeight)
+		{
+			height = rowFormat.c_BSH;
+		}
+		else if (height < rowFormat.c_BSH)
+		{
+			height = 0.0;
+		}
+		RectangleF cellBounds = new RectangleF((float)x, (float)y, (float)width, (float)height);
+		return new c_G2A(cellBounds);
+	}
+
+	private double GetSpannedWidth()
+	{
+		int gridIndex = 0;
+		if (cellIndex > 0)
+		{
+			for (int i = 0; i < cellIndex; i++)
+			{
+				gridIndex += table.Rows[c_GK5].Cells[i].GridSpan;
+			}
+		}
+		else
+		{
+			gridIndex = cellIndex;
+		}
+		// Width is the distance between the grid offsets at the cell's first grid column and just
+		// past its span, divided by 20.
+		return (table.c_QXA[gridIndex + table.Rows[c_GK5].Cells[cellIndex].GridSpan] - table.c_QXA[gridIndex]) / 20f;
+	}
+
+	private float AdjustForCellPadding(float x)
+	{
+		ComponentPro.Word.TableCell tableCell = table.Rows[c_GK5].Cells[cellIndex];
+		// The left edge moves left by the padding that applies to the row's first cell: table
+		// padding, row padding, table-format padding or 5.4.
+		if (tableCell.OwnerRow.Cells[0].CellFormat.SamePaddingsAsTable)
+		{
+			x -= table.TableFormat.Paddings.Left;
+		}
+		else if (tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left == -0.05f || (tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left == 5.4f && !tableCell.OwnerRow.Cells[0].CellFormat.Paddings.c_VFX(1)))
+		{
+			if (tableCell.OwnerRow.RowFormat.Paddings.HasKey(1))
+			{
+				x -= tableCell.OwnerRow.RowFormat.Paddings.Left;
+			}
+			else if (tableCell.OwnerRow.c_APW.TableFormat.Paddings.HasKey(1))
+			{
+				x -= tableCell.OwnerRow.c_APW.TableFormat.Paddings.Left;
+			}
+			else
+			{
+				x -= 5.4f;
+			}
+		}
+		else
+		{
+			x -= tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left;
+		}
+		return x;
+	}
+
+	private void UpdateTableBounds()
+	{
+		RectangleF tableBounds = c_TC4.c_XON;
+		RectangleF rowBounds = rowLayout.c_XON;
+		tableBounds.Width = rowBounds.Width + (float)(c_EK5.c_N2A.c_GDY.c_YBG + c_EK5.c_N2A.c_GDY.c_ZBG);
+		// Table height runs to the last row's bottom plus the table's bottom padding.
+		tableBounds.Height = rowLayout.c_XON.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.c_GDY.c_P5L;
+		c_TC4.c_XON = tableBounds;
+	}
+
+	private bool IsCoveredByMergeAbove(int row, int column)
+	{
+		// True when any row above is too short to reach this column or has a merge-start cell
+		// there.
+		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
+		{
+			c_H2A previousRow = c_TC4.c_MJ2[row - 1];
+			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as c_FZA).c_N3S)
+			{
+				return true;
+			}
+			row--;
+		}
+		return false;
+	}
+
+	private void AdjustTableBounds(ref RectangleF bounds)
+	{
+		c_A2A format = c_FZA;
+		bool hasFixedWidths = false;
+		float fixedWidth = 0f;
+		int fixedCount = 0;
+		for (int i = 0; i < format.c_WL2.Length; i++)
+		{
+			if (format.c_WL2[i])
+			{
+				hasFixedWidths = true;
+				fixedWidth += format.c_UL2[i];
+				fixedCount++;
+			}
+		}
+		if (!hasFixedWidths && (double)format.c_VQH > (double)bounds.Width)
+		{
+			format.c_VQH = bounds.Width - (float)format.c_YL2 - (float)format.c_AN2;
+		}
+		else if (fixedCount == table.Rows[c_GK5 + 1].Cells.Count)
+		{
+			format.c_VQH = 0f;
+			for (int j = 0; j < fixedCount; j++)
+			{
+				format.c_VQH += format.c_UL2[j];
+			}
+		}
+		ComponentPro.Word.RowFormat rowFormat = table.LastRow.RowFormat;
+		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !c_FZA.c_XL2 && !table.c_NM2)
+		{
+			bounds.X += table.IndentFromLeft - rowFormat.Paddings.Left;
+		}
+		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.c_NM2)
+		{
+			// Right alignment moves the table so its right edge sits at the bounds' right minus
+			// the row's right padding; centre uses half that gap.
+			bounds.X += bounds.Width - format.c_VQH - rowFormat.Paddings.Right;
+		}
+		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.c_NM2)
+		{
+			bounds.X += (bounds.Width - format.c_VQH - rowFormat.Paddings.Right) / 2f;
+		}
+		bounds.Width = format.c_VQH;
+		// Free width is shared among non-fixed columns, e.g. width 300, fixed 100, two free
+		// columns give 100 each.
+		float sharedWidth = (format.c_VQH - fixedWidth) / (float)(format.c_UL2.Length - fixedCount);
+		for (int k = 0; k < format.c_WL2.Length; k++)
+		{
+			if (!format.c_WL2[k])
+			{
+				format.c_UL2[k] = sharedWidth;
+			}
+		}
+	}
+}

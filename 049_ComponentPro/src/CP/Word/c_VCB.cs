@@ -1,0 +1,40 @@
+using System;
+
+namespace CP.Word
+{
+    /// <summary>
+    /// This class extends the ContentObject class to provide the functionality to have
+    /// an object in the paragraph area of the Word document.
+    /// </summary>
+    [global::System.CLSCompliantAttribute(false)]
+    internal class c_VCB : c_UCB
+    {
+        internal c_VCB(c_BDB parent)
+            : base(parent)
+        {
+            this.c_Z1M = c_RDB.B;
+        }
+
+        public override void c_JTW()
+        {
+            //Update the paragraph styles and character styles
+            c_PE8.c_VGX.c_OMX.c_ZS7(c_PE8.c_V07.c_F85);
+            //To insert a section break bookmark.
+            c_PE8.c_VGX.c_OMX.c_ZS7(c_PE8.c_V07.c_F85 + 3);
+            c_YN8('\r');
+        }
+
+        public override void c_FVW()
+        {
+            c_PE8.c_VGX.c_OMX.c_ZS7((int)c_PE8.c_V07.c_F85);
+        }
+
+        protected override  void c_ZN8(int count)
+        {
+            // Keeps the shared character count in c_F85 in step with everything this writer
+            // writes.
+            c_PE8.c_V07.c_F85 = c_PE8.c_V07.c_F85 + count;
+        }
+
+    }
+}

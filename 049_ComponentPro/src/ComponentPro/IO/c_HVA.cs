@@ -1,0 +1,95 @@
+using System;
+using System.Windows;
+
+// ReSharper disable CheckNamespace
+
+namespace ComponentPro.IO
+{
+    internal class c_HVA : c_ETA, IDisposable
+    {
+        private c_GVA _inner;
+
+        public c_HVA(c_GVA inner)
+        {
+            _inner = inner;
+        }
+
+
+
+        #region IDispose interface
+
+        public void Dispose()
+        {
+            if (_inner != null)
+            {
+                _inner = null;
+                GC.SuppressFinalize(this);
+            }
+        }
+
+        #endregion
+        public c_CTA c_NZQ(string name)
+        {
+            return _inner.c_NZQ(name);
+        }
+        public c_CTA c_ZUV(string name)
+        {
+            return _inner.c_ZUV(name);
+        }
+
+        public void c_AVV(string name)
+        {
+            _inner.c_AVV(name);
+        }
+        public bool c_BVV(string name)
+        {
+            return _inner.c_BVV(name);
+        }
+
+        public c_ETA c_CVV(string name)
+        {
+            return _inner.c_CVV(name);
+        }
+        public c_ETA c_EVV(string name)
+        {
+            return _inner.c_EVV(name);
+        }
+
+        public void c_FVV(string name)
+        {
+            _inner.c_FVV(name);
+        }
+        public bool c_GVV(string name)
+        {
+            return _inner.c_GVV(name);
+        }
+        public void Flush()
+        {
+            _inner.Flush();
+        }
+
+
+        public string[] c_MVV
+        {
+            get { return _inner.c_MVV; }
+        }
+
+        public string[] c_LVV
+        {
+            get { return _inner.c_LVV; }
+        }
+
+        public string c_OZ { get { return _inner.c_OZ; } }
+
+
+        public void c_HVV(c_ETA storage)
+        {
+            _inner.c_HVV(storage);
+        }
+
+        public void c_HVV(c_CTA stream)
+        {
+            _inner.c_HVV(stream);
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// An instance of this class marks the end of a bookmark location.
+    /// </summary>
+    public class BookmarkEnd : ParagraphItem
+    {
+        /// <summary>
+        /// Set only through c_TVW; it is written on save only when true, and a missing key on load
+        /// leaves it false.
+        /// </summary>
+        private bool isCellGroupBookmark;
+        private string bookmarkName = "";
+        private bool pendingRegistration;
+
+        /// <summary>
+        /// Gets the type of this node.
+        /// </summary>
+        public override NodeType NodeType
+        {
+            get
+            {
+                return NodeType.BookmarkEnd;
+            }
+        }
+
+        /// <summary>
+        /// Gets the name of this bookmark-end item.
+        /// </summary>
+        public string Name
+        {
+            get { return bookmarkName; }
+        }
+
+        internal bool c_TVW
+        {
+            get { return isCellGroupBookmark; }
+            set { isCellGroupBookmark = value; }
+        }
+
+        internal BookmarkEnd(WordDocument document)
+            : this(document, "")
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the BookmarkEnd class with the specified name.
+        /// </summary>
+        /// <param name="document">The WordDocument object that contains the bookmark (not the instance of the class).</param>
+        /// <param name="name">The name of the bookmark.</param>
+        public BookmarkEnd(WordDocument document, string name)
+            : base(document)
+        {
+            c_YYM(name);
+        }
+
+        internal void c_YYM(string value)
+        {
+            // Hyphens become underscores, so "a-b" is stored and looked up as "a_b". A null name
+            // throws here.
+            bookmarkName = value.Replace('-', '_');
+        }
+
+        internal override void c_VPW(Paragraph owner, int index)
+        {
+            base.c_VPW(owner, index);
+            // When c_UNW is set, registration is deferred to c_XNW instead of happening on
+            // insertion.
+            if (!c_UNW)
+            {
+                Document.Bookmarks.c_XLW(this);
+                pendingRegistration = false;
+            }
+            else
+            {
+                pendingRegistration = true;
+            }
+        }
+
+        internal override void c_WPW()
+        {
+            base.c_WPW();
+            // This only clears the end reference on the bookmark found by Name. The bookmark
+            // itself stays in the collection until its BookmarkStart is removed.
+            if (!c_UNW)
+            {
+                Bookmark bookmark = Document.Bookmarks.FindByName(Name);
+                if (bookmark != null)
+                {
+                    bookmark.c_ANW(null);
+                }
+            }
+        }
+
+        internal override void c_XNW()
+        {
+            // The flag is cleared after registering, so repeated calls register only once.
+            if (pendingRegistration)
+            {
+                Document.Bookmarks.c_XLW(this);
+                pendingRegistration = false;
+            }
+        }
+
+        internal override object c_NV1()
+        {
+            BookmarkEnd clone = (BookmarkEnd)base.c_NV1();
+            // A clone starts out unregistered. It is added to the bookmarks on insertion or by
+            // c_XNW, never while detached.
+            clone.pendingRegistration = true;
+            return clone;
+        }
+
+        internal override void c_EU1(ComponentPro.DocCommon.c_C1A writer)
+        {
+            base.c_EU1(writer);
+            writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
+            writer.c_FU1("BookmarkName", Name);
+            if (c_TVW)
+            {
+                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+            }
+        }
+
+        internal override void c_XT1(ComponentPro.DocCommon.c_D1A reader)
+        {
+            base.c_XT1(reader);
+            // This sets the name directly, so no hyphen replacement is applied to loaded names.
+            bookmarkName = reader.c_YHE("BookmarkName");
+            // Loading registers immediately, whatever the state of c_UNW.
+            Document.Bookmarks.c_XLW(this);
+            if (reader.c_YT1("IsCellGroupBkmk"))
+            {
+                c_TVW = reader.c_SHE("IsCellGroupBkmk");
+            }
+        }
+    }
+}

@@ -1,0 +1,109 @@
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// A Break instance specifies a break location, such as a line break.
+    /// </summary>
+    public class Break : ParagraphItem
+    {
+        private BreakType type;
+        private TextRange textRange;
+        /// <summary>
+        /// Gets the type of this node.
+        /// </summary>
+        public override NodeType NodeType
+        {
+            get
+            {
+                return NodeType.Break;
+            }
+        }
+
+        /// <summary>
+        /// Gets the type of this break instance.
+        /// </summary>
+        public BreakType BreakType
+        {
+            get { return type; }
+        }
+
+        internal TextRange c_C1W
+        {
+            get { return textRange; }
+            set { textRange = value; }
+        }
+
+        internal override int c_UPW
+        {
+            get
+            {
+                // This relies on textRange being non-null. The constructor always creates one, but
+                // c_C1W can replace it.
+                return base.c_UPW + textRange.Text.Length;
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the Break class with line break type.
+        /// </summary>
+        /// <param name="doc">The document.</param>
+        public Break(WordDocument doc)
+            : this(doc, BreakType.LineBreak)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the Break class with the specified break type.
+        /// </summary>
+        /// <param name="doc">The document.</param>
+        /// <param name="breakType">The break type.</param>
+        public Break(WordDocument doc, BreakType breakType)
+            : base(doc)
+        {
+            type = breakType;
+            textRange = new TextRange(doc);
+        }
+
+        internal override void c_VPW(Paragraph owner, int index)
+        {
+            base.c_VPW(owner, index);
+            // Only line breaks change the paragraph text; other break types leave it as is.
+            if (OwnerParagraph != null && type == BreakType.LineBreak)
+            {
+                // Insertion passes offset 0 and the break's text.
+                OwnerParagraph.c_DP1(this, 0, textRange.Text);
+            }
+        }
+
+        internal override void c_WPW()
+        {
+            base.c_WPW();
+            if (OwnerParagraph != null && type == BreakType.LineBreak)
+            {
+                // Removal passes the length of that same text and an empty string, mirroring the
+                // insertion call.
+                OwnerParagraph.c_DP1(this, textRange.Text.Length, string.Empty);
+            }
+        }
+
+        internal override void c_EU1(ComponentPro.DocCommon.c_C1A writer)
+        {
+            base.c_EU1(writer);
+            writer.c_FU1("type", ParagraphItemType.Break);
+            // Only the break type is saved. The text range is not written here.
+            writer.c_FU1("BreakType", this.BreakType);
+        }
+
+        internal override void c_XT1(ComponentPro.DocCommon.c_D1A reader)
+        {
+            base.c_XT1(reader);
+            // Loading restores only the type and keeps the empty text range created by the
+            // constructor.
+            type = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
+        }
+
+        internal override void c_LU1()
+        {
+            c_K1A.c_SNH("text-range", textRange);
+        }
+    }
+}

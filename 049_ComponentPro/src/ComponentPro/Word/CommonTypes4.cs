@@ -1,0 +1,163 @@
+using ComponentPro.DocCommon;
+using ComponentPro;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Explicit values 0 to 3; Both is 0 and so the default for an unset value.
+    /// </summary>
+    public enum TextWrappingType
+    {
+        Both = 0,
+        Left = 1,
+        Right = 2,
+        Largest = 3,
+    }
+
+    /// <summary>
+    /// Top, Middle and Bottom take 0 to 2 in order, so an unset value reads as Top.
+    /// </summary>
+    public enum VerticalAlignment
+    {
+        Top,
+        Middle,
+        Bottom
+    }
+
+    /// <summary>
+    /// Margin 0, Page 1 and Paragraph 2 match the same-named members of RelativeVerticalPosition,
+    /// so an integer cast between the two keeps those names; Line, 3, has no counterpart there.
+    /// </summary>
+    public enum VerticalOrigin
+    {
+        Margin,
+        Page,
+        Paragraph,
+        Line
+    }
+
+    /// <summary>
+    /// Diagonal is 0 and so the default layout.
+    /// </summary>
+    public enum WatermarkLayout
+    {
+        Diagonal,
+        Horizontal
+    }
+
+    /// <summary>
+    /// NoWatermark is 0, so an unset value means no watermark.
+    /// </summary>
+    public enum WatermarkType
+    {
+        NoWatermark,
+        PictureWatermark,
+        TextWatermark
+    }
+
+    /// <summary>
+    /// Specifies the document format of a word document.
+    /// This enumeration is For input use only.
+    /// </summary>
+    public enum WordDocumentFormat
+    {
+        /// <summary>
+        /// Specifies a Doc document format.
+        /// </summary>
+        Doc,
+        /// <summary>
+        /// Specifies a Dot document format.
+        /// </summary>
+        Dot,
+        /// <summary>
+        /// Specifies a Docx document format.
+        /// </summary>
+        Docx,
+        /// <summary>
+        /// Specifies a Doc document format savably.
+        /// </summary>
+        Word2007,
+        /// <summary>
+        /// Specifies a Docx document format savable.
+        /// </summary>
+        Word2010
+    }
+
+    /// <summary>
+    /// Specifies the horizontal alignment modes defined by DML that determine how an object shall be aligned in horizontal direction.
+    /// </summary>
+    public enum WordHorizontalAlignment
+    {
+        /// <summary>
+        /// Shape is positioned with its left edge aligned to the left edge of the object in the horizontal coordinate system.
+        /// </summary>
+        Left = 1,
+        /// <summary>
+        /// Center of the shape is positioned to the center of the object in the horizontal coordinate system.
+        /// </summary>
+        Center = 2,
+        /// <summary>
+        /// Shape is positioned with its right edge aligned to the right edge of the object in the horizontal coordinate system.
+        /// </summary>
+        Right = 3,
+        /// <summary>
+        /// Shape is positioned based on the rules applicable for positioning of objects on the inner edge of a two-sided print-out.
+        /// </summary>
+        Inside = 4,
+        /// <summary>
+        /// Shape is positioned based on the rules applicable for positioning of objects on the outer edge of a two-sided print-out.
+        /// </summary>
+        Outside = 5,
+        /// <summary>
+        /// None
+        /// </summary>
+        None = 0
+    }
+
+    /// <summary>
+    /// Specifies the vertical alignment modes defined by DML that determine how an object shall be aligned in vertical direction.
+    /// </summary>
+    public enum WordVerticalAlignment
+    {
+        ///<summary>
+        ///Shape is positioned unaligned (i.e., its vertical position shall be determined by its vertical offset alone).
+        ///</summary>
+        None = 0,
+        /// <summary>
+        /// Shape is positioned with its top edge aligned to the top edge of the object in the vertical coordinate system.
+        /// </summary>
+        Top = 1,
+        /// <summary>
+        /// Center of the shape is positioned to the center of the object in the vertical coordinate system.
+        /// </summary>
+        Center = 2,
+        /// <summary>
+        /// Shape is positioned with its bottom edge aligned to the bottom edge of the object in the vertical coordinate system.
+        /// </summary>
+        Bottom = 3,
+        /// <summary>
+        /// Shape is positioned based on the rules applicable for positioning of objects on the inner edge (top) of a two-sided print-out.
+        /// </summary>
+        Inside = 4,
+        /// <summary>
+        /// Shape is positioned based on the rules applicable for positioning of objects on the outer edge (bottom) of a two-sided print-out.
+        /// </summary>
+        Outside = 5,
+        /// <summary>
+        /// Inline
+        /// </summary>
+        Inline = -1
+    }
+
+    /// <summary>
+    /// None is 2, not 0, so the default value of this type is Square.
+    /// </summary>
+    public enum WrapType
+    {
+        Square=0,
+        ByPoints=1,
+        None=2,
+        TopBottom=3,
+        Through=4
+    }
+}

@@ -1,0 +1,683 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// A cell of a table row. Its content lives in the inherited Body, and it owns its own
+    /// CellFormat and CharacterFormat, which cloning copies into new objects rather than sharing.
+    /// </summary>
+    public class TableCell : Body, ICompositeNode
+    {
+        internal TextureStyle c_JN2;
+        internal float c_KN2;
+        internal const int c_ON2 = 13;
+        internal byte c_MN2;
+        /// <summary>
+        /// Both span values start at 1, so a new cell covers exactly one column.
+        /// </summary>
+        private int spanCount = 1;
+        private short gridSpan = 1;
+
+        #region Variables
+        internal int c_VUY;
+        internal CellFormat c_FUY;
+        private CellFormat cellFormat;
+
+        private CharacterFormat characterFormat;
+        internal Color c_YVN = Color.Empty;
+        private float percentValue = 100;
+        #endregion
+
+        #region Properties
+
+        public short GridSpan
+        {
+            get { return gridSpan; }
+            internal set { gridSpan = value; }
+        }
+        internal int c_RV0
+        {
+            get { return spanCount; }
+            set { spanCount = value; }
+        }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.TableCell; }
+        }
+
+        public TableRow OwnerRow
+        {
+            get { return this.Owner as TableRow; }
+        }
+
+        public CellFormat CellFormat
+        {
+            get { return cellFormat; }
+        }
+
+        public float Width
+        {
+            get { return this.CellFormat.c_Q8U; }
+            set { this.CellFormat.c_Q8U = value; }
+        }
+
+        /// <summary>
+        /// The getter first runs ReadFormatProperty under key c_ON2, which rebinds the cell format
+        /// to this cell if needed. The setter stores the byte locally before notifying the format.
+        /// </summary>
+        internal byte c_FX0
+        {
+            get
+            {
+                ReadFormatProperty(c_ON2);
+                return c_MN2;
+            }
+            set
+            {
+                c_MN2 = value;
+                WriteFormatProperty(c_ON2, value);
+            }
+        }
+
+        internal Color c_WUN
+        {
+            get { return this.CellFormat.c_WUN; }
+            set { this.CellFormat.c_WUN = value; }
+        }
+
+        internal TextureStyle c_AWX
+        {
+            get { return this.CellFormat.c_AWX; }
+            set { this.CellFormat.c_AWX = value; }
+        }
+
+        internal CharacterFormat c_FLW
+        {
+            get { return characterFormat; }
+        }
+
+        /// <summary>
+        /// A width of -1 or less counts as unset, and c_EU1 then leaves Width out of the output.
+        /// </summary>
+        internal bool c_RL2
+        {
+            get { return Width > -1f; }
+        }
+
+        internal float c_JWX
+        {
+            get
+            {
+                return percentValue;
+            }
+            set
+            {
+                percentValue = value;
+            }
+        }
+
+        /// <summary>
+        /// Created on first access and bound to this cell before it is returned.
+        /// </summary>
+        internal CellFormat c_PVX
+        {
+            get
+            {
+                if (c_FUY == null)
+                {
+                    c_FUY = new CellFormat();
+                    c_FUY.c_DNW(this);
+                }
+                return c_FUY;
+            }
+        }
+        #endregion
+
+        public TableCell(WordDocument document)
+            : base(document, null)
+        {
+            cellFormat = new CellFormat();
+            cellFormat.c_DNW(this);
+
+            characterFormat = new CharacterFormat(this.Document);
+        }
+
+        public Node Clone()
+        {
+            return (Node)this.c_NV1();
+        }
+
+        public int GetCellIndex()
+        {
+            return this.c_WMW();
+        }
+
+        /// <summary>
+        /// The copy gets fresh format objects bound to the copy first and filled with this cell's
+        /// values second. Editing either cell's formats therefore never affects the other.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            TableCell cell = (TableCell)base.c_NV1();
+            cell.cellFormat = new CellFormat();
+            cell.cellFormat.c_DNW(cell);
+            cell.cellFormat.c_MMW(cellFormat);
+
+            cell.characterFormat = new CharacterFormat(Document);
+            cell.characterFormat.c_MMW(this.c_FLW);
+            return cell;
+        }
+
+        /// <summary>
+        /// Forwards the document and owner holder to every child. The count is read once, before
+        /// the loop.
+        /// </summary>
+        internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
+        {
+            Node node;
+            for (int i = 0, count = this.ChildNodes.Count; i < count; i++)
+            {
+                node = this.ChildNodes[i];
+                node.c_WNW(document, ownerHolder);
+            }
+        }
+
+        private void ReadFormatProperty(int propertyKey)
+        {
+            EnsureFormatOwner();
+            this.CellFormat.c_RN2(propertyKey);
+        }
+        private void WriteFormatProperty(int propertyKey, object value)
+        {
+            this.CellFormat.c_SN2(propertyKey);
+        }
+        /// <summary>
+        /// Rebinds only when the format's c_NLW is not already this cell.
+        /// </summary>
+        private void EnsureFormatOwner()
+        {
+            if (this.CellFormat.c_NLW as TableCell != this)
+            {
+                this.CellFormat.c_DNW(this);
+            }
+        }
+
+        /// <summary>
+        /// Finds the body item that follows this cell. That is the first item of the next sibling
+        /// cell, or what follows it when that cell is empty. After the last cell it scans the later
+        /// rows, then defers to the owning table. The result is null when the cell has no row, or
+        /// when the last row has no table.
+        /// </summary>
+        internal BodyItem c_O21()
+        {
+            BodyItem bodyItem = null;
+            if (NextSibling == null)
+            {
+                if (this.OwnerRow == null)
+                    return null;
+                if (this.OwnerRow.NextSibling == null)
+                {
+                    if (this.OwnerRow.c_APW != null)
+                        return this.OwnerRow.c_APW.c_O21();
+                    else
+                        return null;
+                }
+                // The first item of the first non-empty cell in any later row wins.
+                TableRow nextRow = this.OwnerRow;
+                while (nextRow.NextSibling != null)
+                {
+                    nextRow = nextRow.NextSibling as TableRow;
+                    foreach (TableCell cell in nextRow.Cells)
+                    {
+                        if (cell.c_FTD.Count > 0)
+                        {
+                            bodyItem = cell.c_FTD[0];
+                            return bodyItem;
+                        }
+                    }
+                }
+                return this.OwnerRow.c_APW.c_O21();
+
+            }
+            TableCell nextCell = NextSibling as TableCell;
+            if (nextCell.c_FTD.Count > 0)
+                return nextCell.c_FTD[0];
+            return nextCell.c_O21();
+        }
+
+        /// <summary>
+        /// Releases the formats and the child items and drops the references, so the cell cannot be
+        /// used afterwards. Each item is released before the list is cleared.
+        /// </summary>
+        internal void c_ZNB()
+        {
+            if (this.characterFormat != null)
+            {
+                this.characterFormat.c_ZNB();
+                this.characterFormat = null;
+            }
+            if (this.c_DO0 != null)
+            {
+                foreach (BodyItem item in this.c_DO0)
+                {
+                    item.c_ZNB();
+                }
+                this.c_DO0.Clear();
+                this.c_DO0 = null;
+            }
+            if (cellFormat != null)
+            {
+                cellFormat.c_ZNB();
+                cellFormat = null;
+            }
+        }
+
+        internal override void c_LU1()
+        {
+            base.c_LU1();
+
+            // Registers the two formats under the names "cell-format" and "character-format",
+            // after the base parts.
+            this.c_K1A.c_SNH("cell-format", this.CellFormat);
+            this.c_K1A.c_SNH("character-format", this.c_FLW);
+        }
+
+        /// <summary>
+        /// Base data is written first. When c_UN2 on c_D3Z is true, nothing cell-specific follows.
+        /// ForeColor is skipped when it is Color.Empty, but Texture is always written.
+        /// </summary>
+        internal override void c_EU1(c_C1A writer)
+        {
+            base.c_EU1(writer);
+
+            if (this.CellFormat.c_D3Z.c_UN2()) return;
+
+            if (this.c_RL2)
+                writer.c_FU1("Width", this.Width);
+            if (this.c_WUN != Color.Empty)
+                writer.c_FU1("ForeColor", this.c_WUN);
+            writer.c_FU1("Texture", (Enum)this.c_AWX);
+        }
+
+        /// <summary>
+        /// Each value is assigned only when its key is present, so missing keys keep the current
+        /// values.
+        /// </summary>
+        internal override void c_XT1(c_D1A reader)
+        {
+            base.c_XT1(reader);
+
+            if (reader.c_YT1("Width"))
+                this.Width = reader.c_RW1("Width");
+
+            if (reader.c_YT1("ForeColor"))
+                this.c_WUN = reader.c_RLP("ForeColor");
+
+            if (reader.c_YT1("Texture"))
+                this.c_AWX = (TextureStyle)reader.c_AU1("Texture", typeof(TextureStyle));
+        }
+        protected override INodeCollection WidgetCollection
+        {
+            get { return this.c_DO0; }
+        }
+
+    }
+    /// <summary>
+    /// A table row that owns its cells, a RowFormat bound to the row, a CharacterFormat and an
+    /// optional byte blob.
+    /// </summary>
+    public class TableRow : WidgetBase, ICompositeNode
+    {
+        #region Variables
+        private CellCollection cells;
+
+        private RowFormat rowFormat;
+        private CharacterFormat characterFormat;
+        private TableRowHeightType heightType;
+        private bool isHeader;
+        private byte[] internalData;
+        internal RowFormat c_MWY;
+        private bool ownFirstFlag;
+        private bool ownSecondFlag;
+        private bool stateFlag;
+        #endregion
+
+        #region Properties
+
+        internal bool c_FP2
+        {
+            get { return c_EP2; }
+            set { c_EP2 = value; }
+        }
+
+        public NodeCollection ChildNodes
+        {
+            get { return cells; }
+        }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.TableRow; }
+        }
+
+        public CellCollection Cells
+        {
+            get { return cells; }
+            set { cells = value; }
+        }
+
+        /// <summary>
+        /// A stored Auto is never reported. It reads as AtLeast when Height is positive and as
+        /// Exactly otherwise. The setter compares against this reported value, so setting AtLeast
+        /// on an Auto row of height 12 changes nothing. When c_CUW is set, a change also negates
+        /// Height, so 12 becomes -12.
+        /// </summary>
+        public TableRowHeightType HeightType
+        {
+            get
+            {
+                if (heightType == TableRowHeightType.Auto)
+                    return Height > 0 ? TableRowHeightType.AtLeast : TableRowHeightType.Exactly;
+                return heightType;
+            }
+            set
+            {
+                if (HeightType != value)
+                {
+                    if (rowFormat.c_CUW != null)
+                    {
+                        rowFormat.c_OYW = true;
+                        this.Height *= -1;
+                    }
+                    heightType = value;
+                }
+            }
+        }
+
+        public RowFormat RowFormat
+        {
+            get
+            {
+                return rowFormat;
+            }
+        }
+
+        public float Height
+        {
+            get { return rowFormat.c_PYL; }
+            set { rowFormat.c_PYL = value; }
+        }
+
+        public bool IsHeader
+        {
+            get { return isHeader; }
+            set { isHeader = value; }
+        }
+
+        internal Table c_APW
+        {
+            get { return this.Owner as Table; }
+        }
+
+        internal byte[] c_AM2
+        {
+            get { return internalData; }
+            set { internalData = value; }
+        }
+
+        internal CharacterFormat c_FLW
+        {
+            get { return characterFormat; }
+        }
+
+        internal RowFormat c_AYX
+        {
+            get
+            {
+                if (c_MWY == null)
+                    c_MWY = new RowFormat();
+                return c_MWY;
+            }
+        }
+
+        /// <summary>
+        /// Reads true when either the row's own flag or its character format's flag is set.
+        /// </summary>
+        internal bool c_O3W
+        {
+            get { return ownFirstFlag || c_FLW.c_O3W; }
+            set { ownFirstFlag = value; }
+        }
+
+        internal bool c_P3W
+        {
+            get { return ownSecondFlag || c_FLW.c_P3W; }
+            set { ownSecondFlag = value; }
+        }
+
+        internal bool c_SCX
+        {
+            get { return stateFlag; }
+            set { stateFlag = value; }
+        }
+
+        #endregion
+        /// <summary>
+        /// Starts true, and c_FP2 reads and writes this same field.
+        /// </summary>
+        internal bool c_EP2 = true;
+
+        public TableRow(WordDocument document)
+            : base(document, null)
+        {
+            cells = new CellCollection(this);
+
+            characterFormat = new CharacterFormat(Document);
+            rowFormat = new RowFormat();
+            rowFormat.c_DNW(this);
+        }
+
+        public TableRow Clone()
+        {
+            return (TableRow)this.c_NV1();
+        }
+
+        public TableCell AddCell()
+        {
+            return this.AddCell(true);
+        }
+
+        /// <summary>
+        /// The format source is the cell at the same position in the previous row, because the new
+        /// cell is appended at index Cells.Count. For a 2-cell row under a 4-cell row, that is the
+        /// previous row's cell 2. Without such a cell, the row format's values are copied. When
+        /// isCopyFormat is false, the cell keeps its defaults.
+        /// </summary>
+        public TableCell AddCell(bool isCopyFormat)
+        {
+            TableCell cell = new TableCell(this.Document);
+
+            // copy format.
+            TableRow previousRow = this.PreviousSibling as TableRow;
+            TableCell cellForCopyFormat = null;
+            if (previousRow != null && previousRow.Cells.Count > Cells.Count)
+                cellForCopyFormat = previousRow.Cells[Cells.Count];
+
+            if (isCopyFormat && cellForCopyFormat != null)
+            {
+                cell.CellFormat.c_MMW(cellForCopyFormat.CellFormat);
+                cell.Width = cellForCopyFormat.Width;
+            }
+            else if (isCopyFormat && cellForCopyFormat == null)
+            {
+                cell.CellFormat.c_MMW(this.rowFormat);
+            }
+
+            Cells.Add(cell);
+            return cell;
+        }
+
+        public int GetRowIndex()
+        {
+            return this.c_WMW();
+        }
+
+        /// <summary>
+        /// The clone gets new formats, its own copy of the byte blob and a new cell collection
+        /// owned by the clone. The cells are then copied into it.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            TableRow row = (TableRow)base.c_NV1();
+
+            row.characterFormat = new CharacterFormat(Document);
+            row.characterFormat.c_MMW(c_FLW);
+            row.rowFormat = new RowFormat(Document);
+            row.rowFormat.c_MMW(this.RowFormat);
+            row.rowFormat.c_DNW(row);
+            
+            if (this.c_AM2 != null)
+            {
+                row.internalData = new byte[c_AM2.Length];
+                c_AM2.CopyTo(row.internalData, 0);
+            }
+
+            row.cells = new CellCollection(row);
+            Cells.c_ENW(row.cells);
+            return row;
+        }
+
+        internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
+        {
+            Node node;
+            for (int i = 0, count = this.ChildNodes.Count; i < count; i++)
+            {
+                node = this.ChildNodes[i];
+                node.c_WNW(document, ownerHolder);
+            }
+        }
+
+        private void EnsureFormatOwner()
+        {
+            if (this.RowFormat.c_NLW as TableRow != this)
+            {
+                this.RowFormat.c_DNW(this);
+            }
+        }
+
+        /// <summary>
+        /// Runs only while c_QYW is pending. It removes the row using that value and then adds it
+        /// back. Clearing c_CUW and c_QYW afterwards keeps this from repeating.
+        /// </summary>
+        internal void c_KRW()
+        {
+            if (this.RowFormat.c_QYW != null)
+            {
+                // remove
+                c_B0A.c_JP2(this.RowFormat.c_QYW, this);
+
+                // add
+                c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
+                this.RowFormat.c_KP2();
+                this.RowFormat.c_OYW = true;
+                this.RowFormat.c_CUW = null;
+                this.RowFormat.c_QYW = null;
+            }
+        }
+
+        /// <summary>
+        /// Every cell is released before the collection is cleared. The row cannot be used
+        /// afterwards.
+        /// </summary>
+        internal void c_ZNB()
+        {
+            if (cells != null && cells.Count > 0)
+            {
+                int count = cells.Count;
+                TableCell cell = null;
+                for (int i = 0; i < count; i++)
+                {
+                    cell = cells[i];
+                    cell.c_ZNB();
+                    cell = null;
+                }
+                cells.Clear();
+                cells = null;                
+            }
+            if (rowFormat != null)
+            {
+                rowFormat.c_ZNB();
+                rowFormat = null;
+            }
+            if (characterFormat != null)
+            {
+                characterFormat.c_ZNB();
+                characterFormat = null;
+            }
+        }
+
+        internal override void c_LU1()
+        {
+            this.c_K1A.c_SNH("cells", this.Cells);
+            this.c_K1A.c_SNH("character-format", this.c_FLW);
+            this.c_K1A.c_SNH("table-format", this.RowFormat);
+        }
+
+        internal override void c_GU1(c_E1A writer)
+        {
+            if (c_AM2 != null)
+                writer.c_HU1("internal-data", c_AM2);
+        }
+
+        /// <summary>
+        /// Returns true when either the base handled the element or the element is "internal-data".
+        /// </summary>
+        internal override bool c_JU1(c_F1A reader)
+        {
+            bool ok = base.c_JU1(reader);
+            if (reader.c_KU1 == "internal-data")
+            {
+                c_AM2 = reader.c_MU1();
+                ok = true;
+            }
+            return ok;
+        }
+
+        /// <summary>
+        /// IsHeader is written only when true, and before the c_UN2 early return, so it survives
+        /// that return. HeightType goes through its getter, so Auto is never written.
+        /// </summary>
+        internal override void c_EU1(c_C1A writer)
+        {
+            if (this.IsHeader)
+                writer.c_FU1("IsHeader", this.IsHeader);
+
+            if (this.rowFormat.c_UN2()) return;
+
+            if (Height > 0)
+                writer.c_FU1("RowHeight", this.Height);
+            writer.c_FU1("HeightType", (Enum)this.HeightType);
+
+        }
+
+        /// <summary>
+        /// RowHeight is read before HeightType because the HeightType setter decides through the
+        /// getter, which depends on Height, and may negate Height.
+        /// </summary>
+        internal override void c_XT1(c_D1A reader)
+        {
+            if (reader.c_YT1("RowHeight"))
+                this.Height = reader.c_RW1("RowHeight");
+
+            if (reader.c_YT1("IsHeader"))
+                this.IsHeader = reader.c_SHE("IsHeader");
+
+            if (reader.c_YT1("HeightType"))
+                this.HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
+        }
+    }
+
+
+}

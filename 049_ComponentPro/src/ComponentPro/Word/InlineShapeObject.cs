@@ -1,0 +1,254 @@
+using System;
+using System.IO;
+
+namespace ComponentPro.Word
+{
+	/// <summary>
+	/// Represents a picture or a drawing object.
+	/// </summary>
+	public class InlineShapeObject : ShapeObject
+	{
+		#region Fields
+
+		/// <summary>
+		/// Stores picture descriptor.
+		/// </summary>
+		private c_M5A pictureDescriptor;
+
+		/// <summary>
+		/// Stores shape container object.
+		/// </summary>
+		private c_S9A shapeContainer;
+
+		/// <summary>
+		/// Used to check wether this shape is OLEObject or not.
+		/// </summary>
+		private Boolean isOle;
+
+		/// <summary>
+		/// Blip shape object when shape is DrawingObject.
+		/// </summary>
+		private c_M8A shapeBlip = new c_M8A();
+
+		/// <summary>
+		/// Store Id of ole container stream.
+		/// </summary>
+		private int oleContainerId = -1;
+
+        /// <summary>
+        /// Stores OLE Object data if IsOLE is true
+        /// </summary>
+        private Byte[] oleData = null;
+
+        #endregion
+
+        #region Internal Properties
+
+        internal c_M5A c_R0W
+        {
+            get
+            {
+                return this.pictureDescriptor;
+            }
+            set
+            {
+                this.pictureDescriptor = value;
+            }
+        }
+
+        internal c_S9A c_J0W
+        {
+            get { return shapeContainer; }
+            set { shapeContainer = value; }
+        }
+
+        internal Boolean c_LEX
+        {
+            get { return isOle; }
+            set { isOle = true; }
+        }
+
+        internal int c_NEX
+        {
+            get { return oleContainerId; }
+            set { oleContainerId = value; }
+        }
+
+        internal Byte[] c_KEX
+        {
+            get { return oleData; }
+            set { oleData = value; }
+        }
+
+        #endregion
+
+        #region Constructors
+
+        internal InlineShapeObject(WordDocument doc)
+            : base(doc)
+        {
+            shapeContainer = new c_S9A();
+            this.pictureDescriptor = new c_M5A();
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The copy gets its own picture descriptor and shape container, so edits to the copy leave
+        /// this shape's binary records untouched.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            InlineShapeObject sc = (InlineShapeObject)base.c_NV1();
+            sc.pictureDescriptor = c_R0W.c_HBC();
+            if (c_J0W != null)
+                sc.c_J0W = (c_S9A)c_J0W.c_HBC();
+
+            // The copy is flagged with c_P1W; c_WNW later clears that flag once the copy has been
+            // registered with a document.
+            sc.c_P1W = true;
+            return sc;
+        }
+
+        #region Write
+
+        /// <summary>
+        /// Each binary part is written to a memory stream and saved as a named byte entry; c_JU1
+        /// matches these same names on reload.
+        /// </summary>
+        internal override void c_GU1(c_E1A writer)
+        {
+            base.c_GU1(writer);
+            Byte[] data = null;
+            if (pictureDescriptor != null)
+            {
+                MemoryStream memory = new MemoryStream();
+                pictureDescriptor.c_FOB(memory);
+                data = memory.ToArray();
+                memory.Close();
+                writer.c_HU1("PictureDescriptor", data);
+            }
+
+            if (c_J0W != null)
+            {
+                MemoryStream memory = new MemoryStream();
+                c_J0W.c_CG3(memory);
+                data = memory.ToArray();
+                memory.Close();
+                writer.c_HU1("ShapeContainer", data);
+
+                // The blip is taken from the current container, so the saved "ShapeBlip" and
+                // "ShapeFbse" entries always describe the container just written.
+                shapeBlip = c_J0W.c_M0W;
+                if (shapeBlip != null)
+                {
+                    MemoryStream memory1 = new MemoryStream();
+                    shapeBlip.c_FOB(memory1);
+                    byte[] shpblipData = memory1.ToArray();
+                    writer.c_HU1("ShapeBlip", shpblipData);
+
+                    MemoryStream memory2 = new MemoryStream();
+                    shapeBlip.c_CG3(memory2);
+                    byte[] shpfbseData = memory2.ToArray();
+                    writer.c_HU1("ShapeFbse", shpfbseData);
+
+                    memory1.Close();
+                    memory2.Close();
+                }
+            }
+        }
+
+        #endregion
+
+        #region Read
+
+        /// <summary>
+        /// Reading handles one named entry per call. "ShapeFbse" loads into the blip read from
+        /// "ShapeBlip" and into an existing container, so it has to arrive after those entries.
+        /// </summary>
+        internal override bool c_JU1(c_F1A reader)
+        {
+            bool read = base.c_JU1(reader);
+            if (reader.c_KU1 == "PictureDescriptor")
+            {
+                byte[] data = reader.c_MU1();
+                // An empty entry keeps the descriptor made by the constructor, not a blank one.
+                if (data.Length != 0)
+                {
+                    MemoryStream ms = new MemoryStream(data, 0, data.Length);
+                    BinaryReader r = new BinaryReader(ms);
+                    pictureDescriptor.c_TYB(r);
+                    ms.Close();
+                }
+            }
+
+            if (reader.c_KU1 == "ShapeContainer")
+            {
+                byte[] data = reader.c_MU1();
+                // An empty container entry keeps the existing container and leaves the result as
+                // the base class reported.
+                if (data.Length != 0)
+                {
+                    MemoryStream memory = new MemoryStream(data, 0, data.Length);
+                    c_J0W = new c_S9A();
+                    memory.Position = 0;
+                    c_J0W.c_MG3(memory);
+                    memory.Close();
+                    read = true;
+                }
+            }
+            if (reader.c_KU1 == "ShapeBlip")
+            {
+                byte[] data = reader.c_MU1();
+                MemoryStream memory = new MemoryStream(data, 0, data.Length);
+                c_M8A ds = new c_M8A();
+                ds.c_TYB(memory);
+                shapeBlip = ds;
+            }
+            if (reader.c_KU1 == "ShapeFbse")
+            {
+                byte[] data = reader.c_MU1();
+                MemoryStream memory = new MemoryStream(data, 0, data.Length);
+                shapeBlip.c_MG3(memory);
+                // The container gets the same blip instance, not a copy.
+                c_J0W.c_M0W = new c_M8A();
+                c_J0W.c_M0W = shapeBlip;
+            }
+            return read;
+        }
+
+        #endregion
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            if (reader.c_YT1("IsOLE"))
+                isOle = reader.c_SHE("IsOLE");
+            if (reader.c_YT1("OLEContainerId"))
+                oleContainerId = reader.c_LW1("OLEContainerId");
+        }
+
+        /// <summary>
+        /// IsOLE and OLEContainerId are written only for OLE shapes; c_XT1 checks for each name, so
+        /// plain pictures keep false and -1.
+        /// </summary>
+        internal override void c_EU1(c_C1A writer)
+        {
+            writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
+            if (c_LEX)
+            {
+                writer.c_FU1("IsOLE", c_LEX);
+                writer.c_FU1("OLEContainerId", c_NEX);
+            }
+        }
+
+        #endregion
+
+        internal override void c_WNW(WordDocument doc, OwnerHolder holder)
+        {
+            Document.c_Q1W(doc, this);
+            c_P1W = false;
+        }
+    }
+}

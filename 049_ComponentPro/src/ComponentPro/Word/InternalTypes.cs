@@ -1,0 +1,322 @@
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Explicit values 0 to 5; Body is 0 and so the default for an unset part.
+    /// </summary>
+    internal enum DocumentPart
+    {
+        Body = 0,
+        Header = 1,
+        Footer = 2,
+        Footnote = 3,
+        Endnote = 4,
+        Comment = 5
+    }
+
+    /// <summary>
+    /// Default is 0; only First and Even have their own kinds, and there is no separate odd kind.
+    /// </summary>
+    internal enum HeaderFooterKind
+    {
+        Default = 0,
+        First = 1,
+        Even = 2
+    }
+
+    /// <summary>
+    /// Explicit values 0 to 5 from Text to Section; Text is the default.
+    /// </summary>
+    internal enum ContentKind
+    {
+        Text = 0,
+        Paragraph = 1,
+        Table = 2,
+        Row = 3,
+        Cell = 4,
+        Section = 5
+    }
+
+    /// <summary>
+    /// Left 0, Center 1 and Right 2 match RowAlignment value for value, so an integer cast between
+    /// them keeps the name.
+    /// </summary>
+    internal enum TextAlignmentKind
+    {
+        Left = 0,
+        Center = 1,
+        Right = 2
+    }
+
+    /// <summary>
+    /// Windows locale identifiers of the supported languages.
+    /// </summary>
+    internal enum LocaleId
+    {
+        /// <summary>
+        /// Every member has an explicit value, so adding or moving one anywhere changes no other
+        /// member's number; member order follows neither name nor value.
+        /// </summary>
+        Afrikaans = 1072,
+        Albanian = 1052,
+        Amharic = 1118,
+        Alsatian = 1156,
+        ArabicAlgeria = 5121,
+        ArabicBahrain = 15361,
+        ArabicEgypt = 3073,
+        ArabicIraq = 2049,
+        ArabicJordan = 11265,
+        ArabicKuwait = 13313,
+        ArabicLebanon = 12289,
+        ArabicLibya = 4097,
+        ArabicMorocco = 6145,
+        ArabicOman = 8193,
+        ArabicQatar = 16385,
+        /// <summary>
+        /// A Windows LCID keeps the primary language in the low ten bits and the sublanguage above
+        /// them: 1025 = 1 × 1024 + 1. The other Arabic entries keep 1 and step the sublanguage,
+        /// from 2049 for Iraq up to 16385 for Qatar.
+        /// </summary>
+        ArabicSaudiArabia = 1025,
+        ArabicSyria = 10241,
+        ArabicTunisia = 7169,
+        ArabicUae = 14337,
+        ArabicYemen = 9217,
+        Armenian = 1067,
+        Assamese = 1101,
+        AzeriCyrillic = 2092,
+        AzeriLatin = 1068,
+        Bashkir = 1133,
+        Basque = 1069,
+        Belarusian = 1059,
+        BengaliBangladesh = 2117,
+        BengaliIndia = 1093,
+        BosnianCyrillic = 8218,
+        BosnianLatin = 5146,
+        Bulgarian = 1026,
+        Breton = 1150,
+        Burmese = 1109,
+        Catalan = 1027,
+        Cherokee = 1116,
+        ChineseHongKong = 3076,
+        ChineseMacao = 5124,
+        ChinesePrc = 2052,
+        ChineseSingapore = 4100,
+        ChineseTaiwan = 1028,
+        Corsican = 1155,
+        CroatianBosnia = 4122,
+        Croatian = 1050,
+        Czech = 1029,
+        Danish = 1030,
+        Dari = 1164,
+        Divehi = 1125,
+        DutchBelgium = 2067,
+        Dutch = 1043,
+        Edo = 1126,
+        Estonian = 1061,
+        EnglishAustralia = 3081,
+        EnglishBelize = 10249,
+        EnglishCanada = 4105,
+        EnglishCaribbean = 9225,
+        EnglishHongKong = 15369,
+        EnglishIndia = 16393,
+        EnglishIndonesia = 14345,
+        EnglishIreland = 6153,
+        EnglishJamaica = 8201,
+        EnglishMalaysia = 17417,
+        EnglishNewZealand = 5129,
+        EnglishPhilippines = 13321,
+        EnglishSingapore = 18441,
+        EnglishSouthAfrica = 7177,
+        EnglishTrinidad = 11273,
+        EnglishUK = 2057,
+        /// <summary>
+        /// 1033 = 1 × 1024 + 9; EnglishUK, 2057 = 2 × 1024 + 9, shares primary language 9 and
+        /// differs only in sublanguage.
+        /// </summary>
+        EnglishUS = 1033,
+        EnglishZimbabwe = 12297,
+        Faroese = 1080,
+        Filipino = 1124,
+        Finnish = 1035,
+        FrenchBelgium = 2060,
+        FrenchCameroon = 11276,
+        FrenchCanada = 3084,
+        FrenchCongo = 9228,
+        FrenchCoteDIvoire = 12300,
+        French = 1036,
+        FrenchHaiti = 15372,
+        FrenchLuxembourg = 5132,
+        FrenchMali = 13324,
+        FrenchMonaco = 6156,
+        FrenchMorocco = 14348,
+        FrenchReunion = 8204,
+        FrenchSenegal = 10252,
+        FrenchSwitzerland = 4108,
+        FrenchWestIndies = 7180,
+        Frisian = 1122,
+        Fulfulde = 1127,
+        GaelicScotland = 1084,
+        Galician = 1110,
+        Georgian = 1079,
+        GermanAustria = 3079,
+        /// <summary>
+        /// German is 1031 = 1024 + 7; the Swiss, Austrian, Luxembourg and Liechtenstein entries are
+        /// 2055, 3079, 4103 and 5127, sublanguages 2 to 5 over the same 7.
+        /// </summary>
+        German = 1031,
+        GermanLiechtenstein = 5127,
+        GermanLuxembourg = 4103,
+        GermanSwitzerland = 2055,
+        Greek = 1032,
+        Guarani = 1140,
+        Gujarati = 1095,
+        Greenlandic = 1135,
+        Hausa = 1128,
+        Hawaiian = 1141,
+        Hebrew = 1037,
+        Hindi = 1081,
+        Hungarian = 1038,
+        Ibibio = 1129,
+        Icelandic = 1039,
+        Igbo = 1136,
+        Indonesian = 1057,
+        InuktitutLatin = 2141,
+        Inuktitut = 1117,
+        Italian = 1040,
+        ItalianSwitzerland = 2064,
+        IrishGaelic = 2108,
+        Xhosa = 1076,
+        Zulu = 1077,
+        Kannada = 1099,
+        Kanuri = 1137,
+        KashmiriDevanagari = 2144,
+        Kashmiri = 1120,
+        Kazakh = 1087,
+        Khmer = 1107,
+        Konkani = 1111,
+        Korean = 1042,
+        Kyrgyz = 1088,
+        Kiche = 1158,
+        Kinyarwanda = 1159,
+        Lao = 1108,
+        Latin = 1142,
+        Latvian = 1062,
+        Lithuanian = 1063,
+        LowerSorbian = 2094,
+        Luxembourgish = 1134,
+        Macedonian = 1071,
+        MalayBrunei = 2110,
+        Malay = 1086,
+        Malayalam = 1100,
+        Maltese = 1082,
+        Manipuri = 1112,
+        Maori = 1153,
+        Marathi = 1102,
+        Mohawk = 1146,
+        MongolianCyrillic = 1104,
+        MongolianTraditional = 2128,
+        Nepali = 1121,
+        NepaliIndia = 2145,
+        NorwegianBokmal = 1044,
+        NorwegianNynorsk = 2068,
+        Occitan = 1154,
+        Oriya = 1096,
+        Oromo = 1138,
+        Papiamento = 1145,
+        Pashto = 1123,
+        Persian = 1065,
+        Polish = 1045,
+        PortugueseBrazil = 1046,
+        Portuguese = 2070,
+        Punjabi = 1094,
+        PunjabiPakistan = 2118,
+        QuechuaBolivia = 1131,
+        QuechuaEcuador = 2155,
+        QuechuaPeru = 3179,
+        Romanian = 1048,
+        RomanianMoldova = 2072,
+        Romansh = 1047,
+        Russian = 1049,
+        RussianMoldova = 2073,
+        SamiInari = 9275,
+        SamiLuleNorway = 4155,
+        SamiLuleSweden = 5179,
+        SamiNorthernFinland = 3131,
+        SamiNorthernNorway = 1083,
+        SamiNorthernSweden = 2107,
+        SamiSkolt = 8251,
+        SamiSouthernNorway = 6203,
+        SamiSouthernSweden = 7227,
+        Sanskrit = 1103,
+        SerbianCyrillicBosnia = 7194,
+        SerbianCyrillic = 3098,
+        SerbianLatinBosnia = 6170,
+        SerbianLatin = 2074,
+        SesothoSaLeboa = 1132,
+        Setswana = 1074,
+        SindhiPakistan = 2137,
+        Sindhi = 1113,
+        Sinhala = 1115,
+        Slovak = 1051,
+        Slovenian = 1060,
+        Somali = 1143,
+        SpanishArgentina = 11274,
+        SpanishBolivia = 16394,
+        SpanishChile = 13322,
+        SpanishColombia = 9226,
+        SpanishCostaRica = 5130,
+        SpanishDominicanRepublic = 7178,
+        SpanishEcuador = 12298,
+        SpanishElSalvador = 17418,
+        SpanishGuatemala = 4106,
+        SpanishHonduras = 18442,
+        SpanishMexico = 2058,
+        SpanishNicaragua = 19466,
+        SpanishPanama = 6154,
+        SpanishParaguay = 15370,
+        SpanishPeru = 10250,
+        SpanishPuertoRico = 20490,
+        /// <summary>
+        /// The two Spanish sort orders share primary language 10: modern sort is 3082 = 3 × 1024 +
+        /// 10, traditional sort 1034 = 1 × 1024 + 10.
+        /// </summary>
+        SpanishModernSort = 3082,
+        SpanishTraditionalSort = 1034,
+        SpanishUS = 21514,
+        SpanishUruguay = 14346,
+        SpanishVenezuela = 8202,
+        Sutu = 1072,
+        Swahili = 1089,
+        SwedishFinland = 2077,
+        Swedish = 1053,
+        Syriac = 1114,
+        Tajik = 1064,
+        Tamazight = 1119,
+        TamazightLatin = 2143,
+        Tamil = 1097,
+        Tatar = 1092,
+        Telugu = 1098,
+        Thai = 1054,
+        Tibetan = 1105,
+        TigrignaEritrea = 2163,
+        TigrignaEthiopia = 1139,
+        Tsonga = 1073,
+        Turkish = 1055,
+        Turkmen = 1090,
+        Uighur = 1152,
+        Ukrainian = 1058,
+        Sorbian = 1070,
+        Urdu = 1056,
+        UzbekCyrillic = 2115,
+        UzbekLatin = 1091,
+        Venda = 1075,
+        Vietnamese = 1066,
+        Welsh = 1106,
+        Wolof = 1160,
+        Yakut = 1157,
+        Yi = 1144,
+        Yiddish = 1085,
+        Yoruba = 1130,
+        Japanese = 1041
+    }
+}

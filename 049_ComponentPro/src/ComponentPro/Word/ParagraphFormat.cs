@@ -1,0 +1,1079 @@
+namespace ComponentPro.Word {
+	using System;
+	using ComponentPro.DocCommon;
+	using ComponentPro.Office.Doc;
+	using System.Windows.Media;
+	using System.Windows;
+
+	public class ParagraphFormat : FormatBase {
+		internal const short c_WDZ = 0;
+		internal const short c_UBZ = 2;
+		internal const short c_E62 = 68;
+		internal const short c_YDZ = 3;
+		internal const short c_F62 = 69;
+		internal const short c_ZDZ = 5;
+		internal const short c_YD1 = 70;
+		internal const short c_FDZ = 6;
+		internal const short c_AEZ = 8;
+		internal const short c_CEZ = 9;
+		internal const short c_EDZ = 10;
+		internal const short c_KDZ = 11;
+		internal const short c_GDZ = 12;
+		internal const short c_AE1 = 13;
+		internal const short c_PBZ = 20;
+		internal const short c_BU0 = 21;
+		internal const short c_XD1 = 22;
+		internal const short c_T1Z = 30;
+		internal const short c_NEY = 31;
+		internal const short c_WBZ = 32;
+		internal const short c_XBZ = 33;
+		internal const short c_G62 = 50;
+		internal const short c_EEZ = 52;
+		internal const short c_H62 = 53;
+		internal const short c_BEZ = 54;
+		internal const short c_DEZ = 55;
+		internal const short c_TDZ = 56;
+		internal const short c_MEZ = 57;
+		internal const short c_PEZ = 58;
+		internal const short c_JEZ = 59;
+		internal const short c_NEZ = 60;
+		internal const short c_LEZ = 61;
+		internal const short c_QEZ = 62;
+		internal const short c_KEZ = 63;
+		internal const short c_OEZ = 64;
+		internal const short c_QX2 = 65;
+		internal const short c_REZ = 66;
+		internal const short c_SEZ = 67;
+		internal const short c_RDZ = 71;
+		internal const short c_XEZ = 72;
+		internal const short c_AFZ = 73;
+		internal const short c_CFZ = 74;
+		private c_H5A paraProps;
+		private bool suppressChange;
+		private bool copySprmsOnWrite;
+		private bool extraFlag;
+
+		public bool Bidi {
+			get { return (bool) GetPropValue(ParagraphFormat.c_NEY); }
+			set { 
+				SetPropValue(ParagraphFormat.c_NEY, value); 
+			}
+		}
+
+		public TabCollection Tabs {
+			get {
+				// With no local value and no record, c_U1Z stores an empty collection locally
+				// without writing records, so repeated reads return the same instance.
+				if(!c_VFX(ParagraphFormat.c_T1Z))
+					c_U1Z(); 
+				return (TabCollection) GetPropValue(ParagraphFormat.c_T1Z); 
+			}
+		}
+
+		public bool Keep {
+			get { return (bool) GetPropValue(ParagraphFormat.c_FDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_FDZ, value); 
+			}
+		}
+	
+		public bool KeepFollow {
+			get { return (bool) GetPropValue(ParagraphFormat.c_EDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_EDZ, value); 
+			}
+		}
+
+		public bool PageBreakBefore {
+			get { return (bool) GetPropValue(ParagraphFormat.c_GDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_GDZ, value); 
+			}
+		}
+
+		public bool PageBreakAfter {
+			// The break-after flags read the local key directly, bypassing GetPropValue, so an
+			// unset key must read as false rather than being cast from null.
+			get { return this[ParagraphFormat.c_AE1] != null && (bool) this[ParagraphFormat.c_AE1]; }
+			set { 
+				this[ParagraphFormat.c_AE1]=value; 
+			}
+		}
+
+		public bool WidowControl {
+			get { return (bool) GetPropValue(ParagraphFormat.c_KDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_KDZ, value); 
+			}			
+		}
+
+		public HorizontalAlignment HorizontalAlignment {
+			get { return (HorizontalAlignment) GetPropValue(ParagraphFormat.c_WDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_WDZ,value); 
+			}
+		}
+
+		public float LeftIndent {
+			get { return (float) GetPropValue(ParagraphFormat.c_UBZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_UBZ,value); 
+			}
+		}
+
+		internal float c_XS0 {
+			get { return (float) GetPropValue(ParagraphFormat.c_E62);}
+			set { SetPropValue(ParagraphFormat.c_E62,value);}
+		}
+
+		public float RightIndent {
+			get { return (float) GetPropValue(ParagraphFormat.c_YDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_YDZ,value); 
+			}
+		}
+
+		internal float c_BE1 {
+			get { return (float) GetPropValue(ParagraphFormat.c_F62);}
+			set { SetPropValue(ParagraphFormat.c_F62,value);}
+		}
+
+		public float FirstLineIndent {
+			get { return (float) GetPropValue(ParagraphFormat.c_ZDZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_ZDZ, value); 
+			}
+		}
+
+		internal float c_ZD1 {
+			get {return (float) GetPropValue(ParagraphFormat.c_YD1);}
+			set {SetPropValue(ParagraphFormat.c_YD1, value);}
+		}
+
+		public float BeforeSpacing {
+			get { return (float) GetPropValue(ParagraphFormat.c_AEZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_AEZ, value); 
+			}
+		}
+
+		public float AfterSpacing {
+			get { return (float) GetPropValue(ParagraphFormat.c_CEZ); }
+			set { 
+				SetPropValue(ParagraphFormat.c_CEZ, value); 
+			}
+		}
+
+		/// <summary>
+		/// Cast with as, so this yields null when the stored value is not a BorderCollection.
+		/// </summary>
+		public BorderCollection Borders  {
+			get { return GetPropValue(ParagraphFormat.c_PBZ) as BorderCollection; }
+		}
+		
+		public System.Drawing.Color BackColor {
+			get { return (System.Drawing.Color) GetPropValue(ParagraphFormat.c_BU0); }
+			set { 
+				SetPropValue(ParagraphFormat.c_BU0,value); 
+			}
+		}
+
+		public bool ColumnBreakAfter {
+			get {return this[ParagraphFormat.c_XD1] != null && (bool) this[ParagraphFormat.c_XD1];}
+			set { this[ParagraphFormat.c_XD1] = value; }
+		}
+
+		/// <summary>
+		/// Replacing the record set drops paraProps, so the next access rebuilds it over the new
+		/// records instead of the old ones.
+		/// </summary>
+		internal c_W5A c_CUW {
+			get { return base.c_VT2; }
+			set{
+				paraProps=null;
+				base.c_VT2=value;
+			}
+		}
+
+		public float LineSpacing {
+			get{return (float) GetPropValue(ParagraphFormat.c_EEZ);}
+			set{SetPropValue(ParagraphFormat.c_EEZ,value);}
+		}
+
+		public LineSpacingRule LineSpacingRule {
+			get{return (LineSpacingRule) GetPropValue(ParagraphFormat.c_H62);}
+			set{SetPropValue(ParagraphFormat.c_H62,value);}
+		}
+		
+		internal System.Drawing.Color c_WUN {
+			get { return (System.Drawing.Color)GetPropValue(ParagraphFormat.c_WBZ); }
+			set { }
+		}
+
+		internal TextureStyle c_AWX {
+			get { return (TextureStyle)GetPropValue(ParagraphFormat.c_XBZ); } 
+			set { SetPropValue(ParagraphFormat.c_XBZ, value);}
+		}
+
+		internal c_H5A c_NF0 {
+			get { EnsureParaProps(); return paraProps; }
+		}
+
+		public bool SpaceBeforeAuto {
+			get {return (bool)GetPropValue(ParagraphFormat.c_BEZ);}
+			set{SetPropValue(ParagraphFormat.c_BEZ,value);}
+		}
+
+		public bool SpaceAfterAuto {
+			get{return (bool)GetPropValue(ParagraphFormat.c_DEZ);}
+			set{SetPropValue(ParagraphFormat.c_DEZ,value);}
+		}
+
+		/// <summary>
+		/// Any missing key or stored value outside 0 to 9 reads as BodyText. This includes the 255
+		/// default from c_ZQ2.
+		/// </summary>
+		public OutlineLevel OutlineLevel {
+			get {
+				if(!c_VFX(ParagraphFormat.c_TDZ)) return OutlineLevel.BodyText;
+				byte val=(byte)GetPropValue(ParagraphFormat.c_TDZ);
+				if(val>=(byte)0 && val<=(byte)9)
+					return (OutlineLevel)Enum.ToObject(typeof(OutlineLevel),val);
+				return ComponentPro.Word.OutlineLevel.BodyText;
+			}
+			set{SetPropValue(ParagraphFormat.c_TDZ,(byte)value);}
+		}
+
+		internal bool c_AGY {
+			get {EnsureParaProps(); return paraProps.c_AGY;}
+			set {EnsureParaProps(); paraProps.c_AGY=value;}
+		}
+
+		internal byte c_HGY {
+			get {EnsureParaProps(); return paraProps.c_HGY;}
+			set {EnsureParaProps(); paraProps.c_HGY=value;}
+		}
+
+		internal byte c_FGY {
+			get {EnsureParaProps(); return paraProps.c_FGY;}
+			set {EnsureParaProps(); paraProps.c_FGY=value;}
+		}
+
+		internal short c_KGY {
+			get {EnsureParaProps(); return paraProps.c_K62;}
+			set {EnsureParaProps(); paraProps.c_K62=value;}
+		}
+
+		internal short c_LGY {
+			get {EnsureParaProps(); return paraProps.c_M62;}
+			set {EnsureParaProps(); paraProps.c_M62=value;}
+		}
+		internal bool c_WEZ {
+			get{
+				if(c_VT2!=null){
+					if(c_VT2[0x460B]!=null)
+						return true;
+					return false;
+				}
+				return false;
+			}
+		}	
+		
+		internal bool c_ZEY {
+			get {return (bool) GetPropValue(ParagraphFormat.c_QX2);}
+			// Only true is ever stored, so once set, this cannot be cleared through the setter.
+			set {if (value) SetPropValue(ParagraphFormat.c_QX2, value);}
+		}
+
+		internal bool c_YFY {
+			get {return (bool) GetPropValue(ParagraphFormat.c_RDZ);}
+			set {SetPropValue(ParagraphFormat.c_RDZ,value);}
+		}
+
+		internal bool c_OGY {
+			get {return extraFlag;}
+			set {extraFlag=value;}
+		}
+  		public ParagraphFormat() : base(){}
+		public ParagraphFormat(WordDocument document) : base(document) {}
+
+		private object GetPropValue(int key) {
+			c_DT0(key);
+			return this[key];
+		}
+
+		/// <summary>
+		/// Loads a property once. The update flag is set before LoadProperty runs. If no record
+		/// exists for the key, nothing is stored, and the record lookup is still not repeated on
+		/// later reads.
+		/// </summary>
+		internal void c_DT0(int key){
+			if(IsPropertyUpdated(key))
+				return;
+			EnsureParaProps();
+			this.SetPropUpdateFlag(key);
+			LoadProperty(key);
+		}
+
+		/// <summary>
+		/// Builds paraProps on first use. With no record set, a fresh one is created and adopted as
+		/// c_VT2. Otherwise the existing c_VT2 is attached to the new c_H5A, so reads and writes
+		/// share one record set.
+		/// </summary>
+		private void EnsureParaProps(){
+			if(paraProps==null){
+				if(c_VT2==null){
+					paraProps=new c_H5A();
+					c_VT2=paraProps.c_CUW;
+				}
+				else{
+					paraProps=new c_H5A();
+					paraProps.c_K5A.c_NY2=c_VT2;
+				}
+			}
+		}
+
+		private void SetPropValue(int key, object value) {
+			this[key] = value;
+			UpdateSprms(key, value);
+		}
+
+		/// <summary>
+		/// Every setter funnels through here. If c_TS2 set copySprmsOnWrite, the first write
+		/// replaces c_VT2 with the result of c_HBC and clears the flag. All later writes then go
+		/// straight to that record set.
+		/// </summary>
+		private void UpdateSprms(int key, object value) {
+			if(copySprmsOnWrite && c_VT2!=null){
+				c_VT2=c_VT2.c_HBC();
+				copySprmsOnWrite=false;
+			}
+			EnsureParaProps();
+			this.SetPropUpdateFlag(key);
+			// The key is flagged as updated before c_JS2 writes it into the records, so a
+			// following read takes the local value and does not reload from the records.
+			c_ZZA.c_JS2(key,value,paraProps,this);
+		}
+
+		internal void c_TQW(TabCollection tabs) {
+			this[ParagraphFormat.c_T1Z] = tabs;
+			UpdateSprms(ParagraphFormat.c_T1Z, tabs);
+		}
+		
+		internal void c_U1Z() {
+			this[ParagraphFormat.c_T1Z] = new TabCollection(base.c_U7Q, this);
+		}
+
+		protected internal override void EnsureComposites() {
+			if (HasKey(ParagraphFormat.c_PBZ))
+				this.EnsureComposites(new int[] { ParagraphFormat.c_PBZ });
+		}
+
+		/// <summary>
+		/// Defaults for keys with no stored value. Keys not listed here, including the border key,
+		/// throw ArgumentException.
+		/// </summary>
+		internal override object c_ZQ2(int key) {
+			switch(key){ 
+				case ParagraphFormat.c_WDZ :
+					return ComponentPro.Word.HorizontalAlignment.Left;
+				case ParagraphFormat.c_UBZ :
+				case ParagraphFormat.c_YDZ :
+				case ParagraphFormat.c_ZDZ :
+				case ParagraphFormat.c_E62 :
+				case ParagraphFormat.c_F62 :
+				case ParagraphFormat.c_YD1 :
+					return 0f;
+				case ParagraphFormat.c_FDZ :
+				case ParagraphFormat.c_EDZ :
+				case ParagraphFormat.c_KDZ :
+				case ParagraphFormat.c_GDZ :
+				case ParagraphFormat.c_AE1 :
+				case ParagraphFormat.c_XD1 :
+				case ParagraphFormat.c_NEY :
+				case ParagraphFormat.c_QX2 :
+					return false;
+				case ParagraphFormat.c_AEZ :
+				case ParagraphFormat.c_CEZ :
+					return 0f;
+				case ParagraphFormat.c_BU0 :
+				case ParagraphFormat.c_WBZ :
+					return System.Drawing.Color.Empty;
+				case ParagraphFormat.c_G62 :
+					return null;
+				case ParagraphFormat.c_EEZ :
+					return 0f;
+				case ParagraphFormat.c_H62 :
+					return ComponentPro.Word.LineSpacingRule.AtLeast;
+				case ParagraphFormat.c_T1Z :
+					return new TabCollection(Document,this);
+				case ParagraphFormat.c_XBZ :
+					return TextureStyle.TextureNil;
+				case ParagraphFormat.c_BEZ:
+				case ParagraphFormat.c_DEZ:
+				case ParagraphFormat.c_RDZ:
+					return false;
+				case ParagraphFormat.c_TDZ:
+					return (byte)255;
+				default :
+					throw new ArgumentException("key has invalid value");
+			}
+
+		}
+
+		protected override FormatBase GetDefComposite(int key) {
+			switch(key){
+				case ParagraphFormat.c_PBZ :
+					return GetDefComposite(key, new BorderCollection(this,key));
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Two paths. When c_W41 or c_X41 is set, the records are taken via c_HBC and
+		/// copySprmsOnWrite is set for the first write. Otherwise paraProps is dropped so it
+		/// rebuilds, and c_ST2 is cleared.
+		/// </summary>
+		internal override void c_TS2(FormatBase format) {
+			base.c_TS2(format);
+			ParagraphFormat source=format as ParagraphFormat;
+			if(source!=null){
+				if(Document.c_W41 || Document.c_X41){
+					if(source.c_CUW!=null){
+						c_VT2=source.c_CUW.c_HBC();
+						copySprmsOnWrite=true;
+					}
+				}
+				else{
+					if(source.c_CUW!=null){
+						paraProps=null;
+						c_VT2=source.c_CUW.c_HBC();
+					}
+					c_ST2=null;
+				}
+				// GetSprmOption has no code for the break-after flags, so they live only in local
+				// keys and must be copied explicitly.
+				this[ParagraphFormat.c_AE1]=source.PageBreakAfter;
+				this[ParagraphFormat.c_XD1]=source.ColumnBreakAfter;
+			}
+		}
+		 
+		internal override void c_XT1(c_D1A reader) {
+			base.c_XT1(reader);
+			if(reader.c_YT1("Bidi"))
+				this.Bidi=reader.c_SHE("Bidi");
+			if(reader.c_YT1("HrAlignment"))
+				this.HorizontalAlignment=(HorizontalAlignment)reader.c_AU1("HrAlignment",typeof(HorizontalAlignment));
+			if(reader.c_YT1("LeftIndent"))
+				this.LeftIndent=reader.c_RW1("LeftIndent");
+			if(reader.c_YT1("RightIndent"))
+				this.RightIndent=reader.c_RW1("RightIndent");
+			if(reader.c_YT1("FirstLineIndent"))
+				this.FirstLineIndent=reader.c_RW1("FirstLineIndent");
+			if(reader.c_YT1("Keep"))
+				this.Keep=reader.c_SHE("Keep");
+			if(reader.c_YT1("BeforeSpacing"))
+				this.BeforeSpacing=reader.c_RW1("BeforeSpacing");
+			if(reader.c_YT1("AfterSpacing"))
+				this.AfterSpacing=reader.c_RW1("AfterSpacing");
+			if(reader.c_YT1("KeepFollow"))
+				this.KeepFollow=reader.c_SHE("KeepFollow");
+			if(reader.c_YT1("WidowControl"))
+				this.WidowControl=reader.c_SHE("WidowControl");
+			if(reader.c_YT1("PageBreakBefore"))
+				this.PageBreakBefore=reader.c_SHE("PageBreakBefore");
+			if(reader.c_YT1("PageBreakAfter"))
+				this.PageBreakAfter=reader.c_SHE("PageBreakAfter");
+			if(reader.c_YT1("BackColor"))
+				this.BackColor=reader.c_RLP("BackColor");
+			if (reader.c_YT1("ColumnBreakAfter"))
+				this.ColumnBreakAfter=reader.c_SHE("ColumnBreakAfter");
+			if (reader.c_YT1("LineSpacing"))
+				this.LineSpacing = reader.c_RW1("LineSpacing");
+			if (reader.c_YT1("LineSpacingRule"))
+				this.LineSpacingRule = (LineSpacingRule)reader.c_AU1("LineSpacingRule", typeof(LineSpacingRule));
+			if (reader.c_YT1("ForeColor"))
+				this.c_WUN = reader.c_RLP("ForeColor");
+			if (reader.c_YT1("Texture"))
+				this.c_AWX= (TextureStyle) reader.c_AU1("Texture", typeof(TextureStyle));
+		}
+		
+		/// <summary>
+		/// The break-after flags are always saved when set. The other properties are saved by name
+		/// only when there is no record set. Otherwise c_GU1 saves the records as "internal-data".
+		/// </summary>
+		internal override void c_EU1(c_C1A writer) {
+			base.c_EU1(writer);
+			if(HasKey(ParagraphFormat.c_AE1))
+				writer.c_FU1("PageBreakAfter",PageBreakAfter);
+			if(HasKey(ParagraphFormat.c_XD1))
+				writer.c_FU1("ColumnBreakAfter",this.ColumnBreakAfter);
+			if(c_VT2!=null)
+				return;
+			if(c_VFX(ParagraphFormat.c_NEY))
+				writer.c_FU1("Bidi",Bidi);
+			if(c_VFX(ParagraphFormat.c_WDZ))
+				writer.c_FU1("HrAlignment",this.HorizontalAlignment);
+			if(c_VFX(ParagraphFormat.c_UBZ))
+				writer.c_FU1("LeftIndent",LeftIndent);
+			if(c_VFX(ParagraphFormat.c_YDZ))
+				writer.c_FU1("RightIndent",RightIndent);
+			if(c_VFX(ParagraphFormat.c_ZDZ))
+				writer.c_FU1("FirstLineIndent",FirstLineIndent);
+			if(c_VFX(ParagraphFormat.c_FDZ))
+				writer.c_FU1("Keep",Keep);
+			if(c_VFX(ParagraphFormat.c_AEZ))
+				writer.c_FU1("BeforeSpacing",BeforeSpacing);
+			if(c_VFX(ParagraphFormat.c_CEZ))
+				writer.c_FU1("AfterSpacing",AfterSpacing);
+			if(c_VFX(ParagraphFormat.c_EDZ))
+				writer.c_FU1("KeepFollow",KeepFollow);
+			if(c_VFX(ParagraphFormat.c_KDZ))
+				writer.c_FU1("WidowControl",WidowControl);
+			if(c_VFX(ParagraphFormat.c_GDZ))
+				writer.c_FU1("PageBreakBefore",PageBreakBefore);
+			if (!BackColor.IsEmpty)
+				writer.c_FU1("BackColor",BackColor);
+			if(c_VFX(ParagraphFormat.c_EEZ))
+				writer.c_FU1("LineSpacing",LineSpacing);
+			if(c_VFX(ParagraphFormat.c_H62))
+				writer.c_FU1("LineSpacingRule",LineSpacingRule);
+			if (c_WUN!=System.Drawing.Color.Empty)
+				writer.c_FU1("ForeColor",c_WUN);
+			if(c_AWX!=default(TextureStyle))
+				writer.c_FU1("Texture", this.c_AWX);
+		}
+		
+		/// <summary>
+		/// The buffer is sized from c_QYB before c_CBC fills it from offset 0.
+		/// </summary>
+		internal override void c_GU1(c_E1A writer) {
+			base.c_GU1(writer);
+			if(c_VT2!=null){
+				byte[] data=new byte[c_CUW.c_QYB];
+				c_CUW.c_CBC(data,0);
+				writer.c_HU1("internal-data",data);
+			}
+		}
+		
+		/// <summary>
+		/// A loaded "internal-data" block replaces the record set. An existing paraProps is
+		/// re-pointed at it so it does not keep reading the old records.
+		/// </summary>
+		internal override bool c_JU1(c_F1A  reader) {
+			bool flag=base.c_JU1(reader);
+			if(reader.c_KU1=="internal-data"){
+				byte[] tmpArray=reader.c_MU1();
+				c_VT2=new c_W5A(tmpArray);
+				flag=true;
+				if(paraProps!=null)
+					paraProps.c_K5A.c_NY2=c_VT2;
+			}
+			return flag;
+		}
+
+		/// <summary>
+		/// Borders and Tabs are handed to c_K1A only when no record set exists.
+		/// </summary>
+		internal override void c_LU1() {
+			if(c_VT2==null){
+				c_K1A.c_SNH("borders",Borders);
+				c_K1A.c_SNH("Tabs",Tabs);
+			}
+		}
+
+		/// <summary>
+		/// Only border changes are written back here. Other properties write through their own
+		/// setters. Changes are ignored while borders load, or while the owner's document has c_YNW
+		/// set.
+		/// </summary>
+		protected override void OnChange(FormatBase format, int propKey) {
+			
+			if(suppressChange)
+				return;			
+			if(c_NLW!=null && c_NLW.Document.c_YNW)
+				return;
+			int key=int.MinValue;
+			if(format is Border || format is BorderCollection)
+				key=(int)ParagraphFormat.c_PBZ;
+			if(key!=int.MinValue)
+				UpdateSprms(key, this[key]);
+		}
+
+		/// <summary>
+		/// Key 65 is c_QX2 and is reset to false. The records are edited, and base.c_CJ2 runs, only
+		/// when a non-empty record set exists.
+		/// </summary>
+		internal override void c_CJ2() {
+			this[65]=false;
+			if(c_VT2!=null && c_VT2.c_QYB>0){
+				c_VT2.c_K4W(0x2664);
+				c_VT2.c_K4W(0xC63F);
+				c_VT2.c_K4W(0xC66F);
+				base.c_CJ2();
+			}
+		}
+
+		/// <summary>
+		/// Does nothing when there are no records or the set is empty.
+		/// </summary>
+		internal override void c_TF2(){
+			if(c_VT2!=null && c_VT2.Count>0){
+				c_VT2.c_K4W(0x261B); 
+				c_VT2.c_K4W(0x2423); 
+				c_VT2.c_K4W(0x8418);
+				c_VT2.c_K4W(0x8419); 
+				c_VT2.c_K4W(0x842F);
+				c_VT2.c_K4W(0x4622);
+			}
+		}
+
+		/// <summary>
+		/// The props link is made only when the document has c_YNW set. source is cast with as and
+		/// must be a ParagraphFormat.
+		/// </summary>
+		internal override void c_KZX(FormatBase format){
+			base.c_KZX(format);
+			if(Document.c_YNW){
+				ParagraphFormat source=format as ParagraphFormat;
+				if(source.c_NF0==null)
+					return;
+				c_NF0.c_T32=source.c_NF0;
+			}
+		}
+
+		/// <summary>
+		/// True when the key is held locally or its record exists. Keys that GetSprmOption maps to
+		/// int.MaxValue can only be found locally.
+		/// </summary>
+		internal override bool c_VFX(int key) {
+			
+			if(HasKey(key)){
+				return true;
+			}
+			if(c_VT2==null || c_VT2.Count==0){
+				return false;
+			}
+			int num=GetSprmOption(key);
+			if(num==int.MaxValue){
+				return false;
+			}
+			c_Y5A sprm=c_VT2[num];
+			if(sprm==null){
+				return false;
+			}
+			return true;
+		}
+
+		internal bool c_L72(int key) {
+			if(HasBoolKey(key)){
+				return true;
+			}
+			if(c_VT2==null || c_VT2.Count==0){
+				return false;
+			}
+			int num=GetSprmOption(key);
+			
+			if(num==int.MaxValue){
+				return false;
+			}
+			c_Y5A sprm=c_VT2[num];
+			return false;
+		}
+
+		/// <summary>
+		/// On a local miss, the parent format's props are linked through c_T32 and queried by
+		/// record code.
+		/// </summary>
+		internal bool c_VL1(int key) {
+			bool flag=c_VFX(key);
+			if(!flag){
+				if(c_UEY!=null){
+					int num=GetSprmOption(key);
+					c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+					if(c_NF0.c_VFX(num))
+						return true;
+				}
+			}
+			return flag;
+		}
+
+		/// <summary>
+		/// The parent's value counts only when its record exists and its c_O72 is set.
+		/// </summary>
+		internal bool c_UL1(int key) {
+			bool flag=c_L72(key);
+			if(!flag){
+				if(c_UEY!=null){
+					int num=GetSprmOption(key);
+					c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+					if(c_NF0.c_CUW.c_S3W(key)){
+						bool hasValue=c_NF0.c_CUW[num].c_O72;
+						if(c_NF0.c_VFX(num)){
+							if(hasValue)
+								return true;
+						}
+					}
+				}
+			}
+			return flag;
+		}
+
+		/// <summary>
+		/// paraProps must already exist here. Own records are checked first, then the parent
+		/// format's.
+		/// </summary>
+		internal bool c_HEZ() {
+			if(paraProps.c_CUW[0xC64D]!=null || paraProps.c_CUW[0x442D]!=null)
+				return true;
+			if(c_UEY!=null){
+				c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+				if(c_NF0.c_VFX(0xC64D) || c_NF0.c_VFX(0x442D))
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Maps a property key to its record code, or to int.MaxValue when the key has none.
+		/// LineSpacing and LineSpacingRule share one code, so loading either sets both.
+		/// </summary>
+		protected override int GetSprmOption(int propertyKey){
+			switch(propertyKey){
+				case ParagraphFormat.c_NEY :
+					return 0x2441;
+				case ParagraphFormat.c_FDZ :
+					return 0x2405;
+				case ParagraphFormat.c_EDZ :
+					return 0x2406;
+				case ParagraphFormat.c_GDZ :
+					return 0x2407;
+				case ParagraphFormat.c_KDZ :
+					return 0x2431;
+				case ParagraphFormat.c_UBZ :
+					return 0x840F;
+				case ParagraphFormat.c_YDZ :
+					return 0x840E;
+				case ParagraphFormat.c_ZDZ :
+					return 0x8411;
+				case ParagraphFormat.c_AEZ :
+					return 0xA413;
+				case ParagraphFormat.c_CEZ :
+					return 0xA414;
+				case ParagraphFormat.c_EEZ :
+				case ParagraphFormat.c_H62 :
+					return 0x6412;
+				case ParagraphFormat.c_WDZ :
+					return 0x2403;
+				case ParagraphFormat.c_DEZ :
+					return 0x245C;
+				case ParagraphFormat.c_BEZ :
+					return 0x245B;
+				case ParagraphFormat.c_TDZ :
+					return 0x2640;
+				case ParagraphFormat.c_MEZ :
+					return 0x6425;
+				case ParagraphFormat.c_LEZ :
+					return 0xC64F;
+				case ParagraphFormat.c_PEZ :
+					return 0x6427;
+				case ParagraphFormat.c_QEZ :
+					return 0xC651;
+				case ParagraphFormat.c_JEZ :
+					return 0x6424;
+				case ParagraphFormat.c_KEZ :
+					return 0xC64E;
+				case ParagraphFormat.c_NEZ :
+					return 0x6426;
+				case ParagraphFormat.c_OEZ :
+					return 0xC650;
+				case ParagraphFormat.c_REZ :
+					return 0x6428;
+				case ParagraphFormat.c_SEZ :
+					return 0x6629;
+				case ParagraphFormat.c_XEZ :
+					return 0x261B;
+				case ParagraphFormat.c_AFZ :
+					return 0x8418;
+				case ParagraphFormat.c_CFZ :
+					return 0x8419;
+				case ParagraphFormat.c_RDZ :
+					return 0x246D;
+				default :
+					return int.MaxValue;
+			}
+		}
+
+		/// <summary>
+		/// When a parent format exists, its props are linked through c_T32 before any lookup. Each
+		/// simple case returns without storing anything when its record is absent, so the default
+		/// from c_ZQ2 stays in effect.
+		/// </summary>
+		private void LoadProperty(int key){					
+			if(c_UEY!=null){
+				c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+			}
+			switch(key){
+				case ParagraphFormat.c_WDZ :
+					LoadAlignment();
+					break;
+				case ParagraphFormat.c_FDZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_FDZ]=paraProps.c_S82;
+					break;
+				case ParagraphFormat.c_EDZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_EDZ]=paraProps.c_T82;
+					break;
+				case ParagraphFormat.c_GDZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_GDZ]=paraProps.c_U82;
+					break;
+				case ParagraphFormat.c_KDZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_KDZ]=paraProps.c_V82;
+					break;
+				case ParagraphFormat.c_UBZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					// Record values are divided by 20 into floats, e.g. 720 becomes 36.
+					this[ParagraphFormat.c_UBZ]=paraProps.c_Z82/20f;
+					break;
+				case ParagraphFormat.c_YDZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_YDZ]=paraProps.c_B92/20f;
+					break;
+				case ParagraphFormat.c_ZDZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_ZDZ]=paraProps.c_D92/20f;
+					break;
+				case ParagraphFormat.c_AEZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_AEZ]=paraProps.c_F92/20f;
+					break;
+				case ParagraphFormat.c_CEZ :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_CEZ]=paraProps.c_G92/20f;
+					break;
+				case ParagraphFormat.c_PBZ :
+					LoadBorders();
+					break;
+				case ParagraphFormat.c_BU0 :
+				case ParagraphFormat.c_WBZ :
+				case ParagraphFormat.c_XBZ :
+					LoadShading();
+					break;
+				case ParagraphFormat.c_T1Z :
+					this.LoadTabs();
+					break;
+				case ParagraphFormat.c_NEY :
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_NEY]=paraProps.c_OF1;
+					break;
+				case ParagraphFormat.c_BEZ:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					// Stored as a number, and only 1 reads as true.
+					this[ParagraphFormat.c_BEZ]=paraProps.c_W82==1;
+					break;
+				case ParagraphFormat.c_DEZ:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_DEZ]=paraProps.c_X82==1;
+					break;
+				case ParagraphFormat.c_QX2:
+					LoadSideBySide();
+					break;
+				case ParagraphFormat.c_EEZ:
+				case ParagraphFormat.c_H62:
+					LoadLineSpacing();
+					break;
+				case ParagraphFormat.c_TDZ:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_TDZ]=paraProps.c_L92;
+					break;
+				case ParagraphFormat.c_RDZ:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_RDZ]=paraProps.c_YFY;
+					break;
+				case ParagraphFormat.c_E62:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_E62]=paraProps.c_A92/20f;
+					break;
+				case ParagraphFormat.c_F62:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_F62]=paraProps.c_C92/20f;
+					break;
+				case ParagraphFormat.c_YD1:
+					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+						return;
+					this[ParagraphFormat.c_YD1]=paraProps.c_E92/20f;
+					break;
+			}
+		}
+
+		/// <summary>
+		/// The first code takes priority, and the second is used only when the first is absent.
+		/// Each code supplies its own alignment value.
+		/// </summary>
+		private void LoadAlignment() {
+			c_Y5A sprm=paraProps.c_CUW[0x2403];
+			if(sprm==null){
+				sprm=paraProps.c_CUW[0x2461];
+				if(sprm!=null)
+					this[ParagraphFormat.c_WDZ]=paraProps.c_QF0;					
+			}
+			else{
+				this[ParagraphFormat.c_WDZ]=paraProps.c_LK2;
+			}
+		}
+
+		/// <summary>
+		/// Either of the two codes makes c_ZEY load. With neither present, the default false stays.
+		/// </summary>
+		private void LoadSideBySide() {
+			c_Y5A sprm=paraProps.c_CUW[0xC63F];
+			if(sprm==null){
+				sprm=paraProps.c_CUW[0xC66F];
+			}
+			if(sprm!=null)
+				this[ParagraphFormat.c_QX2]=paraProps.c_ZEY;
+		}
+
+		/// <summary>
+		/// A paragraph with no line-spacing record of its own inherits one from its style chain.
+		/// Both LineSpacing and LineSpacingRule are set from the same record, and the stored
+		/// measure is divided by 20.
+		/// </summary>
+		private void LoadLineSpacing() {
+			c_Y5A sprm=paraProps.c_CUW[0x6412];
+			if(sprm==null && c_NLW is Paragraph) {
+				Paragraph para=c_NLW as Paragraph;
+				ParagraphStyle pStyle=para.c_JZX;
+				if(pStyle!=null)
+					FindStyleLineSpacing(pStyle,out sprm);
+			}
+			if(sprm!=null){
+				c_W4A lineSpacing=paraProps.c_O92(sprm);
+				this[ParagraphFormat.c_EEZ]=lineSpacing.c_MK2/20f;
+				this[ParagraphFormat.c_H62]=lineSpacing.c_P92;
+			}
+		}
+
+		/// <summary>
+		/// The first code takes priority. flag records whether the second code was used, and so
+		/// which tab data is read.
+		/// </summary>
+		private void LoadTabs() {
+			bool flag=false;
+			c_Y5A sprm=paraProps.c_CUW[0xC60D];
+			if(sprm==null){
+				sprm=paraProps.c_CUW[0xC615];
+				flag=true;
+			}
+			if(sprm!=null){
+				c_F7A tabData=flag?paraProps.c_DZA:paraProps.c_F7A;
+				TabCollection tabs=new TabCollection(Document,this);
+				// c_QQW stays true only while the collection is filled from record data, and is
+				// reset before returning.
+				tabs.c_QQW=true;
+				c_ZZA.c_T92(tabData,tabs);
+				this[ParagraphFormat.c_T1Z]=tabs;
+				tabs.c_QQW=false;
+			}
+		}
+
+		/// <summary>
+		/// c_U92 takes priority over c_W92. All three shading keys are set together from one
+		/// record, so loading any of them fills the others.
+		/// </summary>
+		private void LoadShading() {
+			c_V5A shading=null;
+			if(paraProps.c_U92!=null){
+				shading=paraProps.c_V92;
+			}
+			else if(paraProps.c_W92!=0){
+				shading=paraProps.c_OWR;
+			}
+			if(shading!=null){
+				this[ParagraphFormat.c_BU0]=shading.c_AAL;
+				this[ParagraphFormat.c_WBZ]=shading.c_WUN;
+				this[ParagraphFormat.c_XBZ]=shading.c_LWR;
+			}
+		}
+
+		/// <summary>
+		/// suppressChange keeps OnChange from writing each border back into the records while they
+		/// are being loaded from them.
+		/// </summary>
+		private void LoadBorders() {
+			suppressChange=true;
+			LoadBorder(0x6424,0xC64E,c_P1A.A);
+			LoadBorder(0x6426,0xC650,c_P1A.B);
+			LoadBorder(0x6427,0xC651,c_P1A.D);
+			LoadBorder(0x6425,0xC64F,c_P1A.C);
+			LoadBorder(0x6428,0x4620,c_P1A.E);
+			LoadBorder(0x6629,0x4621,c_P1A.F);
+			suppressChange=false;
+		}
+
+		/// <summary>
+		/// The alternate code is checked first, and the primary code is used only when the
+		/// alternate is absent.
+		/// </summary>
+		private void LoadBorder(int sprmCode, int altSprmCode, c_P1A side) {
+			BorderCollection borders=null;
+			c_Y5A sprm=paraProps.c_CUW[altSprmCode];
+			if(sprm==null)
+				sprm=paraProps.c_CUW[sprmCode];
+			if(sprm!=null){
+				borders=this[(int)ParagraphFormat.c_PBZ] as BorderCollection;
+				c_C4A border=paraProps.c_FQQ(sprm);
+				switch(side){
+					case c_P1A.A:
+						c_ZZA.c_N42(border,borders.Top);
+						break;
+					case c_P1A.B:
+						c_ZZA.c_N42(border,borders.Bottom);
+						break;
+					case c_P1A.C:
+						c_ZZA.c_N42(border,borders.Left);
+						break;
+					case c_P1A.D:
+						c_ZZA.c_N42(border,borders.Right);
+						break;
+					case c_P1A.E:
+						c_ZZA.c_N42(border,borders.Horizontal);
+						break;
+					case c_P1A.F:
+						c_ZZA.c_N42(border,borders.Vertical);
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Walks BaseStyle upward until a style holds the record. sprm ends null when no style in
+		/// the chain has it.
+		/// </summary>
+		private void FindStyleLineSpacing(ParagraphStyle style,out c_Y5A sprm){			
+			sprm=style.ParagraphFormat.c_NF0.c_CUW[0x6412];
+			if(sprm==null && style.BaseStyle!=null){
+				FindStyleLineSpacing(style.BaseStyle,out sprm);
+			}
+		}
+	}
+}

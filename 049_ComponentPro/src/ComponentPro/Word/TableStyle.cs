@@ -1,0 +1,134 @@
+using ComponentPro.Word.Properties;
+
+namespace ComponentPro.Word
+{
+    internal class TableStyle : Style
+    {
+        private ParagraphFormat _paragraphFormat;
+        private c_LZA _lzaFormat;
+        private c_NZA _nzaFormat;
+        private c_OZA _ozaFormat;
+        private c_O1A _definition;
+
+        internal ParagraphFormat c_VCY
+        {
+            get
+            {
+                return _paragraphFormat;
+            }
+        }
+
+        internal c_LZA c_QCY
+        {
+            get
+            {
+                return _lzaFormat;
+            }
+        }
+
+        internal c_NZA c_OCY
+        {
+            get
+            {
+                return _nzaFormat;
+            }
+        }
+
+        internal c_OZA c_LCY
+        {
+            get
+            {
+                return _ozaFormat;
+            }
+        }
+
+        internal c_O1A c_HT4
+        {
+            get
+            {
+                return _definition;
+            }
+        }
+
+        public override StyleType StyleType
+        {
+            get
+            {
+                return StyleType.TableStyle;
+            }
+        }
+
+        /// <summary>
+        /// Each of the four formats is created on the same document and given this style through
+        /// c_DNW.
+        /// </summary>
+        internal TableStyle(c_O1A definition, WordDocument doc)
+            : base(doc)
+        {
+            _definition = definition;
+            _paragraphFormat = new ParagraphFormat(Document);
+            _paragraphFormat.c_DNW(this);
+            _lzaFormat = new c_LZA(Document);
+            _lzaFormat.c_DNW(this);
+            _nzaFormat = new c_NZA(Document);
+            _nzaFormat.c_DNW(this);
+            _ozaFormat = new c_OZA(Document);
+            _ozaFormat.c_DNW(this);
+        }
+
+        public override IStyle Clone()
+        {
+            return (TableStyle)c_NV1();
+        }
+
+        internal override object c_NV1()
+        {
+            // Fresh format instances replace the ones base.c_NV1 left in the fields, so the copy
+            // never shares these four objects with this style. c_MMW fills each new instance from
+            // this style's matching format.
+            TableStyle style = (TableStyle)base.c_NV1();
+            style._paragraphFormat = new ParagraphFormat(Document);
+            style._paragraphFormat.c_MMW(c_VCY);
+            style._paragraphFormat.c_DNW(style);
+            style._lzaFormat = new c_LZA(Document);
+            style._lzaFormat.c_MMW(c_QCY);
+            style._lzaFormat.c_DNW(this);
+            style._nzaFormat = new c_NZA(Document);
+            style._nzaFormat.c_MMW(c_OCY);
+            style._nzaFormat.c_DNW(this);
+            style._ozaFormat = new c_OZA(Document);
+            style._ozaFormat.c_MMW(c_LCY);
+            style._ozaFormat.c_DNW(this);
+            return style;
+        }
+
+        /// <summary>
+        /// Base cleanup runs first, then each format. The null checks and the nulling make a
+        /// repeated call skip formats already released.
+        /// </summary>
+        internal override void c_ZNB()
+        {
+            base.c_ZNB();
+            if (_paragraphFormat != null)
+            {
+                _paragraphFormat.c_ZNB();
+                _paragraphFormat = null;
+            }
+            if (_lzaFormat != null)
+            {
+                _lzaFormat.c_ZNB();
+                _lzaFormat = null;
+            }
+            if (_nzaFormat != null)
+            {
+                _nzaFormat.c_ZNB();
+                _nzaFormat = null;
+            }
+            if (_ozaFormat != null)
+            {
+                _ozaFormat.c_ZNB();
+                _ozaFormat = null;
+            }
+        }
+    }
+}

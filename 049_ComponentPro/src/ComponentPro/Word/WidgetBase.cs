@@ -1,0 +1,23 @@
+using System.Windows.Resources;
+using ComponentPro.DocCommon;
+
+namespace ComponentPro.Word
+{
+	/// <summary>
+	/// Represents the widget in a word document.
+	/// </summary>
+	public abstract class WidgetBase : Node, c_C2A
+	{
+		///<summary>
+		///Initializes a new instance of the <see cref = "WidgetBase" /> class.
+		///</summary>
+		///<param name = "doc">The <see cref = "WordDocument" /> instance that owns the widget.</param>
+		///<param name = "owner">The owner <see cref = "Node" /> of the widget.</param>
+		public WidgetBase(WordDocument doc, Node owner) : base(doc, owner)
+		{
+		}
+
+	}
+
+
+}

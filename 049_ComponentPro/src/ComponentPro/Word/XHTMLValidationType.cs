@@ -1,0 +1,18 @@
+using ComponentPro.DocCommon;
+using ComponentPro;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Specifies the XHTML document strict type.
+    /// </summary>
+    public enum XHTMLValidationType
+    {
+        /// <summary>
+        /// Strict is 0 and the default; None is 2.
+        /// </summary>
+        Strict,
+        Transitional,
+        None
+    }
+}

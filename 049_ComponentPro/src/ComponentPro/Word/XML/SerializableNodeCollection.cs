@@ -1,0 +1,67 @@
+using ComponentPro.Word.XML;
+
+
+namespace ComponentPro.Word.XML
+{
+    /// <summary>
+    /// Represent the abstract class of serializable collection.
+    /// </summary>
+    public abstract class SerializableNodeCollection : CollectionImpl
+    {
+        /// <summary>
+        /// Each subclass supplies its element name and its item factory.
+        /// </summary>
+        internal abstract string GetTagItemName();
+        internal abstract ComponentPro.Word.OwnerHolder CreateItem(XmlReaderXWPFWrapper reader);
+
+        /// <summary>
+        /// Constructs serializable node collection
+        /// </summary>
+        /// <param name="doc">document.</param>
+        /// <param name="owner">owner that define shared behavior to builtIn style and latent style.</param>
+        protected SerializableNodeCollection(ComponentPro.Word.WordDocument doc, ComponentPro.Word.OwnerHolder owner) 
+            : base(doc, owner)
+        {
+        }
+
+        /// <summary>
+        /// Add or load node to current collection from store.
+        /// </summary>
+        /// <param name="reader">XML Reader.</param>
+        /// <returns>Returns node that loaded from store file.</returns>
+        internal ComponentPro.Word.XML.SerializableNode LoadItem(XmlReaderXWPFWrapper reader)
+        {
+            // CreateItem may return null. Then nothing is added and null is returned.
+            ComponentPro.Word.OwnerHolder node = this.CreateItem(reader);
+
+            if (node != null)
+            {
+                this.InnerList.Add(node);
+                // Items take the collection's owner, not the collection itself.
+                node.SetOwner(this.OwnerObject);
+            }
+            // A node that is not a SerializableNode is still added, but the caller gets null.
+            return node as ComponentPro.Word.XML.SerializableNode;
+        }
+
+        /// <summary>
+        /// Gets tag name for store xml.
+        /// </summary>
+        public string TagItemName
+        {
+            get
+            {
+                return this.GetTagItemName();
+            }
+        }
+
+        internal virtual void CloneItemsTo(CollectionImpl toObject)
+        {
+            foreach (SerializableNode node in InnerList)
+            {
+                // Clones go straight into the target's inner list. Their owner is not set here.
+                toObject.InnerList.Add(node.CloneNode());
+            }
+        }
+    }
+}

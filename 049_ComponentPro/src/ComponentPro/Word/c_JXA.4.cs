@@ -1,0 +1,729 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Drawing;
+namespace ComponentPro.Word
+{
+	internal partial class c_JXA
+	{
+		private void c_BAZ(ListLevel level, int levelIndex)
+		{
+			string s = string.Empty;
+			string s2 = string.Empty;
+			// Emits one lvl element. Its children are written in a fixed order: start, numFmt,
+			// lvlRestart, pStyle, isLgl, suff, lvlText, lvlPicBulletId, lvlJc, pPr, rPr. Word
+			// processors validating the schema sequence may reject the file if this order changes.
+			c_VGR.WriteStartElement("lvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", levelIndex.ToString());
+			c_VGR.WriteStartElement("start", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.StartAt.ToString());
+			c_VGR.WriteEndElement();
+			c_VGR.WriteStartElement("numFmt", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_FAZ(level));
+			c_VGR.WriteEndElement();
+			// A lvlRestart value of "0" keeps this level from restarting its count when a higher
+			// level advances.
+			if (level.NoRestartByHigher)
+			{
+				c_VGR.WriteStartElement("lvlRestart", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+				c_VGR.WriteEndElement();
+			}
+			if (level.c_UHX != null)
+			{
+				// Upper-cases only the first character of the linked style name before writing it.
+				// An empty name throws here, since Substring(0, 1) needs at least one character.
+				s2 = level.c_UHX.Substring(0, 1).ToUpper() + level.c_UHX.Remove(0, 1);
+				c_VGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s2);
+				c_VGR.WriteEndElement();
+			}
+			if (level.IsLegalStyleNumbering)
+			{
+				c_VGR.WriteStartElement("isLgl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			c_GAZ(level);
+			// The placeholder uses a 1-based level number, so level index 0 is written as "%1".
+			c_HAZ(level, levelIndex + 1);
+			// A positive value is a picture bullet id, assigned by c_TAZ. c_P9Y must therefore run
+			// before the levels are written, or lvlPicBulletId is never emitted.
+			if (level.c_JAZ > 0)
+			{
+				c_VGR.WriteStartElement("lvlPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.c_JAZ.ToString());
+				c_VGR.WriteEndElement();
+			}
+			// Left is the default alignment, so lvlJc is written only for other values. Any value
+			// that is not Right is written as "center".
+			if (level.NumberAlignment != ListNumberAlignment.Left)
+			{
+				c_VGR.WriteStartElement("lvlJc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				s = string.Empty;
+				if (level.NumberAlignment == ListNumberAlignment.Right)
+					s = "right";
+				else
+					s = "center";
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s);
+				c_VGR.WriteEndElement();
+			}
+			c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_NQY(level.ParagraphFormat, null);
+			c_VGR.WriteEndElement();
+			c_PTY(level.CharacterFormat);
+			c_VGR.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Any follow character other than Space or Tab is written as "nothing".
+		/// </summary>
+		private void c_GAZ(ListLevel level)
+		{
+			string value = string.Empty;
+
+			if (level.FollowCharacter == FollowCharacterType.Space)
+				value = "space";
+			else if (level.FollowCharacter == FollowCharacterType.Tab)
+				value = "tab";
+			else
+				value = "nothing";
+
+			c_VGR.WriteStartElement("suff", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+			c_VGR.WriteEndElement();
+		}
+
+		private void c_HAZ(ListLevel level, int levelNumber)
+		{
+			c_VGR.WriteStartElement("lvlText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+
+			if (level.PatternType == ListNumberType.Bullet)
+			{
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.BulletCharacter);
+			}
+			else
+			{
+				string s = string.Empty;
+				if (level.NumberPrefix != null && level.NumberPrefix.Length > 0)
+					s = c_NAZ(level.NumberPrefix);
+
+				// When c_OAZ is set or the suffix is null, lvlText holds only the converted prefix
+				// with no "%n" placeholder.
+				string s2 = s;
+				if (!level.c_OAZ && level.NumberSufix != null)
+				{
+					// Strips every occurrence of the character returned by c_QAZ from the suffix
+					// before it is appended. Because NumberSufix is reassigned on the level
+					// itself, writing the same level twice works on the already stripped value.
+					char c = c_QAZ(level.c_ZAY);
+					string str = c.ToString();
+					level.NumberSufix = level.NumberSufix.Replace(str, string.Empty);
+					// A one-element char array holds '\0', so Trim removes only NUL characters
+					// from both ends of the suffix, not whitespace.
+					char[] charsToTrim = new char[1];
+					s2 = s2 + "%" + levelNumber.ToString() + level.NumberSufix.Trim(charsToTrim);
+				}
+
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s2);
+			}
+
+			c_VGR.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Writes a numPicBullet for every list level that has a picture, across all list styles,
+		/// so that each of those levels receives an id before its lvl element is written.
+		/// </summary>
+		private void c_P9Y(ListStyleCollection listStyles)
+		{
+			foreach (ListStyle current in listStyles)
+			{
+				int num = 0;
+				int count = current.Levels.Count;
+				while (num < count)
+				{
+					ListLevel listLevel = current.Levels[num];
+					if (listLevel.c_S2W != null)
+					{
+						c_TAZ(listLevel);
+					}
+					num++;
+				}
+			}
+		}
+
+		private void c_TAZ(ListLevel level)
+		{
+			Picture picture = level.c_S2W;
+			// Registers the picture under a new relationship id and sets c_RMY, which marks that
+			// image parts must be saved. The same id is referenced by imagedata below.
+			string text = c_HSY();
+			this.c_ROY.Add(text, picture);
+			this.c_RMY = true;
+			int num = c_T4Y();
+			// The id is stored as a short on the level. Ids above 32767 would overflow in the
+			// cast.
+			level.c_JAZ = (short)num;
+			StringBuilder stringBuilder = new StringBuilder("width:");
+			stringBuilder.Append(picture.Width.ToString());
+			stringBuilder.Append("pt;height:");
+			stringBuilder.Append(picture.Height.ToString());
+			stringBuilder.Append("pt");
+			// Replaces decimal commas with periods, because a comma-decimal culture would
+			// otherwise produce an invalid style string. For example, "width:10,5pt" becomes
+			// "width:10.5pt".
+			stringBuilder.Replace(",", "."); // Invariant culture
+			c_VGR.WriteStartElement("numPicBullet", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", num.ToString());
+			c_VGR.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
+			c_VGR.WriteAttributeString("type", "#_x0000_t75");
+			c_VGR.WriteAttributeString("style", stringBuilder.ToString());
+			c_VGR.WriteAttributeString("bullet", "urn:schemas-microsoft-com:office:office", "t");
+			// When c_KKX is set, the shape is written without imagedata, so the relationship id
+			// registered above is not referenced in this markup.
+			if (!level.c_KKX)
+			{
+				c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
+				c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
+				c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", string.Empty);
+				c_VGR.WriteEndElement();
+			}
+			c_VGR.WriteEndElement();
+			c_VGR.WriteEndElement();
+			c_VGR.WriteEndElement();
+		}
+
+		private void c_FPY()
+		{
+			var ms = new MemoryStream();
+			c_VGR = c_CMY(ms);
+			// The namespace declarations are written explicitly so that the mc:Ignorable attribute
+			// can name the w14 prefix. That prefix must be declared on the same element for
+			// readers to honor it.
+			c_VGR.WriteStartElement("w", "styles", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+			c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+			c_VGR.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
+			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14");
+			c_WAZ();
+			c_XAZ();
+			c_VGR.WriteEndElement();
+			c_VGR.Flush();
+			
+			// The stream holds the complete styles part and is handed over to be stored as
+			// word\styles.xml.
+			this.c_SVM.c_WTM("word\\styles.xml", ms, false, FileAttributes.Archive);
+        }
+
+		/// <summary>
+		/// Keeps style names unique in the output. The first occurrence of a name stays as it is.
+		/// Later duplicates are renamed with a counter and marked custom. For example, three styles
+		/// named "Heading" become "Heading", "Heading_0" and "Heading_1".
+		/// </summary>
+		private void c_XAZ()
+		{
+			Dictionary<string, int> dictionary = new Dictionary<string, int>();
+			foreach (Style current in this.c_SKL.Styles)
+			{
+				if (dictionary.ContainsKey(current.Name))
+				{
+					current.c_YAZ = true;
+					string text = current.Name;
+					// Renames the style object itself, so the new name persists on the document
+					// after saving.
+					current.Name = current.Name + "_" + dictionary[current.Name];
+					string text2 = text;
+					dictionary[text] = dictionary[text2] + 1;
+				}
+				this.c_ZAZ(current, this.c_SKL);
+				// The renamed name is added here as well. A style whose original name equals an
+				// earlier generated name, such as "Heading_0", makes Add throw.
+				dictionary.Add(current.Name, 0);
+			}
+		}
+
+		private void c_ZAZ(Style style, WordDocument document)
+		{
+			string name = style.Name;
+			string empty = string.Empty;
+			string value = string.Empty;
+			switch (style.c_GYE)
+			{
+				case c_P7A.C:
+					// The built-in normal table style is skipped in all of its spellings, so no
+					// style element is written for it.
+					if (name == "TableNormal" || name == "Table Normal" || name == "NormalTable" || name == "Normal Table")
+					{
+						return;
+					}
+					value = "table";
+					break;
+				case c_P7A.D:
+					value = "numbering";
+					break;
+				default:
+					// Types other than C and D fall back on the runtime class of the style.
+					// Anything that is neither a table style nor a paragraph style is written as a
+					// character style.
+					value = ((style is c_A1A) ? "table" : ((style is ParagraphStyle) ? "paragraph" : "character"));
+					break;
+			}
+			c_VGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+			string s = name;
+			Dictionary<string, string> styleIds = document.c_ZSX;
+			// A name found among the document's known style ids reuses the original id key, which
+			// is the first match in key order. Any other name becomes its id with spaces removed,
+			// for example "Heading 1" becomes "Heading1".
+			if (styleIds.ContainsValue(name))
+			{
+				foreach (string current in styleIds.Keys)
+				{
+					if (styleIds[current] == name)
+					{
+						c_VGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current);
+						break;
+					}
+				}
+			}
+			else
+			{
+				if (s == "Normal Table")
+				{
+					s = "TableNormal";
+				}
+				c_VGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s.Replace(" ", string.Empty));
+			}
+			// A renamed duplicate is written as customStyle and can therefore never also be marked
+			// as the default style.
+			if (style.c_YAZ)
+			{
+				c_VGR.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			}
+			else if (c_ABZ(style))
+			{
+				c_VGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			}
+			c_VGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", name);
+			c_VGR.WriteEndElement();
+			if (style.c_P4W != null)
+			{
+				empty = style.c_P4W.Name;
+				c_VGR.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				Dictionary<string, string> baseStyleIds = document.c_ZSX;
+				// The basedOn reference is resolved in the same way as styleId, so that it points
+				// at the id actually written for the base style.
+				if (baseStyleIds.ContainsValue(empty))
+				{
+					foreach (string current2 in baseStyleIds.Keys)
+					{
+						if (baseStyleIds[current2] == empty)
+						{
+							c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current2);
+							break;
+						}
+					}
+				}
+				else
+				{
+					if (empty == "Normal Table")
+					{
+						empty = "TableNormal";
+					}
+					c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", empty.Replace(" ", string.Empty));
+				}
+				c_VGR.WriteEndElement();
+			}
+			if (!string.IsNullOrEmpty(style.c_V4W))
+			{
+				c_VGR.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.c_V4W.Replace(" ", string.Empty));
+				c_VGR.WriteEndElement();
+			}
+			if (style.c_L4W)
+			{
+				c_VGR.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (style.c_N4W)
+			{
+				c_VGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (style.c_M4W)
+			{
+				c_VGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (style is ParagraphStyle)
+			{
+				ParagraphStyle paragraphStyle = style as ParagraphStyle;
+				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+
+				// An explicit list id of zero or more takes precedence over the list format.
+				if (paragraphStyle.c_CBZ >= 0)
+                {
+					c_O8W(paragraphStyle.c_CBZ, paragraphStyle.c_DBZ);
+                }
+                else
+                {
+					// When c_Y7W is set, the list is written with id 0 and level -1, in place of
+					// the values from the current list style.
+					if (paragraphStyle.ListFormat.CurrentListStyle != null || paragraphStyle.ListFormat.c_Y7W)
+					{
+						int listId = 0;
+						int ilvl = -1;
+						if (!paragraphStyle.ListFormat.c_Y7W)
+						{
+							listId = c_FBZ(paragraphStyle.ListFormat);
+							ilvl = paragraphStyle.ListFormat.ListLevelNumber;
+						}
+						c_O8W(listId, ilvl);
+					}
+					else if (paragraphStyle.ListFormat.ListLevelNumber > 0)
+					{
+						c_O8W(-1, paragraphStyle.ListFormat.ListLevelNumber);
+					}
+				}
+				c_NQY(paragraphStyle.ParagraphFormat, null);
+				c_VGR.WriteEndElement();
+				c_PTY(style.CharacterFormat);
+			}
+            else if (style is c_A1A)
+            {
+					c_HBZ(style as c_A1A);
+            }
+			else
+			{
+				c_PTY(style.CharacterFormat);
+			}
+			c_VGR.WriteEndElement();
+		}
+
+		private void c_HBZ(c_A1A tableStyle)
+		{
+			// Each part is written only when its c_LVX flag is clear, which avoids empty property
+			// elements. The order is pPr, rPr, tblPr, trPr, tcPr, followed by the conditional
+			// formats, as the schema sequence requires.
+			if (!tableStyle.c_VCY.c_LVX)
+			{
+				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_NQY(tableStyle.c_VCY, null);
+				c_VGR.WriteEndElement();
+			}
+			if (!tableStyle.CharacterFormat.c_LVX)
+			{
+				c_PTY(tableStyle.CharacterFormat);
+			}
+			if (!tableStyle.c_LCY.c_LVX)
+			{
+				c_JBZ(tableStyle.c_LCY);
+			}
+			if (!tableStyle.c_OCY.c_LVX)
+			{
+				c_KBZ(tableStyle.c_OCY);
+			}
+			if (!tableStyle.c_QCY.c_LVX)
+			{
+				c_MBZ(tableStyle.c_QCY);
+			}
+			foreach (KeyValuePair<c_O1A, c_Y0A> current in tableStyle.c_EVY)
+			{
+				c_NBZ(current.Key, current.Value);
+			}
+		}
+
+		private void c_NBZ(c_O1A conditionType, c_Y0A conditionalStyle)
+		{
+			c_VGR.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_OBZ(conditionType));
+			if (!conditionalStyle.c_VCY.c_LVX)
+			{
+				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_NQY(conditionalStyle.c_VCY, null);
+				c_VGR.WriteEndElement();
+			}
+			if (!conditionalStyle.CharacterFormat.c_LVX)
+			{
+				c_PTY(conditionalStyle.CharacterFormat);
+			}
+			if (!conditionalStyle.c_LCY.c_LVX)
+			{
+				c_JBZ(conditionalStyle.c_LCY);
+			}
+			if (!conditionalStyle.c_OCY.c_LVX)
+			{
+				c_KBZ(conditionalStyle.c_OCY);
+			}
+			if (!conditionalStyle.c_QCY.c_LVX)
+			{
+				c_MBZ(conditionalStyle.c_QCY);
+			}
+			c_VGR.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Unmapped condition types return an empty string, which produces an empty type attribute.
+		/// </summary>
+		private string c_OBZ(c_O1A conditionType)
+		{
+			string result = "";
+			c_O1A type = conditionType;
+			switch (type)
+			{
+				case c_O1A.A:
+					result = "firstRow";
+					break;
+				case c_O1A.B:
+					result = "lastRow";
+					break;
+				case c_O1A.C:
+					result = "band1Horz";
+					break;
+				case c_O1A.D:
+					result = "band2Horz";
+					break;
+				case c_O1A.E:
+					result = "firstCol";
+					break;
+				case c_O1A.F:
+					result = "lastCol";
+					break;
+				case c_O1A.G:
+					result = "band1Vert";
+					break;
+				case c_O1A.H:
+					result = "band2Vert";
+					break;
+				case c_O1A.J:
+					result = "neCell";
+					break;
+				case c_O1A.K:
+					result = "nwCell";
+					break;
+				case c_O1A.M:
+					result = "seCell";
+					break;
+				case c_O1A.L:
+					result = "swCell";
+					break;
+			}
+			return result;
+		}
+
+		private void c_MBZ(c_LZA format)
+		{
+			c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			if (!format.c_N4X.c_LVX && format.c_VFX(1))
+			{
+				c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_DUY(format.c_N4X, 8);
+				c_VGR.WriteEndElement();
+			}
+			c_QBZ(format);
+			// noWrap is written when c_NDY is false, and cantSplit below is written when c_LDY is
+			// false. Both flags have inverted meaning.
+			if (!format.c_NDY)
+			{
+				c_VGR.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (!format.c_GDY.c_LVX && format.c_VFX(3))
+			{
+				c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_JUY(format.c_GDY);
+				c_VGR.WriteEndElement();
+			}
+			c_MUY(format.c_QZW);
+			c_VGR.WriteEndElement();
+		}
+
+		private void c_KBZ(c_NZA format)
+		{
+			c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			if (format.c_KDY)
+			{
+				c_VGR.WriteStartElement("hidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_MDY)
+			{
+				c_VGR.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (!format.c_LDY)
+			{
+				c_VGR.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_VFX(1))
+			{
+				c_VGR.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				// The spacing is held in points and multiplied by 20 to get dxa (twentieths of a
+				// point). For example, 1.5pt becomes 30.
+				c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
+				c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_VFX(5))
+			{
+				c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				switch (format.c_PZW)
+				{
+					case RowAlignment.Right:
+						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+						break;
+					case RowAlignment.Center:
+						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+						break;
+					default:
+						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+						break;
+				}
+				c_VGR.WriteEndElement();
+			}
+			c_VGR.WriteEndElement();
+		}
+
+		private void c_JBZ(c_OZA format)
+		{
+			c_VGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			// Band sizes are written only for formats owned by a table style.
+			if (format.c_NLW is c_A1A && format.c_VFX(5))
+			{
+				c_VGR.WriteStartElement("tblStyleRowBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_BDY.ToString());
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_NLW is c_A1A && format.c_VFX(4))
+			{
+				c_VGR.WriteStartElement("tblStyleColBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_DDY.ToString());
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_VFX(9))
+			{
+				c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				switch (format.c_PZW)
+				{
+					case RowAlignment.Right:
+						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+						break;
+					case RowAlignment.Center:
+						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+						break;
+					default:
+						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+						break;
+				}
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_VFX(6))
+			{
+				c_VGR.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
+				c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+				c_VGR.WriteEndElement();
+			}
+			if (format.c_VFX(7))
+			{
+				c_VGR.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_FDY * 20f));
+				c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+				c_VGR.WriteEndElement();
+			}
+			if (!format.c_N4X.c_LVX && format.c_VFX(1))
+			{
+				c_VGR.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_DUY(format.c_N4X, 8);
+				c_VGR.WriteEndElement();
+			}
+			if (!format.c_GDY.c_LVX && format.c_VFX(3))
+			{
+				c_VGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				c_JUY(format.c_GDY);
+				c_VGR.WriteEndElement();
+			}
+			c_QBZ(format);
+			c_VGR.WriteEndElement();
+		}
+
+		private void c_QBZ(c_LZA format)
+		{
+			if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
+			{
+				c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				string value = c_LUY(format.c_AWX);
+				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+				Color foreColor = format.c_WUN;
+				// A white color is written as "auto" rather than as hex. An empty color leaves the
+				// attribute out altogether.
+				if (foreColor.Name == "ffffff")
+				{
+					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+				}
+				else if (format.c_WUN != Color.Empty)
+				{
+					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_WUN));
+				}
+				Color backColor = format.c_AAL;
+				if (backColor.Name == "ffffff")
+				{
+					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+				}
+				else if (format.c_AAL != Color.Empty)
+				{
+					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_AAL));
+				}
+				c_VGR.WriteEndElement();
+			}
+		}
+
+		private void c_QBZ(c_OZA format)
+		{
+			// This overload checks keys 10 to 12 for table formats, while the cell overload checks
+			// 6 to 8.
+			if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
+			{
+				c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				string value = c_LUY(format.c_AWX);
+				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+				Color foreColor = format.c_WUN;
+				if (foreColor.Name == "ffffff")
+				{
+					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+				}
+				else if (format.c_WUN != Color.Empty)
+				{
+					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_WUN));
+				}
+				Color backColor = format.c_AAL;
+				if (backColor.Name == "ffffff")
+				{
+					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+				}
+				else if (format.c_AAL != Color.Empty)
+				{
+					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_AAL));
+				}
+				c_VGR.WriteEndElement();
+			}
+		}
+
+		private void c_YBZ()
+		{
+			if (c_SKL.c_UCY != null)
+			{
+				XmlReader reader = c_OTX(c_SKL.c_UCY);
+				// Copies stored XML verbatim into the current output position, and only when such
+				// XML is present.
+				this.c_VGR.WriteNode(reader, false);
+			}
+		}
+	}
+}

@@ -1,0 +1,443 @@
+/// <summary>
+/// Maps paragraph formatting, tabs, borders and table-row properties between the document model and
+/// the binary property list. Measures are stored in twentieths of a point.
+/// </summary>
+class ParagraphFormatMapper
+{
+	internal static void ReadBorder(c_C4A source, ComponentPro.Word.Border border)
+	{
+		border.BorderType = (ComponentPro.Word.BorderStyle)(source.c_RYA);
+		border.Color = source.c_GZ3;
+		// Width and spacing are stored in twentieths of a point, so 10 reads back as 0.5.
+		border.LineWidth = source.c_HZ3 / 20f;
+		border.Space = source.c_ATH / 20f;
+		border.Shadow = source.c_PF1;
+	}
+	
+	internal static void WriteBorder(c_C4A target, ComponentPro.Word.Border border)
+	{
+		// When c_LVX is set, every field is reset to zero or Empty. This stops values left from an
+		// earlier border written into the same target from leaking through.
+		if (!border.c_LVX)
+		{
+			target.c_JZ3 = (byte)(c_KDB.c_EZ3(border.Color));
+			target.c_GZ3 = border.Color;
+			target.c_RYA = (byte)((int)border.BorderType);
+			// The byte casts cap the range. A width of 12.75 points gives 255, and anything larger
+			// wraps around.
+			target.c_HZ3 = (byte)(System.Math.Round((double)(border.LineWidth * 20f)));
+			target.c_ATH = (byte)(System.Math.Round((double)(border.Space * 20f)));
+			target.c_PF1 = border.Shadow;
+		}
+		else
+		{
+			target.c_JZ3 = 0;
+			target.c_GZ3 = System.Drawing.Color.Empty;
+			target.c_RYA = 0;
+			target.c_HZ3 = 0;
+			target.c_ATH = 0;
+			target.c_PF1  = false;
+		}
+	}
+	
+	internal static void ReadTabs(c_F7A source, ComponentPro.Word.TabCollection tabs)
+	{
+		for (int i = 0; i < source.c_LZ3; i++)
+		{
+			c_C7A descriptor = source.c_KZ3[i];
+			if (descriptor == null)
+			{
+				// A tab stop with no descriptor is given a default one built from 0, so each
+				// position still yields a tab.
+				descriptor = new c_C7A((byte)0);
+			}
+			ComponentPro.Word.Tab tab = tabs.AddTab();
+			tab.Position = source.c_MZ3[i] / 20f;
+			tab.Justification = descriptor.c_LK2;
+			tab.TabLeader = descriptor.c_ZF1;
+		}
+		if (source.c_NZ3 != null)
+		{
+			// Deleted tabs are appended after the normal stops and carry only DeletePosition.
+			// Their Position is left unset.
+			for (int i = 0; i < source.c_NZ3.Length; i++)
+			{
+				ComponentPro.Word.Tab tab = tabs.AddTab();
+				tab.DeletePosition = source.c_NZ3[i];
+			}
+		}
+	}
+	
+	private static ComponentPro.Word.BorderCollection GetBorders(ComponentPro.Word.BorderCollection borders, ComponentPro.Word.ParagraphFormat format)
+	{
+		if (borders == null)
+		{
+			borders = format.Borders;
+		}
+		return borders;
+	}
+	
+	/// <remarks>
+	/// Sets the Paragraph Formatting to the document.
+	/// </remarks>
+	/// <param name="format">The document paragraph format to which the attributes are set.</param>
+	/// <param name="source">The wplib paragraph format to get the attribute values from.</param>
+	public static void ReadParagraphFormat(c_H5A source, ComponentPro.Word.ParagraphFormat format)
+	{
+		format.c_CUW = source.c_CUW;
+	}
+	
+	public static void WriteFormat(c_H5A target, ComponentPro.Word.ParagraphFormat format, ComponentPro.Word.Paragraph paragraph)
+	{
+		if (format.c_CUW == null)
+		{
+			format.c_CUW = new c_W5A();
+		}
+		c_Y5A attribute = null;
+		// Code 25703 is handled before the attributes are copied, so it is never copied into the
+		// target.
+		format.c_CUW.c_K4W(25703);
+		for (int i = 0, loopTo = format.c_CUW.Count; i < loopTo; i++)
+		{
+			attribute = format.c_CUW.c_VTY(i);
+			if (!(target.c_QZ3(attribute.c_WTY)))
+			{
+				target.c_CUW.c_XTY.Add(attribute);
+			}
+		}
+
+		// When c_RZ3 is set and a paragraph is given, the value for c_QF0 is looked up in order of
+		// priority. The order is this format's c_NF0, then the paragraph's own format, then its
+		// c_JZX's format. Within each level 9219 is checked before 9313, and the format's own
+		// c_LK2 is the final fallback.
+		if (target.c_RZ3 && paragraph != null)
+		{
+			if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313)))
+			{
+				if (format.c_NF0.c_CUW.c_OF0(9219))
+				{
+					target.c_QF0 = format.c_NF0.c_LK2;
+				}
+				else if (format.c_NF0.c_CUW.c_OF0(9313))
+				{
+					target.c_QF0 = format.c_NF0.c_QF0;
+				}
+				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9219))
+				{
+					target.c_QF0 = paragraph.ParagraphFormat.c_NF0.c_LK2;
+				}
+				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9313))
+				{
+					target.c_QF0 = paragraph.ParagraphFormat.c_NF0.c_QF0;
+				}
+				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9219))
+				{
+					target.c_QF0 = paragraph.c_JZX.ParagraphFormat.c_NF0.c_LK2;
+				}
+				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9313))
+				{
+					target.c_QF0 = paragraph.c_JZX.ParagraphFormat.c_NF0.c_QF0;
+				}
+				else
+				{
+					target.c_QF0 = format.c_NF0.c_LK2;
+				}
+			}
+
+		}
+		else if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313))) 
+		{
+			target.c_QF0 = format.c_NF0.c_LK2;
+		}
+		
+		// Once both 9219 and 9313 are present on a non-Bidi row in this case, 9313 is dropped.
+		if (!(format.Bidi) && target.c_RZ3 && paragraph != null && target.c_CUW.c_OF0(9219) && target.c_CUW.c_OF0(9313))
+		{
+			target.c_CUW.c_K4W(9313);
+		}
+		
+		if (target.c_CUW.c_OF0(9281) && !(target.c_CUW.c_S3W(9219)) && target.c_CUW[9281].c_O72)
+		{
+			switch (format.HorizontalAlignment)
+			{
+				case ComponentPro.Word.HorizontalAlignment.Center:
+					break;
+				case ComponentPro.Word.HorizontalAlignment.Left:
+					target.c_LK2 = c_Q7A.C;
+					break;
+				case ComponentPro.Word.HorizontalAlignment.Right:
+					target.c_LK2 = c_Q7A.A;
+					break;
+				default:
+					// Any other alignment returns from the method early. Centre keeps its existing
+					// value.
+					return;
+			}
+		}
+	}
+	
+	public static void WriteFormat(c_H5A target, ComponentPro.Word.TableRow row)
+	{
+		// Raw row data is parsed only when it holds 1 to 399 bytes. Anything else is ignored, and
+		// only the explicit row properties below apply.
+		if (row.c_AM2 != null && row.c_AM2.Length < 400 && row.c_AM2.Length > 0)
+		{
+			c_W5A attributes = new c_W5A(row.c_AM2, 0);
+			for (int i = 0, loopTo = attributes.Count; i < loopTo; i++)
+			{
+				if (!(target.c_QZ3(attributes[i].c_WTY)))
+				{
+					target.c_CUW.c_XTY.Add(attributes[i]);
+				}
+			}
+		}
+
+		if (row.Height != 0f)
+		{
+			// A HeightType of 0 keeps the sign positive and any other value makes it negative. For
+			// example, 12 points becomes 240 or -240. The ushort cast stores a negative value as
+			// its two's-complement bits.
+			target.c_TZ3 = (ushort)System.Math.Round((double)(row.Height * 20f * ((int)(row.HeightType) == 0 ? 1 : -1)));
+		}
+		if ((int)(row.RowFormat.HorizontalAlignment) != 0 )
+		{
+			target.c_UZ3 = (c_Q7A)(row.RowFormat.HorizontalAlignment);
+		}
+		if (!(row.RowFormat.IsBreakAcrossPages)) 
+		{
+			target.c_VZ3  = true;
+			target.c_WZ3 = true;
+		}
+		// The value is written when c_EXX is non-zero, or when LeftIndent is 0 (in which case the
+		// zero is written too).
+		if (row.RowFormat.c_EXX != 0f || row.RowFormat.LeftIndent == 0)
+		{
+			target.c_XZ3 = (short)(row.RowFormat.c_EXX * 20f);
+		}
+
+	}
+	
+	/// <remarks>
+	///   Paragraph format property mapping between Wplib and Doc model.
+	/// </remarks>
+	internal static void SetProperty(int propertyId, object value, c_H5A target, ComponentPro.Word.ParagraphFormat format)
+	{
+		c_W4A spacing;
+		c_W4A ruleSpacing;
+		switch (propertyId)
+		{
+			case 0:
+				
+				if (format.Bidi)
+				{
+					// In Bidi paragraphs, alignment 0 is stored as C and Right as A. Both
+					// alignment fields are always kept equal.
+					if ((int)(ComponentPro.Word.HorizontalAlignment)value == 0)
+					{
+						target.c_LK2 = c_Q7A.C;
+						target.c_QF0 = c_Q7A.C;
+					}
+					else if ((ComponentPro.Word.HorizontalAlignment)value == ComponentPro.Word.HorizontalAlignment.Right)
+					{
+						target.c_LK2 = c_Q7A.A;
+						target.c_QF0 = c_Q7A.A;
+					}
+					else
+					{
+						target.c_LK2 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+						target.c_QF0 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+					}
+				}
+				else
+				{
+					target.c_LK2 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+					target.c_QF0 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+				}
+				break;
+			case 6:
+				
+				target.c_S82 = ((bool) value);
+				break;
+			case 10:
+				
+				target.c_T82 = ((bool) value);
+				break;
+			case 12:
+				
+				target.c_U82 = ((bool) value);
+				break;
+			case 11:
+				
+				target.c_V82 = ((bool) value);
+				break;
+			case 2: 
+				// Each indent is written into two fields with the same value in twentieths. Ids 68
+				// to 70 set only the second field.
+				target.c_Z82 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.c_A92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				break;
+			case 3: 
+				target.c_B92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.c_C92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				break;
+			case 5:
+				target.c_D92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.c_E92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				break;
+			case 68:
+				target.c_A92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				break;
+			case 69: 
+				target.c_C92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				break;
+			case 70:
+				target.c_E92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				break;
+			case 8:
+				target.c_F92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
+				break;
+			case 9:
+				target.c_G92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
+				break;
+			case 52:
+				spacing = new c_W4A();
+				spacing.c_MK2 = (short)(System.Math.Round((double)((float)value * 20f)));
+				spacing.c_P92 = format.LineSpacingRule;
+				target.c_W4A = spacing;
+				break;
+			case 56:
+				target.c_L92 = (byte)(value);
+				break;
+			case 53:
+				ruleSpacing = new c_W4A();
+				// Both the spacing value and the rule live in one object, so changing either one
+				// rebuilds it from the format's current value of the other.
+				ruleSpacing.c_MK2 = (short)(System.Math.Round((double)((float)format.LineSpacing * 20f)));
+				ruleSpacing.c_P92 = ((ComponentPro.Word.LineSpacingRule)value);
+				target.c_W4A = ruleSpacing;
+				break;
+			case 30:
+				WriteTabs(value as ComponentPro.Word.TabCollection, target);
+				break;
+			case 31: 
+				target.c_OF1 = ((bool)(value));
+				break;
+			case 54:
+				// The flags are stored as a byte, 1 or 0.
+				target.c_W82 = (byte)(((bool) value)? 1 :0);
+				break;
+			case 55: 
+				target.c_X82 = (byte)(((bool) value)? 1 :0);
+				break;
+			case 71:
+				target.c_YFY = ((bool) value);
+				break;
+			case 65:
+				target.c_ZEY = ((bool) value);
+				break;
+			case 21:
+				WriteBackColor(format, target);
+				break;
+			case 20:
+				WriteBorders(value as ComponentPro.Word.BorderCollection, target);
+				break;
+			case 33:
+				var shading = new c_V5A();
+				shading.c_AAL = format.BackColor;
+				shading.c_WUN = format.c_WUN;
+				shading.c_LWR = format.c_AWX;
+				target.c_OWR = shading;
+				target.c_V92 = shading;
+				break;
+		}
+	}
+
+	private static void WriteTabs(ComponentPro.Word.TabCollection tabs, c_H5A target)
+	{
+		if (tabs.Count > 0)
+		{
+			bool hasDeleted = false;
+			int tabCount = 0;
+			int deletedIndex = 0;
+			int tabIndex = 0;
+			int i;
+			for (i = 0; i < tabs.Count; i++)
+			{
+				if (tabs[i].DeletePosition == 0)
+				{
+					tabCount++;
+				}
+			}
+			
+			c_F7A tabStops = new c_F7A((byte)tabCount);
+			// The (byte) cast applies to tabs.Count alone, so a count above 255 wraps before
+			// tabCount is subtracted.
+			short[] deletedPositions = new short[(byte)tabs.Count - tabCount];
+			for (int index = 0, loopTo = tabs.Count; index < loopTo; index++)
+			{
+				ComponentPro.Word.Tab tab = tabs[index];
+				if (tab.DeletePosition != 0)
+				{
+					hasDeleted = true;
+					deletedPositions[deletedIndex] = (short)(tab.DeletePosition);
+					deletedIndex++;
+				}
+				else if (tabCount > 0)
+				{
+					// Positions are rounded to twentieths. For example, 36 points becomes 720.
+					tabStops.c_MZ3[tabIndex] = (short)((System.Math.Round((double)((tab.Position) * 20f))));
+					tabStops.c_KZ3[tabIndex] = new c_C7A(tab.Justification, tab.TabLeader);
+					tabIndex++;
+				}
+			}
+			
+			if (hasDeleted)
+			{
+				tabStops.c_NZ3 = deletedPositions;
+			}
+			target.c_F7A = tabStops;
+		}
+	}
+
+	private static void WriteBackColor(ComponentPro.Word.ParagraphFormat format, c_H5A target)
+	{
+		// When the colour is Empty, nothing is written and any existing shading is left as it is.
+		if (format.BackColor != System.Drawing.Color.Empty)
+		{
+			var shading = new c_V5A();
+			shading.c_AAL = format.BackColor;
+			shading.c_WUN = format.c_WUN;
+			shading.c_LWR = format.c_AWX;
+			target.c_OWR = shading;
+			target.c_V92 = shading;
+		}
+	}
+
+	private static void WriteBorders(ComponentPro.Word.BorderCollection borders, c_H5A target)
+	{
+		// A single border object is reused across all sides and assigned to each one by reference,
+		// so every side ends up pointing at the same object. That object holds the values from the
+		// last WriteBorder call, Vertical.
+		c_C4A border = new c_C4A();
+		WriteBorder(border, borders.Top);
+		target.c_NQH = border;
+		target.c_J03 = border;
+		WriteBorder(border, borders.Left);
+		target.c_QQH = border;
+		target.c_K03 = border;
+		WriteBorder(border, borders.Bottom);
+		target.c_PQH = border;
+		target.c_M03 = border;
+		WriteBorder(border, borders.Right);
+		target.c_OQH = border;
+		target.c_L03 = border;
+		WriteBorder(border, borders.Horizontal);
+		target.c_N03 = border;
+		WriteBorder(border, borders.Vertical);
+		target.c_O03 = border;
+	}
+	
+	public ParagraphFormatMapper()
+	{
+	}
+}

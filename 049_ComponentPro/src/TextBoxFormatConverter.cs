@@ -1,0 +1,245 @@
+/// <summary>
+/// Maps text box layout between the binary record and TextBoxFormat. Positions and sizes in the
+/// record are in twentieths of a point and margins are in EMU (12700 per point); the model holds
+/// points.
+/// </summary>
+internal class TextBoxFormatConverter {
+    public static void ToTextBoxFormat(c_BBB textBox, ComponentPro.Word.TextBoxFormat format) {
+        format.HorizontalPosition = textBox.c_KZW / 20f;
+            format.VerticalPosition = textBox.c_MZW / 20f;
+        format.Width = textBox.c_VQH / 20f;
+        format.Height = textBox.c_PYL / 20f;
+        // uint.MaxValue marks an unset margin, which leaves the model's existing value alone. For
+        // example, 91440 / 12700 gives a margin of 7.2 points.
+        if (textBox.c_M2Y != uint.MaxValue) {
+            format.InternalMargin.Left = (float)textBox.c_M2Y/12700f;
+        }
+        if (textBox.c_L2Y != uint.MaxValue) {
+            format.InternalMargin.Right = (float)textBox.c_L2Y / 12700f;
+        }
+        if (textBox.c_N2Y != uint.MaxValue) {
+            format.InternalMargin.Top = (float)textBox.c_N2Y / 12700f;
+        }
+        if (textBox.c_O2Y != uint.MaxValue) {
+            format.InternalMargin.Bottom = (float)textBox.c_O2Y / 12700f;
+        }
+        format.HorizontalAlignment = textBox.c_PZW;
+        format.VerticalAlignment = textBox.c_QZW;
+        format.HorizontalOrigin = textBox.c_HZW;
+        format.VerticalOrigin = textBox.c_JZW;
+        format.FillColor= textBox.c_N53;
+        format.LineColor = textBox.c_JZ3;
+        format.LineDashing = textBox.c_O53;
+        format.LineStyle = textBox.c_P53;
+        format.LineWidth = textBox.c_Q53;
+        format.NoLine = textBox.c_R53;
+        format.TextWrappingStyle = textBox.c_OZW;
+        format.TextWrappingType = textBox.c_LZW;
+        format.c_RD3 = textBox.c_S53;
+        format.c_NZW = textBox.c_NZW;
+            format.c_C0W = textBox.c_T53;
+        format.c_M1W = textBox.c_BDX;
+        format.c_CC2 = textBox.c_RZW;
+    }
+    public static void FromTextBoxFormat(ComponentPro.Word.TextBoxFormat format, c_BBB textBox) {
+        // Points go back to whole twentieths with rounding, so 10.03 points gives 200.6, stored as
+        // 201, and a round trip can shift a value by up to half a twip.
+        textBox.c_KZW = (int)System.Math.Round((double)(format.HorizontalPosition * 20f));
+            textBox.c_MZW = (int)System.Math.Round((double)(format.VerticalPosition * 20f));
+        textBox.c_VQH = (int)System.Math.Round((double)(format.Width * 20f));
+        textBox.c_PYL = (int)System.Math.Round((double)(format.Height * 20f));
+        textBox.c_HZW = format.HorizontalOrigin;
+        textBox.c_JZW = format.VerticalOrigin;
+        textBox.c_PZW = format.HorizontalAlignment;
+        textBox.c_QZW = format.VerticalAlignment;
+            // A margin equal to 7.087 or 3.685 points is not written, so the record keeps whatever
+            // margin value it already held. Those comparisons are exact float equality, so a value
+            // that comes out only close to them is still written.
+            if (format.InternalMargin.Left != (float)7.087)
+        {
+            // Multiplying by 12700 turns points into EMU, so 7.2 points becomes 91440. The result
+            // is cast to uint, so a negative margin does not give a meaningful value.
+            textBox.c_M2Y =  (uint)System.Math.Round((double)(format.InternalMargin.Left * 12700f));
+        }
+        if (format.InternalMargin.Right != (float)7.087)
+        {
+            textBox.c_L2Y =  (uint)System.Math.Round((double)(format.InternalMargin.Right * 12700f));
+        }
+        if (format.InternalMargin.Top != 3.685f)
+        {
+            textBox.c_N2Y =  (uint)System.Math.Round((double)(format.InternalMargin.Top * 12700f));
+        }
+        if (format.InternalMargin.Bottom != (float)3.685)
+        {
+            textBox.c_O2Y =  (uint)System.Math.Round((double)(format.InternalMargin.Bottom * 12700f));
+        }
+        textBox.c_N53 = format.FillColor;
+        textBox.c_JZ3 = format.LineColor;
+        textBox.c_O53 = format.LineDashing;
+        textBox.c_P53 = format.LineStyle;
+        textBox.c_Q53 = format.LineWidth;
+        textBox.c_R53 = format.NoLine;
+        textBox.c_OZW = format.TextWrappingStyle;
+        textBox.c_LZW = format.TextWrappingType;
+        textBox.c_S53 = format.c_RD3;
+        textBox.c_NZW = format.c_NZW;
+            textBox.c_RZW = format.c_CC2;
+        textBox.c_T53 = format.c_C0W;
+    }
+    /// <summary>
+    /// Converts a shape into a TextBoxFormat
+    /// </summary>
+    /// <param name="shape"></param>
+    /// <param name="anchor"></param>
+    /// <param name="format"></param>
+    internal static void ToTextBoxFormat(c_S9A shape, c_G8A anchor, ComponentPro.Word.TextBoxFormat format)
+    {
+        format.HorizontalPosition = anchor.c_KZW / 20f;
+            format.VerticalPosition = anchor.c_MZW / 20f;
+        format.HorizontalOrigin= anchor.c_HZW;
+        format.VerticalOrigin = anchor.c_JZW;
+        format.Width = anchor.c_VQH / 20f;
+        format.Height = anchor.c_PYL / 20f;
+        format.TextWrappingStyle = anchor.c_OZW;
+            format.TextWrappingType = anchor.c_LZW;
+        format.c_M1W = anchor.c_BDX;
+        format.c_CC2 = anchor.c_RZW;
+        
+
+        // This call runs before the shape properties below. FillColor at 124 depends on the fill
+        // effect type, so that type has to be set first.
+        format.c_OE3(shape, format.Document);
+
+        // Each numbered property returns uint.MaxValue when the shape does not have it. An absent
+        // property leaves the field at its current value.
+        uint val = shape.c_R6W(459);
+        if (val != uint.MaxValue)
+        {
+            format.LineWidth = (float)val / 12700f;
+        }
+        val = shape.c_R6W(461);
+        if (val != uint.MaxValue)
+        {
+            format.LineStyle = (ComponentPro.Word.TextBoxLineStyle)(int)val;
+        }
+        val = shape.c_R6W(462);
+        if (val != uint.MaxValue)
+        {
+            format.LineDashing = (ComponentPro.Word.DashStyle)(int)val;
+        }
+        val = shape.c_R6W(133);
+        if (val != uint.MaxValue)
+        {
+            format.c_RD3 = (ComponentPro.Word.WrapType)(int)val;
+        }
+        val = shape.c_R6W(385);
+        // An explicit fill color is applied only when no fill effect is in use, so a fill effect
+        // is not replaced by a plain color.
+        if (val != uint.MaxValue && format.FillEfects.Type == ComponentPro.Word.FillType.No)
+        {
+            format.FillColor = c_KDB.c_A43(val);
+        }
+        val = shape.c_R6W(448);
+        if (val != uint.MaxValue)
+        {
+            format.LineColor = c_KDB.c_A43(val);
+        }
+        // This check has no uint.MaxValue guard. An absent property (all bits set) has the 0x10
+        // bit set and counts as filled. When the bit is clear, the fill color is removed even if
+        // it was set above.
+        val = shape.c_R6W(447);
+        bool filled = (val & 0x10) == 0x10;
+        if (!filled)
+        {
+            format.FillColor = System.Drawing.Color.Empty;
+        }
+        val = shape.c_R6W(511);
+        if (val != uint.MaxValue)
+        {
+            // The line is shown only when bit 0x8 is set. A clear bit means NoLine.
+            format.NoLine = (val & 0x8) == 0;
+        }
+        // This value is copied as-is, including uint.MaxValue when the property is absent.
+        format.c_C0W = shape.c_R6W(128);
+        val = shape.c_R6W(959);
+        if (val != uint.MaxValue)
+        {
+            format.c_NZW = (val & 0x20) == 0x20;
+        }
+        else
+        {
+            // This flag is always assigned. It is false when the property is absent, so a value
+            // left over from before does not survive.
+            format.c_NZW = false;
+        }
+
+        if (shape.c_RDX != null)
+        {
+            ReadAlignment(shape, format);
+        }
+        // Margins are read after alignment and are always attempted. Each side that is absent
+        // keeps its current value.
+        ReadInternalMargin(shape, format);
+    }
+    /// <summary>
+    /// Only the anchor's geometry, origin and wrapping are written here. Alignment, margins, colors
+    /// and line settings are not carried to the anchor.
+    /// </summary>
+    internal static void FromTextBoxFormat(c_G8A anchor, ComponentPro.Word.TextBoxFormat format)
+    {
+        anchor.c_KZW = (int)System.Math.Round(format.HorizontalPosition * 20f);
+            anchor.c_MZW = (int)System.Math.Round( format.VerticalPosition * 20f);
+        anchor.c_VQH = (int)System.Math.Round(format.Width * 20f);
+        anchor.c_PYL = (int)System.Math.Round( format.Height * 20f);
+        anchor.c_HZW = format.HorizontalOrigin;
+        anchor.c_JZW = format.VerticalOrigin;
+        anchor.c_OZW = format.TextWrappingStyle;
+            anchor.c_LZW = format.TextWrappingType;
+        anchor.c_NZW = format.c_NZW;
+            anchor.c_RZW = format.c_CC2;
+    }
+    private static void ReadAlignment(c_S9A shape, ComponentPro.Word.TextBoxFormat format)
+    {
+        // uint.MaxValue means "not set" for each alignment and origin field. Present values are
+        // cast straight to the model enums.
+        if (shape.c_RDX.c_A63 != uint.MaxValue)
+        {
+            format.HorizontalAlignment = (ComponentPro.Word.WordHorizontalAlignment)(int)shape.c_RDX.c_A63;
+        }
+        if (shape.c_RDX.c_B63 != uint.MaxValue)
+        {
+            format.VerticalAlignment = (ComponentPro.Word.WordVerticalAlignment)(int)shape.c_RDX.c_B63;
+        }
+        if (shape.c_RDX.c_C63 != uint.MaxValue)
+        {
+            format.HorizontalOrigin = (ComponentPro.Word.HorizontalOrigin)(int)shape.c_RDX.c_C63;
+        }
+        if (shape.c_RDX.c_D63 != uint.MaxValue)
+        {
+            format.VerticalOrigin = (ComponentPro.Word.VerticalOrigin)(int)shape.c_RDX.c_D63;
+        }
+    }
+    private static void ReadInternalMargin(c_S9A shape, ComponentPro.Word.TextBoxFormat format)
+    {
+        uint val = shape.c_R6W(129);
+        if (val != uint.MaxValue)
+        {
+            format.InternalMargin.Left = (float)val / 12700f;
+        }
+        val = shape.c_R6W(131);
+        if (val != uint.MaxValue)
+        {
+            format.InternalMargin.Right = (float)val / 12700f;
+        }
+        val = shape.c_R6W(130);
+        if (val != uint.MaxValue)
+        {
+            format.InternalMargin.Top = (float)val / 12700f;
+        }
+        val = shape.c_R6W(132);
+        if (val != uint.MaxValue)
+        {
+            format.InternalMargin.Bottom = (float)val / 12700f;
+        }
+    }
+}

@@ -1,0 +1,575 @@
+using System.Collections.Generic;
+using ComponentPro.Word;
+using System.IO;
+
+internal class c_D8A
+{
+   internal Dictionary<int, c_A8A> c_N6W
+   {
+      get
+      {
+         if (_shapesById == null) { _shapesById = new Dictionary<int, c_A8A>(); }
+         return _shapesById;
+      }
+   }
+
+   internal c_T8A c_T6W;
+   const int MainDrawingId = 1;
+   const int HeaderDrawingId = 2;
+   const int MainShapeIdBase = 1024;
+   const int HeaderShapeIdBase = 2048;
+   const int HeaderFirstFreeShapeId = 2050;
+   const int NextShapeIdBase = 3074;
+
+   internal c_C8A c_V6W;
+   Dictionary<int, c_A8A> _shapesById;
+   c_S9A _firstMainShape;
+
+   internal c_S9A c_ST1
+   {
+      get
+      {
+         if (_firstMainShape == null) { _firstMainShape = c_H6W(); }
+         return _firstMainShape;
+      }
+   }
+
+   internal c_D8A()
+   {
+      c_V6W = new c_C8A();
+      InitializeRecords();
+   }
+
+   internal c_D8A(Stream stream, Stream blipStream, int offset, int length) : this()
+   {
+      stream.Position = offset;
+      if (length != 0) { c_TYB(stream, length, blipStream); }
+   }
+
+   internal void c_TYB(Stream stream, int length, Stream blipStream)
+   {
+      long end = stream.Position + length;
+      c_T6W = c_GAB.c_RF7(stream) as c_T8A;
+      if (c_T6W == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
+      while (stream.Position < end)
+      {
+         int kind = stream.ReadByte();
+         c_R8A drawing = c_GAB.c_RF7(stream) as c_R8A;
+         if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
+         drawing.c_CAB = (c_CAB)kind;
+         c_V6W.Add(drawing);
+      }
+
+      RegisterAllShapes();
+      c_FG7(blipStream);
+   }
+
+   internal void c_FG7(Stream blipStream) {
+      foreach (c_R8A drawing in c_V6W) {
+         LoadBlips(drawing, blipStream);
+      }
+   }
+
+   internal void c_SC2(Stream stream)
+   {
+      if (c_T6W != null && c_T6W.c_X7A != null) {
+         c_B8A record = null;
+         for (int i = 0, count = c_T6W.c_X7A.c_YCG.Count; i < count; i++) {
+            record = (c_T6W.c_X7A.c_YCG[i]) as c_B8A;
+            if (record is c_M8A) {
+               (record as c_M8A).c_FOB(stream);
+            } else {
+               record.c_CG3(stream);
+            }
+         }
+      }
+   }
+
+   internal uint c_VC2(Stream stream)
+   {
+      if (c_T6W == null) { return 0; }
+      long start = stream.Position;
+      UpdateDrawingGroup();
+      WriteDrawingGroup(stream);
+      WriteDrawings(stream);
+
+      return (uint)(stream.Position - start);
+   }
+
+   internal void c_MG7(c_RDB documentType, c_B8A record)
+   {
+      if (c_T6W == null) { InitializeRecords(); }
+      c_W6W();
+      c_CAB kind = c_OG7(documentType);
+      c_R8A drawing = c_L6W(kind);
+      drawing.c_PG7.c_YCG.Add(record);
+      RegisterBlips(record as c_A8A);
+      c_EG7(record as c_A8A);
+   }
+
+   internal c_R8A c_L6W(c_CAB kind)
+   {
+      foreach (c_R8A drawing in c_V6W)
+      {
+         if (drawing.c_CAB == kind) { return drawing; }
+      }
+
+      return null;
+   }
+
+   internal void c_RG7()
+   {
+   }
+
+   internal void c_SG7()
+   {
+      if (c_V6W.Count > 1)
+      {
+         c_R8A drawing = c_V6W[1] as c_R8A;
+         if (drawing.c_CAB == c_CAB.B)
+         { c_V6W.RemoveAt(1); }
+         else
+         { throw new System.ArgumentException("Expected header drawing, but got something else."); }
+      }
+   }
+
+   internal c_A8A c_XE7(c_A8A container)
+   {
+      foreach (c_A8A drawing in c_V6W)
+      {
+         c_A8A found = drawing.c_XE7(container);
+         if (found != null) { return found; }
+      }
+      return null;
+   }
+
+   internal int c_VG7(int shapeId)
+   {
+      return c_WG7(shapeId).c_QE7;
+   }
+
+   internal void c_XG7(int shapeId, int value)
+   {
+      c_S9A shape = c_WG7(shapeId);
+      shape.c_QE7 = value;
+      c_P8A record = shape.c_TE7(c_GBB.O) as c_P8A;
+      if (record != null) { record.c_QE7 = value; }
+   }
+
+   internal c_A8A c_G0W(int shapeId)
+   {
+      c_S9A shape = c_WG7(shapeId);
+      if (shape == null)
+      { return null; }
+      else if (shape.c_K0W.c_GXA == c_BAB.OD && shape.c_K0W.c_QVG == true)
+      { return c_XE7(shape); }
+      return shape;
+   }
+
+   internal c_S9A c_WG7(int shapeId)
+   {
+      foreach (c_A8A drawing in c_V6W)
+      {
+         c_S9A shape = FindShapeContainer(drawing, shapeId);
+         if (shape != null) { return shape; }
+      }
+      return null;
+   }
+
+   internal c_BAB c_BH7(c_S9A shape)
+   {
+      return shape.c_K0W.c_GXA;
+   }
+
+   internal int c_BC2(ComponentPro.Word.WordDocument document, c_RDB documentType, int shapeId, int newShapeId)
+   {
+      c_A8A existing = null;
+
+      if (document.c_QWW.c_N6W.ContainsKey(newShapeId)) { existing = document.c_QWW.c_N6W[newShapeId]; }
+
+      while (existing != null)
+      {
+         if (document.c_QWW.c_N6W.ContainsKey(newShapeId))
+         {
+            existing = document.c_QWW.c_N6W[newShapeId];
+            newShapeId += 1;
+         }
+         else
+         { break; }
+      }
+      if (c_N6W.ContainsKey(shapeId))
+      {
+         c_A8A copy = (c_A8A)c_N6W[shapeId].c_HBC();
+         copy.c_SE7(newShapeId);
+         document.c_QWW.c_MG7(documentType, copy);
+      }
+      else
+      { return -1; }
+
+      return newShapeId;
+   }
+
+   internal void c_GH7()
+   {
+      foreach (c_A8A drawing in c_V6W)
+      { drawing.c_EF7(); }
+   }
+
+   internal void c_FE7(int shapeId, bool isHeader)
+   {
+      c_R8A drawing = c_L6W(isHeader ? c_CAB.B : c_CAB.A);
+      bool removed = false;
+      c_B8A record = null;
+      c_N6W.Remove(shapeId);
+      for (int i = 0, count = drawing.c_YCG.Count; i < count; i++)
+      {
+         if (removed) { return; }
+         record = drawing.c_YCG[i] as c_B8A;
+         if (record is c_S9A)
+         {
+            if (((record as c_S9A).c_K0W.c_SZW == shapeId))
+            {
+               drawing.c_YCG.Remove(record);
+               removed = true;
+            }
+         }
+         else if (record is c_A8A)
+         { removed = c_A8A.c_FE7(record as c_A8A, shapeId); }
+      }
+   }
+
+   internal void c_JH7(int index)
+   {
+      foreach (c_B8A record in c_T6W.c_YCG) {
+         if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
+            (record as c_L8A).c_YCG.RemoveAt(index - 1); //Since index starts from 0
+            break;
+         }
+      }
+   }
+   internal void c_S6W(int index, c_M8A blip)
+   {
+      foreach (c_B8A record in c_T6W.c_YCG) {
+         if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
+            
+            ((record as c_L8A).c_YCG[index - 1] as c_M8A).c_W7A.c_T0W = blip.c_W7A.c_T0W;
+            break;
+         }
+      }
+   }
+   internal c_S9A c_H6W()
+   {
+      c_R8A drawing = c_L6W(c_CAB.A);
+      if (drawing != null) {
+         foreach (c_B8A record in drawing.c_YCG) {
+            if (record is c_S9A) { return record as c_S9A; }
+         }
+      }
+      return null;
+   }
+
+   internal bool c_MH7(int index)
+   {
+      bool hasBlip = false;
+      if (c_T6W.c_X7A != null) {
+         c_L8A store = c_T6W.c_X7A as c_L8A;
+         if (store.c_YCG.Count >= index) {
+            c_M8A entry = (c_M8A)(store.c_YCG[index - 1]);
+            if (entry.c_W7A != null)
+               hasBlip = true;
+         }
+      }
+      return hasBlip;
+   }
+
+   private void LoadBlips(c_A8A container, Stream stream) {
+
+      for (int i = 0; i < container.c_YCG.Count; i++) {
+
+         c_B8A record = container.c_YCG[i] as c_B8A;
+         if (record is c_S9A) {
+            c_S9A shape= record as c_S9A;
+            if (shape.c_K0W != null) {
+               int index = GetBlipIndex(record as c_S9A);
+               if (index >= 0 && c_T6W.c_X7A != null && index < c_T6W.c_X7A.c_YCG.Count) {
+                  c_M8A entry = c_T6W.c_X7A.c_YCG[index] as c_M8A;
+                  if (entry != null) {
+                     entry.c_TYB(stream);
+                     shape.c_M0W = entry;
+                  }
+               }
+            }
+         }
+         if (record is c_A8A)  {
+            LoadBlips(record as c_A8A, stream);
+         }
+      }
+   }
+
+   private void UpdateDrawingGroup()
+   {
+      c_S8A header = c_T6W.c_SH7;
+      int shapeCount = 0;
+      header.c_UH7.Clear();
+
+      for (int i = 0; i < c_V6W.Count; i++)
+      {
+         c_R8A drawing = c_V6W[i] as c_R8A;
+         drawing.c_HG7();
+         if (drawing.c_CAB == c_CAB.B && drawing.c_VH7.c_WH7 <= 1)
+         {
+            c_FE7(HeaderShapeIdBase, true);
+            c_V6W.RemoveAt(i);
+            i--;
+            shapeCount--;
+         }
+         else
+         {
+            int count = CountShapes(drawing.c_PG7);
+            c_T6W.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.c_ZH7, count + 1));
+            shapeCount += count + 1;
+         }
+      }
+
+      header.c_AJ7 = c_V6W.Count;
+      header.c_WH7 = shapeCount;
+      header.c_BJ7 = (c_V6W.Count + 1) * MainShapeIdBase + 2;
+   }
+
+   private void WriteDrawingGroup(Stream stream)
+   {
+      c_T6W.c_CG3(stream);
+   }
+
+   private void WriteDrawings(Stream stream)
+   {
+      foreach (c_R8A drawing in c_V6W)
+      {
+         stream.WriteByte((byte)drawing.c_CAB);
+         drawing.c_CG3(stream);
+      }
+   }
+
+   internal void c_W6W()
+   {
+      if (c_L6W(c_CAB.A) == null)
+      { CreateDrawing(c_CAB.A, MainDrawingId, MainShapeIdBase); }
+
+      if (c_L6W(c_CAB.B) == null)
+      { CreateDrawing(c_CAB.B, HeaderDrawingId, HeaderShapeIdBase); }
+   }
+
+   private void InitializeRecords()
+   {
+      c_T6W = new c_T8A();
+      c_S8A header = new c_S8A();
+      c_T6W.c_YCG.Add(header);
+      c_T6W.c_YCG.Add(new c_L8A());
+   }
+
+   private void CreateDrawing(c_CAB kind, int drawingId, int shapeId)
+   {
+      c_R8A drawing = new c_R8A();
+      drawing.c_CAB = kind;
+      c_V6W.Add(drawing);
+      c_Q8A drawingRecord = new c_Q8A();
+      drawingRecord.c_ZH7 = drawingId;
+      drawingRecord.c_WH7 = 1;
+      drawingRecord.c_GJ7 = shapeId;
+      drawing.c_YCG.Add(drawingRecord);
+      c_U9A groupContainer = new c_U9A();
+      drawing.c_YCG.Add(groupContainer);
+      c_S9A groupShape = new c_S9A();
+      groupContainer.c_YCG.Add(groupShape);
+      c_T9A groupInfo = new c_T9A();
+      groupShape.c_YCG.Add(groupInfo);
+      c_R9A shapeRecord = new c_R9A();
+      shapeRecord.c_SZW = shapeId;
+      shapeRecord.c_QVG = true;
+      shapeRecord.c_KJ7 = true;
+      shapeRecord.c_GXA = c_BAB.OD;
+      groupShape.c_YCG.Add(shapeRecord);
+      c_N6W.Add(groupShape.c_K0W.c_SZW, groupShape);
+      if (kind == c_CAB.A) {
+         c_S9A background = new c_S9A();
+         drawing.c_YCG.Add(background.c_F6W());
+         c_N6W.Add(background.c_K0W.c_SZW, groupShape);
+      } 
+      drawing.c_YCG.Add(new c_Q9A());
+   }
+
+   private static c_S9A FindShapeContainer(c_A8A container, int shapeId)
+   {
+      c_B8A record = null;
+      for (int i = 0, count = container.c_YCG.Count; i < count; i++)
+      {
+         record = container.c_YCG[i] as c_B8A;
+         if (record is c_R9A)
+         {
+            c_R9A shapeRecord = record as c_R9A;
+            if (shapeRecord.c_SZW == shapeId) { return container as c_S9A; }
+         }
+         else if (record is c_A8A)
+         {
+            c_S9A found = FindShapeContainer(record as c_A8A, shapeId);
+            if (found != null) { return found; }
+         }
+      }
+      return null;
+   }
+
+   private void RegisterBlip(c_S9A shape)
+   {
+      if (shape.c_F5Z && shape.c_NJ7 != -1) { return; }
+
+      if (shape.c_M0W != null)
+      {
+         if (c_T6W.c_X7A == null) { c_T6W.c_YCG.Add(new c_L8A()); }
+         c_T6W.c_X7A.c_YCG.Add(shape.c_M0W as c_B8A);
+         if (shape.c_K0W.c_GXA == c_BAB.ZC)
+         {
+            shape.c_NJ7 = c_T6W.c_X7A.c_YCG.Count;
+         }
+         else
+         {
+            c_J8A blipId = shape.c_H0W.c_SMG[c_C2U.c_GBC] as c_J8A;
+            if (blipId != null) { blipId.c_GBC = (uint)c_T6W.c_X7A.c_YCG.Count; }
+         }
+      }
+   }
+
+   internal static c_CAB c_OG7(c_RDB documentType)
+   {
+      switch (documentType) {
+      case c_RDB.A:return c_CAB.A;
+      case c_RDB.C:return c_CAB.B;
+      default:throw new System.Exception("Windows.Media for " + documentType.ToString() + " document is not available");
+    }
+
+   }
+
+   private void RegisterBlips(c_A8A container)
+   {
+      if (container is c_S9A) { RegisterBlip(container as c_S9A); }
+      for (int i = 0; i < container.c_YCG.Count; i++)
+      {
+         c_B8A record = container.c_YCG[i] as c_B8A;
+         if (record is c_S9A) { RegisterBlip(record as c_S9A); }
+         else if (record is c_A8A) { RegisterBlips(record as c_A8A); }
+      }
+   }
+
+   private c_U8A CreateDefaultBackgroundBlip()
+   {
+      return new c_U8A { c_KMD = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
+   }
+
+   private void SetIdCluster(int drawingId, int count)
+   {
+      c_F8A cluster = new c_F8A(drawingId, count);
+      if (c_T6W.c_SH7.c_UH7.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
+      {
+         c_T6W.c_SH7.c_UH7.Add(cluster);
+      }
+   } 
+
+   private bool ReplaceIdCluster(int drawingId, c_F8A cluster)
+   {
+      int i = 0;
+      foreach (c_F8A existing in c_T6W.c_SH7.c_UH7)
+      {
+         if (existing.c_YJ7 == drawingId)
+         {
+            c_T6W.c_SH7.c_UH7[i] = cluster;
+            return true;
+         }
+         i++;
+      }
+      return false;
+   }
+
+   private int CountShapes(c_A8A container)
+   {
+      int count = 0;
+      foreach (c_B8A record in container.c_YCG)
+      {
+         if (record is c_S9A) { count++; }
+         else if (record is c_A8A) { count += CountShapes(record as c_A8A); }
+      }
+      return count;
+   }
+
+   //again header numbering from 1
+   private int GetBlipIndex(c_S9A shape)
+   {
+      uint blipId = shape.c_R6W(c_C2U.c_GBC);
+      if (blipId != uint.MaxValue)
+      { return (int)(blipId - 1); }
+
+      blipId = shape.c_R6W(c_C2U.R);
+      if (blipId != uint.MaxValue)
+      { return (int)(blipId - 1); }
+      return -1;
+   }
+
+   private void RegisterAllShapes()
+   {
+      foreach (c_R8A drawing in c_V6W)
+      { c_EG7(drawing as c_A8A); }
+   }
+
+   internal void c_EG7(c_A8A container)
+   {
+      if (container is c_S9A)
+      {
+         RegisterShape(container as c_S9A);
+         return;
+      }
+
+      foreach (c_B8A record in container.c_YCG)
+      {
+         if (record is c_A8A)
+         {
+            c_EG7(record as c_A8A);
+         }
+         if ((record is c_U9A))
+         {
+            c_U9A group = record as c_U9A;
+            if (!c_N6W.ContainsKey(group.c_K0W.c_SZW))
+            {
+               c_N6W.Add(group.c_K0W.c_SZW, group);
+            }
+         }
+      }
+   }
+
+   private void RegisterShape(c_S9A shape)
+   {
+      if (!c_N6W.ContainsKey(shape.c_K0W.c_SZW))
+      {
+         if (shape.c_K0W.c_QVG)
+         {
+            c_N6W.Add(shape.c_K0W.c_SZW, c_XE7(shape));
+         }
+         else
+         {
+            c_N6W.Add(shape.c_K0W.c_SZW, shape);
+         }
+      }
+   }
+
+   internal void c_ZNB()
+   {
+      if (_shapesById != null) { _shapesById.Clear(); _shapesById = null; }
+
+      c_R8A drawing = null;
+      for (int i = 0, count = c_V6W.Count; i < count; i++)
+      {
+         drawing = c_V6W[i] as c_R8A;
+         drawing.c_ZNB();
+         drawing = null;
+      }
+
+      if (c_T6W != null) { c_T6W.c_ZNB(); }
+   }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+
+using ComponentPro.Word;
+
+   internal class c_K8A : c_H8A
+   {
+      private int _length;
+      private byte[] _data;
+
+      internal byte[] c_GBC { get { return _data; } set { _data = value; } }
+
+      internal c_K8A(int propertyId, bool isBlipId, int length) : base(propertyId, isBlipId)
+      {
+         _length = length;
+      }
+
+      internal void c_AYD(Stream stream)
+      {
+         _data = new byte[_length];
+         stream.Read(_data, 0, _length);
+      }
+
+      internal override void c_FOB(Stream stream)
+      {
+         int header = c_QZB;
+         header |= c_EM7 ? 0x4000 : 0x0000;
+         header |= 0x8000;
+         c_TKE(stream, (short)header);
+         c_KRC(stream, _data.Length);
+      }
+
+      internal void c_F9V(Stream stream)
+      {
+         stream.Write(_data, 0, _data.Length);
+      }
+
+      internal override c_H8A c_HBC()
+      {
+         c_K8A copy = new c_K8A(c_QZB, c_EM7, _length);
+         copy._data = new byte[_length];
+         _data.CopyTo(copy._data, 0);
+         return copy;
+      }
+   }

@@ -1,0 +1,9 @@
+using ComponentPro.Word;
+
+   internal class c_N8A : c_U8A
+   {
+      internal c_N8A()
+      {
+         c_J5O.c_RJA = c_GBB.R;
+      }
+   }

@@ -1,0 +1,78 @@
+using System;
+
+[System.CLSCompliantAttribute(false)]
+internal class c_QCB : c_NCB
+{	
+    public bool c_WN8
+    {
+        get
+        {
+            var offset = c_BG8(c_QE8.c_T87, c_CH8.Length);
+            return c_PE8.c_W07.c_H77.c_PFQ.c_YS7(offset);
+        }
+    }
+
+    public c_QCB(c_GCB context)
+        : base(context)
+    {
+        c_Z1M = c_RDB.E;
+    }
+
+    public c_X3A c_GMX
+    {
+        get
+        {
+            return c_PE8.c_VGX.c_PFQ.c_OA7(c_S04);
+        }
+    }
+    public string c_HYG
+    {
+        get
+        {
+            return (c_PE8.c_VGX.c_PFQ.c_PA7(c_S04));
+        }
+    }
+    public int c_H7W
+    {
+        get
+        {
+            return c_PE8.c_VGX.c_PFQ.c_QA7(c_S04);
+        }
+    }
+    public int c_J7W
+    {
+        get
+        {
+            return c_PE8.c_VGX.c_PFQ.c_TA7(c_S04);
+        }
+    }
+
+    public override c_QDB c_W9W()
+    {
+        base.c_W9W();
+        // State F is forced at the last entry: with c_WLC = 4, c_S04 = 3 ends the section.
+        if (c_PE8.c_W07.c_H77.c_PFQ.c_WLC == c_S04 + 1)
+        {
+            c_DH8 = c_QDB.F;
+        }
+        return c_DH8;
+    }
+
+    public int c_FCC
+    {
+        get
+        {
+            return c_PE8.c_VGX.c_PFQ.c_MBG(c_S04);
+        }
+    }
+
+    /// <summary>
+    /// c_RE8 must be created before base.c_LN8 seeks to entry 0.
+    /// </summary>
+    protected override void c_LN8()
+    {
+        c_RE8 = new c_ZBB(c_PE8.c_W07);
+        base.c_LN8();
+    }
+
+}

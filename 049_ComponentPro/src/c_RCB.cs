@@ -1,0 +1,37 @@
+using System;
+
+[System.CLSCompliantAttribute(false)]
+internal class c_RCB : c_PCB
+{
+	public c_RCB(c_GCB context)
+        : base(context)
+    {
+    }
+
+    protected override bool c_TN8()
+    {
+        var offset = c_BG8(c_QE8.c_T87, c_CH8.Length);
+        // An offset of 0 counts as unavailable.
+        return c_PE8.c_W07.c_H77.c_QMX.c_YS7(offset) && offset != 0;
+    }
+
+    protected override void c_AEC()
+    {
+        c_Z1M = c_RDB.D;
+    }
+
+    protected override void c_UN8()
+    {
+        c_RE8 = new c_ACB(c_PE8.c_W07);
+    }
+
+    protected override bool c_VN8()
+    {
+        if (c_PE8.c_W07.c_H77.c_QMX.c_WLC != c_S04 + 1)
+        {
+            return false;
+        }
+        return true;
+    }
+
+}

@@ -1,0 +1,21 @@
+using System;
+
+[System.CLSCompliantAttribute(false)]
+internal class c_SCB : c_NCB
+{
+	public c_SCB(c_GCB context)
+        : base(context)
+    {
+        c_Z1M = c_RDB.F;
+    }
+
+    /// <summary>
+    /// c_RE8 must be created before base.c_LN8 seeks to entry 0.
+    /// </summary>
+    protected override void c_LN8()
+    {
+        c_RE8 = new c_BCB(c_PE8.c_W07);
+        base.c_LN8();
+    }
+
+}

@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+
+using ComponentPro.Word;
+
+   internal class c_U8A : c_B8A
+   {
+      private byte[] _data;
+
+      internal byte[] c_KMD { get { return _data; } set { _data = value; } }
+
+      protected override void c_YE7(Stream stream)
+      {
+         int length = c_J5O.c_QYB;
+         if (length < 0 || (stream.CanSeek && length > stream.Length - stream.Position))
+         { throw new System.ArgumentException("Record length exceeds the available data."); }
+         _data = new byte[length];
+         stream.Read(_data, 0, length);
+      }
+
+      protected override void c_ZE7(Stream stream)
+      {
+         stream.Write(_data, 0, _data.Length);
+      }
+
+      internal override c_B8A c_HBC()
+      {
+         c_U8A copy = new c_U8A();
+         copy._data = new byte[_data.Length];
+         _data.CopyTo(copy._data, 0);
+         copy.c_J5O = base.c_J5O.c_HBC();
+         return copy;
+      }
+
+      internal override void c_ZNB()
+      {
+         base.c_ZNB();
+         _data = null;
+      }
+   }

@@ -1,0 +1,251 @@
+namespace ComponentPro.Compression
+{
+    using ComponentPro.IO;
+    using ComponentPro.Resources;
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.IO;
+    using System.Text;
+
+    [Description("Tar class provides essential members to create and open TAR archive."), ToolboxItem(true), ToolboxBitmap(typeof(ComponentPro.Compression.Tar), "Tar.bmp")]
+    public class Tar : ArchiverBase
+    {
+        [Description("Occurs when an archive item with incorrect name or path detected.")]
+        public event EventHandler<IncorrectArchiveItemNameDetectedEventArgs> IncorrectArchiveItemNameDetected;
+
+        public Tar()
+        {
+        }
+
+        public Tar(string archiveFile) : this()
+        {
+            this.Open(archiveFile);
+        }
+
+        internal override void InitializeEntry(FileInfoBase fileInfo, ArchiveEntry entry)
+        {
+            base.InitializeEntry(fileInfo, entry);
+            TarEntry tarEntry = (TarEntry) entry;
+            if ((tarEntry.Attributes & FileAttributes.Directory) != ((FileAttributes) 0))
+            {
+                // In TAR headers the type flag '5' marks a directory.
+                tarEntry.TypeFlag = '5';
+            }
+        }
+
+        internal override void PreserveEntry(Stream dataOutput, Stream headerOutput, int sourceIndex, int targetIndex)
+        {
+            // The source header is written unchanged, then the padded data is copied straight from
+            // the archive stream.
+            this.EntryTable.SourceEntries[sourceIndex].WriteHeader(headerOutput, 0);
+            long size = this.EntryTable.Entries[targetIndex].Size;
+            // Entry data occupies whole 512-byte blocks, so the size is rounded up to copy the
+            // padding as well: 1000 becomes 1024, while 1024 and 0 stay unchanged.
+            long count = ((size / 0x200L) * 0x200L) + (((size % 0x200L) == 0L) ? 0 : 0x200);
+            StreamHelper.CopyWithProgress(dataOutput, this.ArchiveStream, count, this.SaveProgress, this, new SaveProgressEventArgs(this.AsyncOperation, SaveProgressState.PreserveFile, count));
+        }
+
+        internal override long GetEntryEndOffset(int index)
+        {
+            int lastIndex = this.EntryTable.Entries.Count - 1;
+            ArchiveEntry item = this.EntryTable.Entries[lastIndex];
+            long size = item.Size;
+            // Same 512-byte rounding as in PreserveEntry, so the end offset falls after the
+            // padding of the last entry in the table.
+            long paddedSize = ((size / 0x200L) * 0x200L) + (((size % 0x200L) == 0L) ? 0 : 0x200);
+            return ((item.HeaderOffset + item.GetHeaderSize()) + paddedSize);
+        }
+
+        internal override void WriteEntryData(ProgressFileItem progressItem, bool forComparison, ArchiveEntry entry, int bufferSize, Stream input, Stream output, ref long bytesProcessed, ref long totalBytesProcessed, ref uint crc)
+        {
+            TarEntryWriter writer = new TarEntryWriter(output, this.CodePage);
+            long size = entry.Size;
+            while (!progressItem.CheckForCancellation() && (bytesProcessed < size))
+            {
+                long remaining = size - bytesProcessed;
+                // Each pass handles at most bufferSize bytes.
+                long count = (remaining > bufferSize) ? ((long) bufferSize) : remaining;
+                if (this.Aborted)
+                {
+                    break;
+                }
+                byte[] buffer = new byte[count];
+                // A short read ends the loop, leaving bytesProcessed below the size.
+                if (input.Read(buffer, 0, (int) count) != count)
+                {
+                    break;
+                }
+                MemoryStream inputStream = new MemoryStream(buffer);
+                writer.WriteData(count, inputStream);
+                bytesProcessed += count;
+                totalBytesProcessed += count;
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, TransferState.TransferringFile, bytesProcessed, count, progressItem));
+            }
+            writer.Finish(entry.Size, false);
+            // No CRC is computed for TAR data, so the caller always receives 0.
+            crc = 0;
+        }
+
+        internal override ArchiveItem CreateArchiveItem()
+        {
+            return new ArchiveItem(this);
+        }
+
+        internal override ArchiveReader CreateReader(Stream stream, bool leaveOpen)
+        {
+            return new TarArchiveReader(stream);
+        }
+
+        internal override long GetBufferSize(ArchiveEntry entry)
+        {
+            // A fixed 2 MiB buffer (0x200000 bytes) is used for every entry.
+            return 0x200000L;
+        }
+
+        internal override ArchiveEntry CreateEntry(ArchiveItem item)
+        {
+            string fullName = item.FullName;
+            Encoding encoding = Encoding.GetEncoding(this.CodePage);
+            // A name is storable only if encoding and then decoding it gives back the same string.
+            // The loop keeps asking the handler until it supplies a storable name or sets Skip.
+            while (!fullName.Equals(encoding.GetString(encoding.GetBytes(fullName))))
+            {
+                IncorrectArchiveItemNameDetectedEventArgs e = new IncorrectArchiveItemNameDetectedEventArgs(fullName, this.AsyncOperation);
+                this.OnIncorrectArchiveItemNameDetected(e);
+                if (e.Skip)
+                {
+                    return null;
+                }
+                fullName = e.FullName;
+            }
+            return base.CreateEntry(item);
+        }
+
+        internal override ArchiveEntry CreateEmptyEntry()
+        {
+            return new TarEntry();
+        }
+
+        protected virtual void OnIncorrectArchiveItemNameDetected(IncorrectArchiveItemNameDetectedEventArgs e)
+        {
+            EventHandler<IncorrectArchiveItemNameDetectedEventArgs> eventHandler = this.IncorrectArchiveItemNameDetected;
+            if (eventHandler != null)
+            {
+                EventHelper.Raise(eventHandler, this, e);
+            }
+            else
+            {
+                // With no subscriber, unstorable names are skipped, so CreateEntry returns null
+                // for them.
+                e.Skip = true;
+            }
+        }
+
+        public override ArchiveItemCollection ListAll(SearchCondition searchCondition)
+        {
+            int num = 0;
+            ArchiveItemCollection items = new ArchiveItemCollection();
+            while (num < this.EntryTable.SourceEntries.Count)
+            {
+                TarEntry entry = (TarEntry) this.EntryTable.SourceEntries[num];
+                ArchiveItem ai = entry.ToArchiveItem(this);
+                // Entries with empty names are never listed.
+                if ((ai.Name.Length > 0) && ai.Matches(searchCondition))
+                {
+                    items.Add(ai);
+                }
+                num++;
+            }
+            return items;
+        }
+
+        protected internal override long TransferDataFromFileToStreamSync(bool forComparison, ProgressFileItem currentProgressFileItem, Stream output, AsyncOperation asyncOp)
+        {
+            this.EnsureOpen();
+            // Reading only from the start of an entry is supported, so any nonzero source offset
+            // is rejected.
+            if (currentProgressFileItem.SourceOffset > 0L)
+            {
+                throw new FileSystemNotSupportedException(string.Format("The '{0}' operation is not supported.", "Seek"));
+            }
+            FileInfoBase sourceFileInfo = currentProgressFileItem.SourceFileInfo;
+            TarEntry entry = this.FindEntry(sourceFileInfo.FullName) as TarEntry;
+            if (entry == null)
+            {
+                throw new FileSystemItemNotFoundException(sourceFileInfo);
+            }
+            long num = entry.Size;
+            // The entry's data begins right after its header.
+            this.ArchiveStream.Seek(entry.HeaderOffset + entry.GetHeaderSize(), SeekOrigin.Begin);
+            byte[] buffer = new byte[0x200];
+            // Data is read in 512-byte blocks, capped by the bytes left so the block padding is
+            // never copied. A 1000-byte entry reads 512 and then 488.
+            long count = Math.Min((long) buffer.Length, num);
+            while (!currentProgressFileItem.CheckForCancellation() && ((count > 0L) && !this.Aborted))
+            {
+                int num2;
+                if (!StreamUtil.TryRead(buffer, 0, (int) count, out num2, this.ArchiveStream))
+                {
+                    throw new ZipException("Read from stream failed.");
+                }
+                num -= num2;
+                if (!StreamUtil.TryWrite(buffer, 0, (int) count, output))
+                {
+                    throw new ZipException("Cannot write to stream.");
+                }
+                count = Math.Min((long) buffer.Length, num);
+                // Progress reports the bytes done so far, which is the entry size minus what
+                // remains.
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.ComparingFile : TransferState.TransferringFile, entry.Size - num, (long) num2, currentProgressFileItem));
+            }
+            return entry.Size;
+        }
+
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        public override FileChecksumType[] GetSupportedChecksumTypes()
+        {
+            // No checksum types are offered, which matches GetFileChecksumSync always throwing.
+            return new FileChecksumType[0];
+        }
+
+        protected internal override string GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp)
+        {
+            throw new FileSystemNotSupportedException("GetFileChecksum");
+        }
+
+        protected internal override void SetLastWriteTimeSync(string path, DateTime lastWriteTime, AsyncOperation asyncOp)
+        {
+            this.EnsureOpen();
+            TarEntry entry = this.FindEntry(path) as TarEntry;
+            if (entry == null)
+            {
+                throw new FileSystemItemNotFoundException(path);
+            }
+            this.BeginUpdate();
+            try
+            {
+                entry.LastWriteTime = lastWriteTime;
+                // Only the first change sets the state, so an entry already marked as modified
+                // keeps its current state.
+                if (!entry.Modified)
+                {
+                    entry.Modified = true;
+                    entry.State = EntryState.Modified;
+                }
+                this.EndUpdate();
+            }
+            catch
+            {
+                // On any failure the pending update is cancelled before the exception is rethrown.
+                this.CancelUpdate();
+                throw;
+            }
+        }
+
+        public override string ToString()
+        {
+            return this.BuildDisplayString("Tar");
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using ComponentPro.IO;
+
+namespace ComponentPro.Compression
+{
+    internal class ItemsCollection : ItemsCollectionBase
+    {
+        /// <summary>
+        /// Removes the file or directory at the specified index from the archive.
+        /// </summary>
+        /// <param name="index">The index of the file or directory to remove.</param>
+        public override void Remove(int index)
+        {
+            // The "as" cast makes entries that are not gzip headers skip the stream cleanup and go
+            // straight to base removal.
+            Gzip.CentralDirectoryHeader cdh = this[index] as Gzip.CentralDirectoryHeader;
+            // Close destination file stream if opened for this item
+            if (cdh != null && cdh.NeedToDestroyDestinationStream)
+            {
+                string tempName = null;
+                // The file name is read before Close because the stream is the only source of the
+                // temp path.
+                System.IO.FileStream ts = cdh.DestinationStream as System.IO.FileStream;
+                if (ts != null)
+                    tempName = ts.Name;
+
+                if (cdh.DestinationStream != null)
+                    cdh.DestinationStream.Close();
+
+                if (!String.IsNullOrEmpty(tempName))
+                {
+                    if (((FileSystem)DiskFileSystem.Default).FileExists(tempName))
+                    {
+                        try
+                        {
+                            // Errors while deleting the temp file are ignored, so that the entry
+                            // is still removed from the collection.
+                            ArchiverBase.FileCanBeDeletedIfCreatedAsTemporary(tempName);
+                        }
+                        catch { };
+                    }
+                }
+            }
+
+            base.Remove(index);
+        }
+    }
+}

@@ -1,0 +1,330 @@
+using System.IO;
+
+namespace ComponentPro.Zip
+{
+// <summary>
+// This class handles the Zip64 Extended Information Extra Field entry (APPNOTE section 4.5.3).
+// </summary>
+        internal class c_ew : c_x
+        {
+            // <summary>
+            // The Header ID for the Zip64 extra record.
+            // </summary>
+            private const ushort HeaderId = 1;
+
+            // <summary>
+            /// Original uncompressed file size.
+            // </summary>
+            private long uncompressedSize;
+            // <summary>
+            /// Compressed size of file.
+            // </summary>
+            private long compressedSize;
+            // <summary>
+            /// Relative offset of the local header.
+            // </summary>
+            private long localHeaderOffset;
+            // <summary>
+            /// Number of the disk on which the file starts.
+            // </summary>
+            private uint startDiskNumber;
+
+            // <summary>
+            // Create a Zip64 data extra with the given values.
+            // </summary>
+            public c_ew(long uncompressedSize, long compressedSize, long localHeaderOffset, uint startDiskNumber)
+            {
+                // Absent values are marked by sentinels, not zero: -1 for a size or offset and
+                // uint.MaxValue for the disk number. GetDataSize and GetData leave out any value
+                // holding its sentinel. The parameterless overload passes zeros, which count as
+                // present.
+                mi = 1;
+                this.compressedSize = compressedSize;
+                this.uncompressedSize = uncompressedSize;
+                this.localHeaderOffset = localHeaderOffset;
+                this.startDiskNumber = startDiskNumber;
+            }
+
+            // <summary>
+            // Create an empty Zip64 data extra (not very useful as it is).
+            // </summary>
+            public c_ew() : this(0L, 0L, 0L, 0u)
+            {
+            }
+
+            public static c_ew c_8bbdfe68(Stream stream, c_et entry)
+            {
+                // c_y consumes the two-byte tag before calling this, so the stream is positioned
+                // at the data-size word.
+                BinaryReader binaryReader = new BinaryReader(stream);
+                ushort dataSize = binaryReader.ReadUInt16();
+                ushort bytesRead = 0;
+                // These sentinels survive into the new object for any value not in the record, so
+                // those values stay out when it is written again.
+                long uncompressed = -1L;
+                long compressed = -1L;
+                long offset = -1L;
+                uint diskNumber = uint.MaxValue;
+                // An 8-byte value is present only where the entry's own 32-bit field holds
+                // 4294967295 (uint.MaxValue). The values always come in this order: uncompressed
+                // size, compressed size, local header offset.
+                if (entry.get_UncompressedSize() == 4294967295L)
+                {
+                    uncompressed = binaryReader.ReadInt64();
+                    bytesRead += 8;
+                }
+                if (entry.get_CompressedSize() == 4294967295L)
+                {
+                    compressed = binaryReader.ReadInt64();
+                    bytesRead += 8;
+                }
+                if (entry.get_RelativeLocalHeaderOffset() == 4294967295L)
+                {
+                    offset = binaryReader.ReadInt64();
+                    bytesRead += 8;
+                }
+                // The disk number is read only when the declared size exceeds the bytes consumed
+                // so far. Example: dataSize 28 with all three sizes escaped leaves 28 - 24 = 4
+                // bytes for it.
+                if (bytesRead < dataSize)
+                {
+                    diskNumber = binaryReader.ReadUInt32();
+                }
+
+                return new c_ew(uncompressed, compressed, offset, diskNumber);
+            }
+
+            // <summary>
+            /// Get the size of this Zip64 data extra.
+            // </summary>
+            public override int c_98c7be4e(c_w forFormat)
+            {
+                // For format c_w.a with neither size set, the field is left out entirely and takes
+                // no bytes.
+                if (forFormat == c_w.a && compressedSize == -1 && uncompressedSize == -1)
+                {
+                    return 0;
+                }
+                return base.c_98c7be4e(forFormat);
+            }
+
+
+            // <summary>
+            // Write this field, including its header, to a byte array.
+            // </summary>
+            public override byte[] c_fefe03ab(c_w format)
+            {
+                if (format == c_w.b)
+                {
+                    return base.c_fefe03ab(format);
+                }
+                // The buffer length comes from c_98c7be4e(format). A MemoryStream over a fixed
+                // array cannot grow, so that size must match the bytes written below or the write
+                // throws NotSupportedException.
+                byte[] array = new byte[c_98c7be4e(format)];
+                MemoryStream output = new MemoryStream(array);
+                BinaryWriter binaryWriter = new BinaryWriter(output);
+                // The order is tag, data size, then data.
+                binaryWriter.Write(mi);
+                binaryWriter.Write(c_409b2aec(format));
+                binaryWriter.Write(c_67d2d61f(format));
+                return array;
+            }
+
+            // <summary>
+            // Get the data section of this field.
+            // </summary>
+            public override byte[] c_67d2d61f(c_w format)
+            {
+                return GetData(format);
+            }
+
+            // <summary>
+            // Gets the serialized size of DataSize.
+            /// Takes into account of any fields that are not used for particular file formats.
+            // </summary>
+            public override ushort c_409b2aec(c_w format)
+            {
+                return GetDataSize(format);
+            }
+
+            // <summary>
+            // Write this class to the stream, whilst taking into account
+            // the version number of the zip file format being written.
+            // </summary>
+            public override void c_a24a0127(Stream stream, long position, c_w format)
+            {
+                if (format == c_w.b)
+                {
+                    base.c_a24a0127(stream, position, format);
+                    return;
+                }
+                if (GetDataSize(format) >= 0)
+                {
+                    // A non-zero position is an absolute offset to seek to. At 0, only format
+                    // c_w.a is written, at the stream's current position and without seeking.
+                    if (position != 0L)
+                    {
+                        stream.Position = position;
+                        BinaryWriter binaryWriter = new BinaryWriter(stream);
+                        binaryWriter.Write(mi);
+                        binaryWriter.Write(GetDataSize(format));
+                        binaryWriter.Write(GetData(format));
+                        return;
+                    }
+                    if (format == c_w.a)
+                    {
+                        BinaryWriter binaryWriter2 = new BinaryWriter(stream);
+                        binaryWriter2.Write(mi);
+                        binaryWriter2.Write(GetDataSize(format));
+                        binaryWriter2.Write(GetData(format));
+                    }
+                }
+            }
+
+            public override object Clone()
+            {
+
+                // The constructor sets mi again, but mk has to be copied across by hand.
+                return new c_ew(uncompressedSize, compressedSize, localHeaderOffset, startDiskNumber) { mk = mk }
+               ;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public long get_UncompressedFileSize()
+            {
+                return uncompressedSize;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public void set_UncompressedFileSize(long value)
+            {
+                uncompressedSize = value;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public long get_CompressedFileSize()
+            {
+                return compressedSize;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public void set_CompressedFileSize(long value)
+            {
+                compressedSize = value;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public long get_LocalHeaderOffset()
+            {
+                return localHeaderOffset;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public void set_LocalHeaderOffset(long value)
+            {
+                localHeaderOffset = value;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public uint get_StartDiskNumber()
+            {
+                return startDiskNumber;
+            }
+
+            [System.Runtime.CompilerServices.SpecialName]
+            public void set_StartDiskNumber(uint value)
+            {
+                startDiskNumber = value;
+            }
+
+            protected override byte[] Data
+            {
+                get
+                {
+                    // Data and DataSize serialize with the c_w.b layout.
+                    return GetData(c_w.b);
+                }
+            }
+
+            protected override ushort DataSize
+            {
+                get
+                {
+                    return GetDataSize(c_w.b);
+                }
+            }
+
+            private ushort GetDataSize(c_w format)
+            {
+                // Format c_w.a carries only the two sizes, and always as a pair: 16 bytes if
+                // either is set, else 0. The offset and disk number are never counted here.
+                if (format == c_w.a)
+                {
+                    if (uncompressedSize <= -1 && compressedSize <= -1)
+                    {
+                        return 0;
+                    }
+                    return 16;
+                }
+                // Other formats add 8 for each long that is not -1, and 4 for a disk number below
+                // uint.MaxValue. Example: both sizes and the offset set with the disk number
+                // absent gives 8 + 8 + 8 = 24. This must stay in step with GetData.
+                ushort num = 0;
+                if (uncompressedSize > -1)
+                {
+                    num += 8;
+                }
+                if (compressedSize > -1)
+                {
+                    num += 8;
+                }
+                if (localHeaderOffset > -1)
+                {
+                    num += 8;
+                }
+                if (startDiskNumber < uint.MaxValue)
+                {
+                    num += 4;
+                }
+                return num;
+            }
+
+            private byte[] GetData(c_w format)
+            {
+                MemoryStream memoryStream = new MemoryStream();
+                BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
+                if (format == c_w.a)
+                {
+                    // When either size is set, both are written, uncompressed first, so the pair
+                    // is always 16 bytes. An unset one goes out as -1.
+                    if (uncompressedSize >= 0 || compressedSize >= 0)
+                    {
+                        binaryWriter.Write(uncompressedSize);
+                        binaryWriter.Write(compressedSize);
+                    }
+                }
+                else
+                {
+                    // This order matches the order c_8bbdfe68 reads the values in.
+                    if (uncompressedSize > -1)
+                    {
+                        binaryWriter.Write(uncompressedSize);
+                    }
+                    if (compressedSize > -1)
+                    {
+                        binaryWriter.Write(compressedSize);
+                    }
+                    if (localHeaderOffset > -1)
+                    {
+                        binaryWriter.Write(localHeaderOffset);
+                    }
+                    if (startDiskNumber < uint.MaxValue)
+                    {
+                        binaryWriter.Write(startDiskNumber);
+                    }
+                }
+                return memoryStream.ToArray();
+            }
+        }
+}

@@ -1,0 +1,72 @@
+/// <summary>
+/// Holds the entry headers read from one stream and writes them back, each followed by an 8-byte
+/// trailer.
+/// </summary>
+internal class c_en : c_bk
+{
+    readonly c_l ZipReader;
+    readonly int m_Encoding;
+    c_bj _ItemsArray;
+    c_bj _ItemsArrayBackup;
+    public c_en(System.IO.Stream readStream)
+    {
+        m_Encoding = ComponentPro.Compression.ArchiverBase.ah;
+        ZipReader = new c_l(readStream, m_Encoding);
+        ItemsArray = new c_gl();
+        ItemsArrayBackup = new c_gl();
+    }
+    public c_bj ItemsArray
+    {
+        get { return _ItemsArray; }
+        set { _ItemsArray = value; }
+    }
+    public c_bj ItemsArrayBackup
+    {
+        get { return _ItemsArrayBackup; }
+        set { _ItemsArrayBackup = value; }
+    }
+    public void ReadLocalFileHeader()
+    {
+        c_em ItemToRead = new c_em();
+        ZipReader.ReadHeaderFromFile(ref ItemToRead);
+        ItemsArray.c_c2a74cd5(ItemToRead);
+    }
+    public void ReadLocalFileData()
+    {
+        for (int xCounter = 0; xCounter < ItemsArray.Count; ++xCounter)
+        {
+            ReadLocalFileDataForCurrentItem(((c_em)ItemsArray[xCounter]).DestinationStream, xCounter);
+        }
+    }
+    public void ReadLocalFileData(System.IO.Stream destinationStream)
+    {
+        for (int xCounter = 0; xCounter < ItemsArray.Count; ++xCounter)
+        {
+            ReadLocalFileDataForCurrentItem(((c_em)ItemsArray[xCounter]).DestinationStream, xCounter);
+        }
+    }
+    private void ReadLocalFileDataForCurrentItem( System.IO.Stream destinationStream, int currentElement)
+    {
+        c_em currentZippedItem = (c_em)ItemsArray[currentElement];
+
+        // The destination must support seeking. The header is rewritten in place at the entry's
+        // offset, then the compressed data is skipped.
+        destinationStream.Seek(currentZippedItem.RelativeLocalHeaderOffset, System.IO.SeekOrigin.Begin);
+
+
+        currentZippedItem.WriteLocalHeaderToStream(destinationStream, 0);
+
+        destinationStream.Seek(currentZippedItem.RelativeLocalHeaderOffset + currentZippedItem.GetLocalFileHeaderSize() + currentZippedItem.CompressedSize, System.IO.SeekOrigin.Begin);
+
+        byte[] advancedEncryptionCode = new byte[8];
+
+        System.IO.BinaryWriter bw = new System.IO.BinaryWriter( new System.IO.MemoryStream(advancedEncryptionCode));
+        // Trailer: CRC-32, then the uncompressed size modulo 2^32, both little-endian, which is
+        // what c_l reads from the last 8 bytes. E.g. a size of 0x140000000 is stored as
+        // 0x40000000.
+        bw.Write(currentZippedItem.Crc32);
+        bw.Write((uint)(currentZippedItem.UncompressedSize % 0x100000000));
+        if (!c_q.c_a24a0127(advancedEncryptionCode, 0, advancedEncryptionCode.Length, destinationStream))
+            throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
+    }
+}

@@ -1,0 +1,36 @@
+internal class c_p
+{
+    readonly int m_Encoding;
+    readonly c_eo Header;
+    string _FileName;
+    public string FileName
+    {
+        get { return _FileName; }
+        set { _FileName = value; }
+    }
+    public c_p(int m_Encoding)
+    {
+        this.m_Encoding = m_Encoding;
+        Header = new c_eo(m_Encoding);
+        // Tar long-name entry: type 'L' with this fixed name, whose data is the real file name.
+        Header.FileName = "././@LongLink";
+        Header.TypeFlag = 'L';
+        Header.LastModification = System.DateTime.Now;
+    }
+    public void WriteEntry(System.IO.Stream streamToWrite)
+    {
+        System.IO.MemoryStream newMemoryStream = new System.IO.MemoryStream(System.Text.Encoding.GetEncoding(m_Encoding).GetBytes(_FileName));
+        // The size passed is the name's character count, which equals the encoded bytes only in
+        // single-byte code pages.
+        new c_o(streamToWrite, m_Encoding).WriteEntry(newMemoryStream, _FileName.Length, Header.FileName, Header.UserId , Header.GroupId, Header.Mode, Header.LastModification, Header.TypeFlag);
+    }
+
+    /// <summary>
+    /// Total amount of bytes should be written due to the filename length.
+    /// </summary>
+    public int GetWriteSize()
+    {
+        // E.g. 600 characters give 512 + 512 + 512 = 1536.
+        return 512 + (_FileName.Length / 512) * 512 + ((_FileName.Length % 512 == 0) ? 0 : 512);
+    }
+}

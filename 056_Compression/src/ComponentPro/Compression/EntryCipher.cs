@@ -1,0 +1,68 @@
+using System.IO;
+using c_x = ComponentPro.Compression.c_x;
+namespace ComponentPro.Compression
+{
+    internal abstract class EntryCipher
+    {
+        private c_be transformMode;
+
+        public byte[] Key
+        {
+            get
+            {
+                return this.GetKey();
+            }
+        }
+
+        public string Password
+        {
+            get
+            {
+                return this.GetPassword();
+            }
+        }
+
+        public abstract void SetPassword(string password);
+
+        public abstract bool CheckPassword(string password, c_et entry);
+
+        public abstract byte[] GetKey();
+
+        public abstract string GetPassword();
+
+        public virtual void Initialize(c_be mode, c_et entry)
+        {
+            transformMode = mode;
+        }
+
+        public c_be TransformMode
+        {
+            get
+            {
+                return transformMode;
+            }
+        }
+
+        public abstract void Reset();
+
+        public abstract int Encrypt(byte[] input, int inputOffset, int count, byte[] output, int outputOffset);
+
+        public abstract int Decrypt(byte[] input, int inputOffset, int count, byte[] output, int outputOffset);
+
+        public abstract byte[] GetHeader();
+
+        public abstract void ReadHeader(Stream stream, long position);
+
+        public abstract int GetHeaderSize();
+
+        public abstract byte[] GetTrailer();
+
+        public abstract void ReadTrailer(Stream stream, long position);
+
+        public abstract int GetTrailerSize();
+
+        public abstract bool IsCorrupted(c_et entry, uint crc);
+
+        public abstract c_x CreateExtraField();
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Cipher type with no behaviour beyond its base class.
+/// </summary>
+class DefaultCipher : Cipher
+{
+    public DefaultCipher()
+    {
+    }
+}

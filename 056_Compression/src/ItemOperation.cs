@@ -1,0 +1,13 @@
+/// <summary>
+/// Operation pending on an archive entry.
+/// </summary>
+enum ItemOperation
+{
+    None = 0,
+    Add = 1,
+    MemoryAdd = 2,
+    MemoryDelete = 3,
+    MemoryRename = 4,
+    Rename = 5,
+    Remove = 6
+}

@@ -1,0 +1,12 @@
+using System;
+
+
+/// <summary>
+/// Exception with no message or data.
+/// </summary>
+class ProtectionException : Exception
+{
+    public ProtectionException() : base()
+    {
+    }    
+}

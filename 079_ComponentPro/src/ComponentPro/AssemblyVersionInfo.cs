@@ -1,0 +1,12 @@
+using System;
+
+namespace ComponentPro {
+    internal sealed class AssemblyVersionInfo {
+        public const int BuildYear = 2020;
+        public const int BuildMonth = 3;
+        public const int BuildDay = 19;
+        public const string Platform = ".NET CF";
+        public const string Version = "7.2.20.234";
+        public const string ProductName = "BounceInspector";
+    }
+}

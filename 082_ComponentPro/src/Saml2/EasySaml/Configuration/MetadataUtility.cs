@@ -1,0 +1,6 @@
+namespace ComponentPro.Saml2.EasySaml.Configuration
+{
+    public static class MetadataUtility
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Has only one member.
+/// </summary>
+internal enum StreamMode {
+	Default
+}

@@ -1,0 +1,7 @@
+namespace ComponentPro.Encryption
+{
+    internal enum PasswordDeriveType
+    {
+        Derived
+    }
+}

@@ -1,0 +1,13 @@
+namespace ComponentPro.HtmlToPdf
+{
+    /// <summary>
+    /// Exposes whether callbacks may run on the calling threads instead of being marshalled.
+    /// </summary>
+    internal interface ICbkImpl
+    {
+        bool InvokeFromCurrentThreads
+        {
+            get;
+        }
+    }
+}

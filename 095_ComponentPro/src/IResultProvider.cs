@@ -1,0 +1,7 @@
+internal interface IResultProvider<T>
+{
+    /// <summary>
+    /// Implementations may block until the value is available.
+    /// </summary>
+    T Result { get; }
+}

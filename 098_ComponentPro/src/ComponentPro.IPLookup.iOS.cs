@@ -1,0 +1,14 @@
+/// <summary>
+/// Compile-time constants are copied into calling assemblies, so a change only reaches callers once
+/// they are rebuilt.
+/// </summary>
+internal sealed class BuildInfo {
+    public const int Year = 2020;
+    public const int Month = 3;
+    public const int Day = 19;
+    public const string Platform = "Xamarin.iOS";
+    public const string Version = "7.2.40.234";
+    public const string ProductName = "IPLookup";
+    public BuildInfo() {
+    }
+}

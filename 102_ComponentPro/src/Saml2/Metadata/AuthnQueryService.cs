@@ -1,0 +1,40 @@
+using System;
+using System.Xml;
+using ComponentPro.Saml;
+
+namespace ComponentPro.Saml2.Metadata
+{
+    public class AuthnQueryService : Endpoint
+    {
+        public AuthnQueryService() : base()
+        {
+        }
+
+        public AuthnQueryService( XmlElement xmlElement ) : base( xmlElement )
+        {
+            if ( !IsValid( xmlElement ) )
+            {
+                throw new SamlException( SamlExceptionStatus.XmlIsNotAnAuthnQueryService );
+            }
+        }
+
+        public AuthnQueryService( string binding, string location, string responseLocation )
+            : base( binding, location, responseLocation ) {
+        }
+
+        public static bool IsValid( XmlElement xmlElement ) {
+            // The name and namespace are compared exactly; the prefix is ignored.
+            return xmlElement.LocalName.Equals( @"AuthnQueryService" ) &&
+                xmlElement.NamespaceURI.Equals( "urn:oasis:names:tc:SAML:2.0:metadata" );
+        }
+
+        public override XmlElement GetXml(XmlDocument xmlDocument)
+        {
+            XmlElement xmlElement = xmlDocument.CreateElement("md", "AuthnQueryService", "urn:oasis:names:tc:SAML:2.0:metadata");
+
+            base.UpdateXml(xmlElement);
+
+            return xmlElement;
+        }
+    }
+}

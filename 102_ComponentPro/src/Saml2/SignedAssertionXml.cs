@@ -1,0 +1,45 @@
+using System.Xml;
+using System.Text;
+using System.Security.Cryptography.Xml;
+
+namespace ComponentPro.Saml2
+{
+    internal class SignedAssertionXml : SignedXml
+    {
+        public SignedAssertionXml()
+            : base()
+        {
+        }
+
+        public SignedAssertionXml(XmlDocument xmlDocument)
+            : base(xmlDocument)
+        {
+        }
+
+        public SignedAssertionXml(XmlElement element)
+            : base(element)
+        {
+        }
+
+        public override XmlElement GetIdElement(XmlDocument doc, string id)
+        {
+            if (doc == null) return null;
+            StringBuilder sb = new StringBuilder();
+            sb.AppendFormat("//*[local-name(.) = '{0}' and namespace-uri(.) = '{1}' and @{2}={3}]", "AssertionSignedXml", "urn:oasis:names:tc:SAML:2.0:assertion", "ID", ToXPathLiteral(id));
+
+            string query = sb.ToString();
+            XmlElement idElement = (XmlElement)doc.SelectSingleNode(query);
+            if (idElement == null) Core.Trace("AssertionSignedXml ID '{0}' is not present", id);
+
+            return idElement;
+        }
+
+        private static string ToXPathLiteral(string value)
+        {
+            if (value == null) value = string.Empty;
+            if (value.IndexOf('\'') < 0) return "'" + value + "'";
+            if (value.IndexOf('"') < 0) return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
+        }
+    }
+}

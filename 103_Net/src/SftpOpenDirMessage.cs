@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+using ComponentPro.Net;
+
+/// <summary>
+/// Request to open a directory for listing by path.
+/// </summary>
+internal class SftpOpenDirMessage : c_LU
+{
+    private uint requestId;
+    private string path;
+
+    public override void c_MBB(c_PW writer)
+    {
+        // Field order is fixed: type byte, request id, path.
+        c_LU.c_MBB(writer, (byte)SSH_FXP.OPENDIR);
+        c_LU.c_MBB(writer, this.requestId);
+        c_LU.c_MBB(writer, this.path);
+    }
+
+    public SftpOpenDirMessage(uint requestId, string path)
+    {
+        this.requestId = requestId;
+        this.path = path;
+    }
+
+    public override string ToString()
+    {
+        return String.Format(CultureInfo.InvariantCulture,
+            "SSH_FXP_OPENDIR (Id:{0}, Path:'{1}')", this.requestId, this.path);
+    }
+}

@@ -1,0 +1,10 @@
+using ComponentPro;
+
+/// <summary>
+/// Download is 0, so a default value means Download.
+/// </summary>
+internal enum TransferDirection
+{
+    Download,
+    Upload
+}

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Text;
+
+namespace ComponentPro.Net
+{
+  internal class ScpMessage
+  {
+    private readonly long accessTimeUnix;
+    private readonly long fileLength;
+    private readonly string fileName;
+    private readonly string message;
+    private readonly string mode;
+    private readonly long modificationTimeUnix;
+    private readonly ScpCommand command;
+
+    /// <summary>
+    /// Only the commands that have no arguments are allowed here.
+    /// </summary>
+    public ScpMessage(ScpCommand command)
+    {
+      switch (command)
+      {
+        case ComponentPro.Net.ScpCommand.SetSuccess:
+        case ComponentPro.Net.ScpCommand.FinishDirectory:
+          this.command = command;
+          break;
+        default:
+          throw new System.ArgumentException("Expected value is ScpCommand.SetSuccess or ScpCommand.FinishDirectory", "command");
+      }
+    }
+
+    public ScpMessage(ScpCommand command, string message)
+    {
+      if (command != ComponentPro.Net.ScpCommand.SetWarning && command != ComponentPro.Net.ScpCommand.SetFatalError)
+        throw new System.ArgumentException("Expected value is ScpCommand.SetWarning or ScpCommand.SetFatalError", "command");
+
+      if (message == null)
+        throw new System.ArgumentNullException("message");
+
+      this.command = command;
+      this.message = message;
+    }
+
+    public ScpMessage(ScpCommand command, long modificationTimeUnix, long accessTimeUnix)
+    {
+      if (command != ComponentPro.Net.ScpCommand.SetTime)
+        throw new System.ArgumentException("Expected value is ScpCommand.SetTime", "command");
+
+      this.command = command;
+      this.modificationTimeUnix = modificationTimeUnix;
+      this.accessTimeUnix = accessTimeUnix;
+    }
+
+    public ScpMessage(ScpCommand command, string prsiMode, long fileSize, string fileName)
+    {
+      if (command != ComponentPro.Net.ScpCommand.CreateFile && command != ComponentPro.Net.ScpCommand.CreateDirectory)
+        throw new System.ArgumentException("Expected value is ScpCommand.CreateFile or ScpCommand.CreateDirectory", "command");
+
+      if (prsiMode == null)
+        throw new System.ArgumentNullException("mode");
+
+      if (fileName == null)
+        throw new System.ArgumentNullException("filename");
+
+      this.command = command;
+      this.mode = prsiMode;
+      this.fileLength = fileSize;
+      this.fileName = fileName;
+    }
+
+    public byte[] GetBytes(System.Text.Encoding encoding)
+    {
+      // Every header line ends with a newline, which is how ReceiveCommand splits tokens.
+      string s = this.ToString() + "\n";
+      return encoding.GetBytes(s);
+    }
+
+    private static System.DateTime FromUnixTime(long seconds)
+    {
+      System.DateTime epoc = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+
+      return epoc.AddSeconds(seconds);
+    }
+
+    override public string ToString()
+    {
+      switch (this.command)
+      {
+        case ScpCommand.CreateFile:
+          return "C" + this.mode + " " + this.fileLength + " " + this.fileName;
+        case ScpCommand.CreateDirectory:
+          // A directory header always sends size 0.
+          return "D" + this.mode + " 0 " + this.fileName;
+        case ScpCommand.FinishDirectory:
+          return "E";
+        case ScpCommand.SetTime:
+          // The two zero fields are the sub-second parts, in the same layout ReceiveCommand
+          // parses.
+          return "T" + this.modificationTimeUnix + " 0 " + this.accessTimeUnix + " 0 ";
+        default:
+          // This text is used for kinds that have no wire form, such as status bytes.
+          return "X";
+      }
+    }
+
+    public static string GetCommandName(ScpCommand command)
+    {
+      // Command 0 is shown as OK. Printable bytes are shown as their character and everything else
+      // as hex. For example 0x0A is shown as "(0A)".
+      if ((byte) command == 0)
+        return "OK";
+      else if ((byte) command > 32 && (byte) command < 127)
+        return string.Format("{0}", (char) (byte) command);
+      else
+        return string.Format("({0:X2})", (int) (byte) command);
+    }
+
+    public ScpCommand Command
+    {
+      get
+      {
+        return this.command;
+      }
+    }
+
+    public long FileLength
+    {
+      get
+      {
+        return this.fileLength;
+      }
+    }
+
+    public string Filename
+    {
+      get
+      {
+        return this.fileName;
+      }
+    }
+
+    /// <summary>
+    /// This reads the access time even though the name says modified. LastWriteTimeUtc is the one
+    /// that uses the modification time.
+    /// </summary>
+    public System.DateTime LastModifiedTimeUtc
+    {
+      get
+      {
+        return FromUnixTime(this.accessTimeUnix);
+      }
+    }
+
+    public System.DateTime LastWriteTimeUtc
+    {
+      get
+      {
+        return FromUnixTime(this.modificationTimeUnix);
+      }
+    }
+
+    public string Message
+    {
+      get
+      {
+        return this.message;
+      }
+    }
+
+    public string Mode
+    {
+      get
+      {
+        return this.mode;
+      }
+    }
+
+  }
+}

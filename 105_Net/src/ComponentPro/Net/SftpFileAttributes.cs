@@ -1,0 +1,712 @@
+using System;
+
+namespace ComponentPro.Net
+{
+	/// <summary>
+	/// Represents file attributes returned by SFTP server.
+	/// </summary>
+	public class SftpFileAttributes
+	{
+		#region Fields
+
+		internal const uint FileTypeMask = 0xF000;
+		private const uint PermissionMask = 0xFFF;
+
+		private uint accessed;
+		internal bool hasAccessed;
+		private uint created;
+		internal bool hasCreated;
+		private c_c flags;
+		private uint groupId;
+		private string group;
+		private uint modified;
+		internal bool hasModified;
+		private uint permissions;
+		internal long size;
+		private uint userId;
+		private string user;
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Initializes a new instance of the SftpFileAttributes class that is empty.
+		/// </summary>
+		public SftpFileAttributes()
+		{
+		}
+
+		internal SftpFileAttributes(uint permissions)
+		{
+			this.permissions = permissions;
+		}
+
+		/// <summary>
+		/// Reads attributes in wire order. Each field is read only when its flag is set, so the
+		/// read order must match the packet layout or every later field shifts.
+		/// </summary>
+		internal SftpFileAttributes(c_ik buffer, int version)
+		{
+			uint flags = buffer.c_b35243b2();
+			// Only the flag bits inside this mask are kept; any other bits sent by the server are
+			// dropped.
+			this.flags = (c_c)(flags & 0x800001ff);
+
+			// Version 4 and later send a type byte before the size. It is turned into file-type
+			// bits plus default permission bits, which a later permission field may replace.
+			if (version >= 4)
+			{
+				int type = buffer.c_858535f1();
+				switch (type)
+				{
+					case 0x1:
+						this.permissions = (uint)SftpFileType.RegularFile;
+						break;
+					case 0x2:
+						this.permissions = (uint)SftpFileType.Directory | 0x40;
+						break;
+					case 0x3:
+						this.permissions = (uint)SftpFileType.Symlink;
+						break;
+				}
+				// These bits are added for every type, including an unrecognized type where no
+				// file-type bits were set.
+				this.permissions |= 0x180;
+			}
+
+			if ((this.flags & c_c.b) == c_c.b)
+			{
+				this.size = buffer.c_22cbce63();
+			}
+
+			if (version >= 4)
+			{
+				if ((this.flags & c_c.j) == c_c.j)
+				{
+					this.user = buffer.c_faf71511();
+					this.group = buffer.c_faf71511();
+				}
+			}
+			else
+			{
+				if ((this.flags & c_c.c) == c_c.c)
+				{
+					this.userId = buffer.c_b35243b2();
+					this.groupId = buffer.c_b35243b2();
+				}
+			}
+
+			if ((this.flags & c_c.d) == c_c.d)
+			{
+				uint permissions = buffer.c_b35243b2();
+				// Permissions without file-type bits are merged, so the type taken from the type
+				// byte survives. Permissions that carry type bits replace everything.
+				if ((permissions & FileTypeMask) == 0)
+				{
+					this.permissions |= permissions;
+				}
+				else
+				{
+					this.permissions = permissions;
+				}
+			}
+
+			if (version >= 4)
+			{
+				if ((this.flags & c_c.e) == c_c.e)
+				{
+					long permissions = buffer.c_22cbce63();
+					// 64-bit times are clamped into the unsigned 32-bit range, so a negative time
+					// becomes 0.
+					this.accessed = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
+					this.hasAccessed = true;
+
+					// When flag k is set, each time is followed by an extra 32-bit value. It is
+					// read and dropped only to keep the buffer position right.
+					if ((this.flags & c_c.k) == c_c.k)
+					{
+						buffer.c_b35243b2();
+					}
+				}
+
+				if ((this.flags & c_c.g) == c_c.g)
+				{
+					long permissions = buffer.c_22cbce63();
+					this.created = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
+					this.hasCreated = true;
+
+					if ((this.flags & c_c.k) == c_c.k)
+					{
+						buffer.c_b35243b2();
+					}
+				}
+
+				if ((this.flags & c_c.h) == c_c.h)
+				{
+					long permissions = buffer.c_22cbce63();
+					this.modified = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
+					this.hasModified = true;
+
+					if ((this.flags & c_c.k) == c_c.k)
+					{
+						buffer.c_b35243b2();
+					}
+				}
+			}
+			else
+			{
+				// Before version 4, flag e carries the access and modify times together, always as
+				// a pair.
+				if ((this.flags & c_c.e) == c_c.e)
+				{
+					this.accessed = buffer.c_b35243b2();
+					this.hasAccessed = true;
+					this.modified = buffer.c_b35243b2();
+					this.hasModified = true;
+				}
+			}
+
+			// This field is read and discarded only to advance the buffer.
+			if ((this.flags & c_c.i) == c_c.i)
+			{
+				buffer.c_5193cead();
+			}
+
+			// A count followed by that many pairs of values, all skipped. A count of 0 reads
+			// nothing more.
+			if ((this.flags & c_c.l) == c_c.l)
+			{
+				uint count = buffer.c_b35243b2();
+				for (int n = 0; n < count; n++)
+				{
+					buffer.c_5193cead();
+					buffer.c_5193cead();
+				}
+			}
+		}
+
+		/// <summary>
+		/// DateTime.MinValue means unset; the matching has-flag then stays false.
+		/// </summary>
+		internal SftpFileAttributes(long size, uint permissions, DateTime accessed, DateTime modified, DateTime created)
+		{
+			this.size = size;
+			this.permissions = permissions;
+
+			if (accessed != DateTime.MinValue)
+			{
+				this.accessed = ToUnixTime(accessed);
+				this.hasAccessed = true;
+			}
+
+			if (modified != DateTime.MinValue)
+			{
+				this.modified = ToUnixTime(modified);
+				this.hasModified = true;
+			}
+
+			if (created != DateTime.MinValue)
+			{
+				this.created = ToUnixTime(created);
+				this.hasCreated = true;
+			}
+		}
+
+		/// <summary>
+		/// Years before 1970 give 0. Other times become UTC seconds since 1970, clamped to the uint
+		/// range; 1970-01-02 00:00 UTC gives 86400.
+		/// </summary>
+		private static uint ToUnixTime(DateTime time)
+		{
+			if (time.Year < 1970)
+			{
+				return 0;
+			}
+			return (uint)Math.Max(0.0d, Math.Min((time.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds, 4294967295.0));
+		}
+
+		/// <summary>
+		/// Shifts the modified and access times by the difference between the current local UTC
+		/// offset and the offset at each stored time. For example, now at UTC+2 and a stored time
+		/// at UTC+1 adds 3600 seconds. Each time is read before its field changes.
+		/// </summary>
+		internal void c_33696baf()
+		{
+			DateTime lastWriteTime = LastWriteTime;
+			DateTime now = DateTime.Now;
+			TimeSpan diff = now - now.ToUniversalTime() - (lastWriteTime - lastWriteTime.ToUniversalTime());
+			this.modified = (uint)(this.modified + (long)diff.TotalSeconds);
+			DateTime accessed = Accessed;
+			DateTime now2 = DateTime.Now;
+			diff = now2 - now2.ToUniversalTime() - (accessed - accessed.ToUniversalTime());
+			this.accessed = (uint)(this.accessed + (long)diff.TotalSeconds);
+		}
+
+		/// <summary>
+		/// Treats an entry with no file-type bits as a regular file.
+		/// </summary>
+		internal void c_17f84a4b()
+		{
+			if ((this.permissions & FileTypeMask) == 0)
+			{
+				this.permissions |= (uint)SftpFileType.RegularFile;
+			}
+		}
+
+		/// <summary>
+		/// Negative IDs are rejected because they are stored unsigned. Setting flag c makes the IDs
+		/// get written.
+		/// </summary>
+		public void SetUserAndGroup(int userId, int groupId)
+		{
+			if (userId < 0)
+			{
+				throw new ArgumentOutOfRangeException("userId", userId, "Argument is out of range of valid values.");
+			}
+
+			if (groupId < 0)
+			{
+				throw new ArgumentOutOfRangeException("groupId", groupId, "Argument is out of range of valid values.");
+			}
+
+			this.userId = (uint)userId;
+			this.groupId = (uint)groupId;
+			this.flags |= c_c.c;
+		}
+
+		/// <summary>
+		/// Setting flag j makes the names get written on version 4 and later.
+		/// </summary>
+		public void SetUserAndGroup(string user, string group)
+		{
+			if (user == null)
+			{
+				throw new ArgumentNullException("user");
+			}
+			if (group == null)
+			{
+				throw new ArgumentNullException("group");
+			}
+
+			this.user = user;
+			this.group = group;
+			this.flags |= c_c.j;
+		}
+
+		/// <summary>
+		/// Whole days and the remaining seconds are added separately, then the result is converted
+		/// to local time.
+		/// </summary>
+		private static DateTime FromUnixTime(uint seconds)
+		{
+			int days = (int)(seconds / 86400);
+			int miliseconds = (int)(seconds % 86400);
+
+			DateTime date = new DateTime(1970, 1, 1);
+			date = date.AddDays(days);
+			date = date.AddSeconds(miliseconds);
+			return date.ToLocalTime();
+		}
+
+		/// <summary>
+		/// Stores contents of object into SFTP packet.
+		/// </summary>
+		/// <param name="writer">Packet that object must be written to.</param>
+		/// <param name="context"></param>
+		internal void c_759a07c9(c_ig writer, c_bc context)
+		{
+			int version = context.Version;
+			c_c flags = this.flags;
+
+			if (version >= 4)
+			{
+				// Version 4 keeps access and modify times apart. Flag e always becomes the modify
+				// flag, and the access flag is kept for every brand except WsFtp.
+				if ((flags & c_c.e) == c_c.e)
+				{
+					flags &= ~c_c.e;
+					flags |= c_c.h;
+
+					if (context.Brand != SftpServerBrand.WsFtp)
+					{
+						flags |= c_c.e;
+					}
+				}
+
+				// Version 4 sends owner names, so the numeric-ID flag becomes the name flag. Any
+				// name that is unset is written as its ID in decimal text.
+				if ((flags & c_c.c) == c_c.c)
+				{
+					flags &= ~c_c.c;
+					flags |= c_c.j;
+				}
+			}
+			else
+			{
+				// Creation time is not sent before version 4.
+				flags &= ~c_c.g;
+			}
+
+			// The flag word is masked before it is written, so set flags outside the mask are not
+			// announced.
+			c_ij.c_759a07c9(writer, ((uint)flags & 0xbf));
+
+			if (version >= 4)
+			{
+				c_bb type;
+				// The type byte comes from the file-type bits. Any other type maps to c_bb.e.
+				SftpFileType fileType = (SftpFileType)(int)(this.permissions & FileTypeMask);
+				switch (fileType)
+				{
+					case SftpFileType.RegularFile:
+						type = c_bb.a;
+						break;
+					case SftpFileType.Directory:
+						type = c_bb.b;
+						break;
+					case SftpFileType.Symlink:
+						type = c_bb.c;
+						break;
+					default:
+						type = c_bb.e;
+						break;
+				}
+				c_ij.c_759a07c9(writer, (byte)type);
+			}
+
+			if ((flags & c_c.b) == c_c.b)
+			{
+				c_ij.c_759a07c9(writer, this.size);
+			}
+
+			if (version >= 4)
+			{
+				if ((flags & c_c.j) == c_c.j)
+				{
+					if (this.user != null)
+					{
+						c_ij.c_759a07c9(writer, this.user);
+					}
+					else
+					{
+						c_ij.c_759a07c9(writer, this.userId.ToString());
+					}
+
+					if (this.group != null)
+					{
+						c_ij.c_759a07c9(writer, this.group);
+					}
+					else
+					{
+						c_ij.c_759a07c9(writer, this.groupId.ToString());
+					}
+				}
+			}
+			else if ((flags & c_c.c) == c_c.c)
+			{
+				c_ij.c_759a07c9(writer, this.userId);
+				c_ij.c_759a07c9(writer, this.groupId);
+			}
+
+			if ((flags & c_c.d) == c_c.d)
+			{
+				c_ij.c_759a07c9(writer, this.permissions);
+			}
+
+			if (version >= 4)
+			{
+				if ((flags & c_c.e) == c_c.e)
+				{
+					// Version 4 writes each time as a 64-bit value.
+					c_ij.c_759a07c9(writer, (long)this.accessed);
+				}
+
+				if ((flags & c_c.g) == c_c.g)
+				{
+					c_ij.c_759a07c9(writer, (long)this.created);
+				}
+
+				if ((flags & c_c.h) == c_c.h)
+				{
+					c_ij.c_759a07c9(writer, (long)this.modified);
+				}
+			}
+			else
+			{
+				if ((flags & c_c.e) == c_c.e)
+				{
+					c_ij.c_759a07c9(writer, this.accessed);
+					c_ij.c_759a07c9(writer, this.modified);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Properties
+
+		internal DateTime Accessed
+		{
+			get
+			{
+				return FromUnixTime(this.accessed);
+			}
+		}
+
+		/// <summary>
+		/// Gets the creation time of the file. 
+		/// </summary>
+		public DateTime Created
+		{
+			get
+			{
+				return FromUnixTime(this.created);
+			}
+			set
+			{
+				// The value is converted to UTC before the range check. Years outside 1970 to 2099
+				// are rejected.
+				value = value.ToUniversalTime();
+				if (value.Year < 1970 || value.Year > 2099)
+				{
+					throw new ArgumentOutOfRangeException("value", value, "Index is out of the bounds of an array.");
+				}
+
+				this.created = ToUnixTime(value);
+				this.hasCreated = true;
+				this.flags |= c_c.g;
+			}
+		}
+
+		internal c_c Flags
+		{
+			get
+			{
+				return this.flags;
+			}
+		}
+
+		public string Group
+		{
+			get
+			{
+				return this.group;
+			}
+		}
+
+		public int GroupId
+		{
+			get
+			{
+				return (int)this.groupId;
+			}
+		}
+
+		internal bool HasAccessed
+		{
+			get
+			{
+				return this.hasAccessed;
+			}
+		}
+
+		internal bool HasCreated
+		{
+			get
+			{
+				return this.hasCreated;
+			}
+		}
+
+		internal bool HasModified
+		{
+			get
+			{
+				return this.hasModified;
+			}
+		}
+
+		/// <summary>
+		/// Gets  the last write time of the file.
+		/// </summary>
+		public DateTime LastWriteTime
+		{
+			get
+			{
+				return FromUnixTime(this.modified);
+			}
+			set
+			{
+				value = value.ToUniversalTime();
+				if (value.Year < 1970 || value.Year > 2099)
+				{
+					throw new ArgumentOutOfRangeException("value", value, "Index is out of the bounds of an array.");
+				}
+
+				// Setting the last write time also sets the access time to the same value, because
+				// flag e sends both together.
+				this.modified = ToUnixTime(value);
+				this.hasModified = true;
+				this.accessed = ToUnixTime(value);
+				this.hasAccessed = true;
+				this.flags |= c_c.e;
+			}
+		}
+
+		public SftpFilePermissions Permissions
+		{
+			get
+			{
+				// Only the low permission bits are exposed; the file-type bits are dropped.
+				return (SftpFilePermissions)(int)(this.permissions & PermissionMask);
+			}
+			set
+			{
+				// Replaces all stored bits, including the file-type bits.
+				this.permissions = (uint)value;
+				this.flags |= c_c.d;
+			}
+		}
+
+		internal uint RawPermissions
+		{
+			get
+			{
+				return this.permissions;
+			}
+			set
+			{
+				this.permissions = value;
+			}
+		}
+
+		internal long Size
+		{
+			get
+			{
+				return this.size;
+			}
+			set
+			{
+				this.size = value;
+				this.flags |= c_c.b;
+			}
+		}
+
+		public string User
+		{
+			get
+			{
+				return this.user;
+			}
+		}
+
+		public int UserId
+		{
+			get
+			{
+				return (int)this.userId;
+			}
+		}
+
+		#endregion
+	}
+
+  /// <summary>
+  /// Represents file system information returned by SFTP server.
+  /// </summary>
+  public class SftpFileSystemInfo
+	{
+		#region Methods
+
+		/// <summary>
+		/// Block counts are stored as they are, with no multiplication. BlockSize, IsReadOnly and
+		/// FileSystemId stay null.
+		/// </summary>
+		internal SftpFileSystemInfo(long? totalBlocks, long? freeBlocks, long? freeBlocksForUser, int? blockSize)
+		{
+			this.TotalSpace = totalBlocks;
+			this.FreeSpace = freeBlocks;
+			this.FreeSpaceForUser = freeBlocksForUser;
+		}
+
+		internal SftpFileSystemInfo(
+			long? totalBlocks,
+			long? blockSize,
+			long? freeBlocks,
+			long? freeBlocksForUser,
+			long? fileSystemId,
+			bool isReadOnly)
+		{
+			// Nullable multiplication gives null if either operand is null. For example, 1000
+			// blocks × 4096 gives 4,096,000 bytes.
+			this.TotalSpace = totalBlocks * blockSize;
+			this.FreeSpace = freeBlocks * blockSize;
+			this.FreeSpaceForUser = freeBlocksForUser * blockSize;
+			this.BlockSize = blockSize;
+			this.IsReadOnly = isReadOnly;
+			this.FileSystemId = fileSystemId;
+		}
+
+		#endregion
+
+		#region Properties
+
+		/// <summary>
+		/// Gets the block size in bytes of the file system, if known.
+		/// </summary>
+		public long? BlockSize
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the file system identifier, if known.
+		/// </summary>
+		public long? FileSystemId
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the amount of free avaialble bytes in the file system, if known.
+		/// </summary>
+		public long? FreeSpace
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the amount of available free space available to the current account, if known.
+		/// </summary>
+		public long? FreeSpaceForUser
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets a value indicating whether the file system is read-only, if known.
+		/// </summary>
+		public bool? IsReadOnly
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Gets the total size in bytes of the file system, if known.
+		/// </summary>
+		public long? TotalSpace
+		{
+			get;
+			private set;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Two-value enumeration starting at zero.
+/// </summary>
+internal enum c_cc : int
+{
+    a,
+    b
+}

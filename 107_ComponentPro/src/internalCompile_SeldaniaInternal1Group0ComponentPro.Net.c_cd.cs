@@ -1,0 +1,12 @@
+/// <summary>
+/// Six values starting at zero.
+/// </summary>
+internal enum c_cd : int
+{
+    a,
+    b,
+    c,
+    d,
+    e,
+    f
+}

@@ -1,0 +1,46 @@
+using System;
+
+/// <summary>
+/// Packet carrying a single binary string.
+/// </summary>
+internal class BinaryValuePacket : Packet
+{
+    private readonly byte[] value;
+
+    /// <summary>
+    /// Constructs a new packet holding the given bytes.
+    /// </summary>
+    /// <param name="bytes">The bytes to send.</param>
+    public BinaryValuePacket(byte[] bytes) : base(c_co.j)
+    {
+        // The array is kept by reference, not copied.
+        value = bytes;
+    }
+
+    /// <summary>
+    /// Constructs a new packet from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    public BinaryValuePacket(c_if data) : base(c_co.j)
+    {
+        try
+        {
+            // Reads a length-prefixed byte string.
+            value = data.c_c3ea32ad();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_daf67898(value);
+    }
+
+    /// <summary>
+    /// Gets the bytes stored in this packet.
+    /// </summary>
+    public byte[] Value { get { return value; } }
+}

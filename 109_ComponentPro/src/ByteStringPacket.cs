@@ -1,0 +1,43 @@
+using System;
+
+/// <summary>
+/// Packet carrying a single byte string.
+/// </summary>
+internal class ByteStringPacket : Packet
+{
+    private byte[] bytes;
+
+    /// <summary>
+    /// Constructs a new packet from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    public ByteStringPacket(c_if data) : base(c_co.n)
+    {
+        try
+        {
+            // Reads one length-prefixed byte string; a parse failure becomes a protocol error.
+            bytes = data.c_c3ea32ad();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    /// <summary>
+    /// Constructs a new packet holding the given bytes.
+    /// </summary>
+    /// <param name="value">The bytes to send.</param>
+    public ByteStringPacket(byte[] value) : base(c_co.n)
+    {
+        // Holds the caller's array without copying, so later changes to it show in the payload.
+        bytes = value;
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_daf67898(bytes);
+    }
+
+    public byte[] Bytes { get { return bytes; } }
+}

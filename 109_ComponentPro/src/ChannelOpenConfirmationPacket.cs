@@ -1,0 +1,52 @@
+using System;
+
+/// <summary>
+/// Channel open confirmation.
+/// </summary>
+internal class ChannelOpenConfirmationPacket : Packet
+{
+    private uint maximumPacketSize;
+    private int recipientChannel;
+    private int senderChannel;
+    private uint initialWindowSize;
+
+    public ChannelOpenConfirmationPacket(c_if data) : base(c_co.bk)
+    {
+        try
+        {
+            // Channel numbers are read signed, while window and maximum packet size are read
+            // unsigned.
+            recipientChannel = data.c_fe98c5a6();
+            senderChannel = data.c_fe98c5a6();
+            initialWindowSize = data.c_69beebce();
+            maximumPacketSize = data.c_69beebce();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(c_co.bk)
+    {
+        recipientChannel = recipient;
+        senderChannel = sender;
+        initialWindowSize = windowSize;
+        // Locally built confirmations always advertise a 65536-byte maximum packet size.
+        maximumPacketSize = 65536;
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        // Order is recipient, sender, window, maximum packet size; it must match the parse order.
+        data.c_759a07c9(recipientChannel);
+        data.c_759a07c9(senderChannel);
+        data.c_25a5bb06(initialWindowSize);
+        data.c_25a5bb06(maximumPacketSize);
+    }
+
+    public int RecipientChannel { get { return recipientChannel; } }
+    public int SenderChannel { get { return senderChannel; } }
+    public uint InitialWindowSize { get { return initialWindowSize; } }
+    public uint MaximumPacketSize { get { return maximumPacketSize; } }
+}

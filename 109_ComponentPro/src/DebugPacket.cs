@@ -1,0 +1,41 @@
+using System;
+
+/// <summary>
+/// Debug message.
+/// </summary>
+internal class DebugPacket : Packet
+{
+    private readonly string languageTag;
+    private readonly bool alwaysDisplay;
+    private readonly string message;
+
+    public DebugPacket(c_if data) : base(c_co.d)
+    {
+        try
+        {
+            // Field order is flag, message, language tag; it must match WritePayload.
+            alwaysDisplay = data.c_c30cebec();
+            message = data.c_c451aec8();
+            languageTag = data.c_c451aec8();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public DebugPacket(bool alwaysDisplay, string message) : base(c_co.d)
+    {
+        this.alwaysDisplay = alwaysDisplay;
+        this.message = message;
+        // Outgoing messages always carry an empty language tag.
+        languageTag = "";
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_759a07c9(alwaysDisplay);
+        data.c_759a07c9(message);
+        data.c_759a07c9(languageTag);
+    }
+}

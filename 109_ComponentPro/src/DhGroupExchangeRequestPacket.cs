@@ -1,0 +1,78 @@
+using System;
+
+/// <summary>
+/// Diffie-Hellman group exchange request.
+/// </summary>
+internal class DhGroupExchangeRequestPacket : Packet
+{
+    private readonly int maximumSize;
+    private readonly int minimumSize;
+    private readonly int preferredSize;
+
+    /// <summary>
+    /// Constructs a new request that only carries the preferred group size.
+    /// </summary>
+    public DhGroupExchangeRequestPacket(int preferred) : base(c_co.i)
+    {
+        preferredSize = preferred;
+        // The legacy request carries only the preferred size, so the bounds are derived. Example:
+        // preferred 1024 gives 512..2048; preferred 4096 gives 512..4096; preferred 256 gives
+        // 256..2048.
+        minimumSize = Math.Min(512, preferredSize);
+        maximumSize = Math.Max(2048, preferredSize);
+    }
+
+    /// <summary>
+    /// Constructs a new request object from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    /// <param name="packetTypeParameter">The packet type.</param>
+    public DhGroupExchangeRequestPacket(c_if data, c_co packetTypeParameter) : base(packetTypeParameter)
+    {
+        try
+        {
+            // Type c_co.i is the old single-value form; any other type reads minimum, preferred
+            // and maximum in that order.
+            if (PacketType == c_co.i)
+            {
+                preferredSize = data.c_fe98c5a6();
+                minimumSize = Math.Min(512, preferredSize);
+                maximumSize = Math.Max(2048, preferredSize);
+            }
+            else
+            {
+                minimumSize = data.c_fe98c5a6();
+                preferredSize = data.c_fe98c5a6();
+                maximumSize = data.c_fe98c5a6();
+            }
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        // The old form writes only the preferred size; the derived bounds stay local and must not
+        // go on the wire.
+        if (PacketType != c_co.i)
+        {
+            data.c_759a07c9(minimumSize);
+        }
+        data.c_759a07c9(preferredSize);
+        if (PacketType != c_co.i)
+        {
+            data.c_759a07c9(maximumSize);
+        }
+    }
+
+    public bool IsOldRequest { get { return PacketType == c_co.i; } }
+
+
+    public int MinimumSize { get { return minimumSize; } }
+
+    public int MaximumSize { get { return maximumSize; } }
+
+    public int PreferredSize { get { return preferredSize; } }
+}

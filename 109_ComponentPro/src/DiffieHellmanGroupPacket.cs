@@ -1,0 +1,51 @@
+using System;
+
+/// <summary>
+/// Diffie-Hellman key exchange group.
+/// </summary>
+internal class DiffieHellmanGroupPacket : Packet
+{
+    private readonly byte[] generator;
+    private readonly byte[] modulus;
+
+    /// <summary>
+    /// Constructs a new DiffieHellmanGroupExchange object from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    /// <param name="packetCode">The packet type.</param>
+    public DiffieHellmanGroupPacket(c_if data, c_co packetCode) : base(packetCode)
+    {
+        try
+        {
+            // Modulus p comes before generator g; both are multiple-precision numbers.
+            modulus = data.c_19bbef13();
+            generator = data.c_19bbef13();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public DiffieHellmanGroupPacket(byte[] modulus, byte[] generator, c_co packetCode) : base(packetCode)
+    {
+        this.modulus = modulus;
+        this.generator = generator;
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_c5f4a398(modulus);
+        data.c_c5f4a398(generator);
+    }
+
+    /// <summary>
+    /// Gets the generator g for the group.
+    /// </summary>
+    public byte[] G { get { return generator; } }
+
+    /// <summary>
+    /// Gets the modulus p for the group.
+    /// </summary>
+    public byte[] P { get { return modulus; } }
+}

@@ -1,0 +1,36 @@
+using System;
+
+/// <summary>
+/// Global request.
+/// </summary>
+internal class GlobalRequestPacket : Packet
+{
+    private string requestName;
+    private bool wantReply;
+    private byte[] requestData;
+
+    public GlobalRequestPacket(c_if data) : base(c_co.bg)
+    {
+        try
+        {
+            requestName = data.c_c451aec8();
+            wantReply = data.c_c30cebec();
+            // Everything after the reply flag is taken as raw request data, so request-specific
+            // fields are not parsed here.
+            requestData = data.c_2ccbfb2();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_759a07c9(requestName);
+        data.c_759a07c9(wantReply);
+        data.c_759a07c9(requestData);
+    }
+
+    public bool WantReply { get { return wantReply; } }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// User authentication query packet.
+/// </summary>
+internal class InfoRequestPacket : Packet
+{
+    private string languageTag;
+    private string name;
+    private bool[] echos;
+    private string instruction;
+    private string[] prompts;
+
+    public InfoRequestPacket(c_if data) : base(c_co.bc)
+    {
+        try
+        {
+            name = data.c_c451aec8();
+            instruction = data.c_c451aec8();
+            languageTag = data.c_c451aec8();
+            // A negative count means a value above int.MaxValue and is rejected before the loop.
+            int num = data.c_fe98c5a6();
+            if (num < 0)
+            {
+                throw new OverflowException();
+            }
+            List<string> promptList = new List<string>();
+            List<bool> echoList = new List<bool>();
+            for (int i = 0; i < num; i++)
+            {
+                // Each prompt is immediately followed by its echo flag, so both lists grow
+                // together and stay the same length.
+                promptList.Add(data.c_c451aec8());
+                echoList.Add(data.c_c30cebec());
+            }
+            prompts = promptList.ToArray();
+            echos = echoList.ToArray();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(c_co.bc)
+    {
+        this.name = name;
+        this.instruction = instruction;
+        languageTag = "";
+        this.prompts = prompts;
+        this.echos = echos;
+        // Prompts and echo flags must pair one to one; WritePayload indexes echos by the prompt
+        // index.
+        if (this.prompts.Length != this.echos.Length)
+        {
+            throw new c_ck(false, c_cp.k, "Number of prompts and echos mismatch.");
+        }
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_759a07c9(name);
+        data.c_759a07c9(instruction);
+        // The stored language tag is not written; an empty one is always sent.
+        data.c_759a07c9("");
+        int num = prompts.Length;
+        data.c_25a5bb06((uint)num);
+        for (int i = 0; i < num; i++)
+        {
+            string prompt = prompts[i];
+            // A null prompt is sent as an empty string so the writer never sees null.
+            if (prompt == null)
+            {
+                prompt = "";
+            }
+            data.c_759a07c9(prompt);
+            data.c_759a07c9(echos[i]);
+        }
+    }
+
+    public bool[] Echos { get { return echos; } }
+    public string Name { get { return name; } }
+
+    public string Instruction { get { return instruction; } }
+
+    public string[] Prompts { get { return prompts; } }
+}

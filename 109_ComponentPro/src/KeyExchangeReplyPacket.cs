@@ -1,0 +1,49 @@
+using System;
+
+/// <summary>
+/// Key exchange reply.
+/// </summary>
+internal abstract class KeyExchangeReplyPacket : Packet
+{
+    private byte[] signature;
+    private byte[] hostKey;
+    private byte[] publicValue;
+
+
+    public KeyExchangeReplyPacket(c_if data, c_co messageCode) : base(messageCode)
+    {
+        try
+        {
+            hostKey = data.c_c3ea32ad();
+            // The public value is read with a different reader than the host key and signature, as
+            // a multiple-precision number rather than a plain string.
+            publicValue = data.c_19bbef13();
+            signature = data.c_c3ea32ad();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public KeyExchangeReplyPacket(byte[] hostKey, byte[] publicValue, byte[] signature, c_co messageCode) : base(messageCode)
+    {
+        this.hostKey = hostKey;
+        this.publicValue = publicValue;
+        this.signature = signature;
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_daf67898(hostKey);
+        // Written with the matching number writer, so the round trip keeps the same encoding.
+        data.c_c5f4a398(publicValue);
+        data.c_daf67898(signature);
+    }
+
+    public byte[] HostKey { get { return hostKey; } }
+
+    public byte[] PublicValue { get { return publicValue; } }
+
+    public byte[] Signature { get { return signature; } }
+}

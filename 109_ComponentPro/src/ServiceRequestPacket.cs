@@ -1,0 +1,45 @@
+using System;
+
+/// <summary>
+/// Generic service request packet.
+/// </summary>
+internal class ServiceRequestPacket : Packet
+{
+    private readonly string serviceName;
+
+
+    /// <summary>
+    /// Constructs a new ServiceRequest object from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    public ServiceRequestPacket(c_if data) : base(c_co.e)
+    {
+        try
+        {
+            // The service name is the only field; reading past the end raises the wrapped parse
+            // error.
+            serviceName = data.c_c451aec8();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    /// <summary>
+    /// Constructs a new ServiceRequest object.
+    /// </summary>
+    /// <param name="service">The service to request.</param>
+    public ServiceRequestPacket(string service) : base(c_co.e)
+    {
+        // A null name is passed straight to the writer as is.
+        serviceName = service;
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_759a07c9(serviceName);
+    }
+
+    public string ServiceName { get { return serviceName; } }
+}

@@ -1,0 +1,106 @@
+using System;
+
+/// <summary>
+/// Session request.
+/// </summary>
+internal class SessionRequestPacket : c_cm
+{
+    private int rows;
+    private string requestType;
+    private bool wantReply;
+    private int columns;
+    private string command;
+    private Nullable<int> exitStatus;
+
+    /// <summary>
+    /// Constructs a new SessionRequest object from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    public SessionRequestPacket(c_if data) : base(c_co.br)
+    {
+        try
+        {
+            requestType = data.c_c451aec8();
+            wantReply = data.c_c30cebec();
+            // Request-specific fields follow the type and reply flag; "shell" and unknown types
+            // read nothing more.
+            string request = this.requestType;
+            if (request != null)
+            {
+                if (!(request == "shell"))
+                {
+                    if (!(request == "exec") && !(request == "subsystem"))
+                    {
+                        if (!(request == "pty-req"))
+                        {
+                            if (request == "window-change")
+                            {
+                                columns = data.c_fe98c5a6();
+                                rows = data.c_fe98c5a6();
+                                // The pixel width and height are read and dropped.
+                                data.c_fe98c5a6();
+                                data.c_fe98c5a6();
+                            }
+                        }
+                        else
+                        {
+                            // For "pty-req" the terminal type is stored in command.
+                            command = data.c_c451aec8();
+                            columns = data.c_fe98c5a6();
+                            rows = data.c_fe98c5a6();
+                        }
+                    }
+                    else
+                    {
+                        command = data.c_c451aec8();
+                    }
+                }
+            }
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public SessionRequestPacket(string request, string command) : base(c_co.br)
+    {
+        requestType = request;
+        this.command = command;
+        // Command requests always ask for a reply, while exit-status requests never do.
+        wantReply = true;
+    }
+
+    public SessionRequestPacket(string request, int status) : base(c_co.br)
+    {
+        requestType = request;
+        wantReply = false;
+        exitStatus = new Nullable<int>(status);
+    }
+
+    public override void c_4a9bcaae(c_if data)
+    {
+        data.c_759a07c9(requestType);
+        data.c_759a07c9(wantReply);
+        // Optional fields are written only when set, so a request gets either a command, an exit
+        // status, or neither.
+        if (command != null)
+        {
+            data.c_759a07c9(command);
+        }
+        if (exitStatus.HasValue)
+        {
+            data.c_759a07c9(exitStatus.Value);
+        }
+    }
+
+    public bool WantReply { get { return wantReply; } }
+
+    public int Columns { get { return columns; } }
+
+    public int Rows { get { return rows; } }
+
+    public string RequestType { get { return requestType; } }
+
+    public string Command { get { return command; } }
+}

@@ -1,0 +1,35 @@
+using System;
+
+/// <summary>
+/// Unimplemented message packet carrying a packet sequence number.
+/// </summary>
+internal class UnimplementedPacket : Packet
+{
+    private readonly uint sequenceNumber;
+    public UnimplementedPacket(c_if data) : base(c_co.c)
+    {
+        try
+        {
+            // Holds the sequence number of the packet the peer did not implement, read as an
+            // unsigned 32-bit value.
+            sequenceNumber = data.c_69beebce();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public UnimplementedPacket(uint number) : base(c_co.c)
+    {
+        sequenceNumber = number;
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        // Written unsigned to match the read side.
+        data.c_25a5bb06(sequenceNumber);
+    }
+
+    public uint SequenceNumber { get { return sequenceNumber; } }
+}

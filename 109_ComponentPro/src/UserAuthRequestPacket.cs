@@ -1,0 +1,196 @@
+using System;
+
+/// <summary>
+/// User Authentication Request packet.
+/// </summary>
+internal class UserAuthRequestPacket : Packet
+{
+    private byte[] signature;
+    private string methodName;
+    private string newPassword;
+    private byte[] oid;
+    private string userName;
+    private string serviceName;
+    private string publicKeyAlgorithm;
+    private byte[] publicKey;
+    private string password;
+    private string[] responses;
+
+    /// <summary>
+    /// Constructs a new UserAuthRequest object from queued data.
+    /// </summary>
+    /// <param name="data">The data to construct the object from.</param>
+    public UserAuthRequestPacket(c_if data) : base(c_co.y)
+    {
+        try
+        {
+            userName = data.c_c451aec8();
+            serviceName = data.c_c451aec8();
+            methodName = data.c_c451aec8();
+            // Method-specific fields follow the common header. Unknown methods and "none" read
+            // nothing more, and "keyboard-interactive" is not parsed here.
+            string method = this.methodName;
+            if (method != null)
+            {
+                if (!(method == "none"))
+                {
+                    if (!(method == "password"))
+                    {
+                        if (!(method == "publickey"))
+                        {
+                            if (method == "gssapi-keyex")
+                            {
+                                oid = data.c_c3ea32ad();
+                            }
+                        }
+                        else
+                        {
+                            // The flag comes before the algorithm and key and says whether a
+                            // signature follows; without it the request is only a query.
+                            bool hasSignature = data.c_c30cebec();
+                            publicKeyAlgorithm = data.c_c451aec8();
+                            publicKey = data.c_c3ea32ad();
+                            if (hasSignature)
+                            {
+                                signature = data.c_c3ea32ad();
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // When the flag is set a new password follows the old one, as in a
+                        // password change request.
+                        bool passwordChanged = data.c_c30cebec();
+                        password = data.c_c451aec8();
+                        if (passwordChanged)
+                        {
+                            newPassword = data.c_c451aec8();
+                        }
+                    }
+                }
+            }
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public UserAuthRequestPacket(string username, string servicename) : base(c_co.y)
+    {
+        userName = username;
+        serviceName = servicename;
+        methodName = "none";
+    }
+
+    public UserAuthRequestPacket(string username, string servicename, string _password) : base(c_co.y)
+    {
+        userName = username;
+        serviceName = servicename;
+        methodName = "password";
+        password = _password;
+    }
+
+    public UserAuthRequestPacket(string username, string servicename, byte[] _oid) : base(c_co.y)
+    {
+        userName = username;
+        serviceName = servicename;
+        methodName = "gssapi-keyex";
+        oid = _oid;
+    }
+
+    public UserAuthRequestPacket(string username, string servicename, string[] _responses) : base(c_co.y)
+    {
+        userName = username;
+        serviceName = servicename;
+        methodName = "keyboard-interactive";
+        responses = _responses;
+    }
+
+    public UserAuthRequestPacket(string username, string servicename, string algorithm, byte[] certificate, byte[] _signature) : base(c_co.y)
+    {
+        userName = username;
+        serviceName = servicename;
+        methodName = "publickey";
+        publicKeyAlgorithm = algorithm;
+        publicKey = certificate;
+        signature = _signature;
+    }
+
+
+    protected override void WritePayload(c_if data)
+    {
+        data.c_759a07c9(userName);
+        data.c_759a07c9(serviceName);
+        string method;
+        // A null or unrecognised method name falls through to the end and is sent as "none".
+        if ((method = methodName) != null)
+        {
+            if (!(method == "password"))
+            {
+                if (!(method == "publickey"))
+                {
+                    if (method == "keyboard-interactive")
+                    {
+                        data.c_759a07c9(methodName);
+                        // Empty language tag, then the responses as a name list.
+                        data.c_759a07c9("");
+                        data.c_d8d233f5(responses);
+                        return;
+                    }
+                    if (method == "gssapi-keyex")
+                    {
+                        data.c_759a07c9(methodName);
+                        data.c_daf67898(oid);
+                        return;
+                    }
+                }
+                else
+                {
+                    data.c_759a07c9(methodName);
+                    // The signature flag is derived from whether a signature exists, so the flag
+                    // and the trailing field always agree.
+                    data.c_759a07c9(signature != null);
+                    data.c_759a07c9(publicKeyAlgorithm);
+                    data.c_daf67898(publicKey);
+                    if (signature != null)
+                    {
+                        data.c_daf67898(signature);
+                        return;
+                    }
+                    return;
+                }
+            }
+            else
+            {
+                data.c_759a07c9(methodName);
+                // newPassword is only set by parsing, so locally built requests always send the
+                // flag as false.
+                data.c_759a07c9(newPassword != null);
+                data.c_759a07c9(password);
+                if (newPassword != null)
+                {
+                    data.c_759a07c9(newPassword);
+                    return;
+                }
+                return;
+            }
+        }
+        data.c_759a07c9("none");
+    }
+
+    public byte[] PublicKey { get { return publicKey; } }
+    public byte[] Signature { get { return signature; } }
+    public byte[] Oid { get { return oid; } }
+    public string UserName { get { return userName; } }
+
+    public string ServiceName { get { return serviceName; } }
+
+    public string MethodName { get { return methodName; } }
+
+    public string Password { get { return password; } }
+
+    public string NewPassword { get { return newPassword; } }
+
+    public string PublicKeyAlgorithm { get { return publicKeyAlgorithm; } }
+}

@@ -1,0 +1,73 @@
+/// <summary>
+/// One listing entry: name, long name and attributes, written in the layout of the protocol version
+/// it holds.
+/// </summary>
+internal class c_be
+{
+    private readonly string longName;
+    private readonly int version;
+    private readonly c_bf attributes;
+    private readonly string name;
+    /// <summary>
+    /// Leaves attributes null, so encoding writes an empty attribute block instead.
+    /// </summary>
+    public c_be(int protocolVersion, string longName)
+    {
+        version = protocolVersion;
+        name = longName;
+        this.longName = longName;
+    }
+    public c_be(c_if packet, int protocolVersion)
+    {
+        version = protocolVersion;
+        name = packet.c_5592fd22();
+        longName = packet.c_5592fd22();
+        // Attributes follow the two strings on the wire, so they must be decoded last.
+        attributes = new c_bf(packet, protocolVersion);
+    }
+    public c_be(string name, string longName, c_bf attributes)
+    {
+        // The entry takes its protocol version from the attributes, so both always encode for the
+        // same version.
+        version = attributes.get_CproInt32();
+        this.name = name;
+        this.longName = longName;
+        this.attributes = attributes;
+    }
+    public void c_71d81278(c_if packet)
+    {
+        packet.c_759a07c9(name);
+        // The long name exists on the wire only below version 4; from version 4 it is never
+        // written.
+        if (version < 4)
+        {
+            packet.c_759a07c9(longName);
+        }
+        if (attributes != null)
+        {
+            attributes.c_dc0f6ad0(packet);
+        }
+        else
+        {
+            // Empty attribute block: zero flags, and from version 4 also a file type byte,
+            // matching what c_bf writes.
+            packet.c_25a5bb06(0u);
+            if (version >= 4)
+            {
+                packet.c_22057165((byte)5);
+            }
+        }
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public int get_CproInt32()
+    {
+        // Size estimate in characters plus a fixed 48 for attributes; it throws if attributes are
+        // null.
+        int length = name.Length + attributes.get_CproInt321();
+        if (version < 4)
+        {
+            length += longName.Length;
+        }
+        return length;
+    }
+}

@@ -1,0 +1,245 @@
+using System;
+
+/// <summary>
+/// File attributes for one item; which fields appear on the wire is set by the flag bits and the
+/// protocol version.
+/// </summary>
+internal class c_bf
+{
+    private readonly int gid;
+    private readonly int accessNanoseconds;
+    private readonly int creationNanoseconds;
+    private readonly int writeNanoseconds;
+    private readonly long creationSeconds;
+    private readonly long accessSeconds;
+    private readonly long writeSeconds;
+    private readonly string group;
+    private int version;
+    private readonly c_bi flags;
+    private readonly c_bj fileType;
+    private readonly int uid;
+    private readonly long size;
+    private readonly string owner;
+    private readonly uint permissions;
+    public c_bf(c_if packet, int protocolVersion)
+    {
+        version = protocolVersion;
+        // Read order must match the write order in c_dc0f6ad0 field for field, or every later
+        // field is misread.
+        flags = (c_bi)packet.c_69beebce();
+        if (version >= 4)
+        {
+            fileType = (c_bj)packet.c_edb18be4();
+        }
+        if ((flags & c_bi.a) != 0)
+        {
+            size = packet.c_1446a7e1();
+        }
+        if ((flags & c_bi.b) != 0)
+        {
+            // Below version 4 the owner and group are numeric ids; from version 4 they are
+            // strings.
+            if (version < 4)
+            {
+                uid = packet.c_fe98c5a6();
+                gid = packet.c_fe98c5a6();
+            }
+            else
+            {
+                owner = packet.c_c451aec8();
+                group = packet.c_c451aec8();
+            }
+        }
+        if ((flags & c_bi.c) != 0)
+        {
+            permissions = packet.c_69beebce();
+        }
+        // Below version 4 access and write times are paired under one flag as 32-bit seconds, with
+        // no creation time and no nanoseconds.
+        if (version < 4)
+        {
+            if ((flags & c_bi.d) != 0)
+            {
+                accessSeconds = packet.c_69beebce();
+                writeSeconds = packet.c_69beebce();
+            }
+        }
+        else
+        {
+            if ((flags & c_bi.d) != 0)
+            {
+                // 64-bit seconds are clamped to Int64.MaxValue so the cast to long cannot turn
+                // negative.
+                accessSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
+                if ((flags & c_bi.j) != 0)
+                {
+                    // Nanoseconds are clamped to 999999999 so a bad value cannot carry into a
+                    // whole second.
+                    accessNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
+                }
+            }
+            if ((flags & c_bi.f) != 0)
+            {
+                creationSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
+                if ((flags & c_bi.j) != 0)
+                {
+                    creationNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
+                }
+            }
+            if ((flags & c_bi.g) != 0)
+            {
+                writeSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
+                if ((flags & c_bi.j) != 0)
+                {
+                    writeNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
+                }
+            }
+            if ((flags & c_bi.h) != 0)
+            {
+                // This field is read and dropped so the reader stays aligned with the data that
+                // follows.
+                packet.c_c3ea32ad();
+            }
+        }
+    }
+    public c_bf(int protocolVersion, c_bi flags, long size, int uid, int gid, string owner, string group, uint permissions, c_bj fileType, DateTime creationTime, DateTime lastAccessTime, DateTime lastWriteTime)
+    {
+        version = protocolVersion;
+        // The mask clears bit 0x40 and the top bit, so those flags are never encoded.
+        this.flags = flags & (c_bi)0x7fffffbf;
+        this.fileType = fileType;
+        this.size = size;
+        this.owner = owner;
+        this.group = group;
+        this.uid = uid;
+        this.gid = gid;
+        this.permissions = permissions;
+        creationSeconds = c_v.c_5706cd0c(creationTime);
+        creationNanoseconds = c_v.c_de9fcc10(creationTime);
+        accessSeconds = c_v.c_5706cd0c(lastAccessTime);
+        accessNanoseconds = c_v.c_de9fcc10(lastAccessTime);
+        writeSeconds = c_v.c_5706cd0c(lastWriteTime);
+        writeNanoseconds = c_v.c_de9fcc10(lastWriteTime);
+    }
+    public void c_dc0f6ad0(c_if packet)
+    {
+        packet.c_25a5bb06((uint)flags);
+        if (version >= 4)
+        {
+            packet.c_22057165((byte)fileType);
+        }
+        if ((flags & c_bi.a) != 0)
+        {
+            packet.c_67bba44d(size);
+        }
+        if ((flags & c_bi.b) != 0)
+        {
+            if (version < 4)
+            {
+                packet.c_759a07c9(uid);
+                packet.c_759a07c9(gid);
+            }
+            else
+            {
+                packet.c_759a07c9(owner);
+                packet.c_759a07c9(group);
+            }
+        }
+        if ((flags & c_bi.c) != 0)
+        {
+            packet.c_25a5bb06(permissions);
+        }
+        if (version < 4)
+        {
+            if ((flags & c_bi.d) != 0)
+            {
+                // 32-bit times are clamped to 0..4294967295; a time before the epoch writes 0.
+                packet.c_25a5bb06((uint)Math.Min(4294967295L, Math.Max(0L, accessSeconds)));
+                packet.c_25a5bb06((uint)Math.Min(4294967295L, Math.Max(0L, writeSeconds)));
+            }
+        }
+        else
+        {
+            if ((flags & c_bi.d) != 0)
+            {
+                // Negative seconds are written as 0 so the unsigned cast does not wrap.
+                packet.c_dea90227((ulong)Math.Max(0L, accessSeconds));
+                if ((flags & c_bi.j) != 0)
+                {
+                    packet.c_759a07c9(accessNanoseconds);
+                }
+            }
+            if ((flags & c_bi.f) != 0)
+            {
+                packet.c_dea90227((ulong)Math.Max(0L, creationSeconds));
+                if ((flags & c_bi.j) != 0)
+                {
+                    packet.c_759a07c9(creationNanoseconds);
+                }
+            }
+            if ((flags & c_bi.g) != 0)
+            {
+                packet.c_dea90227((ulong)Math.Max(0L, writeSeconds));
+                if ((flags & c_bi.j) != 0)
+                {
+                    packet.c_759a07c9(writeNanoseconds);
+                }
+            }
+        }
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public c_bi get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int()
+    {
+        return flags;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public c_bj get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate()
+    {
+        return fileType;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public DateTime get_CproDateTime()
+    {
+        return c_v.c_1af7db8(creationSeconds, creationNanoseconds);
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public DateTime get_CproDateTimeCproInt64Int32DateTime()
+    {
+        return c_v.c_1af7db8(accessSeconds, accessNanoseconds);
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public DateTime get_CproDateTimeCproInt64Int32DateTime1()
+    {
+        return c_v.c_1af7db8(writeSeconds, writeNanoseconds);
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public int get_CproInt32()
+    {
+        return version;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public int get_CproInt321()
+    {
+        return 48;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public int get_CproInt322()
+    {
+        return uid;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public int get_CproInt323()
+    {
+        return gid;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public long get_CproInt64()
+    {
+        return size;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public uint get_CproUInt32()
+    {
+        return permissions;
+    }
+}

@@ -1,0 +1,53 @@
+using System.Security.Cryptography;
+using ComponentPro.Security.Cryptography;
+
+internal class c_cj
+{
+  private c_go clientToServerCipher;
+  private string hostKeyAlgorithm;
+  private byte[] exchangeHash;
+  private byte[] clientKexInitPayload;
+  private byte[] serverKexInitPayload;
+  private byte[] sharedSecret;
+  private c_ci keyExchange;
+  private string keyExchangeAlgorithm;
+  private string clientToServerCompression;
+  private c_go serverToClientCipher;
+  private string serverToClientCompression;
+  private bool firstPacketFollows;
+  private byte[] sessionId;
+  private int state;
+  private bool newKeysReceived;
+  private ICryptoTransform decryptor;
+  private int ivLength;
+  private string macAlgorithm;
+  private readonly c_cg algorithmProvider;
+  private readonly c_bw kind;
+  private readonly c_ep session;
+
+  public c_cj(c_cg provider, c_ep owner, c_bw sessionKind)
+  : base()
+  {
+    algorithmProvider = provider;
+    session = owner;
+    kind = sessionKind;
+  }
+  /// <summary>
+  /// Builds this side's key-exchange init message from the provider's lists of key-exchange, host
+  /// key, cipher, MAC and compression algorithms.
+  /// </summary>
+  public c_fe c_9e8610()
+  {
+    string[] keyExchangeAlgorithms = algorithmProvider.c_e51aaf36();
+    string[] hostKeyAlgorithms = algorithmProvider.c_f3111a38();
+    string[] ciphers = algorithmProvider.c_f3111a35();
+    string[] macs = algorithmProvider.c_f3111a36();
+    string[] compressions = algorithmProvider.c_f3111a3b();
+    return new c_fe(keyExchangeAlgorithms, hostKeyAlgorithms, ciphers, macs, compressions);
+  }
+  
+  public byte[] get_CproByte__()
+  {
+    return sessionId;
+  }
+}

@@ -1,0 +1,62 @@
+using System;
+
+/// <summary>
+/// Protocol failure carrying a disconnect status and two flags that the connection handler reads to
+/// decide how to react.
+/// </summary>
+internal class c_ck : Exception 
+{
+    private readonly bool secondaryFlag;
+    private readonly bool primaryFlag;
+    private readonly c_cp status;
+
+    // Methods
+    public c_ck(c_ck other) : this(other.primaryFlag, other.status, other.Message, other)
+    {
+        // The copy constructor keeps both flags, the status, and the original as the inner
+        // exception.
+        this.secondaryFlag = other.SeldaniaBoolean1;
+    }
+
+    public c_ck(bool primaryFlag, c_cp status, string message) : this(primaryFlag, status, message, null)
+    {
+    }
+
+    /// <summary>
+    /// This overload is the only one that sets secondaryFlag; the other overloads leave it false.
+    /// </summary>
+    public c_ck(bool primaryFlag, bool secondaryFlag, c_cp status, string message) : this(primaryFlag, status, message, null)
+    {
+        this.secondaryFlag = secondaryFlag;
+    }
+
+    public c_ck(bool primaryFlag, c_cp status, string message, Exception innerException) : base(message, innerException)
+    {
+        this.primaryFlag = primaryFlag;
+        this.status = status;
+    }
+
+    public bool SeldaniaBoolean
+    {
+        get
+        {
+            return this.primaryFlag;
+        }
+    }
+
+    public bool SeldaniaBoolean1
+    {
+        get
+        {
+            return this.secondaryFlag;
+        }
+    }
+
+    public c_cp SeldaniaSshServerKeyExchangeExceptionStatus
+    {
+        get
+        {
+            return this.status;
+        }
+    }
+}

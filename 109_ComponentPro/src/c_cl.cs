@@ -1,0 +1,19 @@
+using ComponentPro.Security.Authentication;
+
+/// <summary>
+/// Wraps one SSPI context that requires mutual authentication against the given target name.
+/// </summary>
+internal class c_cl 
+{
+    private SspiAuthentication authentication;
+
+    public c_cl(string package, string targetName)
+    {
+        this.authentication = new SspiAuthentication(package, SspiTargetDataRepresentation.Native, targetName, SspiContextRequirement.MutualAuthentication, null, null, null);
+    }
+
+    public SspiAuthentication c_8e3c2174()
+    {
+        return this.authentication;
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+
+/// <summary>
+/// Key-exchange reply holding the host key, the server value and the signature, read and written in
+/// that order.
+/// </summary>
+class c_do : c_cq
+{
+    private byte[] hostKey;
+    private byte[] serverValue;
+    private byte[] signature;
+    public c_do(c_if reader) : base(c_co.j)
+    {
+        try
+        {
+            hostKey = reader.c_c3ea32ad();
+            serverValue = reader.c_c3ea32ad();
+            signature = reader.c_c3ea32ad();
+        }
+        catch (Exception exception)
+        {
+            // Any read failure is turned into a c_ck exception with c_cp.b, so a short or
+            // malformed packet never escapes as a raw exception.
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+    public c_do(byte[] hostKey, byte[] serverValue, byte[] signature) : base(c_co.j)
+    {
+        this.hostKey = hostKey;
+        this.serverValue = serverValue;
+        this.signature = signature;
+    }
+    public byte[] c_4011c6b4()
+    {
+        return serverValue;
+    }
+    public byte[] c_de65b08a()
+    {
+        return signature;
+    }
+    public byte[] c_3bbe3bef()
+    {
+        return hostKey;
+    }
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_daf67898(hostKey);
+        writer.c_daf67898(serverValue);
+        writer.c_daf67898(signature);
+    }
+}

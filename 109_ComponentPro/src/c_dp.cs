@@ -1,0 +1,65 @@
+partial class c_dp : c_ci
+{
+    private readonly c_cg a;
+    private readonly int eu;
+    protected readonly c_hn ev;
+    protected readonly c_t ew;
+    private byte[] ex;
+    private byte[] b;
+    private readonly string ey;
+    public c_dp(c_hn session, c_cg group, c_t hostKey, string name, int size)
+    {
+        ev = session;
+        a = group;
+        ew = hostKey;
+        ey = name;
+        eu = size;
+    }
+    public override bool c_6de2bede(c_co messageType, c_if reader)
+    {
+        // The request is parsed before any server value exists; a bad packet throws here and
+        // nothing is sent.
+        c_dq request = new c_dq(reader);
+        byte[] clientValue;
+        byte[] serverValue;
+        c_94ca7e2e(request, out clientValue, out serverValue);
+        byte[] hostKeyData = ew.c_253bf99f();
+        // The exchange hash must be computed before signing, since signing reads CproByte__1.
+        c_8e75031e(hostKeyData, clientValue, serverValue);
+        byte[] signature = ew.c_253bf99f(CproByte__1);
+        c_do reply = new c_do(hostKeyData, serverValue, signature);
+        ev.c_1623a361(reply);
+        // Returns false after the reply is sent.
+        return false;
+    }
+    protected void c_8e75031e(byte[] hostKeyData, byte[] clientValue, byte[] serverValue)
+    {
+        c_if writer = new c_if();
+        // The hash input order is fixed and must be the same on both sides; changing it breaks the
+        // signature check.
+        writer.c_daf67898(pf);
+        writer.c_daf67898(pg);
+        writer.c_daf67898(ph);
+        writer.c_daf67898(d);
+        writer.c_daf67898(hostKeyData);
+        writer.c_daf67898(clientValue);
+        writer.c_daf67898(serverValue);
+        // ex is written with a different writer call from the byte-string fields above it.
+        writer.c_c5f4a398(ex);
+        b = pi.c_9231fe04(writer.c_8a13c405());
+    }
+    public override byte[] CproByte__
+    {
+        get
+        {
+            return ex;
+        }
+    }
+    public override byte[] CproByte__1
+    {
+        get
+        {
+            return b;
+        }
+    }
+}

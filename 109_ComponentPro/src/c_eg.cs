@@ -1,0 +1,274 @@
+using ComponentPro.Net;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+/// <summary>
+/// Channel that buffers incoming data in a 128 KB buffer and hands complete chunks to c_6de2bede
+/// one by one.
+/// </summary>
+internal abstract class c_eg : c_ch
+{
+    private readonly c_if receiveBuffer;
+    private bool sending;
+    private readonly Queue<Tuple<ArraySegment<byte>, Action<Exception>>> pendingBuffers;
+    private volatile bool started;
+    private int bufferedLength;
+    private readonly string name;
+    private readonly byte[] lengthBuffer;
+    private c_cf session;
+    private volatile bool closed;
+    private volatile bool processing;
+    private int receivedCount;
+    private int packetLength;
+    private int packetOffset;
+    private readonly Queue<int> pendingLengths;
+    private readonly object receiveLock;
+    private readonly object sendLock;
+    protected abstract bool c_6de2bede(c_if p0);
+    public c_eg(string name)
+    {
+        this.name = name;
+        lengthBuffer = new byte[4];
+        receiveBuffer = new c_if(new byte[0x20000]);
+        receiveBuffer.Count = 0;
+        receiveLock = new object();
+        sendLock = new object();
+        pendingLengths = new Queue<int>();
+        pendingBuffers = new Queue<Tuple<ArraySegment<byte>, Action<Exception>>>();
+    }
+    private void CloseAll()
+    {
+        CloseSession();
+        c_8db453da();
+    }
+    /// <summary>
+    /// Runs at most once: closed is set under sendLock, so a second call, or a sender waiting on
+    /// that lock, sees it closed.
+    /// </summary>
+    private void CloseSession()
+    {
+        lock (sendLock)
+        {
+            if (!closed)
+            {
+                closed = true;
+                try
+                {
+                    session.c_fb56414b(null);
+                }
+                catch (Exception ex)
+                {
+                    c_41e9f7c6(ex);
+                }
+            }
+        }
+    }
+    protected virtual void c_c7ac52f6(c_cf session)
+    {
+    }
+    private void ProcessReceived(object state)
+    {
+        try
+        {
+            while (true)
+            {
+                int length;
+                lock (receiveLock)
+                {
+                    if (pendingLengths.Count == 0)
+                    {
+                        processing = false;
+                        return;
+                    }
+                    length = pendingLengths.Dequeue();
+                }
+                // Limits the buffer view to one queued chunk so the handler cannot read into the
+                // next one.
+                receiveBuffer.Count = receiveBuffer.Index + length;
+                bool handled = c_6de2bede(receiveBuffer);
+                int consumed = receiveBuffer.Index = receiveBuffer.Count;
+                // A false return from the handler ends processing and closes the session.
+                if (!handled)
+                {
+                    break;
+                }
+                lock (receiveLock)
+                {
+                    byte[] array = receiveBuffer.c_c8421f94();
+                    // While more chunks are queued and less than 64 KB is used, the data is not
+                    // compacted, to save copies.
+                    if ((pendingLengths.Count > 0) && (consumed < 65536))
+                    {
+                        continue;
+                    }
+                    int remaining = bufferedLength - consumed;
+                    if (remaining > 0)
+                    {
+                        // Moves unread bytes to the start so new data can be appended after them.
+                        Array.Copy(array, consumed, array, 0, remaining);
+                        bufferedLength = remaining;
+                    }
+                    else
+                    {
+                        bufferedLength = 0;
+                    }
+                    receiveBuffer.Index = 0;
+                    receiveBuffer.Count = 0;
+                    lock (sendLock)
+                    {
+                        session.c_8db45fd4();
+                    }
+                }
+            }
+            CloseSession();
+        }
+        catch (Exception ex)
+        {
+            c_41e9f7c6(ex);
+            lock (receiveLock)
+            {
+                processing = false;
+            }
+            CloseSession();
+        }
+    }
+    protected virtual void c_41e9f7c6(Exception e)
+    {
+    }
+    void c_ch.c_cfbb6ac(string terminalType, int width, int height)
+    {
+    }
+    void c_ch.c_8db45fd7()
+    {
+        c_c7ac52f6(session);
+        started = true;
+    }
+    void c_ch.c_8db45fd9()
+    {
+        CloseAll();
+    }
+    void c_ch.c_8db45fd8()
+    {
+        CloseAll();
+    }
+    void c_ch.c_97690b88(c_cf session, string encoding)
+    {
+        this.session = session;
+    }
+    protected virtual void c_8db453da()
+    {
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public bool get_CproBoolean1()
+    {
+        return closed;
+    }
+    [System.Runtime.CompilerServices.SpecialName]
+    public bool get_CproBoolean2()
+    {
+        return started;
+    }
+    int c_ch.CproInt32
+    {
+        get
+        {
+            // Free buffer space reported as the receive window; for example 0x20000 minus 1000
+            // buffered bytes gives 130072.
+            return ( 0x20000 - bufferedLength);
+        }
+    }
+    string c_ch.Name
+    {
+        get
+        {
+            return name;
+        }
+    }
+    /// <summary>
+    /// Sends one buffer, then any queued ones, in a loop that retries partial writes.
+    /// </summary>
+    private sealed class c_a
+    {
+        public int remaining;
+        public int written;
+        public c_eg owner;
+        public byte[] buffer;
+        public Action<Exception> callback;
+        public ArraySegment<byte> segment;
+        public bool done;
+        public int offset;
+        public void c_77ee8279()
+        {
+            Tuple<ArraySegment<byte>, Action<Exception>> nextBuffer = null;
+            try
+            {
+                int startTime = Environment.TickCount;
+                while (true)
+                {
+                    lock (owner.sendLock)
+                    {
+                        if (owner.closed)
+                        {
+                            done = true;
+                        }
+                        else
+                        {
+                            // The session may accept fewer bytes than offered; the rest is retried
+                            // after a 1 ms sleep.
+                            written = owner.session.c_88c2cb15(buffer, offset, remaining);
+                            offset += written;
+                            remaining -= written;
+                            if (remaining == 0)
+                            {
+                                done = true;
+                                // The next buffer is dequeued and sending cleared under the same
+                                // lock, so a queued buffer is never left unsent.
+                                if (owner.pendingBuffers.Count > 0)
+                                {
+                                    nextBuffer = owner.pendingBuffers.Dequeue();
+                                }
+                                else
+                                {
+                                    owner.sending = false;
+                                }
+                            }
+                        }
+                    }
+                    if (done)
+                    {
+                        // A closed channel still completes the callback with no error, as if the
+                        // data were sent.
+                        callback(null);
+                        if (nextBuffer == null)
+                        {
+                            return;
+                        }
+                        done = false;
+                        segment = nextBuffer.Item1;
+                        callback = nextBuffer.Item2;
+                        buffer = segment.Array;
+                        offset = segment.Offset;
+                        remaining = segment.Count;
+                        nextBuffer = null;
+                    }
+                    else
+                    {
+                        // The 180000 ms limit is measured from the first attempt, across all
+                        // buffers sent in this loop.
+                        if ((Environment.TickCount - startTime) > 180000)
+                        {
+                            break;
+                        }
+                        Thread.Sleep(1);
+                    }
+                }
+                callback(new c_bp("Timed out while sending data."));
+            }
+            catch (Exception exception)
+            {
+                callback(exception);
+            }
+        }
+    }
+}

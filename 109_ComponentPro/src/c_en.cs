@@ -1,0 +1,153 @@
+using ComponentPro.Security.Cryptography;
+
+internal partial class c_en : c_ci
+{
+  protected readonly c_t ox;
+  private int exchangeStep;
+  private c_ff groupRequest;
+  private byte[] sharedSecret;
+  private byte[] exchangeHash;
+  private readonly c_cg algorithmProvider;
+  protected readonly c_hn pc;
+  private readonly bool isGroupExchange;
+  private DiffieHellmanParameters groupParameters;
+
+  /// <summary>
+  /// The constructor always sets group-exchange mode, so the first packet handled must be a group
+  /// request.
+  /// </summary>
+  public c_en(c_hn session, c_cg provider, c_t hostKey)
+  : base()
+  {
+    isGroupExchange = true;
+    pc = session;
+    algorithmProvider = provider;
+    ox = hostKey;
+  }
+
+  public override bool c_6de2bede(c_co packetType, c_if packet)
+  {
+    c_co replyType;
+    int[] supportedSizes;
+    int preferredSize;
+    int selectedSize;
+    // Step 0 in group mode reads the size request; any later packet, or any packet in fixed-group
+    // mode, is the client's public value.
+    if (exchangeStep != 0 || !isGroupExchange) {
+      c_fc request;
+      if (isGroupExchange) {
+        if (packetType != c_co.m) {
+          throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+        }
+        request = new c_ht(packet);
+      }
+      else {
+        if (packetType != c_co.i) {
+          throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+        }
+        request = new c_hu(packet);
+      }
+      byte[] clientValue;
+      byte[] serverValue;
+      // Produces the client and server public values and fills sharedSecret, which the hash below
+      // needs.
+      c_711f72f5(request, out clientValue, out serverValue);
+      byte[] hostKeyBlob = ox.c_253bf99f();
+      // The exchange hash must be computed before signing, since the signature covers it.
+      c_8e75031e(hostKeyBlob, clientValue, serverValue);
+      byte[] signature = ox.c_253bf99f(CproByte__1);
+      c_fn reply;
+      if (isGroupExchange) {
+        reply = new c_hr(hostKeyBlob, serverValue, signature);
+      }
+      else {
+        reply = new c_hs(hostKeyBlob, serverValue, signature);
+      }
+      pc.c_1623a361(reply);
+      return false;
+    }
+    switch (packetType) {
+    case c_co.w:
+      replyType = c_co.x;
+      break;
+    case c_co.i:
+    case c_co.o:
+      replyType = c_co.j;
+      break;
+    default:
+      throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+    }
+    // The request records minimum, preferred and maximum sizes, plus a flag for the older
+    // single-size form.
+    groupRequest = new c_ff(packet, packetType);
+    supportedSizes = algorithmProvider.c_51f2aa72();
+    preferredSize = groupRequest.get_CproInt322();
+    selectedSize = 0;
+    // Keeps the last supported size inside the client's range and stops at the first one at or
+    // above the preferred size. With sizes {1024, 2048, 4096}, range 1024..8192 and preferred
+    // 2048, the result is 2048.
+    for (int index = 0; index < supportedSizes.Length; index++) {
+      int size = supportedSizes[index];
+      if (groupRequest.get_CproInt32() <= size && size <= groupRequest.get_CproInt321()) {
+        selectedSize = size;
+        if (selectedSize >= preferredSize) {
+          break;
+        }
+      }
+    }
+    // A zero size means nothing fitted the range; the provider may still have no group for a size
+    // that did fit.
+    if (selectedSize != 0 && algorithmProvider.c_5fafbec2(selectedSize, out groupParameters)) {
+      c_fv groupMessage = new c_fv(groupParameters.P, groupParameters.G, replyType);
+      pc.c_1623a361(groupMessage);
+      // Advancing the step sends the next packet down the public-value path.
+      exchangeStep++;
+      return true;
+    }
+
+    // Reached when no size matched or the provider returned no group.
+    throw new c_ck(true, c_cp.b, "Requested key size is not supported.");
+  }
+
+  /// <summary>
+  /// The order of the hashed fields is fixed; both sides must hash the same sequence or the
+  /// signature check fails.
+  /// </summary>
+  protected void c_8e75031e(byte[] hostKeyBlob, byte[] clientValue, byte[] serverValue)
+  {
+    c_if buffer = new c_if();
+    buffer.c_daf67898(pf);
+    buffer.c_daf67898(pg);
+    buffer.c_daf67898(ph);
+    buffer.c_daf67898(d);
+    buffer.c_daf67898(hostKeyBlob);
+    if (isGroupExchange) {
+      // In the single-size form only the preferred size is hashed; minimum and maximum are left
+      // out.
+      if (!groupRequest.get_CproBoolean()) {
+        buffer.c_759a07c9(groupRequest.get_CproInt32());
+      }
+      buffer.c_759a07c9(groupRequest.get_CproInt322());
+      if (!groupRequest.get_CproBoolean()) {
+        buffer.c_759a07c9(groupRequest.get_CproInt321());
+      }
+      buffer.c_c5f4a398(groupParameters.P);
+      buffer.c_c5f4a398(groupParameters.G);
+    }
+    buffer.c_c5f4a398(clientValue);
+    buffer.c_c5f4a398(serverValue);
+    buffer.c_c5f4a398(sharedSecret);
+    exchangeHash = pi.c_9231fe04(buffer.c_8a13c405());
+  }
+  public override byte[] CproByte__ {
+    get {
+      return sharedSecret;
+    }
+  }
+
+  public override byte[] CproByte__1 {
+    get {
+      return exchangeHash;
+    }
+  }
+}

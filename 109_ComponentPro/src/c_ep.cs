@@ -1,0 +1,613 @@
+using System;
+using System.Threading;
+using System.Net.Sockets;
+using ComponentPro.Diagnostics;
+using System.Net;
+
+internal abstract partial class c_ep : IDisposable, c_ce
+{
+  private EventHandler firstEventHandlers;
+  private EventHandler secondEventHandlers;
+  private readonly c_if sendBuffer;
+  private readonly EndPoint remoteEndPoint;
+  private readonly int index;
+  private int lastActivityTicks;
+  private bool booleanOption;
+  private c_fe serverKexInit;
+  private byte[] sessionId;
+  private int inboundSequence;
+  private int outboundSequence;
+  private c_fe clientKexInit;
+  private byte[] serverVersion;
+  private byte[] clientVersion;
+  private string versionText;
+  private c_ca decompressor;
+  private c_ca compressor;
+  private int settingA;
+  private int settingB;
+  private int settingC;
+  private c_bu authentication;
+  private c_bt service;
+  private c_ep.c_b sessionState;
+  private c_cj keyExchange;
+  private Thread processingThread;
+  private long transferredBytes;
+  private readonly c_eb connection;
+  private string sessionName;
+  private readonly object syncRoot;
+  private readonly c_if receiveBuffer;
+  private c_ej inboundCipher;
+  private readonly c_bw kind;
+  private c_bx connectionState;
+  private c_ek outboundCipher;
+  private readonly DateTime startTime;
+  private readonly EndPoint localEndPoint;
+  private readonly int option;
+  private readonly c_fw cryptoContext;
+  private readonly System.Threading.Timer timer;
+  private readonly Type sessionType;
+  private EventHandler<c_y<Exception>> errorHandlers;
+  private object userState;
+
+  internal object qv;
+
+  internal XTrace qw;
+
+  private int maxSessionDuration;
+
+  private long maxSessionTransferredBytes;
+
+  internal abstract c_bu c_30403a3b();
+
+  internal abstract c_ci c_3a86a53b(string p0, string p1);
+
+  internal abstract c_cj c_b8af92ce();
+
+  internal c_ep(Socket socket, Type type, int optionValue, int sessionIndex, c_bw sessionKind)
+  {
+    if (socket == null) {
+      throw new ArgumentNullException("socket");
+    }
+    if (sessionKind != c_bw.b && sessionKind != c_bw.a) {
+      throw new ArgumentOutOfRangeException("kind");
+    }
+    syncRoot = new object();
+    // Stored in UTC so the start time can be compared across time zones.
+    startTime = DateTime.Now.ToUniversalTime();
+    lastActivityTicks = Environment.TickCount;
+    connection = new c_eb(socket);
+    sessionType = type;
+    option = optionValue;
+    kind = sessionKind;
+    localEndPoint = connection.CproEndPoint;
+    remoteEndPoint = connection.CproEndPointgetRemoteEndPoint;
+    index = sessionIndex;
+    receiveBuffer = new c_if();
+    inboundCipher = new c_ej();
+    sendBuffer = new c_if();
+    outboundCipher = new c_ek();
+    cryptoContext = new c_fw(null);
+    // The timer is created stopped (due time -1) and only armed once the session starts.
+    timer = new System.Threading.Timer(new TimerCallback(c_6fa6ab78), null, -1, 60000);
+    connectionState = c_bx.b;
+  }
+
+  private void c_6b69949f()
+  {
+    c_443e120f();
+    keyExchange.c_6f825aca(clientVersion, serverVersion, clientKexInit, serverKexInit);
+  }
+
+  /// <summary>
+  /// Processes one packet already in receiveBuffer. The Count and Index values saved here are
+  /// restored in finally, so the buffer position is correct whether handling succeeds or throws.
+  /// </summary>
+  private bool c_eb44c84b(int offset, int length)
+  {
+    lastActivityTicks = Environment.TickCount;
+    int savedCount = receiveBuffer.Count;
+    int savedIndex = receiveBuffer.Index + offset;
+    // Skips the 5-byte header of packet length plus padding length.
+    receiveBuffer.c_7c5bfb5(5);
+    receiveBuffer.Count = receiveBuffer.Index + length;
+    c_if payload;
+    if (decompressor != null) {
+      try {
+        payload = decompressor.c_42a86d73(receiveBuffer);
+      }
+      catch (Exception ex) {
+        throw new c_ck(true, c_cp.f, "Error while decompressing data packet.", ex);
+      }
+    }
+    else {
+      payload = receiveBuffer;
+    }
+    // Reads the type byte from the decompressed payload.
+    c_co packetType = (c_co) payload.c_edb18be4();
+    switch (packetType) {
+    case c_co.a:
+      connectionState = c_bx.f;
+      sessionState = c_ep.c_b.e;
+      break;
+    case c_co.b:
+      break;
+    }
+    // The type's tens digit picks the handler: 0-29 transport, 30-49 key exchange, 50-79
+    // authentication, everything else the running service.
+    int packetGroup = (int) packetType / 10;
+    // Records the handling thread only while a packet is in progress; it is cleared in finally.
+    processingThread = System.Threading.Thread.CurrentThread;
+    bool result;
+    try
+    {
+      switch (packetGroup)
+      {
+      case 0:
+      case 1:
+      case 2:
+        result = c_591e2fec(packetType, payload);
+        break;
+      case 3:
+      case 4:
+        if (keyExchange == null)
+        {
+          throw new c_ck(true, c_cp.b, "No negotiation in progress.");
+        }
+        keyExchange.c_b414ef95(packetType, payload);
+        result = true;
+        break;
+      case 5:
+      case 6:
+      case 7:
+        if (authentication == null)
+        {
+          throw new c_ck(true, c_cp.b, "No authentication in progress.");
+        }
+        // Authentication packets are refused while a key exchange is running.
+        if (keyExchange != null)
+        {
+          throw new c_ck(true, c_cp.b, "Authentication protocol packet received while negotiation was in progress.");
+        }
+        if (!authentication.c_6de2bede(packetType, payload))
+        {
+          c_faf43d9c();
+        }
+        result = true;
+        break;
+      default:
+        if (service == null)
+        {
+          throw new c_ck(true, c_cp.b, "No service started yet.");
+        }
+        service.c_d8a04641(packetType, payload);
+        result = true;
+        break;
+      }
+    }
+    catch (Exception ex)
+    {
+      string message = string.Format("Error while processing packet {0}.", c_3f6357c3(packetType));
+      c_ck sshError = ex as c_ck;
+      // Errors that are not the library's own type are wrapped with a false first flag.
+      if (sshError == null)
+      {
+        throw new c_ck(false, c_cp.b, message, ex);
+      }
+      // Errors whose flag is set are rethrown through the copy constructor; others get the packet
+      // name added to the message.
+      if (sshError.get_CproBoolean())
+      {
+        throw new c_ck(sshError);
+      }
+      throw new c_ck(false, sshError.get_CproSshServerKeyExchangeExceptionStatus(), message + " " + sshError.Message, sshError);
+    }
+    finally
+    {
+      processingThread = null;
+      receiveBuffer.Count = savedCount;
+      receiveBuffer.Index = savedIndex;
+    }
+    return result;
+  }
+
+  /// <summary>
+  /// Starts an asynchronous read until at least `required` unread bytes are buffered. If enough
+  /// bytes are already there, processing moves to the thread pool.
+  /// </summary>
+  private void c_87410bd4(int required)
+  {
+    ReceiveContext context = new ReceiveContext();
+    context.required = required;
+    context.owner = this;
+    context.count = receiveBuffer.Count;
+    context.index = receiveBuffer.Index;
+    if (context.count - context.index >= context.required) {
+      ThreadPool.QueueUserWorkItem(new WaitCallback(c_8a2bc5db));
+      return;
+    }
+    // A fully read buffer is reset. Otherwise, only when more than 36000 bytes have been read are
+    // they dropped from the front, so the buffer is not compacted on every read.
+    if (context.index > 0) {
+      if (context.count == context.index) {
+        receiveBuffer.c_61854da3();
+        context.count = 0;
+        context.index = 0;
+      }
+      else if (context.index > 36000) {
+        receiveBuffer.c_767fc5ee(context.index);
+        context.count = receiveBuffer.Count;
+        context.index = 0;
+      }
+    }
+    // Makes room for the required bytes past the read position before the socket writes after the
+    // current count.
+    receiveBuffer.c_4a30b7(context.index + context.required);
+    byte[] data = receiveBuffer.c_c8421f94();
+    connection.c_bcaef5eb(data, context.count, data.Length - context.count, new Action<SocketException, int>(context.OnReceived));
+  }
+
+  private void c_8a2bc5db(object state)
+  {
+    try {
+      c_4a40e231();
+    }
+    catch (Exception ex) {
+      c_8615a04f(ex);
+    }
+  }
+
+  /// <summary>
+  /// Turns a packet type into a readable name for error messages; types not listed become
+  /// "SSH_MSG_PACKET" plus the number.
+  /// </summary>
+  private static string c_3f6357c3(c_co packetType)
+  {
+    switch (packetType) {
+    case c_co.a:
+      return "SSH_MSG_DISCONNECT";
+    case c_co.b:
+      return "SSH_MSG_IGNORE";
+    case c_co.c:
+      return "SSH_MSG_UNIMPLEMENTED";
+    case c_co.d:
+      return "SSH_MSG_DEBUG";
+    case c_co.e:
+      return "SSH_MSG_SERVICE_REQUEST";
+    case c_co.f:
+      return "SSH_MSG_SERVICE_ACCEPT";
+    case c_co.g:
+      return "SSH_MSG_KEXINIT";
+    case c_co.h:
+      return "SSH_MSG_NEWKEYS";
+    case c_co.i:
+      return "SSH_MSG_KEXDH_INIT";
+    case c_co.j:
+      return "SSH_MSG_KEXDH_REPLY";
+    case c_co.y:
+      return "SSH_MSG_USERAUTH_REQUEST";
+    case c_co.z:
+      return "SSH_MSG_USERAUTH_FAILURE";
+    case c_co.ba:
+      return "SSH_MSG_USERAUTH_SUCCESS";
+    case c_co.bb:
+      return "SSH_MSG_USERAUTH_BANNER";
+    case c_co.bf:
+      return "SSH_MSG_USERAUTH_INFO_RESPONSE";
+    case c_co.bg:
+      return "SSH_MSG_GLOBAL_REQUEST";
+    case c_co.bh:
+      return "SSH_MSG_REQUEST_SUCCESS";
+    case c_co.bi:
+      return "SSH_MSG_REQUEST_FAILURE";
+    case c_co.bj:
+      return "SSH_MSG_CHANNEL_OPEN";
+    case c_co.bk:
+      return "SSH_MSG_CHANNEL_OPEN_CONFIRMATION";
+    case c_co.bl:
+      return "SSH_MSG_CHANNEL_OPEN_FAILURE";
+    case c_co.bm:
+      return "SSH_MSG_CHANNEL_WINDOW_ADJUST";
+    case c_co.bn:
+      return "SSH_MSG_CHANNEL_DATA";
+    case c_co.bo:
+      return "SSH_MSG_CHANNEL_EXTENDED_DATA";
+    case c_co.bp:
+      return "SSH_MSG_CHANNEL_EOF";
+    case c_co.bq:
+      return "SSH_MSG_CHANNEL_CLOSE";
+    case c_co.br:
+      return "SSH_MSG_CHANNEL_REQUEST";
+    case c_co.bs:
+      return "SSH_MSG_CHANNEL_SUCCESS";
+    case c_co.bt:
+      return "SSH_MSG_CHANNEL_FAILURE";
+    }
+    return "SSH_MSG_PACKET" + (int) packetType;
+  }
+
+  public void Dispose()
+  {
+    // Held under the lock so the state changes and socket close do not interleave with other
+    // locked operations; an already-disposed connection is ignored.
+    lock (syncRoot) {
+      connectionState = c_bx.a;
+      sessionState = c_ep.c_b.f;
+      try {
+        connection.c_c52b12b6();
+      }
+      catch (ObjectDisposedException) {
+      }
+    }
+  }
+
+  public void c_8db45fd4()
+  {
+    object obj = syncRoot;
+    lock (obj) {
+      // Only the first call may start the session. The start itself runs outside the lock.
+      if (sessionState != c_ep.c_b.a) {
+        throw new InvalidOperationException("Session has already been started.");
+      }
+    }
+    try {
+      c_19c8bdf7();
+      sessionState = c_ep.c_b.b;
+      // Arms the timer to fire every 60 seconds.
+      timer.Change(60000, 60000);
+      c_87410bd4(1);
+    }
+    catch (Exception ex) {
+      connectionState = c_bx.a;
+      sessionState = c_ep.c_b.f;
+      connection.c_c52b12b6();
+      timer.Dispose();
+      if (ex as SocketException != null) {
+        throw;
+      }
+      throw new c_ck(false, c_cp.k, "Session initialization failure.", ex);
+    }
+  }
+
+  public void c_8db45fd7()
+  {
+    object obj = syncRoot;
+    lock (obj) {
+      c_9fb1492b("Session closed.", c_cp.k);
+    }
+  }
+
+  c_eo[] c_ce.c_894cd6ee()
+  {
+    // Before a service is running there are no channels, so an empty array is returned.
+    if (service == null) {
+      return new c_eo[0];
+    }
+    return service.c_894cd6ee();
+  }
+  
+  public bool get_CproBoolean1()
+  {
+    return booleanOption;
+  }
+  
+  public void set_CproBoolean1(bool value)
+  {
+    booleanOption = value;
+  }
+  
+  public byte[] get_CproByte__()
+  {
+    return sessionId;
+  }
+
+  c_bx c_ce.CproCproEnumctorSocketTypeInt32Int32 {
+    get {
+      return connectionState;
+    }
+  }
+
+  DateTime c_ce.CproDateTime {
+    get {
+      return startTime;
+    }
+  }
+  
+  public int get_CproInt322()
+  {
+    return settingA;
+  }
+  
+  public void set_CproInt322(int value)
+  {
+    settingA = value;
+  }
+  
+  public int get_CproInt324()
+  {
+    return settingB;
+  }
+  
+  public void set_CproInt324(int value)
+  {
+    settingB = value;
+  }
+  
+  public int get_CproInt326()
+  {
+    return settingC;
+  }
+  
+  public void set_CproInt326(int value)
+  {
+    settingC = value;
+  }
+
+  object c_ce.CproObject {
+    get {
+      c_hq connectionService = service as c_hq;
+      if (connectionService == null) {
+        return null;
+      }
+      return connectionService.c_4e057005();
+    }
+  }
+
+  public object CproObject2 {
+    get {
+      return userState;
+    }
+
+    set {
+      userState = value;
+    }
+  }
+  
+  internal c_eb get_CproReceiveOp()
+  {
+    return connection;
+  }
+
+  public string CproString {
+    get {
+      return sessionName;
+    }
+  }
+  
+  public string get_CproString2()
+  {
+    return versionText;
+  }
+  
+  public void set_CproString2(string value)
+  {
+    versionText = value;
+  }
+
+  EndPoint c_ce.EndPoint {
+    get {
+      return remoteEndPoint;
+    }
+  }
+
+  public int Index {
+    get {
+      return index;
+    }
+  }
+  
+  public int get_MaxSessionDuration()
+  {
+    return maxSessionDuration;
+  }
+  
+  public void set_MaxSessionDuration(int value)
+  {
+    maxSessionDuration = value;
+  }
+  
+  public long get_MaxSessionTransferredBytes()
+  {
+    return maxSessionTransferredBytes;
+  }
+  
+  public void set_MaxSessionTransferredBytes(long value)
+  {
+    maxSessionTransferredBytes = value;
+  }
+  
+  public void add_Event_0(EventHandler value)
+  {
+    EventHandler current = firstEventHandlers;
+    EventHandler original;
+    do {
+      original = current;
+      EventHandler combined = (EventHandler)Delegate.Combine(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref firstEventHandlers, combined, original);
+    } while (current != original);
+  }
+  
+  public void remove_Event_0(EventHandler value)
+  {
+    EventHandler current = firstEventHandlers;
+    EventHandler original;
+    do {
+      original = current;
+      EventHandler remaining = (EventHandler)Delegate.Remove(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref firstEventHandlers, remaining, original);
+    } while (current != original);
+  }
+  
+  public void add_Event_1(EventHandler value)
+  {
+    EventHandler current = secondEventHandlers;
+    EventHandler original;
+    do {
+      original = current;
+      EventHandler combined = (EventHandler)Delegate.Combine(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref secondEventHandlers, combined, original);
+    } while (current != original);
+  }
+  
+  public void remove_Event_1(EventHandler value)
+  {
+    EventHandler current = secondEventHandlers;
+    EventHandler original;
+    do {
+      original = current;
+      EventHandler remaining = (EventHandler)Delegate.Remove(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref secondEventHandlers, remaining, original);
+    } while (current != original);
+  }
+  
+  public void add_OnError(EventHandler<c_y<Exception>> value)
+  {
+    EventHandler<c_y<Exception>> current = errorHandlers;
+    EventHandler<c_y<Exception>> original;
+    do {
+      original = current;
+      EventHandler<c_y<Exception>> combined = (EventHandler<c_y<Exception>>)Delegate.Combine(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler<c_y<Exception>>>(ref errorHandlers, combined, original);
+    } while (current != original);
+  }
+  
+  public void remove_OnError(EventHandler<c_y<Exception>> value)
+  {
+    EventHandler<c_y<Exception>> current = errorHandlers;
+    EventHandler<c_y<Exception>> original;
+    do {
+      original = current;
+      EventHandler<c_y<Exception>> remaining = (EventHandler<c_y<Exception>>)Delegate.Remove(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler<c_y<Exception>>>(ref errorHandlers, remaining, original);
+    } while (current != original);
+  }
+
+  private sealed class ReceiveContext
+  {
+    public int required;
+    public c_ep owner;
+    public int count;
+    public int index;
+
+    /// <summary>
+    /// Carries the buffer position captured before the read into the completion callback.
+    /// </summary>
+    public void OnReceived(SocketException error, int received)
+    {
+      owner.c_7add7be1(index, count, required, received, error);
+    }
+  }
+
+  internal enum c_b {
+    a,
+
+    b,
+
+    c,
+
+    d,
+
+    e,
+
+    f
+  }
+}

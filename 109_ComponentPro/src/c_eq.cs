@@ -1,0 +1,168 @@
+using System;
+using System.Net;
+
+internal partial class c_eq : c_bu
+{
+  private c_cd interactiveHandler;
+  private string[] allowedMethods;
+  private bool bannerSent;
+  private string serviceName;
+  private c_cb user;
+  private string userName;
+  private string bannerText;
+  private readonly c_hn session;
+  private readonly c_bz authenticator;
+  private int remainingAttempts;
+  private readonly c_cl settings;
+
+  public c_eq(c_hn owner, c_by provider, c_cl options)
+  : base()
+  {
+    session = owner;
+    authenticator = provider.c_3bce2c74(owner);
+    settings = options;
+    remainingAttempts = owner.get_MaxAuthenticationAttempts();
+    // Zero or a negative setting means no real limit, so 32767 is used.
+    if (remainingAttempts <= 0) {
+      remainingAttempts = 32767;
+    }
+    if (authenticator == null) {
+      throw new c_ck(true, c_cp.k, "Authentication is not possible.");
+    }
+  }
+
+  public void c_d835aea1(string banner)
+  {
+    if (banner != null) {
+      // Carriage returns are removed and whitespace trimmed; an empty result means no banner, and
+      // anything else ends with one newline.
+      banner = banner.Replace("\r", "").Trim();
+    }
+    if (string.IsNullOrEmpty(banner)) {
+      bannerText = null;
+      return;
+    }
+    bannerText = banner + "\n";
+  }
+
+  /// <summary>
+  /// Each failure uses up one attempt. Reaching zero ends the session; otherwise the client gets
+  /// the failure list again.
+  /// </summary>
+  private void c_62aaa59e()
+  {
+    remainingAttempts--;
+    if (remainingAttempts <= 0) {
+      throw new c_ck(true, true, c_cp.k, "Too many authentication attempts.");
+    }
+    c_7db6ba55();
+  }
+
+  public override bool c_6de2bede(c_co packetType, c_if packet)
+  {
+    c_ft request;
+    if (packetType != c_co.y) {
+      // Keyboard-interactive responses are accepted only once an interactive exchange has started.
+      if (packetType == c_co.bf && interactiveHandler != null) {
+        c_fo response = new c_fo(packet);
+        return c_6f46cecf(response);
+      }
+      throw new c_ck(true, c_cp.b, "Unexpected packet.");
+    }
+    request = new c_ft(packet);
+    return c_61514218(request);
+  }
+
+  public override c_bt c_91993f62()
+  {
+    return session.c_ebd598fc(serviceName, user);
+  }
+
+  private void c_7db6ba55()
+  {
+    session.c_1623a361(new c_fq(false, allowedMethods));
+  }
+
+  private void c_6e457583()
+  {
+    string name;
+    string instruction;
+    string[] prompts;
+    bool[] echoes;
+    interactiveHandler.c_8ba2188b(out name, out instruction, out prompts, out echoes);
+    session.c_1623a361(new c_fr(name, instruction, prompts, echoes));
+  }
+
+  public override string CproString {
+    get {
+      return userName;
+    }
+  }
+
+  /// <summary>
+  /// Runs password login as a keyboard-interactive exchange with a single hidden "Password: "
+  /// prompt.
+  /// </summary>
+  private class PasswordPromptHandler : c_cd
+  {
+    private readonly string serviceName;
+    private c_cb user;
+    private bool prompted;
+    private readonly c_bz authenticator;
+    private readonly EndPoint remoteEndPoint;
+    private readonly string userName;
+
+    public PasswordPromptHandler(c_bz passwordAuthenticator, string name, string service, EndPoint endPoint)
+    : base()
+    {
+      authenticator = passwordAuthenticator;
+      userName = name;
+      serviceName = service;
+      remoteEndPoint = endPoint;
+    }
+
+    c_cb c_cd.c_cd7bf0b7()
+    {
+      return user;
+    }
+
+    void c_cd.c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes)
+    {
+      // The prompt is sent only once; later calls return all nulls.
+      if (prompted) {
+        name = null;
+        instruction = null;
+        prompts = null;
+        echoes = null;
+        return;
+      }
+      prompted = true;
+      name = "";
+      instruction = "";
+      prompts = new string[1] {
+        "Password: "
+      };
+      bool[] echoFlags = new bool[1] {
+        false
+      };
+      echoes = echoFlags;
+    }
+
+    bool c_cd.c_3159bcff(string[] responses)
+    {
+      // Answers are accepted only when there is exactly one response and no user has logged in
+      // yet. A null result from the authenticator counts as failure.
+      if (responses.Length == 1 && user == null) {
+        string password = responses[0];
+        user = authenticator.c_f080c371(userName, serviceName, remoteEndPoint, password);
+        return user != null;
+      }
+      return false;
+    }
+
+    void c_cd.c_8db45fd6()
+    {
+      user = null;
+    }
+  }
+}

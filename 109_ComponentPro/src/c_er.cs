@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+
+internal abstract class c_er : c_bt
+{
+  private int nextChannelId;
+  private c_ep session;
+  private readonly object syncRoot;
+  private readonly Dictionary<int, c_hp> channels;
+  private readonly c_cb account;
+
+  public c_er(c_cb user)
+  : base()
+  {
+    syncRoot = new object();
+    channels = new Dictionary<int, c_hp>();
+    account = user;
+  }
+
+  public override c_eo[] c_894cd6ee()
+  {
+    List<c_eo> result = new List<c_eo>();
+    object obj = syncRoot;
+    lock (obj) {
+      foreach (c_eo channel in channels.Values)
+      {
+        result.Add(channel);
+      }
+    }
+    return result.ToArray();
+  }
+
+  /// <summary>
+  /// Reserves the next free channel id with a null placeholder. The id is filled in later by
+  /// c_3426bcdb, and ids already in use are skipped.
+  /// </summary>
+  internal int c_767fc5ee()
+  {
+    int result = 0;
+    object obj = syncRoot;
+    lock (obj)
+    {
+      int id;
+      do {
+        id = nextChannelId;
+        nextChannelId++;
+      }
+      while (channels.ContainsKey(id));
+      channels.Add(id, null);
+      result = id;
+    }
+    return result;
+  }
+
+  internal void c_b44b1892(int id)
+  {
+    object obj = syncRoot;
+    lock (obj)
+    {
+      // Releasing an unknown id is a protocol error.
+      if (!channels.ContainsKey(id))
+      {
+        throw new c_ck(true, c_cp.b, string.Format("Channel {0} does not exist.", id));
+      }
+      channels.Remove(id);
+    }
+  }
+
+  internal void c_3426bcdb(int id, c_hp channel)
+  {
+    object obj = syncRoot;
+    lock (obj)
+    {
+      channels[id] = channel;
+    }
+  }
+
+  internal c_hp c_ce5b48fb(int id)
+  {
+    c_hp result;
+    object obj = syncRoot;
+    lock (obj) {
+      c_hp channel;
+      // A reserved id whose channel has not been set yet returns null rather than throwing.
+      if (!channels.TryGetValue(id, out channel)) {
+        throw new c_ck(true, c_cp.b, string.Format("Channel {0} does not exist.", id));
+      }
+      result = channel;
+    }
+    return result;
+  }
+
+  internal object c_4e057005()
+  {
+    return account.c_4e057005();
+  }
+  
+  protected internal override void c_f04f311c(c_ep owner)
+  {
+    session = owner;
+  }
+
+  internal bool c_e5f89991(string name, int value, Action<c_ch> callback)
+  {
+    return account.c_e5f89991(name, value, callback);
+  }
+
+  internal c_ch c_3636bef(string name, string argument, out string error)
+  {
+    return account.c_b0620b57(name, argument, out error);
+  }
+
+  public override string CproString {
+    get {
+      return "ssh-connection";
+    }
+  }
+}

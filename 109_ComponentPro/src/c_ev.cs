@@ -1,0 +1,60 @@
+/// <summary>
+/// Writes two byte fields, then a flag that says whether a third field follows. A null optionalData
+/// writes false and nothing more.
+/// </summary>
+internal class c_ev : c_cq 
+{
+    // Fields
+    private byte[] firstData;
+    private byte[] secondData;
+    private byte[] optionalData;
+
+    // Methods
+    public c_ev(byte[] firstData, byte[] secondData, byte[] optionalData) : base(c_co.m)
+    {
+        this.firstData = firstData;
+        this.secondData = secondData;
+        this.optionalData = optionalData;
+    }
+
+    protected override void c_759a07c9(c_if writer)
+    {
+        // The first field uses a different writer method from the other two, so their encodings
+        // may differ.
+        writer.c_c5f4a398(this.firstData);
+        writer.c_daf67898(this.secondData);
+        if (this.optionalData != null)
+        {
+            writer.c_759a07c9(true);
+            writer.c_daf67898(this.optionalData);
+        }
+        else
+        {
+            writer.c_759a07c9(false);
+        }
+    }
+
+    public byte[] SeldaniaByte__
+    {
+        get
+        {
+            return this.firstData;
+        }
+    }
+
+    public byte[] SeldaniaByte__1
+    {
+        get
+        {
+            return this.secondData;
+        }
+    }
+
+    public byte[] SeldaniaByte__2
+    {
+        get
+        {
+            return this.optionalData;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// Window adjustment message. The increment is written as an unsigned 32-bit value.
+/// </summary>
+internal class c_ew : c_cm 
+{
+    // Fields
+    private readonly uint bytesToAdd;
+
+    // Methods
+    public c_ew(uint bytesToAdd) : base(c_co.bm)
+    {
+        this.bytesToAdd = bytesToAdd;
+    }
+
+    public override void c_4a9bcaae(c_if writer)
+    {
+        writer.c_25a5bb06(this.bytesToAdd);
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+
+/// <summary>
+/// Channel open request. The target host and port are read only for the direct-tcpip type; for
+/// other types they stay null and 0.
+/// </summary>
+internal class c_ey : c_cq 
+{
+    // Fields
+    private int targetPort;
+    private uint maximumPacketSize;
+    private int senderChannel;
+    private string targetHost;
+    private uint initialWindowSize;
+    private string channelType;
+
+    // Methods
+    public c_ey(c_if reader) : base(c_co.bj)
+    {
+        try
+        {
+            this.channelType = reader.c_c451aec8();
+            this.senderChannel = reader.c_fe98c5a6();
+            this.initialWindowSize = reader.c_69beebce();
+            this.maximumPacketSize = reader.c_69beebce();
+            if (this.channelType == "direct-tcpip")
+            {
+                this.targetHost = reader.c_c451aec8();
+                this.targetPort = reader.c_fe98c5a6();
+            }
+        }
+        catch (Exception exception)
+        {
+            // Any read failure, including a short packet, becomes a protocol error whose first
+            // flag is false.
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public c_ey(string channelType, int senderChannel, uint initialWindowSize) : base(c_co.bj)
+    {
+        this.channelType = channelType;
+        this.senderChannel = senderChannel;
+        this.initialWindowSize = initialWindowSize;
+        // Locally created requests always advertise a maximum packet size of 64 KiB.
+        this.maximumPacketSize = 0x10000u;
+    }
+
+    /// <summary>
+    /// The target host and port are never written, so only the common open fields are serialised.
+    /// </summary>
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_759a07c9(this.channelType);
+        writer.c_759a07c9(this.senderChannel);
+        writer.c_25a5bb06(this.initialWindowSize);
+        writer.c_25a5bb06(this.maximumPacketSize);
+    }
+
+    public int SeldaniaInt32
+    {
+        get
+        {
+            return this.targetPort;
+        }
+    }
+
+    public int SeldaniaInt321
+    {
+        get
+        {
+            return this.senderChannel;
+        }
+    }
+
+    public string SeldaniaString
+    {
+        get
+        {
+            return this.targetHost;
+        }
+    }
+
+    public uint SeldaniaUInt32
+    {
+        get
+        {
+            return this.initialWindowSize;
+        }
+    }
+
+    public uint SeldaniaUInt321
+    {
+        get
+        {
+            return this.maximumPacketSize;
+        }
+    }
+
+    public string Name
+    {
+        get
+        {
+            return this.channelType;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+/// <summary>
+/// Disconnect message. It is never ignorable, so it must always be delivered.
+/// </summary>
+internal class c_ez : c_cq 
+{
+    // Fields
+    private readonly string languageTag;
+    private readonly int reasonCode;
+    private readonly string description;
+
+    // Methods
+    public c_ez(c_cp reason, string description) : base(c_co.a)
+    {
+        this.reasonCode = (int)reason;
+        this.description = description;
+        // The language tag is always empty.
+        this.languageTag = "";
+    }
+
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_759a07c9(this.reasonCode);
+        writer.c_759a07c9(this.description);
+        writer.c_759a07c9(this.languageTag);
+    }
+
+    public int SeldaniaInt32
+    {
+        get
+        {
+            return this.reasonCode;
+        }
+    }
+
+    public string SeldaniaString
+    {
+        get
+        {
+            return this.description;
+        }
+    }
+
+    public override bool Ignorable
+    {
+        get
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+
+/// <summary>
+/// Error message made of two codes, a text and a trailing string that is read and discarded.
+/// </summary>
+internal class c_fa : c_cq 
+{
+    private int majorCode;
+    private int minorCode;
+    private string message;
+
+    public c_fa(c_if reader) : base(c_co.o)
+    {
+        try
+        {
+            this.majorCode = reader.c_fe98c5a6();
+            this.minorCode = reader.c_fe98c5a6();
+            this.message = reader.c_c451aec8();
+            // The trailing string is read only to keep the reader position correct.
+            reader.c_c451aec8();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public c_fa(int majorCode, int minorCode, string message) : base(c_co.o)
+    {
+        this.majorCode = majorCode;
+        this.minorCode = minorCode;
+        this.message = message;
+    }
+
+    public override string ToString()
+    {
+        // Trailing spaces and dots are removed before the codes are appended. For example,
+        // "Failed." with codes 1 and 2 gives "Failed(1.2).". A null message throws here.
+        string str = this.message.TrimEnd(new char[] { ' ', '.' });
+        object obj2 = str;
+        return (obj2 + "(" + this.majorCode + "." + this.minorCode + ").");
+    }
+
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_759a07c9(this.majorCode);
+        writer.c_759a07c9(this.minorCode);
+        writer.c_759a07c9(this.message);
+        // An empty trailing string is always written.
+        writer.c_759a07c9("");
+    }
+
+    public int SeldaniaInt32
+    {
+        get
+        {
+            return this.majorCode;
+        }
+    }
+
+    public int SeldaniaInt321
+    {
+        get
+        {
+            return this.minorCode;
+        }
+    }
+
+    public string SeldaniaString
+    {
+        get
+        {
+            return this.message;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+
+/// <summary>
+/// Message carrying one name string. A parse failure becomes a protocol error.
+/// </summary>
+internal class c_fb : c_cq
+{
+    // Fields
+    private readonly string name;
+    public c_fb(c_if reader) : base(c_co.f)
+    {
+        try
+        {
+            this.name = reader.c_c451aec8();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public c_fb(string name) : base(c_co.f)
+    {
+        this.name = name;
+    }
+
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_759a07c9(this.name);
+    }
+    public string SeldaniaString
+    {
+        get
+        {
+            return this.name;
+        }
+    }
+}

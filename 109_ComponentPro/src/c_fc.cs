@@ -1,0 +1,48 @@
+using System;
+
+/// <summary>
+/// Base class for messages whose whole payload is one byte field.
+/// </summary>
+internal abstract class c_fc : c_cq 
+{
+    // Fields
+    private byte[] data;
+
+    // Methods
+    public c_fc(c_if reader, c_co packetType) : base(packetType)
+    {
+        // This calls a virtual method from the constructor, so an override runs before the
+        // subclass fields are initialised.
+        this.c_4a9bcaae(reader);
+    }
+
+    public c_fc(byte[] data, c_co packetType) : base(packetType)
+    {
+        this.data = data;
+    }
+
+    protected virtual void c_4a9bcaae(c_if reader)
+    {
+        try
+        {
+            this.data = reader.c_19bbef13();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_c5f4a398(this.data);
+    }
+
+    public byte[] SeldaniaByte__
+    {
+        get
+        {
+            return this.data;
+        }
+    }
+}

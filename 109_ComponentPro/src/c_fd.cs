@@ -1,0 +1,38 @@
+using System;
+
+/// <summary>
+/// Message with a name and a byte field. The reader and writer use different byte methods, so the
+/// two directions may encode differently.
+/// </summary>
+internal class c_fd : c_cq
+{
+    // Fields
+    private string name;
+    private byte[] data;
+    
+    // Methods
+    public c_fd(c_if reader) : base(c_co.bc)
+    {
+        try
+        {
+            this.name = reader.c_c451aec8();
+            this.data = reader.c_c3ea32ad();
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public c_fd(string name, byte[] data) : base(c_co.bc)
+    {
+        this.name = name;
+        this.data = data;
+    }
+
+    protected override void c_759a07c9(c_if writer)
+    {
+        writer.c_759a07c9(this.name);
+        writer.c_daf67898(this.data);
+    }
+}

@@ -1,0 +1,26 @@
+using ComponentPro.Security.Authentication;
+
+/// <summary>
+/// GSS-authenticated variant of the Diffie-Hellman exchange. It shares the SSPI object owned by the
+/// context, so gssContext must not be null.
+/// </summary>
+internal class c_ho : c_en
+{
+    private byte[] firstBuffer;
+    private byte[] secondBuffer;
+    private byte[] thirdBuffer;
+    private SspiAuthentication sspi;
+
+    public c_ho(c_hn server, c_cl gssContext, c_cg keyStore, c_t hostKey) : base(server, keyStore, hostKey)
+    {
+        this.sspi = gssContext.c_8e3c2174();
+    }
+
+    /// <summary>
+    /// The group argument selects a fixed group, as in the base class.
+    /// </summary>
+    public c_ho(c_hn server, c_cl gssContext, c_cg keyStore, c_t hostKey, int group) : base(server, keyStore, hostKey, group)
+    {
+        this.sspi = gssContext.c_8e3c2174();
+    }
+}

@@ -1,0 +1,614 @@
+using System;
+using System.Collections.Generic;
+
+internal partial class c_hp : c_cf, c_eo 
+{
+    /// <summary>
+    /// Channel state flags, guarded by te. Different members set distinct bits: a marks started, b
+    /// marks closing, c marks EOF sent, d marks close sent, e marks EOF received and f marks close
+    /// received.
+    /// </summary>
+    private c_bv a;
+    private long sv;
+    private long b;
+    private string sw;
+    private int sx;
+    private int sy;
+    private c_ch sz;
+    private readonly c_er ta;
+    private readonly DateTime tb;
+    private readonly c_b tc;
+    private readonly c_ep td;
+    private readonly object te;
+    private readonly Queue<c_a> tf;
+    private readonly int c;
+    private readonly int d;
+    private long tg;
+    private readonly uint th;
+    private long ti;
+
+
+    /// <summary>
+    /// Which packet supplies each ID and window size depends on which side opened the channel.
+    /// </summary>
+    internal c_hp(c_ep session, c_er manager, c_ey openRequest, c_fm confirmation, bool isInitiator)
+    {
+        this.te = new object();
+        this.tb = DateTime.Now.ToUniversalTime();
+        if (isInitiator)
+        {
+            this.d = confirmation.SeldaniaInt321;
+            this.ti = confirmation.SeldaniaUInt32;
+            this.c = openRequest.SeldaniaInt321;
+            this.tg = confirmation.SeldaniaUInt32;
+            // The peer's maximum packet size is clamped to the range 256 to 32768. For example,
+            // 0x10 becomes 0x100, and 0x100000 becomes 0x8000.
+            this.th = Math.Min(0x8000u, Math.Max(confirmation.SeldaniaUInt321, 0x100u));
+        }
+        else
+        {
+            this.d = openRequest.SeldaniaInt321;
+            this.ti = openRequest.SeldaniaUInt32;
+            this.c = confirmation.SeldaniaInt321;
+            this.tg = confirmation.SeldaniaUInt32;
+            this.th = Math.Min(0x8000u, Math.Max(openRequest.SeldaniaUInt321, 0x100u));
+        }
+        // A single reusable outgoing packet that is always addressed to the remote channel ID d.
+        // Sends lock on it so they do not overwrite each other.
+        this.tc = new c_b(this.d);
+        this.td = session;
+        this.ta = manager;
+        this.tf = new Queue<c_a>();
+    }
+
+    private void c_1e3dc25d(byte[] buffer, int offset, int count)
+    {
+        this.sz.c_31c59141(buffer, offset, count);
+        // After data is handed to the subsystem, the window may need to be replenished.
+        this.c_8db45fd4();
+    }
+
+    public int c_88c2cb15(byte[] buffer, int offset, int count)
+    {
+        return this.c_dac03bca(-1, buffer, offset, count);
+    }
+
+    private void c_fcf073ff(c_co packetType)
+    {
+        lock (this.tc)
+        {
+            this.tc.c_c47f5f60(packetType);
+            this.td.c_1623a361(this.tc);
+        }
+    }
+
+    private void c_fce173ff(c_cm message)
+    {
+        lock (this.tc)
+        {
+            this.tc.c_7215d3fa(message);
+            this.td.c_1623a361(this.tc);
+        }
+    }
+
+
+    internal void c_fcde73ff()
+    {
+        lock (this.te)
+        {
+            c_bv a = this.a;
+            c_bv iflag = c_bv.b;
+            // The closing flag is set under the lock, but the subsystem is notified outside it so
+            // that a callback cannot deadlock on te.
+            this.a = a | iflag;
+            if (this.sz == null)
+            {
+                return;
+            }
+        }
+        this.sz.c_8db45fd8();
+    }
+
+    internal bool c_c9f94837(c_ch subsystem)
+    {
+        if (subsystem == null)
+        {
+            throw new ArgumentNullException("subsystem");
+        }
+        lock (this.te)
+        {
+            // The subsystem can attach only to a channel with no state flags set and no subsystem
+            // already attached.
+            if (this.a != 0)
+            {
+                return false;
+            }
+            if (this.sz != null)
+            {
+                return false;
+            }
+        }
+        // sz is assigned outside the lock, so two concurrent callers could both pass the checks
+        // above.
+        this.sz = subsystem;
+        lock (this.te)
+        {
+            c_bv a = this.a;
+            c_bv iflag = c_bv.a;
+            this.a = a | iflag;
+            this.sz.c_8db45fd7();
+            this.c_8db45fd4();
+        }
+        return true;
+    }
+
+    public void c_fb56414b(int? exitStatus)
+    {
+        lock (this.te)
+        {
+            // Close is sent at most once, and never after local closing has begun. The exit status
+            // goes out before the close packet.
+            if ((this.a & c_bv.d) != c_bv.d && (this.a & c_bv.b) != c_bv.b)
+            {
+                c_bv a = this.a;
+                c_bv iflag = c_bv.d;
+                this.a = a | iflag;
+                if (exitStatus.HasValue)
+                {
+                    this.c_fce173ff(new c_fu("exit-status", exitStatus.Value));
+                }
+                this.c_fcf073ff(c_co.bq);
+            }
+        }
+    }
+
+    internal void c_3d04769e(c_co packetType, c_if reader)
+    {
+        if ((this.a & c_bv.b) == c_bv.b)
+        {
+            throw new c_ck(true, c_cp.k, "Received packet in an unsuitable channel state.");
+        }
+        
+        switch (packetType)
+        {
+            case c_co.bm:
+                {
+                    uint bytesToAdd = reader.c_69beebce();
+                    this.ti += bytesToAdd;
+                    // The sum is kept in a long so that overflow beyond the 32-bit window limit is
+                    // detected instead of wrapping.
+                    if (this.ti > 4294967295L)
+                    {
+                        throw new c_ck(true, c_cp.b, "Remote window size overflow.");
+                    }
+                }
+                return;
+
+            case c_co.bn:
+            case c_co.bo:
+                {
+                    // Extended data carries a type code before the length, and this code skips the
+                    // type code.
+                    if (packetType == c_co.bo)
+                    {
+                        reader.c_fe98c5a6();
+                    }
+                    int length = reader.c_fe98c5a6();
+                    // Zero-length data is ignored without checking state or window.
+                    if (length == 0)
+                    {
+                        return;
+                    }
+                    lock (this.te)
+                    {
+                        // Data is accepted only on a started channel that has not yet received
+                        // EOF.
+                        if ((this.a & (c_bv.a | c_bv.e)) != c_bv.a)
+                        {
+                            throw new c_ck(true, c_cp.b, "Received data in an unsuitable channel state.");
+                        }
+                        // The peer must not send more than the window we advertised. Each accepted
+                        // payload shrinks the local window.
+                        if (length > this.tg)
+                        {
+                            throw new c_ck(true, c_cp.b, "Received too much data, exceeding the local window size.");
+                        }
+                        this.tg -= length;
+                        this.b += length;
+                    }
+                    this.c_1e3dc25d(reader.c_c8421f94(), reader.Index, length);
+                    reader.c_7c5bfb5(length);
+                }
+                return;
+
+            case c_co.bp:
+                lock (this.te)
+                {
+                    if ((this.a & c_bv.e) == c_bv.e)
+                    {
+                        throw new c_ck(true, c_cp.b, "Received EOF in an unsuitable channel state.");
+                    }
+                    c_bv a = this.a;
+                    c_bv iflag = c_bv.e;
+                    this.a = a | iflag;
+                    if (this.sz == null)
+                    {
+                        // With no subsystem attached, a received EOF closes the channel
+                        // immediately.
+                        this.c_fb56414b(null);
+                        return;
+                    }
+                }
+                this.sz.c_8db45fd9();
+                return;
+
+            case c_co.bq:
+                lock (this.te)
+                {
+                    if ((this.a & c_bv.f) == c_bv.f)
+                    {
+                        throw new c_ck(true, c_cp.b, "Received EOF in an unsuitable channel state.");
+                    }
+                    c_bv a = this.a;
+                    c_bv iflag = c_bv.f;
+                    this.a = a | iflag;
+                    if (this.sz == null)
+                    {
+                        return;
+                    }
+                }
+                this.sz.c_8db45fd8();
+                return;
+
+            case c_co.br:
+                {
+                    c_fu request = new c_fu(reader);
+                    string requestType = request.SeldaniaString;
+                    if (requestType == "shell")
+                    {
+                        if (this.c_61860889(null, null, request.SeldaniaBoolean))
+                        {
+                            return;
+                        }
+                    }
+                    else if (requestType == "exec")
+                    {
+                        if (this.c_61860889(null, request.SeldaniaString1, request.SeldaniaBoolean))
+                        {
+                            return;
+                        }
+                    }
+                    else if (requestType == "subsystem")
+                    {
+                        if (this.c_61860889(request.SeldaniaString1, null, request.SeldaniaBoolean))
+                        {
+                            return;
+                        }
+                    }
+                    else if (requestType == "pty-req")
+                    {
+                        // A terminal request is accepted only before a subsystem is attached, and
+                        // its values are stored for later use. Note that sy holds the first number
+                        // and sx the second.
+                        if (this.sz == null)
+                        {
+                            this.sw = request.SeldaniaString1;
+                            this.sy = request.SeldaniaInt32;
+                            this.sx = request.SeldaniaInt321;
+                            if (request.SeldaniaBoolean)
+                            {
+                                this.c_fcf073ff(c_co.bs);
+                            }
+                            return;
+                        }
+                    }
+                    else if (requestType == "window-change" && this.sw != null)
+                    {
+                        this.sy = request.SeldaniaInt32;
+                        this.sx = request.SeldaniaInt321;
+                        if (this.sz != null)
+                        {
+                            this.sz.c_cfbb6ac(this.sw, this.sy, this.sx);
+                        }
+                        if (request.SeldaniaBoolean)
+                        {
+                            this.c_fcf073ff(c_co.bs);
+                        }
+                        return;
+                    }
+                    // Unhandled or failed requests are refused only when the peer asked for a
+                    // reply.
+                    if (request.SeldaniaBoolean)
+                    {
+                        this.c_fcf073ff(c_co.bt);
+                    }
+                    return;
+                }
+
+            case c_co.bs:
+            case c_co.bt:
+                {
+                    // Each reply must match a request we sent, in order. A reply with no matching
+                    // request leaves pending as a, which is rejected.
+                    c_a pending = c_a.a;
+                    lock (this.te)
+                    {
+                        if (this.tf.Count > 0)
+                        {
+                            pending = this.tf.Dequeue();
+                        }
+                    }
+                    if (pending != c_a.b)
+                    {
+                        throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+                    }
+                    if (packetType == c_co.bs)
+                    {
+                        lock (this.te)
+                        {
+                            c_bv a = this.a;
+                            c_bv iflag = c_bv.a;
+                            this.a = a | iflag;
+                        }
+                        // A success reply starts the subsystem and opens the window. A failure
+                        // reply closes it.
+                        this.sz.c_8db45fd7();
+                        this.c_8db45fd4();
+                        return;
+                    }
+                    this.sz.c_8db45fd8();
+                    return;
+                }
+
+            default:
+                throw new c_ck(true, c_cp.b, "Unknown packet received.");
+        }
+    }
+
+    /// <summary>
+    /// The window is refilled only after it falls below half of the subsystem size. For example,
+    /// with a size of 65536 and tg at 30000, the adjustment is 35536. This avoids sending many tiny
+    /// adjustments.
+    /// </summary>
+    public void c_8db45fd4()
+    {
+        lock (this.te)
+        {
+            uint windowAdjustment = 0;
+            int windowSize = this.sz.SeldaniaInt32;
+            if ((windowSize >= this.tg) && (this.tg < (windowSize / 2)))
+            {
+                windowAdjustment = (uint)(windowSize - this.tg);
+                this.tg = windowSize;
+            }
+            if (windowAdjustment > 0)
+            {
+                this.c_fce173ff(new c_ew(windowAdjustment));
+            }
+        }
+    }
+
+    public void c_8db45fd6()
+    {
+        lock (this.te)
+        {
+            // EOF is sent at most once, and never after closing has begun.
+            if ((this.a & c_bv.c) != c_bv.c && (this.a & c_bv.b) != c_bv.b)
+            {
+                c_bv a = this.a;
+                c_bv iflag = c_bv.c;
+                this.a = a | iflag;
+                this.c_fcf073ff(c_co.bp);
+            }
+        }
+    }
+
+    void c_eo.c_cc4ade4c(c_ch subsystem, string command)
+    {
+        lock (this.te)
+        {
+            if (this.a != 0)
+            {
+                throw new c_ck(true, c_cp.k, "Subsystem cannot be requested in the current state.");
+            }
+            if (this.sz != null)
+            {
+                throw new c_ck(true, c_cp.k, "Subsystem was already requested.");
+            }
+            this.sz = subsystem;
+        }
+        this.sz.c_cfbb6ac(this.sw, this.sy, this.sx);
+        string name = subsystem.Name;
+        string subsystemName = name;
+        // A null, exec or shell name becomes an exec request when there is a command and a shell
+        // request otherwise. Any other name is sent as a subsystem request named after the
+        // subsystem.
+        if ((subsystemName == null) || (subsystemName == "exec") || (subsystemName == "shell"))
+        {
+            this.sz.c_97690b88(this, command);
+            if (command != null)
+            {
+                name = "exec";
+            }
+            else
+            {
+                name = "shell";
+            }
+        }
+        else
+        {
+            this.sz.c_97690b88(this, null);
+            command = subsystem.Name;
+            name = "subsystem";
+        }
+        lock (this.te)
+        {
+            c_fu request = new c_fu(name, command);
+            this.c_fce173ff(request);
+            // The expected reply is queued under the same lock as the send, so the order of
+            // replies matches the order of requests.
+            this.tf.Enqueue(c_a.b);
+        }
+    }
+
+    string c_cf.ClientName
+    {
+        get
+        {
+            return this.td.SeldaniaString;
+        }
+    }
+
+    bool c_cf.SeldaniaBoolean
+    {
+        get
+        {
+            return (this.a & c_bv.f) == c_bv.f;
+        }
+    }
+
+    DateTime c_eo.SeldaniaDateTime
+    {
+        get
+        {
+            return this.tb;
+        }
+    }
+
+    int c_cf.SeldaniaInt321
+    {
+        get
+        {
+            return this.c;
+        }
+    }
+
+    public int SeldaniaInt322
+    {
+        get
+        {
+            return this.c;
+        }
+    }
+
+    public int SeldaniaInt323
+    {
+        get
+        {
+            return this.d;
+        }
+    }
+
+
+    long c_eo.SeldaniaInt64
+    {
+        get
+        {
+            return this.b;
+        }
+    }
+
+    long c_eo.SeldaniaInt641
+    {
+        get
+        {
+            return this.sv;
+        }
+    }
+
+    string c_eo.SeldaniaString
+    {
+        get
+        {
+            if (this.sz == null)
+            {
+                return "none";
+            }
+            return this.sz.Name;
+        }
+    }
+
+    c_ch c_eo.Manager
+    {
+        get
+        {
+            return this.sz;
+        }
+    }
+
+    private class c_b : c_cq
+    {
+        private c_cm message;
+        private int dataOffset;
+        private int dataLength;
+        private int dataTypeCode;
+        private byte[] data;
+        private readonly int recipientChannel;
+
+        /// <summary>
+        /// The packet type is a placeholder until one of the setters assigns the real type.
+        /// </summary>
+        public c_b(int recipientChannel) : base(default(c_co))
+        {
+            this.recipientChannel = recipientChannel;
+        }
+
+        /// <summary>
+        /// Setting a message clears any raw data, so exactly one payload is written.
+        /// </summary>
+        public void c_7215d3fa(c_cm message)
+        {
+            this.message = message;
+            this.data = null;
+            this.PacketType = message.SeldaniaSftpAuthPacketType;
+        }
+
+        public void c_c47f5f60(c_co packetType)
+        {
+            this.message = null;
+            this.data = null;
+            this.PacketType = packetType;
+        }
+
+        protected override void c_759a07c9(c_if writer)
+        {
+            writer.c_759a07c9(this.recipientChannel);
+            if (this.message != null)
+            {
+                this.message.c_4a9bcaae(writer);
+            }
+            else if (this.data != null)
+            {
+                // A data type code of -1 means ordinary data, so no type code is written.
+                if (this.dataTypeCode != -1)
+                {
+                    writer.c_759a07c9(this.dataTypeCode);
+                }
+                writer.c_91e432cf(this.data, this.dataOffset, this.dataLength);
+            }
+        }
+
+        /// <summary>
+        /// Bare packets and non-request messages may be dropped. A request may be dropped only if
+        /// its flag is set.
+        /// </summary>
+        public override bool Ignorable
+        {
+            get
+            {
+                if (this.message == null)
+                {
+                    return true;
+                }
+                c_fu request = this.message as c_fu;
+                return ((request == null) || request.SeldaniaBoolean);
+            }
+        }
+    }
+
+    private enum c_a
+    {
+        a,
+        b
+    }
+}

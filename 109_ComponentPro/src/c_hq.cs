@@ -1,0 +1,164 @@
+using System;
+
+/// <summary>
+/// Connection service: routes global and channel packets and opens session and direct-tcpip
+/// channels.
+/// </summary>
+internal class c_hq : c_er 
+{
+    private c_ep session;
+
+    public c_hq(c_cb settings) : base(settings)
+    {
+    }
+
+    private void SendOpenFailure(c_ey request, c_cn reason, string description)
+    {
+        c_fs failure = new c_fs(request.SeldaniaInt321, reason, description);
+        this.session.c_1623a361(failure);
+    }
+
+    private void OpenDirectTcpIp(c_ey request)
+    {
+        TunnelRequest state = new TunnelRequest();
+        state.request = request;
+        state.owner = this;
+        // A refusal at this point fails the open at once. Otherwise OnTunnelStarted replies later.
+        if (!this.c_e5f89991(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<c_ch>(state.OnTunnelStarted)))
+        {
+            this.SendOpenFailure(state.request, c_cn.a, "Unable to start tunnel.");
+        }
+    }
+
+    protected internal override void c_f04f311c(c_ep session)
+    {
+        base.c_f04f311c(session);
+        // The session is stored after the base class has registered it. SendOpenFailure depends on
+        // this field.
+        this.session = session;
+    }
+
+    protected internal override void c_d8a04641(c_co packetType, c_if reader)
+    {
+        switch (packetType)
+        {
+            case c_co.bg:
+                {
+                    c_fl request = new c_fl(reader);
+                    // A global request is answered only when a reply is wanted, and the answer is
+                    // always the same packet.
+                    if (request.SeldaniaBoolean)
+                    {
+                        c_ex reply = new c_ex();
+                        this.session.c_1623a361(reply);
+                    }
+                    return;
+                }
+            case c_co.bh:
+            case c_co.bi:
+            case c_co.bk:
+            case c_co.bl:
+                throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+
+            case c_co.bj:
+                {
+                    c_ey openRequest = new c_ey(reader);
+                    string channelType = openRequest.Name;
+                    if (channelType == "session")
+                    {
+                        this.OpenSessionChannel(openRequest);
+                        return;
+                    }
+                    if (channelType == "direct-tcpip")
+                    {
+                        this.OpenDirectTcpIp(openRequest);
+                        return;
+                    }
+                    this.SendOpenFailure(openRequest, c_cn.c, "Unsupported channel type.");
+                    return;
+                }
+            case c_co.bm:
+            case c_co.bn:
+            case c_co.bo:
+            case c_co.bp:
+            case c_co.bq:
+            case c_co.br:
+            case c_co.bs:
+            case c_co.bt:
+                {
+                    int channelNumber;
+                    try
+                    {
+                        // The recipient channel number always comes first. A parse failure here is
+                        // raised as a protocol error.
+                        channelNumber = reader.c_fe98c5a6();
+                    }
+                    catch (Exception exception)
+                    {
+                        throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+                    }
+                    c_hp channel = this.c_ce5b48fb(channelNumber);
+                    channel.c_3d04769e(packetType, reader);
+                    // The channel is released only after the channel itself has processed the
+                    // close.
+                    if (packetType == c_co.bq)
+                    {
+                        this.c_b44b1892(channelNumber);
+                    }
+                    return;
+                }
+            default:
+                throw new c_ck(true, c_cp.b, "Unknown packet received.");
+        }
+    }
+
+    private c_hp OpenSessionChannel(c_ey openRequest)
+    {
+        // If the channel number is reserved but then fails to be registered or confirmed, the
+        // finally block releases it so it does not leak.
+        int channelNumber = this.c_767fc5ee();
+        bool flag = false;
+        c_hp result;
+        try
+        {
+            // The confirmation carries the peer's sender ID as the recipient and our new number.
+            // It advertises an initial window of 0, and the subsystem opens it later.
+            c_fm confirmation = new c_fm(openRequest.SeldaniaInt321, channelNumber, 0);
+            c_hp channel = new c_hp(this.session, this, openRequest, confirmation, false);
+            this.c_3426bcdb(channelNumber, channel);
+            this.session.c_1623a361(confirmation);
+            flag = true;
+            result = channel;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                this.c_b44b1892(channelNumber);
+            }
+        }
+        return result;
+    }
+
+    private sealed class TunnelRequest
+    {
+        public c_hq owner;
+        public c_ey request;
+
+        public void OnTunnelStarted(c_ch subsystem)
+        {
+            if (subsystem == null)
+            {
+                this.owner.SendOpenFailure(this.request, c_cn.b, "Unable to start tunnel.");
+            }
+            else
+            {
+                // A successful tunnel uses the same channel setup as a session channel and then
+                // starts the subsystem on it.
+                c_hp channel = this.owner.OpenSessionChannel(this.request);
+                subsystem.c_97690b88(channel, null);
+                channel.c_c9f94837(subsystem);
+            }
+        }
+    }
+}

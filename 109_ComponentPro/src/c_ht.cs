@@ -1,0 +1,14 @@
+/// <summary>
+/// Message with a single byte payload and a fixed packet type; its encoding is defined by c_fc.
+/// </summary>
+internal class c_ht : c_fc 
+{
+    // Methods
+    public c_ht(c_if reader) : base(reader, c_co.m)
+    {
+    }
+
+    public c_ht(byte[] data) : base(data, c_co.m)
+    {
+    }
+}

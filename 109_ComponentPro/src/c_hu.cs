@@ -1,0 +1,14 @@
+/// <summary>
+/// Single-payload message that is identical in structure to c_ht but has a different packet type.
+/// </summary>
+internal class c_hu : c_fc 
+{
+    // Methods
+    public c_hu(c_if reader) : base(reader, c_co.i)
+    {
+    }
+
+    public c_hu(byte[] data) : base(data, c_co.i)
+    {
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Windows.Forms;
+
+namespace ComponentPro.Samples
+{
+    public class HtmlViewer : Form
+    {
+        private string _content;
+        private System.ComponentModel.IContainer components;
+        private WebBrowser code;
+
+        public HtmlViewer()
+        {
+            InitializeComponent();
+        }
+
+        public HtmlViewer(string content)
+        {
+            _content = content;
+            InitializeComponent();
+            // The page is loaded first so that DocumentCompleted fires, and only then is there a
+            // body to fill.
+            code.Url = new Uri("about:empty");
+            code.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(code_DocumentCompleted);
+        }
+
+        private void code_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+        {
+            // The content is injected as inner HTML of the existing body.
+            code.Document.Body.InnerHtml = "<body><head><style>body{font: 15px Calibri,Arial;line-height:1.5}</style>" + _content + "</body>";
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(HtmlViewer));
+            this.code = new WebBrowser();
+            this.SuspendLayout();
+            // 
+            // code
+            // 
+            this.code.Dock = DockStyle.Fill;
+            this.code.Location = new System.Drawing.Point(0, 0);
+            this.code.MinimumSize = new System.Drawing.Size(20, 20);
+            this.code.Name = "code";
+            this.code.Size = new System.Drawing.Size(621, 524);
+            this.code.TabIndex = 0;
+            // 
+            // HtmlViewer
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(621, 524);
+            this.Controls.Add(this.code);
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.Name = "HtmlViewer";
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "HtmlViewer";
+            this.WindowState = FormWindowState.Maximized;
+            this.ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace QueryDnsInfo
+{
+    public partial class App : System.Windows.Application 
+    {
+    }
+}
