@@ -148,7 +148,7 @@ class Crc32
 	/// <param name="count">Count of bytes to be read from the file.</param>
 	public void UpdateFromFile(string fileName, Int64 offset, Int64 count)
 	{
-		using (Stream stream = StorageHelper.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+		using (Stream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 		{
 			// Position is set directly; an offset past the end just reads nothing.
 			stream.Position = offset;

@@ -127,7 +127,7 @@ static class Util
 	/// <param name="timeout">Timeout in milliseconds.</param>
 	public static void ExecuteAfter(Action action, Action<Exception> onError, int timeout)
 	{
-		ComponentPro.Thread thread = new ComponentPro.Thread(delegate()
+		System.Threading.Thread thread = new System.Threading.Thread(delegate()
 		{
 			try
 			{
@@ -142,6 +142,8 @@ static class Util
 			}
 		});
 
+		// The WinRT shim ran the thread as a background task; the desktop thread does the same.
+		thread.IsBackground = true;
 		thread.Start();
 	}
 
@@ -165,7 +167,7 @@ static class Util
 		if (action == null)
 			throw new ArgumentNullException("action");
 
-		ComponentPro.ThreadPool.QueueUserWorkItem(delegate(object state)
+		System.Threading.ThreadPool.QueueUserWorkItem(delegate(object state)
 		{
 			action();
 		});
@@ -415,7 +417,7 @@ static class Util
 
 	public static Int32 CurrentThreadId
 	{
-		get { return ComponentPro.Thread.CurrentThread.ManagedThreadId; }
+		get { return System.Threading.Thread.CurrentThread.ManagedThreadId; }
 	}
 
 	public static readonly char[] DirectorySeparators = new char[] { DirectorySeparatorChar, AltDirectorySeparatorChar };

@@ -68,6 +68,11 @@ namespace ComponentPro.Diagnostics
 		/// 
 		/// Example output: Verbose: 'You don't have to read this!'     
 		/// </summary>
-		Verbose = 4096
+		Verbose = 4096,
+		/// <summary>
+		/// The name the transfer code uses for verbose lines (017 writes with Transfer the
+		/// "ThreadList" lines that 020 writes with Verbose).
+		/// </summary>
+		Transfer = Verbose
 	}
 }

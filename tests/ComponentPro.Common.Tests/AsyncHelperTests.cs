@@ -1,0 +1,57 @@
+using System;
+using System.ComponentModel;
+using System.Threading;
+using Xunit;
+
+namespace ComponentPro.Common.Tests
+{
+    public class AsyncHelperTests
+    {
+        sealed class Owner : IAsyncOperationOwner
+        {
+            public AsyncOperation CurrentOperation { get; set; }
+        }
+
+        [Fact]
+        public void CompletedEventCarriesResultAndOwnerSeesItsOperation()
+        {
+            var owner = new Owner();
+            ExtendedAsyncCompletedEventArgs<int> args = null;
+            object sender = null;
+            AsyncOperation seen = null;
+            var done = new ManualResetEvent(false);
+
+            var task = AsyncHelper.RunAsync<int>(owner, (s, e) => { sender = s; args = e; done.Set(); }, "state",
+                (o, operation, id, a) => { seen = ((Owner)o).CurrentOperation; return id + (int)a[0]; }, 40, 2);
+
+            Assert.True(done.WaitOne(10000));
+            Assert.Equal(42, task.Result);
+            Assert.Same(owner, sender);
+            Assert.Equal(42, args.Result);
+            Assert.Null(args.Error);
+            Assert.Equal("state", args.UserState);
+            Assert.NotNull(seen);
+            Assert.Null(owner.CurrentOperation);
+        }
+
+        [Fact]
+        public void CompletedEventCarriesErrorAndCancellation()
+        {
+            ExtendedAsyncCompletedEventArgs<string> failed = null, cancelled = null;
+            var done = new CountdownEvent(2);
+
+            var failing = AsyncHelper.RunAsync<string>(null, (s, e) => { failed = e; done.Signal(); }, null,
+                (o, operation, id, a) => { throw new InvalidOperationException("boom"); }, 1);
+            var cancelling = AsyncHelper.RunAsync<string>(null, (s, e) => { cancelled = e; done.Signal(); }, null,
+                (o, operation, id, a) => { throw new OperationCanceledException(); }, 2);
+
+            Assert.True(done.Wait(10000));
+            Assert.Equal("boom", failed.Error.Message);
+            Assert.False(failed.Cancelled);
+            Assert.Null(failed.Result);
+            Assert.True(failing.IsFaulted);
+            Assert.True(cancelled.Cancelled);
+            Assert.True(cancelling.IsCanceled);
+        }
+    }
+}
