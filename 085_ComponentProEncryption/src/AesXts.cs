@@ -1,5 +1,6 @@
 using System;
 using System.Security.Cryptography;
+using ComponentPro.Security.Cryptography;
 
 namespace ComponentPro.Encryption
 {

@@ -2,12 +2,12 @@ using System;
 
 namespace ComponentPro.Encryption
 {
-    sealed class BitSettings
+    sealed class EncryptionFormat
     {
         private int blockSize;
         private int keySize;
 
-        public BitSettings()
+        public EncryptionFormat()
         {
             BlockSize = 65536;
             KeySize = 128;
@@ -16,7 +16,7 @@ namespace ComponentPro.Encryption
         /// <summary>
         /// Keeps the default key size of 128 and only overrides the block size.
         /// </summary>
-        internal BitSettings(int blockSize) : this()
+        internal EncryptionFormat(int blockSize) : this()
         {
             BlockSize = blockSize;
         }
@@ -26,7 +26,7 @@ namespace ComponentPro.Encryption
             get { return blockSize; }
             set
             {
-                PlainTextStream.CheckGreaterThanZero(value, "value");
+                EncryptionStream.ValidateBlockSize(value, "value");
                 blockSize = value;
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using ComponentPro.Security.Cryptography;
 
 namespace ComponentPro.Encryption
 {
@@ -74,14 +75,14 @@ namespace ComponentPro.Encryption
 		private long writtenDataLength;
 
 		private RandomNumberGenerator rng;
-		private DataProtectionCipher carrierCipher;
+		private AesXts carrierCipher;
 
 		private byte[] salt;
-		private BinaryConverter converter;
+		private EndianBitConverter converter;
 		private byte[] blockInitVector;
 
 		public EncryptionStream(Stream baseStream, string password)
-			: this(baseStream, FipsAlgorithmVerifier.GetPasswordKey(password), null, null)
+			: this(baseStream, StringHelper.GetBytesFromString(password), null, null)
 		{
 		}
 
@@ -91,7 +92,7 @@ namespace ComponentPro.Encryption
 		}
 
 		public EncryptionStream(Stream baseStream, string password, EncryptionFormat format)
-			: this(baseStream, FipsAlgorithmVerifier.GetPasswordKey(password), format, null)
+			: this(baseStream, StringHelper.GetBytesFromString(password), format, null)
 		{
 		}
 
@@ -105,7 +106,7 @@ namespace ComponentPro.Encryption
 		{
 		}
 
-		public EncryptionStream(Stream baseStream, RsaCryptoServiceProvider key, EncryptionFormat format)
+		public EncryptionStream(Stream baseStream, RSACryptoServiceProvider key, EncryptionFormat format)
 			: this(baseStream, null, format, CreateRSA(key))
 		{
 		}
@@ -116,7 +117,7 @@ namespace ComponentPro.Encryption
 		}
 
 		public EncryptionStream(Stream baseStream, string password, int blockSize)
-			: this(baseStream, FipsAlgorithmVerifier.GetPasswordKey(password), new EncryptionFormat(blockSize), null)
+			: this(baseStream, StringHelper.GetBytesFromString(password), new EncryptionFormat(blockSize), null)
 		{
 		}
 
@@ -130,7 +131,7 @@ namespace ComponentPro.Encryption
 		{
 		}
 
-		public EncryptionStream(Stream baseStream, RsaCryptoServiceProvider key, int blockSize)
+		public EncryptionStream(Stream baseStream, RSACryptoServiceProvider key, int blockSize)
 			: this(baseStream, null, new EncryptionFormat(blockSize), CreateRSA(key))
 		{
 		}
@@ -222,13 +223,13 @@ namespace ComponentPro.Encryption
 			for (int size = 128; size <= 256; size += 64)
 			{
 				InitCarrier(passwordKey, size);
-				carrierCipher.DecryptBlock(-1L, encryptedHeader, 0, InitVectorSize, header, 0);
+				carrierCipher.Decrypt(-1L, encryptedHeader, 0, InitVectorSize, header, 0);
 
 				MemoryStream headerBinaryReader = new MemoryStream(header);
 				int signature = converter.ReadInt32(headerBinaryReader);
 				if (signature == HeaderSignature)
 				{
-					dataLength = converter.ReadInt64(headerBinaryReader);
+					dataLength = converter.ReadLong64(headerBinaryReader);
 					blockSize = converter.ReadInt32(headerBinaryReader);
 					valid = true;
 					break;
@@ -290,13 +291,13 @@ namespace ComponentPro.Encryption
 			InitCarrier(passwordKey, keySize);
 
 			MemoryStream ms = new MemoryStream(InitVectorSize);
-			converter.WriteInt32(ms, HeaderSignature);
-			converter.WriteInt64(ms, -1L);
-			converter.WriteInt32(ms, blockSize);
+			converter.Write(ms, HeaderSignature);
+			converter.Write(ms, -1L);
+			converter.Write(ms, blockSize);
 			dataOffset = headerOffset + InitVectorSize;
 			header = ms.ToArray();
 			encryptedHeader = new byte[InitVectorSize];
-			carrierCipher.EncryptBlock(-1L, header, 0, InitVectorSize, encryptedHeader,
+			carrierCipher.Encrypt(-1L, header, 0, InitVectorSize, encryptedHeader,
 				0);
 
 			BaseStream.Write(encryptedHeader, 0, encryptedHeader.Length);
@@ -403,7 +404,7 @@ namespace ComponentPro.Encryption
 			LoadBufferAtPosition(number);
 		}
 
-		private static AsymmetricKey CreateRSA(RsaCryptoServiceProvider key)
+		private static AsymmetricKey CreateRSA(RSACryptoServiceProvider key)
 		{
 			if (key == null)
 				throw new ArgumentNullException("key");
@@ -476,7 +477,7 @@ namespace ComponentPro.Encryption
 			saltKey = rfc.GetBytes(keySize / 8);
 			derivedInitVector = rfc.GetBytes(keySize / 8);
 
-			carrierCipher = new DataProtectionCipher(saltKey, derivedInitVector);
+			carrierCipher = new AesXts(saltKey, derivedInitVector);
 		}
 
 		/// <summary>
@@ -538,7 +539,7 @@ namespace ComponentPro.Encryption
 			// Each block's IV is built from its index, so a block can be decrypted without
 			// touching its neighbours.
 			FillBufferBlockInitVector(blockOffset, blockInitVector);
-			carrierCipher.DecryptBlock(blockInitVector, tempBlockBuffer, 0, normal, blockBuffer, 0);
+			carrierCipher.Decrypt(blockInitVector, tempBlockBuffer, 0, normal, blockBuffer, 0);
 		}
 
 		/// <summary>
@@ -609,7 +610,7 @@ namespace ComponentPro.Encryption
 				int tempBufferCount = bufferCount + expansionByteCount;
 
 				FillBufferBlockInitVector(blockOffset, blockInitVector);
-				carrierCipher.EncryptBlock(blockInitVector, blockBuffer, 0, tempBufferCount, tempBlockBuffer, 0);
+				carrierCipher.Encrypt(blockInitVector, blockBuffer, 0, tempBufferCount, tempBlockBuffer, 0);
 				BaseStream.Seek(bufferLocationInBase, SeekOrigin.Begin);
 				BaseStream.Write(tempBlockBuffer, 0, tempBufferCount);
 			}
@@ -722,7 +723,7 @@ namespace ComponentPro.Encryption
 			header[10] = (byte) (newBufferDataLength >> 48);
 			header[11] = (byte) (newBufferDataLength >> 56);
 
-			carrierCipher.EncryptBlock(-1L, header, 0, InitVectorSize,
+			carrierCipher.Encrypt(-1L, header, 0, InitVectorSize,
 				encryptedHeader, 0);
 
 			// The header is rewritten in place, so the base position is restored for the block

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using ComponentPro.Security.Cryptography;
 using FileAccess = System.IO.FileAccess;
 using FileNotFoundException = System.IO.FileNotFoundException;
 
@@ -78,7 +79,7 @@ namespace ComponentPro.Encryption
         }
 
         /// <summary>
-        /// Maps the public algorithm choice to a cipher type. None is not mapped here because
+        /// Maps the public algorithm choice to a cipher type. AesXts is not mapped here because
         /// CreateCryptoStream returns before reaching this call.
         /// </summary>
         private static SymmetricCipher GetSymmetricAlgorithm(FileEncryptionAlgorithm algorithm)
@@ -299,8 +300,8 @@ namespace ComponentPro.Encryption
             // decryption, the salt is then replaced by the one read from the header.
             passwordDeriveBytes.SetNewSalt();
 
-            if (encryptionAlgorithm == FileEncryptionAlgorithm.None)
-                return new PlainTextStream(stream, passwordDeriveBytes.Password);
+            if (encryptionAlgorithm == FileEncryptionAlgorithm.AesXts)
+                return new EncryptionStream(stream, passwordDeriveBytes.Password);
 
             // Reading Salt here also generates the random salt when none is set.
             if (passwordDeriveBytes.Salt.Length != PasswordDeriveBytes.SaltLength)

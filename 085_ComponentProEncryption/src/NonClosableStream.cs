@@ -6,7 +6,7 @@ namespace ComponentPro.Encryption
 	/// Special stream class that stops closing of the underlying
 	/// stream when <see cref="Stream.Close()"/> is called.
 	/// </summary>
-	class NonClosableStream : BaseStreamWrapper
+	class NonClosableStream : StreamWrapper
 	{
 		/// <summary>
 		/// Makes repeated Dispose calls flush only once.
