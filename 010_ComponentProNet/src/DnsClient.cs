@@ -71,7 +71,7 @@ namespace ComponentPro.Net
 
         private static void ValidateLicense()
         {
-            ComponentPro.Licensing.Common.LicenseManager.Validate("ComponentPro.Netkit");
+            ComponentPro.Licensing.Common.LicenseManager.CheckLicense("ComponentPro.Netkit");
         }
 
         #region Docs
@@ -148,9 +148,9 @@ namespace ComponentPro.Net
 
         private DnsQueryMessage LookupInternal(DnsQueryMessage queryMessage, AsyncOperation asyncOp)
         {
-            // An empty or unset server list is filled from the device's IPv4 DNS servers on first
-            // use. If there are none, the lookup fails before anything is sent.
-            if (_dnsServerList == null || _dnsServerList.Count == 0)
+            // Without a fixed endpoint, an empty or unset server list is filled from the device's
+            // IPv4 DNS servers on first use. If there are none, the lookup fails before anything is sent.
+            if (_dnsServer == null && (_dnsServerList == null || _dnsServerList.Count == 0))
             {
                 _dnsServerList = GetLocalDnsServers();
                 if (_dnsServerList.Count == 0)
@@ -160,7 +160,7 @@ namespace ComponentPro.Net
             }
 
             // Request message block...
-            byte[] sendBuffer = queryMessage.GetPacket();
+            byte[] sendBuffer = queryMessage.ToBytes();
             DnsQueryMessage ret = null;
 
             // Without a fixed endpoint, the listed servers are tried in order. The first non-empty
@@ -384,7 +384,7 @@ namespace ComponentPro.Net
             {
                 throw new ArgumentNullException("domainName");
             }
-            var dnsQuestion = new DnsQuestion(domainName, DnsRecordType.A, DnsQueryClass.Internet);
+            var dnsQuestion = new Question(domainName, DnsRecordType.A, DnsQueryClass.Internet);
             var list = new List<IDnsResourceRecord>();
             DnsQueryMessage queryMessage = Lookup(new DnsQueryMessage(dnsQuestion));
 
@@ -419,8 +419,8 @@ namespace ComponentPro.Net
 			}
 			// The records are collected from all three sections, because some servers put MX
 			// records in authority or additional. The results are then ordered by
-			// MXRecordComparer.
-			var dnsQuestion = new DnsQuestion(domainName, DnsRecordType.MX);
+			// MXPreferenceComparer.
+			var dnsQuestion = new Question(domainName, DnsRecordType.MX);
 			var list = new List<MXRecord>();
 			DnsQueryMessage queryMessage = Lookup(new DnsQueryMessage(dnsQuestion));
 			if (queryMessage != null)
@@ -453,7 +453,7 @@ namespace ComponentPro.Net
 
 			if (list.Count > 0)
 			{
-				list.Sort(new MXRecordComparer());
+				list.Sort(new MXPreferenceComparer());
 			}
 			return list.ToArray();
 		}
@@ -477,9 +477,9 @@ namespace ComponentPro.Net
 				throw new System.ArgumentException($"Parameter '{"mailDomain"}' cannot be empty.");
 			}
 
-			// DnsServers creates an empty list when none exists, so this throws unless servers
-			// were set or a prior lookup filled the list.
-			if (DnsServers.Count == 0)
+			// Without a fixed endpoint, DnsServers creates an empty list when none exists, so this
+			// throws unless servers were set or a prior lookup filled the list.
+			if (_dnsServer == null && DnsServers.Count == 0)
 			{
 				throw new DnsException(DnsExceptionStatus.NoAvailableDnsServers);
 			}
@@ -509,7 +509,7 @@ namespace ComponentPro.Net
 				{
 					try
 					{
-						mxList = WinNative.LookupMailExchange(mailDomain);
+						mxList = NativeDnsApi.GetServerNames(mailDomain);
 
 						lock (_mailExchCache.SyncRoot)
 						{
@@ -533,8 +533,8 @@ namespace ComponentPro.Net
 					return mxList;
 				}
 
-				// Sorted by MXRecordComparer so the returned host names follow its order.
-				Array.Sort(mxRecs, new MXRecordComparer());
+				// Sorted by MXPreferenceComparer so the returned host names follow its order.
+				Array.Sort(mxRecs, new MXPreferenceComparer());
 
 				mxList = new string[mxRecs.Length];
 
@@ -739,9 +739,10 @@ namespace ComponentPro.Net
 				throw new System.ArgumentException("No available questions in the query message.");
 			}
 
-			// The question check runs before Run, so argument errors are thrown to the caller
+			// The question check runs before RunAsync, so argument errors are thrown to the caller
 			// instead of arriving through the completion callback.
-			return LookBusyAsyncHelper.Run<DnsQueryMessage>(this, callback, userToken, LookBusyComponentStartupRoutine,
+			// A null callback, as in LookupAsync(name, type, null), raises the completed event.
+			return AsyncHelper.RunAsync<DnsQueryMessage>(this, callback ?? OnLookupCompleted, userToken, LookBusyComponentStartupRoutine,
 				(int)DnsClientAsyncOperationIDNumber.Lookup, new object[] { queryMessage });
 		}
 
@@ -789,7 +790,8 @@ namespace ComponentPro.Net
 				throw new ArgumentNullException("host");
 			}
 
-			return LookBusyAsyncHelper.Run<DnsQueryMessage>(this, callback, userToken, LookBusyComponentStartupRoutine,
+			// A null callback, as in ReverseLookupAsync(host, null), raises the completed event.
+			return AsyncHelper.RunAsync<DnsQueryMessage>(this, callback ?? OnReverseLookupCompleted, userToken, LookBusyComponentStartupRoutine,
 				(int)DnsClientAsyncOperationIDNumber.ReverseLookup, new object[] { host });
 		}
 
@@ -813,7 +815,8 @@ namespace ComponentPro.Net
 		{
 			// No null or empty check happens here. A bad host string fails inside the async
 			// operation.
-			return LookBusyAsyncHelper.Run<DnsQueryMessage>(this, callback, userToken, LookBusyComponentStartupRoutine,
+			// A null callback, as in ReverseLookupAsync(host, null), raises the completed event.
+			return AsyncHelper.RunAsync<DnsQueryMessage>(this, callback ?? OnReverseLookupCompleted, userToken, LookBusyComponentStartupRoutine,
 				(int)DnsClientAsyncOperationIDNumber.ReverseLookupByString, new object[] { host });
 		}
 

@@ -3,11 +3,12 @@ using System.Collections;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Security;
+using ComponentPro.Net;
 
 internal static class NativeDnsApi
 {
     [DllImport("dnsapi", EntryPoint = "DnsQuery_W", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true)]
-    private static extern int DnsQuery([MarshalAs(UnmanagedType.VBByRefStr)] ref string name, c_g type, c_e options, int extraInfo, ref IntPtr queryResults, int reserved);
+    private static extern int DnsQuery([MarshalAs(UnmanagedType.VBByRefStr)] ref string name, NativeRecordType type, DnsQueryOptions options, int extraInfo, ref IntPtr queryResults, int reserved);
 
     [DllImport("dnsapi", EntryPoint = "DnsRecordListFree", CharSet = CharSet.Auto, SetLastError = true)]
     private static extern void DnsRecordListFree(IntPtr recordList, int freeType);
@@ -27,7 +28,7 @@ internal static class NativeDnsApi
         IntPtr pThisQueryResult;
         ArrayList results = new ArrayList();
 
-        int Err = DnsQuery(ref name, c_g.a, c_e.h, 0, ref pQueryResults, 0);
+        int Err = DnsQuery(ref name, NativeRecordType.MX, DnsQueryOptions.BypassCache, 0, ref pQueryResults, 0);
 
         if (Err != 0)
         {
@@ -39,14 +40,14 @@ internal static class NativeDnsApi
 
             while (!pThisQueryResult.Equals(IntPtr.Zero))
             {
-                var queryResult = (c_f)Marshal.PtrToStructure(pThisQueryResult, typeof(c_f));
+                var queryResult = (MxRecordNative)Marshal.PtrToStructure(pThisQueryResult, typeof(MxRecordNative));
 
-                if (queryResult.y == 15)
+                if (queryResult.Type == 15)
                 {
-                    results.Add(Marshal.PtrToStringAuto(queryResult.ab));
+                    results.Add(Marshal.PtrToStringAuto(queryResult.NameExchange));
                 }
 
-                pThisQueryResult = queryResult.a;
+                pThisQueryResult = queryResult.Next;
             }
 
             DnsRecordListFree(pQueryResults, 0);

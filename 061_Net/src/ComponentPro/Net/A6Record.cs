@@ -20,7 +20,7 @@ namespace ComponentPro.Net
 
         internal A6Record(byte[] data, ref int startIndex, ref int len)
         {
-            c_j.c_22587054(data, ref startIndex, ref len, out name, out recordType, out queryClass, out ttl, out rawData);
+            Record.ExplainResourceRecord(data, ref startIndex, ref len, out name, out recordType, out queryClass, out ttl, out rawData);
 
             int oriStartIndex = startIndex;
             int oriLen = len;
@@ -142,7 +142,7 @@ namespace ComponentPro.Net
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "A6 record: {0}, Address: {1}, Prefix: {2}", 
-				c_j.c_b40365cf(this), address, prefix);
+				Record.ToStringMsg(this), address, prefix);
         }
     }
 }

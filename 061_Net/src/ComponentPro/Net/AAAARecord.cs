@@ -19,7 +19,7 @@ namespace ComponentPro.Net
 
         internal AAAARecord(byte[] data, ref int startIndex, ref int len)
         {
-            c_j.c_22587054(data, ref startIndex, ref len, out name, out recordType, out queryClass, out ttl, out rawData);
+            Record.ExplainResourceRecord(data, ref startIndex, ref len, out name, out recordType, out queryClass, out ttl, out rawData);
 
             int oriStartIndex = startIndex;
             int oriLen = len;
@@ -118,7 +118,7 @@ namespace ComponentPro.Net
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "AAAA record: {0}, IPAddress: {1}",
-				c_j.c_b40365cf(this), ipAddress);
+				Record.ToStringMsg(this), ipAddress);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace ComponentPro.Net
 
         internal AFSDBRecord(byte[] data, ref int startIndex, ref int len)
         {
-            c_j.c_22587054(data, ref startIndex, ref len, out name, out recordType, out queryClass, out ttl, out rawData);
+            Record.ExplainResourceRecord(data, ref startIndex, ref len, out name, out recordType, out queryClass, out ttl, out rawData);
 
             int oriStartIndex = startIndex;
             int oriLen = len;
@@ -128,7 +128,7 @@ namespace ComponentPro.Net
         {
             return string.Format(CultureInfo.InvariantCulture,
                 "AFDSB record: {0}, Hostname: {1}, Subtype: {2}", 
-				c_j.c_b40365cf(this), hostName, subtype);
+				Record.ToStringMsg(this), hostName, subtype);
         }
     }
 }

@@ -106,17 +106,17 @@ namespace ComponentPro.Net
 
             for (int i = 0; i < dns.header.get_AnswerResourceRecordCount(); i++)
             {
-                dns.answers.AddRecord(c_j.c_f2a68d18(data, ref startIndex, ref len));
+                dns.answers.AddRecord(Record.GetStandardResourceRecord(data, ref startIndex, ref len));
             }
 
             for (int i = 0; i < dns.header.get_AuthorityResourceRecordsCount(); i++)
             {
-                dns.authorities.AddRecord(c_j.c_f2a68d18(data, ref startIndex, ref len));
+                dns.authorities.AddRecord(Record.GetStandardResourceRecord(data, ref startIndex, ref len));
             }
 
             for (int i = 0; i < dns.header.get_AdditionalResourceRecordsCount(); i++)
             {
-                dns.additionalRecords.AddRecord(c_j.c_f2a68d18(data, ref startIndex, ref len));
+                dns.additionalRecords.AddRecord(Record.GetStandardResourceRecord(data, ref startIndex, ref len));
             }
 
             return dns;

@@ -33,9 +33,9 @@ namespace ComponentPro.Net
             // Rewinds to the first byte of the record data; each read below moves index past one
             // character string.
             index = index - this._rawData.Length;
-            this._longitude = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
-            this._latitude = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
-            this._altitude = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._longitude = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._latitude = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._altitude = DnsDataHelper.ReadCharacterString(buffer, ref index);
             index = oldIndex;
         }
 

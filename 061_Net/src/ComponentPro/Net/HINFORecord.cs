@@ -25,8 +25,8 @@ namespace ComponentPro.Net
             // be read first because each read moves index forward.
             index -= this._rawData.Length;
 
-            this._cpu = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
-            this._os = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._cpu = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._os = DnsDataHelper.ReadCharacterString(buffer, ref index);
             index = oldIndex;
         }
 

@@ -24,8 +24,8 @@ namespace ComponentPro.Net
             // the order of the two reads must not change.
             index -= this._rawData.Length;
 
-            this._address = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
-            this._subAddress = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._address = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._subAddress = DnsDataHelper.ReadCharacterString(buffer, ref index);
             index = oldIndex;
         }
 

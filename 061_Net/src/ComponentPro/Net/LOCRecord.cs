@@ -45,9 +45,9 @@ namespace ComponentPro.Net
             // Each value is read as unsigned and cast to int, so values above int.MaxValue become
             // negative. Latitude, longitude and altitude are exposed as raw numbers and are not
             // converted to degrees or metres.
-            this._latitude = (int)DnsBufferReader.DNS_ReadUInt32(buffer, ref index, ref count);
-            this._longitude = (int)DnsBufferReader.DNS_ReadUInt32(buffer, ref index, ref count);
-            this._altitude = (int)DnsBufferReader.DNS_ReadUInt32(buffer, ref index, ref count);
+            this._latitude = (int)DnsDataHelper.ReadUInt32(buffer, ref index, ref count);
+            this._longitude = (int)DnsDataHelper.ReadUInt32(buffer, ref index, ref count);
+            this._altitude = (int)DnsDataHelper.ReadUInt32(buffer, ref index, ref count);
 
             index = oldIndex;
             count = oldCount;

@@ -22,7 +22,7 @@ namespace ComponentPro.Net
             // Rewinds to the record data. count is saved and restored, but the string read does
             // not use it.
             int oldCount = count; index -= this._rawData.Length;;
-            this._mailbox = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._mailbox = DnsDataHelper.ReadCharacterString(buffer, ref index);
 
             index = oldIndex;
             count = oldCount;

@@ -22,7 +22,7 @@ namespace ComponentPro.Net
             // Rewinds to the start of the record data for the single string read. index is
             // restored afterwards, so the caller continues after this record.
             int oldCount = count; index -= this._rawData.Length;;
-            this._mailAgent = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._mailAgent = DnsDataHelper.ReadCharacterString(buffer, ref index);
 
             index = oldIndex;
             count = oldCount;

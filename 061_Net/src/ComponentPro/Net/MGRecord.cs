@@ -28,7 +28,7 @@ namespace ComponentPro.Net
 			// Rewinds to the record data. The read advances index, and the saved value is restored
 			// below.
 			index -= this._rawData.Length;;
-            this._mailBox = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._mailBox = DnsDataHelper.ReadCharacterString(buffer, ref index);
 
             index = oldIndex;
             count = oldCount;

@@ -35,8 +35,8 @@ namespace ComponentPro.Net
             int oldIndex = index;
             int oldCount = count;
             index -= this._rawData.Length;;
-            this._errorMailbox = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
-            this._responsibleMailbox = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._errorMailbox = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._responsibleMailbox = DnsDataHelper.ReadCharacterString(buffer, ref index);
 
             index = oldIndex;
             count = oldCount;

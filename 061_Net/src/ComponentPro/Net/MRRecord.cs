@@ -23,7 +23,7 @@ namespace ComponentPro.Net
 			// Rewinds to the record data for the string read. index and count are then restored so
 			// the caller continues after this record.
 			index -= this._rawData.Length;;
-            this._newName = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._newName = DnsDataHelper.ReadCharacterString(buffer, ref index);
 
             index = oldIndex;
             count = oldCount;

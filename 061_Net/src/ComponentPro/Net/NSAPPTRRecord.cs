@@ -23,7 +23,7 @@ namespace ComponentPro.Net
 			// Rewinds to the record data for the string read. index and count are restored
 			// afterwards.
 			index -= this._rawData.Length;;
-            this._nsapPointer = DnsBufferReader.DNS_ReadCharacterString(buffer, ref index);
+            this._nsapPointer = DnsDataHelper.ReadCharacterString(buffer, ref index);
 
             index = oldIndex;
             count = oldCount;

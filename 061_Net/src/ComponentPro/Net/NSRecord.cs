@@ -24,7 +24,7 @@ namespace ComponentPro.Net
             // record data and sees every byte up to the end of the buffer data.
             index -= this._rawData.Length;
 			count += this._rawData.Length;
-            this._nameServer = DnsBufferReader.DNS_ReadDomainNameByLength(buffer, ref index, ref count);
+            this._nameServer = DnsDataHelper.ReadDomainName(buffer, ref index, ref count);
 
             index = oldIndex;
             count = oldCount;

@@ -24,7 +24,7 @@ namespace ComponentPro.Net
             // record data. Both are restored afterwards.
             index -= this._rawData.Length;
             count += this._rawData.Length;
-            this._pointerDomainName = DnsBufferReader.DNS_ReadDomainNameByLength(buffer, ref index, ref count);
+            this._pointerDomainName = DnsDataHelper.ReadDomainName(buffer, ref index, ref count);
 
             index = oldIndex;
             count = oldCount;

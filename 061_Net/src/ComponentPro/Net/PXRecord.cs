@@ -21,10 +21,10 @@ namespace ComponentPro.Net
 
         internal PXRecord( byte[] message, ref int index, ref int dataLength )
         {
-            // ResourceRecordHelper.Get reads the owner name, type, class, TTL and RDATA, and
+            // Record.ExplainResourceRecord reads the owner name, type, class, TTL and RDATA, and
             // leaves index just past the RDATA. The fields below are then parsed a second time
             // from the message itself.
-            ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+            Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
             // The position after this record is saved, so the caller keeps scanning from here
             // whatever the field parsing below consumes.
             int localIndex = index;
@@ -38,11 +38,11 @@ namespace ComponentPro.Net
 
             // Preference comes first in the RDATA, as a 16 bit value, so it must be read before
             // the two names.
-            preference = message.GetInt16( ref index, ref dataLength );
-            // Map822 and MapX400 are read with GetString rather than GetDomainName, and that call
+            preference = DnsDataHelper.ReadUInt16( message, ref index, ref dataLength );
+            // Map822 and MapX400 are read with ReadCharacterString rather than ReadName, and that call
             // does not take dataLength.
-            map822 = message.GetString( ref index );
-            mapx400 = message.GetString( ref index );
+            map822 = DnsDataHelper.ReadCharacterString( message, ref index );
+            mapx400 = DnsDataHelper.ReadCharacterString( message, ref index );
 
             // The saved position is restored, so the byte count the strings consumed never leaks
             // to the caller.
@@ -122,7 +122,7 @@ namespace ComponentPro.Net
         public override string ToString()
         {
             return string.Format( "PX record: {0}, Map822: {1}, MapX400: {2}, Preference: {3}",
-                this.GetBasicInfo(), map822, mapx400, preference );
+                Record.ToStringMsg(this), map822, mapx400, preference );
         }
     }
 }

@@ -19,7 +19,7 @@ namespace ComponentPro.Net
 		{
 			// The owner name, type, class, TTL and RDATA are read first. index then sits after the
 			// RDATA and is rewound below to parse the two names.
-			ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+			Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
 			
 			int localIndex = index;
 			int localDataLength = dataLength;
@@ -30,8 +30,8 @@ namespace ComponentPro.Net
 			dataLength += rdata.Length;
 			// Both fields are read as domain names, so the mailbox comes back as a dotted name.
 			// They are read in wire order, mailbox first and then the TXT pointer name.
-			responsiblePerson = message.GetDomainName( ref index, ref dataLength );
-			text = message.GetDomainName( ref index, ref dataLength );
+			responsiblePerson = DnsNameHelper.ReadName( message, ref index, ref dataLength );
+			text = DnsNameHelper.ReadName( message, ref index, ref dataLength );
 		
 			// index and dataLength are restored to the end of this record, whatever the name reads
 			// consumed.
@@ -100,7 +100,7 @@ namespace ComponentPro.Net
 		/// <returns>A string that represents the current RP record.</returns>
 		public override string ToString()
 		{
-			return string.Format( "RP record: {0}, ResponsiblePerson: {1}, Text: {2}", this.GetBasicInfo(), responsiblePerson, text );
+			return string.Format( "RP record: {0}, ResponsiblePerson: {1}, Text: {2}", Record.ToStringMsg(this), responsiblePerson, text );
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace ComponentPro.Net
 		{
 			// Reads the common header fields and RDATA, leaving index after the RDATA. The saved
 			// copies below become the position the caller sees afterwards.
-			ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+			Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
 			int localIndex = index;
 			int localDataLength = dataLength;
 
@@ -31,10 +31,10 @@ namespace ComponentPro.Net
 
 			// Preference is a 16 bit field that precedes the host. Swapping these two reads would
 			// misparse both.
-			preference = message.GetInt16( ref index, ref dataLength );
-			// The host is read with GetString, which does not update dataLength. Restoring both
+			preference = DnsDataHelper.ReadUInt16( message, ref index, ref dataLength );
+			// The host is read with ReadCharacterString, which does not update dataLength. Restoring both
 			// values below keeps the caller's count correct.
-			intermediateHost = message.GetString( ref index );
+			intermediateHost = DnsDataHelper.ReadCharacterString( message, ref index );
 			
 			index = localIndex;
 			dataLength = localDataLength;
@@ -101,7 +101,7 @@ namespace ComponentPro.Net
 		public override string ToString()
 		{
 			return string.Format( "RT record: {0}, IntermediateHost: {1}, Preference: {2}",
-				this.GetBasicInfo(), intermediateHost, preference );
+				Record.ToStringMsg(this), intermediateHost, preference );
 		}
 	}
 }

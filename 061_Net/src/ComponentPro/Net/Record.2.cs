@@ -27,14 +27,14 @@ namespace ComponentPro.Net
             if (index + count > buffer.Length)
                 throw new ArgumentException("The sum of offset and count is greater than length of the buffer.");
 
-            name = DomainNameReader.DNS_ReadDomainName(buffer, ref index, ref count);
-            type = (DnsRecordType)DnsBufferReader.DNS_ReadUInt16(buffer, ref index, ref count);
-            cls = (DnsQueryClass)DnsBufferReader.DNS_ReadUInt16(buffer, ref index, ref count);
+            name = DnsNameHelper.ReadName(buffer, ref index, ref count);
+            type = (DnsRecordType)DnsDataHelper.ReadUInt16(buffer, ref index, ref count);
+            cls = (DnsQueryClass)DnsDataHelper.ReadUInt16(buffer, ref index, ref count);
             // The TTL is read as unsigned 32 bits and cast to int, so values above int.MaxValue
             // come out negative.
-            ttl = (int)DnsBufferReader.DNS_ReadUInt32(buffer, ref index, ref count);
+            ttl = (int)DnsDataHelper.ReadUInt32(buffer, ref index, ref count);
 
-            int rdLength = DnsBufferReader.DNS_ReadUInt16(buffer, ref index, ref count);
+            int rdLength = DnsDataHelper.ReadUInt16(buffer, ref index, ref count);
 
             // The data length must fit both the remaining count and the buffer; for example with
             // 10 bytes left, a length of 12 throws DnsException instead of reading past the end.
@@ -65,10 +65,10 @@ namespace ComponentPro.Net
             int oldCount = count;
             // The name has variable length, so it must be skipped before the type field can be
             // located.
-            DomainNameReader.DNS_ReadDomainName(buffer, ref oldIndex, ref oldCount);
+            DnsNameHelper.ReadName(buffer, ref oldIndex, ref oldCount);
             DnsRecordType dnsRecordType;
             using (BinaryReader reader = new BinaryReader(new MemoryStream(buffer, oldIndex, oldCount)))
-                dnsRecordType = (DnsRecordType)DnsBufferReader.DNS_ReadUInt16(reader);
+                dnsRecordType = (DnsRecordType)DnsDataHelper.ReadUInt16(reader);
 
             switch (dnsRecordType)
             {

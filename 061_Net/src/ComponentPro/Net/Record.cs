@@ -108,7 +108,7 @@ namespace ComponentPro.Net
             // inside the name may still refer to earlier parts of the whole message buffer.
             index -= this._rawData.Length;;
             count += this._rawData.Length;
-            this.CanonicalName = DomainNameReader.DNS_ReadDomainName(buffer, ref index, ref count);
+            this.CanonicalName = DnsNameHelper.ReadName(buffer, ref index, ref count);
 
             index = oldIndex;
             count = oldCount;

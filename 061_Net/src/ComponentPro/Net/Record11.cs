@@ -30,14 +30,14 @@ namespace ComponentPro.Net
             // The preference is read through a separate stream over the same bytes, and that
             // stream does not move index, so the two bytes are skipped by hand below.
             using (BinaryReader reader = new BinaryReader(new MemoryStream(buffer, index, count)))
-                this._preference = DnsBufferReader.DNS_ReadUInt16(reader);
+                this._preference = DnsDataHelper.ReadUInt16(reader);
 
             // Skips the 2-byte preference so the name is read from the right offset. Without this
             // the preference bytes would be decoded as part of the name.
             index += 2;
             count -= 2;
 
-            this._exchangeName = DomainNameReader.DNS_ReadDomainName(buffer, ref index, ref count);
+            this._exchangeName = DnsNameHelper.ReadName(buffer, ref index, ref count);
 
             index = oldIndex;
             count = oldCount;

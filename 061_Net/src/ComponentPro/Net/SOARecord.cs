@@ -24,26 +24,26 @@ namespace ComponentPro.Net
 		{
 			// Reads the header fields and RDATA. The two names and five 32 bit counters are then
 			// parsed from the message, starting at the RDATA.
-			ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+			Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
 			int localIndex = index;
 			int localDataLength = dataLength;
 
-			// Rewinding lands at the start of RDATA. Here the names are read with GetDomainName,
+			// Rewinding lands at the start of RDATA. Here the names are read with ReadName,
 			// which can follow name references elsewhere in the message.
 			index -= rdata.Length;
 			dataLength += rdata.Length;
 
 			// Wire order is fixed: MNAME, RNAME, then serial, refresh, retry, expire and minimum.
 			// Reordering these reads would shift every field.
-			mname = message.GetDomainName( ref index, ref dataLength );
-			rname = message.GetDomainName( ref index, ref dataLength );
+			mname = DnsNameHelper.ReadName( message, ref index, ref dataLength );
+			rname = DnsNameHelper.ReadName( message, ref index, ref dataLength );
 			// Each unsigned 32 bit value is cast to int, so values of 2^31 or more become
 			// negative. For example, a serial of 4294967295 reads as -1.
-			serial = ( int )message.GetUInt32( ref index, ref dataLength );
-			refresh = ( int )message.GetUInt32( ref index, ref dataLength );
-			retry = ( int )message.GetUInt32( ref index, ref dataLength );
-			expire = ( int )message.GetUInt32( ref index, ref dataLength );
-			minimum = ( int )message.GetUInt32( ref index, ref dataLength );
+			serial = ( int )DnsDataHelper.ReadUInt32( message, ref index, ref dataLength );
+			refresh = ( int )DnsDataHelper.ReadUInt32( message, ref index, ref dataLength );
+			retry = ( int )DnsDataHelper.ReadUInt32( message, ref index, ref dataLength );
+			expire = ( int )DnsDataHelper.ReadUInt32( message, ref index, ref dataLength );
+			minimum = ( int )DnsDataHelper.ReadUInt32( message, ref index, ref dataLength );
 			
 			// index and dataLength are restored to the end of this record, so the caller is not
 			// affected by name compression or the counter reads.
@@ -148,7 +148,7 @@ namespace ComponentPro.Net
 		public override string ToString()
 		{
             return string.Format( "SOA record: {0}, Expire: {1}, Minimum: {2}, MName: {3}, Refresh: {4}, Retry: {5}, RName: {6}, Serial: {7}",
-                this.GetBasicInfo(), expire, minimum, mname, refresh, retry, rname, serial );
+                Record.ToStringMsg(this), expire, minimum, mname, refresh, retry, rname, serial );
 		}
     }
 }

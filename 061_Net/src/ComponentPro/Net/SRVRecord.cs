@@ -21,7 +21,7 @@ namespace ComponentPro.Net
         {
             // Reads the common header fields and RDATA. index is left after the RDATA, and that
             // position is saved for the caller below.
-            ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+            Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
             int localIndex = index;
             int localDataLength = dataLength;
 
@@ -31,15 +31,14 @@ namespace ComponentPro.Net
 
             // Priority, weight and port are three consecutive 16 bit values, in that order, before
             // the target name. Port must be read third.
-            priority = message.GetInt16( ref index, ref dataLength );
-            weight = message.GetInt16( ref index, ref dataLength );
-            // The 16 bit reads go through GetInt16. Whether a port above 32767 comes out negative
-            // depends on that call, so check it before relying on Port's sign.
-            port = message.GetInt16( ref index, ref dataLength );
+            priority = DnsDataHelper.ReadUInt16( message, ref index, ref dataLength );
+            weight = DnsDataHelper.ReadUInt16( message, ref index, ref dataLength );
+            // The 16 bit reads are unsigned, so a port above 32767 stays positive.
+            port = DnsDataHelper.ReadUInt16( message, ref index, ref dataLength );
 
-            // Target is read with GetDomainName and may follow a name reference. The saved
+            // Target is read with ReadName and may follow a name reference. The saved
             // position is restored afterwards so the caller's position does not depend on it.
-            target = message.GetDomainName( ref index, ref dataLength );
+            target = DnsNameHelper.ReadName( message, ref index, ref dataLength );
             index = localIndex;
             dataLength = localDataLength;
         }
@@ -120,7 +119,7 @@ namespace ComponentPro.Net
         public override string ToString()
         {
             return string.Format( "SRV record: {0}, Port: {1}, Priority: {2}, Target: {3}, Weight: {4}",
-                this.GetBasicInfo(), port, priority, target, weight );
+                Record.ToStringMsg(this), port, priority, target, weight );
         }
     }
 }

@@ -18,19 +18,19 @@ namespace ComponentPro.Net
         {
             // Reads the common header fields and RDATA. The text is then re-read from the message
             // at the start of the RDATA.
-            ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+            Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
             int localIndex = index;
             int localDataLength = dataLength;
-            // Only index is rewound here. GetString takes no dataLength, so that value is simply
+            // Only index is rewound here. ReadCharacterString takes no dataLength, so that value is simply
             // restored below.
             index -= rdata.Length;
             
             // Only one string is read, so any further character strings in the RDATA are not
             // placed in Text. They remain available in RawData.
-            text = message.GetString( ref index );
+            text = DnsDataHelper.ReadCharacterString( message, ref index );
 
             // The end-of-record position is restored, so the caller continues after the whole
-            // RDATA regardless of how much GetString read.
+            // RDATA regardless of how much ReadCharacterString read.
             index = localIndex;
             dataLength = localDataLength;
         }
@@ -85,7 +85,7 @@ namespace ComponentPro.Net
         /// <returns>A string that represents the TxtRecord.</returns>
         public override string ToString()
         {
-            return string.Format( "TXT record: {0}, Text: {1}", this.GetBasicInfo(), text );
+            return string.Format( "TXT record: {0}, Text: {1}", Record.ToStringMsg(this), text );
         }
     }
 }

@@ -15,7 +15,7 @@ namespace ComponentPro.Net
 		{
 			// Only the common header fields and RDATA are read. RDATA is kept uninterpreted in
 			// RawData, and index is left after it for the caller.
-			ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+			Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
 		} 
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace ComponentPro.Net
         {
             // No type-specific fields are parsed, so the summary is just the shared basic
             // information.
-            return this.GetBasicInfo();
+            return Record.ToStringMsg(this);
         }
 	}
 }

@@ -22,7 +22,7 @@ namespace ComponentPro.Net
 		{
 			// Reads the header fields and RDATA. The address, protocol and bitmap are then read
 			// back from the message at the start of the RDATA.
-			ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+			Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
 			int localIndex = index;
             int localDataLength = dataLength;
 			
@@ -115,7 +115,7 @@ namespace ComponentPro.Net
 		public override string ToString()
 		{
             return string.Format( "WKS record: {0}, Address: {1}, Bitmap size: {2}, Protocol: {3}",
-                this.GetBasicInfo(), address, bitmap.Length, protocol );
+                Record.ToStringMsg(this), address, bitmap.Length, protocol );
 		}
 	}
 }

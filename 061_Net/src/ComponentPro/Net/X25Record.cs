@@ -17,18 +17,18 @@ namespace ComponentPro.Net
 		internal X25Record( byte[] message, ref int index, ref int dataLength )
 		{
 			// Reads the common header fields and RDATA, leaving index after the RDATA.
-			ResourceRecordHelper.Get( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
+			Record.ExplainResourceRecord( message, ref index, ref dataLength, out name, out type, out rclass, out ttl, out rdata );
 			int localIndex = index;
 			int localDataLength = dataLength;
 
-			// Rewinds to the start of RDATA. The address is a single string, read with GetString,
+			// Rewinds to the start of RDATA. The address is a single string, read with ReadCharacterString,
 			// which does not update dataLength.
 			index -= rdata.Length;
 			// Only the first string in the RDATA is read into the address.
-			address = message.GetString( ref index );
+			address = DnsDataHelper.ReadCharacterString( message, ref index );
 
 			// The saved position after the RDATA is restored, so the caller's scan is independent
-			// of how far GetString read.
+			// of how far ReadCharacterString read.
 			index = localIndex;
 			dataLength = localDataLength;
 		}
@@ -83,7 +83,7 @@ namespace ComponentPro.Net
         /// <returns>A string that represents the X25Record.</returns>
 		public override string ToString()
 		{
-            return string.Format( "X25 record: {0}, PSDNAddress: {1}", this.GetBasicInfo(), address );
+            return string.Format( "X25 record: {0}, PSDNAddress: {1}", Record.ToStringMsg(this), address );
 		}
 	}
 }
