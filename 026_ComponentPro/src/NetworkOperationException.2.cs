@@ -1,5 +1,4 @@
-internal class NetworkOperationException : System.Exception {
-    public NetworkOperationException(string message) : base(message) { }
+internal partial class NetworkOperationException : System.Exception {
     /// <summary>
     /// Keeps the underlying failure as InnerException, so its stack trace stays reachable.
     /// </summary>

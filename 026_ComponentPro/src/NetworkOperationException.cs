@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 
 [Serializable]
-class NetworkOperationException : Exception
+partial class NetworkOperationException : Exception
 {
     protected NetworkOperationException()
         : base()

@@ -1,82 +1,83 @@
 using System;
-internal class Socks5ProxySocket : ProxySocketBase {
+using ComponentPro.Net;
+internal class Socks5ProxySocket : c_CH {
     private byte command;
     private int destinationPort;
     private string destinationHost;
-    public override IAsyncResult BeginConnect(string host, int port, AsyncCallback callback, object state) {
+    public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state) {
         command = 1;
         destinationAddress = 16777216;
         destinationPort = port;
         destinationHost = host;
-        BeginOperation("Connect", callback, state);
+        c_P8C("Connect", callback, state);
         try {
-            var proxyEndPoint = ComponentPro.Net.ProxyHelper.GetEndPoint(ProxyHost, ProxyPort);
+            var proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
             if ((object)proxyEndPoint != null) {
-                CreateSocket(ToSocketFamily(proxyEndPoint.AddressFamily), true);
-                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
-                string proxyHost = ProxyHost;
-                proxyHost = ComponentPro.Net.ProxyHelper.NormalizeHost(proxyHost);
+                string proxyHost = c_Z7C;
+                proxyHost = ProxySocket.c_S9C(proxyHost);
                 System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
             }
-            return CurrentAsyncResult;
+            return c_E8C;
         }
         catch (Exception ex) {
-            throw WrapException(ex);
+            throw c_R8C(ex);
         }
     }
-    public override IAsyncResult BeginConnect(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
+    public override IAsyncResult c_T8C(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
         if (remoteEndPoint.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork) {
             throw new NotSupportedException("Socks4/Socks5 does not support IPv6 protocol.");
         }
         command = 1;
-        destinationAddress = ComponentPro.Net.ProxyHelper.AddressToLong(remoteEndPoint.Address);
+        destinationAddress = ProxySocket.c_ACD(remoteEndPoint.Address);
         destinationPort = remoteEndPoint.Port;
         destinationHost = null;
-        BeginOperation("Connect", callback, state);
+        c_P8C("Connect", callback, state);
         try {
-            var proxyEndPoint = ComponentPro.Net.ProxyHelper.GetEndPoint(ProxyHost, ProxyPort);
+            var proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
             if ((object)proxyEndPoint != null) {
-                CreateSocket(ToSocketFamily(proxyEndPoint.AddressFamily), true);
-                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
-                string proxyHost = ProxyHost;
-                proxyHost = ComponentPro.Net.ProxyHelper.NormalizeHost(proxyHost);
+                string proxyHost = c_Z7C;
+                proxyHost = ProxySocket.c_S9C(proxyHost);
                 System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
             }
-            return CurrentAsyncResult;
+            return c_E8C;
         }
         catch (Exception ex) {
-            throw WrapException(ex);
+            throw c_R8C(ex);
         }
     }
-    public override IAsyncResult BeginListen(ProxySocketBase controlSocket, AsyncCallback callback, object state) {
+    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) {
         var control = (Socks5ProxySocket)controlSocket;
         command = 2;
         destinationAddress = control.destinationAddress;
         destinationPort = control.destinationPort;
         destinationHost = control.destinationHost;
-        BeginOperation("Listen", callback, state);
+        c_P8C("Listen", callback, state);
         try {
-            var remoteEndPoint = (System.Net.IPEndPoint)control.InnerSocket.RemoteEndPoint;
-            CreateSocket(ToSocketFamily(remoteEndPoint.AddressFamily), true);
-            InnerSocket.BeginConnect(remoteEndPoint, OnConnected, (object)null);
-            return CurrentAsyncResult;
+            var remoteEndPoint = (System.Net.IPEndPoint)control.c_OUB.RemoteEndPoint;
+            c_J8C(c_NDB(remoteEndPoint.AddressFamily), true);
+            c_OUB.BeginConnect(remoteEndPoint, OnConnected, (object)null);
+            return c_E8C;
         }
         catch (Exception ex) {
-            throw WrapException(ex);
+            throw c_R8C(ex);
         }
     }
-    public override IAsyncResult BeginAccept(AsyncCallback callback, object state) {
-        BeginOperation("Accept", callback, state);
+    public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
+        c_P8C("Accept", callback, state);
         try {
             BeginReceiveReply();
-            return CurrentAsyncResult;
+            return c_E8C;
         }
         catch (Exception ex) {
-            throw WrapException(ex);
+            throw c_R8C(ex);
         }
     }
     private void OnHostResolved(IAsyncResult result) {
@@ -88,22 +89,22 @@ internal class Socks5ProxySocket : ProxySocketBase {
             catch (System.Net.Sockets.SocketException socketException) {
                 throw new ComponentPro.Net.ProxySocketException("Unable to resolve hostname.", ComponentPro.Net.ProxySocketExceptionStatus.UnknownProxyHost, socketException);
             }
-            var proxyEndPoint = ComponentPro.Net.ProxyHelper.GetEndPoint(hostEntry, ProxyPort);
-            CreateSocket(ToSocketFamily(proxyEndPoint.AddressFamily), true);
-            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+            var proxyEndPoint = ProxySocket.c_S3C(hostEntry, c_A8C);
+            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
         }
         catch (Exception ex) {
-            SetException(ex);
-            Complete();
+            c_V7C(ex);
+            c_ZBB();
         }
     }
     private void OnConnected(IAsyncResult result) {
         try {
-            InnerSocket.EndConnect(result);
+            c_OUB.EndConnect(result);
         }
         catch (Exception e) {
-            SetException(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
-            Complete();
+            c_V7C(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
+            c_ZBB();
             return;
         }
         try {
@@ -112,16 +113,16 @@ internal class Socks5ProxySocket : ProxySocketBase {
             BeginReceiveReply();
         }
         catch (Exception ex) {
-            SetException(ex);
-            Complete();
+            c_V7C(ex);
+            c_ZBB();
         }
     }
     private void ReceiveExact(byte[] buffer, int offset, int count) {
         while (count > 0) {
-            while (AvailableBytes == 0) {
+            while (c_SUB == 0) {
                 System.Threading.Thread.Sleep(1);
             }
-            var received = InnerSocket.Receive(buffer, offset, count, System.Net.Sockets.SocketFlags.None);
+            var received = c_OUB.Receive(buffer, offset, count, System.Net.Sockets.SocketFlags.None);
             offset += received;
             count -= received;
         }
@@ -134,7 +135,7 @@ internal class Socks5ProxySocket : ProxySocketBase {
             (byte)0x00,
             (byte)0x02
         };
-        InnerSocket.Send(greeting);
+        c_OUB.Send(greeting);
         var response = new byte[2];
         ReceiveExact(response, 0, 2);
         switch (response[0]) {
@@ -145,13 +146,13 @@ internal class Socks5ProxySocket : ProxySocketBase {
             case 0x05:
                 switch (response[1]) {
                     case 0x02: {
-                        var authRequest = new byte[3 + UserName.Length + Password.Length];
-                        TextEncoding.GetBytes(UserName, 0, UserName.Length, authRequest, 2);
-                        TextEncoding.GetBytes(Password, 0, Password.Length, authRequest, 3 + UserName.Length);
+                        var authRequest = new byte[3 + c_W7C.Length + Password.Length];
+                        c_M9B.GetBytes(c_W7C, 0, c_W7C.Length, authRequest, 2);
+                        c_M9B.GetBytes(Password, 0, Password.Length, authRequest, 3 + c_W7C.Length);
                         authRequest[0] = 0x01;
-                        authRequest[1] = (byte)UserName.Length;
-                        authRequest[2 + UserName.Length] = (byte)Password.Length;
-                        InnerSocket.Send(authRequest);
+                        authRequest[1] = (byte)c_W7C.Length;
+                        authRequest[2 + c_W7C.Length] = (byte)Password.Length;
+                        c_OUB.Send(authRequest);
                         var authResponse = new byte[2];
                         ReceiveExact(authResponse, 0, 2);
                         if (authResponse[0] != 0x01) {
@@ -185,24 +186,24 @@ internal class Socks5ProxySocket : ProxySocketBase {
             request = new byte[7 + destinationHost.Length];
             request[3] = (byte)0x03;
             request[4] = (byte)destinationHost.Length;
-            TextEncoding.GetBytes(destinationHost, 0, destinationHost.Length, request, 5);
+            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, request, 5);
         }
         request[0] = (byte)0x05;
         request[1] = command;
         request[2] = (byte)0x00;
         request[request.Length - 2] = (byte)(destinationPort >> 8);
         request[request.Length - 1] = (byte)((destinationPort)&0xff);
-        InnerSocket.Send(request);
+        c_OUB.Send(request);
     }
     private void BeginReceiveReply() {
         var reply = new byte[4];
-        InnerSocket.BeginReceive(reply, 0, 4, System.Net.Sockets.SocketFlags.None, OnReplyReceived, reply);
+        c_OUB.BeginReceive(reply, 0, 4, System.Net.Sockets.SocketFlags.None, OnReplyReceived, reply);
     }
     private void OnReplyReceived(IAsyncResult result) {
         try {
             try {
                 var reply = (byte[])result.AsyncState;
-                var received = InnerSocket.EndReceive(result);
+                var received = c_OUB.EndReceive(result);
                 if (received < 4) {
                     ReceiveExact(reply, received, 4 - received);
                 }
@@ -241,7 +242,7 @@ internal class Socks5ProxySocket : ProxySocketBase {
                                 var addressBytes = new byte[6];
                                 ReceiveExact(addressBytes, 0, 6);
                                 var boundEndPoint = ParseEndPoint(addressBytes, 0);
-                                SetBoundEndPoint(boundEndPoint);
+                                c_U7C(boundEndPoint);
                                 break;
                             }
                         }
@@ -249,11 +250,11 @@ internal class Socks5ProxySocket : ProxySocketBase {
                 }
             }
             catch (Exception ex) {
-                SetException(ex);
+                c_V7C(ex);
             }
         }
         finally {
-            Complete();
+            c_ZBB();
         }
     }
     private System.Net.IPEndPoint ParseEndPoint(byte[] buffer, int offset) {
@@ -262,7 +263,7 @@ internal class Socks5ProxySocket : ProxySocketBase {
         if (address != 0) {
             return new System.Net.IPEndPoint(address, port);
         }
-        return new System.Net.IPEndPoint(((System.Net.IPEndPoint)InnerSocket.RemoteEndPoint).Address, port);
+        return new System.Net.IPEndPoint(((System.Net.IPEndPoint)c_OUB.RemoteEndPoint).Address, port);
     }
     private long destinationAddress = 16777216;
 }

@@ -24,12 +24,12 @@ internal abstract class c_PH: c_CH {
         destinationHost= serverName;
         c_P8C("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= c_MH.c_S3C(c_Z7C, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(c_Z7C, c_A8C);
             if (proxyEndPoint != null) {
                 if (!resolveRemotely) {
                     // Resolve IDN punycode before calling DNS methods.
                     string hostNameToResolve= serverName;
-                    hostNameToResolve= c_MH.c_S9C(hostNameToResolve);
+                    hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
                     Dns.BeginGetHostEntry(hostNameToResolve, OnServerHostResolved, proxyEndPoint);
                 } else {
                     c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
@@ -38,7 +38,7 @@ internal abstract class c_PH: c_CH {
             } else {
                 // Resolve IDN punycode before calling DNS methods.
                 string hostNameToResolve= c_Z7C;
-                hostNameToResolve= c_MH.c_S9C(hostNameToResolve);
+                hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
                 // Resolve the hostname of the proxy.
                 Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
             }
@@ -52,19 +52,19 @@ internal abstract class c_PH: c_CH {
             throw new NotSupportedException(c_LH.c_FCD);
         }
         command= 0x01;
-        destinationAddress= c_MH.c_ACD(remoteEP.Address);
+        destinationAddress= ProxySocket.c_ACD(remoteEP.Address);
         destinationPort= remoteEP.Port;
         destinationHost= null;
         c_P8C("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= c_MH.c_S3C(c_Z7C, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(c_Z7C, c_A8C);
             if (proxyEndPoint != null) {
                 c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
             } else {
                 // Resolve IDN punycode before calling DNS methods.
                 string hostNameToResolve= c_Z7C;
-                hostNameToResolve= c_MH.c_S9C(hostNameToResolve);
+                hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
                 // Resolve the hostname of the proxy.
                 Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
             }
@@ -78,7 +78,7 @@ internal abstract class c_PH: c_CH {
         if (controlChannel.boundEndPoint.AddressFamily != AddressFamily.InterNetwork) {
             throw new NotSupportedException(c_LH.c_FCD);
         }
-        long serverAddress= c_MH.c_ACD(controlChannel.boundEndPoint.Address);
+        long serverAddress= ProxySocket.c_ACD(controlChannel.boundEndPoint.Address);
         if ((serverAddress & 0xFFFFFF) != 0) {
             command= 0x02;
             destinationAddress= serverAddress;
@@ -117,12 +117,12 @@ internal abstract class c_PH: c_CH {
             } catch (SocketException excp) {
                 throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, excp);
             }
-            IPEndPoint proxyEndPoint= c_MH.c_S3C(hostEntry, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(hostEntry, c_A8C);
             if (!resolveRemotely && destinationHost != null) {
                 try {
                     // Resolve IDN punycode before calling DNS methods.
                     string serverName= destinationHost;
-                    serverName= c_MH.c_S9C(serverName);
+                    serverName= ProxySocket.c_S9C(serverName);
                     Dns.BeginGetHostEntry(serverName, OnServerHostResolved, proxyEndPoint);
                 } catch (SocketException excp) {
                     throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
@@ -145,11 +145,11 @@ internal abstract class c_PH: c_CH {
             } catch (SocketException excp) {
                 throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
             }
-            IPEndPoint serverEndPoint= c_MH.c_S3C(hostEntry, 1);
+            IPEndPoint serverEndPoint= ProxySocket.c_S3C(hostEntry, 1);
             if (serverEndPoint.AddressFamily != AddressFamily.InterNetwork) {
                 throw new NotSupportedException(c_LH.c_FCD);
             }
-            destinationAddress= c_MH.c_ACD(serverEndPoint.Address);
+            destinationAddress= ProxySocket.c_ACD(serverEndPoint.Address);
             destinationHost= null;
             c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);

@@ -1,33 +1,27 @@
 /// <summary>
-/// The Item default member maps to get_Item, which gives index-based access to the elements.
+/// The string parts of a string literal; the indexer gives index-based access to the parts.
 /// </summary>
-[global::System.Reflection.DefaultMember("Item")]
-internal sealed class ArrayExpression : c_y
+internal sealed class StringExpression : c_y
 {
   readonly global::System.Collections.Generic.List<c_y> expressions;
-public ArrayExpression(int pos,int line,int column) : base(pos,line,column,c_o.o)
+public StringExpression(int pos,int line,int column) : base(pos,line,column,c_o.o)
  {
 expressions = new global::System.Collections.Generic.List<c_y>();
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public int get_Count(
-)
+public int Count
  {
-    return this.expressions.Count;
+    get { return this.expressions.Count; }
     }
 public void Add(c_y e)
  {
     this.expressions.Add(e);
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_Item(int i)
+public c_y this[int i]
  {
-    return this.expressions[i];
+    get { return this.expressions[i]; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public global::System.Collections.Generic.List<c_y> get_Exps(
-)
+public global::System.Collections.Generic.List<c_y> Exps
  {
-    return this.expressions;
+    get { return this.expressions; }
     }
 }

@@ -14,10 +14,8 @@ public CustomStatement(int pos,int line,int column,String name,List<c_y> express
  {
 this.expressions = expressions;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public List<c_y> get_Expressions(
-)
+public List<c_y> Expressions
  {
-    return this.expressions;
+    get { return this.expressions; }
     }
 }

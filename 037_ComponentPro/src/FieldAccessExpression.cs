@@ -14,16 +14,12 @@ public FieldAccessExpression(int pos,int line,int column,c_y exp,List<FieldRefer
 this.fields = fields;
 this.exp = exp;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public List<FieldReference> get_Fields(
-)
+public List<FieldReference> Fields
  {
-    return this.fields;
+    get { return this.fields; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_Exp(
-)
+public c_y Exp
  {
-    return this.exp;
+    get { return this.exp; }
     }
 }

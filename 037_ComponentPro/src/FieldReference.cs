@@ -13,38 +13,20 @@ internal sealed class FieldReference
   c_p type;
   String name;
   List<c_y> arguments;
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_p get_Type(
-)
+public c_p Type
  {
-    return this.type;
+    get { return this.type; }
+    set { this.type = value; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public void set_Type(c_p value)
+public String Name
  {
-    this.type = value;
+    get { return this.name; }
+    set { this.name = value; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_Name(
-)
+public List<c_y> Arguments
  {
-    return this.name;
-    }
-[global::System.Runtime.CompilerServices.SpecialName]
-public void set_Name(String value)
- {
-    this.name = value;
-    }
-[global::System.Runtime.CompilerServices.SpecialName]
-public List<c_y> get_Arguments(
-)
- {
-    return this.arguments;
-    }
-[global::System.Runtime.CompilerServices.SpecialName]
-public void set_Arguments(List<c_y> value)
- {
-    this.arguments = value;
+    get { return this.arguments; }
+    set { this.arguments = value; }
     }
 public FieldReference()
  {

@@ -17,22 +17,16 @@ this.varName = varName;
 this.indexVarName = indexVarName;
 colExpression = exp;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_VarName(
-)
+public String VarName
  {
-    return this.varName;
+    get { return this.varName; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_IndexVarName(
-)
+public String IndexVarName
  {
-    return this.indexVarName;
+    get { return this.indexVarName; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_ColExpression(
-)
+public c_y ColExpression
  {
-    return this.colExpression;
+    get { return this.colExpression; }
     }
 }

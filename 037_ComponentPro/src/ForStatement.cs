@@ -17,22 +17,16 @@ this.indexVarName = indexVarName;
 this.from = from;
 this.to = to;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_IndexVarName(
-)
+public String IndexVarName
  {
-    return this.indexVarName;
+    get { return this.indexVarName; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_From(
-)
+public c_y From
  {
-    return this.from;
+    get { return this.from; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_To(
-)
+public c_y To
  {
-    return this.to;
+    get { return this.to; }
     }
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Expression node for a call by name. The argument list is stored as passed, so the caller's later
-/// changes show through get_Args.
+/// changes show through Args.
 /// </summary>
 internal sealed class FunctionCallExpression : c_y
 {
@@ -17,16 +17,12 @@ public FunctionCallExpression(int pos,int line,int column,String funcName,List<c
 this.funcName = funcName;
 this.args = args;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_FuncName(
-)
+public String FuncName
  {
-    return this.funcName;
+    get { return this.funcName; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public List<c_y> get_Args(
-)
+public List<c_y> Args
  {
-    return this.args;
+    get { return this.args; }
     }
 }

@@ -91,22 +91,16 @@ public IdentifierExpression(int pos,int line,int column,String id,String typeNam
         this.objectType = typeof(ushort);
     }
   }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_Id(
-)
+public String Id
  {
-    return this.id;
+    get { return this.id; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_e get_BuiltinType(
-)
+public c_e BuiltinType
  {
-    return this.builtinType;
+    get { return this.builtinType; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public Type get_ObjectType(
-)
+public Type ObjectType
  {
-    return this.objectType;
+    get { return this.objectType; }
     }
 }

@@ -13,32 +13,18 @@ condition = cond;
 falseCase = null;
 lastIf = null;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_z get_FalseCase(
-)
+public c_z FalseCase
  {
-    return this.falseCase;
+    get { return this.falseCase; }
+    set { this.falseCase = value; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public void set_FalseCase(c_z value)
+public IfStatement LastIf
  {
-    this.falseCase = value;
+    get { return this.lastIf; }
+    set { this.lastIf = value; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public IfStatement get_LastIf(
-)
+public c_y Condition
  {
-    return this.lastIf;
-    }
-[global::System.Runtime.CompilerServices.SpecialName]
-public void set_LastIf(IfStatement value)
- {
-    this.lastIf = value;
-    }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_Condition(
-)
- {
-    return this.condition;
+    get { return this.condition; }
     }
 }

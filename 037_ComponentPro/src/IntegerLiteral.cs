@@ -8,10 +8,8 @@ public IntegerLiteral(int pos,int line,int column,int value) : base(pos,line,col
  {
 this.value = value;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public int get_Value(
-)
+public int Value
  {
-    return this.value;
+    get { return this.value; }
     }
 }

@@ -8,10 +8,8 @@ public LongLiteral(int pos,int line,int column,long value) : base(pos,line,colum
  {
 this.value = value;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public long get_Value(
-)
+public long Value
  {
-    return this.value;
+    get { return this.value; }
     }
 }

@@ -8,10 +8,8 @@ public SetStatement(int pos,int line,int column,c_y expression) : base(pos,line,
  {
 this.expression = expression;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_Expression(
-)
+public c_y Expression
  {
-    return this.expression;
+    get { return this.expression; }
     }
 }

@@ -32,8 +32,8 @@ private void Expect(c_m tokenType)
  {
     var backupToken = this.currentToken;
     this.currentToken = NextToken();
-    if (backupToken.get_TokenType() != tokenType) { 
-        throw new TemplateEngineException(backupToken.get_Position(),backupToken.get_Line(),backupToken.get_Column(),TemplateEngineExceptionStatus.TokenExpected, 
+    if (backupToken.TokenType != tokenType) { 
+        throw new TemplateEngineException(backupToken.Position,backupToken.Line,backupToken.Column,TemplateEngineExceptionStatus.TokenExpected, 
         new Object[]{ backupToken, c_bc.c_a6750b98(get_Settings(),tokenType) + "(" + tokenType + ")" });
     }
 }
@@ -47,54 +47,54 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
     var templateclasses = new Dictionary<String,TemplateClass>();
     Advance();
     while (true) {
-        if (this.currentToken.get_TokenType() == c_m.a) { 
+        if (this.currentToken.TokenType == c_m.a) { 
             return templateclasses;
         }
-        if (this.currentToken.get_TokenType() != c_m.c) { 
-            throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.UnexpectedToken, 
-            new Object[]{ this.currentToken.get_Data()});
+        if (this.currentToken.TokenType != c_m.c) { 
+            throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
+            new Object[]{ this.currentToken.Data});
         }
-        if (this.currentToken.get_Data() == "templateclass") {
+        if (this.currentToken.Data == "templateclass") {
             var implemented_templateclasses = new Dictionary<String,TemplateClass>();
             Advance();
             // The name is captured before Expect confirms it is an identifier.
-            var @class_name = this.currentToken.get_Data();
+            var @class_name = this.currentToken.Data;
             Expect(c_m.c);
             // ':' starts the list of inherited classes.
-            if (this.currentToken.get_TokenType() == c_m.br) {
+            if (this.currentToken.TokenType == c_m.br) {
                 Advance();
                 while (true) {
-                    if (this.currentToken.get_TokenType() != c_m.c) { 
-                        throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.ExpectingTemplateClassName, 
-                        new Object[]{ this.currentToken.get_Data()});
+                    if (this.currentToken.TokenType != c_m.c) { 
+                        throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.ExpectingTemplateClassName, 
+                        new Object[]{ this.currentToken.Data});
                     }
                     TemplateClass template_class = null;
                     // A class declared earlier in this source takes precedence over a referenced
                     // class of the same name.
-                    if (templateclasses.ContainsKey(this.currentToken.get_Data())) { 
-                        template_class = templateclasses[this.currentToken.get_Data()];
+                    if (templateclasses.ContainsKey(this.currentToken.Data)) { 
+                        template_class = templateclasses[this.currentToken.Data];
                     }
-                     else if (referenced_templateclasses.ContainsKey(this.currentToken.get_Data())) { 
-                        template_class = referenced_templateclasses[this.currentToken.get_Data()];
+                     else if (referenced_templateclasses.ContainsKey(this.currentToken.Data)) { 
+                        template_class = referenced_templateclasses[this.currentToken.Data];
                     }
                     if (template_class == null) { 
-                        throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.UnknownTemplateClass, 
-                        new Object[]{ this.currentToken.get_Data()});
+                        throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnknownTemplateClass, 
+                        new Object[]{ this.currentToken.Data});
                     }
                     // Naming the same base twice makes Add throw ArgumentException.
-                    implemented_templateclasses.Add(this.currentToken.get_Data(),template_class);
+                    implemented_templateclasses.Add(this.currentToken.Data,template_class);
                     Advance();
                     // '{' ends the list and stays current for the Expect that follows.
-                    if (this.currentToken.get_TokenType() == c_m.cn) { 
+                    if (this.currentToken.TokenType == c_m.cn) { 
                         break;
                     }
-                    if (this.currentToken.get_TokenType() == c_m.p) { 
+                    if (this.currentToken.TokenType == c_m.p) { 
                         Advance();
                         continue 
 ;
                     }
-                    throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.ExpectingTemplateClassName, 
-                    new Object[]{ this.currentToken.get_Data()});
+                    throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.ExpectingTemplateClassName, 
+                    new Object[]{ this.currentToken.Data});
                 }
             }
             Expect(c_m.cn);
@@ -103,34 +103,34 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
             // do-while, so a class body needs at least one template. An empty "{}" fails on
             // Expect.
             do {
-                var template_name = this.currentToken.get_Data();
+                var template_name = this.currentToken.Data;
                 Expect(c_m.c);
                 var template_params = new UltimateStringCollection();
                 // Parameters are identifiers separated by ',' up to ')'. The closing ')' is left
                 // for the Expect below.
-                if (this.currentToken.get_TokenType() != c_m.l) { 
+                if (this.currentToken.TokenType != c_m.l) { 
                     while (true) {
                         Advance();
-                        if (this.currentToken.get_TokenType() == c_m.l) { 
+                        if (this.currentToken.TokenType == c_m.l) { 
                             break;
                         }
-                        if (this.currentToken.get_TokenType() != c_m.c) { 
-                            throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.UnexpectedToken, 
-                            new Object[]{ this.currentToken.get_Data()});
+                        if (this.currentToken.TokenType != c_m.c) { 
+                            throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
+                            new Object[]{ this.currentToken.Data});
                         }
-                        template_params.Add(this.currentToken.get_Data());
+                        template_params.Add(this.currentToken.Data);
                         Advance();
-                        if (this.currentToken.get_TokenType() == c_m.l) { 
+                        if (this.currentToken.TokenType == c_m.l) { 
                             break;
                         }
-                        if (this.currentToken.get_TokenType() != c_m.p) { 
-                            throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.UnexpectedToken, 
-                            new Object[]{ this.currentToken.get_Data()});
+                        if (this.currentToken.TokenType != c_m.p) { 
+                            throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
+                            new Object[]{ this.currentToken.Data});
                         }
                     }
                 }
                 Expect(c_m.l);
-                if (this.currentToken.get_TokenType() == c_m.cp) { 
+                if (this.currentToken.TokenType == c_m.cp) { 
                     // The body ends at the first "#}" after "{#", so bodies cannot nest. Since
                     // position is already at least 2 here, any match is above 0 and -1 means not
                     // found. Example: "{#abc#}" at 0 gives position 2 and match 5, so the source
@@ -142,9 +142,9 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                         var template = parser.c_8c7bd8b1();
                         // A repeated concrete template name makes Add throw ArgumentException.
                         templates.Add(template_name,template);
-                        set_CurrentLine(get_CurrentLine() + parser.get_CurrentLine());
+                        set_CurrentLine(get_CurrentLine() + parser.CurrentLine);
                         // The +2 accounts for the two characters of "#}".
-                        set_CurrentColumn(parser.get_CurrentColumn() + 2);
+                        set_CurrentColumn(parser.CurrentColumn + 2);
                         set_CurrentPos(endOfContent + 2);
                         // Reads the token after "#}" from the reset position.
                         Advance();
@@ -153,16 +153,16 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                         throw new TemplateEngineException(get_CurrentPos(),get_CurrentLine(),get_CurrentColumn(),TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile, new Object[0]);
                     }
                 }
-                 else if (this.currentToken.get_TokenType() == c_m.bt) { 
+                 else if (this.currentToken.TokenType == c_m.bt) { 
                     Advance();
                     var template = new Template(template_name,null,template_params);
                     abstract_templates.Add(template_name,template);
                 }
                  else { 
-                    throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.TokenExpected, 
-                    new Object[]{ this.currentToken.get_Data(),"{#"});
+                    throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.TokenExpected, 
+                    new Object[]{ this.currentToken.Data,"{#"});
                 }
-            }            while (this.currentToken.get_TokenType() != c_m.co);
+            }            while (this.currentToken.TokenType != c_m.co);
             // Consumes the class's closing '}'.
             Advance();
             foreach (var template_class in implemented_templateclasses.Values) {
@@ -171,7 +171,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     // either abstract or concrete. The error position is just past the closing
                     // '}'.
                     if (!templates.ContainsKey(abstract_template.Name) && !abstract_templates.ContainsKey(abstract_template.Name)) {
-                        throw new TemplateEngineException(get_CurrentPos(),get_CurrentLine(),get_CurrentColumn(),TemplateEngineExceptionStatus.TemplateClassDoesNotImplementInheritedAbstractTemplate, new Object[0]);
+                        throw new TemplateEngineException(get_CurrentPos(),get_CurrentLine(),get_CurrentColumn(),TemplateEngineExceptionStatus.TemplateClassDoesNotImplementInheritedAbstractTemplate, new Object[]{ class_name, abstract_template.Name });
                     }
                 }
             }
@@ -181,8 +181,8 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
 ;
         }
         // Only the "templateclass" keyword may start a top-level declaration.
-        throw new TemplateEngineException(this.currentToken.get_Position(),this.currentToken.get_Line(),this.currentToken.get_Column(),TemplateEngineExceptionStatus.UnexpectedToken, 
-        new Object[]{ this.currentToken.get_Data()});
+        throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
+        new Object[]{ this.currentToken.Data});
     }
 }
 }

@@ -12,10 +12,8 @@ public TextElement(int pos,int line,int column,String data) : base(pos,line,colu
  {
 this.data = data;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_Data(
-)
+public String Data
  {
-    return this.data;
+    get { return this.data; }
     }
 }

@@ -21,35 +21,25 @@ this.column = column;
 this.line = line;
 this.position = position;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public int get_Position(
-)
+public int Position
  {
-    return this.position;
+    get { return this.position; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public int get_Line(
-)
+public int Line
  {
-    return this.line;
+    get { return this.line; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public int get_Column(
-)
+public int Column
  {
-    return this.column;
+    get { return this.column; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public String get_Data(
-)
+public String Data
  {
-    return this.data;
+    get { return this.data; }
     }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_m get_TokenType(
-)
+public c_m TokenType
  {
-    return this.type_;
+    get { return this.type_; }
     }
 /// <summary>
 /// Debug text: the token's source text followed by its type name in parentheses.

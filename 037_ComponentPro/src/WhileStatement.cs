@@ -5,10 +5,8 @@ public WhileStatement(int pos,int line,int column,c_y cond) : base(pos,line,colu
  {
 condition = cond;
 }
-[global::System.Runtime.CompilerServices.SpecialName]
-public c_y get_Condition(
-)
+public c_y Condition
  {
-    return this.condition;
+    get { return this.condition; }
     }
 }

@@ -681,11 +681,11 @@ internal class Tokenizer
 
         if (type == TokenType.StringText)
         {
-            text = text.Replace("\"\"", "\"").Replace(settings.EscapedBeginEndExpression, settings.BeginEndExpressionText);
+            text = text.Replace("\"\"", "\"").Replace(settings.beginEndExpressionCharDouble, settings.beginEndExpressionString);
         }
         else if (type == TokenType.Text)
         {
-            text = text.Replace(settings.EscapedBeginEndExpression, settings.BeginEndExpressionText);
+            text = text.Replace(settings.beginEndExpressionCharDouble, settings.beginEndExpressionString);
         }
 
         return new Token(tokenStart, tokenLine, tokenColumn, type, text);

@@ -428,7 +428,7 @@ namespace ComponentPro
 		Template LoadTemplateFromString(string name, Template parent, string s)
 		{
 			Parser parser = new Parser(settings, name, parent, new UltimateStringCollection(), s);
-			return parser.Parse();
+			return parser.c_8c7bd8b1();
 		}
 
 		/// <param name="fileName">The name of the file containing a template. See Template Engine Syntax for more information.</param>
@@ -728,7 +728,7 @@ namespace ComponentPro
 			{
 				throw new ArgumentNullException("writer");
 			}
-			ComponentPro.Licensing.TemplateEngine.LicenseManager.Validate("ComponentPro.TemplateEngine");
+			ComponentPro.Licensing.TemplateEngine.LicenseManager.VerifyLicense("ComponentPro.TemplateEngine");
 			this.writer = writer;
 			currentTemplate = mainTemplate;
 			for(int i = 0; i < currentTemplate.Elements.Count; i++)
@@ -751,7 +751,7 @@ namespace ComponentPro
 			{
 				throw new ArgumentNullException("tpl");
 			}
-			ComponentPro.Licensing.TemplateEngine.LicenseManager.Validate("ComponentPro.TemplateEngine");
+			ComponentPro.Licensing.TemplateEngine.LicenseManager.VerifyLicense("ComponentPro.TemplateEngine");
 			StringBuilder sb = new StringBuilder();
 			StringWriter writer = new StringWriter(sb);
 
@@ -787,7 +787,7 @@ namespace ComponentPro
 				throw new TemplateEngineException(string.Format(null, "Template '{0}' not found or body is not defined", name));
 			}
 
-			ComponentPro.Licensing.TemplateEngine.LicenseManager.Validate("ComponentPro.TemplateEngine");
+			ComponentPro.Licensing.TemplateEngine.LicenseManager.VerifyLicense("ComponentPro.TemplateEngine");
 			string emptyRequiredParams;
 			if(!string.IsNullOrEmpty(emptyRequiredParams = CheckRequiredVariables(tpl)))
 			{
@@ -819,7 +819,7 @@ namespace ComponentPro
 			{
 				throw new ArgumentNullException("name");
 			}
-			ComponentPro.Licensing.TemplateEngine.LicenseManager.Validate("ComponentPro.TemplateEngine");
+			ComponentPro.Licensing.TemplateEngine.LicenseManager.VerifyLicense("ComponentPro.TemplateEngine");
 			Template tpl = FindTemplate(name);
 			if(tpl == null)
 			{
@@ -849,7 +849,7 @@ namespace ComponentPro
 		/// <returns>A string containing the rendered template output</returns>
 		public string Run()
 		{
-			ComponentPro.Licensing.TemplateEngine.LicenseManager.Validate("ComponentPro.TemplateEngine");
+			ComponentPro.Licensing.TemplateEngine.LicenseManager.VerifyLicense("ComponentPro.TemplateEngine");
 			StringBuilder sb = new StringBuilder();
 			StringWriter writer = new StringWriter(sb);
 			this.writer = writer;
@@ -1442,25 +1442,25 @@ namespace ComponentPro
 			switch(opType)
 			{
 				case BinaryOperator.Or:
-					lval = ExpressionHelper.GetBool(leftVal);
-					rval = ExpressionHelper.GetBool(rightVal);
+					lval = ValueHelper.ToBoolean(leftVal);
+					rval = ValueHelper.ToBoolean(rightVal);
 					return lval || rval;
 				case BinaryOperator.And:
-					lval = ExpressionHelper.GetBool(leftVal);
-					rval = ExpressionHelper.GetBool(rightVal);
+					lval = ValueHelper.ToBoolean(leftVal);
+					rval = ValueHelper.ToBoolean(rightVal);
 					return lval && rval;
 				case BinaryOperator.Equal:
-					return ExpressionHelper.Compare(leftVal, rightVal) == 0;
+					return ValueHelper.Compare(leftVal, rightVal) == 0;
 				case BinaryOperator.NotEqual:
-					return ExpressionHelper.Compare(leftVal, rightVal) != 0;
+					return ValueHelper.Compare(leftVal, rightVal) != 0;
 				case BinaryOperator.Greater:
-					return ExpressionHelper.Compare(leftVal, rightVal) > 0;
+					return ValueHelper.Compare(leftVal, rightVal) > 0;
 				case BinaryOperator.Less:
-					return ExpressionHelper.Compare(leftVal, rightVal) < 0;
+					return ValueHelper.Compare(leftVal, rightVal) < 0;
 				case BinaryOperator.GreaterOrEqual:
-					return ExpressionHelper.Compare(leftVal, rightVal) >= 0;
+					return ValueHelper.Compare(leftVal, rightVal) >= 0;
 				case BinaryOperator.LessOrEqual:
-					return ExpressionHelper.Compare(leftVal, rightVal) <= 0;
+					return ValueHelper.Compare(leftVal, rightVal) <= 0;
 			}
 
 			bool bLeftInt = leftVal is int;
@@ -1742,7 +1742,7 @@ namespace ComponentPro
 					case UnaryOperator.BitwiseNot: 
 						return ~(int)rval;
 					case UnaryOperator.Not:
-						return !ExpressionHelper.GetBool(rval);
+						return !ValueHelper.ToBoolean(rval);
 					case UnaryOperator.Minus:
 						return -(int)rval;
 					case UnaryOperator.Plus:
@@ -2395,7 +2395,7 @@ namespace ComponentPro
 		static object EvalConditionalExp(TemplateEngine engine, Expression exp)
 		{
 			ConditionalExpression termExp = (ConditionalExpression) exp;
-			if(!ExpressionHelper.GetBool(engine.EvaluateUnaryExpression(termExp.Condition)))
+			if(!ValueHelper.ToBoolean(engine.EvaluateUnaryExpression(termExp.Condition)))
 			{
 				return engine.EvaluateUnaryExpression(termExp.FalseCase);
 			}
@@ -3366,7 +3366,7 @@ namespace ComponentPro
 					Parser parser = new Parser(engine.settings, key, null, new UltimateStringCollection(), content);
 					try
 					{
-						tpl = parser.Parse();
+						tpl = parser.c_8c7bd8b1();
 					}
 					catch(TemplateEngineException ex)
 					{
@@ -3426,7 +3426,7 @@ namespace ComponentPro
 					Parser parser = new Parser(engine.settings, key, null, new UltimateStringCollection(), content);
 					try
 					{
-						tpl = parser.Parse();
+						tpl = parser.c_8c7bd8b1();
 					}
 					catch(TemplateEngineException ex)
 					{
@@ -3479,7 +3479,7 @@ namespace ComponentPro
 		{
 			IfElement ifElement = (IfElement) element;
 			object condition = engine.EvaluateUnaryExpression(ifElement.Condition);
-			if(ExpressionHelper.GetBool(condition))
+			if(ValueHelper.ToBoolean(condition))
 			{
 				return engine.ExecuteElements(ifElement.InnerElements);
 			}
@@ -3643,7 +3643,7 @@ namespace ComponentPro
 		{
 			WhileElement termExp = (WhileElement) element;
 			engine.isInForEach = true;
-			while (ExpressionHelper.GetBool(engine.EvaluateUnaryExpression(termExp.Condition)))
+			while (ValueHelper.ToBoolean(engine.EvaluateUnaryExpression(termExp.Condition)))
 			{
 				int ret = engine.ExecuteElements(termExp.InnerElements);
 				if (ret == RESULT_BREAK)
@@ -3662,7 +3662,7 @@ namespace ComponentPro
 			do
 			{
 				ret = engine.ExecuteElements(termExp.InnerElements);
-			} while (ret != RESULT_BREAK && ExpressionHelper.GetBool(engine.EvaluateUnaryExpression(termExp.Condition)));
+			} while (ret != RESULT_BREAK && ValueHelper.ToBoolean(engine.EvaluateUnaryExpression(termExp.Condition)));
 			engine.isInForEach = false;
 			return 0;
 		}
@@ -3728,7 +3728,7 @@ namespace ComponentPro
 		static int EvalInclude(TemplateEngine engine, Element element)
 		{
 			Template tpl = null;
-			IncludeElement includeSt = (IncludeElement) element;
+			CustomStatement includeSt = (CustomStatement) element;
 			int i;
 			for(i = 0; i < includeSt.Expressions.Count; i ++)
 			{
@@ -3754,7 +3754,7 @@ namespace ComponentPro
 		/// <exclude />
 		static int EvalLoadStatement(TemplateEngine engine, Element element)
 		{
-			LoadElement loadSt = (LoadElement) element;
+			IncludeElement loadSt = (IncludeElement) element;
 			if(! engine.currentTemplate.Templates.ContainsKey(loadSt.Name))
 			{
 				string path = (engine.EvaluateUnaryExpression(loadSt.FileNameExp)).ToString();

@@ -145,6 +145,25 @@ namespace ComponentPro {
         TemplateClassDoesNotImplementInheritedAbstractTemplate = 6690,
         #endregion
 
+        // The same statuses under the names the tokenizer, the parsers and the engine raise them by.
+        TemplateExpected = ParserExpectingAnotherToken,
+        TokenExpected = ParserExpectingAnotherToken,
+        ContentParsingUnexpectedContent = ParserExpectingAnotherToken,
+        TemplateUnexpected = TemplateUnexpectedToken,
+        UnexpectedToken = TemplateUnexpectedToken,
+        TemplateIdentifierExpected = ParserUnexpectedToken,
+        ExpectingTemplateClassName = ParserUnexpectedToken,
+        TemplateInvalidName = ParserInvalidToken,
+        TemplateInvalidCharater = ParserInvalidToken,
+        InvalidChar = ParserUnexpectedCharacter,
+        ExpressionParsingUnexpectedCharacter = ParserUnexpectedCharacter,
+        TemplateInvalidEscapedCharacter = ParserUnexpectedCharacter,
+        TemplateUnknownEscapeCharacter = ParserUnexpectedCharacter,
+        TemplateInvalidForeachStatement = TemplateInvalidForEachStatement,
+        TemplateInternalError = ParserInvalidParsingMode,
+        UnknownTemplateClass = BaseClassNotFound,
+        Unknown = GeneralFailure,
+
         GeneralFailure = -1,
     }
 

@@ -444,7 +444,7 @@ namespace ComponentPro
             c_r startToken = currentToken;
             // Saves the tokenizer state before the keyword is read, so the default branch can
             // rewind when the word turns out not to be a statement keyword.
-            c_2f28384d(out state);
+            SaveState(out state);
             var token = ReadToken(c_m.c);
             switch (token.Data)
             {
@@ -686,7 +686,7 @@ namespace ComponentPro
                         // Not a keyword. Hand back the state saved above and reset currentToken to
                         // the token after the opening, so the same identifier is parsed again as
                         // the start of an expression statement such as "x = 1".
-                        c_36fe203f(state);
+                        RestoreState(state);
                         currentToken = startToken;
                         // Same loop as "set": expressions separated by ';' until the closing
                         // token. A trailing ';' just before the closing token ends the loop, and
@@ -1420,13 +1420,13 @@ namespace ComponentPro
                     else if (cur.TokenType == c_m.ck)
                     {
                         ReadToken();
-                        concat.c_9b7509d3(new c_cd(cur.Position, cur.Line, cur.Column, cur.Data));
+                        concat.Add(new c_cd(cur.Position, cur.Line, cur.Column, cur.Data));
                         continue;
                     }
                     else if (cur.TokenType == c_m.i)
                     {
                         ReadToken();
-                        concat.c_9b7509d3(ParseExpression());
+                        concat.Add(ParseExpression());
                         ReadToken(c_m.j);
                         continue;
                     }
@@ -1444,7 +1444,7 @@ namespace ComponentPro
                 {
                     while (true)
                     {
-                        list.c_9b7509d3(ParseExpression());
+                        list.Add(ParseExpression());
 
                         if (currentToken.TokenType == c_m.cm)
                         {
@@ -1511,7 +1511,7 @@ namespace ComponentPro
                 {
                     while (true)
                     {
-                        dictionary.c_9b7509d3(ParseExpression());
+                        dictionary.Add(ParseExpression());
 
                         if (currentToken.TokenType == c_m.n)
                         {

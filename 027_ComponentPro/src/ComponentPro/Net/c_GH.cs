@@ -2,10 +2,10 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.ComponentModel;
-namespace ComponentPro.Net { using ComponentPro.Threading;
-    class c_GH : c_CH, ComponentPro.c_SU {
+namespace ComponentPro.Net {
+    class c_GH : c_CH, ComponentPro.IAsyncOperationOwner {
         Socket listenerSocket;
-        AsyncOperation ComponentPro.c_SU.c_FAA {
+        AsyncOperation ComponentPro.IAsyncOperationOwner.CurrentOperation {
             get {
                 return null;
             }
@@ -16,18 +16,18 @@ namespace ComponentPro.Net { using ComponentPro.Threading;
             // A null argument array becomes a one-element array holding null, so the handler
             // receives one null argument rather than none.
             args = args ?? new object[] { null };
-            c_QF result = new c_QF(methodName, method, callback, state, args);
-            result.c_M9A();
+            ComponentPro.Net.BribeNex.iOS.AsyncMethodResult result = new ComponentPro.Net.BribeNex.iOS.AsyncMethodResult(methodName, method, callback, state, args);
+            result.Start();
             return result;
         }
         object EndAsyncCall(IAsyncResult asyncResult, string methodName) {
-            c_QF result = asyncResult as c_QF;
+            ComponentPro.Net.BribeNex.iOS.AsyncMethodResult result = asyncResult as ComponentPro.Net.BribeNex.iOS.AsyncMethodResult;
             // The stored method name must match, so a result from one Begin call cannot be ended
             // by another End call.
-            if (result == null || result.c_MS != methodName)
+            if (result == null || result.MethodName != methodName)
                 throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", methodName), "asyncResult");
             c_Q8C(result);
-            object returnValue = result.c_ZBB();
+            object returnValue = result.End();
             Exception error = returnValue as Exception;
             if (error != null) {
                 // A ProxySocketException raised by the handler is rethrown with its status and
@@ -56,15 +56,15 @@ namespace ComponentPro.Net { using ComponentPro.Threading;
             IPEndPoint endPoint;
             if (host != null) {
                 IPHostEntry hostEntry;
-                // Failures from c_MH.c_S9C and from the DNS lookup are both reported as
+                // Failures from ProxySocket.c_S9C and from the DNS lookup are both reported as
                 // UnknownHost.
                 try {
-                    host = c_MH.c_S9C(host);
+                    host = ProxySocket.c_S9C(host);
                     hostEntry = Dns.GetHostEntry(host);
                 } catch (Exception ex) {
                     throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.UnknownHost, ex);
                 }
-                endPoint = c_MH.c_S3C(hostEntry, port);
+                endPoint = ProxySocket.c_S3C(hostEntry, port);
             } else {
                 endPoint = new IPEndPoint(address, port);
             }

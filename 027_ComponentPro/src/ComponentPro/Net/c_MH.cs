@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Diagnostics;
 
 namespace ComponentPro.Net {
-    internal class c_MH: c_SA {
+    internal class ProxySocket: c_SA {
         private c_CH proxyChannel;
         private Socket innerSocket;
         private int receiveBufferSize= 8192;
@@ -150,9 +150,9 @@ namespace ComponentPro.Net {
                 sendBufferSize= 8 * 1024;
             }
         }
-        public c_MH(): this(new WebProxyEx()) {
+        public ProxySocket(): this(new WebProxyEx()) {
         }
-        public c_MH(Socket socket): this(new WebProxyEx()) {
+        public ProxySocket(Socket socket): this(new WebProxyEx()) {
             if (socket == null) {
                 throw new ArgumentNullException("socket");
             }
@@ -168,7 +168,7 @@ namespace ComponentPro.Net {
             proxyChannel.c_J8C(socket);
             innerSocket= socket;
         }
-        public c_MH(WebProxyEx proxySettings) {
+        public ProxySocket(WebProxyEx proxySettings) {
             proxy= new WebProxyEx();
             proxy.ProxyType= proxySettings.ProxyType;
             proxy.AuthenticationMethod= proxySettings.AuthenticationMethod;
@@ -183,7 +183,7 @@ namespace ComponentPro.Net {
             proxyChannel= c_CH.c_OCB(proxySettings, socketTimeout, false);
             InitBufferSizes();
         }
-        private c_MH(WebProxyEx proxySettings, c_CH channel) {
+        private ProxySocket(WebProxyEx proxySettings, c_CH channel) {
             proxy= new WebProxyEx();
             proxy.ProxyType= proxySettings.ProxyType;
             proxy.AuthenticationMethod= proxySettings.AuthenticationMethod;
@@ -197,7 +197,7 @@ namespace ComponentPro.Net {
             proxyChannel= channel;
             innerSocket= proxyChannel.c_OUB;
         }
-        public c_MH(ProxyType proxyType, ProxyHttpConnectAuthMethod authMethod, string proxyHost, int proxyPort, string userName, string password, string domain): this() {
+        public ProxySocket(ProxyType proxyType, ProxyHttpConnectAuthMethod authMethod, string proxyHost, int proxyPort, string userName, string password, string domain): this() {
             proxy= new WebProxyEx();
             proxy.ProxyType= proxyType;
             proxy.Server= proxyHost;
@@ -372,7 +372,7 @@ namespace ComponentPro.Net {
             if (controlSocket == null) {
                 throw new ArgumentNullException("controlSocket");
             }
-            IAsyncResult ar= proxyChannel.c_V8C(((c_MH) controlSocket).proxyChannel, null, null);
+            IAsyncResult ar= proxyChannel.c_V8C(((ProxySocket) controlSocket).proxyChannel, null, null);
             IPEndPoint endPoint= proxyChannel.c_Y8C(ar);
             innerSocket= proxyChannel.c_OUB;
             return endPoint;
@@ -390,7 +390,7 @@ namespace ComponentPro.Net {
         public c_SA c_CKC() {
             IAsyncResult ar= c_W8C(null, null);
             proxyChannel.c_Z8C(ar);
-            c_MH passiveInfo= new c_MH(proxy, proxyChannel);
+            ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
             proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
             proxyChannel.c_G8C= sendBufferSize;
             proxyChannel.c_F8C= receiveBufferSize;
@@ -401,7 +401,7 @@ namespace ComponentPro.Net {
                 throw new ArgumentNullException("controlSocket");
             }
             CheckNotDisposed();
-            c_MH controlInfo= controlSocket as c_MH;
+            ProxySocket controlInfo= controlSocket as ProxySocket;
             if (controlInfo == null || controlInfo.c_KBD != c_KBD) {
                 throw new ProxySocketException(c_LH.c_CCD, ProxySocketExceptionStatus.UnknownError);
             }
@@ -449,7 +449,7 @@ namespace ComponentPro.Net {
         }
         public c_SA c_Z8C(IAsyncResult asyncResult) {
             proxyChannel.c_Z8C(asyncResult);
-            c_MH passiveInfo= new c_MH(proxy, proxyChannel);
+            ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
             switch (proxy.ProxyType) {
                 case ProxyType.Socks4:
                 case ProxyType.Socks4A:
@@ -469,13 +469,13 @@ namespace ComponentPro.Net {
             return endPoint;
         }
         internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string message) {
-            Diagnostics.XTrace.WriteLine(source, eventType, category.ToString(), message);
+            Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message);
         }
         internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string message, byte[] buffer, int offset, int length) {
-            Diagnostics.XTrace.WriteLine(source, eventType, category.ToString(), message, buffer, offset, length);
+            Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message, buffer, offset, length);
         }
         internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string format, params object[] args) {
-            Diagnostics.XTrace.WriteLine(source, eventType, category.ToString(), format, args);
+            Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), format, args);
         }
     }
 }

@@ -8,16 +8,7 @@ using System.Net.Sockets;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using ComponentPro;
-using ComponentPro.IO;
 using ComponentPro.Diagnostics;
-using ComponentPro.Runtime;
-using ComponentPro.Globalization;
-using ComponentPro.Collections;
-using ComponentPro.Resources;
-using ComponentPro.Security;
-using ComponentPro.Security.Certificates;
-using ComponentPro.Security.Cryptography;
-using ComponentPro.Net.Tcp;
 
 enum StageKind
 {
@@ -141,11 +132,11 @@ namespace ComponentPro.Net
 	// TLS exception
 	public class TlsException : NetworkException
 	{
-		internal TlsException(AlertDescription description, Exception inner) : this(TlsAlertLevel.Fatal, description, TlsException.FormatMessage(description), inner) { }
+		internal TlsException(AlertDescription description, Exception inner) : this(AlertLevel.Fatal, description, TlsException.FormatMessage(description), inner) { }
 		public TlsException(string message) : this(message, null) { }
-		internal TlsException(AlertDescription description) : this(TlsAlertLevel.Fatal, description, TlsException.FormatMessage(description), null) { } 
-		internal TlsException(TlsAlertLevel level, AlertDescription description) : this(level, description, TlsException.FormatMessage(description), null) { }
-		internal TlsException(AlertDescription description, string message) : this(TlsAlertLevel.Fatal, description, message, null) { }
+		internal TlsException(AlertDescription description) : this(AlertLevel.Fatal, description, TlsException.FormatMessage(description), null) { } 
+		internal TlsException(AlertLevel level, AlertDescription description) : this(level, description, TlsException.FormatMessage(description), null) { }
+		internal TlsException(AlertDescription description, string message) : this(AlertLevel.Fatal, description, message, null) { }
 		/// <summary>
 		/// IsRemote is assigned after the chained constructor has set it to false, so a remote
 		/// failure ends with status ProtocolError.
@@ -181,7 +172,7 @@ namespace ComponentPro.Net
 		/// <summary>
 		/// The alert is always recorded as local. A remote report needs IsRemote set afterwards.
 		/// </summary>
-		internal TlsException(TlsAlertLevel level, AlertDescription description, string message, Exception inner)
+		internal TlsException(AlertLevel level, AlertDescription description, string message, Exception inner)
 			: base(message, inner)
 		{
 			// Set protocol error information.
@@ -578,8 +569,9 @@ namespace ComponentPro.Net
 		private static int lastCleanup = Environment.TickCount;
 	}
 
-	public class ProxyClient : IDisposable, c_C
+	public class ProxyClient : IDisposable, IThreadInvoker, IAsyncOperationOwner
 	{
+		System.ComponentModel.AsyncOperation IAsyncOperationOwner.CurrentOperation { get; set; }
 		bool active;
 		ProxySocket socket;
 		NetworkStream stream;
@@ -669,7 +661,7 @@ namespace ComponentPro.Net
 
 				if (socket != null)
 				{
-					socket.Close();
+					socket.c_ZDB();
 					socket = null;
 				}
 				throw;
@@ -691,7 +683,7 @@ namespace ComponentPro.Net
 			this.Disconnect();
 
 			CreateSocket();
-			socket.Connect(remoteEndPoint);
+			socket.c_QDB(remoteEndPoint);
 			active = true;
 		}
 
@@ -726,7 +718,7 @@ namespace ComponentPro.Net
 				Disconnect();
 
 				CreateSocket();
-				socket.Connect(hostname, port);
+				socket.c_QDB(hostname, port);
 				active = true;
 			}
 			catch (Exception ex)
@@ -761,7 +753,7 @@ namespace ComponentPro.Net
 			}
 			if (socket != null)
 			{
-				socket.Close();
+				socket.c_ZDB();
 				socket = null;
 			}
 			// With nothing open, this only clears the active flag.
@@ -793,14 +785,14 @@ namespace ComponentPro.Net
 			if (socket == null)
 				throw new InvalidOperationException("ProxyClient is not connected to a remote host.");
 
-			if (!socket.Connected)
+			if (!socket.c_BEB)
 				throw new InvalidOperationException("ProxyClient is not connected to a remote host.");
 
 			if (stream == null)
 			{
 				// The stream is created once and reused. Because it owns the socket, closing it
 				// closes the socket too.
-				stream = new NetworkStream(socket.Socket, true);
+				stream = new NetworkStream(socket.c_OUB, true);
 			}
 
 			return stream;
@@ -811,7 +803,7 @@ namespace ComponentPro.Net
 			// The new socket captures the current proxy settings. The setters below throw while a
 			// socket exists, so these settings cannot change under a live connection.
 			socket = new ProxySocket(proxyType, authenticationMethod, proxyHost, proxyPort, userName, password, domain);
-			socket.Timeout = timeout;
+			socket.c_Q7A = timeout;
 		}
 
 		#region Async
@@ -864,7 +856,7 @@ namespace ComponentPro.Net
 
 		public Task ConnectAsync(IPAddress address, int port, System.ComponentModel.AsyncCompletedEventHandler callback, object userState = null)
 		{
-			return c_A.c_HA(this, callback, userState, InvokeAsyncMethod, (int)AsyncMethod.ConnectAddress, new object[] { address, port });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int)AsyncMethod.ConnectAddress, new object[] { address, port });
 		}
 
 		/// <summary>
@@ -878,7 +870,7 @@ namespace ComponentPro.Net
 
 		public Task ConnectAsync(string host, int port, System.ComponentModel.AsyncCompletedEventHandler callback, object userState = null)
 		{
-			return c_A.c_HA(this, callback, userState, InvokeAsyncMethod, (int)AsyncMethod.ConnectHost, new object[] { host, port });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int)AsyncMethod.ConnectHost, new object[] { host, port });
 		}
 
 		public Task ConnectAsync(string host, int port, object userState = null)
@@ -888,7 +880,7 @@ namespace ComponentPro.Net
 
 		public Task ConnectAsync(IPEndPoint remoteEndPoint, System.ComponentModel.AsyncCompletedEventHandler callback, object userState = null)
 		{
-			return c_A.c_HA(this, callback, userState, InvokeAsyncMethod, (int)AsyncMethod.ConnectEndPoint, new object[] { remoteEndPoint });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int)AsyncMethod.ConnectEndPoint, new object[] { remoteEndPoint });
 		}
 
 		public Task ConnectAsync(IPEndPoint remoteEndPoint, object userState = null)
@@ -929,7 +921,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return 0;
 
-				return socket.Available;
+				return socket.c_SUB;
 			}
 		}
 
@@ -940,7 +932,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return null;
 
-				return socket.Socket;
+				return socket.c_OUB;
 			}
 		}
 
@@ -964,7 +956,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return false;
 
-				return socket.Connected;
+				return socket.c_BEB;
 			}
 		}
 
@@ -993,7 +985,7 @@ namespace ComponentPro.Net
 
 				if (socket != null)
 				{
-					socket.Timeout = value;
+					socket.c_Q7A = value;
 				}
 			}
 		}

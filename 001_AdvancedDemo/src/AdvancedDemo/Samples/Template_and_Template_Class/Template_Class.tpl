@@ -1,0 +1,1 @@
+{%rendertemplate global::TheTemplateClass.Header Title = "The template class"/}{%rendertemplate global::TheTemplateClass.Body/}

@@ -1,0 +1,1 @@
+The product is a $ProductName$ ($Upper(ProductName)$).

@@ -1,0 +1,118 @@
+using System;
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ComponentPro.Net;
+
+/// <summary>
+/// HTTP proxy channel: tunnels the connection with a CONNECT request (Basic credentials when a user
+/// name is set). Listen and Accept are not available through an HTTP proxy.
+/// </summary>
+internal class HttpConnectProxySocket : c_CH
+{
+    public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state)
+    {
+        c_P8C("Connect", callback, state);
+        ThreadPool.QueueUserWorkItem(delegate { Run(ProxySocket.c_S9C(host), port); });
+        return c_E8C;
+    }
+
+    public override IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state)
+    {
+        string host = remoteEndPoint.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + remoteEndPoint.Address + "]" : remoteEndPoint.Address.ToString();
+        c_P8C("Connect", callback, state);
+        ThreadPool.QueueUserWorkItem(delegate { Run(host, remoteEndPoint.Port); });
+        return c_E8C;
+    }
+
+    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state)
+    {
+        throw new NotSupportedException(c_LH.c_RAD);
+    }
+
+    public override IAsyncResult c_W8C(AsyncCallback callback, object state)
+    {
+        throw new NotSupportedException(c_LH.c_RAD);
+    }
+
+    private void Run(string host, int port)
+    {
+        try
+        {
+            IPEndPoint proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
+            if (proxyEndPoint == null)
+            {
+                IPHostEntry hostEntry;
+                try
+                {
+                    hostEntry = Dns.GetHostEntry(ProxySocket.c_S9C(c_Z7C));
+                }
+                catch (SocketException ex)
+                {
+                    throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, ex);
+                }
+                proxyEndPoint = ProxySocket.c_S3C(hostEntry, c_A8C);
+            }
+            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            try
+            {
+                c_OUB.Connect(proxyEndPoint);
+            }
+            catch (Exception ex)
+            {
+                throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.ConnectionFailed, ex);
+            }
+            SendRequest(host + ":" + port.ToString(CultureInfo.InvariantCulture));
+            ReadResponse();
+        }
+        catch (Exception ex)
+        {
+            c_V7C(ex);
+        }
+        finally
+        {
+            c_ZBB();
+        }
+    }
+
+    private void SendRequest(string authority)
+    {
+        StringBuilder request = new StringBuilder();
+        request.Append("CONNECT ").Append(authority).Append(" HTTP/1.1\r\n");
+        request.Append("Host: ").Append(authority).Append("\r\n");
+        if (!string.IsNullOrEmpty(c_W7C))
+        {
+            if (AuthenticationMethod != ProxyHttpConnectAuthMethod.Basic)
+                throw new NotSupportedException(c_LH.c_RAD);
+            string credentials = Convert.ToBase64String(c_M9B.GetBytes(c_W7C + ":" + Password));
+            request.Append("Proxy-Authorization: Basic ").Append(credentials).Append("\r\n");
+        }
+        request.Append("\r\n");
+        byte[] bytes = Encoding.ASCII.GetBytes(request.ToString());
+        c_OUB.Send(bytes);
+    }
+
+    /// <summary>
+    /// Reads the response head byte by byte, so no byte of the tunnelled stream is taken.
+    /// </summary>
+    private void ReadResponse()
+    {
+        StringBuilder head = new StringBuilder();
+        byte[] one = new byte[1];
+        while (!head.ToString().EndsWith("\r\n\r\n", StringComparison.Ordinal))
+        {
+            if (c_OUB.Receive(one, 0, 1, SocketFlags.None) == 0 || head.Length > 16384)
+                throw new ProxySocketException(c_LH.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
+            head.Append((char)one[0]);
+        }
+        string statusLine = head.ToString(0, head.ToString().IndexOf("\r\n", StringComparison.Ordinal));
+        string[] parts = statusLine.Split(new[] { ' ' }, 3);
+        int code;
+        if (parts.Length < 2 || !parts[0].StartsWith("HTTP/", StringComparison.Ordinal) || !int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out code))
+            throw new ProxySocketException(c_LH.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
+        if (code / 100 != 2)
+            throw new ProxySocketException(string.Format(c_LH.c_QAD, parts.Length > 2 ? parts[2] : string.Empty, code), ProxySocketExceptionStatus.ProtocolError, code);
+    }
+}

@@ -1,0 +1,243 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ComponentPro.Net;
+
+/// <summary>
+/// Base of the proxy channels (direct, SOCKS4/4a, SOCKS5, HTTP CONNECT): holds the proxy settings
+/// and the inner socket, and runs one Begin/End operation at a time.
+/// </summary>
+internal abstract class c_CH
+{
+    private Socket innerSocket;
+    private OperationResult currentResult;
+    private int timeout = int.MaxValue;
+    private int sendBufferSize = 8192;
+    private int receiveBufferSize = 8192;
+
+    public string c_Z7C;                  // proxy host
+    public int c_A8C;                     // proxy port
+    public string c_W7C = string.Empty;   // user name
+    public string Password = string.Empty;
+    public string Domain;
+    public ProxyHttpConnectAuthMethod AuthenticationMethod;
+    public Encoding c_M9B = Encoding.Default;
+    public PortRange c_B8C = PortRange.Any;
+
+    /// <summary>
+    /// Creates the channel for the proxy type; a bypassed destination gets a direct channel.
+    /// </summary>
+    public static c_CH c_OCB(WebProxyEx proxy, int timeout, bool bypassed)
+    {
+        c_CH channel;
+        switch (bypassed ? ProxyType.None : proxy.ProxyType)
+        {
+            case ProxyType.None: channel = new c_GH(); break;
+            case ProxyType.Socks4: channel = new c_NH(); break;
+            case ProxyType.Socks4A: channel = new c_OH(); break;
+            case ProxyType.Socks5: channel = new Socks5ProxySocket(); break;
+            case ProxyType.HttpConnect: channel = new HttpConnectProxySocket(); break;
+            default: throw new ProxySocketException(c_LH.c_NNB, ProxySocketExceptionStatus.UnknownError);
+        }
+        channel.c_Z7C = proxy.Server;
+        channel.c_A8C = proxy.Port;
+        channel.c_W7C = proxy.UserName ?? string.Empty;
+        channel.Password = proxy.Password ?? string.Empty;
+        channel.Domain = proxy.Domain;
+        channel.AuthenticationMethod = proxy.AuthenticationMethod;
+        if (proxy.Encoding != null)
+            channel.c_M9B = proxy.Encoding;
+        if (proxy.LocalPortRange != null)
+            channel.c_B8C = proxy.LocalPortRange;
+        channel.c_Q7A = timeout;
+        return channel;
+    }
+
+    public Socket c_OUB
+    {
+        get { return innerSocket; }
+    }
+
+    public int c_SUB
+    {
+        get { return innerSocket == null ? 0 : innerSocket.Available; }
+    }
+
+    public int c_Q7A
+    {
+        get { return timeout; }
+        set
+        {
+            timeout = value;
+            if (innerSocket != null)
+                ApplyTimeout(innerSocket);
+        }
+    }
+
+    public int c_G8C
+    {
+        get { return sendBufferSize; }
+        set { sendBufferSize = value; }
+    }
+
+    public int c_F8C
+    {
+        get { return receiveBufferSize; }
+        set { receiveBufferSize = value; }
+    }
+
+    public IAsyncResult c_E8C
+    {
+        get { return currentResult; }
+    }
+
+    private void ApplyTimeout(Socket socket)
+    {
+        int value = (timeout <= 0 || timeout == int.MaxValue) ? 0 : timeout;
+        socket.SendTimeout = value;
+        socket.ReceiveTimeout = value;
+    }
+
+    public static Socket c_NDB(AddressFamily family)
+    {
+        return new Socket(family, SocketType.Stream, ProtocolType.Tcp);
+    }
+
+    public void c_J8C(Socket socket)
+    {
+        c_J8C(socket, false);
+    }
+
+    /// <summary>
+    /// Takes the socket as the inner socket; a new outgoing socket is bound within the local port range.
+    /// </summary>
+    public void c_J8C(Socket socket, bool bind)
+    {
+        innerSocket = socket;
+        socket.SendBufferSize = sendBufferSize;
+        socket.ReceiveBufferSize = receiveBufferSize;
+        ApplyTimeout(socket);
+        if (bind && !c_B8C.IsAny)
+            c_B8C.c_M8C(socket, socket.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any);
+    }
+
+    public abstract IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state);
+    public abstract IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state);
+    public abstract IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state);
+    public abstract IAsyncResult c_W8C(AsyncCallback callback, object state);
+
+    public virtual void c_X8C(IAsyncResult asyncResult)
+    {
+        EndOperation(asyncResult, "Connect");
+    }
+
+    public virtual IPEndPoint c_Y8C(IAsyncResult asyncResult)
+    {
+        return EndOperation(asyncResult, "Listen").BoundEndPoint;
+    }
+
+    public virtual void c_Z8C(IAsyncResult asyncResult)
+    {
+        EndOperation(asyncResult, "Accept");
+    }
+
+    public virtual void c_ZDB()
+    {
+        if (innerSocket != null)
+        {
+            innerSocket.Close();
+            innerSocket = null;
+        }
+    }
+
+    /// <summary>
+    /// Starts an operation: its result is returned by c_E8C until the next one starts.
+    /// </summary>
+    protected void c_P8C(string methodName, AsyncCallback callback, object state)
+    {
+        currentResult = new OperationResult(methodName, callback, state);
+    }
+
+    protected void c_V7C(Exception error)
+    {
+        currentResult.Error = error;
+    }
+
+    protected void c_U7C(IPEndPoint boundEndPoint)
+    {
+        currentResult.BoundEndPoint = boundEndPoint;
+    }
+
+    protected void c_ZBB()
+    {
+        currentResult.Complete();
+    }
+
+    protected Exception c_R8C(Exception error)
+    {
+        if (error is ProxySocketException)
+            return error;
+        SocketException socketError = error as SocketException;
+        if (socketError != null)
+            return new ProxySocketException(socketError);
+        return new ProxySocketException(error.Message, ProxySocketExceptionStatus.UnknownError, error);
+    }
+
+    /// <summary>
+    /// Waits for the operation within the timeout.
+    /// </summary>
+    protected void c_Q8C(IAsyncResult asyncResult)
+    {
+        int wait = (timeout <= 0 || timeout == int.MaxValue) ? Timeout.Infinite : timeout;
+        if (!asyncResult.IsCompleted && !asyncResult.AsyncWaitHandle.WaitOne(wait, false))
+        {
+            c_ZDB();
+            throw new ProxySocketException(c_LH.c_Q7A, ProxySocketExceptionStatus.Timeout);
+        }
+    }
+
+    private OperationResult EndOperation(IAsyncResult asyncResult, string methodName)
+    {
+        OperationResult result = asyncResult as OperationResult;
+        if (result == null || result.MethodName != methodName)
+            throw new ArgumentException(string.Format("The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", methodName), "asyncResult");
+        c_Q8C(result);
+        if (result.Error != null)
+            throw c_R8C(result.Error);
+        return result;
+    }
+
+    private sealed class OperationResult : IAsyncResult
+    {
+        private readonly AsyncCallback callback;
+        private readonly object state;
+        private readonly ManualResetEvent waitHandle = new ManualResetEvent(false);
+        private volatile bool completed;
+
+        public readonly string MethodName;
+        public Exception Error;
+        public IPEndPoint BoundEndPoint;
+
+        public OperationResult(string methodName, AsyncCallback callback, object state)
+        {
+            MethodName = methodName;
+            this.callback = callback;
+            this.state = state;
+        }
+
+        public void Complete()
+        {
+            completed = true;
+            waitHandle.Set();
+            if (callback != null)
+                callback(this);
+        }
+
+        public object AsyncState { get { return state; } }
+        public WaitHandle AsyncWaitHandle { get { return waitHandle; } }
+        public bool CompletedSynchronously { get { return false; } }
+        public bool IsCompleted { get { return completed; } }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Net;
+
+/// <summary>
+/// Static network helpers: numeric host names are turned into end points without a DNS lookup.
+/// </summary>
+internal static class c_QG
+{
+    public static bool c_W3C(string hostName)
+    {
+        IPAddress address;
+        return hostName != null && IPAddress.TryParse(hostName.Trim('[', ']'), out address);
+    }
+
+    /// <summary>
+    /// Returns null when the host is a name rather than an address.
+    /// </summary>
+    public static IPEndPoint c_S3C(string hostName, int port)
+    {
+        IPAddress address;
+        if (hostName == null || !IPAddress.TryParse(hostName.Trim('[', ']'), out address))
+            return null;
+        return new IPEndPoint(address, port);
+    }
+}
