@@ -144,7 +144,7 @@ namespace AsyncEcho
 			lsv.Items.Add(string.Format("Reply from {0}: bytes={1} time={2}ms TTL={3}",
 				echoClient.ServerAddress,
 				msg.Data.Length,
-				msg.ResponseTime.Ticks,
+				(long)msg.ResponseTime.TotalMilliseconds,
 				msg.IpHeader.TimeToLive));
 
 			lsv.Update();

@@ -230,7 +230,7 @@ namespace ComponentPro.Net
 				default:
 					// Types outside the list, including unrecognised ones from the wire, are
 					// rejected rather than returned as a generic message.
-					throw new IcmpException( IcmpExceptionStatus.UnknownIcmpMessageType, new object[] { type } );
+					throw new IcmpException( IcmpExceptionStatus.UnknowIcmpType, new object[] { type } );
 			}
 		}
 

@@ -47,7 +47,7 @@ namespace ComponentPro.Net
 
         /// <summary>
         /// Folds the header word, the stored Checksum and every 16-bit half of the body into one
-        /// sum for the base ComputeChecksum(int). A parsed message therefore checks as zero when it
+        /// sum for the base FoldChecksum(int). A parsed message therefore checks as zero when it
         /// is intact.
         /// </summary>
         private int ComputeChecksum()
@@ -65,7 +65,7 @@ namespace ComponentPro.Net
             checksum += transmitTimestamp >> 16;
             checksum += transmitTimestamp & 0xffff;
 
-            return ComputeChecksum(checksum);
+            return FoldChecksum(checksum);
         }
 
         /// <summary>

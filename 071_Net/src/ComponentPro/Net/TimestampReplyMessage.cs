@@ -62,7 +62,7 @@ namespace ComponentPro.Net
             checksum += transmitTimestamp >> 16;
             checksum += transmitTimestamp & 0xffff;
 
-            return ComputeChecksum(checksum);
+            return FoldChecksum(checksum);
         }
 
         /// <summary>
