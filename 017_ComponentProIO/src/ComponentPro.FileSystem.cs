@@ -1,25 +1,26 @@
 namespace ComponentPro.IO
 {
-    public abstract partial class FileSystem : System.ComponentModel.Component, global::c_D, IFileSystem, ComponentPro.Diagnostics.ITraceSource
+    public abstract partial class FileSystem : System.ComponentModel.Component, IAsyncOperationOwner, IFileSystem, ComponentPro.Diagnostics.ITraceSource
     {
-        sealed partial class c_TBM : Transferrer
+#if TRANSFER_MULTI_QUICK // left out of the build: the multi-thread quick transfer is never constructed
+        sealed partial class TransferrerMultiQuick : Transferrer
         {
             /// <summary>
             /// Returns the file system a worker thread should use for one side of the transfer,
             /// caching it in the thread info so later calls return the same instance.
             /// </summary>
-            internal override FileSystem c_TCM(FileSystem fileSystem, TransferThreadInfo threadInfo, bool source)
+            internal override FileSystem SetupThreadFileSystem(FileSystem fileSystem, TransferThreadInfo threadInfo, bool source)
             {
                 FileSystem clone;
                 if (source)
                 {
-                    if (threadInfo.c_OY == null)
+                    if (threadInfo._sourceItemList == null)
                     {
                         // With no worker list, or when threadInfo.c_BLK is 0, the caller's own
                         // instance is shared rather than cloned.
-                        if (c_LCM.c_VPK.Count == 0 || threadInfo.c_BLK == 0)
+                        if (TransferContext.Threads.Count == 0 || threadInfo._threadId == 0)
                         {
-                            threadInfo.c_OY = fileSystem;
+                            threadInfo._sourceItemList = fileSystem;
                         }
                         else
                         {
@@ -28,52 +29,52 @@ namespace ComponentPro.IO
                             // id.
                             clone = fileSystem.Clone();
                             clone.ThreadId = threadInfo.ThreadId;
-                            clone.EnsureFileSystem(fileSystem, c_LCM.c_AGE.SrcConnectionParameters, c_LCM.c_AGE.SrcAuthenticationParameters);
-                            if (c_LCM.c_WCM != null)
+                            clone.EnsureFileSystem(fileSystem, TransferContext.Options.SrcConnectionParameters, TransferContext.Options.SrcAuthenticationParameters);
+                            if (TransferContext.SourcePath != null)
                             {
-                                // A failure to change into c_LCM.c_WCM is swallowed, so the clone
+                                // A failure to change into TransferContext.c_WCM is swallowed, so the clone
                                 // keeps whatever current directory it got from connecting.
                                 try
                                 {
-                                    clone.SetCurrentDirectorySync(c_LCM.c_WCM, null);
+                                    clone.SetCurrentDirectorySync(TransferContext.SourcePath, null);
                                 }
                                 catch
                                 {
                                 }
                             }
-                            threadInfo.c_OY = clone;
+                            threadInfo._sourceItemList = clone;
                         }
                     }
-                    return threadInfo.c_OY;
+                    return threadInfo._sourceItemList;
                 }
 
                 // Destination side, handled the same way as the source but with the destination
-                // parameters and c_LCM.c_T0K as the starting directory.
-                if (threadInfo.c_TUG == null)
+                // parameters and TransferContext.c_T0K as the starting directory.
+                if (threadInfo._destination == null)
                 {
-                    if (c_LCM.c_VPK.Count == 0 || threadInfo.c_BLK == 0)
+                    if (TransferContext.Threads.Count == 0 || threadInfo._threadId == 0)
                     {
-                        threadInfo.c_TUG = fileSystem;
+                        threadInfo._destination = fileSystem;
                     }
                     else
                     {
                         clone = fileSystem.Clone();
                         clone.ThreadId = threadInfo.ThreadId;
-                        clone.EnsureFileSystem(fileSystem, c_LCM.c_AGE.DestConnectionParameters, c_LCM.c_AGE.DestAuthenticationParameters);
-                        if (c_LCM.c_T0K != null)
+                        clone.EnsureFileSystem(fileSystem, TransferContext.Options.DestConnectionParameters, TransferContext.Options.DestAuthenticationParameters);
+                        if (TransferContext.DestinationPath != null)
                         {
                             try
                             {
-                                clone.SetCurrentDirectorySync(c_LCM.c_T0K, null);
+                                clone.SetCurrentDirectorySync(TransferContext.DestinationPath, null);
                             }
                             catch
                             {
                             }
                         }
-                        threadInfo.c_TUG = clone;
+                        threadInfo._destination = clone;
                     }
                 }
-                return threadInfo.c_TUG;
+                return threadInfo._destination;
             }
             
             /// <summary>
@@ -82,41 +83,41 @@ namespace ComponentPro.IO
             /// </summary>
             internal void FinishTransfer()
             {
-                c_LCM.c_VPK.PauseAll(TransferThreadState.Stopping);
+                TransferContext.Threads.PauseAll(TransferThreadState.Stopping);
 
                 int index;
                 TransferThreadInfo threadInfo;
                 // Starts at 1, so the entry at index 0 is never disposed here. Entries whose
                 // Source is the main source instance are skipped as well.
-                for (index = 1; index < c_LCM.c_VPK.Count; index++)
+                for (index = 1; index < TransferContext.Threads.Count; index++)
                 {
-                    threadInfo = c_LCM.c_VPK[index];
-                    if (threadInfo.Source != c_LCM.c_O9K)
+                    threadInfo = TransferContext.Threads[index];
+                    if (threadInfo.Source != TransferContext.SourceFileSystem)
                     {
-                        if (threadInfo.c_OY != null)
+                        if (threadInfo._sourceItemList != null)
                         {
-                            threadInfo.c_OY.Dispose();
+                            threadInfo._sourceItemList.Dispose();
                         }
-                        if (threadInfo.c_TUG != null)
+                        if (threadInfo._destination != null)
                         {
-                            threadInfo.c_TUG.Dispose();
+                            threadInfo._destination.Dispose();
                         }
                     }
                 }
 
-                FileSystem source = c_LCM.c_O9K;
-                FileSystem destination = c_LCM.c_QCM;
+                FileSystem source = TransferContext.SourceFileSystem;
+                FileSystem destination = TransferContext.DestinationFileSystem;
                 // The source is always told Download and the destination Upload. When both sides
                 // are the same instance, the destination call is skipped so the totals are not
                 // applied twice.
-                source.c_P6K(FileSystemOperationKind.Download, c_LCM.c_U9K, c_LCM.c_GA);
+                source.c_P6K(FileSystemOperationKind.Download, TransferContext.TransferStatistics, TransferContext.AsyncOperation);
                 if (source != destination)
                 {
-                    destination.c_P6K(FileSystemOperationKind.Upload, c_LCM.c_U9K, c_LCM.c_GA);
+                    destination.c_P6K(FileSystemOperationKind.Upload, TransferContext.TransferStatistics, TransferContext.AsyncOperation);
                 }
-                c_LCM.c_U9K.Ended = System.DateTime.Now;
-                c_LCM.c_U9K.c_NE(c_LCM.c_AGE.RetainFileList);
-                FileSystemProgressEventArgs args = new FileSystemProgressEventArgs(c_LCM.c_GA, TransferState.MultiFileOperationCompleted, c_LCM.c_U9K);
+                TransferContext.TransferStatistics.Ended = System.DateTime.Now;
+                TransferContext.TransferStatistics.c_NE(TransferContext.Options.RetainFileList);
+                FileSystemProgressEventArgs args = new FileSystemProgressEventArgs(TransferContext.AsyncOperation, TransferState.MultiFileOperationCompleted, TransferContext.TransferStatistics);
                 source.OnProgress(args);
                 // The same event args go to each distinct side, so a same-instance transfer raises
                 // MultiFileOperationCompleted only once.
@@ -128,9 +129,9 @@ namespace ComponentPro.IO
                     while (true)
                     {
                         bool allStopped = true;
-                        for (int i = 0; i < c_LCM.c_VPK.Count; i++)
+                        for (int i = 0; i < TransferContext.Threads.Count; i++)
                         {
-                            if (c_LCM.c_VPK[i].State != TransferThreadState.Stopped)
+                            if (TransferContext.Threads[i].State != TransferThreadState.Stopped)
                             {
                                 allStopped = false;
                                 break;
@@ -146,6 +147,7 @@ namespace ComponentPro.IO
                 }
             }
         }
+#endif
 		/// <summary>
 		/// Values are explicit, so reordering members does not change them. New members need fresh
 		/// numbers.
@@ -193,6 +195,7 @@ namespace ComponentPro.IO
     }
 }
 
+#if GLOBAL_FILE_OPERATIONS // left out of the build: a second copy of the item operations in ComponentPro.IO (SinglePathOperation.cs, ...), nothing uses these
 /// <summary>
 /// Carries two sets of states, the Second ones for a second phase on the same item.
 /// </summary>
@@ -597,17 +600,18 @@ internal sealed class DeleteFileOperation : PathOperation
     }
 }
 
+#endif
 /// <summary>
 /// Wraps a stream that is not created until a member first needs it, so a stream that is never used
 /// is never opened.
 /// </summary>
 internal class LazyStream : System.IO.Stream
 {
-    public LazyStream(c_CF<System.IO.Stream> factory)
+    public LazyStream(System.Func<System.IO.Stream> factory)
     {
         this.factory = factory;
     }
-    private c_CF<System.IO.Stream> factory;
+    private System.Func<System.IO.Stream> factory;
     private System.IO.Stream stream;
     public System.IO.Stream InnerStream
     {

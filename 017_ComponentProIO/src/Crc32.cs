@@ -119,7 +119,7 @@ namespace ComponentPro.IO
         {
             // FileShare.ReadWrite lets the file be checksummed while other handles still have it
             // open for writing.
-            using (Stream stream = LongPath.File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (Stream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 Update(stream);
             }
@@ -127,7 +127,7 @@ namespace ComponentPro.IO
 
         public void UpdateFromFile(string path, long offset, long count)
         {
-            using (Stream stream = LongPath.File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (Stream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 // The stream seeks to offset before reading, so only the range from offset to
                 // offset plus count is hashed.

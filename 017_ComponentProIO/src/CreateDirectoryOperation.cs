@@ -1,4 +1,3 @@
-using ComponentPro.IO.LongPath;
 using System.ComponentModel;
 
 namespace ComponentPro.IO
@@ -23,12 +22,12 @@ namespace ComponentPro.IO
             if (useFullPath)
             {
                 workingPath = itemPath;
-                OwnerFileSystem.c_ACM(workingPath, ProgressItem, AsyncOperation);
+                OwnerFileSystem.EnsuresDirectoryCreatedSync(workingPath, ProgressItem, AsyncOperation);
             }
             else
             {
                 base.Execute();
-                OwnerFileSystem.c_KGM(workingPath, ProgressItem, AsyncOperation);
+                OwnerFileSystem.CreateDirectorySync(workingPath, ProgressItem, AsyncOperation);
             }
             return true;
         }

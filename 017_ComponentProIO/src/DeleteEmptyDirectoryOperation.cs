@@ -1,4 +1,3 @@
-using ComponentPro.IO.LongPath;
 using System.ComponentModel;
 
 namespace ComponentPro.IO
@@ -17,7 +16,7 @@ namespace ComponentPro.IO
         {
             // The base step must run first so that workingPath is set for the call to c_HFM.
             base.Execute();
-            OwnerFileSystem.c_HFM(workingPath, ProgressItem, AsyncOperation);
+            OwnerFileSystem.DeleteDirectorySync(workingPath, ProgressItem, AsyncOperation);
             return true;
         }
     }

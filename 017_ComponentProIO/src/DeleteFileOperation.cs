@@ -1,5 +1,4 @@
 using System.IO;
-using ComponentPro.IO.LongPath;
 using System.ComponentModel;
 
 namespace ComponentPro.IO
@@ -19,12 +18,12 @@ namespace ComponentPro.IO
             base.Execute();
             try
             {
-                OwnerFileSystem.c_OGM(workingPath, ProgressItem, AsyncOperation);
+                OwnerFileSystem.DeleteFileSync(workingPath, ProgressItem, AsyncOperation);
             }
             catch
             {
                 IDiskCompatibleFileSystem diskCompatibleFileSystem = OwnerFileSystem as IDiskCompatibleFileSystem;
-                AbstractFileInfo abstractFileInfo;
+                FileInfoBase abstractFileInfo;
                 // Uses the cached info from the progress item when one exists. Without a progress
                 // item, the attributes are queried again.
                 if (ProgressItem != null)
@@ -40,7 +39,7 @@ namespace ComponentPro.IO
                 }
                 else
                 {
-                    abstractFileInfo = OwnerFileSystem.GetFileInfo(workingPath);
+                    abstractFileInfo = OwnerFileSystem.GetItemInfo(workingPath);
                 }
                 // Any other failure is rethrown with its original stack trace.
                 if (diskCompatibleFileSystem == null || abstractFileInfo == null || (abstractFileInfo.Attributes & FileAttributes.ReadOnly) == 0)
@@ -48,7 +47,7 @@ namespace ComponentPro.IO
                     throw;
                 }
                 diskCompatibleFileSystem.SetAttributesSync(abstractFileInfo, FileAttributes.Normal, AsyncOperation);
-                OwnerFileSystem.c_OGM(workingPath, ProgressItem, AsyncOperation);
+                OwnerFileSystem.DeleteFileSync(workingPath, ProgressItem, AsyncOperation);
             }
             return true;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,6 +27,7 @@ namespace ComponentPro.IO
     {
         #region FileSystemTransferStatistics
 
+#if TRANSFER_INTENTS // left out of the build: a second transfer engine written against transfer-intent classes no part holds; TransferFiles runs through TransferFilesInternal
         /// <overloads>
         /// Copies, moves, renames files by appending a string, uploads and downloads multiple files preserving relative paths.
         /// </overloads>
@@ -52,12 +54,13 @@ namespace ComponentPro.IO
                 (retainParentFolder ? new DestinationTransferIntent(null, true, asyncOp, this, null, false) : null), null,
                 CancelReason.None, asyncOp);
         }
+#endif
 
         /// <summary>
         /// The base implementation maps a path to itself. Derived file systems can override this to
         /// rewrite paths for mapped transfers.
         /// </summary>
-        internal virtual string TransformForMappedTransfers(TransferIntentInternal intent, ProgressFileItem item, string filePath, AsyncOperation asyncOp)
+        internal virtual string TransformForMappedTransfers(FileSystemOperation intent, ProgressFileItem item, string filePath, AsyncOperation asyncOp)
         {
             return filePath;
         }
@@ -68,10 +71,9 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="intent">An opaque structure maintaining information about the current transfer operation.</param>
         /// <returns>True if the file system object has been copied/moved/renamed, false if the item was skipped.</returns>
-        internal static bool ExecCommand(TransferIntentInternal intent)
+        internal static bool ExecCommand(FileSystemOperation intent)
         {
             FileSystemProgressEventArgs progressInfo;
-            TransferIntentInternal.CommandPhase cmd;
             FileSystemProgressEventArgs progressInfo2;
 
             // Each pass through this loop is one attempt at the item. A pass ends either by
@@ -80,11 +82,11 @@ namespace ComponentPro.IO
             {
                 if (intent.ProgressItem != null)
                 {
-                    progressInfo = new FileSystemProgressEventArgs(intent.AsyncOp, intent.State, intent.ProgressItem);
+                    progressInfo = new FileSystemProgressEventArgs(intent.AsyncOperation, intent.StartState, intent.ProgressItem);
                     // If either side's file system was disposed while an error was being handled,
                     // raising the event could fail, so the item ends here without the skipped
                     // notification.
-                    if (progressInfo.SourceFileSystem != null && progressInfo.SourceFileSystem.IsDisposed() || progressInfo.DestinationFileSystem != null && progressInfo.DestinationFileSystem.IsDisposed())
+                    if (progressInfo.SourceFileSystem != null && progressInfo.SourceFileSystem.IsDisposed || progressInfo.DestinationFileSystem != null && progressInfo.DestinationFileSystem.IsDisposed)
                     {
                          //Component was disposed while in master catch block, so it is possible to get an SyncInvoke error.
                          //Just return to prevent the exception.
@@ -103,21 +105,14 @@ namespace ComponentPro.IO
                 }
                 try
                 {
-                    // A command may run in phases. Only ExecPhase1 raises a second progress event
-                    // with the phase-1 state. Any other completed phase just stamps that state on
-                    // the item without notifying anyone.
-                    cmd = intent.ExecCommand();
-                    if (cmd == TransferIntentInternal.CommandPhase.Skipped)
+                    // A false result means the operation chose to skip the item; otherwise the
+                    // completed state is reported.
+                    if (!intent.Execute())
                         break;
                     if (intent.ProgressItem != null)
                     {
-                        if (cmd == TransferIntentInternal.CommandPhase.ExecPhase1)
-                        {
-                            progressInfo2 = new FileSystemProgressEventArgs(intent.AsyncOp, intent.StatePhase1, intent.ProgressItem);
-                            FileSystemProgressEventArgs.RaiseEvent(progressInfo2);
-                        }
-                        else
-                            intent.ProgressItem.State = intent.StatePhase1;
+                        progressInfo2 = new FileSystemProgressEventArgs(intent.AsyncOperation, intent.CompletedState, intent.ProgressItem);
+                        FileSystemProgressEventArgs.RaiseEvent(progressInfo2);
                     }
                 }
                 catch (Exception ex)
@@ -135,22 +130,22 @@ namespace ComponentPro.IO
                             if (intent.ProgressItem != null)
                             {
                                 intent.ProgressItem.Error = ex;
-                                intent.ProgressItem.State = intent.StateError;
+                                intent.ProgressItem.State = intent.FailedState;
                             }
                             throw;
                         }
                     }
                     // The source path is read after any earlier rename or path change, so the
                     // prompt shows the path that actually failed.
-                    string srcPath = intent.GetSourcePath();
+                    string srcPath = intent.GetErrorMessage();
                     // The default action is Cancel. Retry, Skip and Cancel are always allowed, and
-                    // intent.AdditionalOptions can add more, such as Rename. When no item info
+                    // intent.NextActions can add more, such as Rename. When no item info
                     // exists, a clone built by the intent stands in for each side so handlers get
                     // a non-null object.
-                    TransferConfirmEventArgs e = new TransferConfirmEventArgs(intent.AsyncOp, srcPath,
-                        intent.ProgressItem, srcFileInfo != null ? srcFileInfo.FileSystem : null, srcFileInfo ?? intent.CloneFileInfo(true),
-                        destFileInfo != null ? destFileInfo.FileSystem : null, destFileInfo ?? intent.CloneFileInfo(false), TransferConfirmNextActions.Cancel, TransferConfirmNextActions.Retry | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Cancel | intent.AdditionalOptions, ex, intent.DestinationPathHint);
-                    TransferConfirmEventArgs.Raise(e);
+                    TransferConfirmEventArgs e = new TransferConfirmEventArgs(intent.AsyncOperation, srcPath,
+                        intent.ProgressItem, srcFileInfo != null ? srcFileInfo.FileSystem : null, srcFileInfo ?? intent.CreateItemInfo(true),
+                        destFileInfo != null ? destFileInfo.FileSystem : null, destFileInfo ?? intent.CreateItemInfo(false), TransferConfirmNextActions.Cancel, TransferConfirmNextActions.Retry | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Cancel | intent.NextActions, ex, intent.ConfirmReason);
+                    TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(e);
                     // Retry and Rename both loop back to the top. That raises the progress event
                     // again and re-executes the command, so a handler that always answers Retry
                     // keeps this loop running.
@@ -158,16 +153,16 @@ namespace ComponentPro.IO
                         continue;
                     if (e.NextAction == TransferConfirmNextActions.Rename)
                     {
-                        intent.Rename(e.NewName);
+                        intent.RenameItem(e.NewName);
                         continue;
                     }
                     else if (e.NextAction == TransferConfirmNextActions.Cancel)
                     {
                         intent.ProgressItem.Error = ex;
-                        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(intent.AsyncOp, intent.StateError, intent.ProgressItem));
+                        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(intent.AsyncOperation, intent.FailedState, intent.ProgressItem));
                         // The wrapped exception carries the batch statistics, so the caller still
                         // sees counts for the items processed before the cancel.
-                        throw intent.MaintainBatchStats(new FileSystemException(srcPath, ex, intent.BatchStats, true));
+                        throw new FileSystemException(srcPath, ex, intent.ExceptionStatus, true);
                     }
                     // Skip, or any other action not handled above, leaves the loop and falls
                     // through to the ItemSkipped notification below.
@@ -177,7 +172,7 @@ namespace ComponentPro.IO
             }
             // This is reached only through a break: a skip from the progress event, a Skipped
             // phase from the command, or a Skip answer after an error.
-            FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(intent.AsyncOp, TransferState.ItemSkipped, intent.ProgressItem));
+            FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(intent.AsyncOperation, TransferState.ItemSkipped, intent.ProgressItem));
             return false;
         }
 
@@ -279,10 +274,10 @@ namespace ComponentPro.IO
 
         internal virtual long GetDirectorySizeImpl(string sourceDirectory, bool recursive, SearchCondition searchConditions, AsyncOperation asyncOp)
         {
-            FileSystemPath.NormalizeDirectoryMaskedPath(ref sourceDirectory, DirectorySeparators, ref searchConditions, true);
+            FileSystemPath.ExtractMasks(ref sourceDirectory, DirectorySeparators, ref searchConditions, true);
             FileSystemTransferStatistics stats = new FileSystemTransferStatistics();
-            stats.TransferCache = new Transferrer.Session(this);
-            stats.TransferCache.SourcePath = sourceDirectory;
+            stats.GlobalTransferInfo = new Transferrer.Context(this);
+            stats.GlobalTransferInfo.SourcePath = sourceDirectory;
             // The ended event is raised in finally, so it pairs with the started event even when a
             // listing throws.
             this.RaiseMultiFileOperationStartedEvent(TransferOperationType.GetDirectorySize, stats, asyncOp);
@@ -300,7 +295,7 @@ namespace ComponentPro.IO
         private long GetDirectorySizeIntern(string sourceDir, string baseDir, bool recursive, SearchCondition searchConditions, AsyncOperation asyncOp)
         {
             FileInfoCollection items;
-            ListDirFlags fl = ListDirFlags.Files | (recursive ? ListDirFlags.Extended : 0);
+            ListDirFlags fl = ListDirFlags.Files | (recursive ? ListDirFlags.AlwaysIncludeDirs : 0);
 
             items = ListDirectorySync(sourceDir, baseDir, searchConditions, fl, asyncOp);
 
@@ -358,20 +353,20 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, bool recursive, SearchCondition searchConditions,
+        public Task<long> GetDirectorySizeAsync(string directoryPath, bool recursive, SearchCondition searchConditions,
             ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             ValidatePathCanBeEmpty(directoryPath, "directoryPath");
             object[] parameters = { directoryPath, recursive, searchConditions };
             // The parameter order must match what BeginAsyncHandler unpacks for this operation
             // code.
-            return AsyncHelper.BeginAsync<long>(this, callback, userState, new BeginHandlerDelegate(BeginAsyncHandler), 20, parameters);
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 20, parameters);
         }
 
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, bool recursive, SearchCondition searchConditions,
+        public Task<long> GetDirectorySizeAsync(string directoryPath, bool recursive, SearchCondition searchConditions,
             object userState)
         {
             return GetDirectorySizeAsync(directoryPath, recursive, searchConditions, OnGetDirectorySizeCompleted, userState);
@@ -380,7 +375,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, bool recursive, SearchCondition searchConditions)
+        public Task<long> GetDirectorySizeAsync(string directoryPath, bool recursive, SearchCondition searchConditions)
         {
             return GetDirectorySizeAsync(directoryPath, recursive, searchConditions, OnGetDirectorySizeCompleted, null);
         }
@@ -388,7 +383,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> GetDirectorySizeAsync(string directoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             return GetDirectorySizeAsync(directoryPath, recursive, null, callback, userState);
         }
@@ -396,7 +391,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, bool recursive, object userState)
+        public Task<long> GetDirectorySizeAsync(string directoryPath, bool recursive, object userState)
         {
             return GetDirectorySizeAsync(directoryPath, recursive, OnGetDirectorySizeCompleted, userState);
         }
@@ -404,7 +399,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, bool recursive)
+        public Task<long> GetDirectorySizeAsync(string directoryPath, bool recursive)
         {
             return GetDirectorySizeAsync(directoryPath, recursive, OnGetDirectorySizeCompleted, null);
         }
@@ -412,7 +407,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> GetDirectorySizeAsync(string directoryPath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             return GetDirectorySizeAsync(directoryPath, true, null, callback, userState);
         }
@@ -420,7 +415,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath, object userState)
+        public Task<long> GetDirectorySizeAsync(string directoryPath, object userState)
         {
             return GetDirectorySizeAsync(directoryPath, OnGetDirectorySizeCompleted, userState);
         }
@@ -428,7 +423,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous operation that calculates the size of the directory.
         /// </summary>
-        public ExtendedAsyncResult<long> GetDirectorySizeAsync(string directoryPath)
+        public Task<long> GetDirectorySizeAsync(string directoryPath)
         {
             return GetDirectorySizeAsync(directoryPath, OnGetDirectorySizeCompleted, null);
         }
@@ -457,6 +452,7 @@ namespace ComponentPro.IO
 
         #endregion Path helpers
 
+#if TRANSFER_INTENTS // left out of the build: used only by TransferFilesImpl
         internal static void ValidateAndNormalizeSourcePath(FileSystem fs, ref string path, ref IEnumerable sourceFileList, AsyncOperation asyncOp)
         {
             // An empty path means the current directory. A relative path that is not rooted is
@@ -469,7 +465,7 @@ namespace ComponentPro.IO
                 if (!fs.IsPathRooted(path))
                     path = fs.CombinePath(fs.GetCurrentDirectorySync(asyncOp), path);
                 if ((fs.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0)
-                    path = fs.NormalizePath(path, true, OptionValue.False, OptionValue.Default);
+                    path = fs.NormalizePath(path, true, OptionValue.No, OptionValue.Auto);
             }
             string newPath, lastFilePath;
             // If a trailing file name or mask is split off, it becomes the one-entry source list
@@ -482,7 +478,9 @@ namespace ComponentPro.IO
                 path = newPath;
             }
         }
+#endif
 
+#if TRANSFER_INTENTS // left out of the build: a second transfer engine written against transfer-intent classes no part holds; TransferFiles runs through TransferFilesInternal
         /// <summary>
         /// A common helper method that either copies, moves or renames a file or directory. 
         /// Provides support for preserving and reconstructing exact directory structures for 
@@ -523,9 +521,9 @@ namespace ComponentPro.IO
             {
                 // A mask at the end of the source path is moved into the search condition on
                 // options. That means the options object passed in is changed.
-                FileSystemPath.NormalizeDirectoryMaskedPath(ref sourcePath, sourceFileSystem.DirectorySeparators, ref options.m_searchCondition, options.SearchConditionCombinedWithMasksInSourcePath);
+                FileSystemPath.ExtractMasks(ref sourcePath, sourceFileSystem.DirectorySeparators, ref options.m_searchCondition, options.SearchConditionCombinedWithMasksInSourcePath);
                 if ((sourceFileSystem.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0)
-                  sourcePath = sourceFileSystem.NormalizePath(sourcePath, true, OptionValue.False, OptionValue.Default);
+                  sourcePath = sourceFileSystem.NormalizePath(sourcePath, true, OptionValue.No, OptionValue.Auto);
                 // The source path is resolved against the current directory, and a trailing name
                 // is split off, only for recursive transfers with no explicit file list.
                 if (recursive && sourceFileList == null)
@@ -619,6 +617,7 @@ namespace ComponentPro.IO
                 }
             }
         }
+#endif
 
         #region Search
 
@@ -709,7 +708,7 @@ namespace ComponentPro.IO
             SearchCondition searchCondition, FileFoundDelegate fileFound, AsyncOperation asyncOp)
         {
             SearchCondition origSearchCondition = searchCondition;
-            FileSystemPath.NormalizeDirectoryMaskedPath(ref sourceDirectory, DirectorySeparators, ref searchCondition, true);
+            FileSystemPath.ExtractMasks(ref sourceDirectory, DirectorySeparators, ref searchCondition, true);
             // Normalization may create a condition from a mask in the path. When the caller passed
             // none but asked for directories, the Directory flag is added so the new condition
             // does not filter directories out.
@@ -721,8 +720,8 @@ namespace ComponentPro.IO
                 searchCondition.FileTypes |= SearchConditionFileTypes.Directory;
 
             FileSystemTransferStatistics stats = new FileSystemTransferStatistics();
-            stats.TransferCache = new Transferrer.Session(this);
-            stats.TransferCache.SourcePath = sourceDirectory;
+            stats.GlobalTransferInfo = new Transferrer.Context(this);
+            stats.GlobalTransferInfo.SourcePath = sourceDirectory;
             // The started and ended events bracket the whole search. The ended event is raised in
             // finally, so it fires even when listing throws.
             this.RaiseMultiFileOperationStartedEvent(TransferOperationType.Search, stats, asyncOp);
@@ -749,7 +748,7 @@ namespace ComponentPro.IO
             FileInfoCollection fileItems;
             // Extended listing is requested only for recursive searches, so subdirectories come
             // back along with files.
-            ListDirFlags fl = ListDirFlags.Files | (recursive ? ListDirFlags.Extended : 0);
+            ListDirFlags fl = ListDirFlags.Files | (recursive ? ListDirFlags.AlwaysIncludeDirs : 0);
 
             fileItems = ListDirectorySync(sourceDir, baseDir, searchCondition, fl, asyncOp);
 
@@ -815,7 +814,7 @@ namespace ComponentPro.IO
                         // Directories are checked against the condition with the base directory,
                         // because the listing may return directories that the condition would
                         // reject.
-                        if (searchCondition == null || searchCondition.Matches(item, baseDir, false))
+                        if (searchCondition == null || searchCondition.Matches(item, baseDir, MatchOptions.Default) == MatchResult.Yes)
                         {
                             bool add = true;
                             if (fileFound != null)
@@ -861,7 +860,7 @@ namespace ComponentPro.IO
                     // directory is still descended into.
                     if (recursive && (searchCondition == null || searchCondition.FileTypes == SearchConditionFileTypes.Directory
                         || (searchCondition.FileTypes & SearchConditionFileTypes.Directory) == 0
-                        || (searchCondition.InternalFlags & SearchConditionInternalFlags.ApplyToDirectories) == 0
+                        || (searchCondition.Flags & SearchConditionFlags.Directory) == 0
                         || item.Matches(searchCondition)))
                     {
                         // A false result from any depth means the callback cancelled. It is passed
@@ -909,11 +908,11 @@ namespace ComponentPro.IO
         /// <param name="options">Specifies how the synchronization must be done.</param>
         /// <param name="callback">Will be called upon completion of synchronization.</param>
         /// <param name="userToken">User-defined context data.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <overloads>
         /// Starts an asynchronous quick sync operation.
         /// </overloads>
-        public ExtendedAsyncResult QuickSynchronizeAsync(string sourceDirectory, string localDirectory, bool sourceIsMaster,
+        public Task QuickSynchronizeAsync(string sourceDirectory, string localDirectory, bool sourceIsMaster,
             QuickSyncOptions options, AsyncCompletedEventHandler callback, object userToken)
         {
             // The local directory is validated as a local path, because a new DiskFileSystem
@@ -935,11 +934,11 @@ namespace ComponentPro.IO
         /// is master of the pair.</param>
         /// <param name="options">Specifies how the synchronization must be done.</param>
         /// <param name="userToken">User-defined context data.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <overloads>
         /// Starts an asynchronous quick sync operation.
         /// </overloads>
-        public ExtendedAsyncResult QuickSynchronizeAsync(string sourceDirectory, string localDirectory, bool sourceIsMaster,
+        public Task QuickSynchronizeAsync(string sourceDirectory, string localDirectory, bool sourceIsMaster,
             QuickSyncOptions options, object userToken)
         {
             return QuickSynchronizeAsync(sourceDirectory, localDirectory, sourceIsMaster, options, OnQuickSynchronizeCompleted, userToken);
@@ -954,11 +953,11 @@ namespace ComponentPro.IO
         /// <param name="sourceIsMaster">True if the <paramref name="sourceDirectory"/> is master of the pair, false if <paramref name="localDirectory"/>
         /// is master of the pair.</param>
         /// <param name="options">Specifies how the synchronization must be done.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <overloads>
         /// Starts an asynchronous quick sync operation.
         /// </overloads>
-        public ExtendedAsyncResult QuickSynchronizeAsync(string sourceDirectory, string localDirectory, bool sourceIsMaster,
+        public Task QuickSynchronizeAsync(string sourceDirectory, string localDirectory, bool sourceIsMaster,
             QuickSyncOptions options)
         {
             return QuickSynchronizeAsync(sourceDirectory, localDirectory, sourceIsMaster, options, OnQuickSynchronizeCompleted, null);
@@ -978,7 +977,7 @@ namespace ComponentPro.IO
         /// <param name="options">Specifies how the synchronization must be done.</param>
         /// <param name="callback">Will be called upon completion of synchronization.</param>
         /// <param name="userToken">User-defined context data.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <remarks>
         /// <para>
         /// QuickSync is a special kind of synchronization method. It is designed to synchronize two directory structures
@@ -1012,7 +1011,7 @@ namespace ComponentPro.IO
         /// you loose a combat with algorithm. 
         /// </para>
         /// </remarks> 
-        public static ExtendedAsyncResult QuickSynchronizeAsync(FileSystem source, FileSystem destination, string sourceDirectory, string destDirectory,
+        public static Task QuickSynchronizeAsync(FileSystem source, FileSystem destination, string sourceDirectory, string destDirectory,
             bool sourceIsMaster,
             QuickSyncOptions options, AsyncCompletedEventHandler callback, object userToken)
         {
@@ -1021,7 +1020,7 @@ namespace ComponentPro.IO
                 options, callback, userToken);
         }
 
-        private static ExtendedAsyncResult QuickSynchronizeAsyncImpl(IAsyncComponent fileSystem, FileSystem source, FileSystem destination, string sourceDirectory, string destDirectory,
+        private static Task QuickSynchronizeAsyncImpl(IAsyncOperationOwner fileSystem, FileSystem source, FileSystem destination, string sourceDirectory, string destDirectory,
             bool sourceIsMaster,
             QuickSyncOptions options, AsyncCompletedEventHandler callback, object userToken)
         {
@@ -1039,7 +1038,7 @@ namespace ComponentPro.IO
             object[] par = { source, destination, sourceDirectory, destDirectory, sourceIsMaster, options };
             // The parameter order must match what BeginAsyncHandler unpacks for this operation
             // code. A null fileSystem is passed through from the static overload.
-            return AsyncHelper.BeginAsync(fileSystem, callback, userToken, new BeginHandlerDelegate(BeginAsyncHandler), 18, par);
+            return AsyncHelper.RunAsync(fileSystem, callback, userToken, new AsyncMethod(Execute_s_LocalMemberCall), 18, par);
         }
 
         /// <summary>
@@ -1054,11 +1053,11 @@ namespace ComponentPro.IO
         /// <param name="options">Specifies how the synchronization must be done.</param>
         /// <param name="callback">Will be called upon completion of synchronization.</param>
         /// <param name="userToken">User-defined context data.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <overloads>
         /// Starts an asynchronous quick sync operation.
         /// </overloads>
-        public ExtendedAsyncResult QuickSynchronizeAsync(FileSystem destination, string sourceDirectory, string destDirectory,
+        public Task QuickSynchronizeAsync(FileSystem destination, string sourceDirectory, string destDirectory,
             bool sourceIsMaster,
             QuickSyncOptions options, AsyncCompletedEventHandler callback, object userToken)
         {
@@ -1077,11 +1076,11 @@ namespace ComponentPro.IO
         /// is master of the pair.</param>
         /// <param name="options">Specifies how the synchronization must be done.</param>
         /// <param name="userToken">User-defined context data.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <overloads>
         /// Starts an asynchronous quick sync operation.
         /// </overloads>
-        public ExtendedAsyncResult QuickSynchronizeAsync(FileSystem destination, string sourceDirectory, string destDirectory,
+        public Task QuickSynchronizeAsync(FileSystem destination, string sourceDirectory, string destDirectory,
             bool sourceIsMaster,
             QuickSyncOptions options, object userToken)
         {
@@ -1099,11 +1098,11 @@ namespace ComponentPro.IO
         /// <param name="sourceIsMaster">True if the <paramref name="sourceDirectory"/> is master of the pair, false if <paramref name="destDirectory"/>
         /// is master of the pair.</param>
         /// <param name="options">Specifies how the synchronization must be done.</param>
-        /// <returns><see cref="ExtendedAsyncResult"/> structure.</returns>        
+        /// <returns><see cref="Task"/> structure.</returns>        
         /// <overloads>
         /// Starts an asynchronous quick sync operation.
         /// </overloads>
-        public ExtendedAsyncResult QuickSynchronizeAsync(FileSystem destination, string sourceDirectory, string destDirectory,
+        public Task QuickSynchronizeAsync(FileSystem destination, string sourceDirectory, string destDirectory,
             bool sourceIsMaster,
             QuickSyncOptions options)
         {
@@ -1142,7 +1141,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous file search operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
+        public Task<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
             FileFoundDelegate fileFound, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
         {
             ValidatePathCanBeEmpty(directoryPath, "directoryPath");
@@ -1152,7 +1151,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous file search operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
+        public Task<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
             FileFoundDelegate fileFound, object userState)
         {
             return SearchAsync(directoryPath, recursive, itemTypes, fileFound, OnSearchCompleted, userState);
@@ -1161,7 +1160,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous file search operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
+        public Task<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
             FileFoundDelegate fileFound)
         {
             return SearchAsync(directoryPath, recursive, itemTypes, fileFound, OnSearchCompleted, null);
@@ -1170,7 +1169,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous file search operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
+        public Task<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
             SearchCondition searchCondition, FileFoundDelegate fileFound,
             ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
         {
@@ -1178,13 +1177,13 @@ namespace ComponentPro.IO
             object[] parameters = { directoryPath, recursive, itemTypes, searchCondition, fileFound };
             // The parameter order must match what BeginAsyncHandler unpacks for this operation
             // code.
-            return AsyncHelper.BeginAsync<FileInfoCollection>(this, callback, userState, new BeginHandlerDelegate(BeginAsyncHandler), 19, parameters);
+            return AsyncHelper.RunAsync<FileInfoCollection>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 19, parameters);
         }
 
         /// <summary>
         /// Starts the asynchronous file search operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
+        public Task<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
             SearchCondition searchCondition, FileFoundDelegate fileFound,
             object userState)
         {
@@ -1194,7 +1193,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts the asynchronous file search operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
+        public Task<FileInfoCollection> SearchAsync(string directoryPath, bool recursive, SearchConditionFileTypes itemTypes,
             SearchCondition searchCondition, FileFoundDelegate fileFound)
         {
             return SearchAsync(directoryPath, recursive, itemTypes, searchCondition, fileFound, OnSearchCompleted, null);
@@ -1257,6 +1256,7 @@ namespace ComponentPro.IO
 
         #region TransferDirectory
 
+#if TRANSFER_INTENTS // left out of the build: a second transfer engine written against transfer-intent classes no part holds; TransferFiles runs through TransferFilesInternal
         internal static FileSystemTransferStatistics TransferDirectory(FileSystem fileSystem, string sourcePath,
             bool recursive, IEnumerable sourceFileList, FileSystem destinationFileSystem, string destinationPath,
             TransferOptions options, int maxErrorCount, bool migrate, AsyncOperation asyncOp)
@@ -1266,6 +1266,7 @@ namespace ComponentPro.IO
                 destinationFileSystem, destinationPath, options, maxErrorCount, migrate,
                 asyncOp);
         }
+#endif
 
         #endregion
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.IO;
 using System.ComponentModel;
@@ -12,7 +13,7 @@ namespace ComponentPro.IO
 	/// <summary>	
 	/// Provides architecture for developing a file system component.
 	/// </summary>
-	public abstract partial class FileSystem : Component, IAsyncMethodHost, IFileSystem, ITraceSource
+	public abstract partial class FileSystem : Component, IAsyncOperationOwner, IFileSystem, ITraceSource
 	{
 		#region Constructor, Destructor, Fields
 
@@ -29,7 +30,9 @@ namespace ComponentPro.IO
 		/// </summary>
 		private const int CheckDestinationSizeBeforeTransferringFlag = 4;
 
+#if TRANSFER_INTENTS // left out of the build: the transfer-task list of the transfer-intent engine, never read
 		private List<TransferTask> transferTasks = new List<TransferTask>();
+#endif
 		private GetItemInfoParts defaultGetItemInfoParts = GetItemInfoParts.All;
 		private int cloneBufferSize = 100;
 		private bool putBoundaryOnPureFileCopy = true;
@@ -41,7 +44,7 @@ namespace ComponentPro.IO
 		{
 			// Interlocked.Increment keeps ids distinct even when several instances are constructed
 			// on different threads at once. A plain ++ could hand two instances the same id.
-			this.instanceId = Interlocked.Increment(ref instanceCounter);
+			this._instanceId = Interlocked.Increment(ref _instanceCounter);
 		}
 
 		#endregion
@@ -56,7 +59,7 @@ namespace ComponentPro.IO
 		/// <param name="deleteEmptyDirectory"> Indicates whether empty directories should also be deleted. </param>		
 		/// <param name="searchCondition"> Specifies the search criteria. </param>		
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
 			SearchCondition searchCondition)
 		{
 			// Delegates with OnDeleteCompleted as the callback and no user state, so completion is
@@ -72,15 +75,15 @@ namespace ComponentPro.IO
 		/// progressing using <see cref="FileSystem" />'s events </param>
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
-		/// <returns> Returns a <see cref="ExtendedAsyncResult{TExtra}" /> object that references the properties of this asynchronous operation. You will 
+		/// <returns> Returns a <see cref="Task{TExtra}" /> object that references the properties of this asynchronous operation. You will 
 		/// need this object if you want to cancel this operation. </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			// ResolvePath may rewrite the path in place. Its return value decides whether the base
 			// directory itself is part of the delete, so it has to run before the path is passed
 			// on.
-			bool includeBaseDirectory = ResolvePath(ref baseDirectoryPath);
+			bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
 			// This overload never has a file subset or tree building, and it searches with no
 			// condition.
 			return this.DeleteAsync(baseDirectoryPath, includeBaseDirectory, null, false, recursive, deleteEmptyDirectory, null,
@@ -94,7 +97,7 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory, object userState)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory, object userState)
 		{
 			return this.DeleteAsync(baseDirectoryPath, recursive, deleteEmptyDirectory, OnDeleteCompleted, userState);
 		}
@@ -103,7 +106,7 @@ namespace ComponentPro.IO
 		/// <param name="recursive"> Indicates whether sub directories and files should also be deleted. </param>
 		/// <param name="deleteEmptyDirectory"> Indicates whether empty directories should also be deleted. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory)
 		{
 			return this.DeleteAsync(baseDirectoryPath, recursive, deleteEmptyDirectory, OnDeleteCompleted, null);
 		}
@@ -116,9 +119,9 @@ namespace ComponentPro.IO
 		/// progressing using <see cref="FileSystem" />'s events </param>
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
-		/// <returns> Returns a <see cref="ExtendedAsyncResult{TExtra}" /> object that references the properties of this asynchronous operation. You will 
+		/// <returns> Returns a <see cref="Task{TExtra}" /> object that references the properties of this asynchronous operation. You will 
 		/// need this object if you want to cancel this operation. </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, SearchCondition searchCondition,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, SearchCondition searchCondition,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			// Unlike the overloads that take no search condition, this one does not call
@@ -134,7 +137,7 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, SearchCondition searchCondition, object userState)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, SearchCondition searchCondition, object userState)
 		{
 			return this.DeleteAsync(baseDirectoryPath, recursive, searchCondition, OnDeleteCompleted, userState);
 		}
@@ -143,7 +146,7 @@ namespace ComponentPro.IO
 		/// <param name="recursive"> Indicates whether sub directories and files should also be deleted. </param>		
 		/// <param name="searchCondition"> Specifies the search criteria. </param>		
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, SearchCondition searchCondition)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, SearchCondition searchCondition)
 		{
 			return this.DeleteAsync(baseDirectoryPath, recursive, searchCondition, OnDeleteCompleted, null);
 		}
@@ -155,14 +158,14 @@ namespace ComponentPro.IO
 		/// progressing using <see cref="FileSystem" />'s events </param>
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
-		/// <returns> Returns a <see cref="ExtendedAsyncResult{TExtra}" /> object that references the properties of this asynchronous operation. You will 
+		/// <returns> Returns a <see cref="Task{TExtra}" /> object that references the properties of this asynchronous operation. You will 
 		/// need this object if you want to cancel this operation. </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback,
 			object userState)
 		{
 			// Same resolution step as the overload with deleteEmptyDirectory. The resolved path
 			// and the inclusion flag must come from the same call.
-			bool includeBaseDirectory = ResolvePath(ref baseDirectoryPath);
+			bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
 			// Empty directories are always removed in this overload; there is no parameter to turn
 			// that off.
 			return this.DeleteAsync(baseDirectoryPath, includeBaseDirectory, null, false, recursive, true, null, callback, userState);
@@ -174,7 +177,7 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, object userState)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, object userState)
 		{
 			return this.DeleteAsync(baseDirectoryPath, recursive, OnDeleteCompleted, userState);
 		}
@@ -182,7 +185,7 @@ namespace ComponentPro.IO
 		/// <param name="baseDirectoryPath"> Specifies the file path of the base directory to delete. </param>
 		/// <param name="recursive"> Indicates whether sub directories and files should also be deleted. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive)
 		{
 			return this.DeleteAsync(baseDirectoryPath, recursive, OnDeleteCompleted, null);
 		}
@@ -193,9 +196,9 @@ namespace ComponentPro.IO
 		/// progressing using <see cref="FileSystem" />'s events </param>
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
-		/// <returns> Returns a <see cref="ExtendedAsyncResult{TExtra}" /> object that references the properties of this asynchronous operation. You will 
+		/// <returns> Returns a <see cref="Task{TExtra}" /> object that references the properties of this asynchronous operation. You will 
 		/// need this object if you want to cancel this operation. </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback,
 			object userState)
 		{
@@ -208,14 +211,14 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, object userState)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, object userState)
 		{
 			return this.DeleteAsync(baseDirectoryPath, OnDeleteCompleted, userState);
 		}
 		/// <summary> Asynchronously deletes data item on this file system in the specified file path. </summary>
 		/// <param name="baseDirectoryPath"> Specifies the file path of the base directory to delete. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath)
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath)
 		{
 			return this.DeleteAsync(baseDirectoryPath, OnDeleteCompleted, null);
 		}
@@ -240,7 +243,7 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory, System.Collections.IEnumerable filesToDelete,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory, System.Collections.IEnumerable filesToDelete,
 			bool buildTree, bool recursive, bool deleteEmptyDirectory, SearchCondition searchCondition,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{			
@@ -249,7 +252,7 @@ namespace ComponentPro.IO
 			MultiFileOperationOptions options = new MultiFileOperationOptions(buildTree, recursive, searchCondition, SymlinksResolveAction.Skip);
 			// The base directory and file subset combination is checked here, before the options
 			// object is handed on to the overload that runs the operation.
-			CheckIncludeBaseDirectory_VS_FilesToTransfer(baseDirectoryPath, filesToDelete, options);
+			ValidateDeleteArguments(baseDirectoryPath, filesToDelete, options);
 			return this.DeleteAsync(baseDirectoryPath, includeBaseDirectory, filesToDelete, deleteEmptyDirectory, options, callback, userState);
 		}
 		/// <summary> Asynchronously deletes data item on this file system in the specified file path, with optional recursion, search criteria, optional copy 
@@ -269,7 +272,7 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory,
 			System.Collections.IEnumerable filesToDelete, bool buildTree, bool recursive, bool deleteEmptyDirectory, SearchCondition searchCondition,
 			object userState)
 		{
@@ -291,7 +294,7 @@ namespace ComponentPro.IO
 		/// if the <i>filesToDelete</i> flag is specified, so that you should keep it null in this case. 
 		/// -or- a null reference (Nothing in Visual Basic) to find all data item. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory,
 			System.Collections.IEnumerable filesToDelete, bool buildTree, bool recursive, bool deleteEmptyDirectory, SearchCondition searchCondition)
 		{
 			return this.DeleteAsync(baseDirectoryPath, includeBaseDirectory, filesToDelete, buildTree, recursive, deleteEmptyDirectory, 
@@ -313,16 +316,16 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory, IEnumerable filesToDelete,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory, IEnumerable filesToDelete,
 			bool deleteEmptyDirectory, MultiFileOperationOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, 
 			object userState)
 		{
 			// This check also runs for callers who build MultiFileOperationOptions themselves and
 			// call this overload directly.
-			CheckIncludeBaseDirectory_VS_FilesToTransfer(baseDirectoryPath, filesToDelete, options);
+			ValidateDeleteArguments(baseDirectoryPath, filesToDelete, options);
 			// DeleteSync receives these five values in exactly this order, so the array must
 			// change together with that method's signature.
-			return AsyncMethodInvoker.InvokeMethod<FileSystemTransferStatistics>(this, callback, userState, new AsyncMethodHandler(DeleteSync), 9,
+			return AsyncHelper.RunAsync<FileSystemTransferStatistics>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 9,
 				new object[] { baseDirectoryPath, includeBaseDirectory, filesToDelete, deleteEmptyDirectory, options });
 		}
 		/// <summary> Asynchronously deletes data item on this file system in the specified file path, with optional copy 
@@ -337,7 +340,7 @@ namespace ComponentPro.IO
 		/// <param name="userState"> An optional user-supplied object that uniquely identifies this asynchronous operation. This object is passed to the <i>callback</i> 
 		/// method when the asynchronous operation is completed. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory, 
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory, 
 			IEnumerable filesToDelete, bool deleteEmptyDirectory, MultiFileOperationOptions options, 
 			object userState)
 		{
@@ -353,7 +356,7 @@ namespace ComponentPro.IO
 		/// <param name="deleteEmptyDirectory"> Indicates whether or not to delete empty directories. </param>
 		/// <param name="options"> Selectable performance options for the operation. </param>
 		/// <returns> Returns an object reference that identifies this asynchronous operation </returns>
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool includeBaseDirectory,
 			IEnumerable filesToDelete, bool deleteEmptyDirectory, MultiFileOperationOptions options)
 		{
 			return this.DeleteAsync(baseDirectoryPath, includeBaseDirectory, filesToDelete, deleteEmptyDirectory, options, OnDeleteCompleted, null);
@@ -398,7 +401,7 @@ namespace ComponentPro.IO
 
 			// Offsets of 0 and a length of -1 are passed. -1 is the same value ResumeCopySync uses
 			// for a progress item created without a total byte count.
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				sourceFile.FileSystem, sourceFile, null, null,
 				0L, destinationFile.FileSystem, destinationFile, null, null, 0L, -1L);
 			// Returns the number of bytes actually copied as reported by the progress-item
@@ -417,7 +420,7 @@ namespace ComponentPro.IO
 			FileSystem.CheckFileSystemCapability(sourceFile.FileSystem, destinationFileSystem);
 			destinationFileSystem.ValidatePath(destinationFileName, "destinationFileName");
 
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, sourceFile, null, null,
 			0L, destinationFileSystem, null, destinationFileName, null, 0L, -1L);
 			return CopyToSync(progressItem, null);
@@ -435,7 +438,7 @@ namespace ComponentPro.IO
 			FileSystem.CheckFileSystemCapability(this, destinationFileSystem);
 			destinationFileSystem.ValidatePath(destinationFilePath, "destinationFilePath");
 
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, null, sourceFilePath, null,
 			0L, destinationFileSystem, null, destinationFilePath, null, 0L, -1L);
 			return CopyToSync(progressItem, null);
@@ -452,9 +455,9 @@ namespace ComponentPro.IO
 			if (destinationFile == null) throw new ArgumentNullException("destinationFile");
 			FileSystem.CheckFileSystemCapability(sourceFile.FileSystem, destinationFile.FileSystem);
 			if (sourceOffset < 0L) throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-			ArgumentValidator.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
             
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, sourceFile, null, null,
 			sourceOffset, destinationFile.FileSystem, destinationFile, null, null, destinationOffset, length); 
 			return CopyToSync(progressItem, null);
@@ -472,9 +475,9 @@ namespace ComponentPro.IO
 			FileSystem.CheckFileSystemCapability(sourceFile.FileSystem, destinationFileSystem);
 			destinationFileSystem.ValidatePath(destinationFilePath, "destinationFilePath");
 			if (sourceOffset < 0L) throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-			ArgumentValidator.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, sourceFile, null, null,
 			sourceOffset, destinationFileSystem, null, destinationFilePath, null, destinationOffset, length);  
 			return CopyToSync(progressItem, null);
@@ -492,9 +495,9 @@ namespace ComponentPro.IO
 			FileSystem.CheckFileSystemCapability(this, destinationFileSystem);
 			destinationFileSystem.ValidatePath(destinationFilePath, "destinationFilePath");
 			if (sourceOffset < 0L) throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-			ArgumentValidator.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, null, sourceFilePath, null,
 			sourceOffset, destinationFileSystem, null, destinationFilePath, null, destinationOffset, length);  
 			return CopyToSync(progressItem, null);
@@ -513,9 +516,9 @@ namespace ComponentPro.IO
 			if (sourceFile == null) throw new ArgumentNullException("sourceFile");
 			if (destStream == null) throw new ArgumentNullException("destStream");
 			if (sourceOffset < 0L) throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-			ArgumentValidator.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, sourceFile, null, null,
 			sourceOffset, null, null, null, destStream, destinationOffset, length);  
 			return CopyToSync(progressItem, null);
@@ -530,9 +533,9 @@ namespace ComponentPro.IO
 			this.ValidatePath(sourceFilePath, "sourceFilePath");
 			if (destStream == null) throw new ArgumentNullException("destStream");
 			if (sourceOffset < 0L) throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-			ArgumentValidator.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(null, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(null, 
 				this, null, sourceFilePath, null,
 			sourceOffset, null, null, null, destStream, destinationOffset, length);  
 			return CopyToSync(progressItem, null);
@@ -557,7 +560,7 @@ namespace ComponentPro.IO
 			FileSystem destinationFileSystem, FileInfoBase destinationFileInfo, string destinationFilePath,
 			long destinationOffset, long length, AsyncOperation asyncOp)
 		{
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(asyncOp, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp, 
 				this, sourceFileInfo, sourceFilePath, null, sourceOffset,
 			destinationFileSystem, destinationFileInfo, destinationFilePath, null, destinationOffset, length);  
 			return CopyToSync(progressItem, asyncOp);
@@ -579,7 +582,7 @@ namespace ComponentPro.IO
 		{			
 			// The destination offset is fixed at 0. Positioning inside the output stream is left
 			// to the stream as the caller set it up.
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(asyncOp, 
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp, 
 				this, sourceFileInfo, sourceFilePath, null, sourceOffset,
 			null, null, null, output, 0L, length);
 			return CopyToSync(progressItem, asyncOp);
@@ -611,7 +614,7 @@ namespace ComponentPro.IO
 					sourceFileSystem.GetItemInfoPartsBeforeTransferring(destinationFileSystem, false) | GetItemInfoParts.Length, asyncOp);
 
 			// Create progress item without total bytes count.
-			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateDummyProgressFileItemForTransferMethod(asyncOp,
+			ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp,
 				sourceFileSystem, sourceFileInfo, sourceFilePath, null, offset,
 				destinationFileSystem, destinationFileInfo, destinationFilePath, null, offset, -1L);
 
@@ -683,7 +686,7 @@ namespace ComponentPro.IO
                     // least one file.
                     if (progressItem.TransferStatistics.TotalFiles > 0)
                         // Update total bytes count
-                        progressItem.TransferStatistics.AdjustTotalBytesWhenOldLengthAndNewLengthKnown(lenBackup, 
+                        progressItem.TransferStatistics.UpdateBytesToTransfer(lenBackup, 
 							progressItem.SourceFileInfo.Length);
                 }
             }
@@ -714,7 +717,7 @@ namespace ComponentPro.IO
 		/// Each completed copy bumps a counter and marks the engine CopyCompleted. The counter is
 		/// what later lets it drop back to InLoop.
 		/// </summary>
-		internal virtual void OnCopyCompleted(TransferContext context, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
+		internal virtual void OnCopyCompleted(Transferrer.Context context, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
 		{
 			this.loopState = LoopState.CopyCompleted;
 			loopsTotal++;
@@ -724,7 +727,7 @@ namespace ComponentPro.IO
 		/// Decrements only while above zero, so extra calls never drive the counter negative. The
 		/// state returns to InLoop only when the last pending completion has been consumed.
 		/// </summary>
-		internal virtual void OnBeginCopyLoopContinuing(TransferContext context, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
+		internal virtual void OnBeginCopyLoopContinuing(Transferrer.Context context, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
 		{
 			if (loopsTotal > 0)
 			{
@@ -733,7 +736,7 @@ namespace ComponentPro.IO
 			}
 		}
 
-		internal virtual void OnFinishDummyFunctionCopyFile(TransferContext context, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
+		internal virtual void OnFinishDummyFunctionCopyFile(Transferrer.Context context, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
 		{
 
 		}
@@ -811,7 +814,7 @@ namespace ComponentPro.IO
 				// The search starts one character before idx, so a trailing separator, as in
 				// "/a/b/", is not taken as a split point. The parent found is "/a".
 				int separatorIndex = idx - 1;
-				while (separatorIndex >= 0 && !FileSystemPath.IsSeparator(directoryPath[separatorIndex], DirectorySeparators)) separatorIndex--;
+				while (separatorIndex >= 0 && !FileSystemPath.IsDirectorySeparator(directoryPath[separatorIndex], DirectorySeparators)) separatorIndex--;
 				// A separator at index 0 is the root of a rooted path, and its parent is never
 				// created or checked. A relative path with no separator left also ends here.
 				if (separatorIndex <= 0) break;
@@ -1043,7 +1046,7 @@ namespace ComponentPro.IO
 			if (string.IsNullOrEmpty(path)) return this.GetCurrentDirectorySync(asyncOp);
 			if (!this.IsPathRooted(path)) path = this.CombinePath(this.GetCurrentDirectorySync(asyncOp), path);
 			if ((this.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) == 0) return path;
-			return this.NormalizePath(path, true, OptionValue.False, OptionValue.Default);
+			return this.NormalizePath(path, true, OptionValue.Auto, OptionValue.Auto);
 		}
 
 		/// <summary>
@@ -1057,7 +1060,7 @@ namespace ComponentPro.IO
 			if (string.IsNullOrEmpty(path)) return currentPath;
 			if (!this.IsPathRooted(path)) path = this.CombinePath(currentPath, path);
 			if ((this.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) == 0) return path;
-			return this.NormalizePath(path, normalizeSpecialDirs, OptionValue.False, OptionValue.Default);
+			return this.NormalizePath(path, normalizeSpecialDirs, OptionValue.Auto, OptionValue.Auto);
 		}
 		#endregion
 
@@ -1203,7 +1206,7 @@ namespace ComponentPro.IO
 
 		#region Cryptographic Operations
 
-		public virtual string GetFileChecksum(FileChecksumType type, string path)
+		public virtual Checksum GetFileChecksum(FileChecksumType type, string path)
 		{
 			this.ValidatePath(path, "path");
 			// Offset 0 with count -1 is the form used when no range is given. The ranged overload
@@ -1211,12 +1214,12 @@ namespace ComponentPro.IO
 			return this.GetFileChecksumSync(type, path, 0L, -1L, null);
 		}
 
-		public string GetFileChecksum(FileChecksumType type, string path, long offset, long count)
+		public Checksum GetFileChecksum(FileChecksumType type, string path, long offset, long count)
 		{
 			this.ValidatePath(path, "path");
 			// Offset and count are checked together, so their combined limits are decided by
 			// ArgumentValidator.
-			ArgumentValidator.CheckOffsetAndLength(offset, "offset", count, "count");
+			ArgumentChecks.CheckOffsetAndLength(offset, "offset", count, "count");
 			return this.GetFileChecksumSync(type, path, offset, count, null);
 		}
 		#endregion
@@ -1224,11 +1227,11 @@ namespace ComponentPro.IO
 		#region Misc Sync Methods
 		/// <summary>
 		/// Defaults: this system's separators, special directories normalized, the leading
-		/// separator option set to False, and the end separator option left at Default.
+		/// separator kept when the path has one, and the end separator option left at Default.
 		/// </summary>
 		public string NormalizePath(string path)
 		{
-			return this.NormalizePath(path, DirectorySeparators, true, OptionValue.False, OptionValue.Default);
+			return this.NormalizePath(path, DirectorySeparators, true, OptionValue.Auto, OptionValue.Auto);
 		}
 
 		public string NormalizePath(string path, bool normalizeSpecialDirs, OptionValue persistLeadingSeparator, OptionValue persistEndSeparator)

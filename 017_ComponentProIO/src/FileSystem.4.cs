@@ -36,9 +36,9 @@ namespace ComponentPro.IO {
 		private static void UpdateChildPaths(ProgressFileItem item, bool isSource, FileSystem fileSystem, string oldPath, FileInfoBase newInfo) {
 			for (; item != null; item = item.NextSibling) {
 				FileInfoBase info = isSource ? item.SourceFileInfo : item.DestinationFileInfo;
-				if (fileSystem.c_LZK(info.FullName, oldPath)) {
+				if (fileSystem.IsSubPathOf(info.FullName, oldPath)) {
 					int length = oldPath.Length;
-					if (FileSystemPath.c_EVK(oldPath[length - 1], fileSystem.DirectorySeparators) == false) {
+					if (FileSystemPath.IsDirectorySeparator(oldPath[length - 1], fileSystem.DirectorySeparators) == false) {
 						length += 1;
 					}
 					info.UpdateFullName(fileSystem.CombinePath(newInfo.FullName, info.FullName.Substring(length)));
@@ -81,7 +81,7 @@ namespace ComponentPro.IO {
 					item.DestinationFileInfo != null ? item.DestinationFileInfo.FileSystem : null, item.DestinationFileInfo, TransferConfirmNextActions.Rename,
 					(TransferConfirmNextActions.Rename | TransferConfirmNextActions.Skip) | TransferConfirmNextActions.Cancel, null, TransferConfirmReason.InvalidFileName);
 
-				TransferConfirmEventArgs.c_JYK(confirmArgs);
+				TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(confirmArgs);
 				switch (confirmArgs.NextAction) {
 					case TransferConfirmNextActions.Rename:
 						string newName = confirmArgs.NewName;
@@ -159,7 +159,7 @@ namespace ComponentPro.IO {
 					chg |= 4;
 				}
 
-				c_EWK cancelInfo = null;
+				CancelStateInfo cancelInfo = null;
 
 				#region Perform Transfer
 				try {
@@ -175,13 +175,13 @@ namespace ComponentPro.IO {
 					// Cancel information is registered only when the item does not carry one yet,
 					// so an item that already has one keeps it. The same object goes to both file
 					// systems, so a Cancel call on either one reaches this copy.
-					if (currentProgressFileItem.c_DXK == null) {
-						cancelInfo = new c_EWK(asyncOp);
+					if (currentProgressFileItem._CurrentState == null) {
+						cancelInfo = new CancelStateInfo(asyncOp);
 						sourceSystem.AddCancelInfo(cancelInfo);
 						if (destSystem != null) {
 							destSystem.AddCancelInfo(cancelInfo);
 						}
-						currentProgressFileItem.c_DXK = cancelInfo;
+						currentProgressFileItem._CurrentState = cancelInfo;
 					}
 
 					// A caller-supplied destination stream bypasses every strategy choice below.
@@ -207,11 +207,11 @@ namespace ComponentPro.IO {
 							if (destSystem.CanGetStreamForWriting == CanGetStreamResult.Yes || (destSystem.CanGetStreamForWriting == CanGetStreamResult.TargetFirst && stustate == 1)) {
 								// The write stream is created through a factory passed to the
 								// wrapper instead of being opened here.
-								c_CF<Stream> streamFactory = delegate { return destSystem.GetStreamForWriting(currentProgressFileItem.DestinationFileInfo, currentProgressFileItem.DestinationOffset, asyncOp); };
+								Func<Stream> streamFactory = delegate { return destSystem.GetStreamForWriting(currentProgressFileItem.DestinationFileInfo, currentProgressFileItem.DestinationOffset, asyncOp); };
 
-								using (c_MAM s = new c_MAM(streamFactory)) {
+								using (LazyStream s = new LazyStream(streamFactory)) {
 									result = sourceSystem.TransferDataFromFileToStreamSync(false, currentProgressFileItem, s, asyncOp);
-									s.c_PAM();
+									s.EnsureOpened();
 								}
 								transferred = true;
 								break;
@@ -269,7 +269,7 @@ namespace ComponentPro.IO {
 						(((TransferConfirmNextActions.Rename | TransferConfirmNextActions.Retry) | TransferConfirmNextActions.Skip) | TransferConfirmNextActions.Cancel),
 						ex, TransferConfirmReason.FileTransferFailed);
 
-					TransferConfirmEventArgs.c_JYK(confirmArgs);
+					TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(confirmArgs);
 					// A cancel request made while the prompt was open overrides a Retry or Rename
 					// answer.
 					if (confirmArgs.NextAction == TransferConfirmNextActions.Cancel || sourceSystem.IsCanceling() || (destSystem != null && destSystem.IsCanceling())) {
@@ -318,7 +318,7 @@ namespace ComponentPro.IO {
 					// The cancel information attached to the item is cleared unless the
 					// destination supports direct disk copies.
 					if (destSystem == null || (destSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
-						currentProgressFileItem.c_DXK = null;
+						currentProgressFileItem._CurrentState = null;
 					}
 					#endregion Finally
 				}
@@ -369,7 +369,7 @@ namespace ComponentPro.IO {
 					TransferConfirmEventArgs confirmArgs = new TransferConfirmEventArgs(asyncOp, message, item, sourceSystem,
 						item.SourceFileInfo, destSystem, item.DestinationFileInfo, TransferConfirmNextActions.Cancel,
 						((TransferConfirmNextActions.Retry | TransferConfirmNextActions.Skip) | TransferConfirmNextActions.Cancel), error, TransferConfirmReason.SetFileAttributesFailed);
-					TransferConfirmEventArgs.c_JYK(confirmArgs);
+					TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(confirmArgs);
 
 					if (confirmArgs.NextAction == TransferConfirmNextActions.Cancel || sourceSystem.IsCanceling() || (destSystem != null && destSystem.IsCanceling())) {
 						//Here, the action is cancel, all files should be canceled.
@@ -475,7 +475,7 @@ namespace ComponentPro.IO {
 			if (destinationOffset < 0) {
 				throw new ArgumentOutOfRangeException("destinationOffset", "Argument is out of range of valid values.");
 			}
-			c_DY.c_JY(sourceOffset, "sourceOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(sourceOffset, "sourceOffset", length, "length");
 			return CopyFromStream(source, sourceOffset, destinationFile.FileSystem, destinationFile, null, destinationOffset, length, null);
 		}
 
@@ -495,7 +495,7 @@ namespace ComponentPro.IO {
 			if (destinationOffset < 0) {
 				throw new ArgumentOutOfRangeException("destinationOffset", "Argument is out of range of valid values.");
 			}
-			c_DY.c_JY(sourceOffset, "sourceOffset", length, "length");
+			ArgumentChecks.CheckOffsetAndLength(sourceOffset, "sourceOffset", length, "length");
 			return CopyFromStream(source, sourceOffset, this, null, destFilePath, destinationOffset, length, null);
 		}
 
@@ -514,7 +514,7 @@ namespace ComponentPro.IO {
 		internal static long CopyFromStream(Stream source, long sourceOffset, FileSystem destSystem, FileInfoBase destinationFile, string destFilePath, long destinationOffset, long length, AsyncOperation asyncOp) {
 			// This overload is also reached from the public CopyFrom overloads, where asyncOp is
 			// null.
-			ProgressFileItem item = FileSystemTransferStatistics.c_JWK(asyncOp, null, null, null, source, sourceOffset, destSystem, destinationFile, destFilePath, null, destinationOffset, length);
+			ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, null, null, null, source, sourceOffset, destSystem, destinationFile, destFilePath, null, destinationOffset, length);
 			FileSystemProgressEventArgs args = new FileSystemProgressEventArgs(asyncOp, TransferState.StartCopyingFile, item);
 			FileSystemProgressEventArgs.RaiseEvent(args);
 			if (args.Skip) {
@@ -532,11 +532,11 @@ namespace ComponentPro.IO {
 				c_VJM(changes, item);
 			}
 
-			c_EWK cancelInfo = null;
-			if (item.c_DXK == null) {
-				cancelInfo = new c_EWK(asyncOp);
+			CancelStateInfo cancelInfo = null;
+			if (item._CurrentState == null) {
+				cancelInfo = new CancelStateInfo(asyncOp);
 				destSystem.AddCancelInfo(cancelInfo);
-				item.c_DXK = cancelInfo;
+				item._CurrentState = cancelInfo;
 			}
 
 			long result;
@@ -601,9 +601,9 @@ namespace ComponentPro.IO {
 			dest.ac = ac;
 			dest.ae = ae;
 			dest.c_MMM = c_MMM;
-			dest.c_LMM = c_LMM;
+			dest._progressUpdateInterval = _progressUpdateInterval;
 			dest.c_L4K = c_L4K;
-			dest.c_AKM = c_AKM;
+			dest.abortState = abortState;
 		}
 		#endregion
 
@@ -615,11 +615,11 @@ namespace ComponentPro.IO {
 		public event EventHandler<TransferConfirmEventArgs> TransferConfirm {
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add {
-				ac += value;
+				ac += value; c_L4K = ac == null ? 0 : ac.GetInvocationList().Length;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove {
-				ac -= value;
+				ac -= value; c_L4K = ac == null ? 0 : ac.GetInvocationList().Length;
 			}
 		}
 
@@ -628,7 +628,7 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="e">The event arguments containing information of the confirm event and the user's response.</param>
 		protected internal virtual void OnTransferConfirm(TransferConfirmEventArgs e) {
-			c_B.c_C<TransferConfirmEventArgs>(ac, this, e);
+			if (ac != null) ac(this, e);
 		}
 
 		#endregion
@@ -644,8 +644,8 @@ namespace ComponentPro.IO {
 			bool result = false;
 			// A pending state becomes cancelled. Every registered operation is then cancelled as
 			// well, whatever state it was in.
-			if (c_AKM == FileSystem.c_RJM.c_SJM) {
-				c_AKM = FileSystem.c_RJM.c_N8E;
+			if (abortState == AbortState.Abortable) {
+				abortState = AbortState.Aborted;
 				result = true;
 			}
 			return result | Cancel(null);
@@ -663,14 +663,14 @@ namespace ComponentPro.IO {
 		/// </remarks>
 		public virtual bool Cancel(object userState) {
 			bool result = false;
-			lock (c_BKM) {
-				for (int i = 0; i < c_BKM.Count; i++) {
-					c_EWK state = c_BKM[i];
+			lock (cancelInfos) {
+				for (int i = 0; i < cancelInfos.Count; i++) {
+					CancelStateInfo state = cancelInfos[i];
 					// A null state matches every registered operation. Other states are compared
 					// by reference.
-					if ((userState == null || state.c_W1 == userState)) {
+					if ((userState == null || state.UserState == userState)) {
 						XTrace.WriteLine(this, TraceEventType.Verbose, "Operation", "Operation scheduled to cancel.");
-						state.c_N8E = c_FWK.c_OEM;
+						state._Value = CancelState.Cancel;
 						result = true;
 					}
 				}
@@ -712,16 +712,16 @@ namespace ComponentPro.IO {
 		/// <returns>True if the operation is being cancelled, otherwise false.</returns>
 		public virtual bool IsCanceling(object userState) {
 			// A file-wide cancel is reported for every user state.
-			if (c_AKM == FileSystem.c_RJM.c_N8E) {
+			if (abortState == AbortState.Aborted) {
 				return true;
 			}
-			lock (c_BKM) {
-				for (int i = 0; i < c_BKM.Count; i++) {
-					c_EWK state = c_BKM[i];
-					if ((userState == null || state.c_W1 == userState)) {
+			lock (cancelInfos) {
+				for (int i = 0; i < cancelInfos.Count; i++) {
+					CancelStateInfo state = cancelInfos[i];
+					if ((userState == null || state.UserState == userState)) {
 						// Only the first matching entry is checked. Its answer is returned even if
 						// later entries match too.
-						return state.c_N8E != c_FWK.c_B2;
+						return state._Value != CancelState.None;
 					}
 				}
 			}
@@ -732,8 +732,8 @@ namespace ComponentPro.IO {
 		/// The caller owns the returned object and must pass it to RemoveCancelInfo when the
 		/// operation ends.
 		/// </summary>
-		internal c_EWK AddCancelInfo(AsyncOperation asyncOp) {
-			c_EWK r = new c_EWK(asyncOp);
+		internal CancelStateInfo AddCancelInfo(AsyncOperation asyncOp) {
+			CancelStateInfo r = new CancelStateInfo(asyncOp);
 			AddCancelInfo(r);
 			return r;
 		}
@@ -743,9 +743,9 @@ namespace ComponentPro.IO {
 		/// and call RemoveCancelInfo in finally block.
 		/// </summary>
 		/// <param name="cancelInfo">The cancel information.</param>
-		internal void AddCancelInfo(c_EWK cancelInfo) {
-			lock (c_BKM) {
-				c_BKM.Add(cancelInfo);
+		internal void AddCancelInfo(CancelStateInfo cancelInfo) {
+			lock (cancelInfos) {
+				cancelInfos.Add(cancelInfo);
 			}
 		}
 
@@ -753,9 +753,9 @@ namespace ComponentPro.IO {
 		/// Removes the cancel information.
 		/// </summary>
 		/// <param name="cancelInfo">The cancel information.</param>
-		internal void RemoveCancelInfo(c_EWK cancelInfo) {
-			lock (c_BKM) {
-				c_BKM.Remove(cancelInfo);
+		internal void RemoveCancelInfo(CancelStateInfo cancelInfo) {
+			lock (cancelInfos) {
+				cancelInfos.Remove(cancelInfo);
 			}
 		}
 		#endregion
@@ -768,7 +768,7 @@ namespace ComponentPro.IO {
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public int UniqueId {
 			get {
-				return c_CLJ;
+				return _instanceId;
 			}
 		}
 
@@ -810,14 +810,14 @@ namespace ComponentPro.IO {
 				// The start times are reset on every start event, so a retried file measures only
 				// its last attempt.
 				if (e.State >= TransferState.StartCopyingFile && e.State < TransferState.EnterCheckForHasChanged) {
-					e.CurrentProgressFileItem.c_HFM = Environment.TickCount;
-					e.CurrentProgressFileItem.c_JFM = 0;
+					e.CurrentProgressFileItem._CurrentTickCount = Environment.TickCount;
+					e.CurrentProgressFileItem._LastValue = 0;
 					e.CurrentProgressFileItem.Started = DateTime.Now;
 				} else if (e.State >= TransferState.FileCopied && e.State < TransferState.Completed) {
 					e.CurrentProgressFileItem.Ended = DateTime.Now;
 				}
 			}
-			c_B.c_C<FileSystemProgressEventArgs>(ad, this, e);
+			if (ad != null) ad(this, e);
 		}
 		#endregion
 

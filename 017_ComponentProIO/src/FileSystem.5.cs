@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Collections;
 using System.ComponentModel;
@@ -8,19 +9,14 @@ using System.IO;
 using System.Security;
 
 using ComponentPro;
-using ComponentPro.Collections;
 using ComponentPro.Diagnostics;
-using ComponentPro.Globalization;
-using ComponentPro.Resources;
-using ComponentPro.Remoting;
 
 namespace ComponentPro.IO
 {
 	/// <summary>
 	/// Abstract base class for extensible file system components.
 	/// </summary>
-	[ToolboxItem(false)]
-	public abstract partial class FileSystem : Component, IAsyncMethodOwner, IFileSystem, ITraceSource
+	public abstract partial class FileSystem : Component, IAsyncOperationOwner, IFileSystem, ITraceSource
 	{
 		#region Async methods
 		#region CreateDirectory (CreateDirectoryAsync)
@@ -49,14 +45,14 @@ namespace ComponentPro.IO
         /// <param name="path">The path of directory to create.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<string> CreateDirectoryAsync(string path, ExtendedAsyncCompletedEventHandler<string> callback, object userState)
+        public Task<string> CreateDirectoryAsync(string path, ExtendedAsyncCompletedEventHandler<string> callback, object userState)
 		{
             // Validation happens here on the caller's thread, so an invalid path throws before any
             // work is queued and is never reported through the completion event.
             ValidatePath(path, "path");
 			// The path is boxed into slot 0 of the argument array; the dispatcher casts that slot
 			// back to string.
-			return AsyncHelper.BeginOperation<string>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.CreateDirectory, new object[] { path });
+			return AsyncHelper.RunAsync<string>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.CreateDirectory, new object[] { path });
 		}
 
         /// <summary>
@@ -64,7 +60,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of directory to create.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<string> CreateDirectoryAsync(string path, object userState)
+        public Task<string> CreateDirectoryAsync(string path, object userState)
         {
             // When no callback is given, the completion is routed to the protected virtual raiser,
             // so subclasses can override it and subscribers receive the event.
@@ -75,9 +71,9 @@ namespace ComponentPro.IO
         /// Starts an asynchronous CreateDirectory operation.
         /// </summary>
         /// <param name="path">The path of directory to create.</param>
-        public ExtendedAsyncResult CreateDirectoryAsync(string path)
+        public Task CreateDirectoryAsync(string path)
         {
-            // Returns the generic result through the non-generic ExtendedAsyncResult return type;
+            // Returns the generic result through the non-generic Task return type;
             // the null user state is passed on unchanged.
             return CreateDirectoryAsync(path, new ExtendedAsyncCompletedEventHandler<string>(OnCreateDirectoryCompleted), null);
         }
@@ -107,14 +103,14 @@ namespace ComponentPro.IO
         /// <param name="path">The path of the new current directory.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult SetCurrentDirectoryAsync(string path, System.ComponentModel.AsyncCompletedEventHandler callback, object userState)
+        public Task SetCurrentDirectoryAsync(string path, System.ComponentModel.AsyncCompletedEventHandler callback, object userState)
         {
             // Unlike the other path checks, this one allows an empty path, so an empty string is
             // queued as the new current directory value.
             ValidatePathCanBeEmpty(path, "path");
             // The non-generic BeginOperation is used because this operation produces no result
             // value.
-            return AsyncHelper.BeginOperation(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.SetCurrentDirectory, new object[] { path });
+            return AsyncHelper.RunAsync(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.SetCurrentDirectory, new object[] { path });
         }
 
         /// <summary>
@@ -122,7 +118,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of the new current directory.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult SetCurrentDirectoryAsync(string path, object userState)
+        public Task SetCurrentDirectoryAsync(string path, object userState)
         {
             return SetCurrentDirectoryAsync(path, new System.ComponentModel.AsyncCompletedEventHandler(OnSetCurrentDirectoryCompleted), userState);
         }
@@ -131,7 +127,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous SetCurrentDirectory operation.
         /// </summary>
         /// <param name="path">The path of the new current directory.</param>
-        public ExtendedAsyncResult SetCurrentDirectoryAsync(string path)
+        public Task SetCurrentDirectoryAsync(string path)
         {
             return SetCurrentDirectoryAsync(path, new System.ComponentModel.AsyncCompletedEventHandler(OnSetCurrentDirectoryCompleted), null);
         }
@@ -160,18 +156,18 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<string> GetCurrentDirectoryAsync(ExtendedAsyncCompletedEventHandler<string> callback, object userState)
+        public Task<string> GetCurrentDirectoryAsync(ExtendedAsyncCompletedEventHandler<string> callback, object userState)
         {
             // No arguments are needed, so an empty array is passed; the dispatcher never reads
             // passedArgs for this id.
-            return AsyncHelper.BeginOperation<string>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetCurrectDirectory, new object[0]);
+            return AsyncHelper.RunAsync<string>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetCurrectDirectory, new object[0]);
         }
 
         /// <summary>
         /// Starts an asynchronous GetCurrentDirectory operation.
         /// </summary>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<string> GetCurrentDirectoryAsync(object userState)
+        public Task<string> GetCurrentDirectoryAsync(object userState)
         {
             return GetCurrentDirectoryAsync(new ExtendedAsyncCompletedEventHandler<string>(OnGetCurrentDirectoryCompleted), userState);
         }
@@ -179,7 +175,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts an asynchronous GetCurrentDirectory operation.
         /// </summary>
-        public ExtendedAsyncResult<string> GetCurrentDirectoryAsync()
+        public Task<string> GetCurrentDirectoryAsync()
         {
             return GetCurrentDirectoryAsync(new ExtendedAsyncCompletedEventHandler<string>(OnGetCurrentDirectoryCompleted), null);
         }
@@ -208,12 +204,12 @@ namespace ComponentPro.IO
         /// <param name="path">The path of the file to be deleted.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult DeleteFileAsync(string path, System.ComponentModel.AsyncCompletedEventHandler callback, object userState)
+        public Task DeleteFileAsync(string path, System.ComponentModel.AsyncCompletedEventHandler callback, object userState)
         {
             ValidatePath(path, "path");
             // Non-generic like SetCurrentDirectory since deleting yields no result; the dispatcher
             // returns null for this id.
-            return AsyncHelper.BeginOperation(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.DeleteFile, new object[] { path });
+            return AsyncHelper.RunAsync(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.DeleteFile, new object[] { path });
         }
 
         /// <summary>
@@ -221,7 +217,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of the file to be deleted.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult DeleteFileAsync(string path, object userState)
+        public Task DeleteFileAsync(string path, object userState)
         {
             return DeleteFileAsync(path, new System.ComponentModel.AsyncCompletedEventHandler(OnDeleteFileCompleted), userState);
         }
@@ -230,7 +226,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous DeleteFile operation.
         /// </summary>
         /// <param name="path">The path of the file to be deleted.</param>
-        public ExtendedAsyncResult DeleteFileAsync(string path)
+        public Task DeleteFileAsync(string path)
         {
             return DeleteFileAsync(path, new System.ComponentModel.AsyncCompletedEventHandler(OnDeleteFileCompleted), null);
         }
@@ -241,7 +237,7 @@ namespace ComponentPro.IO
         /// <param name="fileInfo">The FileInfoBase object representing file to be deleted.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult DeleteFileAsync(FileInfoBase fileInfo, System.ComponentModel.AsyncCompletedEventHandler callback, object userState)
+        public Task DeleteFileAsync(FileInfoBase fileInfo, System.ComponentModel.AsyncCompletedEventHandler callback, object userState)
         {
             // Checked here because the FullName dereference below would otherwise throw a
             // NullReferenceException instead of an argument error.
@@ -258,7 +254,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="fileInfo">The FileInfoBase object representing file to be deleted.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult DeleteFileAsync(FileInfoBase fileInfo, object userState)
+        public Task DeleteFileAsync(FileInfoBase fileInfo, object userState)
         {
             // Routes to the FileInfoBase overload so the null check on fileInfo still runs.
             return DeleteFileAsync(fileInfo, new System.ComponentModel.AsyncCompletedEventHandler(OnDeleteFileCompleted), userState);
@@ -268,7 +264,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous DeleteFile operation.
         /// </summary>
         /// <param name="fileInfo">The FileInfoBase object representing file to be deleted.</param>
-        public ExtendedAsyncResult DeleteFileAsync(FileInfoBase fileInfo)
+        public Task DeleteFileAsync(FileInfoBase fileInfo)
         {
             return DeleteFileAsync(fileInfo, new System.ComponentModel.AsyncCompletedEventHandler(OnDeleteFileCompleted), null);
         }
@@ -297,11 +293,11 @@ namespace ComponentPro.IO
         /// <param name="directoryPath">The path of the directory to be checked.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<bool> DirectoryExistsAsync(string directoryPath, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
+        public Task<bool> DirectoryExistsAsync(string directoryPath, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
         {
             ValidatePath(directoryPath, "directoryPath");
             // The boolean result comes from DirectoryExistsSync via the dispatcher's return value.
-            return AsyncHelper.BeginOperation<bool>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.DirectoryExists, new object[] { directoryPath });
+            return AsyncHelper.RunAsync<bool>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.DirectoryExists, new object[] { directoryPath });
         }
 
         /// <summary>
@@ -309,7 +305,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="directoryPath">The path of the directory to be checked.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<bool> DirectoryExistsAsync(string directoryPath, object userState)
+        public Task<bool> DirectoryExistsAsync(string directoryPath, object userState)
         {
             return DirectoryExistsAsync(directoryPath, new ExtendedAsyncCompletedEventHandler<bool>(OnDirectoryExistsCompleted), userState);
         }
@@ -318,7 +314,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous DirectoryExists operation.
         /// </summary>
         /// <param name="directoryPath">The path of the directory to be checked.</param>
-        public ExtendedAsyncResult<bool> DirectoryExistsAsync(string directoryPath)
+        public Task<bool> DirectoryExistsAsync(string directoryPath)
         {
             return DirectoryExistsAsync(directoryPath, new ExtendedAsyncCompletedEventHandler<bool>(OnDirectoryExistsCompleted), null);
         }
@@ -348,10 +344,10 @@ namespace ComponentPro.IO
         /// <param name="filePath">The path of the file to be checked.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<bool> FileExistsAsync(string filePath, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
+        public Task<bool> FileExistsAsync(string filePath, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
         {
             ValidatePath(filePath, "filePath");
-            return AsyncHelper.BeginOperation<bool>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.FileExists, new object[] { filePath });
+            return AsyncHelper.RunAsync<bool>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.FileExists, new object[] { filePath });
         }
 
         /// <summary>
@@ -359,7 +355,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="filePath">The path of the file to be checked.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<bool> FileExistsAsync(string filePath, object userState)
+        public Task<bool> FileExistsAsync(string filePath, object userState)
         {
             return FileExistsAsync(filePath, new ExtendedAsyncCompletedEventHandler<bool>(OnFileExistsCompleted), userState);
         }
@@ -368,7 +364,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous FileExists operation.
         /// </summary>
         /// <param name="filePath">The path of the file to be checked.</param>
-        public ExtendedAsyncResult<bool> FileExistsAsync(string filePath)
+        public Task<bool> FileExistsAsync(string filePath)
         {
             return FileExistsAsync(filePath, new ExtendedAsyncCompletedEventHandler<bool>(OnFileExistsCompleted), null);
         }
@@ -380,12 +376,12 @@ namespace ComponentPro.IO
         /// <param name="searchCondition">The search condition to use.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<bool> FileExistsAsync(string directoryPath, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
+        public Task<bool> FileExistsAsync(string directoryPath, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
         {
             ValidatePath(directoryPath, "directoryPath");
             // Uses a separate command id from the single-path FileExists so the dispatcher knows
             // to read a second argument, the search condition.
-            return AsyncHelper.BeginOperation<bool>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.FileExistsWithFilterArgs, new object[] { directoryPath, searchCondition });
+            return AsyncHelper.RunAsync<bool>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.FileExistsWithFilterArgs, new object[] { directoryPath, searchCondition });
         }
 
         /// <summary>
@@ -394,7 +390,7 @@ namespace ComponentPro.IO
         /// <param name="directoryPath">The directory where to look.</param>
         /// <param name="searchCondition">The search condition to use.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<bool> FileExistsAsync(string directoryPath, SearchCondition searchCondition, object userState)
+        public Task<bool> FileExistsAsync(string directoryPath, SearchCondition searchCondition, object userState)
         {
             return FileExistsAsync(directoryPath, searchCondition, new ExtendedAsyncCompletedEventHandler<bool>(OnFileExistsCompleted), userState);
         }
@@ -404,7 +400,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="directoryPath">The directory where to look.</param>
         /// <param name="searchCondition">The search condition to use.</param>
-        public ExtendedAsyncResult<bool> FileExistsAsync(string directoryPath, SearchCondition searchCondition)
+        public Task<bool> FileExistsAsync(string directoryPath, SearchCondition searchCondition)
         {
             return FileExistsAsync(directoryPath, searchCondition, new ExtendedAsyncCompletedEventHandler<bool>(OnFileExistsCompleted), null);
         }
@@ -434,12 +430,12 @@ namespace ComponentPro.IO
         /// <param name="path">The path of the item.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<DateTime> GetLastWriteTimeAsync(string path, ExtendedAsyncCompletedEventHandler<DateTime> callback, object userState)
+        public Task<DateTime> GetLastWriteTimeAsync(string path, ExtendedAsyncCompletedEventHandler<DateTime> callback, object userState)
         {
             ValidatePath(path, "path");
             // The DateTime result is boxed by the dispatcher and unboxed as the generic result
             // type.
-            return AsyncHelper.BeginOperation<DateTime>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetLastWriteTime, new object[] { path });
+            return AsyncHelper.RunAsync<DateTime>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetLastWriteTime, new object[] { path });
         }
 
         /// <summary>
@@ -447,7 +443,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of the item.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<DateTime> GetLastWriteTimeAsync(string path, object userState)
+        public Task<DateTime> GetLastWriteTimeAsync(string path, object userState)
         {
             return GetLastWriteTimeAsync(path, new ExtendedAsyncCompletedEventHandler<DateTime>(OnGetLastWriteTimeCompleted), userState);
         }
@@ -456,7 +452,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous GetLastWriteTime operation.
         /// </summary>
         /// <param name="path">The path of the item.</param>
-        public ExtendedAsyncResult<DateTime> GetLastWriteTimeAsync(string path)
+        public Task<DateTime> GetLastWriteTimeAsync(string path)
         {
             return GetLastWriteTimeAsync(path, new ExtendedAsyncCompletedEventHandler<DateTime>(OnGetLastWriteTimeCompleted), null);
         }
@@ -485,11 +481,11 @@ namespace ComponentPro.IO
         /// <param name="filePath">The path of the file.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<long> GetFileLengthAsync(string filePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> GetFileLengthAsync(string filePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             ValidatePath(filePath, "filePath");
             // The file length is returned through the dispatcher as a boxed long.
-            return AsyncHelper.BeginOperation<long>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetFileLength, new object[] { filePath });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetFileLength, new object[] { filePath });
         }
 
         /// <summary>
@@ -497,7 +493,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="filePath">The path of the file.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<long> GetFileLengthAsync(string filePath, object userState)
+        public Task<long> GetFileLengthAsync(string filePath, object userState)
         {
             return GetFileLengthAsync(filePath, new ExtendedAsyncCompletedEventHandler<long>(OnGetFileLengthCompleted), userState);
         }
@@ -506,7 +502,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous GetFileLength operation.
         /// </summary>
         /// <param name="filePath">The path of the file.</param>
-        public ExtendedAsyncResult<long> GetFileLengthAsync(string filePath)
+        public Task<long> GetFileLengthAsync(string filePath)
         {
             return GetFileLengthAsync(filePath, new ExtendedAsyncCompletedEventHandler<long>(OnGetFileLengthCompleted), null);
         }
@@ -535,12 +531,12 @@ namespace ComponentPro.IO
         /// <param name="path">The path of the file or directory.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoBase> GetItemInfoAsync(string path, ExtendedAsyncCompletedEventHandler<FileInfoBase> callback, object userState)
+        public Task<FileInfoBase> GetItemInfoAsync(string path, ExtendedAsyncCompletedEventHandler<FileInfoBase> callback, object userState)
         {
             ValidatePath(path, "path");
             // GetItemInfoParts.All is appended so the dispatcher always finds the parts value in
             // the second slot; callers of the async form cannot request a subset.
-            return AsyncHelper.BeginOperation<FileInfoBase>(this, callback, userState, new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetItemInfo, new object[] { path, GetItemInfoParts.All });
+            return AsyncHelper.RunAsync<FileInfoBase>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.GetItemInfo, new object[] { path, GetItemInfoParts.All });
         }
 
         /// <summary>
@@ -548,7 +544,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of the file or directory.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoBase> GetItemInfoAsync(string path, object userState)
+        public Task<FileInfoBase> GetItemInfoAsync(string path, object userState)
         {
             return GetItemInfoAsync(path, new ExtendedAsyncCompletedEventHandler<FileInfoBase>(OnGetItemInfoCompleted), userState);
         }
@@ -557,7 +553,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous GetItemInfo operation.
         /// </summary>
         /// <param name="path">The path of the file or directory.</param>
-		public ExtendedAsyncResult<FileInfoBase> GetItemInfoAsync(string path)
+		public Task<FileInfoBase> GetItemInfoAsync(string path)
 		{
 			return GetItemInfoAsync(path, new ExtendedAsyncCompletedEventHandler<FileInfoBase>(OnGetItemInfoCompleted), null);
 		}
@@ -589,13 +585,13 @@ namespace ComponentPro.IO
 		/// <param name="callback">A delegate that will be called when operation is completed.</param>
 		/// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
-		public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, int flags, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
+		public Task<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, int flags, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
 		{
 			// The flags arrive as int and are cast to ListDirFlags before being stored, because
 			// the dispatcher casts that slot to ListDirFlags and would fail on a boxed int. The
 			// path goes into the array twice to fill both string parameters of ListDirectorySync.
-			return AsyncHelper.BeginOperation<FileInfoCollection>(this, callback, userState, 
-				new AsyncMethodInvoker(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.ListDirectory, new object[] { path, path, searchCondition, (ListDirFlags)flags });
+			return AsyncHelper.RunAsync<FileInfoCollection>(this, callback, userState, 
+				new AsyncMethod(Execute_s_LocalMemberCall), (int)FileSystem_s_LocalMemberCallIds.ListDirectory, new object[] { path, path, searchCondition, (ListDirFlags)flags });
 		}
 
 		/// <summary>
@@ -606,7 +602,7 @@ namespace ComponentPro.IO
 		/// <param name="flags">Flags controlling how directory is listed.</param>
 		/// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
-		public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, int flags, object userState)
+		public Task<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, int flags, object userState)
 		{
 			return ListDirectoryAsync(path, searchCondition, flags, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), userState);
 		}
@@ -618,7 +614,7 @@ namespace ComponentPro.IO
 		/// <param name="searchCondition">The search condition to use.</param>
 		/// <param name="flags">Flags controlling how directory is listed.</param>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
-		public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, int flags)
+		public Task<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, int flags)
 		{
 			return ListDirectoryAsync(path, searchCondition, flags, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), null);
 		}
@@ -630,7 +626,7 @@ namespace ComponentPro.IO
         /// <param name="searchCondition">The search condition to use.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
         {
 			// Flags default to 0 when the caller does not specify them.
 			return ListDirectoryAsync(path, searchCondition, 0, callback, userState);
@@ -642,7 +638,7 @@ namespace ComponentPro.IO
         /// <param name="path">The path of the directory to be listed.</param>
         /// <param name="searchCondition">The search condition to use.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition, object userState)
         {
             return ListDirectoryAsync(path, searchCondition, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), userState);
         }
@@ -652,7 +648,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of the directory to be listed.</param>
         /// <param name="searchCondition">The search condition to use.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition)
+        public Task<FileInfoCollection> ListDirectoryAsync(string path, SearchCondition searchCondition)
         {
             return ListDirectoryAsync(path, searchCondition, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), null);
         }
@@ -663,7 +659,7 @@ namespace ComponentPro.IO
         /// <param name="path">The path of the directory to be listed.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(string path, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
         {
             // The null is cast to SearchCondition to pick the overload taking SearchCondition and
             // int flags; flags 0 means no listing flags are set.
@@ -675,7 +671,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="path">The path of the directory to be listed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path, object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(string path, object userState)
         {
             return ListDirectoryAsync(path, (SearchCondition)null, 0, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), userState);
         }
@@ -684,7 +680,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous ListDirectoryAsync operation.
         /// </summary>
         /// <param name="path">The path of the directory to be listed.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(string path)
+        public Task<FileInfoCollection> ListDirectoryAsync(string path)
         {
             return ListDirectoryAsync(path, (SearchCondition)null, 0, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), null);
         }
@@ -694,7 +690,7 @@ namespace ComponentPro.IO
         /// </summary>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
         {
             // A null path is passed straight through; ListDirectoryAsync does no path validation,
             // so null reaches ListDirectorySync in both string slots.
@@ -705,7 +701,7 @@ namespace ComponentPro.IO
         /// Starts an asynchronous ListDirectoryAsync operation.
         /// </summary>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(object userState)
         {
             return ListDirectoryAsync(null, (SearchCondition)null, 0, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), userState);
         }
@@ -713,7 +709,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Starts an asynchronous ListDirectoryAsync operation.
         /// </summary>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync()
+        public Task<FileInfoCollection> ListDirectoryAsync()
         {
             return ListDirectoryAsync(null, (SearchCondition)null, 0, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), null);
         }
@@ -724,7 +720,7 @@ namespace ComponentPro.IO
         /// <param name="searchCondition">The search condition to use.</param>
         /// <param name="callback">A delegate that will be called when operation is completed.</param>
         /// <param name="userState">A user-supplied object that can be retrieved through the System.ComponentModel.AsyncCompletedEventArgs.UserState property.</param>
-        public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
+        public Task<FileInfoCollection> ListDirectoryAsync(SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileInfoCollection> callback, object userState)
         {
             // Lists with a null path, as the parameterless overloads do, but with the caller's
             // search condition.
@@ -742,7 +738,7 @@ namespace ComponentPro.IO
 		/// </summary>
 		internal static object Execute_s_LocalMemberCall(object obj, AsyncOperation asyncOp, int commandId, params object[] passedArgs)
 		{
-			// The owner passed to AsyncHelper.BeginOperation is always "this" in the starters
+			// The owner passed to AsyncHelper.RunAsync is always "this" in the starters
 			// above, so the object is cast back to FileSystem to reach the instance Sync methods.
 			FileSystem itemObject = (FileSystem)obj;
 			// Any id not matched by a case falls through to the ArgumentException at the end, so
@@ -774,12 +770,14 @@ namespace ComponentPro.IO
 				case FileSystem_s_LocalMemberCallIds.DeleteDirectory:
 					itemObject.DeleteDirectorySync((string)passedArgs[0], null, asyncOp);
 					return null;
+#if UNSTARTED_COMMANDS // left out of the build: no starter passes this id, and the worker it names is in no part
 				case FileSystem_s_LocalMemberCallIds.MoveDirectoryWithoutFileSystems:
 					// The last three arguments are supplied here rather than taken from the array:
 					// a literal 0, false and the async operation, so the caller's array holds only
 					// the first five values.
 					return itemObject.MoveDirectorySync((string)passedArgs[0], (bool)passedArgs[1], (IEnumerable)passedArgs[2], (bool)passedArgs[3], 
 						(MultiFileOperationOptions)passedArgs[4], 0, false, asyncOp);
+#endif
                 case FileSystem_s_LocalMemberCallIds.DirectoryExists:
                     return itemObject.DirectoryExistsSync((string)passedArgs[0], asyncOp);
                 case FileSystem_s_LocalMemberCallIds.FileExists:
@@ -798,15 +796,18 @@ namespace ComponentPro.IO
 						(ListDirFlags)passedArgs[3], asyncOp);
 				case FileSystem_s_LocalMemberCallIds.ListName:
 					return itemObject.ListNameSync((string)passedArgs[0], (SearchCondition)passedArgs[1], asyncOp);
+#if UNSTARTED_COMMANDS // left out of the build: no starter passes this id, and the worker it names is in no part
 				case FileSystem_s_LocalMemberCallIds.ForEachFile:
 					return itemObject.ForEachFileSync((string)passedArgs[0], (bool)passedArgs[1], (SearchConditionFileTypes)passedArgs[2], 
 						(SearchCondition)passedArgs[3], (FileFoundDelegate)passedArgs[4], asyncOp);
                 case FileSystem_s_LocalMemberCallIds.ForEachDirectory:
                     return itemObject.ForEachDirectorySync((string)passedArgs[0], (bool)passedArgs[1], (SearchCondition)passedArgs[2],
                         asyncOp);
+#endif
 				case FileSystem_s_LocalMemberCallIds.GetFileChecksum:
 					return itemObject.GetFileChecksumSync((FileChecksumType)passedArgs[0], (string)passedArgs[1], (long)passedArgs[2], 
 						(long)passedArgs[3], asyncOp);
+#if UNSTARTED_COMMANDS // left out of the build: no starter passes this id, and the worker it names is in no part
 				case FileSystem_s_LocalMemberCallIds.MoveDirectory:
 					// This case calls a static overload and takes both the source and destination
 					// FileSystem from the argument array, so it does not use the instance that
@@ -819,6 +820,7 @@ namespace ComponentPro.IO
 					return WriteWriteFileContentFromRemoteFileSystem((System.IO.Stream)passedArgs[0], (long)passedArgs[1], 
 						(FileSystem)passedArgs[2], (FileInfoBase)passedArgs[3], (string)passedArgs[4], (long)passedArgs[5], (long)passedArgs[6], 
                         asyncOp);
+#endif
 				case FileSystem_s_LocalMemberCallIds.CopyTo1:
 				{
 					FileInfoBase srcFileInf = (FileInfoBase)passedArgs[0];
@@ -828,7 +830,7 @@ namespace ComponentPro.IO
 					// belong to different FileSystem objects. An offset of 0 for both ends and a
 					// count of -1 are passed, which the other whole-file copy cases also use, as
 					// opposed to the ranged cases that pass explicit offsets and count.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, srcFileInf.FileSystem, srcFileInf, null, null, 0, destFileInf.FileSystem,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, srcFileInf.FileSystem, srcFileInf, null, null, 0, destFileInf.FileSystem,
 						destFileInf, null, null, 0, -1);
 					return CopyToSync(item, asyncOp);
 				}
@@ -839,7 +841,7 @@ namespace ComponentPro.IO
 					string destFilePath = (string)passedArgs[2];
 					// CopyTo2 uses this instance as the source file system and a destination given
 					// by file system plus path, since no destination FileInfoBase exists yet.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, srcFileInf, null, null, 0, destFileSys,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, srcFileInf, null, null, 0, destFileSys,
 						null, destFilePath, null, 0, -1);
 					return CopyToSync(item, asyncOp);
 				}
@@ -850,7 +852,7 @@ namespace ComponentPro.IO
 					string destFilePath = (string)passedArgs[2];
 					// CopyTo3 is the same as CopyTo2 but the source is a path instead of a
 					// FileInfoBase, so the FileInfoBase slot is null and the path slot is set.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, null, srcFilePath, null, 0, destFileSys,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, null, srcFilePath, null, 0, destFileSys,
 						null, destFilePath, null, 0, -1);
 					return CopyToSync(item, asyncOp);
 				}
@@ -867,7 +869,7 @@ namespace ComponentPro.IO
 					// The destination file system is taken from the destination FileInfoBase,
 					// while the source file system is this instance, not srcFileInf.FileSystem as
 					// in CopyTo1.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, srcFileInf, null, null, srcOffset, destFileInf.FileSystem,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, srcFileInf, null, null, srcOffset, destFileInf.FileSystem,
 						destFileInf, null, null, destOffset, count);
 					return CopyToSync(item, asyncOp);
 				}
@@ -881,7 +883,7 @@ namespace ComponentPro.IO
 					long destOffset = (long)passedArgs[5];
 					// Same layout as CopyTo4 but the destination is a file system plus path, so
 					// the destination FileInfoBase slot is null.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, srcFileInf, null, null, srcOffset, destFileSys,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, srcFileInf, null, null, srcOffset, destFileSys,
 						null, destFilePath, null, destOffset, count);
 					return CopyToSync(item, asyncOp);
 				}
@@ -894,7 +896,7 @@ namespace ComponentPro.IO
 					long srcOffset = (long)passedArgs[4];
 					long destOffset = (long)passedArgs[5];
 					// Same as CopyTo5 with a source path instead of a source FileInfoBase.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, null, srcFilePath, null, srcOffset, destFileSys,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, null, srcFilePath, null, srcOffset, destFileSys,
 						null, destFilePath, null, destOffset, count);
 					return CopyToSync(item, asyncOp);
 				}
@@ -908,7 +910,7 @@ namespace ComponentPro.IO
 					// CopyTo7 writes into a caller-supplied Stream, so every destination file
 					// system, FileInfoBase and path slot is null and only the stream slot and
 					// destination offset are set.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, srcFileInf, null, null, srcOffset, null,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, srcFileInf, null, null, srcOffset, null,
 						null, null, destStream, destOffset, count);
 					return CopyToSync(item, asyncOp);
 				}
@@ -920,16 +922,24 @@ namespace ComponentPro.IO
 					long srcOffset = (long)passedArgs[3];
 					long destOffset = (long)passedArgs[4];
 					// Same as CopyTo7 with a source path in place of the source FileInfoBase.
-					ProgressFileItem item = FileSystemTransferStatistics.Create(asyncOp, itemObject, null, srcFilePath, null, srcOffset, null,
+					ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(asyncOp, itemObject, null, srcFilePath, null, srcOffset, null,
 						null, null, destStream, destOffset, count);
 					return CopyToSync(item, asyncOp);
 				}
 				case FileSystem_s_LocalMemberCallIds.QuickSync:
 					// QuickSync is static and receives both file systems in the array; it returns
 					// no value, so the command completes with null.
-					QuickSyncSync((FileSystem)passedArgs[0], (FileSystem)passedArgs[1], (string)passedArgs[2], (string)passedArgs[3],
+					QuickSyncImpl((FileSystem)passedArgs[0], (FileSystem)passedArgs[1], (string)passedArgs[2], (string)passedArgs[3],
 						(bool)passedArgs[4], (QuickSyncOptions)passedArgs[5], asyncOp);
 					return null;
+				case FileSystem_s_LocalMemberCallIds.Search:
+					return itemObject.SearchImpl((string)passedArgs[0], (bool)passedArgs[1], (SearchConditionFileTypes)passedArgs[2],
+						(SearchCondition)passedArgs[3], (FileFoundDelegate)passedArgs[4], asyncOp);
+				case FileSystem_s_LocalMemberCallIds.GetDirectorySize:
+					return itemObject.GetDirectorySizeImpl((string)passedArgs[0], (bool)passedArgs[1], (SearchCondition)passedArgs[2], asyncOp);
+				case FileSystem_s_LocalMemberCallIds.Delete:
+					return itemObject.DeleteInternal((string)passedArgs[0], (bool)passedArgs[1], (IEnumerable)passedArgs[2], (bool)passedArgs[3],
+						(MultiFileOperationOptions)passedArgs[4], 0, false, asyncOp);
 			}
 			// Reached only for an id with no case above, including ids cast from integers outside
 			// the enum's defined values.

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 namespace ComponentPro.IO {
 	using System;
 	using System.ComponentModel;
@@ -9,17 +10,16 @@ namespace ComponentPro.IO {
 	using System.Resources;
 	using System.Text;
 
-	using ComponentPro.Globalization;
 	using ComponentPro.Diagnostics;
 
-	public abstract partial class FileSystem : Component, IAsyncMethodHost, IFileSystem, ITraceSource {
+	public abstract partial class FileSystem : Component, IAsyncOperationOwner, IFileSystem, ITraceSource {
 		/// <summary>
 		/// Returns an asynchronous result of the execution of the ListDirectory method.
 		/// </summary>
 		/// <param name="searchCondition">A <see cref="T:ComponentPro.IO.SearchCondition"/> object that limits the type of items returned by this method.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListDirectoryCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(SearchCondition searchCondition, Object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<FileInfoCollection> ListDirectoryAsync(SearchCondition searchCondition, Object userState) {
 			return ListDirectoryAsync(searchCondition, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), userState);
 		}
 
@@ -27,8 +27,8 @@ namespace ComponentPro.IO {
 		/// Returns an asynchronous result of the execution of the ListDirectory method.
 		/// </summary>
 		/// <param name="searchCondition">A <see cref="T:ComponentPro.IO.SearchCondition"/> object that limits the type of items returned by this method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<FileInfoCollection> ListDirectoryAsync(SearchCondition searchCondition) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<FileInfoCollection> ListDirectoryAsync(SearchCondition searchCondition) {
 			return ListDirectoryAsync(searchCondition, new ExtendedAsyncCompletedEventHandler<FileInfoCollection>(OnListDirectoryCompleted), null);
 		}
 
@@ -65,9 +65,9 @@ namespace ComponentPro.IO {
 		/// <param name="searchCondition">A <see cref="T:ComponentPro.IO.SearchCondition"/> object that limits the type of items returned by this method.</param>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListNameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(String path, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState) {
-			return AsyncHelper.Create<string[]>(this, callback, userState, new AsyncMethodHandler(InvokeAsyncMethod),
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(String path, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState) {
+			return AsyncHelper.RunAsync<string[]>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall),
 				17,
 				new object[] { path, searchCondition });
 		}
@@ -78,8 +78,8 @@ namespace ComponentPro.IO {
 		/// <param name="path">The relative/absolute path of the directory to list its contents.</param>
 		/// <param name="searchCondition">A <see cref="T:ComponentPro.IO.SearchCondition"/> object that limits the type of items returned by this method.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListNameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(String path, SearchCondition searchCondition, Object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(String path, SearchCondition searchCondition, Object userState) {
 			return ListNameAsync(path, searchCondition, new ExtendedAsyncCompletedEventHandler<string[]>(OnListNameCompleted), userState);
 		}
 
@@ -88,8 +88,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="path">The relative/absolute path of the directory to list its contents.</param>
 		/// <param name="searchCondition">A <see cref="T:ComponentPro.IO.SearchCondition"/> object that limits the type of items returned by this method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(String path, SearchCondition searchCondition) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(String path, SearchCondition searchCondition) {
 			return ListNameAsync(path, searchCondition, new ExtendedAsyncCompletedEventHandler<string[]>(OnListNameCompleted), null);
 		}
 
@@ -99,8 +99,8 @@ namespace ComponentPro.IO {
 		/// <param name="path">The relative/absolute path of the directory to list its contents.</param>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListNameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(String path, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(String path, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState) {
 			// A null search condition is passed, so the listing is not limited.
 			return ListNameAsync(path, null, callback, userState);
 		}
@@ -110,8 +110,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="path">The relative/absolute path of the directory to list its contents.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListNameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(String path, Object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(String path, Object userState) {
 			return ListNameAsync(path, new ExtendedAsyncCompletedEventHandler<string[]>(OnListNameCompleted), userState);
 		}
 
@@ -119,8 +119,8 @@ namespace ComponentPro.IO {
 		/// Returns an asynchronous result of the execution of the ListName method.
 		/// </summary>
 		/// <param name="path">The relative/absolute path of the directory to list its contents.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(String path) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(String path) {
 			return ListNameAsync(path, new ExtendedAsyncCompletedEventHandler<string[]>(OnListNameCompleted), null);
 		}
 
@@ -129,8 +129,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListNameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(ExtendedAsyncCompletedEventHandler<string[]> callback, object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(ExtendedAsyncCompletedEventHandler<string[]> callback, object userState) {
 			// A null path is passed on.
 			return ListNameAsync(null, callback, userState);
 		}
@@ -139,16 +139,16 @@ namespace ComponentPro.IO {
 		/// Returns an asynchronous result of the execution of the ListName method.
 		/// </summary>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:ListNameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync(Object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync(Object userState) {
 			return ListNameAsync(null, new ExtendedAsyncCompletedEventHandler<string[]>(OnListNameCompleted), userState);
 		}
 
 		/// <summary>
 		/// Returns an asynchronous result of the execution of the ListName method.
 		/// </summary>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string[]> ListNameAsync() {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<string[]> ListNameAsync() {
 			return ListNameAsync(null, new ExtendedAsyncCompletedEventHandler<string[]>(OnListNameCompleted), null);
 		}
 
@@ -183,13 +183,13 @@ namespace ComponentPro.IO {
 		/// <param name="newPath">The relative/absolute new path for the file or directory to be renamed to.</param>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:RenameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult RenameAsync(string path, string newPath, AsyncCompletedEventHandler callback, object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task RenameAsync(string path, string newPath, AsyncCompletedEventHandler callback, object userState) {
 			// Both paths are checked before the work is queued, so a bad path throws here on the
 			// calling thread and not inside the completion.
 			ValidatePath(path, "path");
 			ValidatePath(newPath, "newPath");
-			return AsyncHelper.Create(this, callback, userState, new AsyncMethodHandler(InvokeAsyncMethod),
+			return AsyncHelper.RunAsync(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall),
 				3,
 				new object[] { path, newPath });
 		}
@@ -200,8 +200,8 @@ namespace ComponentPro.IO {
 		/// <param name="path">The relative/absolute path of the file or directory to rename.</param>
 		/// <param name="newPath">The relative/absolute new path for the file or directory to be renamed to.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:RenameCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult RenameAsync(string path, string newPath, Object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task RenameAsync(string path, string newPath, Object userState) {
 			return RenameAsync(path, newPath, new AsyncCompletedEventHandler(OnRenameCompleted), userState);
 		}
 
@@ -210,8 +210,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="path">The relative/absolute path of the file or directory to rename.</param>
 		/// <param name="newPath">The relative/absolute new path for the file or directory to be renamed to.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult RenameAsync(string path, string newPath) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task RenameAsync(string path, string newPath) {
 			return RenameAsync(path, newPath, new AsyncCompletedEventHandler(OnRenameCompleted), null);
 		}
 
@@ -246,11 +246,11 @@ namespace ComponentPro.IO {
 		/// <param name="newDateTime">The new date and time of the last write for the file or directory.</param>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:SetLastWriteTimeCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult SetLastWriteTimeAsync(String path, DateTime newDateTime, AsyncCompletedEventHandler callback, object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task SetLastWriteTimeAsync(String path, DateTime newDateTime, AsyncCompletedEventHandler callback, object userState) {
 			// The path is checked on the calling thread before the work is queued.
 			ValidatePath(path, "path");
-			return AsyncHelper.Create(this, callback, userState, new AsyncMethodHandler(InvokeAsyncMethod),
+			return AsyncHelper.RunAsync(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall),
 				4,
 				new object[] { path, newDateTime });
 		}
@@ -261,8 +261,8 @@ namespace ComponentPro.IO {
 		/// <param name="path">The relative/absolute path of the file or directory to set the LastWriteTime for.</param>
 		/// <param name="newDateTime">The new date and time of the last write for the file or directory.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:SetLastWriteTimeCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult SetLastWriteTimeAsync(String path, DateTime newDateTime, Object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task SetLastWriteTimeAsync(String path, DateTime newDateTime, Object userState) {
 			return SetLastWriteTimeAsync(path, newDateTime, new AsyncCompletedEventHandler(OnSetLastWriteTimeCompleted), userState);
 		}
 
@@ -271,8 +271,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="path">The relative/absolute path of the file or directory to set the LastWriteTime for.</param>
 		/// <param name="newDateTime">The new date and time of the last write for the file or directory.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult SetLastWriteTimeAsync(String path, DateTime newDateTime) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task SetLastWriteTimeAsync(String path, DateTime newDateTime) {
 			return SetLastWriteTimeAsync(path, newDateTime, new AsyncCompletedEventHandler(OnSetLastWriteTimeCompleted), null);
 		}
 
@@ -281,20 +281,20 @@ namespace ComponentPro.IO {
 		/// <para>Occurs when an asynchronous GetFileChecksum operation completes.</para>
 		/// </devdoc>
 		[Description("Occurs when an asynchronous GetFileChecksumAsync operation completes.")]
-		public event ExtendedAsyncCompletedEventHandler<string> GetFileChecksumCompleted {
+		public event ExtendedAsyncCompletedEventHandler<Checksum> GetFileChecksumCompleted {
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { at = (ExtendedAsyncCompletedEventHandler<string>)Delegate.Combine(at, value); }
+			add { at = (ExtendedAsyncCompletedEventHandler<Checksum>)Delegate.Combine(at, value); }
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { at = (ExtendedAsyncCompletedEventHandler<string>)Delegate.Remove(at, value); }
+			remove { at = (ExtendedAsyncCompletedEventHandler<Checksum>)Delegate.Remove(at, value); }
 		}
 
 		/// <devdoc>
 		/// <para>Handles the delegate invoked when the GetFileChecksum operation completes.</para>
 		/// </devdoc>
-		protected virtual void OnGetFileChecksumCompleted(object sender, ExtendedAsyncCompletedEventArgs<string> e) {
+		protected virtual void OnGetFileChecksumCompleted(object sender, ExtendedAsyncCompletedEventArgs<Checksum> e) {
 			// A local copy guards against the handler being removed between the null check and the
 			// call.
-			ExtendedAsyncCompletedEventHandler<string> handler = at;
+			ExtendedAsyncCompletedEventHandler<Checksum> handler = at;
 			if (handler != null) {
 				handler(sender, e);
 			}
@@ -314,12 +314,12 @@ namespace ComponentPro.IO {
 		/// <param name="length">The length in bytes of the file to get checksum.</param>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:GetFileChecksumCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string> GetFileChecksumAsync(FileChecksumType type, String path, long offset, long length, ExtendedAsyncCompletedEventHandler<string> callback, object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<Checksum> GetFileChecksumAsync(FileChecksumType type, String path, long offset, long length, ExtendedAsyncCompletedEventHandler<Checksum> callback, object userState) {
 			// Offset and length are checked on the calling thread, before any work is queued.
 			ValidatePath(path, "path");
-			Guard.CheckRangeWithCount64(offset, "offset", length, "count");
-			return AsyncHelper.Create<string>(this, callback, userState, new AsyncMethodHandler(InvokeAsyncMethod),
+			ArgumentChecks.CheckOffsetAndLength(offset, "offset", length, "count");
+			return AsyncHelper.RunAsync<Checksum>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall),
 				21,
 				new object[] { type, path, offset, length });
 		}
@@ -337,9 +337,9 @@ namespace ComponentPro.IO {
 		/// <param name="offset">The offset from the beginning of the file indicating the first byte to include in the checksum calculation.</param>
 		/// <param name="length">The length in bytes of the file to get checksum.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:GetFileChecksumCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string> GetFileChecksumAsync(FileChecksumType type, String path, long offset, long length, Object userState) {
-			return GetFileChecksumAsync(type, path, offset, length, new ExtendedAsyncCompletedEventHandler<string>(OnGetFileChecksumCompleted), userState);
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<Checksum> GetFileChecksumAsync(FileChecksumType type, String path, long offset, long length, Object userState) {
+			return GetFileChecksumAsync(type, path, offset, length, new ExtendedAsyncCompletedEventHandler<Checksum>(OnGetFileChecksumCompleted), userState);
 		}
 
 		/// <summary>
@@ -354,9 +354,9 @@ namespace ComponentPro.IO {
 		/// <param name="path">The relative/absolute path of the file to get its checksum.</param>
 		/// <param name="offset">The offset from the beginning of the file indicating the first byte to include in the checksum calculation.</param>
 		/// <param name="length">The length in bytes of the file to get checksum.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string> GetFileChecksumAsync(FileChecksumType type, String path, long offset, long length) {
-			return GetFileChecksumAsync(type, path, offset, length, new ExtendedAsyncCompletedEventHandler<string>(OnGetFileChecksumCompleted), null);
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<Checksum> GetFileChecksumAsync(FileChecksumType type, String path, long offset, long length) {
+			return GetFileChecksumAsync(type, path, offset, length, new ExtendedAsyncCompletedEventHandler<Checksum>(OnGetFileChecksumCompleted), null);
 		}
 
 		/// <summary>
@@ -369,8 +369,8 @@ namespace ComponentPro.IO {
 		/// <param name="path">The relative/absolute path of the file to get its checksum.</param>
 		/// <param name="callback">The method to be invoked when the current operation is completed.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:GetFileChecksumCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string> GetFileChecksumAsync(FileChecksumType type, String path, ExtendedAsyncCompletedEventHandler<string> callback, object userState) {
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<Checksum> GetFileChecksumAsync(FileChecksumType type, String path, ExtendedAsyncCompletedEventHandler<Checksum> callback, object userState) {
 			// Offset 0 with length -1 asks for the checksum of the whole file.
 			return GetFileChecksumAsync(type, path, 0, -1, callback, userState);
 		}
@@ -384,9 +384,9 @@ namespace ComponentPro.IO {
 		/// <param name="type">The type of checksum to be calculated for the file specified by the <paramref name="path"/> parameter.</param>
 		/// <param name="path">The relative/absolute path of the file to get its checksum.</param>
 		/// <param name="userState">A user-defined object that is passed to the <see cref="E:GetFileChecksumCompleted"/> method.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string> GetFileChecksumAsync(FileChecksumType type, String path, Object userState) {
-			return GetFileChecksumAsync(type, path, new ExtendedAsyncCompletedEventHandler<string>(OnGetFileChecksumCompleted), userState);
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<Checksum> GetFileChecksumAsync(FileChecksumType type, String path, Object userState) {
+			return GetFileChecksumAsync(type, path, new ExtendedAsyncCompletedEventHandler<Checksum>(OnGetFileChecksumCompleted), userState);
 		}
 
 		/// <summary>
@@ -397,9 +397,9 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="type">The type of checksum to be calculated for the file specified by the <paramref name="path"/> parameter.</param>
 		/// <param name="path">The relative/absolute path of the file to get its checksum.</param>
-		/// <returns>The <see cref="T:ExtendedAsyncResult"/> object that contains information about the status of this method's execution.</returns>
-		public ExtendedAsyncResult<string> GetFileChecksumAsync(FileChecksumType type, String path) {
-			return GetFileChecksumAsync(type, path, new ExtendedAsyncCompletedEventHandler<string>(OnGetFileChecksumCompleted), null);
+		/// <returns>The <see cref="T:Task"/> object that contains information about the status of this method's execution.</returns>
+		public Task<Checksum> GetFileChecksumAsync(FileChecksumType type, String path) {
+			return GetFileChecksumAsync(type, path, new ExtendedAsyncCompletedEventHandler<Checksum>(OnGetFileChecksumCompleted), null);
 		}
 
 		#region Internal/protected methods and properties
@@ -436,24 +436,26 @@ namespace ComponentPro.IO {
 		private static void QuickSyncImpl(FileSystem sourceFileSystem, FileSystem destinationFileSystem, string sourceDirectory, string destinationDirectory, bool sourceIsMaster, QuickSyncOptions options, AsyncOperation asyncOp) {
 			// The comparer receives the async operation so that its work can report under the same
 			// operation.
-			options.Comparer.AsyncOp = asyncOp;
+			options.Comparer.operation = asyncOp;
 			// The source directory is normalized and may be combined with the search condition
 			// before any listing is made.
-			FileSystemPath.NormalizeOrCombinePath(ref sourceDirectory, sourceFileSystem.DirectorySeparators, ref options.searchCondition, true);
+			FileSystemPath.ExtractMasks(ref sourceDirectory, sourceFileSystem.DirectorySeparators, ref options.searchCondition, true);
 
 			FileSystemTransferStatistics transferStatistics = new FileSystemTransferStatistics();
-			transferStatistics.TransferrerInfo = new Transferrer.TransferrerInfo(sourceFileSystem);
-			transferStatistics.TransferrerInfo.SourceDirectory = sourceDirectory;
-			transferStatistics.TransferrerInfo.DestinationDirectory = destinationDirectory;
+			transferStatistics.GlobalTransferInfo = new Transferrer.Context(sourceFileSystem);
+			transferStatistics.GlobalTransferInfo.SourcePath = sourceDirectory;
+			transferStatistics.GlobalTransferInfo.DestinationPath = destinationDirectory;
 
 			// Both file systems get the starting event and, in the finally block, the completed
 			// event, even when the sync throws.
-			sourceFileSystem.FireTransferStarting(TransferOperation.QuickSync, transferStatistics, asyncOp);
-			destinationFileSystem.FireTransferStarting(TransferOperation.QuickSync, transferStatistics, asyncOp);
+			sourceFileSystem.RaiseMultiFileOperationStartedEvent(TransferOperationType.QuickSync, transferStatistics, asyncOp);
+			destinationFileSystem.RaiseMultiFileOperationStartedEvent(TransferOperationType.QuickSync, transferStatistics, asyncOp);
 
 			FileInfoBase sourceItem = sourceFileSystem.CreateFileInfo(sourceDirectory, false);
 			FileInfoBase destinationItem = destinationFileSystem.CreateFileInfo(destinationDirectory, false);
 
+			// The destination directory need not exist: the side being synchronized is created first.
+			(sourceIsMaster ? destinationFileSystem : sourceFileSystem).EnsuresDirectoryCreatedSync(sourceIsMaster ? destinationDirectory : sourceDirectory, null, asyncOp);
 			try {
 				if (sourceIsMaster) {
 					SyncFile(sourceFileSystem, destinationFileSystem, sourceDirectory, sourceItem, destinationDirectory, destinationItem, options, asyncOp);
@@ -461,8 +463,8 @@ namespace ComponentPro.IO {
 					SyncFile(destinationFileSystem, sourceFileSystem, destinationDirectory, destinationItem, sourceDirectory, sourceItem, options, asyncOp);
 				}
 			} finally {
-				sourceFileSystem.FireTransferCompleted(TransferOperation.QuickSync, transferStatistics, asyncOp);
-				destinationFileSystem.FireTransferCompleted(TransferOperation.QuickSync, transferStatistics, asyncOp);
+				sourceFileSystem.RaiseMultiFileOperationEndedEvent(TransferOperationType.QuickSync, transferStatistics, asyncOp);
+				destinationFileSystem.RaiseMultiFileOperationEndedEvent(TransferOperationType.QuickSync, transferStatistics, asyncOp);
 			}
 		}
 
@@ -490,10 +492,10 @@ namespace ComponentPro.IO {
 		[Category("Behavior"), DefaultValue(100), Description("Specifies the length of the interval in milliseconds between the Progress events fired during transfer. The default value is 100 ms.")]
 		public virtual int ProgressInterval {
 			get {
-				return this.c_LMM;
+				return this._progressUpdateInterval;
 			}
 			set {
-				this.c_LMM = value;
+				this._progressUpdateInterval = value;
 			}
 		}
 
@@ -544,10 +546,10 @@ namespace ComponentPro.IO {
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public virtual XTrace TraceListenerManager {
 			get {
-				return this.c_P7E;
+				return this._trace;
 			}
 			set {
-				this.c_P7E = value;
+				this._trace = value;
 			}
 		}
 		#endregion
@@ -575,7 +577,7 @@ namespace ComponentPro.IO {
 				}
 				// Directories are filtered here because the search condition given to the listing
 				// may not exclude them; only matching directories take part.
-				if (item.IsDirectory && options.SearchCondition != null && !options.SearchCondition.Matches(item, dir2, true)) {
+				if (item.IsDirectory && options.SearchCondition != null && options.SearchCondition.Matches(item, dir2, MatchOptions.MatchBasePath) != MatchResult.Yes) {
 					continue;
 				}
 				// Dictionary.Add throws on a duplicate name, so each listing must return unique
@@ -587,12 +589,12 @@ namespace ComponentPro.IO {
 			c = source.ListDirectorySync(dirEntry.OriginalPath, dirEntry.OriginalPath, options.SearchCondition, flags, asyncOp);
 			for (int i = 0; i < c.Count; i++){
 				FileInfoBase item = c[i];
-				if (item.IsDirectory && options.SearchCondition != null && !options.SearchCondition.Matches(item, dir, true)) {
+				if (item.IsDirectory && options.SearchCondition != null && options.SearchCondition.Matches(item, dir, MatchOptions.MatchBasePath) != MatchResult.Yes) {
 					continue;
 				}
 				// Cancellation is checked before each source item, so a cancel stops the sync
 				// between items, not during a copy.
-				if (dest.IsCancelRequested() || source.IsCancelRequested()) {
+				if (dest.IsCanceling() || source.IsCanceling()) {
 					throw new FileSystemOperationCanceledException("The operation was canceled.", item);
 				}
 				existingList.Add(item.Name, item);
@@ -608,8 +610,8 @@ namespace ComponentPro.IO {
 						if (item.IsFile) {
 							source.CopyToSync(item, null, 0, dest, null, destItemName, 0, -1, asyncOp);
 						} else if (item.IsDirectory && options.Recursive) {
-							TransferOptions tfOptions = new TransferOptions(false, options.Recursive, OptionValue.NoOption, options.SearchCondition, FileOverwriteMode.Overwrite, SymlinksResolveAction.Skip);
-							TransferMultiFilesSync(source, dir, item.OriginalPath, true,
+							TransferOptions tfOptions = new TransferOptions(false, options.Recursive, OptionValue.No, options.SearchCondition, FileOverwriteMode.Overwrite, SymlinksResolveAction.Skip);
+							TransferFilesInternal(source, dir, item.OriginalPath, true,
 								null, dest, dirEntry2.OriginalPath, tfOptions, 0, false, asyncOp);
 						}
 					}
@@ -624,22 +626,22 @@ namespace ComponentPro.IO {
 						if (fc == null) {
 							throw new FileSystemException("Comparer in SyncOptions is null.", FileSystemExceptionStatus.InvalidOperation);
 						}
-						ProgressFileItem progressFileItem = FileSystemTransferStatistics.GetProgressFileItem(asyncOp, source, item, null, null, 0, dest, destItem, null, null, 0, -1);
+						ProgressFileItem progressFileItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp, source, item, null, null, 0, dest, destItem, null, null, 0, -1);
 						// Only the first comparison result is used. Equal files are skipped,
 						// NotEqual files are copied again from 0, and Resumable files continue
 						// from the destination's current length on both sides.
-						FileComparisonResult compareResult = fc.Compare(item, destItem)[0];
+						FileComparisonResult compareResult = fc.Compare(item, new FileInfoBase[] { destItem })[0];
 						if (compareResult == FileComparisonResult.Equal) {
 							continue;
 						} else if (compareResult == FileComparisonResult.NotEqual) {
-							progressFileItem = FileSystemTransferStatistics.GetProgressFileItem(asyncOp, source, item, null, null, 0, dest, null, destItemName, null, 0, -1);
+							progressFileItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp, source, item, null, null, 0, dest, null, destItemName, null, 0, -1);
 							CopyToSync(progressFileItem, asyncOp);
 						}
 						else if (compareResult == FileComparisonResult.Resumable) {
 							// Both offsets are destItem.Length, so with a 400-byte partial
 							// destination the copy starts at byte 400 of the source and writes
 							// from byte 400 onward.
-							progressFileItem = FileSystemTransferStatistics.GetProgressFileItem(asyncOp, source, item, null, null, destItem.Length, dest, null, destItemName, null, destItem.Length, -1);
+							progressFileItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp, source, item, null, null, destItem.Length, dest, null, destItemName, null, destItem.Length, -1);
 							CopyToSync(progressFileItem, asyncOp);
 						}
 					} else if (item.IsDirectory && options.Recursive) {
@@ -652,7 +654,7 @@ namespace ComponentPro.IO {
 
 			foreach (KeyValuePair<string, FileInfoBase> de in leftList) {
 				FileInfoBase item = de.Value;
-				if (dest.IsCancelRequested() || source.IsCancelRequested()) {
+				if (dest.IsCanceling() || source.IsCanceling()) {
 					throw new FileSystemOperationCanceledException("The operation was canceled.", item);
 				}
 				// Names also found on the source are kept; only extra destination entries are
@@ -661,7 +663,7 @@ namespace ComponentPro.IO {
 					continue;
 				}
 
-				if (options.SearchCondition != null && !options.SearchCondition.Matches(item, dir, true)) {
+				if (options.SearchCondition != null && options.SearchCondition.Matches(item, dir, MatchOptions.MatchBasePath) != MatchResult.Yes) {
 					continue;
 				}
 				// Extras are deleted only when AllowDeletion is set. Directories are deleted
@@ -669,8 +671,8 @@ namespace ComponentPro.IO {
 				if (options.AllowDeletion) {
 					String destItemPathName = item.OriginalPath;
 					if (item.IsFile) {
-						ProgressFileItem progressFileItem = FileSystemTransferStatistics.GetProgressFileItem(asyncOp, dest, item, null, null, 0, null, null, null, null, 0, -1);
-						DeleteFileSync(new DeleteFileSyncParams(destItemPathName, true, asyncOp, dest, progressFileItem));
+						ProgressFileItem progressFileItem = FileSystemTransferStatistics.CreateStreamItem(asyncOp, dest, item, null, null, 0, null, null, null, null, 0, -1);
+						ExecCommand(new DeleteFileOperation(destItemPathName, false, asyncOp, dest, progressFileItem));
 					} else {
 						dest.DeleteDirectory(destItemPathName, true);
 					}
@@ -726,13 +728,14 @@ namespace ComponentPro.IO {
 		#endregion
 
 		#region Internal methods
+#if TRANSFER_MULTI_QUICK // left out of the build: the multi-thread quick transfer is never constructed
 		/// <summary>
 		/// Holds the state of one servicing thread: its file systems, its async operation and the
 		/// tasks that it picks between for each item.
 		/// </summary>
 		private sealed class TransferDestination {
 			public int servicingThreadId;
-			public Transferrer.TransferrerInfo servicingTransfererInfo;
+			public Transferrer.Context servicingTransfererInfo;
 
 			public FileSystem servicingThreadFileSystem;
 			public FileSystem destServicingFileSystem;
@@ -753,7 +756,7 @@ namespace ComponentPro.IO {
 				bool uploadResult = false;
 				// The listing is needed only when the directory tree was not built in advance;
 				// otherwise TotalChildrenCount is already known.
-				if (!servicingTransfererInfo.Parameters.BuildDirectoryTree) {
+				if (!servicingTransfererInfo.Options.BuildDirectoryTree) {
 					progressEvent = new FileSystemProgressEventArgs(asyncOp, TransferState.BuildingDirectoryStructure, item);
 					FileSystemProgressEventArgs.RaiseEvent(progressEvent);
 					bool skipped = progressEvent.Skip;
@@ -763,14 +766,14 @@ namespace ComponentPro.IO {
 						// both leave the loop.
 						while (true) {
 							try {
-								children = destServicingFileSystem.ListDirectorySync(item.SourceFileInfo.OriginalPath, servicingTransfererInfo.BasePath, servicingTransfererInfo.Parameters.SearchCondition,
-									(ListDirFlags)((int)ListDirFlags.IncludeInfo | (servicingTransfererInfo.Parameters.Recursive ? (int)ListDirFlags.Recursive : 0)), asyncOp);
+								children = destServicingFileSystem.ListDirectorySync(item.SourceFileInfo.OriginalPath, servicingTransfererInfo.SourcePath, servicingTransfererInfo.Options.SearchCondition,
+									(ListDirFlags)((int)ListDirFlags.IncludeInfo | (servicingTransfererInfo.Options.Recursive ? (int)ListDirFlags.Recursive : 0)), asyncOp);
 								item.TotalChildrenCount = children.UnfilteredCount;
 								break;
 							} catch (FileSystemOperationCanceledException) {						
 								throw;
 							} catch (Exception listDirException) {
-								switch (FileSystemTransferStatistics.HandleFileException(item.SourceFileInfo.FileSystem, null, item, item.SourceFileInfo.FullName, listDirException, asyncOp)) {
+								switch (FileSystemTransferStatistics.HandleErrorReaction(item.SourceFileInfo.FileSystem, null, item, item.SourceFileInfo.FullName, listDirException, asyncOp)) {
 									case PropagateAction.ThrowException:
 										throw;
 									case PropagateAction.SkipItem:
@@ -786,7 +789,7 @@ namespace ComponentPro.IO {
 					// A skipped directory is still counted as one transferred file with 0 bytes,
 					// so the statistics stay complete.
 					if (skipped) {
-						item.TransferStatistics.FireOneFileTransfered(item, 0);
+						item.TransferStatistics.EndMonitoringFile(item, 0);
 						progressEvent = new FileSystemProgressEventArgs(asyncOp, TransferState.ItemSkipped, item) ;
 						FileSystemProgressEventArgs.RaiseEvent(progressEvent);
 						return false;
@@ -801,7 +804,7 @@ namespace ComponentPro.IO {
 				TransferTask task;
 				// An empty directory, known from the listing or from a prebuilt tree, uses the
 				// copy-and-upload task; a directory with children only uploads.
-				if ((children != null && children.UnfilteredCount == 0) || (servicingTransfererInfo.Parameters.BuildDirectoryTree && item.TotalChildrenCount == 0)) {
+				if ((children != null && children.UnfilteredCount == 0) || (servicingTransfererInfo.Options.BuildDirectoryTree && item.TotalChildrenCount == 0)) {
 					task = copyAndUploadTask;
 				} else {
 					task = uploadOnlyTask;
@@ -816,7 +819,7 @@ namespace ComponentPro.IO {
 						servicingTransfererInfo.Owner.AfterDownloadFailureMultiQuickAsync();
 					}
 				} else if (retValue == 0 || (retValue == -1 && copyAndUploadTask == null && uploadOnlyTask == null)) {
-					for (ProgressFileItem current = item; current != null && current.Id != -2; current = current.Parent) {
+					for (ProgressFileItem current = item; current != null && current.Level != -2; current = current.Parent) {
 						if (current.State != TransferState.ItemSkipped) {
 							servicingTransfererInfo.Owner.AfterDownloadFailureMultiQuickAsync();
 							current.State = TransferState.ItemSkipped;
@@ -835,7 +838,7 @@ namespace ComponentPro.IO {
 				// A skipped item is not transferred. When uploads wait until all downloads finish,
 				// its parent is also marked skipped and a failure is reported once.
 				if (item.State == TransferState.ItemSkipped) {
-					if ((servicingTransfererInfo.Parameters.Flags & TransferFlags.ThreadUploadAfterAllDownloadsCompletion) != 0 && item.Parent != null && item.Parent.State != TransferState.ItemSkipped) {
+					if ((servicingTransfererInfo.Options.Flags & TransferFlags.ThreadUploadAfterAllDownloadsCompletion) != 0 && item.Parent != null && item.Parent.State != TransferState.ItemSkipped) {
 						item.Parent.State = TransferState.ItemSkipped;
 						servicingTransfererInfo.Owner.AfterDownloadFailureMultiQuickAsync();
 					}
@@ -844,7 +847,7 @@ namespace ComponentPro.IO {
 
 				// The connection is made sure of before any work starts; it uses the source
 				// connection and authentication parameters on destServicingFileSystem.
-				destServicingFileSystem.EnsureFileSystem(null, servicingTransfererInfo.Parameters.SrcConnectionParameters, servicingTransfererInfo.Parameters.SrcAuthenticationParameters);
+				destServicingFileSystem.EnsureFileSystem(null, servicingTransfererInfo.Options.SrcConnectionParameters, servicingTransfererInfo.Options.SrcAuthenticationParameters);
 
 				try {
 					bool successful = false;
@@ -877,7 +880,7 @@ namespace ComponentPro.IO {
 						} else if (item.Parent.SuccessChildrenCount == item.Parent.ChildrenCount) {
 							// Each ancestor that is not yet skipped is reported once and then
 							// marked, so an ancestor already marked is not counted again.
-							for (ProgressFileItem current = item.Parent; current != null && current.Id != -2; current = current.Parent) {
+							for (ProgressFileItem current = item.Parent; current != null && current.Level != -2; current = current.Parent) {
 								if (current.State != TransferState.ItemSkipped) {
 									servicingTransfererInfo.Owner.AfterDownloadFailureMultiQuickAsync();
 									current.State = TransferState.ItemSkipped;
@@ -904,7 +907,7 @@ namespace ComponentPro.IO {
 				} finally {
 					// Unless the file list is to be kept, the item is removed from it whether the
 					// transfer succeeded or failed.
-					if (servicingTransfererInfo.Parameters.RetainFileList == false && servicingTransfererInfo.Owner.FileList != null) {
+					if (servicingTransfererInfo.Options.RetainFileList == false && servicingTransfererInfo.Owner.FileList != null) {
 						servicingTransfererInfo.Owner.FileList.Remove(item);
 					}
 				}
@@ -930,7 +933,7 @@ namespace ComponentPro.IO {
 			/// transfer, either from the item's path relative to the source root or from the chain
 			/// of its parents.
 			/// </summary>
-			internal override void EnsureUploadDestination(ProgressFileItem item, TransferThreadInfo thread) {
+			internal override void GetDistinationFileName(ProgressFileItem item, TransferThreadInfo thread) {
 				// An item whose destination is already set is left unchanged, so calling this more
 				// than once for the same item has no further effect.
 				if (item.DestinationFileInfo != null) {
@@ -938,12 +941,12 @@ namespace ComponentPro.IO {
 				}
 				string destination;
 				string sourceDirectory = item.SourceFileInfo.DirectoryName;
-				string tempSourceRoot = transferrerInfo.SourceNormalDirectory == null ? transferrerInfo.SourceDirectory : transferrerInfo.SourceNormalDirectory;
+				string tempSourceRoot = TransferContext.SourcePath == null ? TransferContext.SourcePath : TransferContext.SourcePath;
 				ProgressFileItem parent = item.Parent;
 				bool aboveDesinationItemFound = false;
 				// Walks up to the nearest ancestor that already has a destination. Id -2 ends the
 				// walk, as in the other parent loops of this file.
-				while (parent != null && parent.Id != -2) {
+				while (parent != null && parent.Level != -2) {
 					if (parent.DestinationFileInfo != null) {
 						aboveDesinationItemFound = true;
 						break;
@@ -954,16 +957,16 @@ namespace ComponentPro.IO {
 				// A relative path is taken from the source root only when no ancestor already has
 				// a destination; otherwise the path is built from item names so that it hangs
 				// under that ancestor's destination.
-				if (!aboveDesinationItemFound && tempSourceRoot != null && this.transferrerInfo.SourceFileSystem.IsPathRooted(sourceDirectory, tempSourceRoot)) {
+				if (!aboveDesinationItemFound && tempSourceRoot != null && this.TransferContext.SourceFileSystem.IsPathRooted(sourceDirectory, tempSourceRoot)) {
 					int pos;
 					// Skips every separator after the root, so "/root//a/b" under root "/root"
 					// leaves the relative part "a/b", never a leading separator.
-					for (pos = tempSourceRoot.Length; pos < sourceDirectory.Length && FileSystemPath.IsDirectorySeparator(sourceDirectory[pos], this.transferrerInfo.SourceFileSystem.DirectorySeparators); pos++) {
+					for (pos = tempSourceRoot.Length; pos < sourceDirectory.Length && FileSystemPath.IsDirectorySeparator(sourceDirectory[pos], this.TransferContext.SourceFileSystem.DirectorySeparators); pos++) {
 					}
 					string prefix = sourceDirectory.Substring(pos);
-					destination = transferrerInfo.DestinationFileSystem.CombinePath(prefix, item.SourceFileInfo.Name);
-					if ((transferrerInfo.DestinationFileSystem.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0) {
-						destination = transferrerInfo.DestinationFileSystem.NormalizePath(destination, this.transferrerInfo.DestinationDirectorySeparators, false, OptionValue.NoOption, OptionValue.NoOption);
+					destination = TransferContext.DestinationFileSystem.CombinePath(prefix, item.SourceFileInfo.Name);
+					if ((TransferContext.DestinationFileSystem.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0) {
+						destination = TransferContext.DestinationFileSystem.NormalizePath(destination, this.TransferContext.NewSeparators, false, OptionValue.No, OptionValue.No);
 					}
 				} else {
 					StringBuilder pathBuilder = new StringBuilder(item.SourceFileInfo.Name);
@@ -972,15 +975,15 @@ namespace ComponentPro.IO {
 					// Prepends each ancestor name until an ancestor with a destination is reached.
 					// For item "c" under "b" and "a", this gives "a/b/c" with the destination's
 					// first separator.
-					while (parent != null && parent.Id != -2 && parent.DestinationFileInfo == null) {
-						pathBuilder.Insert(0, parent.SourceFileInfo.Name + this.transferrerInfo.DestinationDirectorySeparators[0]);
+					while (parent != null && parent.Level != -2 && parent.DestinationFileInfo == null) {
+						pathBuilder.Insert(0, parent.SourceFileInfo.Name + this.TransferContext.NewSeparators[0]);
 						parent = parent.Parent;
 					}
 
 					// The loop above stopped on the ancestor that has a destination, so parent
 					// here is that ancestor and is not null.
 					if (aboveDesinationItemFound) {
-						pathBuilder.Insert(0, parent.DestinationFileInfo.FullName + this.transferrerInfo.DestinationDirectorySeparators[0]);
+						pathBuilder.Insert(0, parent.DestinationFileInfo.FullName + this.TransferContext.NewSeparators[0]);
 					}
 					
 					destination = pathBuilder.ToString();
@@ -990,19 +993,19 @@ namespace ComponentPro.IO {
 				// directory in front of them; the other paths already start from an ancestor's
 				// full name.
 				if (!aboveDesinationItemFound) {
-					destination = transferrerInfo.DestinationFileSystem.CombinePath(transferrerInfo.DestinationDirectory, destination);
+					destination = TransferContext.DestinationFileSystem.CombinePath(TransferContext.DestinationPath, destination);
 				}
 
 				string normalizedDestination;
 				// Rooted paths, and transfers that cannot use relative paths, keep the path as
 				// built. Other paths are combined with DestinationNormalDirectory to give the path
 				// used to create the info object, while the un-normalized path is passed as well.
-				if (transferrerInfo.DestinationFileSystem.IsPathRooted(destination) || !this.transferrerInfo.CanTransferInRelativePath) {
+				if (TransferContext.DestinationFileSystem.IsPathRooted(destination) || !this.TransferContext.ReplacePrefix) {
 					normalizedDestination = destination;
 				} else {
-					normalizedDestination = transferrerInfo.DestinationFileSystem.CombinePath(transferrerInfo.DestinationNormalDirectory, destination);
+					normalizedDestination = TransferContext.DestinationFileSystem.CombinePath(TransferContext.DestinationPath, destination);
 				}
-				FileInfoBase destinationFileInfo = transferrerInfo.DestinationFileSystem.CreateFileInfo(normalizedDestination, destination, item.SourceFileInfo.IsFile);
+				FileInfoBase destinationFileInfo = TransferContext.DestinationFileSystem.CreateFileInfo(normalizedDestination, destination, item.SourceFileInfo.IsFile);
 				item.DestinationFileInfo = destinationFileInfo;
 			}
 
@@ -1033,6 +1036,7 @@ namespace ComponentPro.IO {
 				}
 			}
 		}
+#endif
 		#endregion
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections;
 using System.ComponentModel;
 using System.IO;
@@ -12,7 +13,7 @@ namespace ComponentPro.IO
     /// Common base class for file system objects.
     /// </summary>
     [ToolboxItem(false)]
-    public abstract partial class FileSystem : Component, IAsyncMethodOwner, IFileSystem, ITraceSource
+    public abstract partial class FileSystem : Component, IAsyncOperationOwner, IFileSystem, ITraceSource
     {
         private const int DefaultProgressInterval = 400;
 
@@ -23,7 +24,6 @@ namespace ComponentPro.IO
         /// _instanceId, which each instance holds on its own.
         /// </summary>
         private static int _instanceCounter;
-        private OperationState _operationState;
         private int _threadCount;
         private int _progressUpdateInterval;
         private bool _disposed;
@@ -90,7 +90,7 @@ namespace ComponentPro.IO
 
         protected internal abstract void DeleteFileSync(string path, ProgressFileItem currentProgressFile, AsyncOperation asyncOp);
 
-        protected internal abstract string GetFileChecksumSync(FileChecksumType type, string path, long offset, long count, AsyncOperation asyncOp);
+        protected internal abstract Checksum GetFileChecksumSync(FileChecksumType type, string path, long offset, long count, AsyncOperation asyncOp);
 
         protected internal abstract FileSystem Clone();
 
@@ -184,12 +184,12 @@ namespace ComponentPro.IO
         /// Static, so no instance owns the operation and a null owner is passed on to
         /// AsyncMethodInvoker.
         /// </summary>
-        public static ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, FileInfoBase destinationFile, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public static Task<long> CopyToAsync(FileInfoBase sourceFile, FileInfoBase destinationFile, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             return CopyToAsyncCore(null, sourceFile, destinationFile, callback, userState);
         }
 
-        internal static ExtendedAsyncResult<long> CopyToAsyncCore(IAsyncMethodOwner owner, FileInfoBase sourceFile, FileInfoBase destinationFile, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        internal static Task<long> CopyToAsyncCore(IAsyncOperationOwner owner, FileInfoBase sourceFile, FileInfoBase destinationFile, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (sourceFile == null)
                 throw new ArgumentNullException("sourceFile");
@@ -199,10 +199,10 @@ namespace ComponentPro.IO
             // The integer selects the branch that ExecuteAsyncMethod runs. The object array must
             // match that branch in the order, count and types of its slots. Each CopyToAsync shape
             // uses its own number, from 23 to 30.
-            return AsyncMethodInvoker.Invoke<long>(owner, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 23, new object[] { sourceFile, destinationFile });
+            return AsyncHelper.RunAsync<long>(owner, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 23, new object[] { sourceFile, destinationFile });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, FileSystem destinationFileSystem, string destinationFileName, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, FileSystem destinationFileSystem, string destinationFileName, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (sourceFile == null)
                 throw new ArgumentNullException("sourceFile");
@@ -213,10 +213,10 @@ namespace ComponentPro.IO
             // that object.
             destinationFileSystem.ValidatePath(destinationFileName, "destinationFileName");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 24, new object[] { sourceFile, destinationFileSystem, destinationFileName });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 24, new object[] { sourceFile, destinationFileSystem, destinationFileName });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, FileSystem destinationFileSystem, string destinationFileName, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, FileSystem destinationFileSystem, string destinationFileName, object userState)
         {
             // The shorter overloads route completion through OnCopyToCompleted so the
             // CopyToCompleted event fires. A callback passed to the full overload replaces the
@@ -224,32 +224,32 @@ namespace ComponentPro.IO
             return CopyToAsync(sourceFile, destinationFileSystem, destinationFileName, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, FileSystem destinationFileSystem, string destinationFileName)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, FileSystem destinationFileSystem, string destinationFileName)
         {
             return CopyToAsync(sourceFile, destinationFileSystem, destinationFileName, OnCopyToCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, FileSystem destinationFileSystem, string destinationFilePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(string sourceFilePath, FileSystem destinationFileSystem, string destinationFilePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             ValidatePath(sourceFilePath, "sourceFilePath");
             if (destinationFileSystem == null)
                 throw new ArgumentNullException("destinationFileSystem");
             destinationFileSystem.ValidatePath(destinationFilePath, "destinationFilePath");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 25, new object[] { sourceFilePath, destinationFileSystem, destinationFilePath });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 25, new object[] { sourceFilePath, destinationFileSystem, destinationFilePath });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, FileSystem destinationFileSystem, string destinationFilePath, object userState)
+        public Task<long> CopyToAsync(string sourceFilePath, FileSystem destinationFileSystem, string destinationFilePath, object userState)
         {
             return CopyToAsync(sourceFilePath, destinationFileSystem, destinationFilePath, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, FileSystem destinationFileSystem, string destinationFilePath)
+        public Task<long> CopyToAsync(string sourceFilePath, FileSystem destinationFileSystem, string destinationFilePath)
         {
             return CopyToAsync(sourceFilePath, destinationFileSystem, destinationFilePath, OnCopyToCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, FileInfoBase destinationFile, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, FileInfoBase destinationFile, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (sourceFile == null)
                 throw new ArgumentNullException("sourceFile");
@@ -259,25 +259,25 @@ namespace ComponentPro.IO
             // offset is checked together with the length by ArgumentValidator.
             if (sourceOffset < 0)
                 throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
             // The slot order here (source, length, destination, source offset, destination offset)
             // differs from the order of the method parameters. It must stay as the branch for 26
             // reads it.
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 26, new object[] { sourceFile, length, destinationFile, sourceOffset, destinationOffset });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 26, new object[] { sourceFile, length, destinationFile, sourceOffset, destinationOffset });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, FileInfoBase destinationFile, long sourceOffset, long destinationOffset, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, FileInfoBase destinationFile, long sourceOffset, long destinationOffset, object userState)
         {
             return CopyToAsync(sourceFile, length, destinationFile, sourceOffset, destinationOffset, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, FileInfoBase destinationFile, long sourceOffset, long destinationOffset)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, FileInfoBase destinationFile, long sourceOffset, long destinationOffset)
         {
             return CopyToAsync(sourceFile, length, destinationFile, sourceOffset, destinationOffset, OnCopyToCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (sourceFile == null)
                 throw new ArgumentNullException("sourceFile");
@@ -286,22 +286,22 @@ namespace ComponentPro.IO
             destinationFileSystem.ValidatePath(destinationFilePath, "destinationFilePath");
             if (sourceOffset < 0)
                 throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 27, new object[] { sourceFile, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 27, new object[] { sourceFile, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, object userState)
         {
             return CopyToAsync(sourceFile, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset)
         {
             return CopyToAsync(sourceFile, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset, OnCopyToCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(string sourceFilePath, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             ValidatePath(sourceFilePath, "sourceFilePath");
             if (destinationFileSystem == null)
@@ -309,17 +309,17 @@ namespace ComponentPro.IO
             destinationFileSystem.ValidatePath(destinationFilePath, "destinationFilePath");
             if (sourceOffset < 0)
                 throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 28, new object[] { sourceFilePath, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 28, new object[] { sourceFilePath, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, object userState)
+        public Task<long> CopyToAsync(string sourceFilePath, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset, object userState)
         {
             return CopyToAsync(sourceFilePath, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset)
+        public Task<long> CopyToAsync(string sourceFilePath, long length, FileSystem destinationFileSystem, string destinationFilePath, long sourceOffset, long destinationOffset)
         {
             return CopyToAsync(sourceFilePath, length, destinationFileSystem, destinationFilePath, sourceOffset, destinationOffset, OnCopyToCompleted, null);
         }
@@ -328,7 +328,7 @@ namespace ComponentPro.IO
         /// Here the destination offset and length apply to destStream, so they are validated as a
         /// pair, just as for file destinations.
         /// </summary>
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, Stream destStream, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, Stream destStream, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (sourceFile == null)
                 throw new ArgumentNullException("sourceFile");
@@ -336,39 +336,39 @@ namespace ComponentPro.IO
                 throw new ArgumentNullException("destStream");
             if (sourceOffset < 0)
                 throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 29, new object[] { sourceFile, length, destStream, sourceOffset, destinationOffset });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 29, new object[] { sourceFile, length, destStream, sourceOffset, destinationOffset });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, Stream destStream, long sourceOffset, long destinationOffset, object userState)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, Stream destStream, long sourceOffset, long destinationOffset, object userState)
         {
             return CopyToAsync(sourceFile, length, destStream, sourceOffset, destinationOffset, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(FileInfoBase sourceFile, long length, Stream destStream, long sourceOffset, long destinationOffset)
+        public Task<long> CopyToAsync(FileInfoBase sourceFile, long length, Stream destStream, long sourceOffset, long destinationOffset)
         {
             return CopyToAsync(sourceFile, length, destStream, sourceOffset, destinationOffset, OnCopyToCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, long length, Stream destStream, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyToAsync(string sourceFilePath, long length, Stream destStream, long sourceOffset, long destinationOffset, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             ValidatePath(sourceFilePath, "sourceFilePath");
             if (destStream == null)
                 throw new ArgumentNullException("destStream");
             if (sourceOffset < 0)
                 throw new ArgumentOutOfRangeException("sourceOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(destinationOffset, "destinationOffset", length, "length");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 30, new object[] { sourceFilePath, length, destStream, sourceOffset, destinationOffset });
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 30, new object[] { sourceFilePath, length, destStream, sourceOffset, destinationOffset });
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, long length, Stream destStream, long sourceOffset, long destinationOffset, object userState)
+        public Task<long> CopyToAsync(string sourceFilePath, long length, Stream destStream, long sourceOffset, long destinationOffset, object userState)
         {
             return CopyToAsync(sourceFilePath, length, destStream, sourceOffset, destinationOffset, OnCopyToCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyToAsync(string sourceFilePath, long length, Stream destStream, long sourceOffset, long destinationOffset)
+        public Task<long> CopyToAsync(string sourceFilePath, long length, Stream destStream, long sourceOffset, long destinationOffset)
         {
             return CopyToAsync(sourceFilePath, length, destStream, sourceOffset, destinationOffset, OnCopyToCompleted, null);
         }
@@ -387,7 +387,7 @@ namespace ComponentPro.IO
                 handler(sender, e);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, FileInfoBase destinationFile, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyFromAsync(Stream source, FileInfoBase destinationFile, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             // Unlike the CopyTo family, every CopyFromAsync overload shares the number 22. All of
             // them must therefore build the same seven-slot array: source, source offset,
@@ -401,23 +401,23 @@ namespace ComponentPro.IO
             // The destination file system comes from destinationFile, not from this instance, even
             // though this instance owns the async operation. The path slot is null because the
             // file object names the target.
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 22,
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 22,
                 new object[] { source, 0L, destinationFile.FileSystem, destinationFile, null, 0L, -1L });
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, FileInfoBase destinationFile, object userState)
+        public Task<long> CopyFromAsync(Stream source, FileInfoBase destinationFile, object userState)
         {
             // The shorter overloads route completion through OnCopyFromCompleted so the
             // CopyFromCompleted event fires.
             return CopyFromAsync(source, destinationFile, OnCopyFromCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, FileInfoBase destinationFile)
+        public Task<long> CopyFromAsync(Stream source, FileInfoBase destinationFile)
         {
             return CopyFromAsync(source, destinationFile, OnCopyFromCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, long sourceOffset, FileInfoBase destinationFile, long destinationOffset, long length, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyFromAsync(Stream source, long sourceOffset, FileInfoBase destinationFile, long destinationOffset, long length, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (source == null)
                 throw new ArgumentNullException("source");
@@ -427,23 +427,23 @@ namespace ComponentPro.IO
             // bounded from below, and the source offset is validated together with the length.
             if (destinationOffset < 0)
                 throw new ArgumentOutOfRangeException("destinationOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(sourceOffset, "sourceOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(sourceOffset, "sourceOffset", length, "length");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 22,
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 22,
                 new object[] { source, sourceOffset, destinationFile.FileSystem, destinationFile, null, destinationOffset, length });
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, long sourceOffset, FileInfoBase destinationFile, long destinationOffset, long length, object userState)
+        public Task<long> CopyFromAsync(Stream source, long sourceOffset, FileInfoBase destinationFile, long destinationOffset, long length, object userState)
         {
             return CopyFromAsync(source, sourceOffset, destinationFile, destinationOffset, length, OnCopyFromCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, long sourceOffset, FileInfoBase destinationFile, long destinationOffset, long length)
+        public Task<long> CopyFromAsync(Stream source, long sourceOffset, FileInfoBase destinationFile, long destinationOffset, long length)
         {
             return CopyFromAsync(source, sourceOffset, destinationFile, destinationOffset, length, OnCopyFromCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, string destFilePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyFromAsync(Stream source, string destFilePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (source == null)
                 throw new ArgumentNullException("source");
@@ -451,39 +451,39 @@ namespace ComponentPro.IO
 
             // With a path instead of a file object, this instance is the destination file system
             // and the file slot is null. Exactly one of the two slots is filled.
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 22,
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 22,
                 new object[] { source, 0L, this, null, destFilePath, 0L, -1L });
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, string destFilePath, object userState)
+        public Task<long> CopyFromAsync(Stream source, string destFilePath, object userState)
         {
             return CopyFromAsync(source, destFilePath, OnCopyFromCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, string destFilePath)
+        public Task<long> CopyFromAsync(Stream source, string destFilePath)
         {
             return CopyFromAsync(source, destFilePath, OnCopyFromCompleted, null);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, long sourceOffset, string destFilePath, long destinationOffset, long length, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        public Task<long> CopyFromAsync(Stream source, long sourceOffset, string destFilePath, long destinationOffset, long length, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             if (source == null)
                 throw new ArgumentNullException("source");
             ValidatePath(destFilePath, "destFilePath");
             if (destinationOffset < 0)
                 throw new ArgumentOutOfRangeException("destinationOffset", "Argument is out of range of valid values.");
-            ArgumentValidator.ValidateOffsetAndLength(sourceOffset, "sourceOffset", length, "length");
+            ArgumentChecks.CheckOffsetAndLength(sourceOffset, "sourceOffset", length, "length");
 
-            return AsyncMethodInvoker.Invoke<long>(this, callback, userState, new AsyncMethodHandler(ExecuteAsyncMethod), 22,
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(Execute_s_LocalMemberCall), 22,
                 new object[] { source, sourceOffset, this, null, destFilePath, destinationOffset, length });
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, long sourceOffset, string destFilePath, long destinationOffset, long length, object userState)
+        public Task<long> CopyFromAsync(Stream source, long sourceOffset, string destFilePath, long destinationOffset, long length, object userState)
         {
             return CopyFromAsync(source, sourceOffset, destFilePath, destinationOffset, length, OnCopyFromCompleted, userState);
         }
 
-        public ExtendedAsyncResult<long> CopyFromAsync(Stream source, long sourceOffset, string destFilePath, long destinationOffset, long length)
+        public Task<long> CopyFromAsync(Stream source, long sourceOffset, string destFilePath, long destinationOffset, long length)
         {
             return CopyFromAsync(source, sourceOffset, destFilePath, destinationOffset, length, OnCopyFromCompleted, null);
         }
@@ -511,25 +511,25 @@ namespace ComponentPro.IO
         {
             // ParseBaseDirectoryPath may rewrite the path through the ref parameter. Its return
             // value, not the caller, decides whether the base directory itself is deleted.
-            bool includeBaseDirectory = ParseBaseDirectoryPath(ref baseDirectoryPath);
+            bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
             return Delete(baseDirectoryPath, includeBaseDirectory, (IEnumerable)null, false, recursive, deleteEmptyDirectory, searchCondition);
         }
 
         public virtual FileSystemTransferStatistics Delete(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory)
         {
-            bool includeBaseDirectory = ParseBaseDirectoryPath(ref baseDirectoryPath);
+            bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
             return Delete(baseDirectoryPath, includeBaseDirectory, (IEnumerable)null, false, recursive, deleteEmptyDirectory, (SearchCondition)null);
         }
 
         public virtual FileSystemTransferStatistics Delete(string baseDirectoryPath, bool recursive, SearchCondition searchCondition)
         {
-            bool includeBaseDirectory = ParseBaseDirectoryPath(ref baseDirectoryPath);
+            bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
             return Delete(baseDirectoryPath, includeBaseDirectory, (IEnumerable)null, false, recursive, true, searchCondition);
         }
 
         public virtual FileSystemTransferStatistics Delete(string baseDirectoryPath, bool recursive)
         {
-            bool includeBaseDirectory = ParseBaseDirectoryPath(ref baseDirectoryPath);
+            bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
             return Delete(baseDirectoryPath, includeBaseDirectory, (IEnumerable)null, false, recursive, true, (SearchCondition)null);
         }
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ComponentPro.IO.LongPath;
 
 namespace ComponentPro.IO
 {
@@ -27,7 +26,7 @@ namespace ComponentPro.IO
 
         public abstract string GetErrorMessage();
 
-        public abstract AbstractFileInfo CreateItemInfo(bool forSource);
+        public abstract FileInfoBase CreateItemInfo(bool forSource);
 
         public FileSystemOperation(string name, AsyncOperation asyncOperation, FileSystem fileSystem, ProgressFileItem progressItem, TransferConfirmNextActions nextActions, TransferState startState, TransferState completedState, TransferState failedState, TransferConfirmReason confirmReason, FileSystemExceptionStatus exceptionStatus)
         {

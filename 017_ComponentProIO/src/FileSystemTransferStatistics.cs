@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
@@ -20,13 +21,13 @@ namespace ComponentPro.IO
 				// Masks embedded in the base path are moved into options.searchCondition and
 				// removed from the path. This must happen before normalization and before the path
 				// is used anywhere else.
-				FileSystemPath.ProcessSearchConditionInPath(ref sourceBaseDirectoryPath, sourceFileSystem.DirectorySeparators, ref options.searchCondition,
+				FileSystemPath.ExtractMasks(ref sourceBaseDirectoryPath, sourceFileSystem.DirectorySeparators, ref options.m_searchCondition,
 					options.SearchConditionCombinedWithMasksInSourcePath);
 
 				// Normalization runs only on systems that declare they need it, and only after
 				// masks are removed.
 				if ((sourceFileSystem.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0)
-					sourceBaseDirectoryPath = sourceFileSystem.NormalizePath(sourceBaseDirectoryPath, true, OptionValue.Default, OptionValue.Enable);
+					sourceBaseDirectoryPath = sourceFileSystem.NormalizePath(sourceBaseDirectoryPath, true, OptionValue.Auto, OptionValue.Yes);
 			}
 
 			string sourceFsPath;
@@ -45,7 +46,7 @@ namespace ComponentPro.IO
 					// A base path ending in "." or ".." has no usable directory name to append to
 					// the destination. It is resolved to a full path first so GetFileName returns
 					// a real name.
-					string dirName = sourceFileSystem.GetFileName(sourceFsPath);
+					string dirName = sourceFileSystem.GetFileName(FileSystemPath.RemoveTrailingSlash(sourceFsPath, sourceFileSystem.DirectorySeparators));
 					if ((dirName.Length == 1 && dirName[0] == '.') || (dirName.Length == 2 && dirName[0] == '.' && dirName[1] == '.'))
 						sourceFsPath = sourceFileSystem.GetFullPathSync(sourceBaseDirectoryPath, asyncOp);
 				}
@@ -53,11 +54,11 @@ namespace ComponentPro.IO
 				// Including the base directory means the destination gets a subdirectory named
 				// after the source directory. For example, copying "docs" into "out" targets
 				// "out/docs".
-				destinationDirectoryPath = destinationFileSystem.CombinePath(destinationDirectoryPath, sourceFileSystem.GetFileName(sourceFsPath));
+				destinationDirectoryPath = destinationFileSystem.CombinePath(destinationDirectoryPath, sourceFileSystem.GetFileName(FileSystemPath.RemoveTrailingSlash(sourceFsPath, sourceFileSystem.DirectorySeparators)));
 			}
 
 			if ((destinationFileSystem.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0)
-				destinationDirectoryPath = destinationFileSystem.NormalizePath(destinationDirectoryPath, true, OptionValue.Default, OptionValue.Enable);
+				destinationDirectoryPath = destinationFileSystem.NormalizePath(destinationDirectoryPath, true, OptionValue.Auto, OptionValue.Yes);
 
 			// A move within one storage system can rename entries in place rather than copy and
 			// delete them. Copies, and moves between two systems, always take the copy path.
@@ -88,18 +89,18 @@ namespace ComponentPro.IO
 			// Empty directories are created only if not explicitly disabled and no file passes the
 			// condition. Then either the option is Enable, or it is Default and the condition
 			// selects file types without the Directory flag.
-			options.ShouldCreateEmptyDirectories = options.CreateEmptyDirectories != OptionValue.Disable && !atLeastOneFilePassed &&
-																			 (options.CreateEmptyDirectories == OptionValue.Enable ||
+			options.ShouldCreateEmptyDirectories = options.CreateEmptyDirectories != OptionValue.No && !atLeastOneFilePassed &&
+																			 (options.CreateEmptyDirectories == OptionValue.Yes ||
 																			 (options.SearchCondition != null && (options.SearchCondition.FileTypes & SearchConditionFileTypes.File) != 0 &&
 																			 (options.SearchCondition.Flags & SearchConditionFlags.Directory) == 0));
 
 			var transferrer = new FileTransferrer(sourceFileSystem, threads > 0);
-			transferrer.TransferInfo.Options = options;
-			transferrer.TransferInfo.Statistics.Options = options;
-			transferrer.TransferInfo.Statistics.State = TransferStatisticsState.Started;
-			transferrer.TransferInfo.AsyncOperation = asyncOp;
+			transferrer.TransferContext.Options = options;
+			transferrer.TransferContext.TransferStatistics.Options = options;
+			transferrer.TransferContext.TransferStatistics.Started = DateTime.Now;
+			transferrer.TransferContext.AsyncOperation = asyncOp;
 
-			transferrer.TransferInfo.PathResolver = Transferrer.PathResolver.Create(sourceFileSystem, destinationFileSystem);
+			transferrer.TransferContext.NewSeparators = Transferrer.Context.GetAlternateSeparators(sourceFileSystem, destinationFileSystem);
 
 			// The source system is connected or authenticated with its own parameters. The
 			// destination is prepared separately only when it is a different instance, so a shared
@@ -108,15 +109,15 @@ namespace ComponentPro.IO
 			if (sourceFileSystem != destinationFileSystem)
 				destinationFileSystem.EnsureFileSystem(null, options.DestConnectionParameters, options.DestAuthenticationParameters);
 
-			transferrer.TransferInfo.SourceFileSystem = sourceFileSystem;
-			transferrer.TransferInfo.SourceBasePath = sourceBaseDirectoryPath;
+			transferrer.TransferContext.SourceFileSystem = sourceFileSystem;
+			transferrer.TransferContext.SourcePath = sourceBaseDirectoryPath;
 			// A relative base path is also stored in full form, resolved against the source
 			// system's current directory at the start of the transfer.
 			if (sourceBaseDirectoryPath != null && !sourceFileSystem.IsPathRooted(sourceBaseDirectoryPath))
-				transferrer.TransferInfo.SourceFullBasePath = sourceFileSystem.GetFullPathSync(sourceBaseDirectoryPath, asyncOp);
+				transferrer.TransferContext.OriginalSourcePath = sourceFileSystem.GetFullPathSync(sourceBaseDirectoryPath, asyncOp);
 
-			transferrer.TransferInfo.SourceCurrentDirectory = sourceFileSystem.GetCurrentDirectorySync(asyncOp);
-			transferrer.TransferInfo.IncludeBaseDirectory = includeBaseDirectory;
+			transferrer.TransferContext.SourceCurrentDirectory = sourceFileSystem.GetCurrentDirectorySync(asyncOp);
+			transferrer.TransferContext.IncludeRootDirectory = includeBaseDirectory;
 
 			// Without an explicit root, the base directory serves as the root used to compute
 			// relative destination paths.
@@ -125,13 +126,13 @@ namespace ComponentPro.IO
 			else
 			{
 				if ((sourceFileSystem.FileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0)
-					sourceRootPath = sourceFileSystem.NormalizePath(sourceRootPath, true, OptionValue.Default, OptionValue.Enable);
+					sourceRootPath = sourceFileSystem.NormalizePath(sourceRootPath, true, OptionValue.Auto, OptionValue.Yes);
 			}
 
-			transferrer.TransferInfo.SourceBaseDirectoryPath = sourceRootPath;
+			transferrer.TransferContext.SourcePath = sourceRootPath;
 
-			transferrer.TransferInfo.DestinationFileSystem = destinationFileSystem;
-			transferrer.TransferInfo.DestinationCurrentDirectory = destinationFileSystem.GetCurrentDirectorySync(asyncOp);
+			transferrer.TransferContext.DestinationFileSystem = destinationFileSystem;
+			transferrer.TransferContext.CurrentDirectory = destinationFileSystem.GetCurrentDirectorySync(asyncOp);
 
 			// In rename mode that does not rename the base directory, entries are renamed one at a
 			// time. A relative destination is anchored to the destination's current directory so
@@ -139,21 +140,21 @@ namespace ComponentPro.IO
 			if (options.TryRenameDirectory && !options.RenameSourceBaseDirectory)
 			{
 				if (!destinationFileSystem.IsPathRooted(destinationDirectoryPath))
-					destinationDirectoryPath = destinationFileSystem.CombinePath(transferrer.TransferInfo.DestinationCurrentDirectory, destinationDirectoryPath);
+					destinationDirectoryPath = destinationFileSystem.CombinePath(transferrer.TransferContext.CurrentDirectory, destinationDirectoryPath);
 			}
-			transferrer.TransferInfo.DestinationDirectoryPath = destinationDirectoryPath;
+			transferrer.TransferContext.DestinationPath = destinationDirectoryPath;
 
 			// The destination is treated as local when its current directory is a rooted path.
-			transferrer.TransferInfo.DestinationLocalFileSystem = destinationFileSystem.IsPathRooted(transferrer.TransferInfo.DestinationCurrentDirectory);
+			transferrer.TransferContext.DestinationLocalFileSystem = destinationFileSystem.IsPathRooted(transferrer.TransferContext.CurrentDirectory);
 			// BeginTransfer is called once per distinct system, with a context that tells each one
 			// whether it is the source or the destination.
-			sourceFileSystem.BeginTransfer(FileSystemContext.Source, transferrer.TransferInfo.Statistics, asyncOp);
+			sourceFileSystem.RaiseMultiFileOperationStartedEvent(TransferOperationType.TransferFiles, transferrer.TransferContext.TransferStatistics, asyncOp);
 			if (sourceFileSystem != destinationFileSystem)
-				destinationFileSystem.BeginTransfer(FileSystemContext.Destination, transferrer.TransferInfo.Statistics, asyncOp);
+				destinationFileSystem.RaiseMultiFileOperationStartedEvent(TransferOperationType.TransferFiles, transferrer.TransferContext.TransferStatistics, asyncOp);
 
 			// Worker threads are created here but not started. They are resumed only after the
 			// file list exists.
-			transferrer.CreateIterationThreads(threads, false);
+			transferrer.AddParticipatingThreads(threads, false);
 
 			bool waitInvolved = false;
 			try
@@ -161,14 +162,14 @@ namespace ComponentPro.IO
 				// A true result means the listing step ended the transfer early. The statistics
 				// are returned before EndTransfer runs, so the source and destination transfer
 				// hooks are not closed here.
-				if (transferrer.TransferInfo.Statistics.PrepareFileList(sourceFileSystem, destinationFileSystem, sourceBaseDirectoryPath, sourceFilesToTransfer, destinationDirectoryPath, options.RetainFileList, asyncOp))
-					return transferrer.TransferInfo.Statistics;
+				if (transferrer.TransferContext.TransferStatistics.BuildDirectoryStructure(sourceFileSystem, destinationFileSystem, sourceBaseDirectoryPath, sourceFilesToTransfer, destinationDirectoryPath, true, asyncOp))
+					return transferrer.TransferContext.TransferStatistics;
 
 				// The transfer hooks are closed once the file list is complete, before any file is
 				// actually copied or moved. Each distinct system is closed exactly once.
-				sourceFileSystem.EndTransfer(FileSystemContext.Source, transferrer.TransferInfo.Statistics, asyncOp);
+				sourceFileSystem.EndTransfer(TransferOperationType.TransferFiles, transferrer.TransferContext.TransferStatistics, asyncOp);
 				if (sourceFileSystem != destinationFileSystem)
-					destinationFileSystem.EndTransfer(FileSystemContext.Destination, transferrer.TransferInfo.Statistics, asyncOp);
+					destinationFileSystem.EndTransfer(TransferOperationType.TransferFiles, transferrer.TransferContext.TransferStatistics, asyncOp);
 
 				if (!options.ShouldCreateEmptyDirectories || (options.Flatten && includeBaseDirectory))
 				{
@@ -179,12 +180,12 @@ namespace ComponentPro.IO
 					{
 						var item = new ProgressFileItem();
 						item.DestinationFileInfo = destinationFileSystem.CreateFileInfo(destinationDirectoryPath, false);
-						item.Owner = transferrer.TransferInfo.Statistics.FileList;
+						item.Owner = transferrer.TransferContext.TransferStatistics.FileList;
 						// This queries the destination directory's existence before any file is
 						// iterated. The result is recorded on an item owned by the file list, and
 						// InitialDirectoryCreated tells later steps it was handled.
-						ProcessTransferRequest(new TransferRequest(destinationDirectoryPath, false, asyncOp, destinationFileSystem, item, TransferRequest.Operation.DestFileExistenceInfo));
-						transferrer.TransferInfo.InitialDirectoryCreated = true;
+						ExecCommand(new CreateDirectoryOperation(destinationDirectoryPath, false, asyncOp, destinationFileSystem, item, true));
+						transferrer.TransferContext.DestinationDirectoryExists = true;
 					}
 				}
 
@@ -195,35 +196,35 @@ namespace ComponentPro.IO
 				if (threads == 0)
 				{
 					var threadInfo = new TransferThreadInfo();
-					while ((fileItem = transferrer.TransferInfo.Statistics.GetNextFile()) != null)
+					while ((fileItem = transferrer.TransferContext.TransferStatistics.GetNextProgressItemToTransfer()) != null)
 					{
 						// Cancellation is checked before every file on both systems. The exception
 						// carries the file that was about to be processed.
-						if (destinationFileSystem.IsCanceled() || sourceFileSystem.IsCanceled())
+						if (destinationFileSystem.IsCanceling() || sourceFileSystem.IsCanceling())
 							throw new FileSystemOperationCanceledException("The operation was canceled.", fileItem);
-						transferrer.IterateFile(fileItem, threadInfo, true, false);
+						transferrer.HandleFile(fileItem, threadInfo, true, false);
 					}
-					return transferrer.TransferInfo.Statistics;
+					return transferrer.TransferContext.TransferStatistics;
 				}
 
 				// With threads but an empty list, the threads are never resumed, and the finally
 				// block cleans up at once.
-				if (transferrer.TransferInfo.Statistics.FileList.Count > 0)
+				if (transferrer.TransferContext.TransferStatistics.FileList.Count > 0)
 				{
 					waitInvolved = true;
-					transferrer.TransferInfo.InThreadedMode = true;
-					transferrer.TransferInfo.IterationThreads.ResumeAll();
+					transferrer.TransferContext.InThreadedMode = true;
+					transferrer.TransferContext.Threads.ResumeAll();
 					// When waitForThreads is false, this returns while threads are still working,
 					// and the statistics keep changing after the call returns.
-					if (waitForThreads) transferrer.FinishEvent.WaitOne();
+					if (waitForThreads) transferrer.Wait(true);
 				}
-				return transferrer.TransferInfo.Statistics;
+				return transferrer.TransferContext.TransferStatistics;
 			}
 			catch (Exception ex)
 			{
 				// The failure is kept on the statistics object so threaded callers and async
 				// callbacks can inspect it. The exception is still rethrown unchanged.
-				transferrer.TransferInfo.Statistics.LastException = ex;
+				transferrer.TransferContext.TransferStatistics.LastException = ex;
 				throw;
 			}
 			finally
@@ -231,7 +232,13 @@ namespace ComponentPro.IO
 				// In threaded mode with files queued, the worker threads still own the transferrer
 				// after this returns. Cleanup is left to them; cleaning up here would pull state
 				// out from under running threads.
-				if (threads == 0 || !waitInvolved) transferrer.Cleanup();
+				if (threads == 0 || !waitInvolved)
+				{
+					sourceFileSystem.RaiseMultiFileOperationEndedEvent(TransferOperationType.TransferFiles, transferrer.TransferContext.TransferStatistics, asyncOp);
+					if (sourceFileSystem != destinationFileSystem)
+						destinationFileSystem.RaiseMultiFileOperationEndedEvent(TransferOperationType.TransferFiles, transferrer.TransferContext.TransferStatistics, asyncOp);
+					transferrer.Dispose();
+				}
 			}
 		}
 
@@ -251,7 +258,7 @@ namespace ComponentPro.IO
 			if (sourceFileSystem == null)
 				throw new ArgumentNullException("sourceFileSystem");
 
-			bool includeBaseDirectory = sourceFileSystem.HandleTrailingSlashing(ref sourceBaseDirectoryPath);
+			bool includeBaseDirectory = sourceFileSystem.TrimDirectoryPath(ref sourceBaseDirectoryPath);
 			return TransferFiles(sourceFileSystem, sourceBaseDirectoryPath, includeBaseDirectory, null, destinationFileSystem, destinationDirectoryPath, options, 0, false);
 		}
 
@@ -264,7 +271,7 @@ namespace ComponentPro.IO
 			FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options, int threads, bool waitForThreads)
 		{
 			PrepareParametersForTransferFiles(sourceFileSystem, sourceBaseDirectoryPath, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options, threads);
-			return TransferFilesInternal(sourceFileSystem, sourceBaseDirectoryPath, includeBaseDirectory, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options, threads, waitForThreads, null);
+			return TransferFilesInternal(sourceFileSystem, null, sourceBaseDirectoryPath, includeBaseDirectory, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options, threads, waitForThreads, null);
 		}
 
 		/// <summary>
@@ -300,16 +307,16 @@ namespace ComponentPro.IO
 		/// The source is checked for null here, before HandleTrailingSlashing dereferences it. The
 		/// other checks run in the overload this one calls.
 		/// </summary>
-		public static ExtendedAsyncResult<FileSystemTransferStatistics> TransferFilesAsync(FileSystem sourceFileSystem, string sourceBaseDirectoryPath, FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
+		public static Task<FileSystemTransferStatistics> TransferFilesAsync(FileSystem sourceFileSystem, string sourceBaseDirectoryPath, FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			if (sourceFileSystem == null)
 				throw new ArgumentNullException("sourceFileSystem");
 
-			bool includeBaseDirectory = sourceFileSystem.HandleTrailingSlashing(ref sourceBaseDirectoryPath);
+			bool includeBaseDirectory = sourceFileSystem.TrimDirectoryPath(ref sourceBaseDirectoryPath);
 			return TransferFilesAsync(sourceFileSystem, sourceBaseDirectoryPath, includeBaseDirectory, null, destinationFileSystem, destinationDirectoryPath, options, callback, userState);
 		}
 
-		public static ExtendedAsyncResult<FileSystemTransferStatistics> TransferFilesAsync(FileSystem sourceFileSystem, string sourceBaseDirectoryPath, bool includeBaseDirectory, System.Collections.IEnumerable sourceFilesToTransfer,
+		public static Task<FileSystemTransferStatistics> TransferFilesAsync(FileSystem sourceFileSystem, string sourceBaseDirectoryPath, bool includeBaseDirectory, System.Collections.IEnumerable sourceFilesToTransfer,
 			FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			// Async transfers always use zero worker threads, because the work already runs on the
@@ -318,14 +325,14 @@ namespace ComponentPro.IO
 
 			// Operation id 0 selects the transfer routine in RunAsyncOperation. The order of the
 			// argument array must match what that routine reads.
-			return StaticAsyncOperation.Execute(null,
-				callback, userState, RunAsyncOperation,
+			return AsyncHelper.RunAsync<FileSystemTransferStatistics>(null,
+				callback, userState, new AsyncMethod(RunAsyncOperation),
 				0,
 				new object[] { sourceFileSystem, sourceBaseDirectoryPath, includeBaseDirectory, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options }
 				);
 		}
 
-		public static ExtendedAsyncResult<FileSystemTransferStatistics> TransferFilesAsync(FileSystem sourceFileSystem, System.Collections.IEnumerable sourceFilesToTransfer, FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options,
+		public static Task<FileSystemTransferStatistics> TransferFilesAsync(FileSystem sourceFileSystem, System.Collections.IEnumerable sourceFilesToTransfer, FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			return TransferFilesAsync(sourceFileSystem, null, false, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options, callback, userState);
@@ -356,12 +363,12 @@ namespace ComponentPro.IO
 
 		public FileSystemTransferStatistics Move(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath, TransferOptions options, int threads, bool waitForThreads)
 		{
-			bool includeSourceBasePath = HandleTrailingSlashing(ref sourcePath);
+			bool includeSourceBasePath = TrimDirectoryPath(ref sourcePath);
 			PrepareParametersForMove(sourcePath, itemsToMove, destinationPath, options, threads);
 			// This sets MoveFiles on the caller's options object, so the same instance stays in
 			// move mode if it is reused later.
 			options.MoveFiles = true;
-			return TransferFilesInternal(this, sourcePath, includeSourceBasePath, itemsToMove, this, destinationPath, options, threads, waitForThreads, null);
+			return TransferFilesInternal(this, null, sourcePath, includeSourceBasePath, itemsToMove, this, destinationPath, options, threads, waitForThreads, null);
 		}
 
 		public FileSystemTransferStatistics Move(System.Collections.IEnumerable itemsToMove, string destinationPath, TransferOptions options, int threads, bool waitForThreads)
@@ -383,7 +390,7 @@ namespace ComponentPro.IO
 
 		public FileSystemTransferStatistics Move(string sourcePath, string destinationPath, bool recursive, FileOverwriteMode fileExistsAction, SymlinksResolveAction symlinksResolveAction)
 		{
-			var options = new TransferOptions(true, recursive, OptionValue.Default, null, fileExistsAction, symlinksResolveAction);
+			var options = new TransferOptions(true, recursive, OptionValue.Auto, null, fileExistsAction, symlinksResolveAction);
 			return Move(sourcePath, null, destinationPath, options, 0, false);
 		}
 
@@ -432,117 +439,117 @@ namespace ComponentPro.IO
 			if (handler != null) handler(sender, e);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
-			bool includeSourceBasePath = HandleTrailingSlashing(ref sourcePath);
+			bool includeSourceBasePath = TrimDirectoryPath(ref sourcePath);
 			PrepareParametersForMove(sourcePath, itemsToMove, destinationPath, options, 0);
 			options.MoveFiles = true;
 
 			// This is the same transfer routine as synchronous moves, with this instance as both
 			// source and destination and zero threads.
-			return StaticAsyncOperation.Execute((FileSystem)this,
-							callback, userState, RunAsyncOperation,
+			return AsyncHelper.RunAsync<FileSystemTransferStatistics>((FileSystem)this,
+							callback, userState, new AsyncMethod(RunAsyncOperation),
 							0,
 							new object[] { this, sourcePath, includeSourceBasePath, itemsToMove, this, destinationPath, options, 0, false }
 							);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath,
 			TransferOptions options, object userState)
 		{
 			return MoveAsync(sourcePath, itemsToMove, destinationPath, options, OnMoveFilesCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, System.Collections.IEnumerable itemsToMove, string destinationPath,
 			TransferOptions options)
 		{
 			return MoveAsync(sourcePath, itemsToMove, destinationPath, options, OnMoveFilesCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(System.Collections.IEnumerable itemsToMove, string destinationPath, TransferOptions options,
+		public Task<FileSystemTransferStatistics> MoveAsync(System.Collections.IEnumerable itemsToMove, string destinationPath, TransferOptions options,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			return MoveAsync(null, itemsToMove, destinationPath, options, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(System.Collections.IEnumerable itemsToMove, string destinationPath,
+		public Task<FileSystemTransferStatistics> MoveAsync(System.Collections.IEnumerable itemsToMove, string destinationPath,
 			TransferOptions options, object userState)
 		{
 			return MoveAsync(itemsToMove, destinationPath, options, OnMoveFilesCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(System.Collections.IEnumerable itemsToMove, string destinationPath,
+		public Task<FileSystemTransferStatistics> MoveAsync(System.Collections.IEnumerable itemsToMove, string destinationPath,
 			TransferOptions options)
 		{
 			return MoveAsync(itemsToMove, destinationPath, options, OnMoveFilesCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, TransferOptions options,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, TransferOptions options,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			return MoveAsync(sourcePath, null, destinationPath, options, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, TransferOptions options, object userState)
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, TransferOptions options, object userState)
 		{
 			return MoveAsync(sourcePath, destinationPath, options, OnMoveFilesCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationDirectoryPath, TransferOptions options)
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationDirectoryPath, TransferOptions options)
 		{
 			return MoveAsync(sourcePath, destinationDirectoryPath, options, OnMoveFilesCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			var options = new TransferOptions(null, FileOverwriteMode.Overwrite);
 			return MoveAsync(sourcePath, null, destinationPath, options, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, object userState)
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, object userState)
 		{
 			return MoveAsync(sourcePath, destinationPath, OnMoveFilesCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationDirectoryPath)
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationDirectoryPath)
 		{
 			return MoveAsync(sourcePath, destinationDirectoryPath, OnMoveFilesCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, bool recursive, FileOverwriteMode fileExistsAction,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, bool recursive, FileOverwriteMode fileExistsAction,
 			SymlinksResolveAction symlinksResolveAction, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
-			var options = new TransferOptions(true, recursive, OptionValue.Default, null, fileExistsAction, symlinksResolveAction);
+			var options = new TransferOptions(true, recursive, OptionValue.Auto, null, fileExistsAction, symlinksResolveAction);
 			return MoveAsync(sourcePath, null, destinationPath, options, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, bool recursive, FileOverwriteMode fileExistsAction,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, bool recursive, FileOverwriteMode fileExistsAction,
 			SymlinksResolveAction symlinksResolveAction, object userState)
 		{
 			return MoveAsync(sourcePath, destinationPath, recursive, fileExistsAction, symlinksResolveAction, OnMoveFilesCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, bool recursive,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, bool recursive,
 			FileOverwriteMode fileExistsAction, SymlinksResolveAction symlinksResolveAction)
 		{
 			return MoveAsync(sourcePath, destinationPath, recursive, fileExistsAction, symlinksResolveAction, OnMoveFilesCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, SearchCondition searchCondition,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, SearchCondition searchCondition,
 			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			var options = new TransferOptions(searchCondition, FileOverwriteMode.Overwrite);
 			return MoveAsync(sourcePath, null, destinationPath, options, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, SearchCondition searchCondition,
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, SearchCondition searchCondition,
 			object userState)
 		{
 			return MoveAsync(sourcePath, destinationPath, searchCondition, OnMoveFilesCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, SearchCondition searchCondition)
+		public Task<FileSystemTransferStatistics> MoveAsync(string sourcePath, string destinationPath, SearchCondition searchCondition)
 		{
 			return MoveAsync(sourcePath, destinationPath, searchCondition, OnMoveFilesCompleted, null);
 		}
@@ -562,7 +569,7 @@ namespace ComponentPro.IO
 			if (handler != null) handler(sender, e);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
+		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			ValidatePathCanBeEmpty(directoryPath, "directoryPath");
 			// This always runs as a recursive deletion that also removes empty directories, with
@@ -570,34 +577,34 @@ namespace ComponentPro.IO
 			return DeleteAsync(directoryPath, true, null, false, true, true, null, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive, object userState)
+		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive, object userState)
 		{
 			return DeleteDirectoryAsync(directoryPath, recursive, OnDeleteDirectoryCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive)
+		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive)
 		{
 			return DeleteDirectoryAsync(directoryPath, recursive, OnDeleteDirectoryCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteDirectoryAsync(string path, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
+		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string path, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			ValidatePath(path, "path");
 			// Operation id 10 selects the directory delete routine in RunAsyncOperation. Unlike
 			// the overload above, this one rejects an empty path.
-			return StaticAsyncOperation.Execute((FileSystem)this,
-							callback, userState, RunAsyncOperation,
+			return AsyncHelper.RunAsync<FileSystemTransferStatistics>((FileSystem)this,
+							callback, userState, new AsyncMethod(RunAsyncOperation),
 							10,
 							new object[] { path }
 							);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteDirectoryAsync(string path, object userState)
+		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string path, object userState)
 		{
 			return DeleteDirectoryAsync(path, OnDeleteDirectoryCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteDirectoryAsync(string path)
+		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string path)
 		{
 			return DeleteDirectoryAsync(path, OnDeleteDirectoryCompleted, null);
 		}
@@ -617,34 +624,34 @@ namespace ComponentPro.IO
 			if (handler != null) handler(sender, e);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(System.Collections.IEnumerable filesToDelete, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(System.Collections.IEnumerable filesToDelete, bool recursive, bool deleteEmptyDirectory,
 			SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			return DeleteAsync(null, false, filesToDelete, false, recursive, deleteEmptyDirectory, searchCondition, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(System.Collections.IEnumerable filesToDelete, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(System.Collections.IEnumerable filesToDelete, bool recursive, bool deleteEmptyDirectory,
 			SearchCondition searchCondition, object userState)
 		{
 			return DeleteAsync(filesToDelete, recursive, deleteEmptyDirectory, searchCondition, OnDeleteCompleted, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(System.Collections.IEnumerable filesToDelete, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(System.Collections.IEnumerable filesToDelete, bool recursive, bool deleteEmptyDirectory,
 			SearchCondition searchCondition)
 		{
 			return DeleteAsync(filesToDelete, recursive, deleteEmptyDirectory, searchCondition, OnDeleteCompleted, null);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
 			SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			// A trailing separator on the path decides whether the base directory itself is
 			// deleted or only its contents.
-			bool includeBaseDirectory = HandleTrailingSlashing(ref baseDirectoryPath);
+			bool includeBaseDirectory = TrimDirectoryPath(ref baseDirectoryPath);
 			return DeleteAsync(baseDirectoryPath, includeBaseDirectory, null, false, recursive, deleteEmptyDirectory, searchCondition, callback, userState);
 		}
 
-		public ExtendedAsyncResult<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
+		public Task<FileSystemTransferStatistics> DeleteAsync(string baseDirectoryPath, bool recursive, bool deleteEmptyDirectory,
 			SearchCondition searchCondition, object userState)
 		{
 			return DeleteAsync(baseDirectoryPath, recursive, deleteEmptyDirectory, searchCondition, OnDeleteCompleted, userState);

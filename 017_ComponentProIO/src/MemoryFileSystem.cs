@@ -150,7 +150,7 @@ namespace Sellaro.compact.framework.IO
 				{
 					throw new FileSystemException(string.Format("File '{0}' not found.", path));
 				}
-				file.LastWriteTimeField = lastWriteTime;
+				file._modifiedTime = lastWriteTime;
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace Sellaro.compact.framework.IO
 				path = CombinePath(_currentDirectory, path);
 			}
 
-			return FileSystemPath.CleanPath(path, DirectorySeparators, true);
+			return FileSystemPath.NormalizePath(path, DirectorySeparators, true, OptionValue.Auto, OptionValue.No);
 		}
 
 		/// <include file='FileSystem.xml' path='csdoc/*[self::FileSystem_CreateFileInfo_string_String_Boolean or self::file_System_CreateFileInfo_string_String_Boolean]/*'/>
@@ -211,7 +211,7 @@ namespace Sellaro.compact.framework.IO
 					DateTime.MinValue,
 					DateTime.MinValue,
 					DateTime.MinValue);
-			mfi.OriginalPathField = originalPath;
+			mfi._originalPath = originalPath;
 			return mfi;
 		}
 
@@ -444,8 +444,8 @@ namespace Sellaro.compact.framework.IO
 				{
 					return null;
 				}
-				currentFileInfo = currentFileInfo.Clone();
-				currentFileInfo.OriginalPathField = null;
+				currentFileInfo = currentFileInfo.DupNoRef();
+				currentFileInfo._originalPath = null;
 				return currentFileInfo;
 			}
 		}
@@ -506,10 +506,10 @@ namespace Sellaro.compact.framework.IO
 						bool isDirectory = fileOrFolder.IsDirectory;
                         if ((includeFolders && isDirectory) || searchCondition == null || searchCondition.Matches(fileOrFolder, basePath, MatchOptions.CheckFileType)== MatchResult.Yes)
                         {
-                            fileOrFolder = fileOrFolder.Clone();
+                            fileOrFolder = fileOrFolder.DupNoRef();
                             if (originalPath != null)
                             {
-                                fileOrFolder.OriginalPathField = CombinePath(originalPath, fileOrFolder.Name);
+                                fileOrFolder._originalPath = CombinePath(originalPath, fileOrFolder.Name);
                             }
                             list.Insert(index, fileOrFolder);
 							if (!isDirectory)
@@ -586,7 +586,7 @@ namespace Sellaro.compact.framework.IO
 		{
 			get
 			{
-				return FileSystemPath.NonWindowsInvalidFileSystemPathCharsWithoutSeparatorIncludingWildcards;
+				return FileSystemPath.invalidPathChars;
 			}
 		}
 

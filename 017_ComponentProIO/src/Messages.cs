@@ -1,5 +1,4 @@
 using System.IO;
-using ComponentPro.IO.LongPath;
 
 namespace ComponentPro.IO
 {

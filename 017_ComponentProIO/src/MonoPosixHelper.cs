@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using ComponentPro.IO.LongPath;
 
 namespace ComponentPro.IO
 {
@@ -20,7 +19,7 @@ namespace ComponentPro.IO
                 {
                     // The assembly is loaded on first use and cached afterwards. The lazy check
                     // has no locking, so concurrent first calls may each load it.
-                    monoPosixAssembly = c_JB.c_LB("Mono.Posix, Version=2.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
+                    monoPosixAssembly = System.Reflection.Assembly.Load("Mono.Posix, Version=2.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
                 }
                 return monoPosixAssembly;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ComponentPro.IO.LongPath;
 using System.ComponentModel;
 
 namespace ComponentPro.IO
@@ -26,18 +25,18 @@ namespace ComponentPro.IO
                 // returned.
                 if (this.ProgressItem.SourceFileInfo.IsDirectory)
                 {
-                    FileSystemTransferStatistics stats = OwnerFileSystem.c_HFM(this.ProgressItem.DestinationFileInfo.FullName, false, RecursionMode.Recursive, true, null, SymlinksResolveAction.Skip, 0, false, AsyncOperation);
-                    if (stats.TotalDirectories + stats.TotalFiles > stats.DirectoriesTransferred + stats.FilesTransferred)
+                    FileSystemTransferStatistics stats = OwnerFileSystem.DeleteInternal(this.ProgressItem.DestinationFileInfo.FullName, true, null, true, new MultiFileOperationOptions(true, true, null, SymlinksResolveAction.Skip), 0, false, AsyncOperation);
+                    if (stats.TotalDirectories + stats.TotalFiles > stats.DirectoriesProcessed + stats.FilesProcessed)
                     {
                         return false;
                     }
                 }
-                else if (!ComponentPro.IO.FileSystem.c_LGM(new DeleteFileOperation(this.ProgressItem.DestinationFileInfo.FullName, false, AsyncOperation, OwnerFileSystem, this.ProgressItem)))
+                else if (!ComponentPro.IO.FileSystem.ExecCommand(new DeleteFileOperation(this.ProgressItem.DestinationFileInfo.FullName, false, AsyncOperation, OwnerFileSystem, this.ProgressItem)))
                 {
                     return false;
                 }
             }
-            OwnerFileSystem.c_NGM(sourcePath, destinationPath, ProgressItem, AsyncOperation);
+            OwnerFileSystem.RenameSync(sourcePath, destinationPath, ProgressItem, AsyncOperation);
             return true;
         }
 
@@ -56,15 +55,15 @@ namespace ComponentPro.IO
             return string.Format("Unable to move item '{0}' to '{1}'.", sourcePath, destinationPath);
         }
 
-        public override AbstractFileInfo CreateItemInfo(bool forSource)
+        public override FileInfoBase CreateItemInfo(bool forSource)
         {
             if (forSource)
             {
                 // The attributes are left at their default because the code does not know whether
                 // the path is a file or a directory.
-                return OwnerFileSystem.CreateFileInfo(sourcePath, default(FileAttributes), -1L, DateTime.MinValue);
+                return OwnerFileSystem.CreateFileInfo(sourcePath, true);
             }
-            return OwnerFileSystem.CreateFileInfo(destinationPath, default(FileAttributes), -1L, DateTime.MinValue);
+            return OwnerFileSystem.CreateFileInfo(destinationPath, true);
         }
 
         private string sourcePath;

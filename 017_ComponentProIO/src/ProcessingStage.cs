@@ -1,4 +1,3 @@
-using ComponentPro.IO.LongPath;
 
 namespace ComponentPro.IO
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ComponentPro.IO.LongPath;
 using System.ComponentModel;
 
 namespace ComponentPro.IO
@@ -26,20 +25,20 @@ namespace ComponentPro.IO
         /// </summary>
         public override bool Execute()
         {
-            if (OwnerFileSystem.c_BFM)
+            if (OwnerFileSystem.WorksInParentDirectory)
             {
                 string directory;
                 string name;
-                FileSystemPath.c_JFM(itemPath, OwnerFileSystem.DirectorySeparators, out directory, out name);
+                FileSystemPath.SplitPath(itemPath, OwnerFileSystem.DirectorySeparators, out directory, out name);
                 if (!OwnerFileSystem.IsPathRooted(directory))
                 {
-                    directory = OwnerFileSystem.CombinePath(OwnerFileSystem.c_LCM(AsyncOperation), directory);
+                    directory = OwnerFileSystem.CombinePath(OwnerFileSystem.GetCurrentDirectorySync(AsyncOperation), directory);
                 }
                 // An empty directory part means the name has no parent component, so no directory
                 // change is made.
                 if (directory.Length > 0)
                 {
-                    OwnerFileSystem.c_HCM(directory, AsyncOperation);
+                    OwnerFileSystem.SetCurrentDirectorySync(directory, AsyncOperation);
                 }
                 workingPath = name;
             }
@@ -77,7 +76,7 @@ namespace ComponentPro.IO
         {
             string directory;
             string name;
-            FileSystemPath.c_JFM(itemPath, OwnerFileSystem.DirectorySeparators, out directory, out name);
+            FileSystemPath.SplitPath(itemPath, OwnerFileSystem.DirectorySeparators, out directory, out name);
             itemPath = OwnerFileSystem.CombinePath(directory, newName);
         }
 
@@ -90,13 +89,13 @@ namespace ComponentPro.IO
         /// Returns null for the side this operation does not own. The length of -1 and
         /// DateTime.MinValue mark values that are not known.
         /// </summary>
-        public override AbstractFileInfo CreateItemInfo(bool forSource)
+        public override FileInfoBase CreateItemInfo(bool forSource)
         {
             if (forSource != isSource)
             {
                 return null;
             }
-            return OwnerFileSystem.CreateFileInfo(itemPath, isFile ? FileAttributes.Normal : FileAttributes.Directory, -1L, DateTime.MinValue);
+            return OwnerFileSystem.CreateFileInfo(itemPath, isFile);
         }
 
         protected internal string itemPath;

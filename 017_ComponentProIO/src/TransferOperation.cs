@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ComponentPro.IO.LongPath;
 
 namespace ComponentPro.IO
 {
@@ -14,7 +13,7 @@ namespace ComponentPro.IO
 
         public abstract string GetErrorMessage();
 
-        public abstract AbstractFileInfo CreateItemInfo(bool forSource);
+        public abstract FileInfoBase CreateItemInfo(bool forSource);
 
         public TransferOperation(string name, AsyncOperation asyncOperation, ProgressFileItem progressItem, TransferConfirmNextActions nextActions, TransferState startState, TransferState completedState, TransferState failedState, TransferState secondStartState, TransferState secondCompletedState, TransferState secondFailedState, TransferConfirmReason confirmReason, FileSystemExceptionStatus exceptionStatus)
         {

@@ -5,13 +5,13 @@ using System.Threading;
 using System.ComponentModel;
 
 namespace ComponentPro.IO {
-  public abstract class Transferrer : IDisposable {
+  public abstract partial class Transferrer : IDisposable {
     /// <summary>
     /// Marks the root item of a transfer.
     /// </summary>
     private const long RootLevel = -2L;
 
-    internal sealed class Context {
+    internal sealed partial class Context {
       internal AsyncOperation AsyncOperation;
       internal FileSystem SourceFileSystem;
       internal string SourcePath;
@@ -64,7 +64,7 @@ namespace ComponentPro.IO {
             XTrace.WriteLine(this.Owner, TraceEventType.Transfer, "ThreadList", String.Format("{0} {1} thread(s)", value, Count));
             for (int i = 0; i < Count; i++) {
               TransferThreadInfo info = this[i];
-              info.SetState(value);
+              info.State = value;
             }
           }
         }
@@ -260,11 +260,11 @@ namespace ComponentPro.IO {
         TransferThreadInfo info = new TransferThreadInfo(new ParameterizedThreadStart(ThreadCallback));
         // Ids continue from the start value in list order, so new threads get ids after the
         // current ones.
-        info.ThreadId = ThreadIdStart + TransferContext.Threads.Count;
+        info._threadId = ThreadIdStart + TransferContext.Threads.Count;
         TransferContext.Threads.Add(info);
         if (start) {
           info.State = TransferThreadState.Processing;
-          info.TransferThread.Start(info);
+          info._thread.Start(info);
         } else {
           // Threads that are not started are marked stopped so waits do not block on them.
           info.State = TransferThreadState.Stopped;
@@ -327,10 +327,10 @@ namespace ComponentPro.IO {
           TransferThreadInfo info = TransferContext.Threads[t];
           // Threads busy on an item are kept; idle or paused ones are removed from the end until
           // the count is reached.
-          if (info.State == TransferThreadState.Processing && info.TransferThread.IsAlive)
+          if (info.State == TransferThreadState.Processing && info._thread.IsAlive)
             continue;
-          if (info.TransferThread.IsAlive)
-            info.TransferThread.Abort();
+          if (info._thread.IsAlive)
+            info._thread.Abort();
           TransferContext.Threads.RemoveAt(t);
           if (TransferContext.Threads.Count == newValue)
             break;
@@ -345,12 +345,12 @@ namespace ComponentPro.IO {
         TransferThreadInfo info = TransferContext.Threads[c];
         // Unstarted threads are left alone; started ones are marked stopping and their file
         // systems cancelled to wake them.
-        if (info.TransferThread.ThreadState != System.Threading.ThreadState.Unstarted) {
+        if (info._thread.ThreadState != System.Threading.ThreadState.Unstarted) {
           // Setting it to stopping so the thread state when it wakes up we know it should quit now.
           info.State = TransferThreadState.Stopping;
-          if (info.DestinationFileSystem != null) {
-            info.DestinationFileSystem.Cancel();
-            info.SourceFileSystem.Cancel();
+          if (info._destination != null) {
+            info._destination.Cancel();
+            info._sourceItemList.Cancel();
           }
           WriteLine(TraceEventType.Transfer, String.Format("Waking up thread {0} on disposal", info.ThreadId));
         }
@@ -392,7 +392,7 @@ namespace ComponentPro.IO {
         if (item.State != TransferState.DirectoryCreated) {
           prvState = item.State;
           if (!o.Flatten) {
-            if (!FileSystem.ExecuteItemOperation(new CreateDirectoryArg(null, false, TransferContext.AsyncOperation, info.DestinationFileSystem, item, CreateDirectoryArg.CreationKind.Item)))
+            if (!FileSystem.ExecCommand(new CreateDirectoryOperation(item.DestinationFileInfo.FullName, false, TransferContext.AsyncOperation, info._destination, item, true)))
               return false;
           } else {
             // If item is deleted and directory flattening is enabled, its state is kept as
@@ -405,7 +405,7 @@ namespace ComponentPro.IO {
             // A moved directory with children is counted when its last child leaves it, not here;
             // the root is never counted.
             if (((!((TransferOptions)TransferContext.Options).MoveFiles || item.ChildrenCount == 0) && item.Level != RootLevel)) {
-              TransferContext.TransferStatistics.InvokeDirectoryTransferred();
+              TransferContext.TransferStatistics.UpdateByDirectoryCreated();
             }
           } else
             item.State = TransferState.ItemMoved;
@@ -463,7 +463,7 @@ namespace ComponentPro.IO {
             try {
               // Get a listing of all files in the source directory. Use the original path
               // so the search happens in the directory the item came from.
-              filteredContents = info.SourceFileSystem.ListDirectorySync(dir, TransferContext.SearchPattern, TransferContext.Options.SearchCondition, ListDirFlags.RetrieveAllParts | (TransferContext.Options.Recursive ? ListDirFlags.Recursive : ListDirFlags.None), TransferContext.AsyncOperation);
+              filteredContents = info._sourceItemList.ListDirectorySync(dir, TransferContext.SearchPattern, TransferContext.Options.SearchCondition, ListDirFlags.RetrieveAllParts | (TransferContext.Options.Recursive ? ListDirFlags.Recursive : ListDirFlags.None), TransferContext.AsyncOperation);
               // The unfiltered count is kept so emptiness checks compare against every entry, not
               // only those matching the search pattern.
               item.ExpectedChildrenCount = filteredContents.UnfilteredCount;
@@ -471,7 +471,7 @@ namespace ComponentPro.IO {
             } catch (Exception tex) {
               // Reaction 0 aborts, 1 gives up and skips the directory, 2 lists again, and any
               // other value proceeds as if listed.
-              switch (FileSystemTransferStatistics.HandleErrorReaction(TransferContext.SourceFileSystem, TransferContext.DestinationFileSystem, item, item.SourceFileInfo.FullName, tex, TransferContext.AsyncOperation)) {
+              switch (FileSystemTransferStatistics.RaiseFailureEvent(TransferContext.SourceFileSystem, TransferContext.DestinationFileSystem, item, item.SourceFileInfo.FullName, tex, TransferContext.AsyncOperation)) {
                 case 0:
                   throw new FileSystemException(string.Format("Unable to retrieve directory hierarchy of '{0}'.", dir), tex,
                     FileSystemExceptionStatus.DirectoryStructureRetrievalFailed, false, item);
@@ -500,33 +500,33 @@ namespace ComponentPro.IO {
       TransferOptions o = (TransferOptions)TransferContext.Options;
       // A directory proceeds only if it is transferred as an item, the copy is not recursive, or
       // it has some children to transfer.
-      if (o.TransferDirectoriesAsItems || !o.RecursiveCopy ||
+      if (o.TransferDirectoriesAsItems || !o.Recursive ||
           ((item.ChildrenCount != 0 || filteredContents != null) && (filteredContents == null || filteredContents.Count != 0))) {
         // Transfer the directory structure.
         if (filteredContents == null || filteredContents.Count <= 0 ||
-            TransferContext.TransferStatistics.AddFilteredItemsToFileList(TransferContext.AsyncOperation, info.SourceFileSystem, info.DestinationFileSystem,
-                item, filteredContents, false) || !o.RecursiveCopy) {
+            TransferContext.TransferStatistics.ChildrenAvailable(TransferContext.AsyncOperation, info._sourceItemList, info._destination,
+                item, filteredContents, false) || !o.Recursive) {
           // In recursive mode the children were queued above and the directory itself is created
           // when a child needs its parent.
-          if (o.RecursiveCopy)
+          if (o.Recursive)
             return 1;
 
           // If not empty dir and has files, create it or has sub directory
-          if ((item.ChildrenCount > 0 && filteredContents == null && item.HasFiles == OptionValue.Enabled) ||
-              (o.CreateEmptyDirectories != OptionValue.Disabled || (filteredContents != null && filteredContents.Count > 0))) {
+          if ((item.ChildrenCount > 0 && filteredContents == null && item.HasFiles == OptionValue.Yes) ||
+              (o.CreateEmptyDirectories != OptionValue.No || (filteredContents != null && filteredContents.Count > 0))) {
             if (!MakeDirectoryIfNeeded(item, info, prvState))
               return 0;
 
             if (o.DeleteEmptyDirectories) {
-              if (o.MoveByRenaming) {
+              if (o.TryRenameDirectory) {
                 if ((filteredContents != null && filteredContents.Count == 0) ||
                     (filteredContents == null && item.ChildrenCount == 0)) {
                   // When moving by renaming, an empty source directory can be removed right after
                   // its counterpart is made.
-                  CheckDirectoryEmptiness(item, info.SourceFileSystem, TransferContext.AsyncOperation, true, false, TransferContext.IncludeRootDirectory);
+                  CheckDirectoryEmptiness(item, info._sourceItemList, TransferContext.AsyncOperation, true, false, TransferContext.IncludeRootDirectory);
                 }
               } else if (item.ExpectedChildrenCount == 0 && o.MoveFiles) {
-                CheckDirectoryEmptiness(item, info.SourceFileSystem, TransferContext.AsyncOperation, false, true, TransferContext.IncludeRootDirectory);
+                CheckDirectoryEmptiness(item, info._sourceItemList, TransferContext.AsyncOperation, false, true, TransferContext.IncludeRootDirectory);
               }
             }
 
@@ -563,7 +563,7 @@ namespace ComponentPro.IO {
                   ProgressFileItem dp = new ProgressFileItem();
                   dp.DestinationFileInfo = fs.CreateFileInfo(parentName, true);
                   dp.Owner = TransferContext.TransferStatistics.FileList;
-                  FileSystem.ExecuteItemOperation(new CreateDirectoryArg(parentName, false, TransferContext.AsyncOperation, fs, dp, CreateDirectoryArg.CreationKind.Destination));
+                  FileSystem.ExecCommand(new CreateDirectoryOperation(parentName, false, TransferContext.AsyncOperation, fs, dp, true));
                 }
               }
 
@@ -599,7 +599,7 @@ namespace ComponentPro.IO {
         if (parent.Parent == null && ((i == 0 && parent.State == TransferState.DirectoryStructureBuilt))) {
           if (TransferContext.IncludeRootDirectory) {
             parent.DestinationFileInfo = info.Destination.CreateFileInfo(TransferContext.DestinationPath, false);
-            if (!FileSystem.ExecuteItemOperation(new CreateDirectoryArg(TransferContext.DestinationPath, false, this.TransferContext.AsyncOperation, info.DestinationFileSystem, parent, CreateDirectoryArg.CreationKind.Item)))
+            if (!FileSystem.ExecCommand(new CreateDirectoryOperation(TransferContext.DestinationPath, false, this.TransferContext.AsyncOperation, info._destination, parent, true)))
               return false;
           }
         } else
@@ -621,13 +621,13 @@ namespace ComponentPro.IO {
         overwrite = fileExists == 1;
       }
 
-      if (!FileSystem.ExecuteItemOperation(new RenameItemArg(item.SourceFileInfo.OriginalPath, item.DestinationFileInfo.FullName, overwrite, TransferContext.AsyncOperation, info.SourceFileSystem, item)))
+      if (!FileSystem.ExecCommand(new MoveItemOperation(item.SourceFileInfo.OriginalPath, item.DestinationFileInfo.FullName, overwrite, TransferContext.AsyncOperation, info._sourceItemList, item)))
         return false;
 
       if (item.SourceFileInfo.IsDirectory)
-        TransferContext.TransferStatistics.InvokeDirectoryTransferred();
+        TransferContext.TransferStatistics.UpdateByDirectoryCreated();
       else
-        TransferContext.TransferStatistics.InvokeFileMoved(item.SourceFileInfo.Length);
+        TransferContext.TransferStatistics.UpdateByFileCopied(item.SourceFileInfo.Length);
 
       // Children of the root are not counted; each moved child advances its parent towards
       // completion.
@@ -635,10 +635,10 @@ namespace ComponentPro.IO {
         lock (item.Parent) {
           item.Parent.CurrentChildrenCount++;
           if (((TransferOptions)TransferContext.Options).DeleteEmptyDirectories) {
-            CheckDirectoryEmptiness(item.Parent, info.SourceFileSystem, TransferContext.AsyncOperation, true, false, TransferContext.IncludeRootDirectory);
+            CheckDirectoryEmptiness(item.Parent, info._sourceItemList, TransferContext.AsyncOperation, true, false, TransferContext.IncludeRootDirectory);
           } else if (item.Parent.CurrentChildrenCount == item.Parent.ChildrenCount) {
             for (ProgressFileItem parent = item.Parent; parent != null && parent.Level != RootLevel; parent = parent.Parent) {
-              TransferContext.TransferStatistics.InvokeDirectoryTransferred();
+              TransferContext.TransferStatistics.UpdateByDirectoryCreated();
             }
           }
         }
@@ -655,12 +655,12 @@ namespace ComponentPro.IO {
     private void MoveFile(ProgressFileItem item, TransferThreadInfo info) {
       // The source is removed only after the copy succeeded; the parent's count then decides
       // whether the parent can be removed too.
-      if (FileSystem.ExecuteItemOperation(new DeleteItemArg(item.SourceFileInfo.FullName, false, this.TransferContext.AsyncOperation, info.SourceFileSystem, item)) && item.Parent != null) {
+      if (FileSystem.ExecCommand(new DeleteFileOperation(item.SourceFileInfo.FullName, false, this.TransferContext.AsyncOperation, info._sourceItemList, item)) && item.Parent != null) {
         // Check whether this item is the only one remaining in the parent directory,
         // and if so, request for removal.
         lock (item.Parent) {
           item.Parent.CurrentChildrenCount++;
-          CheckDirectoryEmptiness(item.Parent, info.SourceFileSystem, this.TransferContext.AsyncOperation, false, false, this.TransferContext.IncludeRootDirectory);
+          CheckDirectoryEmptiness(item.Parent, info._sourceItemList, this.TransferContext.AsyncOperation, false, false, this.TransferContext.IncludeRootDirectory);
         }
       }
     }
@@ -688,9 +688,9 @@ namespace ComponentPro.IO {
 
           msg = String.Format(msg, item.SourceFileInfo.FullName, item.DestinationFileInfo.FullName);
           TransferConfirmNextActions defaultNextAction = TransferConfirmNextActions.Retry | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Cancel;
-          var conf = new TransferConfirmEventArgs(this.TransferContext.AsyncOperation, msg, item, info.SourceFileSystem ?? item.SourceFileInfo.FileSystem,
-            item.SourceFileInfo, info.DestinationFileSystem ?? item.DestinationFileInfo.FileSystem, item.DestinationFileInfo, TransferConfirmNextActions.Cancel, defaultNextAction, null, confReason);
-          TransferConfirmEventArgs.RaiseEvent(conf);
+          var conf = new TransferConfirmEventArgs(this.TransferContext.AsyncOperation, msg, item, info._sourceItemList ?? item.SourceFileInfo.FileSystem,
+            item.SourceFileInfo, info._destination ?? item.DestinationFileInfo.FileSystem, item.DestinationFileInfo, TransferConfirmNextActions.Cancel, defaultNextAction, null, confReason);
+          TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(conf);
 
           nextAction = conf.NextAction;
         } while (nextAction == TransferConfirmNextActions.Retry);
@@ -763,7 +763,7 @@ namespace ComponentPro.IO {
           // created before the user continues.
           if (TransferContext.ItemsPrelisted && item.SourceFileInfo.IsDirectory) {
             // Wait until resume is issued.
-            item.ResumeSignal.WaitOne();
+            item._ThreadEvent.WaitOne();
 
             TransferThreadState state = tinfo.State;
             switch (state) {
@@ -826,14 +826,14 @@ namespace ComponentPro.IO {
           destFileSystem = item.DestinationFileInfo.FileSystem;
 
           if (forceModify) {
-            tinfo.SourceFileSystem = SetupThreadFileSystem(sourceFileSystem, tinfo, true);
-            tinfo.DestinationFileSystem = SetupThreadFileSystem(destFileSystem, tinfo, false);
-            tinfo.CurrentItem = item;
+            tinfo._sourceItemList = SetupThreadFileSystem(sourceFileSystem, tinfo, true);
+            tinfo._destination = SetupThreadFileSystem(destFileSystem, tinfo, false);
+            tinfo._currentItem = item;
           }
 
           // Use local info instances to avoid synchronization issues.
-          item.SourceFileInfo.FileSystem = tinfo.SourceFileSystem;
-          item.DestinationFileInfo.FileSystem = tinfo.DestinationFileSystem;
+          item.SourceFileInfo.FileSystem = tinfo._sourceItemList;
+          item.DestinationFileInfo.FileSystem = tinfo._destination;
 
           long bytesToCopy = item.Length;
           if (options.RecheckItemExistence) {
@@ -844,10 +844,10 @@ namespace ComponentPro.IO {
 
           if (!options.Flatten) {
             // Make sure the parent directory exists at the destination.
-            if (item.CreateParentDirectory) {
-              tStatistics.UpdateParentForCompletion(tinfo.DestinationFileSystem, item.Parent, item.DestinationFileInfo.DirectoryName, this.TransferContext.AsyncOperation);
+            if (item._CreateParentDirectory) {
+              tStatistics.UpdateParentForCompletion(tinfo._destination, item.Parent, item.DestinationFileInfo.DirectoryName, this.TransferContext.AsyncOperation);
             } else if (item.Parent != null && !options.TransferDirectoriesAsItems) {
-              if (!item.SourceFileInfo.IsDirectory || !options.RecursiveCopy) {
+              if (!item.SourceFileInfo.IsDirectory || !options.Recursive) {
                 if (!TryCreateParentDirectory(item, tinfo)) {
                   UpdateBytesTransferInfo(item, bytesToCopy);
                   return 0;
@@ -887,7 +887,7 @@ namespace ComponentPro.IO {
 
             // The destination is looked up through the destination file system passed as the first
             // argument; only the attributes that the overwrite mode compares are requested.
-            FileInfoBase ffb = Transferrer.GetFile(tinfo.DestinationFileSystem, tinfo.SourceFileSystem, item.DestinationFileInfo.OriginalPath, overwriteMode, this.TransferContext.AsyncOperation);
+            FileInfoBase ffb = Transferrer.GetFile(tinfo._destination, tinfo._sourceItemList, item.DestinationFileInfo.OriginalPath, overwriteMode, this.TransferContext.AsyncOperation);
             // A null result means the destination file does not exist, so the copy proceeds as a
             // plain write.
             if (ffb == null) {
@@ -963,15 +963,15 @@ namespace ComponentPro.IO {
                     actions |= TransferConfirmNextActions.OverwriteFilesWithDifferentChecksums;
                   }
                   // Resuming is offered only if the source is larger than the destination and both file systems support it.
-                  if (item.SourceFileInfo.Length > ffb.Length && (tinfo.DestinationFileSystem.FileSystemFeatures & FileSystemFeatures.ResumeCopyFrom) != 0 &&
-                      (tinfo.SourceFileSystem.FileSystemFeatures & FileSystemFeatures.ResumeCopyTo) != 0)
+                  if (item.SourceFileInfo.Length > ffb.Length && (tinfo._destination.FileSystemFeatures & FileSystemFeatures.ResumeCopyFrom) != 0 &&
+                      (tinfo._sourceItemList.FileSystemFeatures & FileSystemFeatures.ResumeCopyTo) != 0)
                     actions |= TransferConfirmNextActions.ResumeFileTransfer;
                 }
 
-                TransferConfirmEventArgs conf = new TransferConfirmEventArgs(this.TransferContext.AsyncOperation, copyQuestion, item, tinfo.SourceFileSystem,
-                  item.SourceFileInfo, tinfo.DestinationFileSystem, ffb, TransferConfirmNextActions.Cancel, actions, null, TransferConfirmReason.FileAlreadyExists);
+                TransferConfirmEventArgs conf = new TransferConfirmEventArgs(this.TransferContext.AsyncOperation, copyQuestion, item, tinfo._sourceItemList,
+                  item.SourceFileInfo, tinfo._destination, ffb, TransferConfirmNextActions.Cancel, actions, null, TransferConfirmReason.FileAlreadyExists);
 
-                TransferConfirmEventArgs.RaiseEvent(conf);
+                TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(conf);
                 defaultNextAction = conf.NextAction;
                 // Retry repeats the existence check and asks again.
                 if (conf.NextAction == TransferConfirmNextActions.Retry)
@@ -988,7 +988,7 @@ namespace ComponentPro.IO {
                     }
                     throw new FileSystemException("Neither new name for the file nor renaming pattern is set.", null, FileSystemExceptionStatus.FileAlreadyExists);
                   }
-                  item.DestinationFileInfo.UpdateFullName(tinfo.DestinationFileSystem.CombinePath(item.DestinationFileInfo.DirectoryName, conf.NewName));
+                  item.DestinationFileInfo.UpdateFullName(tinfo._destination.CombinePath(item.DestinationFileInfo.DirectoryName, conf.NewName));
                   continue;
                 } else if (conf.NextAction == TransferConfirmNextActions.Cancel) {
                   item.State = TransferState.Canceled;
@@ -1023,7 +1023,7 @@ namespace ComponentPro.IO {
             break;
           }
 
-          if (!options.MoveByRenaming) {
+          if (!options.TryRenameDirectory) {
             // Resume transfer.
             if (defaultNextAction == TransferConfirmNextActions.ResumeFileTransfer) {
               if (fileExists == -1) {
@@ -1055,7 +1055,7 @@ namespace ComponentPro.IO {
               goto skip_file;
             }
 
-            tStatistics.InvokeFileTransferred();
+            tStatistics.UpdateByFileCopied();
             if (options.MoveFiles) {
               stateChanged = true;
               MoveFile(item, tinfo);
@@ -1077,7 +1077,7 @@ namespace ComponentPro.IO {
         } catch (Exception ex) {
           item.Error = ex;
           FileSystemOperationCanceledException canceledException = ex as FileSystemOperationCanceledException;
-          string excepMsg = string.Format(confReason == TransferConfirmReason.ChecksumCalculationFailed ? "Cannot calculate checksums for '{0}' and '{1}' file." : (options.MoveByRenaming ? "Failed to rename file '{0}' to '{1}'." : "Failed to copy file '{0}' to '{1}'."),
+          string excepMsg = string.Format(confReason == TransferConfirmReason.ChecksumCalculationFailed ? "Cannot calculate checksums for '{0}' and '{1}' file." : (options.TryRenameDirectory ? "Failed to rename file '{0}' to '{1}'." : "Failed to copy file '{0}' to '{1}'."),
             item.SourceFileInfo.FullName, item.DestinationFileInfo != null ? item.DestinationFileInfo.FullName : null);
           FileSystemException fsException = ex as FileSystemException;
           if (fsException == null || fsException.SourceItem == null || fsException.DestinationItem == null) {
@@ -1091,9 +1091,9 @@ namespace ComponentPro.IO {
           if (!stateChanged && canceledException == null) {
             // Give a chance to user to react, but exclude cancellation exceptions.
             TransferConfirmNextActions defaultNextAction = TransferConfirmNextActions.Retry | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Cancel;
-            TransferConfirmEventArgs conf = new TransferConfirmEventArgs(this.TransferContext.AsyncOperation, excepMsg, item, tinfo.SourceFileSystem ?? item.SourceFileInfo.FileSystem,
-              item.SourceFileInfo, tinfo.DestinationFileSystem ?? item.DestinationFileInfo.FileSystem, item.DestinationFileInfo, TransferConfirmNextActions.Cancel, defaultNextAction, ex, confReason);
-            TransferConfirmEventArgs.RaiseEvent(conf);
+            TransferConfirmEventArgs conf = new TransferConfirmEventArgs(this.TransferContext.AsyncOperation, excepMsg, item, tinfo._sourceItemList ?? item.SourceFileInfo.FileSystem,
+              item.SourceFileInfo, tinfo._destination ?? item.DestinationFileInfo.FileSystem, item.DestinationFileInfo, TransferConfirmNextActions.Cancel, defaultNextAction, ex, confReason);
+            TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(conf);
 
             switch (conf.NextAction) {
               case TransferConfirmNextActions.Skip:
@@ -1166,7 +1166,7 @@ namespace ComponentPro.IO {
 
             // Remove from lists.
             if (TransferContext.TransferStatistics.FileList != null)
-              TransferContext.TransferStatistics.FileList.RemoveItem(item);
+              TransferContext.TransferStatistics.FileList.MarkAsRemoved(item);
           }
         }
 
@@ -1210,7 +1210,7 @@ namespace ComponentPro.IO {
       return false;
     }
 
-    internal static void UpdateCompletedCount(ProgressFileItem newItem, ItemOperationArg arg, bool deleteEmptyDirectories, bool directorySkipped, bool includeRoot) {
+    internal static void UpdateCompletedCount(ProgressFileItem newItem, FileSystemOperation arg, bool deleteEmptyDirectories, bool directorySkipped, bool includeRoot) {
       // The root is neither removed nor counted unless it is itself part of the transfer.
       if ((!includeRoot && newItem.Level == RootLevel))
         return;
@@ -1218,11 +1218,12 @@ namespace ComponentPro.IO {
       // A directory is removed only when every entry counted at listing time has been handled;
       // success then advances the parent in turn.
       if (newItem.CurrentChildrenCount == newItem.ExpectedChildrenCount && deleteEmptyDirectories != false) {
-        arg.Item = newItem;
-        if (FileSystem.ExecuteItemOperation(arg)) {
+        arg.ProgressItem = newItem;
+        arg.SetSourcePath(newItem.SourceFileInfo.FullName);
+        if (FileSystem.ExecCommand(arg)) {
           if (!directorySkipped)
             if (!includeRoot || newItem.Level != RootLevel)
-              newItem.TransferStatistics.InvokeDirectoryTransferred();
+              newItem.TransferStatistics.UpdateByDirectoryCreated();
 
           if (newItem.Parent != null) {
             newItem.Parent.CurrentChildrenCount++;
@@ -1230,13 +1231,13 @@ namespace ComponentPro.IO {
             return;
           }
         } else if ((!directorySkipped && (!includeRoot || newItem.Level != RootLevel))) {
-          newItem.TransferStatistics.InvokeDirectorySkipped();
+          newItem.TransferStatistics.UpdateByDirectorySkip();
           return;
         }
       } else if (newItem.CurrentChildrenCount == newItem.ChildrenCount) {
         // Mark all empty item's parents as skipped.
         for (ProgressFileItem parent = newItem; parent != null && (includeRoot || parent.Level != RootLevel) && parent.CurrentChildrenCount == parent.ChildrenCount; parent = parent.Parent) {
-          newItem.TransferStatistics.InvokeDirectorySkipped();
+          newItem.TransferStatistics.UpdateByDirectorySkip();
           parent.State = TransferState.ItemSkipped;
         }
       }
@@ -1253,7 +1254,7 @@ namespace ComponentPro.IO {
     /// <param name="includeRoot"></param>
     internal void CheckDirectoryEmptiness(ProgressFileItem newItem, FileSystem fs, System.ComponentModel.AsyncOperation aop,
       bool confirm, bool directorySkipped, bool includeRoot) {
-      UpdateCompletedCount(newItem, new DeleteEmptyDirectoryArg(null, true, aop, fs, newItem, confirm), ((TransferOptions)(TransferContext.Options)).DeleteEmptyDirectories,
+      UpdateCompletedCount(newItem, new DeleteEmptyDirectoryOperation(null, true, aop, fs, newItem, confirm), ((TransferOptions)(TransferContext.Options)).DeleteEmptyDirectories,
         directorySkipped, includeRoot);
     }
 
@@ -1289,7 +1290,7 @@ namespace ComponentPro.IO {
 
       // Otherwise the thread waits for a resume and stops only if everyone else is still done by
       // then.
-      info.ResumeSignal.WaitOne();
+      info.mnlResume.WaitOne();
       if (AreAllThreadsInState(TransferThreadState.Stopped | TransferThreadState.Idle, info)) {
         info.State = TransferThreadState.Stopping;
       }
@@ -1353,12 +1354,12 @@ namespace ComponentPro.IO {
           if (result != 2)
             break;
           else {
-            WriteLine((ITraceSource)tinfo.SourceFileSystem, TraceEventType.Transfer,
+            WriteLine((ITraceSource)tinfo._sourceItemList, TraceEventType.Transfer,
                 String.Format("Transfer thread {0} paused by user. Waiting to process the canceled item again.",
                 tinfo.ThreadId));
             SignalThreadPause(tinfo);
 
-            WriteLine((ITraceSource)tinfo.SourceFileSystem, TraceEventType.Transfer,
+            WriteLine((ITraceSource)tinfo._sourceItemList, TraceEventType.Transfer,
                 String.Format("Transfer thread {0} waked up from a paused state. New state {1}",
                 tinfo.ThreadId, tinfo.State));
             if (tinfo.State == TransferThreadState.Stopping) {
@@ -1367,7 +1368,7 @@ namespace ComponentPro.IO {
             }
 
             // Pause caused a canceled operation, so the item is transferred again.
-            WriteLine((ITraceSource)tinfo.SourceFileSystem, TraceEventType.Transfer,
+            WriteLine((ITraceSource)tinfo._sourceItemList, TraceEventType.Transfer,
                 String.Format("Transfer thread {0} retry transferring file {1}",
                 tinfo.ThreadId, item.SourceFileInfo.FullName));
 
@@ -1378,7 +1379,7 @@ namespace ComponentPro.IO {
         if (stopRequested)
           continue;
 
-        tinfo.CurrentItem = null;
+        tinfo._currentItem = null;
         lock (TransferContext.Threads) {
           // Threads beyond the requested count retire here, after finishing an item, so a shrink
           // never interrupts a file in progress.

@@ -20,8 +20,8 @@ namespace ComponentPro.IO
 		{
 			// The file types are computed before the count check, so when it throws, the given
 			// conditions already have their Parent set to this instance.
-			this._conditions = ConvertConditionsParam( conditions );
-			this._fileTypes = CalculateFileTypes( this._conditions );
+			this._conditions = ResolveConditions( conditions );
+			this.m_FileTypes = CalculateFileTypes( this._conditions );
 			if ( _conditions.Length < 2 )
 				throw new ArgumentOutOfRangeException( "conditions", _conditions.Length, "An AndSearchCondition requires at least two conditions." );
 		}
@@ -123,16 +123,16 @@ namespace ComponentPro.IO
 			{
 				if ( _ConditionsUpdated )
 				{
-					_fileTypes = CalculateFileTypes( this._conditions );
+					m_FileTypes = CalculateFileTypes( this._conditions );
 					this._ConditionsUpdated = false;
 				}
-				return _fileTypes;
+				return m_FileTypes;
 			}
 			// Pushes the value down to every child condition, which overrides whatever types each
 			// child had.
 			set
 			{
-				this._fileTypes = value;
+				this.m_FileTypes = value;
 				SetConditionsFileTypes( this._conditions, value );
 			}
 		}

@@ -7,7 +7,7 @@ namespace ComponentPro.IO
 	/// <summary>
 	/// Represents a DiskFileSystem file info.
 	/// </summary>
-	public class DiskFileInfo : FileInfoBase
+	public partial class DiskFileInfo : FileInfoBase
 	{
 		internal DiskFileSystem _FileSystem;
 		string _FullName;
@@ -45,7 +45,7 @@ namespace ComponentPro.IO
 
 			this._FileSystem = fileSystem;
 
-			this._IsInitialized = OptionValue.True;
+			this._IsInitialized = OptionValue.Yes;
 			UpdateFullName( f.FullName );
 
 			SetValues( f );
@@ -112,7 +112,7 @@ namespace ComponentPro.IO
 			UpdateFullName( disk.GetFullPath( filepath ) );
 
 			this._FileSystem = disk;
-			this._IsFile = isFile ? OptionValue.True : OptionValue.False;
+			this._IsFile = isFile ? OptionValue.Yes : OptionValue.No;
 			this._IsInitialized = lazy;
 		}
 
@@ -191,9 +191,9 @@ namespace ComponentPro.IO
         /// </summary>
         private bool UpdateValues()
         {
-            if ( this._IsInitialized == OptionValue.True )
+            if ( this._IsInitialized == OptionValue.Yes )
                 return true;
-            if ( this._IsInitialized == OptionValue.False )
+            if ( this._IsInitialized == OptionValue.No )
                 return false;
 
             return Refresh( );
@@ -308,7 +308,7 @@ namespace ComponentPro.IO
 				// When the kind is already known or cannot be loaded, the cached flag decides.
 				// Otherwise the Directory attribute does.
 				if ( this._IsFile != default( OptionValue ) || !UpdateValues( ) )
-					return this._IsFile == OptionValue.True && !IsSymlink;
+					return this._IsFile == OptionValue.Yes && !IsSymlink;
 
 				return ( Attributes & System.IO.FileAttributes.Directory ) == 0;
 			}
@@ -323,7 +323,7 @@ namespace ComponentPro.IO
 			get
 			{
 				if ( this._IsFile != default( OptionValue ) || !UpdateValues( ) )
-					return this._IsFile == OptionValue.False && !IsSymlink;
+					return this._IsFile == OptionValue.No && !IsSymlink;
 
 				return ( Attributes & System.IO.FileAttributes.Directory ) == System.IO.FileAttributes.Directory;
 			}
@@ -397,7 +397,7 @@ namespace ComponentPro.IO
 			TimeSpan diff = ComponentPro.IO.FileSystem.CalculateTimeDiff( source.FileSystem, this._FileSystem );
 
 			// An item that was never loaded is refreshed first; a missing target throws.
-			if ( this._IsInitialized != OptionValue.True && !RefreshSync( asyncOp ) )
+			if ( this._IsInitialized != OptionValue.Yes && !RefreshSync( asyncOp ) )
 				throw new FileSystemItemNotFoundException( this );
 
 			// Each timestamp is written only when the source has one (not MinValue), and each
@@ -453,21 +453,21 @@ namespace ComponentPro.IO
 			if ( File.Exists( fullName ) )
 			{
 				fileSystemInfo = new System.IO.FileInfo( fullName );
-				this._IsFile = OptionValue.True;
+				this._IsFile = OptionValue.Yes;
 			}
 			else if ( Directory.Exists( fullName ) )
 			{
 				fileSystemInfo = new System.IO.DirectoryInfo( fullName );
-				this._IsFile = OptionValue.False;
+				this._IsFile = OptionValue.No;
 			}
 			else
 			{
-				this._IsInitialized = OptionValue.False;
+				this._IsInitialized = OptionValue.No;
 				return false;
 			}
 
 			SetValues( fileSystemInfo );
-			this._IsInitialized = OptionValue.True;
+			this._IsInitialized = OptionValue.Yes;
 			return true;
 		}
 

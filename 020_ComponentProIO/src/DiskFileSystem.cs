@@ -43,7 +43,7 @@ namespace ComponentPro.IO
     /// </item>
     /// </list>
     /// </remarks>
-    public class DiskFileSystem : FileSystem, IDiskCompatibleFileSystem
+    public partial class DiskFileSystem : FileSystem, IDiskCompatibleFileSystem
     {
         private const int DeleteDirectoryTimeoutMillis = 2000;
         private string cachedCurrentDirectory;
@@ -179,7 +179,7 @@ namespace ComponentPro.IO
         {
             DiskFileInfo dfInfo = new DiskFileInfo(path, isFile, this, OptionValue.No);
             // originalPath keeps the path as the caller gave it, before it was resolved.
-            dfInfo.originalPath = originalPath;
+            dfInfo._OriginalName = originalPath;
 
             return dfInfo;
         }
@@ -319,10 +319,10 @@ namespace ComponentPro.IO
             {
                 string fileName = files[i];
 
-                DiskFileInfo diskFileInfo = new DiskFileInfo(fileName, true, this);
+                DiskFileInfo diskFileInfo = new DiskFileInfo(fileName, true, this, OptionValue.Auto);
 
                 if (originalPath != null)
-                    diskFileInfo.originalPath = CombinePath(originalPath, FileSystemPath.GetFileName(fileName, DirectorySeparators));
+                    diskFileInfo._OriginalName = CombinePath(originalPath, FileSystemPath.GetFileName(fileName, DirectorySeparators));
 
                 if (searchCondition == null || 
                     searchCondition.Matches(diskFileInfo, basePath, MatchOptions.CheckFileType) == MatchResult.Yes)
@@ -333,10 +333,10 @@ namespace ComponentPro.IO
             {
                 string dirName = directories[i];
 
-                DiskFileInfo diskFileInfo = new DiskFileInfo(dirName, false, this);
+                DiskFileInfo diskFileInfo = new DiskFileInfo(dirName, false, this, OptionValue.Auto);
 
                 if (originalPath != null)
-                    diskFileInfo.originalPath = CombinePath(originalPath, FileSystemPath.GetFileName(dirName, DirectorySeparators));
+                    diskFileInfo._OriginalName = CombinePath(originalPath, FileSystemPath.GetFileName(dirName, DirectorySeparators));
 
                 // With AlwaysIncludeDirs every subdirectory is kept whatever the condition, so a
                 // recursive walk can still go down into it.
@@ -396,13 +396,13 @@ namespace ComponentPro.IO
             // Root forms accepted: a single separator, "c:", and "c:\" or "c:/".
             if (path != null)
             {
-                if (path.Length == 1 && FileSystemPath.StartsWith(path[0], DirectorySeparators))
+                if (path.Length == 1 && FileSystemPath.IsDirectorySeparator(path[0], DirectorySeparators))
                     return true;
 
                 if (path.Length == 2 && path[1] == ':')
                     return true;
 
-                if (path.Length == 3 && path[1] == ':' && FileSystemPath.StartsWith(path[2], DirectorySeparators))
+                if (path.Length == 3 && path[1] == ':' && FileSystemPath.IsDirectorySeparator(path[2], DirectorySeparators))
                     return true;
             }
 

@@ -202,7 +202,7 @@ namespace ComponentPro.IO
 		/// </summary>
 		internal FileSystemProgressEventArgs RaiseComparisonEvent(FileInfoBase sourceFile, FileInfoBase destFile, TransferState state)
 		{
-			ProgressFileItem stats = FileSystemTransferStatistics.CreateProgressFileItem(operation, null, sourceFile, null, null, 0, null, destFile, null, null, 0, 0);
+			ProgressFileItem stats = FileSystemTransferStatistics.CreateStreamItem(operation, null, sourceFile, null, null, 0, null, destFile, null, null, 0, 0);
 			var e = new FileSystemProgressEventArgs(operation, state, stats);
 			FileSystemProgressEventArgs.RaiseEvent(e);
 			return e;
@@ -224,7 +224,7 @@ namespace ComponentPro.IO
 				{
 					FileSystemProgressEventArgs e = RaiseComparisonEvent(masterFile, targetFile, state);
 
-					if (e.OverrideComparisonResult)
+					if (e.comparisonResultChanged)
 					{
 						// The flag is kept so OnCompareFiles can skip targets whose result a
 						// handler already fixed.

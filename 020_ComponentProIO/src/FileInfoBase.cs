@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.ComponentModel;
-using ComponentPro.Globalization;
 using System.Collections.Generic;
 
 namespace ComponentPro.IO
@@ -329,7 +328,7 @@ namespace ComponentPro.IO
             // The string overloads match against Name only and never against FullName, so a
             // directory part in the pattern is matched against the bare name. This overload is
             // case-insensitive, because it passes true to the ignoreCase argument.
-            return StringTools.Matches(pattern, Name, true);
+            return WildcardMatcher.IsMatch(pattern, Name, true);
         }
 
         /// <summary>
@@ -370,7 +369,7 @@ namespace ComponentPro.IO
 		/// <returns>True if the file path matches the pattern, false otherwise. </returns>
 		public bool Matches(string pattern, bool ignoreCase)
         {
-            return StringTools.Matches(pattern, Name, ignoreCase);
+            return WildcardMatcher.IsMatch(pattern, Name, ignoreCase);
         }
 
         /// <summary>
@@ -507,7 +506,7 @@ namespace ComponentPro.IO
                 throw new InvalidOperationException("The item must be a file.");
             if (overwriteIfExists == false && destinationFileInfo.Exists)
                 throw new FileSystemItemAlreadyExistsException(destinationFileInfo);
-            ProgressFileItem item = FileSystemTransferStatistics.CreateItemToTransfer(null,
+            ProgressFileItem item = FileSystemTransferStatistics.CreateStreamItem(null,
                 this.FileSystem, this, null, null, 0, destinationFileInfo.FileSystem, destinationFileInfo,
                 null, null, 0, -1);
             return FileSystem.CopyToSync(item, null);
@@ -616,7 +615,7 @@ namespace ComponentPro.IO
             if (IsFile == false)
                 throw new InvalidOperationException("The item must be a file.");
             using (MemoryStream inputStream = new MemoryStream(data))
-                return FileSystem.CopyFromSync(inputStream, 0, FileSystem, this, null, 0, -1, null);
+                return FileSystem.CopyFromStream(inputStream, 0, FileSystem, this, null, 0, -1, null);
         }
 
         /// <summary>
@@ -645,7 +644,7 @@ namespace ComponentPro.IO
             // Only the encoded bytes are written; no byte-order mark is added by this code.
             byte[] bytes = encoding.GetBytes(data);
             using (MemoryStream inputStream = new MemoryStream(bytes))
-                return FileSystem.CopyFromSync(inputStream, 0, FileSystem, this, null, 0, -1, null);
+                return FileSystem.CopyFromStream(inputStream, 0, FileSystem, this, null, 0, -1, null);
         }
 
         /// <summary>
@@ -662,7 +661,7 @@ namespace ComponentPro.IO
             if (IsFile == false)
                 throw new InvalidOperationException("The item must be a file.");
 
-            return FileSystem.CopyFromSync(inputStream, 0, FileSystem, this, null, 0, -1, null);
+            return FileSystem.CopyFromStream(inputStream, 0, FileSystem, this, null, 0, -1, null);
         }
 
 		/// <summary>
@@ -750,7 +749,7 @@ namespace ComponentPro.IO
             {
                 // Only the directory part is used. The root has no parent: that is when the split
                 // gives an empty directory, or the same path back.
-                FileSystemPath.SplitIntoDirectoryPathAndName(FullName, FileSystem.DirectorySeparators, out string parentFolderPath, out _);
+                FileSystemPath.SplitPath(FullName, FileSystem.DirectorySeparators, out string parentFolderPath, out _);
                 if (parentFolderPath.Length == 0 || parentFolderPath == FullName)
                     return null;
                 return FileSystem.CreateFileInfo(parentFolderPath);
@@ -809,7 +808,7 @@ namespace ComponentPro.IO
         {
             // GetFiles, GetFolders and GetItems differ only in the file-type filter they pass. No
             // found-item callback and no async context are given.
-            return FileSystem.GetChildrenSync(FullName, recursive, SearchConditionFileTypes.File, searchCondition, null, null);
+            return FileSystem.SearchImpl(FullName, recursive, SearchConditionFileTypes.File, searchCondition, null, null);
         }
 
         /// <summary>
@@ -825,7 +824,7 @@ namespace ComponentPro.IO
         /// an empty collection if no folder is found. </returns>
         public FileInfoCollection GetFolders(bool recursive, SearchCondition searchCondition)
         {
-			return FileSystem.GetChildrenSync(FullName, recursive, SearchConditionFileTypes.Directory, searchCondition, null, null);
+			return FileSystem.SearchImpl(FullName, recursive, SearchConditionFileTypes.Directory, searchCondition, null, null);
 		}
 
         /// <summary>
@@ -841,7 +840,7 @@ namespace ComponentPro.IO
         /// an empty collection if no item is found. </returns>
         public FileInfoCollection GetItems(bool recursive, SearchCondition searchCondition)
         {
-            return FileSystem.GetChildrenSync(FullName, recursive, SearchConditionFileTypes.Any, searchCondition, null, null);
+            return FileSystem.SearchImpl(FullName, recursive, SearchConditionFileTypes.Any, searchCondition, null, null);
         }
     }
 }

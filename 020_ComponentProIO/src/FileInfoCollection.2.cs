@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
-using ComponentPro.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -188,7 +187,7 @@ namespace ComponentPro.IO
         {
             // The non-generic enumerator is adapted, so a subclass only needs to implement
             // GetEnumeratorInternal.
-            return EnumeratorTools.ToGenericEnumerator<FileInfoBase>(GetEnumeratorInternal());
+            return EnumeratorHelper.Cast<FileInfoBase>(GetEnumeratorInternal());
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -117,7 +117,7 @@ namespace ComponentPro.IO
 
 		#region Typed overloads
 
-		internal override IEnumerator GetEnumerator_()
+		internal override IEnumerator GetEnumeratorInternal()
 		{
 			return this.itemList.GetEnumerator();
 		}
@@ -210,7 +210,7 @@ namespace ComponentPro.IO
 				// AddRange skips the name index, so items added this way cannot be found by name
 				// and Contains(string) reports false for them.
 				for (int i = 0; i < c.Count; i++)
-					this.itemList.Add(c.MyGet(i));
+					this.itemList.Add(c.GetInternal(i));
 			}
 		}
 
@@ -251,7 +251,7 @@ namespace ComponentPro.IO
 		/// <summary>
 		/// Removes the specified item from the list.
 		/// </summary>
-		internal override bool MyRemove(FileInfoBase item)
+		internal override bool RemoveInternal(FileInfoBase item)
 		{
 			lock (this.itemList)
 			{
@@ -276,7 +276,7 @@ namespace ComponentPro.IO
 		/// </summary>
 		public bool Remove(TFileInfo item)
 		{
-			return MyRemove(item);
+			return RemoveInternal(item);
 		}
 
 		/// <summary>
@@ -332,7 +332,7 @@ namespace ComponentPro.IO
 		/// Sets the entry at the specified index.
 		/// 0-based.
 		/// </summary>
-		internal override void MySet(int index, FileInfoBase value)
+		internal override void SetInternal(int index, FileInfoBase value)
 		{
 			// Setting by index has no lock, unlike Add and Remove.
 			if (value == null)
@@ -353,7 +353,7 @@ namespace ComponentPro.IO
 		/// Gets an entry at the specified index.
 		/// 0-based.
 		/// </summary>
-		internal override FileInfoBase MyGet(int index)
+		internal override FileInfoBase GetInternal(int index)
 		{
 			return (FileInfoBase)this.itemList[index];
 		}
@@ -361,7 +361,7 @@ namespace ComponentPro.IO
 		/// <summary>
 		/// Gets a file item with the specified name.
 		/// </summary>
-		internal override FileInfoBase MyGet(string name)
+		internal override FileInfoBase GetInternal(string name)
 		{
 			// Returns null when the name is unknown; Hashtable keys compare names with exact,
 			// case-sensitive ordinal comparison.
@@ -380,7 +380,7 @@ namespace ComponentPro.IO
 			}
 			set
 			{
-				this.MySet(index, value);
+				this.SetInternal(index, value);
 			}
 		}
 
@@ -467,7 +467,7 @@ namespace ComponentPro.IO
 					"searchPattern");
 
 			// Rejects characters the path helper treats as invalid before building the mask regex.
-			if (searchPattern.IndexOfAny(FileSystemPath.unacceptablePathChars) >= 0)
+			if (searchPattern.IndexOfAny(FileSystemPath.invalidPathChars) >= 0)
 				throw new ArgumentException("Illegal characters in mask.", "searchPattern");
 
 			Regex regExp = FileSystemPath.MaskToRegex(searchPattern, caseSensitive);

@@ -262,14 +262,14 @@ namespace ComponentPro.IO {
             string mainSeparator = separators[0].ToString();
             // Discover keeps a leading separator only if the input had one. This is read before
             // trimming, which could remove it.
-            bool leadingSeparator = persistLeadingSeparator == OptionValue.Enable || (persistLeadingSeparator == OptionValue.Discover && Array.IndexOf<char>(separators, path[0]) >= 0);
+            bool leadingSeparator = persistLeadingSeparator == OptionValue.Yes || (persistLeadingSeparator == OptionValue.Auto && Array.IndexOf<char>(separators, path[0]) >= 0);
             int originalLength = path.Length;
             path = path.TrimEnd(separators);
             if (path.Length == 0) {
                 return mainSeparator;
             }
             // The end separator is discovered by comparing lengths before and after TrimEnd.
-            bool endSeparator = persistEndSeparator == OptionValue.Enable || (persistEndSeparator == OptionValue.Discover && path.Length < originalLength);
+            bool endSeparator = persistEndSeparator == OptionValue.Yes || (persistEndSeparator == OptionValue.Auto && path.Length < originalLength);
 
             int unresolvedParents = 0;
             List<string> segments = new List<string>();
@@ -492,7 +492,7 @@ namespace ComponentPro.IO {
         /// <param name="separators">The directory separator characters.</param>
         /// <returns>The normalized path.</returns>
         public static string NormalizePath(string path, char[] separators) {
-            return NormalizePath(path, separators, false, OptionValue.Discover, OptionValue.Discover);
+            return NormalizePath(path, separators, false, OptionValue.Auto, OptionValue.Auto);
         }
 
         /// <summary>
@@ -553,10 +553,10 @@ namespace ComponentPro.IO {
             // A path that starts with a separator is absolute and ignores currentPath. Otherwise
             // it is appended to currentPath and the result is normalized.
             if (Array.IndexOf<char>(separators, path[0]) >= 0) {
-                return NormalizePathImpl(path, separators, normalizeSpecialDirs, OptionValue.Discover, persistEndSeparator ? OptionValue.Discover : OptionValue.Disable);
+                return NormalizePathImpl(path, separators, normalizeSpecialDirs, OptionValue.Auto, persistEndSeparator ? OptionValue.Auto : OptionValue.No);
             }
             else {
-                return NormalizePathImpl(currentPath + separators[0].ToString() + path, separators, normalizeSpecialDirs, OptionValue.Discover, persistEndSeparator ? OptionValue.Discover : OptionValue.Disable);
+                return NormalizePathImpl(currentPath + separators[0].ToString() + path, separators, normalizeSpecialDirs, OptionValue.Auto, persistEndSeparator ? OptionValue.Auto : OptionValue.No);
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using ComponentPro.Globalization;
 
 namespace ComponentPro.IO
 {
@@ -42,11 +41,11 @@ namespace ComponentPro.IO
 			currentProgressFile.State = state;
 			if (state == TransferState.Copying)
 				currentProgressFile.TransferStatistics.TotalBytesTransferred += bytesSinceLastEvent;
-			currentProgressFile.bytesTransferred = bytesTransferred;
+			currentProgressFile.BytesTransferred = bytesTransferred;
 			this.lastBytesTransferred = bytesSinceLastEvent;
 			// Called last so the timing sample sees the byte count just stored, which
 			// RemainingTime and BytesPerSecond read.
-			currentProgressFile.UpdateTime();
+			currentProgressFile.ComputeBytesPerSecond();
 		}
 
         #region Internal constructors
@@ -111,7 +110,7 @@ namespace ComponentPro.IO
 		/// property is valid only for Copying state.
 		/// </summary>
 		/// <seealso cref="RemainingTime"/>
-		public TimeSpan TotalRemainingTime => ProgressFileItem.CalculateRemainingTime(
+		public TimeSpan TotalRemainingTime => ProgressFileItem.CalculateRemaining(
             TransferStatistics.TotalBytes, TransferStatistics.TotalBytesTransferred, BytesPerSecond);
 
         /// <summary>
@@ -439,7 +438,7 @@ namespace ComponentPro.IO
 		/// Gets a reference to the transfer statics class to get total 
 		/// transferrd bytes, total bytes, remaining time, total remaining time. 
 		/// </summary>
-		public FileSystemTransferStatistics TransferStatistics => currentProgressFile.Owner.Statistics;
+		public FileSystemTransferStatistics TransferStatistics => currentProgressFile.Owner._Statistics;
 
         /// <summary>
 		/// Returns the current file progress information. 

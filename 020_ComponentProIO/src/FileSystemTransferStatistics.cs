@@ -59,7 +59,7 @@ namespace ComponentPro.IO
 		private long bytesPerSecond;
 		private Exception lastException;
 		private ProgressFileList fileList;
-		private Transferrer.TransferInfo globalTransferInfo;
+		private Transferrer.Context globalTransferInfo;
 		private MultiFileOperationOptions options;
 		private EventHandler<FileSystemProgressEventArgs> progress;
 		private EventHandler<TransferConfirmEventArgs> transferConfirm;
@@ -202,7 +202,7 @@ namespace ComponentPro.IO
 						}
 						prev = child;
 						index++;
-					} else if (Options.Recursive && FileSystem.CanTransferDirectory(Options.SearchCondition, fi, globalTransferInfo.useFilter, false)) {
+					} else if (Options.Recursive && FileSystem.CanTransferDirectory(Options.SearchCondition, fi, globalTransferInfo.SourcePath, false)) {
 						child = CreateProgressItem(ao, start + index, fileSystem, dstFs, ref fi
 							, parent, null, createDirectory, false);
 						if (prev != null) {
@@ -331,8 +331,8 @@ namespace ComponentPro.IO
 				// relative result is put under the job's destination root only when custom
 				// destination paths are in use.
 				string destinationPath = destinationFileSystem.CombinePath(destinationDirectoryPath ?? ownerItem.DestinationFileInfo.OriginalPath, sourceItem.Name);
-				string destFullPath = destinationFileSystem.IsPathRooted(destinationPath) || !globalTransferInfo.useCustomDestinationPaths
-					? destinationPath : destinationFileSystem.CombinePath(globalTransferInfo.destinationPath, destinationPath);
+				string destFullPath = destinationFileSystem.IsPathRooted(destinationPath) || !globalTransferInfo.ReplacePrefix
+					? destinationPath : destinationFileSystem.CombinePath(globalTransferInfo.DestinationPath, destinationPath);
 				destinationItem.DestinationFileInfo = destinationFileSystem.CreateFileInfo(destFullPath, destinationPath, sourceItem.IsFile);
 			}
 			// A position of -1 appends; any other value inserts at that index and moves later
@@ -354,7 +354,7 @@ namespace ComponentPro.IO
 				ProgressFileItem ownerItem, FileInfoBase sourceItem, bool createDirectory, SingularProgressHandler singularProgressHandler, AsyncOperation ao) {
 			// A cancel request on either file system stops the build before another item is
 			// created.
-			if (destinationFileSystem != null && destinationFileSystem.IsCancellationPending() || sourceFileSystem.IsCancellationPending()) {
+			if (destinationFileSystem != null && destinationFileSystem.IsCanceling() || sourceFileSystem.IsCanceling()) {
 				throw new FileSystemOperationCanceledException("The operation was canceled.", sourceItem);
 			}
 			ProgressFileItem pfd = CreateProgressItem(ao, position, sourceFileSystem, destinationFileSystem, ref sourceItem
@@ -369,13 +369,13 @@ namespace ComponentPro.IO
 
 		private ProgressFileItem CreateDirectoryProgressItem(int position, FileSystem sourceFileSystem, FileSystem destinationFileSystem,
 				ProgressFileItem ownerItem, FileInfoBase sourceItem, bool createDirectory, SingularProgressHandler singularProgressHandler, AsyncOperation ao) {
-			if (destinationFileSystem != null && destinationFileSystem.IsCancellationPending() || sourceFileSystem.IsCancellationPending()) {
+			if (destinationFileSystem != null && destinationFileSystem.IsCanceling() || sourceFileSystem.IsCanceling()) {
 				throw new FileSystemOperationCanceledException("The operation was canceled.", sourceItem);
 			}
 			var parent = new ProgressFileItem(sourceItem, ownerItem, false);
 			if (createDirectory && destinationFileSystem != null) {
 				var destinationPath = destinationFileSystem.CombinePath(ownerItem.DestinationFileInfo.OriginalPath, sourceItem.Name);
-				string destFullPath = destinationFileSystem.CombinePath(ownerItem.TransferStatistics.globalTransferInfo.destinationPath, destinationPath);
+				string destFullPath = destinationFileSystem.CombinePath(ownerItem.TransferStatistics.globalTransferInfo.DestinationPath, destinationPath);
 				parent.DestinationFileInfo = destinationFileSystem.CreateFileInfo(destFullPath, destinationPath, sourceItem.IsFile);
 			}
 			if (position != -1) {
@@ -407,7 +407,7 @@ namespace ComponentPro.IO
 				sourceFileSystem, owner.SourceFileInfo, destinationFileSystem, owner.DestinationFileInfo,
 				TransferConfirmNextActions.Cancel, TransferConfirmNextActions.Retry | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Cancel, exception,
 				TransferConfirmReason.DirectoryStructureRetrievalFailed);
-			TransferConfirmEventArgs.RaiseEvent(raw);
+			TransferConfirmEventArgs.RaiseTransferConfirmAndUpdateStats(raw);
 			if (raw.NextAction == TransferConfirmNextActions.Retry) {
 				return REPEAT_FAILED_CALL;
 			}
@@ -442,7 +442,7 @@ namespace ComponentPro.IO
 							singularProgressHandler(ownerItem);
 						}
 						try {
-							fiCollection = sourceFileSystem.ListDirectorySync(sourcePath, globalTransferInfo.useFilter, Options.SearchCondition,
+							fiCollection = sourceFileSystem.ListDirectorySync(sourcePath, globalTransferInfo.SourcePath, Options.SearchCondition,
 								FileSystem.GetFetchingCondition(true, Options.Recursive, Options.SearchCondition), ao);
 							// When the listing of the root path holds exactly one file with the
 							// same name as the path, the path named a file rather than a
@@ -455,7 +455,7 @@ namespace ComponentPro.IO
 									if (file != null && file.IsFile) {
 										fiCollection.Clear();
 										fiCollection.Add(file);
-										globalTransferInfo.destinationPathIfFilePath = sourceFileSystem.GetDirectoryName(globalTransferInfo.destinationPathIfFilePath);
+										globalTransferInfo.OriginalDestinationPath = sourceFileSystem.GetDirectoryName(globalTransferInfo.OriginalDestinationPath);
 										break;
 									}
 								}
@@ -472,7 +472,7 @@ namespace ComponentPro.IO
 								if (file != null && file.IsFile) {
 									fiCollection = sourceFileSystem.CreateItemCollection();
 									fiCollection.Add(file);
-									globalTransferInfo.destinationPathIfFilePath = sourceFileSystem.GetDirectoryName(globalTransferInfo.destinationPathIfFilePath);
+									globalTransferInfo.OriginalDestinationPath = sourceFileSystem.GetDirectoryName(globalTransferInfo.OriginalDestinationPath);
 									break;
 								}
 							}
@@ -511,7 +511,7 @@ namespace ComponentPro.IO
 								prev.NextSibling = pFine;
 							}
 							prev = pFine;
-						} else if (Options.Recursive && FileSystem.CanTransferDirectory(Options.SearchCondition, fiChild, globalTransferInfo.useFilter, false)) {
+						} else if (Options.Recursive && FileSystem.CanTransferDirectory(Options.SearchCondition, fiChild, globalTransferInfo.SourcePath, false)) {
 							pFine = CreateDirectoryProgressItem(position, sourceFileSystem, destinationFileSystem
 								, ownerItem, fiChild, createDirectory, singularProgressHandler, ao);
 							if (prev != null) {
@@ -563,8 +563,8 @@ namespace ComponentPro.IO
 				itemsToTransfer = new List<FileInfoBase>();
 				foreach (object itemObject in sourceFilesToTransfer) {
 					var itemPath = itemObject as String;
-					if (sourceFileSystem.IsCancellationPending()) {
-						throw new FileSystemOperationCanceledException("The operation was canceled.", null);
+					if (sourceFileSystem.IsCanceling()) {
+						throw new FileSystemOperationCanceledException("The operation was canceled.", (FileInfoBase)null);
 					}
 					FileInfoBase item;
 					if (itemPath != null) {
@@ -574,7 +574,7 @@ namespace ComponentPro.IO
 							throw new ArgumentException("Source file list contains an empty file name.");
 						}
 						if (!sourceFileSystem.IsPathRooted(itemPath)) {
-							itemPath = FileSystemPath.CombinePath(sourceBasePath, itemPath, sourceFileSystem.DirectorySeparators);
+							itemPath = FileSystemPath.Combine(sourceBasePath, itemPath, sourceFileSystem.DirectorySeparators);
 						}
 						item = sourceFileSystem.GetItemInfoSync(itemPath, sourceFileSystem.FileInfoPartsToGetBeforeTransferring, ao);
 						if (item == null) {
@@ -586,7 +586,7 @@ namespace ComponentPro.IO
 							throw new ArgumentException("Source file list must comprise paths in String and FileInfoBase instances.");
 						}
 						if (!sourceFileSystem.IsPathRooted(item.FullName)) {
-							item.UpdateFullName(FileSystemPath.CombinePath(sourceBasePath, item.OriginalPath, sourceFileSystem.DirectorySeparators));
+							item.UpdateFullName(FileSystemPath.Combine(sourceBasePath, item.OriginalPath, sourceFileSystem.DirectorySeparators));
 						}
 					}
 					itemsToTransfer.Add(item);
@@ -604,7 +604,7 @@ namespace ComponentPro.IO
 				// The base item is a placeholder for the root directory rather than a real
 				// transfer entry; it starts in the DirectoryCreated state so it is never created
 				// or counted as skipped.
-				baseItem.SourceLength = -2L;
+				baseItem._length = -2L;
 			} else {
 				baseItem = null;
 			}
@@ -619,7 +619,7 @@ namespace ComponentPro.IO
 					// A trailing separator is removed so that exactly one separator can be added
 					// back in the prefix test. For example, "/data/" becomes "/data", and an item
 					// must then contain "/data/" under one of the supported separators.
-					sourceBasePath2 = sourceBasePathLength > 0 && FileSystemPath.IsSeparatorChar(sourceBasePath[sourceBasePathLength - 1], sourceFileSystem.DirectorySeparators)
+					sourceBasePath2 = sourceBasePathLength > 0 && FileSystemPath.IsDirectorySeparator(sourceBasePath[sourceBasePathLength - 1], sourceFileSystem.DirectorySeparators)
 						? sourceBasePath.Substring(0, sourceBasePathLength - 1) : sourceBasePath;
 				} else {
 					sourceBasePath2 = null;
@@ -630,7 +630,7 @@ namespace ComponentPro.IO
 				for (int i = itemsToTransfer.Count - 1; i >= 0; i--) {
 					FileInfoBase itemInfo = itemsToTransfer[i];
 					if (itemInfo != null) {
-						if (sourceFileSystem.IsCancellationPending()) {
+						if (sourceFileSystem.IsCanceling()) {
 							throw new FileSystemOperationCanceledException("The operation was canceled.", itemInfo);
 						}
 						if (sourceBasePath2 != null && sourceFileSystem.IsPathRooted(itemInfo.FullName)) {
@@ -652,13 +652,13 @@ namespace ComponentPro.IO
 						if (createDirectory) {
 							string parentPath = itemInfo.DirectoryName;
 							if (destinationPath != null) {
-								string sourceBasePath3 = globalTransferInfo.sourcePath ?? sourceBasePath;
-								if (sourceBasePath3 != null && sourceFileSystem.StartsWith(parentPath, sourceBasePath3)) {
+								string sourceBasePath3 = globalTransferInfo.SourcePath ?? sourceBasePath;
+								if (sourceBasePath3 != null && sourceFileSystem.IsSubPathOf(parentPath, sourceBasePath3)) {
 									int index = sourceBasePath3.Length;
 									// Separators after the base prefix are skipped so the rest is
 									// relative. For example, base "/src" and parent "/src/a/b"
 									// give "a/b", which is then put under the destination path.
-									for (; index < parentPath.Length && FileSystemPath.IsSeparatorChar(parentPath[index], sourceFileSystem.DirectorySeparators); index++) {
+									for (; index < parentPath.Length && FileSystemPath.IsDirectorySeparator(parentPath[index], sourceFileSystem.DirectorySeparators); index++) {
 									}
 									string rest = parentPath.Substring(index);
 									destinationPath2 = destinationFileSystem.NormalizePath(destinationFileSystem.CombinePath(destinationPath, rest));
@@ -687,6 +687,7 @@ namespace ComponentPro.IO
 					}
 				}
 			}
+			FileList.ItemsListed = true;
 			FileSystemProgressEventArgs e2 = baseItem != null ? new FileSystemProgressEventArgs(ao
 				, TransferState.DirectoryStructureBuilt, baseItem)
 				: new FileSystemProgressEventArgs(ao, TransferState.DirectoryStructureBuilt, this);
@@ -811,7 +812,7 @@ namespace ComponentPro.IO
 			pfd.DestinationStream = destinationStream;
 			pfd.DestinationFileInfo = destinationFileInfo;
 			pfd.DestinationOffset = destinationStreamOffset;
-			pfd.SourceLength = length;
+			pfd._length = length;
 			fstats.FileList.Add(pfd);
 			fstats.totalBytes = pfd.Length;
 			fstats.totalFiles = 1;
@@ -904,7 +905,7 @@ namespace ComponentPro.IO
 					UpdateByFileSkip(length);
 				}
 			}
-			var e = new FileSystemProgressEventArgs(globalTransferInfo == null ? (AsyncOperation)null : globalTransferInfo.ownerOperation
+			var e = new FileSystemProgressEventArgs(globalTransferInfo == null ? (AsyncOperation)null : globalTransferInfo.AsyncOperation
 				, TransferState.ItemSkipped, item);
 			FileSystemProgressEventArgs.RaiseEvent(e);
 			if (item.Parent != null) {
@@ -1285,7 +1286,7 @@ namespace ComponentPro.IO
 			}
 		}
 
-		internal Transferrer.TransferInfo GlobalTransferInfo {
+		internal Transferrer.Context GlobalTransferInfo {
 			get { return globalTransferInfo; }
 			set { globalTransferInfo = value; }
 		}

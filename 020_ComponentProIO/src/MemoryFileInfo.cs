@@ -915,7 +915,7 @@ namespace ComponentPro.IO
                 {
                     // A missing file is registered in the table only when its contents are being
                     // replaced, which is how new files come into being.
-                    _fs.AddFileInfo( this );
+                    _fs.RegisterItem( this );
                 }
                 else
                 {

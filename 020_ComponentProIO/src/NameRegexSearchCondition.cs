@@ -144,9 +144,9 @@ namespace ComponentPro.IO
             // The directory comes from OriginalPath, not FullName. Both the directory mask and the
             // regex must match; basePath is not used.
             char[] sepChars = file.FileSystem.DirectorySeparators;
-            FileSystemPath.SplitIntoDirectoryPathAndName(file.OriginalPath, file.FileSystem.DirectorySeparators,
+            FileSystemPath.SplitPath(file.OriginalPath, file.FileSystem.DirectorySeparators,
                 out string path, out string dummy);
-            if (!StringTools.PathMatchesDirectoryMask(this.directoryPathMask, path, sepChars, true) ||
+            if (!WildcardMatcher.IsPathMatch(this.directoryPathMask, path, sepChars, true) ||
                 regex.Match(file.Name).Success == false)
                 return MatchResult.No;
             return MatchResult.Yes;

@@ -6,7 +6,7 @@ namespace ComponentPro.IO {
 	/// <summary>
 	/// Matches a file or directory with the specified name or masks.
 	/// </summary>
-	public class NameSearchCondition : SearchCondition {
+	public partial class NameSearchCondition : SearchCondition {
 		/// <summary>
 		/// When fileMasks is null, every name matches. When directoryPathMasks is null, any folder
 		/// matches.
@@ -98,7 +98,7 @@ namespace ComponentPro.IO {
 				if (subdirCheckIndex != -1 && fileMasks.Length == 2) {
 					this.fileMasks = null;
 					path = pattern;
-					profileInfo |= ProfileInfo.MatchesEverythingIfFile;
+					_flags |= SearchConditionFlags.DontBreakOnMatchFailure;
 				}
 				else {
 					if (subdirCheckIndex != -1) {
@@ -119,7 +119,7 @@ namespace ComponentPro.IO {
 			}
 			if (path.Length > 0) {
 				directoryPathMasks = new List<string>(new string[] { path });
-				profileInfo |= ProfileInfo.AppliesToDirectories;
+				_flags |= SearchConditionFlags.Directory;
 			}
 			else {
 				directoryPathMasks = null;
@@ -146,7 +146,7 @@ namespace ComponentPro.IO {
 			this.fileMasks = fileMasks != null ? new List<string>(fileMasks) : null;
 			if (directoryPathMasks != null && directoryPathMasks.Length != 0) {
 				this.directoryPathMasks = new List<string>(directoryPathMasks);
-				profileInfo |= ProfileInfo.AppliesToDirectories;
+				_flags |= SearchConditionFlags.Directory;
 			}
 			else {
 				this.directoryPathMasks = null;
@@ -189,7 +189,7 @@ namespace ComponentPro.IO {
 
 			// we validate only for usual *. cases
 			if (String.IsNullOrEmpty(fileMask) || (fileMask.Length == 1 && fileMask[0] == '*') || (fileMask.Length == 3 && fileMask[0] == '*' && fileMask[1] == '.' && fileMask[2] == '*')) {
-				profileInfo |= ProfileInfo.MatchesEverythingIfFile;
+				_flags |= SearchConditionFlags.DontBreakOnMatchFailure;
 			}
 		}
 
@@ -220,7 +220,7 @@ namespace ComponentPro.IO {
             bool matchBasePath = (options & MatchOptions.MatchBasePath) != 0;
             if (file.IsDirectory) {
                 // special case for directories
-				if ((SearchConditionFileTypes & SearchConditionFileTypes.Directory) != 0) {
+				if ((FileTypes & SearchConditionFileTypes.Directory) != 0) {
                     // Directories match by name alone when no path masks are set.
                     if (directoryPathMasks == null) {
 						if (MatchName(file.Name)) {
@@ -289,7 +289,7 @@ namespace ComponentPro.IO {
 					}
 				}
 			}
-			else if (SearchConditionFileTypes == SearchConditionFileTypes.Directory) {
+			else if (FileTypes == SearchConditionFileTypes.Directory) {
 				// another special case for directories
 				string parentPath = file.FileSystem.GetDirectoryName(file.OriginalPath);
 				bool pathMatched = true;
@@ -364,7 +364,7 @@ namespace ComponentPro.IO {
 			}
 			for (int i = 0; i < fileMasks.Count; i++) {
 				string fileMask = fileMasks[i];
-				if (StringMethods.IsMatch(fileMask, name, ignoreCase)) {
+				if (WildcardMatcher.IsMatch(fileMask, name, ignoreCase)) {
 					return true;
 				}
 			}
@@ -381,7 +381,7 @@ namespace ComponentPro.IO {
 			string toMatch;
 			if (basePath == null) {
 				while (true) {
-					if (StringMethods.IsMatch(pathMask, origPath, fileSystem.DirectorySeparators, ignoreCase)) {
+					if (WildcardMatcher.IsPathMatch(pathMask, origPath, fileSystem.DirectorySeparators, ignoreCase)) {
 						if (!isBasePathMatch) {
 							return MatchResult.Yes;
 						}
@@ -405,7 +405,7 @@ namespace ComponentPro.IO {
 				while (true) {
 					// Rooted masks, or items outside basePath, compare against the full path.
 					// Otherwise the path relative to basePath is used.
-					if (fileSystem.IsPathRooted(pathMask) || !fileSystem.StartsWithBasePath(origPath, basePath)) {
+					if (fileSystem.IsPathRooted(pathMask) || !fileSystem.IsSubPathOf(origPath, basePath)) {
 						if (String.Compare(origPath, basePath, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) == 0) {
 							// The base folder itself matches only a mask made of a lone separator.
 							// Any other mask compares against an empty string.
@@ -424,9 +424,9 @@ namespace ComponentPro.IO {
 							toMatch = origPath;
 					}
 					else {
-						toMatch = fileSystem.GetRelativePath(origPath, basePath);
+						toMatch = fileSystem.SubPathFromParent(origPath, basePath);
 					}
-					if (StringMethods.IsMatch(pathMask, toMatch, fileSystem.DirectorySeparators, ignoreCase)) {
+					if (WildcardMatcher.IsPathMatch(pathMask, toMatch, fileSystem.DirectorySeparators, ignoreCase)) {
 						if (!isBasePathMatch) {
 							return MatchResult.Yes;
 						}
@@ -461,7 +461,7 @@ namespace ComponentPro.IO {
 			}
 			// check if the file matches any of the file masks
 			for (int i = 0; i < fileMasks.Count; i++) {
-				if (StringMethods.IsMatch(fileMasks[i], fileName, ignoreCase)) {
+				if (WildcardMatcher.IsMatch(fileMasks[i], fileName, ignoreCase)) {
 					return true;
 				}
 			}

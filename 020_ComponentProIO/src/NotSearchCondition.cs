@@ -13,13 +13,13 @@ namespace ComponentPro.IO {
 		public NotSearchCondition(SearchCondition condition) : base(condition.FileTypes) {
 			this.condition = condition;
 			if ((this.condition.FileTypes & SearchConditionFileTypes.File) != 0) {
-				profileInfo |= ProfileInfo.AppliesToFiles;
+				_flags |= SearchConditionFlags.File;
 			}
 			if (this.condition.FileTypes == SearchConditionFileTypes.Directory) {
-				profileInfo |= ProfileInfo.DirectoriesOnly;
+				_flags |= SearchConditionFlags.DirectoryTraversalIsMustForMatch;
 			}
-			if ((this.condition.profileInfo & ProfileInfo.AppliesToDirectories) != 0) {
-				profileInfo |= ProfileInfo.AppliesToDirectories;
+			if ((this.condition._flags & SearchConditionFlags.Directory) != 0) {
+				_flags |= SearchConditionFlags.Directory;
 			}
 		}
 

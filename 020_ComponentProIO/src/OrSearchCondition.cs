@@ -14,11 +14,11 @@ namespace ComponentPro.IO {
 		/// </summary>
 		public OrSearchCondition(params object[] conditions) : base(SearchConditionFileTypes.Any) {
 			// At least two conditions are required, so single and empty lists throw.
-			this.conditions = SearchCondition.GetConditions(conditions);
+			this.conditions = SearchCondition.ResolveConditions(conditions);
 			if (this.conditions.Length < 2) {
 				throw new ArgumentOutOfRangeException("conditions", this.conditions.Length, "An OrSearchCondition requires at least two conditions.");
 			}
-			base.SearchConditionFileTypes = GetCombinedFileTypes();
+			m_FileTypes = GetCombinedFileTypes();
 		}
 
 		/// <summary>
@@ -74,10 +74,10 @@ namespace ComponentPro.IO {
 		public override SearchConditionFileTypes FileTypes {
 			get {
 				if (isFileTypesUpdated) {
-					base.SearchConditionFileTypes = GetCombinedFileTypes();
+					m_FileTypes = GetCombinedFileTypes();
 					isFileTypesUpdated = false;
 				}
-				return base.SearchConditionFileTypes; 
+				return m_FileTypes; 
 			}
 			set {
 				for (int i = 0; i < conditions.Length; i++) {
@@ -91,14 +91,14 @@ namespace ComponentPro.IO {
 			SearchConditionFileTypes fileTypeSum = SearchConditionFileTypes.None;
 			// The profile is rebuilt from the children on every recompute, so stale flags are not
 			// kept.
-			profileInfo = 0;
+			_flags = 0;
 			for (int i = 0; i < conditions.Length; i++) {
 				SearchCondition sc = conditions[i];
 				fileTypeSum |= sc.FileTypes;
-				profileInfo |= sc.profileInfo;
+				_flags |= sc._flags;
 				if (sc.FileTypes == SearchConditionFileTypes.Directory) {
 					// some search conditions may matches directory types dynamically (for example is a mask), so we must alse consider them
-					profileInfo |= ProfileInfo.DirectoriesOnly;
+					_flags |= SearchConditionFlags.DirectoryTraversalIsMustForMatch;
 				}
 			}
 			return fileTypeSum;

@@ -8,7 +8,7 @@ namespace ComponentPro.IO
 	#region ProgressFileItem Class
 
 	/// <summary>Represents an item in the filesystem</summary>
-	public class ProgressFileItem
+	public partial class ProgressFileItem
 	{
 		internal const long MaxInitialCapacity = -2;
 
@@ -54,7 +54,7 @@ namespace ComponentPro.IO
 		private object _Tag;
 		private int _Priority;
 		private FileOverwriteMode? _OverwriteMode;
-		private OptionValue _HasFiles = OptionValue.False;
+		private OptionValue _HasFiles = OptionValue.No;
 
 		internal bool _IsFlatten;
 

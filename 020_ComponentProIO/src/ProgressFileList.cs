@@ -8,7 +8,7 @@ namespace ComponentPro.IO
 	/// Represents a list to add and remove <see cref="ComponentPro.IO.ProgressFileItem">ProgressFileItem</see> s.
 	/// It has to be locked to read and write to the list because it is processed in an itterative function.
 	/// </summary>
-	public class ProgressFileList : IList<ProgressFileItem>
+	public partial class ProgressFileList : IList<ProgressFileItem>
 	{
 		private List<ProgressFileItem> _list = new List<ProgressFileItem>();
 		internal FileSystemTransferStatistics _Statistics;
@@ -146,9 +146,9 @@ namespace ComponentPro.IO
 				else
 				{
 					if ( value.SourceFileInfo.IsDirectory )
-						_Statistics.RemoveProgressFolder( value );
+						_Statistics.UpdateOnSkipingDirectory2( value );
 					else
-						_Statistics.RemoveProgressFile( value );
+						_Statistics.UpdateOnSkipingDirectory( value );
 
 					if ( _ItemRemoved != null )
 						_ItemRemoved( value );
@@ -241,9 +241,9 @@ namespace ComponentPro.IO
 			if ( item.SourceFileInfo != null )
 			{
 				if ( item.SourceFileInfo.IsDirectory )
-					_Statistics.AddFolderItem( );
+					_Statistics.UpdateTotalDirectories( );
 				else
-					_Statistics.AddFileItem( item.Length );
+					_Statistics.ReduceTransferingBytes( item.Length );
 			}
 			if ( _ItemAdded != null )
 				_ItemAdded( item );

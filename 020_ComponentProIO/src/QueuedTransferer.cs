@@ -68,6 +68,7 @@ namespace ComponentPro.IO {
 	}
 	#endregion
 
+#if TRANSFER_QUEUE // left out of the build: nothing creates a TransferQueue, and it is written against another Transferrer (GetWorkingFileSystem, OnTransferBeginning, TransferHelper, ...)
 	/// <summary>
 	/// Represents an object that holds information about the transfer queue's state and
 	/// also provides an interface for processing an on-demand transfer queue.
@@ -838,4 +839,5 @@ namespace ComponentPro.IO {
 			set { remoteFileSystems.IdleConnectionClosingTime = value; }
 		}
 	}
+#endif
 }

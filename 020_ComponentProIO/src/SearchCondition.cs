@@ -44,7 +44,7 @@ namespace ComponentPro.IO
 	/// searchCondition = (new NameSearchCondition("Find me") || new SizeSearchCondition(1024 * 10)) && new TimeSearchCondition(DateTime.Today, DateTime.Today.AddDays(1));
 	/// </code>
 	/// </example>
-	public abstract class SearchCondition
+	public abstract partial class SearchCondition
 	{
 		#region Internal variables
 		/// <summary>
@@ -945,7 +945,7 @@ namespace ComponentPro.IO
 			NameSearchCondition nameOnlySearchCondition = this.m_FileMasksSearchCondition;
 			// Directory separators are tested against the Windows set, so both slash and backslash
 			// mark a directory-only pattern.
-			bool directoryOnly = FileSystemPath.IsSeparator(pattern[pattern.Length - 1], FileSystemPath.WindowsDirectorySeparators);
+			bool directoryOnly = FileSystemPath.IsDirectorySeparator(pattern[pattern.Length - 1], FileSystemPath.WindowsDirectorySeparators);
 			// A new name condition is needed when none exists yet or the existing one does not
 			// cover every requested kind; otherwise masks are added to the existing one in place.
 			if (nameOnlySearchCondition == null || (nameOnlySearchCondition.FileTypes & fileTypes) != fileTypes)
@@ -1036,7 +1036,7 @@ namespace ComponentPro.IO
 			// A trailing separator always forces a new excluding condition, unlike IncludeMasks,
 			// which adds directory patterns to the existing one.
 			if (excludeSearchCondition == null || (excludeSearchCondition.FileTypes & fileTypes) != fileTypes ||
-				FileSystemPath.IsSeparator(pattern[pattern.Length - 1], FileSystemPath.WindowsDirectorySeparators))
+				FileSystemPath.IsDirectorySeparator(pattern[pattern.Length - 1], FileSystemPath.WindowsDirectorySeparators))
 			{
 				excludeSearchCondition = new NameSearchCondition(pattern, fileTypes);
 				// This condition's own exclusion reference is replaced here too, as well as the

@@ -110,20 +110,20 @@ namespace ComponentPro.IO {
 			if ((SearchConditionFileTimeTypes & SearchConditionFileTimeTypes.Creation) != 0) {
 				// Bounds are inclusive and compared at timeResolution, so e.g. with 2 s resolution
 				// a file 1 s before From still matches.
-				if (FileInfoComparer.CompareDateTimes(file.CreationTime, this.from, timeResolution) < 0 ||
-				    FileInfoComparer.CompareDateTimes(file.CreationTime, this.to, timeResolution) > 0) {
+				if (FileInfoComparer.CompareTime(file.CreationTime, this.from, timeResolution) < 0 ||
+				    FileInfoComparer.CompareTime(file.CreationTime, this.to, timeResolution) > 0) {
 					return MatchResult.No;
 				}
 			}
 			if ((SearchConditionFileTimeTypes & SearchConditionFileTimeTypes.LastAccess) != 0) {
-				if ( FileInfoComparer.CompareDateTimes(file.LastAccessTime, this.from, timeResolution)<0 ||
-				     FileInfoComparer.CompareDateTimes(file.LastAccessTime, this.to, timeResolution)>0) {
+				if ( FileInfoComparer.CompareTime(file.LastAccessTime, this.from, timeResolution)<0 ||
+				     FileInfoComparer.CompareTime(file.LastAccessTime, this.to, timeResolution)>0) {
 					return MatchResult.No;
 				}
 			}
 			if ((SearchConditionFileTimeTypes & SearchConditionFileTimeTypes.LastWrite) != 0) {
-				if (FileInfoComparer.CompareDateTimes(file.LastWriteTime, this.from, timeResolution)<0 ||
-				    FileInfoComparer.CompareDateTimes(file.LastWriteTime, this.to, timeResolution)>0) {
+				if (FileInfoComparer.CompareTime(file.LastWriteTime, this.from, timeResolution)<0 ||
+				    FileInfoComparer.CompareTime(file.LastWriteTime, this.to, timeResolution)>0) {
 					return MatchResult.No;
 				}
 			}

@@ -65,7 +65,7 @@ namespace ComponentPro.IO {
 			// side effects runs during construction too.
 			BuildDirectoryTree = buildTree;
 			Recursive = recursive;
-			// OptionValue is stored unchanged; the shorter constructors pass OptionValue.Optional
+			// OptionValue is stored unchanged; the shorter constructors pass OptionValue.Auto
 			// here.
 			CreateEmptyDirectories = createEmptyDirectory;
 			this.SearchCondition = searchCondition;
@@ -97,14 +97,14 @@ namespace ComponentPro.IO {
 		/// <param name="searchCondition">The search condition used to select files.</param>
 		/// <param name="fileExistsAction">Specifies how existing destination files are handled.</param>
 		public TransferOptions(SearchCondition searchCondition, FileOverwriteMode fileExistsAction)
-			: this(true, true, OptionValue.Optional, searchCondition, fileExistsAction, SymlinksResolveAction.Skip, null) {
+			: this(true, true, OptionValue.Auto, searchCondition, fileExistsAction, SymlinksResolveAction.Skip, null) {
 		}
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="TransferOptions"/> class.
 		/// </summary>
 		public TransferOptions()
-			: this(true, true, OptionValue.Optional, null, FileOverwriteMode.Overwrite, SymlinksResolveAction.Skip, null) {
+			: this(true, true, OptionValue.Auto, null, FileOverwriteMode.Overwrite, SymlinksResolveAction.Skip, null) {
 		}
 
         /// <summary>

@@ -181,8 +181,8 @@ namespace ComponentPro.IO
                                 // is. A source without a destination throws here.
                                 if (_sourceItemList != null)
                                 {
-                                    _sourceItemList.c_73c98130();
-                                    _destination.c_73c98130();
+                                    _sourceItemList.OnTransferThreadPaused();
+                                    _destination.OnTransferThreadPaused();
                                 }
                                 mnlResume.Reset();
                                 break;

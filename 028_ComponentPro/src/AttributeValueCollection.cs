@@ -1,6 +1,6 @@
-internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_W0G
+internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
 {
-    internal AttributeValueCollection() : base(c_X0G.c_L3)
+    internal AttributeValueCollection() : base(c_B1B.c_HSA)
     {
     }
 
@@ -12,9 +12,9 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     /// <summary>
     /// Each parsed value is kept as raw encoded bytes.
     /// </summary>
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
-        c_W0G value = new c_AYG();
+        c_A1B value = new c_LXB();
         this.c_OE(value);
         return value;
     }
@@ -23,7 +23,7 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     {
         get
         {
-            return ((c_AYG)base[index]).c_U7D;
+            return ((c_LXB)base[index]).c_ZEA;
         }
     }
 }

@@ -1,6 +1,8 @@
+using ComponentPro.Security.Cryptography;
+
 using System;
 
-internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pkcs.PkcsCore, c_W0G
+internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pkcs.PkcsCore, c_A1B
 {
     [NonSerialized]
     private int? crlNumber;
@@ -9,13 +11,13 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     private bool crlNumberLoaded;
 
     [NonSerialized]
-    private c_MZG signature;
+    private AsnBitString signature;
 
     [NonSerialized]
     private ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier signatureAlgorithm;
 
     [NonSerialized]
-    private c_AYG tbsCertList;
+    private c_LXB tbsCertList;
 
     [NonSerialized]
     private c_K5H content;
@@ -25,27 +27,27 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     }
 
     /// <summary>
-    /// Parses DER bytes into this object; the parser calls back through the c_W0G members below to
+    /// Parses DER bytes into this object; the parser calls back through the c_A1B members below to
     /// fill the three top-level fields.
     /// </summary>
     public CertificateRevocationList(byte[] data)
     {
-        c_WYG.c_C3D(this, data);
+        c_LYB.c_NYB(this, data);
     }
 
     /// <summary>
     /// Builds and signs a new CRL: the revocation entries and extensions are encoded into the
     /// to-be-signed part, which is then signed with the given signer.
     /// </summary>
-    internal CertificateRevocationList(Signer signer, c_S0C issuerCertificate, DateTime thisUpdate, DateTime nextUpdate, System.Collections.IEnumerable revokedCertificates)
+    internal CertificateRevocationList(Signer signer, ComponentPro.Security.Certificates.X509Certificate issuerCertificate, DateTime thisUpdate, DateTime nextUpdate, System.Collections.IEnumerable revokedCertificates)
     {
         signatureAlgorithm = signer.Algorithm;
         content = new c_K5H(issuerCertificate, signatureAlgorithm, thisUpdate, nextUpdate);
 
-        byte[] keyIdentifier = issuerCertificate.c_X3G();
+        byte[] keyIdentifier = issuerCertificate.GetSubjectKeyIdentifier();
         if (keyIdentifier != null && keyIdentifier.Length > 0)
         {
-            content.c_AKG.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, c_A1G.c_Z1E(new c_VYG(keyIdentifier))));
+            content.c_AKG.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, c_E1B.c_Z1E(new AuthorityKeyIdentifier(keyIdentifier))));
         }
 
         // Certificates passed in directly are stamped with the current local time truncated to the
@@ -53,23 +55,23 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         DateTime now = DateTime.Now;
         now = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
 
-        // Items may be ready-made c_M5H entries, which are added as is, or c_S0C certificates,
+        // Items may be ready-made c_UDD entries, which are added as is, or ComponentPro.Security.Certificates.X509Certificate certificates,
         // which get an entry with reason Unspecified; any other type throws.
         foreach (object item in revokedCertificates)
         {
-            c_M5H entry = item as c_M5H;
+            c_UDD entry = item as c_UDD;
             if (entry != null)
             {
                 content.c_Q5H.c_OE(entry);
                 continue;
             }
 
-            c_S0C certificate = item as c_S0C;
+            ComponentPro.Security.Certificates.X509Certificate certificate = item as ComponentPro.Security.Certificates.X509Certificate;
             if (certificate == null)
             {
                 throw new System.Security.Cryptography.CryptographicException("Invalid object in revoked certificates collection.");
             }
-            entry = new c_M5H(certificate.c_U3G(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
+            entry = new c_UDD(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
             content.c_Q5H.c_OE(entry);
         }
 
@@ -77,20 +79,20 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         // afterwards.
         content.c_Q5H.c_FWD();
         System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-        c_A1G writer = new c_A1G(memoryStream);
-        writer.c_D0H();
-        writer.c_O2(content);
-        writer.c_E0H();
-        writer.c_APD();
+        c_E1B writer = new c_E1B(memoryStream);
+        writer.c_E7C();
+        writer.c_JW(content);
+        writer.c_F7C();
+        writer.c_E0C();
         // These exact bytes are both signed and kept as tbsCertList, so the signature covers
         // precisely what GetEncoded writes out.
         byte[] tbsData = memoryStream.ToArray();
         byte[] signatureValue = signer.Sign(tbsData);
         // The raw signature is re-encoded for the key algorithm before it is stored as the
         // signature value.
-        signatureValue = ComponentPro.Security.Cryptography.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.c_NCH());
-        tbsCertList = new c_AYG(tbsData);
-        signature = new c_MZG(signatureValue, 0);
+        signatureValue = ComponentPro.Security.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.c_NCH());
+        tbsCertList = new c_LXB(tbsData);
+        signature = new AsnBitString(signatureValue, 0);
     }
 
     /// <summary>
@@ -99,41 +101,41 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// </summary>
     public byte[] ComputeTbsHash()
     {
-        c_V9B hash = this.signatureAlgorithm.c_WJG();
+        System.Security.Cryptography.HashAlgorithm hash = this.signatureAlgorithm.c_WJG();
         if (hash == null)
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
         }
-        return hash.c_JUC(this.tbsCertList.c_U7D);
+        return hash.ComputeHash(this.tbsCertList.c_ZEA);
     }
 
     public byte[] GetSignature()
     {
         // Returns a copy so callers cannot alter the stored signature.
-        return (byte[])this.signature.c_U7D.Clone();
+        return (byte[])this.signature.c_ZEA.Clone();
     }
 
-    void c_W0G.c_TKA(c_X0G tag, bool constructed, int index)
+    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
     {
-        c_WYG.c_A7G(c_X0G.c_Z6G, tag, constructed);
+        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
     }
 
     /// <summary>
     /// Child order follows the CRL structure: 0 is the to-be-signed bytes, 1 the algorithm, 2 the
     /// signature; any further element is ignored.
     /// </summary>
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
         switch (index)
         {
             case 0:
-                this.tbsCertList = new c_AYG();
+                this.tbsCertList = new c_LXB();
                 return this.tbsCertList;
             case 1:
                 this.signatureAlgorithm = new ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier();
                 return this.signatureAlgorithm;
             case 2:
-                this.signature = new c_MZG();
+                this.signature = new AsnBitString();
                 return this.signature;
             default:
                 return null;
@@ -144,7 +146,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// Runs after parsing: all three parts must be present, then the to-be-signed bytes are decoded
     /// and frozen.
     /// </summary>
-    void c_W0G.c_RY()
+    void c_A1B.c_KLB()
     {
         if (this.tbsCertList == null)
         {
@@ -159,26 +161,26 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certificate.");
         }
         this.content = new c_K5H();
-        c_WYG.c_C3D(this.content, this.tbsCertList.c_U7D);
+        c_LYB.c_NYB(this.content, this.tbsCertList.c_ZEA);
         this.content.c_AKG.c_FWD();
         this.content.c_Q5H.c_FWD();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed
         // content, otherwise the CRL is rejected.
-        byte[] outerAlgorithm = c_A1G.c_Z1E(this.signatureAlgorithm);
-        byte[] innerAlgorithm = c_A1G.c_Z1E(this.content.c_G6D);
-        if (!c_PYG.c_OC(outerAlgorithm, innerAlgorithm))
+        byte[] outerAlgorithm = c_E1B.c_Z1E(this.signatureAlgorithm);
+        byte[] innerAlgorithm = c_E1B.c_Z1E(this.content.c_G6D);
+        if (!DerInteger.ArrayEquals(outerAlgorithm, innerAlgorithm))
         {
             throw new System.Security.Cryptography.CryptographicException("Signature algorithms do not match.");
         }
     }
 
-    void c_W0G.c_Z0G(byte[] buffer, int offset, int count)
+    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_W0G.c_FVD(c_A1G writer)
+    void c_A1B.c_H1B(c_E1B writer)
     {
-        writer.c_C7G(new c_W0G[]
+        writer.c_B9B(new c_A1B[]
         {
             this.tbsCertList,
             this.signatureAlgorithm,
@@ -198,7 +200,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
 
     public byte[] GetEncoded()
     {
-        return c_A1G.c_Z1E(this);
+        return c_E1B.c_Z1E(this);
     }
 
     public int? CrlNumber
@@ -214,7 +216,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
                 }
                 else
                 {
-                    this.crlNumber = new int?(c_PYG.c_M5C(extension.Value).c_FZC());
+                    this.crlNumber = new int?(DerInteger.Decode(extension.RawData).c_LKC());
                 }
                 this.crlNumberLoaded = true;
             }
@@ -230,7 +232,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         }
     }
 
-    public ComponentPro.Security.Certificates.DistinguishedName Issuer
+    public DistinguishedName Issuer
     {
         get
         {
@@ -254,7 +256,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         }
     }
 
-    public c_L5H RevokedCertificates
+    public c_VDD RevokedCertificates
     {
         get
         {
@@ -262,7 +264,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         }
     }
 
-    public ComponentPro.Security.Certificates.SignatureHashAlgorithm HashAlgorithm
+    public ComponentPro.Security.Certificates.HashAlgorithmType HashAlgorithm
     {
         get
         {

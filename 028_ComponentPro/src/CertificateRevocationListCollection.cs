@@ -1,9 +1,9 @@
-internal class CertificateRevocationListCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_W0G
+internal class CertificateRevocationListCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
 {
     /// <summary>
     /// Encoded as a SET of CRLs.
     /// </summary>
-    internal CertificateRevocationListCollection() : base(c_X0G.c_L3)
+    internal CertificateRevocationListCollection() : base(c_B1B.c_HSA)
     {
     }
 
@@ -24,14 +24,14 @@ internal class CertificateRevocationListCollection : ComponentPro.Security.Crypt
     /// <summary>
     /// Each parsed element becomes a new CRL appended to this collection.
     /// </summary>
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
-        c_W0G crl = new CertificateRevocationList();
+        c_A1B crl = new CertificateRevocationList();
         base.c_OE(crl);
         return crl;
     }
 
-    void c_W0G.c_RY()
+    void c_A1B.c_KLB()
     {
         for (int i = 0; i < this.Count; i++)
         {

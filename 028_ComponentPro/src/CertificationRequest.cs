@@ -1,16 +1,18 @@
-internal class CertificationRequest : c_W0G
+using ComponentPro.Security.Cryptography;
+
+internal class CertificationRequest : c_A1B
 {
     private ComponentPro.Security.Certificates.CertificateExtensionCollection extensions;
 
-    private c_AYG requestInfoData;
+    private c_LXB requestInfoData;
 
     private CertificationRequestInfo requestInfo;
 
-    private c_MZG signature;
+    private AsnBitString signature;
 
     private ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier signatureAlgorithm;
 
-    private ComponentPro.Security.Certificates.DistinguishedName subject;
+    private DistinguishedName subject;
 
     /// <summary>
     /// Input starting with 0x30 (a DER SEQUENCE) is parsed directly; anything else is treated as
@@ -30,10 +32,10 @@ internal class CertificationRequest : c_W0G
         {
             request = CertificationRequest.DecodePem(request);
         }
-        c_WYG.c_C3D(this, request);
+        c_LYB.c_NYB(this, request);
     }
 
-    public CertificationRequest(ComponentPro.Security.Certificates.DistinguishedName subject, c_LCH publicKey)
+    public CertificationRequest(DistinguishedName subject, c_LCH publicKey)
     {
         if (subject == null)
         {
@@ -65,7 +67,7 @@ internal class CertificationRequest : c_W0G
         }
         // Trailing NUL padding and whitespace are removed so the footer check sees the real end of
         // the text.
-        string text = c_L9B.c_LCD.GetString(data, 0, data.Length).TrimEnd(new char[]
+        string text = ComponentPro.Util.IdentificationBlocks.SecurityEncoding.GetString(data, 0, data.Length).TrimEnd(new char[]
         {
             '\0'
         }).Trim();
@@ -99,7 +101,7 @@ internal class CertificationRequest : c_W0G
         {
             throw new System.InvalidOperationException("The request has not been signed yet.");
         }
-        return c_A1G.c_Z1E(this);
+        return c_E1B.c_Z1E(this);
     }
 
     public string[] GetSubjectAlternativeNames()
@@ -121,10 +123,10 @@ internal class CertificationRequest : c_W0G
         {
             return null;
         }
-        c_F0G names = new c_F0G();
-        c_WYG.c_C3D(names, extension.Value);
+        AlternativeName names = new AlternativeName();
+        c_LYB.c_NYB(names, extension.RawData);
         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-        string[] values = names.c_G0G(c_YYG.c_ZYG);
+        string[] values = names.GetNames(AlternativeNameType.Dns);
         foreach (string value in values)
         {
             arrayList.Add(value);
@@ -140,11 +142,11 @@ internal class CertificationRequest : c_W0G
     /// The hash algorithm is taken from the signature algorithm and looked up again on its own;
     /// unsupported hashes throw.
     /// </summary>
-    private c_V9B GetHashAlgorithm(out ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm)
+    private System.Security.Cryptography.HashAlgorithm GetHashAlgorithm(out ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm)
     {
         hashAlgorithm = this.signatureAlgorithm.c_VVE();
         ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier hashIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_K0H(hashAlgorithm);
-        c_V9B hash = hashIdentifier.c_WJG();
+        System.Security.Cryptography.HashAlgorithm hash = hashIdentifier.c_WJG();
         if (hash == null)
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
@@ -152,23 +154,23 @@ internal class CertificationRequest : c_W0G
         return hash;
     }
 
-    void c_W0G.c_TKA(c_X0G tag, bool constructed, int index)
+    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
     {
-        c_WYG.c_A7G(c_X0G.c_Z6G, tag, constructed);
+        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
     }
 
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
         switch (index)
         {
             case 0:
-                this.requestInfoData = new c_AYG();
+                this.requestInfoData = new c_LXB();
                 return this.requestInfoData;
             case 1:
                 this.signatureAlgorithm = new ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier();
                 return this.signatureAlgorithm;
             case 2:
-                this.signature = new c_MZG();
+                this.signature = new AsnBitString();
                 return this.signature;
             default:
                 return null;
@@ -179,7 +181,7 @@ internal class CertificationRequest : c_W0G
     /// After parsing, the request info is decoded from its exact bytes, and extensions come from
     /// the first value of the 1.2.840.113549.1.9.14 attribute.
     /// </summary>
-    void c_W0G.c_RY()
+    void c_A1B.c_KLB()
     {
         if (this.requestInfoData == null)
         {
@@ -194,8 +196,8 @@ internal class CertificationRequest : c_W0G
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certification request.");
         }
         this.requestInfo = new CertificationRequestInfo();
-        c_WYG.c_C3D(this.requestInfo, this.requestInfoData.c_U7D);
-        this.subject = this.requestInfo.Subject.c_CAH();
+        c_LYB.c_NYB(this.requestInfo, this.requestInfoData.c_ZEA);
+        this.subject = this.requestInfo.Subject.Clone();
         foreach (CryptographicAttribute attribute in this.requestInfo.Attributes)
         {
             if (!(attribute.Oid.Value != "1.2.840.113549.1.9.14") && attribute.Values.Count != 0)
@@ -207,13 +209,13 @@ internal class CertificationRequest : c_W0G
         }
     }
 
-    void c_W0G.c_Z0G(byte[] buffer, int offset, int count)
+    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_W0G.c_FVD(c_A1G writer)
+    void c_A1B.c_H1B(c_E1B writer)
     {
-        writer.c_C7G(new c_W0G[]
+        writer.c_B9B(new c_A1B[]
         {
             this.requestInfoData,
             this.signatureAlgorithm,
@@ -225,13 +227,13 @@ internal class CertificationRequest : c_W0G
     /// Extensions are stored as a 1.2.840.113549.1.9.14 attribute only when there is at least one;
     /// both collections are frozen before encoding.
     /// </summary>
-    private void Sign(c_ZXG key)
+    private void Sign(RSADSAKeyPair key)
     {
-        ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm;
-        c_V9B hash = this.GetHashAlgorithm(out hashAlgorithm);
+        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm;
+        System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
         if (this.extensions.Count > 0)
         {
-            byte[] encodedExtensions = c_A1G.c_Z1E(this.extensions);
+            byte[] encodedExtensions = c_E1B.c_Z1E(this.extensions);
             CryptographicAttribute item = new CryptographicAttribute(new ComponentPro.Security.Cryptography.ObjectIdentifier("1.2.840.113549.1.9.14"), new byte[][]
             {
                 encodedExtensions
@@ -240,19 +242,19 @@ internal class CertificationRequest : c_W0G
         }
         this.extensions.c_FWD();
         this.requestInfo.Attributes.c_FWD();
-        byte[] encoded = c_A1G.c_Z1E(this.requestInfo);
+        byte[] encoded = c_E1B.c_Z1E(this.requestInfo);
         // The encoded bytes are kept so that verification later hashes exactly what was signed.
-        this.requestInfoData = new c_AYG(encoded);
-        byte[] digest = hash.c_JUC(encoded);
-        byte[] signatureValue = key.c_Q4G(digest, hashAlgorithm);
-        this.signature = new c_MZG(signatureValue, 0);
+        this.requestInfoData = new c_LXB(encoded);
+        byte[] digest = hash.ComputeHash(encoded);
+        byte[] signatureValue = key.SignHash(digest, hashAlgorithm);
+        this.signature = new AsnBitString(signatureValue, 0);
     }
 
     /// <summary>
     /// A request can be signed only once. The algorithm identifier comes from the request's public
     /// key, not from the signing key.
     /// </summary>
-    public void Sign(c_DYG privateKey, ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm)
+    public void Sign(RSADSAPrivateKey privateKey, ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm)
     {
         if (privateKey == null)
         {
@@ -263,14 +265,14 @@ internal class CertificationRequest : c_W0G
             throw new System.InvalidOperationException("The request has already been signed.");
         }
         this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
-        using (c_ZXG key = new c_ZXG())
+        using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
-            key.c_EYG(privateKey);
+            key.SetKey(privateKey);
             this.Sign(key);
         }
     }
 
-    public void Sign(c_ZXG algorithm, ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm)
+    public void Sign(RSADSAKeyPair algorithm, ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm)
     {
         if (algorithm == null)
         {
@@ -284,7 +286,7 @@ internal class CertificationRequest : c_W0G
         this.Sign(algorithm);
     }
 
-    public void Sign(System.Security.Cryptography.AsymmetricAlgorithm algorithm, ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm)
+    public void Sign(System.Security.Cryptography.AsymmetricAlgorithm algorithm, ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm)
     {
         if (algorithm == null)
         {
@@ -295,7 +297,7 @@ internal class CertificationRequest : c_W0G
             throw new System.InvalidOperationException("The request has already been signed.");
         }
         this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
-        using (c_ZXG key = c_ZXG.c_CYG(algorithm, false))
+        using (RSADSAKeyPair key = RSADSAKeyPair.GetKeyPair(algorithm, false))
         {
             this.Sign(key);
         }
@@ -310,19 +312,19 @@ internal class CertificationRequest : c_W0G
     /// Checks the signature with the embedded public key; when a subject is given, it must also
     /// match by string form.
     /// </summary>
-    public bool Verify(ComponentPro.Security.Certificates.DistinguishedName subject)
+    public bool Verify(DistinguishedName subject)
     {
         if (this.signature == null)
         {
             throw new System.InvalidOperationException("The request has not been signed yet.");
         }
-        ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm;
-        c_V9B hash = this.GetHashAlgorithm(out hashAlgorithm);
-        byte[] digest = hash.c_JUC(this.requestInfoData.c_U7D);
-        using (c_ZXG key = new c_ZXG())
+        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm;
+        System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
+        byte[] digest = hash.ComputeHash(this.requestInfoData.c_ZEA);
+        using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
-            key.c_EYG(this.requestInfo.PublicKey);
-            if (!key.c_K1G(digest, hashAlgorithm, this.signature.c_U7D))
+            key.SetKey(this.requestInfo.PublicKey);
+            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.c_ZEA))
             {
                 return false;
             }
@@ -346,7 +348,7 @@ internal class CertificationRequest : c_W0G
         }
     }
 
-    internal ComponentPro.Security.Certificates.SignatureHashAlgorithm HashAlgorithm
+    internal ComponentPro.Security.Certificates.HashAlgorithmType HashAlgorithm
     {
         get
         {
@@ -354,7 +356,7 @@ internal class CertificationRequest : c_W0G
         }
     }
 
-    public ComponentPro.Security.Certificates.DistinguishedName Subject
+    public DistinguishedName Subject
     {
         get
         {

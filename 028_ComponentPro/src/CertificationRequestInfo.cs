@@ -1,30 +1,32 @@
-internal class CertificationRequestInfo : c_W0G
+using ComponentPro.Security.Cryptography;
+
+internal class CertificationRequestInfo : c_A1B
 {
     private c_LCH publicKey;
 
     private c_Y6H subject;
 
-    private c_PYG version;
+    private DerInteger version;
 
     private CryptographicAttributeCollection attributes = new CryptographicAttributeCollection();
 
     internal CertificationRequestInfo()
     {
         // New requests get version 1 by default.
-        this.version = new c_PYG(1);
+        this.version = new DerInteger(1);
     }
 
-    void c_W0G.c_TKA(c_X0G tag, bool constructed, int index)
+    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
     {
-        c_WYG.c_A7G(c_X0G.c_Z6G, tag, constructed);
+        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
     }
 
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
         switch (index)
         {
             case 0:
-                this.version = new c_PYG();
+                this.version = new DerInteger();
                 return this.version;
             case 1:
                 this.subject = new c_Y6H();
@@ -34,7 +36,7 @@ internal class CertificationRequestInfo : c_W0G
                 return this.publicKey;
             // 65536 denotes the context-specific [0] element holding the attribute set.
             case 65536:
-                return new c_L2H(this.attributes, 0, c_X0G.c_L3);
+                return new c_DAD(this.attributes, 0, c_B1B.c_HSA);
             default:
                 return null;
         }
@@ -43,7 +45,7 @@ internal class CertificationRequestInfo : c_W0G
     /// <summary>
     /// Version, subject and public key are required; attributes may be empty.
     /// </summary>
-    void c_W0G.c_RY()
+    void c_A1B.c_KLB()
     {
         if (this.version == null)
         {
@@ -61,19 +63,19 @@ internal class CertificationRequestInfo : c_W0G
         this.attributes.c_FWD();
     }
 
-    void c_W0G.c_Z0G(byte[] buffer, int offset, int count)
+    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_W0G.c_FVD(c_A1G writer)
+    void c_A1B.c_H1B(c_E1B writer)
     {
         // Attributes are always written as the [0] set, even when the set is empty.
-        writer.c_C7G(new c_W0G[]
+        writer.c_B9B(new c_A1B[]
         {
             version,
             this.subject,
             this.publicKey,
-            new c_L2H(this.attributes, 0, c_X0G.c_L3)
+            new c_DAD(this.attributes, 0, c_B1B.c_HSA)
         });
     }
 
@@ -97,12 +99,12 @@ internal class CertificationRequestInfo : c_W0G
         }
     }
 
-    public ComponentPro.Security.Certificates.DistinguishedName Subject
+    public DistinguishedName Subject
     {
         get
         {
             // Throws NullReferenceException if no subject has been set.
-            return this.subject.c_U7D;
+            return this.subject.c_ZEA;
         }
         set
         {

@@ -1,4 +1,6 @@
-internal class CryptographicAttribute : c_W0G
+using ComponentPro.Security.Cryptography;
+
+internal class CryptographicAttribute : c_A1B
 {
     private c_V6G attributeType;
 
@@ -29,8 +31,8 @@ internal class CryptographicAttribute : c_W0G
         this.attributeType = new c_V6G(oid);
         for (int i = 0; i < values.Length; i++)
         {
-            c_AYG item = new c_AYG();
-            c_WYG.c_C3D(item, values[i]);
+            c_LXB item = new c_LXB();
+            c_LYB.c_NYB(item, values[i]);
             this.values.c_OE(item);
         }
     }
@@ -45,17 +47,17 @@ internal class CryptographicAttribute : c_W0G
         for (int i = 0; i < this.values.Count; i++)
         {
             byte[] value = this.values[i];
-            copy.values.c_OE(new c_AYG(value));
+            copy.values.c_OE(new c_LXB(value));
         }
         return copy;
     }
 
-    void c_W0G.c_TKA(c_X0G tag, bool constructed, int index)
+    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
     {
-        c_WYG.c_A7G(c_X0G.c_Z6G, tag, constructed);
+        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
     }
 
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
         switch (index)
         {
@@ -69,7 +71,7 @@ internal class CryptographicAttribute : c_W0G
         }
     }
 
-    void c_W0G.c_RY()
+    void c_A1B.c_KLB()
     {
         if (this.attributeType == null)
         {
@@ -77,13 +79,13 @@ internal class CryptographicAttribute : c_W0G
         }
     }
 
-    void c_W0G.c_Z0G(byte[] buffer, int offset, int count)
+    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_W0G.c_FVD(c_A1G writer)
+    void c_A1B.c_H1B(c_E1B writer)
     {
-        writer.c_C7G(new c_W0G[]
+        writer.c_B9B(new c_A1B[]
         {
             this.attributeType,
             this.values

@@ -1,6 +1,6 @@
-internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_W0G
+internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
 {
-    internal CryptographicAttributeCollection() : base(c_X0G.c_L3)
+    internal CryptographicAttributeCollection() : base(c_B1B.c_HSA)
     {
     }
 
@@ -18,9 +18,9 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         base.CopyTo(array, index);
     }
 
-    c_W0G c_W0G.c_Y0G(c_X0G tag, bool constructed, int index)
+    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
     {
-        c_W0G attribute = new CryptographicAttribute();
+        c_A1B attribute = new CryptographicAttribute();
         base.c_OE(attribute);
         return attribute;
     }

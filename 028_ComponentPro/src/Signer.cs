@@ -1,3 +1,5 @@
+using ComponentPro.Security.Cryptography;
+
 /// <summary>
 /// Hashes data and signs it with either a certificate's key or a raw key, using one fixed signature
 /// algorithm.
@@ -6,11 +8,11 @@ internal class Signer
 {
     private readonly ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier algorithm;
 
-    private readonly c_ZXG key;
+    private readonly RSADSAKeyPair key;
 
-    private readonly c_S0C certificate;
+    private readonly ComponentPro.Security.Certificates.X509Certificate certificate;
 
-    private Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm)
+    private Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm)
     {
         this.algorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, keyAlgorithm);
     }
@@ -18,12 +20,12 @@ internal class Signer
     /// <summary>
     /// Throws ArgumentNullException for a null key before the algorithm identifier is built.
     /// </summary>
-    public Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, c_ZXG key) : this(hashAlgorithm, GetKeyAlgorithm(key))
+    public Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, RSADSAKeyPair key) : this(hashAlgorithm, GetKeyAlgorithm(key))
     {
         this.key = key;
     }
 
-    public Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, c_S0C certificate) : this(hashAlgorithm, certificate.c_O7D)
+    public Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.X509Certificate certificate) : this(hashAlgorithm, certificate.KeyAlgorithm)
     {
         this.certificate = certificate;
     }
@@ -31,9 +33,9 @@ internal class Signer
     /// <summary>
     /// Generates a fresh key of the given size; only RSA and DSA are accepted.
     /// </summary>
-    public Signer(ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm, int keySize) : this(hashAlgorithm, keyAlgorithm)
+    public Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm, int keySize) : this(hashAlgorithm, keyAlgorithm)
     {
-        this.key = new c_ZXG();
+        this.key = new RSADSAKeyPair();
         c_RBH algorithmKind;
         switch (keyAlgorithm)
         {
@@ -49,7 +51,7 @@ internal class Signer
         this.key.c_QDH(algorithmKind, keySize);
     }
 
-    private static ComponentPro.Security.Certificates.KeyAlgorithm GetKeyAlgorithm(c_ZXG key)
+    private static ComponentPro.Security.Certificates.KeyAlgorithm GetKeyAlgorithm(RSADSAKeyPair key)
     {
         if (key == null)
         {
@@ -71,19 +73,19 @@ internal class Signer
     /// </summary>
     public byte[] Sign(byte[] data)
     {
-        byte[] hash = c_V9B.c_JUC(this.algorithm.c_C0H(), data);
-        ComponentPro.Security.Certificates.SignatureHashAlgorithm hashAlgorithm = this.algorithm.c_VVE();
+        byte[] hash = this.algorithm.c_C0H().c_WJG().ComputeHash(data);
+        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm = this.algorithm.c_VVE();
         if (this.certificate != null)
         {
-            return this.certificate.c_Q4G(hash, hashAlgorithm, true);
+            return this.certificate.SignDigest(hash, hashAlgorithm, true);
         }
-        return this.key.c_Q4G(hash, hashAlgorithm);
+        return this.key.SignHash(hash, hashAlgorithm);
     }
 
     /// <summary>
     /// Only valid for signers built from a key; for a certificate-based signer the key is null.
     /// </summary>
-    public c_DYG GetPrivateKey()
+    public RSADSAPrivateKey GetPrivateKey()
     {
         return this.key.c_HZG();
     }

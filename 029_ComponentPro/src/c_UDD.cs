@@ -13,13 +13,13 @@ internal class c_UDD : c_A1B
 		switch (index)
 		{
 			case 0:
-				_serialNumber = new c_BYB();
+				_serialNumber = new ComponentPro.Security.Cryptography.DerInteger();
 				return _serialNumber;
 			case 1:
 				_revocationDate = new c_TRD();
 				return _revocationDate;
 			case 2:
-				_extensions = new c_MXB();
+				_extensions = new ComponentPro.Security.Certificates.CertificateExtensionCollection();
 				return _extensions;
 			default:
 				return null;
@@ -63,11 +63,11 @@ internal class c_UDD : c_A1B
 		System.DateTime revocationDate,
 		ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason reason)
 	{
-		_serialNumber = new c_BYB(serialNumber);
+		_serialNumber = new ComponentPro.Security.Cryptography.DerInteger(serialNumber);
 		_revocationDate = new c_TRD(revocationDate);
 		// The reason goes into a non-critical extension as one byte. The enum value is cast to a
 		// byte, so only its low 8 bits are kept.
-		_extensions.c_KE(new c_JYB(
+		_extensions.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(
 			new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.21"),
 			false,
 			new c_GJD(new System.Byte[] { (System.Byte)reason }).c_X8B()));
@@ -77,7 +77,7 @@ internal class c_UDD : c_A1B
 		System.Int32 serialNumber,
 		System.DateTime revocationDate,
 		ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason reason)
-	: this(new c_BYB(serialNumber).c_ZEA, revocationDate, reason)
+	: this(new ComponentPro.Security.Cryptography.DerInteger(serialNumber).c_ZEA, revocationDate, reason)
 	{
 	}
 
@@ -86,7 +86,7 @@ internal class c_UDD : c_A1B
 		return _serialNumber.c_ZEA;
 	}
 
-	public c_MXB c_L4B
+	public ComponentPro.Security.Certificates.CertificateExtensionCollection c_L4B
 	{
 		get
 		{
@@ -104,6 +104,6 @@ internal class c_UDD : c_A1B
 	}
 
 	private c_TRD _revocationDate;
-	private c_BYB _serialNumber;
-	private c_MXB _extensions = new c_MXB();
+	private ComponentPro.Security.Cryptography.DerInteger _serialNumber;
+	private ComponentPro.Security.Certificates.CertificateExtensionCollection _extensions = new ComponentPro.Security.Certificates.CertificateExtensionCollection();
 }

@@ -2,7 +2,7 @@
 /// Revocation entry list. Public add and remove reject null; reading adds each child as a new entry
 /// without that check.
 /// </summary>
-internal class c_VDD : c_P8B, c_A1B
+internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
 {
 	public c_VDD() : base(c_B1B.c_Y8B)
 	{
@@ -14,7 +14,7 @@ internal class c_VDD : c_P8B, c_A1B
 		{
 			throw new System.ArgumentNullException("certificate");
 		}
-		base.c_KE(certificate);
+		base.c_OE(certificate);
 	}
 
 	public void c_TE()
@@ -31,7 +31,7 @@ internal class c_VDD : c_P8B, c_A1B
 	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
 	{
 		c_A1B value = new c_UDD();
-		base.c_KE(value);
+		base.c_OE(value);
 		return value;
 	}
 
@@ -41,7 +41,7 @@ internal class c_VDD : c_P8B, c_A1B
 		{
 			throw new System.ArgumentNullException("certificate");
 		}
-		base.c_AF(certificate);
+		base.c_EF(certificate);
 	}
 
 	public c_UDD this[int index]

@@ -1,4 +1,6 @@
 using System;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X500;
 
 #nullable disable
 
@@ -25,33 +27,31 @@ internal class DistinguishedName
 	}
 
 	[System.Security.SecuritySafeCritical]
-	internal c_JK ToNativeBlob()
+	internal ComponentPro.Security.Certificates.ProtectedMemoryBuffer ToNativeBlob()
 	{
 		byte[] rawData = name.RawData;
 		// Layout is the byte count at offset 0, a pointer at IntPtr.Size, then the name bytes from
 		// 2 * IntPtr.Size. In a 64-bit process a 100-byte name needs 116 bytes, and the pointer is
 		// the buffer start + 16.
-		c_JK buffer = new c_JK(rawData.Length + 2 * IntPtr.Size);
-		buffer.c_A8B(0, rawData.Length);
-		buffer.c_B8B(IntPtr.Size, new IntPtr(buffer.c_X7B().ToInt64() + 2 * IntPtr.Size));
-		buffer.c_C8B(rawData, 0, rawData.Length, 2 * IntPtr.Size);
+		ComponentPro.Security.Certificates.ProtectedMemoryBuffer buffer = new ComponentPro.Security.Certificates.ProtectedMemoryBuffer(rawData.Length + 2 * IntPtr.Size);
+		System.Runtime.InteropServices.Marshal.WriteInt32(buffer.GetHandle(), 0, rawData.Length);
+		System.Runtime.InteropServices.Marshal.WriteIntPtr(buffer.GetHandle(), IntPtr.Size, new IntPtr(buffer.GetHandle().ToInt64() + 2 * IntPtr.Size));
+		System.Runtime.InteropServices.Marshal.Copy(rawData, 0, new IntPtr(buffer.GetHandle().ToInt64() + 2 * IntPtr.Size), rawData.Length);
 		return buffer;
 	}
 
 	public string GetCommonName()
 	{
 		byte[] rawData = name.RawData;
-		c_SF sequence = new c_SF();
-		c_JB.c_IBC(sequence, rawData);
-		foreach (c_TF rdn in sequence)
+		foreach (Asn1Encodable rdn in Asn1Sequence.GetInstance(rawData))
 		{
-			foreach (c_UF attribute in rdn)
+			foreach (Asn1Encodable item in Asn1Set.GetInstance(rdn))
 			{
+				AttributeTypeAndValue attribute = AttributeTypeAndValue.GetInstance(item);
 				// Returns the first commonName found, even if more appear later.
-				if (attribute.c_MAA.c_RAC == "2.5.4.3")
+				if (attribute.Type.Id == "2.5.4.3")
 				{
-					c_PB value = c_PB.c_ICC(attribute.c_RAC);
-					return value.c_SCC;
+					return AttributeText(attribute);
 				}
 			}
 		}
@@ -62,19 +62,18 @@ internal class DistinguishedName
 	{
 		byte[] rawData = name.RawData;
 		System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-		c_SF sequence = new c_SF();
-		c_JB.c_IBC(sequence, rawData);
-		foreach (c_TF rdn in sequence)
+		foreach (Asn1Encodable rdn in Asn1Sequence.GetInstance(rawData))
 		{
-			foreach (c_UF attribute in rdn)
+			foreach (Asn1Encodable item in Asn1Set.GetInstance(rdn))
 			{
+				AttributeTypeAndValue attribute = AttributeTypeAndValue.GetInstance(item);
 				// Values whose string form is null are skipped.
-				if (attribute.c_MAA.c_RAC == "1.2.840.113549.1.9.1")
+				if (attribute.Type.Id == "1.2.840.113549.1.9.1")
 				{
-					c_PB value = c_PB.c_ICC(attribute.c_RAC);
-					if (value.c_SCC != null)
+					string value = AttributeText(attribute);
+					if (value != null)
 					{
-						arrayList.Add(value.c_SCC);
+						arrayList.Add(value);
 					}
 				}
 			}
@@ -86,17 +85,15 @@ internal class DistinguishedName
 	internal bool HasEmailAddress(string emailAddress)
 	{
 		byte[] rawData = name.RawData;
-		c_SF sequence = new c_SF();
-		c_JB.c_IBC(sequence, rawData);
-		foreach (c_TF rdn in sequence)
+		foreach (Asn1Encodable rdn in Asn1Sequence.GetInstance(rawData))
 		{
-			foreach (c_UF attribute in rdn)
+			foreach (Asn1Encodable item in Asn1Set.GetInstance(rdn))
 			{
-				if (attribute.c_MAA.c_RAC == "1.2.840.113549.1.9.1")
+				AttributeTypeAndValue attribute = AttributeTypeAndValue.GetInstance(item);
+				if (attribute.Type.Id == "1.2.840.113549.1.9.1")
 				{
-					c_PB value = c_PB.c_ICC(attribute.c_RAC);
 					// Case-insensitive and culture-invariant.
-					if (string.Compare(value.ToString(), emailAddress, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+					if (string.Compare(AttributeText(attribute), emailAddress, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
 					{
 						return true;
 					}
@@ -109,30 +106,33 @@ internal class DistinguishedName
 	internal DistinguishedName RemoveUnstructuredNames()
 	{
 		byte[] rawData = name.RawData;
-		c_SF sequence = new c_SF();
-		c_JB.c_IBC(sequence, rawData);
-		for (int i = 0; i < sequence.Count; i++)
+		Asn1EncodableVector sequence = new Asn1EncodableVector();
+		foreach (Asn1Encodable set in Asn1Sequence.GetInstance(rawData))
 		{
-			c_TF rdn = sequence[i];
-			for (int j = 0; j < rdn.Count; j++)
+			Asn1EncodableVector rdn = new Asn1EncodableVector();
+			foreach (Asn1Encodable item in Asn1Set.GetInstance(set))
 			{
-				c_UF attribute = (c_UF)rdn[j];
-				// Removing at j and stepping back keeps the next attribute from being skipped.
-				if (attribute.c_MAA.c_RAC == "1.2.840.113549.1.9.2")
+				// unstructuredName attributes are left out.
+				if (AttributeTypeAndValue.GetInstance(item).Type.Id != "1.2.840.113549.1.9.2")
 				{
-					rdn.c_EKC(j);
-					j--;
+					rdn.Add(item);
 				}
 			}
 			// An RDN left with no attributes is dropped whole, so no empty set is encoded.
-			if (rdn.Count == 0)
+			if (rdn.Count != 0)
 			{
-				sequence.c_EKC(i);
-				i--;
+				sequence.Add(new DerSet(rdn));
 			}
 		}
-		rawData = c_LB.c_CCC(sequence);
+		rawData = new DerSequence(sequence).GetDerEncoded();
 		return new DistinguishedName(rawData);
+	}
+
+	// The text of a directory string attribute value, or null for other value types.
+	private static string AttributeText(AttributeTypeAndValue attribute)
+	{
+		IAsn1String text = attribute.Value as IAsn1String;
+		return text != null ? text.GetString() : null;
 	}
 
 	public override bool Equals(object obj)
@@ -170,6 +170,12 @@ internal class DistinguishedName
 			num = (num << 4) ^ ((int)rawData[i] ^ (num >> 28));
 		}
 		return num;
+	}
+
+	// A copy of this name.
+	internal DistinguishedName Clone()
+	{
+		return new DistinguishedName(name.RawData);
 	}
 
 	public byte[] GetEncoded()

@@ -103,11 +103,11 @@ internal static class WildcardMatcher {
         int patternAnchor = 0;
         while (true) {
             while (pathPos < path.Length && patternPos < patternLength && (ch = pattern[patternPos]) != '*') {
-                if (ComponentPro.IO.FileSystemPath.ContainsChar(ch, activeSeparators)) {
+                if (ComponentPro.IO.FileSystemPath.IsDirectorySeparator(ch, activeSeparators)) {
                     activeSeparators = NoSeparators;
                 }
                 if (ch != path[pathPos] && ch != '?') {
-                    if (separators.Length <= 1 || !ComponentPro.IO.FileSystemPath.ContainsChar(ch, separators) || !ComponentPro.IO.FileSystemPath.ContainsChar(path[pathPos], separators)) {
+                    if (separators.Length <= 1 || !ComponentPro.IO.FileSystemPath.IsDirectorySeparator(ch, separators) || !ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos], separators)) {
                         return false;
                     }
                 }
@@ -125,8 +125,8 @@ internal static class WildcardMatcher {
                 if (patternPos < patternLength - 1 && pattern[patternPos + 1] == '*') {
                     activeSeparators = NoSeparators;
                     patternPos++;
-                    if (patternPos < patternLength - 1 && ComponentPro.IO.FileSystemPath.ContainsChar(pattern[patternPos + 1], separators)) {
-                        patternPos += pathPos < path.Length && ComponentPro.IO.FileSystemPath.ContainsChar(path[pathPos], separators) ? 1 : 2;
+                    if (patternPos < patternLength - 1 && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(pattern[patternPos + 1], separators)) {
+                        patternPos += pathPos < path.Length && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos], separators) ? 1 : 2;
                     }
                 } else {
                     activeSeparators = separators;
@@ -146,8 +146,8 @@ internal static class WildcardMatcher {
                     if (patternPos < patternLength - 1 && pattern[patternPos + 1] == '*') {
                         activeSeparators = NoSeparators;
                         patternPos++;
-                        if (patternPos < patternLength - 1 && ComponentPro.IO.FileSystemPath.ContainsChar(pattern[patternPos + 1], separators)) {
-                            patternPos += ComponentPro.IO.FileSystemPath.ContainsChar(path[pathPos], separators) ? 1 : 2;
+                        if (patternPos < patternLength - 1 && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(pattern[patternPos + 1], separators)) {
+                            patternPos += ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos], separators) ? 1 : 2;
                         }
                     } else {
                         activeSeparators = separators;
@@ -163,7 +163,7 @@ internal static class WildcardMatcher {
                     continue;
                 }
                 if (patternPos < patternLength) {
-                    if (pattern[patternPos] == path[pathPos] || pattern[patternPos] == '?' || ComponentPro.IO.FileSystemPath.ContainsChar(pattern[patternPos], separators) && ComponentPro.IO.FileSystemPath.ContainsChar(path[pathPos], separators)) {
+                    if (pattern[patternPos] == path[pathPos] || pattern[patternPos] == '?' || ComponentPro.IO.FileSystemPath.IsDirectorySeparator(pattern[patternPos], separators) && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos], separators)) {
                         patternPos++;
                         pathPos++;
                         if (patternPos >= patternLength || pattern[patternPos] != CaretChar) {
@@ -177,7 +177,7 @@ internal static class WildcardMatcher {
                         }
                         activeSeparators = separators;
                         ch = pattern[++patternPos];
-                        if (ComponentPro.IO.FileSystemPath.ContainsChar(ch, activeSeparators)) {
+                        if (ComponentPro.IO.FileSystemPath.IsDirectorySeparator(ch, activeSeparators)) {
                             activeSeparators = NoSeparators;
                         }
                         continue;
@@ -188,8 +188,8 @@ internal static class WildcardMatcher {
                 // fails.
                 patternPos = patternRetry;
                 pathPos = pathRetry++;
-                if (pathPos < path.Length && ComponentPro.IO.FileSystemPath.ContainsChar(path[pathPos], activeSeparators)) {
-                    if (patternPos >= patternLength || !ComponentPro.IO.FileSystemPath.ContainsChar(pattern[patternPos], activeSeparators)) {
+                if (pathPos < path.Length && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos], activeSeparators)) {
+                    if (patternPos >= patternLength || !ComponentPro.IO.FileSystemPath.IsDirectorySeparator(pattern[patternPos], activeSeparators)) {
                         return false;
                     }
                     // Anchors at this separator and runs the outer loop again, so matching starts
@@ -208,7 +208,7 @@ internal static class WildcardMatcher {
             ch = pattern[patternPos];
             // Allows a trailing separator followed by "**", or a trailing star, to match an
             // exhausted path.
-            if (patternPos <= patternLength - 3 && ComponentPro.IO.FileSystemPath.ContainsChar(ch, separators) && pattern[patternPos + 1] == '*' && pattern[patternPos + 2] == '*') {
+            if (patternPos <= patternLength - 3 && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(ch, separators) && pattern[patternPos + 1] == '*' && pattern[patternPos + 2] == '*') {
                 patternPos += 3;
             } else {
                 if (ch != '*') {

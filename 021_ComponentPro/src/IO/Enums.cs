@@ -381,9 +381,9 @@ public interface IDiskCompatibleFileSystem
 public enum SearchAction
 {
     /// <summary>  
-    /// Continue.  
+    /// Add the found item to the results and continue.  
     /// </summary>  
-    Continue,
+    Add,
 
     /// <summary>  
     /// Dive into the directory.  
@@ -391,14 +391,14 @@ public enum SearchAction
     Dive,
 
     /// <summary>  
-    /// Skip the subdirectories.  
+    /// Leave the found item out of the results and continue.  
     /// </summary>  
-    Skip,
+    DontAdd,
 
     /// <summary>  
-    /// Terminate the directory listing.  
+    /// Stop the search.  
     /// </summary>  
-    Terminate
+    Cancel
 }
 
 /// <summary>  

@@ -1,7 +1,4 @@
-using ComponentPro.ErrorHandling;
 using ComponentPro.IO;
-using ComponentPro.Option;
-using ComponentPro.Security.Cryptography;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using ComponentPro.Resources;
 using System.Text.RegularExpressions;
 using System.IO;
-using ComponentPro.IO.Properties;
 
 namespace ComponentPro.IO
 {
@@ -481,7 +479,7 @@ namespace ComponentPro.IO
         /// </summary>
         private void EditPathMask(string path, List<SearchItemBase> searchItems, ref string patternOrPath)
         {
-            int i = patternOrPath.IndexOfAny(PathUtils.WildcardChars);
+            int i = patternOrPath.IndexOfAny(WildcardMatcher.Wildcards);
             if (i != -1)
             {
                 // Falls back to default separators when no file system is set; rooted masks below
@@ -490,7 +488,7 @@ namespace ComponentPro.IO
                 string dir;
                 StringComparison sc = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
 
-                for (; i >= 0 && !FileSystemPath.IsSeparatorChar(patternOrPath[i], seps); i--)
+                for (; i >= 0 && !FileSystemPath.IsDirectorySeparator(patternOrPath[i], seps); i--)
                 {
                 }
 
@@ -569,7 +567,7 @@ namespace ComponentPro.IO
                         // the result stale again.
                         resetList = false;
                         char[] seps = _fileSys.DirectorySeparators;
-                        string basePath = FileSystemPath.NormalizePathInternal(_basePath, seps, false, OptionValue.Disable, OptionValue.Enable);
+                        string basePath = FileSystemPath.NormalizePathImpl(_basePath, seps, false, OptionValue.No, OptionValue.Yes);
 
                         List<SearchCustomCondition> customConditions = new List<SearchCustomCondition>(_conditions.Count);
                         List<SearchItemBase> pathMasks = new List<SearchItemBase>();
@@ -580,7 +578,7 @@ namespace ComponentPro.IO
                             switch (sci.ItemType)
                             {
                                 case SearchConditionItem.SearchConditionItemType.PathMask:
-                                    string path = FileSystemPath.NormalizePath((string)sci.Object, seps, false, OptionValue.Disable, OptionValue.Enable);
+                                    string path = FileSystemPath.NormalizePath((string)sci.Object, seps, false, OptionValue.No, OptionValue.Yes);
                                     // Only include masks add directories to search; exclude masks
                                     // only filter results.
                                     if (!sci.Exclude)
@@ -602,7 +600,7 @@ namespace ComponentPro.IO
                                     path = (string)sci.PathMask;
                                     if (!sci.Exclude && path != null)
                                     {
-                                        path = FileSystemPath.NormalizePath(path, seps, false, OptionValue.Disable, OptionValue.Enable);
+                                        path = FileSystemPath.NormalizePath(path, seps, false, OptionValue.No, OptionValue.Yes);
                                         EditPathMask(basePath, pathMasks, ref path);
                                     }
                                     // A regex condition matches files only.
@@ -627,7 +625,7 @@ namespace ComponentPro.IO
                             innerList = _fileSys.CreateItemCollection(); ;
                             foreach (SearchItemBase item in pathMasks)
                             {
-                                string dir = FileSystemPath.NormalizePathInternal((string)item.Path, seps, false, OptionValue.Disable, OptionValue.Enable);
+                                string dir = FileSystemPath.NormalizePathImpl((string)item.Path, seps, false, OptionValue.No, OptionValue.Yes);
                                 bool isRooted = _fileSys.IsPathRooted(dir);
 
                                 string clippedPath;
@@ -655,7 +653,7 @@ namespace ComponentPro.IO
                                 {
                                     clippedPath = dir;
                                 }
-                                innerList.AddRange(_fileSys.SearchFilesCore(clippedPath, basePath, item.Recursive, 
+                                innerList.AddRange(_fileSys.SearchImpl(clippedPath, basePath, item.Recursive, 
                                     SearchConditionFileTypes.Any, null, findDel ?? (findDel = delegate(FileInfoBase info)
                                     {
                                         return MatchCustomConditions(
@@ -693,7 +691,7 @@ namespace ComponentPro.IO
                     if (item.Exclude)
                     {
                         if (!b)
-                            return SearchAction.None;
+                            return SearchAction.DontAdd;
                     }
                     else 
                     {
@@ -715,7 +713,7 @@ namespace ComponentPro.IO
             }
             if (!isFile)
             {
-                return SearchAction.None;
+                return SearchAction.DontAdd;
             }
             return SearchAction.Add;
         }

@@ -3,7 +3,7 @@ namespace ComponentPro.Security {
     /// <summary>
     /// Process-wide cryptography switches. All fields are static and shared by every thread.
     /// </summary>
-    public static class SecuritySettings {
+    public static partial class SecuritySettings {
         private static readonly object syncRoot = new object();
         private static bool mediumTrust;
         private static bool? forceManagedAes;

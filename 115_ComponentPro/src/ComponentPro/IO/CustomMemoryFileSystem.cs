@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Threading;
-using ComponentPro.IO.Util;
-using ComponentPro.Net;
 
 namespace ComponentPro.IO
 {
@@ -51,9 +49,9 @@ namespace ComponentPro.IO
 		/// <returns>File checksum types supported by this file system.</returns>
 		public override FileChecksumType[] GetSupportedChecksumTypes ()
 		{
-			// None, Adler32 and CRC32 are the types passed on to
-			// DiskFileSystem.CalculateLocalChecksum in GetFileChecksumSync.
-			return new[] { FileChecksumType.None, FileChecksumType.Adler32, FileChecksumType.CRC32 };
+			// CRC32 is the type passed on to DiskFileSystem.CalculateLocalChecksum in
+			// GetFileChecksumSync.
+			return new[] { FileChecksumType.Crc };
 		}
 
 
@@ -700,7 +698,7 @@ namespace ComponentPro.IO
 		/// <summary>
 		/// Gets a value indicating if getting a stream for writing is supported, and if it's supported,
 		/// whether <see cref="ComponentPro.IO.CustomMemoryFileSystem.GetStreamForWriting"/> will block the thread until data is finished writing to the stream.
-		/// The default implementation returns <see cref="CanGetStreamResult.False"/>.
+		/// The default implementation returns <see cref="CanGetStreamResult.No"/>.
 		/// Remote file systems should normally override this function to indicate whether they also support
 		/// this functionality. Otherwise file transfers could be done using non-optimized methods.
 		/// </summary>
@@ -708,19 +706,19 @@ namespace ComponentPro.IO
 		protected override CanGetStreamResult CanGetStreamForWriting {
 			// False makes the library use the Transfer...Sync methods rather than
 			// GetStreamForWriting.
-			get { return CanGetStreamResult.False; }
+			get { return CanGetStreamResult.No; }
 		}
 
 		/// <summary>
 		/// Gets a value indicating if getting a stream for reading is supported, and if it's supported,
 		/// whether <see cref="ComponentPro.IO.CustomMemoryFileSystem.GetStreamForReading"/> will block the thread until data is finished writing to the stream.
-		/// The default implementation returns <see cref="CanGetStreamResult.False"/>.
+		/// The default implementation returns <see cref="CanGetStreamResult.No"/>.
 		/// Remote file systems should normally override this function to indicate whether they also support
 		/// this functionality. Otherwise file transfers could be done using non-optimized methods.
 		/// </summary>
 		/// <value>A <see cref="CanGetStreamResult" /> value.</value>
 		protected override CanGetStreamResult CanGetStreamForReading {
-			get { return CanGetStreamResult.False; }
+			get { return CanGetStreamResult.No; }
 		}
 
 		protected override Exception ProcessException (Exception x)
@@ -745,21 +743,12 @@ namespace ComponentPro.IO
 		[EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
 		public override FileSystemFeatures FileSystemFeatures {
 			get {
-				// The library calls only the ...Sync operations listed here. Removing a flag
-				// disables that operation even though its override is still in place.
-				return FileSystemFeatures.SetLastWriteTimeSync |
-				  FileSystemFeatures.GetItemInfoSync |
-				  FileSystemFeatures.ListDirectorySync |
-				  FileSystemFeatures.TransferDataFromStreamToFileSync |
-				  FileSystemFeatures.TransferDataFromFileToStreamSync |
-				  FileSystemFeatures.DirectoryExistsSync |
-				  FileSystemFeatures.CreateDirectorySync |
-				  FileSystemFeatures.DeleteDirectorySync |
-				  FileSystemFeatures.DeleteFileSync |
-				  FileSystemFeatures.FileExistsSync |
-				  FileSystemFeatures.RenameSync |
-				  FileSystemFeatures.CreateFileInfoSync |
-				  FileSystemFeatures.GetFileChecksumSync;
+				// Listing and copying files from and to other file systems through the
+				// TransferData...Sync overrides; the contents live in memory.
+				return FileSystemFeatures.ListDirectory |
+				  FileSystemFeatures.CopyFileFromAnotherFileSystem |
+				  FileSystemFeatures.CopyFileToAnotherFileSystem |
+				  FileSystemFeatures.InMemory;
 
 			}
 		}

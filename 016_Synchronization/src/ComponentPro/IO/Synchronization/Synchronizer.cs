@@ -1235,7 +1235,7 @@ namespace ComponentPro.IO.Synchronization
 				{
 					// Dates are compared within options.TimeResolution, so small differences
 					// between file systems count as equal.
-					result = FileInfoComparer.Compare(fileDateTime, oldMasterItemDateTime, options.TimeResolution);
+					result = FileInfoComparer.CompareTime(fileDateTime, oldMasterItemDateTime, options.TimeResolution);
 					if (result == 0)
 					{
 						if (dataEqual == 0)

@@ -5,7 +5,7 @@ namespace ComponentPro.Security.Cryptography
     /// <summary>Represents an object ID. <br/>
     /// OID is usually a dotted number string, e.g. sha256WithRSAEncryption is 1.2.840.113549.1.1.11 <br/>
     /// </summary>
-    internal sealed class Oid
+    internal sealed class ObjectIdentifier
     {
         private string m_value;
         private string m_friendlyName;
@@ -14,11 +14,11 @@ namespace ComponentPro.Security.Cryptography
         /// This constructor leaves both fields null, so Value and ToString return null rather than
         /// an empty string.
         /// </summary>
-        internal Oid() { }
+        internal ObjectIdentifier() { }
 
         /// <summary>Constructs an object with reference to another Oid obj</summary>
         /// <param name="oid">Other Oid obj</param>
-        public Oid(Oid oid)
+        public ObjectIdentifier(ObjectIdentifier oid)
         {
             if (oid == null)
                 throw new ArgumentNullException("oid");
@@ -30,7 +30,7 @@ namespace ComponentPro.Security.Cryptography
 
         /// <summary>Constructs an object with dotted number string</summary>
         /// <param name="oid">OID dotted number string</param>
-        public Oid(string oid)
+        public ObjectIdentifier(string oid)
             : this(oid, null)
         {
         }
@@ -38,23 +38,23 @@ namespace ComponentPro.Security.Cryptography
         /// <summary>Implicitly constructs Oid object</summary>
         /// <param name="oid">OID dotted number string</param>
         /// <returns>Returns Oid object</returns>
-        public static implicit operator Oid(string oid)
+        public static implicit operator ObjectIdentifier(string oid)
         {
             // The string constructor maps null to an empty OID, but this conversion rejects null.
             if (oid == null)
                 throw new ArgumentNullException("oid");
-            return new Oid(oid);
+            return new ObjectIdentifier(oid);
         }
 
         /// <summary>Creates an object with DER encoded object ID.</summary> 
         /// <param name="der">DER encoded object ID</param> 
         /// <returns>Returns Oid object using DER encoded ID.</returns> 
-        public static Oid FromDer(byte[] der)
+        public static ObjectIdentifier FromDer(byte[] der)
         {
-            return c_H0A.c_COA(der).c_TKA;
+            return c_V6G.Decode(der).c_N7G;
         }
 
-        internal Oid(string oid, string friendlyName)
+        internal ObjectIdentifier(string oid, string friendlyName)
         {
             // A null or empty string skips validation and yields an OID whose value and friendly
             // name are both empty strings, never null.
@@ -106,9 +106,9 @@ namespace ComponentPro.Security.Cryptography
         public byte[] ToDer(bool encapsulated)
         {
             if (!encapsulated)
-                return c_H0A.c_NNA(m_value);
+                return c_V6G.c_NNA(m_value);
 
-            return c_CKA.c_KNA(new c_H0A(m_value));
+            return c_E1B.c_Z1E(new c_V6G(this));
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ComponentPro.Security.Cryptography
         private static void Validate(string oid)
         {
             // verify the oid is in dotted number format
-            c_H0A.c_NNA(oid);
+            c_V6G.c_NNA(oid);
         }
 
         /// <summary>Returns a string representation of the current object</summary>

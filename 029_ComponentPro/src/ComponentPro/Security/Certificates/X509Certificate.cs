@@ -18,7 +18,7 @@ namespace ComponentPro.Security.Certificates {
    /// <summary>
    /// Represents an X.509 digital certificate.
    /// </summary>
-   internal sealed class X509Certificate : IDisposable, ICertificate, ICodable {
+   internal sealed class X509Certificate : IDisposable, ICertificate, c_A1B {
       #region - Initialization section -
 
       /// <summary>
@@ -842,7 +842,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          AuthorityKeyIdentifier der = new AuthorityKeyIdentifier();
-         LightAsnDecoder.ReadFromDerBlob(der, authorityKeyIdentifier.RawData);
+         c_LYB.c_NYB(der, authorityKeyIdentifier.RawData);
          return der.KeyIdentifier;
       }
 
@@ -910,7 +910,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          CrlDistributionPoints der = new CrlDistributionPoints();
-         LightAsnDecoder.ReadFromDerBlob(der, crlDistributionPoints.RawData);
+         c_LYB.c_NYB(der, crlDistributionPoints.RawData);
          der.Initialize();
          return der;
       }
@@ -978,7 +978,7 @@ namespace ComponentPro.Security.Certificates {
       /// <returns><see cref="System.Security.Cryptography.DSAParameters"/></returns>
       internal System.Security.Cryptography.DSAParameters GetDSAPublicKey(byte[] parameters) {
          DssParameters dssParameters = new DssParameters();
-         LightAsnDecoder.ReadFromDerBlob(dssParameters, parameters);
+         c_LYB.c_NYB(dssParameters, parameters);
 
          System.Security.Cryptography.DSAParameters result = dssParameters.GetParameters();
          // calculate J = (P-1)/Q
@@ -994,7 +994,7 @@ namespace ComponentPro.Security.Certificates {
          if (publicKey == null || publicKey.Length == 0) {
             throw new CertificateException("Certificate does not contain DSA parameters.");
          }
-         result.Y = DerInteger.ToUnsignedBytes(DerInteger.Decode(publicKey).Value);
+         result.Y = DerInteger.ToUnsignedBytes(DerInteger.Decode(publicKey).c_ZEA);
          return result;
       }
 
@@ -1034,27 +1034,27 @@ namespace ComponentPro.Security.Certificates {
       /// Returns the purpose of the certificate.
       /// </summary>
       /// <returns>Whether the certificate can sign, encrypt, etc..</returns>
-      public CertificateUsage GetKeyUsage() {
+      public KeyUsageFlags GetKeyUsage() {
          KeyUsage der = new KeyUsage();
          CertificateExtension keyUsage = GetExtension("2.5.29.15");
          // Without a KeyUsage extension the key is not restricted, so every usage flag is
          // returned. An extension with no bits set returns 0, which permits nothing.
          if (keyUsage == null) {
-            const CertificateUsage allUsages = CertificateUsage.DigitalSignature | CertificateUsage.NonRepudiation | CertificateUsage.KeyEncipherment | CertificateUsage.DataEncipherment | CertificateUsage.KeyAgreement | CertificateUsage.KeyCertificateSign |
-                                CertificateUsage.CrlSign | CertificateUsage.EncipherOnly | CertificateUsage.DecipherOnly;
+            const KeyUsageFlags allUsages = KeyUsageFlags.DigitalSignature | KeyUsageFlags.NonRepudiation | KeyUsageFlags.KeyEncipherment | KeyUsageFlags.DataEncipherment | KeyUsageFlags.KeyAgreement | KeyUsageFlags.KeyCertSign |
+                                KeyUsageFlags.CrlSign | KeyUsageFlags.EncipherOnly | KeyUsageFlags.DecipherOnly;
             return allUsages;
          }
-         LightAsnDecoder.ReadFromDerBlob(der, keyUsage.RawData);
+         c_LYB.c_NYB(der, keyUsage.RawData);
          if (der.Value.Length == 0) {
             return 0;
          }
          if (der.Value.Length == 1) {
-            return (CertificateUsage) der.Value[0];
+            return (KeyUsageFlags) der.Value[0];
          }
-         // Two content bytes are joined with the first byte as the high eight bits, so A0 80 gives
-         // 0xA080. A single byte is returned as is, so A0 gives 0xA0. Bytes beyond the second are
-         // not read.
-         return (CertificateUsage) ((der.Value[0] << 8) + der.Value[1]);
+         // The second content byte holds decipherOnly (0x8000), so it becomes the high eight bits:
+         // A0 80 gives 0x80A0. A single byte is returned as is, so A0 gives 0xA0. Bytes beyond the
+         // second are not read.
+         return (KeyUsageFlags) (der.Value[0] + (der.Value[1] << 8));
       }
 
       /// <summary>
@@ -1072,7 +1072,7 @@ namespace ComponentPro.Security.Certificates {
          }
       
          RsaKey rsa = new RsaKey();
-         LightAsnDecoder.ReadFromDerBlob(rsa, publicKey);
+         c_LYB.c_NYB(rsa, publicKey);
          return rsa.GetKey();
       }
 
@@ -1111,7 +1111,7 @@ namespace ComponentPro.Security.Certificates {
       /// Returns the hash algorithm used to create the signature.
       /// </summary>
       /// <returns>The hash algorithm used to create the signature.</returns>
-      public SignatureHashAlgorithm GetSignatureHashAlgorithm() {
+      public HashAlgorithmType GetSignatureHashAlgorithm() {
          return CertificateHelper.GetSignatureHashAlgorithm(x509cert);
       }
 
@@ -1148,7 +1148,7 @@ namespace ComponentPro.Security.Certificates {
          CertificateExtension altSubject = GetExtension("2.5.29.17");
          if (altSubject != null) {
             AlternativeName names = new AlternativeName();
-            LightAsnDecoder.ReadFromDerBlob(names, altSubject.RawData);
+            c_LYB.c_NYB(names, altSubject.RawData);
             ArrayList values = new ArrayList();
             foreach (string value in names.GetNames(type)) {
                values.Add(value);
@@ -1177,7 +1177,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          // The extension value is a DER OCTET STRING whose content is the identifier.
-         return DerOctetString.Decode(subjectKeyIdentifier.RawData).Value;
+         return DerOctetString.Decode(subjectKeyIdentifier.RawData).c_ZEA;
       }
       /// <summary>
       /// Returns the distinguished name of the subject as a string.
@@ -1196,7 +1196,7 @@ namespace ComponentPro.Security.Certificates {
          CertificateExtension altSubject = GetExtension("2.5.29.17");
          if (altSubject != null) {
             AlternativeName names = new AlternativeName();
-            LightAsnDecoder.ReadFromDerBlob(names, altSubject.RawData);
+            c_LYB.c_NYB(names, altSubject.RawData);
             foreach (string value in names.GetNames(AlternativeNameType.Email)) {
                // Alternative-name addresses are compared ordinally and without regard to case.
                if (string.Compare(value, email, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -1209,7 +1209,7 @@ namespace ComponentPro.Security.Certificates {
                return false;
             }
          }
-         return GetSubjectName().ContainsEmailAddress(email);
+         return GetSubjectName().HasEmailAddress(email);
       }
 
       /// <summary>
@@ -1275,7 +1275,7 @@ namespace ComponentPro.Security.Certificates {
             return result;
          }
          // get from subject name
-         return GetSubjectName().GetMailAddresses();
+         return GetSubjectName().GetEmailAddresses();
       }
 
       #endregion
@@ -1498,6 +1498,13 @@ namespace ComponentPro.Security.Certificates {
       /// <summary>
       /// Get the raw certificate data.
       /// </summary>
+      internal byte[] GetSerialNumber() {
+         // The runtime gives the serial number little-endian; the encoded form is big-endian.
+         byte[] serial = x509cert.GetSerialNumber();
+         Array.Reverse(serial);
+         return serial;
+      }
+
       public byte[] GetRawCertData() {
          return x509cert.GetRawCertData();
       }
@@ -1537,7 +1544,7 @@ namespace ComponentPro.Security.Certificates {
          if (enhancedKeyUsage == null) {
             return null;
          }
-         LightAsnDecoder.ReadFromDerBlob(der, enhancedKeyUsage.RawData);
+         c_LYB.c_NYB(der, enhancedKeyUsage.RawData);
          // An extension that is present but holds no OIDs yields an empty array, while a missing
          // one yields null.
          string[] result = new string[der.Count];
@@ -1794,24 +1801,24 @@ namespace ComponentPro.Security.Certificates {
 
       #region - ICodable interface -
 
-      void ICodable.Encode(Codec codec, bool implicitly, int tag) {
+      void c_A1B.c_XRA(c_B1B codec, bool implicitly, int tag) {
          // Encode creates the blob that Decode, ReadFromDerBlob and TerminateRead use, so it must
          // be called first.
-         decodingBlob = new DerBlob();
-         decodingBlob.Encode(codec, implicitly, tag);
+         decodingBlob = new c_LXB();
+         decodingBlob.c_XRA(codec, implicitly, tag);
       }
 
-      ICodable ICodable.Decode(Codec codec, bool implicitly, int tag) {
-         return decodingBlob.Decode(codec, implicitly, tag);
+      c_A1B c_A1B.c_C1B(c_B1B codec, bool implicitly, int tag) {
+         return decodingBlob.c_C1B(codec, implicitly, tag);
       }
 
-      void ICodable.ReadFromDerBlob(byte[] buf, int offset, int len) {
-         decodingBlob.ReadFromDerBlob(buf, offset, len);
+      void c_A1B.c_D1B(byte[] buf, int offset, int len) {
+         decodingBlob.c_D1B(buf, offset, len);
       }
 
-      void ICodable.TerminateRead() {
-         decodingBlob.TerminateRead();
-         byte[] buf = decodingBlob.Value;
+      void c_A1B.c_KLB() {
+         decodingBlob.c_KLB();
+         byte[] buf = decodingBlob.c_ZEA;
          // A first byte with bit 0x80 set is a context-specific or private tag, never the
          // universal SEQUENCE that starts a certificate. An empty blob is refused as well.
          if (buf.Length == 0 || (buf[0] & 0x80) != 0) {
@@ -1826,10 +1833,10 @@ namespace ComponentPro.Security.Certificates {
       /// Write encoded value of this object.
       /// </summary>
       /// <param name="writer">Output writer.</param>
-      void ICodable.Save(DerWriter writer) {
+      void c_A1B.c_H1B(c_E1B writer) {
          // Only the raw DER certificate is written; the private key is not saved.
-         DerBlob blob = new DerBlob(GetRawCertData());
-         writer.Write(blob);
+         c_A1B blob = new c_LXB(GetRawCertData());
+         blob.c_H1B(writer);
       }
       #endregion
 
@@ -2008,7 +2015,7 @@ namespace ComponentPro.Security.Certificates {
       /// <exception cref="NotSupportedException">The key algorithm is unknown.</exception>
       /// <exception cref="CertificateException">Invalid hash or unsupported hash algorithm.</exception>
       /// <exception cref="CertificateException">Private key for this certificate not available.</exception>
-      public byte[] SignDigest(byte[] hash, SignatureHashAlgorithm hashAlgorithm, bool dontDirectlyAcquire) {
+      public byte[] SignDigest(byte[] hash, HashAlgorithmType hashAlgorithm, bool dontDirectlyAcquire) {
          if (hash == null) {
             throw new ArgumentNullException("hash");
          }
@@ -2018,7 +2025,7 @@ namespace ComponentPro.Security.Certificates {
             case KeyAlgorithm.DSA:
                // DSA signing accepts only SHA-1 digests, and other algorithms are refused before
                // any key lookup.
-               if (hashAlgorithm != SignatureHashAlgorithm.SHA1) {
+               if (hashAlgorithm != HashAlgorithmType.SHA1) {
                   throw new CertificateException("Only SHA-1 hash algorithm is supported by DSA certificates.");
                }
                break;
@@ -2028,32 +2035,32 @@ namespace ComponentPro.Security.Certificates {
          // Each digest must have its algorithm's exact length: 16 for MD5, 20 for SHA-1, 36 for
          // MD5SHA1 (16 + 20), and 32, 48 and 64 for SHA-256, SHA-384 and SHA-512.
          switch (hashAlgorithm) {
-            case SignatureHashAlgorithm.MD5:
+            case HashAlgorithmType.MD5:
                if (hash.Length != 16) {
                   throw new CertificateException("Invalid MD5 hash.");
                }
                break;
-            case SignatureHashAlgorithm.SHA1:
+            case HashAlgorithmType.SHA1:
                if (hash.Length != 20) {
                   throw new CertificateException("Invalid SHA-1 hash.");
                }
                break;
-            case SignatureHashAlgorithm.MD5SHA1:
+            case HashAlgorithmType.MD5SHA1:
                if (hash.Length != 36) {
                   throw new CertificateException("Invalid MD5SHA1 hash.");    
                }
                break;
-            case SignatureHashAlgorithm.SHA256:
+            case HashAlgorithmType.SHA256:
                if (hash.Length != 32) {
                   throw new CertificateException("Invalid SHA-256 hash.");
                }
                break;
-            case SignatureHashAlgorithm.SHA384:
+            case HashAlgorithmType.SHA384:
                if (hash.Length != 48) {
                   throw new CertificateException("Invalid SHA-384 hash.");
                }
                break;
-            case SignatureHashAlgorithm.SHA512:
+            case HashAlgorithmType.SHA512:
                if (hash.Length != 64) {
                   throw new CertificateException("Invalid SHA-512 hash.");
                }
@@ -2229,15 +2236,15 @@ namespace ComponentPro.Security.Certificates {
       /// </summary>
       /// <returns>The validation result.</returns>
       public ValidationResult ValidateCertificateChain() {
-         return CertificateValidator.ValidateCertificateChain(CertificateValidator.DefaultEngine, this, null, null, VerificationFlags.None);
+         return CertificateValidator.ValidateCertificateChain(CertificateValidator.DefaultEngine, this, null, null, ChainPolicyFlags.None);
       }
 
       /// <summary>
       /// Validates the certificate chain with the default chain engine.
       /// </summary>
-      /// <param name="verificationFlags">See <see cref="VerificationFlags"/>.</param>
+      /// <param name="verificationFlags">See <see cref="ChainPolicyFlags"/>.</param>
       /// <returns>The validation result.</returns>
-      public ValidationResult ValidateCertificateChain(VerificationFlags verificationFlags) {
+      public ValidationResult ValidateCertificateChain(ChainPolicyFlags verificationFlags) {
          return CertificateValidator.ValidateCertificateChain(CertificateValidator.DefaultEngine, this, null, null, verificationFlags);
       }
 
@@ -2245,9 +2252,9 @@ namespace ComponentPro.Security.Certificates {
       /// Validates the certificate chain with the default chain engine.
       /// </summary>
       /// <param name="applicationPolicyOid">Required application policy OID.</param>
-      /// <param name="verificationFlags">See <see cref="VerificationFlags"/>.</param>
+      /// <param name="verificationFlags">See <see cref="ChainPolicyFlags"/>.</param>
       /// <returns>The validation result.</returns>
-      public ValidationResult ValidateCertificateChain(string applicationPolicyOid, VerificationFlags verificationFlags) {
+      public ValidationResult ValidateCertificateChain(string applicationPolicyOid, ChainPolicyFlags verificationFlags) {
          return CertificateValidator.ValidateCertificateChain(CertificateValidator.DefaultEngine, this, null, applicationPolicyOid, verificationFlags);
       }
 
@@ -2255,10 +2262,10 @@ namespace ComponentPro.Security.Certificates {
       /// Validates the certificate chain with the given chain engine.
       /// </summary>
       /// <param name="applicationPolicyOid">Required application policy OID.</param>
-      /// <param name="verificationFlags">See <see cref="VerificationFlags"/>.</param>
+      /// <param name="verificationFlags">See <see cref="ChainPolicyFlags"/>.</param>
       /// <param name="chainEngine">See <see cref="CertificateChainEngine"/>.</param>
       /// <returns>The validation result.</returns>
-      public ValidationResult ValidateCertificateChain(string applicationPolicyOid, VerificationFlags verificationFlags, CertificateChainEngine chainEngine) {
+      public ValidationResult ValidateCertificateChain(string applicationPolicyOid, ChainPolicyFlags verificationFlags, CertificateChainEngine chainEngine) {
          return CertificateValidator.ValidateCertificateChain(chainEngine, this, null, applicationPolicyOid, verificationFlags);
       }
 
@@ -2270,7 +2277,7 @@ namespace ComponentPro.Security.Certificates {
       /// <param name="signature">Signature to check.</param>
       /// <returns>True if signature is valid, false otherwise.</returns>
       /// <exception cref="ArgumentNullException"><paramref name="hash"/> or <paramref name="signature"/> is null.</exception>
-      public bool VerifySignature(byte[] hash, SignatureHashAlgorithm hashAlgorithm, byte[] signature) {
+      public bool VerifySignature(byte[] hash, HashAlgorithmType hashAlgorithm, byte[] signature) {
          if (hash == null) {
             throw new ArgumentNullException("hash");
          }
@@ -2289,7 +2296,7 @@ namespace ComponentPro.Security.Certificates {
                   keyPair.SetKey(privKey);
                   break;
                case KeyAlgorithm.DSA:
-                  if (hashAlgorithm != SignatureHashAlgorithm.SHA1) {
+                  if (hashAlgorithm != HashAlgorithmType.SHA1) {
                      throw new CertificateException("Only SHA-1 hash algorithm is supported by DSA certificates.");
                   }
                   DSAParameters pK = GetDSAPublicKey();
@@ -2309,21 +2316,21 @@ namespace ComponentPro.Security.Certificates {
       /// <summary>
       /// Returns the certificate extensions.
       /// </summary>
-      /// <value><see cref="CertificateExtensions"/>.</value>
-      public CertificateExtensions Extensions {
+      /// <value><see cref="CertificateExtensionCollection"/>.</value>
+      public CertificateExtensionCollection Extensions {
          get {
             // Extensions are built on first access and cached, so the inner certificate is not
             // read again. Initialize runs once, after every extension has been added.
             if (certificateExtensions == null) {
-               certificateExtensions = new CertificateExtensions();
+               certificateExtensions = new CertificateExtensionCollection();
                System.Collections.IEnumerator enumerator = x509cert.Extensions.GetEnumerator();
                while (enumerator.MoveNext()) {
                   System.Security.Cryptography.X509Certificates.X509Extension extension = (System.Security.Cryptography.X509Certificates.X509Extension) enumerator.Current;
                   CertificateExtension certExtension = new CertificateExtension(extension.Oid.Value, extension.Critical, extension.RawData);
-                  certificateExtensions.AddLight(certExtension);
+                  certificateExtensions.c_OE(certExtension);
                }
 
-               certificateExtensions.Initialize();
+               certificateExtensions.c_FWD();
             }
 
             return certificateExtensions;
@@ -2502,12 +2509,12 @@ namespace ComponentPro.Security.Certificates {
       /// <summary>
       /// Certificate extensions.
       /// </summary>
-      [NonSerialized] private CertificateExtensions certificateExtensions;
+      [NonSerialized] private CertificateExtensionCollection certificateExtensions;
       /// <summary>
       /// Blob used while decoding.
       /// </summary>
       [NonSerialized]
-      private DerBlob decodingBlob;
+      private c_LXB decodingBlob;
 
       #endregion
 

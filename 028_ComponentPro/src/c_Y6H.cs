@@ -1,0 +1,137 @@
+/// <summary>
+/// A Name (distinguished name) element, kept in its DER encoding.
+/// </summary>
+internal sealed class c_Y6H : c_JXB
+{
+	private System.IO.MemoryStream _stream;
+	private DistinguishedName _value;
+
+	public c_Y6H()
+	{
+	}
+
+	public c_Y6H(DistinguishedName value)
+	{
+		_value = value;
+	}
+
+	public DistinguishedName c_ZEA
+	{
+		get { return _value; }
+	}
+
+	public void c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		_stream = new System.IO.MemoryStream();
+	}
+
+	public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		return null;
+	}
+
+	public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	{
+		_stream.Write(buffer, offset, count);
+	}
+
+	public void c_KLB()
+	{
+		_value = new DistinguishedName(_stream.ToArray());
+		_stream = null;
+	}
+
+	public void c_H1B(c_E1B writer)
+	{
+		writer.c_BAD(_value.GetEncoded());
+	}
+}
+
+/// <summary>
+/// SubjectPublicKeyInfo of an RSA or DSA key, kept in its DER encoding.
+/// </summary>
+internal sealed class c_LCH : c_JXB
+{
+	private System.IO.MemoryStream _stream;
+	private System.Byte[] _encoded;
+	private Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo _info;
+
+	public c_LCH()
+	{
+	}
+
+	public c_LCH(System.Byte[] encoded)
+	{
+		_encoded = encoded;
+		c_FWD();
+	}
+
+	public void c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		_stream = new System.IO.MemoryStream();
+	}
+
+	public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		return null;
+	}
+
+	public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	{
+		_stream.Write(buffer, offset, count);
+	}
+
+	public void c_KLB()
+	{
+		_encoded = _stream.ToArray();
+		_stream = null;
+	}
+
+	public void c_H1B(c_E1B writer)
+	{
+		writer.c_BAD(_encoded);
+	}
+
+	/// <summary>
+	/// Checks the key once the element is read: it must be an RSA or DSA public key.
+	/// </summary>
+	public void c_FWD()
+	{
+		try
+		{
+			_info = Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(_encoded));
+			Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(_info);
+		}
+		catch (System.Exception e)
+		{
+			throw new System.Security.Cryptography.CryptographicException("Invalid public key info.", e);
+		}
+		if (c_G6H() == ComponentPro.Security.Certificates.KeyAlgorithm.Unsupported)
+		{
+			throw new System.Security.Cryptography.CryptographicException("Unsupported public key algorithm.");
+		}
+	}
+
+	/// <summary>
+	/// The algorithm of the key.
+	/// </summary>
+	public ComponentPro.Security.Certificates.KeyAlgorithm c_G6H()
+	{
+		switch (_info.Algorithm.Algorithm.Id)
+		{
+			case "1.2.840.113549.1.1.1":
+				return ComponentPro.Security.Certificates.KeyAlgorithm.RSA;
+			case "1.2.840.10040.4.1":
+				return ComponentPro.Security.Certificates.KeyAlgorithm.DSA;
+			default:
+				return ComponentPro.Security.Certificates.KeyAlgorithm.Unsupported;
+		}
+	}
+
+	internal Org.BouncyCastle.Crypto.AsymmetricKeyParameter GetKey()
+	{
+		return Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(_info);
+	}
+}

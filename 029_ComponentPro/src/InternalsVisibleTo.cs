@@ -1,0 +1,4 @@
+// The certificate, CMS and TLS classes of this build are internal: the unit's tests and its example
+// program reach them.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Network.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("NetworkExample")]

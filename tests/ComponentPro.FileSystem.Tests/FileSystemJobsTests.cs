@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using ComponentPro.IO;
+using Xunit;
+
+namespace ComponentPro.FileSystem.Tests
+{
+    /// <summary>
+    /// The file system jobs on a temporary disk folder and in memory.
+    /// </summary>
+    public class FileSystemJobsTests : IDisposable
+    {
+        readonly string root;
+        readonly DiskFileSystem disk;
+
+        public FileSystemJobsTests()
+        {
+            Licensed.Ensure();
+            root = Path.Combine(Path.GetTempPath(), "fs-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "src", "sub"));
+            File.WriteAllText(Path.Combine(root, "src", "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(root, "src", "b.log"), "0123456789");
+            File.WriteAllText(Path.Combine(root, "src", "sub", "c.txt"), "deep file");
+            disk = new DiskFileSystem();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(root, true);
+        }
+
+        string P(params string[] parts)
+        {
+            return Path.Combine(root, Path.Combine(parts));
+        }
+
+        static List<string> Names(IEnumerable<FileInfoBase> items)
+        {
+            List<string> names = new List<string>();
+            foreach (FileInfoBase f in items) names.Add(f.Name);
+            names.Sort(StringComparer.Ordinal);
+            return names;
+        }
+
+        [Fact]
+        public void ListAndSearchOnDiskWithSearchCondition()
+        {
+            FileInfoCollection listed = disk.ListDirectory(P("src"), new NameSearchCondition("*.txt"));
+            Assert.Equal(new[] { "a.txt" }, Names(listed));
+
+            FileInfoCollection found = disk.Search(P("src"), true, SearchConditionFileTypes.File, new NameSearchCondition("*.txt"));
+            Assert.Equal(new[] { "a.txt", "c.txt" }, Names(found));
+
+            FileInfoCollection big = disk.Search(P("src"), true, SearchConditionFileTypes.File, new SizeSearchCondition(6, 100));
+            Assert.Equal(new[] { "b.log", "c.txt" }, Names(big));
+        }
+
+        [Fact]
+        public void CreateRenameMoveDeleteAndExists()
+        {
+            disk.CreateDirectory(P("made"));
+            Assert.True(disk.DirectoryExists(P("made")));
+            disk.Rename(P("src", "a.txt"), P("src", "renamed.txt"));
+            Assert.True(disk.FileExists(P("src", "renamed.txt")));
+            Assert.False(disk.FileExists(P("src", "a.txt")));
+            disk.Move(P("src", "sub"), P("made"));
+            Assert.True(File.Exists(P("made", "c.txt")));
+            Assert.False(File.Exists(P("src", "sub", "c.txt")));
+            disk.DeleteFile(P("made", "c.txt"));
+            Assert.False(disk.FileExists(P("made", "c.txt")));
+            disk.DeleteDirectory(P("src"), true);
+            Assert.False(Directory.Exists(P("src")));
+        }
+
+        [Fact]
+        public void DirectorySize()
+        {
+            Assert.Equal(15L, disk.GetDirectorySize(P("src"), false));
+            Assert.Equal(24L, disk.GetDirectorySize(P("src"), true));
+        }
+
+        [Fact]
+        public void CopyDiskToMemoryAndBackWithProgress()
+        {
+            MemoryFileSystem memory = new MemoryFileSystem();
+            List<TransferState> states = new List<TransferState>();
+            memory.Progress += (s, e) => states.Add(e.State);
+            FileSystemTransferStatistics stats = ComponentPro.IO.FileSystem.TransferFiles(disk, P("src"), memory, "/", new TransferOptions());
+            Assert.Equal(3, stats.FilesProcessed);
+            Assert.True(memory.FileExists("/sub/c.txt"));
+            Assert.Contains(TransferState.FileUploaded, states);
+
+            memory.CopyTo("/a.txt", disk, P("back.txt"));
+            Assert.Equal("hello", File.ReadAllText(P("back.txt")));
+        }
+
+        [Fact]
+        public void OverwriteConfirmationAndResume()
+        {
+            MemoryFileSystem memory = new MemoryFileSystem();
+            memory.CopyFrom(new MemoryStream(Encoding.ASCII.GetBytes("01234")), "/b.log");
+            TransferOptions options = new TransferOptions();
+            options.FileOverwriteMode = FileOverwriteMode.Confirm;
+            List<TransferConfirmReason> reasons = new List<TransferConfirmReason>();
+            disk.TransferConfirm += (s, e) =>
+            {
+                reasons.Add(e.ConfirmReason);
+                if (e.ConfirmReason == TransferConfirmReason.FileAlreadyExists)
+                    e.NextAction = TransferConfirmNextActions.ResumeFileTransfer;
+            };
+            ComponentPro.IO.FileSystem.TransferFiles(disk, P("src"), false, new[] { "b.log" }, memory, "/", options, 0, false);
+            Assert.Contains(TransferConfirmReason.FileAlreadyExists, reasons);
+            using (Stream s = ((MemoryFileInfo)memory.GetItemInfo("/b.log")).OpenRead(FileShare.Read))
+                Assert.Equal("0123456789", new StreamReader(s).ReadToEnd());
+        }
+
+        [Fact]
+        public void Checksum()
+        {
+            Checksum crc = disk.GetFileChecksum(FileChecksumType.Crc, P("src", "a.txt"));
+            Checksum md5 = disk.GetFileChecksum(FileChecksumType.MD5, P("src", "a.txt"));
+            Assert.Equal("3610a686", crc.ToString().ToLowerInvariant());
+            Assert.Equal("5d41402abc4b2a76b9719d911017c592", md5.ToString().ToLowerInvariant());
+        }
+
+        [Fact]
+        public void QuickSynchronizeTwoFolders()
+        {
+            Directory.CreateDirectory(P("dst"));
+            File.WriteAllText(P("dst", "extra.txt"), "x");
+            QuickSyncOptions options = new QuickSyncOptions();
+            options.AllowDeletion = true;
+            options.Recursive = true;
+            disk.QuickSynchronize(disk, P("src"), P("dst"), true, options);
+            Assert.True(File.Exists(P("dst", "a.txt")));
+            Assert.True(File.Exists(P("dst", "sub", "c.txt")));
+            Assert.False(File.Exists(P("dst", "extra.txt")));
+        }
+    }
+}
