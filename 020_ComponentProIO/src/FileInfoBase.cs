@@ -771,7 +771,7 @@ namespace ComponentPro.IO
             FileInfoBase result = FileSystem.GetItemInfoSync(childPath, GetItemInfoParts.All, null);
             
 		    if (result == null)
-                result = FileSystem.CreateFileInfo(childPath, false);
+                result = FileSystem.CreateFileInfo(childPath, true);
             return result;
 		}
 
@@ -788,7 +788,7 @@ namespace ComponentPro.IO
             // Same lookup as for a child file, but the placeholder created is a directory.
             FileInfoBase result = FileSystem.GetItemInfoSync(childPath, GetItemInfoParts.All, null);
 		    if (result == null)
-                result = FileSystem.CreateFileInfo(childPath, true);
+                result = FileSystem.CreateFileInfo(childPath, false);
             return result; 
 		}
 

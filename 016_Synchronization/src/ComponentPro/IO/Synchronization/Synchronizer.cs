@@ -12,8 +12,9 @@ namespace ComponentPro.IO.Synchronization
 	/// Synchronizes files and folders.
 	/// </summary>
 	[AsyncSupportCode("", "RunSync", typeof(Synchronizer))]
-	public class Synchronizer : ITraceSource, IAsyncProvider
+	public class Synchronizer : ComponentPro.Diagnostics.ITraceSource, IAsyncOperationOwner
 	{
+		AsyncOperation IAsyncOperationOwner.CurrentOperation { get; set; }
 		private static AscendingIntComparer AscendingIntComparer = new AscendingIntComparer();
 		private static FileInfoBase m_defaultMetadataFolder;
 		private static Encoding Encoding = new UnicodeEncoding();
@@ -252,7 +253,7 @@ namespace ComponentPro.IO.Synchronization
 		/// <summary>Asynchronously synchronizes the specified items.</summary>
 		public System.Threading.Tasks.Task<SyncResult> SynchronizeAsync(SyncOptions options, int masterItemIndex, FileInfoBase metaDataItem, System.Collections.IList items, System.Collections.IList irrelevantItemIndexes, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<SyncResult> callback, object userState = null)
 		{
-			return AsyncMethod.StartAsync<SyncResult>(this, callback, userState, RunSync, (int)MethodTypes.Synchronize, options, masterItemIndex, metaDataItem, items, irrelevantItemIndexes, searchCondition);
+			return AsyncHelper.RunAsync<SyncResult>(this, callback, userState, RunSync, (int)MethodTypes.Synchronize, options, masterItemIndex, metaDataItem, items, irrelevantItemIndexes, searchCondition);
 		}
 		/// <summary>Asynchronously synchronizes the specified items.</summary>
 		public System.Threading.Tasks.Task<SyncResult> SynchronizeAsync(SyncOptions options, int masterItemIndex, FileInfoBase metaDataItem, System.Collections.IList items, System.Collections.IList irrelevantItemIndexes, SearchCondition searchCondition, object userState = null)
@@ -262,7 +263,7 @@ namespace ComponentPro.IO.Synchronization
 		/// <summary>Asynchronously synchronizes the specified items.</summary>
 		public System.Threading.Tasks.Task<SyncResult> SynchronizeAsync(FileInfoBase masterItem, SyncOptions options, SearchCondition searchCondition, FileInfoBase[] items, ExtendedAsyncCompletedEventHandler<SyncResult> callback, object userState = null)
 		{
-			return AsyncMethod.StartAsync<SyncResult>(this, callback, userState, RunSync, (int)MethodTypes.SynchronizeNoIndex, masterItem, options, searchCondition, items);
+			return AsyncHelper.RunAsync<SyncResult>(this, callback, userState, RunSync, (int)MethodTypes.SynchronizeNoIndex, masterItem, options, searchCondition, items);
 		}
 		/// <summary>Asynchronously synchronizes the specified items.</summary>
 		public System.Threading.Tasks.Task<SyncResult> SynchronizeAsync(FileInfoBase masterItem, SyncOptions options, SearchCondition searchCondition, FileInfoBase[] items, object userState = null)
@@ -517,12 +518,12 @@ namespace ComponentPro.IO.Synchronization
 
 			SyncEventsSession session = CreateSession(null, syncEventsUserData);
 
-			session.TransferStatistics.GlobalTransferInfo = new Transferrer.TransferGlobalInfo(this);
+			session.TransferStatistics.GlobalTransferInfo = new Transferrer.Context(this);
 
 			session.TransferStatistics.Options = new MultiFileOperationOptions();
 			session.TransferStatistics.Options.Recursive = options.Recursive;
 			session.TransferStatistics.Options.BuildDirectoryTree = options.BuildDirectoryTree;
-			session.TransferStatistics.ProgressCalculationType = ProgressCalculationType.TotalSize;
+			session.TransferStatistics.scalingFactor = ScalingFactor.Individual;
 
 			ProgressFileItem progressItem = null;
 
@@ -540,7 +541,7 @@ namespace ComponentPro.IO.Synchronization
 							{
 								if (item.IsFile)
 								{
-									progressItem = session.TransferStatistics.AddFileInfo(session.AsyncOp, -1, item.FileSystem, null, ref item, null, null, true, false);
+									progressItem = session.TransferStatistics.CreateProgressItem(session.AsyncOp, -1, item.FileSystem, null, ref item, null, null, true, false);
 									if (items.Count > 2)
 									{
 										session.TransferStatistics.TotalBytes += (items.Count - 2) * progressItem.Length;
@@ -875,7 +876,7 @@ namespace ComponentPro.IO.Synchronization
 							{
 								if (masterSlaveFileName != null)
 								{
-									item2 = item.GetFile(masterSlaveFileName);
+									item2 = item.CreateChildFileInfo(masterSlaveFileName);
 								}
 								else
 								{
@@ -986,7 +987,7 @@ namespace ComponentPro.IO.Synchronization
 				item.Refresh();
 			}
 
-			if (filters != null && !filters.Matches(item, null, true))
+			if (filters != null && filters.Matches(item, null, MatchOptions.CheckFileType) != MatchResult.Yes)
 			{
 				//filtered out
 				return valid;
@@ -1095,6 +1096,8 @@ namespace ComponentPro.IO.Synchronization
 					//ignored
 				}
 			}
+			// IsFirstSynchronization reads this flag: a saved date means an earlier run.
+			session.HasMetaData = session.LastSynchronizationDate != DateTime.MaxValue;
 
 			session.OnMetaDataLoaded();
 
@@ -1171,7 +1174,7 @@ namespace ComponentPro.IO.Synchronization
 			{
 				string filename;
 				filename = String.Format("_{0}.xml", session.Name);
-				return metaDataItem.GetFile(filename);
+				return metaDataItem.CreateChildFileInfo(filename);
 			}
 			else if (!metaDataItem.IsFile)
 			{
@@ -1246,7 +1249,7 @@ namespace ComponentPro.IO.Synchronization
 						{
 							reasons[i] |= SyncConflictReason.SameDateAsMasterDifferentData;
 							conflicted++;
-							if (dataEqual == FileComparisonResult.DifferetContentOnlyResumable)
+							if (dataEqual == FileComparisonResult.Resumable)
 							{
 								reasons[i] |= SyncConflictReason.Resumable;
 							}
@@ -1304,11 +1307,11 @@ namespace ComponentPro.IO.Synchronization
 				{
 					if (progressFileItem.SourceFileInfo.IsDirectory)
 					{
-						session.TransferStatistics.SkipDir();
+						session.TransferStatistics.UpdateByDirectorySkip();
 					}
 					else
 					{
-						session.TransferStatistics.SkipFile(progressFileItem.Length * (files.Length - 1));
+						session.TransferStatistics.UpdateByFileSkip(progressFileItem.Length * (files.Length - 1));
 					}
 					session.OnProgress(TransferState.Done, 0, 0, progressFileItem);
 				}
@@ -1368,7 +1371,7 @@ namespace ComponentPro.IO.Synchronization
 			{
 				if (fileCount == 1)
 				{
-					dataEqualToMaster[0] = FileComparisonResult.SameContent;
+					dataEqualToMaster[0] = FileComparisonResult.Equal;
 				}
 
 				return;
@@ -1391,20 +1394,20 @@ namespace ComponentPro.IO.Synchronization
 
 			for (i = filesToCompare.Length - 1; i >= 0; i--)
 			{
-				dataEqualToMaster[i] = FileComparisonResult.DifferentContent;//safety, will be overwritten
+				dataEqualToMaster[i] = FileComparisonResult.NotEqual;//safety, will be overwritten
 
 				defaultFile = filesToCompare[i];
 				if (masterFile == null || defaultFile == null)
 				{
 					// XOR: when exactly one side is null the content counts as different; when
 					// both are null it counts as the same.
-					dataEqualToMaster[i] = masterFile == null ^ defaultFile == null ? FileComparisonResult.DifferentContent : FileComparisonResult.SameContent;
+					dataEqualToMaster[i] = masterFile == null ^ defaultFile == null ? FileComparisonResult.NotEqual : FileComparisonResult.Equal;
 					filesToCompare[i] = null;
 					fileCount--;
 				}
 				else if (defaultFile.IsSameAs(masterFile))
 				{
-					dataEqualToMaster[i] = FileComparisonResult.SameContent;
+					dataEqualToMaster[i] = FileComparisonResult.Equal;
 					filesToCompare[i] = null;
 					fileCount--;
 				}
@@ -1417,13 +1420,13 @@ namespace ComponentPro.IO.Synchronization
 					{
 						// Two missing files count as equal; exactly one missing counts as
 						// different content.
-						dataEqualToMaster[i] = !emFileInfo1Exists ^ !emFileInfo2Exists ? FileComparisonResult.DifferentContent : FileComparisonResult.SameContent;
+						dataEqualToMaster[i] = !emFileInfo1Exists ^ !emFileInfo2Exists ? FileComparisonResult.NotEqual : FileComparisonResult.Equal;
 						filesToCompare[i] = null;
 						fileCount--;
 					}
 					else if (masterFile.Length < defaultFile.Length)
 					{
-						dataEqualToMaster[i] = FileComparisonResult.DifferentContent;
+						dataEqualToMaster[i] = FileComparisonResult.NotEqual;
 						filesToCompare[i] = null;
 						fileCount--;
 					}
@@ -1518,10 +1521,10 @@ namespace ComponentPro.IO.Synchronization
 								FileInfoBase file = files[i];
 								switch (dataEqualToMaster[i])
 								{
-									case FileComparisonResult.SameContent:
+									case FileComparisonResult.Equal:
 										actions[i] = SyncAction.OverwriteAttributesOnly;
 										break;
-									case FileComparisonResult.DifferentContent:
+									case FileComparisonResult.NotEqual:
 										// Creating a missing copy needs AllowCreations; otherwise
 										// the action is kept but suspended, so a preview can still
 										// report it.
@@ -1534,7 +1537,7 @@ namespace ComponentPro.IO.Synchronization
 											actions[i] = SyncAction.SuspendedCreateOrOverwrite;
 										}
 										break;
-									case FileComparisonResult.DifferetContentOnlyResumable:
+									case FileComparisonResult.Resumable:
 										if (options.AllowResuming)
 										{
 											actions[i] = SyncAction.Resume;
@@ -1628,6 +1631,11 @@ namespace ComponentPro.IO.Synchronization
 				{
 					progressItem.SourceFileInfo = masterFile;
 				}
+				else
+				{
+					// A master found by Stage 1 (no master index given) has no progress item yet.
+					progressItem = session.TransferStatistics.CreateProgressItem(session.AsyncOp, -1, masterFile.FileSystem, null, ref masterFile, null, null, true, false);
+				}
 			}
 			else
 			{
@@ -1675,7 +1683,7 @@ namespace ComponentPro.IO.Synchronization
 							session.SynchronizationResult |= SyncResult.ItemsSynchronized;
 							actionTaken = true;
 							notProcessed--;
-							progressItem.TransferStatistics.SkipBytes(progressItem.Length);
+							progressItem.TransferStatistics.UpdateTotalBytesSkipped(progressItem.Length);
 							session.OnProgress(TransferState.Synchronizing, 0, 0, progressItem);
 						}
 						break;
@@ -1696,16 +1704,16 @@ namespace ComponentPro.IO.Synchronization
 					case SyncAction.Delete:
 						if (preview)
 						{
-							progressItem.TransferStatistics.SkipBytes(progressItem.Length);
+							progressItem.TransferStatistics.UpdateTotalBytesSkipped(progressItem.Length);
 						}
 						else
 						{
-							FileSystem.DoSingleFileTaskSync(new DeleteFileTask(file.FullName, true, session.AsyncOp, file.FileSystem, progressItem));
+							FileSystem.ExecCommand(new DeleteFileOperation(file.FullName, true, session.AsyncOp, file.FileSystem, progressItem));
 							if (progressItem.Parent != null)
 							{
-								progressItem.Parent._childrenProcessedItemsCount++;
+								progressItem.Parent.CurrentChildrenCount++;
 							}
-							progressItem.TransferStatistics.ProcessFileBytes(progressItem.Length);
+							progressItem.TransferStatistics.UpdateByFileCopied(progressItem.Length);
 							DeleteParents(progressItem, session);
 						}
 						session.SynchronizationResult |= SyncResult.SomeItemsDeleted;
@@ -1724,12 +1732,12 @@ namespace ComponentPro.IO.Synchronization
 				// 2 lengths of skipped bytes.
 				if (notProcessed == c - 1)
 				{
-					progressItem.TransferStatistics.SkipFile(progressItem.Length * notProcessed);
+					progressItem.TransferStatistics.UpdateByFileSkip(progressItem.Length * notProcessed);
 					session.OnProgress(TransferState.Done, 0, 0, progressItem);
 				}
 				else if (notProcessed > 0)
 				{
-					progressItem.TransferStatistics.SkipBytes(progressItem.Length * notProcessed);
+					progressItem.TransferStatistics.UpdateTotalBytesSkipped(progressItem.Length * notProcessed);
 					session.OnProgress(TransferState.Done, 0, 0, progressItem);
 				}
 			}
@@ -1743,13 +1751,13 @@ namespace ComponentPro.IO.Synchronization
 						FileInfoBase destination = implicitCreations[i];
 						destination.FileSystem.EnsuresDirectoryCreatedSync(destination.FileSystem.GetDirectoryName(destination.FullName), progressItem, session.AsyncOp);
 
-						session.TransferStatistics.ProgressCalculationType = ProgressCalculationType.TotalSize;
+						session.TransferStatistics.scalingFactor = ScalingFactor.Individual;
 						if (resumeFlags[i])
 						{
 							// A resume starts from the length of the partial destination, and
 							// those bytes count as already done.
 							progressItem.DestinationOffset = progressItem.SourceOffset = destination.Length;
-							progressItem.TransferStatistics.SkipBytes(destination.Length);
+							progressItem.TransferStatistics.UpdateTotalBytesSkipped(destination.Length);
 						}
 						progressItem.DestinationFileInfo = destination;
 						progressItem.State = TransferState.WaitingForTransfer;
@@ -1761,22 +1769,22 @@ namespace ComponentPro.IO.Synchronization
 						// copied.
 						if (c2 == -1)
 						{
-							session.TransferStatistics.SkipFile(progressItem.Length - progressItem.DestinationOffset);
+							session.TransferStatistics.UpdateByFileSkip(progressItem.Length - progressItem.DestinationOffset);
 						}
 						else
 						{
-							session.TransferStatistics.SkipBytes(progressItem.SourceFileInfo.Length - c2 - progressItem.DestinationOffset);
+							session.TransferStatistics.UpdateTotalBytesSkipped(progressItem.SourceFileInfo.Length - c2 - progressItem.DestinationOffset);
 							// The file is counted as processed once, on the first copy only,
 							// because all copies share one progress item.
 							if (i == 0)
 							{
-								session.TransferStatistics.ProcessFile();
+								session.TransferStatistics.UpdateByFileCopied();
 							}
 						}
 					}
 					else
 					{
-						progressItem.TransferStatistics.SkipFile(progressItem.Length);
+						progressItem.TransferStatistics.UpdateByFileSkip(progressItem.Length);
 						session.OnProgress(TransferState.Done, 0, 0, progressItem);
 					}
 
@@ -1810,12 +1818,12 @@ namespace ComponentPro.IO.Synchronization
 				// An empty parent folder is removed only when it took no action itself and every
 				// one of its unfiltered children has been processed. The walk stops at the first
 				// parent that does not qualify.
-				if (item.State == TransferState.NoActionTaken && item._childrenUnfilteredItemsCount == item._childrenProcessedItemsCount)
+				if (item.State == TransferState.NoActionTaken && item.EstimatedChildrenCount == item.CurrentChildrenCount)
 				{
-					FileSystem.DoSingleFileTaskSync(new DeleteEmptyDirectoryTask(item.SourceFileInfo.OriginalPath, true, session.AsyncOp, item.SourceFileInfo.FileSystem, item, false));
+					FileSystem.ExecCommand(new DeleteEmptyDirectoryOperation(item.SourceFileInfo.OriginalPath, true, session.AsyncOp, item.SourceFileInfo.FileSystem, item, false));
 					if (item.Parent != null)
 					{
-						item.Parent._childrenProcessedItemsCount++;
+						item.Parent.CurrentChildrenCount++;
 					}
 				}
 				else
@@ -1923,12 +1931,12 @@ namespace ComponentPro.IO.Synchronization
 							// A folder is deleted only when all of its children were processed;
 							// otherwise it is marked NoActionTaken, so that DeleteParents leaves
 							// it in place.
-							if (progressFileItem._childrenProcessedItemsCount == progressFileItem._childrenUnfilteredItemsCount)
+							if (progressFileItem.CurrentChildrenCount == progressFileItem.EstimatedChildrenCount)
 							{
-								FileSystem.DoSingleFileTaskSync(new DeleteEmptyDirectoryTask(file.FullName, true, session.AsyncOp, file.FileSystem, progressFileItem, false));
+								FileSystem.ExecCommand(new DeleteEmptyDirectoryOperation(file.FullName, true, session.AsyncOp, file.FileSystem, progressFileItem, false));
 								if (progressFileItem.Parent != null)
 								{
-									progressFileItem.Parent._childrenProcessedItemsCount++;
+									progressFileItem.Parent.CurrentChildrenCount++;
 								}
 								DeleteParents(progressFileItem, session);
 							}
@@ -1945,7 +1953,7 @@ namespace ComponentPro.IO.Synchronization
 						{
 							file = files[i];
 							progressFileItem.DestinationFileInfo = file.FileSystem.CreateFileInfo(file.FullName, false);
-							FileSystem.DoSingleFileTaskSync(new CreateDirectoryTask(file.FullName, true, session.AsyncOp, file.FileSystem, progressFileItem, CreateDirectoryTask.CreateDirectoryTaskFlags.None));
+							FileSystem.ExecCommand(new CreateDirectoryOperation(file.FullName, true, session.AsyncOp, file.FileSystem, progressFileItem, false));
 						}
 						session.SynchronizationResult |= SyncResult.ItemsSynchronized;
 						modified = true;
@@ -1963,12 +1971,12 @@ namespace ComponentPro.IO.Synchronization
 			if (!modified)
 			{
 				session.SynchronizationResult |= SyncResult.NoActionTaken;
-				progressFileItem.TransferStatistics.SkipDir();
+				progressFileItem.TransferStatistics.UpdateByDirectorySkip();
 				session.OnProgress(TransferState.Done, 0, 0, progressFileItem);
 			}
 			else
 			{
-				progressFileItem.TransferStatistics.ProcessDir();
+				progressFileItem.TransferStatistics.UpdateByDirectoryCreated();
 			}
 		}
 
@@ -2081,7 +2089,7 @@ namespace ComponentPro.IO.Synchronization
 			if (!session.TransferStatistics.Options.Recursive || parentFolderProgressFileItem.Parent == null || !session.Options.BuildDirectoryTree)
 			{
 				oldSize = session.TransferStatistics.TotalBytes;
-				session.TransferStatistics.AddDirectoryInfo(-1, parentFolder.FileSystem, null, parentFolderProgressFileItem, parentFolder.FullName, true, null, session.AsyncOp);
+				session.TransferStatistics.BuildDirectoryStructure(-1, parentFolder.FileSystem, null, parentFolderProgressFileItem, parentFolder.FullName, true, null, session.AsyncOp);
 				if (masterSlaveFolders.Count > 2)
 				{
 					// Each copy beyond the first two adds another copy's worth of bytes. Example:
@@ -2182,7 +2190,7 @@ namespace ComponentPro.IO.Synchronization
 				for (i = workFolders.Count - 1; i >= 0; i--)
 				{
 					workFolder = (FileInfoBase)workFolders[i];
-					workFolder = workFolder.GetFolder(suffix);
+					workFolder = workFolder.CreateChildFolderInfo(suffix);
 					workFolders[i] = workFolder;
 				}
 			}

@@ -12,7 +12,7 @@ namespace ComponentPro.IO.Synchronization
 		private SearchCondition m_SearchCondition;
 		private int[] m_IrrelevantItemIndexes;
 
-		internal FolderSyncProgressionEventArgs (FileSyncSession session)
+		internal FolderSyncProgressionEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}
@@ -31,7 +31,7 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public FileInfoBase CurrentFile {
-			get { return Session.CurrentFile; }
+			get { return Session.File; }
 		}
 
 		public SearchCondition SearchCondition {
@@ -53,8 +53,8 @@ namespace ComponentPro.IO.Synchronization
 		/// Writes the same MasterFileIndex that file analysis and conflict args use.
 		/// </summary>
 		public int MasterItemIndex {
-			set { Session.MasterFileIndex = value; }
-			get { return Session.MasterFileIndex; }
+			set { Session.MasterIndex = value; }
+			get { return Session.MasterIndex; }
 		}
 
 		public FileInfoBase MetaDataItem {

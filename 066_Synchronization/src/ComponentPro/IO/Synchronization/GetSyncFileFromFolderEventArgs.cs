@@ -8,7 +8,7 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class GetSyncFileFromFolderEventArgs : SyncEventArgs
 	{
-		internal GetSyncFileFromFolderEventArgs (FileSyncSession session)
+		internal GetSyncFileFromFolderEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}
@@ -38,20 +38,20 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public int MasterItemIndex {
-			get { return Session.MasterFileIndex; }
+			get { return Session.MasterIndex; }
 		}
 
 		/// <summary>
-		/// Backed by Session.CurrentFile, which folder progress also exposes as CurrentFile.
+		/// Backed by Session.File, which folder progress also exposes as CurrentFile.
 		/// </summary>
 		public FileInfoBase SynchronizationFile {
-			get { return Session.CurrentFile; }
-			set { Session.CurrentFile = value; }
+			get { return Session.File; }
+			set { Session.File = value; }
 		}
 
 		public string SynchronizationSessionName {
-			get { return Session.SynchronizationSessionName; }
-			set { Session.SynchronizationSessionName = value; }
+			get { return Session.Name; }
+			set { Session.Name = value; }
 		}
 	}
 }

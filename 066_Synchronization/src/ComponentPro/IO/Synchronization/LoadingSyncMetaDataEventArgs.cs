@@ -7,7 +7,7 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class LoadingSyncMetaDataEventArgs : SyncMetaDataEventArgs
 	{
-		internal LoadingSyncMetaDataEventArgs (FileSyncSession session)
+		internal LoadingSyncMetaDataEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}

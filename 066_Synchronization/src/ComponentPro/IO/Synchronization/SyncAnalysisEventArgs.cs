@@ -8,7 +8,7 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class SyncAnalysisEventArgs : SyncEventArgs
 	{
-		internal SyncAnalysisEventArgs (FileSyncSession session)
+		internal SyncAnalysisEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}
@@ -59,8 +59,8 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public int MasterFileIndex {
-			set { Session.MasterFileIndex = value; }
-			get { return Session.MasterFileIndex; }
+			set { Session.MasterIndex = value; }
+			get { return Session.MasterIndex; }
 		}
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public string SynchronizationSessionName {
-			get { return Session.SynchronizationSessionName; }
+			get { return Session.Name; }
 		}
 	}
 }

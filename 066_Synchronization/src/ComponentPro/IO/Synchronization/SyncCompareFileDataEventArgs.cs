@@ -8,7 +8,7 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class SyncCompareFileDataEventArgs : SyncEventArgs
 	{
-		internal SyncCompareFileDataEventArgs (FileSyncSession session)
+		internal SyncCompareFileDataEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}
@@ -26,8 +26,8 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public FileComparisonResult[] ComparisonResults {
-			set { Session.ComparisonResults = value; }
-			get { return Session.ComparisonResults; }
+			set { Session.FilesEqualToMaster = value; }
+			get { return Session.FilesEqualToMaster; }
 		}
 
 		/// <summary>
@@ -54,12 +54,12 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public int MasterFileIndex {
-			get { return Session.MasterFileIndex; }
+			get { return Session.MasterIndex; }
 		}
 
 		public string SynchronizationSessionName {
-			get { return Session.SynchronizationSessionName; }
-			set { Session.SynchronizationSessionName = value; }
+			get { return Session.Name; }
+			set { Session.Name = value; }
 		}
 	}
 }

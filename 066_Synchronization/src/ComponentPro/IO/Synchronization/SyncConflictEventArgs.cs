@@ -8,7 +8,7 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class SyncConflictEventArgs : SyncEventArgs
 	{
-		internal SyncConflictEventArgs (FileSyncSession session)
+		internal SyncConflictEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}
@@ -34,8 +34,8 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public int ChosenMasterFileIndex {
-			set { Session.MasterFileIndex = value; }
-			get { return Session.MasterFileIndex; }
+			set { Session.MasterIndex = value; }
+			get { return Session.MasterIndex; }
 		}
 
 		public SyncConflictReason[] ConflictReasons {
@@ -73,12 +73,12 @@ namespace ComponentPro.IO.Synchronization
 		/// The master before the conflict, kept apart from the chosen one.
 		/// </summary>
 		public int OriginalMasterFileIndex {
-			get { return Session.MasterFileIndexOld; }
+			get { return Session.OriginalMasterIndex; }
 		}
 
 		public string SynchronizationSessionName {
-			get { return Session.SynchronizationSessionName; }
-			set { Session.SynchronizationSessionName = value; }
+			get { return Session.Name; }
+			set { Session.Name = value; }
 		}
 	}
 }

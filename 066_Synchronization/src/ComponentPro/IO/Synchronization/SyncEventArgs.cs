@@ -9,8 +9,8 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class SyncEventArgs : EventArgs
 	{
-		internal FileSyncSession Session;
-		internal SyncEventArgs (FileSyncSession session)
+		internal SyncEventsSession Session;
+		internal SyncEventArgs (SyncEventsSession session)
 		{
 			if (session == null)
 				throw new ArgumentNullException("session");
@@ -23,16 +23,16 @@ namespace ComponentPro.IO.Synchronization
 		/// True when the session has no stored date from an earlier run.
 		/// </summary>
 		public bool IsFirstSynchronization {
-			get { return !Session.HasLastSynchronizationDate; }
+			get { return !Session.HasMetaData; }
 		}
 
 		public bool IsPartOfAFolderSynchronization {
-			get { return Session.IsPartOfAFolderSynchronization; }
+			get { return Session.IsAFolderSynchronization; }
 		}
 
 		public SyncOptions Options {
-			get { return Session.SyncOptions; }
-			set { Session.SyncOptions = value; }
+			get { return Session.Options; }
+			set { Session.Options = value; }
 		}
 
 		public object UserData {

@@ -7,7 +7,7 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class SyncFolderAnalysisEventArgs : SyncEventArgs
 	{
-		internal SyncFolderAnalysisEventArgs (FileSyncSession session)
+		internal SyncFolderAnalysisEventArgs (SyncEventsSession session)
 			: base(session)
 		{
 		}
@@ -31,11 +31,11 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public int MasterFolderIndex {
-			get { return Session.MasterFileIndex; }
+			get { return Session.MasterIndex; }
 		}
 
 		public string SynchronizationSessionName {
-			get { return Session.SynchronizationSessionName; }
+			get { return Session.Name; }
 		}
 	}
 }

@@ -10,15 +10,15 @@ namespace ComponentPro.IO.Synchronization
 	/// </summary>
 	public class SyncMetaDataEventArgs : SyncEventArgs
 	{
-		internal SyncMetaDataEventArgs(FileSyncSession session)
+		internal SyncMetaDataEventArgs(SyncEventsSession session)
 			: base(session)
 		{
 		}
 
 
 		public bool AllowMetaDataFileDataAccess {
-			get { return Session.AllowMetaDataFileDataAccess; }
-			set { Session.AllowMetaDataFileDataAccess = value; }
+			get { return Session.ComponentAccessesMetaDataFileData; }
+			set { Session.ComponentAccessesMetaDataFileData = value; }
 		}
 
 		/// <summary>
@@ -50,8 +50,8 @@ namespace ComponentPro.IO.Synchronization
 		}
 
 		public string SynchronizationSessionName {
-			get { return Session.SynchronizationSessionName; }
-			set { Session.SynchronizationSessionName = value; }
+			get { return Session.Name; }
+			set { Session.Name = value; }
 		}
 
 		/// <summary>

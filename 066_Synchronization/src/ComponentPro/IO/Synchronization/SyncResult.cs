@@ -23,6 +23,7 @@ namespace ComponentPro.IO.Synchronization
 		Preview = 0x4000,
 		SomeActionsSuspended = 0x10,
 		SomeItemsDeleted = 0x20,
-		SomeItemsFiltered = 0x100
+		SomeItemsFiltered = 0x100,
+		NoFileSynchronizationRequested = 0x8000
 	}
 } 
