@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using System.Reflection;
 using System.IO;
 using System.Net.Sockets;
+using ComponentPro.Net.WhoIs;
 
 namespace ComponentPro.Net
 {
@@ -21,8 +22,9 @@ namespace ComponentPro.Net
     [ToolboxBitmap(typeof(WhoIsClient), "WhoIsClient.bmp"),
 	Description("UltimateDomainWhoIs provides convenience methods to perform domain registration, user, mailbox and " +
                 "related lookups against Whois databases."), ToolboxItem(true)]
-    public class WhoIsClient : System.ComponentModel.Component, IAsyncWorker
+    public class WhoIsClient : System.ComponentModel.Component, IAsyncOperationOwner
     {
+		AsyncOperation IAsyncOperationOwner.CurrentOperation { get; set; }
 		ProxyType					proxyType;
 		ProxyHttpConnectAuthMethod	proxyHttpConnectAuthMethod;
 		string						proxyHost;
@@ -106,7 +108,7 @@ namespace ComponentPro.Net
 
 		void Init()
 		{
-			ComponentPro.Licensing.Common.LicenseManager.ComponentProInitialize("ComponentPro.Netkit");
+			ComponentPro.Licensing.Common.LicenseManager.CheckLicense("ComponentPro.Netkit");
 		}
 
 
@@ -122,7 +124,7 @@ namespace ComponentPro.Net
 		/// <param name="proxyPassword">Password to authenticate the proxy server.</param>
 		/// <param name="domain">Domain to authenticate the proxy server.</param>
         public WhoIsClient(ProxyType proxyType, ProxyHttpConnectAuthMethod proxyAuthenticationMethod, 
-            string proxyHost, int proxyPort, string proxyUserName, string proxyPassword, string domain)
+            string proxyHost, int proxyPort, string proxyUserName, string proxyPassword, string domain) : this()
         {
 			this.proxyType				= proxyType;
 			this.proxyHttpConnectAuthMethod		= proxyAuthenticationMethod;
@@ -144,7 +146,7 @@ namespace ComponentPro.Net
 		{
 			// The resolved endpoint is cached on the server object and is reset only when Host or
 			// Port is set.
-			if (whoIsServer.hostEndPoint == null)
+			if (whoIsServer.ResolvedEndPoint == null)
 			{
 				IPAddress ipAddress;
 				try
@@ -158,7 +160,7 @@ namespace ComponentPro.Net
 					ipAddress = Dns.GetHostEntry (whoIsServer.Host).AddressList [0];
 				}
 
-				whoIsServer.hostEndPoint = new IPEndPoint (ipAddress, whoIsServer.Port);
+				whoIsServer.ResolvedEndPoint = new IPEndPoint (ipAddress, whoIsServer.Port);
 			}
 
 			string result;
@@ -168,7 +170,7 @@ namespace ComponentPro.Net
 			proxySocket.Timeout = timeout;
 			try
 			{
-				proxySocket.Connect(whoIsServer.hostEndPoint);
+				proxySocket.Connect(whoIsServer.ResolvedEndPoint);
 
 				// The stream owns the socket, so closing the stream closes the socket too.
 				stream=new NetworkStream(proxySocket.Socket, true);
@@ -242,7 +244,7 @@ namespace ComponentPro.Net
 			{
 				WhoIsServer whoIsServer = whoIsServers [n];
 
-				if(whoIsServer.Match(domainToQuery)) 
+				if(whoIsServer.MatchesDomain(domainToQuery)) 
 				{
 					// Only this one host is treated as a referral server whose reply names the
 					// registrar's server.
@@ -295,7 +297,7 @@ namespace ComponentPro.Net
 			for(int n=0;n<whoIsServers.Count;n++)
 			{
 				WhoIsServer whoIsServer = whoIsServers [n];
-				if (whoIsServer.Match (domainName))
+				if (whoIsServer.MatchesDomain (domainName))
 				{
 					servers.Add(whoIsServer);
 				}
@@ -468,7 +470,7 @@ namespace ComponentPro.Net
 		/// <param name="userState">A user-supplied object that will be passed to the delegate.</param>
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "async")]
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-        public System.Threading.Tasks.Task<DomainLookupResult> LookupAsync (string domainToQuery, ExtendedAsyncCompletedEventHandler<DomainLookupResult> callback, object userState = null)
+        public System.Threading.Tasks.Task<DomainLookupResult> LookupAsync (string domainToQuery, ExtendedAsyncCompletedEventHandler<DomainLookupResult> callback, object userState)
         {
             if (domainToQuery == null)
                 throw new ArgumentNullException("domainToQuery");
@@ -476,10 +478,10 @@ namespace ComponentPro.Net
                 throw new ArgumentException (string.Format ("Parameter '{0}' cannot be empty.", "domainToQuery") , "domainToQuery");
 
             WhoIsClient me = this;
-			AsyncMethodCaller caller = new AsyncMethodCaller (Worker);
+			AsyncMethod caller = new AsyncMethod (Worker);
 			// Runs the lookup on a thread-pool thread; the callback receives the result or the
 			// error.
-			return BaseComponent.RunOnThreadPoolWorkThread<DomainLookupResult> (me, callback, userState, caller, (int) MethodId.Lookup, domainToQuery);
+			return AsyncHelper.RunAsync<DomainLookupResult> (me, callback, userState, caller, (int) MethodId.Lookup, domainToQuery);
         }
 
 		/// <summary>
