@@ -4,12 +4,12 @@ using ComponentPro.Net;
 
 
 internal class CipherSuiteInfo {
-	internal static readonly CipherSuiteInfo Null = new CipherSuiteInfo(ComponentPro.Net.c_DD.A, ComponentPro.Net.TlsSslMacAlgorithm.None, false, 0, 0, 0, 0, 0, 0, ComponentPro.Net.TlsSslProtocol.None, ComponentPro.Net.c_FD.A, c_TC.A);
+	internal static readonly CipherSuiteInfo Null = new CipherSuiteInfo(CipherAlgorithm.None, ComponentPro.Net.TlsSslMacAlgorithm.None, false, 0, 0, 0, 0, 0, 0, ComponentPro.Net.TlsSslProtocol.None, KeyExchangeAlgorithm.None, ComponentPro.Net.TlsSslCipherSuite.None);
 	
 	
 
-	private ComponentPro.Net.c_DD cipherAlgorithm;
-	public ComponentPro.Net.c_DD CipherAlgorithm {
+	private CipherAlgorithm cipherAlgorithm;
+	public CipherAlgorithm CipherAlgorithm {
 		get {
 			return this.cipherAlgorithm;
 		}
@@ -83,14 +83,14 @@ internal class CipherSuiteInfo {
 		}
 	}
 	
-	private ComponentPro.Net.c_FD keyExchange;
-	public ComponentPro.Net.c_FD KeyExchange {
+	private KeyExchangeAlgorithm keyExchange;
+	public KeyExchangeAlgorithm KeyExchange {
 		get {
 			return this.keyExchange;
 		}
 	}
 	
-	private c_TC name;
+	private ComponentPro.Net.TlsSslCipherSuite name;
 	public string Name {
 		get {
 			return this.name.ToString();
@@ -115,10 +115,10 @@ internal class CipherSuiteInfo {
 			builder.Append("Exportable ");
 		}
 		switch (this.keyExchange) {
-			case ComponentPro.Net.c_FD.D:
+			case KeyExchangeAlgorithm.DiffieHellmanDss:
 				builder.Append("DSS with ephemeral Diffie-Hellman");
 				break;
-			case ComponentPro.Net.c_FD.C:
+			case KeyExchangeAlgorithm.DiffieHellmanRsa:
 				builder.Append("RSA with ephemeral Diffie-Hellman");
 				break;
 			default:
@@ -138,7 +138,7 @@ internal class CipherSuiteInfo {
 	}
 	
 	
-	internal CipherSuiteInfo(ComponentPro.Net.c_DD cipherAlgorithm, ComponentPro.Net.TlsSslMacAlgorithm macAlgorithm, bool isBlockCipher, int hashSize, int keyMaterialLength, int keySize, int ivSize, int blockSize, int exportKeySize, ComponentPro.Net.TlsSslProtocol protocol, ComponentPro.Net.c_FD keyExchange, c_TC name) {
+	internal CipherSuiteInfo(CipherAlgorithm cipherAlgorithm, ComponentPro.Net.TlsSslMacAlgorithm macAlgorithm, bool isBlockCipher, int hashSize, int keyMaterialLength, int keySize, int ivSize, int blockSize, int exportKeySize, ComponentPro.Net.TlsSslProtocol protocol, KeyExchangeAlgorithm keyExchange, ComponentPro.Net.TlsSslCipherSuite name) {
 		this.cipherAlgorithm = cipherAlgorithm;
 		this.macAlgorithm = macAlgorithm;
 		this.isBlockCipher = isBlockCipher;

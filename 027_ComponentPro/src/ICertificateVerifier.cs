@@ -5,5 +5,5 @@ internal interface ICertificateVerifier
 	/// <summary>
 	/// Accept is 0, and every other TlsCertificateAcceptance value is nonzero.
 	/// </summary>
-	TlsCertificateAcceptance VerifyCertificate(c_ZC session, string hostName, c_QJ certificate);
+	TlsCertificateAcceptance VerifyCertificate(TlsSocket session, string hostName, Pkcs7CertChain certificate);
 }

@@ -13,14 +13,14 @@ internal abstract class TlsRecordLayer {
 	public const int MaxCipherTextLength = 18432;
 	public const int MaxRecordLength = 18437;
 
-	internal object TraceOwner;
-	private c_ZC owner;
+	internal ITraceSource TraceOwner;
+	private TlsSocket owner;
 	private c_SA socket;
 	private int timeout;
 	private ComponentPro.Net.c_GD state;
 	private ComponentPro.Net.SslConfig config;
-	private c_DB pendingReadCipher;
-	private c_DB pendingWriteCipher;
+	private RecordCipher pendingReadCipher;
+	private RecordCipher pendingWriteCipher;
 	private int receivedLength;
 	private bool negotiating;
 	private bool sendPending;
@@ -84,7 +84,7 @@ internal abstract class TlsRecordLayer {
 		}
 	}
 	
-	internal c_DB PendingReadCipher {
+	internal RecordCipher PendingReadCipher {
 		get {
 			return this.pendingReadCipher;
 		}
@@ -92,7 +92,7 @@ internal abstract class TlsRecordLayer {
 			this.pendingReadCipher = value;
 		}
 	}
-	internal c_DB PendingWriteCipher {
+	internal RecordCipher PendingWriteCipher {
 		get {
 			return this.pendingWriteCipher;
 		}
@@ -100,26 +100,26 @@ internal abstract class TlsRecordLayer {
 			this.pendingWriteCipher = value;
 		}
 	}
-	private c_DB readCipher = c_DB.c_QEB;
-	internal c_DB ReadCipher {
+	private RecordCipher readCipher = RecordCipher.Null;
+	internal RecordCipher ReadCipher {
 		get {
 			return this.readCipher;
 		}
 	}
-	private c_DB writeCipher = c_DB.c_QEB;
-	internal c_DB WriteCipher {
+	private RecordCipher writeCipher = RecordCipher.Null;
+	internal RecordCipher WriteCipher {
 		get {
 			return this.writeCipher;
 		}
 	}
 	
-	private readonly c_RH handshakeBuffer = new c_RH();
+	private readonly ByteBuffer handshakeBuffer = new ByteBuffer();
 	private int handshakeMessageLength = int.MaxValue;
 	private int pendingAlertByte = -1;
 	private readonly byte[] recordBuffer = new byte[MaxRecordLength];
 	private readonly byte[] receiveBuffer = new byte[MaxRecordLength];
 	
-	private readonly c_RH applicationData = new c_RH();
+	private readonly ByteBuffer applicationData = new ByteBuffer();
 	private readonly byte[] sendBuffer = new byte[MaxRecordLength];
 	private byte[] emptyRecordBuffer = new byte[MaxRecordLength];
 	private MemoryStream outgoing = new MemoryStream();
@@ -130,11 +130,11 @@ internal abstract class TlsRecordLayer {
 	private readonly object writeLock = new object();
 	private readonly object readLock = new object();
 
-	protected TlsRecordLayer(c_ZC owner, c_SA socket, ComponentPro.Net.SslConfig config) {
+	protected TlsRecordLayer(TlsSocket owner, c_SA socket, ComponentPro.Net.SslConfig config) {
 		this.owner = owner;
 		this.socket = socket;
 		this.config = config;
-		ComponentPro.Net.TlsSslVersion versions = this.config.c_PLB();
+		ComponentPro.Net.TlsSslVersion versions = this.config.GetSupportedTlsSslVersions();
 		if ((versions & ComponentPro.Net.TlsSslVersion.TLS11) != 0) {
 			this.protocolVersion = 770;
 			return;
@@ -147,22 +147,22 @@ internal abstract class TlsRecordLayer {
 			this.protocolVersion = 768;
 			return;
 		}
-		throw new c_WC(ComponentPro.Net.AlertDescription.ProtocolVersion, "Disallowed TLS/SSL protocol version.");
+		throw new TlsException(AlertDescription.ProtocolVersion, "Disallowed TLS/SSL protocol version.");
 	}
 	
 	private void ProcessChangeCipherSpec(byte[] buffer, int offset, int count) {
 		if (this.pendingReadCipher == null) {
-			throw new c_WC(ComponentPro.Net.AlertDescription.UnexpectedMessage, string.Format("Received unexpected {0}.", "ChangeCipherSpec"));
+			throw new TlsException(AlertDescription.UnexpectedMessage, string.Format("Received unexpected {0}.", "ChangeCipherSpec"));
 		}
 		if (count != 1) {
-			throw new c_WC(ComponentPro.Net.AlertDescription.DecodeError, string.Format("Invalid {0} message.", "ChangeCipherSpec"));
+			throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "ChangeCipherSpec"));
 		}
 		if (buffer[offset] != 1) {
-			throw new c_WC(ComponentPro.Net.AlertDescription.DecodeError, string.Format("Invalid {0} message.", "ChangeCipherSpec"));
+			throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "ChangeCipherSpec"));
 		}
 		this.readCipher = this.pendingReadCipher;
 		this.pendingReadCipher = null;
-		this.owner.c_BVB(c_KB.T, c_MB.C, c_LB.C, buffer, offset, count);
+		this.owner.OnEvent(c_KB.T, c_MB.C, c_LB.C, buffer, offset, count);
 	}
 	
 	private void ProcessSsl2Handshake(byte[] buffer, int offset, int count) {
@@ -179,14 +179,14 @@ internal abstract class TlsRecordLayer {
 				break;
 			}
 			this.ProcessHandshake(this.handshakeBuffer.GetBuffer(), 0, this.handshakeMessageLength);
-			this.handshakeBuffer.c_EVB(this.handshakeMessageLength);
+			this.handshakeBuffer.RemoveStart(this.handshakeMessageLength);
 			this.handshakeMessageLength = int.MaxValue;
 		}
 	}
 	
 	private void ProcessAlertRecord(byte[] buffer, int offset, int count) {
 		if (count == 0) {
-			throw new c_WC(ComponentPro.Net.AlertDescription.DecodeError, string.Format("Invalid {0} message.", "Alert"));
+			throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "Alert"));
 		}
 		if (this.pendingAlertByte != -1) {
 			this.ProcessAlert(new byte[] { (byte)this.pendingAlertByte, buffer[offset] }, 0, 2);
@@ -206,8 +206,8 @@ internal abstract class TlsRecordLayer {
 	
 	private void ProcessApplicationData(byte[] buffer, int offset, int count) {
 		lock (this.syncRoot) {
-			if (this.readCipher == c_DB.c_QEB) {
-				throw new c_WC(ComponentPro.Net.AlertDescription.UnexpectedMessage, "Received unencrypted application data.");
+			if (this.readCipher == RecordCipher.Null) {
+				throw new TlsException(AlertDescription.UnexpectedMessage, "Received unencrypted application data.");
 			}
 			this.applicationData.Write(buffer, offset, count);
 		}
@@ -230,7 +230,7 @@ internal abstract class TlsRecordLayer {
 				if (elapsed <= this.timeout) {
 					continue;
 				}
-				throw new c_WC("The operation was not completed within the specified time limit.");
+				throw new TlsException("The operation was not completed within the specified time limit.");
 			}
 			int received = this.socket.c_WDB(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
 			if (received == 0) {
@@ -288,18 +288,18 @@ internal abstract class TlsRecordLayer {
 			}
 			if (length == 0) {
 				string data = c_BB.c_GHB.GetString(this.receiveBuffer, 0, 4);
-				c_WC error = new c_WC(ComponentPro.Net.AlertDescription.ProtocolVersion);
+				TlsException error = new TlsException(AlertDescription.ProtocolVersion);
 				error.Data["TlsData"] = data;
 				throw error;
 			}
 		}
 		if (length > this.receivedLength && !this.FillReceiveBuffer(length, false)) {
-			throw new c_WC("Secure connection was closed by the remote connection end.");
+			throw new TlsException("Secure connection was closed by the remote connection end.");
 		}
 		lock (this.syncRoot) {
 			if (this.protocolVersion != version) {
 				if (this.state != ComponentPro.Net.c_GD.B) {
-					throw new c_WC(ComponentPro.Net.AlertDescription.ProtocolVersion);
+					throw new TlsException(AlertDescription.ProtocolVersion);
 				}
 				if (version < 768) {
 					byte[] reject = new byte[5] { 128, 3, 0, 0, 1 };
@@ -309,7 +309,7 @@ internal abstract class TlsRecordLayer {
 			}
 		}
 		Array.Copy(this.receiveBuffer, 0, this.recordBuffer, 0, length);
-		int recordLength = this.readCipher.c_SHB(this.recordBuffer, length);
+		int recordLength = this.readCipher.Process(this.recordBuffer, length);
 		this.receivedLength -= length;
 		Array.Copy(this.receiveBuffer, length, this.receiveBuffer, 0, this.receivedLength);
 		return recordLength;
@@ -350,7 +350,7 @@ internal abstract class TlsRecordLayer {
 						this.ProcessApplicationData(this.recordBuffer, 5, length - 5);
 						break;
 					default:
-						this.owner.c_BVB(c_KB.B, c_MB.C, c_LB.C, this.recordBuffer, 5, length - 5);
+						this.owner.OnEvent(c_KB.B, c_MB.C, c_LB.C, this.recordBuffer, 5, length - 5);
 						break;
 				}
 			}
@@ -368,7 +368,7 @@ internal abstract class TlsRecordLayer {
 		}
 	}
 	
-	protected void SendRecord(ComponentPro.Net.c_LC contentType, byte[] buffer, int offset, int count) {
+	protected void SendRecord(ContentType contentType, byte[] buffer, int offset, int count) {
 		for (; count > MaxFragmentLength; count -= MaxFragmentLength) {
 			this.SendRecord(contentType, buffer, offset, MaxFragmentLength);
 			offset += MaxFragmentLength;
@@ -380,19 +380,19 @@ internal abstract class TlsRecordLayer {
 			this.sendBuffer[2] = (byte)(this.protocolVersion & 255);
 			this.sendBuffer[3] = (byte)(count >> 8);
 			this.sendBuffer[4] = (byte)(count & 255);
-			if (count > 0 && this.prefixEmptyRecord && contentType == ComponentPro.Net.c_LC.D) {
+			if (count > 0 && this.prefixEmptyRecord && contentType == ContentType.ApplicationData) {
 				this.emptyRecordBuffer[0] = 23;
 				this.emptyRecordBuffer[1] = this.sendBuffer[1];
 				this.emptyRecordBuffer[2] = this.sendBuffer[2];
 				this.emptyRecordBuffer[3] = 0;
 				this.emptyRecordBuffer[4] = 0;
 				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "-> packet", this.emptyRecordBuffer, 0, 5);
-				int emptyLength = this.writeCipher.c_SHB(this.emptyRecordBuffer, 5);
+				int emptyLength = this.writeCipher.Process(this.emptyRecordBuffer, 5);
 				this.outgoing.Write(this.emptyRecordBuffer, 0, emptyLength);
 			}
 			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "-> packet", this.sendBuffer, 0, count + 5);
-			count = this.writeCipher.c_SHB(this.sendBuffer, count + 5);
-			if (contentType == ComponentPro.Net.c_LC.A) {
+			count = this.writeCipher.Process(this.sendBuffer, count + 5);
+			if (contentType == ContentType.ChangeCipherSpec) {
 				this.writeCipher = this.pendingWriteCipher;
 				this.pendingWriteCipher = null;
 			}
@@ -427,12 +427,12 @@ internal abstract class TlsRecordLayer {
 			}
 			this.negotiating = false;
 		}
-		this.owner.c_BVB(c_KB.R, c_MB.A, c_LB.B);
+		this.owner.OnEvent(c_KB.R, c_MB.A, c_LB.B);
 	}
 	
 	protected void SendAlert(byte level, byte description, bool keepOpen) {
-		ComponentPro.Net.c_XB alert = new ComponentPro.Net.c_XB(level, description);
-		byte[] data = alert.c_QKB();
+		Alert alert = new Alert(level, description);
+		byte[] data = alert.CreatePackage();
 		bool fatal = level == 2;
 		bool closing = fatal || description == 0;
 		if (this.unprotecting) {
@@ -442,12 +442,12 @@ internal abstract class TlsRecordLayer {
 			}
 			closing = false;
 		}
-		this.owner.c_BVB(c_KB.P, c_MB.B, c_LB.B, data, 0, data.Length);
+		this.owner.OnEvent(c_KB.P, c_MB.B, c_LB.B, data, 0, data.Length);
 		if (closing) {
 			this.NotifyClosed();
 		}
 		try {
-			this.SendRecord(alert.c_NKB, data, 0, data.Length);
+			this.SendRecord(alert.ContentType, data, 0, data.Length);
 			this.Flush();
 			if (closing) {
 				lock (this.syncRoot) {
@@ -475,7 +475,7 @@ internal abstract class TlsRecordLayer {
 			bool busy;
 			lock (this.syncRoot) {
 				if (this.state == 0) {
-					throw new c_WC("Socket has not been secured yet.");
+					throw new TlsException("Socket has not been secured yet.");
 				}
 				if (this.state == ComponentPro.Net.c_GD.D) {
 					throw new System.InvalidOperationException("Socket was closed.");
@@ -488,7 +488,7 @@ internal abstract class TlsRecordLayer {
 					busy = this.negotiating;
 				}
 			}
-			this.SendRecord(ComponentPro.Net.c_LC.D, buffer, offset, count);
+			this.SendRecord(ContentType.ApplicationData, buffer, offset, count);
 			try {
 				this.Flush();
 			}
@@ -502,7 +502,7 @@ internal abstract class TlsRecordLayer {
 		lock (this.readLock) {
 			lock (this.syncRoot) {
 				if (this.state == 0) {
-					throw new c_WC("Socket has not been secured yet.");
+					throw new TlsException("Socket has not been secured yet.");
 				}
 				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.c_GD.D) {
 					return 0;
@@ -522,7 +522,7 @@ internal abstract class TlsRecordLayer {
 				}
 				int copied = Math.Min(count, (int)this.applicationData.Length);
 				Array.Copy(this.applicationData.GetBuffer(), 0, buffer, offset, copied);
-				this.applicationData.c_EVB(copied);
+				this.applicationData.RemoveStart(copied);
 				return copied;
 			}
 			finally {
@@ -548,12 +548,21 @@ internal abstract class TlsRecordLayer {
 		while (this.negotiating) {
 			this.ReceiveRecord();
 			if (this.state == ComponentPro.Net.c_GD.D) {
-				if ((this.Config.c_G7 & ComponentPro.Net.c_JD.H) != 0) {
+				if ((this.Config.Flags & ComponentPro.Net.SslFlags.IgnoreClosureDuringNegotiation) != 0) {
 					this.negotiating = false;
 					return;
 				}
 				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, "Negotiation canceled due to TLS socket closure.");
-				throw new c_WC("Secure connection was closed by the remote connection end.");
+				throw new TlsException("Secure connection was closed by the remote connection end.");
+			}
+		}
+	}
+	
+	/// <summary>The version written in record headers; the server sets the one it chose in ServerHello.</summary>
+	protected int ProtocolVersion {
+		set {
+			lock (this.syncRoot) {
+				this.protocolVersion = value;
 			}
 		}
 	}
@@ -572,16 +581,16 @@ internal abstract class TlsRecordLayer {
 	public void Unprotect() {
 		lock (this.syncRoot) {
 			if (this.negotiating || this.unprotecting) {
-				throw new c_WC("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
+				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
 			if (this.state != ComponentPro.Net.c_GD.C) {
 				return ;
 			}
 			this.unprotecting = true;
 		}
-		if ((this.Config.c_G7 & ComponentPro.Net.c_JD.F) != 0) {
+		if ((this.Config.Flags & ComponentPro.Net.SslFlags.SilentUnprotect) != 0) {
 			if (this.receiving || this.sendPending) {
-				throw new c_WC("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
+				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
 			this.state = ComponentPro.Net.c_GD.D;
 		}
@@ -591,7 +600,7 @@ internal abstract class TlsRecordLayer {
 				this.ReceiveRecord();
 			}
 			if (this.state == ComponentPro.Net.c_GD.D) {
-				throw new c_WC("Secure connection was closed by the remote connection end.");
+				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
 		}
 	}
@@ -599,18 +608,18 @@ internal abstract class TlsRecordLayer {
 	private void NotifyClosed() {
 		if (!this.closeNotified) {
 			this.closeNotified = true;
-			this.owner.c_BVB(c_KB.S, c_MB.A, c_LB.B);
+			this.owner.OnEvent(c_KB.S, c_MB.A, c_LB.B);
 		}
 	}
 	
 	private System.Exception HandleError(System.Exception ex, string message) {
 		this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, message + ": {0}", new object[] { ex });
 		bool wrap = true;
-		c_WC tlsError = ex as c_WC;
+		TlsException tlsError = ex as TlsException;
 		SocketException socketError = ex as SocketException;
 		if (socketError != null) {
 			if (socketError.ErrorCode == 10038 || socketError.ErrorCode == 10053 || socketError.ErrorCode == 10054) {
-				tlsError = new c_WC("Secure connection was closed by the remote connection end.", ex);
+				tlsError = new TlsException("Secure connection was closed by the remote connection end.", ex);
 				tlsError.c_KWB(ComponentPro.Net.NetworkExceptionStatus.ConnectionClosed);
 				wrap = false;
 				ex = tlsError;
@@ -618,13 +627,13 @@ internal abstract class TlsRecordLayer {
 		}
 		if (this.state != ComponentPro.Net.c_GD.D) {
 			this.state = ComponentPro.Net.c_GD.D;
-			if (tlsError != null && tlsError.c_MWB) {
+			if (tlsError != null && tlsError.IsRemote) {
 				this.CloseSocket();
 			}
 			else {
 				byte description;
-				if (tlsError != null && tlsError.c_XB != null) {
-					description = tlsError.c_XB.c_WKB;
+				if (tlsError != null && tlsError.Alert != null) {
+					description = tlsError.Alert.c_MLE;
 				}
 				else {
 					description = 80;
@@ -638,9 +647,9 @@ internal abstract class TlsRecordLayer {
 		}
 		this.NotifyClosed();
 		if (tlsError != null) {
-			return (wrap) ? new c_WC(tlsError.Message, tlsError) : tlsError;
+			return (wrap) ? new TlsException(tlsError.Message, tlsError) : tlsError;
 		}
-		return new c_WC(c_OC.Fatal, ComponentPro.Net.AlertDescription.InternalError, ex.Message, ex);
+		return new TlsException(AlertLevel.Fatal, AlertDescription.InternalError, ex.Message, ex);
 	}
 	
 	private void CloseSocket() {
@@ -665,7 +674,7 @@ internal abstract class TlsRecordLayer {
 			this.state = ComponentPro.Net.c_GD.D;
 		}
 		try {
-			if (previousState != 0 && (this.Config.c_G7 & ComponentPro.Net.c_JD.J) == 0) {
+			if (previousState != 0 && (this.Config.Flags & ComponentPro.Net.SslFlags.NoCloseNotify) == 0) {
 				this.SendAlert(1, 0, true);
 			}
 		}

@@ -32,7 +32,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
       [NonSerialized]
       private c_RED unprotectedAttributes;
       [NonSerialized]
-      private c_BYB version;
+      private DerInteger version;
 
       /// <summary>
       /// With no content and no cipher, this builds an empty message with the default cipher and a
@@ -48,12 +48,12 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
       /// writing always recomputes it.
       /// </summary>
       private EnvelopedMessage(EnvelopedMessage source) {
-            version = new c_BYB(0);
+            version = new DerInteger(0);
             contentInfo = new c_KJD (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
             originatorInfo = new c_MJD();
-            foreach(c_HXB certificate in source.originatorInfo.c_V7B)
+            foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.c_V7B)
                   originatorInfo.c_V7B.c_KE(certificate);
-            foreach(c_BDD crl in source.originatorInfo.c_BKD)
+            foreach(c_LXB crl in source.originatorInfo.c_BKD)
                   originatorInfo.c_BKD.c_KE(crl);
             recipients = new c_LJD(this);
             foreach(c_NJD recipient in source.recipients)
@@ -61,7 +61,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             if (source.encryptedContentInfo != null)
                   encryptedContentInfo = source.encryptedContentInfo.c_L7C();
             unprotectedAttributes = new c_RED();
-            foreach(c_OED attribute in source.unprotectedAttributes)
+            foreach(c_LXB attribute in source.unprotectedAttributes)
                   unprotectedAttributes.c_KE(attribute.c_L7C());
             if (source.contentEncryptionKey != null)
                   contentEncryptionKey = (byte[]) source.contentEncryptionKey.Clone();
@@ -239,7 +239,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                         recipients[i].c_SVB(null);
             }
             
-            version = new c_BYB(0);
+            version = new DerInteger(0);
             originatorInfo = new c_MJD();
             recipients = new c_LJD(this);
             encryptedContentInfo = null;
@@ -311,7 +311,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             int versionNumber = version.c_LKC();
             if (versionNumber < 0) {
                   versionNumber = -1 - versionNumber;
-                  version = new c_BYB(versionNumber);
+                  version = new DerInteger(versionNumber);
                   encrypted = false;
             }
             else
@@ -354,7 +354,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             // becomes -1 - 2 = -3, and reading it back restores 2.
             if (!encrypted)
                   versionNumber = -1 - versionNumber;
-            version = new c_BYB(versionNumber);
+            version = new DerInteger(versionNumber);
             ArrayList array = new ArrayList();
             array.Add(version);
             if (!originatorInfo.c_XKD)
@@ -435,7 +435,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                         return null;
                   if (content == null) {
                         content = new 
-                              c_MFD(encryptedContentInfo.c_PFD.c_O9B,
+                              c_MFD(encryptedContentInfo.c_PFD.c_N7G,
                               encryptedContentInfo.c_TQA);
                   }
                   return content;

@@ -36,7 +36,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 	[NonSerialized]
 	private bool extendedMode;
 	[NonSerialized]
-	private c_BYB version;
+	private DerInteger version;
 
 	public SignedMessage() : this(null, false)
 	{
@@ -62,7 +62,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		SignedMessage copy = new SignedMessage();
 		// The copy starts from Reset's empty collections; signers are rebound to the copy, and
 		// digest arrays are shared by reference.
-		foreach (c_HXB certificate in certificates)
+		foreach (X509Certificate certificate in certificates)
 		{
 			copy.certificates.c_KE(certificate);
 		}
@@ -141,14 +141,14 @@ internal class SignedMessage : PkcsCore, c_A1B
 			return (byte[])digests[i];
 		}
 		algorithm = new AlgorithmIdentifier(algorithm.Oid, new c_C7C().c_X8B());
-		c_P2C hashAlgorithm = algorithm.c_T7C();
+		HashAlgorithm hashAlgorithm = algorithm.c_WJG();
 		byte[] result;
 		// No hash implementation gives a null digest, which is still cached so the two lists stay
 		// the same length.
 		if (hashAlgorithm != null)
 		{
 			byte[] data = content.c_TQA;
-			result = hashAlgorithm.c_A3C(data, 0, data.Length);
+			result = hashAlgorithm.ComputeHash(data, 0, data.Length);
 		}
 		else
 		{
@@ -173,7 +173,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 				signers[i].c_SVB(null);
 			}
 		}
-		version = new c_BYB(0);
+		version = new DerInteger(0);
 		signers = new c_JTD(this);
 		digestAlgorithms = new c_Z7C();
 		digests = new ArrayList();
@@ -250,7 +250,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 			{
 				content = new c_MFD(new byte[0]);
 			}
-			if (content.c_PFD.Value != encapsulatedContent.c_PFD.c_O9B.Value)
+			if (content.c_PFD.Value != encapsulatedContent.c_PFD.c_N7G.Value)
 			{
 				throw new CryptographicException("Detached content type does not correspond to encapsulated content type.");
 			}
@@ -259,17 +259,17 @@ internal class SignedMessage : PkcsCore, c_A1B
 		else
 		{
 			detached = false;
-			content = new c_MFD(encapsulatedContent.c_PFD.c_O9B, encapsulatedContent.c_TQA);
+			content = new c_MFD(encapsulatedContent.c_PFD.c_N7G, encapsulatedContent.c_TQA);
 		}
 		// Digests are computed in digestAlgorithms order so their indexes line up.
 		for (int i = 0; i < digestAlgorithms.Count; i++)
 		{
-			c_P2C hashAlgorithm = digestAlgorithms[i].c_T7C();
+			HashAlgorithm hashAlgorithm = digestAlgorithms[i].c_WJG();
 			byte[] value;
 			if (hashAlgorithm != null)
 			{
 				byte[] data = content.c_TQA;
-				value = hashAlgorithm.c_A3C(data, 0, data.Length);
+				value = hashAlgorithm.ComputeHash(data, 0, data.Length);
 			}
 			else
 			{
@@ -297,7 +297,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		int versionNumber;
 		// Version is 1 only for plain data content with no signer reporting version 3; otherwise
 		// 3.
-		if (encapsulatedContent.c_PFD.c_O9B.Value != "1.2.840.113549.1.7.1")
+		if (encapsulatedContent.c_PFD.c_N7G.Value != "1.2.840.113549.1.7.1")
 		{
 			versionNumber = 3;
 		}
@@ -325,7 +325,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 				}
 			}
 		}
-		version = new c_BYB(versionNumber);
+		version = new DerInteger(versionNumber);
 		// Encapsulated bytes are written only when the message is not detached and has content.
 		if (!detached && content != null)
 		{
@@ -420,15 +420,15 @@ internal class SignedMessage : PkcsCore, c_A1B
 
 	public SignatureValidationResult Verify()
 	{
-		return Verify(false, VerificationFlags.None, c_S1B.c_S6B);
+		return Verify(false, ChainPolicyFlags.None, CertificateValidator.DefaultEngine);
 	}
 
-	public SignatureValidationResult Verify(bool signatureOnly, VerificationFlags flags)
+	public SignatureValidationResult Verify(bool signatureOnly, ChainPolicyFlags flags)
 	{
-		return Verify(signatureOnly, flags, c_S1B.c_S6B);
+		return Verify(signatureOnly, flags, CertificateValidator.DefaultEngine);
 	}
 
-	public SignatureValidationResult Verify(bool signatureOnly, VerificationFlags flags, CertificateChainEngine chainEngine)
+	public SignatureValidationResult Verify(bool signatureOnly, ChainPolicyFlags flags, CertificateChainEngine chainEngine)
 	{
 		// All signers are checked and their results merged; there is no early exit on failure.
 		if (signers.Count == 0)
@@ -443,7 +443,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 			{
 				c_KTD signer = (c_KTD)enumerator.Current;
 				SignatureValidationResult signatureValidationResult2 = signer.c_JJB(signatureOnly, flags, chainEngine);
-				signatureValidationResult.c_GTD(signatureValidationResult2);
+				signatureValidationResult.Merge(signatureValidationResult2);
 			}
 		}
 		finally
@@ -513,7 +513,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 
 	internal ObjectIdentifier ContentType
 	{
-		get { return encapsulatedContent.c_PFD.c_O9B; }
+		get { return encapsulatedContent.c_PFD.c_N7G; }
 	}
 
 	public bool Detached

@@ -2,7 +2,7 @@
 /// An ASN.1 element as the decoder walks it: the decoder announces the element (c_XRA), asks it
 /// for the node of each child (c_C1B), hands it the content octets of a primitive element (c_D1B)
 /// and closes it (c_KLB). c_H1B writes the element. A child's index is its position among its
-/// siblings, or 65536 + n for a context-specific tag [n].
+/// untagged siblings, or 65536 + n for a context-specific tag [n].
 /// </summary>
 internal interface c_A1B
 {
@@ -196,7 +196,7 @@ internal class c_E1B
 /// <summary>
 /// The ASN.1 decoder: walks a DER blob and raises the c_A1B events of the element tree on a node.
 /// </summary>
-internal static class c_LYB
+internal partial class c_LYB : System.IO.MemoryStream
 {
 	/// <summary>
 	/// Checks that an element has the expected tag (and, for SEQUENCE and SET, is constructed).
@@ -298,7 +298,10 @@ internal static class c_LYB
 				int childIndex = (childIdentifier & 0xC0) == 0x80 ? 65536 + (childIdentifier & 0x1f) : position;
 				c_A1B child = node.c_C1B((c_B1B)(childIdentifier & ~0x20), (childIdentifier & 0x20) != 0, childIndex);
 				offset = ReadElement(child ?? SkippedElement.Instance, data, offset, end, childIndex);
-				position++;
+				if (childIndex == position)
+				{
+					position++;
+				}
 			}
 		}
 		node.c_KLB();

@@ -26,8 +26,12 @@ internal class c_ELE
 }
 
 /// <summary>
-/// The negotiated parameters a TLS session keeps for resumption (held by TlsSession).
+/// The negotiated parameters a TLS session keeps for resumption (held by TlsSession): the
+/// Certificate handshake messages of the server and the client.
 /// </summary>
-internal class c_YUE
+internal abstract class c_YUE : ComponentPro.Net.HandshakeMessage
 {
+	protected c_YUE(HandshakeType type) : base(type)
+	{
+	}
 }

@@ -9,7 +9,7 @@ internal class c_LJD : c_P8B, c_A1B
 		c_UYB();
 	}
 
-	internal c_LJD(c_JJD owner) : base(c_B1B.c_HSA)
+	internal c_LJD(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(c_B1B.c_HSA)
 	{
 		_owner = owner;
 	}
@@ -134,7 +134,7 @@ internal class c_LJD : c_P8B, c_A1B
 		}
 	}
 
-	private readonly c_JJD _owner;
+	private readonly ComponentPro.Security.Cryptography.Pkcs.PkcsCore _owner;
 	private bool _hasSpecialRecipients;
 	private readonly System.Collections.ArrayList _others = new System.Collections.ArrayList();
 }

@@ -11,7 +11,7 @@ internal abstract class c_NJD
 	/// A non-null owner can be set only once, and a second one throws. Passing null leaves the
 	/// current owner unchanged.
 	/// </summary>
-	internal virtual void c_SVB(c_JJD owner)
+	internal virtual void c_SVB(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner)
 	{
 		if (owner != null)
 		{
@@ -25,7 +25,7 @@ internal abstract class c_NJD
 		}
 	}
 
-	internal c_JJD c_YRD
+	internal ComponentPro.Security.Cryptography.Pkcs.PkcsCore c_YRD
 	{
 		get
 		{
@@ -37,9 +37,9 @@ internal abstract class c_NJD
 
 	internal abstract byte[] c_CZB(bool flag);
 
-	public abstract c_HXB c_OLD { get; }
+	public abstract ComponentPro.Security.Certificates.X509Certificate c_OLD { get; }
 
-	public abstract c_S1B c_BLD { get; }
+	public abstract ComponentPro.Security.Certificates.CertificateChainEngine c_BLD { get; }
 
 	public abstract byte[] c_QLD { get; }
 
@@ -51,5 +51,5 @@ internal abstract class c_NJD
 
 	internal abstract int c_TA { get; }
 
-	private c_JJD _owner;
+	private ComponentPro.Security.Cryptography.Pkcs.PkcsCore _owner;
 }

@@ -23,12 +23,12 @@ internal class c_XMD : c_A1B
 					ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifierType.IssuerAndSerialNumber);
 				return _subjectIdentifier.c_ULD();
 			}
-			_encryptedKey = new c_E0B();
+			_encryptedKey = new ComponentPro.Security.Cryptography.DerOctetString();
 			return _encryptedKey;
 		case 1:
 			if (_recipientKeyIdentifier == null)
 			{
-				_encryptedKey = new c_E0B();
+				_encryptedKey = new ComponentPro.Security.Cryptography.DerOctetString();
 				return _encryptedKey;
 			}
 			return null;
@@ -85,7 +85,7 @@ internal class c_XMD : c_A1B
 		}
 	}
 
-	private c_E0B _encryptedKey;
+	private ComponentPro.Security.Cryptography.DerOctetString _encryptedKey;
 	private ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier _subjectIdentifier;
 	private c_XMD.RecipientKeyIdentifier _recipientKeyIdentifier;
 
@@ -166,6 +166,6 @@ internal class c_XMD : c_A1B
 
 		private c_TRD _date;
 		private c_LXB _other;
-		private readonly c_E0B _subjectKeyIdentifier = new c_E0B();
+		private readonly ComponentPro.Security.Cryptography.DerOctetString _subjectKeyIdentifier = new ComponentPro.Security.Cryptography.DerOctetString();
 	}
 }

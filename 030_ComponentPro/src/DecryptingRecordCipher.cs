@@ -10,7 +10,7 @@ internal class DecryptingRecordCipher : MacRecordCipher
     private readonly Boolean isBlockCipher;
     private readonly Int32 blockSize;
 
-    public DecryptingRecordCipher(KeyedHashAlgorithm mac, ICryptoTransform transform, Boolean blockMode, c_XJ protocolVersion)
+    public DecryptingRecordCipher(KeyedHashAlgorithm mac, ICryptoTransform transform, Boolean blockMode, TlsSslProtocol protocolVersion)
         : base(mac, protocolVersion)
     {
         cipher = transform;
@@ -37,7 +37,7 @@ internal class DecryptingRecordCipher : MacRecordCipher
         }
         catch (Exception exp)
         {
-            throw new TlsSslException(c_LJ.A, exp);
+            throw new TlsException(AlertDescription.DecryptionFailed, exp);
         }
 
         Int32 dataLength = length - macSize;
@@ -50,9 +50,9 @@ internal class DecryptingRecordCipher : MacRecordCipher
 
             if (dataLength < 5)
             {
-                throw new TlsSslException(c_LJ.d);
+                throw new TlsException(AlertDescription.BadRecordMac);
             }
-            else if (Version >= c_XJ.TLS10)
+            else if (Version >= TlsSslProtocol.TLS10)
             {
                 for (Int32 j = dataLength + macSize; j < length; ++j)
                 {
@@ -63,13 +63,13 @@ internal class DecryptingRecordCipher : MacRecordCipher
                 }
             }
 
-            if (Version >= c_XJ.TLS11)
+            if (Version >= TlsSslProtocol.TLS11)
             {
                 dataLength -= blockSize;
 
                 if (dataLength < 5)
                 {
-                    throw new TlsSslException(c_LJ.d);
+                    throw new TlsException(AlertDescription.BadRecordMac);
                 }
 
                 Array.Copy(record, 5 + blockSize, record, 5, dataLength - 5 + macSize);
@@ -91,7 +91,7 @@ internal class DecryptingRecordCipher : MacRecordCipher
 
         if (invalid)
         {
-            throw new TlsSslException(c_LJ.d);
+            throw new TlsException(AlertDescription.BadRecordMac);
         }
 
         IncrementSequence();

@@ -10,7 +10,7 @@ internal class EncryptingRecordCipher : MacRecordCipher
     private readonly Boolean isBlockCipher;
     private readonly Int32 blockSize;
 
-    public EncryptingRecordCipher(KeyedHashAlgorithm mac, ICryptoTransform transform, Boolean blockMode, c_XJ protocolVersion)
+    public EncryptingRecordCipher(KeyedHashAlgorithm mac, ICryptoTransform transform, Boolean blockMode, TlsSslProtocol protocolVersion)
         : base(mac, protocolVersion)
     {
         cipher = transform;
@@ -44,22 +44,22 @@ internal class EncryptingRecordCipher : MacRecordCipher
 
             switch (Version)
             {
-                case c_XJ.SSL30:
+                case TlsSslProtocol.SSL30:
                     CryptoUtil.FillRandom(record, length + mac.Length, padding);
                     record[length + mac.Length + padding] = (byte)padding;
 
                     break;
 
-                case c_XJ.TLS11:
+                case TlsSslProtocol.TLS11:
                     Array.Copy(record, 0x05, record, 0x05 + blockSize, length + mac.Length);
 
                     length += blockSize;
                     total += blockSize;
 
                     CryptoUtil.FillRandom(record, 0x05, blockSize);
-                    goto case c_XJ.TLS10;
+                    goto case TlsSslProtocol.TLS10;
 
-                case c_XJ.TLS10:
+                case TlsSslProtocol.TLS10:
                     for (Int32 i = 0; i <= padding; ++i)
                     {
                         record[length + mac.Length + i] = (byte)padding;

@@ -6,16 +6,16 @@ using ComponentPro.Net;
 internal abstract class MacRecordCipher : RecordCipher
 {
     private readonly KeyedHashAlgorithm hmac;
-    private readonly c_XJ version;
+    private readonly TlsSslProtocol version;
     private readonly byte[] sequenceNumber = new byte[8];
 
-    protected MacRecordCipher(KeyedHashAlgorithm mac, c_XJ protocolVersion)
+    protected MacRecordCipher(KeyedHashAlgorithm mac, TlsSslProtocol protocolVersion)
     {
         hmac = mac;
         version = protocolVersion;
     }
 
-    public c_XJ Version
+    public TlsSslProtocol Version
     {
         get { return version; }
     }
@@ -49,7 +49,7 @@ hmac.Initialize();
 
         hmac.TransformBlock(sequenceNumber, 0, 8, sequenceNumber, 0);
 
-        if (version >= c_XJ.TLS10)
+        if (version >= TlsSslProtocol.TLS10)
         {
             hmac.TransformFinalBlock(record, offset, length);
         }

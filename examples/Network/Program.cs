@@ -21,6 +21,15 @@ namespace NetworkExample
     ///     Makes a PKCS#10 request for the key (PKCS#8 or PKCS#1, PEM or DER), signed with SHA-256.
     ///   NetworkExample crl caCertFile caKeyFile outFile serial...
     ///     Makes a CRL signed by the CA that revokes the serial numbers (hexadecimal).
+    ///   NetworkExample tls host port text [accept|reject] [clientPfx clientPassword]
+    ///     Opens a TLS connection (up to TLS 1.1), sends the text plus LF and prints the first reply
+    ///     line; a server certificate that does not verify is accepted or rejected as told.
+    ///   NetworkExample tls-server port pfx password
+    ///     Accepts one connection on 127.0.0.1, secures it with the certificate and answers the first
+    ///     line in upper case.
+    ///   NetworkExample sign pfx password inFile outFile / verify inFile
+    ///   NetworkExample encrypt certFile inFile outFile / decrypt pfx password inFile
+    ///     CMS SignedData (with the content) and EnvelopedData (AES-256) in DER.
     /// </summary>
     static class Program
     {
@@ -43,10 +52,38 @@ namespace NetworkExample
             {
                 return MakeCrl(args);
             }
+            if (job == "tls" && args.Length >= 4)
+            {
+                return Tls(args);
+            }
+            if (job == "tls-server" && args.Length == 4)
+            {
+                return TlsServer(int.Parse(args[1]), args[2], args[3]);
+            }
+            if (job == "sign" && args.Length == 5)
+            {
+                return Sign(args[1], args[2], args[3], args[4]);
+            }
+            if (job == "verify" && args.Length == 2)
+            {
+                return Verify(args[1]);
+            }
+            if (job == "encrypt" && args.Length == 4)
+            {
+                return Encrypt(args[1], args[2], args[3]);
+            }
+            if (job == "decrypt" && args.Length == 4)
+            {
+                return Decrypt(args[1], args[2], args[3]);
+            }
             Console.Error.WriteLine("usage: NetworkExample proxy type proxyHost proxyPort host port text [user [password]]");
             Console.Error.WriteLine("       NetworkExample cert file [password]");
             Console.Error.WriteLine("       NetworkExample csr keyFile keyPassword subject outFile");
             Console.Error.WriteLine("       NetworkExample crl caCertFile caKeyFile outFile serial...");
+            Console.Error.WriteLine("       NetworkExample tls host port text [accept|reject] [clientPfx clientPassword]");
+            Console.Error.WriteLine("       NetworkExample tls-server port pfx password");
+            Console.Error.WriteLine("       NetworkExample sign pfx password inFile outFile | verify inFile");
+            Console.Error.WriteLine("       NetworkExample encrypt certFile inFile outFile | decrypt pfx password inFile");
             return 2;
         }
 
@@ -127,6 +164,128 @@ namespace NetworkExample
                 File.WriteAllBytes(args[3], crl.GetEncoded());
                 Console.WriteLine("Wrote a CRL of " + crl.Issuer + " with " + crl.RevokedCertificates.Count + " entries to " + args[3]);
             }
+            return 0;
+        }
+        static string ReadLine(TlsSocket socket)
+        {
+            StringBuilder line = new StringBuilder();
+            byte[] buffer = new byte[1];
+            while (socket.c_WDB(buffer, 0, 1, System.Net.Sockets.SocketFlags.None) == 1 && buffer[0] != (byte)'\n')
+            {
+                line.Append((char)buffer[0]);
+            }
+            return line.ToString().TrimEnd('\r');
+        }
+
+        static int Tls(string[] args)
+        {
+            bool accept = args.Length > 4 && args[4] == "accept";
+            TlsSocket socket = new TlsSocket();
+            try
+            {
+                socket.Timeout = 15000;
+                socket.Parameters.CommonName = args[1];
+                socket.Parameters.CertificateVerifier = new ComponentPro.Security.CertificateReceivedValidator(null, (sender, e) =>
+                {
+                    Console.WriteLine("Server certificate " + e.ServerCertificate.Subject + ": " + e.Status + (accept ? ", accepted" : ", rejected"));
+                    e.Accept = accept;
+                });
+                if (args.Length > 6)
+                {
+                    socket.Parameters.Certificates = new Pkcs7CertChain(Certificate.FromPFX(args[5], args[6]));
+                }
+                socket.c_QDB(args[1], int.Parse(args[2]));
+                try
+                {
+                    socket.Secure();
+                }
+                catch (TlsException e)
+                {
+                    Console.WriteLine("Not secured: " + e.Message);
+                    return 1;
+                }
+                Console.WriteLine("Secured: " + socket.Cipher);
+                byte[] request = Encoding.ASCII.GetBytes(args[3] + "\n");
+                socket.c_UDB(request, 0, request.Length, System.Net.Sockets.SocketFlags.None);
+                Console.WriteLine(ReadLine(socket));
+            }
+            finally
+            {
+                socket.c_ZDB();
+            }
+            return 0;
+        }
+
+        static int TlsServer(int port, string pfx, string password)
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+            listener.Start();
+            TlsSocket socket = new TlsSocket(listener.AcceptSocket());
+            listener.Stop();
+            try
+            {
+                socket.Parameters.Owner = TlsSslOwner.Server;
+                socket.Parameters.Certificates = new Pkcs7CertChain(Certificate.FromPFX(pfx, password));
+                socket.Secure();
+                string line = ReadLine(socket);
+                Console.WriteLine("Received: " + line);
+                byte[] reply = Encoding.ASCII.GetBytes(line.ToUpperInvariant() + "\n");
+                socket.c_UDB(reply, 0, reply.Length, System.Net.Sockets.SocketFlags.None);
+            }
+            finally
+            {
+                socket.c_ZDB();
+            }
+            return 0;
+        }
+
+        static int Sign(string pfx, string password, string inFile, string outFile)
+        {
+            SignedMessage message = new SignedMessage(new c_MFD(File.ReadAllBytes(inFile)));
+            message.Signers.Add(new c_KTD(Certificate.FromPFX(pfx, password)));
+            message.Sign();
+            File.WriteAllBytes(outFile, message.Encode());
+            Console.WriteLine("Wrote the signed message to " + outFile);
+            return 0;
+        }
+
+        static int Verify(string inFile)
+        {
+            SignedMessage message = new SignedMessage();
+            message.Decode(File.ReadAllBytes(inFile));
+            SignatureValidationResult signature = message.Verify(true, ChainPolicyFlags.None);
+            SignatureValidationResult chain = message.Verify(false, ChainPolicyFlags.None);
+            Console.WriteLine("Signature: " + (signature.IsValid ? "valid" : signature.Status.ToString()));
+            Console.WriteLine("Chain:     " + (chain.IsValid ? "valid" : chain.CertificateStatus.ToString()));
+            Console.WriteLine("Content:   " + Encoding.UTF8.GetString(message.Content.c_TQA));
+            return signature.IsValid ? 0 : 1;
+        }
+
+        static int Encrypt(string certFile, string inFile, string outFile)
+        {
+            EnvelopedMessage message = new EnvelopedMessage(new c_MFD(File.ReadAllBytes(inFile)), new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
+            message.Recipients.c_KE(new c_TLD(Certificate.FromCER(certFile)));
+            message.Encrypt();
+            File.WriteAllBytes(outFile, message.GetEncoded());
+            Console.WriteLine("Wrote the enveloped message to " + outFile);
+            return 0;
+        }
+
+        static int Decrypt(string pfx, string password, string inFile)
+        {
+            EnvelopedMessage message = new EnvelopedMessage();
+            message.Decode(File.ReadAllBytes(inFile));
+            c_O8B keys = new c_O8B();
+            keys.c_KE(Certificate.FromPFX(pfx, password));
+            using (c_NXB store = new c_NXB(keys))
+            {
+                foreach (c_NJD recipient in message.Recipients)
+                {
+                    recipient.c_XJD(store, message.RecipientMatching);
+                }
+            }
+            message.Decrypt();
+            Console.WriteLine(Encoding.UTF8.GetString(message.Content.c_TQA));
             return 0;
         }
     }

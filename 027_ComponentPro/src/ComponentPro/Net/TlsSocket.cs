@@ -10,7 +10,7 @@ namespace ComponentPro.Net
 	/// Adds TLS on top of an inner c_SA. Before Secure and after Unprotect, every call goes
 	/// straight to the inner socket.
 	/// </summary>
-	internal class TlsSocket : c_SA
+	internal partial class TlsSocket : c_SA
 	{
 		public TlsSocket() : this(AddressFamily.InterNetwork)
 		{
@@ -21,9 +21,9 @@ namespace ComponentPro.Net
 		}
 
 		/// <summary>
-		/// The chained constructor builds the c_MH wrapper before these checks run.
+		/// The chained constructor builds the ProxySocket wrapper before these checks run.
 		/// </summary>
-		public TlsSocket(Socket socket) : this(new c_MH(socket))
+		public TlsSocket(Socket socket) : this(new ProxySocket(socket))
 		{
 			if (socket.SocketType != SocketType.Stream)
 			{
@@ -49,7 +49,7 @@ namespace ComponentPro.Net
 		{
 			get
 			{
-				c_MH socketWrapper = this._inner as c_MH;
+				ProxySocket socketWrapper = this._inner as ProxySocket;
 				if (socketWrapper == null)
 				{
 					return null;
@@ -86,13 +86,13 @@ namespace ComponentPro.Net
 					value = 1000;
 				}
 				this._timeout = value;
-				c_XC core = this._core;
+				TlsSslHandshakeProtocol core = this._core;
 				if (core == null)
 				{
 					return;
 				}
 				// A secured socket takes the new value at once. Otherwise Secure applies it later.
-				core.c_Q7A = this._timeout;
+				core.Timeout = this._timeout;
 			}
 		}
 
@@ -116,29 +116,29 @@ namespace ComponentPro.Net
 		{
 			get
 			{
-				c_XC core = this._core;
+				TlsSslHandshakeProtocol core = this._core;
 				if (core == null)
 				{
 					return this._inner.c_BEB;
 				}
-				return core.c_BEB;
+				return core.CanRead;
 			}
 		}
 
 		public bool c_ODB(int microSeconds, SelectMode mode)
 		{
-			c_XC core = this._core;
+			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
 				return this._inner.c_ODB(microSeconds, mode);
 			}
 			// Returns false only when polling the inner socket fails. The c_GD.D break returns
-			// true even if core.c_SUB is still not positive.
-			while (core.c_SUB <= 0)
+			// true even if core.Available is still not positive.
+			while (core.Available <= 0)
 			{
-				if (!core.c_RUB)
+				if (!core.HasBufferedData)
 				{
-					if (core.c_EM == c_GD.D)
+					if (core.State == c_GD.D)
 					{
 						break;
 					}
@@ -147,7 +147,7 @@ namespace ComponentPro.Net
 						return false;
 					}
 				}
-				core.c_CZA();
+				core.ReceiveRecord();
 			}
 			return true;
 		}
@@ -156,51 +156,51 @@ namespace ComponentPro.Net
 		{
 			get
 			{
-				c_XC core = this._core;
+				TlsSslHandshakeProtocol core = this._core;
 				if (core == null)
 				{
 					return null;
 				}
-				return core.c_JYB();
+				return core.GetCacheEntry();
 			}
 		}
 
-		public c_VC Cipher
+		public CipherSuiteInfo Cipher
 		{
 			get
 			{
-				c_XC core = this._core;
+				TlsSslHandshakeProtocol core = this._core;
 				if (core != null)
 				{
-					return core.c_F6;
+					return core.CipherSuiteData;
 				}
-				return c_VC.c_VWB;
+				return CipherSuiteInfo.Null;
 			}
 		}
 
-		public c_QJ LocalCertificate
+		public Pkcs7CertChain LocalCertificate
 		{
 			get
 			{
-				c_XC core = this._core;
+				TlsSslHandshakeProtocol core = this._core;
 				if (core == null)
 				{
 					return null;
 				}
-				return core.c_GYB;
+				return core.ClientX509CertificateChainData;
 			}
 		}
 
-		public c_QJ RemoteCertificate
+		public Pkcs7CertChain RemoteCertificate
 		{
 			get
 			{
-				c_XC core = this._core;
+				TlsSslHandshakeProtocol core = this._core;
 				if (core == null)
 				{
 					return null;
 				}
-				return core.c_HYB;
+				return core.ServerX509CertificateChainData;
 			}
 		}
 
@@ -212,11 +212,11 @@ namespace ComponentPro.Net
 			}
 		}
 
-		public c_CD Entity
+		public TlsSslOwner Entity
 		{
 			get
 			{
-				return this._parameters.c_RJB;
+				return this._parameters.Owner;
 			}
 		}
 
@@ -236,8 +236,8 @@ namespace ComponentPro.Net
 			}
 			set
 			{
-				// The current configuration cannot be swapped while c_USB reports it in use.
-				if (this._parameters.c_USB)
+				// The current configuration cannot be swapped while Handshaking reports it in use.
+				if (this._parameters.Handshaking)
 				{
 					throw new InvalidOperationException("Cannot change parameters that are being used for a socket at the moment.");
 				}
@@ -247,7 +247,7 @@ namespace ComponentPro.Net
 				}
 				// An in-use configuration is not stored itself. The result of its GetSslConfig is
 				// kept instead.
-				if (value.c_USB)
+				if (value.Handshaking)
 				{
 					this._parameters = value.GetSslConfig();
 					return;
@@ -292,14 +292,14 @@ namespace ComponentPro.Net
 			{
 				return;
 			}
-			_ = this._core.c_CYB;
+			_ = this._core.CipherSuiteData;
 		}
 
 		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level)
 		{
 		}
 
-		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level, c_WB message)
+		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level, TlsMessage message)
 		{
 		}
 
@@ -343,31 +343,31 @@ namespace ComponentPro.Net
 			{
 				throw new InvalidOperationException("Socket is already secured.");
 			}
-			// The checks below apply to the c_CTB result, not to the object that was set earlier.
-			this._parameters = this._parameters.c_CTB();
-			// When the entity is c_CD.B and the c_BTB policy is anything but c_FD.A, a non-empty
-			// c_ATB list is required.
-			if (this._parameters.c_RJB == c_CD.B && this._parameters.c_BTB != c_FD.A && (this._parameters.c_ATB == null || this._parameters.c_ATB.Length == 0))
+			// The checks below apply to the GetHandshakeSslConfig result, not to the object that was set earlier.
+			this._parameters = this._parameters.GetHandshakeSslConfig();
+			// When the entity is TlsSslOwner.Server and the ClientCertificateMode is anything but None, a non-empty
+			// AcceptedAuthorities list is required.
+			if (this._parameters.Owner == TlsSslOwner.Server && this._parameters.ClientCertificateMode != ClientCertificateMode.None && (this._parameters.AcceptedAuthorities == null || this._parameters.AcceptedAuthorities.Length == 0))
 			{
 				throw new InvalidOperationException("Certificate policy set to request client certificate, but no accepted certificate authorities were specified.");
 			}
-			// _core is assigned before c_CWB runs, so IsSecure is already true during that call.
-			c_XC core = (this._core = new c_XC(this, this._inner, this._parameters));
-			core.c_Q7A = this._timeout;
-			core.c_CWB();
+			// _core is assigned before Negotiate runs, so IsSecure is already true during that call.
+			TlsSslHandshakeProtocol core = (this._core = new TlsSslHandshakeProtocol(this, this._inner, this._parameters));
+			core.Timeout = this._timeout;
+			core.Negotiate();
 		}
 
 		public void Unprotect()
 		{
-			c_XC core = this._core;
-			// The field is cleared before c_DWB, so the socket falls back to the inner connection
-			// even if c_DWB throws.
+			TlsSslHandshakeProtocol core = this._core;
+			// The field is cleared before Unprotect, so the socket falls back to the inner connection
+			// even if Unprotect throws.
 			this._core = null;
 			if (core == null)
 			{
 				throw new InvalidOperationException("Socket has not been secured yet.");
 			}
-			core.c_DWB();
+			core.Unprotect();
 		}
 
 		public c_RA Factory
@@ -390,24 +390,24 @@ namespace ComponentPro.Net
 
 		public int c_UDB(byte[] buffer, int offset, int size, SocketFlags flags)
 		{
-			c_XC core = this._core;
+			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
 				return this._inner.c_UDB(buffer, offset, size, flags);
 			}
-			// core.c_UDB returns no count, so the full size is reported as sent.
-			core.c_UDB(buffer, offset, size);
+			// core.Send returns no count, so the full size is reported as sent.
+			core.Send(buffer, offset, size);
 			return size;
 		}
 
 		public int c_WDB(byte[] buffer, int offset, int size, SocketFlags flags)
 		{
-			c_XC core = this._core;
+			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
 				return this._inner.c_WDB(buffer, offset, size, flags);
 			}
-			return core.c_WDB(buffer, offset, size);
+			return core.Receive(buffer, offset, size);
 		}
 
 		/// <summary>
@@ -415,7 +415,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		public object GetOption(object key)
 		{
-			c_XC core = this._core;
+			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
 				return null;
@@ -425,11 +425,11 @@ namespace ComponentPro.Net
 			{
 				if (text == "ReadStateCipher")
 				{
-					return core.c_KQB.c_F6;
+					return core.ReadCipher.Transform;
 				}
 				if (text == "WriteStateCipher")
 				{
-					return core.c_JQB.c_F6;
+					return core.WriteCipher.Transform;
 				}
 			}
 			return null;
@@ -442,18 +442,18 @@ namespace ComponentPro.Net
 
 		public void c_ZDB()
 		{
-			// Repeated calls do nothing. When secured, only the core's c_ZDB is called, not the
+			// Repeated calls do nothing. When secured, only the core's Close is called, not the
 			// inner socket's.
 			if (this._closed)
 			{
 				return;
 			}
 			this._closed = true;
-			c_XC core = this._core;
+			TlsSslHandshakeProtocol core = this._core;
 			this._core = null;
 			if (core != null)
 			{
-				core.c_ZDB();
+				core.Close();
 				return;
 			}
 			this._inner.c_ZDB();
@@ -466,7 +466,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		private int _timeout = 60000;
 
-		private c_XC _core;
+		private TlsSslHandshakeProtocol _core;
 
 		private bool _closed;
 

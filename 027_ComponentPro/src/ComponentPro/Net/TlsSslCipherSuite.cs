@@ -1,5 +1,4 @@
 using ComponentPro.Security.Cryptography;
-using ComponentPro.Security.Cryptography.X509Certificates;
 
 namespace ComponentPro.Net
 {

@@ -6,7 +6,7 @@ using ComponentPro.Security.Certificates;
 
 namespace ComponentPro.Net
 {
-    internal class TlsSslHandshakeProtocol : SslProtocol
+    internal class TlsSslHandshakeProtocol : TlsRecordLayer
     {
         private const int SSL30_VERSION = 0x0300;
         private const int TLS10_VERSION = 0x0301;
@@ -18,7 +18,7 @@ namespace ComponentPro.Net
         private HandshakeHash               certificate_verify_hash;
         private ProtocolSecurityParameters  protocol_params;
         private bool                        session_resumed;
-        private SslSession                  cache_entry;
+        private TlsSession                  cache_entry;
         private ClientHello                 client_hello;
         private ServerHello                 server_hello;
         private Certificate                 server_cert;
@@ -42,7 +42,7 @@ namespace ComponentPro.Net
         {
             get
             {
-                if (0 != (config.Flags & SslFlags.ServerDoesNotCacheSessions))
+                if (0 != (Config.Flags & SslFlags.ServerDoesNotCacheSessions))
                     return null;
                 else if (negotiated_suite == null)
                     return null;
@@ -52,12 +52,12 @@ namespace ComponentPro.Net
                     return null;
                 else
                 {
-                    string session_key = SslSession.GetSessionKey(server_hello.SessionId);
-                    lock (SslSession.SyncRoot)
+                    string session_key = TlsSession.GetKey(server_hello.SessionId);
+                    lock (TlsSession.SyncRoot)
                     {
-                        if (!SslSession.Contains(session_key))
-                            SslSession.Add(
-                                session_key, new SslSession(session_key,
+                        if (!TlsSession.Contains(session_key))
+                            TlsSession.Add(
+                                session_key, new TlsSession(session_key,
                                 server_hello.SessionId, protocol_params.MasterSecretKey,
                                 server_cert, client_cert, server_hello.CipherSuiteCode));
                     }
@@ -66,7 +66,7 @@ namespace ComponentPro.Net
             }
         }
 
-        public SslSession GetCacheEntry()
+        public TlsSession GetCacheEntry()
         {
             if (negotiated_suite == null)
                 return null;
@@ -78,8 +78,8 @@ namespace ComponentPro.Net
             {
                 if (cache_entry == null)
                 {
-                    string session_key = SslSession.GetSessionKey(server_hello.SessionId);
-                    cache_entry = new SslSession(session_key,
+                    string session_key = TlsSession.GetKey(server_hello.SessionId);
+                    cache_entry = new TlsSession(session_key,
                         server_hello.SessionId, protocol_params.MasterSecretKey,
                         server_cert, client_cert, server_hello.CipherSuiteCode);
                 }
@@ -109,11 +109,11 @@ namespace ComponentPro.Net
         }
 
 
-        public TlsSslHandshakeProtocol(TlsSocket socket, NetworkStream net_stream,
-            SslConfig config) : base(socket, net_stream, config)
+        public TlsSslHandshakeProtocol(TlsSocket socket, c_SA inner,
+            SslConfig config) : base(socket, inner, config)
         {
             link = socket;
-            SslSession.Initialize();
+            TlsSession.Cleanup();
         }
 
         private void VerifyServerCert(string hostname, Pkcs7CertChain chain)
@@ -125,22 +125,22 @@ namespace ComponentPro.Net
                 int num_of_certs = chain.Count;
                 if (num_of_certs > 0)
                 {
-                    ProtocolTrace(TraceEventType.Verbose, TF.Info,
+                    WriteTrace(TraceEventType.Verbose, c_TF.Info,
                         "Verifying server certificate (\'{0}\').",
                         new object[] { chain[0].GetSubjectName() });
                 }
 
                 //evaluate
-                result = config.CertificateVerifier.Verify(link, hostname, chain);
+                result = Config.CertificateVerifier.VerifyCertificate(link, hostname, chain);
             }
             catch (Exception e)
             {
-                ProtocolTrace(TraceEventType.Verbose, TF.Info,
+                WriteTrace(TraceEventType.Verbose, c_TF.Info,
                     "Certificate verification failed: {0}", new object[] { e });
                 throw new TlsException("An exception occurred in certificate verifier.", e);
             }
 
-            ProtocolTrace(TraceEventType.Verbose, TF.Info,
+            WriteTrace(TraceEventType.Verbose, c_TF.Info,
                 "Certificate verification result: {0}", new object[] { result });
             if (TlsCertificateAcceptance.Accept != result)
             {
@@ -149,11 +149,11 @@ namespace ComponentPro.Net
 
                 switch (internal_result)
                 {
-                case (int)TlsCertificateAcceptance.BadCertificate:
+                case (int)TlsCertificateAcceptance.Bad:
                     exception_message = "Server certificate was rejected by the verifier because it is bad.";
                     break;
 
-                case (int)TlsCertificateAcceptance.UnsupportedCertificate:
+                case (int)TlsCertificateAcceptance.Unsupported:
                     exception_message = "Server certificate was rejected by the verifier because it is unsupported.";
                     break;
 
@@ -165,7 +165,7 @@ namespace ComponentPro.Net
                     exception_message = "Server certificate was rejected by the verifier because it has expired.";
                     break;
 
-                case (int)TlsCertificateAcceptance.UntrustedRoot:
+                case (int)TlsCertificateAcceptance.UnknownAuthority:
                     exception_message = "Server certificate was rejected by the verifier because of an unknown certificate authority.";
                     if (server_hello.Version == SSL30_VERSION)
                         internal_result = (int)AlertDescription.CertificateUnknown;
@@ -199,14 +199,14 @@ namespace ComponentPro.Net
             }
         }
 
-        protected override void ProcessHandshakeMessage(byte[] data, int offset, int length)
+        protected override void ProcessHandshake(byte[] data, int offset, int length)
         {
             HandshakeMessage input = HandshakeMessage.Receive(data, offset, length);
             if (null == input)
                 throw new TlsException(AlertDescription.UnexpectedMessage,
                     "Received unknown handshake message.");
         
-            if (config.Owner == TlsSslOwner.Client)
+            if (Config.Owner == TlsSslOwner.Client)
                 ServerServerReceiveHandshakeMessage(data, offset, length, input);
             else
                 ClientClientReceiveHandshakeMessage(data, offset, length, input);
@@ -250,13 +250,13 @@ namespace ComponentPro.Net
                 int cipher_suite_code = -1;
                 if (client_hello.SessionId.Length > 0)
                 {
-                    string session_key = SslSession.GetSessionKey(client_hello.SessionId);
-                    cache_entry = SslSession.Find(session_key);
+                    string session_key = TlsSession.GetKey(client_hello.SessionId);
+                    cache_entry = TlsSession.Find(session_key);
                     if (cache_entry != null)
                     {
                         session_resumed = true;
-                        session_id = cache_entry.SessionId;
-                        cipher_suite_code = cache_entry.CipherSuiteCode;
+                        session_id = cache_entry.Id;
+                        cipher_suite_code = cache_entry.Code;
                         link.TraceHandshake(HandshakeTraceType.ResumeSession, TraceDirection.None,
                             MessageTraceLevel.Info);
                     }
@@ -268,41 +268,42 @@ namespace ComponentPro.Net
                     while (true)
                     {
                         ArrayEx.FillRandom(session_id, 0, 32);
-                        string session_key = SslSession.GetSessionKey(session_id);
-                        lock (SslSession.SyncRoot)
+                        string session_key = TlsSession.GetKey(session_id);
+                        lock (TlsSession.SyncRoot)
                         {
-                            if (!SslSession.Contains(session_key))
+                            if (!TlsSession.Contains(session_key))
                             {
-                                SslSession.Reserve(session_key);
+                                TlsSession.AddEmpty(session_key);
                                 break;
                             }
                         }
                     }
                 }
 
-                server_hello = new ServerHello(config, client_hello, cipher_suite_code, session_id);
+                server_hello = new ServerHello(Config, client_hello, cipher_suite_code, session_id);
+                ProtocolVersion = server_hello.Version;
                 SendMessage(server_hello);
                 link.TraceHandshake(HandshakeTraceType.ServerHello, TraceDirection.Send,
                     MessageTraceLevel.Verbose, server_hello);
-                MarkTransmission();
+                Flush();
 
                 if (session_resumed)
                 {
-                    server_cert = cache_entry.ServerCertificate;
-                    client_cert = cache_entry.ClientCertificate;
+                    server_cert = (Certificate)cache_entry.FirstParameters;
+                    client_cert = (Certificate)cache_entry.SecondParameters;
                     protocol_params = new ProtocolSecurityParameters(
                         server_hello.CipherSuite, TlsSslOwner.Server,
                         client_hello.Random, server_hello.Random);
-                    protocol_params.MasterSecretKey = cache_entry.MasterSecretKey;
+                    protocol_params.MasterSecretKey = cache_entry.Secret;
                     protocol_params.CreateSecurityParameters();
-                    pending_read_cipher = protocol_params.ReadCipher;
-                    pending_write_cipher = protocol_params.WriteCipher;
+                    PendingReadCipher = protocol_params.ReadCipher;
+                    PendingWriteCipher = protocol_params.WriteCipher;
 
                     ChangeCipherSpec spec = new ChangeCipherSpec();
                     SendMessage(spec);
                     link.TraceHandshake(HandshakeTraceType.ChangeCipherSpec, TraceDirection.Send,
                         MessageTraceLevel.Verbose, spec);
-                    MarkTransmission();
+                    Flush();
 
                     byte[] server_verify = protocol_params.CreateFinishedData(
                         local_hash, TlsSslOwner.Server);
@@ -312,17 +313,17 @@ namespace ComponentPro.Net
                     link.TraceHandshake(HandshakeTraceType.Finished, TraceDirection.Send,
                         MessageTraceLevel.Verbose, server_finished);
                     SendMessage(server_finished);
-                    MarkTransmission();
+                    Flush();
                     break;
                 }
 
-                if (server_hello.CipherSuite.KeyExchange != KeyExchangeAlgorithm.DhAnon)
+                if (server_hello.CipherSuite.KeyExchange != KeyExchangeAlgorithm.DiffieHellmanAnonymous)
                 {
-                    server_cert = new Certificate(config.Certificates);
+                    server_cert = new Certificate(Config.Certificates);
                     SendMessage(server_cert);
                     link.TraceHandshake(HandshakeTraceType.Certificate, TraceDirection.Send,
                         MessageTraceLevel.Verbose, server_cert);
-                    MarkTransmission();
+                    Flush();
                 }
 
                 temp_rsa_key = null;
@@ -330,12 +331,12 @@ namespace ComponentPro.Net
                 if (server_hello.CipherSuite.KeyExchange == KeyExchangeAlgorithm.Rsa)
                 {
                     if (server_hello.CipherSuite.IsExportable &&
-                        config.Certificates[0].GetKeySize() > server_hello.CipherSuite.ExportKeySize)
+                        Config.Certificates[0].GetSignatureKeyLength() > server_hello.CipherSuite.ExportKeySize)
                     {
                         temp_rsa_key = new AsymmetricKeyAlgorithm();
-                        temp_rsa_key.ImportKey(config.TemporaryRsaKey);
-                        RSAParameters pubkey = temp_rsa_key.GetPublicKey().GetRsaParameters();
-                        server_key = new ServerKeyExchange(config.Certificates[0], pubkey,
+                        temp_rsa_key.ImportKey(Config.TemporaryRsaKey);
+                        RSAParameters pubkey = temp_rsa_key.GetPublicKey().GetRSAPublicKey();
+                        server_key = new ServerKeyExchange(Config.Certificates[0], pubkey,
                             client_hello.Random, server_hello.Random);
                     }
                 }
@@ -343,12 +344,12 @@ namespace ComponentPro.Net
                 {
                     dh_key = new AsymmetricKeyAlgorithm();
                     DhParameters dh_params = new DhParameters();
-                    dh_params.P = (byte[])config.DhParameters.P.Clone();
-                    dh_params.G = (byte[])config.DhParameters.G.Clone();
+                    dh_params.P = (byte[])Config.DhParameters.P.Clone();
+                    dh_params.G = (byte[])Config.DhParameters.G.Clone();
                     dh_key.ImportKey(dh_params);
                     dh_params.Y = dh_key.Encrypt(new byte[0]);
-                    if (server_hello.CipherSuite.KeyExchange != KeyExchangeAlgorithm.DhAnon)
-                        server_key = new ServerKeyExchange(config.Certificates[0], dh_params,
+                    if (server_hello.CipherSuite.KeyExchange != KeyExchangeAlgorithm.DiffieHellmanAnonymous)
+                        server_key = new ServerKeyExchange(Config.Certificates[0], dh_params,
                             client_hello.Random, server_hello.Random);
                     else
                         server_key = new ServerKeyExchange(dh_params);
@@ -359,23 +360,23 @@ namespace ComponentPro.Net
                     SendMessage(server_key);
                     link.TraceHandshake(HandshakeTraceType.ServerKeyExchange, TraceDirection.Send,
                         MessageTraceLevel.Verbose, server_key);
-                    MarkTransmission();
+                    Flush();
                 }
 
-                if (config.ClientCertificateMode != ClientCertificateMode.None)
+                if (Config.ClientCertificateMode != ClientCertificateMode.None)
                 {
-                    CertificateRequest request = new CertificateRequest(config.ClientCertificateTypes);
+                    CertificateRequest request = new CertificateRequest(Config.ClientCertificateTypes);
                     SendMessage(request);
                     link.TraceHandshake(HandshakeTraceType.CertificateRequest, TraceDirection.Send,
                         MessageTraceLevel.Verbose, request);
-                    MarkTransmission();
+                    Flush();
                 }
 
                 server_hello_done = new ServerHelloDone();
                 SendMessage(server_hello_done);
                 link.TraceHandshake(HandshakeTraceType.ServerHelloDone, TraceDirection.Send,
                     MessageTraceLevel.Verbose, server_hello_done);
-                MarkTransmission();
+                Flush();
             }
             break;
 
@@ -390,7 +391,7 @@ namespace ComponentPro.Net
                 client_cert_verified = false;
                 link.TraceHandshake(HandshakeTraceType.Certificate, TraceDirection.Receive,
                     MessageTraceLevel.Verbose, data, offset, length);
-                if (config.ClientCertificateMode == ClientCertificateMode.None)
+                if (Config.ClientCertificateMode == ClientCertificateMode.None)
                     throw new TlsException(AlertDescription.UnexpectedMessage);
 
                 if (client_cert.Chain.Count == 0)
@@ -402,7 +403,7 @@ namespace ComponentPro.Net
                 client_key = (ClientKeyExchange)input;
                 link.TraceHandshake(HandshakeTraceType.ClientKeyExchange, TraceDirection.Receive,
                     MessageTraceLevel.Verbose, data, offset, length);
-                if (config.ClientCertificateMode == ClientCertificateMode.Required && client_cert == null)
+                if (Config.ClientCertificateMode == ClientCertificateMode.Required && client_cert == null)
                     throw new TlsException(AlertDescription.CertificateUnknown);
 
                 byte[] pre_master_secret;
@@ -446,7 +447,7 @@ namespace ComponentPro.Net
                             Array.Clear(pre_master_secret, 0, pre_master_secret.Length);
                             pre_master_secret = null;
                         }
-                        else if (0 != (config.Flags & SslFlags.CheckPreMasterSecretVersion))
+                        else if (0 != (Config.Flags & SslFlags.CheckPreMasterSecretVersion))
                         {
                             int version = (pre_master_secret[0] << 8) + pre_master_secret[1];
                             if (version != server_hello.Version)
@@ -469,8 +470,8 @@ namespace ComponentPro.Net
                     client_hello.Random, server_hello.Random);
                 protocol_params.SetPreMasterSecret(pre_master_secret);
                 protocol_params.CreateSecurityParameters();
-                pending_read_cipher = protocol_params.ReadCipher;
-                pending_write_cipher = protocol_params.WriteCipher;
+                PendingReadCipher = protocol_params.ReadCipher;
+                PendingWriteCipher = protocol_params.WriteCipher;
             }
             break;
 
@@ -497,8 +498,8 @@ namespace ComponentPro.Net
                 Finished client_finished = (Finished)input;
                 link.TraceHandshake(HandshakeTraceType.Finished, TraceDirection.Receive,
                     MessageTraceLevel.Verbose, data, offset, length);
-                if ((null != pending_read_cipher) ||
-                    object.ReferenceEquals(read_cipher, RecordCipher.Null))
+                if ((null != PendingReadCipher) ||
+                    object.ReferenceEquals(ReadCipher, RecordCipher.Null))
                     throw new TlsException(AlertDescription.UnexpectedMessage,
                         "Received Finished, but the preceding ChangeCipherSpec was missing.");
 
@@ -520,7 +521,7 @@ namespace ComponentPro.Net
                     SendMessage(spec);
                     link.TraceHandshake(HandshakeTraceType.ChangeCipherSpec, TraceDirection.Send,
                         MessageTraceLevel.Verbose, spec);
-                    MarkTransmission();
+                    Flush();
 
                     UpdateHandshakeHash(data, offset, length);
                     byte[] server_verify = protocol_params.CreateFinishedData(
@@ -531,27 +532,27 @@ namespace ComponentPro.Net
                     link.TraceHandshake(HandshakeTraceType.Finished, TraceDirection.Send,
                         MessageTraceLevel.Verbose, server_finished);
                     SendMessage(server_finished);
-                    MarkTransmission();
+                    Flush();
                 }
 
                 negotiated_suite = protocol_params.CipherSuite;
-                split_records =
-                    (0 == (config.Flags & SslFlags.DisableRecordSplitting)) &&
+                prefixEmptyRecord =
+                    (0 == (Config.Flags & SslFlags.DisableRecordSplitting)) &&
                     protocol_params.CipherSuite.IsBlockCipher &&
                     (server_hello.Version <= TLS10_VERSION);
 
-                if (!session_resumed && (0 == (config.Flags & SslFlags.ServerDoesNotCacheSessions)))
+                if (!session_resumed && (0 == (Config.Flags & SslFlags.ServerDoesNotCacheSessions)))
                 {
-                    lock (SslSession.SyncRoot)
+                    lock (TlsSession.SyncRoot)
                     {
-                        string session_key = SslSession.GetSessionKey(server_hello.SessionId);
-                        SslSession.Add(session_key, new SslSession(session_key,
+                        string session_key = TlsSession.GetKey(server_hello.SessionId);
+                        TlsSession.Add(session_key, new TlsSession(session_key,
                             server_hello.SessionId, protocol_params.MasterSecretKey,
                             server_cert, client_cert, server_hello.CipherSuiteCode));
                     }
                 }
 
-                HandshakeCompleted();
+                CompleteNegotiation();
             }
             break;
 
@@ -581,7 +582,7 @@ namespace ComponentPro.Net
             case HandshakeType.HelloRequest:
                 link.TraceHandshake(HandshakeTraceType.HelloRequest, TraceDirection.Receive,
                     MessageTraceLevel.Verbose, data, offset, length);
-                StartHandshake();
+                StartNegotiation();
                 break;
 
             case HandshakeType.ClientHello:
@@ -598,7 +599,7 @@ namespace ComponentPro.Net
 
                 if (server_hello.Version != client_hello.Version)
                 {
-                    TlsSslVersion versions = config.GetSupportedTlsSslVersions();
+                    TlsSslVersion versions = Config.GetSupportedTlsSslVersions();
                     switch (server_hello.Version)
                     {
                     case SSL30_VERSION:
@@ -636,14 +637,14 @@ namespace ComponentPro.Net
                         link.TraceHandshake(HandshakeTraceType.ResumeSession, TraceDirection.None,
                             MessageTraceLevel.Info);
 
-                        server_cert = cache_entry.ServerCertificate;
+                        server_cert = (Certificate)cache_entry.FirstParameters;
                         protocol_params = new ProtocolSecurityParameters(
                             server_hello.CipherSuite, TlsSslOwner.Client,
                             client_hello.Random, server_hello.Random);
-                        protocol_params.MasterSecretKey = cache_entry.MasterSecretKey;
+                        protocol_params.MasterSecretKey = cache_entry.Secret;
                         protocol_params.CreateSecurityParameters();
-                        pending_read_cipher = protocol_params.ReadCipher;
-                        pending_write_cipher = protocol_params.WriteCipher;
+                        PendingReadCipher = protocol_params.ReadCipher;
+                        PendingWriteCipher = protocol_params.WriteCipher;
 
                         session_resumed = true;
                         return;
@@ -655,7 +656,7 @@ namespace ComponentPro.Net
 
             case HandshakeType.Certificate:
                 server_cert = (Certificate)input;
-                if (server_hello.CipherSuite.KeyExchange == KeyExchangeAlgorithm.DhAnon)
+                if (server_hello.CipherSuite.KeyExchange == KeyExchangeAlgorithm.DiffieHellmanAnonymous)
                     throw new TlsException(AlertDescription.UnexpectedMessage,
                         "Received unexpected Certificate while negotiating anonymous cipher.");
                 link.TraceHandshake(HandshakeTraceType.Certificate, TraceDirection.Receive,
@@ -681,15 +682,15 @@ namespace ComponentPro.Net
                     MessageTraceLevel.Verbose, data, offset, length);
 
                 KeyExchangeAlgorithm key_exchange = server_hello.CipherSuite.KeyExchange;
-                if ((null != pending_read_cipher) || (null != pending_write_cipher))
+                if ((null != PendingReadCipher) || (null != PendingWriteCipher))
                     throw new TlsException(AlertDescription.UnexpectedMessage,
                         "Received ServerHelloDone, but another handshake is already pending.");
 
-                CertificateEx server_public_key;
+                X509Certificate server_public_key;
                 bool need_server_key;
                 if (null == server_cert)
                 {
-                    if (KeyExchangeAlgorithm.DhAnon != key_exchange)
+                    if (KeyExchangeAlgorithm.DiffieHellmanAnonymous != key_exchange)
                         throw new TlsException(AlertDescription.UnexpectedMessage,
                             "Received ServerHelloDone, but the certificate was not received " +
                             "from the server.");
@@ -698,11 +699,11 @@ namespace ComponentPro.Net
                 }
                 else
                 {
-                    VerifyServerCert(config.CommonName, server_cert.Chain);
+                    VerifyServerCert(Config.CommonName, server_cert.Chain);
                     server_public_key = server_cert.Chain[0];
                     need_server_key = (KeyExchangeAlgorithm.Rsa != key_exchange) ||
                         (server_hello.CipherSuite.IsExportable &&
-                        server_public_key.GetKeySize() > server_hello.CipherSuite.ExportKeySize);
+                        server_public_key.GetSignatureKeyLength() > server_hello.CipherSuite.ExportKeySize);
                 }
 
                 AsymmetricKeyAlgorithm rsa_key = null;
@@ -715,11 +716,11 @@ namespace ComponentPro.Net
                         throw new TlsException(AlertDescription.HandshakeFailure,
                             "ServerKeyExchange message was not sent by the server.");
 
-                    if (server_public_key.SignatureAlgorithm != AsymmetricSignatureAlgorithmType.Rsa)
+                    if (server_public_key.KeyAlgorithm != KeyAlgorithm.RSA)
                         throw new TlsException(AlertDescription.BadCertificate);
 
                     rsa_key = new AsymmetricKeyAlgorithm();
-                    RSAParameters pubkey = server_public_key.GetRsaParameters();
+                    RSAParameters pubkey = server_public_key.GetRSAPublicKey();
                     rsa_key.ImportKey(pubkey);
                 }
                 else
@@ -737,7 +738,7 @@ namespace ComponentPro.Net
                     if (KeyExchangeAlgorithm.Rsa == key_exchange)
                     {
                         rsa_key = new AsymmetricKeyAlgorithm();
-                        RSAParameters pubkey = server_key.GetRsaParameters();
+                        RSAParameters pubkey = server_key.GetRSAPublicKey();
                         if (server_hello.CipherSuite.IsExportable
                             && ((ArrayEx.GetSignificantLength(pubkey.Modulus) * 8) >
                             server_hello.CipherSuite.ExportKeySize))
@@ -766,10 +767,10 @@ namespace ComponentPro.Net
                         Pkcs7CertChain chain = null;
                         try
                         {
-                            ProtocolTrace(TraceEventType.Verbose, TF.Info,
+                            WriteTrace(TraceEventType.Verbose, c_TF.Info,
                                 "Client certificate authentication was requested.");
-                            chain = config.CertificateRequestHandler.Request(
-                                link, cert_request.CertificateTypes);
+                            chain = Config.CertificateRequestHandler.SelectCertificate(
+                                link, cert_request.Authorities);
                         }
                         catch (Exception e)
                         {
@@ -779,13 +780,13 @@ namespace ComponentPro.Net
                         if ((chain == null) || (chain.Count == 0))
                         {
                             client_cert = new Certificate(new Pkcs7CertChain());
-                            ProtocolTrace(TraceEventType.Verbose, TF.Info,
+                            WriteTrace(TraceEventType.Verbose, c_TF.Info,
                                 "No suitable client certificate found.");
                         }
                         else
                         {
                             client_cert = new Certificate(chain);
-                            ProtocolTrace(TraceEventType.Verbose, TF.Info,
+                            WriteTrace(TraceEventType.Verbose, c_TF.Info,
                                 "Suitable client certificate found (\'{0}\').",
                                 new object[]{ chain[0].GetSubjectName() });
                         }
@@ -805,7 +806,7 @@ namespace ComponentPro.Net
                         link.TraceHandshake(HandshakeTraceType.Alert, TraceDirection.Send,
                             MessageTraceLevel.Verbose, alert);
                     }
-                    MarkTransmission();
+                    Flush();
                 }
 
                 if (rsa_key != null)
@@ -830,12 +831,12 @@ namespace ComponentPro.Net
 
                 if ((client_cert != null) && (client_cert.Chain.Count > 0))
                 {
-                    ProtocolTrace(TraceEventType.Information, TF.Info,
+                    WriteTrace(TraceEventType.Information, c_TF.Info,
                         "Start client certificate authentication.");
 
                     byte[] md5_sha_handshake = protocol_params.CreateCertificateVerifyHash(
                         certificate_verify_hash);
-                    byte[] sign = client_cert.Chain[0].CreateSignature(
+                    byte[] sign = client_cert.Chain[0].SignDigest(
                         md5_sha_handshake, HashAlgorithmType.MD5SHA1, false);
                     certificate_verify_hash.Dispose();
                     certificate_verify_hash = null;
@@ -846,8 +847,8 @@ namespace ComponentPro.Net
                         MessageTraceLevel.Verbose, cert_verify);
                 }
 
-                pending_read_cipher = protocol_params.ReadCipher;
-                pending_write_cipher = protocol_params.WriteCipher;
+                PendingReadCipher = protocol_params.ReadCipher;
+                PendingWriteCipher = protocol_params.WriteCipher;
 
                 ChangeCipherSpec spec = new ChangeCipherSpec();
                 SendMessage(spec);
@@ -862,7 +863,7 @@ namespace ComponentPro.Net
                     MessageTraceLevel.Verbose, client_finished);
                 SendMessage(client_finished);
 
-                MarkTransmission();
+                Flush();
             }
             break;
 
@@ -883,8 +884,8 @@ namespace ComponentPro.Net
                 Finished server_finished = (Finished)input;
                 link.TraceHandshake(HandshakeTraceType.Finished, TraceDirection.Receive,
                     MessageTraceLevel.Verbose, data, offset, length);
-                if ((null != pending_read_cipher) ||
-                    object.ReferenceEquals(read_cipher, RecordCipher.Null))
+                if ((null != PendingReadCipher) ||
+                    object.ReferenceEquals(ReadCipher, RecordCipher.Null))
                     throw new TlsException(AlertDescription.UnexpectedMessage,
                         "Received Finished, but the preceding ChangeCipherSpec was missing.");
 
@@ -904,7 +905,7 @@ namespace ComponentPro.Net
                     SendMessage(spec);
                     link.TraceHandshake(HandshakeTraceType.ChangeCipherSpec, TraceDirection.Send,
                         MessageTraceLevel.Verbose, spec);
-                    MarkTransmission();
+                    Flush();
 
                     byte[] client_verify = protocol_params.CreateFinishedData(
                         local_hash, TlsSslOwner.Client);
@@ -914,15 +915,15 @@ namespace ComponentPro.Net
                     link.TraceHandshake(HandshakeTraceType.Finished, TraceDirection.Send,
                         MessageTraceLevel.Verbose, client_finished);
                     SendMessage(client_finished);
-                    MarkTransmission();
+                    Flush();
                 }
 
                 negotiated_suite = protocol_params.CipherSuite;
-                split_records =
-                    (0 == (config.Flags & SslFlags.DisableRecordSplitting)) &&
+                prefixEmptyRecord =
+                    (0 == (Config.Flags & SslFlags.DisableRecordSplitting)) &&
                     protocol_params.CipherSuite.IsBlockCipher &&
                     (server_hello.Version <= TLS10_VERSION);
-                HandshakeCompleted();
+                CompleteNegotiation();
             }
             break;
 
@@ -933,7 +934,7 @@ namespace ComponentPro.Net
             }
         }
 
-        protected override void ProcessAlertMessage(byte[] data, int offset, int length)
+        protected override void ProcessAlert(byte[] data, int offset, int length)
         {
             Alert alert = new Alert(data[offset], data[offset + 1]);
             link.TraceHandshake(HandshakeTraceType.Alert, TraceDirection.Receive,
@@ -946,7 +947,7 @@ namespace ComponentPro.Net
             switch (alert.Description)
             {
             case (byte)AlertDescription.CloseNotify:
-                IssueAlert((byte)AlertLevel.Warning, alert.Description, false);
+                SendAlert((byte)AlertLevel.Warning, alert.Description, false);
                 break;
             }
         }
@@ -968,14 +969,14 @@ namespace ComponentPro.Net
             byte[] buffer = msg.CreatePackage();
             if (msg.ContentType == ContentType.Handshake)
                 UpdateHandshakeHash(buffer, 0, buffer.Length);
-            SendMessage(msg.ContentType, buffer, 0, buffer.Length);
+            SendRecord(msg.ContentType, buffer, 0, buffer.Length);
         }
 
-        protected override void StartHandshake()
+        protected override void StartNegotiation()
         {
             bool client_hello_sent = false;
 
-            if (!NegotiateProtocolVersion())
+            if (!BeginNegotiation())
                 return;
 
             // reset handshake hash functions
@@ -983,31 +984,31 @@ namespace ComponentPro.Net
             remote_hash = new HandshakeHash();
             certificate_verify_hash = new HandshakeHash();
 
-            if (TlsSslOwner.Client == config.Owner)
+            if (TlsSslOwner.Client == Config.Owner)
             {
                 byte[] previous_session_id = null;
                 int   cipher_suite_code = -1;
 
-                if (null != (cache_entry = config.CachedSession))
+                if (null != (cache_entry = Config.CachedSession))
                 {
-                    previous_session_id = cache_entry.SessionId;
-                    cipher_suite_code = cache_entry.CipherSuiteCode;
-                    client_cert = cache_entry.ClientCertificate;
+                    previous_session_id = cache_entry.Id;
+                    cipher_suite_code = cache_entry.Code;
+                    client_cert = (Certificate)cache_entry.SecondParameters;
                 }
 
-                TlsSslVersion ssl_versions = config.GetSupportedTlsSslVersions();
+                TlsSslVersion ssl_versions = Config.GetSupportedTlsSslVersions();
                 if (0 != (ssl_versions & TlsSslVersion.TLS11))
                     client_hello = new ClientHello(
                         TlsSslProtocol.TLS11,
-                        config.GenerateRandom(), previous_session_id, cipher_suite_code);
+                        Config.GenerateRandom(), previous_session_id, cipher_suite_code);
                 else if (0 != (ssl_versions & TlsSslVersion.TLS10))
                     client_hello = new ClientHello(
                         TlsSslProtocol.TLS10,
-                        config.GenerateRandom(), previous_session_id, cipher_suite_code);
+                        Config.GenerateRandom(), previous_session_id, cipher_suite_code);
                 else if (0 != (ssl_versions & TlsSslVersion.SSL30))
                     client_hello = new ClientHello(
                         TlsSslProtocol.SSL30,
-                        config.GenerateRandom(), previous_session_id, cipher_suite_code);
+                        Config.GenerateRandom(), previous_session_id, cipher_suite_code);
                 else
                     throw new TlsException(AlertDescription.ProtocolVersion,
                         "Disallowed TLS/SSL protocol version.");
@@ -1021,7 +1022,7 @@ namespace ComponentPro.Net
             if (client_hello_sent)
                 link.TraceHandshake(HandshakeTraceType.ClientHello, TraceDirection.Send,
                     MessageTraceLevel.Verbose, client_hello);
-            MarkTransmission();
+            Flush();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 
 using ComponentPro.Security.Certificates;
+using ComponentPro.Net;
 
 namespace ComponentPro.Security
 {
@@ -17,10 +18,10 @@ namespace ComponentPro.Security
         private bool addToTrustedRoot;
         private readonly Int32 errorCode;
 
-        internal CertificateReceivedEventArgs(c_XB cert, CertificateVerificationStatus verificationStatus, Int32 verificationError)
+        internal CertificateReceivedEventArgs(ComponentPro.Security.Certificates.X509Certificate cert, CertificateVerificationStatus verificationStatus, Int32 verificationError)
         {
 
-            certificate = new X509Certificate2(cert.c_MDC());
+            certificate = new X509Certificate2(cert.GetRawCertData());
 
             status = verificationStatus;
 
@@ -103,7 +104,7 @@ namespace ComponentPro.Security
     /// Verifies the certificate chain received from the server and lets the application decide
     /// whether a certificate that failed verification is accepted.
     /// </summary>
-    internal class CertificateReceivedValidator : c_SI
+    internal class CertificateReceivedValidator : ICertificateVerifier
     {
         private static readonly System.Collections.Hashtable acceptedCertificates = new System.Collections.Hashtable();
         private readonly object sender;
@@ -115,34 +116,34 @@ namespace ComponentPro.Security
             handler = eventHandler;
         }
 
-        c_HK c_SI.c_WSD(c_UJ session, String hostName, c_CC chain)
+        public TlsCertificateAcceptance VerifyCertificate(TlsSocket session, String hostName, Pkcs7CertChain chain)
         {
             if (ComponentPro.Security.SecuritySettings.MediumTrust)
             {
-                return c_HK.A;
+                return TlsCertificateAcceptance.Accept;
             }
 
-            c_XB cert = chain[0];
+            ComponentPro.Security.Certificates.X509Certificate cert = chain[0];
 
-            String key = Convert.ToBase64String(cert.c_YFC());
+            String key = Convert.ToBase64String(cert.GetCertHash());
 
             if (acceptedCertificates.Contains(key))
             {
-                return c_HK.A;
+                return TlsCertificateAcceptance.Accept;
             }
 
-            if (session.c_EYC.c_ATD == c_ZJ.B)
+            if (session.Parameters.Owner == TlsSslOwner.Server)
             {
                 hostName = null;
             }
 
-            c_KK result = chain.c_YIC(hostName, c_MK.A);
+            ValidationResult result = chain.Validate(hostName);
 
-            CertificateReceivedEventArgs args = new CertificateReceivedEventArgs(cert, result.c_ARD, result.c_BTD);
+            CertificateReceivedEventArgs args = new CertificateReceivedEventArgs(cert, result.Status, 0);
 
-            if (result.c_CRD)
+            if (result.Valid)
             {
-                return c_HK.A;
+                return TlsCertificateAcceptance.Accept;
             }
 
             if (handler != null)
@@ -151,36 +152,38 @@ namespace ComponentPro.Security
 
                 if (args.AddToTrustedRoot)
                 {
-                    c_OC store = new c_OC(c_SC.G);
-                    c_XB root = chain[chain.c_HJC - 1];
-                    store.c_TJC(root);
+                    using (X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+                    {
+                        store.Open(OpenFlags.ReadWrite);
+                        store.Add(new X509Certificate2(chain[chain.Count - 1].GetRawCertData()));
+                    }
                 }
 
                 if (args.Accept)
                 {
                     acceptedCertificates[key] = true;
-                    return c_HK.A;
+                    return TlsCertificateAcceptance.Accept;
                 }
             }
 
-            if ((result.c_ARD & CertificateVerificationStatus.Expired) != 0)
+            if ((result.Status & CertificateVerificationStatus.Expired) != 0)
             {
-                return c_HK.F;
+                return TlsCertificateAcceptance.Expired;
             }
-            else if ((result.c_ARD & CertificateVerificationStatus.Revoked) != 0)
+            else if ((result.Status & CertificateVerificationStatus.Revoked) != 0)
             {
-                return c_HK.E;
+                return TlsCertificateAcceptance.Revoked;
             }
-            else if ((result.c_ARD & (CertificateVerificationStatus.RootNotTrusted | CertificateVerificationStatus.IncompleteChain | CertificateVerificationStatus.UnknownCA)) != 0)
+            else if ((result.Status & (CertificateVerificationStatus.RootNotTrusted | CertificateVerificationStatus.IncompleteChain | CertificateVerificationStatus.UnknownCA)) != 0)
             {
-                return c_HK.G;
+                return TlsCertificateAcceptance.UnknownAuthority;
             }
-            else if ((result.c_ARD & (CertificateVerificationStatus.UnknownError | CertificateVerificationStatus.Malformed)) != 0)
+            else if ((result.Status & (CertificateVerificationStatus.UnknownError | CertificateVerificationStatus.Malformed)) != 0)
             {
-                return c_HK.H;
+                return TlsCertificateAcceptance.Other;
             }
 
-            return c_HK.G;
+            return TlsCertificateAcceptance.UnknownAuthority;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace ComponentPro.Security.Certificates {
    /// <summary>
    /// Represents an X.509 digital certificate.
    /// </summary>
-   internal sealed class X509Certificate : IDisposable, ICertificate, c_A1B {
+   internal sealed class X509Certificate : IDisposable, ICertificate, c_A1B, c_JXB {
       #region - Initialization section -
 
       /// <summary>

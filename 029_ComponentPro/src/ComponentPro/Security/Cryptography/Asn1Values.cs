@@ -208,6 +208,10 @@ namespace ComponentPro.Security.Cryptography {
          get { return items.Count; }
       }
 
+      protected ArrayList Items {
+         get { return items; }
+      }
+
       public object this[int index] {
          get { return items[index]; }
          set { items[index] = value; }
@@ -313,8 +317,17 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
          this.parameters = parameters == null || parameters.Length == 0 ? null : new c_LXB(parameters);
       }
 
+      /// <summary>The identifier of a content-encryption cipher, with its IV as parameters.</summary>
+      public AlgorithmIdentifier(c_T6C cipher) : this(new ObjectIdentifier(cipher.Oid), cipher.GetParameters()) {
+      }
+
       public ObjectIdentifier Oid {
          get { return algorithm.c_N7G; }
+      }
+
+      /// <summary>A copy.</summary>
+      public AlgorithmIdentifier c_L7C() {
+         return new AlgorithmIdentifier(Oid, Parameters);
       }
 
       /// <summary>DER of the parameters; empty when the algorithm has none.</summary>
@@ -477,6 +490,10 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
    /// Base of the PKCS structures that stand alone (messages, CRLs).
    /// </summary>
    internal abstract class PkcsCore {
+      /// <summary>Copies a stream into another.</summary>
+      internal static void c_WJD(System.IO.Stream input, System.IO.Stream output) {
+         input.CopyTo(output);
+      }
    }
 
    /// <summary>

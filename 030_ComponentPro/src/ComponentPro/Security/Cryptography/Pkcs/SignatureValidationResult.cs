@@ -26,7 +26,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
     /// Checks whether the signature is valid.
     /// </summary>
     /// <value>true if the signature is valid; otherwise, false.</value>
-    public bool IsValid { get { return status == SignatureValidationStatus.Valid; } }
+    public bool IsValid { get { return status == 0; } }
 
     internal SignatureValidationResult() {}
 
@@ -45,12 +45,12 @@ namespace ComponentPro.Security.Cryptography.Pkcs
       certificateStatus |= other.certificateStatus;
     }
 
-    internal void AddCertificateResult(CertificateVerificationResult result)
+    internal void AddCertificateResult(ValidationResult result)
     {
       certificateStatus |= result.Status;
       // A certificate chain that fails verification also marks the signature itself as not valid,
       // besides recording the chain flags.
-      if(!result.IsValid)
+      if(!result.Valid)
         status |= SignatureValidationStatus.CertificateNotValid;
     }
   }

@@ -1,0 +1,883 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Security.Cryptography;
+using ComponentPro.Security.Certificates;
+using ComponentPro.Security.Cryptography;
+using ComponentPro.Security.Cryptography.Pkcs;
+using X509Certificate = ComponentPro.Security.Certificates.X509Certificate;
+
+// The CMS structures SignedMessage and EnvelopedMessage are built of (RFC 5652), in this build's
+// names. The signer and key-transport recipient entries keep their element and hand its content
+// to BouncyCastle's CMS classes.
+
+/// <summary>
+/// The decoder as a stream: the bytes written to it are decoded into the node when it is closed.
+/// </summary>
+internal partial class c_LYB
+{
+	private readonly c_A1B _node;
+	private bool _decoded;
+
+	public c_LYB(c_A1B node)
+	{
+		_node = node;
+	}
+
+	/// <summary>
+	/// True when the bytes hold exactly one DER element (identifier, length, contents).
+	/// </summary>
+	public static bool c_L9C(byte[] data, int offset, int count)
+	{
+		if (data == null || count < 2 || offset < 0 || offset + count > data.Length)
+			return false;
+		int length = data[offset + 1];
+		int header = 2;
+		if (length > 0x7f)
+		{
+			int octets = length & 0x7f;
+			if (octets == 0 || octets > 4 || count < 2 + octets)
+				return false;
+			length = 0;
+			for (int i = 0; i < octets; i++)
+				length = (length << 8) | data[offset + 2 + i];
+			header += octets;
+		}
+		return length >= 0 && header + length == count;
+	}
+
+	protected override void Dispose(bool disposing)
+	{
+		if (disposing && !_decoded && _node != null)
+		{
+			_decoded = true;
+			c_NYB(_node, ToArray());
+		}
+		base.Dispose(disposing);
+	}
+}
+
+/// <summary>The encoder's output: a memory stream whose bytes c_TJD returns.</summary>
+internal class c_SJD : MemoryStream
+{
+	public byte[] c_TJD()
+	{
+		return ToArray();
+	}
+}
+
+/// <summary>The ASN.1 NULL value.</summary>
+internal class c_C7C
+{
+	/// <summary>The DER encoding of NULL.</summary>
+	public byte[] c_X8B()
+	{
+		return new byte[] { 0x05, 0x00 };
+	}
+}
+
+/// <summary>
+/// An EXPLICIT context-specific tag [n]: a constructed element holding one inner element.
+/// </summary>
+internal sealed class ExplicitTag : c_A1B
+{
+	private readonly c_A1B _inner;
+	private readonly int _tagNumber;
+
+	public ExplicitTag(c_A1B inner, int tagNumber)
+	{
+		_inner = inner;
+		_tagNumber = tagNumber;
+	}
+
+	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		if ((int)tag != (0x80 | _tagNumber) || !constructed)
+			throw new CryptographicException(string.Format("Expected the context-specific tag [{0}].", _tagNumber));
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		return index == 0 ? _inner : null;
+	}
+
+	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	{
+	}
+
+	void c_A1B.c_KLB()
+	{
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		writer.c_K0C((c_B1B)(0x80 | _tagNumber), new c_A1B[] { _inner });
+	}
+}
+
+/// <summary>Message content: its content type and bytes.</summary>
+internal class c_MFD
+{
+	private readonly ObjectIdentifier _type;
+	private readonly byte[] _data;
+
+	/// <summary>Plain data content (id-data).</summary>
+	public c_MFD(byte[] data) : this(new ObjectIdentifier("1.2.840.113549.1.7.1"), data)
+	{
+	}
+
+	public c_MFD(ObjectIdentifier type, byte[] data)
+	{
+		if (type == null)
+			throw new ArgumentNullException("type");
+		_type = type;
+		_data = data ?? new byte[0];
+	}
+
+	/// <summary>The content type.</summary>
+	public ObjectIdentifier c_PFD
+	{
+		get { return _type; }
+	}
+
+	/// <summary>The content bytes.</summary>
+	public byte[] c_TQA
+	{
+		get { return _data; }
+	}
+}
+
+/// <summary>
+/// ContentInfo: the content type and, tagged [0], the content of that type. Made with
+/// typeOnly, it reads the type and skips the content.
+/// </summary>
+internal class c_KJD : c_A1B
+{
+	private readonly c_A1B _content;
+	private readonly bool _typeOnly;
+	private c_V6G _type;
+
+	public c_KJD(c_A1B content, ObjectIdentifier type)
+	{
+		_content = content;
+		_type = new c_V6G(type);
+	}
+
+	public c_KJD(bool typeOnly)
+	{
+		_typeOnly = typeOnly;
+	}
+
+	public ObjectIdentifier c_PFD
+	{
+		get { return _type == null ? null : _type.c_N7G; }
+	}
+
+	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		switch (index)
+		{
+			case 0:
+				_type = new c_V6G();
+				return _type;
+			case 65536:
+				return _typeOnly ? null : new ExplicitTag(_content, 0);
+			default:
+				return null;
+		}
+	}
+
+	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	{
+	}
+
+	void c_A1B.c_KLB()
+	{
+		if (_type == null)
+			throw new CryptographicException("Content info without a content type.");
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		writer.c_B9B(new c_A1B[] { _type, new ExplicitTag(_content, 0) });
+	}
+}
+
+/// <summary>
+/// EncapsulatedContentInfo: the content type and, unless detached, the content as an OCTET
+/// STRING tagged [0].
+/// </summary>
+internal class c_SGD : c_A1B
+{
+	private c_V6G _type;
+	private byte[] _data;
+
+	public c_SGD()
+	{
+	}
+
+	public c_SGD(c_MFD content, bool detached)
+	{
+		_type = new c_V6G(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.c_PFD);
+		_data = content == null || detached ? null : content.c_TQA;
+	}
+
+	public c_V6G c_PFD
+	{
+		get { return _type; }
+	}
+
+	/// <summary>The encapsulated bytes; null when detached.</summary>
+	public byte[] c_TQA
+	{
+		get { return _data; }
+		set { _data = value; }
+	}
+
+	public c_SGD c_L7C()
+	{
+		c_SGD copy = new c_SGD();
+		copy._type = _type;
+		copy._data = _data == null ? null : (byte[])_data.Clone();
+		return copy;
+	}
+
+	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		switch (index)
+		{
+			case 0:
+				_type = new c_V6G();
+				return _type;
+			case 65536:
+				return new ExplicitTag(new OctetStringTarget(this), 0);
+			default:
+				return null;
+		}
+	}
+
+	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	{
+	}
+
+	void c_A1B.c_KLB()
+	{
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		if (_data == null)
+			writer.c_B9B(new c_A1B[] { _type });
+		else
+			writer.c_B9B(new c_A1B[] { _type, new ExplicitTag(new DerOctetString(_data), 0) });
+	}
+
+	/// <summary>Takes the OCTET STRING content into c_TQA (a constructed string is joined).</summary>
+	private sealed class OctetStringTarget : c_A1B
+	{
+		private readonly c_SGD _owner;
+		private readonly MemoryStream _bytes = new MemoryStream();
+
+		public OctetStringTarget(c_SGD owner)
+		{
+			_owner = owner;
+		}
+
+		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		{
+			c_LYB.c_Z8B(c_B1B.OctetString, tag, false);
+		}
+
+		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		{
+			return this;
+		}
+
+		void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+		{
+			_bytes.Write(buffer, offset, count);
+		}
+
+		void c_A1B.c_KLB()
+		{
+			_owner._data = _bytes.ToArray();
+		}
+
+		void c_A1B.c_H1B(c_E1B writer)
+		{
+			writer.WritePrimitive(c_B1B.OctetString, _bytes.ToArray());
+		}
+	}
+}
+
+/// <summary>
+/// EncryptedContentInfo: content type, content-encryption algorithm and, tagged [0], the
+/// (encrypted) content.
+/// </summary>
+internal class c_WGD : c_A1B
+{
+	private c_V6G _type;
+	private AlgorithmIdentifier _algorithm;
+	private byte[] _data;
+
+	public c_WGD()
+	{
+	}
+
+	public c_WGD(c_MFD content, AlgorithmIdentifier algorithm)
+	{
+		_type = new c_V6G(content.c_PFD);
+		_data = content.c_TQA;
+		_algorithm = algorithm;
+	}
+
+	public c_V6G c_PFD
+	{
+		get { return _type; }
+	}
+
+	public AlgorithmIdentifier c_HZC
+	{
+		get { return _algorithm; }
+	}
+
+	public byte[] c_TQA
+	{
+		get { return _data; }
+		set { _data = value; }
+	}
+
+	/// <summary>The cipher of the content-encryption algorithm, its IV taken from the parameters.</summary>
+	public c_T6C c_BHD()
+	{
+		return c_T6C.FromAlgorithm(_algorithm);
+	}
+
+	public c_WGD c_L7C()
+	{
+		c_WGD copy = new c_WGD();
+		copy._type = _type;
+		copy._algorithm = _algorithm == null ? null : _algorithm.c_L7C();
+		copy._data = _data == null ? null : (byte[])_data.Clone();
+		return copy;
+	}
+
+	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	{
+		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		switch (index)
+		{
+			case 0:
+				_type = new c_V6G();
+				return _type;
+			case 1:
+				_algorithm = new AlgorithmIdentifier();
+				return _algorithm;
+			case 65536:
+				return new EncryptedContent(this);
+			default:
+				return null;
+		}
+	}
+
+	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	{
+	}
+
+	void c_A1B.c_KLB()
+	{
+		if (_data == null)
+			_data = new byte[0];
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		writer.c_B9B(new c_A1B[] { _type, _algorithm, new c_DAD(new DerOctetString(_data), 0, c_B1B.OctetString) });
+	}
+
+	/// <summary>The [0] IMPLICIT OCTET STRING (primitive or constructed) of the encrypted content.</summary>
+	private sealed class EncryptedContent : c_A1B
+	{
+		private readonly c_WGD _owner;
+		private readonly MemoryStream _bytes = new MemoryStream();
+
+		public EncryptedContent(c_WGD owner)
+		{
+			_owner = owner;
+		}
+
+		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		{
+		}
+
+		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		{
+			return this;
+		}
+
+		void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+		{
+			_bytes.Write(buffer, offset, count);
+		}
+
+		void c_A1B.c_KLB()
+		{
+			_owner._data = _bytes.ToArray();
+		}
+
+		void c_A1B.c_H1B(c_E1B writer)
+		{
+		}
+	}
+}
+
+/// <summary>
+/// A content-encryption cipher named by its OID: DES-EDE3-CBC or AES-CBC (128, 192, 256).
+/// </summary>
+internal class c_T6C : IDisposable
+{
+	private readonly string _oid;
+	private readonly SymmetricAlgorithm _algorithm;
+	private int _keyLength;
+
+	public c_T6C(string oid)
+	{
+		_oid = oid;
+		switch (oid)
+		{
+			case "1.2.840.113549.3.7":
+				_algorithm = TripleDES.Create();
+				_keyLength = 192;
+				break;
+			case "2.16.840.1.101.3.4.1.2":
+				_algorithm = Aes.Create();
+				_keyLength = 128;
+				break;
+			case "2.16.840.1.101.3.4.1.22":
+				_algorithm = Aes.Create();
+				_keyLength = 192;
+				break;
+			case "2.16.840.1.101.3.4.1.42":
+				_algorithm = Aes.Create();
+				_keyLength = 256;
+				break;
+			default:
+				throw new CryptographicException("Unsupported content encryption algorithm: " + oid);
+		}
+		_algorithm.Mode = System.Security.Cryptography.CipherMode.CBC;
+		_algorithm.Padding = PaddingMode.PKCS7;
+	}
+
+	internal static c_T6C FromAlgorithm(AlgorithmIdentifier algorithm)
+	{
+		c_T6C cipher = new c_T6C(algorithm.Oid.Value);
+		byte[] parameters = algorithm.Parameters;
+		if (parameters.Length == 0)
+			throw new CryptographicException("The content encryption algorithm has no IV.");
+		cipher._algorithm.IV = DerOctetString.Decode(parameters).c_ZEA;
+		return cipher;
+	}
+
+	public string Oid
+	{
+		get { return _oid; }
+	}
+
+	/// <summary>The key length in bits.</summary>
+	public int c_J7C
+	{
+		get { return _keyLength; }
+		set { _keyLength = value; }
+	}
+
+	/// <summary>Makes a random key of the key length.</summary>
+	public void c_EHD()
+	{
+		_algorithm.KeySize = _keyLength;
+		_algorithm.GenerateKey();
+	}
+
+	/// <summary>Makes a random IV.</summary>
+	public void c_VGC()
+	{
+		_algorithm.GenerateIV();
+	}
+
+	public byte[] c_W3C()
+	{
+		return _algorithm.Key;
+	}
+
+	public void c_Z3C(byte[] key)
+	{
+		_algorithm.Key = key;
+	}
+
+	/// <summary>The DER of the algorithm parameters: the IV as an OCTET STRING.</summary>
+	public byte[] GetParameters()
+	{
+		return c_E1B.c_Z1E(new DerOctetString(_algorithm.IV));
+	}
+
+	public ICryptoTransform c_RJD()
+	{
+		return _algorithm.CreateDecryptor();
+	}
+
+	public ICryptoTransform c_HHD()
+	{
+		return _algorithm.CreateEncryptor();
+	}
+
+	public SymmetricAlgorithm c_UJD()
+	{
+		return _algorithm;
+	}
+
+	public void Dispose()
+	{
+	}
+}
+
+/// <summary>
+/// The list base of this build's SET OF and SEQUENCE OF structures, in its member names.
+/// </summary>
+internal abstract class c_P8B : CryptographicCollection
+{
+	protected c_P8B(c_B1B tag) : base(tag)
+	{
+	}
+
+	/// <summary>Adds an item.</summary>
+	public void c_KE(object item)
+	{
+		c_OE(item);
+	}
+
+	/// <summary>The items as a list.</summary>
+	public IList c_FK
+	{
+		get { return Items; }
+	}
+
+	/// <summary>Removes the item at an index.</summary>
+	public void c_NCC(int index)
+	{
+		c_U9G(index);
+	}
+
+	/// <summary>Removes all items.</summary>
+	public void c_TE()
+	{
+		c_Q8B();
+	}
+
+	/// <summary>Starts the list empty.</summary>
+	public void c_UYB()
+	{
+		c_Q8B();
+	}
+}
+
+/// <summary>The certificate set of a message.</summary>
+internal class c_O8B : c_P8B, c_A1B
+{
+	public c_O8B() : base(c_B1B.c_HSA)
+	{
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		if (tag != c_B1B.c_Y8B)
+			return null;
+		X509Certificate certificate = new X509Certificate();
+		c_KE(certificate);
+		return certificate;
+	}
+}
+
+/// <summary>The CRL set of a message; the CRLs are kept as their encodings.</summary>
+internal class c_GED : c_P8B, c_A1B
+{
+	public c_GED() : base(c_B1B.c_HSA)
+	{
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		c_LXB crl = new c_LXB();
+		c_KE(crl);
+		return crl;
+	}
+
+	public c_GED c_L7C()
+	{
+		c_GED copy = new c_GED();
+		foreach (c_LXB crl in this)
+			copy.c_KE(crl.c_L7C());
+		return copy;
+	}
+}
+
+/// <summary>The digest algorithm set of a signed message.</summary>
+internal class c_Z7C : c_P8B, c_A1B
+{
+	public c_Z7C() : base(c_B1B.c_HSA)
+	{
+	}
+
+	public new AlgorithmIdentifier this[int index]
+	{
+		get { return (AlgorithmIdentifier)base[index]; }
+	}
+
+	public void c_A8C(int index)
+	{
+		c_NCC(index);
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		AlgorithmIdentifier algorithm = new AlgorithmIdentifier();
+		c_KE(algorithm);
+		return algorithm;
+	}
+}
+
+/// <summary>An attribute set (kept as the attributes' encodings).</summary>
+internal class c_RED : c_P8B, c_A1B
+{
+	public c_RED() : base(c_B1B.c_HSA)
+	{
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		c_LXB attribute = new c_LXB();
+		c_KE(attribute);
+		return attribute;
+	}
+}
+
+/// <summary>OriginatorInfo: certificates [0] and CRLs [1] of an enveloped message.</summary>
+internal class c_MJD : c_A1B
+{
+	private readonly c_O8B _certificates = new c_O8B();
+	private readonly c_GED _crls = new c_GED();
+
+	public c_O8B c_V7B
+	{
+		get { return _certificates; }
+	}
+
+	public c_GED c_BKD
+	{
+		get { return _crls; }
+	}
+
+	/// <summary>True when there is neither a certificate nor a CRL.</summary>
+	public bool c_XKD
+	{
+		get { return _certificates.Count == 0 && _crls.Count == 0; }
+	}
+
+	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	{
+	}
+
+	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	{
+		switch (index)
+		{
+			case 65536: return new c_DAD(_certificates, 0, c_B1B.c_HSA);
+			case 65537: return new c_DAD(_crls, 1, c_B1B.c_HSA);
+			default: return null;
+		}
+	}
+
+	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	{
+	}
+
+	void c_A1B.c_KLB()
+	{
+	}
+
+	void c_A1B.c_H1B(c_E1B writer)
+	{
+		ArrayList members = new ArrayList();
+		if (_certificates.Count > 0)
+			members.Add(new c_DAD(_certificates, 0, c_B1B.c_HSA));
+		if (_crls.Count > 0)
+			members.Add(new c_DAD(_crls, 1, c_B1B.c_HSA));
+		writer.c_K0C(c_B1B.c_Y8B, members);
+	}
+}
+
+/// <summary>How a signer or recipient names its certificate.</summary>
+internal sealed class c_LBD
+{
+	private readonly SubjectIdentifierType _type;
+
+	internal c_LBD(SubjectIdentifierType type)
+	{
+		_type = type;
+	}
+
+	public SubjectIdentifierType Type
+	{
+		get { return _type; }
+	}
+}
+
+internal static class c_KBD
+{
+	/// <summary>By issuer and serial number.</summary>
+	internal static readonly c_LBD c_XYA = new c_LBD(SubjectIdentifierType.IssuerAndSerialNumber);
+
+	/// <summary>By subject key identifier.</summary>
+	internal static readonly c_LBD c_YYA = new c_LBD(SubjectIdentifierType.SubjectKeyIdentifier);
+}
+
+/// <summary>The certificates of a message, searched by subject identifier.</summary>
+internal class c_NXB : IDisposable
+{
+	private readonly ArrayList _certificates = new ArrayList();
+
+	public c_NXB(c_O8B certificates)
+	{
+		foreach (X509Certificate certificate in certificates)
+			_certificates.Add(certificate);
+	}
+
+	public X509Certificate Find(SubjectIdentifier identifier)
+	{
+		foreach (X509Certificate certificate in _certificates)
+			if (identifier.Matches(certificate))
+				return certificate;
+		return null;
+	}
+
+	public void Dispose()
+	{
+		_certificates.Clear();
+	}
+}
+
+/// <summary>Which certificates a signer adds to the message.</summary>
+internal enum CertIncludeOption
+{
+	None,
+	ExcludeRoot,
+	EndCertOnly,
+	WholeChain,
+	/// <summary>The certificate set is left as it is.</summary>
+	LeaveExisting
+}
+
+[Flags]
+internal enum SigningFlags
+{
+	None = 0
+}
+
+namespace ComponentPro.Security.Cryptography.Pkcs
+{
+	internal enum SubjectIdentifierType
+	{
+		IssuerAndSerialNumber,
+		SubjectKeyIdentifier
+	}
+
+	/// <summary>
+	/// Names a certificate: by issuer and serial number (kept as its encoding) or by subject key
+	/// identifier.
+	/// </summary>
+	internal sealed class SubjectIdentifier
+	{
+		private readonly SubjectIdentifierType _type;
+		private c_LXB _issuerAndSerialNumber;
+		private readonly byte[] _keyIdentifier;
+
+		public SubjectIdentifier(SubjectIdentifierType type)
+		{
+			_type = type;
+		}
+
+		public SubjectIdentifier(DerOctetString keyIdentifier)
+		{
+			_type = SubjectIdentifierType.SubjectKeyIdentifier;
+			_keyIdentifier = keyIdentifier.c_ZEA;
+		}
+
+		/// <summary>The identifier of a certificate.</summary>
+		public SubjectIdentifier(X509Certificate certificate, SubjectIdentifierType type)
+		{
+			_type = type;
+			if (type == SubjectIdentifierType.SubjectKeyIdentifier)
+			{
+				_keyIdentifier = certificate.GetSubjectKeyIdentifier();
+				if (_keyIdentifier == null)
+					throw new CryptographicException("The certificate has no subject key identifier.");
+			}
+			else
+			{
+				Org.BouncyCastle.Asn1.X509.X509CertificateStructure structure = Parse(certificate);
+				_issuerAndSerialNumber = new c_LXB(new Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber(structure.Issuer, structure.SerialNumber.Value).GetDerEncoded());
+			}
+		}
+
+		public SubjectIdentifierType Type
+		{
+			get { return _type; }
+		}
+
+		public byte[] KeyIdentifier
+		{
+			get { return _keyIdentifier; }
+		}
+
+		/// <summary>The IssuerAndSerialNumber element, to read or to write.</summary>
+		public c_A1B c_ULD()
+		{
+			if (_issuerAndSerialNumber == null)
+				_issuerAndSerialNumber = new c_LXB();
+			return _issuerAndSerialNumber;
+		}
+
+		internal byte[] IssuerAndSerialNumber
+		{
+			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.c_ZEA; }
+		}
+
+		private static Org.BouncyCastle.Asn1.X509.X509CertificateStructure Parse(X509Certificate certificate)
+		{
+			return Org.BouncyCastle.Asn1.X509.X509CertificateStructure.GetInstance(
+				Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(certificate.GetRawCertData()));
+		}
+
+		public bool Matches(X509Certificate certificate)
+		{
+			if (_type == SubjectIdentifierType.SubjectKeyIdentifier)
+				return DerInteger.ArrayEquals(_keyIdentifier, certificate.GetSubjectKeyIdentifier());
+			Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber own = Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber.GetInstance(
+				Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(IssuerAndSerialNumber));
+			Org.BouncyCastle.Asn1.X509.X509CertificateStructure structure = Parse(certificate);
+			return own.SerialNumber.Value.Equals(structure.SerialNumber.Value) && own.Name.Equivalent(structure.Issuer);
+		}
+	}
+}

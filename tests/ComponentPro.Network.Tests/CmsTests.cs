@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Text;
+using ComponentPro.Security.Certificates;
+using ComponentPro.Security.Cryptography;
+using ComponentPro.Security.Cryptography.Pkcs;
+using Xunit;
+
+namespace ComponentPro.Network.Tests
+{
+    /// <summary>
+    /// SignedMessage and EnvelopedMessage, cross-checked with `openssl cms`.
+    /// </summary>
+    public class CmsTests : IDisposable
+    {
+        private readonly CertificateFiles files = new CertificateFiles();
+
+        public void Dispose()
+        {
+            files.Dispose();
+        }
+
+        private X509Certificate LoadWithKey()
+        {
+            return X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password);
+        }
+
+        [Fact]
+        public void SignedMessageIsVerifiedByOpenSslAndVerifiesOpenSslSignatures()
+        {
+            SignedMessage message = new SignedMessage(new c_MFD(Encoding.ASCII.GetBytes("signed text")));
+            message.Signers.Add(new c_KTD(LoadWithKey()));
+            message.Sign();
+            File.WriteAllBytes(files["signed.der"], message.Encode());
+            files.OpenSsl("cms -verify -inform DER -in signed.der -CAfile ca.pem -purpose any -out verified.txt");
+            Assert.Equal("signed text", File.ReadAllText(files["verified.txt"]));
+
+            File.WriteAllText(files["data.txt"], "from openssl");
+            files.OpenSsl("cms -sign -binary -in data.txt -signer server.pem -inkey server.plain.key -outform DER -nodetach -out openssl.der");
+            SignedMessage read = new SignedMessage();
+            read.Decode(File.ReadAllBytes(files["openssl.der"]));
+            Assert.Equal("from openssl", Encoding.ASCII.GetString(read.Content.c_TQA));
+            Assert.True(read.Verify(true, ChainPolicyFlags.None).IsValid);
+            SignatureValidationResult chained = read.Verify(false, ChainPolicyFlags.None);
+            Assert.Equal(SignatureValidationStatus.CertificateNotValid, chained.Status);
+        }
+
+        [Fact]
+        public void AlteredContentFailsVerification()
+        {
+            File.WriteAllText(files["data.txt"], "from openssl");
+            files.OpenSsl("cms -sign -binary -in data.txt -signer server.pem -inkey server.plain.key -outform DER -nodetach -out openssl.der");
+            byte[] encoded = File.ReadAllBytes(files["openssl.der"]);
+            int at = IndexOf(encoded, Encoding.ASCII.GetBytes("from openssl"));
+            encoded[at] = (byte)'F';
+            SignedMessage read = new SignedMessage();
+            read.Decode(encoded);
+            Assert.Equal(SignatureValidationStatus.InvalidSignature, read.Verify(true, ChainPolicyFlags.None).Status);
+        }
+
+        private static int IndexOf(byte[] data, byte[] part)
+        {
+            for (int i = 0; i + part.Length <= data.Length; i++)
+            {
+                int j = 0;
+                while (j < part.Length && data[i + j] == part[j])
+                    j++;
+                if (j == part.Length)
+                    return i;
+            }
+            throw new InvalidOperationException("not found");
+        }
+
+        [Fact]
+        public void EnvelopedMessageIsDecryptedByOpenSsl()
+        {
+            EnvelopedMessage message = new EnvelopedMessage(new c_MFD(Encoding.ASCII.GetBytes("secret text")),
+                new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
+            message.Recipients.c_KE(new c_TLD(X509Certificate.FromCER(files["server.pem"])));
+            message.Encrypt();
+            File.WriteAllBytes(files["enveloped.der"], message.GetEncoded());
+            files.OpenSsl("cms -decrypt -inform DER -in enveloped.der -recip server.pem -inkey server.plain.key -out decrypted.txt");
+            Assert.Equal("secret text", File.ReadAllText(files["decrypted.txt"]));
+        }
+        [Fact]
+        public void OpenSslEnvelopeIsDecryptedWithTheRecipientKey()
+        {
+            File.WriteAllText(files["data.txt"], "for the recipient");
+            files.OpenSsl("cms -encrypt -binary -aes256 -in data.txt -outform DER -out openssl.der server.pem");
+            EnvelopedMessage message = new EnvelopedMessage();
+            message.Decode(File.ReadAllBytes(files["openssl.der"]));
+            Assert.True(message.IsEncrypted);
+            Assert.False(message.CanDecryptKey());
+
+            c_O8B certificates = new c_O8B();
+            certificates.c_KE(LoadWithKey());
+            using (c_NXB store = new c_NXB(certificates))
+            {
+                message.Recipients[0].c_XJD(store, message.RecipientMatching);
+            }
+            Assert.True(message.CanDecryptKey());
+            message.Decrypt();
+            Assert.False(message.IsEncrypted);
+            Assert.Equal("for the recipient", Encoding.ASCII.GetString(message.Content.c_TQA));
+        }
+    }
+}
