@@ -1,11 +1,13 @@
+using ComponentPro.Compression;
+using ComponentPro.Zip;
 using System.IO;
 using System.Security.Cryptography;
 
 /// <summary>
-/// AES scheme. Keys are derived by c_bw from the password and salt with 1000 iterations, data is
+/// AES scheme. Keys are derived by PasswordKeyDerivation from the password and salt with 1000 iterations, data is
 /// run through c_fp, and an HMAC-SHA1 over the ciphertext is cut to 10 bytes.
 /// </summary>
-internal class c_fb : c_bx
+internal class AesCipher : EntryCipher
 {
     /// <summary>
     /// Length of the stored authentication code. The HMAC-SHA1 hash is 20 bytes, and only its first
@@ -13,7 +15,7 @@ internal class c_fb : c_bx
     /// </summary>
     public const int a = 10;
 
-    private c_bw keyDerivation;
+    private PasswordKeyDerivation keyDerivation;
 
     private HMACSHA1 hmac;
 
@@ -37,7 +39,7 @@ internal class c_fb : c_bx
 
     private ushort compressionMethod;
 
-    public c_fb(int keyLengthBits, ushort version, ushort compressionMethod)
+    public AesCipher(int keyLengthBits, ushort version, ushort compressionMethod)
     {
         // The key length is stored in bytes, so 256 bits gives 32.
         this.keyLength = (ushort)(keyLengthBits / 8);
@@ -45,24 +47,24 @@ internal class c_fb : c_bx
         this.compressionMethod = compressionMethod;
     }
 
-    public static c_fb c_d415020a(c_fe extraField)
+    public static AesCipher FromExtraField(ZipExtraFieldAes extraField)
     {
-        return new c_fb(extraField.KeyLengthBits / 8, extraField.VersionNumber, extraField.CompressionMethod);
+        return new AesCipher(extraField.KeyLength / 8, extraField.VendorVersion, extraField.CompressionMethod);
     }
 
-    public override void c_9694bbf(string password)
+    public override void SetPassword(string password)
     {
         this.password = password;
         // When decrypting with a salt already read from the file, that salt must be reused.
         // Otherwise a fresh salt of half the key length is made, for example 16 bytes for a
         // 32-byte key.
-        if (this.TransformMode == c_bu.b && this.salt != null)
+        if (this.TransformMode == EncryptMode.Decrypt && this.salt != null)
         {
-            this.keyDerivation = new c_bw(this.password, this.salt, 1000);
+            this.keyDerivation = new PasswordKeyDerivation(this.password, this.salt, 1000);
         }
         else
         {
-            this.keyDerivation = new c_bw(this.password, this.keyLength / 2, 1000);
+            this.keyDerivation = new PasswordKeyDerivation(this.password, this.keyLength / 2, 1000);
             this.salt = this.keyDerivation.Salt;
         }
         this.DeriveKeys();
@@ -71,23 +73,23 @@ internal class c_fb : c_bx
     private void DeriveKeys()
     {
         // The three requests must stay in this order: cipher key, HMAC key, then the 2-byte
-        // verifier. c_7b3f636a repeats the same sequence.
-        this.keyDerivation = new c_bw(this.password, this.salt, 1000);
-        this.encryptionKey = this.keyDerivation.c_86508a66(this.keyLength);
-        this.hmacKey = this.keyDerivation.c_86508a66(this.keyLength);
+        // verifier. CheckPassword repeats the same sequence.
+        this.keyDerivation = new PasswordKeyDerivation(this.password, this.salt, 1000);
+        this.encryptionKey = this.keyDerivation.GetBytes(this.keyLength);
+        this.hmacKey = this.keyDerivation.GetBytes(this.keyLength);
         this.hmac = new HMACSHA1(this.hmacKey);
         this.cipher = new c_fp(this.encryptionKey);
         this.cipher.Mode = c_u.b;
-        this.passwordVerifier = this.keyDerivation.c_86508a66(2);
+        this.passwordVerifier = this.keyDerivation.GetBytes(2);
     }
 
-    public override bool c_7b3f636a(string password, c_ey item)
+    public override bool CheckPassword(string password, ZipEntry item)
     {
-        c_bw verifierDerivation = new c_bw(password, this.salt, 1000);
+        PasswordKeyDerivation verifierDerivation = new PasswordKeyDerivation(password, this.salt, 1000);
         // The first two results are discarded so that the third lines up with the verifier.
-        verifierDerivation.c_86508a66(this.keyLength);
-        verifierDerivation.c_86508a66(this.keyLength);
-        byte[] verifier = verifierDerivation.c_86508a66(2);
+        verifierDerivation.GetBytes(this.keyLength);
+        verifierDerivation.GetBytes(this.keyLength);
+        byte[] verifier = verifierDerivation.GetBytes(2);
         // A 2-byte verifier still lets a wrong password through about once in 65536 tries.
         if (this.passwordVerifier[0] == verifier[0] && this.passwordVerifier[1] == verifier[1])
         {
@@ -96,9 +98,9 @@ internal class c_fb : c_bx
         return false;
     }
 
-    public override bool c_1d88c96(c_ey item, uint crc)
+    public override bool IsCorrupted(ZipEntry item, uint crc)
     {
-        if (this.TransformMode != c_bu.b)
+        if (this.TransformMode != EncryptMode.Decrypt)
         {
             throw new System.Exception("The directory item corruption test is only possible in the decryption mode");
         }
@@ -109,7 +111,7 @@ internal class c_fb : c_bx
             return crc != item.CRC32;
         }
         // Finishes the HMAC over all ciphertext seen, so this only gives a meaningful result after
-        // the whole entry has passed through c_9c16876f.
+        // the whole entry has passed through Decrypt.
         this.hmac.TransformFinalBlock(new byte[0], 0, 0);
         for (int i = 0; i < 10; i++)
         {
@@ -121,22 +123,22 @@ internal class c_fb : c_bx
         return false;
     }
 
-    public override byte[] c_e305bef2()
+    public override byte[] GetKey()
     {
         return (byte[])this.encryptionKey.Clone();
     }
 
-    public override string c_47d64447()
+    public override string GetPassword()
     {
         return this.password;
     }
 
-    public override void c_97690b88(c_bu mode, c_ey item)
+    public override void Initialize(EncryptMode mode, ZipEntry item)
     {
-        base.c_97690b88(mode, item);
+        base.Initialize(mode, item);
     }
 
-    public override void c_61854da3()
+    public override void Reset()
     {
         this.password = null;
         this.keyLength = 0;
@@ -148,7 +150,7 @@ internal class c_fb : c_bx
         this.cipher = null;
     }
 
-    public override int c_e21e2436(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
+    public override int Encrypt(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
     {
         byte[] array = new byte[count];
         System.Array.Copy(input, inputOffset, array, 0, count);
@@ -160,7 +162,7 @@ internal class c_fb : c_bx
         return count;
     }
 
-    public override int c_9c16876f(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
+    public override int Decrypt(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
     {
         // The HMAC runs on the ciphertext before decryption. Its copy of input into output is what
         // the next lines decrypt.
@@ -172,7 +174,7 @@ internal class c_fb : c_bx
         return count;
     }
 
-    public override c_cc c_1dc46322()
+    public override ExtraField CreateExtraField()
     {
         byte keyStrength = 0;
         // Key length in bytes maps to strength code 1, 2 or 3; any other length gives 0.
@@ -188,10 +190,10 @@ internal class c_fb : c_bx
             keyStrength = 3;
             break;
         }
-        return new c_fe(this.version, keyStrength, this.compressionMethod);
+        return new ZipExtraFieldAes(this.version, keyStrength, this.compressionMethod);
     }
 
-    public override byte[] c_fb64121b()
+    public override byte[] GetHeader()
     {
         if (this.salt == null || this.passwordVerifier == null)
         {
@@ -200,32 +202,32 @@ internal class c_fb : c_bx
         MemoryStream memoryStream = new MemoryStream();
         BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
         // Header is the salt followed by the 2-byte verifier, for example 16 + 2 = 18 bytes for a
-        // 32-byte key, matching c_fe6923b8.
+        // 32-byte key, matching GetHeaderSize.
         binaryWriter.Write(this.salt);
         binaryWriter.Write(this.passwordVerifier);
         return memoryStream.ToArray();
     }
 
-    public override void c_23e70a00(Stream stream, long position)
+    public override void ReadHeader(Stream stream, long position)
     {
         int num = this.keyLength / 2;
         stream.Position = position;
         BinaryReader binaryReader = new BinaryReader(stream);
         this.salt = binaryReader.ReadBytes(num);
         // Needs the password to be set already. The keys come from the read salt, and the derived
-        // verifier is then replaced by the stored one that c_7b3f636a compares against.
+        // verifier is then replaced by the stored one that CheckPassword compares against.
         this.DeriveKeys();
         this.passwordVerifier = binaryReader.ReadBytes(2);
     }
 
-    public override int c_fe6923b8()
+    public override int GetHeaderSize()
     {
         return this.keyLength / 2 + 2;
     }
 
-    public override byte[] c_1a37c9a1()
+    public override byte[] GetTrailer()
     {
-        // Version 1 has no trailer. Otherwise the first 10 HMAC bytes are kept for c_1d88c96, and
+        // Version 1 has no trailer. Otherwise the first 10 HMAC bytes are kept for IsCorrupted, and
         // a copy is returned.
         if (this.version != 1)
         {
@@ -237,7 +239,7 @@ internal class c_fb : c_bx
         return new byte[0];
     }
 
-    public override void c_7d2acdb9(Stream stream, long position)
+    public override void ReadTrailer(Stream stream, long position)
     {
         if (this.version != 1)
         {
@@ -247,9 +249,9 @@ internal class c_fb : c_bx
         }
     }
 
-    public override int c_82287cfe()
+    public override int GetTrailerSize()
     {
-        // Trailer length, kept consistent with c_1a37c9a1 and c_7d2acdb9.
+        // Trailer length, kept consistent with GetTrailer and ReadTrailer.
         if (this.version != 1)
         {
             return 10;

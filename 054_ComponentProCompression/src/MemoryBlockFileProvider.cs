@@ -1,17 +1,16 @@
-using ComponentPro.Compression.Zip;
 using ComponentPro.Diagnostics;
 using ComponentPro.IO;
 using System;
 
 namespace ComponentPro.Compression
 {
-    internal class MemoryBlockFileProvider : SourceFileProvider
+    internal class MemoryBlockFileProvider : CompressionEngine
     {
         public MemoryBlockFileProvider(ProgressFileItem file, bool checkAvailableSpace) : base(file, checkAvailableSpace)
         {
         }
 
-        public override bool CopyBlock(uint hZip, long offset, bool finalBlock, byte[] lpBufIn, ref long dwLenCopied, ref byte[] lpBufOut)
+        public override bool Compress(uint hZip, long offset, bool finalBlock, byte[] lpBufIn, ref long dwLenCopied, ref byte[] lpBufOut)
         {
             // offset is the byte count here, and lpBufIn must hold at least that many bytes. The
             // caller gets a new buffer that shares no storage with lpBufIn.
@@ -21,18 +20,18 @@ namespace ComponentPro.Compression
             return true;
         }
 
-        public override bool CopyBlock(long offset, int lpIOSize, bool finalBlock, byte[] lpBufIn, out long dwLenCopied)
+        public override bool Decompress(long offset, int lpIOSize, bool finalBlock, byte[] lpBufIn, out long dwLenCopied)
         {
             bool flag;
-            this.CheckFileIO(lpBufIn, offset, lpIOSize, out flag);
+            this.OnDecompressedBufferReadyEvent(lpBufIn, offset, lpIOSize, out flag);
             dwLenCopied = lpIOSize;
             return true;
         }
 
-        public override bool CopyBlock(long offset, int lpIOSize, ref byte[] lpBufOut, out long dwLenCopied, out bool finalBlock)
+        public override bool Decompress(long offset, int lpIOSize, ref byte[] lpBufOut, out long dwLenCopied, out bool finalBlock)
         {
             bool flag;
-            this.CheckFileIO(lpBufOut, offset, lpIOSize, out flag);
+            this.OnDecompressedBufferReadyEvent(lpBufOut, offset, lpIOSize, out flag);
             dwLenCopied = lpIOSize;
             finalBlock = false;
             // After the check, the caller always gets an empty buffer and finalBlock false, while
@@ -41,7 +40,7 @@ namespace ComponentPro.Compression
             return true;
         }
 
-        public override void Close()
+        public override void Dispose()
         {
         }
     }

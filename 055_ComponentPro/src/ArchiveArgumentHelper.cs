@@ -19,8 +19,8 @@ internal class ArchiveArgumentHelper
 		}
 		destinationFileSystem.ValidatePathCanBeEmpty(destinationDirectoryPath, "destinationDirectoryPath");
  
-		if(destinationFileSystem.CanGetStreamForWriting == CanGetStreamResult.False) {
-			throw new FileSystemException("Destination file system does not support getting a stream for writing.", FileSystemExceptionStatus.UnsupportedFeatureException);
+		if(destinationFileSystem.CanGetStreamForWriting == CanGetStreamResult.No) {
+			throw new FileSystemException("Destination file system does not support getting a stream for writing.", FileSystemExceptionStatus.NotSupported);
 		}
 	}
 
@@ -55,7 +55,7 @@ internal class ArchiveArgumentHelper
 		}
 		else {
 			FileSystemPath.ValidatePathCanBeEmpty(directoryPath, "archiveDirectoryPath",
-				FileSystemPath.ArchivePathSeparators);
+				FileSystemPath.invalidPathChars);
 		}
 		if(destinationFileSystem == null) {
 			throw new ArgumentNullException("destinationFileSystem");
@@ -85,7 +85,7 @@ internal class ArchiveArgumentHelper
 			sourceFileSystem.ValidatePathCanBeEmpty(directoryPath, directoryPathParameterName);
 		}
 		FileSystemPath.ValidatePathCanBeEmpty(archiveDirectoryPath, "archiveDirectoryPath",
-			FileSystemPath.ArchivePathSeparators);
+			FileSystemPath.invalidPathChars);
 		if(options == null) {
 			throw new ArgumentNullException("options");
 		}
@@ -104,7 +104,7 @@ internal class ArchiveArgumentHelper
 			throw new ArgumentNullException("fileList");
 		}
 		FileSystemPath.ValidatePathCanBeEmpty(archiveDirectoryPath, "archiveDirectoryPath",
-			FileSystemPath.ArchivePathSeparators);
+			FileSystemPath.invalidPathChars);
 		if(options == null) {
 			throw new ArgumentNullException("options");
 		}
@@ -122,7 +122,7 @@ internal class ArchiveArgumentHelper
 		}
 		sourceFileSystem.ValidatePathCanBeEmpty(directoryPath, directoryPathParameterName);
 		FileSystemPath.ValidatePathCanBeEmpty(archiveDirectoryPath, "archiveDirectoryPath",
-			FileSystemPath.ArchivePathSeparators);
+			FileSystemPath.invalidPathChars);
 		if(options == null) {
 			throw new ArgumentNullException("options");
 		}
@@ -136,7 +136,7 @@ internal class ArchiveArgumentHelper
 		string destinationPathParameterName, TransferOptions options, int threads)
 	{
 		FileSystemPath.ValidatePathCanBeEmpty(archiveItemPath, "archiveItemPath",
-			FileSystemPath.ArchivePathSeparators);
+			FileSystemPath.invalidPathChars);
 		if(destinationFileSystem == null) {
 			throw new ArgumentNullException("destinationFileSystem");
 		}

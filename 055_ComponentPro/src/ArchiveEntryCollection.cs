@@ -7,14 +7,14 @@ using ComponentPro.IO;
 
 // The collection that contains all the items in an archive and provides functionality
 // for indexing, searching, storing and removing the items.
-internal class ArchiveEntryCollection : IArchiveEntryCollection
+internal class ArchiveEntryCollection
 {
     /// <summary>
-    /// Set by MarkAsDeleted and cleared once marked items are removed, so ApplyDeleteMarkedItems
+    /// Set by MarkAsDeleted and cleared once marked items are removed, so AcceptChanges
     /// can return early.
     /// </summary>
     private bool m_hasDeletedItems;
-    private List<ArchiveEntryInfo> m_items;
+    private List<CentralDirectoryItem> m_items;
 
     // Key is item pathname without starting slash, but may appended suffix '/' that
     // indicating this pathname is a folder.
@@ -24,7 +24,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     /// Looks up an exact key as stored in m_pathInfos, with no leading slash. Keys of folders known
     /// only from paths below them have Index -1 and give null.
     /// </summary>
-    public ArchiveEntryInfo GetItemInfoFromFileFullName(string fileName)
+    public CentralDirectoryItem GetItemInfoFromFileFullName(string fileName)
     {
         PathInfo info;
         if (m_pathInfos.TryGetValue(fileName, out info))
@@ -37,7 +37,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         return null;
     }
 
-    public int GetItemIndexFromFileFullName(string fileName)
+    public int IndexOf(string fileName)
     {
         PathInfo info;
         if (m_pathInfos.TryGetValue(fileName, out info))
@@ -54,7 +54,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     /// fileName must start with a slash; an empty string makes Substring throw. The file key is
     /// tried first, then the same name with a trailing '/' for a folder entry.
     /// </summary>
-    public ArchiveEntryInfo GetItemInfoFromArchiveFileInfoFullName(string fileName)
+    public CentralDirectoryItem Find(string fileName)
     {
         // Remove the starting slash.
         fileName = fileName.Substring(1);
@@ -78,7 +78,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
 
     public ArchiveEntryCollection()
     {
-        m_items = new List<ArchiveEntryInfo>();
+        m_items = new List<CentralDirectoryItem>();
         m_pathInfos = new Dictionary<string, PathInfo>();
     }
 
@@ -89,11 +89,11 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     /// </summary>
     public ArchiveEntryCollection(ArchiveEntryCollection source)
     {
-        m_items = new List<ArchiveEntryInfo>();
+        m_items = new List<CentralDirectoryItem>();
         m_pathInfos = new Dictionary<string, PathInfo>();
         for (int i = 0; i < source.m_items.Count; i++)
         {
-            ArchiveEntryInfo info = source.m_items[i].Clone();
+            CentralDirectoryItem info = source.m_items[i].Clone();
             m_items.Add(info);
             PathInfo sourceInfo = source.m_pathInfos[info.Name];
             PathInfo val = new PathInfo();
@@ -116,7 +116,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     {
         for (int i = 0; i < m_items.Count; i++)
         {
-            ArchiveEntryInfo info = m_items[i];
+            CentralDirectoryItem info = m_items[i];
             PathInfo oldInfo;
             if (m_pathInfos.TryGetValue(info.Name, out oldInfo))
             {
@@ -139,7 +139,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
 
     private void OnItemNameChanged(object info, EventArgs e)
     {
-        ArchiveEntryInfo value = (ArchiveEntryInfo)info;
+        CentralDirectoryItem value = (CentralDirectoryItem)info;
         if (GetItemInfoFromFileFullName(value.OldName) != null)
         {
             // The key is moved only after UpdatePathInfos runs, because that call needs the old
@@ -152,7 +152,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         }
     }
 
-    public ArchiveEntryInfo this[int elementIndex]
+    public CentralDirectoryItem this[int elementIndex]
     {
         get
         {
@@ -170,7 +170,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     }
 
 
-    public void Add(ArchiveEntryInfo value)
+    public void Add(CentralDirectoryItem value)
     {
         string fullName = value.Name;
         PathInfo info = new PathInfo();
@@ -183,7 +183,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         UpdatePathInfos(null, fullName, value);
     }
 
-    private void DecrementParentChildCount(ArchiveEntryInfo value)
+    private void DecrementParentChildCount(CentralDirectoryItem value)
     {
         // PathInfo is a class, so decrementing the value found in the dictionary changes the
         // stored entry.
@@ -204,7 +204,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     /// "a/b/" and "a/b/c.txt". It creates any missing folder key with Index -1 and raises
     /// ChildCount on each of the first three.
     /// </summary>
-    private void UpdatePathInfos(string pathName, ArchiveEntryInfo value, bool toAdd)
+    private void UpdatePathInfos(string pathName, CentralDirectoryItem value, bool toAdd)
     {
         string[] spl;
         if (pathName[pathName.Length - 1] == '/')
@@ -217,7 +217,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         }
         StringBuilder builder = new StringBuilder();
         // A null value stands for a folder that exists only as a key, as passed by MarkAsDeleted.
-        bool isDirectory = (value == null || value.IsFolder());
+        bool isDirectory = (value == null || value.IsDirectory());
         for (int i = 0; i < spl.Length; ++i)
         {
             if (builder.Length > 0 && builder[builder.Length - 1] != '/')
@@ -267,7 +267,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         }
     }
 
-    private void UpdatePathInfos(string fullNameToRemove, string fullNameToAdd, ArchiveEntryInfo value)
+    private void UpdatePathInfos(string fullNameToRemove, string fullNameToAdd, CentralDirectoryItem value)
     {
         PathInfo info;
         // The old path is undone only while its key still exists.
@@ -283,14 +283,14 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
 
     public virtual void RemoveAt(int item)
     {
-        ArchiveEntryInfo info = m_items[item];
+        CentralDirectoryItem info = m_items[item];
         DecrementParentChildCount(info);
         m_pathInfos.Remove(info.Name);
         m_items.RemoveAt(item);
         ReindexItems();
     }
 
-    public void Remove(ArchiveEntryInfo value)
+    public void Remove(CentralDirectoryItem value)
     {
         DecrementParentChildCount(value);
         m_pathInfos.Remove(value.Name);
@@ -309,10 +309,10 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
 
     #region COLLECTION'S PROPERTIES and METHODS (LOWLEVEL INTERFACE USE ONLY)
     /// <summary>
-    /// The item stays in the list until ApplyDeleteMarkedItems or RemoveDeletedItems runs. Only the
+    /// The item stays in the list until AcceptChanges or FindFirstDifference runs. Only the
     /// folder counts change now, so lookups must check Operation.
     /// </summary>
-    public void MarkAsDeleted(ArchiveEntryInfo item)
+    public void MarkAsDeleted(CentralDirectoryItem item)
     {
         item.Operation = ItemOperation.Delete;
         UpdatePathInfos(item.Name, item, false);
@@ -337,7 +337,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         }
         if (info.Index != -1)
         {
-            ArchiveEntryInfo curInfo = m_items[info.Index];
+            CentralDirectoryItem curInfo = m_items[info.Index];
             MarkAsDeleted(curInfo);
         }
         else
@@ -347,7 +347,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         }
     }
 
-    public void ApplyDeleteMarkedItems()
+    public void AcceptChanges()
     {
         if (!m_hasDeletedItems)
         {
@@ -358,7 +358,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         // Indexes are fixed once at the end.
         for (int i = m_items.Count - 1; i >= 0; --i)
         {
-            ArchiveEntryInfo info = m_items[i];
+            CentralDirectoryItem info = m_items[i];
             if (info.Operation == ItemOperation.Delete)
             {
                 m_items.RemoveAt(i);
@@ -373,7 +373,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         m_hasDeletedItems = false;
     }
 
-    public void RemoveDeletedItems(IArchiveEntryCollection collection, out int from)
+    public void FindFirstDifference(ArchiveEntryCollection collection, out int from)
     {
         // from is the first slot where the two lists differ by name, or where this list holds a
         // modified or deleted item. With no such slot it is the shorter count, e.g. 3 for lists of
@@ -391,7 +391,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         from = firstDifferenceIndex;
         for (int i = m_items.Count - 1; i >= 0; --i)
         {
-            ArchiveEntryInfo convertInfo = m_items[i];
+            CentralDirectoryItem convertInfo = m_items[i];
             if (convertInfo.Operation == ItemOperation.Delete)
             {
                 m_items.RemoveAt(i);
@@ -408,13 +408,13 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
     }
 
 
-    public void RemoveAllItems()
+    public void Clear()
     {
         m_items.Clear();
         m_pathInfos.Clear();
     }
 
-    public bool ContainsFolderPathName(string pathName)
+    public bool Exists(string pathName)
     {
         pathName = pathName.Substring(1);
         PathInfo info;
@@ -426,7 +426,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         return info.Index == -1 || m_items[info.Index].Operation != ItemOperation.Delete;
     }
 
-    public bool ContainsOrHasSubFolderPathName(string pathName)
+    public bool IsDirectoryNotEmpty(string pathName)
     {
         pathName = pathName.Substring(1);
         PathInfo info;
@@ -442,17 +442,17 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
         }
         Zip tempZip = new Zip();
         bool isFolderExistResult, isDirectoryResult;
-        ArchiveItemCollection searchResultInfo = GetSearchResultFromZipCollection(tempZip, "/" + pathName, pathName, null, null, 0, out isFolderExistResult, out isDirectoryResult);
+        ArchiveItemCollection searchResultInfo = ListDirectory(tempZip, "/" + pathName, pathName, null, null, 0, out isFolderExistResult, out isDirectoryResult);
         return searchResultInfo.Count > 0;
     }
 
 
-    public ArchiveItemCollection GetSearchResultFromZipCollection(FileSystem fileSystem, string fullName, string pathName, 
+    public ArchiveItemCollection ListDirectory(FileSystem fileSystem, string fullName, string pathName, 
         string basePathName, SearchCondition condition, ListDirFlags flags, 
         out bool isFolderExistResult, out bool isDirectoryResult)
     {
         bool recursive = ((flags & ListDirFlags.Recursive) != 0);
-        bool foldersFirst = ((flags & ListDirFlags.FoldersFirst) != 0);
+        bool foldersFirst = false; // this file system's ListDirFlags has no folders-first flag
         int i = 0;
         ArchiveItemCollection value = new ArchiveItemCollection();
         Hashtable hash = new Hashtable();
@@ -474,7 +474,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
 
         while (i < m_items.Count)
         {
-            ArchiveEntryInfo info = m_items[i];
+            CentralDirectoryItem info = m_items[i];
             if (info.Operation != ItemOperation.Delete)
             {
                 // File and folder names both end with '/' here, so the next separator always
@@ -495,7 +495,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
                             ArchiveItem myInfo;
                             if (pos == infoFullName.Length - 1) {
                                 // Regular file.
-                                myInfo = info.CreateArchiveItem(fileSystem, pathName);
+                                myInfo = info.AsArchiveItem(fileSystem, pathName);
                             }
                             else {
                                 // Directory item.
@@ -504,7 +504,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
                             // In a recursive listing, folders pass regardless of the filter so
                             // they can still be descended.
                             if ((recursive && myInfo.IsDirectory) ||
-                                    ((condition == null) || (condition.Matches(myInfo, basePathName, MatchOptions.ApplyFilters) == MatchResult.True)))
+                                    ((condition == null) || (condition.Matches(myInfo, basePathName, MatchOptions.CheckFileType) == MatchResult.Yes)))
                             {
                                 if(foldersFirst)
                                 {
@@ -530,7 +530,7 @@ internal class ArchiveEntryCollection : IArchiveEntryCollection
                     }
                     else if (infoFullName.Length == lengthString.Length)
                     {
-                        isDirectoryResult = !info.IsFolder();
+                        isDirectoryResult = !info.IsDirectory();
                     }
                     // Set when any entry not marked for deletion lies at or below the path.
                     isFolderExistResult = true;

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using ComponentPro.Compression;
+using ComponentPro.Zip;
 internal class ZipCentralDirectory
 {
 	public const ushort UnicodeExtraFieldTag = 21838;
@@ -10,7 +12,7 @@ internal class ZipCentralDirectory
 
 	public string Comment;
 
-	public IZipEntryList Entries;
+	public ArchiveEntryCollection Entries;
 
 	public EndOfCentralDirectoryRecord EndOfCentralDirectory;
 
@@ -24,7 +26,7 @@ internal class ZipCentralDirectory
 	public ZipCentralDirectory(ComponentPro.Compression.RealTimeZip zip)
 	{
 		IsModified = false;
-		Entries = new ZipEntryList();
+		Entries = new ArchiveEntryCollection();
 		Comment = string.Empty;
 		EndOfCentralDirectory.Signature = zip.CentralDirEndSignature;
 	}
@@ -39,15 +41,15 @@ internal class ZipCentralDirectory
 		EndOfCentralDirectory.StartDiskNumber = 0;
 		for (int i = 0; i < Entries.Count; i++)
 		{
-			CentralDirectoryHeader header = (CentralDirectoryHeader)(object)Entries[i];
+			ZipEntry header = (ZipEntry)(object)Entries[i];
 			// Each header records the position at which it is written in the central directory.
 			header.RelativeCentralDirectoryOffset = position;
-			byte[] array = header.ToByteArray();
-			stream.Write(array, 0, CentralDirectoryHeader.GetFixedSize());
-			position += CentralDirectoryHeader.GetFixedSize();
+			byte[] array = header.GetCentralDirectoryEntryData();
+			stream.Write(array, 0, ZipEntry.GetCentralDirectoryEntryFixedLength());
+			position += ZipEntry.GetCentralDirectoryEntryFixedLength();
 			// Flag bit 11 marks the name and the note as UTF-8. Without it, the configured code
 			// page is used for both.
-			byte[] array2 = ((!header.IsFlagSet(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Name) : System.Text.Encoding.UTF8.GetBytes(header.Name));
+			byte[] array2 = ((!header.DecodeBit(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Name) : System.Text.Encoding.UTF8.GetBytes(header.Name));
 			// The byte count written comes from the stored name length, not from the encoded
 			// array. The two must agree.
 			stream.Write(array2, 0, (int)header.NameLength);
@@ -55,7 +57,7 @@ internal class ZipCentralDirectory
 			WriteExtraFields(stream, i, ref position);
 			if (!string.IsNullOrEmpty(header.Comment))
 			{
-				byte[] array3 = ((!header.IsFlagSet(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Comment) : System.Text.Encoding.UTF8.GetBytes(header.Comment));
+				byte[] array3 = ((!header.DecodeBit(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Comment) : System.Text.Encoding.UTF8.GetBytes(header.Comment));
 				stream.Write(array3, 0, array3.Length);
 				position += array3.Length;
 			}
@@ -120,7 +122,7 @@ internal class ZipCentralDirectory
 			// The buffer size comes from the character count, so the bytes copied equal the
 			// comment's length in characters.
 			byte[] array5 = new byte[EndOfCentralDirectory.CommentLength];
-			Array.Copy(TextEncoding.GetBytes(Comment, CodePage), 0, array5, 0, Comment.Length);
+			Array.Copy(ZipUtil.EncodeName(Comment, CodePage), 0, array5, 0, Comment.Length);
 			stream.Write(array5, 0, (int)EndOfCentralDirectory.CommentLength);
 			position += EndOfCentralDirectory.CommentLength;
 		}
@@ -128,8 +130,8 @@ internal class ZipCentralDirectory
 
 	internal void WriteExtraFields(Stream stream, int index, ref long position)
 	{
-		CentralDirectoryHeader header = (CentralDirectoryHeader)(object)Entries[index];
-		header.ExtraFields.WriteTo(stream, 0L, ExtraFieldLocation.CentralDirectory);
+		ZipEntry header = (ZipEntry)(object)Entries[index];
+		header.ExtraFields.Write(stream, 0L, ExtraFieldLocation.CentralDirectory);
 		position += header.GetExtraFieldsLength(ExtraFieldLocation.CentralDirectory);
 	}
 

@@ -1,4 +1,4 @@
-internal class c_m
+internal class ZipUtil
 {
     public const int BufferSize = 16384;
 

@@ -9,5 +9,10 @@ enum ItemOperation
     MemoryDelete = 3,
     MemoryRename = 4,
     Rename = 5,
-    Remove = 6
+    Remove = 6,
+    Delete = 7,
+    Replace = 8,
+    Comment = 9,
+    Attributes = 10,
+    LastWriteTime = 11
 }

@@ -1,5 +1,6 @@
 using System; 
 using System.IO;
+using ComponentPro.Zip;
  
 namespace ComponentPro.Compression
 {
@@ -8,7 +9,7 @@ namespace ComponentPro.Compression
 	/// the archive comment. cdHeaderOffset is the byte shift applied to entry offsets, for example
 	/// the length of a stub written before the first entry.
 	/// </summary>
-	internal class ArchiveInfo : ArchiveInfoBase
+	internal class ArchiveInfo : CentralDirectory
 	{
 		public const ushort Zip64ExtInfo = 1;
 		public const ushort CustomExtInfo = 21838;
@@ -17,12 +18,12 @@ namespace ComponentPro.Compression
 		internal Stream stream;
 		internal bool isMemoryStream;
 		internal Zip owner;
-		private Items itemsArrayBackup;
-		private Items itemsArray;
+		private ArchiveEntryCollection itemsArrayBackup;
+		private ArchiveEntryCollection itemsArray;
 		public string zipComment;
-		public Zip64Locator zip64Locator;
-		public Zip64DirEnd zip64EndOfCdHeader;
-		public EndRecord endRecord;
+		public Zip64EndOfCentralDirectoryLocator zip64Locator;
+		public Zip64EndOfCentralDirectoryRecord zip64EndOfCdHeader;
+		public EndOfCentralDirectoryRecord endRecord;
 		public int cdHeaderOffset;
 		public bool isZip64;
 
@@ -30,14 +31,14 @@ namespace ComponentPro.Compression
 		{
             this.owner = owner;
 
-			ItemsArray = new ZipItems(); 
-			ItemsArrayBackup = new ZipItems();
+			ItemsArray = new ArchiveEntryCollection(); 
+			ItemsArrayBackup = new ArchiveEntryCollection();
 
 			this.stream = stream;
 
 			// Any stream other than the owner's GeneralStream counts as in-memory.
 			// ChangeArchiveFile then leaves it in place instead of switching volumes.
-			this.isMemoryStream = !(this.stream == this.owner.GeneralStream);
+			this.isMemoryStream = !(this.stream == this.owner.m_mainStream);
 
 			this.isZip64 = false;
 			cdHeaderOffset = 0;
@@ -49,7 +50,7 @@ namespace ComponentPro.Compression
 			{
 				// A new archive starts at volume zero. The stub goes first, so every entry is
 				// written after it.
-				this.owner.volumeNumber = 0;
+				this.owner.m_CurrentVolumeNo = 0;
 				if (!String.IsNullOrEmpty(this.owner.SfxStubFileName))
 				{
 					AddSfxStub(); 
@@ -59,13 +60,13 @@ namespace ComponentPro.Compression
 
 		# region public and internal properties 
 
-		public Items ItemsArrayBackup
+		public override ArchiveEntryCollection ItemsArrayBackup
 		{
 			get { return itemsArrayBackup; }
 			set { itemsArrayBackup = value; }											
 		} 
 
-		public Items ItemsArray
+		public override ArchiveEntryCollection ItemsArray
 		{
 			get { return itemsArray; }
 			set { itemsArray = value; }			
@@ -85,7 +86,7 @@ namespace ComponentPro.Compression
 					} 
 
 					SaveProgressEventArgs progressEventArgs = new SaveProgressEventArgs(owner.AsyncOperation, SaveProgressState.SaveArchive, file.Length); 
-					ZipUtil.CopyFile(file, stream, file.Length, owner.buffer, owner, progressEventArgs); 
+					ZipUtil.CopyStream(file, stream, file.Length, owner.m_saveProgress, owner, progressEventArgs); 
 					
 					// Entries written from here on start after the stub.
 					// UpdateEntriesOffsetFromStub later adds this length to local header offsets.
@@ -96,7 +97,7 @@ namespace ComponentPro.Compression
 
 		internal void InitializeEndOfCdHeader()
 		{
-			endRecord.Signature = owner.GetEocDirSignature();			
+			endRecord.Signature = owner.ZipEndOfCentralDirSignature();			
 		}
 
 		/// <summary>
@@ -104,11 +105,11 @@ namespace ComponentPro.Compression
 		/// Returns whether end of directory record was successfully read or not.
 		/// </summary>
 		/// <returns></returns>
-		internal bool FindEndOfCdHeader(ref EndRecord endRecord, ref long endDirOffset)
+		internal bool FindEndOfCdHeader(ref EndOfCentralDirectoryRecord endRecord, ref long endDirOffset)
 		{
 			endDirOffset = -1; 
-			endRecord.Initialize(); 
-			byte[] signature = BitConverter.GetBytes(owner.GetEocDirSignature());
+			endRecord.Reset(); 
+			byte[] signature = BitConverter.GetBytes(owner.ZipEndOfCentralDirSignature());
 
 			int size = (int)Math.Min(65600L, stream.Length);
 
@@ -168,14 +169,14 @@ namespace ComponentPro.Compression
 
             // Fails when no candidate was accepted or fewer bytes than a full record remain after
             // it.
-            if (foundPosition < 0 || endDirOffset < 0 || stream.Length - foundPosition < EndRecord.GetSize())
+            if (foundPosition < 0 || endDirOffset < 0 || stream.Length - foundPosition < EndOfCentralDirectoryRecord.GetLength())
             {
                 endDirHeader = null;
                 return false;
             }
             else
             {
-                endRecord.Deserialize(endDirHeader, (uint)foundPosition);
+                endRecord.Read(endDirHeader, (uint)foundPosition);
 			}
  
 			endDirHeader = null; 
@@ -185,7 +186,7 @@ namespace ComponentPro.Compression
 				// The comment directly follows the fixed record. On .NET Standard, most code pages
 				// are only available through GetEncoding after the CodePages provider is
 				// registered.
-				stream.Position = endDirOffset + ZipConstants.EndRecordSize;
+				stream.Position = endDirOffset + ZipConstants.EndOfCentralDirectorySize;
 				byte[] commentBytes = new byte[endRecord.CommentLength]; 
 				try 
 				{
@@ -208,16 +209,16 @@ namespace ComponentPro.Compression
 		/// Accepts a candidate when a full record fits after the offset and its declared comment
 		/// length fits in the bytes after the record. The caller's stream position is restored.
 		/// </summary>
-		internal bool IsValidEndRecord(EndRecord record, long offset)
+		internal bool IsValidEndRecord(EndOfCentralDirectoryRecord record, long offset)
 		{
 			bool ret = false; 
 			long savedPosition = stream.Position;
 			stream.Position = offset; 
-			if (stream.Length - stream.Position >= EndRecord.GetSize())
+			if (stream.Length - stream.Position >= EndOfCentralDirectoryRecord.GetLength())
 			{
-				byte[] headerBytes = new byte[EndRecord.GetSize()]; 
-				stream.Read(headerBytes, 0, EndRecord.GetSize());
-				record.Deserialize(headerBytes, 0u); 
+				byte[] headerBytes = new byte[EndOfCentralDirectoryRecord.GetLength()]; 
+				stream.Read(headerBytes, 0, EndOfCentralDirectoryRecord.GetLength());
+				record.Read(headerBytes, 0u); 
 				ret = record.CommentLength <= stream.Length - stream.Position;
 			} 
 			stream.Position = savedPosition;
@@ -238,7 +239,7 @@ namespace ComponentPro.Compression
 				cdHeaderOffset = (int)position; 
 				return; 
 			}
-            byte[] localSign = BitConverter.GetBytes(owner.GetLocalFileHeaderSignature()); 
+            byte[] localSign = BitConverter.GetBytes(owner.FileDataSignature()); 
 			string name = ""; 
 			byte[] buffer = new byte[65535]; 
 			long off = ItemsArray[0].RelativeLocalHeaderOffset; 
@@ -319,24 +320,24 @@ namespace ComponentPro.Compression
 		/// </summary>
 		private bool SeekExtraFields(ZipEntry ZipEntry, ref string name, long position)
 		{
-			LocalFileHeader header = default(LocalFileHeader);
+			ZipLocalHeader header = default(ZipLocalHeader);
 			long savedPos;
 			bool found = false; 
 
 			savedPos = stream.Position; 
 			stream.Position = position; 
 
-			if (stream.Length - stream.Position >= ZipEntry.GetLocalHeaderSize())
+			if (stream.Length - stream.Position >= ComponentPro.Zip.ZipEntry.GetLocalHeaderEntryFixedLength())
 			{
-				byte[] headerBytes = new byte[ZipEntry.GetLocalHeaderSize()];
-				stream.Read(headerBytes, 0, ZipEntry.GetLocalHeaderSize());				
-				header.Deserialize(headerBytes, 0u); 
+				byte[] headerBytes = new byte[ComponentPro.Zip.ZipEntry.GetLocalHeaderEntryFixedLength()];
+				stream.Read(headerBytes, 0, ComponentPro.Zip.ZipEntry.GetLocalHeaderEntryFixedLength());				
+				header.Read(headerBytes, 0u); 
 
-				byte[] nameBytes = new byte[header.NameLength];
-				stream.Read(nameBytes, 0, header.NameLength);
-				name = ZipUtil.GetString(nameBytes, systemCodePageIdentifier);
+				byte[] nameBytes = new byte[header.FileNameLength];
+				stream.Read(nameBytes, 0, header.FileNameLength);
+				name = ZipUtil.DecodeBytes(nameBytes, systemCodePageIdentifier);
 
-				found = ZipEntry.SeekZip64(header, name); 
+				found = ZipEntry.IsLocalHeaderMatching(header, name); 
 			}
 
 			stream.Position = savedPos; 
@@ -357,7 +358,7 @@ namespace ComponentPro.Compression
 			long savedPosition = stream.Position;
 			stream.Position = startPosition;
 
-            thisSignatureArray = BitConverter.GetBytes(owner.GetLocalFileHeaderSignature());
+            thisSignatureArray = BitConverter.GetBytes(owner.FileDataSignature());
 			buffer = new byte[65535]; 
 
 			while (stream.Position < stream.Length)
@@ -415,7 +416,7 @@ namespace ComponentPro.Compression
 				} 
 			}
 
-			if (endPosition >= 0 && stream.Length - endPosition < ZipEntry.GetLocalHeaderSize()) 
+			if (endPosition >= 0 && stream.Length - endPosition < ComponentPro.Zip.ZipEntry.GetLocalHeaderEntryFixedLength()) 
 			{
 				// we cannot read a zip entry.
 				endPosition = -1; 
@@ -429,7 +430,7 @@ namespace ComponentPro.Compression
 		# region private and internal methods
 		
 		/// <summary>
-		/// Defines whether the ZipItems are already written to archive.
+		/// Defines whether the ArchiveEntryCollection are already written to archive.
 		/// </summary>
 		internal bool IsWritten()
 		{
@@ -462,11 +463,11 @@ namespace ComponentPro.Compression
 			while (localFileOffset >= 0)
 			{
 				stream.Position = localFileOffset;
-				byte[] header = new byte[ZipEntry.GetLocalHeaderSize()];
-				stream.Read(header, 0, ZipEntry.GetLocalHeaderSize());
+				byte[] header = new byte[ComponentPro.Zip.ZipEntry.GetLocalHeaderEntryFixedLength()];
+				stream.Read(header, 0, ComponentPro.Zip.ZipEntry.GetLocalHeaderEntryFixedLength());
 
 				ZipEntry ZipEntry = new ZipEntry();
-				ZipEntry.DeserializeLocalHeader(header, 0u);
+				ZipEntry.GetLocalHeaderData(header, 0u);
 				ZipEntry.DiskStartNumber = 0u;
 				ZipEntry.InternalAttributes = 0;
 				// Without a central directory, attributes are guessed: a zero uncompressed size is
@@ -488,13 +489,13 @@ namespace ComponentPro.Compression
 					stream.Read(header, 0, length);
 					Array.Copy(header, 0, name, 0, header.Length);
 
-					if (ZipEntry.Has(11))
+					if (ZipEntry.DecodeBit(11))
 					{
-						ZipEntry.Name = ZipUtil.GetString(System.Text.Encoding.UTF8, header);
+						ZipEntry.Name = ZipUtil.DecodeString(System.Text.Encoding.UTF8, header);
 					}
 					else
 					{
-						ZipEntry.Name = ZipUtil.GetString(System.Text.Encoding.GetEncoding(systemCodePageIdentifier), header);
+						ZipEntry.Name = ZipUtil.DecodeString(System.Text.Encoding.GetEncoding(systemCodePageIdentifier), header);
 					}
 				}
 				else
@@ -506,7 +507,7 @@ namespace ComponentPro.Compression
 				ZipEntry.Name = ZipEntry.Name.Replace('\\', '/');
 
 				length = ZipEntry.ExtraFieldsLenRead;
-				ZipEntry.EncryptionAlgorithm = CommonCompressor.DetermineEncryptionAlgorithm(ZipEntry);
+				ZipEntry.EncryptionAlgorithm = EncryptorFactory.GetAlgorithm(ZipEntry);
 				if (length > 0)
 				{
 					stream.Seek(length, SeekOrigin.Current);
@@ -531,7 +532,7 @@ namespace ComponentPro.Compression
 				stream.Position = endDirOffset - ZipConstants.Zip64LocatorSize;
 				byte[] locatorBytes = new byte[ZipConstants.Zip64LocatorSize];
 				stream.Read(locatorBytes, 0, ZipConstants.Zip64LocatorSize);
-				zip64Locator.Deserialize(locatorBytes, 0u);
+				zip64Locator.Read(locatorBytes, 0u);
 				if (zip64Locator.Signature == ZipConstants.Zip64LocatorSignature)
 				{
 					found = true;
@@ -549,18 +550,18 @@ namespace ComponentPro.Compression
 		private bool FindZip64EndOfCdHeader(ref long endDirOffset)
 		{
 			bool found = false;
-			if (endDirOffset > ZipConstants.Zip64DirEndSize
+			if (endDirOffset > ZipConstants.Zip64EndOfCentralDirectorySize
 				&& zip64Locator.OffsetStartDirEnd >= 0
-				&& zip64Locator.OffsetStartDirEnd <= stream.Length - ZipConstants.Zip64DirEndSize)
+				&& zip64Locator.OffsetStartDirEnd <= stream.Length - ZipConstants.Zip64EndOfCentralDirectorySize)
 			{
 				stream.Position = zip64Locator.OffsetStartDirEnd;
-				byte[] dirEndBytes = new byte[ZipConstants.Zip64DirEndSize];
-				stream.Read(dirEndBytes, 0, ZipConstants.Zip64DirEndSize);
-				zip64EndOfCdHeader.Deserialize(dirEndBytes, 0u);
-				if (ZipConstants.Zip64DirEndSignature == zip64EndOfCdHeader.Signature)
+				byte[] dirEndBytes = new byte[ZipConstants.Zip64EndOfCentralDirectorySize];
+				stream.Read(dirEndBytes, 0, ZipConstants.Zip64EndOfCentralDirectorySize);
+				zip64EndOfCdHeader.Read(dirEndBytes, 0u);
+				if (ZipConstants.Zip64EndOfCentralDirectorySignature == zip64EndOfCdHeader.Signature)
 				{
 					found = true;
-					endDirOffset = endDirOffset - ZipConstants.Zip64DirEndSize;
+					endDirOffset = endDirOffset - ZipConstants.Zip64EndOfCentralDirectorySize;
 				}
 			}
 			return found;
@@ -580,10 +581,10 @@ namespace ComponentPro.Compression
 			
 			zip64Locator.OffsetStartDirEnd = position; // the offset of this header itself 
 			
-			zip64EndOfCdHeader.Signature	= ZipConstants.Zip64DirEndSignature;
+			zip64EndOfCdHeader.Signature	= ZipConstants.Zip64EndOfCentralDirectorySignature;
 			// The size field excludes the leading 12 bytes of the record: the 4-byte signature and
 			// the 8-byte size field itself.
-			zip64EndOfCdHeader.CentralDirEndSize	= ZipConstants.Zip64DirEndSize - 12;			
+			zip64EndOfCdHeader.CentralDirEndSize	= ZipConstants.Zip64EndOfCentralDirectorySize - 12;			
 			// 45 means version 4.5, the format version that defines the Zip64 records.
 			zip64EndOfCdHeader.VersionMadeBy		= 45;
 			zip64EndOfCdHeader.VersionNeededToExtract = 45;
@@ -595,7 +596,7 @@ namespace ComponentPro.Compression
 			zip64EndOfCdHeader.CentralDirSize	= this.stream.Position - cdHeaderOffset; 
 			zip64EndOfCdHeader.OffsetStartDir	= cdHeaderOffset;
 
-			this.stream.Write(zip64EndOfCdHeader.Serialize(), 0, ZipConstants.Zip64DirEndSize);
+			this.stream.Write(zip64EndOfCdHeader.ToByteArray(), 0, ZipConstants.Zip64EndOfCentralDirectorySize);
 		}
 		
 		internal void AddZip64EndOfCdLocator()
@@ -604,7 +605,7 @@ namespace ComponentPro.Compression
             zip64Locator.StartDiskNumber		= 0u;
 			zip64Locator.TotalNumberOfDisks	= 1u;
 
-			this.stream.Write(zip64Locator.Serialize(), 0, ZipConstants.Zip64LocatorSize);
+			this.stream.Write(zip64Locator.ToByteArray(), 0, ZipConstants.Zip64LocatorSize);
 		}
 		
 		/// <summary>
@@ -653,7 +654,7 @@ namespace ComponentPro.Compression
 		/// </param>
 		internal ushort GetZip64ExtraSizeFromItem(int index)
 		{
-			return ((ZipEntry)ItemsArray[index]).ExtraFields.Length(Context.CentralDirectory); 
+			return ((ZipEntry)ItemsArray[index]).ExtraFields.GetTotalSize(ExtraFieldLocation.CentralDirectory); 
 		}
 
 		/// <summary>
@@ -664,19 +665,19 @@ namespace ComponentPro.Compression
 		/// </param>
 		internal void AddZip64HeaderFromItem(int index)
 		{
-			((ZipEntry)ItemsArray[index]).ExtraFields.Write(this.stream, 0L, Context.CentralDirectory);  
+			((ZipEntry)ItemsArray[index]).ExtraFields.Write(this.stream, 0L, ExtraFieldLocation.CentralDirectory);  
 		}
 		
 		# endregion end of private and internal memebers
 						
 		# region public and internal methods
 		
-		public void FinishSave()
+		public override void WriteCentralDirectory()
 		{
 			this.FinishSave(true); 
 		}
 
-		public void FinishSave(Stream outStream)
+		public override void WriteCentralDirectory(Stream outStream)
 		{
 			FinishSave(true, outStream); 
 		}
@@ -699,7 +700,7 @@ namespace ComponentPro.Compression
 		public void FinishSave(bool loadArchive, Stream outStream)
 		{ 
 			long pos = 0;
-			EndRecord oldEndRecord = default(EndRecord); 
+			EndOfCentralDirectoryRecord oldEndRecord = default(EndOfCentralDirectoryRecord); 
 
 			if (outStream != null) 
 			{
@@ -741,15 +742,15 @@ namespace ComponentPro.Compression
 
 			// Volume numbers from 0xFFFF upward do not fit the 16-bit field and are stored as
 			// 0xFFFF.
-			if (owner.volumeNumber < 0xFFFF) 
+			if (owner.m_CurrentVolumeNo < 0xFFFF) 
 			{
 				// for non spanned zip, disk number is always zero. 
-				endRecord.StartDiskNumber = (ushort)owner.volumeNumber; 
+				endRecord.StartDiskNumber = (ushort)owner.m_CurrentVolumeNo; 
 			}
 			else 
 			{
 				endRecord.StartDiskNumber = 0xFFFF; 
-				zip64EndOfCdHeader.StartDiskNumber = (uint)owner.volumeNumber; 
+				zip64EndOfCdHeader.StartDiskNumber = (uint)owner.m_CurrentVolumeNo; 
 			}
 			
 			bool IsZip64;
@@ -757,15 +758,15 @@ namespace ComponentPro.Compression
 			{
 				ZipEntry ZipEntry = (ZipEntry)ItemsArray[i];
 				// WriteData may switch volumes. Jn carries the new volume number back, so
-				// owner.volumeNumber is refreshed after every write.
-				int Jn = owner.volumeNumber;
+				// owner.m_CurrentVolumeNo is refreshed after every write.
+				int Jn = owner.m_CurrentVolumeNo;
 				ZipEntry.RelativeCentralDirectoryOffset = stream.Position;
 				
-				owner.WriteData(ZipEntry.GetCentralDirBytes(), ZipEntry.GetCentralHeaderSize(), ref stream, ref Jn, ZipEntry.CentralDirSize(Context.CentralDirectory) + ZipEntry.NameLength); 
+				owner.WriteArchiveData(ZipEntry.GetCentralDirectoryEntryData(), ComponentPro.Zip.ZipEntry.GetCentralDirectoryEntryFixedLength(), ref stream, ref Jn, ZipEntry.GetExtraFieldsLength(ExtraFieldLocation.CentralDirectory) + ZipEntry.NameLength); 
 				
-				owner.volumeNumber = Jn; 
+				owner.m_CurrentVolumeNo = Jn; 
 				
-				if (ZipEntry.Has(11))
+				if (ZipEntry.DecodeBit(11))
 				{
 					arr = (System.Text.Encoding.UTF8).GetBytes(ZipEntry.Name);
 				}
@@ -774,9 +775,9 @@ namespace ComponentPro.Compression
 					arr = (System.Text.Encoding.GetEncoding(this.systemCodePageIdentifier)).GetBytes(ZipEntry.Name); 
 				}
 
-				owner.WriteData(arr, ZipEntry.NameLength, ref stream, ref Jn);
+				owner.WriteArchiveData(arr, ZipEntry.NameLength, ref stream, ref Jn);
 
-				owner.volumeNumber = Jn; 
+				owner.m_CurrentVolumeNo = Jn; 
 
 				// Each central record is written as fixed header, name, extra fields and then
 				// comment, matching the lengths declared in the header.
@@ -785,7 +786,7 @@ namespace ComponentPro.Compression
 				if (ZipEntry.Comment != "")
 				{
 					byte[] commentBytes; 
-					if (ZipEntry.Has(11))
+					if (ZipEntry.DecodeBit(11))
 					{
 						commentBytes = (System.Text.Encoding.UTF8).GetBytes(ZipEntry.Comment);
 					}
@@ -794,8 +795,8 @@ namespace ComponentPro.Compression
 						commentBytes = (System.Text.Encoding.GetEncoding(this.systemCodePageIdentifier)).GetBytes(ZipEntry.Comment); 
 					}
 
-					owner.WriteData(commentBytes, commentBytes.Length, ref stream, ref Jn);				
-					owner.volumeNumber = Jn; 
+					owner.WriteArchiveData(commentBytes, commentBytes.Length, ref stream, ref Jn);				
+					owner.m_CurrentVolumeNo = Jn; 
 				}
 			}
 			long cdRecordSize = stream.Position - pos;
@@ -853,14 +854,14 @@ namespace ComponentPro.Compression
 			{
 				endRecord.CommentLength = 0; 
 			}
-			if (owner.volumeNumber < (ushort)0xFFFF)
+			if (owner.m_CurrentVolumeNo < (ushort)0xFFFF)
 			{
-				endRecord.DiskNumber = (ushort)owner.volumeNumber; 
+				endRecord.DiskNumber = (ushort)owner.m_CurrentVolumeNo; 
 			}
 			else 
 			{
 				endRecord.DiskNumber = 0xFFFF;
-				zip64EndOfCdHeader.DiskNumber = (uint)owner.volumeNumber;  
+				zip64EndOfCdHeader.DiskNumber = (uint)owner.m_CurrentVolumeNo;  
 				IsZip64 = true;
 			}
 
@@ -873,14 +874,14 @@ namespace ComponentPro.Compression
 				AddZip64EndOfCdLocator();
 			}
 
-			endRecord.Serialize();
+			endRecord.ToByteArray();
 
-			stream.Write(endRecord.Serialize(), 0, ZipConstants.EndRecordSize);
+			stream.Write(endRecord.ToByteArray(), 0, ZipConstants.EndOfCentralDirectorySize);
 			
 			if (!String.IsNullOrEmpty(zipComment))
 			{
 				arr = new byte[endRecord.CommentLength];
-				Array.Copy(ZipUtil.GetBytes(zipComment, systemCodePageIdentifier), 0, arr, 0, zipComment.Length);
+				Array.Copy(ZipUtil.EncodeName(zipComment, systemCodePageIdentifier), 0, arr, 0, zipComment.Length);
 				stream.Write(arr, 0, endRecord.CommentLength);
 			}			
 		}
@@ -894,7 +895,7 @@ namespace ComponentPro.Compression
 			{
 				if((this.ItemsArray[i].ExternalAttributes & FileAttributes.Directory) == 0)
 				{
-					ITEM item = ItemsArray[i]; 
+					CentralDirectoryItem item = ItemsArray[i]; 
 					item.RelativeLocalHeaderOffset = item.RelativeLocalHeaderOffset + (uint)cdHeaderOffset;
 				}
 			}
@@ -924,9 +925,9 @@ namespace ComponentPro.Compression
 		/// Reads the central directory into the entry list. If no end of central directory record 
 		/// is found in a non-spanned archive, the local file headers are scanned instead.  
 		/// </summary>
-		public void LoadOrCreate()
+		public override void EnsureCentralDirectoryRead()
 		{
-			EndRecord record = new EndRecord();
+			EndOfCentralDirectoryRecord record = new EndOfCentralDirectoryRecord();
 			long endDirOffset = 0;
 			byte[] Buffer = new byte[4097];
 
@@ -1011,7 +1012,7 @@ namespace ComponentPro.Compression
 				count = record.EntriesCentralDir; 
 			}
 
-			byte[] Header = new byte[ZipEntry.GetCentralHeaderSize()];
+			byte[] Header = new byte[ComponentPro.Zip.ZipEntry.GetCentralDirectoryEntryFixedLength()];
 			byte[] textBuffer = new byte[1024];
 
 			// read all the zip entries. 
@@ -1021,7 +1022,7 @@ namespace ComponentPro.Compression
 
 				// A fixed central header that does not fit in what remains of this volume means
 				// moving to the next volume, or failing when the archive is not spanned.
-				if (stream.Length - stream.Position < ZipEntry.GetCentralHeaderSize())
+				if (stream.Length - stream.Position < ComponentPro.Zip.ZipEntry.GetCentralDirectoryEntryFixedLength())
 				{ 
 					if (owner.SpanningMode == SpanningMode.None)
 					{
@@ -1033,8 +1034,8 @@ namespace ComponentPro.Compression
 
 				ZipEntry.RelativeCentralDirectoryOffset = stream.Position;
 
-				stream.Read(Header, 0, ZipEntry.GetCentralHeaderSize());
-				ZipEntry.DeserializeCentralHeader(Header, 0u); 
+				stream.Read(Header, 0, ComponentPro.Zip.ZipEntry.GetCentralDirectoryEntryFixedLength());
+				ZipEntry.GetCentralDirectoryEntryData(Header, 0u); 
 
 				long Length = ZipEntry.NameLengthToRead; 
 				if (Length > 0)
@@ -1047,13 +1048,13 @@ namespace ComponentPro.Compression
 
 					stream.Read(textBuffer, 0, (int)Length);					
 
-					if (ZipEntry.Has(11))
+					if (ZipEntry.DecodeBit(11))
 					{
-						ZipEntry.Name = PathHelper.CleanPath((System.Text.Encoding.UTF8).GetString(textBuffer, 0, (int)Length), ZipEntry.GetOperatingSystem()); 
+						ZipEntry.Name = PathHelper.CleanPath((System.Text.Encoding.UTF8).GetString(textBuffer, 0, (int)Length), ZipEntry.VersionMadeBy >> 8); 
 					}
 					else
 					{
-						ZipEntry.Name = PathHelper.CleanPath((System.Text.Encoding.GetEncoding(systemCodePageIdentifier)).GetString(textBuffer, 0, (int)Length), ZipEntry.GetOperatingSystem()); 
+						ZipEntry.Name = PathHelper.CleanPath((System.Text.Encoding.GetEncoding(systemCodePageIdentifier)).GetString(textBuffer, 0, (int)Length), ZipEntry.VersionMadeBy >> 8); 
 					}
 
 				}
@@ -1065,13 +1066,14 @@ namespace ComponentPro.Compression
 				ItemsArray.Add(ZipEntry); 
 
 				// Index i is the entry just added only when the list was empty before the loop.
-				ZipEntry ItemsArrayItem = (ZipEntry) itemsArray[i];
+				ZipEntry ItemsArrayItem = (ZipEntry) ItemsArray[i];
 
 				Length = ItemsArrayItem.ExtraFieldsLenRead; 
 
 				// The comment is read right after this call, so the stream must end up past the
 				// extra fields.
-				ItemsArrayItem.SeekZip64(stream, (ushort) Length);
+				ItemsArrayItem.ReadExtraFields(stream, (ushort) Length);
+				ItemsArrayItem.LocalHeaderExtraFieldsNeeded += owner.On_GetLocalHeaderExtraFields;
 
 				Length = ItemsArrayItem.CommentLengthToRead; 
 				if (Length > 0)
@@ -1083,7 +1085,7 @@ namespace ComponentPro.Compression
 
 					stream.Read(textBuffer, 0, (int)Length); 
 					
-					if (ItemsArrayItem.Has(11)) 
+					if (ItemsArrayItem.DecodeBit(11)) 
 					{
 						ItemsArrayItem.Comment = (System.Text.Encoding.UTF8).GetString(textBuffer, 0, (int)Length);
 					}
@@ -1097,7 +1099,7 @@ namespace ComponentPro.Compression
 					ItemsArrayItem.Comment = String.Empty; 
 				} 
 
-				ItemsArrayItem.EncryptionAlgorithm = CommonCompressor.DetermineEncryptionAlgorithm(ItemsArrayItem); 
+				ItemsArrayItem.EncryptionAlgorithm = EncryptorFactory.GetAlgorithm(ItemsArrayItem); 
 			}
 
 			// The stub shift is only detected on single-volume archives.
@@ -1133,8 +1135,8 @@ namespace ComponentPro.Compression
 			// owner's GeneralStream may have been replaced.
 			if (!isMemoryStream)
 			{
-				owner.ChangeArchiveFile(forWriting, createNew, volumeIndex, lastVolumeIndex);
-				stream = owner.GeneralStream;
+				owner.SeekVolume(forWriting, createNew, volumeIndex, lastVolumeIndex);
+				stream = owner.m_mainStream;
 			}
 		}
 	

@@ -113,7 +113,7 @@ namespace ComponentPro.Compression {
 		/// and case insensitive on Windows platforms.</param>
 		/// <returns>A file info collection contains information of all the file items which match the search pattern in the ZIP file.</returns>
 		public virtual ArchiveItemCollection ListAll(string searchPattern) {
-			return ListAll(new NameSearchCondition(searchPattern, SearchConditionFileTypes.FilesAndDirectories));
+			return ListAll(new NameSearchCondition(searchPattern, SearchConditionFileTypes.FileOrDirectory));
 		}
 
 		/// <summary>
@@ -125,9 +125,9 @@ namespace ComponentPro.Compression {
 			int centralDirectoryItemIndex = 0;
 			ArchiveItemCollection fileInfos = new ArchiveItemCollection();
 			for (; centralDirectoryItemIndex < m_centralDirectory.ItemsArray.Count; centralDirectoryItemIndex++) {
-				ArchiveItem fileInfo = m_centralDirectory.ItemsArray[centralDirectoryItemIndex].Clone(this, null);
+				ArchiveItem fileInfo = m_centralDirectory.ItemsArray[centralDirectoryItemIndex].AsArchiveItem(this, null);
 				if (fileInfo.Name.Length > 0) {
-					if (searchCondition == null || searchCondition.Matches(fileInfo, "/", MatchOptions.Default) == MatchResult.Item) {
+					if (searchCondition == null || searchCondition.Matches(fileInfo, "/", MatchOptions.Default) == MatchResult.Yes) {
 						fileInfos.Add(fileInfo);
 					}
 				}
@@ -181,9 +181,9 @@ namespace ComponentPro.Compression {
 			try {
 				for (int i = 0; i < m_centralDirectory.ItemsArray.Count; i++) {
 					CentralDirectoryItem item = m_centralDirectory.ItemsArray[i];
-					ArchiveItem fileInfo = item.Clone(this, null);
-					if (searchCondition == null || searchCondition.Matches(fileInfo, "/", MatchOptions.Default) == MatchResult.Item)
-						m_centralDirectory.ItemsArray.Remove(item);
+					ArchiveItem fileInfo = item.AsArchiveItem(this, null);
+					if (searchCondition == null || searchCondition.Matches(fileInfo, "/", MatchOptions.Default) == MatchResult.Yes)
+						m_centralDirectory.ItemsArray.MarkAsDeleted(item);
 				}
 				EndUpdate();
 			} catch {
@@ -212,7 +212,7 @@ namespace ComponentPro.Compression {
 				path = currentDirectory;
 			else if (path[0] != '/')
 				path = FileSystemPath.Combine(currentDirectory, path);
-			path = FileSystemPath.NormalizePath(path, FileSystemPath.DefaultDirectorySeparators, true, OptionValue.Default, OptionValue.False);
+			path = FileSystemPath.NormalizePath(path, FileSystemPath.DefaultDirectorySeparators, true, OptionValue.Auto, OptionValue.No);
 			return path;
 		}
 
@@ -232,8 +232,8 @@ namespace ComponentPro.Compression {
 		public FileSystemTransferStatistics AddFiles(FileSystem sourceFileSystem, string sourceDirectoryPath, bool includeBaseDirectory, IEnumerable sourceFilesToAdd, string archiveDirectoryPath, TransferOptions options) {
 			CheckOpened();
 			CheckReadOnlyMode();
-			Guard.ValidateTransfer(sourceFileSystem, sourceDirectoryPath, "sourceDirectoryPath", sourceFilesToAdd, archiveDirectoryPath, options, 0);
-			return FileSystem.DoSearchCopyOperation(sourceFileSystem, sourceDirectoryPath, includeBaseDirectory, sourceFilesToAdd, null, this, archiveDirectoryPath, options, 0, false, AsyncOperation);
+
+			return FileSystem.TransferFiles(sourceFileSystem, sourceDirectoryPath, includeBaseDirectory, sourceFilesToAdd, this, archiveDirectoryPath, options, 0, false);
 		}
 
 		/// <summary>
@@ -243,8 +243,8 @@ namespace ComponentPro.Compression {
 			CheckOpened();
 			CheckReadOnlyMode();
 			DiskFileSystem sourceFileSystem = new DiskFileSystem();
-			Guard.ValidateTransfer(sourceFileSystem, localDirectoryPath, "localDirectoryPath", sourceFilesToAdd, archiveDirectoryPath, options, 0);
-			return FileSystem.DoSearchCopyOperation(sourceFileSystem, localDirectoryPath, includeBaseDirectory, sourceFilesToAdd, null, this, archiveDirectoryPath, options, 0, false, AsyncOperation);
+
+			return FileSystem.TransferFiles(sourceFileSystem, localDirectoryPath, includeBaseDirectory, sourceFilesToAdd, this, archiveDirectoryPath, options, 0, false);
 		}
 
 		/// <summary>
@@ -268,15 +268,15 @@ namespace ComponentPro.Compression {
 			CheckOpened();
 			CheckReadOnlyMode();
 			DiskFileSystem sourceFileSystem = new DiskFileSystem();
-			Guard.ValidateTransfer(sourceFileSystem, fileList, archiveDirectoryPath, options, 0);
-			return FileSystem.DoSearchCopyOperation(sourceFileSystem, null, false, null, fileList, this, archiveDirectoryPath, options, 0, false, AsyncOperation);
+
+			return FileSystem.TransferFiles(sourceFileSystem, null, false, fileList, this, archiveDirectoryPath, options, 0, false);
 		}
 
 		/// <summary>
 		/// Adds files from a local directory into this archive.
 		/// </summary>
 		public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath, TransferOptions options) {
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
 			return AddFiles(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options);
 		}
 
@@ -284,8 +284,8 @@ namespace ComponentPro.Compression {
 		/// Adds files from a local directory into this archive.
 		/// </summary>
 		public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath, SearchCondition searchCondition) {
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
-			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.NoOverwrite);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
+			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Skip);
 			return AddFiles(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options);
 		}
 
@@ -293,7 +293,7 @@ namespace ComponentPro.Compression {
 		/// Adds files from a local directory into this archive.
 		/// </summary>
 		public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath, bool recursive, FileOverwriteMode fileExistsAction) {
-			TransferOptions options = new TransferOptions(true, recursive, OptionValue.Default, null, fileExistsAction);
+			TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Skip);
 			return AddFiles(localDirectoryPath, archiveDirectoryPath, options);
 		}
 
@@ -301,8 +301,8 @@ namespace ComponentPro.Compression {
 		/// Adds files from a local directory into this archive.
 		/// </summary>
 		public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath) {
-			TransferOptions options = new TransferOptions(true, true, OptionValue.Default, null, FileOverwriteMode.NoOverwrite);
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
+			TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, FileOverwriteMode.Skip, SymlinksResolveAction.Skip);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
 			return AddFiles(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options);
 		}
 
@@ -311,9 +311,9 @@ namespace ComponentPro.Compression {
 		/// </summary>
 		public FileSystemTransferStatistics AddFiles(string localDirectoryPath, bool recursive) {
 			TransferOptions options = new TransferOptions();
-			options.FileOverwriteMode = FileOverwriteMode.NoOverwrite;
+			options.FileOverwriteMode = FileOverwriteMode.Skip;
 			options.Recursive = recursive;
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
 			return AddFiles(localDirectoryPath, includeBaseDirectory, null, m_curDir, options);
 		}
 
@@ -346,7 +346,7 @@ namespace ComponentPro.Compression {
 				length = CalcOffsetForWriteData(itemIndex) - source.Position - baseOffset;
 			SaveProgressEventArgs e = new SaveProgressEventArgs(m_asyncOp, SaveProgressState.PreserveFile, length);
 			e.FileName = item.SystemFileName;
-			StreamHelper.Copy(source, destination, length, m_saveProgress, this, e);
+			ZipUtil.CopyStream(source, destination, length, m_saveProgress, this, e);
 		}
 
 		internal int GetBackupIndex(CentralDirectoryItem item) {
@@ -363,23 +363,23 @@ namespace ComponentPro.Compression {
 		}
 
 		internal bool StartItemProgress(AsyncOperation asyncOp, bool isDirectory, bool reserved, CentralDirectoryItem item, ref ProgressFileItem progressFileItem, FileSystemTransferStatistics statistics) {
-			ComponentPro.Licensing.Common.LicenseManager.Check("ComponentPro.Zip.NetCore");
+			ComponentPro.Licensing.Common.LicenseManager.CheckLicense("ComponentPro.Zip.NetCore");
 			if (isDirectory && progressFileItem == null) {
-				FileInfoBase destinationInfo = item.Clone(this, null);
+				FileInfoBase destinationInfo = item.AsArchiveItem(this, null);
 				progressFileItem = new ProgressFileItem();
 				progressFileItem.DestinationFileInfo = destinationInfo;
 				statistics.FileList.Add(progressFileItem);
 			} else if (progressFileItem.DestinationFileInfo == null) {
-				FileInfoBase destinationInfo = item.Clone(this, null);
+				FileInfoBase destinationInfo = item.AsArchiveItem(this, null);
 				progressFileItem.DestinationFileInfo = destinationInfo;
 			}
-			FileSystemProgressEventArgs e = new FileSystemProgressEventArgs(AsyncOperation, isDirectory ? TransferState.CreatingDirectory : TransferState.StartTransferringFile, progressFileItem);
+			FileSystemProgressEventArgs e = new FileSystemProgressEventArgs(AsyncOperation, isDirectory ? TransferState.CreatingDirectory : TransferState.StartCopyingFile, progressFileItem);
 			FileSystemProgressEventArgs.RaiseEvent(e);
 			if (e.Skip) {
 				if (isDirectory)
-					statistics.SkipDirectory();
+					statistics.UpdateByDirectorySkip();
 				else
-					statistics.SkipFile(item.UncompressedSize);
+					statistics.UpdateByFileSkip(item.UncompressedSize);
 				return false;
 			}
 			int changes = 0;
@@ -400,16 +400,16 @@ namespace ComponentPro.Compression {
 		internal void EndItemProgress(AsyncOperation asyncOp, bool isDirectory, ProgressFileItem progressFileItem, CentralDirectoryItem item) {
 			if (isDirectory) {
 				if (progressFileItem.SourceFileInfo != null)
-					progressFileItem.TransferStatistics.DirectoryProcessed();
+					progressFileItem.TransferStatistics.UpdateByDirectoryCreated();
 			} else {
-				progressFileItem.TransferStatistics.FileProcessed();
+				progressFileItem.TransferStatistics.UpdateByFileCopied();
 			}
-			if (progressFileItem.State != TransferState.DirectoryCreated && progressFileItem.State != TransferState.FileTransferred) {
+			if (progressFileItem.State != TransferState.DirectoryCreated && progressFileItem.State != TransferState.FileCopied) {
 				FileSystemProgressEventArgs e;
 				if (isDirectory)
 					e = new FileSystemProgressEventArgs(asyncOp, TransferState.DirectoryCreated, progressFileItem);
 				else
-					e = new FileSystemProgressEventArgs(asyncOp, TransferState.FileTransferred, item.UncompressedSize, 0, progressFileItem);
+					e = new FileSystemProgressEventArgs(asyncOp, TransferState.FileCopied, item.UncompressedSize, 0, progressFileItem);
 				FileSystemProgressEventArgs.RaiseEvent(e);
 			}
 		}
@@ -419,14 +419,14 @@ namespace ComponentPro.Compression {
 				nextAction = TransferConfirmNextActions.Cancel;
 				throw error;
 			}
-			ArchiveItem destinationInfo = item.Clone(this, null);
+			ArchiveItem destinationInfo = item.AsArchiveItem(this, null);
 			string message = string.Format("Cannot add file '{0}'.", progressFileItem.SourceFileInfo.FullName);
-			TransferConfirmEventArgs e = new TransferConfirmEventArgs(AsyncOperation, message, progressFileItem, progressFileItem.SourceFileInfo != null ? progressFileItem.SourceFileInfo.FileSystem : null, progressFileItem.SourceFileInfo, this, destinationInfo, TransferConfirmNextActions.Cancel, TransferConfirmNextActions.Cancel | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Retry, error, TransferConfirmReason.Error);
+			TransferConfirmEventArgs e = new TransferConfirmEventArgs(AsyncOperation, message, progressFileItem, progressFileItem.SourceFileInfo != null ? progressFileItem.SourceFileInfo.FileSystem : null, progressFileItem.SourceFileInfo, this, destinationInfo, TransferConfirmNextActions.Cancel, TransferConfirmNextActions.Cancel | TransferConfirmNextActions.Skip | TransferConfirmNextActions.Retry, error, TransferConfirmReason.FileTransferFailed);
 			OnTransferConfirm(e);
 			if (e.NextAction == TransferConfirmNextActions.Cancel)
 				throw error;
 			if (e.NextAction == TransferConfirmNextActions.Skip)
-				progressFileItem.TransferStatistics.SkipItem(progressFileItem, length >= 0 ? length : 0);
+				progressFileItem.TransferStatistics.EndMonitoringFile(progressFileItem, length >= 0 ? length : 0);
 			nextAction = e.NextAction;
 		}
 
@@ -437,12 +437,12 @@ namespace ComponentPro.Compression {
 			int index = itemIndex;
 			CentralDirectoryItem item = m_centralDirectory.ItemsArray[index];
 			ProgressFileItem progressFileItem = item.ProgressFileItem;
-			bool started = progressFileItem != null && progressFileItem.State == TransferState.StartTransferringFile;
+			bool started = progressFileItem != null && progressFileItem.State == TransferState.StartCopyingFile;
 			long length = item.UncompressedSize;
 			try {
 				bool isDirectory = item.IsDirectory();
 				if (m_canceled || !started && !StartItemProgress(AsyncOperation, isDirectory, false, item, ref progressFileItem, statistics)) {
-					FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(AsyncOperation, TransferState.FileSkipped, progressFileItem));
+					FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(AsyncOperation, TransferState.ItemSkipped, progressFileItem));
 					return false;
 				}
 				originalPosition = 0;
@@ -491,7 +491,7 @@ namespace ComponentPro.Compression {
 			long offset = m_centralDirectory.ItemsArrayBackup[itemIndex].RelativeLocalHeaderOffset;
 			m_mainStream.Seek(offset, SeekOrigin.Begin);
 			SaveProgressEventArgs e = new SaveProgressEventArgs(AsyncOperation, SaveProgressState.BackupArchive, m_mainStream.Length - offset);
-			StreamHelper.Copy(m_mainStream, backupStream, m_mainStream.Length - offset, m_saveProgress, this, e);
+			ZipUtil.CopyStream(m_mainStream, backupStream, m_mainStream.Length - offset, m_saveProgress, this, e);
 		}
 
 		internal void ReleaseItemStream(int itemIndex, ref Stream stream, long position) {
@@ -563,7 +563,7 @@ namespace ComponentPro.Compression {
 			m_mainStream.SetLength(m_mainStream.Position);
 			backupFileStream.Position = 0;
 			SaveProgressEventArgs e = new SaveProgressEventArgs(AsyncOperation, SaveProgressState.Rollback, backupFileStream.Length);
-			StreamHelper.Copy(backupFileStream, m_mainStream, backupFileStream.Length, m_saveProgress, this, e);
+			ZipUtil.CopyStream(backupFileStream, m_mainStream, backupFileStream.Length, m_saveProgress, this, e);
 			DeleteBackup(ref backupFileStream, backupFileName);
 		}
 
@@ -599,11 +599,11 @@ namespace ComponentPro.Compression {
 		}
 
 		internal virtual void CopyItemInfo(ArchiveItem info, CentralDirectoryItem item) {
-			item.CopyFrom(info);
+			item.UpdateProperties(info);
 		}
 
 		internal virtual void CopyItemInfo(FileInfoBase info, CentralDirectoryItem item) {
-			item.CopyFrom(info);
+			item.UpdateProperties(info);
 		}
 
 		internal void CheckOpened() {
@@ -619,11 +619,11 @@ namespace ComponentPro.Compression {
 		internal virtual void DeleteItem(CentralDirectoryItem item) {
 			if (item.ProgressFileItem != null && !item.ProgressFileItem.Owner.Remove(item.ProgressFileItem)) {
 				if (item.ProgressFileItem.SourceFileInfo.IsDirectory)
-					item.ProgressFileItem.TransferStatistics.RemoveDirectory(item.ProgressFileItem);
+					item.ProgressFileItem.TransferStatistics.UpdateOnSkipingDirectory2(item.ProgressFileItem);
 				else
-					item.ProgressFileItem.TransferStatistics.RemoveFile(item.ProgressFileItem);
+					item.ProgressFileItem.TransferStatistics.UpdateOnSkipingDirectory(item.ProgressFileItem);
 			}
-			m_centralDirectory.ItemsArray.Remove(item);
+			m_centralDirectory.ItemsArray.MarkAsDeleted(item);
 		}
 
 		internal virtual void GetStartOffset(int itemIndex, out long offset) {
@@ -693,7 +693,7 @@ namespace ComponentPro.Compression {
 		internal ArchiveItem GetItem(int index) {
 			if (index < 0 || index >= m_centralDirectory.ItemsArray.Count)
 				return null;
-			return m_centralDirectory.ItemsArray[index].Clone(this, null);
+			return m_centralDirectory.ItemsArray[index].AsArchiveItem(this, null);
 		}
 
 		internal virtual void UpdateItemTimes(FileInfoBase info, CentralDirectoryItem item) {
@@ -870,7 +870,7 @@ namespace ComponentPro.Compression {
 		}
 
 		internal virtual void InitializeItem(CentralDirectoryItem item, bool isDirectory) {
-			item.Initialize();
+			item.Clear();
 			item.IsModified = true;
 		}
 
@@ -1514,7 +1514,7 @@ namespace ComponentPro.Compression {
 
 		protected internal override void OnProgress(FileSystemProgressEventArgs e) {
 			if (e.TransferStatistics.GetTag(TagInTransaction) != null) {
-				if (e.State == TransferState.CreatingDirectory || e.State == TransferState.DirectoryCreated || e.CurrentProgressFileItem.State == TransferState.StartTransferringFile || e.CurrentProgressFileItem.State == TransferState.TransferringFile || e.CurrentProgressFileItem.State == TransferState.FileTransferred) {
+				if (e.State == TransferState.CreatingDirectory || e.State == TransferState.DirectoryCreated || e.CurrentProgressFileItem.State == TransferState.StartCopyingFile || e.CurrentProgressFileItem.State == TransferState.Copying || e.CurrentProgressFileItem.State == TransferState.FileCopied) {
 					if (e.SourceFileSystem != this)
 						return;
 				}
@@ -1523,6 +1523,8 @@ namespace ComponentPro.Compression {
 		}
 
 		protected internal override long TransferDataFromStreamToFileSync(ProgressFileItem currentProgressFileItem, Stream source, AsyncOperation asyncOp) {
+			// Items a transfer has already started skip StartItemProgress, so the licence is checked here too.
+			ComponentPro.Licensing.Common.LicenseManager.CheckLicense("ComponentPro.Zip.NetCore");
 			if (currentProgressFileItem.DestinationOffset > 0)
 				throw new FileSystemNotSupportedException(string.Format("The '{0}' operation is not supported.", "Seek"));
 			CheckOpened();
@@ -1537,9 +1539,9 @@ namespace ComponentPro.Compression {
 			else
 				archiveItem.m_creationTime = sourceInfo.CreationTime;
 			if (sourceInfo.LastWriteTime == DateTime.MinValue)
-				archiveItem.SetLastWriteTime(DateTime.Now);
+				archiveItem.SetModificationTime(DateTime.Now);
 			else
-				archiveItem.SetLastWriteTime(sourceInfo.LastWriteTime);
+				archiveItem.SetModificationTime(sourceInfo.LastWriteTime);
 			if (sourceInfo.LastAccessTime == DateTime.MinValue)
 				archiveItem.m_lastAccessTime = DateTime.Now;
 			else
@@ -1550,7 +1552,7 @@ namespace ComponentPro.Compression {
 			item.ProgressFileItem = currentProgressFileItem;
 			if (sourceInfo.Attributes != 0)
 				item.ExternalAttributes = sourceInfo.Attributes;
-			if (currentProgressFileItem.TransferLength == -1 || currentProgressFileItem.TransferLength == sourceInfo.Length) {
+			if (currentProgressFileItem._length == -1 || currentProgressFileItem._length == sourceInfo.Length) {
 				if (sourceInfo is DiskFileInfo) {
 					item.UncompressedSize = archiveItem.Length;
 					item.NeedDestroyStream = false;
@@ -1571,7 +1573,7 @@ namespace ComponentPro.Compression {
 						originalPosition = source.Position;
 						source.Position = currentProgressFileItem.SourceOffset;
 					}
-					StreamHelper.Copy(source, buffer, currentProgressFileItem.Length, null, null, null);
+					ZipUtil.CopyStream(source, buffer, currentProgressFileItem.Length, null, null, null);
 					item.Stream = buffer;
 					item.StreamPosition = 0;
 					item.NeedDestroyStream = true;
@@ -1605,13 +1607,13 @@ namespace ComponentPro.Compression {
 		// C# File.Open(..., FileAccess.Write,...)
 		protected internal override CanGetStreamResult CanGetStreamForWriting {
 			get {
-				return CanGetStreamResult.Sequential;
+				return CanGetStreamResult.No;
 			}
 		}
 
 		protected internal override CanGetStreamResult CanGetStreamForReading {
 			get {
-				return CanGetStreamResult.Sequential;
+				return CanGetStreamResult.No;
 			}
 		}
 
@@ -1637,16 +1639,16 @@ namespace ComponentPro.Compression {
 
 
 		public override FileChecksumType[] GetSupportedChecksumTypes() {
-			return new FileChecksumType[1] { FileChecksumType.CRC32 };
+			return new FileChecksumType[1] { FileChecksumType.Crc };
 		}
 
 		protected internal override Checksum GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp) {
-			ArchiveItem info = (ArchiveItem)GetItemInfoSync(path, GetItemInfoParts.Info, asyncOp);
+			ArchiveItem info = (ArchiveItem)GetItemInfoSync(path, GetItemInfoParts.All, asyncOp);
 			if (info == null)
 				throw new FileSystemItemNotFoundException(this, path, true);
 			if (offset > 0 || length > 0 && length < info.Length)
 				throw new FileSystemNotSupportedException(string.Format("The '{0}' operation is not supported.", "Seek"));
-			if (type == FileChecksumType.CRC32)
+			if (type == FileChecksumType.Crc)
 				return new Checksum(type, string.Format("{0:x8}", info.Checksum));
 			else
 				throw new ZipException(string.Format("UltimateZip does not support {0} checksum type.", type));
@@ -1666,9 +1668,7 @@ namespace ComponentPro.Compression {
 
 		public override FileSystemFeatures FileSystemFeatures {
 			get {
-				return FileSystemFeatures.MultipleFilesTransfer | FileSystemFeatures.CreateDirectory |
-				FileSystemFeatures.CreateDateRetrieval |
-				FileSystemFeatures.Delete | FileSystemFeatures.FileExistenceTest;
+				return FileSystemFeatures.DirectFileCopyFromDiskFileSystem | FileSystemFeatures.ListDirectory;
 			}
 		}
 
@@ -1698,7 +1698,7 @@ namespace ComponentPro.Compression {
 				if (centralDirItem != null)
 					DeleteItem(centralDirItem);
 				else
-					m_centralDirectory.ItemsArray.Remove(path);
+					m_centralDirectory.ItemsArray.MarkAsDeleted(path);
 				EndUpdate();
 			} catch {
 				CancelUpdate();
@@ -1773,7 +1773,7 @@ namespace ComponentPro.Compression {
 
 		public override FileInfoBase GetItemInfo(string path) {
 			ValidatePath(path, "path");
-			return GetItemInfoSync(path, GetItemInfoParts.Info, m_asyncOp);
+			return GetItemInfoSync(path, GetItemInfoParts.All, m_asyncOp);
 		}
 
 		protected internal override FileInfoBase GetItemInfoSync(string path, GetItemInfoParts parts, AsyncOperation asyncOp) {
@@ -1781,7 +1781,7 @@ namespace ComponentPro.Compression {
 			path = BuildCurrentDirectoryPath(path);
 			CentralDirectoryItem item = m_centralDirectory.ItemsArray.Find(path);
 			if (item != null)
-				return item.Clone(this, null);
+				return item.AsArchiveItem(this, null);
 			if (path == "/" || m_centralDirectory.ItemsArray.Exists(path))
 				return base.CreateFileInfo(path, false);
 			return null;
@@ -1793,7 +1793,7 @@ namespace ComponentPro.Compression {
 		}
 
 		protected internal override long GetFileLengthSync(string filePath, AsyncOperation asyncOp) {
-			ArchiveItem info = (ArchiveItem)GetItemInfoSync(filePath, GetItemInfoParts.Info, asyncOp);
+			ArchiveItem info = (ArchiveItem)GetItemInfoSync(filePath, GetItemInfoParts.All, asyncOp);
 			if (info == null)
 				throw new FileSystemItemNotFoundException(this, filePath, true);
 			return info.Length;
@@ -1805,7 +1805,7 @@ namespace ComponentPro.Compression {
 		}
 
 		protected internal override DateTime GetLastWriteTimeSync(string path, AsyncOperation asyncOp) {
-			ArchiveItem info = (ArchiveItem)GetItemInfoSync(path, GetItemInfoParts.Info, asyncOp);
+			ArchiveItem info = (ArchiveItem)GetItemInfoSync(path, GetItemInfoParts.All, asyncOp);
 			if (info == null)
 				throw new FileSystemItemNotFoundException(path);
 			return info.LastWriteTime;
@@ -1914,7 +1914,7 @@ namespace ComponentPro.Compression {
 			ArchiveItem archiveItem = new ArchiveItem(this);
 			DateTime now = DateTime.Now;
 			archiveItem.m_creationTime = now;
-			archiveItem.SetLastWriteTime(sourceInfo != null && sourceInfo.LastWriteTime != DateTime.MinValue ? sourceInfo.LastWriteTime : now);
+			archiveItem.SetModificationTime(sourceInfo != null && sourceInfo.LastWriteTime != DateTime.MinValue ? sourceInfo.LastWriteTime : now);
 			archiveItem.UpdateFullName(path);
 			archiveItem.m_length = 0;
 			archiveItem.m_attributes = FileAttributes.Directory;
@@ -1922,7 +1922,7 @@ namespace ComponentPro.Compression {
 			item = CreateCentralDirectoryItem();
 			m_centralDirectory.ItemsArray.Add(item);
 			InitializeItem(item, true);
-			item.CopyFrom(archiveItem);
+			CopyItemInfo(archiveItem, item);
 			item.Operation = ItemOperation.Add;
 			item.ExternalAttributes = FileAttributes.Directory;
 			item.ProgressFileItem = progressFileItem;
@@ -1979,13 +1979,13 @@ namespace ComponentPro.Compression {
 				throw new FileSystemItemNotFoundException(this, fileName, true);
 			if (item.IsDirectory())
 				return;
-			DummyStream stream = new DummyStream();
+			LengthCountingStream stream = new LengthCountingStream();
 			try {
 				ExtractFile(fileName, stream);
 				if (item.UncompressedSize != stream.Length)
 					throw new ZipException("Invalid checksum. The archive is damaged.", ZipExceptionStatus.DecompressionFailed);
 			} catch (ZipException ex) {
-				ex.FileInfo = item.Clone(this, null);
+				ex.FileInfo = item.AsArchiveItem(this, null);
 				throw;
 			} finally {
 				stream.Close();
@@ -2108,9 +2108,8 @@ namespace ComponentPro.Compression {
 				directoriesProcessed = directoriesProcessed + statistics.DirectoriesProcessed;
 				filesSkipped = filesSkipped + statistics.FilesSkipped;
 				directoriesSkipped = directoriesSkipped + statistics.DirectoriesSkipped;
-				statistics.MarkMerged();
 			}
-			return FileSystemTransferStatistics.Merge(m_pendingStatistics);
+			return FileSystemTransferStatistics.CreateFrom(m_pendingStatistics);
 		}
 
 		internal virtual void OnCommitting() {
@@ -2173,16 +2172,16 @@ namespace ComponentPro.Compression {
 									}
 									if (statistics != null) {
 										bool countItem = true;
-										if (item.Operation == ItemOperation.Rename && statistics.Options != null && statistics.Options.MoveOperation) {
+										if (item.Operation == ItemOperation.Rename && statistics.GetTag(TagMoveOperation) != null) {
 											CentralDirectoryItem parent = m_centralDirectory.ItemsArray.Find(GetDirectoryName(item.SystemFileName));
 											if (parent != null && parent.IsModified)
 												countItem = false;
 										}
 										if (countItem) {
 											if (item.IsDirectory())
-												statistics.DirectoryProcessed();
+												statistics.UpdateByDirectoryCreated();
 											else
-												statistics.AddProcessedFile(item.UncompressedSize);
+												statistics.UpdateByFileCopied(item.UncompressedSize);
 										}
 									}
 								}
@@ -2205,13 +2204,13 @@ namespace ComponentPro.Compression {
 									bool deleteEmptyDirectories = moveOptions != null && moveOptions.DeleteEmptyDirectories;
 									if (isMove && progressItem.SourceFileInfo != null) {
 										if (progressItem.SourceFileInfo.IsDirectory) {
-											if (deleteEmptyDirectories && progressItem.TransferLength != -2 && !directoriesToDelete.ContainsKey(progressItem))
+											if (deleteEmptyDirectories && progressItem._length != -2 && !directoriesToDelete.ContainsKey(progressItem))
 												directoriesToDelete.Add(progressItem, true);
 										} else {
 											try {
 												progressItem.SourceFileInfo.Delete();
 												ProgressFileItem parent = progressItem.Parent;
-												if (parent != null && deleteEmptyDirectories && parent.TransferLength != -2 && !directoriesToDelete.ContainsKey(parent))
+												if (parent != null && deleteEmptyDirectories && parent._length != -2 && !directoriesToDelete.ContainsKey(parent))
 													directoriesToDelete.Add(parent, true);
 											} catch {
 											}
@@ -2230,7 +2229,7 @@ namespace ComponentPro.Compression {
 						if (written) {
 							index++;
 						} else if (item.Operation == ItemOperation.Add) {
-							m_centralDirectory.ItemsArray.Remove(item);
+							m_centralDirectory.ItemsArray.MarkAsDeleted(item);
 							index++;
 						} else {
 							CopyUnchangedItem(index, m_backupFileStream, startOffset, m_mainStream);
@@ -2245,7 +2244,7 @@ namespace ComponentPro.Compression {
 							if (directory.Exists && directory.GetItems(false, null).Count == 0) {
 								directory.Delete();
 								ProgressFileItem parent = directoryItem.Parent;
-								if (parent != null && parent.TransferLength == -2 && parent.TransferStatistics.GlobalTransferInfo.DeleteEmptyDirectories && parent.SourceFileInfo.GetItems(false, null).Count == 0)
+								if (parent != null && parent._length == -2 && ((TransferOptions)parent.TransferStatistics.GlobalTransferInfo.Options).DeleteEmptyDirectories && parent.SourceFileInfo.GetItems(false, null).Count == 0)
 									parent.SourceFileInfo.Delete();
 							}
 						}
@@ -2351,10 +2350,9 @@ namespace ComponentPro.Compression {
 		}
 
 		void SetAttributesRecursive(string path, FileAttributes attributes, bool recursive, SearchCondition searchCondition) {
-			FileInfoCollection items = FindItems(path, recursive, SearchConditionFileTypes.Files | SearchConditionFileTypes.Directories, searchCondition, null, null);
+			FileInfoCollection items = SearchImpl(path, recursive, SearchConditionFileTypes.File | SearchConditionFileTypes.Directory, searchCondition, null, null);
 			for (int i = 0; i < items.Count; i++) {
 				ArchiveItem item = (ArchiveItem)items[i];
-				NotifyItem(item);
 				string itemPath = CombinePath(path, item.Name);
 				if (item.IsFile) {
 					SetAttributes(itemPath, attributes);
@@ -2386,7 +2384,7 @@ namespace ComponentPro.Compression {
 				case AsyncMethod.Close: archiver.Close(); return null;
 				case AsyncMethod.Open: archiver.Open((Stream)args[0], (bool)args[1]); return null;
 				case AsyncMethod.AddFileFromBuffer: return archiver.AddFile((byte[])args[0], (int)args[1], (string)args[2], asyncOp);
-				case AsyncMethod.AddFileFromStream: return FileSystem.CopyStreamToFile((Stream)args[0], (long)args[2], archiver, null, (string)args[1], 0, (long)args[3], asyncOp);
+				case AsyncMethod.AddFileFromStream: return FileSystem.CopyFromStream((Stream)args[0], (long)args[2], archiver, null, (string)args[1], 0, (long)args[3], asyncOp);
 				default: throw new ArgumentException(string.Format("Unexpected async method id: {0} of {1}.", methodId, "ArchiverBase"));
 			}
 		}
@@ -2556,7 +2554,7 @@ namespace ComponentPro.Compression {
 		/// <param name="options">The options control the search behavior and the files transfering behavior.</param>
 		/// <returns>The statistics of transfering files and directories.</returns>
 		public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, string archiveDirectoryPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath); 
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath); 
 			return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options, callback, userState);
 		}
 
@@ -2579,8 +2577,8 @@ namespace ComponentPro.Compression {
 		/// <param name="searchCondition">The condition to filter files in the source file system.</param>
 		/// <returns>The statistics of transfering files and directories.</returns>
 		public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, string archiveDirectoryPath, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
-			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.NoOverwrite);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
+			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Skip);
 			return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options, callback, userState);
 		}
 
@@ -2605,8 +2603,8 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of transfering files and directories.</returns>
 		public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, string archiveDirectoryPath, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			TransferOptions options = new TransferOptions(true, true, OptionValue.Default, null, FileOverwriteMode.NoOverwrite);
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
+			TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, FileOverwriteMode.Skip, SymlinksResolveAction.Skip);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
 			return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options, callback, userState);
 		}
 		/// <summary>
@@ -2630,9 +2628,9 @@ namespace ComponentPro.Compression {
 		/// <returns>The statistics of transfering files and directories.</returns>
 		public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
 			TransferOptions options = new TransferOptions();
-			options.FileOverwriteMode = FileOverwriteMode.NoOverwrite;
+			options.FileOverwriteMode = FileOverwriteMode.Skip;
 			options.Recursive = recursive;
-			bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparatorFromPath(ref localDirectoryPath);
+			bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
 			return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, m_curDir, options, callback, userState);
 		}
 
@@ -2679,7 +2677,7 @@ namespace ComponentPro.Compression {
 		/// <param name="recursive">Whether to include all subdirectories.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public FileSystemTransferStatistics AddDirectory(string localDirectoryPath, bool recursive) {
-			return AddDirectory(localDirectoryPath, m_curDir, recursive, FileOverwriteMode.NoOverwrite);
+			return AddDirectory(localDirectoryPath, m_curDir, recursive, FileOverwriteMode.Skip);
 		}
 
 		/// <summary>
@@ -2708,11 +2706,10 @@ namespace ComponentPro.Compression {
 			CheckOpened();
 			CheckReadOnlyMode();
 			FileSystem sourceFileSystem = new DiskFileSystem();
-			Guard.ValidateDirectoryTransfer(sourceFileSystem, localDirectoryPath, "localDirectoryPath", archiveDirectoryPath, options, 0);
+			sourceFileSystem.ValidatePath(localDirectoryPath, "localDirectoryPath");
 			string parentPath, directoryName;
-			FileSystemPath.SplitPathName(localDirectoryPath, sourceFileSystem.DirectorySeparators, out parentPath, out directoryName);
-			return FileSystem.DoSearchCopyOperation(sourceFileSystem, parentPath, false, string.IsNullOrEmpty(directoryName) ? null : new object[1] { directoryName }, null,
-				this, archiveDirectoryPath, options, 0, false, AsyncOperation);
+			FileSystemPath.SplitPath(localDirectoryPath, sourceFileSystem.DirectorySeparators, out parentPath, out directoryName);
+			return FileSystem.TransferFiles(sourceFileSystem, parentPath, false, string.IsNullOrEmpty(directoryName) ? null : new object[1] { directoryName }, this, archiveDirectoryPath, options, 0, false);
 		}
 
 		/// <summary>
@@ -2735,7 +2732,7 @@ namespace ComponentPro.Compression {
 		/// <param name="recursive">Whether to include all subdirectories.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public FileSystemTransferStatistics AddDirectory(FileSystem sourceFileSystem, string sourceDirectoryPath, string archiveDirectoryPath, bool recursive) {
-			TransferOptions options = new TransferOptions(true, recursive, OptionValue.Default, null, FileOverwriteMode.NoOverwrite);
+			TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, null, FileOverwriteMode.Skip, SymlinksResolveAction.Skip);
 			return AddDirectory(sourceFileSystem, sourceDirectoryPath, archiveDirectoryPath, options);
 		}
 
@@ -2884,7 +2881,7 @@ namespace ComponentPro.Compression {
 		/// Extracts all files and directories from the archive into a local directory.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractAll(string destinationDirectoryPath) {
-			return ExtractAll(destinationDirectoryPath, FileOverwriteMode.NoOverwrite);
+			return ExtractAll(destinationDirectoryPath, FileOverwriteMode.Skip);
 		}
 
 		/// <summary>
@@ -2905,7 +2902,7 @@ namespace ComponentPro.Compression {
 		/// Extracts all files and directories from the archive into a destination file system.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractAll(FileSystem destinationFileSystem, string destinationDirectoryPath, FileOverwriteMode fileExistsAction) {
-			TransferOptions options = new TransferOptions(true, true, OptionValue.Default, null, fileExistsAction);
+			TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Skip);
 			return ExtractAll(destinationFileSystem, destinationDirectoryPath, options);
 		}
 
@@ -2922,8 +2919,8 @@ namespace ComponentPro.Compression {
 		/// Extracts files and directories of the specified archive directory into a destination file system.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractFiles(string archiveDirectoryPath, bool includeBaseDirectory, IEnumerable filesToExtract, FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options) {
-			Guard.ValidateExtract(archiveDirectoryPath, filesToExtract, destinationFileSystem, destinationDirectoryPath, options, 0);
-			return FileSystem.DoSearchCopyOperation(this, archiveDirectoryPath, includeBaseDirectory, filesToExtract, null, destinationFileSystem, destinationDirectoryPath, options, 0, false, AsyncOperation);
+
+			return FileSystem.TransferFiles(this, archiveDirectoryPath, includeBaseDirectory, filesToExtract, destinationFileSystem, destinationDirectoryPath, options, 0, false);
 		}
 
 		/// <summary>
@@ -2951,8 +2948,8 @@ namespace ComponentPro.Compression {
 		/// Extracts the files specified by a search file list into a destination file system.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractFiles(SearchFileList fileList, FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options) {
-			Guard.ValidateExtract(fileList, destinationFileSystem, destinationDirectoryPath, options, 0);
-			return FileSystem.DoSearchCopyOperation(this, null, false, null, fileList, destinationFileSystem, destinationDirectoryPath, options, 0, false, AsyncOperation);
+
+			return FileSystem.TransferFiles(this, null, false, fileList, destinationFileSystem, destinationDirectoryPath, options, 0, false);
 		}
 
 		/// <summary>
@@ -2973,7 +2970,7 @@ namespace ComponentPro.Compression {
 		/// Extracts files and directories of the specified archive directory into a local directory.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractFiles(string archiveDirectoryPath, string destinationDirectoryPath, TransferOptions options) {
-			bool includeBaseDirectory = RemoveDirectorySeparatorFromPath(ref archiveDirectoryPath);
+			bool includeBaseDirectory = TrimDirectoryPath(ref archiveDirectoryPath);
 			return ExtractFiles(archiveDirectoryPath, includeBaseDirectory, null, new DiskFileSystem(), destinationDirectoryPath, options);
 		}
 
@@ -2981,8 +2978,8 @@ namespace ComponentPro.Compression {
 		/// Extracts files and directories of the specified archive directory into a local directory.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractFiles(string archiveDirectoryPath, string destinationDirectoryPath, SearchCondition searchCondition) {
-			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.NoOverwrite);
-			bool includeBaseDirectory = RemoveDirectorySeparatorFromPath(ref archiveDirectoryPath);
+			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Skip);
+			bool includeBaseDirectory = TrimDirectoryPath(ref archiveDirectoryPath);
 			return ExtractFiles(archiveDirectoryPath, includeBaseDirectory, null, new DiskFileSystem(), destinationDirectoryPath, options);
 		}
 
@@ -2990,8 +2987,8 @@ namespace ComponentPro.Compression {
 		/// Extracts files and directories of the specified archive directory into a local directory.
 		/// </summary>
 		public FileSystemTransferStatistics ExtractFiles(string archiveDirectoryPath, string destinationDirectoryPath) {
-			TransferOptions options = new TransferOptions(null, FileOverwriteMode.NoOverwrite);
-			bool includeBaseDirectory = RemoveDirectorySeparatorFromPath(ref archiveDirectoryPath);
+			TransferOptions options = new TransferOptions(null, FileOverwriteMode.Skip);
+			bool includeBaseDirectory = TrimDirectoryPath(ref archiveDirectoryPath);
 			return ExtractFiles(archiveDirectoryPath, includeBaseDirectory, null, new DiskFileSystem(), destinationDirectoryPath, options);
 		}
 		#endregion
@@ -3110,7 +3107,7 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractFilesAsync(string archiveDirectoryPath, string destinationDirectoryPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			bool includeBaseDirectory = RemoveDirectorySeparatorFromPath(ref archiveDirectoryPath);
+			bool includeBaseDirectory = TrimDirectoryPath(ref archiveDirectoryPath);
 			return ExtractFilesAsync(archiveDirectoryPath, includeBaseDirectory, null, destinationDirectoryPath, options, callback, userState);
 		}
 
@@ -3138,8 +3135,8 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractFilesAsync(string archiveDirectoryPath, string destinationDirectoryPath, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			bool includeBaseDirectory = RemoveDirectorySeparatorFromPath(ref archiveDirectoryPath);
-			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.NoOverwrite);
+			bool includeBaseDirectory = TrimDirectoryPath(ref archiveDirectoryPath);
+			TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Skip);
 			return ExtractFilesAsync(archiveDirectoryPath, includeBaseDirectory, null, destinationDirectoryPath, options, callback, userState);
 		}
 
@@ -3166,8 +3163,8 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractFilesAsync(string archiveDirectoryPath, string destinationDirectoryPath, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			bool includeBaseDirectory = RemoveDirectorySeparatorFromPath(ref archiveDirectoryPath);
-			TransferOptions options = new TransferOptions(null, FileOverwriteMode.NoOverwrite);
+			bool includeBaseDirectory = TrimDirectoryPath(ref archiveDirectoryPath);
+			TransferOptions options = new TransferOptions(null, FileOverwriteMode.Skip);
 			return ExtractFilesAsync(archiveDirectoryPath, includeBaseDirectory, null, destinationDirectoryPath, options, callback, userState);
 		}
 
@@ -3239,7 +3236,7 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractAllAsync(FileSystem destinationFileSystem, string destinationDirectoryPath, TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			Guard.ValidatePath(destinationFileSystem, destinationDirectoryPath);
+			destinationFileSystem.ValidatePathCanBeEmpty(destinationDirectoryPath, "destinationDirectoryPath");
 			return ExtractFilesAsync(@"/", false, null, destinationFileSystem, destinationDirectoryPath, options, callback, userState);
 		}
 
@@ -3267,7 +3264,7 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractAllAsync(FileSystem destinationFileSystem, string destinationDirectoryPath, FileOverwriteMode fileExistsAction, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			TransferOptions options = new TransferOptions(true, true, OptionValue.Default, null, fileExistsAction);
+			TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Skip);
 			return ExtractAllAsync(destinationFileSystem, destinationDirectoryPath, options, callback, userState);
 		}
 		/// <summary>
@@ -3318,7 +3315,7 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractAllAsync(string destinationDirectoryPath, FileOverwriteMode fileExistsAction, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			TransferOptions options = new TransferOptions(true, true, OptionValue.Default, null, fileExistsAction);
+			TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Skip);
 			return ExtractAllAsync(destinationDirectoryPath, options, callback, userState);
 		}
 
@@ -3343,7 +3340,7 @@ namespace ComponentPro.Compression {
 		/// through the UserState property of the appropriate asynchronous event argument.</param>
 		/// <returns>The statistics of extracting files and directories.</returns>
 		public Task<FileSystemTransferStatistics> ExtractAllAsync(string destinationDirectoryPath, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null) {
-			return ExtractAllAsync(destinationDirectoryPath, FileOverwriteMode.NoOverwrite, callback, userState);
+			return ExtractAllAsync(destinationDirectoryPath, FileOverwriteMode.Skip, callback, userState);
 		}
 
 		/// <summary>
@@ -3366,7 +3363,7 @@ namespace ComponentPro.Compression {
 
 		public override char[] InvalidPathChars {
 			get {
-				return FileSystemPath.InvalidFileNameChars;
+				return FileSystemPath.invalidPathChars;
 			}
 		}
 

@@ -25,21 +25,21 @@ namespace ComponentPro.Compression
 		/// the industry. For more information about AES please refer to:
 		/// http://csrc.nist.gov/CryptoToolkit/aes.
 		/// </summary>
-		Aes128 = 0x661E,
+		Aes128 = 0x660E,
 
 		/// <summary>
 		/// PKWare Zip encryption using Advanced Encryption Standard (AES) with
 		/// 192 bits key length.
 		/// <seealso cref="Aes128"/>
 		/// </summary>
-		Aes192 = 0x661F,
+		Aes192 = 0x660F,
 
 		/// <summary>
 		/// PKWare Zip encryption using Advanced Encryption Standard (AES) with
 		/// 256 bits key length.
 		/// <seealso cref="Aes128"/>
 		/// </summary>
-		Aes256 = 0x6620,
+		Aes256 = 0x6610,
 
 		/// <summary>
 		/// Indicates error, totally unexpected value that we cannot handle.

@@ -1,5 +1,6 @@
 using System; 
 using System.IO;
+using ComponentPro.Zip;
 
 
 namespace ComponentPro.Compression
@@ -86,7 +87,7 @@ namespace ComponentPro.Compression
 			size = -1; 
 		}
 
-		public virtual byte[] Serialize(Context context)
+		public virtual byte[] Serialize(ExtraFieldLocation context)
 		{
 			// The buffer is sized from DataSize and a fixed-size MemoryStream cannot grow, so Data
 			// must not be longer than DataSize.
@@ -103,7 +104,7 @@ namespace ComponentPro.Compression
 				w.Write(localData); 
 			}
 
-			if (context == Context.LocalFileHeader)
+			if (context == ExtraFieldLocation.LocalHeader)
 			{
 				// Reset local data. 
 				size = -1;
@@ -111,7 +112,7 @@ namespace ComponentPro.Compression
 			return bytes; 
 		}
 
-		public virtual void Write(Stream stream, long position, Context context)
+		public virtual void Write(Stream stream, long position, ExtraFieldLocation context)
 		{
 			// A position of 0 writes at the current position. Any other value is an absolute
 			// position.
@@ -131,7 +132,7 @@ namespace ComponentPro.Compression
 				writer.Write(localData);
 			}
 
-			if (context == Context.LocalFileHeader)
+			if (context == ExtraFieldLocation.LocalHeader)
 			{
 				// reset data 
 				size = -1; 
@@ -143,16 +144,16 @@ namespace ComponentPro.Compression
 		/// excluding length of (optional) unknown extra data.
 		/// </summary>
 		/// <param name="context">
-		/// Either 'Context.LocalFileHeader' or 'Context.CentralDirectory'. 
+		/// Either 'ExtraFieldLocation.LocalHeader' or 'ExtraFieldLocation.CentralDirectory'. 
 		/// </param>
 		/// <returns>
 		/// The length of (this) header structure.
 		/// For the local file header a stored size is returned when one is set.
 		/// </returns>
-		public virtual int Length(Context context)
+		public virtual int Length(ExtraFieldLocation context)
 		{	
 			// The central directory context always recalculates and ignores the stored size.
-			if (context == Context.LocalFileHeader && size >= 0)
+			if (context == ExtraFieldLocation.LocalHeader && size >= 0)
 			{
 				return size; 
 			}
@@ -165,7 +166,7 @@ namespace ComponentPro.Compression
 		/// </summary>
 		/// <returns>
 		/// Size of the data plus 4 bytes for signature and extra field length</returns>
-		internal int CalculateLength(Context context)
+		internal int CalculateLength(ExtraFieldLocation context)
 		{
 			return 4 + GetDataSize(context); 
 		}
@@ -175,12 +176,12 @@ namespace ComponentPro.Compression
 			return extraInfoType; 
 		}
 
-		public virtual ushort GetDataSize(Context context)
+		public virtual ushort GetDataSize(ExtraFieldLocation context)
 		{
 			return DataSize; 
 		}
 
-		public virtual byte[] SerializableData(Context context)
+		public virtual byte[] SerializableData(ExtraFieldLocation context)
 		{
 			return Data; 
 		}

@@ -1,4 +1,4 @@
-using ComponentPro.IO;
+﻿using ComponentPro.IO;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,6 +7,7 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using ComponentPro;
+using ComponentPro.Zip;
 namespace ComponentPro.Compression
 {
     public partial class RealTimeZip : FileSystem
@@ -22,7 +23,7 @@ namespace ComponentPro.Compression
         private readonly int codePage;
         private Byte[] overreadBuffer;
         private uint decompressedCrc32;
-        private ZipDirItem decompressingItem;
+        private ZipEntry decompressingItem;
 
         /// <summary>
         /// The decompressed stream for extraction.
@@ -33,7 +34,7 @@ namespace ComponentPro.Compression
         /// <summary>
         /// The item header found by FindNextItemHeader; ExtractFile extracts this item.
         /// </summary>
-        private ZipDirItem currentExtractFileHeader;
+        private ZipEntry currentExtractFileHeader;
 
         private ArchiveItem currentExtractFileHeaderForUser;
 
@@ -44,7 +45,7 @@ namespace ComponentPro.Compression
         // Compression mode stored into archive items.
         private readonly Byte compLevel;
 
-        private CentralDirectoryStructure centralDirectoryStructure;
+        private ZipCentralDirectory centralDirectoryStructure;
         private bool opened;
 
         private long absolutePosition;
@@ -86,7 +87,7 @@ namespace ComponentPro.Compression
             centralDirectoryStructure = null;
             opened = false;
 
-            codePage = ArchiverBase.DefaultArchiveCodePage;
+            codePage = ArchiverBase.DefaultOemCodePage;
             zip64 = Zip64Mode.Disabled;
             UseUnicodeFileNameExtraField = false;
         }
@@ -253,9 +254,9 @@ namespace ComponentPro.Compression
             {
                 new ZipException("CompressedStream not specified.", ZipExceptionStatus.InvalidOperation);
             }
-            centralDirectoryStructure = new CentralDirectoryStructure(this);
+            centralDirectoryStructure = new ZipCentralDirectory(this);
             centralDirectoryStructure.Comment = comment;
-            centralDirectoryStructure.CodePage = ArchiverBase.DefaultArchiveCodePage;
+            centralDirectoryStructure.CodePage = ArchiverBase.DefaultOemCodePage;
             opened = true;
             writingMode = createArchive;
             currentDirectory = "/";
@@ -283,7 +284,7 @@ namespace ComponentPro.Compression
                 if (compressedStream != null && writingMode)
                 {
                     MemoryStream centralDirectory = new MemoryStream();
-                    centralDirectoryStructure.WriteCentralDirectory(centralDirectory, ref absolutePosition);
+                    centralDirectoryStructure.Write(centralDirectory, ref absolutePosition);
                     WriteData(centralDirectory.ToArray(), 0, (int)centralDirectory.Length, compressedStream);
                 }
             }
@@ -486,10 +487,8 @@ namespace ComponentPro.Compression
             string archiveDirectoryPath, TransferOptions options)
         {
             CheckOpened();
-            Argument.CheckFileListAndPathNull(sourceFileSystem, sourceDirectoryPath, "sourceDirectoryPath", sourceFilesToAdd, archiveDirectoryPath, options, ListDirFlags.None);
 
-            return AddFilesCommonSync(sourceFileSystem, sourceDirectoryPath, includeBaseDirectory, sourceFilesToAdd,
-                null, this, archiveDirectoryPath, options, ListDirFlags.None, false, AsyncOperation);
+            return FileSystem.TransferFiles(sourceFileSystem, sourceDirectoryPath, includeBaseDirectory, sourceFilesToAdd, this, archiveDirectoryPath, options, 0, false);
         }
 
         /// <summary>
@@ -505,10 +504,8 @@ namespace ComponentPro.Compression
         {
             CheckOpened();
             DiskFileSystem srcFileSystem = new DiskFileSystem();
-            Argument.CheckFileListAndPathNull(srcFileSystem, localDirectoryPath, "localDirectoryPath", sourceFilesToAdd, archiveDirectoryPath, options, ListDirFlags.None);
 
-            return AddFilesCommonSync(srcFileSystem, localDirectoryPath, includeBaseDirectory, sourceFilesToAdd, null, this,
-                archiveDirectoryPath, options, ListDirFlags.None, false, AsyncOperation);
+            return FileSystem.TransferFiles(srcFileSystem, localDirectoryPath, includeBaseDirectory, sourceFilesToAdd, this, archiveDirectoryPath, options, 0, false);
         }
 
         /// <summary>
@@ -545,10 +542,8 @@ namespace ComponentPro.Compression
         {
             CheckOpened();
             DiskFileSystem srcFileSystem = new DiskFileSystem();
-            Argument.CheckFileListAndPathNull(srcFileSystem, fileList, archiveDirectoryPath, options, ListDirFlags.None);
 
-            return AddFilesCommonSync(srcFileSystem, null, false, null, fileList, this, archiveDirectoryPath, options,
-                ListDirFlags.None, false, AsyncOperation);
+            return FileSystem.TransferFiles(srcFileSystem, null, false, fileList, this, archiveDirectoryPath, options, 0, false);
         }
 
         /// <summary>
@@ -561,7 +556,7 @@ namespace ComponentPro.Compression
         /// <exception cref="ArgumentNullException"><paramref name="localDirectoryPath"/> is null or Empty.</exception>
         public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath, TransferOptions options)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
             return AddFiles(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options);
         }
 
@@ -575,8 +570,8 @@ namespace ComponentPro.Compression
         /// <exception cref="ArgumentNullException"><paramref name="localDirectoryPath"/> is null or Empty.</exception>
         public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath, SearchCondition searchCondition)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
-            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteIfNewer);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
+            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteOlderFiles);
             return AddFiles(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options);
         }
 
@@ -594,7 +589,7 @@ namespace ComponentPro.Compression
         /// <exception cref="FileSystemItemNotFoundException"><paramref name="localDirectoryPath"/> is not found.</exception>
         public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath, bool recursive, FileOverwriteMode fileExistsAction)
         {
-            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.ResolveAndCreate);
+            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Follow);
             return AddFiles(localDirectoryPath, archiveDirectoryPath, options);
         }
 
@@ -609,8 +604,8 @@ namespace ComponentPro.Compression
         /// <exception cref="FileSystemItemNotFoundException"><paramref name="localDirectoryPath"/> is not found.</exception>
         public FileSystemTransferStatistics AddFiles(string localDirectoryPath, string archiveDirectoryPath)
         {
-            TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, FileOverwriteMode.OverwriteIfNewer, SymlinksResolveAction.ResolveAndCreate);
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
+            TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, FileOverwriteMode.OverwriteOlderFiles, SymlinksResolveAction.Follow);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
             return AddFiles(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options);
         }
 
@@ -622,9 +617,9 @@ namespace ComponentPro.Compression
         public FileSystemTransferStatistics AddFiles(string localDirectoryPath, bool recursive)
         {
             TransferOptions options = new TransferOptions();
-            options.FileOverwriteMode = FileOverwriteMode.OverwriteIfNewer;
+            options.FileOverwriteMode = FileOverwriteMode.OverwriteOlderFiles;
             options.Recursive = recursive;
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
             return AddFiles(localDirectoryPath, includeBaseDirectory, null, currentDirectory, options);
         }
 
@@ -641,7 +636,7 @@ namespace ComponentPro.Compression
         /// <param name="recursive">If true, method recursively process subdirectories.</param>
         public FileSystemTransferStatistics AddDirectory(string localDirectoryPath, bool recursive)
         {
-            return AddDirectory(localDirectoryPath, currentDirectory, recursive, FileOverwriteMode.OverwriteIfNewer);
+            return AddDirectory(localDirectoryPath, currentDirectory, recursive, FileOverwriteMode.OverwriteOlderFiles);
         }
 
         /// <summary>
@@ -673,13 +668,11 @@ namespace ComponentPro.Compression
         {
             CheckOpened();
             FileSystem srcFileSystem = new DiskFileSystem();
-            Argument.CheckPathNull(srcFileSystem, localDirectoryPath, "localDirectoryPath", archiveDirectoryPath, options, ListDirFlags.None);
 
             string baseDirectory, sourcePath;
-            FileSystemPath.GetBaseAndChildPath(localDirectoryPath, srcFileSystem.DirectorySeparators, out baseDirectory, out sourcePath);
+            FileSystemPath.SplitPath(localDirectoryPath, srcFileSystem.DirectorySeparators, out baseDirectory, out sourcePath);
 
-            return AddFilesCommonSync(srcFileSystem, baseDirectory, false, string.IsNullOrEmpty(sourcePath) ? null : new object[] { sourcePath }, null, this,
-                archiveDirectoryPath, options, ListDirFlags.None, false, AsyncOperation);
+            return FileSystem.TransferFiles(srcFileSystem, baseDirectory, false, string.IsNullOrEmpty(sourcePath) ? null : new object[] { sourcePath }, this, archiveDirectoryPath, options, 0, false);
         }
 
         /// <summary>
@@ -710,7 +703,7 @@ namespace ComponentPro.Compression
         /// <exception cref="FileSystemSourceDestinationConflictException">Source and destination directories are the same. This exception is thrown when destination file system is the same as manager and at the same time source and destination directories are same.</exception>
         public FileSystemTransferStatistics AddDirectory(FileSystem sourceFileSystem, string sourceDirectoryPath, string archiveDirectoryPath, bool recursive)
         {
-            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, null, FileOverwriteMode.OverwriteIfNewer, SymlinksResolveAction.ResolveAndCreate);
+            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, null, FileOverwriteMode.OverwriteOlderFiles, SymlinksResolveAction.Follow);
             return AddDirectory(sourceFileSystem, sourceDirectoryPath, archiveDirectoryPath, options);
         }
 
@@ -742,7 +735,7 @@ namespace ComponentPro.Compression
             CheckWritingMode("AddFile");
             FileSystemPath.ValidateLocalPath(localFilePath, "localFilePath");
             ValidatePath(archiveItemName, "archiveItemName");
-            ProgressFileItem progressItem = FileSystemTransferStatistics.CreateProgressFileItem(AsyncOperation, new DiskFileSystem(), null, localFilePath, null, 0L,
+            ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(AsyncOperation, new DiskFileSystem(), null, localFilePath, null, 0L,
                 this, null, archiveItemName, null, 0L, -1L);
             progressItem.Tag = comment;
             return CopyToSync(progressItem, AsyncOperation);
@@ -762,10 +755,11 @@ namespace ComponentPro.Compression
             {
                 throw new ArgumentNullException("sourceStream");
             }
-            ProgressFileItem progressItem = FileSystemTransferStatistics.CreateProgressFileItem(AsyncOperation, null, null, null, sourceStream, 0L,
+            ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(AsyncOperation, null, null, null, sourceStream, 0L,
                 this, null, archiveItemName, null, 0L, -1L);
             progressItem.Tag = fileComment;
-            return CopyToSync(progressItem, AsyncOperation);
+            // A stream source has no file system for CopyToSync to read from: the archive takes the stream itself.
+            return TransferDataFromStreamToFileSync(progressItem, sourceStream, AsyncOperation);
         }
 
         public long ExtractFile(string outputFile)
@@ -776,7 +770,7 @@ namespace ComponentPro.Compression
             {
                 throw new ZipException("Invalid file header object. Last Extract item not found. Use FindNextItemHeader to lookup for the item to extract.");
             }
-            return CopyToSync(FileSystemTransferStatistics.CreateProgressFileItem(AsyncOperation, this, currentExtractFileHeaderForUser, null, null, 0L,
+            return CopyToSync(FileSystemTransferStatistics.CreateStreamItem(AsyncOperation, this, currentExtractFileHeaderForUser, null, null, 0L,
                 new DiskFileSystem(), null, outputFile, null, 0L, -1L), AsyncOperation);
         }
 
@@ -792,8 +786,9 @@ namespace ComponentPro.Compression
             {
                 throw new ZipException("Invalid file header object. Last Extract item not found. Use FindNextItemHeader to lookup for the item to extract.");
             }
-            return CopyToSync(FileSystemTransferStatistics.CreateProgressFileItem(AsyncOperation, this, currentExtractFileHeaderForUser, null, null, 0L,
-                null, null, null, destinationStream, 0L, -1L), AsyncOperation);
+            // A stream destination has no file system for CopyToSync to write to: the archive writes the stream itself.
+            return TransferDataFromFileToStreamSync(false, FileSystemTransferStatistics.CreateStreamItem(AsyncOperation, this, currentExtractFileHeaderForUser, null, null, 0L,
+                null, null, null, destinationStream, 0L, -1L), destinationStream, AsyncOperation);
         }
 
         /// <summary>
@@ -802,7 +797,7 @@ namespace ComponentPro.Compression
         public ArchiveItem FindNextItemHeader()
         {
             CheckOpened();
-            MemoryStream headerStream = ReadFromCompressedStream(ZipDirItem.GetLocalHeaderSize(), true);
+            MemoryStream headerStream = ReadFromCompressedStream(ZipEntry.GetLocalHeaderEntryFixedLength(), true);
             uint signature = new BinaryReader(headerStream).ReadUInt32();
             if (signature != LocalFileHeaderSignature && signature != CentralDirEntrySignature)
             {
@@ -811,16 +806,16 @@ namespace ComponentPro.Compression
 
             if (LocalFileHeaderSignature == signature)
             {
-                ZipDirItem header = new ZipDirItem();
+                ZipEntry header = new ZipEntry();
                 byte[] headerBytes = headerStream.ToArray();
-                header.ReadLocalHeader(headerBytes, 0u);
+                header.GetLocalHeaderData(headerBytes, 0u);
                 ushort length = header.NameLengthToRead;
                 ArchiveItem result;
                 if (length > 0)
                 {
                     byte[] nameBytes = new byte[length];
                     ReadFromCompressedStream(length, true).Read(nameBytes, 0, length);
-                    header.Name = header.IsFlagSet(Utf8FlagBit)
+                    header.Name = header.DecodeBit(Utf8FlagBit)
                         ? ZipUtil.DecodeString(Encoding.UTF8, nameBytes)
                         : ZipUtil.DecodeString(Encoding.GetEncoding(codePage), nameBytes);
                 }
@@ -838,7 +833,7 @@ namespace ComponentPro.Compression
                 if (header.IsDirectory())
                 {
                     ReadFromCompressedStream(length, true);
-                    if (header.IsFlagSet(DataDescriptorFlagBit))
+                    if (header.DecodeBit(DataDescriptorFlagBit))
                     {
                         ReadItemDataDescriptor(header);
                     }
@@ -848,11 +843,11 @@ namespace ComponentPro.Compression
                 {
                     MemoryStream extraFields = ReadFromCompressedStream(length, true);
                     header.ReadExtraFields(extraFields, length);
-                    header.EncryptionAlgorithm = EncryptionFactory.DetectEncryptionAlgorithm(header);
+                    header.EncryptionAlgorithm = EncryptorFactory.GetAlgorithm(header);
                     // This header stays the target of ExtractFile and ExtractFileAsync until the
                     // next call.
                     currentExtractFileHeader = header;
-                    result = header.ToArchiveItem(this, null);
+                    result = header.AsArchiveItem(this, null);
                     currentExtractFileHeaderForUser = result;
                     itemCount++;
                 }
@@ -880,12 +875,12 @@ namespace ComponentPro.Compression
             CheckWritingMode("ListAll");
             int index = 0;
             ArchiveItemCollection items = new ArchiveItemCollection();
-            for (; index < centralDirectoryStructure.Items.Count; index++)
+            for (; index < centralDirectoryStructure.Entries.Count; index++)
             {
-                ArchiveItem item = ((ZipDirItem)centralDirectoryStructure.Items[index]).ToArchiveItem(this, null);
+                ArchiveItem item = ((ZipEntry)centralDirectoryStructure.Entries[index]).AsArchiveItem(this, null);
                 if (item.Name.Length > 0)
                 {
-                    if (searchCondition == null || searchCondition.Matches(item, "/", MatchOptions.MatchFiles) == MatchResult.Match)
+                    if (searchCondition == null || searchCondition.Matches(item, "/", MatchOptions.CheckFileType) == MatchResult.Yes)
                     {
                         items.Add(item);
                     }
@@ -1057,7 +1052,7 @@ namespace ComponentPro.Compression
         public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, string archiveDirectoryPath, TransferOptions options,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
             return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options, callback, userState);
         }
 
@@ -1090,8 +1085,8 @@ namespace ComponentPro.Compression
         public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, string archiveDirectoryPath, SearchCondition searchCondition,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
-            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteIfNewer);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
+            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteOlderFiles);
             return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options, callback, userState);
         }
 
@@ -1125,8 +1120,8 @@ namespace ComponentPro.Compression
         public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, string archiveDirectoryPath,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, FileOverwriteMode.OverwriteIfNewer, SymlinksResolveAction.ResolveAndCreate);
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
+            TransferOptions options = new TransferOptions(true, true, OptionValue.Auto, null, FileOverwriteMode.OverwriteOlderFiles, SymlinksResolveAction.Follow);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
 
             return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, archiveDirectoryPath, options, callback, userState);
         }
@@ -1156,9 +1151,9 @@ namespace ComponentPro.Compression
         public Task<FileSystemTransferStatistics> AddFilesAsync(string localDirectoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
             TransferOptions options = new TransferOptions();
-            options.FileOverwriteMode = FileOverwriteMode.OverwriteIfNewer;
+            options.FileOverwriteMode = FileOverwriteMode.OverwriteOlderFiles;
             options.Recursive = recursive;
-            bool includeBaseDirectory = DiskFileSystem.Default.RemoveDirectorySeparator(ref localDirectoryPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.TrimDirectoryPath(ref localDirectoryPath);
             return AddFilesAsync(localDirectoryPath, includeBaseDirectory, null, currentDirectory, options, callback, userState);
         }
 
@@ -1204,16 +1199,16 @@ namespace ComponentPro.Compression
         /// exists throws FileAlreadyExists, because a forward-only archive cannot replace data
         /// already written.
         /// </summary>
-        private ZipDirItem AddFileCommon(FileInfoBase sFile, string systemFileName, Stream sourceStream, string comment)
+        private ZipEntry AddFileCommon(FileInfoBase sFile, string systemFileName, Stream sourceStream, string comment)
         {
-            ZipDirItem si = (ZipDirItem)centralDirectoryStructure.Items.GetItem(systemFileName);
+            ZipEntry si = (ZipEntry)centralDirectoryStructure.Entries.Find(systemFileName);
             if (null != si)
             {
                 throw new ZipException(String.Format("File '{0}' already exists.", systemFileName), ZipExceptionStatus.FileAlreadyExists);
             }
 
-            si = new ZipDirItem();
-            centralDirectoryStructure.Items.Add(si);
+            si = new ZipEntry();
+            centralDirectoryStructure.Entries.Add(si);
             FillDirItemFields(si);
 
             si.Stream = sourceStream;
@@ -1224,7 +1219,7 @@ namespace ComponentPro.Compression
             si.ExternalAttributes = sFile.Attributes;
 
             UInt16 tmpTime, tmpDate;
-            ZipUtil.DateTimeToDos(sFile.LastWriteTime, out tmpDate, out tmpTime);
+            ZipUtil.ToDosDateTime(sFile.LastWriteTime, out tmpDate, out tmpTime);
             si.LastModificationDate = tmpDate;
             si.LastModificationTime = tmpTime;
 
@@ -1241,7 +1236,7 @@ namespace ComponentPro.Compression
         /// the source, or -1 if none was. It returns true only if every byte read was also written.
         /// On return the item's sizes and final CRC are set.
         /// </summary>
-        private bool CopyStreamAndEncrypt(ProgressFileItem currentProgressFileItem, bool isEncrypted, ZipDirItem item,
+        private bool CopyStreamAndEncrypt(ProgressFileItem currentProgressFileItem, bool isEncrypted, ZipEntry item,
             int bufferSize, Stream sourceStream, Stream archiveStream, int firstByte,
             ref long totalTransferredTotal,
             ref long totalCompressedTransferred, ref uint crc32
@@ -1271,19 +1266,19 @@ namespace ComponentPro.Compression
             // grows when compressed.
             byte[] writeBuf1 = new byte[(long)(1.1 * bufferSize)];
 
-            Compressor compressor = CompressorFactory.GetCompressor((CompressionMethod)item.ActualCompressionMethod,
-                item.CompressionMode, ProcessingMode.Compress, true, currentProgressFileItem, false);
+            CompressionEngine compressor = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod,
+                item.CompressionMode, c_de.a, true, currentProgressFileItem, false);
 
-            EncryptTransform encryptTransform = null;
+            EntryCipher encryptTransform = null;
             if (isEncrypted)
             {
                 // For schemes that need pre-processing, the stored CRC is zero rather than the
                 // data's CRC.
-                if (EncryptionFactory.IsPreProcessingRequired(item.EncryptionAlgorithm))
+                if (EncryptorFactory.IsAes(item.EncryptionAlgorithm))
                 {
                     item.CRC32 = 0;
                 }
-                encryptTransform = EncryptionFactory.CreateTransformer(item.EncryptionAlgorithm, item);
+                encryptTransform = EncryptorFactory.Create(item.EncryptionAlgorithm, item);
                 if (item.EncryptionAlgorithm == EncryptionAlgorithm.PkzipClassic)
                 {
                     throw new ZipException(
@@ -1293,8 +1288,8 @@ namespace ComponentPro.Compression
                 }
 
                 // Create encryption header and write it to output stream.
-                encryptTransform.CreateHeader(EncryptMode.Encrypt, item);
-                encryptTransform.GeneratePassword(item.Password);
+                encryptTransform.Initialize(EncryptMode.Encrypt, item);
+                encryptTransform.SetPassword(item.Password);
                 // The encryption header counts toward the item's compressed size, and so does the
                 // footer below.
                 totalCompressedTransferred += encryptTransform.GetHeaderSize();
@@ -1335,7 +1330,7 @@ namespace ComponentPro.Compression
                 }
                 total = total + cB;
                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
-                        AsyncOperation, TransferState.Transferring, total, cB,
+                        AsyncOperation, TransferState.Copying, total, cB,
                         currentProgressFileItem));
                 if (cancel)
                 {
@@ -1359,7 +1354,7 @@ namespace ComponentPro.Compression
                 }
                 catch
                 {
-                    compressor.Terminate();
+                    compressor.Dispose();
                     return false;
                 }
 
@@ -1376,12 +1371,12 @@ namespace ComponentPro.Compression
 
             if (isEncrypted)
             {
-                WriteData(encryptTransform.GetFooter(), 0, encryptTransform.GetFooterSize(), archiveStream);
+                WriteData(encryptTransform.GetTrailer(), 0, encryptTransform.GetTrailerSize(), archiveStream);
                 if (cancel)
                 {
                     return false;
                 }
-                totalCompressedTransferred = totalCompressedTransferred + encryptTransform.GetFooterSize();
+                totalCompressedTransferred = totalCompressedTransferred + encryptTransform.GetTrailerSize();
             }
 
             item.CompressedSize = totalCompressedTransferred;
@@ -1398,33 +1393,33 @@ namespace ComponentPro.Compression
         /// Applies the archive-wide settings (password, level, method, encryption) to a new item.
         /// The CRC starts at all ones, or 0 for schemes that need pre-processing.
         /// </summary>
-        private void FillDirItemFields(ZipDirItem item)
+        private void FillDirItemFields(ZipEntry item)
         {
-            item.UseAtomicOperation();
+            item.Clear();
             item.Password = archivePassword;
             item.CompressionMode = compLevel;
             item.ActualCompressionMethod = compMethod;
 
             item.Signature = CentralDirEntrySignature;
-            item.ExtractVersion = centralDirectoryStructure.EndRecord.Signature == CentralDirEndSignature ? (UInt16)16660 : (UInt16)20;
+            item.ExtractVersion = centralDirectoryStructure.EndOfCentralDirectory.Signature == CentralDirEndSignature ? (UInt16)16660 : (UInt16)20;
             item.VersionMadeBy = 20;
 
             // The encryption bit follows the password, not the algorithm. With no password the
             // item is written unencrypted, whatever EncryptionAlgorithm says.
             if (!string.IsNullOrEmpty(archivePassword))
             {
-                item.SetFlag(EncryptionFlagBit);
+                item.SetBit(EncryptionFlagBit);
             }
             item.EncryptionAlgorithm = encryption;
 
             item.CRC32 = 0xffffffff;
-            if (EncryptionFactory.IsPreProcessingRequired(encryption))
+            if (EncryptorFactory.IsAes(encryption))
             {
                 item.CRC32 = 0;
             }
         }
 
-        private void DeflateToStream(ProgressFileItem currentProgressFileItem, Stream sourceStream, Stream archiveStream, ZipDirItem directoryItem,
+        private void DeflateToStream(ProgressFileItem currentProgressFileItem, Stream sourceStream, Stream archiveStream, ZipEntry directoryItem,
             int firstByte)
         {
             if (sourceStream == null)
@@ -1463,7 +1458,7 @@ namespace ComponentPro.Compression
         /// <summary>
         /// Writes the local header, the data and the data descriptor of the specified item into the compressed stream.
         /// </summary>
-        private bool CopyItemDataToCompressedStream(ProgressFileItem currentProgressFileItem, ZipDirItem item)
+        private bool CopyItemDataToCompressedStream(ProgressFileItem currentProgressFileItem, ZipEntry item)
         {
             bool res = false;
             Stream itemStream = item.Stream;
@@ -1474,7 +1469,7 @@ namespace ComponentPro.Compression
 
             if (cancel)
             {
-                centralDirectoryStructure.Items.Remove(item);
+                centralDirectoryStructure.Entries.Remove(item);
                 return false;
             }
 
@@ -1485,20 +1480,20 @@ namespace ComponentPro.Compression
                 // stored as UTF-8 and marked with bit 11.
                 if (ZipUtil.DecodeString(Encoding.GetEncoding(codePage), Encoding.GetEncoding(codePage).GetBytes(name)) != name)
                 {
-                    item.SetFlag(Utf8FlagBit);
+                    item.SetBit(Utf8FlagBit);
                 }
 
                 string itemComment = item.Comment;
                 if (ZipUtil.DecodeString(Encoding.GetEncoding(codePage), Encoding.GetEncoding(codePage).GetBytes(itemComment)) != itemComment)
                 {
-                    item.SetFlag(Utf8FlagBit);
+                    item.SetBit(Utf8FlagBit);
                 }
 
                 // With Zip64 always on, each item gets a Zip64 extra field. With it disabled, the
                 // item is kept in 32-bit form.
                 if (zip64 == Zip64Mode.Always && item.ExtraFields.Zip64ExtraField == null)
                 {
-                    item.ExtraFields.Add(new Zip64ExtraField(), item);
+                    item.ExtraFields.AddExtraField(new CompressorExtraFieldZip64(), item);
                 }
                 else if (zip64 == Zip64Mode.Disabled)
                 {
@@ -1507,7 +1502,7 @@ namespace ComponentPro.Compression
 
                 if (UseUnicodeFileNameExtraField)
                 {
-                    item.ExtraFields.Add(new UnicodeFileNameExtraField(name), item);
+                    item.ExtraFields.AddExtraField(new ZipExtraFieldUnicodePath(name), item);
                 }
 
                 // Offsets in the central directory are taken from absolutePosition. Every write
@@ -1516,9 +1511,9 @@ namespace ComponentPro.Compression
                 // Sizes and CRC are not known until the data has been streamed, so they follow the
                 // data in a descriptor (bit 3). This is what allows writing to a stream that
                 // cannot seek.
-                item.SetFlag(DataDescriptorFlagBit);
+                item.SetBit(DataDescriptorFlagBit);
                 item.ExtractVersion = item.IsHugeFile
-                    ? (centralDirectoryStructure.EndRecord.Signature == CentralDirEndSignature ? (UInt16)16685 : (UInt16)45)
+                    ? (centralDirectoryStructure.EndOfCentralDirectory.Signature == CentralDirEndSignature ? (UInt16)16685 : (UInt16)45)
                     : (UInt16)20;
 
                 // The local header is written with a CRC of 0, as bit 3 requires. The prepared
@@ -1542,7 +1537,7 @@ namespace ComponentPro.Compression
                 }
                 absolutePosition += headerStream.Length;
 
-                byte[] nameBytes = item.IsFlagSet(Utf8FlagBit) ? Encoding.UTF8.GetBytes(name) : Encoding.GetEncoding(codePage).GetBytes(name);
+                byte[] nameBytes = item.DecodeBit(Utf8FlagBit) ? Encoding.UTF8.GetBytes(name) : Encoding.GetEncoding(codePage).GetBytes(name);
                 WriteData(nameBytes, 0, nameBytes.Length, compressedStream);
                 if (cancel)
                 {
@@ -1576,7 +1571,7 @@ namespace ComponentPro.Compression
                 }
 
                 MemoryStream descriptorStream = new MemoryStream();
-                item.DataDescriptor.Write(descriptorStream, 0L);
+                item.DataDescriptor.Serialize(descriptorStream, 0L);
                 WriteData(descriptorStream.ToArray(), 0, (int)descriptorStream.Length, compressedStream);
                 absolutePosition += descriptorStream.Length;
                 if (cancel)
@@ -1666,9 +1661,9 @@ namespace ComponentPro.Compression
         /// totalUncompressed counts the bytes produced.
         /// </summary>
         internal bool DecompressFile(ProgressFileItem progressFileItem, bool isEncrypted,
-            out long totalUncompressed, ref Stream processedStream, Stream outputStream, EncryptTransform decompressEncryptTransform, ZipDirItem item)
+            out long totalUncompressed, ref Stream processedStream, Stream outputStream, EntryCipher decompressEncryptTransform, ZipEntry item)
         {
-            EncryptTransform decryptor = null;
+            EntryCipher decryptor = null;
             long readBytes = 0;
             decompressingItem = item;
             extractStream = outputStream;
@@ -1682,11 +1677,11 @@ namespace ComponentPro.Compression
             bool result;
             // A stored item (method 0) with a data descriptor has no known length to stop at, so
             // this branch skips decompression entirely and extracts 0 bytes.
-            if (!item.IsFlagSet(DataDescriptorFlagBit) || item.ActualCompressionMethod != 0)
+            if (!item.DecodeBit(DataDescriptorFlagBit) || item.ActualCompressionMethod != 0)
             {
-                Compressor decompressor = CompressorFactory.GetCompressor((CompressionMethod)item.ActualCompressionMethod,
-                    item.CompressionMode, ProcessingMode.Decompress, true, progressFileItem, false);
-                decompressor.OnDecompressedBufferReady += new Compressor.DecompressedBufferReadyHandler(OnDecompressedBufferReady);
+                CompressionEngine decompressor = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod,
+                    item.CompressionMode, c_de.b, true, progressFileItem, false);
+                decompressor.OnDecompressedBufferReady += new CompressionEngine.DecompressedBufferReadyHandler(OnDecompressedBufferReady);
                 try
                 {
                     // The CRC starts at all ones and is inverted when it is compared, as the
@@ -1703,7 +1698,7 @@ namespace ComponentPro.Compression
                         // so each read is capped so it never runs past this item. For example, a
                         // CompressedSize of 3,000,000 with 2,500,000 bytes already read gives a
                         // chunk of 500,000. Encrypted items also hold back the footer bytes.
-                        if (!item.IsFlagSet(DataDescriptorFlagBit))
+                        if (!item.DecodeBit(DataDescriptorFlagBit))
                         {
                             if (!isEncrypted)
                             {
@@ -1711,7 +1706,7 @@ namespace ComponentPro.Compression
                             }
                             else
                             {
-                                chunkSize = (int)Math.Min(1048576L, item.CompressedSize - readBytes - decompressEncryptTransform.GetFooterSize());
+                                chunkSize = (int)Math.Min(1048576L, item.CompressedSize - readBytes - decompressEncryptTransform.GetTrailerSize());
                             }
                         }
 
@@ -1790,7 +1785,7 @@ namespace ComponentPro.Compression
 
                         // The item is complete once the consumed bytes plus the encryption footer
                         // equal CompressedSize. Plain items stop at CompressedSize itself.
-                        if (isEncrypted && item.CompressedSize == readBytes + decompressEncryptTransform.GetFooterSize())
+                        if (isEncrypted && item.CompressedSize == readBytes + decompressEncryptTransform.GetTrailerSize())
                         {
                             finished = true;
                         }
@@ -1800,12 +1795,12 @@ namespace ComponentPro.Compression
                         }
 
                         FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
-                            AsyncOperation, TransferState.Transferring, totalUncompressed, decompressed, progressFileItem));
+                            AsyncOperation, TransferState.Copying, totalUncompressed, decompressed, progressFileItem));
                     }
                 }
                 finally
                 {
-                    decompressor.Terminate();
+                    decompressor.Dispose();
                 }
             }
             else
@@ -1819,23 +1814,23 @@ namespace ComponentPro.Compression
             // transforms.
             if (isEncrypted)
             {
-                MemoryStream footer = ReadFromCompressedStream(decompressEncryptTransform.GetFooterSize(), true);
-                decompressEncryptTransform.ReadFooter(footer, 0L);
+                MemoryStream footer = ReadFromCompressedStream(decompressEncryptTransform.GetTrailerSize(), true);
+                decompressEncryptTransform.ReadTrailer(footer, 0L);
                 footer.Seek(0L, SeekOrigin.Begin);
-                decryptor.ReadFooter(footer, 0L);
+                decryptor.ReadTrailer(footer, 0L);
                 // The data descriptor holds the real CRC and sizes when bit 3 is set. It must be
                 // read before the checksum comparison.
-                if (item.IsFlagSet(DataDescriptorFlagBit))
+                if (item.DecodeBit(DataDescriptorFlagBit))
                 {
                     ReadItemDataDescriptor(item);
                 }
-                // Encrypted items are checked through HasChecksumMismatch, because some encryption
+                // Encrypted items are checked by the cipher (IsCorrupted), because some encryption
                 // schemes store a zero CRC and authenticate the data another way.
-                result = !item.HasChecksumMismatch(~decompressedCrc32, decompressEncryptTransform);
+                result = !decompressEncryptTransform.IsCorrupted(item, ~decompressedCrc32);
             }
             else
             {
-                if (item.IsFlagSet(DataDescriptorFlagBit))
+                if (item.DecodeBit(DataDescriptorFlagBit))
                 {
                     ReadItemDataDescriptor(item);
                 }
@@ -1851,11 +1846,11 @@ namespace ComponentPro.Compression
         /// headerLength returns the header byte count so DecompressFile counts it toward the item's
         /// compressed size.
         /// </summary>
-        private bool InitDecryption(ZipDirItem item, out EncryptTransform decryptor, EncryptTransform encryptTransform, out long headerLength)
+        private bool InitDecryption(ZipEntry item, out EntryCipher decryptor, EntryCipher encryptTransform, out long headerLength)
         {
-            decryptor = EncryptionFactory.CreateTransformer(item.EncryptionAlgorithm, item);
-            decryptor.CreateHeader(EncryptMode.Decrypt, item);
-            decryptor.GeneratePassword(archivePassword);
+            decryptor = EncryptorFactory.Create(item.EncryptionAlgorithm, item);
+            decryptor.Initialize(EncryptMode.Decrypt, item);
+            decryptor.SetPassword(archivePassword);
 
             MemoryStream header = ReadFromCompressedStream(encryptTransform.GetHeaderSize(), true);
             headerLength = header.Length;
@@ -1892,8 +1887,8 @@ namespace ComponentPro.Compression
                     // repeating key derivation for the same value.
                     if (encryptTransform.Password != password)
                     {
-                        encryptTransform.GeneratePassword(password);
-                        decryptor.GeneratePassword(password);
+                        encryptTransform.SetPassword(password);
+                        decryptor.SetPassword(password);
                     }
                 }
             } while (invalidPassword);
@@ -1905,16 +1900,16 @@ namespace ComponentPro.Compression
         /// Builds the transform for an encrypted item and decompresses the item. Success needs a
         /// valid CRC and an output length equal to the header's UncompressedSize.
         /// </summary>
-        private bool ExtractItemData(ProgressFileItem progressFileItem, Stream processedStream, Stream outputStream, ZipDirItem item)
+        private bool ExtractItemData(ProgressFileItem progressFileItem, Stream processedStream, Stream outputStream, ZipEntry item)
         {
-            EncryptTransform encryptTransform = null;
+            EntryCipher encryptTransform = null;
             bool result;
-            bool isEncrypted = item.IsFlagSet(EncryptionFlagBit);
+            bool isEncrypted = item.DecodeBit(EncryptionFlagBit);
             if (isEncrypted)
             {
-                encryptTransform = EncryptionFactory.CreateTransformer(item.EncryptionAlgorithm, item);
-                encryptTransform.CreateHeader(EncryptMode.Decrypt, item);
-                encryptTransform.GeneratePassword(archivePassword);
+                encryptTransform = EncryptorFactory.Create(item.EncryptionAlgorithm, item);
+                encryptTransform.Initialize(EncryptMode.Decrypt, item);
+                encryptTransform.SetPassword(archivePassword);
             }
 
             long totalUncompressed;
@@ -1939,7 +1934,7 @@ namespace ComponentPro.Compression
         /// Called by the decompressor for each output block. A failed or cancelled write sets stop.
         /// The CRC is updated even then.
         /// </summary>
-        private void OnDecompressedBufferReady(ProgressFileItem progressFileItem, bool isLast, Compressor compressor, byte[] buffer, long position, int count, out bool stop)
+        private void OnDecompressedBufferReady(ProgressFileItem progressFileItem, bool isLast, CompressionEngine compressor, byte[] buffer, long position, int count, out bool stop)
         {
             stop = !WriteData(buffer, 0, count, extractStream);
             ZipIntUtil.ComputeCrc32(buffer, (uint)count, ref decompressedCrc32);
@@ -2040,7 +2035,7 @@ namespace ComponentPro.Compression
             return result;
         }
 
-        private void ReadItemDataDescriptor(ZipDirItem item)
+        private void ReadItemDataDescriptor(ZipEntry item)
         {
             if (item == null)
             {
@@ -2053,8 +2048,8 @@ namespace ComponentPro.Compression
             // overreadBuffer.
             if (item.DataDescriptor != null)
             {
-                MemoryStream descriptor = ReadFromCompressedStream(item.DataDescriptor.GetSize(), true);
-                item.ReadDataDescriptor(descriptor, 0L);
+                MemoryStream descriptor = ReadFromCompressedStream(item.DataDescriptor.Size(), true);
+                item.WriteDataDescriptor(descriptor, 0L);
                 if (descriptor.Position != descriptor.Length)
                 {
                     if (overreadBuffer == null)
@@ -2113,12 +2108,12 @@ namespace ComponentPro.Compression
         protected internal override FileInfoBase GetItemInfoSync(string path, GetItemInfoParts parts, AsyncOperation asyncOp)
         {
             path = NormalizePath(path);
-            ZipItemBase item = centralDirectoryStructure.Items.GetItem(path);
+            CentralDirectoryItem item = centralDirectoryStructure.Entries.Find(path);
             if (item != null)
             {
-                return item.ToArchiveItem(this, null);
+                return item.AsArchiveItem(this, null);
             }
-            if (path == "/" || centralDirectoryStructure.Items.DirectoryExists(path))
+            if (path == "/" || centralDirectoryStructure.Entries.Exists(path))
             {
                 return base.CreateFileInfo(path, true);
             }
@@ -2185,7 +2180,7 @@ namespace ComponentPro.Compression
 
         public override char[] InvalidPathChars
         {
-            get { return FileSystemPath.DefaultInvalidPathChars; }
+            get { return FileSystemPath.invalidPathChars; }
         }
 
         protected internal override CanGetStreamResult CanGetStreamForWriting
@@ -2232,7 +2227,7 @@ namespace ComponentPro.Compression
             {
                 throw new FileSystemNotSupportedException(string.Format("The '{0}' operation is not supported.", "Seek"));
             }
-            if (type == FileChecksumType.Crc32)
+            if (type == FileChecksumType.Crc)
             {
                 return new Checksum(type, string.Format("{0:x8}", item.Checksum));
             }
@@ -2241,7 +2236,7 @@ namespace ComponentPro.Compression
 
         public override FileChecksumType[] GetSupportedChecksumTypes()
         {
-            return new FileChecksumType[] { FileChecksumType.Crc32 };
+            return new FileChecksumType[] { FileChecksumType.Crc };
         }
 
         protected internal override Stream GetStreamForWriting(FileInfoBase file, long offset, AsyncOperation asyncOp)
@@ -2256,7 +2251,7 @@ namespace ComponentPro.Compression
 
         public override FileSystemFeatures FileSystemFeatures
         {
-            get { return FileSystemFeatures.CreateDirectory | FileSystemFeatures.ForwardOnly; }
+            get { return (FileSystemFeatures)0; }
         }
 
         /// <summary>
@@ -2270,7 +2265,7 @@ namespace ComponentPro.Compression
 
         internal string NormalizePath(string path)
         {
-            return ArchiverBase.NormalizePath(path, currentDirectory);
+            return ArchiverBase.BuildCurrentDirectoryPath(path, currentDirectory);
         }
 
         public override string CreateDirectory(string path)
@@ -2301,17 +2296,17 @@ namespace ComponentPro.Compression
             DateTime now = DateTime.Now;
             FileInfoBase sourceInfo = progressItem != null ? progressItem.SourceFileInfo : null;
             ArchiveItem directoryInfo = new ArchiveItem(this);
-            directoryInfo.creationTime = sourceInfo != null && sourceInfo.CreationTime != DateTime.MinValue ? sourceInfo.CreationTime : now;
-            directoryInfo.SetLastWriteTimeInternal(sourceInfo != null && sourceInfo.LastWriteTime != DateTime.MinValue ? sourceInfo.LastWriteTime : now);
-            directoryInfo.lastAccessTime = sourceInfo != null && sourceInfo.LastAccessTime != DateTime.MinValue ? sourceInfo.LastAccessTime : now;
-            directoryInfo.attributes = FileAttributes.Directory;
+            directoryInfo.m_creationTime = sourceInfo != null && sourceInfo.CreationTime != DateTime.MinValue ? sourceInfo.CreationTime : now;
+            directoryInfo.SetModificationTime(sourceInfo != null && sourceInfo.LastWriteTime != DateTime.MinValue ? sourceInfo.LastWriteTime : now);
+            directoryInfo.m_lastAccessTime = sourceInfo != null && sourceInfo.LastAccessTime != DateTime.MinValue ? sourceInfo.LastAccessTime : now;
+            directoryInfo.m_attributes = FileAttributes.Directory;
             directoryInfo.UpdateFullName(path);
-            directoryInfo.length = 0L;
+            directoryInfo.m_length = 0L;
 
-            ZipDirItem item = new ZipDirItem();
-            centralDirectoryStructure.Items.Add(item);
+            ZipEntry item = new ZipEntry();
+            centralDirectoryStructure.Entries.Add(item);
             FillDirItemFields(item);
-            item.FillFrom(directoryInfo, storeFileTime);
+            item.UpdateProperties(directoryInfo, storeFileTime);
             item.Operation = ItemOperation.Add;
             return path;
         }
@@ -2349,7 +2344,7 @@ namespace ComponentPro.Compression
                     return true;
                 }
             }
-            return centralDirectoryStructure.Items.DirectoryExists(NormalizePath(path));
+            return centralDirectoryStructure.Entries.Exists(NormalizePath(path));
         }
 
         public override bool FileExists(string filePath)
@@ -2361,7 +2356,7 @@ namespace ComponentPro.Compression
 
         protected internal override bool FileExistsSync(string filePath, AsyncOperation asyncOp)
         {
-            ZipItemBase item = centralDirectoryStructure.Items.GetItem(NormalizePath(filePath));
+            CentralDirectoryItem item = centralDirectoryStructure.Entries.Find(NormalizePath(filePath));
             return item != null && !item.IsDirectory();
         }
 
@@ -2370,7 +2365,7 @@ namespace ComponentPro.Compression
             string originalPath = path;
             path = NormalizePath(path);
             bool ignoredFirst, ignoredSecond;
-            return centralDirectoryStructure.Items.ListDirectory(this, path, originalPath, basePath, searchCondition, flags, out ignoredFirst, out ignoredSecond);
+            return centralDirectoryStructure.Entries.ListDirectory(this, path, originalPath, basePath, searchCondition, flags, out ignoredFirst, out ignoredSecond);
         }
 
         protected internal override string[] ListNameSync(string path, SearchCondition searchCondition, AsyncOperation asyncOp)
@@ -2440,7 +2435,7 @@ namespace ComponentPro.Compression
             {
                 comment = string.Empty;
             }
-            ZipDirItem item = AddFileCommon(sourceInfo, systemFileName, source, comment);
+            ZipEntry item = AddFileCommon(sourceInfo, systemFileName, source, comment);
 
             // The cancel flag is reset for each item, so one cancelled item does not stop the
             // next.

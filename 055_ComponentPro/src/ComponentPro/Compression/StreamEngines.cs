@@ -16,12 +16,12 @@ namespace ComponentPro.Compression
 		/// <summary>
 		/// CompressionMethod.None ignores mode, level and rawInflate.
 		/// </summary>
-		public static c_i Create( CompressionMethod method, byte level, c_de mode, bool rawInflate, ProgressFileItem progressItem, bool option )
+		public static CompressionEngine Create( CompressionMethod method, byte level, c_de mode, bool rawInflate, ProgressFileItem progressItem, bool option )
 		{
 			switch( method )
 			{
 				case CompressionMethod.None:
-					return new c_ei( progressItem, option );
+					return new MemoryBlockFileProvider( progressItem, option );
 				case CompressionMethod.Deflate:
 					return new DeflateEngine( mode, level, rawInflate, progressItem, option );
 				case CompressionMethod.BZIP2:
@@ -39,7 +39,7 @@ namespace ComponentPro.Compression
 
     #region Deflate
 
-    internal class DeflateEngine : c_i
+    internal class DeflateEngine : CompressionEngine
 	{
 		private bool initialized;
 		private readonly c_de mode;
@@ -79,7 +79,7 @@ namespace ComponentPro.Compression
 			if(rawInflate==true) stream.c_9b4aebd3(-15);
 		}
 
-		public override bool c_7e4a93a(uint totalLength,long length,bool isLast, byte[] input, ref long outputLength, ref byte[] output)
+		public override bool Compress(uint totalLength,long length,bool isLast, byte[] input, ref long outputLength, ref byte[] output)
 		{
 			if(initialized==false || mode!=c_de.a) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
@@ -95,14 +95,14 @@ namespace ComponentPro.Compression
 			stream.set_next_in_index(0);
 			stream.set_next_out_index(0);
             startTotalOut = stream.get_total_out();
-			// Only a block that carries the whole input is handed over with c_cz.c. Any shorter
-			// block uses c_cz.e.
-			if(length!=totalLength)
+			// A block that fills the whole buffer (totalLength) is handed over with FlushType.SyncFlush. A
+			// shorter block, or the last one, finishes the stream with FlushType.Finish.
+			if(length!=totalLength || isLast)
 			{
-				if (stream.c_c4625bb2(c_cz.e) < 0)
+				if (stream.c_c4625bb2(FlushType.Finish) < 0)
 					return false;
 			}
-			else if (stream.c_c4625bb2(c_cz.c) < 0)
+			else if (stream.c_c4625bb2(FlushType.SyncFlush) < 0)
 				return false;
 
 			// A zero outputLength on entry marks the first block. Its output starts with a
@@ -121,7 +121,7 @@ namespace ComponentPro.Compression
 		}
 
 
-		public override bool c_64a3c21a(long position, int length, bool isLast, byte[] input, out long written)
+		public override bool Decompress(long position, int length, bool isLast, byte[] input, out long written)
 		{
 			if(initialized==false || mode!=c_de.b) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
@@ -154,14 +154,14 @@ namespace ComponentPro.Compression
 				stream.set_next_out_index(0);
 				while(true)
 				{
-					int err = stream.c_c5695d1f(c_cz.a);
+					int err = stream.c_c5695d1f(FlushType.NoFlush);
 					// -5 is taken as no further progress and ends the call as success. Any other
 					// negative result is a failure.
 					if(err<0 && err!=-5) return false;
 					if(err==-5) return true;
 
 					written+=stream.get_next_out().Length-stream.get_avail_out();
-                    c_b7f55f1a(stream.get_next_out(), (long)((ulong)position + (ulong)written), (int)stream.get_next_out().Length - stream.get_avail_out(), out bool spanEx);
+                    OnDecompressedBufferReadyEvent(stream.get_next_out(), (long)((ulong)position + (ulong)written), (int)stream.get_next_out().Length - stream.get_avail_out(), out bool spanEx);
                     if (spanEx)
                         return false;
                     // A full output buffer may mean more output is pending, so the loop goes on
@@ -175,7 +175,7 @@ namespace ComponentPro.Compression
 			return true;
 		}
 
-		public override bool c_64a3c21a(long position, int length, ref byte[] input, out long written, out bool endReached)
+		public override bool Decompress(long position, int length, ref byte[] input, out long written, out bool endReached)
 		{
 			if(initialized==false || mode!=c_de.b) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
@@ -194,7 +194,7 @@ namespace ComponentPro.Compression
 				stream.set_next_out_index(0);
 				while(true)
 				{
-					int err = stream.c_c5695d1f(c_cz.a);
+					int err = stream.c_c5695d1f(FlushType.NoFlush);
 					if(err<0 && err!=-5) return false;
 					if(err==-5)
 					{
@@ -203,7 +203,7 @@ namespace ComponentPro.Compression
 					}
 
 					written+=stream.get_next_out().Length-stream.get_avail_out();
-                    c_b7f55f1a(stream.get_next_out(), (long)((ulong)position + (ulong)written), (int)stream.get_next_out().Length - stream.get_avail_out(), out bool spanEx);
+                    OnDecompressedBufferReadyEvent(stream.get_next_out(), (long)((ulong)position + (ulong)written), (int)stream.get_next_out().Length - stream.get_avail_out(), out bool spanEx);
                     if (spanEx)
                         return false;
                     if(stream.get_avail_in()==0 && stream.get_avail_out()>0)
@@ -230,7 +230,7 @@ namespace ComponentPro.Compression
 		}
 
 
-		public override void c_cfa1c227()
+		public override void Dispose()
 		{
 			// Only decompression has stream state to end. A compressing engine is just marked
 			// closed.
@@ -266,7 +266,7 @@ namespace ComponentPro.Compression
 
     #region BZip2
 
-    internal class BZip2Engine : c_i
+    internal class BZip2Engine : CompressionEngine
 	{
 		private bool initialized = false;
 		private byte level;
@@ -296,7 +296,7 @@ namespace ComponentPro.Compression
                 inputBuffer = new MemoryStream();
 		}
 
-		public override bool c_7e4a93a(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
+		public override bool Compress(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
         {
             if (initialized == false || mode != c_de.a)
                 throw new ZipException("Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation);
@@ -324,7 +324,7 @@ namespace ComponentPro.Compression
 		}
 
 
-		public override bool c_64a3c21a(long position, int length, bool isLast, byte[] input, out long written)
+		public override bool Decompress(long position, int length, bool isLast, byte[] input, out long written)
         {
 			written=0;
 			if(initialized==false || mode!=c_de.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
@@ -364,11 +364,11 @@ namespace ComponentPro.Compression
 				data=ms.ToArray();
                 written = data.Length;
 			}
-			c_b7f55f1a(data, position, data.Length, out bool spanEx);
+			OnDecompressedBufferReadyEvent(data, position, data.Length, out bool spanEx);
 			return true;
 		}
 
-		public override bool c_64a3c21a(long position, int length, ref byte[] input, out long written, out bool endReached)
+		public override bool Decompress(long position, int length, ref byte[] input, out long written, out bool endReached)
         {
 			long consumed=0;
 			written=0;
@@ -398,7 +398,7 @@ namespace ComponentPro.Compression
 			
 			byte[] data=ms.ToArray();
 			written=readCount;
-			c_b7f55f1a(data, position, (int)readCount, out bool spanEx);
+			OnDecompressedBufferReadyEvent(data, position, (int)readCount, out bool spanEx);
 			endReached = decompressor.get_IsStreamEndReached();
 			if(endReached==true)
 			{
@@ -417,7 +417,7 @@ namespace ComponentPro.Compression
 		}
 
 
-		public override void c_cfa1c227()
+		public override void Dispose()
 		{
 			initialized=false;
 			decompressor = null;
@@ -461,7 +461,7 @@ namespace ComponentPro.Compression
 
     #region PPM
 
-    internal class PpmdEngine : c_i
+    internal class PpmdEngine : CompressionEngine
 	{
 		private bool initialized = false;
 		private byte level;
@@ -483,7 +483,7 @@ namespace ComponentPro.Compression
                 c_di.c_a15dad3c(memorySize);
 		}
 
-		public override bool c_7e4a93a(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
+		public override bool Compress(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
         {
             if (initialized == false || mode != c_de.a)
                 throw new ZipException("Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation);
@@ -518,7 +518,7 @@ namespace ComponentPro.Compression
 		}
 
 
-		public override bool c_64a3c21a(long position, int length, bool isLast, byte[] input, out long written)
+		public override bool Decompress(long position, int length, bool isLast, byte[] input, out long written)
         {
 			written=0;
 			if(initialized==false || mode!=c_de.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
@@ -554,13 +554,13 @@ namespace ComponentPro.Compression
 			c_dl.c_988fc7cc(ms, inputBuffer, isLast);
             byte[] data = ms.ToArray();
             written = data.Length;
-            c_b7f55f1a(data, position, data.Length, out bool spanEx);
+            OnDecompressedBufferReadyEvent(data, position, data.Length, out bool spanEx);
             if (isLast == true)
                 c_di.c_b86205dc();
 			return true;
 		}
 
-		public override bool c_64a3c21a(long position, int length, ref byte[] input, out long written, out bool endReached)
+		public override bool Decompress(long position, int length, ref byte[] input, out long written, out bool endReached)
         {
             written = 0;
             if (initialized == false || mode != c_de.b)
@@ -595,7 +595,7 @@ namespace ComponentPro.Compression
 			c_dl.c_988fc7cc(ms, inputBuffer, false);
 			byte[] data=ms.ToArray();
             written = data.Length;
-            c_b7f55f1a(data, position, data.Length, out bool spanEx);
+            OnDecompressedBufferReadyEvent(data, position, data.Length, out bool spanEx);
             endReached = c_dl.get_EntryPoint() == 0;
             if (endReached == true)
 			{
@@ -609,7 +609,7 @@ namespace ComponentPro.Compression
 			return true;
 		}
 
-		public override void c_cfa1c227()
+		public override void Dispose()
 		{
 			initialized=false;
 			// Dropping inputBuffer makes the next call read a fresh header.

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Text;
 using System.IO;
 using ComponentPro.IO;
+using ComponentPro.Zip;
 
 namespace ComponentPro.Compression
 {
@@ -21,6 +22,7 @@ namespace ComponentPro.Compression
         private long m_OutputBufferLength;
         internal string m_CurrentVolumeFileName;
         internal int m_CurrentVolumeNo;
+        internal bool initializingVolume;
         private string m_Password;
         private EncryptionAlgorithm m_EncryptionAlgorithm;
 
@@ -104,24 +106,24 @@ namespace ComponentPro.Compression
 
 
 
-        internal override DataTransferHandler CreateDataTransferHandler(Stream stream, bool create)
+        internal override CentralDirectory ReadCentralDirectory(Stream stream, bool create)
         {
             // The handler is told to write Zip64 structures only when the mode is Always.
-            return new ZipDataTransferHandler(stream, create, this)
+            return new ArchiveInfo(stream, create, this)
             {
-                OemCodePage = this.OemCodePage,
-                Zip64 = this.Zip64Mode == Zip64Mode.Always
+                systemCodePageIdentifier = this.OemCodePage,
+                isZip64 = this.Zip64Mode == Zip64Mode.Always
             };
         }
 
-        private ZipDataTransferHandler m_CurrentItemsHandler
+        private ArchiveInfo m_CurrentItemsHandler
         {
-            get { return this.m_ItemsHandler as ZipDataTransferHandler; }
+            get { return this.m_centralDirectory as ArchiveInfo; }
         }
 
-        private void On_GetLocalHeaderExtraFields(object sender, EventArgs e)
+        internal void On_GetLocalHeaderExtraFields(object sender, EventArgs e)
         {
-            var item = (ZipItem)sender;
+            var item = (ZipEntry)sender;
             this.CopyRelatedCentralDirExtraField(item);
         }
 
@@ -130,47 +132,47 @@ namespace ComponentPro.Compression
         /// start volume when spanning, then restores both the volume and the stream position,
         /// because it runs while other reads are in progress.
         /// </summary>
-        private void CopyRelatedCentralDirExtraField(ZipItem fileItem)
+        private void CopyRelatedCentralDirExtraField(ZipEntry fileItem)
         {
-            var p = m_Stream.Position;
+            var p = m_mainStream.Position;
             var n = this.m_CurrentVolumeNo;
             var diskNumber = 0U;
-            var ch = new ZipItem();
+            var ch = new ZipEntry();
             if (this.SpanningMode != ComponentPro.Compression.SpanningMode.None)
             {
-                if (this.m_CurrentItemsHandler.Zip64)
-                    diskNumber = this.m_CurrentItemsHandler.m_Zip64EndOfCentralDirLocator.TotalNumberOfDisks - 1;
+                if (this.m_CurrentItemsHandler.isZip64)
+                    diskNumber = this.m_CurrentItemsHandler.zip64Locator.TotalNumberOfDisks - 1;
                 else
-                    diskNumber = this.m_CurrentItemsHandler.m_EndOfCentralDir.DiskNumber;
+                    diskNumber = this.m_CurrentItemsHandler.endRecord.DiskNumber;
                 var diskStartNumber = fileItem.DiskStartNumber;
                 this.SeekVolume(false, false, (int)diskStartNumber, (int)diskNumber);
             }
 
-            m_Stream.Seek(fileItem.RelativeLocalHeaderOffset, SeekOrigin.Begin);
+            m_mainStream.Seek(fileItem.RelativeLocalHeaderOffset, SeekOrigin.Begin);
 
             // Read signature
-            var buffer = new byte[ZipItem.FileHeaderLen()];
-            m_Stream.Read(buffer, 0, ZipItem.FileHeaderLen());
+            var buffer = new byte[ZipEntry.GetLocalHeaderEntryFixedLength()];
+            m_mainStream.Read(buffer, 0, ZipEntry.GetLocalHeaderEntryFixedLength());
 
-            ch.ReadFileHeader(buffer, 0);
+            ch.GetLocalHeaderData(buffer, 0);
 
             // The name is skipped so the stream lands on the local extra fields.
-            m_Stream.Seek(ch.NameLengthToRead, SeekOrigin.Current);
+            m_mainStream.Seek(ch.NameLengthToRead, SeekOrigin.Current);
 
-            fileItem.ZipCentralDirExtraField(m_Stream, ch.ExtraFieldsLenRead);
+            fileItem.ReadLocalHeaderExtraFields(m_mainStream, ch.ExtraFieldsLenRead);
             if (this.SpanningMode != ComponentPro.Compression.SpanningMode.None)
             {
                 // Only going back to end of central directory header if spanning/splitting archive created.
                 this.SeekVolume(false, false, n, (int)diskNumber);
             }
-            m_Stream.Seek(p, SeekOrigin.Begin);
+            m_mainStream.Seek(p, SeekOrigin.Begin);
         }
 
         internal string GetComment()
         {
-            if (!m_OpenArchive)
+            if (!m_opened)
                 return string.Empty;
-            return m_CurrentItemsHandler.m_Comment;
+            return m_CurrentItemsHandler.zipComment;
         }
 
         /// <summary>
@@ -186,58 +188,58 @@ namespace ComponentPro.Compression
             // for single-file archives. Null is stored as empty.
             set
             {
-                ThrowIfClosed();
-                ThrowIfReadOnlyOperation();
+                CheckOpened();
+                CheckReadOnlyMode();
                 if (value == null)
                     value = string.Empty;
-                var m_CurItemsHandler = (ZipDataTransferHandler)m_ItemsHandler;
-                m_CurItemsHandler.m_Comment = value;
+                var m_CurItemsHandler = (ArchiveInfo)m_centralDirectory;
+                m_CurItemsHandler.zipComment = value;
                 if (!InUpdate && SpanningMode == ComponentPro.Compression.SpanningMode.None)
-                    m_CurItemsHandler.WriteEndOfCentralDir(false);
+                    m_CurItemsHandler.FinishSave(false);
             }
         }
 
-        internal override long GetFileItemCompressionMode(FileSystemItemInfo fileItem)
+        internal override long CalcOffsetForNewCentralDirectoryItem(CentralDirectoryItem fileItem)
         {
-            return (int)Helper.ValidateCompressionMode(((ZipItem)fileItem).CompressionMode);
+            return (int)ZipIntUtil.GetBufferSize(((ZipEntry)fileItem).CompressionMode);
         }
 
         /// <summary>
         /// The result is true when every input byte was read and written. It is false on abort. A
         /// short read without abort throws.
         /// </summary>
-        internal override bool ZipFileData(ProgressFileItem progressFileInfo, Stream input, Stream output, FileSystemItemInfo fileItem)
+        internal override bool CompressItem(ProgressFileItem progressFileInfo, Stream input, Stream output, CentralDirectoryItem fileItem)
         {
-            var item = (ZipItem)fileItem;
+            var item = (ZipEntry)fileItem;
             bool result;
             var inLen = input.Length;
             long readLen = 0;
             long totalWrittenLen = 0;
             var crc = uint.MaxValue;
-            var selectedCompressionMode = (int)GetFileItemCompressionMode(item);
+            var selectedCompressionMode = (int)CalcOffsetForNewCentralDirectoryItem(item);
             input.Position = 0;
             bool usingEncryption = !string.IsNullOrEmpty(item.Password);
             // The compression mode value is passed into the parameter the overload uses as its
             // block size.
-            ZipFileData(progressFileInfo, usingEncryption, item, selectedCompressionMode, input, output, ref readLen, ref totalWrittenLen, ref crc);
+            CompressData(progressFileInfo, usingEncryption, item, selectedCompressionMode, input, output, ref readLen, ref totalWrittenLen, ref crc);
             if (readLen == inLen)
             {
                 result = true;
                 // If Zip64.Always, need to keep a space for Zip64 extraField anyway.
                 if (this.m_Zip64Mode == Zip64Mode.Always &&
                     item.ExtraFields.Zip64ExtraField == null)
-                    item.ExtraFields.Add(new Zip64ExtraField(), item);
-                if (item.IsHugeFile && this.m_Zip64Mode == ComponentPro.Compression.Zip64Mode.Never)
+                    item.ExtraFields.AddExtraField(new CompressorExtraFieldZip64(), item);
+                if (item.IsHugeFile && this.m_Zip64Mode == ComponentPro.Compression.Zip64Mode.Disabled)
                     throw new ZipException(
                             string.Format("Huge file mode is not enabled: '{0}'.",
                             progressFileInfo.SourceFileInfo.FullName),
                             ZipExceptionStatus.InvalidOperation);
                 // Empty input is always recorded as stored, whatever method was chosen.
-                if (inLen == 0) item.ActualCompressionMethod = (ushort)CompressionMethod.Store;
+                if (inLen == 0) item.ActualCompressionMethod = (ushort)CompressionMethod.None;
             }
             else
             {
-                if (m_Aborted)
+                if (m_canceled)
                     result = false;
                 else
                     throw new ZipException("Invalid format.", ZipExceptionStatus.FileError);
@@ -246,13 +248,13 @@ namespace ComponentPro.Compression
             return result;
         }
 
-        internal override void ZipFileData(ProgressFileItem progressFileInfo, bool usingEncryption, FileSystemItemInfo fileItem, int bufferSize, Stream input, Stream output, ref long readLen, ref long totalWrittenLen, ref uint crc)
+        internal override void CompressData(ProgressFileItem progressFileInfo, bool usingEncryption, CentralDirectoryItem fileItem, int bufferSize, Stream input, Stream output, ref long readLen, ref long totalWrittenLen, ref uint crc)
         {
             long readBytes;
             long compressedLen = 0;
             int outputOffset = 0;
             long inLen = input.Length;
-            PkzipClassicManaged pkzipClassEncryption = null;
+            EntryCipher pkzipClassEncryption = null;
             // Buffers are reused between items and reallocated only when the block size changes,
             // or after ReleaseBuffers has cleared them.
             if (bufferSize != m_InputBufferLength || m_InputBuffer == null)
@@ -264,21 +266,21 @@ namespace ComponentPro.Compression
                 m_OutputBuffer = new byte[bufferSize * 110 / 100];
                 m_OutputBufferLength = bufferSize;
             }
-            var item = (ZipItem)fileItem;
-            var comp = CompressionEngineFactory.SetCompressionOption((CompressionMethod)item.ActualCompressionMethod, item.CompressionMode,
-                EncryptDecryptMode.Compression, false, progressFileInfo, false);
+            var item = (ZipEntry)fileItem;
+            var comp = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod, item.CompressionMode,
+                c_de.a, false, progressFileInfo, false);
             if (usingEncryption)
             {
                 // ignore crc if wrapped with WinZip AES
-                if (ZipCryptoFactory.IsWinZipAESAlgorithm(item.EncryptionAlgorithm))
+                if (EncryptorFactory.IsAes(item.EncryptionAlgorithm))
                     item.CRC32 = 0;
-                pkzipClassEncryption = ZipCryptoFactory.Create(item.EncryptionAlgorithm, item);
+                pkzipClassEncryption = EncryptorFactory.Create(item.EncryptionAlgorithm, item);
                 uint fileCrc = uint.MaxValue;
                 // With encryption the whole input is read once for its CRC before the crypto mode
                 // is set up, because SetCryptoMode receives the item with CRC32 already set.
                 ComputeCrc32(input, m_InputBuffer, bufferSize, inLen, ref fileCrc);
                 item.CRC32 = ~fileCrc;
-                pkzipClassEncryption.SetCryptoMode(CryptoMode.Encryption, item);
+                pkzipClassEncryption.Initialize(EncryptMode.Encrypt, item);
                 pkzipClassEncryption.SetPassword(item.Password);
                 totalWrittenLen += pkzipClassEncryption.GetHeaderSize();
                 output.Write(pkzipClassEncryption.GetHeader(), 0, pkzipClassEncryption.GetHeaderSize());
@@ -291,25 +293,25 @@ namespace ComponentPro.Compression
                 // For example, 150000 bytes with a block size of 65536 are read as 65536, 65536
                 // and 18928.
                 readBytes = remaining > bufferSize ? bufferSize : remaining;
-                if (m_Aborted || input.Read(m_InputBuffer, 0, (int)readBytes) != readBytes)
+                if (m_canceled || input.Read(m_InputBuffer, 0, (int)readBytes) != readBytes)
                     break;
                 try
                 {
-                    Helper.UpdateCrc32(m_InputBuffer, (uint)readBytes, ref crc);
+                    ZipIntUtil.ComputeCrc32(m_InputBuffer, (uint)readBytes, ref crc);
                     // The final-block flag is true for the chunk that reaches the end of the
                     // input.
                     if (!comp.Compress((uint)bufferSize, readBytes, (readLen + readBytes) >= inLen, m_InputBuffer, ref compressedLen, ref m_OutputBuffer))
                         throw new ZipException("Invalid format.", ZipExceptionStatus.FileError);
                     readLen += readBytes;
                     if (usingEncryption)
-                        pkzipClassEncryption.EncryptBlock(m_OutputBuffer, outputOffset, (int)compressedLen, m_OutputBuffer, outputOffset);
+                        pkzipClassEncryption.Encrypt(m_OutputBuffer, outputOffset, (int)compressedLen, m_OutputBuffer, outputOffset);
                 }
                 catch
                 {
-                    comp.Close();
+                    comp.Dispose();
                     return;
                 }
-                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(AsyncOperation, TransferState.Compressing, readLen, readBytes, progressFileInfo));
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(AsyncOperation, TransferState.Copying, readLen, readBytes, progressFileInfo));
                 if (!WriteBlock(m_OutputBuffer, outputOffset, (int)compressedLen, output))
                 {
                     // A failed write takes the block back out of readLen, so the caller sees a
@@ -321,8 +323,8 @@ namespace ComponentPro.Compression
             }
             if (usingEncryption)
             {
-                WriteBlock(pkzipClassEncryption.GetFooter(), 0, pkzipClassEncryption.GetFooterSize(), output);
-                totalWrittenLen += pkzipClassEncryption.GetFooterSize();
+                WriteBlock(pkzipClassEncryption.GetTrailer(), 0, pkzipClassEncryption.GetTrailerSize(), output);
+                totalWrittenLen += pkzipClassEncryption.GetTrailerSize();
             }
             // This includes the encryption header and footer, which DecompressFile subtracts
             // again.
@@ -345,12 +347,12 @@ namespace ComponentPro.Compression
                 int count = (int)(remaining > bufferSize ? bufferSize : remaining);
                 if (input.Read(buffer, 0, count) != count)
                     break;
-                Helper.UpdateCrc32(buffer, (uint)count, ref crc);
+                ZipIntUtil.ComputeCrc32(buffer, (uint)count, ref crc);
                 totalRead += count;
             }
         }
 
-        internal override void InitializeBuffers()
+        internal void InitializeBuffers()
         {
             m_BlockArchiving = new byte[BlockSize];
         }
@@ -358,7 +360,7 @@ namespace ComponentPro.Compression
         /// <summary>
         /// Clearing the input buffer makes ZipFileData allocate new buffers on the next call.
         /// </summary>
-        internal override void ReleaseBuffers(bool disposing)
+        internal void ReleaseBuffers(bool disposing)
         {
             m_BlockArchiving = null;
             m_InputBuffer = null;
@@ -376,7 +378,7 @@ namespace ComponentPro.Compression
             {
                 ++volNo;
                 SeekVolume(false, false, volNo, maxVolNo);
-                inputStream = m_Stream;
+                inputStream = m_mainStream;
                 inputStream.Position = 0;
                 byteRead += inputStream.Read(block, (int)byteRead, (int)(readLen - byteRead));
             }
@@ -388,7 +390,7 @@ namespace ComponentPro.Compression
         /// DivideByZeroException. The ratio is an integer, and the result is rounded to the nearest
         /// power of two.
         /// </summary>
-        internal long EstimateCompressedFileSize(ZipItem item, long rem)
+        internal long EstimateCompressedFileSize(ZipEntry item, long rem)
         {
             long compressedSize = item.CompressedSize;
             long uncompressedSize = item.UncompressedSize;
@@ -406,7 +408,7 @@ namespace ComponentPro.Compression
         /// The return value is 0 when the data and CRC check out, -1 when PasswordNeeded asked to
         /// skip the file, and -2 when a read, decompression or CRC check fails.
         /// </summary>
-        internal long DecompressFile(ProgressFileItem progressFileInfo, bool forComparison, bool usingEncryption, ref int readVolNo, int maxVolNo, out long readLen, ref Stream inputStream, Stream outputStream, out uint crc32, PkzipClassicManaged pkzipClassEncryption, ZipItem item)
+        internal long DecompressFile(ProgressFileItem progressFileInfo, bool forComparison, bool usingEncryption, ref int readVolNo, int maxVolNo, out long readLen, ref Stream inputStream, Stream outputStream, out uint crc32, EntryCipher pkzipClassEncryption, ZipEntry item)
         {
             // The output stream must be set before decompression starts. onCompressedBufferReady
             // writes every decompressed chunk to it.
@@ -419,7 +421,7 @@ namespace ComponentPro.Compression
             {
                 // CompressedSize includes the encryption header and footer written by ZipFileData,
                 // so they are removed to leave just the compressed data.
-                inLen -= pkzipClassEncryption.GetHeaderSize() + pkzipClassEncryption.GetFooterSize();
+                inLen -= pkzipClassEncryption.GetHeaderSize() + pkzipClassEncryption.GetTrailerSize();
 
                 long pos = inputStream.Position;
                 bool wrongPassword;
@@ -429,7 +431,7 @@ namespace ComponentPro.Compression
                     // Every password attempt rereads the encryption header from the same position,
                     // so a retry starts from the same bytes.
                     inputStream.Position = pos;
-                    pkzipClassEncryption.ReadPkzipHeader(inputStream, inputStream.Position);
+                    pkzipClassEncryption.ReadHeader(inputStream, inputStream.Position);
                     wrongPassword = !pkzipClassEncryption.CheckPassword(pwd, item);
                     if (wrongPassword)
                     {
@@ -461,8 +463,8 @@ namespace ComponentPro.Compression
             }
 
             block = new byte[0x100002];
-            var comp = CompressionEngineFactory.SetCompressionOption((CompressionMethod)item.ActualCompressionMethod, item.CompressionMode,
-                EncryptDecryptMode.Decompression, false, progressFileInfo, forComparison);
+            var comp = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod, item.CompressionMode,
+                c_de.b, false, progressFileInfo, forComparison);
             comp.OnDecompressedBufferReady += onCompressedBufferReady;
             try
             {
@@ -474,7 +476,7 @@ namespace ComponentPro.Compression
                 long s = 0;
                 while (s < inLen)
                 {
-                    CheckForCancellation(progressFileInfo);
+                    progressFileInfo.CheckForCancellation();
                     long readBytes = 0;
                     // Compressed input is fed in reads of at most 0x100000 bytes. The last read is
                     // flagged so the engine can finish the stream.
@@ -486,7 +488,7 @@ namespace ComponentPro.Compression
                         return -2;
                     if (usingEncryption)
                     {
-                        pkzipClassEncryption.DecryptBlock(block, 0, (int)readBytes, block, 0);
+                        pkzipClassEncryption.Decrypt(block, 0, (int)readBytes, block, 0);
 
                     }
                     long outLen;
@@ -500,16 +502,16 @@ namespace ComponentPro.Compression
             {
                 // The engine is closed on every path, including the early -2 returns inside the
                 // loop.
-                comp.Close();
+                comp.Dispose();
             }
             crc32 = m_Crc32;
 
             if (usingEncryption)
             {
-                pkzipClassEncryption.ReadPkzipFooter(inputStream, inputStream.Position);
+                pkzipClassEncryption.ReadTrailer(inputStream, inputStream.Position);
                 // For encrypted items the check goes through HasCrcError with the crypto object,
                 // because such items can store a CRC32 of 0.
-                if (item.HasCrcError(~crc32, pkzipClassEncryption))
+                if (pkzipClassEncryption.IsCorrupted(item, ~crc32))
                     return -2;
                 return 0;
             }
@@ -527,11 +529,11 @@ namespace ComponentPro.Compression
         /// A failed write sets cancel, which happens only when DiskFull was cancelled. The CRC
         /// still includes the chunk.
         /// </summary>
-        private void onCompressedBufferReady(ProgressFileItem progressFileInfo, bool forComparison, CompressionEngineBase comp, byte[] outputBuffer, long outLen, int count, out bool cancel)
+        private void onCompressedBufferReady(ProgressFileItem progressFileInfo, bool forComparison, CompressionEngine comp, byte[] outputBuffer, long outLen, int count, out bool cancel)
         {
             cancel = !WriteBlock(outputBuffer, 0, count, m_OutputStream);
-            Helper.UpdateCrc32(outputBuffer, (uint)count, ref m_Crc32);
-            var eventArgs = new FileSystemProgressEventArgs(AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Compressing, outLen, count, comp.m_SourceProgressFileItem);
+            ZipIntUtil.ComputeCrc32(outputBuffer, (uint)count, ref m_Crc32);
+            var eventArgs = new FileSystemProgressEventArgs(AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, outLen, count, comp.fileItem);
             FileSystemProgressEventArgs.RaiseEvent(eventArgs);
         }
 
@@ -539,29 +541,29 @@ namespace ComponentPro.Compression
         /// This returns the uncompressed size on success, or the negative code from DecompressFile.
         /// It returns -2 when the produced length differs from the stored size.
         /// </summary>
-        internal long ArchiveFileData_Split(Stream inputStream, Stream outputStream, ZipItem item, bool forComparison, ProgressFileItem progressFileInfo)
+        internal long ArchiveFileData_Split(Stream inputStream, Stream outputStream, ZipEntry item, bool forComparison, ProgressFileItem progressFileInfo)
         {
-            PkzipClassicManaged pkzipClassEncryption = null;
+            EntryCipher pkzipClassEncryption = null;
             long readLen = 0;
             long writeReturn = 0;
             // Flag bit 0 marks an encrypted entry, and its value is passed on as the encryption
             // switch.
-            bool eoWriting = item.IsFlagDefined(0);
+            bool eoWriting = item.DecodeBit(0);
             if (eoWriting)
             {
-                pkzipClassEncryption = ZipCryptoFactory.Create(item.EncryptionAlgorithm, item);
-                pkzipClassEncryption.SetCryptoMode(CryptoMode.Decryption, item);
+                pkzipClassEncryption = EncryptorFactory.Create(item.EncryptionAlgorithm, item);
+                pkzipClassEncryption.Initialize(EncryptMode.Decrypt, item);
                 pkzipClassEncryption.SetPassword(m_Password);
             }
             int totalVolNo;
             // The Zip64 locator holds a count of disks, so the last index is that count minus 1.
             // The classic record already stores the last disk index.
-            if (this.m_CurrentItemsHandler.Zip64)
-                totalVolNo = (int)(this.m_CurrentItemsHandler.m_Zip64EndOfCentralDirLocator.TotalNumberOfDisks - 1);
+            if (this.m_CurrentItemsHandler.isZip64)
+                totalVolNo = (int)(this.m_CurrentItemsHandler.zip64Locator.TotalNumberOfDisks - 1);
             else
-                totalVolNo = (int)this.m_CurrentItemsHandler.m_EndOfCentralDir.DiskNumber;
+                totalVolNo = (int)this.m_CurrentItemsHandler.endRecord.DiskNumber;
             var startingVolIndex = (int)item.DiskStartNumber;
-            var localHeaderLen = item.CalculateLocalHeaderLength();
+            var localHeaderLen = item.GetLocalHeaderTotalLen();
             inputStream.Seek(localHeaderLen, SeekOrigin.Current);
             // Methods numbered 255 or higher are not decompressed. readLen then stays 0, so the
             // size check below fails for any non-empty item.
@@ -580,16 +582,16 @@ namespace ComponentPro.Compression
         internal void UpdateCompressionMethod()
         {
             if (this.m_CompressionModeCurrent == 0)
-                this.m_CompressionMethod = (ushort)CompressionMethod.Store;
+                this.m_CompressionMethod = (ushort)CompressionMethod.None;
         }
 
         /// <summary>
         /// This copies an unchanged entry. A fresh local header, name and extra fields are written,
         /// then exactly overallLens bytes are copied from the current input position.
         /// </summary>
-        internal override void ArchiveFileData_Normal(Stream inputStream, Stream outputStream, int fileItemIndex, int backupItemIndex)
+        internal override void SaveCentralDirectoryItem(Stream inputStream, Stream outputStream, int fileItemIndex, int backupItemIndex)
         {
-            var item = (ZipItem)m_ItemsHandler.ItemsArray[fileItemIndex];
+            var item = (ZipEntry)m_centralDirectory.ItemsArray[fileItemIndex];
             var fileNameWithPath = item.Name;
             fileNameWithPath = (string.IsNullOrEmpty(fileNameWithPath) ? string.Empty : fileNameWithPath);
             // A name that does not survive a round trip through the OEM code page sets flag bit
@@ -598,26 +600,26 @@ namespace ComponentPro.Compression
             {
                 // OEM code pages beyond the built-in encodings need the
                 // System.Text.Encoding.CodePages provider registered, or GetEncoding throws.
-                if (Utils.GetString(Encoding.GetEncoding(OemCodePage), Encoding.GetEncoding(OemCodePage).GetBytes(fileNameWithPath)) !=
+                if (ZipUtil.DecodeString(Encoding.GetEncoding(OemCodePage), Encoding.GetEncoding(OemCodePage).GetBytes(fileNameWithPath)) !=
                     fileNameWithPath)
-                    item.SetDefinedFlags(11);
+                    item.SetBit(11);
             }
 
             var comment = item.Comment;
             comment = (string.IsNullOrEmpty(comment) ? string.Empty : comment);
             if (!string.IsNullOrEmpty(comment))
             {
-                if (Utils.GetString(Encoding.GetEncoding(OemCodePage), Encoding.GetEncoding(OemCodePage).GetBytes(comment)) !=
+                if (ZipUtil.DecodeString(Encoding.GetEncoding(OemCodePage), Encoding.GetEncoding(OemCodePage).GetBytes(comment)) !=
                     comment)
-                    item.SetDefinedFlags(11);
+                    item.SetBit(11);
             }
 
             var localHeaderExtraFields = item.ExtraFields.GetBytes(ExtraFieldLocation.LocalHeader);
 
-            item.WriteFileHeader(outputStream, 0);
+            item.WriteLocalHeader(outputStream, 0);
 
             // Filename is written to the file AFTER the local header
-            var itemName = item.IsFlagDefined(11) ? Encoding.UTF8.GetBytes(fileNameWithPath) : Encoding.GetEncoding(OemCodePage).GetBytes(fileNameWithPath);
+            var itemName = item.DecodeBit(11) ? Encoding.UTF8.GetBytes(fileNameWithPath) : Encoding.GetEncoding(OemCodePage).GetBytes(fileNameWithPath);
             // Name bytes must use the encoding that flag bit 11 announces, so the same test is
             // used here as in the header.
             outputStream.Write(itemName, 0, (int)item.NameLength);
@@ -625,19 +627,19 @@ namespace ComponentPro.Compression
             // Extra fields are written to output file after local header
             outputStream.Write(localHeaderExtraFields, 0, localHeaderExtraFields.Length);
 
-            var fileItem = (ZipItem)m_ItemsHandler.ItemsArrayBackup[backupItemIndex];
+            var fileItem = (ZipEntry)m_centralDirectory.ItemsArrayBackup[backupItemIndex];
 
             // Accumulate length to write accurately
             long overallLens = fileItem.CommentLength;
 
             overallLens += fileItem.CompressedSize;
             if (fileItem.DataDescriptor != null)
-                overallLens += fileItem.DataDescriptor.TotalLength();
+                overallLens += fileItem.DataDescriptor.Size();
             var saveProgressEventArgs = new SaveProgressEventArgs(AsyncOperation, SaveProgressState.PreserveFile, overallLens);
-            Utils.CopyStream(inputStream, outputStream, overallLens, m_FileTransferStreamBufferSize, this, saveProgressEventArgs);
+            ZipUtil.CopyStream(inputStream, outputStream, overallLens, m_saveProgress, this, saveProgressEventArgs);
         }
 
-        internal override bool AddFileToArchive(int fileItemIndex, Stream outputStream, ref TransferConfirmNextActions nextAction, FileSystemTransferStatistics statistics)
+        internal override bool WriteModifiedItem(int fileItemIndex, Stream outputStream, ref TransferConfirmNextActions nextAction, FileSystemTransferStatistics statistics)
         {
             Stream inputStream = null;
             long inputStreamPosition = 0;
@@ -645,7 +647,7 @@ namespace ComponentPro.Compression
             bool result = false;
             UpdateCompressionMethod();
             int index = fileItemIndex;
-            var item = (ZipItem)m_ItemsHandler.ItemsArray[index];
+            var item = (ZipEntry)m_centralDirectory.ItemsArray[index];
             ProgressFileItem progressFileItem = item.ProgressFileItem;
             // An item already marked as started skips both BeginFileTransfer and the matching
             // EndFileTransfer below.
@@ -653,21 +655,21 @@ namespace ComponentPro.Compression
             long uncompressedSize = item.UncompressedSize;
             try
             {
-                bool isNew = item.IsNewItem();
-                if (m_Aborted || !alreadyStarted && !BeginFileTransfer(AsyncOperation, isNew, m_StoreFileTime, item, ref progressFileItem, statistics))
+                bool isNew = item.IsDirectory();
+                if (m_canceled || !alreadyStarted && !StartItemProgress(AsyncOperation, isNew, m_StoreFileTime, item, ref progressFileItem, statistics))
                 {
-                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(AsyncOperation, TransferState.FileSkipped, progressFileItem));
+                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(AsyncOperation, TransferState.ItemSkipped, progressFileItem));
                     return false;
                 }
                 string name = item.Name;
                 Encoding encoding = Encoding.GetEncoding(OemCodePage);
                 // Name and comment must be non-null here. Encoding.GetBytes(string) throws
                 // ArgumentNullException on null.
-                if (Utils.GetString(encoding, encoding.GetBytes(name)) != name)
-                    item.SetDefinedFlags(11);
+                if (ZipUtil.DecodeString(encoding, encoding.GetBytes(name)) != name)
+                    item.SetBit(11);
                 string comment = item.Comment;
-                if (Utils.GetString(encoding, encoding.GetBytes(comment)) != comment)
-                    item.SetDefinedFlags(11);
+                if (ZipUtil.DecodeString(encoding, encoding.GetBytes(comment)) != comment)
+                    item.SetBit(11);
                 item.IsHugeFile = false;
                 inputStreamPosition = 0;
                 if (item.Stream == null)
@@ -678,7 +680,7 @@ namespace ComponentPro.Compression
                     {
                         try
                         {
-                            inputStream = new FileStream(progressFileItem.SourceFileInfo.FullName, FileMode.Open, FileAccess.Read, m_SourceFileShare);
+                            inputStream = new FileStream(progressFileItem.SourceFileInfo.FullName, FileMode.Open, FileAccess.Read, m_shareMode);
                         }
                         catch (Exception ex)
                         {
@@ -695,8 +697,8 @@ namespace ComponentPro.Compression
                     inputStream.Position = (long)item.StreamPosition;
                 }
                 if (m_Zip64Mode == Zip64Mode.Always && item.ExtraFields.Zip64ExtraField == null)
-                    item.ExtraFields.Add(new Zip64ExtraField(), item);
-                item.RelativeLocalHeaderOffset = m_Stream.Position;
+                    item.ExtraFields.AddExtraField(new CompressorExtraFieldZip64(), item);
+                item.RelativeLocalHeaderOffset = m_mainStream.Position;
                 ushort extractVersion;
                 // Items whose input is 0xFFFFFFFF bytes or longer get the second pair of version
                 // values. Which value of that pair is used depends on the end-of-central-directory
@@ -704,14 +706,14 @@ namespace ComponentPro.Compression
                 if (!item.IsHugeFile && (inputStream == null || inputStream.Length < 0xFFFFFFFFL))
                     extractVersion = 0x0014;
                 else
-                    extractVersion = m_CurrentItemsHandler.m_EndOfCentralDir.Signature == ZipEndOfCentralDirSignature() ? (ushort)0x412D : (ushort)0x002D;
+                    extractVersion = m_CurrentItemsHandler.endRecord.Signature == ZipEndOfCentralDirSignature() ? (ushort)0x412D : (ushort)0x002D;
                 item.ExtractVersion = extractVersion;
                 // The cast keeps only the low 32 bits of the length; for example, 0x100000005
                 // becomes 5. ZipFileData later stores the full length.
                 item.UncompressedSize = (uint)(inputStream != null ? inputStream.Length : 0);
-                if (m_Zip64Mode == Zip64Mode.Never && item.IsHugeFile)
+                if (m_Zip64Mode == Zip64Mode.Disabled && item.IsHugeFile)
                 {
-                    CloseInputStream(index, ref inputStream, inputStreamPosition);
+                    ReleaseItemStream(index, ref inputStream, inputStreamPosition);
                     throw new ZipException("Huge file mode is not enabled: '{0}'.", ZipExceptionStatus.InvalidOperation);
                 }
                 // Spanned and split entries are built whole in a temporary file first. Their
@@ -723,28 +725,28 @@ namespace ComponentPro.Compression
                     outputStream = new FileStream(tempFileName, FileMode.Create);
                 }
                 else
-                    outputStream = m_Stream;
+                    outputStream = m_mainStream;
                 try
                 {
                     if (m_StoreUnicodeName)
-                        item.ExtraFields.Add(new UnicodeNameExtraField(name), item);
-                    if (m_StoreFileTime && item.ExtraFields.Find(10) == null)
-                        item.ExtraFields.Add(new NtfsTimeExtraField(progressFileItem.SourceFileInfo.FullName), item);
+                        item.ExtraFields.AddExtraField(new ZipExtraFieldUnicodePath(name), item);
+                    if (m_StoreFileTime && item.ExtraFields.GetExtraField(10) == null)
+                        item.ExtraFields.AddExtraField(new CompressorExtraFieldNTFSTimes(progressFileItem.SourceFileInfo.FullName), item);
                     // Space for the local header is skipped first. The header is written once the
                     // CRC and sizes are known, at the position set below.
-                    outputStream.Seek(item.CalculateLocalHeaderLength(), SeekOrigin.Current);
+                    outputStream.Seek(item.GetLocalHeaderTotalLen(), SeekOrigin.Current);
                     if (inputStream != null)
-                        ZipFileData(progressFileItem, inputStream, outputStream, item);
+                        CompressItem(progressFileItem, inputStream, outputStream, item);
                     // In the temporary file the header starts at 0. In a single-file archive it
                     // starts at the offset recorded before the data was written.
                     outputStream.Position = m_SpanningMode != ComponentPro.Compression.SpanningMode.None ? 0 : item.RelativeLocalHeaderOffset;
-                    item.WriteFileHeader(outputStream, 0);
-                    byte[] nameBytes = item.IsFlagDefined(11) ? Encoding.UTF8.GetBytes(name) : Encoding.GetEncoding(OemCodePage).GetBytes(name);
+                    item.WriteLocalHeader(outputStream, 0);
+                    byte[] nameBytes = item.DecodeBit(11) ? Encoding.UTF8.GetBytes(name) : Encoding.GetEncoding(OemCodePage).GetBytes(name);
                     outputStream.Write(nameBytes, 0, (int)item.NameLength);
                     item.ExtraFields.Write(outputStream, 0, ExtraFieldLocation.LocalHeader);
-                    if (m_Aborted)
+                    if (m_canceled)
                     {
-                        CloseInputStream(index, ref inputStream, inputStreamPosition);
+                        ReleaseItemStream(index, ref inputStream, inputStreamPosition);
                         return false;
                     }
                     // This returns to the end so the next entry is appended after this one's data.
@@ -755,15 +757,15 @@ namespace ComponentPro.Compression
                         // This copies only the local header, with extraLen 0. ArchiveData writes a
                         // chunk only when the rest of it fits in the current volume, so the header
                         // is never split across two volumes and goes to the next volume instead.
-                        ArchiveData(outputStream, ref m_Stream, ref m_CurrentVolumeNo, item.CalculateLocalHeaderLength(), 0);
+                        ArchiveData(outputStream, ref m_mainStream, ref m_CurrentVolumeNo, item.GetLocalHeaderTotalLen(), 0);
                         // The start disk and header offset are read after the header has been
                         // placed, so they name the volume that actually holds it. The offset is
                         // the stream position minus the header length just written.
                         item.DiskStartNumber = (ushort)m_CurrentVolumeNo;
-                        item.RelativeLocalHeaderOffset = m_Stream.Position - item.CalculateLocalHeaderLength();
+                        item.RelativeLocalHeaderOffset = m_mainStream.Position - item.GetLocalHeaderTotalLen();
                         // The rest of the temporary file is the file data. It is copied with no
                         // fit requirement and may run over several volumes.
-                        ArchiveData(outputStream, ref m_Stream, ref m_CurrentVolumeNo);
+                        ArchiveData(outputStream, ref m_mainStream, ref m_CurrentVolumeNo);
                     }
                 }
                 finally
@@ -772,22 +774,22 @@ namespace ComponentPro.Compression
                     {
                         outputStream.Close();
                         if (!string.IsNullOrEmpty(tempFileName))
-                            ArchiverBase.AdjustFileAttributesBeforeDelete(tempFileName);
+                            AdjustFileAttributesBeforeDelete(tempFileName);
                     }
                 }
-                CloseInputStream(index, ref inputStream, inputStreamPosition);
+                ReleaseItemStream(index, ref inputStream, inputStreamPosition);
                 if (!alreadyStarted)
-                    EndFileTransfer(AsyncOperation, isNew, progressFileItem, item);
+                    EndItemProgress(AsyncOperation, isNew, progressFileItem, item);
                 result = true;
             }
             catch (Exception ex)
             {
-                CloseInputStream(index, ref inputStream, inputStreamPosition);
+                ReleaseItemStream(index, ref inputStream, inputStreamPosition);
                 // A null archive stream means no further item can be written, so the whole
                 // transfer is cancelled.
-                if (m_Stream == null)
+                if (m_mainStream == null)
                     nextAction = TransferConfirmNextActions.Cancel;
-                HandleFileTransferError(item, fileItemIndex, progressFileItem, ex, ref nextAction, uncompressedSize);
+                HandleItemError(item, fileItemIndex, progressFileItem, ex, ref nextAction, uncompressedSize);
             }
             return result;
         }
@@ -796,32 +798,32 @@ namespace ComponentPro.Compression
         /// An index beyond the backup list uses the central directory offset. An archive with no
         /// entries uses the offset stored in m_OffsetSfx.
         /// </summary>
-        internal override void GetFileSizeInfoForEnumeratingItems(int index, out long fileHeaderOffset)
+        internal override void GetStartOffset(int index, out long fileHeaderOffset)
         {
-            if (index < m_ItemsHandler.ItemsArrayBackup.Count)
+            if (index < m_centralDirectory.ItemsArrayBackup.Count)
             {
-                fileHeaderOffset = m_ItemsHandler.ItemsArrayBackup[index].RelativeLocalHeaderOffset;
+                fileHeaderOffset = m_centralDirectory.ItemsArrayBackup[index].RelativeLocalHeaderOffset;
             }
-            else if (m_ItemsHandler.ItemsArrayBackup.Count > 0)
-                fileHeaderOffset = GetCentralDirectoryOffset(index);
+            else if (m_centralDirectory.ItemsArrayBackup.Count > 0)
+                fileHeaderOffset = CalcOffsetForWriteData(index);
             else
-                fileHeaderOffset = ((ZipDataTransferHandler)m_ItemsHandler).m_OffsetSfx;
+                fileHeaderOffset = ((ArchiveInfo)m_centralDirectory).cdHeaderOffset;
         }
 
-        internal override long GetCentralDirectoryOffset(int fileItemIndex)
+        internal override long CalcOffsetForWriteData(int fileItemIndex)
         {
-            var curItemHandler = (ZipDataTransferHandler)m_ItemsHandler;
+            var curItemHandler = (ArchiveInfo)m_centralDirectory;
             // 0xFFFFFFFF in the classic record means the real offset is in the Zip64 record. The
             // index is not used.
-            if (curItemHandler.m_EndOfCentralDir.OffsetStartDir != uint.MaxValue)
-                return curItemHandler.m_EndOfCentralDir.OffsetStartDir;
-            return curItemHandler.m_EndOfCentralDir64.OffsetStartDir;
+            if (curItemHandler.endRecord.OffsetStartDir != uint.MaxValue)
+                return curItemHandler.endRecord.OffsetStartDir;
+            return curItemHandler.zip64EndOfCdHeader.OffsetStartDir;
         }
 
-        internal override void SetItemBackupDefaultValues(FileSystemItemInfo fileItem, bool isDirectory)
+        internal override void InitializeItem(CentralDirectoryItem fileItem, bool isDirectory)
         {
-            var item = (ZipItem)fileItem;
-            item.InitialValue();
+            var item = (ZipEntry)fileItem;
+            item.Clear();
 
             item.IsModified = true;
 
@@ -837,22 +839,24 @@ namespace ComponentPro.Compression
             item.Signature = this.CentralDirSignature();  // header signature 
 
             item.ExtractVersion =
-                m_CurrentItemsHandler.m_EndOfCentralDir.Signature == ZipEndOfCentralDirSignature() ? (ushort)0x4114 : (ushort)0x0014;
+                m_CurrentItemsHandler.endRecord.Signature == ZipEndOfCentralDirSignature() ? (ushort)0x4114 : (ushort)0x0014;
 
             item.VersionMadeBy = 0x0014;
             // Any non-empty password sets flag bit 0. The setter never leaves m_Password null.
             if (this.m_Password != "")
-                item.SetDefinedFlags(0);
+                item.SetBit(0);
 
             item.EncryptionAlgorithm = EncryptionAlgorithm;
             item.CRC32 = 0xFFFFFFFF;
             // ignore crc if wrapped with WinZip AES
-            if (ZipCryptoFactory.IsWinZipAESAlgorithm(this.EncryptionAlgorithm)) item.CRC32 = 0;
+            if (EncryptorFactory.IsAes(this.EncryptionAlgorithm)) item.CRC32 = 0;
             if (isDirectory)
             {
-                item.ActualCompressionMethod = (ushort)CompressionMethod.Store;
+                item.ActualCompressionMethod = (ushort)CompressionMethod.None;
                 item.CRC32 = 0;
-                item.SetDefinedFlags(1);
+                // A directory has no data, so no encryption header: it is not marked encrypted.
+                item.GeneralPurposeFlag = (ushort)(item.GeneralPurposeFlag & ~1);
+                item.SetBit(1);
             }
         }
 
@@ -861,32 +865,32 @@ namespace ComponentPro.Compression
             return new ArchiveItem(this);
         }
 
-        internal override FileSystemItemInfo CreateItemInfo()
+        internal override CentralDirectoryItem CreateCentralDirectoryItem()
         {
-            return new ZipItem();
+            return new ZipEntry();
         }
 
-        internal override void SetItemData(ArchiveItem archiveItem, FileSystemItemInfo fileItem)
+        internal override void CopyItemInfo(ArchiveItem archiveItem, CentralDirectoryItem fileItem)
         {
-            ((ZipItem)fileItem).SetData(archiveItem, m_StoreFileTime);
+            ((ZipEntry)fileItem).UpdateProperties(archiveItem, m_StoreFileTime);
         }
 
-        internal virtual void SetItemData(FileInfoBase fileInfo, FileSystemItemInfo fileItem)
+        internal virtual void CopyItemInfo(FileInfoBase fileInfo, CentralDirectoryItem fileItem)
         {
-            ((ZipItem)fileItem).SetData(fileInfo, m_StoreFileTime);
+            ((ZipEntry)fileItem).UpdateProperties(fileInfo, m_StoreFileTime);
         }
 
-        internal override void SetFileItemTimesOffset(FileInfoBase fileInfo, FileSystemItemInfo fileItem)
+        internal override void UpdateItemTimes(FileInfoBase fileInfo, CentralDirectoryItem fileItem)
         {
-            base.SetFileItemTimesOffset(fileInfo, fileItem);
-            ZipItem zipItem = (ZipItem)fileItem;
+            base.UpdateItemTimes(fileInfo, fileItem);
+            ZipEntry zipItem = (ZipEntry)fileItem;
             // Time information
             TimeSpan offset = FileSystem.CalculateTimeDiff(fileInfo.FileSystem, this);
             // Times are shifted by the difference between the source file system and this archive
             // before being converted to file times.
             if (this.m_StoreFileTime)
             {
-                NtfsTimeExtraField field = zipItem.ExtraFields.Find(10) as NtfsTimeExtraField;
+                CompressorExtraFieldNTFSTimes field = zipItem.ExtraFields.GetExtraField(10) as CompressorExtraFieldNTFSTimes;
                 if (field != null)
                 {
                     field.FileCreationTime = (fileInfo.CreationTime + offset).ToFileTime();
@@ -894,7 +898,7 @@ namespace ComponentPro.Compression
                     field.FileModificationTime = (fileInfo.LastWriteTime + offset).ToFileTime();
                 }
                 else
-                    zipItem.ExtraFields.Add(new NtfsTimeExtraField(
+                    zipItem.ExtraFields.AddExtraField(new CompressorExtraFieldNTFSTimes(
                         (long)(fileInfo.LastWriteTime + offset).ToFileTime(),
                         (long)(fileInfo.LastAccessTime + offset).ToFileTime(),
                         (long)(fileInfo.CreationTime + offset).ToFileTime()), zipItem);
@@ -905,9 +909,9 @@ namespace ComponentPro.Compression
         /// </summary>
         internal void OpenArchiveFile(string fileName)
         {
-            if (m_Stream != null)
-                m_Stream.Close();
-            m_Stream = new FileStream(fileName, m_FileMode, m_FileAccess, m_FileShare);
+            if (m_mainStream != null)
+                m_mainStream.Close();
+            m_mainStream = new FileStream(fileName, m_fileMode, m_fileAccess, m_fileShareMode);
             m_CurrentVolumeFileName = fileName;
         }
         /// <summary>
@@ -924,7 +928,7 @@ namespace ComponentPro.Compression
             string backupfileExtension = FileSystemPath.GetExtension(fileName);
             string backupfileName = DiskFileSystem.Default.GetFileName(fileName);
             backupfileName = backupfileName.Substring(0, (backupfileName.Length - backupfileExtension.Length));
-            bool needExe = (m_ItemsHandler != null && m_CurrentItemsHandler.m_OffsetSfx != 0)
+            bool needExe = (m_centralDirectory != null && m_CurrentItemsHandler.cdHeaderOffset != 0)
                          || SfxStubFileName != "" || this.IsSfxStub(fileName);
             if (volNumber != -1)
             {
@@ -1030,7 +1034,7 @@ namespace ComponentPro.Compression
                     {
                         ++volNo;
                         SeekVolume(false, false, volNo, -1);
-                        outputStream = m_Stream;
+                        outputStream = m_mainStream;
                         IsWriteToStreamLocal = (outputStream is System.IO.FileStream);
                     }
                 }
@@ -1096,7 +1100,7 @@ namespace ComponentPro.Compression
         /// <summary>
         /// Any write exception raises DiskFull with volume -1, rewinds to the starting position and
         /// tries the same block again. This repeats until a write succeeds or the handler cancels.
-        /// Cancelling sets m_Aborted and returns false.
+        /// Cancelling sets m_canceled and returns false.
         /// </summary>
         internal bool WriteBlock(byte[] block, int startPos, int count, Stream outputStream)
         {
@@ -1123,7 +1127,7 @@ namespace ComponentPro.Compression
                     outputStream.Position = pos;
             } while (isError && !actCancel);
             if (actCancel)
-                m_Aborted = true;
+                m_canceled = true;
             return !isError;
         }
 
@@ -1140,15 +1144,15 @@ namespace ComponentPro.Compression
             {
                 System.Exception ex = null;
                 bool cancel = false;
-                if (m_FileMode == FileMode.Create ||
-                    m_FileMode == FileMode.CreateNew ||
-                    (m_FileMode == FileMode.OpenOrCreate
+                if (m_fileMode == FileMode.Create ||
+                    m_fileMode == FileMode.CreateNew ||
+                    (m_fileMode == FileMode.OpenOrCreate
                      && !DiskFileSystem.Default.FileExists(FileName)))
                 {
-                    if (m_Stream != null)
+                    if (m_mainStream != null)
                     {
-                        m_Stream.Close();
-                        m_Stream = null;
+                        m_mainStream.Close();
+                        m_mainStream = null;
                     }
                     long preferedVolSize = m_VolumeSettings.GetVolumeSize(volumeNumber);
                     do
@@ -1194,7 +1198,7 @@ namespace ComponentPro.Compression
                             {
                                 if (fileName == backupFileName && m_SpanningMode != ComponentPro.Compression.SpanningMode.Spanning)
                                     break;
-                                if ((DiskFileSystem.Default.FileExists(fileName) || m_FileMode == FileMode.Create))
+                                if ((DiskFileSystem.Default.FileExists(fileName) || m_fileMode == FileMode.Create))
                                 {
                                     OpenArchiveFile(fileName);
                                     m_CurrentVolumeNo = volumeNumber;
@@ -1214,7 +1218,7 @@ namespace ComponentPro.Compression
             }
             else
             {
-                if (m_Stream == null)
+                if (m_mainStream == null)
                     OpenArchiveFile(FileName);
             }
         }
@@ -1233,16 +1237,16 @@ namespace ComponentPro.Compression
         /// </summary>
         internal void GetItemsArray()
         {
-            m_ItemsHandler = null;
+            m_centralDirectory = null;
             do
             {
                 m_CurrentVolumeNo = 0;
                 SeekVolume(this.m_VolumeSettings.m_SkipEmptyLastVolume,
                     !this.m_VolumeSettings.m_SkipEmptyLastVolume, -1, -1);
-                m_ItemsHandler = CreateDataTransferHandler(m_Stream, false);
-                m_CurrentItemsHandler.FindEndOfCentralDir();
+                m_centralDirectory = ReadCentralDirectory(m_mainStream, false);
+                m_CurrentItemsHandler.LoadArchive();
                 DetermineSpanningType();
-            } while (!m_CurrentItemsHandler.FindEndOfCentralDir() &&
+            } while (!m_CurrentItemsHandler.LoadArchive() &&
                      (this.m_SpanningMode != ComponentPro.Compression.SpanningMode.None));
 
         }
@@ -1252,15 +1256,15 @@ namespace ComponentPro.Compression
             // An SFX archive is tried at volume 0 first. The last volume is tried only if that
             // fails.
             SeekVolume(true, false, 0, -1);
-            m_ItemsHandler = CreateDataTransferHandler(m_Stream, false);
-            if (!m_CurrentItemsHandler.FindEndOfCentralDir())
+            m_centralDirectory = ReadCentralDirectory(m_mainStream, false);
+            if (!m_CurrentItemsHandler.LoadArchive())
             {
                 do
                 {
                     m_CurrentVolumeNo = 0;
                     SeekVolume(false, true, -1, -1);
-                    m_ItemsHandler = CreateDataTransferHandler(m_Stream, false);
-                } while (!m_CurrentItemsHandler.FindEndOfCentralDir() &&
+                    m_centralDirectory = ReadCentralDirectory(m_mainStream, false);
+                } while (!m_CurrentItemsHandler.LoadArchive() &&
                          (this.m_SpanningMode != ComponentPro.Compression.SpanningMode.None));
             }
         }
@@ -1274,7 +1278,7 @@ namespace ComponentPro.Compression
         /// </summary>
         internal void DetermineSpanningType()
         {
-            if (m_CurrentItemsHandler.FindEndOfCentralDir() && m_CurrentItemsHandler.m_EndOfCentralDir.DiskNumber == 0)
+            if (m_CurrentItemsHandler.LoadArchive() && m_CurrentItemsHandler.endRecord.DiskNumber == 0)
                 m_SpanningMode = ComponentPro.Compression.SpanningMode.None;
             else
             {
@@ -1282,14 +1286,14 @@ namespace ComponentPro.Compression
                 string fn = FileName;
                 // The last disk number is the index of the last volume, so the volume before it is
                 // looked for. For example, 3 checks index 2.
-                ReformatCurrentVolumeFileNameBasedOnNameAndNumber(ref fn, (int)m_CurrentItemsHandler.m_EndOfCentralDir.DiskNumber - 1);
+                ReformatCurrentVolumeFileNameBasedOnNameAndNumber(ref fn, (int)m_CurrentItemsHandler.endRecord.DiskNumber - 1);
 
                 if (!DiskFileSystem.Default.FileExists(fn))
                 {
                     m_VolumeSettings.VolumeNumberInFileName = !m_VolumeSettings.VolumeNumberInFileName;
                     fn = FileName;
 
-                    ReformatCurrentVolumeFileNameBasedOnNameAndNumber(ref fn, (int)m_CurrentItemsHandler.m_EndOfCentralDir.DiskNumber - 1);
+                    ReformatCurrentVolumeFileNameBasedOnNameAndNumber(ref fn, (int)m_CurrentItemsHandler.endRecord.DiskNumber - 1);
                     if (!DiskFileSystem.Default.FileExists(fn))
                     {
                         m_VolumeSettings.VolumeNumberInFileName = !m_VolumeSettings.VolumeNumberInFileName;
@@ -1299,21 +1303,22 @@ namespace ComponentPro.Compression
             }
         }
 
-        internal override void OpenArchiveInFileSystem()
+        internal override void CreateFileStream()
         {
+            InitializeBuffers();
             // && binds tighter than ||, so an existing destination creates a new archive whatever
             // the file mode is.
-            if (m_FileMode == FileMode.Create || (m_FileMode == FileMode.OpenOrCreate && !DiskFileSystem.Default.FileExists(FileName) || m_DestArchiveUseExisting))
+            if (m_fileMode == FileMode.Create || (m_fileMode == FileMode.OpenOrCreate && !DiskFileSystem.Default.FileExists(FileName) || m_inMemoryArchive))
             {
-                if (m_DestArchiveUseExisting)
+                if (m_inMemoryArchive)
                 {
-                    m_Stream = new MemoryStream();
-                    m_ItemsHandler = CreateDataTransferHandler(m_Stream, true);
+                    m_mainStream = new MemoryStream();
+                    m_centralDirectory = ReadCentralDirectory(m_mainStream, true);
                 }
                 else
                 {
                     SeekVolume(m_VolumeSettings.m_SkipEmptyLastVolume, !m_VolumeSettings.m_SkipEmptyLastVolume, -1, -1);
-                    m_ItemsHandler = CreateDataTransferHandler(m_Stream, true);
+                    m_centralDirectory = ReadCentralDirectory(m_mainStream, true);
                 }
             }
             else
@@ -1327,12 +1332,12 @@ namespace ComponentPro.Compression
                     GetItemsArray();
                 // A damaged archive is opened anyway when OpenCorruptedArchives is set. Otherwise
                 // the file stream is closed, and a caller's stream is left open.
-                if (!m_CurrentItemsHandler.FindEndOfCentralDir() && !m_OpenCorruptedArchives)
+                if (!m_CurrentItemsHandler.LoadArchive() && !m_OpenCorruptedArchives)
                 {
-                    if (m_DestinationArchiveIsStream == false)
+                    if (m_isStreamCreated == false)
                     {
-                        m_Stream.Close();
-                        m_Stream = null;
+                        m_mainStream.Close();
+                        m_mainStream = null;
                     }
                     throw new ZipException(string.Format("Archive '{0}' is damaged.", FileName), ZipExceptionStatus.CannotOpenFile);
                 }
@@ -1340,15 +1345,15 @@ namespace ComponentPro.Compression
                 {
                     DetermineSpanningType();
 
-                    m_CurrentItemsHandler.GetItemsArray();
+                    m_CurrentItemsHandler.EnsureCentralDirectoryRead();
 
                     // Local extra fields are loaded only when an item asks for them, through
                     // CopyRelatedCentralDirExtraField.
                     for (int i = 0; i < m_CurrentItemsHandler.ItemsArray.Count; i++)
-                        ((ZipItem)m_CurrentItemsHandler.ItemsArray[i]).LocalHeaderExtraFieldsNeeded += On_GetLocalHeaderExtraFields;
+                        ((ZipEntry)m_CurrentItemsHandler.ItemsArray[i]).LocalHeaderExtraFieldsNeeded += On_GetLocalHeaderExtraFields;
                 }
             }
-            m_OpenArchive = true;
+            m_opened = true;
         }
 
         /// <summary>
@@ -1375,7 +1380,7 @@ namespace ComponentPro.Compression
 
             volumeFileName = eventArgs.VolumeFileName;
             // A missing file counts as a cancel unless the archive is being created.
-            cancel = eventArgs.Cancel || (!DiskFileSystem.Default.FileExists(volumeFileName) && (m_FileMode != FileMode.Create));
+            cancel = eventArgs.Cancel || (!DiskFileSystem.Default.FileExists(volumeFileName) && (m_fileMode != FileMode.Create));
         }
 
         internal virtual void OnDiskFull(int volumeNumber, ref string volumeFileName, ref bool cancel)
@@ -1409,11 +1414,11 @@ namespace ComponentPro.Compression
         public void SetFileComment(string archiveItemPath, string comment)
         {
             ValidatePath(archiveItemPath, "archiveItemPath");
-            ZipItem fileItem = (ZipItem)GetFileSystemItem(archiveItemPath);
+            ZipEntry fileItem = (ZipEntry)GetCentralDirItem(archiveItemPath);
             if (fileItem == null)
                 throw new FileSystemItemNotFoundException(this, archiveItemPath, true);
-            ThrowIfClosed();
-            ThrowIfReadOnlyOperation();
+            CheckOpened();
+            CheckReadOnlyMode();
             BeginUpdate();
             try
             {
@@ -1423,7 +1428,7 @@ namespace ComponentPro.Compression
                 if (!fileItem.IsModified)
                 {
                     fileItem.IsModified = true;
-                    fileItem.Operation = FileOperation.FileComment;
+                    fileItem.Operation = ItemOperation.Comment;
                 }
                 EndUpdate();
             }
@@ -1462,33 +1467,33 @@ namespace ComponentPro.Compression
 
         #endregion Methods
 
-        internal override string CreateDirectorySync(string directoryName, ProgressFileItem item, AsyncOperation asyncOp)
+        internal override string CreateDirectoryItem(string directoryName, ProgressFileItem item, AsyncOperation asyncOp)
         {
             // An existing directory name returns null and adds nothing.
-            directoryName = CheckCurDir(directoryName);
-            ZipItem fileInfo = (ZipItem)m_ItemsHandler.ItemsArray.Find(directoryName);
+            directoryName = BuildCurrentDirectoryPath(directoryName);
+            ZipEntry fileInfo = (ZipEntry)m_centralDirectory.ItemsArray.Find(directoryName);
             if (fileInfo != null)
                 return null;
             FileInfoBase sourceFileInfo = item != null ? item.SourceFileInfo : null;
             ArchiveItem archiveDir = new ArchiveItem(this);
             DateTime currentTime = DateTime.Now;
             // Times equal to DateTime.MinValue are replaced by the current time.
-            archiveDir.m_InternalCreationTime = (sourceFileInfo != null && sourceFileInfo.CreationTime != DateTime.MinValue) ?
+            archiveDir.m_creationTime = (sourceFileInfo != null && sourceFileInfo.CreationTime != DateTime.MinValue) ?
                 sourceFileInfo.CreationTime : currentTime;
-            archiveDir.SetLastWriteTimeInternal((sourceFileInfo != null && sourceFileInfo.LastWriteTime != DateTime.MinValue) ?
+            archiveDir.SetModificationTime((sourceFileInfo != null && sourceFileInfo.LastWriteTime != DateTime.MinValue) ?
                 sourceFileInfo.LastWriteTime : currentTime);
 
-            archiveDir.m_InternalLastAccessTime = (sourceFileInfo != null && sourceFileInfo.LastAccessTime != DateTime.MinValue) ?
+            archiveDir.m_lastAccessTime = (sourceFileInfo != null && sourceFileInfo.LastAccessTime != DateTime.MinValue) ?
                 sourceFileInfo.LastAccessTime : currentTime;
-            archiveDir.m_InternalAttributes = FileAttributes.Directory;
+            archiveDir.m_attributes = FileAttributes.Directory;
             archiveDir.UpdateFullName(directoryName);
-            archiveDir.m_InternalLength = 0;
+            archiveDir.m_length = 0;
             BeginUpdate();
-            fileInfo = new ZipItem();
-            m_ItemsHandler.ItemsArray.Add(fileInfo);
-            SetItemBackupDefaultValues(fileInfo, true);
-            fileInfo.SetData(archiveDir, m_StoreFileTime);
-            fileInfo.Operation = FileOperation.DirNew;
+            fileInfo = new ZipEntry();
+            m_centralDirectory.ItemsArray.Add(fileInfo);
+            InitializeItem(fileInfo, true);
+            fileInfo.UpdateProperties(archiveDir, m_StoreFileTime);
+            fileInfo.Operation = ItemOperation.Add;
             fileInfo.ExternalAttributes = FileAttributes.Directory;
             fileInfo.ProgressFileItem = item;
             EndUpdate();
@@ -1502,14 +1507,14 @@ namespace ComponentPro.Compression
         {
             int i = 0;
             ArchiveItemCollection items = new ArchiveItemCollection();
-            for (; i < m_ItemsHandler.ItemsArray.Count; i++)
+            for (; i < m_centralDirectory.ItemsArray.Count; i++)
             {
-                ArchiveItem fi = ((ZipItem)m_ItemsHandler.ItemsArray[i]).GetAsArchivedItem(this, null);
+                ArchiveItem fi = ((ZipEntry)m_centralDirectory.ItemsArray[i]).AsArchiveItem(this, null);
                 // Entries with an empty name are never listed. Matching ignores case and uses "/"
                 // as the separator.
                 if (fi.Name.Length > 0)
                 {
-                    if (searchCondition == null || searchCondition.Matches(fi, "/", MatchOptions.CaseInsensitive) == MatchResult.Success)
+                    if (searchCondition == null || searchCondition.Matches(fi, "/", MatchOptions.Default) == MatchResult.Yes)
                         items.Add(fi);
                 }
             }
@@ -1521,34 +1526,34 @@ namespace ComponentPro.Compression
         /// </summary>
         protected internal override long TransferDataFromFileToStreamSync(bool forComparison, ProgressFileItem currentProgressFileItem, Stream output, AsyncOperation asyncOp)
         {
-            ThrowIfClosed();
+            CheckOpened();
             // Reading cannot start inside an entry's compressed data.
             if (currentProgressFileItem.SourceOffset > 0)
                 throw new FileSystemNotSupportedException(string.Format("The '{0}' operation is not supported.", "Seek"));
             ArchiveItem sourceFile = currentProgressFileItem.SourceFileInfo as ArchiveItem;
             if (sourceFile == null)
                 throw new ArgumentException("Invalid ZIP file info.", "sourceFile");
-            ZipItem item = (ZipItem)GetFileSystemItem(sourceFile.FullName);
+            ZipEntry item = (ZipEntry)GetCentralDirItem(sourceFile.FullName);
             if (item == null)
                 throw new FileSystemItemNotFoundException(sourceFile);
-            m_Aborted = false;
+            m_canceled = false;
             uint lastDiskNumber;
-            if (m_CurrentItemsHandler.Zip64)
-                lastDiskNumber = m_CurrentItemsHandler.m_Zip64EndOfCentralDirLocator.TotalNumberOfDisks - 1;
+            if (m_CurrentItemsHandler.isZip64)
+                lastDiskNumber = m_CurrentItemsHandler.zip64Locator.TotalNumberOfDisks - 1;
             else
-                lastDiskNumber = m_CurrentItemsHandler.m_EndOfCentralDir.DiskNumber;
+                lastDiskNumber = m_CurrentItemsHandler.endRecord.DiskNumber;
             uint diskStartNumber = item.DiskStartNumber;
             SeekVolume(false, false, (int)diskStartNumber, (int)lastDiskNumber);
-            m_Stream.Position = item.RelativeLocalHeaderOffset;
-            long result = ArchiveFileData_Split(m_Stream, output, item, forComparison, currentProgressFileItem);
+            m_mainStream.Position = item.RelativeLocalHeaderOffset;
+            long result = ArchiveFileData_Split(m_mainStream, output, item, forComparison, currentProgressFileItem);
             // -1 from a skipped password is returned as is. -2 throws unless aborted or
             // ExtractCorruptedFiles is set.
-            if (result == -2 && !m_Aborted && !m_ExtractCorruptedFiles)
+            if (result == -2 && !m_canceled && !m_ExtractCorruptedFiles)
                 throw new ZipException("Invalid checksum. The archive is damaged.", ZipExceptionStatus.DecompressionFailed);
             return result;
         }
 
-        internal override void ThrowIfReadOnlyOperation()
+        internal override void CheckReadOnlyMode()
         {
             // An existing split or spanned archive can only be read.
             if (m_OpenedExistingArchive && m_SpanningMode != ComponentPro.Compression.SpanningMode.None)
@@ -1644,7 +1649,7 @@ namespace ComponentPro.Compression
             set
             {
                 m_CompressionLevelCurrent = value;
-                m_CompressionModeCurrent = Helper.CompressionModeFromCompressionLevel(value);
+                m_CompressionModeCurrent = ZipIntUtil.CalculateCompressionLevel(value);
                 UpdateCompressionMethod();
             }
         }
@@ -1681,7 +1686,7 @@ namespace ComponentPro.Compression
                 if (value > 9)
                     throw new ZipException("Invalid compression mode.", ZipExceptionStatus.InvalidOperation);
                 m_CompressionModeCurrent = value;
-                m_CompressionLevelCurrent = Helper.CompressionLevelFromCompressionMode(value);
+                m_CompressionLevelCurrent = ZipIntUtil.CompressionLevelFromCompressionMode(value);
                 UpdateCompressionMethod();
             }
         }
@@ -1765,12 +1770,12 @@ namespace ComponentPro.Compression
         /// </summary>
         public Zip()
         {
-            m_ItemsHandler = null;
-            m_Stream = null;
+            m_centralDirectory = null;
+            m_mainStream = null;
             // The level setter may set Store, but the method is set to 8 (Deflate) below in any
             // case.
             this.CompressionLevel = ComponentPro.Compression.CompressionLevel.Medium;
-            m_OpenArchive = false;
+            m_opened = false;
             m_ExtractCorruptedFiles = false;
             m_OpenCorruptedArchives = true;
             m_SpanningMode = ComponentPro.Compression.SpanningMode.None;
@@ -1803,6 +1808,7 @@ namespace ComponentPro.Compression
             if (this.SpanningMode != ComponentPro.Compression.SpanningMode.None && m_AppendSfxToArchiveLen > 0 && m_OpenedExistingArchive)
                 m_AppendSfxToArchiveLen = 0;
             base.Close();
+            ReleaseBuffers(true);
             // After a new multi-volume archive is closed, its last volume is renamed to the final
             // archive name. File.Move throws IOException if that name exists.
             if (this.SpanningMode != ComponentPro.Compression.SpanningMode.None
@@ -1812,7 +1818,7 @@ namespace ComponentPro.Compression
             {
                 string tempFileName = sFileNameTemp;
                 ReformatCurrentVolumeFileNameBasedOnNameAndNumber(ref tempFileName, -1);
-                ArchiverBase.AdjustFileAttributesBeforeDelete(tempFileName);
+                AdjustFileAttributesBeforeDelete(tempFileName);
                 System.IO.File.Move(m_CurrentVolumeFileName, tempFileName);
                 m_CurrentVolumeFileName = tempFileName;
             }
@@ -1830,25 +1836,25 @@ namespace ComponentPro.Compression
         {
             // An open archive is reported valid without checking. A closed one is opened
             // exclusively for reading, and the handler is always dropped afterwards.
-            if (!m_OpenArchive)
+            if (!m_opened)
             {
                 if (DiskFileSystem.Default.FileExists(FileName))
                 {
-                    m_Stream = new FileStream(FileName, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
+                    m_mainStream = new FileStream(FileName, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
                     try
                     {
-                        m_ItemsHandler = CreateDataTransferHandler(m_Stream, false);
+                        m_centralDirectory = ReadCentralDirectory(m_mainStream, false);
                         // OpenCorruptedArchives is cleared during the check and restored in
                         // finally.
                         bool oldOpenCorrArc = m_OpenCorruptedArchives;
                         m_OpenCorruptedArchives = false;
                         try
                         {
-                            if (m_CurrentItemsHandler.FindEndOfCentralDir())
+                            if (m_CurrentItemsHandler.LoadArchive())
                                 return true;
                             try
                             {
-                                m_CurrentItemsHandler.GetItemsArray();
+                                m_CurrentItemsHandler.EnsureCentralDirectoryRead();
                                 return true;
                             }
                             catch
@@ -1859,13 +1865,13 @@ namespace ComponentPro.Compression
                         finally
                         {
                             m_OpenCorruptedArchives = oldOpenCorrArc;
-                            m_ItemsHandler = null;
+                            m_centralDirectory = null;
                         }
                     }
                     finally
                     {
-                        m_Stream.Close();
-                        m_Stream = null;
+                        m_mainStream.Close();
+                        m_mainStream = null;
                     }
                 }
                 return false;
@@ -1876,19 +1882,19 @@ namespace ComponentPro.Compression
         /// <summary>
         /// Updates the properties of the archive entry at the given path from the given <see cref="FileInfoBase" /> instance.
         /// </summary>
-        internal override void SetFileAttributesDirect(FileInfoBase fileInfo, string path)
+        internal override void UpdateItemInfo(FileInfoBase fileInfo, string path)
         {
-            ZipItem file = (ZipItem)GetFileSystemItem(path);
+            ZipEntry file = (ZipEntry)GetCentralDirItem(path);
             if (file == null)
                 throw new ComponentPro.IO.FileSystemItemNotFoundException(this, path, fileInfo.IsFile);
             BeginUpdate();
             try
             {
-                file.SetData(fileInfo, m_StoreFileTime);
+                file.UpdateProperties(fileInfo, m_StoreFileTime);
                 if (!file.IsModified)
                 {
                     file.IsModified = true;
-                    file.Operation = FileOperation.FileNameChanged;
+                    file.Operation = ItemOperation.LastWriteTime;
                 }
                 EndUpdate();
             }
@@ -1906,20 +1912,20 @@ namespace ComponentPro.Compression
         /// <param name="lastWriteTime">The last write date and time that is applied.</param>
         protected internal override void SetLastWriteTimeSync(string path, DateTime lastWriteTime, AsyncOperation asyncOp)
         {
-            ThrowIfClosed();
-            ZipItem file = (ZipItem)GetFileSystemItem(path);
+            CheckOpened();
+            ZipEntry file = (ZipEntry)GetCentralDirItem(path);
             if (file == null)
                 throw new FileSystemItemNotFoundException(path);
             BeginUpdate();
             try
             {
-                file.SetLastWriteTimeInternal(lastWriteTime);
+                file.UpdateLastWriteTime(lastWriteTime);
                 if (!file.IsModified)
                 {
                     file.IsModified = true;
                     // Metadata-only changes are recorded as FileNameChanged, the same as
-                    // SetFileAttributesDirect.
-                    file.Operation = FileOperation.FileNameChanged;
+                    // UpdateItemInfo.
+                    file.Operation = ItemOperation.LastWriteTime;
                 }
                 EndUpdate();
             }
@@ -1947,26 +1953,27 @@ namespace ComponentPro.Compression
             if (this.SpanningMode != ComponentPro.Compression.SpanningMode.None)
                 throw new ZipException("Multi-volume archive is not allowed for creating/opening archive in stream.", ZipExceptionStatus.InvalidOperation);
             Close();
-            m_DestinationArchiveIsStream = true;
+            InitializeBuffers();
+            m_isStreamCreated = true;
             // Creating truncates the caller's stream.
             if (create)
                 stream.SetLength(0);
-            m_ItemsHandler = CreateDataTransferHandler(stream, create);
-            m_Stream = stream;
+            m_centralDirectory = ReadCentralDirectory(stream, create);
+            m_mainStream = stream;
             if (create)
             {
                 // A new archive starts as just an end-of-central-directory record.
-                this.m_CurrentItemsHandler.WriteEndOfCentralDir(true);
+                this.m_CurrentItemsHandler.FinishSave(true);
             }
             else
             {
-                this.m_CurrentItemsHandler.GetItemsArray();
+                this.m_CurrentItemsHandler.EnsureCentralDirectoryRead();
             }
             for (int i = 0; i < m_CurrentItemsHandler.ItemsArray.Count; i++)
-                ((ZipItem)m_CurrentItemsHandler.ItemsArray[i]).LocalHeaderExtraFieldsNeeded += On_GetLocalHeaderExtraFields;
+                ((ZipEntry)m_CurrentItemsHandler.ItemsArray[i]).LocalHeaderExtraFieldsNeeded += On_GetLocalHeaderExtraFields;
 
-            m_OpenArchive = true;
-            m_ArchivePath = "/";
+            m_opened = true;
+            m_curDir = "/";
         }
 
         /// <summary>
@@ -1984,13 +1991,13 @@ namespace ComponentPro.Compression
             if (this.SpanningMode != ComponentPro.Compression.SpanningMode.None)
                 throw new ZipException("Making SFX in conjunction with spanning mode enabled is not allowed.", ZipExceptionStatus.InvalidOperation);
             if (InUpdate)
-                FlushUpdate();
+                CommitUpdate();
             // Position 0 after flushing is taken to mean the archive is unmodified since it was
             // opened.
-            if (m_Stream.Position != 0)
+            if (m_mainStream.Position != 0)
                 throw new ZipException("Archive has been modified. To make an SFX archive, please make sure the archive has not been modified since it's opened.", ZipExceptionStatus.InvalidOperation);
 
-            Stream srcStm = m_Stream;
+            Stream srcStm = m_mainStream;
             Stream archiveStm = null;
             Stream sfxStm = null;
             try
@@ -1998,18 +2005,18 @@ namespace ComponentPro.Compression
                 archiveStm = new FileStream(SfxStubFileName, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
                 sfxStm = new FileStream(sfxFileName, FileMode.Create);
                 bool alreadySfx;
-                if (m_OpenArchive)
+                if (m_opened)
                 {
-                    srcStm = m_Stream;
-                    alreadySfx = m_CurrentItemsHandler.IsArchiveSfx();
+                    srcStm = m_mainStream;
+                    alreadySfx = m_CurrentItemsHandler.SfxStubExists();
                 }
                 else
                 {
                     // Create another pair of stream and handler to avoid destroying current opened archive...
                     srcStm = new FileStream(FileName, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
-                    ZipDataTransferHandler srcHandler = (ZipDataTransferHandler)CreateDataTransferHandler(srcStm, false);
-                    srcHandler.GetItemsArray();
-                    alreadySfx = srcHandler.IsArchiveSfx();
+                    ArchiveInfo srcHandler = (ArchiveInfo)ReadCentralDirectory(srcStm, false);
+                    srcHandler.EnsureCentralDirectoryRead();
+                    alreadySfx = srcHandler.SfxStubExists();
                     srcStm.Position = 0;
                 }
                 if (alreadySfx)
@@ -2018,19 +2025,19 @@ namespace ComponentPro.Compression
                 SaveProgressEventArgs e = new SaveProgressEventArgs(AsyncOperation, SaveProgressState.SaveArchive, archiveStm.Length + srcStm.Length);
                 // The stub is written first and the archive bytes after it. The end record is then
                 // reread and rewritten from the combined file.
-                Utils.CopyStream(archiveStm, sfxStm, archiveStm.Length, m_FileTransferStreamBufferSize, this, e);
+                ZipUtil.CopyStream(archiveStm, sfxStm, archiveStm.Length, m_saveProgress, this, e);
 
                 long pos = srcStm.Position;
-                Utils.CopyStream(srcStm, sfxStm, srcStm.Length, m_FileTransferStreamBufferSize, this, e);
+                ZipUtil.CopyStream(srcStm, sfxStm, srcStm.Length, m_saveProgress, this, e);
                 srcStm.Position = pos;
-                ZipDataTransferHandler sfxArchive = ((ZipDataTransferHandler)CreateDataTransferHandler(sfxStm, false));
-                sfxArchive.GetItemsArray();
-                sfxArchive.WriteEndOfCentralDir(false);
+                ArchiveInfo sfxArchive = ((ArchiveInfo)ReadCentralDirectory(sfxStm, false));
+                sfxArchive.EnsureCentralDirectoryRead();
+                sfxArchive.FinishSave(false);
             }
             finally
             {
                 // The source stream is closed only when it was opened here.
-                if (!m_OpenArchive)
+                if (!m_opened)
                     srcStm.Close();
                 archiveStm.Close();
                 sfxStm.Close();
@@ -2042,20 +2049,20 @@ namespace ComponentPro.Compression
         /// </summary>
         public bool TestPassword(string fileName, string password)
         {
-            ThrowIfClosed();
-            ZipItem file = (ZipItem)(this.GetFileSystemItem(fileName));
+            CheckOpened();
+            ZipEntry file = (ZipEntry)(this.GetCentralDirItem(fileName));
             if (file == null)
                 throw new FileSystemItemNotFoundException(this, fileName, true);
             // Unencrypted entries always pass. For encrypted ones, the header right after the
             // local header is checked.
-            if (file.IsFlagDefined(0x00))
+            if (file.DecodeBit(0x00))
             {
-                PkzipClassicManaged pkzipClassEncryption = ZipCryptoFactory.Create(file.EncryptionAlgorithm, file);
-                pkzipClassEncryption.SetCryptoMode(CryptoMode.Decryption, file);
-                m_Stream.Position = file.RelativeLocalHeaderOffset;
-                m_Stream.Seek(file.CalculateLocalHeaderLength(), SeekOrigin.Current);
+                EntryCipher pkzipClassEncryption = EncryptorFactory.Create(file.EncryptionAlgorithm, file);
+                pkzipClassEncryption.Initialize(EncryptMode.Decrypt, file);
+                m_mainStream.Position = file.RelativeLocalHeaderOffset;
+                m_mainStream.Seek(file.GetLocalHeaderTotalLen(), SeekOrigin.Current);
                 pkzipClassEncryption.SetPassword(password);
-                pkzipClassEncryption.ReadPkzipHeader(m_Stream, m_Stream.Position);
+                pkzipClassEncryption.ReadHeader(m_mainStream, m_mainStream.Position);
                 return pkzipClassEncryption.CheckPassword(password, file);
             }
             return true;
@@ -2088,7 +2095,7 @@ namespace ComponentPro.Compression
             bool oldOpenCorruptedArchives;
             string targetArchivePath;
             string tempFileName = string.Empty;
-            if (m_OpenArchive)
+            if (m_opened)
                 throw new ZipException("Archive is open.", ZipExceptionStatus.InvalidOperation);
             // Validate output file
             targetArchivePath = outputFileName;
@@ -2139,12 +2146,12 @@ namespace ComponentPro.Compression
                 {
                     for (int i = 0; i < this.m_CurrentItemsHandler.ItemsArray.Count; i++)
                     {
-                        var item = (ZipItem)(m_CurrentItemsHandler.ItemsArray[i]);
+                        var item = (ZipEntry)(m_CurrentItemsHandler.ItemsArray[i]);
                         if ((item.ExternalAttributes & FileAttributes.Directory) != 0)
                             newZip.m_CurrentItemsHandler.ItemsArray.Add(item);
                         else
                         {
-                            var fi = item.GetAsArchivedItem(this, null);
+                            var fi = item.AsArchiveItem(this, null);
 
                             tempStream.SetLength(0);
                             try
@@ -2178,7 +2185,7 @@ namespace ComponentPro.Compression
             }
             if (outputFileName == "")
             {
-                ArchiverBase.AdjustFileAttributesBeforeDelete(FileName);
+                AdjustFileAttributesBeforeDelete(FileName);
                 System.IO.File.Copy(tempFileName, FileName, false);
             }
 

@@ -253,7 +253,7 @@ namespace ComponentPro.Compression
 			m_length = fileSize;
 			if(modificationTime != DateTime.MinValue)
 			{
-				Utility.ToDosDateTime(modificationTime, out m_dosDate, out m_dosTime);
+				ZipUtil.ToDosDateTime(modificationTime, out m_dosDate, out m_dosTime);
 			}
 			else
 			{
@@ -277,7 +277,7 @@ namespace ComponentPro.Compression
 			DateTime modificationDateTime = DateTime.MinValue;
 			// The packed value holds the date in the high 16 bits and the time in the low 16 bits.
 			// LastWriteTime rebuilds it with the same layout.
-			uint msdos = Utility.ToDosDateTime(modificationDateTime);
+			uint msdos = ZipUtil.ToDosDateTime(modificationDateTime);
 			m_dosDate = (ushort)(msdos >> 16);
 			m_dosTime = (ushort)(msdos & 0xffff);
 			m_modificationTime = modificationDateTime;
@@ -380,7 +380,7 @@ namespace ComponentPro.Compression
 			// The separator index is kept in step with m_fullName so Name can cut after the last
 			// separator. The separators come from the owning file system, so it must not be null
 			// here.
-			m_fullName = FileSystemPath.NormalizePath(newFullName, FileSystemPath.DefaultDirectorySeparators, false, OptionValue.True, OptionValue.False);
+			m_fullName = FileSystemPath.NormalizePath(newFullName, FileSystemPath.DefaultDirectorySeparators, false, OptionValue.Yes, OptionValue.No);
 			m_lastSeparatorIndex = m_fullName.LastIndexOfAny(m_fileSystem.DirectorySeparators);
 		}
 
@@ -402,7 +402,7 @@ namespace ComponentPro.Compression
 				{
 					return DateTime.MinValue;
 				}
-				return Utility.FromDosDateTime((((uint)m_dosDate) << 16) | m_dosTime);
+				return ZipUtil.FromDosDateTime((((uint)m_dosDate) << 16) | m_dosTime);
 			}
 		}
 
@@ -414,7 +414,7 @@ namespace ComponentPro.Compression
 		{
 			// The DOS fields are updated as well, so code reading the packed value sees the same
 			// time.
-			Utility.ToDosDateTime(newDateTime, out m_dosDate, out m_dosTime);
+			ZipUtil.ToDosDateTime(newDateTime, out m_dosDate, out m_dosTime);
 			m_modificationTime = newDateTime;
 			ModificationDateTimeSet = true;
 		}
@@ -528,7 +528,7 @@ namespace ComponentPro.Compression
 				}
 				else
 				{
-					((ArchiverBase)m_fileSystem).ApplyItemProperties(source, FullName);
+					((ArchiverBase)m_fileSystem).UpdateItemInfo(source, FullName);
 				}
 			}
 		}
@@ -554,7 +554,7 @@ namespace ComponentPro.Compression
 		protected internal override bool RefreshSync(AsyncOperation asyncOp)
 		{
 			// A null result leaves every field unchanged and returns false.
-			ArchiveItem info = (ArchiveItem)m_fileSystem.GetItemInfoSync(FullName, GetItemInfoParts.AllItems, null);
+			ArchiveItem info = (ArchiveItem)m_fileSystem.GetItemInfoSync(FullName, GetItemInfoParts.All, null);
 			if(info == null) return false;
 
 			m_attributes = info.m_attributes;

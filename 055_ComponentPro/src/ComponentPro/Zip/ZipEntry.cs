@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.IO;
 using System.Text;
 
@@ -12,7 +12,7 @@ namespace ComponentPro.Zip
    /// may or may not be loaded. The entries are also used to build new zip archives from the scratch.
    /// </summary>
    [CLSCompliant(true)]
-   internal class ZipEntry : ArchiveEntry
+   internal class ZipEntry : CentralDirectoryItem
    {
       #region Enums
 
@@ -85,10 +85,10 @@ namespace ComponentPro.Zip
       private int streamPosition = 0;
       private EncryptionAlgorithm encryptionAlgorithm;
       private byte compressionMode;
-      private GeneralDataDescriptor dataDescriptor;
+      private Zip64Ext dataDescriptor;
       private byte bitFlags;
       private ProgressFileItem progressFileItem;
-      private IArchiveOperation operation;
+      private ItemOperation operation;
       private System.DateTime lastModificationMinute;
 
       private System.EventHandler eventItemNameChanged;
@@ -181,8 +181,8 @@ namespace ComponentPro.Zip
          get
          {
             if (!string.IsNullOrEmpty(oldName))
-               return FileSystemPath.HostToSystemName(oldName, FileSystemPath.DefaultDirectorySeparators,
-                  false, OptionValue.Yes, ComponentPro.OptionValue.Auto);
+               return FileSystemPath.NormalizePath(oldName, FileSystemPath.DefaultDirectorySeparators,
+                  false, OptionValue.Yes, ComponentPro.OptionValue.No);
             return oldName;
          }
       }
@@ -190,7 +190,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets or sets the item's name.
       /// </summary>
-      public string OldName
+      public override string OldName
       {
          get
          {
@@ -204,7 +204,7 @@ namespace ComponentPro.Zip
 
       #endregion
 
-      #region ArchiveEntry Members
+      #region CentralDirectoryItem Members
 
       /// <summary>
       /// Clears the item. Removes all items from the collection.
@@ -248,7 +248,7 @@ namespace ComponentPro.Zip
       /// Copies the item.
       /// </summary>
       /// <returns>The new item.</returns>
-      public override ArchiveEntry Clone()
+      public override CentralDirectoryItem Clone()
       {
          ZipEntry newItem = new ZipEntry();
          newItem.signature = this.signature;
@@ -280,7 +280,7 @@ namespace ComponentPro.Zip
          newItem.relativeCentralDirectoryOffset = this.relativeCentralDirectoryOffset;
          newItem.bitFlags = this.bitFlags;
          if (this.dataDescriptor != null)
-            newItem.dataDescriptor = (GeneralDataDescriptor)dataDescriptor.Clone();
+            newItem.dataDescriptor = (Zip64Ext)dataDescriptor.Clone();
          return newItem;
       }
 
@@ -342,11 +342,11 @@ namespace ComponentPro.Zip
          {
             string name = ComponentPro.IO.FileSystemPath.GetFileName(systemFileName,
                ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators);
-            archiveItem.Path = ComponentPro.IO.FileSystemPath.Combine(parentDirectory, name,
-               ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators);
+            archiveItem.UpdateFullName(ComponentPro.IO.FileSystemPath.Combine(parentDirectory, name,
+               ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators));
          }
          archiveItem.CompressedLength = this.CompressedSize;
-         archiveItem.UncompressedLength = this.UncompressedSize;
+         archiveItem.m_length = this.UncompressedSize;
          // The compression rate is a percentage saved: 400 compressed bytes of 1000 gives 60.
          // Empty items report 100, and expansion is clamped to 0.
          if (archiveItem.Length > 0)
@@ -356,33 +356,33 @@ namespace ComponentPro.Zip
          if (archiveItem.CompressionRate < 0)
             archiveItem.CompressionRate = 0;
          archiveItem.Encrypted = this.DecodeBit(0);
-         archiveItem.LastWriteTimeDate = this.LastModificationDate;
-         archiveItem.LastWriteTimeTime = this.LastModificationTime;
+         archiveItem.m_dosDate = this.LastModificationDate;
+         archiveItem.m_dosTime = this.LastModificationTime;
          // The DOS date goes in the high 16 bits and the time in the low 16 bits, matching the
          // packed DOS timestamp.
          uint dostime = (uint)(this.LastModificationDate << 16) | (uint)this.LastModificationTime;
-         archiveItem.LastWriteTime = Dos.ConvertDosDateTimeToDateTime(dostime);
+         archiveItem.SetModificationTime(ZipUtil.FromDosDateTime(dostime));
 
          CompressorExtraFieldNTFSTimes ntfsExtraField =
-            this.ExtraFields.GetExtraField(CompressorExtraFieldType.WindowsFileTimes) as CompressorExtraFieldNTFSTimes;
+            this.ExtraFields.GetExtraField(ExtraFieldType.NtfsExtInfo) as CompressorExtraFieldNTFSTimes;
          // NTFS times have 100 ns precision and replace the 2-second DOS time when present.
          if (ntfsExtraField != null)
          {
-            archiveItem.CreationTime = DateTime.FromFileTime(ntfsExtraField.FileCreationTime);
-            archiveItem.LastAccessTime = DateTime.FromFileTime(ntfsExtraField.FileLastAccessTime);
-            archiveItem.LastWriteTime = DateTime.FromFileTime(ntfsExtraField.FileModificationTime);
+            archiveItem.m_creationTime = DateTime.FromFileTime(ntfsExtraField.FileCreationTime);
+            archiveItem.m_lastAccessTime = DateTime.FromFileTime(ntfsExtraField.FileLastAccessTime);
+            archiveItem.SetModificationTime(DateTime.FromFileTime(ntfsExtraField.FileModificationTime));
             archiveItem.ModificationDateTimeSet = true;
          }
          else
          {
             // Without NTFS times, every timestamp falls back to the DOS last-write time.
-            archiveItem.LastAccessTime = archiveItem.LastWriteTime;
-            archiveItem.CreationTime = archiveItem.LastWriteTime;
-            archiveItem.LastAccessTime = archiveItem.LastWriteTime;
+            archiveItem.m_lastAccessTime = archiveItem.LastWriteTime;
+            archiveItem.m_creationTime = archiveItem.LastWriteTime;
+            archiveItem.m_lastAccessTime = archiveItem.LastWriteTime;
          }
 
          archiveItem.Checksum = this.CRC32;
-         archiveItem.Attributes = this.ExternalAttributes;
+         archiveItem.m_attributes = this.ExternalAttributes;
          archiveItem.Comment = this.Comment;
          archiveItem.EncryptionAlgorithm = this.EncryptionAlgorithm;
 
@@ -397,13 +397,13 @@ namespace ComponentPro.Zip
       public virtual void UpdateProperties(ComponentPro.Compression.ArchiveItem item, 
          bool setExtendedTimes)
       {
-         this.lastModificationTime = item.LastWriteTimeTime;
-         this.lastModificationDate = item.LastWriteTimeDate;
+         this.lastModificationTime = item.m_dosTime;
+         this.lastModificationDate = item.m_dosDate;
          this.UncompressedSize = item.Length;
          if (setExtendedTimes)
          {
             CompressorExtraFieldNTFSTimes ntfsExtraField =
-               this.ExtraFields.GetExtraField(CompressorExtraFieldType.WindowsFileTimes) as CompressorExtraFieldNTFSTimes;
+               this.ExtraFields.GetExtraField(ExtraFieldType.NtfsExtInfo) as CompressorExtraFieldNTFSTimes;
             if (ntfsExtraField != null)
             {
                ntfsExtraField.FileCreationTime = item.CreationTime.ToFileTime();
@@ -430,13 +430,13 @@ namespace ComponentPro.Zip
       public virtual void UpdateLastWriteTime(System.DateTime dateTime)
       {
          ushort day, time;
-         Dos.ConvertDateTimeToDosTime(dateTime, out day, out time);
+         ZipUtil.ToDosDateTime(dateTime, out day, out time);
          this.lastModificationDate = day;
          this.lastModificationTime = time;
          // The DOS time is always updated. When an NTFS field exists only its modification time
          // changes; otherwise a new field uses this time for all three values.
          CompressorExtraFieldNTFSTimes ntfsExtraField =
-               this.ExtraFields.GetExtraField(CompressorExtraFieldType.WindowsFileTimes) as CompressorExtraFieldNTFSTimes;
+               this.ExtraFields.GetExtraField(ExtraFieldType.NtfsExtInfo) as CompressorExtraFieldNTFSTimes;
          if (ntfsExtraField != null)
          {
             ntfsExtraField.FileModificationTime = dateTime.ToFileTime();
@@ -461,7 +461,7 @@ namespace ComponentPro.Zip
          TimeSpan fileSystemFixupTime = FileSystem.CalculateTimeDiff(item.FileSystem, null);
          System.DateTime updatedLastWriteTime = item.LastWriteTime + fileSystemFixupTime;
          ushort day, time;
-         Dos.ConvertDateTimeToDosTime(updatedLastWriteTime, out day, out time);
+         ZipUtil.ToDosDateTime(updatedLastWriteTime, out day, out time);
          this.lastModificationTime = time;
          this.lastModificationDate = day;
          this.UncompressedSize = item.Length;
@@ -470,7 +470,7 @@ namespace ComponentPro.Zip
             System.DateTime updatedLastAccessTime = item.LastAccessTime + fileSystemFixupTime;
             System.DateTime updatedCreationTime = item.CreationTime + fileSystemFixupTime;
             CompressorExtraFieldNTFSTimes ntfsExtraField =
-               this.ExtraFields.GetExtraField(CompressorExtraFieldType.WindowsFileTimes) as CompressorExtraFieldNTFSTimes;
+               this.ExtraFields.GetExtraField(ExtraFieldType.NtfsExtInfo) as CompressorExtraFieldNTFSTimes;
             if (ntfsExtraField != null)
             {
                ntfsExtraField.FileCreationTime = updatedCreationTime.ToFileTime();
@@ -501,26 +501,27 @@ namespace ComponentPro.Zip
          ZipLocalHeader localHeader = new ZipLocalHeader();
          // 0x04034B50 is the local file header signature.
          localHeader.Signature = 0x04034B50;
-         localHeader.ExtractVersion = this.extractVersion;
-         localHeader.GeneralPurposeFlag = this.generalPurposeFlag;
-         localHeader.CompressionMethod = this.compressionMethod;
-         localHeader.LastModificationTime = this.LastModificationTime;
-         localHeader.LastModificationDate = this.LastModificationDate;
-         localHeader.Crc32 = this.CRC32;
+         localHeader.VersionNeededToExtract = this.extractVersion;
+         localHeader.Flags = this.generalPurposeFlag;
+         localHeader.Method = this.compressionMethod;
+         localHeader.DateAndTime = this.LastModificationTime;
+         localHeader.DateAndTime2 = this.LastModificationDate;
+         localHeader.Checksum = this.CRC32;
          localHeader.CompressedSize = this.compressedSize;
          localHeader.UncompressedSize = this.uncompressedSize;
-         localHeader.NameLength = this.NameLength;
-         localHeader.ExtraFieldsLength = this.ExtraFields.GetTotalSize(ExtraFieldType.LocalHeader);
+         localHeader.FileNameLength = this.NameLength;
+         localHeader.ExtraDataLength = this.ExtraFields.GetTotalSize(ExtraFieldLocation.LocalHeader);
          return localHeader;
       }
 
       /// <summary>
-      /// Get the item's local header length.
+      /// Get the item's local header length, with the name and the extra fields that follow the fixed part: the
+      /// archiver skips this many bytes to reach the item's data.
       /// </summary>
       /// <returns>The item's local header length.</returns>
-      public int GetLocalHeaderLength()
+      public override int GetLocalHeaderLength()
       {
-         return ZipLocalHeader.GetLength();
+         return this.GetLocalHeaderTotalLen();
       }
 
       /// <summary>
@@ -528,10 +529,10 @@ namespace ComponentPro.Zip
       /// </summary>
       /// <param name="stream">The stream to write the header to.</param>
       /// <param name="position">The offset to write the header at.</param>
-      public void WriteLocalHeader(System.IO.Stream stream, int position)
+      public override void WriteLocalHeader(System.IO.Stream stream, int position)
       {
          // The position is an offset into the header byte array, not into the stream.
-         stream.Write(this.GetLocalHeader().GetBytes(), position, ZipLocalHeader.GetLength());
+         stream.Write(this.GetLocalHeader().ToByteArray(), position, ZipLocalHeader.GetLength());
       }
 
       /// <summary>
@@ -545,12 +546,12 @@ namespace ComponentPro.Zip
          this.UpdateExtraFields();
          // The name is compared by character count, which matches the header byte count only for
          // single-byte names. The extra fields are not compared.
-         if ((itemName.Length == header.NameLength) && (header.Signature == 0x04034B50) &&
-            (header.Crc32 == this.CRC32) && (header.ExtractVersion == this.extractVersion) &&
-            (header.GeneralPurposeFlag == this.generalPurposeFlag) &&
-            (header.CompressionMethod == this.compressionMethod) &&
-            (header.LastModificationTime == this.LastModificationTime) &&
-            (header.LastModificationDate == this.LastModificationDate) &&
+         if ((itemName.Length == header.FileNameLength) && (header.Signature == 0x04034B50) &&
+            (header.Checksum == this.CRC32) && (header.VersionNeededToExtract == this.extractVersion) &&
+            (header.Flags == this.generalPurposeFlag) &&
+            (header.Method == this.compressionMethod) &&
+            (header.DateAndTime == this.LastModificationTime) &&
+            (header.DateAndTime2 == this.LastModificationDate) &&
             (header.CompressedSize == this.compressedSize) &&
             (header.UncompressedSize == this.uncompressedSize))
             return true;
@@ -564,7 +565,7 @@ namespace ComponentPro.Zip
       /// <param name="position">The position to write the data descriptor at.</param>
       public void WriteDataDescriptor(System.IO.Stream stream, long position)
       {
-         this.dataDescriptor = GeneralDataDescriptor.Create(stream, position, (this.ExtraFields.Zip64ExtraField != null));
+         this.dataDescriptor = Zip64Ext.Deserialize(stream, position, (this.ExtraFields.Zip64ExtraField != null));
       }
 
       /// <summary>
@@ -575,7 +576,7 @@ namespace ComponentPro.Zip
       public void UpdateDataDescriptor(System.IO.Stream stream, long position)
       {
          if (this.dataDescriptor != null)
-            this.dataDescriptor.Update(stream, position);
+            this.dataDescriptor.Serialize(stream, position);
       }
 
       /// <summary>
@@ -647,13 +648,13 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets or sets the item's file name.
       /// </summary>
-      public string Name
+      public override string Name
       {
          get
          {
             this.UpdateExtraFields();
             ZipExtraFieldUnicodePath unicodePathExtraField = 
-               (ZipExtraFieldUnicodePath)this.ExtraFields.GetExtraField(CompressorExtraFieldType.InfoZipUnicodePath);
+               (ZipExtraFieldUnicodePath)this.ExtraFields.GetExtraField(ExtraFieldType.CustomExtInfo);
             // The Info-ZIP Unicode path field, when present, takes precedence over the raw header
             // name.
             if (unicodePathExtraField != null)
@@ -667,7 +668,7 @@ namespace ComponentPro.Zip
             if ((this.name.Length != value.Length) || (string.CompareOrdinal(this.name, value) != 0))
             {
                ZipExtraFieldUnicodePath unicodePathExtraField = 
-                  (ZipExtraFieldUnicodePath)this.ExtraFields.GetExtraField(CompressorExtraFieldType.InfoZipUnicodePath);
+                  (ZipExtraFieldUnicodePath)this.ExtraFields.GetExtraField(ExtraFieldType.CustomExtInfo);
                if (unicodePathExtraField != null)
                   unicodePathExtraField.FileName = value;
                this.oldName = this.name;
@@ -693,14 +694,14 @@ namespace ComponentPro.Zip
       /// host path format as well, e.g. use the forward slash path separators.
       /// The <b>Name</b> property does not remove the leading slash.
       /// </remarks>
-      public string SystemFileName
+      public override string SystemFileName
       {
          get
          {
             string itemName = this.Name;
             if (!string.IsNullOrEmpty(itemName))
-               return FileSystemPath.HostToSystemName(itemName, FileSystemPath.DefaultDirectorySeparators,
-                  false, OptionValue.Yes, ComponentPro.OptionValue.Auto);
+               return FileSystemPath.NormalizePath(itemName, FileSystemPath.DefaultDirectorySeparators,
+                  false, OptionValue.Yes, ComponentPro.OptionValue.No);
             return itemName;
          }
          set
@@ -755,7 +756,7 @@ namespace ComponentPro.Zip
          if (this.IsLocalHeaderExtraFieldIsCorrupted)
             extraFieldsLength = this.localHeaderExtraFieldsLengthBeforeCorruption;
          else
-            extraFieldsLength = this.ExtraFields.GetTotalSize(ExtraFieldType.LocalHeader);
+            extraFieldsLength = this.ExtraFields.GetTotalSize(ExtraFieldLocation.LocalHeader);
          // For example, a 30-byte fixed header plus a 10-byte name plus 20 bytes of extra fields
          // is 60 bytes before the file data.
          return ZipLocalHeader.GetLength() + this.NameLength + extraFieldsLength;
@@ -764,7 +765,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Value indicating whether the entry needs destroying its stream.
       /// </summary>
-      public bool NeedDestroyStream
+      public override bool NeedDestroyStream
       {
          get
          {
@@ -779,7 +780,7 @@ namespace ComponentPro.Zip
          }
       }
 
-      public int StreamPosition
+      public override int StreamPosition
       {
          get
          {
@@ -824,7 +825,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// The associated progress item.
       /// </summary>
-      public ProgressFileItem ProgressFileItem
+      public override ProgressFileItem ProgressFileItem
       {
          get
          {
@@ -839,7 +840,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// The operation performing item's processing.
       /// </summary>
-      public IArchiveOperation Operation
+      public override ItemOperation Operation
       {
          get
          {
@@ -854,7 +855,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets or sets the stream to read the item's data from.
       /// </summary>
-      public System.IO.Stream Stream
+      public override System.IO.Stream Stream
       {
          get
          {
@@ -870,7 +871,7 @@ namespace ComponentPro.Zip
       /// Value indicating whether the item is about to be added or 
       /// already exist in the archive.
       /// </summary>
-      public bool IsModified
+      public override bool IsModified
       {
          get
          {
@@ -931,19 +932,19 @@ namespace ComponentPro.Zip
          set
          {
             // Get the actual compression method from extended attributes.
-            if (EncryptionAlgorithmHelper.IsAes(this.encryptionAlgorithm) &&
-               !EncryptionAlgorithmHelper.IsAes(value) && 
-               extraFields.GetExtraField(CompressorExtraFieldType.WinZipAes) != null)
+            if (EncryptorFactory.IsAes(this.encryptionAlgorithm) &&
+               !EncryptorFactory.IsAes(value) && 
+               extraFields.GetExtraField(ExtraFieldType.AesExtInfo) != null)
             {
-               ZipExtraFieldAes zipAesExtraField = (ZipExtraFieldAes)ExtraFields.GetExtraField(CompressorExtraFieldType.WinZipAes);
+               ZipExtraFieldAes zipAesExtraField = (ZipExtraFieldAes)ExtraFields.GetExtraField(ExtraFieldType.AesExtInfo);
                this.compressionMethod = zipAesExtraField.CompressionMethod;
                this.extraFields.RemoveExtraField(zipAesExtraField);
             }
             // Store the actual compression method in extended attributes and set 
             // the compression method to 99.
-            if (!EncryptionAlgorithmHelper.IsAes(this.encryptionAlgorithm) && 
-               (this.extraFields.GetExtraField(CompressorExtraFieldType.WinZipAes) == null) && 
-               EncryptionAlgorithmHelper.IsAes(value))
+            if (!EncryptorFactory.IsAes(this.encryptionAlgorithm) && 
+               (this.extraFields.GetExtraField(ExtraFieldType.AesExtInfo) == null) && 
+               EncryptorFactory.IsAes(value))
             {
                // The strength codes are 1, 2 and 3 for 128, 192 and 256-bit keys. Any other AES
                // value leaves the strength at 0.
@@ -1000,7 +1001,7 @@ namespace ComponentPro.Zip
             // Bit 3 of the general purpose flag means the CRC and sizes follow the data in a data
             // descriptor. The descriptor is seeded from the central directory values.
             if (this.DecodeBit(3))
-               this.dataDescriptor = new GeneralDataDescriptor(this.CRC32, this.CompressedSize, this.UncompressedSize, false, true);
+               this.dataDescriptor = new Zip64Ext(this.CRC32, this.CompressedSize, this.UncompressedSize, false, true);
          }
          // Only the central directory record has been read at this point. Local header extra
          // fields are loaded lazily on first access via UpdateExtraFields.
@@ -1018,17 +1019,17 @@ namespace ComponentPro.Zip
          localHeader.Read(buffer, offset);
          this.Signature = localHeader.Signature;
          // A local header has no "version made by" field, so the extract version is used instead.
-         this.VersionMadeBy = localHeader.ExtractVersion;
-         this.ExtractVersion = localHeader.ExtractVersion;
-         this.GeneralPurposeFlag = localHeader.GeneralPurposeFlag;
-         this.CompressionMethod = localHeader.CompressionMethod;
-         this.LastModificationTime = localHeader.LastModificationTime;
-         this.LastModificationDate = localHeader.LastModificationDate;
-         this.CRC32 = localHeader.Crc32;
+         this.VersionMadeBy = localHeader.VersionNeededToExtract;
+         this.ExtractVersion = localHeader.VersionNeededToExtract;
+         this.GeneralPurposeFlag = localHeader.Flags;
+         this.CompressionMethod = localHeader.Method;
+         this.LastModificationTime = localHeader.DateAndTime;
+         this.LastModificationDate = localHeader.DateAndTime2;
+         this.CRC32 = localHeader.Checksum;
          this.CompressedSize = localHeader.CompressedSize;
          this.UncompressedSize = localHeader.UncompressedSize;
-         this.nameLengthToRead = localHeader.NameLength;
-         this.localHeaderExtraFieldsLength = localHeader.ExtraFieldsLength;
+         this.nameLengthToRead = localHeader.FileNameLength;
+         this.localHeaderExtraFieldsLength = localHeader.ExtraDataLength;
       }
 
       /// <summary>
@@ -1070,7 +1071,7 @@ namespace ComponentPro.Zip
          binaryWriter.Write(this.NameLength);
          // The central directory and local header can carry different extra fields, so each is
          // sized by its own type.
-         binaryWriter.Write(this.ExtraFields.GetTotalSize(ExtraFieldType.CentralDirectory));
+         binaryWriter.Write(this.ExtraFields.GetTotalSize(ExtraFieldLocation.CentralDirectory));
          binaryWriter.Write(this.CommentLength);
          binaryWriter.Write(this.diskStartNumber);
          binaryWriter.Write(this.internalAttributes);
@@ -1141,8 +1142,8 @@ namespace ComponentPro.Zip
             // narrowed to int.
             if (this.DecodeBit(3))
                this.dataDescriptor = (this.ExtraFields.Zip64ExtraField != null) ?
-                  new GeneralDataDescriptor(this.CRC32, this.CompressedSize, this.UncompressedSize) :
-                  new GeneralDataDescriptor(this.CRC32, (int)this.CompressedSize, (int)this.UncompressedSize);
+                  new Zip64Ext(this.CRC32, this.CompressedSize, this.UncompressedSize) :
+                  new Zip64Ext(this.CRC32, (int)this.CompressedSize, (int)this.UncompressedSize);
          }
       }
 
@@ -1180,18 +1181,18 @@ namespace ComponentPro.Zip
             this.UpdateExtraFields();
             // For AES entries the header method is 99, so the real method is read from the AES
             // extra field. This assumes that field is present.
-            if (EncryptionAlgorithmHelper.IsAes(this.EncryptionAlgorithm))
+            if (EncryptorFactory.IsAes(this.EncryptionAlgorithm))
                return ((ZipExtraFieldAes)this.ExtraFields.GetExtraField(
-                  CompressorExtraFieldType.WinZipAes)).CompressionMethod;
+                  ExtraFieldType.AesExtInfo)).CompressionMethod;
             return this.CompressionMethod;
          }
          set
          {
             // Get the actual compression method from extended attributes.
-            if (EncryptionAlgorithmHelper.IsAes(this.EncryptionAlgorithm))
+            if (EncryptorFactory.IsAes(this.EncryptionAlgorithm))
             {
                ZipExtraFieldAes zipAesExtraField = this.ExtraFields.GetExtraField(
-                  CompressorExtraFieldType.WinZipAes) as ZipExtraFieldAes;
+                  ExtraFieldType.AesExtInfo) as ZipExtraFieldAes;
                // If no AES field exists yet, the value falls back to the header method so it is
                // not lost.
                if (zipAesExtraField != null)
@@ -1326,7 +1327,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets or sets the uncompressed size of the item.
       /// </summary>
-      public long UncompressedSize
+      public override long UncompressedSize
       {
          get
          {
@@ -1375,7 +1376,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets or sets the item's last file modification time.
       /// </summary>
-      public System.DateTime LastFileModificationTime
+      public override System.DateTime LastFileModificationTime
       {
          get
          {
@@ -1407,7 +1408,7 @@ namespace ComponentPro.Zip
       /// Gets or sets data descriptor with general attributes of the encoded data.
       /// </summary>
       /// <returns>The File Descriptor.</returns>
-      public GeneralDataDescriptor DataDescriptor
+      public Zip64Ext DataDescriptor
       {
          get
          {
@@ -1427,7 +1428,7 @@ namespace ComponentPro.Zip
       /// This triggers the lazy extra field load first, so the size includes local header fields
       /// not yet read.
       /// </summary>
-      public ushort GetExtraFieldsLength(ExtraFieldType type)
+      public ushort GetExtraFieldsLength(ExtraFieldLocation type)
       {
          this.UpdateExtraFields();
          return this.ExtraFields.GetTotalSize(type);
@@ -1534,7 +1535,7 @@ namespace ComponentPro.Zip
       /// Gets the file's internal attributes (include flags about encoding).
       /// </summary>
       /// <remarks>This property is not supported and usually retunrs 0.</remarks>
-      public ushort InternalAttributes
+      public override ushort InternalAttributes
       {
          get
          {
@@ -1549,7 +1550,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets the file's external attributes.
       /// </summary>
-      public System.IO.FileAttributes ExternalAttributes
+      public override System.IO.FileAttributes ExternalAttributes
       {
          get
          {
@@ -1564,7 +1565,7 @@ namespace ComponentPro.Zip
       /// <summary>
       /// Gets or sets the offset to local header read from the archive.
       /// </summary>
-      public long RelativeLocalHeaderOffset
+      public override long RelativeLocalHeaderOffset
       {
          get
          {
@@ -1602,7 +1603,7 @@ namespace ComponentPro.Zip
       /// The event fired when the item name is changed.
       /// </summary>
       [CLSCompliant(false)]
-      public event System.EventHandler ItemNameChanged
+      public override event System.EventHandler ItemNameChanged
       {
          add
          {

@@ -6,229 +6,229 @@ namespace ComponentPro.Zip
         /// <summary>
         /// ZIP64 end header
         /// </summary>
-        internal struct c_ba
+        internal struct Zip64EndOfCentralDirectoryRecord
         { /// <summary>
           /// File header identifier (0x06064b50)
           /// </summary>
-            uint Signature;
+            uint f_Signature;
             /// <summary>
             /// Size of zip64 end of central directory record 
             /// </summary>
-            long CentralDirEndSize;
+            long f_CentralDirEndSize;
 
             /// <summary>
             /// Version made by
             /// </summary>
-            ushort VersionMadeBy;
+            ushort f_VersionMadeBy;
             /// <summary>
             /// Version needed to extract
             /// </summary>
-            ushort VersionNeededToExtract;
+            ushort f_VersionNeededToExtract;
             /// <summary>
             /// Number of this disk 
             /// </summary>
-            uint DiskNumber;
+            uint f_DiskNumber;
             /// <summary>
             /// Number of the disk with the start of the central directory 
             /// </summary>
-            uint StartDiskNumber;
+            uint f_StartDiskNumber;
 
             /// <summary>
             /// Total number of entries in the central dir on this disk 
             /// </summary>
-            long EntriesOnDisk;
+            long f_EntriesOnDisk;
             /// <summary>
             /// Total number of entries in the central dir 
             /// </summary>
-            long EntriesCentralDir;
+            long f_EntriesCentralDir;
             /// <summary>
             /// Size of the central directory 
             /// </summary>
-            long CentralDirSize;
+            long f_CentralDirSize;
             /// <summary>
             /// Offset of start of central directory with respect to the starting disk number 
             /// </summary>
-            long OffsetStartDir;
+            long f_OffsetStartDir;
 
             /// <summary>
             /// Gets the signature.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_Signature()
-            {
-                return Signature;
+            public uint Signature
+        {
+            get {
+                return f_Signature;
             }
+            set {
+                f_Signature = value;
+            }
+        }
 
             /// <summary>
             /// Sets the signature.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_Signature(uint value)
-            {
-                Signature = value;
-            }
+            
 
             /// <summary>
             /// Gets the size of the central dir end.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_CentralDirEndSize()
-            {
-                return CentralDirEndSize;
+            public long CentralDirEndSize
+        {
+            get {
+                return f_CentralDirEndSize;
             }
+            set {
+                f_CentralDirEndSize = value;
+            }
+        }
 
             /// <summary>
             /// Sets the size of the central dir end.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_CentralDirEndSize(long value)
-            {
-                CentralDirEndSize = value;
-            }
+            
 
             /// <summary>
             /// Gets the version made by.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_VersionMadeBy()
-            {
-                return VersionMadeBy;
+            public ushort VersionMadeBy
+        {
+            get {
+                return f_VersionMadeBy;
             }
+            set {
+                f_VersionMadeBy = value;
+            }
+        }
 
             /// <summary>
             /// Sets the version made by.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_VersionMadeBy(ushort value)
-            {
-                VersionMadeBy = value;
-            }
+            
 
             /// <summary>
             /// Gets the version needed to extract.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_VersionNeededToExtract()
-            {
-                return VersionNeededToExtract;
+            public ushort VersionNeededToExtract
+        {
+            get {
+                return f_VersionNeededToExtract;
             }
+            set {
+                f_VersionNeededToExtract = value;
+            }
+        }
 
             /// <summary>
             /// Sets the version needed to extract.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_VersionNeededToExtract(ushort value)
-            {
-                VersionNeededToExtract = value;
-            }
+            
 
             /// <summary>
             /// Gets the disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_DiskNumber()
-            {
-                return DiskNumber;
+            public uint DiskNumber
+        {
+            get {
+                return f_DiskNumber;
             }
+            set {
+                f_DiskNumber = value;
+            }
+        }
 
             /// <summary>
             /// Sets the disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_DiskNumber(uint value)
-            {
-                DiskNumber = value;
-            }
+            
 
             /// <summary>
             /// Gets the start disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_StartDiskNumber()
-            {
-                return StartDiskNumber;
+            public uint StartDiskNumber
+        {
+            get {
+                return f_StartDiskNumber;
             }
+            set {
+                f_StartDiskNumber = value;
+            }
+        }
 
             /// <summary>
             /// Sets the start disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_StartDiskNumber(uint value)
-            {
-                StartDiskNumber = value;
-            }
+            
 
             /// <summary>
             /// Gets the entries on disk.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_EntriesOnDisk()
-            {
-                return EntriesOnDisk;
+            public long EntriesOnDisk
+        {
+            get {
+                return f_EntriesOnDisk;
             }
+            set {
+                f_EntriesOnDisk = value;
+            }
+        }
 
             /// <summary>
             /// Sets the entries on disk.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_EntriesOnDisk(long value)
-            {
-                EntriesOnDisk = value;
-            }
+            
 
             /// <summary>
             /// Gets the entries central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_EntriesCentralDir()
-            {
-                return EntriesCentralDir;
+            public long EntriesCentralDir
+        {
+            get {
+                return f_EntriesCentralDir;
             }
+            set {
+                f_EntriesCentralDir = value;
+            }
+        }
 
             /// <summary>
             /// Sets the entries central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_EntriesCentralDir(long value)
-            {
-                EntriesCentralDir = value;
-            }
+            
 
             /// <summary>
             /// Gets the size of the central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_CentralDirSize()
-            {
-                return CentralDirSize;
+            public long CentralDirSize
+        {
+            get {
+                return f_CentralDirSize;
             }
+            set {
+                f_CentralDirSize = value;
+            }
+        }
 
             /// <summary>
             /// Sets the size of the central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_CentralDirSize(long value)
-            {
-                CentralDirSize = value;
-            }
+            
 
             /// <summary>
             /// Gets the offset start dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_OffsetStartDir()
-            {
-                return OffsetStartDir;
+            public long OffsetStartDir
+        {
+            get {
+                return f_OffsetStartDir;
             }
+            set {
+                f_OffsetStartDir = value;
+            }
+        }
 
             /// <summary>
             /// Sets the offset start dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_OffsetStartDir(long value)
-            {
-                OffsetStartDir = value;
-            }
+            
 
 
             /// <summary>
@@ -238,16 +238,16 @@ namespace ComponentPro.Zip
             {
                 // Being a struct, this record is copied on assignment and when passed by value.
                 // Reset or a setter applied to a copy leaves the original untouched.
-                Signature = 0;
-                CentralDirEndSize = 0;
-                VersionMadeBy = 0;
-                VersionNeededToExtract = 0;
-                DiskNumber = 0;
-                StartDiskNumber = 0;
-                EntriesOnDisk = 0;
-                EntriesCentralDir = 0;
-                CentralDirSize = 0;
-                OffsetStartDir = 0;
+                f_Signature = 0;
+                f_CentralDirEndSize = 0;
+                f_VersionMadeBy = 0;
+                f_VersionNeededToExtract = 0;
+                f_DiskNumber = 0;
+                f_StartDiskNumber = 0;
+                f_EntriesOnDisk = 0;
+                f_EntriesCentralDir = 0;
+                f_CentralDirSize = 0;
+                f_OffsetStartDir = 0;
             }
 
             /// <summary>
@@ -272,21 +272,21 @@ namespace ComponentPro.Zip
                 BinaryWriter bw = new BinaryWriter(ms);
 
                 // Fields are written in the order Read takes them, little-endian as BinaryWriter
-                // always writes. Signature is written as stored; nothing here fills in a default.
-                bw.Write(Signature);
+                // always writes. f_Signature is written as stored; nothing here fills in a default.
+                bw.Write(f_Signature);
                 // The ZIP format counts this size without the leading 12 bytes of signature and
                 // size field. A record of just these fields therefore stores 56 - 12 = 44.
-                bw.Write(CentralDirEndSize);
-                bw.Write(VersionMadeBy);
-                bw.Write(VersionNeededToExtract);
-                bw.Write(DiskNumber);
-                bw.Write(StartDiskNumber);
+                bw.Write(f_CentralDirEndSize);
+                bw.Write(f_VersionMadeBy);
+                bw.Write(f_VersionNeededToExtract);
+                bw.Write(f_DiskNumber);
+                bw.Write(f_StartDiskNumber);
                 // Counts, size and offset are 8 bytes here, against 2 and 4 bytes in c_bb. This is
                 // what lets an archive go past 65535 entries or 4 GB.
-                bw.Write(EntriesOnDisk);
-                bw.Write(EntriesCentralDir);
-                bw.Write(CentralDirSize);
-                bw.Write(OffsetStartDir);
+                bw.Write(f_EntriesOnDisk);
+                bw.Write(f_EntriesCentralDir);
+                bw.Write(f_CentralDirSize);
+                bw.Write(f_OffsetStartDir);
 
                 return buffer;
             }
@@ -304,18 +304,18 @@ namespace ComponentPro.Zip
                 ms.Position = index;
                 BinaryReader br = new BinaryReader(ms);
 
-                Signature = br.ReadUInt32();
-                CentralDirEndSize = br.ReadInt64();
-                VersionMadeBy = br.ReadUInt16();
-                VersionNeededToExtract = br.ReadUInt16();
-                DiskNumber = br.ReadUInt32();
-                StartDiskNumber = br.ReadUInt32();
+                f_Signature = br.ReadUInt32();
+                f_CentralDirEndSize = br.ReadInt64();
+                f_VersionMadeBy = br.ReadUInt16();
+                f_VersionNeededToExtract = br.ReadUInt16();
+                f_DiskNumber = br.ReadUInt32();
+                f_StartDiskNumber = br.ReadUInt32();
                 // These are read as signed, so a stored value at or above 2^63 comes back
                 // negative.
-                EntriesOnDisk = br.ReadInt64();
-                EntriesCentralDir = br.ReadInt64();
-                CentralDirSize = br.ReadInt64();
-                OffsetStartDir = br.ReadInt64();
+                f_EntriesOnDisk = br.ReadInt64();
+                f_EntriesCentralDir = br.ReadInt64();
+                f_CentralDirSize = br.ReadInt64();
+                f_OffsetStartDir = br.ReadInt64();
             }
         }
 }

@@ -5,184 +5,184 @@ namespace ComponentPro.Zip
         /// <summary>
         /// ZIP end header
         /// </summary>
-        internal struct c_bb
+        internal struct EndOfCentralDirectoryRecord
         {
             /// <summary>
             /// Header signature.
             /// </summary>
-            uint Signature;
+            uint f_Signature;
             /// <summary>
             /// Number of this disk.
             /// </summary>
-            ushort DiskNumber;
+            ushort f_DiskNumber;
             /// <summary>
             /// Number of the disk with the start of the central directory.
             /// </summary>
-            ushort StartDiskNumber;
+            ushort f_StartDiskNumber;
             /// <summary>
             /// Total number of entries in the central directory on this disk.
             /// </summary>
-            ushort EntriesOnDisk;
+            ushort f_EntriesOnDisk;
             /// <summary>
             /// Total number of entries in	the central directory.
             /// </summary>
-            ushort EntriesCentralDir;
+            ushort f_EntriesCentralDir;
             /// <summary>
             /// Size of the central directory.
             /// </summary>
-            uint CentralDirSize;
+            uint f_CentralDirSize;
             /// <summary>
             /// Offset of start of central directory with respect to the starting disk number.
             /// </summary>
-            uint OffsetStartDir;
+            uint f_OffsetStartDir;
             /// <summary>
             /// Zip file comment length.
             /// </summary>
-            ushort CommentLength;
+            ushort f_CommentLength;
 
             /// <summary>
             /// Gets the signature.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_Signature()
-            {
-                return Signature;
+            public uint Signature
+        {
+            get {
+                return f_Signature;
             }
+            set {
+                f_Signature = value;
+            }
+        }
 
             /// <summary>
             /// Sets the signature.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_Signature(uint value)
-            {
-                Signature = value;
-            }
+            
 
             /// <summary>
             /// Gets the disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_DiskNumber()
-            {
-                return DiskNumber;
+            public ushort DiskNumber
+        {
+            get {
+                return f_DiskNumber;
             }
+            set {
+                f_DiskNumber = value;
+            }
+        }
 
             /// <summary>
             /// Sets the disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_DiskNumber(ushort value)
-            {
-                DiskNumber = value;
-            }
+            
 
             /// <summary>
             /// Gets the start disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_StartDiskNumber()
-            {
-                return StartDiskNumber;
+            public ushort StartDiskNumber
+        {
+            get {
+                return f_StartDiskNumber;
             }
+            set {
+                f_StartDiskNumber = value;
+            }
+        }
 
             /// <summary>
             /// Sets the start disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_StartDiskNumber(ushort value)
-            {
-                StartDiskNumber = value;
-            }
+            
 
             /// <summary>
             /// Gets the entries on disk.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_EntriesOnDisk()
-            {
-                return EntriesOnDisk;
+            public ushort EntriesOnDisk
+        {
+            get {
+                return f_EntriesOnDisk;
             }
+            set {
+                f_EntriesOnDisk = value;
+            }
+        }
 
             /// <summary>
             /// Sets the entries on disk.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_EntriesOnDisk(ushort value)
-            {
-                EntriesOnDisk = value;
-            }
+            
 
             /// <summary>
             /// Gets the entries central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_EntriesCentralDir()
-            {
-                return EntriesCentralDir;
+            public ushort EntriesCentralDir
+        {
+            get {
+                return f_EntriesCentralDir;
             }
+            set {
+                f_EntriesCentralDir = value;
+            }
+        }
 
             /// <summary>
             /// Sets the entries central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_EntriesCentralDir(ushort value)
-            {
-                EntriesCentralDir = value;
-            }
+            
 
             /// <summary>
             /// Gets the size of the central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_CentralDirSize()
-            {
-                return CentralDirSize;
+            public uint CentralDirSize
+        {
+            get {
+                return f_CentralDirSize;
             }
+            set {
+                f_CentralDirSize = value;
+            }
+        }
 
             /// <summary>
             /// Sets the size of the central dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_CentralDirSize(uint value)
-            {
-                CentralDirSize = value;
-            }
+            
 
             /// <summary>
             /// Gets the offset start dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_OffsetStartDir()
-            {
-                return OffsetStartDir;
+            public uint OffsetStartDir
+        {
+            get {
+                return f_OffsetStartDir;
             }
+            set {
+                f_OffsetStartDir = value;
+            }
+        }
 
             /// <summary>
             /// Sets the offset start dir.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_OffsetStartDir(uint value)
-            {
-                OffsetStartDir = value;
-            }
+            
 
             /// <summary>
             /// Gets the length of the comment.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public ushort get_CommentLength()
-            {
-                return CommentLength;
+            public ushort CommentLength
+        {
+            get {
+                return f_CommentLength;
             }
+            set {
+                f_CommentLength = value;
+            }
+        }
 
             /// <summary>
             /// Sets the length of the comment.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_CommentLength(ushort value)
-            {
-                CommentLength = value;
-            }
+            
 
             /// <summary>
             /// Resets this instance.
@@ -191,14 +191,14 @@ namespace ComponentPro.Zip
             {
                 // As a struct it is copied on assignment, so Reset or a setter on a copy does not
                 // change the original.
-                Signature = 0;
-                DiskNumber = 0;
-                StartDiskNumber = 0;
-                EntriesOnDisk = 0;
-                EntriesCentralDir = 0;
-                CentralDirSize = 0;
-                OffsetStartDir = 0;
-                CommentLength = 0;
+                f_Signature = 0;
+                f_DiskNumber = 0;
+                f_StartDiskNumber = 0;
+                f_EntriesOnDisk = 0;
+                f_EntriesCentralDir = 0;
+                f_CentralDirSize = 0;
+                f_OffsetStartDir = 0;
+                f_CommentLength = 0;
             }
 
             /// <summary>
@@ -209,7 +209,7 @@ namespace ComponentPro.Zip
             {
                 // 4 (signature) + 4 × 2 (disk numbers and counts) + 4 (size) + 4 (offset) + 2
                 // (comment length) = 22. The archive comment follows the record and is not part of
-                // it; CommentLength gives its byte count.
+                // it; f_CommentLength gives its byte count.
                 return 22;
             }
 
@@ -225,16 +225,16 @@ namespace ComponentPro.Zip
 
                 // Written little-endian in the same order Read uses. The signature is written as
                 // stored.
-                bw.Write(Signature);
-                bw.Write(DiskNumber);
-                bw.Write(StartDiskNumber);
+                bw.Write(f_Signature);
+                bw.Write(f_DiskNumber);
+                bw.Write(f_StartDiskNumber);
                 // Entry counts fit in 16 bits (at most 65535), and size and offset fit in 32 bits
                 // (at most 4294967295). Larger values need the 8-byte fields of c_ba.
-                bw.Write(EntriesOnDisk);
-                bw.Write(EntriesCentralDir);
-                bw.Write(CentralDirSize);
-                bw.Write(OffsetStartDir);
-                bw.Write(CommentLength);
+                bw.Write(f_EntriesOnDisk);
+                bw.Write(f_EntriesCentralDir);
+                bw.Write(f_CentralDirSize);
+                bw.Write(f_OffsetStartDir);
+                bw.Write(f_CommentLength);
 
                 return buffer;
             }
@@ -252,14 +252,14 @@ namespace ComponentPro.Zip
                 ms.Position = index;
                 BinaryReader br = new BinaryReader(ms);
 
-                Signature = br.ReadUInt32();
-                DiskNumber = br.ReadUInt16();
-                StartDiskNumber = br.ReadUInt16();
-                EntriesOnDisk = br.ReadUInt16();
-                EntriesCentralDir = br.ReadUInt16();
-                CentralDirSize = br.ReadUInt32();
-                OffsetStartDir = br.ReadUInt32();
-                CommentLength = br.ReadUInt16();
+                f_Signature = br.ReadUInt32();
+                f_DiskNumber = br.ReadUInt16();
+                f_StartDiskNumber = br.ReadUInt16();
+                f_EntriesOnDisk = br.ReadUInt16();
+                f_EntriesCentralDir = br.ReadUInt16();
+                f_CentralDirSize = br.ReadUInt32();
+                f_OffsetStartDir = br.ReadUInt32();
+                f_CommentLength = br.ReadUInt16();
             }
         }
 }

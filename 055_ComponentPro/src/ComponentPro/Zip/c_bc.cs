@@ -5,96 +5,96 @@ namespace ComponentPro.Zip
         /// <summary>
         /// ZIP64 end of central directory locator.
         /// </summary>
-        internal struct c_bc
+        internal struct Zip64EndOfCentralDirectoryLocator
         {
             /// <summary>
             /// File header identifier (0x07064b50).
             /// </summary>
-            uint Signature;
+            uint f_Signature;
             /// <summary>
             /// Number of the disk with the start of the zip64 end of central directory.
             /// </summary>
-            uint StartDiskNumber;
+            uint f_StartDiskNumber;
             /// <summary>
             /// Relative offset of the zip64 end of central directory record.
             /// </summary>
-            long OffsetStartDirEnd;
+            long f_OffsetStartDirEnd;
             /// <summary>
             /// Total number of disks.
             /// </summary>
-            uint TotalNumberOfDisks;
+            uint f_TotalNumberOfDisks;
 
             /// <summary>
             /// Gets the signature.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_Signature()
-            {
-                return Signature;
+            public uint Signature
+        {
+            get {
+                return f_Signature;
             }
+            set {
+                f_Signature = value;
+            }
+        }
 
             /// <summary>
             /// Sets the signature.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_Signature(uint value)
-            {
-                Signature = value;
-            }
+            
 
             /// <summary>
             /// Gets the start disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_StartDiskNumber()
-            {
-                return StartDiskNumber;
+            public uint StartDiskNumber
+        {
+            get {
+                return f_StartDiskNumber;
             }
+            set {
+                f_StartDiskNumber = value;
+            }
+        }
 
             /// <summary>
             /// Sets the start disk number.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_StartDiskNumber(uint value)
-            {
-                StartDiskNumber = value;
-            }
+            
 
             /// <summary>
             /// Gets the offset start dir end.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_OffsetStartDirEnd()
-            {
-                return OffsetStartDirEnd;
+            public long OffsetStartDirEnd
+        {
+            get {
+                return f_OffsetStartDirEnd;
             }
+            set {
+                f_OffsetStartDirEnd = value;
+            }
+        }
 
             /// <summary>
             /// Sets the offset start dir end.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_OffsetStartDirEnd(long value)
-            {
-                OffsetStartDirEnd = value;
-            }
+            
 
             /// <summary>
             /// Gets the total number of disks.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_TotalNumberOfDisks()
-            {
-                return TotalNumberOfDisks;
+            public uint TotalNumberOfDisks
+        {
+            get {
+                return f_TotalNumberOfDisks;
             }
+            set {
+                f_TotalNumberOfDisks = value;
+            }
+        }
 
             /// <summary>
             /// Sets the total number of disks.
             /// </summary>
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_TotalNumberOfDisks(uint value)
-            {
-                TotalNumberOfDisks = value;
-            }
+            
 
 
             /// <summary>
@@ -104,10 +104,10 @@ namespace ComponentPro.Zip
             {
                 // As a struct it is copied on assignment, so changes to a copy do not reach the
                 // original.
-                Signature = 0;
-                StartDiskNumber = 0;
-                OffsetStartDirEnd = 0;
-                TotalNumberOfDisks = 0;
+                f_Signature = 0;
+                f_StartDiskNumber = 0;
+                f_OffsetStartDirEnd = 0;
+                f_TotalNumberOfDisks = 0;
             }
 
             /// <summary>
@@ -133,12 +133,12 @@ namespace ComponentPro.Zip
                 ms.Position = index;
                 BinaryReader br = new BinaryReader(ms);
 
-                Signature = br.ReadUInt32();
-                StartDiskNumber = br.ReadUInt32();
+                f_Signature = br.ReadUInt32();
+                f_StartDiskNumber = br.ReadUInt32();
                 // An 8-byte offset to the c_ba record, so that record can be found past 4 GB. It
                 // is read as signed.
-                OffsetStartDirEnd = br.ReadInt64();
-                TotalNumberOfDisks = br.ReadUInt32();
+                f_OffsetStartDirEnd = br.ReadInt64();
+                f_TotalNumberOfDisks = br.ReadUInt32();
             }
 
             /// <summary>
@@ -152,10 +152,10 @@ namespace ComponentPro.Zip
                 BinaryWriter bw = new BinaryWriter(ms);
 
                 // Same order as Read, little-endian.
-                bw.Write(Signature);
-                bw.Write(StartDiskNumber);
-                bw.Write(OffsetStartDirEnd);
-                bw.Write(TotalNumberOfDisks);
+                bw.Write(f_Signature);
+                bw.Write(f_StartDiskNumber);
+                bw.Write(f_OffsetStartDirEnd);
+                bw.Write(f_TotalNumberOfDisks);
 
                 return buffer;
             }

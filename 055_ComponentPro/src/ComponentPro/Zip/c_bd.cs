@@ -6,7 +6,7 @@ namespace ComponentPro.Zip
        /// <summary>
         /// ZIP local file header
         /// </summary>
-        internal struct c_bd
+        internal struct ZipLocalHeader
         {
             /// <summary>
             /// File header identifier.

@@ -1,11 +1,13 @@
 using System.IO;
 
-namespace ComponentPro.Zip
+using ComponentPro.Zip;
+
+namespace ComponentPro.Compression
 {
 // <summary>
 // This class handles the Zip64 Extended Information Extra Field entry (APPNOTE section 4.5.3).
 // </summary>
-        internal class c_ew : c_x
+        internal class CompressorExtraFieldZip64 : ExtraField
         {
             // <summary>
             // The Header ID for the Zip64 extra record.
@@ -32,13 +34,13 @@ namespace ComponentPro.Zip
             // <summary>
             // Create a Zip64 data extra with the given values.
             // </summary>
-            public c_ew(long uncompressedSize, long compressedSize, long localHeaderOffset, uint startDiskNumber)
+            public CompressorExtraFieldZip64(long uncompressedSize, long compressedSize, long localHeaderOffset, uint startDiskNumber)
             {
                 // Absent values are marked by sentinels, not zero: -1 for a size or offset and
-                // uint.MaxValue for the disk number. GetDataSize and GetData leave out any value
+                // uint.MaxValue for the disk number. GetZip64DataSize and GetData leave out any value
                 // holding its sentinel. The parameterless overload passes zeros, which count as
                 // present.
-                mi = 1;
+                extraInfoType = 1;
                 this.compressedSize = compressedSize;
                 this.uncompressedSize = uncompressedSize;
                 this.localHeaderOffset = localHeaderOffset;
@@ -48,11 +50,11 @@ namespace ComponentPro.Zip
             // <summary>
             // Create an empty Zip64 data extra (not very useful as it is).
             // </summary>
-            public c_ew() : this(0L, 0L, 0L, 0u)
+            public CompressorExtraFieldZip64() : this(0L, 0L, 0L, 0u)
             {
             }
 
-            public static c_ew c_8bbdfe68(Stream stream, c_et entry)
+            public static CompressorExtraFieldZip64 Deserialize(Stream stream, ZipEntry entry)
             {
                 // c_y consumes the two-byte tag before calling this, so the stream is positioned
                 // at the data-size word.
@@ -68,17 +70,17 @@ namespace ComponentPro.Zip
                 // An 8-byte value is present only where the entry's own 32-bit field holds
                 // 4294967295 (uint.MaxValue). The values always come in this order: uncompressed
                 // size, compressed size, local header offset.
-                if (entry.get_UncompressedSize() == 4294967295L)
+                if (entry.UncompressedSize == 4294967295L)
                 {
                     uncompressed = binaryReader.ReadInt64();
                     bytesRead += 8;
                 }
-                if (entry.get_CompressedSize() == 4294967295L)
+                if (entry.CompressedSize == 4294967295L)
                 {
                     compressed = binaryReader.ReadInt64();
                     bytesRead += 8;
                 }
-                if (entry.get_RelativeLocalHeaderOffset() == 4294967295L)
+                if (entry.RelativeLocalHeaderOffset == 4294967295L)
                 {
                     offset = binaryReader.ReadInt64();
                     bytesRead += 8;
@@ -91,50 +93,50 @@ namespace ComponentPro.Zip
                     diskNumber = binaryReader.ReadUInt32();
                 }
 
-                return new c_ew(uncompressed, compressed, offset, diskNumber);
+                return new CompressorExtraFieldZip64(uncompressed, compressed, offset, diskNumber);
             }
 
             // <summary>
             /// Get the size of this Zip64 data extra.
             // </summary>
-            public override int c_98c7be4e(c_w forFormat)
+            public override int Length(ExtraFieldLocation forFormat)
             {
-                // For format c_w.a with neither size set, the field is left out entirely and takes
+                // For format ExtraFieldLocation.LocalHeader with neither size set, the field is left out entirely and takes
                 // no bytes.
-                if (forFormat == c_w.a && compressedSize == -1 && uncompressedSize == -1)
+                if (forFormat == ExtraFieldLocation.LocalHeader && compressedSize == -1 && uncompressedSize == -1)
                 {
                     return 0;
                 }
-                return base.c_98c7be4e(forFormat);
+                return base.Length(forFormat);
             }
 
 
             // <summary>
             // Write this field, including its header, to a byte array.
             // </summary>
-            public override byte[] c_fefe03ab(c_w format)
+            public override byte[] Serialize(ExtraFieldLocation format)
             {
-                if (format == c_w.b)
+                if (format == ExtraFieldLocation.CentralDirectory)
                 {
-                    return base.c_fefe03ab(format);
+                    return base.Serialize(format);
                 }
-                // The buffer length comes from c_98c7be4e(format). A MemoryStream over a fixed
+                // The buffer length comes from Length(format). A MemoryStream over a fixed
                 // array cannot grow, so that size must match the bytes written below or the write
                 // throws NotSupportedException.
-                byte[] array = new byte[c_98c7be4e(format)];
+                byte[] array = new byte[Length(format)];
                 MemoryStream output = new MemoryStream(array);
                 BinaryWriter binaryWriter = new BinaryWriter(output);
                 // The order is tag, data size, then data.
-                binaryWriter.Write(mi);
-                binaryWriter.Write(c_409b2aec(format));
-                binaryWriter.Write(c_67d2d61f(format));
+                binaryWriter.Write(extraInfoType);
+                binaryWriter.Write(GetDataSize(format));
+                binaryWriter.Write(SerializableData(format));
                 return array;
             }
 
             // <summary>
             // Get the data section of this field.
             // </summary>
-            public override byte[] c_67d2d61f(c_w format)
+            public override byte[] SerializableData(ExtraFieldLocation format)
             {
                 return GetData(format);
             }
@@ -143,40 +145,40 @@ namespace ComponentPro.Zip
             // Gets the serialized size of DataSize.
             /// Takes into account of any fields that are not used for particular file formats.
             // </summary>
-            public override ushort c_409b2aec(c_w format)
+            public override ushort GetDataSize(ExtraFieldLocation format)
             {
-                return GetDataSize(format);
+                return GetZip64DataSize(format);
             }
 
             // <summary>
             // Write this class to the stream, whilst taking into account
             // the version number of the zip file format being written.
             // </summary>
-            public override void c_a24a0127(Stream stream, long position, c_w format)
+            public override void Write(Stream stream, long position, ExtraFieldLocation format)
             {
-                if (format == c_w.b)
+                if (format == ExtraFieldLocation.CentralDirectory)
                 {
-                    base.c_a24a0127(stream, position, format);
+                    base.Write(stream, position, format);
                     return;
                 }
-                if (GetDataSize(format) >= 0)
+                if (GetZip64DataSize(format) >= 0)
                 {
                     // A non-zero position is an absolute offset to seek to. At 0, only format
-                    // c_w.a is written, at the stream's current position and without seeking.
+                    // ExtraFieldLocation.LocalHeader is written, at the stream's current position and without seeking.
                     if (position != 0L)
                     {
                         stream.Position = position;
                         BinaryWriter binaryWriter = new BinaryWriter(stream);
-                        binaryWriter.Write(mi);
-                        binaryWriter.Write(GetDataSize(format));
+                        binaryWriter.Write(extraInfoType);
+                        binaryWriter.Write(GetZip64DataSize(format));
                         binaryWriter.Write(GetData(format));
                         return;
                     }
-                    if (format == c_w.a)
+                    if (format == ExtraFieldLocation.LocalHeader)
                     {
                         BinaryWriter binaryWriter2 = new BinaryWriter(stream);
-                        binaryWriter2.Write(mi);
-                        binaryWriter2.Write(GetDataSize(format));
+                        binaryWriter2.Write(extraInfoType);
+                        binaryWriter2.Write(GetZip64DataSize(format));
                         binaryWriter2.Write(GetData(format));
                     }
                 }
@@ -185,65 +187,65 @@ namespace ComponentPro.Zip
             public override object Clone()
             {
 
-                // The constructor sets mi again, but mk has to be copied across by hand.
-                return new c_ew(uncompressedSize, compressedSize, localHeaderOffset, startDiskNumber) { mk = mk }
+                // The constructor sets extraInfoType again, but size has to be copied across by hand.
+                return new CompressorExtraFieldZip64(uncompressedSize, compressedSize, localHeaderOffset, startDiskNumber) { size = size }
                ;
             }
 
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_UncompressedFileSize()
-            {
+            public long UncompressedFileSize
+        {
+            get {
                 return uncompressedSize;
             }
-
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_UncompressedFileSize(long value)
-            {
+            set {
                 uncompressedSize = value;
             }
+        }
 
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_CompressedFileSize()
-            {
+            
+
+            public long CompressedFileSize
+        {
+            get {
                 return compressedSize;
             }
-
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_CompressedFileSize(long value)
-            {
+            set {
                 compressedSize = value;
             }
+        }
 
-            [System.Runtime.CompilerServices.SpecialName]
-            public long get_LocalHeaderOffset()
-            {
+            
+
+            public long LocalHeaderOffset
+        {
+            get {
                 return localHeaderOffset;
             }
-
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_LocalHeaderOffset(long value)
-            {
+            set {
                 localHeaderOffset = value;
             }
+        }
 
-            [System.Runtime.CompilerServices.SpecialName]
-            public uint get_StartDiskNumber()
-            {
+            
+
+            public uint StartDiskNumber
+        {
+            get {
                 return startDiskNumber;
             }
-
-            [System.Runtime.CompilerServices.SpecialName]
-            public void set_StartDiskNumber(uint value)
-            {
+            set {
                 startDiskNumber = value;
             }
+        }
+
+            
 
             protected override byte[] Data
             {
                 get
                 {
-                    // Data and DataSize serialize with the c_w.b layout.
-                    return GetData(c_w.b);
+                    // Data and DataSize serialize with the ExtraFieldLocation.CentralDirectory layout.
+                    return GetData(ExtraFieldLocation.CentralDirectory);
                 }
             }
 
@@ -251,15 +253,15 @@ namespace ComponentPro.Zip
             {
                 get
                 {
-                    return GetDataSize(c_w.b);
+                    return GetZip64DataSize(ExtraFieldLocation.CentralDirectory);
                 }
             }
 
-            private ushort GetDataSize(c_w format)
+            private ushort GetZip64DataSize(ExtraFieldLocation format)
             {
-                // Format c_w.a carries only the two sizes, and always as a pair: 16 bytes if
+                // Format ExtraFieldLocation.LocalHeader carries only the two sizes, and always as a pair: 16 bytes if
                 // either is set, else 0. The offset and disk number are never counted here.
-                if (format == c_w.a)
+                if (format == ExtraFieldLocation.LocalHeader)
                 {
                     if (uncompressedSize <= -1 && compressedSize <= -1)
                     {
@@ -290,11 +292,11 @@ namespace ComponentPro.Zip
                 return num;
             }
 
-            private byte[] GetData(c_w format)
+            private byte[] GetData(ExtraFieldLocation format)
             {
                 MemoryStream memoryStream = new MemoryStream();
                 BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
-                if (format == c_w.a)
+                if (format == ExtraFieldLocation.LocalHeader)
                 {
                     // When either size is set, both are written, uncompressed first, so the pair
                     // is always 16 bytes. An unset one goes out as -1.
@@ -306,7 +308,7 @@ namespace ComponentPro.Zip
                 }
                 else
                 {
-                    // This order matches the order c_8bbdfe68 reads the values in.
+                    // This order matches the order Deserialize reads the values in.
                     if (uncompressedSize > -1)
                     {
                         binaryWriter.Write(uncompressedSize);

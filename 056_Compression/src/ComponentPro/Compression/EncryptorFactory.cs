@@ -1,12 +1,12 @@
 using System;
-using c_x = ComponentPro.Compression.c_x;
 using ZipException = ComponentPro.Compression.ZipException;
 using ZipExceptionStatus = ComponentPro.Compression.ZipExceptionStatus;
+using ComponentPro.Zip;
 namespace ComponentPro.Compression
 {
     internal class EncryptorFactory
     {
-        public static EntryCipher Create(EncryptionAlgorithm algorithm, c_et entry)
+        public static EntryCipher Create(EncryptionAlgorithm algorithm, ZipEntry entry)
         {
             switch (algorithm)
             {
@@ -37,14 +37,14 @@ namespace ComponentPro.Compression
             }
         }
 
-        public static EncryptionAlgorithm GetAlgorithm(c_et entry)
+        public static EncryptionAlgorithm GetAlgorithm(ZipEntry entry)
         {
-            if (entry.c_dbfb1e48(0))
+            if (entry.DecodeBit(0))
             {
-                c_ex aesField = entry.ExtraFields.c_13e2749f(39169) as c_ex;
+                ZipExtraFieldAes aesField = entry.ExtraFields.GetExtraField(39169) as ZipExtraFieldAes;
                 if (aesField != null)
                 {
-                    switch (aesField.KeyLengthBits)
+                    switch (aesField.KeyLength)
                     {
                     case 128:
                         return EncryptionAlgorithm.Aes128;
@@ -60,7 +60,7 @@ namespace ComponentPro.Compression
                     }
                 }
 
-                if (entry.ExtraFields.c_13e2749f(23) != null)
+                if (entry.ExtraFields.GetExtraField(23) != null)
                 {
                     return EncryptionAlgorithm.Unknown;
                 }

@@ -1,10 +1,10 @@
 using System.IO;
-using c_x = ComponentPro.Compression.c_x;
+using ComponentPro.Zip;
 namespace ComponentPro.Compression
 {
     internal abstract class EntryCipher
     {
-        private c_be transformMode;
+        private EncryptMode transformMode;
 
         public byte[] Key
         {
@@ -24,18 +24,18 @@ namespace ComponentPro.Compression
 
         public abstract void SetPassword(string password);
 
-        public abstract bool CheckPassword(string password, c_et entry);
+        public abstract bool CheckPassword(string password, ZipEntry entry);
 
         public abstract byte[] GetKey();
 
         public abstract string GetPassword();
 
-        public virtual void Initialize(c_be mode, c_et entry)
+        public virtual void Initialize(EncryptMode mode, ZipEntry entry)
         {
             transformMode = mode;
         }
 
-        public c_be TransformMode
+        public EncryptMode TransformMode
         {
             get
             {
@@ -61,8 +61,8 @@ namespace ComponentPro.Compression
 
         public abstract int GetTrailerSize();
 
-        public abstract bool IsCorrupted(c_et entry, uint crc);
+        public abstract bool IsCorrupted(ZipEntry entry, uint crc);
 
-        public abstract c_x CreateExtraField();
+        public abstract ExtraField CreateExtraField();
     }
 }

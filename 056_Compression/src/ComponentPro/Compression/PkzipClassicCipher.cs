@@ -1,8 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
-using c_x = ComponentPro.Compression.c_x;
-using ZipEntry = ComponentPro.Compression.ZipEntry;
+using ComponentPro.Zip;
 namespace ComponentPro.Compression
 {
     internal class PkzipClassicCipher : EntryCipher
@@ -28,7 +27,7 @@ namespace ComponentPro.Compression
             }
         }
 
-        public override bool CheckPassword(string password, c_et entry)
+        public override bool CheckPassword(string password, ZipEntry entry)
         {
             if (header == null)
             {
@@ -39,13 +38,13 @@ namespace ComponentPro.Compression
             //  There is no password validation information available
             //  so we have use either a CRC or Last Mod time depending
             //  on whether bit 3 of the general-purpose bit flag is set
-            if ((entry.c_dbfb1e48(3)))
+            if ((entry.DecodeBit(3)))
             {
-                check = c_ez.c_45798dea(c_ez.c_4cd48ac3(entry.LastModificationTime));
+                check = ZipIntUtil.GetHighByte((entry.LastModificationTime));
             }
             else
             {
-                check = c_ez.c_45798dea(c_ez.c_4d9a8b47(entry.CRC32));
+                check = ZipIntUtil.GetHighByte(ZipIntUtil.GetHighWord(entry.CRC32));
             }
             if (header[11] != check)
             {
@@ -71,10 +70,10 @@ namespace ComponentPro.Compression
             return password;
         }
 
-        public override void Initialize(c_be mode, c_et entry)
+        public override void Initialize(EncryptMode mode, ZipEntry entry)
         {
             base.Initialize(mode, entry);
-            if (mode == c_be.a)
+            if (mode == EncryptMode.Encrypt)
             {
                 crc = entry.CRC32;
             }
@@ -186,7 +185,7 @@ namespace ComponentPro.Compression
             return new byte[0];
         }
 
-        public override c_x CreateExtraField()
+        public override ExtraField CreateExtraField()
         {
             return null;
         }
@@ -200,7 +199,7 @@ namespace ComponentPro.Compression
             return 0;
         }
 
-        public override bool IsCorrupted(c_et entry, uint computedCrc)
+        public override bool IsCorrupted(ZipEntry entry, uint computedCrc)
         {
             return computedCrc != entry.CRC32;
         }
@@ -214,10 +213,10 @@ namespace ComponentPro.Compression
 
         private void UpdateKeys(byte value)
         {
-            keys[0] = c_ez.c_b4820b69(value, (uint)keys[0]);
+            keys[0] = ZipIntUtil.UpdateCrc32(value, (uint)keys[0]);
             keys[1] = keys[1] + (keys[0] & (long)0xff);
             keys[1] = keys[1] * 134775813L + 1L;
-            keys[2] = c_ez.c_b4820b69((byte)(keys[1] >> 24), (uint)keys[2]);
+            keys[2] = ZipIntUtil.UpdateCrc32((byte)(keys[1] >> 24), (uint)keys[2]);
         }
 
         private byte GetKeyStreamByte(PkzipClassicCipher.Keys keyState)

@@ -1,8 +1,9 @@
 using System;
 using System.IO;
+using ComponentPro.Zip;
 
 
-namespace ComponentPro.Zip.Internal
+namespace ComponentPro.Compression
 {
 	/// <summary>
 	/// AES encryption extra record, present only if the file is encrypted
@@ -10,12 +11,12 @@ namespace ComponentPro.Zip.Internal
 	/// <remarks>
 	/// Contains the vendor version, the vendor ID, the key strength and the actual compression method
 	/// </remarks>
-	internal class AesExtraRecord : c_BREA
+	internal class ZipExtraFieldAes : ExtraField
 	{
 	    /// <summary>
 		/// Default constructor
 		/// </summary>
-	    public AesExtraRecord()
+	    public ZipExtraFieldAes()
 			: this(0,  0, 0)
 		{	
 		}
@@ -27,10 +28,10 @@ namespace ComponentPro.Zip.Internal
 		/// <param name="vendorVersion">Vendor version</param>
 		/// <param name="keyStrength">Key strength (1, 2 or 3)</param>
 		/// <param name="compressionMethod">Actual compression method of the data</param>
-		public AesExtraRecord(ushort vendorVersion, byte keyStrength, ushort compressionMethod)
+		public ZipExtraFieldAes(ushort vendorVersion, byte keyStrength, ushort compressionMethod)
 		{
-			// 0x9901 is the tag that ExtraField.Read and Merge dispatch to this class.
-			c_TTEA = 0x9901;
+			// 0x9901 is the tag that ExtraField.Deserialize and Merge dispatch to this class.
+			extraInfoType = 0x9901;
             this.keyStrength = keyStrength;
 			// Only strengths 1 to 3 map to a key length. Any other value, including the 0 from the
 			// default constructor, leaves keyLength at 0 while keyStrength keeps the value given.
@@ -57,21 +58,21 @@ namespace ComponentPro.Zip.Internal
 		/// <param name="stream">Stream</param>
 		/// <param name="info">Info</param>
 		/// <returns>New instance</returns>
-		public static AesExtraRecord Read(Stream stream,  c_RBEA info)
+		public static ZipExtraFieldAes Deserialize(Stream stream,  ZipEntry info)
 		{
 			BinaryReader reader = new BinaryReader(stream);
 			
 			// Skips the 16-bit data size; the fields that follow are read at fixed widths.
 			reader.ReadUInt16();
 			ushort vendorVersion = reader.ReadUInt16();
-			// Skips the 2-byte vendor ID; c_D0 always writes the fixed vendorId bytes instead.
+			// Skips the 2-byte vendor ID; Data always writes the fixed vendorId bytes instead.
 			reader.ReadUInt16();
 			byte keyStrength = reader.ReadByte();
 			ushort compressionMethod = reader.ReadUInt16();
 
-			info.c_KSE = c_1NC.c_QXJA;
+			// The entry's algorithm is set by the reader from this field (EncryptorFactory.GetAlgorithm).
 
-            return new AesExtraRecord(vendorVersion, keyStrength, compressionMethod);
+            return new ZipExtraFieldAes(vendorVersion, keyStrength, compressionMethod);
 		}
 
 
@@ -81,8 +82,8 @@ namespace ComponentPro.Zip.Internal
 		/// <returns>Records clone</returns>
 		public override object Clone()
 		{
-			AesExtraRecord clone = new AesExtraRecord( vendorVersion, keyStrength, compressionMethod);
-            clone.c_STEA = this.c_STEA;
+			ZipExtraFieldAes clone = new ZipExtraFieldAes( vendorVersion, keyStrength, compressionMethod);
+            clone.size = this.size;
 			return clone;
 		}
 		/// <summary>
@@ -104,7 +105,7 @@ namespace ComponentPro.Zip.Internal
 			{
 				keyLength = value;
 				// Lengths other than 128, 192 or 256 leave keyStrength unchanged, so the strength
-				// written by c_D0 can differ from KeyLength.
+				// written by Data can differ from KeyLength.
 				switch(keyLength)
 				{
 					case 128:
@@ -132,9 +133,9 @@ namespace ComponentPro.Zip.Internal
 		/// <summary>
 		/// Gets header Size
 		/// </summary>
-		protected override ushort c_ALY
+		protected override ushort DataSize
 		{
-			// Must equal the length of c_D0: 2 (version) + 2 (vendor ID) + 1 (strength) + 2
+			// Must equal the length of Data: 2 (version) + 2 (vendor ID) + 1 (strength) + 2
 			// (method) = 7.
 			get{ return 7;}
 		}
@@ -142,7 +143,7 @@ namespace ComponentPro.Zip.Internal
 		/// <summary>
 		/// Gets header data
 		/// </summary>
-		protected override byte[] c_D0
+		protected override byte[] Data
 		{
 			get
 			{

@@ -1,19 +1,20 @@
 using System;
 using System.IO;
+using ComponentPro.Zip;
 using System.Collections;
 
 
-namespace ComponentPro.Zip.Internal
+namespace ComponentPro.Compression
 {
 	/// <summary>
 	/// Holds NTFS attributes for a file.
 	/// </summary>
-	internal class NtfsExtraRecord : c_BREA
+	internal class CompressorExtraFieldNTFSTimes : ExtraField
 	{
 	    /// <summary>
 		/// Default constructor
 		/// </summary>
-	    public NtfsExtraRecord()
+	    public CompressorExtraFieldNTFSTimes()
 			: this(0, 0, 0)
 		{	
 		}
@@ -27,14 +28,14 @@ namespace ComponentPro.Zip.Internal
 		/// This class enables in-disk date & time preservation (precision to 100 ns)
 		/// </remarks>
 		/// <param name="fileName">Name of the file to create this records for</param>
-		public NtfsExtraRecord(string fileName)
+		public CompressorExtraFieldNTFSTimes(string fileName)
 		{
-			// Tag 10 (0x000A) is the one ExtraField.Read dispatches to this class.
-			c_TTEA = 10;
+			// Tag 10 (0x000A) is the one ExtraField.Deserialize dispatches to this class.
+			extraInfoType = 10;
 
 			System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
 			// ToFileTime converts local time to a UTC FILETIME count of 100-ns ticks, the same
-			// Int64 form that Read and c_D0 carry.
+			// Int64 form that Deserialize and Data carry.
 			modificationTime = fileInfo.LastWriteTime.ToFileTime();
 			accessTime = fileInfo.LastAccessTime.ToFileTime();
 			creationTime = fileInfo.CreationTime.ToFileTime();
@@ -47,9 +48,9 @@ namespace ComponentPro.Zip.Internal
 		/// <param name="modificationTime">Modification time & date (NTFS format)</param>
 		/// <param name="accessTime">Access time & date (NTFS format)</param>
 		/// <param name="creationTime">Creation time & date (NTFS format)</param>
-		public NtfsExtraRecord(long modificationTime, long accessTime, long creationTime)
+		public CompressorExtraFieldNTFSTimes(long modificationTime, long accessTime, long creationTime)
 		{
-			c_TTEA = 10;
+			extraInfoType = 10;
 			this.modificationTime = modificationTime;
 			this.accessTime = accessTime;
 			this.creationTime = creationTime;
@@ -63,7 +64,7 @@ namespace ComponentPro.Zip.Internal
 		/// <param name="info">The zip extraction info structure</param>
 		/// <returns>A newly created record</returns>
 		/// <remarks>The caller is responsible for moving to the extra field's position before calling this method and after creating the record move to the end of the current record</remarks>
-		public static NtfsExtraRecord Read(Stream stream,  c_RBEA info)
+		public static CompressorExtraFieldNTFSTimes Deserialize(Stream stream,  ZipEntry info)
 		{
 			BinaryReader reader = new BinaryReader(stream);
 
@@ -72,7 +73,7 @@ namespace ComponentPro.Zip.Internal
 			ushort dataSize = reader.ReadUInt16();
 			int readSize = 0;
 
-			// 4 reserved bytes, always written as 0 by c_D0.
+			// 4 reserved bytes, always written as 0 by Data.
 			reader.ReadInt32();
 			readSize += 4;
 
@@ -83,7 +84,7 @@ namespace ComponentPro.Zip.Internal
 			ArrayList records = new ArrayList();
 			ushort tag;
 			ushort size;
-            NtfsExtraRecord.GenericRecord record;
+            CompressorExtraFieldNTFSTimes.GenericRecord record;
 
             // A sub-record needs at least 4 bytes for its tag and size; fewer bytes left over are
             // skipped after the loop.
@@ -134,8 +135,8 @@ namespace ComponentPro.Zip.Internal
 				stream.Seek(dataSize - readSize, SeekOrigin.Current);
 
 			// All three times stay 0 when no usable tag 1 block was found.
-			NtfsExtraRecord result = new NtfsExtraRecord(modificationTime, accessTime, creationTime);
-            result.ExtraRecords = (NtfsExtraRecord.GenericRecord[])(records.ToArray(typeof(NtfsExtraRecord.GenericRecord)));
+			CompressorExtraFieldNTFSTimes result = new CompressorExtraFieldNTFSTimes(modificationTime, accessTime, creationTime);
+            result.ExtraRecords = (CompressorExtraFieldNTFSTimes.GenericRecord[])(records.ToArray(typeof(CompressorExtraFieldNTFSTimes.GenericRecord)));
             return result;
 		}
         /// <summary>
@@ -144,11 +145,11 @@ namespace ComponentPro.Zip.Internal
 		/// <returns>Records clone</returns>
 		public override object Clone()
 		{
-			NtfsExtraRecord clone = new NtfsExtraRecord( modificationTime, accessTime, creationTime);
+			CompressorExtraFieldNTFSTimes clone = new CompressorExtraFieldNTFSTimes( modificationTime, accessTime, creationTime);
             // Array.Clone copies the structs but not their Data arrays, so the clone and the
             // original share sub-record bytes.
-            clone.ExtraRecords = (NtfsExtraRecord.GenericRecord[])this.extraRecords.Clone();
-            clone.c_STEA = this.c_STEA;
+            clone.ExtraRecords = (CompressorExtraFieldNTFSTimes.GenericRecord[])this.extraRecords.Clone();
+            clone.size = this.size;
 			return clone;
 		}
 
@@ -156,7 +157,7 @@ namespace ComponentPro.Zip.Internal
         /// <summary>
 		/// Gets or sets the files modification time & date (NTFS format)
 		/// </summary>
-		public long ModificationTime
+		public long FileModificationTime
 		{
 			get{return modificationTime;}
 			set{modificationTime = value;}
@@ -165,7 +166,7 @@ namespace ComponentPro.Zip.Internal
 		/// <summary>
 		/// Gets or sets the files access time & date (NTFS format)
 		/// </summary>
-		public long AccessTime
+		public long FileLastAccessTime
 		{
 			get{return accessTime;}
 			set{accessTime= value;}
@@ -175,7 +176,7 @@ namespace ComponentPro.Zip.Internal
 		/// Gets or sets the files creation time & date (NTFS format)
 		/// </summary>
 		/// <remarks>This value is supported only by some file systems (e.g. NTFS) however it is recommended to set this value even if the file system does not support it to preserve compatibility</remarks>
-		public long CreationTime
+		public long FileCreationTime
 		{
 			get{return creationTime;}
 			set{creationTime = value;}
@@ -193,11 +194,11 @@ namespace ComponentPro.Zip.Internal
 		/// <summary>
 		/// Gets header Size
 		/// </summary>
-		protected override ushort c_ALY
+		protected override ushort DataSize
 		{
 			get
 			{
-				// Must match c_D0: 4 reserved bytes, plus 28 (2 tag + 2 size + 3 × 8) when the
+				// Must match Data: 4 reserved bytes, plus 28 (2 tag + 2 size + 3 × 8) when the
 				// times are written, plus 4 + Size per extra sub-record. With times only, that is
 				// 32. The sum is a ushort, so it wraps above 65535.
 				ushort size = 4;
@@ -210,7 +211,7 @@ namespace ComponentPro.Zip.Internal
 				{
 					for(int i = 0; i < extraRecords.Length;i ++)
 					{
-						NtfsExtraRecord.GenericRecord record = extraRecords[i];
+						CompressorExtraFieldNTFSTimes.GenericRecord record = extraRecords[i];
 						size += (ushort)(4 + record.Size);
 					}
 				}
@@ -221,7 +222,7 @@ namespace ComponentPro.Zip.Internal
 		/// <summary>
 		/// Gets header data
 		/// </summary>
-		protected override byte[] c_D0
+		protected override byte[] Data
 		{
 			get
 			{
@@ -246,11 +247,11 @@ namespace ComponentPro.Zip.Internal
 				{
 					for(int i = 0; i < extraRecords.Length;i ++)
 					{
-						NtfsExtraRecord.GenericRecord record = extraRecords[i];
+						CompressorExtraFieldNTFSTimes.GenericRecord record = extraRecords[i];
 						writer.Write(record.Tag);
 						writer.Write(record.Size);
 						// Size is written separately from Data, so Size must equal Data.Length for
-						// c_ALY to match the bytes produced.
+						// DataSize to match the bytes produced.
 						writer.Write(record.Data);
 					}
 				}
@@ -296,7 +297,7 @@ namespace ComponentPro.Zip.Internal
 		/// <summary>
 		/// Extracted extra data (may also be tags)
 		/// </summary>
-		private NtfsExtraRecord.GenericRecord[] extraRecords;
+		private CompressorExtraFieldNTFSTimes.GenericRecord[] extraRecords;
 
 		/// <summary>
 		/// Header ID constant

@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using ComponentPro;
+using ComponentPro.Compression;
+using ComponentPro.Licensing.Common;
+
+namespace ZipExample
+{
+    /// <summary>
+    /// Runs the Zip unit's jobs named on the command line:
+    ///   ZipExample create archive.zip folder [store|deflate|bzip2] [password [aes]]
+    ///   ZipExample list archive.zip
+    ///   ZipExample extract archive.zip folder [password]
+    ///   ZipExample extract-one archive.zip /item file [password]
+    ///   ZipExample cat archive.zip /item [password]
+    ///   ZipExample delete archive.zip /item
+    ///   ZipExample rename archive.zip /item /newname
+    ///   ZipExample add archive.zip file /item
+    ///   ZipExample split archive.zip folder volumeBytes
+    ///   ZipExample realtime-write archive.zip file...      (writes through a stream, item by item)
+    ///   ZipExample realtime-read archive.zip folder
+    /// </summary>
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            LicenseManager.SetLicenseKey(LicenseKey.Key);
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read) archive.zip ...");
+                return 2;
+            }
+            string archive = args[1];
+            try
+            {
+                switch (args[0])
+                {
+                    case "create":
+                        using (var zip = new Zip())
+                        {
+                            if (args.Length > 3)
+                                zip.CompressionMethod = args[3] == "store" ? CompressionMethod.None : args[3] == "bzip2" ? CompressionMethod.BZIP2 : CompressionMethod.Deflate;
+                            if (args.Length > 4)
+                            {
+                                zip.Password = args[4];
+                                zip.EncryptionAlgorithm = args.Length > 5 && args[5] == "aes" ? EncryptionAlgorithm.Aes256 : EncryptionAlgorithm.PkzipClassic;
+                            }
+                            zip.Create(archive);
+                            var statistics = zip.AddFiles(args[2], "/");
+                            Console.WriteLine("{0} files, {1} directories added", statistics.FilesProcessed, statistics.DirectoriesProcessed);
+                        }
+                        break;
+                    case "list":
+                        using (var zip = new Zip(archive))
+                        {
+                            foreach (ArchiveItem item in zip.ListAll())
+                                Console.WriteLine("{0,10} {1,10} {2:yyyy-MM-dd HH:mm} {3}", item.Length, item.CompressedLength, item.LastWriteTime, item.FullName);
+                        }
+                        break;
+                    case "extract":
+                        using (var zip = Open(archive, args, 3))
+                            zip.ExtractAll(args[2]);
+                        break;
+                    case "extract-one":
+                        using (var zip = Open(archive, args, 4))
+                            zip.ExtractFile(args[2], args[3]);
+                        break;
+                    case "cat":
+                        using (var zip = Open(archive, args, 3))
+                        {
+                            string text;
+                            zip.ExtractFileToString(args[2], out text);
+                            Console.WriteLine(text);
+                        }
+                        break;
+                    case "delete":
+                        using (var zip = new Zip(archive))
+                            zip.DeleteFile(args[2]);
+                        break;
+                    case "rename":
+                        using (var zip = new Zip(archive))
+                            zip.Rename(args[2], args[3]);
+                        break;
+                    case "add":
+                        using (var zip = new Zip(archive))
+                            zip.AddFile(args[2], args[3]);
+                        break;
+                    case "split":
+                        using (var zip = new Zip())
+                        {
+                            zip.SpanningMode = SpanningMode.Splitting;
+                            zip.VolumeSettings.VolumeSize = VolumeSize.Custom;
+                            zip.VolumeSettings.CustomVolumeSize = long.Parse(args[3]);
+                            zip.Create(archive);
+                            zip.AddFiles(args[2], "/");
+                        }
+                        break;
+                    case "realtime-write":
+                        using (var stream = File.Create(archive))
+                        using (var zip = new RealTimeZip(stream))
+                        {
+                            zip.Open(true);
+                            for (int i = 2; i < args.Length; i++)
+                                zip.AddFile(args[i], Path.GetFileName(args[i]));
+                            zip.Close();
+                        }
+                        break;
+                    case "realtime-read":
+                        using (var stream = File.OpenRead(archive))
+                        using (var zip = new RealTimeZip(stream))
+                        {
+                            zip.Open(false);
+                            ArchiveItem item;
+                            while ((item = zip.FindNextItemHeader()) != null)
+                            {
+                                Console.WriteLine(item.FullName);
+                                if (item.IsFile)
+                                    zip.ExtractFile(Path.Combine(args[2], item.Name));
+                            }
+                        }
+                        break;
+                    default:
+                        Console.Error.WriteLine("unknown job: " + args[0]);
+                        return 2;
+                }
+                return 0;
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e.GetType().Name + ": " + e.Message);
+                return 1;
+            }
+        }
+
+        static Zip Open(string archive, string[] args, int passwordIndex)
+        {
+            var zip = new Zip(archive);
+            if (args.Length > passwordIndex)
+                zip.Password = args[passwordIndex];
+            return zip;
+        }
+    }
+}
