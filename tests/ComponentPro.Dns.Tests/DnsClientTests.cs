@@ -13,7 +13,7 @@ namespace ComponentPro.Dns.Tests
     {
         static readonly IPEndPoint Host = new IPEndPoint(IPAddress.Loopback, 10053);
 
-        public DnsClientTests() { Licensed.Ensure(); }
+        public DnsClientTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
         [Theory]
         [InlineData("www.dns.test", DnsRecordType.A, "Address: 192.0.2.10")]
@@ -82,7 +82,7 @@ namespace ComponentPro.Dns.Tests
     /// <summary>The error paths and reply checks, against servers made here.</summary>
     public class DnsClientErrorTests
     {
-        public DnsClientErrorTests() { Licensed.Ensure(); }
+        public DnsClientErrorTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
         [Fact]
         public void SilentServerTimesOutInBothForms()

@@ -17,9 +17,7 @@ namespace ComponentPro.FileSync.Tests
 
         public Folders()
         {
-            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-            typeof(LicenseManager).GetField("licenseKey", flags).SetValue(null, "test");
-            typeof(LicenseManager).GetField("isValid", flags).SetValue(null, 1);
+            ComponentPro.Tests.CommonLicence.Accept();
             Directory.CreateDirectory(Root);
             Disk = new DiskFileSystem();
             Disk.RestoreFileProperties = true;

@@ -17,7 +17,7 @@ namespace ComponentPro.FileSystem.Tests
 
         public FileSystemJobsTests()
         {
-            Licensed.Ensure();
+            ComponentPro.Tests.CommonLicence.Accept();
             root = Path.Combine(Path.GetTempPath(), "fs-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "src", "sub"));
             File.WriteAllText(Path.Combine(root, "src", "a.txt"), "hello");

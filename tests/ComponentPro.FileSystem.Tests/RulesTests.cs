@@ -15,7 +15,7 @@ namespace ComponentPro.FileSystem.Tests
 
         public RulesTests()
         {
-            Licensed.Ensure();
+            ComponentPro.Tests.CommonLicence.Accept();
             memory = new MemoryFileSystem();
             memory.CreateDirectory("/d");
             Put("/d/report.TXT", "12345");

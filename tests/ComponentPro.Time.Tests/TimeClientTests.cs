@@ -27,9 +27,7 @@ namespace ComponentPro.Time.Tests
 
         static void SetManagerState(int isValid)
         {
-            Type manager = typeof(LicenseManager);
-            manager.GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            manager.GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, isValid);
+            ComponentPro.Tests.CommonLicence.SetState(null, isValid);
         }
 
         [Fact]

@@ -19,8 +19,7 @@ namespace ComponentPro.WhoIs.Tests
         // The tests begin behind the licence check: they put the common manager into its licensed state themselves.
         static void SetManagerState(string key, int isValid)
         {
-            typeof(LicenseManager).GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, key);
-            typeof(LicenseManager).GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, isValid);
+            ComponentPro.Tests.CommonLicence.SetState(key, isValid);
         }
 
         public WhoIsClientTests()
