@@ -2,7 +2,7 @@
 /// Entry record with a self-written header. Bits in m_byNumber gate the optional parts after the
 /// fixed fields: bit 2 extra field, bit 3 name, bit 4 comment, bit 1 a trailing two-byte checksum.
 /// </summary>
-internal class c_em : c_bi
+internal class c_em : ComponentPro.Compression.CentralDirectoryItem
 {
     readonly int m_Encoding;
     private string m_strName = string.Empty;
@@ -18,7 +18,7 @@ internal class c_em : c_bi
     internal  string OemEncoding;
     private string m_strOldName = string.Empty;
     private ComponentPro.IO.ProgressFileItem _ProgressFileItem ;
-    private c_f _Operation ;
+    private ItemOperation _Operation ;
     private System.IO.Stream _Stream ;
     private bool _IsModified ;
     private bool _NeedToStoreHeaderCRC ;
@@ -33,8 +33,8 @@ internal class c_em : c_bi
     /// </summary>
     public c_em()
     {
-        Clean();
-        m_Encoding = ComponentPro.Compression.ArchiverBase.ah;
+        Clear();
+        m_Encoding = ComponentPro.Compression.ArchiverBase.DefaultOemCodePage;
     }
     public c_em(string name) : this()
     {
@@ -91,7 +91,7 @@ internal class c_em : c_bi
         get { return _Crc32; }
         set { _Crc32 = value; }
     }
-    public c_bi Clone()
+    public override ComponentPro.Compression.CentralDirectoryItem Clone()
     {
         // Name must stay before m_strOldName in this list, because the Name setter overwrites the
         // old name. The Comment, Name and NeedToStoreHeaderCRC setters re-derive bits 4, 3 and 1
@@ -105,16 +105,16 @@ internal class c_em : c_bi
         get
         {
             if (!string.IsNullOrEmpty(m_strOldName))
-                return ComponentPro.IO.FileSystemPath.c_960de951(m_strOldName, ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators, false, ComponentPro.OptionValue.Yes, ComponentPro.OptionValue.No);
+                return ComponentPro.IO.FileSystemPath.NormalizePath(m_strOldName, ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators, false, ComponentPro.OptionValue.Yes, ComponentPro.OptionValue.No);
             return m_strOldName;
         }
     }
-    public string OldName
+    public override string OldName
     {
         get { return m_strOldName; }
         set { m_strOldName = value; }
     }
-    public string Name
+    public override string Name
     { 
         get { return m_strName; } 
         set 
@@ -135,13 +135,13 @@ internal class c_em : c_bi
             }
         }
     }
-    public string SystemFileName
+    public override string SystemFileName
     {
         get
         {
             string strName = Name;
             if(!string.IsNullOrEmpty(strName))
-                return ComponentPro.IO.FileSystemPath.c_960de951(strName, ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators, false, ComponentPro.OptionValue.Yes, ComponentPro.OptionValue.No);
+                return ComponentPro.IO.FileSystemPath.NormalizePath(strName, ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators, false, ComponentPro.OptionValue.Yes, ComponentPro.OptionValue.No);
             return strName;
         }
         set
@@ -150,28 +150,28 @@ internal class c_em : c_bi
             // is dropped, e.g. "/dir/a.txt" becomes "dir/a.txt".
             int index = (value[0] == '/') ? 1 : 0;
 
-            if (IsContainItemIsDirectory())
+            if (IsDirectory())
                 Name = value.Substring(index) + "/";
             else
                 Name = value.Substring(index);
         }
     }
-    public ComponentPro.IO.ProgressFileItem ProgressFileItem
+    public override ComponentPro.IO.ProgressFileItem ProgressFileItem
     {
         get { return _ProgressFileItem; }
         set { _ProgressFileItem = value; }
     }
-    public c_f Operation
+    public override ItemOperation Operation
     {
         get { return _Operation; }
         set { _Operation = value; }
     }
-    public System.IO.Stream Stream
+    public override System.IO.Stream Stream
     {
         get { return _Stream; }
         set { _Stream = value; }
     }
-    public bool IsModified
+    public override bool IsModified
     {
         get { return _IsModified; }
         set { _IsModified = value; }
@@ -188,32 +188,32 @@ internal class c_em : c_bi
                 UnSetBit(1);
         }
     }
-    public int StreamPosition
+    public override int StreamPosition
     {
         get { return _StreamPosition; }
         set { _StreamPosition = value; }
     }
-    public bool NeedDestroyStream
+    public override bool NeedDestroyStream
     {
         get { return _NeedDestroyStream; }
         set { _NeedDestroyStream = value; }
     }
-    public long UncompressedSize
+    public override long UncompressedSize
     {
         get { return _UncompressedSize; }
         set { _UncompressedSize = value; }
     }
-    public long RelativeLocalHeaderOffset
+    public override long RelativeLocalHeaderOffset
     {
         get { return _RelativeLocalHeaderOffset; }
         set { _RelativeLocalHeaderOffset = value; }
     }
-    public System.DateTime LastFileModificationTime
+    public override System.DateTime LastFileModificationTime
     {
         get { return _LastFileModificationTime; }
         set { _LastFileModificationTime = value; }
     }
-    public System.IO.FileAttributes ExternalAttributes
+    public override System.IO.FileAttributes ExternalAttributes
     {
         get { return _ExternalAttributes; }
         set { _ExternalAttributes = value; }
@@ -228,7 +228,7 @@ internal class c_em : c_bi
         get { return _NeedToDestroyDestinationStream; }
         set { _NeedToDestroyDestinationStream = value; }
     }
-    public void WriteLocalHeaderToStream(System.IO.Stream streamToWrite, int bytesToRead)
+    public override void WriteLocalHeader(System.IO.Stream streamToWrite, int bytesToRead)
     {
         // GetLocalFileHeaderSize counts name and comment in characters. The fixed-size
         // MemoryStream therefore throws when the code page needs more bytes than that.
@@ -272,10 +272,10 @@ internal class c_em : c_bi
             UpdateLocalHeaderCRC();
             bw.Write(m_tsUnknown);
         }
-        if (!c_q.c_a24a0127(LocalHeader, 0, LocalHeader.Length, streamToWrite))
+        if (!ArchiverCommon.WriteToStream(LocalHeader, 0, LocalHeader.Length, streamToWrite))
             throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
     }
-    public int GetLocalHeaderToWriteSize()
+    public override int GetLocalHeaderLength()
     {
         return GetLocalFileHeaderSize();
     }
@@ -321,13 +321,13 @@ internal class c_em : c_bi
 
         // Covers the whole buffer, including the two zero bytes reserved for the checksum while
         // bit 1 is set.
-        c_ez.c_e34e9e72(LocalHeader, (uint)LocalHeader.Length, ref localHeaderCRC);
+        ComponentPro.Compression.ZipIntUtil.ComputeCrc32(LocalHeader, (uint)LocalHeader.Length, ref localHeaderCRC);
 
         // Only the low 8 bits survive, e.g. 0x1234ABCD is stored as 0x00CD.
         m_tsUnknown = (byte)localHeaderCRC;
     }
 
-    public void Clean()
+    public override void Clear()
     {
         // Clearing m_byNumber first lets the Comment and Name setters leave bits 4 and 3 clear.
         // Name is assigned after m_strOldName, so on a reused entry the previous name lands in
@@ -354,7 +354,7 @@ internal class c_em : c_bi
         OemEncoding = string.Empty;
     }
 
-    public ComponentPro.Compression.ArchiveItem ToArchiveItem(ComponentPro.IO.FileSystem fileSystem, string targetPath)
+    public override ComponentPro.Compression.ArchiveItem AsArchiveItem(ComponentPro.IO.FileSystem fileSystem, string targetPath)
     {
         ComponentPro.Compression.ArchiveItem Item = new ComponentPro.Compression.ArchiveItem(fileSystem);
         Item.UpdateFullName(SystemFileName);
@@ -364,10 +364,10 @@ internal class c_em : c_bi
             // cannot climb above it that way.
             if (HasParentSegment(SystemFileName) || HasParentSegment(Item.Name))
                 throw new ComponentPro.Compression.ZipException("Invalid entry name.");
-            Item.df = ComponentPro.IO.FileSystemPath.c_bef482a7(targetPath, Item.Name, ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators) ;
+            Item.UpdateFullName(ComponentPro.IO.FileSystemPath.Combine(targetPath, Item.Name, ComponentPro.IO.FileSystemPath.DefaultDirectorySeparators));
         }
         Item.CompressedLength = (CompressedSize);
-        Item.dj = (UncompressedSize);
+        Item.m_length = (UncompressedSize);
         // Percentage saved, e.g. 300 compressed of 1000 gives 70. An empty item counts as 100.
         if (Item.Length > 0)
             Item.CompressionRate = ((1 - ((float)Item.CompressedLength / (float)Item.Length)) * 100);
@@ -376,9 +376,9 @@ internal class c_em : c_bi
         // Data that grew, e.g. 1200 of 1000 giving -20, is reported as 0.
         if(Item.CompressionRate<0)
             Item.CompressionRate=0;
-        Item.c_a22744b8(LastFileModificationTime);
+        Item.SetModificationTime(LastFileModificationTime);
         Item.Checksum = (Crc32);
-        Item.da = (ExternalAttributes);
+        Item.m_attributes = (ExternalAttributes);
         Item.Comment = (Comment);
         Item.NeedToStoreHeaderCrc = (NeedToStoreHeaderCRC);
 
@@ -399,7 +399,7 @@ internal class c_em : c_bi
         }
         return false;
     }
-    public void UpdateFromArchiveItem(ComponentPro.Compression.ArchiveItem item)
+    public override void UpdateProperties(ComponentPro.Compression.ArchiveItem item)
     {
         LastFileModificationTime = (item.LastWriteTime);
         ExternalAttributes = (item.Attributes);
@@ -411,7 +411,7 @@ internal class c_em : c_bi
         IsModified = (true);
         NeedToStoreHeaderCRC = item.NeedToStoreHeaderCrc;        
     }
-    public void UpdateFromFile(ComponentPro.IO.FileInfoBase fileInfo)
+    public override void UpdateProperties(ComponentPro.IO.FileInfoBase fileInfo)
     {
         LastFileModificationTime = fileInfo.LastWriteTime;
         ExternalAttributes = fileInfo.Attributes;
@@ -420,19 +420,19 @@ internal class c_em : c_bi
         IsModified = true;
     }
 
-    public bool IsContainItemIsDirectory()
+    public override bool IsDirectory()
     {
         return false;
     }
 
     public int GetLocalFileHeaderSize()
     {
-        // E.g. name "a.txt" with no extra field or comment and bit 1 set gives c_k.c_ab4c3356() +
+        // E.g. name "a.txt" with no extra field or comment and bit 1 set gives ComponentPro.Compression.GzipFileHeader.GetArchiveItemEntrySize1() +
         // 6 + 2.
-        return c_k.c_ab4c3356() + (IsBitSet(2) ? (ExtraFieldLenToRead + ExtraFieldData.Length) : 0) + (IsBitSet(3) ? (Name.Length+ 1) : 0) + (IsBitSet(4) ? (Comment.Length+ 1) : 0) + (IsBitSet(1) ? 2 : 0);
+        return ComponentPro.Compression.GzipFileHeader.GetArchiveItemEntrySize1() + (IsBitSet(2) ? (ExtraFieldLenToRead + ExtraFieldData.Length) : 0) + (IsBitSet(3) ? (Name.Length+ 1) : 0) + (IsBitSet(4) ? (Comment.Length+ 1) : 0) + (IsBitSet(1) ? 2 : 0);
     }
 
-    public event System.EventHandler ItemNameChanged;
+    public override event System.EventHandler ItemNameChanged;
 
     internal bool IsBitSet(int index)
     {
@@ -454,5 +454,23 @@ internal class c_em : c_bi
         // Clears one bit, e.g. index 3 masks with 0xFF ^ 0x08 = 0xF7.
         m_byNumber &= (byte)(0xff ^ (1 << index));
     }
-    public ushort InternalAttributes { get; set; }
+    public override ushort InternalAttributes { get; set; }
+
+    /// <summary>The temporary copy of the item's compressed data (see Gzip.AfterAddInternal).</summary>
+    public string TempLocalHeaderFile { get; set; }
+
+    /// <summary>How the item's name is cut (see Gzip.ChangeItemNameIfBlank).</summary>
+    public ComponentPro.Compression.ItemCropMode CropMode { get; set; }
+
+    public void AddToCropMode(ComponentPro.Compression.ItemCropMode mode)
+    {
+        CropMode |= mode;
+    }
+
+    public override bool IsCorrupted(uint checksum, ComponentPro.Compression.ArchiveTestEngineBase testEngine)
+    {
+        if (testEngine == null)
+            return Crc32 != checksum;
+        return testEngine.OnIsItemCorrupted(this, checksum);
+    }
 }

@@ -2,43 +2,43 @@
 /// Holds the entry headers read from one stream and writes them back, each followed by an 8-byte
 /// trailer.
 /// </summary>
-internal class c_en : c_bk
+internal class c_en : ComponentPro.Compression.CentralDirectory
 {
     readonly c_l ZipReader;
     readonly int m_Encoding;
-    c_bj _ItemsArray;
-    c_bj _ItemsArrayBackup;
+    ArchiveEntryCollection _ItemsArray;
+    ArchiveEntryCollection _ItemsArrayBackup;
     public c_en(System.IO.Stream readStream)
     {
-        m_Encoding = ComponentPro.Compression.ArchiverBase.ah;
+        m_Encoding = ComponentPro.Compression.ArchiverBase.DefaultOemCodePage;
         ZipReader = new c_l(readStream, m_Encoding);
-        ItemsArray = new c_gl();
-        ItemsArrayBackup = new c_gl();
+        ItemsArray = new ComponentPro.Compression.ItemsCollection();
+        ItemsArrayBackup = new ComponentPro.Compression.ItemsCollection();
     }
-    public c_bj ItemsArray
+    public override ArchiveEntryCollection ItemsArray
     {
         get { return _ItemsArray; }
         set { _ItemsArray = value; }
     }
-    public c_bj ItemsArrayBackup
+    public override ArchiveEntryCollection ItemsArrayBackup
     {
         get { return _ItemsArrayBackup; }
         set { _ItemsArrayBackup = value; }
     }
-    public void ReadLocalFileHeader()
+    public override void EnsureCentralDirectoryRead()
     {
         c_em ItemToRead = new c_em();
         ZipReader.ReadHeaderFromFile(ref ItemToRead);
-        ItemsArray.c_c2a74cd5(ItemToRead);
+        ItemsArray.Add(ItemToRead);
     }
-    public void ReadLocalFileData()
+    public override void WriteCentralDirectory()
     {
         for (int xCounter = 0; xCounter < ItemsArray.Count; ++xCounter)
         {
             ReadLocalFileDataForCurrentItem(((c_em)ItemsArray[xCounter]).DestinationStream, xCounter);
         }
     }
-    public void ReadLocalFileData(System.IO.Stream destinationStream)
+    public override void WriteCentralDirectory(System.IO.Stream destinationStream)
     {
         for (int xCounter = 0; xCounter < ItemsArray.Count; ++xCounter)
         {
@@ -54,7 +54,7 @@ internal class c_en : c_bk
         destinationStream.Seek(currentZippedItem.RelativeLocalHeaderOffset, System.IO.SeekOrigin.Begin);
 
 
-        currentZippedItem.WriteLocalHeaderToStream(destinationStream, 0);
+        currentZippedItem.WriteLocalHeader(destinationStream, 0);
 
         destinationStream.Seek(currentZippedItem.RelativeLocalHeaderOffset + currentZippedItem.GetLocalFileHeaderSize() + currentZippedItem.CompressedSize, System.IO.SeekOrigin.Begin);
 
@@ -66,7 +66,7 @@ internal class c_en : c_bk
         // 0x40000000.
         bw.Write(currentZippedItem.Crc32);
         bw.Write((uint)(currentZippedItem.UncompressedSize % 0x100000000));
-        if (!c_q.c_a24a0127(advancedEncryptionCode, 0, advancedEncryptionCode.Length, destinationStream))
+        if (!ArchiverCommon.WriteToStream(advancedEncryptionCode, 0, advancedEncryptionCode.Length, destinationStream))
             throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
     }
 }

@@ -13,22 +13,22 @@ internal class c_l
     /// </summary>
     public void ReadHeaderFromFile(ref c_em m_CurrentFile)
     {
-        byte[] Header = new byte[c_k.c_ab4c3356()];
+        byte[] Header = new byte[ComponentPro.Compression.GzipFileHeader.GetArchiveItemEntrySize1()];
         int uCurrentBytesRead;
-        if (!c_q.c_727988ab(Header, 0, Header.Length, out uCurrentBytesRead, ZipStream))
+        if (!ArchiverCommon.ReadFromStream(Header, 0, Header.Length, out uCurrentBytesRead, ZipStream))
             throw new ComponentPro.Compression.ZipException("Read from stream failed.", ComponentPro.Compression.ZipExceptionStatus.OperationFailed);
-        c_k localHeader = new c_k();
-        localHeader.c_bf1ca3ee(Header);
+        ComponentPro.Compression.GzipFileHeader localHeader = new ComponentPro.Compression.GzipFileHeader();
+        localHeader.Read(Header);
 
-        m_CurrentFile.m_byHostOS = localHeader.b;
-        m_CurrentFile.m_byZipVersion = localHeader.a;
-        m_CurrentFile.CompressionMethod = localHeader.c;
-        m_CurrentFile.m_byNumber = localHeader.d ;
-        m_CurrentFile.m_byCompressionMode = localHeader.e ;
+        m_CurrentFile.m_byHostOS = localHeader.ID2;
+        m_CurrentFile.m_byZipVersion = localHeader.ID1;
+        m_CurrentFile.CompressionMethod = localHeader.CM;
+        m_CurrentFile.m_byNumber = localHeader.FLG;
+        m_CurrentFile.m_byCompressionMode = localHeader.XFL;
 
-        m_CurrentFile.LastFileModificationTime = (new System.DateTime(1970, 1, 1, 0, 0, 0)).AddSeconds(localHeader.ev);
+        m_CurrentFile.LastFileModificationTime = (new System.DateTime(1970, 1, 1, 0, 0, 0)).AddSeconds(localHeader.MTIME);
 
-        m_CurrentFile.m_byEncryptionMode = localHeader.f ;
+        m_CurrentFile.m_byEncryptionMode = localHeader.OS;
 
         // The Name and Comment setters update bits 3 and 4 again, so an empty name or comment read
         // here clears its bit.
@@ -60,12 +60,12 @@ internal class c_l
     {
         byte[] sBuffer = new byte[2];
         int uCurrentBytesRead;
-        if (!c_q.c_727988ab(sBuffer, 0, sBuffer.Length, out uCurrentBytesRead, ZipStream))
+        if (!ArchiverCommon.ReadFromStream(sBuffer, 0, sBuffer.Length, out uCurrentBytesRead, ZipStream))
             throw new ComponentPro.Compression.ZipException("Read from stream failed.");
         System.IO.BinaryReader br = new System.IO.BinaryReader(new System.IO.MemoryStream(sBuffer));
         m_CurrentFile.ExtraFieldLenToRead = br.ReadUInt16();
         byte[] sBuffer2 = new byte[m_CurrentFile.ExtraFieldLenToRead];
-        if (!c_q.c_727988ab(sBuffer2, 0, sBuffer2.Length, out uCurrentBytesRead, ZipStream))
+        if (!ArchiverCommon.ReadFromStream(sBuffer2, 0, sBuffer2.Length, out uCurrentBytesRead, ZipStream))
             throw new ComponentPro.Compression.ZipException("Read from stream failed.");
         m_CurrentFile.ExtraFieldData = (byte[])sBuffer2.Clone();
     }
@@ -77,7 +77,7 @@ internal class c_l
         do
         {
             int uCurrentBytesRead;
-            if (!c_q.c_727988ab(buffer, 0, buffer.Length, out uCurrentBytesRead, ZipStream))
+            if (!ArchiverCommon.ReadFromStream(buffer, 0, buffer.Length, out uCurrentBytesRead, ZipStream))
                 throw new ComponentPro.Compression.ZipException("Read from stream failed.");
             if (buffer[0] != 0)
                 bufferNameBuilder.Append(System.Text.Encoding.GetEncoding(_Encoding).GetString(buffer));
@@ -94,7 +94,7 @@ internal class c_l
         do
         {
             int uCurrentBytesRead;
-            if (!c_q.c_727988ab(buffer, 0, buffer.Length, out uCurrentBytesRead, ZipStream))
+            if (!ArchiverCommon.ReadFromStream(buffer, 0, buffer.Length, out uCurrentBytesRead, ZipStream))
                 throw new ComponentPro.Compression.ZipException("Read from stream failed.");
             if (buffer[0] != 0)
                 m_CurrentFile.Comment += System.Text.Encoding.GetEncoding(_Encoding).GetString(buffer);
@@ -105,7 +105,7 @@ internal class c_l
     {
         byte[] sBuffer = new byte[2];
         int uCurrentBytesRead;
-        if (!c_q.c_727988ab(sBuffer, 0, sBuffer.Length, out uCurrentBytesRead, ZipStream))
+        if (!ArchiverCommon.ReadFromStream(sBuffer, 0, sBuffer.Length, out uCurrentBytesRead, ZipStream))
             throw new ComponentPro.Compression.ZipException("Read from stream failed.");
         System.IO.BinaryReader br = new System.IO.BinaryReader(new System.IO.MemoryStream(sBuffer));
         // BinaryReader reads the two bytes little-endian.

@@ -1,14 +1,14 @@
 /// <summary>
 /// Writes tar entries: a header, the data, then zero padding up to the next 512-byte record.
 /// </summary>
-internal class c_o
+internal class TarWriterBase
 {
     public const int FileNameLimit = 61;
     public const int LinkNameLimit = 61;
     public const int RecordMask = 511;
     protected readonly int m_Encoding;
     readonly System.IO.Stream m_WriteStream;
-    public c_o(System.IO.Stream writeStream, int encoding)
+    public TarWriterBase(System.IO.Stream writeStream, int encoding)
     {
         if (writeStream == null)
             throw new System.ArgumentNullException("writeStream");
@@ -44,7 +44,7 @@ internal class c_o
             return;
         while (amount < 512)
         {
-            if (!c_q.c_a24a0127(new byte[1] { (byte)'\0' }, 0, 1, OutStream))
+            if (!ArchiverCommon.WriteToStream(new byte[1] { (byte)'\0' }, 0, 1, OutStream))
                 throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
             ++amount;
         }
@@ -56,19 +56,19 @@ internal class c_o
         while (dataSize > 0 && dataSize > buffer.Length)
         {
             int bytesRead;
-            if (!c_q.c_727988ab(buffer, 0, buffer.Length, out bytesRead, data))
+            if (!ArchiverCommon.ReadFromStream(buffer, 0, buffer.Length, out bytesRead, data))
                 throw new ComponentPro.Compression.ZipException("Read from stream failed.");
             if (bytesRead == 0)
                 break;
 
-            if (!c_q.c_a24a0127(buffer, 0, bytesRead, OutStream))
+            if (!ArchiverCommon.WriteToStream(buffer, 0, bytesRead, OutStream))
                 throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
             dataSize -= bytesRead;
         }
         if (dataSize > 0L)
         {
             int bytesRead;
-            if (!c_q.c_727988ab(buffer, 0, (int)dataSize, out bytesRead, data))
+            if (!ArchiverCommon.ReadFromStream(buffer, 0, (int)dataSize, out bytesRead, data))
                 throw new ComponentPro.Compression.ZipException("Read from stream failed.");
             // When the final read returns nothing, the remaining size is written as zeros, so the
             // output still matches the size given to the header.
@@ -76,13 +76,13 @@ internal class c_o
             {
                 for (; dataSize > 0; dataSize--)
                 {
-                    if (!c_q.c_a24a0127(new byte[1] { 0 }, 0, 1, OutStream))
+                    if (!ArchiverCommon.WriteToStream(new byte[1] { 0 }, 0, 1, OutStream))
                         throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
                 }
             }
             else
             {
-                if (!c_q.c_a24a0127(buffer, 0, bytesRead, OutStream))
+                if (!ArchiverCommon.WriteToStream(buffer, 0, bytesRead, OutStream))
                     throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
             }
         }
@@ -90,7 +90,7 @@ internal class c_o
 
     internal virtual void ComposeHeader(string filename, System.DateTime lastModified, long dataSize, int userId, int groupId, int mode, char typeFlag)
     {
-        c_eo header = new c_eo(m_Encoding);
+        ComponentPro.Compression.TarArchiveHeaderBase header = new ComponentPro.Compression.TarArchiveHeaderBase(m_Encoding);
         header.FileName = filename;
         header.LastModification = lastModified;
         header.SizeInBytes = dataSize;
@@ -99,7 +99,7 @@ internal class c_o
         header.Mode = mode;
         header.TypeFlag = typeFlag;
 
-        if (!c_q.c_a24a0127(header.c_4984aae(), 0, header.HeaderSize, OutStream))
+        if (!ArchiverCommon.WriteToStream(header.GetHeaderValue(), 0, header.HeaderSize, OutStream))
             throw new ComponentPro.Compression.ZipException("Failed to compress file '{0}'.");
     }
 }

@@ -1,7 +1,7 @@
 internal class c_p
 {
     readonly int m_Encoding;
-    readonly c_eo Header;
+    readonly ComponentPro.Compression.TarArchiveHeaderBase Header;
     string _FileName;
     public string FileName
     {
@@ -11,7 +11,7 @@ internal class c_p
     public c_p(int m_Encoding)
     {
         this.m_Encoding = m_Encoding;
-        Header = new c_eo(m_Encoding);
+        Header = new ComponentPro.Compression.TarArchiveHeaderBase(m_Encoding);
         // Tar long-name entry: type 'L' with this fixed name, whose data is the real file name.
         Header.FileName = "././@LongLink";
         Header.TypeFlag = 'L';
@@ -22,7 +22,7 @@ internal class c_p
         System.IO.MemoryStream newMemoryStream = new System.IO.MemoryStream(System.Text.Encoding.GetEncoding(m_Encoding).GetBytes(_FileName));
         // The size passed is the name's character count, which equals the encoded bytes only in
         // single-byte code pages.
-        new c_o(streamToWrite, m_Encoding).WriteEntry(newMemoryStream, _FileName.Length, Header.FileName, Header.UserId , Header.GroupId, Header.Mode, Header.LastModification, Header.TypeFlag);
+        new TarWriterBase(streamToWrite, m_Encoding).WriteEntry(newMemoryStream, _FileName.Length, Header.FileName, Header.UserId , Header.GroupId, Header.Mode, Header.LastModification, Header.TypeFlag);
     }
 
     /// <summary>

@@ -19,6 +19,12 @@ namespace ZipExample
     ///   ZipExample split archive.zip folder volumeBytes
     ///   ZipExample realtime-write archive.zip file...      (writes through a stream, item by item)
     ///   ZipExample realtime-read archive.zip folder
+    ///   ZipExample gzip archive.gz file                   (GZIP one file)
+    ///   ZipExample gunzip archive.gz file                 (and back)
+    ///   ZipExample tar archive.tar folder                 (TAR create)
+    ///   ZipExample untar archive.tar folder               (TAR extract)
+    ///   ZipExample tgz archive.tgz folder                 (TGZ create)
+    ///   ZipExample untgz archive.tgz folder               (TGZ extract)
     /// </summary>
     static class Program
     {
@@ -27,7 +33,7 @@ namespace ZipExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read) archive.zip ...");
+                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read|gzip|gunzip|tar|untar|tgz|untgz) archive.zip ...");
                 return 2;
             }
             string archive = args[1];
@@ -117,6 +123,35 @@ namespace ZipExample
                                 if (item.IsFile)
                                     zip.ExtractFile(Path.Combine(args[2], item.Name));
                             }
+                        }
+                        break;
+                    case "gzip":
+                        using (var gzip = new Gzip())
+                        {
+                            gzip.Create(archive);
+                            gzip.AddFile(args[2], Path.GetFileName(args[2]));
+                        }
+                        break;
+                    case "gunzip":
+                        using (var gzip = new Gzip(archive))
+                            gzip.Extract(args[2]);
+                        break;
+                    case "tar":
+                    case "tgz":
+                        using (var tar = args[0] == "tgz" ? new Tgz() : new Tar())
+                        {
+                            tar.Create(archive);
+                            var statistics = tar.AddFiles(args[2], "/");
+                            Console.WriteLine("{0} files, {1} directories added", statistics.FilesProcessed, statistics.DirectoriesProcessed);
+                        }
+                        break;
+                    case "untar":
+                    case "untgz":
+                        using (var tar = args[0] == "untgz" ? new Tgz(archive) : new Tar(archive))
+                        {
+                            foreach (ArchiveItem item in tar.ListAll())
+                                Console.WriteLine("{0,10} {1:yyyy-MM-dd HH:mm} {2}", item.Length, item.LastWriteTime, item.FullName);
+                            tar.ExtractAll(Path.GetFullPath(args[2]));
                         }
                         break;
                     default:

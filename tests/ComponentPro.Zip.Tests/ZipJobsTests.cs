@@ -37,7 +37,7 @@ namespace ComponentPro.Zip.Tests
         }
 
         /// <summary>Runs a Debian tool when it is installed; returns null when it is not.</summary>
-        static string Tool(string path, string arguments)
+        internal static string Tool(string path, string arguments)
         {
             if (!File.Exists(path))
                 return null;

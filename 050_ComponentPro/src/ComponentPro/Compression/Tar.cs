@@ -1,7 +1,6 @@
 namespace ComponentPro.Compression
 {
     using ComponentPro.IO;
-    using ComponentPro.Resources;
     using System;
     using System.ComponentModel;
     using System.Drawing;
@@ -23,50 +22,50 @@ namespace ComponentPro.Compression
             this.Open(archiveFile);
         }
 
-        internal override void InitializeEntry(FileInfoBase fileInfo, ArchiveEntry entry)
+        internal override void CopyItemInfo(FileInfoBase fileInfo, CentralDirectoryItem entry)
         {
-            base.InitializeEntry(fileInfo, entry);
-            TarEntry tarEntry = (TarEntry) entry;
-            if ((tarEntry.Attributes & FileAttributes.Directory) != ((FileAttributes) 0))
+            base.CopyItemInfo(fileInfo, entry);
+            TarArchiveItem tarEntry = (TarArchiveItem) entry;
+            if ((tarEntry.ExternalAttributes & FileAttributes.Directory) != ((FileAttributes) 0))
             {
                 // In TAR headers the type flag '5' marks a directory.
                 tarEntry.TypeFlag = '5';
             }
         }
 
-        internal override void PreserveEntry(Stream dataOutput, Stream headerOutput, int sourceIndex, int targetIndex)
+        internal override void SaveCentralDirectoryItem(Stream dataOutput, Stream headerOutput, int sourceIndex, int targetIndex)
         {
             // The source header is written unchanged, then the padded data is copied straight from
             // the archive stream.
-            this.EntryTable.SourceEntries[sourceIndex].WriteHeader(headerOutput, 0);
-            long size = this.EntryTable.Entries[targetIndex].Size;
+            this.m_centralDirectory.ItemsArray[sourceIndex].WriteLocalHeader(headerOutput, 0);
+            long size = this.m_centralDirectory.ItemsArrayBackup[targetIndex].UncompressedSize;
             // Entry data occupies whole 512-byte blocks, so the size is rounded up to copy the
             // padding as well: 1000 becomes 1024, while 1024 and 0 stay unchanged.
             long count = ((size / 0x200L) * 0x200L) + (((size % 0x200L) == 0L) ? 0 : 0x200);
-            StreamHelper.CopyWithProgress(dataOutput, this.ArchiveStream, count, this.SaveProgress, this, new SaveProgressEventArgs(this.AsyncOperation, SaveProgressState.PreserveFile, count));
+            ZipUtil.CopyStream(dataOutput, this.m_mainStream, count, this.m_saveProgress, this, new SaveProgressEventArgs(this.AsyncOperation, SaveProgressState.PreserveFile, count));
         }
 
-        internal override long GetEntryEndOffset(int index)
+        internal override long CalcOffsetForWriteData(int index)
         {
-            int lastIndex = this.EntryTable.Entries.Count - 1;
-            ArchiveEntry item = this.EntryTable.Entries[lastIndex];
-            long size = item.Size;
+            int lastIndex = this.m_centralDirectory.ItemsArrayBackup.Count - 1;
+            CentralDirectoryItem item = this.m_centralDirectory.ItemsArrayBackup[lastIndex];
+            long size = item.UncompressedSize;
             // Same 512-byte rounding as in PreserveEntry, so the end offset falls after the
             // padding of the last entry in the table.
             long paddedSize = ((size / 0x200L) * 0x200L) + (((size % 0x200L) == 0L) ? 0 : 0x200);
-            return ((item.HeaderOffset + item.GetHeaderSize()) + paddedSize);
+            return ((item.RelativeLocalHeaderOffset + item.GetLocalHeaderLength()) + paddedSize);
         }
 
-        internal override void WriteEntryData(ProgressFileItem progressItem, bool forComparison, ArchiveEntry entry, int bufferSize, Stream input, Stream output, ref long bytesProcessed, ref long totalBytesProcessed, ref uint crc)
+        internal override void CompressData(ProgressFileItem progressItem, bool forComparison, CentralDirectoryItem entry, int bufferSize, Stream input, Stream output, ref long bytesProcessed, ref long totalBytesProcessed, ref uint crc)
         {
-            TarEntryWriter writer = new TarEntryWriter(output, this.CodePage);
-            long size = entry.Size;
+            TarWriterBase writer = new TarWriterBase(output, this.m_codePage);
+            long size = entry.UncompressedSize;
             while (!progressItem.CheckForCancellation() && (bytesProcessed < size))
             {
                 long remaining = size - bytesProcessed;
                 // Each pass handles at most bufferSize bytes.
                 long count = (remaining > bufferSize) ? ((long) bufferSize) : remaining;
-                if (this.Aborted)
+                if (this.m_canceled)
                 {
                     break;
                 }
@@ -77,12 +76,12 @@ namespace ComponentPro.Compression
                     break;
                 }
                 MemoryStream inputStream = new MemoryStream(buffer);
-                writer.WriteData(count, inputStream);
+                writer.Write(count, inputStream);
                 bytesProcessed += count;
                 totalBytesProcessed += count;
-                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, TransferState.TransferringFile, bytesProcessed, count, progressItem));
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, TransferState.Copying, bytesProcessed, count, progressItem));
             }
-            writer.Finish(entry.Size, false);
+            writer.PackRecordBytes(entry.UncompressedSize, false);
             // No CRC is computed for TAR data, so the caller always receives 0.
             crc = 0;
         }
@@ -92,21 +91,21 @@ namespace ComponentPro.Compression
             return new ArchiveItem(this);
         }
 
-        internal override ArchiveReader CreateReader(Stream stream, bool leaveOpen)
+        internal override CentralDirectory ReadCentralDirectory(Stream stream, bool create)
         {
-            return new TarArchiveReader(stream);
+            return new ZipArchiveManipulation(stream);
         }
 
-        internal override long GetBufferSize(ArchiveEntry entry)
+        internal override long CalcOffsetForNewCentralDirectoryItem(CentralDirectoryItem entry)
         {
             // A fixed 2 MiB buffer (0x200000 bytes) is used for every entry.
             return 0x200000L;
         }
 
-        internal override ArchiveEntry CreateEntry(ArchiveItem item)
+        internal override CentralDirectoryItem AddOrUpdateItem(ArchiveItem item)
         {
             string fullName = item.FullName;
-            Encoding encoding = Encoding.GetEncoding(this.CodePage);
+            Encoding encoding = Encoding.GetEncoding(this.m_codePage);
             // A name is storable only if encoding and then decoding it gives back the same string.
             // The loop keeps asking the handler until it supplies a storable name or sets Skip.
             while (!fullName.Equals(encoding.GetString(encoding.GetBytes(fullName))))
@@ -119,12 +118,12 @@ namespace ComponentPro.Compression
                 }
                 fullName = e.FullName;
             }
-            return base.CreateEntry(item);
+            return base.AddOrUpdateItem(item);
         }
 
-        internal override ArchiveEntry CreateEmptyEntry()
+        internal override CentralDirectoryItem CreateCentralDirectoryItem()
         {
-            return new TarEntry();
+            return new TarArchiveItem();
         }
 
         protected virtual void OnIncorrectArchiveItemNameDetected(IncorrectArchiveItemNameDetectedEventArgs e)
@@ -132,7 +131,7 @@ namespace ComponentPro.Compression
             EventHandler<IncorrectArchiveItemNameDetectedEventArgs> eventHandler = this.IncorrectArchiveItemNameDetected;
             if (eventHandler != null)
             {
-                EventHelper.Raise(eventHandler, this, e);
+                eventHandler(this, e);
             }
             else
             {
@@ -146,10 +145,10 @@ namespace ComponentPro.Compression
         {
             int num = 0;
             ArchiveItemCollection items = new ArchiveItemCollection();
-            while (num < this.EntryTable.SourceEntries.Count)
+            while (num < this.m_centralDirectory.ItemsArray.Count)
             {
-                TarEntry entry = (TarEntry) this.EntryTable.SourceEntries[num];
-                ArchiveItem ai = entry.ToArchiveItem(this);
+                TarArchiveItem entry = (TarArchiveItem) this.m_centralDirectory.ItemsArray[num];
+                ArchiveItem ai = entry.AsArchiveItem(this, null);
                 // Entries with empty names are never listed.
                 if ((ai.Name.Length > 0) && ai.Matches(searchCondition))
                 {
@@ -162,7 +161,7 @@ namespace ComponentPro.Compression
 
         protected internal override long TransferDataFromFileToStreamSync(bool forComparison, ProgressFileItem currentProgressFileItem, Stream output, AsyncOperation asyncOp)
         {
-            this.EnsureOpen();
+            this.CheckOpened();
             // Reading only from the start of an entry is supported, so any nonzero source offset
             // is rejected.
             if (currentProgressFileItem.SourceOffset > 0L)
@@ -170,36 +169,36 @@ namespace ComponentPro.Compression
                 throw new FileSystemNotSupportedException(string.Format("The '{0}' operation is not supported.", "Seek"));
             }
             FileInfoBase sourceFileInfo = currentProgressFileItem.SourceFileInfo;
-            TarEntry entry = this.FindEntry(sourceFileInfo.FullName) as TarEntry;
+            TarArchiveItem entry = this.GetCentralDirItem(sourceFileInfo.FullName) as TarArchiveItem;
             if (entry == null)
             {
                 throw new FileSystemItemNotFoundException(sourceFileInfo);
             }
-            long num = entry.Size;
+            long num = entry.UncompressedSize;
             // The entry's data begins right after its header.
-            this.ArchiveStream.Seek(entry.HeaderOffset + entry.GetHeaderSize(), SeekOrigin.Begin);
+            this.m_mainStream.Seek(entry.RelativeLocalHeaderOffset + entry.GetLocalHeaderLength(), SeekOrigin.Begin);
             byte[] buffer = new byte[0x200];
             // Data is read in 512-byte blocks, capped by the bytes left so the block padding is
             // never copied. A 1000-byte entry reads 512 and then 488.
             long count = Math.Min((long) buffer.Length, num);
-            while (!currentProgressFileItem.CheckForCancellation() && ((count > 0L) && !this.Aborted))
+            while (!currentProgressFileItem.CheckForCancellation() && ((count > 0L) && !this.m_canceled))
             {
                 int num2;
-                if (!StreamUtil.TryRead(buffer, 0, (int) count, out num2, this.ArchiveStream))
+                if (!ArchiverCommon.ReadFromStream(buffer, 0, (int) count, out num2, this.m_mainStream))
                 {
                     throw new ZipException("Read from stream failed.");
                 }
                 num -= num2;
-                if (!StreamUtil.TryWrite(buffer, 0, (int) count, output))
+                if (!ArchiverCommon.WriteToStream(buffer, 0, (int) count, output))
                 {
                     throw new ZipException("Cannot write to stream.");
                 }
                 count = Math.Min((long) buffer.Length, num);
                 // Progress reports the bytes done so far, which is the entry size minus what
                 // remains.
-                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.ComparingFile : TransferState.TransferringFile, entry.Size - num, (long) num2, currentProgressFileItem));
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, entry.UncompressedSize - num, (long) num2, currentProgressFileItem));
             }
-            return entry.Size;
+            return entry.UncompressedSize;
         }
 
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
@@ -209,15 +208,15 @@ namespace ComponentPro.Compression
             return new FileChecksumType[0];
         }
 
-        protected internal override string GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp)
+        protected internal override Checksum GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp)
         {
             throw new FileSystemNotSupportedException("GetFileChecksum");
         }
 
         protected internal override void SetLastWriteTimeSync(string path, DateTime lastWriteTime, AsyncOperation asyncOp)
         {
-            this.EnsureOpen();
-            TarEntry entry = this.FindEntry(path) as TarEntry;
+            this.CheckOpened();
+            TarArchiveItem entry = this.GetCentralDirItem(path) as TarArchiveItem;
             if (entry == null)
             {
                 throw new FileSystemItemNotFoundException(path);
@@ -225,13 +224,13 @@ namespace ComponentPro.Compression
             this.BeginUpdate();
             try
             {
-                entry.LastWriteTime = lastWriteTime;
+                entry.LastFileModificationTime = lastWriteTime;
                 // Only the first change sets the state, so an entry already marked as modified
                 // keeps its current state.
-                if (!entry.Modified)
+                if (!entry.IsModified)
                 {
-                    entry.Modified = true;
-                    entry.State = EntryState.Modified;
+                    entry.IsModified = true;
+                    entry.Operation = ItemOperation.LastWriteTime;
                 }
                 this.EndUpdate();
             }
@@ -245,7 +244,7 @@ namespace ComponentPro.Compression
 
         public override string ToString()
         {
-            return this.BuildDisplayString("Tar");
+            return this.ToString("Tar");
         }
     }
 }

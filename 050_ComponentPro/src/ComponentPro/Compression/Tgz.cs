@@ -13,6 +13,10 @@ namespace ComponentPro.Compression {
        System.ComponentModel.ToolboxItem(true),
     ]
     public class Tgz : Tar {
+      Gzip gZipStream;
+      Stream fileStream;
+      string tempFile;
+
       // <summary>
       // Initializes a new instance of the Tgz class.
       // </summary>
@@ -138,27 +142,27 @@ namespace ComponentPro.Compression {
         /// }
         /// </code>
         /// </example>
-        internal override void Open(FileMode mode, FileAccess access, FileShare share) {
+        internal override void OpenFile(FileMode mode, FileAccess access, FileShare share) {
             // The tar data is kept in a temporary file, and the base class then works on that file
             // instead of the .tgz.
             tempFile = System.IO.Path.GetTempFileName();
             gZipStream = new Gzip();
-            gZipStream.Open(archiveFile, mode, access, share);
+            gZipStream.Open(m_fileName, mode, access, share);
             // With FileMode.Create there is nothing to unpack, so the temporary file stays empty.
             if (mode != FileMode.Create) {
                 // A valid archive wraps a single tar entry; any other count is rejected as an
                 // invalid format.
                 if (gZipStream.GetFileCount() != 1)
                     throw new ZipException("Invalid format.", ZipExceptionStatus.FileError);
-                using (FileStream tarStream = ComponentPro.IO.LongPath.LongFile.Open(tempFile, FileMode.Open,
+                using (FileStream tarStream = new FileStream(tempFile, FileMode.Open,
                               FileAccess.ReadWrite)) {
                     gZipStream.Extract(tarStream);
                 }
             }
             // From here on archiveFile names the temporary tar file, and base.Open opens that
             // file.
-            archiveFile = tempFile;
-            base.Open(mode, access, share);
+            m_fileName = tempFile;
+            base.OpenFile(mode, access, share);
         }
 
         /// <summary>
@@ -205,16 +209,16 @@ namespace ComponentPro.Compression {
         public override void Close() {
             // Only an instance that went through Open owns gZipStream and the temporary data;
             // otherwise closing is left entirely to the base class.
-            if (openCalled) {
+            if (m_opened) {
                 // The tar layer must be closed first so that all of its entries are flushed into
                 // fileStream or tempFile before that data is compressed.
                 base.Close();
                 // If creating a new archive or updating an existing one,
                 // compress it.
-                if (streamOrAppend || !openForReading) {
+                if (m_modified || !m_fileExist && !m_isStreamCreated) {
                     // A gzip archive opened read-only is never rewritten, even when the tar layer
                     // was writable.
-                    if (gZipStream._fileAccess != FileAccess.Read) {
+                    if (gZipStream.m_fileAccess != FileAccess.Read) {
                         // Progress is reported only during this final compression step.
                         gZipStream.Progress += new EventHandler<ComponentPro.IO.FileSystemProgressEventArgs>(progress_Progress);
                         gZipStream.BeginUpdate();
@@ -248,7 +252,7 @@ namespace ComponentPro.Compression {
                     // A failure to remove the temporary file does not fail Close, because the
                     // archive itself has already been saved.
                     try {
-                        ArchiverBase.DeleteFile(tempFile);
+                        ArchiverBase.DeleteTempFile(tempFile);
                     } catch { 
                       // Ignore the exception
                     }
@@ -264,7 +268,7 @@ namespace ComponentPro.Compression {
         /// </summary>
         /// <returns>A string that represents the current object.</returns>
         public override string ToString() {
-            return ToStr("Tgz");
+            return ToString("Tgz");
         }
 
     }

@@ -24,6 +24,15 @@ namespace ComponentPro.Compression
 		}
 
 		/// <summary>
+		/// Raises the <see cref="SaveProgress"/> event.
+		/// </summary>
+		internal void OnSaveProgress(SaveProgressEventArgs e)
+		{
+			if (m_saveProgress != null)
+				m_saveProgress(this, e);
+		}
+
+		/// <summary>
 		/// Describes the archiver: its kind and the archive file it has open.
 		/// </summary>
 		internal string ToString(string archiveType)

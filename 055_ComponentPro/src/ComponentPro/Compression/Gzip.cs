@@ -26,7 +26,7 @@ namespace ComponentPro.Compression
 
         /// <summary>
         /// Running CRC32 field of the archiver; the per-item CRC that is written out is computed in
-        /// CompressBlock through its ref parameter.
+        /// CompressData through its ref parameter.
         /// </summary>
         private uint _crc;
         private long _bufferLength;
@@ -43,7 +43,7 @@ namespace ComponentPro.Compression
         /// <include file='Gzip-include.xml' path='Doc/Gzip/member[@name="M:Gzip.#ctor"]/*' />
         public Gzip() : base()
         {
-            // Zero lengths and empty arrays make the first CompressBlock call allocate buffers of
+            // Zero lengths and empty arrays make the first CompressData call allocate buffers of
             // the requested size, because 0 never equals a real buffer size.
             _bufferLength = 0;
             _buffer = new byte[] { };
@@ -82,18 +82,18 @@ namespace ComponentPro.Compression
         /// Writes a fresh local header for the item, then copies the existing compressed data and
         /// the gzip trailer unchanged from the old archive.
         /// </summary>
-        internal override void UpdateContainerSync(System.IO.Stream archiveStream, System.IO.Stream existingStream, int itemsPos, int itemsBackupPos)
+        internal override void SaveCentralDirectoryItem(System.IO.Stream archiveStream, System.IO.Stream existingStream, int itemsPos, int itemsBackupPos)
         {
-            this._itemsInfo.ItemsArray[itemsPos].WriteLocalFileHeader(existingStream, 0);
+            this.m_centralDirectory.ItemsArray[itemsPos].WriteLocalHeader(existingStream, 0);
             // The size comes from the backup copy of the item, which describes the data as it sits
             // in the old archive stream.
-            long length = ((Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArrayBackup[itemsBackupPos]).CompressedSize;
+            long length = ((c_em)this.m_centralDirectory.ItemsArrayBackup[itemsBackupPos]).CompressedSize;
             length += 8; // the CRC32 and size.
 
             #region Savings progress...
 
             SaveProgressEventArgs savingProgressInfo = new SaveProgressEventArgs(this.AsyncOperation, SaveProgressState.PreserveFile, length);
-            StreamHelper.StreamCopyTo(archiveStream, existingStream, length, CopyStreamCallback, this, savingProgressInfo);
+            ZipUtil.CopyStream(archiveStream, existingStream, length, m_saveProgress, this, savingProgressInfo);
 
             #endregion
         }
@@ -102,11 +102,11 @@ namespace ComponentPro.Compression
         /// Returns 0 for an index past the end or for an item with no destination stream. Otherwise
         /// the whole destination stream length counts as the compressed size.
         /// </summary>
-        internal override long GetItemCompessedSize(int index)
+        internal override long CalcOffsetForWriteData(int index)
         {
-            if (index >= this._itemsInfo.ItemsArray.Count)
+            if (index >= this.m_centralDirectory.ItemsArray.Count)
                 return 0;
-            Gzip.CentralDirectoryHeader itemToCheck = (Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArray[index];
+            c_em itemToCheck = (c_em)this.m_centralDirectory.ItemsArray[index];
             if (itemToCheck.DestinationStream == null)
                 return 0;
 
@@ -117,7 +117,7 @@ namespace ComponentPro.Compression
         /// Deflates the whole buffered stream chunk by chunk into destinationStream. On return the
         /// item holds the compressed size, the uncompressed size and the final CRC.
         /// </summary>
-        internal override void CompressBlock(ProgressFileItem baseProgressItem, bool crcRequired, ItemBase newItem, int bufferSize, System.IO.Stream bufferedStream, System.IO.Stream destinationStream, ref long amountProcessed, ref long totalAmount, ref uint newCrc)
+        internal override void CompressData(ProgressFileItem baseProgressItem, bool crcRequired, CentralDirectoryItem newItem, int bufferSize, System.IO.Stream bufferedStream, System.IO.Stream destinationStream, ref long amountProcessed, ref long totalAmount, ref uint newCrc)
         {
             long thisCompressOut = 0;
             long totalLength = bufferedStream.Length;
@@ -140,25 +140,26 @@ namespace ComponentPro.Compression
                 this._toCompressOutLength = bufferSize;
             }
 
-            DeflateStreamCompressor dsc = new DeflateStreamCompressor(DeflateStreamCompressorMode.Compress, (byte)this.CompressionLevel, false, baseProgressItem, false);
+            CompressionEngine dsc = new DeflateEngine(c_de.a, (byte)this.CompressionLevel, false, baseProgressItem, false);
             // Reading always restarts at the beginning of the buffered stream.
             bufferedStream.Seek(0, System.IO.SeekOrigin.Begin);
-            while (!baseProgressItem.CheckForCancellation() && amountProcessed < totalLength)
+            // An empty input still gets one pass, so the member holds the final empty deflate block.
+            while (!baseProgressItem.CheckForCancellation() && (amountProcessed < totalLength || totalAmount == 0))
             {
                 long currentBufferAmount = totalLength - amountProcessed;
                 long amountToRead = currentBufferAmount > bufferSize ? bufferSize : currentBufferAmount;
                 // A short read ends the loop quietly. The size and CRC fields below are still
                 // assigned.
-                if (this._cancelPending || bufferedStream.Read(this._buffer, 0, (int)amountToRead) != amountToRead)
+                if (this.m_canceled || bufferedStream.Read(this._buffer, 0, (int)amountToRead) != amountToRead)
                     break;
 
                 try
                 {
                     // The CRC covers the uncompressed bytes, as the gzip trailer requires.
-                    Crc32.CalcCrc32(this._buffer, (uint)amountToRead, ref newCrc);
+                    ZipIntUtil.ComputeCrc32(this._buffer, (uint)amountToRead, ref newCrc);
                     // The final-chunk flag is true only when this chunk reaches the end of the
                     // input, so the deflate stream is finished exactly once.
-                    if (!dsc.CompressStreamChunk((uint)bufferSize, amountToRead, (amountProcessed + amountToRead >= totalLength), this._buffer, ref thisCompressOut, ref this._toCompressOut))
+                    if (!dsc.Compress((uint)bufferSize, amountToRead, (amountProcessed + amountToRead >= totalLength), this._buffer, ref thisCompressOut, ref this._toCompressOut))
                         throw new ZipException("Invalid format.", ZipExceptionStatus.FileError);
 
                     amountProcessed = amountProcessed + amountToRead;
@@ -168,11 +169,11 @@ namespace ComponentPro.Compression
                     // Any failure, including the format exception above, releases the compressor
                     // and returns early. The item's size and CRC fields are not updated on this
                     // path.
-                    dsc.CleanUpResources();
+                    dsc.Dispose();
                     return;
                 }
 
-                if (!BaseImplementationHelper.WriteToStream(this._toCompressOut, 0, (int)thisCompressOut, destinationStream))
+                if (!ArchiverCommon.WriteToStream(this._toCompressOut, 0, (int)thisCompressOut, destinationStream))
                 {
                     // Rolls back the count so amountProcessed reflects only data actually written.
                     amountProcessed -= amountToRead;
@@ -181,46 +182,45 @@ namespace ComponentPro.Compression
 
                 // Progress reports uncompressed bytes, while totalAmount accumulates compressed
                 // bytes.
-                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, TransferState.Transferring, amountProcessed, amountToRead, baseProgressItem));
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, TransferState.Copying, amountProcessed, amountToRead, baseProgressItem));
                 totalAmount = totalAmount + thisCompressOut;
             }
 
-            ((CentralDirectoryHeader)newItem).CompressedSize = totalAmount;
+            ((c_em)newItem).CompressedSize = totalAmount;
             // UncompressedSize is the full input length even if the loop stopped early. The CRC
             // stored next is complemented, which completes a CRC32 that began from all ones.
             newItem.UncompressedSize = totalLength;
-            ((CentralDirectoryHeader)newItem).Crc32 = ~newCrc;
+            ((c_em)newItem).Crc32 = ~newCrc;
         }
 
-        internal override ZipChunkHeader CreateArchiveStreamHeader(System.IO.Stream stream, bool isComment)
+        internal override CentralDirectory ReadCentralDirectory(System.IO.Stream stream, bool isComment)
         {
-            return new Gzip.TarHeader(stream);
+            return new c_en(stream);
         }
 
         /// <summary>
-        /// Copies the item's compressed output into a temp file. GetStreamInfoToUpdateContainer
+        /// Copies the item's compressed output into a temp file. BackupArchive
         /// reuses this copy when the destination stream can no longer be read.
         /// </summary>
-        internal override void AfterAddInternal(ItemBase itemDetails)
+        internal void AfterAddInternal(CentralDirectoryItem itemDetails)
         {
-            int baseItemPos = ItemBaseToItemPosition(itemDetails);
-            Gzip.CentralDirectoryHeader cdh = (Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArrayBackup[baseItemPos];
+            int baseItemPos = GetBackupIndex(itemDetails);
+            c_em cdh = (c_em)this.m_centralDirectory.ItemsArrayBackup[baseItemPos];
             // GetTempFileName creates an empty file, and FileMode.Create below truncates and
             // reuses it.
             cdh.TempLocalHeaderFile = System.IO.Path.GetTempFileName();
             FileStream copiedStream = new FileStream(cdh.TempLocalHeaderFile, FileMode.Create);
             cdh.DestinationStream.Seek(0, SeekOrigin.Begin);
-            StreamHelper.StreamCopyTo(cdh.DestinationStream, copiedStream, cdh.DestinationStream.Length, null, null, null);
+            ZipUtil.CopyStream(cdh.DestinationStream, copiedStream, cdh.DestinationStream.Length, null, null, null);
             copiedStream.Close();
-            base.AfterAddInternal(itemDetails);
         }
 
         /// <summary>
         /// The caller receives an open stream and its temp path and becomes responsible for both.
         /// </summary>
-        internal override void GetStreamInfoToUpdateContainer(int itemPos, ref string archiveItemPath, ref System.IO.Stream archiveItemStream)
+        internal override void BackupArchive(int itemPos, ref string archiveItemPath, ref System.IO.Stream archiveItemStream)
         {
-            Gzip.CentralDirectoryHeader origItem = (Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArrayBackup[itemPos];
+            c_em origItem = (c_em)this.m_centralDirectory.ItemsArrayBackup[itemPos];
             if ((!origItem.DestinationStream.CanRead) &&
                 (!string.IsNullOrEmpty(origItem.TempLocalHeaderFile)) &&
                 (((FileSystem)DiskFileSystem.Default).FileExists(origItem.TempLocalHeaderFile)))
@@ -237,9 +237,9 @@ namespace ComponentPro.Compression
                 // which means header, compressed data and trailer.
                 archiveItemStream = new FileStream(archiveItemPath, FileMode.Create);
                 long originalPosition = origItem.RelativeLocalHeaderOffset;
-                this._Container.Seek(originalPosition, SeekOrigin.Begin);
-                SaveProgressEventArgs savingProgressInfo = new SaveProgressEventArgs(this.AsyncOperation, SaveProgressState.BackupArchive, this._Container.Length - originalPosition);
-                StreamHelper.StreamCopyTo(this._Container, archiveItemStream, this._Container.Length - originalPosition, this.CopyStreamCallback, this, savingProgressInfo);
+                this.m_mainStream.Seek(originalPosition, SeekOrigin.Begin);
+                SaveProgressEventArgs savingProgressInfo = new SaveProgressEventArgs(this.AsyncOperation, SaveProgressState.BackupArchive, this.m_mainStream.Length - originalPosition);
+                ZipUtil.CopyStream(this.m_mainStream, archiveItemStream, this.m_mainStream.Length - originalPosition, this.m_saveProgress, this, savingProgressInfo);
             }
         }
 
@@ -247,9 +247,9 @@ namespace ComponentPro.Compression
         /// Runs only for modified items. The destination stream is cut back to position so that
         /// everything after it is written again on restart.
         /// </summary>
-        internal override void StopAddingTemporarily(int itemPos, Stream archiveStream, long position, Stream stream)
+        internal override void CopyUnchangedItem(int itemPos, Stream archiveStream, long position, Stream stream)
         {
-            ComponentPro.Compression.Gzip.CentralDirectoryHeader itemToAdd = (ComponentPro.Compression.Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArray[itemPos];
+            c_em itemToAdd = (c_em)this.m_centralDirectory.ItemsArray[itemPos];
 
             bool destinationStreamNeedsDestroy = itemToAdd.NeedToDestroyDestinationStream;
             // Captured before the base call, so the stream owned on entry is the one closed
@@ -265,7 +265,7 @@ namespace ComponentPro.Compression
                 // read the rest (any data from previous items directories and central directory) and write to be the stream.
                 // the Anything in the archive stream before this position that is related to previous added items, will 
                 // be lost and not detected after the file will be reopened.
-                base.StopAddingTemporarily(itemPos, archiveStream, position, itemToAdd.DestinationStream);
+                base.CopyUnchangedItem(itemPos, archiveStream, position, itemToAdd.DestinationStream);
                 if (itemToAdd.IsModified && destinationStreamNeedsDestroy)
                 {
                     if (destinationStreamOld != null)
@@ -276,18 +276,18 @@ namespace ComponentPro.Compression
             }
         }
 
-        internal override bool RestartAddingIfNecessary(int itemPos, Stream archiveStream, ref TransferConfirmNextActions lastAction, FileSystemTransferStatistics transferStats)
+        internal override bool WriteModifiedItem(int itemPos, Stream archiveStream, ref TransferConfirmNextActions lastAction, FileSystemTransferStatistics transferStats)
         {
-            Gzip.CentralDirectoryHeader itemToRestore = (Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArray[itemPos];
+            c_em itemToRestore = (c_em)this.m_centralDirectory.ItemsArray[itemPos];
             // reopen the stream before calling items restart since this function depends on the container stream not the items stream.
             if (itemToRestore.DestinationStream == null)
             {
                 // Falls back to the container stream. It is marked as not owned so that Close and
                 // Remove never close the container through the item.
-                itemToRestore.DestinationStream = this._Container;
+                itemToRestore.DestinationStream = this.m_mainStream;
                 itemToRestore.NeedToDestroyDestinationStream = false;
             }
-            return base.RestartAddingIfNecessary(itemPos, itemToRestore.DestinationStream, ref lastAction, transferStats);
+            return base.WriteModifiedItem(itemPos, itemToRestore.DestinationStream, ref lastAction, transferStats);
         }
 
         /// <include file='Gzip-include.xml' path='Doc/Gzip/member[@name="M:Gzip.Close"]/*' />
@@ -295,74 +295,74 @@ namespace ComponentPro.Compression
         {
             // Without a pending save, the container and every item-owned stream are closed and
             // nothing is written.
-            if (!this._saveOnClose)
+            if (!this.m_opened)
             {
-                if (this._Container != null)
-                    this._Container.Close();
-                _Container = null;
+                if (this.m_mainStream != null)
+                    this.m_mainStream.Close();
+                m_mainStream = null;
 
-                if (this._itemsInfo != null)
+                if (this.m_centralDirectory != null)
                 {
-                    for (int i = 0; i < this._itemsInfo.ItemsArray.Count; i++)
+                    for (int i = 0; i < this.m_centralDirectory.ItemsArray.Count; i++)
                     {
-                        Gzip.CentralDirectoryHeader item = (Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArray[i];
+                        c_em item = (c_em)this.m_centralDirectory.ItemsArray[i];
                         if (item.NeedToDestroyDestinationStream)
                             item.DestinationStream.Close();
                     }
                 }
-                this._itemsInfo = null;
+                this.m_centralDirectory = null;
             }
             else
             {
                 // Saving must happen before the streams it reads from are closed below.
-                this.SaveToArchiveFileInternal();
+                this.CommitUpdate();
 
                 // Zip creates an empty zip archive without the tail if we didn't modify the archive.
                 // We need to make sure the archive contains at least the archive tail to be a valid zip archive.
-                if (((this._Container != null) && (this._Container.CanWrite) && (this._Container.Length == 0)))
-                    this._itemsInfo.AddTail();
+                if (((this.m_mainStream != null) && (this.m_mainStream.CanWrite) && (this.m_mainStream.Length == 0)))
+                    this.m_centralDirectory.WriteCentralDirectory();
 
-                if (this._itemsInfo != null)
-                    for (int i = 0; i < this._itemsInfo.ItemsArray.Count; i++)
+                if (this.m_centralDirectory != null)
+                    for (int i = 0; i < this.m_centralDirectory.ItemsArray.Count; i++)
                     {
-                        Gzip.CentralDirectoryHeader item = (Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArray[i];
+                        c_em item = (c_em)this.m_centralDirectory.ItemsArray[i];
                         if (item.DestinationStream != null && item.NeedToDestroyDestinationStream)
                             item.DestinationStream.Close();
                     }
 
                 // Cleared so that a later Close does not save again.
-                this._saveOnClose = false;
+                this.m_opened = false;
             }
 
             // A container opened from a caller's stream is left open here, and the reference is
             // dropped either way.
-            if (!this._OpenStream && this._Container != null)
-                this._Container.Close();
+            if (!this.m_isStreamCreated && this.m_mainStream != null)
+                this.m_mainStream.Close();
 
-            this._Container = null;
-            this._itemsInfo = null;
+            this.m_mainStream = null;
+            this.m_centralDirectory = null;
         }
 
-        internal override void ResetItemCompressionProperties(ItemBase item, bool directory)
+        internal override void InitializeItem(CentralDirectoryItem item, bool directory)
         {
-            Gzip.CentralDirectoryHeader cdh = (Gzip.CentralDirectoryHeader)item;
-            cdh.InitLocalHeaderSignature();
+            c_em cdh = (c_em)item;
+            cdh.Clear();
             cdh.IsModified = true;
             cdh.CompressionMethod = ZipDefinitions.DEFLATE;
-            // Standard CRC32 starting value, all ones. CompressBlock complements the running value
+            // Standard CRC32 starting value, all ones. CompressData complements the running value
             // at the end.
             cdh.Crc32 = 0xFFFFFFFF;
-            cdh.XfLen = 4;
+            cdh.m_byCompressionMode = 4;
             // The gzip magic bytes 0x1f and 0x8b.
-            cdh.Id1 = 31;
-            cdh.Id2 = 139;
+            cdh.m_byZipVersion = 31;
+            cdh.m_byHostOS = 139;
 
             // Copied at reset time, so a later change to the archiver flag affects only items
             // reset afterwards.
             cdh.NeedToStoreHeaderCRC = this.NeedToStoreHeaderCRC;
         }
 
-        internal override long HandlePreCompressing(ItemBase item)
+        internal override long CalcOffsetForNewCentralDirectoryItem(CentralDirectoryItem item)
         {
             #region Calculating the best stream size to read.
 
@@ -373,7 +373,7 @@ namespace ComponentPro.Compression
             {
                 case CompressionLevel.Low:
                     return 1 * 512 * 1024;
-                case CompressionLevel.Normal:
+                case CompressionLevel.Medium:
                     return 2 * 512 * 1024;
                 case CompressionLevel.High:
                     return 3 * 512 * 1024;
@@ -386,12 +386,11 @@ namespace ComponentPro.Compression
         /// <summary>
         /// Blank names are resolved only after the base class has finished adding.
         /// </summary>
-        internal override void FinalizeAdd()
+        internal void FinalizeAdd()
         {
-            base.FinalizeAdd();
-            for (int i = 0; i < this._itemsInfo.ItemsArray.Count; i++)
+            for (int i = 0; i < this.m_centralDirectory.ItemsArray.Count; i++)
             {
-                if (String.IsNullOrEmpty(this._itemsInfo.ItemsArray[i].Name))
+                if (String.IsNullOrEmpty(this.m_centralDirectory.ItemsArray[i].Name))
                     ChangeItemNameIfBlank(i);
             }
         }
@@ -407,26 +406,26 @@ namespace ComponentPro.Compression
 
             if (eventArgs.Remove)
             {
-                this._itemsInfo.ItemsArray.Remove(i);
+                this.m_centralDirectory.ItemsArray.RemoveAt(i);
                 return;
             }
 
             // Cancel or an empty answer falls back to the archive file name without its last
             // extension. For example, "data.tar.gz" gives "data.tar".
             if (eventArgs.Cancel || String.IsNullOrEmpty(eventArgs.ArchiveItemName))
-                this._itemsInfo.ItemsArray[i].Name = System.IO.Path.GetFileNameWithoutExtension(this.FileName);
+                this.m_centralDirectory.ItemsArray[i].Name = System.IO.Path.GetFileNameWithoutExtension(this.FileName);
             else
-                this._itemsInfo.ItemsArray[i].Name = eventArgs.ArchiveItemName;
+                this.m_centralDirectory.ItemsArray[i].Name = eventArgs.ArchiveItemName;
 
-            ((Gzip.CentralDirectoryHeader)this._itemsInfo.ItemsArray[i]).AddToCropMode(Compression.ItemCropMode.Path);
+            ((c_em)this.m_centralDirectory.ItemsArray[i]).AddToCropMode(Compression.ItemCropMode.Path);
         }
 
-        internal override ItemBase CreateItemType()
+        internal override CentralDirectoryItem CreateCentralDirectoryItem()
         {
-            return new Gzip.CentralDirectoryHeader();
+            return new c_em();
         }
 
-        internal override ArchiveItem CreateArchiveItemType()
+        internal override ArchiveItem CreateArchiveItem()
         {
             return new ArchiveItem(this);
         }
@@ -455,13 +454,13 @@ namespace ComponentPro.Compression
         {
             ValidatePath(archiveItemPath, "archiveItemPath");
 
-            Gzip.CentralDirectoryHeader zdh = (Gzip.CentralDirectoryHeader)this.FindItem(archiveItemPath);
+            c_em zdh = (c_em)this.GetCentralDirItem(archiveItemPath);
             if(zdh==null)
                 throw new FileSystemItemNotFoundException(this, archiveItemPath, true);
 
             // The item is looked up before the archive check. An unknown path therefore throws the
             // not-found exception first.
-            this.CheckOperationAndOpentArchive();
+            this.CheckOpened();
             this.CancelAsyncThreadIfRunning();
 
             this.BeginUpdate();
@@ -473,7 +472,7 @@ namespace ComponentPro.Compression
                 if (!zdh.IsModified)
                 {
                     zdh.IsModified = true;
-                    zdh.Operation = Operation.ChangingComment;
+                    zdh.Operation = ItemOperation.Comment;
                 }
 
                 // EndUpdate is inside the try, so a failure while committing also rolls back
@@ -539,7 +538,12 @@ namespace ComponentPro.Compression
         {
             // A gzip archive holds exactly one item. The status value lets callers detect this and
             // create a separate archiver for each further file.
-            if(this._itemsInfo.ItemsArray.Count>=1)
+            // Items deleted in the pending update (a Tgz rewriting its tar) no longer count.
+            int items = 0;
+            for (int i = 0; i < this.m_centralDirectory.ItemsArray.Count; i++)
+                if (this.m_centralDirectory.ItemsArray[i].Operation != ItemOperation.Delete)
+                    items++;
+            if(items>=1)
             {
                 // Gzip archives take one file.
                 throw new ZipException("Gzip does not support adding more than one file to an archive.", ZipExceptionStatus.ShouldCreateSeparateArchivers);
@@ -551,17 +555,17 @@ namespace ComponentPro.Compression
         /// <include file='Gzip-include.xml' path='Doc/Gzip/member[@name="M:Gzip.TransferDataFromFileToStreamSync(System.Boolean,ComponentPro.IO.ProgressFileItem,System.IO.Stream,System.ComponentModel.AsyncOperation)"]/*' />
         protected internal override long TransferDataFromFileToStreamSync(bool forComparison, ProgressFileItem currentProgressFileItem, System.IO.Stream output, System.ComponentModel.AsyncOperation asyncOp)
         {
-            this.CheckOperationAndOpentArchive();
+            this.CheckOpened();
 
             // Inflating cannot start mid-stream, so a nonzero source offset is rejected.
             if (currentProgressFileItem.SourceOffset > 0)
                 throw new FileSystemNotSupportedException(String.Format("The '{0}' operation is not supported.", "Seek"));
 
             // Gzip only supports reading all the archive file.
-            this._Container.Position = 0;
+            this.m_mainStream.Position = 0;
 
             // Decodes the whole container from position 0, whichever item was requested.
-            using (Decoder dec = new Decoder(_Container, CompressionAlgorithmType.Inflater, true))
+            using (Decoder dec = new Decoder(m_mainStream, CompressionAlgorithmType.Inflater, true))
             {
                 const int recbufflen = (1 << 20); // use 1Mb.
                 byte[] inflatedbuffer = new byte[recbufflen];
@@ -571,7 +575,7 @@ namespace ComponentPro.Compression
                 {
                     output.Write(inflatedbuffer, 0, amountProcessed);
                     totalProcessed += amountProcessed;
-                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.CompareSourceData : TransferState.Transferring, totalProcessed, (long)amountProcessed, currentProgressFileItem));
+                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, totalProcessed, (long)amountProcessed, currentProgressFileItem));
                 }
 
                 // Returns the number of decompressed bytes written to output.
@@ -595,7 +599,7 @@ namespace ComponentPro.Compression
             set
             {
                 // Rejected because items are always written with the DEFLATE method.
-                if (value == CompressionLevel.Store)
+                if (value == CompressionLevel.None)
                     throw new ArgumentException("Gzip does not support no compression level.");
 
                 ct = value;
@@ -612,7 +616,7 @@ namespace ComponentPro.Compression
         public override void SetLastWriteTime(string path, DateTime lastWriteTime)
         {
             ValidatePath(path, "path");
-            CheckOperationAndOpentArchive();
+            CheckOpened();
             this.SetLastWriteTimeSync(path, lastWriteTime, this.AsyncOperation);
         }
 
@@ -680,13 +684,13 @@ namespace ComponentPro.Compression
 
         private long ExtractInternal(FileSystem destinationFileSystem, FileInfoBase destinationFileInfo, string destinationPath, System.ComponentModel.AsyncOperation asyncOp)
         {
-            ArchiveItem fileInfo = this.GetArchiveItem(0);
+            ArchiveItem fileInfo = this.GetItem(0);
 
             if (fileInfo == null)
                 throw new ZipException("No files found in the archive.", ZipExceptionStatus.FileNotFound);
 
             // All of the following parameters (except the destination file info) are like the current file system which is ok.
-            return FileSystem.CopyToSync(FileSystemTransferStatistics.InternalFileInfoTransferStatsHolder(asyncOp, this, fileInfo, null, null, 0, destinationFileSystem, destinationFileInfo, destinationPath, null, 0, -1), asyncOp);
+            return FileSystem.CopyToSync(FileSystemTransferStatistics.CreateStreamItem(asyncOp, this, fileInfo, null, null, 0, destinationFileSystem, destinationFileInfo, destinationPath, null, 0, -1), asyncOp);
         }
 
         /// <summary>
@@ -704,13 +708,13 @@ namespace ComponentPro.Compression
 
         private long ExtractInternal(System.IO.Stream destStream, System.ComponentModel.AsyncOperation asyncOp)
         {
-            ArchiveItem fileInfo = this.GetArchiveItem(0);
+            ArchiveItem fileInfo = this.GetItem(0);
 
             if (fileInfo == null)
                 throw new ZipException("No files found in the archive.", ZipExceptionStatus.FileNotFound);
 
             // All of the following parameters (except the destination file info) are like the current file system which is ok.
-            return FileSystem.CopyToSync(FileSystemTransferStatistics.InternalFileInfoTransferStatsHolder(asyncOp, this, fileInfo, null, null, 0, null, null, null, destStream, 0, -1), asyncOp);
+            return FileSystem.CopyToSync(FileSystemTransferStatistics.CreateStreamItem(asyncOp, this, fileInfo, null, null, 0, null, null, null, destStream, 0, -1), asyncOp);
         }
 
         /// <summary>
@@ -719,8 +723,8 @@ namespace ComponentPro.Compression
         /// </summary>
         protected internal override void SetLastWriteTimeSync(string path, DateTime lastWriteTime, System.ComponentModel.AsyncOperation asyncOp)
         {
-            this.CheckOperationAndOpentArchive();
-            Gzip.CentralDirectoryHeader cdh = (Gzip.CentralDirectoryHeader)this.FindItem(path);
+            this.CheckOpened();
+            c_em cdh = (c_em)this.GetCentralDirItem(path);
             if (cdh == null)
                 throw new FileSystemItemNotFoundException(path);
 
@@ -732,7 +736,7 @@ namespace ComponentPro.Compression
                 if (!cdh.IsModified)
                 {
                     cdh.IsModified = true;
-                    cdh.Operation = Operation.ChangingMetadata;
+                    cdh.Operation = ItemOperation.LastWriteTime;
                 }
 
                 EndUpdate();

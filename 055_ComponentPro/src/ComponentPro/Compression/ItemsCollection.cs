@@ -4,17 +4,17 @@ using ComponentPro.IO;
 
 namespace ComponentPro.Compression
 {
-    internal class ItemsCollection : ItemsCollectionBase
+    internal class ItemsCollection : ArchiveEntryCollection
     {
         /// <summary>
         /// Removes the file or directory at the specified index from the archive.
         /// </summary>
         /// <param name="index">The index of the file or directory to remove.</param>
-        public override void Remove(int index)
+        public override void RemoveAt(int index)
         {
             // The "as" cast makes entries that are not gzip headers skip the stream cleanup and go
             // straight to base removal.
-            Gzip.CentralDirectoryHeader cdh = this[index] as Gzip.CentralDirectoryHeader;
+            c_em cdh = this[index] as c_em;
             // Close destination file stream if opened for this item
             if (cdh != null && cdh.NeedToDestroyDestinationStream)
             {
@@ -36,14 +36,14 @@ namespace ComponentPro.Compression
                         {
                             // Errors while deleting the temp file are ignored, so that the entry
                             // is still removed from the collection.
-                            ArchiverBase.FileCanBeDeletedIfCreatedAsTemporary(tempName);
+                            ArchiverBase.AdjustFileAttributesBeforeDelete(tempName);
                         }
                         catch { };
                     }
                 }
             }
 
-            base.Remove(index);
+            base.RemoveAt(index);
         }
     }
 }

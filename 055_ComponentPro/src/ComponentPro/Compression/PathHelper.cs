@@ -1,7 +1,7 @@
 namespace ComponentPro.Compression
 {
 	/// <summary>
-	/// Cleans the item names read from a ZIP central directory.
+	/// Cleans the item names read from a ZIP central directory or from tar headers.
 	/// </summary>
 	internal static class PathHelper
 	{
@@ -14,6 +14,18 @@ namespace ComponentPro.Compression
 			if (hostSystem == 0 || hostSystem == 6 || hostSystem == 10 || hostSystem == 14)
 				return name.Replace('\\', '/');
 			return name;
+		}
+
+		/// <summary>
+		/// Returns a stored name relative to the archive root: '/' separators, without the leading "./" and "/" that
+		/// tar writes ("./dir/file"). The archive root itself ("./") gives an empty name.
+		/// </summary>
+		public static string NormalizeName(string name, int hostSystem)
+		{
+			name = CleanPath(name, hostSystem).TrimStart('/');
+			while (name.StartsWith("./", System.StringComparison.Ordinal))
+				name = name.Substring(2).TrimStart('/');
+			return name == "." ? string.Empty : name;
 		}
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Linq;
 
-namespace ComponentPro.Compression.Tar
+namespace ComponentPro.Compression
 {
 	/// <summary>
 	/// Tar archive item that represents the USTAR format.
@@ -55,7 +55,9 @@ namespace ComponentPro.Compression.Tar
 		{
 			get
 			{
-				return m_filenamePrefix.Replace("\0", string.Empty) +
+				// A USTAR name split at a '/' keeps its leading part in the prefix field.
+				string prefix = m_filenamePrefix.Replace("\0", string.Empty);
+				return (prefix.Length > 0 ? prefix + "/" : string.Empty) +
 					base.FileName.Replace("\0", string.Empty);
 			}
 
@@ -144,7 +146,7 @@ namespace ComponentPro.Compression.Tar
 			GroupName = TarArchiveHeaderBase.RemoveTrailingNulls(encoding.GetString(headerValues,
 						297, 32));
 			m_filenamePrefix = TarArchiveHeaderBase.RemoveTrailingNulls(encoding.GetString(headerValues,
-				347, 157));
+				345, 155));
 
 			return base.IsChecksumValid();
 		}

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 
-namespace ComponentPro.Compression.Tar
+namespace ComponentPro.Compression
 {
 	/// <summary>
 	/// This class provides methods and properties to read and extract Tar archives from stream using
@@ -238,8 +238,8 @@ namespace ComponentPro.Compression.Tar
 				// Now read the header of the entry the long name belongs to.
 				SetNextEntry(false);
 
-				m_entryHeader.SetFileName(StringManipulatorCommon.GetStringWithoutNulls(System.Text.Encoding.GetEncoding(_encoding),
-					oldStream.ToArray()));
+				m_entryHeader.SetFileName(TarArchiveHeaderBase.RemoveTrailingNulls(System.Text.Encoding.GetEncoding(_encoding).GetString(
+					oldStream.ToArray())));
 			}
 
 			m_remainingBytes = m_entryHeader.SizeInBytes;

@@ -1,8 +1,9 @@
 using System;
 using System.IO;
 using System.Text;
+using ComponentPro.IO;
 
-namespace ComponentPro.Compression.Tar
+namespace ComponentPro.Compression
 {
 	/// <summary>
 	/// This class provides methods and properties to write Tar archives to stream using sequential
@@ -28,14 +29,14 @@ namespace ComponentPro.Compression.Tar
 		/// <summary>
 		/// Writes an entry header to the stream.
 		/// </summary>
-		internal override void InternalWriteEntryHeader(string fileName, DateTime modificationTime, long size, int userId,
+		internal override void ComposeHeader(string fileName, DateTime modificationTime, long size, int userId,
 					int groupId, int mode, char typeFlag)
 		{
-			TarArchiveHeader header = new TarArchiveHeader(Encoding);
+			TarArchiveHeader header = new TarArchiveHeader(m_Encoding);
 
 			// Replace backslashes of Windows by slash of Linux and clean incorrect references like for instance a/b/../c.
 			fileName = fileName.Replace('\\', '/');
-			fileName = new FreeFileStream(0).ResolveInvalidRelativePaths(fileName, new char[] { '/' });
+			fileName = FileSystemPath.NormalizePath(fileName, new char[] { '/' }, true, OptionValue.Auto, OptionValue.Auto);
 
 
 			header.FileName = fileName;

@@ -1,10 +1,9 @@
 using System.IO;
 using System.Linq;
-using ComponentPro.Compression.Tar;
 
-namespace ComponentPro.Compression.Zip
+namespace ComponentPro.Compression
 {
-	internal class ZipArchiveManipulation : ArchiveManipulationBase
+	internal class ZipArchiveManipulation : CentralDirectory
 	{
 		private readonly Stream m_stream;
 		private readonly TarReader Reader;
@@ -12,35 +11,38 @@ namespace ComponentPro.Compression.Zip
 
 		public ZipArchiveManipulation(Stream stream)
 		{
-			_encoding = Compression.ArchiverBase.EncodingCodePage;
+			_encoding = ArchiverBase.DefaultOemCodePage;
 
 			m_stream = stream;
 			Reader = new TarReader(stream, _encoding);
-			ItemsArray = new TarArchiveItemList();
-			ItemsArrayBackup = new TarArchiveItemList();
+			ItemsArray = new ArchiveEntryCollection();
+			ItemsArrayBackup = new ArchiveEntryCollection();
 		}
 
-		public override ListBase ItemsArray
+		public override ArchiveEntryCollection ItemsArray
 		{
 			get;
 			set;
 		}
 
-		public override ListBase ItemsArrayBackup
+		public override ArchiveEntryCollection ItemsArrayBackup
 		{
 			get;
 			set;
 		}
 
-		public void InitItems()
+		public override void EnsureCentralDirectoryRead()
 		{
-			// Read all entries from the archive.
+			// Read all entries from the archive. An entry starts where the data of the one before ends, padded to
+			// whole 512-byte blocks, and its headers (a long-name entry's included) end where the reader stands.
+			long offset = m_stream.Position;
 			while (Reader.SetNextEntry(true))
 			{
 				TarArchiveItem header = new TarArchiveItem();
 				header.LastFileModificationTime = Reader.FileInfo.LastModification;
-				header.ExternalAttributes = (System.IO.FileAttributes)Reader.FileInfo.Mode;
-				header.RelativeLocalHeaderOffset = m_stream.Position - header.GetHeaderSize();
+				// The mode holds Unix permissions, not file attributes; the type flag tells a directory.
+				header.ExternalAttributes = Reader.FileInfo.TypeFlag == '5' ? System.IO.FileAttributes.Directory : System.IO.FileAttributes.Normal;
+				header.RelativeLocalHeaderOffset = offset;
 				header.GroupId = Reader.FileInfo.GroupId;
 				header.GroupName = Reader.FileInfo.GroupName;
 				header.UncompressedSize = Reader.FileInfo.SizeInBytes;
@@ -48,16 +50,20 @@ namespace ComponentPro.Compression.Zip
 				header.UserName = Reader.FileInfo.UserName;
 				header.TypeFlag = Reader.FileInfo.TypeFlag;
 				header.Name = PathHelper.NormalizeName(Reader.FileInfo.FileName, header.GetNameFormat());
-				ItemsArray.Add(header);
+				header.HeaderLength = (int)(m_stream.Position - offset);
+				offset = m_stream.Position + (header.UncompressedSize + 511) / 512 * 512;
+				// The entry of the archive root ("./") names nothing to list, extract or write again.
+				if (header.Name.Length > 0)
+					ItemsArray.Add(header);
 			}
 		}
 
-		public override void WriteCentralDirectoryHeaders()
+		public override void WriteCentralDirectory()
 		{
-			WriteCentralDirectoryHeaders(m_stream);
+			WriteCentralDirectory(m_stream);
 		}
 
-		public override void WriteCentralDirectoryHeaders(System.IO.Stream stream)
+		public override void WriteCentralDirectory(System.IO.Stream stream)
 		{
 			TarWriter writer = new TarWriter(stream, _encoding);
 
@@ -66,12 +72,12 @@ namespace ComponentPro.Compression.Zip
 			for (int index = 0; index < ItemsArray.Count; index++)
 			{
 				stream.Seek(ItemsArray[index].RelativeLocalHeaderOffset, SeekOrigin.Begin);
-				ItemsArray[index].Write(stream, 0);
+				ItemsArray[index].WriteLocalHeader(stream, 0);
 			}
 
 			stream.Seek(offset, SeekOrigin.Begin);
-			writer.WriteEndOfArchive(0, true);
-			writer.WriteEndOfArchive(0, true);
+			writer.PackRecordBytes(0, true);
+			writer.PackRecordBytes(0, true);
 		}
 	}
 }
