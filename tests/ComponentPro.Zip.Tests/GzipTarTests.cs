@@ -15,7 +15,7 @@ namespace ComponentPro.Zip.Tests
         const string GzipTool = "/usr/bin/gzip";
         const string TarTool = "/usr/bin/tar";
 
-        public GzipTarTests() { Licensed.Ensure(); }
+        public GzipTarTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
         static string Tool(string path, string arguments)
         {

@@ -9,7 +9,7 @@ namespace ComponentPro.Zip.Tests
     /// <summary>RealTimeZip on a stream, and an archive split into volumes.</summary>
     public class StreamAndVolumeTests
     {
-        public StreamAndVolumeTests() { Licensed.Ensure(); }
+        public StreamAndVolumeTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
         [Fact]
         public void RealTimeZip_writes_to_a_stream_and_reads_back_item_by_item()

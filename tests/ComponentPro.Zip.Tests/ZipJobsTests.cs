@@ -13,7 +13,7 @@ namespace ComponentPro.Zip.Tests
     /// </summary>
     public class ZipJobsTests
     {
-        public ZipJobsTests() { Licensed.Ensure(); }
+        public ZipJobsTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
         static void Create(string archive, string source, Action<ComponentPro.Compression.Zip> settings)
         {
