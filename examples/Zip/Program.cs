@@ -11,6 +11,7 @@ namespace ZipExample
     ///   ZipExample create archive.zip folder [store|deflate|bzip2] [password [aes]]
     ///   ZipExample list archive.zip
     ///   ZipExample extract archive.zip folder [password]
+    ///   ZipExample extract-damaged archive.zip folder     (opens a damaged archive, extracts what it can)
     ///   ZipExample extract-one archive.zip /item file [password]
     ///   ZipExample cat archive.zip /item [password]
     ///   ZipExample delete archive.zip /item
@@ -33,7 +34,7 @@ namespace ZipExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read|gzip|gunzip|tar|untar|tgz|untgz) archive.zip ...");
+                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-damaged|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read|gzip|gunzip|tar|untar|tgz|untgz) archive.zip ...");
                 return 2;
             }
             string archive = args[1];
@@ -66,6 +67,15 @@ namespace ZipExample
                     case "extract":
                         using (var zip = Open(archive, args, 3))
                             zip.ExtractAll(args[2]);
+                        break;
+                    case "extract-damaged":
+                        using (var zip = new Zip())
+                        {
+                            zip.OpenCorruptedArchives = true;
+                            zip.ExtractCorruptedFiles = true;
+                            zip.Open(archive);
+                            zip.ExtractAll(Path.GetFullPath(args[2]));
+                        }
                         break;
                     case "extract-one":
                         using (var zip = Open(archive, args, 4))

@@ -510,7 +510,7 @@ namespace ComponentPro.Compression
 				ZipEntry.EncryptionAlgorithm = EncryptorFactory.GetAlgorithm(ZipEntry);
 				if (length > 0)
 				{
-					stream.Seek(length, SeekOrigin.Current);
+					ZipEntry.ReadLocalHeaderExtraFields(stream, length);
 				}
 
 				// The search restarts 4 bytes past this signature so the same header is not found

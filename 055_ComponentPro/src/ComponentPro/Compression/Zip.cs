@@ -1272,13 +1272,14 @@ namespace ComponentPro.Compression
 
 
         /// <summary>
-        /// Disk number 0 means a single file. Otherwise split naming is tried with both settings of
+        /// Disk number 0, or no end record found (a damaged archive), means a single file. Otherwise
+        /// split naming is tried with both settings of
         /// VolumeNumberInFileName; if neither file exists, the setting is restored and spanning is
         /// assumed.
         /// </summary>
         internal void DetermineSpanningType()
         {
-            if (m_CurrentItemsHandler.LoadArchive() && m_CurrentItemsHandler.endRecord.DiskNumber == 0)
+            if (!m_CurrentItemsHandler.LoadArchive() || m_CurrentItemsHandler.endRecord.DiskNumber == 0)
                 m_SpanningMode = ComponentPro.Compression.SpanningMode.None;
             else
             {
