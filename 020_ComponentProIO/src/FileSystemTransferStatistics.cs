@@ -375,7 +375,10 @@ namespace ComponentPro.IO
 			var parent = new ProgressFileItem(sourceItem, ownerItem, false);
 			if (createDirectory && destinationFileSystem != null) {
 				var destinationPath = destinationFileSystem.CombinePath(ownerItem.DestinationFileInfo.OriginalPath, sourceItem.Name);
-				string destFullPath = destinationFileSystem.CombinePath(ownerItem.TransferStatistics.globalTransferInfo.DestinationPath, destinationPath);
+				// As for a file item: the owner's path already holds the destination root, so a
+				// relative result is put under it again only when custom destination paths are in use.
+				string destFullPath = destinationFileSystem.IsPathRooted(destinationPath) || !globalTransferInfo.ReplacePrefix
+					? destinationPath : destinationFileSystem.CombinePath(globalTransferInfo.DestinationPath, destinationPath);
 				parent.DestinationFileInfo = destinationFileSystem.CreateFileInfo(destFullPath, destinationPath, sourceItem.IsFile);
 			}
 			if (position != -1) {

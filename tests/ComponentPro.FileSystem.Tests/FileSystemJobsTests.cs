@@ -97,6 +97,25 @@ namespace ComponentPro.FileSystem.Tests
         }
 
         [Fact]
+        public void CopyToRelativeDestinationResolvesOnceAgainstCurrentDirectory()
+        {
+            MemoryFileSystem memory = new MemoryFileSystem();
+            ComponentPro.IO.FileSystem.TransferFiles(disk, P("src"), memory, "/", new TransferOptions());
+            string saved = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(root);
+            try
+            {
+                ComponentPro.IO.FileSystem.TransferFiles(memory, "/", new DiskFileSystem(), Path.Combine("ex", "out"), new TransferOptions());
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(saved);
+            }
+            Assert.Equal("deep file", File.ReadAllText(P("ex", "out", "sub", "c.txt")));
+            Assert.False(Directory.Exists(P("ex", "out", "ex")));
+        }
+
+        [Fact]
         public void OverwriteConfirmationAndResume()
         {
             MemoryFileSystem memory = new MemoryFileSystem();
