@@ -12,6 +12,7 @@ namespace ZipExample
     ///   ZipExample list archive.zip
     ///   ZipExample extract archive.zip folder [password]
     ///   ZipExample extract-damaged archive.zip folder     (opens a damaged archive, extracts what it can)
+    ///   ZipExample repair archive.zip [out.zip]           (copies what it can read into out.zip, or back in place)
     ///   ZipExample extract-one archive.zip /item file [password]
     ///   ZipExample cat archive.zip /item [password]
     ///   ZipExample delete archive.zip /item
@@ -34,7 +35,7 @@ namespace ZipExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-damaged|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read|gzip|gunzip|tar|untar|tgz|untgz) archive.zip ...");
+                Console.Error.WriteLine("usage: ZipExample (create|list|extract|extract-damaged|repair|extract-one|cat|delete|rename|add|split|realtime-write|realtime-read|gzip|gunzip|tar|untar|tgz|untgz) archive.zip ...");
                 return 2;
             }
             string archive = args[1];
@@ -76,6 +77,10 @@ namespace ZipExample
                             zip.Open(archive);
                             zip.ExtractAll(Path.GetFullPath(args[2]));
                         }
+                        break;
+                    case "repair":
+                        using (var zip = new Zip())
+                            zip.Repair(archive, args.Length > 2 ? args[2] : null);
                         break;
                     case "extract-one":
                         using (var zip = Open(archive, args, 4))

@@ -66,6 +66,28 @@ namespace ComponentPro.Zip.Tests
         }
 
         [Fact]
+        public void Repairs_a_cut_archive_into_a_new_one()
+        {
+            using (var dir = new TempDir())
+            {
+                byte[] data = MakeDamaged(dir);
+                using (var zip = new ComponentPro.Compression.Zip())
+                    zip.Repair(dir["cut.zip"], dir["fixed.zip"]);
+                using (var zip = new ComponentPro.Compression.Zip())
+                {
+                    zip.OpenCorruptedArchives = false;
+                    zip.Open(dir["fixed.zip"]);
+                    zip.ExtractAll(dir["x"]);
+                }
+                Assert.Equal(data, File.ReadAllBytes(dir["x/b.bin"]));
+                Assert.Equal("alpha text", File.ReadAllText(dir["x/a.txt"]));
+                Assert.Equal("gamma in a sub folder", File.ReadAllText(dir["x/sub/c.txt"]));
+                string test = ZipJobsTests.Tool("/usr/bin/unzip", "-t " + dir["fixed.zip"]);
+                Assert.True(test == null || test.StartsWith("0:"), test);
+            }
+        }
+
+        [Fact]
         public void Without_the_options_a_damaged_archive_is_refused()
         {
             using (var dir = new TempDir())

@@ -2149,7 +2149,7 @@ namespace ComponentPro.Compression
                     {
                         var item = (ZipEntry)(m_CurrentItemsHandler.ItemsArray[i]);
                         if ((item.ExternalAttributes & FileAttributes.Directory) != 0)
-                            newZip.m_CurrentItemsHandler.ItemsArray.Add(item);
+                            newZip.CreateDirectory(item.SystemFileName);
                         else
                         {
                             var fi = item.AsArchiveItem(this, null);
@@ -2158,6 +2158,7 @@ namespace ComponentPro.Compression
                             try
                             {
                                 this.CopyTo(fi, -1, tempStream, 0, 0);
+                                tempStream.Flush();
                                 newZip.Password = this.Password;
                                 newZip.m_CompressionModeCurrent = this.m_CompressionModeCurrent;
                                 newZip.m_CompressionMethod = this.m_CompressionMethod;
@@ -2170,6 +2171,7 @@ namespace ComponentPro.Compression
                             catch { }
                         }
                     }
+                    newZip.Close();
                 }
                 finally
                 {
@@ -2184,10 +2186,10 @@ namespace ComponentPro.Compression
                 this.Close();
                 this.ExtractCorruptedFiles = oldExtractCorruptedFile;
             }
-            if (outputFileName == "")
+            if (string.IsNullOrEmpty(outputFileName))
             {
-                AdjustFileAttributesBeforeDelete(FileName);
-                System.IO.File.Copy(tempFileName, FileName, false);
+                AdjustFileAttributesBeforeDelete(sourceFileName);
+                System.IO.File.Copy(tempFileName, sourceFileName, false);
             }
 
         }
