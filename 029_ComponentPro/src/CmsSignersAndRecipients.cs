@@ -405,7 +405,7 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		Bc.Cms.KeyTransRecipientInfo info = Bc.Cms.KeyTransRecipientInfo.GetInstance(Bc.Asn1Object.FromByteArray(encoded));
 		Bc.Asn1Encodable id = info.RecipientIdentifier.ID;
 		if (info.RecipientIdentifier.IsTagged)
-			_identifier = new SubjectIdentifier(new DerOctetString(Bc.Asn1OctetString.GetInstance((Bc.Asn1TaggedObject)id, false).GetOctets()));
+			_identifier = new SubjectIdentifier(new DerOctetString(Bc.Asn1OctetString.GetInstance(id).GetOctets()));
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);

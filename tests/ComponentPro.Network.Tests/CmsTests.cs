@@ -82,11 +82,13 @@ namespace ComponentPro.Network.Tests
             files.OpenSsl("cms -decrypt -inform DER -in enveloped.der -recip server.pem -inkey server.plain.key -out decrypted.txt");
             Assert.Equal("secret text", File.ReadAllText(files["decrypted.txt"]));
         }
-        [Fact]
-        public void OpenSslEnvelopeIsDecryptedWithTheRecipientKey()
+        [Theory]
+        [InlineData("")]
+        [InlineData("-keyid ")]
+        public void OpenSslEnvelopeIsDecryptedWithTheRecipientKey(string recipientNaming)
         {
             File.WriteAllText(files["data.txt"], "for the recipient");
-            files.OpenSsl("cms -encrypt -binary -aes256 -in data.txt -outform DER -out openssl.der server.pem");
+            files.OpenSsl("cms -encrypt " + recipientNaming + "-binary -aes256 -in data.txt -outform DER -out openssl.der server.pem");
             EnvelopedMessage message = new EnvelopedMessage();
             message.Decode(File.ReadAllBytes(files["openssl.der"]));
             Assert.True(message.IsEncrypted);
