@@ -152,6 +152,14 @@ namespace ComponentPro.Network.Tests
             }
         }
         [Fact]
+        public void HostCheckMatchesIpAddressAlternativeNames()
+        {
+            files.OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout ip.key -out ip.pem -days 30 -subj /CN=ip.test -addext subjectAltName=IP:127.0.0.1");
+            Pkcs7CertChain chain = new Pkcs7CertChain(X509Certificate.FromCER(files["ip.pem"]));
+            Assert.Equal((CertificateVerificationStatus)0, chain.Validate("127.0.0.1").Status & CertificateVerificationStatus.CNNotMatch);
+            Assert.Equal(CertificateVerificationStatus.CNNotMatch, chain.Validate("127.0.0.2").Status & CertificateVerificationStatus.CNNotMatch);
+        }
+        [Fact]
         public void ServerSideAnswersOpenSslClient()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
