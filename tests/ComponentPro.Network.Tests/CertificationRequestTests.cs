@@ -49,6 +49,27 @@ namespace ComponentPro.Network.Tests
             Assert.Throws<System.InvalidOperationException>(() => request.Sign(key, HashAlgorithmType.SHA256));
         }
 
+        [Theory]
+        [InlineData("pkcs8 -topk8 -nocrypt -in server.plain.key -outform DER -out plain.key")]
+        [InlineData("rsa -in server.plain.key -traditional -outform DER -out plain.key")]
+        [InlineData("genpkey -paramfile dsa.pem -out plain.key")]
+        public void MakesARequestFromAnUnencryptedKeyGivenAnEmptyPassword(string makeKey)
+        {
+            files.OpenSsl("genpkey -genparam -algorithm DSA -pkeyopt dsa_paramgen_bits:2048 -out dsa.pem");
+            files.OpenSsl(makeKey);
+            RSADSAPrivateKey key = new RSADSAPrivateKey();
+            using (Stream stream = File.OpenRead(files["plain.key"]))
+            {
+                key.Read(stream, "");
+            }
+            RSADSAKeyPair pair = new RSADSAKeyPair();
+            pair.SetKey(key);
+            CertificationRequest request = new CertificationRequest(new DistinguishedName("CN=plain.test"), pair.c_VJG());
+            request.Sign(key, HashAlgorithmType.SHA256);
+            File.WriteAllBytes(files["plain.der"], request.GetEncoded());
+            files.OpenSsl("req -inform DER -in plain.der -verify -noout");
+        }
+
         [Fact]
         public void ReadsAPemRequestWithAlternativeNamesAndRejectsAChangedOne()
         {

@@ -5,6 +5,9 @@ namespace ComponentPro.Security.Cryptography {
    using Org.BouncyCastle.Crypto;
    using Org.BouncyCastle.Crypto.Encodings;
    using Org.BouncyCastle.Crypto.Engines;
+   using Org.BouncyCastle.Crypto.Parameters;
+   using Org.BouncyCastle.Crypto.Signers;
+   using Org.BouncyCastle.Math;
    using Org.BouncyCastle.Security;
 
    /// <summary>
@@ -14,6 +17,7 @@ namespace ComponentPro.Security.Cryptography {
    internal sealed class RSADSAKeyPair : IDisposable {
       private AsymmetricAlgorithm innerKey;
       private bool ownsKey;
+      private DSAParameters? dsaParameters;
 
       /// <summary>
       /// Wraps a runtime key; with <paramref name="ownsKey"/> the pair disposes it.
@@ -57,6 +61,7 @@ namespace ComponentPro.Security.Cryptography {
          DSACryptoServiceProvider dsa = new DSACryptoServiceProvider();
          dsa.ImportParameters(parameters);
          Replace(dsa);
+         dsaParameters = parameters;
       }
 
       /// <summary>
@@ -123,12 +128,17 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>
-      /// Signs a hash: PKCS#1 v1.5 for RSA, r and s joined for DSA.
+      /// Signs a hash: PKCS#1 v1.5 for RSA, the DER sequence of r and s (as X.509 and PKCS#10 hold it) for DSA.
       /// </summary>
       public byte[] SignHash(byte[] hash, HashAlgorithmType hashAlgorithm) {
          DSA dsa = innerKey as DSA;
-         if (dsa != null) {
-            return dsa.CreateSignature(hash);
+         if (dsa != null) { // signed here: Mono's DSA takes SHA-1 hashes only and exports only a 20-byte X
+            DSAParameters parameters = dsaParameters ?? dsa.ExportParameters(true);
+            BigInteger q = new BigInteger(1, parameters.Q);
+            DsaSigner signer = new DsaSigner();
+            signer.Init(true, new DsaPrivateKeyParameters(new BigInteger(1, parameters.X), new DsaParameters(new BigInteger(1, parameters.P), q, new BigInteger(1, parameters.G))));
+            BigInteger[] rs = signer.GenerateSignature(hash);
+            return StandardDsaEncoding.Instance.Encode(q, rs[0], rs[1]);
          }
          return ComponentPro.Security.SecuritySettings.SignHash(GetRsa(), hash, hashAlgorithm.ToString(), false, null);
       }
@@ -136,6 +146,7 @@ namespace ComponentPro.Security.Cryptography {
       private void Replace(AsymmetricAlgorithm key) {
          Dispose();
          innerKey = key;
+         dsaParameters = null;
          ownsKey = true;
       }
 

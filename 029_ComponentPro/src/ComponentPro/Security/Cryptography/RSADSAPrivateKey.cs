@@ -59,7 +59,13 @@ namespace ComponentPro.Security.Cryptography {
          AsymmetricKeyParameter result;
          try {
             if (data.Length > 0 && data[0] == 0x30) {
-               result = password == null ? PrivateKeyFactory.CreateKey(data) : PrivateKeyFactory.DecryptKey(password.ToCharArray(), data);
+               Org.BouncyCastle.Asn1.Asn1Sequence sequence = Org.BouncyCastle.Asn1.Asn1Sequence.GetInstance(data);
+               if (sequence[0] is Org.BouncyCastle.Asn1.Asn1Sequence) // PKCS#8 EncryptedPrivateKeyInfo
+                  result = PrivateKeyFactory.DecryptKey(new Password(password).GetPassword(), data);
+               else if (sequence.Count == 9) // PKCS#1 RSAPrivateKey
+                  result = new RsaPrivateCrtKeyParameters(Org.BouncyCastle.Asn1.Pkcs.RsaPrivateKeyStructure.GetInstance(sequence));
+               else
+                  result = PrivateKeyFactory.CreateKey(data);
             }
             else {
                PemReader reader = new PemReader(new StringReader(System.Text.Encoding.ASCII.GetString(data)), new Password(password));
