@@ -152,11 +152,7 @@ namespace NetworkExample
                 object[] revoked = new object[args.Length - 4];
                 for (int i = 4; i < args.Length; i++)
                 {
-                    byte[] serial = new byte[args[i].Length / 2];
-                    for (int j = 0; j < serial.Length; j++)
-                    {
-                        serial[j] = Convert.ToByte(args[i].Substring(2 * j, 2), 16);
-                    }
+                    byte[] serial = new Org.BouncyCastle.Math.BigInteger(args[i], 16).ToByteArray();
                     revoked[i - 4] = new c_UDD(serial, DateTime.UtcNow, CertificateRevocationReason.Unspecified);
                 }
                 DateTime now = DateTime.UtcNow;

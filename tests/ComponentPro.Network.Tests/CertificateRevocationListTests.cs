@@ -45,6 +45,16 @@ namespace ComponentPro.Network.Tests
         }
 
         [Fact]
+        public void ExampleReadsSerialsAsUnsignedHexadecimal()
+        {
+            string[] args = { "crl", files["ca.pem"], files["ca.key"], files["example.crl"], "80", "123" };
+            Assert.Equal(0, System.Reflection.Assembly.Load("NetworkExample").EntryPoint.Invoke(null, new object[] { args }));
+            string text = files.OpenSsl("crl -inform DER -in example.crl -noout -text");
+            Assert.Contains("Serial Number: 80\n", text);
+            Assert.Contains("Serial Number: 0123\n", text);
+        }
+
+        [Fact]
         public void ReadsACrlMadeByOpenSslAndChecksItsSignature()
         {
             File.WriteAllText(files["ca.cnf"], "[ca]\ndefault_ca=CA_default\n[CA_default]\ndatabase=index.txt\ncrlnumber=crlnumber\ndefault_md=sha256\ndefault_crl_days=30\n");
