@@ -45,6 +45,7 @@ namespace ComponentPro.WhoIs.Tests
                 DomainLookupResult result = client.Lookup("example.com");
 
                 Assert.Equal(new[] { "example.com" }, server.Queries);
+                Assert.Equal(new[] { "\r\n" }, server.LineEnds);
                 Assert.Equal("Domain Name: EXAMPLE.COM" + NL + "Registrar: Loopback" + NL, result.Result);
                 Assert.Same(client.WhoIsServers[0], result.WhoIsServer);
             }

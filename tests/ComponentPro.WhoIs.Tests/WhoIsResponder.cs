@@ -9,7 +9,7 @@ using System.Threading;
 namespace ComponentPro.WhoIs.Tests
 {
     /// <summary>
-    /// A WHOIS responder (RFC 3912) on 127.0.0.1 and a free port: it reads one query line, answers with the
+    /// A WHOIS responder (RFC 3912) on 127.0.0.1 and a free port: it reads one query line (keeping its line end), answers with the
     /// reply function's text and closes the connection.
     /// </summary>
     sealed class WhoIsResponder : IDisposable
@@ -18,6 +18,7 @@ namespace ComponentPro.WhoIs.Tests
         readonly Func<string, string> reply;
         readonly Thread thread;
         public readonly List<string> Queries = new List<string>();
+        public readonly List<string> LineEnds = new List<string>();
 
         public WhoIsResponder(Func<string, string> reply)
         {
@@ -41,9 +42,16 @@ namespace ComponentPro.WhoIs.Tests
                     using (TcpClient client = listener.AcceptTcpClient())
                     {
                         NetworkStream stream = client.GetStream();
-                        string query = new StreamReader(stream, Encoding.ASCII).ReadLine();
+                        StringBuilder line = new StringBuilder();
+                        int read;
+                        while ((line.Length == 0 || line[line.Length - 1] != '\n') && (read = stream.ReadByte()) >= 0)
+                            line.Append((char)read);
+                        string query = line.ToString().TrimEnd('\r', '\n');
                         lock (Queries)
+                        {
                             Queries.Add(query);
+                            LineEnds.Add(line.ToString().Substring(query.Length));
+                        }
                         byte[] data = Encoding.ASCII.GetBytes(reply(query));
                         stream.Write(data, 0, data.Length);
                     }

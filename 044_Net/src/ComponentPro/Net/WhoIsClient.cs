@@ -174,7 +174,7 @@ namespace ComponentPro.Net
 
 				// The stream owns the socket, so closing the stream closes the socket too.
 				stream=new NetworkStream(proxySocket.Socket, true);
-				StreamWriter writer=new StreamWriter(stream);
+				StreamWriter writer=new StreamWriter(stream) { NewLine = "\r\n" }; // RFC 3912 ends the query with CR LF
 				// A referral-capable first query is sent as "=domain" and does not use the
 				// server's Syntax template.
 				if (isSecondLookUp)
