@@ -25,10 +25,13 @@ namespace DnsExample
             if (args.Length > 1 && args[0] == "--server")
             {
                 int colon = args[1].LastIndexOf(':');
-                server = new IPEndPoint(IPAddress.Parse(args[1].Substring(0, colon)), int.Parse(args[1].Substring(colon + 1)));
+                IPAddress address;
+                ushort port;
+                if (colon > 0 && IPAddress.TryParse(args[1].Substring(0, colon), out address) && ushort.TryParse(args[1].Substring(colon + 1), out port))
+                    server = new IPEndPoint(address, port);
                 a = 2;
             }
-            if (args.Length < a + 2)
+            if ((a == 2 && server == null) || args.Length < a + 2 || (args.Length < a + 3 && (args[a] == "lookup" || args[a] == "async")))
             {
                 Console.Error.WriteLine("usage: DnsExample [--server address:port] (lookup name type | reverse address | mx domain | async name type)");
                 return 2;

@@ -12,12 +12,12 @@ namespace TimeExample
     {
         private static int Main(string[] args)
         {
-            if (args.Length < 1)
+            string protocol = args.Length > 2 ? args[2] : "ntp";
+            if (args.Length < 1 || (args.Length > 1 && !int.TryParse(args[1], out _)) || Array.IndexOf(new[] { "ntp", "ntp-async", "sync", "daytime", "time" }, protocol) < 0)
             {
                 Console.WriteLine("usage: TimeExample server [port] [ntp|ntp-async|sync|daytime|time]");
                 return 2;
             }
-            string protocol = args.Length > 2 ? args[2] : "ntp";
             ComponentPro.Licensing.Common.LicenseManager.SetLicenseKey(ComponentPro.LicenseKey.Key);
             try
             {
