@@ -463,7 +463,7 @@ namespace ComponentPro.IO
 									}
 								}
 							}
-							ownerItem.EstimatedChildrenCount = fiCollection.UnfilteredCount;
+							ownerItem.ExpectedChildrenCount = ownerItem.EstimatedChildrenCount = fiCollection.UnfilteredCount;
 							break;
 						} catch (FileSystemOperationCanceledException) {
 							throw;

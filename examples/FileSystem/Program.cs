@@ -29,7 +29,7 @@ namespace FileSystemExample
             }
             DiskFileSystem disk = new DiskFileSystem();
             for (int i = 1; i < args.Length && i < 3; i++)
-                if (args[0] != "list" && args[0] != "search" || i == 1)
+                if (args[0] != "list" && args[0] != "search" && args[0] != "checksum" || i == 1)
                     args[i] = System.IO.Path.GetFullPath(args[i]);
             switch (args[0])
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using ComponentPro.IO;
 using Xunit;
@@ -142,6 +143,34 @@ namespace ComponentPro.FileSystem.Tests
             Checksum md5 = disk.GetFileChecksum(FileChecksumType.MD5, P("src", "a.txt"));
             Assert.Equal("3610a686", crc.ToString().ToLowerInvariant());
             Assert.Equal("5d41402abc4b2a76b9719d911017c592", md5.ToString().ToLowerInvariant());
+        }
+
+        [Fact]
+        public void MoveRemovesTheEmptiedSourceFolders()
+        {
+            Directory.CreateDirectory(P("src", "sub", "deep"));
+            File.WriteAllText(P("src", "sub", "deep", "d.txt"), "deeper");
+            Directory.CreateDirectory(P("dst"));
+            disk.Move(P("src"), P("dst"));
+            Assert.Equal("deeper", File.ReadAllText(P("dst", "sub", "deep", "d.txt")));
+            Assert.Empty(Directory.GetFileSystemEntries(P("src")));
+        }
+
+        [Fact]
+        public void ExampleChecksumTakesTheTypeByName()
+        {
+            StringWriter output = new StringWriter();
+            TextWriter saved = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Assembly.Load("FileSystemExample").EntryPoint.Invoke(null, new object[] { new[] { "checksum", P("src", "a.txt"), "MD5" } });
+            }
+            finally
+            {
+                Console.SetOut(saved);
+            }
+            Assert.Equal("5d41402abc4b2a76b9719d911017c592", output.ToString().Trim().ToLowerInvariant());
         }
 
         [Fact]

@@ -4,8 +4,8 @@ namespace ComponentPro.IO
 {
     public partial class ProgressFileItem
     {
-        /// <summary>The depth of the item in the transfer tree; the root item has Transferrer.RootLevel (-2).</summary>
-        internal long Level;
+        /// <summary>Transferrer.RootLevel (-2) marks the root placeholder, whose _length the file list builder sets to -2.</summary>
+        internal long Level { get { return _length; } }
 
         /// <summary>The number of children processed so far.</summary>
         internal int CurrentChildrenCount;
