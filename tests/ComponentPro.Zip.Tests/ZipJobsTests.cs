@@ -174,5 +174,32 @@ namespace ComponentPro.Zip.Tests
                 Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.bin")), File.ReadAllBytes(dir["b.bin"]));
             }
         }
+
+        [Theory]
+        [InlineData("/usr/bin/zip -r -q")]
+        [InlineData("/usr/bin/7z a -bd")]
+        public void Renames_entries_of_an_archive_made_by_Debian_zip_or_7z(string tool)
+        {
+            using (var dir = new TempDir())
+            {
+                string src = dir.MakeSource();
+                if (Tool("/bin/sh", "-c \"cd '" + src + "' && " + tool + " ../made.zip . >/dev/null\"") == null || !File.Exists(dir["made.zip"]))
+                    return;
+                foreach (string name in new[] { "/a.txt", "/b.bin", "/sub/c.txt" })
+                    using (var zip = new ComponentPro.Compression.Zip())
+                    {
+                        zip.Open(dir["made.zip"]);
+                        zip.Rename(name, name.Replace(".", "-renamed."));
+                    }
+                string test = Tool("/usr/bin/unzip", "-t " + dir["made.zip"]);
+                Assert.True(test.StartsWith("0:"), test);
+                using (var zip = new ComponentPro.Compression.Zip())
+                {
+                    zip.Open(dir["made.zip"]);
+                    zip.ExtractFile("/b-renamed.bin", dir["b.bin"]);
+                }
+                Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.bin")), File.ReadAllBytes(dir["b.bin"]));
+            }
+        }
     }
 }

@@ -250,6 +250,8 @@ namespace ComponentPro.Zip
       /// <returns>The new item.</returns>
       public override CentralDirectoryItem Clone()
       {
+         // The local header's extra fields are read first, so the copy knows the local header's length.
+         this.UpdateExtraFields();
          ZipEntry newItem = new ZipEntry();
          newItem.signature = this.signature;
          newItem.versionMadeBy = this.versionMadeBy;
