@@ -18,11 +18,12 @@ namespace ComponentPro.Zip.Tests
 
         static readonly Encoding Latin1 = Encoding.GetEncoding("iso-8859-1");
 
-        /// <summary>Makes a stored archive of the source, a copy cut before its central directory and a copy with
+        /// <summary>Makes a stored archive of the source with an empty file, a copy cut before its central directory and a copy with
         /// b.bin's byte 40000 flipped; returns b.bin's bytes.</summary>
         static byte[] MakeDamaged(TempDir dir)
         {
             string src = dir.MakeSource();
+            File.WriteAllText(Path.Combine(src, "empty.txt"), "");
             using (var zip = new ComponentPro.Compression.Zip())
             {
                 zip.CompressionMethod = CompressionMethod.None;
@@ -54,6 +55,7 @@ namespace ComponentPro.Zip.Tests
                 Assert.Equal(data, File.ReadAllBytes(dir["x/b.bin"]));
                 Assert.Equal("alpha text", File.ReadAllText(dir["x/a.txt"]));
                 Assert.Equal("gamma in a sub folder", File.ReadAllText(dir["x/sub/c.txt"]));
+                Assert.True(File.Exists(dir["x/empty.txt"]));
                 using (var zip = new ComponentPro.Compression.Zip())
                 {
                     zip.ExtractCorruptedFiles = true;
@@ -82,6 +84,7 @@ namespace ComponentPro.Zip.Tests
                 Assert.Equal(data, File.ReadAllBytes(dir["x/b.bin"]));
                 Assert.Equal("alpha text", File.ReadAllText(dir["x/a.txt"]));
                 Assert.Equal("gamma in a sub folder", File.ReadAllText(dir["x/sub/c.txt"]));
+                Assert.True(File.Exists(dir["x/empty.txt"]));
                 string test = ZipJobsTests.Tool("/usr/bin/unzip", "-t " + dir["fixed.zip"]);
                 Assert.True(test == null || test.StartsWith("0:"), test);
             }

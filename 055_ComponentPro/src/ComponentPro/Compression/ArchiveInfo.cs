@@ -470,16 +470,9 @@ namespace ComponentPro.Compression
 				ZipEntry.GetLocalHeaderData(header, 0u);
 				ZipEntry.DiskStartNumber = 0u;
 				ZipEntry.InternalAttributes = 0;
-				// Without a central directory, attributes are guessed: a zero uncompressed size is
-				// taken to be a directory.
-				if (ZipEntry.UncompressedSize == 0)
-				{
-					ZipEntry.ExternalAttributes = FileAttributes.Directory;
-				}
-				else
-				{
-					ZipEntry.ExternalAttributes = FileAttributes.Archive;
-				}
+				// Without a central directory, attributes are guessed: the Name setter below marks a
+				// name ending in a slash as a directory.
+				ZipEntry.ExternalAttributes = FileAttributes.Archive;
 				ZipEntry.RelativeLocalHeaderOffset = (uint)localFileOffset;
 
 				length = ZipEntry.NameLengthToRead;
