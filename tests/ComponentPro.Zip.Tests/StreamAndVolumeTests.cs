@@ -17,6 +17,8 @@ namespace ComponentPro.Zip.Tests
             using (var dir = new TempDir())
             {
                 string src = dir.MakeSource();
+                var stamp = new System.DateTime(2020, 5, 6, 7, 8, 10);
+                File.SetLastWriteTime(Path.Combine(src, "a.txt"), stamp);
                 var written = new MemoryStream();
                 using (var zip = new RealTimeZip(written))
                 {
@@ -47,6 +49,7 @@ namespace ComponentPro.Zip.Tests
                     string text;
                     zip.ExtractFileToString("/s/x.txt", out text);
                     Assert.Equal("from a stream", text);
+                    Assert.Equal(stamp, zip.GetItemInfo("/a.txt").LastWriteTime);
                 }
             }
         }

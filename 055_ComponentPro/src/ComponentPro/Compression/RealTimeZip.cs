@@ -735,7 +735,7 @@ namespace ComponentPro.Compression
             CheckWritingMode("AddFile");
             FileSystemPath.ValidateLocalPath(localFilePath, "localFilePath");
             ValidatePath(archiveItemName, "archiveItemName");
-            ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(AsyncOperation, new DiskFileSystem(), null, localFilePath, null, 0L,
+            ProgressFileItem progressItem = FileSystemTransferStatistics.CreateStreamItem(AsyncOperation, new DiskFileSystem(), new DiskFileSystem().GetItemInfo(localFilePath), localFilePath, null, 0L,
                 this, null, archiveItemName, null, 0L, -1L);
             progressItem.Tag = comment;
             return CopyToSync(progressItem, AsyncOperation);
