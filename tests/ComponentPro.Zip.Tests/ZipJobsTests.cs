@@ -15,15 +15,16 @@ namespace ComponentPro.Zip.Tests
     {
         public ZipJobsTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
-        static void Create(string archive, string source, Action<ComponentPro.Compression.Zip> settings)
+        static ComponentPro.IO.FileSystemTransferStatistics Create(string archive, string source, Action<ComponentPro.Compression.Zip> settings)
         {
             using (var zip = new ComponentPro.Compression.Zip())
             {
                 if (settings != null)
                     settings(zip);
                 zip.Create(archive);
-                zip.AddFiles(source, "/");
+                var statistics = zip.AddFiles(source, "/");
                 zip.Close();
+                return statistics;
             }
         }
 
@@ -56,7 +57,9 @@ namespace ComponentPro.Zip.Tests
             using (var dir = new TempDir())
             {
                 string src = dir.MakeSource();
-                Create(dir["out.zip"], src, null);
+                var statistics = Create(dir["out.zip"], src, null);
+                Assert.Equal(3, statistics.FilesProcessed);
+                Assert.Equal(1, statistics.DirectoriesProcessed);
                 Assert.Equal(new[] { "/a.txt", "/b.bin", "/sub", "/sub/c.txt" }, Names(dir["out.zip"]));
                 using (var zip = new ComponentPro.Compression.Zip())
                 {

@@ -399,7 +399,8 @@ namespace ComponentPro.Compression {
 
 		internal void EndItemProgress(AsyncOperation asyncOp, bool isDirectory, ProgressFileItem progressFileItem, CentralDirectoryItem item) {
 			if (isDirectory) {
-				if (progressFileItem.SourceFileInfo != null)
+				// A transfer's directory (one with a source) is counted by the transfer itself.
+				if (progressFileItem.SourceFileInfo == null)
 					progressFileItem.TransferStatistics.UpdateByDirectoryCreated();
 			} else {
 				progressFileItem.TransferStatistics.UpdateByFileCopied();
