@@ -15,15 +15,16 @@ namespace ComponentPro.Zip.Tests
     {
         public ZipJobsTests() { ComponentPro.Tests.CommonLicence.Accept(); }
 
-        static void Create(string archive, string source, Action<ComponentPro.Compression.Zip> settings)
+        static ComponentPro.IO.FileSystemTransferStatistics Create(string archive, string source, Action<ComponentPro.Compression.Zip> settings)
         {
             using (var zip = new ComponentPro.Compression.Zip())
             {
                 if (settings != null)
                     settings(zip);
                 zip.Create(archive);
-                zip.AddFiles(source, "/");
+                var statistics = zip.AddFiles(source, "/");
                 zip.Close();
+                return statistics;
             }
         }
 
@@ -56,7 +57,9 @@ namespace ComponentPro.Zip.Tests
             using (var dir = new TempDir())
             {
                 string src = dir.MakeSource();
-                Create(dir["out.zip"], src, null);
+                var statistics = Create(dir["out.zip"], src, null);
+                Assert.Equal(3, statistics.FilesProcessed);
+                Assert.Equal(1, statistics.DirectoriesProcessed);
                 Assert.Equal(new[] { "/a.txt", "/b.bin", "/sub", "/sub/c.txt" }, Names(dir["out.zip"]));
                 using (var zip = new ComponentPro.Compression.Zip())
                 {
@@ -170,6 +173,33 @@ namespace ComponentPro.Zip.Tests
                     zip.ExtractFileToString("/sub/c.txt", out text);
                     Assert.Equal("gamma in a sub folder", text);
                     zip.ExtractFile("/b.bin", dir["b.bin"]);
+                }
+                Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.bin")), File.ReadAllBytes(dir["b.bin"]));
+            }
+        }
+
+        [Theory]
+        [InlineData("/usr/bin/zip -r -q")]
+        [InlineData("/usr/bin/7z a -bd")]
+        public void Renames_entries_of_an_archive_made_by_Debian_zip_or_7z(string tool)
+        {
+            using (var dir = new TempDir())
+            {
+                string src = dir.MakeSource();
+                if (Tool("/bin/sh", "-c \"cd '" + src + "' && " + tool + " ../made.zip . >/dev/null\"") == null || !File.Exists(dir["made.zip"]))
+                    return;
+                foreach (string name in new[] { "/a.txt", "/b.bin", "/sub/c.txt" })
+                    using (var zip = new ComponentPro.Compression.Zip())
+                    {
+                        zip.Open(dir["made.zip"]);
+                        zip.Rename(name, name.Replace(".", "-renamed."));
+                    }
+                string test = Tool("/usr/bin/unzip", "-t " + dir["made.zip"]);
+                Assert.True(test.StartsWith("0:"), test);
+                using (var zip = new ComponentPro.Compression.Zip())
+                {
+                    zip.Open(dir["made.zip"]);
+                    zip.ExtractFile("/b-renamed.bin", dir["b.bin"]);
                 }
                 Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.bin")), File.ReadAllBytes(dir["b.bin"]));
             }
