@@ -760,10 +760,10 @@ namespace Agilent.Instrumentation.Framework.UI.UIAnimation
 
     public class Frame
     {
-        private UILayer.LPicture picture = null;
+        private LPicture picture = null;
         private LText caption = null;
 
-        public UILayer.LPicture Picture
+        public LPicture Picture
         {
             get { return picture; }
             set { picture = value; }

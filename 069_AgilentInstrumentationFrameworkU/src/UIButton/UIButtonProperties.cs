@@ -9,7 +9,7 @@ using System.Reflection;
 using Agilent.Instrumentation.Framework.UI.UILayer;
 using System.Collections.Generic;
 using System.Drawing;
-using Agilent.Instrumentation.Framework.Core.UIImaging.GDI;
+using static Agilent.Instrumentation.Framework.Core.UIImaging.GDI;
 using System.Linq;
 using System.Globalization;
 using System.Diagnostics;

@@ -247,8 +247,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
                 IntPtr hdc = graphics.GetHdc();
                 // The GDI brush and pen are created for each paint and deleted after the DC is
                 // released, so they do not pile up handles.
-                IntPtr hb = Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.NativeMethods.CreateSolidBrush(UITitleLayer.HelperMethods.ColorToWin32(fillColor));
-                IntPtr hp = Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.NativeMethods.CreatePen(0, 1, UITitleLayer.HelperMethods.ColorToWin32(System.Drawing.Color.Black));
+                IntPtr hb = Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.NativeMethods.CreateSolidBrush(Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.HelperMethods.ColorToWin32(fillColor));
+                IntPtr hp = Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.NativeMethods.CreatePen(0, 1, Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.HelperMethods.ColorToWin32(System.Drawing.Color.Black));
                 IntPtr ho = Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.NativeMethods.SelectObject(hdc, hb);
                 IntPtr hob = Agilent.Instrumentation.Framework.Core.UI.UITitleLayer.NativeMethods.SelectObject(hdc, hp);
                 // The filled rounded panel (20 px corner radius) with a black outline lies beneath

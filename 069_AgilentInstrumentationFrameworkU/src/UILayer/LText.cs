@@ -3,7 +3,7 @@ using System.Drawing;
 
 using Agilent.Instrumentation.Framework.Core;
 using Agilent.Instrumentation.Framework.Core.UIImaging;
-using Agilent.Instrumentation.Framework.Core.UIImaging.GDI;
+using static Agilent.Instrumentation.Framework.Core.UIImaging.GDI;
 
 namespace Agilent.Instrumentation.Framework.UI.UILayer
 {

@@ -10,7 +10,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Diagnostics;
-using Agilent.Instrumentation.Framework.Core.UIImaging.GDI;
+using static Agilent.Instrumentation.Framework.Core.UIImaging.GDI;
 using Agilent.Instrumentation.Framework.Core;
 using Agilent.Instrumentation.Framework.Core.UIControlForm;
 using Agilent.Instrumentation.Framework.Core.Settings;

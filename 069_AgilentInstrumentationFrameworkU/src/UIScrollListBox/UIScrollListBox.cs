@@ -660,14 +660,14 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                 {
                     uiLayer = new UILayer.UILayer( 
                         Items[SelectedIndex].ItemImage.Path,
-                        new Size(48,48), UILayer.LAlignment.CENTER, null, null, null);
+                        new Size(48,48), LAlignment.CENTER, null, null, null);
                     uiLayer.Size = new Size(80, 80);
                 }
                 else
                 {
                     uiLayer = new UILayer.UILayer( 
                         Items[SelectedIndex].ItemImage.Path,
-                        new Size(48, 48), UILayer.LAlignment.LEFT, 
+                        new Size(48, 48), LAlignment.LEFT, 
                         Items[SelectedIndex].MainText, Items[SelectedIndex].SubText1, Items[SelectedIndex].SubText2);
                     uiLayer.MainTextFont = thisProperties.MainTextFont;
                     uiLayer.MainTextColor = thisProperties.MainTextColor;

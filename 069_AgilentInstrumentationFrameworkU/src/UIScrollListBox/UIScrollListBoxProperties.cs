@@ -732,6 +732,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                         // ContainAttribute check below.
                         int LBItemSubTextCount = int.Parse(CXML.GetAttributeData(node, "listitem.item" + i + ".subtextitemcount"));
 
+                        string font; float fontsize; FontStyle fontStyle;
                         for (int j = 1; j <= LBItemSubTextCount; j++)
                         {
                             //SUBGROUPS

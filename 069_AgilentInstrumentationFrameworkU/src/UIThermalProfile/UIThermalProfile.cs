@@ -15,6 +15,7 @@ using Agilent.Instrumentation.Framework.UI.UITextBox;
 using Agilent.Instrumentation.Framework.UI.UITimeTextBox;
 using System.Text.RegularExpressions;
 using Agilent.Instrumentation.Framework.Core.Settings;
+using Agilent.Instrumentation.Framework.Core.DragDropController;
 
 
 namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
@@ -3119,15 +3120,15 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
 
         public void SetDragItem(Control form)
         {
-            SetDragItem(form, PopupItemStyle.SHOW_TEXT, DragDropController.PopupItemAlignment.LEFT_TOP);
+            SetDragItem(form, PopupItemStyle.SHOW_TEXT, PopupItemAlignment.LEFT_TOP);
         }
 
         public void SetDragItem(Control form, PopupItemStyle style)
         {
-            SetDragItem(form, style, DragDropController.PopupItemAlignment.LEFT_TOP);
+            SetDragItem(form, style, PopupItemAlignment.LEFT_TOP);
         }
 
-        public void SetDragItem(Control form, PopupItemStyle style, DragDropController.PopupItemAlignment alignment)
+        public void SetDragItem(Control form, PopupItemStyle style, PopupItemAlignment alignment)
         {
             // UI drag layer
             try

@@ -56,7 +56,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
     /// Base for a horizontally scrolling strip of items of type T, drawn through an off-screen
     /// bitmap, with one vertical and one horizontal scroll bar owned by the control.
     /// </summary>
-    public class UIThermalProfileBase<T> : UIControlBase.UIBase
+    public class UIThermalProfileBase<T> : Core.UIControlBase.UIBase
     {
 
         /// <summary>

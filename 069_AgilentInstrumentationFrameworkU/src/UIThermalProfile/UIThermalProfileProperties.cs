@@ -8,14 +8,16 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
     public enum ThermalProfileMode
     {
         EDIT,
-        DISPLAY
+        DISPLAY,
+        RUN,
+        DISPLAYRUN
     };
 
     /// <summary>
     /// Reads the thermal profile control's settings from an XML screen node and builds the control
     /// lazily when Load is called.
     /// </summary>
-    public class UIThermalProfileProperties : UIControlBase.UIPropertiesBase
+    public class UIThermalProfileProperties : Core.UIControlBase.UIPropertiesBase
     {
         private UIThermalProfile thermal = null;
         private bool _cLoaded = false;

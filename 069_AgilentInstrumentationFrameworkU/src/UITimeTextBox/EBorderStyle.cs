@@ -1,0 +1,11 @@
+namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
+{
+    /// <summary>
+    /// The border drawn around the control's input area.
+    /// </summary>
+    public enum EBorderStyle
+    {
+        None,
+        FixedSingle
+    }
+}
