@@ -20,6 +20,7 @@ namespace Agilent.Instrumentation.Framework.RemoteInterface
         public event EventHandler ApplicationRemoteAccessEvent;
         #endregion
         private int intListenerPort;
+        public IPAddress ListenAddress { get; set; } = IPAddress.Any;
         private TcpListener tcpListener;
         private Thread listenThread;
         private NetworkStream clientStream;
@@ -94,7 +95,7 @@ namespace Agilent.Instrumentation.Framework.RemoteInterface
         {
             isExit = true;
 
-            tcpListener = new TcpListener(IPAddress.Any, intListenerPort);
+            tcpListener = new TcpListener(ListenAddress, intListenerPort);
             listenThread = new Thread(new ThreadStart(ListenForClients));
             listenThread.Start();
 

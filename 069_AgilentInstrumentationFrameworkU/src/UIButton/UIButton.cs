@@ -1420,7 +1420,7 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
             logFont.Quality = LogFontQuality.Default;    
             logFont.PitchAndFamily = LogFontPitchAndFamily.Default;    
                                                                        
-            return Font.FromLogFont(logFont);                          
+            return logFont.ToFont();                          
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

@@ -947,7 +947,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
             lf.ClipPrecision = LogFontClipPrecision.Default; // any
             lf.Quality = LogFontQuality.Default; // any
             lf.PitchAndFamily = LogFontPitchAndFamily.Default; // dont care
-            return Drawing.Font.FromLogFont(lf);
+            return lf.ToFont();
         }
 
         public void RegisterEvent(String cName, String cFormName)

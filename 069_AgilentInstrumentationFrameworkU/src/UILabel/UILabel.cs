@@ -1403,7 +1403,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
             x.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.Default;
             x.PitchAndFamily = Microsoft.WindowsCE.Forms.LogFontPitchAndFamily.Default;
 
-            return Font.FromLogFont(x);
+            return x.ToFont();
         }
         /// <summary>
         /// Update the Text of Label based on Text Type

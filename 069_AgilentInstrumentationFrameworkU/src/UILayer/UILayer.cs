@@ -1580,7 +1580,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
             f.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.Default;
             f.PitchAndFamily = Microsoft.WindowsCE.Forms.LogFontPitchAndFamily.Default;
 
-            return Font.FromLogFont(f);
+            return f.ToFont();
         }
 
         #endregion Private Methods

@@ -3106,7 +3106,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
                 lf.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.Default;
                 lf.PitchAndFamily = Microsoft.WindowsCE.Forms.LogFontPitchAndFamily.Default;
 
-                return Font.FromLogFont(lf);
+                return lf.ToFont();
             }
             catch (Exception e)
             {

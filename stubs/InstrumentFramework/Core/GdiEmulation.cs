@@ -278,17 +278,45 @@ namespace Agilent.Instrumentation.Framework.Core.UIImaging
             }
             if (rop == SRCCOPY || dest == null || dest.Target == null)
                 return Draw(hdcDest, (g, dc) => g.DrawImage(src.Target, new Rectangle(x, y, width, height), new Rectangle(sx, sy, width, height), GraphicsUnit.Pixel));
+            int[] d = Pixels(dest.Target), sp = Pixels(src.Target);
+            int dw = dest.Target.Width, dh = dest.Target.Height, sw = src.Target.Width, sh = src.Target.Height;
             for (int j = 0; j < height; j++)
                 for (int i = 0; i < width; i++)
                 {
                     int dx = x + i, dy = y + j, px = sx + i, py = sy + j;
-                    if (dx < 0 || dy < 0 || dx >= dest.Target.Width || dy >= dest.Target.Height || px < 0 || py < 0 || px >= src.Target.Width || py >= src.Target.Height)
+                    if (dx < 0 || dy < 0 || dx >= dw || dy >= dh || px < 0 || py < 0 || px >= sw || py >= sh)
                         continue;
-                    int d = dest.Target.GetPixel(dx, dy).ToArgb(), s = src.Target.GetPixel(px, py).ToArgb();
-                    int r = rop == SRCINVERT ? d ^ s : rop == SRCAND ? d & s : rop == SRCPAINT ? d | s : s;
-                    dest.Target.SetPixel(dx, dy, Color.FromArgb(unchecked((int)0xFF000000) | r));
+                    int a = d[dy * dw + dx], b = sp[py * sw + px];
+                    int r = rop == SRCINVERT ? a ^ b : rop == SRCAND ? a & b : rop == SRCPAINT ? a | b : b;
+                    d[dy * dw + dx] = unchecked((int)0xFF000000) | r;
                 }
+            SetPixels(dest.Target, d);
             return true;
+        }
+
+        /// <summary>The pixels of a bitmap as 32-bit ARGB values, row by row.</summary>
+        internal static int[] Pixels(Bitmap b)
+        {
+            BitmapData data = b.LockBits(new Rectangle(0, 0, b.Width, b.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                int[] px = new int[b.Width * b.Height];
+                for (int row = 0; row < b.Height; row++)
+                    System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + row * data.Stride, px, row * b.Width, b.Width);
+                return px;
+            }
+            finally { b.UnlockBits(data); }
+        }
+
+        internal static void SetPixels(Bitmap b, int[] px)
+        {
+            BitmapData data = b.LockBits(new Rectangle(0, 0, b.Width, b.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                for (int row = 0; row < b.Height; row++)
+                    System.Runtime.InteropServices.Marshal.Copy(px, row * b.Width, data.Scan0 + row * data.Stride, b.Width);
+            }
+            finally { b.UnlockBits(data); }
         }
 
         /// <summary>Copies the source where the mask is white and keeps the destination where it is black.</summary>
@@ -300,15 +328,19 @@ namespace Agilent.Instrumentation.Framework.Core.UIImaging
                 return false;
             if (mask == null)
                 return BitBlt(hdcDest, x, y, width, height, hdcSrc, sx, sy, SRCCOPY);
-            using (Bitmap masked = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            int[] m = Pixels(mask), sp = Pixels(src.Target), outPx = new int[Math.Max(0, width) * Math.Max(0, height)];
+            for (int j = 0; j < height; j++)
+                for (int i = 0; i < width; i++)
+                {
+                    int qx = mx + i, qy = my + j, px = sx + i, py = sy + j;
+                    bool inside = qx < mask.Width && qy < mask.Height && ((m[qy * mask.Width + qx] >> 16) & 0xFF) > 127;
+                    if (inside && px < src.Target.Width && py < src.Target.Height)
+                        outPx[j * width + i] = sp[py * src.Target.Width + px];
+                }
+            using (Bitmap masked = new Bitmap(Math.Max(1, width), Math.Max(1, height), PixelFormat.Format32bppArgb))
             {
-                for (int j = 0; j < height; j++)
-                    for (int i = 0; i < width; i++)
-                    {
-                        bool inside = mx + i < mask.Width && my + j < mask.Height && mask.GetPixel(mx + i, my + j).R > 127;
-                        if (inside && sx + i < src.Target.Width && sy + j < src.Target.Height)
-                            masked.SetPixel(i, j, src.Target.GetPixel(sx + i, sy + j));
-                    }
+                if (width > 0 && height > 0)
+                    SetPixels(masked, outPx);
                 return Draw(hdcDest, (g, dc) => g.DrawImage(masked, x, y));
             }
         }

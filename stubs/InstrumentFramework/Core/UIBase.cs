@@ -29,16 +29,25 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
             {
                 FormName = p.FormName;
                 Name = p.Name ?? "";
+                Location = p.Location;
             }
             MouseDown += (s, e) => UIBaseMouseDown(s, e);
             MouseMove += (s, e) => UIBaseMouseMove(s, e);
             MouseUp += (s, e) => UIBaseMouseUp(s, e);
         }
 
+        /// <summary>A new control is 150 by 150 until its properties size it (the controls read their size while
+        /// they are built).</summary>
+        protected override Size DefaultSize { get { return new Size(150, 150); } }
+
         /// <summary>The name of the form (screen) the control is registered under.</summary>
         public string FormName { get; set; } = "";
 
         public bool Selected { get; set; }
+
+        /// <summary>The image of the control as last painted, kept for the controls drawn over it. Setting it does not
+        /// repaint the control (the controls set it while they paint).</summary>
+        public new Image BackgroundImage { get; set; }
 
         /// <summary>The name the control's events are published under.</summary>
         public string ComponentName { get; set; } = "";
@@ -279,10 +288,16 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
 
         protected virtual void UIBaseDisposing() { }
 
+        private bool disposingCalled;
+
+        /// <summary>Lets the control release its own resources once; a control may dispose itself from there.</summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && !disposingCalled)
+            {
+                disposingCalled = true;
                 UIBaseDisposing();
+            }
             base.Dispose(disposing);
         }
     }
@@ -293,35 +308,32 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
         public string Name { get; set; } = "";
         public string FormName { get; set; } = "";
         public string Handle { get; set; }
-        public string Type { get; set; }
         public Point Location { get; set; }
         public Size Size { get; set; } = new Size(100, 30);
         public Color BackColor { get; set; } = SystemColors.Control;
         public Color ForeColor { get; set; } = SystemColors.ControlText;
         public string Style { get; set; }
         public string ImagePath { get; set; }
-        public Font Font { get; set; }
+        public Font Font { get; set; } = new Font("Tahoma", 10f);
         public bool Visible { get; set; } = true;
         public bool Enabled { get; set; } = true;
         public int TabIndex { get; set; }
         public object Tag { get; set; }
 
-        /// <summary>Reads the common attributes: name, form, location "x,y", size "w,h", back colour, visible,
-        /// enabled, tab index.</summary>
+        /// <summary>Reads the common attributes of a layout node: name, form, and control.location "x,y",
+        /// control.size "w,h", control.backcolor, control.visible, control.enabled, control.tabindex.</summary>
         public virtual void InitializerThis(XmlNode node, string Handle)
         {
             this.Handle = Handle;
             string v;
             if ((v = CXML.GetAttributeData(node, "name")) != "") Name = v;
             if ((v = CXML.GetAttributeData(node, "form")) != "") FormName = v;
-            if ((v = CXML.GetAttributeData(node, "type")) != "") Type = v;
-            if ((v = CXML.GetAttributeData(node, "location")) != "") { int[] a = Ints(v); Location = new Point(a[0], a[1]); }
-            if ((v = CXML.GetAttributeData(node, "size")) != "") { int[] a = Ints(v); Size = new Size(a[0], a[1]); }
-            if ((v = CXML.GetAttributeData(node, "backcolor")) != "") BackColor = ParseColor(v);
-            if ((v = CXML.GetAttributeData(node, "forecolor")) != "") ForeColor = ParseColor(v);
-            if ((v = CXML.GetAttributeData(node, "visible")) != "") Visible = bool.Parse(v);
-            if ((v = CXML.GetAttributeData(node, "enabled")) != "") Enabled = bool.Parse(v);
-            if ((v = CXML.GetAttributeData(node, "tabindex")) != "") TabIndex = int.Parse(v);
+            if ((v = CXML.GetAttributeData(node, "control.location")) != "") { int[] a = Ints(v); Location = new Point(a[0], a[1]); }
+            if ((v = CXML.GetAttributeData(node, "control.size")) != "") { int[] a = Ints(v); Size = new Size(a[0], a[1]); }
+            if ((v = CXML.GetAttributeData(node, "control.backcolor")) != "") BackColor = ParseColor(v);
+            if ((v = CXML.GetAttributeData(node, "control.visible")) != "") Visible = bool.Parse(v);
+            if ((v = CXML.GetAttributeData(node, "control.enabled")) != "") Enabled = bool.Parse(v);
+            if ((v = CXML.GetAttributeData(node, "control.tabindex")) != "") TabIndex = int.Parse(v);
         }
 
         /// <summary>"r,g,b", "0xRRGGBB" or a colour name.</summary>

@@ -90,7 +90,9 @@ namespace Agilent.Instrumentation.Framework.Core.UIImaging
         {
             string p = path.Replace('\\', Path.DirectorySeparatorChar);
             if (p.StartsWith("file:"))
-                p = new Uri(p).LocalPath;
+                p = p.Substring(5);
+            while (p.StartsWith("//"))
+                p = p.Substring(1);
             using (Image img = Image.FromFile(p))
                 return new Bitmap(img);
         }
@@ -332,9 +334,10 @@ namespace Agilent.Instrumentation.Framework.Core.UI.UITitleLayer
 
         private static void Map(Bitmap b, Func<Color, Color> f)
         {
-            for (int y = 0; y < b.Height; y++)
-                for (int x = 0; x < b.Width; x++)
-                    b.SetPixel(x, y, f(b.GetPixel(x, y)));
+            int[] px = GdiApi.Pixels(b);
+            for (int i = 0; i < px.Length; i++)
+                px[i] = f(Color.FromArgb(px[i])).ToArgb();
+            GdiApi.SetPixels(b, px);
         }
     }
 }

@@ -136,7 +136,7 @@ namespace Agilent.Instrumentation.Framework.EventBroker
             ParameterInfo[] ps = handler.Method.GetParameters();
             object[] call = new object[ps.Length];
             for (int i = 0; i < ps.Length && i < args.Length; i++)
-                call[i] = args[i];
+                call[i] = args[i] == null || ps[i].ParameterType.IsInstanceOfType(args[i]) ? args[i] : null;
             return call;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.WindowsCE.Forms.LogFont (the .NET Compact Framework's LOGFONT), which the desktop framework
-// has not. It has the fields of a LOGFONT, in its layout, for Font.FromLogFont. Only the members the UI controls use.
+// has not: the fields of a LOGFONT, and ToFont in place of Font.FromLogFont, which on Mono takes only its own
+// structure. Only the members the UI controls use.
 using System.Runtime.InteropServices;
 
 namespace Microsoft.WindowsCE.Forms
@@ -29,5 +30,15 @@ namespace Microsoft.WindowsCE.Forms
         public LogFontPitchAndFamily PitchAndFamily;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string FaceName;
+
+        /// <summary>The font this LOGFONT describes: Mono's Font.FromLogFont takes only its own LOGFONT structure.
+        /// A negative height is the character height in pixels.</summary>
+        public System.Drawing.Font ToFont()
+        {
+            System.Drawing.FontStyle style = Weight >= LogFontWeight.Bold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular;
+            if (Italic != 0) style |= System.Drawing.FontStyle.Italic;
+            if (Underline != 0) style |= System.Drawing.FontStyle.Underline;
+            return new System.Drawing.Font(FaceName ?? "Tahoma", System.Math.Max(1, System.Math.Abs(Height)), style, System.Drawing.GraphicsUnit.Pixel);
+        }
     }
 }
