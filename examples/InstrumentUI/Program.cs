@@ -29,17 +29,20 @@ namespace InstrumentUI
             "ScrollBarValueChanged", "UIButtonRemoteFireEvent"
         };
 
+        /// <summary>The local folder the file explorer shows.</summary>
+        private static string Folder;
+
         [STAThread]
         private static int Main(string[] args)
         {
             Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
             int port = 16200, hold = 0;
-            string folder = null;
+            Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
                 else if (args[i] == "--hold") hold = int.Parse(args[i + 1]);
-                else if (args[i] == "--folder") folder = args[i + 1];
+                else if (args[i] == "--folder") Folder = Path.GetFullPath(args[i + 1]);
             }
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
             AppSetting.AppRootFolder = baseDir.TrimEnd('/');
@@ -91,6 +94,8 @@ namespace InstrumentUI
         {
             string kind = node.GetAttribute("kind");
             node.SetAttribute("form", formName);
+            if (node.HasAttribute("root.path") && node.GetAttribute("root.path") == "")
+                node.SetAttribute("root.path", Folder);
             try
             {
                 Type t = typeof(Agilent.Instrumentation.Framework.UI.UIButton.UIButtonProperties).Assembly.GetType("Agilent.Instrumentation.Framework.UI." + kind + "." + kind + "Properties", true);
@@ -110,22 +115,88 @@ namespace InstrumentUI
             }
         }
 
+        /// <summary>Touches, selects and types into the controls as a user would.</summary>
         private static void Drive(Dictionary<string, UIBase> controls)
         {
-            foreach (UIBase c in controls.Values)
+            Step(controls, "button1", c => c.RemoteClick());
+            Step(controls, "check1", c => c.RemoteClick());
+            Step(controls, "radio1", c => c.RemoteClick());
+            Step(controls, "combo1", c =>
             {
-                try
+                c.RemoteClick();                         // opens the popup list
+                object item = null;
+                c.RaiseRemoteAccessMethod("cb_384 wells", ref item);
+                if (item is Point)
+                    UIBase.Touch((Point)item);           // touches the item in the list
+                Console.WriteLine("combo1 shows " + c.getCbMainText);
+            });
+            Step(controls, "list1", c => c.RemoteClick(new Point(20, 36 + 18)));
+            Step(controls, "table1", c => c.RemoteClick(new Point(20, 24 + 30 + 15)));
+            Step(controls, "grid1", c => c.RemoteClick(new Point(30 + 40 + 20, 20 + 30 + 15)));
+            Step(controls, "slide1", c => c.RemoteClick());
+            Step(controls, "keyboard1", c =>
+            {
+                object key = null;
+                c.RaiseRemoteAccessMethod("7", ref key);
+                if (key is Point)
+                    UIBase.Touch((Point)key);
+            });
+            Step(controls, "text1", c =>
+            {
+                TextBox box = c.Controls.OfType<TextBox>().First();
+                box.Focus();
+                box.Text = "Sample A";                  // typed text
+                Console.WriteLine("text1 holds " + c.MainText);
+            });
+            Step(controls, "time1", c =>
+            {
+                c.RaiseRemoteAccessMethod("1,30,00");
+                Console.WriteLine("time1 holds " + string.Join(":", c.Controls.OfType<TextBox>().Select(t => t.Text)));
+            });
+            Step(controls, "files1", c =>
+            {
+                Console.WriteLine("files1 lists " + c.getStrFileItems);
+                c.RemoteClick(new Point(30, 15));
+            });
+            Step(controls, "graph1", c =>
+            {
+                ushort[][][] data = new ushort[20][][];
+                for (int i = 0; i < data.Length; i++)
+                    data[i] = new[] { new[] { (ushort)(50 + 40 * Math.Sin(i / 3.0)) } };
+                ((Agilent.Instrumentation.Framework.UI.UIGraph.UIGraph)c).UpdatePoint(data);
+            });
+            Step(controls, "profile1", c =>
+            {
+                var profile = (Agilent.Instrumentation.Framework.UI.UIThermalProfile.UIThermalProfile)c;
+                foreach (var s in new[] { new { Name = "Hot start", Cycles = 1, T = 95.0, Time = 120 }, new { Name = "Cycling", Cycles = 40, T = 60.0, Time = 30 } })
                 {
-                    c.RemoteClick(null);
-                    Application.DoEvents();
-                    Console.WriteLine("clicked " + c.Name);
+                    var segment = new Agilent.Instrumentation.Framework.UI.UIThermalProfile.UIThermalProfileSegment(s.Name, s.Cycles,
+                        Agilent.Instrumentation.Framework.UI.UIThermalProfile.UIThermalProfileSegment.SegmentType.Amplification);
+                    segment.SegmentContent.Add(new Agilent.Instrumentation.Framework.UI.UIThermalProfile.UIThermalProfileSegment.TimeTemperaturePair { m_dblTemperature = s.T, m_dlbTime = s.Time });
+                    profile.AddItem(segment);
                 }
-                catch (Exception ex)
-                {
-                    Console.WriteLine("click failed " + c.Name + ": " + ex);
-                }
+                c.RemoteClick(new Point(40, c.Height / 2));
+            });
+            foreach (UIBase c in controls.Values)
+                c.Refresh();
+            Application.DoEvents();
+        }
+
+        private static void Step(Dictionary<string, UIBase> controls, string name, Action<UIBase> step)
+        {
+            UIBase c;
+            if (!controls.TryGetValue(name, out c))
+                return;
+            try
+            {
+                step(c);
+                Application.DoEvents();
+                Console.WriteLine("drove " + name);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("step failed " + name + ": " + ex);
             }
         }
     }
-
 }

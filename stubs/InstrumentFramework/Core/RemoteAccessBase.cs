@@ -198,10 +198,13 @@ namespace Agilent.Instrumentation.Framework.Core.Remote
                             c.RaiseRemoteAccessMethod(data);
                         break;
                     case AccessMethod.Mouse:
+                        // The control names the screen point of the part the data picks (an item, a key);
+                        // with no data, or a point it cannot give, the control itself is touched.
                         object point = null;
                         if (data != null)
                             c.RaiseRemoteAccessMethod(data, ref point);
-                        c.RemoteClick(point is Point ? (Point?)(Point)point : null);
+                        if (!(point is Point) || !UIBase.Touch((Point)point))
+                            c.RemoteClick();
                         break;
                     default:
                         c.RemoteScroll(method);

@@ -196,15 +196,43 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
 
         public virtual void RaiseRemoteAccessMethod(object args, ref object rets) { }
 
-        /// <summary>A remote mouse click: at the given point (in the parent's coordinates) or at the control's centre.</summary>
-        public void RemoteClick(Point? atParent)
+        /// <summary>A touch (mouse press and release) on the control's centre, or on a point of the control.</summary>
+        public void RemoteClick()
         {
-            Point p = atParent.HasValue ? new Point(atParent.Value.X - Left, atParent.Value.Y - Top) : new Point(Width / 2, Height / 2);
-            if (!ClientRectangle.Contains(p))
-                p = new Point(Width / 2, Height / 2);
+            RemoteClick(new Point(Width / 2, Height / 2));
+        }
+
+        public void RemoteClick(Point p)
+        {
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
             OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
             OnClick(System.EventArgs.Empty);
+        }
+
+        /// <summary>A touch at a point of the screen: the UI control under it gets the mouse press and release.</summary>
+        public static bool Touch(Point screen)
+        {
+            foreach (Form f in Application.OpenForms)
+            {
+                if (!f.Visible)
+                    continue;
+                UIBase target = Under(f, f.PointToClient(screen));
+                if (target != null)
+                {
+                    target.RemoteClick(target.PointToClient(screen));
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The topmost UI control at a point of the parent.</summary>
+        private static UIBase Under(Control parent, Point p)
+        {
+            foreach (Control c in parent.Controls)
+                if (c.Visible && c.Bounds.Contains(p))
+                    return Under(c, new Point(p.X - c.Left, p.Y - c.Top)) ?? c as UIBase;
+            return null;
         }
 
         /// <summary>A remote scroll: a drag across the control in the given direction.</summary>
