@@ -47,7 +47,7 @@ namespace InstrumentUI
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
             AppSetting.AppRootFolder = baseDir.TrimEnd('/');
 
-            Form form = new Form { Name = "MainScreen", Text = "Instrument UI", ClientSize = new Size(800, 600) };
+            Form form = new Form { Name = "MainScreen", Text = "Instrument UI", ClientSize = new Size(1120, 600) };
             SmoothListbox screen = new SmoothListbox { Dock = DockStyle.Fill };
             form.Controls.Add(screen);
 
@@ -138,8 +138,7 @@ namespace InstrumentUI
             {
                 object key = null;
                 c.RaiseRemoteAccessMethod("7", ref key);
-                if (key is Point)
-                    UIBase.Touch((Point)key);
+                Console.WriteLine("keyboard1 key 7 at " + key + (key is Point && UIBase.Touch((Point)key) ? " touched" : ""));
             });
             Step(controls, "text1", c =>
             {
@@ -155,15 +154,23 @@ namespace InstrumentUI
             });
             Step(controls, "files1", c =>
             {
+                // Touch the folder in the list, then double-touch it to open it.
+                UIBase.Touch(c.PointToScreen(new Point(30, 15)));
+                UIBase list = c.Controls.OfType<UIBase>().First(x => x.Visible && x.Bounds.Contains(30, 15));
+                typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+                Application.DoEvents();
                 Console.WriteLine("files1 lists " + c.getStrFileItems);
-                c.RemoteClick(new Point(30, 15));
             });
             Step(controls, "graph1", c =>
             {
                 ushort[][][] data = new ushort[20][][];
                 for (int i = 0; i < data.Length; i++)
                     data[i] = new[] { new[] { (ushort)(50 + 40 * Math.Sin(i / 3.0)) } };
-                ((Agilent.Instrumentation.Framework.UI.UIGraph.UIGraph)c).UpdatePoint(data);
+                var graph = (Agilent.Instrumentation.Framework.UI.UIGraph.UIGraph)c;
+                graph.LegendFilter = new List<int> { 0 };
+                graph.UnitFilter = new List<int> { 0 };
+                graph.LineColor = new List<Color> { Color.Blue };
+                graph.UpdatePoint(data);
             });
             Step(controls, "profile1", c =>
             {
@@ -175,6 +182,7 @@ namespace InstrumentUI
                     segment.SegmentContent.Add(new Agilent.Instrumentation.Framework.UI.UIThermalProfile.UIThermalProfileSegment.TimeTemperaturePair { m_dblTemperature = s.T, m_dlbTime = s.Time });
                     profile.AddItem(segment);
                 }
+                c.Refresh();
                 c.RemoteClick(new Point(40, c.Height / 2));
             });
             foreach (UIBase c in controls.Values)
