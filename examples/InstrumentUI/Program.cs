@@ -69,6 +69,14 @@ namespace InstrumentUI
             }
 
             RemoteAccess remote = new RemoteAccess(port) { ListenAddress = IPAddress.Loopback };
+            // Remote "app" commands reach the program through the broker; "app:quit" ends it.
+            CEventBroker.getInstance().AddSubscription("ApplicationEvent.RemoteControl", form, new EventHandler((s, e) =>
+            {
+                string[] command = ((ApplicationAccessArgs)e).remoteCmdArr;
+                Console.WriteLine("app " + string.Join(":", command));
+                if (command.Length > 3 && command[3] == "quit")
+                    form.BeginInvoke(new Action(form.Close));
+            }), null);
             form.Shown += (s, e) =>
             {
                 RemoteAccessLoader.Start(remote);

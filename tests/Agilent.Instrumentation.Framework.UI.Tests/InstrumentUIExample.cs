@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace Agilent.Instrumentation.Framework.UI.Tests
+{
+    /// <summary>
+    /// Runs examples/InstrumentUI under xvfb-run: it builds the controls, drives them, prints the broker events it
+    /// receives, then serves remote commands on 127.0.0.1 until a remote "app:quit" (or its hold time) ends it.
+    /// </summary>
+    public sealed class InstrumentUIExample : IDisposable
+    {
+        public const int Port = 16230;
+
+        private readonly Process process;
+        private readonly List<string> lines = new List<string>();
+
+        public InstrumentUIExample()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
+            process = new Process
+            {
+                StartInfo = new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
+                {
+                    WorkingDirectory = exeDir,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true
+                }
+            };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) { lines.Add(e.Data); Monitor.PulseAll(lines); } };
+            process.ErrorDataReceived += (s, e) => { };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            WaitFor(l => l == "driven", 90);
+        }
+
+        public string[] Lines
+        {
+            get { lock (lines) return lines.ToArray(); }
+        }
+
+        /// <summary>Waits until a printed line matches.</summary>
+        public string WaitFor(Func<string, bool> match, int seconds)
+        {
+            DateTime until = DateTime.UtcNow.AddSeconds(seconds);
+            lock (lines)
+            {
+                while (true)
+                {
+                    string found = lines.FirstOrDefault(match);
+                    if (found != null)
+                        return found;
+                    TimeSpan left = until - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero || process.HasExited && !Monitor.Wait(lines, 500))
+                        throw new TimeoutException("no such line; output:\n" + string.Join("\n", lines));
+                    Monitor.Wait(lines, left < TimeSpan.FromSeconds(1) ? left : TimeSpan.FromSeconds(1));
+                }
+            }
+        }
+
+        public int Count(string line)
+        {
+            return Lines.Count(l => l == line);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                using (var client = new RemoteInterface.Tests.RemoteClient(Port))
+                    client.Send("pc:1:app:quit");
+            }
+            catch (Exception) { }
+            if (!process.WaitForExit(30000))
+                process.Kill();
+            process.Dispose();
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using Agilent.Instrumentation.Framework.RemoteInterface.Tests;
+using Xunit;
+
+namespace Agilent.Instrumentation.Framework.UI.Tests
+{
+    /// <summary>
+    /// The controls of 069 in the example's form: driven by touches, selection and typing, their events reach the
+    /// event broker; the remote server of 072 answers for them over a socket on 127.0.0.1.
+    /// </summary>
+    public class InstrumentUITests : IClassFixture<InstrumentUIExample>
+    {
+        private readonly InstrumentUIExample example;
+
+        public InstrumentUITests(InstrumentUIExample example)
+        {
+            this.example = example;
+        }
+
+        [Fact]
+        public void DrivenControlsPublishTheirEventsThroughTheBroker()
+        {
+            string[] expected =
+            {
+                "event Demo.button1.Click", "event Demo.check1.StateChanged", "event Demo.radio1.StateChanged",
+                "event Demo.combo1.SelectedIndexChanged", "event Demo.list1.SelectedIndexChanged",
+                "event Demo.table1.SelectedIndexChanged", "event Demo.grid1.CellChanged", "event Demo.slide1.OnSlide",
+                "event Demo.keyboard1.KeyPressed", "event Demo.text1.UITextChanged", "event Demo.time1.UITextChanged",
+                "event Demo.profile1.SelectedIndexChanged",
+                "combo1 shows 384 wells", "text1 holds Sample A"
+            };
+            string[] lines = example.Lines;
+            foreach (string line in expected)
+                Assert.Contains(line, lines);
+            Assert.Contains(lines, l => l.StartsWith("built UIGraph") || l.StartsWith("built UIFileExplorer"));
+            Assert.Equal(14, lines.Count(l => l.StartsWith("built ")));
+            // The file explorer opened the local folder it was given and lists its files.
+            Assert.Contains(lines, l => l.StartsWith("files1 lists Images|") && l.Contains("|UIChecked.png"));
+        }
+
+        [Fact]
+        public void RemoteCommandsAnswerForTheFormsControls()
+        {
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                Assert.Equal("\n1|MainScreen\r", client.Ask("pc:1:currentloadedcontainer?"));
+                Assert.Equal("\nMainScreen\r", client.Ask("pc:1:currentactivecontainer?"));
+                Assert.Equal("\nDemo\r", client.Ask("pc:1:MainScreen:currentloadedname?"));
+                Assert.Equal("\n\r", client.Ask("pc:1:MainScreen:currentloadeddialog?"));
+                string controls = client.Ask("pc:1:MainScreen:currentcontrol?");
+                Assert.StartsWith("\n", controls);
+                string[] names = controls.Trim('\n', '\r').Split('|');
+                Assert.True(int.Parse(names[0]) >= 14);
+                Assert.Contains("profile1", names);
+                Assert.StartsWith("\n", client.Ask("pc:1:MainScreen:currentvisiblycontrol?"));
+
+                Assert.Equal("\nUIButton\r", client.Ask("pc:1:MainScreen:Demo:button1:gettype?"));
+                Assert.Equal("\nTrue\r", client.Ask("pc:1:MainScreen:Demo:button1:visible?"));
+                Assert.Equal("\nTrue\r", client.Ask("pc:1:MainScreen:Demo:button1:enable?"));
+                Assert.Equal("\n200,200,220\r", client.Ask("pc:1:MainScreen:Demo:button1:backcolor?"));
+                Assert.Equal("\ncheck1|Enable:True|Visible:True|IsChecked:True\r", client.Ask("pc:1:MainScreen:Demo:check1:getinfo?"));
+                Assert.Equal("\ncombo1|Enable:True|Visible:True|Text:384 wells|ItemCount:3|Items:96 wells,384 wells,Tubes\r",
+                    client.Ask("pc:1:MainScreen:Demo:combo1:getinfo?"));
+
+                // Set a text box's text through its remote event, then read it back.
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:text1 event|Plate 12"));
+                Assert.Equal("\nPlate 12\r", client.Ask("pc:1:MainScreen:Demo:text1:maintext?"));
+                Assert.Equal("\ntext1|Enable:True|Visible:True|Text:Plate 12\r", client.Ask("pc:1:MainScreen:Demo:text1:getinfo?"));
+
+                // A remote click reaches the button's subscribers; the tag comes back in the reply.
+                int clicks = example.Count("event Demo.button1.Click");
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:button1 mouse"));
+                example.WaitFor(l => example.Count("event Demo.button1.Click") > clicks, 10);
+                Assert.Equal("\nACK|t1|OK\r", client.Ask("pc:1:MainScreen:Demo:keyboard1 mouse|7|t1"));
+
+                // Scrolling the list and the whole screen.
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:list1 scrolldown"));
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:list1 precisionscrollup"));
+            }
+        }
+
+        [Fact]
+        public void ControlsAreFoundByNameAtAnyDepthOfTheContainer()
+        {
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                // The controls sit in the screen's main layer, two panels below the form.
+                Assert.Equal("\nUIThermalProfile\r", client.Ask("pc:1:MainScreen:Demo:profile1:gettype?"));
+                Assert.Equal("\nUISoftKeyboard\r", client.Ask("pc:1:MainScreen:Demo:keyboard1:gettype?"));
+                // An unknown control name gives an empty answer, an unknown container an error.
+                Assert.Equal("\n\r", client.Ask("pc:1:MainScreen:Demo:nosuch:gettype?"));
+                Assert.Equal("\nACK|ERROR\r", client.Ask("pc:1:NoScreen:Demo:button1:gettype?"));
+                // A remote event naming a control that is not loaded is dropped; the next command is answered.
+                client.Send("pc:1:MainScreen:Demo:nosuch event|x");
+                Assert.Equal("\nUIButton\r", client.Ask("pc:1:MainScreen:Demo:button1:gettype?"));
+            }
+        }
+    }
+}
