@@ -67,8 +67,6 @@ namespace Agilent.Instrumentation.Framework.Core
 
         public static DebugMode Instance { get { return instance; } }
 
-        public long GraphicMemory { get { return graphicMemory; } }
-
         /// <summary>Set to keep the debug drawing aids on.</summary>
         public bool isDebugMode { get; set; }
 
@@ -81,17 +79,11 @@ namespace Agilent.Instrumentation.Framework.Core
 
 namespace Agilent.Instrumentation.Framework.Core.Exceptions
 {
-    /// <summary>Collects the messages of errors the controls catch, and writes them to the error stream.</summary>
+    /// <summary>Reports the errors the controls catch on the error stream.</summary>
     public static class HandleException
     {
-        private static readonly List<string> messages = new List<string>();
-
-        public static IList<string> Messages { get { lock (messages) return messages.ToArray(); } }
-
         public static void Process(string message)
         {
-            lock (messages)
-                messages.Add(message);
             Console.Error.WriteLine(message);
         }
 

@@ -30,14 +30,9 @@ namespace Agilent.Instrumentation.Framework.Core.CoreForm
     /// <summary>The program's main form settings.</summary>
     public static class CoreForm
     {
-        private static bool keyboard = true;
-
-        public static bool OnScreenKeyboardEnabled { get { return keyboard; } }
-
-        /// <summary>Allows or stops the on-screen keyboard while a text box is edited.</summary>
+        /// <summary>Allows or stops the device's input panel while a text box is edited; this machine has none.</summary>
         public static void EnableOnScreenKeyboard(bool enable)
         {
-            keyboard = enable;
         }
     }
 }
@@ -114,8 +109,6 @@ namespace Agilent.Instrumentation.Framework.Core.DragDropController
 
         public static DragDropController Instance { get { return instance; } }
 
-        public bool IsDragging { get { return popup != null; } }
-
         public void ActivateDrag(Control source, Control popup, PopupItemAlignment alignment)
         {
             Form form = source.FindForm();
@@ -168,7 +161,7 @@ namespace Agilent.Instrumentation.Framework.Core.DragDropController
             return null;
         }
 
-        public void CancelDrag()
+        private void CancelDrag()
         {
             if (source != null)
             {

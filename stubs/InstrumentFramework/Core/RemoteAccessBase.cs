@@ -59,17 +59,11 @@ namespace Agilent.Instrumentation.Framework.Core.Remote
         /// <summary>When set, the controls report their changes through EventTrigger.</summary>
         public bool ResponseChanges { get { return responseChanges; } set { responseChanges = value; } }
 
-        public bool IsRemoteActive { get; private set; }
+        /// <summary>Begins a remote session; the transport publishes its events here.</summary>
+        public virtual void BeginRemote() { ResponseChanges = false; }
 
-        /// <summary>The notifications shown so far (connected or not), newest last.</summary>
-        public List<string> Notifications { get; } = new List<string>();
-
-        /// <summary>The changes reported so far, newest last.</summary>
-        public List<string> Triggers { get; } = new List<string>();
-
-        public virtual void BeginRemote() { IsRemoteActive = true; }
-
-        public virtual void EndRemote() { IsRemoteActive = false; }
+        /// <summary>Ends the session: no peer is connected any more.</summary>
+        public virtual void EndRemote() { isConnected = false; ResponseChanges = false; }
 
         /// <summary>Starts the transport; the base has none.</summary>
         public virtual void StartEngine() { }
@@ -81,11 +75,8 @@ namespace Agilent.Instrumentation.Framework.Core.Remote
             ShowMessage("Remote command suppressed: " + Message);
         }
 
-        public virtual void EventTrigger(TriggerType Type, string Data)
-        {
-            lock (Triggers)
-                Triggers.Add(Type + ":" + Data);
-        }
+        /// <summary>Reports a change of the UI; the transport sends it out.</summary>
+        public virtual void EventTrigger(TriggerType Type, string Data) { }
 
         /// <summary>Tells the user whether a remote peer is connected.</summary>
         public void ShowNotification()
@@ -95,8 +86,6 @@ namespace Agilent.Instrumentation.Framework.Core.Remote
 
         private void ShowMessage(string text)
         {
-            lock (Notifications)
-                Notifications.Add(text);
             Trace.WriteLine(text);
         }
 
@@ -264,7 +253,7 @@ namespace Agilent.Instrumentation.Framework.Core.Remote
         }
 
         /// <summary>The UI controls of a container, found by name at any depth.</summary>
-        public static UIBase FindControl(Control container, string name)
+        private static UIBase FindControl(Control container, string name)
         {
             return Controls(container).FirstOrDefault(c => c.Name == name);
         }

@@ -267,37 +267,16 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
             return Parent == null ? Location : Parent.PointToScreen(Location);
         }
 
-        #region On-screen keyboard
-        /// <summary>The program's on-screen keyboard and keypad, shown for text entry when set.</summary>
-        public static Control OnScreenKeyboard { get; set; }
-        public static Control OnScreenKeypad { get; set; }
+        #region Input panel
+        // The device's own input panel (keyboard or keypad) opens for text entry; this machine has none, so
+        // showing and hiding it does nothing. The program's UISoftKeyboard controls work on their own.
+        protected void ShowKeyboard(Control target, object args) { }
 
-        /// <summary>The text box the on-screen keyboard types into.</summary>
-        public static Control KeyboardTarget { get; private set; }
+        protected void ShowKeypad(Control target, object args) { }
 
-        protected void ShowKeyboard(Control target, object args) { ShowInput(OnScreenKeyboard, target); }
+        protected void HideKeyboard() { }
 
-        protected void ShowKeypad(Control target, object args) { ShowInput(OnScreenKeypad ?? OnScreenKeyboard, target); }
-
-        protected void HideKeyboard() { HideInput(OnScreenKeyboard); }
-
-        protected void HideKeypad() { HideInput(OnScreenKeypad ?? OnScreenKeyboard); }
-
-        private static void ShowInput(Control input, Control target)
-        {
-            KeyboardTarget = target;
-            if (input != null && CoreForm.CoreForm.OnScreenKeyboardEnabled)
-            {
-                input.Visible = true;
-                input.BringToFront();
-            }
-        }
-
-        private static void HideInput(Control input)
-        {
-            if (input != null)
-                input.Visible = false;
-        }
+        protected void HideKeypad() { }
         #endregion
 
         /// <summary>The name of the top-level container the control is shown in.</summary>
@@ -318,7 +297,15 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
 
         private bool disposingCalled;
 
-        /// <summary>Lets the control release its own resources once; a control may dispose itself from there.</summary>
+        /// <summary>Disposes the control after it has released its own resources (the controls call it last from their
+        /// own Dispose).</summary>
+        public new void Dispose()
+        {
+            disposingCalled = true;
+            base.Dispose();
+        }
+
+        /// <summary>A control disposed by its container releases its own resources first, once.</summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing && !disposingCalled)
@@ -365,7 +352,7 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
         }
 
         /// <summary>"r,g,b", "0xRRGGBB" or a colour name.</summary>
-        public static Color ParseColor(string v)
+        private static Color ParseColor(string v)
         {
             if (v.StartsWith("0x"))
                 return Color.FromArgb(unchecked((int)0xFF000000) | Convert.ToInt32(v.Substring(2), 16));

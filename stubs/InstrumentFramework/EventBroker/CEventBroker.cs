@@ -54,7 +54,7 @@ namespace Agilent.Instrumentation.Framework.EventBroker
         {
             Delegate forwarder = CreateForwarder(typeof(T), topic, publisher);
             lock (sync)
-                publications.Add(new Publication { Topic = topic, Publisher = publisher, Forwarder = forwarder, Restriction = restriction });
+                publications.Add(new Publication { Topic = topic, Publisher = publisher, Forwarder = forwarder });
             publishedEvent = (T)(object)Delegate.Combine((Delegate)(object)publishedEvent, forwarder);
         }
 
@@ -96,16 +96,6 @@ namespace Agilent.Instrumentation.Framework.EventBroker
                     Restriction = handlerKind is Handlers.UserInterface ? HandlerRestriction.MainTaskOnly : HandlerRestriction.None,
                     Context = SynchronizationContext.Current
                 });
-            }
-        }
-
-        public void RemoveSubscription(string topic, Delegate handler)
-        {
-            lock (sync)
-            {
-                List<Subscription> list;
-                if (subscriptions.TryGetValue(topic, out list))
-                    list.RemoveAll(s => s.Handler.Equals(handler));
             }
         }
 
@@ -156,7 +146,6 @@ namespace Agilent.Instrumentation.Framework.EventBroker
             public string Topic;
             public object Publisher;
             public Delegate Forwarder;
-            public HandlerRestriction Restriction;
         }
 
         private class Subscription
@@ -173,7 +162,6 @@ namespace Agilent.Instrumentation.Framework.EventBroker.Matchers
     /// <summary>Decides whether a publication reaches a subscriber.</summary>
     public interface IPublicationMatcher
     {
-        bool Match(object publisher, object subscriber, string topic);
     }
 }
 
@@ -186,11 +174,6 @@ namespace Agilent.Instrumentation.Framework.EventBroker.Handlers
 
     /// <summary>The handler runs on the user-interface thread that subscribed.</summary>
     public class UserInterface : IHandler
-    {
-    }
-
-    /// <summary>The handler runs on the publisher's thread.</summary>
-    public class Publisher : IHandler
     {
     }
 }
