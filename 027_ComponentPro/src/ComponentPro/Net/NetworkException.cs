@@ -8,6 +8,13 @@ namespace ComponentPro.Net
 		OperationFailed,
 		ProtocolError,
 		ConnectionClosed,
+		ConnectionFailed,
+		SocketError,
+		UnknownHost,
+		OperationAborted,
+		InvalidResponse,
+		Timeout,
+		AsyncError,
 	}
 
 	/// <summary>
