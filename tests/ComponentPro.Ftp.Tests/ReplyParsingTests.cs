@@ -60,3 +60,30 @@ namespace ComponentPro.Ftp.Tests
         }
     }
 }
+
+namespace ComponentPro.Ftp.Tests
+{
+    /// <summary>How a server's error reply and the client's own failures become exceptions and their statuses.</summary>
+    public class FtpExceptionTests
+    {
+        [Fact]
+        public void ErrorReplyBecomesProtocolError()
+        {
+            var error = new FtpException(new FtpResponse(550, "File unavailable.", null));
+            Assert.Equal("File unavailable (550).", error.Message);
+            Assert.Equal(FtpExceptionStatus.ProtocolError, error.Status);
+            Assert.Equal(NetworkExceptionStatus.ProtocolError, ((NetworkException)error).Status);
+            Assert.Equal("550", error.ProtocolCode);
+        }
+
+        [Fact]
+        public void ClientFailuresMapOntoNetworkStatuses()
+        {
+            // without a server reply, ProtocolError is not kept
+            Assert.Equal(FtpExceptionStatus.UnknownError, new FtpException("x", FtpExceptionStatus.ProtocolError).Status);
+            Assert.Equal(NetworkExceptionStatus.Timeout, ((NetworkException)new FtpException("x", FtpExceptionStatus.Timeout)).Status);
+            Assert.Equal(NetworkExceptionStatus.SocketError, ((NetworkException)new FtpException("x", FtpExceptionStatus.SendFailure)).Status);
+            Assert.Equal(NetworkExceptionStatus.ConnectionClosed, ((NetworkException)new FtpException("x", FtpExceptionStatus.ConnectionClosed)).Status);
+        }
+    }
+}
