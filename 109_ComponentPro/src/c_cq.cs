@@ -1,0 +1,17 @@
+/// <summary>
+/// Packet under its obfuscated name: the packets that write their payload in c_759a07c9 derive
+/// from it, and it hands Packet's WritePayload on to that method.
+/// </summary>
+internal abstract class c_cq : Packet
+{
+    protected c_cq(c_co packetType) : base(packetType)
+    {
+    }
+
+    protected override void WritePayload(c_if data)
+    {
+        c_759a07c9(data);
+    }
+
+    protected abstract void c_759a07c9(c_if writer);
+}

@@ -1,0 +1,347 @@
+using System;
+using System.Text;
+
+/// <summary>
+/// The SSH data buffer: a growable byte array with a read position (Index) and an end of data
+/// (Count). Readers take the SSH wire types (RFC 4251 section 5) from Index; writers append them
+/// at Count. Written from its callers in the packets, the transport and the SFTP server.
+/// </summary>
+internal class c_if
+{
+    private byte[] buffer;
+    private int index;
+    private int count;
+
+    public c_if() : this(new byte[256])
+    {
+    }
+
+    public c_if(byte[] buffer)
+    {
+        if (buffer == null)
+            throw new ArgumentNullException("buffer");
+        this.buffer = buffer;
+    }
+
+    /// <summary>The read position.</summary>
+    public int Index
+    {
+        get { return index; }
+        set
+        {
+            if (value < 0 || value > count)
+                throw new ArgumentOutOfRangeException("value");
+            index = value;
+        }
+    }
+
+    /// <summary>The end of the data held.</summary>
+    public int Count
+    {
+        get { return count; }
+        set
+        {
+            if (value < 0)
+                throw new ArgumentOutOfRangeException("value");
+            c_4a30b7(value);
+            count = value;
+            if (index > count)
+                index = count;
+        }
+    }
+
+    /// <summary>The underlying array (its data runs from 0 to Count).</summary>
+    public byte[] c_c8421f94()
+    {
+        return buffer;
+    }
+
+    /// <summary>A copy of the unread data.</summary>
+    public byte[] c_8a13c405()
+    {
+        byte[] data = new byte[count - index];
+        Buffer.BlockCopy(buffer, index, data, 0, data.Length);
+        return data;
+    }
+
+    /// <summary>Makes the array at least this many bytes long.</summary>
+    public void c_4a30b7(int capacity)
+    {
+        if (buffer.Length >= capacity)
+            return;
+        int size = Math.Max(buffer.Length * 2, 256);
+        while (size < capacity)
+            size *= 2;
+        Array.Resize(ref buffer, size);
+    }
+
+    /// <summary>Empties the buffer.</summary>
+    public void c_61854da3()
+    {
+        index = 0;
+        count = 0;
+    }
+
+    /// <summary>Drops this many bytes from the front; the positions move with the data.</summary>
+    public void c_767fc5ee(int length)
+    {
+        if (length < 0 || length > count)
+            throw new ArgumentOutOfRangeException("length");
+        Buffer.BlockCopy(buffer, length, buffer, 0, count - length);
+        count -= length;
+        index = Math.Max(0, index - length);
+    }
+
+    /// <summary>Skips this many unread bytes.</summary>
+    public void c_7c5bfb5(int length)
+    {
+        Need(length);
+        index += length;
+    }
+
+    private void Need(int length)
+    {
+        if (length < 0 || count - index < length)
+            throw new IndexOutOfRangeException("Not enough data in the packet.");
+    }
+
+    public byte c_edb18be4()
+    {
+        Need(1);
+        return buffer[index++];
+    }
+
+    public bool c_c30cebec()
+    {
+        return c_edb18be4() != 0;
+    }
+
+    public uint c_69beebce()
+    {
+        Need(4);
+        uint value = (uint)(buffer[index] << 24 | buffer[index + 1] << 16 | buffer[index + 2] << 8 | buffer[index + 3]);
+        index += 4;
+        return value;
+    }
+
+    public int c_fe98c5a6()
+    {
+        return (int)c_69beebce();
+    }
+
+    public ulong c_174a8dfd()
+    {
+        ulong high = c_69beebce();
+        return high << 32 | c_69beebce();
+    }
+
+    public long c_1446a7e1()
+    {
+        return (long)c_174a8dfd();
+    }
+
+    /// <summary>Reads this many raw bytes.</summary>
+    public byte[] c_506ccabb(int length)
+    {
+        Need(length);
+        byte[] data = new byte[length];
+        Buffer.BlockCopy(buffer, index, data, 0, length);
+        index += length;
+        return data;
+    }
+
+    /// <summary>Reads a string (uint32 length and bytes) as bytes.</summary>
+    public byte[] c_c3ea32ad()
+    {
+        uint length = c_69beebce();
+        if (length > int.MaxValue)
+            throw new IndexOutOfRangeException("Not enough data in the packet.");
+        return c_506ccabb((int)length);
+    }
+
+    /// <summary>Reads a string as UTF-8 text.</summary>
+    public string c_c451aec8()
+    {
+        return Encoding.UTF8.GetString(c_c3ea32ad());
+    }
+
+    /// <summary>Reads an SFTP file name (UTF-8 text).</summary>
+    public string c_5592fd22()
+    {
+        return c_c451aec8();
+    }
+
+    /// <summary>Reads a name-list (comma-separated names).</summary>
+    public string[] c_c422aec8()
+    {
+        string text = c_c451aec8();
+        return text.Length == 0 ? new string[0] : text.Split(',');
+    }
+
+    /// <summary>Reads an mpint as it stands on the wire (two's complement, big-endian).</summary>
+    public byte[] c_19bbef13()
+    {
+        return c_c3ea32ad();
+    }
+
+    /// <summary>Reads all the unread bytes.</summary>
+    public byte[] c_2ccbfb2()
+    {
+        return c_506ccabb(count - index);
+    }
+
+    private void Grow(int length)
+    {
+        c_4a30b7(count + length);
+    }
+
+    public void c_22057165(byte value)
+    {
+        Grow(1);
+        buffer[count++] = value;
+    }
+
+    public void c_759a07c9(bool value)
+    {
+        c_22057165(value ? (byte)1 : (byte)0);
+    }
+
+    public void c_25a5bb06(uint value)
+    {
+        Grow(4);
+        buffer[count] = (byte)(value >> 24);
+        buffer[count + 1] = (byte)(value >> 16);
+        buffer[count + 2] = (byte)(value >> 8);
+        buffer[count + 3] = (byte)value;
+        count += 4;
+    }
+
+    public void c_759a07c9(int value)
+    {
+        c_25a5bb06((uint)value);
+    }
+
+    public void c_dea90227(ulong value)
+    {
+        c_25a5bb06((uint)(value >> 32));
+        c_25a5bb06((uint)value);
+    }
+
+    public void c_67bba44d(long value)
+    {
+        c_dea90227((ulong)value);
+    }
+
+    /// <summary>Appends raw bytes.</summary>
+    public void c_759a07c9(byte[] data, int offset, int length)
+    {
+        Grow(length);
+        Buffer.BlockCopy(data, offset, buffer, count, length);
+        count += length;
+    }
+
+    /// <summary>Appends raw bytes (nothing for null).</summary>
+    public void c_759a07c9(byte[] data)
+    {
+        if (data != null)
+            c_759a07c9(data, 0, data.Length);
+    }
+
+    /// <summary>Writes a string (uint32 length and bytes) from part of an array.</summary>
+    public void c_91e432cf(byte[] data, int offset, int length)
+    {
+        c_25a5bb06((uint)length);
+        c_759a07c9(data, offset, length);
+    }
+
+    /// <summary>Writes bytes as a string (null as an empty one).</summary>
+    public void c_daf67898(byte[] data)
+    {
+        if (data == null)
+            data = new byte[0];
+        c_91e432cf(data, 0, data.Length);
+    }
+
+    /// <summary>Writes text as a UTF-8 string (null as an empty one).</summary>
+    public void c_759a07c9(string value)
+    {
+        c_daf67898(Encoding.UTF8.GetBytes(value ?? string.Empty));
+    }
+
+    /// <summary>Writes a name-list.</summary>
+    public void c_d8d233f5(string[] names)
+    {
+        c_759a07c9(names == null ? string.Empty : string.Join(",", names));
+    }
+
+    /// <summary>Writes an mpint from big-endian bytes: leading zeros dropped, a zero byte put
+    /// before a set high bit so that the number stays positive.</summary>
+    public void c_c5f4a398(byte[] value)
+    {
+        int start = 0;
+        while (start < value.Length && value[start] == 0)
+            start++;
+        int length = value.Length - start;
+        bool pad = length > 0 && (value[start] & 0x80) != 0;
+        c_25a5bb06((uint)(length + (pad ? 1 : 0)));
+        if (pad)
+            c_22057165(0);
+        c_759a07c9(value, start, length);
+    }
+}
+
+/// <summary>
+/// Something that writes itself into an SSH data buffer (the packets).
+/// </summary>
+internal interface c_ih
+{
+    void c_c3343a(c_if storage);
+}
+
+/// <summary>
+/// The SSH message numbers under their obfuscated member names, in the order of SshMessageType
+/// (c_b.cs), with its values.
+/// </summary>
+internal enum c_co
+{
+    a = 1 /* Disconnect */, b = 2 /* Ignore */, c = 3 /* Unimplemented */,
+    d = 4 /* Debug */, e = 5 /* ServiceRequest */, f = 6 /* ServiceAccept */,
+    g = 20 /* KexInit */, h = 21 /* NewKeys */, i = 30 /* KexDhInit */,
+    j = 31 /* KexDhReply */, k = 30 /* KexDhGexRequestOld */, l = 31 /* KexDhGexGroup */,
+    m = 32 /* KexDhGexInit */, n = 33 /* KexDhGexReply */, o = 34 /* KexDhGexRequest */,
+    p = 30 /* KexEcdhInit */, q = 31 /* KexEcdhReply */, r = 30 /* KexGssInit */,
+    s = 31 /* KexGssContinue */, t = 32 /* KexGssComplete */, u = 33 /* KexGssHostKey */,
+    v = 34 /* KexGssError */, w = 40 /* KexGssGroupRequest */, x = 41 /* KexGssGroup */,
+    y = 50 /* UserAuthRequest */, z = 51 /* UserAuthFailure */, ba = 52 /* UserAuthSuccess */,
+    bb = 53 /* UserAuthBanner */, bc = 60 /* UserAuthPublicKeyOk */,
+    bd = 60 /* UserAuthPasswordChangeRequest */, be = 60 /* UserAuthInfoRequest */,
+    bf = 61 /* UserAuthInfoResponse */, bg = 80 /* GlobalRequest */, bh = 81 /* RequestSuccess */,
+    bi = 82 /* RequestFailure */, bj = 90 /* ChannelOpen */, bk = 91 /* ChannelOpenConfirmation */,
+    bl = 92 /* ChannelOpenFailure */, bm = 93 /* ChannelWindowAdjust */, bn = 94 /* ChannelData */,
+    bo = 95 /* ChannelExtendedData */, bp = 96 /* ChannelEof */, bq = 97 /* ChannelClose */,
+    br = 98 /* ChannelRequest */, bs = 99 /* ChannelSuccess */, bt = 100 /* ChannelFailure */
+}
+
+/// <summary>
+/// The disconnect reason a protocol failure (c_ck) carries, under the obfuscated member names, in
+/// the order of DisconnectReason (c_b.cs), with its values.
+/// </summary>
+internal enum c_cp
+{
+    a = 1 /* HostNotAllowedToConnect */, b = 2 /* ProtocolError */,
+    c = 3 /* KeyExchangeFailed */, d = 4 /* Reserved */, e = 5 /* MacError */,
+    f = 6 /* CompressionError */, g = 7 /* ServiceNotAvailable */,
+    h = 8 /* ProtocolVersionNotSupported */, i = 9 /* HostKeyNotVerifiable */,
+    j = 10 /* ConnectionLost */, k = 11 /* ByApplication */,
+    l = 12 /* TooManyConnections */, m = 13 /* AuthCancelledByUser */,
+    n = 14 /* NoMoreAuthMethodsAvailable */, o = 15 /* IllegalUserName */
+}
+
+/// <summary>
+/// The reason a channel open fails (RFC 4254 section 5.1), as ChannelOpenFailurePacket describes them.
+/// </summary>
+internal enum c_cn
+{
+    a = 1 /* administratively prohibited */, b = 2 /* connect failed */,
+    c = 3 /* unknown channel type */, d = 4 /* resource shortage */
+}

@@ -1,0 +1,116 @@
+using System;
+using Xunit;
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // The SSH packets read from and written to the wire buffer, as the transport hands them on.
+    public class PacketParsingTests
+    {
+        private static c_if Written(c_ih packet)
+        {
+            c_if buffer = new c_if();
+            packet.c_c3343a(buffer);
+            return buffer;
+        }
+
+        [Fact]
+        public void KexInitWrittenByTheServerParsesBackAndNegotiatesInTheClientsOrder()
+        {
+            KexInitPacket server = new KexInitPacket(
+                new[] { "diffie-hellman-group14-sha1", "diffie-hellman-group14-sha256" },
+                new[] { "ssh-rsa" }, new[] { "aes128-ctr", "aes256-ctr" }, new[] { "hmac-sha2-256" }, new[] { "none" });
+            c_if wire = Written(server);
+            Assert.Equal(20, wire.c_edb18be4());
+            KexInitPacket parsed = new KexInitPacket(wire);
+            Assert.Equal(wire.Count, wire.Index);
+            Assert.Equal("diffie-hellman-group14-sha1", parsed.PreferredKeyExchange);
+
+            // A client's list: its first choice that the server holds wins, whatever the server's order.
+            c_if client = new c_if();
+            client.c_759a07c9(new byte[16]);
+            foreach (string list in new[] { "curve25519-sha256,diffie-hellman-group14-sha256,diffie-hellman-group14-sha1",
+                "rsa-sha2-512,ssh-rsa", "aes256-ctr,aes128-ctr", "aes256-ctr,aes128-ctr", "hmac-sha1", "hmac-sha2-256",
+                "none,zlib", "none,zlib", "", "" })
+                client.c_759a07c9(list);
+            client.c_759a07c9(true);
+            client.c_759a07c9(0);
+            KexInitPacket clientInit = new KexInitPacket(client);
+            Assert.True(clientInit.FirstKexPacketFollows);
+            Assert.Equal("diffie-hellman-group14-sha256", server.FindKeyExchangeAlgorithm(clientInit));
+            Assert.Equal("ssh-rsa", server.FindServerHostKeyAlgorithm(clientInit));
+            Assert.Equal("aes256-ctr", server.FindEncryptionAlgorithmClientToServer(clientInit));
+            Assert.Null(server.FindMacAlgorithmClientToServer(clientInit));
+            Assert.Equal("hmac-sha2-256", server.FindMacAlgorithmServerToClient(clientInit));
+        }
+
+        [Fact]
+        public void UserAuthRequestsReadPasswordAndPublicKeyFields()
+        {
+            c_if wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
+            wire.c_edb18be4();
+            UserAuthRequestPacket password = new UserAuthRequestPacket(wire);
+            Assert.Equal("test", password.UserName);
+            Assert.Equal("ssh-connection", password.ServiceName);
+            Assert.Equal("password", password.MethodName);
+            Assert.Equal("secret", password.Password);
+            Assert.Null(password.NewPassword);
+
+            // A public key query carries no signature; the signed request does.
+            c_if query = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1, 2, 3 }, null));
+            query.c_edb18be4();
+            UserAuthRequestPacket key = new UserAuthRequestPacket(query);
+            Assert.Equal("publickey", key.MethodName);
+            Assert.Equal(new byte[] { 1, 2, 3 }, key.PublicKey);
+            Assert.Null(key.Signature);
+            c_if signed = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1 }, new byte[] { 9, 9 }));
+            signed.c_edb18be4();
+            Assert.Equal(new byte[] { 9, 9 }, new UserAuthRequestPacket(signed).Signature);
+        }
+
+        [Fact]
+        public void ATruncatedPacketIsAProtocolError()
+        {
+            c_if wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
+            wire.c_edb18be4();
+            wire.Count -= 3;
+            c_ck error = Assert.Throws<c_ck>(() => new UserAuthRequestPacket(wire));
+            Assert.Equal(c_cp.b, error.SeldaniaSshServerKeyExchangeExceptionStatus);
+            Assert.Equal(2, (int)c_cp.b);
+        }
+
+        [Fact]
+        public void ADirectTcpipOpenCarriesItsTargetAndOtherChannelsDoNot()
+        {
+            c_if wire = new c_if();
+            wire.c_759a07c9("direct-tcpip");
+            wire.c_759a07c9(7);
+            wire.c_25a5bb06(2097152u);
+            wire.c_25a5bb06(32768u);
+            wire.c_759a07c9("127.0.0.1");
+            wire.c_759a07c9(14022);
+            wire.c_759a07c9("127.0.0.1");
+            wire.c_759a07c9(50000);
+            c_ey open = new c_ey(wire);
+            Assert.Equal("127.0.0.1", open.SeldaniaString);
+            Assert.Equal(14022, open.SeldaniaInt32);
+            Assert.Equal(7, open.SeldaniaInt321);
+
+            c_if session = Written(new c_ey("session", 3, 65536u));
+            Assert.Equal(90, session.c_edb18be4());
+            c_ey sessionOpen = new c_ey(session);
+            Assert.Null(sessionOpen.SeldaniaString);
+            Assert.Equal(3, sessionOpen.SeldaniaInt321);
+        }
+
+        [Fact]
+        public void MultiplePrecisionIntegersStayPositiveAndMinimal()
+        {
+            c_if wire = new c_if();
+            wire.c_c5f4a398(new byte[] { 0, 0, 0x80, 1 });
+            wire.c_c5f4a398(new byte[] { 0, 0x7f });
+            wire.c_c5f4a398(new byte[] { 0 });
+            Assert.Equal(new byte[] { 0, 0, 0, 3, 0, 0x80, 1, 0, 0, 0, 1, 0x7f, 0, 0, 0, 0 }, wire.c_8a13c405());
+            Assert.Equal(new byte[] { 0, 0x80, 1 }, wire.c_19bbef13());
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // A user's paths stand under the user's root folder and never leave it.
+    public class PathRootingTests
+    {
+        private static readonly c_i Local = new c_i(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, false, Path.GetInvalidPathChars());
+
+        private static string Physical(string path, string root)
+        {
+            return new c_p(path, root, Local).CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
+        }
+
+        [Fact]
+        public void AVirtualPathMapsUnderTheUsersRoot()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "sftproot");
+            Assert.Equal(Path.Combine(root, "a/b.txt"), Physical("/a/b.txt", root));
+            Assert.Equal(Path.Combine(root, "a/../c"), Physical("a/../c", root));
+            Assert.Equal(root, Physical("/", root));
+        }
+
+        [Fact]
+        public void APathAboveTheRootIsRefused()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "sftproot");
+            Assert.Throws<UnauthorizedAccessException>(() => Physical("/../etc/passwd", root));
+            Assert.Throws<UnauthorizedAccessException>(() => Physical("a/../../sftproot2/x", root));
+            Assert.Throws<UnauthorizedAccessException>(() => Physical("/a/../..", root));
+        }
+
+        [Fact]
+        public void TheShellsCurrentDirectoryStopsAtTheVirtualRoot()
+        {
+            Assert.Equal("/home/docs", Local.c_41794192("/home", "docs/./"));
+            Assert.Equal("/", Local.c_41794192("/home", "../../.."));
+            Assert.Equal("/etc", Local.c_41794192("/home/docs", "/tmp/../etc"));
+        }
+    }
+}
