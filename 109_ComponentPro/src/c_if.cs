@@ -345,3 +345,24 @@ internal enum c_cn
     a = 1 /* administratively prohibited */, b = 2 /* connect failed */,
     c = 3 /* unknown channel type */, d = 4 /* resource shortage */
 }
+
+/// <summary>
+/// The SFTP attribute flags under their obfuscated member names, in the order of
+/// SftpAttributeFlags (c_b.cs), with its values.
+/// </summary>
+[System.Flags]
+internal enum c_bi : uint
+{
+    a = 1u /* Size */, b = 2u /* UidGid */, c = 4u /* Permissions */, d = 8u /* AccessTime */,
+    e = 8u /* AccessModifyTime */, f = 16u /* CreateTime */, g = 32u /* ModifyTime */, h = 64u /* Acl */,
+    i = 128u /* OwnerGroup */, j = 256u /* SubsecondTimes */, k = 2147483648u /* Extended */
+}
+
+/// <summary>
+/// The SFTP file types under their obfuscated member names, in the order of SftpFileType (c_b.cs),
+/// with its values.
+/// </summary>
+internal enum c_bj : byte
+{
+    a = 1 /* Regular */, b = 2 /* Directory */, c = 3 /* Symlink */, d = 4 /* Special */, e = 5 /* Unknown */
+}

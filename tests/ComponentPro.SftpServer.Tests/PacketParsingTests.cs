@@ -114,3 +114,46 @@ namespace ComponentPro.SftpServer.Tests
         }
     }
 }
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // SFTP file attributes and listing entries in the layouts of protocol versions 3 and 6.
+    public class SftpAttributeTests
+    {
+        private static readonly DateTime Written = new DateTime(2020, 3, 19, 10, 20, 30, DateTimeKind.Utc).AddTicks(2500000);
+
+        private static c_bf Attributes(int version)
+        {
+            c_bi flags = c_bi.a | c_bi.b | c_bi.c | c_bi.d | c_bi.f | c_bi.g | c_bi.h | c_bi.j;
+            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, c_bj.a, Written, Written, Written);
+        }
+
+        [Fact]
+        public void Version3WritesIdsAndWholeSecondsAndReadsThemBack()
+        {
+            c_if wire = new c_if();
+            Attributes(3).c_dc0f6ad0(wire);
+            c_bf read = new c_bf(wire, 3);
+            Assert.Equal(wire.Count, wire.Index);
+            Assert.Equal(1234, read.get_CproInt64());
+            Assert.Equal(1000, read.get_CproInt322());
+            Assert.Equal(0x81a4u, read.get_CproUInt32());
+            Assert.Equal(Written.AddTicks(-2500000), read.get_CproDateTimeCproInt64Int32DateTime1());
+            // The ACL bit is never written.
+            Assert.Equal((c_bi)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & c_bi.h);
+        }
+
+        [Fact]
+        public void Version6WritesTheTypeNamesAndSubsecondTimes()
+        {
+            c_if wire = new c_if();
+            new c_be("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
+            Assert.Equal("a.txt", wire.c_c451aec8());
+            c_bf read = new c_bf(wire, 6);
+            Assert.Equal(wire.Count, wire.Index);
+            Assert.Equal(c_bj.a, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
+            Assert.Equal(Written, read.get_CproDateTime());
+            Assert.Equal(Written, read.get_CproDateTimeCproInt64Int32DateTime());
+        }
+    }
+}
