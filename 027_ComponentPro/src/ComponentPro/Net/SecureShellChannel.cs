@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Threading;
+
+namespace ComponentPro.Net
+{
+	/// <summary>
+	/// A session channel of an SSH connection (RFC 4254): exec and subsystem requests, data both ways within the
+	/// windows of each side, end of data and close. The connection's reader thread hands in the channel's messages.
+	/// </summary>
+	public class SecureShellChannel : IDisposable
+	{
+		private const byte MsgOpenConfirmation = 91, MsgOpenFailure = 92, MsgWindowAdjust = 93, MsgData = 94,
+			MsgExtendedData = 95, MsgEof = 96, MsgClose = 97, MsgRequest = 98, MsgSuccess = 99, MsgFailure = 100;
+
+		private readonly SecureShellConnection connection;
+		private readonly object sync = new object();
+		private readonly Queue<byte[]> data = new Queue<byte[]>();
+		private readonly StringBuilder errorOutput = new StringBuilder();
+		private readonly int windowSize;
+		private byte[] current;
+		private int currentOffset;
+		private int available;
+		private int consumed;
+		private uint remoteId;
+		private long remoteWindow;
+		private int remoteMaxPacket;
+		private bool eof, closeReceived, closeSent, eofSent;
+		private int? requestResult;
+		private string openError;
+
+		internal SecureShellChannel(SecureShellConnection connection, uint localId, int windowSize)
+		{
+			this.connection = connection;
+			LocalId = localId;
+			this.windowSize = windowSize;
+			State = SecureShellChannelState.None;
+		}
+
+		internal uint LocalId { get; private set; }
+
+		public SecureShellChannelState State { get; private set; }
+
+		public SecureShellConnection Connection { get { return connection; } }
+
+		/// <summary>The exit status the command sent, or null.</summary>
+		public int? ExitStatus { get; private set; }
+
+		/// <summary>What the command wrote to its error output so far.</summary>
+		public string ErrorOutput
+		{
+			get { lock (sync) return errorOutput.ToString(); }
+		}
+
+		/// <summary>Bytes received and not yet read.</summary>
+		public int Available
+		{
+			get { lock (sync) return available; }
+		}
+
+		private int Timeout { get { return connection.Timeout; } }
+
+		internal void Handle(byte[] message)
+		{
+			SshDataReader r = new SshDataReader(message, 5, message.Length - 5);
+			lock (sync)
+			{
+				switch (message[0])
+				{
+					case MsgOpenConfirmation:
+						remoteId = r.ReadUInt32();
+						remoteWindow = r.ReadUInt32();
+						remoteMaxPacket = (int)Math.Min(r.ReadUInt32(), 32768);
+						State = SecureShellChannelState.Opened;
+						break;
+					case MsgOpenFailure:
+						uint code = r.ReadUInt32();
+						openError = string.Format(Secure.SecureShell.ExceptionMessage.ChannelOpenFailure, code, r.ReadString());
+						State = SecureShellChannelState.Closed;
+						break;
+					case MsgWindowAdjust:
+						remoteWindow += r.ReadUInt32();
+						break;
+					case MsgData:
+						byte[] bytes = r.ReadBinary();
+						if (bytes.Length > 0)
+						{
+							data.Enqueue(bytes);
+							available += bytes.Length;
+						}
+						break;
+					case MsgExtendedData:
+						r.ReadUInt32();
+						byte[] error = r.ReadBinary();
+						errorOutput.Append(connection.Encoding.GetString(error));
+						consumed += error.Length;
+						break;
+					case MsgEof:
+						eof = true;
+						break;
+					case MsgClose:
+						eof = true;
+						closeReceived = true;
+						break;
+					case MsgRequest:
+						string type = r.ReadString();
+						bool wantReply = r.ReadBoolean();
+						if (type == "exit-status")
+							ExitStatus = (int)r.ReadUInt32();
+						if (wantReply)
+							connection.SendPacket(new SshDataWriter(MsgFailure).Write(remoteId).ToArray());
+						break;
+					case MsgSuccess:
+						requestResult = 1;
+						break;
+					case MsgFailure:
+						requestResult = 0;
+						break;
+				}
+				Monitor.PulseAll(sync);
+			}
+			if (message[0] == MsgClose)
+				Close();
+			else
+				AdjustWindow();
+		}
+
+		internal void Break()
+		{
+			lock (sync)
+			{
+				eof = true;
+				closeReceived = true;
+				if (State != SecureShellChannelState.Closed)
+					State = SecureShellChannelState.Broken;
+				Monitor.PulseAll(sync);
+			}
+		}
+
+		private void Wait(Func<bool> done)
+		{
+			DateTime limit = Timeout > 0 ? DateTime.UtcNow.AddMilliseconds(Timeout) : DateTime.MaxValue;
+			while (!done())
+			{
+				if (State == SecureShellChannelState.Broken)
+					throw connection.Failure;
+				TimeSpan left = limit - DateTime.UtcNow;
+				if (left <= TimeSpan.Zero)
+					throw new SecureShellException("The server did not answer in time.", SecureShellExceptionStatus.Timeout);
+				Monitor.Wait(sync, left > TimeSpan.FromSeconds(1) ? TimeSpan.FromSeconds(1) : left);
+			}
+		}
+
+		internal void WaitOpen()
+		{
+			lock (sync)
+			{
+				Wait(() => State != SecureShellChannelState.None);
+				if (State != SecureShellChannelState.Opened)
+					throw new SecureShellException(openError ?? Secure.SecureShell.ExceptionMessage.ChannelClosed, SecureShellExceptionStatus.OpenChannelFailed);
+			}
+		}
+
+		private void Request(string type, Action<SshDataWriter> body)
+		{
+			SshDataWriter request = new SshDataWriter(MsgRequest).Write(remoteId).WriteString(type).Write(true);
+			body(request);
+			lock (sync)
+			{
+				if (State != SecureShellChannelState.Opened)
+					throw new SecureShellException(Secure.SecureShell.ExceptionMessage.ChannelNotConnected, SecureShellExceptionStatus.CommandFailed);
+				requestResult = null;
+				connection.SendPacket(request.ToArray());
+				Wait(() => requestResult != null || closeReceived);
+				if (requestResult != 1)
+					throw new SecureShellException(Secure.SecureShell.ExceptionMessage.ChannelRequestFailure, SecureShellExceptionStatus.CommandFailed);
+				State = SecureShellChannelState.Transmit;
+			}
+		}
+
+		public void RequestExec(string command)
+		{
+			Request("exec", w => w.WriteString(command, connection.Encoding));
+		}
+
+		public void RequestSubsystem(string subsystem)
+		{
+			Request("subsystem", w => w.WriteString(subsystem));
+		}
+
+		/// <summary>
+		/// Reads what the server sent, waiting for at least one byte; zero means the server sent end of data.
+		/// </summary>
+		public int Receive(byte[] buffer, int offset, int count)
+		{
+			if (count == 0)
+				return 0;
+			int read = 0;
+			lock (sync)
+			{
+				Wait(() => available > 0 || eof);
+				while (read < count && available > 0)
+				{
+					if (current == null)
+					{
+						current = data.Dequeue();
+						currentOffset = 0;
+					}
+					int n = Math.Min(count - read, current.Length - currentOffset);
+					Buffer.BlockCopy(current, currentOffset, buffer, offset + read, n);
+					currentOffset += n;
+					read += n;
+					available -= n;
+					consumed += n;
+					if (currentOffset == current.Length)
+						current = null;
+				}
+			}
+			AdjustWindow();
+			return read;
+		}
+
+		private void AdjustWindow()
+		{
+			uint add = 0;
+			lock (sync)
+			{
+				if (consumed >= windowSize / 2 && !closeReceived)
+				{
+					add = (uint)consumed;
+					consumed = 0;
+				}
+			}
+			if (add > 0)
+				connection.SendPacket(new SshDataWriter(MsgWindowAdjust).Write(remoteId).Write(add).ToArray());
+		}
+
+		/// <summary>
+		/// Sends all the bytes, in packets the server's window and packet size allow.
+		/// </summary>
+		public int Send(byte[] buffer, int offset, int count)
+		{
+			int sent = 0;
+			while (sent < count)
+			{
+				int n;
+				lock (sync)
+				{
+					Wait(() => remoteWindow > 0 || closeReceived);
+					if (closeReceived || eofSent)
+						throw new SecureShellException(Secure.SecureShell.ExceptionMessage.ChannelClosed, SecureShellExceptionStatus.ConnectionClosed);
+					n = (int)Math.Min(Math.Min(count - sent, remoteMaxPacket), remoteWindow);
+					remoteWindow -= n;
+				}
+				connection.SendPacket(new SshDataWriter(MsgData).Write(remoteId).WriteString(buffer, offset + sent, n).ToArray());
+				sent += n;
+			}
+			return sent;
+		}
+
+		/// <summary>
+		/// Tells the server that no more data follows.
+		/// </summary>
+		public void SendEof()
+		{
+			lock (sync)
+			{
+				if (eofSent || closeReceived)
+					return;
+				eofSent = true;
+			}
+			connection.SendPacket(new SshDataWriter(MsgEof).Write(remoteId).ToArray());
+		}
+
+		/// <summary>
+		/// Ends the channel: end of data, close, and a short wait for the server's close.
+		/// </summary>
+		public void Shutdown()
+		{
+			lock (sync)
+			{
+				if (State == SecureShellChannelState.Closed || State == SecureShellChannelState.Broken)
+					return;
+				State = SecureShellChannelState.ShuttingDown;
+			}
+			try
+			{
+				SendEof();
+				Close();
+				lock (sync)
+					Monitor.Wait(sync, 0);
+			}
+			catch (SecureShellException) { }
+			finally
+			{
+				lock (sync)
+					State = SecureShellChannelState.Closed;
+				connection.RemoveChannel(this);
+			}
+		}
+
+		private void Close()
+		{
+			lock (sync)
+			{
+				if (closeSent)
+					return;
+				closeSent = true;
+			}
+			try
+			{
+				connection.SendPacket(new SshDataWriter(MsgClose).Write(remoteId).ToArray());
+			}
+			catch (SecureShellException) { }
+			if (closeReceived)
+			{
+				lock (sync)
+				{
+					State = SecureShellChannelState.Closed;
+					Monitor.PulseAll(sync);
+				}
+				connection.RemoveChannel(this);
+			}
+		}
+
+		public void Dispose()
+		{
+			Shutdown();
+		}
+	}
+}
