@@ -30,6 +30,9 @@ namespace NetworkExample
     ///   NetworkExample sign pfx password inFile outFile / verify inFile
     ///   NetworkExample encrypt certFile inFile outFile / decrypt pfx password inFile
     ///     CMS SignedData (with the content) and EnvelopedData (AES-256) in DER.
+    ///   NetworkExample ssh host port user (password|key:file[:passphrase]|kbd:password) command
+    ///     Connects over SSH, prints the server and host key, authenticates by password, private key
+    ///     file or keyboard-interactive, runs the command and prints its output and exit status.
     /// </summary>
     static class Program
     {
@@ -76,6 +79,10 @@ namespace NetworkExample
             {
                 return Decrypt(args[1], args[2], args[3]);
             }
+            if (job == "ssh" && args.Length == 6)
+            {
+                return Ssh(args[1], int.Parse(args[2]), args[3], args[4], args[5]);
+            }
             Console.Error.WriteLine("usage: NetworkExample proxy type proxyHost proxyPort host port text [user [password]]");
             Console.Error.WriteLine("       NetworkExample cert file [password]");
             Console.Error.WriteLine("       NetworkExample csr keyFile keyPassword subject outFile");
@@ -84,7 +91,49 @@ namespace NetworkExample
             Console.Error.WriteLine("       NetworkExample tls-server port pfx password");
             Console.Error.WriteLine("       NetworkExample sign pfx password inFile outFile | verify inFile");
             Console.Error.WriteLine("       NetworkExample encrypt certFile inFile outFile | decrypt pfx password inFile");
+            Console.Error.WriteLine("       NetworkExample ssh host port user (password|key:file[:passphrase]|kbd:password) command");
             return 2;
+        }
+
+        static int Ssh(string host, int port, string user, string credential, string command)
+        {
+            using (SecureShellConnection connection = new SecureShellConnection(host, port))
+            {
+                connection.Negotiate();
+                Console.WriteLine("Server: " + connection.ServerIdentification);
+                Console.WriteLine("Host key: " + connection.HostKeyAlgorithm + " " + connection.Fingerprint);
+                if (credential.StartsWith("key:", StringComparison.Ordinal))
+                {
+                    string[] parts = credential.Split(new[] { ':' }, 3);
+                    connection.Authenticate(user, new SecureShellPrivateKey(parts[1], parts.Length > 2 ? parts[2] : null));
+                }
+                else if (credential.StartsWith("kbd:", StringComparison.Ordinal))
+                {
+                    connection.Authenticate(user, null, null, false, (sender, e) =>
+                    {
+                        foreach (KeyboardInteractiveRequest request in e.Requests)
+                        {
+                            Console.WriteLine("Prompt: " + request.Prompt.Trim());
+                            request.Response = credential.Substring(4);
+                        }
+                    }, null);
+                }
+                else
+                {
+                    connection.Authenticate(user, credential);
+                }
+                SecureShellChannel channel = connection.OpenSession();
+                channel.RequestExec(command);
+                byte[] buffer = new byte[8192];
+                int read;
+                using (Stream output = Console.OpenStandardOutput())
+                    while ((read = channel.Receive(buffer, 0, buffer.Length)) > 0)
+                        output.Write(buffer, 0, read);
+                channel.Shutdown();
+                Console.WriteLine("Exit status: " + channel.ExitStatus);
+                connection.Disconnect();
+                return 0;
+            }
         }
 
         static int Proxy(string[] args)

@@ -45,7 +45,8 @@ namespace ComponentPro.Network.Tests
         [InlineData("curve25519-sha256", "ssh-ed25519", "aes128-ctr", "hmac-sha2-256")]
         [InlineData("ecdh-sha2-nistp256", "ecdsa-sha2-nistp256", "aes256-ctr", "hmac-sha2-512")]
         [InlineData("diffie-hellman-group14-sha256", "rsa-sha2-256", "aes192-ctr", "hmac-sha1")]
-        [InlineData("curve25519-sha256", "rsa-sha2-512", "aes256-ctr", "hmac-sha2-256")]
+        [InlineData("curve25519-sha256", "rsa-sha2-512", "aes256-gcm@openssh.com", "hmac-sha2-256")]
+        [InlineData("curve25519-sha256", "ssh-ed25519", "aes128-gcm@openssh.com", "hmac-sha2-256")]
         public void PasswordAuthenticationAndExecOverEachAlgorithm(string kex, string hostKey, string cipher, string mac)
         {
             using (SecureShellConnection connection = Connect(kex, hostKey, cipher, mac))
@@ -79,13 +80,14 @@ namespace ComponentPro.Network.Tests
         }
 
         [Theory]
-        [InlineData("/tmp/cp-openssh/client_rsa.pem")]
-        [InlineData("/tmp/cp-openssh/client_ed25519")]
-        public void PublicKeyAuthentication(string keyFile)
+        [InlineData("/tmp/cp-openssh/client_rsa.pem", null)]
+        [InlineData("/tmp/cp-openssh/client_ecdsa_enc.pem", "key-pass")]
+        [InlineData("/tmp/cp-openssh/client_ed25519", null)]
+        public void PublicKeyAuthentication(string keyFile, string passphrase)
         {
             using (SecureShellConnection connection = Connect())
             {
-                connection.Authenticate(User, new SecureShellPrivateKey(keyFile, null));
+                connection.Authenticate(User, new SecureShellPrivateKey(keyFile, passphrase));
                 Assert.Equal("ok\n", Exec(connection, "echo ok"));
             }
         }

@@ -289,7 +289,8 @@ namespace ComponentPro.Net
 				SendEof();
 				Close();
 				lock (sync)
-					Monitor.Wait(sync, 0);
+					if (!closeReceived)
+						Monitor.Wait(sync, 1000);
 			}
 			catch (SecureShellException) { }
 			finally

@@ -44,11 +44,50 @@ namespace ComponentPro.Net
 	}
 
 	/// <summary>
+	/// AES-GCM as OpenSSH uses it (aes128-gcm@openssh.com, aes256-gcm@openssh.com, RFC 5647): the packet length is
+	/// sent in clear as the additional data, a 16-byte tag follows, and the nonce's last 8 bytes count the packets.
+	/// </summary>
+	internal class SshGcmCipher
+	{
+		private readonly KeyParameter key;
+		private readonly byte[] nonce;
+
+		public SshGcmCipher(byte[] key, byte[] iv)
+		{
+			this.key = new KeyParameter(key);
+			nonce = SshDirection.Truncate(iv, 12);
+		}
+
+		/// <summary>Encrypts (or decrypts and checks) the packet after its 4 length bytes; the tag is at the end.</summary>
+		public byte[] Process(bool encrypt, byte[] packet, int count)
+		{
+			var gcm = new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine());
+			byte[] lengthBytes = new byte[4];
+			Buffer.BlockCopy(packet, 0, lengthBytes, 0, 4);
+			gcm.Init(encrypt, new AeadParameters(key, 128, (byte[])nonce.Clone(), lengthBytes));
+			byte[] output = new byte[4 + gcm.GetOutputSize(count - 4)];
+			Buffer.BlockCopy(lengthBytes, 0, output, 0, 4);
+			int n = gcm.ProcessBytes(packet, 4, count - 4, output, 4);
+			try
+			{
+				gcm.DoFinal(output, 4 + n);
+			}
+			catch (Org.BouncyCastle.Crypto.InvalidCipherTextException ex)
+			{
+				throw new SecureShellException("The packet's authentication tag is invalid.", ex, SecureShellExceptionStatus.ProtocolError);
+			}
+			for (int i = 11; i >= 4 && ++nonce[i] == 0; i--) { }
+			return output;
+		}
+	}
+
+	/// <summary>
 	/// The cipher, MAC and sequence number of one direction of the transport.
 	/// </summary>
 	internal class SshDirection
 	{
 		public SshCtrCipher Cipher;
+		public SshGcmCipher Gcm;
 		public HMAC Mac;
 		public int BlockSize = 8;
 		public uint Sequence;
@@ -60,6 +99,8 @@ namespace ComponentPro.Net
 				case "aes128-ctr": return 16;
 				case "aes192-ctr": return 24;
 				case "aes256-ctr": return 32;
+				case "aes128-gcm@openssh.com": return 16;
+				case "aes256-gcm@openssh.com": return 32;
 			}
 			return -1;
 		}
