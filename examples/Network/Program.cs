@@ -130,7 +130,7 @@ namespace NetworkExample
                     while ((read = channel.Receive(buffer, 0, buffer.Length)) > 0)
                         output.Write(buffer, 0, read);
                 channel.Shutdown();
-                Console.WriteLine("Exit status: " + channel.ExitStatus);
+                Console.WriteLine("Exit status: " + (channel.ExitStatus != null ? channel.ExitStatus.ExitCode.ToString() : "none"));
                 connection.Disconnect();
                 return 0;
             }

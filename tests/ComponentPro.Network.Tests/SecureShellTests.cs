@@ -59,6 +59,29 @@ namespace ComponentPro.Network.Tests
         }
 
         [Fact]
+        public void ShellOnPseudoTerminalRunsCommandsAndReportsExitStatus()
+        {
+            using (SecureShellConnection connection = Connect())
+            {
+                connection.Authenticate(User, Password);
+                SecureShellChannel channel = connection.OpenSession();
+                channel.RequestPseudoTerminal("vt100", 100, 30);
+                channel.RequestShell();
+                channel.SetTerminalSize(120, 40);
+                byte[] input = Encoding.ASCII.GetBytes("echo \"T=$TERM\"; stty size; exit 7\n");
+                channel.Send(input, 0, input.Length);
+                StringBuilder output = new StringBuilder();
+                byte[] buffer = new byte[4096];
+                int n;
+                while ((n = channel.Receive(buffer, 0, buffer.Length)) > 0)
+                    output.Append(Encoding.UTF8.GetString(buffer, 0, n));
+                Assert.Contains("T=vt100", output.ToString());
+                Assert.Contains("40 120", output.ToString());
+                Assert.Equal(7u, channel.ExitStatus.ExitCode);
+            }
+        }
+
+        [Fact]
         public void LargeOutputCrossesTheWindow()
         {
             using (SecureShellConnection connection = Connect())

@@ -44,8 +44,13 @@ namespace ComponentPro.Net
 
 		public SecureShellConnection Connection { get { return connection; } }
 
-		/// <summary>The exit status the command sent, or null.</summary>
-		public int? ExitStatus { get; private set; }
+		/// <summary>The exit status or signal the command sent, or null.</summary>
+		public SecureShellExitStatus ExitStatus { get; private set; }
+
+		/// <summary>The terminal size of the pseudo-terminal, in characters.</summary>
+		public int TerminalWidth { get; private set; }
+
+		public int TerminalHeight { get; private set; }
 
 		/// <summary>What the command wrote to its error output so far.</summary>
 		public string ErrorOutput
@@ -57,6 +62,32 @@ namespace ComponentPro.Net
 		public int Available
 		{
 			get { lock (sync) return available; }
+		}
+
+		public int GetAvailable()
+		{
+			return Available;
+		}
+
+		/// <summary>
+		/// Waits up to the milliseconds for data to read (SelectRead: data or end of data) or for room to send.
+		/// </summary>
+		public bool Poll(int milliseconds, System.Net.Sockets.SelectMode mode)
+		{
+			lock (sync)
+			{
+				Func<bool> ready = mode == System.Net.Sockets.SelectMode.SelectWrite ? (Func<bool>)(() => remoteWindow > 0 || closeReceived)
+					: () => available > 0 || eof;
+				DateTime limit = DateTime.UtcNow.AddMilliseconds(Math.Max(milliseconds, 0));
+				while (!ready() && State != SecureShellChannelState.Broken)
+				{
+					TimeSpan left = limit - DateTime.UtcNow;
+					if (left <= TimeSpan.Zero)
+						return false;
+					Monitor.Wait(sync, left);
+				}
+				return true;
+			}
 		}
 
 		private int Timeout { get { return connection.Timeout; } }
@@ -107,7 +138,9 @@ namespace ComponentPro.Net
 						string type = r.ReadString();
 						bool wantReply = r.ReadBoolean();
 						if (type == "exit-status")
-							ExitStatus = (int)r.ReadUInt32();
+							ExitStatus = new SecureShellExitStatus(r.ReadUInt32(), null);
+						else if (type == "exit-signal")
+							ExitStatus = new SecureShellExitStatus(128, r.ReadString());
 						if (wantReply)
 							connection.SendPacket(new SshDataWriter(MsgFailure).Write(remoteId).ToArray());
 						break;
@@ -162,10 +195,15 @@ namespace ComponentPro.Net
 			}
 		}
 
-		private void Request(string type, Action<SshDataWriter> body)
+		private void Request(string type, Action<SshDataWriter> body, bool wantReply = true)
 		{
-			SshDataWriter request = new SshDataWriter(MsgRequest).Write(remoteId).WriteString(type).Write(true);
+			SshDataWriter request = new SshDataWriter(MsgRequest).Write(remoteId).WriteString(type).Write(wantReply);
 			body(request);
+			if (!wantReply)
+			{
+				connection.SendPacket(request.ToArray());
+				return;
+			}
 			lock (sync)
 			{
 				if (State != SecureShellChannelState.Opened)
@@ -175,8 +213,42 @@ namespace ComponentPro.Net
 				Wait(() => requestResult != null || closeReceived);
 				if (requestResult != 1)
 					throw new SecureShellException(Secure.SecureShell.ExceptionMessage.ChannelRequestFailure, SecureShellExceptionStatus.CommandFailed);
-				State = SecureShellChannelState.Transmit;
+				if (type != "pty-req")
+					State = SecureShellChannelState.Transmit;
 			}
+		}
+
+		/// <summary>
+		/// Asks for a pseudo-terminal of the type and size (in characters) for a shell or command.
+		/// </summary>
+		public void RequestPseudoTerminal(string terminalType, int columns, int rows)
+		{
+			Request("pty-req", w => w.WriteString(terminalType).Write((uint)columns).Write((uint)rows).Write(0u).Write(0u).WriteString(new byte[] { 0 }));
+			TerminalWidth = columns;
+			TerminalHeight = rows;
+		}
+
+		public void RequestShell()
+		{
+			Request("shell", w => { });
+		}
+
+		/// <summary>
+		/// Tells the server the terminal's new size (window-change).
+		/// </summary>
+		public void SetTerminalSize(int width, int height)
+		{
+			Request("window-change", w => w.Write((uint)width).Write((uint)height).Write(0u).Write(0u), false);
+			TerminalWidth = width;
+			TerminalHeight = height;
+		}
+
+		/// <summary>
+		/// Sends a break of the length in milliseconds (RFC 4335).
+		/// </summary>
+		public void SendBreak(int duration)
+		{
+			Request("break", w => w.Write((uint)duration), false);
 		}
 
 		public void RequestExec(string command)
@@ -301,7 +373,10 @@ namespace ComponentPro.Net
 			}
 		}
 
-		private void Close()
+		/// <summary>
+		/// Sends the channel's close at once, with no end of data before it.
+		/// </summary>
+		public void Close()
 		{
 			lock (sync)
 			{
@@ -329,5 +404,21 @@ namespace ComponentPro.Net
 		{
 			Shutdown();
 		}
+	}
+
+	/// <summary>
+	/// How a remote command ended: its exit code, or the signal that ended it (exit code 128 then).
+	/// </summary>
+	public class SecureShellExitStatus
+	{
+		internal SecureShellExitStatus(uint exitCode, string signal)
+		{
+			ExitCode = exitCode;
+			Signal = signal;
+		}
+
+		public uint ExitCode { get; private set; }
+
+		public string Signal { get; private set; }
 	}
 }
