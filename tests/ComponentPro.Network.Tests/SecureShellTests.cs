@@ -82,6 +82,19 @@ namespace ComponentPro.Network.Tests
         }
 
         [Fact]
+        public void IdleConnectionOutlivesTheTimeout()
+        {
+            using (SecureShellConnection connection = new SecureShellConnection(Host, Port) { Timeout = 1500 })
+            {
+                connection.Negotiate();
+                connection.Authenticate(User, Password);
+                System.Threading.Thread.Sleep(2500);
+                connection.KeepAlive();
+                Assert.Equal("ok\n", Exec(connection, "echo ok"));
+            }
+        }
+
+        [Fact]
         public void LargeOutputCrossesTheWindow()
         {
             using (SecureShellConnection connection = Connect())
