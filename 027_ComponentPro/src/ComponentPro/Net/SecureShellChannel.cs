@@ -272,6 +272,11 @@ namespace ComponentPro.Net
 			lock (sync)
 			{
 				Wait(() => available > 0 || eof);
+				// The exit status comes between the server's end of data and its close: a short wait for the close
+				// lets a reader that got to the end find it.
+				DateTime closeLimit = DateTime.UtcNow.AddSeconds(1);
+				while (available == 0 && !closeReceived && DateTime.UtcNow < closeLimit)
+					Monitor.Wait(sync, 100);
 				while (read < count && available > 0)
 				{
 					if (current == null)
