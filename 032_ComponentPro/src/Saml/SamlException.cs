@@ -1726,6 +1726,69 @@ namespace ComponentPro.Saml {
                                       parameters);
                     break;
 
+                case SamlExceptionStatus.InternalError:
+                    message =
+                        String.Format(null,
+                                      "Internal error: {0}",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.UnsupportedEncryptionAlgorithm:
+                    message =
+                        String.Format(null,
+                                      "The encryption algorithm {0} is not supported.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.KeySizeDoesntMatchEncryptionMethod:
+                    message =
+                        String.Format(null,
+                                      "The key size {0} does not match the encryption method {1}.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.UnsupportedKeyEncryptionAlgorithm:
+                    message =
+                        String.Format(null,
+                                      "The key encryption algorithm {0} is not supported.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.CouldNotConvertValueToBoolean:
+                    message =
+                        String.Format(null,
+                                      "Could not convert the value '{0}' to a boolean.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.QueryStringDoesNotContainParameter:
+                    message =
+                        String.Format(null,
+                                      "The query string does not contain the parameter {0}.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.NoRedirectBindingMessage:
+                    message =
+                        String.Format(null,
+                                      "The query string does not contain the {0} message of the HTTP-Redirect binding.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.MissingParameter:
+                    message =
+                        String.Format(null,
+                                      "The parameter {0} is missing.",
+                                      parameters);
+                    break;
+
+                case SamlExceptionStatus.InvalidAttributeValue:
+                    message =
+                        String.Format(null,
+                                      "The value of the XML attribute {0} is invalid.",
+                                      parameters);
+                    break;
+
                 default:
                     {
                         message =

@@ -281,6 +281,15 @@ namespace ComponentPro.Saml
 		XmlElementIsMissing = 3530,
 		XmlElementUnexpected = 3531,
 		XmlInvalidNamespace = 3532,
+		InternalError = 3533,
+		UnsupportedEncryptionAlgorithm = 3534,
+		KeySizeDoesntMatchEncryptionMethod = 3535,
+		UnsupportedKeyEncryptionAlgorithm = 3536,
+		CouldNotConvertValueToBoolean = 3537,
+		QueryStringDoesNotContainParameter = 3538,
+		NoRedirectBindingMessage = 3539,
+		MissingParameter = 3540,
+		InvalidAttributeValue = 3541,
 
 		/// <summary>
 		/// Catch-all for failures with no specific code.

@@ -140,7 +140,7 @@ namespace ComponentPro.Saml1 {
                 if (node is XmlElement) {
                     XmlElement childElement = (XmlElement)node;
                     if (SignableSamlObject.IsSignatureElement(childElement))
-                        SignatureElement = childElement;
+                        SignatureXmlElement = childElement;
                     else if (Conditions.IsValid(childElement))
                         conditions = new Conditions(childElement);
                     else if (Saml1.Advice.IsValid(childElement))

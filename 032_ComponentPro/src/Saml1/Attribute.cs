@@ -148,7 +148,7 @@ namespace ComponentPro.Saml1
                 // Each value's Parser is overwritten with the one matching the current name and
                 // namespace, so renaming the attribute changes how its values serialise.
                 AttributeValue attributeValue = attributeValues[i];
-                attributeValue.Parser = parser;
+                attributeValue.parser = parser;
                 xmlElement.AppendChild(attributeValue.GetXml(xmlDocument));
             }
 

@@ -78,28 +78,28 @@ namespace ComponentPro.Saml1
         {
             // ResponseID is the value a signature reference points to.
             // ResponseSignedXml.GetIdElement looks elements up by this attribute.
-            id = SamlXmlUtil.GetAttribute(xmlElement, "ResponseID"); 
+            id = XmlUtil.GetAttribute(xmlElement, "ResponseID"); 
             // InResponseTo stays null when the attribute is absent, so GetTagForSignature leaves
             // it out when the response is written back.
             if (xmlElement.HasAttribute("InResponseTo"))
             {
-                inResponseTo = SamlXmlUtil.GetAttribute(xmlElement, "InResponseTo");
+                inResponseTo = XmlUtil.GetAttribute(xmlElement, "InResponseTo");
             }
 
             // Any failure reading either version number, whatever its type, surfaces as a
             // SamlException with FailedToConvertVersionNumber, built from the original exception.
             try
             {
-                majorVersion = SamlXmlUtil.GetIntAttribute(xmlElement, "MajorVersion");
-                minorVersion = SamlXmlUtil.GetIntAttribute(xmlElement, "MinorVersion");
+                majorVersion = XmlUtil.GetIntAttribute(xmlElement, "MajorVersion");
+                minorVersion = XmlUtil.GetIntAttribute(xmlElement, "MinorVersion");
             }
             catch (Exception e)
             {
                 throw new SamlException(e, SamlExceptionStatus.FailedToConvertVersionNumber);
             }
 
-            issueInstant = SamlXmlUtil.GetDateTimeAttribute(xmlElement, "IssueInstant");
-            recipient = SamlXmlUtil.GetAttribute(xmlElement, "Recipient");
+            issueInstant = XmlUtil.GetDateTimeAttribute(xmlElement, "IssueInstant");
+            recipient = XmlUtil.GetAttribute(xmlElement, "Recipient");
             assertions = new List<Assertion>();
 
             IsValid(xmlElement);           
@@ -114,11 +114,11 @@ namespace ComponentPro.Saml1
                     XmlElement childElement = (XmlElement)childNode;
 
                     // signature
-                    if (IsValidSignature(childElement))
+                    if (IsSignatureElement(childElement))
                     {
                         // The parsed element itself is kept, still owned by the source document.
                         // GetTagForSignature imports a copy when writing.
-                        signature = childElement;
+                        SignatureXmlElement = childElement;
 
                     }
                         // status
@@ -187,11 +187,11 @@ namespace ComponentPro.Saml1
                 tempXmlElement.SetAttribute("Recipient", recipient);
             }
 
-            if (signature != null)
+            if (SignatureXmlElement != null)
             {
                 // Deep import, so the stored signature is copied into this document and the
                 // element it came from is left in place.
-                tempXmlElement.AppendChild(xmlDocument.ImportNode(signature, true));
+                tempXmlElement.AppendChild(OwnerDocument.ImportNode(SignatureXmlElement, true));
             }
 
             return tempXmlElement;
@@ -444,13 +444,13 @@ namespace ComponentPro.Saml1
             // With no document yet, the response is serialized once and its owner document is
             // adopted, so the signed-XML object works on a real tree. Later calls reuse that
             // document instead of rebuilding it.
-            if (XmlDocument == null)
+            if (OwnerDocument == null)
             {
                 XmlElement element = GetXml();
-                XmlDocument = element.OwnerDocument;
+                OwnerDocument = element.OwnerDocument;
             }
             // ResponseSignedXml is used so that references resolve through ResponseID.
-            return new ResponseSignedXml(XmlDocument);
+            return new ResponseSignedXml(OwnerDocument);
         }
 
         #endregion

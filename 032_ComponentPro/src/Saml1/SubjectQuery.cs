@@ -19,7 +19,7 @@ namespace ComponentPro.Saml1
 		/// <summary>
 		/// Initializes a new instance of the SubjectQuery class.
 		/// </summary>
-		protected SubjectQuery() : base()
+		protected SubjectQuery() : base(null)
 		{
 		}
 
@@ -27,7 +27,7 @@ namespace ComponentPro.Saml1
 		/// Initializes a new instance of the SubjectQuery class.
 		/// </summary>
 		/// <param name="subject">The subject for the query.</param>
-		protected SubjectQuery(Subject subject) : base()
+		protected SubjectQuery(Subject subject) : base(null)
 		{
 			this.subject = subject;
 		}

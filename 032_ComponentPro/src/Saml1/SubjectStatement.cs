@@ -18,7 +18,7 @@ namespace ComponentPro.Saml1
 		/// <summary>
 		/// Initializes a new instance of the SubjectStatement class.
 		/// </summary>
-		protected SubjectStatement() : base()
+		protected SubjectStatement() : base(null)
 		{
 		}
 
@@ -26,7 +26,7 @@ namespace ComponentPro.Saml1
 		/// Initializes a new instance of the SubjectStatement class.
 		/// </summary>
 		/// <param name="subject">The subject for the statement.</param>
-		protected SubjectStatement(Subject subject) : base()
+		protected SubjectStatement(Subject subject) : base(null)
 		{
 			this.subject = subject;
 		}

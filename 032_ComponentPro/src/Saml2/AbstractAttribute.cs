@@ -38,9 +38,9 @@ namespace ComponentPro.Saml2
 		/// <param name="xmlElement">The XML element that represents an SAML Attribute.</param>
 		protected AbstractAttribute(XmlElement xmlElement) : base(xmlElement)
 		{
-			this._name = XmlHelper.GetAttributeValue(xmlElement, "Name");
-			this._nameFormat = XmlHelper.GetAttributeValue(xmlElement, "NameFormat");
-			this._friendlyName = XmlHelper.GetAttributeValue(xmlElement, "FriendlyName");
+			this._name = XmlUtil.GetAttributeValue(xmlElement, "Name");
+			this._nameFormat = XmlUtil.GetAttributeValue(xmlElement, "NameFormat");
+			this._friendlyName = XmlUtil.GetAttributeValue(xmlElement, "FriendlyName");
 
 			// The parser is chosen from the name and name format, so these must be read before the
 			// values are parsed.
@@ -147,7 +147,7 @@ namespace ComponentPro.Saml2
 				AttributeValue attributeValue = this._attributeValues[i];
 
 				// set parser
-				attributeValue._parser=attributeValueParser;
+				attributeValue.valueParser=attributeValueParser;
 
 				xmlElement.AppendChild(attributeValue.GetXml(xmlElement.OwnerDocument));
 			}

@@ -48,7 +48,7 @@ namespace ComponentPro.Saml2
 				throw new SamlException(SamlExceptionStatus.XmlIsNotAnAction);
 			}
 
-			this._actionNamespace = XmlHelper.GetAttributeValue(xmlElement, "Namespace");
+			this._actionNamespace = XmlUtil.GetAttributeValue(xmlElement, "Namespace");
 			// InnerText joins all descendant text, so nested markup inside the element is
 			// flattened into the action value.
 			this._actionValue = xmlElement.InnerText;

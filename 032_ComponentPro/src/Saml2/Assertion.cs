@@ -85,9 +85,9 @@ namespace ComponentPro.Saml2
 
           // The Signature is checked first so it is kept as the raw element rather than being
           // matched by a later test. GetXml imports it back unchanged.
-          if (IsSignature(childElement))
+          if (IsSignatureElement(childElement))
           {
-            base.SignatureElement = childElement;
+            SignatureXmlElement = childElement;
           }
           else if (Issuer.IsValid(childElement))
           {

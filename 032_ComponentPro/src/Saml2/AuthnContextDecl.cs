@@ -80,7 +80,7 @@ namespace ComponentPro.Saml2
                 {
                     // The declaration is first parsed as XML so it can be embedded as real
                     // elements.
-                    XmlDocument inner = c_c.c_23c7ea89(this.declaration);
+                    XmlDocument inner = XmlUtil.XmlDocumentFromString(this.declaration);
                     xe.AppendChild(xmlDocument.ImportNode(inner.DocumentElement, true));
                 }
                 catch (SamlException)

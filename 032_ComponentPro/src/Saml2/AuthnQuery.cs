@@ -58,7 +58,7 @@ namespace ComponentPro.Saml2
             }
             // SessionIndex is read as an attribute, not as a child element. The base constructor
             // has already read the common query fields.
-            this.sessionIndex = c_c.c_c451aec8(xmlElement, "SessionIndex");
+            this.sessionIndex = XmlUtil.GetAttributeValue(xmlElement, "SessionIndex");
             foreach (XmlNode n in xmlElement.ChildNodes)
             {
                 if (n is XmlElement)
@@ -83,12 +83,12 @@ namespace ComponentPro.Saml2
             // The document is built once and cached in base.a, so later signing and checking work
             // on the same DOM. Changes made after the first call are not reflected in that cached
             // document.
-            if(base.a == null)
+            if(OwnerDocument == null)
             {
                 XmlElement xmlElement = this.GetXml();
-                base.a = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new c_n(base.a);
+            return new c_n(OwnerDocument);
         }
 
         /// <summary>

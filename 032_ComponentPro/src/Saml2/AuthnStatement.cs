@@ -39,10 +39,10 @@ namespace ComponentPro.Saml2
             {
                 throw new SamlException(SamlExceptionStatus.XmlIsNotAnAuthnStatement);
             }
-            this.authnInstant = c_c.c_25356628(xmlElement, "AuthnInstant");
-            this.sessionIndex = c_c.c_c451aec8(xmlElement, "SessionIndex");
+            this.authnInstant = XmlUtil.GetAttributeAsDateTime(xmlElement, "AuthnInstant");
+            this.sessionIndex = XmlUtil.GetAttributeValue(xmlElement, "SessionIndex");
             // A missing SessionNotOnOrAfter defaults to MaxValue, so it round-trips as absent.
-            this.sessionNotOnOrAfter = c_c.c_25356628(xmlElement, "SessionNotOnOrAfter", DateTime.MaxValue);
+            this.sessionNotOnOrAfter = XmlUtil.GetAttributeAsDateTime(xmlElement, "SessionNotOnOrAfter", DateTime.MaxValue);
             foreach (XmlNode n in xmlElement.ChildNodes)
             {
                 if (n is XmlElement)

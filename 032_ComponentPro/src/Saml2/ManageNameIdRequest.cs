@@ -43,12 +43,12 @@ namespace ComponentPro.Saml2
         {
             // The document is built on first use and cached, so later property changes do not
             // reach it.
-            if (xmlDocument == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = this.GetXml();
-                xmlDocument = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new SamlMessageSignedXml(xmlDocument);
+            return new SamlMessageSignedXml(OwnerDocument);
         }
 
         /// <summary>

@@ -46,12 +46,12 @@ namespace ComponentPro.Saml2
         protected override PrefixSignedXml CreateSignedXml()
         {
             // The message document is created once and reused by later signing calls.
-            if (xmlDocument == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = this.GetXml();
-                xmlDocument = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new SamlMessageSignedXml(xmlDocument);
+            return new SamlMessageSignedXml(OwnerDocument);
         }
 
         /// <summary>

@@ -81,14 +81,14 @@ namespace ComponentPro.Saml2
         {
             // The document is cached after the first build, so later property changes are not
             // signed.
-            if (xmlDocument == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = this.GetXml();
-                xmlDocument = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
             // Unlike the other messages, this uses AssertionSignedXml, which looks ids up only in
             // the assertion namespace.
-            return new AssertionSignedXml(xmlDocument);
+            return new AssertionSignedXml(OwnerDocument);
         }
         /// <summary>
         /// Determines if an XmlElement contains a valid NameIdMappingRequest.

@@ -72,12 +72,12 @@ namespace ComponentPro.Saml2
         protected override PrefixSignedXml CreateSignedXml()
         {
             // The document is built once and cached for later signing.
-            if (xmlDocument == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = this.GetXml();
-                xmlDocument = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new SamlMessageSignedXml(xmlDocument);
+            return new SamlMessageSignedXml(OwnerDocument);
         }
         /// <summary>
         /// Determines if an XmlElement contains a valid NameIdMappingResponse.

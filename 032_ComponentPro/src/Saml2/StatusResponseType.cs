@@ -75,9 +75,9 @@ namespace ComponentPro.Saml2
 
 					// The signature element is kept as parsed and is only re-imported when the XML
 					// is regenerated.
-					if (SignableSamlObject.IsElementSignature(element))
+					if (SignableSamlObject.IsSignatureElement(element))
 					{
-						signatureElement = element;
+						SignatureXmlElement = element;
 					}
 					else if (Issuer.IsValid(element))
 					{
@@ -164,7 +164,7 @@ namespace ComponentPro.Saml2
 
             // Deep-copied into the target document, so the stored signature element stays
             // unchanged.
-            if (signatureElement != null) xmlElement.AppendChild(xmlElement.OwnerDocument.ImportNode(signatureElement, true));
+            if (SignatureXmlElement != null) xmlElement.AppendChild(xmlElement.OwnerDocument.ImportNode(SignatureXmlElement, true));
 			
 			if (extensions != null) xmlElement.AppendChild(extensions.GetXml(xmlElement.OwnerDocument));
 

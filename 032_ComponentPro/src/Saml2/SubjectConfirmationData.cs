@@ -24,13 +24,13 @@ namespace ComponentPro.Saml2
 				throw new SamlException(SamlExceptionStatus.XmlIsNotASubjectConfirmationData);
 			}
 
-			notBefore = XmlHelper.GetAttributeAsDateTime(xmlElement, "NotBefore");
+			notBefore = XmlUtil.GetAttributeAsDateTime(xmlElement, "NotBefore");
 			// A missing NotOnOrAfter defaults to MaxValue, so the window stays open and GetXml
 			// omits the attribute.
-			notOnOrAfter = XmlHelper.GetAttributeAsDateTime(xmlElement, "NotOnOrAfter", DateTime.MaxValue);
-			recipient = XmlHelper.GetAttributeAsString(xmlElement, "Recipient");
-			inResponseTo = XmlHelper.GetAttributeAsString(xmlElement, "InResponseTo");
-			address = XmlHelper.GetAttributeAsString(xmlElement, "Address");
+			notOnOrAfter = XmlUtil.GetAttributeAsDateTime(xmlElement, "NotOnOrAfter", DateTime.MaxValue);
+			recipient = XmlUtil.GetAttributeAsString(xmlElement, "Recipient");
+			inResponseTo = XmlUtil.GetAttributeAsString(xmlElement, "InResponseTo");
+			address = XmlUtil.GetAttributeAsString(xmlElement, "Address");
 
 			// Only an xmldsig KeyInfo child is kept. If several are present, the last one wins and
 			// other children are dropped.

@@ -25,8 +25,8 @@ namespace ComponentPro.Saml2
 				throw new SamlException(SamlExceptionStatus.XmlIsNotASubjectLocality);
 			}
 
-			address = XmlHelper.GetAttributeAsString(xmlElement, "Address");
-			dnsname = XmlHelper.GetAttributeAsString(xmlElement, "DNSName");
+			address = XmlUtil.GetAttributeAsString(xmlElement, "Address");
+			dnsname = XmlUtil.GetAttributeAsString(xmlElement, "DNSName");
 		}
 
 		public static bool IsValid(XmlElement xmlElement)

@@ -29,7 +29,7 @@ namespace ComponentPro.Saml
 
             string query = sb.ToString();
             XmlElement idElement = (XmlElement)doc.SelectSingleNode(query);
-            if (idElement == null) Core.Trace("Assertion ID '{0}' is not present", id);
+            if (idElement == null) Util.Write("Assertion ID '{0}' is not present", id);
 
             return idElement;
         }

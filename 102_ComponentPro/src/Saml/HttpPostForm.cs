@@ -54,7 +54,7 @@ namespace ComponentPro.Saml
             {
                 fieldValue = fields[fieldName];
                 sbFields.AppendFormat(
-                "<input type=\"hidden\" name=\"{0}\" value=\"{1}\"/>", fieldName, Core.EncodeHtml(fieldValue));
+                "<input type=\"hidden\" name=\"{0}\" value=\"{1}\"/>", fieldName, Util.HtmlEncode(fieldValue));
             }
             StringBuilder htmlDoc = new StringBuilder();
             htmlDoc.AppendFormat(htmlDocFormat, m_Action, sbFields);
@@ -69,7 +69,7 @@ namespace ComponentPro.Saml
         public void PostForm(Stream output)
         {
             string htmlDoc = ToString();
-            if (Core.TraceOn) Core.Trace("SAML form to POST: " + htmlDoc);
+            if (Util.Debug) Util.Write("SAML form to POST: " + htmlDoc);
             StreamWriter sw = new StreamWriter(output);
             sw.Write(htmlDoc);
             sw.Flush();

@@ -36,7 +36,7 @@ namespace ComponentPro.Saml
             if (idElement == null)
             {
 
-                Core.Trace("Signed request XML does not have an request ID of " + id);
+                Util.Write("Signed request XML does not have an request ID of " + id);
 
             }
             return idElement;

@@ -33,7 +33,7 @@ namespace ComponentPro.Saml
             if (idElement == null)
             {
 
-                Core.Trace("Signed response XML does not contain a response ID of " + id);
+                Util.Write("Signed response XML does not contain a response ID of " + id);
 
             }
             return idElement;

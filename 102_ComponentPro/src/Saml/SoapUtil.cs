@@ -61,7 +61,7 @@ namespace ComponentPro.Saml
 			}
 		}
 
-		private static string GetSoapNamespaceURI(SoapVersion version)
+		internal static string GetSoapNamespaceURI(SoapVersion version)
 		{
             switch (version)
             {

@@ -1364,11 +1364,11 @@ namespace ComponentPro.Saml
         /// </summary>
         internal static void Post(HttpResponse httpResponse, string url, NameValueCollection parameters)
         {
-            PostForm postForm = new PostForm();
-            postForm.Action = url;
+            ComponentPro.Saml2.BindingDocument postForm = new ComponentPro.Saml2.BindingDocument();
+            postForm.ActionUrl = url;
             foreach (string key in parameters.Keys)
             {
-                postForm.AddHiddenField(key, parameters[key]);
+                postForm.AddHiddenControl(key, parameters[key]);
             }
             // The form is written straight to the output stream, after any content already
             // buffered.
@@ -1398,11 +1398,11 @@ namespace ComponentPro.Saml
         /// </summary>
         internal static void Post(HttpResponseBase httpResponseBase, string url, NameValueCollection parameters)
         {
-            PostForm postForm = new PostForm();
-            postForm.Action = url;
+            ComponentPro.Saml2.BindingDocument postForm = new ComponentPro.Saml2.BindingDocument();
+            postForm.ActionUrl = url;
             foreach (string key in parameters.Keys)
             {
-                postForm.AddHiddenField(key, parameters[key]);
+                postForm.AddHiddenControl(key, parameters[key]);
             }
             postForm.Write(httpResponseBase.OutputStream);
         }

@@ -712,8 +712,8 @@ namespace ComponentPro.Saml1
 
             // Attributes that are absent come back as whatever GetAttributeValue returns for them.
             // GetXml writes an attribute only when its value is not null.
-            m_qualifier = XmlHelper.GetAttributeValue(xmlElement, "NameQualifier");
-            m_format = XmlHelper.GetAttributeValue(xmlElement, "Format");
+            m_qualifier = XmlUtil.GetAttributeValue(xmlElement, "NameQualifier");
+            m_format = XmlUtil.GetAttributeValue(xmlElement, "Format");
             // The identifier text is trimmed, so whitespace around the value in the XML is
             // dropped.
             m_identifierValue = xmlElement.InnerText.Trim();
@@ -915,7 +915,7 @@ namespace ComponentPro.Saml1
         /// </summary>
         private static XmlElement ExtractSamlMessageElement(XmlElement soapMessage, SoapVersion soapVersion)
         {
-            if (!soapMessage.LocalName.Equals("Envelope") || !soapMessage.NamespaceURI.Equals(GetSoapNamespace(soapVersion)))
+            if (!soapMessage.LocalName.Equals("Envelope") || !soapMessage.NamespaceURI.Equals(ComponentPro.Saml.SoapUtil.GetSoapNamespaceURI(soapVersion)))
             {
                 throw new SamlException(SamlExceptionStatus.XmlIsNotASoapMessage);
             }
@@ -923,7 +923,7 @@ namespace ComponentPro.Saml1
             // Despite the variable name, this is the SOAP envelope namespace, not the SAML
             // protocol namespace. The SOAP Body element lives in the same namespace as its
             // Envelope.
-            string samlpNamespace = GetSoapNamespace(soapVersion);
+            string samlpNamespace = ComponentPro.Saml.SoapUtil.GetSoapNamespaceURI(soapVersion);
 
             var builder = new System.Text.StringBuilder();
             // The XPath matches on local name and namespace URI instead of a prefix, so it needs
@@ -1001,19 +1001,19 @@ namespace ComponentPro.Saml1
 
         private void InitializeRequest(XmlElement samlRequestElement)
         {
-            m_id = XmlHelper.GetAttributeValue(samlRequestElement, "RequestID");
+            m_id = XmlUtil.GetAttributeValue(samlRequestElement, "RequestID");
 
             try
             {
-                m_majorVersion = XmlHelper.ConvertIntegerAttribute(samlRequestElement, "MajorVersion");
-                m_minorVersion = XmlHelper.ConvertIntegerAttribute(samlRequestElement, "MinorVersion");
+                m_majorVersion = XmlUtil.ConvertIntegerAttribute(samlRequestElement, "MajorVersion");
+                m_minorVersion = XmlUtil.ConvertIntegerAttribute(samlRequestElement, "MinorVersion");
             }
             catch (Exception ex)
             {
                 throw new SamlException(ex, SamlExceptionStatus.FailedToConvertVersionNumber);
             }
 
-            m_issueInstant = XmlHelper.ConvertDateTimeAttribute(samlRequestElement, "IssueInstant");
+            m_issueInstant = XmlUtil.ConvertDateTimeAttribute(samlRequestElement, "IssueInstant");
 
             // The first pass collects only RespondWith children. It runs before the request
             // element's name is verified, so RespondWith elements are read even from an element
@@ -1051,7 +1051,7 @@ namespace ComponentPro.Saml1
                     // kept.
                     if (SignableSamlObject.IsSignatureElement(element))
                     {
-                        m_signature = element;
+                        SignatureXmlElement = element;
                     }
                     else if (AuthenticationQuery.IsValid(element))
                     {
@@ -1113,11 +1113,11 @@ namespace ComponentPro.Saml1
                 tempElement.AppendChild(respondWith.GetXml(xmlDocument));
             }
 
-            if (m_signature != null)
+            if (SignatureXmlElement != null)
             {
                 // ImportNode with deep = true copies the stored signature into the target
                 // document. m_signature itself is never moved or changed.
-                tempElement.AppendChild(xmlDocument.ImportNode(m_signature, true));
+                tempElement.AppendChild(OwnerDocument.ImportNode(SignatureXmlElement, true));
             }
 
             return tempElement;
@@ -1252,13 +1252,13 @@ namespace ComponentPro.Saml1
             // The document is built once and cached in m_xmlDocument. Later signing or validation
             // reuses it, so changes to the object after the first call are not reflected in the
             // signed XML.
-            if (m_xmlDocument == null)
+            if (OwnerDocument == null)
             {
                 var xmlElement = GetXml();
-                m_xmlDocument = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
 
-            return new PrefixXmlSignedXml(m_xmlDocument);
+            return new PrefixXmlSignedXml(OwnerDocument);
         }
 
         /// <summary>
@@ -1287,7 +1287,7 @@ namespace ComponentPro.Saml1
 
                 // The full SOAP request is written to the trace, including any signature and
                 // identifiers it holds.
-                ComponentPro.Saml.Diagnostics.SamlTrace.Log(ComponentPro.Saml.Diagnostics.LogLevel.Normal, "SOAP request to send: {0}", doc.OuterXml);
+                ComponentPro.Saml.Diagnostics.SamlTrace.Log(ComponentPro.Saml.Diagnostics.LogLevel.Info, "SOAP request to send: {0}", doc.OuterXml);
                 
                 webRequest.Method = "POST";
                 webRequest.ContentType = "text/xml";
@@ -1311,7 +1311,7 @@ namespace ComponentPro.Saml1
                         // request envelope appended above is gone from here on.
                         doc.LoadXml(content);
 
-                        ComponentPro.Saml.Diagnostics.SamlTrace.Log(ComponentPro.Saml.Diagnostics.LogLevel.Normal, "Received SOAP response: {0}", content);
+                        ComponentPro.Saml.Diagnostics.SamlTrace.Log(ComponentPro.Saml.Diagnostics.LogLevel.Info, "Received SOAP response: {0}", content);
                     }
                 }
 
@@ -1323,9 +1323,9 @@ namespace ComponentPro.Saml1
 
                 // This check avoids serializing the whole response just to log it when tracing is
                 // below Normal.
-                if (ComponentPro.Saml.Diagnostics.SamlTrace.LogLevel >= ComponentPro.Saml.Diagnostics.LogLevel.Normal)
+                if (ComponentPro.Saml.Diagnostics.SamlTrace.LogLevel >= ComponentPro.Saml.Diagnostics.LogLevel.Info)
                 {
-                    ComponentPro.Saml.Diagnostics.SamlTrace.Log(ComponentPro.Saml.Diagnostics.LogLevel.Normal, "SAML message extracted: {0}", samlResponse.GetXml().OuterXml);
+                    ComponentPro.Saml.Diagnostics.SamlTrace.Log(ComponentPro.Saml.Diagnostics.LogLevel.Info, "SAML message extracted: {0}", samlResponse.GetXml().OuterXml);
                 }
 
                 return samlResponse;

@@ -71,12 +71,12 @@ namespace ComponentPro.Saml2
 		{
 			// The signing document is built once from GetXml and then reused, so later changes to
 			// this object are not seen by a signature over the cached document.
-			if (base.SignedXmlDocument == null)
+			if (OwnerDocument == null)
 			{
 				XmlElement element = GetXml();
-				base.SignedXmlDocument = element.OwnerDocument;
+				OwnerDocument = element.OwnerDocument;
 			}
-			return new XmlSignature2(base.SignedXmlDocument);
+			return new XmlSignature2(OwnerDocument);
 		}
 
 		/// <summary>

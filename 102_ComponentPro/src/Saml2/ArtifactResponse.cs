@@ -54,14 +54,14 @@ namespace ComponentPro.Saml2
 		/// <summary>Creates  an instance of the XmlSignature class.</summary>
 		protected override PrefixSignedXml CreateSignedXml()
 		{
-			if (base.SignedXmlDocument == null)
+			if (OwnerDocument == null)
 			{
 				XmlElement element = GetXml();
-				base.SignedXmlDocument = element.OwnerDocument;
+				OwnerDocument = element.OwnerDocument;
 			}
 			// The signing document is cached on first use and reused, so later edits to this
 			// response are not seen by that signature.
-			return new XmlSignature6(base.SignedXmlDocument);
+			return new XmlSignature6(OwnerDocument);
 		}
 
 		/// <summary>

@@ -285,12 +285,12 @@ namespace ComponentPro.Saml2 {
         /// </summary>
         protected override PrefixSignedXml CreateSignedXml()
         {
-            if (this.x == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = this.GetXml();
-                this.x = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new Saml2SignedXml(this.x);
+            return new Saml2SignedXml(OwnerDocument);
         }
 
 		/// <summary>

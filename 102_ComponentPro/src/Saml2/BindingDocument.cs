@@ -64,7 +64,7 @@ namespace ComponentPro.Saml2
 
                 // The whole form, including the SAML payload, is written to the trace log at INFO
                 // level.
-                SamlTrace.Log( LogLevel.INFO, "SAML form to POST: {0}", postForm);
+                SamlTrace.Log( LogLevel.Info, "SAML form to POST: {0}", postForm);
                 
                 // The writer is flushed but not disposed, because disposing it would also close
                 // the caller's stream.

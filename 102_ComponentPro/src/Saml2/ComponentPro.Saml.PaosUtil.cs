@@ -167,7 +167,7 @@ namespace ComponentPro.Saml2
                         SamlTrace.Log(LogLevel.Verbose, 
                             "Received SOAP request: {0}", requestString);
                         XmlDocument responseDoc =
-                            XmlDocumentUtil.LoadXml(requestString);
+                            XmlUtil.LoadXml(requestString);
 
                         // FromSoap extracts the SAML message from the envelope's body; a body that
                         // is not a SOAP envelope surfaces here as an exception and is wrapped
@@ -241,7 +241,7 @@ namespace ComponentPro.Saml2
                     samlMessage.OuterXml);
                 // Unlike SendRequest, the envelope is built into a fresh document and appended as
                 // its root, so the saved document holds exactly the envelope.
-                XmlDocument soapDoc = XmlDocumentUtil.CreateDocument();
+                XmlDocument soapDoc = XmlUtil.CreateDocument();
                 XmlElement soapEnvelope = SoapUtil.ToSoap(samlMessage, soapDoc);
                 soapDoc.AppendChild(soapEnvelope);
 
@@ -308,7 +308,7 @@ namespace ComponentPro.Saml2
                     string soapMessage = reader.ReadToEnd();
                     SamlTrace.Log(LogLevel.Verbose,
                         "Received SOAP response: {0}", soapMessage);
-                    XmlDocument soapDoc = XmlDocumentUtil.LoadXml(soapMessage);
+                    XmlDocument soapDoc = XmlUtil.LoadXml(soapMessage);
                     XmlElement samlMessage = SoapUtil.FromSoap(
                         soapDoc.DocumentElement);
                     SamlTrace.Log(LogLevel.Verbose,
@@ -349,7 +349,7 @@ namespace ComponentPro.Saml2
                     string soapMessage = reader.ReadToEnd();
                     SamlTrace.Log(LogLevel.Verbose,
                         "Received SOAP response: {0}", soapMessage);
-                    XmlDocument soapDoc = XmlDocumentUtil.LoadXml(soapMessage);
+                    XmlDocument soapDoc = XmlUtil.LoadXml(soapMessage);
                     XmlElement samlMessage = SoapUtil.FromSoap(
                         soapDoc.DocumentElement);
                     SamlTrace.Log(LogLevel.Verbose,

@@ -23,22 +23,22 @@ namespace ComponentPro.Saml2
         {
             try
             {
-                HtmlPage template = new HtmlPage(); 
+                BindingDocument template = new BindingDocument(); 
 
                 template.ActionUrl = targetURL;
                 
-                template.AddParameter(messageFormVariableName,
+                template.AddHiddenControl(messageFormVariableName,
                     Convert.ToBase64String(
                     Encoding.UTF8.GetBytes(samlMessage.OuterXml)));
                 // RelayState is added only when it is not null; an empty string is still sent as
                 // an empty field.
                 if(relayState != null)
                 {
-                    template.AddParameter("RelayState", relayState);
+                    template.AddHiddenControl("RelayState", relayState);
                 }
                 // The form is written to the stream, and anything the caller has already written
                 // there stays in front of it.
-                template.WriteToStream(stream);
+                template.Write(stream);
             }
             catch (SamlException)
             {
@@ -87,7 +87,7 @@ namespace ComponentPro.Saml2
                 httpRequest, "RelayState");
             // Only the document element is returned; the decoded string must be a single
             // well-formed XML document.
-            XmlDocument xmlDocument = XmlDocumentUtil.LoadXml(samlMessageString);
+            XmlDocument xmlDocument = XmlUtil.LoadXml(samlMessageString);
             return xmlDocument.DocumentElement;
         }
 
@@ -122,7 +122,7 @@ namespace ComponentPro.Saml2
                 samlMessageString, messageFormVariableName);
             relayState = SamlUtil.GetFormVariable(
                 httpRequest, "RelayState");
-            XmlDocument xmlDocument = XmlDocumentUtil.LoadXml(samlMessageString);
+            XmlDocument xmlDocument = XmlUtil.LoadXml(samlMessageString);
             return xmlDocument.DocumentElement;
         }
 
@@ -157,7 +157,7 @@ namespace ComponentPro.Saml2
                 samlMessageString, messageFormVariableName);
             relayState = SamlUtil.GetFormVariable(
                 httpRequest, "RelayState");
-            XmlDocument xmlDocument = XmlDocumentUtil.LoadXml(samlMessageString);
+            XmlDocument xmlDocument = XmlUtil.LoadXml(samlMessageString);
             return xmlDocument.DocumentElement;
         }
 
@@ -186,7 +186,7 @@ namespace ComponentPro.Saml2
                 samlMessageString, messageFormVariableName);
             relayState = SamlUtil.GetStringFromFormVariable(
                 httpRequest, "RelayState");
-            XmlDocument xmlDocument = XmlDocumentUtil.LoadXml(samlMessageString);
+            XmlDocument xmlDocument = XmlUtil.LoadXml(samlMessageString);
             return xmlDocument.DocumentElement;
         }
 
@@ -223,10 +223,10 @@ namespace ComponentPro.Saml2
             // The template lives in a static property of HtmlPage, so setting it changes the form
             // used by every later PostUtil send in the whole application domain.
             get {
-                return HtmlPage.PostBindingHtmlFormTemplate;
+                return BindingDocument.PostBindingHtmlFormTemplate;
             }
             set {
-                HtmlPage.PostBindingHtmlFormTemplate = value;
+                BindingDocument.PostBindingHtmlFormTemplate = value;
             }
         }
 

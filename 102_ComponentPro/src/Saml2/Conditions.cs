@@ -61,10 +61,10 @@ namespace ComponentPro.Saml2
 				throw new SamlException(SamlExceptionStatus.XmlIsNotConditions);
 			}
 
-			this.notBefore = SamlXmlUtil.GetDateTimeFromXmlElement(xmlElement, "NotBefore");
+			this.notBefore = XmlUtil.GetDateTimeFromXmlElement(xmlElement, "NotBefore");
 			// A missing NotOnOrAfter becomes MaxValue, which means no expiry, and it is not
 			// written back out by GetXml.
-			this.notOnOrAfter = SamlXmlUtil.GetDateTimeFromXmlElement(xmlElement, "NotOnOrAfter", DateTime.MaxValue);
+			this.notOnOrAfter = XmlUtil.GetDateTimeFromXmlElement(xmlElement, "NotOnOrAfter", DateTime.MaxValue);
 
 			// Only element children are considered. Text and comments are skipped.
 			foreach (XmlNode childNode in xmlElement.ChildNodes)

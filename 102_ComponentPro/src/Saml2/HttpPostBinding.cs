@@ -33,7 +33,7 @@ namespace ComponentPro.Saml2
         private static string EncodeElement(XmlElement element)
         {
             string xml = element.OuterXml;
-            if (Core.TraceOn) Core.Trace("SAML message to encode: " + xml);
+            if (Util.Debug) Util.Write("SAML message to encode: " + xml);
             byte[] data = System.Text.Encoding.UTF8.GetBytes(xml);
 
             using (MemoryStream output = new MemoryStream())
@@ -44,7 +44,7 @@ namespace ComponentPro.Saml2
                 }
 
                 string encoded = Convert.ToBase64String(output.ToArray());
-                if (Core.TraceOn) Core.Trace("Encoded message: " + encoded);
+                if (Util.Debug) Util.Write("Encoded message: " + encoded);
                 return encoded;
             }
         }
@@ -68,7 +68,7 @@ namespace ComponentPro.Saml2
 
                 }
             }
-            if (Core.TraceOn) Core.Trace(string.Format("Signature algorithm: {0}", signatureAlgorithm));
+            if (Util.Debug) Util.Write(string.Format("Signature algorithm: {0}", signatureAlgorithm));
             HashAlgorithm hash = null;
 
             switch (signatureAlgorithm)
@@ -101,7 +101,7 @@ namespace ComponentPro.Saml2
 
             try
             {
-                if (Core.TraceOn) Core.Trace("Data to generate signature: ", buffer);
+                if (Util.Debug) Util.Write("Data to generate signature: ", buffer);
                 if (key is DSACryptoServiceProvider) signature = ((DSACryptoServiceProvider)key).SignData(buffer);
                 else if (key is RSACryptoServiceProvider)
                     signature = ((RSACryptoServiceProvider)key).SignData(buffer, GetSignatureHash(key, signatureAlgorithm));
@@ -157,10 +157,10 @@ namespace ComponentPro.Saml2
                     }
                 }
                 result.Add("SigAlg", signatureAlgorithm);
-                byte[] signature = Sign(signingKey, signatureAlgorithm, System.Text.Encoding.UTF8.GetBytes(Core.NameValueCollectionToQueryString(result)));
+                byte[] signature = Sign(signingKey, signatureAlgorithm, System.Text.Encoding.UTF8.GetBytes(Util.ToString(result)));
                 result.Add("Signature", Convert.ToBase64String(signature));
             }
-            if (Core.TraceOn) Core.Trace("HTTP redirect query string: " + result);
+            if (Util.Debug) Util.Write("HTTP redirect query string: " + result);
 
             return result;
         }
@@ -172,7 +172,7 @@ namespace ComponentPro.Saml2
         /// <returns>Decoded XML element.</returns>
         private static XmlElement DecodeElement(string encodedElement)
         {
-            if (Core.TraceOn) Core.Trace("SAML message to decode: " + encodedElement);
+            if (Util.Debug) Util.Write("SAML message to decode: " + encodedElement);
             byte[] decodedBytes;
 
             try
@@ -200,7 +200,7 @@ namespace ComponentPro.Saml2
                 }
 
                 string xml = System.Text.Encoding.UTF8.GetString(output.ToArray());
-                if (Core.TraceOn) Core.Trace("Decoded SAML message: " + xml);
+                if (Util.Debug) Util.Write("Decoded SAML message: " + xml);
 
                 XmlDocument doc = new XmlDocument();
                 doc.PreserveWhitespace = true;
@@ -219,7 +219,7 @@ namespace ComponentPro.Saml2
         /// <param name="cryptoKey">The crypto key.</param>
         private static void CheckSignatureAlgorithm(string signatureAlgorithm, AsymmetricAlgorithm cryptoKey)
         {
-            if (Core.TraceOn) Core.Trace("CheckSignatureAlgorithm - Signature algorithm: " + signatureAlgorithm);
+            if (Util.Debug) Util.Write("CheckSignatureAlgorithm - Signature algorithm: " + signatureAlgorithm);
 
             if (string.IsNullOrEmpty(signatureAlgorithm))
             {
@@ -258,11 +258,11 @@ namespace ComponentPro.Saml2
             bool verified;
             try
             {
-                if (Core.TraceOn)
+                if (Util.Debug)
                 {
-                    Core.Trace("RedirectBindingVerifySignature - Verifying signature");
-                    Core.Trace("Signed data:", signedData);
-                    Core.Trace("Signature:", signature);
+                    Util.Write("RedirectBindingVerifySignature - Verifying signature");
+                    Util.Write("Signed data:", signedData);
+                    Util.Write("Signature:", signature);
                 }
                 // find out which provider to use
                 if (key is DSACryptoServiceProvider)
@@ -278,7 +278,7 @@ namespace ComponentPro.Saml2
                 {
                     throw new SamlException( SamlExceptionStatus.KeyTypeIsNotSupported);
                 }
-                if (Core.TraceOn) Core.Trace("RedirectBindingVerifySignature - Signature verification result: " + verified);
+                if (Util.Debug) Util.Write("RedirectBindingVerifySignature - Signature verification result: " + verified);
             }
             catch (SamlException)
             {
@@ -312,20 +312,20 @@ namespace ComponentPro.Saml2
                 throw new SamlException(exc, SamlExceptionStatus.FailedToConvertHttpRedirectSignature);
             }
 
-            NameValueCollection nvc = Core.ParseQueryString(queryString, false);
+            NameValueCollection nvc = Util.ParseQueryString(queryString, false);
             NameValueCollection newqs = new NameValueCollection();
             newqs.Add(parameterName, nvc[parameterName]);
             if (nvc["RelayState"] != null) newqs.Add("RelayState", nvc["RelayState"]);
             newqs.Add("SigAlg", nvc["SigAlg"]);
 
-            string signedData = Core.NameValueCollectionToQueryString(newqs, false);
-            if (Core.TraceOn) Core.Trace("CheckSignature - Signed data: " + signedData);
+            string signedData = Util.ToString(newqs, false);
+            if (Util.Debug) Util.Write("CheckSignature - Signed data: " + signedData);
             byte[] signedDataBytes = System.Text.Encoding.UTF8.GetBytes(signedData);
             if (!VerifySignature(verificationKey, signedDataBytes, signature, signatureAlgorithm))
             {
                 throw new SamlException(SamlExceptionStatus.FailedToVerifyTheXmlSignature);
             }
-            Core.Trace("CheckSignature - HTTP redirect signature verified successfully.");
+            Util.Write("CheckSignature - HTTP redirect signature verified successfully.");
         }
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace ComponentPro.Saml2
         /// <param name="signature">The signature.</param>
         public static XmlElement Decode(string queryString, string parameterName, AsymmetricAlgorithm verificationKey,  out string relayState, out string signatureAlgorithm, out string signature)
         {
-            NameValueCollection nvc = Core.ParseQueryString(queryString);
+            NameValueCollection nvc = Util.ParseQueryString(queryString);
 
             string encodedElement = nvc[parameterName];
             if (string.IsNullOrEmpty(encodedElement))
@@ -349,13 +349,13 @@ namespace ComponentPro.Saml2
             }
             XmlElement element = DecodeElement(encodedElement);
             string rs = nvc["RelayState"];
-            if (Core.TraceOn) Core.Trace("ParseQueryString - Relay state: " + rs);
+            if (Util.Debug) Util.Write("ParseQueryString - Relay state: " + rs);
 
             signatureAlgorithm = nvc["SigAlg"];
-            if (Core.TraceOn) Core.Trace(string.Format("Signature algorithm: {0}", signatureAlgorithm));
+            if (Util.Debug) Util.Write(string.Format("Signature algorithm: {0}", signatureAlgorithm));
 
             string sig = nvc["Signature"];
-            if (Core.TraceOn) Core.Trace("ParseQueryString - Signature: " + sig);
+            if (Util.Debug) Util.Write("ParseQueryString - Signature: " + sig);
 
             bool hasSignature = !string.IsNullOrEmpty(sig);
             if (hasSignature && verificationKey != null)

@@ -34,9 +34,9 @@ namespace ComponentPro.Saml2
 				if (childNode is XmlElement)
 				{
 					signatureXmlElement = (XmlElement)childNode;
-					if (SignableSamlObject.IsValid(signatureXmlElement))
+					if (SignableSamlObject.IsSignatureElement(signatureXmlElement))
 					{
-						this.signature = signatureXmlElement;
+						SignatureXmlElement = signatureXmlElement;
 					}
 				}
 			}

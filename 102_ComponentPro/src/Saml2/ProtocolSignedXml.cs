@@ -3,7 +3,7 @@ using System.Security.Cryptography.Xml;
 
 namespace ComponentPro.Saml2
 {
-    internal class ProtocolSignedXml : SignedXml
+    internal class ProtocolSignedXml : ComponentPro.Saml.PrefixSignedXml
     {
         public ProtocolSignedXml()
             : base()
@@ -41,7 +41,7 @@ namespace ComponentPro.Saml2
                 }
             }
             if (idElement == null)
-            {   Core.Trace("ID '{0}' is not present in the XML element.", id);
+            {   ComponentPro.Saml.Util.Write("ID '{0}' is not present in the XML element.", id);
 
             }
             return idElement;

@@ -149,8 +149,8 @@ namespace ComponentPro.Saml2
             choices.Add(assertion);
             // The document of the first signed assertion is kept so that later signing or checking
             // works on the same XML instance rather than a rebuilt copy.
-            if (assertion.IsSigned() && this.xmlDoc == null)
-              this.xmlDoc = assertion.xmlDoc;
+            if (assertion.IsSigned() && OwnerDocument == null)
+              OwnerDocument = assertion.OwnerDocument;
           }
           else if (EncryptedAssertion.IsValid(childNode))
             choices.Add(new EncryptedAssertion(childNode));
@@ -166,12 +166,12 @@ namespace ComponentPro.Saml2
     {
       // Without a stored document, the XML is rebuilt once and its owner document is cached for
       // later calls.
-      if (this.xmlDoc == null)
+      if (OwnerDocument == null)
       {
         XmlElement xmlElement = GetXml();
-        this.xmlDoc = xmlElement.OwnerDocument;
+        OwnerDocument = xmlElement.OwnerDocument;
       }
-      return new SamlSignedXml(this.xmlDoc);
+      return new SamlSignedXml(OwnerDocument);
     }
 
     /// <summary>
@@ -423,7 +423,7 @@ namespace ComponentPro.Saml2
     public static XmlElement CreateXml(HttpRequestBase httpRequest, string messageFormVariableName, out string relayState)
     {
       // A null field name falls back to "SAMLResponse".
-      XmlElement samlResponse = PostUtil.DecodeSamlForm(httpRequest, messageFormVariableName ?? "SAMLResponse", out relayState);
+      XmlElement samlResponse = PostUtil.GetRequiredSamlMessageFromHttpPost(httpRequest, messageFormVariableName ?? "SAMLResponse", out relayState);
       // The full decoded XML is logged at Verbose level.
       SamlTrace.Log(LogLevel.Verbose, "SAML Response received over HTTP POST: {0}, relayState: {1}", samlResponse.OuterXml, relayState);
       return samlResponse;
@@ -464,7 +464,7 @@ namespace ComponentPro.Saml2
     /// <returns>An <see cref="XmlElement"/> corresponding to the SAML response posted and its RelayState.</returns>
     public static XmlElement CreateXml(HttpRequest httpRequest, string messageFormVariableName, out string relayState)
     {
-      XmlElement samlResponse = PostUtil.DecodeSamlForm(httpRequest, messageFormVariableName ?? "SAMLResponse", out relayState);
+      XmlElement samlResponse = PostUtil.GetRequiredSamlMessageFromHttpPost(httpRequest, messageFormVariableName ?? "SAMLResponse", out relayState);
       SamlTrace.Log(LogLevel.Verbose, "SAML Response received over HTTP POST: {0}, relayState: {1}", samlResponse.OuterXml, relayState);
       return samlResponse;
     }
@@ -707,16 +707,16 @@ namespace ComponentPro.Saml2
     /// <param name="xmlHeader">An XML header to add to the SAML response message.</param>
     public static void SendHttpPost(XmlElement samlMessage, Stream output, string messageFormVariableName, string targetUrl, string relayState, string xmlHeader)
     {
-      var writer = new HtmlPostResponseWriter();
+      var writer = new BindingDocument();
       writer.ActionUrl = targetUrl;
 
       // A null header joins as empty. The header and XML are encoded as UTF-8 and then Base64 for
       // the hidden form field.
-      writer.AddHiddenField(messageFormVariableName, Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlHeader + samlMessage.OuterXml)));
+      writer.AddHiddenControl(messageFormVariableName, Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlHeader + samlMessage.OuterXml)));
 
       // An empty relay state is still posted as a field, and only null omits it.
       if (relayState != null)
-        writer.AddHiddenField("RelayState", relayState);
+        writer.AddHiddenControl("RelayState", relayState);
 
       // The HTML form is written straight to the stream, which is not closed here.
       writer.Write(output);

@@ -123,7 +123,7 @@ namespace ComponentPro.Saml2
 
                 var element = (XmlElement) node;
 
-                if (IsSignature(element))  m_signature = element;
+                if (IsSignatureElement(element))  SignatureXmlElement = element;
                 else if (Issuer.IsValid(element)) m_issuer = new Issuer(element);
                 else if (Extensions.IsValid(element))  m_extensions = new Extensions(element);
             }
@@ -158,8 +158,8 @@ namespace ComponentPro.Saml2
             if (m_issuer != null)
                 xmlElement.AppendChild(m_issuer.GetXml(xmlElement.OwnerDocument));
 
-            if (m_signature != null)
-                xmlElement.AppendChild(xmlElement.OwnerDocument.ImportNode(m_signature, true));
+            if (SignatureXmlElement != null)
+                xmlElement.AppendChild(xmlElement.OwnerDocument.ImportNode(SignatureXmlElement, true));
 
             if (m_extensions != null)
                 xmlElement.AppendChild(m_extensions.GetXml(xmlElement.OwnerDocument));

@@ -29,7 +29,7 @@ namespace ComponentPro.Saml2
 
             string query = sb.ToString();
             XmlElement idElement = (XmlElement)doc.SelectSingleNode(query);
-            if (idElement == null) Core.Trace("AssertionSignedXml ID '{0}' is not present", id);
+            if (idElement == null) ComponentPro.Saml.Util.Write("AssertionSignedXml ID '{0}' is not present", id);
 
             return idElement;
         }

@@ -106,6 +106,12 @@ namespace ComponentPro.Licensing.Saml
             }
         }
 
+        // The names under which the SAML classes call the check.
+        internal static void Verify(string name) { CheckLicense(name); }
+        internal static void Initialize(string name) { CheckLicense(name); }
+        internal static void Validate(string name) { CheckLicense(name); }
+        internal static void ValidateEdition(string name) { CheckLicense(name); }
+
         private static int licenseCheckResult = -1;
 
         // Placeholder key bytes.

@@ -129,7 +129,7 @@ namespace ComponentPro.Saml1.Binding
 			}
 
 			byte[] artType = new byte[] {artifact[0], artifact[1]};
-			if (!Arrays.AreEqual(artType, SamlTypeCode))
+			if (!Utility.AreEqual(artType, SamlTypeCode))
 			{
 				throw new ArgumentException(Resources.A0075, "artifact");
 			}

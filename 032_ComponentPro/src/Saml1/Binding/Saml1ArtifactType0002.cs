@@ -126,7 +126,7 @@ namespace ComponentPro.Saml1.Binding
             // Parse does no length check. Under 22 bytes, Array.Copy or the negative array size
             // throws instead of an ArgumentException.
             byte[] typeCode = new byte[] { artifact[0], artifact[1] };
-			if (!Arrays.AreEqual(typeCode, SamlTypeCode))
+			if (!Utility.AreEqual(typeCode, SamlTypeCode))
 			{
 				throw new ArgumentException(Resources.A0075, "artifact");
 			}

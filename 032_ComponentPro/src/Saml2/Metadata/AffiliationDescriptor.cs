@@ -48,7 +48,7 @@ namespace ComponentPro.Saml2.Metadata
             id = xmlElement.GetAttributeValue("ID");
             // A missing validUntil falls back to the same MaxValue sentinel that GetXml treats as
             // absent.
-            validUntil = xmlElement.GetAttribute("validUntil", DateTime.MaxValue);
+            validUntil = xmlElement.GetDateTimeAttrib("validUntil", DateTime.MaxValue);
             // When the attribute is missing, cacheDuration stays null, and GetXml then omits it.
             if (xmlElement.HasAttribute("cacheDuration"))
             {
@@ -65,10 +65,10 @@ namespace ComponentPro.Saml2.Metadata
                 XmlElement xmlChildElement = (XmlElement)childNode;
                 // The signature test must come before the namespace filter below. A ds:Signature
                 // element is in the XML Signature namespace and would otherwise be skipped.
-                if (SignableSamlObject.IsSignature(xmlChildElement))
+                if (SignableSamlObject.IsSignatureElement(xmlChildElement))
                 {
                     // If several signatures are present, only the last one is kept.
-                    signatureElement = xmlChildElement;
+                    SignatureXmlElement = xmlChildElement;
                     continue;
                 }
 
@@ -208,13 +208,13 @@ namespace ComponentPro.Saml2.Metadata
         {
             // Signing needs an owning document. If none exists yet, the descriptor is serialized
             // first and the signature is built over that new document.
-            if (xmlDocument == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = GetXml();
-                xmlDocument = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
 
-            return new SamlSignedXml(xmlDocument);
+            return new SamlSignedXml(OwnerDocument);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace ComponentPro.Saml2.Metadata
 		// Summary:
 		//     Default constructor of ContactType class.
 		protected ContactType()
-			: base((XmlDocument)null)
+			: base((XmlElement)null)
 		{
 		}
 

@@ -20,7 +20,7 @@ namespace ComponentPro.Saml2.Metadata
 		// Summary:
 		//     Default constructor of Endpoint class.
 		protected Endpoint()
-			: base((XmlDocument)null)
+			: base((XmlElement)null)
 		{
 		}
 
@@ -62,7 +62,7 @@ namespace ComponentPro.Saml2.Metadata
 		//     The class is used to construct an SAML 2.0 metadata endpoint element. The SAML
 		//     2.0 metadata endpoint is defined in OASIS SAML 2.0 metadata specification.
 		protected Endpoint(string binding, string location, string responseLocation)
-			: base((XmlDocument)null)
+			: base((XmlElement)null)
 		{
 			_binding = binding;
 			_location = location;

@@ -36,7 +36,7 @@ namespace ComponentPro.Saml2.Metadata
 		//     metadata specification. The class is used to construct an entities descriptor
 		//     element.
 		public EntitiesDescriptor()
-			: base((XmlDocument)null)
+			: base((XmlElement)null)
 		{
 			// DateTime.MaxValue is the "no expiry" sentinel. GetXml leaves validUntil out while it
 			// holds this value.
@@ -87,9 +87,9 @@ namespace ComponentPro.Saml2.Metadata
 				XmlElement xmlElement2 = (XmlElement)childNode;
 				// The signature is checked first and kept as the raw element, so it can be
 				// re-emitted unchanged.
-				if (SignableSamlObject.IsValidSignableObject(xmlElement2))
+				if (SignableSamlObject.IsSignatureElement(xmlElement2))
 				{
-					_signatureElement = xmlElement2;
+					SignatureXmlElement = xmlElement2;
 				}
 				else if (Extensions.IsValid(xmlElement2))
 				{
@@ -126,12 +126,12 @@ namespace ComponentPro.Saml2.Metadata
 		{
 			// The XML is built once and the document is cached, so signing and later output work
 			// on the same document.
-			if (_xmlDocument == null)
+			if (OwnerDocument == null)
 			{
 				XmlElement xml = GetXml();
-				_xmlDocument = xml.OwnerDocument;
+				OwnerDocument = xml.OwnerDocument;
 			}
-			return new EntitiesDescriptorSignedXml(_xmlDocument);
+			return new EntitiesDescriptorSignedXml(OwnerDocument);
 		}
 
 		// Summary:

@@ -44,7 +44,7 @@ namespace ComponentPro.Saml2.Metadata
 		private IList<SpSsoDescriptor> _spSsoDescriptors = new List<SpSsoDescriptor>();
 
 		public EntityDescriptor()
-			: base((XmlDocument)null)
+			: base((XmlElement)null)
 		{
 			// MaxValue marks validUntil as not set, and GetXml leaves it out in that case.
 			_validUntil = DateTime.MaxValue;
@@ -68,14 +68,14 @@ namespace ComponentPro.Saml2.Metadata
 		{
 			// The XML is built once and the owner document is cached, so signing and later output
 			// share the same document.
-			if (_xmlDocument == null)
+			if (OwnerDocument == null)
 			{
 				XmlElement xml = GetXml();
-				_xmlDocument = xml.OwnerDocument;
+				OwnerDocument = xml.OwnerDocument;
 			}
 			// This uses the same signed-XML type as EntitiesDescriptor, so both kinds of
 			// descriptor sign with the "md" and "ds" prefixes.
-			return new EntitiesDescriptorSignedXml(_xmlDocument);
+			return new EntitiesDescriptorSignedXml(OwnerDocument);
 		}
 
 		// Summary:
@@ -116,9 +116,9 @@ namespace ComponentPro.Saml2.Metadata
 				XmlElement xmlElement2 = (XmlElement)childNode;
 				// The signature is tested first and kept as the raw element, so it can be
 				// re-emitted unchanged.
-				if (SignableSamlObject.IsValidSignableObject(xmlElement2))
+				if (SignableSamlObject.IsSignatureElement(xmlElement2))
 				{
-					_signatureElement = xmlElement2;
+					SignatureXmlElement = xmlElement2;
 				}
 				else if (Extensions.IsValid(xmlElement2))
 				{

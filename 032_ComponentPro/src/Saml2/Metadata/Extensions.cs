@@ -18,7 +18,7 @@ namespace ComponentPro.Saml2.Metadata
 		// Summary:
 		//     Default constructor of Extensions class.
 		public Extensions()
-			: base((XmlDocument)null)
+			: base((XmlElement)null)
 		{
 		}
 

@@ -123,7 +123,7 @@ namespace ComponentPro.Saml2.Binding
 			byte[] typeCode;
 			typeCode = new byte[] { artifact[0], artifact[1] };
 					
-			if (ArrayHelper.AreEqual(typeCode, artifactType))
+			if (Utility.AreEqual(typeCode, artifactType))
 			{
 				throw new ArgumentException("Illegal artifact type code");
 			}
@@ -225,14 +225,14 @@ namespace ComponentPro.Saml2.Binding
 		/// <remarks>This method is used from an HTTP handler that processes SAML requests in an IdentityProvider</remarks>
 		public void SendHttpPost(Stream outputStream, string assertionConsumerServiceUrl, string relayState)
 		{
-			var httpPost = new HttpPostWriter();
+			var httpPost = new BindingDocument();
 			httpPost.ActionUrl = assertionConsumerServiceUrl;
 			// SAMLart carries the string form from ToString. RelayState is added only when it is
 			// non-null, so an empty string is still sent.
-			httpPost.AddFormValue("SAMLart", ToString());
+			httpPost.AddHiddenControl("SAMLart", ToString());
 			if (relayState != null)
 			{
-				httpPost.AddFormValue("RelayState", relayState);
+				httpPost.AddHiddenControl("RelayState", relayState);
 			}
 			httpPost.Write(outputStream);
 		}

@@ -31,15 +31,15 @@ namespace ComponentPro.Saml2.Metadata
             // The signed-XML object needs an owner document. When none is set yet, the document of
             // a freshly built element is used. GetXml(XmlDocument) on this class throws, so only a
             // derived class that overrides it can reach this branch.
-            if (_document == null)
+            if (OwnerDocument == null)
             {
                 XmlElement element = GetXml();
-                this._document = element.OwnerDocument;
+                OwnerDocument = element.OwnerDocument;
             }
 
             // The same SignedXml subclass is used here as in the static Sign and Validate helpers,
             // so ID lookup behaves the same on both paths.
-            return new SignedXmlWithIdForPostBinding(_document);
+            return new SignedXmlWithIdForPostBinding(OwnerDocument);
         }
 
         /// <summary>
@@ -70,9 +70,9 @@ namespace ComponentPro.Saml2.Metadata
                 if ( xmlNode is XmlElement )
                 {
                     XmlElement candidateSigniture = ( XmlElement ) xmlNode;
-                    if ( SignableSamlObject.IsSignature( candidateSigniture ) )
+                    if ( SignableSamlObject.IsSignatureElement( candidateSigniture ) )
                     {
-                        this._signature = candidateSigniture;
+                        SignatureXmlElement = candidateSigniture;
                     }
                 }
             }

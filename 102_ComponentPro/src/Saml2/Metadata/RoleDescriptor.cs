@@ -27,12 +27,12 @@ namespace ComponentPro.Saml2.Metadata
         /// </summary>
         protected override PrefixSignedXml CreateSignedXml()
         {
-            if (base.DocumentInternal == null)
+            if (OwnerDocument == null)
             {
                 XmlElement xmlElement = GetXml();
-                base.DocumentInternal = xmlElement.OwnerDocument;
+                OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new Saml2PrefixSignedXml(DocumentInternal);
+            return new Saml2PrefixSignedXml(OwnerDocument);
         }
 
         /// <summary>
@@ -61,16 +61,16 @@ namespace ComponentPro.Saml2.Metadata
 
             // A missing validUntil reads as DateTime.MaxValue, the same "no limit" marker used on
             // output.
-            _validUntil = XmlElementHelper.GetAttributeDateTime(xmlElement, "validUntil", DateTime.MaxValue);
+            _validUntil = XmlUtil.GetAttributeDateTime(xmlElement, "validUntil", DateTime.MaxValue);
 
             if (xmlElement.HasAttribute("cacheDuration"))
             {
                 _cacheDuration = new Duration(xmlElement.GetAttribute("cacheDuration").Trim());
             }
 
-            _protocolSupportEnumeration = XmlElementHelper.GetAttributeText(xmlElement, "protocolSupportEnumeration");
+            _protocolSupportEnumeration = XmlUtil.GetAttributeText(xmlElement, "protocolSupportEnumeration");
 
-            _errorUrl = XmlElementHelper.GetAttributeText(xmlElement, "errorURL");
+            _errorUrl = XmlUtil.GetAttributeText(xmlElement, "errorURL");
 
             // Children that match none of the checks are skipped here; subclasses read their own
             // children from the same element. A repeated Extensions, Organization or Signature
@@ -80,9 +80,9 @@ namespace ComponentPro.Saml2.Metadata
                 if (xmlNode is XmlElement)
                 {
                     XmlElement xmlChildElement = (XmlElement)xmlNode;
-                    if (SignableSamlObject.IsSignature(xmlChildElement))
+                    if (SignableSamlObject.IsSignatureElement(xmlChildElement))
                     {
-                        SignatureElement = xmlChildElement;
+                        SignatureXmlElement = xmlChildElement;
                     }
                     else if (Extensions.IsValid(xmlChildElement))
                     {

@@ -69,7 +69,7 @@ namespace ComponentPro.Saml2.Metadata
       var xmlElement = xmlDocument.CreateElement("md", "ServiceDescription", "urn:oasis:names:tc:SAML:2.0:metadata");
       // The description must be set first. After the parameterless constructor, desc is null and
       // this line throws.
-      desc.UpdateXml(xmlElement);
+      desc.WriteXmlTo(xmlElement);
       return xmlElement;
     }
 

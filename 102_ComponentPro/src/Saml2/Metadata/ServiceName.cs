@@ -69,7 +69,7 @@ namespace ComponentPro.Saml2.Metadata
     {
       var xmlElement = xmlDocument.CreateElement("md", "ServiceName", "urn:oasis:names:tc:SAML:2.0:metadata");
       // Name must be set before calling this. A null name throws here.
-      name.UpdateXml(xmlElement);
+      name.WriteXmlTo(xmlElement);
       return xmlElement;
     }
 
