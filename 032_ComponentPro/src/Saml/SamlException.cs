@@ -1729,7 +1729,7 @@ namespace ComponentPro.Saml {
                 case SamlExceptionStatus.InternalError:
                     message =
                         String.Format(null,
-                                      "Internal error: {0}",
+                                      "Internal error.",
                                       parameters);
                     break;
 

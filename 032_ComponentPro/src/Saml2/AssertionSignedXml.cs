@@ -64,7 +64,7 @@ namespace ComponentPro.Saml2
             // The id is inserted directly into the XPath text, which is why ids containing a quote
             // are rejected above.
             xpathExpression.AppendFormat("//*[local-name(.) = '{0}' and namespace-uri(.) = '{1}' and @{2}='{3}']",
-                "AssertionSignedXml", "urn:oasis:names:tc:SAML:2.0:assertion", "ID", id);
+                "Assertion", "urn:oasis:names:tc:SAML:2.0:assertion", "ID", id);
 
             string xpath = xpathExpression.ToString();
 

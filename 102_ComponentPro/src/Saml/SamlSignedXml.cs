@@ -38,7 +38,8 @@ namespace ComponentPro.Saml
                 return null;
             }
             StringBuilder xpathBuilder = new StringBuilder();
-            xpathBuilder.AppendFormat("//*[local-name(.) = '{0}' and namespace-uri(.) = '{1}' and @{2}='{3}']", "Request", "urn:oasis:names:tc:SAML:1.0:protocol", "RequestID", id);
+            // Any SAML element that carries the id: ID (SAML 2.0), or AssertionID, ResponseID or RequestID (SAML 1.1).
+            xpathBuilder.AppendFormat("//*[@ID='{0}' or @AssertionID='{0}' or @ResponseID='{0}' or @RequestID='{0}']", id);
             string xmlPath = xpathBuilder.ToString();
             XmlNodeList list = xmlDocument.SelectNodes(xmlPath);
             if (list == null || list.Count == 0)

@@ -115,37 +115,51 @@ namespace ComponentPro.Saml
             return Util.CreateCopyOfXmlElement(xmlElement);
         }
 
-        private static XmlElement LoadSignature(XmlElement xmlElement, SignedXml signedXml)
+        private static SignedXml LoadSignature(XmlElement xmlElement, SignedXml signedXml)
         {
             XmlElement signature = GetSignatureElement(xmlElement);
             if (signature == null)
                 throw new SamlException(SamlExceptionStatus.SamlObjectIsNotSigned);
+            return Load(signature, signedXml);
+        }
+
+        /// <summary>
+        /// Loads a signature to check. A signature that stands in a signed element is checked over a copy of that
+        /// element in a document of its own (with the namespaces in scope), as the enveloped-signature transform of
+        /// some runtimes removes the wrong Signature where a document holds several (a signed assertion in a signed
+        /// response).
+        /// </summary>
+        private static SignedXml Load(XmlElement signature, SignedXml signedXml)
+        {
+            XmlElement signed = signature.ParentNode as XmlElement;
+            if (signed != null)
+            {
+                signed = PrepareForSignatureValidation(signed);
+                signedXml = new SignedXmlWithIdResolver(signed.OwnerDocument);
+                signature = GetSignatureElement(signed);
+            }
             signedXml.LoadXml(signature);
-            return signature;
+            return signedXml;
         }
 
         internal static bool ValidateSignature(XmlElement xmlElement, SignedXml signedXml)
         {
-            LoadSignature(xmlElement, signedXml);
-            return CheckSignature(signedXml, null);
+            return CheckSignature(LoadSignature(xmlElement, signedXml), null);
         }
 
         internal static bool ValidateSignature(XmlElement xmlElement, AsymmetricAlgorithm signingKey, SignedXml signedXml)
         {
-            LoadSignature(xmlElement, signedXml);
-            return CheckSignature(signedXml, signingKey);
+            return CheckSignature(LoadSignature(xmlElement, signedXml), signingKey);
         }
 
         internal static bool ValidateSignature(XmlElement xmlElement, X509Certificate2 x509Certificate, SignedXml signedXml)
         {
-            LoadSignature(xmlElement, signedXml);
-            return CheckSignature(signedXml, x509Certificate.PublicKey.Key);
+            return CheckSignature(LoadSignature(xmlElement, signedXml), x509Certificate.PublicKey.Key);
         }
 
         internal static bool ValidateSignature(XmlElement xmlElement, KeyInfo keyInfo, SignedXml signedXml)
         {
-            LoadSignature(xmlElement, signedXml);
-            return CheckSignature(signedXml, GetKey(keyInfo));
+            return CheckSignature(LoadSignature(xmlElement, signedXml), GetKey(keyInfo));
         }
 
         internal static bool ValidateSignature(XmlElement xmlElement, KeyInfoX509Data keyInfoX509Data, SignedXml signedXml)
@@ -159,16 +173,14 @@ namespace ComponentPro.Saml
         {
             if (signatureElement == null)
                 throw new SamlException(SamlExceptionStatus.SamlObjectIsNotSigned);
-            signedXml.LoadXml(signatureElement);
-            return CheckSignature(signedXml, null);
+            return CheckSignature(Load(signatureElement, signedXml), null);
         }
 
         internal static bool VerifySignature(XmlElement signatureElement, AsymmetricAlgorithm signingKey, SignedXml signedXml)
         {
             if (signatureElement == null)
                 throw new SamlException(SamlExceptionStatus.SamlObjectIsNotSigned);
-            signedXml.LoadXml(signatureElement);
-            return CheckSignature(signedXml, signingKey);
+            return CheckSignature(Load(signatureElement, signedXml), signingKey);
         }
 
         internal static bool VerifySignature(XmlElement signatureElement, X509Certificate2 x509Certificate, SignedXml signedXml)
