@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
 using System.Xml;
 using ComponentPro;
 using ComponentPro.Saml;
@@ -55,6 +56,7 @@ namespace SamlExample
                 case "authn": ok = AuthnRequestJob(); break;
                 case "response": ok = ResponseJob(); break;
                 case "logout": ok = LogoutJob(); break;
+                case "encrypt": ok = EncryptJob(); break;
                 case "write-signed": File.WriteAllText(args[a + 1], BuildSignedResponse().OuterXml); ok = true; break;
                 default:
                     Console.Error.WriteLine("unknown job " + args[a]);
@@ -188,6 +190,55 @@ namespace SamlExample
                 & Check("response signature valid", parsedResponse.Validate(IdpCertificate))
                 & Check("response answers the request", parsedResponse.InResponseTo == request.Id && parsedResponse.IsSuccess())
                 & Check("tampered request rejected", !new LogoutRequest(Load(xml.Replace("_session1", "_session2"))).Validate(SpCertificate));
+        }
+
+        static bool EncryptJob()
+        {
+            // The IdP encrypts for the SP's certificate (RSA-OAEP key transport, AES-256 content); the SP decrypts
+            // with its private key.
+            EncryptionMethod keyEncryption = new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl);
+            EncryptionMethod dataEncryption = new EncryptionMethod(EncryptedXml.XmlEncAES256Url);
+            Assertion assertion = BuildAssertion("_request1");
+            assertion.Sign(IdpCertificate);
+            EncryptedAssertion encryptedAssertion = new EncryptedAssertion(assertion, SpCertificate, keyEncryption, dataEncryption);
+
+            Response response = new Response();
+            response.Issuer = new Issuer("http://idp.saml.test");
+            response.Status = new Status("urn:oasis:names:tc:SAML:2.0:status:Success", null);
+            response.Assertions.Add(encryptedAssertion);
+            string xml = response.GetXml().OuterXml;
+            Console.WriteLine(xml);
+            bool ok = Check("assertion hidden", xml.IndexOf("alice@saml.test", StringComparison.Ordinal) < 0);
+
+            Response parsed = new Response(Load(xml));
+            Assertion decrypted = parsed.GetEncryptedAssertion().Decrypt(SpCertificate, keyEncryption, dataEncryption);
+            ok &= Check("assertion decrypted", decrypted.Subject.NameId.NameIdentifier == "alice@saml.test")
+                & Check("decrypted assertion signature valid", decrypted.Validate(IdpCertificate));
+
+            ComponentPro.Saml2.Attribute attribute = new ComponentPro.Saml2.Attribute("secret", null, null, "42");
+            EncryptedAttribute encryptedAttribute = new EncryptedAttribute(attribute, SpCertificate, keyEncryption, dataEncryption);
+            EncryptedAttribute parsedAttribute = new EncryptedAttribute(Load(encryptedAttribute.GetXml().OuterXml));
+            ComponentPro.Saml2.Attribute decryptedAttribute = parsedAttribute.Decrypt(SpCertificate, keyEncryption, dataEncryption);
+            ok &= Check("attribute decrypted", decryptedAttribute.Name == "secret" && decryptedAttribute.Values[0].ToString() == "42");
+
+            EncryptedId encryptedId = new EncryptedId(new NameId("bob@saml.test"), SpCertificate, keyEncryption, dataEncryption);
+            EncryptedId parsedId = new EncryptedId(Load(encryptedId.GetXml().OuterXml));
+            ok &= Check("name ID decrypted", parsedId.Decrypt(SpCertificate, keyEncryption, dataEncryption).NameIdentifier == "bob@saml.test");
+
+            NewEncryptedId newId = new NewEncryptedId(new NameId("carol@saml.test"), SpCertificate, keyEncryption, dataEncryption);
+            NewEncryptedId parsedNewId = new NewEncryptedId(Load(newId.GetXml().OuterXml));
+            ok &= Check("new ID decrypted", parsedNewId.Decrypt(SpCertificate, keyEncryption, dataEncryption).NameIdentifier == "carol@saml.test");
+
+            try
+            {
+                parsed.GetEncryptedAssertion().Decrypt(IdpCertificate, keyEncryption, dataEncryption);
+                ok &= Check("wrong key refused", false);
+            }
+            catch (SamlException)
+            {
+                ok &= Check("wrong key refused", true);
+            }
+            return ok;
         }
 
         internal static XmlElement Load(string xml)
