@@ -57,6 +57,8 @@ namespace SamlExample
                 case "response": ok = ResponseJob(); break;
                 case "logout": ok = LogoutJob(); break;
                 case "encrypt": ok = EncryptJob(); break;
+                case "redirect": ok = RedirectJob(); break;
+                case "post": ok = PostJob(); break;
                 case "write-signed": File.WriteAllText(args[a + 1], BuildSignedResponse().OuterXml); ok = true; break;
                 default:
                     Console.Error.WriteLine("unknown job " + args[a]);
