@@ -116,12 +116,17 @@ namespace SamlExample
 
         public string Body
         {
-            get { Output.Flush(); return Encoding.UTF8.GetString(output.ToArray()); }
+            get { return Encoding.UTF8.GetString(BodyBytes); }
         }
 
         public byte[] BodyBytes
         {
-            get { Output.Flush(); return output.ToArray(); }
+            get
+            {
+                if (writer != null && output.CanWrite)
+                    writer.Flush();
+                return output.ToArray();
+            }
         }
     }
 
