@@ -60,6 +60,7 @@ namespace SamlExample
                 case "redirect": ok = RedirectJob(); break;
                 case "post": ok = PostJob(); break;
                 case "artifact": ok = ArtifactJob(); break;
+                case "metadata": ok = MetadataJob(); break;
                 case "write-signed": File.WriteAllText(args[a + 1], BuildSignedResponse().OuterXml); ok = true; break;
                 default:
                     Console.Error.WriteLine("unknown job " + args[a]);
