@@ -61,6 +61,7 @@ namespace SamlExample
                 case "post": ok = PostJob(); break;
                 case "artifact": ok = ArtifactJob(); break;
                 case "metadata": ok = MetadataJob(); break;
+                case "saml11": ok = Saml11Job(); break;
                 case "write-signed": File.WriteAllText(args[a + 1], BuildSignedResponse().OuterXml); ok = true; break;
                 default:
                     Console.Error.WriteLine("unknown job " + args[a]);

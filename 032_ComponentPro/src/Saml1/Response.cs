@@ -191,7 +191,7 @@ namespace ComponentPro.Saml1
             {
                 // Deep import, so the stored signature is copied into this document and the
                 // element it came from is left in place.
-                tempXmlElement.AppendChild(OwnerDocument.ImportNode(SignatureXmlElement, true));
+                tempXmlElement.AppendChild(xmlDocument.ImportNode(SignatureXmlElement, true));
             }
 
             return tempXmlElement;

@@ -1117,7 +1117,7 @@ namespace ComponentPro.Saml1
             {
                 // ImportNode with deep = true copies the stored signature into the target
                 // document. m_signature itself is never moved or changed.
-                tempElement.AppendChild(OwnerDocument.ImportNode(SignatureXmlElement, true));
+                tempElement.AppendChild(xmlDocument.ImportNode(SignatureXmlElement, true));
             }
 
             return tempElement;
