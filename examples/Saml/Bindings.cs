@@ -9,18 +9,6 @@ namespace SamlExample
 {
     static partial class Program
     {
-        /// <summary>
-        /// Reads the auto-post form a POST binding writes, as a browser would: its action and hidden fields.
-        /// </summary>
-        internal static NameValueCollection ReadForm(string html, out string action)
-        {
-            action = HttpUtility.HtmlDecode(Regex.Match(html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
-            NameValueCollection fields = new NameValueCollection();
-            foreach (Match m in Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\""))
-                fields.Add(HttpUtility.HtmlDecode(m.Groups[1].Value), HttpUtility.HtmlDecode(m.Groups[2].Value));
-            return fields;
-        }
-
         static AuthnRequest NewAuthnRequest()
         {
             AuthnRequest request = new AuthnRequest();
@@ -74,7 +62,7 @@ namespace SamlExample
             request.Sign(SpCertificate);
             request.SendHttpPost(spResponse, "http://127.0.0.1:16180/idp/sso", "state-1");
             string action;
-            NameValueCollection fields = ReadForm(spResponse.Body, out action);
+            NameValueCollection fields = HtmlForm.Read(spResponse.Body, out action);
             Console.WriteLine(spResponse.Body);
             AuthnRequest received = AuthnRequest.CreateFromHttpPost(MemoryRequest.Post(action, fields));
             bool ok = Check("form posts to the IdP", action == "http://127.0.0.1:16180/idp/sso" && spResponse.Body.Contains("onload=\"document.forms.theform.submit()\""))
@@ -84,7 +72,7 @@ namespace SamlExample
             MemoryResponse idpResponse = new MemoryResponse();
             Response response = new Response(BuildSignedResponse());
             response.SendHttpPost(idpResponse, "http://127.0.0.1:16180/sp/acs", "state-1");
-            fields = ReadForm(idpResponse.Body, out action);
+            fields = HtmlForm.Read(idpResponse.Body, out action);
             Response back = Response.Create(MemoryRequest.Post(action, fields));
             ok &= Check("response received", back.RelayState == "state-1" && back.Validate(IdpCertificate)
                 && back.GetAssertion().Subject.NameId.NameIdentifier == "alice@saml.test");

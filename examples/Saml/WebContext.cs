@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using System.Web.SessionState;
@@ -275,5 +276,21 @@ namespace SamlExample
         {
             listener.Close();
         }
+    }
+
+    static class HtmlForm
+    {
+        /// <summary>
+        /// Reads the auto-post form a POST binding writes, as a browser would: its action and hidden fields.
+        /// </summary>
+        public static NameValueCollection Read(string html, out string action)
+        {
+            action = HttpUtility.HtmlDecode(Regex.Match(html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            NameValueCollection fields = new NameValueCollection();
+            foreach (Match m in Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\""))
+                fields.Add(HttpUtility.HtmlDecode(m.Groups[1].Value), HttpUtility.HtmlDecode(m.Groups[2].Value));
+            return fields;
+        }
+
     }
 }
