@@ -48,7 +48,7 @@ namespace ComponentPro.Saml
       string attribute = node.GetAttribute(attributeName);
       if (string.IsNullOrEmpty(attribute))
       {
-        throw new SamlException(SamlExceptionStatus.SamlParseAttributeNotFound, attributeName);
+        throw new SamlException(SamlExceptionStatus.XmlAttributeIsMissing, attributeName);
       }
       return attribute;
     }
@@ -65,7 +65,7 @@ namespace ComponentPro.Saml
       {
         return defaultValue;
       }
-      return SamlUtil.ToBoolean(attributeName, attribute);
+      return SamlUtil.ToBoolean(attribute, attributeName);
     }
 
     /// <summary>Returns the attribute value of the XML element or the default value if the attribute value is null or empty.</summary>
@@ -107,11 +107,11 @@ namespace ComponentPro.Saml
     {
       if (xmlElement.NamespaceURI != namespaceUri)
       {
-        throw new SamlException(SamlExceptionStatus.SamlNamespaceNotExpected, xmlElement.LocalName, xmlElement.NamespaceURI);
+        throw new SamlException(SamlExceptionStatus.XmlInvalidNamespace, xmlElement.LocalName, xmlElement.NamespaceURI);
       }
       if (xmlElement.LocalName != localName)
       {
-        throw new SamlException(SamlExceptionStatus.SamlTagNameNotExpected, xmlElement.LocalName, localName);
+        throw new SamlException(SamlExceptionStatus.XmlElementUnexpected, xmlElement.LocalName, localName);
       }
     }
 
@@ -136,7 +136,7 @@ namespace ComponentPro.Saml
       XmlElement node = FindChildNode(parentNode, localName, namespaceUri);
       if (node == null)
       {
-        throw new SamlException(SamlExceptionStatus.SamlTagNameNotFound, localName);
+        throw new SamlException(SamlExceptionStatus.XmlElementIsMissing, localName);
       }
       return node;
     }

@@ -1,7 +1,5 @@
-using ComponentPro.Saml2.Schema.Metadata;
-using ComponentPro.Saml2.EasySaml.StartupProcess;
 using ComponentPro.Saml2.EasySaml.Configuration;
-using Microsoft.AspNetCore.Http;
+using HttpContext = System.Web.HttpContextBase;
 using System;
 
 

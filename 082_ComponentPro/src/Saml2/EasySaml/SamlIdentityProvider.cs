@@ -2,15 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
-using Microsoft.AspNetCore.Http;
 using ComponentPro.Saml;
-using ComponentPro.Saml.Assertion;
 using ComponentPro.Saml.Binding;
-using ComponentPro.Saml.Protocol;
 using ComponentPro.Saml2.EasySaml.Configuration;
 using ComponentPro.Saml.Diagnostics;
-using Attribute = ComponentPro.Saml.Assertion.Attribute;
-using Subject = ComponentPro.Saml.Assertion.Subject;
+using Attribute = ComponentPro.Saml2.Attribute;
+using Subject = ComponentPro.Saml2.Subject;
+// The identity provider runs on System.Web, through the HttpContextBase family.
+using HttpContext = System.Web.HttpContextBase;
+using HttpRequest = System.Web.HttpRequestBase;
+using HttpResponse = System.Web.HttpResponseBase;
 
 namespace ComponentPro.Saml2.EasySaml
 {
@@ -26,12 +27,12 @@ namespace ComponentPro.Saml2.EasySaml
 		{
 		}
 
-		internal override ProviderSession ProviderSessionState
+		internal override LocalSessionState ProviderSessionState
 		{
 			get { return this.IdentityProviderSession; }
 		}
 
-		internal IdentityProviderSession IdentityProviderSession
+		internal IdentityProviderSessionState IdentityProviderSession
 		{
 			get { return this.identityProviderSession; }
 		}
@@ -40,7 +41,7 @@ namespace ComponentPro.Saml2.EasySaml
 
 		#region Private and protected methods and properties
 
-		private IdentityProviderSession identityProviderSession;
+		private IdentityProviderSessionState identityProviderSession;
 		private IList<X509Certificate2> partnerProviderEncryptionCertificates;
 
 		private void LoadSessionState(HttpContext httpContext)
@@ -48,12 +49,12 @@ namespace ComponentPro.Saml2.EasySaml
 			this.identityProviderSession = null;
 			if (this.Manager.Session != null)
 			{
-				this.identityProviderSession = this.Manager.Session.Load<IdentityProviderSession>(httpContext);
+				this.identityProviderSession = this.Manager.Session.Load<IdentityProviderSessionState>(httpContext);
 			}
 
 			if (this.identityProviderSession == null)
 			{
-				this.identityProviderSession = new IdentityProviderSession();
+				this.identityProviderSession = new IdentityProviderSessionState();
 			}
 		}
 
@@ -70,7 +71,7 @@ namespace ComponentPro.Saml2.EasySaml
 				return;
 			}
 
-			sessionManager.Save<IdentityProviderSession>(httpContext, this.IdentityProviderSession);
+			sessionManager.Save<IdentityProviderSessionState>(httpContext, this.IdentityProviderSession);
 		}
 
 		private void TracePoint(HttpContext httpContext)
@@ -87,7 +88,7 @@ namespace ComponentPro.Saml2.EasySaml
 				sessionID = sessionManager.GetId(httpContext);
 			}
 
-			this.IdentityProviderSession.TracePoint(sessionID);
+			this.IdentityProviderSession.Log(sessionID);
 		}
 
 		private void SendMessage(HttpResponse httpResponse, Response samlResponse, string relayState, string binding, string assertionConsumerServiceUrl)
@@ -121,7 +122,7 @@ namespace ComponentPro.Saml2.EasySaml
 			subjectConfirmationData.NotOnOrAfter = DateTime.UtcNow.Add(this.Config.Partner.AssertionLifeTime);
 			subjectConfirmationData.Recipient = GetAssertionConsumerServiceUrl(assertionConsumerServiceUrl);
 			if (this.IdentityProviderSession.PendingResponseState != null
-				&& this.IdentityProviderSession.PendingResponseState.Action == ProviderActions.SendSsoResponse)
+				&& this.IdentityProviderSession.PendingResponseState.Action == SSOAction.SingleSignOn)
 			{
 				subjectConfirmationData.InResponseTo = this.IdentityProviderSession.PendingResponseState.InResponseTo;
 			}
@@ -204,13 +205,42 @@ namespace ComponentPro.Saml2.EasySaml
 			return assertion;
 		}
 
+		/// <summary>
+		/// Called with each assertion the identity provider builds, before it is signed; a derived provider adds
+		/// its own content here.
+		/// </summary>
+		protected virtual void AddResponseHeaders(Assertion assertion)
+		{
+		}
+
+		/// <summary>
+		/// An attribute value as the assertion carries it: XML text as an element, anything else as a string.
+		/// </summary>
+		private static object GetXmlValue(string attributeValue)
+		{
+			if (attributeValue != null && attributeValue.TrimStart().StartsWith("<", StringComparison.Ordinal))
+			{
+				try
+				{
+					XmlDocument document = new XmlDocument();
+					document.LoadXml(attributeValue);
+					return document.DocumentElement;
+				}
+				catch (XmlException)
+				{
+				}
+			}
+
+			return attributeValue;
+		}
+
 		private Response CreateSamlResponse(
 			string userName, Attribute[] attributes, Status status, string assertionConsumerServiceUrl)
 		{
 			assertionConsumerServiceUrl = GetAssertionConsumerServiceUrl(assertionConsumerServiceUrl);
 			Response samlResponse = new Response();
 			if (this.IdentityProviderSession.PendingResponseState != null
-				&& this.IdentityProviderSession.PendingResponseState.Action == ProviderActions.SendSsoResponse)
+				&& this.IdentityProviderSession.PendingResponseState.Action == SSOAction.SingleSignOn)
 			{
 				samlResponse.InResponseTo = this.IdentityProviderSession.PendingResponseState.InResponseTo;
 			}
@@ -296,7 +326,7 @@ namespace ComponentPro.Saml2.EasySaml
 				}
 				else
 				{
-					dataType = XmlUtil.GetXmlDataType("string");
+					dataType = ComponentPro.Saml.Xml.Schema.SamlSchemaType.CreateQualifiedName("string");
 				}
 
 				Attribute attr = new Attribute(attributeName, null, null, dataType, data);
@@ -317,7 +347,7 @@ namespace ComponentPro.Saml2.EasySaml
 				this.partnerProviderEncryptionCertificates = new List<X509Certificate2>();
 				foreach (CertificateInfo certInfo in Config.Partner.PartnerEncryptionCertificates)
 				{
-					this.partnerProviderEncryptionCertificates.Add(Manager.GetCertificate(certInfo));
+					this.partnerProviderEncryptionCertificates.Add(Manager.LoadCertificate(certInfo));
 				}
 			}
 
@@ -350,7 +380,7 @@ namespace ComponentPro.Saml2.EasySaml
 			this.LoadSessionState(httpContext);
 			this.TracePoint(httpContext);
 
-			IdentityProviderSession idpSession = this.IdentityProviderSession;
+			IdentityProviderSessionState idpSession = this.IdentityProviderSession;
 
 			// no session participants
 			if (!this.HasOutboundLogoutAllowed())
@@ -490,7 +520,7 @@ namespace ComponentPro.Saml2.EasySaml
 				LogoutRequest request;
 				LogoutResponse response;
 				string signatureAlgorithm, binding;
-				this.ParseInboundMessage(httpRequest, out request, out response, out relayState,
+				this.ReceiveLogoutMessage(httpRequest, out request, out response, out relayState,
 					out signatureAlgorithm, out binding, out isRequest);
 				this.ValidateLogoutMessage(request, response);
 				partnerSp = (isRequest) ? request.Issuer.NameIdentifier : response.Issuer.NameIdentifier;
@@ -505,10 +535,10 @@ namespace ComponentPro.Saml2.EasySaml
 
 					// setting the session state to pending response sending
 					// State.PendingResponseState may have been set in SendLogoutRequest
-					this.IdentityProviderSession.PendingResponseState = new ProviderState(ProviderActions.SendSloResponse,
+					this.IdentityProviderSession.PendingResponseState = new SSOResponsePendingState(SSOAction.Logout,
 						partnerSp, relayState, null, null);
 
-					this.ProcessLogoutRequest(httpRequest, request, signatureAlgorithm, binding, out logoutReason);
+					this.ProcessRequestMessage(httpRequest, request, signatureAlgorithm, binding, out logoutReason);
 
 					// including SendLogutRequest -> SendLogoutResponse -> ReceiveLogoutReponse
 					this.IdentityProviderSession.SLOPendingResponseState = this.IdentityProviderSession.PendingResponseState;
@@ -519,7 +549,7 @@ namespace ComponentPro.Saml2.EasySaml
 				}
 				else
 				{
-					this.ProcessLogoutResponse(httpRequest, response, signatureAlgorithm, binding);
+					this.ProcessResponseMessage(httpRequest, response, signatureAlgorithm, binding);
 					if (this.HasOutboundLogoutAllowed())
 					{
 						this.SendLogoutRequest(httpResponse, relayState);
@@ -605,7 +635,7 @@ namespace ComponentPro.Saml2.EasySaml
 		private bool HasOutboundLogoutAllowed()
 		{
 			bool canLogout = false;
-			foreach (SsoSession ssoSession in this.IdentityProviderSession.SSOSessions.Values)
+			foreach (SSOSessionState ssoSession in this.IdentityProviderSession.SSOSessions.Values)
 			{
 				PartnerServiceProviderConfig partnerConfig = this.GetPartnerConfig(ssoSession.PartnerName);
 				if (!partnerConfig.DisableOutboundLogout)
@@ -621,7 +651,7 @@ namespace ComponentPro.Saml2.EasySaml
 		private string GetFirstBackwardLogoutPartner()
 		{
 			string partner = null;
-			foreach (SsoSession ssoSession in this.IdentityProviderSession.SSOSessions.Values)
+			foreach (SSOSessionState ssoSession in this.IdentityProviderSession.SSOSessions.Values)
 			{
 				PartnerServiceProviderConfig partnerConfig = this.GetPartnerConfig(ssoSession.PartnerName);
 				if (!partnerConfig.DisableOutboundLogout)
@@ -639,8 +669,8 @@ namespace ComponentPro.Saml2.EasySaml
 			string firstLogoutPartner = this.GetFirstBackwardLogoutPartner();
 			this.Config.Partner = this.GetPartnerConfig(firstLogoutPartner);
 
-			LogoutRequest samlRequest = this.CreateLogoutRequest(this.IdentityProviderSession.LogoutReason);
-			this.SendSlo(httpResponse, samlRequest, relayState);
+			LogoutRequest samlRequest = this.CreateLogoutRequestMessage(this.IdentityProviderSession.LogoutReason);
+			this.SendLogoutRequest(httpResponse, samlRequest, relayState);
 			this.IdentityProviderSession.SSOSessions.Remove(Config.Partner.Name);
 		}
 
@@ -650,9 +680,9 @@ namespace ComponentPro.Saml2.EasySaml
 			this.IdentityProviderSession.SLOPendingResponseState = null;
 			this.Config.Partner = this.GetPartnerConfig(this.IdentityProviderSession.PendingResponseState.PartnerName);
 
-			LogoutResponse samlResponse = this.CreateLogoutResponse(null);
+			LogoutResponse samlResponse = this.CreateLogoutResponseMessage(null);
 			string relayState = this.IdentityProviderSession.PendingResponseState.RelayState;
-			this.SendMessage(httpResponse, samlResponse, relayState);
+			this.SendLogoutResponse(httpResponse, samlResponse, relayState);
 		}
 
         #endregion
@@ -1174,8 +1204,8 @@ namespace ComponentPro.Saml2.EasySaml
 			partnerSP = samlRequest.Issuer.NameIdentifier;
 			this.Config.Partner = this.GetPartnerConfig(partnerSP);
 
-			this.IdentityProviderSession.PendingResponseState = new ProviderState(
-				ProviderActions.SendSsoResponse, this.Config.Partner.Name, relayState, null, binding);
+			this.IdentityProviderSession.PendingResponseState = new SSOResponsePendingState(
+				SSOAction.SingleSignOn, this.Config.Partner.Name, relayState, null, binding);
 			this.ProcessAuthnRequest(httpContext.Request, samlRequest, partnerUrl, requestSignatureAlgorithm);
 
 			this.SaveSessionState(httpContext);
@@ -1194,12 +1224,12 @@ namespace ComponentPro.Saml2.EasySaml
 			partnerUrl = null;
 			binding = null;
 			AuthnRequest samlRequest;
-			if (httpRequest.Method == "GET")
+			if (httpRequest.HttpMethod == "GET")
 			{
-				samlRequest = AuthnRequest.CreateFromHttpRedirect(SamlUtil.RawUrl(httpRequest),
+				samlRequest = AuthnRequest.CreateFromHttpRedirect(httpRequest.RawUrl,
 					null, out signatureAlgorithm, out partnerUrl);
 			}
-			else if (IsSoapMessage(ReadMessage(httpRequest.Body)))
+			else if (IsXmlContent(PeekStream(httpRequest.InputStream)))
 			{
 				samlRequest = new AuthnRequest(SoapUtil.ReceiveRequest(httpRequest));
 				binding = "urn:oasis:names:tc:SAML:2.0:bindings:SOAP";
@@ -1223,7 +1253,7 @@ namespace ComponentPro.Saml2.EasySaml
 		private void ValidateAuthnRequest(
 			HttpRequest httpRequest, AuthnRequest samlRequest, string partnerUrl, string requestSignatureAlgorithm)
 		{
-			this.CheckMessageSentOn(httpRequest, samlRequest, Config.Local.SingleSignOnServiceUrl);
+			this.CheckRequestDestination(httpRequest, samlRequest, Config.Local.SingleSignOnServiceUrl);
 
 			this.IdentityProviderSession.PendingResponseState.InResponseTo = samlRequest.Id;
 
@@ -1287,7 +1317,7 @@ namespace ComponentPro.Saml2.EasySaml
 			try
 			{
 				if (this.IdentityProviderSession.PendingResponseState == null
-					|| this.IdentityProviderSession.PendingResponseState.Action != ProviderActions.SendSsoResponse)
+					|| this.IdentityProviderSession.PendingResponseState.Action != SSOAction.SingleSignOn)
 				{
 					throw new EasySamlException("No pending service provider authentication request found.");
 				}

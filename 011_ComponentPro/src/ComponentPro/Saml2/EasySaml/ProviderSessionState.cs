@@ -7,12 +7,12 @@ using ComponentPro.Saml.Diagnostics;
 namespace ComponentPro.Saml2.EasySaml
 {
   [Serializable]
-  internal class ProviderSessionState : State
+  internal class ProviderSessionState : LocalSessionState
   {
 		/// <exclude />
     internal void LogId(string sessionId)
     {
-      if (SamlTrace.LogLevel < LogLevel.Debug)
+      if (SamlTrace.LogLevel < LogLevel.Verbose)
         return;
 
       StringBuilder log = new StringBuilder();
@@ -22,7 +22,7 @@ namespace ComponentPro.Saml2.EasySaml
         log.AppendLine();
         log.Append(this.ToString());
       }
-			SamlTrace.Log(LogLevel.Debug, log.ToString());
+			SamlTrace.Log(LogLevel.Verbose, log.ToString());
     }
   }
 }

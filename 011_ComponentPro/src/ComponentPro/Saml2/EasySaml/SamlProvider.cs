@@ -41,7 +41,7 @@ namespace ComponentPro.Saml2.EasySaml
         /// <summary>
         /// Gets the session state of the provider.
         /// </summary>
-        internal abstract SamlSessionState ProviderSessionState { get; }
+        internal abstract LocalSessionState ProviderSessionState { get; }
 
         /// <summary>
         /// Gets or sets the partner providers configuration
@@ -182,7 +182,7 @@ namespace ComponentPro.Saml2.EasySaml
             // Get the signature certificate.
             foreach (CertificateInfo certificateInfo in localProvider.LocalSignatureCertificates)
             {
-                localSignatureCertificates.Add(this.Manager.GetCertificate(certificateInfo));
+                localSignatureCertificates.Add(this.Manager.LoadCertificate(certificateInfo));
             }
 
             return localSignatureCertificates;
@@ -203,7 +203,7 @@ namespace ComponentPro.Saml2.EasySaml
             // Get the signature certificate.
             foreach (CertificateInfo certificateInfo in partnerProvider.PartnerSignatureCertificates)
             {
-                partnerSignatureCertificates.Add(this.Manager.GetCertificate(certificateInfo));
+                partnerSignatureCertificates.Add(this.Manager.LoadCertificate(certificateInfo));
             }
 
             return partnerSignatureCertificates;
@@ -217,11 +217,11 @@ namespace ComponentPro.Saml2.EasySaml
         ///<param name="attributes">The received assertion with user's information.</param>
         internal void SetSSOSessionUserInfo(Assertion attributes)
         {
-            SSOState newState = new SSOState();
+            SSOSessionState newState = new SSOSessionState();
             newState.PartnerName = this._providersConfig.Partner.Name;
             if (attributes.Subject != null && attributes.Subject.NameId != null)
             {
-                newState.NameId = attributes.Subject.NameId;
+                newState.NameID = attributes.Subject.NameId.NameIdentifier;
             }
 
             foreach (AuthnStatement authnStatement in attributes.AuthenticationStatements)
@@ -277,7 +277,7 @@ namespace ComponentPro.Saml2.EasySaml
             {
                 return;
             }
-            directUrl = Tool.GetCompleteUrl(httpContext.Request, directUrl);
+            directUrl = SamlXmlUtil.AdaptVirtualDirectoryUrl(httpContext.Request, directUrl);
 
             // Check the specified destination is same as the current URL.
             if (statusResponse.Destination.Equals(directUrl, StringComparison.OrdinalIgnoreCase))
@@ -316,7 +316,7 @@ namespace ComponentPro.Saml2.EasySaml
             {
                 return;
             }
-            directUrl = Tool.GetCompleteUrl(httpRequest, directUrl);
+            directUrl = SamlXmlUtil.AdaptVirtualDirectoryUrl(httpRequest, directUrl);
 
             // Check the specified destination is same as the current URL.
             if (request.Destination.Equals(directUrl, StringComparison.OrdinalIgnoreCase))
@@ -337,13 +337,13 @@ namespace ComponentPro.Saml2.EasySaml
         #region Logout
         internal LogoutRequest CreateLogoutRequestMessage(string reason)
         {
-            IDictionary<string, SSOState> sessions = this.ProviderSessionState.SSOSessions;
+            IDictionary<string, SSOSessionState> sessions = this.ProviderSessionState.SSOSessions;
             if (!sessions.ContainsKey(_providersConfig.Partner.Name))
             {
                 throw new EasySamlException(String.Format("No SSO session to partner {0} to logout.", _providersConfig.Partner.Name));
             }
 
-            SSOState session = sessions[_providersConfig.Partner.Name];
+            SSOSessionState session = sessions[_providersConfig.Partner.Name];
 
             // Create a logout request.
             LogoutRequest logoutRequest = new LogoutRequest();
@@ -351,7 +351,7 @@ namespace ComponentPro.Saml2.EasySaml
             logoutRequest.Issuer = new Issuer(_providersConfig.Local.Name, null, null, _providersConfig.Partner.IssuerFormat, null);
             logoutRequest.NotOnOrAfter = DateTime.UtcNow.Add(_providersConfig.Partner.LogoutRequestLifeTime);
             logoutRequest.Reason = reason;
-            logoutRequest.NameId = session.NameId;
+            logoutRequest.NameId = new NameId(session.NameID);
 
             if (session.SessionIndexes != null)
             {
@@ -361,7 +361,7 @@ namespace ComponentPro.Saml2.EasySaml
                 }
             }
 
-            this.ProviderSessionState.PendingResponseState = new PendingResponseState(PendingAction.LogoutResponse,
+            this.ProviderSessionState.PendingResponseState = new SSOResponsePendingState(SSOAction.LogoutResponse,
                                                                                       _providersConfig.Partner.Name, null,
                                                                                       logoutRequest.Id, null);
 
@@ -369,7 +369,7 @@ namespace ComponentPro.Saml2.EasySaml
                 _providersConfig.Partner.SignLogoutRequest)
             {
                 X509Certificate2 signingCertificate = this.GetLocalProviderSignatureCertificates()[0];
-                logoutRequest.Sign(Tool.GetCertificatePrivateKey(signingCertificate), signingCertificate, null,
+                logoutRequest.Sign(SamlXmlUtil.PrivateKey(signingCertificate), signingCertificate, null,
                     _providersConfig.Partner.DigestMethod, _providersConfig.Partner.SignatureMethod);
             }
 
@@ -395,7 +395,7 @@ namespace ComponentPro.Saml2.EasySaml
             if (_providersConfig.Partner.SignLogoutResponse && _providersConfig.Partner.SingleLogoutServiceBinding != RedirectBindingUri)
             {
                 X509Certificate2 signingCertificate = this.GetLocalProviderSignatureCertificates()[0];
-                logoutResponse.Sign(Tool.GetCertificatePrivateKey(signingCertificate), signingCertificate, null,
+                logoutResponse.Sign(SamlXmlUtil.PrivateKey(signingCertificate), signingCertificate, null,
                     _providersConfig.Partner.DigestMethod, _providersConfig.Partner.SignatureMethod);
             }
 
@@ -424,7 +424,7 @@ namespace ComponentPro.Saml2.EasySaml
                         AsymmetricAlgorithm key = null;
                         if (_providersConfig.Partner.SignLogoutRequest)
                         {
-                            key = Tool.GetCertificatePrivateKey(
+                            key = SamlXmlUtil.PrivateKey(
                                 GetLocalProviderSignatureCertificates()[0]);
                         }
 
@@ -477,7 +477,7 @@ namespace ComponentPro.Saml2.EasySaml
                         AsymmetricAlgorithm signAlgorithm = null;
                         if (_providersConfig.Partner.SignLogoutResponse)
                         {
-                            signAlgorithm = Tool.GetCertificatePrivateKey(
+                            signAlgorithm = SamlXmlUtil.PrivateKey(
                                 GetLocalProviderSignatureCertificates()[0]);
                         }
 
@@ -535,7 +535,7 @@ namespace ComponentPro.Saml2.EasySaml
         {
             CheckLogoutResponse(httpRequest, logoutResponse, issuer, xmlContent);
 
-            if (ProviderSessionState.PendingResponseState == null || ProviderSessionState.PendingResponseState.Action != PendingAction.LogoutResponse)
+            if (ProviderSessionState.PendingResponseState == null || ProviderSessionState.PendingResponseState.Action != SSOAction.LogoutResponse)
             {
                 string message = "A logout response was unexpectedly received.";
                 if (!_providersConfig.Partner.DisablePendingLogoutCheck)

@@ -69,11 +69,11 @@ namespace ComponentPro.Saml2.EasySaml
 				string signature = null;
 				string samlEncoding = null;
 
-				ReceiveSamlRequest(httpRequest, out logoutRequest, out logoutResponse, out relayState, out signature, out samlEncoding, out isRequest);
+				ReceiveLogoutMessage(httpRequest, out logoutRequest, out logoutResponse, out relayState, out signature, out samlEncoding, out isRequest);
 				ValidateReceivedSignature(logoutRequest, logoutResponse);
 
 				partnerIdP = isRequest ? logoutRequest.Issuer.NameIdentifier : logoutResponse.Issuer.NameIdentifier;
-				Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+				Config.Partner = GetPartnerConfig(partnerIdP);
 				logoutReason = null;
 
 				if (isRequest)
@@ -84,8 +84,8 @@ namespace ComponentPro.Saml2.EasySaml
 						throw new EasySamlException(string.Format("The partner identity provider {0} does not allow logout.", partnerIdP));
 					}
 
-					providerState.PendingResponseState = new PendingResponseState(SamlAction.Logout, partnerIdP, relayState, null, null);
-					RespondSingleLogOutResponse(httpRequest, logoutRequest, signature, samlEncoding, out logoutReason);
+					providerState.PendingResponseState = new SSOResponsePendingState(SSOAction.Logout, partnerIdP, relayState, null, null);
+					ProcessRequestMessage(httpRequest, logoutRequest, signature, samlEncoding, out logoutReason);
 					// Logout successfully at the identity provider
 					// Simply supports one partner logout at one time
 					providerState.SSOSessions.Remove(Config.Partner.Name);
@@ -93,7 +93,7 @@ namespace ComponentPro.Saml2.EasySaml
 				}
 				else
 				{
-					ReceiveSingleLogOutResponse(httpRequest, logoutResponse, signature, samlEncoding);
+					ProcessResponseMessage(httpRequest, logoutResponse, signature, samlEncoding);
 				}
 			}
 			finally
@@ -165,8 +165,8 @@ namespace ComponentPro.Saml2.EasySaml
 					throw new EasySamlException("No pending identity provider logout request.");
 				}
 
-				Config.Partner = GetPartnerIdentityProviderConfig(providerState.PendingResponseState.PartnerName);
-				LogoutResponse logoutResponse = CreateLogoutResponse(errorMessage);
+				Config.Partner = GetPartnerConfig(providerState.PendingResponseState.PartnerName);
+				LogoutResponse logoutResponse = CreateLogoutResponseMessage(errorMessage);
 				SendLogoutResponse(httpContext.Response, logoutResponse, providerState.PendingResponseState.RelayState);
 			}
 			finally
@@ -198,7 +198,7 @@ namespace ComponentPro.Saml2.EasySaml
 				// Even with single SSO session, partner can disable outbound logout, so test it.
 				foreach (string partnerIdP in providerState.SSOSessions.Keys)
 				{
-					var partnerConfig = GetPartnerIdentityProviderConfig(partnerIdP);
+					var partnerConfig = GetPartnerConfig(partnerIdP);
 					if (!partnerConfig.DisableOutboundLogout && !String.IsNullOrEmpty(partnerConfig.SingleLogoutServiceUrl))
 					{
 						flag = true;
@@ -226,7 +226,7 @@ namespace ComponentPro.Saml2.EasySaml
 			if (flag)
 			{
 				// Even with single SSO session, partner can disable outbound logout, so test it.
-				var partnerConfig = GetPartnerIdentityProviderConfig(partnerIdP);
+				var partnerConfig = GetPartnerConfig(partnerIdP);
 				flag = !partnerConfig.DisableOutboundLogout && !String.IsNullOrEmpty(partnerConfig.SingleLogoutServiceUrl);
 			}
 			return flag;
@@ -238,7 +238,7 @@ namespace ComponentPro.Saml2.EasySaml
 		// Logs the provider session ID.
 		void LogSamlState(HttpContextBase httpContext)
 		{
-			if (SamlTrace.LogLevel >= LogLevel.Debug)
+			if (SamlTrace.LogLevel >= LogLevel.Verbose)
 			{
 				ISessionManager sessionManager = Manager.Session;
 				string id = null;
@@ -343,7 +343,7 @@ namespace ComponentPro.Saml2.EasySaml
 			}
 
 			providerState.PendingResponseState =
-				new PendingResponseState(SamlAction.SingleSignOn, Config.Partner.Name, null, authnRequest.Id, null);
+				new SSOResponsePendingState(SSOAction.SingleSignOn, Config.Partner.Name, null, authnRequest.Id, null);
 
 			// Sign the sent request using the default local certificate.
 			if (Config.Partner.SingleSignOnServiceBinding != HttpRedirectBinding && Config.Partner.SignAuthnRequest)
@@ -377,7 +377,7 @@ namespace ComponentPro.Saml2.EasySaml
 			LoadProviderState(httpContext);
 			LogSamlState(httpContext);
 
-			Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+			Config.Partner = GetPartnerConfig(partnerIdP);
 			partnerIdP = Config.Partner.Name;
 
 			AuthnRequest authnRequest = CreateAuthnRequest(httpContext, auhtnRequestSettings, assertionConsumerServiceUrl, singleSignOnServiceUrl);
@@ -563,7 +563,7 @@ namespace ComponentPro.Saml2.EasySaml
 				response = Response.Create(httpContext.Request);
 				partnerIdP = response.Issuer.NameIdentifier;
 
-				Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+				Config.Partner = GetPartnerConfig(partnerIdP);
 
 				HandleSamlResponse(httpContext, response, out isSpInit, out authnContext, out userName, out attributes);
 			}
@@ -589,17 +589,17 @@ namespace ComponentPro.Saml2.EasySaml
 			userName = null;
 			attributes = null;
 			ValidateResponse(response);
-			ValidateRecipient(httpContext, response, Config.Local.AssertionConsumerServiceUrl);
+			CheckResponseDestination(httpContext, response, Config.Local.AssertionConsumerServiceUrl);
 
 			string inResponseTo = response.InResponseTo;
 			isSpInit = !string.IsNullOrEmpty(inResponseTo);
-			if (providerState.PendingResponseState != null && providerState.PendingResponseState.Action == SamlAction.SingleSignOn)
+			if (providerState.PendingResponseState != null && providerState.PendingResponseState.Action == SSOAction.SingleSignOn)
 			{
 				// If SP-init or the pending authentication request may not be overridden,
 				// the response must answer the pending authentication request.
 				if (isSpInit || !Config.Partner.OverridePendingAuthnRequest)
 				{
-					ValidateInResponseToId(inResponseTo);
+					CheckInResponseTo(inResponseTo);
 				}
 			}
 
@@ -664,7 +664,7 @@ namespace ComponentPro.Saml2.EasySaml
 		    attributes = attributeList.ToArray();
 		  }
 
-			SaveSsoSession(assertion);
+			SetSSOSessionUserInfo(assertion);
 		}
 
 		Assertion GetSamlAssertion(Response response)
@@ -719,7 +719,7 @@ namespace ComponentPro.Saml2.EasySaml
 				localEncryptionCertificates = new List<X509Certificate2>();
 				foreach (CertificateInfo certificateInfo in Config.Partner.LocalEncryptionCertificates)
 				{
-					localEncryptionCertificates.Add(Manager.GetCertificate(certificateInfo));
+					localEncryptionCertificates.Add(Manager.LoadCertificate(certificateInfo));
 				}
 			}
 			return localEncryptionCertificates;
@@ -741,7 +741,7 @@ namespace ComponentPro.Saml2.EasySaml
     {
 		}
 
-		internal override State ProviderSessionState
+		internal override LocalSessionState ProviderSessionState
 		{
 			get { return providerState; }
 		}
@@ -785,7 +785,7 @@ namespace ComponentPro.Saml2.EasySaml
 
 			if (providerState.PendingResponseState != null)
 			{				
-				SamlTrace.Log(LogLevel.Debug, "The pending SAML action is being overridden.");
+				SamlTrace.Log(LogLevel.Verbose, "The pending SAML action is being overridden.");
 			}
 
 			// If there is only one SSO, it does not matter whether SPInit or IdPInit (logoutReason.Initiator). Will log out from it.
@@ -793,9 +793,9 @@ namespace ComponentPro.Saml2.EasySaml
 			{
 				var enumerator = providerState.SSOSessions.Values.GetEnumerator();
 				enumerator.MoveNext();
-				partnerIdP = ((PartnerIdPSession)enumerator.Current).PartnerName;
+				partnerIdP = enumerator.Current.PartnerName;
 			}
-			Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+			Config.Partner = GetPartnerConfig(partnerIdP);
 			partnerIdP = Config.Partner.Name;
 
 			if (Config.Partner.DisableOutboundLogout)
@@ -803,7 +803,7 @@ namespace ComponentPro.Saml2.EasySaml
 				throw new EasySamlException(string.Format("The partner identity provider {0} does not allow logout.", partnerIdP));
 			}
 
-      LogoutRequest logoutRequest = CreateLogoutRequest(logoutReason);
+      LogoutRequest logoutRequest = CreateLogoutRequestMessage(logoutReason);
       SendLogoutRequest(httpContext.Response, logoutRequest, relayState);
 			// Logout successfully at the service provider
 			// Simply supports one partner logout at one time

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ComponentPro.Saml2.EasySaml.StartupProcess;
-using ComponentPro.Saml2.Util;
 
 namespace ComponentPro.Saml2.EasySaml.Configuration
 {

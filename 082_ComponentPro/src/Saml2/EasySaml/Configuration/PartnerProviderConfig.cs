@@ -72,6 +72,11 @@ namespace ComponentPro.Saml2.EasySaml.Configuration
         }
 
         /// <summary>
+        /// Gets or sets the key of the application setting that holds the certificate password.
+        /// </summary>
+        public string CertificatePasswordKey { get; set; }
+
+        /// <summary>
         /// Gets or sets the serial number of the certificate in the certificate store.
         /// </summary>
         /// <value>The certificate serial number.</value>
