@@ -22,6 +22,8 @@ namespace SamlExample
     ///   SamlExample artifact       HTTP-Artifact binding, ArtifactResolve over SOAP to 127.0.0.1:16181
     ///   SamlExample metadata       write, sign, read and verify metadata
     ///   SamlExample saml11         SAML 1.1 request, response and assertion
+    ///   SamlExample easysaml       EasySaml: SP-initiated SSO and single logout between the example's SP and IdP,
+    ///                              then IdP-initiated SSO; both configured from their JSON files (sp.json, idp.json)
     ///   SamlExample write-signed file   writes a signed Response (for xmlsec1 --verify)
     /// The SAML licence check refuses the placeholder key; like the tests, this example sets the licence manager's
     /// checked state itself, by reflection, before it runs a job.
@@ -44,7 +46,7 @@ namespace SamlExample
             }
             if (args.Length <= a)
             {
-                Console.Error.WriteLine("usage: SamlExample [--certs folder] (authn|response|logout|encrypt|redirect|post|artifact|metadata|saml11|write-signed file)");
+                Console.Error.WriteLine("usage: SamlExample [--certs folder] (authn|response|logout|encrypt|redirect|post|artifact|metadata|saml11|easysaml|write-signed file)");
                 return 2;
             }
             IdpCertificate = new X509Certificate2(Path.Combine(CertFolder, "idp.pfx"), "password", X509KeyStorageFlags.Exportable);
@@ -62,6 +64,7 @@ namespace SamlExample
                 case "artifact": ok = ArtifactJob(); break;
                 case "metadata": ok = MetadataJob(); break;
                 case "saml11": ok = Saml11Job(); break;
+                case "easysaml": ok = EasySamlJob(); break;
                 case "write-signed": File.WriteAllText(args[a + 1], BuildSignedResponse().OuterXml); ok = true; break;
                 default:
                     Console.Error.WriteLine("unknown job " + args[a]);

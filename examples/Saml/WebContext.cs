@@ -183,10 +183,13 @@ namespace SamlExample
         readonly Dictionary<string, Action<MemoryContext>> handlers = new Dictionary<string, Action<MemoryContext>>();
         readonly Dictionary<string, MemorySession> sessions = new Dictionary<string, MemorySession>();
         public readonly string BaseUrl;
+        // Cookies do not tell ports apart: each server keeps its session under a name of its own.
+        readonly string CookieName;
 
         public LoopbackServer(int port)
         {
             BaseUrl = "http://127.0.0.1:" + port;
+            CookieName = "session" + port;
             listener.Prefixes.Add(BaseUrl + "/");
         }
 
@@ -232,7 +235,7 @@ namespace SamlExample
                     http.Request.InputStream.CopyTo(ms);
                     body = ms.ToArray();
                 }
-                Cookie cookie = http.Request.Cookies["session"];
+                Cookie cookie = http.Request.Cookies[CookieName];
                 MemorySession session;
                 lock (sessions)
                 {
@@ -253,7 +256,7 @@ namespace SamlExample
                 MemoryResponse response = context.MemoryResponse;
                 http.Response.StatusCode = response.StatusCode;
                 http.Response.ContentType = response.ContentType;
-                http.Response.AppendHeader("Set-Cookie", "session=" + session.SessionID + "; path=/");
+                http.Response.AppendHeader("Set-Cookie", CookieName + "=" + session.SessionID + "; path=/");
                 foreach (string name in response.Headers)
                     http.Response.AppendHeader(name, response.Headers[name]);
                 if (response.RedirectLocation != null)

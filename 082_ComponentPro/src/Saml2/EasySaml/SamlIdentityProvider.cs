@@ -202,6 +202,8 @@ namespace ComponentPro.Saml2.EasySaml
 			}
 
             AddResponseHeaders(assertion);
+			// The service provider now holds a session with this identity provider, to be logged out of later.
+			SetSSOSessionUserInfo(assertion);
 			return assertion;
 		}
 
