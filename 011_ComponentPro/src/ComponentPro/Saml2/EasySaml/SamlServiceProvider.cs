@@ -581,6 +581,29 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateResponse(Response response)
 		{
+			// A signed response must verify with the partner identity provider's key; an unsigned one is refused when
+			// the partner is expected to sign its responses.
+			if (response.IsSigned())
+			{
+				if (!IsSignatureValid(response))
+					throw new EasySamlException("The SAML response signature cannot be verified.");
+			}
+			else if (Config.Partner.ExpectResponseSigned)
+			{
+				throw new EasySamlException("The SAML response is not signed.");
+			}
+		}
+
+		bool IsSignatureValid(SignableSamlObject samlObject)
+		{
+			if (Config.Partner.UseEmbeddedCertificate)
+				return samlObject.Validate();
+			foreach (X509Certificate2 certificate in GetPartnerProviderSignatureCertificates())
+			{
+				if (samlObject.Validate(certificate))
+					return true;
+			}
+			return false;
 		}
 
 		void HandleSamlResponse(HttpContextBase httpContext, Response response, out bool isSpInit,
@@ -638,6 +661,25 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateSamlConditions(Assertion assertion)
 		{
+			Conditions conditions = assertion.Conditions;
+			if (conditions == null)
+				return;
+			if (!Config.Partner.DisableTimePeriodCheck && !conditions.IsWithinTimePeriod(Config.Partner.ClockSkew))
+				throw new EasySamlException("The SAML assertion is not valid at this time.");
+			if (!Config.Partner.DisableAudienceRestrictionCheck)
+			{
+				foreach (Condition condition in conditions.ConditionsList)
+				{
+					AudienceRestriction audienceRestriction = condition as AudienceRestriction;
+					if (audienceRestriction == null)
+						continue;
+					bool found = false;
+					foreach (Audience audience in audienceRestriction.Audiences)
+						found |= audience.Uri == Config.Local.Name;
+					if (!found)
+						throw new EasySamlException(string.Format("The SAML assertion is not meant for the audience {0}.", Config.Local.Name));
+				}
+			}
 		}
     
 		void GetSamlUser(Assertion assertion, out string authnContext, out string userName, out Attribute[] attributes)
@@ -727,6 +769,15 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateSignatureCertificate(Assertion assertion)
 		{
+			if (assertion.IsSigned())
+			{
+				if (!IsSignatureValid(assertion))
+					throw new EasySamlException("The SAML assertion signature cannot be verified.");
+			}
+			else if (Config.Partner.ExpectAssertionSigned)
+			{
+				throw new EasySamlException("The SAML assertion is not signed.");
+			}
 		}
 
 		internal static bool ValidateSamlSubject(Assertion assertion, IList<X509Certificate2> verificationCertificates)
