@@ -18,9 +18,9 @@ namespace SamlExample
     /// </summary>
     static partial class Program
     {
-        static SamlManager spManager, idpManager;
+        internal static SamlManager spManager, idpManager;
 
-        static void LoadEasySaml()
+        internal static void LoadEasySaml()
         {
             // The certificate paths in the JSON files are relative to the example's folder.
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetFullPath(CertFolder)));

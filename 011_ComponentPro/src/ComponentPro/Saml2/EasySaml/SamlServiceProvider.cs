@@ -188,6 +188,7 @@ namespace ComponentPro.Saml2.EasySaml
 		/// </returns>
 		public virtual bool CanSlo(HttpContextBase httpContext)
 		{
+			LoadProviderState(httpContext);
 			LogSamlState(httpContext);
 
 			bool flag = providerState.SSOSessions.Count > 0;
