@@ -66,6 +66,20 @@ namespace ComponentPro.Saml.EasySaml.Tests
         }
 
         [Fact]
+        public void SpSendsTheAuthnRequestByPostAndRaisesReceiveEvents()
+        {
+            SamlServiceProvider sp = Program.spManager.ServiceProvider;
+            sp.Config.Partners["http://idp.saml.test"].SingleSignOnServiceBinding = "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST";
+            int receiving = 0, received = 0;
+            sp.Receiving += (o, e) => receiving++;
+            sp.Received += (o, e) => received++;
+            string signedIn = Run((browser, spServer, idpServer) => browser.Get(spServer.BaseUrl + "/sp/login"));
+            Assert.StartsWith("SP: signed in alice from http://idp.saml.test", signedIn);
+            Assert.Equal(1, receiving);
+            Assert.Equal(1, received);
+        }
+
+        [Fact]
         public void IdpInitiatedSingleSignOn()
         {
             string signedIn = Run((browser, sp, idp) => browser.Get(idp.BaseUrl + "/idp/initiate"));

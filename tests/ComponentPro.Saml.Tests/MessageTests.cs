@@ -83,6 +83,27 @@ namespace ComponentPro.Saml.Tests
         }
 
         [Fact]
+        public void FailuresAreWrittenToTheTraceLog()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            Diagnostics.FileLogWriter writer = new Diagnostics.FileLogWriter(file, Diagnostics.LogLevel.Verbose, false);
+            SamlSettings.LogWriter = writer;
+            try
+            {
+                Assert.Throws<SamlException>(() => new Issuer(Saml.Load("<NotAnIssuer/>")));
+            }
+            finally
+            {
+                SamlSettings.LogWriter = null;
+                writer.Dispose();
+            }
+            string log = System.IO.File.ReadAllText(file);
+            System.IO.File.Delete(file);
+            Assert.Contains("Error", log);
+            Assert.Contains("The XML is not an Issuer.", log);
+        }
+
+        [Fact]
         public void LicenceCheckRefusesThePlaceholderKey()
         {
             try
