@@ -39,6 +39,20 @@ namespace ComponentPro.Saml.Tests
         }
 
         [Fact]
+        public void SignatureCanCarryANamespacePrefix()
+        {
+            Assertion assertion = Saml.Assertion("_req", TimeSpan.FromMinutes(5));
+            assertion.SignaturePrefix = "ds";
+            assertion.Sign(Saml.Idp);
+            string xml = assertion.GetXml().OuterXml;
+            Assert.Contains("<ds:Signature", xml);
+            Assert.Contains("<ds:SignedInfo>", xml);
+            Assert.DoesNotContain("<Signature", xml);
+            Assert.True(new Assertion(Saml.Load(xml)).Validate(Saml.Idp));
+            Assert.False(new Assertion(Saml.Load(xml.Replace("alice@", "mallory@"))).Validate(Saml.Idp));
+        }
+
+        [Fact]
         public void ExclusiveC14nLetsASignedAssertionMoveIntoAnotherMessage()
         {
             // Namespaces declared around the assertion (and not among its inclusive prefixes) do not reach its

@@ -125,9 +125,7 @@ namespace ComponentPro.Saml
             PrefixSignedXml signedXml = CreateSignedXml();
             signedXml.SignaturePrefix = signaturePrefix;
 
-            SamlUtil.ComputeSignature(null, Id, signingKey, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
-
-            this.SignatureXmlElement = signedXml.GetXml();
+            this.SignatureXmlElement = SamlUtil.ComputeSignature(null, Id, signingKey, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
         }
 
         public void Sign(AsymmetricAlgorithm signingKey, X509Certificate2 x509Certificate, string inclusiveNamespacesPrefixList, string digestMethod, string signatureMethod)
@@ -135,9 +133,7 @@ namespace ComponentPro.Saml
             PrefixSignedXml signedXml = CreateSignedXml();
             signedXml.SignaturePrefix = signaturePrefix;
 
-            SamlUtil.ComputeSignature(null, Id, signingKey, x509Certificate, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
-
-            this.SignatureXmlElement = signedXml.GetXml();
+            this.SignatureXmlElement = SamlUtil.ComputeSignature(null, Id, signingKey, x509Certificate, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
         }
 
         public void Sign(AsymmetricAlgorithm signingKey, X509Certificate2Collection x509Certificates, string inclusiveNamespacesPrefixList, string digestMethod, string signatureMethod)
@@ -145,9 +141,7 @@ namespace ComponentPro.Saml
             PrefixSignedXml signedXml = CreateSignedXml();
             signedXml.SignaturePrefix = signaturePrefix;
 
-            SamlUtil.ComputeSignature(null, Id, signingKey, x509Certificates, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
-
-            this.SignatureXmlElement = signedXml.GetXml();
+            this.SignatureXmlElement = SamlUtil.ComputeSignature(null, Id, signingKey, x509Certificates, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
         }
 
         public void Sign(AsymmetricAlgorithm signingKey, KeyInfo keyInfo, string inclusiveNamespacesPrefixList, string digestMethod, string signatureMethod)
@@ -155,9 +149,7 @@ namespace ComponentPro.Saml
             PrefixSignedXml signedXml = CreateSignedXml();
             signedXml.SignaturePrefix = signaturePrefix;
 
-            SamlUtil.ComputeSignature(null, Id, signingKey, keyInfo, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
-
-            this.SignatureXmlElement = signedXml.GetXml();
+            this.SignatureXmlElement = SamlUtil.ComputeSignature(null, Id, signingKey, keyInfo, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
         }
 
         public void Sign(AsymmetricAlgorithm signingKey, KeyInfoX509Data keyInfoX509Data, string inclusiveNamespacesPrefixList, string digestMethod, string signatureMethod)
@@ -165,9 +157,7 @@ namespace ComponentPro.Saml
             PrefixSignedXml signedXml = CreateSignedXml();
             signedXml.SignaturePrefix = signaturePrefix;
 
-            SamlUtil.ComputeSignature(null, Id, signingKey, keyInfoX509Data, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
-
-            this.SignatureXmlElement = signedXml.GetXml();
+            this.SignatureXmlElement = SamlUtil.ComputeSignature(null, Id, signingKey, keyInfoX509Data, signedXml, inclusiveNamespacesPrefixList, digestMethod, signatureMethod);
         }
 
 

@@ -87,7 +87,55 @@ namespace ComponentPro.Saml
                 throw new SamlException(e, SamlExceptionStatus.InternalError);
             }
 
+            PrefixSignedXml prefixSignedXml = signedXml as PrefixSignedXml;
+            if (prefixSignedXml != null && !string.IsNullOrEmpty(prefixSignedXml.SignaturePrefix))
+                return PrefixSignature(signedXml.GetXml(), prefixSignedXml.SignaturePrefix, signingKey);
             return signedXml.GetXml();
+        }
+
+        /// <summary>
+        /// Writes the signature with a namespace prefix on its elements (e.g. ds:Signature). The prefix enters the
+        /// canonical SignedInfo, so its signature value is computed again over the prefixed form.
+        /// </summary>
+        private static XmlElement PrefixSignature(XmlElement signature, string prefix, AsymmetricAlgorithm signingKey)
+        {
+            XmlDocument document = new XmlDocument();
+            document.PreserveWhitespace = true;
+            XmlElement prefixed = (XmlElement)document.AppendChild(Prefix(document, signature, prefix));
+
+            XmlElement signedInfo = (XmlElement)prefixed.GetElementsByTagName("SignedInfo", DsNamespace)[0];
+            XmlElement signatureMethod = (XmlElement)signedInfo.GetElementsByTagName("SignatureMethod", DsNamespace)[0];
+            SignatureDescription description = (SignatureDescription)CryptoConfig.CreateFromName(signatureMethod.GetAttribute("Algorithm"));
+            XmlDocument signedInfoDocument = new XmlDocument();
+            signedInfoDocument.PreserveWhitespace = true;
+            signedInfoDocument.AppendChild(signedInfoDocument.ImportNode(signedInfo, true));
+            XmlDsigExcC14NTransform c14n = new XmlDsigExcC14NTransform();
+            c14n.LoadInput(signedInfoDocument);
+            HashAlgorithm hash = description.CreateDigest();
+            byte[] digest = c14n.GetDigestedOutput(hash);
+            byte[] value = description.CreateFormatter(signingKey).CreateSignature(hash);
+
+            XmlElement signatureValue = (XmlElement)prefixed.GetElementsByTagName("SignatureValue", DsNamespace)[0];
+            signatureValue.InnerText = Convert.ToBase64String(value);
+            return prefixed;
+        }
+
+        private static XmlNode Prefix(XmlDocument document, XmlNode node, string prefix)
+        {
+            XmlElement element = node as XmlElement;
+            if (element == null)
+                return document.ImportNode(node, true);
+            XmlElement copy = element.NamespaceURI == DsNamespace
+                ? document.CreateElement(prefix, element.LocalName, DsNamespace)
+                : document.CreateElement(element.Prefix, element.LocalName, element.NamespaceURI);
+            foreach (XmlAttribute attribute in element.Attributes)
+            {
+                if (attribute.Name != "xmlns")
+                    copy.Attributes.Append((XmlAttribute)document.ImportNode(attribute, true));
+            }
+            foreach (XmlNode child in element.ChildNodes)
+                copy.AppendChild(Prefix(document, child, prefix));
+            return copy;
         }
 
         private static XmlElement GetSignatureElement(XmlElement xmlElement)
