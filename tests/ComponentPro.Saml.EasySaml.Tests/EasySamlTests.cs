@@ -80,6 +80,25 @@ namespace ComponentPro.Saml.EasySaml.Tests
         }
 
         [Fact]
+        public void IdpChecksTheAuthnRequestSignature()
+        {
+            MemoryContext login = new MemoryContext(MemoryRequest.Get("http://127.0.0.1:16180/sp/login"), new MemorySession());
+            Program.spManager.ServiceProvider.InitiateSingleSignOn(login, "state-1", null, null, null, null);
+            string location = login.MemoryResponse.RedirectLocation;
+            SamlIdentityProvider idp = Program.idpManager.IdentityProvider;
+            string partnerSp;
+
+            idp.ReceiveSingleSignOnRequest(new MemoryContext(MemoryRequest.Get(location), new MemorySession()), out partnerSp);
+            Assert.Equal("http://sp.saml.test", partnerSp);
+            ComponentPro.Saml.SamlException refused = Assert.Throws<ComponentPro.Saml.SamlException>(() => idp.ReceiveSingleSignOnRequest(
+                new MemoryContext(MemoryRequest.Get(location.Replace("state-1", "state-2")), new MemorySession()), out partnerSp));
+            Assert.Equal(ComponentPro.Saml.SamlExceptionStatus.FailedToVerifyTheXmlSignature, refused.Status);
+            string unsigned = location.Substring(0, location.IndexOf("&SigAlg=", StringComparison.Ordinal));
+            Assert.Contains("not signed", Assert.ThrowsAny<Exception>(() => idp.ReceiveSingleSignOnRequest(
+                new MemoryContext(MemoryRequest.Get(unsigned), new MemorySession()), out partnerSp)).Message);
+        }
+
+        [Fact]
         public void IdpInitiatedSingleSignOn()
         {
             string signedIn = Run((browser, sp, idp) => browser.Get(idp.BaseUrl + "/idp/initiate"));

@@ -1257,6 +1257,23 @@ namespace ComponentPro.Saml2.EasySaml
 		{
 			this.CheckRequestDestination(httpRequest, samlRequest, Config.Local.SingleSignOnServiceUrl);
 
+			// A redirect carries its signature in the URL (partnerUrl holds it), the other bindings in the XML; either
+			// must verify with the partner service provider's key, and one is required when the partner is to sign.
+			if (requestSignatureAlgorithm != null)
+			{
+				RedirectUtil.ValidateRequestSignature(httpRequest, requestSignatureAlgorithm, partnerUrl,
+					GetPartnerProviderSignatureCertificates()[0].PublicKey.Key);
+			}
+			else if (samlRequest.IsSigned())
+			{
+				if (!samlRequest.Validate(GetPartnerProviderSignatureCertificates()[0]))
+					throw new EasySamlException("The SAML authentication request signature cannot be verified.");
+			}
+			else if (this.Config.Partner.ExpectAuthnRequestSigned)
+			{
+				throw new EasySamlException("The SAML authentication request is not signed.");
+			}
+
 			this.IdentityProviderSession.PendingResponseState.InResponseTo = samlRequest.Id;
 
 			string requestedUrl = samlRequest.AssertionConsumerServiceUrl;
