@@ -99,6 +99,34 @@ namespace ComponentPro.Saml.EasySaml.Tests
         }
 
         [Fact]
+        public void LogoutRequestSignatureIsChecked()
+        {
+            LogoutRequest request = new LogoutRequest();
+            request.Issuer = new Issuer("http://sp.saml.test");
+            request.NameId = new NameId("alice");
+            MemoryResponse redirect = new MemoryResponse();
+            request.Redirect(redirect, "http://127.0.0.1:16184/idp/slo", "state-1", Sp.PrivateKey);
+            string location = redirect.RedirectLocation;
+            SamlIdentityProvider idp = Program.idpManager.IdentityProvider;
+            bool isRequest, hasCompleted;
+            string reason, partnerSp, relayState;
+
+            ComponentPro.Saml.SamlException refused = Assert.Throws<ComponentPro.Saml.SamlException>(() => idp.ReceiveSingleLogOut(
+                new MemoryContext(MemoryRequest.Get(location.Replace("state-1", "state-2")), new MemorySession()),
+                out isRequest, out hasCompleted, out reason, out partnerSp, out relayState));
+            Assert.Equal(ComponentPro.Saml.SamlExceptionStatus.FailedToVerifyTheXmlSignature, refused.Status);
+            string unsigned = location.Substring(0, location.IndexOf("&SigAlg=", StringComparison.Ordinal));
+            Assert.Contains("not signed", Assert.Throws<EasySamlException>(() => idp.ReceiveSingleLogOut(
+                new MemoryContext(MemoryRequest.Get(unsigned), new MemorySession()),
+                out isRequest, out hasCompleted, out reason, out partnerSp, out relayState)).Message);
+
+            idp.ReceiveSingleLogOut(new MemoryContext(MemoryRequest.Get(location), new MemorySession()),
+                out isRequest, out hasCompleted, out reason, out partnerSp, out relayState);
+            Assert.True(isRequest);
+            Assert.Equal("http://sp.saml.test", partnerSp);
+        }
+
+        [Fact]
         public void IdpInitiatedSingleSignOn()
         {
             string signedIn = Run((browser, sp, idp) => browser.Get(idp.BaseUrl + "/idp/initiate"));

@@ -516,10 +516,39 @@ namespace ComponentPro.Saml2.EasySaml
         #region Validation
         private void CheckLogoutResponse(HttpRequestBase httpRequest, LogoutResponse logoutResponse, string issuer, string xmlContent)
         {
+            CheckLogoutSignature(httpRequest, logoutResponse, false, _providersConfig.Partner.ExpectLogoutResponseSigned);
         }
 
         private void CheckLogoutRequest(HttpRequestBase httpRequest, LogoutRequest logoutRequest, string issuer, string xmlContent)
         {
+            CheckLogoutSignature(httpRequest, logoutRequest, true, _providersConfig.Partner.ExpectLogoutRequestSigned);
+        }
+
+        /// <summary>
+        /// A logout message sent by redirect carries its signature in the URL, one sent by POST in the XML; either
+        /// must verify with the partner's key, and one is required when the partner is to sign.
+        /// </summary>
+        private void CheckLogoutSignature(HttpRequestBase httpRequest, SignableSamlObject message, bool isRequest, bool expectSigned)
+        {
+            string signature = httpRequest.QueryString["Signature"];
+            if (!string.IsNullOrEmpty(signature))
+            {
+                AsymmetricAlgorithm key = GetPartnerProviderSignatureCertificates()[0].PublicKey.Key;
+                string signatureAlgorithm = httpRequest.QueryString["SigAlg"];
+                if (isRequest)
+                    RedirectUtil.ValidateRequestSignature(httpRequest, signatureAlgorithm, signature, key);
+                else
+                    RedirectUtil.ValidateResponseSignature(httpRequest, signatureAlgorithm, signature, key);
+            }
+            else if (message.IsSigned())
+            {
+                if (!message.Validate(GetPartnerProviderSignatureCertificates()[0]))
+                    throw new EasySamlException("The SAML logout message signature cannot be verified.");
+            }
+            else if (expectSigned)
+            {
+                throw new EasySamlException("The SAML logout message is not signed.");
+            }
         }
 
         internal void ProcessRequestMessage(HttpRequestBase httpRequest, LogoutRequest logoutRequest, string issuer, string xmlContent, out string logoutReason)
