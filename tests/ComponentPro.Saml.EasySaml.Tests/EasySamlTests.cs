@@ -203,6 +203,11 @@ namespace ComponentPro.Saml.EasySaml.Tests
             Assert.Contains("/elsewhere", PostToAcs(id => IdpResponse(id, "http://127.0.0.1:16180/elsewhere", Idp, now.AddMinutes(-1), now.AddMinutes(5))).Message);
             Assert.Contains("InResponseTo _not-the-request", PostToAcs(id => IdpResponse("_not-the-request", acs, Idp, now.AddMinutes(-1), now.AddMinutes(5))).Message);
             Assert.Contains("not valid at this time", PostToAcs(id => IdpResponse(id, acs, Idp, now.AddMinutes(-30), now.AddMinutes(-20))).Message);
+
+            // The same assertion a second time is a replay.
+            Response first = null;
+            Assert.Null(PostToAcs(id => first = IdpResponse(id, acs, Idp, now.AddMinutes(-1), now.AddMinutes(5))));
+            Assert.Contains("already been received", PostToAcs(id => { first.InResponseTo = id; return first; }).Message);
         }
     }
 }

@@ -654,10 +654,31 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateSamlAssertion(Assertion assertion)
 		{
+			// An assertion is taken once: its ID is kept in the SAML cache.
+			if (!Config.Partner.DisableAssertionReplayCheck)
+			{
+				string key = "EasySaml.Assertion:" + assertion.Id;
+				if (SamlSettings.CacheProvider.Get(key) != null)
+					throw new EasySamlException(string.Format("The SAML assertion {0} has already been received.", assertion.Id));
+				SamlSettings.CacheProvider.Insert(key, assertion.Id);
+			}
 		}
 
 		void ValidateSamlSubject(Assertion assertion)
 		{
+			if (assertion.Subject == null)
+				return;
+			foreach (SubjectConfirmation confirmation in assertion.Subject.SubjectConfirmations)
+			{
+				SubjectConfirmationData data = confirmation.SubjectConfirmationData;
+				if (data == null)
+					continue;
+				if (!Config.Partner.DisableRecipientCheck && !string.IsNullOrEmpty(data.Recipient)
+					&& !string.IsNullOrEmpty(Config.Local.AssertionConsumerServiceUrl) && data.Recipient != Config.Local.AssertionConsumerServiceUrl)
+					throw new EasySamlException(string.Format("The SAML assertion recipient {0} is not the assertion consumer service {1}.", data.Recipient, Config.Local.AssertionConsumerServiceUrl));
+				if (!Config.Partner.DisableTimePeriodCheck && !data.IsWithinTimePeriod(Config.Partner.ClockSkew))
+					throw new EasySamlException("The SAML assertion's subject confirmation is not valid at this time.");
+			}
 		}
 
 		void ValidateSamlConditions(Assertion assertion)
