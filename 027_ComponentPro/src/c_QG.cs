@@ -5,10 +5,10 @@ using System.Net;
 /// </summary>
 internal static class c_QG
 {
+    /// <summary>Whether the name is a valid host name or IP address (the clients check a server name with it).</summary>
     public static bool c_W3C(string hostName)
     {
-        IPAddress address;
-        return hostName != null && IPAddress.TryParse(hostName.Trim('[', ']'), out address);
+        return hostName != null && System.Uri.CheckHostName(hostName.Trim('[', ']')) != System.UriHostNameType.Unknown;
     }
 
     /// <summary>

@@ -8,6 +8,15 @@ namespace ComponentPro.Net
 		OperationFailed,
 		ProtocolError,
 		ConnectionClosed,
+		// read by the mail clients' exceptions
+		ConnectionFailed,
+		SocketError,
+		UnknownHost,
+		OperationCancelled,
+		Success,
+		InvalidResponse,
+		Timeout,
+		Failure,
 	}
 
 	/// <summary>

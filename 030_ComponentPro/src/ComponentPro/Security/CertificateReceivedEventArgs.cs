@@ -82,6 +82,9 @@ namespace ComponentPro.Security
         /// and to accept the certificate.
         /// It normally is false.
         /// </summary>
+        /// <summary>The asynchronous operation during which the certificate arrived, if any (the mail clients raise the event on its context).</summary>
+        public System.ComponentModel.AsyncOperation AsyncOp { get; internal set; }
+
         public Boolean AddToTrustedRoot
         {
             get

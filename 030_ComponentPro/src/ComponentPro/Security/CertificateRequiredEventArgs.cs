@@ -38,7 +38,10 @@ namespace ComponentPro.Security
             }
         }
 
-        internal c_XB ToInternalCertificate()
+        /// <summary>The asynchronous operation during which the server asked for the certificate, if any.</summary>
+        public System.ComponentModel.AsyncOperation AsyncOp { get; internal set; }
+
+        internal ComponentPro.Security.Certificates.X509Certificate ToInternalCertificate()
         {
             if (certificate == null)
             {
@@ -47,7 +50,7 @@ namespace ComponentPro.Security
             else
             {
                 byte[] rawData = certificate.GetRawCertData();
-                c_XB cert = new c_XB(rawData);
+                ComponentPro.Security.Certificates.X509Certificate cert = new ComponentPro.Security.Certificates.X509Certificate(rawData);
                 return cert;
             }
         }

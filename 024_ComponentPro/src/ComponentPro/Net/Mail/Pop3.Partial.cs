@@ -64,7 +64,7 @@ namespace ComponentPro.Net.Mail
 	/// }
 	/// </code>
     /// </example>
-    public partial class Pop3 : Component, c_SU
+    public partial class Pop3 : Component, IAsyncOperationOwner
     {
         #region Name
 
@@ -163,11 +163,13 @@ namespace ComponentPro.Net.Mail
         [Description( "Occurs when an asynchronous DownloadMessageAsync operation completes." )]
         public event ExtendedAsyncCompletedEventHandler<long> DownloadMessageCompleted;
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
         /// <summary>
         /// Occurs when an asynchronous <see cref="DownloadMailMessageAsync(int)">DownloadMailMessageAsync</see> operation completes.
         /// </summary>
         [Description( "Occurs when an asynchronous DownloadMailMessageAsync operation completes." )]
         public event ExtendedAsyncCompletedEventHandler<MailMessage> DownloadMailMessageCompleted;
+#endif
 
         /// <summary>
         /// Occurs when an asynchronous <see cref="GetMessageInboxIndexAsync(string)">GetMessageInboxIndexAsync</see> operation completes.
@@ -455,7 +457,7 @@ namespace ComponentPro.Net.Mail
         private void Initialize()
         {
             UltimateLicenseManager.c_G3E();
-            c_UU.c_H3E();
+            InternalUtils.InitLicenses();
 
             Config = new Pop3Config();
             instanceId = Interlocked.Increment( ref instanceCount );
@@ -620,7 +622,7 @@ namespace ComponentPro.Net.Mail
             set
             {
                 if ( value < -1 )
-                    throw c_W1.c_ELG( "value", value, "Timeout is out of range of valid values." );
+                    throw InternalUtils.GetArgumentOutOfRangeException( "value", value, "Timeout is out of range of valid values." );
                 if ( value < 1 )
                     value = -1;
                 else if ( value < 1000 )
@@ -937,6 +939,7 @@ namespace ComponentPro.Net.Mail
             return DownloadMessageInternal( messageInboxIndex, fileName );
         }
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
         /// <summary>
         /// Downloads a message and parses it into a <see cref="MailMessage"/>.
         /// </summary>
@@ -946,6 +949,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentOutOfRangeException( "messageInboxIndex", messageInboxIndex, string.Format( "Argument is out of range of valid values. It must be in a range from {0} to {1}.", 1, int.MaxValue ) );
             return DownloadMailMessageInternal( messageInboxIndex );
         }
+#endif
 
         /// <summary>
         /// Returns the inbox index of the message with the given unique id, or null if not found.
@@ -995,7 +999,7 @@ namespace ComponentPro.Net.Mail
                 if ( ( statMessageCount < 0 ) || ( statMailboxSize < 0 ) )
                 {
                     string response = Execute( "STAT", false );
-                    c_M2.c_DWJ( response, out statMessageCount, out statMailboxSize );
+                    Pop3Utils.ParseStatusResponse( response, out statMessageCount, out statMailboxSize );
                 }
                 return new Pop3MailboxStat( statMailboxSize, statMessageCount );
             }
@@ -1005,9 +1009,9 @@ namespace ComponentPro.Net.Mail
 
         #endregion
 
-        #region c_SU Members
+        #region IAsyncOperationOwner Members
 
-        AsyncOperation c_SU.c_FAA
+        AsyncOperation IAsyncOperationOwner.CurrentOperation
         {
             get { return asyncOp; }
             set { asyncOp = value; }
@@ -1046,8 +1050,10 @@ namespace ComponentPro.Net.Mail
                     return pop.DownloadMessageInternal( (int)args[0], (string)args[1] );
                 case AsyncMethod.DownloadMessageToStream:
                     return pop.DownloadMessageInternal( (int)args[0], (Stream)args[1] );
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
                 case AsyncMethod.DownloadMailMessage:
                     return pop.DownloadMailMessageInternal( (int)args[0] );
+#endif
                 case AsyncMethod.GetMessageInboxIndex:
                     return pop.GetMessageInboxIndexInternal( (string)args[0] );
                 case AsyncMethod.SendCommand:

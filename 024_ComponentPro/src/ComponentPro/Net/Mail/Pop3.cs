@@ -18,7 +18,7 @@ using ComponentPro.IO;
 
 namespace ComponentPro.Net.Mail
 {
-    public partial class Pop3 : Component, c_SU
+    public partial class Pop3 : Component, IAsyncOperationOwner
     {
 		#region Event Notification Methods
 
@@ -47,17 +47,17 @@ namespace ComponentPro.Net.Mail
 
         internal void c_TUB( TraceEventType eventType, c_TF source, string message )
         {
-            XTrace.WriteLine( this, eventType, source.ToString(), message );
+            XTrace.Default.WriteLine( this, eventType, source.ToString(), message );
         }
 
         internal void c_TUB( TraceEventType eventType, c_TF source, string message, byte[] data, int offset, int count )
         {
-            XTrace.WriteLine( this, eventType, source.ToString(), message, data, offset, count );
+            XTrace.Default.WriteLine( this, eventType, source.ToString(), message, data, offset, count );
         }
 
         internal void c_TUB( TraceEventType eventType, c_TF source, string format, params object[] args )
         {
-            XTrace.WriteLine( this, eventType, source.ToString(), format, args );
+            XTrace.Default.WriteLine( this, eventType, source.ToString(), format, args );
         }
 
         #endregion
@@ -519,10 +519,10 @@ namespace ComponentPro.Net.Mail
 			if ( serverName.Length == 0 ) throw new ArgumentException( "Hostname cannot be empty.", "serverName" );
 			if ( serverPort == 0 )
 			{
-			    if ( security != SecurityMode.ImplicitSsl ) serverPort = DefaultPort;
+			    if ( security != SecurityMode.Implicit ) serverPort = DefaultPort;
 			    else serverPort = DefaultImplicitSslPort;
 			}
-			if ( !c_MH.c_W3C( serverName ) )
+			if ( !c_QG.c_W3C( serverName ) )
 			    throw new ArgumentException( "Hostname is invalid.", "serverName" );
 			if ( ( serverPort < 1 ) || ( serverPort > 65535 ) )
 			    throw new ArgumentOutOfRangeException( "serverPort", serverPort, "Port is out of range of valid values." );
@@ -542,7 +542,7 @@ namespace ComponentPro.Net.Mail
 	                host = serverName;
 	                port = serverPort;
 
-					if ( security == SecurityMode.ImplicitSsl )
+					if ( security == SecurityMode.Implicit )
 					{
 						sslConfig = PrepareSslConfig( sslConfig, asyncOp );
 						connection.c_DXE( sslConfig );
@@ -571,7 +571,7 @@ namespace ComponentPro.Net.Mail
 					DetectCapabilities();
 					connected = true;
 
-					if ( security == SecurityMode.ExplicitSsl )
+					if ( security == SecurityMode.Explicit )
 					    StartTls( sslConfig );
 
 					EndOperation();
@@ -710,8 +710,8 @@ namespace ComponentPro.Net.Mail
 			else sslConfig = sslConfig.GetSslConfig();
 			if ( ( sslConfig.CommonName == null ) || ( sslConfig.CommonName.Length == 0 ) )
 			    sslConfig.CommonName = ServerName;
-            sslConfig.c_QB = new c_QC( operation, this, OnCertificateRequired );
-            sslConfig.c_NB = new c_PC( operation, this, OnCertificateReceived );
+            sslConfig.CertificateRequestHandler = new c_QC( operation, this, OnCertificateRequired );
+            sslConfig.CertificateVerifier = new c_PC( operation, this, OnCertificateReceived );
 			return sslConfig;
         }
 
@@ -768,10 +768,10 @@ namespace ComponentPro.Net.Mail
 					try
 					{
 						response = Execute( "AUTH DIGEST-MD5", false, false );
-						c_UF digestAuth = new c_UF( response, "pop3" );
-						string answer = digestAuth.c_BQC( userName, password );
+						DigestMd5Client digestAuth = new DigestMd5Client( response, "pop3" );
+						string answer = digestAuth.CreateResponse( userName, password );
 		                answer = Execute( answer, false );
-						if ( !digestAuth.c_LRC( answer ) )
+						if ( !digestAuth.VerifyServerResponse( answer ) )
 						    throw new Pop3Exception( "Bad DIGEST-MD5 response was received from the server.", MailClientExceptionStatus.OperationFailure );
 						Execute( "", false );
 					}
@@ -785,8 +785,8 @@ namespace ComponentPro.Net.Mail
                         throw new Pop3Exception("CramMD5 not supported in FIPS-compliant mode.", MailClientExceptionStatus.OperationFailure);
 					response = Execute( "AUTH CRAM-MD5", false, false );
 					byte[] challenge = Convert.FromBase64String( response );
-					c_KV hmac = new c_KV( encoding.GetBytes( password ) );
-					byte[] hash = hmac.c_AJB( challenge );
+					HmacMd5 hmac = new HmacMd5( encoding.GetBytes( password ) );
+					byte[] hash = hmac.ComputeHash( challenge );
 					string hexHash = BitConverter.ToString( hash ).Replace( "-", "" ).ToLower( CultureInfo.InvariantCulture );
 					byte[] answerBytes = encoding.GetBytes( userName + " " + hexHash );
 					string cramAnswer = Convert.ToBase64String( answerBytes, 0, answerBytes.Length );
@@ -829,7 +829,7 @@ namespace ComponentPro.Net.Mail
                     if (length > 0) { total += length; OnProgress(this, new Pop3ProgressEventArgs(asyncOp, transferState, total, length)); }
                     if (error == null)
                     {
-                        try { int index; string uniqueId; c_M2.c_AWJ(line, out index, out uniqueId); Pop3Message entry = new Pop3Message(index, uniqueId, 0); list.Add(entry); table[index] = entry; }
+                        try { int index; string uniqueId; Pop3Utils.ParseUidlResponse(line, out index, out uniqueId); Pop3Message entry = new Pop3Message(index, uniqueId, 0); list.Add(entry); table[index] = entry; }
                         catch (Pop3Exception ex) { error = ex; }
                     }
                 }
@@ -850,7 +850,7 @@ namespace ComponentPro.Net.Mail
         {
             if (uniqueIdTable != null) { Pop3Message cached = uniqueIdTable[messageIndex] as Pop3Message; if (cached != null) return (cached.UniqueId); }
             string response = Execute("UIDL " + messageIndex, false);
-            int index; string uniqueId; c_M2.c_AWJ(response, out index, out uniqueId);
+            int index; string uniqueId; Pop3Utils.ParseUidlResponse(response, out index, out uniqueId);
             if (index != messageIndex) throw new Pop3Exception("Message number mismatch.", MailClientExceptionStatus.InvalidResponse);
             return (uniqueId);
         }
@@ -862,7 +862,7 @@ namespace ComponentPro.Net.Mail
         private long GetMessageSize(int messageIndex)
         {
             if (sizeListCache != null) { for (int i = 0; i < sizeListCache.Count; i++) { Pop3Message cached = (Pop3Message)sizeListCache[i]; if (cached.MessageInboxIndex == messageIndex) return cached.Size; } }
-            string response = Execute("LIST " + messageIndex, false); int index; long size; c_M2.c_DWJ(response, out index, out size); if (index != messageIndex) throw new Pop3Exception("Message number mismatch.", MailClientExceptionStatus.InvalidResponse);
+            string response = Execute("LIST " + messageIndex, false); int index; long size; Pop3Utils.ParseStatusResponse(response, out index, out size); if (index != messageIndex) throw new Pop3Exception("Message number mismatch.", MailClientExceptionStatus.InvalidResponse);
             return (size);
         }
 
@@ -969,7 +969,7 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 				EnsureAuthenticated(); bool useTop = welcome.StartsWith( "Gpop ", StringComparison.OrdinalIgnoreCase );
-                    if ((useTop) && (Config.c_HWJ)) useTop = false;
+                    if ((useTop) && (Config.DisableGmailRetrieveWorkaround)) useTop = false;
 				string command;
 				if ( useTop )
 				{
@@ -1071,8 +1071,8 @@ namespace ComponentPro.Net.Mail
                     {
                         Pop3Message item = (Pop3Message)uniqueIdList[i];
                         item = new Pop3Message(item.MessageInboxIndex, item.UniqueId, item.Size);
-                        item.c_RSG(parts);
-                        mailbox.c_SBA(item, noDuplicates);
+                        item.ClearEnvelope(parts);
+                        mailbox.InternalAdd(item, noDuplicates);
                     }
                 }
 				else
@@ -1101,8 +1101,8 @@ namespace ComponentPro.Net.Mail
 								message = new Pop3Message( num1, firstItem.UniqueId, secondItem.Size );
 							}
 
-							message.c_RSG( parts );
-							mailbox.c_SBA( message, noDuplicates );
+							message.ClearEnvelope( parts );
+							mailbox.InternalAdd( message, noDuplicates );
 							i1++;
 							i2++;
 						}
@@ -1159,7 +1159,7 @@ namespace ComponentPro.Net.Mail
 				if ( ( ( parts & Pop3EnvelopeParts.UniqueId ) == Pop3EnvelopeParts.UniqueId ) || ( size == -1 ) ) uniqueId = GetUniqueId( messageIndex );
 				Pop3Message message;
 				if ( ( parts & Pop3EnvelopeParts.FullHeaders ) == Pop3EnvelopeParts.FullHeaders ) message = DownloadHeaders( messageIndex, uniqueId, size ); else message = new Pop3Message( messageIndex, uniqueId, size );
-                message.c_RSG(parts);
+                message.ClearEnvelope(parts);
                 return (message);
             }
 			catch ( Exception ex ) { HandleException( ex ); throw; }
@@ -1225,7 +1225,7 @@ namespace ComponentPro.Net.Mail
                     if (length > 0) { total += length; OnProgress(this, new Pop3ProgressEventArgs(asyncOp, transferState, total, length)); }
                     if (error == null)
                     {
-                        try { int index; long size; c_M2.c_DWJ(line, out index, out size); list.Add(new Pop3Message(index, null, size)); }
+                        try { int index; long size; Pop3Utils.ParseStatusResponse(line, out index, out size); list.Add(new Pop3Message(index, null, size)); }
                         catch (Pop3Exception ex) { error = ex; }
                     }
                 }
@@ -1250,7 +1250,9 @@ namespace ComponentPro.Net.Mail
             return message;
         }
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		private MailMessage DownloadMailMessageInternal( int messageIndex ) { c_UW message = GetMimeMessage( messageIndex ); return ( ( message == null ) ? null : new MailMessage( message ) ); }
+#endif
 
 		private c_UW GetMimeMessage( int messageIndex ) { return DownloadMimeMessage( messageIndex ); }
 

@@ -33,7 +33,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentNullException( "password" );
             if ( password.Trim().Length == 0 )
                 throw new ArgumentException( "Argument cannot be empty.", "password" );
-            return c_RU.c_WHA( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.Authenticate, new object[] { userName, password, authenticationMethod } );
+            return AsyncHelper.RunAsync( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.Authenticate, new object[] { userName, password, authenticationMethod } );
         }
 
         public Task AuthenticateAsync( string userName, string password, Pop3AuthenticationMethod authenticationMethod, object userState )
@@ -111,7 +111,7 @@ namespace ComponentPro.Net.Mail
         public Task<string> ConnectAsync( string serverName, int serverPort, SecurityMode security, ExtendedAsyncCompletedEventHandler<string> callback, object userState )
         {
             ValidateServer( ref serverName, ref serverPort, security );
-            return c_RU.c_WHA<string>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.Connect, new object[] { serverName, serverPort, security } );
+            return AsyncHelper.RunAsync<string>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.Connect, new object[] { serverName, serverPort, security } );
         }
 
         public Task<string> ConnectAsync( string serverName, int serverPort, SecurityMode security, object userState )
@@ -173,7 +173,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public Task<string> DisconnectAsync( bool rollbackChanges, ExtendedAsyncCompletedEventHandler<string> callback, object userState )
         {
-            return c_RU.c_WHA<string>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.Disconnect, new object[] { rollbackChanges } );
+            return AsyncHelper.RunAsync<string>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.Disconnect, new object[] { rollbackChanges } );
         }
 
         public Task<string> DisconnectAsync( bool rollbackChanges, object userState )
@@ -205,7 +205,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public Task<string> ReadResponseAsync( ExtendedAsyncCompletedEventHandler<string> callback, object userState )
         {
-            return c_RU.c_WHA<string>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.ReadResponse, new object[0] );
+            return AsyncHelper.RunAsync<string>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.ReadResponse, new object[0] );
         }
 
         public Task<string> ReadResponseAsync( object userState )
@@ -241,7 +241,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentNullException( "command" );
             if ( command.Length == 0 )
                 throw new ArgumentException( "Argument cannot be empty.", "command" );
-            return c_RU.c_WHA( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.SendCommand, new object[] { command, multiline } );
+            return AsyncHelper.RunAsync( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.SendCommand, new object[] { command, multiline } );
         }
 
         public Task SendCommandAsync( string command, bool multiline, object userState )
@@ -273,7 +273,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public Task<Pop3MailboxStat> GetMailboxStatAsync( ExtendedAsyncCompletedEventHandler<Pop3MailboxStat> callback, object userState )
         {
-            return c_RU.c_WHA<Pop3MailboxStat>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.GetMailboxStat, new object[0] );
+            return AsyncHelper.RunAsync<Pop3MailboxStat>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.GetMailboxStat, new object[0] );
         }
 
         public Task<Pop3MailboxStat> GetMailboxStatAsync( object userState )
@@ -305,7 +305,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public Task UpgradeConnectionAsync( AsyncCompletedEventHandler callback, object userState )
         {
-            return c_RU.c_WHA( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.UpgradeConnection, new object[0] );
+            return AsyncHelper.RunAsync( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.UpgradeConnection, new object[0] );
         }
 
         public Task UpgradeConnectionAsync( object userState )
@@ -337,7 +337,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public Task UndeleteAsync( AsyncCompletedEventHandler callback, object userState )
         {
-            return c_RU.c_WHA( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.Undelete, new object[0] );
+            return AsyncHelper.RunAsync( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.Undelete, new object[0] );
         }
 
         public Task UndeleteAsync( object userState )
@@ -371,7 +371,7 @@ namespace ComponentPro.Net.Mail
         {
             if ( messageInboxIndex <= 0 )
                 throw new ArgumentOutOfRangeException( "messageInboxIndex", messageInboxIndex, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue." );
-            return c_RU.c_WHA( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.Delete, new object[] { messageInboxIndex } );
+            return AsyncHelper.RunAsync( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.Delete, new object[] { messageInboxIndex } );
         }
 
         public Task DeleteAsync( int messageInboxIndex, object userState )
@@ -405,7 +405,7 @@ namespace ComponentPro.Net.Mail
         {
             if ( parts == 0 )
                 throw new ArgumentException( "No fields specified.", "parts" );
-            return c_RU.c_WHA<Pop3MessageCollection>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.ListMessages, new object[] { parts } );
+            return AsyncHelper.RunAsync<Pop3MessageCollection>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.ListMessages, new object[] { parts } );
         }
 
         public Task<Pop3MessageCollection> ListMessagesAsync( Pop3EnvelopeParts parts, object userState )
@@ -458,7 +458,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentNullException( "output" );
             if ( !output.CanWrite )
                 throw new IOException( "Stream is not writable." );
-            return c_RU.c_WHA<long>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageHeaders, new object[] { messageInboxIndex, output } );
+            return AsyncHelper.RunAsync<long>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageHeaders, new object[] { messageInboxIndex, output } );
         }
 
         public Task<long> DownloadMessageHeadersAsync( int messageInboxIndex, Stream output, object userState )
@@ -494,7 +494,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentOutOfRangeException( "messageInboxIndex", messageInboxIndex, string.Format( "Argument is out of range of valid values. It must be in a range from {0} to {1}.", 1, int.MaxValue ) );
             if ( parts == 0 )
                 throw new ArgumentException( "No fields specified.", "parts" );
-            return c_RU.c_WHA<Pop3Message>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadPop3Message, new object[] { messageInboxIndex, parts } );
+            return AsyncHelper.RunAsync<Pop3Message>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadPop3Message, new object[] { messageInboxIndex, parts } );
         }
 
         public Task<Pop3Message> DownloadPop3MessageAsync( int messageInboxIndex, Pop3EnvelopeParts parts, object userState )
@@ -532,7 +532,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentNullException( "fileName" );
             if ( fileName.Length == 0 )
                 throw new ArgumentException( "Argument cannot be empty.", "fileName" );
-            return c_RU.c_WHA<long>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageToFile, new object[] { messageInboxIndex, fileName } );
+            return AsyncHelper.RunAsync<long>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageToFile, new object[] { messageInboxIndex, fileName } );
         }
 
         public Task<long> DownloadMessageAsync( int messageInboxIndex, string fileName, object userState )
@@ -556,7 +556,7 @@ namespace ComponentPro.Net.Mail
                 throw new IOException( "Stream is not writable." );
             if ( messageInboxIndex <= 0 )
                 throw new ArgumentOutOfRangeException( "messageInboxIndex", messageInboxIndex, string.Format( "Argument is out of range of valid values. It must be in a range from {0} to {1}.", 1, int.MaxValue ) );
-            return c_RU.c_WHA<long>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageToStream, new object[] { messageInboxIndex, output } );
+            return AsyncHelper.RunAsync<long>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageToStream, new object[] { messageInboxIndex, output } );
         }
 
         public Task<long> DownloadMessageAsync( int messageInboxIndex, Stream output, object userState )
@@ -571,6 +571,7 @@ namespace ComponentPro.Net.Mail
 
         #endregion
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
         #region DownloadMailMessage
 
         /// <summary>
@@ -590,7 +591,7 @@ namespace ComponentPro.Net.Mail
         {
             if ( messageInboxIndex <= 0 )
                 throw new ArgumentOutOfRangeException( "messageInboxIndex", messageInboxIndex, string.Format( "Argument is out of range of valid values. It must be in a range from {0} to {1}.", 1, int.MaxValue ) );
-            return c_RU.c_WHA<MailMessage>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMailMessage, new object[] { messageInboxIndex } );
+            return AsyncHelper.RunAsync<MailMessage>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMailMessage, new object[] { messageInboxIndex } );
         }
 
         public Task<MailMessage> DownloadMailMessageAsync( int messageInboxIndex, object userState )
@@ -604,6 +605,7 @@ namespace ComponentPro.Net.Mail
         }
 
         #endregion
+#endif
 
         #region GetMessageInboxIndex
 
@@ -622,7 +624,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public Task<int?> GetMessageInboxIndexAsync( string uniqueId, ExtendedAsyncCompletedEventHandler<int?> callback, object userState )
         {
-            return c_RU.c_WHA<int?>( this, callback, userState, new c_NA( ExecuteAsyncMethod ), (int)AsyncMethod.GetMessageInboxIndex, new object[] { uniqueId } );
+            return AsyncHelper.RunAsync<int?>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.GetMessageInboxIndex, new object[] { uniqueId } );
         }
 
         public Task<int?> GetMessageInboxIndexAsync( string uniqueId, object userState )

@@ -62,6 +62,8 @@ namespace ComponentPro.Net.Mail {
 		/// MemberwiseClone copies every field, including inherited ones; reference-typed settings
 		/// are shared, not duplicated.
 		/// </summary>
+		/// <summary>Turns off the header download's Gmail workaround (the client reads it; 023's Pop3Config holds it publicly).</summary>
+		internal bool DisableGmailRetrieveWorkaround { get; set; }
 		public Pop3Config Clone() {
 			Pop3Config clonedSettings = (Pop3Config)MemberwiseClone();
 			return clonedSettings;

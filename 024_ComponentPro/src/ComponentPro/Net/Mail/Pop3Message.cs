@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Mail.Headers;
 
 namespace ComponentPro.Net.Mail {
 	/// <summary>

@@ -33,7 +33,7 @@ namespace ComponentPro.Net.Mail {
 			return list.GetEnumerator();
 		}
 		public IEnumerator<Pop3Message> GetEnumerator() {
-			return EnumeratorUtils.Wrap<Pop3Message>(((IEnumerable)this).GetEnumerator());
+			return EnumeratorHelper.Cast<Pop3Message>(((IEnumerable)this).GetEnumerator());
 		}
 		public object SyncRoot {
 			get {

@@ -138,7 +138,7 @@ namespace ComponentPro.Net.Mail.Headers
         {
             // Wraps the base class's non-generic enumerator to give typed elements to foreach and
             // LINQ-style callers.
-            return EnumeratorHelper.ToEnumerator<MessageIdentifier> (GetEnumerator ());
+            return EnumeratorHelper.Cast<MessageIdentifier> (GetEnumerator ());
         }
 
 

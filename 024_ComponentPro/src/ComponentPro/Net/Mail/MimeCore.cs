@@ -1,0 +1,485 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using ComponentPro.Net.Mail.Headers;
+
+// The MIME core that no part holds, written in the product's names from its callers (024's Pop3, Pop3Message, Imap,
+// MailMessage, 062's BounceInspector, 126): the header model (Header, HeaderCollection), addresses and dates of the
+// envelope (MailAddressCollection, MailDateTime, MessageParsedEnvelope), the internal MIME message c_UW with its
+// parse flags c_BX, and MimeException. Dates are read with MimeKit's RFC 5322 date parser.
+namespace ComponentPro.Net.Mail
+{
+    /// <summary>The MIME parse error.</summary>
+    public class MimeException : Exception
+    {
+        public MimeException(string message) : base(message)
+        {
+        }
+
+        public MimeException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+
+    /// <summary>A date of a message header: the time and the time zone offset it was written with.</summary>
+    public class MailDateTime : IHeader
+    {
+        private readonly DateTimeOffset value;
+
+        public MailDateTime(DateTime time)
+        {
+            value = (time.Kind == DateTimeKind.Utc) ? new DateTimeOffset(time) : new DateTimeOffset(time.ToLocalTime());
+        }
+
+        public MailDateTime(DateTimeOffset time)
+        {
+            value = time;
+        }
+
+        /// <summary>The time as written, in the writer's own time zone.</summary>
+        public DateTime OriginalTime
+        {
+            get { return value.DateTime; }
+        }
+
+        /// <summary>The writer's offset from UTC.</summary>
+        public TimeSpan TimeZone
+        {
+            get { return value.Offset; }
+        }
+
+        public DateTime UniversalTime
+        {
+            get { return value.UtcDateTime; }
+        }
+
+        public DateTime LocalTime
+        {
+            get { return value.LocalDateTime; }
+        }
+
+        public DateTime ToUniversalTime()
+        {
+            return UniversalTime;
+        }
+
+        public DateTime ToLocalTime()
+        {
+            return LocalTime;
+        }
+
+        /// <summary>Reads an RFC 5322 date; null when the text is no date.</summary>
+        internal static MailDateTime Parse(string text)
+        {
+            DateTimeOffset date;
+            if (MimeKit.Utils.DateUtils.TryParse(text, out date))
+                return new MailDateTime(date);
+            return null;
+        }
+
+        public void Encode(TextWriter writer)
+        {
+            writer.Write(ToString());
+        }
+
+        public IHeader Clone()
+        {
+            return new MailDateTime(value);
+        }
+
+        /// <summary>The RFC 5322 form, e.g. "Mon, 14 Dec 2026 16:30:00 +0100".</summary>
+        public override string ToString()
+        {
+            return MimeKit.Utils.DateUtils.FormatDate(value);
+        }
+    }
+
+    /// <summary>A list of mail addresses, as in a From, To or Cc header.</summary>
+    public class MailAddressCollection : List<MailAddress>, IHeader
+    {
+        public MailAddressCollection()
+        {
+        }
+
+        /// <summary>The addresses of a comma-separated list, e.g. "A &lt;a@b.c&gt;, d@e.f".</summary>
+        public MailAddressCollection(string addresses)
+        {
+            if (addresses == null)
+                throw new ArgumentNullException("addresses");
+            HeaderParser reader = new HeaderParser(addresses);
+            while (true)
+            {
+                reader.SkipCFWS(',', ';');
+                if (reader.EOF)
+                    break;
+                int start = reader.Position;
+                MailAddress address = (MailAddress)MailAddress.Parse(reader);
+                if (!address.IsEmpty)
+                    Add(address);
+                if (reader.Position == start)
+                    reader.ReadChar();
+            }
+        }
+
+        public static implicit operator MailAddressCollection(string addresses)
+        {
+            return new MailAddressCollection(addresses);
+        }
+
+        public static implicit operator MailAddressCollection(MailAddress address)
+        {
+            MailAddressCollection list = new MailAddressCollection();
+            list.Add(address);
+            return list;
+        }
+
+        public void Encode(TextWriter writer)
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                if (i > 0)
+                {
+                    writer.Write(',');
+                    HeaderEncoder.WriteFoldingSpace(writer);
+                }
+                this[i].Encode(writer);
+            }
+        }
+
+        public IHeader Clone()
+        {
+            MailAddressCollection copy = new MailAddressCollection();
+            copy.AddRange(this);
+            return copy;
+        }
+
+        public override string ToString()
+        {
+            StringBuilder builder = new StringBuilder();
+            for (int i = 0; i < Count; i++)
+            {
+                if (i > 0)
+                    builder.Append(", ");
+                builder.Append(this[i].ToString());
+            }
+            return builder.ToString();
+        }
+    }
+
+    /// <summary>
+    /// One header field: its name and its value, parsed by the name (addresses, dates, message identifiers) or kept
+    /// as decoded text.
+    /// </summary>
+    public class Header
+    {
+        private readonly string name;
+        private object value;
+        private readonly string rawValue;
+
+        public Header(string name, object value)
+        {
+            if (name == null)
+                throw new ArgumentNullException("name");
+            this.name = name;
+            this.value = value;
+        }
+
+        /// <summary>A header read from a message: the value is the unfolded text after the colon.</summary>
+        internal Header(string name, string rawValue, bool parse)
+        {
+            this.name = name;
+            this.rawValue = rawValue;
+            value = ParseValue(name, rawValue);
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        /// <summary>The parsed value: a MailAddressCollection, MailAddress, MailDateTime, MessageIdentifier(Collection) or string.</summary>
+        public object Value
+        {
+            get { return value; }
+            set { this.value = value; }
+        }
+
+        /// <summary>The text as read, before parsing (null for a header made in code).</summary>
+        internal string RawValue
+        {
+            get { return rawValue; }
+        }
+
+        private static object ParseValue(string name, string text)
+        {
+            switch (name.ToLowerInvariant())
+            {
+                case "from":
+                case "to":
+                case "cc":
+                case "bcc":
+                case "reply-to":
+                case "resent-from":
+                case "resent-to":
+                case "resent-cc":
+                    return new MailAddressCollection(text);
+                case "sender":
+                    return new MailAddress(text);
+                case "date":
+                case "resent-date":
+                    object date = MailDateTime.Parse(text);
+                    return date ?? (object)text.Trim();
+                case "message-id":
+                case "resent-message-id":
+                case "content-id":
+                    return MessageIdentifier.Parse(new HeaderParser(text), true);
+                case "in-reply-to":
+                case "references":
+                    return (MessageIdentifierCollection)text;
+                default:
+                    string trimmed = text.Trim();
+                    return trimmed.IndexOf("=?", StringComparison.Ordinal) >= 0 ? HeaderUtil.DecodeEncodedWords(trimmed) : trimmed;
+            }
+        }
+
+        public override string ToString()
+        {
+            return name + ": " + (value == null ? string.Empty : value.ToString());
+        }
+    }
+
+    /// <summary>The header fields of a message or a MIME part, in their order.</summary>
+    public class HeaderCollection : List<Header>
+    {
+        /// <summary>The first header of the name (case-insensitive), or null.</summary>
+        public Header this[string name]
+        {
+            get
+            {
+                foreach (Header header in this)
+                {
+                    if (string.Equals(header.Name, name, StringComparison.OrdinalIgnoreCase))
+                        return header;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>The value of the first header of the name, or null.</summary>
+        internal object GetValue(string name)
+        {
+            Header header = this[name];
+            return header == null ? null : header.Value;
+        }
+
+        public bool Contains(string name)
+        {
+            return this[name] != null;
+        }
+    }
+
+    /// <summary>The envelope of a message (its main headers), as Pop3Message and the mail clients give it.</summary>
+    public class MessageParsedEnvelope
+    {
+        private HeaderCollection headers = new HeaderCollection();
+
+        public HeaderCollection Headers
+        {
+            get { return headers; }
+        }
+
+        public MailDateTime Date
+        {
+            get { return headers.GetValue("Date") as MailDateTime; }
+        }
+
+        public MailAddressCollection From
+        {
+            get { return Addresses("From"); }
+        }
+
+        public MailAddress Sender
+        {
+            get { return headers.GetValue("Sender") as MailAddress; }
+        }
+
+        public MailAddressCollection ReplyTo
+        {
+            get { return Addresses("Reply-To"); }
+        }
+
+        public MailAddressCollection To
+        {
+            get { return Addresses("To"); }
+        }
+
+        public MailAddressCollection CC
+        {
+            get { return Addresses("Cc"); }
+        }
+
+        public MailAddressCollection Bcc
+        {
+            get { return Addresses("Bcc"); }
+        }
+
+        public MessageIdentifier MessageIdentifier
+        {
+            get { return headers.GetValue("Message-ID") as MessageIdentifier; }
+        }
+
+        public MessageIdentifierCollection InReplyTo
+        {
+            get { return headers.GetValue("In-Reply-To") as MessageIdentifierCollection ?? new MessageIdentifierCollection(); }
+        }
+
+        public string Subject
+        {
+            get { return headers.GetValue("Subject") as string; }
+        }
+
+        private MailAddressCollection Addresses(string name)
+        {
+            return headers.GetValue(name) as MailAddressCollection ?? new MailAddressCollection();
+        }
+
+        /// <summary>Sets or replaces the value of the first header of the name.</summary>
+        internal void SetHeader(string name, object value)
+        {
+            Header header = headers[name];
+            if (header == null)
+                headers.Add(new Header(name, value));
+            else
+                header.Value = value;
+        }
+    }
+}
+
+/// <summary>
+/// The parse flags of the MIME message c_UW (from its callers): D accepts unparsable header lines (they are skipped),
+/// F accepts invalid MIME structure, J reads the header block alone. MailMessage names two more: W stops after the
+/// headers and X leaves out the plain text of an Outlook message.
+/// </summary>
+[Flags]
+internal enum c_BX : long
+{
+    D = 1 << 3,
+    F = 1 << 5,
+    J = 1 << 9,
+    W = 1 << 22,
+    X = 1 << 23,
+}
+
+/// <summary>
+/// The internal MIME message of the mail clients (written from their calls): its envelope headers, read from a
+/// stream by c_WNC; the parse flags are c_G7; c_N1D sets the subject.
+/// </summary>
+internal class c_UW : ComponentPro.Net.Mail.MessageParsedEnvelope
+{
+    private byte[] body = new byte[0];
+
+    /// <summary>The parse flags.</summary>
+    public c_BX c_G7 { get; set; }
+
+    /// <summary>Sets the subject.</summary>
+    public string c_N1D
+    {
+        set { SetHeader("Subject", value); }
+    }
+
+    /// <summary>The bytes after the header block (empty when only the headers were read).</summary>
+    internal byte[] Body
+    {
+        get { return body; }
+    }
+
+    /// <summary>
+    /// Reads the header block (up to the first empty line), unfolds and parses each field, then the rest as the
+    /// body unless the flags ask for the headers alone. A line that is no "name: value" field throws a
+    /// MimeException, unless the flags accept invalid headers.
+    /// </summary>
+    public void c_WNC(Stream stream)
+    {
+        Encoding latin1 = Encoding.GetEncoding(28591);
+        string name = null;
+        StringBuilder value = new StringBuilder();
+        while (true)
+        {
+            string line = ReadLine(stream, latin1);
+            if (line == null || line.Length == 0)
+                break;
+            if ((line[0] == ' ' || line[0] == '\t') && name != null)
+            {
+                value.Append(line);
+                continue;
+            }
+            if (name != null)
+                AddHeader(name, value.ToString());
+            name = null;
+            int colon = line.IndexOf(':');
+            if (colon <= 0 || line.Substring(0, colon).Trim().IndexOf(' ') >= 0)
+            {
+                if ((c_G7 & c_BX.D) == 0)
+                    throw new ComponentPro.Net.Mail.MimeException("Invalid header line: " + line);
+                continue;
+            }
+            name = line.Substring(0, colon).Trim();
+            value.Length = 0;
+            value.Append(line, colon + 1, line.Length - colon - 1);
+        }
+        if (name != null)
+            AddHeader(name, value.ToString());
+        if ((c_G7 & (c_BX.J | c_BX.W)) == 0)
+        {
+            MemoryStream rest = new MemoryStream();
+            stream.CopyTo(rest);
+            body = rest.ToArray();
+        }
+    }
+
+    private void AddHeader(string name, string rawValue)
+    {
+        // Header text is 8-bit: undeclared UTF-8 in it is read as such, other bytes as Latin-1.
+        byte[] bytes = Encoding.GetEncoding(28591).GetBytes(rawValue);
+        string text;
+        try
+        {
+            text = new UTF8Encoding(false, true).GetString(bytes);
+        }
+        catch (ArgumentException)
+        {
+            text = rawValue;
+        }
+        try
+        {
+            Headers.Add(new ComponentPro.Net.Mail.Header(name, text, true));
+        }
+        catch (Exception ex) when (!(ex is ComponentPro.Net.Mail.MimeException))
+        {
+            if ((c_G7 & c_BX.D) == 0)
+                throw new ComponentPro.Net.Mail.MimeException("Unparsable header " + name + ".", ex);
+        }
+    }
+
+    private static string ReadLine(Stream stream, Encoding encoding)
+    {
+        MemoryStream line = new MemoryStream();
+        int b;
+        while ((b = stream.ReadByte()) >= 0)
+        {
+            if (b == '\n')
+                break;
+            line.WriteByte((byte)b);
+        }
+        if (b < 0 && line.Length == 0)
+            return null;
+        int count = (int)line.Length;
+        byte[] bytes = line.GetBuffer();
+        if (count > 0 && bytes[count - 1] == '\r')
+            count--;
+        return encoding.GetString(bytes, 0, count);
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Net;
+using ComponentPro.Net;
+using ComponentPro.Net.Mail;
+
+/// <summary>
+/// One POP3 connection (written from Pop3's calls, in the manner of 024's SmtpChannel): a socket made by the proxy
+/// settings' factory, secured in place by TLS on request; it sends command lines and reads response lines and message
+/// data with its own buffer. Once c_DXE succeeds all I/O goes through the TLS socket.
+/// </summary>
+internal class c_N2
+{
+    private const int BufferSize = 8192;
+
+    private readonly Pop3 client;
+    private readonly c_SA socket;
+    private TlsSocket secureSocket;
+    private readonly byte[] buffer = new byte[BufferSize];
+    private int bufferOffset;
+    private int bufferCount;
+    private bool closed;
+
+    public c_N2(Pop3 client, c_RA proxy, string host, int port)
+    {
+        this.client = client;
+        c_RA factory = proxy ?? new WebProxyEx();
+        c_SA s = factory.c_NDB();
+        s.c_Q7A = client.Timeout;
+        s.c_QDB(host, port);
+        socket = s;
+    }
+
+    private c_SA Channel
+    {
+        get { return (secureSocket != null) ? (c_SA)secureSocket : socket; }
+    }
+
+    /// <summary>The local end point.</summary>
+    public EndPoint c_CEB
+    {
+        get { return socket.c_CEB; }
+    }
+
+    /// <summary>The remote end point.</summary>
+    public EndPoint c_DEB
+    {
+        get { return socket.c_DEB; }
+    }
+
+    /// <summary>Secures the connection with TLS, with the given settings.</summary>
+    public void c_DXE(SslConfig sslConfig)
+    {
+        TlsSocket tls = new TlsSocket(socket);
+        tls.Parameters = sslConfig;
+        tls.Timeout = client.Timeout;
+        tls.Secure();
+        secureSocket = tls;
+    }
+
+    /// <summary>Closes the connection; a second call does nothing.</summary>
+    public void c_KPC()
+    {
+        if (closed)
+            return;
+        closed = true;
+        try
+        {
+            Channel.c_ZDB();
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>Sends the whole buffer.</summary>
+    public void c_SVJ(byte[] data)
+    {
+        int offset = 0;
+        while (offset < data.Length)
+        {
+            int sent = Channel.c_UDB(data, offset, data.Length - offset, System.Net.Sockets.SocketFlags.None);
+            if (sent <= 0)
+                throw new Pop3Exception("The connection was closed by the server.", MailClientExceptionStatus.ConnectionClosed);
+            offset += sent;
+        }
+    }
+
+    private bool Fill()
+    {
+        if (bufferCount > 0)
+            return true;
+        client.c_VBC();
+        int read = Channel.c_WDB(buffer, 0, buffer.Length, System.Net.Sockets.SocketFlags.None);
+        if (read <= 0)
+            throw new Pop3Exception("The connection was closed by the server.", MailClientExceptionStatus.ConnectionClosed);
+        bufferOffset = 0;
+        bufferCount = read;
+        return true;
+    }
+
+    /// <summary>
+    /// Reads one raw line, its line feed included, into the stream; returns the number of bytes read.
+    /// </summary>
+    private int ReadRawLine(Stream output)
+    {
+        int total = 0;
+        while (true)
+        {
+            Fill();
+            int end = Array.IndexOf(buffer, (byte)'\n', bufferOffset, bufferCount);
+            int count = (end < 0) ? bufferCount : end - bufferOffset + 1;
+            output.Write(buffer, bufferOffset, count);
+            bufferOffset += count;
+            bufferCount -= count;
+            total += count;
+            if (end >= 0)
+                return total;
+        }
+    }
+
+    /// <summary>
+    /// Reads a response or data line; returns it without its line ending, with the bytes read in length.
+    /// </summary>
+    public string c_HOG(out int length)
+    {
+        MemoryStream line = new MemoryStream();
+        length = ReadRawLine(line);
+        byte[] bytes = line.GetBuffer();
+        int count = (int)line.Length;
+        if (count > 0 && bytes[count - 1] == '\n')
+            count--;
+        if (count > 0 && bytes[count - 1] == '\r')
+            count--;
+        return client.Encoding.GetString(bytes, 0, count);
+    }
+
+    /// <summary>
+    /// Reads the next line of a multi-line data block into the data stream, which takes the dot-stuffing off and
+    /// notes the block's end. A line ending with a bare line feed is taken as ending with CRLF when
+    /// acceptInvalidEndings is set. Returns the bytes read.
+    /// </summary>
+    public int c_KVB(c_J2 stream, bool acceptInvalidEndings)
+    {
+        MemoryStream line = new MemoryStream();
+        int length = ReadRawLine(line);
+        stream.c_WriteLine(line.GetBuffer(), (int)line.Length, acceptInvalidEndings);
+        return length;
+    }
+}

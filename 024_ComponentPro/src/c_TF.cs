@@ -1,0 +1,10 @@
+/// <summary>
+/// The trace sources of the mail clients' log lines (written from their calls): A the client's own messages, B the
+/// commands sent, C the responses received.
+/// </summary>
+internal enum c_TF
+{
+    A,
+    B,
+    C,
+}
