@@ -482,7 +482,7 @@ namespace Pop3Downloader
 
 		private void pop3Client_Progress(object sender, Pop3ProgressEventArgs e)
 		{
-			if (e.State == MailClientTransferState.Transferring)
+			if (e.State == MailClientTransferState.Downloading)
 				progressBar.Value = (int)e.CalculatePercentage(_messageSize);
 		}
 

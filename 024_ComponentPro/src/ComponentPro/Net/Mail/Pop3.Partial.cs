@@ -251,7 +251,7 @@ namespace ComponentPro.Net.Mail
         /// the event, while the e parameter is always equal to <a href="Pop3ProgressEventArgs.html">Pop3ProgressEventArgs</a>.
         /// You need to cast sender and/or e accordingly in order to use the Pop3 object or the event  information.
         /// </remarks>
-        public event Pop3ProgressEventHandler Progress;
+        public event EventHandler<Pop3ProgressEventArgs> Progress;
 
         /// <summary>
         /// Raised the <see cref="Progress"/> event.
@@ -260,7 +260,7 @@ namespace ComponentPro.Net.Mail
             object sender,
             Pop3ProgressEventArgs e )
         {
-            Pop3ProgressEventHandler temp = Progress;
+            EventHandler<Pop3ProgressEventArgs> temp = Progress;
             if ( temp == null )
                 return;
 

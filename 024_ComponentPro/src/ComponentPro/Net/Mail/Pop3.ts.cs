@@ -535,6 +535,14 @@ namespace ComponentPro.Net.Mail
             return AsyncHelper.RunAsync<long>( this, callback, userState, new ComponentPro.AsyncMethod( ExecuteAsyncMethod ), (int)AsyncMethod.DownloadMessageToFile, new object[] { messageInboxIndex, fileName } );
         }
 
+        /// <summary>
+        /// Asynchronously downloads a message to a file and calls the callback when done (program 059 calls it).
+        /// </summary>
+        public Task<long> DownloadMessageAsync( int messageInboxIndex, string fileName, ExtendedAsyncCompletedEventHandler<long> callback )
+        {
+            return DownloadMessageAsync( messageInboxIndex, fileName, callback, null );
+        }
+
         public Task<long> DownloadMessageAsync( int messageInboxIndex, string fileName, object userState )
         {
             return DownloadMessageAsync( messageInboxIndex, fileName, OnDownloadMessageCompleted, userState );
