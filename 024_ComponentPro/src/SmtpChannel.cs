@@ -33,7 +33,7 @@ internal class SmtpChannel
         }
     }
 
-    public c_ZC SecureSocket
+    public TlsSocket SecureSocket
     {
         get
         {
@@ -78,7 +78,7 @@ internal class SmtpChannel
 
     private ComponentPro.Net.Mail.Smtp _client;
 
-    private c_ZC _secureSocket;
+    private TlsSocket _secureSocket;
 
     /// <summary>
     /// The client's Timeout is applied to the socket before c_QDB(host, port) is called.
@@ -124,12 +124,12 @@ internal class SmtpChannel
     /// </summary>
     public void StartTls(SslConfig sslConfig)
     {
-        _secureSocket = new c_ZC(_socket);
-        _secureSocket.c_QJB = sslConfig;
-        _secureSocket.c_Q7A = _client.Timeout;
+        _secureSocket = new TlsSocket(_socket);
+        _secureSocket.Parameters = sslConfig;
+        _secureSocket.Timeout = _client.Timeout;
         try
         {
-            _secureSocket.c_CWB();
+            _secureSocket.Secure();
         }
         catch
         {
@@ -146,7 +146,7 @@ internal class SmtpChannel
     {
         while (!asyncResult.IsCompleted)
         {
-            _client.c_VBC();
+            _client.CheckTimeout();
             System.Threading.Thread.Sleep(1);
         }
     }
@@ -218,7 +218,7 @@ internal class SmtpChannel
                 if (lineEnd >= 0)
                 {
                     line = _pending.Substring(0, lineEnd);
-                    _client.c_NSE(line);
+                    _client.ReportResponse(line);
                     response = response + line + "\r\n";
                     _pending = _pending.Substring(lineEnd + 2);
                     // The first line of a reply moves the state from 0 to 1.

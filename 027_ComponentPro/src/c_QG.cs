@@ -21,4 +21,10 @@ internal static class c_QG
             return null;
         return new IPEndPoint(address, port);
     }
+
+    /// <summary>The socket factory to use: the given one, or a direct connection (the mail channels call it).</summary>
+    public static c_RA c_P3C(c_RA factory)
+    {
+        return factory ?? new ComponentPro.Net.WebProxyEx();
+    }
 }

@@ -5,7 +5,7 @@ set -e
 dir="$(cd "$(dirname "$0")" && pwd)"
 run=/tmp/cp-dovecot
 mkdir -p "$run/mail" "$run/state"
-if [ -f "$run/base/master.pid" ] && kill -0 "$(cat "$run/base/master.pid")" 2>/dev/null; then exit 0; fi
+if [ -f "$run/base/master.pid" ] && kill -0 "$(cat "$run/base/master.pid")" 2>/dev/null && ss -Hltn "sport = :15995" | grep -q 127.0.0.1; then exit 0; fi
 id cpmail >/dev/null 2>&1 || useradd --system --no-create-home --shell /usr/sbin/nologin cpmail
 getent passwd dovenull >/dev/null || useradd --system --no-create-home --shell /usr/sbin/nologin dovenull
 getent passwd dovecot >/dev/null || useradd --system --no-create-home --shell /usr/sbin/nologin dovecot

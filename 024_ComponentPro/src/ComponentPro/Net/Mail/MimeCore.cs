@@ -12,15 +12,36 @@ using ComponentPro.Net.Mail.Headers;
 // parse flags c_BX, and MimeException. Dates are read with MimeKit's RFC 5322 date parser.
 namespace ComponentPro.Net.Mail
 {
+    /// <summary>What a MIME error is about.</summary>
+    public enum MimeExceptionStatus
+    {
+        HeaderParserError,
+        ParserError,
+        OperationError,
+    }
+
     /// <summary>The MIME parse error.</summary>
     public class MimeException : Exception
     {
-        public MimeException(string message) : base(message)
+        private readonly MimeExceptionStatus status;
+
+        public MimeException(string message) : this(message, MimeExceptionStatus.ParserError)
         {
+        }
+
+        public MimeException(string message, MimeExceptionStatus status) : base(message)
+        {
+            this.status = status;
         }
 
         public MimeException(string message, Exception innerException) : base(message, innerException)
         {
+            status = MimeExceptionStatus.HeaderParserError;
+        }
+
+        public MimeExceptionStatus Status
+        {
+            get { return status; }
         }
     }
 
@@ -346,11 +367,13 @@ namespace ComponentPro.Net.Mail
             return headers.GetValue(name) as MailAddressCollection ?? new MailAddressCollection();
         }
 
-        /// <summary>Sets or replaces the value of the first header of the name.</summary>
+        /// <summary>Sets or replaces the value of the first header of the name; null removes it.</summary>
         internal void SetHeader(string name, object value)
         {
             Header header = headers[name];
-            if (header == null)
+            if (value == null)
+                headers.Remove(header);
+            else if (header == null)
                 headers.Add(new Header(name, value));
             else
                 header.Value = value;
@@ -358,128 +381,3 @@ namespace ComponentPro.Net.Mail
     }
 }
 
-/// <summary>
-/// The parse flags of the MIME message c_UW (from its callers): D accepts unparsable header lines (they are skipped),
-/// F accepts invalid MIME structure, J reads the header block alone. MailMessage names two more: W stops after the
-/// headers and X leaves out the plain text of an Outlook message.
-/// </summary>
-[Flags]
-internal enum c_BX : long
-{
-    D = 1 << 3,
-    F = 1 << 5,
-    J = 1 << 9,
-    W = 1 << 22,
-    X = 1 << 23,
-}
-
-/// <summary>
-/// The internal MIME message of the mail clients (written from their calls): its envelope headers, read from a
-/// stream by c_WNC; the parse flags are c_G7; c_N1D sets the subject.
-/// </summary>
-internal class c_UW : ComponentPro.Net.Mail.MessageParsedEnvelope
-{
-    private byte[] body = new byte[0];
-
-    /// <summary>The parse flags.</summary>
-    public c_BX c_G7 { get; set; }
-
-    /// <summary>Sets the subject.</summary>
-    public string c_N1D
-    {
-        set { SetHeader("Subject", value); }
-    }
-
-    /// <summary>The bytes after the header block (empty when only the headers were read).</summary>
-    internal byte[] Body
-    {
-        get { return body; }
-    }
-
-    /// <summary>
-    /// Reads the header block (up to the first empty line), unfolds and parses each field, then the rest as the
-    /// body unless the flags ask for the headers alone. A line that is no "name: value" field throws a
-    /// MimeException, unless the flags accept invalid headers.
-    /// </summary>
-    public void c_WNC(Stream stream)
-    {
-        Encoding latin1 = Encoding.GetEncoding(28591);
-        string name = null;
-        StringBuilder value = new StringBuilder();
-        while (true)
-        {
-            string line = ReadLine(stream, latin1);
-            if (line == null || line.Length == 0)
-                break;
-            if ((line[0] == ' ' || line[0] == '\t') && name != null)
-            {
-                value.Append(line);
-                continue;
-            }
-            if (name != null)
-                AddHeader(name, value.ToString());
-            name = null;
-            int colon = line.IndexOf(':');
-            if (colon <= 0 || line.Substring(0, colon).Trim().IndexOf(' ') >= 0)
-            {
-                if ((c_G7 & c_BX.D) == 0)
-                    throw new ComponentPro.Net.Mail.MimeException("Invalid header line: " + line);
-                continue;
-            }
-            name = line.Substring(0, colon).Trim();
-            value.Length = 0;
-            value.Append(line, colon + 1, line.Length - colon - 1);
-        }
-        if (name != null)
-            AddHeader(name, value.ToString());
-        if ((c_G7 & (c_BX.J | c_BX.W)) == 0)
-        {
-            MemoryStream rest = new MemoryStream();
-            stream.CopyTo(rest);
-            body = rest.ToArray();
-        }
-    }
-
-    private void AddHeader(string name, string rawValue)
-    {
-        // Header text is 8-bit: undeclared UTF-8 in it is read as such, other bytes as Latin-1.
-        byte[] bytes = Encoding.GetEncoding(28591).GetBytes(rawValue);
-        string text;
-        try
-        {
-            text = new UTF8Encoding(false, true).GetString(bytes);
-        }
-        catch (ArgumentException)
-        {
-            text = rawValue;
-        }
-        try
-        {
-            Headers.Add(new ComponentPro.Net.Mail.Header(name, text, true));
-        }
-        catch (Exception ex) when (!(ex is ComponentPro.Net.Mail.MimeException))
-        {
-            if ((c_G7 & c_BX.D) == 0)
-                throw new ComponentPro.Net.Mail.MimeException("Unparsable header " + name + ".", ex);
-        }
-    }
-
-    private static string ReadLine(Stream stream, Encoding encoding)
-    {
-        MemoryStream line = new MemoryStream();
-        int b;
-        while ((b = stream.ReadByte()) >= 0)
-        {
-            if (b == '\n')
-                break;
-            line.WriteByte((byte)b);
-        }
-        if (b < 0 && line.Length == 0)
-            return null;
-        int count = (int)line.Length;
-        byte[] bytes = line.GetBuffer();
-        if (count > 0 && bytes[count - 1] == '\r')
-            count--;
-        return encoding.GetString(bytes, 0, count);
-    }
-}

@@ -889,14 +889,14 @@ namespace ComponentPro.Net.Mail
 
             #region [Parse message]
             Exception ex = null;
-            c_UW message;
+            MimeMessage message;
             try
             {
-                message = new c_UW();
-                message.c_G7 = c_BX.D | c_BX.J;
-                message.c_WNC(stream);
+                message = new MimeMessage();
+                message.Options = MimeOptions.IgnoreUnparsableHeaders | MimeOptions.HeadersOnly;
+                message.Load(stream);
             }
-            catch (MimeException mimeError) { ex = mimeError; message = new c_UW(); message.c_N1D = "Unparsable headers."; }
+            catch (MimeException mimeError) { ex = mimeError; message = new MimeMessage(); message.Subject = "Unparsable headers."; }
             #endregion
 
             return (new Pop3Message(messageIndex, uniqueId, size, message, ex));
@@ -1237,24 +1237,24 @@ namespace ComponentPro.Net.Mail
             finally { SetTransferState(MailClientTransferState.None); }
         }
 
-        private c_UW DownloadMimeMessage( int messageIndex )
+        private MimeMessage DownloadMimeMessage( int messageIndex )
         {
             MemoryStream stream = new MemoryStream();
             DownloadMessageInternal( messageIndex, stream );
 	        stream.Position = 0;
-	        c_UW message = new c_UW();
-            if ( Config.AcceptInvalidHeaders ) message.c_G7 |= c_BX.D;
-            if ( Config.AcceptInvalidMime ) message.c_G7 |= c_BX.F;
-            message.c_WNC( stream );
+	        MimeMessage message = new MimeMessage();
+            if ( Config.AcceptInvalidHeaders ) message.Options |= MimeOptions.IgnoreUnparsableHeaders;
+            if ( Config.AcceptInvalidMime ) message.Options |= MimeOptions.IgnoreInvalidMime;
+            message.Load( stream );
 
             return message;
         }
 
 #if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
-		private MailMessage DownloadMailMessageInternal( int messageIndex ) { c_UW message = GetMimeMessage( messageIndex ); return ( ( message == null ) ? null : new MailMessage( message ) ); }
+		private MailMessage DownloadMailMessageInternal( int messageIndex ) { MimeMessage message = GetMimeMessage( messageIndex ); return ( ( message == null ) ? null : new MailMessage( message ) ); }
 #endif
 
-		private c_UW GetMimeMessage( int messageIndex ) { return DownloadMimeMessage( messageIndex ); }
+		private MimeMessage GetMimeMessage( int messageIndex ) { return DownloadMimeMessage( messageIndex ); }
 
 
         private int? GetMessageInboxIndexInternal(string uniqueId)

@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Mail.Headers;
 using System.Collections;
 using System.ComponentModel;
 using System.Globalization;
@@ -22,7 +23,7 @@ namespace ComponentPro.Net.Mail
 	/// This class supports ESMTP extensions such as STARTTLS, AUTH (CRAM-MD5, DIGEST-MD5, PLAIN, LOGIN, XOAUTH2),
 	/// PIPELINING, CHUNKING, BINARYMIME, 8BITMIME, SIZE, DSN and ETRN.
 	/// </summary>
-	public class Smtp : Component, IAsyncComponent
+	public class Smtp : Component, IAsyncOperationOwner
 	{
 		/// <summary>
 		/// The default port of the SMTP service.
@@ -50,11 +51,11 @@ namespace ComponentPro.Net.Mail
 		private int _timeout = 60000;
 		private int _abortTimeout = 3000;
 		private SmtpExtensions _enabledExtensions = SmtpExtensions.All;
-		private DeliveryStatusNotificationType _dsn = DeliveryStatusNotificationType.OnFailure;
+		private DeliveryStatusNotificationType _dsn = DeliveryStatusNotificationType.Failure;
 
 		// Client state
 		private SmtpConfig _config;
-		private ProxyBase _proxy;
+		private c_RA _proxy;
 		private string _fromDomain;
 		private DeliveryStatusNotificationReturnMessageMethod _dsnReturnMethod;
 		private SmtpChannel _channel;
@@ -90,7 +91,7 @@ namespace ComponentPro.Net.Mail
 		private void Initialize()
 		{
 			UltimateLicenseManager.Validate();
-			MailEnvironment.Initialize();
+			InternalUtils.InitLicenses();
 			// The local host name, lower-cased, is announced in EHLO/HELO. "localhost" is used
 			// when none is available.
 			_fromDomain = Dns.GetHostName();
@@ -137,17 +138,17 @@ namespace ComponentPro.Net.Mail
 
 		internal void Trace(TraceEventType eventType, TraceCategory category, string message)
 		{
-			XTrace.WriteLine(this, eventType, category.ToString(), message);
+			XTrace.Default.WriteLine(this, eventType, category.ToString(), message);
 		} // Trace
 
 		internal void Trace(TraceEventType eventType, TraceCategory category, string message, byte[] data, int offset, int count)
 		{
-			XTrace.WriteLine(this, eventType, category.ToString(), message, data, offset, count);
+			XTrace.Default.WriteLine(this, eventType, category.ToString(), message, data, offset, count);
 		} // Trace
 
 		internal void Trace(TraceEventType eventType, TraceCategory category, string format, params object[] args)
 		{
-			XTrace.WriteLine(this, eventType, category.ToString(), format, args);
+			XTrace.Default.WriteLine(this, eventType, category.ToString(), format, args);
 		} // Trace
 
 		private void Lock()
@@ -377,7 +378,7 @@ namespace ComponentPro.Net.Mail
 				} // if
 				ResetTimeout();
 				byte[] data = Encoding.GetBytes(command + "\r\n");
-				_channel.Write(data, 0, data.Length);
+				_channel.Send(data, 0, data.Length);
 				if (displayText != null)
 				{
 					ReportCommand(displayText);
@@ -506,7 +507,7 @@ namespace ComponentPro.Net.Mail
 			ReadResponseCore(2);
 		} // SendReset
 
-		private void SendChunk(MessageDataReader reader, ref long sent, long total)
+		private void SendChunk(DotStuffingReader reader, ref long sent, long total)
 		{
 			// Each BDAT chunk is up to the full 96 KB buffer. Its exact byte count must be
 			// announced in the command before any payload bytes follow.
@@ -514,7 +515,7 @@ namespace ComponentPro.Net.Mail
 			string command = "BDAT " + length;
 			// The reader is checked after the read. So a message that fits in one buffer goes out
 			// as a single "BDAT n LAST".
-			if (reader.IsEnd)
+			if (reader.EndOfStream)
 			{
 				command += " LAST";
 			} // if
@@ -526,14 +527,14 @@ namespace ComponentPro.Net.Mail
 				// granularity. For example, a 7000-byte chunk is written as 3072, 3072 and 856
 				// bytes.
 				int count = Math.Min(3072, length - offset);
-				_channel.Write(_giant, offset, count);
+				_channel.Send(_giant, offset, count);
 				sent = sent + count;
 				OnProgress(this, new SmtpProgressEventArgs(_asyncOp, _transferState, sent, _giant, offset, count, total));
 				offset += count;
 			} // while
 		} // SendChunk
 
-		private void SendData(MessageDataReader reader, long total)
+		private void SendData(DotStuffingReader reader, long total)
 		{
 			if (_state != MailClientState.Pipelining)
 			{
@@ -548,21 +549,21 @@ namespace ComponentPro.Net.Mail
 					// DATA mode reads in 3 KB pieces into the shared buffer. Progress handlers
 					// receive that buffer and must copy it if they keep the data.
 					int count = reader.Read(_giant, 0, 3072);
-					_channel.Write(_giant, 0, count);
+					_channel.Send(_giant, 0, count);
 					sent += count;
 					OnProgress(this, new SmtpProgressEventArgs(_asyncOp, _transferState, sent, _giant, 0, count, total));
-				} while (!reader.IsEnd);
+				} while (!reader.EndOfStream);
 				// NeedsLineBreak selects either the full five-byte terminator or only its last
 				// three bytes, depending on whether the data already ended with a line break.
-				if (reader.NeedsLineBreak)
+				if (reader.NeedsTerminatingCrlf)
 				{
-					_channel.Write(_dotMessage, 0, 5);
+					_channel.Send(_dotMessage, 0, 5);
 					sent += 5L;
 					OnProgress(this, new SmtpProgressEventArgs(_asyncOp, _transferState, sent, _dotMessage, 0, 5, total));
 				}
 				else
 				{
-					_channel.Write(_dotMessage, 2, 3);
+					_channel.Send(_dotMessage, 2, 3);
 					sent += 3L;
 					OnProgress(this, new SmtpProgressEventArgs(_asyncOp, _transferState, sent, _dotMessage, 2, 3, total));
 				} // if-else
@@ -594,7 +595,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 		} // SendMailFrom
 
-		private void SendRecipientsAndData(bool chunking, string[] recipients, MessageDataReader reader, string rcptParams, long total)
+		private void SendRecipientsAndData(bool chunking, string[] recipients, DotStuffingReader reader, string rcptParams, long total)
 		{
 			ArrayList rejected = new ArrayList();
 			int accepted = 0;
@@ -669,7 +670,7 @@ namespace ComponentPro.Net.Mail
 						SendReset();
 						throw new SmtpException("The operation was aborted.", MailClientExceptionStatus.OperationCancelled);
 					} // if
-				} while (!reader.IsEnd);
+				} while (!reader.EndOfStream);
 			}
 			finally
 			{
@@ -677,7 +678,7 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendRecipientsAndData
 
-		private void SendRecipientsAndDataPipelined(bool chunking, string[] recipients, MessageDataReader reader, string rcptParams, long total)
+		private void SendRecipientsAndDataPipelined(bool chunking, string[] recipients, DotStuffingReader reader, string rcptParams, long total)
 		{
 			SetState(MailClientState.Pipelining);
 			ArrayList rejected = new ArrayList();
@@ -757,14 +758,14 @@ namespace ComponentPro.Net.Mail
 					SmtpException error = null;
 					while (true)
 					{
-						if (!reader.IsEnd && error == null)
+						if (!reader.EndOfStream && error == null)
 						{
 							SendChunk(reader, ref sent, total);
 							pending++;
 						} // if
 						// This read blocks only once the reader is exhausted. Until then the loop
 						// keeps writing further BDAT chunks without waiting for their replies.
-						SmtpResponse response = ReadResponseCore(0, reader.IsEnd);
+						SmtpResponse response = ReadResponseCore(0, reader.EndOfStream);
 						if (response != null)
 						{
 							pending--;
@@ -786,7 +787,7 @@ namespace ComponentPro.Net.Mail
 						// The loop ends only when nothing is pending and there is either no more
 						// data or an error. Without this check the loop could exit while BDAT
 						// replies are still unread.
-						if (reader.IsEnd || error != null)
+						if (reader.EndOfStream || error != null)
 						{
 							if (pending == 0)
 							{
@@ -860,13 +861,13 @@ namespace ComponentPro.Net.Mail
 						break;
 				} // switch
 			} // if
-			if (!NetworkHelper.IsValidHostName(serverName))
+			if (!c_QG.c_W3C(serverName))
 			{
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			} // if
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ExceptionFactory.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw InternalUtils.GetArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 			} // if
 		} // CheckConnectArgs
 
@@ -895,7 +896,7 @@ namespace ComponentPro.Net.Mail
 					if (security == SecurityMode.Implicit)
 					{
 						sslConfig = PrepareSslConfig(sslConfig, _asyncOp);
-						_channel.Secure(sslConfig);
+						_channel.StartTls(sslConfig);
 						_secured = true;
 					} // if
 					// The greeting is read without a command having been sent, so the state is set
@@ -927,13 +928,13 @@ namespace ComponentPro.Net.Mail
 					MailClientExceptionStatus status;
 					switch (exc.Status)
 					{
-						case ProxySocketExceptionStatus.ConnectFailure:
+						case ProxySocketExceptionStatus.ConnectionFailed:
 							status = MailClientExceptionStatus.ConnectionFailed;
 							break;
-						case ProxySocketExceptionStatus.NameResolutionFailure:
+						case ProxySocketExceptionStatus.UnknownHost:
 							status = MailClientExceptionStatus.UnknownHost;
 							break;
-						case ProxySocketExceptionStatus.ProxyNameResolutionFailure:
+						case ProxySocketExceptionStatus.UnknownProxyHost:
 							status = MailClientExceptionStatus.UnknownProxyHost;
 							break;
 						case ProxySocketExceptionStatus.ConnectionClosed:
@@ -1028,7 +1029,7 @@ namespace ComponentPro.Net.Mail
 			int group = response.Group;
 			if (group == 2)
 			{
-				string text = SmtpResponseHelper.GetFullText(response);
+				string text = SmtpResponseText.GetText(response);
 				_ehloExtensions = "";
 				if (text != null)
 				{
@@ -1201,8 +1202,8 @@ namespace ComponentPro.Net.Mail
 				// used to connect.
 				sslConfig.CommonName = ServerName;
 			} // if
-			sslConfig.CertificateProvider = new CertificateRequiredInvoker(asyncOp, this, new EventHandler<CertificateRequiredEventArgs>(OnCertificateRequired));
-			sslConfig.CertificateVerifier = new CertificateReceivedInvoker(asyncOp, this, new EventHandler<CertificateReceivedEventArgs>(OnCertificateReceived));
+			sslConfig.CertificateRequestHandler = new c_QC(asyncOp, this, OnCertificateRequired);
+			sslConfig.CertificateVerifier = new c_PC(asyncOp, this, OnCertificateReceived);
 			return sslConfig;
 		} // PrepareSslConfig
 
@@ -1223,7 +1224,7 @@ namespace ComponentPro.Net.Mail
 			// server already waiting for a handshake.
 			WriteCommand("STARTTLS");
 			ReadResponseCore(2);
-			_channel.Secure(sslConfig);
+			_channel.StartTls(sslConfig);
 			// Extensions and AUTH methods are discarded after TLS, so EHLO is sent again over the
 			// secured channel to learn them afresh.
 			SendHello();
@@ -1268,7 +1269,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 			// The second argument is true only for DATA mode. It lets the reader prepare the
 			// message for the terminator-based transfer; BDAT sends raw byte counts instead.
-			MessageDataReader reader = new MessageDataReader(data, !chunking);
+			DotStuffingReader reader = new DotStuffingReader(data, !chunking);
 			StringBuilder mailParams = new StringBuilder();
 			StringBuilder rcptParams = new StringBuilder();
 			if ((_serverExtensions & _enabledExtensions & SmtpExtensions.DeliveryStatusNotifications) != 0)
@@ -1316,7 +1317,7 @@ namespace ComponentPro.Net.Mail
 					never = false;
 					rcptParams.Append("DELAY,");
 				} // if
-				if ((_dsn & DeliveryStatusNotificationType.OnFailure) != 0)
+				if ((_dsn & DeliveryStatusNotificationType.Failure) != 0)
 				{
 					never = false;
 					rcptParams.Append("FAILURE,");
@@ -1813,7 +1814,7 @@ namespace ComponentPro.Net.Mail
 						WriteCommand(prefix + "DIGEST-MD5");
 						string challenge = ReadResponseCore(3).Description.Trim();
 						DigestMd5Client digestClient = new DigestMd5Client(challenge, "smtp");
-						string reply = digestClient.GetResponse(user, password);
+						string reply = digestClient.CreateResponse(user, password);
 						WriteCommand(reply);
 						challenge = ReadResponseCore(3).Description.Trim();
 						if (!digestClient.VerifyServerResponse(challenge))
@@ -1896,6 +1897,7 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendCore
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		private void SendCore(MailMessage message, MailAddress sender, MailAddressCollection recipients)
 		{
 			Lock();
@@ -1917,6 +1919,7 @@ namespace ComponentPro.Net.Mail
 				Unlock();
 			} // try-finally
 		} // SendCore
+#endif
 
 		private void SendCore(string from, string to, string subject, string body)
 		{
@@ -2109,7 +2112,7 @@ namespace ComponentPro.Net.Mail
 			} // try-catch-finally
 		} // ReadResponseInternal
 
-		AsyncOperation IAsyncComponent.AsyncOp
+		AsyncOperation IAsyncOperationOwner.CurrentOperation
 		{
 			get
 			{
@@ -2139,9 +2142,11 @@ namespace ComponentPro.Net.Mail
 				case AsyncMethod.UpgradeConnection:
 					client.UpgradeConnection();
 					return null;
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 				case AsyncMethod.SendMailMessage:
 					client.SendCore((MailMessage)args[0], (MailAddress)args[1], (MailAddressCollection)args[2]);
 					return null;
+#endif
 				case AsyncMethod.SendText:
 					client.SendCore((string)args[0], (string)args[1], (string)args[2], (string)args[3]);
 					return null;
@@ -2233,7 +2238,7 @@ namespace ComponentPro.Net.Mail
 				throw new SmtpException(string.Format("Authentication method {0} is not token-based.", authenticationMethod), MailClientExceptionStatus.OperationFailure);
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Authenticate, null, token, authenticationMethod) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Authenticate, null, token, authenticationMethod) ;
 		} // AuthenticateAsync
 		/// <summary>
 		/// Signs in to an OAuth-based email service provider.
@@ -2283,7 +2288,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Authenticate, userName, password, authenticationMethod) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Authenticate, userName, password, authenticationMethod) ;
 		} // AuthenticateAsync
 		/// <summary>
 		/// Signs in to an email service provider using specified credentials.
@@ -2425,7 +2430,7 @@ namespace ComponentPro.Net.Mail
 			CheckConnectArgs(ref serverName, ref serverPort, security);
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Connect, serverName, serverPort, security) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Connect, serverName, serverPort, security) ;
 		} // ConnectAsync
 		/// <summary>
 		/// Opens the connection with the service provider.
@@ -2503,7 +2508,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="userState">Optional user object passed to the callback delegate.</param>
 		public Task<string> DisconnectAsync(ExtendedAsyncCompletedEventHandler<string> callback, object userState)
 		{
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Disconnect) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Disconnect) ;
 		} // DisconnectAsync
 		/// <summary>
 		/// Closes the connection with the service provider.
@@ -2545,7 +2550,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="userState">Optional user object passed to the callback delegate.</param>
 		public Task<SmtpResponse> ReadResponseAsync(ExtendedAsyncCompletedEventHandler<SmtpResponse> callback, object userState)
 		{
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.ReadResponse);
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.ReadResponse);
 		} // ReadResponseAsync
 		/// <summary>
 		/// Reads a response from the server.
@@ -2599,7 +2604,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendCommand, command) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendCommand, command) ;
 		} // SendCommandAsync
 		/// <summary>
 		/// Sends a command to the server.
@@ -2643,7 +2648,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="userState">Optional user object passed to the callback delegate.</param>
 		public Task UpgradeConnectionAsync(AsyncCompletedEventHandler callback, object userState)
 		{
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.UpgradeConnection) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.UpgradeConnection) ;
 		} // UpgradeConnectionAsync
 		/// <summary>
 		/// Upgrades the plain connection to an encrypted TLS connection.
@@ -2685,7 +2690,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="userState">Optional user object passed to the callback delegate.</param>
 		public Task KeepAliveAsync(AsyncCompletedEventHandler callback, object userState)
 		{
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.KeepAlive) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.KeepAlive) ;
 		} // KeepAliveAsync
 		/// <summary>
 		/// Sends NOOP command to the server processing anything to ensure the connection continues to be alive.
@@ -2736,7 +2741,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentException("Argument cannot be empty.", "nodeName");
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.EnhancedTurn, nodeName) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.EnhancedTurn, nodeName) ;
 		} // EnhancedTurnAsync
 		/// <summary>
 		/// Sends ETRN command to the service provider to invoke a delayed message delivery for the
@@ -2766,7 +2771,7 @@ namespace ComponentPro.Net.Mail
 		public static Task<string[]> GetDomainMXAsync(string domain, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState)
 		{
 			// No instance is passed, because the MX lookup is static.
-			return AsyncOperationHelper.InitiateCompleted<string[]>(null, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.GetDomainMX, domain) ;
+			return AsyncHelper.RunAsync<string[]>(null, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.GetDomainMX, domain) ;
 		} // GetDomainMXAsync
 		/// <summary>
 		/// Asynchronously returns the list of Mail eXchange servers for the specific domain.
@@ -2811,7 +2816,7 @@ namespace ComponentPro.Net.Mail
 		public Task<SmtpResponse> VerifyAsync(string toEmailAddress, ExtendedAsyncCompletedEventHandler<SmtpResponse> callback, object userState)
 		{
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Verify,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.Verify,
 				ParseMailbox(toEmailAddress)) ;
 		} // VerifyAsync
 		/// <summary>
@@ -2861,6 +2866,7 @@ namespace ComponentPro.Net.Mail
 				tmp(sender, e);
 			} // if
 		} // OnSendCompleted
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -2882,8 +2888,10 @@ namespace ComponentPro.Net.Mail
 			ParseSenderAndRecipients(sender, recipients, out mailFrom, out mailTo, Config.AllowNullSender);
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendMailMessage, mail, mailFrom, mailTo) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendMailMessage, mail, mailFrom, mailTo) ;
 		} // SendAsync
+#endif
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -2895,6 +2903,8 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, sender, recipients, new AsyncCompletedEventHandler(OnSendCompleted), userState);
 		} // SendAsync
+#endif
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -2905,6 +2915,8 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, sender, recipients, new AsyncCompletedEventHandler(OnSendCompleted), null);
 		} // SendAsync
+#endif
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -2915,6 +2927,8 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, null, null, callback, userState);
 		} // SendAsync
+#endif
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -2924,6 +2938,8 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, null, null, new AsyncCompletedEventHandler(OnSendCompleted), userState);
 		} // SendAsync
+#endif
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -2932,6 +2948,7 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, null, null, new AsyncCompletedEventHandler(OnSendCompleted), null);
 		} // SendAsync
+#endif
 		/// <summary>
 		/// Sends a text message via Mail object to the specified recipients.
 		/// </summary>
@@ -2944,7 +2961,7 @@ namespace ComponentPro.Net.Mail
 		public Task SendAsync(string from, string to, string subject, string body, AsyncCompletedEventHandler callback, object userState)
 		{
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendText, from, to, subject, body) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendText, from, to, subject, body) ;
 		} // SendAsync
 		/// <summary>
 		/// Sends a text message via Mail object to the specified recipients.
@@ -2984,7 +3001,7 @@ namespace ComponentPro.Net.Mail
 			}
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendStream, input) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendStream, input) ;
 		} // SendAsync
 		/// <summary>
 		/// Sends a message via the mail stream.
@@ -3022,7 +3039,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 
 			// Send
-			return AsyncOperationHelper.InitiateCompleted(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendFile, fileName) ;
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendFile, fileName) ;
 		} // SendAsync
 		/// <summary>
 		/// Sends a MIME message contained in the specified file via the mail stream.
@@ -3399,7 +3416,7 @@ namespace ComponentPro.Net.Mail
 			{
 				if (value < -1)
 				{
-					throw ExceptionFactory.ArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
+					throw InternalUtils.GetArgumentOutOfRangeException("value", value, "Timeout is out of range of valid values.");
 				} // if
 				// Zero or negative values mean no timeout (-1). Positive values below one second
 				// are raised to 1000 ms.
@@ -3801,6 +3818,7 @@ namespace ComponentPro.Net.Mail
 			SendMime(message, null, null);
 		} // SendMime
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -3818,7 +3836,9 @@ namespace ComponentPro.Net.Mail
 			ParseSenderAndRecipients(sender, recipients, out mailFrom, out mailTo, Config.AllowNullSender);
 			SendCore(mail, mailFrom, mailTo);
 		} // Send
+#endif
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -3827,6 +3847,7 @@ namespace ComponentPro.Net.Mail
 		{
 			Send(mail, null, null);
 		} // Send
+#endif
 
 		/// <summary>
 		/// Sends a text message to the specified recipients.
@@ -3997,6 +4018,7 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendDirect
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Connects to the specified server and sends the message.
 		/// </summary>
@@ -4019,10 +4041,11 @@ namespace ComponentPro.Net.Mail
 			} // if
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ExceptionFactory.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw InternalUtils.GetArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 			} // if
 			SendDirect(message.GetMimeMessage(), serverName, serverPort);
 		} // Send
+#endif
 
 		/// <summary>
 		/// Connects to the specified server and sends the MIME message contained in the specified file.
@@ -4050,7 +4073,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ExceptionFactory.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw InternalUtils.GetArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 			} // if
 			SendFileDirect(fileName, serverName, serverPort);
 		} // Send
@@ -4069,6 +4092,7 @@ namespace ComponentPro.Net.Mail
 			SendDirect(message, serverName, serverPort);
 		} // SendTextDirect
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Connects to the specified server on the default port and sends the message.
 		/// </summary>
@@ -4078,6 +4102,7 @@ namespace ComponentPro.Net.Mail
 		{
 			Send(message, serverName, DefaultPort);
 		} // Send
+#endif
 
 		/// <summary>
 		/// Connects to the specified server on the default port and sends the MIME message contained in the specified file.
@@ -4102,7 +4127,7 @@ namespace ComponentPro.Net.Mail
 		{
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ExceptionFactory.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw InternalUtils.GetArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 			} // if
 			SendTextDirect(from, to, subject, body, serverName, serverPort);
 		} // Send
@@ -4156,7 +4181,7 @@ namespace ComponentPro.Net.Mail
 					{
 						sslConfig = sslConfig.GetSslConfig();
 					} // if-else
-					sslConfig.CertificateProvider = StaticCertificateProvider.Create(configuration.ClientCertificate);
+					sslConfig.CertificateRequestHandler = StaticCertificateProvider.Create(configuration.ClientCertificate);
 				} // if
 				client.ConnectWithSsl(configuration.ServerName, configuration.ServerPort, sslConfig, configuration.Security);
 				// Authentication is attempted only when both a user name and a password are given.
@@ -4174,6 +4199,7 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendDirect
 
+#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Connects to the server described by the options and sends the message.
 		/// </summary>
@@ -4187,6 +4213,7 @@ namespace ComponentPro.Net.Mail
 			} // if
 			SendDirect(message.GetMimeMessage(), configuration);
 		} // Send
+#endif
 
 		/// <summary>
 		/// Connects to the server described by the options and sends the MIME message contained in the specified file.
@@ -4282,7 +4309,7 @@ namespace ComponentPro.Net.Mail
 				{
 					return new string[0];
 				} // if
-				throw new SmtpException(SocketErrorHelper.GetMessage(exc), exc, MailClientExceptionStatus.UnknownHost);
+				throw new SmtpException(Utils.GetSocketErrorMessage(exc), exc, MailClientExceptionStatus.UnknownHost);
 			} // try-catch
 			endPoint = NetworkHelper.GetEndPoint(entry, DefaultPort);
 			if (endPoint == null)

@@ -16,6 +16,9 @@ namespace ComponentPro.Net.Mail
 			return smtpConfig;
 		}
 
+		/// <summary>Sends the message without checking that the server takes its transfer encodings (Smtp reads it).</summary>
+		internal bool SkipEncodingCheck { get; set; }
+
 		/// <summary>
 		/// When true, an empty sender &lt;&gt; is allowed.
 		/// </summary>

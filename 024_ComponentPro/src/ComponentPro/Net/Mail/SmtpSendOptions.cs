@@ -5,6 +5,9 @@ namespace ComponentPro.Net.Mail
 {
 	public class SmtpSendOptions
 	{
+        /// <summary>The TLS settings of the connection, or null for the defaults (Smtp's static Send reads it).</summary>
+        public SslConfig SslConfiguration { get; set; }
+
         public string ServerName
         {
             get
@@ -30,7 +33,7 @@ namespace ComponentPro.Net.Mail
                 // throws the range error.
                 if (value <= 0 || value > 65535)
                 {
-                    throw c_W1.c_ELG("value", value, "Port is out of range of valid values.");
+                    throw InternalUtils.GetArgumentOutOfRangeException("value", value, "Port is out of range of valid values.");
                 }
                 CheckReadOnly();
                 _serverPort = value;

@@ -21,14 +21,14 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		internal SmtpSendingMessageEventArgs(AsyncOperation asyncOperation, c_UW message, Stream stream)
+		internal SmtpSendingMessageEventArgs(AsyncOperation asyncOperation, MimeMessage message, Stream stream)
 		: base(asyncOperation)
 		{
 			_message = message;
 			_stream = stream;
 		}
 
-		private c_UW _message;
+		private MimeMessage _message;
 
 		private Stream _stream;
 	}

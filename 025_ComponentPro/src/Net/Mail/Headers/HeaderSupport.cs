@@ -513,3 +513,8 @@ namespace ComponentPro.Net.Mail
 namespace ComponentPro.Net.Mail.Util
 {
 }
+
+// 025's enums import ComponentPro.Globalization, whose resource classes no part holds; the namespace is declared here.
+namespace ComponentPro.Globalization
+{
+}
