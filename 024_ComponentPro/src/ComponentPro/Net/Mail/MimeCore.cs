@@ -208,12 +208,13 @@ namespace ComponentPro.Net.Mail
             this.value = value;
         }
 
-        /// <summary>A header read from a message: the value is the unfolded text after the colon.</summary>
+        /// <summary>A header read from a message: the text after the colon, as read (folded); the value is parsed from
+        /// its unfolded form.</summary>
         internal Header(string name, string rawValue, bool parse)
         {
             this.name = name;
             this.rawValue = rawValue;
-            value = ParseValue(name, rawValue);
+            value = ParseValue(name, rawValue.Replace("\r\n", ""));
         }
 
         public string Name

@@ -105,6 +105,7 @@ namespace ComponentPro.Net.Mail
         private byte[] content = new byte[0];
         private TransferEncoding transferEncoding = TransferEncoding.SevenBit;
         private bool locked;
+        private byte[] rawContent;
 
         /// <summary>The media type (text/plain when the entity has no Content-Type header).</summary>
         public ContentType ContentType
@@ -187,7 +188,7 @@ namespace ComponentPro.Net.Mail
 
         internal void SetRawContent(byte[] raw)
         {
-            content = raw;
+            rawContent = raw;
             locked = true;
             Header header = Headers["Content-Transfer-Encoding"];
             transferEncoding = ParseEncoding(header == null ? null : header.Value.ToString());
@@ -218,6 +219,200 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+        /// <summary>Reads the header block up to the first empty line, unfolding and parsing each field.</summary>
+        internal void ReadHeaders(Stream stream, MimeOptions options)
+        {
+            Encoding latin1 = Encoding.GetEncoding(28591);
+            string name = null;
+            StringBuilder value = new StringBuilder();
+            while (true)
+            {
+                string line = ReadLine(stream, latin1);
+                if (line == null || line.Length == 0)
+                    break;
+                if ((line[0] == ' ' || line[0] == '\t') && name != null)
+                {
+                    value.Append("\r\n").Append(line);
+                    continue;
+                }
+                if (name != null)
+                    AddHeader(name, value.ToString(), options);
+                name = null;
+                int colon = line.IndexOf(':');
+                if (colon <= 0 || line.Substring(0, colon).Trim().IndexOf(' ') >= 0)
+                {
+                    if ((options & MimeOptions.IgnoreUnparsableHeaders) == 0)
+                        throw new MimeException("Invalid header line: " + line, MimeExceptionStatus.HeaderParserError);
+                    continue;
+                }
+                name = line.Substring(0, colon).Trim();
+                value.Length = 0;
+                value.Append(line, colon + 1, line.Length - colon - 1);
+            }
+            if (name != null)
+                AddHeader(name, value.ToString(), options);
+        }
+
+        private void AddHeader(string name, string rawValue, MimeOptions options)
+        {
+            // Header text is 8-bit: undeclared UTF-8 in it is read as such, other bytes as Latin-1.
+            byte[] bytes = Encoding.GetEncoding(28591).GetBytes(rawValue);
+            string text;
+            try
+            {
+                text = new UTF8Encoding(false, true).GetString(bytes);
+            }
+            catch (ArgumentException)
+            {
+                text = rawValue;
+            }
+            try
+            {
+                Headers.Add(new Header(name, text, true));
+            }
+            catch (Exception ex) when (!(ex is MimeException))
+            {
+                if ((options & MimeOptions.IgnoreUnparsableHeaders) == 0)
+                    throw new MimeException("Unparsable header " + name + ".", ex);
+            }
+        }
+
+        private static string ReadLine(Stream stream, Encoding encoding)
+        {
+            MemoryStream line = new MemoryStream();
+            int b;
+            while ((b = stream.ReadByte()) >= 0)
+            {
+                if (b == '\n')
+                    break;
+                line.WriteByte((byte)b);
+            }
+            if (b < 0 && line.Length == 0)
+                return null;
+            int count = (int)line.Length;
+            byte[] bytes = line.GetBuffer();
+            if (count > 0 && bytes[count - 1] == '\r')
+                count--;
+            return encoding.GetString(bytes, 0, count);
+        }
+
+        /// <summary>
+        /// Reads a body: a multipart body into its parts (between "--boundary" lines), a message/rfc822 body into
+        /// its embedded message, any other body into its decoded content. A multipart body without its closing
+        /// boundary throws, unless the options accept invalid MIME.
+        /// </summary>
+        internal void ParseBody(byte[] raw, MimeOptions options)
+        {
+            Header encodingHeader = Headers["Content-Transfer-Encoding"];
+            transferEncoding = ParseEncoding(encodingHeader == null ? null : encodingHeader.Value.ToString());
+            string boundary = ContentType.Boundary;
+            if (IsMultipart && boundary != null)
+            {
+                string text = Encoding.GetEncoding(28591).GetString(raw);
+                string delimiter = "--" + boundary;
+                int start = text.StartsWith(delimiter, StringComparison.Ordinal) ? 0 : text.IndexOf("\n" + delimiter, StringComparison.Ordinal);
+                bool closed = false;
+                while (start >= 0)
+                {
+                    int lineEnd = text.IndexOf('\n', start + 1);
+                    if (lineEnd < 0)
+                        break;
+                    if (text.Substring(start, lineEnd - start).Trim().EndsWith(delimiter + "--", StringComparison.Ordinal))
+                    {
+                        closed = true;
+                        break;
+                    }
+                    int next = text.IndexOf("\n" + delimiter, lineEnd, StringComparison.Ordinal);
+                    int end = next < 0 ? text.Length : next;
+                    if (end > lineEnd + 1 && text[end - 1] == '\r')
+                        end--;
+                    byte[] partBytes = Encoding.GetEncoding(28591).GetBytes(text.Substring(lineEnd + 1, Math.Max(0, end - lineEnd - 1)));
+                    MimeEntity part = new MimeEntity();
+                    MemoryStream partStream = new MemoryStream(partBytes);
+                    part.ReadHeaders(partStream, options);
+                    MemoryStream partBody = new MemoryStream();
+                    partStream.CopyTo(partBody);
+                    part.ParseBody(partBody.ToArray(), options);
+                    parts.Add(part);
+                    start = next;
+                }
+                if (!closed && (options & MimeOptions.IgnoreInvalidMime) == 0)
+                    throw new MimeException("The multipart body has no closing boundary \"" + delimiter + "--\".", MimeExceptionStatus.ParserError);
+            }
+            else if (ContentType.MediaType == "message/rfc822")
+            {
+                MimeMessage message = new MimeMessage();
+                message.Options = options;
+                message.Load(new MemoryStream(raw));
+                EmbeddedMessage = message;
+            }
+            else
+            {
+                content = Decode(raw, transferEncoding);
+            }
+        }
+
+        private static byte[] Decode(byte[] raw, TransferEncoding encoding)
+        {
+            if (encoding == TransferEncoding.Base64)
+            {
+                StringBuilder text = new StringBuilder();
+                foreach (byte b in raw)
+                {
+                    if ((b >= 'A' && b <= 'Z') || (b >= 'a' && b <= 'z') || (b >= '0' && b <= '9') || b == '+' || b == '/' || b == '=')
+                        text.Append((char)b);
+                }
+                return Convert.FromBase64String(text.ToString());
+            }
+            if (encoding != TransferEncoding.QuotedPrintable)
+                return raw;
+            MemoryStream output = new MemoryStream();
+            for (int i = 0; i < raw.Length; i++)
+            {
+                if (raw[i] != '=')
+                {
+                    output.WriteByte(raw[i]);
+                    continue;
+                }
+                if (i + 2 < raw.Length && raw[i + 1] == '\r' && raw[i + 2] == '\n')
+                {
+                    i += 2;
+                    continue;
+                }
+                if (i + 1 < raw.Length && raw[i + 1] == '\n')
+                {
+                    i += 1;
+                    continue;
+                }
+                int high = i + 1 < raw.Length ? HeaderUtil.DecodeHexDigit(raw[i + 1]) : -1;
+                int low = i + 2 < raw.Length ? HeaderUtil.DecodeHexDigit(raw[i + 2]) : -1;
+                if (high < 0 || low < 0)
+                {
+                    output.WriteByte(raw[i]);
+                    continue;
+                }
+                output.WriteByte((byte)(high * 16 + low));
+                i += 2;
+            }
+            return output.ToArray();
+        }
+
+        /// <summary>The decoded text of a text part, in its charset (UTF-8 when it names none).</summary>
+        public string GetText()
+        {
+            string charset = ContentType.CharSet;
+            Encoding encoding;
+            try
+            {
+                encoding = charset == null ? Encoding.UTF8 : Encoding.GetEncoding(charset);
+            }
+            catch (ArgumentException)
+            {
+                encoding = Encoding.UTF8;
+            }
+            return encoding.GetString(content);
+        }
+
         /// <summary>Writes the headers and the body (parts between boundaries, or the encoded content).</summary>
         internal void Write(Stream output)
         {
@@ -236,9 +431,9 @@ namespace ComponentPro.Net.Mail
             foreach (Header header in Headers)
             {
                 writer.Write(header.Name);
-                writer.Write(": ");
+                writer.Write(header.RawValue != null ? ":" : ": ");
                 if (header.RawValue != null)
-                    writer.Write(header.RawValue.Trim());
+                    writer.Write(header.RawValue);
                 else if (header.Value is IHeader)
                     ((IHeader)header.Value).Encode(writer);
                 else
@@ -247,7 +442,11 @@ namespace ComponentPro.Net.Mail
             }
             writer.Write("\r\n");
             writer.Flush();
-            if (IsMultipart && parts.Count > 0)
+            if (locked)
+            {
+                output.Write(rawContent, 0, rawContent.Length);
+            }
+            else if (IsMultipart && parts.Count > 0)
             {
                 byte[] boundary = Encoding.ASCII.GetBytes("--" + ContentType.Boundary);
                 foreach (MimeEntity part in parts)
@@ -266,7 +465,7 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                byte[] body = locked ? content : Encode(content, transferEncoding);
+                byte[] body = locked ? rawContent : Encode(content, transferEncoding);
                 output.Write(body, 0, body.Length);
             }
         }
@@ -346,45 +545,18 @@ namespace ComponentPro.Net.Mail
 
         /// <summary>
         /// Reads a message: its header block (unfolded, each field parsed), then, unless only the headers are asked
-        /// for, the rest as its raw body. A line that is no "name: value" field throws a MimeException unless the
-        /// options accept unparsable headers.
+        /// for, the rest as its raw body, which is also read into parts (multipart) and decoded content. A line that
+        /// is no "name: value" field throws a MimeException unless the options accept unparsable headers.
         /// </summary>
         public void Load(Stream stream)
         {
-            Encoding latin1 = Encoding.GetEncoding(28591);
-            string name = null;
-            StringBuilder value = new StringBuilder();
-            while (true)
-            {
-                string line = ReadLine(stream, latin1);
-                if (line == null || line.Length == 0)
-                    break;
-                if ((line[0] == ' ' || line[0] == '\t') && name != null)
-                {
-                    value.Append(line);
-                    continue;
-                }
-                if (name != null)
-                    AddHeader(name, value.ToString());
-                name = null;
-                int colon = line.IndexOf(':');
-                if (colon <= 0 || line.Substring(0, colon).Trim().IndexOf(' ') >= 0)
-                {
-                    if ((Options & MimeOptions.IgnoreUnparsableHeaders) == 0)
-                        throw new MimeException("Invalid header line: " + line, MimeExceptionStatus.HeaderParserError);
-                    continue;
-                }
-                name = line.Substring(0, colon).Trim();
-                value.Length = 0;
-                value.Append(line, colon + 1, line.Length - colon - 1);
-            }
-            if (name != null)
-                AddHeader(name, value.ToString());
+            ReadHeaders(stream, Options);
             if ((Options & MimeOptions.HeadersOnly) == 0)
             {
                 MemoryStream rest = new MemoryStream();
                 stream.CopyTo(rest);
                 SetRawContent(rest.ToArray());
+                ParseBody(rest.ToArray(), Options);
             }
         }
 
@@ -393,49 +565,6 @@ namespace ComponentPro.Net.Mail
         {
             using (FileStream stream = File.OpenRead(fileName))
                 Load(stream);
-        }
-
-        private void AddHeader(string name, string rawValue)
-        {
-            // Header text is 8-bit: undeclared UTF-8 in it is read as such, other bytes as Latin-1.
-            byte[] bytes = Encoding.GetEncoding(28591).GetBytes(rawValue);
-            string text;
-            try
-            {
-                text = new UTF8Encoding(false, true).GetString(bytes);
-            }
-            catch (ArgumentException)
-            {
-                text = rawValue;
-            }
-            try
-            {
-                Headers.Add(new Header(name, text, true));
-            }
-            catch (Exception ex) when (!(ex is MimeException))
-            {
-                if ((Options & MimeOptions.IgnoreUnparsableHeaders) == 0)
-                    throw new MimeException("Unparsable header " + name + ".", ex);
-            }
-        }
-
-        private static string ReadLine(Stream stream, Encoding encoding)
-        {
-            MemoryStream line = new MemoryStream();
-            int b;
-            while ((b = stream.ReadByte()) >= 0)
-            {
-                if (b == '\n')
-                    break;
-                line.WriteByte((byte)b);
-            }
-            if (b < 0 && line.Length == 0)
-                return null;
-            int count = (int)line.Length;
-            byte[] bytes = line.GetBuffer();
-            if (count > 0 && bytes[count - 1] == '\r')
-                count--;
-            return encoding.GetString(bytes, 0, count);
         }
 
         /// <summary>Writes the message (MIME-Version added to a message built in code).</summary>
