@@ -9,6 +9,9 @@ namespace MailExample
     /// <summary>
     /// Runs the Mail unit's jobs from the command line:
     ///   pop3 HOST PORT none|explicit|implicit USER PASSWORD (stat | list | headers N | download N FILE | delete N | all DIR)
+    ///   smtp HOST PORT none|explicit|implicit USER PASSWORD auto|plain|login|cram-md5 (text FROM TO SUBJECT BODY | eml FILE)
+    ///   eml-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT]
+    ///   eml-read FILE
     /// </summary>
     static class Program
     {
@@ -18,7 +21,15 @@ namespace MailExample
             {
                 if (args.Length >= 6 && args[0] == "pop3")
                     return Pop3Job(args);
+                if (args.Length >= 9 && args[0] == "smtp")
+                    return SmtpJob(args);
+                if (args.Length >= 7 && args[0] == "eml-build")
+                    return BuildJob(args);
+                if (args.Length == 2 && args[0] == "eml-read")
+                    return ReadJob(args[1]);
                 Console.Error.WriteLine("usage: MailExample pop3 HOST PORT none|explicit|implicit USER PASSWORD (stat | list | headers N | download N FILE | delete N | all DIR)");
+                Console.Error.WriteLine("       MailExample smtp HOST PORT none|explicit|implicit USER PASSWORD auto|plain|login|cram-md5 (text FROM TO SUBJECT BODY | eml FILE)");
+                Console.Error.WriteLine("       MailExample eml-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT] | eml-read FILE");
                 return 2;
             }
             catch (UltimateLicenseException ex)
@@ -41,6 +52,88 @@ namespace MailExample
                 case "implicit": return SecurityMode.Implicit;
                 default: return SecurityMode.None;
             }
+        }
+
+        static int SmtpJob(string[] args)
+        {
+            SmtpAuthenticationMethod method;
+            switch (args[6])
+            {
+                case "plain": method = SmtpAuthenticationMethod.SaslPlain; break;
+                case "login": method = SmtpAuthenticationMethod.SaslLogin; break;
+                case "cram-md5": method = SmtpAuthenticationMethod.SaslCramMd5; break;
+                default: method = SmtpAuthenticationMethod.Auto; break;
+            }
+            using (Smtp client = new Smtp())
+            {
+                // The example accepts the server's certificate as it is (test servers use self-signed ones).
+                client.CertificateReceived += (sender, e) => e.Accept = true;
+                client.Connect(args[1], int.Parse(args[2]), ParseSecurity(args[3]));
+                client.Authenticate(args[4], args[5], method);
+                if (args[7] == "eml")
+                    client.Send(args[8]);
+                else
+                    client.Send(args[8], args[9], args[10], args[11]);
+                client.Disconnect();
+            }
+            Console.WriteLine("sent");
+            return 0;
+        }
+
+        /// <summary>Builds a multipart/mixed message: the text and HTML bodies as alternatives, and an attachment.</summary>
+        static int BuildJob(string[] args)
+        {
+            MimeMessage message = new MimeMessage();
+            message.Headers.Add(new Header("From", new MailAddressCollection(args[2])));
+            message.Headers.Add(new Header("To", new MailAddressCollection(args[3])));
+            message.Subject = args[4];
+            message.Date = new MailDateTime(DateTime.Now);
+            message.MessageId = new ComponentPro.Net.Mail.Headers.MessageIdentifier();
+            message.ContentType = new ContentType("multipart/mixed");
+            MimeEntity alternative = new MimeEntity();
+            alternative.ContentType = new ContentType("multipart/alternative");
+            MimeEntity text = new MimeEntity();
+            text.SetBodyText(args[5]);
+            MimeEntity html = new MimeEntity();
+            html.SetContent(System.Text.Encoding.UTF8.GetBytes(args[6]), "text/html", "utf-8");
+            alternative.Parts.Add(text);
+            alternative.Parts.Add(html);
+            message.Parts.Add(alternative);
+            if (args.Length > 7)
+            {
+                MimeEntity attachment = new MimeEntity();
+                attachment.SetContent(File.ReadAllBytes(args[7]), "application/octet-stream", null);
+                attachment.Headers.Add(new Header("Content-Disposition", "attachment; filename=\"" + Path.GetFileName(args[7]) + "\""));
+                message.Parts.Add(attachment);
+            }
+            using (FileStream stream = File.Create(args[1]))
+                message.Save(stream);
+            Console.WriteLine(args[1]);
+            return 0;
+        }
+
+        static int ReadJob(string file)
+        {
+            MimeMessage message = new MimeMessage();
+            message.Options = MimeOptions.LoadFull;
+            message.Load(file);
+            Console.WriteLine("From: {0}", message.From);
+            Console.WriteLine("To: {0}", message.To);
+            Console.WriteLine("Subject: {0}", message.Subject);
+            Console.WriteLine("Date: {0:u}", message.Date == null ? (DateTime?)null : message.Date.UniversalTime);
+            PrintPart(message, "");
+            return 0;
+        }
+
+        static void PrintPart(MimeEntity entity, string indent)
+        {
+            Console.WriteLine("{0}{1} ({2}, {3} bytes)", indent, entity.ContentType.MediaType, entity.TransferEncoding, entity.GetContent().Length);
+            if (entity.ContentType.MediaType.StartsWith("text/"))
+                Console.WriteLine("{0}  {1}", indent, entity.GetText().Trim());
+            foreach (MimeEntity part in entity.Parts)
+                PrintPart(part, indent + "  ");
+            if (entity.EmbeddedMessage != null)
+                PrintPart(entity.EmbeddedMessage, indent + "  ");
         }
 
         static int Pop3Job(string[] args)
