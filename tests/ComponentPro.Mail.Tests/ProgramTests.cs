@@ -13,7 +13,7 @@ namespace ComponentPro.Mail.Tests
             MailHost.Licensed();
         }
 
-        static string[] RunPop3Downloader(int port, int security, bool cancel)
+        static string[] RunPop3Downloader(int port, int security, bool cancel, int socksPort = 0)
         {
             string folder = Path.Combine(Path.GetTempPath(), "cp-mails-" + Guid.NewGuid().ToString("N"));
             string[] lines = null;
@@ -29,6 +29,14 @@ namespace ComponentPro.Mail.Tests
                     FormDriver.Field<ComboBox>(form, "cbxSecurity").SelectedIndex = security;
                     FormDriver.Field<TextBox>(form, "txtUserName").Text = MailHost.User;
                     FormDriver.Field<TextBox>(form, "txtPassword").Text = MailHost.Password;
+                    if (socksPort != 0)
+                    {
+                        // What the Proxy button sets from its dialog.
+                        ComponentPro.Net.Mail.Pop3 client = FormDriver.Field<ComponentPro.Net.Mail.Pop3>(form, "pop3");
+                        client.Proxy.ProxyType = ComponentPro.Net.ProxyType.Socks5;
+                        client.Proxy.Server = MailHost.Host;
+                        client.Proxy.Port = socksPort;
+                    }
                     ListBox result = FormDriver.Field<ListBox>(form, "lsbResult");
                     FormDriver.Click(form, "btnDownload_Click");
                     if (cancel)
@@ -55,8 +63,9 @@ namespace ComponentPro.Mail.Tests
             string[] files = RunPop3Downloader(MailHost.Pop3Port, 0, false);
             Assert.Equal(2, files.Length);
             Assert.Contains(files, file => File.ReadAllText(file).EndsWith("second\r\n"));
-            // Over TLS (implicit) it saves the same messages.
+            // Over TLS (implicit) it saves the same messages, and through the SOCKS5 proxy (tests/hosts/dante) with STLS.
             Assert.Equal(2, RunPop3Downloader(MailHost.Pop3sPort, 2, false).Length);
+            Assert.Equal(2, RunPop3Downloader(MailHost.Pop3Port, 1, false, 11080).Length);
         }
 
         [Fact]
