@@ -8,13 +8,17 @@ namespace ComponentPro.Net
 		OperationFailed,
 		ProtocolError,
 		ConnectionClosed,
+		// read by the FTP and mail clients' exceptions
 		ConnectionFailed,
 		SocketError,
 		UnknownHost,
 		OperationAborted,
+		OperationCancelled,
+		Success,
 		InvalidResponse,
 		Timeout,
 		AsyncError,
+		Failure,
 	}
 
 	/// <summary>
