@@ -1573,7 +1573,7 @@ internal static class FtpListingParser
     /// Returns the first parser's non-null result, or null if none fit. The order matters: looser
     /// formats come later so that they do not claim lines from stricter ones.
     /// </summary>
-    public static ComponentPro.Net.FtpFileInfo Parse(ComponentPro.Net.Ftp ftp, string line, ComponentPro.Net.FtpListingCommand command)
+    public static ComponentPro.Net.FtpFileInfo Parse(ComponentPro.Net.Ftp ftp, string line, ComponentPro.Net.FtpListingType command, bool parseCurrentDir = true)
     {
         ComponentPro.Net.FtpFileInfo result;
         if (line == null)
@@ -1582,9 +1582,9 @@ internal static class FtpListingParser
         }
         // MLSD lines skip trimming and the guessing below, because leading spaces can be part of
         // the name.
-        if (command == ComponentPro.Net.FtpListingCommand.MachineProcessingList)
+        if (command == ComponentPro.Net.FtpListingType.MachineProcessingList)
         {
-            return ParseMlsd(ftp, line, ftp.c_FFC.c_MHC);
+            return ParseMlsd(ftp, line, parseCurrentDir);
         }
         line = line.Trim();
         // The parsers index line[0] and beyond, and no entry line is shorter than two characters.

@@ -309,6 +309,12 @@ public enum FileSystemFeatures
     /// Files can be copied within the same file system.  
     /// </summary>  
     SameSystemFileCopy = 16384,
+
+    // named by the FTP client (094's Ftp.cs): lifecycle events, transfers, several threads, reconnection
+    FileSystemLifecycleEvents = 32768,
+    TransferLifecycleEvents = 65536,
+    MultiThreading = 131072,
+    SmartReconnection = 262144,
 }
 
 /// <summary>  

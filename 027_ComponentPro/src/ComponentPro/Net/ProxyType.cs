@@ -20,6 +20,8 @@ namespace ComponentPro.Net
 		Basic,
 		Ntlm,
 		Digest,
+		// the FTP unit's proxies ask for any method the proxy offers (094's FtpProxy); the HTTP CONNECT socket sends Basic
+		Any,
 	}
 
 	public enum ProxySocketExceptionStatus

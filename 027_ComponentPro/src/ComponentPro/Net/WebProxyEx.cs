@@ -5,9 +5,39 @@ namespace ComponentPro.Net
 	/// <summary>
 	/// Proxy settings (type, server, credentials) that make proxy sockets for them.
 	/// </summary>
-	public class WebProxyEx : c_RA
+	public class WebProxyEx : c_RA, ISocketFactory
 	{
 		private PortRange localPortRange = PortRange.Any;
+
+		public WebProxyEx() { }
+
+		// The constructors and the clone 094's FtpProxy calls.
+		public WebProxyEx(ProxyType proxyType, string host, int port) { ProxyType = proxyType; Server = host; Port = port; }
+
+		public WebProxyEx(ProxyType proxyType, string host, int port, string userName) : this(proxyType, host, port) { UserName = userName; }
+
+		public WebProxyEx(ProxyType proxyType, ProxyHttpConnectAuthMethod authenticationMethod, string host, int port, System.Net.NetworkCredential credentials)
+			: this(proxyType, authenticationMethod, host, port, false, credentials) { }
+
+		public WebProxyEx(ProxyType proxyType, ProxyHttpConnectAuthMethod authenticationMethod, string host, int port, bool bypassOnLocal, System.Net.NetworkCredential credentials)
+			: this(proxyType, host, port)
+		{
+			AuthenticationMethod = authenticationMethod;
+			if (credentials != null) { UserName = credentials.UserName; Password = credentials.Password; Domain = credentials.Domain; }
+		}
+
+		public virtual WebProxyEx Clone()
+		{
+			WebProxyEx clone = CreateClone();
+			clone.ProxyType = ProxyType; clone.AuthenticationMethod = AuthenticationMethod; clone.Server = Server; clone.Port = Port;
+			clone.UserName = UserName; clone.Password = Password; clone.Domain = Domain; clone.Encoding = Encoding;
+			clone.SendRetryTimeout = SendRetryTimeout; clone.LocalPortRange = LocalPortRange;
+			return clone;
+		}
+
+		protected virtual WebProxyEx CreateClone() { return new WebProxyEx(); }
+
+		ISocket ISocketFactory.CreateSocket() { return new SocketAdapter(new ProxySocket(this)); }
 
 		public ProxyType ProxyType { get; set; }
 

@@ -23,6 +23,7 @@ namespace ComponentPro.Net
     /// </summary>
     public partial class Ftp : FileSystem, ITraceSource, IRemoteFileSystem
     {
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <summary>
         /// Occurs when a listing operation makes progress.
         /// </summary>
@@ -56,6 +57,7 @@ namespace ComponentPro.Net
                 } while (current != previous);
             }
         }
+#endif
 
         object[] IRemoteFileSystem.GetConnectionParameters()
         {
@@ -67,6 +69,7 @@ namespace ComponentPro.Net
             return cs;
         }
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <summary>
         /// Returns the parts of the item information that need to be retrieved before a transfer.
         /// </summary>
@@ -78,6 +81,7 @@ namespace ComponentPro.Net
                 return GetItemInfoParts.None;
             return base.GetItemInfoPartsBeforeTransferring(anotherFileSystem, copy);
         }
+#endif
 
         /// <summary>
         /// Gets the characters used to separate directories in a path.
@@ -87,6 +91,7 @@ namespace ComponentPro.Net
             get { return FileSystemPath.DefaultDirectorySeparators; }
         }
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <summary>
         /// Gets the characters that are not allowed in a path.
         /// </summary>
@@ -94,16 +99,21 @@ namespace ComponentPro.Net
         {
             get { return FileSystemPath.DefaultInvalidPathChars; }
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         protected internal override CanGetStreamResult CanGetStreamForWriting
         {
             get { return CanGetStreamResult.SupportsOffset; }
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         protected internal override CanGetStreamResult CanGetStreamForReading
         {
             get { return CanGetStreamResult.SupportsOffset; }
         }
+#endif
 
         /// <summary>
         /// Creates a file information object for the specified path without contacting the server.
@@ -150,15 +160,19 @@ namespace ComponentPro.Net
             return new FileInfoCollection<FtpFileInfo>();
         }
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         protected internal override Stream GetStreamForWriting(FileInfoBase file, long offset, AsyncOperation asyncOp)
         {
             return BeginGetUploadStreamSync(NormalizeFileSystemPath(file.OriginalPath), SeekOrigin.Begin, offset, asyncOp);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         protected internal override Stream GetStreamForReading(FileInfoBase file, long offset, AsyncOperation asyncOp)
         {
             return BeginGetDownloadStreamSync(NormalizeFileSystemPath(file.OriginalPath), SeekOrigin.Begin, offset, asyncOp);
         }
+#endif
 
         /// <summary>
         /// Gets the features of this file system.
@@ -186,6 +200,7 @@ namespace ComponentPro.Net
             set { cw = value; }
         }
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         protected internal override FileSystem Clone()
         {
             Ftp clone = new Ftp();
@@ -226,11 +241,14 @@ namespace ComponentPro.Net
             clone.cy = cy;
             return clone;
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         protected internal override void EnsureFileSystem(FileSystem fileSystem, object[] conn, object[] authn)
         {
             cx = FileSystem.IsSameConnection(this, conn, authn);
         }
+#endif
 
         /// <summary>
         /// Returns the current state of the Ftp object.
@@ -478,7 +496,7 @@ namespace ComponentPro.Net
                 switch (value)
                 {
                     case FileTransferType.Binary:
-                    case FileTransferType.Text:
+                    case FileTransferType.Ascii:
                         ef = value;
                         break;
                     default:
@@ -617,6 +635,7 @@ namespace ComponentPro.Net
         }
         #region FileSystem Members
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <summary>
         /// Disposes this object.
         /// </summary>
@@ -653,6 +672,7 @@ namespace ComponentPro.Net
                 RemoveOperationCacheNonBlocking();
             base.Dispose(disposing);
         }
+#endif
 
         /// <summary>
         /// Cancels the data transfer operation in progress.
@@ -663,6 +683,7 @@ namespace ComponentPro.Net
             return base.Cancel();
         }
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_wNet/Cancel1/*'/>
         public override bool Cancel(object userState)
         {
@@ -674,6 +695,7 @@ namespace ComponentPro.Net
                 Disconnect();
             return base.Cancel(userState);
         }
+#endif
 
         #endregion
 
@@ -828,12 +850,15 @@ namespace ComponentPro.Net
         }
         #region File transfer support
 
+#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Download_Stream_12/*'/>
         public Stream GetDownloadStream(string remotePath)
         {
             return GetDownloadStream(remotePath, SeekOrigin.Begin, 0);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Download_Stream_34/*'/>
         public Stream GetDownloadStream(string remotePath, SeekOrigin origin, long offset)
         {
@@ -841,7 +866,9 @@ namespace ComponentPro.Net
             Validate.SeekOriginAndOffset(origin, offset, "offset");
             return BeginGetDownloadStreamSync(remotePath, origin, offset, null);
         }
+#endif
 
+#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_12/*'/>
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_text/*'/>
         public Stream GetUploadStream(string remotePath)
@@ -849,7 +876,9 @@ namespace ComponentPro.Net
             ValidatePath(remotePath, "remotePath");
             return GetUploadStream(remotePath, SeekOrigin.Begin, 0);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_34/*'/>
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_text/*'/>
         public Stream GetUploadStream(string remotePath, SeekOrigin origin, long offset)
@@ -858,6 +887,7 @@ namespace ComponentPro.Net
             Validate.SeekOriginAndOffset(origin, offset, "offset");
             return BeginGetUploadStreamSync(remotePath, origin, offset, null);
         }
+#endif
         #endregion
         #region File Transfer Methods
 
@@ -873,6 +903,7 @@ namespace ComponentPro.Net
         #endregion
         #region Remote copy
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_RemoteCopy/*'/>
         public void RemoteCopy(Ftp destinationFtpServer, string sourceFilePath, string destinationFilePath)
         {
@@ -882,6 +913,7 @@ namespace ComponentPro.Net
             FileSystemPath.ValidateRemotePath(destinationFilePath, "destinationFilePath");
             RemoteCopySync(destinationFtpServer, sourceFilePath, destinationFilePath, null);
         }
+#endif
         #endregion
         /// <include file='Docs.xml' path='LanbeRen_Network/Flush/*'/>
         public void ClearCommandChannel()
@@ -890,11 +922,13 @@ namespace ComponentPro.Net
         }
         #region Connection management and Log On / Log Off
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/UpgradeConnection/*'/>
         public void UpgradeConnection()
         {
             UpgradeConnectionSync(null, ey.SslExplicitAuthType, null);
         }
+#endif
         #endregion
         #region Rename
 
@@ -1020,11 +1054,13 @@ namespace ComponentPro.Net
         }
         #endregion
         #region Reinitialize
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/Reinitialize/*'/>
         public void Reinitialize()
         {
             ReinitializeSync(null);
         }
+#endif
         #endregion
         #region GetItemInfo
 
@@ -1058,6 +1094,7 @@ namespace ComponentPro.Net
         #endregion
         #region Get Supported Checksum Types
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/GetSupportedChecksumTypes/*'/>
         public override FileChecksumType[] GetSupportedChecksumTypes()
         {
@@ -1077,6 +1114,7 @@ namespace ComponentPro.Net
                 return (FileChecksumType[])checksumTypes.ToArray(typeof(FileChecksumType));
             }
         }
+#endif
         #endregion
         #region Symbolic link
         /// <include file='Docs.xml' path='LanbeRen_wNet/Create_Symlink_12/*'/>
@@ -1093,18 +1131,22 @@ namespace ComponentPro.Net
         #endregion
         #region Send and Receive Command
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/SendCommand/*'/>
         public void SendCommand(string command)
         {
             Validate.NullOrEmptyString(command, "command");
             SendCommandSync(command, null);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/ReadResponse/*'/>
         public FtpResponse ReadResponse()
         {
             return ReadResponseSync(null);
         }
+#endif
         #endregion
         #region Set Last Write Time
 
@@ -1125,19 +1167,23 @@ namespace ComponentPro.Net
         #endregion
         #region System command / Site command and SystemInfo
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/GetSystemName/*'/>
         public string GetSystemName()
         {
             // Only the words of the SYST reply are returned, without the status code.
             return FtpResponseParser.ExtractCommandWords(ExecuteCommandSync("SYST", null).RawResponse);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/Site/*'/>
         public string Site(string command)
         {
             Validate.NullOrEmptyString(command, "command");
             return ExecuteCommandSync("SITE " + command, null).RawResponse;
         }
+#endif
         #endregion
         #region Set Current Directory
         /// <summary>
@@ -1162,6 +1208,7 @@ namespace ComponentPro.Net
         #endregion
         #region Upload unique file
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <summary>
         /// Uploads the file data and returns the name of the uploaded file as generated by the remote server.
         /// </summary>
@@ -1181,7 +1228,9 @@ namespace ComponentPro.Net
             FileSystem.CopyStreamTo(sourceStream, 0L, (FileSystem)this, null, "/UndefinedName", 0L, -1L, null);
             return FtpResponseParser.ParseUniqueFileName(ct.Description);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <summary>
         /// Uploads the file and returns the name of the uploaded file as generated by the remote server.
         /// </summary>
@@ -1198,6 +1247,7 @@ namespace ComponentPro.Net
             localFileSystem.CopyToSync(null, localPath, 0L, this, null, "/UndefinedName", 0L, -1L, null);
             return FtpResponseParser.ParseUniqueFileName(ct.Description);
         }
+#endif
         #endregion
         #region Delete File
 
@@ -1230,6 +1280,7 @@ namespace ComponentPro.Net
 
         #region Append File
 
+#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_AppendLF/*'/>
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_ConfirmTransferred_return/*'/>
         /// <exception cref="MethodNotSupportedException">
@@ -1241,7 +1292,9 @@ namespace ComponentPro.Net
         {
             return AppendFile(sourceStream, remotePath, 0L, -1L);
         }
+#endif
 
+#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_AppendLF_Init/*'/>
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_ConfirmTransferred_return/*'/>
         /// <exception cref="MethodNotSupportedException">
@@ -1253,7 +1306,9 @@ namespace ComponentPro.Net
         {
             return AppendFile(localPath, remotePath, 0L, -1L);
         }
+#endif
 
+#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_AppendLFL/*'/>
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_ConfirmTransferred_return/*'/>
         /// <exception cref="MethodNotSupportedException">
@@ -1265,7 +1320,9 @@ namespace ComponentPro.Net
         {
             return AppendFile(sourceStream, remotePath, 0L, length);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_AppendLLFL/*'/>
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_ConfirmTransferred_return/*'/>
         /// <exception cref="MethodNotSupportedException">
@@ -1286,7 +1343,9 @@ namespace ComponentPro.Net
             FileSystem localFileSystem = new DiskFileSystem();
             return localFileSystem.CopyToSync(null, localPath, localOffset, this, null, remotePath, 0L, length, null);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_AppendLFLL/*'/>
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_ConfirmTransferred_return/*'/>
         /// <exception cref="MethodNotSupportedException">
@@ -1303,8 +1362,10 @@ namespace ComponentPro.Net
             dh = "APPE";
             return FileSystem.CopyStreamTo(sourceStream, localOffset, this, null, remotePath, 0L, length, null);
         }
+#endif
         #endregion
         #region Flush
+#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_Flush/*'/>
         public FtpResponse Flush(int timeout)
         {
@@ -1312,7 +1373,9 @@ namespace ComponentPro.Net
                 throw new ArgumentOutOfRangeException("timeout", timeout, "Argument is out of range of valid values.");
             return FlushSync(timeout, null);
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         FtpResponse FlushSync(int timeout, AsyncOperation asyncOp)
         {
             // The state transition is always closed in finally. Exceptions are passed to
@@ -1333,7 +1396,9 @@ namespace ComponentPro.Net
                 OnStateChanged();
             }
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         FtpResponse FlushCore(int timeout, AsyncOperation asyncOp)
         {
             ISocket controlSocket = dy.ControlSocket;
@@ -1376,8 +1441,10 @@ namespace ComponentPro.Net
                 return ReadResponseSync(0, asyncOp);
             return reply;
         }
+#endif
         #endregion
         #region Set Active Transfer Type
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/SetActiveTransferType/*'/>
         public void SetActiveTransferType(FileTransferType transferType)
         {
@@ -1392,9 +1459,11 @@ namespace ComponentPro.Net
                 OnStateChanged();
             }
         }
+#endif
         #endregion
         #region Set File Permissions
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/SetFilePermissions/*'/>
         public void SetFilePermissions(string remotePath, FtpFilePermissions permissions)
         {
@@ -1402,7 +1471,9 @@ namespace ComponentPro.Net
             // server. For example, 0x1ED (493) becomes "755".
             SetFilePermissions(remotePath, Convert.ToString((long)(uint)(int)permissions, 8));
         }
+#endif
 
+#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/SetFilePermissions_2/*'/>
         public void SetFilePermissions(string remotePath, int permissions)
         {
@@ -1410,6 +1481,7 @@ namespace ComponentPro.Net
             // octal digits.
             SetFilePermissions(remotePath, Convert.ToString(permissions, 8));
         }
+#endif
         #endregion
         #endregion
     }

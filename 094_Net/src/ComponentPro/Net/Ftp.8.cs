@@ -16,6 +16,7 @@ namespace ComponentPro.Net
 {
     public partial class Ftp : FileSystem
     {
+#if FTP_UNBUILT // the engine of the obfuscated rendering (transfers between servers, data transfer start, command writer): it rests on a transaction and data-connection layer no part holds; Ftp.Engine.cs does its work for the built jobs
         /// <summary>
         /// Copies a file directly from one server to another. One server is put in passive mode and
         /// its listening address is sent to the other server as a PORT argument, so the data never
@@ -941,6 +942,7 @@ namespace ComponentPro.Net
             }
         }
 
+#endif
         private sealed class MultiPartDownloadState
         {
             public bool Aborted;
@@ -981,7 +983,8 @@ namespace ComponentPro.Net
             }
         }
 
-        private sealed class SetFilePermissionsOperation : FileSystemOperation
+#if FTP_UNBUILT // the multi-file permission operation of Ftp.5.cs (out of the build), on a FileSystemOperation constructor and transfer states the FileSystem unit does not have
+        private sealed partial class SetFilePermissionsOperation : FileSystemOperation
         {
             private string m_permissions;
 
@@ -1002,6 +1005,7 @@ namespace ComponentPro.Net
                 return string.Format("Unable to {0} file or directory '{1}'.", "set file permissions", SourcePath);
             }
         }
+#endif
 
         private enum Stage
         {

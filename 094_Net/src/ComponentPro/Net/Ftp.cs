@@ -294,7 +294,7 @@ namespace ComponentPro.Net
         /// from using that feature even if the server supports it.
         /// </summary>
         FtpFeatures enabledFeatures = FtpFeatures.MachineProcessingList | FtpFeatures.ModifyFileModificationTime | FtpFeatures.PreTransferCommand | FtpFeatures.SetSecuredClientNegotiation | FtpFeatures.CrcChecksum | FtpFeatures.MD5Hash | FtpFeatures.SHA1Hash | FtpFeatures.ModeZlib | FtpFeatures.UTF8;
-        Encoding encoding = TextEncodings.Default;
+        Encoding encoding = Encoding.UTF8;
         string account;
         ISocketFactory socketFactory;
         int? sslHandshakeTimeout;
@@ -375,7 +375,7 @@ namespace ComponentPro.Net
                 // Busy either while a blocking method has set busy, or whenever the state is
                 // anything other than Ready, Idle or Unknown.
                 return busy || (state != RemoteFileSystemState.Ready && state != RemoteFileSystemState.Idle
-                    && state != RemoteFileSystemState.Unknown);
+                    && state != RemoteFileSystemState.Disconnected);
             }
         }
 
@@ -456,7 +456,7 @@ namespace ComponentPro.Net
 
         FileSystemFeatures features = FileSystemFeatures.FileSystemLifecycleEvents |
             FileSystemFeatures.TransferLifecycleEvents | FileSystemFeatures.MultiThreading |
-            FileSystemFeatures.SmartReconnection | FileSystemFeatures.PathNormalization;
+            FileSystemFeatures.SmartReconnection | FileSystemFeatures.RequirePathNormalization;
 
         #endregion
 
@@ -496,10 +496,12 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="System.Threading.Tasks.Task"/> representing the asynchronous operation.</returns>
         /// <seealso cref="KeepAlive">KeepAlive</seealso>
         /// <seealso cref="SendCommandAsync(string, object)">SendCommandAsync</seealso>
+#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public System.Threading.Tasks.Task KeepAliveAsync(object userState = null)
         {
             return KeepAliveAsync(OnKeepAliveCompleted, userState);
         }
+#endif
 
         #endregion
 
@@ -542,10 +544,12 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="Task"/> representing the asynchronous operation, with the result containing an array of item names.</returns>
         /// <seealso cref="ListRawName(string,SearchCondition)">ListRawName</seealso>
         /// <seealso cref="FileInfoBase.Name">FileInfoBase.Name</seealso>
+#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public Task<string[]> ListRawNameAsync(string path, SearchCondition searchCondition, object userState = null)
         {
             return ListRawNameAsync(path, searchCondition, OnListRawNameCompleted, userState);
         }
+#endif
 
         /// <summary>
         /// Asynchronously lists the names of the child items
@@ -556,11 +560,13 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="Task"/> representing the asynchronous operation, with the result containing an array of item names.</returns>
         /// <seealso cref="ListRawName(string,SearchCondition)">ListRawName</seealso>
         /// <seealso cref="FileInfoBase.Name">FileInfoBase.Name</seealso>
+#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public Task<string[]> ListRawNameAsync(ExtendedAsyncCompletedEventHandler<string[]> callback, object userState = null)
         {
             // Null path and condition list every item in the current directory.
             return ListRawNameAsync(null, null, callback, userState);
         }
+#endif
 
         /// <summary>
         /// Asynchronously lists the names of the child items
@@ -570,10 +576,12 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="Task"/> representing the asynchronous operation, with the result containing an array of item names.</returns>
         /// <seealso cref="ListRawName(string,SearchCondition)">ListRawName</seealso>
         /// <seealso cref="FileInfoBase.Name">FileInfoBase.Name</seealso>
+#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public Task<string[]> ListRawNameAsync(object userState = null)
         {
             return ListRawNameAsync(OnListRawNameCompleted, userState);
         }
+#endif
 
         #endregion
 
@@ -702,8 +710,8 @@ namespace ComponentPro.Net
         {
             // Reads and sets only the PathNormalization bit, leaving the other feature flags
             // untouched.
-            get { return ((features & FileSystemFeatures.PathNormalization) != 0); }
-            set { if (value) features |= FileSystemFeatures.PathNormalization; else features &= ~FileSystemFeatures.PathNormalization; }
+            get { return ((features & FileSystemFeatures.RequirePathNormalization) != 0); }
+            set { if (value) features |= FileSystemFeatures.RequirePathNormalization; else features &= ~FileSystemFeatures.RequirePathNormalization; }
         }
 
         internal void WriteTraceMessage(TraceEventType eventType, TraceCategory category, string message)
@@ -744,12 +752,14 @@ namespace ComponentPro.Net
         /// An <see cref="MultiPartDownloadResult">MultiPartDownloadResult</see> object containing information about the result of the download.
         /// </returns>
         /// <seealso cref="Download(string,string)">Download</seealso>
+#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath, int parts, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler downloadCompletedEventHandler)
         {
             // 0, 0 and -1 mean start at the beginning of both files and download to the end of the
             // remote file.
             return MultiPartDownload(remotePath, localPath, 0, 0, -1, parts, true, errorHandler, downloadCompletedEventHandler);
         }
+#endif
 
         /// <summary>
         /// Downloads a file from the FTP server to the local computer using multiple simultaneous connections.
@@ -775,11 +785,13 @@ namespace ComponentPro.Net
         /// An <see cref="MultiPartDownloadResult">MultiPartDownloadResult</see> object containing information about the result of the download.
         /// </returns>
         /// <seealso cref="Download(string,string)">Download</seealso>
+#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath, long remoteOffset, long localOffset, long length, int parts, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler downloadCompletedEventHandler)
         {
             // Passes the caller's offsets and length through to the full overload unchanged.
             return MultiPartDownload(remotePath, localPath, remoteOffset, localOffset, length, parts, true, errorHandler, downloadCompletedEventHandler);
         }
+#endif
 
         /// <summary>
         /// Raises the <see cref="FileSystem.TransferConfirm">TransferConfirm</see> event.
@@ -874,10 +886,10 @@ namespace ComponentPro.Net
             OnReconnectionErrorChecking(args);
             switch (args.ReconnectionRequired)
             {
-                case OptionValue.True:
+                case OptionValue.Yes:
                     return true;
 
-                case OptionValue.False:
+                case OptionValue.No:
                     return false;
             }
             while (error.InnerException != null)

@@ -11,7 +11,7 @@ namespace ComponentPro.Net
     /// bytes and tracks how far a reply has been read in step: 0 is idle, 1 is a first line read,
     /// and 2 means the end line of a multi-line reply is being awaited.
     /// </summary>
-    class FtpControlConnection
+    partial class FtpControlConnection
     {
         private byte[] receiveBuffer = new byte[4096];
         private string line = "";
@@ -80,7 +80,7 @@ namespace ComponentPro.Net
             // Establish the remote endpoint for the socket.
             fs.ResetConnection();
 
-            IPEndPoint ep = FileSystemPath.ParseEndPoint(hostServer, hostPort);
+            IPEndPoint ep = Ftp.ParseEndPoint(hostServer, hostPort);
             // ParseEndPoint still runs when this option is off, so it also acts as a check on the
             // host and port.
             if (fs.Config.AlwaysResolveServerName)
@@ -153,7 +153,7 @@ namespace ComponentPro.Net
 
         public FtpResponse GetLastResponse()
         {
-            return lastResponse.CopyTo();
+            return lastResponse.Copy();
         }
 
         public bool IsConnected()
@@ -224,7 +224,7 @@ namespace ComponentPro.Net
                 line = "";
                 responseEnd = 0;
                 multiline_response = null;
-                lastResponse.Clear();
+                lastResponse.Reset();
             }
 
             while (ReceiveResponsePart(ref line, microseconds, asyncOperation))
@@ -253,11 +253,11 @@ namespace ComponentPro.Net
                     switch (line[3])
                     {
                         case ' ': // end of response
-                            lastResponse.ParseAndCopy(line, responseEnd);
+                            lastResponse.Parse(line, responseEnd);
                             step = 0;
-                            return lastResponse.CopyTo();
+                            return lastResponse.Copy();
                         case '-':
-                            lastResponse.ParseAndCopy(line, responseEnd);
+                            lastResponse.Parse(line, responseEnd);
                             // A multi-line reply ends at a line that begins with the same code
                             // followed by a space, such as "\r\n220 ". The search looks for that
                             // code behind a line break.
@@ -269,10 +269,10 @@ namespace ComponentPro.Net
                             {
                                 // Some server send no code for the PASV response unfortunately and we 
                                 // need to set the code to be able to parse it.
-                                lastResponse.ParseText(line, -1);
+                                lastResponse.SetRawResponse(line, -1);
                                 lastResponse.SetCode(227);
                                 step = 0;
-                                return lastResponse.CopyTo();
+                                return lastResponse.Copy();
                             }
                             throw new FtpException(string.Format(ErrStr.FtpResponseTooShort, "A"), FtpExceptionStatus.InvalidResponse);
                     }
@@ -287,8 +287,8 @@ namespace ComponentPro.Net
                     {
                         step = 0;
                         // pos + 2 skips the CRLF so that parsing starts at the final line's code.
-                        lastResponse.ParseText(line, pos + 2);
-                        return lastResponse.CopyTo();
+                        lastResponse.SetRawResponse(line, pos + 2);
+                        return lastResponse.Copy();
                     }
                 }
             }
@@ -415,7 +415,7 @@ namespace ComponentPro.Net
         public void Clear()
         {
             step = 0;
-            lastResponse.Clear();
+            lastResponse.Reset();
         }
 
         // Busy-waits for the operation, keeping the heartbeat going.

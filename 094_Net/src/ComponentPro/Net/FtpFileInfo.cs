@@ -7,7 +7,7 @@ namespace ComponentPro.Net
 	/// <summary>
 	/// Represents information about an FTP file or directory.
 	/// </summary>
-	public class FtpFileInfo : FileInfoBase
+	public partial class FtpFileInfo : FileInfoBase
 	{
 		/// <summary>
 		/// Occurs when the <see cref="FtpFileInfo"/> class is about to parse an item from a server response. This event enables you to customize rules used by the <see cref="Parse(Ftp, string)"/> method when parsing directory listings.
@@ -384,7 +384,7 @@ namespace ComponentPro.Net
 		/// <returns>An <see cref="FtpFileInfo"/> object that represents the specified line in the directory listing.</returns>
 		public static FtpFileInfo Parse(Ftp fileSystem, string rawLine, FtpListingType listingType, bool parseCurrentDir = true)
 		{
-			FtpFileInfo parsedItem = FtpFileInfo_Parser.Parse(fileSystem, rawLine, listingType, parseCurrentDir);
+			FtpFileInfo parsedItem = FtpListingParser.Parse(fileSystem, rawLine, listingType, parseCurrentDir);
 			// A handler can replace the parsed item or set it to null to drop the line. A
 			// replacement item is marked Custom so callers can tell it was not produced by the
 			// built-in parser.
@@ -454,7 +454,7 @@ namespace ComponentPro.Net
 				// Steps back past the trailing separator and searches for the previous one. If
 				// there is none, name_pos ends at -1 and Name is the whole string.
 				name_pos--;
-				while (name_pos >= 0 && !FileSystemPath.IsCharInArray(full_name[name_pos], fs.DirectorySeparators))
+				while (name_pos >= 0 && !FileSystemPath.IsDirectorySeparator(full_name[name_pos], fs.DirectorySeparators))
 					name_pos--;
 			}
 		}

@@ -82,18 +82,18 @@ namespace ComponentPro.Net
             switch (ftpProxyType)
             {
                 case FtpProxyType.Socks4:
-                    return ProxyType.Socks4;
+                    return ComponentPro.Net.ProxyType.Socks4;
 
                 case FtpProxyType.Socks4A:
-                    return ProxyType.Socks4A;
+                    return ComponentPro.Net.ProxyType.Socks4A;
 
                 case FtpProxyType.Socks5:
-                    return ProxyType.Socks5;
+                    return ComponentPro.Net.ProxyType.Socks5;
 
                 case FtpProxyType.HttpConnect:
-                    return ProxyType.HttpConnect;
+                    return ComponentPro.Net.ProxyType.HttpConnect;
             }
-            return ProxyType.None;
+            return ComponentPro.Net.ProxyType.None;
         }
         public override string ToString()
         {

@@ -1,0 +1,906 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Text;
+using ComponentPro.Diagnostics;
+using ComponentPro.IO;
+using ComponentPro.Security;
+
+namespace ComponentPro.Net
+{
+    /// <summary>
+    /// The engine of the Ftp class that no part holds, written in the names its callers in Ftp.cs, Ftp.4.cs and
+    /// Ftp.8.cs use: the short fields of the obfuscated parts (declared here with the types their use demands), the
+    /// reply reader and command sender over FtpControlConnection, the data connections (passive and active, plain or
+    /// TLS) and the XxxCore operations.
+    /// </summary>
+    public partial class Ftp
+    {
+        // The short fields of Ftp.4.cs, by the public property that reads each.
+        readonly object fb = new object();           // lock of the session
+        FtpControlConnection dy;                     // control connection
+        FtpConfig ey = new FtpConfig();              // Config
+        RemoteFileSystemState ad = RemoteFileSystemState.Closed; // State
+        int q = 60000;                               // Timeout
+        int dk = 3000;                               // AbortTimeout
+        bool es;                                     // IsConnectionSecured
+        bool eu = true;                              // SecureDataTransfers
+        int dc, dd;                                  // keep-alive intervals (ms)
+        int l, m;                                    // MaxDownloadSpeed, MaxUploadSpeed
+        RateLimitStream ed;                          // the data stream being throttled
+        bool ep = true;                              // Passive
+        FtpTransferMode ee = FtpTransferMode.Stream; // TransferMode
+        FileTransferType ef = FileTransferType.Binary; // TransferType
+        Encoding ei = Encoding.UTF8;                 // Encoding
+        int de = 65536, df = 65536;                  // Upload/DownloadBufferSize
+        byte[] dq;                                   // transfer buffer
+        bool dx;                                     // features detected
+        FtpFeatures fa;                              // SupportedFeatures
+        FtpFeatures eh = FtpFeatures.MachineProcessingList | FtpFeatures.ModifyFileModificationTime | FtpFeatures.UTF8;
+        FileSystemFeatures cu = FileSystemFeatures.FileSystemLifecycleEvents | FileSystemFeatures.TransferLifecycleEvents |
+            FileSystemFeatures.ResumeCopyFrom | FileSystemFeatures.ResumeCopyTo;
+        bool cv, cw;                                 // ChangeDirectoryBefore(Listing|FileOperation)
+        TransferState fd;                            // TransferState
+        FtpServerType ev;                            // ServerType
+        string cy;                                   // base directory (the home directory after login)
+        string cz;                                   // cached current directory relative to cy
+        string dj;                                   // the server's current directory
+        bool da;                                     // a relative change from cy failed once
+        string c;                                    // server name
+        int af;                                      // server port
+        object[] cr;                                 // connection parameters
+        object[] cs;                                 // authentication parameters
+        FtpProxy eq;                                 // Proxy
+        SslConfig eo;                                // TLS settings of the control connection
+        TlsSession ew;                               // TLS session kept for data connections
+
+        FileTransferType? currentType;
+
+
+        internal FtpProxy ActiveProxy { get { return eq ?? defaultProxy; } }
+
+        internal Encoding GetEncoding() { return ei; }
+
+        internal string As400DateFormat { get { return null; } }
+
+        void Initialize()
+        {
+            dq = new byte[Math.Max(de, df)];
+            ey.ReuseSecureConnectionSession = true;
+        }
+
+        void CheckBusy()
+        {
+            if (ad != RemoteFileSystemState.Ready && ad != RemoteFileSystemState.Closed && ad != RemoteFileSystemState.Disconnected)
+                throw new InvalidOperationException("Another operation is pending.");
+        }
+
+        void OnSocketFactoryChanged() { }
+
+        void PrepareChangeState() { }
+
+        void OnStateChanged() { }
+
+        internal void ResetConnection()
+        {
+            es = false;
+            dx = false;
+            fa = 0;
+            cy = null;
+            cz = null;
+            currentType = null;
+        }
+
+        internal void OnHeartBeat() { }
+
+        /// <summary>The end point of a host name or address and a port (the first address the name resolves to).</summary>
+        internal static IPEndPoint ParseEndPoint(string host, int port)
+        {
+            IPAddress address;
+            if (!IPAddress.TryParse(host, out address))
+                address = Dns.GetHostAddresses(host)[0];
+            return new IPEndPoint(address, port);
+        }
+
+        internal bool PreprocessResponseLine(ref string line) { return false; }
+
+        internal void Log(TraceEventType eventType, int id, string message)
+        {
+            WriteTraceMessage(eventType, TraceCategory.General, message);
+        }
+
+        internal void Log(TraceEventType eventType, int id, string message, byte[] data, int offset, int count)
+        {
+            WriteTraceMessage(eventType, TraceCategory.General, message, data, offset, count);
+        }
+
+        internal void RaiseOnCommandReceive(string line, AsyncOperation asyncOp)
+        {
+            EventHandler<CommandResponseEventArgs> handler = commandResponse;
+            if (handler != null)
+                handler(this, new CommandResponseEventArgs(null, line));
+        }
+
+        void SetState(RemoteFileSystemState newState, AsyncOperation asyncOp)
+        {
+            if (ad == newState)
+                return;
+            RemoteFileSystemState old = ad;
+            ad = newState;
+            EventHandler<RemoteFileSystemStateChangedEventArgs> handler = stateChanged;
+            if (handler != null)
+                handler(this, new RemoteFileSystemStateChangedEventArgs(old, newState, asyncOp));
+        }
+
+        /// <summary>Occurs when a command is sent to the server or a response line is received.</summary>
+        public event EventHandler<CommandResponseEventArgs> CommandResponse
+        {
+            add { commandResponse += value; }
+            remove { commandResponse -= value; }
+        }
+
+        /// <summary>Occurs when the state of the client changes.</summary>
+        public event EventHandler<RemoteFileSystemStateChangedEventArgs> StateChanged
+        {
+            add { stateChanged += value; }
+            remove { stateChanged -= value; }
+        }
+
+        /// <summary>Occurs when the server's certificate is received; the handler may accept it.</summary>
+        public event EventHandler<CertificateReceivedEventArgs> CertificateReceived
+        {
+            add { certificateReceived += value; }
+            remove { certificateReceived -= value; }
+        }
+
+        /// <summary>Occurs when the server asks for a client certificate.</summary>
+        public event EventHandler<CertificateRequiredEventArgs> CertificateRequired
+        {
+            add { certificateRequired += value; }
+            remove { certificateRequired -= value; }
+        }
+
+        void OnReconnectionErrorChecking(ReconnectionErrorCheckingEventArgs e)
+        {
+            EventHandler<ReconnectionErrorCheckingEventArgs> handler = reconnectionErrorChecking;
+            if (handler != null) handler(this, e);
+        }
+
+        void OnReconnecting(ReconnectingEventArgs e)
+        {
+            EventHandler<ReconnectingEventArgs> handler = reconnecting;
+            if (handler != null) handler(this, e);
+        }
+
+        void OnReconnected(ReconnectedEventArgs e)
+        {
+            EventHandler<ReconnectedEventArgs> handler = reconnected;
+            if (handler != null) handler(this, e);
+        }
+
+        void CloseConnection(ConnectionCloseMode mode, AsyncOperation asyncOp)
+        {
+            CloseControl();
+        }
+
+        #region Commands and replies
+
+        void SendCommand(string command, AsyncOperation asyncOp)
+        {
+            SendCommand(command, command, asyncOp);
+        }
+
+        void SendCommand(string command, string traceText, AsyncOperation asyncOp)
+        {
+            if (dy == null)
+                throw new FtpException("Not connected to the server.", FtpExceptionStatus.ConnectionClosed);
+            EventHandler<CommandResponseEventArgs> handler = commandResponse;
+            if (handler != null)
+                handler(this, new CommandResponseEventArgs(traceText, null));
+            dy.SendControlData(ei.GetBytes(command + "\r\n"), asyncOp);
+        }
+
+        /// <summary>
+        /// Reads the next complete reply; a reply of another group than <paramref name="expectedGroup"/> (0: any)
+        /// throws an FtpException that carries it.
+        /// </summary>
+        FtpResponse ReadResponse(int expectedGroup, AsyncOperation asyncOp)
+        {
+            int start = Environment.TickCount;
+            while (true)
+            {
+                FtpResponse resp = dy.ReadResponse(asyncOp);
+                if (resp != null)
+                {
+                    lastResponse = resp;
+                    if (expectedGroup != 0 && resp.Group != expectedGroup)
+                        throw new FtpException(resp);
+                    return resp;
+                }
+                if (q > 0 && unchecked(Environment.TickCount - start) > q)
+                    throw new FtpException("Timeout exceeded.", FtpExceptionStatus.Timeout);
+            }
+        }
+
+        FtpResponse Execute(string command, int expectedGroup, AsyncOperation asyncOp)
+        {
+            SendCommand(command, asyncOp);
+            return ReadResponse(expectedGroup, asyncOp);
+        }
+
+        FtpResponse ReadResponseSync(AsyncOperation asyncOp)
+        {
+            return ReadResponse(0, asyncOp);
+        }
+
+        void SendCommandSync(string command, AsyncOperation asyncOp)
+        {
+            SendCommand(command, asyncOp);
+        }
+
+        FtpResponse ExecuteCommandSync(string command, AsyncOperation asyncOp)
+        {
+            return Execute(command, 0, asyncOp);
+        }
+
+        void EnsureConnectedCore()
+        {
+            if (dy == null)
+                throw new FtpException("Not connected to the server.", FtpExceptionStatus.ConnectionClosed);
+        }
+
+        #endregion
+
+        #region Connect, log in, log out
+
+        void SetParametersForConnecting(ref string serverName, ref int serverPort, SslSecurityMode security)
+        {
+            if (serverName == null)
+                throw new ArgumentNullException("serverName");
+            if (serverPort == 0)
+                serverPort = security == SslSecurityMode.Implicit ? DefaultImplicitSslPort : DefaultPort;
+            if (serverPort < 1 || serverPort > 65535)
+                throw new ArgumentOutOfRangeException("serverPort", serverPort, "Argument is out of range of valid values.");
+        }
+
+        void OpenConnection(string host, int port, SslConfigBase config, SslSecurityMode securityMode, FtpSslExplicitAuthType authType, AsyncOperation asyncOp)
+        {
+            ComponentPro.Licensing.Common.LicenseManager.CheckLicense("ComponentPro.Ftp.Uwp");
+            if (dy != null)
+                throw new InvalidOperationException("The client is already connected.");
+            cr = new object[] { host, port, securityMode };
+            SetState(RemoteFileSystemState.Connecting, asyncOp);
+            try
+            {
+                dy = new FtpControlConnection(this, socketFactory);
+                dy.Connect(host, port);
+                c = host;
+                af = port;
+                if (securityMode == SslSecurityMode.Implicit)
+                {
+                    dy.Secure(CreateSslConfig(host));
+                    es = true;
+                }
+                ReadResponse(2, asyncOp);
+                if (securityMode == SslSecurityMode.Explicit)
+                {
+                    FtpResponse resp = Execute("AUTH TLS", 0, asyncOp);
+                    if (resp.Group != 2)
+                        resp = Execute("AUTH SSL", 2, asyncOp);
+                    dy.Secure(CreateSslConfig(host));
+                    es = true;
+                }
+                SetState(RemoteFileSystemState.Connected, asyncOp);
+            }
+            catch
+            {
+                CloseControl();
+                throw;
+            }
+        }
+
+        SslConfig CreateSslConfig(string host)
+        {
+            SslConfig config = new SslConfig();
+            config.CommonName = host;
+            config.CertificateVerifier = new CertificateReceivedValidator(null, (sender, e) =>
+            {
+                EventHandler<CertificateReceivedEventArgs> handler = certificateReceived;
+                if (handler != null)
+                    handler(this, e);
+            });
+            eo = config;
+            return config;
+        }
+
+        void CloseControl()
+        {
+            FtpControlConnection conn = dy;
+            dy = null;
+            if (conn != null)
+            {
+                try { conn.Close(); }
+                catch { }
+            }
+            ResetConnection();
+            SetState(RemoteFileSystemState.Closed, null);
+        }
+
+        string AuthenticateSync(string userName, string password, string account, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            cs = new object[] { userName, password, account };
+            FtpResponse resp = Execute("USER " + userName, 0, asyncOp);
+            if (resp.Group == 3)
+            {
+                SendCommand("PASS " + password, "PASS **********", asyncOp);
+                resp = ReadResponse(0, asyncOp);
+            }
+            if (resp.Group == 3 && account != null)
+                resp = Execute("ACCT " + account, 0, asyncOp);
+            if (resp.Group != 2)
+                throw new FtpException(resp);
+            if (es)
+            {
+                // The data connections are protected too (RFC 4217): PBSZ 0, PROT P.
+                Execute("PBSZ 0", 0, asyncOp);
+                Execute(eu ? "PROT P" : "PROT C", 2, asyncOp);
+            }
+            DetectFeatures(asyncOp);
+            if ((fa & eh & FtpFeatures.UTF8) != 0)
+                Execute("OPTS UTF8 ON", 0, asyncOp);
+            cy = dj = QueryCurrentDirectory(asyncOp);
+            SetState(RemoteFileSystemState.Ready, asyncOp);
+            return resp.Description;
+        }
+
+        void DetectFeatures(AsyncOperation asyncOp)
+        {
+            FtpResponse resp = Execute("FEAT", 0, asyncOp);
+            dx = true;
+            if (resp.Group != 2)
+                return;
+            foreach (string line in resp.RawResponse.Split('\n'))
+            {
+                string feature = line.Trim().ToUpperInvariant();
+                if (feature.StartsWith("MLST", StringComparison.Ordinal)) fa |= FtpFeatures.MachineProcessingList;
+                else if (feature.StartsWith("MFMT", StringComparison.Ordinal)) fa |= FtpFeatures.ModifyFileModificationTime;
+                else if (feature.StartsWith("UTF8", StringComparison.Ordinal)) fa |= FtpFeatures.UTF8;
+                else if (feature.StartsWith("MODE Z", StringComparison.Ordinal)) fa |= FtpFeatures.ModeZlib;
+                else if (feature.StartsWith("XCRC", StringComparison.Ordinal)) fa |= FtpFeatures.CrcChecksum;
+            }
+        }
+
+        string Disconnect(AsyncOperation asyncOp)
+        {
+            string text = null;
+            if (dy != null)
+            {
+                SetState(RemoteFileSystemState.Closing, asyncOp);
+                try
+                {
+                    FtpResponse resp = Execute("QUIT", 0, asyncOp);
+                    text = resp.Description;
+                }
+                catch (FtpException)
+                {
+                }
+            }
+            CloseControl();
+            return text;
+        }
+
+        void ClearCommandChannelCore(AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            if (!es)
+                throw new InvalidOperationException("The control connection is not secured.");
+            Execute("CCC", 2, asyncOp);
+            dy.Unprotect();
+            es = false;
+        }
+
+        #endregion
+
+        #region Directory and file operations
+
+        string QueryCurrentDirectory(AsyncOperation asyncOp)
+        {
+            FtpResponse resp = Execute("PWD", 2, asyncOp);
+            return FtpResponseParser.ParseQuotedPath(resp.RawResponse) ?? resp.Description;
+        }
+
+        protected internal override string GetCurrentDirectorySync(AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            return QueryCurrentDirectory(asyncOp);
+        }
+
+        void SetCurrentDirectoryCore(string path, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            if (path == "..")
+                Execute("CDUP", 2, asyncOp);
+            else
+                Execute("CWD " + path, 2, asyncOp);
+            cz = null;
+            dj = QueryCurrentDirectory(asyncOp);
+        }
+
+        string CreateDirectoryCore(string path, ProgressFileItem item, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            FtpResponse resp = Execute("MKD " + path, 2, asyncOp);
+            return FtpResponseParser.ParseQuotedPath(resp.RawResponse) ?? path;
+        }
+
+        void DeleteFileCore(string path, ProgressFileItem item, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            Execute("DELE " + path, 2, asyncOp);
+        }
+
+        void DeleteDirectoryCore(string path, ProgressFileItem item, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            Execute("RMD " + path, 2, asyncOp);
+        }
+
+        protected internal override void RenameSync(string path, string newPath, ProgressFileItem item, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            Execute("RNFR " + path, 3, asyncOp);
+            Execute("RNTO " + newPath, 2, asyncOp);
+        }
+
+        long GetFileLengthCore(string path, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            SetTransferType(FileTransferType.Binary, asyncOp);
+            FtpResponse resp = Execute("SIZE " + path, 2, asyncOp);
+            return FtpResponseParser.ParseSize(resp.RawResponse);
+        }
+
+        DateTime GetLastWriteTimeCore(string path, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            FtpResponse resp = Execute("MDTM " + path, 2, asyncOp);
+            return FtpResponseParser.ParseModificationTime(resp.RawResponse);
+        }
+
+        void SetLastWriteTimeCore(string path, DateTime time, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            Execute("MFMT " + time.ToUniversalTime().ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + " " + path, 2, asyncOp);
+        }
+
+        bool FileExistsCore(string path, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            SetTransferType(FileTransferType.Binary, asyncOp);
+            FtpResponse resp = Execute("SIZE " + path, 0, asyncOp);
+            return resp.Group == 2;
+        }
+
+        bool DirectoryExistsCore(string path, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            string current = QueryCurrentDirectory(asyncOp);
+            FtpResponse resp = Execute("CWD " + path, 0, asyncOp);
+            if (resp.Group != 2)
+                return false;
+            Execute("CWD " + current, 2, asyncOp);
+            return true;
+        }
+
+        FileInfoBase GetItemInfoCore(string path, GetItemInfoParts parts, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            if ((fa & eh & FtpFeatures.MachineProcessingList) != 0)
+            {
+                FtpResponse resp = Execute("MLST " + path, 2, asyncOp);
+                string[] lines = resp.RawResponse.Split('\n');
+                if (lines.Length > 1)
+                {
+                    FtpFileInfo info = FtpFileInfo.Parse(this, lines[1].TrimEnd('\r'), FtpListingType.MachineProcessingList, false);
+                    if (info != null)
+                    {
+                        info.UpdateFullName(path);
+                        return info;
+                    }
+                }
+            }
+            long size = GetFileLengthCore(path, asyncOp);
+            return new FtpFileInfo(this, path, null, size, FtpFileType.File, DateTime.MinValue, DateTime.MinValue);
+        }
+
+        /// <summary>Sets the permissions of a file with SITE CHMOD (octal digits, e.g. "644").</summary>
+        public void SetFilePermissions(string remotePath, string permissions)
+        {
+            EnsureConnectedCore();
+            Execute("SITE CHMOD " + permissions + " " + remotePath, 2, null);
+        }
+
+        static bool IsDescendant(string path, string parent)
+        {
+            return path.Length > parent.Length + 1 && path.StartsWith(parent.TrimEnd('/') + "/", StringComparison.Ordinal);
+        }
+
+        static string SubPath(string path, string parent)
+        {
+            return path.Substring(parent.TrimEnd('/').Length + 1);
+        }
+
+        void CancelCommandChannelSync(AsyncOperation asyncOp)
+        {
+            ClearCommandChannelCore(asyncOp);
+        }
+
+        #endregion
+
+        #region Data connections and transfers
+
+        void SetTransferType(FileTransferType type, AsyncOperation asyncOp)
+        {
+            if (currentType == type)
+                return;
+            Execute(type == FileTransferType.Binary ? "TYPE I" : "TYPE A", 2, asyncOp);
+            currentType = type;
+        }
+
+        /// <summary>
+        /// Opens the data connection for a command (passive: PASV/EPSV then connect; active: PORT with a listener on
+        /// the control connection's local address) and sends the command; TLS is negotiated on the data connection
+        /// when the control connection is secured (PROT P).
+        /// </summary>
+        c_SA OpenDataConnection(string command, long restartOffset, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            SetTransferType(ef, asyncOp);
+            c_SA socket;
+            System.Net.Sockets.Socket listener = null;
+            try
+            {
+                if (ep)
+                {
+                    FtpResponse resp = Execute("PASV", 2, asyncOp);
+                    IPEndPoint target = FtpResponseParser.ParsePassiveEndPoint(dy.RemoteEndPoint, "PASV", resp.RawResponse);
+                    // A server behind NAT may announce a private address: the control connection's address is used.
+                    IPEndPoint control = dy.RemoteEndPoint as IPEndPoint;
+                    if (control != null && !target.Address.Equals(control.Address))
+                        target = new IPEndPoint(control.Address, target.Port);
+                    socket = ((c_RA)ActiveProxy).c_NDB();
+                    socket.c_Q7A = q;
+                    socket.c_QDB(target);
+                }
+                else
+                {
+                    IPEndPoint local = (IPEndPoint)dy.LocalEndPoint;
+                    listener = new System.Net.Sockets.Socket(local.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                    listener.Bind(new IPEndPoint(local.Address, 0));
+                    listener.Listen(1);
+                    Execute(FtpResponseParser.GetPortCommand(listener.LocalEndPoint, false), 2, asyncOp);
+                    socket = null;
+                }
+                if (restartOffset > 0)
+                    Execute("REST " + restartOffset.ToString(CultureInfo.InvariantCulture), 3, asyncOp);
+                FtpResponse start = Execute(command, 0, asyncOp);
+                if (start.Group != 1)
+                {
+                    if (socket != null)
+                        socket.c_ZDB();
+                    throw new FtpException(start);
+                }
+                if (listener != null)
+                {
+                    if (!listener.Poll(q > 0 ? q * 1000 : -1, SelectMode.SelectRead))
+                        throw new FtpException("Timeout exceeded while waiting for the data connection.", FtpExceptionStatus.Timeout);
+                    socket = new ProxySocket(listener.Accept());
+                }
+                if (es && eu)
+                {
+                    TlsSocket tls = new TlsSocket(socket);
+                    tls.Parameters = CreateSslConfig(c);
+                    tls.Timeout = q;
+                    tls.Secure();
+                    socket = tls;
+                }
+                return socket;
+            }
+            finally
+            {
+                if (listener != null)
+                    listener.Close();
+            }
+        }
+
+        /// <summary>Reads the data connection of a command to its end into the stream; returns the bytes read.</summary>
+        long ReceiveData(string command, long restartOffset, Stream output, ProgressFileItem item, AsyncOperation asyncOp)
+        {
+            c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
+            long total = 0;
+            SetState(RemoteFileSystemState.Receiving, asyncOp);
+            try
+            {
+                byte[] buffer = dq;
+                int n;
+                while ((n = socket.c_WDB(buffer, 0, buffer.Length, SocketFlags.None)) > 0)
+                {
+                    output.Write(buffer, 0, n);
+                    total += n;
+                    if (item != null)
+                        OnProgress(item, total);
+                }
+            }
+            finally
+            {
+                socket.c_ZDB();
+            }
+            ReadResponse(2, asyncOp);
+            SetState(RemoteFileSystemState.Ready, asyncOp);
+            return total;
+        }
+
+        /// <summary>Writes the stream to the data connection of a command (STOR, APPE); returns the bytes written.</summary>
+        long SendData(string command, long restartOffset, Stream input, ProgressFileItem item, AsyncOperation asyncOp)
+        {
+            c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
+            long total = 0;
+            SetState(RemoteFileSystemState.Sending, asyncOp);
+            try
+            {
+                byte[] buffer = dq;
+                int n;
+                while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    socket.c_UDB(buffer, 0, n, SocketFlags.None);
+                    total += n;
+                    if (item != null)
+                        OnProgress(item, total);
+                }
+            }
+            finally
+            {
+                socket.c_ZDB();
+            }
+            ReadResponse(2, asyncOp);
+            SetState(RemoteFileSystemState.Ready, asyncOp);
+            return total;
+        }
+
+        void OnProgress(ProgressFileItem item, long bytes)
+        {
+        }
+
+        string[] ListSync(string parameter, FtpListingType type, SearchCondition searchCondition, AsyncOperation asyncOp)
+        {
+            string command = type == FtpListingType.NameList ? "NLST" : type == FtpListingType.MachineProcessingList ? "MLSD" : "LIST";
+            if (!string.IsNullOrEmpty(parameter))
+                command += " " + parameter;
+            MemoryStream data = new MemoryStream();
+            ReceiveData(command, 0, data, null, asyncOp);
+            string text = ei.GetString(data.ToArray());
+            List<string> lines = new List<string>();
+            foreach (string line in text.Split('\n'))
+            {
+                string trimmed = line.TrimEnd('\r');
+                if (trimmed.Length == 0)
+                    continue;
+                if (searchCondition != null && type == FtpListingType.NameList)
+                {
+                    FtpFileInfo nameOnly = new FtpFileInfo(this, FtpFileOs.Unknown, trimmed, 0, FtpFileType.File);
+                    if (!searchCondition.Matches(nameOnly))
+                        continue;
+                }
+                lines.Add(trimmed);
+            }
+            return lines.ToArray();
+        }
+
+        FileInfoCollection ListDirectoryCore(string path, string basePath, SearchCondition searchCondition, ListDirFlags flags, AsyncOperation asyncOp)
+        {
+            bool mlsd = (fa & eh & FtpFeatures.MachineProcessingList) != 0;
+            FtpListingType type = mlsd ? FtpListingType.MachineProcessingList : FtpListingType.List;
+            string[] lines = ListSync(path, type, null, asyncOp);
+            FtpFileInfoCollection list = new FtpFileInfoCollection();
+            string directory = string.IsNullOrEmpty(basePath) ? (string.IsNullOrEmpty(path) ? null : path) : basePath;
+            foreach (string line in lines)
+            {
+                FtpFileInfo info = FtpFileInfo.Parse(this, line, type, false);
+                if (info == null || info.Name == "." || info.Name == "..")
+                    continue;
+                if (directory != null)
+                    info.UpdateFullName(CombinePath(directory, info.Name));
+                if (searchCondition != null && !searchCondition.Matches(info))
+                    continue;
+                list.Add(info);
+            }
+            return list;
+        }
+
+        protected internal override long TransferDataFromFileToStreamSync(bool text, ProgressFileItem item, Stream stream, AsyncOperation asyncOp)
+        {
+            return ReceiveData("RETR " + item.SourceFileInfo.FullName, item.SourceOffset, stream, item, asyncOp);
+        }
+
+        protected internal override long TransferDataFromStreamToFileSync(ProgressFileItem item, Stream stream, AsyncOperation asyncOp)
+        {
+            return SendData((item.DestinationOffset > 0 ? "APPE " : "STOR ") + item.DestinationFileInfo.FullName, 0, stream, item, asyncOp);
+        }
+
+        protected internal override Checksum GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp)
+        {
+            throw new NotSupportedException("The server's checksum commands are not built in this unit.");
+        }
+
+        #endregion
+
+        #region The transfers program 120 calls
+
+        /// <summary>Downloads a remote file to a local file; returns the number of bytes transferred.</summary>
+        public long DownloadFile(string remotePath, string localPath)
+        {
+            using (FileStream output = File.Create(localPath))
+                return DownloadFile(remotePath, output);
+        }
+
+        /// <summary>Downloads a remote file into a stream; returns the number of bytes transferred.</summary>
+        public long DownloadFile(string remotePath, Stream output)
+        {
+            return ReceiveData("RETR " + remotePath, 0, output, null, null);
+        }
+
+        /// <summary>Uploads a local file; returns the number of bytes transferred.</summary>
+        public long UploadFile(string localPath, string remotePath)
+        {
+            using (FileStream input = File.OpenRead(localPath))
+                return UploadFile(input, remotePath);
+        }
+
+        /// <summary>Uploads a stream; returns the number of bytes transferred.</summary>
+        public long UploadFile(Stream input, string remotePath)
+        {
+            return SendData("STOR " + remotePath, 0, input, null, null);
+        }
+
+        /// <summary>
+        /// Resumes a download: the local file's length is the offset the server restarts from (REST); returns the
+        /// number of bytes transferred.
+        /// </summary>
+        public long ResumeDownloadFile(string remotePath, string localPath)
+        {
+            using (FileStream output = new FileStream(localPath, FileMode.OpenOrCreate, FileAccess.Write))
+            {
+                long offset = output.Length;
+                output.Seek(offset, SeekOrigin.Begin);
+                return ReceiveData("RETR " + remotePath, offset, output, null, null);
+            }
+        }
+
+        /// <summary>
+        /// Resumes an upload: the remote file's length is where the local file is read on from, and the rest is
+        /// appended (APPE); returns the number of bytes transferred.
+        /// </summary>
+        public long ResumeUploadFile(string localPath, string remotePath)
+        {
+            long offset = FileExistsCore(remotePath, null) ? GetFileLengthCore(remotePath, null) : 0;
+            using (FileStream input = File.OpenRead(localPath))
+            {
+                if (offset > input.Length)
+                    throw new FtpException("The remote file is longer than the local file.", FtpExceptionStatus.ProtocolError);
+                input.Seek(offset, SeekOrigin.Begin);
+                return SendData((offset > 0 ? "APPE " : "STOR ") + remotePath, 0, input, null, null);
+            }
+        }
+
+        /// <summary>
+        /// The difference between the server's clock and this machine's: a file is written, its modification time
+        /// read back (MDTM) and the file deleted.
+        /// </summary>
+        public TimeSpan GetServerTimeDifference()
+        {
+            string name = "timedif" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".tmp";
+            DateTime local = DateTime.UtcNow;
+            UploadFile(new MemoryStream(new byte[1]), name);
+            try
+            {
+                DateTime remote = GetLastWriteTimeCore(name, null);
+                return remote.ToUniversalTime() - local;
+            }
+            finally
+            {
+                DeleteFileCore(name, null, null);
+            }
+        }
+
+        #endregion
+
+        public override char[] InvalidPathChars
+        {
+            get { return new char[] { '\0', '\r', '\n' }; }
+        }
+
+        public override FileChecksumType[] GetSupportedChecksumTypes()
+        {
+            return new FileChecksumType[0];
+        }
+
+        // Transfers run through TransferDataFromFileToStreamSync and TransferDataFromStreamToFileSync, not streams.
+        protected internal override CanGetStreamResult CanGetStreamForReading { get { return CanGetStreamResult.No; } }
+
+        protected internal override CanGetStreamResult CanGetStreamForWriting { get { return CanGetStreamResult.No; } }
+
+        protected internal override Stream GetStreamForReading(FileInfoBase file, long offset, AsyncOperation asyncOp)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected internal override Stream GetStreamForWriting(FileInfoBase file, long offset, AsyncOperation asyncOp)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>A new client with this one's settings and connection parameters (not connected).</summary>
+        protected internal override FileSystem Clone()
+        {
+            Ftp clone = new Ftp();
+            clone.q = q; clone.ep = ep; clone.ef = ef; clone.eq = eq; clone.ey = ey; clone.ei = ei; clone.eu = eu;
+            clone.cr = cr; clone.cs = cs; clone.socketFactory = socketFactory;
+            return clone;
+        }
+
+        protected internal override Exception ProcessException(Exception e)
+        {
+            return e;
+        }
+    }
+
+    partial class FtpControlConnection
+    {
+        /// <summary>
+        /// Negotiates TLS on the control connection (implicit, or after AUTH TLS): later commands and replies go
+        /// through the secure socket.
+        /// </summary>
+        public void Secure(SslConfig config)
+        {
+            TlsSocket tls = new TlsSocket(((SocketAdapter)controlSocket).Inner);
+            tls.Parameters = config;
+            tls.Timeout = ftp.Timeout;
+            tls.Secure();
+            secureSocket = new DISafeSocket(tls);
+            activeSocket = secureSocket;
+            secured = true;
+        }
+
+        /// <summary>Returns the control connection to plain text (CCC).</summary>
+        public void Unprotect()
+        {
+            secureSocket.ReInitSecurityContext();
+            activeSocket = controlSocket;
+            secureSocket = null;
+            secured = false;
+        }
+    }
+
+    /// <summary>The secure socket of the control connection: a TlsSocket under the ISocket names.</summary>
+    internal class DISafeSocket : ISocket
+    {
+        readonly TlsSocket tls;
+
+        public DISafeSocket(TlsSocket tls) { this.tls = tls; }
+
+        public TlsSession Session { get { return tls.Session; } }
+        public int Timeout { get { return tls.Timeout; } set { tls.Timeout = value; } }
+        public EndPoint RemoteEndPoint { get { return tls.c_DEB; } }
+        public EndPoint LocalEndPoint { get { return tls.c_CEB; } }
+        public int Send(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.c_UDB(buffer, offset, count, flags); }
+        public int Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.c_WDB(buffer, offset, count, flags); }
+        public bool Poll(int microSeconds, SelectMode mode) { return tls.c_ODB(microSeconds, mode); }
+        public void Connect(string host, int port) { tls.c_QDB(host, port); }
+        public void Close() { tls.c_ZDB(); }
+        public void ReInitSecurityContext() { tls.Unprotect(); }
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using ComponentPro.IO;
+
+// Types the built Ftp parts (094's Ftp.cs, Ftp.4.cs, Ftp.8.cs, FtpControlConnection.cs) name and no part holds,
+// written from their callers.
+namespace ComponentPro.Net
+{
+    /// <summary>How the FTP connection is secured: not at all, implicitly (TLS from the start) or explicitly (AUTH TLS).</summary>
+    public enum SslSecurityMode
+    {
+        None,
+        Implicit,
+        Explicit,
+    }
+
+    /// <summary>The base of FtpConfig: the TLS settings of a client.</summary>
+    public class SslConfigBase
+    {
+    }
+
+    /// <summary>The category of a trace message of the FTP client.</summary>
+    public enum TraceCategory
+    {
+        General,
+        Connection,
+    }
+
+    /// <summary>A command sent (Command set) or a reply line received (Response set).</summary>
+    public class CommandResponseEventArgs : EventArgs
+    {
+        public CommandResponseEventArgs(string command, string response)
+        {
+            Command = command;
+            Response = response;
+        }
+
+        public string Command { get; private set; }
+        public string Response { get; private set; }
+    }
+
+    /// <summary>The server asks for a client certificate: the handler sets the certificates to send.</summary>
+    public class CertificateRequiredEventArgs : EventArgs
+    {
+        public X509Certificate2Collection Certificates { get; set; }
+    }
+
+    /// <summary>Asks whether an error needs a reconnection (Auto: the client decides).</summary>
+    public class ReconnectionErrorCheckingEventArgs : EventArgs
+    {
+        public ReconnectionErrorCheckingEventArgs(AsyncOperation asyncOp, Exception error) { Error = error; }
+        public Exception Error { get; private set; }
+        public OptionValue ReconnectionRequired { get; set; }
+    }
+
+    /// <summary>A reconnection is about to be tried (or is waiting); the handler may cancel it.</summary>
+    public class ReconnectingEventArgs : EventArgs
+    {
+        public ReconnectingEventArgs(AsyncOperation asyncOp, Exception error, int attempt, bool waiting, int elapsed)
+        {
+            Error = error; Attempt = attempt; Waiting = waiting; Elapsed = elapsed;
+        }
+        public Exception Error { get; private set; }
+        public int Attempt { get; private set; }
+        public bool Waiting { get; private set; }
+        public int Elapsed { get; private set; }
+        public bool Cancel { get; set; }
+    }
+
+    /// <summary>The connection was made again after an error.</summary>
+    public class ReconnectedEventArgs : EventArgs
+    {
+        public ReconnectedEventArgs(AsyncOperation asyncOp, Exception error, int attempts) { Error = error; Attempts = attempts; }
+        public Exception Error { get; private set; }
+        public int Attempts { get; private set; }
+    }
+
+    enum ConnectionCloseMode { Reconnect }
+
+    /// <summary>Parses the raw lines given to an FtpFileInfoCollection, adding each entry line.</summary>
+    class TransferListParser
+    {
+        readonly FtpFileInfoCollection list;
+        readonly FtpListingType listingType;
+
+        public TransferListParser(FtpFileInfoCollection list, FtpListingType listingType)
+        {
+            this.list = list;
+            this.listingType = listingType;
+        }
+
+        public void ParseLine(string line)
+        {
+            FtpFileInfo item = FtpFileInfo.Parse(null, line, listingType);
+            if (item != null)
+                list.Add(item);
+        }
+    }
+
+    enum SocketState { Connected, Closed }
+
+    static class SocketHelper
+    {
+        /// <summary>The state of a socket of the control connection (c_BEB: the inner socket is connected).</summary>
+        internal static SocketState GetState(ISocket socket)
+        {
+            SocketAdapter adapter = socket as SocketAdapter;
+            return adapter == null || adapter.Inner.c_BEB ? SocketState.Connected : SocketState.Closed;
+        }
+    }
+
+    // The fields of Ftp.cs's own (readable) naming that its other parts never read: declared so Ftp.cs compiles.
+    class SocketChannel { }
+    class ResponseReader { }
+    class ControlStream { }
+    class ListParser { }
+    class TransferWorker { }
+    class CertificateValidator { }
+    enum ListingMode { Auto }
+    public class MultiPartDownloadResult { }
+    public delegate void MultiPartDownloadErrorEventHandler(object sender, EventArgs e);
+    public delegate void MultiPartDownloadCompletedEventHandler(object sender, EventArgs e);
+
+    partial class Ftp
+    {
+    }
+
+    partial class FtpFileInfo { protected internal override void ApplyPropertiesFromSync(FileInfoBase f, AsyncOperation a){} protected internal override bool RefreshSync(AsyncOperation a)=>false; }
+}
+
+namespace ComponentPro
+{
+    /// <summary>The thread helper FtpControlConnection waits with.</summary>
+    static class Thread
+    {
+        internal static void Sleep(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
+    }
+}

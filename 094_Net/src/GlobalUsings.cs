@@ -1,0 +1,5 @@
+// The Ftp parts (094) name these without their using directives: the socket flags and select mode of the control
+// connection (SocketSelectMode is .NET's SelectMode), and the crypto transforms of MODE Z and protected replies.
+global using System.Net.Sockets;
+global using System.Security.Cryptography;
+global using SocketSelectMode = System.Net.Sockets.SelectMode;

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ComponentPro.IO;
+using ComponentPro.Net;
+using ComponentPro.Tests;
+using Xunit;
+
+namespace ComponentPro.Ftp.Tests
+{
+    // The jobs of the Ftp client against the proftpd host (tests/hosts/proftpd): 127.0.0.1:12021 plain and explicit
+    // TLS, 12990 implicit TLS; user ftptest/ftptest.
+    public class FtpJobTests
+    {
+        const string Host = "127.0.0.1";
+
+        static Net.Ftp Open(int port = 12021, SslSecurityMode security = SslSecurityMode.None, bool accept = true)
+        {
+            CommonLicence.Accept();
+            Net.Ftp ftp = new Net.Ftp();
+            ftp.Timeout = 20000;
+            ftp.CertificateReceived += (s, e) => e.Accept = accept;
+            ftp.Connect(Host, port, security);
+            ftp.Authenticate("ftptest", "ftptest");
+            return ftp;
+        }
+
+        static string NewDir(Net.Ftp ftp)
+        {
+            string dir = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            ftp.CreateDirectory(dir);
+            ftp.SetCurrentDirectory(dir);
+            return dir;
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void PutListGetRenameDeleteInPassiveAndActiveMode(bool passive)
+        {
+            Net.Ftp ftp = Open();
+            ftp.Passive = passive;
+            string home = ftp.GetCurrentDirectory();
+            string dir = NewDir(ftp);
+            Assert.Equal(home.TrimEnd('/') + "/" + dir, ftp.GetCurrentDirectory());
+            byte[] data = Encoding.ASCII.GetBytes("hello ftp job\n");
+            Assert.Equal(data.Length, ftp.UploadFile(new MemoryStream(data), "a.txt"));
+            ftp.CreateDirectory("sub");
+            FileInfoCollection list = ftp.ListDirectory();
+            Assert.Equal(new[] { "a.txt", "sub" }, list.Cast<FileInfoBase>().Select(i => i.Name).OrderBy(n => n).ToArray());
+            Assert.True(list.Cast<FileInfoBase>().Single(i => i.Name == "sub").IsDirectory);
+            Assert.Equal(data.Length, list.Cast<FileInfoBase>().Single(i => i.Name == "a.txt").Length);
+            ftp.Rename("a.txt", "b.txt");
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("b.txt", back);
+            Assert.Equal(data, back.ToArray());
+            ftp.DeleteFile("b.txt");
+            ftp.DeleteDirectory("sub");
+            Assert.Empty(ftp.ListDirectory());
+            ftp.SetCurrentDirectory("..");
+            ftp.DeleteDirectory(dir);
+            ftp.Disconnect();
+            Assert.Equal(RemoteFileSystemState.Closed, ftp.State);
+        }
+
+        [Fact]
+        public void ResumeDownloadAndUploadContinueAtTheLengthAlreadyThere()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            byte[] data = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, data.Take(1200).ToArray());
+            ftp.UploadFile(new MemoryStream(data), "r.bin");
+            Assert.Equal(5000 - 1200, ftp.ResumeDownloadFile("r.bin", local));
+            Assert.Equal(data, File.ReadAllBytes(local));
+
+            ftp.UploadFile(new MemoryStream(data.Take(3000).ToArray()), "u.bin");
+            Assert.Equal(2000, ftp.ResumeUploadFile(local, "u.bin"));
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("u.bin", back);
+            Assert.Equal(data, back.ToArray());
+            ftp.Disconnect();
+        }
+
+        [Theory]
+        [InlineData(12021, SslSecurityMode.Explicit)]
+        [InlineData(12990, SslSecurityMode.Implicit)]
+        public void TlsSessionsTransferOverProtectedDataConnections(int port, SslSecurityMode security)
+        {
+            Net.Ftp ftp = Open(port, security);
+            Assert.True(ftp.IsConnectionSecured);
+            NewDir(ftp);
+            byte[] data = Encoding.ASCII.GetBytes("secret");
+            ftp.UploadFile(new MemoryStream(data), "s.txt");
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("s.txt", back);
+            Assert.Equal(data, back.ToArray());
+            Assert.Single(ftp.ListDirectory());
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void ARejectedServerCertificateStopsTheConnection()
+        {
+            // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.
+            Type validator = typeof(ComponentPro.Net.ProxyType).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
+            ((System.Collections.Hashtable)validator.GetField("acceptedCertificates", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+            Assert.ThrowsAny<Exception>(() => Open(12021, SslSecurityMode.Explicit, false));
+        }
+    }
+}
