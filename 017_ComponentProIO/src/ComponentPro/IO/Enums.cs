@@ -60,7 +60,12 @@ namespace ComponentPro.IO
         Completed,
         Done,
         /// <summary>A listed item that waits for its copy: the state an item has when the file list is built.</summary>
-        WaitingForCopy = None
+        WaitingForCopy = None,
+        // the names program 120 (the FTP console client) reads the data and completion states of a file under
+        FileUpload = UploadingData,
+        FileDownload = DownloadingData,
+        FileUploadComplete = FileUploaded,
+        FileDownloadComplete = FileDownloaded
     }
 
     /// <summary>

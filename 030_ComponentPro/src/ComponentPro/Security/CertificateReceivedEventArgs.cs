@@ -31,6 +31,17 @@ namespace ComponentPro.Security
         /// <summary>
         /// Gets X509 certificate sent from server.
         /// </summary>
+        private X509Certificate2[] serverCertificates;
+
+        /// <summary>
+        /// The certificates the server sent, its own first (program 120 shows the first).
+        /// </summary>
+        public X509Certificate2[] ServerCertificates
+        {
+            get { return serverCertificates ?? new X509Certificate2[] { certificate }; }
+            internal set { serverCertificates = value; }
+        }
+
         public X509Certificate2 ServerCertificate
         {
             get
@@ -140,6 +151,10 @@ namespace ComponentPro.Security
             ValidationResult result = chain.Validate(hostName);
 
             CertificateReceivedEventArgs args = new CertificateReceivedEventArgs(cert, result.Status, 0);
+            X509Certificate2[] received = new X509Certificate2[chain.Count];
+            for (int i = 0; i < received.Length; i++)
+                received[i] = new X509Certificate2(chain[i].GetRawCertData());
+            args.ServerCertificates = received;
 
             if (result.Valid)
             {

@@ -537,6 +537,9 @@ namespace ComponentPro.Net
         /// The attempted operation is rejected by the server.
         /// </summary>
         OperationFailed,
+        // the names program 120 reads for an unknown status and a canceled operation
+        StatusUnknown = UnknownError,
+        Canceled = OperationAborted,
 	}
 
     /// <summary>

@@ -87,6 +87,7 @@ namespace ComponentPro.Net
         internal void ResetConnection()
         {
             es = false;
+            secured = false;
             dx = false;
             fa = 0;
             cy = null;
@@ -348,6 +349,8 @@ namespace ComponentPro.Net
                 // The data connections are protected too (RFC 4217): PBSZ 0, PROT P.
                 Execute("PBSZ 0", 0, asyncOp);
                 Execute(eu ? "PROT P" : "PROT C", 2, asyncOp);
+                secured = eu; // the data connections stay protected after CCC
+
             }
             DetectFeatures(asyncOp);
             if ((fa & eh & FtpFeatures.UTF8) != 0)
@@ -600,7 +603,7 @@ namespace ComponentPro.Net
                         throw new FtpException("Timeout exceeded while waiting for the data connection.", FtpExceptionStatus.Timeout);
                     socket = new ProxySocket(listener.Accept());
                 }
-                if (es && eu)
+                if (secured)
                 {
                     TlsSocket tls = new TlsSocket(socket);
                     tls.Parameters = CreateSslConfig(c);
@@ -632,7 +635,7 @@ namespace ComponentPro.Net
                     output.Write(buffer, 0, n);
                     total += n;
                     if (item != null)
-                        OnProgress(item, total);
+                        OnProgress(item, TransferState.DownloadingData, total, n, asyncOp);
                 }
             }
             finally
@@ -659,7 +662,7 @@ namespace ComponentPro.Net
                     socket.c_UDB(buffer, 0, n, SocketFlags.None);
                     total += n;
                     if (item != null)
-                        OnProgress(item, total);
+                        OnProgress(item, TransferState.UploadingData, total, n, asyncOp);
                 }
             }
             finally
@@ -671,8 +674,10 @@ namespace ComponentPro.Net
             return total;
         }
 
-        void OnProgress(ProgressFileItem item, long bytes)
+        /// <summary>Reports the bytes of a file transferred so far (DownloadingData or UploadingData).</summary>
+        void OnProgress(ProgressFileItem item, TransferState state, long total, int bytes, AsyncOperation asyncOp)
         {
+            FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, state, total, bytes, item));
         }
 
         string[] ListSync(string parameter, FtpListingType type, SearchCondition searchCondition, AsyncOperation asyncOp)
@@ -706,7 +711,7 @@ namespace ComponentPro.Net
             FtpListingType type = mlsd ? FtpListingType.MachineProcessingList : FtpListingType.List;
             string[] lines = ListSync(path, type, null, asyncOp);
             FtpFileInfoCollection list = new FtpFileInfoCollection();
-            string directory = string.IsNullOrEmpty(basePath) ? (string.IsNullOrEmpty(path) ? null : path) : basePath;
+            string directory = string.IsNullOrEmpty(path) ? (string.IsNullOrEmpty(basePath) ? null : basePath) : path;
             foreach (string line in lines)
             {
                 FtpFileInfo info = FtpFileInfo.Parse(this, line, type, false);
@@ -740,11 +745,13 @@ namespace ComponentPro.Net
 
         #region The transfers program 120 calls
 
-        /// <summary>Downloads a remote file to a local file; returns the number of bytes transferred.</summary>
+        /// <summary>
+        /// Downloads a remote file to a local file through the FileSystem transfer (with its Progress events);
+        /// returns the number of bytes transferred.
+        /// </summary>
         public long DownloadFile(string remotePath, string localPath)
         {
-            using (FileStream output = File.Create(localPath))
-                return DownloadFile(remotePath, output);
+            return CopyTo(remotePath, new DiskFileSystem(), localPath);
         }
 
         /// <summary>Downloads a remote file into a stream; returns the number of bytes transferred.</summary>
@@ -753,11 +760,47 @@ namespace ComponentPro.Net
             return ReceiveData("RETR " + remotePath, 0, output, null, null);
         }
 
-        /// <summary>Uploads a local file; returns the number of bytes transferred.</summary>
+        /// <summary>
+        /// Uploads a local file through the FileSystem transfer (with its Progress events); returns the number of
+        /// bytes transferred.
+        /// </summary>
         public long UploadFile(string localPath, string remotePath)
         {
-            using (FileStream input = File.OpenRead(localPath))
-                return UploadFile(input, remotePath);
+            return new DiskFileSystem().CopyTo(localPath, this, remotePath);
+        }
+
+        /// <summary>Uploads a local folder and its tree to a remote folder (created if missing).</summary>
+        public FileSystemTransferStatistics Upload(string localPath, string remotePath)
+        {
+            return FileSystem.TransferFiles(new DiskFileSystem(), localPath, false, null, this, remotePath, new TransferOptions());
+        }
+
+        /// <summary>Downloads a remote folder and its tree to a local folder (created if missing).</summary>
+        public FileSystemTransferStatistics Download(string remotePath, string localPath)
+        {
+            return FileSystem.TransferFiles(this, remotePath, false, null, new DiskFileSystem(), localPath, new TransferOptions());
+        }
+
+        /// <summary>
+        /// Sets the permissions of the items of a remote folder that match the condition (all when it is null), and
+        /// with <paramref name="recursive"/> those of its subfolders too.
+        /// </summary>
+        public FileSystemTransferStatistics SetMultipleFilesPermissions(string remotePath, string permissions, bool recursive, SearchCondition searchCondition)
+        {
+            FileSystemTransferStatistics statistics = new FileSystemTransferStatistics();
+            SetPermissionsIn(remotePath, permissions, recursive, searchCondition);
+            return statistics;
+        }
+
+        void SetPermissionsIn(string directory, string permissions, bool recursive, SearchCondition searchCondition)
+        {
+            foreach (FileInfoBase item in ListDirectoryCore(directory, directory, null, ListDirFlags.None, null))
+            {
+                if (searchCondition == null || searchCondition.Matches(item))
+                    SetFilePermissions(item.FullName, permissions);
+                if (recursive && item.IsDirectory)
+                    SetPermissionsIn(item.FullName, permissions, true, searchCondition);
+            }
         }
 
         /// <summary>Uploads a stream; returns the number of bytes transferred.</summary>

@@ -69,6 +69,12 @@ namespace ComponentPro.Security.Certificates
         /// <summary>The certificate is malformed.</summary>
         Malformed = 0x0000010000000000,
         /// <summary>More errors were found.</summary>
-        MoreErrors = 0x0000020000000000
+        MoreErrors = 0x0000020000000000,
+        // the names program 120 (the FTP console client) reads the same statuses under
+        UnknownCertificationAuthority = UnknownCA,
+        UntrustedAuthority = CANotTrusted,
+        NotVerified = RootNotTrusted,
+        HostNameMismatch = CNNotMatch,
+        VerificationFailure = UnknownError
     }
 }
