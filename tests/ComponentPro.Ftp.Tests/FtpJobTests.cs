@@ -81,6 +81,14 @@ namespace ComponentPro.Ftp.Tests
             MemoryStream back = new MemoryStream();
             ftp.DownloadFile("u.bin", back);
             Assert.Equal(data, back.ToArray());
+            // complete copies transfer nothing, and a longer copy on the receiving side is reported as -1
+            Assert.Equal(0, ftp.ResumeDownloadFile("r.bin", local));
+            Assert.Equal(0, ftp.ResumeUploadFile(local, "u.bin"));
+            File.WriteAllBytes(local, new byte[6000]);
+            Assert.Equal(-1, ftp.ResumeDownloadFile("r.bin", local));
+            ftp.UploadFile(new MemoryStream(new byte[100]), "short.bin");
+            File.WriteAllBytes(local, new byte[50]);
+            Assert.Equal(-1, ftp.ResumeUploadFile(local, "short.bin"));
             ftp.Disconnect();
         }
 

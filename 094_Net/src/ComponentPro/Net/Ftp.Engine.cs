@@ -811,13 +811,18 @@ namespace ComponentPro.Net
 
         /// <summary>
         /// Resumes a download: the local file's length is the offset the server restarts from (REST); returns the
-        /// number of bytes transferred.
+        /// number of bytes transferred, 0 when the local file is complete and -1 when it is longer than the remote one.
         /// </summary>
         public long ResumeDownloadFile(string remotePath, string localPath)
         {
+            long remoteLength = GetFileLengthCore(remotePath, null);
             using (FileStream output = new FileStream(localPath, FileMode.OpenOrCreate, FileAccess.Write))
             {
                 long offset = output.Length;
+                if (offset > remoteLength)
+                    return -1;
+                if (offset == remoteLength)
+                    return 0;
                 output.Seek(offset, SeekOrigin.Begin);
                 return ReceiveData("RETR " + remotePath, offset, output, null, null);
             }
@@ -825,7 +830,8 @@ namespace ComponentPro.Net
 
         /// <summary>
         /// Resumes an upload: the remote file's length is where the local file is read on from, and the rest is
-        /// appended (APPE); returns the number of bytes transferred.
+        /// appended (APPE); returns the number of bytes transferred, 0 when the remote file is complete and -1 when it
+        /// is longer than the local one.
         /// </summary>
         public long ResumeUploadFile(string localPath, string remotePath)
         {
@@ -833,7 +839,9 @@ namespace ComponentPro.Net
             using (FileStream input = File.OpenRead(localPath))
             {
                 if (offset > input.Length)
-                    throw new FtpException("The remote file is longer than the local file.", FtpExceptionStatus.ProtocolError);
+                    return -1;
+                if (offset == input.Length)
+                    return 0;
                 input.Seek(offset, SeekOrigin.Begin);
                 return SendData((offset > 0 ? "APPE " : "STOR ") + remotePath, 0, input, null, null);
             }
