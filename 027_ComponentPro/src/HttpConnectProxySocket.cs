@@ -84,7 +84,7 @@ internal class HttpConnectProxySocket : c_CH
         request.Append("Host: ").Append(authority).Append("\r\n");
         if (!string.IsNullOrEmpty(c_W7C))
         {
-            if (AuthenticationMethod != ProxyHttpConnectAuthMethod.Basic)
+            if (AuthenticationMethod != ProxyHttpConnectAuthMethod.Basic && AuthenticationMethod != ProxyHttpConnectAuthMethod.Any)
                 throw new NotSupportedException(c_LH.c_RAD);
             string credentials = Convert.ToBase64String(c_M9B.GetBytes(c_W7C + ":" + Password));
             request.Append("Proxy-Authorization: Basic ").Append(credentials).Append("\r\n");

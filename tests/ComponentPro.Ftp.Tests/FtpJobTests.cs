@@ -109,6 +109,26 @@ namespace ComponentPro.Ftp.Tests
             ftp.Disconnect();
         }
 
+        [Theory]
+        [InlineData(FtpProxyType.Socks5, 11080)]
+        [InlineData(FtpProxyType.HttpConnect, 18888)]
+        public void ConnectionsGoThroughASocksOrHttpConnectProxy(FtpProxyType type, int proxyPort)
+        {
+            // the dante and tinyproxy hosts (tests/hosts/dante, tests/hosts/tinyproxy, credentials tester/secret)
+            CommonLicence.Accept();
+            Net.Ftp ftp = new Net.Ftp();
+            FtpProxy proxy = type == FtpProxyType.HttpConnect
+                ? new FtpProxy(type, Host, proxyPort, new System.Net.NetworkCredential("tester", "secret"))
+                : new FtpProxy(type, Host, proxyPort);
+            ftp.SetSocketFactory(proxy);
+            ftp.Connect(Host, 12021);
+            ftp.Authenticate("ftptest", "ftptest");
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[] { 1, 2, 3 }), "p.bin");
+            Assert.Equal(3, ftp.ListDirectory().Cast<FileInfoBase>().Single().Length);
+            ftp.Disconnect();
+        }
+
         [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {

@@ -575,7 +575,8 @@ namespace ComponentPro.Net
                     IPEndPoint control = dy.RemoteEndPoint as IPEndPoint;
                     if (control != null && !target.Address.Equals(control.Address))
                         target = new IPEndPoint(control.Address, target.Port);
-                    socket = ((c_RA)ActiveProxy).c_NDB();
+                    // Through the factory SetSocketFactory set (a proxy, for one), else directly.
+                    socket = socketFactory != null ? ((SocketAdapter)socketFactory.CreateSocket()).Inner : ((c_RA)ActiveProxy).c_NDB();
                     socket.c_Q7A = q;
                     socket.c_QDB(target);
                 }
