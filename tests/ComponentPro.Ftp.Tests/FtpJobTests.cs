@@ -130,6 +130,38 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void UploadFileAsyncReportsProgressAndCompletionAndCancelStopsIt()
+        {
+            // program 121's Upload button: UploadFileAsync with Progress, UploadFileCompleted, Cancel
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, new byte[300000]);
+            System.Collections.Generic.List<float> progress = new System.Collections.Generic.List<float>();
+            ExtendedAsyncCompletedEventArgs<long> completed = null;
+            System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+            ftp.Progress += (s, e) => { lock (progress) progress.Add((float)e.Percentage); };
+            ftp.UploadFileCompleted += (s, e) => { completed = e; done.Set(); };
+            ftp.UploadFileAsync(local, "async.bin", null);
+            Assert.True(done.WaitOne(20000));
+            Assert.Null(completed.Error);
+            Assert.Equal(300000, completed.Result);
+            Assert.Equal(300000, ftp.GetFileLength("async.bin"));
+            Assert.NotEmpty(progress);
+
+            done.Reset();
+            File.WriteAllBytes(local, new byte[20000000]);
+            bool cancelled = false;
+            ftp.Progress += (s, e) => { if (!cancelled && e.State == TransferState.UploadingData) { cancelled = true; ftp.Cancel(); } };
+            ftp.UploadFileAsync(local, "cancelled.bin", null);
+            Assert.True(done.WaitOne(20000));
+            Assert.True(completed.Cancelled || completed.Error != null);
+            // the session goes on after the canceled transfer
+            Assert.Equal(300000, ftp.GetFileLength("async.bin"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using ComponentPro.Diagnostics;
 using ComponentPro.IO;
 using ComponentPro.Security;
@@ -636,13 +637,23 @@ namespace ComponentPro.Net
                     output.Write(buffer, 0, n);
                     total += n;
                     if (item != null)
+                    {
                         OnProgress(item, TransferState.DownloadingData, total, n, asyncOp);
+                        item.CheckForCancellation();
+                    }
                 }
             }
-            finally
+            catch
             {
+                // A canceled or broken transfer: the server's reply to it (226 or 426) is read, so the next
+                // command does not take it for its own.
                 socket.c_ZDB();
+                try { ReadResponse(0, asyncOp); }
+                catch (FtpException) { }
+                SetState(RemoteFileSystemState.Ready, asyncOp);
+                throw;
             }
+            socket.c_ZDB();
             ReadResponse(2, asyncOp);
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
@@ -663,13 +674,23 @@ namespace ComponentPro.Net
                     socket.c_UDB(buffer, 0, n, SocketFlags.None);
                     total += n;
                     if (item != null)
+                    {
                         OnProgress(item, TransferState.UploadingData, total, n, asyncOp);
+                        item.CheckForCancellation();
+                    }
                 }
             }
-            finally
+            catch
             {
+                // A canceled or broken transfer: the server's reply to it (226 or 426) is read, so the next
+                // command does not take it for its own.
                 socket.c_ZDB();
+                try { ReadResponse(0, asyncOp); }
+                catch (FtpException) { }
+                SetState(RemoteFileSystemState.Ready, asyncOp);
+                throw;
             }
+            socket.c_ZDB();
             ReadResponse(2, asyncOp);
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
@@ -768,6 +789,38 @@ namespace ComponentPro.Net
         public long UploadFile(string localPath, string remotePath)
         {
             return new DiskFileSystem().CopyTo(localPath, this, remotePath);
+        }
+
+        /// <summary>Occurs when an UploadFileAsync operation completes (its result: the bytes uploaded).</summary>
+        public event ExtendedAsyncCompletedEventHandler<long> UploadFileCompleted
+        {
+            add { uploadFileCompleted += value; }
+            remove { uploadFileCompleted -= value; }
+        }
+
+        /// <summary>Raises the UploadFileCompleted event.</summary>
+        protected virtual void OnUploadFileCompleted(object sender, ExtendedAsyncCompletedEventArgs<long> e)
+        {
+            ExtendedAsyncCompletedEventHandler<long> handler = uploadFileCompleted;
+            if (handler != null)
+                handler(sender, e);
+        }
+
+        /// <summary>Uploads a local file asynchronously; UploadFileCompleted reports the end, Cancel stops it.</summary>
+        public Task<long> UploadFileAsync(string localPath, string remotePath, object userState)
+        {
+            return UploadFileAsync(localPath, remotePath, OnUploadFileCompleted, userState);
+        }
+
+        /// <summary>Uploads a local file asynchronously; the callback receives the result.</summary>
+        public Task<long> UploadFileAsync(string localPath, string remotePath, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
+        {
+            return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(RunAsyncMethod), 0, new object[] { localPath, remotePath });
+        }
+
+        static object RunAsyncMethod(object owner, AsyncOperation asyncOp, int methodId, params object[] args)
+        {
+            return ((Ftp)owner).UploadFile((string)args[0], (string)args[1]);
         }
 
         /// <summary>Uploads a local folder and its tree to a remote folder (created if missing).</summary>
