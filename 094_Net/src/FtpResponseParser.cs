@@ -6,7 +6,7 @@ using ComponentPro.IO;
 using ComponentPro.Net;
 using ComponentPro.Security.Cryptography;
 
-sealed class FtpResponseParser {
+sealed partial class FtpResponseParser {
    FtpResponseParser() {
    }
    /// <summary>

@@ -162,6 +162,35 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void RemoteCopyMovesAFileBetweenTwoServers()
+        {
+            // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home
+            Net.Ftp source = Open();
+            Net.Ftp target = Open(12022);
+            string dir = NewDir(source);
+            target.SetCurrentDirectory(dir);
+            byte[] data = Encoding.ASCII.GetBytes("server to server");
+            source.UploadFile(new MemoryStream(data), "fxp.txt");
+            source.RemoteCopy(target, "fxp.txt", "copy.txt");
+            MemoryStream back = new MemoryStream();
+            target.DownloadFile("copy.txt", back);
+            Assert.Equal(data, back.ToArray());
+            source.Disconnect();
+            target.Disconnect();
+        }
+
+        [Fact]
+        public void RawCommandsSiteAndSystemNameReadTheServersReplies()
+        {
+            Net.Ftp ftp = Open();
+            ftp.SendCommand("NOOP");
+            Assert.Equal(200, ftp.ReadResponse().Code);
+            Assert.StartsWith("UNIX", ftp.GetSystemName());
+            Assert.StartsWith("214", ftp.Site("HELP"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

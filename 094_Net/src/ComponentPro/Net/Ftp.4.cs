@@ -903,7 +903,6 @@ namespace ComponentPro.Net
         #endregion
         #region Remote copy
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/Ftp_RemoteCopy/*'/>
         public void RemoteCopy(Ftp destinationFtpServer, string sourceFilePath, string destinationFilePath)
         {
@@ -913,7 +912,6 @@ namespace ComponentPro.Net
             FileSystemPath.ValidateRemotePath(destinationFilePath, "destinationFilePath");
             RemoteCopySync(destinationFtpServer, sourceFilePath, destinationFilePath, null);
         }
-#endif
         #endregion
         /// <include file='Docs.xml' path='LanbeRen_Network/Flush/*'/>
         public void ClearCommandChannel()
@@ -1054,13 +1052,11 @@ namespace ComponentPro.Net
         }
         #endregion
         #region Reinitialize
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/Reinitialize/*'/>
         public void Reinitialize()
         {
             ReinitializeSync(null);
         }
-#endif
         #endregion
         #region GetItemInfo
 
@@ -1131,22 +1127,18 @@ namespace ComponentPro.Net
         #endregion
         #region Send and Receive Command
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/SendCommand/*'/>
         public void SendCommand(string command)
         {
             Validate.NullOrEmptyString(command, "command");
             SendCommandSync(command, null);
         }
-#endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/ReadResponse/*'/>
         public FtpResponse ReadResponse()
         {
             return ReadResponseSync(null);
         }
-#endif
         #endregion
         #region Set Last Write Time
 
@@ -1167,23 +1159,19 @@ namespace ComponentPro.Net
         #endregion
         #region System command / Site command and SystemInfo
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/GetSystemName/*'/>
         public string GetSystemName()
         {
             // Only the words of the SYST reply are returned, without the status code.
             return FtpResponseParser.ExtractCommandWords(ExecuteCommandSync("SYST", null).RawResponse);
         }
-#endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_network/Site/*'/>
         public string Site(string command)
         {
             Validate.NullOrEmptyString(command, "command");
             return ExecuteCommandSync("SITE " + command, null).RawResponse;
         }
-#endif
         #endregion
         #region Set Current Directory
         /// <summary>

@@ -543,6 +543,38 @@ namespace ComponentPro.Net
             ClearCommandChannelCore(asyncOp);
         }
 
+        /// <summary>REIN: the server ends the session's login; the connection stays open.</summary>
+        void ReinitializeSync(AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            Execute("REIN", 2, asyncOp);
+            currentType = null;
+            SetState(RemoteFileSystemState.Connected, asyncOp);
+        }
+
+        /// <summary>
+        /// Copies a file from this server to another (FXP): this server listens (PASV), the other is sent its
+        /// address (PORT) and stores what this one sends (STOR, RETR); the data never passes through the client.
+        /// </summary>
+        void RemoteCopySync(Ftp destination, string sourcePath, string destinationPath, AsyncOperation asyncOp)
+        {
+            EnsureConnectedCore();
+            destination.EnsureConnectedCore();
+            SetTransferType(FileTransferType.Binary, asyncOp);
+            destination.SetTransferType(FileTransferType.Binary, asyncOp);
+            FtpResponse pasv = Execute("PASV", 2, asyncOp);
+            IPEndPoint endPoint = FtpResponseParser.ParsePassiveEndPoint(dy.RemoteEndPoint, "PASV", pasv.RawResponse);
+            destination.Execute(FtpResponseParser.GetPortCommand(endPoint, false), 2, asyncOp);
+            destination.SendCommand("STOR " + destinationPath, asyncOp);
+            Execute("RETR " + sourcePath, 1, asyncOp);
+            FtpResponse stored = destination.ReadResponse(0, asyncOp);
+            if (stored.Group == 1)
+                stored = destination.ReadResponse(0, asyncOp);
+            ReadResponse(2, asyncOp);
+            if (stored.Group != 2)
+                throw new FtpException(stored);
+        }
+
         #endregion
 
         #region Data connections and transfers

@@ -79,6 +79,24 @@ namespace ComponentPro.Net
 
     enum ConnectionCloseMode { Reconnect }
 
+    /// <summary>The argument checks Ftp.4.cs calls.</summary>
+    static class Validate
+    {
+        internal static void NullOrEmptyString(string value, string paramName)
+        {
+            if (value == null)
+                throw new ArgumentNullException(paramName);
+            if (value.Length == 0)
+                throw new ArgumentException("The value cannot be empty.", paramName);
+        }
+
+        internal static void SeekOriginAndOffset(SeekOrigin origin, long offset, string paramName)
+        {
+            if (origin == SeekOrigin.Begin && offset < 0)
+                throw new ArgumentOutOfRangeException(paramName, offset, "Argument is out of range of valid values.");
+        }
+    }
+
     /// <summary>Parses the raw lines given to an FtpFileInfoCollection, adding each entry line.</summary>
     class TransferListParser
     {
@@ -136,5 +154,15 @@ namespace ComponentPro
     static class Thread
     {
         internal static void Sleep(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
+    }
+}
+
+/// <summary>The reply parser's member for the text of a reply without its code (Ftp.4.cs's GetSystemName).</summary>
+sealed partial class FtpResponseParser
+{
+    /// <summary>The words of the last line of a reply, after its three-digit code.</summary>
+    public static string ExtractCommandWords(string response)
+    {
+        return GetLastLineText(response);
     }
 }
