@@ -180,6 +180,27 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void ModeZTransfersCompressedDataBothWays()
+        {
+            // 12023: the server with mod_deflate
+            Net.Ftp ftp = Open(12023);
+            System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+            ftp.CommandResponse += (s, e) => lines.Add(e.Command ?? e.Response);
+            ftp.TransferMode = FtpTransferMode.Zlib;
+            NewDir(ftp);
+            byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("compressible line of text\n", 4000)));
+            ftp.UploadFile(new MemoryStream(data), "z.txt");
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("z.txt", back);
+            Assert.Equal(data, back.ToArray());
+            Assert.Single(ftp.ListDirectory());
+            Assert.StartsWith("200", lines[lines.IndexOf("MODE Z") + 1]);
+            ftp.TransferMode = FtpTransferMode.Stream;
+            Assert.Equal(data.Length, ftp.GetFileLength("z.txt"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void RawCommandsSiteAndSystemNameReadTheServersReplies()
         {
             Net.Ftp ftp = Open();

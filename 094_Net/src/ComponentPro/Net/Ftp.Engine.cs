@@ -94,6 +94,7 @@ namespace ComponentPro.Net
             cy = null;
             cz = null;
             currentType = null;
+            currentTransferMode = FtpTransferMode.Stream;
         }
 
         internal void OnHeartBeat() { }
@@ -596,6 +597,11 @@ namespace ComponentPro.Net
         {
             EnsureConnectedCore();
             SetTransferType(ef, asyncOp);
+            if (currentTransferMode != ee)
+            {
+                Execute(ee == FtpTransferMode.Zlib ? "MODE Z" : ee == FtpTransferMode.Block ? "MODE B" : "MODE S", 2, asyncOp);
+                currentTransferMode = ee;
+            }
             c_SA socket;
             System.Net.Sockets.Socket listener = null;
             try
@@ -664,7 +670,11 @@ namespace ComponentPro.Net
             {
                 byte[] buffer = dq;
                 int n;
-                while ((n = socket.c_WDB(buffer, 0, buffer.Length, SocketFlags.None)) > 0)
+                // MODE Z: the data comes as a zlib stream.
+                Stream data = new DataSocketStream(socket);
+                if (currentTransferMode == FtpTransferMode.Zlib)
+                    data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream(data);
+                while ((n = data.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     output.Write(buffer, 0, n);
                     total += n;
@@ -701,9 +711,14 @@ namespace ComponentPro.Net
             {
                 byte[] buffer = dq;
                 int n;
+                // MODE Z: the data goes as a zlib stream, finished before the connection closes.
+                Stream data = new DataSocketStream(socket);
+                if (currentTransferMode == FtpTransferMode.Zlib)
+                    data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream(data,
+                        new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(ey.CompressionLevel)) { IsStreamOwner = false };
                 while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    socket.c_UDB(buffer, 0, n, SocketFlags.None);
+                    data.Write(buffer, 0, n);
                     total += n;
                     if (item != null)
                     {
@@ -711,6 +726,9 @@ namespace ComponentPro.Net
                         item.CheckForCancellation();
                     }
                 }
+                ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream deflater = data as ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream;
+                if (deflater != null)
+                    deflater.Finish();
             }
             catch
             {
@@ -1039,5 +1057,32 @@ namespace ComponentPro.Net
         public void Connect(string host, int port) { tls.c_QDB(host, port); }
         public void Close() { tls.c_ZDB(); }
         public void ReInitSecurityContext() { tls.Unprotect(); }
+    }
+
+    /// <summary>The data connection as a stream (the zlib streams of MODE Z read and write through it).</summary>
+    internal class DataSocketStream : Stream
+    {
+        readonly c_SA socket;
+
+        public DataSocketStream(c_SA socket) { this.socket = socket; }
+
+        public override bool CanRead { get { return true; } }
+        public override bool CanSeek { get { return false; } }
+        public override bool CanWrite { get { return true; } }
+        public override long Length { get { throw new NotSupportedException(); } }
+        public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+        public override void Flush() { }
+        public override int Read(byte[] buffer, int offset, int count) { return socket.c_WDB(buffer, offset, count, SocketFlags.None); }
+        public override void Write(byte[] buffer, int offset, int count)
+        {
+            while (count > 0)
+            {
+                int sent = socket.c_UDB(buffer, offset, count, SocketFlags.None);
+                offset += sent;
+                count -= sent;
+            }
+        }
+        public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+        public override void SetLength(long value) { throw new NotSupportedException(); }
     }
 }
