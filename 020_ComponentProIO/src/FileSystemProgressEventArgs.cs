@@ -29,7 +29,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// Mutates the shared ProgressFileItem: it stores the state and the absolute byte count,
         /// and adds bytesSinceLastEvent to the running statistics total. The delta is added only in
-        /// the Copying state, so a Start or Copied event carrying a count never adds to the total.
+        /// the data states (Copying, UploadingData, DownloadingData), so a Start or Copied event carrying a count never adds to the total.
         /// For example, events of 4096 and then 8192 bytes raise TotalBytesTransferred by 12288.
         /// </summary>
         public FileSystemProgressEventArgs(AsyncOperation context, TransferState state,
@@ -39,7 +39,8 @@ namespace ComponentPro.IO
 			// Assigned before the Copying check so the item's state matches the event even when no
 			// bytes are counted.
 			currentProgressFile.State = state;
-			if (state == TransferState.Copying)
+			// (the FTP client reports its data as UploadingData and DownloadingData)
+			if (state == TransferState.Copying || state == TransferState.UploadingData || state == TransferState.DownloadingData)
 				currentProgressFile.TransferStatistics.TotalBytesTransferred += bytesSinceLastEvent;
 			currentProgressFile.BytesTransferred = bytesTransferred;
 			this.lastBytesTransferred = bytesSinceLastEvent;

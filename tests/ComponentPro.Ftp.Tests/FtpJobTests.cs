@@ -162,6 +162,26 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void FolderTreesCopyBetweenTheDiskAndTheServerThroughTheFileSystemTransfer()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            string local = Path.Combine(Path.GetTempPath(), "ftptree" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(local, "d"));
+            File.WriteAllText(Path.Combine(local, "1.txt"), "one");
+            File.WriteAllText(Path.Combine(local, "d", "2.txt"), "second");
+            FileSystemTransferStatistics up = ftp.Upload(local, "tree");
+            Assert.Equal(2, up.FilesProcessed);
+            Assert.Equal(9, up.TotalBytesTransferred);
+            string back = local + "back";
+            FileSystemTransferStatistics down = ftp.Download("tree", back);
+            Assert.Equal(9, down.TotalBytesTransferred);
+            Assert.Equal("second", File.ReadAllText(Path.Combine(back, "d", "2.txt")));
+            Assert.Equal("one", File.ReadAllText(Path.Combine(back, "1.txt")));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void RemoteCopyMovesAFileBetweenTwoServers()
         {
             // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home
