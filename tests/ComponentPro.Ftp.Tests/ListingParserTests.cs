@@ -53,5 +53,18 @@ namespace ComponentPro.Ftp.Tests
             Assert.True(dir.IsDirectory);
             Assert.Null(FtpFileInfo.Parse(Client, "type=cdir; /home", FtpListingType.MachineProcessingList, false));
         }
+
+        [Fact]
+        public void ARawListBecomesACollectionOfItsEntryLines()
+        {
+            FtpFileInfoCollection list = new FtpFileInfoCollection(new[]
+            {
+                "total 8",
+                "-rw-r--r--   1 u g  10 Mar 03  2021 a.txt",
+                "03-04-21  10:15AM       <DIR>          b",
+            });
+            Assert.Equal(new[] { "a.txt", "b" }, new[] { list[0].Name, list[1].Name });
+            Assert.Equal(2, list.Count);
+        }
     }
 }

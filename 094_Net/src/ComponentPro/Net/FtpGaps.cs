@@ -102,6 +102,7 @@ namespace ComponentPro.Net
     {
         readonly FtpFileInfoCollection list;
         readonly FtpListingType listingType;
+        static Ftp parsingContext;
 
         public TransferListParser(FtpFileInfoCollection list, FtpListingType listingType)
         {
@@ -111,7 +112,10 @@ namespace ComponentPro.Net
 
         public void ParseLine(string line)
         {
-            FtpFileInfo item = FtpFileInfo.Parse(null, line, listingType);
+            // The items need a file system for their paths: a client that is never connected serves the raw lists.
+            if (parsingContext == null)
+                parsingContext = new Ftp();
+            FtpFileInfo item = FtpFileInfo.Parse(parsingContext, line, listingType);
             if (item != null)
                 list.Add(item);
         }
