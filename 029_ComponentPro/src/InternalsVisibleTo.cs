@@ -3,3 +3,5 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Network.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("NetworkExample")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp.Tests")]

@@ -38,6 +38,9 @@ namespace ComponentPro.Security
             }
         }
 
+        /// <summary>The client certificates to send, as the FTP client's handlers set them.</summary>
+        public X509Certificate2Collection Certificates { get; set; }
+
         /// <summary>The asynchronous operation during which the server asked for the certificate, if any.</summary>
         public System.ComponentModel.AsyncOperation AsyncOp { get; internal set; }
 
