@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -21,6 +22,16 @@ namespace ComponentPro.Samples
             ClientSize = new Size(522, 220);
             Name = "MyMainForm";
             StartPosition = FormStartPosition.CenterScreen;
+        }
+
+        protected override void OnGenerate(object sender, EventArgs e)
+        {
+            // The form has no input boxes: the source and the text are set here, as the text
+            // extractor sample sets its source.
+            StampAndWatermarkExample example = _example as StampAndWatermarkExample;
+            example.SourcePdf = CommonDataPath + "\\PDF\\Technical Specification.pdf";
+            example.WatermarkText = "Confidential";
+            base.OnGenerate(sender, e);
         }
     }
 }

@@ -10,6 +10,7 @@ namespace ComponentPro.Pdf
     DisplayThumbs = 2,
     DisplayFullScreen = 3,
     DisplayOC = 4,
-    DisplayAttachments = 5
+    DisplayAttachments = 5,
+    FullScreen = DisplayFullScreen
   }
 }

@@ -9,7 +9,8 @@ namespace ComponentPro.Pdf
     RotateAngle0 = 0,
     RotateAngle90 = 1,
     RotateAngle180 = 2,
-    RotateAngle270 = 3
+    RotateAngle270 = 3,
+    Rotate0 = RotateAngle0, Rotate90 = RotateAngle90, Rotate180 = RotateAngle180, Rotate270 = RotateAngle270
   }
   public enum PdfPageLayout
   {
