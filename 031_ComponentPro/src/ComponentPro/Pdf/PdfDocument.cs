@@ -157,6 +157,26 @@ namespace ComponentPro.Pdf
         }
 
         public PdfPageLabel PageLabel { get; set; }
+
+        public int Count
+        {
+            get { return m_pages.Count; }
+        }
+
+        public PdfPage this[int index]
+        {
+            get { return m_pages[index]; }
+        }
+
+        public PdfPage Add()
+        {
+            return m_pages.Add();
+        }
+
+        public int IndexOf(PdfPage page)
+        {
+            return m_pages.IndexOf(page);
+        }
     }
 
     public class PdfSectionCollection : IEnumerable

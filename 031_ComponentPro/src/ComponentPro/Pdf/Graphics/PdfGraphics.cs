@@ -204,10 +204,50 @@ namespace ComponentPro.Pdf.Graphics
                 brush = PdfBrushes.Black;
             }
             PdfStringLayoutResult result = new PdfStringLayouter().Layout(s, font, format, layoutRectangle.Size);
-            DrawStringLayoutResult(result, font, pen, brush, layoutRectangle, format);
+            c_XVP(result, font, pen, brush, layoutRectangle, format);
         }
 
-        internal void DrawStringLayoutResult(PdfStringLayoutResult result, PdfFont font, PdfPen pen, PdfBrush brush,
+        /// <summary>
+        /// The text as the font shows it. The writer encodes the text for each font itself, so
+        /// the text is kept as it is.
+        /// </summary>
+        internal static string c_CYT(PdfFont font, string text)
+        {
+            return text;
+        }
+
+        /// <summary>
+        /// The bounds of text of the given size placed at (x, y) as the format aligns it: centred
+        /// text is centred on x, right-aligned text ends at x, and likewise for the line alignment.
+        /// </summary>
+        internal RectangleF c_BWP(SizeF size, float x, float y, PdfStringFormat format)
+        {
+            if (format != null)
+            {
+                if (format.Alignment == PdfTextAlignment.Center)
+                {
+                    x -= size.Width / 2;
+                }
+                else if (format.Alignment == PdfTextAlignment.Right)
+                {
+                    x -= size.Width;
+                }
+                if (format.LineAlignment == PdfVerticalAlignment.Middle)
+                {
+                    y -= size.Height / 2;
+                }
+                else if (format.LineAlignment == PdfVerticalAlignment.Bottom)
+                {
+                    y -= size.Height;
+                }
+            }
+            return new RectangleF(x, y, size.Width, size.Height);
+        }
+
+        /// <summary>
+        /// Draws text laid out by <see cref="PdfStringLayouter"/> in the rectangle.
+        /// </summary>
+        internal void c_XVP(PdfStringLayoutResult result, PdfFont font, PdfPen pen, PdfBrush brush,
             RectangleF layoutRectangle, PdfStringFormat format)
         {
             if (pen == null && brush == null)

@@ -10,7 +10,7 @@ namespace ComponentPro.Pdf.Tables
     /// Lays out the table's rows page by page, fitting the chosen column range to the available
     /// width. It keeps per-layout state in fields, so one instance runs one layout at a time.
     /// </summary>
-    internal class PdfSimpleTableLayouter : c_XSP
+    internal class PdfSimpleTableLayouter : ElementLayouter
     {
         #region Fields & Properties
 
@@ -37,7 +37,7 @@ namespace ComponentPro.Pdf.Tables
 
         public PdfSimpleTable Table
         {
-            get { return c_D6L as PdfSimpleTable; }
+            get { return Element as PdfSimpleTable; }
         }
 
         #endregion
@@ -72,10 +72,10 @@ namespace ComponentPro.Pdf.Tables
 
             var layoutInfo = new PdfLayoutInfo {Bounds = bounds};
             m_graphics = graphics;
-            c_YSP(layoutInfo);
+            LayoutInternal(layoutInfo);
         }
 
-        protected override PdfLayoutResult c_YSP(PdfLayoutInfo layoutInfo)
+        protected override PdfLayoutResult LayoutInternal(PdfLayoutInfo layoutInfo)
         {
             if (layoutInfo == null)
             {
@@ -120,9 +120,9 @@ namespace ComponentPro.Pdf.Tables
 
             PdfSimpleTableLayoutResult result = null;
             PageLayoutResult pageResult = null;
-            if (settings != null && layoutInfo.Format.c_ETP)
+            if (settings != null && layoutInfo.Format.UsePaginateBounds)
             {
-                m_currentBounds = c_DTP(layoutInfo);
+                m_currentBounds = GetPaginateBounds(layoutInfo);
             }
 
             // A zero or negative width means "to the right edge of the page". For example, with a
@@ -171,14 +171,14 @@ namespace ComponentPro.Pdf.Tables
                     break;
                 }
 
-                m_currentPage = c_BTP(m_currentPage);
+                m_currentPage = GetNextPage(m_currentPage);
                 m_currentPageSize = m_currentPage != null ? m_currentPage.GetClientSize() : m_graphics.ClientSize;
                 isFirstPage = false;
                 // The next page resumes at the row that did not finish. Any leftover text stays in
                 // m_remainderCells.
                 startRowIndex = pageResult.LastRowIndex;
 
-                m_currentBounds = c_DTP(layoutInfo);
+                m_currentBounds = GetPaginateBounds(layoutInfo);
                 // A zero height on later pages means the table starts at the top of the page.
                 if (m_currentBounds.Height == 0)
                 {
@@ -993,7 +993,7 @@ namespace ComponentPro.Pdf.Tables
             // example, with a width of 500, 3 columns, spacing 2 and an Inside border of 1, this
             // gives 500 − 8 − 2 = 490.
             var totalWidth = bounds.Width - (style.CellSpacing*(columnCount + 1)) - borderWidth;
-            var widths = Table.Columns.c_TRV(totalWidth, m_startColumn, m_endColumn);
+            var widths = Table.Columns.GetColumnWidths(totalWidth, m_startColumn, m_endColumn);
             return widths;
         }
 
@@ -1049,10 +1049,10 @@ namespace ComponentPro.Pdf.Tables
         private bool RaiseBeforePageLayout(PdfPage page, ref RectangleF bounds, ref int startRowIndex)
         {
             var cancel = false;
-            if (c_D6L.c_UTP)
+            if (Element.HasBeforePageLayoutEventHandler)
             {
                 var args = new SimpleTableBeforePageLayoutEventArgs(bounds, page, startRowIndex);
-                c_D6L.c_STP(args);
+                Element.RaiseBeforePageLayout(args);
                 cancel = args.Cancel;
                 bounds = args.Bounds;
                 startRowIndex = args.StartRowIndex;
@@ -1063,7 +1063,7 @@ namespace ComponentPro.Pdf.Tables
         private SimpleTableAfterPageLayoutEventArgs RaiseAfterPageLayout(PageLayoutResult pageResult)
         {
             SimpleTableAfterPageLayoutEventArgs args = null;
-            if (c_D6L.c_TTP)
+            if (Element.HasAfterPageLayoutEventHandler)
             {
                 var result = GetLayoutResult(pageResult);
                 // When the last row finished, the index has already moved past it. It is stepped
@@ -1074,7 +1074,7 @@ namespace ComponentPro.Pdf.Tables
                     lastRowIndex--;
                 }
                 args = new SimpleTableAfterPageLayoutEventArgs(result, pageResult.FirstRowIndex, lastRowIndex);
-                c_D6L.c_RTP(args);
+                Element.RaiseAfterPageLayout(args);
             }
             return args;
         }

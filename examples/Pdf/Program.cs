@@ -1,0 +1,107 @@
+using System;
+using System.Data;
+using System.Drawing;
+using ComponentPro;
+using ComponentPro.Licensing.Pdf;
+using ComponentPro.Pdf;
+using ComponentPro.Pdf.Graphics;
+using ComponentPro.Pdf.Tables;
+
+namespace PdfExample
+{
+    /// <summary>
+    /// Runs the PDF unit's jobs named on the command line:
+    ///   PdfExample table out.pdf [rows] [repeat-header]   (a data table laid over pages; prints the row, cell and page events)
+    ///   PdfExample text in.pdf                            (the text of each page)
+    /// </summary>
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            LicenseManager.SetLicenseKey(LicenseKey.Key);
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf)");
+                return 2;
+            }
+            try
+            {
+                switch (args[0])
+                {
+                    case "table":
+                        Table(args[1], args.Length > 2 ? int.Parse(args[2]) : 120, args.Length > 3 && args[3] == "repeat-header");
+                        break;
+                    case "text":
+                        using (PdfImportedDocument document = new PdfImportedDocument(args[1]))
+                        {
+                            for (int i = 0; i < document.Pages.Count; i++)
+                            {
+                                Console.WriteLine("--- page {0}", i + 1);
+                                Console.Write(document.Pages[i].ExtractText());
+                            }
+                        }
+                        break;
+                    default:
+                        Console.Error.WriteLine("unknown job " + args[0]);
+                        return 2;
+                }
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("error: " + ex.Message);
+                return 1;
+            }
+        }
+
+        static void Table(string path, int rowCount, bool repeatHeader)
+        {
+            DataTable data = new DataTable("Orders");
+            data.Columns.Add("Order", typeof(int));
+            data.Columns.Add("Customer");
+            data.Columns.Add("Description");
+            data.Columns.Add("Amount", typeof(decimal));
+            for (int i = 1; i <= rowCount; i++)
+            {
+                data.Rows.Add(i, "Customer " + (char)('A' + i % 26),
+                    i % 7 == 0 ? "A longer description that wraps over more than one line of its cell, row " + i : "Item " + i,
+                    Math.Round(i * 12.5m, 2));
+            }
+
+            PdfDocument document = new PdfDocument();
+            PdfPage page = document.Pages.Add();
+            PdfSimpleTable table = new PdfSimpleTable();
+            table.DataSource = data;
+            table.Columns[2].Width = 3;
+            table.Style.ShowHeader = true;
+            table.Style.RepeatHeader = repeatHeader;
+            table.Style.CellPadding = 2;
+            table.Style.HeaderStyle = new PdfCellStyle(new PdfStandardFont(PdfFontFamily.Helvetica, 9, PdfFontStyle.Bold), PdfBrushes.White, PdfPens.Black)
+            {
+                BackgroundBrush = new PdfSolidBrush(Color.DarkBlue)
+            };
+            table.Style.AlternateStyle = new PdfCellStyle { BackgroundBrush = new PdfSolidBrush(Color.LightGray) };
+            int rows = 0, cells = 0;
+            table.BeforeRowLayout += (sender, e) =>
+            {
+                // The amounts over 1000 are drawn in red.
+                if (e.RowIndex >= 0 && (decimal)data.Rows[e.RowIndex]["Amount"] > 1000)
+                {
+                    e.CellStyle = new PdfCellStyle { TextBrush = PdfBrushes.Red };
+                }
+            };
+            table.AfterRowLayout += (sender, e) => rows++;
+            table.AfterCellLayout += (sender, e) => cells++;
+            table.AfterPageLayout += (sender, e) =>
+            {
+                SimpleTableAfterPageLayoutEventArgs args = (SimpleTableAfterPageLayoutEventArgs)e;
+                Console.WriteLine("page {0}: rows {1} to {2}", document.Pages.IndexOf(args.Result.Page) + 1, args.StartRowIndex, args.EndRowIndex);
+            };
+            PdfLayoutResult result = table.Draw(page, new PointF(0, 20));
+            page.Graphics.DrawString("Orders", new PdfStandardFont(PdfFontFamily.Helvetica, 12, PdfFontStyle.Bold), PdfBrushes.Black, new PointF(0, 0));
+            document.Save(path);
+            Console.WriteLine("{0} rows and {1} cells laid out on {2} pages; the table ends at y {3} on page {4}",
+                rows, cells, document.Pages.Count, result.Bounds.Bottom, document.Pages.IndexOf(result.Page) + 1);
+        }
+    }
+}
