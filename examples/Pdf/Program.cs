@@ -4,6 +4,7 @@ using System.Drawing;
 using ComponentPro;
 using ComponentPro.Licensing.Pdf;
 using ComponentPro.Pdf;
+using ComponentPro.Pdf.Annotations;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Pdf.Tables;
 
@@ -13,6 +14,7 @@ namespace PdfExample
     /// Runs the PDF unit's jobs named on the command line:
     ///   PdfExample table out.pdf [rows] [repeat-header]   (a data table laid over pages; prints the row, cell and page events)
     ///   PdfExample text in.pdf                            (the text of each page)
+    ///   PdfExample links in.pdf out.pdf                   (adds to the first page a bordered link to each other page)
     /// </summary>
     static class Program
     {
@@ -21,7 +23,7 @@ namespace PdfExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf)");
+                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf)");
                 return 2;
             }
             try
@@ -41,6 +43,9 @@ namespace PdfExample
                             }
                         }
                         break;
+                    case "links":
+                        Links(args[1], args[2]);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown job " + args[0]);
                         return 2;
@@ -51,6 +56,27 @@ namespace PdfExample
             {
                 Console.Error.WriteLine("error: " + ex.Message);
                 return 1;
+            }
+        }
+
+        static void Links(string source, string target)
+        {
+            using (PdfImportedDocument document = new PdfImportedDocument(source))
+            {
+                PdfImportedPage first = document.Pages[0];
+                PdfFont font = new PdfStandardFont(PdfFontFamily.Helvetica, 9);
+                for (int i = 1; i < document.Pages.Count; i++)
+                {
+                    RectangleF bounds = new RectangleF(first.Size.Width - 90, 10 + (i - 1) * 18, 80, 14);
+                    first.Graphics.DrawString("Go to page " + (i + 1), font, PdfBrushes.Blue, new PointF(bounds.X + 4, bounds.Y + 2));
+                    PdfDocumentLinkAnnotation link = new PdfDocumentLinkAnnotation(bounds, new PdfDestination(document.Pages[i]));
+                    link.Border = new PdfAnnotationBorder(1);
+                    link.Color = new PdfColor(Color.Blue);
+                    link.Text = "Page " + (i + 1);
+                    first.Annotations.Add(link);
+                }
+                document.Save(target);
+                Console.WriteLine("{0} links added to page 1", document.Pages.Count - 1);
             }
         }
 

@@ -36,6 +36,33 @@ namespace ComponentPro.Pdf
             get { return m_graphics != null; }
         }
 
+        private ComponentPro.Pdf.Annotations.PdfAnnotationCollection m_annotations;
+
+        public ComponentPro.Pdf.Annotations.PdfAnnotationCollection Annotations
+        {
+            get
+            {
+                if (m_annotations == null)
+                {
+                    m_annotations = new ComponentPro.Pdf.Annotations.PdfAnnotationCollection(this);
+                }
+                return m_annotations;
+            }
+        }
+
+        internal bool HasAnnotations
+        {
+            get { return m_annotations != null && m_annotations.Count > 0; }
+        }
+
+        /// <summary>
+        /// Where the client area starts on the page (the top left margins).
+        /// </summary>
+        internal virtual PointF GetClientOrigin()
+        {
+            return PointF.Empty;
+        }
+
         /// <summary>
         /// The page size in points.
         /// </summary>
@@ -80,6 +107,12 @@ namespace ComponentPro.Pdf
         public override SizeF GetClientSize()
         {
             return m_section.PageSettings.GetClientSize();
+        }
+
+        internal override PointF GetClientOrigin()
+        {
+            PdfMargins margins = m_section.PageSettings.Margins;
+            return new PointF(margins.Left, margins.Top);
         }
     }
 
@@ -438,6 +471,14 @@ namespace ComponentPro.Pdf
             using (Writer.PdfDocument output = new Writer.PdfDocument())
             {
                 List<PdfPage> pages = AllPages;
+                // All pages are made first, so a link can point to a page written later.
+                Dictionary<PdfPageBase, Writer.PdfPage> targets = new Dictionary<PdfPageBase, Writer.PdfPage>();
+                foreach (PdfPage page in pages)
+                {
+                    targets[page] = output.AddPage();
+                }
+                PdfPrimitiveWriter writer = new PdfPrimitiveWriter(output, p => targets.ContainsKey(p) ? targets[p] : null);
+                writer.PageCount = pages.Count;
                 Writer.PdfArray labels = new Writer.PdfArray(output);
                 int index = 0;
                 foreach (PdfSection section in m_sections)
@@ -449,7 +490,9 @@ namespace ComponentPro.Pdf
                     }
                     foreach (PdfPage page in section.Pages)
                     {
-                        WritePage(output, page, section.PageSettings, ++index, pages.Count);
+                        writer.PageNumber = ++index;
+                        WritePage(targets[page], page, section.PageSettings, index, pages.Count);
+                        writer.WriteAnnotations(page, targets[page]);
                     }
                 }
                 Writer.PdfDictionary pageLabels = new Writer.PdfDictionary(output);
@@ -494,9 +537,9 @@ namespace ComponentPro.Pdf
             return dictionary;
         }
 
-        private void WritePage(Writer.PdfDocument output, PdfPage page, PdfPageSettings settings, int number, int count)
+        private void WritePage(Writer.PdfPage target, PdfPage page, PdfPageSettings settings, int number, int count)
         {
-            Writer.PdfPage target = output.AddPage();
+            Writer.PdfDocument output = target.Owner;
             SizeF size = settings.GetActualSize();
             target.Width = XUnit.FromPoint(size.Width);
             target.Height = XUnit.FromPoint(size.Height);

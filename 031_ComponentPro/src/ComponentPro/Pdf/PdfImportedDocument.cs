@@ -204,8 +204,15 @@ namespace ComponentPro.Pdf
         {
             PdfFontResolver.Register();
             Writer.PdfDocument output = Output;
+            PdfPrimitiveWriter writer = new PdfPrimitiveWriter(output,
+                p => p is PdfImportedPage && ((PdfImportedPage)p).Document == this ? ((PdfImportedPage)p).Target : null);
+            writer.PageCount = m_pages.Count;
             foreach (PdfImportedPage page in m_pages)
             {
+                writer.PageNumber = m_pages.IndexOf(page) + 1;
+                writer.WriteAnnotations(page, page.Target);
+                // The annotations are now part of the page.
+                page.Annotations.Clear();
                 if (!page.HasGraphics)
                 {
                     continue;

@@ -10,3 +10,4 @@ namespace ComponentPro.Pdf.Structure { }
 namespace ComponentPro.Pdf.HtmlToPdf { }
 namespace ComponentPro.Pdf.Security { }
 namespace ComponentPro.Pdf.Core { }
+namespace ComponentPro.Pdf.StreamFilter { }
