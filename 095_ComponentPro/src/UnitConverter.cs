@@ -51,21 +51,21 @@ internal class UnitConverter
         VerticalResolution = 96.0f;
 
         // Get the handle of the screen DC
-        IntPtr dc = c_h.c_f8dfd15a("DISPLAY", null, null,
+        IntPtr dc = ComponentPro.HtmlToPdf.NativeMethods.CreateDC("DISPLAY", null, null,
                                      IntPtr.Zero);
 
         // Query it
-        HorizontalResolution = c_h.c_e79fa02a(dc, 88);
+        HorizontalResolution = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 88);
         // Capability indices 88 and 90 are passed to c_h.c_e79fa02a for the horizontal and
         // vertical values.
-        VerticalResolution = c_h.c_e79fa02a(dc, 90);
-        Planes = c_h.c_e79fa02a(dc, 4);
-        BitsPixel = c_h.c_e79fa02a(dc, 6);
-        Scaling = c_h.c_e79fa02a(dc, 8);
-        LogicalDpiX = c_h.c_e79fa02a(dc, 10);
+        VerticalResolution = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 90);
+        Planes = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 4);
+        BitsPixel = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 6);
+        Scaling = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 8);
+        LogicalDpiX = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 10);
 
         // Release the DC
-        c_h.c_e5e3c26(dc);
+        ComponentPro.HtmlToPdf.NativeMethods.DeleteDC(dc);
     }
 
     /// <summary>

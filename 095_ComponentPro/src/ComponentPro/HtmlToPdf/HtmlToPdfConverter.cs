@@ -14,7 +14,7 @@ namespace ComponentPro.HtmlToPdf
   /// conversions started afterwards, and setters that call EnsureNotBusy refuse changes while any
   /// conversion on this instance is in progress.
   /// </summary>
-  public class HtmlToPdfConverter : AsyncAwareIComponent
+  public class HtmlToPdfConverter : AsyncAwareIComponent, AsyncEventOwner
   {
     /// <summary>
     /// Number of conversions currently running on this instance. It is changed only inside
@@ -107,6 +107,14 @@ namespace ComponentPro.HtmlToPdf
 
     private static EventHandler domainUnloadEventHandler;
 
+    /// <summary>
+    /// A converter is created only behind the product's licence check.
+    /// </summary>
+    public HtmlToPdfConverter()
+    {
+      ComponentPro.Licensing.HtmlToPdf.LicenseManager.CheckLicensing(ProductInfo.ProductName);
+    }
+
 
     /// <summary>
     /// Guards setters. A setter called while a conversion runs throws instead of changing a field
@@ -147,7 +155,7 @@ namespace ComponentPro.HtmlToPdf
         // for the lock.
         if (HtmlToPdfConverter.isLoggingEnabled)
           return;
-        NativeMethods.htmltopdf_configure_log(HtmlToPdfConverter.LogFile, false, null);
+        NativeMethods.pdfcnvt_Init(HtmlToPdfConverter.LogFile, false, null);
         // The flag is set only after the native call returns, so if configuration throws, the next
         // conversion tries again.
         HtmlToPdfConverter.isLoggingEnabled = true;
@@ -191,75 +199,75 @@ namespace ComponentPro.HtmlToPdf
         // Cleared on each call, so a crash message from an earlier conversion is not reported
         // again.
         this.conversionErrorMessage = (string) null;
-        // Progress is raised through AsyncHelper with the AsyncOperation, which is null for
+        // Progress is raised through AsyncEventMethods with the AsyncOperation, which is null for
         // synchronous calls, so handlers can be marshalled to the caller's context in the
         // asynchronous case.
-        NativeMethods.ProgressCallback progressHandler = progress =>
+        NativeMethods.TJobCompletedCbk progressHandler = progress =>
         {
           if (this.Progress != null)
-            AsyncHelper.RaiseEvent<ConverterProgressEventArgs>(this.Progress, this, new ConverterProgressEventArgs(progress, asyncOperation));
+            AsyncEventMethods.RaiseEvent<ConverterProgressEventArgs>(this.Progress, this, new ConverterProgressEventArgs(progress, asyncOperation));
         };
         // The native side keeps these callbacks only for the converter's lifetime. The lambda and
         // the delegate stay reachable as locals until htmltopdf_destroy_converter has run.
-        converter = NativeMethods.htmltopdf_create_converter(progressHandler, new NativeMethods.CrashDetectedCallback(this.CrashDetectedCallbackHandler));
+        converter = NativeMethods.pdfcnvt_CreateConverter(progressHandler, new NativeMethods.TStatusChangedCbk(this.CrashDetectedCallbackHandler));
         // Counted as busy from this point, so from now until the count is decremented, setters on
         // this instance throw.
         ++this.conversionCount;
         // Zoom is sent only when it differs from 1.0, leaving the native default in place
         // otherwise.
         if ((double) this.imageWidthFactor != 1.0)
-          NativeMethods.htmltopdf_set_zoom(converter, this.imageWidthFactor);
-        NativeMethods.htmltopdf_set_viewport_size(converter, this.viewportWidth, this.viewportHeight);
+          NativeMethods.pdfcnvt_SetZoomFactor(converter, this.imageWidthFactor);
+        NativeMethods.pdfcnvt_SetViewportSize(converter, this.viewportWidth, this.viewportHeight);
         if (!string.IsNullOrEmpty(this.htmlEncoding))
-          NativeMethods.htmltopdf_set_default_encoding(converter, this.htmlEncoding);
+          NativeMethods.pdfcnvt_SetDefaultEncoding(converter, this.htmlEncoding);
         if (!this.javaScriptEnabled)
-          NativeMethods.htmltopdf_set_javascript_enabled(converter, this.javaScriptEnabled);
+          NativeMethods.pdfcnvt_SetJavascriptEnabled(converter, this.javaScriptEnabled);
         // The comparison is against 3000, not the field default of 2000, so a delay of exactly
         // 3000 skips the call and leaves the wait mode and the OR flag unset as well.
         if (this.delayMilliseconds != 3000)
-          NativeMethods.htmltopdf_set_wait_mode(converter, (int) this.webPageWaitMode, this.useOrOperatorInWaitMode ? 1 : 0, this.delayMilliseconds);
+          NativeMethods.pdfcnvt_SetDelay(converter, (int) this.webPageWaitMode, this.useOrOperatorInWaitMode ? 1 : 0, this.delayMilliseconds);
         // In single-page mode, both size arguments are one pixel expressed in points.
         if (this.singlePage)
         {
-          Unit unit1 = new Unit();
-          float num = unit1.ConvertToPoint(1f, UnitType.Pixel);
-          NativeMethods.htmltopdf_set_single_page(converter, this.singlePage, num, num);
+          UnitConverter unit1 = new UnitConverter();
+          float num = unit1.ConvertUnit(1f, MeasurementUnit.Pixel, MeasurementUnit.Point);
+          NativeMethods.pdfcnvt_PrintSinglePage(converter, this.singlePage, num, num);
         }
         if (this.localStorageEnabled)
-          NativeMethods.htmltopdf_set_local_storage_enabled(converter, this.localStorageEnabled);
+          NativeMethods.pdfcnvt_SetLocalStorageEnabled(converter, this.localStorageEnabled);
         if (this.extensionsEnabled)
-          NativeMethods.htmltopdf_set_extensions_enabled(converter, this.extensionsEnabled);
+          NativeMethods.pdfcnvt_SetExtensionsEnabled(converter, this.extensionsEnabled);
         if (!string.IsNullOrEmpty(this.mediaType))
-          NativeMethods.htmltopdf_set_media_type(converter, this.mediaType);
-        NativeMethods.htmltopdf_set_timeout(converter, this.timeoutMilliseconds);
+          NativeMethods.pdfcnvt_SetMediaType(converter, this.mediaType);
+        NativeMethods.pdfcnvt_SetTimeout(converter, this.timeoutMilliseconds);
         // Image output needs ImageFormat. A null format makes ToLower throw here, while still
         // inside the lock and after the count was incremented.
         if (image)
         {
           // A crop width or height of zero or less is sent as 100000, which is treated as no limit
           // on that dimension. The default crop passes int.MaxValue unchanged.
-          NativeMethods.htmltopdf_set_image_options(converter, this.imageFormat.ToLower(), this.imageQuality, this.transparentImageBackground, this.imageCrop.Left, this.imageCrop.Top, this.imageCrop.Width <= 0 ? 100000 : this.imageCrop.Width, this.imageCrop.Height <= 0 ? 100000 : this.imageCrop.Height);
+          NativeMethods.pdfcnvt_SetImageSettings(converter, this.imageFormat.ToLower(), this.imageQuality, this.transparentImageBackground, this.imageCrop.Left, this.imageCrop.Top, this.imageCrop.Width <= 0 ? 100000 : this.imageCrop.Width, this.imageCrop.Height <= 0 ? 100000 : this.imageCrop.Height);
         }
         else
         {
           // Orientation is always sent for PDF output. Page size and margins are sent only when
           // set, otherwise the native defaults apply.
-          NativeMethods.htmltopdf_set_portrait(converter, this.portraitOrientation);
+          NativeMethods.pdfcnvt_UsePortraitOrientation(converter, this.portraitOrientation);
           if (this.pageSize != null)
-            NativeMethods.htmltopdf_set_page_size(converter, this.pageSize.Width, this.pageSize.Height, (int) this.pageSize.Unit);
+            NativeMethods.pdfcnvt_SetPageSize(converter, this.pageSize.Width, this.pageSize.Height, (int) this.pageSize.Unit);
           if (this.pageMargin != null)
-            NativeMethods.htmltopdf_set_page_margins(converter, this.pageMargin.Left, this.pageMargin.Top, this.pageMargin.Right, this.pageMargin.Bottom, (int) this.pageMargin.Unit);
+            NativeMethods.pdfcnvt_SetPageMargins(converter, this.pageMargin.Left, this.pageMargin.Top, this.pageMargin.Right, this.pageMargin.Bottom, (int) this.pageMargin.Unit);
         }
       }
       // Runs outside the lock, so other instances can create or destroy converters during a long
       // conversion. A non-zero result means failure.
-      int num1 = NativeMethods.htmltopdf_convert(converter, url, htmlString, baseUrl, image ? 1 : 0, outputFile);
+      int num1 = NativeMethods.pdfcnvt_Convert(converter, url, htmlString, baseUrl, image ? 1 : 0, outputFile);
       lock (HtmlToPdfConverter.conversionLockObject)
       {
         // The converter is destroyed only here, after convert returns. An exception thrown between
         // creation and this point would leave the count raised and the converter alive.
         --this.conversionCount;
-        NativeMethods.htmltopdf_destroy_converter(converter);
+        NativeMethods.pdfcnvt_DeleteConverter(converter);
       }
       // A failed conversion must not leave a partial file behind. The delete is best-effort, so an
       // error here never hides the conversion error that is thrown below.
@@ -494,7 +502,7 @@ namespace ComponentPro.HtmlToPdf
     }
 
     /// <summary>
-    /// Dispatch target for AsyncHelper. methodId picks one MethodId case and args holds that case's
+    /// Dispatch target for AsyncEventMethods. methodId picks one MethodId case and args holds that case's
     /// arguments in call order. The byte-array and stream cases go through a temporary file that is
     /// read and then deleted.
     /// </summary>
@@ -597,7 +605,7 @@ namespace ComponentPro.HtmlToPdf
         throw new ArgumentNullException("url");
       if (outputFile == null)
         throw new ArgumentNullException("outputFile");
-      return AsyncHelper.AsyncInvoke(this, callback, userState, new AsyncInvokeDelegate(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncPdfFileFile, new object[] { url, outputFile });
+      return AsyncEventMethods.RunAsync(this, callback, userState, new AsyncEventMethod(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncPdfFileFile, new object[] { url, outputFile });
     }
 
     [SecuritySafeCritical]
@@ -607,7 +615,7 @@ namespace ComponentPro.HtmlToPdf
         throw new ArgumentNullException("htmlString");
       if (outputFile == null)
         throw new ArgumentNullException("outputFile");
-      return AsyncHelper.AsyncInvoke(this, callback, userState, new AsyncInvokeDelegate(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncPdfStringFile, new object[] { htmlString, baseUrl, outputFile });
+      return AsyncEventMethods.RunAsync(this, callback, userState, new AsyncEventMethod(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncPdfStringFile, new object[] { htmlString, baseUrl, outputFile });
     }
 
     [SecuritySafeCritical]
@@ -617,7 +625,7 @@ namespace ComponentPro.HtmlToPdf
         throw new ArgumentNullException("url");
       if (outputFile == null)
         throw new ArgumentNullException("outputFile");
-      return AsyncHelper.AsyncInvoke(this, callback, userState, new AsyncInvokeDelegate(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncImageFileFile, new object[] { url, outputFile });
+      return AsyncEventMethods.RunAsync(this, callback, userState, new AsyncEventMethod(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncImageFileFile, new object[] { url, outputFile });
     }
 
     [SecuritySafeCritical]
@@ -627,7 +635,7 @@ namespace ComponentPro.HtmlToPdf
         throw new ArgumentNullException("htmlString");
       if (outputFile == null)
         throw new ArgumentNullException("outputFile");
-      return AsyncHelper.AsyncInvoke(this, callback, userState, new AsyncInvokeDelegate(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncImageStringFile, new object[] { htmlString, baseUrl, outputFile });
+      return AsyncEventMethods.RunAsync(this, callback, userState, new AsyncEventMethod(HtmlToPdfConverter.AsyncInvoke_ConvertAsyncPdf), (int) HtmlToPdfConverter.MethodId.ConvertAsyncImageStringFile, new object[] { htmlString, baseUrl, outputFile });
     }
 
     /// <summary>
@@ -1269,7 +1277,7 @@ namespace ComponentPro.HtmlToPdf
     }
 
     /// <summary>
-    /// Values are passed as int through AsyncHelper and mapped back in AsyncInvoke_ConvertAsyncPdf.
+    /// Values are passed as int through AsyncEventMethods and mapped back in AsyncInvoke_ConvertAsyncPdf.
     /// Their order sets the numbers, so inserting or reordering members changes the meaning of any
     /// stored id.
     /// </summary>

@@ -3,7 +3,7 @@ namespace ComponentPro.HtmlToPdf
     /// <summary>
     /// Exposes whether callbacks may run on the calling threads instead of being marshalled.
     /// </summary>
-    internal interface ICbkImpl
+    internal interface AsyncEventOwner
     {
         bool InvokeFromCurrentThreads
         {

@@ -3,7 +3,7 @@ namespace ComponentPro.HtmlToPdf
     /// <summary>
     /// Lets an async result object expose its typed outcome.
     /// </summary>
-    internal interface IExtendedResult<TResult>
+    internal interface IInvokableArgs<TResult>
     {
         TResult Result
         {
