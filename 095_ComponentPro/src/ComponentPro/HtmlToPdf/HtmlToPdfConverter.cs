@@ -193,6 +193,8 @@ namespace ComponentPro.HtmlToPdf
     private void ConvertHtmlToPdf(string htmlString, string baseUrl, string url, string outputFile, bool image, AsyncOperation asyncOperation)
     {
       int converter;
+      NativeMethods.TJobCompletedCbk progressHandler;
+      NativeMethods.TStatusChangedCbk crashHandler = new NativeMethods.TStatusChangedCbk(this.CrashDetectedCallbackHandler);
       HtmlToPdfConverter.ConfigureLogging();
       lock (HtmlToPdfConverter.conversionLockObject)
       {
@@ -202,14 +204,14 @@ namespace ComponentPro.HtmlToPdf
         // Progress is raised through AsyncEventMethods with the AsyncOperation, which is null for
         // synchronous calls, so handlers can be marshalled to the caller's context in the
         // asynchronous case.
-        NativeMethods.TJobCompletedCbk progressHandler = progress =>
+        progressHandler = progress =>
         {
           if (this.Progress != null)
             AsyncEventMethods.RaiseEvent<ConverterProgressEventArgs>(this.Progress, this, new ConverterProgressEventArgs(progress, asyncOperation));
         };
         // The native side keeps these callbacks only for the converter's lifetime. The lambda and
-        // the delegate stay reachable as locals until htmltopdf_destroy_converter has run.
-        converter = NativeMethods.pdfcnvt_CreateConverter(progressHandler, new NativeMethods.TStatusChangedCbk(this.CrashDetectedCallbackHandler));
+        // the delegate stay reachable as locals until pdfcnvt_DeleteConverter has run.
+        converter = NativeMethods.pdfcnvt_CreateConverter(progressHandler, crashHandler);
         // Counted as busy from this point, so from now until the count is decremented, setters on
         // this instance throw.
         ++this.conversionCount;
@@ -268,6 +270,8 @@ namespace ComponentPro.HtmlToPdf
         // creation and this point would leave the count raised and the converter alive.
         --this.conversionCount;
         NativeMethods.pdfcnvt_DeleteConverter(converter);
+        GC.KeepAlive(progressHandler);
+        GC.KeepAlive(crashHandler);
       }
       // A failed conversion must not leave a partial file behind. The delete is best-effort, so an
       // error here never hides the conversion error that is thrown below.
