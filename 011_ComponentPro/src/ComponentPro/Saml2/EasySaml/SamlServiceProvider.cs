@@ -69,11 +69,11 @@ namespace ComponentPro.Saml2.EasySaml
 				string signature = null;
 				string samlEncoding = null;
 
-				ReceiveSamlRequest(httpRequest, out logoutRequest, out logoutResponse, out relayState, out signature, out samlEncoding, out isRequest);
+				ReceiveLogoutMessage(httpRequest, out logoutRequest, out logoutResponse, out relayState, out signature, out samlEncoding, out isRequest);
 				ValidateReceivedSignature(logoutRequest, logoutResponse);
 
 				partnerIdP = isRequest ? logoutRequest.Issuer.NameIdentifier : logoutResponse.Issuer.NameIdentifier;
-				Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+				Config.Partner = GetPartnerConfig(partnerIdP);
 				logoutReason = null;
 
 				if (isRequest)
@@ -84,8 +84,8 @@ namespace ComponentPro.Saml2.EasySaml
 						throw new EasySamlException(string.Format("The partner identity provider {0} does not allow logout.", partnerIdP));
 					}
 
-					providerState.PendingResponseState = new PendingResponseState(SamlAction.Logout, partnerIdP, relayState, null, null);
-					RespondSingleLogOutResponse(httpRequest, logoutRequest, signature, samlEncoding, out logoutReason);
+					providerState.PendingResponseState = new SSOResponsePendingState(SSOAction.Logout, partnerIdP, relayState, null, null);
+					ProcessRequestMessage(httpRequest, logoutRequest, signature, samlEncoding, out logoutReason);
 					// Logout successfully at the identity provider
 					// Simply supports one partner logout at one time
 					providerState.SSOSessions.Remove(Config.Partner.Name);
@@ -93,7 +93,7 @@ namespace ComponentPro.Saml2.EasySaml
 				}
 				else
 				{
-					ReceiveSingleLogOutResponse(httpRequest, logoutResponse, signature, samlEncoding);
+					ProcessResponseMessage(httpRequest, logoutResponse, signature, samlEncoding);
 				}
 			}
 			finally
@@ -165,8 +165,8 @@ namespace ComponentPro.Saml2.EasySaml
 					throw new EasySamlException("No pending identity provider logout request.");
 				}
 
-				Config.Partner = GetPartnerIdentityProviderConfig(providerState.PendingResponseState.PartnerName);
-				LogoutResponse logoutResponse = CreateLogoutResponse(errorMessage);
+				Config.Partner = GetPartnerConfig(providerState.PendingResponseState.PartnerName);
+				LogoutResponse logoutResponse = CreateLogoutResponseMessage(errorMessage);
 				SendLogoutResponse(httpContext.Response, logoutResponse, providerState.PendingResponseState.RelayState);
 			}
 			finally
@@ -188,6 +188,7 @@ namespace ComponentPro.Saml2.EasySaml
 		/// </returns>
 		public virtual bool CanSlo(HttpContextBase httpContext)
 		{
+			LoadProviderState(httpContext);
 			LogSamlState(httpContext);
 
 			bool flag = providerState.SSOSessions.Count > 0;
@@ -198,7 +199,7 @@ namespace ComponentPro.Saml2.EasySaml
 				// Even with single SSO session, partner can disable outbound logout, so test it.
 				foreach (string partnerIdP in providerState.SSOSessions.Keys)
 				{
-					var partnerConfig = GetPartnerIdentityProviderConfig(partnerIdP);
+					var partnerConfig = GetPartnerConfig(partnerIdP);
 					if (!partnerConfig.DisableOutboundLogout && !String.IsNullOrEmpty(partnerConfig.SingleLogoutServiceUrl))
 					{
 						flag = true;
@@ -226,7 +227,7 @@ namespace ComponentPro.Saml2.EasySaml
 			if (flag)
 			{
 				// Even with single SSO session, partner can disable outbound logout, so test it.
-				var partnerConfig = GetPartnerIdentityProviderConfig(partnerIdP);
+				var partnerConfig = GetPartnerConfig(partnerIdP);
 				flag = !partnerConfig.DisableOutboundLogout && !String.IsNullOrEmpty(partnerConfig.SingleLogoutServiceUrl);
 			}
 			return flag;
@@ -238,7 +239,7 @@ namespace ComponentPro.Saml2.EasySaml
 		// Logs the provider session ID.
 		void LogSamlState(HttpContextBase httpContext)
 		{
-			if (SamlTrace.LogLevel >= LogLevel.Debug)
+			if (SamlTrace.LogLevel >= LogLevel.Verbose)
 			{
 				ISessionManager sessionManager = Manager.Session;
 				string id = null;
@@ -343,7 +344,7 @@ namespace ComponentPro.Saml2.EasySaml
 			}
 
 			providerState.PendingResponseState =
-				new PendingResponseState(SamlAction.SingleSignOn, Config.Partner.Name, null, authnRequest.Id, null);
+				new SSOResponsePendingState(SSOAction.SingleSignOn, Config.Partner.Name, null, authnRequest.Id, null);
 
 			// Sign the sent request using the default local certificate.
 			if (Config.Partner.SingleSignOnServiceBinding != HttpRedirectBinding && Config.Partner.SignAuthnRequest)
@@ -377,7 +378,7 @@ namespace ComponentPro.Saml2.EasySaml
 			LoadProviderState(httpContext);
 			LogSamlState(httpContext);
 
-			Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+			Config.Partner = GetPartnerConfig(partnerIdP);
 			partnerIdP = Config.Partner.Name;
 
 			AuthnRequest authnRequest = CreateAuthnRequest(httpContext, auhtnRequestSettings, assertionConsumerServiceUrl, singleSignOnServiceUrl);
@@ -563,7 +564,7 @@ namespace ComponentPro.Saml2.EasySaml
 				response = Response.Create(httpContext.Request);
 				partnerIdP = response.Issuer.NameIdentifier;
 
-				Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+				Config.Partner = GetPartnerConfig(partnerIdP);
 
 				HandleSamlResponse(httpContext, response, out isSpInit, out authnContext, out userName, out attributes);
 			}
@@ -581,6 +582,29 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateResponse(Response response)
 		{
+			// A signed response must verify with the partner identity provider's key; an unsigned one is refused when
+			// the partner is expected to sign its responses.
+			if (response.IsSigned())
+			{
+				if (!IsSignatureValid(response))
+					throw new EasySamlException("The SAML response signature cannot be verified.");
+			}
+			else if (Config.Partner.ExpectResponseSigned)
+			{
+				throw new EasySamlException("The SAML response is not signed.");
+			}
+		}
+
+		bool IsSignatureValid(SignableSamlObject samlObject)
+		{
+			if (Config.Partner.UseEmbeddedCertificate)
+				return samlObject.Validate();
+			foreach (X509Certificate2 certificate in GetPartnerProviderSignatureCertificates())
+			{
+				if (samlObject.Validate(certificate))
+					return true;
+			}
+			return false;
 		}
 
 		void HandleSamlResponse(HttpContextBase httpContext, Response response, out bool isSpInit,
@@ -589,17 +613,17 @@ namespace ComponentPro.Saml2.EasySaml
 			userName = null;
 			attributes = null;
 			ValidateResponse(response);
-			ValidateRecipient(httpContext, response, Config.Local.AssertionConsumerServiceUrl);
+			CheckResponseDestination(httpContext, response, Config.Local.AssertionConsumerServiceUrl);
 
 			string inResponseTo = response.InResponseTo;
 			isSpInit = !string.IsNullOrEmpty(inResponseTo);
-			if (providerState.PendingResponseState != null && providerState.PendingResponseState.Action == SamlAction.SingleSignOn)
+			if (providerState.PendingResponseState != null && providerState.PendingResponseState.Action == SSOAction.SingleSignOn)
 			{
 				// If SP-init or the pending authentication request may not be overridden,
 				// the response must answer the pending authentication request.
 				if (isSpInit || !Config.Partner.OverridePendingAuthnRequest)
 				{
-					ValidateInResponseToId(inResponseTo);
+					CheckInResponseTo(inResponseTo);
 				}
 			}
 
@@ -630,14 +654,54 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateSamlAssertion(Assertion assertion)
 		{
+			// An assertion is taken once: its ID is kept in the SAML cache.
+			if (!Config.Partner.DisableAssertionReplayCheck)
+			{
+				string key = "EasySaml.Assertion:" + assertion.Id;
+				if (SamlSettings.CacheProvider.Get(key) != null)
+					throw new EasySamlException(string.Format("The SAML assertion {0} has already been received.", assertion.Id));
+				SamlSettings.CacheProvider.Insert(key, assertion.Id);
+			}
 		}
 
 		void ValidateSamlSubject(Assertion assertion)
 		{
+			if (assertion.Subject == null)
+				return;
+			foreach (SubjectConfirmation confirmation in assertion.Subject.SubjectConfirmations)
+			{
+				SubjectConfirmationData data = confirmation.SubjectConfirmationData;
+				if (data == null)
+					continue;
+				if (!Config.Partner.DisableRecipientCheck && !string.IsNullOrEmpty(data.Recipient)
+					&& !string.IsNullOrEmpty(Config.Local.AssertionConsumerServiceUrl) && data.Recipient != Config.Local.AssertionConsumerServiceUrl)
+					throw new EasySamlException(string.Format("The SAML assertion recipient {0} is not the assertion consumer service {1}.", data.Recipient, Config.Local.AssertionConsumerServiceUrl));
+				if (!Config.Partner.DisableTimePeriodCheck && !data.IsWithinTimePeriod(Config.Partner.ClockSkew))
+					throw new EasySamlException("The SAML assertion's subject confirmation is not valid at this time.");
+			}
 		}
 
 		void ValidateSamlConditions(Assertion assertion)
 		{
+			Conditions conditions = assertion.Conditions;
+			if (conditions == null)
+				return;
+			if (!Config.Partner.DisableTimePeriodCheck && !conditions.IsWithinTimePeriod(Config.Partner.ClockSkew))
+				throw new EasySamlException("The SAML assertion is not valid at this time.");
+			if (!Config.Partner.DisableAudienceRestrictionCheck)
+			{
+				foreach (Condition condition in conditions.ConditionsList)
+				{
+					AudienceRestriction audienceRestriction = condition as AudienceRestriction;
+					if (audienceRestriction == null)
+						continue;
+					bool found = false;
+					foreach (Audience audience in audienceRestriction.Audiences)
+						found |= audience.Uri == Config.Local.Name;
+					if (!found)
+						throw new EasySamlException(string.Format("The SAML assertion is not meant for the audience {0}.", Config.Local.Name));
+				}
+			}
 		}
     
 		void GetSamlUser(Assertion assertion, out string authnContext, out string userName, out Attribute[] attributes)
@@ -664,7 +728,7 @@ namespace ComponentPro.Saml2.EasySaml
 		    attributes = attributeList.ToArray();
 		  }
 
-			SaveSsoSession(assertion);
+			SetSSOSessionUserInfo(assertion);
 		}
 
 		Assertion GetSamlAssertion(Response response)
@@ -719,7 +783,7 @@ namespace ComponentPro.Saml2.EasySaml
 				localEncryptionCertificates = new List<X509Certificate2>();
 				foreach (CertificateInfo certificateInfo in Config.Partner.LocalEncryptionCertificates)
 				{
-					localEncryptionCertificates.Add(Manager.GetCertificate(certificateInfo));
+					localEncryptionCertificates.Add(Manager.LoadCertificate(certificateInfo));
 				}
 			}
 			return localEncryptionCertificates;
@@ -727,6 +791,15 @@ namespace ComponentPro.Saml2.EasySaml
 
 		void ValidateSignatureCertificate(Assertion assertion)
 		{
+			if (assertion.IsSigned())
+			{
+				if (!IsSignatureValid(assertion))
+					throw new EasySamlException("The SAML assertion signature cannot be verified.");
+			}
+			else if (Config.Partner.ExpectAssertionSigned)
+			{
+				throw new EasySamlException("The SAML assertion is not signed.");
+			}
 		}
 
 		internal static bool ValidateSamlSubject(Assertion assertion, IList<X509Certificate2> verificationCertificates)
@@ -741,7 +814,7 @@ namespace ComponentPro.Saml2.EasySaml
     {
 		}
 
-		internal override State ProviderSessionState
+		internal override LocalSessionState ProviderSessionState
 		{
 			get { return providerState; }
 		}
@@ -785,7 +858,7 @@ namespace ComponentPro.Saml2.EasySaml
 
 			if (providerState.PendingResponseState != null)
 			{				
-				SamlTrace.Log(LogLevel.Debug, "The pending SAML action is being overridden.");
+				SamlTrace.Log(LogLevel.Verbose, "The pending SAML action is being overridden.");
 			}
 
 			// If there is only one SSO, it does not matter whether SPInit or IdPInit (logoutReason.Initiator). Will log out from it.
@@ -793,9 +866,9 @@ namespace ComponentPro.Saml2.EasySaml
 			{
 				var enumerator = providerState.SSOSessions.Values.GetEnumerator();
 				enumerator.MoveNext();
-				partnerIdP = ((PartnerIdPSession)enumerator.Current).PartnerName;
+				partnerIdP = enumerator.Current.PartnerName;
 			}
-			Config.Partner = GetPartnerIdentityProviderConfig(partnerIdP);
+			Config.Partner = GetPartnerConfig(partnerIdP);
 			partnerIdP = Config.Partner.Name;
 
 			if (Config.Partner.DisableOutboundLogout)
@@ -803,7 +876,7 @@ namespace ComponentPro.Saml2.EasySaml
 				throw new EasySamlException(string.Format("The partner identity provider {0} does not allow logout.", partnerIdP));
 			}
 
-      LogoutRequest logoutRequest = CreateLogoutRequest(logoutReason);
+      LogoutRequest logoutRequest = CreateLogoutRequestMessage(logoutReason);
       SendLogoutRequest(httpContext.Response, logoutRequest, relayState);
 			// Logout successfully at the service provider
 			// Simply supports one partner logout at one time

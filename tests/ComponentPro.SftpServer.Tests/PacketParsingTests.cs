@@ -1,0 +1,159 @@
+using System;
+using Xunit;
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // The SSH packets read from and written to the wire buffer, as the transport hands them on.
+    public class PacketParsingTests
+    {
+        private static c_if Written(c_ih packet)
+        {
+            c_if buffer = new c_if();
+            packet.c_c3343a(buffer);
+            return buffer;
+        }
+
+        [Fact]
+        public void KexInitWrittenByTheServerParsesBackAndNegotiatesInTheClientsOrder()
+        {
+            KexInitPacket server = new KexInitPacket(
+                new[] { "diffie-hellman-group14-sha1", "diffie-hellman-group14-sha256" },
+                new[] { "ssh-rsa" }, new[] { "aes128-ctr", "aes256-ctr" }, new[] { "hmac-sha2-256" }, new[] { "none" });
+            c_if wire = Written(server);
+            Assert.Equal(20, wire.c_edb18be4());
+            KexInitPacket parsed = new KexInitPacket(wire);
+            Assert.Equal(wire.Count, wire.Index);
+            Assert.Equal("diffie-hellman-group14-sha1", parsed.PreferredKeyExchange);
+
+            // A client's list: its first choice that the server holds wins, whatever the server's order.
+            c_if client = new c_if();
+            client.c_759a07c9(new byte[16]);
+            foreach (string list in new[] { "curve25519-sha256,diffie-hellman-group14-sha256,diffie-hellman-group14-sha1",
+                "rsa-sha2-512,ssh-rsa", "aes256-ctr,aes128-ctr", "aes256-ctr,aes128-ctr", "hmac-sha1", "hmac-sha2-256",
+                "none,zlib", "none,zlib", "", "" })
+                client.c_759a07c9(list);
+            client.c_759a07c9(true);
+            client.c_759a07c9(0);
+            KexInitPacket clientInit = new KexInitPacket(client);
+            Assert.True(clientInit.FirstKexPacketFollows);
+            Assert.Equal("diffie-hellman-group14-sha256", server.FindKeyExchangeAlgorithm(clientInit));
+            Assert.Equal("ssh-rsa", server.FindServerHostKeyAlgorithm(clientInit));
+            Assert.Equal("aes256-ctr", server.FindEncryptionAlgorithmClientToServer(clientInit));
+            Assert.Null(server.FindMacAlgorithmClientToServer(clientInit));
+            Assert.Equal("hmac-sha2-256", server.FindMacAlgorithmServerToClient(clientInit));
+        }
+
+        [Fact]
+        public void UserAuthRequestsReadPasswordAndPublicKeyFields()
+        {
+            c_if wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
+            wire.c_edb18be4();
+            UserAuthRequestPacket password = new UserAuthRequestPacket(wire);
+            Assert.Equal("test", password.UserName);
+            Assert.Equal("ssh-connection", password.ServiceName);
+            Assert.Equal("password", password.MethodName);
+            Assert.Equal("secret", password.Password);
+            Assert.Null(password.NewPassword);
+
+            // A public key query carries no signature; the signed request does.
+            c_if query = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1, 2, 3 }, null));
+            query.c_edb18be4();
+            UserAuthRequestPacket key = new UserAuthRequestPacket(query);
+            Assert.Equal("publickey", key.MethodName);
+            Assert.Equal(new byte[] { 1, 2, 3 }, key.PublicKey);
+            Assert.Null(key.Signature);
+            c_if signed = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1 }, new byte[] { 9, 9 }));
+            signed.c_edb18be4();
+            Assert.Equal(new byte[] { 9, 9 }, new UserAuthRequestPacket(signed).Signature);
+        }
+
+        [Fact]
+        public void ATruncatedPacketIsAProtocolError()
+        {
+            c_if wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
+            wire.c_edb18be4();
+            wire.Count -= 3;
+            c_ck error = Assert.Throws<c_ck>(() => new UserAuthRequestPacket(wire));
+            Assert.Equal(c_cp.b, error.SeldaniaSshServerKeyExchangeExceptionStatus);
+            Assert.Equal(2, (int)c_cp.b);
+        }
+
+        [Fact]
+        public void ADirectTcpipOpenCarriesItsTargetAndOtherChannelsDoNot()
+        {
+            c_if wire = new c_if();
+            wire.c_759a07c9("direct-tcpip");
+            wire.c_759a07c9(7);
+            wire.c_25a5bb06(2097152u);
+            wire.c_25a5bb06(32768u);
+            wire.c_759a07c9("127.0.0.1");
+            wire.c_759a07c9(14022);
+            wire.c_759a07c9("127.0.0.1");
+            wire.c_759a07c9(50000);
+            c_ey open = new c_ey(wire);
+            Assert.Equal("127.0.0.1", open.SeldaniaString);
+            Assert.Equal(14022, open.SeldaniaInt32);
+            Assert.Equal(7, open.SeldaniaInt321);
+
+            c_if session = Written(new c_ey("session", 3, 65536u));
+            Assert.Equal(90, session.c_edb18be4());
+            c_ey sessionOpen = new c_ey(session);
+            Assert.Null(sessionOpen.SeldaniaString);
+            Assert.Equal(3, sessionOpen.SeldaniaInt321);
+        }
+
+        [Fact]
+        public void MultiplePrecisionIntegersStayPositiveAndMinimal()
+        {
+            c_if wire = new c_if();
+            wire.c_c5f4a398(new byte[] { 0, 0, 0x80, 1 });
+            wire.c_c5f4a398(new byte[] { 0, 0x7f });
+            wire.c_c5f4a398(new byte[] { 0 });
+            Assert.Equal(new byte[] { 0, 0, 0, 3, 0, 0x80, 1, 0, 0, 0, 1, 0x7f, 0, 0, 0, 0 }, wire.c_8a13c405());
+            Assert.Equal(new byte[] { 0, 0x80, 1 }, wire.c_19bbef13());
+        }
+    }
+}
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // SFTP file attributes and listing entries in the layouts of protocol versions 3 and 6.
+    public class SftpAttributeTests
+    {
+        private static readonly DateTime Written = new DateTime(2020, 3, 19, 10, 20, 30, DateTimeKind.Utc).AddTicks(2500000);
+
+        private static c_bf Attributes(int version)
+        {
+            c_bi flags = c_bi.a | c_bi.b | c_bi.c | c_bi.d | c_bi.f | c_bi.g | c_bi.h | c_bi.j;
+            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, c_bj.a, Written, Written, Written);
+        }
+
+        [Fact]
+        public void Version3WritesIdsAndWholeSecondsAndReadsThemBack()
+        {
+            c_if wire = new c_if();
+            Attributes(3).c_dc0f6ad0(wire);
+            c_bf read = new c_bf(wire, 3);
+            Assert.Equal(wire.Count, wire.Index);
+            Assert.Equal(1234, read.get_CproInt64());
+            Assert.Equal(1000, read.get_CproInt322());
+            Assert.Equal(0x81a4u, read.get_CproUInt32());
+            Assert.Equal(Written.AddTicks(-2500000), read.get_CproDateTimeCproInt64Int32DateTime1());
+            // The ACL bit is never written.
+            Assert.Equal((c_bi)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & c_bi.h);
+        }
+
+        [Fact]
+        public void Version6WritesTheTypeNamesAndSubsecondTimes()
+        {
+            c_if wire = new c_if();
+            new c_be("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
+            Assert.Equal("a.txt", wire.c_c451aec8());
+            c_bf read = new c_bf(wire, 6);
+            Assert.Equal(wire.Count, wire.Index);
+            Assert.Equal(c_bj.a, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
+            Assert.Equal(Written, read.get_CproDateTime());
+            Assert.Equal(Written, read.get_CproDateTimeCproInt64Int32DateTime());
+        }
+    }
+}
