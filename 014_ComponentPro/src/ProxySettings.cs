@@ -405,6 +405,11 @@ internal class ProxySettings : IWebProxy
         }
     }
 
+    /// <summary>
+    /// Milliseconds that ProxySocket.Send keeps retrying a partly sent block; 0 or less uses the socket's timeout.
+    /// </summary>
+    public int SendRetryTimeout { get; set; }
+
     public int TimeOut
     {
         get

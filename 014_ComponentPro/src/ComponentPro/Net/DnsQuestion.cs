@@ -18,7 +18,7 @@ namespace ComponentPro.Net {
 				m_name = value;
 			}
 		}
-		public c_ZE Class {
+		public DnsClass Class {
 			get {
 				return m_class;
 			}
@@ -35,7 +35,7 @@ namespace ComponentPro.Net {
 			}
 		}
 		private string m_name;
-		private c_ZE m_class;
+		private DnsClass m_class;
 		private DnsRecordType m_type;
 
 		#endregion
@@ -45,23 +45,23 @@ namespace ComponentPro.Net {
 		public DnsQuestion ()
 		{
 			Name = string.Empty;
-			Class = c_ZE.A;
+			Class = DnsClass.Internet;
 		}
 
 		public DnsQuestion (string name)
 		{
 			Name = name;
-			Class = c_ZE.A;
+			Class = DnsClass.Internet;
 		}
 
 		public DnsQuestion (string name, DnsRecordType type)
 		{
 			Name = name;
 			Type = type;
-			Class = c_ZE.A;
+			Class = DnsClass.Internet;
 		}
 
-		public DnsQuestion (string name, DnsRecordType type, c_ZE class_type)
+		public DnsQuestion (string name, DnsRecordType type, DnsClass class_type)
 		{
 			Name = name;
 			Type = type;
@@ -76,13 +76,13 @@ namespace ComponentPro.Net {
 		{
 			DnsQuestion question = new DnsQuestion ();
 
-			question.m_name = c_O.c_EGA (buffer, ref index, ref count);
+			question.m_name = WireFormat.ReadDomainName (buffer, ref index, ref count);
 
 			// The reader is bounded to the bytes after the name, so the two 16-bit fields read
 			// here do not move index or count; the adjustment below does it by hand.
 			using (BinaryReader reader = new BinaryReader (new MemoryStream (buffer, index, count))) {
-				question.m_type = (DnsRecordType)c_O.c_CGA (reader);
-				question.m_class = (c_ZE)c_O.c_CGA (reader);
+				question.m_type = (DnsRecordType)WireFormat.ReadUInt16 (reader);
+				question.m_class = (DnsClass)WireFormat.ReadUInt16 (reader);
 
 				// Type and class take two bytes each, so the caller's cursor advances by exactly
 				// four.
@@ -103,14 +103,14 @@ namespace ComponentPro.Net {
 					string[] labels = m_name.Split ('.');
 
 					foreach (string label in labels) {
-						writer.Write (c_O.c_GGA (label));
+						writer.Write (WireFormat.ToCharacterString (label));
 					}
 
 					// A zero-length label ends the name.
 					writer.Write ((byte)0);
 
-					c_O.c_VGA (writer, (ushort)m_type);
-					c_O.c_VGA (writer, (ushort)Class);
+					WireFormat.WriteUInt16 (writer, (ushort)m_type);
+					WireFormat.WriteUInt16 (writer, (ushort)Class);
 				}
 			}
 		}

@@ -44,7 +44,7 @@ namespace ComponentPro.Net {
 		/// </summary>
 		IEnumerator<c_DF> IEnumerable<c_DF>.GetEnumerator ()
 		{
-			return c_G.c_SBA<c_DF> (GetEnumerator ());
+			return EnumeratorHelper.Cast<c_DF> (GetEnumerator ());
 		}
 
 		public int IndexOf (c_DF item)

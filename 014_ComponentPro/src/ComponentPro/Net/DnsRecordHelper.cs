@@ -8,7 +8,7 @@ namespace ComponentPro.Net {
 		/// Reads one resource record and advances index and count past it. Throws before reading
 		/// when the buffer is null or empty or the range falls outside it.
 		/// </summary>
-		public static void ReadRecord (byte[] buffer, ref int index, ref int count, ref string name, ref DnsRecordType type, ref c_ZE recordClass, ref int ttl, ref byte[] rawData)
+		public static void ReadRecord (byte[] buffer, ref int index, ref int count, ref string name, ref DnsRecordType type, ref DnsClass recordClass, ref int ttl, ref byte[] rawData)
 		{
 			if (buffer == null || buffer.Length <= 0) {
 				throw new ArgumentNullException ("buffer");
@@ -20,14 +20,14 @@ namespace ComponentPro.Net {
 				throw new ArgumentException ("IndexOutOfRange");
 			}
 
-			name = c_P.c_XGA (buffer, ref index, ref count);
+			name = DomainNameParser.ReadName (buffer, ref index, ref count);
 
-			type = (DnsRecordType)c_O.c_CGA (buffer, ref index, ref count);
-			recordClass = (c_ZE)c_O.c_CGA (buffer, ref index, ref count);
+			type = (DnsRecordType)WireFormat.ReadUInt16 (buffer, ref index, ref count);
+			recordClass = (DnsClass)WireFormat.ReadUInt16 (buffer, ref index, ref count);
 
-			ttl = (int)c_O.c_FGA (buffer, ref index, ref count);
+			ttl = (int)WireFormat.ReadUInt32 (buffer, ref index, ref count);
 
-			int length = c_O.c_CGA (buffer, ref index, ref count);
+			int length = WireFormat.ReadUInt16 (buffer, ref index, ref count);
 			// The data length comes from the reply itself, so it is checked against both the bytes
 			// left and the buffer end before copying.
 			if (length < 0 || length > count || index + length > buffer.Length) {
@@ -54,11 +54,11 @@ namespace ComponentPro.Net {
 		{
 			int position = index;
 			int remaining = count;
-			c_P.c_XGA (buffer, ref position, ref remaining);
+			DomainNameParser.ReadName (buffer, ref position, ref remaining);
 
 			DnsRecordType type;
 			using (BinaryReader reader = new BinaryReader (new MemoryStream (buffer, position, remaining))) {
-				type = (DnsRecordType)c_O.c_CGA (reader);
+				type = (DnsRecordType)WireFormat.ReadUInt16 (reader);
 			}
 
 			switch (type) {

@@ -22,7 +22,7 @@ namespace ComponentPro.Net {
         /// <summary>
         /// SortedList object used for MailExchangeRecordCache.
         /// </summary>
-        private static readonly DnsSortedList _mxRecordCache = new DnsSortedList();
+        private static readonly DnsCache _mxRecordCache = new DnsCache();
         
         /// <summary>
         /// Used as flag to clear the MailExchangeRecordCache
@@ -795,7 +795,7 @@ namespace ComponentPro.Net {
                     try {
                         // The collection is filled once from the resolver's list; a failure leaves
                         // it empty. Servers added later by callers are kept.
-                        foreach (string server in c_Q.c_XBC()) {
+                        foreach (string server in Dns.DnsQueryPacket.GetDnsServers()) {
                             _dnsServers.Add(server);
                         }
                     } catch {}
@@ -1019,8 +1019,8 @@ namespace ComponentPro.Net {
             ValidationLevel level = ValidationLevel.Syntax;
 
             DateTime startTime = DateTime.Now;
-            c_LD exchangeSession = null;
-            c_LD hostSession = null;
+            ProxySocket exchangeSession = null;
+            ProxySocket hostSession = null;
 
             try {
                 // An empty sender address is replaced by the address being validated. The
@@ -1033,10 +1033,10 @@ namespace ComponentPro.Net {
                 // An empty HELO domain is replaced by the local host name and kept for later
                 // calls.
                 if (string.IsNullOrEmpty(_smtpHeloDomain)) {
-                    _smtpHeloDomain = Dns.GetHostName();
+                    _smtpHeloDomain = System.Net.Dns.GetHostName();
                 }
 
-                c_HF logger = Log;
+                ValidatorLogCallback logger = Log;
                 // Only standard white space is trimmed here. The batch callers have already
                 // trimmed RemoveChars before this method is called.
                 emailAddress = emailAddress.Trim();
@@ -1106,9 +1106,9 @@ namespace ComponentPro.Net {
                             valid = false;
                             Log(threadId, string.Format(null, LocalizationSettings.ConnectingToString, host), false, operation);
                             level = ValidationLevel.SmtpConnection;
-                            c_OF smtpChecker = new c_OF(this, _smtpHeloDomain, _smtpFromEmail, _smtpPort, _smtpTimeout, _deepMailboxCheck);
+                            SmtpMailboxChecker smtpChecker = new SmtpMailboxChecker(this, _smtpHeloDomain, _smtpFromEmail, _smtpPort, _smtpTimeout, _deepMailboxCheck);
                             // A null session means the connection attempt failed.
-                            hostSession = smtpChecker.c_ZJC(threadId, host, logger, operation);
+                            hostSession = smtpChecker.Connect(threadId, host, logger, operation);
 
                             if (c_ZCC) {
                                 throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
@@ -1123,7 +1123,7 @@ namespace ComponentPro.Net {
                                 if (ValidationLevel > ValidationLevel.SmtpConnection) {
                                     Log(threadId, string.Format(null, LocalizationSettings.MailboxValidationStartedString), false, operation);
                                     level = ValidationLevel.Mailbox;
-                                    if (smtpChecker.c_AKC(operation, hostSession, emailAddress, logger, threadId)) {
+                                    if (smtpChecker.CheckMailbox(operation, hostSession, emailAddress, logger, threadId)) {
                                         Log(threadId, string.Format(null, LocalizationSettings.MailboxValidString, emailAddress), false, operation);
                                     } else {
                                         valid = false;
@@ -1134,7 +1134,7 @@ namespace ComponentPro.Net {
                                 }
                                 // The host session is closed here and the reference is cleared.
                                 // The finally block below only handles the exchange session.
-                                hostSession.c_ZUB();
+                                hostSession.Close();
                                 hostSession = null;
                             } else {
                                 Log(threadId, string.Format(null, LocalizationSettings.ConnectionToFailedString, host), false, operation);
@@ -1161,8 +1161,8 @@ namespace ComponentPro.Net {
 
                                     Log(threadId, string.Format(null, LocalizationSettings.ConnectingToString, record.ExchangeName), false, operation);
 
-                                    c_OF smtpChecker = new c_OF(this, _smtpHeloDomain, _smtpFromEmail, _smtpPort, _smtpTimeout, _deepMailboxCheck);
-                                    exchangeSession = smtpChecker.c_ZJC(threadId, record.ExchangeName, logger, operation);
+                                    SmtpMailboxChecker smtpChecker = new SmtpMailboxChecker(this, _smtpHeloDomain, _smtpFromEmail, _smtpPort, _smtpTimeout, _deepMailboxCheck);
+                                    exchangeSession = smtpChecker.Connect(threadId, record.ExchangeName, logger, operation);
 
                                     if (c_ZCC) {
                                         throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
@@ -1176,7 +1176,7 @@ namespace ComponentPro.Net {
                                         if (ValidationLevel > ValidationLevel.SmtpConnection) {
                                             Log(threadId, string.Format(null, LocalizationSettings.MailboxValidationStartedString), false, operation);
                                             level = ValidationLevel.Mailbox;
-                                            if (smtpChecker.c_AKC(operation, exchangeSession, emailAddress, logger, threadId)) {
+                                            if (smtpChecker.CheckMailbox(operation, exchangeSession, emailAddress, logger, threadId)) {
                                                 valid = true;
                                                 Log(threadId, string.Format(null, LocalizationSettings.MailboxValidString, emailAddress), false, operation);
                                             } else {
@@ -1189,7 +1189,7 @@ namespace ComponentPro.Net {
                                         // The session is closed and cleared before breaking out of
                                         // the loop, so the finally block does not close it a
                                         // second time.
-                                        exchangeSession.c_ZUB();
+                                        exchangeSession.Close();
                                         exchangeSession = null;
                                         break;
                                     }
@@ -1214,7 +1214,7 @@ namespace ComponentPro.Net {
                 // This closes an exchange session that was left open when an exception interrupted
                 // the mailbox probe.
                 if (exchangeSession != null) {
-                    exchangeSession.c_ZUB();
+                    exchangeSession.Close();
                 }
             }
 
@@ -1238,7 +1238,7 @@ namespace ComponentPro.Net {
             EmailValidatedEventArgs validatedArgs = new EmailValidatedEventArgs(operation, threadId, total, processed >= 0 ? processed + 1 : 1, index, emailAddress, reader, row, level, error, startTime, DateTime.Now);
             // The transcript is shared by the instance and keeps growing, so handlers receive
             // everything logged so far, not just this address's lines.
-            validatedArgs.c_GDC = SmtpTranscript;
+            validatedArgs.smtpTranscript = SmtpTranscript;
             OnEmailValidated(validatedArgs);
 
             // A handler of EmailValidated can stop a batch by setting Cancel. Callers treat the
@@ -1553,28 +1553,28 @@ namespace ComponentPro.Net {
             MailExchangeRecord[] records;
             // A new resolver is built for each lookup from the current DNS settings, so changes to
             // those settings apply to the next lookup.
-            c_Q resolver = new c_Q {c_TBC = _useRandomDnsServer};
-            resolver.c_PJA(DnsServers);
-            resolver.c_LTB = _dnsTimeout;
+            Dns.DnsQueryPacket resolver = new Dns.DnsQueryPacket {UseRandomizedDNSQuery = _useRandomDnsServer};
+            resolver.SetDnsServers(DnsServers);
+            resolver.Timeout = _dnsTimeout;
 
             if (UseMailExchangeRecordCache) {
                 // An empty cache slot is added first and filled after the lookup. A slot whose
                 // records are null is looked up again on the next call.
                 if (_mxRecordCache[domainName] == null) {
-                    c_FF entry = new c_FF {c_RB = domainName, c_WCC = null};
+                    DnsCacheEntry entry = new DnsCacheEntry {Domain = domainName, Records = null};
                     _mxRecordCache.Add(entry);
                 }
-                if (_mxRecordCache[domainName].c_WCC == null) {
-                    records = resolver.c_FCC(domainName);
+                if (_mxRecordCache[domainName].Records == null) {
+                    records = resolver.GetMailExchangeRecords(domainName);
                     // The lookup result is stored even when it is empty, so domains without
                     // records are not queried again until the cache is cleared.
-                    _mxRecordCache[domainName].c_WCC = records;
+                    _mxRecordCache[domainName].Records = records;
                     return records;
                 }
-                return _mxRecordCache[domainName].c_WCC;
+                return _mxRecordCache[domainName].Records;
             }
             // With the cache disabled, every call queries DNS.
-            return resolver.c_FCC(domainName);
+            return resolver.GetMailExchangeRecords(domainName);
         }
 
         /// <summary>

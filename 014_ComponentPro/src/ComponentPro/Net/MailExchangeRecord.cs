@@ -24,13 +24,13 @@ namespace ComponentPro.Net {
 			count += rawData.Length;
 
 			using (BinaryReader reader = new BinaryReader (new MemoryStream (buffer, index, count))) {
-				preference = c_O.c_CGA (reader);
+				preference = WireFormat.ReadUInt16 (reader);
 				// The reader does not move the shared cursor, so the two-byte preference is
 				// skipped by hand before the name is read.
 				index += sizeof ( ushort );
 				count -= sizeof ( ushort );
 
-				exchangeName = c_P.c_XGA (buffer, ref index, ref count);
+				exchangeName = DomainNameParser.ReadName (buffer, ref index, ref count);
 			}
 
 			// Restores the position after the whole record, whatever the name decoding consumed.
@@ -38,7 +38,7 @@ namespace ComponentPro.Net {
 			index = savedIndex;
 		}
 
-		private readonly c_ZE recordClass;
+		private readonly DnsClass recordClass;
 		private readonly DnsRecordType recordType;
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace ComponentPro.Net {
 		/// Gets the owner name of this resource record.
 		/// </summary>
 		/// <value>The owner name of this resource record.</value>
-		public string Name {
+		public override string Name {
 			get {
 				return name;
 			}
@@ -66,7 +66,7 @@ namespace ComponentPro.Net {
 		/// Gets the time to live (in seconds) of this resource record.
 		/// </summary>
 		/// <value>The time to live (in seconds) of this resource record.</value>
-		public int TTL {
+		public override int TTL {
 			get {
 				return ttl;
 			}

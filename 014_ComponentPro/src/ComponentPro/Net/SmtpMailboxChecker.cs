@@ -8,7 +8,7 @@ using ComponentPro.Net.Mail;
 namespace ComponentPro.Net
 {
 	/// <summary>
-	/// Runs one SMTP dialogue on a c_LD socket to test whether a mailbox exists.
+	/// Runs one SMTP dialogue on a ProxySocket to test whether a mailbox exists.
 	/// </summary>
 	internal class SmtpMailboxChecker
 	{
@@ -51,32 +51,32 @@ namespace ComponentPro.Net
 		/// <summary>
 		/// Connects to the SMTP server.
 		/// </summary>
-		public Mail.c_LD Connect(int threadIndex, string host, ValidatorLogCallback log, AsyncOperation asyncOperation)
+		public ProxySocket Connect(int threadIndex, string host, ValidatorLogCallback log, AsyncOperation asyncOperation)
 		{
 			// check for abort
 			if (_validator.c_ZCC)
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
 
 			// create a socket
-			c_LD socket = new c_LD(_validator.ProxyType, _validator.ProxyHttpConnectAuthMethodMethod, _validator.ProxyHost, _validator.ProxyPort, _validator.ProxyUserName, _validator.ProxyPassword, _validator.ProxyDomain);
-			socket.c_LTB = _socketTimeout;
+			ProxySocket socket = new ProxySocket(_validator.ProxyType, _validator.ProxyHttpConnectAuthMethodMethod, _validator.ProxyHost, _validator.ProxyPort, _validator.ProxyUserName, _validator.ProxyPassword, _validator.ProxyDomain);
+			socket.Timeout = _socketTimeout;
 
 			// connect to the SMTP server
-			socket.c_RWB(host, _port);
+			socket.Connect(host, _port);
 
 			// The greeting is read into a fixed 2000-byte buffer, and each read is limited to the
-			// space left. Reading continues while socket.c_QTB is above zero.
+			// space left. Reading continues while socket.Available is above zero.
 			byte[] bytes = new byte[2000];
 			int count = 0;
 
 			do
 			{
-				int read = socket.c_HYB(bytes, count, 2000 - count, SocketFlags.None);
+				int read = socket.Receive(bytes, count, 2000 - count, SocketFlags.None);
 
 				if (read > 0)
 					count += read;
 
-			} while (socket.c_QTB > 0);
+			} while (socket.Available > 0);
 
 			// The last two bytes are cut off before parsing, which removes a trailing CRLF. Two
 			// bytes or fewer yield null.
@@ -96,7 +96,7 @@ namespace ComponentPro.Net
         /// Sends HELO, MAIL FROM, RCPT TO and, if enabled, DATA, in that order. It stops at the
         /// first non-positive reply. It returns true only if every reply sent was positive.
         /// </summary>
-        public bool CheckMailbox(AsyncOperation asyncOperation, c_LD socket, string emailAddress, ValidatorLogCallback log, int threadIndex)
+        public bool CheckMailbox(AsyncOperation asyncOperation, ProxySocket socket, string emailAddress, ValidatorLogCallback log, int threadIndex)
 		{
 			if (!IsPositiveResponse(SendCommand(asyncOperation, threadIndex, _encoding, socket, log, "HELO " + _heloDomain)))
 				return false;
@@ -120,7 +120,7 @@ namespace ComponentPro.Net
 		/// Checks for abort before sending and logs the command before it goes out. Both the send
 		/// and the receive throw OperationTimeout once SmtpTimeout passes.
 		/// </summary>
-		private SmtpResponse SendCommand(AsyncOperation asyncOperation, int threadIndex, System.Text.Encoding encoding, c_LD socket, ValidatorLogCallback log, string command)
+		private SmtpResponse SendCommand(AsyncOperation asyncOperation, int threadIndex, System.Text.Encoding encoding, ProxySocket socket, ValidatorLogCallback log, string command)
 		{
 			if (_validator.c_ZCC)
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
@@ -129,7 +129,7 @@ namespace ComponentPro.Net
 			byte[] bytes = encoding.GetBytes(command + "\r\n");
 
 			// send request
-			IAsyncResult result = socket.c_JVB(bytes, 0, bytes.Length, 0, null, null);
+			IAsyncResult result = socket.BeginSend(bytes, 0, bytes.Length, 0, null, null);
 			bool completed;
 
 			completed = WaitForCompletion(result, _validator.SmtpTimeout);
@@ -139,13 +139,13 @@ namespace ComponentPro.Net
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationTimeout);
 			}
 
-			socket.c_GYB(result);
+			socket.EndSend(result);
 
 			// prepare for receive
 			bytes = new byte[2000];
 			// Only one receive is issued, so the reply is parsed from whatever arrived in that
 			// call, up to 2000 bytes.
-			result = socket.c_JYB(bytes, 0, 2000, 0, null, null);
+			result = socket.BeginReceive(bytes, 0, 2000, 0, null, null);
 			completed = WaitForCompletion(result, _validator.SmtpTimeout);
 
 			if (!completed)
@@ -153,7 +153,7 @@ namespace ComponentPro.Net
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationTimeout);
 			}
 
-			int received = socket.c_KYB(result);
+			int received = socket.EndReceive(result);
 
 			// The final two bytes, the line terminator, are removed before parsing.
 			SmtpResponse response = new SmtpResponse(encoding.GetString(bytes, 0, received - 2));
@@ -163,7 +163,7 @@ namespace ComponentPro.Net
 			return response;
 		}
 
-		private SmtpResponse SendCommand(AsyncOperation asyncOperation, int threadIndex, System.Text.Encoding encoding, c_LD socket, ValidatorLogCallback log, string command, params string[] args)
+		private SmtpResponse SendCommand(AsyncOperation asyncOperation, int threadIndex, System.Text.Encoding encoding, ProxySocket socket, ValidatorLogCallback log, string command, params string[] args)
 		{
 			// Literal braces in the command template must be doubled, because it is a composite
 			// format string.

@@ -13,20 +13,20 @@ namespace ComponentPro.Net.Dns
 		private Header _header;
 		private readonly DnsRecordCollection _answerRecords;
 		private readonly DnsRecordCollection _authorityRecords;
-		internal Collection<Question> Questions;
+		internal Collection<DnsQuestion> Questions;
 		private readonly DnsRecordCollection _additionalRecords;
 		private static ushort _lastId;
 
 		internal DnsMessage()
 		{
-			Questions = new Collection<Question>();
+			Questions = new Collection<DnsQuestion>();
 			_additionalRecords = new DnsRecordCollection();
 			_answerRecords = new DnsRecordCollection();
 			_authorityRecords = new DnsRecordCollection();
 			_header = new Header();
 		}
 
-		internal DnsMessage(Question question) : this()
+		internal DnsMessage(DnsQuestion question) : this()
 		{
 			if (question == null)
 				throw new ArgumentNullException("question");
@@ -35,26 +35,26 @@ namespace ComponentPro.Net.Dns
 
 		public DnsMessage(string domainName, DnsRecordType recordType) : this()
 		{
-			AddQuestion(domainName, recordType, DnsRecordQueryClass.Internet);
+			AddQuestion(domainName, recordType, DnsClass.Internet);
 		}
 
-		public DnsMessage(string domainName, DnsRecordType recordType, DnsRecordQueryClass queryClass) : this()
+		public DnsMessage(string domainName, DnsRecordType recordType, DnsClass queryClass) : this()
 		{
 			AddQuestion(domainName, recordType, queryClass);
 		}
 
-		public void AddQuestion(string domainName, DnsRecordType recordType, DnsRecordQueryClass queryClass)
+		public void AddQuestion(string domainName, DnsRecordType recordType, DnsClass queryClass)
 		{
 			if (domainName == null)
 				throw new ArgumentNullException("domainName");
-			Questions.Add(new Question(domainName, recordType, queryClass));
+			Questions.Add(new DnsQuestion(domainName, recordType, queryClass));
 		}
 
 		public void AddQuestion(string domainName, DnsRecordType recordType)
 		{
 			if (domainName == null)
 				throw new ArgumentNullException("domainName");
-			Questions.Add(new Question(domainName, recordType, DnsRecordQueryClass.Internet));
+			Questions.Add(new DnsQuestion(domainName, recordType, DnsClass.Internet));
 		}
 
 		public bool HasQuestions
@@ -73,19 +73,19 @@ namespace ComponentPro.Net.Dns
 
 			for (int i = 0; i < dnsMessage._header.QuestionCount; i++)
 			{
-				dnsMessage.Questions.Add(Question.Parse(message, ref offset, ref size));
+				dnsMessage.Questions.Add(DnsQuestion.Parse(message, ref offset, ref size));
 			}
 			for (int i = 0; i < dnsMessage._header.AnswerRecordCount; i++)
 			{
-				dnsMessage._answerRecords.Add(Serial.ParseResponseRR(message, ref offset, ref size));
+				dnsMessage._answerRecords.AddInternal(DnsRecordHelper.CreateRecord(message, ref offset, ref size));
 			}
 			for (int i = 0; i < dnsMessage._header.AuthorityRecordCount; i++)
 			{
-				dnsMessage._authorityRecords.Add(Serial.ParseResponseRR(message, ref offset, ref size));
+				dnsMessage._authorityRecords.AddInternal(DnsRecordHelper.CreateRecord(message, ref offset, ref size));
 			}
 			for (int i = 0; i < dnsMessage._header.AdditionalRecordCount; i++)
 			{
-				dnsMessage._additionalRecords.Add(Serial.ParseResponseRR(message, ref offset, ref size));
+				dnsMessage._additionalRecords.AddInternal(DnsRecordHelper.CreateRecord(message, ref offset, ref size));
 			}
 			return dnsMessage;
 		}
@@ -97,7 +97,7 @@ namespace ComponentPro.Net.Dns
 				Id = NextId(),
 				QuestionCount = (ushort)Questions.Count,
 				RecursionDesired = true,
-				OpCode = DnsOpCode.StandardQuery,
+				OpCode = DnsOpcode.Query,
 				AuthorityRecordCount = 0,
 				AdditionalRecordCount = 0,
 				AnswerRecordCount = 0
@@ -120,9 +120,9 @@ namespace ComponentPro.Net.Dns
 			{
 				byte[] header = CreateHeader().ToArray();
 				stream.Write(header, 0, header.Length);
-				foreach (Question question in Questions)
+				foreach (DnsQuestion question in Questions)
 				{
-					question.Write(stream);
+					question.WriteTo(stream);
 				}
 				stream.Close();
 				result = stream.ToArray();
@@ -178,7 +178,7 @@ namespace ComponentPro.Net.Dns
 			set { _header.AuthorityRecordCount = (ushort)value; }
 		}
 
-		public DnsOpCode OpCode
+		public DnsOpcode OpCode
 		{
 			get { return _header.OpCode; }
 			set { _header.OpCode = value; }
@@ -267,9 +267,9 @@ namespace ComponentPro.Net.Dns
 				set { _counts[0] = value; }
 			}
 
-			internal DnsOpCode OpCode
+			internal DnsOpcode OpCode
 			{
-				get { return (DnsOpCode)_flags[OpCodeSection]; }
+				get { return (DnsOpcode)_flags[OpCodeSection]; }
 				set { _flags[OpCodeSection] = (int)value; }
 			}
 

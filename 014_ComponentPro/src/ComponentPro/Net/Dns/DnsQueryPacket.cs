@@ -241,9 +241,9 @@ namespace ComponentPro.Net.Dns
 
 		private byte[] QueryDnsServer(byte[] message, string server)
 		{
-			using (DnsUdpClient sender = new DnsUdpClient())
+			using (TimeoutUdpClient sender = new TimeoutUdpClient())
 			{
-				sender.SetTimeout(_Timeout);
+				sender.SetReceiveTimeout(_Timeout);
 				sender.Send(message, message.Length, GetEndPoint(server, DnsServerPort));
 				IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any, 0);
 				return sender.Receive(ref remotePoint);
@@ -251,9 +251,9 @@ namespace ComponentPro.Net.Dns
 		}
 		private byte[] QueryDnsServer(byte[] message, IPEndPoint dnsServerIpEndPoint)
 		{
-			using (DnsUdpClient sender = new DnsUdpClient())
+			using (TimeoutUdpClient sender = new TimeoutUdpClient())
 			{
-				sender.SetTimeout(_Timeout);
+				sender.SetReceiveTimeout(_Timeout);
 				sender.Send(message, message.Length, dnsServerIpEndPoint);
 				IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any, 0);
 				return sender.Receive(ref remotePoint);
@@ -292,12 +292,12 @@ namespace ComponentPro.Net.Dns
 			if (domainName == null)
 				throw new ArgumentNullException("domainName");
 
-			Question question = new Question(domainName, DnsRecordType.MX);
+			DnsQuestion question = new DnsQuestion(domainName, DnsRecordType.MX);
 			List<MailExchangeRecord> mxRecords = new List<MailExchangeRecord>();
 
 			if (PerformDnsQuery(new DnsMessage(question)))
 			{
-				foreach (DnsRecord record in ResponsePacket.AnswerRecords)
+				foreach (c_DF record in ResponsePacket.AnswerRecords)
 				{
 					MailExchangeRecord mxRecord = record as MailExchangeRecord;
 					if (mxRecord != null)
@@ -305,7 +305,7 @@ namespace ComponentPro.Net.Dns
 						mxRecords.Add(mxRecord);
 					}
 				}
-				foreach (DnsRecord record in ResponsePacket.AuthorityRecords)
+				foreach (c_DF record in ResponsePacket.AuthorityRecords)
 				{
 					MailExchangeRecord mxRecord = record as MailExchangeRecord;
 					if (mxRecord != null)
@@ -313,7 +313,7 @@ namespace ComponentPro.Net.Dns
 						mxRecords.Add(mxRecord);
 					}
 				}
-				foreach (DnsRecord record in ResponsePacket.AdditionalRecords)
+				foreach (c_DF record in ResponsePacket.AdditionalRecords)
 				{
 					MailExchangeRecord mxRecord = record as MailExchangeRecord;
 					if (mxRecord != null)

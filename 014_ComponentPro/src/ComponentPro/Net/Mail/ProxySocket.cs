@@ -34,7 +34,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.ProxyHost;
+				return _settings.Address;
 			}
 		}
 
@@ -45,7 +45,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.ProxyPort;
+				return _settings.Port;
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.PortRange;
+				return _settings.AllowedPortRange;
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.AuthenticationMethod;
+				return _settings.AuthMethod;
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.ProxyUserName;
+				return _settings.UserName;
 			}
 		}
 
@@ -100,7 +100,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.ProxyPassword;
+				return _settings.Password;
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace ComponentPro.Net.Mail
 		{
 			get
 			{
-				return _settings.ProxyDomain;
+				return _settings.Domain;
 			}
 		}
 
@@ -374,15 +374,15 @@ namespace ComponentPro.Net.Mail
 			// leave this socket unaffected.
 			_settings = new ProxySettings();
 			_settings.ProxyType = settings.ProxyType;
-			_settings.AuthenticationMethod = settings.AuthenticationMethod;
-			_settings.ProxyHost = settings.ProxyHost;
-			_settings.ProxyPort = settings.ProxyPort;
-			_settings.ProxyUserName = settings.ProxyUserName;
-			_settings.ProxyPassword = settings.ProxyPassword;
-			_settings.ProxyDomain = settings.ProxyDomain;
-			_settings.ConnectTimeout = settings.ConnectTimeout;
+			_settings.AuthMethod = settings.AuthMethod;
+			_settings.Address = settings.Address;
+			_settings.Port = settings.Port;
+			_settings.UserName = settings.UserName;
+			_settings.Password = settings.Password;
+			_settings.Domain = settings.Domain;
+			_settings.TimeOut = settings.TimeOut;
 			_settings.SendRetryTimeout = settings.SendRetryTimeout;
-			_settings.PortRange = settings.PortRange;
+			_settings.AllowedPortRange = settings.AllowedPortRange;
 
 			// The proxy layer is built from the caller's settings object and not from the copy.
 			_proxy = ProxyBaseSocket.Create(settings, _timeout, false);
@@ -393,13 +393,13 @@ namespace ComponentPro.Net.Mail
 		{
 			_settings = new ProxySettings();
 			_settings.ProxyType = settings.ProxyType;
-			_settings.AuthenticationMethod = settings.AuthenticationMethod;
-			_settings.ProxyHost = settings.ProxyHost;
-			_settings.ProxyPort = settings.ProxyPort;
-			_settings.ProxyUserName = settings.ProxyUserName;
-			_settings.ProxyPassword = settings.ProxyPassword;
-			_settings.ProxyDomain = settings.ProxyDomain;
-			_settings.ConnectTimeout = settings.ConnectTimeout;
+			_settings.AuthMethod = settings.AuthMethod;
+			_settings.Address = settings.Address;
+			_settings.Port = settings.Port;
+			_settings.UserName = settings.UserName;
+			_settings.Password = settings.Password;
+			_settings.Domain = settings.Domain;
+			_settings.TimeOut = settings.TimeOut;
 			// This constructor leaves PortRange unset on the copy.
 			_settings.SendRetryTimeout = settings.SendRetryTimeout;
 
@@ -430,8 +430,8 @@ namespace ComponentPro.Net.Mail
 			_settings = new ProxySettings();
 			_settings.ProxyType = proxyType;
 			
-			_settings.ProxyHost = proxyHost;
-			_settings.ProxyPort = proxyPort;
+			_settings.Address = proxyHost;
+			_settings.Port = proxyPort;
 
 			// Null credentials become empty strings, so the SOCKS request can read UserName.Length
 			// without a null check.
@@ -439,15 +439,15 @@ namespace ComponentPro.Net.Mail
 			{
 				proxyUsername = string.Empty;
 			}
-			_settings.ProxyUserName = proxyUsername;
+			_settings.UserName = proxyUsername;
 
 			if (proxyPassword == null)
 			{
 				proxyPassword = string.Empty;
 			}
-			_settings.ProxyPassword = proxyPassword;
-			_settings.ProxyDomain = proxyDomain;
-			_settings.AuthenticationMethod = proxyAuthMethod;
+			_settings.Password = proxyPassword;
+			_settings.Domain = proxyDomain;
+			_settings.AuthMethod = proxyAuthMethod;
 
 			_proxy = ProxyBaseSocket.Create(_settings, _timeout, false);
 			_socket = _proxy.InnerSocket;
@@ -479,7 +479,7 @@ namespace ComponentPro.Net.Mail
 			{
 				ProxySettings settings = new ProxySettings();
 				settings.SendRetryTimeout = _settings.SendRetryTimeout;
-				settings.PortRange = _settings.PortRange;
+				settings.AllowedPortRange = _settings.AllowedPortRange;
 				_settings = settings;
 				_proxy = ProxyBaseSocket.Create(_settings, _timeout, true);
 			}

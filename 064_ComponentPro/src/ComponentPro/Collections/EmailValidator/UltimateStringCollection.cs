@@ -75,7 +75,7 @@ namespace ComponentPro.Collections.EmailValidator {
 			// Linear scan in list order, so the first matching entry wins and the cost grows with
 			// Count.
 			for (int i = 0; i < items.Count; i++) {
-				if (global::c_b.c_1b7ac087 (items[i], value)) {
+				if (global::WildcardMatcher.IsMatch (items[i], value)) {
 					return i;
 				}
 			}
@@ -95,7 +95,7 @@ namespace ComponentPro.Collections.EmailValidator {
 		public int CheckWildcards (string value, bool ignoreCase) {
 			// Same scan as CheckWildcards(string), with case handling chosen by ignoreCase.
 			for (int i = 0; i < items.Count; i++) {
-				if (global::c_b.c_1b7ac087 (items[i], value, ignoreCase)) {
+				if (global::WildcardMatcher.IsMatch (items[i], value, ignoreCase)) {
 					return i;
 				}
 			}
