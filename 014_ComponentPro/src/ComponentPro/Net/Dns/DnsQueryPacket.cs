@@ -262,6 +262,13 @@ namespace ComponentPro.Net.Dns
 
 		private static IPEndPoint GetEndPoint(string server, int port)
 		{
+			// A server given as "address:port" (or "[v6 address]:port") is asked on that port.
+			int colon = server.LastIndexOf(':');
+			if (colon > 0 && (server.IndexOf(':') == colon || server[colon - 1] == ']'))
+			{
+				port = int.Parse(server.Substring(colon + 1), System.Globalization.CultureInfo.InvariantCulture);
+				server = server.Substring(0, colon).Trim('[', ']');
+			}
 			IPAddress targetIP = null;
 			try
 			{

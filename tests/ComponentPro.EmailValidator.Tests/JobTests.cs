@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using ComponentPro.Licensing.EmailValidator;
+using ComponentPro.Net;
+using ComponentPro.Net.Dns;
+using ComponentPro.Net.Mail;
+using Xunit;
+using static ComponentPro.EmailValidator.Tests.ValidatorHost;
+
+namespace ComponentPro.EmailValidator.Tests
+{
+    /// <summary>
+    /// The validator's jobs against the loopback hosts: one address up to each level, a text file on several threads,
+    /// the MX cache and validation through a SOCKS proxy.
+    /// </summary>
+    public class JobTests
+    {
+        [Theory]
+        [InlineData("no-at-sign.ev.zz", ValidationLevel.Syntax, ValidationLevel.Syntax)]
+        [InlineData(Refused, ValidationLevel.Syntax, ValidationLevel.Success)]
+        [InlineData("someone@spam.zz", ValidationLevel.Lists, ValidationLevel.Lists)]
+        [InlineData("boss@spam.zz", ValidationLevel.Lists, ValidationLevel.Success)]
+        [InlineData("someone@nomx.ev.zz", ValidationLevel.MailExchangeRecords, ValidationLevel.MailExchangeRecords)]
+        [InlineData(Refused, ValidationLevel.MailExchangeRecords, ValidationLevel.Success)]
+        [InlineData(Refused, ValidationLevel.SmtpConnection, ValidationLevel.Success)]
+        [InlineData(Refused, ValidationLevel.Mailbox, ValidationLevel.Mailbox)]
+        [InlineData(Accepted, ValidationLevel.Mailbox, ValidationLevel.Success)]
+        public void ValidatesOneAddressUpToEachLevel(string address, ValidationLevel level, ValidationLevel expected)
+        {
+            ComponentPro.Net.EmailValidator validator = Create(level);
+            validator.BlackList.Add("*@spam.zz");
+            validator.WhiteList.Add("boss@*");
+            List<string> log = new List<string>();
+            validator.MessageLogging += (sender, e) => log.Add(e.Message);
+
+            EmailValidatedEventArgs result = Validate(validator, address);
+
+            Assert.Equal(expected, result.ValidatedLevel);
+            if (expected == ValidationLevel.MailExchangeRecords)
+                Assert.IsType<DnsException>(result.Error);
+            else
+                Assert.Null(result.Error);
+            // The reason of the failure is in the log: the server's 550 for the refused mailbox.
+            if (expected == ValidationLevel.Mailbox)
+                Assert.Contains(log, line => line.StartsWith("550"));
+        }
+
+        [Fact]
+        public void FailsAtSmtpConnectionWhenTheExchangerDoesNotAnswer()
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.SmtpConnection);
+            validator.SmtpPort = ClosedPort;
+
+            EmailValidatedEventArgs result = Validate(validator, Accepted);
+
+            Assert.Equal(ValidationLevel.SmtpConnection, result.ValidatedLevel);
+        }
+
+        [Fact]
+        public async Task ValidatesAsynchronouslyWithTheTaskApi()
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
+
+            Assert.Equal(ValidationLevel.Success, await validator.ValidateAsync(Accepted));
+            Assert.Equal(ValidationLevel.Mailbox, await validator.ValidateAsync(Refused));
+        }
+
+        [Fact]
+        public void ValidatesATextFileOnSeveralThreadsWithProgressAndEvents()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, Accepted + "\n" + Refused + ";bad address\r\n\r\nsomeone@spam.zz," + Accepted + "\n");
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
+                validator.BlackList.Add("*@spam.zz");
+                Dictionary<string, ValidationLevel> results = new Dictionary<string, ValidationLevel>();
+                List<int> threads = new List<int>();
+                int progress = 0;
+                EmailValidatorThreadsCompletedEventArgs completed = null;
+                validator.EmailValidated += (sender, e) => { lock (results) { results[e.EmailAddress] = e.ValidatedLevel; threads.Add(e.ThreadId); } };
+                validator.Progress += (sender, e) => { lock (results) progress++; };
+                validator.ThreadsCompleted += (sender, e) => completed = e;
+
+                validator.MultiThreadsValidateTextFile(file, 3, false);
+
+                Assert.NotNull(completed);
+                Assert.Equal(5, completed.EmailsProcessed);
+                Assert.Equal(2, completed.EmailsPassed);
+                Assert.Equal(3, completed.Result.Length);
+                Assert.Equal(ValidationLevel.Success, results[Accepted]);
+                Assert.Equal(ValidationLevel.Mailbox, results[Refused]);
+                Assert.Equal(ValidationLevel.Syntax, results["bad address"]);
+                Assert.Equal(ValidationLevel.Lists, results["someone@spam.zz"]);
+                Assert.True(progress >= 5);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CachesMailExchangeRecordsUntilCleared()
+        {
+            ComponentPro.Net.EmailValidator.ClearDnsCache();
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.MailExchangeRecords);
+
+            MailExchangeRecord[] records = validator.GetMailExchangeRecords("ev.zz");
+            Assert.Single(records);
+            Assert.Equal("localhost", records[0].ExchangeName);
+            Assert.Equal(10, records[0].Preference);
+
+            // With no DNS server answering, the cached answer still serves the domain, until the cache is cleared or
+            // left out.
+            validator.DnsServers.Clear();
+            validator.DnsServers.Add("127.0.0.1:" + ClosedPort);
+            validator.DnsTimeout = 500;
+            Assert.Same(records, validator.GetMailExchangeRecords("ev.zz"));
+            validator.UseMailExchangeRecordCache = false;
+            Assert.ThrowsAny<Exception>(() => validator.GetMailExchangeRecords("ev.zz"));
+            validator.UseMailExchangeRecordCache = true;
+            ComponentPro.Net.EmailValidator.ClearDnsCache();
+            Assert.ThrowsAny<Exception>(() => validator.GetMailExchangeRecords("ev.zz"));
+        }
+
+        [Theory]
+        [InlineData(ProxyType.Socks5)]
+        [InlineData(ProxyType.Socks4)]
+        public void ValidatesThroughASocksProxy(ProxyType type)
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
+            validator.ProxyType = type;
+            validator.ProxyHost = "127.0.0.1";
+            validator.ProxyPort = SocksPort;
+
+            Assert.Equal(ValidationLevel.Success, Validate(validator, Accepted).ValidatedLevel);
+            Assert.Equal(ValidationLevel.Mailbox, Validate(validator, Refused).ValidatedLevel);
+
+            // A proxy that does not answer stops the SMTP connection.
+            validator.ProxyPort = ClosedPort;
+            EmailValidatedEventArgs result = Validate(validator, Accepted);
+            Assert.Equal(ValidationLevel.SmtpConnection, result.ValidatedLevel);
+        }
+
+        [Fact]
+        public void RefusesToStartWithoutALicence()
+        {
+            SetLicenceState(-1);
+            try
+            {
+                Assert.Throws<UltimateLicenseException>(() => new ComponentPro.Net.EmailValidator());
+            }
+            finally
+            {
+                SetLicenceState(1);
+            }
+        }
+    }
+}
