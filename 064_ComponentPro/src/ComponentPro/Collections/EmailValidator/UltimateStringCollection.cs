@@ -75,7 +75,7 @@ namespace ComponentPro.Collections.EmailValidator {
 			// Linear scan in list order, so the first matching entry wins and the cost grows with
 			// Count.
 			for (int i = 0; i < items.Count; i++) {
-				if (global::WildcardMatcher.IsMatch (items[i], value)) {
+				if (global::WildcardMatcher.IsMatch (items[i], value, true)) {
 					return i;
 				}
 			}

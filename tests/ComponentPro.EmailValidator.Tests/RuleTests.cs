@@ -1,0 +1,134 @@
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using ComponentPro.Collections.EmailValidator;
+using ComponentPro.Net;
+using Xunit;
+using static ComponentPro.EmailValidator.Tests.ValidatorHost;
+
+namespace ComponentPro.EmailValidator.Tests
+{
+    /// <summary>
+    /// The rules the jobs rest on: the address syntax, the black and white list matching, and the SMTP replies that
+    /// tell an accepted mailbox from a refused one.
+    /// </summary>
+    public class RuleTests
+    {
+        [Theory]
+        [InlineData("john.doe@ev.zz", true)]
+        [InlineData("john_doe-1@mail.ev.zz", true)]
+        [InlineData(" \tgood@ev.zz\r\n", true)]
+        [InlineData("\"john doe\"@ev.zz", false)]
+        [InlineData("\"john\"@ev.zz", false)]
+        [InlineData("john@[127.0.0.1]", false)]
+        [InlineData("john@ev.abcd", false)]
+        [InlineData("john@ev.z", false)]
+        [InlineData("@ev.zz", false)]
+        [InlineData("john@zz", false)]
+        [InlineData("john@@ev.zz", false)]
+        [InlineData("jo hn@ev.zz", false)]
+        public void DefaultSyntaxAcceptsDotAtomAddressesWithAShortTopLevelDomainOnly(string address, bool valid)
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Syntax);
+
+            Assert.Equal(valid ? ValidationLevel.Success : ValidationLevel.Syntax, Validate(validator, address).ValidatedLevel);
+        }
+
+        [Fact]
+        public void SyntaxPatternIsTheCallersAndABadOneIsReported()
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Syntax);
+            validator.EmailSyntaxPattern = "^(\"[^\"]+\"|[\\w.-]+)@([\\w-]+\\.)+\\w{2,}$";
+            Assert.Equal(ValidationLevel.Success, Validate(validator, "\"john doe\"@ev.test").ValidatedLevel);
+
+            validator.EmailSyntaxPattern = "([";
+            EmailValidatedEventArgs result = Validate(validator, Accepted);
+            Assert.Equal(ValidationLevel.Syntax, result.ValidatedLevel);
+            Assert.Equal(EmailValidatorExceptionStatus.InvalidEmailSyntax, Assert.IsType<EmailValidatorException>(result.Error).Status);
+        }
+
+        [Fact]
+        public void WildcardListsMatchTheFirstPatternIgnoringCase()
+        {
+            UltimateStringCollection list = new UltimateStringCollection();
+            list.Add("*@spam.zz");
+            list.Add("b?b@*");
+            list.Add("exact@ev.zz");
+
+            Assert.Equal(0, list.CheckWildcards("Someone@SPAM.zz"));
+            Assert.Equal(1, list.CheckWildcards("bob@ev.zz"));
+            Assert.Equal(-1, list.CheckWildcards("boob@ev.zz"));
+            Assert.Equal(2, list.CheckWildcards("EXACT@ev.zz"));
+            Assert.Equal(-1, list.CheckWildcards("EXACT@ev.zz", false));
+            Assert.Equal(-1, list.CheckWildcards("exact@ev.zz.org"));
+        }
+
+        [Fact]
+        public void WhiteListDoesNotRestrictAddressesOutsideTheBlackList()
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Lists);
+            validator.BlackList.Add("*@spam.zz");
+            validator.WhiteList.Add("boss@*");
+
+            Assert.Equal(ValidationLevel.Success, Validate(validator, "someone@ev.zz").ValidatedLevel);
+        }
+
+        [Theory]
+        [InlineData("220 mx.ev.zz ESMTP ready", true)]
+        [InlineData("250 2.1.5 OK", true)]
+        [InlineData("354 End data with <CR><LF>.<CR><LF>", true)]
+        [InlineData("550 5.1.1 <nobody@ev.zz>: Recipient address rejected", false)]
+        [InlineData("452 4.2.2 Mailbox full", false)]
+        [InlineData("199 informational", false)]
+        public void SmtpRepliesOfClassTwoAndThreeArePositive(string reply, bool positive)
+        {
+            Assert.Equal(positive, new SmtpResponse(reply).IsPositive);
+        }
+
+        [Theory]
+        [InlineData("OK. 250", EmailValidatorExceptionStatus.InvalidSmtpCode)]
+        [InlineData("600 too high", EmailValidatorExceptionStatus.InvalidSmtpResponse)]
+        [InlineData("099 too low", EmailValidatorExceptionStatus.InvalidSmtpResponse)]
+        public void MalformedSmtpRepliesThrow(string reply, EmailValidatorExceptionStatus status)
+        {
+            Assert.Equal(status, Assert.Throws<EmailValidatorException>(() => new SmtpResponse(reply)).Status);
+        }
+
+        [Theory]
+        [InlineData("451 4.3.0 Try again later", ValidationLevel.Mailbox)]
+        [InlineData("250 OK", ValidationLevel.Success)]
+        public void MailboxResultFollowsTheRcptReply(string rcptReply, ValidationLevel expected)
+        {
+            // A server of the test's own answers the greeting, HELO and MAIL FROM with success and RCPT TO with the
+            // given reply; it listens where the MX of ev.zz (localhost) points.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task server = Task.Run(() => Serve(listener, rcptReply));
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
+                validator.SmtpPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                Assert.Equal(expected, Validate(validator, "someone@ev.zz").ValidatedLevel);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        static void Serve(TcpListener listener, string rcptReply)
+        {
+            using (TcpClient client = listener.AcceptTcpClient())
+            using (var stream = client.GetStream())
+            using (var reader = new System.IO.StreamReader(stream))
+            using (var writer = new System.IO.StreamWriter(stream) { NewLine = "\r\n", AutoFlush = true })
+            {
+                writer.WriteLine("220 test ESMTP");
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                    writer.WriteLine(line.StartsWith("RCPT") ? rcptReply : "250 OK");
+            }
+        }
+    }
+}
