@@ -13,7 +13,7 @@ namespace ComponentPro.EmailValidator.Tests
 {
     /// <summary>
     /// The validator's jobs against the loopback hosts: one address up to each level, a text file on several threads,
-    /// the MX cache and validation through a SOCKS proxy.
+    /// the MX cache and validation through a SOCKS or HTTP CONNECT proxy.
     /// </summary>
     public class JobTests
     {
@@ -127,14 +127,17 @@ namespace ComponentPro.EmailValidator.Tests
         }
 
         [Theory]
-        [InlineData(ProxyType.Socks5)]
-        [InlineData(ProxyType.Socks4)]
-        public void ValidatesThroughASocksProxy(ProxyType type)
+        [InlineData(ProxyType.Socks5, SocksPort, null, null)]
+        [InlineData(ProxyType.Socks4, SocksPort, null, null)]
+        [InlineData(ProxyType.HttpConnect, HttpProxyPort, "tester", "secret")]
+        public void ValidatesThroughAProxy(ProxyType type, int port, string user, string password)
         {
             ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
             validator.ProxyType = type;
             validator.ProxyHost = "127.0.0.1";
-            validator.ProxyPort = SocksPort;
+            validator.ProxyPort = port;
+            validator.ProxyUserName = user;
+            validator.ProxyPassword = password;
 
             Assert.Equal(ValidationLevel.Success, Validate(validator, Accepted).ValidatedLevel);
             Assert.Equal(ValidationLevel.Mailbox, Validate(validator, Refused).ValidatedLevel);

@@ -11,8 +11,9 @@ namespace ComponentPro.EmailValidator.Tests
     /// <summary>
     /// The test hosts: dnsmasq (tests/hosts/dnsmasq) gives the domain ev.zz the mail exchanger localhost, where
     /// tests/hosts/mailbox-smtp accepts good@ev.zz and refuses other mailboxes; dante (tests/hosts/dante) is the SOCKS
-    /// proxy. CP_EV_DNS names another DNS server (address:port) for a run beside a dnsmasq started from older records.
-    /// The tests begin behind the validator's licence check: they set its state themselves.
+    /// proxy, tinyproxy (tests/hosts/tinyproxy) the HTTP CONNECT one. CP_EV_DNS names another DNS server
+    /// (address:port) for a run beside a dnsmasq started from older records. The tests begin behind the validator's
+    /// licence check: they set its state themselves.
     /// </summary>
     static class ValidatorHost
     {
@@ -20,6 +21,7 @@ namespace ComponentPro.EmailValidator.Tests
         public const int SmtpPort = 16425;
         public const int ClosedPort = 16426;
         public const int SocksPort = 11080;
+        public const int HttpProxyPort = 18888;
         public const string Accepted = "good@ev.zz";
         public const string Refused = "nobody@ev.zz";
 
