@@ -42,6 +42,7 @@ namespace EmailValidatorExample
         {
             EmailValidator validator = new EmailValidator();
             bool log = false;
+            bool dnsSet = false;
             while (args.Count > 0 && args[0].StartsWith("--"))
             {
                 string option = args[0];
@@ -49,11 +50,11 @@ namespace EmailValidatorExample
                 switch (option)
                 {
                     case "--dns":
-                        if (args.Count > 0 && validator.DnsServers != null)
-                        {
-                            if (!dnsSet) { validator.DnsServers.Clear(); dnsSet = true; }
-                            validator.DnsServers.Add(args[0]);
-                        }
+                        // The first server given replaces the system's servers.
+                        if (!dnsSet)
+                            validator.DnsServers.Clear();
+                        dnsSet = true;
+                        validator.DnsServers.Add(args[0]);
                         break;
                     case "--smtp-port": validator.SmtpPort = int.Parse(args[0]); break;
                     case "--black": validator.BlackList.Add(args[0]); break;
@@ -114,8 +115,6 @@ namespace EmailValidatorExample
             }
             return Usage();
         }
-
-        static bool dnsSet;
 
         static ValidationLevel ParseLevel(string text)
         {

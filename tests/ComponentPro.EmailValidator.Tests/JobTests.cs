@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
 using ComponentPro.Licensing.EmailValidator;
 using ComponentPro.Net;
@@ -146,6 +147,29 @@ namespace ComponentPro.EmailValidator.Tests
             validator.ProxyPort = ClosedPort;
             EmailValidatedEventArgs result = Validate(validator, Accepted);
             Assert.Equal(ValidationLevel.SmtpConnection, result.ValidatedLevel);
+        }
+
+        [Fact]
+        public void ExampleValidatesAnAddressAndTellsWhyItFailed()
+        {
+            SetLicenceState(1);
+            Type program = Assembly.Load("EmailValidatorExample").GetType("EmailValidatorExample.Program");
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            int code;
+            try
+            {
+                code = (int)program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] {
+                    new[] { "--dns", DnsServer, "--smtp-port", SmtpPort.ToString(), "validate", Refused } });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Equal(1, code);
+            Assert.Contains(Refused + ": failed at Mailbox", output.ToString());
         }
 
         [Fact]
