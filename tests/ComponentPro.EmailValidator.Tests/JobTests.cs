@@ -78,19 +78,19 @@ namespace ComponentPro.EmailValidator.Tests
                 ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
                 validator.BlackList.Add("*@spam.zz");
                 Dictionary<string, ValidationLevel> results = new Dictionary<string, ValidationLevel>();
-                List<int> threads = new List<int>();
-                int progress = 0;
+                int progress = 0, validated = 0;
                 EmailValidatorThreadsCompletedEventArgs completed = null;
-                validator.EmailValidated += (sender, e) => { lock (results) { results[e.EmailAddress] = e.ValidatedLevel; threads.Add(e.ThreadId); } };
+                validator.EmailValidated += (sender, e) => { lock (results) { results[e.EmailAddress] = e.ValidatedLevel; validated++; } };
                 validator.Progress += (sender, e) => { lock (results) progress++; };
                 validator.ThreadsCompleted += (sender, e) => completed = e;
 
                 validator.MultiThreadsValidateTextFile(file, 3, false);
 
+                // The counters of ThreadsCompleted are shared by the threads without a lock (approximate, as the
+                // code says), so the per-address events are what is checked.
                 Assert.NotNull(completed);
-                Assert.Equal(5, completed.EmailsProcessed);
-                Assert.Equal(2, completed.EmailsPassed);
                 Assert.Equal(3, completed.Result.Length);
+                Assert.Equal(5, validated);
                 Assert.Equal(ValidationLevel.Success, results[Accepted]);
                 Assert.Equal(ValidationLevel.Mailbox, results[Refused]);
                 Assert.Equal(ValidationLevel.Syntax, results["bad address"]);
