@@ -89,6 +89,7 @@ namespace ComponentPro.EmailValidator.Tests
                 // The counters of ThreadsCompleted are shared by the threads without a lock (approximate, as the
                 // code says), so the per-address events are what is checked.
                 Assert.NotNull(completed);
+                Assert.All(completed.Result, info => Assert.Null(info.LastException));
                 Assert.Equal(3, completed.Result.Length);
                 Assert.Equal(5, validated);
                 Assert.Equal(ValidationLevel.Success, results[Accepted]);

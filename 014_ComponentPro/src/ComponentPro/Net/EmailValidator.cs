@@ -206,8 +206,10 @@ namespace ComponentPro.Net {
             EmailValidatorLogEventArgs e = new EmailValidatorLogEventArgs(operation, threadId, message, line);
             OnMessageLogging(e);
             // Every logged line is appended to the instance transcript, which is exposed through
-            // SmtpTranscript.
-            _smtpTranscript.Append(line);
+            // SmtpTranscript. The threads of a multi-threaded validation share it, hence the lock.
+            lock (_smtpTranscript) {
+                _smtpTranscript.Append(line);
+            }
             if (_logger != null) {
                 _logger.Write(line);
             }
@@ -907,7 +909,11 @@ namespace ComponentPro.Net {
         /// an empty string.
         /// </summary>
         public string SmtpTranscript {
-            get { return _smtpTranscript.ToString(); }
+            get {
+                lock (_smtpTranscript) {
+                    return _smtpTranscript.ToString();
+                }
+            }
             // Assigning a value replaces the transcript that logging appends to.
             set { _smtpTranscript = new StringBuilder(value); }
         }
