@@ -105,6 +105,35 @@ namespace ComponentPro.EmailValidator.Tests
         }
 
         [Fact]
+        public void ThreadsShareTheMxCache()
+        {
+            // Many threads looking up many domains at once meet in the static MX cache: each address must fail
+            // only for its domain having no MX records (NXDOMAIN), or pass for ev.zz.
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.MailExchangeRecords);
+            List<string> addresses = new List<string>();
+            for (int i = 0; i < 300; i++)
+                addresses.Add(i % 10 == 0 ? Accepted : "user" + i + "@d" + (i % 30) + ".ev.zz");
+            List<Exception> errors = new List<Exception>();
+            int passed = 0;
+            validator.EmailValidated += (sender, e) =>
+            {
+                lock (errors)
+                {
+                    if (e.Error != null)
+                        errors.Add(e.Error);
+                    else if (e.ValidatedLevel == ValidationLevel.Success)
+                        passed++;
+                }
+            };
+
+            validator.MultiThreadsValidateEmails(addresses, 8, false);
+
+            Assert.Equal(30, passed);
+            Assert.Equal(270, errors.Count);
+            Assert.All(errors, error => Assert.IsType<DnsException>(error));
+        }
+
+        [Fact]
         public void CachesMailExchangeRecordsUntilCleared()
         {
             ComponentPro.Net.EmailValidator.ClearDnsCache();

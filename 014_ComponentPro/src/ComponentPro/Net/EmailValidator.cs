@@ -227,7 +227,9 @@ namespace ComponentPro.Net {
             // is emptied on the first check 30 minutes or more after the last clear.
             if (DateTime.Now.Subtract(_lastCacheCheck).TotalMinutes >= _mxCacheTimeout.TotalMinutes) {
                 // The cache is static, so clearing it affects every EmailValidator instance.
-                _mxRecordCache.Clear();
+                lock (_mxRecordCache) {
+                    _mxRecordCache.Clear();
+                }
                 _lastCacheCheck = DateTime.Now;
             }
         }
@@ -237,7 +239,9 @@ namespace ComponentPro.Net {
         /// This method clears DNS cache.
         /// </summary>
         public static void ClearDnsCache() {
-            _mxRecordCache.Clear();
+            lock (_mxRecordCache) {
+                _mxRecordCache.Clear();
+            }
         }
 
         /// <summary>
@@ -1564,6 +1568,9 @@ namespace ComponentPro.Net {
             resolver.Timeout = _dnsTimeout;
 
             if (UseMailExchangeRecordCache) {
+                // The threads of a multi-threaded validation share the static cache: they take it
+                // in turn, and a domain one of them looked up is not asked again by the others.
+                lock (_mxRecordCache) {
                 // An empty cache slot is added first and filled after the lookup. A slot whose
                 // records are null is looked up again on the next call.
                 if (_mxRecordCache[domainName] == null) {
@@ -1578,6 +1585,7 @@ namespace ComponentPro.Net {
                     return records;
                 }
                 return _mxRecordCache[domainName].Records;
+                }
             }
             // With the cache disabled, every call queries DNS.
             return resolver.GetMailExchangeRecords(domainName);
