@@ -241,9 +241,9 @@ namespace ComponentPro.Net.Dns
 
 		private byte[] QueryDnsServer(byte[] message, string server)
 		{
-			using (DnsUdpClient sender = new DnsUdpClient())
+			using (TimeoutUdpClient sender = new TimeoutUdpClient())
 			{
-				sender.SetTimeout(_Timeout);
+				sender.SetReceiveTimeout(_Timeout);
 				sender.Send(message, message.Length, GetEndPoint(server, DnsServerPort));
 				IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any, 0);
 				return sender.Receive(ref remotePoint);
@@ -251,9 +251,9 @@ namespace ComponentPro.Net.Dns
 		}
 		private byte[] QueryDnsServer(byte[] message, IPEndPoint dnsServerIpEndPoint)
 		{
-			using (DnsUdpClient sender = new DnsUdpClient())
+			using (TimeoutUdpClient sender = new TimeoutUdpClient())
 			{
-				sender.SetTimeout(_Timeout);
+				sender.SetReceiveTimeout(_Timeout);
 				sender.Send(message, message.Length, dnsServerIpEndPoint);
 				IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any, 0);
 				return sender.Receive(ref remotePoint);
@@ -262,6 +262,13 @@ namespace ComponentPro.Net.Dns
 
 		private static IPEndPoint GetEndPoint(string server, int port)
 		{
+			// A server given as "address:port" (or "[v6 address]:port") is asked on that port.
+			int colon = server.LastIndexOf(':');
+			if (colon > 0 && (server.IndexOf(':') == colon || server[colon - 1] == ']'))
+			{
+				port = int.Parse(server.Substring(colon + 1), System.Globalization.CultureInfo.InvariantCulture);
+				server = server.Substring(0, colon).Trim('[', ']');
+			}
 			IPAddress targetIP = null;
 			try
 			{
@@ -292,12 +299,12 @@ namespace ComponentPro.Net.Dns
 			if (domainName == null)
 				throw new ArgumentNullException("domainName");
 
-			Question question = new Question(domainName, DnsRecordType.MX);
+			DnsQuestion question = new DnsQuestion(domainName, DnsRecordType.MX);
 			List<MailExchangeRecord> mxRecords = new List<MailExchangeRecord>();
 
 			if (PerformDnsQuery(new DnsMessage(question)))
 			{
-				foreach (DnsRecord record in ResponsePacket.AnswerRecords)
+				foreach (c_DF record in ResponsePacket.AnswerRecords)
 				{
 					MailExchangeRecord mxRecord = record as MailExchangeRecord;
 					if (mxRecord != null)
@@ -305,7 +312,7 @@ namespace ComponentPro.Net.Dns
 						mxRecords.Add(mxRecord);
 					}
 				}
-				foreach (DnsRecord record in ResponsePacket.AuthorityRecords)
+				foreach (c_DF record in ResponsePacket.AuthorityRecords)
 				{
 					MailExchangeRecord mxRecord = record as MailExchangeRecord;
 					if (mxRecord != null)
@@ -313,7 +320,7 @@ namespace ComponentPro.Net.Dns
 						mxRecords.Add(mxRecord);
 					}
 				}
-				foreach (DnsRecord record in ResponsePacket.AdditionalRecords)
+				foreach (c_DF record in ResponsePacket.AdditionalRecords)
 				{
 					MailExchangeRecord mxRecord = record as MailExchangeRecord;
 					if (mxRecord != null)
