@@ -26,7 +26,9 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
             process = new Process
             {
-                StartInfo = new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
+                StartInfo = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
+                    ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
+                    : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120")
                 {
                     WorkingDirectory = exeDir,
                     UseShellExecute = false,
