@@ -40,7 +40,7 @@ namespace ComponentPro.Samples
       #endregion
 
       #region Right Header image
-      var headerImg = Image.FromFile(this.CommonDataPath + "\\logo.gif");
+      var headerImg = Image.FromFile(System.IO.Path.Combine(this.CommonDataPath, "logo.gif"));
       sheet.PageSetup.RightHeaderImage = headerImg;
       // &G puts RightHeaderImage into the right header; the code only shows up as a picture
       // because an image is assigned.

@@ -1,0 +1,448 @@
+// Stand-in for the objects a sheet of the ComponentPro.Excel library holds (in no part): hyperlinks, pictures, OLE
+// objects, text boxes and form controls, the autofilter and page breaks, as the samples call them. They are written
+// with NPOI when the workbook is saved. NPOI writes no form controls: a check box's state goes to its linked cell, a
+// combo box becomes a drop-down list (data validation) on its linked cell over its fill range, and a radio button is
+// kept here only.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.SS.Util;
+using NPOI.XSSF.UserModel;
+
+namespace ComponentPro.Excel.Drawing
+{
+    /// <summary>Places a shape on the sheet: cells from (row, column), the size in pixels (64 a column, 20 a row).</summary>
+    internal static class Anchors
+    {
+        internal static IClientAnchor At(ISheet sheet, int row, int column, int height, int width)
+        {
+            IClientAnchor anchor = sheet.Workbook.GetCreationHelper().CreateClientAnchor();
+            anchor.Row1 = row - 1;
+            anchor.Col1 = column - 1;
+            anchor.Row2 = row - 1 + Math.Max(1, (height + 19) / 20);
+            anchor.Col2 = column - 1 + Math.Max(1, (width + 63) / 64);
+            return anchor;
+        }
+
+        internal static IDrawing Drawing(ISheet sheet)
+        {
+            return sheet.DrawingPatriarch ?? sheet.CreateDrawingPatriarch();
+        }
+
+        /// <summary>The image as PNG bytes (the format both file kinds take).</summary>
+        internal static byte[] Png(Image image)
+        {
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+    }
+
+}
+
+namespace ComponentPro.Excel
+{
+    using ComponentPro.Excel.Drawing;
+
+    public class HyperLink
+    {
+        internal HyperLink(IRange range)
+        {
+            Range = range;
+        }
+
+        public IRange Range { get; private set; }
+        public HyperLinkType Type { get; set; }
+        public string Address { get; set; }
+        public string ScreenTip { get; set; }
+        public string TextToDisplay { get; set; }
+
+        internal void Write(ISheet sheet)
+        {
+            var range = (Range)Range;
+            ICell cell = Worksheet.Cell(sheet, range.FirstRow, range.FirstColumn);
+            HyperlinkType type = Type == HyperLinkType.Document ? HyperlinkType.Document
+                : Type == HyperLinkType.File || Type == HyperLinkType.Unc ? HyperlinkType.File
+                : Address.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase) ? HyperlinkType.Email : HyperlinkType.Url;
+            IHyperlink link = sheet.Workbook.GetCreationHelper().CreateHyperlink(type);
+            link.Address = Address;
+            if (link is XSSFHyperlink && ScreenTip != null) ((XSSFHyperlink)link).Tooltip = ScreenTip;
+            if (TextToDisplay != null) cell.SetCellValue(TextToDisplay);
+            else if (cell.CellType == CellType.Blank) cell.SetCellValue(Address);
+            cell.Hyperlink = link;
+        }
+    }
+
+    public class HyperLinkCollection : IEnumerable<HyperLink>
+    {
+        private readonly Worksheet _sheet;
+        private readonly List<HyperLink> _items = new List<HyperLink>();
+
+        internal HyperLinkCollection(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public HyperLink Add(IRange range)
+        {
+            var link = new HyperLink(range);
+            _items.Add(link);
+            _sheet.AtSave(link.Write);
+            return link;
+        }
+
+        public int Count { get { return _items.Count; } }
+        public IEnumerator<HyperLink> GetEnumerator() { return _items.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    /// <summary>A picture on the sheet; Left and Top are in pixels from the sheet's corner.</summary>
+    public class BitmapShape
+    {
+        private readonly byte[] _png;
+        private readonly int _width, _height;
+
+        internal BitmapShape(Image image, string name)
+        {
+            _png = Anchors.Png(image);
+            _width = image.Width;
+            _height = image.Height;
+            Name = name;
+        }
+
+        public string Name { get; set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+
+        internal void Write(ISheet sheet)
+        {
+            int index = sheet.Workbook.AddPicture(_png, PictureType.PNG);
+            IClientAnchor anchor = Anchors.At(sheet, Top / 20 + 1, Left / 64 + 1, _height, _width);
+            Anchors.Drawing(sheet).CreatePicture(anchor, index);
+        }
+    }
+
+    public class PictureCollection
+    {
+        private readonly Worksheet _sheet;
+
+        internal PictureCollection(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public BitmapShape AddPicture(string fileName)
+        {
+            using (Image image = Image.FromFile(Workbook.LocalPath(fileName)))
+            {
+                return AddPicture(image, Path.GetFileNameWithoutExtension(fileName), ExcelImageFormat.Png);
+            }
+        }
+
+        /// <summary>A picture whose top left corner is at the cell (row, column).</summary>
+        public BitmapShape AddPicture(int row, int column, string fileName)
+        {
+            BitmapShape shape = AddPicture(fileName);
+            shape.Top = (row - 1) * 20;
+            shape.Left = (column - 1) * 64;
+            return shape;
+        }
+
+        /// <summary>The picture is stored as PNG whatever the format asked.</summary>
+        public BitmapShape AddPicture(Image image, string name, ExcelImageFormat format)
+        {
+            var shape = new BitmapShape(image, name);
+            _sheet.AtSave(shape.Write);
+            return shape;
+        }
+    }
+
+    /// <summary>An embedded file shown by its icon.</summary>
+    public class OleObject
+    {
+        private readonly string _fileName;
+        private readonly byte[] _data, _icon;
+
+        internal OleObject(string fileName, byte[] data, byte[] icon)
+        {
+            _fileName = fileName;
+            _data = data;
+            _icon = icon;
+        }
+
+        public string FileName { get { return _fileName; } }
+
+        /// <summary>The embedded file's content.</summary>
+        public byte[] Data { get { return _data; } }
+
+        public IRange Location { get; set; }
+
+        /// <summary>A .xls gets the file as an OLE package shown by its icon; NPOI embeds no OLE objects in a
+        /// .xlsx, so there the icon alone is placed on the location.</summary>
+        internal void Write(ISheet sheet)
+        {
+            var range = (Range)Location;
+            IClientAnchor anchor = sheet.Workbook.GetCreationHelper().CreateClientAnchor();
+            anchor.Row1 = range.FirstRow - 1;
+            anchor.Col1 = range.FirstColumn - 1;
+            anchor.Row2 = range.LastRow;
+            anchor.Col2 = range.LastColumn;
+            int icon = sheet.Workbook.AddPicture(_icon, PictureType.PNG);
+            var binary = sheet.Workbook as HSSFWorkbook;
+            if (binary == null)
+            {
+                Anchors.Drawing(sheet).CreatePicture(anchor, icon);
+                return;
+            }
+            string name = Path.GetFileName(_fileName);
+            int storage = binary.AddOlePackage(_data, name, name, name);
+            ((HSSFPatriarch)Anchors.Drawing(sheet)).CreateObjectData((HSSFClientAnchor)anchor, storage, icon);
+        }
+    }
+
+    public class OleObjectCollection : IEnumerable<OleObject>
+    {
+        private readonly Worksheet _sheet;
+        private readonly List<OleObject> _added = new List<OleObject>();
+
+        internal OleObjectCollection(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public OleObject Add(string fileName, Image icon, OleLinkType linkType)
+        {
+            string path = Workbook.LocalPath(fileName);
+            var item = new OleObject(path, File.ReadAllBytes(path), Anchors.Png(icon));
+            item.Location = _sheet["A1"];
+            _added.Add(item);
+            _sheet.AtSave(item.Write);
+            return item;
+        }
+
+        /// <summary>The objects of the opened file, then those added.</summary>
+        public IEnumerator<OleObject> GetEnumerator()
+        {
+            var xssf = _sheet.Sheet as XSSFSheet;
+            if (xssf != null)
+            {
+                // A .xlsx keeps each embedded object as a part the sheet relates to.
+                foreach (var relation in xssf.GetPackagePart().GetRelationshipsByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/oleObject"))
+                {
+                    var part = xssf.GetPackagePart().GetRelatedPart(relation);
+                    using (var stream = part.GetInputStream())
+                    using (var copy = new MemoryStream())
+                    {
+                        stream.CopyTo(copy);
+                        yield return new OleObject(part.PartName.Name, copy.ToArray(), null);
+                    }
+                }
+            }
+            var patriarch = _sheet.Sheet.DrawingPatriarch as HSSFPatriarch;
+            if (patriarch != null)
+            {
+                foreach (var shape in patriarch.Children)
+                {
+                    var data = shape as HSSFObjectData;
+                    if (data != null) yield return new OleObject(data.OLE2ClassName, data.GetObjectData(), null);
+                }
+            }
+            foreach (var item in _added) yield return item;
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public class TextBoxShape
+    {
+        private readonly int _row, _column, _height, _width;
+
+        internal TextBoxShape(int row, int column, int height, int width)
+        {
+            _row = row;
+            _column = column;
+            _height = height;
+            _width = width;
+        }
+
+        public string Text { get; set; }
+
+        internal void Write(ISheet sheet)
+        {
+            IClientAnchor anchor = Anchors.At(sheet, _row, _column, _height, _width);
+            IDrawing drawing = Anchors.Drawing(sheet);
+            IRichTextString text = sheet.Workbook.GetCreationHelper().CreateRichTextString(Text ?? string.Empty);
+            if (drawing is XSSFDrawing) ((XSSFDrawing)drawing).CreateTextbox(anchor).SetText((XSSFRichTextString)text);
+            else ((HSSFPatriarch)drawing).CreateTextbox((HSSFClientAnchor)anchor).String = text;
+        }
+    }
+
+    public class TextBoxCollection
+    {
+        private readonly Worksheet _sheet;
+
+        internal TextBoxCollection(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        /// <summary>A text box at (row, column), its height and width in pixels.</summary>
+        public TextBoxShape AddTextBox(int row, int column, int height, int width)
+        {
+            var shape = new TextBoxShape(row, column, height, width);
+            _sheet.AtSave(shape.Write);
+            return shape;
+        }
+    }
+
+    public class CheckBoxShape
+    {
+        public string Text { get; set; }
+        public IRange LinkedCell { get; set; }
+        public CheckBoxState CheckState { get; set; }
+
+        internal void Write(ISheet sheet)
+        {
+            if (LinkedCell == null || CheckState == CheckBoxState.Mixed) return;
+            var cell = (Range)LinkedCell;
+            Worksheet.Cell(sheet, cell.FirstRow, cell.FirstColumn).SetCellValue(CheckState == CheckBoxState.Checked);
+        }
+    }
+
+    public class CheckBoxCollection
+    {
+        private readonly Worksheet _sheet;
+
+        internal CheckBoxCollection(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public CheckBoxShape AddCheckBox(int row, int column, int height, int width)
+        {
+            var shape = new CheckBoxShape();
+            _sheet.AtSave(shape.Write);
+            return shape;
+        }
+    }
+
+    public class ComboBoxShape
+    {
+        public IRange LinkedCell { get; set; }
+        public IRange ListFillRange { get; set; }
+        public int DropDownLines { get; set; }
+        public bool Display3DShading { get; set; }
+
+        internal void Write(ISheet sheet)
+        {
+            if (LinkedCell == null || ListFillRange == null) return;
+            var cell = (Range)LinkedCell;
+            var list = (Range)ListFillRange;
+            IDataValidationHelper helper = sheet.GetDataValidationHelper();
+            IDataValidationConstraint constraint = helper.CreateFormulaListConstraint(list.Address.FormatAsString());
+            IDataValidation validation = helper.CreateValidation(constraint, new CellRangeAddressList(cell.FirstRow - 1, cell.FirstRow - 1, cell.FirstColumn - 1, cell.FirstColumn - 1));
+            sheet.AddValidationData(validation);
+        }
+    }
+
+    public class ComboBoxCollection
+    {
+        private readonly Worksheet _sheet;
+
+        internal ComboBoxCollection(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public ComboBoxShape AddComboBox(int row, int column, int height, int width)
+        {
+            var shape = new ComboBoxShape();
+            _sheet.AtSave(shape.Write);
+            return shape;
+        }
+    }
+
+    public class RadioButtonShape
+    {
+        public string Text { get; set; }
+        public IRange LinkedCell { get; set; }
+        public bool Display3DShading { get; set; }
+    }
+
+    public class RadioButtonCollection : IEnumerable<RadioButtonShape>
+    {
+        private readonly List<RadioButtonShape> _items = new List<RadioButtonShape>();
+
+        internal RadioButtonCollection(Worksheet sheet)
+        {
+        }
+
+        public RadioButtonShape AddRadioButton(int row, int column, int height, int width)
+        {
+            var shape = new RadioButtonShape();
+            _items.Add(shape);
+            return shape;
+        }
+
+        public int Count { get { return _items.Count; } }
+        public IEnumerator<RadioButtonShape> GetEnumerator() { return _items.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public class AutoFilter
+    {
+        private readonly Worksheet _sheet;
+        private IRange _range;
+
+        internal AutoFilter(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        /// <summary>The range whose first row gets the filter drop-downs.</summary>
+        public IRange FilterRange
+        {
+            get { return _range; }
+            set
+            {
+                _range = value;
+                CellRangeAddress address = ((Range)value).Address;
+                _sheet.Do(s => s.SetAutoFilter(address));
+            }
+        }
+    }
+
+    public class PageBreakCollection
+    {
+        private readonly Worksheet _sheet;
+        private readonly bool _horizontal;
+
+        internal PageBreakCollection(Worksheet sheet, bool horizontal)
+        {
+            _sheet = sheet;
+            _horizontal = horizontal;
+        }
+
+        /// <summary>A break above (horizontal) or left of (vertical) the range's first cell.</summary>
+        public void Add(IRange range)
+        {
+            var cell = (Range)range;
+            if (_horizontal)
+            {
+                int row = cell.FirstRow;
+                _sheet.Do(s => s.SetRowBreak(row - 2));
+            }
+            else
+            {
+                int column = cell.FirstColumn;
+                _sheet.Do(s => s.SetColumnBreak(column - 2));
+            }
+        }
+    }
+}

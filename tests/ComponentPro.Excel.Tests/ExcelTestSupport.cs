@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using ComponentPro.Licensing.Excel;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace ComponentPro.Excel.Tests
+{
+    /// <summary>
+    /// The tests begin behind the Excel licence check (they set its manager's state by reflection), create the
+    /// samples' examples as their forms do, and read the written workbooks back: .xlsx with ClosedXML, .xls with NPOI.
+    /// </summary>
+    static class ExcelTestSupport
+    {
+        public static void SetLicence(string key, int isValid)
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(LicenseManager).GetField("licenseKey", flags).SetValue(null, key);
+            typeof(LicenseManager).GetField("isValid", flags).SetValue(null, isValid);
+        }
+
+        public static void Accept()
+        {
+            SetLicence("test", 1);
+        }
+
+        /// <summary>A folder of the tree, found from the test's own folder upwards.</summary>
+        public static string TreePath(string relative)
+        {
+            string path = AppDomain.CurrentDomain.BaseDirectory;
+            while (path != null && !Directory.Exists(Path.Combine(path, relative)) && !File.Exists(Path.Combine(path, relative)))
+            {
+                path = Path.GetDirectoryName(path.TrimEnd('/'));
+            }
+            Assert.NotNull(path);
+            return Path.Combine(path, relative);
+        }
+
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "excel-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>Creates a sample program's example (its classes are internal) as its form does.</summary>
+        public static object CreateExample(string assemblyName, string outputDir)
+        {
+            Type type = Assembly.Load(assemblyName).GetType("ComponentPro.Samples." + assemblyName + "Example", true);
+            return Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { TreePath("build/SampleFramework/ExcelCommonData"), outputDir, "ComponentPro.Samples." + assemblyName + "Example.xml" }, null);
+        }
+
+        /// <summary>Runs the example with the version its form's list would set; returns the written file.</summary>
+        public static string Execute(object example, ExcelVersion version)
+        {
+            example.GetType().GetProperty("SaveAsFormat").SetValue(example, version);
+            string file = (string)example.GetType().GetMethod("Execute").Invoke(example, null);
+            return file == null ? null : Local(file);
+        }
+
+        /// <summary>The samples join paths with a backslash, as Windows does; this system reads it as a name's part.</summary>
+        public static string Local(string path)
+        {
+            return File.Exists(path) ? path : path.Replace('\\', '/');
+        }
+
+        public static IWorkbook ReadXls(string file)
+        {
+            using (var stream = File.OpenRead(file))
+            {
+                return new NPOI.HSSF.UserModel.HSSFWorkbook(stream);
+            }
+        }
+
+        public static IWorkbook ReadXlsx(string file)
+        {
+            using (var stream = File.OpenRead(file))
+            {
+                return new NPOI.XSSF.UserModel.XSSFWorkbook(stream);
+            }
+        }
+
+        /// <summary>Runs the code on a single-threaded UI thread (the pages are WinForms controls).</summary>
+        public static void OnUiThread(Action action)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e; }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null) throw new Exception(error.Message, error);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace ComponentPro.Excel.Tests
+{
+    /// <summary>
+    /// The jobs of the sample programs 130, 131 and 133, run through their examples as their forms run them, the
+    /// written workbooks read back.
+    /// </summary>
+    public class SampleProgramTests
+    {
+        public SampleProgramTests()
+        {
+            ExcelTestSupport.Accept();
+        }
+
+        [Fact]
+        public void PageSetupHeadersandFootersWritesPageSetupHeadersAndAPivotTableInBothFormats()
+        {
+            object example = ExcelTestSupport.CreateExample("PageSetupHeadersandFooters", ExcelTestSupport.NewFolder());
+            string xlsx = ExcelTestSupport.Execute(example, ExcelVersion.Excel2010);
+            Assert.EndsWith(".xlsx", xlsx);
+            using (var book = new XLWorkbook(xlsx))
+            {
+                IXLWorksheet sheet = book.Worksheet(1);
+                Assert.Equal("&P", sheet.PageSetup.Header.Center.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal("&D", sheet.PageSetup.Header.Left.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal("&G", sheet.PageSetup.Header.Right.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal("&F", sheet.PageSetup.Footer.Center.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal("&A", sheet.PageSetup.Footer.Left.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal(2.0, sheet.PageSetup.Margins.Left);
+                Assert.Equal(90, sheet.PageSetup.Scale);
+                Assert.Equal(XLPaperSize.A3Paper, sheet.PageSetup.PaperSize);
+                // Two rows were inserted above the data, and the note is merged over A1:J1.
+                Assert.StartsWith("Note:", sheet.Cell("A1").GetString());
+                Assert.True(sheet.Cell("A1").IsMerged());
+                Assert.Equal("Brand", sheet.Cell("A3").GetString());
+                Assert.Equal(2500, sheet.Cell("C4").GetDouble());
+                // The pivot table's source A4:C13 starts at a data row: its field names are BMW, Qtr3 and 1600.
+                IXLPivotTable table = sheet.PivotTables.Single();
+                Assert.Equal("PivotTableForChart", table.Name);
+                Assert.Equal(new[] { "Qtr3", "BMW" }, table.RowLabels.Select(f => f.SourceName).ToArray());
+                Assert.Equal("Sum of Sales", table.Values.Single().CustomName);
+            }
+            // Its report (moved with the rows to F17) sums the sales by quarter, then brand.
+            ISheet report = ExcelTestSupport.ReadXlsx(xlsx).GetSheetAt(0);
+            Assert.Equal("Row Labels", report.GetRow(16).GetCell(5).StringCellValue);
+            Assert.Equal("Qtr3", report.GetRow(17).GetCell(5).StringCellValue);
+            Assert.Equal(2020 + 3420 + 3430, report.GetRow(17).GetCell(6).NumericCellValue);
+
+            string xls = ExcelTestSupport.Execute(example, ExcelVersion.Excel97To2003);
+            Assert.EndsWith(".xls", xls);
+            IWorkbook binary = ExcelTestSupport.ReadXls(xls);
+            ISheet first = binary.GetSheetAt(0);
+            Assert.Equal("&P", first.Header.Center);
+            Assert.Equal(8, first.PrintSetup.PaperSize);
+            Assert.Equal("Qtr3", first.GetRow(17).GetCell(5).StringCellValue);
+            Assert.Equal(2020 + 3420 + 3430, first.GetRow(17).GetCell(6).NumericCellValue);
+        }
+    }
+}
