@@ -109,7 +109,7 @@ namespace ComponentPro.Excel
         /// <summary>A Windows path of the samples (backslashes) as this system reads it.</summary>
         internal static string LocalPath(string path)
         {
-            if (path != null && Path.DirectorySeparatorChar == '/' && !File.Exists(path))
+            if (path != null && Path.DirectorySeparatorChar == '/')
             {
                 return path.Replace('\\', '/');
             }

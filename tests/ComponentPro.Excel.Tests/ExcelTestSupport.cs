@@ -83,6 +83,16 @@ namespace ComponentPro.Excel.Tests
             }
         }
 
+        /// <summary>A part of a .xlsx package, as text.</summary>
+        public static string Part(string file, string name)
+        {
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(file))
+            using (var reader = new StreamReader(zip.GetEntry(name).Open()))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         /// <summary>Runs the code on a single-threaded UI thread (the pages are WinForms controls).</summary>
         public static void OnUiThread(Action action)
         {

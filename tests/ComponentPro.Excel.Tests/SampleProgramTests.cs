@@ -60,5 +60,56 @@ namespace ComponentPro.Excel.Tests
             Assert.Equal("Qtr3", first.GetRow(17).GetCell(5).StringCellValue);
             Assert.Equal(2020 + 3420 + 3430, first.GetRow(17).GetCell(6).NumericCellValue);
         }
+    
+        [Fact]
+        public void PivotChartWritesAPivotTableAndAStackedColumnChartOfIt()
+        {
+            object example = ExcelTestSupport.CreateExample("PivotChart", ExcelTestSupport.NewFolder());
+            string xlsx = ExcelTestSupport.Execute(example, ExcelVersion.Excel2007);
+            using (var book = new XLWorkbook(xlsx))
+            {
+                IXLPivotTable table = book.Worksheet(1).PivotTables.Single();
+                Assert.Equal(new[] { "Quarter", "Sport" }, table.RowLabels.Select(f => f.SourceName).ToArray());
+                Assert.Equal("PivotChart", book.Worksheet(4).Name);
+            }
+            // The report: Qtr3 holds Golf 1500 + 6430 and Tennis 600 + 4070.
+            IWorkbook report = ExcelTestSupport.ReadXlsx(xlsx);
+            Assert.Equal(3, report.ActiveSheetIndex);
+            ISheet first = report.GetSheetAt(0);
+            Assert.Equal("Qtr3", first.GetRow(20).GetCell(4).StringCellValue);
+            Assert.Equal(1500 + 6430 + 600 + 4070, first.GetRow(20).GetCell(5).NumericCellValue);
+            Assert.Equal("Golf", first.GetRow(21).GetCell(4).StringCellValue);
+            Assert.Equal(1500 + 6430, first.GetRow(21).GetCell(5).NumericCellValue);
+            string chart = ExcelTestSupport.Part(xlsx, "xl/charts/chart1.xml");
+            Assert.Contains("<c:grouping val=\"stacked\"", chart);
+            Assert.Contains("<c:barDir val=\"col\"", chart);
+            Assert.Contains("PivotTableForChart</c:name>", chart);
+            Assert.Contains("<c:v>7930</c:v>", chart);
+        }
+    
+        [Fact]
+        public void SalesReportImportsTheShippedOrdersOfNorthwindUnderItsTitle()
+        {
+            object example = ExcelTestSupport.CreateExample("SalesReport", ExcelTestSupport.NewFolder());
+            string xlsx = ExcelTestSupport.Execute(example, ExcelVersion.Excel2016);
+            using (var book = new XLWorkbook(xlsx))
+            {
+                IXLWorksheet sheet = book.Worksheets.Single();
+                Assert.Equal("Sales Report", sheet.Name);
+                Assert.Equal("Sales Report", sheet.Cell("A1").GetString());
+                Assert.True(sheet.Cell("A1").Style.Font.Bold && sheet.Cell("A1").Style.Font.Italic);
+                Assert.Equal(13, sheet.Cell("A1").Style.Font.FontSize);
+                Assert.Equal("A1:D1", sheet.MergedRanges.Single().RangeAddress.ToString());
+                Assert.Equal(new[] { "ShippedDate", "OrderID", "Subtotal" }, new[] { "B2", "C2", "D2" }.Select(a => sheet.Cell(a).GetString()).ToArray());
+                Assert.True(sheet.Cell("D2").Style.Font.Bold);
+                // The five shipped orders of the six (10253 is not shipped).
+                var orders = Enumerable.Range(3, 5).Select(r => sheet.Cell(r, 3).GetDouble()).OrderBy(o => o).ToArray();
+                Assert.Equal(new double[] { 10248, 10249, 10250, 10251, 10252 }, orders);
+                Assert.True(sheet.Cell(8, 3).IsEmpty());
+                int row = Enumerable.Range(3, 5).Single(r => sheet.Cell(r, 3).GetDouble() == 10249);
+                Assert.Equal(new System.DateTime(1996, 7, 10), sheet.Cell(row, 2).GetDateTime());
+                Assert.Equal(1863.4, sheet.Cell(row, 4).GetDouble(), 6);
+            }
+        }
     }
 }
