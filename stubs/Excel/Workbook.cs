@@ -10,6 +10,7 @@ using System.IO;
 using ComponentPro.Licensing.Excel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using ComponentPro.Excel.Util;
 using NPOI.XSSF.UserModel;
 
 namespace ComponentPro.Excel
@@ -297,6 +298,13 @@ namespace ComponentPro.Excel
         public IEnumerator<DocumentProperty> GetEnumerator() { return _items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
+}
+
+namespace ComponentPro.Excel.Util
+{
+    using NPOI.HSSF.UserModel;
+    using NPOI.SS.UserModel;
+    using NPOI.XSSF.UserModel;
 
     /// <summary>
     /// Copies an opened workbook into the other format: sheet names, cell values and formulas, merged cells and

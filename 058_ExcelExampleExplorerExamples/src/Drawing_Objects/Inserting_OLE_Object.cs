@@ -39,7 +39,7 @@ namespace ExcelExampleExplorer.Examples.Drawing_Objects
 
             // Image.FromFile throws if PdfLogo.png is missing from Util.DataDir. Images.pdf is
             // read from the same folder.
-            System.Drawing.Image iconImage = System.Drawing.Image.FromFile(Util.DataDir + @"\PdfLogo.png");
+            System.Drawing.Image iconImage = System.Drawing.Image.FromFile(System.IO.Path.Combine(Util.DataDir, "PdfLogo.png"));
 
             // Adding an OLE object to range A2:B4. In this example, the OLE object is an embedded
             // PDF file, the icon image is a PDF file icon.

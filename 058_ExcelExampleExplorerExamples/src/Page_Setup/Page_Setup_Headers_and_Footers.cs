@@ -43,7 +43,7 @@ namespace ExcelExampleExplorer.Examples.Page_Setup
             worksheet.PageSetup.CenterFooter = "&F";
             worksheet.PageSetup.LeftFooter = "&A";
             // Set the page setup block.
-            System.Drawing.Image image = System.Drawing.Image.FromFile(Util.DataDir + "\\logo.gif");
+            System.Drawing.Image image = System.Drawing.Image.FromFile(System.IO.Path.Combine(Util.DataDir, "logo.gif"));
             // Image.FromFile throws if logo.gif is missing from Util.DataDir, and in that case no
             // file is written.
             worksheet.PageSetup.RightHeaderImage = image;
