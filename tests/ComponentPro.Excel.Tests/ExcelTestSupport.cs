@@ -93,6 +93,39 @@ namespace ComponentPro.Excel.Tests
             }
         }
 
+        /// <summary>
+        /// Creates an example page on a UI thread and presses its Generate button once for each step (a step may
+        /// first set the page's controls, e.g. <see cref="Check{T}"/>); returns the page, whose OutputFile is in a
+        /// new folder.
+        /// </summary>
+        public static T Generate<T>(int version, params Action<T>[] steps) where T : ExcelExampleExplorer.ExampleControlBase, new()
+        {
+            T page = null;
+            string folder = NewFolder();
+            OnUiThread(() =>
+            {
+                page = new T { ExcelVersion = version };
+                page.OutputFile = Path.Combine(folder, typeof(T).Name);
+                foreach (var step in steps.Length == 0 ? new Action<T>[] { null } : steps)
+                {
+                    if (step != null) step(page);
+                    page.GenerateButton_Click(null, EventArgs.Empty);
+                }
+            });
+            return page;
+        }
+
+        public static object Field(object page, string name)
+        {
+            return page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+        }
+
+        /// <summary>Checks one of the page's radio buttons.</summary>
+        public static Action<T> Check<T>(string radioButton)
+        {
+            return page => ((System.Windows.Forms.RadioButton)Field(page, radioButton)).Checked = true;
+        }
+
         /// <summary>Runs the code on a single-threaded UI thread (the pages are WinForms controls).</summary>
         public static void OnUiThread(Action action)
         {

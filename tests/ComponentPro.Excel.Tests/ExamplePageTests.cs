@@ -1,0 +1,203 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ClosedXML.Excel;
+using ExcelExampleExplorer.Examples.Controls;
+using ExcelExampleExplorer.Examples.Data;
+using ExcelExampleExplorer.Examples.Drawing_Objects;
+using NPOI.HSSF.UserModel;
+using Xunit;
+using static ComponentPro.Excel.Tests.ExcelTestSupport;
+
+namespace ComponentPro.Excel.Tests
+{
+    /// <summary>
+    /// The jobs of part 058's example pages, each pressed as the explorer presses it, the written workbook read back.
+    /// </summary>
+    public class ExamplePageTests
+    {
+        public ExamplePageTests()
+        {
+            Accept();
+        }
+
+        private static IXLWorksheet First(string file)
+        {
+            return new XLWorkbook(file).Worksheet(1);
+        }
+
+        /// <summary>A comment's text, read with NPOI.</summary>
+        private static string Comment(string file, string cell)
+        {
+            return ReadXlsx(file).GetSheetAt(0).GetCellComment(new NPOI.SS.Util.CellAddress(cell)).String.String;
+        }
+
+        [Fact]
+        public void CheckboxSetsItsLinkedCell()
+        {
+            IXLWorksheet sheet = First(Generate<Adding_Checkbox>(2007).OutputFile + ".xlsx");
+            Assert.True(sheet.Cell("C2").GetBoolean());
+        }
+
+        [Fact]
+        public void ComboboxBecomesADropDownOverItsFillRange()
+        {
+            IXLWorksheet sheet = First(Generate<Adding_ComboBox>(2010).OutputFile + ".xlsx");
+            IXLDataValidation list = sheet.DataValidations.Single();
+            Assert.StartsWith("A1", list.Ranges.Single().RangeAddress.ToString());
+            Assert.Contains("A2:A8", list.Value.Replace("$", ""));
+            Assert.Equal("Cisco", sheet.Cell("A8").GetString());
+            Assert.True(sheet.Cell("B2").Style.Font.Bold);
+        }
+
+        [Fact]
+        public void RadioButtonPageWritesItsLabel()
+        {
+            IXLWorksheet sheet = First(Generate<Adding_RadioButton>(2007).OutputFile + ".xlsx");
+            Assert.Equal("Sex:", sheet.Cell("B2").GetString());
+        }
+
+        [Fact]
+        public void TextboxHoldsItsText()
+        {
+            string file = Generate<Adding_Textbox>(2007).OutputFile + ".xlsx";
+            Assert.Contains("Type your message here", Part(file, "xl/drawings/drawing1.xml"));
+            var binary = (HSSFPatriarch)ReadXls(Generate<Adding_Textbox>(97).OutputFile + ".xls").GetSheetAt(0).DrawingPatriarch;
+            Assert.Equal("Type your message here", ((HSSFTextbox)binary.Children.Single()).String.String);
+        }
+
+        [Fact]
+        public void DataFilterSetsTheFilterAndTheCountFormula()
+        {
+            IXLWorksheet sheet = First(Generate<Data_Filter>(2007).OutputFile + ".xlsx");
+            Assert.Equal("A1:B7", sheet.AutoFilter.Range.RangeAddress.ToString());
+            Assert.Equal("SUBTOTAL(2,B1:B7)", sheet.Cell("E1").FormulaA1);
+            Assert.Equal(2000, sheet.Cell("B2").GetDouble());
+        }
+
+        [Fact]
+        public void ExportingDataFillsTheGridFromTheFile()
+        {
+            var table = (DataTable)((System.Windows.Forms.DataGrid)Field(Generate<Exporting_Data>(2007), "dataGrid")).DataSource;
+            Assert.Equal(3, table.Columns.Count);
+            Assert.Equal(10, table.Rows.Count);
+            Assert.Equal("Product Name", table.Rows[0][1]);
+            Assert.Equal("Chai", table.Rows[1][1]);
+        }
+
+        [Fact]
+        public void FindAndReplaceFindsFormulasNumbersAndTextsThenReplaces()
+        {
+            IXLWorksheet sheet = First(Generate<Find_and_Replace>(2007).OutputFile + ".xlsx");
+            Assert.EndsWith(": C7", sheet.Cell("A10").GetString());
+            Assert.EndsWith(": A5", sheet.Cell("A11").GetString());
+            Assert.EndsWith(": B3", sheet.Cell("A12").GetString());
+            Assert.EndsWith(": B5", sheet.Cell("A13").GetString());
+            Assert.EndsWith(": A1", sheet.Cell("A14").GetString());
+            Assert.Equal("Sum:", sheet.Cell("B7").GetString());
+        }
+
+        [Fact]
+        public void FormulaPutsTheTextsOfColumnCIntoColumnDAsFormulas()
+        {
+            IXLWorksheet sheet = First(Generate<Formula>(2007).OutputFile + ".xlsx");
+            foreach (int row in new[] { 19, 20, 152 })
+            {
+                Assert.Equal(sheet.Cell(row, 3).GetString().TrimStart('='), sheet.Cell(row, 4).FormulaA1);
+            }
+        }
+
+        [Fact]
+        public void ImportingDataWritesTheDataTableChosen()
+        {
+            var page = Generate<Importing_Data>(2007, p => ((System.Windows.Forms.ComboBox)Field(p, "cbxDataSource")).SelectedIndex = 3);
+            IXLWorksheet sheet = First(page.OutputFile + ".xlsx");
+            Assert.Equal("Import DataTable", sheet.Cell("A1").GetString());
+            Assert.Equal("Product ID", sheet.Cell("A2").GetString());
+            Assert.Equal("Aniseed Syrup", sheet.Cell("B3").GetString());
+            Assert.Equal(123, sheet.Cell("C4").GetDouble());
+        }
+
+        [Fact]
+        public void CommentIsAddedToTheCell()
+        {
+            Assert.Equal("This is a comment", Comment(Generate<Comments>(2007).OutputFile + ".xlsx", "B2"));
+        }
+
+        [Fact]
+        public void ExtractingOleObjectOpensTheFileWithItsObjectAndAddsTheComment()
+        {
+            string file = Generate<Extracting_OLE_Object>(2007).OutputFile + ".xlsx";
+            Assert.StartsWith("The sheet holds", First(file).Cell("A1").GetString());
+            Assert.Equal("This is a comment", Comment(file, "B2"));
+        }
+
+        [Fact]
+        public void HyperlinksPointAtTheWebMailFilesAndACell()
+        {
+            IXLWorksheet sheet = First(Generate<Hyperlinks>(2007).OutputFile + ".xlsx");
+            Assert.Equal("http://www.productsite.example/", sheet.Cell("C5").GetHyperlink().ExternalAddress.ToString());
+            Assert.Equal("mailto:test@mail.example", sheet.Cell("C7").GetHyperlink().ExternalAddress.ToString());
+            Assert.Equal("Hyperlink to cell A15", sheet.Cell("C13").GetString());
+            Assert.Equal("Sheet1!A15", sheet.Cell("C13").GetHyperlink().InternalAddress);
+        }
+
+        [Fact]
+        public void OleObjectIsEmbeddedInTheBinaryFormat()
+        {
+            var patriarch = (HSSFPatriarch)ReadXls(Generate<Inserting_OLE_Object>(97).OutputFile + ".xls").GetSheetAt(0).DrawingPatriarch;
+            HSSFObjectData data = patriarch.Children.OfType<HSSFObjectData>().Single();
+            Assert.True(data.HasDirectoryEntry());
+        }
+
+        [Fact]
+        public void PicturesArePlaced()
+        {
+            IXLWorksheet sheet = First(Generate<Inserting_Picture>(2007).OutputFile + ".xlsx");
+            Assert.Equal(2, sheet.Pictures.Count);
+        }
+
+        [Fact]
+        public void WebImageIsFetchedThroughTheLocalServer()
+        {
+            byte[] png = File.ReadAllBytes(TreePath("build/SampleFramework/ExcelCommonData/PdfLogo.png"));
+            var listener = new TcpListener(IPAddress.Loopback, 16300);
+            listener.Start();
+            string request = null;
+            var server = new Thread(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (NetworkStream stream = client.GetStream())
+                {
+                    var reader = new StreamReader(stream, Encoding.ASCII);
+                    request = reader.ReadLine();
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: image/png\r\nContent-Length: " + png.Length + "\r\nConnection: close\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(png, 0, png.Length);
+                }
+            });
+            server.Start();
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            try
+            {
+                // The setting the explorer's App.config makes: web requests go through the local server.
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:16300");
+                IXLWorksheet sheet = First(Generate<Inserting_Web_Image>(2007).OutputFile + ".xlsx");
+                Assert.Single(sheet.Pictures);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                server.Join(5000);
+                listener.Stop();
+            }
+            Assert.Equal("GET http://www.productsite.example/images/logo.png HTTP/1.1", request);
+        }
+    }
+}
