@@ -2,7 +2,11 @@ using System.IO;
 using System.Linq;
 using ClosedXML.Excel;
 using NPOI.SS.UserModel;
+using ComponentPro.Licensing.Excel;
 using Xunit;
+
+// The licence test changes the manager's state, which every other test needs accepted.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ComponentPro.Excel.Tests
 {
@@ -109,6 +113,22 @@ namespace ComponentPro.Excel.Tests
                 int row = Enumerable.Range(3, 5).Single(r => sheet.Cell(r, 3).GetDouble() == 10249);
                 Assert.Equal(new System.DateTime(1996, 7, 10), sheet.Cell(row, 2).GetDateTime());
                 Assert.Equal(1863.4, sheet.Cell(row, 4).GetDouble(), 6);
+            }
+        }
+    
+        [Fact]
+        public void WorkbooksAreRefusedWithoutAValidLicenceKey()
+        {
+            try
+            {
+                ExcelTestSupport.SetLicence(null, -1);
+                Assert.Throws<UltimateLicenseException>(() => new WorkbookManager());
+                LicenseManager.SetLicenseKey("not a key");
+                Assert.Throws<UltimateLicenseException>(() => new WorkbookManager());
+            }
+            finally
+            {
+                ExcelTestSupport.Accept();
             }
         }
     }
