@@ -57,7 +57,7 @@ namespace ComponentPro.Excel
             Range = range;
         }
 
-        public IRange Range { get; private set; }
+        internal IRange Range { get; private set; }
         public HyperLinkType Type { get; set; }
         public string Address { get; set; }
         public string ScreenTip { get; set; }
@@ -79,10 +79,9 @@ namespace ComponentPro.Excel
         }
     }
 
-    public class HyperLinkCollection : IEnumerable<HyperLink>
+    public class HyperLinkCollection
     {
         private readonly Worksheet _sheet;
-        private readonly List<HyperLink> _items = new List<HyperLink>();
 
         internal HyperLinkCollection(Worksheet sheet)
         {
@@ -92,14 +91,9 @@ namespace ComponentPro.Excel
         public HyperLink Add(IRange range)
         {
             var link = new HyperLink(range);
-            _items.Add(link);
             _sheet.AtSave(link.Write);
             return link;
         }
-
-        public int Count { get { return _items.Count; } }
-        public IEnumerator<HyperLink> GetEnumerator() { return _items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     /// <summary>A picture on the sheet; Left and Top are in pixels from the sheet's corner.</summary>
@@ -108,15 +102,13 @@ namespace ComponentPro.Excel
         private readonly byte[] _png;
         private readonly int _width, _height;
 
-        internal BitmapShape(Image image, string name)
+        internal BitmapShape(Image image)
         {
             _png = Anchors.Png(image);
             _width = image.Width;
             _height = image.Height;
-            Name = name;
         }
 
-        public string Name { get; set; }
         public int Left { get; set; }
         public int Top { get; set; }
 
@@ -157,7 +149,7 @@ namespace ComponentPro.Excel
         /// <summary>The picture is stored as PNG whatever the format asked.</summary>
         public BitmapShape AddPicture(Image image, string name, ExcelImageFormat format)
         {
-            var shape = new BitmapShape(image, name);
+            var shape = new BitmapShape(image);
             _sheet.AtSave(shape.Write);
             return shape;
         }
@@ -175,11 +167,6 @@ namespace ComponentPro.Excel
             _data = data;
             _icon = icon;
         }
-
-        public string FileName { get { return _fileName; } }
-
-        /// <summary>The embedded file's content.</summary>
-        public byte[] Data { get { return _data; } }
 
         public IRange Location { get; set; }
 
@@ -375,24 +362,16 @@ namespace ComponentPro.Excel
         public bool Display3DShading { get; set; }
     }
 
-    public class RadioButtonCollection : IEnumerable<RadioButtonShape>
+    public class RadioButtonCollection
     {
-        private readonly List<RadioButtonShape> _items = new List<RadioButtonShape>();
-
         internal RadioButtonCollection(Worksheet sheet)
         {
         }
 
         public RadioButtonShape AddRadioButton(int row, int column, int height, int width)
         {
-            var shape = new RadioButtonShape();
-            _items.Add(shape);
-            return shape;
+            return new RadioButtonShape();
         }
-
-        public int Count { get { return _items.Count; } }
-        public IEnumerator<RadioButtonShape> GetEnumerator() { return _items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class AutoFilter

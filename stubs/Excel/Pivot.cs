@@ -28,17 +28,10 @@ namespace ComponentPro.Excel
 
     public class PivotCacheCollection
     {
-        private readonly List<PivotCache> _items = new List<PivotCache>();
-
         public PivotCache Add(IRange source)
         {
-            var cache = new PivotCache((Range)source);
-            _items.Add(cache);
-            return cache;
+            return new PivotCache((Range)source);
         }
-
-        public int Count { get { return _items.Count; } }
-        public PivotCache this[int index] { get { return _items[index]; } }
     }
 
     public class PivotField
@@ -54,8 +47,8 @@ namespace ComponentPro.Excel
         }
 
         /// <summary>The field's column in the source, from 0.</summary>
-        public int Index { get; private set; }
-        public string Name { get; private set; }
+        internal int Index { get; private set; }
+        internal string Name { get; private set; }
 
         /// <summary>A field put on the row axis groups inside the row fields put there before it.</summary>
         public PivotAxisTypes Axis
@@ -79,9 +72,9 @@ namespace ComponentPro.Excel
             Subtotal = subtotal;
         }
 
-        public PivotField Field { get; private set; }
-        public string Name { get; private set; }
-        public PivotSubtotalTypes Subtotal { get; private set; }
+        internal PivotField Field { get; private set; }
+        internal string Name { get; private set; }
+        internal PivotSubtotalTypes Subtotal { get; private set; }
     }
 
     public class PivotDataFieldCollection
@@ -95,8 +88,8 @@ namespace ComponentPro.Excel
             return dataField;
         }
 
-        public int Count { get { return _items.Count; } }
-        public PivotDataField this[int index] { get { return _items[index]; } }
+        internal int Count { get { return _items.Count; } }
+        internal PivotDataField this[int index] { get { return _items[index]; } }
     }
 
     public class PivotTable
@@ -119,7 +112,7 @@ namespace ComponentPro.Excel
             DataFields = new PivotDataFieldCollection();
         }
 
-        public string Name { get; set; }
+        internal string Name { get; private set; }
         internal Range Location { get; set; }
         internal PivotCache Cache { get; private set; }
         internal Worksheet Worksheet { get { return _sheet; } }
@@ -157,7 +150,7 @@ namespace ComponentPro.Excel
         }
     }
 
-    public class PivotTableCollection : IEnumerable<PivotTable>
+    public class PivotTableCollection
     {
         private readonly Worksheet _sheet;
         private readonly List<PivotTable> _items = new List<PivotTable>();
@@ -198,11 +191,6 @@ namespace ComponentPro.Excel
                 ? new Range(range.Worksheet, range.FirstRow, range.FirstColumn + count, range.LastRow, range.LastColumn + count)
                 : range;
         }
-
-        public int Count { get { return _items.Count; } }
-        public PivotTable this[int index] { get { return _items[index]; } }
-        public IEnumerator<PivotTable> GetEnumerator() { return _items.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public interface IChart
@@ -231,9 +219,6 @@ namespace ComponentPro.Excel
             _book.Finishers.Add(chart.Write);
             return chart;
         }
-
-        public int Count { get { return _items.Count; } }
-        public Charts.Chart this[int index] { get { return _items[index]; } }
     }
 }
 

@@ -502,7 +502,7 @@ namespace ComponentPro.Excel
 
     /// <summary>
     /// A two-colour gradient fill. NPOI writes no gradient fills: the cell is filled with the first colour (the
-    /// plainest part of the gradient); the shading style and the second colour are kept here only.
+    /// plainest part of the gradient); the shading style and the second colour are not written.
     /// </summary>
     public class Gradient
     {
@@ -513,13 +513,8 @@ namespace ComponentPro.Excel
             _range = range;
         }
 
-        public ShapeGradientShadingStyle ShadingStyle { get; private set; }
-        public GradientShadingVariants Variant { get; private set; }
-
         public void TwoColorGradient(ShapeGradientShadingStyle style, GradientShadingVariants variant)
         {
-            ShadingStyle = style;
-            Variant = variant;
         }
 
         private ExcelStandardColor _fore;

@@ -4,7 +4,6 @@
 // SaveAs plays the steps again on a fresh NPOI workbook of the format asked (.xls: HSSF, .xlsx: XSSF), then writes
 // the objects placed on the sheets (pivot tables, charts, pictures, links, controls, properties).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using ComponentPro.Licensing.Excel;
@@ -27,7 +26,7 @@ namespace ComponentPro.Excel
         public WorkbookCollection Workbooks { get { return _workbooks; } }
     }
 
-    public class WorkbookCollection : IEnumerable<Workbook>
+    public class WorkbookCollection
     {
         private readonly List<Workbook> _items = new List<Workbook>();
 
@@ -56,10 +55,6 @@ namespace ComponentPro.Excel
         {
             return Open(fileName);
         }
-
-        public int Count { get { return _items.Count; } }
-        public IEnumerator<Workbook> GetEnumerator() { return _items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class Workbook
@@ -206,7 +201,7 @@ namespace ComponentPro.Excel
         }
     }
 
-    public class WorksheetCollection : IEnumerable<Worksheet>
+    public class WorksheetCollection
     {
         private readonly Workbook _book;
 
@@ -216,8 +211,6 @@ namespace ComponentPro.Excel
         }
 
         public Worksheet this[int index] { get { return _book.Wrap(_book.Live.GetSheetAt(index)); } }
-
-        public Worksheet this[string name] { get { return _book.Wrap(_book.Live.GetSheet(name)); } }
 
         public int Count { get { return _book.Live.NumberOfSheets; } }
 
@@ -232,13 +225,6 @@ namespace ComponentPro.Excel
             _book.Do(wb => wb.CloneSheet(index));
             return this[Count - 1];
         }
-
-        public IEnumerator<Worksheet> GetEnumerator()
-        {
-            for (int i = 0; i < Count; i++) yield return this[i];
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class StyleCollection
@@ -253,7 +239,7 @@ namespace ComponentPro.Excel
             return style;
         }
 
-        public IStyle this[string name] { get { return _styles[name]; } }
+        internal IStyle this[string name] { get { return _styles[name]; } }
     }
 
     public class DocumentProperty
@@ -264,11 +250,11 @@ namespace ComponentPro.Excel
             Value = value;
         }
 
-        public string Name { get; private set; }
-        public object Value { get; set; }
+        internal string Name { get; private set; }
+        internal object Value { get; set; }
     }
 
-    public class CustomDocumentPropertyCollection : IEnumerable<DocumentProperty>
+    public class CustomDocumentPropertyCollection
     {
         private readonly List<DocumentProperty> _items = new List<DocumentProperty>();
 
@@ -276,8 +262,6 @@ namespace ComponentPro.Excel
         {
             _items.Add(property);
         }
-
-        public int Count { get { return _items.Count; } }
 
         internal void Write(IWorkbook wb)
         {
@@ -294,9 +278,6 @@ namespace ComponentPro.Excel
             foreach (var p in _items) custom.Put(p.Name, Convert.ToString(p.Value));
             hssf.DocumentSummaryInformation.CustomProperties = custom;
         }
-
-        public IEnumerator<DocumentProperty> GetEnumerator() { return _items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }
 

@@ -2,7 +2,6 @@
 // cell access, rows and columns, import and export of data, find and replace, page setup and the collections of
 // objects the samples place on it. Cells, rows and settings are handed to NPOI's sheet (see Workbook.cs).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
