@@ -434,9 +434,49 @@ namespace ComponentPro.Excel
         public string CenterFooter { get { return _centerFooter; } set { _centerFooter = value; Do(s => s.Footer.Center = value); } }
         public string RightFooter { get { return _rightFooter; } set { _rightFooter = value; Do(s => s.Footer.Right = value); } }
 
-        /// <summary>The picture the right header's &amp;G shows. It is kept here but not written: NPOI writes no
-        /// header pictures, so the header holds the code alone.</summary>
-        public System.Drawing.Image RightHeaderImage { get; set; }
+        private System.Drawing.Image _rightHeaderImage;
+
+        /// <summary>The picture the right header's &amp;G shows. NPOI writes no header pictures: a .xlsx gets it as
+        /// the format keeps it (a VML drawing of the header's pictures, shape "RH", that the sheet names as
+        /// legacyDrawingHF); a .xls keeps the code alone.</summary>
+        public System.Drawing.Image RightHeaderImage
+        {
+            get { return _rightHeaderImage; }
+            set
+            {
+                if (_rightHeaderImage == null) _sheet.AtSave(WriteHeaderPictures);
+                _rightHeaderImage = value;
+            }
+        }
+
+        private void WriteHeaderPictures(ISheet sheet)
+        {
+            var xssf = sheet as NPOI.XSSF.UserModel.XSSFSheet;
+            if (xssf == null || _rightHeaderImage == null) return;
+            const string relations = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/";
+            NPOI.OpenXml4Net.OPC.PackagePart sheetPart = xssf.GetPackagePart();
+            NPOI.OpenXml4Net.OPC.OPCPackage package = sheetPart.Package;
+            int number = 1;
+            while (package.ContainPart(NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/drawings/vmlDrawingHF" + number + ".vml"))) number++;
+            var imageName = NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/media/headerImage" + number + ".png");
+            byte[] png = ComponentPro.Excel.Drawing.Anchors.Png(_rightHeaderImage);
+            using (var stream = package.CreatePart(imageName, "image/png").GetOutputStream()) stream.Write(png, 0, png.Length);
+            var vmlName = NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/drawings/vmlDrawingHF" + number + ".vml");
+            var vml = package.CreatePart(vmlName, "application/vnd.openxmlformats-officedocument.vmlDrawing");
+            string image = vml.AddRelationship(imageName, NPOI.OpenXml4Net.OPC.TargetMode.Internal, relations + "image").Id;
+            string text = string.Format(CultureInfo.InvariantCulture,
+                "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\">" +
+                "<o:shapelayout v:ext=\"edit\"><o:idmap v:ext=\"edit\" data=\"{0}\"/></o:shapelayout>" +
+                "<v:shapetype id=\"_x0000_t75\" coordsize=\"21600,21600\" o:spt=\"75\" o:preferrelative=\"t\" path=\"m@4@5l@4@11@9@11@9@5xe\" filled=\"f\" stroked=\"f\">" +
+                "<v:stroke joinstyle=\"miter\"/><v:path o:extrusionok=\"f\" gradientshapeok=\"t\" o:connecttype=\"rect\"/><o:lock v:ext=\"edit\" aspectratio=\"t\"/></v:shapetype>" +
+                "<v:shape id=\"RH\" o:spid=\"_x0000_s{1}\" type=\"#_x0000_t75\" style=\"position:absolute;margin-left:0;margin-top:0;width:{2}pt;height:{3}pt;z-index:1\">" +
+                "<v:imagedata o:relid=\"{4}\" o:title=\"RightHeaderImage\"/><o:lock v:ext=\"edit\" rotation=\"t\"/></v:shape></xml>",
+                100 + number, 1024 * (100 + number) + 1, _rightHeaderImage.Width * 0.75, _rightHeaderImage.Height * 0.75, image);
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
+            using (var stream = vml.GetOutputStream()) stream.Write(bytes, 0, bytes.Length);
+            string drawing = sheetPart.AddRelationship(vmlName, NPOI.OpenXml4Net.OPC.TargetMode.Internal, relations + "vmlDrawing").Id;
+            xssf.GetCTWorksheet().legacyDrawingHF = new NPOI.OpenXmlFormats.Spreadsheet.CT_LegacyDrawing { id = drawing };
+        }
 
         /// <summary>Margins in inches.</summary>
         public double LeftMargin { get { return _left; } set { _left = value; Do(s => s.SetMargin(MarginType.LeftMargin, value)); } }

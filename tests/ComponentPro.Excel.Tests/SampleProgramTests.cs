@@ -49,6 +49,10 @@ namespace ComponentPro.Excel.Tests
                 Assert.Equal(new[] { "Qtr3", "BMW" }, table.RowLabels.Select(f => f.SourceName).ToArray());
                 Assert.Equal("Sum of Sales", table.Values.Single().CustomName);
             }
+            // The right header's picture is the logo, in the header pictures' drawing the sheet names.
+            Assert.Contains("<legacyDrawingHF r:id=", ExcelTestSupport.Part(xlsx, "xl/worksheets/sheet1.xml"));
+            Assert.Contains("<v:shape id=\"RH\"", ExcelTestSupport.Part(xlsx, "xl/drawings/vmlDrawingHF1.vml"));
+            Assert.Contains("Target=\"../media/headerImage1.png\"", ExcelTestSupport.Part(xlsx, "xl/drawings/_rels/vmlDrawingHF1.vml.rels"));
             // Its report (moved with the rows to F17) sums the sales by quarter, then brand.
             ISheet report = ExcelTestSupport.ReadXlsx(xlsx).GetSheetAt(0);
             Assert.Equal("Row Labels", report.GetRow(16).GetCell(5).StringCellValue);
