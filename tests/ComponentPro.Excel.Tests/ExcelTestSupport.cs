@@ -126,18 +126,49 @@ namespace ComponentPro.Excel.Tests
             return page => ((System.Windows.Forms.RadioButton)Field(page, radioButton)).Checked = true;
         }
 
-        /// <summary>Runs the code on a single-threaded UI thread (the pages are WinForms controls).</summary>
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Work = new System.Collections.Concurrent.BlockingCollection<Action>();
+        private static Thread _uiThread;
+        private static System.Diagnostics.Process _xvfb;
+
+        /// <summary>
+        /// Runs the code on the tests' one single-threaded UI thread (the pages are WinForms controls, and Mono's
+        /// WinForms keeps to the first UI thread of a process), under an X display: an Xvfb of its own when DISPLAY
+        /// is not set.
+        /// </summary>
         public static void OnUiThread(Action action)
         {
-            Exception error = null;
-            var thread = new Thread(() =>
+            lock (Work)
             {
-                try { action(); }
-                catch (Exception e) { error = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                if (_uiThread == null)
+                {
+                    if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+                    {
+                        int display = 190 + new Random().Next(100);
+                        _xvfb = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", ":" + display + " -nolisten tcp") { UseShellExecute = false });
+                        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _xvfb.Kill(); } catch (InvalidOperationException) { } };
+                        Thread.Sleep(1500);
+                        Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
+                    }
+                    _uiThread = new Thread(() =>
+                    {
+                        foreach (Action work in Work.GetConsumingEnumerable()) work();
+                    });
+                    _uiThread.SetApartmentState(ApartmentState.STA);
+                    _uiThread.IsBackground = true;
+                    _uiThread.Start();
+                }
+            }
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                Assert.True(done.Wait(120000), "the UI thread did not finish in time");
+            }
             if (error != null) throw new Exception(error.Message, error);
         }
     }
