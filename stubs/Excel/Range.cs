@@ -501,12 +501,17 @@ namespace ComponentPro.Excel
     }
 
     /// <summary>
-    /// A two-colour gradient fill. NPOI writes no gradient fills: the cell is filled with the first colour (the
-    /// plainest part of the gradient); the shading style and the second colour are not written.
+    /// A two-colour gradient fill, from the first colour to the second. A .xlsx gets it as the format keeps it (NPOI
+    /// has no member for it: the fill is added to the styles itself); a .xls, whose format has no gradient fills,
+    /// gets a solid fill of the first colour.
     /// </summary>
     public class Gradient
     {
         private readonly Range _range;
+        private ShapeGradientShadingStyle _style;
+        private GradientShadingVariants _variant;
+        private ExcelStandardColor? _fore;
+        private Color _back = Color.White;
 
         internal Gradient(Range range)
         {
@@ -515,16 +520,71 @@ namespace ComponentPro.Excel
 
         public void TwoColorGradient(ShapeGradientShadingStyle style, GradientShadingVariants variant)
         {
+            _style = style;
+            _variant = variant;
+            Apply();
         }
-
-        private ExcelStandardColor _fore;
 
         public ExcelStandardColor ForeColorIndex
         {
-            get { return _fore; }
-            set { _fore = value; if (_range != null) CellStyle.SetColor(_range, value); }
+            get { return _fore ?? ExcelStandardColor.White; }
+            set { _fore = value; Apply(); }
         }
 
-        public Color BackColor { get; set; }
+        public Color BackColor
+        {
+            get { return _back; }
+            set { _back = value; Apply(); }
+        }
+
+        private void Apply()
+        {
+            // The fill is written once its first colour is given.
+            if (_range == null || !_fore.HasValue) return;
+            ShapeGradientShadingStyle style = _style;
+            GradientShadingVariants variant = _variant;
+            short fore = (short)_fore.Value;
+            Color back = _back;
+            _range.ChangeStyle((wb, cellStyle) =>
+            {
+                var xssf = wb as XSSFWorkbook;
+                if (xssf == null)
+                {
+                    cellStyle.FillForegroundColor = fore;
+                    cellStyle.FillPattern = FillPattern.SolidForeground;
+                    return;
+                }
+                var fill = new NPOI.OpenXmlFormats.Spreadsheet.CT_Fill();
+                var gradient = fill.AddNewGradientFill();
+                int v = (int)variant;
+                switch (style)
+                {
+                    case ShapeGradientShadingStyle.Horizontal: gradient.degree = 90; break;
+                    case ShapeGradientShadingStyle.DiagonalUp: gradient.degree = 45; break;
+                    case ShapeGradientShadingStyle.DiagonalDown: gradient.degree = 135; break;
+                    case ShapeGradientShadingStyle.FromCorner:
+                        // From the top left (variant 1), top right, bottom left or bottom right corner.
+                        gradient.type = NPOI.OpenXmlFormats.Spreadsheet.ST_GradientType.path;
+                        gradient.left = gradient.right = v % 2;
+                        gradient.top = gradient.bottom = v / 2;
+                        break;
+                    case ShapeGradientShadingStyle.FromCenter:
+                        gradient.type = NPOI.OpenXmlFormats.Spreadsheet.ST_GradientType.path;
+                        gradient.left = gradient.right = gradient.top = gradient.bottom = 0.5;
+                        break;
+                }
+                byte[] first = NPOI.HSSF.Util.HSSFColor.GetIndexHash()[fore].GetTriplet();
+                var start = gradient.AddNewStop();
+                start.position = 0;
+                start.AddNewColor().SetRgb(new byte[] { 255, first[0], first[1], first[2] });
+                var end = gradient.AddNewStop();
+                end.position = 1;
+                end.AddNewColor().SetRgb(new byte[] { 255, back.R, back.G, back.B });
+                int id = xssf.GetStylesSource().PutFill(new NPOI.XSSF.UserModel.Extensions.XSSFCellFill(fill));
+                var xf = ((XSSFCellStyle)cellStyle).GetCoreXf();
+                xf.fillId = (uint)id;
+                xf.applyFill = true;
+            });
+        }
     }
 }

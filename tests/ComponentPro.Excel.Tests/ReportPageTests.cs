@@ -22,11 +22,14 @@ namespace ComponentPro.Excel.Tests
         }
 
         [Fact]
-        public void GradientFillFillsTheCellWithItsFirstColour()
+        public void GradientFillFillsTheCellFromRedToBlue()
         {
-            ICell cell = ReadXlsx(Generate<Gradient_Fill>(2007).OutputFile + ".xlsx").GetSheetAt(0).GetRow(0).GetCell(0);
-            Assert.Equal(FillPattern.SolidForeground, cell.CellStyle.FillPattern);
-            Assert.Equal(IndexedColors.Red.Index, cell.CellStyle.FillForegroundColor);
+            string file = Generate<Gradient_Fill>(2007).OutputFile + ".xlsx";
+            ICell cell = ReadXlsx(file).GetSheetAt(0).GetRow(0).GetCell(0);
+            var fill = ((XSSFCellStyle)cell.CellStyle).GetCoreXf().fillId;
+            Assert.NotNull(((XSSFWorkbook)cell.Sheet.Workbook).GetStylesSource().GetFillAt((int)fill).GetCTFill().gradientFill);
+            string styles = Part(file, "xl/styles.xml");
+            Assert.Matches("<gradientFill type=\"path\"[^>]*><stop position=\"0\"><color rgb=\"FFFF0000\"/></stop><stop position=\"1\"><color rgb=\"FF0000FF\"/>", styles);
             Assert.Equal(45, cell.CellStyle.Rotation);
             Assert.True(cell.CellStyle.GetFont(cell.Sheet.Workbook).IsBold);
         }
