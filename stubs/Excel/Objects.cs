@@ -1,8 +1,6 @@
 // Stand-in for the objects a sheet of the ComponentPro.Excel library holds (in no part): hyperlinks, pictures, OLE
 // objects, text boxes and form controls, the autofilter and page breaks, as the samples call them. They are written
-// with NPOI when the workbook is saved. NPOI writes no form controls: a check box's state goes to its linked cell, a
-// combo box becomes a drop-down list (data validation) on its linked cell over its fill range, and a radio button is
-// kept here only.
+// with NPOI when the workbook is saved (form controls by the stand-in itself, see FormControlShape).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -288,13 +286,56 @@ namespace ComponentPro.Excel
         }
     }
 
-    public class CheckBoxShape
+    /// <summary>
+    /// A form control (check box, combo box, radio button) at (row, column), its size in pixels. A .xlsx gets the
+    /// controls as the format keeps them: shapes of the sheet's VML drawing (legacyDrawing) with their client data
+    /// (linked cell, list range, state), written by <see cref="FormControls"/>, as NPOI writes none. A .xls, and a
+    /// .xlsx sheet that already has a VML drawing (its comments'), get the plainest part: a check box's state in its
+    /// linked cell, a combo box as a drop-down list (data validation) over its fill range on its linked cell.
+    /// </summary>
+    public abstract class FormControlShape
+    {
+        internal int Row, Column, Height, Width;
+
+        public IRange LinkedCell { get; set; }
+        public bool Display3DShading { get; set; }
+
+        internal abstract string ObjectType { get; }
+        internal abstract string Caption { get; }
+
+        /// <summary>The control's own client data, after its anchor.</summary>
+        internal abstract string ClientData(bool first);
+
+        internal virtual void WritePlain(ISheet sheet)
+        {
+        }
+
+        internal static string Absolute(IRange range)
+        {
+            var r = (Range)range;
+            string first = new CellReference(r.FirstRow - 1, r.FirstColumn - 1, true, true).FormatAsString();
+            return r.LastRow == r.FirstRow && r.LastColumn == r.FirstColumn ? first
+                : first + ":" + new CellReference(r.LastRow - 1, r.LastColumn - 1, true, true).FormatAsString();
+        }
+
+        internal string Link { get { return LinkedCell == null ? string.Empty : "<x:FmlaLink>" + Absolute(LinkedCell) + "</x:FmlaLink>"; } }
+        internal string Shading { get { return Display3DShading ? string.Empty : "<x:NoThreeD/>"; } }
+    }
+
+    public class CheckBoxShape : FormControlShape
     {
         public string Text { get; set; }
-        public IRange LinkedCell { get; set; }
         public CheckBoxState CheckState { get; set; }
 
-        internal void Write(ISheet sheet)
+        internal override string ObjectType { get { return "Checkbox"; } }
+        internal override string Caption { get { return Text; } }
+
+        internal override string ClientData(bool first)
+        {
+            return Link + (CheckState == CheckBoxState.Unchecked ? string.Empty : "<x:Checked>" + (int)CheckState + "</x:Checked>") + Shading;
+        }
+
+        internal override void WritePlain(ISheet sheet)
         {
             if (LinkedCell == null || CheckState == CheckBoxState.Mixed) return;
             var cell = (Range)LinkedCell;
@@ -302,31 +343,21 @@ namespace ComponentPro.Excel
         }
     }
 
-    public class CheckBoxCollection
+    public class ComboBoxShape : FormControlShape
     {
-        private readonly Worksheet _sheet;
-
-        internal CheckBoxCollection(Worksheet sheet)
-        {
-            _sheet = sheet;
-        }
-
-        public CheckBoxShape AddCheckBox(int row, int column, int height, int width)
-        {
-            var shape = new CheckBoxShape();
-            _sheet.AtSave(shape.Write);
-            return shape;
-        }
-    }
-
-    public class ComboBoxShape
-    {
-        public IRange LinkedCell { get; set; }
         public IRange ListFillRange { get; set; }
         public int DropDownLines { get; set; }
-        public bool Display3DShading { get; set; }
 
-        internal void Write(ISheet sheet)
+        internal override string ObjectType { get { return "Drop"; } }
+        internal override string Caption { get { return null; } }
+
+        internal override string ClientData(bool first)
+        {
+            return Link + (ListFillRange == null ? string.Empty : "<x:FmlaRange>" + Absolute(ListFillRange) + "</x:FmlaRange>")
+                + "<x:DropStyle>Combo</x:DropStyle>" + (DropDownLines > 0 ? "<x:DropLines>" + DropDownLines + "</x:DropLines>" : string.Empty) + Shading;
+        }
+
+        internal override void WritePlain(ISheet sheet)
         {
             if (LinkedCell == null || ListFillRange == null) return;
             var cell = (Range)LinkedCell;
@@ -338,39 +369,136 @@ namespace ComponentPro.Excel
         }
     }
 
-    public class ComboBoxCollection
+    public class RadioButtonShape : FormControlShape
+    {
+        public string Text { get; set; }
+
+        internal override string ObjectType { get { return "Radio"; } }
+        internal override string Caption { get { return Text; } }
+
+        /// <summary>The first radio button of a sheet starts the group the others join.</summary>
+        internal override string ClientData(bool first)
+        {
+            return Link + (first ? "<x:FirstButton/>" : string.Empty) + Shading;
+        }
+    }
+
+    /// <summary>The form controls of a sheet, written when the workbook is saved.</summary>
+    internal class FormControls
     {
         private readonly Worksheet _sheet;
+        private readonly List<FormControlShape> _shapes = new List<FormControlShape>();
 
-        internal ComboBoxCollection(Worksheet sheet)
+        internal FormControls(Worksheet sheet)
         {
             _sheet = sheet;
         }
 
-        public ComboBoxShape AddComboBox(int row, int column, int height, int width)
+        internal T Add<T>(T shape, int row, int column, int height, int width) where T : FormControlShape
         {
-            var shape = new ComboBoxShape();
-            _sheet.AtSave(shape.Write);
+            shape.Row = row;
+            shape.Column = column;
+            shape.Height = height;
+            shape.Width = width;
+            if (_shapes.Count == 0) _sheet.AtSave(Write);
+            _shapes.Add(shape);
             return shape;
+        }
+
+        private void Write(ISheet sheet)
+        {
+            var xssf = sheet as XSSFSheet;
+            if (xssf == null || xssf.GetCTWorksheet().legacyDrawing != null)
+            {
+                foreach (FormControlShape shape in _shapes) shape.WritePlain(sheet);
+                return;
+            }
+            var text = new System.Text.StringBuilder();
+            text.Append("<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\">");
+            text.Append("<o:shapelayout v:ext=\"edit\"><o:idmap v:ext=\"edit\" data=\"1\"/></o:shapelayout>");
+            text.Append("<v:shapetype id=\"_x0000_t201\" coordsize=\"21600,21600\" o:spt=\"201\" path=\"m,l,21600r21600,l21600,xe\">");
+            text.Append("<v:stroke joinstyle=\"miter\"/><v:path shadowok=\"f\" o:extrusionok=\"f\" strokeok=\"f\" fillok=\"f\" o:connecttype=\"rect\"/><o:lock v:ext=\"edit\" shapetype=\"t\"/></v:shapetype>");
+            bool firstRadio = true;
+            for (int i = 0; i < _shapes.Count; i++)
+            {
+                FormControlShape shape = _shapes[i];
+                IClientAnchor anchor = Anchors.At(sheet, shape.Row, shape.Column, shape.Height, shape.Width);
+                text.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
+                    "<v:shape id=\"_x0000_s{0}\" type=\"#_x0000_t201\" style=\"position:absolute;margin-left:{1}pt;margin-top:{2}pt;width:{3}pt;height:{4}pt;z-index:{5}\" filled=\"f\" stroked=\"f\" o:insetmode=\"auto\">",
+                    1025 + i, anchor.Col1 * 48, anchor.Row1 * 15, shape.Width * 0.75, shape.Height * 0.75, i + 1);
+                if (shape.Caption != null)
+                {
+                    text.Append("<v:textbox style=\"mso-direction-alt:auto\" o:singleclick=\"f\"><div style=\"text-align:left\"><font face=\"Tahoma\" size=\"160\" color=\"auto\">")
+                        .Append(System.Security.SecurityElement.Escape(shape.Caption)).Append("</font></div></v:textbox>");
+                }
+                text.AppendFormat("<x:ClientData ObjectType=\"{0}\"><x:MoveWithCells/><x:SizeWithCells/><x:Anchor>{1}, 0, {2}, 0, {3}, 0, {4}, 0</x:Anchor><x:AutoFill>False</x:AutoFill>",
+                    shape.ObjectType, anchor.Col1, anchor.Row1, anchor.Col2, anchor.Row2);
+                text.Append(shape.ClientData(shape is RadioButtonShape && firstRadio)).Append("</x:ClientData></v:shape>");
+                if (shape is RadioButtonShape) firstRadio = false;
+            }
+            text.Append("</xml>");
+            NPOI.OpenXml4Net.OPC.PackagePart sheetPart = xssf.GetPackagePart();
+            int number = 1;
+            while (sheetPart.Package.ContainPart(NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/drawings/vmlDrawingControls" + number + ".vml"))) number++;
+            var name = NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/drawings/vmlDrawingControls" + number + ".vml");
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text.ToString());
+            using (var stream = sheetPart.Package.CreatePart(name, "application/vnd.openxmlformats-officedocument.vmlDrawing").GetOutputStream())
+            {
+                stream.Write(bytes, 0, bytes.Length);
+            }
+            string id = sheetPart.AddRelationship(name, NPOI.OpenXml4Net.OPC.TargetMode.Internal,
+                "http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing").Id;
+            xssf.GetCTWorksheet().legacyDrawing = new NPOI.OpenXmlFormats.Spreadsheet.CT_LegacyDrawing { id = id };
+            foreach (FormControlShape shape in _shapes)
+            {
+                // The linked cell shows the check box's state, as the control would set it.
+                if (shape is CheckBoxShape) shape.WritePlain(sheet);
+            }
         }
     }
 
-    public class RadioButtonShape
+    public class CheckBoxCollection
     {
-        public string Text { get; set; }
-        public IRange LinkedCell { get; set; }
-        public bool Display3DShading { get; set; }
+        private readonly FormControls _controls;
+
+        internal CheckBoxCollection(FormControls controls)
+        {
+            _controls = controls;
+        }
+
+        public CheckBoxShape AddCheckBox(int row, int column, int height, int width)
+        {
+            return _controls.Add(new CheckBoxShape(), row, column, height, width);
+        }
+    }
+
+    public class ComboBoxCollection
+    {
+        private readonly FormControls _controls;
+
+        internal ComboBoxCollection(FormControls controls)
+        {
+            _controls = controls;
+        }
+
+        public ComboBoxShape AddComboBox(int row, int column, int height, int width)
+        {
+            return _controls.Add(new ComboBoxShape(), row, column, height, width);
+        }
     }
 
     public class RadioButtonCollection
     {
-        internal RadioButtonCollection(Worksheet sheet)
+        private readonly FormControls _controls;
+
+        internal RadioButtonCollection(FormControls controls)
         {
+            _controls = controls;
         }
 
         public RadioButtonShape AddRadioButton(int row, int column, int height, int width)
         {
-            return new RadioButtonShape();
+            return _controls.Add(new RadioButtonShape(), row, column, height, width);
         }
     }
 

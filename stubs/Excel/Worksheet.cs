@@ -30,9 +30,10 @@ namespace ComponentPro.Excel
             _sheet = sheet;
             _pageSetup = new PageSetup(this);
             PivotTables = new PivotTableCollection(this);
-            CheckBoxes = new CheckBoxCollection(this);
-            ComboBoxes = new ComboBoxCollection(this);
-            RadioButtons = new RadioButtonCollection(this);
+            var controls = new FormControls(this);
+            CheckBoxes = new CheckBoxCollection(controls);
+            ComboBoxes = new ComboBoxCollection(controls);
+            RadioButtons = new RadioButtonCollection(controls);
             TextBoxes = new TextBoxCollection(this);
             HyperLinks = new HyperLinkCollection(this);
             Pictures = new PictureCollection(this);

@@ -37,29 +37,44 @@ namespace ComponentPro.Excel.Tests
             return ReadXlsx(file).GetSheetAt(0).GetCellComment(new NPOI.SS.Util.CellAddress(cell)).String.String;
         }
 
-        [Fact]
-        public void CheckboxSetsItsLinkedCell()
+        /// <summary>The form controls of a .xlsx sheet: its VML drawing's text.</summary>
+        private static string Controls(string file)
         {
-            IXLWorksheet sheet = First(Generate<Adding_Checkbox>(2007).OutputFile + ".xlsx");
-            Assert.True(sheet.Cell("C2").GetBoolean());
+            Assert.Contains("<legacyDrawing r:id=", Part(file, "xl/worksheets/sheet1.xml"));
+            return Part(file, "xl/drawings/vmlDrawingControls1.vml");
         }
 
         [Fact]
-        public void ComboboxBecomesADropDownOverItsFillRange()
+        public void CheckboxIsLinkedToItsCellAndChecked()
         {
-            IXLWorksheet sheet = First(Generate<Adding_ComboBox>(2010).OutputFile + ".xlsx");
-            IXLDataValidation list = sheet.DataValidations.Single();
-            Assert.StartsWith("A1", list.Ranges.Single().RangeAddress.ToString());
-            Assert.Contains("A2:A8", list.Value.Replace("$", ""));
-            Assert.Equal("Cisco", sheet.Cell("A8").GetString());
-            Assert.True(sheet.Cell("B2").Style.Font.Bold);
+            string file = Generate<Adding_Checkbox>(2007).OutputFile + ".xlsx";
+            string vml = Controls(file);
+            Assert.Contains("<x:ClientData ObjectType=\"Checkbox\">", vml);
+            Assert.Contains("<x:FmlaLink>$C$2</x:FmlaLink><x:Checked>1</x:Checked>", vml);
+            Assert.Contains(">Click Here</font>", vml);
+            Assert.True(First(file).Cell("C2").GetBoolean());
+            // The binary format gets the plainest part: the state in the linked cell.
+            Assert.True(ReadXls(Generate<Adding_Checkbox>(97).OutputFile + ".xls").GetSheetAt(0).GetRow(1).GetCell(2).BooleanCellValue);
         }
 
         [Fact]
-        public void RadioButtonPageWritesItsLabel()
+        public void ComboboxListsItsFillRange()
         {
-            IXLWorksheet sheet = First(Generate<Adding_RadioButton>(2007).OutputFile + ".xlsx");
-            Assert.Equal("Sex:", sheet.Cell("B2").GetString());
+            string file = Generate<Adding_ComboBox>(2010).OutputFile + ".xlsx";
+            string vml = Controls(file);
+            Assert.Contains("<x:ClientData ObjectType=\"Drop\">", vml);
+            Assert.Contains("<x:FmlaLink>$A$1</x:FmlaLink><x:FmlaRange>$A$2:$A$8</x:FmlaRange><x:DropStyle>Combo</x:DropStyle><x:DropLines>5</x:DropLines>", vml);
+            Assert.Equal("Cisco", First(file).Cell("A8").GetString());
+            Assert.True(First(file).Cell("B2").Style.Font.Bold);
+        }
+
+        [Fact]
+        public void RadioButtonsShareTheirLinkedCell()
+        {
+            string vml = Controls(Generate<Adding_RadioButton>(2007).OutputFile + ".xlsx");
+            Assert.Equal(2, vml.Split(new[] { "ObjectType=\"Radio\"" }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("<x:FmlaLink>$A$2</x:FmlaLink><x:FirstButton/>", vml);
+            Assert.Contains(">Female</font>", vml);
         }
 
         [Fact]
