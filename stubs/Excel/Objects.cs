@@ -168,8 +168,10 @@ namespace ComponentPro.Excel
 
         public IRange Location { get; set; }
 
-        /// <summary>A .xls gets the file as an OLE package shown by its icon; NPOI embeds no OLE objects in a
-        /// .xlsx, so there the icon alone is placed on the location.</summary>
+        /// <summary>The file as an OLE package shown by its icon: NPOI embeds it in a .xls; a .xlsx, where NPOI embeds
+        /// none, gets it from the stand-in as the format keeps it (the package as an embedded part the sheet's
+        /// oleObjects name, its icon a shape of the sheet's VML drawing). A .xlsx sheet that already has a VML
+        /// drawing gets the icon alone.</summary>
         internal void Write(ISheet sheet)
         {
             var range = (Range)Location;
@@ -178,16 +180,78 @@ namespace ComponentPro.Excel
             anchor.Col1 = range.FirstColumn - 1;
             anchor.Row2 = range.LastRow;
             anchor.Col2 = range.LastColumn;
-            int icon = sheet.Workbook.AddPicture(_icon, PictureType.PNG);
+            string name = Path.GetFileName(_fileName);
             var binary = sheet.Workbook as HSSFWorkbook;
-            if (binary == null)
+            if (binary != null)
             {
-                Anchors.Drawing(sheet).CreatePicture(anchor, icon);
+                int storage = binary.AddOlePackage(_data, name, name, name);
+                int icon = binary.AddPicture(_icon, PictureType.PNG);
+                ((HSSFPatriarch)Anchors.Drawing(sheet)).CreateObjectData((HSSFClientAnchor)anchor, storage, icon);
                 return;
             }
-            string name = Path.GetFileName(_fileName);
-            int storage = binary.AddOlePackage(_data, name, name, name);
-            ((HSSFPatriarch)Anchors.Drawing(sheet)).CreateObjectData((HSSFClientAnchor)anchor, storage, icon);
+            var xssf = (XSSFSheet)sheet;
+            if (xssf.GetCTWorksheet().legacyDrawing != null)
+            {
+                Anchors.Drawing(sheet).CreatePicture(anchor, sheet.Workbook.AddPicture(_icon, PictureType.PNG));
+                return;
+            }
+            const string relations = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/";
+            NPOI.OpenXml4Net.OPC.PackagePart sheetPart = xssf.GetPackagePart();
+            NPOI.OpenXml4Net.OPC.OPCPackage package = sheetPart.Package;
+            int number = 1;
+            while (package.ContainPart(NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/embeddings/oleObject" + number + ".bin"))) number++;
+            var embedded = NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/embeddings/oleObject" + number + ".bin");
+            Write(package.CreatePart(embedded, "application/vnd.openxmlformats-officedocument.oleObject"), Package(name));
+            string objectId = sheetPart.AddRelationship(embedded, NPOI.OpenXml4Net.OPC.TargetMode.Internal, relations + "oleObject").Id;
+            var iconName = NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/media/oleIcon" + number + ".png");
+            Write(package.CreatePart(iconName, "image/png"), _icon);
+            var vmlName = NPOI.OpenXml4Net.OPC.PackagingUriHelper.CreatePartName("/xl/drawings/vmlDrawingOle" + number + ".vml");
+            var vml = package.CreatePart(vmlName, "application/vnd.openxmlformats-officedocument.vmlDrawing");
+            string iconId = vml.AddRelationship(iconName, NPOI.OpenXml4Net.OPC.TargetMode.Internal, relations + "image").Id;
+            uint shapeId = (uint)(1024 * (number + 1) + 1);
+            Write(vml, System.Text.Encoding.UTF8.GetBytes(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\">" +
+                "<o:shapelayout v:ext=\"edit\"><o:idmap v:ext=\"edit\" data=\"{0}\"/></o:shapelayout>" +
+                "<v:shapetype id=\"_x0000_t75\" coordsize=\"21600,21600\" o:spt=\"75\" o:preferrelative=\"t\" path=\"m@4@5l@4@11@9@11@9@5xe\" filled=\"f\" stroked=\"f\">" +
+                "<v:stroke joinstyle=\"miter\"/><v:path o:extrusionok=\"f\" gradientshapeok=\"t\" o:connecttype=\"rect\"/><o:lock v:ext=\"edit\" aspectratio=\"t\"/></v:shapetype>" +
+                "<v:shape id=\"_x0000_s{1}\" type=\"#_x0000_t75\" style=\"position:absolute;margin-left:{2}pt;margin-top:{3}pt;width:{4}pt;height:{5}pt;z-index:1\">" +
+                "<v:imagedata o:relid=\"{6}\" o:title=\"\"/><x:ClientData ObjectType=\"Pict\"><x:SizeWithCells/><x:Anchor>{7}, 0, {8}, 0, {9}, 0, {10}, 0</x:Anchor><x:CF>Pict</x:CF></x:ClientData></v:shape></xml>",
+                number + 1, shapeId, anchor.Col1 * 48, anchor.Row1 * 15, (anchor.Col2 - anchor.Col1) * 48, (anchor.Row2 - anchor.Row1) * 15, iconId,
+                anchor.Col1, anchor.Row1, anchor.Col2, anchor.Row2)));
+            string drawingId = sheetPart.AddRelationship(vmlName, NPOI.OpenXml4Net.OPC.TargetMode.Internal, relations + "vmlDrawing").Id;
+            var worksheet = xssf.GetCTWorksheet();
+            worksheet.legacyDrawing = new NPOI.OpenXmlFormats.Spreadsheet.CT_LegacyDrawing { id = drawingId };
+            if (worksheet.oleObjects == null) worksheet.oleObjects = new NPOI.OpenXmlFormats.Spreadsheet.CT_OleObjects { oleObject = new List<NPOI.OpenXmlFormats.Spreadsheet.CT_OleObject>() };
+            worksheet.oleObjects.oleObject.Add(new NPOI.OpenXmlFormats.Spreadsheet.CT_OleObject
+            {
+                progId = "Package",
+                dvAspect = NPOI.OpenXmlFormats.Spreadsheet.ST_DvAspect.DVASPECT_ICON,
+                shapeId = shapeId,
+                id = objectId
+            });
+        }
+
+        /// <summary>The file as an OLE package: a compound file holding its Ole10Native stream.</summary>
+        private byte[] Package(string name)
+        {
+            var system = new NPOI.POIFS.FileSystem.POIFSFileSystem();
+            using (var native = new MemoryStream())
+            {
+                new NPOI.POIFS.FileSystem.Ole10Native(name, name, name, _data).WriteOut(native);
+                native.Position = 0;
+                system.Root.CreateDocument("\u0001Ole10Native", native);
+            }
+            system.Root.StorageClsid = new NPOI.Util.ClassID("{0003000C-0000-0000-C000-000000000046}");
+            using (var stream = new MemoryStream())
+            {
+                system.WriteFileSystem(stream);
+                return stream.ToArray();
+            }
+        }
+
+        private static void Write(NPOI.OpenXml4Net.OPC.PackagePart part, byte[] data)
+        {
+            using (var stream = part.GetOutputStream()) stream.Write(data, 0, data.Length);
         }
     }
 

@@ -149,6 +149,7 @@ namespace ComponentPro.Excel.Tests
         {
             string file = Generate<Extracting_OLE_Object>(2007).OutputFile + ".xlsx";
             Assert.StartsWith("The sheet holds", First(file).Cell("A1").GetString());
+            Assert.Contains("<oleObject progId=\"Package\"", Part(file, "xl/worksheets/sheet1.xml"));
             Assert.Equal("This is a comment", Comment(file, "B2"));
         }
 
@@ -163,11 +164,22 @@ namespace ComponentPro.Excel.Tests
         }
 
         [Fact]
-        public void OleObjectIsEmbeddedInTheBinaryFormat()
+        public void OleObjectEmbedsTheFileInBothFormats()
         {
+            byte[] pdf = File.ReadAllBytes(TreePath("build/SampleFramework/ExcelCommonData/Images.pdf"));
             var patriarch = (HSSFPatriarch)ReadXls(Generate<Inserting_OLE_Object>(97).OutputFile + ".xls").GetSheetAt(0).DrawingPatriarch;
             HSSFObjectData data = patriarch.Children.OfType<HSSFObjectData>().Single();
-            Assert.True(data.HasDirectoryEntry());
+            Assert.Equal(pdf, NPOI.POIFS.FileSystem.Ole10Native.CreateFromEmbeddedOleObject((NPOI.POIFS.FileSystem.DirectoryNode)data.GetDirectory()).DataBuffer);
+
+            string file = Generate<Inserting_OLE_Object>(2007).OutputFile + ".xlsx";
+            Assert.Matches("<oleObject progId=\"Package\" dvAspect=\"DVASPECT_ICON\"[^>]* shapeId=\"2049\" r:id=\"rId\\d+\"", Part(file, "xl/worksheets/sheet1.xml"));
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(file))
+            using (var stream = zip.GetEntry("xl/embeddings/oleObject1.bin").Open())
+            {
+                var package = new NPOI.POIFS.FileSystem.POIFSFileSystem(stream);
+                Assert.Equal(pdf, NPOI.POIFS.FileSystem.Ole10Native.CreateFromEmbeddedOleObject(package).DataBuffer);
+            }
+            Assert.Contains("<x:ClientData ObjectType=\"Pict\">", Part(file, "xl/drawings/vmlDrawingOle1.vml"));
         }
 
         [Fact]
