@@ -96,6 +96,36 @@ namespace ComponentPro.Excel.Tests
         }
     
         [Fact]
+        public void PivotChartIsRefusedForExcel97To2003()
+        {
+            string folder = ExcelTestSupport.NewFolder();
+            object example = ExcelTestSupport.CreateExample("PivotChart", folder);
+            string file = "not run";
+            string message = null;
+            ExcelTestSupport.OnUiThread(() =>
+            {
+                // The refusal is an error box: it is read and closed as a user would.
+                var timer = new System.Windows.Forms.Timer { Interval = 300 };
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray())
+                    {
+                        // Mono's message box draws its text, kept in its msgbox_text field.
+                        var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                        message = box.Text + ": " + (text == null ? null : text.GetValue(box));
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                file = ExcelTestSupport.Execute(example, ExcelVersion.Excel97To2003);
+                timer.Stop();
+            });
+            Assert.Null(file);
+            Assert.Contains("Not available in Excel 97 to 2003", message);
+            Assert.Empty(System.IO.Directory.GetFiles(folder));
+        }
+
+        [Fact]
         public void SalesReportImportsTheShippedOrdersOfNorthwindUnderItsTitle()
         {
             object example = ExcelTestSupport.CreateExample("SalesReport", ExcelTestSupport.NewFolder());
