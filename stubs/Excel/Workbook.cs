@@ -288,14 +288,16 @@ namespace ComponentPro.Excel.Util
     using NPOI.XSSF.UserModel;
 
     /// <summary>
-    /// Copies an opened workbook into the other format: sheet names, cell values and formulas, merged cells and
-    /// column widths (the plainest part of a conversion: styles and objects of the opened file are not carried).
+    /// Copies an opened workbook into the other format: sheet names, cell values and formulas, the cells' styles
+    /// (font, fill, borders, alignment, number format), merged cells, column widths and row heights (the plainest part
+    /// of a conversion: the objects on the sheets are not carried).
     /// </summary>
     internal static class CellCopier
     {
         internal static IWorkbook Convert(IWorkbook source, bool binary)
         {
             IWorkbook target = binary ? (IWorkbook)new HSSFWorkbook() : new XSSFWorkbook();
+            var styles = new Dictionary<short, ICellStyle>();
             for (int s = 0; s < source.NumberOfSheets; s++)
             {
                 ISheet from = source.GetSheetAt(s);
@@ -305,9 +307,11 @@ namespace ComponentPro.Excel.Util
                     IRow row = from.GetRow(r);
                     if (row == null) continue;
                     IRow newRow = to.CreateRow(r);
+                    if (row.IsFormatted || row.Height != from.DefaultRowHeight) newRow.Height = row.Height;
                     foreach (ICell cell in row)
                     {
                         ICell copy = newRow.CreateCell(cell.ColumnIndex);
+                        copy.CellStyle = Style(source, target, cell.CellStyle, styles);
                         switch (cell.CellType)
                         {
                             case CellType.Numeric: copy.SetCellValue(cell.NumericCellValue); break;
@@ -318,8 +322,40 @@ namespace ComponentPro.Excel.Util
                     }
                 }
                 for (int m = 0; m < from.NumMergedRegions; m++) to.AddMergedRegion(from.GetMergedRegion(m));
+                for (int c = 0; c <= 255; c++)
+                {
+                    if (from.GetColumnWidth(c) != from.DefaultColumnWidth * 256) to.SetColumnWidth(c, from.GetColumnWidth(c));
+                }
             }
             return target;
+        }
+
+        private static ICellStyle Style(IWorkbook source, IWorkbook target, ICellStyle style, Dictionary<short, ICellStyle> styles)
+        {
+            ICellStyle copy;
+            if (styles.TryGetValue(style.Index, out copy)) return copy;
+            copy = target.CreateCellStyle();
+            copy.Alignment = style.Alignment;
+            copy.VerticalAlignment = style.VerticalAlignment;
+            copy.WrapText = style.WrapText;
+            copy.Rotation = style.Rotation;
+            copy.BorderTop = style.BorderTop;
+            copy.BorderBottom = style.BorderBottom;
+            copy.BorderLeft = style.BorderLeft;
+            copy.BorderRight = style.BorderRight;
+            copy.FillPattern = style.FillPattern;
+            copy.FillForegroundColor = style.FillForegroundColor;
+            copy.DataFormat = target.CreateDataFormat().GetFormat(style.GetDataFormatString());
+            IFont font = style.GetFont(source);
+            IFont newFont = target.CreateFont();
+            newFont.FontName = font.FontName;
+            newFont.FontHeightInPoints = font.FontHeightInPoints;
+            newFont.IsBold = font.IsBold;
+            newFont.IsItalic = font.IsItalic;
+            newFont.Color = font.Color;
+            copy.SetFont(newFont);
+            styles[style.Index] = copy;
+            return copy;
         }
     }
 }

@@ -52,6 +52,27 @@ namespace ComponentPro.Excel.Tests
         }
 
         [Fact]
+        public void AnXlsOpenedAndSavedAsXlsxKeepsItsValuesAndStyles()
+        {
+            // The merge writes a .xls (Excel 97-2003); the user picks Excel 2007, and the unmerge opens the .xls and
+            // writes a .xlsx.
+            var page = Generate<Merging_and_Unmerging_Cells>(97, null, p =>
+            {
+                Check<Merging_and_Unmerging_Cells>("rbtUnmerge")(p);
+                p.ExcelVersion = 2007;
+            });
+            Assert.Equal(1, ReadXls(page.OutputFile + ".xls").GetSheetAt(0).NumMergedRegions);
+            using (var unmerged = new XLWorkbook(page.OutputFile + "_Unmerged.xlsx"))
+            {
+                IXLCell cell = unmerged.Worksheet(1).Cell("A1");
+                Assert.Empty(unmerged.Worksheet(1).MergedRanges);
+                Assert.Equal("Merged Cell", cell.GetString());
+                Assert.True(cell.Style.Font.Bold);
+                Assert.Equal(XLColor.FromIndex(13).Color.ToArgb(), cell.Style.Fill.BackgroundColor.Color.ToArgb());
+            }
+        }
+
+        [Fact]
         public void RichTextSetsTheFontOfPartsOfACellAndOfAComment()
         {
             ISheet sheet = ReadXlsx(Generate<Rich_text_Formatting>(2007).OutputFile + ".xlsx").GetSheetAt(0);
