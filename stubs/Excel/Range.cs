@@ -445,7 +445,10 @@ namespace ComponentPro.Excel
             var xssf = font as XSSFFont;
             if (xssf != null)
             {
-                xssf.SetColor(new XSSFColor(new[] { color.R, color.G, color.B }));
+                // The format's colours are ARGB (NPOI's SetColor keeps RGB only).
+                var argb = new NPOI.OpenXmlFormats.Spreadsheet.CT_Color();
+                argb.SetRgb(new byte[] { 255, color.R, color.G, color.B });
+                xssf.GetCTFont().SetColorArray(new System.Collections.Generic.List<NPOI.OpenXmlFormats.Spreadsheet.CT_Color> { argb });
             }
             else
             {

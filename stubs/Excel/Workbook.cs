@@ -171,6 +171,10 @@ namespace ComponentPro.Excel
             {
                 target.Write(stream, false);
             }
+            if (target is XSSFWorkbook)
+            {
+                PackageFixes.Apply(LocalPath(fileName));
+            }
         }
 
         /// <summary>A fresh workbook of the format asked, with every change made so far.</summary>
@@ -356,6 +360,39 @@ namespace ComponentPro.Excel.Util
             copy.SetFont(newFont);
             styles[style.Index] = copy;
             return copy;
+        }
+    }
+
+    /// <summary>
+    /// Mends two slips of NPOI's writer in a written .xlsx: a pivot cache definition gets an attribute the format
+    /// has not (tupleCache1), and a bar chart's overlap is written before its series, where the format wants it after.
+    /// </summary>
+    internal static class PackageFixes
+    {
+        private static readonly System.Text.RegularExpressions.Regex TupleCache = new System.Text.RegularExpressions.Regex(" tupleCache1=\"[^\"]*\"");
+        private static readonly System.Text.RegularExpressions.Regex Overlap = new System.Text.RegularExpressions.Regex("(<c:overlap val=\"-?\\d+\"/>)(.*?)(<c:axId )");
+
+        internal static void Apply(string fileName)
+        {
+            using (var zip = System.IO.Compression.ZipFile.Open(fileName, System.IO.Compression.ZipArchiveMode.Update))
+            {
+                foreach (var entry in new List<System.IO.Compression.ZipArchiveEntry>(zip.Entries))
+                {
+                    bool pivot = entry.FullName.StartsWith("xl/pivotCache/pivotCacheDefinition", StringComparison.Ordinal);
+                    bool chart = entry.FullName.StartsWith("xl/charts/chart", StringComparison.Ordinal);
+                    if (!pivot && !chart) continue;
+                    string text;
+                    using (var reader = new StreamReader(entry.Open())) text = reader.ReadToEnd();
+                    string mended = pivot ? TupleCache.Replace(text, "") : Overlap.Replace(text, "$2$1$3");
+                    if (mended == text) continue;
+                    using (var stream = entry.Open())
+                    {
+                        stream.SetLength(0);
+                        byte[] bytes = new System.Text.UTF8Encoding(false).GetBytes(mended);
+                        stream.Write(bytes, 0, bytes.Length);
+                    }
+                }
+            }
         }
     }
 }

@@ -226,5 +226,29 @@ namespace ComponentPro.Excel.Tests
             }
             Assert.Equal("GET http://www.productsite.example/images/logo.png HTTP/1.1", request);
         }
+    
+        [Fact]
+        public void PartsTheStandInWritesItselfAreValidInTheFormat()
+        {
+            // The pivot table and chart, header picture, form controls, OLE object, gradient fill and ARGB fonts.
+            string[] files =
+            {
+                Execute(CreateExample("PageSetupHeadersandFooters", NewFolder()), ExcelVersion.Excel2007),
+                Execute(CreateExample("PivotChart", NewFolder()), ExcelVersion.Excel2007),
+                Generate<Adding_Checkbox>(2007).OutputFile + ".xlsx",
+                Generate<Adding_ComboBox>(2007).OutputFile + ".xlsx",
+                Generate<Inserting_OLE_Object>(2007).OutputFile + ".xlsx",
+                Generate<ExcelExampleExplorer.Examples.Formatting.Gradient_Fill>(2007).OutputFile + ".xlsx",
+                Generate<ExcelExampleExplorer.Examples.Formatting.Rich_text_Formatting>(2007).OutputFile + ".xlsx",
+            };
+            var validator = new DocumentFormat.OpenXml.Validation.OpenXmlValidator(DocumentFormat.OpenXml.FileFormatVersions.Office2010);
+            foreach (string file in files)
+            {
+                using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(file, false))
+                {
+                    Assert.Empty(validator.Validate(document).Select(e => Path.GetFileName(file) + " " + e.Part.Uri + ": " + e.Description));
+                }
+            }
+        }
     }
 }
