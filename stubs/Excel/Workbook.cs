@@ -6,10 +6,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ComponentPro.Excel.Util;
 using ComponentPro.Licensing.Excel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using ComponentPro.Excel.Util;
 using NPOI.XSSF.UserModel;
 
 namespace ComponentPro.Excel
@@ -28,8 +28,6 @@ namespace ComponentPro.Excel
 
     public class WorkbookCollection
     {
-        private readonly List<Workbook> _items = new List<Workbook>();
-
         /// <summary>A new workbook with three empty sheets, Sheet1 to Sheet3.</summary>
         public Workbook Add()
         {
@@ -39,18 +37,16 @@ namespace ComponentPro.Excel
                 string name = "Sheet" + i;
                 workbook.Do(wb => wb.CreateSheet(name));
             }
-            _items.Add(workbook);
             return workbook;
         }
 
         /// <summary>Opens a .xls or .xlsx file; the format is read from the file's content.</summary>
         public Workbook Open(string fileName)
         {
-            var workbook = new Workbook(File.ReadAllBytes(Workbook.LocalPath(fileName)));
-            _items.Add(workbook);
-            return workbook;
+            return new Workbook(File.ReadAllBytes(Workbook.LocalPath(fileName)));
         }
 
+        /// <summary>As <see cref="Open(string)"/>: the file's content, not the format named, decides how it is read.</summary>
         public Workbook Open(string fileName, LoadFormat format)
         {
             return Open(fileName);
