@@ -1,6 +1,7 @@
 // Stand-in for the objects a sheet of the ComponentPro.Excel library holds (in no part): hyperlinks, pictures, OLE
 // objects, text boxes and form controls, the autofilter and page breaks, as the samples call them. They are written
-// with NPOI when the workbook is saved (form controls by the stand-in itself, see FormControlShape).
+// with NPOI when the workbook is saved (form controls and a .xlsx's OLE objects by the stand-in itself, see
+// FormControlShape and OleObject.Write).
 using System;
 using System.Collections;
 using System.Collections.Generic;
