@@ -157,10 +157,35 @@ namespace ComponentPro.Excel
             Do(s => s.AutoSizeColumn(column - 1));
         }
 
-        /// <summary>The row takes the height its content needs (the height is left to the reader).</summary>
+        /// <summary>The row takes the height its texts need, each measured in its font and turned by its rotation
+        /// (NPOI fits columns only); a row with no text gets the default height.</summary>
         public void AutoFitRow(int row)
         {
-            Do(s => (s.GetRow(row - 1) ?? s.CreateRow(row - 1)).Height = -1);
+            Do(s =>
+            {
+                IRow cells = s.GetRow(row - 1) ?? s.CreateRow(row - 1);
+                float height = s.DefaultRowHeightInPoints;
+                using (var bitmap = new System.Drawing.Bitmap(1, 1))
+                using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+                {
+                    graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
+                    foreach (ICell cell in cells)
+                    {
+                        if (cell.CellType != CellType.String || cell.StringCellValue.Length == 0) continue;
+                        NPOI.SS.UserModel.IFont font = cell.CellStyle.GetFont(s.Workbook);
+                        var style = (font.IsBold ? System.Drawing.FontStyle.Bold : 0) | (font.IsItalic ? System.Drawing.FontStyle.Italic : 0);
+                        using (var measured = new System.Drawing.Font(font.FontName, (float)font.FontHeightInPoints, style, System.Drawing.GraphicsUnit.Point))
+                        {
+                            System.Drawing.SizeF size = graphics.MeasureString(cell.StringCellValue, measured);
+                            // The format keeps a downward turn as 91-180.
+                            int degrees = cell.CellStyle.Rotation > 90 ? 90 - cell.CellStyle.Rotation : cell.CellStyle.Rotation;
+                            double angle = Math.Abs(degrees) * Math.PI / 180;
+                            height = Math.Max(height, (float)(size.Width * Math.Sin(angle) + size.Height * Math.Cos(angle)));
+                        }
+                    }
+                }
+                cells.HeightInPoints = height;
+            });
         }
 
         public void InsertRow(int row)

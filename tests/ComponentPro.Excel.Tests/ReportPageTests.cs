@@ -32,6 +32,8 @@ namespace ComponentPro.Excel.Tests
             Assert.Matches("<gradientFill type=\"path\"[^>]*><stop position=\"0\"><color rgb=\"FFFF0000\"/></stop><stop position=\"1\"><color rgb=\"FF0000FF\"/>", styles);
             Assert.Equal(45, cell.CellStyle.Rotation);
             Assert.True(cell.CellStyle.GetFont(cell.Sheet.Workbook).IsBold);
+            // The row is fitted to the turned text: far taller than one line.
+            Assert.True(cell.Row.HeightInPoints > 60, "row height " + cell.Row.HeightInPoints);
         }
 
         [Fact]
