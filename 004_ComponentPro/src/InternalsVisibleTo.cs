@@ -28,3 +28,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ComponentPro.Ftp.Tests")]
 [assembly: InternalsVisibleTo("ComponentPro.Sftp")]
 [assembly: InternalsVisibleTo("ComponentPro.Sftp.Tests")]
+[assembly: InternalsVisibleTo("ComponentPro.Terminal")]
+[assembly: InternalsVisibleTo("ComponentPro.Terminal.Tests")]

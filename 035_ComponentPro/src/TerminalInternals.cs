@@ -227,9 +227,12 @@ internal enum KeyModifiers {
 	Meta = 0x08,
 }
 
+// 035's emulation factory (on its ScreenBuffer) is not built
+#if TERMINAL_V63
 internal interface IEmulationFactory {
 	ScreenBuffer Create(TerminalSettings settings, int columns, int rows);
 }
+#endif
 
 /// <summary>
 /// Starts at 1, so zero is not a valid erase mode.

@@ -5,7 +5,7 @@ namespace ComponentPro.Net
 	/// <summary>
 	/// Proxy settings (type, server, credentials) that make proxy sockets for them.
 	/// </summary>
-	public class WebProxyEx : c_RA
+	public class WebProxyEx : c_RA, ISocketFactory
 	{
 		private PortRange localPortRange = PortRange.Any;
 
@@ -48,6 +48,11 @@ namespace ComponentPro.Net
 		}
 
 		c_SA c_RA.c_NDB()
+		{
+			return new ProxySocket(this);
+		}
+
+		ISocket ISocketFactory.CreateSocket()
 		{
 			return new ProxySocket(this);
 		}

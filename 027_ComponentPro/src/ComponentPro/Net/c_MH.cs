@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Diagnostics;
 
 namespace ComponentPro.Net {
-    internal class ProxySocket: c_SA {
+    internal partial class ProxySocket: c_SA, ISocket {
         private c_CH proxyChannel;
         private Socket innerSocket;
         private int receiveBufferSize= 8192;

@@ -17,6 +17,9 @@ using ComponentPro.Collections;
 using ComponentPro.Net.Win32;
 
 namespace ComponentPro.Net.Terminal {
+// 035's terminal interface (the v6.3 API on Screen and TerminalColorPalette) is not built: 042's VirtualTerminal has
+// its own members; the delegates and enums below are.
+#if TERMINAL_V63
 	/// <summary>
 	/// Provides the operations supported by a terminal emulator.
 	/// </summary>
@@ -371,6 +374,7 @@ namespace ComponentPro.Net.Terminal {
 		#endregion		
 	
     }
+#endif
 
 
 	/// <summary>

@@ -9,7 +9,7 @@ namespace ComponentPro.Net.Terminal
 	/// to a control or escape sequence and should be dropped from the displayed text. The state
 	/// carries over between calls, so a sequence may be split across chunks.
 	/// </summary>
-	internal class EscapeSequenceDecoder
+	internal partial class EscapeSequenceDecoder
 	{
 		#region Constants
 
@@ -100,7 +100,7 @@ namespace ComponentPro.Net.Terminal
 		static readonly char[] DeleteOrCarriageReturn = new char[] { '\x7F', '\r' };
 		#endregion
 
-		readonly TerminalOptions options;
+		readonly TerminalCharset options;
 		readonly StringBuilder sequence = new StringBuilder();
 		DecoderState state;
 		bool alternateFont;
@@ -110,7 +110,7 @@ namespace ComponentPro.Net.Terminal
 		int skipCount;
 		readonly StringBuilder output = new StringBuilder();
 
-		public EscapeSequenceDecoder(TerminalOptions options)
+		public EscapeSequenceDecoder(TerminalCharset options)
 		{
 			this.options = options;
 		}
@@ -329,7 +329,7 @@ namespace ComponentPro.Net.Terminal
 							state = DecoderState.Escape;
 							return ConsumeEscape(c);
 						default:
-							throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format(CultureInfo.InvariantCulture, "Invalid decoder state ({0}).", 500));
+							throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format(CultureInfo.InvariantCulture, "Invalid decoder state ({0}).", 500));
 					}
 			}
 		}
@@ -468,7 +468,7 @@ namespace ComponentPro.Net.Terminal
 						state = CompleteSequence(c);
 					return true;
 				default:
-					throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format(CultureInfo.InvariantCulture, "Invalid decoder state ({0}).", 501));
+					throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format(CultureInfo.InvariantCulture, "Invalid decoder state ({0}).", 501));
 			}
 		}
 

@@ -117,7 +117,7 @@ namespace ComponentPro.Net.Terminal
                     "serverName");
             }
 
-            if (!ProxySocket.IsValidHost(serverName))
+            if (!ProxySocket.c_W3C(serverName))
             {
                 throw new ArgumentException("Hostname is invalid.",
                     "serverName");
@@ -151,6 +151,8 @@ namespace ComponentPro.Net.Terminal
             }
         }
 
+        // a VirtualTerminal on this client; built with the emulator
+#if TERMINAL_EMULATOR
         /// <summary>
         /// Builds a terminal whose size always matches the requested width and height, even when
         /// the supplied settings carry other values.
@@ -188,6 +190,7 @@ namespace ComponentPro.Net.Terminal
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Returns null when no security is requested; otherwise the config must supply SSL
@@ -501,7 +504,7 @@ namespace ComponentPro.Net.Terminal
         {
             // The empty argument array matches CreateShell taking no parameters; the callback
             // receives the shell or the error when the task finishes.
-            return AsyncHelper.Start<TerminalShell>(this, callback, userState, 
+            return AsyncTaskHelper.Start<TerminalShell>(this, callback, userState, 
                 new AsyncMethodInvoker(InvokeAsyncMethod), (int)AsyncMethod.CreateShell, new object[0]);
         }
 

@@ -13,9 +13,9 @@ namespace ComponentPro.Net.Terminal
         /// Public constructors always use the unclassifiable status. Other statuses can only be set
         /// through the internal constructors.
         /// </summary>
-        public TelnetException(string message) : this(message, NetworkExceptionStatus.UnclassifiableError) {}
+        public TelnetException(string message) : this(message, NetworkExceptionStatus.UnknownError) {}
 
-        public TelnetException(string message, Exception inner) : this(message, inner, NetworkExceptionStatus.UnclassifiableError) {}
+        public TelnetException(string message, Exception inner) : this(message, inner, NetworkExceptionStatus.UnknownError) {}
 
         internal TelnetException(string message, NetworkExceptionStatus status) : base(message)
         {

@@ -88,7 +88,7 @@ namespace ComponentPro.Net.Terminal
         private TelnetState m_State;
         private ISocket m_Socket;
         private int m_ReceiveOffset;
-        private readonly TelnetChannelSettings m_Settings;
+        private readonly TerminalSettings m_Settings;
         private int m_TerminalWidth;
 
         internal TelnetShellChannel( ISocketFactory socketFactory, TelnetClient client, SslSecurityMode securityMode, SslConfigBase sslConfig )
@@ -96,12 +96,12 @@ namespace ComponentPro.Net.Terminal
         {
         }
 
-        internal TelnetShellChannel( ISocketFactory socketFactory, TelnetClient client, TelnetChannelSettings settings, int width, int height, SslSecurityMode securityMode, SslConfigBase sslConfig )
+        internal TelnetShellChannel( ISocketFactory socketFactory, TelnetClient client, TerminalSettings settings, int width, int height, SslSecurityMode securityMode, SslConfigBase sslConfig )
             : this( socketFactory, client, ShellChannelOptions.Shell | ShellChannelOptions.Terminal, settings, width, height, securityMode, sslConfig )
         {
         }
 
-        private TelnetShellChannel( ISocketFactory socketFactory, TelnetClient client, ShellChannelOptions channelOptions, TelnetChannelSettings settings, int width, int height, SslSecurityMode securityMode, SslConfigBase sslConfig )
+        private TelnetShellChannel( ISocketFactory socketFactory, TelnetClient client, ShellChannelOptions channelOptions, TerminalSettings settings, int width, int height, SslSecurityMode securityMode, SslConfigBase sslConfig )
         {
             // Each channel gets a process-wide unique id. Interlocked keeps ids distinct when
             // several channels are built on different threads at once.
@@ -123,7 +123,7 @@ namespace ComponentPro.Net.Terminal
 
             if( settings != null )
             {
-                m_TerminalType = settings.TerminalType;
+                m_TerminalType = settings.TerminalName;
                 m_LocalEcho = settings.LocalEcho;
             }
 
@@ -152,16 +152,16 @@ namespace ComponentPro.Net.Terminal
             {
                 // Proxy and socket failures are logged by CreateException. Only the generic catch
                 // below has to log explicitly before wrapping.
-                throw new TelnetException( "Unable to connect to a remote host.", CreateException( ex ), NetworkExceptionStatus.ConnectFailure );
+                throw new TelnetException( "Unable to connect to a remote host.", CreateException( ex ), NetworkExceptionStatus.ConnectionFailed );
             }
             catch( SocketException ex )
             {
-                throw new TelnetException( "Unable to connect to a remote host.", CreateException( ex ), NetworkExceptionStatus.ConnectFailure );
+                throw new TelnetException( "Unable to connect to a remote host.", CreateException( ex ), NetworkExceptionStatus.ConnectionFailed );
             }
             catch( Exception ex )
             {
                 LogException( ex );
-                throw new TelnetException( "Unable to connect to a remote host.", ex, NetworkExceptionStatus.ConnectFailure );
+                throw new TelnetException( "Unable to connect to a remote host.", ex, NetworkExceptionStatus.ConnectionFailed );
             }
 
             try
@@ -210,7 +210,7 @@ namespace ComponentPro.Net.Terminal
                     default:
                         ProxySocket proxySocket = m_Socket as ProxySocket;
                         if( proxySocket != null )
-                            proxySocket.Socket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline, 1 );
+                            proxySocket.c_OUB.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline, 1 );
                         break;
                 }
 
@@ -369,7 +369,7 @@ namespace ComponentPro.Net.Terminal
 
         private string WriteTerminalType( byte[] buffer, ref int offset, bool escapeSe )
         {
-            byte[] bytes = Encodings.Default.GetBytes( m_TerminalType );
+            byte[] bytes = Encoding.ASCII.GetBytes( m_TerminalType );
             // The terminal type is cut to 40 bytes so the whole subnegotiation fits in the 64-byte
             // CommandBuffer.
             int length = Math.Min( 40, bytes.Length );
@@ -382,7 +382,7 @@ namespace ComponentPro.Net.Terminal
         {
             // Produces "38400,38400", meaning transmit and then receive speed.
             string speed = string.Format( "{0},{1}", TransmitSpeed, ReceiveSpeed );
-            byte[] bytes = Encodings.Default.GetBytes( speed );
+            byte[] bytes = Encoding.ASCII.GetBytes( speed );
             Array.Copy( bytes, 0, buffer, offset, bytes.Length );
             offset += bytes.Length;
             return speed;
@@ -421,7 +421,7 @@ namespace ComponentPro.Net.Terminal
 
         private bool IsCrNulRequired()
         {
-            return HasFlag( ShellChannelOptions.SendCrNul ) || m_Settings != null && m_Settings.SendNullAfterCarriageReturn;
+            return HasFlag( ShellChannelOptions.SendCrNul ) || m_Settings != null && m_Settings.SendCrAsCrNul;
         }
 
         /// <summary>
@@ -828,15 +828,15 @@ namespace ComponentPro.Net.Terminal
                     throw new ObjectDisposedException( "Telnet channel has been already closed." );
 
                 Log( TraceEventType.Verbose, "Upgrading connection to SSL." );
-                m_TlsSocket = new TlsSocket( m_Socket );
+                m_TlsSocket = new TlsSocket( (c_SA)m_Socket );
                 m_TlsSocket.Timeout = m_Socket.Timeout;
                 // From here on all reads and writes go through the TLS socket. Close also clears
                 // m_TlsSocket.
                 m_Socket = m_TlsSocket;
             }
 
-            m_TlsSocket.SslConfig = m_SslConfig;
-            m_TlsSocket.Authenticate();
+            m_TlsSocket.Parameters = m_SslConfig.CreateParameters();
+            m_TlsSocket.Secure();
         }
 
         private TelnetException CreateException( ProxySocketException exception )
@@ -845,17 +845,17 @@ namespace ComponentPro.Net.Terminal
 
             switch( exception.Status )
             {
-                case ProxySocketExceptionStatus.ConnectFailure:
-                    return new TelnetException( exception.Message, exception, NetworkExceptionStatus.ConnectFailure );
+                case ProxySocketExceptionStatus.ConnectionFailed:
+                    return new TelnetException( exception.Message, exception, NetworkExceptionStatus.ConnectionFailed );
 
-                case ProxySocketExceptionStatus.NameResolutionFailure:
-                    return new TelnetException( exception.Message, exception, NetworkExceptionStatus.NameResolutionFailure );
+                case ProxySocketExceptionStatus.UnknownHost:
+                    return new TelnetException( exception.Message, exception, NetworkExceptionStatus.UnknownHost );
 
-                case ProxySocketExceptionStatus.ProxyNameResolutionFailure:
-                case ProxySocketExceptionStatus.ProxyConnectFailure:
+                case ProxySocketExceptionStatus.UnknownProxyHost:
+                case ProxySocketExceptionStatus.SocketError:
                     // Proxy connect failures are reported with the proxy name-resolution status,
                     // the same as proxy lookup failures.
-                    return new TelnetException( exception.Message, exception, NetworkExceptionStatus.ProxyNameResolutionFailure );
+                    return new TelnetException( exception.Message, exception, NetworkExceptionStatus.UnknownHost );
 
                 case ProxySocketExceptionStatus.Timeout:
                     return new TelnetException( exception.Message, exception, NetworkExceptionStatus.Timeout );
@@ -983,7 +983,7 @@ namespace ComponentPro.Net.Terminal
         public override ShellChannelState GetSessionStatus()
         {
             ISocket socket = m_Socket;
-            if( socket != null && socket.GetSessionStatus() != SocketState.NotConnected )
+            if( socket != null && socket.Connected )
                 return ShellChannelState.Connected;
 
             return ShellChannelState.NotConnected;
@@ -1039,7 +1039,7 @@ namespace ComponentPro.Net.Terminal
                         if( socket == null )
                             return PollResult.Closed;
 
-                        if( !socket.Poll( remaining, SocketSelectMode.SelectRead ) )
+                        if( !socket.Poll( remaining, SelectMode.SelectRead ) )
                             return PollResult.NoData;
 
                         received = true;

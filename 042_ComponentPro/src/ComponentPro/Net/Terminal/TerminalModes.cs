@@ -15,5 +15,8 @@ namespace ComponentPro.Net.Terminal
         ApplicationKeypad = 8,
         Origin = 16,
         NewLine = 32,
+        // read by TerminalSettings (AutoWrap Dos, VT52 keys) and set nowhere else in the part
+        DosWrap = 64,
+        VT52 = 128,
     }
 }

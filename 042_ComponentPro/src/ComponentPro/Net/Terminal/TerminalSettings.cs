@@ -19,13 +19,13 @@ namespace ComponentPro.Net.Terminal
         internal const TerminalColorScheme DefaultColorScheme = TerminalColorScheme.Color;
         internal const TerminalCursorKeys DefaultCursorKeys = TerminalCursorKeys.Normal;
         internal const bool DefaultDelAsBackspace = false;
-        internal const TerminalKeysMode DefaultKeysMode = TerminalKeysMode.CommonExtended;
+        internal const TerminalKeysMode DefaultKeysMode = TerminalKeysMode.CommonAlternative;
         internal const TerminalHomeAndEndKeys DefaultHomeAndEndKeys = TerminalHomeAndEndKeys.Standard;
         internal const bool DefaultIgnoreCursorKeyModeChange = false;
         internal const bool DefaultIgnoreSubstitute = false;
         internal const bool DefaultImplicitCr = false;
         internal const bool DefaultLocalEcho = false;
-        internal const TerminalNewLineType DefaultNewLineType = TerminalNewLineType.CR;
+        internal const TerminalNewLineType DefaultNewLineType = TerminalNewLineType.Cr;
         internal const bool DefaultPersistColor = false;
         private static readonly int[] DefaultSchemeColors = new int[]
             {
@@ -136,6 +136,8 @@ namespace ComponentPro.Net.Terminal
             this.inUse = true;
             return this;
         }
+        // colours for the screen renderer (TerminalPalette), built with the terminal controls
+#if TERMINAL_SCREEN
         internal void GetColors(TerminalPalette palette, bool italic, ConsoleUnderline underline, bool bold, bool blink, ref int foreColor, ref int backColor, out FontStyle fontStyle)
         {
             // The defaults are copied, never shared, because SetSchemeColor writes into this
@@ -184,6 +186,7 @@ namespace ComponentPro.Net.Terminal
                 backColor = temp;
             }
         }
+#endif
         public int GetSchemeColor(SchemeColorName color)
         {
             if (this.schemeColors == null) {
@@ -238,7 +241,7 @@ namespace ComponentPro.Net.Terminal
         internal string GetNewLine()
         {
             // Only CRLF adds LF; every other new-line type sends a bare CR.
-            if (this.newLineType == TerminalNewLineType.CRLF) {
+            if (this.newLineType == TerminalNewLineType.CrLf) {
                 return "\r\n";
             }
             return "\r";
@@ -366,7 +369,9 @@ namespace ComponentPro.Net.Terminal
             }
             set {
                 // A null value is checked against a default width of 80 but stored as null.
-                VirtualTerminal.ValidateSize(value.GetValueOrDefault(80), 50);
+#if TERMINAL_EMULATOR
+                VirtualTerminal.CheckScreen(value.GetValueOrDefault(80), 50);
+#endif
                 this.columns = value;
             }
         }
@@ -379,7 +384,7 @@ namespace ComponentPro.Net.Terminal
             set {
                 this.cursorKeys = value;
                 // Only the Application value sets the mode bit; any other value clears it.
-                this.SetMode(TerminalModes.CursorKeyApplication, value == TerminalCursorKeys.Application);
+                this.SetMode(TerminalModes.ApplicationCursor, value == TerminalCursorKeys.Application);
             }
         }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
@@ -421,7 +426,7 @@ namespace ComponentPro.Net.Terminal
             }
         }
         [Description("Gets or sets the behavior of function keys that include F1-F20, Insert, Delete, Home, End, Page Up and Page Down. The TerminalHomeAndEndKeys takes precedence for the behavior of Home and End keys unless set to TerminalHomeAndEndKeys.Standard.")]
-        [DefaultValue(TerminalKeysMode.CommonExtended)]
+        [DefaultValue(TerminalKeysMode.CommonAlternative)]
         public TerminalKeysMode KeysMode {
             get {
                 return this.keysMode;
@@ -481,7 +486,7 @@ namespace ComponentPro.Net.Terminal
         {
             // A server-side switch to application mode is ignored when IgnoreCursorKeyModeChange
             // is set.
-            return !this.ignoreCursorKeyModeChange && (this.modes & TerminalModes.CursorKeyApplication) != (TerminalModes)0;
+            return !this.ignoreCursorKeyModeChange && (this.modes & TerminalModes.ApplicationCursor) != (TerminalModes)0;
         }
         internal bool get_IsDosWrap()
         {
@@ -494,11 +499,11 @@ namespace ComponentPro.Net.Terminal
         internal bool get_IsVT52()
         {
             // The name is only consulted when the type is Unknown.
-            return (this.modes & TerminalModes.VT52) != (TerminalModes)0 || this.terminalType == TerminalType.VT52 || (this.terminalType == TerminalType.Unknown && this.IsVT5xName(this.terminalName));
+            return (this.modes & TerminalModes.VT52) != (TerminalModes)0 || this.terminalType == TerminalType.VT52 || this.IsVT5xName(this.terminalName);
         }
         internal bool get_IsVT52KeyMode()
         {
-            return (this.modes & TerminalModes.VT52) != (TerminalModes)0 || this.keysMode == TerminalKeysMode.VT52;
+            return (this.modes & TerminalModes.VT52) != (TerminalModes)0 || this.keysMode == TerminalKeysMode.Vt52;
         }
         [DefaultValue(false)]
         [Description("Enables or disables local echo.")]
@@ -510,7 +515,7 @@ namespace ComponentPro.Net.Terminal
                 this.localEcho = value;
             }
         }
-        [DefaultValue(TerminalNewLineType.CR)]
+        [DefaultValue(TerminalNewLineType.Cr)]
         [Description("Gets or sets a new line sequence for outgoing data.")]
         public TerminalNewLineType NewLineType {
             get {
@@ -548,7 +553,9 @@ namespace ComponentPro.Net.Terminal
             }
             set {
                 // A null value is checked against a default height of 50 but stored as null.
-                VirtualTerminal.ValidateSize(80, value.GetValueOrDefault(50));
+#if TERMINAL_EMULATOR
+                VirtualTerminal.CheckScreen(80, value.GetValueOrDefault(50));
+#endif
                 this.rows = value;
             }
         }

@@ -100,7 +100,7 @@ namespace ComponentPro.Net.Terminal {
 			string text3 = this.ReadResponse(false, null);
 			if (text3 == null)
 			{
-				throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Unsupported shell - echo command not supported.");
+				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Unsupported shell - echo command not supported.");
 			}
 			if (text3.EndsWith("echo y"))
 			{
@@ -109,7 +109,7 @@ namespace ComponentPro.Net.Terminal {
 				text3 = this.ReadResponse(false, null);
 				if (text3 != "y")
 				{
-					throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Unsupported shell - unexpected echo command output.");
+					throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Unsupported shell - unexpected echo command output.");
 				}
 			}
 			this.stream.IgnoreErrorOutput = true;
@@ -140,7 +140,7 @@ namespace ComponentPro.Net.Terminal {
 					}
 					if (text3 != "0\n")
 					{
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Unsupported shell - unable to determine exit code.");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Unsupported shell - unable to determine exit code.");
 					}
 				}
 				this.commandSuffix = " ; echo " + text2 + ":$" + text5;
@@ -173,11 +173,11 @@ namespace ComponentPro.Net.Terminal {
 							}
 							else if (text3 != "0\n")
 							{
-								throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Unsupported shell - unable read response.");
+								throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Unsupported shell - unable read response.");
 							}
 							break;
 						default:
-							throw new TerminalException(TerminalExceptionStatus.OperationFailed, string.Format("Unsupported shell '{0}'.", text3));
+							throw new TerminalException(TerminalExceptionStatus.OperationFailure, string.Format("Unsupported shell '{0}'.", text3));
 						}
 					}
 				}
@@ -197,7 +197,7 @@ namespace ComponentPro.Net.Terminal {
 			text3 = this.ReadResponse(false, null);
 			if (!text3.StartsWith("0\n"))
 			{
-				throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Unsupported shell - looks DOS-like but does not report exit code.");
+				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Unsupported shell - looks DOS-like but does not report exit code.");
 			}
 			this.commandSuffix = " 2>&1";
 		}
@@ -370,11 +370,11 @@ namespace ComponentPro.Net.Terminal {
 						continue;
 					}
 				}
-				if (sequenceDecoder.Process(text[i]))
+				if (sequenceDecoder.Consume(text[i]))
 				{
 					if (sequenceDecoder.IsCursorUp)
 					{
-						num = this.stream.TerminalWidth * sequenceDecoder.LineCount;
+						num = this.stream.TerminalWidth * sequenceDecoder.CursorUpCount;
 						if (i + 1 < text.Length && (text[i + 1] == '\r' || text[i + 1] == '\b'))
 						{
 							i++;
@@ -382,7 +382,7 @@ namespace ComponentPro.Net.Terminal {
 					}
 					else if (sequenceDecoder.IsCursorForward)
 					{
-						int num2 = sequenceDecoder.ForwardCount;
+						int num2 = sequenceDecoder.CursorForwardCount;
 						if (num > 0)
 						{
 							if (num2 < num)
@@ -403,7 +403,7 @@ namespace ComponentPro.Net.Terminal {
 					}
 					else if (sequenceDecoder.IsCursorBack)
 					{
-						int num3 = sequenceDecoder.BackCount;
+						int num3 = sequenceDecoder.CursorBackCount;
 						if (num3 > echo.Length)
 						{
 							echo.Length = 0;
@@ -480,7 +480,7 @@ namespace ComponentPro.Net.Terminal {
 			{
 				if (this.busy)
 				{
-					throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Another operation is pending.");
+					throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Another operation is pending.");
 				}
 				this.busy = true;
 			}
@@ -928,7 +928,7 @@ namespace ComponentPro.Net.Terminal {
 				{
 					if (this.promptPosition != 0)
 					{
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Cannot send command while running (response of previous command or welcome message has not been read - call ReadToEnd method first).");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot send command while running (response of previous command or welcome message has not been read - call ReadToEnd method first).");
 					}
 					this.buffer.Remove(0, this.promptLength);
 					this.promptPosition = -2;
@@ -997,7 +997,7 @@ namespace ComponentPro.Net.Terminal {
 					}
 					if (this.promptPosition != 0)
 					{
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Cannot send command while running (response of previous command or welcome message has not been read - call ReadToEnd method first).");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot send command while running (response of previous command or welcome message has not been read - call ReadToEnd method first).");
 					}
 					this.buffer.Remove(0, this.promptLength);
 					this.promptPosition = -2;
@@ -1027,7 +1027,7 @@ namespace ComponentPro.Net.Terminal {
 							{
 								if (text != null || this.connected)
 								{
-									throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Unable to process command.");
+									throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Unable to process command.");
 								}
 								if (command.Equals("exit", StringComparison.OrdinalIgnoreCase))
 								{

@@ -76,6 +76,7 @@ namespace ComponentPro.Net.Terminal
 		internal static readonly SshConnectionState Default = new SshConnectionState(true, 0);
 	}
 }
+#if TERMINAL_SSH
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -242,6 +243,7 @@ internal class c_cj : TerminalShell
 		DetectKnownShell();
 	}
 }
+#endif
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -416,6 +418,8 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
+// The SSH tunnel (SshTunnel, c_e) and the SSH shell (SshConfig, c_cj) build with SshClient.
+#if TERMINAL_SSH
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -770,6 +774,7 @@ internal partial class c_e
 		}
 	}
 }
+#endif
 
 namespace ComponentPro.Net.Terminal
 {
@@ -841,6 +846,8 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
+// The screen model and its GDI drawing surface (c_cn, c_g) are built with the terminal controls.
+#if TERMINAL_SCREEN
 /// <summary>
 /// Wraps a screen and buffers printable characters in _pending so they are written to the screen in
 /// batches. It sets itself as the screen's window; calls it does not handle go on to the previous
@@ -1630,3 +1637,4 @@ internal abstract class c_g : IDisposable
 		}
 	}
 }
+#endif

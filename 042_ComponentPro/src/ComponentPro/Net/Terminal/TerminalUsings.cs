@@ -1,0 +1,2 @@
+// The names the terminal's files use for types the Network unit holds under other names.
+global using SslSecurityMode = ComponentPro.Net.SecurityMode;
