@@ -15,8 +15,8 @@ namespace ComponentPro.Net
 		bool ISocket.Poll(int microSeconds, SelectMode mode) { return c_ODB(microSeconds, mode); }
 		void ISocket.Connect(EndPoint remoteEndPoint) { c_QDB(remoteEndPoint); }
 		void ISocket.Connect(string host, int port) { c_QDB(host, port); }
-		int ISocket.Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return c_UDB(buffer, offset, count, flags); }
-		int ISocket.Send(byte[] buffer, int offset, int count, SocketFlags flags) { return c_WDB(buffer, offset, count, flags); }
+		int ISocket.Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return c_WDB(buffer, offset, count, flags); }
+		int ISocket.Send(byte[] buffer, int offset, int count, SocketFlags flags) { return c_UDB(buffer, offset, count, flags); }
 		void ISocket.Shutdown(SocketShutdown how) { c_XDB(how); }
 		void ISocket.Close() { c_ZDB(); }
 	}
@@ -31,8 +31,8 @@ namespace ComponentPro.Net
 		bool ISocket.Poll(int microSeconds, SelectMode mode) { return c_ODB(microSeconds, mode); }
 		void ISocket.Connect(EndPoint remoteEndPoint) { c_QDB(remoteEndPoint); }
 		void ISocket.Connect(string host, int port) { c_QDB(host, port); }
-		int ISocket.Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return c_UDB(buffer, offset, count, flags); }
-		int ISocket.Send(byte[] buffer, int offset, int count, SocketFlags flags) { return c_WDB(buffer, offset, count, flags); }
+		int ISocket.Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return c_WDB(buffer, offset, count, flags); }
+		int ISocket.Send(byte[] buffer, int offset, int count, SocketFlags flags) { return c_UDB(buffer, offset, count, flags); }
 		void ISocket.Shutdown(SocketShutdown how) { c_XDB(how); }
 		void ISocket.Close() { c_ZDB(); }
 	}

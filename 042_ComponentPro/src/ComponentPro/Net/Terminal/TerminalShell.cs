@@ -1353,7 +1353,7 @@ namespace ComponentPro.Net.Terminal {
 		}
 		public virtual Task<string> ReadLineAsync(string[] questionPrompt, ExtendedAsyncCompletedEventHandler<string> callback, object userState)
 		{
-			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 1, questionPrompt);
+			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 1, new object[] { questionPrompt });
 		}
 		public Task<string> ReadLineAsync(string[] questionPrompt, object userState)
 		{
@@ -1365,7 +1365,7 @@ namespace ComponentPro.Net.Terminal {
 		}
 		public virtual Task<string> ReadLineAsync(ExtendedAsyncCompletedEventHandler<string> callback, object userState)
 		{
-			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 1, null);
+			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 1, new object[] { null });
 		}
 		public Task<string> ReadLineAsync(object userState)
 		{
@@ -1414,7 +1414,7 @@ namespace ComponentPro.Net.Terminal {
 		}
 		public virtual Task<string> ReadToEndAsync(string[] questionPrompt, ExtendedAsyncCompletedEventHandler<string> callback, object userState)
 		{
-			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 2, questionPrompt);
+			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 2, new object[] { questionPrompt });
 		}
 		public Task<string> ReadToEndAsync(string[] questionPrompt, object userState)
 		{
@@ -1426,7 +1426,7 @@ namespace ComponentPro.Net.Terminal {
 		}
 		public virtual Task<string> ReadToEndAsync(ExtendedAsyncCompletedEventHandler<string> callback, object userState)
 		{
-			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 2, null);
+			return AsyncTaskHelper.Start<string>(this, callback, userState, new AsyncMethodInvoker(InvokeAsyncMethod), 2, new object[] { null });
 		}
 		public Task<string> ReadToEndAsync(object userState)
 		{

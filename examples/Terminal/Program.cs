@@ -1,0 +1,65 @@
+using System;
+using System.Reflection;
+using ComponentPro.Licensing.Ssh;
+using ComponentPro.Net.Terminal;
+
+namespace TerminalExample
+{
+    /// <summary>
+    /// Runs the terminal unit's jobs from the command line:
+    ///   telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]
+    /// logs in through the Telnet login and password prompts, waits for the shell prompt, runs the command and prints
+    /// its output and exit code (read with "echo $?").
+    /// </summary>
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length < 6 || args[0] != "telnet")
+            {
+                Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
+                return 2;
+            }
+            Licence();
+            TelnetClient client = new TelnetClient(args[1], int.Parse(args[2]));
+            client.Timeout = 20000;
+            bool async = args.Length > 7 && args[7] == "async";
+            TerminalShell shell = async ? client.CreateShellAsync().Result : client.CreateShell();
+            try
+            {
+                Console.Write(shell.ReadToEnd("login:"));
+                shell.SendCommand(args[3]);
+                shell.ReadToEnd("Password:");
+                shell.SendPassword(args[4]);
+                shell.SetPrompt(args[5], ShellPromptType.RegularText);
+                shell.ReadToEnd();
+                string output = async ? shell.ExecuteCommandAsync(args[6], (sender, e) => { }, null).Result : shell.ExecuteCommand(args[6]);
+                Console.WriteLine(output);
+                Console.WriteLine("exit code: " + shell.ExecuteCommand("echo $?").Trim());
+                shell.SendCommand("exit");
+            }
+            finally
+            {
+                shell.Close();
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The terminal's licence manager refuses the placeholder key; the example, like the tests, puts it into its
+        /// licensed state itself.
+        /// </summary>
+        private static void Licence()
+        {
+            try
+            {
+                UltimateLicenseManager.SetLicenseKey("{TrialLicenseKey}");
+            }
+            catch (UltimateLicenseException e)
+            {
+                Console.Error.WriteLine("licence: " + e.Message);
+            }
+            typeof(UltimateLicenseManager).GetField("licenseState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1);
+        }
+    }
+}
