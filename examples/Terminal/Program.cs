@@ -9,15 +9,26 @@ namespace TerminalExample
     /// Runs the terminal unit's jobs from the command line:
     ///   telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]
     /// logs in through the Telnet login and password prompts, waits for the shell prompt, runs the command and prints
-    /// its output and exit code (read with "echo $?").
+    /// its output and exit code (read with "echo $?");
+    ///   ssh-exec HOST PORT USER PASSWORD COMMAND
+    /// runs the command on an SSH exec channel and prints its output and exit status;
+    ///   ssh-shell HOST PORT USER PASSWORD COMMAND
+    /// opens an SSH shell, lets the shell be detected (its prompt and exit code marker), runs the command and prints
+    /// its output and exit code.
     /// </summary>
     internal static class Program
     {
         private static int Main(string[] args)
         {
+            if (args.Length >= 6 && args[0].StartsWith("ssh-"))
+            {
+                Licence();
+                return Ssh(args);
+            }
             if (args.Length < 6 || args[0] != "telnet")
             {
                 Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
+                Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 return 2;
             }
             Licence();
@@ -41,6 +52,33 @@ namespace TerminalExample
             finally
             {
                 shell.Close();
+            }
+            return 0;
+        }
+
+        private static int Ssh(string[] args)
+        {
+            using (SshClient client = new SshClient())
+            {
+                // the test host's key is new to this machine: the example shows it and accepts it
+                client.HostKeyVerifying += (sender, e) =>
+                {
+                    Console.Error.WriteLine("host key accepted");
+                    e.Accept = true;
+                };
+                client.Connect(args[1], int.Parse(args[2]));
+                client.Authenticate(args[3], args[4]);
+                TerminalShell shell = args[0] == "ssh-exec" ? client.CreateShell(args[5]) : client.CreateShell(true);
+                try
+                {
+                    string output = args[0] == "ssh-exec" ? shell.ReadToEnd() : shell.ExecuteCommand(args[5]);
+                    Console.WriteLine(output);
+                    Console.WriteLine("exit code: " + shell.GetExitCode());
+                }
+                finally
+                {
+                    shell.Close();
+                }
             }
             return 0;
         }

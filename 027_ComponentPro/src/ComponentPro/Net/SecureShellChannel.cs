@@ -64,6 +64,15 @@ namespace ComponentPro.Net
 			get { lock (sync) return available; }
 		}
 
+		/// <summary>Normal reads the error output as data; StdError (the default) keeps it in ErrorOutput.</summary>
+		public SecureShellChannelExtendedDataMode ExtendedDataMode { get; set; } = SecureShellChannelExtendedDataMode.StdError;
+
+		/// <summary>Waits up to the milliseconds for data to read or the end of data.</summary>
+		public bool Poll(int milliseconds)
+		{
+			return Poll(milliseconds, System.Net.Sockets.SelectMode.SelectRead);
+		}
+
 		public int GetAvailable()
 		{
 			return Available;
@@ -124,6 +133,12 @@ namespace ComponentPro.Net
 					case MsgExtendedData:
 						r.ReadUInt32();
 						byte[] error = r.ReadBinary();
+						if (ExtendedDataMode == SecureShellChannelExtendedDataMode.Normal && error.Length > 0)
+						{
+							data.Enqueue(error);
+							available += error.Length;
+							break;
+						}
 						errorOutput.Append(connection.Encoding.GetString(error));
 						consumed += error.Length;
 						break;

@@ -83,6 +83,13 @@ namespace ComponentPro.Net
 		DirectTcpip,
 	}
 
+	/// <summary>Where a channel's extended data (the error output) goes.</summary>
+	public enum SecureShellChannelExtendedDataMode
+	{
+		StdError,
+		Normal,
+	}
+
 	public enum SecureShellChannelState
 	{
 		None,

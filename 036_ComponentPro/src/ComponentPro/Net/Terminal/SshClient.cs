@@ -15,7 +15,11 @@ namespace ComponentPro.Net.Terminal
 	/// <summary>
 	/// A client side implementation of Secure Shell (SSH) protocol.
 	/// </summary>
-	public class SshClient : IDisposable, IShellConnection, ITerminalShellFactory, ISecureShellClient, IAsyncOperation
+	public partial class SshClient : IDisposable, IShellConnection,
+#if TERMINAL_V63
+		ITerminalShellFactory,
+#endif
+		ISecureShellClient, IAsyncOperation
 	{
 #pragma warning disable
 
@@ -103,8 +107,8 @@ namespace ComponentPro.Net.Terminal
 			// maps to Unknown.
 			switch( ex.Status)
 			{
-				case ComponentPro.Net.ProxySocketExceptionStatus.ConnectionTimeout: status = SecureShellExceptionStatus.Timeout; break;
-				case ComponentPro.Net.ProxySocketExceptionStatus.ConnectionError  : status = SecureShellExceptionStatus.ConnectionError; break;
+				case ComponentPro.Net.ProxySocketExceptionStatus.Timeout: status = SecureShellExceptionStatus.Timeout; break;
+				case ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed  : status = SecureShellExceptionStatus.ConnectionError; break;
 				default                                     : status = SecureShellExceptionStatus.Unknown; break;
 			}
 
@@ -119,7 +123,7 @@ namespace ComponentPro.Net.Terminal
 			// graceful disconnect.
 			ShutDownConnection( false);
 
-			return new SecureShellException( ComponentProTools.GetSocketErrorMessage( ex), ex);
+			return new SecureShellException( SocketErrors.GetMessage( ex), ex);
 		}
 
 		private void NormalizeException( Exception ex)
@@ -321,7 +325,7 @@ namespace ComponentPro.Net.Terminal
 					if( _authSucceeded)
 						throw new InvalidOperationException( "Already authenticated to the server.");
 
-					_connection.Authenticate( userName, password, privateKey, null, keyboardInteractiveAuthenticationHandler, asyncOperation);
+					_connection.Authenticate( userName, password, privateKey, false, keyboardInteractiveAuthenticationHandler, asyncOperation);
 
 					// The user name is taken from the connection rather than from the argument.
 					_userName = _connection.UserName;
@@ -343,6 +347,7 @@ namespace ComponentPro.Net.Terminal
 		}
 
 		// Performs the autentication.
+#if TERMINAL_GSSAPI
 		internal void AuthenticateCore( GssApiAuthenticationSettings gssApiAuthenticationSettings, AsyncOperation asyncOperation)
 		{
 			lock( _syncRoot)
@@ -383,6 +388,7 @@ namespace ComponentPro.Net.Terminal
 				}
 			}
 		}
+#endif
 
 		// Detects connection error.
 		private SocketException GetLastSocketException()
@@ -390,7 +396,7 @@ namespace ComponentPro.Net.Terminal
 			SecureShellConnection sshConnection = _connection;
 			CheckConnected();
 
-			TerminalTransport terminalTransport = sshConnection.Transport;
+			TerminalTransport terminalTransport = sshConnection.Socket as TerminalTransport;
 			ProxySocketStream proxySocketStream = terminalTransport as ProxySocketStream;
 			if (proxySocketStream == null)
 				return terminalTransport != null && terminalTransport.GetState() != ProxyState.DoneOk ? new SocketException((int)SocketError.ConnectionReset) : null;
@@ -536,6 +542,7 @@ namespace ComponentPro.Net.Terminal
 			AuthenticateCore( userName, password, privateKey, null, _asyncOperation);
 		}
 
+#if TERMINAL_GSSAPI
 		/// <summary>
 		/// Authenticates using GSSAPI authentication.
 		/// </summary>
@@ -546,6 +553,7 @@ namespace ComponentPro.Net.Terminal
 
 			AuthenticateCore( gssApiAuthenticationSettings, _asyncOperation);
 		}
+#endif
 
 		/// <summary>
 		/// Reuses an already authenticated connection.
@@ -567,7 +575,7 @@ namespace ComponentPro.Net.Terminal
 		{
 			if( sshClient == null)
 				throw new ArgumentNullException( "sshClient");
-			if( !sshClient.IsAuthenticated)
+			if( !sshClient.Connection.IsAuthenticated)
 				throw new InvalidOperationException( "Not authenticated to the server.");
 
 			ReuseConnectionInternal( sshClient.Connection);
@@ -635,11 +643,10 @@ namespace ComponentPro.Net.Terminal
 			{
 				CheckAuthenticated();
 				SecureShellChannel channel = _connection.OpenSession();
-				channel.RequestType = ChannelRequestType.Exec;
 				channel.RequestExec( command);
 				// Exec sessions get the client's encoding; interactive shells created below are
 				// not given one here.
-				SshTerminalShell shell = new SshTerminalShell( this, channel, ShellFlags.Execute);
+				SshTerminalShell shell = new SshTerminalShell( this, channel, ShellChannelOptions.RemoteExecute);
 				shell.Timeout = _timeout;
 				shell.Encoding = _encoding;
 				return shell;
@@ -683,12 +690,12 @@ namespace ComponentPro.Net.Terminal
 			{
 				CheckAuthenticated();
 				SecureShellChannel channel = _connection.OpenSession();
-				ShellFlags flags = ShellFlags.Shell | ShellFlags.Interactive;
+				ShellChannelOptions flags = ShellChannelOptions.Shell | ShellChannelOptions.AwaitingPrompt;
 				// Without auto-processing, the caller drives the session, so a vt100
 				// pseudo-terminal of 80 columns by 25 rows is requested before the shell starts.
 				if( !autoProcessing)
 				{
-					flags |= ShellFlags.PseudoTerminal;
+					flags |= ShellChannelOptions.Terminal;
 					channel.RequestPseudoTerminal( "vt100", 80, 25);
 				}
 				channel.RequestShell();
@@ -696,7 +703,7 @@ namespace ComponentPro.Net.Terminal
 				shell.Timeout = _timeout;
 				// Auto-processing shells start reading immediately after creation.
 				if( autoProcessing)
-					shell.StartProcessing();
+					shell.DetectShell();
 				return shell;
 			}
 			catch( SocketException exc)
@@ -718,6 +725,7 @@ namespace ComponentPro.Net.Terminal
 			return string.Format( "{0} - UniqueId: {1}", ClassName, UniqueId);
 		}
 
+#if TERMINAL_V63
 		ITerminalSession ITerminalShellFactory.CreateTerminalShell( TerminalOptions options, int columns, int rows)
 		{
 			try
@@ -741,6 +749,7 @@ namespace ComponentPro.Net.Terminal
 			}
 		}
 
+#endif
 		#endregion
 		#region Async Methods
 
@@ -778,7 +787,9 @@ namespace ComponentPro.Net.Terminal
 			{
 				case AsyncMethodId.ChangePassword          : return client.ChangePassword( (string) args[0], (string) args[1], (string) args[2]);
 				case AsyncMethodId.Authenticate            : client.AuthenticateCore( (string) args[0], (string) args[1], (SecureShellPrivateKey) args[2], (KeyboardInteractiveAuthenticationEventHandler) args[3], asyncOperationToUse); return null;
+#if TERMINAL_GSSAPI
 				case AsyncMethodId.AuthenticateGss         : client.AuthenticateCore( (GssApiAuthenticationSettings) args[0], asyncOperationToUse); return null;
+#endif
 				case AsyncMethodId.ConnectWithServerName   : client.ConnectCoreCore( (string) args[0], (int) args[1], null, asyncOperationToUse); return null;
 				case AsyncMethodId.DisconnectCompleted     : client.DisconnectCore( asyncOperationToUse); return null;
 				case AsyncMethodId.ReuseConnection         : client.ReuseConnectionInternal( (SecureShellConnection) args[0]); return null;
@@ -821,6 +832,7 @@ namespace ComponentPro.Net.Terminal
 				AuthenticateCompleted( sender, e);
 		}
 
+#if TERMINAL_GSSAPI
 		/// <summary>Asynchronously authenticates using GSSAPI authentication.</summary>
 		public Task AuthenticateAsync( GssApiAuthenticationSettings gssApiAuthenticationSettings, AsyncCompletedEventHandler callback, object userState = null)
 		{
@@ -831,11 +843,14 @@ namespace ComponentPro.Net.Terminal
 			// on the calling thread and not in the task.
 			return TaskFactory.RunAsyncOperation( this, callback, userState, AsyncMethodDispatcher, 2, new object[] { gssApiAuthenticationSettings });
 		}
+#endif
+#if TERMINAL_GSSAPI
 		/// <summary>Asynchronously authenticates using GSSAPI authentication.</summary>
 		public Task AuthenticateAsync( GssApiAuthenticationSettings gssApiAuthenticationSettings, object userState = null)
 		{
 			return AuthenticateAsync( gssApiAuthenticationSettings, OnAuthenticateCompleted, userState);
 		}
+#endif
 		/// <summary>Asynchronously authenticates using the given password and keyboard-interactive authentication.</summary>
 		public Task AuthenticateAsync( string userName, string password, KeyboardInteractiveAuthenticationEventHandler keyboardInteractiveAuthenticationHandler, AsyncCompletedEventHandler callback, object userState = null)
 		{
@@ -1064,7 +1079,7 @@ namespace ComponentPro.Net.Terminal
 		{
 			if( sshClient == null)
 				throw new ArgumentNullException( "sshClient");
-			if( !sshClient.IsAuthenticated)
+			if( !sshClient.Connection.IsAuthenticated)
 				throw new InvalidOperationException( "Not authenticated to the server.");
 
 			// The other client's connection is read at call time, so a later change on that client
@@ -1132,17 +1147,17 @@ namespace ComponentPro.Net.Terminal
 
 		internal void Trace( TraceEventType type, TraceEventCode code, string message)
 		{
-			XTrace.WriteLine( this, type, code.ToString(), message);
+			XTrace.Default.WriteLine( this, type, code.ToString(), message);
 		}
 
 		internal void Trace( TraceEventType type, TraceEventCode code, string format, params object[] args)
 		{
-			XTrace.WriteLine( this, type, code.ToString(), format, args);
+			XTrace.Default.WriteLine( this, type, code.ToString(), format, args);
 		}
 
 		internal void Trace( TraceEventType type, TraceEventCode code, string message, byte[] data, int offset, int size)
 		{
-			XTrace.WriteLine( this, type, code.ToString(), message, data, offset, size);
+			XTrace.Default.WriteLine( this, type, code.ToString(), message, data, offset, size);
 		}
 
 		#endregion
@@ -1310,7 +1325,7 @@ namespace ComponentPro.Net.Terminal
 				{
 					if( _connection == null)
 						throw new InvalidOperationException( "Not connected to the server.");
-					return _connection.LocalEndPoint;
+					return ((TerminalTransport)_connection.Socket).LocalEndPoint;
 				}
 			}
 		}
@@ -1326,7 +1341,7 @@ namespace ComponentPro.Net.Terminal
 				{
 					if( _connection == null)
 						throw new InvalidOperationException( "Not connected to the server.");
-					return _connection.RemoteEndPoint;
+					return ((TerminalTransport)_connection.Socket).RemoteEndPoint;
 				}
 			}
 		}

@@ -90,7 +90,7 @@ namespace ComponentPro.Net.Terminal
 		{
 			get
 			{
-				SecureShellChannelExitStatus status = sshChannel.ExitStatus;
+				SecureShellExitStatus status = sshChannel.ExitStatus;
 				// With no exit status the result is 0, which a caller cannot tell apart from a
 				// real exit code of 0.
 				if (status == null)
@@ -107,7 +107,7 @@ namespace ComponentPro.Net.Terminal
 			{
 				// A readable channel with nothing available means end of stream, so it reports
 				// Closed, not NoData. Available is read under the same lock as the poll.
-				if (!this.sshChannel.Poll(microSeconds, SocketSelectMode.Read))
+				if (!this.sshChannel.Poll(microSeconds / 1000))
 				{
 					return PollResult.NoData;
 				}
@@ -175,7 +175,7 @@ namespace ComponentPro.Net.Terminal
 			// Both traces use the count actually received, so the data trace covers only
 			// buffer[offset .. offset+count2).
 			client.TraceEvent(TraceEventType.Verbose, 0, "Received {0} bytes.", count2);
-			client.TraceEvent(TraceEventType.Data, 0, "<= data: ", buffer, offset, count2);
+			client.TraceEvent(TraceEventType.Transfer, 0, "<= data: ", buffer, offset, count2);
 			return count2;
 		}
 
@@ -183,7 +183,7 @@ namespace ComponentPro.Net.Terminal
 		{
 			int count2 = sshChannel.Send(buffer, offset, count);
 			client.TraceEvent(TraceEventType.Verbose, 0, "Sent {0} bytes of data.", count2);
-			client.TraceEvent(TraceEventType.Data, 0, "data =>: ", buffer, offset, count2);
+			client.TraceEvent(TraceEventType.Transfer, 0, "data =>: ", buffer, offset, count2);
 			return count2;
 		}
 

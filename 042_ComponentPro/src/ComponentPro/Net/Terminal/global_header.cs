@@ -232,6 +232,9 @@ namespace ComponentPro.Net.Terminal
 		private bool _waitForServerWelcomeMessage;
 	}
 }
+#endif
+// c_cj is ShellChannel.cs's SshTerminalShell under another name, on a channel (c_ck) no part holds: not built.
+#if TERMINAL_SSH_C_CJ
 internal class c_cj : TerminalShell
 {
 	internal c_cj(SshClient client, SecureShellChannel channel, ShellChannelOptions options)
@@ -418,8 +421,8 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
-// The SSH tunnel (SshTunnel, c_e) and the SSH shell (SshConfig, c_cj) build with SshClient.
-#if TERMINAL_SSH
+// The SSH tunnel (SshTunnel, c_e): SshClient has no member that opens one, and its handler c_id stands in no part.
+#if TERMINAL_SSH_TUNNEL
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>

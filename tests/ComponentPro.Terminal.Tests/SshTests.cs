@@ -1,0 +1,77 @@
+using System;
+using ComponentPro.Licensing.Ssh;
+using ComponentPro.Net;
+using ComponentPro.Net.Terminal;
+using Xunit;
+
+namespace ComponentPro.Terminal.Tests
+{
+    // SshClient against tests/hosts/openssh (sshd on 127.0.0.1:13022, user cpsftp / cpsftp-pw).
+    public class SshTests
+    {
+        const int SshPort = 13022;
+
+        public SshTests()
+        {
+            Licence.Set(1);
+        }
+
+        static SshClient Connect()
+        {
+            SshClient client = new SshClient();
+            client.HostKeyVerifying += (sender, e) => e.Accept = true;
+            client.Connect("127.0.0.1", SshPort);
+            client.Authenticate("cpsftp", "cpsftp-pw");
+            return client;
+        }
+
+        [Fact]
+        public void RefusedLicenceStopsTheClient()
+        {
+            Licence.Set(0);
+            Assert.Throws<UltimateLicenseException>(() => new SshClient());
+        }
+
+        [Fact]
+        public void ExecRunsACommandWithItsOutputAndExitStatus()
+        {
+            using (SshClient client = Connect())
+            {
+                TerminalShell shell = client.CreateShell("echo out; echo err >&2; exit 7");
+                Assert.Equal("out", shell.ReadToEnd().Trim());
+                Assert.Equal(7, shell.GetExitCode());
+                shell.Close();
+            }
+        }
+
+        [Fact]
+        public void ShellDetectsTheShellAndReadsExitCodes()
+        {
+            using (SshClient client = Connect())
+            {
+                TerminalShell shell = client.CreateShell(true);
+                Assert.True(shell.AutoProcessing);
+                Assert.Equal("a b", shell.ExecuteCommand("echo a b").Trim());
+                Assert.Equal(0, shell.GetExitCode());
+                shell.ExecuteCommand("ls /nonexistent");
+                Assert.Equal(2, shell.GetExitCode());
+                shell.Close();
+            }
+        }
+
+        [Fact]
+        public void UnacceptedHostKeyAndWrongPasswordFail()
+        {
+            using (SshClient client = new SshClient())
+            {
+                Assert.Throws<SecureShellException>(() => client.Connect("127.0.0.1", SshPort));
+            }
+            using (SshClient client = new SshClient())
+            {
+                client.HostKeyVerifying += (sender, e) => e.Accept = true;
+                client.Connect("127.0.0.1", SshPort);
+                Assert.ThrowsAny<Exception>(() => client.Authenticate("cpsftp", "wrong"));
+            }
+        }
+    }
+}
