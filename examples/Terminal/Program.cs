@@ -10,6 +10,8 @@ namespace TerminalExample
     ///   telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]
     /// logs in through the Telnet login and password prompts, waits for the shell prompt, runs the command and prints
     /// its output and exit code (read with "echo $?");
+    ///   telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]
+    /// does the same over TLS (implicit), trusting the server certificate in CERTFILE (a self-signed test certificate);
     ///   ssh-exec HOST PORT USER PASSWORD COMMAND
     /// runs the command on an SSH exec channel and prints its output and exit status;
     ///   ssh-shell HOST PORT USER PASSWORD COMMAND
@@ -25,16 +27,21 @@ namespace TerminalExample
                 Licence();
                 return Ssh(args);
             }
-            if (args.Length < 6 || args[0] != "telnet")
+            if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls"))
             {
                 Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
+                Console.Error.WriteLine("       TerminalExample telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]");
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 return 2;
             }
             Licence();
-            TelnetClient client = new TelnetClient(args[1], int.Parse(args[2]));
+            TelnetClient client = args[0] == "telnet-tls"
+                ? new TelnetClient(args[1], int.Parse(args[2]), ComponentPro.Net.SecurityMode.Implicit)
+                : new TelnetClient(args[1], int.Parse(args[2]));
             client.Timeout = 20000;
             bool async = args.Length > 7 && args[7] == "async";
+            if (args[0] == "telnet-tls" && args.Length > 7)
+                TrustCertificate(args[7]);
             TerminalShell shell = async ? client.CreateShellAsync().Result : client.CreateShell();
             try
             {
@@ -81,6 +88,17 @@ namespace TerminalExample
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Trusts the certificate as a user accepting it once would: its hash joins the verifier's accepted
+        /// certificates.
+        /// </summary>
+        private static void TrustCertificate(string path)
+        {
+            byte[] hash = new System.Security.Cryptography.X509Certificates.X509Certificate2(path).GetCertHash();
+            Type validator = typeof(ComponentPro.Net.WebProxyEx).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
+            ((System.Collections.Hashtable)validator.GetField("acceptedCertificates", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[Convert.ToBase64String(hash)] = true;
         }
 
         /// <summary>

@@ -217,3 +217,49 @@ namespace ComponentPro.Terminal.Tests
         }
     }
 }
+
+namespace ComponentPro.Terminal.Tests
+{
+    // Telnet over TLS (implicit) through tests/hosts/stunnel (127.0.0.1:13524, in front of the telnetd host).
+    public class TelnetTlsTests
+    {
+        const int TlsPort = 13524;
+
+        public TelnetTlsTests()
+        {
+            Licence.Set(1);
+        }
+
+        [Fact]
+        public void UnknownCertificateIsRefusedThenTrustedOneLogsIn()
+        {
+            TelnetClient client = new TelnetClient("127.0.0.1", TlsPort, ComponentPro.Net.SecurityMode.Implicit) { Timeout = 20000 };
+            Exception refused = Assert.ThrowsAny<Exception>(() => client.CreateShell());
+            Assert.Contains("unknown certificate authority", refused.ToString());
+
+            Trust.Certificate("/tmp/cp-stunnel/cert.pem");
+            TerminalShell shell = TelnetTests.Login(client);
+            try
+            {
+                Assert.Equal("over tls", shell.ExecuteCommand("echo over tls").Trim());
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+    }
+
+    // The test trusts the host's self-signed certificate as a user accepting it once would: its hash joins the
+    // verifier's accepted certificates (set by reflection from the test's own code).
+    internal static class Trust
+    {
+        internal static void Certificate(string path)
+        {
+            byte[] hash = new System.Security.Cryptography.X509Certificates.X509Certificate2(path).GetCertHash();
+            Type validator = typeof(ComponentPro.Net.WebProxyEx).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
+            System.Collections.Hashtable accepted = (System.Collections.Hashtable)validator.GetField("acceptedCertificates", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            accepted[Convert.ToBase64String(hash)] = true;
+        }
+    }
+}
