@@ -187,7 +187,13 @@ namespace ComponentPro.Net.Terminal
 		public int TranslateExitCode(int exitCode)
 		{
 			if (channel.HasFlag(ShellChannelOptions.RemoteExecute))
+			{
+				// the server may send the exit status after the end of the output: it is final once the channel closes
+				int start = Environment.TickCount;
+				while (channel.GetSessionStatus() == ShellChannelState.Connected && Environment.TickCount - start < 2000)
+					System.Threading.Thread.Sleep(10);
 				return channel.ExitCode;
+			}
 			return exitCode;
 		}
 
