@@ -60,6 +60,20 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void AsyncConnectKeyAuthenticationAndExec()
+        {
+            using (SshClient client = new SshClient())
+            {
+                client.HostKeyVerifying += (sender, e) => e.Accept = true;
+                client.ConnectAsync("127.0.0.1", SshPort).Wait();
+                client.Authenticate("cpsftp", new SecureShellPrivateKey("/tmp/cp-openssh/client_ed25519", null));
+                TerminalShell shell = client.CreateShellAsync("echo key").Result;
+                Assert.Equal("key", shell.ReadToEnd().Trim());
+                shell.Close();
+            }
+        }
+
+        [Fact]
         public void UnacceptedHostKeyAndWrongPasswordFail()
         {
             using (SshClient client = new SshClient())

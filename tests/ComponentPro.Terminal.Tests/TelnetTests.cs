@@ -84,6 +84,45 @@ namespace ComponentPro.Terminal.Tests
             }
         }
 
+        // Through the SOCKS5 proxy of tests/hosts/dante (127.0.0.1:11080).
+        [Fact]
+        public void LogsInThroughASocksProxy()
+        {
+            TelnetClient client = new TelnetClient("127.0.0.1", TelnetPort) { Timeout = 20000 };
+            client.Proxy = new ComponentPro.Net.WebProxyEx { ProxyType = ComponentPro.Net.ProxyType.Socks5, Server = "127.0.0.1", Port = 11080 };
+            TerminalShell shell = Login(client);
+            try
+            {
+                Assert.Equal("proxied", shell.ExecuteCommand("echo proxied").Trim());
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+
+        // Prompts given as a mask or a regular expression, and a question prompt ending a read.
+        [Fact]
+        public void MaskAndRegexPromptsAndQuestionPrompts()
+        {
+            TerminalShell shell = Login(new TelnetClient("127.0.0.1", TelnetPort) { Timeout = 20000 });
+            try
+            {
+                shell.SetPrompt("term*$ ", ShellPromptType.Mask);
+                Assert.Equal("m", shell.ExecuteCommand("echo m").Trim());
+                shell.SetPrompt(@"^\w+\$ ", ShellPromptType.Regex);
+                Assert.Equal("r", shell.ExecuteCommand("echo r").Trim());
+                shell.SendCommand("read -p 'Continue? ' x; echo got $x");
+                Assert.EndsWith("Continue? ", shell.ReadToEnd("Continue?"));
+                shell.SendCommand("yes");
+                Assert.Equal("got yes", shell.ReadToEnd().Trim());
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+
         [Fact]
         public void WrongPasswordIsAskedAgain()
         {
