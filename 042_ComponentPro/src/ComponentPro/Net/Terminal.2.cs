@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace ComponentPro.Net
 {
-    partial class Terminal
+    partial class TerminalScript
     {
         /// <summary>
         /// Holds one wait: the validator tree, the match result, and the sorted lists of distinct

@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace ComponentPro.Net
 {
-    partial class Terminal
+    partial class TerminalScript
     {
         /// <summary>
         /// Evaluates one node of a wait expression. And, Or and Not nodes hand off to child
