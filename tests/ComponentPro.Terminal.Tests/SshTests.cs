@@ -73,6 +73,21 @@ namespace ComponentPro.Terminal.Tests
             }
         }
 
+        // A second client runs its channels on the first one's SSH session.
+        [Fact]
+        public void ReusesAnotherClientsConnection()
+        {
+            using (SshClient first = Connect())
+            using (SshClient second = new SshClient())
+            {
+                second.ReuseConnection(first);
+                TerminalShell shell = second.CreateShell("echo shared");
+                Assert.Equal("shared", shell.ReadToEnd().Trim());
+                shell.Close();
+                second.KeepAlive();
+            }
+        }
+
         [Fact]
         public void UnacceptedHostKeyAndWrongPasswordFail()
         {

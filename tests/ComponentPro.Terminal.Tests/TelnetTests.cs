@@ -41,6 +41,25 @@ namespace ComponentPro.Terminal.Tests
             Licence.Set(-1);
             Assert.Throws<UltimateLicenseException>(() => UltimateLicenseManager.SetLicenseKey("{TrialLicenseKey}"));
             Assert.Throws<UltimateLicenseException>(() => new TelnetClient("127.0.0.1", TelnetPort));
+            // 64 hex digits whose pairs give different day counts
+            UltimateLicenseManager.SetLicenseKey("000102030405060708090a0b0c0d0e0f101112131415161718191a1b1c1d1e1f");
+            UltimateLicenseException e = Assert.Throws<UltimateLicenseException>(() => new TelnetClient("127.0.0.1", TelnetPort));
+            Assert.Equal(UltimateLicenseExceptionStatus.InvalidKey, e.Status);
+        }
+
+        [Fact]
+        public void ClientChecksHostPortAndTimeout()
+        {
+            Assert.Throws<ArgumentException>(() => new TelnetClient("   "));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new TelnetClient("127.0.0.1", 0));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new TelnetClient("127.0.0.1", 23, (ComponentPro.Net.SecurityMode)7));
+            TelnetClient client = new TelnetClient(" 127.0.0.1 ", TelnetPort);
+            Assert.Equal("127.0.0.1", client.HostName);
+            client.Timeout = 500;
+            Assert.Equal(1000, client.Timeout);
+            client.Timeout = 0;
+            Assert.Equal(-1, client.Timeout);
+            Assert.Throws<TelnetException>(() => new TelnetClient("127.0.0.1", 13599) { Timeout = 2000 }.CreateShell());
         }
 
         [Fact]
@@ -205,6 +224,7 @@ namespace ComponentPro.Terminal.Tests
                 TelnetClient client = new TelnetClient("127.0.0.1", FakeServerPort) { Timeout = 5000 };
                 TerminalShell shell = client.CreateShell();
                 Assert.Equal("login: ", shell.ReadToEnd("login:"));
+                shell.SendBreak(0);
                 server.Join(6000);
                 shell.Close();
                 byte[] got = received.ToArray();
@@ -213,6 +233,7 @@ namespace ComponentPro.Terminal.Tests
                 Assert.True(Contains(got, 255, 251, 31), "WILL NAWS");
                 Assert.True(Contains(got, 255, 250, 31, 0, 80, 0, 25, 255, 240), "NAWS 80x25");
                 Assert.True(Contains(got, 255, 252, 34), "WONT LINEMODE");
+                Assert.True(Contains(got, 255, 243), "BREAK");
                 byte[] ttype = new byte[] { 255, 250, 24, 0 };
                 Assert.True(Contains(got, Concat(ttype, Encoding.ASCII.GetBytes("DEC-VT100"), new byte[] { 255, 240 })), "TTYPE IS DEC-VT100");
             }
@@ -225,7 +246,7 @@ namespace ComponentPro.Terminal.Tests
         static bool Ends(List<byte> data, params byte[] unused)
         {
             byte[] a = data.ToArray();
-            return Contains(a, Concat(Encoding.ASCII.GetBytes("DEC-VT100"), new byte[] { 255, 240 })) && Contains(a, 255, 250, 31);
+            return Contains(a, Concat(Encoding.ASCII.GetBytes("DEC-VT100"), new byte[] { 255, 240 })) && Contains(a, 255, 250, 31) && Contains(a, 255, 243);
         }
 
         static byte[] Concat(params byte[][] parts)
