@@ -73,6 +73,29 @@ namespace ComponentPro.Terminal.Tests
             }
         }
 
+        [Fact]
+        public void KeyboardInteractiveAuthenticationAnswersThePrompts()
+        {
+            using (SshClient client = new SshClient())
+            {
+                client.HostKeyVerifying += (sender, e) => e.Accept = true;
+                client.Connect("127.0.0.1", SshPort);
+                int prompts = 0;
+                client.Authenticate("cpsftp", null, (sender, e) =>
+                {
+                    foreach (KeyboardInteractiveRequest request in e.Requests)
+                    {
+                        prompts++;
+                        request.Response = "cpsftp-pw";
+                    }
+                });
+                Assert.True(prompts > 0);
+                TerminalShell shell = client.CreateShell("echo kbd");
+                Assert.Equal("kbd", shell.ReadToEnd().Trim());
+                shell.Close();
+            }
+        }
+
         // A second client runs its channels on the first one's SSH session.
         [Fact]
         public void ReusesAnotherClientsConnection()
