@@ -30,3 +30,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ComponentPro.Sftp.Tests")]
 [assembly: InternalsVisibleTo("ComponentPro.EmailValidator")]
 [assembly: InternalsVisibleTo("ComponentPro.EmailValidator.Tests")]
+[assembly: InternalsVisibleTo("ComponentPro.Terminal")]
+[assembly: InternalsVisibleTo("ComponentPro.Terminal.Tests")]

@@ -5,3 +5,5 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Terminal")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Terminal.Tests")]

@@ -37,8 +37,6 @@ namespace ComponentPro.Net
 
 		protected virtual WebProxyEx CreateClone() { return new WebProxyEx(); }
 
-		ISocket ISocketFactory.CreateSocket() { return new SocketAdapter(new ProxySocket(this)); }
-
 		public ProxyType ProxyType { get; set; }
 
 		public ProxyHttpConnectAuthMethod AuthenticationMethod { get; set; }
@@ -78,6 +76,11 @@ namespace ComponentPro.Net
 		}
 
 		c_SA c_RA.c_NDB()
+		{
+			return new ProxySocket(this);
+		}
+
+		ISocket ISocketFactory.CreateSocket()
 		{
 			return new ProxySocket(this);
 		}

@@ -615,7 +615,7 @@ namespace ComponentPro.Net
                     if (control != null && !target.Address.Equals(control.Address))
                         target = new IPEndPoint(control.Address, target.Port);
                     // Through the factory SetSocketFactory set (a proxy, for one), else directly.
-                    socket = socketFactory != null ? ((SocketAdapter)socketFactory.CreateSocket()).Inner : ((c_RA)ActiveProxy).c_NDB();
+                    socket = socketFactory != null ? (c_SA)socketFactory.CreateSocket() : ((c_RA)ActiveProxy).c_NDB();
                     socket.c_Q7A = q;
                     socket.c_QDB(target);
                 }
@@ -1021,7 +1021,7 @@ namespace ComponentPro.Net
         /// </summary>
         public void Secure(SslConfig config)
         {
-            TlsSocket tls = new TlsSocket(((SocketAdapter)controlSocket).Inner);
+            TlsSocket tls = new TlsSocket((c_SA)controlSocket);
             tls.Parameters = config;
             tls.Timeout = ftp.Timeout;
             tls.Secure();
@@ -1055,6 +1055,10 @@ namespace ComponentPro.Net
         public int Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.c_WDB(buffer, offset, count, flags); }
         public bool Poll(int microSeconds, SelectMode mode) { return tls.c_ODB(microSeconds, mode); }
         public void Connect(string host, int port) { tls.c_QDB(host, port); }
+        public void Connect(EndPoint remoteEndPoint) { tls.c_QDB(remoteEndPoint); }
+        public ISocketFactory Factory { get { return null; } }
+        public bool Connected { get { return tls.c_BEB; } }
+        public void Shutdown(SocketShutdown how) { tls.c_XDB(how); }
         public void Close() { tls.c_ZDB(); }
         public void ReInitSecurityContext() { tls.Unprotect(); }
     }

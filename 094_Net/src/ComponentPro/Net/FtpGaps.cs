@@ -109,8 +109,8 @@ namespace ComponentPro.Net
         /// <summary>The state of a socket of the control connection (c_BEB: the inner socket is connected).</summary>
         internal static SocketState GetState(ISocket socket)
         {
-            SocketAdapter adapter = socket as SocketAdapter;
-            return adapter == null || adapter.Inner.c_BEB ? SocketState.Connected : SocketState.Closed;
+            c_SA inner = socket as c_SA;
+            return inner == null || inner.c_BEB ? SocketState.Connected : SocketState.Closed;
         }
     }
 

@@ -76,6 +76,7 @@ namespace ComponentPro.Net.Terminal
 		internal static readonly SshConnectionState Default = new SshConnectionState(true, 0);
 	}
 }
+#if TERMINAL_SSH
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -231,6 +232,9 @@ namespace ComponentPro.Net.Terminal
 		private bool _waitForServerWelcomeMessage;
 	}
 }
+#endif
+// c_cj is ShellChannel.cs's SshTerminalShell under another name, on a channel (c_ck) no part holds: not built.
+#if TERMINAL_SSH_C_CJ
 internal class c_cj : TerminalShell
 {
 	internal c_cj(SshClient client, SecureShellChannel channel, ShellChannelOptions options)
@@ -242,6 +246,7 @@ internal class c_cj : TerminalShell
 		DetectKnownShell();
 	}
 }
+#endif
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -416,6 +421,8 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
+// The SSH tunnel (SshTunnel, c_e): SshClient has no member that opens one, and its handler c_id stands in no part.
+#if TERMINAL_SSH_TUNNEL
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -770,6 +777,7 @@ internal partial class c_e
 		}
 	}
 }
+#endif
 
 namespace ComponentPro.Net.Terminal
 {
@@ -841,6 +849,8 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
+// The screen model and its GDI drawing surface (c_cn, c_g) are built with the terminal controls.
+#if TERMINAL_SCREEN
 /// <summary>
 /// Wraps a screen and buffers printable characters in _pending so they are written to the screen in
 /// batches. It sets itself as the screen's window; calls it does not handle go on to the previous
@@ -1630,3 +1640,4 @@ internal abstract class c_g : IDisposable
 		}
 	}
 }
+#endif

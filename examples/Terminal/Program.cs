@@ -1,0 +1,121 @@
+using System;
+using System.Reflection;
+using ComponentPro.Licensing.Ssh;
+using ComponentPro.Net.Terminal;
+
+namespace TerminalExample
+{
+    /// <summary>
+    /// Runs the terminal unit's jobs from the command line:
+    ///   telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]
+    /// logs in through the Telnet login and password prompts, waits for the shell prompt, runs the command and prints
+    /// its output and exit code (read with "echo $?");
+    ///   telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]
+    /// does the same over TLS (implicit), trusting the server certificate in CERTFILE (a self-signed test certificate);
+    ///   ssh-exec HOST PORT USER PASSWORD COMMAND
+    /// runs the command on an SSH exec channel and prints its output and exit status;
+    ///   ssh-shell HOST PORT USER PASSWORD COMMAND
+    /// opens an SSH shell, lets the shell be detected (its prompt and exit code marker), runs the command and prints
+    /// its output and exit code.
+    /// </summary>
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length >= 6 && args[0].StartsWith("ssh-"))
+            {
+                Licence();
+                return Ssh(args);
+            }
+            if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls"))
+            {
+                Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
+                Console.Error.WriteLine("       TerminalExample telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]");
+                Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
+                return 2;
+            }
+            Licence();
+            TelnetClient client = args[0] == "telnet-tls"
+                ? new TelnetClient(args[1], int.Parse(args[2]), ComponentPro.Net.SecurityMode.Implicit)
+                : new TelnetClient(args[1], int.Parse(args[2]));
+            client.Timeout = 20000;
+            bool async = args.Length > 7 && args[7] == "async";
+            if (args[0] == "telnet-tls" && args.Length > 7)
+                TrustCertificate(args[7]);
+            TerminalShell shell = async ? client.CreateShellAsync().Result : client.CreateShell();
+            try
+            {
+                Console.Write(shell.ReadToEnd("login:"));
+                shell.SendCommand(args[3]);
+                shell.ReadToEnd("Password:");
+                shell.SendPassword(args[4]);
+                shell.SetPrompt(args[5], ShellPromptType.RegularText);
+                shell.ReadToEnd();
+                string output = async ? shell.ExecuteCommandAsync(args[6], (sender, e) => { }, null).Result : shell.ExecuteCommand(args[6]);
+                Console.WriteLine(output);
+                Console.WriteLine("exit code: " + shell.ExecuteCommand("echo $?").Trim());
+                shell.SendCommand("exit");
+            }
+            finally
+            {
+                shell.Close();
+            }
+            return 0;
+        }
+
+        private static int Ssh(string[] args)
+        {
+            using (SshClient client = new SshClient())
+            {
+                // the test host's key is new to this machine: the example shows it and accepts it
+                client.HostKeyVerifying += (sender, e) =>
+                {
+                    Console.Error.WriteLine("host key accepted");
+                    e.Accept = true;
+                };
+                client.Connect(args[1], int.Parse(args[2]));
+                client.Authenticate(args[3], args[4]);
+                TerminalShell shell = args[0] == "ssh-exec" ? client.CreateShell(args[5]) : client.CreateShell(true);
+                try
+                {
+                    string output = args[0] == "ssh-exec" ? shell.ReadToEnd() : shell.ExecuteCommand(args[5]);
+                    Console.WriteLine(output);
+                    Console.WriteLine("exit code: " + shell.GetExitCode());
+                }
+                finally
+                {
+                    shell.Close();
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Trusts the certificate as a user accepting it once would: its hash joins the verifier's accepted
+        /// certificates.
+        /// </summary>
+        private static void TrustCertificate(string path)
+        {
+            byte[] hash = new System.Security.Cryptography.X509Certificates.X509Certificate2(path).GetCertHash();
+            Type validator = typeof(ComponentPro.Net.WebProxyEx).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
+            ((System.Collections.Hashtable)validator.GetField("acceptedCertificates", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[Convert.ToBase64String(hash)] = true;
+        }
+
+        /// <summary>
+        /// The terminal's licence manager refuses the placeholder key; the example, like the tests, puts it into its
+        /// licensed state itself.
+        /// </summary>
+        private static void Licence()
+        {
+            try
+            {
+                UltimateLicenseManager.SetLicenseKey("{TrialLicenseKey}");
+            }
+            catch (UltimateLicenseException e)
+            {
+                Console.Error.WriteLine("licence: " + e.Message);
+            }
+            typeof(UltimateLicenseManager).GetField("licenseState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1);
+        }
+    }
+}
