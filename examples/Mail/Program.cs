@@ -27,9 +27,14 @@ namespace MailExample
                     return BuildJob(args);
                 if (args.Length == 2 && args[0] == "eml-read")
                     return ReadJob(args[1]);
-                Console.Error.WriteLine("usage: MailExample pop3 HOST PORT none|explicit|implicit USER PASSWORD (stat | list | headers N | download N FILE | delete N | all DIR)");
-                Console.Error.WriteLine("       MailExample smtp HOST PORT none|explicit|implicit USER PASSWORD auto|plain|login|cram-md5 (text FROM TO SUBJECT BODY | eml FILE)");
+                if (args.Length >= 7 && args[0] == "mail-build")
+                    return MailBuildJob(args);
+                if (args.Length == 2 && args[0] == "mail-read")
+                    return MailReadJob(new MailMessage(args[1]));
+                Console.Error.WriteLine("usage: MailExample pop3 HOST PORT none|explicit|implicit USER PASSWORD (stat | list | headers N | download N FILE | delete N | all DIR | message N)");
+                Console.Error.WriteLine("       MailExample smtp HOST PORT none|explicit|implicit USER PASSWORD auto|plain|login|cram-md5 (text FROM TO SUBJECT BODY | eml FILE | mail FILE)");
                 Console.Error.WriteLine("       MailExample eml-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT] | eml-read FILE");
+                Console.Error.WriteLine("       MailExample mail-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT...] | mail-read FILE");
                 return 2;
             }
             catch (UltimateLicenseException ex)
@@ -72,6 +77,8 @@ namespace MailExample
                 client.Authenticate(args[4], args[5], method);
                 if (args[7] == "eml")
                     client.Send(args[8]);
+                else if (args[7] == "mail")
+                    client.Send(new MailMessage(args[8]));
                 else
                     client.Send(args[8], args[9], args[10], args[11]);
                 client.Disconnect();
@@ -109,6 +116,38 @@ namespace MailExample
             using (FileStream stream = File.Create(args[1]))
                 message.Save(stream);
             Console.WriteLine(args[1]);
+            return 0;
+        }
+
+        /// <summary>Builds a MailMessage with text and HTML views and file attachments, and saves it as .eml.</summary>
+        static int MailBuildJob(string[] args)
+        {
+            MailMessage message = new MailMessage();
+            message.From = args[2];
+            message.To = args[3];
+            message.Subject = args[4];
+            message.BodyText = args[5];
+            message.BodyHtml = args[6];
+            for (int i = 7; i < args.Length; i++)
+                message.Attachments.Add(args[i]);
+            message.Save(args[1]);
+            Console.WriteLine(args[1]);
+            return 0;
+        }
+
+        /// <summary>Prints a MailMessage: its envelope, its body views and its attachments.</summary>
+        static int MailReadJob(MailMessage message)
+        {
+            Console.WriteLine("From: {0}", message.From);
+            Console.WriteLine("To: {0}", message.To);
+            Console.WriteLine("Subject: {0}", message.Subject);
+            Console.WriteLine("Date: {0:u}", message.Date == null ? (DateTime?)null : message.Date.UniversalTime);
+            foreach (AlternateView view in message.AlternateViews)
+                Console.WriteLine("{0}: {1}", view.MediaType, view.ContentString.Trim());
+            foreach (Attachment attachment in message.Attachments)
+                Console.WriteLine("attachment {0} ({1})", attachment.FileName, attachment.MediaType);
+            foreach (LinkedResource resource in message.LinkedResources)
+                Console.WriteLine("resource {0} ({1})", resource.ContentIdentifier, resource.MediaType);
             return 0;
         }
 
@@ -163,6 +202,9 @@ namespace MailExample
                         break;
                     case "download":
                         Console.WriteLine("{0} bytes", client.DownloadMessage(int.Parse(args[7]), args[8]));
+                        break;
+                    case "message":
+                        MailReadJob(client.DownloadMailMessage(int.Parse(args[7])));
                         break;
                     case "delete":
                         client.Delete(int.Parse(args[7]));

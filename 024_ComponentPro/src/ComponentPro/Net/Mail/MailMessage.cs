@@ -7,6 +7,8 @@ namespace ComponentPro.Net.Mail
     using System.Collections.Generic;
     using System.Text;
     using ComponentPro.Security.Cryptography.Pkcs;
+    using ComponentPro.Net.Mail.Headers;
+    using ComponentPro.Diagnostics;
 
     public class MailMessage
     {
@@ -15,15 +17,15 @@ namespace ComponentPro.Net.Mail
         /// plain-text body when an MSG is built. StopAfterHeaders makes the parser read only the
         /// header block.
         /// </summary>
-        private const c_BX NoOutlookPlainText = (c_BX)8388608L;
-        private const c_BX StopAfterHeaders = (c_BX)4194304L;
+        private const MimeOptions NoOutlookPlainText = (MimeOptions)8388608L;
+        private const MimeOptions StopAfterHeaders = (MimeOptions)4194304L;
         /// <summary>
         /// This is an inverse mask that clears several config flags from parts parsed out of
         /// secured content. All other flags pass through.
         /// </summary>
-        private const c_BX SecuredPartConfigMask = (c_BX)(-229635L);
+        private const MimeOptions SecuredPartConfigMask = (MimeOptions)(-229635L);
 
-        internal global::c_ZL c_WL
+        internal XTrace Logger
         {
             get { return this.logger; }
             set
@@ -34,7 +36,7 @@ namespace ComponentPro.Net.Mail
 
                 this.logger = value;
                 if (this.envelopedPart != null)
-                    this.envelopedPart.c_WL = this.logger;
+                    this.envelopedPart.Logger = this.logger;
             }
         }
 
@@ -64,13 +66,13 @@ namespace ComponentPro.Net.Mail
             message.config = this.config;
             message.defaultCharset = this.defaultCharset;
             message.isReport = this.isReport;
-            message.headerPart = this.headerPart.c_T0G();
-            message.attachments = this.attachments.c_YGA();
+            message.headerPart = this.headerPart.CloneMessage();
+            message.attachments = this.attachments.Clone();
             // The cloned attachment collection is pointed back at the new message, not at the
             // source.
-            message.attachments.c_UAE = message;
-            message.alternateViews = this.alternateViews.c_YGA();
-            message.linkedResources = this.linkedResources.c_YGA();
+            message.attachments.Owner = message;
+            message.alternateViews = this.alternateViews.Clone();
+            message.linkedResources = this.linkedResources.Clone();
             message.state = this.state;
             message.previousState = this.previousState;
             // In the SignedEncrypted and Reserved states the enveloped part is not copied, so the
@@ -78,13 +80,15 @@ namespace ComponentPro.Net.Mail
             if ((this.state != SecurityState.SignedEncrypted) && (this.state != SecurityState.Reserved))
             {
                 if (this.envelopedPart != null)
-                    message.envelopedPart = this.envelopedPart.c_YGA();
+                    message.envelopedPart = this.envelopedPart.Clone();
             }
             if (this.signedPart != null)
                 message.signedPart = this.signedPart;
 
+#if SMIME
             message.recipients = this.recipients;
             message.signers = this.signers;
+#endif
             message.silent = this.silent;
             message.logger = this.logger;
             return message;
@@ -125,7 +129,7 @@ namespace ComponentPro.Net.Mail
             {
                 // Set the new message's In-Reply-To header value to the original
                 // message's Message-ID header value.
-                message.InReplyTo.c_TNB(this.MessageIdentifier);
+                message.InReplyTo.Add(this.MessageIdentifier);
                 // Copy the original message's References header value, if any,
                 // drop identifiers after the first while there are more than nine,
                 // then append the original message's Message-ID header value.
@@ -161,7 +165,7 @@ namespace ComponentPro.Net.Mail
                     }
                 }
                 if (newMessageIdentifierFound)
-                    references.c_TNB(this.MessageIdentifier);
+                    references.Add(this.MessageIdentifier);
                 message.Headers.Add(new Header("References", references));
             }
 
@@ -248,12 +252,12 @@ namespace ComponentPro.Net.Mail
         public MailMessage()
         {
             this.silent = true;
-            this.logger = global::c_WL.c_HHB;
+            this.logger = XTrace.Default;
             this.Initialize();
             // New messages start with a fresh Message-ID and the current local time as Date. Load
             // replaces both with the values from the loaded input.
-            this.headerPart.c_NQG = new MessageIdentifier();
-            this.headerPart.c_LQG = new MailDateTime(DateTime.Now);
+            this.headerPart.MessageId = new MessageIdentifier();
+            this.headerPart.Date = new MailDateTime(DateTime.Now);
         }
 
         public MailMessage(string fileName)
@@ -270,7 +274,7 @@ namespace ComponentPro.Net.Mail
             this.Load(stream);
         }
 
-        internal MailMessage(c_UW message)
+        internal MailMessage(MimeMessage message)
             : this()
         {
             if (message == null)
@@ -279,8 +283,8 @@ namespace ComponentPro.Net.Mail
             this.LoadFrom(message);
             // silent and logger are taken from the source part after LoadFrom. LoadFrom itself
             // does not touch them.
-            this.silent = message.c_T4D;
-            this.logger = message.c_WL;
+            this.silent = message.Silent;
+            this.logger = message.Logger;
         }
 
         /// <summary> 
@@ -288,17 +292,19 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         private void Initialize()
         {
-            this.headerPart = new c_UW();
+            this.headerPart = new MimeMessage();
 
             this.attachments = new AttachmentCollection();
-            this.attachments.c_UAE = this;
+            this.attachments.Owner = this;
             this.alternateViews = new AlternateViewCollection();
             this.linkedResources = new LinkedResourceCollection();
 
             this.isReport = false;
 
+#if SMIME
             this.recipients = new SubjectInfoCollection();
             this.signers = new SubjectInfoCollection();
+#endif
 
             this.unparsedContent = null;
             this.state = SecurityState.None;
@@ -309,21 +315,21 @@ namespace ComponentPro.Net.Mail
             this.envelopedPart = null;
         }
 
-        internal static MailMessage c_K4G(c_UW message)
+        internal static MailMessage c_K4G(MimeMessage message)
         {
             return new MailMessage(message);
         }
 
         public string EnvelopeId
         {
-            get { return this.headerPart.c_T3G; }
-            set { this.headerPart.c_T3G = value; }
+            get { return this.headerPart.EnvelopeId; }
+            set { this.headerPart.EnvelopeId = value; }
         }
 
         public MailPriority Priority
         {
-            get { return (MailPriority)this.headerPart.c_U3G; }
-            set { this.headerPart.c_U3G = (c_EX)value; }
+            get { return (MailPriority)this.headerPart.Priority; }
+            set { this.headerPart.Priority = (MailPriority)value; }
         }
 
         /// <summary>
@@ -334,9 +340,9 @@ namespace ComponentPro.Net.Mail
         {
             get
             {
-                Header header = this.headerPart.c_HTG["Importance"];
+                Header header = this.headerPart.Headers["Importance"];
                 if (header == null)
-                    header = this.headerPart.c_HTG["X-Importance"];
+                    header = this.headerPart.Headers["X-Importance"];
 
                 if (header == null)
                     return c_WV.B;
@@ -373,12 +379,12 @@ namespace ComponentPro.Net.Mail
                         importanceValue = "High";
                         break;
                     default:
-                        throw c_W1.c_ELG("value", value, "Invalid importance.");
+                        throw new ArgumentOutOfRangeException("value", value, "Invalid importance.");
                 }
                 // Writing stores the value in Importance and removes X-Importance, so reading it
                 // back cannot pick up a stale X-Importance value.
-                this.headerPart.c_HTG["Importance"] = new Header("Importance", importanceValue);
-                this.headerPart.c_HTG.Remove("X-Importance");
+                this.headerPart.Headers["Importance"] = new Header("Importance", importanceValue);
+                this.headerPart.Headers.Remove("X-Importance");
             }
         }
 
@@ -477,12 +483,12 @@ namespace ComponentPro.Net.Mail
                 if ((value == null) || value.Length == 0)
                 {
                     if (alternateView != null)
-                        this.AlternateViews.c_A4D.Remove(alternateView);
+                        this.AlternateViews.Items.Remove(alternateView);
                     return;
                 }
                 else if (alternateView == null)
                 {
-                    c_RW messagePart = new c_RW();
+                    MimeEntity messagePart = new MimeEntity();
                     alternateView = new AlternateView(messagePart);
                     this.AlternateViews.Add(alternateView);
                 }
@@ -493,7 +499,7 @@ namespace ComponentPro.Net.Mail
                     alternateView.SetContent(value, "text/html");
                 // The part remembers the default charset, which may be null, so that saving
                 // encodes the content the same way.
-                alternateView.c_RJB.c_A4G = defaultCharset;
+                alternateView.Entity.DefaultCharset = defaultCharset;
             }
         }
         public string BodyText
@@ -516,12 +522,12 @@ namespace ComponentPro.Net.Mail
                 if (value == null)
                 {
                     if (alternateView != null)
-                        AlternateViews.c_A4D.Remove(alternateView);
+                        AlternateViews.Items.Remove(alternateView);
                     return;
                 }
                 else if (alternateView == null)
                 {
-                    c_RW messagePart = new c_RW();
+                    MimeEntity messagePart = new MimeEntity();
                     alternateView = new AlternateView(messagePart);
                     // A new plain view is inserted first, so text/plain comes before richer views
                     // in multipart/alternative.
@@ -532,7 +538,7 @@ namespace ComponentPro.Net.Mail
                     alternateView.SetContent(value, "text/plain", defaultCharset);
                 else
                     alternateView.SetContent(value, "text/plain");
-                alternateView.c_RJB.c_A4G = defaultCharset;
+                alternateView.Entity.DefaultCharset = defaultCharset;
             }
         }
 
@@ -571,15 +577,15 @@ namespace ComponentPro.Net.Mail
         /// Removes every header whose name does not start with "content-". The part can then be
         /// nested without carrying message-level headers.
         /// </summary>
-        private static void KeepContentHeaders(c_RW part)
+        private static void KeepContentHeaders(MimeEntity part)
         {
-            for (int i = 0; i < part.c_HTG.Count; i++)
+            for (int i = 0; i < part.Headers.Count; i++)
             {
-                Header header = part.c_HTG[i];
+                Header header = part.Headers[i];
                 string str = header.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 if (!str.StartsWith("content-"))
                 {
-                    part.c_HTG.RemoveAt(i);
+                    part.Headers.RemoveAt(i);
                     i--;
                 }
             }
@@ -589,28 +595,28 @@ namespace ComponentPro.Net.Mail
         /// Every content header in the target is replaced by the source's. Other headers are
         /// appended, not merged, so a name present in both ends up twice.
         /// </summary>
-        private static void CopyHeaders(c_RW source, c_RW target, bool skipContentHeaders)
+        private static void CopyHeaders(MimeEntity source, MimeEntity target, bool skipContentHeaders)
         {
             int i;
 
             // Remove headers that start with "content-" from the target.
 
-            for (i = 0; i < target.c_HTG.Count; i++)
+            for (i = 0; i < target.Headers.Count; i++)
             {
-                Header header = target.c_HTG[i];
+                Header header = target.Headers[i];
                 string str = header.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 if (str.StartsWith("content-"))
                 {
-                    target.c_HTG.RemoveAt(i);
+                    target.Headers.RemoveAt(i);
                     i--;
                 }
             }
 
             // Insert headers from the source into the target.
 
-            for (i = 0; i < source.c_HTG.Count; i++)
+            for (i = 0; i < source.Headers.Count; i++)
             {
-                Header header = source.c_HTG[i];
+                Header header = source.Headers[i];
                 string str = header.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 // A clone is stored, so later edits to the source part do not change the target.
                 header = header.Clone();
@@ -618,11 +624,11 @@ namespace ComponentPro.Net.Mail
                 if (str.StartsWith("content-"))
                 {
                     if (!skipContentHeaders)
-                        target.c_HTG[str] = header;
+                        target.Headers[str] = header;
                 }
                 else
                 {
-                    target.c_HTG.Add(header);
+                    target.Headers.Add(header);
                 }
             }
         }
@@ -631,39 +637,39 @@ namespace ComponentPro.Net.Mail
         /// The top-level part type needs a full message-part copy. Nested parts use the generic
         /// part copy.
         /// </summary>
-        private static c_RW ClonePart(AlternateView view, Type partType)
+        private static MimeEntity ClonePart(AlternateView view, Type partType)
         {
-            if (partType == typeof(c_UW))
-                return view.c_RJB.c_T0G();
-            return view.c_RJB.c_YGA();
+            if (partType == typeof(MimeMessage))
+                return view.Entity.CloneMessage();
+            return view.Entity.Clone();
         }
         /// <summary>
         /// With no views, an empty part is created. A single view is used as it is, except for a
         /// top-level non-plain view without flag T, which is wrapped in multipart/alternative.
         /// Signing and encryption always use the single view as it is.
         /// </summary>
-        private c_RW CreateAlternativePart(Type partType, bool topLevel, bool forSecuring)
+        private MimeEntity CreateAlternativePart(Type partType, bool topLevel, bool forSecuring)
         {
             switch (this.alternateViews.Count)
             {
                 case 0:
-                    return (c_RW)Activator.CreateInstance(partType);
+                    return (MimeEntity)Activator.CreateInstance(partType);
 
                 case 1:
-                    bool flag = (this.config & c_BX.T) != 0;
+                    bool flag = (this.config & MimeOptions.SingleViewUnwrapped) != 0;
                     if (((!flag && !forSecuring) && topLevel) && (this.alternateViews[0].ContentType.MediaType != "text/plain"))
                         break;
                     return MailMessage.ClonePart(this.alternateViews[0], partType);
             }
 
-            c_RW containerMessagePart = (c_RW)Activator.CreateInstance(partType);
+            MimeEntity containerMessagePart = (MimeEntity)Activator.CreateInstance(partType);
             // An empty value here blanks that field on the container, so it does not take one over
             // from a view.
-            containerMessagePart.c_W4G = "";
-            containerMessagePart.c_NKB = new ContentType("multipart/alternative");
+            containerMessagePart.Preamble = "";
+            containerMessagePart.ContentType = new ContentType("multipart/alternative");
             for (int i = 0; i < this.AlternateViews.Count; i++)
             {
-                containerMessagePart.c_X4G.c_TNB(MailMessage.ClonePart(this.AlternateViews[i], typeof(c_RW)));
+                containerMessagePart.Parts.Add(MailMessage.ClonePart(this.AlternateViews[i], typeof(MimeEntity)));
             }
             return containerMessagePart;
         }
@@ -672,55 +678,55 @@ namespace ComponentPro.Net.Mail
         /// Linked resources need a multipart/related wrapper. Its "type" parameter names the media
         /// type of the first (root) child.
         /// </summary>
-        private c_RW CreateRelatedPart(Type partType, bool topLevel, bool forSecuring)
+        private MimeEntity CreateRelatedPart(Type partType, bool topLevel, bool forSecuring)
         {
             if (this.LinkedResources.Count == 0)
                 return this.CreateAlternativePart(partType, topLevel, forSecuring);
 
             // The inner alternative part is never top-level, so a single view is not wrapped a
             // second time.
-            c_RW childPart = this.CreateAlternativePart(typeof(c_RW), false, forSecuring);
-            c_RW containerMessagePart = (c_RW)Activator.CreateInstance(partType);
-            containerMessagePart.c_NKB = new ContentType("multipart/related");
-            containerMessagePart.c_NKB.Parameters["type"] = childPart.c_NKB.MediaType;
-            containerMessagePart.c_X4G.c_TNB(childPart);
+            MimeEntity childPart = this.CreateAlternativePart(typeof(MimeEntity), false, forSecuring);
+            MimeEntity containerMessagePart = (MimeEntity)Activator.CreateInstance(partType);
+            containerMessagePart.ContentType = new ContentType("multipart/related");
+            containerMessagePart.ContentType.Parameters["type"] = childPart.ContentType.MediaType;
+            containerMessagePart.Parts.Add(childPart);
             for (int i = 0; i < this.LinkedResources.Count; i++)
             {
-                containerMessagePart.c_X4G.c_TNB(this.LinkedResources[i].c_RJB.c_YGA());
+                containerMessagePart.Parts.Add(this.LinkedResources[i].Entity.Clone());
             }
             return containerMessagePart;
 
         }
 
-        internal c_UW c_FTG()
+        internal MimeMessage GetMimeMessage()
         {
-            return this.c_FTG(true);
+            return this.GetMimeMessage(true);
         }
 
         /// <summary>
         /// Unparsed content is written back exactly as loaded. This means edits to views and
         /// attachments never reach the output.
         /// </summary>
-        private c_RW CreateContentPart(Type partType, bool forSecuring)
+        private MimeEntity CreateContentPart(Type partType, bool forSecuring)
         {
             if (this.unparsedContent != null)
-                return this.unparsedContent.c_YGA();
+                return this.unparsedContent.Clone();
 
             if (this.Attachments.Count > 0)
             {
-                c_RW containerMessagePart = this.CreateRelatedPart(typeof(c_RW), false, forSecuring);
+                MimeEntity containerMessagePart = this.CreateRelatedPart(typeof(MimeEntity), false, forSecuring);
 
-                c_RW mixedPart = (c_RW)Activator.CreateInstance(partType);
+                MimeEntity mixedPart = (MimeEntity)Activator.CreateInstance(partType);
                 // multipart/report is used only for a report with exactly one view and at least
                 // one attachment. Any other mix is saved as multipart/mixed.
                 if ((this.isReport && (this.AlternateViews.Count == 1)) && (this.Attachments.Count >= 1))
-                    mixedPart.c_NKB = new ContentType("multipart/report");
+                    mixedPart.ContentType = new ContentType("multipart/report");
                 else
-                    mixedPart.c_NKB = new ContentType("multipart/mixed");
-                mixedPart.c_X4G.c_TNB(containerMessagePart);
+                    mixedPart.ContentType = new ContentType("multipart/mixed");
+                mixedPart.Parts.Add(containerMessagePart);
                 for (int i = 0; i < this.Attachments.Count; i++)
                 {
-                    mixedPart.c_X4G.c_TNB(this.Attachments[i].c_V0G());
+                    mixedPart.Parts.Add(this.Attachments[i].ToEntity());
                 }
                 return mixedPart;
             }
@@ -733,17 +739,17 @@ namespace ComponentPro.Net.Mail
         /// signature pointer without setting this part makes save fail, which keeps the signed
         /// bytes from being re-created.
         /// </summary>
-        private c_UW c_FTG(bool includeHeaders)
+        private MimeMessage GetMimeMessage(bool includeHeaders)
         {
-            c_UW parentPart;
+            MimeMessage parentPart;
             if (this.state == SecurityState.None)
-                parentPart = (c_UW)this.CreateContentPart(typeof(c_UW), false);
+                parentPart = (MimeMessage)this.CreateContentPart(typeof(MimeMessage), false);
             else
             {
                 if (this.protectedPart == null)
                     throw new MailException("Cannot save or encrypt the message because the signed content has been modified. Remove the signature first.");
 
-                parentPart = this.protectedPart.c_T0G();
+                parentPart = this.protectedPart.CloneMessage();
                 // Only the protected part's content headers are kept, and the message headers are
                 // laid over them below.
                 MailMessage.KeepContentHeaders(parentPart);
@@ -752,18 +758,18 @@ namespace ComponentPro.Net.Mail
             if (includeHeaders)
             {
                 MailMessage.CopyHeaders(this.headerPart, parentPart, false);
-                parentPart.c_T3G = this.headerPart.c_T3G;
-                // These fields are copied from the header part only when the target's c_USB is
+                parentPart.EnvelopeId = this.headerPart.EnvelopeId;
+                // These fields are copied from the header part only when the target's ReadOnly is
                 // false.
-                if (!parentPart.c_USB)
+                if (!parentPart.ReadOnly)
                 {
-                    parentPart.c_W4G = this.headerPart.c_W4G;
-                    parentPart.c_D5G = this.headerPart.c_D5G;
+                    parentPart.Preamble = this.headerPart.Preamble;
+                    parentPart.Epilogue = this.headerPart.Epilogue;
                 }
             }
 
-            parentPart.c_G7 = this.config;
-            parentPart.c_A4G = this.defaultCharset;
+            parentPart.Options = this.config;
+            parentPart.DefaultCharset = this.defaultCharset;
             return parentPart;
         }
 
@@ -850,6 +856,7 @@ namespace ComponentPro.Net.Mail
             private readonly byte[] tail;
         }
 
+#if SMIME
         public SubjectInfoCollection Recipients
         {
             get { return this.recipients; }
@@ -859,6 +866,7 @@ namespace ComponentPro.Net.Mail
         {
             get { return this.signers; }
         }
+#endif
 
         public bool IsEncrypted
         {
@@ -897,6 +905,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+#if SMIME // S/MIME: the CMS layer of the signed and enveloped parts is not written yet (see README, Mail)
         public bool Decryptable
         {
             get
@@ -936,21 +945,22 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+#endif
         /// <summary>
         /// The three content collections always change read-only state together.
         /// </summary>
         private void SetReadOnly(bool readOnly)
         {
-            this.attachments.c_USB = readOnly;
-            this.alternateViews.c_USB = readOnly;
-            this.linkedResources.c_USB = readOnly;
+            this.attachments.ReadOnly = readOnly;
+            this.alternateViews.ReadOnly = readOnly;
+            this.linkedResources.ReadOnly = readOnly;
         }
 
         public MailDateTime Date
         {
             get
             {
-                MailDateTime date = this.headerPart.c_LQG;
+                MailDateTime date = this.headerPart.Date;
                 if (date == null)
                     date = this.ReceivedDate;
                 // A date more than ten years after the current year is treated as invalid, and
@@ -959,7 +969,7 @@ namespace ComponentPro.Net.Mail
                     return null;
                 return date;
             }
-            set { this.headerPart.c_LQG = value; }
+            set { this.headerPart.Date = value; }
         }
 
         public MailDateTime ReceivedDate
@@ -992,62 +1002,62 @@ namespace ComponentPro.Net.Mail
 
         public MailAddressCollection From
         {
-            get { return this.headerPart.c_PTF; }
-            set { this.headerPart.c_PTF = value; }
+            get { return this.headerPart.From; }
+            set { this.headerPart.From = value; }
         }
 
         public MailAddress Sender
         {
-            get { return this.headerPart.c_POA; }
-            set { this.headerPart.c_POA = value; }
+            get { return this.headerPart.Sender; }
+            set { this.headerPart.Sender = value; }
         }
 
         public MailAddressCollection ReplyTo
         {
-            get { return this.headerPart.c_DWG; }
-            set { this.headerPart.c_DWG = value; }
+            get { return this.headerPart.ReplyTo; }
+            set { this.headerPart.ReplyTo = value; }
         }
 
         public MailAddressCollection To
         {
-            get { return this.headerPart.c_RTF; }
-            set { this.headerPart.c_RTF = value; }
+            get { return this.headerPart.To; }
+            set { this.headerPart.To = value; }
         }
 
         public MailAddressCollection Cc
         {
-            get { return this.headerPart.c_EWG; }
-            set { this.headerPart.c_EWG = value; }
+            get { return this.headerPart.Cc; }
+            set { this.headerPart.Cc = value; }
         }
 
         public MailAddressCollection Bcc
         {
-            get { return this.headerPart.c_FWG; }
-            set { this.headerPart.c_FWG = value; }
+            get { return this.headerPart.Bcc; }
+            set { this.headerPart.Bcc = value; }
         }
 
         public MessageIdentifier MessageIdentifier
         {
-            get { return this.headerPart.c_NQG; }
-            set { this.headerPart.c_NQG = value; }
+            get { return this.headerPart.MessageId; }
+            set { this.headerPart.MessageId = value; }
         }
 
         public MessageIdentifierCollection InReplyTo
         {
-            get { return this.headerPart.c_GWG; }
-            set { this.headerPart.c_GWG = value; }
+            get { return this.headerPart.InReplyTo; }
+            set { this.headerPart.InReplyTo = value; }
         }
 
         public string Subject
         {
             // Tabs left by header unfolding become spaces in the subject that callers see.
-            get { return this.headerPart.c_N1D.Replace('\t', ' '); }
-            set { this.headerPart.c_N1D = value; }
+            get { return this.headerPart.Subject.Replace('\t', ' '); }
+            set { this.headerPart.Subject = value; }
         }
 
         public HeaderCollection Headers
         {
-            get { return this.headerPart.c_HTG; }
+            get { return this.headerPart.Headers; }
         }
 
         public AttachmentCollection Attachments
@@ -1071,7 +1081,7 @@ namespace ComponentPro.Net.Mail
             set { this.defaultCharset = value; }
         }
 
-        internal c_BX c_G7
+        internal MimeOptions Options
         {
             get { return this.config; }
             set { this.config = value; }
@@ -1080,7 +1090,7 @@ namespace ComponentPro.Net.Mail
         public MailMessageConfig Config
         {
             get { return (MailMessageConfig)this.config; }
-            set { this.config = (c_BX)value; }
+            set { this.config = (MimeOptions)value; }
         }
 
         public event MimeUnparsableHeaderEventHandler UnparsableHeader
@@ -1104,6 +1114,7 @@ namespace ComponentPro.Net.Mail
             }
             // The eight bytes are compared, as one little-endian Int64, against the compound-file
             // signature used by MSG files. Shorter input always takes the MIME path.
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
             if ((offset == buffer.Length) && (BitConverter.ToInt64(buffer, 0) == -2226271756974174256L))
             {
                 c_YZ msg = new c_YZ();
@@ -1116,13 +1127,13 @@ namespace ComponentPro.Net.Mail
                 {
                     // Bit 0x200000 of the config is passed on to the MSG reader as two reader
                     // options.
-                    if ((((long)this.c_G7) & 0x200000L) == 0x200000L)
+                    if ((((long)this.Options) & 0x200000L) == 0x200000L)
                     {
-                        msg.c_G7.c_F5G = true;
-                        msg.c_G7.c_G5G = true;
+                        msg.Options.c_F5G = true;
+                        msg.Options.c_G5G = true;
                     }
 
-                    msg.c_WNC(input);
+                    msg.Load(input);
                     this.LoadFrom(msg);
                 }
                 catch (c_FW exception)
@@ -1135,16 +1146,17 @@ namespace ComponentPro.Net.Mail
                 }
             }
             else
+#endif
             {
-                c_UW part = new c_UW();
-                part.c_G7 = this.config;
-                part.c_A4G = this.defaultCharset;
+                MimeMessage part = new MimeMessage();
+                part.Options = this.config;
+                part.DefaultCharset = this.defaultCharset;
                 part.UnparsableHeader += unparsableHeader;
-                part.c_T4D = this.silent;
-                part.c_WL = this.logger;
+                part.Silent = this.silent;
+                part.Logger = this.logger;
                 // The peeked bytes are handed back in front of the rest of the input. This means
                 // non-seekable streams are parsed from their first byte.
-                part.c_WNC(new c_AZ(buffer, input, offset));
+                part.Load(new PrefixedStream(buffer, input, offset));
                 this.LoadFrom(part);
             }
         }
@@ -1176,17 +1188,17 @@ namespace ComponentPro.Net.Mail
         /// A single part goes to the views if it is text, or to the attachments otherwise. A signed
         /// part of type D contributes its content as the body and its extra part as attachments.
         /// </summary>
-        private void AddBodyPart(c_RW part)
+        private void AddBodyPart(MimeEntity part)
         {
-            if (!part.c_K5G)
+            if (!part.IsMultipart)
             {
-                if ((part.c_GCC == c_DX.D) && (part.c_O0G != null))
+                if ((part.Kind == MimeEntityKind.Signed) && (part.InnerContent != null))
                 {
-                    this.AddBodyPart(part.c_O0G);
-                    if (part.c_YNB != null)
-                        this.AddAttachments(part.c_YNB);
+                    this.AddBodyPart(part.InnerContent);
+                    if (part.SignaturePart != null)
+                        this.AddAttachments(part.SignaturePart);
                 }
-                else if (part.c_NKB.MediaType.StartsWith("text/"))
+                else if (part.ContentType.MediaType.StartsWith("text/"))
                 {
                     this.AlternateViews.Add(new AlternateView(part));
                 }
@@ -1197,7 +1209,7 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                switch (part.c_NKB.MediaType)
+                switch (part.ContentType.MediaType)
                 {
                     case "multipart/mixed":
                     case "multipart/signed":
@@ -1206,21 +1218,21 @@ namespace ComponentPro.Net.Mail
                         // In mixed-style containers, the first child of type B or the first child
                         // not marked "attachment" becomes the body. Every later child is added as
                         // an attachment, nested parts included.
-                        if (part.c_X4G.c_YJB > 0)
+                        if (part.Parts.Count > 0)
                         {
                             bool bodyFound = false;
-                            for (int i = 0; i < part.c_X4G.c_YJB; i++)
+                            for (int i = 0; i < part.Parts.Count; i++)
                             {
-                                c_RW child = part.c_X4G[i];
+                                MimeEntity child = part.Parts[i];
                                 if (!bodyFound)
                                 {
-                                    if (child.c_GCC == c_DX.B)
+                                    if (child.Kind == MimeEntityKind.Multipart)
                                     {
                                         this.AddBodyPart(child);
                                         bodyFound = true;
                                         continue;
                                     }
-                                    ContentDisposition contentDisposition = child.c_F1G;
+                                    ContentDisposition contentDisposition = child.ContentDisposition;
                                     if ((contentDisposition == null) || (contentDisposition.Disposition != "attachment"))
                                     {
                                         this.AddBodyPart(child);
@@ -1231,16 +1243,16 @@ namespace ComponentPro.Net.Mail
                                 this.AddAttachments(child);
                             }
                         }
-                        else if (part.c_O0G != null)
+                        else if (part.InnerContent != null)
                         {
-                            this.AddBodyPart(part.c_O0G);
+                            this.AddBodyPart(part.InnerContent);
                         }
                         return;
 
                     case "multipart/alternative":
-                        for (int j = 0; j < part.c_X4G.c_YJB; j++)
+                        for (int j = 0; j < part.Parts.Count; j++)
                         {
-                            this.AddBodyPart(part.c_X4G[j]);
+                            this.AddBodyPart(part.Parts[j]);
                         }
                         return;
 
@@ -1256,19 +1268,19 @@ namespace ComponentPro.Net.Mail
         /// The root is the part whose Content-ID equals the "start" parameter. Failing that, it is
         /// the first part matching the "type" parameter, and otherwise the first part.
         /// </summary>
-        private void AddRelatedParts(c_RW container)
+        private void AddRelatedParts(MimeEntity container)
         {
-            c_RW bodyPart = null;
+            MimeEntity bodyPart = null;
 
-            if (container.c_X4G.c_YJB == 0)
+            if (container.Parts.Count == 0)
                 return;
 
-            string start = container.c_NKB.Parameters["start"];
+            string start = container.ContentType.Parameters["start"];
             if (start != null)
             {
-                foreach (c_RW part in container.c_X4G)
+                foreach (MimeEntity part in container.Parts)
                 {
-                    string id = part.c_G1G != null ? part.c_G1G.ToString() : null;
+                    string id = part.ContentId != null ? part.ContentId.ToString() : null;
                     if (id == start)
                     {
                         bodyPart = part;
@@ -1279,13 +1291,13 @@ namespace ComponentPro.Net.Mail
 
             if (bodyPart == null)
             {
-                bodyPart = container.c_X4G[0];
-                string type = container.c_NKB.Parameters["type"];
+                bodyPart = container.Parts[0];
+                string type = container.ContentType.Parameters["type"];
                 if (type != null)
                 {
-                    foreach (c_RW part in container.c_X4G)
+                    foreach (MimeEntity part in container.Parts)
                     {
-                        if (part.c_NKB.MediaType == type)
+                        if (part.ContentType.MediaType == type)
                         {
                             bodyPart = part;
                             break;
@@ -1296,16 +1308,16 @@ namespace ComponentPro.Net.Mail
 
             // Only a text root or a multipart/alternative root is understood. For any other root
             // the whole container is kept as attachments.
-            if (bodyPart.c_K5G)
+            if (bodyPart.IsMultipart)
             {
-                if (bodyPart.c_NKB.MediaType != "multipart/alternative")
+                if (bodyPart.ContentType.MediaType != "multipart/alternative")
                 {
                     this.AddAttachments(container);
                     return;
                 }
                 this.AddBodyPart(bodyPart);
             }
-            else if (bodyPart.c_NKB.MediaType.StartsWith("text/"))
+            else if (bodyPart.ContentType.MediaType.StartsWith("text/"))
             {
                 this.AddBodyPart(bodyPart);
             }
@@ -1315,25 +1327,25 @@ namespace ComponentPro.Net.Mail
                 return;
             }
 
-            for (int i = 0; i < container.c_X4G.c_YJB; i++)
+            for (int i = 0; i < container.Parts.Count; i++)
             {
-                c_RW part = container.c_X4G[i];
+                MimeEntity part = container.Parts[i];
                 if (part == bodyPart)
                     continue;
                 // A sibling whose type is not A is wrapped as an attached message and keeps its
                 // name.
-                if (part.c_GCC != c_DX.A)
+                if (part.Kind != MimeEntityKind.Simple)
                 {
-                    Attachment attachment = new Attachment(c_K4G(part.c_T0G()), part.c_MS, this.attachments);
+                    Attachment attachment = new Attachment(c_K4G(part.CloneMessage()), part.FileName, this.attachments);
                     this.Attachments.Add(attachment);
                 }
                 else
                 {
-                    ContentDisposition contentDisposition = part.c_F1G;
+                    ContentDisposition contentDisposition = part.ContentDisposition;
                     // An "attachment" part with neither Content-Location nor Content-ID cannot be
                     // referenced from the body, so it stays an ordinary attachment.
                     if ((contentDisposition != null) && (contentDisposition.Disposition == "attachment") &&
-                         (part.c_HTG["Content-Location"] == null) && (part.c_HTG["Content-ID"] == null))
+                         (part.Headers["Content-Location"] == null) && (part.Headers["Content-ID"] == null))
                     {
                         Attachment attachment = new Attachment(part, this.attachments);
                         this.Attachments.Add(attachment);
@@ -1350,17 +1362,17 @@ namespace ComponentPro.Net.Mail
         /// <summary>
         /// Nested multiparts are flattened depth-first, and each leaf becomes an attachment.
         /// </summary>
-        private void AddAttachments(c_RW part)
+        private void AddAttachments(MimeEntity part)
         {
-            if (!part.c_K5G)
+            if (!part.IsMultipart)
             {
                 this.Attachments.Add(new Attachment(part, this.attachments));
             }
             else
             {
-                for (int i = 0; i < part.c_X4G.c_YJB; i++)
+                for (int i = 0; i < part.Parts.Count; i++)
                 {
-                    this.AddAttachments(part.c_X4G[i]);
+                    this.AddAttachments(part.Parts[i]);
                 }
             }
         }
@@ -1368,35 +1380,37 @@ namespace ComponentPro.Net.Mail
         /// All previous content and security state is reset before loading. Content headers are
         /// left out of the header part, because they belong to the body structure.
         /// </summary>
-        private void LoadFrom(c_UW message)
+        private void LoadFrom(MimeMessage message)
         {
             this.Initialize();
-            this.isReport = message.c_NKB.MediaType == "multipart/report";
+            this.isReport = message.ContentType.MediaType == "multipart/report";
             MailMessage.CopyHeaders(message, this.headerPart, true);
-            this.headerPart.c_W4G = message.c_W4G;
-            this.headerPart.c_D5G = message.c_D5G;
-            this.headerPart.c_T3G = message.c_T3G;
+            this.headerPart.Preamble = message.Preamble;
+            this.headerPart.Epilogue = message.Epilogue;
+            this.headerPart.EnvelopeId = message.EnvelopeId;
             this.ProcessContent(message);
         }
 
-        private void ProcessContent(c_RW part)
+        private void ProcessContent(MimeEntity part)
         {
             ExtractContent(part);
 
             // TNEF expansion, RTF-to-HTML conversion and uuencode expansion are all skipped when
             // config flag B or J is set.
-            if ((this.config & (c_BX.B | c_BX.J)) == 0)
+            if ((this.config & (MimeOptions.NoContentProcessing | MimeOptions.HeadersOnly)) == 0)
             {
                 // Post-processing changes the collections. Read-only state is lifted for that time
                 // and restored afterwards.
-                bool wasReadOnly = this.attachments.c_USB;
+                bool wasReadOnly = this.attachments.ReadOnly;
                 if (wasReadOnly)
                     this.SetReadOnly(false);
 
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
                 try { c_BW.c_CZA(this, false); }
-                catch (Exception exception) { if ((this.config & c_BX.O) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
+                catch (Exception exception) { if ((this.config & MimeOptions.O) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
 
                 this.c_W5G(false);
+#endif
                 this.ExpandUuencodedAttachments();
 
                 if (wasReadOnly)
@@ -1404,6 +1418,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
         const string RtfImagePrefix = "<img border=0 src=\"cid:embedded-rtf-attachment-id";
         /// <summary>
         /// Both RTF image constants match the placeholders the RTF-to-HTML conversion writes for
@@ -1439,7 +1454,7 @@ namespace ComponentPro.Net.Mail
             else if (rtf != null)
             {
                 Encoding rtfEncoding = c_BB.c_KHB("eightbit");
-                string rtfText = rtf.c_RJB.c_F6G(rtfEncoding, false);
+                string rtfText = rtf.Entity.c_F6G(rtfEncoding, false);
                 c_Q0 rtfParser = new c_Q0(rtfText);
                 // RTF that carries encapsulated HTML is unwrapped directly. That result is then
                 // scanned for cid references like any HTML body.
@@ -1448,7 +1463,7 @@ namespace ComponentPro.Net.Mail
                     body = rtfParser.c_H6G();
                     rtfBody = true;
                 }
-                else if ((config & c_BX.W) == 0)
+                else if ((config & MimeOptions.W) == 0)
                 {
                     body = rtfParser.c_J6G();
                     if (body == null)
@@ -1459,13 +1474,13 @@ namespace ComponentPro.Net.Mail
                         for (int i = 0; i < this.Attachments.Count; i++)
                         {
                             Attachment attachment = this.Attachments[i];
-                            string contentId = attachment.c_RJB.c_HTG.GetRaw("X-Content-ID");
+                            string contentId = attachment.Entity.Headers.GetRaw("X-Content-ID");
                             if (contentId == null)
                                 continue;
 
                             // X-Content-ID is removed before the attachment is examined. A second
                             // pass therefore never handles the same attachment again.
-                            attachment.c_RJB.c_HTG.Remove("X-Content-ID");
+                            attachment.Entity.Headers.Remove("X-Content-ID");
 
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
@@ -1548,30 +1563,31 @@ namespace ComponentPro.Net.Mail
         private void AddLinkedResource(Attachment attachment, string contentId)
         {
             LinkedResource lr = new LinkedResource();
-            lr.c_G7 = c_BX.G;
+            lr.Options = MimeOptions.G;
             lr.c_T3D(attachment.GetContentStream(), attachment.FileName, attachment.MediaType);
             lr.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
             this.LinkedResources.Add(lr);
         }
 
+#endif
         private void ExpandUuencodedAttachments()
         {
             int i;
             for (i = 0; i < this.attachments.Count; i++)
             {
                 Attachment attach = this.attachments[i];
-                c_RW child = attach.c_RJB;
+                MimeEntity child = attach.Entity;
                 if (child == null)
                     continue;
 
                 // Only attachments with uuencode transfer encoding are expanded. The second call
                 // is a fallback used only when the first call finds no parts.
-                if (child.c_LX.ToString() != "uuencode")
+                if (child.ContentTransferEncoding.ToString() != "uuencode")
                     continue;
 
-                c_RW[] parts = c_DW.c_QWC(child, false);
+                MimeEntity[] parts = UuencodedContent.ExtractParts(child, false);
                 if (parts.Length == 0)
-                    parts = c_DW.c_QWC(child, true);
+                    parts = UuencodedContent.ExtractParts(child, true);
                 if (parts.Length > 0)
                 {
                     // The encoded attachment is replaced by its decoded parts, and i-- re-checks
@@ -1590,11 +1606,12 @@ namespace ComponentPro.Net.Mail
         /// Security layers are walked from the outside in. The first layer of either kind becomes
         /// protectedPart, and the content below is parsed only for signed data.
         /// </summary>
-        private void ExtractContent(c_RW part)
+        private void ExtractContent(MimeEntity part)
         {
-            switch (part.c_GCC)
+#if SMIME // S/MIME: the CMS layer of the signed and enveloped parts is not written yet (see README, Mail)
+            switch (part.Kind)
             {
-                case c_DX.E:
+                case MimeEntityKind.Enveloped:
                     if (this.protectedPart == null)
                         this.protectedPart = part;
                     if (this.envelopedPart == null)
@@ -1612,7 +1629,7 @@ namespace ComponentPro.Net.Mail
                     }
                     break;
 
-                case c_DX.D:
+                case MimeEntityKind.Signed:
                     if (this.protectedPart == null)
                         this.protectedPart = part;
                     if (this.signedPart == null)
@@ -1621,35 +1638,36 @@ namespace ComponentPro.Net.Mail
                         this.signers = new SubjectInfoCollection(signedPart.c_A1G.c_BCE);
                         this.state = SecurityState.Signed;
                     }
-                    this.ExtractContent(part.c_O0G);
+                    this.ExtractContent(part.InnerContent);
                     return;
             }
+#endif
 
-            if (part.c_K5G)
+            if (part.IsMultipart)
             {
                 this.AddBodyPart(part);
             }
             else
             {
-                ContentDisposition contentDisposition = part.c_F1G;
+                ContentDisposition contentDisposition = part.ContentDisposition;
                 string disposition = (contentDisposition != null) ? contentDisposition.Disposition : null;
-                string mediaType = part.c_NKB.MediaType;
+                string mediaType = part.ContentType.MediaType;
                 // A multipart that is not understood is kept whole as unparsed content. The
                 // collections are locked so edits cannot be lost on save.
                 if (mediaType.StartsWith("multipart/"))
                 {
                     // Structure to scrape.
-                    this.unparsedContent = part.c_YGA();
+                    this.unparsedContent = part.Clone();
                     MailMessage.KeepContentHeaders(this.unparsedContent);
-                    this.alternateViews.c_USB = true;
-                    this.linkedResources.c_USB = true;
-                    this.attachments.c_USB = true;
+                    this.alternateViews.ReadOnly = true;
+                    this.linkedResources.ReadOnly = true;
+                    this.attachments.ReadOnly = true;
                 }
                 else if (mediaType.StartsWith("text/") && ((disposition == null) || (disposition == "inline")))
                 {
                     // Text bodies are checked for embedded encoded blocks, and any found are added
                     // as attachments beside the view.
-                    c_RW[] tnefParts = c_DW.c_QWC(part, false);
+                    MimeEntity[] tnefParts = UuencodedContent.ExtractParts(part, false);
                     this.AlternateViews.Add(new AlternateView(part));
                     for (int i = 0; i < tnefParts.Length; i++)
                     {
@@ -1685,9 +1703,9 @@ namespace ComponentPro.Net.Mail
             switch (format)
             {
                 case MailFormat.Mime:
-                    c_UW parentPart = this.c_FTG();
-                    parentPart.c_A4G = this.defaultCharset;
-                    parentPart.c_EOC(output);
+                    MimeMessage parentPart = this.GetMimeMessage();
+                    parentPart.DefaultCharset = this.defaultCharset;
+                    parentPart.Save(output);
                     break;
 
                 case MailFormat.OutlookMsg:
@@ -1696,7 +1714,7 @@ namespace ComponentPro.Net.Mail
                     break;
 
                 default:
-                    throw c_W1.c_ELG("format", format, "Invalid message format.");
+                    throw new ArgumentOutOfRangeException("format", format, "Invalid message format.");
             }
         }
 
@@ -1705,12 +1723,12 @@ namespace ComponentPro.Net.Mail
             if (fileName == null)
                 throw new ArgumentNullException("fileName");
 
-            c_UW parentPart;
+            MimeMessage parentPart;
             switch (format)
             {
                 case MailFormat.Mime:
-                    parentPart = this.c_FTG();
-                    parentPart.c_A4G = this.defaultCharset;
+                    parentPart = this.GetMimeMessage();
+                    parentPart.DefaultCharset = this.defaultCharset;
                     break;
 
                 case MailFormat.OutlookMsg:
@@ -1719,18 +1737,18 @@ namespace ComponentPro.Net.Mail
                     break;
 
                 default:
-                    throw c_W1.c_ELG("format", format, "Invalid message format.");
+                    throw new ArgumentOutOfRangeException("format", format, "Invalid message format.");
             }
 
             // The file is opened only after the format has been checked. An invalid format
             // therefore never creates or truncates the file.
-            Stream output = c_OA.c_U4A(fileName, c_UV.c_KRG);
+            Stream output = c_OA.c_U4A(fileName, (message, error) => new MailException(message, error));
             try
             {
                 if (parentPart == null)
                     SaveMsg(output, format);
                 else
-                    parentPart.c_EOC(output);
+                    parentPart.Save(output);
             }
             finally
             {
@@ -1741,10 +1759,11 @@ namespace ComponentPro.Net.Mail
 
         private void SaveMsg(Stream output, MailFormat format)
         {
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
             try
             {
                 c_YZ msg = this.CreateMsg(format);
-                msg.c_EOC(output);
+                msg.Save(output);
             }
             catch (c_FW exception)
             {
@@ -1754,25 +1773,29 @@ namespace ComponentPro.Net.Mail
             {
                 throw new MailException("Error while constructing compound MSG file.", exception2);
             }
+#else
+            throw new NotSupportedException("Saving as Outlook .msg or TNEF is not supported in this build.");
+#endif
         }
 
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
         private c_YZ CreateMsg(MailFormat format)
         {
             c_YZ msg = new c_YZ();
             if (format == MailFormat.OutlookMsg)
                 msg.c_S6G = true;
 
-            c_UW entityModel = this.c_FTG(false);
+            MimeMessage entityModel = this.GetMimeMessage(false);
 
             if (this.protectedPart != null)
             {
                 // For this signature form the clear MIME body is stored, together with the
                 // protected part's Content-Type.
-                if ((this.protectedPart.c_GCC == c_DX.D) && this.protectedPart.c_A1G.c_DCE)
+                if ((this.protectedPart.Kind == MimeEntityKind.Signed) && this.protectedPart.c_A1G.c_DCE)
                 {
-                    entityModel.c_A4G = this.defaultCharset;
+                    entityModel.DefaultCharset = this.defaultCharset;
                     StringWriter sw = new StringWriter();
-                    this.protectedPart.c_NKB.Encode(sw);
+                    this.protectedPart.ContentType.Encode(sw);
                     msg.c_T6G(entityModel.c_U6G(), sw.ToString());
                 }
                 else
@@ -1780,22 +1803,22 @@ namespace ComponentPro.Net.Mail
                     // Other protected content is written as the raw CMS structure, along with its
                     // Content-Type and transfer encoding.
                     c_RY protectedStream = new c_RY();
-                    switch (this.protectedPart.c_GCC)
+                    switch (this.protectedPart.Kind)
                     {
-                        case c_DX.E:
-                            this.protectedPart.c_Q3G.c_EOC(protectedStream);
+                        case MimeEntityKind.Enveloped:
+                            this.protectedPart.c_Q3G.Save(protectedStream);
                             break;
 
-                        case c_DX.D:
-                            this.protectedPart.c_A1G.c_EOC(protectedStream);
+                        case MimeEntityKind.Signed:
+                            this.protectedPart.c_A1G.Save(protectedStream);
                             break;
 
                         default:
                             throw new InvalidOperationException("Invalid message structure.");
                     }
                     StringWriter sw = new StringWriter();
-                    this.protectedPart.c_NKB.Encode(sw);
-                    msg.c_V6G(protectedStream, sw.ToString(), this.protectedPart.c_LX.ToString());
+                    this.protectedPart.ContentType.Encode(sw);
+                    msg.c_V6G(protectedStream, sw.ToString(), this.protectedPart.ContentTransferEncoding.ToString());
                 }
             }
             else
@@ -1897,13 +1920,13 @@ namespace ComponentPro.Net.Mail
                             c_YZ embeddedPstMsg = embeddedMsg.CreateMsg(format);
                             if (String.IsNullOrEmpty(title))
                             {
-                                title = embeddedPstMsg.c_N1D;
+                                title = embeddedPstMsg.Subject;
                                 if (String.IsNullOrEmpty(title))
                                     title = at.ContentDescription;
                             }
-                            c_VY embeddedMessage = msg.c_K7G.c_TNB(embeddedPstMsg, title);
+                            c_VY embeddedMessage = msg.c_K7G.Add(embeddedPstMsg, title);
                             if (!at.c_S0G)
-                                embeddedMessage.c_A7G.c_TNB(c_GZ.AC, at.FileName);
+                                embeddedMessage.c_A7G.Add(c_GZ.AC, at.FileName);
                         }
                         else
                         {
@@ -1915,9 +1938,9 @@ namespace ComponentPro.Net.Mail
                 }
             }
             if (this.MessageIdentifier != null)
-                msg.c_NQG = this.MessageIdentifier.Id;
+                msg.MessageId = this.MessageIdentifier.Id;
             if (this.Headers["subject"] != null)
-                msg.c_N1D = this.Subject;
+                msg.Subject = this.Subject;
             if ((this.Headers["date"] != null) && (this.Date != null))
                 msg.c_N7G = this.Date.UniversalTime;
             // Delivery time comes from X-Outlook-MessageDeliveryDate when that parses. Otherwise
@@ -1956,51 +1979,51 @@ namespace ComponentPro.Net.Mail
             }
             for (int i = 0; i < this.To.Count; i++)
             {
-                msg.c_V7G.c_TNB(c_EZ.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
+                msg.c_V7G.Add(c_EZ.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
             }
             for (int i = 0; i < this.Cc.Count; i++)
             {
-                msg.c_V7G.c_TNB(c_EZ.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
+                msg.c_V7G.Add(c_EZ.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
             }
             for (int i = 0; i < this.Bcc.Count; i++)
             {
-                msg.c_V7G.c_TNB(c_EZ.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
+                msg.c_V7G.Add(c_EZ.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
             }
 
             MemoryStream memory = new MemoryStream();
             // The transport headers are a copy of the message headers without X-Outlook-* and
             // X-Unsent, because those are written as MSG properties instead.
-            c_RW rw = this.headerPart.c_YGA();
-            for (int i = 0; i < rw.c_HTG.Count; i++)
+            MimeEntity rw = this.headerPart.Clone();
+            for (int i = 0; i < rw.Headers.Count; i++)
             {
-                string name = rw.c_HTG[i].Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                string name = rw.Headers[i].Name.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 if (name.StartsWith("x-outlook-", StringComparison.Ordinal))
                 {
-                    rw.c_HTG.RemoveAt(i--);
+                    rw.Headers.RemoveAt(i--);
                     continue;
                 }
                 switch (name)
                 {
                     case "x-unsent":
-                        rw.c_HTG.RemoveAt(i--);
+                        rw.Headers.RemoveAt(i--);
                         continue;
                 }
             }
-            foreach (Header h in entityModel.c_HTG)
+            foreach (Header h in entityModel.Headers)
             {
                 if (h.Name.StartsWith("content-", StringComparison.InvariantCultureIgnoreCase))
-                    rw.c_HTG[h.Name] = h.Clone();
+                    rw.Headers[h.Name] = h.Clone();
             }
-            rw.c_NKB = entityModel.c_NKB;
-            rw.c_A4G = this.defaultCharset;
-            rw.c_EOC(memory);
+            rw.ContentType = entityModel.ContentType;
+            rw.DefaultCharset = this.defaultCharset;
+            rw.Save(memory);
             string transportMessageHeaders = c_BB.c_HHB.GetString(memory.GetBuffer(), 0, (int)memory.Length);
             int index = transportMessageHeaders.IndexOf("\r\n\r\n");
             // Only the header block is kept. index + 4 keeps the closing CRLF CRLF.
             if (index >= 0)
                 transportMessageHeaders = transportMessageHeaders.Substring(0, index + 4);
             msg.c_Y7G = transportMessageHeaders;
-            msg.c_U3G = (c_RZ)this.Priority;
+            msg.Priority = (c_RZ)this.Priority;
             msg.c_V3G = (c_SZ)this.c_V3G;
             msg.c_Z7G = (this.Headers.GetRaw("X-Unsent") == "1");
 
@@ -2039,7 +2062,7 @@ namespace ComponentPro.Net.Mail
         {
             string value = this.Headers.GetRaw(headerName);
             if (value != null)
-                msg.c_A7G.c_TNB(tag, value);
+                msg.c_A7G.Add(tag, value);
         }
 
         private void CopyIntHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
@@ -2047,7 +2070,7 @@ namespace ComponentPro.Net.Mail
             int value;
             // A missing or non-numeric header is skipped. TryParse returns false for null.
             if (int.TryParse(this.Headers.GetRaw(headerName), out value))
-                msg.c_A7G.c_TNB(tag, value);
+                msg.c_A7G.Add(tag, value);
         }
 
         private bool CopyDateHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
@@ -2082,7 +2105,7 @@ namespace ComponentPro.Net.Mail
                         return;
                     }
                 }
-                msg.c_K7G.c_TNB(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
+                msg.c_K7G.Add(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
             }
         }
 
@@ -2095,9 +2118,10 @@ namespace ComponentPro.Net.Mail
                 msg.c_G8G(charset.CodePage);
                 return;
             }
-            msg.c_RHC = charset;
+            msg.Encoding = charset;
         }
 
+#endif
         public byte[] ToByteArray()
         {
             MemoryStream stream = new MemoryStream();
@@ -2105,37 +2129,38 @@ namespace ComponentPro.Net.Mail
             return stream.ToArray();
         }
 
-        private c_RW ParseSecuredPart(string headers, byte[] data, string transferEncoding)
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
+        private MimeEntity ParseSecuredPart(string headers, byte[] data, string transferEncoding)
         {
             // The synthetic header block is placed in front of the secured bytes. The binary CMS
             // data can then be parsed as a MIME part.
             byte[] headerBytes = c_BB.c_GHB.GetBytes(headers);
-            c_AZ stream = new c_AZ(headerBytes, new MemoryStream(data, false), 0L);
-            c_RW part = this.ParseMimePart(stream);
+            PrefixedStream stream = new PrefixedStream(headerBytes, new MemoryStream(data, false), 0L);
+            MimeEntity part = this.ParseMimePart(stream);
             // Base64 is used unless the MSG gives a transfer encoding the parser recognizes.
             TransferEncoding encoding = TransferEncoding.Base64;
             if (transferEncoding != null)
             {
                 Header header = new Header("content-transfer-encoding", transferEncoding);
-                c_LX value = header.Value as c_LX;
+                ContentTransferEncoding value = header.Value as ContentTransferEncoding;
                 if (value != null)
-                    encoding = value.c_RHC;
+                    encoding = value.Encoding;
             }
-            part.c_E1G = encoding;
-            this.headerPart.c_W4G = null;
-            this.headerPart.c_D5G = null;
+            part.TransferEncoding = encoding;
+            this.headerPart.Preamble = null;
+            this.headerPart.Epilogue = null;
             return part;
         }
 
-        private c_RW ParseMimePart(Stream input)
+        private MimeEntity ParseMimePart(Stream input)
         {
-            c_RW part = new c_RW();
-            part.c_T4D = this.silent;
-            part.c_WL = this.logger;
-            part.c_G7 = this.config & SecuredPartConfigMask;
-            part.c_A4G = this.defaultCharset;
+            MimeEntity part = new MimeEntity();
+            part.Silent = this.silent;
+            part.Logger = this.logger;
+            part.Options = this.config & SecuredPartConfigMask;
+            part.DefaultCharset = this.defaultCharset;
             part.UnparsableHeader += unparsableHeader;
-            part.c_WNC(input);
+            part.Load(input);
             return part;
         }
 
@@ -2159,7 +2184,7 @@ namespace ComponentPro.Net.Mail
                     this.protectedPart = this.signedPart = this.ParseSecuredPart(signedHeaders, securedData, transferEncoding);
                     this.signers = new SubjectInfoCollection(this.signedPart.c_A1G.c_BCE);
                     this.state = SecurityState.Signed;
-                    this.ExtractContent(this.signedPart.c_O0G);
+                    this.ExtractContent(this.signedPart.InnerContent);
                 }
                 else if (c_UL.c_G5D(securedData, 0, securedData.Length))
                 {
@@ -2179,13 +2204,13 @@ namespace ComponentPro.Net.Mail
             {
                 c_VY signedAttachment = this.FindSecuredAttachment(msg);
                 MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.c_PUD, false);
-                c_RW signedContent = this.ParseMimePart(signedStream);
+                MimeEntity signedContent = this.ParseMimePart(signedStream);
                 this.ProcessContent(signedContent);
                 this.ApplyMsgHeaders(msg);
             }
             else
             {
-                if (lowerClass == "report.ipm.note.ipnrn" && (this.config & c_BX.U) == c_BX.U)
+                if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.U) == MimeOptions.U)
                 {
                     this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.PO, "X-Outlook-OriginalSubject");
                     this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.AS, "X-Outlook-ReportText");
@@ -2237,7 +2262,7 @@ namespace ComponentPro.Net.Mail
                 {
                     html = msg.c_A9G;
                 }
-                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & c_BX.W) == 0)
+                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & MimeOptions.W) == 0)
                 {
                     html = msg.c_Q0.c_J6G();
                     if (html == null)
@@ -2252,7 +2277,7 @@ namespace ComponentPro.Net.Mail
                     {
                         // RTF is kept as an application/rtf attachment unless flag X asks for it
                         // as an alternate view.
-                        if ((this.config & c_BX.X) == 0)
+                        if ((this.config & MimeOptions.X) == 0)
                         {
                             this.AddAttachment(this.attachments, new MemoryStream(c_BB.c_KHB("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.c_P1G(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(c_GZ.DD), msg.c_A7G.c_V8G<string>(c_GZ.ED));
                         }
@@ -2273,7 +2298,7 @@ namespace ComponentPro.Net.Mail
                 }
 
                 int attachmentIndex = 0;
-                for (int i = 0; i < msg.c_K7G.c_YJB; i++)
+                for (int i = 0; i < msg.c_K7G.Count; i++)
                 {
                     c_VY item = msg.c_K7G[i];
                     if (!item.c_G9G)
@@ -2364,13 +2389,13 @@ namespace ComponentPro.Net.Mail
                         {
                             LinkedResource resource = new LinkedResource();
                             resource.c_T3D(new MemoryStream(data, false), fileName, "application/octet-stream");
-                            resource.c_RJB.c_NKB = contentType;
+                            resource.Entity.ContentType = contentType;
                             if (!string.IsNullOrEmpty(contentId))
                                 resource.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
                             if (!string.IsNullOrEmpty(contentLocation))
                                 resource.ContentLocation = contentLocation;
                             if (resource.ContentDisposition == null)
-                                resource.c_RJB.c_F1G = new ContentDisposition("inline");
+                                resource.Entity.ContentDisposition = new ContentDisposition("inline");
                             else
                                 resource.ContentDisposition.Inline = true;
                             this.linkedResources.Add(resource);
@@ -2397,7 +2422,7 @@ namespace ComponentPro.Net.Mail
                         }
                         Attachment embeddedAttachment = new Attachment(embeddedMessage, displayName, this.attachments);
                         if (!embeddedAttachment.c_S0G)
-                            embeddedAttachment.c_RJB.c_MS = embeddedAttachment.FileName;
+                            embeddedAttachment.Entity.FileName = embeddedAttachment.FileName;
                         this.attachments.Add(embeddedAttachment);
                     }
                     attachmentIndex++;
@@ -2422,7 +2447,7 @@ namespace ComponentPro.Net.Mail
             // An icon index of -1 is treated as absent and produces no header.
             this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.HJ, "X-Outlook-IconIndex", (object)(-1));
 
-            if ((this.config & c_BX.U) == c_BX.U)
+            if ((this.config & MimeOptions.U) == MimeOptions.U)
             {
                 this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YV, "X-Outlook-SentRepresentingName");
                 this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
@@ -2432,7 +2457,7 @@ namespace ComponentPro.Net.Mail
                 this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GV, "X-Outlook-SenderEmailAddress");
                 this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.OV, "X-Outlook-SenderSmtpAddress");
 
-                for (int i = 0; i < msg.c_V7G.c_YJB; i++)
+                for (int i = 0; i < msg.c_V7G.Count; i++)
                 {
                     c_F0 recipient = msg.c_V7G[i];
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
@@ -2466,9 +2491,9 @@ namespace ComponentPro.Net.Mail
             // line.
             foreach (c_D0 property in msg.c_A7G)
             {
-                if ((property.c_GCC == c_FZ.C) && (property.c_S9G.c_T9G == c_KZ.D))
+                if ((property.Kind == c_FZ.C) && (property.c_S9G.c_T9G == c_KZ.D))
                 {
-                    string header = property.c_MS.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                    string header = property.FileName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                     if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
                     {
                         switch (property.c_H9G)
@@ -2490,9 +2515,9 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         private static Dictionary<int, int> GetRtfAttachmentOrder(c_YZ msg)
         {
-            int defaultPosition = int.MaxValue - msg.c_K7G.c_YJB;
+            int defaultPosition = int.MaxValue - msg.c_K7G.Count;
             SortedList<int, int> list = new SortedList<int, int>();
-            for (int j = 0; j < msg.c_K7G.c_YJB; j++)
+            for (int j = 0; j < msg.c_K7G.Count; j++)
             {
                 c_VY item = msg.c_K7G[j];
                 int key = item.c_A7G.c_V8G<int>(c_GZ.PR, defaultPosition++);
@@ -2514,13 +2539,13 @@ namespace ComponentPro.Net.Mail
                 // Transport headers are parsed as UTF-8 in header-only mode, and only non-content
                 // headers are taken over.
                 byte[] bytes = c_BB.c_KHB("utf-8").GetBytes(msg.c_Y7G);
-                c_UW headerMessage = new c_UW();
-                headerMessage.c_T4D = this.silent;
-                headerMessage.c_WL = this.logger;
-                headerMessage.c_G7 = this.config | c_BX.J | c_BX.D | StopAfterHeaders;
-                headerMessage.c_A4G = c_BB.c_KHB("utf-8");
+                MimeMessage headerMessage = new MimeMessage();
+                headerMessage.Silent = this.silent;
+                headerMessage.Logger = this.logger;
+                headerMessage.Options = this.config | MimeOptions.HeadersOnly | MimeOptions.IgnoreUnparsableHeaders | StopAfterHeaders;
+                headerMessage.DefaultCharset = c_BB.c_KHB("utf-8");
                 headerMessage.UnparsableHeader += unparsableHeader;
-                headerMessage.c_WNC(new MemoryStream(bytes, false));
+                headerMessage.Load(new MemoryStream(bytes, false));
                 MailMessage.CopyHeaders(headerMessage, this.headerPart, true);
             }
             // When the represented sender is missing or equal to the sender, only From is set.
@@ -2564,30 +2589,30 @@ namespace ComponentPro.Net.Mail
                 {
                     case c_EZ.B:
                         if (!hasTo)
-                            this.To.c_TNB(address);
+                            this.To.Add(address);
                         break;
 
                     case c_EZ.C:
                         if (!hasCc)
-                            this.Cc.c_TNB(address);
+                            this.Cc.Add(address);
                         break;
 
                     case c_EZ.D:
                         if (!hasBcc)
-                            this.Bcc.c_TNB(address);
+                            this.Bcc.Add(address);
                         break;
                 }
             }
 
-            if ((Headers["subject"] == null) && (msg.c_N1D != null))
-                this.Subject = CleanSubject(msg.c_N1D);
+            if ((Headers["subject"] == null) && (msg.Subject != null))
+                this.Subject = CleanSubject(msg.Subject);
             if ((Headers["date"] == null) && (msg.c_N7G != null))
                 this.Date = new MailDateTime(msg.c_N7G.Value.ToLocalTime());
             if ((Headers["received"] == null) && (msg.c_P7G != null))
                 this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
-            if ((Headers["message-id"] == null) && (msg.c_NQG != null))
-                this.MessageIdentifier = MessageIdentifier.c_AMB(msg.c_NQG);
-            this.Priority = (MailPriority)msg.c_U3G;
+            if ((Headers["message-id"] == null) && (msg.MessageId != null))
+                this.MessageIdentifier = MessageIdentifier.c_AMB(msg.MessageId);
+            this.Priority = (MailPriority)msg.Priority;
             this.c_V3G = (c_WV)msg.c_V3G;
         }
         private string CleanSubject(string subject)
@@ -2662,9 +2687,9 @@ namespace ComponentPro.Net.Mail
         private void AddAttachment(AttachmentCollection collection, Stream content, ContentType contentType, string fileName, string contentId, string contentLocation)
         {
             Attachment item = new Attachment();
-            item.c_RJB.c_G7 |= c_BX.G;
+            item.Entity.Options |= MimeOptions.G;
             item.SetContent(content, fileName, contentType.MediaType);
-            item.c_RJB.c_NKB = contentType;
+            item.Entity.ContentType = contentType;
             if (!string.IsNullOrEmpty(contentId))
                 item.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
             if (!string.IsNullOrEmpty(contentLocation))
@@ -2673,13 +2698,13 @@ namespace ComponentPro.Net.Mail
         }
         private c_VY FindSecuredAttachment(c_YZ msg)
         {
-            if (msg.c_K7G.c_YJB == 0)
+            if (msg.c_K7G.Count == 0)
                 throw new MailException("Secured content not found.");
             c_VY item = null;
             // A single attachment is taken as the secured part. Among several, the first binary
             // part tagged pkcs7-mime or multipart/signed wins. Failing that, the last binary part
             // with no tag is used.
-            if (msg.c_K7G.c_YJB == 1)
+            if (msg.c_K7G.Count == 1)
             {
                 item = msg.c_K7G[0];
             }
@@ -2766,20 +2791,22 @@ namespace ComponentPro.Net.Mail
             return name;
         }
 
+#endif
+#if SMIME // S/MIME: the CMS layer of the signed and enveloped parts is not written yet (see README, Mail)
         public void Decrypt()
         {
             if (this.envelopedPart == null)
                 throw new MailException("The message is not encrypted.");
 
-            c_RW messagePart;
+            MimeEntity messagePart;
             // Decryption repeats while processing finds another enveloped layer, so nested
             // encryption is removed completely.
             do
             {
                 SetReadOnly(false);
-                this.envelopedPart.c_WL = logger;
+                this.envelopedPart.Logger = logger;
                 this.envelopedPart.c_FPB();
-                messagePart = this.envelopedPart.c_O0G;
+                messagePart = this.envelopedPart.InnerContent;
                 this.envelopedPart = null;
                 this.protectedPart = null;
                 this.ProcessContent(messagePart);
@@ -2916,9 +2943,9 @@ namespace ComponentPro.Net.Mail
             if ((this.signedPart != null) && (this.protectedPart == null))
                 throw new MailException("Cannot save or encrypt the message because the signed content has been modified. Remove the signature first.");
 
-            this.envelopedPart = new c_RW();
-            this.envelopedPart.c_T4D = this.silent;
-            this.envelopedPart.c_WL = this.logger;
+            this.envelopedPart = new MimeEntity();
+            this.envelopedPart.Silent = this.silent;
+            this.envelopedPart.Logger = this.logger;
             ComponentPro.Security.Certificates.c_KJ[] recipientCertificates = new ComponentPro.Security.Certificates.c_KJ[recipients.Length];
             for (int i = 0; i < recipients.Length; i++)
             {
@@ -2929,7 +2956,7 @@ namespace ComponentPro.Net.Mail
             // existing signed part, which keeps the signature bytes intact.
             if (this.signedPart == null)
             {
-                c_RW container = CreateContentPart(typeof(c_RW), true);
+                MimeEntity container = CreateContentPart(typeof(MimeEntity), true);
                 this.envelopedPart.c_WAH(container, algorithmId, recipientCertificates);
                 this.envelopedPart.c_DPB();
                 SetReadOnly(true);
@@ -2951,9 +2978,9 @@ namespace ComponentPro.Net.Mail
             this.signers = new SubjectInfoCollection();
             // The clear content is discarded, so only the encrypted form remains. Decrypt brings
             // it back.
-            this.attachments.c_A4D.Clear();
-            this.alternateViews.c_A4D.Clear();
-            this.linkedResources.c_A4D.Clear();
+            this.attachments.Items.Clear();
+            this.alternateViews.Items.Clear();
+            this.linkedResources.Items.Clear();
         }
 
         public void Sign(IEnumerable<X509Certificate2> signers)
@@ -3015,12 +3042,12 @@ namespace ComponentPro.Net.Mail
             {
                 case MailSignatureStyle.Detached:
                 case MailSignatureStyle.Enveloped:
-                    this.signedPart = new c_RW();
+                    this.signedPart = new MimeEntity();
                     // The signed part keeps only the config flags M, L and N.
-                    this.signedPart.c_G7 = this.config
-                                     & (c_BX.M | c_BX.L | c_BX.N);
-                    this.signedPart.c_T4D = this.silent;
-                    this.signedPart.c_WL = this.logger;
+                    this.signedPart.Options = this.config
+                                     & (MimeOptions.M | MimeOptions.L | MimeOptions.N);
+                    this.signedPart.Silent = this.silent;
+                    this.signedPart.Logger = this.logger;
 
                     ComponentPro.Security.Certificates.c_KJ[] signingCertificates =
                         new ComponentPro.Security.Certificates.c_KJ[signers.Length];
@@ -3031,7 +3058,7 @@ namespace ComponentPro.Net.Mail
 
                     if (this.envelopedPart == null)
                     {
-                        c_RW container = CreateContentPart(typeof(c_RW), true);
+                        MimeEntity container = CreateContentPart(typeof(MimeEntity), true);
                         this.signedPart.c_ABH(container, (c_CX)style, algorithm, signingCertificates);
                         this.signedPart.c_T6B();
                         SetReadOnly(true);
@@ -3071,20 +3098,20 @@ namespace ComponentPro.Net.Mail
             if (this.signedPart == null)
                 throw new MailException("Cannot validate a message that is not signed.");
 
-            this.signedPart.c_WL = this.logger;
+            this.signedPart.Logger = this.logger;
             SignatureValidationResult innerResult = this.signedPart.c_BBH(offline, options, validator);
             MailSignatureStatus localSecurity = MailSignatureStatus.OK;
             ArrayList list = new ArrayList();
             // Unless flag P is set, every From and Sender address must appear among the e-mail
             // addresses in a signer certificate. The addresses not found are returned, and with no
             // sender at all the status is MissingSender.
-            if ((config & c_BX.P) == 0)
+            if ((config & MimeOptions.P) == 0)
             {
-                int fromCount = headerPart.c_PTF.Count;
-                int senderCount = headerPart.c_POA == null ? 0 : 1;
+                int fromCount = headerPart.From.Count;
+                int senderCount = headerPart.Sender == null ? 0 : 1;
                 MailAddress[] addressArray = new MailAddress[fromCount + senderCount];
-                headerPart.c_PTF.CopyTo(addressArray, 0);
-                if (headerPart.c_POA != null) addressArray[addressArray.Length - 1] = headerPart.c_POA;
+                headerPart.From.CopyTo(addressArray, 0);
+                if (headerPart.Sender != null) addressArray[addressArray.Length - 1] = headerPart.Sender;
 
                 if (addressArray.Length == 0)
                 {
@@ -3119,8 +3146,9 @@ namespace ComponentPro.Net.Mail
             return new MailSignatureValidationResult(innerResult, (string[])list.ToArray(typeof(string)), localSecurity);
         }
 
+#endif
         [NonSerialized]
-        private c_BX config;
+        private MimeOptions config;
         [NonSerialized]
         private Encoding defaultCharset;
         [NonSerialized]
@@ -3128,9 +3156,9 @@ namespace ComponentPro.Net.Mail
         [NonSerialized]
         private bool isReport;
         [NonSerialized]
-        private c_RW unparsedContent;
+        private MimeEntity unparsedContent;
         [NonSerialized]
-        private c_UW headerPart;
+        private MimeMessage headerPart;
         [NonSerialized]
         private AttachmentCollection attachments;
         [NonSerialized]
@@ -3138,21 +3166,23 @@ namespace ComponentPro.Net.Mail
         [NonSerialized]
         private LinkedResourceCollection linkedResources;
         [NonSerialized]
-        private c_RW protectedPart;
+        private MimeEntity protectedPart;
         [NonSerialized]
-        private c_RW envelopedPart;
+        private MimeEntity envelopedPart;
         [NonSerialized]
-        private c_RW signedPart;
+        private MimeEntity signedPart;
+#if SMIME
         [NonSerialized]
         private SubjectInfoCollection recipients;
         [NonSerialized]
         private SubjectInfoCollection signers;
+#endif
         [NonSerialized]
         private SecurityState state;
         [NonSerialized]
         private SecurityState previousState;
         [NonSerialized]
-        private global::c_ZL logger;
+        private XTrace logger;
         [NonSerialized]
         private bool silent;
 

@@ -208,6 +208,13 @@ namespace ComponentPro.Net.Mail
             this.value = value;
         }
 
+        /// <summary>A header from its text, parsed by its name as a header read from a message is.</summary>
+        public Header(string name, string value)
+            : this(name, (object)null)
+        {
+            this.value = ParseValue(name, (value ?? string.Empty).Replace("\r\n", ""));
+        }
+
         /// <summary>A header read from a message: the text after the colon, as read (folded); the value is parsed from
         /// its unfolded form.</summary>
         internal Header(string name, string rawValue, bool parse)
@@ -233,6 +240,20 @@ namespace ComponentPro.Net.Mail
         internal string RawValue
         {
             get { return rawValue; }
+        }
+
+        /// <summary>The value's text: as read, unfolded and trimmed, or the value's own text.</summary>
+        public string Raw
+        {
+            get { return rawValue != null ? rawValue.Replace("\r\n", "").Trim() : Convert.ToString(value, CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>A copy whose value can be changed on its own.</summary>
+        public Header Clone()
+        {
+            Header copy = rawValue != null ? new Header(name, rawValue, true) : new Header(name, (object)null);
+            copy.value = value is IHeader ? ((IHeader)value).Clone() : value;
+            return copy;
         }
 
         private static object ParseValue(string name, string text)
@@ -261,6 +282,12 @@ namespace ComponentPro.Net.Mail
                 case "in-reply-to":
                 case "references":
                     return (MessageIdentifierCollection)text;
+                case "content-type":
+                    return ContentType.Parse(text);
+                case "content-disposition":
+                    return ContentDisposition.Parse(text);
+                case "content-transfer-encoding":
+                    return new ContentTransferEncoding(text);
                 default:
                     string trimmed = text.Trim();
                     return trimmed.IndexOf("=?", StringComparison.Ordinal) >= 0 ? HeaderUtil.DecodeEncodedWords(trimmed) : trimmed;
@@ -276,7 +303,7 @@ namespace ComponentPro.Net.Mail
     /// <summary>The header fields of a message or a MIME part, in their order.</summary>
     public class HeaderCollection : List<Header>
     {
-        /// <summary>The first header of the name (case-insensitive), or null.</summary>
+        /// <summary>The first header of the name (case-insensitive), or null; setting replaces it (or adds one).</summary>
         public Header this[string name]
         {
             get
@@ -288,6 +315,29 @@ namespace ComponentPro.Net.Mail
                 }
                 return null;
             }
+            set
+            {
+                int index = FindIndex(header => string.Equals(header.Name, name, StringComparison.OrdinalIgnoreCase));
+                if (value == null)
+                    Remove(name);
+                else if (index < 0)
+                    Add(value);
+                else
+                    this[index] = value;
+            }
+        }
+
+        /// <summary>Removes every header of the name.</summary>
+        public void Remove(string name)
+        {
+            RemoveAll(header => string.Equals(header.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The text of the first header of the name, or null.</summary>
+        public string GetRaw(string name)
+        {
+            Header header = this[name];
+            return header == null ? null : header.Raw;
         }
 
         /// <summary>The value of the first header of the name, or null.</summary>

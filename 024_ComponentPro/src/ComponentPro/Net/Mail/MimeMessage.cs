@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -28,6 +29,8 @@ namespace ComponentPro.Net.Mail
     public enum MimeOptions : long
     {
         None = 0,
+        /// <summary>TNEF, RTF and uuencoded content is left as it is (MailMessage's c_BX.B).</summary>
+        NoContentProcessing = 1 << 1,
         /// <summary>Unparsable header lines are skipped (Pop3's c_BX.D).</summary>
         IgnoreUnparsableHeaders = 1 << 3,
         /// <summary>Invalid MIME structure is accepted (Pop3's c_BX.F).</summary>
@@ -40,13 +43,132 @@ namespace ComponentPro.Net.Mail
         LoadFull = 1 << 11,
         /// <summary>Saving writes headers and body in a form fit for transport (encoded words, 7-bit lines).</summary>
         EncodeForTransport = 1 << 12,
+        /// <summary>A single body view that is not text/plain is saved as the message body, with no multipart/alternative
+        /// around it (MailMessage's c_BX.T).</summary>
+        SingleViewUnwrapped = 1 << 19,
+    }
+
+    /// <summary>The parameters of a Content-Type or Content-Disposition value; a missing one reads as null.</summary>
+    public class HeaderParameterCollection : Dictionary<string, string>
+    {
+        public HeaderParameterCollection()
+            : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+
+        public new string this[string name]
+        {
+            get { string value; return TryGetValue(name, out value) ? value : null; }
+            set { base[name] = value; }
+        }
+
+        /// <summary>Reads the "; name=value; name=\"value\"" items after the first one.</summary>
+        internal void Parse(string[] items)
+        {
+            for (int i = 1; i < items.Length; i++)
+            {
+                int equals = items[i].IndexOf('=');
+                if (equals > 0)
+                    base[items[i].Substring(0, equals).Trim()] = HeaderUtil.DecodeEncodedWords(items[i].Substring(equals + 1).Trim().Trim('"'));
+            }
+        }
+
+        internal void Write(StringBuilder builder)
+        {
+            foreach (KeyValuePair<string, string> parameter in this)
+                builder.Append("; ").Append(parameter.Key).Append("=\"").Append(parameter.Value).Append('"');
+        }
+    }
+
+    /// <summary>A Content-Disposition value: inline or attachment, with its file name.</summary>
+    public class ContentDisposition : IHeader
+    {
+        private readonly string disposition;
+        private readonly HeaderParameterCollection parameters = new HeaderParameterCollection();
+
+        public ContentDisposition(string disposition)
+        {
+            this.disposition = disposition.Trim().ToLowerInvariant();
+        }
+
+        public string Disposition
+        {
+            get { return disposition; }
+        }
+
+        public HeaderParameterCollection Parameters
+        {
+            get { return parameters; }
+        }
+
+        public string FileName
+        {
+            get { return parameters["filename"]; }
+            set { parameters["filename"] = value; }
+        }
+
+        public static ContentDisposition Parse(string text)
+        {
+            string[] items = text.Split(';');
+            ContentDisposition value = new ContentDisposition(items[0]);
+            value.parameters.Parse(items);
+            return value;
+        }
+
+        public void Encode(TextWriter writer)
+        {
+            writer.Write(ToString());
+        }
+
+        public IHeader Clone()
+        {
+            return Parse(ToString());
+        }
+
+        public override string ToString()
+        {
+            StringBuilder builder = new StringBuilder(disposition);
+            parameters.Write(builder);
+            return builder.ToString();
+        }
+    }
+
+    /// <summary>A Content-Transfer-Encoding value: its name as written and the encoding it names.</summary>
+    public class ContentTransferEncoding : IHeader
+    {
+        private readonly string name;
+
+        public ContentTransferEncoding(string name)
+        {
+            this.name = name.Trim().ToLowerInvariant();
+        }
+
+        public TransferEncoding Encoding
+        {
+            get { return MimeEntity.ParseEncoding(name); }
+        }
+
+        public void Encode(TextWriter writer)
+        {
+            writer.Write(name);
+        }
+
+        public IHeader Clone()
+        {
+            return new ContentTransferEncoding(name);
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
     }
 
     /// <summary>A Content-Type value: the media type and its parameters.</summary>
-    public class ContentType
+    public class ContentType : IHeader
     {
         private readonly string mediaType;
-        private readonly Dictionary<string, string> parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly HeaderParameterCollection parameters = new HeaderParameterCollection();
 
         public ContentType(string mediaType)
         {
@@ -58,20 +180,20 @@ namespace ComponentPro.Net.Mail
             get { return mediaType; }
         }
 
-        public IDictionary<string, string> Parameters
+        public HeaderParameterCollection Parameters
         {
             get { return parameters; }
         }
 
         public string CharSet
         {
-            get { string value; return parameters.TryGetValue("charset", out value) ? value : null; }
+            get { return parameters["charset"]; }
             set { parameters["charset"] = value; }
         }
 
         public string Boundary
         {
-            get { string value; return parameters.TryGetValue("boundary", out value) ? value : null; }
+            get { return parameters["boundary"]; }
             set { parameters["boundary"] = value; }
         }
 
@@ -79,21 +201,25 @@ namespace ComponentPro.Net.Mail
         public static ContentType Parse(string text)
         {
             string[] items = text.Split(';');
-            ContentType type = new ContentType(items[0]);
-            for (int i = 1; i < items.Length; i++)
-            {
-                int equals = items[i].IndexOf('=');
-                if (equals > 0)
-                    type.parameters[items[i].Substring(0, equals).Trim()] = items[i].Substring(equals + 1).Trim().Trim('"');
-            }
+            ContentType type = new ContentType(items[0].Length == 0 ? "text/plain" : items[0]);
+            type.parameters.Parse(items);
             return type;
+        }
+
+        public void Encode(TextWriter writer)
+        {
+            writer.Write(ToString());
+        }
+
+        public IHeader Clone()
+        {
+            return Parse(ToString());
         }
 
         public override string ToString()
         {
             StringBuilder builder = new StringBuilder(mediaType);
-            foreach (KeyValuePair<string, string> parameter in parameters)
-                builder.Append("; ").Append(parameter.Key).Append("=\"").Append(parameter.Value).Append('"');
+            parameters.Write(builder);
             return builder.ToString();
         }
     }
@@ -106,16 +232,166 @@ namespace ComponentPro.Net.Mail
         private TransferEncoding transferEncoding = TransferEncoding.SevenBit;
         private bool locked;
         private byte[] rawContent;
+        private MimeEntityKind kind;
+        private ContentType contentType;
 
         /// <summary>The media type (text/plain when the entity has no Content-Type header).</summary>
         public ContentType ContentType
         {
             get
             {
-                Header header = Headers["Content-Type"];
-                return header == null ? new ContentType("text/plain") : ContentType.Parse(header.Value.ToString());
+                // The type is kept beside the header list, so that it stays when MailMessage lays the message
+                // headers over an entity (its content headers removed first).
+                if (contentType == null)
+                {
+                    Header header = Headers["Content-Type"];
+                    if (header == null)
+                        return new ContentType("text/plain");
+                    contentType = header.Value as ContentType ?? ContentType.Parse(header.Value.ToString());
+                }
+                return contentType;
             }
-            set { SetHeader("Content-Type", value == null ? null : value.ToString()); }
+            set
+            {
+                contentType = value;
+                SetHeader("Content-Type", value);
+            }
+        }
+
+        /// <summary>What the entity holds: content, parts, a message, or signed or enveloped data.</summary>
+        public MimeEntityKind Kind
+        {
+            get
+            {
+                if (kind != MimeEntityKind.Simple)
+                    return kind;
+                if (IsMultipart)
+                    return MimeEntityKind.Multipart;
+                return EmbeddedMessage != null ? MimeEntityKind.Message : MimeEntityKind.Simple;
+            }
+            internal set { kind = value; }
+        }
+
+        /// <summary>The content a signed or enveloped entity protects, once read.</summary>
+        internal MimeEntity InnerContent { get; set; }
+
+        /// <summary>The part that carries the signature of a signed entity.</summary>
+        internal MimeEntity SignaturePart { get; set; }
+
+        /// <summary>The text before the first boundary of a multipart body.</summary>
+        public string Preamble { get; set; }
+
+        /// <summary>The text after the closing boundary of a multipart body.</summary>
+        public string Epilogue { get; set; }
+
+        /// <summary>The charset of text that names none.</summary>
+        public Encoding DefaultCharset { get; set; }
+
+        /// <summary>The read and write options.</summary>
+        public MimeOptions Options { get; set; }
+
+        /// <summary>Whether parse problems are passed over without trace messages.</summary>
+        internal bool Silent { get; set; }
+
+        internal ComponentPro.Diagnostics.XTrace Logger { get; set; }
+
+        /// <summary>Whether the content may not be changed (it was received, signed or encrypted).</summary>
+        public bool ReadOnly { get; set; }
+
+        public event MimeUnparsableHeaderEventHandler UnparsableHeader;
+
+        public ContentDisposition ContentDisposition
+        {
+            get { return Headers.GetValue("Content-Disposition") as ContentDisposition; }
+            set { SetHeader("Content-Disposition", value); }
+        }
+
+        public MessageIdentifier ContentId
+        {
+            get { return Headers.GetValue("Content-ID") as MessageIdentifier; }
+            set { SetHeader("Content-ID", value); }
+        }
+
+        /// <summary>The Content-Transfer-Encoding as written (the entity's own encoding when absent).</summary>
+        public ContentTransferEncoding ContentTransferEncoding
+        {
+            get { return Headers.GetValue("Content-Transfer-Encoding") as ContentTransferEncoding ?? new ContentTransferEncoding(EncodingName(transferEncoding)); }
+        }
+
+        /// <summary>The file name: Content-Disposition's filename, else Content-Type's name.</summary>
+        public string FileName
+        {
+            get
+            {
+                ContentDisposition disposition = ContentDisposition;
+                string name = disposition != null ? disposition.FileName : null;
+                return name ?? ContentType.Parameters["name"];
+            }
+        }
+
+        /// <summary>Sets the content from a stream, with its file name (or null) and media type.</summary>
+        public void SetContent(Stream content, string fileName, string mediaType)
+        {
+            MemoryStream data = new MemoryStream();
+            content.CopyTo(data);
+            SetContent(data.ToArray(), mediaType ?? "application/octet-stream", null);
+            if (fileName != null)
+            {
+                ContentType type = ContentType;
+                type.Parameters["name"] = fileName;
+                ContentType = type;
+                ContentDisposition disposition = new ContentDisposition("attachment");
+                disposition.FileName = fileName;
+                ContentDisposition = disposition;
+            }
+        }
+
+        public void SetContentFromFile(string fileName, string contentFileName, string mediaType)
+        {
+            using (FileStream stream = File.OpenRead(fileName))
+                SetContent(stream, contentFileName ?? Path.GetFileName(fileName), mediaType);
+        }
+
+        /// <summary>A copy of the entity (headers, content and parts).</summary>
+        public MimeEntity Clone()
+        {
+            return CopyTo(new MimeEntity());
+        }
+
+        /// <summary>A copy of the entity as a message.</summary>
+        internal MimeMessage CloneMessage()
+        {
+            return (MimeMessage)CopyTo(new MimeMessage());
+        }
+
+        protected MimeEntity CopyTo(MimeEntity copy)
+        {
+            foreach (Header header in Headers)
+                copy.Headers.Add(header.Clone());
+            copy.contentType = contentType == null ? null : (ContentType)contentType.Clone();
+            copy.content = content;
+            copy.rawContent = rawContent;
+            copy.locked = locked;
+            copy.transferEncoding = transferEncoding;
+            foreach (MimeEntity part in parts)
+                copy.parts.Add(part.Clone());
+            copy.EmbeddedMessage = EmbeddedMessage;
+            copy.kind = kind;
+            copy.InnerContent = InnerContent;
+            copy.SignaturePart = SignaturePart;
+            copy.Preamble = Preamble;
+            copy.Epilogue = Epilogue;
+            copy.DefaultCharset = DefaultCharset;
+            copy.Options = Options;
+            copy.Silent = Silent;
+            copy.Logger = Logger;
+            return copy;
+        }
+
+        /// <summary>The decoded text in the given charset.</summary>
+        internal string GetText(Encoding encoding)
+        {
+            return encoding.GetString(content);
         }
 
         public bool IsMultipart
@@ -194,7 +470,7 @@ namespace ComponentPro.Net.Mail
             transferEncoding = ParseEncoding(header == null ? null : header.Value.ToString());
         }
 
-        private static TransferEncoding ParseEncoding(string text)
+        internal static TransferEncoding ParseEncoding(string text)
         {
             switch ((text ?? "7bit").Trim().ToLowerInvariant())
             {
@@ -274,6 +550,8 @@ namespace ComponentPro.Net.Mail
             {
                 if ((options & MimeOptions.IgnoreUnparsableHeaders) == 0)
                     throw new MimeException("Unparsable header " + name + ".", ex);
+                if (UnparsableHeader != null)
+                    UnparsableHeader(this, new MimeUnparsableHeaderEventArgs(name, rawValue, ex));
             }
         }
 
@@ -316,18 +594,22 @@ namespace ComponentPro.Net.Mail
                 {
                     int lineEnd = text.IndexOf('\n', start + 1);
                     if (lineEnd < 0)
-                        break;
+                        lineEnd = text.Length;
                     if (text.Substring(start, lineEnd - start).Trim().EndsWith(delimiter + "--", StringComparison.Ordinal))
                     {
                         closed = true;
                         break;
                     }
+                    if (lineEnd >= text.Length)
+                        break;
                     int next = text.IndexOf("\n" + delimiter, lineEnd, StringComparison.Ordinal);
                     int end = next < 0 ? text.Length : next;
                     if (end > lineEnd + 1 && text[end - 1] == '\r')
                         end--;
                     byte[] partBytes = Encoding.GetEncoding(28591).GetBytes(text.Substring(lineEnd + 1, Math.Max(0, end - lineEnd - 1)));
                     MimeEntity part = new MimeEntity();
+                    part.DefaultCharset = DefaultCharset;
+                    part.UnparsableHeader = UnparsableHeader;
                     MemoryStream partStream = new MemoryStream(partBytes);
                     part.ReadHeaders(partStream, options);
                     MemoryStream partBody = new MemoryStream();
@@ -404,7 +686,7 @@ namespace ComponentPro.Net.Mail
             Encoding encoding;
             try
             {
-                encoding = charset == null ? Encoding.UTF8 : Encoding.GetEncoding(charset);
+                encoding = charset == null ? (DefaultCharset ?? Encoding.UTF8) : Encoding.GetEncoding(charset);
             }
             catch (ArgumentException)
             {
@@ -427,9 +709,15 @@ namespace ComponentPro.Net.Mail
             }
             if (!locked && !IsMultipart && EmbeddedMessage == null)
                 SetHeader("Content-Transfer-Encoding", EncodingName(transferEncoding));
+            else if (locked && transferEncoding != TransferEncoding.SevenBit && !Headers.Contains("Content-Transfer-Encoding"))
+                Headers.Add(new Header("Content-Transfer-Encoding", EncodingName(transferEncoding)));
+            if (contentType != null && !Headers.Contains("Content-Type"))
+                Headers.Add(new Header("Content-Type", contentType));
             HeaderTextWriter writer = new HeaderTextWriter(output, Encoding.UTF8);
             foreach (Header header in Headers)
             {
+                if (header.RawValue == null && header.Value is ICollection && ((ICollection)header.Value).Count == 0)
+                    continue;
                 writer.Write(header.Name);
                 writer.Write(header.RawValue != null ? ":" : ": ");
                 if (header.RawValue != null)
@@ -449,6 +737,11 @@ namespace ComponentPro.Net.Mail
             else if (IsMultipart && parts.Count > 0)
             {
                 byte[] boundary = Encoding.ASCII.GetBytes("--" + ContentType.Boundary);
+                if (!string.IsNullOrEmpty(Preamble))
+                {
+                    byte[] preamble = Encoding.ASCII.GetBytes(Preamble + "\r\n");
+                    output.Write(preamble, 0, preamble.Length);
+                }
                 foreach (MimeEntity part in parts)
                 {
                     output.Write(boundary, 0, boundary.Length);
@@ -508,9 +801,6 @@ namespace ComponentPro.Net.Mail
         {
         }
 
-        /// <summary>The read and write options.</summary>
-        public MimeOptions Options { get; set; }
-
         /// <summary>The envelope id given to the server (DSN ENVID), or null.</summary>
         public string EnvelopeId { get; set; }
 
@@ -534,12 +824,74 @@ namespace ComponentPro.Net.Mail
 
         public MailAddressCollection Cc
         {
-            get { return CC; }
+            get { return Addresses("Cc"); }
+            set { SetHeader("Cc", value); }
+        }
+
+        public new MailAddressCollection From
+        {
+            get { return Addresses("From"); }
+            set { SetHeader("From", value); }
+        }
+
+        public new MailAddressCollection To
+        {
+            get { return Addresses("To"); }
+            set { SetHeader("To", value); }
+        }
+
+        public new MailAddressCollection ReplyTo
+        {
+            get { return Addresses("Reply-To"); }
+            set { SetHeader("Reply-To", value); }
+        }
+
+        public new MailAddressCollection Bcc
+        {
+            get { return Addresses("Bcc"); }
+            set { SetHeader("Bcc", value); }
+        }
+
+        /// <summary>The message identifiers this message replies to (kept in the message when changed).</summary>
+        public new MessageIdentifierCollection InReplyTo
+        {
+            get
+            {
+                MessageIdentifierCollection list = Headers.GetValue("In-Reply-To") as MessageIdentifierCollection;
+                if (list == null)
+                    SetHeader("In-Reply-To", list = new MessageIdentifierCollection());
+                return list;
+            }
+            set { SetHeader("In-Reply-To", value); }
+        }
+
+        /// <summary>The priority from X-Priority (1-2 high, 4-5 low).</summary>
+        public MailPriority Priority
+        {
+            get
+            {
+                string text = Headers.GetRaw("X-Priority");
+                if (string.IsNullOrEmpty(text))
+                    return MailPriority.Normal;
+                if (text[0] == '1' || text[0] == '2')
+                    return MailPriority.High;
+                return (text[0] == '4' || text[0] == '5') ? MailPriority.Low : MailPriority.Normal;
+            }
+            set { SetHeader("X-Priority", value == MailPriority.High ? "1 (Highest)" : value == MailPriority.Low ? "5 (Lowest)" : null); }
+        }
+
+        /// <summary>The address list of the header, kept in the message so that additions to it stay.</summary>
+        private MailAddressCollection Addresses(string name)
+        {
+            MailAddressCollection list = Headers.GetValue(name) as MailAddressCollection;
+            if (list == null)
+                SetHeader(name, list = new MailAddressCollection());
+            return list;
         }
 
         public new string Subject
         {
-            get { return base.Subject; }
+            get { return base.Subject ?? string.Empty; }
             set { SetHeader("Subject", value); }
         }
 
@@ -585,7 +937,7 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>A copy of the message (its saved form, read again).</summary>
-        public MimeMessage Clone()
+        public new MimeMessage Clone()
         {
             MimeMessage copy = new MimeMessage();
             copy.Options = Options | MimeOptions.LoadFull;

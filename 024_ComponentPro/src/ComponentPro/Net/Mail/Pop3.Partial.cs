@@ -163,13 +163,11 @@ namespace ComponentPro.Net.Mail
         [Description( "Occurs when an asynchronous DownloadMessageAsync operation completes." )]
         public event ExtendedAsyncCompletedEventHandler<long> DownloadMessageCompleted;
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
         /// <summary>
         /// Occurs when an asynchronous <see cref="DownloadMailMessageAsync(int)">DownloadMailMessageAsync</see> operation completes.
         /// </summary>
         [Description( "Occurs when an asynchronous DownloadMailMessageAsync operation completes." )]
         public event ExtendedAsyncCompletedEventHandler<MailMessage> DownloadMailMessageCompleted;
-#endif
 
         /// <summary>
         /// Occurs when an asynchronous <see cref="GetMessageInboxIndexAsync(string)">GetMessageInboxIndexAsync</see> operation completes.
@@ -939,7 +937,6 @@ namespace ComponentPro.Net.Mail
             return DownloadMessageInternal( messageInboxIndex, fileName );
         }
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
         /// <summary>
         /// Downloads a message and parses it into a <see cref="MailMessage"/>.
         /// </summary>
@@ -949,7 +946,6 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentOutOfRangeException( "messageInboxIndex", messageInboxIndex, string.Format( "Argument is out of range of valid values. It must be in a range from {0} to {1}.", 1, int.MaxValue ) );
             return DownloadMailMessageInternal( messageInboxIndex );
         }
-#endif
 
         /// <summary>
         /// Returns the inbox index of the message with the given unique id, or null if not found.
@@ -1050,10 +1046,8 @@ namespace ComponentPro.Net.Mail
                     return pop.DownloadMessageInternal( (int)args[0], (string)args[1] );
                 case AsyncMethod.DownloadMessageToStream:
                     return pop.DownloadMessageInternal( (int)args[0], (Stream)args[1] );
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
                 case AsyncMethod.DownloadMailMessage:
                     return pop.DownloadMailMessageInternal( (int)args[0] );
-#endif
                 case AsyncMethod.GetMessageInboxIndex:
                     return pop.GetMessageInboxIndexInternal( (string)args[0] );
                 case AsyncMethod.SendCommand:

@@ -1250,9 +1250,7 @@ namespace ComponentPro.Net.Mail
             return message;
         }
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		private MailMessage DownloadMailMessageInternal( int messageIndex ) { MimeMessage message = GetMimeMessage( messageIndex ); return ( ( message == null ) ? null : new MailMessage( message ) ); }
-#endif
 
 		private MimeMessage GetMimeMessage( int messageIndex ) { return DownloadMimeMessage( messageIndex ); }
 

@@ -579,7 +579,6 @@ namespace ComponentPro.Net.Mail
 
         #endregion
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
         #region DownloadMailMessage
 
         /// <summary>
@@ -613,7 +612,6 @@ namespace ComponentPro.Net.Mail
         }
 
         #endregion
-#endif
 
         #region GetMessageInboxIndex
 

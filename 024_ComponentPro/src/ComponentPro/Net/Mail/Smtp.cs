@@ -1897,7 +1897,6 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendCore
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		private void SendCore(MailMessage message, MailAddress sender, MailAddressCollection recipients)
 		{
 			Lock();
@@ -1919,7 +1918,6 @@ namespace ComponentPro.Net.Mail
 				Unlock();
 			} // try-finally
 		} // SendCore
-#endif
 
 		private void SendCore(string from, string to, string subject, string body)
 		{
@@ -2142,11 +2140,9 @@ namespace ComponentPro.Net.Mail
 				case AsyncMethod.UpgradeConnection:
 					client.UpgradeConnection();
 					return null;
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 				case AsyncMethod.SendMailMessage:
 					client.SendCore((MailMessage)args[0], (MailAddress)args[1], (MailAddressCollection)args[2]);
 					return null;
-#endif
 				case AsyncMethod.SendText:
 					client.SendCore((string)args[0], (string)args[1], (string)args[2], (string)args[3]);
 					return null;
@@ -2866,7 +2862,6 @@ namespace ComponentPro.Net.Mail
 				tmp(sender, e);
 			} // if
 		} // OnSendCompleted
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -2890,8 +2885,6 @@ namespace ComponentPro.Net.Mail
 			// Send
 			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, (int) AsyncMethod.SendMailMessage, mail, mailFrom, mailTo) ;
 		} // SendAsync
-#endif
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -2903,8 +2896,6 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, sender, recipients, new AsyncCompletedEventHandler(OnSendCompleted), userState);
 		} // SendAsync
-#endif
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -2915,8 +2906,6 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, sender, recipients, new AsyncCompletedEventHandler(OnSendCompleted), null);
 		} // SendAsync
-#endif
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -2927,8 +2916,6 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, null, null, callback, userState);
 		} // SendAsync
-#endif
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -2938,8 +2925,6 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, null, null, new AsyncCompletedEventHandler(OnSendCompleted), userState);
 		} // SendAsync
-#endif
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -2948,7 +2933,6 @@ namespace ComponentPro.Net.Mail
 		{
 			return SendAsync(mail, null, null, new AsyncCompletedEventHandler(OnSendCompleted), null);
 		} // SendAsync
-#endif
 		/// <summary>
 		/// Sends a text message via Mail object to the specified recipients.
 		/// </summary>
@@ -3818,7 +3802,6 @@ namespace ComponentPro.Net.Mail
 			SendMime(message, null, null);
 		} // SendMime
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the specified recipients, using explicit sender.
 		/// </summary>
@@ -3836,9 +3819,7 @@ namespace ComponentPro.Net.Mail
 			ParseSenderAndRecipients(sender, recipients, out mailFrom, out mailTo, Config.AllowNullSender);
 			SendCore(mail, mailFrom, mailTo);
 		} // Send
-#endif
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Sends a message via Mail object to the sender and recipients specified in the message.
 		/// </summary>
@@ -3847,7 +3828,6 @@ namespace ComponentPro.Net.Mail
 		{
 			Send(mail, null, null);
 		} // Send
-#endif
 
 		/// <summary>
 		/// Sends a text message to the specified recipients.
@@ -4018,7 +3998,6 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendDirect
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Connects to the specified server and sends the message.
 		/// </summary>
@@ -4045,7 +4024,6 @@ namespace ComponentPro.Net.Mail
 			} // if
 			SendDirect(message.GetMimeMessage(), serverName, serverPort);
 		} // Send
-#endif
 
 		/// <summary>
 		/// Connects to the specified server and sends the MIME message contained in the specified file.
@@ -4092,7 +4070,6 @@ namespace ComponentPro.Net.Mail
 			SendDirect(message, serverName, serverPort);
 		} // SendTextDirect
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Connects to the specified server on the default port and sends the message.
 		/// </summary>
@@ -4102,7 +4079,6 @@ namespace ComponentPro.Net.Mail
 		{
 			Send(message, serverName, DefaultPort);
 		} // Send
-#endif
 
 		/// <summary>
 		/// Connects to the specified server on the default port and sends the MIME message contained in the specified file.
@@ -4199,7 +4175,6 @@ namespace ComponentPro.Net.Mail
 			} // try-finally
 		} // SendDirect
 
-#if MAILMESSAGE // MailMessage (024) is not built yet: its MIME engine is missing (see README, Mail)
 		/// <summary>
 		/// Connects to the server described by the options and sends the message.
 		/// </summary>
@@ -4213,7 +4188,6 @@ namespace ComponentPro.Net.Mail
 			} // if
 			SendDirect(message.GetMimeMessage(), configuration);
 		} // Send
-#endif
 
 		/// <summary>
 		/// Connects to the server described by the options and sends the MIME message contained in the specified file.
