@@ -26,7 +26,7 @@ internal class ImapChannel
 		remoteEndPoint = sock.c_DEB;
 		socket = sock;
 		
-		owner.c_TUB(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection established.");
+		owner.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection established.");
 	}
 	
 	public c_SA Socket
@@ -53,7 +53,7 @@ internal class ImapChannel
 		}
 	}
 	
-	public c_ZC SecureSocket {
+	public TlsSocket SecureSocket {
 		get {
 			return this.secureSocket;
 		}
@@ -81,25 +81,25 @@ internal class ImapChannel
 	{
 		// On a failed handshake the wrapper is closed and cleared before rethrowing, so later I/O
 		// never uses a half-built secure socket.
-		this.secureSocket = new c_ZC(this.socket);
-		this.secureSocket.c_QJB = sslConfig;
-		this.secureSocket.c_Q7A = owner.Timeout;
+		this.secureSocket = new TlsSocket(this.socket);
+		this.secureSocket.Parameters = sslConfig;
+		this.secureSocket.Timeout = owner.Timeout;
 		try {
-			this.secureSocket.c_CWB();
+			this.secureSocket.Secure();
 		} catch {
 			this.secureSocket.c_ZDB();
 			this.secureSocket = null;
 			throw;
 		}
 		
-		owner.c_TUB(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection secured.");
+		owner.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection secured.");
 	}
 	
 	void WaitForCompletion(IAsyncResult asyncResult)
 	{
-		// Busy-waits with a 1 ms sleep, calling owner.c_VBC on each pass.
+		// Busy-waits with a 1 ms sleep, calling owner.CheckTimeout on each pass.
 		while (!asyncResult.IsCompleted) {
-			owner.c_VBC();
+			owner.CheckTimeout();
 			System.Threading.Thread.Sleep(1);
 		}
 	}
@@ -177,7 +177,7 @@ internal class ImapChannel
 	private System.Net.EndPoint remoteEndPoint;
 	private int bufferedCount;
 	private Imap owner;
-	private c_ZC secureSocket;
+	private TlsSocket secureSocket;
 
 	c_WF outputFilter;
 	c_YF inputFilter;
@@ -220,13 +220,13 @@ internal class ImapChannel
 			if (this.inputFilter == null || this.inputFilter.c_EM != c_DG.c_FM) {
 				bool readReady;
 				while (true) {
-					// Polls in one-second steps, calling owner.c_VBC between them, until data is
+					// Polls in one-second steps, calling owner.CheckTimeout between them, until data is
 					// readable.
 					readReady = Poll(1 * 1000 * 1000);
 					if (readReady) {
 						break;
 					}
-					owner.c_VBC();
+					owner.CheckTimeout();
 				}
 			}
 			
@@ -255,7 +255,7 @@ internal class ImapChannel
 					if (this.inputFilter.c_EM != c_DG.c_TM) {
 						break;
 					}
-					owner.c_VBC();
+					owner.CheckTimeout();
 				}
 			}
 			
@@ -281,7 +281,7 @@ internal class ImapChannel
 		// A 0-byte receive always means the peer closed; it is turned into a ConnectionClosed
 		// exception instead of being returned.
 		if (received == 0) {
-			owner.c_TUB(ComponentPro.Diagnostics.TraceEventType.Information, 0, "This connection has been closed.");
+			owner.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Information, 0, "This connection has been closed.");
 			throw new ImapException("The server has closed the connection.", MailClientExceptionStatus.ConnectionClosed);
 		}
 		
@@ -349,7 +349,7 @@ internal class ImapList
 	{
 		string result = this.GetString(index);
 		if (decodeHeader && (result != null))
-			result = ComponentPro.Net.Mail.Header.DecodeMimeHeader(result);
+			result = ComponentPro.Net.Mail.Headers.HeaderUtil.DecodeEncodedWords(result);
 		return result;
 	}
 
@@ -507,9 +507,9 @@ internal class ImapListReader
 			end++;
 		}
 		
-		// c_KZD is passed -1, and ReadLiteralSize rejects negative values, so an empty number is
+		// GetIntValue is passed -1, and ReadLiteralSize rejects negative values, so an empty number is
 		// refused there.
-		int value = c_JV.c_KZD(this.text.Substring(this.position, end - this.position), -1);
+		int value = ImapUtil.GetIntValue(this.text.Substring(this.position, end - this.position), -1);
 
 		this.position = end;
 		return value;

@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Mail.Headers;
 using System.Collections;
 using System.Globalization;
 using System.IO;
@@ -16,20 +17,20 @@ namespace ComponentPro.Net.Mail{
 	public partial class Imap: Component, ISocketClient{
 
 		private string ConnectCore(string host, int port, SslConfig sslConfig, SecurityMode securityMode, AsyncOperation asyncOperation) {
-			c_SSE();
+			BeginOperation();
 			try{
 				try{
-					c_T8A(MailClientState.Connecting);
-					c_UBC();
-					c_TUB(TraceEventType.Information, 0, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", host, port, "UltimateMail", GetType().Assembly.GetName().Version, c_M1B != null ? c_M1B.ToString() : "NONE");
-					c_JTB = new c_FV(this, c_M1B, host, port);
-					c_H9B = host;
-					c_J9B = port;
+					SetState(MailClientState.Connecting);
+					UpdateActivity();
+					WriteTrace(TraceEventType.Information, 0, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", host, port, "UltimateMail", GetType().Assembly.GetName().Version, connectionSettings != null ? connectionSettings.ToString() : "NONE");
+					connection = new ImapChannel(this, connectionSettings, host, port);
+					serverName = host;
+					serverPort = port;
 					if(securityMode == SecurityMode.Implicit){
 						sslConfig = PrepareSslConfig(sslConfig, asyncOperation);
 						try{
-							c_JTB.c_DXE(sslConfig);
-						}catch(c_WC tlsEx){
+							connection.Secure(sslConfig);
+						}catch(TlsException tlsEx){
 							string tlsData = tlsEx.Data["TlsData"] as string;
 							if(tlsData != null){
 								// Inspects the plaintext the server sent when the handshake
@@ -44,50 +45,50 @@ namespace ComponentPro.Net.Mail{
 							}
 							// Rethrown with the original as inner exception so a handshake failure
 							// without recognizable IMAP text still surfaces as a TLS error.
-							throw new c_WC(tlsEx.Message, tlsEx);
+							throw new TlsException(tlsEx.Message, tlsEx);
 						}
-						c_UTE = true;
+						secured = true;
 					}
-					// Polls in slices until the greeting is readable; each empty wait calls c_VBC
+					// Polls in slices until the greeting is readable; each empty wait calls CheckTimeout
 					// between tries.
-					while(!c_JTB.c_ODB(1000000))
-						c_VBC();
-					ImapResponse greeting = c_HNG(null, c_EV.C, null, false);
-					c_ZCF(null, greeting);
-					if(greeting.c_LOG("BYE") != null){
-						c_JTB.c_KPC();
-						c_JTB = null;
+					while(!connection.Poll(1000000))
+						CheckTimeout();
+					ImapResponse greeting = ReadResponse(null, ImapResponseKind.Untagged, null, false);
+					ProcessResponse(null, greeting);
+					if(greeting.FindLine("BYE") != null){
+						connection.Close();
+						connection = null;
 						throw new ImapException("The server has closed the connection.", MailClientExceptionStatus.ConnectionClosed);
 					}
-					ImapResponseLine okLine = greeting.c_LOG("OK");
+					ImapResponseLine okLine = greeting.FindLine("OK");
 					if(okLine == null){
-						c_JTB.c_KPC();
-						c_JTB = null;
+						connection.Close();
+						connection = null;
 						throw new ImapException("Unexpected IMAP response.", MailClientExceptionStatus.InvalidResponse);
 					}
-					if(greeting.c_LOG("PREAUTH") != null){
-						c_S9B = true;
+					if(greeting.FindLine("PREAUTH") != null){
+						authenticated = true;
 					}
-					c_T8A(MailClientState.Ready);
+					SetState(MailClientState.Ready);
 					// Capabilities sent in the OK greeting are reused; otherwise an explicit
 					// CAPABILITY command is issued.
-					ImapResponseLine capabilityLine = greeting.c_LOG("OK", "CAPABILITY");
+					ImapResponseLine capabilityLine = greeting.FindLine("OK", "CAPABILITY");
 					if(capabilityLine != null){
 						LoadCapabilities(capabilityLine.Parameters);
 					}else{
 						LoadCapabilities(null);
 					}
-					c_ATE = true;
+					connected = true;
 					// STARTTLS runs only after the greeting and capabilities have been read,
 					// because the command needs a Ready connection.
 					if(securityMode == SecurityMode.Explicit){
 						StartTls(sslConfig);
 					}
-					c_BAC = okLine.Description;
-					if(string.IsNullOrEmpty(c_BAC)){
-						c_BAC = okLine.Parameters;
+					this.greeting = okLine.Description;
+					if(string.IsNullOrEmpty(this.greeting)){
+						this.greeting = okLine.Parameters;
 					}
-					c_TSE();
+					EndOperation();
 					// The greeting's human-readable text is returned when present; otherwise the
 					// bracketed parameters are returned.
 					if(okLine.Description == null || okLine.Description.Length == 0){
@@ -96,10 +97,10 @@ namespace ComponentPro.Net.Mail{
 						return okLine.Description;
 					}
 				}catch(SocketException socketEx){
-					c_XDB();
+					CloseConnection();
 					throw new ImapException(socketEx.Message, socketEx, MailClientExceptionStatus.SocketError);
 				}catch(ProxySocketException proxyEx){
-					c_XDB();
+					CloseConnection();
 					MailClientExceptionStatus status;
 					switch(proxyEx.Status){
 					case ProxySocketExceptionStatus.ConnectionFailed:
@@ -120,27 +121,27 @@ namespace ComponentPro.Net.Mail{
 					}
 					throw new ImapException(proxyEx.Message, proxyEx, status);
 				}catch{
-					c_XDB();
+					CloseConnection();
 					throw;
 				}
 			}catch(Exception ex){
-				c_JHA(ex);
+				HandleException(ex);
 				throw;
 			}
 		}
 
 		private string DisconnectCore() {
-			c_SSE();
+			BeginOperation();
 			try{
-				if(c_KWA == MailClientState.Unconnected) {
-					c_TSE();
+				if(state == MailClientState.Disconnected) {
+					EndOperation();
 					return "";
 				}
 				try {
-					if(c_KWA == MailClientState.Ready) {
-						ImapResponse response = c_GNG("LOGOUT");
-						c_GLG();
-						c_TLG = null;
+					if(state == MailClientState.Ready) {
+						ImapResponse response = SendCommandResponse("LOGOUT");
+						RaiseQueuedUpdates();
+						currentFolder = null;
 						return response.Description;
 					}
 				}
@@ -149,11 +150,11 @@ namespace ComponentPro.Net.Mail{
 				catch(ImapException) {
 				}
 				finally {
-	                c_XDB();
+	                CloseConnection();
 				}
 				return "";
 			}catch(Exception ex){
-				c_JHA(ex);
+				HandleException(ex);
 				throw;
 			}
 		}
@@ -165,7 +166,7 @@ namespace ComponentPro.Net.Mail{
 			// string rather than null.
 			string pattern = string.Format(CultureInfo.InvariantCulture, "(?:^|\\x20){0}(?:$|\\x20|=([^\\x20]*))", capability);
 			Regex regex = new Regex(pattern, RegexOptions.IgnoreCase|RegexOptions.Multiline);
-			Match match = regex.Match(c_CHD);
+			Match match = regex.Match(capabilities);
 			if(!match.Success){
 				return null;
 			}
@@ -186,14 +187,14 @@ namespace ComponentPro.Net.Mail{
 			ImapResponse response;
 			ImapResponseLine line;
 			if(capabilities == null) {
-				response = c_GNG("CAPABILITY");
-				line = response.c_LOG("CAPABILITY", null);
+				response = SendCommandResponse("CAPABILITY");
+				line = response.FindLine("CAPABILITY", null);
 				if(line == null || line.Parameters == null) {
 					throw new ImapException(string.Format(CultureInfo.InvariantCulture, "Missing expected '{0}' response.", "CAPABILITY"), MailClientExceptionStatus.InvalidResponse);
 				}
 				capabilities = line.Parameters;
 			}
-			c_CHD = capabilities;
+			this.capabilities = capabilities;
 			ImapFeatures features = 0;
 			if(GetCapabilityValue("UIDPLUS") != null) {
 				features |= ImapFeatures.UniqueIdPlus;
@@ -210,10 +211,10 @@ namespace ComponentPro.Net.Mail{
 			ArrayList methods = new ArrayList();
 			// Clear-text LOGIN is offered only when the server does not advertise LOGINDISABLED.
 			if(GetCapabilityValue("LOGINDISABLED") != null) {
-				c_SLG = true;
+				loginDisabled = true;
 			}else{
 				methods.Add(ImapAuthenticationMethod.ClearText);
-				c_SLG = false;
+				loginDisabled = false;
 			}
 			string auth = GetCapabilityValue("AUTH");
 			if(auth != null){
@@ -221,16 +222,16 @@ namespace ComponentPro.Net.Mail{
 				// so " PLAIN " never matches inside a longer name.
 				auth = " " + auth.ToUpper(CultureInfo.InvariantCulture) + " ";
 				if(auth.IndexOf(" CRAM-MD5 ") >= 0){
-					methods.Add(ImapAuthenticationMethod.SaslCramMD5);
+					methods.Add(ImapAuthenticationMethod.CramMD5);
 				}
 				if(auth.IndexOf(" DIGEST-MD5 ") >= 0){
-					methods.Add(ImapAuthenticationMethod.SaslDigestMD5);
+					methods.Add(ImapAuthenticationMethod.DigestMD5);
 				}
 				if(auth.IndexOf(" PLAIN ") >= 0){
-					methods.Add(ImapAuthenticationMethod.SaslPlain);
+					methods.Add(ImapAuthenticationMethod.Plain);
 				}
 				if(auth.IndexOf(" LOGIN ") >= 0){
-					methods.Add(ImapAuthenticationMethod.SaslLogin);
+					methods.Add(ImapAuthenticationMethod.Login);
 				}
 				if(auth.IndexOf(" EXTERNAL ") >= 0){
 					methods.Add(ImapAuthenticationMethod.External);
@@ -246,80 +247,80 @@ namespace ComponentPro.Net.Mail{
 					features |= ImapFeatures.Compression;
 				}
 			}
-			c_RLG = features;
-			c_PLG = (ImapAuthenticationMethod[])methods.ToArray(typeof(ImapAuthenticationMethod));
+			serverFeatures = features;
+			authenticationMethods = (ImapAuthenticationMethod[])methods.ToArray(typeof(ImapAuthenticationMethod));
 			// A separate clone is kept so the set of methods the server advertised stays apart
-			// from the list in c_QLG.
-			c_QLG = (ImapAuthenticationMethod[])c_PLG.Clone();
+			// from the list in allowedAuthenticationMethods.
+			allowedAuthenticationMethods = (ImapAuthenticationMethod[])authenticationMethods.Clone();
 			if(GetCapabilityValue("PREAUTH") != null) {
-				c_S9B = true;
+				authenticated = true;
 			}
 		}
 
 		private void SecureCore(SslConfig sslConfig) {
-			c_SSE();
+			BeginOperation();
 			try{
-				c_ZSE();
+				CheckConnected();
 				StartTls(sslConfig);
 			}catch(Exception ex){
-				c_JHA(ex);
+				HandleException(ex);
 				throw;
 			}finally{
-				c_TSE();
+				EndOperation();
 			}
 		}
 
 		private SslConfig PrepareSslConfig(SslConfig sslConfig, AsyncOperation asyncOperation) {
 			if(sslConfig == null) {
-				sslConfig = c_BZE.GetSslConfig();
+				sslConfig = config.GetSslConfig();
 			}else{
 				sslConfig = sslConfig.GetSslConfig();
 			}
 			if(sslConfig.CommonName == null || sslConfig.CommonName.Length == 0) {
 				sslConfig.CommonName = ServerName;
 			}
-			sslConfig.c_QB = new c_QC(asyncOperation, this, new EventHandler<CertificateRequiredEventArgs>(this.OnCertificateRequired));
-			sslConfig.c_NB = new c_PC(asyncOperation, this, new EventHandler<CertificateReceivedEventArgs>(this.OnCertificateReceived));
+			sslConfig.CertificateRequestHandler = new c_QC(asyncOperation, this, this.OnCertificateRequired);
+			sslConfig.CertificateVerifier = new c_PC(asyncOperation, this, this.OnCertificateReceived);
 			return sslConfig;
 		}
 
 		private void StartTls(SslConfig sslConfig) {
 			// Sending STARTTLS
-			sslConfig = PrepareSslConfig(sslConfig, c_B3A);
-			c_GNG("STARTTLS");
+			sslConfig = PrepareSslConfig(sslConfig, asyncOperation);
+			SendCommandResponse("STARTTLS");
 			// Convert to SSL
-			c_JTB.c_DXE(sslConfig);
+			connection.Secure(sslConfig);
 			// Reset capability for security.
 			LoadCapabilities(null);
-			c_UTE = true;
+			secured = true;
 		}
 
 		private Folder ListFolder(string folderName, bool throwOnError) {
 			const string command = "LIST";
-			ImapResponse response = c_GNG(throwOnError, command, "", c_JV.c_UOG(folderName));
-			ImapResponseLine line = response.c_LOG(command, null);
+			ImapResponse response = SendCommandResponse(throwOnError, command, "", ImapUtil.EncodeFolderName(folderName));
+			ImapResponseLine line = response.FindLine(command, null);
 			if(line == null || line.Parameters == null) {
 				return null;
 			}
-			c_GV list = c_GV.c_AMB(line.Parameters, response, c_M9B);
-			Folder folder = Folder.c_OMG(list, command);
+			ImapList list = ImapList.Parse(line.Parameters, response, encoding);
+			Folder folder = Folder.FromListResponse(list, null, Config);
 			return folder;
 		}
 
 		private ImapResponse SendFetch(ImapMessageSet messageSet, int fields, uint uidValidity, bool ignoreMissing, string partial) {
 			StringBuilder items;
-			if(fields == c_BPG) {
-				if(messageSet.c_ZKB == c_CV.C) {
+			if(fields == FlagBit28) {
+				if(messageSet.SetType == ImapMessageSetType.UniqueIds) {
 					items = new StringBuilder("(UID BODY.PEEK[HEADER])");
 				}
 				else {
 					items = new StringBuilder("(BODY.PEEK[HEADER])");
 				}
 			}
-			else if(fields == c_CPG) {
+			else if(fields == FlagBit29) {
 				var bodyItems = new StringBuilder();
 				bodyItems.Append('(');
-				if(messageSet.c_ZKB == c_CV.C) {
+				if(messageSet.SetType == ImapMessageSetType.UniqueIds) {
 					bodyItems.Append("UID ");
 				}
 				bodyItems.Append("BODY");
@@ -338,7 +339,7 @@ namespace ComponentPro.Net.Mail{
 			else {
 				var fieldItems = new StringBuilder();
 				fieldItems.Append('(');
-				if((fields & 2) == 2 || messageSet.c_ZKB == c_CV.C) {
+				if((fields & 2) == 2 || messageSet.SetType == ImapMessageSetType.UniqueIds) {
 					fieldItems.Append("UID ");
 				}
 				if((fields & 4) == 4) {
@@ -371,37 +372,37 @@ namespace ComponentPro.Net.Mail{
 				fieldItems[fieldItems.Length - 1] = ')';
 				items = fieldItems;
 			}
-			StringBuilder setText = messageSet.c_DPG(uidValidity);
+			StringBuilder setText = messageSet.BuildString(uidValidity);
 			string command;
-			if(messageSet.c_ZKB == c_CV.C) {
+			if(messageSet.SetType == ImapMessageSetType.UniqueIds) {
 				command = "UID FETCH";
 			}
 			else {
 				command = "FETCH";
 			}
-			string commandLine = c_GUE(null, command, setText, items);
-			ImapResponse response = c_HNG(command, c_EV.A, commandLine, false);
+			string commandLine = WriteCommand(null, command, setText, items);
+			ImapResponse response = ReadResponse(command, ImapResponseKind.Tagged, commandLine, false);
 			bool throwOnError = true;
 			// Only this exact NO text about expunged messages is tolerated when ignoreMissing is
 			// set; any other NO still throws.
 			if(ignoreMissing && response.Code == ImapResponseCode.No && response.Description == "Some messages in the mailbox had previously been expunged and could not be returned.") {
 				throwOnError = false;
 			}
-			c_ZCF(command, response, throwOnError);
+			ProcessResponse(command, response, throwOnError);
 			return response;
 		}
 
 		private void FetchMessages(ImapMessageCollection messages, ImapMessageSet messageSet, int fields, uint uidValidity, bool ignoreMissing, string partial, long offset) {
 			ImapResponse response = SendFetch(messageSet, fields, uidValidity, ignoreMissing, partial);
-			ParseFetchResponse(messages, response, fields, uidValidity, c_M9B, offset);
+			ParseFetchResponse(messages, response, fields, uidValidity, encoding, offset);
 			// Messages still lacking the requested fields are fetched once more. If any are still
 			// missing after that, it is an error unless ignoreMissing is set.
-			messageSet = messages.c_HPG(fields);
+			messageSet = messages.GetMissingIndexes((ImapEnvelopeParts)fields);
 			if(messageSet != null) {
 				response = SendFetch(messageSet, fields, uidValidity, ignoreMissing, partial);
-				ParseFetchResponse(messages, response, fields, uidValidity, c_M9B, offset);
+				ParseFetchResponse(messages, response, fields, uidValidity, encoding, offset);
 			}
-			messageSet = messages.c_HPG(fields);
+			messageSet = messages.GetMissingIndexes((ImapEnvelopeParts)fields);
 			if(messageSet != null && ignoreMissing == false) {
 				throw new ImapException("One or more messages missing.", MailClientExceptionStatus.ParsingError);
 			}
@@ -419,10 +420,10 @@ namespace ComponentPro.Net.Mail{
 				string htmlText = null;
 				bool skip = false;
 				foreach(ImapMessagePart part in message.GetParts()) {
-					if(part.Kind == ImapMessagePartKind.MessageBody) {
+					if(part.Kind == ImapMessagePartKind.Text) {
 						// Only the first plain and the first html body part of each message are
 						// downloaded.
-						switch(part.c_OPG) {
+						switch(part.Subtype) {
 						case "plain":
 							if(plainText != null) {
 								continue;
@@ -442,9 +443,9 @@ namespace ComponentPro.Net.Mail{
 							items.Append(".PEEK");
 						}
 						items.Append("[");
-						items.Append(part.c_PPG);
+						items.Append(part.Section);
 						items.Append("])");
-						ImapResponse response = c_GNG(false, "FETCH", index, items);
+						ImapResponse response = SendCommandResponse(false, "FETCH", index, items);
 						switch(response.Code) {
 						case ImapResponseCode.No:
 							// Only this exact NO text marks the message as unreadable; any other
@@ -460,7 +461,7 @@ namespace ComponentPro.Net.Mail{
 						if(skip) {
 							break;
 						}
-						LoadPartBody(message, part, response, c_M9B);
+						LoadPartBody(message, part, response, encoding);
 					}
 				}
 				if(skip) {
@@ -472,23 +473,23 @@ namespace ComponentPro.Net.Mail{
 			}
 		}
 
-		private static c_GV ParseFetchLine(ImapResponseLine line, ImapResponse response, Encoding encoding, out int sequenceNumber) {
+		private static ImapList ParseFetchLine(ImapResponseLine line, ImapResponse response, Encoding encoding, out int sequenceNumber) {
 			if(line.Code != "FETCH") {
 				sequenceNumber = 0;
 				return null;
 			}
-			var list = c_GV.c_AMB(line.Parameters, response, encoding);
+			var list = ImapList.Parse(line.Parameters, response, encoding);
 			// A FETCH line must parse to exactly two items: the sequence number and the
 			// parenthesized attribute list.
-			if(list.c_YJB != 2) {
+			if(list.Count != 2) {
 				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 			}
-			sequenceNumber = c_JV.c_KZD(list.c_RMG(0), -1);
+			sequenceNumber = ImapUtil.GetIntValue(list.GetString(0), -1);
 			// Sequence numbers start at 1, so 0 or an unparsable value (mapped to -1) is rejected.
 			if(sequenceNumber < 1) {
 				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 			}
-			list = list.c_TMG(1) as c_GV;
+			list = list.GetItem(1) as ImapList;
 			if(list == null) {
 				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 			}
@@ -496,23 +497,23 @@ namespace ComponentPro.Net.Mail{
 		}
 
 		private static void LoadPartBody(ImapMessage message, ImapMessagePart part, ImapResponse response, Encoding encoding) {
-			string key = "BODY[" + part.c_PPG + "]";
-			foreach(ImapResponseLine line in response.c_XLG()) {
+			string key = "BODY[" + part.Section + "]";
+			foreach(ImapResponseLine line in response.GetResponseLines()) {
 				int sequenceNumber;
 				var list = ParseFetchLine(line, response, encoding, out sequenceNumber);
 				if(list != null) {
 					// Attributes come as name/value pairs, so the loop steps by two and stops
 					// before a name with no value.
-					for(int i = 0; i < list.c_YJB - 1; i += 2) {
-						string name = list.c_RMG(i);
+					for(int i = 0; i < list.Count - 1; i += 2) {
+						string name = list.GetString(i);
 						if(name == null) {
 							continue;
 						}
 						if(string.Compare(name, key, true, CultureInfo.InvariantCulture) == 0) {
-							object value = list.c_TMG(i + 1);
-							var stream = part.c_TPG(value);
+							object value = list.GetItem(i + 1);
+							var stream = part.CreateStream(value);
 							if(stream != null) {
-								message.c_XMG("BODY." + part.c_OPG.ToUpper(CultureInfo.InvariantCulture), stream, false);
+								message.SetField("BODY." + part.Subtype.ToUpper(CultureInfo.InvariantCulture), stream, false);
 							}
 						}
 					}
@@ -521,13 +522,13 @@ namespace ComponentPro.Net.Mail{
 		}
 
 		private static void ParseFetchResponse(ImapMessageCollection messages, ImapResponse response, int fields, uint uidValidity, Encoding encoding, long offset) {
-			foreach(ImapResponseLine line in response.c_XLG()) {
+			foreach(ImapResponseLine line in response.GetResponseLines()) {
 				int sequenceNumber;
-				c_GV list = ParseFetchLine(line, response, encoding, out sequenceNumber);
+				ImapList list = ParseFetchLine(line, response, encoding, out sequenceNumber);
 				if(list != null) {
-					messages.c_XMG(sequenceNumber, null, null, fields);
-					for(int i = 0; i < list.c_YJB - 1; i += 2) {
-						string name = list.c_RMG(i);
+					messages.SetValue(sequenceNumber, null, null, (ImapEnvelopeParts)fields);
+					for(int i = 0; i < list.Count - 1; i += 2) {
+						string name = list.GetString(i);
 						if(name == null) {
 							continue;
 						}
@@ -541,15 +542,15 @@ namespace ComponentPro.Net.Mail{
 								}
 							}
 						}
-						object value = list.c_TMG(i + 1);
+						object value = list.GetItem(i + 1);
 						switch(name) {
 						case "UID":
-							uint uid = c_JV.c_OCC(c_GV.c_MXB(value, c_BB.c_GHB), 0);
+							uint uid = ImapUtil.GetUintValue(ImapList.ToText(value, c_BB.c_GHB), 0);
 							// A UID of 0 is invalid in IMAP, so it also signals a failed parse.
 							if(uid == 0) {
 								throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 							}
-							value = ImapMessageSet.c_LMG(uidValidity, uid);
+							value = ImapMessageSet.MakeUniqueId(uidValidity, uid);
 							break;
 						case "RFC822.SIZE":
 							if((fields & 4) != 4) {
@@ -559,7 +560,7 @@ namespace ComponentPro.Net.Mail{
 						case "BODY[]":
 						case "BODY.PEEK[]":
 						case "RFC822":
-							if(fields != c_CPG) {
+							if(fields != FlagBit29) {
 								continue;
 							}
 							break;
@@ -576,7 +577,7 @@ namespace ComponentPro.Net.Mail{
 						case "BODY[HEADER]":
 						case "BODY.PEEK[HEADER]":
 						case "RFC822.HEADER":
-							if((fields & 799) != 799 && fields != c_BPG) {
+							if((fields & 799) != 799 && fields != FlagBit28) {
 								continue;
 							}
 							break;
@@ -593,20 +594,20 @@ namespace ComponentPro.Net.Mail{
 						default:
 							continue;
 						}
-						messages.c_XMG(sequenceNumber, name, value, fields);
+						messages.SetValue(sequenceNumber, name, value, (ImapEnvelopeParts)fields);
 					}
 				}
 			}
 		}
 
 		private bool DownloadPart(ImapMessageSet messageSet, string partId, bool chunked, Stream output) {
-			var part = ImapMessagePart.c_YPG(partId);
-			output = part.c_LX.c_ZPG(output);
-			c_SSE();
+			var part = ImapMessagePart.FromSectionId(partId);
+			output = part.DecodingInfo.CreateDecodingStream(output);
+			BeginOperation();
 			try
 			{
-				c_LLG();
-				if (c_TLG == null)
+				CheckLoggedIn();
+				if (currentFolder == null)
 				{
 					throw new InvalidOperationException("No folder is selected.");
 				}
@@ -621,7 +622,7 @@ namespace ComponentPro.Net.Mail{
 					items.Append("BODY");
 					items.Append(".PEEK");
 					items.Append("[");
-					items.Append(part.c_PPG);
+					items.Append(part.Section);
 					items.Append("]");
 					if (chunked)
 					{
@@ -631,10 +632,10 @@ namespace ComponentPro.Net.Mail{
 						items.Append(chunkSize.ToString(CultureInfo.InvariantCulture));
 						items.Append(">");
 					}
-					var uidValidity = (uint)c_TLG.UidValidity;
-					StringBuilder setText = messageSet.c_DPG(uidValidity);
+					var uidValidity = (uint)currentFolder.UidValidity;
+					StringBuilder setText = messageSet.BuildString(uidValidity);
 					string command;
-					if (messageSet.c_ZKB == c_CV.C)
+					if (messageSet.SetType == ImapMessageSetType.UniqueIds)
 					{
 						command = "UID FETCH";
 					}
@@ -642,8 +643,8 @@ namespace ComponentPro.Net.Mail{
 					{
 						command = "FETCH";
 					}
-					ImapResponse response = c_GNG(command, setText, items);
-					string key = "BODY[" + part.c_PPG + "]";
+					ImapResponse response = SendCommandResponse(command, setText, items);
+					string key = "BODY[" + part.Section + "]";
 					if (chunked)
 					{
 						// The server labels partial data with its origin only, such as
@@ -655,15 +656,15 @@ namespace ComponentPro.Net.Mail{
 					// A HEADER.FIELDS response splits the section name across list items, so the
 					// matching name is found by scanning ahead to the closing "]".
 					bool headerFields = upperKey.IndexOf("[HEADER.FIELDS") >= 0;
-					foreach (ImapResponseLine line in response.c_XLG())
+					foreach (ImapResponseLine line in response.GetResponseLines())
 					{
 						int sequenceNumber;
-						c_GV list = ParseFetchLine(line, response, c_M9B, out sequenceNumber);
+						ImapList list = ParseFetchLine(line, response, encoding, out sequenceNumber);
 						if (list != null)
 						{
-							for (int i = 0; i < list.c_YJB - 1; i += 2)
+							for (int i = 0; i < list.Count - 1; i += 2)
 							{
-								string name = list.c_RMG(i);
+								string name = list.GetString(i);
 								if (name == null)
 								{
 									continue;
@@ -674,9 +675,9 @@ namespace ComponentPro.Net.Mail{
 									{
 										i++;
 										key = null;
-										for (; i < list.c_YJB - 1; i++)
+										for (; i < list.Count - 1; i++)
 										{
-											name = list.c_RMG(i);
+											name = list.GetString(i);
 											if (name == "]")
 											{
 												key = name;
@@ -691,7 +692,7 @@ namespace ComponentPro.Net.Mail{
 								}
 								if (string.Compare(name, key, true, CultureInfo.InvariantCulture) == 0)
 								{
-									object value = list.c_TMG(i + 1);
+									object value = list.GetItem(i + 1);
 									byte[] data = value as byte[];
 									if (data == null)
 									{
@@ -732,12 +733,12 @@ namespace ComponentPro.Net.Mail{
 			}
 			catch (Exception ex)
 			{
-				c_JHA(ex);
+				HandleException(ex);
 				throw;
 			}
 			finally
 			{
-				c_TSE();
+				EndOperation();
 			}
 		}
 
@@ -751,64 +752,64 @@ namespace ComponentPro.Net.Mail{
 			if(input == null) {
 				throw new ArgumentNullException("input");
 			}
-			c_JV.c_JQG(keywords);
-			string dateText = c_JV.c_KQG(date);
-			StringBuilder flagsText = c_JV.c_MQG(flags, keywords);
-			ImapResponse response = c_GNG("APPEND", c_JV.c_UOG(folder), flagsText, dateText, input);
-			// A UID is returned only when UIDPLUS is both advertised and enabled in c_TNG;
+			ImapUtil.ValidateKeyword(keywords);
+			string dateText = ImapUtil.FormatDate(date);
+			StringBuilder flagsText = ImapUtil.FormatFlags(flags, keywords);
+			ImapResponse response = SendCommandResponse("APPEND", ImapUtil.EncodeFolderName(folder), flagsText, dateText, input);
+			// A UID is returned only when UIDPLUS is both advertised and enabled in _enabledFeatures;
 			// otherwise the result is null.
-			if((c_RLG & c_TNG & ImapFeatures.UniqueIdPlus) == 0) {
+			if((serverFeatures & _enabledFeatures & ImapFeatures.UniqueIdPlus) == 0) {
 				return null;
 			}
-			ImapResponseLine line = response.c_LOG("OK", "APPENDUID");
+			ImapResponseLine line = response.FindLine("OK", "APPENDUID");
 			if(line == null || line.Parameters == null) {
 				throw new ImapException(string.Format(CultureInfo.InvariantCulture, "Missing expected '{0}' response.", "APPENDUID"), MailClientExceptionStatus.InvalidResponse);
 			}
-			c_GV list = c_GV.c_AMB(line.Parameters, response, c_M9B);
-			if(list.c_YJB < 2) {
+			ImapList list = ImapList.Parse(line.Parameters, response, encoding);
+			if(list.Count < 2) {
 				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 			}
 			// APPENDUID carries the UIDVALIDITY followed by the new UID, and neither may be 0.
-			uint uidValidity = c_JV.c_OCC(list.c_RMG(0), 0);
-			uint uid = c_JV.c_OCC(list.c_RMG(1), 0);
+			uint uidValidity = ImapUtil.GetUintValue(list.GetString(0), 0);
+			uint uid = ImapUtil.GetUintValue(list.GetString(1), 0);
 			if(uidValidity == 0 || uid == 0) {
 				throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 			}
-			return ImapMessageSet.c_LMG(uidValidity, uid);
+			return ImapMessageSet.MakeUniqueId(uidValidity, uid);
 		}
 
-		private string AppendMessage(string folder, c_UW message, ImapMessageFlags flags, string[] keywords) {
+		private string AppendMessage(string folder, MimeMessage message, ImapMessageFlags flags, string[] keywords) {
 			if(message == null){
 				throw new ArgumentNullException("message");
 			}
 			// A date and message identifier are filled in if missing, so the stored copy and the
 			// APPEND date agree.
-			if(message.c_LQG == null){
-				message.c_LQG = new MailDateTime(DateTime.Now);
+			if(message.Date == null){
+				message.Date = new MailDateTime(DateTime.Now);
 			}
-			if(message.c_NQG == null) {
-				message.c_NQG = new MessageIdentifier();
+			if(message.MessageId == null) {
+				message.MessageId = new MessageIdentifier();
 			}
 			MemoryStream stream = new MemoryStream();
-			message.c_EOC(stream);
+			message.Save(stream);
 			stream.Position = 0;
-			return AppendMessage(folder, stream, flags, message.c_LQG, keywords);
+			return AppendMessage(folder, stream, flags, message.Date, keywords);
 		}
 
 		private void Authenticate(string userName, string password, ImapAuthenticationMethod method, c_QA state) {
 			ImapResponse response;
 			switch(method) {
-			case ImapAuthenticationMethod.SaslPlain:
+			case ImapAuthenticationMethod.Plain:
 				response = AuthenticatePlain(userName, password);
 				break;
-			case ImapAuthenticationMethod.SaslLogin:
-				response = c_RQG(userName, password);
+			case ImapAuthenticationMethod.Login:
+				response = LoginPlainCore(userName, password);
 				break;
-			case ImapAuthenticationMethod.SaslDigestMD5:
+			case ImapAuthenticationMethod.DigestMD5:
 				response = AuthenticateDigestMD5(userName, password);
 				break;
-			case ImapAuthenticationMethod.SaslCramMD5:
-				response = c_TQG(userName, password);
+			case ImapAuthenticationMethod.CramMD5:
+				response = LoginCore(userName, password);
 				break;
 			case ImapAuthenticationMethod.ClearText:
 				response = LoginClearText(userName, password);
@@ -822,91 +823,91 @@ namespace ComponentPro.Net.Mail{
 			default:
 				throw new ArgumentException("Unknown authentication method.", "method");
 			}
-			c_J6B = userName;
+			this.userName = userName;
 			// Capabilities can change after login, so any list sent with the login response
 			// replaces the earlier one.
-			ImapResponseLine line = response.c_LOG("CAPABILITY", null);
+			ImapResponseLine line = response.FindLine("CAPABILITY", null);
 			if(line == null) {
-				line = response.c_LOG("OK", "CAPABILITY");
+				line = response.FindLine("OK", "CAPABILITY");
 			}
 			if(line != null) {
 				LoadCapabilities(line.Parameters);
 			}
-			c_S9B = true;
+			authenticated = true;
 			// COMPRESS is requested only after authentication. Its failure is not thrown, and the
 			// stream switches to deflate only on OK.
-			if((c_RLG & c_TNG & ImapFeatures.Compression) != 0) {
+			if((serverFeatures & _enabledFeatures & ImapFeatures.Compression) != 0) {
 				// Enable IMAP Compression in case of success.
 				const string command = "COMPRESS";
-				string commandLine = c_GUE(null, command, "DEFLATE");
-				ImapResponse compressResponse = c_HNG(command, c_EV.A, commandLine, false);
-				c_ZCF(command, compressResponse, false);
+				string commandLine = WriteCommand(null, command, "DEFLATE");
+				ImapResponse compressResponse = ReadResponse(command, ImapResponseKind.Tagged, commandLine, false);
+				ProcessResponse(command, compressResponse, false);
 				if(compressResponse.Code == ImapResponseCode.Ok) {
-					c_JTB.c_K2B();
+					connection.EnableFilters();
 				}
 			}
 		}
 
 		private ImapResponse LoginClearText(string userName, string password) {
 			const string command = "LOGIN";
-			string commandLine = c_JNG(null, command, "LOGIN " + userName + " " +
+			string commandLine = WriteCommandCore(null, command, "LOGIN " + userName + " " +
 				"".PadRight(password.Length, '*'), userName, password);
-			ImapResponse response = c_HNG(command, c_EV.A, commandLine, false);
-			c_ZCF(command, response);
+			ImapResponse response = ReadResponse(command, ImapResponseKind.Tagged, commandLine, false);
+			ProcessResponse(command, response);
 			return response;
 		}
 
 		private ImapResponse AuthenticateExternal(string identity) {
 			const string command = "AUTHENTICATE";
 			if(identity == null){
-				return c_GNG(command, "EXTERNAL", "");
+				return SendCommandResponse(command, "EXTERNAL", "");
 			}
-			return c_GNG(command, "EXTERNAL", identity);
+			return SendCommandResponse(command, "EXTERNAL", identity);
 		}
 
 		private ImapResponse AuthenticateOAuth(string accessToken) {
 			const string command = "AUTHENTICATE";
-			return c_GNG(command, "XOAUTH2", accessToken);
+			return SendCommandResponse(command, "XOAUTH2", accessToken);
 		}
 
 		private ImapResponse AuthenticatePlain(string userName, string password) {
 			const string command = "AUTHENTICATE";
-			string commandLine = c_GUE(null, command, "PLAIN");
-			ImapResponse response = c_HNG(command, c_EV.B, commandLine, false);
-			c_ZCF(null, response);
+			string commandLine = WriteCommand(null, command, "PLAIN");
+			ImapResponse response = ReadResponse(command, ImapResponseKind.Continuation, commandLine, false);
+			ProcessResponse(null, response);
 			// When no authorization identity is embedded, a leading NUL is added, giving the SASL
 			// PLAIN layout of an empty authzid, then userName NUL password.
 			if(userName.IndexOf('\0') < 0) {
 				userName = '\0' + userName;
 			}
-			var data = c_M9B.GetBytes(userName + '\0' + password);
+			var data = encoding.GetBytes(userName + '\0' + password);
 			var encoded = Convert.ToBase64String(data, 0, data.Length);
 			// The encoded credentials are traced as asterisks only.
-			c_UNG(encoded, "".PadRight(encoded.Length, '*'));
-			response = c_HNG(command, c_EV.A, commandLine, false);
-			c_ZCF(command, response);
+			WriteLine(encoded, "".PadRight(encoded.Length, '*'));
+			response = ReadResponse(command, ImapResponseKind.Tagged, commandLine, false);
+			ProcessResponse(command, response);
 			return response;
 		}
 
 		private ImapResponse AuthenticateDigestMD5(string userName, string password) {
 			try {
 				const string command = "AUTHENTICATE";
-				string commandLine = c_GUE(null, command, "DIGEST-MD5");
-				ImapResponse response = c_HNG(command, c_EV.B, commandLine, false);
-				c_ZCF(null, response);
-				c_UF digest = new c_UF(response.Description, "imap");
-				string reply = digest.c_BQC(userName, password);
-				c_UNG(reply);
-				response = c_HNG(command, c_EV.B, commandLine, false);
-				c_ZCF(null, response);
+				string commandLine = WriteCommand(null, command, "DIGEST-MD5");
+				ImapResponse response = ReadResponse(command, ImapResponseKind.Continuation, commandLine, false);
+				ProcessResponse(null, response);
+				DigestMd5Client digest = new DigestMd5Client(response.Description, "imap");
+				string reply = digest.CreateResponse(userName, password);
+				WriteLine(reply);
+				response = ReadResponse(command, ImapResponseKind.Continuation, commandLine, false);
+				ProcessResponse(null, response);
 				// The server's rspauth is checked before the empty final reply is sent, so a
 				// server that cannot prove the password is rejected.
-				if(!digest.c_LRC(response.Description)) {
+				if(!digest.VerifyServerResponse(response.Description)) {
 					throw new ImapException("Bad DIGEST-MD5 response was received from the server.", MailClientExceptionStatus.OperationFailure);
 				}
-				c_UNG("");
-				response = c_HNG(command, c_EV.A, commandLine, false);
-				c_ZCF(command, response);
+				WriteLine("");
+				response = ReadResponse(command, ImapResponseKind.Tagged, commandLine, false);
+				ProcessResponse(command, response);
 				return response;
 			}
 			catch(CryptographicException ex) {

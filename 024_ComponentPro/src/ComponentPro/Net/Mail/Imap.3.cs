@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Mail.Headers;
 using System.IO;
 using System.ComponentModel;
 using System.Collections;
@@ -11,9 +12,9 @@ using ComponentPro.Security;
 
 namespace ComponentPro.Net.Mail
 {
-    public partial class Imap : Component, c_SU
+    public partial class Imap : Component, IAsyncOperationOwner
     {
-        private ImapResponse c_TQG(string userName, string password)
+        private ImapResponse LoginCore(string userName, string password)
         {
                 // CRAM-MD5 is built on HMAC-MD5, which FIPS mode forbids, so the method is refused
                 // before anything is sent to the server.
@@ -25,86 +26,86 @@ namespace ComponentPro.Net.Mail
                command = "AUTHENTICATE";
 
             string
-               tag = c_GUE(null, command, "CRAM-MD5");
-            // The first reply must be a continuation whose text is the base64 challenge. c_ZCF
+               tag = WriteCommand(null, command, "CRAM-MD5");
+            // The first reply must be a continuation whose text is the base64 challenge. ProcessResponse
             // with a null command appears to reject anything else before the decode.
             ImapResponse
-               response = c_HNG(command, c_EV.B, tag, false);
-            c_ZCF(null, response);
+               response = ReadResponse(command, ImapResponseKind.Continuation, tag, false);
+            ProcessResponse(null, response);
             byte[]
                challengeBytes = Convert.FromBase64String(response.Description);
             string
-               challenge = c_M9B.GetString(challengeBytes, 0, challengeBytes.Length);
+               challenge = encoding.GetString(challengeBytes, 0, challengeBytes.Length);
             // The HMAC key is the password and the message is the decoded challenge. The reply is
             // "user hexdigest" with the digest in lowercase hex, then base64-encoded.
-            c_KV
-               hmac = new c_KV(c_M9B.GetBytes(password));
+            HmacMd5
+               hmac = new HmacMd5(encoding.GetBytes(password));
             byte[]
-               hash = hmac.c_AJB(c_M9B.GetBytes(challenge));
+               hash = hmac.ComputeHash(encoding.GetBytes(challenge));
             // BitConverter gives "AB-CD-..."; the dashes are removed and the text is lowered, so
             // {0xAB,0xCD} becomes "abcd".
             string
                hex = BitConverter.ToString(hash).Replace("-", "")
                   .ToLower(CultureInfo.InvariantCulture);
             byte[]
-               replyBytes = c_M9B.GetBytes(userName + " " + hex);
+               replyBytes = encoding.GetBytes(userName + " " + hex);
             string
                reply = Convert.ToBase64String(replyBytes, 0, replyBytes.Length);
-            c_UNG(reply);
-            // Only the final response, read in c_EV.A mode, is the tagged completion; the earlier
+            WriteLine(reply);
+            // Only the final response, read in ImapResponseKind.Tagged mode, is the tagged completion; the earlier
             // reads expect continuations.
-            response = c_HNG(command, c_EV.A, tag, false);
-            c_ZCF(command, response);
+            response = ReadResponse(command, ImapResponseKind.Tagged, tag, false);
+            ProcessResponse(command, response);
             return response;
         }
 
-        private ImapResponse c_RQG(string userName, string password)
+        private ImapResponse LoginPlainCore(string userName, string password)
         {
             const string
                command = "AUTHENTICATE";
             string
-               tag = c_GUE(null, command, "LOGIN");
+               tag = WriteCommand(null, command, "LOGIN");
 
             // In AUTHENTICATE LOGIN the server sends two continuations, one before the user name
             // and one before the password, each answered with a base64 line.
             ImapResponse
-               response = c_HNG(command, c_EV.B, tag, false);
-            c_ZCF(null, response);
+               response = ReadResponse(command, ImapResponseKind.Continuation, tag, false);
+            ProcessResponse(null, response);
             byte[]
-               userNameBytes = c_M9B.GetBytes(userName);
+               userNameBytes = encoding.GetBytes(userName);
             userName = Convert.ToBase64String(userNameBytes, 0, userNameBytes.Length);
-            c_UNG(userName);
+            WriteLine(userName);
 
-            response = c_HNG(command, c_EV.B, tag, false);
-            c_ZCF(null, response);
+            response = ReadResponse(command, ImapResponseKind.Continuation, tag, false);
+            ProcessResponse(null, response);
             byte[]
-               passwordBytes = c_M9B.GetBytes(password);
+               passwordBytes = encoding.GetBytes(password);
             password = Convert.ToBase64String(passwordBytes, 0, passwordBytes.Length);
             // The second argument seems to be what is logged in place of the encoded password: one
             // '*' per base64 character.
-            c_UNG(password, new String('*', password.Length));
+            WriteLine(password, new String('*', password.Length));
             
-            response = c_HNG(command, c_EV.A, tag, false);
-            c_ZCF(command, response);
+            response = ReadResponse(command, ImapResponseKind.Tagged, tag, false);
+            ProcessResponse(command, response);
             return response;
         }
 
-        private ImapException c_KRG(string message, Exception innerException)
+        private ImapException CreateException(string message, Exception innerException)
         {
             return new ImapException(message, innerException, MailClientExceptionStatus.OperationFailure);
         }
 
-        private void c_MRG(ImapAuthenticationMethod method)
+        private void AuthenticateCore(ImapAuthenticationMethod method)
         {
             // With no credentials, only EXTERNAL can work. Auto resolves to it only when the
             // server lists it, and any other explicit method is rejected.
             if (method == ImapAuthenticationMethod.Auto)
             {
                 if (Array.IndexOf(
-                   c_PLG,
+                   authenticationMethods,
                    ImapAuthenticationMethod.External,
                    0,
-                   c_PLG.Length) < 0)
+                   authenticationMethods.Length) < 0)
                     throw new ImapException("The server advertises the " +
                         "supported authentication methods but it does not accept any of them. " +
                         "Consider using TLS/SSL connection.",
@@ -117,16 +118,16 @@ namespace ComponentPro.Net.Mail
                       "You have to specify username and password for '{0}' authentication method.",
                       method),
                    MailClientExceptionStatus.OperationFailure);
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_ZSE();
+                CheckConnected();
                 // Authentication is allowed once per session; a second call throws instead of
                 // sending another AUTHENTICATE.
-                if (c_S9B)
+                if (authenticated)
                     throw new InvalidOperationException(
                        "Already authenticated.");
-                if (Array.IndexOf(c_PLG, method, 0, c_PLG.Length) < 0)
+                if (Array.IndexOf(authenticationMethods, method, 0, authenticationMethods.Length) < 0)
                     throw new ImapException(string.Format(
                        CultureInfo.InvariantCulture,
                        "The server does not support the authentication " +
@@ -134,28 +135,28 @@ namespace ComponentPro.Net.Mail
                        "method from the list returned by " +
                        "SupportedAuthenticationMethods.", method),
                       MailClientExceptionStatus.OperationFailure);
-                c_OQG(null, null, method, null);
+                Authenticate(null, null, method, null);
             }
             catch (Exception ex)
             {
-                // c_JHA is given every failure before it is rethrown unchanged; the finally block
-                // pairs c_TSE with the c_SSE call above on every path.
-                c_JHA(ex);
+                // HandleException is given every failure before it is rethrown unchanged; the finally block
+                // pairs EndOperation with the BeginOperation call above on every path.
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
         
-        private void c_MRG(string userName, string password, ImapAuthenticationMethod method)
+        private void AuthenticateCore(string userName, string password, ImapAuthenticationMethod method)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_ZSE();
-                if (c_S9B)
+                CheckConnected();
+                if (authenticated)
                     throw new InvalidOperationException(
                        "Already authenticated.");
                 // Auto tries the advertised methods in a fixed order of preference: CRAM-MD5, then
@@ -165,47 +166,47 @@ namespace ComponentPro.Net.Mail
                 {
                     if (!SecuritySettings.FipsAlgorithmsOnly
                        && Array.IndexOf(
-                          c_PLG,
-                          ImapAuthenticationMethod.SaslCramMD5,
+                          authenticationMethods,
+                          ImapAuthenticationMethod.CramMD5,
                           0,
-                          c_PLG.Length) >= 0)
+                          authenticationMethods.Length) >= 0)
                     {
-                        c_OQG(userName, password, ImapAuthenticationMethod.SaslCramMD5, null);
+                        Authenticate(userName, password, ImapAuthenticationMethod.CramMD5, null);
                     }
                     else if (!SecuritySettings.FipsAlgorithmsOnly
                        && Array.IndexOf(
-                          c_PLG,
-                          ImapAuthenticationMethod.SaslDigestMD5,
+                          authenticationMethods,
+                          ImapAuthenticationMethod.DigestMD5,
                           0,
-                          c_PLG.Length) >= 0)
+                          authenticationMethods.Length) >= 0)
                     {
-                        c_OQG(userName, password, ImapAuthenticationMethod.SaslDigestMD5, null);
+                        Authenticate(userName, password, ImapAuthenticationMethod.DigestMD5, null);
                     }
                     // Ignore SaslPlain authentication for QQMail.
                     else if (Array.IndexOf(
-                       c_PLG,
-                       ImapAuthenticationMethod.SaslPlain,
+                       authenticationMethods,
+                       ImapAuthenticationMethod.Plain,
                        0,
-                       c_PLG.Length) >= 0
-                       && (c_BAC == null || c_BAC.IndexOf("QQMail") < 0))
+                       authenticationMethods.Length) >= 0
+                       && (greeting == null || greeting.IndexOf("QQMail") < 0))
                     {
-                        c_OQG(userName, password, ImapAuthenticationMethod.SaslPlain, null);
+                        Authenticate(userName, password, ImapAuthenticationMethod.Plain, null);
                     }
                     else if (Array.IndexOf(
-                       c_PLG,
-                       ImapAuthenticationMethod.SaslLogin,
+                       authenticationMethods,
+                       ImapAuthenticationMethod.Login,
                        0,
-                       c_PLG.Length) >= 0)
+                       authenticationMethods.Length) >= 0)
                     {
-                        c_OQG(userName, password, ImapAuthenticationMethod.SaslLogin, null);
+                        Authenticate(userName, password, ImapAuthenticationMethod.Login, null);
                     }
                     else if (Array.IndexOf(
-                       c_PLG,
+                       authenticationMethods,
                        ImapAuthenticationMethod.ClearText,
                        0,
-                       c_PLG.Length) >= 0)
+                       authenticationMethods.Length) >= 0)
                     {
-                        c_OQG(userName, password, ImapAuthenticationMethod.ClearText, null);
+                        Authenticate(userName, password, ImapAuthenticationMethod.ClearText, null);
                     }
                     else
                         throw new ImapException("The server advertises the " +
@@ -215,7 +216,7 @@ namespace ComponentPro.Net.Mail
                 }
                 else
                 {
-                    if (Array.IndexOf(c_PLG, method, 0, c_PLG.Length) < 0)
+                    if (Array.IndexOf(authenticationMethods, method, 0, authenticationMethods.Length) < 0)
                         throw new ImapException(string.Format(
                            CultureInfo.InvariantCulture,
                            "The server does not support the authentication " +
@@ -223,32 +224,32 @@ namespace ComponentPro.Net.Mail
                            "method from the list returned by " +
                            "SupportedAuthenticationMethods.", method),
                           MailClientExceptionStatus.OperationFailure);
-                    c_OQG(userName, password, method, null);
+                    Authenticate(userName, password, method, null);
                 }
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private bool c_PRG(int timeout)
+        private bool IdleCore(int timeout)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
+                CheckLoggedIn();
                 // Timeouts under 10 ms skip waiting entirely: a single NOOP is sent and the result
                 // is whether it left any pending notices.
                 if (timeout < 10)
                 {
-                    c_GNG("NOOP");
-                    return c_ULG.Count > 0;
+                    SendCommandResponse("NOOP");
+                    return pendingUpdates.Count > 0;
                 }
                 bool
                    changed = false;
@@ -257,22 +258,22 @@ namespace ComponentPro.Net.Mail
                 int
                    deadline = Environment.TickCount + timeout;
 
-                // IDLE is used only when the feature is both in c_RLG and in c_TNG; otherwise the
+                // IDLE is used only when the feature is both in serverFeatures and in _enabledFeatures; otherwise the
                 // server is polled with NOOP.
-                if (((c_RLG & c_TNG) & ImapFeatures.Idle) == 0)
+                if (((serverFeatures & _enabledFeatures) & ImapFeatures.Idle) == 0)
                 {
                     // The polling loop sleeps at most 5000 ms per round and never past the
                     // deadline. Example: with 12000 ms left it sleeps 5000, 5000, then 2000.
                     do
                     {
-                        c_GNG("NOOP");
-                        changed |= c_ULG.Count > 0;
-                        c_GLG();
-                        lock (c_ZAB)
+                        SendCommandResponse("NOOP");
+                        changed |= pendingUpdates.Count > 0;
+                        RaiseQueuedUpdates();
+                        lock (_lockObject)
                         {
-                            // c_HLG is read under the c_ZAB lock so a request from another thread
+                            // idleStopRequested is read under the _lockObject lock so a request from another thread
                             // to stop waiting is seen between polls.
-                            if (c_HLG)
+                            if (idleStopRequested)
                                 break;
                         }
                         int
@@ -281,85 +282,85 @@ namespace ComponentPro.Net.Mail
                     }
                     while (Environment.TickCount < deadline);
                     // One last NOOP catches changes that arrived during the final sleep, unless
-                    // the wait was cut short by c_HLG.
-                    if (!c_HLG)
+                    // the wait was cut short by idleStopRequested.
+                    if (!idleStopRequested)
                     {
-                        c_GNG("NOOP");
-                        changed |= c_ULG.Count > 0;
-                        c_GLG();
+                        SendCommandResponse("NOOP");
+                        changed |= pendingUpdates.Count > 0;
+                        RaiseQueuedUpdates();
                     }
                 }
                 else
                 {
                     // The NOOP before IDLE collects notices already queued, so changed reflects
                     // only what arrives during this wait.
-                    c_GNG("NOOP");
-                    if (c_ULG.Count > 0)
-                        c_GLG();
+                    SendCommandResponse("NOOP");
+                    if (pendingUpdates.Count > 0)
+                        RaiseQueuedUpdates();
                     const string
                        command = "IDLE";
                     string
-                       tag = c_GUE(null, command);
+                       tag = WriteCommand(null, command);
                     // The IDLE command gets a continuation response first; only after it does the
                     // server stream untagged notices.
                     ImapResponse
-                       response = c_HNG(command, c_EV.B, tag, true);
-                    c_ZCF(command, response);
-                    changed |= c_ULG.Count > 0;
-                    c_GLG();
+                       response = ReadResponse(command, ImapResponseKind.Continuation, tag, true);
+                    ProcessResponse(command, response);
+                    changed |= pendingUpdates.Count > 0;
+                    RaiseQueuedUpdates();
                     while (Environment.TickCount < deadline)
                     {
-                        lock (c_ZAB)
+                        lock (_lockObject)
                         {
-                            if (c_HLG)
+                            if (idleStopRequested)
                             {
-                                // c_OLG is set before leaving the loop and is always reset in the
+                                // idleActive is set before leaving the loop and is always reset in the
                                 // finally block, so it is true only while IDLE is being ended on
                                 // request.
-                                c_OLG = true;
+                                idleActive = true;
                                 break;
                             }
                         }
-                        // The c_EV.C mode seems to return null when nothing has arrived yet; the
+                        // The ImapResponseKind.Untagged mode seems to return null when nothing has arrived yet; the
                         // loop then sleeps 1 ms and checks the deadline and the stop flag again.
-                        response = c_HNG(command, c_EV.C, tag, true);
+                        response = ReadResponse(command, ImapResponseKind.Untagged, tag, true);
                         if (response != null)
                         {
-                            c_ZCF(command, response);
-                            changed |= c_ULG.Count > 0;
-                            c_GLG();
+                            ProcessResponse(command, response);
+                            changed |= pendingUpdates.Count > 0;
+                            RaiseQueuedUpdates();
                         }
                         Thread.Sleep(1);
-                        c_UBC();
+                        UpdateActivity();
                     }
                     // DONE ends IDLE and must come before the tagged completion is read. Without
                     // it the server stays idle and the next read blocks.
-                    c_UNG("DONE");
-                    response = c_HNG(command, c_EV.A, tag, false);
-                    c_ZCF(command, response);
-                    changed |= c_ULG.Count > 0;
-                    c_GLG();
+                    WriteLine("DONE");
+                    response = ReadResponse(command, ImapResponseKind.Tagged, tag, false);
+                    ProcessResponse(command, response);
+                    changed |= pendingUpdates.Count > 0;
+                    RaiseQueuedUpdates();
                 }
                 return changed;
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_OLG = false;
-                c_TSE();
+                idleActive = false;
+                EndOperation();
             }
         }
 
-        private bool c_QRG(string folderName)
+        private bool FolderExistsCore(string folderName)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
+                CheckLoggedIn();
                 // An empty name or a lone separator means the root, which always counts as
                 // existing without a round trip.
                 if (folderName == null
@@ -367,37 +368,37 @@ namespace ComponentPro.Net.Mail
                    || folderName == @"\" || folderName == "/")
                     return true;
                 Folder
-                   folder = c_TOG(folderName, false);
+                   folder = ListFolder(folderName, false);
                 if (folder == null)
                     return false;
                 return true;
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private FolderCollection c_RRG(string folderName, bool subscribedOnly, bool recursive)
+        private FolderCollection ListFoldersCore(string folderName, bool subscribedOnly, bool recursive)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
+                CheckLoggedIn();
                 // The root maps to the IMAP wildcard for the whole tree: "*" if recursive, "%" for
                 // one level only.
                 if (folderName == null || folderName.Length == 0
                    || folderName == @"\" || folderName == "/")
                     folderName = recursive ? "*" : "%";
-                else if (folderName.IndexOfAny(c_TRG) < 0)
+                else if (folderName.IndexOfAny(s_wildcardChars) < 0)
                 {
                     Folder
-                       parent = c_TOG(folderName, true);
+                       parent = ListFolder(folderName, true);
                     if (parent == null)
                         throw new ImapException("Folder not found.",
                            MailClientExceptionStatus.OperationFailure);
@@ -426,188 +427,188 @@ namespace ComponentPro.Net.Mail
                 // feature masks allow it.
                 if (subscribedOnly)
                     command = "LSUB";
-                else if (((c_RLG & c_TNG) & ImapFeatures.XList) != 0)
+                else if (((serverFeatures & _enabledFeatures) & ImapFeatures.Xlist) != 0)
                     command = "XLIST";
                 else
                     command = "LIST";
                 ImapResponse
-                   response = c_GNG(command, "", c_JV.c_UOG(folderName));
+                   response = SendCommandResponse(command, "", ImapUtil.EncodeFolderName(folderName));
                 FolderCollection
                    folders = new FolderCollection();
-                foreach (ImapResponseLine line in response.c_XLG())
+                foreach (ImapResponseLine line in response.GetResponseLines())
                 {
                     // Only untagged lines whose code matches the command sent are folders; other
                     // untagged data in the response is skipped.
                     if (line.Code != command)
                         continue;
-                    c_GV data = c_GV.c_AMB(line.Parameters, response, c_M9B);
+                    ImapList data = ImapList.Parse(line.Parameters, response, encoding);
                     Folder
-                       folder = Folder.c_OMG(data, command);
-                    folders.c_SBA(folder);
+                       folder = Folder.FromListResponse(data, null, Config);
+                    folders.AddIfNotSame(folder);
                 }
                 return folders;
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private void c_VRG(bool expunge)
+        private void CloseFolderCore(bool expunge)
         {
-            c_SSE();
+            BeginOperation();
             try
             {   
-                c_LLG();
-                if (c_TLG == null)
+                CheckLoggedIn();
+                if (currentFolder == null)
                     throw new InvalidOperationException(
                        "No folder is selected.");
                 // CLOSE both expunges and deselects on the server. Without expunge the folder is
                 // only forgotten locally and stays selected on the server.
                 if (expunge)
-                    c_GNG("CLOSE");
-                c_TLG = null;
+                    SendCommandResponse("CLOSE");
+                currentFolder = null;
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private void c_XRG(string folderName, bool readOnly)
+        private void SelectFolderCore(string folderName, bool readOnly)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                string quotedName = c_JV.c_UOG(folderName);
+                CheckLoggedIn();
+                string quotedName = ImapUtil.EncodeFolderName(folderName);
                 StringBuilder
                    items = new StringBuilder("(UNSEEN)");
                 // STATUS is sent before SELECT because it yields the unseen count, which SELECT
                 // does not report. Some servers reject STATUS on the folder that is already
                 // selected.
                 ImapResponse
-                   statusResponse = c_GNG("STATUS", quotedName, items);
+                   statusResponse = SendCommandResponse("STATUS", quotedName, items);
                 ImapResponseLine
-                   statusLine = statusResponse.c_LOG("STATUS", null);
+                   statusLine = statusResponse.FindLine("STATUS", null);
                 // The selection is cleared before SELECT, so a failed SELECT leaves no folder
                 // selected, which matches the server's state.
-                c_TLG = null;
+                currentFolder = null;
                 string
                    command = readOnly ? "EXAMINE" : "SELECT";
                 string
-                   tag = c_GUE(null, command, quotedName);
+                   tag = WriteCommand(null, command, quotedName);
                 ImapResponse
-                   selectResponse = c_HNG(command, c_EV.A, tag, false);
+                   selectResponse = ReadResponse(command, ImapResponseKind.Tagged, tag, false);
                 if (selectResponse.Code == ImapResponseCode.Ok)
                 {
                     // A server may grant read-only access even to SELECT; the READ-ONLY response
                     // code makes the folder read-only in that case.
-                    readOnly |= selectResponse.c_LOG("OK", "READ-ONLY") != null;
-                    c_TLG = new Folder(folderName, readOnly, true);
+                    readOnly |= selectResponse.FindLine("OK", "READ-ONLY") != null;
+                    currentFolder = new Folder(folderName, readOnly, true);
                     if (statusLine != null && statusLine.Parameters != null)
                     {
-                        c_GV
-                           data = c_GV.c_AMB(statusLine.Parameters, statusResponse, c_M9B);
-                        c_TLG.c_ALG(data);
+                        ImapList
+                           data = ImapList.Parse(statusLine.Parameters, statusResponse, encoding);
+                        currentFolder.UpdateNewMessageCountFromStatus(data);
                     }
                 }
-                // Failure is reported only after the folder state has been updated, so c_TLG is
+                // Failure is reported only after the folder state has been updated, so currentFolder is
                 // set only when the server answered OK.
-                c_ZCF(command, selectResponse);
+                ProcessResponse(command, selectResponse);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private Folder c_BSG(string folderName)
+        private Folder GetFolderCore(string folderName)
         {
             StringBuilder
                items = new StringBuilder(
                   "(MESSAGES RECENT UNSEEN UIDNEXT UIDVALIDITY)");
             ImapResponse
-               response = c_FNG("STATUS", c_JV.c_UOG(folderName), items);
+               response = SendCommandResponse("STATUS", ImapUtil.EncodeFolderName(folderName), items);
             ImapResponseLine
-               statusLine = response.c_LOG("STATUS", null);
+               statusLine = response.FindLine("STATUS", null);
             if (statusLine == null || statusLine.Parameters == null)
                 throw new ImapException(string.Format(
                    CultureInfo.InvariantCulture,
                    "Missing expected '{0}' response.", "STATUS"),
                   MailClientExceptionStatus.InvalidResponse);
-            c_GV
-               data = c_GV.c_AMB(statusLine.Parameters, response, c_M9B);
+            ImapList
+               data = ImapList.Parse(statusLine.Parameters, response, encoding);
             Folder
-               folder = Folder.c_WMG(folderName, data);
+               folder = Folder.FromStatusResponse(folderName, data, Config);
             return folder;
         }
 
-        private void c_CSG()
+        private void PurgeCore()
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                if (c_TLG == null)
+                CheckLoggedIn();
+                if (currentFolder == null)
                     throw new InvalidOperationException(
                        "No folder is selected.");
-                c_GNG("CHECK");
+                SendCommandResponse("CHECK");
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private void c_DSG(ImapMessageSet messageSet)
+        private void DeleteMessageCore(ImapMessageSet messageSet)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                if (c_TLG == null)
+                CheckLoggedIn();
+                if (currentFolder == null)
                     throw new InvalidOperationException(
                        "No folder is selected.");
                 // A null or empty-flagged set expunges every message marked deleted. Otherwise UID
                 // EXPUNGE limits removal to the given set.
-                if (messageSet == null || messageSet.c_ESG)
-                    c_GNG("EXPUNGE");
+                if (messageSet == null || messageSet.IsAllMessages)
+                    SendCommandResponse("EXPUNGE");
                 else
-                    c_GNG("UID", "EXPUNGE", messageSet);
+                    SendCommandResponse("UID", "EXPUNGE", messageSet);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private ImapMessageCollection c_FSG(ImapMessageSet messageSet, int fields, bool peek, long offset, int length)
+        private ImapMessageCollection FetchMessagesCore(ImapMessageSet messageSet, int fields, bool peek, long offset, int length)
         {
             if (fields == 0)
                 throw new ArgumentException(
@@ -618,21 +619,21 @@ namespace ComponentPro.Net.Mail
             // above still run first.
             if (messageSet.Count == 0)
                 return new ImapMessageCollection();
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                if (c_TLG == null)
+                CheckLoggedIn();
+                if (currentFolder == null)
                     throw new InvalidOperationException(
                        "No folder is selected.");
-                if (c_TLG.TotalMessages == 0)
+                if (currentFolder.TotalMessages == 0)
                 {
-                    c_GNG("NOOP");  // In case there was a new message notification but the complete set of information has not been received yet.
-                    if (c_TLG.TotalMessages == 0)
+                    SendCommandResponse("NOOP");  // In case there was a new message notification but the complete set of information has not been received yet.
+                    if (currentFolder.TotalMessages == 0)
                         return new ImapMessageCollection();
                 }
                 uint
-                   uidValidity = (uint) c_TLG.UidValidity;
+                   uidValidity = (uint) currentFolder.UidValidity;
                 string
                    range;
                 // A partial range is built only when offset > 0, or when a non-negative length
@@ -651,7 +652,7 @@ namespace ComponentPro.Net.Mail
                 }
                 else
                 {
-                    // Without a range both values are normalized to -1, which c_EPG takes to mean
+                    // Without a range both values are normalized to -1, which FetchMessages takes to mean
                     // the whole item.
                     offset = -1;
                     length = -1;
@@ -659,42 +660,42 @@ namespace ComponentPro.Net.Mail
                 }
                 ImapMessageCollection
                    messages = new ImapMessageCollection();
-                c_EPG(messages, messageSet, fields, uidValidity, peek, range, offset);
-                c_KPG(messages, fields);
+                FetchMessages(messages, messageSet, fields, uidValidity, peek, range, offset);
+                FetchBodyTexts(messages, fields);
                 return messages;
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private ImapMessageCollection c_DBA(ImapMessageSet messageSet, ImapEnvelopeParts parts, ImapCriterion[] criteria)
+        private ImapMessageCollection SearchMessagesCore(ImapMessageSet messageSet, ImapEnvelopeParts parts, ImapCriterion[] criteria)
         {
-            c_CV
+            ImapMessageSetType
                 sequenceType;
             // A UniqueId request makes the search return UIDs; any other parts use sequence
             // numbers.
             if ((parts & ImapEnvelopeParts.UniqueId) == ImapEnvelopeParts.UniqueId)
-                sequenceType = c_CV.C;
+                sequenceType = ImapMessageSetType.UniqueIds;
             else
-                sequenceType = c_CV.B;
+                sequenceType = ImapMessageSetType.SequenceNumbers;
 
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
+                CheckLoggedIn();
                 if (messageSet.Count == 0)
                     return new ImapMessageCollection();
-                if (c_TLG == null)
+                if (currentFolder == null)
                     throw new InvalidOperationException("No folder is selected.");
                 uint
-                    uidValidity = (uint)c_TLG.UidValidity;
+                    uidValidity = (uint)currentFolder.UidValidity;
                 bool
                     asciiOnly = true,
                     noCriteria = true;
@@ -704,9 +705,9 @@ namespace ComponentPro.Net.Mail
                     {
                         noCriteria = false;
                         // Each criterion reports whether it stays ASCII. If any does not, the
-                        // search states CHARSET using c_M9B's name, and it throws when c_M9B
+                        // search states CHARSET using encoding's name, and it throws when encoding
                         // cannot encode the text.
-                        if (!criteria[i].c_KSG(c_M9B, ref asciiOnly))
+                        if (!criteria[i].ApplyUtf8ValidationForHeader(encoding, ref asciiOnly))
                             throw new ArgumentException(
                                "The specified criteria contains characters that cannot be encoded " +
                                "using the current encoding.",
@@ -722,36 +723,36 @@ namespace ComponentPro.Net.Mail
                 if (!asciiOnly)
                 {
                     arguments.Add("CHARSET");
-                    arguments.Add(c_M9B.WebName.ToUpper(CultureInfo.InvariantCulture));
+                    arguments.Add(encoding.WebName.ToUpper(CultureInfo.InvariantCulture));
                 }
-                if (!messageSet.c_ESG)
+                if (!messageSet.IsAllMessages)
                 {
-                    if (messageSet.c_ZKB == c_CV.C)
+                    if (messageSet.SetType == ImapMessageSetType.UniqueIds)
                         arguments.Add("UID");
-                    arguments.Add(messageSet.c_DPG(uidValidity));
+                    arguments.Add(messageSet.BuildString(uidValidity));
                 }
                 // The Exchange greeting is passed to each criterion, which may format its search
                 // key differently for that server.
                 bool
-                        isExchange = c_BAC != null && c_BAC.IndexOf("The Microsoft Exchange") >= 0;
+                        isExchange = greeting != null && greeting.IndexOf("The Microsoft Exchange") >= 0;
                 for (int i = 0; i < criteria.Length; i++)
                 {
                     if (criteria[i] != null)
-                        criteria[i].c_NSG(arguments, isExchange);
+                        criteria[i].ApplySearch(arguments, isExchange);
                 }
                 ImapResponse
                     response;
-                if (sequenceType == c_CV.C)
-                    response = c_GNG("UID SEARCH", arguments.ToArray());
+                if (sequenceType == ImapMessageSetType.UniqueIds)
+                    response = SendCommandResponse("UID SEARCH", arguments.ToArray());
                 else
-                    response = c_GNG("SEARCH", arguments.ToArray());
+                    response = SendCommandResponse("SEARCH", arguments.ToArray());
                 ImapMessageCollection
                     messages = new ImapMessageCollection();
                 ArrayList
                     sets = new ArrayList();
                 ImapMessageSet
                     currentSet = new ImapMessageSet(sequenceType, uidValidity);
-                foreach (ImapResponseLine line in response.c_XLG())
+                foreach (ImapResponseLine line in response.GetResponseLines())
                 {
                     if (line.Code != "SEARCH")
                         continue;
@@ -762,7 +763,7 @@ namespace ComponentPro.Net.Mail
                         if (value.Length == 0)
                             continue;
                         uint
-                            number = c_JV.c_OCC(c_GV.c_MXB(value, c_BB.c_GHB), 0);
+                            number = ImapUtil.GetUintValue(ImapList.ToText(value, c_BB.c_GHB), 0);
                         // A result of 0 is treated as a parse failure, since neither sequence
                         // numbers nor UIDs can be zero.
                         if (number == 0)
@@ -782,17 +783,17 @@ namespace ComponentPro.Net.Mail
                                 break;
                             case ImapEnvelopeParts.UniqueId:
                                 message = new ImapMessage(0, parts);
-                                message.c_XMG("UID", ImapMessageSet.c_LMG(uidValidity, number), true);
+                                message.SetField("UID", ImapMessageSet.MakeUniqueId(uidValidity, number), true);
                                 messages.Add(message);
                                 break;
                             default:
-                                currentSet.c_SBA(number);
+                                currentSet.AddId(number);
                                 // For other parts the hits are batched so that no fetch command
                                 // grows too long. A batch is closed once it passes 64 numbers, so
                                 // each holds 65 at most.
                                 if (currentSet.Count > 64)
                                 {
-                                    currentSet.c_QSG();
+                                    currentSet.Normalize();
                                     sets.Add(currentSet);
                                     currentSet = new ImapMessageSet(sequenceType, uidValidity);
                                 }
@@ -802,7 +803,7 @@ namespace ComponentPro.Net.Mail
                 }
                 if (currentSet.Count > 0)
                 {
-                    currentSet.c_QSG();
+                    currentSet.Normalize();
                     sets.Add(currentSet);
                     currentSet = null;
                 }
@@ -812,36 +813,36 @@ namespace ComponentPro.Net.Mail
                 {
                     case ImapEnvelopeParts.MessageInboxIndex:
                     case ImapEnvelopeParts.UniqueId:
-                        messages.c_RSG(parts);
+                        messages.SupportedFields(parts);
                         return messages;
                     default:
                         foreach (ImapMessageSet set in sets)
-                            c_EPG(messages, set, (int) parts, uidValidity, true, null, -1);
-                        c_KPG(messages, (int) parts);
-                        messages.c_RSG(parts);
+                            FetchMessages(messages, set, (int) parts, uidValidity, true, null, -1);
+                        FetchBodyTexts(messages, (int) parts);
+                        messages.SupportedFields(parts);
                         return messages;
                 }
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private void c_SSG(ImapMessageSet messageSet, ImapFlagModifier modifier, ImapMessageFlags flags, string[] keywords)
+        private void FlagMessageCore(ImapMessageSet messageSet, ImapFlagModifier modifier, ImapMessageFlags flags, string[] keywords)
         {
             if (messageSet.Count == 0)
                 return;
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                if (c_TLG == null)
+                CheckLoggedIn();
+                if (currentFolder == null)
                     throw new InvalidOperationException(
                        "No folder is selected.");
                 StringBuilder
@@ -860,233 +861,233 @@ namespace ComponentPro.Net.Mail
                         break;
                 }
                 StringBuilder
-                   flagList = c_JV.c_MQG(flags, keywords);
+                   flagList = ImapUtil.FormatFlags(flags, keywords);
                 uint
-                   uidValidity = (uint) c_TLG.UidValidity;
+                   uidValidity = (uint) currentFolder.UidValidity;
                 StringBuilder
-                   sequence = messageSet.c_DPG(uidValidity);
-                if (messageSet.c_ZKB == c_CV.C)
-                    c_GNG("UID STORE", sequence, item, flagList);
+                   sequence = messageSet.BuildString(uidValidity);
+                if (messageSet.SetType == ImapMessageSetType.UniqueIds)
+                    SendCommandResponse("UID STORE", sequence, item, flagList);
                 else
-                    c_GNG("STORE", sequence, item, flagList);
+                    SendCommandResponse("STORE", sequence, item, flagList);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private ImapCopyMessageReference c_WSG(ImapMessageSet messageSet, string targetFolder)
+        private ImapCopyMessageReference CopyMessageCore(ImapMessageSet messageSet, string targetFolder)
         {
             if (messageSet.Count == 0)
                 return null;
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                if (c_TLG == null)
+                CheckLoggedIn();
+                if (currentFolder == null)
                     throw new InvalidOperationException(
                        "No folder is selected.");
                 uint
-                   uidValidity = (uint) c_TLG.UidValidity;
+                   uidValidity = (uint) currentFolder.UidValidity;
                 StringBuilder
-                   sequence = messageSet.c_DPG(uidValidity);
+                   sequence = messageSet.BuildString(uidValidity);
                 ImapResponse
                    response;
-                if (messageSet.c_ZKB == c_CV.C)
-                    response = c_GNG("UID COPY", sequence, c_JV.c_UOG(targetFolder));
+                if (messageSet.SetType == ImapMessageSetType.UniqueIds)
+                    response = SendCommandResponse("UID COPY", sequence, ImapUtil.EncodeFolderName(targetFolder));
                 else
-                    response = c_GNG("COPY", sequence, c_JV.c_UOG(targetFolder));
+                    response = SendCommandResponse("COPY", sequence, ImapUtil.EncodeFolderName(targetFolder));
                 // COPYUID is read only when the server has UIDPLUS. Without it, no mapping is
                 // returned even though the copy succeeded.
-                if (((c_RLG & c_TNG) & ImapFeatures.UidPlus) == 0)
+                if (((serverFeatures & _enabledFeatures) & ImapFeatures.UniqueIdPlus) == 0)
                     return null;
                 ImapResponseLine
-                   copyLine = response.c_LOG("OK", "COPYUID");
+                   copyLine = response.FindLine("OK", "COPYUID");
                 if (copyLine == null || copyLine.Parameters == null)
                     throw new ImapException(string.Format(
                        CultureInfo.InvariantCulture,
                        "Missing expected '{0}' response.", "COPYUID"),
                       MailClientExceptionStatus.InvalidResponse);
-                c_GV
-                   data = c_GV.c_AMB(copyLine.Parameters, response, c_M9B);
+                ImapList
+                   data = ImapList.Parse(copyLine.Parameters, response, encoding);
                 // COPYUID holds the target UIDVALIDITY, the source UID set and the target UID set.
                 // Note that only two items are checked before index 2 is read.
-                if (data.c_YJB < 2)
+                if (data.Count < 2)
                     throw new ImapException("Unable to parse server response.",
                        MailClientExceptionStatus.ParsingError);
                 uint
-                   targetUidValidity = c_JV.c_OCC(data.c_RMG(0), 0);
+                   targetUidValidity = ImapUtil.GetUintValue(data.GetString(0), 0);
                 string
-                   sourceUids = data.c_RMG(1);
+                   sourceUids = data.GetString(1);
                 string
-                   targetUids = data.c_RMG(2);
+                   targetUids = data.GetString(2);
                 uint[]
-                   sourceUidList = c_JV.c_CTG(sourceUids);
+                   sourceUidList = ImapUtil.ParseUidList(sourceUids);
                 uint[]
-                   targetUidList = c_JV.c_CTG(targetUids);
+                   targetUidList = ImapUtil.ParseUidList(targetUids);
                 return new ImapCopyMessageReference(uidValidity, targetUidValidity, sourceUidList, targetUidList);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private string c_ETG(string folderName, global::c_UW message, ImapMessageFlags flags, string[] keywords)
+        private string UploadMessageCore(string folderName, MimeMessage message, ImapMessageFlags flags, string[] keywords)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                return c_FQG(folderName, (global::c_UW
-                    )message.c_YGA(), flags, keywords);
+                CheckLoggedIn();
+                return AppendMessage(folderName, (MimeMessage
+                    )message.Clone(), flags, keywords);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private string c_ETG(string folderName, MailMessage message, ImapMessageFlags flags, string[] keywords)
+        private string UploadMessageCore(string folderName, MailMessage message, ImapMessageFlags flags, string[] keywords)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                return c_FQG(folderName, message.c_FTG(), flags, keywords);
+                CheckLoggedIn();
+                return AppendMessage(folderName, message.GetMimeMessage(), flags, keywords);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private string c_ETG(string folderName, string from, string to, string subject, string body, ImapMessageFlags flags, string[] keywords)
+        private string UploadMessageCore(string folderName, string from, string to, string subject, string body, ImapMessageFlags flags, string[] keywords)
         {
-            c_UW message = new c_UW();
+            MimeMessage message = new MimeMessage();
             if (from != null && from.Length > 0)
-                message.c_HTG.Add("From", from);
+                message.Headers.Add(new Header("From", from));
             if (to != null && to.Length > 0)
-                message.c_HTG.Add("To", to);
+                message.Headers.Add(new Header("To", to));
             // The built message is stamped with the local current time and a new Message-ID. From,
             // To and Subject are set only when non-empty, and a null body is sent as empty.
-            message.c_LQG = new MailDateTime(DateTime.Now);
-            message.c_NQG = new MessageIdentifier();
+            message.Date = new MailDateTime(DateTime.Now);
+            message.MessageId = new MessageIdentifier();
             if (subject != null && subject.Length > 0)
-                message.c_N1D = subject;
+                message.Subject = subject;
             if (body == null)
                 body = "";
-            message.c_T3D(body);
-            c_SSE();
+            message.SetBodyText(body);
+            BeginOperation();
             try
             {
-                c_LLG();
-                return c_FQG(folderName, message, flags, keywords);
+                CheckLoggedIn();
+                return AppendMessage(folderName, message, flags, keywords);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private string c_ETG(string folderName, Stream stream, ImapMessageFlags flags, string[] keywords)
+        private string UploadMessageCore(string folderName, Stream stream, ImapMessageFlags flags, string[] keywords)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                global::c_UW
-                   message = new global::c_UW();
-                // c_G7 is set before loading so the stream or file is read in that mode.
-                message.c_G7 = c_BX.B;
-                message.c_WNC(stream);
-                return c_FQG(folderName, message, flags, keywords);
+                CheckLoggedIn();
+                MimeMessage
+                   message = new MimeMessage();
+                // Options is set before loading so the stream or file is read in that mode.
+                message.Options = MimeOptions.LoadFull;
+                message.Load(stream);
+                return AppendMessage(folderName, message, flags, keywords);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private string c_ETG(string folderName, string fileName, ImapMessageFlags flags, string[] keywords)
+        private string UploadMessageCore(string folderName, string fileName, ImapMessageFlags flags, string[] keywords)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                global::c_UW
-                   message = new global::c_UW();
-                message.c_G7 = c_BX.B;
-                message.c_WNC(fileName);
-                return c_FQG(folderName, message, flags, keywords);
+                CheckLoggedIn();
+                MimeMessage
+                   message = new MimeMessage();
+                message.Options = MimeOptions.LoadFull;
+                message.Load(fileName);
+                return AppendMessage(folderName, message, flags, keywords);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private string c_JTG(string folderName, Stream stream, ImapMessageFlags flags, MailDateTime date, string[] keywords)
+        private string UploadMessageWithDateCore(string folderName, Stream stream, ImapMessageFlags flags, MailDateTime date, string[] keywords)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_LLG();
-                return c_FQG(folderName, stream, flags, date, keywords);
+                CheckLoggedIn();
+                return AppendMessage(folderName, stream, flags, date, keywords);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private void c_U1E(string command, object[] parameters)
+        private void SendCommandCore(string command, object[] parameters)
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_ZSE();
+                CheckConnected();
                 bool
                    isUid = string.Compare(
                       command, "UID", true, CultureInfo.InvariantCulture) == 0;
@@ -1123,57 +1124,57 @@ namespace ComponentPro.Net.Mail
                            parameter.GetType().ToString(), i + start),
                           "parameters");
                 }
-                // The tag and the uppercased command are kept so c_UUE can read the reply later;
+                // The tag and the uppercased command are kept so ReadResponseCore can read the reply later;
                 // this send and that read must be paired one to one.
-                c_VWA = c_GUE(null, command, arguments);
-                c_BCB = command.ToUpper(CultureInfo.InvariantCulture);
+                pendingTag = WriteCommand(null, command, arguments);
+                pendingCommand = command.ToUpper(CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                c_TSE();
+                EndOperation();
             }
         }
 
-        private ImapResponse c_UUE()
+        private ImapResponse ReadResponseCore()
         {
-            c_SSE();
+            BeginOperation();
             try
             {
-                c_ZSE();
+                CheckConnected();
                 ImapResponse
-                   response = c_HNG(
-                      c_BCB, c_EV.A, c_VWA, false);
-                // The false argument appears to stop c_ZCF from throwing on a NO or BAD reply, so
+                   response = ReadResponse(
+                      pendingCommand, ImapResponseKind.Tagged, pendingTag, false);
+                // The false argument appears to stop ProcessResponse from throwing on a NO or BAD reply, so
                 // raw commands return the server's answer as it is.
-                c_ZCF(c_BCB, response, false);
+                ProcessResponse(pendingCommand, response, false);
                 return response;
             }
             catch (Exception ex)
             {
-                c_JHA(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
                 // The stored tag and command are cleared even on failure, so a stale tag is never
                 // read by a later call.
-                c_BCB = null;
-                c_VWA = null;
-                c_TSE();
+                pendingCommand = null;
+                pendingTag = null;
+                EndOperation();
             }
         }
 
-        private byte[] c_LTG(int sequenceNumber, int fields, long offset, int length)
+        private byte[] FetchMessageData(int sequenceNumber, int fields, long offset, int length)
         {
             ImapMessageSet
-               messageSet = ImapMessageSet.c_RUC(sequenceNumber);
+               messageSet = ImapMessageSet.FromSingle(sequenceNumber);
             ImapMessageCollection
-               messages = c_FSG(messageSet, fields, false, offset, length);
+               messages = FetchMessagesCore(messageSet, fields, false, offset, length);
             ImapMessage
                message = messages.Find(sequenceNumber);
             if (message == null)
@@ -1181,24 +1182,24 @@ namespace ComponentPro.Net.Mail
                    MailClientExceptionStatus.OperationFailure);
             byte[]
                data;
-            // The fields value chooses which buffer holds the result: c_QTG for c_BPG, c_RTG for
+            // The fields value chooses which buffer holds the result: RawHeaders for FlagBit28, RawBody for
             // anything else. An empty fetch throws rather than returning null.
-            if (fields == c_BPG)
-                data = message.c_QTG;
+            if (fields == FlagBit28)
+                data = message.RawHeaders;
             else
-                data = message.c_RTG;
+                data = message.RawBody;
             if (data == null)
                 throw new ImapException("No message data found in response.",
                    MailClientExceptionStatus.OperationFailure);
             return data;
         }
 
-        private byte[] c_LTG(string uid, int fields, long offset, int length)
+        private byte[] FetchMessageData(string uid, int fields, long offset, int length)
         {
             ImapMessageSet
-               messageSet = ImapMessageSet.c_RUC(uid);
+               messageSet = ImapMessageSet.FromSingle(uid);
             ImapMessageCollection
-               messages = c_FSG(messageSet, fields, false, offset, length);
+               messages = FetchMessagesCore(messageSet, fields, false, offset, length);
             ImapMessage
                message = messages.Find(uid);
             if (message == null)
@@ -1206,10 +1207,10 @@ namespace ComponentPro.Net.Mail
                    MailClientExceptionStatus.OperationFailure);
             byte[]
                data;
-            if (fields == c_BPG)
-                data = message.c_QTG;
+            if (fields == FlagBit28)
+                data = message.RawHeaders;
             else
-                data = message.c_RTG;
+                data = message.RawBody;
             if (data == null)
                 throw new ImapException("No message data found in response.",
                    MailClientExceptionStatus.OperationFailure);

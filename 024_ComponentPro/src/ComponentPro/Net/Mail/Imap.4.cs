@@ -9,7 +9,7 @@ namespace ComponentPro.Net.Mail {
 	using System.Threading;
 	using System.Threading.Tasks;
 
-	public partial class Imap : Component, IMailClient {
+	public partial class Imap : Component, IAsyncOperationOwner {
 
 		#region Message Retrieval
 
@@ -19,13 +19,13 @@ namespace ComponentPro.Net.Mail {
 		/// neither flushed nor closed here; that belongs to the caller.
 		/// </summary>
 		long DownloadMessageCore(int sequenceNumber, Stream output, long offset, int length) {
-			byte[] data = FetchMessageData(sequenceNumber, c_CPG, offset, length);
+			byte[] data = FetchMessageData(sequenceNumber, FlagBit29, offset, length);
 			output.Write(data, 0, data.Length);
 			return data.Length;
 		}
 
 		long DownloadMessageCore(string uniqueId, Stream output, long offset, int length) {
-			byte[] data = FetchMessageData(uniqueId, c_CPG, offset, length);
+			byte[] data = FetchMessageData(uniqueId, FlagBit29, offset, length);
 			output.Write(data, 0, data.Length);
 			return data.Length;
 		}
@@ -36,13 +36,13 @@ namespace ComponentPro.Net.Mail {
 		/// truncated file behind.
 		/// </summary>
 		long DownloadMessageCore(int sequenceNumber, string fileName, long offset, int length) {
-			using (Stream stream = FileUtil.OpenWrite(fileName, CheckFileAccess)) {
+			using (Stream stream = c_OA.c_U4A(fileName, (text, error) => new ImapException(text, error, MailClientExceptionStatus.OperationFailure))) {
 				return DownloadMessageCore(sequenceNumber, stream, offset, length);
 			}
 		}
 
 		long DownloadMessageCore(string uniqueId, string fileName, long offset, int length) {
-			using (Stream stream = FileUtil.OpenWrite(fileName, CheckFileAccess)) {
+			using (Stream stream = c_OA.c_U4A(fileName, (text, error) => new ImapException(text, error, MailClientExceptionStatus.OperationFailure))) {
 				return DownloadMessageCore(uniqueId, stream, offset, length);
 			}
 		}
@@ -52,41 +52,41 @@ namespace ComponentPro.Net.Mail {
 		/// parse-option flags must be set before Load, because they govern how the stream is
 		/// parsed.
 		/// </summary>
-		global::InternalMimeMessage LoadMimeMessage(int sequenceNumber) {
-			MemoryStream stream = new MemoryStream(FetchMessageData(sequenceNumber, c_CPG, -1L, -1));
-			global::InternalMimeMessage message = new global::InternalMimeMessage();
+		MimeMessage LoadMimeMessage(int sequenceNumber) {
+			MemoryStream stream = new MemoryStream(FetchMessageData(sequenceNumber, FlagBit29, -1L, -1));
+			MimeMessage message = new MimeMessage();
 			// Each config flag is OR-ed in separately, so either, both or neither leniency option
 			// can apply.
 			if (Config.AcceptInvalidHeaders) {
-				message.Options |= MimeParseOptions.AcceptInvalidHeaders;
+				message.Options |= MimeOptions.IgnoreUnparsableHeaders;
 			}
 			if (Config.AcceptInvalidMime) {
-				message.Options |= MimeParseOptions.AcceptInvalidMime;
+				message.Options |= MimeOptions.IgnoreInvalidMime;
 			}
 			message.Load(stream);
 			return message;
 		}
 
-		global::InternalMimeMessage LoadMimeMessage(string uniqueId) {
-			MemoryStream stream = new MemoryStream(FetchMessageData(uniqueId, c_CPG, -1L, -1));
-			global::InternalMimeMessage message = new global::InternalMimeMessage();
+		MimeMessage LoadMimeMessage(string uniqueId) {
+			MemoryStream stream = new MemoryStream(FetchMessageData(uniqueId, FlagBit29, -1L, -1));
+			MimeMessage message = new MimeMessage();
 			if (Config.AcceptInvalidHeaders) {
-				message.Options |= MimeParseOptions.AcceptInvalidHeaders;
+				message.Options |= MimeOptions.IgnoreUnparsableHeaders;
 			}
 			if (Config.AcceptInvalidMime) {
-				message.Options |= MimeParseOptions.AcceptInvalidMime;
+				message.Options |= MimeOptions.IgnoreInvalidMime;
 			}
 			message.Load(stream);
 			return message;
 		}
 
 		MailMessage GetMailMessageCore(int sequenceNumber) {
-			global::InternalMimeMessage message = FetchMimeMessage(sequenceNumber);
+			MimeMessage message = LoadMimeMessage(sequenceNumber);
 			return new MailMessage(message);
 		}
 
 		MailMessage GetMailMessageCore(string uniqueId) {
-			global::InternalMimeMessage message = FetchMimeMessage(uniqueId);
+			MimeMessage message = LoadMimeMessage(uniqueId);
 			return new MailMessage(message);
 		}
 
@@ -95,13 +95,13 @@ namespace ComponentPro.Net.Mail {
 		/// range. The whole header block is always returned.
 		/// </summary>
 		long DownloadMessageHeadersCore(int sequenceNumber, Stream output) {
-			byte[] data = FetchMessageData(sequenceNumber, c_BPG, -1L, -1);
+			byte[] data = FetchMessageData(sequenceNumber, FlagBit28, -1L, -1);
 			output.Write(data, 0, data.Length);
 			return data.Length;
 		}
 
 		long DownloadMessageHeadersCore(string uniqueId, Stream output) {
-			byte[] data = FetchMessageData(uniqueId, c_BPG, -1L, -1);
+			byte[] data = FetchMessageData(uniqueId, FlagBit28, -1L, -1);
 			output.Write(data, 0, data.Length);
 			return data.Length;
 		}
@@ -123,7 +123,7 @@ namespace ComponentPro.Net.Mail {
 
 			// A false result is a failure. With throwOnError false it is reported only as a null
 			// return, and any bytes already written to the output stream are left there.
-			if (!FetchMessagePart(messageSet, partId, false, output)) {
+			if (!DownloadPart(messageSet, partId, false, output)) {
 				if (throwOnError) {
 					throw new ImapException("Error while downloading message part.", MailClientExceptionStatus.OperationFailure);
 				}
@@ -142,8 +142,8 @@ namespace ComponentPro.Net.Mail {
 		/// yields an empty collection.
 		/// </summary>
 		ImapMessageCollection ListMessagesCore(ImapMessageSet messageSet, ImapEnvelopeParts envelopeParts) {
-			ImapMessageCollection messages = FetchMessages(messageSet, (int)envelopeParts, true, 0L, -1);
-			messages.SetEnvelopeParts(envelopeParts);
+			ImapMessageCollection messages = FetchMessagesCore(messageSet, (int)envelopeParts, true, 0L, -1);
+			messages.SupportedFields(envelopeParts);
 			return messages;
 		}
 
@@ -153,14 +153,14 @@ namespace ComponentPro.Net.Mail {
 		/// rather than as a null reference.
 		/// </summary>
 		ImapMessage GetMessageInfoCore(int sequenceNumber, ImapEnvelopeParts envelopeParts) {
-			ImapMessageCollection messages = FetchMessages(ImapMessageSet.FromSingle(sequenceNumber), (int)envelopeParts, false, 0L, -1);
+			ImapMessageCollection messages = FetchMessagesCore(ImapMessageSet.FromSingle(sequenceNumber), (int)envelopeParts, false, 0L, -1);
 			ImapMessage message = messages.Find(sequenceNumber);
 			if (message == null) {
 				throw new ImapException("Message not found.", MailClientExceptionStatus.OperationFailure);
 			}
 			// Envelope parts are recorded on the message after it is found, so the message
 			// reflects which parts were requested.
-			message.SetEnvelopeParts(envelopeParts);
+			message.ResetUnrequestedFields(envelopeParts);
 			return message;
 		}
 
@@ -169,12 +169,12 @@ namespace ComponentPro.Net.Mail {
 		/// longer exists in the folder raises ImapException.
 		/// </summary>
 		ImapMessage GetMessageInfoCore(string uniqueId, ImapEnvelopeParts envelopeParts) {
-			ImapMessageCollection messages = FetchMessages(ImapMessageSet.FromSingle(uniqueId), (int)envelopeParts, false, 0L, -1);
+			ImapMessageCollection messages = FetchMessagesCore(ImapMessageSet.FromSingle(uniqueId), (int)envelopeParts, false, 0L, -1);
 			ImapMessage message = messages.Find(uniqueId);
 			if (message == null) {
 				throw new ImapException("Message not found.", MailClientExceptionStatus.OperationFailure);
 			}
-			message.SetEnvelopeParts(envelopeParts);
+			message.ResetUnrequestedFields(envelopeParts);
 			return message;
 		}
 
@@ -186,9 +186,9 @@ namespace ComponentPro.Net.Mail {
 		/// The async runner stores the running operation here, backed by a single field. This
 		/// relies on one operation being tracked per client at a time.
 		/// </summary>
-		AsyncOperation IMailClient.CurrentOperation {
-			get { return c_B3A; }
-			set { c_B3A = value; }
+		AsyncOperation IAsyncOperationOwner.CurrentOperation {
+			get { return asyncOperation; }
+			set { asyncOperation = value; }
 		}
 
 		/// <summary>
@@ -210,7 +210,7 @@ namespace ComponentPro.Net.Mail {
 				case AsyncMethodId.Disconnect:
 					return imap.DisconnectCore();
 				case AsyncMethodId.UpgradeConnection:
-					imap.UpgradeConnectionCore(null);
+					imap.SecureCore(null);
 					return null;
 				case AsyncMethodId.AuthenticateWithCredentials:
 					imap.AuthenticateCore((string)args[0], (string)args[1], (ImapAuthenticationMethod)args[2]);
@@ -258,7 +258,8 @@ namespace ComponentPro.Net.Mail {
 				case AsyncMethodId.ListMessages:
 					return imap.ListMessagesCore((ImapMessageSet)args[0], (ImapEnvelopeParts)args[1]);
 				case AsyncMethodId.SelectFolder:
-					return imap.SelectFolderCore((string)args[0]);
+					imap.SelectFolderCore((string)args[0], false);
+					return null;
 				case AsyncMethodId.ListFoldersExtended:
 					return imap.ListFoldersCore((string)args[0], (bool)args[1], (bool)args[2]);
 				case AsyncMethodId.ListFolders:
@@ -269,13 +270,13 @@ namespace ComponentPro.Net.Mail {
 					imap.CloseFolderCore((bool)args[0]);
 					return null;
 				case AsyncMethodId.DeleteFolder:
-					imap.DeleteFolderCore((string)args[0], (bool)args[1]);
+					imap.DeleteFolder((string)args[0]);
 					return null;
 				case AsyncMethodId.Purge:
 					imap.PurgeCore();
 					return null;
 				case AsyncMethodId.ExecuteCommand:
-					return imap.ExecuteCommandCore((string)args[0], (object[])args[1]);
+					return imap.ExecuteCommand((string)args[0], (object[])args[1]);
 				case AsyncMethodId.CopyMessage:
 					return imap.CopyMessageCore((ImapMessageSet)args[0], (string)args[1]);
 				case AsyncMethodId.UploadMessageWithDate:
@@ -292,7 +293,7 @@ namespace ComponentPro.Net.Mail {
 					// Reached only when a public wrapper passes an id with no case. The message
 					// includes the id so a mismatch between a wrapper and this switch can be
 					// traced.
-					throw new ArgumentException(string.Format("Unexpected async method id: {0} of {1}.", methodId, c_MS));
+					throw new ArgumentException(string.Format("Unexpected async method id: {0} of {1}.", methodId, ComponentName));
 			}
 		}
 
@@ -346,9 +347,9 @@ namespace ComponentPro.Net.Mail {
 		/// </summary>
 		[Description("Occurs when an asynchronous authentication operation completes.")]
 		public event AsyncCompletedEventHandler AuthenticateCompleted {
-			add => AddEventHandler(ref ag, value);
+			add => AddEventHandler(ref asyncCompletedHandler1, value);
 
-			remove => RemoveEventHandler(ref ag, value);
+			remove => RemoveEventHandler(ref asyncCompletedHandler1, value);
 		}
 
 		/// <summary>
@@ -360,7 +361,7 @@ namespace ComponentPro.Net.Mail {
 			AsyncCompletedEventArgs e) {
 			// The null-conditional invoke reads the field once, so a handler removed concurrently
 			// cannot cause a null call between the check and the invoke.
-			ag?.Invoke(sender, e);
+			asyncCompletedHandler1?.Invoke(sender, e);
 		}
 
 		/// <param name="callback">Callback for asynchronous completion.</param>
@@ -369,7 +370,7 @@ namespace ComponentPro.Net.Mail {
 		public Task AuthenticateAsync(
 			ImapAuthenticationMethod authenticationMethod, AsyncCompletedEventHandler callback,
 			object? userState) {
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.Authenticate, new object[] { authenticationMethod });
 		}
 
@@ -413,7 +414,7 @@ namespace ComponentPro.Net.Mail {
 
 			// Reuses the credentials path with a null user name and the token in the password
 			// slot. AuthenticateCore must therefore accept a null user name for OAuth20.
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.AuthenticateWithCredentials, new object[] { null, token, authenticationMethod });
 		}
 
@@ -454,7 +455,7 @@ namespace ComponentPro.Net.Mail {
 				throw new ArgumentException("Argument cannot be empty.", nameof(password));
 			}
 
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.AuthenticateWithCredentials, new object[] { userName, password,
 				authenticationMethod });
 		}
@@ -500,9 +501,9 @@ namespace ComponentPro.Net.Mail {
 		/// </summary>
 		[Description("Occurs when an asynchronous ConnectAsync operation completes.")]
 		public event ExtendedAsyncCompletedEventHandler<string> ConnectCompleted {
-			add => AddEventHandler(ref ah, value);
+			add => AddEventHandler(ref stringCompletedHandler1, value);
 
-			remove => RemoveEventHandler(ref ah, value);
+			remove => RemoveEventHandler(ref stringCompletedHandler1, value);
 		}
 
 		/// <summary>
@@ -512,7 +513,7 @@ namespace ComponentPro.Net.Mail {
 		/// <param name="e">Event data.</param>
 		protected virtual void OnConnectCompleted(object sender,
 			ExtendedAsyncCompletedEventArgs<string> e) {
-			ah?.Invoke(sender, e);
+			stringCompletedHandler1?.Invoke(sender, e);
 		}
 
 		/// <param name="callback">Callback for asynchronous completion.</param>
@@ -559,8 +560,8 @@ namespace ComponentPro.Net.Mail {
 			object? userState) {
 			// Server name and port are passed by ref, so validation may normalise them. A port of
 			// 0 from the security-mode overloads is resolved here before dispatch.
-			ValidateConnectParameters(ref serverName, ref serverPort, security);
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			CheckServer(ref serverName, ref serverPort, security);
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.Connect, new object[] { serverName, serverPort, security });
 		}
 
@@ -581,7 +582,7 @@ namespace ComponentPro.Net.Mail {
 		public Task<string> ConnectAsync(string serverName, SecurityMode security,
 			ExtendedAsyncCompletedEventHandler<string> callback, object? userState) {
 			// Port 0 means "choose from the security mode" and is resolved by
-			// ValidateConnectParameters.
+			// CheckServer.
 			return ConnectAsync(serverName, 0, security, callback, userState);
 		}
 
@@ -604,9 +605,9 @@ namespace ComponentPro.Net.Mail {
 		/// </summary>
 		[Description("Occurs when an asynchronous DisconnectAsync operation completes.")]
 		public event ExtendedAsyncCompletedEventHandler<string> DisconnectCompleted {
-			add => AddEventHandler(ref ai, value);
+			add => AddEventHandler(ref stringCompletedHandler2, value);
 
-			remove => RemoveEventHandler(ref ai, value);
+			remove => RemoveEventHandler(ref stringCompletedHandler2, value);
 		}
 
 		/// <summary>
@@ -616,7 +617,7 @@ namespace ComponentPro.Net.Mail {
 		/// <param name="e">Event data.</param>
 		protected virtual void OnDisconnectCompleted(
 			object sender, ExtendedAsyncCompletedEventArgs<string> e) {
-			ai?.Invoke(sender, e);
+			stringCompletedHandler2?.Invoke(sender, e);
 		}
 
 		/// <param name="callback">Callback for asynchronous completion.</param>
@@ -625,7 +626,7 @@ namespace ComponentPro.Net.Mail {
 		public Task<string> DisconnectAsync(ExtendedAsyncCompletedEventHandler<string> callback, object? userState) {
 			// An empty argument array is required because the Disconnect case reads no arguments.
 			// Passing null would still work only as long as that case ignores args.
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.Disconnect, new object[0]);
 		}
 
@@ -647,9 +648,9 @@ namespace ComponentPro.Net.Mail {
 		/// </summary>
 		[Description("Occurs when an asynchronous UpgradeConnectionAsync operation completes.")]
 		public event AsyncCompletedEventHandler UpgradeConnectionCompleted {
-			add => AddEventHandler(ref aj, value);
+			add => AddEventHandler(ref asyncCompletedHandler2, value);
 
-			remove => RemoveEventHandler(ref aj, value);
+			remove => RemoveEventHandler(ref asyncCompletedHandler2, value);
 		}
 
 		/// <summary>
@@ -659,15 +660,15 @@ namespace ComponentPro.Net.Mail {
 		/// <param name="e">Event argument.</param>
 		protected virtual void OnUpgradeConnectionCompleted(
 			object sender, AsyncCompletedEventArgs e) {
-			aj?.Invoke(sender, e);
+			asyncCompletedHandler2?.Invoke(sender, e);
 		}
 
 		/// <param name="callback">Callback for asynchronous completion.</param>
 		/// <param name="userState">User state passed to the callback.</param>
 		public Task UpgradeConnectionAsync(AsyncCompletedEventHandler callback, object? userState) {
-			// UpgradeConnectionCore is always called with null from the dispatcher, so this path
+			// SecureCore is always called with null from the dispatcher, so this path
 			// has no caller-supplied options.
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.UpgradeConnection, new object[0]);
 		}
 
@@ -689,9 +690,9 @@ namespace ComponentPro.Net.Mail {
 		/// </summary>
 		[Description("Occurs when an asynchronous ReadResponseAsync operation completes.")]
 		public event ExtendedAsyncCompletedEventHandler<ImapResponse> ReadResponseCompleted {
-			add => AddEventHandler(ref ak, value);
+			add => AddEventHandler(ref responseCompletedHandler, value);
 
-			remove => RemoveEventHandler(ref ak, value);
+			remove => RemoveEventHandler(ref responseCompletedHandler, value);
 		}
 
 		/// <summary>
@@ -701,7 +702,7 @@ namespace ComponentPro.Net.Mail {
 		/// <param name="e">Event argument.</param>
 		protected virtual void OnReadResponseCompleted(
 			object sender, ExtendedAsyncCompletedEventArgs<ImapResponse> e) {
-			ak?.Invoke(sender, e);
+			responseCompletedHandler?.Invoke(sender, e);
 		}
 
 		/// <param name="callback">Callback for asynchronous completion.</param>
@@ -710,7 +711,7 @@ namespace ComponentPro.Net.Mail {
 			object? userState) {
 			// Reads the next server response without sending anything, so it is meaningful only
 			// after SendCommandAsync.
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.ReadResponse, new object[0]);
 		}
 
@@ -732,9 +733,9 @@ namespace ComponentPro.Net.Mail {
 		/// </summary>
 		[Description("Occurs when an asynchronous SendCommandAsync operation completes.")]
 		public event AsyncCompletedEventHandler SendCommandCompleted {
-			add => AddEventHandler(ref al, value);
+			add => AddEventHandler(ref asyncCompletedHandler3, value);
 
-			remove => RemoveEventHandler(ref al, value);
+			remove => RemoveEventHandler(ref asyncCompletedHandler3, value);
 		}
 
 		/// <summary>
@@ -745,7 +746,7 @@ namespace ComponentPro.Net.Mail {
 		protected virtual void OnSendCommandCompleted(
 			object sender,
 			AsyncCompletedEventArgs e) {
-			al?.Invoke(sender, e);
+			asyncCompletedHandler3?.Invoke(sender, e);
 		}
 
 		/// <param name="callback">
@@ -771,7 +772,7 @@ namespace ComponentPro.Net.Mail {
 
 			// Parameters are wrapped as one element, so the dispatcher receives them as a single
 			// object[] rather than spread across args.
-			return AsyncTaskRunner.Run(this, callback, userState, InvokeAsyncMethod,
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod,
 				(int)AsyncMethodId.SendCommand, new object[] { command, parameters });
 		}
 

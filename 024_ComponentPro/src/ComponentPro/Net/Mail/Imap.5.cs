@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 namespace ComponentPro.Net.Mail {
-  public partial class Imap: Component, c_SU {
+  public partial class Imap: Component, IAsyncOperationOwner {
     
     /// <summary>
     /// Downloads the specified message part for the message having the specified message inbox index and saves the message part data to the output stream.
@@ -22,7 +22,7 @@ namespace ComponentPro.Net.Mail {
         throw new IOException("Stream is not writable.");
       // The index is converted to a message set first, so the shared part-download routine
       // receives the same kind of argument whether the caller used an inbox index or a unique id.
-      c_ZTG(ImapMessageSet.c_RUC(messageInboxIndex), partId, output, true);
+      DownloadMessagePartCore(ImapMessageSet.FromSingle(messageInboxIndex), partId, output, true);
     }
     
     /// <summary>
@@ -40,7 +40,7 @@ namespace ComponentPro.Net.Mail {
         throw new IOException("Stream is not writable.");
       // Same routine and arguments as the index overload; only the message set is built from the
       // unique id.
-      c_ZTG(ImapMessageSet.c_RUC(uniqueId), partId, output, true);
+      DownloadMessagePartCore(ImapMessageSet.FromSingle(uniqueId), partId, output, true);
     }
     
     /// <summary>
@@ -52,7 +52,7 @@ namespace ComponentPro.Net.Mail {
     public ImapMessage DownloadImapMessage(int messageInboxIndex, ImapEnvelopeParts parts) {
       // Both header-download overloads hand the value straight through with no argument checks of
       // their own.
-      return c_CUG(messageInboxIndex, parts);
+      return GetMessageInfoCore(messageInboxIndex, parts);
     }
     
     /// <summary>
@@ -62,7 +62,7 @@ namespace ComponentPro.Net.Mail {
     /// <param name="parts">An <see cref="ImapEnvelopeParts"/> enumeration value specifying what header fields to download.</param>
     /// <returns>The header fields of the message, deserialized into an <see cref="ImapMessage"/> object.</returns>
     public ImapMessage DownloadImapMessage(string uniqueId, ImapEnvelopeParts parts) {
-      return c_CUG(uniqueId, parts);
+      return GetMessageInfoCore(uniqueId, parts);
     }
     
     /// <summary>
@@ -77,28 +77,28 @@ namespace ComponentPro.Net.Mail {
       add {
         // Start from the current field value; each retry replaces this with whatever
         // CompareExchange found.
-        ExtendedAsyncCompletedEventHandler<long> comparand = ar;
+        ExtendedAsyncCompletedEventHandler<long> comparand = longCompletedHandler1;
         ExtendedAsyncCompletedEventHandler<long> handler2;
         do {
           handler2 = comparand;
           // Delegates are immutable, so Combine returns a new list and leaves the snapshot
           // untouched for the comparison below.
           ExtendedAsyncCompletedEventHandler<long> value2 = ((ExtendedAsyncCompletedEventHandler<long>)(Delegate.Combine(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref ar, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref longCompletedHandler1, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
       // Unsubscribe uses the same compare-and-swap retry as add. Removing a handler that was never
       // added leaves the list unchanged, and the first swap then succeeds.
       remove {
-        ExtendedAsyncCompletedEventHandler<long> comparand = ar;
+        ExtendedAsyncCompletedEventHandler<long> comparand = longCompletedHandler1;
         ExtendedAsyncCompletedEventHandler<long> handler2;
         do {
           handler2 = comparand;
           // Remove yields null once the last handler is gone, and the raise method checks for
           // that.
           ExtendedAsyncCompletedEventHandler<long> value2 = ((ExtendedAsyncCompletedEventHandler<long>)(Delegate.Remove(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref ar, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref longCompletedHandler1, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
@@ -110,7 +110,7 @@ namespace ComponentPro.Net.Mail {
     protected virtual void OnDownloadMessageCompleted(object sender, ComponentPro.ExtendedAsyncCompletedEventArgs<long> e) {
       // Copy the field to a local before testing it. A concurrent unsubscribe can set the field to
       // null between the test and the call, but the local keeps the list that was tested.
-      ExtendedAsyncCompletedEventHandler<long> handler2 = ar;
+      ExtendedAsyncCompletedEventHandler<long> handler2 = longCompletedHandler1;
       if ((object)(handler2) != null)
         handler2(sender, e);
     }
@@ -137,11 +137,11 @@ namespace ComponentPro.Net.Mail {
         throw new IOException("Stream is not writable.");
       // Only the offset's sign is checked here; length is passed through as given.
       if (remoteOffset < 0)
-        throw c_W1.c_ELG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+        throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
       // The integer selects which download routine the shared async runner performs. Index-based
       // and unique-id-based message downloads use different codes (25 and 26), so keep each code
       // paired with its argument layout.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 25, new object[] { messageInboxIndex, output, remoteOffset, length });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 25, new object[] { messageInboxIndex, output, remoteOffset, length });
     }
     
     /// <summary>
@@ -180,10 +180,10 @@ namespace ComponentPro.Net.Mail {
       if (!output.CanWrite)
         throw new IOException("Stream is not writable.");
       if (remoteOffset < 0)
-        throw c_W1.c_ELG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+        throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
       // Code 26 is the unique-id form of the stream download. Its argument array has the same
       // shape as code 25, with the id in the first slot.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 26, new object[] { uniqueId, output, remoteOffset, length });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 26, new object[] { uniqueId, output, remoteOffset, length });
     }
     
     /// <summary>
@@ -211,7 +211,7 @@ namespace ComponentPro.Net.Mail {
       // The whole-message overload passes -1 for both offset and length. The public range
       // overloads reject a negative offset, so -1 can reach the routine only from these
       // whole-message overloads.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 25, new object[] { messageInboxIndex, output, -1L, -1 });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 25, new object[] { messageInboxIndex, output, -1L, -1 });
     }
     
     /// <summary>
@@ -238,7 +238,7 @@ namespace ComponentPro.Net.Mail {
         throw new IOException("Stream is not writable.");
       // Unique-id whole-message form: code 26 with the same -1 offset and length values as the
       // index form.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 26, new object[] { uniqueId, output, -1L, -1 });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 26, new object[] { uniqueId, output, -1L, -1 });
     }
     
     /// <summary>
@@ -276,13 +276,13 @@ namespace ComponentPro.Net.Mail {
       else if (fileName.Length == 0)
         throw new ArgumentException("Argument cannot be empty.", "fileName");
       if (remoteOffset < 0)
-        throw c_W1.c_ELG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+        throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
       // This call runs before the work is queued, so anything it throws reaches the caller
       // directly instead of the task.
-      ImapMessageSet.c_SJB(messageInboxIndex);
+      ImapMessageSet.Validate(messageInboxIndex);
       // File-target downloads use codes 27 (index) and 28 (unique id), distinct from the stream
       // codes 25 and 26, because the second argument here is a path, not a stream.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 27, new object[] { messageInboxIndex, fileName, remoteOffset, length });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 27, new object[] { messageInboxIndex, fileName, remoteOffset, length });
     }
     
     /// <summary>
@@ -318,11 +318,11 @@ namespace ComponentPro.Net.Mail {
       else if (fileName.Length == 0)
         throw new ArgumentException("Argument cannot be empty.", "fileName");
       if (remoteOffset < 0)
-        throw c_W1.c_ELG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+        throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
       // As in the index form, this call on the unique id happens synchronously before the
       // operation is queued.
-      ImapMessageSet.c_SJB(uniqueId);
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 28, new object[] { uniqueId, fileName, remoteOffset, length });
+      ImapMessageSet.Validate(uniqueId);
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 28, new object[] { uniqueId, fileName, remoteOffset, length });
     }
     
     /// <summary>
@@ -347,10 +347,10 @@ namespace ComponentPro.Net.Mail {
         throw new ArgumentNullException("fileName");
       else if (fileName.Length == 0)
         throw new ArgumentException("Argument cannot be empty.", "fileName");
-      ImapMessageSet.c_SJB(messageInboxIndex);
+      ImapMessageSet.Validate(messageInboxIndex);
       // Whole-message file download: the same -1 offset and length convention as the stream
       // overloads.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 27, new object[] { messageInboxIndex, fileName, -1L, -1 });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 27, new object[] { messageInboxIndex, fileName, -1L, -1 });
     }
     
     /// <summary>
@@ -375,9 +375,9 @@ namespace ComponentPro.Net.Mail {
         throw new ArgumentNullException("fileName");
       else if (fileName.Length == 0)
         throw new ArgumentException("Argument cannot be empty.", "fileName");
-      ImapMessageSet.c_SJB(uniqueId);
+      ImapMessageSet.Validate(uniqueId);
       // The unique-id whole-message file download uses code 28 with -1 for offset and length.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 28, new object[] { uniqueId, fileName, -1L, -1 });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 28, new object[] { uniqueId, fileName, -1L, -1 });
     }
     
     /// <summary>
@@ -402,22 +402,22 @@ namespace ComponentPro.Net.Mail {
       // Same compare-and-swap subscription loop as DownloadMessageCompleted, applied to the field
       // backing DownloadMailMessageCompleted.
       add {
-        ExtendedAsyncCompletedEventHandler<MailMessage> comparand = at;
+        ExtendedAsyncCompletedEventHandler<MailMessage> comparand = mailMessageCompletedHandler;
         ExtendedAsyncCompletedEventHandler<MailMessage> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<MailMessage> value2 = ((ExtendedAsyncCompletedEventHandler<MailMessage>)(Delegate.Combine(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<MailMessage>>(ref at, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<MailMessage>>(ref mailMessageCompletedHandler, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
       remove {
-        ExtendedAsyncCompletedEventHandler<MailMessage> comparand = at;
+        ExtendedAsyncCompletedEventHandler<MailMessage> comparand = mailMessageCompletedHandler;
         ExtendedAsyncCompletedEventHandler<MailMessage> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<MailMessage> value2 = ((ExtendedAsyncCompletedEventHandler<MailMessage>)(Delegate.Remove(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<MailMessage>>(ref at, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<MailMessage>>(ref mailMessageCompletedHandler, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
@@ -429,7 +429,7 @@ namespace ComponentPro.Net.Mail {
     protected virtual void OnDownloadMailMessageCompleted(object sender, ComponentPro.ExtendedAsyncCompletedEventArgs<MailMessage> e) {
       // Local copy guards against a concurrent unsubscribe clearing the field between the null
       // test and the invocation.
-      ExtendedAsyncCompletedEventHandler<MailMessage> handler2 = at;
+      ExtendedAsyncCompletedEventHandler<MailMessage> handler2 = mailMessageCompletedHandler;
       if ((object)(handler2) != null)
         handler2(sender, e);
     }
@@ -444,7 +444,7 @@ namespace ComponentPro.Net.Mail {
     public System.Threading.Tasks.Task<MailMessage> DownloadMailMessageAsync(int messageInboxIndex, ExtendedAsyncCompletedEventHandler<MailMessage> callback, object userState) {
       // Mail-message downloads take no stream or file and do no argument checks here. Index and
       // unique id use codes 29 and 30.
-      return c_RU.c_WHA<MailMessage>(this, callback, userState, new c_NA(c_LHA), 29, new object[] { messageInboxIndex });
+      return AsyncHelper.RunAsync<MailMessage>(this, callback, userState, InvokeAsyncMethod, 29, new object[] { messageInboxIndex });
     }
     
     /// <summary>
@@ -465,7 +465,7 @@ namespace ComponentPro.Net.Mail {
     /// An overloaded <see cref="DownloadMailMessageAsync(int, ExtendedAsyncCompletedEventHandler{MailMessage}, object)">DownloadMailMessageAsync</see> method.
     /// </summary>
     public System.Threading.Tasks.Task<MailMessage> DownloadMailMessageAsync(string uniqueId, ExtendedAsyncCompletedEventHandler<MailMessage> callback, object userState) {
-      return c_RU.c_WHA<MailMessage>(this, callback, userState, new c_NA(c_LHA), 30, new object[] { uniqueId });
+      return AsyncHelper.RunAsync<MailMessage>(this, callback, userState, InvokeAsyncMethod, 30, new object[] { uniqueId });
     }
     
     /// <summary>
@@ -489,22 +489,22 @@ namespace ComponentPro.Net.Mail {
     public event ExtendedAsyncCompletedEventHandler<long> DownloadMessageHeadersCompleted {
       // Same lock-free add and remove pattern as the other completion events.
       add {
-        ExtendedAsyncCompletedEventHandler<long> comparand = au;
+        ExtendedAsyncCompletedEventHandler<long> comparand = longCompletedHandler2;
         ExtendedAsyncCompletedEventHandler<long> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<long> value2 = ((ExtendedAsyncCompletedEventHandler<long>)(Delegate.Combine(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref au, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref longCompletedHandler2, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
       remove {
-        ExtendedAsyncCompletedEventHandler<long> comparand = au;
+        ExtendedAsyncCompletedEventHandler<long> comparand = longCompletedHandler2;
         ExtendedAsyncCompletedEventHandler<long> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<long> value2 = ((ExtendedAsyncCompletedEventHandler<long>)(Delegate.Remove(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref au, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref longCompletedHandler2, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
@@ -515,7 +515,7 @@ namespace ComponentPro.Net.Mail {
     /// </summary>
     protected virtual void OnDownloadMessageHeadersCompleted(object sender, ComponentPro.ExtendedAsyncCompletedEventArgs<long> e) {
       // Snapshot taken before the null test for the same race reason as the other raise methods.
-      ExtendedAsyncCompletedEventHandler<long> handler2 = au;
+      ExtendedAsyncCompletedEventHandler<long> handler2 = longCompletedHandler2;
       if ((object)(handler2) != null)
         handler2(sender, e);
     }
@@ -538,7 +538,7 @@ namespace ComponentPro.Net.Mail {
       if (!output.CanWrite)
         throw new IOException("Stream is not writable.");
       // Codes 31 (index) and 32 (unique id) carry just the message reference and the stream.
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 31, new object[] { messageInboxIndex, output });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 31, new object[] { messageInboxIndex, output });
     }
     
     /// <summary>
@@ -570,7 +570,7 @@ namespace ComponentPro.Net.Mail {
         throw new ArgumentNullException("output");
       if (!output.CanWrite)
         throw new IOException("Stream is not writable.");
-      return c_RU.c_WHA<long>(this, callback, userState, new c_NA(c_LHA), 32, new object[] { uniqueId, output });
+      return AsyncHelper.RunAsync<long>(this, callback, userState, InvokeAsyncMethod, 32, new object[] { uniqueId, output });
     }
     
     /// <summary>
@@ -595,22 +595,22 @@ namespace ComponentPro.Net.Mail {
       // Same compare-and-swap subscription loop. This event's result type is object because part
       // downloads complete with either no data (stream target) or an in-memory result.
       add {
-        ExtendedAsyncCompletedEventHandler<object> comparand = av;
+        ExtendedAsyncCompletedEventHandler<object> comparand = objectCompletedHandler;
         ExtendedAsyncCompletedEventHandler<object> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<object> value2 = ((ExtendedAsyncCompletedEventHandler<object>)(Delegate.Combine(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<object>>(ref av, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<object>>(ref objectCompletedHandler, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
       remove {
-        ExtendedAsyncCompletedEventHandler<object> comparand = av;
+        ExtendedAsyncCompletedEventHandler<object> comparand = objectCompletedHandler;
         ExtendedAsyncCompletedEventHandler<object> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<object> value2 = ((ExtendedAsyncCompletedEventHandler<object>)(Delegate.Remove(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<object>>(ref av, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<object>>(ref objectCompletedHandler, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
@@ -621,7 +621,7 @@ namespace ComponentPro.Net.Mail {
     /// </summary>
     protected virtual void OnDownloadMessagePartCompleted(object sender, ComponentPro.ExtendedAsyncCompletedEventArgs<object> e) {
       // Local copy prevents a null dereference if the last handler is removed concurrently.
-      ExtendedAsyncCompletedEventHandler<object> handler2 = av;
+      ExtendedAsyncCompletedEventHandler<object> handler2 = objectCompletedHandler;
       if ((object)(handler2) != null)
         handler2(sender, e);
     }
@@ -645,7 +645,7 @@ namespace ComponentPro.Net.Mail {
       // All part downloads share code 33 for both index and unique id, because the id is already
       // wrapped into a message set before queuing. The trailing true marks the form that writes to
       // the supplied stream.
-      return c_RU.c_WHA<object>(this, callback, userState, new c_NA(c_LHA), 33, new object[] { ImapMessageSet.c_RUC(messageInboxIndex), partId, output, true });
+      return AsyncHelper.RunAsync<object>(this, callback, userState, InvokeAsyncMethod, 33, new object[] { ImapMessageSet.FromSingle(messageInboxIndex), partId, output, true });
     }
     
     /// <summary>
@@ -679,7 +679,7 @@ namespace ComponentPro.Net.Mail {
       if (!output.CanWrite)
         throw new IOException("Stream is not writable.");
       // Same code 33 as the index form; only the message-set construction differs.
-      return c_RU.c_WHA<object>(this, callback, userState, new c_NA(c_LHA), 33, new object[] { ImapMessageSet.c_RUC(uniqueId), partId, output, true });
+      return AsyncHelper.RunAsync<object>(this, callback, userState, InvokeAsyncMethod, 33, new object[] { ImapMessageSet.FromSingle(uniqueId), partId, output, true });
     }
     
     /// <summary>
@@ -710,7 +710,7 @@ namespace ComponentPro.Net.Mail {
       // In-memory variant: no stream is passed and the flag is false, which distinguishes it from
       // the stream form under the same code 33. There is no stream to validate, so no argument
       // checks occur here.
-      return c_RU.c_WHA<object>(this, callback, userState, new c_NA(c_LHA), 33, new object[] { ImapMessageSet.c_RUC(messageInboxIndex), partId, null, false });
+      return AsyncHelper.RunAsync<object>(this, callback, userState, InvokeAsyncMethod, 33, new object[] { ImapMessageSet.FromSingle(messageInboxIndex), partId, null, false });
     }
     
     /// <summary>
@@ -743,7 +743,7 @@ namespace ComponentPro.Net.Mail {
     /// <returns>A <see cref="System.Threading.Tasks.Task{T}">Task</see> that represents the asynchronous operation.</returns>
     public System.Threading.Tasks.Task<object> DownloadMessagePartAsync(string uniqueId, string partId, ExtendedAsyncCompletedEventHandler<object> callback, object userState) {
       // Unique-id in-memory part download: null stream and false flag, matching the index form.
-      return c_RU.c_WHA<object>(this, callback, userState, new c_NA(c_LHA), 33, new object[] { ImapMessageSet.c_RUC(uniqueId), partId, null, false });
+      return AsyncHelper.RunAsync<object>(this, callback, userState, InvokeAsyncMethod, 33, new object[] { ImapMessageSet.FromSingle(uniqueId), partId, null, false });
     }
     
     /// <summary>
@@ -771,22 +771,22 @@ namespace ComponentPro.Net.Mail {
     public event ExtendedAsyncCompletedEventHandler<ImapMessage> DownloadImapMessageCompleted {
       // Same lock-free subscription loop for DownloadImapMessageCompleted.
       add {
-        ExtendedAsyncCompletedEventHandler<ImapMessage> comparand = aw;
+        ExtendedAsyncCompletedEventHandler<ImapMessage> comparand = imapMessageCompletedHandler;
         ExtendedAsyncCompletedEventHandler<ImapMessage> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<ImapMessage> value2 = ((ExtendedAsyncCompletedEventHandler<ImapMessage>)(Delegate.Combine(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<ImapMessage>>(ref aw, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<ImapMessage>>(ref imapMessageCompletedHandler, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
       remove {
-        ExtendedAsyncCompletedEventHandler<ImapMessage> comparand = aw;
+        ExtendedAsyncCompletedEventHandler<ImapMessage> comparand = imapMessageCompletedHandler;
         ExtendedAsyncCompletedEventHandler<ImapMessage> handler2;
         do {
           handler2 = comparand;
           ExtendedAsyncCompletedEventHandler<ImapMessage> value2 = ((ExtendedAsyncCompletedEventHandler<ImapMessage>)(Delegate.Remove(handler2, value)));
-          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<ImapMessage>>(ref aw, value2, handler2);
+          comparand = System.Threading.Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<ImapMessage>>(ref imapMessageCompletedHandler, value2, handler2);
         }
         while (((object)(comparand) != (object)(handler2)));
       }
@@ -797,7 +797,7 @@ namespace ComponentPro.Net.Mail {
     /// </summary>
     protected virtual void OnDownloadImapMessageCompleted(object sender, ComponentPro.ExtendedAsyncCompletedEventArgs<ImapMessage> e) {
       // Snapshot before testing, as in the other raise methods.
-      ExtendedAsyncCompletedEventHandler<ImapMessage> handler2 = aw;
+      ExtendedAsyncCompletedEventHandler<ImapMessage> handler2 = imapMessageCompletedHandler;
       if ((object)(handler2) != null)
         handler2(sender, e);
     }
@@ -812,7 +812,7 @@ namespace ComponentPro.Net.Mail {
     /// <returns>A <see cref="System.Threading.Tasks.Task{T}">Task</see> that represents the asynchronous operation.</returns>
     public System.Threading.Tasks.Task<ImapMessage> DownloadImapMessageAsync(int messageInboxIndex, ImapEnvelopeParts parts, ExtendedAsyncCompletedEventHandler<ImapMessage> callback, object userState) {
       // Header-to-object download uses code 34 and passes the requested parts through unchecked.
-      return c_RU.c_WHA<ImapMessage>(this, callback, userState, new c_NA(c_LHA), 34, new object[] { messageInboxIndex, parts });
+      return AsyncHelper.RunAsync<ImapMessage>(this, callback, userState, InvokeAsyncMethod, 34, new object[] { messageInboxIndex, parts });
     }
     
     /// <summary>

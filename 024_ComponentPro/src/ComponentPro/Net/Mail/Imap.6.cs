@@ -45,7 +45,7 @@ namespace ComponentPro.Net.Mail
 		/// <seealso cref="Imap.DownloadImapMessageAsync(string, ImapEnvelopeParts)"/>
 		public Task<ImapMessage> DownloadImapMessageAsync(string uniqueId, ImapEnvelopeParts parts, ExtendedAsyncCompletedEventHandler<ImapMessage> callback, object userState)
 		{
-			return c_RU.c_WHA<ImapMessage>(this, callback, userState, c_LHA, 35, new object[] { uniqueId, parts });
+			return AsyncHelper.RunAsync<ImapMessage>(this, callback, userState, InvokeAsyncMethod, 35, new object[] { uniqueId, parts });
 		}
 
 		///<summary>
@@ -96,8 +96,8 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		public event CommandResponseEventHandler CommandResponse
 		{
-			add { ax += value; }
-			remove { ax -= value; }
+			add { commandResponseHandler += value; }
+			remove { commandResponseHandler -= value; }
 		}
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnCommandResponse(object sender, CommandResponseEventArgs e)
 		{
-			CommandResponseEventHandler handler = ax;
+			CommandResponseEventHandler handler = commandResponseHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -126,8 +126,8 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		public event ImapListProcessingEventHandler ListProcessing
 		{
-			add { ay += value; }
-			remove { ay -= value; }
+			add { listProcessingHandler += value; }
+			remove { listProcessingHandler -= value; }
 		}
 
 		/// <summary>
@@ -137,7 +137,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnListProcessing(object sender, ImapListProcessingEventArgs e)
 		{
-			ImapListProcessingEventHandler handler = ay;
+			ImapListProcessingEventHandler handler = listProcessingHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -156,8 +156,8 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		public event MailClientStateChangedEventHandler StateChanged
 		{
-			add { az += value; }
-			remove { az -= value; }
+			add { stateChangedHandler += value; }
+			remove { stateChangedHandler -= value; }
 		}
 
 		/// <summary>
@@ -167,7 +167,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnStateChanged(object sender, MailClientStateChangedEventArgs e)
 		{
-			MailClientStateChangedEventHandler handler = az;
+			MailClientStateChangedEventHandler handler = stateChangedHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -186,8 +186,8 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		public event ImapProgressEventHandler Progress
 		{
-			add { ba += value; }
-			remove { ba -= value; }
+			add { progressHandler += value; }
+			remove { progressHandler -= value; }
 		}
 		/// <summary>
 		/// Raises the Progress event.
@@ -196,7 +196,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnProgress(object sender, ImapProgressEventArgs e)
 		{
-			ImapProgressEventHandler handler = ba;
+			ImapProgressEventHandler handler = progressHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -212,7 +212,7 @@ namespace ComponentPro.Net.Mail
 
 		private void RaiseProgress(MailMessage message, Stream stream, int transferred, int total, int progressPercentage)
 		{
-			OnProgress(this, new ImapProgressEventArgs(c_B3A, c_WSE, transferred, total, progressPercentage, message, stream));
+			OnProgress(this, new ImapProgressEventArgs(asyncOperation, (ImapTransferState)transferState, transferred, total, progressPercentage, message, stream));
 		}
 
 		/// <summary>
@@ -226,8 +226,8 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public event ImapUpdateEventHandler Update
 		{
-			add { bb += value; }
-			remove { bb -= value; }
+			add { updateHandler += value; }
+			remove { updateHandler -= value; }
 		}
 
 		/// <summary>
@@ -237,7 +237,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnUpdate(object sender, ImapUpdateEventArgs e)
 		{
-			ImapUpdateEventHandler handler = bb;
+			ImapUpdateEventHandler handler = updateHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -262,8 +262,8 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public event CertificateReceivedEventHandler CertificateReceived
 		{
-			add { bc += value; }
-			remove { bc -= value; }
+			add { certificateReceivedHandler += value; }
+			remove { certificateReceivedHandler -= value; }
 		}
 
 		/// <summary>
@@ -273,7 +273,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnCertificateReceived(object sender, CertificateReceivedEventArgs e)
 		{
-			CertificateReceivedEventHandler handler = bc;
+			CertificateReceivedEventHandler handler = certificateReceivedHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -301,8 +301,8 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public event CertificateRequiredEventHandler CertificateRequired
 		{
-			add { bd += value; }
-			remove { bd -= value; }
+			add { certificateRequiredHandler += value; }
+			remove { certificateRequiredHandler -= value; }
 		}
 
 		/// <summary>
@@ -312,7 +312,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnCertificateRequired(object sender, CertificateRequiredEventArgs e)
 		{
-			CertificateRequiredEventHandler handler = bd;
+			CertificateRequiredEventHandler handler = certificateRequiredHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)
@@ -330,61 +330,61 @@ namespace ComponentPro.Net.Mail
 
 		private void ReportResponse(string response)
 		{
-			c_TUB(TraceEventType.Command, c_TF.Response, response);
+			WriteTrace(TraceEventType.Verbose, c_TF.C, response);
 
-			OnCommandResponse(this, new CommandResponseEventArgs(null, response, c_B3A));
+			OnCommandResponse(this, new CommandResponseEventArgs(null, response, asyncOperation));
 		}
 
 		private void ReportResponse(int id)
 		{
-			string response = c_JV.c_KUG(id);
+			string response = ImapUtil.FormatLength(id);
 
-			c_TUB(TraceEventType.Command, c_TF.Response, response);
+			WriteTrace(TraceEventType.Verbose, c_TF.C, response);
 
-			OnCommandResponse(this, new CommandResponseEventArgs(null, response, c_B3A));
+			OnCommandResponse(this, new CommandResponseEventArgs(null, response, asyncOperation));
 		}
 
 		private void ReportCommand(string command)
 		{
-			c_TUB(TraceEventType.Command, c_TF.Command, command);
+			WriteTrace(TraceEventType.Verbose, c_TF.B, command);
 
-			OnCommandResponse(this, new CommandResponseEventArgs(command, null, c_B3A));
+			OnCommandResponse(this, new CommandResponseEventArgs(command, null, asyncOperation));
 		}
 
 		private void ReportCommand(int id)
 		{
-			string command = c_JV.c_KUG(id);
+			string command = ImapUtil.FormatLength(id);
 
-			c_TUB(TraceEventType.Command, c_TF.Command, command);
+			WriteTrace(TraceEventType.Verbose, c_TF.B, command);
 
-			OnCommandResponse(this, new CommandResponseEventArgs(command, null, c_B3A));
+			OnCommandResponse(this, new CommandResponseEventArgs(command, null, asyncOperation));
 		}
 
 		private void ReportStateChange(MailClientState oldState, MailClientState newState)
 		{
-			c_TUB(TraceEventType.Verbose, c_TF.Info,
+			WriteTrace(TraceEventType.Verbose, c_TF.A,
 				  "State changed from '{0}' to '{1}'.",
 				  oldState, newState);
 
-			OnStateChanged(this, new MailClientStateChangedEventArgs(c_B3A, oldState, newState));
+			OnStateChanged(this, new MailClientStateChangedEventArgs(asyncOperation, oldState, newState));
 		}
 
 		private void RaiseQueuedUpdates()
 		{
 			try
 			{
-				if (bb != null)
+				if (updateHandler != null)
 				{
-					while (c_ULG.Count > 0)
+					while (pendingUpdates.Count > 0)
 					{
-						ImapUpdateEventArgs args = (ImapUpdateEventArgs) c_ULG.Dequeue();
+						ImapUpdateEventArgs args = (ImapUpdateEventArgs) pendingUpdates.Dequeue();
 						OnUpdate(this, args);
 					}
 				}
 			}
 			finally
 			{
-				c_ULG.Clear();
+				pendingUpdates.Clear();
 			}
 		}
 
@@ -413,9 +413,9 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("messageSet");
 			if (parameters == null)
 				throw new ArgumentNullException("parameters");
-			if (parts == ImapEnvelopeParts.None)
+			if (parts == (ImapEnvelopeParts)0)
 				throw new ArgumentException("No fields specified.", "parts");
-			return c_DBA(messageSet, parts, parameters);
+			return SearchMessagesCore(messageSet, parts, parameters);
 		}
 
 		/// <summary>
@@ -432,7 +432,7 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public ImapMessageCollection ListMessages(ImapEnvelopeParts fields, params ImapCriterion[] parameters)
 		{
-			return ListMessages(ImapMessageSet.c_HUG, fields, parameters);
+			return ListMessages(ImapMessageSet.All, fields, parameters);
 		}
 
 		/// <summary>
@@ -448,7 +448,7 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public ImapMessageCollection ListMessages(params ImapCriterion[] parameters)
 		{
-			return ListMessages(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, parameters);
+			return ListMessages(ImapMessageSet.All, ImapEnvelopeParts.Envelope, parameters);
 		}
 
 		/// <summary>
@@ -460,11 +460,11 @@ namespace ComponentPro.Net.Mail
 		/// <returns>A collection containing the messages.</returns>
 		public ImapMessageCollection ListMessages(ImapMessageSet messageSet, ImapEnvelopeParts parts)
 		{
-			if (parts == ImapEnvelopeParts.None)
+			if (parts == (ImapEnvelopeParts)0)
 				throw new ArgumentException("No fields specified.", "parts");
 			if (messageSet == null)
 				throw new ArgumentNullException("messageSet");
-			return c_BUG(messageSet, parts);
+			return ListMessagesCore(messageSet, parts);
 		}
 
 		/// <summary>
@@ -479,7 +479,7 @@ namespace ComponentPro.Net.Mail
 		{
 			if (messageSet == null)
 				throw new ArgumentNullException("messageSet");
-			return c_BUG(messageSet, ImapEnvelopeParts.Envelope);
+			return ListMessagesCore(messageSet, ImapEnvelopeParts.Envelope);
 		}
 
 		/// <summary>
@@ -490,9 +490,9 @@ namespace ComponentPro.Net.Mail
 		/// <returns>A collection containing the messages.</returns>
 		public ImapMessageCollection ListMessages(ImapEnvelopeParts parts)
 		{
-			if (parts == ImapEnvelopeParts.None)
+			if (parts == (ImapEnvelopeParts)0)
 				throw new ArgumentException("No fields specified.", "parts");
-			return c_BUG(ImapMessageSet.c_HUG, parts);
+			return ListMessagesCore(ImapMessageSet.All, parts);
 		}
 
 		/// <summary>
@@ -504,7 +504,7 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public ImapMessageCollection ListMessages()
 		{
-			return c_BUG(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope);
+			return ListMessagesCore(ImapMessageSet.All, ImapEnvelopeParts.Envelope);
 		}
 
 		/// <summary>
@@ -518,9 +518,9 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public bool FolderExists(string folder)
 		{
-			if(folder != null && folder.IndexOfAny(c_TRG) >= 0)
+			if(folder != null && folder.IndexOfAny(s_wildcardChars) >= 0)
 				throw new ArgumentException("The specified folder ame contains special wildcard characters.", "folder");
-			return c_QRG(folder);
+			return FolderExistsCore(folder);
 		}
 
 		#region ListFolders
@@ -534,7 +534,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>A collection of folder instances.</returns>
 		public FolderCollection ListFolders(string folder, bool subscribedOnly, bool recursive)
 		{
-			return c_RRG(folder, subscribedOnly, recursive);
+			return ListFoldersCore(folder, subscribedOnly, recursive);
 		}
 
 		/// <summary>
@@ -579,7 +579,7 @@ namespace ComponentPro.Net.Mail
 		/// explicitly flagged for deletion.</param>
 		public void Deselect(bool purgeDeleted)
 		{
-			c_VRG(purgeDeleted);
+			CloseFolderCore(purgeDeleted);
 		}
 
 		/// <summary>
@@ -603,7 +603,7 @@ namespace ComponentPro.Net.Mail
 		{
 			if (folder == null)
 				throw new ArgumentNullException("folder");
-			c_XRG(folder, readOnly);
+			SelectFolderCore(folder, readOnly);
 		}
 
 		/// <summary>
@@ -629,7 +629,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("folder");
 			if (folder.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "folder");
-			c_FNG("CREATE", c_JV.c_UOG(folder));
+			SendCommandResponse("CREATE", ImapUtil.EncodeFolderName(folder));
 		}
 
 		#endregion CreateFolder
@@ -646,7 +646,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("folder");
 			if (folder.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "folder");
-			c_FNG("DELETE", c_JV.c_UOG(folder));
+			SendCommandResponse("DELETE", ImapUtil.EncodeFolderName(folder));
 		}
 
 		#endregion DeleteFolder
@@ -668,7 +668,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("newFolderName");
 			if (newFolderName.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "newFolderName");
-			c_FNG("RENAME", c_JV.c_UOG(folderName), c_JV.c_UOG(newFolderName));
+			SendCommandResponse("RENAME", ImapUtil.EncodeFolderName(folderName), ImapUtil.EncodeFolderName(newFolderName));
 		}
 
 		#endregion RenameFolder
@@ -685,7 +685,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("folder");
 			if (folder.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "folder");
-			c_FNG("SUBSCRIBE", c_JV.c_UOG(folder));
+			SendCommandResponse("SUBSCRIBE", ImapUtil.EncodeFolderName(folder));
 		}
 
 		#endregion Subscribe
@@ -702,7 +702,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("folder");
 			if (folder.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "folder");
-			c_FNG("UNSUBSCRIBE", c_JV.c_UOG(folder));
+			SendCommandResponse("UNSUBSCRIBE", ImapUtil.EncodeFolderName(folder));
 		}
 
 		#endregion Unsubscribe
@@ -720,7 +720,7 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("folder");
 			if (folder.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "folder");
-			return c_BSG(folder);
+			return GetFolderCore(folder);
 		}
 
 		#endregion GetFolderInfo
@@ -732,7 +732,7 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		public void SetMailboxCheckpoint()
 		{
-			c_CSG();
+			PurgeCore();
 		}
 
 		#endregion SetMailboxChekpoint
@@ -748,8 +748,8 @@ namespace ComponentPro.Net.Mail
 		[Description("Occurs when an asynchronous ListMessagesAsync operation completes.")]
 		public event ExtendedAsyncCompletedEventHandler<ImapMessageCollection> ListMessagesCompleted
 		{
-			add { be += value; }
-			remove { be -= value; }
+			add { messageCollectionCompletedHandler += value; }
+			remove { messageCollectionCompletedHandler -= value; }
 		}
 
 		/// <summary>
@@ -759,7 +759,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnListMessagesCompleted(object sender, ExtendedAsyncCompletedEventArgs<ImapMessageCollection> e)
 		{
-			var h = be;
+			var h = messageCollectionCompletedHandler;
 			if (h != null) h(sender, e);
 		}
 
@@ -785,9 +785,9 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("messageSet");
 			if (parameters == null)
 				throw new ArgumentNullException("parameters");
-			if (parts == ImapEnvelopeParts.None)
+			if (parts == (ImapEnvelopeParts)0)
 				throw new ArgumentException("No fields specified.", "parts");
-			return c_RU.c_WHA<ImapMessageCollection>(this, callback, userState, c_LHA, 7, new object[] { messageSet, parts, parameters });
+			return AsyncHelper.RunAsync<ImapMessageCollection>(this, callback, userState, InvokeAsyncMethod, 7, new object[] { messageSet, parts, parameters });
 		}
 
 		///<summary>
@@ -831,7 +831,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapEnvelopeParts parts, ImapCriterion[] parameters, ExtendedAsyncCompletedEventHandler<ImapMessageCollection> callback, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, parts, parameters, callback, userState);
+			return ListMessagesAsync(ImapMessageSet.All, parts, parameters, callback, userState);
 		}
 
 		///<summary>
@@ -845,7 +845,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapEnvelopeParts parts, ImapCriterion[] parameters, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, parts, parameters, OnListMessagesCompleted, userState);
+			return ListMessagesAsync(ImapMessageSet.All, parts, parameters, OnListMessagesCompleted, userState);
 		}
 
 		///<summary>
@@ -857,7 +857,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapEnvelopeParts parts, ImapCriterion[] parameters)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, parts, parameters, OnListMessagesCompleted, null);
+			return ListMessagesAsync(ImapMessageSet.All, parts, parameters, OnListMessagesCompleted, null);
 		}
 
 		///<summary>
@@ -871,7 +871,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapCriterion[] parameters, ExtendedAsyncCompletedEventHandler<ImapMessageCollection> callback, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, parameters, callback, userState);
+			return ListMessagesAsync(ImapMessageSet.All, ImapEnvelopeParts.Envelope, parameters, callback, userState);
 		}
 
 		///<summary>
@@ -883,7 +883,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapCriterion[] parameters, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, parameters, OnListMessagesCompleted, userState);
+			return ListMessagesAsync(ImapMessageSet.All, ImapEnvelopeParts.Envelope, parameters, OnListMessagesCompleted, userState);
 		}
 
 		///<summary>
@@ -893,7 +893,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapCriterion[] parameters)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, parameters, OnListMessagesCompleted, null);
+			return ListMessagesAsync(ImapMessageSet.All, ImapEnvelopeParts.Envelope, parameters, OnListMessagesCompleted, null);
 		}
 
 		///<summary>
@@ -913,11 +913,11 @@ namespace ComponentPro.Net.Mail
 		/// </remarks>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapMessageSet messageSet, ImapEnvelopeParts parts, ExtendedAsyncCompletedEventHandler<ImapMessageCollection> callback, object userState)
 		{
-			if (parts == ImapEnvelopeParts.None)
+			if (parts == (ImapEnvelopeParts)0)
 				throw new ArgumentException("No fields specified.", "parts");
 			if (messageSet == null)
 				throw new ArgumentNullException("messageSet");
-			return c_RU.c_WHA<ImapMessageCollection>(this, callback, userState, c_LHA, 8, new object[] { messageSet, parts });
+			return AsyncHelper.RunAsync<ImapMessageCollection>(this, callback, userState, InvokeAsyncMethod, 8, new object[] { messageSet, parts });
 		}
 
 		///<summary>
@@ -994,7 +994,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapEnvelopeParts parts, ExtendedAsyncCompletedEventHandler<ImapMessageCollection> callback, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, parts, callback, userState);
+			return ListMessagesAsync(ImapMessageSet.All, parts, callback, userState);
 		}
 
 		///<summary>
@@ -1007,7 +1007,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapEnvelopeParts parts, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, parts, OnListMessagesCompleted, userState);
+			return ListMessagesAsync(ImapMessageSet.All, parts, OnListMessagesCompleted, userState);
 		}
 
 		///<summary>
@@ -1018,7 +1018,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ImapEnvelopeParts parts)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, parts, OnListMessagesCompleted, null);
+			return ListMessagesAsync(ImapMessageSet.All, parts, OnListMessagesCompleted, null);
 		}
 
 		///<summary>
@@ -1031,7 +1031,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(ExtendedAsyncCompletedEventHandler<ImapMessageCollection> callback, object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, callback, userState);
+			return ListMessagesAsync(ImapMessageSet.All, ImapEnvelopeParts.Envelope, callback, userState);
 		}
 
 		///<summary>
@@ -1042,7 +1042,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync(object userState)
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, OnListMessagesCompleted, userState);
+			return ListMessagesAsync(ImapMessageSet.All, ImapEnvelopeParts.Envelope, OnListMessagesCompleted, userState);
 		}
 
 		///<summary>
@@ -1051,7 +1051,7 @@ namespace ComponentPro.Net.Mail
 		/// <returns>The task object representing the asynchronous operation.</returns>
 		public Task<ImapMessageCollection> ListMessagesAsync()
 		{
-			return ListMessagesAsync(ImapMessageSet.c_HUG, ImapEnvelopeParts.Envelope, OnListMessagesCompleted, null);
+			return ListMessagesAsync(ImapMessageSet.All, ImapEnvelopeParts.Envelope, OnListMessagesCompleted, null);
 		}
 		#endregion ListMessagesAsync
 		#endregion Async methods

@@ -59,18 +59,18 @@ namespace ComponentPro.Net.Mail
                 default: encodingName = null; break;
             }
             if (encodingName != null)
-                c_M9B = InternalUtils.GetEncoding(encodingName);
+                encoding = InternalUtils.GetEncoding(encodingName);
             else
-                c_M9B = InternalUtils.SystemEncoding;
+                encoding = InternalUtils.SystemEncoding;
 
             Config = new ImapConfig();
 
             // Interlocked gives each instance a distinct number even when instances are created on
             // several threads at once. ToString prints this number.
-            c_M0B = Interlocked.Increment(ref c_NCA);
+            instanceId = Interlocked.Increment(ref instanceCounter);
 
             // State is initialized last, after the encoding and Config already exist.
-            InitializeState();
+            ResetState();
         }
 
 
@@ -99,7 +99,7 @@ namespace ComponentPro.Net.Mail
         {
             // The purge flag is the only argument packed for the asynchronous call. No state is
             // checked before dispatch.
-            return MethodInvoker.Invoke(this, callback, userState, new AsyncMethodDelegate(InvokeAsyncMethod), 13, new object[] { purgeDeleted });
+            return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 13, new object[] { purgeDeleted });
         }
 
 
@@ -165,7 +165,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public string UserName { get { return c_J6B; } }
+        public string UserName { get { return userName; } }
 
 
         /// <summary>
@@ -173,14 +173,14 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public string ServerName { get { return c_H9B; } }
+        public string ServerName { get { return serverName; } }
 
         /// <summary>
         /// Gets the port number of the mail server that this connection connects to.
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public int ServerPort { get { return c_J9B; } }
+        public int ServerPort { get { return serverPort; } }
 
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace ComponentPro.Net.Mail
 
                     ValidateState();
 
-                    return c_TLG;
+                    return currentFolder;
 
                 }
                 finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -217,12 +217,12 @@ namespace ComponentPro.Net.Mail
             {
                 lock (_lockObject)
                 {
-                    if (c_M1B == null)
-                        c_M1B = new WebProxyEx();
+                    if (connectionSettings == null)
+                        connectionSettings = new WebProxyEx();
 
                     // The proxy is created lazily under the lock. Two threads reading at once
                     // therefore get the same instance.
-                    return c_M1B as WebProxyEx;
+                    return connectionSettings as WebProxyEx;
                 }
             }
             set
@@ -235,7 +235,7 @@ namespace ComponentPro.Net.Mail
                 BlockDuringInvocation();
 
 
-                c_M1B = value;
+                connectionSettings = value;
 
 
                 UndefineStateVariables();
@@ -252,7 +252,7 @@ namespace ComponentPro.Net.Mail
         {
             get
             {
-                return c_M9B;
+                return encoding;
             }
             set
             {
@@ -265,7 +265,7 @@ namespace ComponentPro.Net.Mail
                 BlockDuringInvocation();
 
 
-                c_M9B = value;
+                encoding = value;
 
 
                 UndefineStateVariables();
@@ -280,7 +280,7 @@ namespace ComponentPro.Net.Mail
         {
             get
             {
-                return c_BZE;
+                return config;
             }
             set
             {
@@ -290,7 +290,7 @@ namespace ComponentPro.Net.Mail
                     throw new ArgumentNullException("value", "Value cannot be null.");
 
 
-                c_BZE = value;
+                config = value;
             }
         }
 
@@ -313,7 +313,7 @@ namespace ComponentPro.Net.Mail
 
                     ValidateState();
 
-                    return c_RLG;
+                    return serverFeatures;
 
                 }
                 finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -368,7 +368,7 @@ namespace ComponentPro.Net.Mail
 
                     ValidateState();
 
-                    return c_QLG;
+                    return allowedAuthenticationMethods;
 
                 }
                 finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -390,7 +390,7 @@ namespace ComponentPro.Net.Mail
 
                     ValidateState();
 
-                    return c_UTE;
+                    return secured;
 
                 }
                 finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -471,7 +471,7 @@ namespace ComponentPro.Net.Mail
         /// <summary>
         /// Gets current state of this client's connection state machine.
         /// </summary>
-        public MailClientState State { get { return c_KWA; } }
+        public MailClientState State { get { return state; } }
 
 
 
@@ -485,7 +485,7 @@ namespace ComponentPro.Net.Mail
             get
             {
 
-                // The endpoint is read from c_JTB under the lock and only after ValidateState
+                // The endpoint is read from connection under the lock and only after ValidateState
                 // passes.
                 bool __locked = false;
                 try
@@ -494,7 +494,7 @@ namespace ComponentPro.Net.Mail
 
                     ValidateState();
 
-                    return c_JTB._localEndpoint;
+                    return connection.LocalEndPoint;
 
                 }
                 finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -518,7 +518,7 @@ namespace ComponentPro.Net.Mail
 
                     ValidateState();
 
-                    return c_JTB._remoteEndpoint;
+                    return connection.RemoteEndPoint;
 
                 }
                 finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -529,12 +529,12 @@ namespace ComponentPro.Net.Mail
         /// <summary>
         /// Gets a value indicating whether the client is connected.
         /// </summary>
-        public bool IsConnected { get { if (c_KWA == MailClientState.Disposed) throw new ObjectDisposedException(c_MS); return c_ATE; } }
+        public bool IsConnected { get { if (state == MailClientState.Disposed) throw new ObjectDisposedException(ComponentName); return connected; } }
 
         /// <summary>
         /// Gets a value indicating whether the client has been successfully authenticated.
         /// </summary>
-        public bool IsAuthenticated { get { return c_S9B; } }
+        public bool IsAuthenticated { get { return authenticated; } }
 
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public bool ClearTextLoginDisabled { get { return c_SLG; } }
+        public bool ClearTextLoginDisabled { get { return loginDisabled; } }
 
 
         /// <summary>
@@ -551,7 +551,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public bool IsBusy { get { return c_PSE; } }
+        public bool IsBusy { get { return operationPending; } }
 
 
         #endregion
@@ -570,13 +570,13 @@ namespace ComponentPro.Net.Mail
 
 
                 // Cancel does nothing unless an operation is in progress.
-                if (!c_PSE)
+                if (!operationPending)
                     return;
 
 
                 // If a cancel was already requested, this second call returns without calling
                 // RequestCancel again.
-                if (c_HLG)
+                if (idleStopRequested)
                     return;
 
 
@@ -585,7 +585,7 @@ namespace ComponentPro.Net.Mail
                 RequestCancel();
 
 
-                c_HLG = true;
+                idleStopRequested = true;
 
             }
             finally { if (__locked) Monitor.Exit(_lockObject); }
@@ -605,8 +605,8 @@ namespace ComponentPro.Net.Mail
 
         public string Connect(string serverName)
         {
-            // This overload uses DefaultPort with SecurityMode.Default.
-            return Connect(serverName, DefaultPort, SecurityMode.Default);
+            // This overload uses DefaultPort with SecurityMode.None.
+            return Connect(serverName, DefaultPort, SecurityMode.None);
         }
 
 
@@ -622,7 +622,7 @@ namespace ComponentPro.Net.Mail
         /// <returns>A intro message from server.</returns>
         public string Connect(string serverName, int serverPort)
         {
-            return Connect(serverName, serverPort, SecurityMode.Default);
+            return Connect(serverName, serverPort, SecurityMode.None);
         }
 
 
@@ -637,7 +637,7 @@ namespace ComponentPro.Net.Mail
         /// <returns>A intro message from server.</returns>
         public string Connect(string serverName, SecurityMode security)
         {
-            // Port 0 is passed on to ResolveConnectionParameters together with the security mode.
+            // Port 0 is passed on to CheckServer together with the security mode.
             return Connect(serverName, 0, security);
         }
 
@@ -656,10 +656,10 @@ namespace ComponentPro.Net.Mail
         {
             // serverName and serverPort are passed by ref and may be replaced before the
             // connection is established.
-            ResolveConnectionParameters(ref serverName, ref serverPort, securityMode);
+            CheckServer(ref serverName, ref serverPort, securityMode);
 
 
-            return EstablishConnection(serverName, serverPort, null, securityMode, c_B3A);
+            return ConnectCore(serverName, serverPort, null, securityMode, asyncOperation);
         }
 
 
@@ -669,14 +669,14 @@ namespace ComponentPro.Net.Mail
         /// <returns>A response from server.</returns>
         public string Disconnect()
         {
-            return EstablishDisconnection();
+            return DisconnectCore();
         }
 
         /// <summary>
         /// Upgrades connection to secured (TLS/SSL) mode.
         /// This operation fails if connection is secured already or if STARTTLS command is not supported.
         /// </summary>
-        public void UpgradeConnection() { UpgradeConnectionCore(null); }
+        public void UpgradeConnection() { SecureCore(null); }
 
 
         /// <summary>
@@ -796,7 +796,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentOutOfRangeException("duration", duration, "Argument is out of range of valid values.");
 
 
-            return CheckForUpdatesCore(duration);
+            return IdleCore(duration);
         }
 
 
@@ -859,8 +859,8 @@ namespace ComponentPro.Net.Mail
 
         public override string ToString()
         {
-            // The output combines c_MS with the per-instance number assigned at construction.
-            return string.Format("{0}: {1}", c_MS, c_M0B);
+            // The output combines ComponentName with the per-instance number assigned at construction.
+            return string.Format("{0}: {1}", ComponentName, instanceId);
         }
 
 
@@ -905,7 +905,7 @@ namespace ComponentPro.Net.Mail
         /// <returns>An object that represents copied message.</returns>
         public ImapCopyMessageReference CopyMessage(int messageInboxIndex, string destinationFolder)
         {
-            return CopyMessage(ImapMessageSet.FromMessageIndex(messageInboxIndex), destinationFolder);
+            return CopyMessage(ImapMessageSet.FromSingle(messageInboxIndex), destinationFolder);
         }
 
 
@@ -917,7 +917,7 @@ namespace ComponentPro.Net.Mail
         /// <returns>An object that represents copied message.</returns>
         public ImapCopyMessageReference CopyMessage(string uniqueId, string destinationFolder)
         {
-            return CopyMessage(ImapMessageSet.FromUniqueId(uniqueId), destinationFolder);
+            return CopyMessage(ImapMessageSet.FromSingle(uniqueId), destinationFolder);
         }
 
 
@@ -1233,7 +1233,7 @@ namespace ComponentPro.Net.Mail
                 throw new InvalidOperationException("Stream is too long.");
 
 
-            return UploadRawMessageCore(folder, input, flags, internalDate, keywords);
+            return UploadMessageWithDateCore(folder, input, flags, internalDate, keywords);
         }
 
 
@@ -1255,13 +1255,13 @@ namespace ComponentPro.Net.Mail
                 // combined delegate and publishes it with CompareExchange only if no other thread
                 // swapped the field in between. If another thread did, the loop retries with the
                 // value it saw, so concurrent subscriptions are never lost.
-                var _onCompletedDelegate_l = bq;
+                var _onCompletedDelegate_l = copyMessageCompletedHandler;
                 ExtendedAsyncCompletedEventHandler<ImapCopyMessageReference> _oldDelegate;
                 do
                 {
                     _oldDelegate = _onCompletedDelegate_l;
                     var _newDelegate = (ExtendedAsyncCompletedEventHandler<ImapCopyMessageReference>)Delegate.Combine(_oldDelegate, value);
-                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref bq, _newDelegate, _oldDelegate);
+                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref copyMessageCompletedHandler, _newDelegate, _oldDelegate);
                 } while (_onCompletedDelegate_l != _oldDelegate);
             }
             remove
@@ -1269,13 +1269,13 @@ namespace ComponentPro.Net.Mail
                 // This is the same compare-and-swap retry as in the add accessor, using
                 // Delegate.Remove. Removing a handler that was never added leaves the list
                 // unchanged, and the loop still ends after one pass.
-                var _onCompletedDelegate_l = bq;
+                var _onCompletedDelegate_l = copyMessageCompletedHandler;
                 ExtendedAsyncCompletedEventHandler<ImapCopyMessageReference> _oldDelegate;
                 do
                 {
                     _oldDelegate = _onCompletedDelegate_l;
                     var _newDelegate = (ExtendedAsyncCompletedEventHandler<ImapCopyMessageReference>)Delegate.Remove(_oldDelegate, value);
-                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref bq, _newDelegate, _oldDelegate);
+                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref copyMessageCompletedHandler, _newDelegate, _oldDelegate);
                 } while (_onCompletedDelegate_l != _oldDelegate);
             }
         }
@@ -1290,7 +1290,7 @@ namespace ComponentPro.Net.Mail
         {
             // The field is copied to a local first. A handler removed on another thread after the
             // null check then cannot turn the invocation into a null call.
-            var onCompleted = bq;
+            var onCompleted = copyMessageCompletedHandler;
 
             if (onCompleted != null)
                 onCompleted(sender, e);
@@ -1323,7 +1323,7 @@ namespace ComponentPro.Net.Mail
 
             // Arguments are validated synchronously before dispatch, so bad input throws to the
             // caller instead of being reported through the completion callback.
-            return MethodInvoker.Invoke<ImapCopyMessageReference>(this, callback, userState, new AsyncMethodDelegate(InvokeAsyncMethod), 19, new object[] { messageSet, destinationFolder });
+            return AsyncHelper.RunAsync<ImapCopyMessageReference>(this, callback, userState, InvokeAsyncMethod, 19, new object[] { messageSet, destinationFolder });
         }
 
 
@@ -1367,7 +1367,7 @@ namespace ComponentPro.Net.Mail
         {
             // This overload converts the index with FromMessageIndex and then reuses the validated
             // messageSet overload.
-            return CopyMessageAsync(ImapMessageSet.FromMessageIndex(messageInboxIndex), destinationFolder, callback, userState);
+            return CopyMessageAsync(ImapMessageSet.FromSingle(messageInboxIndex), destinationFolder, callback, userState);
         }
 
 
@@ -1407,7 +1407,7 @@ namespace ComponentPro.Net.Mail
         {
             // FromUniqueId is called before the overload that validates the arguments, so a bad
             // uniqueId surfaces from that conversion.
-            return CopyMessageAsync(ImapMessageSet.FromUniqueId(uniqueId), destinationFolder, callback, userState);
+            return CopyMessageAsync(ImapMessageSet.FromSingle(uniqueId), destinationFolder, callback, userState);
         }
 
 
@@ -1450,26 +1450,26 @@ namespace ComponentPro.Net.Mail
             {
                 // This is the lock-free compare-and-swap subscription loop again. It retries until
                 // no other thread has changed the field between the read and the exchange.
-                var _onCompletedDelegate_l = br;
+                var _onCompletedDelegate_l = asyncCompletedHandler16;
                 AsyncCompletedEventHandler _oldDelegate;
                 do
                 {
                     _oldDelegate = _onCompletedDelegate_l;
                     var _newDelegate = (AsyncCompletedEventHandler)Delegate.Combine(_oldDelegate, value);
-                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref br, _newDelegate, _oldDelegate);
+                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref asyncCompletedHandler16, _newDelegate, _oldDelegate);
                 } while (_onCompletedDelegate_l != _oldDelegate);
             }
             remove
             {
                 // This is the lock-free removal loop. It retries until the exchange succeeds
                 // against the value last read.
-                var _onCompletedDelegate_l = br;
+                var _onCompletedDelegate_l = asyncCompletedHandler16;
                 AsyncCompletedEventHandler _oldDelegate;
                 do
                 {
                     _oldDelegate = _onCompletedDelegate_l;
                     var _newDelegate = (AsyncCompletedEventHandler)Delegate.Remove(_oldDelegate, value);
-                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref br, _newDelegate, _oldDelegate);
+                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref asyncCompletedHandler16, _newDelegate, _oldDelegate);
                 } while (_onCompletedDelegate_l != _oldDelegate);
             }
         }
@@ -1484,7 +1484,7 @@ namespace ComponentPro.Net.Mail
         {
             // A local snapshot of the handler list keeps the null check and the call consistent if
             // a handler is removed on another thread.
-            var onCompleted = br;
+            var onCompleted = asyncCompletedHandler16;
 
             if (onCompleted != null)
                 onCompleted(sender, e);
@@ -1514,7 +1514,7 @@ namespace ComponentPro.Net.Mail
 
 
             // Validation happens up front, before the asynchronous invocation is created.
-            return MethodInvoker.Invoke(this, callback, userState, new AsyncMethodDelegate(InvokeAsyncMethod), 18, new object[] { messageSet, destinationFolder });
+            return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 18, new object[] { messageSet, destinationFolder });
         }
 
 
@@ -1552,7 +1552,7 @@ namespace ComponentPro.Net.Mail
         /// <param name="userState">A user-defined state object that must be passed to the callback method.</param>
         public Task MoveMessageAsync(int messageInboxIndex, string destinationFolder, AsyncCompletedEventHandler callback, object userState)
         {
-            return MoveMessageAsync(ImapMessageSet.FromMessageIndex(messageInboxIndex), destinationFolder, callback, userState);
+            return MoveMessageAsync(ImapMessageSet.FromSingle(messageInboxIndex), destinationFolder, callback, userState);
         }
 
         /// <summary>
@@ -1588,7 +1588,7 @@ namespace ComponentPro.Net.Mail
         /// <param name="userState">A user-defined state object that must be passed to the callback method.</param>
         public Task MoveMessageAsync(string uniqueId, string destinationFolder, AsyncCompletedEventHandler callback, object userState)
         {
-            return MoveMessageAsync(ImapMessageSet.FromUniqueId(uniqueId), destinationFolder, callback, userState);
+            return MoveMessageAsync(ImapMessageSet.FromSingle(uniqueId), destinationFolder, callback, userState);
         }
 
 
@@ -1631,25 +1631,25 @@ namespace ComponentPro.Net.Mail
             {
                 // This is the lock-free compare-and-swap subscription loop. Concurrent adds are
                 // retried rather than overwritten.
-                var _onCompletedDelegate_l = bs;
+                var _onCompletedDelegate_l = stringCompletedHandler3;
                 ExtendedAsyncCompletedEventHandler<string> _oldDelegate;
                 do
                 {
                     _oldDelegate = _onCompletedDelegate_l;
                     var _newDelegate = (ExtendedAsyncCompletedEventHandler<string>)Delegate.Combine(_oldDelegate, value);
-                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref bs, _newDelegate, _oldDelegate);
+                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref stringCompletedHandler3, _newDelegate, _oldDelegate);
                 } while (_onCompletedDelegate_l != _oldDelegate);
             }
             remove
             {
                 // This is the lock-free removal loop, mirroring the add accessor.
-                var _onCompletedDelegate_l = bs;
+                var _onCompletedDelegate_l = stringCompletedHandler3;
                 ExtendedAsyncCompletedEventHandler<string> _oldDelegate;
                 do
                 {
                     _oldDelegate = _onCompletedDelegate_l;
                     var _newDelegate = (ExtendedAsyncCompletedEventHandler<string>)Delegate.Remove(_oldDelegate, value);
-                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref bs, _newDelegate, _oldDelegate);
+                    _onCompletedDelegate_l = Interlocked.CompareExchange(ref stringCompletedHandler3, _newDelegate, _oldDelegate);
                 } while (_onCompletedDelegate_l != _oldDelegate);
             }
         }
@@ -1664,7 +1664,7 @@ namespace ComponentPro.Net.Mail
         {
             // A local snapshot is taken so the null check and the invocation see the same
             // delegate.
-            var onCompleted = bs;
+            var onCompleted = stringCompletedHandler3;
 
             if (onCompleted != null)
                 onCompleted(sender, e);
@@ -1710,7 +1710,7 @@ namespace ComponentPro.Net.Mail
 
 
             // The keywords value may be null and is passed through as given.
-            return MethodInvoker.Invoke<string>(this, callback, userState, new AsyncMethodDelegate(InvokeAsyncMethod), 20, new object[] { folder, input, flags, internalDate, keywords });
+            return AsyncHelper.RunAsync<string>(this, callback, userState, InvokeAsyncMethod, 20, new object[] { folder, input, flags, internalDate, keywords });
         }
 
 

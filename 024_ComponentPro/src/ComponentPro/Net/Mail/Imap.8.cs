@@ -33,7 +33,7 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		static readonly string[] s_imap4VersionNames = new string[] { "IMAP4", "IMAP4rev1" };
 
-		private enum State
+		private enum ProtocolState
 		{
 			NotConnected,
 			Login,
@@ -101,11 +101,11 @@ namespace ComponentPro.Net.Mail
 			// default callback for every overload that does not take one.
 			add
 			{
-				bt += value;
+				stringCompletedHandler4 += value;
 			}
 			remove
 			{
-				bt -= value;
+				stringCompletedHandler4 -= value;
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		protected virtual void OnUploadMessageCompleted(object sender, ExtendedAsyncCompletedEventArgs<string> e)
 		{
-			var handler = bt;
+			var handler = stringCompletedHandler4;
 
 			if (handler != null)
 			{
@@ -161,8 +161,8 @@ namespace ComponentPro.Net.Mail
 			}
 			
 			// Start processing.
-			return CoreTaskManager.StartTask(
-				this, callback, userState, UploadMessageCore, 21,
+			return AsyncHelper.RunAsync(
+				this, callback, userState, InvokeAsyncMethod, 21,
 				new object[] { folder, message, flags, keywords });
 		}
 
@@ -228,8 +228,8 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentException("Argument cannot be empty.", "folder");
 			}
 
-			return CoreTaskManager.StartTask(
-				this, callback, userState, UploadMessageCore, 22,
+			return AsyncHelper.RunAsync(
+				this, callback, userState, InvokeAsyncMethod, 22,
 				new object[] { folder, from, to, subject, body, flags, keywords });
 		}
 
@@ -305,8 +305,8 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("input");
 			}
 
-			return CoreTaskManager.StartTask(
-				this, callback, userState, UploadMessageCore, 23,
+			return AsyncHelper.RunAsync(
+				this, callback, userState, InvokeAsyncMethod, 23,
 				new object[] { folder, input, flags, keywords });
 		}
 
@@ -377,8 +377,8 @@ namespace ComponentPro.Net.Mail
 				throw new ArgumentNullException("path");
 			}
 
-			return CoreTaskManager.StartTask(
-				this, callback, userState, UploadMessageCore, 24,
+			return AsyncHelper.RunAsync(
+				this, callback, userState, InvokeAsyncMethod, 24,
 				new object[] { folder, path, flags, keywords });
 		}
 
@@ -593,7 +593,7 @@ namespace ComponentPro.Net.Mail
 				// expected as its first parameter. A missing parameter throws
 				// IndexOutOfRangeException, and non-numeric text throws FormatException from
 				// Convert.ToInt32 on each read.
-				ImapResponseLine[] lines = _response.Lines;
+				ImapResponseLine[] lines = _response.GetLines();
 				int number = Convert.ToInt32(lines[_line].Parameters[0]);
 				return number;
 			}
@@ -654,10 +654,10 @@ namespace ComponentPro.Net.Mail
 			for (int i = 0; i < sourceUids.Length; i++)
 			{
 				// Each unique id combines the folder's UIDVALIDITY with the UID through
-				// ImapMessageSet.ToUniqueId, so an id from the source folder and one from the
+				// ImapMessageSet.MakeUniqueId, so an id from the source folder and one from the
 				// target folder stay distinct even when the raw UIDs are equal.
-				var sourceUniqueId = ImapMessageSet.ToUniqueId(sourceUidValidity, sourceUids[i]);
-				var targetUniqueId = ImapMessageSet.ToUniqueId(destUidValidity, destUids[i]);
+				var sourceUniqueId = ImapMessageSet.MakeUniqueId(sourceUidValidity, sourceUids[i]);
+				var targetUniqueId = ImapMessageSet.MakeUniqueId(destUidValidity, destUids[i]);
 
 				// The indexer assignment overwrites rather than throws on a repeated key, so
 				// duplicate UIDs never abort construction.

@@ -12,7 +12,7 @@ namespace ComponentPro.Net.Mail {
 	using ComponentPro.Net;
 	using ComponentPro.Diagnostics;
 
-	public partial class Imap : Component, c_SU {
+	public partial class Imap : Component, IAsyncOperationOwner {
 		#region Constant field(s)
 		internal const string ComponentName = "Imap";
 		private const string AtomSpecials = "(){%*\"\\]";
@@ -81,7 +81,7 @@ namespace ComponentPro.Net.Mail {
 		Encoding encoding;
 		ImapConfig config;
 		c_RA connectionSettings;
-		c_FV connection;
+		ImapChannel connection;
 		MailClientState state;
 		MailClientTransferState transferState;
 
@@ -107,22 +107,22 @@ namespace ComponentPro.Net.Mail {
 		bool idleActive = false;
 		#region Debugging
 		internal void WriteTrace(TraceEventType eventType, c_TF category, string message) {
-			XTrace.WriteLine(this, eventType, category.ToString(), message);
+			XTrace.Default.WriteLine(this, eventType, category.ToString(), message);
 		}
 		internal void WriteTrace(TraceEventType eventType, c_TF category, string message, byte[] data, int offset, int count) {
-			XTrace.WriteLine(this, eventType, category.ToString(), message, data, offset, count);
+			XTrace.Default.WriteLine(this, eventType, category.ToString(), message, data, offset, count);
 		}
 		internal void WriteTrace(TraceEventType eventType, c_TF category, string format, params object[] args) {
-			XTrace.WriteLine(this, eventType, category.ToString(), format, args);
+			XTrace.Default.WriteLine(this, eventType, category.ToString(), format, args);
 		}
 		#endregion
 		void BeginOperation() {
 
-			lock (c_ZAB)
+			lock (_lockObject)
 			{
 				if (operationPending) // another operation is being performed. - throw exception
 				{
-					WriteTrace(TraceEventType.Warning, c_TF.f, "Another operation is pending.");
+					WriteTrace(TraceEventType.Warning, c_TF.A, "Another operation is pending.");
 					throw new ImapException("Another operation is pending.", MailClientExceptionStatus.NotFinished);
 				}
 
@@ -132,15 +132,15 @@ namespace ComponentPro.Net.Mail {
 			}
 		}
 		void EndOperation() {
-			c_GLG();
+			RaiseQueuedUpdates();
 
-			lock (c_ZAB)
+			lock (_lockObject)
 			{
 				// The check is skipped when the client is Disconnected, because CloseConnection
 				// and ResetState may already have cleared operationPending during the operation.
 				if (!operationPending && state != MailClientState.Disconnected)
 				{
-					WriteTrace(TraceEventType.Warning, c_TF.f, "Pop3 object is not locked.");
+					WriteTrace(TraceEventType.Warning, c_TF.A, "Pop3 object is not locked.");
 					throw new System.InvalidOperationException("Pop3 object is not locked.");
 				}
 				operationPending = false;
@@ -152,9 +152,9 @@ namespace ComponentPro.Net.Mail {
 			if (transferState == newState)
 				return;
 
-			lock (c_ZAB)
+			lock (_lockObject)
 				transferState = newState;
-			c_KLG(message, stream, 0, 0, total);
+			RaiseProgress(message, stream, 0, 0, total);
 		}
 
 		void SetState(MailClientState newState) {
@@ -170,12 +170,12 @@ namespace ComponentPro.Net.Mail {
 				case MailClientState.Disconnected:
 					if (newState == MailClientState.Connecting) {
 						state = newState;
-						c_MLG(oldState, newState);
+						ReportStateChange(oldState, newState);
 						break;
 					}
 					if (newState == MailClientState.Disposed) {
 						state = newState;
-						c_MLG(oldState, newState);
+						ReportStateChange(oldState, newState);
 						break;
 					}
 					throw new System.InvalidOperationException("Not connected to the server.");
@@ -185,7 +185,7 @@ namespace ComponentPro.Net.Mail {
 					if (newState == MailClientState.Connecting)
 						throw new System.InvalidOperationException("Already connected to the server.");
 					state = newState;
-					c_MLG(oldState, newState);
+					ReportStateChange(oldState, newState);
 					break;
 			}
 		}
@@ -209,7 +209,7 @@ namespace ComponentPro.Net.Mail {
 		/// <param name="disposing"><b>true</b> to release both managed and unmanaged resources; <b>false</b> to release only unmanaged resources.</param>
 		protected override void Dispose(bool disposing) {
 			MailClientState oldState;
-			lock (c_ZAB)
+			lock (_lockObject)
 			{
 				// Dispose may be called more than once; the state change event is raised only on
 				// the first call.
@@ -218,7 +218,7 @@ namespace ComponentPro.Net.Mail {
 					oldState = state;
 					state = MailClientState.Disposed;
 					if (disposing) {
-						c_MLG(oldState, MailClientState.Disposed);
+						ReportStateChange(oldState, MailClientState.Disposed);
 					}
 				}
 			}
@@ -233,9 +233,9 @@ namespace ComponentPro.Net.Mail {
 		#endregion
 
 		void CloseConnection() {
-			c_FV current = connection;
+			ImapChannel current = connection;
 			if (current != null)
-				current.c_KPC();
+				current.Close();
 			connected = false;
 
 			SetTransferState(null, null, MailClientTransferState.None, 0);
@@ -248,7 +248,7 @@ namespace ComponentPro.Net.Mail {
 		}
 
 		void ResetState() {
-			lock (c_ZAB)
+			lock (_lockObject)
 			{
 				connection = null;
 				asyncOperation = null;
@@ -286,14 +286,14 @@ namespace ComponentPro.Net.Mail {
 		internal void CheckTimeout() {
 			int elapsed;
 
-			lock (c_ZAB)
+			lock (_lockObject)
 			{
 				// TickCount wraps around, but the int subtraction still gives the right elapsed
 				// time across the wrap, as long as it is under about 24.8 days.
 				elapsed = Environment.TickCount - lastActivityTime;
-				if (c_KTB > 0 && elapsed > c_KTB)
+				if (_timeoutMillisec > 0 && elapsed > _timeoutMillisec)
 					throw new ImapException("Timeout exceeded.", MailClientExceptionStatus.Timeout);
-				if (aborted && c_AUE > 0 && elapsed > c_AUE)
+				if (aborted && _abortTimeout > 0 && elapsed > _abortTimeout)
 					if (abortTimeoutStarted)
 						throw new ImapException("Abort timeout exceeded.", MailClientExceptionStatus.Timeout);
 					else
@@ -308,7 +308,7 @@ namespace ComponentPro.Net.Mail {
 		}
 
 		void HandleException(Exception exception) {
-			WriteTrace(TraceEventType.Warning, c_TF.f, exception.ToString());
+			WriteTrace(TraceEventType.Warning, c_TF.A, exception.ToString());
 			// If an operation fails because the object was disposed mid-call, the error is
 			// rethrown as an OperationFailure. Otherwise the original exception is rethrown by the
 			// caller.
@@ -323,7 +323,7 @@ namespace ComponentPro.Net.Mail {
 		void ProcessResponse(string command, ImapResponse response, bool throwOnError) {
 			if (response == null)
 				throw new ArgumentNullException("response");
-			ImapResponseLine[] lines = response.c_XLG();
+			ImapResponseLine[] lines = response.GetResponseLines();
 			for (int i = 0; i < lines.Length; i++)
 			{
 				ImapResponseLine line = lines[i];
@@ -354,22 +354,22 @@ namespace ComponentPro.Net.Mail {
 					case "FLAGS":
 					case "PERMANENTFLAGS":
 						if (currentFolder == null) continue;
-						line.c_ZLG(flagsContext);
+						line.FixGimapParameters(flagsContext);
 						string parameters = line.Parameters;
-						c_GV list = c_GV.c_AMB(parameters, response, encoding);
-						if (list.c_YJB != 1) continue;
-						list = list.c_TMG(0) as c_GV;
+						ImapList list = ImapList.Parse(parameters, response, encoding);
+						if (list.Count != 1) continue;
+						list = list.GetItem(0) as ImapList;
 						if (list == null) continue;
 						// The Recent flag is session-only and cannot be set by a client, so it is
 						// removed from FLAGS and PERMANENTFLAGS.
-						ImapMessageFlags flags = c_JV.c_ANG(list) & ~ImapMessageFlags.Recent;
-						currentFolder.c_YMG(code, flags);
+						ImapMessageFlags flags = ImapUtil.ParseFlags(list) & ~ImapMessageFlags.Recent;
+						currentFolder.SetFolderSupportedFlags(code, flags);
 						continue;
 					case "EXISTS":
-						pendingUpdates.Enqueue(new ImapUpdateEventArgs(asyncOperation, ImapUpdateEvent.Total, response, i, command == "SELECT" || command == "EXAMINE"));
+						pendingUpdates.Enqueue(new ImapUpdateEventArgs(asyncOperation, ImapUpdateEvent.MessageCount, response, i, command == "SELECT" || command == "EXAMINE"));
 						break;
 					case "RECENT":
-						pendingUpdates.Enqueue(new ImapUpdateEventArgs(asyncOperation, ImapUpdateEvent.New, response, i, command == "SELECT" || command == "EXAMINE"));
+						pendingUpdates.Enqueue(new ImapUpdateEventArgs(asyncOperation, ImapUpdateEvent.RecentMessages, response, i, command == "SELECT" || command == "EXAMINE"));
 						break;
 					case "UNSEEN":
 					case "UIDVALIDITY":
@@ -394,7 +394,7 @@ namespace ComponentPro.Net.Mail {
 					case "OK":
 						// An OK line is queued as Success only if it is not the last line, or if
 						// the response was read with the C or D kind.
-						if (i < lines.Length - 1 || response.c_GCC == c_EV.C || response.c_GCC == c_EV.D)
+						if (i < lines.Length - 1 || response.Command == ImapResponseKind.Untagged || response.Command == ImapResponseKind.TaggedOrContinuation)
 							pendingUpdates.Enqueue(new ImapUpdateEventArgs(asyncOperation, ImapUpdateEvent.Success, response, i, false));
 						continue;
 					default:
@@ -404,18 +404,18 @@ namespace ComponentPro.Net.Mail {
 				// and each one updates the selected folder.
 				if (currentFolder == null) continue;
 				string folderParameters = line.Parameters;
-				currentFolder.c_XMG(code, folderParameters, command);
+				currentFolder.SetValue(code, folderParameters, command);
 			}
 			switch (response.Code)
 			{
 				case ImapResponseCode.Ok:
 					// A final OK is valid only in a response that was read to its tagged
 					// completion (kind A).
-					if (response.c_GCC != c_EV.A)
+					if (response.Command != ImapResponseKind.Tagged)
 						throw new ImapException("Server response ended prematurely.", MailClientExceptionStatus.InvalidResponse);
 					return;
 				case ImapResponseCode.ContinuationRequest:
-					if (response.c_GCC != c_EV.B)
+					if (response.Command != ImapResponseKind.Continuation)
 						throw new ImapException("Unexpected continuation request received from the server.", MailClientExceptionStatus.InvalidResponse);
 					return;
 				case ImapResponseCode.No:
@@ -426,7 +426,7 @@ namespace ComponentPro.Net.Mail {
 				case ImapResponseCode.Unsolicited:
 					return;
 				default:
-					throw new ImapException(string.Format(	CultureInfo.InvariantCulture, "IMAP response code '{0}' is unknown.", response.c_ENG), 
+					throw new ImapException(string.Format(	CultureInfo.InvariantCulture, "IMAP response code '{0}' is unknown.", response.StatusText), 
 															MailClientExceptionStatus.ProtocolError);
 			}
 		}
@@ -436,7 +436,7 @@ namespace ComponentPro.Net.Mail {
 			try
 			{
 				CheckLoggedIn();
-				return SendCommand(command, args);
+				return SendCommandResponse(command, args);
 			}
 			catch (Exception exception)
 			{
@@ -449,16 +449,16 @@ namespace ComponentPro.Net.Mail {
 			}
 		}
 
-		ImapResponse SendCommand(string command, params object[] args) {
+		ImapResponse SendCommandResponse(string command, params object[] args) {
 			string tag = WriteCommand(null, command, args);
-			ImapResponse response = ReadResponse(command, c_EV.A, tag, false);
+			ImapResponse response = ReadResponse(command, ImapResponseKind.Tagged, tag, false);
 			ProcessResponse(command, response);
 			return response;
 		}
 
-		ImapResponse SendCommand(bool throwOnError, string command, params object[] args) {
+		ImapResponse SendCommandResponse(bool throwOnError, string command, params object[] args) {
 			string tag = WriteCommand(null, command, args);
-			ImapResponse response = ReadResponse(command, c_EV.A, tag, false);
+			ImapResponse response = ReadResponse(command, ImapResponseKind.Tagged, tag, false);
 			ProcessResponse(command, response, throwOnError);
 			return response;
 		}
@@ -484,7 +484,7 @@ namespace ComponentPro.Net.Mail {
 			}
 			// Drains any untagged data the server sent while idle, such as EXISTS or EXPUNGE, so
 			// it is queued as updates and not mistaken for the reply to this command.
-			ImapResponse response = ReadResponse(command, c_EV.C, null, false);
+			ImapResponse response = ReadResponse(command, ImapResponseKind.Untagged, null, false);
 			if (response != null)
 				ProcessResponse(null, response);
 			StringBuilder line = new StringBuilder();
@@ -498,19 +498,19 @@ namespace ComponentPro.Net.Mail {
 				else
 					skipSpace = false;
 				object arg = args[i];
-				// The two c_DV markers bracket a parenthesized list: the opening one suppresses
+				// The two ImapListMarker markers bracket a parenthesized list: the opening one suppresses
 				// the space before the next argument, and the closing one removes the trailing
 				// space before adding ')'. For the args (marker, "A", "B", marker) the line ends
 				// in "(A B)".
-				if (arg is c_DV)
+				if (arg is ImapListMarker)
 				{
-					if (arg == c_DV.c_ONG)
+					if (arg == ImapListMarker.Open)
 					{
 						line.Append('(');
 						skipSpace = true;
 						continue;
 					}
-					else if (arg == c_DV.c_PNG)
+					else if (arg == ImapListMarker.Close)
 					{
 						line.Length--;
 						line.Append(')');
@@ -524,7 +524,7 @@ namespace ComponentPro.Net.Mail {
 				{
 					string quoted = null;
 					// Strings longer than 1024 characters are always sent as literals; shorter
-					// ones are quoted, unless c_JV.c_HZE returns null for them, in which case they
+					// ones are quoted, unless ImapUtil.QuoteString returns null for them, in which case they
 					// also go as a literal.
 					if (text.Length > 1024)
 					{
@@ -533,7 +533,7 @@ namespace ComponentPro.Net.Mail {
 					}
 					else
 					{
-						quoted = c_JV.c_HZE(text);
+						quoted = ImapUtil.QuoteString(text);
 						if (quoted == null)
 						{
 							literal = new MemoryStream(encoding.GetBytes(text), false);
@@ -578,16 +578,16 @@ namespace ComponentPro.Net.Mail {
 						throw new ImapException("Stream is too long.", MailClientExceptionStatus.OperationFailure);
 					line.Append('{');
 					line.Append(length);
-					// Without LITERAL+ (it must be in both serverFeatures and c_TNG), the line
+					// Without LITERAL+ (it must be in both serverFeatures and _enabledFeatures), the line
 					// ending in "{n}" is flushed and a '+' continuation must arrive before the
 					// literal bytes. With it, "{n+}" lets the bytes follow at once without
 					// waiting.
-					if ((serverFeatures & c_TNG & ImapFeatures.LITERALPLUS) == 0) {
+					if ((serverFeatures & _enabledFeatures & ImapFeatures.LiteralPlus) == 0) {
 						line.Append('}');
 						WriteLine(line.ToString(), null);
 						line.Length = 0;
 
-						response = ReadResponse(command, c_EV.B, tag, false);
+						response = ReadResponse(command, ImapResponseKind.Continuation, tag, false);
 						ProcessResponse(null, response);
 						// ReadResponse leaves the state at Sending after a continuation; this is
 						// set again explicitly before the literal is written.
@@ -624,10 +624,10 @@ namespace ComponentPro.Net.Mail {
 					int read = stream.Read(buffer, 0, Math.Min(4096, length - written));
 					if (read == 0)
 						throw new System.InvalidOperationException("Not enough data in a stream.");
-					connection.c_XNG(buffer, 0, read);
+					connection.Write(buffer, 0, read);
 					written += read;
 					if (reportProgress)
-						c_KLG(message, stream, written, read, length);
+						RaiseProgress(message, stream, written, read, length);
 				}
 			}
 			finally
@@ -635,15 +635,15 @@ namespace ComponentPro.Net.Mail {
 				if (reportProgress)
 					SetTransferState(message, stream, MailClientTransferState.None, 0);
 			}
-			c_LSE(length);
+			ReportCommand(length);
 		}
 
-		ImapResponse ReadResponse(string command, c_EV kind, string tag, bool keepState) {
-			if (kind == c_EV.C)
+		ImapResponse ReadResponse(string command, ImapResponseKind kind, string tag, bool keepState) {
+			if (kind == ImapResponseKind.Untagged)
 			{
 				// The C kind is a non-blocking poll: it returns null when no byte is waiting, and
 				// otherwise reads only the untagged lines that are available.
-				if (!connection.c_ODB(1))
+				if (!connection.Poll(1))
 					return null;
 				SetState(MailClientState.Reading);
 			}
@@ -687,8 +687,8 @@ namespace ComponentPro.Net.Mail {
 				{
 					// The D kind means either ending is accepted; it is resolved here to A (tagged
 					// completion) or below to B (continuation).
-					if (kind == c_EV.D)
-						kind = c_EV.A;
+					if (kind == ImapResponseKind.TaggedOrContinuation)
+						kind = ImapResponseKind.Tagged;
 					SetState(MailClientState.Ready);
 					if (responseLine.Length <= tag.Length || responseLine[tag.Length] != ' ')
 						throw new ImapException("Invalid response.", MailClientExceptionStatus.InvalidResponse);
@@ -697,8 +697,8 @@ namespace ComponentPro.Net.Mail {
 				}
 				if (responseLine.StartsWith("+ ") || responseLine == "+")
 				{
-					if (kind == c_EV.D)
-						kind = c_EV.B;
+					if (kind == ImapResponseKind.TaggedOrContinuation)
+						kind = ImapResponseKind.Continuation;
 					if (!keepState)
 						SetState(MailClientState.Sending);
 					return new ImapResponse(lines, responseLine, kind, literals);
@@ -712,7 +712,7 @@ namespace ComponentPro.Net.Mail {
 					OnListProcessing(this, new ImapListProcessingEventArgs(asyncOperation, command, responseLine, listType, ++count));
 				// In the A and B kinds, the loop keeps reading until a tagged or '+' line arrives.
 				// In C, it stops as soon as no more input is buffered.
-				if (kind != c_EV.C || connection.c_ODB(1))
+				if (kind != ImapResponseKind.Untagged || connection.Poll(1))
 					continue;
 				break;
 			}
@@ -782,11 +782,11 @@ namespace ComponentPro.Net.Mail {
 						while (received < length)
 						{
 							UpdateActivity();
-							int read = connection.c_KVB(chunk, 0, Math.Min(chunk.Length, length - received));
+							int read = connection.Read(chunk, 0, Math.Min(chunk.Length, length - received));
 							content.Write(chunk, 0, read);
 							received += read;
 							if (reportProgress)
-								c_KLG(null, null, received, read, length);
+								RaiseProgress(null, null, received, read, length);
 						}
 						data = content.ToArray();
 					}
@@ -795,7 +795,7 @@ namespace ComponentPro.Net.Mail {
 						if (reportProgress)
 							SetTransferState(null, null, MailClientTransferState.None, 0);
 					}
-					c_NSE(length);
+					ReportResponse(length);
 				}
 				else
 					data = new byte[0];
@@ -820,14 +820,14 @@ namespace ComponentPro.Net.Mail {
 				SetState(MailClientState.Sending);
 				UpdateActivity();
 				byte[] data = encoding.GetBytes(commandLine + "\r\n");
-				connection.c_XNG(data, 0, data.Length);
+				connection.Write(data, 0, data.Length);
 				if (logText != null)
 				{
 					if (logText.Length > 0)
-						c_LSE(logText);
+						ReportCommand(logText);
 				}
 				else
-					c_LSE(commandLine);
+					ReportCommand(commandLine);
 				SetState(MailClientState.Reading);
 			}
 			catch (ImapException exception)
@@ -851,8 +851,8 @@ namespace ComponentPro.Net.Mail {
 				SetState(MailClientState.Reading);
 				UpdateActivity();
 				int length;
-				string line = connection.c_HOG(out length);
-				c_NSE(line);
+				string line = connection.ReadLine(out length);
+				ReportResponse(line);
 				return line;
 			}
 			catch (ImapException exception)
@@ -888,7 +888,7 @@ namespace ComponentPro.Net.Mail {
 				else
 					port = DefaultImplicitSslPort;
 			}
-			if ( !c_MH.c_W3C(host))
+			if ( !c_QG.c_W3C(host))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			if (port < 1 || port > 65535)
 				throw new ArgumentOutOfRangeException("serverPort", port, "Port is out of range of valid values.");

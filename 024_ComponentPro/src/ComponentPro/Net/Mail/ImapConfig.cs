@@ -100,5 +100,8 @@ namespace ComponentPro.Net.Mail
         private bool m_acceptInvalidMime;
 
         private bool m_setBodyPeek;
+
+        /// <summary>Gets or sets whether the inbox is named "Inbox" whatever case the server writes it in.</summary>
+        public bool NormalizeInboxName { get; set; }
     };
 }

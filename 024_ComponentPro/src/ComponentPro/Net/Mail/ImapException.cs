@@ -58,7 +58,7 @@ namespace ComponentPro.Net.Mail {
 		}
 
 		public ImapException(ImapResponse response)
-			: base(response == null ? "" : response.Description.Trim(' ', '.') + " (" + response.c_ENG + ").") {
+			: base(response == null ? "" : response.Description.Trim(' ', '.') + " (" + response.StatusText + ").") {
 			if (response == null)
 				throw new ArgumentNullException("response");
 			// Sets ProtocolCode and ProtocolMessage from the response, then marks the error as a
@@ -74,7 +74,7 @@ namespace ComponentPro.Net.Mail {
 		}
 
 		internal ImapException(System.Net.Sockets.SocketException socketException, MailClientExceptionStatus status)
-			: this(c_QG.c_CBC(socketException), socketException, status) {
+			: this(socketException.Message, socketException, status) {
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ComponentPro.Net.Mail {
 					break;
 				case MailClientExceptionStatus.InvalidResponse:
 				case MailClientExceptionStatus.ParsingError:
-					status = NetworkExceptionStatus.ParsingError;
+					status = NetworkExceptionStatus.InvalidResponse;
 					break;
 				case MailClientExceptionStatus.Timeout:
 					status = NetworkExceptionStatus.Timeout;
@@ -113,7 +113,7 @@ namespace ComponentPro.Net.Mail {
 				case MailClientExceptionStatus.NotFinished:
 				case MailClientExceptionStatus.LoginRequired:
 				case MailClientExceptionStatus.OperationFailure:
-					status = NetworkExceptionStatus.OperationFailure;
+					status = NetworkExceptionStatus.OperationFailed;
 					break;
 				default:
 					status = NetworkExceptionStatus.UnknownError;

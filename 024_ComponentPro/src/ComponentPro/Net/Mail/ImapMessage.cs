@@ -1,5 +1,6 @@
 using global::System;
 using global::System.IO;
+using ComponentPro.Net.Mail.Headers;
 using global::System.Collections;
 using global::System.Globalization;
 using global::System.Net;
@@ -40,7 +41,7 @@ namespace ComponentPro.Net.Mail
         /// <summary>
         /// Cached headers.
         /// </summary>
-        private MimeHeaders headers;
+        private MimeMessage headers;
 
         /// <summary>
         /// Set of fields fetched from the server.
@@ -164,19 +165,19 @@ namespace ComponentPro.Net.Mail
         {
             this.inboxIndex = inboxIndex;
             this.flags = ImapMessageFlags.None;
-            this.headers = new MimeHeaders();
+            this.headers = new MimeMessage();
             this.validFields = validFields;
         }
 
         /// <summary>
         /// Stores one data item from a FETCH response. item is the item name as received. value can
-        /// be a byte[] literal, a FetchResult list, a string or a Stream, depending on the item.
+        /// be a byte[] literal, a ImapList list, a string or a Stream, depending on the item.
         /// When parseHeaders is true, a full body literal is not kept, and header literals are
         /// decoded into headers.
         /// </summary>
         internal void SetField(string item, object value, bool parseHeaders)
         {
-            FetchResult FR = value as FetchResult;
+            ImapList FR = value as ImapList;
             byte[] data = value as byte[];
             String messageId;
             Stream stream;
@@ -193,21 +194,21 @@ namespace ComponentPro.Net.Mail
                     break;
                 case "RFC822.SIZE":
                     // A size that cannot be parsed becomes 0.
-                    this.size = Util.ToInt64(FetchResult.GetText(value, EncodingHelper.Default), 0L);
+                    this.size = ImapUtil.GetLongValue(ImapList.ToText(value, ImapUtil.DefaultEncoding), 0L);
                     break;
                 case "UID":
                     this.uniqueId = value as String;
                     break;
                 case "INTERNALDATE":
-                    messageId = FetchResult.GetText(value, EncodingHelper.Default);
+                    messageId = ImapList.ToText(value, ImapUtil.DefaultEncoding);
                     if (messageId != null)
                         this.receivedDate = new Header("Date", messageId).Value as MailDateTime;
                     break;
                 case "FLAGS":
                     if (FR == null)
                         break;
-                    this.flags = Util.ParseFlags(FR);
-                    keywords = Util.ParseKeywords(FR);
+                    this.flags = ImapUtil.ParseFlags(FR);
+                    keywords = ImapUtil.ParseKeywords(FR);
                     // The Keywords flag reflects whether any non-system keywords were parsed, so
                     // it is set or cleared on every FLAGS update.
                     if (keywords != null)
@@ -252,14 +253,14 @@ namespace ComponentPro.Net.Mail
         private void ParseBodySection(string item, Stream input)
         {
             string s;
-            MimeHeaders tempHeaders;
+            MimeMessage tempHeaders;
 
             try
             {
-                tempHeaders = new MimeHeaders();
-                tempHeaders.DecodingMode = HeaderDecodingMode.Lenient;
-                tempHeaders.Decode(input);
-                s = tempHeaders.Content;
+                tempHeaders = new MimeMessage();
+                tempHeaders.Options = MimeOptions.IgnoreUnparsableHeaders | MimeOptions.IgnoreInvalidMime;
+                tempHeaders.Load(input);
+                s = tempHeaders.GetText();
             }
             catch (MimeException mexc)
             {
@@ -291,21 +292,22 @@ namespace ComponentPro.Net.Mail
         private void ParseHeaders(byte[] data)
         {
             MemoryStream ms;
-            MimeHeaders tempMime;
+            MimeMessage tempMime;
 
             try
             {
                 ms = new MemoryStream(data, false);
-                tempMime = new MimeHeaders();
-                tempMime.DecodingMode = HeaderDecodingMode.Lenient;
-                tempMime.Decode(ms);
+                tempMime = new MimeMessage();
+                tempMime.Options = MimeOptions.IgnoreUnparsableHeaders | MimeOptions.IgnoreInvalidMime;
+                tempMime.Options |= MimeOptions.HeadersOnly;
+                tempMime.Load(ms);
                 this.headers = tempMime;
             }
             catch (MimeException mexc)
             {
                 this.validFields &= ImapEnvelopeParts.Fast;
                 this.headersParsingError = mexc;
-                this.headers = new MimeHeaders();
+                this.headers = new MimeMessage();
                 this.headers.Subject = "Unparsable headers.";
             }
         }
@@ -314,9 +316,9 @@ namespace ComponentPro.Net.Mail
         /// Builds headers from an ENVELOPE list. The items are in fixed order: date, subject, from,
         /// sender, reply-to, to, cc, bcc, in-reply-to and message-id.
         /// </summary>
-        private void ParseEnvelope(FetchResult envelope)
+        private void ParseEnvelope(ImapList envelope)
         {
-            MimeHeaders mh;
+            MimeMessage mh;
             String str;
             MailAddressCollection col;
 
@@ -326,48 +328,48 @@ namespace ComponentPro.Net.Mail
                 if (envelope.Count < 10)
                     throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
 
-                mh = new MimeHeaders();
+                mh = new MimeMessage();
 
                 // Date
                 str = envelope.GetString(0);
                 if (str != null)
-                    mh.headers.Add("Date", str);
+                    mh.Headers.Add(new Header("Date", str));
 
                 // Subject
                 str = envelope.GetString(1, true);
                 if (str != null)
-                    mh.headers.Add("Subject", str);
+                    mh.Headers.Add(new Header("Subject", str));
 
                 // From
-                mh.headers.Add(new Header("From", ParseAddressList(envelope.GetItem(2))));
+                mh.Headers.Add(new Header("From", ParseAddressList(envelope.GetItem(2))));
 
                 // Sender
                 col = ParseAddressList(envelope.GetItem(3));
                 // Only the first sender address is used, because Sender holds a single address.
                 if (col.Count > 0)
-                    mh.headers.Add(new Header("Sender", col[0]));
+                    mh.Headers.Add(new Header("Sender", col[0]));
 
                 // Reply-To
-                mh.headers.Add(new Header("Reply-To", ParseAddressList(envelope.GetItem(4))));
+                mh.Headers.Add(new Header("Reply-To", ParseAddressList(envelope.GetItem(4))));
 
                 // To
-                mh.headers.Add(new Header("To", ParseAddressList(envelope.GetItem(5))));
+                mh.Headers.Add(new Header("To", ParseAddressList(envelope.GetItem(5))));
 
                 // Cc
-                mh.headers.Add(new Header("Cc", ParseAddressList(envelope.GetItem(6))));
+                mh.Headers.Add(new Header("Cc", ParseAddressList(envelope.GetItem(6))));
 
                 // Bcc
-                mh.headers.Add(new Header("Bcc", ParseAddressList(envelope.GetItem(7))));
+                mh.Headers.Add(new Header("Bcc", ParseAddressList(envelope.GetItem(7))));
 
                 // In-Reply-To
                 str = envelope.GetString(8);
                 if (str != null)
-                    mh.headers.Add("In-Reply-To", str);
+                    mh.Headers.Add(new Header("In-Reply-To", str));
 
                 // Message-Id
                 str = envelope.GetString(9);
                 if (str != null)
-                    mh.headers.Add("Message-ID", str);
+                    mh.Headers.Add(new Header("Message-ID", str));
 
                 // headers is replaced only after every field has parsed, so a failure partway
                 // through never leaves a half-built set.
@@ -377,18 +379,16 @@ namespace ComponentPro.Net.Mail
             {
                 // When the envelope cannot be parsed, the address and subject fields are marked as
                 // not fetched, and a placeholder subject is set.
-                validFields &= ~(ImapEnvelopeParts.Subject | ImapEnvelopeParts.Sender |
-                                  ImapEnvelopeParts.To | ImapEnvelopeParts.CC | ImapEnvelopeParts.Bcc);
+                validFields &= ~(ImapEnvelopeParts.Envelope & ~ImapEnvelopeParts.Fast);
                 headersParsingError = imape;
-                headers = new MimeHeaders();
+                headers = new MimeMessage();
                 headers.Subject = "Unparsable envelope.";
             }
             catch (MimeException mexc)
             {
-                validFields &= ~(ImapEnvelopeParts.Subject | ImapEnvelopeParts.Sender |
-                                  ImapEnvelopeParts.To | ImapEnvelopeParts.CC | ImapEnvelopeParts.Bcc);
+                validFields &= ~(ImapEnvelopeParts.Envelope & ~ImapEnvelopeParts.Fast);
                 headersParsingError = mexc;
-                headers = new MimeHeaders();
+                headers = new MimeMessage();
                 headers.Subject = "Unparsable envelope.";
             }
         }
@@ -398,7 +398,7 @@ namespace ComponentPro.Net.Mail
         /// multipart/alternative or multipart/related. Structures that fail ParseBodyType return
         /// false.
         /// </summary>
-        private static bool IsBodyContainer(FetchResult structure)
+        private static bool IsBodyContainer(ImapList structure)
         {
             bool isMultipart;
             String type, subtype;
@@ -427,7 +427,7 @@ namespace ComponentPro.Net.Mail
         /// item is not a string is treated as multipart. Returns false when the list is too short
         /// or malformed, and every out value is then set so the caller can test the result alone.
         /// </summary>
-        private static bool ParseBodyType(FetchResult structure, out bool isMultipart,
+        private static bool ParseBodyType(ImapList structure, out bool isMultipart,
             out String type, out String subtype, out int count)
         {
             if (structure.Count < 2)
@@ -448,7 +448,7 @@ namespace ComponentPro.Net.Mail
                 count = 0;
                 for (int i = 0; i < structure.Count; i++)
                 {
-                    if (structure.GetItem(i) is FetchResult)
+                    if (structure.GetItem(i) is ImapList)
                     {
                         count = i + 1;
                         continue;
@@ -492,7 +492,7 @@ namespace ComponentPro.Net.Mail
         /// is passed down and changes as the walk moves from the main text into attachments or
         /// linked resources.
         /// </summary>
-        private void ParseBodyStructure(FetchResult structure, string section, ImapMessagePartKind kind)
+        private void ParseBodyStructure(ImapList structure, string section, ImapMessagePartKind kind)
         {
             bool isMultipart;
             String type, subtype;
@@ -508,7 +508,7 @@ namespace ComponentPro.Net.Mail
                 {
                     isSignedOrEncrypted = true;
 
-                    FetchResult subSymbol = structure.GetItem(0) as FetchResult;
+                    ImapList subSymbol = structure.GetItem(0) as ImapList;
                     if (subSymbol != null)
                         ParseBodyStructure(subSymbol, section + "1.", kind);
                 }
@@ -516,7 +516,7 @@ namespace ComponentPro.Net.Mail
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        FetchResult subSymbol = structure.GetItem(i) as FetchResult;
+                        ImapList subSymbol = structure.GetItem(i) as ImapList;
                         if (subSymbol != null)
                             ParseBodyStructure(subSymbol, section + (i + 1) + ".", kind);
                     }
@@ -525,7 +525,7 @@ namespace ComponentPro.Net.Mail
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        FetchResult subSymbol = structure.GetItem(i) as FetchResult;
+                        ImapList subSymbol = structure.GetItem(i) as ImapList;
                         if (subSymbol != null)
                         {
                             ParseBodyStructure(subSymbol, section + (i + 1) + ".", kind);
@@ -541,7 +541,7 @@ namespace ComponentPro.Net.Mail
                     // Any other multipart, related included, takes its first child as the main
                     // content with the incoming kind. The remaining children become linked
                     // resources under "related" and attachments otherwise.
-                    FetchResult subSymbol = structure.GetItem(0) as FetchResult;
+                    ImapList subSymbol = structure.GetItem(0) as ImapList;
                     if (subSymbol != null)
                         ParseBodyStructure(subSymbol, section + "1.", kind);
 
@@ -553,7 +553,7 @@ namespace ComponentPro.Net.Mail
                     // The loop starts at 1 because child 0 was already walked above.
                     for (int i = 1; i < count; i++)
                     {
-                        subSymbol = structure.GetItem(i) as FetchResult;
+                        subSymbol = structure.GetItem(i) as ImapList;
                         if (subSymbol != null)
                             ParseBodyStructure(subSymbol, section + (i + 1) + ".", kind);
                     }
@@ -602,9 +602,9 @@ namespace ComponentPro.Net.Mail
                 string name = structure.GetString(4);
                 string cte = structure.GetString(5); if (cte == null) cte = "7bit"; else cte = cte.ToLower(CultureInfo.InvariantCulture);
                 // A missing or unparsable size becomes 0.
-                uint size = Util.ToUInt32(structure.GetString(6), 0u);
+                uint size = ImapUtil.GetUintValue(structure.GetString(6), 0u);
 
-                FetchResult parameterList = structure.GetItem(2) as FetchResult;
+                ImapList parameterList = structure.GetItem(2) as ImapList;
                 string charset = null;
                 string filename = null;
 
@@ -658,13 +658,13 @@ namespace ComponentPro.Net.Mail
         private static MailAddressCollection ParseAddressList(object value)
         {
             MailAddressCollection addresses = new MailAddressCollection();
-            FetchResult list = value as FetchResult;
+            ImapList list = value as ImapList;
             if (list == null)
                 return addresses;
 
             for (int i = 0; i < list.Count; i++)
             {
-                FetchResult subList = list.GetItem(i) as FetchResult;
+                ImapList subList = list.GetItem(i) as ImapList;
                 if (subList != null && subList.Count >= 4)
                 {
                     string displayName = subList.GetString(0, true);
@@ -826,7 +826,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MailDateTime Date
         {
-            get { return this.headers.date; }
+            get { return this.headers.Date; }
         }
 
         /// <summary>
@@ -848,7 +848,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MailAddressCollection From
         {
-            get { return this.headers.from; }
+            get { return this.headers.From; }
         }
 
         /// <summary>
@@ -865,11 +865,11 @@ namespace ComponentPro.Net.Mail
             // only when both are absent.
             get
             {
-                MailAddress ma = this.headers.sender;
+                MailAddress ma = this.headers.Sender;
                 if (ma != null)
                     return ma;
-                if (this.headers.from.Count > 0)
-                    return this.headers.from[0];
+                if (this.headers.From.Count > 0)
+                    return this.headers.From[0];
                 return null;
             }
         }
@@ -882,7 +882,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MailAddressCollection ReplyTo
         {
-            get { return this.headers.replyTo; }
+            get { return this.headers.ReplyTo; }
         }
 
         /// <summary>
@@ -893,7 +893,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MailAddressCollection To
         {
-            get { return this.headers.to; }
+            get { return this.headers.To; }
         }
 
         /// <summary>
@@ -904,7 +904,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MailAddressCollection CC
         {
-            get { return this.headers.cc; }
+            get { return this.headers.Cc; }
         }
 
         /// <summary>
@@ -915,7 +915,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MailAddressCollection Bcc
         {
-            get { return this.headers.bcc; }
+            get { return this.headers.Bcc; }
         }
 
         /// <summary>
@@ -926,7 +926,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MessageIdentifier MessageIdentifier
         {
-            get { return this.headers.msgId; }
+            get { return this.headers.MessageId; }
         }
 
         /// <summary>
@@ -938,7 +938,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public MessageIdentifierCollection InReplyTo
         {
-            get { return this.headers.inReplyTo; }
+            get { return this.headers.InReplyTo; }
         }
 
         /// <summary>
@@ -960,7 +960,7 @@ namespace ComponentPro.Net.Mail
         /// </value>
         public HeaderCollection Headers
         {
-            get { return this.headers.headers; }
+            get { return this.headers.Headers; }
         }
 
         /// <summary>
@@ -1240,7 +1240,7 @@ namespace ComponentPro.Net.Mail
 
             int encoding;
             if (parts.Length == 2)
-                encoding = Util.ToInt32(parts[1], 0);
+                encoding = ImapUtil.GetIntValue(parts[1], 0);
             else
                 encoding = 4;
 
@@ -1316,7 +1316,7 @@ namespace ComponentPro.Net.Mail
             sw.Write("\r\n");
 
             MemoryStream ms = new MemoryStream();
-            byte[] bytes = EncodingHelper.Default.GetBytes(sw.ToString());
+            byte[] bytes = ImapUtil.DefaultEncoding.GetBytes(sw.ToString());
             ms.Write(bytes, 0, bytes.Length);
             ms.Write(content, 0, content.Length);
             ms.Position = 0;

@@ -81,10 +81,10 @@ namespace ComponentPro.Net.Mail
     public class ImapMessageSet
     {
         /// <summary>
-        /// The zero value of c_CV marks a set that has no type yet; the first Add or AddRange fixes
+        /// The zero value of ImapMessageSetType marks a set that has no type yet; the first Add or AddRange fixes
         /// the type.
         /// </summary>
-        private c_CV m_setType;
+        private ImapMessageSetType m_setType;
         private readonly ArrayList m_ranges = new ArrayList();
         private uint m_uidValidity;
 
@@ -158,13 +158,13 @@ namespace ComponentPro.Net.Mail
             return b;
         }
 
-        internal c_CV SetType
+        internal ImapMessageSetType SetType
         {
             get
             {
                 // An untyped set is reported as the type that sequence-number sets use.
                 if (m_setType == 0)
-                    return c_CV.B;
+                    return ImapMessageSetType.SequenceNumbers;
                 return m_setType;
             }
         }
@@ -176,7 +176,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public bool IsUniqueIdSet
         {
-            get { return m_setType == c_CV.C; }
+            get { return m_setType == ImapMessageSetType.UniqueIds; }
         }
 
         /// <summary>
@@ -193,10 +193,10 @@ namespace ComponentPro.Net.Mail
         {
             if (m_setType == 0)
             {
-                m_setType = c_CV.B;
+                m_setType = ImapMessageSetType.SequenceNumbers;
                 m_uidValidity = 0;
             }
-            else if (m_setType != c_CV.B)
+            else if (m_setType != ImapMessageSetType.SequenceNumbers)
                 throw new InvalidOperationException("Unique IDs and message inbox index cannot be combined in a single message set.");
             // Int32.MaxValue is rejected because a range reaching it would be written as the "*"
             // wildcard.
@@ -229,12 +229,12 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentException("Specified unique ID is invalid.","uniqueId");
             if (m_setType == 0)
             {
-                m_setType = c_CV.C;
+                m_setType = ImapMessageSetType.UniqueIds;
                 m_uidValidity = validity;
             }
             else
             {
-                if (m_setType != c_CV.C)
+                if (m_setType != ImapMessageSetType.UniqueIds)
                     throw new InvalidOperationException("Unique IDs and message inbox index cannot be combined in a single message set.");
                 // Every UID in one set must share the validity of the first one added, since a set
                 // addresses a single folder.
@@ -256,10 +256,10 @@ namespace ComponentPro.Net.Mail
         {
             if (m_setType == 0)
             {
-                m_setType = c_CV.B;
+                m_setType = ImapMessageSetType.SequenceNumbers;
                 m_uidValidity = 0;
             }
-            else if (m_setType != c_CV.B)
+            else if (m_setType != ImapMessageSetType.SequenceNumbers)
                 throw new InvalidOperationException("Unique IDs and message inbox index cannot be combined in a single message set.");
             if (from <= 0 || from == int.MaxValue)
                 throw new ArgumentOutOfRangeException("from", from, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
@@ -296,12 +296,12 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentException("Specified message unique ID is not valid in the current folder.", "last");
             if (m_setType == 0)
             {
-                m_setType = c_CV.C;
+                m_setType = ImapMessageSetType.UniqueIds;
                 m_uidValidity = firstValidity;
             }
             else
             {
-                if (m_setType != c_CV.C)
+                if (m_setType != ImapMessageSetType.UniqueIds)
                     throw new InvalidOperationException("Unique IDs and message inbox index cannot be combined in a single message set.");
                 if (firstValidity != m_uidValidity)
                     throw new ArgumentException("Specified message unique ID is not valid in the current folder.","last");
@@ -320,7 +320,7 @@ namespace ComponentPro.Net.Mail
         {
             if(sequenceNumbers == null)
                 throw new ArgumentNullException("sequenceNumbers");
-            m_setType = c_CV.B;
+            m_setType = ImapMessageSetType.SequenceNumbers;
             for (int i = 0; i < sequenceNumbers.Length; i++)
             { 
                 // All values are checked before any range is added, so an invalid element leaves
@@ -444,7 +444,7 @@ namespace ComponentPro.Net.Mail
         {
             if(uniqueIds == null)
                 throw new ArgumentNullException("uniqueIds");
-            m_setType = c_CV.C;
+            m_setType = ImapMessageSetType.UniqueIds;
             uint[] ids = new uint[uniqueIds.Length];
             for (int i = 0; i < uniqueIds.Length; i++)
             {
@@ -467,7 +467,7 @@ namespace ComponentPro.Net.Mail
             Normalize();
         }
 
-        internal ImapMessageSet(c_CV setType, uint uidValidity)
+        internal ImapMessageSet(ImapMessageSetType setType, uint uidValidity)
         {
             m_setType = setType;
             m_uidValidity = uidValidity;
@@ -536,7 +536,7 @@ namespace ComponentPro.Net.Mail
             uint id;
             if (!TryParseUniqueId(uniqueId, out validity, out id))
                 throw new ArgumentException("Specified unique ID is invalid.", "uniqueId");
-            ImapMessageSet set = new ImapMessageSet(c_CV.C, validity);
+            ImapMessageSet set = new ImapMessageSet(ImapMessageSetType.UniqueIds, validity);
             set.AddId(id);
             return set;
         }
@@ -545,7 +545,7 @@ namespace ComponentPro.Net.Mail
         {
             if(messageInboxIndex <= 0 || messageInboxIndex == int.MaxValue)
                 throw new ArgumentOutOfRangeException("messageInboxIndex", messageInboxIndex, string.Format("Argument is out of range of valid values. It must be in a range from {0} to {1}.", 1, int.MaxValue));
-            ImapMessageSet set = new ImapMessageSet(c_CV.B, 0);
+            ImapMessageSet set = new ImapMessageSet(ImapMessageSetType.SequenceNumbers, 0);
             set.AddId((uint)messageInboxIndex);
             return set;
         }

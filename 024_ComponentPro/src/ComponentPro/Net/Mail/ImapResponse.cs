@@ -64,7 +64,7 @@ namespace ComponentPro.Net.Mail
 			return this.lines;
 		}
 
-		internal c_EV Command
+		internal ImapResponseKind Command
 		{
 			get
 			{
@@ -81,7 +81,7 @@ namespace ComponentPro.Net.Mail
 			return this.literals[index];
 		}
 		
-		internal ImapResponse(ArrayList responseLines, string response, c_EV command, ArrayList literals)
+		internal ImapResponse(ArrayList responseLines, string response, ImapResponseKind command, ArrayList literals)
 		{
 			rawResponse = response;
 			if (response == null) {
@@ -263,7 +263,7 @@ namespace ComponentPro.Net.Mail
 		readonly string statusText;
 		readonly ImapResponseCode code;
 		readonly ImapResponseLine[] lines;
-		readonly c_EV command;
+		readonly ImapResponseKind command;
 		readonly byte[][] literals;
 		readonly string rawResponse;
 	}

@@ -10,8 +10,8 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous FolderExistsAsync operation completes.")]
 				public event ExtendedAsyncCompletedEventHandler<bool> FolderExistsCompleted
 				{
-						add { bf += value; }
-						remove { bf -= value; }
+						add { boolCompletedHandler2 += value; }
+						remove { boolCompletedHandler2 -= value; }
 				}
 
 				protected virtual void OnFolderExistsCompleted(object sender, ExtendedAsyncCompletedEventArgs<bool> e)
@@ -19,7 +19,7 @@ namespace ComponentPro.Net.Mail
 						// Copying the field into a local first means a handler removed on another
 						// thread between the null check and the call cannot leave a null delegate
 						// to invoke.
-						var handler = bf;
+						var handler = boolCompletedHandler2;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -29,9 +29,9 @@ namespace ComponentPro.Net.Mail
 				public Task<bool> FolderExistsAsync(string folder, ExtendedAsyncCompletedEventHandler<bool> callback, object userState)
 				{
 						// A null name is passed on unchecked here; only names holding one of the
-						// characters in c_TRG are refused, before any request is queued, so the
+						// characters in s_wildcardChars are refused, before any request is queued, so the
 						// caller gets the exception at once rather than through the task.
-						if (folder != null && folder.IndexOfAny(c_TRG) >= 0)
+						if (folder != null && folder.IndexOfAny(s_wildcardChars) >= 0)
 						{
 								throw new ArgumentException("The specified folder ame contains special wildcard characters.", "folder");
 						}
@@ -39,7 +39,7 @@ namespace ComponentPro.Net.Mail
 						// ListFolders 10, GetFolderInfo 11, Select 14, the simple folder commands
 						// 15 and the checkpoint 16. Changing one routes the call to a different
 						// operation.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 9, new object[] {folder});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 9, new object[] {folder});
 				}
 
 				public Task<bool> FolderExistsAsync(string folder, object userState)
@@ -58,13 +58,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous ListFoldersAsync operation completes.")]
 				public event ExtendedAsyncCompletedEventHandler<FolderCollection> ListFoldersCompleted
 				{
-						add { bg += value; }
-						remove { bg -= value; }
+						add { folderCollectionCompletedHandler += value; }
+						remove { folderCollectionCompletedHandler -= value; }
 				}
 
 				protected virtual void OnListFoldersCompleted(object sender, ExtendedAsyncCompletedEventArgs<FolderCollection> e)
 				{
-						var handler = bg;
+						var handler = folderCollectionCompletedHandler;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -77,7 +77,7 @@ namespace ComponentPro.Net.Mail
 						// nor tested for empty, and the three values are handed over in the order
 						// folder, subscribedOnly, recursive; reordering them changes their
 						// meaning.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 10, new object[] {folder, subscribedOnly, recursive});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 10, new object[] {folder, subscribedOnly, recursive});
 				}
 
 				public Task<FolderCollection> ListFoldersAsync(string folder, bool subscribedOnly, bool recursive, object userState)
@@ -142,13 +142,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous CreateFolderAsync operation completes.")]
 				public event AsyncCompletedEventHandler CreateFolderCompleted
 				{
-						add { bh += value; }
-						remove { bh -= value; }
+						add { asyncCompletedHandler8 += value; }
+						remove { asyncCompletedHandler8 -= value; }
 				}
 
 				protected virtual void OnCreateFolderCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bh;
+						var handler = asyncCompletedHandler8;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -168,9 +168,9 @@ namespace ComponentPro.Net.Mail
 								throw new ArgumentException("Argument cannot be empty.", "folder");
 						}
 						// Operation 15 takes the command word plus a nested argument array. The
-						// name goes through c_JV.c_UOG before sending, while FolderExists,
+						// name goes through ImapUtil.EncodeFolderName before sending, while FolderExists,
 						// GetFolderInfo and Select hand the raw name to their own operation codes.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 15, new object[] {"CREATE", new object[] {c_JV.c_UOG(folder)}});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 15, new object[] {"CREATE", new object[] {ImapUtil.EncodeFolderName(folder)}});
 				}
 
 				public Task CreateFolderAsync(string folder, object userState)
@@ -186,13 +186,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous DeleteFolderAsync operation completes.")]
 				public event AsyncCompletedEventHandler DeleteFolderCompleted
 				{
-						add { bi += value; }
-						remove { bi -= value; }
+						add { asyncCompletedHandler9 += value; }
+						remove { asyncCompletedHandler9 -= value; }
 				}
 
 				protected virtual void OnDeleteFolderCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bi;
+						var handler = asyncCompletedHandler9;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -211,7 +211,7 @@ namespace ComponentPro.Net.Mail
 						}
 						// Same operation code and argument shape as CreateFolderAsync; only the
 						// command word differs.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 15, new object[] {"DELETE", new object[] {c_JV.c_UOG(folder)}});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 15, new object[] {"DELETE", new object[] {ImapUtil.EncodeFolderName(folder)}});
 				}
 
 				public Task DeleteFolderAsync(string folder, object userState)
@@ -227,13 +227,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous RenameFolderAsync operation completes.")]
 				public event AsyncCompletedEventHandler RenameFolderCompleted
 				{
-						add { bj += value; }
-						remove { bj -= value; }
+						add { asyncCompletedHandler10 += value; }
+						remove { asyncCompletedHandler10 -= value; }
 				}
 
 				protected virtual void OnRenameFolderCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bj;
+						var handler = asyncCompletedHandler10;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -262,7 +262,7 @@ namespace ComponentPro.Net.Mail
 						}
 						// The argument order is old name then new name; swapping them would rename
 						// in the opposite direction.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 15, new object[] {"RENAME", new object[] {c_JV.c_UOG(folderName), c_JV.c_UOG(newFolderName)}});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 15, new object[] {"RENAME", new object[] {ImapUtil.EncodeFolderName(folderName), ImapUtil.EncodeFolderName(newFolderName)}});
 				}
 
 				public Task RenameFolderAsync(string folderName, string newFolderName, object userState)
@@ -278,13 +278,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous SubscribeAsync operation completes.")]
 				public event AsyncCompletedEventHandler SubscribeCompleted
 				{
-						add { bk += value; }
-						remove { bk -= value; }
+						add { asyncCompletedHandler11 += value; }
+						remove { asyncCompletedHandler11 -= value; }
 				}
 
 				protected virtual void OnSubscribeCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bk;
+						var handler = asyncCompletedHandler11;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -303,7 +303,7 @@ namespace ComponentPro.Net.Mail
 						}
 						// Same operation code and argument shape as CreateFolderAsync; only the
 						// command word differs.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 15, new object[] {"SUBSCRIBE", new object[] {c_JV.c_UOG(folder)}});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 15, new object[] {"SUBSCRIBE", new object[] {ImapUtil.EncodeFolderName(folder)}});
 				}
 
 				public Task SubscribeAsync(string folder, object userState)
@@ -319,13 +319,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous UnsubscribeAsync operation completes.")]
 				public event AsyncCompletedEventHandler UnsubscribeCompleted
 				{
-						add { bl += value; }
-						remove { bl -= value; }
+						add { asyncCompletedHandler12 += value; }
+						remove { asyncCompletedHandler12 -= value; }
 				}
 
 				protected virtual void OnUnsubscribeCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bl;
+						var handler = asyncCompletedHandler12;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -344,7 +344,7 @@ namespace ComponentPro.Net.Mail
 						}
 						// Same operation code and argument shape as CreateFolderAsync; only the
 						// command word differs.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 15, new object[] {"UNSUBSCRIBE", new object[] {c_JV.c_UOG(folder)}});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 15, new object[] {"UNSUBSCRIBE", new object[] {ImapUtil.EncodeFolderName(folder)}});
 				}
 
 				public Task UnsubscribeAsync(string folder, object userState)
@@ -360,13 +360,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous GetFolderInfoAsync operation completes.")]
 				public event ExtendedAsyncCompletedEventHandler<Folder> GetFolderInfoCompleted
 				{
-						add { bm += value; }
-						remove { bm -= value; }
+						add { folderCompletedHandler += value; }
+						remove { folderCompletedHandler -= value; }
 				}
 
 				protected virtual void OnGetFolderInfoCompleted(object sender, ExtendedAsyncCompletedEventArgs<Folder> e)
 				{
-						var handler = bm;
+						var handler = folderCompletedHandler;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -383,9 +383,9 @@ namespace ComponentPro.Net.Mail
 						{
 								throw new ArgumentException("Argument cannot be empty.", "folder");
 						}
-						// The name is passed through unchanged, not via c_JV.c_UOG as in the
+						// The name is passed through unchanged, not via ImapUtil.EncodeFolderName as in the
 						// command-word operations.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 11, new object[] {folder});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 11, new object[] {folder});
 				}
 
 				public Task<Folder> GetFolderInfoAsync(string folder, object userState)
@@ -401,13 +401,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous SetMailboxCheckpointAsync operation completes.")]
 				public event AsyncCompletedEventHandler SetMailboxCheckpointCompleted
 				{
-						add { bn += value; }
-						remove { bn -= value; }
+						add { asyncCompletedHandler13 += value; }
+						remove { asyncCompletedHandler13 -= value; }
 				}
 
 				protected virtual void OnSetMailboxCheckpointCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bn;
+						var handler = asyncCompletedHandler13;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -418,7 +418,7 @@ namespace ComponentPro.Net.Mail
 				{
 						// This operation takes no arguments, so an empty array is passed rather
 						// than null.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 16, new object[0]);
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 16, new object[0]);
 				}
 
 				public Task SetMailboxCheckpointAsync(object userState)
@@ -434,13 +434,13 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous SelectAsync operation completes.")]
 				public event AsyncCompletedEventHandler SelectCompleted
 				{
-						add { bo += value; }
-						remove { bo -= value; }
+						add { asyncCompletedHandler14 += value; }
+						remove { asyncCompletedHandler14 -= value; }
 				}
 
 				protected virtual void OnSelectCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bo;
+						var handler = asyncCompletedHandler14;
 						if (handler != null)
 						{
 								handler(sender, e);
@@ -457,7 +457,7 @@ namespace ComponentPro.Net.Mail
 						}
 						// The readOnly flag travels with the name in the argument array, and the
 						// overloads that omit it pass false.
-						return c_RU.c_WHA(this, callback, userState, c_LHA, 14, new object[] {folder, readOnly});
+						return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 14, new object[] {folder, readOnly});
 				}
 
 				public Task SelectAsync(string folder, bool readOnly, object userState)
@@ -488,8 +488,8 @@ namespace ComponentPro.Net.Mail
 				[Description("Occurs when an asynchronous DeselectAsync operation completes.")]
 				public event AsyncCompletedEventHandler DeselectCompleted
 				{
-						add { bp += value; }
-						remove { bp -= value; }
+						add { asyncCompletedHandler15 += value; }
+						remove { asyncCompletedHandler15 -= value; }
 				}
 
 				/// <summary>
@@ -498,7 +498,7 @@ namespace ComponentPro.Net.Mail
 				/// </summary>
 				protected virtual void OnDeselectCompleted(object sender, AsyncCompletedEventArgs e)
 				{
-						var handler = bp;
+						var handler = asyncCompletedHandler15;
 						if (handler != null)
 						{
 								handler(sender, e);

@@ -29,12 +29,12 @@ namespace ComponentPro.Net.Mail
 				// holds the snapshot it combined from. A subscriber added at the same moment on
 				// another thread is then never lost.
 				ExtendedAsyncCompletedEventHandler<bool> handler2;
-				ExtendedAsyncCompletedEventHandler<bool> checkForUpdatesCompleted = this.am;
+				ExtendedAsyncCompletedEventHandler<bool> checkForUpdatesCompleted = this.boolCompletedHandler1;
 				do
 				{
 					handler2 = checkForUpdatesCompleted;
 					ExtendedAsyncCompletedEventHandler<bool> handler3 = (ExtendedAsyncCompletedEventHandler<bool>) Delegate.Combine(handler2, value);
-					checkForUpdatesCompleted = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<bool>>(ref this.am, handler3, handler2);
+					checkForUpdatesCompleted = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<bool>>(ref this.boolCompletedHandler1, handler3, handler2);
 				}
 				while (checkForUpdatesCompleted != handler2);
 			}
@@ -43,12 +43,12 @@ namespace ComponentPro.Net.Mail
 				// This is the same compare-and-swap retry as add. Removing a handler that was
 				// never added leaves the list unchanged.
 				ExtendedAsyncCompletedEventHandler<bool> handler2;
-				ExtendedAsyncCompletedEventHandler<bool> checkForUpdatesCompleted = this.am;
+				ExtendedAsyncCompletedEventHandler<bool> checkForUpdatesCompleted = this.boolCompletedHandler1;
 				do
 				{
 					handler2 = checkForUpdatesCompleted;
 					ExtendedAsyncCompletedEventHandler<bool> handler3 = (ExtendedAsyncCompletedEventHandler<bool>) Delegate.Remove(handler2, value);
-					checkForUpdatesCompleted = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<bool>>(ref this.am, handler3, handler2);
+					checkForUpdatesCompleted = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<bool>>(ref this.boolCompletedHandler1, handler3, handler2);
 				}
 				while (checkForUpdatesCompleted != handler2);
 			}
@@ -57,7 +57,7 @@ namespace ComponentPro.Net.Mail
 		{
 			// The field is copied to a local first so a concurrent remove cannot null it between
 			// the check and the call.
-			ExtendedAsyncCompletedEventHandler<bool> checkForUpdatesCompleted = this.am;
+			ExtendedAsyncCompletedEventHandler<bool> checkForUpdatesCompleted = this.boolCompletedHandler1;
 			if (checkForUpdatesCompleted != null)
 			{
 				checkForUpdatesCompleted(sender, e);
@@ -73,7 +73,7 @@ namespace ComponentPro.Net.Mail
 			}
 			// Operation code 5 selects the update check. The duration is boxed into the parameter
 			// array for RunAsyncMethod.
-			return ClientAsyncResult.Start<bool>(this, callback, userState, new ClientAsyncMethod(this.RunAsyncMethod), 5, new object[] { duration });
+			return AsyncHelper.RunAsync<bool>(this, callback, userState, InvokeAsyncMethod, 5, new object[] { duration });
 		}
 		public Task<bool> CheckForUpdatesAsync(int duration, object userState)
 		{
@@ -87,7 +87,7 @@ namespace ComponentPro.Net.Mail
 		{
 			// This overload skips the range check because it always passes the minimum valid
 			// duration of 1.
-			return ClientAsyncResult.Start<bool>(this, callback, userState, new ClientAsyncMethod(this.RunAsyncMethod), 5, new object[] { 1 });
+			return AsyncHelper.RunAsync<bool>(this, callback, userState, InvokeAsyncMethod, 5, new object[] { 1 });
 		}
 		public Task<bool> CheckForUpdatesAsync(object userState)
 		{
@@ -100,7 +100,7 @@ namespace ComponentPro.Net.Mail
 		public void Purge(ImapMessageSet messageSet)
 		{
 			// A null set or the all-messages set skips both checks and goes straight to
-			// PurgeMessages. Only a partial set must be UID-based and needs server UIDPLUS
+			// DeleteMessageCore. Only a partial set must be UID-based and needs server UIDPLUS
 			// support.
 			if ((messageSet != null) && !messageSet.IsAllMessages)
 			{
@@ -108,14 +108,14 @@ namespace ComponentPro.Net.Mail
 				{
 					throw new ArgumentException("Purge method only accepts message sets based on unique IDs.", "messageSet");
 				}
-				// Both c_RLG and c_TNG must include UidPlus for this check to pass, so a feature
+				// Both serverFeatures and _enabledFeatures must include UidPlus for this check to pass, so a feature
 				// cleared in either one blocks UID-based purging.
-				if ((c_RLG & c_TNG & ImapFeatures.UidPlus) == 0)
+				if ((serverFeatures & _enabledFeatures & ImapFeatures.UniqueIdPlus) == 0)
 				{
 					throw new InvalidOperationException("Purge method can only accept message sets on servers that support the UIDPLUS extension.");
 				}
 			}
-			this.PurgeMessages(messageSet);
+			this.DeleteMessageCore(messageSet);
 		}
 		public void Purge()
 		{
@@ -135,8 +135,8 @@ namespace ComponentPro.Net.Mail
 			}
 			// Keywords are validated before anything is sent. A null array from the shorter
 			// overloads reaches this call as well.
-			ImapKeywordValidator.CheckKeywords(keywords);
-			this.FlagMessages(messageSet, modifier, flags, keywords);
+			ImapUtil.ValidateKeyword(keywords);
+			this.FlagMessageCore(messageSet, modifier, flags, keywords);
 		}
 		public void Flag(ImapMessageSet messageSet, ImapFlagModifier modifier, ImapMessageFlags flags)
 		{
@@ -144,19 +144,19 @@ namespace ComponentPro.Net.Mail
 		}
 		public void Flag(int messageInboxIndex, ImapFlagModifier modifier, ImapMessageFlags flags)
 		{
-			this.Flag(ImapMessageSet.CreateSingle(messageInboxIndex), modifier, flags, (string[])null);
+			this.Flag(ImapMessageSet.FromSingle(messageInboxIndex), modifier, flags, (string[])null);
 		}
 		public void Flag(string uniqueId, ImapFlagModifier modifier, ImapMessageFlags flags)
 		{
-			this.Flag(ImapMessageSet.CreateSingle(uniqueId), modifier, flags, (string[])null);
+			this.Flag(ImapMessageSet.FromSingle(uniqueId), modifier, flags, (string[])null);
 		}
 		public void Flag(int messageInboxIndex, ImapFlagModifier modifier, ImapMessageFlags flags, params string[] keywords)
 		{
-			this.Flag(ImapMessageSet.CreateSingle(messageInboxIndex), modifier, flags, keywords);
+			this.Flag(ImapMessageSet.FromSingle(messageInboxIndex), modifier, flags, keywords);
 		}
 		public void Flag(string uniqueId, ImapFlagModifier modifier, ImapMessageFlags flags, params string[] keywords)
 		{
-			this.Flag(ImapMessageSet.CreateSingle(uniqueId), modifier, flags, keywords);
+			this.Flag(ImapMessageSet.FromSingle(uniqueId), modifier, flags, keywords);
 		}
 		public void DeleteMessage(ImapMessageSet messageSet)
 		{
@@ -164,33 +164,33 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentNullException("messageSet");
 			}
-			// This calls FlagMessages directly, bypassing Flag's Recent and keyword checks, since
+			// This calls FlagMessageCore directly, bypassing Flag's Recent and keyword checks, since
 			// the flag and keywords are fixed here.
-			this.FlagMessages(messageSet, ImapFlagModifier.Add, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(messageSet, ImapFlagModifier.Add, ImapMessageFlags.Deleted, null);
 		}
 		public void DeleteMessage(int messageInboxIndex)
 		{
 			// No null check is needed here because CreateSingle always supplies the set. Any index
 			// validation is left to CreateSingle.
-			this.FlagMessages(ImapMessageSet.CreateSingle(messageInboxIndex), ImapFlagModifier.Add, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(ImapMessageSet.FromSingle(messageInboxIndex), ImapFlagModifier.Add, ImapMessageFlags.Deleted, null);
 		}
 		public void DeleteMessage(string uniqueId)
 		{
-			this.FlagMessages(ImapMessageSet.CreateSingle(uniqueId), ImapFlagModifier.Add, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(ImapMessageSet.FromSingle(uniqueId), ImapFlagModifier.Add, ImapMessageFlags.Deleted, null);
 		}
 		public void UndeleteMessage(int messageInboxIndex)
 		{
-			this.FlagMessages(ImapMessageSet.CreateSingle(messageInboxIndex), ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(ImapMessageSet.FromSingle(messageInboxIndex), ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
 		}
 		public void UndeleteMessage(string uniqueId)
 		{
-			this.FlagMessages(ImapMessageSet.CreateSingle(uniqueId), ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(ImapMessageSet.FromSingle(uniqueId), ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
 		}
 		public void UndeleteMessage()
 		{
 			// This uses AllMessagesSet, while Purge uses AllMessages. Both name the whole mailbox
 			// but are distinct members.
-			this.FlagMessages(ImapMessageSet.AllMessagesSet, ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(ImapMessageSet.All, ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
 		}
 		public void UndeleteMessage(ImapMessageSet messageSet)
 		{
@@ -198,7 +198,7 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentNullException("messageSet");
 			}
-			this.FlagMessages(messageSet, ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
+			this.FlagMessageCore(messageSet, ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null);
 		}
 
 		[DescriptionAttribute("Occurs when an asynchronous PurgeAsync operation completes.")]
@@ -207,31 +207,31 @@ namespace ComponentPro.Net.Mail
 			add
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler purgeCompleted = this.an;
+				AsyncCompletedEventHandler purgeCompleted = this.asyncCompletedHandler4;
 				do
 				{
 					handler2 = purgeCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Combine(handler2, value);
-					purgeCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.an, handler3, handler2);
+					purgeCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler4, handler3, handler2);
 				}
 				while (purgeCompleted != handler2);
 			}
 			remove
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler purgeCompleted = this.an;
+				AsyncCompletedEventHandler purgeCompleted = this.asyncCompletedHandler4;
 				do
 				{
 					handler2 = purgeCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Remove(handler2, value);
-					purgeCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.an, handler3, handler2);
+					purgeCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler4, handler3, handler2);
 				}
 				while (purgeCompleted != handler2);
 			}
 		}
 		protected virtual void OnPurgeCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			AsyncCompletedEventHandler purgeCompleted = this.an;
+			AsyncCompletedEventHandler purgeCompleted = this.asyncCompletedHandler4;
 			if (purgeCompleted != null)
 			{
 				purgeCompleted(sender, e);
@@ -250,14 +250,14 @@ namespace ComponentPro.Net.Mail
 				// This is the same two-mask UidPlus test as the blocking Purge. It runs before the
 				// task starts, so the caller gets the exception directly rather than a faulted
 				// task.
-				if ((c_RLG & c_TNG & ImapFeatures.UidPlus) == 0)
+				if ((serverFeatures & _enabledFeatures & ImapFeatures.UniqueIdPlus) == 0)
 				{
 					throw new InvalidOperationException("Purge method can only accept message sets on servers that support the UIDPLUS extension.");
 				}
 			}
 			// Operation code 4 selects purge in RunAsyncMethod. The message set is passed as the
 			// single parameter and may be null.
-			return ClientAsyncResult.Start(this, callback, userState, new ClientAsyncMethod(this.RunAsyncMethod), 4, new object[] { messageSet });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 4, new object[] { messageSet });
 		}
 		public Task PurgeAsync(ImapMessageSet messageSet, object userState)
 		{
@@ -285,31 +285,31 @@ namespace ComponentPro.Net.Mail
 			add
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler flagCompleted = this.ao;
+				AsyncCompletedEventHandler flagCompleted = this.asyncCompletedHandler5;
 				do
 				{
 					handler2 = flagCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Combine(handler2, value);
-					flagCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.ao, handler3, handler2);
+					flagCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler5, handler3, handler2);
 				}
 				while (flagCompleted != handler2);
 			}
 			remove
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler flagCompleted = this.ao;
+				AsyncCompletedEventHandler flagCompleted = this.asyncCompletedHandler5;
 				do
 				{
 					handler2 = flagCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Remove(handler2, value);
-					flagCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.ao, handler3, handler2);
+					flagCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler5, handler3, handler2);
 				}
 				while (flagCompleted != handler2);
 			}
 		}
 		protected virtual void OnFlagCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			AsyncCompletedEventHandler flagCompleted = this.ao;
+			AsyncCompletedEventHandler flagCompleted = this.asyncCompletedHandler5;
 			if (flagCompleted != null)
 			{
 				flagCompleted(sender, e);
@@ -325,10 +325,10 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentException("The 'Recent' flag cannot be set by the client, it is assigned and cleared automatically by the server.", "flags");
 			}
-			ImapKeywordValidator.CheckKeywords(keywords);
+			ImapUtil.ValidateKeyword(keywords);
 			// Operation code 17 selects flagging in RunAsyncMethod. The parameter order (set,
 			// modifier, flags, keywords) must match what that handler unpacks.
-			return ClientAsyncResult.Start(this, callback, userState, new ClientAsyncMethod(this.RunAsyncMethod), 17, new object[] { messageSet, modifier, flags, keywords });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 17, new object[] { messageSet, modifier, flags, keywords });
 		}
 		public Task FlagAsync(ImapMessageSet messageSet, ImapFlagModifier modifier, ImapMessageFlags flags, string[] keywords, object userState)
 		{
@@ -352,7 +352,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task FlagAsync(int messageInboxIndex, ImapFlagModifier modifier, ImapMessageFlags flags, AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.FlagAsync(ImapMessageSet.CreateSingle(messageInboxIndex), modifier, flags, null, callback, userState);
+			return this.FlagAsync(ImapMessageSet.FromSingle(messageInboxIndex), modifier, flags, null, callback, userState);
 		}
 		public Task FlagAsync(int messageInboxIndex, ImapFlagModifier modifier, ImapMessageFlags flags, object userState)
 		{
@@ -364,7 +364,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task FlagAsync(string uniqueId, ImapFlagModifier modifier, ImapMessageFlags flags, AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.FlagAsync(ImapMessageSet.CreateSingle(uniqueId), modifier, flags, null, callback, userState);
+			return this.FlagAsync(ImapMessageSet.FromSingle(uniqueId), modifier, flags, null, callback, userState);
 		}
 		public Task FlagAsync(string uniqueId, ImapFlagModifier modifier, ImapMessageFlags flags, object userState)
 		{
@@ -381,31 +381,31 @@ namespace ComponentPro.Net.Mail
 			add
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler deleteMessageCompleted = this.ap;
+				AsyncCompletedEventHandler deleteMessageCompleted = this.asyncCompletedHandler6;
 				do
 				{
 					handler2 = deleteMessageCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Combine(handler2, value);
-					deleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.ap, handler3, handler2);
+					deleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler6, handler3, handler2);
 				}
 				while (deleteMessageCompleted != handler2);
 			}
 			remove
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler deleteMessageCompleted = this.ap;
+				AsyncCompletedEventHandler deleteMessageCompleted = this.asyncCompletedHandler6;
 				do
 				{
 					handler2 = deleteMessageCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Remove(handler2, value);
-					deleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.ap, handler3, handler2);
+					deleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler6, handler3, handler2);
 				}
 				while (deleteMessageCompleted != handler2);
 			}
 		}
 		protected virtual void OnDeleteMessageCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			AsyncCompletedEventHandler deleteMessageCompleted = this.ap;
+			AsyncCompletedEventHandler deleteMessageCompleted = this.asyncCompletedHandler6;
 			if (deleteMessageCompleted != null)
 			{
 				deleteMessageCompleted(sender, e);
@@ -419,7 +419,7 @@ namespace ComponentPro.Net.Mail
 			}
 			// Deletion reuses flag operation 17 by adding the Deleted flag, so
 			// DeleteMessageCompleted fires only through this callback, never from FlagAsync.
-			return ClientAsyncResult.Start(this, callback, userState, new ClientAsyncMethod(this.RunAsyncMethod), 17, new object[] { messageSet, ImapFlagModifier.Add, ImapMessageFlags.Deleted, null });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 17, new object[] { messageSet, ImapFlagModifier.Add, ImapMessageFlags.Deleted, null });
 		}
 		public Task DeleteMessageAsync(ImapMessageSet messageSet, object userState)
 		{
@@ -431,7 +431,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task DeleteMessageAsync(string uniqueId, AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.DeleteMessageAsync(ImapMessageSet.CreateSingle(uniqueId), callback, userState);
+			return this.DeleteMessageAsync(ImapMessageSet.FromSingle(uniqueId), callback, userState);
 		}
 		public Task DeleteMessageAsync(string uniqueId, object userState)
 		{
@@ -443,7 +443,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task DeleteMessageAsync(int messageInboxIndex, AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.DeleteMessageAsync(ImapMessageSet.CreateSingle(messageInboxIndex), callback, userState);
+			return this.DeleteMessageAsync(ImapMessageSet.FromSingle(messageInboxIndex), callback, userState);
 		}
 		public Task DeleteMessageAsync(int messageInboxIndex, object userState)
 		{
@@ -459,31 +459,31 @@ namespace ComponentPro.Net.Mail
 			add
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler undeleteMessageCompleted = this.aq;
+				AsyncCompletedEventHandler undeleteMessageCompleted = this.asyncCompletedHandler7;
 				do
 				{
 					handler2 = undeleteMessageCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Combine(handler2, value);
-					undeleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.aq, handler3, handler2);
+					undeleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler7, handler3, handler2);
 				}
 				while (undeleteMessageCompleted != handler2);
 			}
 			remove
 			{
 				AsyncCompletedEventHandler handler2;
-				AsyncCompletedEventHandler undeleteMessageCompleted = this.aq;
+				AsyncCompletedEventHandler undeleteMessageCompleted = this.asyncCompletedHandler7;
 				do
 				{
 					handler2 = undeleteMessageCompleted;
 					AsyncCompletedEventHandler handler3 = (AsyncCompletedEventHandler) Delegate.Remove(handler2, value);
-					undeleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.aq, handler3, handler2);
+					undeleteMessageCompleted = Interlocked.CompareExchange<AsyncCompletedEventHandler>(ref this.asyncCompletedHandler7, handler3, handler2);
 				}
 				while (undeleteMessageCompleted != handler2);
 			}
 		}
 		protected virtual void OnUndeleteMessageCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			AsyncCompletedEventHandler undeleteMessageCompleted = this.aq;
+			AsyncCompletedEventHandler undeleteMessageCompleted = this.asyncCompletedHandler7;
 			if (undeleteMessageCompleted != null)
 			{
 				undeleteMessageCompleted(sender, e);
@@ -497,7 +497,7 @@ namespace ComponentPro.Net.Mail
 			}
 			// Undelete is also flag operation 17, with Remove instead of Add. The null keywords
 			// entry keeps the array at the four slots the handler expects.
-			return ClientAsyncResult.Start(this, callback, userState, new ClientAsyncMethod(this.RunAsyncMethod), 17, new object[] { messageSet, ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null });
+			return AsyncHelper.RunAsync(this, callback, userState, InvokeAsyncMethod, 17, new object[] { messageSet, ImapFlagModifier.Remove, ImapMessageFlags.Deleted, null });
 		}
 		public Task UndeleteMessageAsync(ImapMessageSet messageSet, object userState)
 		{
@@ -509,7 +509,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task UndeleteMessageAsync(string uniqueId, AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.UndeleteMessageAsync(ImapMessageSet.CreateSingle(uniqueId), callback, userState);
+			return this.UndeleteMessageAsync(ImapMessageSet.FromSingle(uniqueId), callback, userState);
 		}
 		public Task UndeleteMessageAsync(string uniqueId, object userState)
 		{
@@ -521,7 +521,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task UndeleteMessageAsync(int messageInboxIndex, AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.UndeleteMessageAsync(ImapMessageSet.CreateSingle(messageInboxIndex), callback, userState);
+			return this.UndeleteMessageAsync(ImapMessageSet.FromSingle(messageInboxIndex), callback, userState);
 		}
 		public Task UndeleteMessageAsync(int messageInboxIndex, object userState)
 		{
@@ -533,7 +533,7 @@ namespace ComponentPro.Net.Mail
 		}
 		public Task UndeleteMessageAsync(AsyncCompletedEventHandler callback, object userState)
 		{
-			return this.UndeleteMessageAsync(ImapMessageSet.AllMessagesSet, callback, userState);
+			return this.UndeleteMessageAsync(ImapMessageSet.All, callback, userState);
 		}
 		public Task UndeleteMessageAsync(object userState)
 		{
@@ -557,12 +557,12 @@ namespace ComponentPro.Net.Mail
 				throw new IOException("Stream is not writable.");
 			}
 			// Only a negative offset is rejected. A length of any value is passed through
-			// unchecked to DownloadMessageInternal.
+			// unchecked to DownloadMessageCore.
 			if (remoteOffset < 0L)
 			{
 				throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
-			return this.DownloadMessageInternal(messageInboxIndex, output, remoteOffset, length);
+			return this.DownloadMessageCore(messageInboxIndex, output, remoteOffset, length);
 		}
 
 		public long DownloadMessage(string uniqueId, Stream output, long remoteOffset, int length)
@@ -579,7 +579,7 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
-			return this.DownloadMessageInternal(uniqueId, output, remoteOffset, length);
+			return this.DownloadMessageCore(uniqueId, output, remoteOffset, length);
 		}
 		public long DownloadMessage(int messageInboxIndex, Stream output)
 		{
@@ -593,7 +593,7 @@ namespace ComponentPro.Net.Mail
 			}
 			// An offset of -1 with a length of -1 marks a whole-message download. This is why
 			// public callers may not pass a negative offset themselves.
-			return this.DownloadMessageInternal(messageInboxIndex, output, -1L, -1);
+			return this.DownloadMessageCore(messageInboxIndex, output, -1L, -1);
 		}
 		public long DownloadMessage(string uniqueId, Stream output)
 		{
@@ -605,7 +605,7 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new IOException("Stream is not writable.");
 			}
-			return this.DownloadMessageInternal(uniqueId, output, -1L, -1);
+			return this.DownloadMessageCore(uniqueId, output, -1L, -1);
 		}
 		public long DownloadMessage(int messageInboxIndex, string fileName, long remoteOffset, int length)
 		{
@@ -622,10 +622,10 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
-			// The file overloads validate the message identifier before DownloadMessageInternal
+			// The file overloads validate the message identifier before DownloadMessageCore
 			// runs. The stream overloads do not, and leave that to the internal call.
-			ImapMessageSet.CheckMessageId(messageInboxIndex);
-			return this.DownloadMessageInternal(messageInboxIndex, fileName, remoteOffset, length);
+			ImapMessageSet.Validate(messageInboxIndex);
+			return this.DownloadMessageCore(messageInboxIndex, fileName, remoteOffset, length);
 		}
 
 		public long DownloadMessage(string uniqueId, string fileName, long remoteOffset, int length)
@@ -642,8 +642,8 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
-			ImapMessageSet.CheckMessageId(uniqueId);
-			return this.DownloadMessageInternal(uniqueId, fileName, remoteOffset, length);
+			ImapMessageSet.Validate(uniqueId);
+			return this.DownloadMessageCore(uniqueId, fileName, remoteOffset, length);
 		}
 
 		public long DownloadMessage(int messageInboxIndex, string fileName)
@@ -656,8 +656,8 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentException("Argument cannot be empty.", "fileName");
 			}
-			ImapMessageSet.CheckMessageId(messageInboxIndex);
-			return this.DownloadMessageInternal(messageInboxIndex, fileName, -1L, -1);
+			ImapMessageSet.Validate(messageInboxIndex);
+			return this.DownloadMessageCore(messageInboxIndex, fileName, -1L, -1);
 		}
 		public long DownloadMessage(string uniqueId, string fileName)
 		{
@@ -669,26 +669,26 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new ArgumentException("Argument cannot be empty.", "fileName");
 			}
-			ImapMessageSet.CheckMessageId(uniqueId);
-			return this.DownloadMessageInternal(uniqueId, fileName, -1L, -1);
+			ImapMessageSet.Validate(uniqueId);
+			return this.DownloadMessageCore(uniqueId, fileName, -1L, -1);
 		}
 
 		private MessageDataStream DownloadMessageStream(int message)
 		{
-			return this.DownloadMessageData(message);
+			return new MessageDataStream(this.FetchMessageData(message, FlagBit29, -1L, -1));
 		}
 		private MessageDataStream DownloadMessageStream(string uid)
 		{
-			return this.DownloadMessageData(uid);
+			return new MessageDataStream(this.FetchMessageData(uid, FlagBit29, -1L, -1));
 		}
 
 		public MailMessage DownloadMailMessage(int messageInboxIndex)
 		{
-			return this.DownloadMailMessageInternal(messageInboxIndex);
+			return this.GetMailMessageCore(messageInboxIndex);
 		}
 		public MailMessage DownloadMailMessage(string uniqueId)
 		{
-			return this.DownloadMailMessageInternal(uniqueId);
+			return this.GetMailMessageCore(uniqueId);
 		}
 
 		public long DownloadMessageHeaders(int messageInboxIndex, Stream output)
@@ -701,7 +701,7 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new IOException("Stream is not writable.");
 			}
-			return this.DownloadMessageHeadersInternal(messageInboxIndex, output);
+			return this.DownloadMessageHeadersCore(messageInboxIndex, output);
 		}
 
 		public long DownloadMessageHeaders(string uniqueId, Stream output)
@@ -714,18 +714,18 @@ namespace ComponentPro.Net.Mail
 			{
 				throw new IOException("Stream is not writable.");
 			}
-			return this.DownloadMessageHeadersInternal(uniqueId, output);
+			return this.DownloadMessageHeadersCore(uniqueId, output);
 		}
 
 		public byte[] DownloadMessagePart(int messageInboxIndex, string partId)
 		{
-			// Null and false are fixed arguments to DownloadMessagePartInternal, and the whole
+			// Null and false are fixed arguments to DownloadMessagePartCore, and the whole
 			// part is returned in memory as a byte array.
-			return this.DownloadMessagePartInternal(ImapMessageSet.CreateSingle(messageInboxIndex), partId, null, false);
+			return this.DownloadMessagePartCore(ImapMessageSet.FromSingle(messageInboxIndex), partId, null, false);
 		}
 		public byte[] DownloadMessagePart(string uniqueId, string partId)
 		{
-			return this.DownloadMessagePartInternal(ImapMessageSet.CreateSingle(uniqueId), partId, null, false);
+			return this.DownloadMessagePartCore(ImapMessageSet.FromSingle(uniqueId), partId, null, false);
 		}
 	}
 }

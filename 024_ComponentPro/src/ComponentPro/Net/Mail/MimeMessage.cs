@@ -143,9 +143,65 @@ namespace ComponentPro.Net.Mail
             this.name = name.Trim().ToLowerInvariant();
         }
 
+        public ContentTransferEncoding(TransferEncoding encoding)
+        {
+            name = MimeEntity.EncodingName(encoding);
+            if (encoding == TransferEncoding.Unknown || !Enum.IsDefined(typeof(TransferEncoding), encoding))
+                name = "x-unknown";
+        }
+
         public TransferEncoding Encoding
         {
             get { return MimeEntity.ParseEncoding(name); }
+        }
+
+        /// <summary>The encoding (ImapMessagePart's name for it).</summary>
+        internal TransferEncoding EncodingType
+        {
+            get { return Encoding; }
+        }
+
+        /// <summary>Whether the encoding is one that is known.</summary>
+        public bool IsValid
+        {
+            get { return Encoding != TransferEncoding.Unknown; }
+        }
+
+        /// <summary>A stream that takes encoded content and writes it decoded to the output when it is closed.</summary>
+        internal Stream CreateDecodingStream(Stream output)
+        {
+            return new DecodingStream(output, Encoding);
+        }
+
+        private class DecodingStream : MemoryStream
+        {
+            private readonly Stream output;
+            private readonly TransferEncoding encoding;
+            private bool written;
+
+            public DecodingStream(Stream output, TransferEncoding encoding)
+            {
+                this.output = output;
+                this.encoding = encoding;
+            }
+
+            public override void Flush()
+            {
+                if (!written)
+                {
+                    written = true;
+                    byte[] decoded = MimeEntity.Decode(ToArray(), encoding);
+                    output.Write(decoded, 0, decoded.Length);
+                    output.Flush();
+                }
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing)
+                    Flush();
+                base.Dispose(disposing);
+            }
         }
 
         public void Encode(TextWriter writer)
@@ -483,7 +539,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-        private static string EncodingName(TransferEncoding encoding)
+        internal static string EncodingName(TransferEncoding encoding)
         {
             switch (encoding)
             {
@@ -634,7 +690,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-        private static byte[] Decode(byte[] raw, TransferEncoding encoding)
+        internal static byte[] Decode(byte[] raw, TransferEncoding encoding)
         {
             if (encoding == TransferEncoding.Base64)
             {

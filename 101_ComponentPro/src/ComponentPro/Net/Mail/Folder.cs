@@ -306,7 +306,7 @@ namespace ComponentPro.Net.Mail
         }
 
 
-        internal static Folder FromListResponse(ComponentProList response, string rootPath, ImapConfig config)
+        internal static Folder FromListResponse(ImapList response, string rootPath, ImapConfig config)
         {
             // A LIST entry needs attributes, delimiter and name, in that order.
             if (response.Count < 3)
@@ -333,7 +333,7 @@ namespace ComponentPro.Net.Mail
 
             folder.delimiter = delimiter;
 
-            ComponentProList attributes = response.GetItem(0) as ComponentProList;
+            ImapList attributes = response.GetItem(0) as ImapList;
             if (attributes == null)
                 return folder;
 
@@ -397,14 +397,14 @@ namespace ComponentPro.Net.Mail
             return folder;
         }
 
-        internal static Folder FromStatusResponse(string rootPath, ComponentProList response, ImapConfig config)
+        internal static Folder FromStatusResponse(string rootPath, ImapList response, ImapConfig config)
         {
             if (response.Count < 2)
                 throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);
             string fullName = response.GetString(0);
             var folder = new Folder(fullName, false, false);
             folder.UpdateKeywordsIfInbox(fullName, config);
-            var statusResponse = response.GetItem(1) as ComponentProList;
+            var statusResponse = response.GetItem(1) as ImapList;
             if (statusResponse == null)
                 return folder;
             // get status attributes from response
@@ -489,7 +489,7 @@ namespace ComponentPro.Net.Mail
             }
         }
         /// <exception cref="ImapException">The response cannot be parsed.</exception>
-        internal void UpdateNewMessageCountFromStatus(ComponentProList statusResponse)
+        internal void UpdateNewMessageCountFromStatus(ImapList statusResponse)
         {
             // Parses into a throwaway folder and keeps only its unseen count, so every other
             // counter here is left unchanged.
@@ -511,7 +511,7 @@ namespace ComponentPro.Net.Mail
                 if (uidValidity == 0)
                     return null;
 
-                return ImapMessageIdCollection.CreateUidId(uidValidity, uidNext);
+                return ImapMessageSet.MakeUniqueId(uidValidity, uidNext);
 
             }
         }

@@ -130,7 +130,7 @@ namespace ComponentPro.Net.Mail
         /// </remarks>
         public IEnumerator<Folder> GetEnumerator()
         {
-            return EnumeratorHelper.GetGenericEnumerator<Folder>(((IEnumerable)this).GetEnumerator());
+            return EnumeratorHelper.Cast<Folder>(((IEnumerable)this).GetEnumerator());
         }
 
         IEnumerator IEnumerable.GetEnumerator()

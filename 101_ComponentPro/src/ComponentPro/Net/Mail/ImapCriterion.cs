@@ -84,7 +84,7 @@ namespace ComponentPro.Net.Mail
 
 		private ImapCriterion(params object[] query)
 		{
-			// Leaf node. query[0] is the search keyword, or the ImapMessageIdCollection itself for
+			// Leaf node. query[0] is the search keyword, or the ImapMessageSet itself for
 			// a plain message set, and any further items are its arguments. children stays null,
 			// which ChildCount relies on.
 			this.type = ImapCriterionType.Leaf;
@@ -118,7 +118,7 @@ namespace ComponentPro.Net.Mail
 			{
 				// One space goes between tokens, but none right after an opening brace or right
 				// before a closing one.
-				if (i>0 && parts[i-1]!=(object)BraceCharacter.Open && parts[i]!=(object)BraceCharacter.Close)
+				if (i>0 && parts[i-1]!=(object)ImapListMarker.Open && parts[i]!=(object)ImapListMarker.Close)
 					sb.Append(' ');
 
 				// ApplySearch has already turned every token except the braces into a string, so
@@ -137,7 +137,7 @@ namespace ComponentPro.Net.Mail
 
 		internal void ApplySearch(IList parts, bool performBodyReplace)
 		{
-			// Emits a flat token list. Braces are added as BraceCharacter objects, not text, so
+			// Emits a flat token list. Braces are added as ImapListMarker objects, not text, so
 			// ToString can recognise them.
 			switch (type)
 			{
@@ -175,9 +175,9 @@ namespace ComponentPro.Net.Mail
 					else
 					{
 						parts.Add("NOT");
-						parts.Add(BraceCharacter.Open);
+						parts.Add(ImapListMarker.Open);
 						children[0].ApplySearch(parts, performBodyReplace);
-						parts.Add(BraceCharacter.Close);
+						parts.Add(ImapListMarker.Close);
 					}
 					break;
 				}
@@ -207,7 +207,7 @@ namespace ComponentPro.Net.Mail
 						object obj = query[i];
 						if (obj is DateTime)
 							parts.Add(GetIMAPDateCode((DateTime)obj));
-						else if (obj is BraceCharacter)
+						else if (obj is ImapListMarker)
 							parts.Add(obj);
 						else
 							parts.Add(obj.ToString());
@@ -632,7 +632,7 @@ namespace ComponentPro.Net.Mail
 		/// of messages in the mailbox.
 		/// </param>
 		/// <returns>The new <see cref="ImapCriterion"/> instance.</returns>
-		public static ImapCriterion MessageSet(ImapMessageIdCollection messageSet)
+		public static ImapCriterion MessageSet(ImapMessageSet messageSet)
 		{
 			if (messageSet==null)
 				throw new ArgumentNullException("messageSet");
@@ -800,24 +800,24 @@ namespace ComponentPro.Net.Mail
 			if (count == 2)
 			{
 				parts.Add("OR");
-				parts.Add(BraceCharacter.Open);
+				parts.Add(ImapListMarker.Open);
 				children[start].ApplySearch(parts, performBodyReplace);
-				parts.Add(BraceCharacter.Close);
-				parts.Add(BraceCharacter.Open);
+				parts.Add(ImapListMarker.Close);
+				parts.Add(ImapListMarker.Open);
 				children[start+1].ApplySearch(parts, performBodyReplace);
-				parts.Add(BraceCharacter.Close);
+				parts.Add(ImapListMarker.Close);
 				return;
 			}
 
 			// Halving keeps the nesting depth near log2 of the child count.
 			int mid = (start+end) / 2;
 			parts.Add("OR");
-			parts.Add(BraceCharacter.Open);
+			parts.Add(ImapListMarker.Open);
 			ApplySearchInternal(parts, performBodyReplace, start, mid);
-			parts.Add(BraceCharacter.Close);
-			parts.Add(BraceCharacter.Open);
+			parts.Add(ImapListMarker.Close);
+			parts.Add(ImapListMarker.Open);
 			ApplySearchInternal(parts, performBodyReplace, mid, end);
-			parts.Add(BraceCharacter.Close);
+			parts.Add(ImapListMarker.Close);
 		}
 
 		//--------------------------------------------------------
@@ -1151,7 +1151,7 @@ namespace ComponentPro.Net.Mail
 				if (type!=ImapCriterionType.Leaf)
 					return null;
 
-				if (query[0] is ImapMessageIdCollection)
+				if (query[0] is ImapMessageSet)
 					return query[0];
 
 				if (query.Length==1)

@@ -5,6 +5,7 @@ namespace ComponentPro.Net.Mail
 {
 	//--------------------------------------------------------
 
+#if IMAP101_EVENTARGS // 024's Imap.8.cs holds these two classes, built with its Imap
 	/// <summary>
 	/// Provides information about list processing events.
 	/// </summary>
@@ -180,6 +181,7 @@ namespace ComponentPro.Net.Mail
 
 		//--------------------------------------------------------
 	} //class ImapUpdateEventArgs 
+#endif
 
 	//--------------------------------------------------------
 
@@ -290,7 +292,7 @@ namespace ComponentPro.Net.Mail
 			this.state = state;
 			// For a skipped transfer only the state is kept. The counts and length stay 0, so
 			// Percentage is 0, and message and stream stay null.
-			if (state!=ImapTransferState.Skiped)
+			if (state!=ImapTransferState.None)
 			{
 				this.bytesTransferred = bytesTransferred;
 				this.bytesSinceLastEvent = bytesSinceLastEvent;

@@ -37,7 +37,7 @@ namespace ComponentPro.Net.Mail
         public ImapException(ImapResponse response)
             : base(response == null
                        ? ""
-                       : (response.Description.Trim(' ', '.') + " (" + response.RawCode + ")."))
+                       : (response.Description.Trim(' ', '.') + " (" + response.StatusText + ")."))
         {
             // The base constructor has already run with an empty message, so the null check can
             // only happen here.

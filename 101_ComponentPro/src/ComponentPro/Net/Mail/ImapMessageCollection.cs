@@ -63,7 +63,7 @@ namespace ComponentPro.Net.Mail
         {
             foreach (ImapMessage m in list)
             {
-                m.SetParsedParts(value);
+                m.ResetUnrequestedFields(value);
             }
             if ((value & ImapEnvelopeParts.UniqueId) != ImapEnvelopeParts.UniqueId)
             {
@@ -100,7 +100,7 @@ namespace ComponentPro.Net.Mail
         /// </remarks>
         public IEnumerator<ImapMessage> GetEnumerator()
         {
-            return EnumeratorHelper.GetGenericEnumerator<ImapMessage>(((IEnumerable)this).GetEnumerator());
+            return EnumeratorHelper.Cast<ImapMessage>(((IEnumerable)this).GetEnumerator());
         }
 
         /// <summary>Determines whether a collection of messages contains specified message.</summary>
@@ -318,7 +318,7 @@ namespace ComponentPro.Net.Mail
 
 
 
-        internal ImapMessageIdCollection GetMissingIndexes(ImapEnvelopeParts value)
+        internal ImapMessageSet GetMissingIndexes(ImapEnvelopeParts value)
         {
             // Only applies when UIDs were requested and the fetch was not a peek.
             if ((value & ImapEnvelopeParts.UniqueId) != ImapEnvelopeParts.UniqueId)
@@ -329,7 +329,7 @@ namespace ComponentPro.Net.Mail
             {
                 return null;
             }
-            var missingIndexes = new ImapMessageIdCollection();
+            var missingIndexes = new ImapMessageSet();
             for (int i = 0; i < list.Count; i++)
             {
                 var message = (ImapMessage)list[i];
@@ -386,7 +386,7 @@ namespace ComponentPro.Net.Mail
             var isAppending = ((flags & AppendBodyPart) == AppendBodyPart);
 
             // Append flag inverted: appended data is passed as false to the last argument.
-            message.SetValue(propertyName, propertyValue, isPeek, !isAppending);
+            message.SetField(propertyName, propertyValue, !isAppending);
         }
 
         /// <summary>Sorts the elements in a message collection by CompareTo method.</summary>
@@ -449,11 +449,11 @@ namespace ComponentPro.Net.Mail
         /// Messages without the requested kind of ID are skipped; an empty collection gives an
         /// empty set, but a non-empty collection with no usable IDs throws.
         /// </summary>
-        private ImapMessageIdCollection GetMessageIds(bool sequenceNumbers)
+        private ImapMessageSet GetMessageIds(bool sequenceNumbers)
         {
             if (list.Count == 0)
             {
-                return new ImapMessageIdCollection();
+                return new ImapMessageSet();
             }
             var ids = new ArrayList();
             foreach (ImapMessage message in list)
@@ -473,14 +473,14 @@ namespace ComponentPro.Net.Mail
                     }
                 }
             }
-            ImapMessageIdCollection result;
+            ImapMessageSet result;
             if (sequenceNumbers)
             {
-                result = new ImapMessageIdCollection((int[])ids.ToArray(typeof(int)));
+                result = new ImapMessageSet((int[])ids.ToArray(typeof(int)));
             }
             else
             {
-                result = new ImapMessageIdCollection((string[])ids.ToArray(typeof(string)));
+                result = new ImapMessageSet((string[])ids.ToArray(typeof(string)));
             }
             if (result.Count != 0)
             {
@@ -494,15 +494,15 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>Makes a message ID collection with sequence numbers of all messages in a message collection.</summary>
-        /// <returns>An ImapMessageIdCollection that includes sequence numbers of all messages in a message collection.</returns>
-        public ImapMessageIdCollection ToSequenceNumberMessageSet()
+        /// <returns>An ImapMessageSet that includes sequence numbers of all messages in a message collection.</returns>
+        public ImapMessageSet ToSequenceNumberMessageSet()
         {
             return GetMessageIds(true);
         }
 
         /// <summary>Makes a message ID collection with unique IDs of all messages in a message collection.</summary>
-        /// <returns>An ImapMessageIdCollection that includes unique IDs of all messages in a message collection.</returns>
-        public ImapMessageIdCollection ToUniqueIdMessageSet()
+        /// <returns>An ImapMessageSet that includes unique IDs of all messages in a message collection.</returns>
+        public ImapMessageSet ToUniqueIdMessageSet()
         {
             return GetMessageIds(false);
         }
