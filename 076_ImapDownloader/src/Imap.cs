@@ -223,7 +223,7 @@ namespace ImapDownloader
                 // falls to Implicit.
                 switch (cbxSecurity.SelectedIndex)
                 {
-                    case 0: mode = SecurityMode.Unsecure; break;
+                    case 0: mode = SecurityMode.None; break;
                     case 1: mode = SecurityMode.Explicit; break;
                     default: mode = SecurityMode.Implicit; break;
                 }
@@ -523,7 +523,7 @@ namespace ImapDownloader
         private void imapClient_Progress(object sender, ImapProgressEventArgs e)
         {
             // Only the body transfer moves the per-message bar.
-            if (e.State == MailClientTransferState.ReceiveBody)
+            if (e.State == ImapTransferState.Downloading)
             {
                 progressBar.Value = (int)e.Percentage;
                 // Repaints the bar while the transfer is still in progress.

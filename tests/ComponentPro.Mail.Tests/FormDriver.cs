@@ -18,10 +18,14 @@ namespace ComponentPro.Mail.Tests
         {
             if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 return;
+            // A display number no other X server (other test runs) holds, and a wait until its socket is there.
             int display = 90 + new Random().Next(100);
+            while (System.IO.File.Exists("/tmp/.X11-unix/X" + display) || System.IO.File.Exists("/tmp/.X" + display + "-lock"))
+                display++;
             xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + display + " -nolisten tcp") { UseShellExecute = false });
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { xvfb.Kill(); } catch (InvalidOperationException) { } };
-            Thread.Sleep(1500);
+            for (int i = 0; i < 100 && !System.IO.File.Exists("/tmp/.X11-unix/X" + display); i++)
+                Thread.Sleep(100);
             Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
         }
 

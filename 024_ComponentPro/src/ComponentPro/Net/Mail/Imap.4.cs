@@ -258,7 +258,7 @@ namespace ComponentPro.Net.Mail {
 				case AsyncMethodId.ListMessages:
 					return imap.ListMessagesCore((ImapMessageSet)args[0], (ImapEnvelopeParts)args[1]);
 				case AsyncMethodId.SelectFolder:
-					imap.SelectFolderCore((string)args[0], false);
+					imap.SelectFolderCore((string)args[0], (bool)args[1]);
 					return null;
 				case AsyncMethodId.ListFoldersExtended:
 					return imap.ListFoldersCore((string)args[0], (bool)args[1], (bool)args[2]);

@@ -184,7 +184,7 @@ namespace ComponentPro.Net.Mail
 		/// <summary>
 		/// Raised to report the progress of a transfer.
 		/// </summary>
-		public event ImapProgressEventHandler Progress
+		public event EventHandler<ImapProgressEventArgs> Progress
 		{
 			add { progressHandler += value; }
 			remove { progressHandler -= value; }
@@ -196,7 +196,7 @@ namespace ComponentPro.Net.Mail
 		/// <param name="e">Event arguments.</param>
 		protected virtual void OnProgress(object sender, ImapProgressEventArgs e)
 		{
-			ImapProgressEventHandler handler = progressHandler;
+			EventHandler<ImapProgressEventArgs> handler = progressHandler;
 			if (handler != null)
 			{
 				if (e.AsyncOp == null)

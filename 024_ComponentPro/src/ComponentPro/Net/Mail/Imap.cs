@@ -48,7 +48,7 @@ namespace ComponentPro.Net.Mail {
 		CommandResponseEventHandler commandResponseHandler;
 		ImapListProcessingEventHandler listProcessingHandler;
 		MailClientStateChangedEventHandler stateChangedHandler;
-		ImapProgressEventHandler progressHandler;
+		EventHandler<ImapProgressEventArgs> progressHandler;
 		ImapUpdateEventHandler updateHandler;
 		ComponentPro.Security.CertificateReceivedEventHandler certificateReceivedHandler;
 		ComponentPro.Security.CertificateRequiredEventHandler certificateRequiredHandler;

@@ -284,16 +284,16 @@ namespace ComponentPro.Net.Mail
         /// async forms pass).</summary>
         private enum AsyncMethodId
         {
-            Purge = 4,
+            DeleteMessage = 4,
             Idle = 5,
-            ListMessages = 7,
-            SearchMessages = 8,
+            SearchMessages = 7,
+            ListMessages = 8,
             ListFolders = 10,
             GetFolder = 11,
             CloseFolder = 13,
             SelectFolder = 14,
             ExecuteCommand = 15,
-            DeleteMessage = 16,
+            Purge = 16,
             FlagMessage = 17,
             CopyMessage = 19,
             UploadMessageWithDate = 20,
@@ -334,6 +334,13 @@ namespace ComponentPro.Net.Mail
         private bool secured;
         /// <summary>The server's capability list as last read.</summary>
         private string capabilities;
+
+        /// <summary>A client in a designer's component container (076's form creates it so).</summary>
+        public Imap(System.ComponentModel.IContainer container)
+            : this()
+        {
+            container.Add(this);
+        }
 
         /// <summary>Throws once the client is disposed.</summary>
         private void ValidateState()
