@@ -21,6 +21,8 @@ namespace MailExample
             {
                 if (args.Length >= 6 && args[0] == "pop3")
                     return Pop3Job(args);
+                if (args.Length >= 7 && args[0] == "imap")
+                    return ImapJob(args);
                 if (args.Length >= 9 && args[0] == "smtp")
                     return SmtpJob(args);
                 if (args.Length >= 7 && args[0] == "eml-build")
@@ -34,6 +36,7 @@ namespace MailExample
                 Console.Error.WriteLine("usage: MailExample pop3 HOST PORT none|explicit|implicit USER PASSWORD (stat | list | headers N | download N FILE | delete N | all DIR | message N)");
                 Console.Error.WriteLine("       MailExample smtp HOST PORT none|explicit|implicit USER PASSWORD auto|plain|login|cram-md5 (text FROM TO SUBJECT BODY | eml FILE | mail FILE)");
                 Console.Error.WriteLine("       MailExample eml-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT] | eml-read FILE");
+                Console.Error.WriteLine("       MailExample imap HOST PORT none|explicit|implicit USER PASSWORD (folders | create F | rename F NEW | delete F | list F | search F TEXT | download F N FILE | flag F N +|-FLAG | copy F N DEST | move F N DEST | upload F FILE | expunge F N)");
                 Console.Error.WriteLine("       MailExample mail-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT...] | mail-read FILE");
                 return 2;
             }
@@ -173,6 +176,61 @@ namespace MailExample
                 PrintPart(part, indent + "  ");
             if (entity.EmbeddedMessage != null)
                 PrintPart(entity.EmbeddedMessage, indent + "  ");
+        }
+
+        /// <summary>The IMAP jobs: folders, messages with envelopes, search, download, flags, copy, move, upload, delete.</summary>
+        static int ImapJob(string[] args)
+        {
+            using (Imap client = new Imap())
+            {
+                client.CertificateReceived += (sender, e) => e.Accept = true;
+                client.Connect(args[1], int.Parse(args[2]), ParseSecurity(args[3]));
+                client.Authenticate(args[4], args[5]);
+                string job = args[6];
+                if (job != "folders" && job != "create" && job != "rename" && job != "delete" && job != "upload")
+                    client.Select(args[7]);
+                switch (job)
+                {
+                    case "folders":
+                        foreach (Folder folder in client.ListFolders())
+                            Console.WriteLine(folder.Name);
+                        break;
+                    case "create": client.CreateFolder(args[7]); break;
+                    case "rename": client.RenameFolder(args[7], args[8]); break;
+                    case "delete": client.DeleteFolder(args[7]); break;
+                    case "list":
+                    case "search":
+                        ImapMessageCollection list = job == "list"
+                            ? client.ListMessages(ImapEnvelopeParts.Envelope)
+                            : client.ListMessages(ImapEnvelopeParts.Envelope, ImapCriterion.FullText(args[8]));
+                        foreach (ImapMessage message in list)
+                            Console.WriteLine("{0} {1} {2} {3} {4}", message.MessageInboxIndex, message.UniqueId, message.Size, message.From, message.Subject);
+                        break;
+                    case "download":
+                        using (FileStream file = File.Create(args[9]))
+                            Console.WriteLine("{0} bytes", client.DownloadMessage(int.Parse(args[8]), file));
+                        break;
+                    case "flag":
+                        ImapMessageFlags flag = (ImapMessageFlags)Enum.Parse(typeof(ImapMessageFlags), args[9].Substring(1), true);
+                        client.Flag(int.Parse(args[8]), args[9][0] == '+' ? ImapFlagModifier.Add : ImapFlagModifier.Remove, flag);
+                        break;
+                    case "copy": client.CopyMessage(int.Parse(args[8]), args[9]); break;
+                    case "move": client.MoveMessage(int.Parse(args[8]), args[9]); break;
+                    case "upload":
+                        using (FileStream file = File.OpenRead(args[8]))
+                            Console.WriteLine("uploaded {0}", client.UploadMessage(args[7], file));
+                        break;
+                    case "expunge":
+                        client.DeleteMessage(int.Parse(args[8]));
+                        client.Purge();
+                        break;
+                    default:
+                        Console.Error.WriteLine("unknown job " + job);
+                        return 2;
+                }
+                client.Disconnect();
+            }
+            return 0;
         }
 
         static int Pop3Job(string[] args)
