@@ -40,5 +40,6 @@ namespace ComponentPro.Net.Mail {
 		/// AES-256 algorithm is used.
 		/// </summary>
 		AES256 = 6,
+		GOST_28147_89 = 7,
 	}
 }

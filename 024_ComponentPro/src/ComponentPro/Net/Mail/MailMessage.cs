@@ -905,7 +905,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-#if SMIME // S/MIME: the CMS layer of the signed and enveloped parts is not written yet (see README, Mail)
+#if SMIME // Decryptable needs a certificate store with the recipient's private key, which is not written (see README, Mail)
         public bool Decryptable
         {
             get
@@ -923,6 +923,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+#endif
         public MessageEncryptionAlgorithm EncryptionAlgorithm
         {
             get
@@ -931,7 +932,7 @@ namespace ComponentPro.Net.Mail
                     return MessageEncryptionAlgorithm.None;
                 // Each standard algorithm OID from the CMS content-encryption info is mapped to
                 // the enum. Any other OID reports Unsupported.
-                switch (this.envelopedPart.c_Q3G.c_Y3D.c_YNC.c_ZNC)
+                switch (this.envelopedPart.EncryptionAlgorithmOid)
                 {
                     case "2.16.840.1.101.3.4.1.2": return MessageEncryptionAlgorithm.AES128;
                     case "2.16.840.1.101.3.4.1.22": return MessageEncryptionAlgorithm.AES192;
@@ -945,7 +946,6 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-#endif
         /// <summary>
         /// The three content collections always change read-only state together.
         /// </summary>
@@ -1608,7 +1608,6 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         private void ExtractContent(MimeEntity part)
         {
-#if SMIME // S/MIME: the CMS layer of the signed and enveloped parts is not written yet (see README, Mail)
             switch (part.Kind)
             {
                 case MimeEntityKind.Enveloped:
@@ -1618,7 +1617,9 @@ namespace ComponentPro.Net.Mail
                     {
                         this.SetReadOnly(true);
                         this.envelopedPart = part;
+#if SMIME
                         this.recipients = new SubjectInfoCollection(envelopedPart.c_Q3G.c_W4D);
+#endif
                         // Encryption found inside a signature gives SignedEncrypted. Otherwise the
                         // state is Encrypted, and nothing further is parsed until Decrypt runs.
                         if (this.state == SecurityState.Signed)
@@ -1635,13 +1636,14 @@ namespace ComponentPro.Net.Mail
                     if (this.signedPart == null)
                     {
                         this.signedPart = part;
+#if SMIME
                         this.signers = new SubjectInfoCollection(signedPart.c_A1G.c_BCE);
+#endif
                         this.state = SecurityState.Signed;
                     }
                     this.ExtractContent(part.InnerContent);
                     return;
             }
-#endif
 
             if (part.IsMultipart)
             {
@@ -2792,7 +2794,7 @@ namespace ComponentPro.Net.Mail
         }
 
 #endif
-#if SMIME // S/MIME: the CMS layer of the signed and enveloped parts is not written yet (see README, Mail)
+#if SMIME // Decrypt needs the recipient's private key from a certificate store, which is not written (see README, Mail)
         public void Decrypt()
         {
             if (this.envelopedPart == null)
@@ -2846,6 +2848,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+#endif
         public void RemoveSignature()
         {
             if (this.signedPart == null)
@@ -2868,7 +2871,9 @@ namespace ComponentPro.Net.Mail
             }
 
             this.signedPart = null;
+#if SMIME
             this.signers = new SubjectInfoCollection();
+#endif
         }
 
         public void Encrypt(IEnumerable<X509Certificate2> recipients)
@@ -2894,7 +2899,7 @@ namespace ComponentPro.Net.Mail
                 if (recipient == null)
                     continue;
 
-                new ComponentPro.Security.Certificates.c_KJ(recipient.GetRawCertData());
+                SmimeCertificates.FromCertificate(recipient);
 
                 testedGost = false;
                 break;
@@ -2946,10 +2951,10 @@ namespace ComponentPro.Net.Mail
             this.envelopedPart = new MimeEntity();
             this.envelopedPart.Silent = this.silent;
             this.envelopedPart.Logger = this.logger;
-            ComponentPro.Security.Certificates.c_KJ[] recipientCertificates = new ComponentPro.Security.Certificates.c_KJ[recipients.Length];
+            ComponentPro.Security.Certificates.X509Certificate[] recipientCertificates = new ComponentPro.Security.Certificates.X509Certificate[recipients.Length];
             for (int i = 0; i < recipients.Length; i++)
             {
-                recipientCertificates[i] = new ComponentPro.Security.Certificates.c_KJ(recipients[i].GetRawCertData());
+                recipientCertificates[i] = SmimeCertificates.FromCertificate(recipients[i]);
             }
 
             // An unsigned message encrypts freshly built content. A signed message wraps the
@@ -2957,16 +2962,16 @@ namespace ComponentPro.Net.Mail
             if (this.signedPart == null)
             {
                 MimeEntity container = CreateContentPart(typeof(MimeEntity), true);
-                this.envelopedPart.c_WAH(container, algorithmId, recipientCertificates);
-                this.envelopedPart.c_DPB();
+                this.envelopedPart.SetEnvelopedContent(container, algorithmId, recipientCertificates);
+                this.envelopedPart.EncodeEnveloped();
                 SetReadOnly(true);
                 this.previousState = this.state;
                 this.state = SecurityState.Encrypted;
             }
             else
             {
-                this.envelopedPart.c_WAH(signedPart, algorithmId, recipientCertificates);
-                this.envelopedPart.c_DPB();
+                this.envelopedPart.SetEnvelopedContent(signedPart, algorithmId, recipientCertificates);
+                this.envelopedPart.EncodeEnveloped();
                 this.previousState = this.state;
                 this.state = SecurityState.EncryptedSigned;
             }
@@ -2974,8 +2979,10 @@ namespace ComponentPro.Net.Mail
             this.signedPart = null;
 
             this.protectedPart = this.envelopedPart;
+#if SMIME
             this.recipients = new SubjectInfoCollection(envelopedPart.c_Q3G.c_W4D);
             this.signers = new SubjectInfoCollection();
+#endif
             // The clear content is discarded, so only the encrypted form remains. Decrypt brings
             // it back.
             this.attachments.Items.Clear();
@@ -3045,22 +3052,22 @@ namespace ComponentPro.Net.Mail
                     this.signedPart = new MimeEntity();
                     // The signed part keeps only the config flags M, L and N.
                     this.signedPart.Options = this.config
-                                     & (MimeOptions.M | MimeOptions.L | MimeOptions.N);
+                                     & (MimeOptions.EncodeForTransport | MimeOptions.LoadFull);
                     this.signedPart.Silent = this.silent;
                     this.signedPart.Logger = this.logger;
 
-                    ComponentPro.Security.Certificates.c_KJ[] signingCertificates =
-                        new ComponentPro.Security.Certificates.c_KJ[signers.Length];
+                    ComponentPro.Security.Certificates.X509Certificate[] signingCertificates =
+                        new ComponentPro.Security.Certificates.X509Certificate[signers.Length];
                     for (int i = 0; i < signers.Length; i++)
                     {
-                        signingCertificates[i] = new ComponentPro.Security.Certificates.c_KJ(signers[i].GetRawCertData());
+                        signingCertificates[i] = SmimeCertificates.FromCertificate(signers[i]);
                     }
 
                     if (this.envelopedPart == null)
                     {
                         MimeEntity container = CreateContentPart(typeof(MimeEntity), true);
-                        this.signedPart.c_ABH(container, (c_CX)style, algorithm, signingCertificates);
-                        this.signedPart.c_T6B();
+                        this.signedPart.SetSignedContent(container, style, algorithm, signingCertificates);
+                        this.signedPart.EncodeSigned();
                         SetReadOnly(true);
                         this.previousState = this.state;
                         this.state = SecurityState.Signed;
@@ -3068,14 +3075,16 @@ namespace ComponentPro.Net.Mail
                     else
                     {
                         // Signing an encrypted message signs the enveloped part with style C.
-                        this.signedPart.c_ABH(this.envelopedPart, c_CX.C, algorithm, signingCertificates);
-                        this.signedPart.c_T6B();
+                        this.signedPart.SetSignedContent(this.envelopedPart, MailSignatureStyle.Enveloped, algorithm, signingCertificates);
+                        this.signedPart.EncodeSigned();
                         this.previousState = this.state;
                         this.state = SecurityState.SignedEncrypted;
                     }
 
                     this.protectedPart = this.signedPart;
+#if SMIME
                     this.signers = new SubjectInfoCollection(signedPart.c_A1G.c_BCE);
+#endif
                     break;
 
                 default:
@@ -3083,6 +3092,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
+#if SMIME // the signature check and its validation result types are not written yet (see README, Mail)
         public MailSignatureValidationResult ValidateSignature()
         {
             return this.c_BBH(false, default(ComponentPro.Security.Certificates.c_TK), c_QJ.c_UMD);

@@ -281,7 +281,7 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>A MIME entity: its headers and either its content or its parts.</summary>
-    public class MimeEntity : MessageParsedEnvelope
+    public partial class MimeEntity : MessageParsedEnvelope
     {
         private readonly List<MimeEntity> parts = new List<MimeEntity>();
         private byte[] content = new byte[0];
@@ -321,6 +321,9 @@ namespace ComponentPro.Net.Mail
             {
                 if (kind != MimeEntityKind.Simple)
                     return kind;
+                MimeEntityKind secured = SecuredKind();
+                if (secured != MimeEntityKind.Simple)
+                    return secured;
                 if (IsMultipart)
                     return MimeEntityKind.Multipart;
                 return EmbeddedMessage != null ? MimeEntityKind.Message : MimeEntityKind.Simple;
@@ -328,11 +331,6 @@ namespace ComponentPro.Net.Mail
             internal set { kind = value; }
         }
 
-        /// <summary>The content a signed or enveloped entity protects, once read.</summary>
-        internal MimeEntity InnerContent { get; set; }
-
-        /// <summary>The part that carries the signature of a signed entity.</summary>
-        internal MimeEntity SignaturePart { get; set; }
 
         /// <summary>The text before the first boundary of a multipart body.</summary>
         public string Preamble { get; set; }
@@ -433,8 +431,9 @@ namespace ComponentPro.Net.Mail
                 copy.parts.Add(part.Clone());
             copy.EmbeddedMessage = EmbeddedMessage;
             copy.kind = kind;
-            copy.InnerContent = InnerContent;
+            copy.innerContent = innerContent;
             copy.SignaturePart = SignaturePart;
+            copy.envelopedAlgorithm = envelopedAlgorithm;
             copy.Preamble = Preamble;
             copy.Epilogue = Epilogue;
             copy.DefaultCharset = DefaultCharset;
