@@ -6,6 +6,9 @@ using System.IO;
 using System.Text;
 using ComponentPro.Net.Mail.Headers;
 
+// The IMAP response and list parsers are internal: the unit's tests reach them.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail.Tests")]
+
 // The IMAP helpers that no part holds, written in the product's names from 024's Imap (its obfuscated files call them
 // c_EV, c_CV, c_DV, c_JV, ...), ImapResponse, ImapMessageSet, ImapMessage, cFV.cs (the IMAP channel and list parser)
 // and 101's Folder and ImapCriterion: the kinds of response a command waits for, the kinds of message set, the list
@@ -54,11 +57,20 @@ namespace ComponentPro.Net.Mail
     /// <summary>The parentheses around a list in a command's arguments (Imap's c_DV, ImapCriterion's BraceCharacter).</summary>
     internal sealed class ImapListMarker
     {
-        public static readonly ImapListMarker Open = new ImapListMarker();
-        public static readonly ImapListMarker Close = new ImapListMarker();
+        public static readonly ImapListMarker Open = new ImapListMarker("(");
+        public static readonly ImapListMarker Close = new ImapListMarker(")");
 
-        private ImapListMarker()
+        private readonly string text;
+
+        private ImapListMarker(string text)
         {
+            this.text = text;
+        }
+
+        /// <summary>The parenthesis, as ImapCriterion's search text writes it.</summary>
+        public override string ToString()
+        {
+            return text;
         }
     }
 
