@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using ComponentPro.Licensing.Mail;
 using ComponentPro.Net;
 using ComponentPro.Net.Mail;
@@ -31,12 +32,15 @@ namespace MailExample
                     return ReadJob(args[1]);
                 if (args.Length >= 7 && args[0] == "mail-build")
                     return MailBuildJob(args);
+                if (args.Length == 6 && (args[0] == "smime-sign" || args[0] == "smime-encrypt"))
+                    return SmimeJob(args);
                 if (args.Length == 2 && args[0] == "mail-read")
                     return MailReadJob(new MailMessage(args[1]));
                 Console.Error.WriteLine("usage: MailExample pop3 HOST PORT none|explicit|implicit USER PASSWORD (stat | list | headers N | download N FILE | delete N | all DIR | message N)");
                 Console.Error.WriteLine("       MailExample smtp HOST PORT none|explicit|implicit USER PASSWORD auto|plain|login|cram-md5 (text FROM TO SUBJECT BODY | eml FILE | mail FILE)");
                 Console.Error.WriteLine("       MailExample eml-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT] | eml-read FILE");
                 Console.Error.WriteLine("       MailExample imap HOST PORT none|explicit|implicit USER PASSWORD (folders | create F | rename F NEW | delete F | list F | search F TEXT | download F N FILE | flag F N +|-FLAG | copy F N DEST | move F N DEST | upload F FILE | expunge F N)");
+                Console.Error.WriteLine("       MailExample smime-sign IN.eml OUT.eml PFX PASSWORD detached|enveloped | smime-encrypt IN.eml OUT.eml CERT aes128|aes256|3des -");
                 Console.Error.WriteLine("       MailExample mail-build FILE FROM TO SUBJECT TEXT HTML [ATTACHMENT...] | mail-read FILE");
                 return 2;
             }
@@ -135,6 +139,25 @@ namespace MailExample
                 message.Attachments.Add(args[i]);
             message.Save(args[1]);
             Console.WriteLine(args[1]);
+            return 0;
+        }
+
+        /// <summary>Signs a message with a PFX's certificate and key, or encrypts it for a certificate (S/MIME).</summary>
+        static int SmimeJob(string[] args)
+        {
+            MailMessage message = new MailMessage(args[1]);
+            if (args[0] == "smime-sign")
+            {
+                X509Certificate2 signer = new X509Certificate2(args[3], args[4], X509KeyStorageFlags.Exportable);
+                message.Sign(ComponentPro.Security.Certificates.HashAlgorithmType.SHA256, args[5] == "enveloped" ? MailSignatureStyle.Enveloped : MailSignatureStyle.Detached, signer);
+            }
+            else
+            {
+                MessageEncryptionAlgorithm algorithm = args[4] == "aes128" ? MessageEncryptionAlgorithm.AES128 : args[4] == "3des" ? MessageEncryptionAlgorithm.TripleDES : MessageEncryptionAlgorithm.AES256;
+                message.Encrypt(algorithm, new X509Certificate2(args[3]));
+            }
+            message.Save(args[2]);
+            Console.WriteLine(args[2]);
             return 0;
         }
 
