@@ -1405,10 +1405,10 @@ namespace ComponentPro.Net.Mail
                 if (wasReadOnly)
                     this.SetReadOnly(false);
 
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
-                try { c_BW.c_CZA(this, false); }
-                catch (Exception exception) { if ((this.config & MimeOptions.O) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
+                try { TnefDecoder.Check(this, false); }
+                catch (Exception exception) { if ((this.config & MimeOptions.IgnoreInvalidMime) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
 
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
                 this.c_W5G(false);
 #endif
                 this.ExpandUuencodedAttachments();

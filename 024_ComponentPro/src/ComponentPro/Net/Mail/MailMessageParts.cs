@@ -145,6 +145,38 @@ namespace ComponentPro.Net.Mail
         public string FileName
         {
             get { return entity.FileName; }
+            set
+            {
+                ContentDisposition disposition = entity.ContentDisposition ?? new ContentDisposition("attachment");
+                disposition.FileName = value;
+                entity.ContentDisposition = disposition;
+            }
+        }
+
+        /// <summary>A file name with the characters a file system refuses replaced (by '_', or the given one).</summary>
+        public static string EncodeFileName(string fileName)
+        {
+            return EncodeFileName(fileName, '_');
+        }
+
+        public static string EncodeFileName(string fileName, char replacement)
+        {
+            StringBuilder name = new StringBuilder(fileName);
+            for (int i = 0; i < name.Length; i++)
+            {
+                if (name[i] < ' ' || Array.IndexOf(Path.GetInvalidFileNameChars(), name[i]) >= 0 || "\\/:*?\"<>|".IndexOf(name[i]) >= 0)
+                    name[i] = replacement;
+            }
+            return name.ToString();
+        }
+
+        /// <summary>Sets the content from a stream, with its file name and media type.</summary>
+        public void SetContent(Stream content, string fileName, string mediaType)
+        {
+            if (entity.ReadOnly)
+                throw new MailException("Cannot change read-only message.");
+            entity.SetContent(content, fileName, mediaType);
+            ResetIds();
         }
 
         /// <summary>The decoded content as text, in its charset.</summary>
@@ -209,6 +241,10 @@ namespace ComponentPro.Net.Mail
     /// <summary>An attached file or message.</summary>
     public class Attachment : AttachmentBase
     {
+        public Attachment()
+        {
+        }
+
         public Attachment(string fileName)
         {
             Entity.SetContentFromFile(fileName, null, MimeTypes.FromFileName(fileName));

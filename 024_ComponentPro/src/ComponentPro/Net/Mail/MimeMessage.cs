@@ -46,6 +46,10 @@ namespace ComponentPro.Net.Mail
         /// <summary>A single body view that is not text/plain is saved as the message body, with no multipart/alternative
         /// around it (MailMessage's c_BX.T).</summary>
         SingleViewUnwrapped = 1 << 19,
+        /// <summary>A body or attachment decoded from TNEF is shown inline (TnefDecoder's ForceInline).</summary>
+        ForceInline = 1 << 24,
+        /// <summary>An RTF body from TNEF becomes a view, not an attachment (TnefDecoder's RtfBodyAsAlternateView).</summary>
+        RtfBodyAsAlternateView = 1 << 25,
     }
 
     /// <summary>The parameters of a Content-Type or Content-Disposition value; a missing one reads as null.</summary>

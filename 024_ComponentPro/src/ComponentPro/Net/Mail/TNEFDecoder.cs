@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Security.Cryptography;
 using System.Globalization;
+using ComponentPro.Net.Mail.Headers;
 
 namespace ComponentPro.Net.Mail
 {
@@ -162,7 +163,7 @@ namespace ComponentPro.Net.Mail
 			if (stream.Length < 6 || reader.ReadInt32() != SIGNATURE)
 			{
 				// Just ignore this non-TNEF attachment if TolerateNonStandardMessage is set.
-				if ((Message.Options & MailOptions.TolerateNonStandardMessage) == 0)
+				if ((Message.Options & MimeOptions.IgnoreInvalidMime) == 0)
 					throw new MailException("Invalid TNEF message.");
 				return;
 			}
@@ -192,7 +193,7 @@ namespace ComponentPro.Net.Mail
 						break;
 
 					default:
-						if ((Message.Options & MailOptions.TolerateNonStandardMessage) == 0)
+						if ((Message.Options & MimeOptions.IgnoreInvalidMime) == 0)
 							throw new MailException("Invalid TNEF message part.");
 						return;
 				}
@@ -227,7 +228,7 @@ namespace ComponentPro.Net.Mail
 						name = "att";
 
 					attachment = new Attachment();
-					attachment.Options = MailOptions.ForceInline;
+					attachment.Entity.Options = MimeOptions.ForceInline;
 
 					string mediaType = messagePart.MimeTag;
 
@@ -249,7 +250,6 @@ namespace ComponentPro.Net.Mail
 
 				if (messagePart.Message != null)
 				{
-					messagePart.Message.Close(true);
 					attachment = new Attachment(messagePart.Message);
 				}
 
@@ -257,7 +257,7 @@ namespace ComponentPro.Net.Mail
 				{
 					// Assign unique id for each.
 					string id = string.Format("embedded-rtf-attachment-id{0}@componentpro.net", bodyNamer++);
-					attachment.RawContent.Headers.Add("X-Content-ID", id);
+					attachment.Entity.Headers.Add(new Header("X-Content-ID", id));
 					Message.Attachments.Add(attachment);
 				}
 			}
@@ -571,11 +571,11 @@ namespace ComponentPro.Net.Mail
 							RtfDocument rtf = new RtfDocument(encoding.GetString(text, 0, text.Length));
 							if (rtf.IsRfc822Text)
 							{
-								if ((Message.Options & MailOptions.RtfBodyAsAlternateView) == 0)
+								if ((Message.Options & MimeOptions.RtfBodyAsAlternateView) == 0)
 								{
 									string fileName = Attachment.EncodeFileName(Message.Subject + ".rtf");
 									Attachment attachment = new Attachment();
-									attachment.RawContent.Options |= MailOptions.ForceInline;
+									attachment.Entity.Options |= MimeOptions.ForceInline;
 									attachment.SetContent(new MemoryStream(text, false), fileName, "application/rtf");
 									Message.Attachments.Add(attachment);
 								}
@@ -777,8 +777,8 @@ namespace ComponentPro.Net.Mail
 			if (HeadersProcessed)
 				return;
 
-			MimeEntity entity = new MimeEntity();
-			entity.Options |= MailOptions.ParseHeadersOnly;
+			MimeMessage entity = new MimeMessage();
+			entity.Options |= MimeOptions.HeadersOnly;
 
 			byte[] buff = HeaderEncoding.GetBytes(text);
 			MemoryStream stream = new MemoryStream(buff, 0, buff.Length, false, false);
@@ -817,7 +817,7 @@ namespace ComponentPro.Net.Mail
 				else
 				{
 					AlternateView view = new AlternateView();
-					view.Options = MailOptions.ForceInline;
+					view.Entity.Options = MimeOptions.ForceInline;
 					view.SetContent(body, "text/" + fileType);
 					Message.AlternateViews.Add(view);
 				}
