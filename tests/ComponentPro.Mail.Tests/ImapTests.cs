@@ -128,6 +128,27 @@ namespace ComponentPro.Mail.Tests
         }
 
         [Fact]
+        public void AsyncFolderCheckAndMove()
+        {
+            MailHost.Fill(MailHost.Message("moved", "body\r\n"));
+            using (Imap client = Connect())
+            {
+                DeleteIfThere(client, "Moved");
+                client.CreateFolder("Moved");
+                Assert.True(client.FolderExistsAsync("Moved").Result);
+                Assert.False(client.FolderExistsAsync("Nowhere").Result);
+                client.Select("INBOX");
+                client.MoveMessageAsync(new ImapMessageSet(1), "Moved").Wait();
+                Assert.Equal(ImapMessageFlags.Deleted, client.ListMessages(ImapEnvelopeParts.Flags)[0].Flags & ImapMessageFlags.Deleted);
+                client.Select("Moved");
+                Assert.Equal(1, client.WorkingFolder.TotalMessages);
+                client.Select("INBOX");
+                client.DeleteFolder("Moved");
+                client.Disconnect();
+            }
+        }
+
+        [Fact]
         public void ExplicitTlsAndWrongPassword()
         {
             using (Imap client = new Imap())

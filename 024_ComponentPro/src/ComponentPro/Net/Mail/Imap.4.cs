@@ -279,6 +279,11 @@ namespace ComponentPro.Net.Mail {
 					return imap.ExecuteCommand((string)args[0], (object[])args[1]);
 				case AsyncMethodId.CopyMessage:
 					return imap.CopyMessageCore((ImapMessageSet)args[0], (string)args[1]);
+				case AsyncMethodId.MoveMessage:
+					imap.MoveMessage((ImapMessageSet)args[0], (string)args[1]);
+					return null;
+				case AsyncMethodId.FolderExists:
+					return imap.FolderExistsCore((string)args[0]);
 				case AsyncMethodId.UploadMessageWithDate:
 					return imap.UploadMessageWithDateCore((string)args[0], (Stream)args[1], (ImapMessageFlags)args[2], (MailDateTime)args[3], (string[])args[4]);
 				case AsyncMethodId.UploadMailMessage:
