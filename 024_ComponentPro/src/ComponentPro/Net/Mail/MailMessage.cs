@@ -1114,7 +1114,6 @@ namespace ComponentPro.Net.Mail
             }
             // The eight bytes are compared, as one little-endian Int64, against the compound-file
             // signature used by MSG files. Shorter input always takes the MIME path.
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
             if ((offset == buffer.Length) && (BitConverter.ToInt64(buffer, 0) == -2226271756974174256L))
             {
                 c_YZ msg = new c_YZ();
@@ -1136,17 +1135,16 @@ namespace ComponentPro.Net.Mail
                     msg.Load(input);
                     this.LoadFrom(msg);
                 }
-                catch (c_FW exception)
+                catch (OpenMcdf.FileFormatException exception)
                 {
                     throw new MailException("Error while parsing compound MSG file.", exception);
                 }
-                catch (c_B0 exception2)
+                catch (EndOfStreamException exception2)
                 {
                     throw new MailException("Error while parsing compound MSG file.", exception2);
                 }
             }
             else
-#endif
             {
                 MimeMessage part = new MimeMessage();
                 part.Options = this.config;
@@ -1418,7 +1416,6 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
         const string RtfImagePrefix = "<img border=0 src=\"cid:embedded-rtf-attachment-id";
         /// <summary>
         /// Both RTF image constants match the placeholders the RTF-to-HTML conversion writes for
@@ -1426,6 +1423,7 @@ namespace ComponentPro.Net.Mail
         /// attachment with RtfImageFormat.
         /// </summary>
         const string RtfImageFormat = "<img border=0 src=\"cid:{0}\">";
+#if OUTLOOKMSG // the RTF-to-HTML body: the RTF parser (c_Q0's conversion) is not written (see README, Mail)
         /// <summary>
         /// Builds an HTML view from an RTF body when none exists. With force set, it instead
         /// re-scans an existing HTML view for attachments it references. Either way, referenced
@@ -1453,7 +1451,7 @@ namespace ComponentPro.Net.Mail
             }
             else if (rtf != null)
             {
-                Encoding rtfEncoding = c_BB.c_KHB("eightbit");
+                Encoding rtfEncoding = CharsetMap.GetEncoding("eightbit");
                 string rtfText = rtf.Entity.c_F6G(rtfEncoding, false);
                 c_Q0 rtfParser = new c_Q0(rtfText);
                 // RTF that carries encapsulated HTML is unwrapped directly. That result is then
@@ -1463,7 +1461,7 @@ namespace ComponentPro.Net.Mail
                     body = rtfParser.c_H6G();
                     rtfBody = true;
                 }
-                else if ((config & MimeOptions.W) == 0)
+                else if ((config & MimeOptions.NoRtfConversion) == 0)
                 {
                     body = rtfParser.c_J6G();
                     if (body == null)
@@ -1563,9 +1561,9 @@ namespace ComponentPro.Net.Mail
         private void AddLinkedResource(Attachment attachment, string contentId)
         {
             LinkedResource lr = new LinkedResource();
-            lr.Options = MimeOptions.G;
+            lr.Options = MimeOptions.ForceInline;
             lr.c_T3D(attachment.GetContentStream(), attachment.FileName, attachment.MediaType);
-            lr.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
+            lr.ContentIdentifier = new MessageIdentifier(contentId);
             this.LinkedResources.Add(lr);
         }
 
@@ -1767,11 +1765,11 @@ namespace ComponentPro.Net.Mail
                 c_YZ msg = this.CreateMsg(format);
                 msg.Save(output);
             }
-            catch (c_FW exception)
+            catch (OpenMcdf.FileFormatException exception)
             {
                 throw new MailException("Error while constructing compound MSG file.", exception);
             }
-            catch (c_B0 exception2)
+            catch (EndOfStreamException exception2)
             {
                 throw new MailException("Error while constructing compound MSG file.", exception2);
             }
@@ -1896,7 +1894,7 @@ namespace ComponentPro.Net.Mail
                                 byte[] rtfText = new byte[rtfTextLength];
                                 while (rtfTextLength > 0)
                                     rtfTextLength -= stream.Read(rtfText, rtfText.Length - rtfTextLength, rtfTextLength);
-                                msg.c_F7G = c_BB.c_KHB("eightbit").GetString(rtfText, 0, rtfText.Length);
+                                msg.c_F7G = CharsetMap.GetEncoding("eightbit").GetString(rtfText, 0, rtfText.Length);
                             }
                         }
                     }
@@ -2019,7 +2017,7 @@ namespace ComponentPro.Net.Mail
             rw.ContentType = entityModel.ContentType;
             rw.DefaultCharset = this.defaultCharset;
             rw.Save(memory);
-            string transportMessageHeaders = c_BB.c_HHB.GetString(memory.GetBuffer(), 0, (int)memory.Length);
+            string transportMessageHeaders = CharsetMap.Latin1Encoding.GetString(memory.GetBuffer(), 0, (int)memory.Length);
             int index = transportMessageHeaders.IndexOf("\r\n\r\n");
             // Only the header block is kept. index + 4 keeps the closing CRLF CRLF.
             if (index >= 0)
@@ -2131,7 +2129,6 @@ namespace ComponentPro.Net.Mail
             return stream.ToArray();
         }
 
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
         private MimeEntity ParseSecuredPart(string headers, byte[] data, string transferEncoding)
         {
             // The synthetic header block is placed in front of the secured bytes. The binary CMS
@@ -2156,7 +2153,7 @@ namespace ComponentPro.Net.Mail
 
         private MimeEntity ParseMimePart(Stream input)
         {
-            MimeEntity part = new MimeEntity();
+            MimeMessage part = new MimeMessage();
             part.Silent = this.silent;
             part.Logger = this.logger;
             part.Options = this.config & SecuredPartConfigMask;
@@ -2180,19 +2177,23 @@ namespace ComponentPro.Net.Mail
                 string transferEncoding = msg.c_A7G.c_Q8G<string>("content-transfer-encoding");
                 // The attachment is checked for signed data first and then for enveloped data.
                 // Anything else is rejected.
-                if (c_ZN.c_JCE(securedData, 0, securedData.Length))
+                if (SignedMessage.IsSignedData(securedData, 0, securedData.Length))
                 {
                     string signedHeaders = "Content-Type: application/pkcs7-mime; name=smime.p7m; smime-type=signed-data\r\nContent-Transfer-Encoding: binary\r\n\r\n";
                     this.protectedPart = this.signedPart = this.ParseSecuredPart(signedHeaders, securedData, transferEncoding);
+#if SMIME
                     this.signers = new SubjectInfoCollection(this.signedPart.c_A1G.c_BCE);
+#endif
                     this.state = SecurityState.Signed;
                     this.ExtractContent(this.signedPart.InnerContent);
                 }
-                else if (c_UL.c_G5D(securedData, 0, securedData.Length))
+                else if (EnvelopedMessage.IsEnvelopedData(securedData, 0, securedData.Length))
                 {
                     string envelopedHeaders = "Content-Type: application/pkcs7-mime; name=smime.p7m; smime-type=enveloped-data\r\nContent-Transfer-Encoding: binary\r\n\r\n";
                     this.protectedPart = this.envelopedPart = this.ParseSecuredPart(envelopedHeaders, securedData, transferEncoding);
+#if SMIME
                     this.recipients = new SubjectInfoCollection(this.envelopedPart.c_Q3G.c_W4D);
+#endif
                     this.state = SecurityState.Encrypted;
                     this.SetReadOnly(true);
                 }
@@ -2212,7 +2213,7 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.U) == MimeOptions.U)
+                if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
                 {
                     this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.PO, "X-Outlook-OriginalSubject");
                     this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.AS, "X-Outlook-ReportText");
@@ -2236,7 +2237,7 @@ namespace ComponentPro.Net.Mail
                 // Body text uses the MSG's body encoding. UTF-8 is used when that encoding fails
                 // the c_U8G check.
                 Encoding bodyEncoding = msg.c_T8G(true);
-                if (!c_S1.c_U8G(bodyEncoding))
+                if (bodyEncoding == null)
                     bodyEncoding = Encoding.UTF8;
                 this.ApplyMsgHeaders(msg);
 
@@ -2264,7 +2265,7 @@ namespace ComponentPro.Net.Mail
                 {
                     html = msg.c_A9G;
                 }
-                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & MimeOptions.W) == 0)
+                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
                 {
                     html = msg.c_Q0.c_J6G();
                     if (html == null)
@@ -2279,17 +2280,17 @@ namespace ComponentPro.Net.Mail
                     {
                         // RTF is kept as an application/rtf attachment unless flag X asks for it
                         // as an alternate view.
-                        if ((this.config & MimeOptions.X) == 0)
+                        if ((this.config & MimeOptions.RtfBodyAsAlternateView) == 0)
                         {
-                            this.AddAttachment(this.attachments, new MemoryStream(c_BB.c_KHB("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.c_P1G(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(c_GZ.DD), msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(c_GZ.DD), msg.c_A7G.c_V8G<string>(c_GZ.ED));
                         }
                         else
                         {
-                            AlternateView rtfView = new AlternateView(new MemoryStream(c_BB.c_KHB("eightbit").GetBytes(msg.c_F7G), false), "application/rtf");
+                            AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), "application/rtf");
                             if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
-                                rtfView.ContentIdentifier = MessageIdentifier.c_AMB(msg.c_A7G.c_V8G<string>(c_GZ.DD));
+                                rtfView.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(c_GZ.DD));
                             if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
-                                rtfView.ContentLocation = c_MY.c_E9G(msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                                rtfView.ContentLocation = (msg.c_A7G.c_V8G<string>(c_GZ.ED));
                             this.alternateViews.Add(rtfView);
                         }
                     }
@@ -2320,14 +2321,14 @@ namespace ComponentPro.Net.Mail
                         string contentId = item.c_A7G.c_V8G<string>(c_GZ.UB);
                         string contentLocation = item.c_A7G.c_V8G<string>(c_GZ.VB);
                         if (contentLocation != null)
-                            contentLocation = c_MY.c_E9G(contentLocation);
+                            contentLocation = (contentLocation);
                         string mimeTag = item.c_A7G.c_V8G<string>(c_GZ.MC);
                         ContentType contentType = mimeTag == null ? null : new Header("Content-type", mimeTag).Value as ContentType;
                         // A missing or invalid MIME tag becomes application/octet-stream.
                         if (contentType == null)
                             contentType = new ContentType("application/octet-stream");
-                        else if (!ContentType.c_ZYD(contentType.MediaType))
-                            contentType.c_M9G("application", "octet-stream");
+                        else if (!ContentType.IsValidMediaType(contentType.MediaType))
+                            contentType = new ContentType("application/octet-stream");
 
                         string mediaType = contentType.MediaType;
                         string charset = item.c_A7G.c_V8G<string>(c_GZ.KX);
@@ -2357,7 +2358,7 @@ namespace ComponentPro.Net.Mail
                                 else if (this.defaultCharset != null)
                                     contentType.CharSet = this.defaultCharset.WebName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                                 else
-                                    contentType.CharSet = c_BB.c_HHB.WebName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+                                    contentType.CharSet = CharsetMap.Latin1Encoding.WebName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
 
@@ -2390,10 +2391,10 @@ namespace ComponentPro.Net.Mail
                         if (inline || (!string.IsNullOrEmpty(contentId) && html.IndexOf("cid:" + contentId) >= 0))
                         {
                             LinkedResource resource = new LinkedResource();
-                            resource.c_T3D(new MemoryStream(data, false), fileName, "application/octet-stream");
+                            resource.SetContent(new MemoryStream(data, false), fileName, "application/octet-stream");
                             resource.Entity.ContentType = contentType;
                             if (!string.IsNullOrEmpty(contentId))
-                                resource.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
+                                resource.ContentIdentifier = new MessageIdentifier(contentId);
                             if (!string.IsNullOrEmpty(contentLocation))
                                 resource.ContentLocation = contentLocation;
                             if (resource.ContentDisposition == null)
@@ -2437,7 +2438,7 @@ namespace ComponentPro.Net.Mail
             }
 
             if (this.Headers["X-Outlook-MessageClass"] == null && messageClass != null)
-                this.Headers["X-Outlook-MessageClass"] = new Header("X-Outlook-MessageClass", new c_CY(messageClass));
+                this.Headers["X-Outlook-MessageClass"] = new Header("X-Outlook-MessageClass", (object)(messageClass));
 
             if (msg.c_Z7G)
                 this.Headers["X-Unsent"] = new Header("X-Unsent", "1");
@@ -2449,7 +2450,7 @@ namespace ComponentPro.Net.Mail
             // An icon index of -1 is treated as absent and produces no header.
             this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.HJ, "X-Outlook-IconIndex", (object)(-1));
 
-            if ((this.config & MimeOptions.U) == MimeOptions.U)
+            if ((this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
             {
                 this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YV, "X-Outlook-SentRepresentingName");
                 this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
@@ -2463,7 +2464,7 @@ namespace ComponentPro.Net.Mail
                 {
                     c_F0 recipient = msg.c_V7G[i];
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
-                    this.Headers[key] = new Header(key, new c_CY(this.RecipientTypeName(recipient.c_EZ)));
+                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.c_EZ)));
 
                     this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
                     this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
@@ -2502,7 +2503,7 @@ namespace ComponentPro.Net.Mail
                         {
                             case c_JZ.N:
                             case c_JZ.O:
-                                this.Headers[header] = new Header(header, new c_CY(property.c_ZNC.ToString()));
+                                this.Headers[header] = new Header(header, (object)(property.c_ZNC.ToString()));
                                 break;
                         }
                     }
@@ -2540,12 +2541,12 @@ namespace ComponentPro.Net.Mail
             {
                 // Transport headers are parsed as UTF-8 in header-only mode, and only non-content
                 // headers are taken over.
-                byte[] bytes = c_BB.c_KHB("utf-8").GetBytes(msg.c_Y7G);
+                byte[] bytes = CharsetMap.GetEncoding("utf-8").GetBytes(msg.c_Y7G);
                 MimeMessage headerMessage = new MimeMessage();
                 headerMessage.Silent = this.silent;
                 headerMessage.Logger = this.logger;
                 headerMessage.Options = this.config | MimeOptions.HeadersOnly | MimeOptions.IgnoreUnparsableHeaders | StopAfterHeaders;
-                headerMessage.DefaultCharset = c_BB.c_KHB("utf-8");
+                headerMessage.DefaultCharset = CharsetMap.GetEncoding("utf-8");
                 headerMessage.UnparsableHeader += unparsableHeader;
                 headerMessage.Load(new MemoryStream(bytes, false));
                 MailMessage.CopyHeaders(headerMessage, this.headerPart, true);
@@ -2613,7 +2614,7 @@ namespace ComponentPro.Net.Mail
             if ((Headers["received"] == null) && (msg.c_P7G != null))
                 this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
-                this.MessageIdentifier = MessageIdentifier.c_AMB(msg.MessageId);
+                this.MessageIdentifier = new MessageIdentifier(msg.MessageId);
             this.Priority = (MailPriority)msg.Priority;
             this.c_V3G = (c_WV)msg.c_V3G;
         }
@@ -2667,7 +2668,7 @@ namespace ComponentPro.Net.Mail
             T local = properties.c_V8G<T>(tag);
             // A missing value, or one equal to ignoredValue, adds no header.
             if ((local != null) && !local.Equals(ignoredValue))
-                this.Headers[headerName] = new Header(headerName, new c_CY(string.Format(format, local)));
+                this.Headers[headerName] = new Header(headerName, (object)(string.Format(format, local)));
         }
         private AlternateView AddAlternateView(AlternateViewCollection views, c_YZ msg, string content, string mediaType, Encoding encoding)
         {
@@ -2679,9 +2680,9 @@ namespace ComponentPro.Net.Mail
             if ((mediaType != "text/plain") || (msg.c_A9G == null))
             {
                 if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
-                    item.ContentIdentifier = MessageIdentifier.c_AMB(msg.c_A7G.c_V8G<string>(c_GZ.DD));
+                    item.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(c_GZ.DD));
                 if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
-                    item.ContentLocation = c_MY.c_E9G(msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                    item.ContentLocation = (msg.c_A7G.c_V8G<string>(c_GZ.ED));
             }
             views.Add(item);
             return item;
@@ -2689,11 +2690,11 @@ namespace ComponentPro.Net.Mail
         private void AddAttachment(AttachmentCollection collection, Stream content, ContentType contentType, string fileName, string contentId, string contentLocation)
         {
             Attachment item = new Attachment();
-            item.Entity.Options |= MimeOptions.G;
+            item.Entity.Options |= MimeOptions.ForceInline;
             item.SetContent(content, fileName, contentType.MediaType);
             item.Entity.ContentType = contentType;
             if (!string.IsNullOrEmpty(contentId))
-                item.ContentIdentifier = MessageIdentifier.c_AMB(contentId);
+                item.ContentIdentifier = new MessageIdentifier(contentId);
             if (!string.IsNullOrEmpty(contentLocation))
                 item.ContentLocation = contentLocation;
             collection.Add(item);
@@ -2793,7 +2794,6 @@ namespace ComponentPro.Net.Mail
             return name;
         }
 
-#endif
 #if SMIME // Decrypt needs the recipient's private key from a certificate store, which is not written (see README, Mail)
         public void Decrypt()
         {

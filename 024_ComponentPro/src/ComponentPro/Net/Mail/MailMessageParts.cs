@@ -141,6 +141,18 @@ namespace ComponentPro.Net.Mail
             set { entity.ContentId = value; }
         }
 
+        /// <summary>Where the content is referred to from (Content-Location), or null.</summary>
+        public string ContentLocation
+        {
+            get { return entity.Headers.GetRaw("Content-Location"); }
+            set { entity.Headers["Content-Location"] = value == null ? null : new Header("Content-Location", (object)value); }
+        }
+
+        public ContentDisposition ContentDisposition
+        {
+            get { return entity.ContentDisposition; }
+        }
+
         /// <summary>The file name of the content, or null.</summary>
         public string FileName
         {
@@ -280,6 +292,12 @@ namespace ComponentPro.Net.Mail
         internal Attachment(MimeEntity entity, AttachmentCollection owner)
             : base(entity)
         {
+        }
+
+        /// <summary>Whether the file name is written in the entity's Content-Disposition.</summary>
+        internal bool c_S0G
+        {
+            get { return Entity.ContentDisposition != null && Entity.ContentDisposition.FileName != null; }
         }
 
         /// <summary>The attachment's name (its file name).</summary>

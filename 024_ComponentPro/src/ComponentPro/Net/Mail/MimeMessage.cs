@@ -48,6 +48,10 @@ namespace ComponentPro.Net.Mail
         SingleViewUnwrapped = 1 << 19,
         /// <summary>A body or attachment decoded from TNEF is shown inline (TnefDecoder's ForceInline).</summary>
         ForceInline = 1 << 24,
+        /// <summary>Outlook properties of an .msg file are kept as X-Outlook headers (MailMessage's c_BX.U).</summary>
+        OutlookProperties = 1 << 26,
+        /// <summary>An RTF body is not turned into HTML (MailMessage's c_BX.W).</summary>
+        NoRtfConversion = 1 << 27,
         /// <summary>An RTF body from TNEF becomes a view, not an attachment (TnefDecoder's RtfBodyAsAlternateView).</summary>
         RtfBodyAsAlternateView = 1 << 25,
     }
@@ -87,7 +91,7 @@ namespace ComponentPro.Net.Mail
     /// <summary>A Content-Disposition value: inline or attachment, with its file name.</summary>
     public class ContentDisposition : IHeader
     {
-        private readonly string disposition;
+        private string disposition;
         private readonly HeaderParameterCollection parameters = new HeaderParameterCollection();
 
         public ContentDisposition(string disposition)
@@ -98,6 +102,13 @@ namespace ComponentPro.Net.Mail
         public string Disposition
         {
             get { return disposition; }
+        }
+
+        /// <summary>Whether the content is shown inline (else it is an attachment).</summary>
+        public bool Inline
+        {
+            get { return disposition == "inline"; }
+            set { disposition = value ? "inline" : "attachment"; }
         }
 
         public HeaderParameterCollection Parameters
@@ -258,6 +269,20 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>Reads "type/subtype; name=value; name=\"value\"".</summary>
+        /// <summary>Whether the text is a media type: "type/subtype" with token characters.</summary>
+        internal static bool IsValidMediaType(string text)
+        {
+            int slash = text.IndexOf('/');
+            if (slash <= 0 || slash == text.Length - 1 || slash != text.LastIndexOf('/'))
+                return false;
+            foreach (char ch in text)
+            {
+                if (ch <= ' ' || ch >= 127 || "()<>@,;:\\\"[]?=".IndexOf(ch) >= 0)
+                    return false;
+            }
+            return true;
+        }
+
         public static ContentType Parse(string text)
         {
             string[] items = text.Split(';');
@@ -376,7 +401,8 @@ namespace ComponentPro.Net.Mail
             get { return Headers.GetValue("Content-Transfer-Encoding") as ContentTransferEncoding ?? new ContentTransferEncoding(EncodingName(transferEncoding)); }
         }
 
-        /// <summary>The file name: Content-Disposition's filename, else Content-Type's name.</summary>
+        /// <summary>The file name: Content-Disposition's filename, else Content-Type's name; set into the
+        /// Content-Disposition.</summary>
         public string FileName
         {
             get
@@ -384,6 +410,12 @@ namespace ComponentPro.Net.Mail
                 ContentDisposition disposition = ContentDisposition;
                 string name = disposition != null ? disposition.FileName : null;
                 return name ?? ContentType.Parameters["name"];
+            }
+            set
+            {
+                ContentDisposition disposition = ContentDisposition ?? new ContentDisposition("attachment");
+                disposition.FileName = value;
+                ContentDisposition = disposition;
             }
         }
 

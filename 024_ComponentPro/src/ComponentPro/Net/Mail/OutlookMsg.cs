@@ -1,0 +1,522 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+// The Outlook .msg reader MailMessage.Load calls (its c_YZ message with the property bag c_C0, properties c_D0,
+// attachments c_VY, recipients c_F0 and the enums of tags, types and kinds), written from MailMessage's calls: an .msg
+// file is an OLE compound file (read with OpenMcdf) whose MAPI properties stand in "__properties_version1.0" and
+// "__substg1.0_TTTTPPPP" streams, with storages for recipients, attachments and named properties ([MS-OXMSG]). The
+// property ids are those of [MS-OXPROPS].
+namespace ComponentPro.Net.Mail
+{
+    /// <summary>The MAPI properties MailMessage reads (their 16-bit ids).</summary>
+    internal enum c_GZ
+    {
+        PO = 0x0049,  // original subject
+        AS = 0x1001,  // report text
+        BS = 0x0032,  // report time
+        QO = 0x004E,  // original submit time
+        UN = 0x0055,  // original delivery time
+        YN = 0x0074,  // original display to
+        WN = 0x0073,  // original display cc
+        VN = 0x0072,  // original display bcc
+        XN = 0x3A13,  // original display name
+        NO = 0x005D,  // original sent representing name
+        KO = 0x0068,  // original sent representing address type
+        MO = 0x0069,  // original sent representing e-mail address
+        GO = 0x005A,  // original sender name
+        DO = 0x0066,  // original sender address type
+        EO = 0x0067,  // original sender e-mail address
+        QS = 0x0E1F,  // RTF in sync
+        DD = 0x1015,  // body content id
+        ED = 0x1014,  // body content location
+        GC = 0x7FFE,  // attachment hidden
+        UB = 0x3712,  // attach content id
+        VB = 0x3713,  // attach content location
+        MC = 0x370E,  // attach mime tag
+        KX = 0x371B,  // text attachment charset
+        MM = 0x1081,  // last verb executed
+        LM = 0x1082,  // last verb execution time
+        HJ = 0x1080,  // icon index
+        YV = 0x0042,  // sent representing name
+        UV = 0x0064,  // sent representing address type
+        VV = 0x0065,  // sent representing e-mail address
+        MV = 0x0C1A,  // sender name
+        FV = 0x0C1E,  // sender address type
+        GV = 0x0C1F,  // sender e-mail address
+        OV = 0x5D01,  // sender SMTP address
+        QF = 0x3001,  // display name
+        JB = 0x3002,  // address type
+        WF = 0x3003,  // e-mail address
+        QP = 0x39FE,  // SMTP address
+        PR = 0x370B,  // rendering position
+        JM = 0x3FF8,  // creator name
+        GL = 0x0E06,  // message delivery time
+        CC = 0x3707,  // attach long file name
+        DC = 0x370D,  // attach long path name
+        AC = 0x3704,  // attach file name
+        NC = 0x3708,  // attach path name
+        TC = 0x370C,  // attach transport name
+    }
+
+    /// <summary>The value types of properties and attachment data: none, object, 8-bit and Unicode string, binary.</summary>
+    internal enum c_JZ
+    {
+        A,
+        B,
+        M,
+        N,
+        O,
+        U,
+    }
+
+    /// <summary>Whether a property is a tagged or a named one.</summary>
+    internal enum c_FZ
+    {
+        A,
+        C,
+    }
+
+    /// <summary>The kind of a property name: a number or a string.</summary>
+    internal enum c_KZ
+    {
+        A,
+        D,
+    }
+
+    /// <summary>The recipient types: originator, To, Cc, Bcc.</summary>
+    internal enum c_EZ
+    {
+        A,
+        B,
+        C,
+        D,
+    }
+
+    /// <summary>The name of a named property.</summary>
+    internal class c_S9G
+    {
+        public c_KZ c_T9G;
+    }
+
+    /// <summary>One property: its id, type and value; a named property has its name.</summary>
+    internal class c_D0
+    {
+        public int Id;
+        public c_FZ Kind;
+        public c_S9G c_S9G = new c_S9G();
+        public string FileName;
+        public c_JZ c_H9G;
+        public object c_ZNC;
+    }
+
+    /// <summary>The properties of a message, attachment or recipient.</summary>
+    internal class c_C0 : IEnumerable<c_D0>
+    {
+        private readonly Dictionary<int, c_D0> properties = new Dictionary<int, c_D0>();
+
+        public c_D0 this[c_GZ tag]
+        {
+            get { c_D0 property; return properties.TryGetValue((int)tag, out property) ? property : null; }
+        }
+
+        internal void Add(c_D0 property)
+        {
+            properties[property.Id] = property;
+        }
+
+        internal object Get(int id)
+        {
+            c_D0 property;
+            return properties.TryGetValue(id, out property) ? property.c_ZNC : null;
+        }
+
+        public T c_V8G<T>(c_GZ tag)
+        {
+            return c_V8G<T>(tag, default(T));
+        }
+
+        public T c_V8G<T>(c_GZ tag, T defaultValue)
+        {
+            object value = Get((int)tag);
+            return value is T ? (T)value : defaultValue;
+        }
+
+        /// <summary>The value of a named property with a string name.</summary>
+        public T c_Q8G<T>(string name)
+        {
+            foreach (c_D0 property in properties.Values)
+            {
+                if (property.Kind == c_FZ.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.c_ZNC is T)
+                    return (T)property.c_ZNC;
+            }
+            return default(T);
+        }
+
+        public IEnumerator<c_D0> GetEnumerator()
+        {
+            return properties.Values.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    /// <summary>The reader options of an .msg file.</summary>
+    internal class c_LY
+    {
+        public bool c_F5G;
+        public bool c_G5G;
+    }
+
+    /// <summary>An attachment of an .msg file.</summary>
+    internal class c_VY
+    {
+        public c_C0 c_A7G = new c_C0();
+        /// <summary>The data: a byte array, or the embedded message.</summary>
+        public object c_PUD;
+        internal c_YZ embedded;
+
+        /// <summary>Whether the attachment is an embedded message (attach method 5).</summary>
+        public bool c_G9G
+        {
+            get { return embedded != null; }
+        }
+
+        /// <summary>The type of the data.</summary>
+        public c_JZ c_H9G
+        {
+            get { return c_PUD is byte[] ? c_JZ.U : embedded != null ? c_JZ.M : c_JZ.B; }
+        }
+
+        /// <summary>Whether the attachment is a picture.</summary>
+        public bool c_N9G
+        {
+            get { string tag = c_A7G.c_V8G<string>(c_GZ.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        public c_YZ c_P9G()
+        {
+            return embedded;
+        }
+    }
+
+    /// <summary>A recipient of an .msg file.</summary>
+    internal class c_F0
+    {
+        public c_C0 c_A7G = new c_C0();
+
+        public string c_DAH
+        {
+            get { return c_A7G.c_V8G<string>(c_GZ.QP) ?? c_A7G.c_V8G<string>(c_GZ.WF); }
+        }
+
+        public string c_EAH
+        {
+            get { return c_A7G.c_V8G<string>(c_GZ.QF); }
+        }
+
+        public c_EZ c_EZ
+        {
+            get { return (c_EZ)c_A7G.c_V8G<int>((c_GZ)0x0C15, 1); }
+        }
+    }
+
+    /// <summary>The RTF body of an .msg file, as far as MailMessage asks: HTML is taken only from the HTML body.</summary>
+    internal class c_Q0
+    {
+        private readonly string text;
+
+        public c_Q0(string text)
+        {
+            this.text = text;
+        }
+
+        /// <summary>HTML converted from RTF: none (the HTML body property is read instead).</summary>
+        public string c_J6G()
+        {
+            return null;
+        }
+
+        /// <summary>Whether the RTF holds more than the plain text it was made from: it is then kept as a file.</summary>
+        public bool c_D9G
+        {
+            get { return text.IndexOf("\\fromtext", StringComparison.Ordinal) < 0; }
+        }
+    }
+
+    /// <summary>An .msg file read into its properties, recipients and attachments.</summary>
+    internal class c_YZ
+    {
+        private const int Message = 0x0001;
+        public c_C0 c_A7G = new c_C0();
+        public c_LY Options = new c_LY();
+        public List<c_VY> c_K7G = new List<c_VY>();
+        public List<c_F0> c_V7G = new List<c_F0>();
+        public bool c_S6G = true;
+        private c_Q0 rtf;
+
+        public void Load(Stream input)
+        {
+            using (OpenMcdf.RootStorage root = OpenMcdf.RootStorage.Open(input, OpenMcdf.StorageModeFlags.LeaveOpen))
+                Read(root, null, 32);
+        }
+
+        private void Read(OpenMcdf.Storage storage, Dictionary<int, string> names, int headerSize)
+        {
+            if (names == null)
+                names = ReadNames(storage);
+            ReadProperties(storage, c_A7G, names, headerSize);
+            foreach (OpenMcdf.EntryInfo entry in storage.EnumerateEntries())
+            {
+                if (entry.Name.StartsWith("__recip_version1.0_", StringComparison.Ordinal))
+                {
+                    c_F0 recipient = new c_F0();
+                    ReadProperties(storage.OpenStorage(entry.Name), recipient.c_A7G, names, 8);
+                    c_V7G.Add(recipient);
+                }
+                else if (entry.Name.StartsWith("__attach_version1.0_", StringComparison.Ordinal))
+                {
+                    OpenMcdf.Storage attachStorage = storage.OpenStorage(entry.Name);
+                    c_VY attachment = new c_VY();
+                    ReadProperties(attachStorage, attachment.c_A7G, names, 8);
+                    attachment.c_PUD = attachment.c_A7G.Get(0x3701) as byte[];
+                    OpenMcdf.Storage embedded;
+                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.c_A7G.c_V8G<int>((c_GZ)0x3705) == 5)
+                    {
+                        attachment.embedded = new c_YZ();
+                        attachment.embedded.Read(embedded, names, 24);
+                    }
+                    c_K7G.Add(attachment);
+                }
+            }
+        }
+
+        /// <summary>The names of the named properties (ids 0x8000 and up) with string names.</summary>
+        private static Dictionary<int, string> ReadNames(OpenMcdf.Storage storage)
+        {
+            Dictionary<int, string> names = new Dictionary<int, string>();
+            OpenMcdf.Storage nameStorage;
+            if (!storage.TryOpenStorage("__nameid_version1.0", out nameStorage))
+                return names;
+            byte[] entries = ReadStream(nameStorage, "__substg1.0_00030102");
+            byte[] strings = ReadStream(nameStorage, "__substg1.0_00040102");
+            if (entries == null || strings == null)
+                return names;
+            for (int i = 0; i + 8 <= entries.Length; i += 8)
+            {
+                int nameOrOffset = BitConverter.ToInt32(entries, i);
+                int kind = BitConverter.ToUInt16(entries, i + 4) & 1;
+                int index = BitConverter.ToUInt16(entries, i + 6);
+                if (kind == 1 && nameOrOffset + 4 <= strings.Length)
+                {
+                    int length = BitConverter.ToInt32(strings, nameOrOffset);
+                    names[0x8000 + index] = Encoding.Unicode.GetString(strings, nameOrOffset + 4, Math.Min(length, strings.Length - nameOrOffset - 4));
+                }
+            }
+            return names;
+        }
+
+        private static byte[] ReadStream(OpenMcdf.Storage storage, string name)
+        {
+            OpenMcdf.CfbStream stream;
+            if (!storage.TryOpenStream(name, out stream))
+                return null;
+            using (stream)
+            {
+                MemoryStream data = new MemoryStream();
+                stream.CopyTo(data);
+                return data.ToArray();
+            }
+        }
+
+        /// <summary>Reads the property stream: 16-byte entries (tag, flags, value or size) after the header; strings and
+        /// binaries stand in their own streams.</summary>
+        private static void ReadProperties(OpenMcdf.Storage storage, c_C0 bag, Dictionary<int, string> names, int headerSize)
+        {
+            byte[] table = ReadStream(storage, "__properties_version1.0");
+            if (table == null)
+                return;
+            for (int i = headerSize; i + 16 <= table.Length; i += 16)
+            {
+                int type = BitConverter.ToUInt16(table, i);
+                int id = BitConverter.ToUInt16(table, i + 2);
+                c_D0 property = new c_D0();
+                property.Id = id;
+                string name;
+                if (id >= 0x8000 && names.TryGetValue(id, out name))
+                {
+                    property.Kind = c_FZ.C;
+                    property.c_S9G.c_T9G = c_KZ.D;
+                    property.FileName = name;
+                }
+                string streamName = string.Format("__substg1.0_{0:X4}{1:X4}", id, type);
+                switch (type)
+                {
+                    case 0x0002: property.c_ZNC = (int)BitConverter.ToInt16(table, i + 8); break;
+                    case 0x0003: property.c_ZNC = BitConverter.ToInt32(table, i + 8); break;
+                    case 0x000B: property.c_ZNC = BitConverter.ToInt16(table, i + 8) != 0; break;
+                    case 0x0014: property.c_ZNC = BitConverter.ToInt64(table, i + 8); break;
+                    case 0x0040: property.c_ZNC = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
+                    case 0x001E:
+                        property.c_H9G = c_JZ.N;
+                        byte[] ansi = ReadStream(storage, streamName);
+                        property.c_ZNC = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
+                        break;
+                    case 0x001F:
+                        property.c_H9G = c_JZ.O;
+                        byte[] unicode = ReadStream(storage, streamName);
+                        property.c_ZNC = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
+                        break;
+                    case 0x0102:
+                        property.c_H9G = c_JZ.U;
+                        property.c_ZNC = ReadStream(storage, streamName);
+                        break;
+                    case 0x101F:
+                        byte[] lengths = ReadStream(storage, streamName);
+                        List<string> values = new List<string>();
+                        for (int n = 0; lengths != null && n * 4 < lengths.Length; n++)
+                        {
+                            byte[] item = ReadStream(storage, string.Format("{0}-{1:X8}", streamName, n));
+                            if (item != null)
+                                values.Add(Encoding.Unicode.GetString(item).TrimEnd('\0'));
+                        }
+                        property.c_ZNC = values.ToArray();
+                        break;
+                    default:
+                        continue;
+                }
+                bag.Add(property);
+            }
+        }
+
+        /// <summary>The message class (IPM.Note, ...).</summary>
+        public string c_X6G
+        {
+            get { return c_A7G.c_V8G<string>((c_GZ)0x001A) ?? "IPM.Note"; }
+        }
+
+        public string Subject
+        {
+            get { return c_A7G.c_V8G<string>((c_GZ)0x0037); }
+        }
+
+        /// <summary>The plain text body.</summary>
+        public string c_D7G
+        {
+            get { return c_A7G.c_V8G<string>((c_GZ)0x1000); }
+        }
+
+        /// <summary>The HTML body (a string or the bytes in the body's charset).</summary>
+        public string c_A9G
+        {
+            get
+            {
+                object html = c_A7G.Get(0x1013);
+                byte[] bytes = html as byte[];
+                return bytes != null ? c_T8G(false).GetString(bytes) : html as string;
+            }
+        }
+
+        /// <summary>The RTF body, decompressed.</summary>
+        public string c_F7G
+        {
+            get
+            {
+                byte[] compressed = c_A7G.Get(0x1009) as byte[];
+                if (compressed == null)
+                    return null;
+                return Encoding.GetEncoding(28591).GetString(CompressedRtf.Decode(new BinaryReader(new MemoryStream(compressed))));
+            }
+        }
+
+        public c_Q0 c_Q0
+        {
+            get { return rtf ?? (rtf = new c_Q0(c_F7G ?? string.Empty)); }
+        }
+
+        /// <summary>Plain text and HTML encapsulated in the RTF body: not read (the body properties are).</summary>
+        public string c_W8G()
+        {
+            return null;
+        }
+
+        public string c_C9G()
+        {
+            return null;
+        }
+
+        /// <summary>The charset of the body: the Internet code page, else the message code page, else UTF-8.</summary>
+        public Encoding c_T8G(bool forText)
+        {
+            int codePage = c_A7G.c_V8G<int>((c_GZ)0x3FDE, c_A7G.c_V8G<int>((c_GZ)0x3FFD, 65001));
+            return CharsetMap.GetEncoding(codePage);
+        }
+
+        public string c_Q7G
+        {
+            get { return c_A7G.c_V8G<string>(c_GZ.OV) ?? c_A7G.c_V8G<string>(c_GZ.GV); }
+        }
+
+        public string c_R7G
+        {
+            get { return c_A7G.c_V8G<string>(c_GZ.MV); }
+        }
+
+        public string c_T7G
+        {
+            get { return c_A7G.c_V8G<string>((c_GZ)0x5D02) ?? c_A7G.c_V8G<string>(c_GZ.VV); }
+        }
+
+        public string c_U7G
+        {
+            get { return c_A7G.c_V8G<string>(c_GZ.YV); }
+        }
+
+        /// <summary>The transport headers the message arrived with.</summary>
+        public string c_Y7G
+        {
+            get { return c_A7G.c_V8G<string>((c_GZ)0x007D); }
+        }
+
+        public DateTime? c_N7G
+        {
+            get { object value = c_A7G.Get(0x0039); return value as DateTime?; }
+        }
+
+        public DateTime? c_P7G
+        {
+            get { object value = c_A7G.Get(0x0E06); return value as DateTime?; }
+        }
+
+        public string MessageId
+        {
+            get { return c_A7G.c_V8G<string>((c_GZ)0x1035); }
+        }
+
+        public MailPriority Priority
+        {
+            get
+            {
+                int priority = c_A7G.c_V8G<int>((c_GZ)0x0026);
+                return priority > 0 ? MailPriority.High : priority < 0 ? MailPriority.Low : MailPriority.Normal;
+            }
+        }
+
+        /// <summary>The importance: 0 low, 1 normal, 2 high.</summary>
+        public int c_V3G
+        {
+            get { return c_A7G.c_V8G<int>((c_GZ)0x0017, 1); }
+        }
+
+        /// <summary>Whether the message was never sent (MSGFLAG_UNSENT).</summary>
+        public bool c_Z7G
+        {
+            get { return (c_A7G.c_V8G<int>((c_GZ)0x0E07) & 8) != 0; }
+        }
+    }
+}
