@@ -35,5 +35,27 @@ namespace ComponentPro.Mail.Tests
             Assert.Equal("figures.csv", message.Attachments[0].FileName);
             Assert.Equal("1,2,3", message.Attachments[0].ContentString);
         }
+    
+        const string EncapsulatedHtml = "{\\rtf1\\ansi\\ansicpg1252\\fromhtml1 \\deff0{\\fonttbl{\\f0\\fswiss Arial;}}" +
+            "{\\*\\htmltag64 <p>}\\htmlrtf {\\b \\htmlrtf0 Gr\\'fc\\'dfe\\htmlrtf }\\htmlrtf0 {\\*\\htmltag84 </p>}\\par }";
+
+        [Fact]
+        public void HtmlEncapsulatedInRtfIsTakenOut()
+        {
+            Assert.Equal("<p>Grüße</p>\r\n", new c_Q0(EncapsulatedHtml).c_J6G());
+            Assert.Null(new c_Q0("{\\rtf1\\ansi Plain {\\b RTF}\\par }").c_J6G());
+
+            // An .msg whose only body is the compressed RTF gets its HTML view from it.
+            MemoryStream msg = new MemoryStream();
+            using (MsgKit.Email email = new MsgKit.Email(new MsgKit.Sender("alice@example.com", "Alice"), "rtf only", false, false, false))
+            {
+                email.Recipients.AddTo("bob@example.com", "Bob", MsgKit.Enums.AddressType.Smtp, MsgKit.Enums.MapiObjectType.MAPI_MAILUSER, MsgKit.Enums.RecipientRowDisplayType.MessagingUser);
+                email.BodyRtf = EncapsulatedHtml;
+                email.BodyRtfCompressed = true;
+                email.Save(msg);
+            }
+            msg.Position = 0;
+            Assert.Equal("<p>Grüße</p>", new MailMessage(msg).BodyHtml.Trim());
+        }
     }
 }

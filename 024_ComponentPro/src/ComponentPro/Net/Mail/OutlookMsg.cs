@@ -226,26 +226,173 @@ namespace ComponentPro.Net.Mail
         }
     }
 
-    /// <summary>The RTF body of an .msg file, as far as MailMessage asks: HTML is taken only from the HTML body.</summary>
+    /// <summary>
+    /// The RTF body of a message: the HTML or plain text it encapsulates (\fromhtml1, \fromtext; [MS-OXRTFEX]) is taken
+    /// out of it; RTF made in a word processor is not converted (c_J6G gives none then).
+    /// </summary>
     internal class c_Q0
     {
         private readonly string text;
 
         public c_Q0(string text)
         {
-            this.text = text;
+            this.text = text ?? string.Empty;
         }
 
-        /// <summary>HTML converted from RTF: none (the HTML body property is read instead).</summary>
+        /// <summary>Whether the RTF encapsulates HTML.</summary>
+        public bool c_G6G
+        {
+            get { return text.IndexOf("\\fromhtml1", StringComparison.Ordinal) >= 0; }
+        }
+
+        /// <summary>Whether the RTF encapsulates plain text.</summary>
+        internal bool FromText
+        {
+            get { return text.IndexOf("\\fromtext", StringComparison.Ordinal) >= 0; }
+        }
+
+        /// <summary>The encapsulated HTML.</summary>
+        public string c_H6G()
+        {
+            return Decapsulate();
+        }
+
+        /// <summary>HTML of the RTF body: the encapsulated HTML, or none.</summary>
         public string c_J6G()
         {
-            return null;
+            return c_G6G ? Decapsulate() : null;
         }
 
         /// <summary>Whether the RTF holds more than the plain text it was made from: it is then kept as a file.</summary>
         public bool c_D9G
         {
-            get { return text.IndexOf("\\fromtext", StringComparison.Ordinal) < 0; }
+            get { return !FromText; }
+        }
+
+        /// <summary>
+        /// The encapsulated content: the contents of \*\htmltag groups, and the text outside them that \htmlrtf does
+        /// not mark as RTF-only; other destinations (font and colour tables, \* groups) are passed over. \'hh bytes
+        /// are read in the document's code page, \uN as Unicode, \par and \line as line breaks, \tab as a tab.
+        /// </summary>
+        internal string Decapsulate()
+        {
+            int codePage = 1252;
+            int index = text.IndexOf("\\ansicpg", StringComparison.Ordinal);
+            if (index >= 0)
+            {
+                int end = index + 8;
+                while (end < text.Length && char.IsDigit(text[end]))
+                    end++;
+                int.TryParse(text.Substring(index + 8, end - index - 8), out codePage);
+            }
+            Encoding encoding = CharsetMap.GetEncoding(codePage);
+            StringBuilder output = new StringBuilder();
+            List<byte> bytes = new List<byte>();
+            Stack<bool[]> groups = new Stack<bool[]>();
+            bool skip = false, tag = false, suppress = false;
+            int ucSkip = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char ch = text[i];
+                if (ch == '{')
+                {
+                    groups.Push(new[] { skip, tag, suppress });
+                    // A destination group: \*\htmltag holds HTML, other \* groups and the tables are passed over.
+                    if (text.IndexOf("{\\*\\htmltag", i, StringComparison.Ordinal) == i)
+                        tag = true;
+                    else if (text.IndexOf("{\\*", i, StringComparison.Ordinal) == i || text.IndexOf("{\\fonttbl", i, StringComparison.Ordinal) == i
+                        || text.IndexOf("{\\colortbl", i, StringComparison.Ordinal) == i || text.IndexOf("{\\stylesheet", i, StringComparison.Ordinal) == i)
+                        skip = true;
+                    continue;
+                }
+                if (ch == '}')
+                {
+                    if (groups.Count > 0)
+                    {
+                        bool[] state = groups.Pop();
+                        skip = state[0];
+                        tag = state[1];
+                        suppress = state[2];
+                    }
+                    continue;
+                }
+                if (ch == '\r' || ch == '\n')
+                    continue;
+                bool emit = !skip && (tag || !suppress);
+                if (ch != '\\')
+                {
+                    if (ucSkip > 0)
+                        ucSkip--;
+                    else if (emit)
+                        Flush(bytes, output, encoding).Append(ch);
+                    continue;
+                }
+                if (i + 1 >= text.Length)
+                    break;
+                char next = text[i + 1];
+                if (next == '\'' && i + 3 < text.Length)
+                {
+                    int value;
+                    if (emit && int.TryParse(text.Substring(i + 2, 2), System.Globalization.NumberStyles.HexNumber, null, out value))
+                        bytes.Add((byte)value);
+                    i += 3;
+                    continue;
+                }
+                if (!char.IsLetter(next))
+                {
+                    if (emit && (next == '\\' || next == '{' || next == '}'))
+                        Flush(bytes, output, encoding).Append(next);
+                    i++;
+                    continue;
+                }
+                int start = i + 1, p = start;
+                while (p < text.Length && char.IsLetter(text[p]))
+                    p++;
+                string word = text.Substring(start, p - start);
+                int paramStart = p;
+                if (p < text.Length && (text[p] == '-' || char.IsDigit(text[p])))
+                {
+                    p++;
+                    while (p < text.Length && char.IsDigit(text[p]))
+                        p++;
+                }
+                string parameter = text.Substring(paramStart, p - paramStart);
+                if (p < text.Length && text[p] == ' ')
+                    p++;
+                i = p - 1;
+                switch (word)
+                {
+                    case "htmlrtf":
+                        suppress = parameter != "0";
+                        break;
+                    case "par":
+                    case "line":
+                        if (emit)
+                            Flush(bytes, output, encoding).Append("\r\n");
+                        break;
+                    case "tab":
+                        if (emit)
+                            Flush(bytes, output, encoding).Append('\t');
+                        break;
+                    case "u":
+                        int code;
+                        if (emit && int.TryParse(parameter, out code))
+                            Flush(bytes, output, encoding).Append((char)(code < 0 ? code + 65536 : code));
+                        ucSkip = 1;
+                        break;
+                }
+            }
+            return Flush(bytes, output, encoding).ToString();
+        }
+
+        private static StringBuilder Flush(List<byte> bytes, StringBuilder output, Encoding encoding)
+        {
+            if (bytes.Count > 0)
+            {
+                output.Append(encoding.GetString(bytes.ToArray()));
+                bytes.Clear();
+            }
+            return output;
         }
     }
 
@@ -439,15 +586,16 @@ namespace ComponentPro.Net.Mail
             get { return rtf ?? (rtf = new c_Q0(c_F7G ?? string.Empty)); }
         }
 
-        /// <summary>Plain text and HTML encapsulated in the RTF body: not read (the body properties are).</summary>
+        /// <summary>The plain text encapsulated in the RTF body, or null.</summary>
         public string c_W8G()
         {
-            return null;
+            return c_F7G != null && c_Q0.FromText ? c_Q0.Decapsulate() : null;
         }
 
+        /// <summary>The HTML encapsulated in the RTF body, or null.</summary>
         public string c_C9G()
         {
-            return null;
+            return c_F7G != null && c_Q0.c_G6G ? c_Q0.Decapsulate() : null;
         }
 
         /// <summary>The charset of the body: the Internet code page, else the message code page, else UTF-8.</summary>
