@@ -33,13 +33,16 @@ namespace ComponentPro.Mail.Tests
                 writer.Write((byte)0);
         }
 
-        static byte[] Winmail()
+        static byte[] Winmail(byte[] rtfBody = null)
         {
             MemoryStream props = new MemoryStream();
             BinaryWriter p = new BinaryWriter(props);
             p.Write(2);
             Property(p, 30, 0x0037, Encoding.ASCII.GetBytes("Quarterly report\0"));
-            Property(p, 258, 0x1013, Encoding.ASCII.GetBytes("<p>See the <b>report</b>.</p>"));
+            if (rtfBody == null)
+                Property(p, 258, 0x1013, Encoding.ASCII.GetBytes("<p>See the <b>report</b>.</p>"));
+            else
+                Property(p, 258, 0x1009, rtfBody);
 
             MemoryStream tnef = new MemoryStream();
             BinaryWriter w = new BinaryWriter(tnef);
@@ -51,6 +54,33 @@ namespace ComponentPro.Mail.Tests
             Attribute(w, 2, 0x00018010, Encoding.ASCII.GetBytes("report.txt\0"));
             Attribute(w, 2, 0x0006800F, Encoding.ASCII.GetBytes("figures: 1 2 3"));
             return tnef.ToArray();
+        }
+
+        static MailMessage LoadWinmail(byte[] winmail)
+        {
+            string eml = "From: a@example.com\r\nSubject: fallback\r\nMIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"b\"\r\n\r\n" +
+                "--b\r\nContent-Type: application/ms-tnef; name=\"winmail.dat\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
+                Convert.ToBase64String(winmail, Base64FormattingOptions.InsertLineBreaks) + "\r\n--b--\r\n";
+            MailMessage message = new MailMessage();
+            message.Load(Encoding.ASCII.GetBytes(eml));
+            return message;
+        }
+
+        [Fact]
+        public void RtfBodyWithEncapsulatedHtmlBecomesTheHtmlView()
+        {
+            // An uncompressed ("MELA") RTF body that encapsulates HTML ([MS-OXRTFEX]).
+            byte[] rtf = Encoding.ASCII.GetBytes("{\\rtf1\\ansi\\fromhtml1 {\\*\\htmltag64 <p>}\\htmlrtf {\\b \\htmlrtf0 report\\htmlrtf }\\htmlrtf0 {\\*\\htmltag84 </p>}}");
+            MemoryStream body = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(body);
+            writer.Write(rtf.Length + 12);
+            writer.Write(rtf.Length);
+            writer.Write(0x414C454D);
+            writer.Write(0);
+            writer.Write(rtf);
+            MailMessage message = LoadWinmail(Winmail(body.ToArray()));
+            Assert.Equal("<p>report</p>", message.BodyHtml);
+            Assert.Equal("report.txt", message.Attachments[0].FileName);
         }
 
         [Fact]

@@ -1406,9 +1406,7 @@ namespace ComponentPro.Net.Mail
                 try { TnefDecoder.Check(this, false); }
                 catch (Exception exception) { if ((this.config & MimeOptions.IgnoreInvalidMime) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
 
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
                 this.c_W5G(false);
-#endif
                 this.ExpandUuencodedAttachments();
 
                 if (wasReadOnly)
@@ -1423,7 +1421,6 @@ namespace ComponentPro.Net.Mail
         /// attachment with RtfImageFormat.
         /// </summary>
         const string RtfImageFormat = "<img border=0 src=\"cid:{0}\">";
-#if OUTLOOKMSG // the RTF-to-HTML body: the RTF parser (c_Q0's conversion) is not written (see README, Mail)
         /// <summary>
         /// Builds an HTML view from an RTF body when none exists. With force set, it instead
         /// re-scans an existing HTML view for attachments it references. Either way, referenced
@@ -1452,7 +1449,7 @@ namespace ComponentPro.Net.Mail
             else if (rtf != null)
             {
                 Encoding rtfEncoding = CharsetMap.GetEncoding("eightbit");
-                string rtfText = rtf.Entity.c_F6G(rtfEncoding, false);
+                string rtfText = rtf.Entity.GetText(rtfEncoding);
                 c_Q0 rtfParser = new c_Q0(rtfText);
                 // RTF that carries encapsulated HTML is unwrapped directly. That result is then
                 // scanned for cid references like any HTML body.
@@ -1561,13 +1558,12 @@ namespace ComponentPro.Net.Mail
         private void AddLinkedResource(Attachment attachment, string contentId)
         {
             LinkedResource lr = new LinkedResource();
-            lr.Options = MimeOptions.ForceInline;
-            lr.c_T3D(attachment.GetContentStream(), attachment.FileName, attachment.MediaType);
+            lr.Entity.Options = MimeOptions.ForceInline;
+            lr.SetContent(attachment.GetContentStream(), attachment.FileName, attachment.MediaType);
             lr.ContentIdentifier = new MessageIdentifier(contentId);
             this.LinkedResources.Add(lr);
         }
 
-#endif
         private void ExpandUuencodedAttachments()
         {
             int i;

@@ -203,6 +203,16 @@ namespace ComponentPro.Net.Mail
         {
             return embedded;
         }
+
+        /// <summary>Whether attachment content is an OLE-wrapped stream (a compound file), as RTF pictures are.</summary>
+        public static bool c_M6G(Stream content)
+        {
+            byte[] head = new byte[8];
+            int read = 0, n;
+            while (read < head.Length && (n = content.Read(head, read, head.Length - read)) > 0)
+                read += n;
+            return read == head.Length && BitConverter.ToInt64(head, 0) == -2226271756974174256L;
+        }
     }
 
     /// <summary>A recipient of an .msg file.</summary>
