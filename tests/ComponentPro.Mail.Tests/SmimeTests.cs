@@ -29,7 +29,12 @@ namespace ComponentPro.Mail.Tests
 
         string OpenSsl(string arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo("openssl", arguments);
+            return Run("openssl", arguments);
+        }
+
+        string Run(string program, string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(program, arguments);
             start.WorkingDirectory = folder;
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
@@ -40,7 +45,7 @@ namespace ComponentPro.Mail.Tests
                 string error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 if (process.ExitCode != 0)
-                    throw new InvalidOperationException("openssl " + arguments + ": " + error);
+                    throw new InvalidOperationException(program + " " + arguments + ": " + error);
                 return output;
             }
         }
@@ -91,6 +96,32 @@ namespace ComponentPro.Mail.Tests
             Assert.True(loaded.IsEncrypted);
             Assert.Equal(MessageEncryptionAlgorithm.AES256, loaded.EncryptionAlgorithm);
             Assert.Equal("", loaded.BodyText);
+            Assert.False(loaded.Decryptable);
+
+            // Decrypt takes the recipient's key from the current user's certificate store (Mono's, filled by certmgr).
+            string keypairs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "keypairs");
+            string[] before = Directory.Exists(keypairs) ? Directory.GetFiles(keypairs) : new string[0];
+            Run("certmgr", "-add -c -p secret My " + Path.Combine(folder, "alice.pfx"));
+            try
+            {
+                Assert.True(loaded.Decryptable);
+                loaded.Decrypt();
+                Assert.False(loaded.IsEncrypted);
+                Assert.Equal("Hello Bob", loaded.BodyText);
+                Assert.Equal("a.bin", loaded.Attachments[0].FileName);
+            }
+            finally
+            {
+                X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                store.Open(OpenFlags.ReadWrite);
+                store.Remove(certificate);
+                store.Close();
+                foreach (string file in Directory.GetFiles(keypairs))
+                {
+                    if (Array.IndexOf(before, file) < 0)
+                        File.Delete(file);
+                }
+            }
         }
     }
 }

@@ -905,7 +905,6 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-#if SMIME // Decryptable needs a certificate store with the recipient's private key, which is not written (see README, Mail)
         public bool Decryptable
         {
             get
@@ -916,14 +915,10 @@ namespace ComponentPro.Net.Mail
                 if (this.envelopedPart == null)
                     return false;
 
-                if (this.envelopedPart.c_Q3G == null)
-                    throw new MailException("Missing enveloped content info. This should never happen.");
-
-                return this.envelopedPart.c_Q3G.c_AKB;
+                return this.envelopedPart.CanDecrypt;
             }
         }
 
-#endif
         public MessageEncryptionAlgorithm EncryptionAlgorithm
         {
             get
@@ -2790,7 +2785,6 @@ namespace ComponentPro.Net.Mail
             return name;
         }
 
-#if SMIME // Decrypt needs the recipient's private key from a certificate store, which is not written (see README, Mail)
         public void Decrypt()
         {
             if (this.envelopedPart == null)
@@ -2803,7 +2797,7 @@ namespace ComponentPro.Net.Mail
             {
                 SetReadOnly(false);
                 this.envelopedPart.Logger = logger;
-                this.envelopedPart.c_FPB();
+                this.envelopedPart.Decrypt();
                 messagePart = this.envelopedPart.InnerContent;
                 this.envelopedPart = null;
                 this.protectedPart = null;
@@ -2844,7 +2838,6 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-#endif
         public void RemoveSignature()
         {
             if (this.signedPart == null)

@@ -186,6 +186,52 @@ namespace ComponentPro.Net.Mail
             kind = MimeEntityKind.Enveloped;
         }
 
+        /// <summary>The enveloped data with the keys of the current user's certificate store (My) matched to its
+        /// recipients.</summary>
+        private EnvelopedMessage OpenEnveloped()
+        {
+            EnvelopedMessage enveloped = new EnvelopedMessage();
+            enveloped.Decode(GetContent());
+            c_O8B keys = new c_O8B();
+            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            try
+            {
+                foreach (X509Certificate2 certificate in store.Certificates)
+                {
+                    if (certificate.HasPrivateKey)
+                        keys.c_KE(SmimeCertificates.FromCertificate(certificate));
+                }
+            }
+            finally
+            {
+                store.Close();
+            }
+            using (c_NXB keyStore = new c_NXB(keys))
+            {
+                foreach (c_NJD recipient in enveloped.Recipients)
+                    recipient.c_XJD(keyStore, enveloped.RecipientMatching);
+            }
+            return enveloped;
+        }
+
+        /// <summary>Whether a recipient's key is in the current user's store (MailMessage's c_Q3G.c_AKB).</summary>
+        internal bool CanDecrypt
+        {
+            get { return OpenEnveloped().IsKeyAvailable; }
+        }
+
+        /// <summary>Decrypts the enveloped data with a recipient's key from the current user's store; the content
+        /// becomes InnerContent (MailMessage's c_FPB).</summary>
+        internal void Decrypt()
+        {
+            EnvelopedMessage enveloped = OpenEnveloped();
+            if (!enveloped.IsKeyAvailable)
+                throw new MailException("No certificate with a private key for any recipient of the message was found.");
+            enveloped.Decrypt();
+            innerContent = Parse(enveloped.Content.c_TQA);
+        }
+
         private void SetOpaque(byte[] data, string smimeType)
         {
             SetContent(data, "application/pkcs7-mime", null);
