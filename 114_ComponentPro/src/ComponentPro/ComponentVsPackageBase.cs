@@ -13,7 +13,7 @@ namespace ComponentPro
 	public enum TargetFramework { Net_2, Net_4, Net_5 };
 
 	/// <summary>Base class for accessing ComponentPro in VS.</summary>
-	public abstract class ComponentVsPackageBase : Package
+	public abstract partial class ComponentVsPackageBase : Package
 	{
 		public ComponentVsPackageBase(TargetFramework framework = TargetFramework.Net_4)
 		{

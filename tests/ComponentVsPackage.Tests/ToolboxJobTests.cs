@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace ComponentVsPackage.Tests
+{
+	/// <summary>
+	/// The Zip product's package installs its component types on its toolbox tab and removes them,
+	/// logging to Install.log in the product folder; the example plays Visual Studio's part, with
+	/// its own registry and toolbox folders.
+	/// </summary>
+	public class ToolboxJobTests : IDisposable
+	{
+		readonly string root = Path.Combine(Path.GetTempPath(), "vspackage-tests-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			Directory.Delete(root, true);
+		}
+
+		string Run(params string[] args)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ToolboxExample.exe") + "\" " + string.Join(" ", args))
+			{
+				UseShellExecute = false,
+				RedirectStandardOutput = true,
+			};
+			start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
+			start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(root, "data");
+			start.EnvironmentVariables["MONO_IOMAP"] = "all";
+			using (Process process = Process.Start(start))
+			{
+				string output = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				Assert.True(process.ExitCode == 0, output);
+				return output;
+			}
+		}
+
+		[Fact]
+		public void InstallsTheProductsComponentsOnItsTabThenRemovesThem()
+		{
+			string product = Path.Combine(root, "UltimateZip");
+			string bin = Path.Combine(product, "bin", "Net");
+			Directory.CreateDirectory(bin);
+			foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "ComponentPro.*.dll"))
+				File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
+
+			string installed = Run("install", "Zip", product);
+			Assert.Contains("[ComponentPro Compression]", installed);
+			Assert.Contains("Tar  (ComponentPro.Compression.Tar, ComponentPro.Zip)", installed);
+			Assert.Contains("Tgz  (ComponentPro.Compression.Tgz, ComponentPro.Zip)", installed);
+
+			string log = File.ReadAllText(Path.Combine(product, "Install.log"));
+			Assert.Contains("Toolbox initialized", log);
+			Assert.Contains("Installing toolbox item Tar to ComponentPro Compression", log);
+			Assert.Contains("Installation completed successfully.", log);
+
+			string removed = Run("remove", "Zip", product);
+			Assert.DoesNotContain("ComponentPro.Compression.Tar", removed);
+			Assert.Contains("Pointer", removed);
+			Assert.Contains("Removal completed successfully.", File.ReadAllText(Path.Combine(product, "Install.log")));
+		}
+	}
+}
