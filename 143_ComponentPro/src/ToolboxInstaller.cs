@@ -7,14 +7,14 @@ using EnvDTE80;
 /// Adds and removes .NET component items on one named toolbox tab, creating the tab when it is
 /// absent.
 /// </summary>
-class ToolboxInstaller
+partial class SmartToolBox
 {
 	DTE ide;
 	EnvDTE.ToolBoxTab cpTab;
 	string tabName;
 	EnvDTE.ToolBox toolbox;
 
-	public ToolboxInstaller(DTE ide, string tabName)
+	public SmartToolBox(DTE ide, string tabName)
 	{
 		this.ide = ide;
 		// A null or empty tab name falls back to "ComponentPro".

@@ -245,7 +245,7 @@ namespace ComponentPro
 		{
 			// Returns false when this Visual Studio version is not registered, and that version is
 			// skipped.
-			Type type = Type.GetTypeFromProgID(dteCandidate);
+			Type type = ComActivation.GetTypeFromProgID(dteCandidate);
 			if (type == null)
 				return false;
 

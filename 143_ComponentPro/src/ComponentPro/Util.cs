@@ -8,7 +8,7 @@ using ComponentPro;
 /// <summary>
 /// Runs one install or removal step, reporting through the listener.
 /// </summary>
-delegate void InstanceDelegate(IProgress listener, InstallerParameters parameters);
+delegate void InstallerWorker(IProgress listener, InstallerParameters parameters);
 
 enum VisualStudioVersion
 {
@@ -17,7 +17,8 @@ enum VisualStudioVersion
 	VS2008 = 2,
 	VS2010 = 3,
 	VS2012 = 4,
-	VS2013 = 5
+	VS2013 = 5,
+	VS2015 = 6
 }
 
 namespace ComponentPro
@@ -45,7 +46,7 @@ namespace ComponentPro
 	/// COM.
 	/// </summary>
 	[ComImport, Guid("00000016-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	interface IProcessMessageFilter {
+	interface IOleMessageFilter {
 	    [PreserveSig]
 	    int HandleInComingCall(
 	        int dwCallType,
