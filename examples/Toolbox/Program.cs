@@ -1,12 +1,13 @@
 // Plays the host's part for the toolbox package: it registers the product folder where the
-// package looks for it, creates the product's package, sites it, hands it the toolbox service of
-// the stand-in Visual Studio and raises the toolbox events that install or remove its items.
+// package looks for it, creates the product's package, initializes it, hands it the toolbox
+// service of the stand-in Visual Studio and raises the toolbox events that install its items
+// (toolbox initialized) or install them anew (toolbox upgraded), or has it remove them; "about"
+// shows what Visual Studio's About box shows of the package.
 using System;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.IO;
-using Microsoft.VisualStudio;
-using Microsoft.VisualStudio.OLE.Interop;
+using System.Resources;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using System.Reflection;
@@ -26,9 +27,15 @@ namespace ToolboxExample
 				ToolboxStore.Open(VisualStudioVersion).Write(Console.Out);
 				return 0;
 			}
-			if (args.Length != 3 || (args[0] != "install" && args[0] != "remove"))
+			if (args.Length == 2 && args[0] == "about")
 			{
-				Console.WriteLine("usage: ToolboxExample (install | remove) <Product, e.g. Zip> <product folder holding bin/Net/ComponentPro.<Product>.dll>");
+				About(PackageType(args[1]));
+				return 0;
+			}
+			if (args.Length != 3 || (args[0] != "install" && args[0] != "upgrade" && args[0] != "remove"))
+			{
+				Console.WriteLine("usage: ToolboxExample (install | upgrade | remove) <Product, e.g. Zip> <product folder holding bin/Net/ComponentPro.<Product>.dll>");
+				Console.WriteLine("       ToolboxExample about <Product>");
 				Console.WriteLine("       ToolboxExample show");
 				return 1;
 			}
@@ -46,8 +53,7 @@ namespace ToolboxExample
 				return File.Exists(path) ? Assembly.LoadFrom(path) : null;
 			};
 
-			Type packageType = typeof(ComponentPro.AssemblyToolboxItems).Assembly.GetType("ComponentPro." + product + "Package", true);
-			ComponentPro.ComponentVsPackageBase package = (ComponentPro.ComponentVsPackageBase)Activator.CreateInstance(packageType);
+			ComponentPro.ComponentVsPackageBase package = (ComponentPro.ComponentVsPackageBase)Activator.CreateInstance(PackageType(product));
 			((IServiceContainer)package).AddService(typeof(IToolboxService), new VisualStudioStandIn.ToolboxService(VisualStudioVersion));
 			// Visual Studio sites the package (IVsPackage.SetSite), which initializes it; the MPF's
 			// SetSite needs WPF's dispatcher, which Mono lacks, so the host calls Initialize itself.
@@ -55,6 +61,8 @@ namespace ToolboxExample
 
 			if (args[0] == "install")
 				((IVsPackage)package).ResetDefaults((uint)__VSPKGRESETFLAGS.PKGRF_TOOLBOXITEMS);
+			else if (args[0] == "upgrade")
+				((IVsPackage)package).ResetDefaults((uint)__VSPKGRESETFLAGS.PKGRF_TOOLBOXSETUP);
 			else
 				package.RemoveToolboxItems();
 
@@ -62,14 +70,29 @@ namespace ToolboxExample
 			return 0;
 		}
 
-		/// <summary>The host's service provider: the stand-in shell offers no services of its own.</summary>
-		sealed class ServiceProvider : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+		static Type PackageType(string product)
 		{
-			public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
-			{
-				ppvObject = IntPtr.Zero;
-				return VSConstants.E_NOINTERFACE;
-			}
+			return typeof(ComponentPro.AssemblyToolboxItems).Assembly.GetType("ComponentPro." + product + "Package", true);
+		}
+
+		/// <summary>
+		/// The product's registration names its name and details by resource ids (#110, #112) of
+		/// the package's VSPackage resources; the About box asks the package itself for the rest.
+		/// </summary>
+		static void About(Type packageType)
+		{
+			InstalledProductRegistrationAttribute registration = (InstalledProductRegistrationAttribute)packageType.GetCustomAttributes(typeof(InstalledProductRegistrationAttribute), false)[0];
+			ResourceManager resources = new ResourceManager("VSPackage", packageType.Assembly);
+			Console.WriteLine("{0} {1}", resources.GetString(registration.ProductName.TrimStart('#')), registration.ProductId);
+			Console.WriteLine(resources.GetString(registration.ProductDetails.TrimStart('#')));
+
+			IVsInstalledProduct product = (IVsInstalledProduct)Activator.CreateInstance(packageType);
+			string name, details, id;
+			product.OfficialName(out name);
+			product.ProductID(out id);
+			product.ProductDetails(out details);
+			Console.WriteLine("About box: {0}, product ID {1}", name, id);
+			Console.WriteLine(details);
 		}
 	}
 }

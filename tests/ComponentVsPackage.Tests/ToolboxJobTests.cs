@@ -57,10 +57,25 @@ namespace ComponentVsPackage.Tests
 			Assert.Contains("Installing toolbox item Tar to ComponentPro Compression", log);
 			Assert.Contains("Installation completed successfully.", log);
 
+			// An upgrade removes the items before it installs them again, so none is listed twice.
+			string upgraded = Run("upgrade", "Zip", product);
+			Assert.Equal(installed, upgraded);
+			Assert.Contains("Toolbox upgraded.", File.ReadAllText(Path.Combine(product, "Install.log")));
+
 			string removed = Run("remove", "Zip", product);
 			Assert.DoesNotContain("ComponentPro.Compression.Tar", removed);
 			Assert.Contains("Pointer", removed);
 			Assert.Contains("Removal completed successfully.", File.ReadAllText(Path.Combine(product, "Install.log")));
+		}
+
+		[Fact]
+		public void TheAboutBoxShowsTheRegisteredResourceStringsAndTheProductInfo()
+		{
+			Directory.CreateDirectory(root);
+			string about = Run("about", "Zip");
+			Assert.Contains("ComponentPro Controls 1.2", about);
+			Assert.Contains("ComponentPro Controls: installs the ComponentPro components into the Visual Studio toolbox.", about);
+			Assert.Contains("About box: ComponentPro Controls, product ID 1.2", about);
 		}
 	}
 }
