@@ -26,8 +26,8 @@ namespace VisualStudioStandIn
 		public Dte(string version)
 		{
 			this.version = version;
-			solution = new Solution(this);
-			windows = new Windows(this, ToolboxStore.Open(version));
+			solution = new Solution();
+			windows = new Windows(ToolboxStore.Open(version));
 		}
 
 		string DTE.Version { get { return version; } }
@@ -82,13 +82,7 @@ namespace VisualStudioStandIn
 	/// <summary>The solution of the stand-in instance: it creates projects from templates and closes them.</summary>
 	public sealed class Solution : EnvDTE.Solution, Solution2
 	{
-		readonly Dte dte;
 		readonly List<string> projects = new List<string>();
-
-		public Solution(Dte dte)
-		{
-			this.dte = dte;
-		}
 
 		/// <summary>The stand-in has the project templates of both languages.</summary>
 		string Solution2.GetProjectTemplate(string TemplateName, string Language)
@@ -181,7 +175,7 @@ namespace VisualStudioStandIn
 	{
 		readonly Window toolboxWindow;
 
-		public Windows(Dte dte, ToolboxStore store)
+		public Windows(ToolboxStore store)
 		{
 			toolboxWindow = new Window(new ToolBox(store));
 		}
