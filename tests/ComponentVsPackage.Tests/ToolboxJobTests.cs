@@ -69,6 +69,20 @@ namespace ComponentVsPackage.Tests
 		}
 
 		[Fact]
+		public void AProductAssemblyThatDoesNotLoadIsLoggedAndNothingIsAdded()
+		{
+			string product = Path.Combine(root, "UltimateZip");
+			Directory.CreateDirectory(Path.Combine(product, "bin", "Net"));
+
+			string installed = Run("install", "Zip", product);
+
+			Assert.DoesNotContain("[ComponentPro Compression]", installed);
+			string log = File.ReadAllText(Path.Combine(product, "Install.log"));
+			Assert.Contains("System.IO.FileNotFoundException", log);
+			Assert.DoesNotContain("Installation completed successfully.", log);
+		}
+
+		[Fact]
 		public void TheAboutBoxShowsTheRegisteredResourceStringsAndTheProductInfo()
 		{
 			Directory.CreateDirectory(root);
