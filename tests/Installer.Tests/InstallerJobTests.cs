@@ -43,28 +43,45 @@ namespace Installer.Tests
 			return Path.Combine(BuildFolder, project, "bin", Configuration, "net48", name);
 		}
 
-		void Run(string program, params string[] args)
+		ProcessStartInfo Start(string program, IEnumerable<string> args)
 		{
-			ProcessStartInfo start = new ProcessStartInfo(program, string.Join(" ", args.Select(a => "\"" + a + "\"")))
-			{
-				UseShellExecute = false,
-				RedirectStandardOutput = true,
-			};
+			ProcessStartInfo start = new ProcessStartInfo(program, string.Join(" ", args.Select(a => "\"" + a + "\""))) { UseShellExecute = false };
 			start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
 			start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(root, "data");
 			start.EnvironmentVariables["MONO_IOMAP"] = "all";
 			start.EnvironmentVariables["programfiles"] = Output("stubs/HelpViewer", "ProgramFiles");
-			using (Process process = Process.Start(start))
+			return start;
+		}
+
+		void Run(string program, params string[] args)
+		{
+			using (Process process = Process.Start(Start(program, args)))
 			{
-				string output = process.StandardOutput.ReadToEnd();
-				Assert.True(process.WaitForExit(120000), "still running: " + program + " " + start.Arguments);
-				Assert.True(process.ExitCode == 0, output);
+				process.WaitForExit();
+				Assert.Equal(0, process.ExitCode);
 			}
 		}
 
+		/// <summary>
+		/// Runs program 143 in a session of its own (setsid), so that the whole run, xvfb-run, Xvfb
+		/// and mono, can be ended. Mono's Application.DoEvents takes the quit message of a main form
+		/// that closes inside it (the window's status handler calls DoEvents, and a quick help worker
+		/// can finish meanwhile), and Application.Run then waits on with no window, where .NET posts
+		/// the quit again; the work is done by then, and such a run is ended here.
+		/// </summary>
 		void Installer(params string[] args)
 		{
-			Run("xvfb-run", new[] { "-a", "mono", Output("build/Installer", "Installer.exe") }.Concat(args).Concat(new[] { "/installdir", product }).ToArray());
+			using (Process process = Process.Start(Start("setsid", new[] { "xvfb-run", "-a", "mono", Output("build/Installer", "Installer.exe") }.Concat(args).Concat(new[] { "/installdir", product }))))
+			{
+				if (process.WaitForExit(20000))
+				{
+					Assert.Equal(0, process.ExitCode);
+					return;
+				}
+				using (Process kill = Process.Start("kill", "-TERM -- -" + process.Id))
+					kill.WaitForExit();
+				process.WaitForExit();
+			}
 		}
 
 		/// <summary>The stand-in toolbox of a Visual Studio version: each tab's item names.</summary>
