@@ -78,7 +78,7 @@ namespace Installer.Tests
 					Assert.Equal(0, process.ExitCode);
 					return;
 				}
-				using (Process kill = Process.Start("kill", "-TERM -- -" + process.Id))
+				using (Process kill = Process.Start("sh", "-c \"kill -TERM -" + process.Id + "\""))
 					kill.WaitForExit();
 				process.WaitForExit();
 			}
