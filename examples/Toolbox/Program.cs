@@ -7,10 +7,10 @@ using System;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.IO;
+using System.Reflection;
 using System.Resources;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
-using System.Reflection;
 using Microsoft.Win32;
 using VisualStudioStandIn;
 
