@@ -1,7 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 
-internal interface ISocket
+public interface ISocket
 {
     ISocketFactory Factory
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// ISocket exposes its Factory as this interface type.
 /// </summary>
-internal interface ISocketFactory
+public interface ISocketFactory
 {
     ISocket CreateSocket();
 }

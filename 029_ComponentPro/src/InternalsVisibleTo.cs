@@ -2,3 +2,4 @@
 // program reach them.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Network.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("NetworkExample")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Sftp")]

@@ -183,7 +183,16 @@ namespace ComponentPro.IO
     {
         Skip,
         Follow,
-        FollowAndIgnoreRecursiveSymlinks
+        FollowAndIgnoreRecursiveSymlinks,
+        Dereference
+    }
+
+    /// <summary>
+    /// The operating system of a remote server, as a remote file system detects or is told it.
+    /// </summary>
+    public enum RemoteServerOs
+    {
+        Unknown, None, Autodetect, Unix, Windows, CrossPlatformDotNet, ZOpenSystemsProfile, Other
     }
 
     /// <summary>

@@ -6,14 +6,14 @@ namespace ComponentPro.Net {
 	/// </summary>
 	class FxpSftpPacketFstat : FxpSftpPacket {
 		private byte[] m_handle;
-		private SftpFileAttributeFlags m_flags;
+		private SftpAttributeFlags m_flags;
 		private uint m_requestId;
 		private int m_version;
 
 		#region Constructor
 
 		#region For sending
-		public FxpSftpPacketFstat(uint requestId, byte[] handle, SftpFileAttributeFlags flags, int version)
+		public FxpSftpPacketFstat(uint requestId, byte[] handle, SftpAttributeFlags flags, int version)
 			: base(FxpType.SSH_FXP_FSTAT) {
 			m_requestId = requestId;
 			m_handle = handle;

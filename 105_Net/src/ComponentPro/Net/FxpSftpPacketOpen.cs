@@ -13,7 +13,7 @@ namespace ComponentPro.Net {
 		private uint m_flags;
 
 		#region Constructors		
-		public FxpSftpPacketOpen(uint requestId, string filename, SftpOpenOptions flags, FileCloseHandler fileClose)
+		public FxpSftpPacketOpen(uint requestId, string filename, SftpOpenFlags flags, FileCloseHandler fileClose)
 			: base(FxpType.SSH_FXP_OPEN) {
 			m_fileClose = fileClose;
 			m_requestId = requestId;

@@ -173,7 +173,7 @@ namespace ComponentPro.Net
 
 			// The read and write speed limits are set on the stream before SFTP initialization, so
 			// the handshake traffic is throttled as well.
-			da = new StreamBase(cz);
+			da = new ThrottledSecureShellChannel(cz);
 			da.MaximumReadKilobytesPerSecond = e;
 			da.MaximumWriteKilobytesPerSecond = f;
 

@@ -122,7 +122,7 @@ namespace ComponentPro.Net
         /// <summary>
         /// Builds the exception from a status reply, using its numeric code and message.
         /// </summary>
-        internal SftpException(c_ba packet)
+        internal SftpException(SftpStatusResponse packet)
             : this(packet.Code, packet.Message)
         {
         }

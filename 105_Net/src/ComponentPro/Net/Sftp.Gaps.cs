@@ -1,0 +1,132 @@
+using System;
+using ComponentPro;
+using ComponentPro.IO;
+
+// Types the Sftp client's files name and no part holds, written from their callers.
+namespace ComponentPro.Net
+{
+	/// <summary>Trace event ids of the log calls.</summary>
+	public enum TraceId { General, Connection, Authentication, Transfer }
+
+	/// <summary>The options of the SSH connection that SftpConfig and ScpConfig set.</summary>
+	[Flags]
+	internal enum SshOptions
+	{
+		WaitForServerWelcomeMessage = 1, PasswordAuthenticationFirst = 2, PostponeChannelClose = 4,
+		EnableSignaturePadding = 8, EnsureKeyAcceptable = 16,
+	}
+
+	/// <summary>The SFTP open flags (SSH_FXF_*), as they go on the wire.</summary>
+	[Flags]
+	internal enum SftpOpenFlags : uint { Read = 1, Write = 2, Append = 4, Create = 8, Truncate = 16, Exclude = 32 }
+
+	/// <summary>How a file handle is opened, before it is turned into SFTP open flags.</summary>
+	[Flags]
+	internal enum SshFileHandleOpenFlags
+	{
+		Read = 1, Write = 2, ReadWrite = Read | Write, CreateNew = 4, Truncate = 8, Append = 16, EnableSftpV = 32,
+	}
+
+	/// <summary>Called when a packet that carries attributes is written for a file about to be closed.</summary>
+	internal delegate void FileCloseHandler(SftpFileAttributes attributes);
+
+	/// <summary>The state of a finished authentication.</summary>
+	internal class SecureShellAuthentication
+	{
+		public string UserName;
+	}
+
+	/// <summary>GSSAPI credentials; the SSH core has no GSSAPI, so authenticating with them is refused.</summary>
+	public class SecureShellGssApiCredentials
+	{
+		public string UserName { get; set; }
+		public string TargetHost { get; set; }
+	}
+
+	/// <summary>The SFTP session state (the engine is SftpServerSession).</summary>
+	internal class SftpSession { }
+
+	/// <summary>Carries a command sent or a response received, for the CommandResponse event.</summary>
+	public class CommandResponseEventArgs : AsyncEventArgs
+	{
+		internal CommandResponseEventArgs(string command, string response, object asyncOp)
+		{
+			Command = command;
+			Response = response;
+		}
+
+		public string Command { get; private set; }
+		public string Response { get; private set; }
+	}
+
+	/// <summary>Asks the handler whether an error calls for a reconnection.</summary>
+	public class ReconnectionErrorCheckingEventArgs : AsyncEventArgs
+	{
+		internal ReconnectionErrorCheckingEventArgs(object asyncOp, Exception error) { Error = error; }
+		public Exception Error { get; private set; }
+		public OptionValue ReconnectionRequired { get; set; }
+	}
+
+	/// <summary>Raised before a reconnection attempt; Cancel stops it.</summary>
+	public class ReconnectingEventArgs : AsyncEventArgs
+	{
+		internal ReconnectingEventArgs(object asyncOp, Exception error, int retryCount, bool waiting, int elapsed)
+		{
+			Error = error; RetryCount = retryCount; Waiting = waiting; Elapsed = elapsed;
+		}
+		public Exception Error { get; private set; }
+		public int RetryCount { get; private set; }
+		public bool Waiting { get; private set; }
+		public int Elapsed { get; private set; }
+		public bool Cancel { get; set; }
+	}
+
+	/// <summary>Raised after a reconnection.</summary>
+	public class ReconnectedEventArgs : AsyncEventArgs
+	{
+		internal ReconnectedEventArgs(object asyncOp, Exception error, int retryCount) { Error = error; RetryCount = retryCount; }
+		public Exception Error { get; private set; }
+		public int RetryCount { get; private set; }
+	}
+
+	/// <summary>The result of a multipart download: the bytes written and the errors of the parts that failed.</summary>
+	public class MultiPartDownloadResult
+	{
+		public MultiPartDownloadResult(long length, Exception[] exceptions) { Length = length; Exceptions = exceptions; }
+		public long Length { get; private set; }
+		public Exception[] Exceptions { get; private set; }
+	}
+
+	public enum MultiPartDownloadErrorType { OperationError, CommunicationFail, DataFail }
+
+	public class MultiPartDownloadErrorEventArgs : EventArgs
+	{
+		public MultiPartDownloadErrorEventArgs(MultiPartDownloadErrorType type, Exception error, Sftp client, int part)
+		{
+			ErrorType = type; Error = error; Client = client; Part = part;
+		}
+		public MultiPartDownloadErrorType ErrorType { get; private set; }
+		public Exception Error { get; private set; }
+		public Sftp Client { get; private set; }
+		public int Part { get; private set; }
+		public bool Retry { get; set; }
+	}
+
+	public delegate void MultiPartDownloadErrorEventHandler(MultiPartDownloadErrorEventArgs e);
+
+	public delegate void MultiPartDownloadCompletedEventHandler(MultiPartDownloadResult result);
+}
+
+/// <summary>SFTP attribute flags (SSH_FILEXFER_ATTR_*) under their obfuscated names.</summary>
+[Flags]
+internal enum c_c : uint
+{
+	a = 0, b = 1, c = 2, d = 4, e = 8, f = 8, g = 16, h = 32, i = 64, j = 128, k = 256, l = 0x80000000,
+}
+
+/// <summary>SFTP v4+ file types (SSH_FILEXFER_TYPE_*).</summary>
+internal enum c_bb : byte { a = 1, b = 2, c = 3, d = 4, e = 5 }
+
+// Sftp.7.cs names these namespaces; nothing it calls stands in them.
+namespace ComponentPro.Resources { }
+namespace ComponentPro.Globalization { }

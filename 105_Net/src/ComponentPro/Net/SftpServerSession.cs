@@ -1,0 +1,5 @@
+namespace ComponentPro.Net
+{
+	internal class SftpServerSession { }
+	internal class SshFileHandle { }
+}

@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Text;
+using ComponentPro.Net;
+
+// The SFTP wire-message family (draft-ietf-secsh-filexfer): one writer, one reader and one packet base, which the
+// part's packet classes reach under the three names they were written with (c_ig/c_ik/c_ij, FxpEncoder/FxpDecoder/
+// FxpSftpPacket, SftpPacketWriter/SftpPacketReader/SftpPacket). Written from their callers.
+
+/// <summary>The context an attribute set is written in: the protocol version and the server brand.</summary>
+internal class c_bc
+{
+	public int Version;
+	public SftpServerBrand Brand;
+}
+
+/// <summary>Writes SSH data types (RFC 4251) big-endian into a growing buffer.</summary>
+internal class c_ig
+{
+	private readonly MemoryStream buffer = new MemoryStream();
+
+	public Encoding Encoding = Encoding.UTF8;
+
+	public void WriteRaw(byte[] data, int offset, int count) { buffer.Write(data, offset, count); }
+
+	public void WriteUInt32(uint value)
+	{
+		WriteRaw(new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }, 0, 4);
+	}
+
+	public void WriteUInt64(ulong value)
+	{
+		WriteUInt32((uint)(value >> 32));
+		WriteUInt32((uint)value);
+	}
+
+	public byte[] ToArray() { return buffer.ToArray(); }
+}
+
+internal class FxpEncoder : c_ig { }
+
+internal class SftpPacketWriter : FxpEncoder { }
+
+/// <summary>Reads SSH data types (RFC 4251) from a part of an array.</summary>
+internal class c_ik
+{
+	private readonly byte[] data;
+	private readonly int end;
+	private readonly Encoding encoding;
+	private int position;
+
+	public c_ik(byte[] data, int offset, int length, Encoding encoding)
+	{
+		this.data = data;
+		this.position = offset;
+		this.end = offset + length;
+		this.encoding = encoding ?? Encoding.UTF8;
+	}
+
+	public int Position { get { return position; } }
+
+	public int Remaining { get { return end - position; } }
+
+	public int Length { get { return end; } }
+
+	public byte[] ReadBytes(int count)
+	{
+		if (count < 0 || count > Remaining)
+			throw new InvalidOperationException("Not enough data.");
+		byte[] result = new byte[count];
+		Array.Copy(data, position, result, 0, count);
+		position += count;
+		return result;
+	}
+
+	public byte ReadByte()
+	{
+		if (Remaining < 1)
+			throw new InvalidOperationException("Not enough data.");
+		return data[position++];
+	}
+
+	public uint ReadUInt32()
+	{
+		byte[] b = ReadBytes(4);
+		return (uint)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
+	}
+
+	public ulong ReadUInt64()
+	{
+		return (ulong)ReadUInt32() << 32 | ReadUInt32();
+	}
+
+	public byte[] ReadBinary() { return ReadBytes((int)ReadUInt32()); }
+
+	public byte[] ReadBinaryString() { return ReadBinary(); }
+
+	public string ReadString()
+	{
+		byte[] b = ReadBinary();
+		return encoding.GetString(b, 0, b.Length);
+	}
+
+	// the obfuscated names the attribute and listing readers call
+	public uint c_b35243b2() { return ReadUInt32(); }
+	public byte c_858535f1() { return ReadByte(); }
+	public long c_22cbce63() { return (long)ReadUInt64(); }
+	public string c_faf71511() { return ReadString(); }
+	public byte[] c_58f9da8d() { return data; }
+	public byte[] c_5193cead(int count) { return ReadBytes(count); }
+}
+
+internal class SftpPacketReader : c_ik
+{
+	public SftpPacketReader(byte[] data, int offset, int length, Encoding encoding) : base(data, offset, length, encoding) { }
+}
+
+internal class FxpDecoder : SftpPacketReader
+{
+	public FxpDecoder(byte[] data, int offset, int length, Encoding encoding) : base(data, offset, length, encoding) { }
+}
+
+/// <summary>An SFTP packet: its type byte and the static writers of the SSH data types.</summary>
+internal abstract class c_ij
+{
+	protected internal byte a;
+
+	public byte PacketType { get { return a; } }
+
+	public static void c_759a07c9(c_ig writer, byte value) { writer.WriteRaw(new[] { value }, 0, 1); }
+	public static void c_759a07c9(c_ig writer, uint value) { writer.WriteUInt32(value); }
+	public static void c_759a07c9(c_ig writer, long value) { writer.WriteUInt64((ulong)value); }
+	public static void c_759a07c9(c_ig writer, string value)
+	{
+		byte[] b = writer.Encoding.GetBytes(value ?? "");
+		c_759a07c9(writer, b, 0, b.Length, false);
+	}
+	/// <summary>Writes a byte range; raw leaves out the uint32 length before it.</summary>
+	public static void c_759a07c9(c_ig writer, byte[] value, int offset, int count, bool raw)
+	{
+		if (!raw)
+			writer.WriteUInt32((uint)count);
+		writer.WriteRaw(value, offset, count);
+	}
+}
+
+internal abstract class SftpPacket : c_ij
+{
+	protected SftpPacket(byte type) { a = type; }
+
+	public static void Write(c_ig writer, byte value) { c_759a07c9(writer, value); }
+	public static void Write(c_ig writer, uint value) { c_759a07c9(writer, value); }
+	public static void Write(c_ig writer, long value) { c_759a07c9(writer, value); }
+	public static void Write(c_ig writer, string value) { c_759a07c9(writer, value); }
+	public static void Write(c_ig writer, byte[] value, bool raw) { c_759a07c9(writer, value, 0, value.Length, raw); }
+	public static void Write(c_ig writer, byte[] value, int offset, int count, bool raw) { c_759a07c9(writer, value, offset, count, raw); }
+
+	public static string ToHexString(byte[] data)
+	{
+		return data == null ? "" : BitConverter.ToString(data).Replace("-", "");
+	}
+
+	/// <summary>Writes the packet's body (type byte first), for requests.</summary>
+	public virtual void WriteTo(SftpPacketWriter writer)
+	{
+		throw new NotSupportedException("This packet is a reply.");
+	}
+}
+
+/// <summary>SFTP packet types under the draft's names.</summary>
+internal enum FxpType : byte
+{
+	SSH_FXP_INIT = 1, SSH_FXP_OPEN = 3, SSH_FXP_CLOSE = 4, SSH_FXP_READ = 5, SSH_FXP_FSTAT = 8, SSH_FXP_FSETSTAT = 10,
+	SSH_FXP_OPENDIR = 11, SSH_FXP_MKDIR = 14, SSH_FXP_SYMLINK = 20, SSH_FXP_HANDLE = 102, SSH_FXP_DATA = 103,
+	SSH_FXP_NAME = 104, SSH_FXP_ATTRS = 105, SSH_FXP_EXTENDED = 200, SSH_FXP_EXTENDED_REPLY = 201,
+}
+
+internal abstract class FxpSftpPacket : SftpPacket
+{
+	protected FxpSftpPacket() : base(0) { }
+
+	protected FxpSftpPacket(FxpType type) : base((byte)type) { }
+
+	public static void EncodeByte(c_ig encoder, byte value) { Write(encoder, value); }
+	public static void EncodeUInt32(c_ig encoder, uint value) { Write(encoder, value); }
+	public static void EncodeUInt64(c_ig encoder, long value) { Write(encoder, value); }
+	public static void EncodeString(c_ig encoder, string value) { Write(encoder, value); }
+	public static void EncodeBytes(c_ig encoder, byte[] value, bool raw) { Write(encoder, value, raw); }
+
+	public static string HexTable(byte[] data) { return ToHexString(data); }
+
+	public virtual void Send(FxpEncoder encoder)
+	{
+		throw new NotSupportedException("This packet is a reply.");
+	}
+
+	public override void WriteTo(SftpPacketWriter writer) { Send(writer); }
+}
+
+/// <summary>An extension request: it knows the reply type it expects and parses it.</summary>
+internal abstract class FxpSftpPacketExtended : FxpSftpPacket
+{
+	protected FxpSftpPacketExtended(FxpType type) : base(type) { }
+
+	public abstract FxpSftpPacket CreateExtendedReplyPacket(byte[] data, int start, int length, Encoding encoding);
+
+	public abstract Type SftpPacketType { get; }
+}
+
+/// <summary>An extension reply that yields file-system space information.</summary>
+internal abstract class FxpSftpPacketExtendedReply : FxpSftpPacket
+{
+	protected FxpSftpPacketExtendedReply(FxpType type) : base(type) { }
+
+	public abstract SftpFileSystemInfo GetFileSystemInfo();
+}
