@@ -7,13 +7,6 @@ using ComponentPro.Net;
 // part's packet classes reach under the three names they were written with (c_ig/c_ik/c_ij, FxpEncoder/FxpDecoder/
 // FxpSftpPacket, SftpPacketWriter/SftpPacketReader/SftpPacket). Written from their callers.
 
-/// <summary>The context an attribute set is written in: the protocol version and the server brand.</summary>
-internal class c_bc
-{
-	public int Version;
-	public SftpServerBrand Brand;
-}
-
 /// <summary>Writes SSH data types (RFC 4251) big-endian into a growing buffer.</summary>
 internal class c_ig
 {
@@ -125,7 +118,7 @@ internal abstract class c_ij
 {
 	protected internal byte a;
 
-	public byte PacketType { get { return a; } }
+	public byte PktType { get { return a; } }
 
 	public static void c_759a07c9(c_ig writer, byte value) { writer.WriteRaw(new[] { value }, 0, 1); }
 	public static void c_759a07c9(c_ig writer, uint value) { writer.WriteUInt32(value); }

@@ -354,7 +354,7 @@ namespace ComponentPro.Net
                     {
                         dr = socket;
                         db = true;
-                        dh = new SftpProtocol(this, df, SftpServerBrand.Unknown);
+                        dh = new SftpServerSession(this, df, SftpServerBrand.Unknown);
                         dh.Timeout = g;
 
                         RemoteServerOs serverOperatingSystem =
@@ -415,7 +415,7 @@ namespace ComponentPro.Net
 
                         directoryPath = ResolveRemotePath(directoryPath, asyncOp);
                         SftpFileInfo info = dh.GetAttributes(directoryPath, true,
-                                                             false, true, SftpRequestFlag.Normal, out SftpStatus status,
+                                                             false, true, SftpRequestFlag.Normal, out SftpStatusResponse status,
                                                              dn, null, asyncOp);
                         // A null result means the stat request failed. For the brands listed, stat
                         // may fail on directories that exist, so the workaround checks existence
@@ -428,7 +428,7 @@ namespace ComponentPro.Net
                             {
                                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                                            "Applying SSH_FXP_STAT problem workaround.");
-                                SftpHandle handle = dh.OpenDirectory(directoryPath, false, out SftpStatus openStatus, asyncOp);
+                                SshFileHandle handle = dh.OpenDirectory(directoryPath, false, out SftpStatusResponse openStatus, asyncOp);
                                 // The thrown status comes from the original stat request, not from
                                 // the open attempt.
                                 if (handle == null)
@@ -502,7 +502,7 @@ namespace ComponentPro.Net
             string ret;
             try
             {
-                SftpProtocol protocol;
+                SftpServerSession protocol;
                 // Only the protocol reference and the path are captured under the lock. The server
                 // calls run outside it, so a slow request does not block other callers of ds.
                 lock (ds)
@@ -545,7 +545,7 @@ namespace ComponentPro.Net
         {
             try
             {
-                SftpProtocol protocol;
+                SftpServerSession protocol;
                 lock (ds)
                 {
                     CheckStateAndSocket();
@@ -582,7 +582,7 @@ namespace ComponentPro.Net
         {
             try
             {
-                SftpProtocol protocol;
+                SftpServerSession protocol;
                 lock (ds)
                 {
                     CheckStateAndSocket();
@@ -720,7 +720,7 @@ namespace ComponentPro.Net
                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                            "Applying SSH_FXP_STAT problem workaround.");
 
-                SftpHandle handle = dh.OpenDirectory(remotePath, false, out SftpStatus status, asyncOp);
+                SshFileHandle handle = dh.OpenDirectory(remotePath, false, out SftpStatusResponse status, asyncOp);
                 // A successful open counts as proof that the directory exists, and the handle is
                 // closed before returning.
                 if (handle != null)

@@ -510,7 +510,7 @@ namespace ComponentPro.Net
                     // ModSftp is never sent the exists-resolved flag.
                     attributesToSend &= ~SftpFileArguments.FileFgStatExistsResolved;
                 }
-                SftpResponseStatus status;
+                SftpStatusResponse status;
                 SftpFileInfo fileInfo = transport.GetRawInfo(absolutePath,
                     followLinks, includeExtended, sendSmallKnownAttributes,
                     attributesToSend,
@@ -846,7 +846,7 @@ namespace ComponentPro.Net
         private SftpFileInfo GetPathInfo(SftpServerSession transport, string canonicalPath,
             SearchCondition searchCondition, out SshFileHandle directoryHandle, AsyncOperation asyncOp)
         {
-            SftpResponseStatus status;
+            SftpStatusResponse status;
             if (dm == SftpServerBrand.WsFtp && du.FixWsRealPath)
             {
                 // With this option set, WS_FTP servers have the path canonicalised first. If that
@@ -866,7 +866,7 @@ namespace ComponentPro.Net
             }
             if (searchCondition == null)
             {
-                SftpResponseStatus fileStatus;
+                SftpStatusResponse fileStatus;
                 SftpFileInfo fileInfo = transport.GetRawInfo(canonicalPath, true, false, false, SftpFileArguments.FileFgFileKnown, out fileStatus, dn, null, asyncOp);
                 if (fileInfo != null && fileInfo.IsFile)
                 {

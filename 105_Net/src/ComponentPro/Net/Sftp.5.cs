@@ -27,7 +27,7 @@ namespace ComponentPro.Net
 		{
 			try
 			{
-				SftpChannel tempChannel;
+				SftpServerSession tempChannel;
 
 				lock (ds)
 				{
@@ -177,7 +177,7 @@ namespace ComponentPro.Net
 			da.MaximumReadKilobytesPerSecond = e;
 			da.MaximumWriteKilobytesPerSecond = f;
 
-			dh = new SftpChannel(this, df, dm);
+			dh = new SftpServerSession(this, df, dm);
 			dh.Timeout = g;
 
 			RemoteServerOs os;
@@ -321,7 +321,7 @@ namespace ComponentPro.Net
 				// with code 0; a reply to type 5 is demoted only for packet type 103.
 				if (recvPktType == 6)
 				{
-					if (recvPkt.PktType == 101 && ((SftpPacket_Status_Recv)recvPkt).Code == 0)
+					if (recvPkt.PktType == 101 && ((SftpStatusResponse)recvPkt).Code == 0)
 						eventType = TraceEventType.Verbose;
 				}
 				else if (recvPktType == 5)

@@ -58,6 +58,7 @@ namespace ComponentPro.Net
 		bool ef { get { return _reconnect; } set { _reconnect = value; } }
 		bool eg;
 		EventHandler<SftpListItemReceivedEventArgs> el;
+		internal SecureShellConnection SshConnection { get { return dp; } }
 		object[] em;
 		object[] en;
 		FileSystemFeatures eo { get { return _fileSystemFeatures; } set { _fileSystemFeatures = value; } }

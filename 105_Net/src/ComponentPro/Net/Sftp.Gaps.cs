@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Text;
 using ComponentPro;
 using ComponentPro.IO;
 
@@ -24,7 +26,18 @@ namespace ComponentPro.Net
 	[Flags]
 	internal enum SshFileHandleOpenFlags
 	{
-		Read = 1, Write = 2, ReadWrite = Read | Write, CreateNew = 4, Truncate = 8, Append = 16, EnableSftpV = 32,
+		Read = 1, Write = 2, ReadWrite = Read | Write, CreateNew = 4, Truncate = 8, Append = 16, EnableSftpV5OpenParameters = 32,
+	}
+
+	/// <summary>How a stat request is made.</summary>
+	internal enum SftpRequestFlag { Normal }
+
+	/// <summary>What a caller knows of an item before asking its attributes.</summary>
+	[Flags]
+	internal enum SftpFileArguments
+	{
+		FileFgAttributesBits = 1, FileFgDirectory = 2, FileFgFile = 4, FileFgLink = 8, FileFgSizeKnown = 16,
+		FileFgStatExistsResolved = 32, FileFgFileKnown = 64,
 	}
 
 	/// <summary>Called when a packet that carries attributes is written for a file about to be closed.</summary>
@@ -49,8 +62,7 @@ namespace ComponentPro.Net
 	/// <summary>Carries a command sent or a response received, for the CommandResponse event.</summary>
 	public class CommandResponseEventArgs : AsyncEventArgs
 	{
-		internal CommandResponseEventArgs(string command, string response, object asyncOp)
-		{
+		internal CommandResponseEventArgs(string command, string response, AsyncOperation asyncOp) : base(asyncOp) {
 			Command = command;
 			Response = response;
 		}
@@ -62,7 +74,7 @@ namespace ComponentPro.Net
 	/// <summary>Asks the handler whether an error calls for a reconnection.</summary>
 	public class ReconnectionErrorCheckingEventArgs : AsyncEventArgs
 	{
-		internal ReconnectionErrorCheckingEventArgs(object asyncOp, Exception error) { Error = error; }
+		internal ReconnectionErrorCheckingEventArgs(AsyncOperation asyncOp, Exception error) : base(asyncOp) { Error = error; }
 		public Exception Error { get; private set; }
 		public OptionValue ReconnectionRequired { get; set; }
 	}
@@ -70,8 +82,7 @@ namespace ComponentPro.Net
 	/// <summary>Raised before a reconnection attempt; Cancel stops it.</summary>
 	public class ReconnectingEventArgs : AsyncEventArgs
 	{
-		internal ReconnectingEventArgs(object asyncOp, Exception error, int retryCount, bool waiting, int elapsed)
-		{
+		internal ReconnectingEventArgs(AsyncOperation asyncOp, Exception error, int retryCount, bool waiting, int elapsed) : base(asyncOp) {
 			Error = error; RetryCount = retryCount; Waiting = waiting; Elapsed = elapsed;
 		}
 		public Exception Error { get; private set; }
@@ -84,7 +95,7 @@ namespace ComponentPro.Net
 	/// <summary>Raised after a reconnection.</summary>
 	public class ReconnectedEventArgs : AsyncEventArgs
 	{
-		internal ReconnectedEventArgs(object asyncOp, Exception error, int retryCount) { Error = error; RetryCount = retryCount; }
+		internal ReconnectedEventArgs(AsyncOperation asyncOp, Exception error, int retryCount) : base(asyncOp) { Error = error; RetryCount = retryCount; }
 		public Exception Error { get; private set; }
 		public int RetryCount { get; private set; }
 	}
@@ -115,6 +126,18 @@ namespace ComponentPro.Net
 	public delegate void MultiPartDownloadErrorEventHandler(MultiPartDownloadErrorEventArgs e);
 
 	public delegate void MultiPartDownloadCompletedEventHandler(MultiPartDownloadResult result);
+	/// <summary>The attribute set as the Fxp request packets write it: in version 3's layout.</summary>
+	public partial class SftpFileAttributes
+	{
+		private static readonly SftpVersionResponse Version3 = new SftpVersionResponse(new byte[] { 2, 0, 0, 0, 3 }, 0, 5, Encoding.UTF8);
+
+		internal void Send(FxpEncoder encoder, FileCloseHandler fileClose)
+		{
+			if (fileClose != null)
+				fileClose(this);
+			c_759a07c9(encoder, Version3);
+		}
+	}
 }
 
 /// <summary>SFTP attribute flags (SSH_FILEXFER_ATTR_*) under their obfuscated names.</summary>

@@ -5,7 +5,7 @@ namespace ComponentPro.Net
 	/// <summary>
 	/// Represents file attributes returned by SFTP server.
 	/// </summary>
-	public class SftpFileAttributes
+	public partial class SftpFileAttributes
 	{
 		#region Fields
 
@@ -314,7 +314,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		/// <param name="writer">Packet that object must be written to.</param>
 		/// <param name="context"></param>
-		internal void c_759a07c9(c_ig writer, c_bc context)
+		internal void c_759a07c9(c_ig writer, SftpVersionResponse context)
 		{
 			int version = context.Version;
 			c_c flags = this.flags;
