@@ -88,6 +88,8 @@ internal class c_ik
 
 	public byte[] ReadBinaryString() { return ReadBinary(); }
 
+	public byte[] ReadBinaryString(int count) { return ReadBytes(count); }
+
 	public string ReadString()
 	{
 		byte[] b = ReadBinary();
@@ -101,6 +103,7 @@ internal class c_ik
 	public string c_faf71511() { return ReadString(); }
 	public byte[] c_58f9da8d() { return data; }
 	public byte[] c_5193cead(int count) { return ReadBytes(count); }
+	public byte[] c_5193cead() { return ReadBinary(); }
 }
 
 internal class SftpPacketReader : c_ik

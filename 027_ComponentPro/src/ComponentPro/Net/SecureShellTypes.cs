@@ -61,6 +61,17 @@ namespace ComponentPro.Net
 
 		public new SecureShellExceptionStatus Status { get; private set; }
 
+		/// <summary>Whether the connection is lost with the error (a client may reconnect).</summary>
+		public bool Fatal
+		{
+			get
+			{
+				return Status == SecureShellExceptionStatus.ConnectionFailed || Status == SecureShellExceptionStatus.ConnectionClosed
+					|| Status == SecureShellExceptionStatus.ConnectionError || Status == SecureShellExceptionStatus.SocketError
+					|| Status == SecureShellExceptionStatus.Timeout;
+			}
+		}
+
 		/// <summary>
 		/// The server's own text for the error, or the message when the server sent none.
 		/// </summary>
@@ -114,6 +125,8 @@ namespace ComponentPro.Net
 	public interface ISecureShellClient
 	{
 		SecureShellConnection Connection { get; }
+
+		bool IsAuthenticated { get; }
 	}
 
 	/// <summary>

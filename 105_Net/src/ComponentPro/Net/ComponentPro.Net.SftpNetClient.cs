@@ -87,7 +87,7 @@ namespace ComponentPro.Net
         {
             // The path is shortened in place when it is too long. The returned flag is passed on
             // as includeBaseDirectory.
-            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.ShrinkPathToMaximumSize(ref localPath);
+            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, dirPathHasDirectorySeparator, null, remotePath, options, callback, userState);
         }
 
@@ -100,7 +100,7 @@ namespace ComponentPro.Net
         public new Task<FileSystemTransferStatistics> UploadAsync(string localPath, string remotePath,
             bool recursive, FileOverwriteMode fileExistsAction, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.ShrinkPathToMaximumSize(ref localPath);
+            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, dirPathHasDirectorySeparator, remotePath, recursive, fileExistsAction, callback, userState);
         }
 
@@ -125,8 +125,8 @@ namespace ComponentPro.Net
         {
             // Overloads that take a search condition always use IfDifferent, so a file is
             // overwritten only when it differs.
-            var options = new TransferOptions(searchCondition, FileOverwriteMode.IfDifferent);
-            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.ShrinkPathToMaximumSize(ref localPath);
+            var options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteFilesWithDifferentLastModifiedTime);
+            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, dirPathHasDirectorySeparator, null, remotePath, options, callback, userState);
         }
 
@@ -188,7 +188,7 @@ namespace ComponentPro.Net
         {
             // On download the remote path is shrunk with this client's own rules, not the local
             // disk's rules.
-            bool dirPathHasDirectorySeparator = ShrinkPathToMaximumSize(ref remotePath);
+            bool dirPathHasDirectorySeparator = SetupEndsWithDirectorySeparator(ref remotePath);
             return DownloadAsync(remotePath, dirPathHasDirectorySeparator, null, localPath, options, callback, userState);
         }
 
@@ -202,7 +202,7 @@ namespace ComponentPro.Net
             bool recursive, FileOverwriteMode fileExistsAction, SymlinksResolveAction symlinksResolveAction,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool dirPathHasDirectorySeparator = ShrinkPathToMaximumSize(ref remotePath);
+            bool dirPathHasDirectorySeparator = SetupEndsWithDirectorySeparator(ref remotePath);
             return DownloadAsync(remotePath, dirPathHasDirectorySeparator, localPath, recursive, fileExistsAction, symlinksResolveAction,
                 callback, userState);
         }
@@ -239,8 +239,8 @@ namespace ComponentPro.Net
         public new Task<FileSystemTransferStatistics> DownloadAsync(string remotePath, string localPath,
             SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            var options = new TransferOptions(searchCondition, FileOverwriteMode.IfDifferent);
-            bool dirPathHasDirectorySeparator = ShrinkPathToMaximumSize(ref remotePath);
+            var options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteFilesWithDifferentLastModifiedTime);
+            bool dirPathHasDirectorySeparator = SetupEndsWithDirectorySeparator(ref remotePath);
             return DownloadAsync(remotePath, dirPathHasDirectorySeparator, null, localPath, options, callback, userState);
         }
 
@@ -320,11 +320,11 @@ namespace ComponentPro.Net
                 }
                 catch (SocketException ex)
                 {
-                    throw ProcessException(ex, asyncOp);
+                    throw ReplaceException(ex, asyncOp);
                 }
                 catch (SecureShellException ex)
                 {
-                    throw ProcessException(ex, asyncOp);
+                    throw ReplaceException(ex, asyncOp);
                 }
                 catch (Exception ex)
                 {
@@ -370,7 +370,7 @@ namespace ComponentPro.Net
                     }
                     catch (SocketException ex)
                     {
-                        throw ProcessException(ex, asyncOp);
+                        throw ReplaceException(ex, asyncOp);
                     }
                     catch (Exception ex)
                     {
@@ -458,11 +458,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -526,11 +526,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -561,11 +561,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -595,11 +595,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {

@@ -17,13 +17,13 @@ namespace ComponentPro.Net {
 		static Dictionary<FileChecksumType, int> s_hashLengths;
 		static FxpSftpPacketCheckFileExtendedReply() {
 			s_hashLengths = new Dictionary<FileChecksumType, int>();
-			s_hashLengths.Add(FileChecksumType.Crc32, 4);
-			s_hashLengths.Add(FileChecksumType.Md5, 16);
-			s_hashLengths.Add(FileChecksumType.Sha1, 20);
-			s_hashLengths.Add(FileChecksumType.Sha224, 28);
-			s_hashLengths.Add(FileChecksumType.Sha256, 32);
-			s_hashLengths.Add(FileChecksumType.Sha384, 48);
-			s_hashLengths.Add(FileChecksumType.Sha512, 64);
+			s_hashLengths.Add(FileChecksumType.Crc, 4);
+			s_hashLengths.Add(FileChecksumType.MD5, 16);
+			s_hashLengths.Add(FileChecksumType.SHA1, 20);
+			s_hashLengths.Add(FileChecksumType.SHA224, 28);
+			s_hashLengths.Add(FileChecksumType.SHA256, 32);
+			s_hashLengths.Add(FileChecksumType.SHA384, 48);
+			s_hashLengths.Add(FileChecksumType.SHA512, 64);
 		}
 
 		private FileChecksumType m_algo;

@@ -131,10 +131,10 @@ namespace ComponentPro.Net
             this.OnReconnectionErrorChecking(args);
             switch (args.ReconnectionRequired)
             {
-                case OptionValue.True:
+                case OptionValue.Yes:
                     return true;
 
-                case OptionValue.False:
+                case OptionValue.No:
                     return false;
             }
             // The error is unwrapped to its deepest cause, so a socket failure wrapped in other
@@ -804,14 +804,14 @@ namespace ComponentPro.Net
                 throw new ArgumentNullException("sourceStream");
             }
             // The stream overload checks for null here. Path checks are left to the helper.
-            return ResumeUploadFileHelper(sourceStream, this, remotePath, null);
+            return ResumeCopyFromStream(sourceStream, this, remotePath, null);
         }
 
         public long ResumeUploadFile(string localPath, string remotePath)
         {
             base.ValidatePath(remotePath, "remotePath");
             long totalSize = 0L;
-            return ResumeUploadFileHelper(new DiskFileSystem(), null, localPath, this, remotePath, ref totalSize, null);
+            return ResumeCopySync(new DiskFileSystem(), null, localPath, this, remotePath, out totalSize, null);
         }
 
         public long ResumeDownloadFile(string remotePath, string localPath)
@@ -826,7 +826,7 @@ namespace ComponentPro.Net
             // Download resume uses the same helper as upload, with source and destination
             // reversed: this client is the source and local disk the target. remoteSize is filled
             // in through the ref argument.
-            return ResumeUploadFileHelper(this, null, remotePath, new DiskFileSystem(), localPath, ref remoteSize, null);
+            return ResumeCopySync(this, null, remotePath, new DiskFileSystem(), localPath, out remoteSize, null);
         }
 
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -933,7 +933,7 @@ namespace ComponentPro.Net
         private long CopyFileFromLocalToRemote(string remotePath, Stream sourceStream, long remoteOffset, long length)
         {
             this.ValidateUploadArguments(remotePath, sourceStream, remoteOffset, length);
-            return FileSystem.CopyToHelper(sourceStream, 0L, this, null, remotePath, remoteOffset, length, null);
+            return FileSystem.CopyFromStream(sourceStream, 0L, this, null, remotePath, remoteOffset, length, null);
         }
 
         private long CopyFileFromRemoteToLocal(string remotePath, string localPath, long remoteOffset, long localOffset, long length)

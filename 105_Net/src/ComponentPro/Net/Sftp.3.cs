@@ -256,8 +256,8 @@ namespace ComponentPro.Net
 
         public FileSystemTransferStatistics Download(string remotePath, string localPath, int threads, bool waitForThreads)
         {
-            // Defaults: no search condition and FileOverwriteMode.Size.
-            TransferOptions options = new TransferOptions((SearchCondition)null, FileOverwriteMode.Size);
+            // Defaults: no search condition and FileOverwriteMode.OverwriteFilesWithDifferentSizes.
+            TransferOptions options = new TransferOptions((SearchCondition)null, FileOverwriteMode.OverwriteFilesWithDifferentSizes);
             bool appendBaseDirectory = SetupEndsWithDirectorySeparator(ref remotePath);
 
             return Download(remotePath, appendBaseDirectory, null, localPath, options, threads, waitForThreads);
@@ -265,9 +265,9 @@ namespace ComponentPro.Net
 
         public FileSystemTransferStatistics Download(SearchFileList fileList, string localPath)
         {
-            // FileOverwriteMode.Size matches the default the other convenience overloads use.
+            // FileOverwriteMode.OverwriteFilesWithDifferentSizes matches the default the other convenience overloads use.
             TransferOptions options = new TransferOptions();
-            options.FileOverwriteMode = FileOverwriteMode.Size;
+            options.FileOverwriteMode = FileOverwriteMode.OverwriteFilesWithDifferentSizes;
             return Download(fileList, localPath, options, 0, false);
         }
 
@@ -325,13 +325,13 @@ namespace ComponentPro.Net
         {
             // The caller picks the symlink handling here, with Dereference as the default on the
             // public overload.
-            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Unspecified, (SearchCondition)null, fileExistsAction, symlinksResolveAction);
+            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, (SearchCondition)null, fileExistsAction, symlinksResolveAction);
             return Download(remotePath, includeBaseDirectory, null, localPath, options, 0, false);
         }
 
         public FileSystemTransferStatistics Download(string remotePath, string localPath, SearchCondition searchCondition)
         {
-            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Size);
+            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteFilesWithDifferentSizes);
             bool appendBaseDirectory = SetupEndsWithDirectorySeparator(ref remotePath);
             return Download(remotePath, appendBaseDirectory, null, localPath, options, 0, false);
         }
@@ -339,7 +339,7 @@ namespace ComponentPro.Net
         public FileSystemTransferStatistics Download(string remotePath, string localPath)
         {
             // A null search condition makes this the same as the overload taking one, with
-            // FileOverwriteMode.Size.
+            // FileOverwriteMode.OverwriteFilesWithDifferentSizes.
             return Download(remotePath, localPath, (SearchCondition)null);
         }
 
@@ -439,7 +439,7 @@ namespace ComponentPro.Net
 
         public FileSystemTransferStatistics Upload(string localPath, string remotePath, int threads, bool waitForThreads)
         {
-            TransferOptions options = new TransferOptions((SearchCondition)null, FileOverwriteMode.Size);
+            TransferOptions options = new TransferOptions((SearchCondition)null, FileOverwriteMode.OverwriteFilesWithDifferentSizes);
             bool appendBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
 
             return Upload(localPath, appendBaseDirectory, null, remotePath, options, threads, waitForThreads);
@@ -447,7 +447,7 @@ namespace ComponentPro.Net
 
         public FileSystemTransferStatistics Upload(SearchFileList fileList, string remotePath)
         {
-            TransferOptions options = new TransferOptions((SearchCondition)null, FileOverwriteMode.Size);
+            TransferOptions options = new TransferOptions((SearchCondition)null, FileOverwriteMode.OverwriteFilesWithDifferentSizes);
 
             return Upload(new DiskFileSystem(), fileList,
                 remotePath, options, 0, false);
@@ -461,7 +461,7 @@ namespace ComponentPro.Net
 
         public FileSystemTransferStatistics Upload(string localPath, string remotePath, SearchCondition searchCondition)
         {
-            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Size);
+            TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteFilesWithDifferentSizes);
             bool appendBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return Upload(localPath, appendBaseDirectory, null, remotePath, options, 0, false);
         }
@@ -478,14 +478,14 @@ namespace ComponentPro.Net
         {
             // Symbolic links are always dereferenced on this path; these upload overloads offer no
             // other choice.
-            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Unspecified, (SearchCondition)null, fileExistsAction, SymlinksResolveAction.Dereference);
+            TransferOptions options = new TransferOptions(true, recursive, OptionValue.Auto, (SearchCondition)null, fileExistsAction, SymlinksResolveAction.Dereference);
             return Upload(localPath, includeBaseDirectory, null, remotePath, options, 0, false);
         }
 
         public FileSystemTransferStatistics Upload(string localPath, string remotePath)
         {
-            // A bare path pair means a recursive upload with FileOverwriteMode.Size.
-            return Upload(localPath, remotePath, true, FileOverwriteMode.Size);
+            // A bare path pair means a recursive upload with FileOverwriteMode.OverwriteFilesWithDifferentSizes.
+            return Upload(localPath, remotePath, true, FileOverwriteMode.OverwriteFilesWithDifferentSizes);
         }
 
         public FileSystemTransferStatistics Upload(FileSystem sourceFileSystem, string sourcePath,

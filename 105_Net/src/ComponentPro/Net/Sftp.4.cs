@@ -146,7 +146,7 @@ namespace ComponentPro.Net
         /// </summary>
         internal long ReceiveFile(bool isUpload, ProgressFileItem entry, Stream stream, AsyncOperation asyncOp)
         {
-            long length = entry.SourceLength;
+            long length = entry.Length;
             long position = entry.SourceOffset;
             string path = entry.SourceFileInfo.FullName;
             long totalBytesTransferred = 0;
@@ -199,7 +199,7 @@ namespace ComponentPro.Net
 
                 SshFileHandle fileHandle = transport.OpenFile(path, openFlags, true, asyncOp);
                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp,
-                    isUpload ? TransferState.Uploading : TransferState.Transferring,
+                    isUpload ? TransferState.Uploading : TransferState.Downloading,
                     0, 0, entry));
 
                 long lastProgressValue = 0;
@@ -330,7 +330,7 @@ namespace ComponentPro.Net
                             {
                                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
                                     asyncOp,
-                                    isUpload ? TransferState.Uploading : TransferState.Transferring,
+                                    isUpload ? TransferState.Uploading : TransferState.Downloading,
                                     totalBytesTransferred,
                                     lastProgressValue + blockSize, entry));
                                 lastProgressReport = tickCountNow;
@@ -414,7 +414,7 @@ namespace ComponentPro.Net
                     {
                         FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
                             asyncOp,
-                            isUpload ? TransferState.Uploading : TransferState.Transferring,
+                            isUpload ? TransferState.Uploading : TransferState.Downloading,
                             totalBytesTransferred,
                             lastProgressValue, entry));
                     }
@@ -520,7 +520,7 @@ namespace ComponentPro.Net
                 // settings are applied only to a real result.
                 if (fileInfo != null)
                 {
-                    fileInfo.ApplyServerSettings(dm, du.TreatUnknownItemsAsFiles);
+                    fileInfo.c_c3455f5c(dm, du.TreatUnknownItemsAsFiles);
                 }
                 return fileInfo;
             }
@@ -902,7 +902,7 @@ namespace ComponentPro.Net
                             autoSplit = true;
                             break;
                         case SftpServerBrand.VShell:
-                        case SftpServerBrand.SeldaniaField17:
+                        case SftpServerBrand.CproField17:
                             openFlags &= ~SshFileHandleOpenFlags.EnableSftpV5OpenParameters;
                             autoSplit = true;
                             break;
@@ -913,7 +913,7 @@ namespace ComponentPro.Net
                 {
                     case SftpServerBrand.GlobalScapeOld:
                     case SftpServerBrand.GlobalScapeNew:
-                    case SftpServerBrand.SeldaniaField17:
+                    case SftpServerBrand.CproField17:
                         // These brands get 32768-byte packets; all other servers get 65536.
                         packetSize = 32768;
                         break;
@@ -992,16 +992,16 @@ namespace ComponentPro.Net
             SftpExceptionStatus newStatus;
             switch (ex.Status)
             {
-                case ProxySocketExceptionStatus.ConnectFailure:
+                case ProxySocketExceptionStatus.ConnectionFailed:
                     newStatus = SftpExceptionStatus.ConnectionFailed;
                     break;
                 case ProxySocketExceptionStatus.ConnectionClosed:
                     newStatus = SftpExceptionStatus.ConnectionClosed;
                     break;
-                case ProxySocketExceptionStatus.NameResolutionFailure:
+                case ProxySocketExceptionStatus.UnknownHost:
                     newStatus = SftpExceptionStatus.UnknownHost;
                     break;
-                case ProxySocketExceptionStatus.ProxyNameResolutionFailure:
+                case ProxySocketExceptionStatus.UnknownProxyHost:
                     newStatus = SftpExceptionStatus.UnknownProxyHost;
                     break;
                 default:
@@ -1093,7 +1093,7 @@ namespace ComponentPro.Net
                     long lastProgressValue = 0;
                     long lastReportedValue = 0;
                     int tickCountNow = 0;
-                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Transferring,
+                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Uploading,
                         0, 0, entry));
                     int lastProgressReport = Environment.TickCount;
                     // The SHA-1 hash is only written to the log. It does not affect the transfer.
@@ -1180,7 +1180,7 @@ namespace ComponentPro.Net
                             if (totalBytesTransferred > lastReportedValue)
                             {
                                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
-                                    asyncOp, TransferState.Transferring, totalBytesTransferred,
+                                    asyncOp, TransferState.Uploading, totalBytesTransferred,
                                     lastProgressValue, entry));
                             }
                             break;
@@ -1241,7 +1241,7 @@ namespace ComponentPro.Net
                         {
                             if (ProgressInterval == 0 || (tickCountNow = Environment.TickCount) - lastProgressReport >= ProgressInterval)
                             {
-                                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Transferring,
+                                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Uploading,
                                     totalBytesTransferred, lastProgressValue + blockSize, entry));
                                 lastProgressReport = tickCountNow;
                                 lastProgressValue = 0;

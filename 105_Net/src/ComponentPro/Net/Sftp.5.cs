@@ -47,11 +47,11 @@ namespace ComponentPro.Net
 			{
 				// Socket and SSH errors are converted into this component's exceptions, while any
 				// other exception is passed to ProcessException and then rethrown unchanged.
-				throw ConvertException(ex, asyncOp);
+				throw ReplaceException(ex, asyncOp);
 			}
 			catch (SecureShellException ex)
 			{
-				throw ConvertException(ex, asyncOp);
+				throw ReplaceException(ex, asyncOp);
 			}
 			catch (Exception ex)
 			{
@@ -81,7 +81,7 @@ namespace ComponentPro.Net
 				// For these server brands the session channel is not shut down before the
 				// connection is closed; every other brand gets an explicit channel shutdown first.
 				if (dm != SftpServerBrand.Tectica &&
-					dm != SftpServerBrand.SeldaniaField17 &&
+					dm != SftpServerBrand.CproField17 &&
 					dm != SftpServerBrand.Titan)
 				{
 					try
@@ -136,8 +136,8 @@ namespace ComponentPro.Net
 
 			// Dispose puts the state to ShuttingDown first, so a shutdown during disposal does not
 			// set the state back to Loaded and raise a state change.
-			if (cf != RemoteFileSystemState.ShuttingDown)
-				SetState(RemoteFileSystemState.Loaded, asyncOp);
+			if (cf != RemoteFileSystemState.Closing)
+				SetState(RemoteFileSystemState.Disconnected, asyncOp);
 
 			FsClearOperationState();
 		}
@@ -193,7 +193,7 @@ namespace ComponentPro.Net
 				case SftpServerBrand.GlobalScapeNew:
 				case SftpServerBrand.BitVise5:
 				case SftpServerBrand.PSFTPd:
-				case SftpServerBrand.SeldaniaField17:
+				case SftpServerBrand.CproField17:
 					os = RemoteServerOs.Windows;
 					break;
 				default:
@@ -259,7 +259,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		internal string GetFullRemotePath(string path, string desiredDirectory, bool returnDesired)
 		{
-			if (!FileSystemPath.ContainsDirectorySeparator(path, DirectorySeparators))
+			if (path.IndexOfAny(DirectorySeparators) < 0)
 				path = dl;
 			
 			return GetFullPathSync(path, desiredDirectory, returnDesired);
@@ -283,7 +283,7 @@ namespace ComponentPro.Net
 				{
 					try
 					{
-						SetFileAttributes(remoteFileName, fileAttrs, asyncOp);
+						SetFileAttributesSync(remoteFileName, fileAttrs, asyncOp);
 					}
 					catch (Exception ex)
 					{
@@ -374,8 +374,8 @@ namespace ComponentPro.Net
 			// StateChanged event.
 			lock (ds)
 			{
-				if (cf != RemoteFileSystemState.ShuttingDown)
-					cf = RemoteFileSystemState.ShuttingDown;
+				if (cf != RemoteFileSystemState.Closing)
+					cf = RemoteFileSystemState.Closing;
 			}
 
 			// The shared connection is disposed only when disposing is true and dk is set; a
@@ -401,7 +401,7 @@ namespace ComponentPro.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "serverName");
 
-			if (!ProxySocket.IsValidHost(serverName))
+			if (!ProxySocket.c_W3C(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			// Valid TCP ports are 1 to 65535; 0 and negative values are rejected.

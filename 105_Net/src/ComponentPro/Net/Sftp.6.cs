@@ -212,7 +212,7 @@ namespace ComponentPro.Net
 
         protected internal override void EnsureFileSystem(FileSystem fileSystem, object[] conn, object[] authn)
         {
-            eg = FileSystem.EnsureConnected(this, conn, authn);
+            eg = FileSystem.ConnectAndAuthenticate(this, conn, authn);
         }
 
         private static object ExecuteAsyncMethod(object instance, AsyncOperation asyncOp, int methodId, params object[] args)
@@ -222,7 +222,7 @@ namespace ComponentPro.Net
             switch ((AsyncMethod)methodId)
             {
                 case AsyncMethod.ListDirectory:
-                    return client.ListDirectorySync((string)args[0], (SearchCondition)args[1], asyncOp);
+                    return client.ListDirectorySync((string)args[0], null, (SearchCondition)args[1], ListDirFlags.None, asyncOp);
                 case AsyncMethod.GetCurrentDirectory:
                     return client.GetCurrentDirectorySync(asyncOp);
                 case AsyncMethod.ChangePassword:
@@ -240,7 +240,7 @@ namespace ComponentPro.Net
                     client.ReuseConnectionSync((SecureShellConnection)args[0], asyncOp);
                     return null;
                 case AsyncMethod.GetStream:
-                    return client.GetStreamSync((string)args[0], (FileOpenFlags)args[1], (bool)args[2], asyncOp);
+                    return client.GetStreamSync((string)args[0], (FileMode)args[1], (FileAccess)args[2], asyncOp);
                 case AsyncMethod.GetDownloadStream:
                     return client.GetDownloadStreamSync((string)args[0], (SeekOrigin)args[1], (long)args[2], asyncOp);
                 case AsyncMethod.GetUploadStream:
@@ -249,15 +249,15 @@ namespace ComponentPro.Net
                     client.KeepAliveSync(asyncOp);
                     return null;
                 case AsyncMethod.UploadFile:
-                    return FileSystem.CopyFileSync(new DiskFileSystem(), null, (string)args[0], client, (string)args[1], ref uploaded, asyncOp);
+                    return new DiskFileSystem().CopyToSync(null, (string)args[0], 0L, client, null, (string)args[1], 0L, -1L, asyncOp);
                 case AsyncMethod.UploadStream:
-                    return FileSystem.UploadStreamSync((Stream)args[0], client, (string)args[1], asyncOp);
+                    return FileSystem.CopyFromStream((Stream)args[0], 0L, client, null, (string)args[1], 0L, -1L, asyncOp);
                 case AsyncMethod.DownloadFile:
-                    return FileSystem.CopyFileSync(client, null, (string)args[0], new DiskFileSystem(), (string)args[1], ref downloaded, asyncOp);
+                    return client.CopyToSync(null, (string)args[0], 0L, new DiskFileSystem(), null, (string)args[1], 0L, -1L, asyncOp);
                 case AsyncMethod.UploadFileRange:
                     return new DiskFileSystem().CopyToSync(null, (string)args[1], (long)args[3], client, null, (string)args[0], (long)args[2], (long)args[4], asyncOp);
                 case AsyncMethod.UploadStreamRange:
-                    return FileSystem.UploadStreamRangeSync((Stream)args[1], 0L, client, null, (string)args[0], (long)args[2], (long)args[3], asyncOp);
+                    return FileSystem.CopyFromStream((Stream)args[1], 0L, client, null, (string)args[0], (long)args[2], (long)args[3], asyncOp);
                 case AsyncMethod.DownloadFileRange:
                     return client.CopyToSync(null, (string)args[0], (long)args[2], new DiskFileSystem(), null, (string)args[1], (long)args[3], (long)args[4], asyncOp);
                 case AsyncMethod.DownloadToStream:
@@ -265,8 +265,10 @@ namespace ComponentPro.Net
                 case AsyncMethod.SetFileAttributes:
                     client.SetFileAttributesSync((string)args[0], (SftpFileAttributes)args[1], asyncOp);
                     return null;
+#if SFTP_MULTIPLE_ATTRIBUTES
                 case AsyncMethod.SetMultipleFilesAttributes:
                     return client.SetMultipleFilesAttributesSync((string)args[0], (IEnumerable)args[1], (SftpFileAttributes)args[2], (bool)args[3], (bool)args[4], (SearchCondition)args[5], SymlinksResolveAction.Skip, 0, false, asyncOp);
+#endif
                 case AsyncMethod.ResolveSymlink:
                     return client.ResolveSymlinkSync((string)args[0], asyncOp);
                 case AsyncMethod.CreateSymlink:

@@ -102,7 +102,7 @@ namespace ComponentPro.Net
         /// </summary>
         public override char[] InvalidPathChars {
             get {
-                return FileSystemPath.InvalidPathCharacters;
+                return FileSystemPath.invalidPathChars;
             }
         }
 
@@ -111,7 +111,7 @@ namespace ComponentPro.Net
         /// </summary>
         protected internal override CanGetStreamResult CanGetStreamForWriting {
             get {
-                return CanGetStreamResult.NonNullFileInfoOnly;
+                return CanGetStreamResult.Yes;
             }
         }
 
@@ -121,7 +121,7 @@ namespace ComponentPro.Net
         /// </summary>
         protected internal override CanGetStreamResult CanGetStreamForReading {
             get {
-                return CanGetStreamResult.NonNullFileInfoOnly;
+                return CanGetStreamResult.Yes;
             }
         }
 
@@ -338,7 +338,7 @@ namespace ComponentPro.Net
         /// <returns>File checksum.</returns>
         protected internal override Checksum GetFileChecksumSync (FileChecksumType type, string path, long offset, long length, System.ComponentModel.AsyncOperation asyncOp)
         {
-            string algorithm = Checksum.GetAlgorithm (type);
+            string algorithm = Checksum.GetAlgorithmName (type);
 
             // A single algorithm is requested, covering the given offset and length.
             return CalculateChecksum (path, new string[] { algorithm }, offset, length, true, null);
@@ -1138,6 +1138,7 @@ namespace ComponentPro.Net
         #endregion
 
 
+#if SFTP_MULTIPLE_ATTRIBUTES // out of the build: SetMultipleFilesAttributesCore, the tree walk these run on, stands in no part (see README)
         public FileSystemTransferStatistics SetMultipleFilesAttributes (string remotePath, SftpFileAttributes attributes,
                 bool recursive, SearchCondition searchCondition)
         {
@@ -1186,7 +1187,7 @@ namespace ComponentPro.Net
 
             // Symlinks that point outside the tree are skipped and raise no error.
             return SetMultipleFilesAttributesCore (remotePath, filesToSet, attributes, buildTree, recursive, searchCondition,
-                SymlinksResolveAction.SkipExternalNoErrors, 0, false, null);
+                SymlinksResolveAction.Skip, 0, false, null);
         }
 
         #endregion
@@ -1346,6 +1347,7 @@ namespace ComponentPro.Net
         }
 
         #endregion
+#endif
 
         #endregion
 

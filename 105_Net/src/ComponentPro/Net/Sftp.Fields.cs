@@ -14,6 +14,13 @@ namespace ComponentPro.Net
 		readonly string a = "Sftp";
 		string c { get { return _ServerName; } set { _ServerName = value; } }
 		RemoteFileSystemState cf { get { return _state; } set { _state = value; } }
+		bool cp;
+		EventHandler<ReconnectionErrorCheckingEventArgs> cq;
+		EventHandler<ReconnectingEventArgs> cr;
+		EventHandler<ReconnectedEventArgs> cs;
+		ExtendedAsyncCompletedEventHandler<long> ct;
+		ExtendedAsyncCompletedEventHandler<long> cu;
+		int d;
 		int cj { get { return _ServerPort; } set { _ServerPort = value; } }
 		string ck { get { return _UserName; } set { _UserName = value; } }
 		SearchCondition[] cm { get { return _AsciiFileSearchConditions; } set { _AsciiFileSearchConditions = value; } }

@@ -53,7 +53,62 @@ namespace ComponentPro.Net
 	public class SecureShellGssApiCredentials
 	{
 		public string UserName { get; set; }
-		public string TargetHost { get; set; }
+		public string TargetName { get; set; }
+
+		public SecureShellGssApiCredentials Clone() { return (SecureShellGssApiCredentials)MemberwiseClone(); }
+	}
+
+	/// <summary>The message of a socket error.</summary>
+	internal static class SocketErrors
+	{
+		public static string GetMessage(System.Net.Sockets.SocketException error)
+		{
+			return string.Format("{0} (socket error {1}).", error.Message, (int)error.SocketErrorCode);
+		}
+	}
+
+	internal enum SocketState { Available, Closed }
+
+	/// <summary>Whether a socket the client was handed is still open.</summary>
+	internal static class SocketHelper
+	{
+		public static SocketState GetState(ISocket socket)
+		{
+			return socket.Connected ? SocketState.Available : SocketState.Closed;
+		}
+	}
+
+	/// <summary>The encoding of file names when none is set.</summary>
+	internal static class EncodingHelper
+	{
+		public static readonly Encoding Default = new UTF8Encoding(false);
+	}
+
+	internal enum HashingAlgorithmId { SHA1 }
+
+	/// <summary>Makes the running hash that a transfer writes to the log (LogChecksums).</summary>
+	internal class HashProvider
+	{
+		private readonly HashingAlgorithmId id;
+
+		public HashProvider(HashingAlgorithmId id) { this.id = id; }
+
+		public HashTransform CreateTransform() { return new HashTransform(System.Security.Cryptography.SHA1.Create()); }
+	}
+
+	internal class HashTransform
+	{
+		private readonly System.Security.Cryptography.HashAlgorithm algorithm;
+
+		public HashTransform(System.Security.Cryptography.HashAlgorithm algorithm) { this.algorithm = algorithm; }
+
+		public void Process(byte[] buffer, int offset, int count) { algorithm.TransformBlock(buffer, offset, count, null, 0); }
+
+		public byte[] GetHash()
+		{
+			algorithm.TransformFinalBlock(new byte[0], 0, 0);
+			return algorithm.Hash;
+		}
 	}
 
 	/// <summary>The SFTP session state (the engine is SftpServerSession).</summary>

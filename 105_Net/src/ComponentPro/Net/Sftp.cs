@@ -476,7 +476,7 @@ namespace ComponentPro.Net
 			{
 				// Open, Idle and Disposed count as not busy. Every other state means an operation
 				// is in progress.
-				return _state != RemoteFileSystemState.Open
+				return _state != RemoteFileSystemState.Ready
 					&& _state != RemoteFileSystemState.Idle
 					&& _state != RemoteFileSystemState.Disposed;
 			}
@@ -726,16 +726,16 @@ namespace ComponentPro.Net
 			get
 			{
 				return 
-					(_fileSystemFeatures & FileSystemFeatures.PathNormalization) != 0;
+					(_fileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0;
 			}
 			set
 			{
 				if (value)
 				{
-					_fileSystemFeatures |= FileSystemFeatures.PathNormalization;
+					_fileSystemFeatures |= FileSystemFeatures.RequirePathNormalization;
 				} else
 				{
-					_fileSystemFeatures &= ~FileSystemFeatures.PathNormalization;
+					_fileSystemFeatures &= ~FileSystemFeatures.RequirePathNormalization;
 				}
 			}
 		}
@@ -810,6 +810,7 @@ namespace ComponentPro.Net
 			}
 		}
 		#region MulitPart Download
+#if SFTP_MULTIPART_STATE // out of the build: it runs on a transfer-state class that no part holds (see README)
 
 		public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath,
 			int parts, MultiPartDownloadErrorEventHandler errorHandler,
@@ -996,6 +997,7 @@ namespace ComponentPro.Net
 			}
 		}
 
+#endif
 		#endregion
 
 		protected internal override void OnTransferConfirm(TransferConfirmEventArgs e)

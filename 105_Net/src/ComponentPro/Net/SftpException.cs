@@ -115,7 +115,7 @@ namespace ComponentPro.Net
         }
 
         internal SftpException(SocketException se, SftpExceptionStatus status)
-            : this(c_ie.c_78fbe83b(se), se, status)
+            : this(SocketErrors.GetMessage(se), se, status)
         {
         }
 

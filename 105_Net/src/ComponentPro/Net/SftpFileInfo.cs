@@ -314,7 +314,7 @@ namespace ComponentPro.Net
       if (this.rootLen == this.fullName.Length - 1)
       {
         this.rootLen--;
-        while (this.rootLen >= 0 && !FileSystemPath.c_a0abc069(this.fullName[this.rootLen], fileSystem.DirectorySeparators))
+        while (this.rootLen >= 0 && !FileSystemPath.IsDirectorySeparator(this.fullName[this.rootLen], fileSystem.DirectorySeparators))
         {
           this.rootLen--;
         }
@@ -597,7 +597,7 @@ namespace ComponentPro.Net
 
     protected internal override void ApplyPropertiesFromSync(FileInfoBase source, AsyncOperation asyncOp)
     {
-      this.fileSystem.c_549487d1(this.fullName, source, asyncOp);
+      this.fileSystem.OnPreserveTime(this.fullName, source, asyncOp);
     }
 
     protected internal override bool RefreshSync(AsyncOperation asyncOp)

@@ -14,7 +14,7 @@ namespace ComponentPro.Net
     /// <summary>
     /// Removes a directory. Plain files go through SftpRemoveRequest as SSH_FXP_REMOVE.
     /// </summary>
-    public SftpRemoveDirectoryRequest(uint requestId, string path) : base ((byte) SftpPacketType.RemoveDirectory)
+    public SftpRemoveDirectoryRequest(uint requestId, string path) : base ((byte) SftpPacketType.RmDir)
     {
       this.requestId = requestId;
       this.path = path;
@@ -28,7 +28,7 @@ namespace ComponentPro.Net
     override public void WriteTo(SftpPacketWriter writer)
     {
       // The field order is type byte, request id, then path, which is what the server expects.
-      SftpPacket.Write(writer, (byte) SftpPacketType.RemoveDirectory);
+      SftpPacket.Write(writer, (byte) SftpPacketType.RmDir);
       SftpPacket.Write(writer, this.requestId);
       SftpPacket.Write(writer, this.path);
     }

@@ -26,5 +26,6 @@ namespace ComponentPro.Net
         Titan = 16,
         Tectica = 17,
         CproField17 = 18,
+        Cerberus = 19,
     }
 }

@@ -64,7 +64,7 @@ namespace ComponentPro.Net
 		}
 
 		/// <summary>SFTP straight over a socket (no SSH) is not spoken by this engine.</summary>
-		public void ConnectSync(ISocket socket, AsyncOperation asyncOp)
+		public RemoteServerOs ConnectSync(ISocket socket, AsyncOperation asyncOp)
 		{
 			throw new SftpException("SFTP over a plain socket is not supported.", SftpExceptionStatus.OperationFailed);
 		}
@@ -325,13 +325,13 @@ namespace ComponentPro.Net
 
 		/// <summary>The check-file-name extension; null with the error when the server has none.</summary>
 		public byte[][] GetChecksum(string path, string algorithms, long offset, long length, int blockSize,
-			out string algorithm, out Exception exception, AsyncOperation asyncOp)
+			out FileChecksumType algorithm, out SftpException exception, AsyncOperation asyncOp)
 		{
 			uint id = NewId((byte)SftpPacketType.Extended);
 			FxpSftpPacketCheckFile request = new FxpSftpPacketCheckFile(id, path, algorithms, offset, length, blockSize);
 			byte[] data = Request(request, id, asyncOp);
 			SftpStatusResponse status = AsStatus(data);
-			algorithm = null;
+			algorithm = FileChecksumType.Crc;
 			exception = null;
 			if (status != null)
 			{
@@ -339,7 +339,7 @@ namespace ComponentPro.Net
 				return null;
 			}
 			FxpSftpPacketCheckFileExtendedReply reply = (FxpSftpPacketCheckFileExtendedReply)request.CreateExtendedReplyPacket(data, 0, data.Length, Encoding);
-			algorithm = reply.Algorithm.ToString();
+			algorithm = reply.Algorithm;
 			return reply.Checksum.ToArray();
 		}
 
@@ -409,6 +409,24 @@ namespace ComponentPro.Net
 				if (throwOnError)
 					throw;
 			}
+		}
+
+		/// <summary>SSH_FXP_FSTAT: the attributes of an open file.</summary>
+		public SftpFileAttributes GetFileAttributes(SshFileHandle handle, AsyncOperation asyncOp)
+		{
+			uint id = NewId((byte)SftpPacketType.FStat);
+			byte[] data = Request(new FxpSftpPacketFstat(id, handle.Handle, SftpAttributeFlags.Basic, version), id, asyncOp);
+			SftpStatusResponse status = AsStatus(data);
+			if (status != null)
+				throw new SftpException(status);
+			return new FxpSftpPacketSftpFileAttributes(data, 0, data.Length, Encoding, version).Attributes;
+		}
+
+		/// <summary>SSH_FXP_FSETSTAT: sets attributes (such as the size) of an open file.</summary>
+		public void SetFileAttributes(SshFileHandle handle, SftpFileAttributes attributes, AsyncOperation asyncOp)
+		{
+			uint id = NewId((byte)SftpPacketType.FSetStat);
+			Simple(new FxpSftpPacketFSetStat(id, handle.Handle, attributes, null), id, asyncOp);
 		}
 
 		/// <summary>Sends SSH_FXP_READ for a block; the reply is taken by WaitForReadResponse.</summary>
@@ -532,6 +550,107 @@ namespace ComponentPro.Net
 					stream.WriteByte((byte)'\r');
 				stream.WriteByte(data[i]);
 			}
+		}
+	}
+
+	/// <summary>
+	/// A remote file opened through the engine, read and written at its own position; a read asks one block
+	/// (at most the packet size) and a write sends its data in blocks of that size and waits for each status.
+	/// </summary>
+	internal class SshFileStream : Stream
+	{
+		private readonly SftpServerSession transport;
+		private readonly SshFileHandle handle;
+		private readonly SshFileHandleOpenFlags flags;
+		private int packetSize;
+		private long position;
+		private bool closed;
+
+		public SshFileStream(SftpServerSession transport, SshFileHandle handle, SshFileHandleOpenFlags flags, int packetSize)
+		{
+			this.transport = transport;
+			this.handle = handle;
+			this.flags = flags;
+			this.packetSize = packetSize;
+		}
+
+		/// <summary>Servers that take no large writes get blocks of 32 KB or less.</summary>
+		public void SplitWrites()
+		{
+			packetSize = Math.Min(packetSize, 32768);
+		}
+
+		public override bool CanRead { get { return !closed && (flags & SshFileHandleOpenFlags.Read) != 0; } }
+		public override bool CanWrite { get { return !closed && (flags & SshFileHandleOpenFlags.Write) != 0; } }
+		public override bool CanSeek { get { return !closed; } }
+
+		public override long Length { get { return transport.GetFileAttributes(handle, null).Size; } }
+
+		public override long Position
+		{
+			get { return position; }
+			set { position = value; }
+		}
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			count = Math.Min(count, packetSize);
+			MemoryStream block = new MemoryStream();
+			SshTransferRequest request = new SshTransferRequest(new SshFileOutputStream(block, false), position, count);
+			transport.Read(handle, position, count, request, null);
+			int? read = transport.WaitForReadResponse(request.Id, null);
+			if (request.exception != null)
+				throw request.exception;
+			if (!read.HasValue)
+				return 0;
+			block.Position = 0;
+			int n = block.Read(buffer, offset, read.Value);
+			position += n;
+			return n;
+		}
+
+		public override void Write(byte[] buffer, int offset, int count)
+		{
+			while (count > 0)
+			{
+				int n = Math.Min(count, packetSize);
+				transport.WaitForRequest(transport.Write(handle, position, buffer, offset, n, null), null);
+				position += n;
+				offset += n;
+				count -= n;
+			}
+		}
+
+		public override long Seek(long offset, SeekOrigin origin)
+		{
+			switch (origin)
+			{
+				case SeekOrigin.Current: position += offset; break;
+				case SeekOrigin.End: position = Length + offset; break;
+				default: position = offset; break;
+			}
+			if (position < 0)
+				throw new IOException("An attempt was made to move the position before the beginning of the stream.");
+			return position;
+		}
+
+		public override void SetLength(long value)
+		{
+			SftpFileAttributes attributes = new SftpFileAttributes();
+			attributes.Size = value;
+			transport.SetFileAttributes(handle, attributes, null);
+		}
+
+		public override void Flush() { }
+
+		protected override void Dispose(bool disposing)
+		{
+			if (!closed)
+			{
+				closed = true;
+				transport.CloseFile(handle, disposing, null);
+			}
+			base.Dispose(disposing);
 		}
 	}
 }
