@@ -160,7 +160,7 @@ namespace ComponentPro.Samples
         private static void ListDirectory(Sftp ftp)
         {
             // request a directory listing from the remote directory
-            SftpFileInfoCollection items = ftp.ListDirectory();
+            SftpFileInfoCollection items = (SftpFileInfoCollection)ftp.ListDirectory();
 
             // display the items received
             foreach (SftpFileInfo item in items)

@@ -129,8 +129,10 @@ namespace ComponentPro.Net
 
 		#region Connect, authenticate, shutdown
 
+		/// <summary>Checks the licence (104's Sftp manager, as the other builds of this constructor do) and sets the defaults.</summary>
 		void Initialize()
 		{
+			ComponentPro.Licensing.Sftp.UltimateLicenseManager.VerifyLicense();
 			du = new SftpConfig();
 			g = _globalCommandTimeoutMs;
 			cf = RemoteFileSystemState.Disconnected;
@@ -155,10 +157,16 @@ namespace ComponentPro.Net
 				connection.Timeout = g;
 				if (config != null)
 					connection.Parameters = config;
-				connection.Banner += (sender, e) => { EventHandler<BannerEventArgs> h = Banner; if (h != null) h(this, e); };
-				connection.HostKeyVerifying += (sender, e) => { EventHandler<HostKeyVerifyingEventArgs> h = HostKeyVerifying; if (h != null) h(this, e); };
-				connection.KeyboardInteractiveAuthentication += (sender, e) => { KeyboardInteractiveAuthenticationEventHandler h = KeyboardInteractiveAuthentication; if (h != null) h(this, e); };
-				connection.PasswordChangeRequest += (sender, e) => { EventHandler<PasswordChangeRequestEventArgs> h = PasswordChangeRequest; if (h != null) h(this, e); };
+				// The connection's events go to this client's handlers; one that nobody handles stays unset, so that the
+				// core keeps its own default (a host key no handler judges is accepted).
+				if (Banner != null)
+					connection.Banner += (sender, e) => Banner(this, e);
+				if (HostKeyVerifying != null)
+					connection.HostKeyVerifying += (sender, e) => HostKeyVerifying(this, e);
+				if (KeyboardInteractiveAuthentication != null)
+					connection.KeyboardInteractiveAuthentication += (sender, e) => KeyboardInteractiveAuthentication(this, e);
+				if (PasswordChangeRequest != null)
+					connection.PasswordChangeRequest += (sender, e) => PasswordChangeRequest(this, e);
 				connection.Negotiate();
 			}
 			catch (SocketException ex)

@@ -181,11 +181,13 @@ namespace ComponentPro.Net
 				case (byte)SftpPacketType.Status: return new SftpStatusResponse(data, 0, data.Length, Encoding);
 				case (byte)SftpPacketType.Handle: return new FxpSftpPacketHandle(data, 0, data.Length, Encoding);
 				case (byte)SftpPacketType.Data: return new FxpSftpPacketData(data, 0, data.Length, Encoding);
+				case (byte)SftpPacketType.Name: return new FxpSftpPacketName(owner, null, data, 0, data.Length, Encoding, version, false);
+				case (byte)SftpPacketType.Attrs: return new FxpSftpPacketSftpFileAttributes(data, 0, data.Length, Encoding, version);
 				default: return new RawReply(data[0]);
 			}
 		}
 
-		/// <summary>A reply logged by its type alone (names and attributes are parsed where they are used).</summary>
+		/// <summary>An extension reply, logged by its type alone (it is parsed where it is used).</summary>
 		private sealed class RawReply : SftpPacket
 		{
 			public RawReply(byte type) : base(type) { }

@@ -12,6 +12,7 @@ namespace ComponentPro.Licensing.Sftp
     }
 }
 
+#if SFTP_STREAM_C_GE // out of the build: 104's second SftpStream, on a base (c_GE) that no part holds; the Sftp unit's stream is SshFileStream
 /// <summary>
 /// Seekable read/write stream over one open remote file handle. The handle is owned by the stream
 /// and closed on dispose; a null handle marks the stream as disposed.
@@ -332,3 +333,4 @@ internal class SftpStream : c_GE
 
     #endregion
 }
+#endif
