@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using ComponentPro.IO;
+using ComponentPro.Net;
+using ComponentPro.Tests;
+using Xunit;
+
+namespace ComponentPro.Sftp.Tests
+{
+    /// <summary>The client's jobs against the openssh host, one test a job.</summary>
+    [Collection("sftp host")]
+    public class SftpJobTests
+    {
+        [Fact]
+        public void ProgramSftpListListsAFolderWithItsEventAndLog()
+        {
+            string dir = SftpHost.NewFolder("list-test");
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "hello");
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            SftpHost.AcceptLicence();
+            CommonLicence.Accept();
+            Assembly program = Assembly.Load("SftpList");
+            MethodInfo main = program.GetType("ComponentPro.Samples.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            string log = AppDomain.CurrentDomain.BaseDirectory + "SftpList.log"; // the program's own path
+            File.Delete(log);
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                main.Invoke(null, new object[] { new[] { "cpsftp:cpsftp-pw@127.0.0.1:13022" + dir, "/i", "/l" } });
+            }
+            finally
+            {
+                Console.SetOut(console);
+                foreach (object listener in ComponentPro.Diagnostics.XTrace.Default.Listeners)
+                    ((System.Diagnostics.TraceListener)listener).Close();
+                ComponentPro.Diagnostics.XTrace.Default.Listeners.Clear();
+            }
+            string text = output.ToString();
+            Assert.Contains(" Directory of " + dir, text);
+            Assert.Contains("     5 B a.txt", text);
+            Assert.Contains(" sub", text);
+            Assert.Contains("2 items found.", text);
+            Assert.Contains("SSH_FXP_OPENDIR", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void BadPasswordIsReported()
+        {
+            SftpHost.AcceptLicence();
+            ComponentPro.Net.Sftp client = new ComponentPro.Net.Sftp();
+            client.Connect(SftpHost.Host, SftpHost.Port);
+            Exception error = Assert.ThrowsAny<Exception>(() => client.Authenticate(SftpHost.User, "wrong"));
+            Assert.Contains("Authentication failed", error.Message);
+            Assert.False(client.IsAuthenticated);
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void UploadsAndDownloadsAFileAndReadsItsLengthTimeAndExistence()
+        {
+            string dir = SftpHost.NewFolder("file-test");
+            string local = Path.GetTempFileName();
+            byte[] data = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7)).ToArray();
+            File.WriteAllBytes(local, data);
+            using (ComponentPro.Net.Sftp client = SftpHost.Connect())
+            {
+                client.SetCurrentDirectory(dir);
+                Assert.Equal(dir, client.GetCurrentDirectory());
+                client.UploadFile(local, "up.bin");
+                Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "up.bin")));
+                Assert.True(client.FileExists("up.bin"));
+                Assert.False(client.FileExists("none.bin"));
+                Assert.Equal(300000, client.GetFileLength("up.bin"));
+                Assert.Equal(File.GetLastWriteTime(Path.Combine(dir, "up.bin")), client.GetLastWriteTime("up.bin"), TimeSpan.FromSeconds(1));
+                string back = Path.GetTempFileName();
+                client.DownloadFile(dir + "/up.bin", back);
+                Assert.Equal(data, File.ReadAllBytes(back));
+                client.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void RenamesAndDeletesFilesAndMakesAndRemovesFolders()
+        {
+            string dir = SftpHost.NewFolder("ops-test");
+            File.WriteAllText(Path.Combine(dir, "old.txt"), "x");
+            SftpHost.Chown(dir);
+            using (ComponentPro.Net.Sftp client = SftpHost.Connect())
+            {
+                client.Rename(dir + "/old.txt", dir + "/new.txt");
+                Assert.True(File.Exists(Path.Combine(dir, "new.txt")));
+                client.DeleteFile(dir + "/new.txt");
+                Assert.False(File.Exists(Path.Combine(dir, "new.txt")));
+                client.CreateDirectory(dir + "/made");
+                Assert.True(client.DirectoryExists(dir + "/made"));
+                client.DeleteDirectory(dir + "/made");
+                Assert.False(Directory.Exists(Path.Combine(dir, "made")));
+                client.Disconnect();
+            }
+        }
+    }
+}
