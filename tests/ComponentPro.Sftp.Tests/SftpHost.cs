@@ -44,6 +44,38 @@ namespace ComponentPro.Sftp.Tests
             return path;
         }
 
+        /// <summary>Runs the example (examples/Sftp) in this process, behind the licence state the tests set; gives its output.</summary>
+        public static string RunExample(int expectedExitCode, params string[] jobArgs)
+        {
+            AcceptLicence();
+            ComponentPro.Tests.CommonLicence.Accept();
+            string[] args = new string[4 + jobArgs.Length];
+            new[] { Host, Port.ToString(), User, Password }.CopyTo(args, 0);
+            jobArgs.CopyTo(args, 4);
+            if (jobArgs[0].StartsWith("key:") || jobArgs[0].StartsWith("kbd:"))
+            {
+                args[3] = jobArgs[0];
+                Array.Copy(jobArgs, 1, args, 4, jobArgs.Length - 1);
+                Array.Resize(ref args, args.Length - 1);
+            }
+            MethodInfo main = Assembly.Load("SftpExample").GetType("ComponentPro.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            int code;
+            try
+            {
+                code = (int)main.Invoke(null, new object[] { args });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            if (code != expectedExitCode)
+                throw new Xunit.Sdk.XunitException("exit code " + code + ": " + output);
+            return output.ToString();
+        }
+
         public static void Chown(string path)
         {
             System.Diagnostics.Process.Start("chown", "-R " + User + " " + path).WaitForExit();

@@ -211,15 +211,16 @@ namespace ComponentPro.Net
 			CommonAuthenticate(userName, password, privateKey, keyboardInteractive, asyncOp);
 		}
 
-		/// <summary>After authentication: opens the SFTP channel and session.</summary>
+		/// <summary>After authentication: opens the SFTP channel and session; the client is then authenticated.</summary>
 		void CheckLowLevelCompatibility(AsyncOperation asyncOp)
 		{
-			CommonConnect(asyncOp);
+			OpenSftpSession(asyncOp);
 		}
 
 		void OpenSftpSession(AsyncOperation asyncOp)
 		{
 			CommonConnect(asyncOp);
+			dc = true;
 		}
 
 		/// <summary>The SFTP session is open: the home folder becomes the current one.</summary>
@@ -383,9 +384,10 @@ namespace ComponentPro.Net
 			transport.DeleteFile(path, asyncOp);
 		}
 
+		/// <summary>The item's information, or null when there is none (as the FileSystem's callers expect).</summary>
 		FileInfoBase GetItemInfoLowLevel(string path, AsyncOperation asyncOp)
 		{
-			return GetFileInfo(path, false, false, false, asyncOp);
+			return GetInfo(path, false, false, false, asyncOp);
 		}
 
 		DateTime GetLastWriteTimeLowLevel(string path, AsyncOperation asyncOp)

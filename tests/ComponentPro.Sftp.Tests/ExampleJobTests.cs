@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace ComponentPro.Sftp.Tests
+{
+    /// <summary>The jobs of examples/Sftp against the openssh host, one test a job.</summary>
+    [Collection("sftp host")]
+    public class ExampleJobTests
+    {
+        static byte[] Data(int length)
+        {
+            return Enumerable.Range(0, length).Select(i => (byte)(i * 31 + i / 251)).ToArray();
+        }
+
+        [Fact]
+        public void UploadsAndDownloadsAFolderTree()
+        {
+            string remote = SftpHost.NewFolder("tree-test");
+            string local = Path.Combine(Path.GetTempPath(), "sftp-tree-src");
+            if (Directory.Exists(local)) Directory.Delete(local, true);
+            Directory.CreateDirectory(Path.Combine(local, "a", "b"));
+            File.WriteAllBytes(Path.Combine(local, "top.bin"), Data(70000));
+            File.WriteAllText(Path.Combine(local, "a", "b", "deep.txt"), "deep");
+            string output = SftpHost.RunExample(0, "upload-tree", local, remote);
+            Assert.Contains("2 files", output);
+            Assert.Equal(Data(70000), File.ReadAllBytes(Path.Combine(remote, "sftp-tree-src", "top.bin")));
+            Assert.Equal("deep", File.ReadAllText(Path.Combine(remote, "sftp-tree-src", "a", "b", "deep.txt")));
+            string back = Path.Combine(Path.GetTempPath(), "sftp-tree-back");
+            if (Directory.Exists(back)) Directory.Delete(back, true);
+            Directory.CreateDirectory(back);
+            SftpHost.RunExample(0, "download-tree", remote + "/sftp-tree-src", back);
+            Assert.Equal("deep", File.ReadAllText(Path.Combine(back, "sftp-tree-src", "a", "b", "deep.txt")));
+        }
+
+        [Fact]
+        public void ResumesAnUploadAndADownloadFromWhereTheyStopped()
+        {
+            string remote = SftpHost.NewFolder("resume-test");
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, Data(100000));
+            File.WriteAllBytes(Path.Combine(remote, "part.bin"), Data(100000).Take(40000).ToArray());
+            SftpHost.Chown(remote);
+            Assert.Contains("60000 bytes uploaded.", SftpHost.RunExample(0, "resume-upload", local, remote + "/part.bin"));
+            Assert.Equal(Data(100000), File.ReadAllBytes(Path.Combine(remote, "part.bin")));
+            string partial = Path.GetTempFileName();
+            File.WriteAllBytes(partial, Data(100000).Take(25000).ToArray());
+            Assert.Contains("75000 bytes downloaded.", SftpHost.RunExample(0, "resume-download", remote + "/part.bin", partial));
+            Assert.Equal(Data(100000), File.ReadAllBytes(partial));
+        }
+
+        [Fact]
+        public void AuthenticatesWithPemAndOpenSshKeyFilesAndKeyboardInteractive()
+        {
+            Assert.Contains("items.", SftpHost.RunExample(0, "key:/tmp/cp-openssh/client_rsa.pem", "list"));
+            Assert.Contains("items.", SftpHost.RunExample(0, "key:/tmp/cp-openssh/client_ed25519", "list"));
+            Assert.Contains("items.", SftpHost.RunExample(0, "key:/tmp/cp-openssh/client_ecdsa_enc.pem:key-pass", "list"));
+            Assert.Contains("items.", SftpHost.RunExample(0, "kbd:cpsftp-pw", "list"));
+        }
+
+        [Fact]
+        public void ReadsAndWritesRemoteFilesAsStreams()
+        {
+            string remote = SftpHost.NewFolder("stream-test");
+            SftpHost.RunExample(0, "write-stream", remote + "/s.txt", "through a stream");
+            Assert.Equal("through a stream", File.ReadAllText(Path.Combine(remote, "s.txt")));
+            Assert.Contains("through a stream", SftpHost.RunExample(0, "read-stream", remote + "/s.txt"));
+        }
+
+        [Fact]
+        public void DownloadsAsyncAndCancels()
+        {
+            string remote = SftpHost.NewFolder("async-test");
+            File.WriteAllBytes(Path.Combine(remote, "big.bin"), Data(3000000));
+            string local = Path.GetTempFileName();
+            Assert.Contains("3000000 bytes downloaded.", SftpHost.RunExample(0, "async-download", remote + "/big.bin", local));
+            Assert.Equal(Data(3000000), File.ReadAllBytes(local));
+            Assert.Contains("Download ended:", SftpHost.RunExample(0, "--limit", "100", "async-download", remote + "/big.bin", local, "300"));
+        }
+
+        [Fact]
+        public void LimitsTheDownloadSpeed()
+        {
+            string remote = SftpHost.NewFolder("limit-test");
+            File.WriteAllBytes(Path.Combine(remote, "f.bin"), Data(200000));
+            string local = Path.GetTempFileName();
+            DateTime start = DateTime.Now;
+            SftpHost.RunExample(0, "--limit", "100", "download", remote + "/f.bin", local);
+            Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(1.2), "200 KB at 100 KB/s took " + (DateTime.Now - start));
+            Assert.Equal(Data(200000), File.ReadAllBytes(local));
+        }
+    }
+}
