@@ -44,6 +44,7 @@ namespace ComponentPro.Sftp.Tests
             SftpHost.Chown(remote);
             Assert.Contains("60000 bytes uploaded.", SftpHost.RunExample(0, "resume-upload", local, remote + "/part.bin"));
             Assert.Equal(Data(100000), File.ReadAllBytes(Path.Combine(remote, "part.bin")));
+            Assert.StartsWith("0 bytes uploaded.", SftpHost.RunExample(0, "resume-upload", local, remote + "/part.bin"));
             string partial = Path.GetTempFileName();
             File.WriteAllBytes(partial, Data(100000).Take(25000).ToArray());
             Assert.Contains("75000 bytes downloaded.", SftpHost.RunExample(0, "resume-download", remote + "/part.bin", partial));
@@ -57,6 +58,7 @@ namespace ComponentPro.Sftp.Tests
             Assert.Contains("items.", SftpHost.RunExample(0, "key:/tmp/cp-openssh/client_ed25519", "list"));
             Assert.Contains("items.", SftpHost.RunExample(0, "key:/tmp/cp-openssh/client_ecdsa_enc.pem:key-pass", "list"));
             Assert.Contains("items.", SftpHost.RunExample(0, "kbd:cpsftp-pw", "list"));
+            Assert.DoesNotContain("items.", SftpHost.RunExample(2, "key:/tmp/cp-openssh/client_ecdsa_enc.pem:wrong", "list"));
         }
 
         [Fact]

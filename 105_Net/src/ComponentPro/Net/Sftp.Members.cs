@@ -296,7 +296,7 @@ namespace ComponentPro.Net
 			return ResolvePath(null, path, false);
 		}
 
-		string ResolvePath(string basePath, string path, bool keepTrailingSeparator)
+		internal string ResolvePath(string basePath, string path, bool keepTrailingSeparator)
 		{
 			if (string.IsNullOrEmpty(path))
 				path = ".";
