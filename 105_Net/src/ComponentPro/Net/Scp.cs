@@ -303,11 +303,13 @@ namespace ComponentPro.Net
             get { return _serverName; }
         }
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         SearchCondition[] IRemoteFileSystem.AsciiFileSearchConditions
         {
             get { return null; }
             set { }
         }
+#endif
 
         #region Reconnection support
 
@@ -418,7 +420,7 @@ namespace ComponentPro.Net
             }
         }
 
-        internal void LogWriteLine(TraceEventType type, Category category, string message)
+        internal void LogWriteLine(TraceEventType type, TraceCategory category, string message)
         {
             if (TraceListenerManager != null)
             {
@@ -426,7 +428,7 @@ namespace ComponentPro.Net
             }
         }
 
-        internal void LogWriteLine(TraceEventType type, Category category, string format, params object[] args)
+        internal void LogWriteLine(TraceEventType type, TraceCategory category, string format, params object[] args)
         {
             if (TraceListenerManager != null)
             {
@@ -434,7 +436,7 @@ namespace ComponentPro.Net
             }
         }
 
-        internal void LogWriteLine(TraceEventType type, Category category, string message, byte[] data, int offset, int length)
+        internal void LogWriteLine(TraceEventType type, TraceCategory category, string message, byte[] data, int offset, int length)
         {
             if (TraceListenerManager != null)
             {
@@ -580,17 +582,17 @@ namespace ComponentPro.Net
                 OnReconnecting(eventArgs);
                 if (eventArgs.Cancel)
                 {
-                    LogWriteLine(TraceEventType.Information, Category.General, "Reconnection canceled. Error: " + ex.Message);
+                    LogWriteLine(TraceEventType.Information, TraceCategory.General, "Reconnection canceled. Error: " + ex.Message);
                     throw ex; // Stop process
                 }
 
-                LogWriteLine(TraceEventType.Error, Category.General, "Connection to the server has been lost");
+                LogWriteLine(TraceEventType.Error, TraceCategory.General, "Connection to the server has been lost");
 
                 int lastTime = Environment.TickCount;
                 // Allow canceling
                 if (lastTime - _reconnectionFailureDelayStartTime <= ReconnectionFailureDelay)
                 {
-                    LogWriteLine(TraceEventType.Information, Category.General,
+                    LogWriteLine(TraceEventType.Information, TraceCategory.General,
                         string.Format("Waiting for {0} seconds to reconnect...",
                         ReconnectionFailureDelay / 1000.0f));
 
@@ -603,7 +605,7 @@ namespace ComponentPro.Net
                         OnReconnecting(eventArgs);
                         if (eventArgs.Cancel)
                         {
-                            LogWriteLine(TraceEventType.Information, Category.General, "Reconnection canceled. Error: " + ex.Message);
+                            LogWriteLine(TraceEventType.Information, TraceCategory.General, "Reconnection canceled. Error: " + ex.Message);
                             throw ex; // Stop process
                         }
                     }
@@ -611,11 +613,11 @@ namespace ComponentPro.Net
 
                 if (IsCanceling())
                 {
-                    LogWriteLine(TraceEventType.Information, Category.General, "Reconnection canceled. Error: " + ex.Message);
+                    LogWriteLine(TraceEventType.Information, TraceCategory.General, "Reconnection canceled. Error: " + ex.Message);
                     throw ex; // Stop process
                 }
 
-                LogWriteLine(TraceEventType.Information, Category.General, "Trying to reconnect...");
+                LogWriteLine(TraceEventType.Information, TraceCategory.General, "Trying to reconnect...");
 
                 CloseConnectionAfterEncounterSocketException(false, asyncOp);
 
@@ -634,7 +636,7 @@ namespace ComponentPro.Net
                     if (currentTryCount > ReconnectionMaxRetries || !DoReconnection(exc, asyncOp))
                     {
                         _encounteredFatalError = true;
-                        LogWriteLine(TraceEventType.Error, Category.General, "Reconnection fails. Error: " + exc.Message);
+                        LogWriteLine(TraceEventType.Error, TraceCategory.General, "Reconnection fails. Error: " + exc.Message);
                         throw;
                     }
 
@@ -920,29 +922,37 @@ namespace ComponentPro.Net
             return UploadFileAsync(localPath, remotePath, OnUploadFileCompleted, userState);
         }
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.UploadFileAsync(Stream sourceStream, string
             remotePath, long offset, long length, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             throw new FileSystemNotSupportedException("UploadFile");
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.UploadFileAsync(Stream sourceStream, string remotePath,
             long offset, long length, object userState)
         {
             throw new FileSystemNotSupportedException("UploadFile");
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.UploadFileAsync(string localPath, string remotePath, long
             offset, long length, long transmissionLength, ExtendedAsyncCompletedEventHandler<long> callback,
             object userState)
         {
             throw new FileSystemNotSupportedException("UploadFile");
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.UploadFileAsync(string localPath, string remotePath, long remoteOffset,
             long localOffset, long length, object userState)
         {
             throw new FileSystemNotSupportedException("UploadFile");
         }
+#endif
 
         /// <include file='..\..\Common\Network\swNetDoc.xml' path='Events/EventDownloadFileCompleted/*' />
         [Browsable(false)]
@@ -985,89 +995,121 @@ namespace ComponentPro.Net
             return DownloadFileAsync(remotePath, localPath, OnDownloadFileCompleted, userState);
         }
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.DownloadFileAsync(string remotePath, string localPath, long remoteOffset,
             long localOffset, long length, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             throw new FileSystemNotSupportedException("DownloadFile");
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.DownloadFileAsync(string remotePath, string localPath, long remoteOffset,
             long localOffset, long length, object userState)
         {
             throw new FileSystemNotSupportedException("DownloadFile");
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.DownloadFileAsync(string remotePath, Stream outputStream, long offset,
             long transmissionLength, ExtendedAsyncCompletedEventHandler<long> callback, object userState)
         {
             throw new FileSystemNotSupportedException("DownloadFile");
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<long> IRemoteFileSystem.DownloadFileAsync(string remotePath, Stream outputStream, long offset,
             long transmissionLength, object userState)
         {
             throw new FileSystemNotSupportedException("DownloadFile");
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, bool recursive,
             IEnumerable filesToDownload, FileSystem remoteFileSystem, string localPath,
             TransferOptions options, int threads, bool waitForThreads)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, string localPath,
             int threads, bool waitForThreads)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, bool recursive,
             IEnumerable filesToDownload, string localPath,
             TransferOptions options, int threads, bool waitForThreads)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, string localPath,
             TransferOptions options, int threads, bool waitForThreads)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(IEnumerable fileList, string localPath,
             TransferOptions options, int threads, bool waitForThreads)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, string localPath, TransferOptions options)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, string localPath, SearchCondition searchCondition)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, string localPath, bool recursive, FileOverwriteMode fileExistsAction, SymlinksResolveAction symlinksValue)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, string localPath)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(IEnumerable fileList, string localPath, TransferOptions options)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, bool recursive,
             IEnumerable filesToDownload, FileSystem remoteFileSystem, string localpath, TransferOptions options)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileSystemTransferStatistics IRemoteFileSystem.Download(string remotePath, bool recursive,
             IEnumerable filesToDownload, string localPath, TransferOptions options)
         {
             throw new NotSupportedException();
         }
+#endif
 
         private void ValidateTransferArgs(FileSystem sourceFileSystem, SearchFileList fileList,
             string remotePath, TransferOptions options, int threads)
@@ -1546,29 +1588,29 @@ namespace ComponentPro.Net
 
                 try
                 {
-                    ScpProcessor processor;
+                    ScpCommandConnection processor;
                     lock (_synchObject)
                     {
                         processor = BeginExecCommand(
-                            ScpMode.CopyTo, saveWorkingDirectory, true, false, asyncOp); // Mode must be To
+                            TransferDirection.Upload, saveWorkingDirectory, true, false, asyncOp); // Mode must be To
                     }
 
                     try
                     {
-                        if (processor.ReadResponse().Command != ScpCommandCode.Continue)
+                        if (processor.ReceiveCommand().Command != ScpMessageType.Ok)
                         {
                             throw new ScpException("Unclassifiable SCP error.",
                                 ScpExceptionStatus.ProtocolError);
                         }
 
-                        processor.SendCommand(new ScpCommand(ScpCommandCode.BeginDirectory, "0755", 0L, path));
-                        if (processor.ReadResponse().Command != ScpCommandCode.Continue)
+                        processor.SendCommand(new ScpMessage(ScpMessageType.Directory, "0755", 0L, path));
+                        if (processor.ReceiveCommand().Command != ScpMessageType.Ok)
                         {
                             throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
                         }
 
-                        processor.SendCommand(new ScpCommand(ScpCommandCode.EndDirectory));
-                        if (processor.ReadResponse().Command != ScpCommandCode.Continue)
+                        processor.SendCommand(new ScpMessage(ScpMessageType.EndDirectory));
+                        if (processor.ReceiveCommand().Command != ScpMessageType.Ok)
                         {
                             throw new ScpException("Unclassifiable SCP error.",
                                 ScpExceptionStatus.ProtocolError);
@@ -1622,31 +1664,31 @@ namespace ComponentPro.Net
             string path = currentProgressFileItem.SourceFileInfo.FullName;
             try
             {
-                ScpProcessor processor;
+                ScpCommandConnection processor;
                 lock (_synchObject)
                 {
-                    processor = BeginExecCommand(ScpMode.CopyFrom, path, false, false, asyncOp);
+                    processor = BeginExecCommand(TransferDirection.Download, path, false, false, asyncOp);
                 }
 
                 try
                 {
                     // Server begin to transfer
-                    processor.SendCommand(new ScpCommand(ScpCommandCode.Continue), true);
+                    processor.SendCommand(new ScpMessage(ScpMessageType.Ok), true);
 
-                    ScpCommand cmd;
+                    ScpMessage cmd;
                     do
                     {
-                        cmd = processor.ReadResponse();
-                        processor.SendCommand(new ScpCommand(ScpCommandCode.Continue));
-                    } while (cmd.Command == ScpCommandCode.FileTime);
+                        cmd = processor.ReceiveCommand();
+                        processor.SendCommand(new ScpMessage(ScpMessageType.Ok));
+                    } while (cmd.Command == ScpMessageType.Time);
 
-                    if (cmd.Command != ScpCommandCode.CopyFile)
+                    if (cmd.Command != ScpMessageType.File)
                     {
                         throw new ScpException("Unclassifiable SCP error.",
                             ScpExceptionStatus.ProtocolError);
                     }
 
-                    return processor.ReceiveData(asyncOp, ref path, cmd, outputStream, currentProgressFileItem);
+                    return processor.ReceiveFile(asyncOp, ref path, cmd, outputStream, currentProgressFileItem);
                 }
                 finally
                 {
@@ -1686,7 +1728,7 @@ namespace ComponentPro.Net
         // Characters that a remote shell would still interpret inside or outside double quotes.
         private static readonly char[] ShellMetaChars = new char[] { ';', '$', '`', '*', '?' };
 
-        private ScpProcessor BeginExecCommand(ScpMode option, string remotePath,
+        private ScpCommandConnection BeginExecCommand(TransferDirection option, string remotePath,
             bool directory, bool preserveFileTime, AsyncOperation asyncOp)
         {
             VerifyInvalidFileNames(remotePath);
@@ -1696,11 +1738,11 @@ namespace ComponentPro.Net
 
             switch (option)
             {
-                case ScpMode.CopyTo:
+                case TransferDirection.Upload:
                     command += " -t"; // copy to
                     break;
 
-                case ScpMode.CopyFrom:
+                case TransferDirection.Download:
                     command += " -f"; // copy from
                     break;
 
@@ -1746,7 +1788,7 @@ namespace ComponentPro.Net
             }
             catch (Exception ex)
             {
-                LogWriteLine(TraceEventType.Error, Category.General,
+                LogWriteLine(TraceEventType.Error, TraceCategory.General,
                     "Error in custom ProcessCommand method: {0}", ex);
                 throw new ScpException("Error in custom ProcessCommand method.",
                 ex, ScpExceptionStatus.OperationFailed);
@@ -1754,7 +1796,7 @@ namespace ComponentPro.Net
 
             shell = _connection.OpenSession();
 
-            LogWriteLine(TraceEventType.Information, Category.General, "Executing '{0}'", command);
+            LogWriteLine(TraceEventType.Information, TraceCategory.General, "Executing '{0}'", command);
             try
             { 
             shell.RequestExec(command);
@@ -1767,7 +1809,7 @@ namespace ComponentPro.Net
                     ScpExceptionStatus.OperationFailed);
             }
 
-            return new ScpProcessor(this, shell, asyncOp);
+            return new ScpCommandConnection(this, shell, asyncOp);
         }
 
         private ScpException CreateScpException(string message, Exception innerException)
@@ -1846,7 +1888,7 @@ namespace ComponentPro.Net
         {
             if (XTrace.ShouldLog(TraceListenerManager, TraceEventType.Error))
             {
-                LogWriteLine(TraceEventType.Error, Category.General, x.ToString(), new object[0]);
+                LogWriteLine(TraceEventType.Error, TraceCategory.General, x.ToString(), new object[0]);
             }
 
             if (_state == RemoteFileSystemState.Disposed && !(x is ObjectDisposedException))
@@ -1886,7 +1928,7 @@ namespace ComponentPro.Net
             try
             {
                 bool isWinSSHD;
-                ScpProcessor processor;
+                ScpCommandConnection processor;
                 lock (_synchObject)
                 {
                     CheckAuthenticated();
@@ -1898,23 +1940,23 @@ namespace ComponentPro.Net
                         remotePath = remotePath + "/" + filename;
                     }
 
-                    processor = BeginExecCommand(ScpMode.CopyTo, remotePath, false, false, asyncOp);
+                    processor = BeginExecCommand(TransferDirection.Upload, remotePath, false, false, asyncOp);
                 }
 
                 try
                 {
-                    if (processor.ReadResponse().Command != ScpCommandCode.Continue)
+                    if (processor.ReceiveCommand().Command != ScpMessageType.Ok)
                     {
                         throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
                     }
 
-                    long resultLength = processor.SendData(asyncOp, filename,
+                    long resultLength = processor.SendFile(asyncOp, filename,
                         saveWorkingDirectory, inputStream,
                         currentProgressFileItem);
                     if (!isWinSSHD)
                     {
-                        processor.SendCommand(new ScpCommand(ScpCommandCode.EndDirectory));
-                        if (processor.ReadResponse().Command != ScpCommandCode.Continue)
+                        processor.SendCommand(new ScpMessage(ScpMessageType.EndDirectory));
+                        if (processor.ReceiveCommand().Command != ScpMessageType.Ok)
                         {
                             throw new ScpException("Unclassifiable SCP error.",
                                 ScpExceptionStatus.ProtocolError);
@@ -1976,7 +2018,7 @@ namespace ComponentPro.Net
                 }
                 catch (Exception x)
                 {
-                    LogWriteLine(TraceEventType.Error, Category.General, "Error while shutting down the SSH session: {0}", x);
+                    LogWriteLine(TraceEventType.Error, TraceCategory.General, "Error while shutting down the SSH session: {0}", x);
                 }
             }
 

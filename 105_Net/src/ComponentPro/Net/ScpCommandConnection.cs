@@ -91,10 +91,10 @@ namespace ComponentPro.Net
       }
 
       // finally, wait for the status response.
-      if (this.ReceiveCommand().Command != ScpCommand.SetSuccess)
+      if (this.ReceiveCommand().Command != ScpMessageType.Ok)
         throw new ComponentPro.Net.ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
-      this.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
+      this.SendCommand(new ScpMessage(ScpMessageType.Ok));
       return received;
     }
 
@@ -141,20 +141,20 @@ namespace ComponentPro.Net
         throw new ComponentPro.Net.ScpException("The server has closed the connection.", ScpExceptionStatus.ConnectionClosed);
       }
 
-      ScpCommand command = (ScpCommand) commandByte[0];
+      ScpMessageType command = (ScpMessageType) commandByte[0];
 
       this.scp.UpdateActivity();
 
       switch (command)
       {
-        case ScpCommand.SetSuccess:
+        case ScpMessageType.Ok:
           this.scp.LogTrace(TraceEventType.Information, TraceCategory.Received, "{0}", new object[1]
           { ScpMessage.GetCommandName(command) });
           return new ScpMessage(command);
         // Warning and fatal replies both carry a text up to the newline and are always thrown as
         // ProtocolError.
-        case ScpCommand.SetWarning:
-        case ScpCommand.SetFatalError:
+        case ScpMessageType.Warning:
+        case ScpMessageType.Error:
           string errorMessage = ReadToken('\n');
           this.scp.LogTrace(TraceEventType.Information, TraceCategory.Received, "{0}{1}", new object[2]
           { ScpMessage.GetCommandName(command), errorMessage });
@@ -162,8 +162,8 @@ namespace ComponentPro.Net
 
         // The format is mode, space, size, space, name, newline. A size that cannot be parsed is
         // treated as an invalid response.
-        case ScpCommand.CreateFile:
-        case ScpCommand.CreateDirectory:
+        case ScpMessageType.File:
+        case ScpMessageType.Directory:
           string mode = ReadToken(' ');
           long fileSize;
           if (!long.TryParse(ReadToken(' '), out fileSize))
@@ -176,13 +176,13 @@ namespace ComponentPro.Net
 
           return createMessage;
         // Any text after the command is read and thrown away up to the newline.
-        case ScpCommand.FinishDirectory:
+        case ScpMessageType.EndDirectory:
           ReadToken('\n');
           this.scp.LogTrace(TraceEventType.Information, TraceCategory.Received, "{0}", new object[1]
           { ScpMessage.GetCommandName(command) });
           return new ScpMessage(command);
         default:
-          if (command != ScpCommand.SetTime)
+          if (command != ScpMessageType.Time)
           {
             this.scp.LogTrace(TraceEventType.Information, TraceCategory.Received, "{0}", new object[1]
             { ScpMessage.GetCommandName(command) });
@@ -277,7 +277,7 @@ namespace ComponentPro.Net
       {
         var command = message.Command;
 
-        if (command <= ScpCommand.SetFatalError)
+        if (command <= ScpMessageType.Error)
         {
           this.Send(new byte[1]
           { (byte) message.Command }, 0, 1);
@@ -285,7 +285,7 @@ namespace ComponentPro.Net
         }
         else
         {
-          if (command != ScpCommand.CreateFile && command != ScpCommand.CreateDirectory && command != ScpCommand.FinishDirectory && command != ScpCommand.SetTime)
+          if (command != ScpMessageType.File && command != ScpMessageType.Directory && command != ScpMessageType.EndDirectory && command != ScpMessageType.Time)
             throw new System.InvalidOperationException("Invalid command.");
 
           byte[] bytes = message.GetBytes(this.scp.Encoding);
@@ -314,9 +314,9 @@ namespace ComponentPro.Net
 
       byte[] data = new byte[8192];
 
-      SendCommand(new ScpMessage(ScpCommand.CreateFile, "0644", rpFi.Length, pfsiName));
+      SendCommand(new ScpMessage(ScpMessageType.File, "0644", rpFi.Length, pfsiName));
 
-      if (this.ReceiveCommand().Command != ScpCommand.SetSuccess)
+      if (this.ReceiveCommand().Command != ScpMessageType.Ok)
         throw new ComponentPro.Net.ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
       this.scp.LogTrace(TraceEventType.Information, TraceCategory.General, "Uploading {0} bytes.", new object[1]
@@ -356,8 +356,8 @@ namespace ComponentPro.Net
       }
 
       // finish with a \0
-      SendCommand(new ScpMessage(ScpCommand.SetSuccess));
-      if (this.ReceiveCommand().Command != ScpCommand.SetSuccess)
+      SendCommand(new ScpMessage(ScpMessageType.Ok));
+      if (this.ReceiveCommand().Command != ScpMessageType.Ok)
         throw new ComponentPro.Net.ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 

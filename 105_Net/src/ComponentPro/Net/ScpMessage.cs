@@ -13,17 +13,17 @@ namespace ComponentPro.Net
     private readonly string message;
     private readonly string mode;
     private readonly long modificationTimeUnix;
-    private readonly ScpCommand command;
+    private readonly ScpMessageType command;
 
     /// <summary>
     /// Only the commands that have no arguments are allowed here.
     /// </summary>
-    public ScpMessage(ScpCommand command)
+    public ScpMessage(ScpMessageType command)
     {
       switch (command)
       {
-        case ComponentPro.Net.ScpCommand.SetSuccess:
-        case ComponentPro.Net.ScpCommand.FinishDirectory:
+        case ScpMessageType.Ok:
+        case ScpMessageType.EndDirectory:
           this.command = command;
           break;
         default:
@@ -31,9 +31,9 @@ namespace ComponentPro.Net
       }
     }
 
-    public ScpMessage(ScpCommand command, string message)
+    public ScpMessage(ScpMessageType command, string message)
     {
-      if (command != ComponentPro.Net.ScpCommand.SetWarning && command != ComponentPro.Net.ScpCommand.SetFatalError)
+      if (command != ScpMessageType.Warning && command != ScpMessageType.Error)
         throw new System.ArgumentException("Expected value is ScpCommand.SetWarning or ScpCommand.SetFatalError", "command");
 
       if (message == null)
@@ -43,9 +43,9 @@ namespace ComponentPro.Net
       this.message = message;
     }
 
-    public ScpMessage(ScpCommand command, long modificationTimeUnix, long accessTimeUnix)
+    public ScpMessage(ScpMessageType command, long modificationTimeUnix, long accessTimeUnix)
     {
-      if (command != ComponentPro.Net.ScpCommand.SetTime)
+      if (command != ScpMessageType.Time)
         throw new System.ArgumentException("Expected value is ScpCommand.SetTime", "command");
 
       this.command = command;
@@ -53,9 +53,9 @@ namespace ComponentPro.Net
       this.accessTimeUnix = accessTimeUnix;
     }
 
-    public ScpMessage(ScpCommand command, string prsiMode, long fileSize, string fileName)
+    public ScpMessage(ScpMessageType command, string prsiMode, long fileSize, string fileName)
     {
-      if (command != ComponentPro.Net.ScpCommand.CreateFile && command != ComponentPro.Net.ScpCommand.CreateDirectory)
+      if (command != ScpMessageType.File && command != ScpMessageType.Directory)
         throw new System.ArgumentException("Expected value is ScpCommand.CreateFile or ScpCommand.CreateDirectory", "command");
 
       if (prsiMode == null)
@@ -88,14 +88,14 @@ namespace ComponentPro.Net
     {
       switch (this.command)
       {
-        case ScpCommand.CreateFile:
+        case ScpMessageType.File:
           return "C" + this.mode + " " + this.fileLength + " " + this.fileName;
-        case ScpCommand.CreateDirectory:
+        case ScpMessageType.Directory:
           // A directory header always sends size 0.
           return "D" + this.mode + " 0 " + this.fileName;
-        case ScpCommand.FinishDirectory:
+        case ScpMessageType.EndDirectory:
           return "E";
-        case ScpCommand.SetTime:
+        case ScpMessageType.Time:
           // The two zero fields are the sub-second parts, in the same layout ReceiveCommand
           // parses.
           return "T" + this.modificationTimeUnix + " 0 " + this.accessTimeUnix + " 0 ";
@@ -105,7 +105,7 @@ namespace ComponentPro.Net
       }
     }
 
-    public static string GetCommandName(ScpCommand command)
+    public static string GetCommandName(ScpMessageType command)
     {
       // Command 0 is shown as OK. Printable bytes are shown as their character and everything else
       // as hex. For example 0x0A is shown as "(0A)".
@@ -117,7 +117,7 @@ namespace ComponentPro.Net
         return string.Format("({0:X2})", (int) (byte) command);
     }
 
-    public ScpCommand Command
+    public ScpMessageType Command
     {
       get
       {

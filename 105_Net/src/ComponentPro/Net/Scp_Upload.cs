@@ -38,120 +38,161 @@ namespace ComponentPro.Net
             return DownloadAsync(remoteDirectoryPath, localDirectoryPath, OnDownloadCompleted, userState);
         }
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         event ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> IRemoteFileSystem.DownloadCompleted
         {
             add { }
             remove { }
         }
+#endif
         #endregion
 
         #region Unsupported Download/Upload
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         TimeSpan IRemoteFileSystem.GetServerTimeDifference()
         {
             throw new NotSupportedException();
         }
+#endif
 
         /// <include file="..\..\Common\Network\swNetDoc.xml" path="Properties/PropertyMaxDownloadSpeed/*" />
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         int IRemoteFileSystem.MaxDownloadSpeed
         {
             get { return 0; }
             set { }
         }
+#endif
 
         /// <include file="..\..\Common\Network\swNetDoc.xml" path="Properties/PropertyMaxUploadSpeed/*" />
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         int IRemoteFileSystem.MaxUploadSpeed
         {
             get { return 0; }
             set { }
         }
+#endif
 
         /// <exclude/>
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         FileTransferType IRemoteFileSystem.TransferType
         {
             get { return FileTransferType.Binary; }
             set { }
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.UploadFile(Stream sourceStream, string remotePath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.UploadFile(Stream sourceStream, string remotePath, long offset, long length)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.UploadFile(string localPath, string remotePath, long offset, long length, long transmissionLength)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.DownloadFile(string remotePath, Stream outputStream)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.DownloadFile(string remotePath, Stream outputStream, long offset)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.DownloadFile(string remotePath, string localPath, long remoteOffset, long localOffset)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.DownloadFile(string remotePath, string localPath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Stream IRemoteFileSystem.GetDownloadStream(string remotePath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Stream IRemoteFileSystem.GetUploadStream(string remotePath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, string localPath,
             TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback,
             object userState)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, string localPath,
             TransferOptions options, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, bool recursive,
             IEnumerable filesToDownload, string localPath, TransferOptions options,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, bool recursive,
             IEnumerable filesToDownload, string localPath, TransferOptions options, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, string localPath,
             SearchCondition searchCondition,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, string localPath,
             SearchCondition searchCondition, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, bool recursive,
             IEnumerable filesToDownload, FileSystem remoteFileSystem, string localPath,
             TransferOptions options, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object
@@ -159,24 +200,31 @@ namespace ComponentPro.Net
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(string remotePath, bool recursive,
             IEnumerable filesToDownload, FileSystem remoteFileSystem, string localPath,
             TransferOptions options, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(IEnumerable fileList, string localPath,
             TransferOptions options,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         Task<FileSystemTransferStatistics> IRemoteFileSystem.DownloadAsync(IEnumerable fileList, string localPath,
             TransferOptions options, object userState)
         {
             throw new NotSupportedException();
         }
+#endif
 
         #endregion
 
@@ -665,49 +713,63 @@ namespace ComponentPro.Net
 
         #region Unsupported overrides of other shared Scp members
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.ResumeUploadFile(Stream sourceStream, string remotePath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.ResumeUploadFile(string localPath, string remotePath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.ResumeDownloadFile(string remotePath, string localPath)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         long IRemoteFileSystem.ResumeDownloadFile(string remotePath, string localPath, out long transmissionLength)
         {
             throw new NotSupportedException();
         }
+#endif
 
         #endregion UnsupportedOverrides
 
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         MultiPartDownloadResult IRemoteFileSystem.MultiPartDownload(string remotePath, string localPath,
             int threads, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler
             completedHandler)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         MultiPartDownloadResult IRemoteFileSystem.MultiPartDownload(string remotePath, string localPath, long offset,
             long transmissionLength, long length, int threads, MultiPartDownloadErrorEventHandler errorHandler,
             MultiPartDownloadCompletedEventHandler completedHandler)
         {
             throw new NotSupportedException();
         }
+#endif
 
+#if SCP_WIDE_REMOTE_INTERFACE // an explicit member of a wider IRemoteFileSystem than the built one
         MultiPartDownloadResult IRemoteFileSystem.MultiPartDownload(string remotePath, string localPath, long offset,
             long transmissionLength, long length, int threads, bool resumeDownload,
             MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler completedHandler)
         {
             throw new NotSupportedException();
         }
+#endif
         
         /// <summary>
         /// Gets or sets the encoding on non-Unicode filenames.
