@@ -838,8 +838,7 @@ namespace ComponentPro.IO
 					this.CreateDirectorySync(parentPaths[x], null, asyncOp);
 				else if (progressItem.State != TransferState.DirectoryCreated)
 					this.CreateDirectorySync(parentPaths[x], progressItem, asyncOp);
-				else
-					return false; // Don't create directory anymore
+				// a parent the transfer has created already is skipped; the folders under it are still made
 			}
 
 			return false;

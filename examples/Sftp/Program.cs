@@ -21,7 +21,9 @@ namespace ComponentPro
             "      delete <path> | rename <path> <newPath> | mkdir <path> | rmdir <path> | upload-tree <localDir> <remoteDir> |\n" +
             "      download-tree <remoteDir> <localDir> | resume-upload <local> <remote> | resume-download <remote> <local> |\n" +
             "      checksum <path> <Crc|MD5|SHA1|SHA256> | read-stream <remote> | write-stream <remote> <text> |\n" +
-            "      async-download <remote> <local> [cancelAfterMs]";
+            "      async-download <remote> <local> [cancelAfterMs] |\n" +
+            "      scp-upload <local> <remote> | scp-download <remote> <local> | scp-upload-tree <localDir> <remoteDir> |\n" +
+            "      scp-download-tree <remoteDir> <localDir>";
 
         static int Main(string[] args)
         {
@@ -44,6 +46,17 @@ namespace ComponentPro
             string c = args.Length > next + 3 ? args[next + 3] : null;
             try
             {
+                if (job.StartsWith("scp-", StringComparison.Ordinal))
+                {
+                    using (Scp scp = new Scp())
+                    {
+                        scp.Connect(args[0], int.Parse(args[1]));
+                        scp.Authenticate(args[2], args[3]);
+                        RunScp(scp, job, a, b);
+                        scp.Disconnect();
+                    }
+                    return 0;
+                }
                 using (Sftp client = new Sftp())
                 {
                     client.MaxDownloadSpeed = limit;
@@ -57,7 +70,7 @@ namespace ComponentPro
             }
             catch (Exception ex)
             {
-                Console.WriteLine("{0}: {1}", ex.GetType().Name, ex.Message);
+                Console.WriteLine("{0}: {1}{2}", ex.GetType().Name, ex.Message, ex.InnerException == null ? "" : " " + ex.InnerException.Message);
                 return 2;
             }
         }
@@ -144,6 +157,31 @@ namespace ComponentPro
                     break;
                 case "async-download":
                     AsyncDownload(client, a, b, c == null ? -1 : int.Parse(c));
+                    break;
+                default:
+                    throw new ArgumentException(Usage);
+            }
+        }
+
+        /// <summary>The Scp jobs: one file or a folder tree each way, over "scp -t" and "scp -f".</summary>
+        static void RunScp(Scp scp, string job, string a, string b)
+        {
+            switch (job)
+            {
+                case "scp-upload":
+                    Console.WriteLine("{0} bytes uploaded.", scp.UploadFile(a, b));
+                    break;
+                case "scp-download":
+                    Console.WriteLine("{0} bytes downloaded.", scp.DownloadFile(a, b));
+                    break;
+                case "scp-upload-tree":
+                    Report(scp.Upload(a, b));
+                    break;
+                case "scp-mkdir":
+                    scp.CreateDirectory(a);
+                    break;
+                case "scp-download-tree":
+                    Report(scp.Download(a, b));
                     break;
                 default:
                     throw new ArgumentException(Usage);

@@ -92,5 +92,28 @@ namespace ComponentPro.Sftp.Tests
             Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(1.2), "200 KB at 100 KB/s took " + (DateTime.Now - start));
             Assert.Equal(Data(200000), File.ReadAllBytes(local));
         }
+    
+        [Fact]
+        public void ScpUploadsAndDownloadsAFileAndAFolderTree()
+        {
+            string remote = SftpHost.NewFolder("scp-test");
+            string local = Path.Combine(Path.GetTempPath(), "scp-src");
+            if (Directory.Exists(local)) Directory.Delete(local, true);
+            Directory.CreateDirectory(Path.Combine(local, "inner"));
+            File.WriteAllBytes(Path.Combine(local, "one.bin"), Data(50000));
+            File.WriteAllText(Path.Combine(local, "inner", "two.txt"), "two");
+            Assert.Contains("50000 bytes uploaded.", SftpHost.RunExample(0, "scp-upload", Path.Combine(local, "one.bin"), remote + "/one.bin"));
+            Assert.Equal(Data(50000), File.ReadAllBytes(Path.Combine(remote, "one.bin")));
+            string back = Path.GetTempFileName();
+            Assert.Contains("50000 bytes downloaded.", SftpHost.RunExample(0, "scp-download", remote + "/one.bin", back));
+            Assert.Equal(Data(50000), File.ReadAllBytes(back));
+            SftpHost.RunExample(0, "scp-upload-tree", local, remote);
+            Assert.Equal("two", File.ReadAllText(Path.Combine(remote, "scp-src", "inner", "two.txt")));
+            string tree = Path.Combine(Path.GetTempPath(), "scp-back");
+            if (Directory.Exists(tree)) Directory.Delete(tree, true);
+            Directory.CreateDirectory(tree);
+            Assert.Contains("2 files", SftpHost.RunExample(0, "scp-download-tree", remote + "/scp-src", tree));
+            Assert.Equal("two", File.ReadAllText(Path.Combine(tree, "scp-src", "inner", "two.txt")));
+        }
     }
 }

@@ -308,6 +308,12 @@ public enum FileSystemFeatures
     /// <summary>  
     /// Files can be copied within the same file system.  
     /// </summary>  
+    /// <summary>Items carry their basic information (name, size, type) without a further request (Scp).</summary>
+    BasicFileInfo = 4096,
+
+    /// <summary>The last write time of an item can be read (Scp).</summary>
+    GetLastWriteTime = 8192,
+
     SameSystemFileCopy = 16384,
 }
 

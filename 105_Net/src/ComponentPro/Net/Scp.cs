@@ -374,16 +374,16 @@ namespace ComponentPro.Net
         /// </summary>
         public bool PathNormalization
         {
-            get { return ((FileSystemFeatures.PathNormalization & _fileSystemFeatures) != 0); }
+            get { return ((FileSystemFeatures.RequirePathNormalization & _fileSystemFeatures) != 0); }
             set
             {
                 if (value)
                 {
-                    _fileSystemFeatures |= FileSystemFeatures.PathNormalization;
+                    _fileSystemFeatures |= FileSystemFeatures.RequirePathNormalization;
                 }
                 else
                 {
-                    _fileSystemFeatures &= ~FileSystemFeatures.PathNormalization;
+                    _fileSystemFeatures &= ~FileSystemFeatures.RequirePathNormalization;
                 }
             }
         }
@@ -533,9 +533,9 @@ namespace ComponentPro.Net
             OnReconnectionErrorChecking(eventArgs);
             switch (eventArgs.ReconnectionRequired)
             {
-                case OptionValue.True:
+                case OptionValue.Yes:
                     return true;
-                case OptionValue.False:
+                case OptionValue.No:
                     return false;
                 default:
                     break;
@@ -837,7 +837,7 @@ namespace ComponentPro.Net
             long offset, long length)
         {
             ValidateUploadParams(remotePath, outputStream, offset, length);
-            return FileSystem.CopyFromStreamToStreamSync(outputStream, 0L, this, null, remotePath, offset, length, null);
+            return FileSystem.CopyFromStream(outputStream, 0L, this, null, remotePath, offset, length, null);
         }
 
         private long CopyFromStreamToFile(string remotePath, string localPath,
@@ -1172,7 +1172,7 @@ namespace ComponentPro.Net
             bool waitForThreads)
         {
             ValidateTransferArgs(sourceFileSystem, fileList, remotePath, options, threads);
-            return FileSystem.Transfer(sourceFileSystem, null, false, null, fileList,
+            return FileSystem.Main_Transfer(sourceFileSystem, null, false, null, fileList,
                 this, remotePath, options, threads, waitForThreads, null);
         }
 
@@ -1189,7 +1189,7 @@ namespace ComponentPro.Net
         {
             ValidateTransferArgs(sourceFileSystem, sourcePath, "sourcePath", sourceFilesToTransfer,
                 remotePath, options, threads);
-            return FileSystem.Transfer(sourceFileSystem, sourcePath, includeBaseDirectory, sourceFilesToTransfer, null,
+            return FileSystem.Main_Transfer(sourceFileSystem, sourcePath, includeBaseDirectory, sourceFilesToTransfer, null,
                 this, remotePath, options, threads, waitForThreads, null);
         }
 
@@ -1201,7 +1201,7 @@ namespace ComponentPro.Net
             FileSystem sourceFileSystem = new DiskFileSystem();
             ValidateTransferArgs(sourceFileSystem, localPath, "localPath", localFilesToTransfer,
                 remotePath, options, threads);           
-            return FileSystem.Transfer(sourceFileSystem, localPath, includeBaseDirectory, localFilesToTransfer, null,
+            return FileSystem.Main_Transfer(sourceFileSystem, localPath, includeBaseDirectory, localFilesToTransfer, null,
                 this, remotePath, options, threads, waitForThreads, null);
         }
 
@@ -1216,7 +1216,7 @@ namespace ComponentPro.Net
         public FileSystemTransferStatistics Upload(string localPath, string remotePath,
             TransferOptions options, int threads, bool waitForThreads)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return Upload(localPath, includeBaseDirectory, null, remotePath, options, threads, waitForThreads);
         }
 
@@ -1225,7 +1225,7 @@ namespace ComponentPro.Net
             int threads, bool waitForThreads)
         {
             TransferOptions options = new TransferOptions(null, FileOverwriteMode.Overwrite);
-            bool includeBaseDirectory = DiskFileSystem.Default.ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return Upload(localPath, includeBaseDirectory, null, remotePath, options, threads, waitForThreads);
         }
         /// <include file="..\..\Common\Network\swNetDoc.xml" path="Methods/UploadBlocking/*" />
@@ -1250,14 +1250,14 @@ namespace ComponentPro.Net
         public FileSystemTransferStatistics Upload(string localPath, string remotePath, SearchCondition searchCondition)
         {
             TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Overwrite);
-            bool includeBaseDirectory = DiskFileSystem.Default.ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return Upload(localPath, includeBaseDirectory, null, remotePath, options, 0, false);
         }
 
         /// <include file='..\..\Common\Network\swNetDoc.xml' path='Methods/UploadBlocking/*' />
         public FileSystemTransferStatistics Upload(string localPath, string remotePath, bool recursive, FileOverwriteMode fileExistsAction)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return Upload(localPath, includeBaseDirectory, remotePath, recursive, fileExistsAction);
         }
 
@@ -1266,7 +1266,7 @@ namespace ComponentPro.Net
             string remotePath, bool recursive, FileOverwriteMode fileExistsAction)
         {
             TransferOptions options = new TransferOptions(true, recursive,
-                OptionValue.Unspecified, null, fileExistsAction, SymlinksResolveAction.ResolveInternally);
+                OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Follow);
             return Upload(localPath, includeBaseDirectory, null, remotePath, options, 0, false);
         }
 
@@ -1311,7 +1311,7 @@ namespace ComponentPro.Net
         public FileSystemTransferStatistics Upload(string localPath, string remotePath,
             TransferOptions options)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+            bool includeBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return Upload(localPath, includeBaseDirectory, null, remotePath, options, 0, false);
         }
 
@@ -1351,7 +1351,7 @@ namespace ComponentPro.Net
         public Task<FileSystemTransferStatistics> UploadAsync(string localPath, string remotePath, TransferOptions options,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool includeBaseDirectory = DiskFileSystem.Default.ValidateLocalPathAndIncludeBaseDirectory(
+            bool includeBaseDirectory = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(
                 ref localPath);
             return UploadAsync(localPath, includeBaseDirectory, null, remotePath, options, callback, userState);
         }
@@ -1369,7 +1369,7 @@ namespace ComponentPro.Net
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
             bool includeBaseDirectory = DiskFileSystem.Default.
-                ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+                SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, includeBaseDirectory, remotePath, recursive,
                 fileExistsAction, callback, userState);
         }
@@ -1404,7 +1404,7 @@ namespace ComponentPro.Net
         {
             TransferOptions options = new TransferOptions(searchCondition, FileOverwriteMode.Overwrite);
             bool includeBaseDirectory = DiskFileSystem.Default.
-                ValidateLocalPathAndIncludeBaseDirectory(ref localPath);
+                SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, includeBaseDirectory, null, remotePath, options, callback, userState);
         }
 
@@ -1436,7 +1436,7 @@ namespace ComponentPro.Net
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
             TransferOptions options = new TransferOptions(true, recursive,
-                OptionValue.Unspecified, null, fileExistsAction, SymlinksResolveAction.ResolveInternally);
+                OptionValue.Auto, null, fileExistsAction, SymlinksResolveAction.Follow);
             return UploadAsync(localPath, includeBaseDirectory, null, remotePath, options, callback, userState);
         }
 
@@ -1777,7 +1777,7 @@ namespace ComponentPro.Net
                 command = command + " " + remotePath;
             }
 
-            _connection.Options = _config.GetSecureShellDataTransmitReceiveOptions();
+            _connection.Options = _config.GetSecureShellConnectionOptions();
 
             SecureShellChannel shell;
             try
@@ -1837,9 +1837,9 @@ namespace ComponentPro.Net
                         throw new InvalidOperationException("Already authenticated to the server.");
                     }
 
-                    _connection.Options = _config.GetSecureShellDataTransmitReceiveOptions();
+                    _connection.Options = _config.GetSecureShellConnectionOptions();
 
-                    _connection.AuthenticateInternal(userName, password,
+                    _connection.Authenticate(userName, password,
                         privateKey, false, handler, asyncOp);
                     _username = _connection.UserName;
                     _authenticated = true;
@@ -1880,7 +1880,7 @@ namespace ComponentPro.Net
         {
             ProcessException(ex);
             CloseConnectionAfterEncounterSocketException(false, asyncOp);
-            return new ScpException(SocketErrorMessage.TranslateSocketErrorMessage(ex), ex, ScpExceptionStatus.SocketError);
+            return new ScpException(SocketErrors.GetMessage(ex), ex, ScpExceptionStatus.SocketError);
         }
 
         /// <exclude/>
@@ -2066,7 +2066,7 @@ namespace ComponentPro.Net
                     return new DiskFileSystem().CopyToSync(null, (string)args[1], (long)args[3], d, null,
                         (string)args[0], (long)args[2], (long)args[4], asyncOp);
                 case Operation.UploadStream:
-                    return FileSystem.CopyFromStreamToStreamSync((Stream)args[1], 0L, d, null,
+                    return FileSystem.CopyFromStream((Stream)args[1], 0L, d, null,
                         (string)args[0], (long)args[2], (long)args[3], asyncOp);
                 case Operation.DownloadFile:
                     return d.CopyToSync(null, (string)args[0], (long)args[2], new DiskFileSystem(), null,

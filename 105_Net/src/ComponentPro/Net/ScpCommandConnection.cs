@@ -57,14 +57,14 @@ namespace ComponentPro.Net
       byte[] data = new byte[16384];
 
       int count = 0;
-      ((ScpFileInfo) item.SourceFileInfo).ReportedLength = command.FileLength;
+      ((ScpFileInfo) item.SourceFileInfo)._size = command.FileLength;
       while (true)
       {
         long remaining = command.FileLength - received;
 
         // Progress is raised before each chunk and once more at completion. The count reported is
         // the size of the chunk just received, not a total.
-        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.SourceItemIntermediateProgress, received, count, item));
+        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.Downloading, received, count, item));
 
         if (item.CheckForCancellation())
           return received;
@@ -314,7 +314,8 @@ namespace ComponentPro.Net
 
       byte[] data = new byte[8192];
 
-      SendCommand(new ScpMessage(ScpMessageType.File, "0644", rpFi.Length, pfsiName));
+      // The header needs the size: an item of unknown length announces what its stream holds.
+      SendCommand(new ScpMessage(ScpMessageType.File, "0644", rpFi.Length >= 0 ? rpFi.Length : source.Length - source.Position, pfsiName));
 
       if (this.ReceiveCommand().Command != ScpMessageType.Ok)
         throw new ComponentPro.Net.ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
@@ -325,7 +326,7 @@ namespace ComponentPro.Net
       int count = 0;
       while (true)
       {
-        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.SourceItemIntermediateProgress, num, count, rpFi));
+        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.Uploading, num, count, rpFi));
 
         count = data.Length;
         // A negative length means it is unknown, so the copy runs until the source stream reports

@@ -36,7 +36,7 @@ namespace ComponentPro.Net
     /// reported as ConnectionClosed.
     /// </summary>
     internal ScpException(SecureShellException e)
-      : base(e.GetFullMessage(), e)
+      : base(e.Message, e)
     {
       switch (e.Status)
       {
@@ -63,7 +63,7 @@ namespace ComponentPro.Net
     }
 
     internal ScpException(System.Net.Sockets.SocketException socketException, ScpExceptionStatus status)
-      : this(SocketErrorHelper.GetMessage(socketException), socketException, status)
+      : this(SocketErrors.GetMessage(socketException), socketException, status)
     {
     }
 

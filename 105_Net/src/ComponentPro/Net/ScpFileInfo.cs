@@ -66,7 +66,7 @@ namespace ComponentPro.Net
             if (_nameIndex == _directoryName.Length - 1 )
             {   // Path ends with a slash, which may be the DirectorySeparatorChar or not.
                 --_nameIndex;
-                while (_nameIndex >= 0 && !FileSystemPath.c_a0abc069(_directoryName[_nameIndex], _fileSystem.DirectorySeparators))
+                while (_nameIndex >= 0 && !FileSystemPath.IsDirectorySeparator(_directoryName[_nameIndex], _fileSystem.DirectorySeparators))
                     --_nameIndex;
             }
         }

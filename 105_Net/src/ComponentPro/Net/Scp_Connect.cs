@@ -27,7 +27,7 @@ namespace ComponentPro.Net
             {
                 throw new ArgumentException("Argument cannot be empty.", "serverName");
             }
-            if (!ProxySocket.IsValidHost(serverName))
+            if (!ProxySocket.c_W3C(serverName))
             {
                 throw new ArgumentException("Hostname is invalid.", "serverName");
             }
@@ -955,11 +955,11 @@ namespace ComponentPro.Net
             {
                 lock (_synchObject)
                 {
-                    if (_socketFactory == null)
+                    if (_proxy == null)
                     {
-                        _socketFactory = new WebProxyEx();
+                        _proxy = new WebProxyEx();
                     }
-                    return _socketFactory as WebProxyEx;
+                    return _proxy;
                 }
             }
             set
@@ -970,7 +970,7 @@ namespace ComponentPro.Net
                 }
                 lock (_synchObject)
                 {
-                    _socketFactory = value;
+                    _proxy = value;
                 }
             }
         }
@@ -978,7 +978,7 @@ namespace ComponentPro.Net
         /// <exclude/>
         protected internal override void EnsureFileSystem(FileSystem fileSystem, object[] conn, object[] authn)
         {
-            _fileSystemEnsured = FileSystem.EnsureConnection(this, conn, authn);
+            _fileSystemEnsured = FileSystem.ConnectAndAuthenticate(this, conn, authn);
         }
 
         /// <summary>

@@ -616,7 +616,7 @@ namespace ComponentPro.Net
         /// <exclude/>
         public override char[] DirectorySeparators
         {
-            get { return FileSystemPath.ForwardSlash; }
+            get { return FileSystemPath.UnixDirectorySeparators; }
         }
 
         /// <exclude/>
@@ -630,13 +630,13 @@ namespace ComponentPro.Net
         /// <exclude />
         protected internal override CanGetStreamResult CanGetStreamForWriting
         {
-            get { return CanGetStreamResult.Supported; }
+            get { return CanGetStreamResult.No; }
         }
 
         /// <exclude />
         protected internal override CanGetStreamResult CanGetStreamForReading
         {
-            get { return CanGetStreamResult.Supported; }
+            get { return CanGetStreamResult.No; }
         }
 
         /// <exclude />
@@ -675,7 +675,7 @@ namespace ComponentPro.Net
             return new FileInfoCollection<ScpFileInfo>();
         }
 
-        private FileSystemFeatures _fileSystemFeatures = FileSystemFeatures.PathNormalization |
+        private FileSystemFeatures _fileSystemFeatures = FileSystemFeatures.RequirePathNormalization |
             FileSystemFeatures.BasicFileInfo | FileSystemFeatures.GetLastWriteTime;
 
         /// <exclude />
@@ -848,6 +848,7 @@ namespace ComponentPro.Net
         /// </value>
         /// <include file='..\..\Common\Network\swNetDoc.xml' path='Properties/PropertyLocalEndPoint/*' />
         ///
+#if SCP_ENDPOINTS // out of the build: the SSH core's connection stands on a stream, which has no end points
         public EndPoint LocalEndPoint
         {
             get
@@ -859,6 +860,7 @@ namespace ComponentPro.Net
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Gets the remote endpoint of the established connection if the Scp object is connected.
@@ -875,6 +877,7 @@ namespace ComponentPro.Net
         /// </value>
         /// <include file='..\..\Common\Network\swNetDoc.xml' path='Properties/PropertyRemoteEndPoint/*' />
         ///
+#if SCP_ENDPOINTS // out of the build: the SSH core's connection stands on a stream, which has no end points
         public EndPoint RemoteEndPoint
         {
             get
@@ -886,6 +889,7 @@ namespace ComponentPro.Net
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the SSH configuration value to be used when connecting to a SSH server.
