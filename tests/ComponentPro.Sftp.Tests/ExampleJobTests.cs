@@ -82,6 +82,19 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void DownloadsAFileInPartsOverOneConnectionAndOverOneEach()
+        {
+            string remote = SftpHost.NewFolder("multipart-test");
+            File.WriteAllBytes(Path.Combine(remote, "m.bin"), Data(1000003));
+            string local = Path.GetTempFileName();
+            Assert.Contains("1000003 bytes downloaded in 4 parts.", SftpHost.RunExample(0, "multipart", remote + "/m.bin", local, "4"));
+            Assert.Equal(Data(1000003), File.ReadAllBytes(local));
+            File.Delete(local);
+            Assert.Contains("1000003 bytes downloaded in 3 parts.", SftpHost.RunExample(0, "multipart", remote + "/m.bin", local, "+3"));
+            Assert.Equal(Data(1000003), File.ReadAllBytes(local));
+        }
+
+        [Fact]
         public void LimitsTheDownloadSpeed()
         {
             string remote = SftpHost.NewFolder("limit-test");

@@ -1353,7 +1353,7 @@ namespace ComponentPro.Net
 
         #region Multi-part download types
 
-        private sealed class MultiPartDownloadState
+        private sealed partial class MultiPartDownloadState
         {
             public bool Completed;
             public int PartCount;

@@ -163,7 +163,7 @@ namespace ComponentPro.Net
 		public Exception[] Exceptions { get; private set; }
 	}
 
-	public enum MultiPartDownloadErrorType { OperationError, CommunicationFail, DataFail }
+	public enum MultiPartDownloadErrorType { OperationError, CommunicationFail, DataFail, OpenLocalStreamFailed }
 
 	public class MultiPartDownloadErrorEventArgs : EventArgs
 	{

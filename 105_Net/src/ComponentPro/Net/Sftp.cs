@@ -810,7 +810,6 @@ namespace ComponentPro.Net
 			}
 		}
 		#region MulitPart Download
-#if SFTP_MULTIPART_STATE // out of the build: it runs on a transfer-state class that no part holds (see README)
 
 		public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath,
 			int parts, MultiPartDownloadErrorEventHandler errorHandler,
@@ -852,13 +851,13 @@ namespace ComponentPro.Net
 				throw new ArgumentOutOfRangeException("parts");
 			}
 
-			ValidateParameterMultiPartDownload(remotePath, localPath, remoteOffset,
+			ValidateDownloadArguments(remotePath, localPath, remoteOffset,
 				localOffset, length);
 
 			CheckReady();
 			var manualResetEvent = new ManualResetEvent(false);
 
-			var transferState = new TransferState()
+			var transferState = new MultiPartTransfer()
 			{
 				manualResetEvent = manualResetEvent,
 				owner = this,
@@ -871,8 +870,8 @@ namespace ComponentPro.Net
 			transferState.downloadCompleted = downloadCompletedEventHandler;
 			transferState.errorHandler = errorHandler;
 
-			transferState.statistics = FileSystemTransferStatistics.Create(null, this, null, remotePath, null, remoteOffset, DiskFileSystem.Default,
-				null, localPath, null, localOffset, length);
+			transferState.statistics = FileSystemTransferStatistics.CreateStreamItem(null, this, null, remotePath, null, remoteOffset, DiskFileSystem.Default,
+				null, localPath, null, localOffset, length).TransferStatistics;
 			// Length is measured from remoteOffset, so every part offset below is relative to that
 			// starting point. With a 10,000-byte file and remoteOffset 1,000, fileLength starts at
 			// 9,000.
@@ -997,7 +996,6 @@ namespace ComponentPro.Net
 			}
 		}
 
-#endif
 		#endregion
 
 		protected internal override void OnTransferConfirm(TransferConfirmEventArgs e)

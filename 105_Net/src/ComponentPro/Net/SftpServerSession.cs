@@ -20,6 +20,7 @@ namespace ComponentPro.Net
 		private readonly Dictionary<uint, byte[]> replies = new Dictionary<uint, byte[]>();
 		private readonly Dictionary<uint, byte> requestTypes = new Dictionary<uint, byte>();
 		private readonly Dictionary<uint, SshTransferRequest> reads = new Dictionary<uint, SshTransferRequest>();
+		private readonly object receiving = new object();
 		private ThrottledSecureShellChannel channel;
 		private uint nextId;
 		private int version = 3;
@@ -147,15 +148,22 @@ namespace ComponentPro.Net
 						return found;
 					}
 				}
-				byte[] data = ReceivePacket();
-				if (data.Length < 5)
-					throw new SftpException("Unexpected reply was received.", SftpExceptionStatus.ProtocolError);
-				uint replyId = (uint)(data[1] << 24 | data[2] << 16 | data[3] << 8 | data[4]);
-				lock (replies)
+				// One thread reads the channel at a time; a reply it reads for another thread's request is kept for it.
+				lock (receiving)
 				{
-					if (!requestTypes.ContainsKey(replyId))
-						throw new SftpException("Reply for an unknown request was received.", SftpExceptionStatus.ProtocolError);
-					replies[replyId] = data;
+					lock (replies)
+						if (replies.ContainsKey(id))
+							continue;
+					byte[] data = ReceivePacket();
+					if (data.Length < 5)
+						throw new SftpException("Unexpected reply was received.", SftpExceptionStatus.ProtocolError);
+					uint replyId = (uint)(data[1] << 24 | data[2] << 16 | data[3] << 8 | data[4]);
+					lock (replies)
+					{
+						if (!requestTypes.ContainsKey(replyId))
+							throw new SftpException("Reply for an unknown request was received.", SftpExceptionStatus.ProtocolError);
+						replies[replyId] = data;
+					}
 				}
 			}
 		}
