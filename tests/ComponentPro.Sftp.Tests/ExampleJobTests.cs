@@ -95,6 +95,16 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void ChecksumsAFileOnAServerWithTheCheckFileExtension()
+        {
+            string remote = SftpHost.NewFolder("checksum-test");
+            File.WriteAllText(Path.Combine(remote, "c.txt"), "checksum me");
+            string expected = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes("checksum me"))).Replace("-", "");
+            Assert.Contains(expected, SftpHost.RunExampleOn(13023, 0, "checksum", remote + "/c.txt", "MD5").ToUpperInvariant());
+            Assert.Contains("SftpException", SftpHost.RunExample(2, "checksum", remote + "/c.txt", "MD5"));
+        }
+
+        [Fact]
         public void LimitsTheDownloadSpeed()
         {
             string remote = SftpHost.NewFolder("limit-test");

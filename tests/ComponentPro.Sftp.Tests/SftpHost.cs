@@ -47,10 +47,16 @@ namespace ComponentPro.Sftp.Tests
         /// <summary>Runs the example (examples/Sftp) in this process, behind the licence state the tests set; gives its output.</summary>
         public static string RunExample(int expectedExitCode, params string[] jobArgs)
         {
+            return RunExampleOn(Port, expectedExitCode, jobArgs);
+        }
+
+        /// <summary>As RunExample, against the host on the given port (13023: proftpd's mod_sftp).</summary>
+        public static string RunExampleOn(int port, int expectedExitCode, params string[] jobArgs)
+        {
             AcceptLicence();
             ComponentPro.Tests.CommonLicence.Accept();
             string[] args = new string[4 + jobArgs.Length];
-            new[] { Host, Port.ToString(), User, Password }.CopyTo(args, 0);
+            new[] { Host, port.ToString(), User, Password }.CopyTo(args, 0);
             jobArgs.CopyTo(args, 4);
             if (jobArgs[0].StartsWith("key:") || jobArgs[0].StartsWith("kbd:"))
             {
