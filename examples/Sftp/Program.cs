@@ -21,7 +21,7 @@ namespace ComponentPro
             "      delete <path> | rename <path> <newPath> | mkdir <path> | rmdir <path> | upload-tree <localDir> <remoteDir> |\n" +
             "      download-tree <remoteDir> <localDir> | resume-upload <local> <remote> | resume-download <remote> <local> |\n" +
             "      checksum <path> <Crc|MD5|SHA1|SHA256> | multipart <remote> <local> <[+]parts> (+: a connection each) |\n" +
-            "      read-stream <remote> | write-stream <remote> <text> |\n" +
+            "      chmod-tree <remoteDir> <octal> | read-stream <remote> | write-stream <remote> <text> |\n" +
             "      async-download <remote> <local> [cancelAfterMs] |\n" +
             "      scp-upload <local> <remote> | scp-download <remote> <local> | scp-upload-tree <localDir> <remoteDir> |\n" +
             "      scp-download-tree <remoteDir> <localDir>";
@@ -151,6 +151,11 @@ namespace ComponentPro
                 case "multipart":
                     MultiPartDownloadResult result = client.MultiPartDownload(a, b, 0, 0, -1, int.Parse(c), c != null && c.StartsWith("+"), true, null, null);
                     Console.WriteLine("{0} bytes downloaded in {1} parts{2}.", result.Length, int.Parse(c), result.Exceptions == null ? "" : ", with errors");
+                    break;
+                case "chmod-tree":
+                    SftpFileAttributes attributes = new SftpFileAttributes();
+                    attributes.Permissions = (SftpFilePermissions)Convert.ToInt32(b, 8);
+                    Report(client.SetMultipleFilesAttributes(a, attributes, true, null));
                     break;
                 case "read-stream":
                     using (StreamReader reader = new StreamReader(client.GetDownloadStream(a)))

@@ -105,6 +105,27 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void SetsPermissionsOnAFolderTree()
+        {
+            string remote = SftpHost.NewFolder("chmod-test");
+            Directory.CreateDirectory(Path.Combine(remote, "d"));
+            File.WriteAllText(Path.Combine(remote, "d", "f.txt"), "f");
+            File.WriteAllText(Path.Combine(remote, "g.txt"), "g");
+            SftpHost.Chown(remote);
+            Assert.Contains("3 files", SftpHost.RunExample(0, "chmod-tree", remote, "700"));
+            Assert.Equal("700", Mode(Path.Combine(remote, "d", "f.txt")));
+            Assert.Equal("700", Mode(Path.Combine(remote, "g.txt")));
+        }
+
+        static string Mode(string path)
+        {
+            System.Diagnostics.Process stat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("stat", "-c %a " + path) { RedirectStandardOutput = true, UseShellExecute = false });
+            string mode = stat.StandardOutput.ReadToEnd().Trim();
+            stat.WaitForExit();
+            return mode;
+        }
+
+        [Fact]
         public void LimitsTheDownloadSpeed()
         {
             string remote = SftpHost.NewFolder("limit-test");

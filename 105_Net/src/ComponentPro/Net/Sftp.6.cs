@@ -265,10 +265,8 @@ namespace ComponentPro.Net
                 case AsyncMethod.SetFileAttributes:
                     client.SetFileAttributesSync((string)args[0], (SftpFileAttributes)args[1], asyncOp);
                     return null;
-#if SFTP_MULTIPLE_ATTRIBUTES
                 case AsyncMethod.SetMultipleFilesAttributes:
                     return client.SetMultipleFilesAttributesSync((string)args[0], (IEnumerable)args[1], (SftpFileAttributes)args[2], (bool)args[3], (bool)args[4], (SearchCondition)args[5], SymlinksResolveAction.Skip, 0, false, asyncOp);
-#endif
                 case AsyncMethod.ResolveSymlink:
                     return client.ResolveSymlinkSync((string)args[0], asyncOp);
                 case AsyncMethod.CreateSymlink:

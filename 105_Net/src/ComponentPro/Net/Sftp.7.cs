@@ -1138,7 +1138,6 @@ namespace ComponentPro.Net
         #endregion
 
 
-#if SFTP_MULTIPLE_ATTRIBUTES // out of the build: SetMultipleFilesAttributesCore, the tree walk these run on, stands in no part (see README)
         public FileSystemTransferStatistics SetMultipleFilesAttributes (string remotePath, SftpFileAttributes attributes,
                 bool recursive, SearchCondition searchCondition)
         {
@@ -1186,7 +1185,7 @@ namespace ComponentPro.Net
             InnerSetMultipleFilesAttributes (remotePath, filesToSet, attributes);
 
             // Symlinks that point outside the tree are skipped and raise no error.
-            return SetMultipleFilesAttributesCore (remotePath, filesToSet, attributes, buildTree, recursive, searchCondition,
+            return SetMultipleFilesAttributesSync (remotePath, filesToSet, attributes, buildTree, recursive, searchCondition,
                 SymlinksResolveAction.Skip, 0, false, null);
         }
 
@@ -1347,7 +1346,6 @@ namespace ComponentPro.Net
         }
 
         #endregion
-#endif
 
         #endregion
 

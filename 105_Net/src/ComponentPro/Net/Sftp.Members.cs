@@ -73,6 +73,43 @@ namespace ComponentPro.Net
 		/// <summary>The server's OS is known once the session is open.</summary>
 		void CheckAndGetServerOs() { CheckStateAndSocket(); }
 
+		/// <summary>
+		/// Sets attributes on the given items, or on the items of a folder that match the condition (and, recursively,
+		/// on those in its subfolders); counts each item set as a file processed.
+		/// </summary>
+		FileSystemTransferStatistics SetMultipleFilesAttributesSync(string remotePath, IEnumerable filesToSet, SftpFileAttributes attributes,
+			bool buildTree, bool recursive, SearchCondition searchCondition, SymlinksResolveAction symlinksResolveAction,
+			int threads, bool waitForThreads, AsyncOperation asyncOp)
+		{
+			FileSystemTransferStatistics statistics = new FileSystemTransferStatistics();
+			SetAttributesOfItems(remotePath, filesToSet, attributes, recursive, searchCondition, statistics, asyncOp);
+			return statistics;
+		}
+
+		void SetAttributesOfItems(string remotePath, IEnumerable items, SftpFileAttributes attributes, bool recursive,
+			SearchCondition searchCondition, FileSystemTransferStatistics statistics, AsyncOperation asyncOp)
+		{
+			foreach (object item in items ?? ReadDirectoryItems(remotePath, null, asyncOp))
+			{
+				FileInfoBase info = item as FileInfoBase ?? GetInfo(ResolvePath(remotePath, (string)item, false), false, false, false, asyncOp);
+				if (info == null || info.Name == "." || info.Name == "..")
+					continue;
+				if (info.IsDirectory && recursive)
+					SetAttributesOfItems(info.FullName, null, attributes, true, searchCondition, statistics, asyncOp);
+				if (searchCondition == null || searchCondition.Matches(info))
+				{
+					SetInfoImpl(info.FullName, attributes, asyncOp);
+					statistics.UpdateByFileCopied();
+				}
+			}
+		}
+
+		public Task<FileSystemTransferStatistics> SetMultipleFilesAttributesAsync(string remotePath, object[] filesToSet, SftpFileAttributes attributes,
+			bool buildTree, bool recursive, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
+		{
+			return Run(AsyncMethod.SetMultipleFilesAttributes, callback, userState, remotePath, filesToSet, attributes, buildTree, recursive, searchCondition);
+		}
+
 		/// <summary>An operation stopped by Cancel ends with OperationCanceledException.</summary>
 		void CheckAsync(AsyncOperation asyncOp)
 		{
@@ -82,6 +119,8 @@ namespace ComponentPro.Net
 
 		void ChangeState(RemoteFileSystemState state, AsyncOperation asyncOp) { SetState(state, asyncOp); }
 
+		// The operation bookkeeping these name is done by Common's AsyncHelper, which runs every async method and
+		// completes its operation; nothing is left for them to do.
 		void FsClearOperationState() { }
 
 		void RaiseThreadedAsyncOperationCompleted(AsyncOperation asyncOp, bool succeeded) { }
@@ -280,10 +319,13 @@ namespace ComponentPro.Net
 			return GetError(asyncOp);
 		}
 
-		/// <summary>A failure of a background operation is handled here when it is a lost connection.</summary>
+		/// <summary>A failure of a transfer is handled here when it is a lost connection and reconnecting is allowed: the client reconnects.</summary>
 		bool TryHandlingException(Exception error, AsyncOperation asyncOp)
 		{
-			return false;
+			if (ReconnectionMaxRetries == 0 || !HandleReconnecting(error, asyncOp))
+				return false;
+			HandleReconnection(error, asyncOp);
+			return true;
 		}
 
 		#endregion
