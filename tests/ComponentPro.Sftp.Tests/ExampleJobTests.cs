@@ -78,7 +78,7 @@ namespace ComponentPro.Sftp.Tests
             string local = Path.GetTempFileName();
             Assert.Contains("3000000 bytes downloaded.", SftpHost.RunExample(0, "async-download", remote + "/big.bin", local));
             Assert.Equal(Data(3000000), File.ReadAllBytes(local));
-            Assert.Contains("Download ended:", SftpHost.RunExample(0, "--limit", "100", "async-download", remote + "/big.bin", local, "300"));
+            Assert.Contains("Download ended: FileSystemOperationCanceledException", SftpHost.RunExample(0, "--limit", "100", "async-download", remote + "/big.bin", local, "300"));
         }
 
         [Fact]
