@@ -1,7 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 
-public interface ISocket
+internal interface ISocket
 {
     ISocketFactory Factory
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// ISocket exposes its Factory as this interface type.
 /// </summary>
-public interface ISocketFactory
+internal interface ISocketFactory
 {
     ISocket CreateSocket();
 }

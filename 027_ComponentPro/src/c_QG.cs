@@ -5,10 +5,10 @@ using System.Net;
 /// </summary>
 internal static class c_QG
 {
+    /// <summary>Whether the name is a valid host name or IP address (the clients check a server name with it).</summary>
     public static bool c_W3C(string hostName)
     {
-        IPAddress address;
-        return hostName != null && IPAddress.TryParse(hostName.Trim('[', ']'), out address);
+        return hostName != null && System.Uri.CheckHostName(hostName.Trim('[', ']')) != System.UriHostNameType.Unknown;
     }
 
     /// <summary>
@@ -20,5 +20,11 @@ internal static class c_QG
         if (hostName == null || !IPAddress.TryParse(hostName.Trim('[', ']'), out address))
             return null;
         return new IPEndPoint(address, port);
+    }
+
+    /// <summary>The socket factory to use: the given one, or a direct connection (the mail channels call it).</summary>
+    public static c_RA c_P3C(c_RA factory)
+    {
+        return factory ?? new ComponentPro.Net.WebProxyEx();
     }
 }

@@ -2,4 +2,7 @@
 // program reach them.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Network.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("NetworkExample")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Sftp")]

@@ -31,6 +31,17 @@ namespace ComponentPro.Security
         /// <summary>
         /// Gets X509 certificate sent from server.
         /// </summary>
+        private X509Certificate2[] serverCertificates;
+
+        /// <summary>
+        /// The certificates the server sent, its own first (program 120 shows the first).
+        /// </summary>
+        public X509Certificate2[] ServerCertificates
+        {
+            get { return serverCertificates ?? new X509Certificate2[] { certificate }; }
+            internal set { serverCertificates = value; }
+        }
+
         public X509Certificate2 ServerCertificate
         {
             get
@@ -82,6 +93,9 @@ namespace ComponentPro.Security
         /// and to accept the certificate.
         /// It normally is false.
         /// </summary>
+        /// <summary>The asynchronous operation during which the certificate arrived, if any (the mail clients raise the event on its context).</summary>
+        public System.ComponentModel.AsyncOperation AsyncOp { get; internal set; }
+
         public Boolean AddToTrustedRoot
         {
             get
@@ -140,6 +154,10 @@ namespace ComponentPro.Security
             ValidationResult result = chain.Validate(hostName);
 
             CertificateReceivedEventArgs args = new CertificateReceivedEventArgs(cert, result.Status, 0);
+            X509Certificate2[] received = new X509Certificate2[chain.Count];
+            for (int i = 0; i < received.Length; i++)
+                received[i] = new X509Certificate2(chain[i].GetRawCertData());
+            args.ServerCertificates = received;
 
             if (result.Valid)
             {

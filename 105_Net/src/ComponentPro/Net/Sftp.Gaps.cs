@@ -74,7 +74,7 @@ namespace ComponentPro.Net
 	{
 		public static SocketState GetState(ISocket socket)
 		{
-			return socket.Connected ? SocketState.Available : SocketState.Closed;
+			return socket.RemoteEndPoint != null ? SocketState.Available : SocketState.Closed;
 		}
 	}
 
@@ -113,18 +113,6 @@ namespace ComponentPro.Net
 
 	/// <summary>The SFTP session state (the engine is SftpServerSession).</summary>
 	internal class SftpSession { }
-
-	/// <summary>Carries a command sent or a response received, for the CommandResponse event.</summary>
-	public class CommandResponseEventArgs : AsyncEventArgs
-	{
-		internal CommandResponseEventArgs(string command, string response, AsyncOperation asyncOp) : base(asyncOp) {
-			Command = command;
-			Response = response;
-		}
-
-		public string Command { get; private set; }
-		public string Response { get; private set; }
-	}
 
 	/// <summary>Asks the handler whether an error calls for a reconnection.</summary>
 	public class ReconnectionErrorCheckingEventArgs : AsyncEventArgs

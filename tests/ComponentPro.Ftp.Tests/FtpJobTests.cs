@@ -1,0 +1,243 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ComponentPro.IO;
+using ComponentPro.Net;
+using ComponentPro.Tests;
+using Xunit;
+
+namespace ComponentPro.Ftp.Tests
+{
+    // The jobs of the Ftp client against the proftpd host (tests/hosts/proftpd): 127.0.0.1:12021 plain and explicit
+    // TLS, 12990 implicit TLS; user ftptest/ftptest.
+    public class FtpJobTests
+    {
+        const string Host = "127.0.0.1";
+
+        static Net.Ftp Open(int port = 12021, SslSecurityMode security = SslSecurityMode.None, bool accept = true)
+        {
+            CommonLicence.Accept();
+            Net.Ftp ftp = new Net.Ftp();
+            ftp.Timeout = 20000;
+            ftp.CertificateReceived += (s, e) => e.Accept = accept;
+            ftp.Connect(Host, port, security);
+            ftp.Authenticate("ftptest", "ftptest");
+            return ftp;
+        }
+
+        static string NewDir(Net.Ftp ftp)
+        {
+            string dir = "job" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            ftp.CreateDirectory(dir);
+            ftp.SetCurrentDirectory(dir);
+            return dir;
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void PutListGetRenameDeleteInPassiveAndActiveMode(bool passive)
+        {
+            Net.Ftp ftp = Open();
+            ftp.Passive = passive;
+            string home = ftp.GetCurrentDirectory();
+            string dir = NewDir(ftp);
+            Assert.Equal(home.TrimEnd('/') + "/" + dir, ftp.GetCurrentDirectory());
+            byte[] data = Encoding.ASCII.GetBytes("hello ftp job\n");
+            Assert.Equal(data.Length, ftp.UploadFile(new MemoryStream(data), "a.txt"));
+            ftp.CreateDirectory("sub");
+            FileInfoCollection list = ftp.ListDirectory();
+            Assert.Equal(new[] { "a.txt", "sub" }, list.Cast<FileInfoBase>().Select(i => i.Name).OrderBy(n => n).ToArray());
+            Assert.True(list.Cast<FileInfoBase>().Single(i => i.Name == "sub").IsDirectory);
+            Assert.Equal(data.Length, list.Cast<FileInfoBase>().Single(i => i.Name == "a.txt").Length);
+            ftp.Rename("a.txt", "b.txt");
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("b.txt", back);
+            Assert.Equal(data, back.ToArray());
+            ftp.DeleteFile("b.txt");
+            ftp.DeleteDirectory("sub");
+            Assert.Empty(ftp.ListDirectory());
+            ftp.SetCurrentDirectory("..");
+            ftp.DeleteDirectory(dir);
+            ftp.Disconnect();
+            Assert.Equal(RemoteFileSystemState.Closed, ftp.State);
+        }
+
+        [Fact]
+        public void ResumeDownloadAndUploadContinueAtTheLengthAlreadyThere()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            byte[] data = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, data.Take(1200).ToArray());
+            ftp.UploadFile(new MemoryStream(data), "r.bin");
+            Assert.Equal(5000 - 1200, ftp.ResumeDownloadFile("r.bin", local));
+            Assert.Equal(data, File.ReadAllBytes(local));
+
+            ftp.UploadFile(new MemoryStream(data.Take(3000).ToArray()), "u.bin");
+            Assert.Equal(2000, ftp.ResumeUploadFile(local, "u.bin"));
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("u.bin", back);
+            Assert.Equal(data, back.ToArray());
+            // complete copies transfer nothing, and a longer copy on the receiving side is reported as -1
+            Assert.Equal(0, ftp.ResumeDownloadFile("r.bin", local));
+            Assert.Equal(0, ftp.ResumeUploadFile(local, "u.bin"));
+            File.WriteAllBytes(local, new byte[6000]);
+            Assert.Equal(-1, ftp.ResumeDownloadFile("r.bin", local));
+            ftp.UploadFile(new MemoryStream(new byte[100]), "short.bin");
+            File.WriteAllBytes(local, new byte[50]);
+            Assert.Equal(-1, ftp.ResumeUploadFile(local, "short.bin"));
+            ftp.Disconnect();
+        }
+
+        [Theory]
+        [InlineData(12021, SslSecurityMode.Explicit)]
+        [InlineData(12990, SslSecurityMode.Implicit)]
+        public void TlsSessionsTransferOverProtectedDataConnections(int port, SslSecurityMode security)
+        {
+            Net.Ftp ftp = Open(port, security);
+            Assert.True(ftp.IsConnectionSecured);
+            NewDir(ftp);
+            byte[] data = Encoding.ASCII.GetBytes("secret");
+            ftp.UploadFile(new MemoryStream(data), "s.txt");
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("s.txt", back);
+            Assert.Equal(data, back.ToArray());
+            Assert.Single(ftp.ListDirectory());
+            ftp.Disconnect();
+        }
+
+        [Theory]
+        [InlineData(FtpProxyType.Socks5, 11080)]
+        [InlineData(FtpProxyType.HttpConnect, 18888)]
+        public void ConnectionsGoThroughASocksOrHttpConnectProxy(FtpProxyType type, int proxyPort)
+        {
+            // the dante and tinyproxy hosts (tests/hosts/dante, tests/hosts/tinyproxy, credentials tester/secret)
+            CommonLicence.Accept();
+            Net.Ftp ftp = new Net.Ftp();
+            FtpProxy proxy = type == FtpProxyType.HttpConnect
+                ? new FtpProxy(type, Host, proxyPort, new System.Net.NetworkCredential("tester", "secret"))
+                : new FtpProxy(type, Host, proxyPort);
+            ftp.SetSocketFactory(proxy);
+            ftp.Connect(Host, 12021);
+            ftp.Authenticate("ftptest", "ftptest");
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[] { 1, 2, 3 }), "p.bin");
+            Assert.Equal(3, ftp.ListDirectory().Cast<FileInfoBase>().Single().Length);
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void UploadFileAsyncReportsProgressAndCompletionAndCancelStopsIt()
+        {
+            // program 121's Upload button: UploadFileAsync with Progress, UploadFileCompleted, Cancel
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, new byte[300000]);
+            System.Collections.Generic.List<float> progress = new System.Collections.Generic.List<float>();
+            ExtendedAsyncCompletedEventArgs<long> completed = null;
+            System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+            ftp.Progress += (s, e) => { lock (progress) progress.Add((float)e.Percentage); };
+            ftp.UploadFileCompleted += (s, e) => { completed = e; done.Set(); };
+            ftp.UploadFileAsync(local, "async.bin", null);
+            Assert.True(done.WaitOne(20000));
+            Assert.Null(completed.Error);
+            Assert.Equal(300000, completed.Result);
+            Assert.Equal(300000, ftp.GetFileLength("async.bin"));
+            Assert.NotEmpty(progress);
+
+            done.Reset();
+            File.WriteAllBytes(local, new byte[20000000]);
+            bool cancelled = false;
+            ftp.Progress += (s, e) => { if (!cancelled && e.State == TransferState.UploadingData) { cancelled = true; ftp.Cancel(); } };
+            ftp.UploadFileAsync(local, "cancelled.bin", null);
+            Assert.True(done.WaitOne(20000));
+            Assert.True(completed.Cancelled || completed.Error != null);
+            // the session goes on after the canceled transfer
+            Assert.Equal(300000, ftp.GetFileLength("async.bin"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void FolderTreesCopyBetweenTheDiskAndTheServerThroughTheFileSystemTransfer()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            string local = Path.Combine(Path.GetTempPath(), "ftptree" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(local, "d"));
+            File.WriteAllText(Path.Combine(local, "1.txt"), "one");
+            File.WriteAllText(Path.Combine(local, "d", "2.txt"), "second");
+            FileSystemTransferStatistics up = ftp.Upload(local, "tree");
+            Assert.Equal(2, up.FilesProcessed);
+            Assert.Equal(9, up.TotalBytesTransferred);
+            string back = local + "back";
+            FileSystemTransferStatistics down = ftp.Download("tree", back);
+            Assert.Equal(9, down.TotalBytesTransferred);
+            Assert.Equal("second", File.ReadAllText(Path.Combine(back, "d", "2.txt")));
+            Assert.Equal("one", File.ReadAllText(Path.Combine(back, "1.txt")));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void RemoteCopyMovesAFileBetweenTwoServers()
+        {
+            // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home
+            Net.Ftp source = Open();
+            Net.Ftp target = Open(12022);
+            string dir = NewDir(source);
+            target.SetCurrentDirectory(dir);
+            byte[] data = Encoding.ASCII.GetBytes("server to server");
+            source.UploadFile(new MemoryStream(data), "fxp.txt");
+            source.RemoteCopy(target, "fxp.txt", "copy.txt");
+            MemoryStream back = new MemoryStream();
+            target.DownloadFile("copy.txt", back);
+            Assert.Equal(data, back.ToArray());
+            source.Disconnect();
+            target.Disconnect();
+        }
+
+        [Fact]
+        public void ModeZTransfersCompressedDataBothWays()
+        {
+            // 12023: the server with mod_deflate
+            Net.Ftp ftp = Open(12023);
+            System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+            ftp.CommandResponse += (s, e) => lines.Add(e.Command ?? e.Response);
+            ftp.TransferMode = FtpTransferMode.Zlib;
+            NewDir(ftp);
+            byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("compressible line of text\n", 4000)));
+            ftp.UploadFile(new MemoryStream(data), "z.txt");
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("z.txt", back);
+            Assert.Equal(data, back.ToArray());
+            Assert.Single(ftp.ListDirectory());
+            Assert.StartsWith("200", lines[lines.IndexOf("MODE Z") + 1]);
+            ftp.TransferMode = FtpTransferMode.Stream;
+            Assert.Equal(data.Length, ftp.GetFileLength("z.txt"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void RawCommandsSiteAndSystemNameReadTheServersReplies()
+        {
+            Net.Ftp ftp = Open();
+            ftp.SendCommand("NOOP");
+            Assert.Equal(200, ftp.ReadResponse().Code);
+            Assert.StartsWith("UNIX", ftp.GetSystemName());
+            Assert.StartsWith("214", ftp.Site("HELP"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void ARejectedServerCertificateStopsTheConnection()
+        {
+            // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.
+            Type validator = typeof(ComponentPro.Net.ProxyType).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
+            ((System.Collections.Hashtable)validator.GetField("acceptedCertificates", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+            Assert.ThrowsAny<Exception>(() => Open(12021, SslSecurityMode.Explicit, false));
+        }
+    }
+}
