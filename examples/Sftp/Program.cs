@@ -21,7 +21,8 @@ namespace ComponentPro
             "      delete <path> | rename <path> <newPath> | mkdir <path> | rmdir <path> | upload-tree <localDir> <remoteDir> |\n" +
             "      download-tree <remoteDir> <localDir> | resume-upload <local> <remote> | resume-download <remote> <local> |\n" +
             "      checksum <path> <Crc|MD5|SHA1|SHA256> | multipart <remote> <local> <[+]parts> (+: a connection each) |\n" +
-            "      chmod-tree <remoteDir> <octal> | read-stream <remote> | write-stream <remote> <text> |\n" +
+            "      chmod-tree <remoteDir> <octal> | space <path> | raw-list <path> | time-difference |\n" +
+            "      read-stream <remote> | write-stream <remote> <text> |\n" +
             "      async-download <remote> <local> [cancelAfterMs] |\n" +
             "      scp-upload <local> <remote> | scp-download <remote> <local> | scp-upload-tree <localDir> <remoteDir> |\n" +
             "      scp-download-tree <remoteDir> <localDir>";
@@ -156,6 +157,17 @@ namespace ComponentPro
                     SftpFileAttributes attributes = new SftpFileAttributes();
                     attributes.Permissions = (SftpFilePermissions)Convert.ToInt32(b, 8);
                     Report(client.SetMultipleFilesAttributes(a, attributes, true, null));
+                    break;
+                case "space":
+                    SftpFileSystemInfo space = client.GetFileSystemInfo(a);
+                    Console.WriteLine("total {0}, free {1}, block size {2}", space.TotalSpace, space.FreeSpace, space.BlockSize);
+                    break;
+                case "raw-list":
+                    foreach (string line in client.ListRawName(a))
+                        Console.WriteLine(line);
+                    break;
+                case "time-difference":
+                    Console.WriteLine("server clock - ours: {0}", client.GetServerTimeDifference());
                     break;
                 case "read-stream":
                     using (StreamReader reader = new StreamReader(client.GetDownloadStream(a)))

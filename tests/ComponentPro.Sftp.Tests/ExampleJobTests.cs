@@ -126,6 +126,17 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void ReadsSpaceRawListingAndTheServerTimeDifference()
+        {
+            string remote = SftpHost.NewFolder("info-test");
+            File.WriteAllText(Path.Combine(remote, "r.txt"), "raw");
+            Assert.Matches(@"total \d+, free \d+, block size \d+", SftpHost.RunExample(0, "space", remote));
+            Assert.Matches(@"-rw-r--r-- .* r\.txt", SftpHost.RunExample(0, "raw-list", remote));
+            string difference = SftpHost.RunExample(0, "time-difference");
+            Assert.True(Math.Abs(TimeSpan.Parse(difference.Substring(difference.IndexOf(": ") + 2).Trim()).TotalSeconds) < 5, difference);
+        }
+
+        [Fact]
         public void LimitsTheDownloadSpeed()
         {
             string remote = SftpHost.NewFolder("limit-test");
