@@ -22,7 +22,7 @@ namespace ComponentPro
             "      download-tree <remoteDir> <localDir> | resume-upload <local> <remote> | resume-download <remote> <local> |\n" +
             "      checksum <path> <Crc|MD5|SHA1|SHA256> | multipart <remote> <local> <[+]parts> (+: a connection each) |\n" +
             "      chmod-tree <remoteDir> <octal> | space <path> | raw-list <path> | time-difference |\n" +
-            "      read-stream <remote> | write-stream <remote> <text> |\n" +
+            "      read-stream <remote> | write-stream <remote> <text> | reuse-scp-upload <local> <remote> |\n" +
             "      async-download <remote> <local> [cancelAfterMs] |\n" +
             "      scp-upload <local> <remote> | scp-download <remote> <local> | scp-upload-tree <localDir> <remoteDir> |\n" +
             "      scp-download-tree <remoteDir> <localDir>";
@@ -168,6 +168,13 @@ namespace ComponentPro
                     break;
                 case "time-difference":
                     Console.WriteLine("server clock - ours: {0}", client.GetServerTimeDifference());
+                    break;
+                case "reuse-scp-upload":
+                    using (Scp scp = new Scp())
+                    {
+                        scp.ReuseConnection(client);
+                        Console.WriteLine("{0} bytes uploaded over the same SSH connection.", scp.UploadFile(a, b));
+                    }
                     break;
                 case "read-stream":
                     using (StreamReader reader = new StreamReader(client.GetDownloadStream(a)))

@@ -169,6 +169,8 @@ namespace ComponentPro.Sftp.Tests
             Directory.CreateDirectory(tree);
             Assert.Contains("2 files", SftpHost.RunExample(0, "scp-download-tree", remote + "/scp-src", tree));
             Assert.Equal("two", File.ReadAllText(Path.Combine(tree, "scp-src", "inner", "two.txt")));
+            Assert.Contains("over the same SSH connection", SftpHost.RunExample(0, "reuse-scp-upload", Path.Combine(local, "one.bin"), remote + "/again.bin"));
+            Assert.Equal(Data(50000), File.ReadAllBytes(Path.Combine(remote, "again.bin")));
         }
     }
 }
