@@ -18,9 +18,13 @@ namespace ComponentPro.Sftp.Tests
         public const string Password = "cpsftp-pw";
         public const string Home = "/home/cpsftp";
 
-        /// <summary>The tests begin behind the Sftp licence check: they set its manager's state to licensed themselves.</summary>
+        /// <summary>
+        /// The tests begin behind the licence checks: they set the Sftp manager's state, and the common manager's (which
+        /// the FileSystem's disk side checks), to licensed themselves.
+        /// </summary>
         public static void AcceptLicence()
         {
+            ComponentPro.Tests.CommonLicence.Accept();
             typeof(UltimateLicenseManager).GetField("licenseState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
         }
 
@@ -54,7 +58,6 @@ namespace ComponentPro.Sftp.Tests
         public static string RunExampleOn(int port, int expectedExitCode, params string[] jobArgs)
         {
             AcceptLicence();
-            ComponentPro.Tests.CommonLicence.Accept();
             string[] args = new string[4 + jobArgs.Length];
             new[] { Host, port.ToString(), User, Password }.CopyTo(args, 0);
             jobArgs.CopyTo(args, 4);

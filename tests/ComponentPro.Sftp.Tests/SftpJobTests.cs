@@ -21,7 +21,6 @@ namespace ComponentPro.Sftp.Tests
             File.WriteAllText(Path.Combine(dir, "a.txt"), "hello");
             Directory.CreateDirectory(Path.Combine(dir, "sub"));
             SftpHost.AcceptLicence();
-            CommonLicence.Accept();
             Assembly program = Assembly.Load("SftpList");
             MethodInfo main = program.GetType("ComponentPro.Samples.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
             string log = AppDomain.CurrentDomain.BaseDirectory + "SftpList.log"; // the program's own path
@@ -77,6 +76,8 @@ namespace ComponentPro.Sftp.Tests
                 Assert.False(client.FileExists("none.bin"));
                 Assert.Equal(300000, client.GetFileLength("up.bin"));
                 Assert.Equal(File.GetLastWriteTime(Path.Combine(dir, "up.bin")), client.GetLastWriteTime("up.bin"), TimeSpan.FromSeconds(1));
+                client.SetLastWriteTime("up.bin", new DateTime(2021, 3, 4, 5, 6, 7));
+                Assert.Equal(new DateTime(2021, 3, 4, 5, 6, 7), File.GetLastWriteTime(Path.Combine(dir, "up.bin")));
                 string back = Path.GetTempFileName();
                 client.DownloadFile(dir + "/up.bin", back);
                 Assert.Equal(data, File.ReadAllBytes(back));
