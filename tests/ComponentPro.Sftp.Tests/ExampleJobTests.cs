@@ -137,7 +137,7 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
-        public void LimitsTheDownloadSpeed()
+        public void LimitsTheDownloadAndUploadSpeed()
         {
             string remote = SftpHost.NewFolder("limit-test");
             File.WriteAllBytes(Path.Combine(remote, "f.bin"), Data(200000));
@@ -146,6 +146,10 @@ namespace ComponentPro.Sftp.Tests
             SftpHost.RunExample(0, "--limit", "100", "download", remote + "/f.bin", local);
             Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(1.2), "200 KB at 100 KB/s took " + (DateTime.Now - start));
             Assert.Equal(Data(200000), File.ReadAllBytes(local));
+            start = DateTime.Now;
+            SftpHost.RunExample(0, "--limit", "100", "upload", local, remote + "/g.bin");
+            Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(1.2), "200 KB at 100 KB/s took " + (DateTime.Now - start));
+            Assert.Equal(Data(200000), File.ReadAllBytes(Path.Combine(remote, "g.bin")));
         }
     
         [Fact]
