@@ -8,7 +8,7 @@ using ComponentPro.IO;
 namespace ComponentPro.Net
 {
 	/// <summary>Trace event ids of the log calls.</summary>
-	public enum TraceId { General, Connection, Authentication, Transfer }
+	public enum TraceId { General }
 
 	/// <summary>The options of the SSH connection that SftpConfig and ScpConfig set.</summary>
 	[Flags]
@@ -43,16 +43,14 @@ namespace ComponentPro.Net
 	/// <summary>Called when a packet that carries attributes is written for a file about to be closed.</summary>
 	internal delegate void FileCloseHandler(SftpFileAttributes attributes);
 
-	/// <summary>The state of a finished authentication.</summary>
+	/// <summary>The state of a finished authentication (the client is authenticated while it has one).</summary>
 	internal class SecureShellAuthentication
 	{
-		public string UserName;
 	}
 
 	/// <summary>GSSAPI credentials; the SSH core has no GSSAPI, so authenticating with them is refused.</summary>
 	public class SecureShellGssApiCredentials
 	{
-		public string UserName { get; set; }
 		public string TargetName { get; set; }
 
 		public SecureShellGssApiCredentials Clone() { return (SecureShellGssApiCredentials)MemberwiseClone(); }
