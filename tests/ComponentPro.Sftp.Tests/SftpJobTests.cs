@@ -48,6 +48,25 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void ListItemReceivedLeavesItemsOutAndAbortsTheListing()
+        {
+            string dir = SftpHost.NewFolder("event-test");
+            File.WriteAllText(Path.Combine(dir, "keep.txt"), "k");
+            File.WriteAllText(Path.Combine(dir, "skip.txt"), "s");
+            using (ComponentPro.Net.Sftp client = SftpHost.Connect())
+            {
+                client.SetCurrentDirectory(dir);
+                EventHandler<SftpListItemReceivedEventArgs> skip = (sender, e) => e.Skip = e.File.Name == "skip.txt";
+                client.ListItemReceived += skip;
+                Assert.Equal(new[] { "keep.txt" }, client.ListDirectory().Cast<FileInfoBase>().Select(f => f.Name).ToArray());
+                client.ListItemReceived -= skip;
+                client.ListItemReceived += (sender, e) => e.Cancel = true;
+                Assert.ThrowsAny<FileSystemOperationCanceledException>(() => client.ListDirectory());
+                client.Disconnect();
+            }
+        }
+
+        [Fact]
         public void BadPasswordIsReported()
         {
             SftpHost.AcceptLicence();

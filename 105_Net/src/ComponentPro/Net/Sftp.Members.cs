@@ -478,7 +478,15 @@ namespace ComponentPro.Net
 			{
 				EventHandler<SftpListItemReceivedEventArgs> handler = el;
 				if (handler != null)
-					handler(this, new SftpListItemReceivedEventArgs(item.c_db2ad44(DateTime.Now), item, asyncOp));
+				{
+					// A handler may leave the item out (Skip) or abort the listing (Cancel).
+					SftpListItemReceivedEventArgs e = new SftpListItemReceivedEventArgs(item.c_db2ad44(DateTime.Now), item, asyncOp);
+					handler(this, e);
+					if (e.Aborted)
+						throw new FileSystemOperationCanceledException("The operation was canceled.", item);
+					if (e.Ignored)
+						continue;
+				}
 				if (item.Name == "." || item.Name == "..")
 					continue;
 				if ((flags & ListDirFlags.DirectoriesOnly) != 0 && !item.IsDirectory)
