@@ -101,6 +101,8 @@ namespace ComponentPro.Sftp.Tests
             File.WriteAllText(Path.Combine(remote, "c.txt"), "checksum me");
             string expected = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes("checksum me"))).Replace("-", "");
             Assert.Contains(expected, SftpHost.RunExampleOn(13023, 0, "checksum", remote + "/c.txt", "MD5").ToUpperInvariant());
+            // proftpd speaks version 4 (OpenSSH 3): its listing carries the type in the attributes and no long name
+            Assert.Contains(" c.txt", SftpHost.RunExampleOn(13023, 0, "list", remote));
             Assert.Contains("SftpException", SftpHost.RunExample(2, "checksum", remote + "/c.txt", "MD5"));
         }
 

@@ -8,7 +8,7 @@ using ComponentPro.IO;
 namespace ComponentPro.Net
 {
 	/// <summary>
-	/// The SFTP protocol engine (version 3, draft-ietf-secsh-filexfer-02) over an SSH session channel: it numbers the
+	/// The SFTP protocol engine (versions 3 and 4, draft-ietf-secsh-filexfer-02 and -04) over an SSH session channel: it numbers the
 	/// requests, writes them with the wire-message family of SftpWire.cs, reads the replies and hands each one to the
 	/// request that waits for it, so that reads and writes can be pipelined. The Sftp client calls it under the
 	/// names SftpServerSession, SftpChannel and SftpProtocol; written from those callers.
@@ -48,13 +48,15 @@ namespace ComponentPro.Net
 		public RemoteServerOs Initialize(ThrottledSecureShellChannel stream, RemoteServerOs os, AsyncOperation asyncOp)
 		{
 			channel = stream;
-			Send(new FxpSftpPacketInit(3), asyncOp);
+			// Version 4 is asked for unless the configuration turns it off; the server answers with the version both speak.
+			int requested = owner.Config.EnableSftp4 ? 4 : 3;
+			Send(new FxpSftpPacketInit(requested), asyncOp);
 			byte[] data = ReceivePacket();
 			SftpVersionResponse reply = new SftpVersionResponse(data, 0, data.Length, Encoding);
 			owner.RaiseCommandResponseEvent((byte)SftpPacketType.Init, reply, asyncOp);
 			reply.Brand = brand;
 			serverVersion = reply;
-			version = Math.Min(3, reply.Version);
+			version = Math.Min(requested, reply.Version);
 			if (os == RemoteServerOs.Unknown)
 			{
 				string home = RealPath(".", false, asyncOp);
