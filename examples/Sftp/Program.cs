@@ -21,7 +21,7 @@ namespace ComponentPro
             "      delete <path> | rename <path> <newPath> | mkdir <path> | rmdir <path> | upload-tree <localDir> <remoteDir> |\n" +
             "      download-tree <remoteDir> <localDir> | resume-upload <local> <remote> | resume-download <remote> <local> |\n" +
             "      checksum <path> <Crc|MD5|SHA1|SHA256> | multipart <remote> <local> <[+]parts> (+: a connection each) |\n" +
-            "      chmod-tree <remoteDir> <octal> | space <path> | raw-list <path> | time-difference |\n" +
+            "      chmod-tree <remoteDir> <octal> | symlink <link> <target> | space <path> | raw-list <path> | time-difference |\n" +
             "      read-stream <remote> | write-stream <remote> <text> | reuse-scp-upload <local> <remote> |\n" +
             "      async-download <remote> <local> [cancelAfterMs] |\n" +
             "      scp-upload <local> <remote> | scp-download <remote> <local> | scp-upload-tree <localDir> <remoteDir> |\n" +
@@ -157,6 +157,10 @@ namespace ComponentPro
                     SftpFileAttributes attributes = new SftpFileAttributes();
                     attributes.Permissions = (SftpFilePermissions)Convert.ToInt32(b, 8);
                     Report(client.SetMultipleFilesAttributes(a, attributes, true, null));
+                    break;
+                case "symlink":
+                    client.CreateSymlink(a, b);
+                    Console.WriteLine("{0} -> {1}", a, client.ResolveSymlink(a));
                     break;
                 case "space":
                     SftpFileSystemInfo space = client.GetFileSystemInfo(a);

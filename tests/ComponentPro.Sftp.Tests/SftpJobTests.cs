@@ -105,7 +105,7 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
-        public void RenamesAndDeletesFilesAndMakesAndRemovesFolders()
+        public void RenamesAndDeletesFilesMakesSymlinksAndMakesAndRemovesFolders()
         {
             string dir = SftpHost.NewFolder("ops-test");
             File.WriteAllText(Path.Combine(dir, "old.txt"), "x");
@@ -116,6 +116,10 @@ namespace ComponentPro.Sftp.Tests
                 Assert.True(File.Exists(Path.Combine(dir, "new.txt")));
                 client.DeleteFile(dir + "/new.txt");
                 Assert.False(File.Exists(Path.Combine(dir, "new.txt")));
+                File.WriteAllText(Path.Combine(dir, "target.txt"), "t");
+                client.CreateSymlink(dir + "/link.txt", dir + "/target.txt");
+                Assert.Equal("t", File.ReadAllText(Path.Combine(dir, "link.txt")));
+                Assert.Equal(dir + "/target.txt", client.ResolveSymlink(dir + "/link.txt"));
                 client.CreateDirectory(dir + "/made");
                 Assert.True(client.DirectoryExists(dir + "/made"));
                 client.DeleteDirectory(dir + "/made");

@@ -317,10 +317,11 @@ namespace ComponentPro.Net
 				Simple(new SftpRenameRequest(id, oldPath, newPath), id, asyncOp);
 		}
 
+		/// <summary>SSH_FXP_SYMLINK; OpenSSH takes the two paths in the other order, which RevertSymlinkArguments flips.</summary>
 		public void CreateSymlink(string fromPath, string toPath, AsyncOperation asyncOp)
 		{
 			uint id = NewId((byte)SftpPacketType.Symlink);
-			Simple(new FxpSftpPacketSymLink(id, fromPath, toPath, brand == SftpServerBrand.OpenSsh), id, asyncOp);
+			Simple(new FxpSftpPacketSymLink(id, fromPath, toPath, (brand == SftpServerBrand.OpenSsh) != owner.Config.RevertSymlinkArguments), id, asyncOp);
 		}
 
 		/// <summary>The statvfs@openssh.com extension.</summary>
