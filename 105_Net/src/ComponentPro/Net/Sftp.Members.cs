@@ -474,8 +474,12 @@ namespace ComponentPro.Net
 		FileInfoCollection ListDirectoryLowLevel(string path, string basePath, SearchCondition searchCondition, ListDirFlags flags, AsyncOperation asyncOp)
 		{
 			SftpFileInfoCollection list = new SftpFileInfoCollection();
+			HashSet<string> names = new HashSet<string>();
 			foreach (SftpFileInfo item in ReadDirectoryItems(path, searchCondition, asyncOp))
 			{
+				// A server that repeats an item in its listing has it listed once when SkipDuplicateItems is on.
+				if (du.SkipDuplicateItems && !names.Add(item.Name))
+					continue;
 				EventHandler<SftpListItemReceivedEventArgs> handler = el;
 				if (handler != null)
 				{
