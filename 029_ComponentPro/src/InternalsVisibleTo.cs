@@ -7,3 +7,4 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Terminal")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Terminal.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Sftp")]

@@ -87,7 +87,7 @@ namespace ComponentPro.Net
         {
             // The path is shortened in place when it is too long. The returned flag is passed on
             // as includeBaseDirectory.
-            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.ShrinkPathToMaximumSize(ref localPath);
+            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, dirPathHasDirectorySeparator, null, remotePath, options, callback, userState);
         }
 
@@ -100,7 +100,7 @@ namespace ComponentPro.Net
         public new Task<FileSystemTransferStatistics> UploadAsync(string localPath, string remotePath,
             bool recursive, FileOverwriteMode fileExistsAction, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.ShrinkPathToMaximumSize(ref localPath);
+            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, dirPathHasDirectorySeparator, remotePath, recursive, fileExistsAction, callback, userState);
         }
 
@@ -125,8 +125,8 @@ namespace ComponentPro.Net
         {
             // Overloads that take a search condition always use IfDifferent, so a file is
             // overwritten only when it differs.
-            var options = new TransferOptions(searchCondition, FileOverwriteMode.IfDifferent);
-            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.ShrinkPathToMaximumSize(ref localPath);
+            var options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteFilesWithDifferentLastModifiedTime);
+            bool dirPathHasDirectorySeparator = DiskFileSystem.Default.SetupEndsWithDirectorySeparator(ref localPath);
             return UploadAsync(localPath, dirPathHasDirectorySeparator, null, remotePath, options, callback, userState);
         }
 
@@ -188,7 +188,7 @@ namespace ComponentPro.Net
         {
             // On download the remote path is shrunk with this client's own rules, not the local
             // disk's rules.
-            bool dirPathHasDirectorySeparator = ShrinkPathToMaximumSize(ref remotePath);
+            bool dirPathHasDirectorySeparator = SetupEndsWithDirectorySeparator(ref remotePath);
             return DownloadAsync(remotePath, dirPathHasDirectorySeparator, null, localPath, options, callback, userState);
         }
 
@@ -202,7 +202,7 @@ namespace ComponentPro.Net
             bool recursive, FileOverwriteMode fileExistsAction, SymlinksResolveAction symlinksResolveAction,
             ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            bool dirPathHasDirectorySeparator = ShrinkPathToMaximumSize(ref remotePath);
+            bool dirPathHasDirectorySeparator = SetupEndsWithDirectorySeparator(ref remotePath);
             return DownloadAsync(remotePath, dirPathHasDirectorySeparator, localPath, recursive, fileExistsAction, symlinksResolveAction,
                 callback, userState);
         }
@@ -239,8 +239,8 @@ namespace ComponentPro.Net
         public new Task<FileSystemTransferStatistics> DownloadAsync(string remotePath, string localPath,
             SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState = null)
         {
-            var options = new TransferOptions(searchCondition, FileOverwriteMode.IfDifferent);
-            bool dirPathHasDirectorySeparator = ShrinkPathToMaximumSize(ref remotePath);
+            var options = new TransferOptions(searchCondition, FileOverwriteMode.OverwriteFilesWithDifferentLastModifiedTime);
+            bool dirPathHasDirectorySeparator = SetupEndsWithDirectorySeparator(ref remotePath);
             return DownloadAsync(remotePath, dirPathHasDirectorySeparator, null, localPath, options, callback, userState);
         }
 
@@ -320,11 +320,11 @@ namespace ComponentPro.Net
                 }
                 catch (SocketException ex)
                 {
-                    throw ProcessException(ex, asyncOp);
+                    throw ReplaceException(ex, asyncOp);
                 }
                 catch (SecureShellException ex)
                 {
-                    throw ProcessException(ex, asyncOp);
+                    throw ReplaceException(ex, asyncOp);
                 }
                 catch (Exception ex)
                 {
@@ -354,7 +354,7 @@ namespace ComponentPro.Net
                     {
                         dr = socket;
                         db = true;
-                        dh = new SftpProtocol(this, df, SftpServerBrand.Unknown);
+                        dh = new SftpServerSession(this, df, SftpServerBrand.Unknown);
                         dh.Timeout = g;
 
                         RemoteServerOs serverOperatingSystem =
@@ -370,7 +370,7 @@ namespace ComponentPro.Net
                     }
                     catch (SocketException ex)
                     {
-                        throw ProcessException(ex, asyncOp);
+                        throw ReplaceException(ex, asyncOp);
                     }
                     catch (Exception ex)
                     {
@@ -415,7 +415,7 @@ namespace ComponentPro.Net
 
                         directoryPath = ResolveRemotePath(directoryPath, asyncOp);
                         SftpFileInfo info = dh.GetAttributes(directoryPath, true,
-                                                             false, true, SftpRequestFlag.Normal, out SftpStatus status,
+                                                             false, true, SftpRequestFlag.Normal, out SftpStatusResponse status,
                                                              dn, null, asyncOp);
                         // A null result means the stat request failed. For the brands listed, stat
                         // may fail on directories that exist, so the workaround checks existence
@@ -428,7 +428,7 @@ namespace ComponentPro.Net
                             {
                                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                                            "Applying SSH_FXP_STAT problem workaround.");
-                                SftpHandle handle = dh.OpenDirectory(directoryPath, false, out SftpStatus openStatus, asyncOp);
+                                SshFileHandle handle = dh.OpenDirectory(directoryPath, false, out SftpStatusResponse openStatus, asyncOp);
                                 // The thrown status comes from the original stat request, not from
                                 // the open attempt.
                                 if (handle == null)
@@ -458,11 +458,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -502,7 +502,7 @@ namespace ComponentPro.Net
             string ret;
             try
             {
-                SftpProtocol protocol;
+                SftpServerSession protocol;
                 // Only the protocol reference and the path are captured under the lock. The server
                 // calls run outside it, so a slow request does not block other callers of ds.
                 lock (ds)
@@ -526,11 +526,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -545,7 +545,7 @@ namespace ComponentPro.Net
         {
             try
             {
-                SftpProtocol protocol;
+                SftpServerSession protocol;
                 lock (ds)
                 {
                     CheckStateAndSocket();
@@ -561,11 +561,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -582,7 +582,7 @@ namespace ComponentPro.Net
         {
             try
             {
-                SftpProtocol protocol;
+                SftpServerSession protocol;
                 lock (ds)
                 {
                     CheckStateAndSocket();
@@ -595,11 +595,11 @@ namespace ComponentPro.Net
             }
             catch (SocketException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (SecureShellException ex)
             {
-                throw ProcessException(ex, asyncOp);
+                throw ReplaceException(ex, asyncOp);
             }
             catch (Exception ex)
             {
@@ -720,7 +720,7 @@ namespace ComponentPro.Net
                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                            "Applying SSH_FXP_STAT problem workaround.");
 
-                SftpHandle handle = dh.OpenDirectory(remotePath, false, out SftpStatus status, asyncOp);
+                SshFileHandle handle = dh.OpenDirectory(remotePath, false, out SftpStatusResponse status, asyncOp);
                 // A successful open counts as proof that the directory exists, and the handle is
                 // closed before returning.
                 if (handle != null)

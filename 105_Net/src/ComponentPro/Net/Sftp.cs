@@ -476,7 +476,7 @@ namespace ComponentPro.Net
 			{
 				// Open, Idle and Disposed count as not busy. Every other state means an operation
 				// is in progress.
-				return _state != RemoteFileSystemState.Open
+				return _state != RemoteFileSystemState.Ready
 					&& _state != RemoteFileSystemState.Idle
 					&& _state != RemoteFileSystemState.Disposed;
 			}
@@ -726,16 +726,16 @@ namespace ComponentPro.Net
 			get
 			{
 				return 
-					(_fileSystemFeatures & FileSystemFeatures.PathNormalization) != 0;
+					(_fileSystemFeatures & FileSystemFeatures.RequirePathNormalization) != 0;
 			}
 			set
 			{
 				if (value)
 				{
-					_fileSystemFeatures |= FileSystemFeatures.PathNormalization;
+					_fileSystemFeatures |= FileSystemFeatures.RequirePathNormalization;
 				} else
 				{
-					_fileSystemFeatures &= ~FileSystemFeatures.PathNormalization;
+					_fileSystemFeatures &= ~FileSystemFeatures.RequirePathNormalization;
 				}
 			}
 		}
@@ -851,13 +851,13 @@ namespace ComponentPro.Net
 				throw new ArgumentOutOfRangeException("parts");
 			}
 
-			ValidateParameterMultiPartDownload(remotePath, localPath, remoteOffset,
+			ValidateDownloadArguments(remotePath, localPath, remoteOffset,
 				localOffset, length);
 
 			CheckReady();
 			var manualResetEvent = new ManualResetEvent(false);
 
-			var transferState = new TransferState()
+			var transferState = new MultiPartTransfer()
 			{
 				manualResetEvent = manualResetEvent,
 				owner = this,
@@ -870,8 +870,8 @@ namespace ComponentPro.Net
 			transferState.downloadCompleted = downloadCompletedEventHandler;
 			transferState.errorHandler = errorHandler;
 
-			transferState.statistics = FileSystemTransferStatistics.Create(null, this, null, remotePath, null, remoteOffset, DiskFileSystem.Default,
-				null, localPath, null, localOffset, length);
+			transferState.statistics = FileSystemTransferStatistics.CreateStreamItem(null, this, null, remotePath, null, remoteOffset, DiskFileSystem.Default,
+				null, localPath, null, localOffset, length).TransferStatistics;
 			// Length is measured from remoteOffset, so every part offset below is relative to that
 			// starting point. With a 10,000-byte file and remoteOffset 1,000, fileLength starts at
 			// 9,000.

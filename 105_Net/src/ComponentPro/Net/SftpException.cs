@@ -115,14 +115,14 @@ namespace ComponentPro.Net
         }
 
         internal SftpException(SocketException se, SftpExceptionStatus status)
-            : this(c_ie.c_78fbe83b(se), se, status)
+            : this(SocketErrors.GetMessage(se), se, status)
         {
         }
 
         /// <summary>
         /// Builds the exception from a status reply, using its numeric code and message.
         /// </summary>
-        internal SftpException(c_ba packet)
+        internal SftpException(SftpStatusResponse packet)
             : this(packet.Code, packet.Message)
         {
         }
