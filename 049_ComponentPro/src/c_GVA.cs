@@ -1,3 +1,7 @@
+using ComponentPro.IO;
+using ComponentPro.IO.Cfb;
+using ComponentPro.Word;
+
 internal class c_GVA : c_ETA, System.IDisposable, c_FVA
 {
   private c_QQ parentFile;

@@ -1,3 +1,4 @@
+using ComponentPro.IO.Cfb;
 #nullable disable
 namespace ComponentPro.Word
 {

@@ -3,6 +3,7 @@ using System.IO;
 using ComponentPro.IO;
 using ComponentPro.IO.Ex;
 using ComponentPro.IO.Cfb;
+using ComponentPro.Word;
 
 // ReSharper disable CheckNamespace
 

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using ComponentPro.Word;
 
 // ReSharper disable CheckNamespace
 

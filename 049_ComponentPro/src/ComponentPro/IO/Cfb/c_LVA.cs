@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.IO.CompoundFile;
 using System.Collections.Generic;
 using System.IO;
 

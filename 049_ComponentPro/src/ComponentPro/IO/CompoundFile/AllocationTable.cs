@@ -2,8 +2,9 @@ namespace ComponentPro.IO.CompoundFile
 {using System;
     using System.IO;
     using System.Collections.Generic;
+    using ComponentPro.IO.Cfb;
 
-    internal class AllocationTable
+    internal partial class AllocationTable
     {
         private const int EndOfChain = -2;
         private const int UnusedSector = -1;

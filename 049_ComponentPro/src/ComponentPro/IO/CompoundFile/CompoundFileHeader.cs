@@ -3,7 +3,7 @@ namespace ComponentPro.IO.CompoundFile
     using System;
     using System.IO;
     
-    internal class CompoundFileHeader
+    internal partial class CompoundFileHeader
     {
         public const int HeaderSize = 512;
 

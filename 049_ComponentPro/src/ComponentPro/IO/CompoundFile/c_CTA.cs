@@ -1,0 +1,23 @@
+using System.IO;
+
+/// <summary>
+/// A named stream inside a compound file storage (<see cref="c_ETA"/>): the stream classes of ComponentPro.IO
+/// (c_KVA, c_JVA, c_MVA) derive from it and give it the entry's name.
+/// </summary>
+internal abstract class c_CTA : Stream
+{
+    private readonly string name;
+
+    protected c_CTA(string name)
+    {
+        this.name = name;
+    }
+
+    /// <summary>
+    /// Gets the name of the stream.
+    /// </summary>
+    public string c_OZ
+    {
+        get { return name; }
+    }
+}

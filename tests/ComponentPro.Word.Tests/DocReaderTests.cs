@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using ComponentPro.Word;
+using Xunit;
+
+namespace ComponentPro.Word.Tests
+{
+    // The .doc reader's structures: the compound file a .doc lives in (c_QQ, its root storage c_GVA and streams) and
+    // the file information block (c_DDB) at the start of its WordDocument stream. Data/hello.doc was written by
+    // LibreOffice from the text "Hello Word unit." and "Second paragraph.".
+    public class DocReaderTests
+    {
+        private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+        private const string Text = "Hello Word unit.\rSecond paragraph.\r";
+
+        private static byte[] ReadStream(c_ETA storage, string name)
+        {
+            // A storage hands out one stream object per name, which keeps its position between openings.
+            using (Stream s = storage.c_ZUV(name))
+            {
+                s.Position = 0;
+                byte[] bytes = new byte[s.Length];
+                int read = 0, n;
+                while (read < bytes.Length && (n = s.Read(bytes, read, bytes.Length - read)) > 0)
+                    read += n;
+                Assert.Equal(bytes.Length, read);
+                return bytes;
+            }
+        }
+
+        [Fact]
+        public void ReadsTheFibOfADocFromItsCompoundFile()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_ETA root = compound.c_YUV;
+                Assert.Contains("WordDocument", root.c_MVV);
+                c_DDB fib = new c_DDB();
+                using (Stream s = root.c_ZUV("WordDocument"))
+                    fib.c_TYB(s);
+                Assert.Equal(0xA5EC, fib.c_D65);
+                Assert.False(fib.c_T57);
+                Assert.Contains(fib.c_TE8, root.c_MVV);
+                Assert.Equal(Text.Length, fib.c_E85);
+                // The streams under 4096 bytes lie in the mini stream: each reads whole, the FIB at its start.
+                byte[] wordDocument = ReadStream(root, "WordDocument");
+                Assert.Equal(0xA5EC, BitConverter.ToUInt16(wordDocument, 0));
+                Assert.Equal(0xFFFE, BitConverter.ToUInt16(ReadStream(root, "\u0005SummaryInformation"), 0));
+            }
+        }
+
+        [Fact]
+        public void FibWrittenAndReadBackKeepsItsFields()
+        {
+            c_DDB fib = new c_DDB();
+            fib.c_E85 = 1234;
+            fib.c_T57 = true;
+            MemoryStream ms = new MemoryStream();
+            fib.c_FOB(ms);
+            ms.Position = 0;
+            c_DDB read = new c_DDB();
+            read.c_TYB(ms);
+            Assert.Equal(0xA5EC, read.c_D65);
+            Assert.Equal(1234, read.c_E85);
+            Assert.True(read.c_T57);
+            Assert.Equal("1Table", read.c_TE8);
+        }
+
+        [Fact]
+        public void RewrittenCompoundFileKeepsEveryStreamAndANewOne()
+        {
+            string source = Path.Combine(DataDir, "hello.doc");
+            string dir = Path.Combine(Path.GetTempPath(), "word-cfb-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string target = Path.Combine(dir, "rewritten.doc");
+            byte[] extra = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+            using (FileStream file = File.OpenRead(source))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                using (Stream s = compound.c_YUV.c_NZQ("Extra"))
+                    s.Write(extra, 0, extra.Length);
+                using (FileStream output = File.Create(target))
+                    compound.c_CBC(output);
+            }
+
+            using (FileStream original = File.OpenRead(source))
+            using (c_QQ before = new c_QQ(original))
+            using (FileStream rewritten = File.OpenRead(target))
+            using (c_QQ after = new c_QQ(rewritten))
+            {
+                foreach (string name in before.c_YUV.c_MVV)
+                    Assert.Equal(ReadStream(before.c_YUV, name), ReadStream(after.c_YUV, name));
+                Assert.Equal(extra, ReadStream(after.c_YUV, "Extra"));
+            }
+
+            // LibreOffice still reads the rewritten file as the same document.
+            Process p = Process.Start(new ProcessStartInfo("soffice",
+                "-env:UserInstallation=file://" + dir + "/profile --headless --convert-to txt:Text --outdir \"" + dir + "\" \"" + target + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            p.WaitForExit(120000);
+            Assert.Equal("Hello Word unit.\nSecond paragraph.", File.ReadAllText(Path.Combine(dir, "rewritten.txt")).Trim('\uFEFF', '\n', '\r').Replace("\r\n", "\n"));
+        }
+    }
+}
