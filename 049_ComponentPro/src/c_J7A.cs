@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Text;
+
+/// <summary>
+/// The base of the binary Word records (Office Art records, list tables, style sheets): it reads and writes their
+/// little-endian values and sets or reads bit fields inside flag words.
+/// </summary>
+internal abstract class c_J7A
+{
+    private static byte[] ReadBytes(Stream stream, int count)
+    {
+        byte[] buffer = new byte[count];
+        int read = 0;
+        while (read < count)
+        {
+            int n = stream.Read(buffer, read, count - read);
+            if (n <= 0)
+                throw new EndOfStreamException();
+            read += n;
+        }
+        return buffer;
+    }
+
+    // Reads an Int32.
+    internal static int c_SKE(Stream stream)
+    {
+        return BitConverter.ToInt32(ReadBytes(stream, 4), 0);
+    }
+
+    // Reads a UInt32.
+    internal static uint c_THE(Stream stream)
+    {
+        return BitConverter.ToUInt32(ReadBytes(stream, 4), 0);
+    }
+
+    // Reads a UInt16.
+    internal static ushort c_DEG(Stream stream)
+    {
+        return BitConverter.ToUInt16(ReadBytes(stream, 2), 0);
+    }
+
+    // Reads an Int16.
+    internal static short c_UKE(Stream stream)
+    {
+        return BitConverter.ToInt16(ReadBytes(stream, 2), 0);
+    }
+
+    // Writes an Int32.
+    internal static void c_KRC(Stream stream, int value)
+    {
+        stream.Write(BitConverter.GetBytes(value), 0, 4);
+    }
+
+    // Writes a UInt32.
+    internal static void c_UED(Stream stream, uint value)
+    {
+        stream.Write(BitConverter.GetBytes(value), 0, 4);
+    }
+
+    // Writes a UInt16.
+    internal static void c_HDG(Stream stream, ushort value)
+    {
+        stream.Write(BitConverter.GetBytes(value), 0, 2);
+    }
+
+    // Writes an Int16.
+    internal static void c_TKE(Stream stream, short value)
+    {
+        stream.Write(BitConverter.GetBytes(value), 0, 2);
+    }
+
+    // Reads a string stored as a UInt16 character count and that many UTF-16 characters (a list level's number text).
+    internal static string c_YHE(Stream stream)
+    {
+        int length = c_DEG(stream);
+        return Encoding.Unicode.GetString(ReadBytes(stream, length * 2));
+    }
+
+    // Writes a string as c_YHE reads it.
+    internal static void c_QKW(Stream stream, string value)
+    {
+        if (value == null)
+            value = string.Empty;
+        c_HDG(stream, (ushort)value.Length);
+        byte[] bytes = Encoding.Unicode.GetBytes(value);
+        stream.Write(bytes, 0, bytes.Length);
+    }
+
+    // Returns value with the bits under mask replaced by bitValue shifted left by shift.
+    internal static int c_D7W(int value, int mask, int shift, int bitValue)
+    {
+        return (value & ~mask) | ((bitValue << shift) & mask);
+    }
+
+    // Returns value with the bits under mask (starting at bit 0) replaced by bitValue.
+    internal static int c_D7W(int value, int mask, int bitValue)
+    {
+        return c_D7W(value, mask, 0, bitValue);
+    }
+
+    // Returns the bits of value under mask, shifted right by shift.
+    internal static uint c_L65(uint value, int mask, int shift)
+    {
+        return (value & (uint)mask) >> shift;
+    }
+}
