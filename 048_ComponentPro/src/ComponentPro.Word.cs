@@ -1,4 +1,4 @@
-class c_K8A : c_H8A {
+partial class c_K8A : c_H8A {
 	int dataLength;
 	byte[] data;
 
@@ -132,7 +132,7 @@ class c_M8A : c_B8A {
 	}
 }
 
-class c_L8A : c_A8A {
+partial class c_L8A : c_A8A {
 
 	internal c_L8A () : base (c_GBB.B) {
 	}
@@ -143,7 +143,7 @@ class c_L8A : c_A8A {
 	}
 }
 
-class c_U8A : c_B8A {
+partial class c_U8A : c_B8A {
 	byte[] data;
 
 	internal byte[] c_KMD {
@@ -177,19 +177,19 @@ class c_U8A : c_B8A {
 	}
 }
 
-class c_N8A : c_U8A {
+partial class c_N8A : c_U8A {
 	internal c_N8A () {
 		c_J5O.c_RJA = c_GBB.R;
 	}
 }
 
-class c_O8A : c_U8A {
+partial class c_O8A : c_U8A {
 	internal c_O8A () {
 		c_J5O.c_RJA = c_GBB.S;
 	}
 }
 
-class c_P8A : c_B8A {
+partial class c_P8A : c_B8A {
 	int value;
 
 	internal int c_QE7 {
@@ -215,7 +215,7 @@ class c_P8A : c_B8A {
 	}
 }
 
-class c_Q8A : c_B8A {
+partial class c_Q8A : c_B8A {
 	int shapeCount;
 	int lastShapeId;
 

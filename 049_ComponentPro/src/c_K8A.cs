@@ -3,24 +3,31 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal class c_K8A : c_H8A
+   internal partial class c_K8A : c_H8A
    {
       private int _length;
       private byte[] _data;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal byte[] c_GBC { get { return _data; } set { _data = value; } }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal c_K8A(int propertyId, bool isBlipId, int length) : base(propertyId, isBlipId)
       {
          _length = length;
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal void c_AYD(Stream stream)
       {
          _data = new byte[_length];
          stream.Read(_data, 0, _length);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override void c_FOB(Stream stream)
       {
          int header = c_QZB;
@@ -29,12 +36,16 @@ using ComponentPro.Word;
          c_TKE(stream, (short)header);
          c_KRC(stream, _data.Length);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal void c_F9V(Stream stream)
       {
          stream.Write(_data, 0, _data.Length);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override c_H8A c_HBC()
       {
          c_K8A copy = new c_K8A(c_QZB, c_EM7, _length);
@@ -42,4 +53,5 @@ using ComponentPro.Word;
          _data.CopyTo(copy._data, 0);
          return copy;
       }
+#endif
    }

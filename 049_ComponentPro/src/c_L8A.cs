@@ -3,13 +3,17 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal class c_L8A : c_A8A
+   internal partial class c_L8A : c_A8A
    {
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal c_L8A() : base(c_GBB.B) { }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       protected override void c_ZE7(Stream stream)
       {
          c_J5O.c_XBG = c_YCG.Count;
          base.c_ZE7(stream);
       }
+#endif
    }

@@ -2,30 +2,40 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal class c_P8A : c_B8A
+   internal partial class c_P8A : c_B8A
    {
       private int _value;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal int c_QE7 { get { return _value; } set { _value = value; } }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       public c_P8A()
       {
          c_J5O.c_RJA = c_GBB.O;
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       protected override void c_YE7(Stream stream)
       {
          _value = c_SKE(stream);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       protected override void c_ZE7(Stream stream)
       {
          c_KRC(stream, _value);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override c_B8A c_HBC()
       {
          c_P8A copy = (c_P8A)base.MemberwiseClone();
          return copy;
       }
+#endif
    }

@@ -3,12 +3,15 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal class c_U8A : c_B8A
+   internal partial class c_U8A : c_B8A
    {
       private byte[] _data;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal byte[] c_KMD { get { return _data; } set { _data = value; } }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       protected override void c_YE7(Stream stream)
       {
          int length = c_J5O.c_QYB;
@@ -17,12 +20,16 @@ using ComponentPro.Word;
          _data = new byte[length];
          stream.Read(_data, 0, length);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       protected override void c_ZE7(Stream stream)
       {
          stream.Write(_data, 0, _data.Length);
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override c_B8A c_HBC()
       {
          c_U8A copy = new c_U8A();
@@ -31,10 +38,13 @@ using ComponentPro.Word;
          copy.c_J5O = base.c_J5O.c_HBC();
          return copy;
       }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override void c_ZNB()
       {
          base.c_ZNB();
          _data = null;
       }
+#endif
    }

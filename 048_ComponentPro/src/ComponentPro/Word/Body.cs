@@ -9,7 +9,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// The base class for body and header/footer elements in a section.
 	/// </summary>
-	public class Body : WidgetContainer, ICompositeNode
+	public partial class Body : WidgetContainer, ICompositeNode
 	{
 		
 
@@ -658,7 +658,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents the header or footer part of a section.
 	/// </summary>
-	public class HeaderFooter : Body
+	public partial class HeaderFooter : Body
 	{
 		#region Fileds
 		HeaderFooterType headerFooterType;	// header footer type

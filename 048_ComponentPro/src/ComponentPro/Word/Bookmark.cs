@@ -3,7 +3,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// This class represents a document bookmark.
     /// </summary>
-    public class Bookmark
+    public partial class Bookmark
     {
         BookmarkStart start;
         BookmarkEnd end;

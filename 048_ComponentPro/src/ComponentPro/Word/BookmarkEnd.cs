@@ -3,55 +3,68 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public class BookmarkEnd : ParagraphItem, c_E2A, c_C2A
+    public partial class BookmarkEnd : ParagraphItem, c_E2A, c_C2A
     {
         private bool m_isCellGroupBookmark;
         private bool m_pendingRegistration;
 
         #region Public Members
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.BookmarkEnd; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string Name
         {
             get { return m_name; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_TVW
         {
             get { return m_isCellGroupBookmark; }
             set { m_isCellGroupBookmark = value; }
         }
+#endif
 
         #endregion //Public Members
 
         private string m_name = "";
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal BookmarkEnd(WordDocument doc)
             : this(doc, "")
         {
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public BookmarkEnd(WordDocument document, string name)
             : base(document)
         {
             c_YYM(name);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal void c_YYM(string name)
         {
             // Hyphens become underscores, so "a-b" and "a_b" give the same name. A null name
             // throws here.
             m_name = name.Replace('-', '_');
         }
+#endif
 
         /// <summary>
         /// With c_UNW set, registration is deferred until c_XNW. Otherwise the end registers with
         /// the document's bookmarks at once.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
@@ -65,7 +78,9 @@ namespace ComponentPro.Word
                 m_pendingRegistration = true;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_WPW()
         {
             base.c_WPW();
@@ -81,7 +96,9 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XNW()
         {
             if (m_pendingRegistration)
@@ -90,7 +107,9 @@ namespace ComponentPro.Word
                 m_pendingRegistration = false;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {
             BookmarkEnd clone = (BookmarkEnd)base.c_NV1();
@@ -98,6 +117,7 @@ namespace ComponentPro.Word
             clone.m_pendingRegistration = true;
             return clone;
         }
+#endif
 
         internal override void c_EU1(c_C1A writer)
         {

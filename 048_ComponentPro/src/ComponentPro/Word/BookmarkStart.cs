@@ -4,40 +4,50 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public class BookmarkStart : ParagraphItem, c_E2A, c_C2A
+    public partial class BookmarkStart : ParagraphItem, c_E2A, c_C2A
     {
         private bool m_isCellGroupBookmark;
         private bool m_pendingRegistration;
 
         #region Public Members
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.BookmarkStart; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string Name
         {
             get { return m_name; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_TVW
         {
             get { return m_isCellGroupBookmark; }
             set { m_isCellGroupBookmark = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal int c_LRW
         {
             get { return m_offset; }
             set { m_offset = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal int c_NRW
         {
             get { return m_length; }
             set { m_length = value; }
         }
+#endif
 
         #endregion //Public Members
 
@@ -48,27 +58,34 @@ namespace ComponentPro.Word
         private int m_offset = -1;
         private int m_length = -1;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal BookmarkStart(WordDocument document)
             : this(document, "")
         {
         }
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public BookmarkStart(WordDocument doc, string name)
             : base(doc)
         {
             c_YYM(name);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal void c_YYM(string name)
         {
             // Hyphens become underscores, matching BookmarkEnd, so a start and an end created with
             // the same raw name still pair up by Name.
             m_name = name.Replace('-', '_');
         }
+#endif
 
         /// <summary>
         /// With c_UNW set, registration is deferred until c_XNW. Otherwise the start registers with
         /// the document's bookmarks at once.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
@@ -82,7 +99,9 @@ namespace ComponentPro.Word
                 m_pendingRegistration = true;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_WPW()
         {
             base.c_WPW();
@@ -99,7 +118,9 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XNW()
         {
             if (m_pendingRegistration)
@@ -108,7 +129,9 @@ namespace ComponentPro.Word
                 m_pendingRegistration = false;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {
             BookmarkStart clone = (BookmarkStart)base.c_NV1();
@@ -116,6 +139,7 @@ namespace ComponentPro.Word
             clone.m_pendingRegistration = true;
             return clone;
         }
+#endif
 
         internal override void c_EU1(c_C1A writer)
         {

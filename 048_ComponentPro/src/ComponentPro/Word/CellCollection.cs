@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of contents in a table row in a Word document.
     /// </summary>
-    public class CellCollection : NodeCollection
+    public partial class CellCollection : NodeCollection
     {
         /// <summary>
         /// The base type check accepts only TableCell elements.

@@ -8,39 +8,50 @@ namespace ComponentPro.Word
     /// 		<code source="..\..\Examples\ComponentPro.Word.VB\Columns.vb" lang="vbnet" title="[VB.NET] Columns "/>
     ///    </example>
     /// </summary>
-    public class Column : SerializableNode
+    public partial class Column : SerializableNode
     {
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private float width;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private float space;
+#endif
 
         /// <summary>
         /// 	<para>Gets or sets the width of the current column.</para>
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public float Width
         {
             get { return width; }
             set { width = value; }
         }
+#endif
 
         /// <summary>
         /// 	<para>Gets or sets space width between the current column and the next column.</para>
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public float Space
         {
             get { return space; }
             set { space = value; }
         }
+#endif
 
         /// <summary>
         /// 	<para>Creates a column.</para>
         /// </summary>
         /// <param name="doc">The document which contains the section.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Column(WordDocument doc)
             : base(doc, null)
         {
 
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(c_C1A writer)
         {
             // The base call runs before the column's own values are written, and c_XT1 keeps the
@@ -51,13 +62,16 @@ namespace ComponentPro.Word
             // renaming either side alone would leave stored values unread.
             writer.c_FU1("Spacing", Space);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
             Width = reader.c_RW1("Width");
             Space = reader.c_RW1("Spacing");
         }
+#endif
 
         internal Column CloneColumn()
         {

@@ -6,23 +6,27 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of formfields in a Word document.
     /// </summary>
-    public class FormFieldCollection : CollectionImpl
+    public partial class FormFieldCollection : CollectionImpl
     {
         /// <summary>
         /// Indexer.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FormField this[int index]
         {
             get { return (FormField)InnerList[index]; }
         }
+#endif
 
         /// <summary>
         /// Indexer.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FormField this[string formFieldName]
         {
             get { return GetItemByName(formFieldName); }
         }
+#endif
 
         internal Dictionary<string, FormField> FormFieldMap
         {
@@ -34,6 +38,7 @@ namespace ComponentPro.Word
         /// </summary>
         private Dictionary<string, FormField> formFieldMap = new Dictionary<string, FormField>();
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal FormFieldCollection(Body body)
             : base(body.Document, body)
         {
@@ -41,16 +46,19 @@ namespace ComponentPro.Word
             // changes arrive only through AddItem and RemoveItem.
             CollectFormFields(body);
         }
+#endif
 
         /// <summary>
         /// Determines whether the FormFieldCollection contains the specific form field.
         /// </summary>
         /// <param name="itemName">The name of the form field to locate in the FormFieldCollection.</param>
         /// <returns>true if the FormFieldCollection contains the specific form field, otherwise false.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool ContainsName(string itemName)
         {
             return formFieldMap.ContainsKey(itemName);
         }
+#endif
 
         /// <summary>
         /// Throws if oldKey is not indexed or if newKey is already indexed. When this collection
@@ -88,6 +96,7 @@ namespace ComponentPro.Word
                 formFieldMap.Remove(formField.Name);
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void CollectFormFields(Body body)
         {
             foreach (BodyItem bodyItem in body.ChildNodes)
@@ -99,6 +108,7 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
 
         private void CollectFormFields(Paragraph paragraph)
         {

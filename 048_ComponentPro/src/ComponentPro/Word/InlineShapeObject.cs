@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents an inline object that acts as a character within a text line.
     /// </summary>
-    public class InlineShapeObject : ShapeObject
+    public partial class InlineShapeObject : ShapeObject
     {
         /// <summary>
         /// Both parts are created here so reading can load into them, and "ShapeFbse" can attach

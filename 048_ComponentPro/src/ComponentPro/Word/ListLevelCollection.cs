@@ -9,21 +9,25 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of ListLevel objects.
     /// </summary>
-    public class ListLevelCollection : SerializableNodeCollection
+    public partial class ListLevelCollection : SerializableNodeCollection
     {
         /// <summary>
         /// Gets the ListLevel at the specified index.
         /// </summary>
         /// <param name="index">Index.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public ListLevel this[int index]
         {
             get { return (ListLevel)InnerList[index]; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal ListLevelCollection(ListStyle documentListStyle)
             : base(documentListStyle.Document, documentListStyle)
         {
         }
+#endif
 
         /// <summary>
         /// Null is rejected. Otherwise the level is tied to this collection's list style before
@@ -42,10 +46,12 @@ namespace ComponentPro.Word
             return InnerList.IndexOf(item);
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal void ClearLevels()
         {
             InnerList.Clear();
         }
+#endif
 
         /// <summary>
         /// Each "level" element read becomes a ListLevel for the owning list style. The style

@@ -13,7 +13,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents InlineShape
 	/// </summary>
-	public class Picture : ParagraphItem, ILayoutItemHolder, ILayoutElement
+	public partial class Picture : ParagraphItem, ILayoutItemHolder, ILayoutElement
 	{
 
 		#region Private Members
@@ -42,7 +42,9 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Is the image a metafile
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private bool isMetafile;
+#endif
 
 		/// <summary>
 		/// Horizontal Origin
@@ -84,7 +86,9 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// IsBelowText
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private bool isBelowText;
+#endif
 
 		/// <summary>
 		/// xscale
@@ -96,9 +100,13 @@ namespace ComponentPro.Word
 		/// </summary>
 		private float heigthScale = 100;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private int shapeID;
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private bool isHeader;
+#endif
 
 		private InlineShapeObject inlineObject;
 
@@ -119,7 +127,9 @@ namespace ComponentPro.Word
 
 		private string alternativeText;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private string title;
+#endif
 
 		private int zOrder = Int32.MaxValue;
 
@@ -136,7 +146,9 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Represents picture border collection.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private BorderCollection borders;
+#endif
 
 		/// <summary>
 		/// Is Locked Anchor.
@@ -155,15 +167,18 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Gets the node type.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public override NodeType NodeType
 		{
 			get { return NodeType.Picture; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the height of the picture in points.
 		/// </summary>
 		/// <value>The height.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public float Height
 		{
 			get { return DefinedSize.Height; }
@@ -176,11 +191,13 @@ namespace ComponentPro.Word
 				size.Height = value;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the width of the picture in points.
 		/// </summary>
 		/// <value>The width.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public float Width
 		{
 			get { return DefinedSize.Width; }
@@ -193,6 +210,7 @@ namespace ComponentPro.Word
 				size.Width = value;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the picture scaling factor vertically.
@@ -200,6 +218,7 @@ namespace ComponentPro.Word
 		/// that the picture was scaled vertically. 100 represents no scale.</para>
 		/// </summary>
 		/// <value>The scaling factor vertically.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public float HeightScale
 		{
 			get { return heigthScale; }
@@ -213,6 +232,7 @@ namespace ComponentPro.Word
 
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the picture scaling factor horizontally.
@@ -220,6 +240,7 @@ namespace ComponentPro.Word
 		/// that the picture was scaled horizontally. 100 represents no scale.</para>
 		/// </summary>
 		/// <value>The scaling factor horizontally.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public float WidthScale
 		{
 			get { return widthScale; }
@@ -231,6 +252,7 @@ namespace ComponentPro.Word
 				this.widthScale = value;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Returns the <see>System.Drawing.Image</see> holded inside this object.
@@ -249,6 +271,7 @@ namespace ComponentPro.Word
 		/// Gets the image bytes.
 		/// </summary>
 		/// <value>The image bytes.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public byte[] ImageBytes
 		{
 			get
@@ -260,6 +283,7 @@ namespace ComponentPro.Word
 				return _imageBytes;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets the hash code of image bytes.
@@ -288,41 +312,49 @@ namespace ComponentPro.Word
 		/// Gets or sets the horizontal origin.
 		/// </summary>
 		/// <value>The horizontal origin.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public HorizontalOrigin HorizontalOrigin
 		{
 			get { return horizontalOrigin; }
 			set { horizontalOrigin = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the vertical origin.
 		/// </summary>
 		/// <value>The vertical origin</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public VerticalOrigin VerticalOrigin
 		{
 			get { return verticalOrigin; }
 			set { verticalOrigin = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the horizontal position.
 		/// </summary>
 		/// <value>The horizontal position.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public float HorizontalPosition
 		{
 			get { return xposition; }
 			set { xposition = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the vertical position.
 		/// </summary>
 		/// <value>The vertical position.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public float VerticalPosition
 		{
 			get { return yposition; }
 			set { yposition = value; }
 		}
+#endif
 
 
 		/// <summary>
@@ -332,52 +364,62 @@ namespace ComponentPro.Word
 		/// The default <b>TextWrappingStyle</b> is <b>Inline</b>.
 		/// </remarks>
 		/// <value>The wrapping style.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TextWrappingStyle TextWrappingStyle
 		{
 			get { return wrappingStyle; }
 			set { wrappingStyle = value; }
 		}
+#endif
 
 
 		/// <summary>
 		/// Gets or sets the wrapping type.
 		/// </summary>
 		/// <value>The wrapping type.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TextWrappingType TextWrappingType
 		{
 			get { return wrappingType; }
 			set { wrappingType = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the horizontal alignment.
 		/// </summary>
 		/// <value>The horizontal alignment.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public WordHorizontalAlignment HorizontalAlignment
 		{
 			get { return horizontalAlignment; }
 			set { horizontalAlignment = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the vertical alignment.
 		/// </summary>
 		/// <value>The vertical alignment.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public WordVerticalAlignment VerticalAlignment
 		{
 			get { return verticalAlignment; }
 			set { verticalAlignment = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets a value indicating whether [is below text].
 		/// </summary>
 		/// <value><c>true</c> if [is below text]; otherwise, <c>false</c>.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public bool IsBelowText
 		{
 			get { return isBelowText; }
 			set { isBelowText = value; }
 		}
+#endif
 
 		internal CharacterFormat FormatWW
 		{
@@ -385,17 +427,21 @@ namespace ComponentPro.Word
 			set { format = value; }
 		}
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal int ShapeID
 		{
 			get { return shapeID; }
 			set { shapeID = value; }
 		}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal bool IsHeader
 		{
 			get { return isHeader; }
 			set { isHeader = value; }
 		}
+#endif
 
 		internal InlineShapeObject InlineObject
 		{
@@ -465,21 +511,25 @@ namespace ComponentPro.Word
 		/// Gets or sets the alternative text.
 		/// </summary>
 		/// <value>The alternative text.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public string AlternativeText
 		{
 			get { return this.alternativeText; }
 			set { this.alternativeText = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the title.
 		/// </summary>
 		/// <value>The title.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public string Title
 		{
 			get { return title; }
 			set { title = value; }
 		}
+#endif
 
 		internal Body TextBoxBody
 		{
@@ -528,6 +578,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Initializes a new instance of the Picture class.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Picture(WordDocument doc):base(doc)
 		{
 			format = new CharacterFormat(doc);
@@ -538,6 +589,7 @@ namespace ComponentPro.Word
 			size.Height = float.MinValue;
 			size.Width = float.MinValue;
 		}
+#endif
 
 		#endregion
 
@@ -584,6 +636,7 @@ namespace ComponentPro.Word
 		/// Loads an image from buffer.
 		/// </summary>
 		/// <param name="imageBytes">The image bytes.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public void LoadImage(byte[] imageBytes)
 		{
 			Init();
@@ -602,7 +655,9 @@ namespace ComponentPro.Word
             }
             isMetafile = (Image is Metafile);
 		}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Paragraph AddCaption(string name, NumberingFormat format, ImageCaptionPosition captionPosition)
 		{
 			// When the owner paragraph is not directly in a Body, nothing is inserted and null is
@@ -661,6 +716,7 @@ namespace ComponentPro.Word
 			}
 			return newParagraph;
 		}
+#endif
 		#endregion
 
 		/// <summary>
@@ -848,6 +904,7 @@ namespace ComponentPro.Word
 			this.objInfo.AddNotZero("shape-format", inlineObject);
 		}
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal override void Dispose()
 		{
 			base.Dispose();
@@ -864,6 +921,7 @@ namespace ComponentPro.Word
 				textBoxBody = null;
 			}
 		}
+#endif
 
 		#endregion
 
@@ -1010,6 +1068,7 @@ namespace ComponentPro.Word
 		}
 
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal bool Equals(Picture pic)
 		{
 			// The cheaper checks on length and size run before the hash comparison. Height and
@@ -1020,6 +1079,7 @@ namespace ComponentPro.Word
 				&&
 				CompareImageHashcodes(ImageHashCode, pic.ImageHashCode));
 		}
+#endif
 
 
 		void ILayoutItemHolder.LayoutItems(LayoutDocument layoutDoc, ILayoutContainer layoutContainer)

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of sections in a Word document.
     /// </summary>
-    public class SectionCollection : NodeCollection
+    public partial class SectionCollection : NodeCollection
     {
         /// <summary>
         /// Indexer.

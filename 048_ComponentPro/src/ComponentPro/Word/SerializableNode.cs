@@ -16,7 +16,7 @@ namespace ComponentPro.Word
     /// versions. There is no guarantee that your state serialized with one
     /// product version will be deserializeable with another product version.
     /// </remarks>
-    public class SerializableNode : OwnerHolder
+    public partial class SerializableNode : OwnerHolder
     {
         /// <summary>
         /// Cache built lazily by the SerializableData property. Clones reset it to null so they

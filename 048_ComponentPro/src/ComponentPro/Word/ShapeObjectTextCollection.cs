@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// Represents a collection of TextBox items which associated with a Shape.
     /// </summary>
     [CLSCompliant(false)]
-    public class ShapeObjectTextCollection
+    public partial class ShapeObjectTextCollection
     {
         /// <summary>
         /// Maps a shape id to the text box attached to that shape.
@@ -19,15 +19,18 @@ namespace ComponentPro.Word
         /// <summary>
         /// Parameterless constructor.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public ShapeObjectTextCollection()
         {
         }
+#endif
 
         /// <summary>
         /// Adds a Textbox to collection.
         /// </summary>
         /// <param name="shapeId">The shape id.</param>
         /// <param name="textBox">The TextBox.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void AddTextBox(int shapeId, TextBox textBox)
         {
             if (Box == null)
@@ -35,12 +38,14 @@ namespace ComponentPro.Word
             // Dictionary.Add throws ArgumentException if the shape id is already registered.
             Box.Add(shapeId, textBox);
         }
+#endif
 
         /// <summary>
         /// Gets a Textbox by its shape ID.
         /// </summary>
         /// <param name="shapeId">The shape id.</param>
         /// <returns>The TextBox found or null.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextBox GetTextBox(int shapeId)
         {
             // The entry is removed once it is fetched. Each text box is handed out at most once,
@@ -53,5 +58,6 @@ namespace ComponentPro.Word
             }
             return tb;
         }
+#endif
     }
 }

@@ -11,7 +11,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of styles defined in a document.
     /// </summary>
-    public class StyleCollection : SerializableNodeCollection
+    public partial class StyleCollection : SerializableNodeCollection
     {
         /// <summary>
         /// These flags and names for fixed indexes 13 and 14 are stored apart from InnerList.
@@ -19,66 +19,83 @@ namespace ComponentPro.Word
         /// </summary>
         internal bool hasFixedIndex13 = false;
         internal bool hasFixedIndex14 = false;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string fixedIndex13StyleName = String.Empty;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string fixedIndex14StyleName = String.Empty;
+#endif
 
         /// <summary>
         /// Gets the IStyle at the specified index.
         /// </summary>
         /// <param name="index">Index.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public IStyle this[int index]
         {
             get { return (IStyle)InnerList[index]; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a flag indication that the style at the fixed index 13
         /// has any style set.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool FixedIndex13HasStyle
         {
             set { hasFixedIndex13 = value; }
             get { return hasFixedIndex13; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a flag indication that the style at the fixed index 14
         /// has any style set.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool FixedIndex14HasStyle
         {
             set { hasFixedIndex14 = value; }
             get { return hasFixedIndex14; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a String indication that the style name of the style at the fixed index 13.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public String FixedIndex13StyleName
         {
             set { fixedIndex13StyleName = value; }
             get { return fixedIndex13StyleName; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a String indication that the style name of the style at the fixed index 14.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public String FixedIndex14StyleName
         {
             set { fixedIndex14StyleName = value; }
             get { return fixedIndex14StyleName; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal StyleCollection(WordDocument doc)
             : base(doc, doc)
         {
         }
+#endif
 
         /// <summary>
         /// Adds a IStyle to the StyleCollection.
         /// </summary>
         /// <param name="style">Style to add.</param>
         /// <returns>The position into which the new style was inserted</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Add(IStyle style)
         {
             // Null is rejected. The style gets the document as owner and no parent node, then it
@@ -90,16 +107,19 @@ namespace ComponentPro.Word
             n.SetOwner(Document);
             return InnerList.Add(style);
         }
+#endif
 
         /// <summary>
         /// Locate a IStyle by its name.
         /// </summary>
         /// <param name="name">Name of the style.</param>
         /// <returns>Returns the IStyle found or null.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public IStyle FindByName(string name)
         {
             return GetItemByName(InnerList, name);
         }
+#endif
 
         /// <summary>
         /// Locate a IStyle by its name and styleType.
@@ -107,20 +127,24 @@ namespace ComponentPro.Word
         /// <param name="name">Name of the style.</param>
         /// <param name="styleType">A StyleType.</param>
         /// <returns>Returns the IStyle found or null.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public IStyle FindByName(string name, StyleType styleType)
         {
             return GetItemByName(InnerList, name, styleType);
         }
+#endif
 
         /// <summary>
         /// Locate a IStyle by its ID.
         /// </summary>
         /// <param name="styleId">ID of the style.</param>
         /// <returns>Returns the IStyle found or null.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public IStyle FindById(int styleId)
         {
             return GetItemById(InnerList, styleId);
         }
+#endif
 
         /// <summary>
         /// Every item is expected to be an IStyle. Each clone goes through Add on the new

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Specifies a table of contents in MS Word doc.
     /// </summary>
-    public class TableOfContent : ParagraphItem, c_P2A, c_O2A
+    public partial class TableOfContent : ParagraphItem, c_P2A, c_O2A
     {
         #region Enums, Variables and Constants
 

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
        /// <summary>
 		/// Represents a row of a table in a Word document.
 		/// </summary>
-		public class TableRow : WidgetBase, ICompositeNode, INode, c_C2A
+		public partial class TableRow : WidgetBase, ICompositeNode, INode, c_C2A
 		{
         /// <summary>
         /// Defaults to true, from the field initializer.
@@ -22,22 +22,27 @@ namespace ComponentPro.Word
 /// <summary>
         /// Gets child nodes of this TableRow.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public NodeCollection ChildNodes
         {
             get { return cells; }
         }
+#endif
         
         /// <summary>
         /// Gets node type of this TableRow.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.TableRow; }
         }
+#endif
         
         /// <summary>
         /// Gets/Sets collection of cells in the row.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public CellCollection Cells
         {
             get
@@ -50,10 +55,12 @@ namespace ComponentPro.Word
                 cells = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets/Sets height type of the row.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableRowHeightType HeightType
         {
             // Auto is never returned. A positive Height reads as AtLeast, and zero or a negative
@@ -85,10 +92,12 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
         
         /// <summary>
         /// Gets RowFormat instance for setting/gettings formatting attributes of the TableRow.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public RowFormat RowFormat
         {
             get
@@ -96,10 +105,12 @@ namespace ComponentPro.Word
                 return rowFormat;
             }
         }
+#endif
 
         /// <summary>
         /// Gets/Sets height of the row in points.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public float Height
         {            
             get
@@ -111,15 +122,20 @@ namespace ComponentPro.Word
                 rowFormat.c_PYL = value;
             }
         }
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool isHeader;
+#endif
         /// <summary>
         /// Specifies if this row is Header.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool IsHeader
         {
         	get{ return isHeader; }
         	set{ isHeader = value; }
         }
+#endif
         
         /// <summary>
         /// Gets the Table object owning this Row.
@@ -132,10 +148,16 @@ namespace ComponentPro.Word
             }
         }
         
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private CellCollection cells;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private RowFormat rowFormat;
+#endif
         
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private byte[] internalData;
+#endif
         internal byte[] InternalData 
         {
             get
@@ -147,16 +169,21 @@ namespace ComponentPro.Word
                 internalData = value;
             }
         }
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private TableRowHeightType heightType;
+#endif
         internal CharacterFormat RowCharacterFormat
         {
             get { return characterFormat; }
         }
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private CharacterFormat characterFormat;
+#endif
         /// <summary>
         /// Initializes a new instance of the TableRow class, belonging to the given Word document.
         /// </summary>
         /// <param name="document">WordDocument Object.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableRow(WordDocument document) : base(document, null)
         {
         	cells = new CellCollection(this);
@@ -164,29 +191,35 @@ namespace ComponentPro.Word
             rowFormat = new RowFormat();
             rowFormat.c_DNW(this);
         }
+#endif
         /// <summary>
         /// Creates a new node that is a clone of this node.
         /// </summary>
         /// <returns>Cloned TableRow.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TableRow Clone()
 		{
 			return (TableRow)c_NV1();
 		}
+#endif
 		
 		/// <summary>
         /// Appends a cell to the end of this row.
         /// </summary>  
         /// <returns>New TableCell.</returns>     
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableCell AddCell()
         {
         	return AddCell(true);
         }
+#endif
 
         /// <summary>
         /// Appends a cell to the end of this row.
         /// </summary>
         /// <param name="isCopyFormat">Determine is need to copy a previous Cell format to new cell.</param>     
         /// <returns>New TableCell.</returns>      
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableCell AddCell(bool isCopyFormat)
         {
             TableCell cell = new TableCell(Document);
@@ -213,20 +246,24 @@ namespace ComponentPro.Word
             this.Cells.Add(cell);
             return cell;
         }
+#endif
 
         /// <summary>
         /// Gets the row`s Index.
         /// </summary>
         /// <returns>Row`s index.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int GetRowIndex()
         {
             return c_WMW();
         }
+#endif
 
         /// <summary>
         /// Creates a copy of object.
         /// </summary>
         /// <returns>Returns copy of this table row.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {         
             // Formats and internal data are rebuilt so that the clone and this row share no
@@ -251,6 +288,8 @@ namespace ComponentPro.Word
             Cells.c_ENW(clone.cells);
             return clone;
         }
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
         {
             Node node = null;
@@ -260,7 +299,9 @@ namespace ComponentPro.Word
                 node.c_WNW(document, ownerHolder);
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void EnsureFormatOwner()
         {
             if ((object)this.RowFormat.c_NLW != (object)this)
@@ -268,6 +309,7 @@ namespace ComponentPro.Word
                 this.RowFormat.c_DNW(this);
             }
         }
+#endif
 
         /// <summary>
         /// Converts the state of revision
@@ -379,19 +421,24 @@ namespace ComponentPro.Word
 
         internal bool enabled = true;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
             this.c_K1A.c_SNH("cells", Cells);
             this.c_K1A.c_SNH("character-format", RowCharacterFormat);
             this.c_K1A.c_SNH("table-format", this.RowFormat);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_GU1(c_E1A writer)
         {
             if (InternalData != null)
                 writer.c_HU1("internal-data", InternalData);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override bool c_JU1(c_F1A reader)
         {
             bool b = base.c_JU1(reader);
@@ -402,7 +449,9 @@ namespace ComponentPro.Word
             }
             return b;
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(c_C1A writer)
         {
             // IsHeader is written before the c_UN2 check, so it is kept even when the rest of the
@@ -421,7 +470,9 @@ namespace ComponentPro.Word
             }
             writer.c_FU1("HeightType", this.HeightType);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XT1(c_D1A reader)
         {
             // Height has to be read before HeightType, because the HeightType setter may negate
@@ -439,6 +490,7 @@ namespace ComponentPro.Word
                 HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
             }
         }
+#endif
         
         /// <summary>
         /// Initialize layout information.

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of table rows in a Word document Table.
     /// </summary>
-    public class TableRowCollection : NodeCollection
+    public partial class TableRowCollection : NodeCollection
     {
         /// <summary>
         /// The base type check accepts only TableRow elements.

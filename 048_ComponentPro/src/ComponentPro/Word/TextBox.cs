@@ -5,7 +5,7 @@ namespace ComponentPro.Word {
     /// <summary>
     ///   TextBox class that represents TextBox inside a main document.
     /// </summary>
-    public class TextBox : ParagraphItem, ICompositeNode, ILayoutElement {
+    public partial class TextBox : ParagraphItem, ICompositeNode, ILayoutElement {
         internal Body bodyValue;
         internal TextBoxFormat formatValue;
         private int textBoxIndexValue;

@@ -4,12 +4,14 @@ using System.Data.SqlServerCe;
 
 namespace ComponentPro.Word
 {
-    class TextBoxCollection : NodeCollection
+    partial class TextBoxCollection : NodeCollection
     {
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Add(TextBox currentText)
         {
             return c_ELW.Add(currentText);
         }
+#endif
 
         /// <summary>
         /// The context argument is ignored; each new item is a text box paragraph item created by
@@ -25,11 +27,13 @@ namespace ComponentPro.Word
             return "textboxes";
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextBox this[int index]
         {
             // Throws InvalidCastException if the stored node at index is not a TextBox.
             get { return (TextBox)c_ELW[index]; }
         }
+#endif
 
         /// <summary>
         /// Shared static array returned by TypesOfElement, so every collection reports the same
@@ -45,8 +49,10 @@ namespace ComponentPro.Word
         /// <summary>
         /// The document is passed to the base constructor as both of its arguments.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextBoxCollection(WordDocument doc)
             : base(doc, doc)
         { }
+#endif
     }
 }

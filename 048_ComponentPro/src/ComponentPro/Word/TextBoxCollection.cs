@@ -3,22 +3,27 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of textbox items in a Word document.
     /// </summary>
-    public class TextBoxCollection : CollectionImpl
+    public partial class TextBoxCollection : CollectionImpl
     {
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal TextBoxCollection(WordDocument doc)
             : base(doc, doc) { }
+#endif
 
         /// <summary>
         /// Gets the TextBox at the specified index.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextBox this[int index]
         {
             get { return InnerList[index] as TextBox; }
         }
+#endif
 
         /// <summary>
         /// Removes the TextBox at the specified index.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void RemoveAt(int index)
         {
             // Removes the text box from its owning paragraph's items and does not touch InnerList
@@ -26,10 +31,12 @@ namespace ComponentPro.Word
             TextBox item = InnerList[index] as TextBox;
             item.OwnerParagraph.Items.Remove(item);
         }
+#endif
 
         /// <summary>
         /// Removes all TextBoxes in the collection.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Clear()
         {
             // The loop ends only if each RemoveAt shortens InnerList. Taking the last index keeps
@@ -40,6 +47,7 @@ namespace ComponentPro.Word
                 RemoveAt(index);
             }
         }
+#endif
 
         internal void AddTextbox(TextBox textBox)
         {

@@ -4,7 +4,7 @@ using ComponentPro.Word.Layout;
 
 namespace ComponentPro.Word
 {
-    public class TextRange : ParagraphItem, ITextSpan, ISpan, IExtent, ILaidoutParaItem, ICharacterSource
+    public partial class TextRange : ParagraphItem, ITextSpan, ISpan, IExtent, ILaidoutParaItem, ICharacterSource
     {
         public override NodeType NodeType
         {

@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 using ComponentPro.Licensing.Word;
 namespace ComponentPro.Word
 {
-    public class WordDocument : WidgetContainer, IXmlSerializable
+    public partial class WordDocument : WidgetContainer, IXmlSerializable
     {
         internal bool c_YNW;
         internal List<Font> c_AGX { get { return fonts; } set { fonts = value; } }

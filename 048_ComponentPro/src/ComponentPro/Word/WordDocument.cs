@@ -8,7 +8,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-	public partial class WordDocument : Node
+	public partial class WordDocument // one class with WordDocument.2.cs and 049's: its base is WidgetContainer (a Node); this copy named Node
 	{
 		internal partial class DOCXDocumentReader
 		{

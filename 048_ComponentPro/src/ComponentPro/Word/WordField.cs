@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents information about field.
     /// </summary>
-    public class WordField : TextRange, c_C2A, c_E2A
+    public partial class WordField : TextRange, c_C2A, c_E2A
     {
         private FieldType fieldtype;
 

@@ -552,6 +552,7 @@ internal partial class WordWriter
 		}
 	}
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 	private void WriteTableStyle(RowFormat format)
 	{
 		Table table = null;
@@ -592,6 +593,7 @@ internal partial class WordWriter
 		c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", text);
 		c_VGR.WriteEndElement();
 	}
+#endif
 
 	private string GetDocumentStyle(string styleName)
 	{
@@ -608,6 +610,7 @@ internal partial class WordWriter
 		return result;
 	}
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 	private void WriteTableLook(Table table)
 	{
 		string text = "0";
@@ -659,5 +662,6 @@ internal partial class WordWriter
 		c_VGR.WriteAttributeString("w", "noVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", text6);
 		c_VGR.WriteEndElement();
 	}
+#endif
 }
 }

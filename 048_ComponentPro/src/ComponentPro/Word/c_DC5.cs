@@ -8,7 +8,7 @@ namespace ComponentPro.Word
  	/// <summary>
 	/// Represents a cell of a table.
 	/// </summary>
-    public class TableCell : Body, ICompositeNode, INode, c_C2A
+    public partial class TableCell : Body, ICompositeNode, INode, c_C2A
     {
         
         /// <summary>

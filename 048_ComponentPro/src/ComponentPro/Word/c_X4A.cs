@@ -336,7 +336,7 @@ namespace ComponentPro.Word
 	}
 
 	[CLSCompliant(false)]
-	internal class FontTable : c_J7A
+	internal partial class FontTable : c_J7A
 	{
 		ushort storedCount;
 		ushort fontCount;

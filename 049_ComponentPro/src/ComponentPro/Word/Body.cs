@@ -11,7 +11,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents the text body of document, section, header, footer or text box.
 	/// </summary>
-	public class Body : WidgetContainer, ICompositeNode
+	public partial class Body : WidgetContainer, ICompositeNode
 	{
 		// Constants & Fields
 
@@ -27,6 +27,7 @@ namespace ComponentPro.Word
 		#region Constructors
 
 		// Internal constructor
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal Body(WordDocument doc, Node owner)
 			: base(doc, owner)
 		{
@@ -37,12 +38,15 @@ namespace ComponentPro.Word
 			this.m_paragraphs = new ParagraphCollection(m_Items);
 			this.m_tables = new TableCollection(m_Items);
 		}
+#endif
 
 		// Internal constructor
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal Body(Section section)
 			: this(section.Document, section)
 		{
 		}
+#endif
 
 
 		#endregion
@@ -55,6 +59,7 @@ namespace ComponentPro.Word
 		/// Gets the <see cref="NodeType"/> of this node.
 		/// </summary>
 		/// <value></value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public override NodeType NodeType
 		{
 			get
@@ -62,11 +67,13 @@ namespace ComponentPro.Word
 				return NodeType.TextBody;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets the <see cref="ParagraphCollection"/> in this text body.
 		/// </summary>
 		/// <value>The <see cref="ParagraphCollection"/>.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public ParagraphCollection Paragraphs
 		{
 			get
@@ -74,11 +81,13 @@ namespace ComponentPro.Word
 				return this.m_paragraphs;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets the <see cref="TableCollection"/> in this text body.
 		/// </summary>
 		/// <value>The <see cref="TableCollection"/>.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TableCollection Tables
 		{
 			get
@@ -86,12 +95,14 @@ namespace ComponentPro.Word
 			    return m_tables;
 			}
 		}
+#endif
 
 
 		/// <summary>
 		/// Gets the <see cref="FormFieldCollection"/> .
 		/// </summary>
 		/// <value>The <see cref="FormFieldCollection"/>.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public FormFieldCollection FormFields
 		{
 			get
@@ -105,11 +116,13 @@ namespace ComponentPro.Word
 				return m_formFields; 
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets the last paragraph in this textbody.
 		/// </summary>
 		/// <value>The last paragraph.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Paragraph LastParagraph
 		{
 			get
@@ -122,6 +135,7 @@ namespace ComponentPro.Word
 				return null;
 			}
 		}
+#endif
 
 		// Internal members
 
@@ -142,6 +156,7 @@ namespace ComponentPro.Word
 		/// Gets the <see cref="NodeCollection"/> in this text body.
 		/// </summary>
 		/// <value>The <see cref="NodeCollection"/>.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public NodeCollection ChildNodes
 		{
 			get
@@ -149,7 +164,9 @@ namespace ComponentPro.Word
 				return this.m_Items;
 			}
 		}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		protected override INodeCollection WidgetCollection
 		{
 			get
@@ -157,6 +174,7 @@ namespace ComponentPro.Word
 				return m_Items;
 			}
 		}
+#endif
 
 		// Methods
 
@@ -168,6 +186,7 @@ namespace ComponentPro.Word
 		/// <returns>
 		/// Returns the <see cref="Paragraph"/> that has been added.
 		/// </returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Paragraph AddParagraph()
 		{
 			Paragraph paragraph = new Paragraph(this.Document);
@@ -175,6 +194,7 @@ namespace ComponentPro.Word
 
 			return this.m_Items[index] as Paragraph;
 		}
+#endif
 
 		/// <summary>
 		/// Adds an empty table into this body.
@@ -182,6 +202,7 @@ namespace ComponentPro.Word
 		/// <returns>
 		/// Returns the <see cref="Table"/> that has been added.
 		/// </returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Table AddTable()
 		{
             Table table = new Table(this.Document);
@@ -189,10 +210,12 @@ namespace ComponentPro.Word
 
 			return table;
 		}
+#endif
 
         /// <summary>
         /// Ensures this instance has at least an empty paragraph. If the body contains something, this method does nothing.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public void EnsureMinimum()
 		{
 			// Only paragraphs are counted: a body holding just tables still gets an empty
@@ -202,6 +225,7 @@ namespace ComponentPro.Word
 			    this.AddParagraph();
 			}
 		}
+#endif
 
 		#endregion
 

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// An instance of this class marks the end of a bookmark location.
     /// </summary>
-    public class BookmarkEnd : ParagraphItem
+    public partial class BookmarkEnd : ParagraphItem
     {
         /// <summary>
         /// Set only through c_TVW; it is written on save only when true, and a missing key on load

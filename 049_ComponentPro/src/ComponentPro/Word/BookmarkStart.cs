@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// An instance of this class marks the start of a bookmark location.
     /// </summary>
-    public class BookmarkStart : ParagraphItem
+    public partial class BookmarkStart : ParagraphItem
     {
         private bool isCellGroupBookmark;
         private string bookmarkName = "";

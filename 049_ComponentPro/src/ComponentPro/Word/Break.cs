@@ -3,13 +3,14 @@ namespace ComponentPro.Word
     /// <summary>
     /// A Break instance specifies a break location, such as a line break.
     /// </summary>
-    public class Break : ParagraphItem
+    public partial class Break : ParagraphItem
     {
         private BreakType type;
         private TextRange textRange;
         /// <summary>
         /// Gets the type of this node.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get
@@ -17,21 +18,27 @@ namespace ComponentPro.Word
                 return NodeType.Break;
             }
         }
+#endif
 
         /// <summary>
         /// Gets the type of this break instance.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public BreakType BreakType
         {
             get { return type; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal TextRange c_C1W
         {
             get { return textRange; }
             set { textRange = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override int c_UPW
         {
             get
@@ -41,28 +48,34 @@ namespace ComponentPro.Word
                 return base.c_UPW + textRange.Text.Length;
             }
         }
+#endif
 
         /// <summary>
         /// Initializes a new instance of the Break class with line break type.
         /// </summary>
         /// <param name="doc">The document.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Break(WordDocument doc)
             : this(doc, BreakType.LineBreak)
         {
         }
+#endif
 
         /// <summary>
         /// Initializes a new instance of the Break class with the specified break type.
         /// </summary>
         /// <param name="doc">The document.</param>
         /// <param name="breakType">The break type.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Break(WordDocument doc, BreakType breakType)
             : base(doc)
         {
             type = breakType;
             textRange = new TextRange(doc);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
@@ -73,7 +86,9 @@ namespace ComponentPro.Word
                 OwnerParagraph.c_DP1(this, 0, textRange.Text);
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_WPW()
         {
             base.c_WPW();
@@ -84,6 +99,7 @@ namespace ComponentPro.Word
                 OwnerParagraph.c_DP1(this, textRange.Text.Length, string.Empty);
             }
         }
+#endif
 
         internal override void c_EU1(ComponentPro.DocCommon.c_C1A writer)
         {
@@ -101,9 +117,11 @@ namespace ComponentPro.Word
             type = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
             c_K1A.c_SNH("text-range", textRange);
         }
+#endif
     }
 }

@@ -10,25 +10,29 @@ namespace ComponentPro.Word
     /// <summary>
     /// Contains the collection of the table cells
     /// </summary>
-    public class CellCollection : NodeCollection
+    public partial class CellCollection : NodeCollection
     {
         #region Public Properties
 
         /// <summary>
         /// Returns the TableCell at the index
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableCell this[int index]
         {
             get { return this.InnerList[index] as TableCell; }
         }
+#endif
 
         /// <summary>
         /// Return the TableCell type
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected override Type[] TypesOfElement
         {
             get { return elementTypes; }
         }
+#endif
 
         #endregion
 
@@ -37,7 +41,9 @@ namespace ComponentPro.Word
         /// <summary>
         /// Create the cell collection object
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public CellCollection(TableRow owner) : base(owner.Document, owner) { }
+#endif
         #endregion
 
         #region Public Methods
@@ -47,6 +53,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="cell">cell to add</param>
         /// <returns>its index in collection</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new int Add(TableCell cell)
         {
             // The row is prepared before the change. This is skipped while the document is
@@ -54,30 +61,36 @@ namespace ComponentPro.Word
             this.PrepareCellsChange();
             return base.Add(cell);
         }
+#endif
 
         /// <summary>
         /// Insert the new TableCell to the collection
         /// </summary>
         /// <param name="cell">cell to add</param>
         /// <returns>its index in collection</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new void Insert(int index, TableCell cell)
         {
             this.PrepareCellsChange();
             base.Insert(index, cell);
         }
+#endif
 
         /// <summary>
         /// Return the TableCell index
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new int IndexOf(TableCell cell)
         {
             return base.IndexOf(cell);
         }
+#endif
 
         /// <summary>
         /// Remove the cell from the collection
         /// </summary>
         /// <param name="cell">cell to remove</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new void Remove(TableCell cell)
         {
             // Bookmarks are handled before the cell leaves the collection, because
@@ -89,11 +102,13 @@ namespace ComponentPro.Word
 
             base.Remove(cell);
         }
+#endif
 
         /// <summary>
         /// Remove the cell from the collection
         /// </summary>
         /// <param name="index">cell index to remove</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new void RemoveAt(int index)
         {
             PrepareCellsChange();
@@ -103,6 +118,7 @@ namespace ComponentPro.Word
 
             base.RemoveAt(index);
         }
+#endif
         #endregion
 
         #region Private Methods

@@ -3,7 +3,7 @@ namespace ComponentPro.Word
     ///<summary>
     /// Information about the column.
     ///</summary>
-    public class Column : SerializableNode
+    public partial class Column : SerializableNode
     {
         #region Constructors
 

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// A cell of a table row. Its content lives in the inherited Body, and it owns its own
     /// CellFormat and CharacterFormat, which cloning copies into new objects rather than sharing.
     /// </summary>
-    public class TableCell : Body, ICompositeNode
+    public partial class TableCell : Body, ICompositeNode
     {
         internal TextureStyle c_JN2;
         internal float c_KN2;
@@ -17,51 +17,67 @@ namespace ComponentPro.Word
         /// Both span values start at 1, so a new cell covers exactly one column.
         /// </summary>
         private int spanCount = 1;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private short gridSpan = 1;
+#endif
 
         #region Variables
         internal int c_VUY;
         internal CellFormat c_FUY;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private CellFormat cellFormat;
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private CharacterFormat characterFormat;
+#endif
         internal Color c_YVN = Color.Empty;
         private float percentValue = 100;
         #endregion
 
         #region Properties
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public short GridSpan
         {
             get { return gridSpan; }
             internal set { gridSpan = value; }
         }
+#endif
         internal int c_RV0
         {
             get { return spanCount; }
             set { spanCount = value; }
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.TableCell; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableRow OwnerRow
         {
             get { return this.Owner as TableRow; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public CellFormat CellFormat
         {
             get { return cellFormat; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public float Width
         {
             get { return this.CellFormat.c_Q8U; }
             set { this.CellFormat.c_Q8U = value; }
         }
+#endif
 
         /// <summary>
         /// The getter first runs ReadFormatProperty under key c_ON2, which rebinds the cell format
@@ -135,6 +151,7 @@ namespace ComponentPro.Word
         }
         #endregion
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableCell(WordDocument document)
             : base(document, null)
         {
@@ -143,21 +160,27 @@ namespace ComponentPro.Word
 
             characterFormat = new CharacterFormat(this.Document);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Node Clone()
         {
             return (Node)this.c_NV1();
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int GetCellIndex()
         {
             return this.c_WMW();
         }
+#endif
 
         /// <summary>
         /// The copy gets fresh format objects bound to the copy first and filled with this cell's
         /// values second. Editing either cell's formats therefore never affects the other.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {
             TableCell cell = (TableCell)base.c_NV1();
@@ -169,11 +192,13 @@ namespace ComponentPro.Word
             cell.characterFormat.c_MMW(this.c_FLW);
             return cell;
         }
+#endif
 
         /// <summary>
         /// Forwards the document and owner holder to every child. The count is read once, before
         /// the loop.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
         {
             Node node;
@@ -183,6 +208,7 @@ namespace ComponentPro.Word
                 node.c_WNW(document, ownerHolder);
             }
         }
+#endif
 
         private void ReadFormatProperty(int propertyKey)
         {
@@ -196,6 +222,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Rebinds only when the format's c_NLW is not already this cell.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void EnsureFormatOwner()
         {
             if (this.CellFormat.c_NLW as TableCell != this)
@@ -203,6 +230,7 @@ namespace ComponentPro.Word
                 this.CellFormat.c_DNW(this);
             }
         }
+#endif
 
         /// <summary>
         /// Finds the body item that follows this cell. That is the first item of the next sibling
@@ -274,6 +302,7 @@ namespace ComponentPro.Word
             }
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
             base.c_LU1();
@@ -283,11 +312,13 @@ namespace ComponentPro.Word
             this.c_K1A.c_SNH("cell-format", this.CellFormat);
             this.c_K1A.c_SNH("character-format", this.c_FLW);
         }
+#endif
 
         /// <summary>
         /// Base data is written first. When c_UN2 on c_D3Z is true, nothing cell-specific follows.
         /// ForeColor is skipped when it is Color.Empty, but Texture is always written.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(c_C1A writer)
         {
             base.c_EU1(writer);
@@ -300,11 +331,13 @@ namespace ComponentPro.Word
                 writer.c_FU1("ForeColor", this.c_WUN);
             writer.c_FU1("Texture", (Enum)this.c_AWX);
         }
+#endif
 
         /// <summary>
         /// Each value is assigned only when its key is present, so missing keys keep the current
         /// values.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
@@ -318,17 +351,20 @@ namespace ComponentPro.Word
             if (reader.c_YT1("Texture"))
                 this.c_AWX = (TextureStyle)reader.c_AU1("Texture", typeof(TextureStyle));
         }
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected override INodeCollection WidgetCollection
         {
             get { return this.c_DO0; }
         }
+#endif
 
     }
     /// <summary>
     /// A table row that owns its cells, a RowFormat bound to the row, a CharacterFormat and an
     /// optional byte blob.
     /// </summary>
-    public class TableRow : WidgetBase, ICompositeNode
+    public partial class TableRow : WidgetBase, ICompositeNode
     {
         #region Variables
         private CellCollection cells;

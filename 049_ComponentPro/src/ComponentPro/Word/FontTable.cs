@@ -8,7 +8,7 @@ using ComponentPro.Word;
 namespace ComponentPro.Word
 {
 	[CLSCompliant(false)]
-	class FontTable : BinaryRecord
+	partial class FontTable : BinaryRecord
 	{
 		ushort _firstValue = 0;
 		ushort _count = 0;
@@ -47,10 +47,14 @@ namespace ComponentPro.Word
 			// held.
 			set { _fonts = new FontRecord[value]; }
 		}
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal FontRecord[] Fonts { get { return _fonts; } }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal FontTable()
 		{ }
+#endif
 
 		internal override void Read(byte[] sourceData, int startIndex, int length)
 		{

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents the collection of form field.
     /// </summary>
-    public class FormFieldCollection : CollectionImpl
+    public partial class FormFieldCollection : CollectionImpl
     {
         #region Properties
 

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents an header or footer of a section.
 	/// </summary>
-	public class HeaderFooter : Body
+	public partial class HeaderFooter : Body
 	{
 		private HeaderFooterType m_type;
 
@@ -16,12 +16,14 @@ namespace ComponentPro.Word
 
 		#region Constructors
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal HeaderFooter(Section section, HeaderFooterType type)
 			: base(section)
 		{
 			this.m_type = type;
 			this.m_LinkToPrevious = true;
 		}
+#endif
 		#endregion
 
 		#region Properties
@@ -30,6 +32,7 @@ namespace ComponentPro.Word
 		/// Gets the <see cref="NodeType"/> of this node.
 		/// </summary>
 		/// <value></value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public override NodeType NodeType
 		{
 			get
@@ -37,6 +40,7 @@ namespace ComponentPro.Word
 				return NodeType.HeaderFooter;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the type of this header or footer.
@@ -74,6 +78,7 @@ namespace ComponentPro.Word
 		///  Gets or sets a value indicating whether header or footer is linked to previous section's header or footer.
 		/// </summary>
 		/// <value><c>true</c> if link to previous; otherwise, <c>false</c>.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public bool LinkToPrevious
 		{
 			get
@@ -85,6 +90,7 @@ namespace ComponentPro.Word
 				this.linkToPrevious(value);
 			}
 		}
+#endif
 
 		#endregion
 
@@ -134,6 +140,7 @@ namespace ComponentPro.Word
 		/// Links to previous.
 		/// </summary>
 		/// <param name="isLinkToPre">if set to <c>true</c> [is link to pre].</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private void linkToPrevious(bool isLinkToPre)
 		{
 			if (isLinkToPre)
@@ -165,6 +172,7 @@ namespace ComponentPro.Word
 			}
 			this.m_LinkToPrevious = isLinkToPre;
 		}
+#endif
 
 		/// <summary>
 		/// Get the previous section which headerfooter is not linked to previous.

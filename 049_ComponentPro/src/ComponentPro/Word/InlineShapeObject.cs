@@ -6,7 +6,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents a picture or a drawing object.
 	/// </summary>
-	public class InlineShapeObject : ShapeObject
+	public partial class InlineShapeObject : ShapeObject
 	{
 		#region Fields
 
@@ -28,7 +28,9 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Blip shape object when shape is DrawingObject.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private c_M8A shapeBlip = new c_M8A();
+#endif
 
 		/// <summary>
 		/// Store Id of ole container stream.
@@ -44,6 +46,7 @@ namespace ComponentPro.Word
 
         #region Internal Properties
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_M5A c_R0W
         {
             get
@@ -55,41 +58,52 @@ namespace ComponentPro.Word
                 this.pictureDescriptor = value;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_S9A c_J0W
         {
             get { return shapeContainer; }
             set { shapeContainer = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Boolean c_LEX
         {
             get { return isOle; }
             set { isOle = true; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal int c_NEX
         {
             get { return oleContainerId; }
             set { oleContainerId = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Byte[] c_KEX
         {
             get { return oleData; }
             set { oleData = value; }
         }
+#endif
 
         #endregion
 
         #region Constructors
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal InlineShapeObject(WordDocument doc)
             : base(doc)
         {
             shapeContainer = new c_S9A();
             this.pictureDescriptor = new c_M5A();
         }
+#endif
 
         #endregion
 
@@ -99,6 +113,7 @@ namespace ComponentPro.Word
         /// The copy gets its own picture descriptor and shape container, so edits to the copy leave
         /// this shape's binary records untouched.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {
             InlineShapeObject sc = (InlineShapeObject)base.c_NV1();
@@ -111,6 +126,7 @@ namespace ComponentPro.Word
             sc.c_P1W = true;
             return sc;
         }
+#endif
 
         #region Write
 
@@ -118,6 +134,7 @@ namespace ComponentPro.Word
         /// Each binary part is written to a memory stream and saved as a named byte entry; c_JU1
         /// matches these same names on reload.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_GU1(c_E1A writer)
         {
             base.c_GU1(writer);
@@ -159,6 +176,7 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
 
         #endregion
 
@@ -168,6 +186,7 @@ namespace ComponentPro.Word
         /// Reading handles one named entry per call. "ShapeFbse" loads into the blip read from
         /// "ShapeBlip" and into an existing container, so it has to arrive after those entries.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override bool c_JU1(c_F1A reader)
         {
             bool read = base.c_JU1(reader);
@@ -218,9 +237,11 @@ namespace ComponentPro.Word
             }
             return read;
         }
+#endif
 
         #endregion
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XT1(c_D1A reader)
         {
             if (reader.c_YT1("IsOLE"))
@@ -228,11 +249,13 @@ namespace ComponentPro.Word
             if (reader.c_YT1("OLEContainerId"))
                 oleContainerId = reader.c_LW1("OLEContainerId");
         }
+#endif
 
         /// <summary>
         /// IsOLE and OLEContainerId are written only for OLE shapes; c_XT1 checks for each name, so
         /// plain pictures keep false and -1.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(c_C1A writer)
         {
             writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
@@ -242,13 +265,16 @@ namespace ComponentPro.Word
                 writer.c_FU1("OLEContainerId", c_NEX);
             }
         }
+#endif
 
         #endregion
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_WNW(WordDocument doc, OwnerHolder holder)
         {
             Document.c_Q1W(doc, this);
             c_P1W = false;
         }
+#endif
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
-    internal class ListLevelCollection : List<object>
+    public partial class ListLevelCollection // one class with 048's and ListLevelCollection.cs's (base SerializableNodeCollection); this copy named List<object>
     {
         public ListLevelCollection()
         {
@@ -11,6 +11,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Returns null rather than throwing when the stored item is not a ListLevel.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal ListLevel this[int index]
         {
             get
@@ -23,5 +24,6 @@ namespace ComponentPro.Word
                 base[index] = value;
             }
         }
+#endif
     }
 }

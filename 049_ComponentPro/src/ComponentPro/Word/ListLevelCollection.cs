@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents the collection of list levels
     /// </summary>
-    public class ListLevelCollection : ComponentPro.Word.XML.SerializableNodeCollection
+    public partial class ListLevelCollection : ComponentPro.Word.XML.SerializableNodeCollection
     {
         #region Properties
 

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Contains the collection of paragraphs
     /// </summary>
-    public class ParagraphCollection : EntitySubsetCollection
+    public partial class ParagraphCollection : EntitySubsetCollection
     {
 
         #region Public Properties

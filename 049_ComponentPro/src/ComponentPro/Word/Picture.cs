@@ -11,7 +11,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents a picture object.
 	/// </summary>
-	public class Picture : ParagraphItem
+	public partial class Picture : ParagraphItem
 	{
 		#region Members
 

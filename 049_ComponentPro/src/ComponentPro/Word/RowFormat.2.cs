@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace ComponentPro.Word
 {
-	internal class RowFormat : FormatBase
+	public partial class RowFormat : FormatBase
 	{
 		internal const int RK_Borders = 1;
 		internal const int RK_CellMargins = 3;
@@ -17,6 +17,7 @@ namespace ComponentPro.Word
 		internal const int RK_ForeColor = 11;
 		internal const int RK_TextureStyle = 12;
 		
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal System.Drawing.Color BackColor
 		{
 			get
@@ -29,6 +30,7 @@ namespace ComponentPro.Word
 				SetValue(RK_BackColor, value);
 			}
 		}
+#endif
 		
 		internal System.Drawing.Color ForeColor
 		{
@@ -56,11 +58,13 @@ namespace ComponentPro.Word
 			}
 		}
 		
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal BorderCollection Borders
 		{
 			get
 			{return this.GetValue(RK_Borders) as BorderCollection;}
 		}
+#endif
 		
 		internal Paddings CellMargins
 		{
@@ -68,6 +72,7 @@ namespace ComponentPro.Word
 			{return this.GetValue(RK_CellMargins) as Paddings;}
 		}
 		
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal float CellSpacing
 		{
 			get
@@ -80,7 +85,9 @@ namespace ComponentPro.Word
 				SetValue(RK_CellSpacing, value);
 			}
 		}
+#endif
 		
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal float Height
 		{
 			get
@@ -93,6 +100,7 @@ namespace ComponentPro.Word
 				SetValue(RK_Height, value);
 			}
 		}
+#endif
 		
 		internal bool IsTableHeader
 		{
@@ -146,25 +154,31 @@ namespace ComponentPro.Word
 			}
 		}
 		
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal RowFormat( WordDocument document ) : base(document)
 		{
 		}
+#endif
 		
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal object GetValue( int key )
 		{
 			EnsureProperty( key );
 			return this[key];
 		}
+#endif
 		
 		/// <summary>
 		/// There is no type check here. The getters unbox with an exact cast, so Gaps and
 		/// GapsBefore must be stored as long and Height and CellSpacing as float. An int stored
 		/// under RK_Gaps makes Gaps throw InvalidCastException.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal void SetValue( int key, object value )
 		{
 			this[key] = value;
 		}
+#endif
 		
 		internal void EnsureProperty( int key )
 		{
@@ -185,6 +199,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Borders and margins are handled only once a value is stored for them.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		protected internal override void EnsureComposites()
 		{
 			if (HasKey( RK_Borders ))
@@ -193,6 +208,7 @@ namespace ComponentPro.Word
 			if (HasKey( RK_CellMargins ))
 				EnsureComposites( new int[] {RK_CellMargins} );
 		}
+#endif
 		
 		/// <summary>
 		/// Scalar defaults for keys with no stored value. Any other key, including RK_Borders and
@@ -229,6 +245,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Only borders and margins are composite; any other key gets null.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		protected override FormatBase GetDefComposite( int key )
 		{
 			switch (key)
@@ -241,5 +258,6 @@ namespace ComponentPro.Word
 				    return null;
 			}
 		}
+#endif
 	}
 }

@@ -3,7 +3,7 @@ using System;
 namespace ComponentPro.Word
 {
     /// <summary>Defines formatting options of table rows. </summary>
-    public class RowFormat : FormatBase
+    public partial class RowFormat : FormatBase
     {
         #region Constants
 

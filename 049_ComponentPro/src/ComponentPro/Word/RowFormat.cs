@@ -4,13 +4,15 @@ namespace ComponentPro.Word
 {
     //Row
 
-    internal class RowFormat : FormatBase
+    public partial class RowFormat : FormatBase
     {
         #region Constants
         /// <summary>
         /// These key numbers match the literals used in the properties and in c_ZQ2.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal const int HeightKey = 1;
+#endif
         internal const int IsHeaderKey = 2;
         internal const int IsHiddenKey = 3;
         internal const int AllowBreakAcrossPagesKey = 4;
@@ -39,11 +41,13 @@ namespace ComponentPro.Word
         /// The getter unboxes to float, so the stored value must be a boxed float. A double or int
         /// stored under key 1 throws InvalidCastException.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal float Height
         {
             get { return (float)GetPropertyValue(1); }
             set { SetPropertyValue(1, value); }
         }
+#endif
 
         internal RowAlignment Alignment
         {
@@ -52,10 +56,12 @@ namespace ComponentPro.Word
         }
         #endregion
         #region Constructor
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal RowFormat(WordDocument document)
             : base(document)
         {
         }
+#endif
         #endregion
         internal object GetPropertyValue(int propertyKey)
         {
@@ -72,6 +78,7 @@ namespace ComponentPro.Word
         {
             IsPropertyUpdated(propertyKey);
         }
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override bool c_VFX(int propertyKey)
         {
             if (HasKey(propertyKey))
@@ -79,10 +86,12 @@ namespace ComponentPro.Word
             else
                 return false;
         }
+#endif
         /// <summary>
         /// By default a row is not a header, not hidden, may break across pages, is left aligned
         /// and has height -1F. Any key without a case throws.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_ZQ2(int key)
         {
             switch (key)
@@ -101,5 +110,6 @@ namespace ComponentPro.Word
                     throw new NotImplementedException();
             }
         }
+#endif
     }
 }

@@ -6,13 +6,15 @@ namespace ComponentPro.Word
     /// Base for nodes that can be cloned and serialized. Overrides of the hooks call base first so
     /// that null readers and writers are rejected.
     /// </summary>
-    public class SerializableNode : OwnerHolder
+    public partial class SerializableNode : OwnerHolder
     {
         #region Constructors
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal SerializableNode(WordDocument document, Node owner) : base(document, owner)
         {
         }
+#endif
 
         #endregion
 

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// Represent the collection of text box of shape.
     /// </summary>
     [CLSCompliant(false)]
-    public class ShapeObjectTextCollection
+    public partial class ShapeObjectTextCollection
     {
         #region Fields
         private Dictionary<int, TextBox> textBoxes = new Dictionary<int, TextBox>();

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Contains the collection of the tables
     /// </summary>
-    public class TableCollection : EntitySubsetCollection
+    public partial class TableCollection : EntitySubsetCollection
     {
         #region Public Properties
 

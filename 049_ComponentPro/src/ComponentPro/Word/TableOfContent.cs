@@ -8,19 +8,29 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents an implementation of table of contents.
 	/// </summary>
-	public class TableOfContent : ParagraphItem
+	public partial class TableOfContent : ParagraphItem
 	{
 		#region Constants
 
 		private const int DefaultUpperLevel = 3;
 		private const int DefaultLowerLevel = 1;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private const char OutlineSwitch = 'o';
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private const char HyperlinkSwitch = 'h';
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private const char NoPageNumbersSwitch = 'n';
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private const char SeparatorSwitch = 'p';
+#endif
 		private const char OutlineLevelSwitch = 'u';
 		private const char TableEntrySwitch = 'f';
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		private const char StylesSwitch = 't';
+#endif
 
 		#endregion
 
@@ -29,19 +39,41 @@ namespace ComponentPro.Word
         /// <summary>
         /// WordField of Toc whose FieldType is FieldToc. 
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private WordField tocField;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool useTableEntryFields = false;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private string tableId = null;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool useOutlineLevels = false;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private Dictionary<int, ParagraphStyle> levelStyles = null;
+#endif
         private bool switchesChanged = false;
         private bool switchesParsed = false;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool useHeadingStyles = true;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private int upperHeadingLevel = DefaultUpperLevel;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private int lowerHeadingLevel = DefaultLowerLevel;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool rightAlignPageNumbers = true;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool useHyperlinks = true;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool includePageNumbers = true;
+#endif
         private string listSeparator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
         #endregion
@@ -51,6 +83,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// If true, Word based on paragraph styles provided standart.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool UseHeadingStyles
         {
             get
@@ -64,10 +97,12 @@ namespace ComponentPro.Word
                 useHeadingStyles = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the highest heading levels in toc.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int UpperHeadingLevel
         {
             get
@@ -82,10 +117,12 @@ namespace ComponentPro.Word
                 upperHeadingLevel = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the lowest heading levels in toc.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int LowerHeadingLevel
         {
             get
@@ -100,28 +137,34 @@ namespace ComponentPro.Word
                 lowerHeadingLevel = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets whether table entry fields are included in the table of contents.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool UseTableEntryFields
         {
             get { return useTableEntryFields; }
             set { useTableEntryFields = value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the identifier of the table entry fields to include.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string TableID
         {
             get { return tableId; }
             set { tableId = value; }
         }
+#endif
 
         /// <summary>
         /// If this information is true, Word right-aligns page numbers.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool RightAlignPageNumbers
         {
             get
@@ -135,10 +178,12 @@ namespace ComponentPro.Word
                 rightAlignPageNumbers = value;
             }
         }
+#endif
 
         /// <summary>
         /// Information about including page numbers.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool IncludePageNumbers
         {
             get
@@ -152,10 +197,12 @@ namespace ComponentPro.Word
                 includePageNumbers = value;
             }
         }
+#endif
 
         /// <summary>
         /// If this information is true, Word uses hyperlinks instead of page numbers.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool UseHyperlinks
         {
             get
@@ -169,10 +216,12 @@ namespace ComponentPro.Word
                 useHyperlinks = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets Whether paragraph outline levels in table-of-contents entries.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool UseOutlineLevels
         {
             get
@@ -186,19 +235,23 @@ namespace ComponentPro.Word
                 useOutlineLevels = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets node type, implements  <see cref="BodyItemBase.NodeType"/>.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.TOC; }
         }
+#endif
 
         #endregion
 
         #region Internal Properties
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_QFX
         {
             get
@@ -210,7 +263,9 @@ namespace ComponentPro.Word
                 tocField.c_NFX = value;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal WordField c_K2W
         {
             get
@@ -218,7 +273,9 @@ namespace ComponentPro.Word
                 return tocField;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Dictionary<int, ParagraphStyle> c_O50
         {
             get
@@ -228,6 +285,7 @@ namespace ComponentPro.Word
                 return levelStyles;
             }
         }
+#endif
 
         #endregion
 
@@ -237,6 +295,7 @@ namespace ComponentPro.Word
         /// Initialize a new instance of <see cref="TableOfContent"/> class.
         /// </summary>
         /// <param name="doc">The owner document of the toc.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableOfContent(WordDocument doc)
             : base(doc)
         {
@@ -244,18 +303,21 @@ namespace ComponentPro.Word
             tocField.FieldType = FieldType.FieldTOC;
             tableId = string.Empty;
         }
+#endif
 
         /// <summary>
         /// Initialize a new instance of <see cref="TableOfContent"/> class.
         /// </summary>
         /// <param name="doc">The owner document of the toc.</param>
         /// <param name="switches">Preset switches for toc.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableOfContent(WordDocument doc, string switches)
             : this(doc)
         {
             c_K2W.c_NFX = switches;
             ParseSwitches();
         }
+#endif
 
         #endregion
 
@@ -266,17 +328,20 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="levelNumber">Level index.</param>
         /// <param name="styleName">Style name.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void SetTOCLevelStyle(int levelNumber, string styleName)
         {
             CheckLevel("levelNumber", levelNumber);
             SetLevelStyle(levelNumber, styleName, true);
         }
+#endif
 
         /// <summary>
         /// Gets the paragraph style to be used for toc entries at the specified level.
         /// </summary>
         /// <param name="levelNumber">Level index.</param>
         /// <returns></returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string GetTOCLevelStyle(int levelNumber)
         {
             // The range check uses the fields before any parse, so it may not reflect levels held
@@ -298,6 +363,7 @@ namespace ComponentPro.Word
 
             return toc.Name;
         }
+#endif
 
         #endregion
 
@@ -366,6 +432,7 @@ namespace ComponentPro.Word
             switchesParsed = true;
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private ParagraphStyle GetBuiltinParagraphStyle(StyleIdentifier styleId)
         {
             string builtinStyle = Style.c_R81(styleId);
@@ -380,6 +447,7 @@ namespace ComponentPro.Word
 
             return p;
         }
+#endif
 
         private void AddDefaultLevelStyles()
         {
@@ -397,6 +465,7 @@ namespace ComponentPro.Word
         /// outline-level switches. Example: levels 1 to 3 with hyperlinks on gives "\o "1-3" \h \z
         /// ".
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal void c_J2W()
         {
             if (!switchesChanged)
@@ -417,30 +486,39 @@ namespace ComponentPro.Word
             // The text now matches the fields, so a later parse would only reset them.
             switchesParsed = true;
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void AppendOutlineSwitch()
         {
             string switchC = string.Format("\\o \"{0}-{1}\" ", lowerHeadingLevel, upperHeadingLevel);
             c_K2W.c_NFX += switchC;
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void AppendHyperlinkSwitch()
         {
             if (useHyperlinks)
                 c_K2W.c_NFX += "\\h \\z ";
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void AppendNoPageNumbersSwitch()
         {
             if (!includePageNumbers)
                 c_K2W.c_NFX += "\\" + NoPageNumbersSwitch + " ";
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void AppendSeparatorSwitch()
         {
             if (!rightAlignPageNumbers)
                 c_K2W.c_NFX += "\\" + SeparatorSwitch + " \" \" ";
         }
+#endif
 
         private void AppendOutlineLevelSwitch()
         {
@@ -458,6 +536,7 @@ namespace ComponentPro.Word
         /// A style is written only when it differs from the built-in name for its level, and only
         /// within the current lower-to-upper range.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void AppendStylesSwitch()
         {
             if (levelStyles == null || levelStyles.Count == 0)
@@ -472,11 +551,13 @@ namespace ComponentPro.Word
 
             c_K2W.c_NFX += "\"";
         }
+#endif
 
         /// <summary>
         /// Only exactly two digits are taken, the first as the lower level and the second as the
         /// upper. "1-3" gives 1 and 3; a two-digit level or a single digit leaves the defaults.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void ParseOutlineSwitch(string switchText)
         {
             Regex r = new Regex("[0-9]");
@@ -488,7 +569,9 @@ namespace ComponentPro.Word
                 upperHeadingLevel = int.Parse(matches[1].Groups[0].Value);
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void ParseSeparatorSwitch(string switchText)
         {
             Regex r = new Regex(@"[""][ ][""]");
@@ -497,6 +580,7 @@ namespace ComponentPro.Word
             if (match.Captures.Count == 1)
                 rightAlignPageNumbers = false;
         }
+#endif
 
         /// <summary>
         /// The rest of the piece after the switch letter becomes the id, so the space after "f" is
@@ -509,6 +593,7 @@ namespace ComponentPro.Word
         }
 
         //Load level styles from switch.
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void ParseStylesSwitch(string switchText)
         {
             Char convertCS = listSeparator.ToCharArray()[0];
@@ -530,6 +615,7 @@ namespace ComponentPro.Word
             // lose its mark.
             switchesChanged = false;
         }
+#endif
 
 
         /// <summary>
@@ -554,6 +640,7 @@ namespace ComponentPro.Word
         /// when the name is built-in and neither match exists. An unknown name with no match leaves
         /// the level unchanged.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void SetLevelStyle(int level, string styleName, bool markChanged)
         {
             if (markChanged)
@@ -581,15 +668,18 @@ namespace ComponentPro.Word
             else if (used != null)
                 c_O50[level] = used;
         }
+#endif
 
         /// <summary>
         /// Levels run from 1 to 9 inclusive.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void CheckLevel(string paramName, int level)
         {
             if (level < 1 || level > 9)
                 throw new ArgumentOutOfRangeException(paramName, "Level number value must be greater than 1 and smaller than 10.");
         }
+#endif
 
         #endregion
 
@@ -597,6 +687,7 @@ namespace ComponentPro.Word
 
         #region Write
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
             if (switchesChanged)
@@ -604,17 +695,21 @@ namespace ComponentPro.Word
 
             base.c_K1A.c_SNH("toc-field", this.tocField);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(c_C1A writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.TOC);
         }
+#endif
 
         /// <summary>
         /// Pending switch changes are written into the field before it is cloned, so the copy
         /// carries the current settings.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {
             if (switchesChanged)
@@ -625,6 +720,7 @@ namespace ComponentPro.Word
 
             return toc;
         }
+#endif
 
         #endregion
 

@@ -8,26 +8,30 @@ namespace ComponentPro.Word
     /// <summary>
     /// Contains the collection of the table rows
     /// </summary>
-    public class TableRowCollection : NodeCollection
+    public partial class TableRowCollection : NodeCollection
     {
         #region Public Properties
 
         /// <summary>
         /// Returns the TableRow at the index
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableRow this[int index]
         {
             // Returns null for an item that is not a TableRow. An index out of range still throws.
             get { return this.InnerList[index] as TableRow; }
         }
+#endif
 
         /// <summary>
         /// Return the TableRow type
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected override Type[] TypesOfElement
         {
             get { return elementTypes; }
         }
+#endif
         #endregion
 
         #region Constructors
@@ -35,7 +39,9 @@ namespace ComponentPro.Word
         /// <summary>
         /// Create the instance of the body item collection
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TableRowCollection(Table owner) : base(owner.Document, owner) { }
+#endif
         #endregion
 
         #region Public Methods
@@ -45,39 +51,47 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="row">row to add</param>
         /// <returns>its index in collection</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new int Add(TableRow row)
         {
             // These methods hide the base methods with new. They run only through a
             // TableRowCollection reference, and unlike CellCollection they add no extra steps.
             return base.Add(row);
         }
+#endif
 
         /// <summary>
         /// Insert the new TableCell to the collection
         /// </summary>
         /// <param name="row">row to add</param>
         /// <returns>its index in collection</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new void Insert(int index, TableRow row)
         {
             base.Insert(index, row);
         }
+#endif
 
         /// <summary>
         /// Return the TableRow index
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new int IndexOf(TableRow row)
         {
             return base.IndexOf(row);
         }
+#endif
 
         /// <summary>
         /// Remove the row from the collection
         /// </summary>
         /// <param name="row">row to remove</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public new void Remove(TableRow row)
         {
             base.Remove(row);
         }
+#endif
         #endregion
 
         /// <summary>

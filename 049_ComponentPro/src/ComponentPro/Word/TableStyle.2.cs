@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 {
 	// Summary:
 	//     Represents a style object in the table style collection.
-	internal class TableStyle : Style, c_TZA, IStyle
+	internal partial class TableStyle : Style, c_TZA, IStyle
 	{
 		private ParagraphFormat _pf;
 		private TablePropertiesEditor _tpe;

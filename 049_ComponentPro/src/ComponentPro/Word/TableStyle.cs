@@ -2,7 +2,7 @@ using ComponentPro.Word.Properties;
 
 namespace ComponentPro.Word
 {
-    internal class TableStyle : Style
+    internal partial class TableStyle : Style
     {
         private ParagraphFormat _paragraphFormat;
         private c_LZA _lzaFormat;
@@ -50,6 +50,7 @@ namespace ComponentPro.Word
             }
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override StyleType StyleType
         {
             get
@@ -57,6 +58,7 @@ namespace ComponentPro.Word
                 return StyleType.TableStyle;
             }
         }
+#endif
 
         /// <summary>
         /// Each of the four formats is created on the same document and given this style through
@@ -76,11 +78,14 @@ namespace ComponentPro.Word
             _ozaFormat.c_DNW(this);
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override IStyle Clone()
         {
             return (TableStyle)c_NV1();
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override object c_NV1()
         {
             // Fresh format instances replace the ones base.c_NV1 left in the fields, so the copy
@@ -101,11 +106,13 @@ namespace ComponentPro.Word
             style._ozaFormat.c_DNW(this);
             return style;
         }
+#endif
 
         /// <summary>
         /// Base cleanup runs first, then each format. The null checks and the nulling make a
         /// repeated call skip formats already released.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_ZNB()
         {
             base.c_ZNB();
@@ -130,5 +137,6 @@ namespace ComponentPro.Word
                 _ozaFormat = null;
             }
         }
+#endif
     }
 }

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents an inline Textbox object.
 	/// </summary>
-	public class TextBox : ParagraphItem, ICompositeNode
+	public partial class TextBox : ParagraphItem, ICompositeNode
 	{
 		#region Members
 
@@ -32,36 +32,44 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Gets collection of child nodes.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public NodeCollection ChildNodes
 		{
 			// ChildNodes and Body both delegate to contextBody, which is null after Dispose.
 			get { return contextBody.ChildNodes; }
 		}
+#endif
 
 		/// <summary>
 		/// Specifies the type of current node object.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public override NodeType NodeType
 		{
 			get { return NodeType.TextBox; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets TextBoxFormat for TextBox.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TextBoxFormat TextBoxFormat
 		{
 			get { return boxFormat; }
 			set { boxFormat = value; }
 		}
+#endif
 
 		/// <summary>
 		/// Returns textbox physical representation as a Body object.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Body Body
 		{
 			get { return contextBody; }
 		}
+#endif
 
 		/// <summary>
 		/// Gets or sets the unique identifier of this textbox.
@@ -88,6 +96,7 @@ namespace ComponentPro.Word
 		/// Initializes new instance of the TextBox class.
 		/// </summary>
 		/// <param name="doc">Containing document object.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TextBox(WordDocument doc)
 			: base(doc)
 		{
@@ -103,6 +112,7 @@ namespace ComponentPro.Word
 			// exposes.
 			contextBody = new Body(Document, this);
 		}
+#endif
 		#endregion
 
 		#region Methods
@@ -156,6 +166,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="owner">The owner paragraph.</param>
 		/// <param name="itemPos">The position of the item in the paragraph.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal override void AttachToParagraph(Paragraph owner, int itemPos)
 		{
 			base.AttachToParagraph(owner, itemPos);
@@ -163,6 +174,7 @@ namespace ComponentPro.Word
 			// again.
 			Document.TextBoxes.InternalAdd(this);
 		}
+#endif
 
 		/// <summary>
 		/// Unregisters the textbox from the document when it is detached.
@@ -177,6 +189,7 @@ namespace ComponentPro.Word
 		/// Gets the body item that owns this textbox.
 		/// </summary>
 		/// <returns>The owner body item, or null if the textbox has no owner paragraph.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal BodyItem GetOwnerBodyItem()
 		{
 			if (OwnerParagraph != null)
@@ -184,6 +197,7 @@ namespace ComponentPro.Word
 
 			return null;
 		}
+#endif
 
 		/// <summary>
 		/// Cleans up internal links and perfoms other cleanup tasks prior to releasing the object.
@@ -205,12 +219,14 @@ namespace ComponentPro.Word
 		/// Sets the body of the textbox.
 		/// </summary>
 		/// <param name="body">The body object.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal void SetBody(Body body)
 		{
 			// The body is stored as given. Its owner is not changed here, and the previous body is
 			// not disposed.
 			contextBody = body;
 		}
+#endif
 
 		/// <summary>
 		/// Override Write Attribute

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represent the collection that contains text box in paragraph.
     /// </summary>
-    public class TextBoxCollection : CollectionImpl
+    public partial class TextBoxCollection : CollectionImpl
     {
         /// <summary>
         /// Constructs TextBox collection.

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
 	/// Represents a container which contains and knows layout of other widgets.
 	/// It's owner can be a layout container (another widget) or a stream (such as a paramgraph). 
 	/// </summary>
-	public abstract class WidgetContainer : WidgetBase, IWidgetContainer, IWidget
+	public abstract partial class WidgetContainer : WidgetBase, IWidgetContainer, IWidget
 	{
 		// Methods
 

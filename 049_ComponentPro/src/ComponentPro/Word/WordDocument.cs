@@ -9,56 +9,80 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents an MS Word 97-2003/2007/2010 in DOC, DOCX, DOT and DOTX format.
     /// </summary>
-	public class WordDocument : WidgetContainer, ICompositeNode
+	public partial class WordDocument : WidgetContainer, ICompositeNode
     {
         #region "Protected varaiables and constants"
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_YNW = false;
+#endif
 
         private WordDocumentFormat _actualFormatType = new WordDocumentFormat();
 
         /// <summary>
         /// Actual format type of document
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocumentFormat ActualFormatType
         {
             get { return _actualFormatType; }
             internal set { _actualFormatType = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal SectionCollection c_BFR;
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal StyleCollection c_YGZ;
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal ListStyleCollection c_SRX;
+#endif
 
         private c_KWA _listOverrides;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_KWA c_CAY
         {
             get { return _listOverrides; }
         }
+#endif
 
         private BookmarkCollection _bookmarks;
 
         private TextBoxCollection _textBoxes = null;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_W41 = false;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_X41 = false;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_Z41 = false;
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_Y41 = true;
+#endif
         private int _shapeId = 1;
         
         private CommentsCollection _comments;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_KBB c_P5W
         {
             get { return _proofingData; }
             set { _proofingData = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_O4A c_Q5W
         {
             get { return _documentOptions; }
             set { _documentOptions = value; }
         }
+#endif
 
         private MailMerge _mailMerge;
         private ViewSetup _viewSetup;
@@ -67,15 +91,23 @@ namespace ComponentPro.Word
         private c_O4A _documentOptions;
         private c_KBB _proofingData;
         private c_D8A _drawingData;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_D8A c_QWW
         {
             get { return _drawingData; }
             set { _drawingData = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_HNL; //password
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal BuiltinDocumentProperties c_JJX = new BuiltinDocumentProperties();
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal CustomDocumentProperties c_EJX = new CustomDocumentProperties();
+#endif
         private byte[] _objectPool;
         private byte[] _macros;
         private byte[] _escherData;
@@ -89,229 +121,294 @@ namespace ComponentPro.Word
         private Section _currentSection;
         
         private SaveOptions _saveOptions = new SaveOptions();
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Section c_V71 {
             get { return _currentSection; }
             set { _currentSection = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal byte[] c_N5W
         {
             get { return _objectPool; }
             set { _objectPool = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal byte[] c_K5W
         {
             get { return _macros; }
             set { _macros = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal byte[] c_L5W
         {
             get { return _macroCommands; }
             set { _macroCommands = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_U5W
         {
             get { return _standardAsciiFont; }
             set { _standardAsciiFont = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_V5W
         {
             get { return _standardFarEastFont; }
             set { _standardFarEastFont = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_W5W
         {
             get { return _standardNonFarEastFont; }
             set { _standardNonFarEastFont = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_X5W
         {
             get { return _standardOtherFont; }
             set { _standardOtherFont = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_PVB
         {
             set { c_HNL = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal MemoryStream c_UCY
         {
             get { return _memoryStream; }
             set { _memoryStream = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Stream c_ZBZ
         {
             get { return _sourceStream; }
             set { _sourceStream = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_TYA c_CTX
         {
             get { return _contextData; }
             set { _contextData = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_W71
         {
             get { return _importStyles; }
             set { _importStyles = value; }
         }
+#endif
 
         private Stream _sourceStream;
         private MemoryStream _memoryStream;
         private CharacterFormat _defaultCharacterFormat;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal CharacterFormat c_Z4W
         {
             get { return _defaultCharacterFormat; }
             set { _defaultCharacterFormat = value; }
         }
+#endif
 
         private ParagraphFormat _defaultParagraphFormat;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal ParagraphFormat c_Y4W
         {
             get { return _defaultParagraphFormat; }
             set { _defaultParagraphFormat = value; }
         }
+#endif
 
         private c_TYA _contextData;
         private bool _importStyles = true;
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal byte[] c_S5W
         {
             get { return _extraBytes; }
             set { _extraBytes = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_YTD
         {
             get { return _encrypted; }
             set { _encrypted = value; }
         }
+#endif
         
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_J5W
         {
             get { return _optionFlag; }
             set { _optionFlag = value; }
         }
+#endif
 
         #endregion
 
         #region "XML node variables"
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_H5W
         {
             get { return _xmlFlag; }
             set { _xmlFlag = value; }
         }
+#endif
 
         private DocVariables _variables;
 
         #endregion
 
         #region "properties"
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal List<System.Drawing.Font> c_AGX
         {
             get { return _fonts; }
             set { _fonts = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_N50
         {
             get { return _tableOfContent != null; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal TableOfContent c_PFX
         {
             get { return c_N50 ? _tableOfContent : null; }
             set { _tableOfContent = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string c_VP0
         {
             get { return _cachedText; }
             set { _cachedText = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal List<Stream> c_M1X
         {
             get { return _headerStreams ?? (_headerStreams = new List<Stream>()); }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal List<Stream> c_L1X
         {
             get { return _annotationStreams ?? (_annotationStreams = new List<Stream>()); }
         }
+#endif
 
         /// <summary>
         /// Gets the all contents stream of footnotes.
         /// </summary>
         /// <value>The footnote nodes.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public List<Stream> FootnoteNodes
         {
             get { return _footnoteStreams ?? (_footnoteStreams = new List<Stream>()); }
         }
+#endif
 
         /// <summary>
         /// Gets the all contents stream of endnotes.
         /// </summary>
         /// <value>The endnote nodes.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public List<Stream> EndnoteNodes
         {
             get { return _endnoteStreams ?? (_endnoteStreams = new List<Stream>()); }
         }
+#endif
         
         /// <summary>
         /// Gets the type of a node.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.WordDocument; }
         }
+#endif
 
 		/// <summary>
         /// Provides access to the built-in document properties for this document.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public BuiltinDocumentProperties BuiltinDocumentProperties
         {
             get { return c_JJX; }
         }
+#endif
 
         /// <summary>
         /// Provides access to the custom document properties for this document.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public CustomDocumentProperties CustomDocumentProperties
         {
             get { return c_EJX; }
         }
+#endif
         
 		/// <summary>
 		/// Gets the sections collection.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public SectionCollection Sections
 		{
 			get { return c_BFR; }
 		}
+#endif
 		
 		/// <summary>
 		/// Gets the styles collection.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public StyleCollection Styles
 		{
 			get { return c_YGZ; }
 		}
+#endif
 		
 		/// <summary>
 		/// Gets the list style collection.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public ListStyleCollection ListStyles
 		{
 			get
@@ -321,10 +418,12 @@ namespace ComponentPro.Word
                 return c_SRX;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Gets the bookmarks.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public BookmarkCollection Bookmarks
 		{
 			get
@@ -334,10 +433,12 @@ namespace ComponentPro.Word
 				return _bookmarks;
 			}
 		}
+#endif
 
         /// <summary>
         /// Gets the comments.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public CommentsCollection Comments
         {
             get
@@ -347,19 +448,23 @@ namespace ComponentPro.Word
                 return _comments;
             }
         }
+#endif
 
         /// <summary>
         /// Provides access to TextBoxes of this document.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextBoxCollection TextBoxes
         {
             get { return _textBoxes; }
             set { _textBoxes = value; }
         }
+#endif
         
 		/// <summary>
 		/// Gets the last section of the document.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Section LastSection
 		{
 			get
@@ -371,10 +476,12 @@ namespace ComponentPro.Word
 					return null;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Gets the last paragraph of the last section.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public Paragraph LastParagraph
 		{
 			get
@@ -390,64 +497,78 @@ namespace ComponentPro.Word
 				return null;
 			}
 		}
+#endif
 
         /// <summary>
         /// Gets or sets the number format of the endnotes
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FootEndNoteNumberingFormat EndnoteNumberFormat
         {
             get { return (FootEndNoteNumberingFormat)_documentOptions.c_H71; }
             set { _documentOptions.c_H71 = (byte)value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the number format of the footnotes
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FootEndNoteNumberingFormat FootnoteNumberFormat
         {
             get { return (FootEndNoteNumberingFormat)_documentOptions.c_J71; }
             set { _documentOptions.c_J71 = (byte)value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the rule for restarting the index of endnotes
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public EndnoteNumberingRule RestartIndexForEndnote
         {
             get { return (EndnoteNumberingRule)_documentOptions.c_K71; }
             set { _documentOptions.c_K71 = (byte)value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the position of the endnotes
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public EndnotePosition EndnotePosition
         {
             get { return (EndnotePosition)_documentOptions.c_M71; }
             set { _documentOptions.c_M71 = (byte)value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the rule for restarting the index of footnotes
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FootnoteNumberingRule RestartIndexForFootnotes
         {
             get { return (FootnoteNumberingRule)_documentOptions.c_L71; }
             set { _documentOptions.c_L71 = (byte)value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the position of the footnotes
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FootnotePosition FootnotePosition
         {
             get { return (FootnotePosition)_documentOptions.c_N71; }
             set { _documentOptions.c_N71 = (byte)value; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the watermark of this document
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Watermark Watermark
         {
             get
@@ -466,10 +587,12 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Gets the background of this document
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Background Background
         {
             get
@@ -477,10 +600,12 @@ namespace ComponentPro.Word
                 return _background;
             }
         }
+#endif
 
         /// <summary>
         /// Gets the mail marge propeties collection.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public MailMerge MailMerge
         {
             get
@@ -488,10 +613,12 @@ namespace ComponentPro.Word
                 return _mailMerge;
             }
         }
+#endif
 		
 		/// <summary>
 		/// Gets or sets the protection mode.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public ProtectionType ProtectionType
 		{
 			get
@@ -503,10 +630,12 @@ namespace ComponentPro.Word
 				_documentOptions.c_GJX = value;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Gets the view setup.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public ViewSetup ViewSetup
 		{
 			get
@@ -514,6 +643,7 @@ namespace ComponentPro.Word
 				return _viewSetup;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Gets or sets a value indicating whether exceptions occurs when encounters unsupported element.
@@ -521,6 +651,7 @@ namespace ComponentPro.Word
 		/// <value>
 		/// 	<c>true</c> if [throw exceptions for unsupported elements]; otherwise, <c>false</c>.
 		/// </value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public bool ThrowExceptionsForUnsupportedElements
 		{
 		    
@@ -533,11 +664,13 @@ namespace ComponentPro.Word
 				_throwExceptionsForUnsupportedElements = value;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Gets or sets the initial footnote number.
 		/// </summary>
 		/// <value>The initial footnote number.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public int InitialFootnoteNumber
 		{
 			
@@ -550,11 +683,13 @@ namespace ComponentPro.Word
 				_documentOptions.c_P71 = value;
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Gets or sets the initial endnote number.
 		/// </summary>
 		/// <value>The initial endnote number.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public int InitialEndnoteNumber
 		{
 			get
@@ -566,19 +701,23 @@ namespace ComponentPro.Word
 				_documentOptions.c_Q71 = value;
 			}
 		}
+#endif
 
         /// <summary>
         /// Gets the child nodes of this node.
         /// </summary>
         /// <value>The child nodes.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public NodeCollection ChildNodes
         {
             get { return c_BFR; }
         }
+#endif
 		
 		/// <summary>
 		/// Background image data.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		[Obsolete]
 		public byte[] BackgroundImage
 		{
@@ -591,35 +730,43 @@ namespace ComponentPro.Word
 				_SetBackgroundPictureData( value );
 			}
 		}
+#endif
 
         /// <summary>
         /// Variables of this document
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public DocVariables Variables
         {
             get { return _variables ?? (_variables = new DocVariables()); }
         }
+#endif
 
         /// <summary>
         /// Document properties of this document like Author,Comments, Encrypted,etc.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public DocumentProperties Properties
         {
             get { return _properties ?? (_properties = new DocumentProperties(_documentOptions)); }
         }
+#endif
 
         /// <summary>
         /// Gets a value indicating whether this document has changes(deletions, insertions and deleted header footer/footnote)
         /// To deleted body items, please call WordDocument's AcceptChanges/RejectChanges
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool HasChanges
         {
             get { return _HasRevisions(); }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a value indicating whether to track changes(deletions, insertions) to this document.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool TrackChanges
         {
             get
@@ -631,10 +778,12 @@ namespace ComponentPro.Word
                 _documentOptions.c_T71 = value;
             }
         }
+#endif
 
         /// <summary>
         /// Replace the first occurance in the document .
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool ReplaceFirst
         {
             get
@@ -646,25 +795,31 @@ namespace ComponentPro.Word
                 _replaceFirst = value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets the save options.
         /// </summary>
         /// <value>The save options.</value>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public SaveOptions SaveOptions
         {
             get { return _saveOptions; }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a value indicating whether fields are updated.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public bool UpdateFields
         {
             get { return _updateFields; }
             set { _updateFields = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal List<Stream> c_B8X
         {
             get
@@ -672,7 +827,9 @@ namespace ComponentPro.Word
                 return _binaryStreams??(_binaryStreams=new List<Stream>());
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal List<Stream> c_W5Y
         {
             get
@@ -680,7 +837,9 @@ namespace ComponentPro.Word
                 return _dataStreams??(_dataStreams=new List<Stream>());
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_E2Y
         {
             get
@@ -690,9 +849,13 @@ namespace ComponentPro.Word
                return false;
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_U71{get{return _isClosing;}}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Dictionary<string, string> c_ZSX
         {
             get
@@ -700,17 +863,22 @@ namespace ComponentPro.Word
                 return _sharedEntries ?? (_sharedEntries = new Dictionary<string, string>());
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal Dictionary<string, string> c_LTW
         {
             get { return _styleNameMap ?? (_styleNameMap = new Dictionary<string, string>()); }
             set { _styleNameMap = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected override INodeCollection WidgetCollection
         {
             get { return Sections; }
         }
+#endif
 
         private static readonly object SyncRoot = new object();
         
@@ -727,10 +895,12 @@ namespace ComponentPro.Word
 	    #endregion
 
         #region "DOCX specific varaiables"
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal List<string> c_X71
         {
             get { return _docxParts ?? (_docxParts = new List<string>()); }
         }
+#endif
         #endregion
 
         #region "Constructed functions"
@@ -738,6 +908,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Initializes a new instance of the <see cref="WordDocument"/> class.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocument():base(null,null)
         {
             UltimateLicenseManager.c_DNF();
@@ -745,27 +916,32 @@ namespace ComponentPro.Word
             c_U7Q = this;
             _InitializeWordDocument();
         }
+#endif
 
         /// <summary>
         /// Initializes new instance for the <see cref="WordDocument"/> class. 
         /// </summary>
         /// <param name="stream">The Word document stream</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocument(Stream stream)
             : this()
         {
             _OpenWordDocument(stream, "");
         }
+#endif
 
         /// <summary>
         /// Initializes new instance for the <see cref="WordDocument"/> class. 
         /// </summary>
         /// <param name="stream">The Word document stream</param>
         /// <param name="type">Open Word format type</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocument(Stream stream, WordDocumentFormat type)
             : this()
         {
             Open(stream, type);
         }
+#endif
 
         /// <summary>
         /// Initializes new instance for the <see cref="WordDocument"/> class. 
@@ -773,11 +949,13 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="stream">The decrypted Word document stream</param>
         /// <param name="password">The Word open password</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocument(Stream stream, string password)
             : this()
         {
             _OpenWordDocument(stream, password);
         }
+#endif
 
         /// <summary>
         /// Initializes new instance for the <see cref="WordDocument"/> class. 
@@ -786,15 +964,18 @@ namespace ComponentPro.Word
         /// <param name="stream">The decrypted Word document stream</param>
         /// <param name="type">Open Word format type</param>
         /// <param name="password">The Word open password</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocument(Stream stream, WordDocumentFormat type, string password)
             : this()
         {
             Open(stream, type, password);
         }
+#endif
 
         /// <summary>
         /// Initializes new instance for the <see cref="WordDocument"/> class. 
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected WordDocument(WordDocument doc)
             : this()
         {
@@ -856,6 +1037,7 @@ namespace ComponentPro.Word
             //clone sections
             AppendDocument(doc);
         }
+#endif
         #endregion
 
         #region "private internal functions"
@@ -965,14 +1147,17 @@ namespace ComponentPro.Word
         /// Creates a new paragraph that can be inserted into this word document.
         /// </summary>
         /// <returns></returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Paragraph CreateParagraph()
         {
             return new Paragraph(this);
         }
+#endif
 
         /// <summary>
         /// Ensures that the document has minimum one section and one paragraph.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void EnsureMinimum()
         {
             if (Sections.Count == 0)
@@ -981,27 +1166,32 @@ namespace ComponentPro.Word
                 ownerDocSection.Body.AddParagraph();
             }
         }
+#endif
 
         /// <summary>
         /// Adds the section to the end of Sections collection.
         /// </summary>
         /// <returns></returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public Section AddSection()
         {
             Section newSection = new Section(Document);
             c_BFR.Add(newSection);
             return newSection;
         }
+#endif
 
         /// <summary>
         /// Adds a paragraph style with given name in the style collection
         /// </summary>
         /// <param name="styleName">Style name of the paragraph style</param>
         /// <returns>Style obect</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public ParagraphStyle AddParagraphStyle(string styleName)
         {
             return _AddStyle(StyleType.ParagraphStyle, styleName) as ParagraphStyle;
         }
+#endif
 
         /// <summary>
         /// Adds a list style with given name in the list style collection
@@ -1009,6 +1199,7 @@ namespace ComponentPro.Word
         /// <param name="listType">Style type</param>
         /// <param name="styleName">Style name of the list</param>
         /// <returns>A list style object</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public ListStyle AddListStyle(ListType listType, string styleName)
         {
             ListStyle listStyle = new ListStyle(this, listType);
@@ -1017,39 +1208,47 @@ namespace ComponentPro.Word
 
             return listStyle;
         }
+#endif
 
         /// <summary>
         /// Clones deep this instance.
         /// </summary>
         /// <returns>A deep clone of this instance</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordDocument Clone()
         {
             return (WordDocument)c_NV1();
         }
+#endif
 
         /// <summary>
         /// Appends the section to the end of the document.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void AppendSection(Section section)
         {
             Section clonedSection = section.Clone();
             this.Sections.Add(clonedSection);
         }
+#endif
 
         /// <summary>
         /// Appends the document to the end of this instance with formatting.
         /// </summary>
         /// <param name="doc">The doc.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void AppendDocument(WordDocument doc)
         {
             this.AppendDocument(doc, true);
         }
+#endif
 
         /// <summary>
         /// Appends the document to the end of this instance with formatting.
         /// </summary>
         /// <param name="doc">Source document to append</param>
         /// <param name="importStyles">True to import styles from document</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void AppendDocument(WordDocument doc, bool importStyles)
         {
             // Marks the source document while its sections are copied into c_BFR, and clears the
@@ -1144,12 +1343,14 @@ namespace ComponentPro.Word
 
             doc.c_X41 = false;
         }
+#endif
 
         /// <summary>
         /// Adds a built-in style to this document based on the style identifier.
         /// </summary> 
         /// <param name="builtinStyle">The built-in style.</param>
         /// <returns>Returns a built-in style instance of Built-inStyle type class.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public IStyle AddStyle(StyleIdentifier builtinStyle)
         {
             // Built-in styles other than MacroText and CommentSubject are based on "Normal", so
@@ -1171,10 +1372,12 @@ namespace ComponentPro.Word
             }
             return st;
         }
+#endif
 
         /// <summary>
         /// Accepts all changes in the document's sections.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void AcceptChanges()
         {
             foreach (Section section in Sections)
@@ -1182,10 +1385,12 @@ namespace ComponentPro.Word
                 section.c_Q21(true);
             }
         }
+#endif
 
         /// <summary>
         /// Rejects all changes in the document's sections.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void RejectChanges()
         {
             foreach (Section section in Sections)
@@ -1193,6 +1398,7 @@ namespace ComponentPro.Word
                 section.c_Q21(false);
             }
         }
+#endif
 
         /// <summary>
         /// This method is supposed to be used in a form style document.
@@ -1200,10 +1406,12 @@ namespace ComponentPro.Word
         /// The protection will lose after you create a new document.
         /// </summary>
         /// <param name="type">One of the ProtectionType values.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Protect(ProtectionType type)
         {
             this.Protect(type, null);
         }
+#endif
 
         /// <summary>
         /// This method is supposed to be used in a form style document.
@@ -1212,15 +1420,18 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="type">One of the ProtectionType values.</param>
         /// <param name="password">The password to remove protection of the docuemnt.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Protect(ProtectionType type, string password)
         {
             _documentOptions.c_T81(type, password);
         }
+#endif
 
         /// <summary>
         /// Encrypt this document with the specified password, so someone cannot open this document without the password.
         /// </summary>
         /// <param name="password">The password for opening this document.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Encrypt(string password)
         {
             // Encryption is only recorded here. The password and flag take effect when the
@@ -1228,15 +1439,18 @@ namespace ComponentPro.Word
             this.c_HNL = password;
             this._encrypted = true;
         }
+#endif
 
         /// <summary>
         /// Remove the encryption.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void RemoveEncryption()
         {
             this.c_HNL = null;
             this._encrypted = false;
         }
+#endif
         /// <summary>
         /// Internal function.
         /// </summary>
@@ -1314,10 +1528,12 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="stream">The word document's storage stream.</param>
         /// <param name="formatType">The format type.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Open(Stream stream, WordDocumentFormat formatType)
         {
             Open(stream, formatType, null);
         }
+#endif
 		
 		/// <summary>
         /// Opens the word document with stream object and snapshot format.
@@ -1326,6 +1542,7 @@ namespace ComponentPro.Word
         /// <param name="stream">The word document's storage stream.</param>
         /// <param name="formatType">The format type.</param>
         /// <param name="password">The open password</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Open(Stream stream, WordDocumentFormat formatType, string password)
         {
             // The password is stored on the document before reading. Opening without one sets it
@@ -1358,6 +1575,7 @@ namespace ComponentPro.Word
             }
             documentReader = null;
         }
+#endif
 
         /// <summary>
         /// Saves the word document with stored stream object and snapshot format.
@@ -1365,6 +1583,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="stream">The Word document's storage stream.</param>
         /// <param name="formatType">The format type.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Save(Stream stream, WordDocumentFormat formatType)
         {
             c_PWA documentWriter = new c_PWA();
@@ -1395,10 +1614,12 @@ namespace ComponentPro.Word
             }
             documentWriter = null;
         }
+#endif
 
         /// <summary>
         /// Closes this instance and releases all resources associated with it.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Close()
         {
             // Close tears down every collection and then re-initializes. The same instance stays
@@ -1413,6 +1634,7 @@ namespace ComponentPro.Word
             _InitializeWordDocument();
             _isClosing = false;
         }
+#endif
 
         private void _DisposeInstance()
         {
@@ -1561,6 +1783,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="pattern"> The regex pattern to find.</param>        
         /// <returns>A TextSelection class object that stores a not-formatted range for given pattern</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection Find(Regex pattern)
         {
             // Returns the first match only, searching section by section and each body in section
@@ -1579,6 +1802,7 @@ namespace ComponentPro.Word
             return null;
 
         }
+#endif
 
         /// <summary>
         /// Find given regular expression in the document.
@@ -1591,6 +1815,7 @@ namespace ComponentPro.Word
         /// The result return first matched pattern and if it covers several lines, 
         /// it'll return null.
         /// </returns>        
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindSingleLine(Regex pattern)
         {
             // Stops at the first section whose body gives a result. Only each section's Body is
@@ -1606,6 +1831,7 @@ namespace ComponentPro.Word
             }
             return result;
         }
+#endif
 
         /// <summary>
         /// Find given word in the body, please convert the find word if you use wildcard,
@@ -1615,11 +1841,13 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">If set case sensitive.</param>
         /// <param name="wholeWord">If set whole word.</param>
         /// <returns>A TextSelection class object that stores a not-formatted range for given pattern</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection Find(string findWhat, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
             return Find(pattern);
         }
+#endif
 
         /// <summary>
         /// Finds the given text pattern.
@@ -1634,17 +1862,20 @@ namespace ComponentPro.Word
         /// The result return first matched pattern and if it covers several lines, 
         /// it'll return null.
         /// </returns>        
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindSingleLine(string findWhat, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
             return FindSingleLine(pattern);
         }
+#endif
 
         /// <summary>
         /// Find all regular expression in the document.
         /// </summary>
         /// <param name="pattern"> The regex pattern to find.</param>
         /// <returns>A TextSelection class object that stores a not-formatted range for given pattern</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindAll(Regex pattern)
         {
             // The first non-empty result list is reused as the accumulator, and later results are
@@ -1670,6 +1901,7 @@ namespace ComponentPro.Word
                 return list.ToArray();
 
         }
+#endif
 
         /// <summary>
         /// Find all given word in the document, please convert the find word if you use wildcard,
@@ -1679,11 +1911,13 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">If set case sensitive.</param>
         /// <param name="wholeWord">If set whole word.</param>
         /// <returns>An array of TextSelection that stores not-formatted range if found by given regular expression.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindAll(string findWhat, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
             return FindAll(pattern);
         }
+#endif
 
         /// <summary>
         /// Replaces the result of the specified regular expression with the text.
@@ -1691,6 +1925,7 @@ namespace ComponentPro.Word
         /// <param name="pattern">Regular expression pattern</param>
         /// <param name="replace">Text to replace</param>
         /// <returns>Count of replacement</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(Regex pattern, string replace)
         {
             // With ReplaceFirst set, the method returns after the first body that made any
@@ -1710,6 +1945,7 @@ namespace ComponentPro.Word
             }
             return positionCount;
         }
+#endif
 		
 		/// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1719,11 +1955,13 @@ namespace ComponentPro.Word
 		/// <param name="caseSensitive">Case sensitivity</param>
 		/// <param name="wholeWord">Whole word matching</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string findWhat, string replace, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
             return Replace(pattern, replace);
         }
+#endif
 		
 		/// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1733,10 +1971,12 @@ namespace ComponentPro.Word
 		/// <param name="caseSensitive">Case sensitivity</param>
 		/// <param name="wholeWord">Whole word matching</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord)
         {
             return Replace( given, textSelection, caseSensitive, wholeWord, false );
         }
+#endif
 
         /// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1747,11 +1987,13 @@ namespace ComponentPro.Word
         /// <param name="wholeWord">Whole word matching</param>
         /// <param name="saveFormatting">If set keep format of replace source</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return Replace(pattern, textSelection, saveFormatting);
         }
+#endif
 
 		/// <summary>
 		/// Replaces the result of the specified regular expression with TextSelection object.
@@ -1763,10 +2005,12 @@ namespace ComponentPro.Word
 		/// <remarks>
 		/// If the replacement is a field, this instance will be a field after replced the this match.
 		/// </remarks>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(Regex pattern, TextSelection textSelection)
         {
             return Replace(pattern, textSelection, false);
         }
+#endif
 
         /// <summary>
         /// Replaces the result of the specified regular expression with TextSelection object.
@@ -1779,6 +2023,7 @@ namespace ComponentPro.Word
         /// <remarks>
         /// If the replacement is a field, this instance will be a field after replced the this match.
         /// </remarks>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(Regex pattern, TextSelection textSelection, bool saveFormatting)
         {
             // The replacement selection is prepared once before any body is processed. Every match
@@ -1798,6 +2043,7 @@ namespace ComponentPro.Word
             }
             return positionCount;
         }
+#endif
 		
 		/// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1807,10 +2053,12 @@ namespace ComponentPro.Word
 		/// <param name="caseSensitive">Case sensitivity</param>
 		/// <param name="wholeWord">Whole word matching</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextBodyPart bodyPart, bool caseSensitive, bool wholeWord)
         {
             return Replace( given, bodyPart, caseSensitive, wholeWord, false );
         }
+#endif
 
         /// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1821,11 +2069,13 @@ namespace ComponentPro.Word
         /// <param name="wholeWord">Whole word matching</param>
         /// <param name="saveFormatting">If set keep format of replace source</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextBodyPart bodyPart, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return Replace(pattern, bodyPart, saveFormatting);
         }
+#endif
 
         /// <summary>
         /// Replaces the result of the specified regular expression with TextBodyPart object.
@@ -1836,10 +2086,12 @@ namespace ComponentPro.Word
         /// <remarks>
         /// If the replacement is a field, this instance will be a field after replced the this match.
         /// </remarks>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(Regex pattern, TextBodyPart bodyPart)
         {
             return Replace(pattern, bodyPart, false);
         }
+#endif
 
         /// <summary>
         /// Replaces the result of the specified regular expression with TextBodyPart object.
@@ -1851,6 +2103,7 @@ namespace ComponentPro.Word
         /// <remarks>
         /// If the replacement is a field, this instance will be a field after replced the this match.
         /// </remarks>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(Regex pattern, TextBodyPart bodyPart, bool saveFormatting)
         {
             int positionCount = 0;
@@ -1867,6 +2120,7 @@ namespace ComponentPro.Word
             }
             return positionCount;
         }
+#endif
 
         /// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1876,10 +2130,12 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">Case sensitivity</param>
         /// <param name="wholeWord">Whole word matching</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, WordDocument replaceDoc, bool caseSensitive, bool wholeWord)
         {
             return Replace(given, replaceDoc, caseSensitive, wholeWord, false);
         }
+#endif
 
         /// <summary>
         /// Replaces the match with a string given, it can be plain text or regular expression text.
@@ -1890,11 +2146,13 @@ namespace ComponentPro.Word
         /// <param name="wholeWord">Whole word matching</param>
         /// <param name="saveFormatting">If set keep format of replace source</param>
         /// <returns>The number of replacements made.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, WordDocument replaceDoc, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return Replace(pattern, replaceDoc, saveFormatting);
         }
+#endif
 
         /// <summary>
         /// Replaces the result of the specified regular expression with WordDocument object.
@@ -1906,6 +2164,7 @@ namespace ComponentPro.Word
         /// <remarks>
         /// If the replacement is a field, this instance will be a field after replced the this match.
         /// </remarks>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(Regex pattern, WordDocument replaceDoc, bool saveFormatting)
         {
             int max = 0;
@@ -1927,6 +2186,7 @@ namespace ComponentPro.Word
                 _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
             return max;
         }
+#endif
         /// <summary>
         /// Every non-paragraph item is treated as a Table. Any other body item type gives a null
         /// reference in _CountTableWordCharacters.
@@ -1987,11 +2247,13 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">The case sensitive option.</param>
         /// <param name="wholeWord">The whole word option.</param>
         /// <returns>Replace match count.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, string replace, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replace);
         }
+#endif
 
         /// <summary>
         /// Replace all matches with specific string within only one line and replace the first occurence found according to <see cref="ReplaceFirst"/>.
@@ -1999,6 +2261,7 @@ namespace ComponentPro.Word
         /// <param name="pattern">The regular expression match pattern.</param>
         /// <param name="replace">The replace string.</param>
         /// <returns>Replace match count.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(Regex pattern, string replace)
         {
             // Starts from the first item of the first section's body. This needs at least one
@@ -2018,6 +2281,7 @@ namespace ComponentPro.Word
             }
             return replaceCount;
         }
+#endif
 
         /// <summary>
         /// Replace all matches with specific string within only one line and replace the first occurence found according to <see cref="ReplaceFirst"/>.
@@ -2027,11 +2291,13 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">The case sensitive option.</param>
         /// <param name="wholeWord">The whole word option.</param>
         /// <returns>Replace match count.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextSelection replacement, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
+#endif
 
         /// <summary>
         /// Replace all matches with specific string within only one line and replace the first occurence found according to <see cref="ReplaceFirst"/>.
@@ -2039,6 +2305,7 @@ namespace ComponentPro.Word
         /// <param name="pattern">The regular expression match pattern.</param>
         /// <param name="replacement">The replacement TextSelection object.</param>
         /// <returns>Replace match count.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(Regex pattern, TextSelection replacement)
         {
             int replaceCount = 0;
@@ -2062,6 +2329,7 @@ namespace ComponentPro.Word
             }
             return replaceCount;
         }
+#endif
 
         /// <summary>
         /// Replace all matches with specific TextBodyPart within only one line and replace the first occurence found according to <see cref="ReplaceFirst"/>.
@@ -2071,17 +2339,20 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">The case sensitive option.</param>
         /// <param name="wholeWord">The whole word option.</param>
         /// <returns>Replace match count.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextBodyPart replacement, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
+#endif
         /// <summary>
         /// Replace all matches with specific TextBodyPart within only one line and replace the first occurence found according to <see cref="ReplaceFirst"/>.
         /// </summary>
         /// <param name="pattern">The regular expression match pattern.</param>
         /// <param name="replacement">The replacement TextBodyPart object.</param>
         /// <returns>Replace match count.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(Regex pattern, TextBodyPart replacement)
         {
             int replaceCount = 0;
@@ -2101,6 +2372,7 @@ namespace ComponentPro.Word
             }
             return replaceCount;
         }
+#endif
 
 
         /// <summary>
@@ -2167,17 +2439,20 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">if set to <c>true</c> [case sensitive].</param>
         /// <param name="wholeWord">if set to <c>true</c> [whole word].</param>
         /// <returns>A formatted TextSelection object.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection FindNext(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return FindNext(startTextBodyItem, pattern);
         }
+#endif
         /// <summary>
         /// Finds next matched text body item by given pattern.
         /// </summary>
         /// <param name="startBodyItem">The start body item.</param>
         /// <param name="pattern">The given regex search pattern.</param>
         /// <returns>A formatted TextSelection object.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection FindNext(BodyItem startBodyItem, Regex pattern)
         {
             if (startBodyItem == null)
@@ -2236,6 +2511,7 @@ namespace ComponentPro.Word
 
             return null;
         }
+#endif
 
         /// <summary>
         /// Returns a match in the cursor's paragraph whose item span contains the cursor item's
@@ -2359,11 +2635,13 @@ namespace ComponentPro.Word
         /// <param name="caseSensitive">if set to <c>true</c> [case sensitive].</param>
         /// <param name="wholeWord">if set to <c>true</c> [whole word].</param>
         /// <returns>A formatted TextSelection object.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindNextSingleLine(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
             Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
             return FindNextSingleLine(startTextBodyItem, pattern);
         }
+#endif
 
         /// <summary>
         /// Finds next matched text body item in single line by given pattern.
@@ -2371,6 +2649,7 @@ namespace ComponentPro.Word
         /// <param name="startBodyItem">The start body item.</param>
         /// <param name="pattern">The given regex search pattern.</param>
         /// <returns>A formatted TextSelection object.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindNextSingleLine(BodyItem startBodyItem, Regex pattern)
         {
             if (startBodyItem == null)
@@ -2406,6 +2685,7 @@ namespace ComponentPro.Word
             _findNextItem = null;
             return null;
         }
+#endif
 
         /// <summary>
         /// Searches from the cursor item to the end of its paragraph, then through the rest of the
@@ -2462,15 +2742,18 @@ namespace ComponentPro.Word
         /// Resets the find next context.
         /// For example, when you call FindNext for a headerfooter and next call FindNext for bodyitem.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void ResetFindNext()
         {
             _findNextItem = null;
             _findNextStartItem = null;
         }
+#endif
 
         /// <summary>
         /// Creates a paragraph item based on given type
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public ParagraphItem CreateParagraphItem(ParagraphItemType itemType)
 		{
 			switch ( itemType )
@@ -2517,12 +2800,14 @@ namespace ComponentPro.Word
 					throw new ArgumentException( "Ivalid type of paragraph item" );
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Cloning runs under a static lock, so at most one document in the process is being cloned
 		/// at a time. The Enter overload with lockTaken makes sure Exit runs only if the lock was
 		/// acquired.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		internal override object c_NV1()
 		{
 		    bool lockTaken = false;
@@ -2538,6 +2823,7 @@ namespace ComponentPro.Word
             }
 			
 		}
+#endif
 
         internal CharacterFormat CreateCharacterFormat()
         {
@@ -2578,10 +2864,12 @@ namespace ComponentPro.Word
         /// </summary>
         /// <returns>Returns c_OWA type object</returns>
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal c_OWA c_OB2()
         {
             return new c_OWA(this);
         }
+#endif
 		
 		internal ListFormat CreateListFormat( Paragraph ownerParagraph )
 		{
@@ -2704,9 +2992,15 @@ namespace ComponentPro.Word
             c_SRX.Add(listStyleM);
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private const string NormalStyleName = "Normal";
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal const string c_E71 = "Bulleted";
+#endif
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal const string c_F71 = "Numbered";
+#endif
 
         /// <summary>
         /// Copies the bytes into a new array so the two documents never share a buffer. A null
@@ -2770,6 +3064,7 @@ namespace ComponentPro.Word
             return false;
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
             c_K1A.c_SNH("styles", Styles);
@@ -2782,7 +3077,9 @@ namespace ComponentPro.Word
             c_K1A.c_SNH("background", Background);
             c_K1A.c_SNH("watermark", Watermark);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_GU1(c_E1A writer)
         {
             base.c_GU1(writer);
@@ -2829,12 +3126,14 @@ namespace ComponentPro.Word
                 writer.c_HU1("spelling-data", c_P5W.c_X8Y);
             }
         }
+#endif
 
         /// <summary>
         /// Called once per entry. Escher data and containers arrive as separate entries, and
         /// drawing data is rebuilt only once both have been seen. The buffers are then cleared for
         /// the next pair.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override bool c_JU1(c_F1A reader)
         {
             if (reader.c_KU1 == "macros")
@@ -2880,7 +3179,9 @@ namespace ComponentPro.Word
             return base.c_JU1(reader);
 
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(c_C1A writer)
         {
             base.c_EU1(writer);
@@ -2895,7 +3196,9 @@ namespace ComponentPro.Word
             if (_watermark.Type != WatermarkType.NoWatermark)
                 writer.c_FU1("WatermarkType", _watermark.Type);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
@@ -2912,6 +3215,7 @@ namespace ComponentPro.Word
             }
 
         }
+#endif
 
         #endregion
 
@@ -2955,7 +3259,9 @@ namespace ComponentPro.Word
 
         #region doc functions
         private byte[] _extraBytes;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_N0W = false;
+#endif
         #endregion"doc functions"
 
 
@@ -2992,10 +3298,12 @@ namespace ComponentPro.Word
         #endregion
 
         #region "rtf variables"
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal bool c_ZFN()
         {
             return false;
         }
+#endif
 
         #endregion
         #region "Private functions"

@@ -4,7 +4,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents an exception that occurred during a Doc conversion.
 	/// </summary>
-    public class WordException : Exception
+    public partial class WordException : Exception
 	{
 		/// <summary>
 		/// The default message shared by the parameterless constructor and the inner-exception-only

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a field in a document.
     /// </summary>
-    public class WordField : TextRange
+    public partial class WordField : TextRange
     {
         #region Variables
 
@@ -67,12 +67,16 @@ namespace ComponentPro.Word
         /// <summary>
         /// Specifies whether this field converted to text.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool convertedToText;
+#endif
 
         /// <summary>
         /// Specifies whether this field is local.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private bool isLocal;
+#endif
 
         /// <summary>
         /// The type of the paragraph item.
@@ -87,17 +91,23 @@ namespace ComponentPro.Word
         /// <summary>
         /// Represents the expression used as field format.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private string fieldPattern = "{0}";
+#endif
 
         /// <summary>
         /// Represents the options of the field.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string fieldFormatting = string.Empty;
+#endif
 
         /// <summary>
         /// Represents the value of the field.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal string fieldValue = string.Empty;
+#endif
 
         /// <summary>
         /// Represents the value of the text.
@@ -120,14 +130,17 @@ namespace ComponentPro.Word
         /// Initializes a new instance of the field class.
         /// </summary>
         /// <param name="doc">The document which this object belongs.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public WordField(WordDocument doc) : base(doc)
         {
             this.itemType = ParagraphItemType.Field;
         }
+#endif
 
         /// <summary>
         /// Gets or sets a value specifying the format applied to the field result or convert it to text.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextFormat TextFormat
         {
             get
@@ -141,10 +154,12 @@ namespace ComponentPro.Word
                 this.ResetDataFieldValue();
             }
         }
+#endif
 
         /// <summary>
         /// Gets the node type.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get
@@ -152,10 +167,12 @@ namespace ComponentPro.Word
                 return NodeType.Field;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the expression used as field format.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string FieldPattern
         {
             get
@@ -169,10 +186,12 @@ namespace ComponentPro.Word
                 this.ResetDataFieldValue();
             }
         }
+#endif
 
         /// <summary>
         /// Gets the value of field.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string FieldValue
         {
             get
@@ -180,10 +199,12 @@ namespace ComponentPro.Word
                 return this.fieldValue;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the type of field.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public FieldType FieldType
         {
             get
@@ -197,6 +218,7 @@ namespace ComponentPro.Word
                 this.ResetDataFieldValue();
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets a value indicating if this field is local.
@@ -347,6 +369,7 @@ namespace ComponentPro.Word
         /// Parses a filed code and sets the field's properties.
         /// </summary>
         /// <param name="fieldCode">The field code</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected internal virtual void ParseFieldCode(string fieldCode)
         {
             this.fieldType = FieldInfoUtils.GetType(fieldCode);
@@ -438,11 +461,13 @@ namespace ComponentPro.Word
                     break;
             }
         }
+#endif
 
         /// <summary>
         /// Converts options of field to string.
         /// </summary>
         /// <returns>The switches of the field as a string.</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected internal virtual string ConvertSwitchesToString()
         {
             string returnText = "";
@@ -476,6 +501,7 @@ namespace ComponentPro.Word
             // local set and formatting " \h" gives "\* Upper  \l \h".
             return returnText + fieldFormatting;
         }
+#endif
 
         /// <summary>
         /// Sets the field value.
@@ -524,6 +550,7 @@ namespace ComponentPro.Word
         /// Parses the value of the field from the field code.
         /// </summary>
         /// <param name="fieldCode">The field code without switches.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private void ParseFieldValue(string fieldCode)
         {
             // Group 2 is the text after the keyword, up to a colon or quote. A code with only the
@@ -538,6 +565,7 @@ namespace ComponentPro.Word
                 fieldValue = m.Groups[2].Value;
             }
         }
+#endif
 
         /// <summary>
         /// Gets the argument of a switch.
@@ -554,6 +582,7 @@ namespace ComponentPro.Word
         /// Parses the value and the switches of the field.
         /// </summary>
         /// <param name="fieldCode">The field code</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected void ParseField(string fieldCode)
         {
             // The first part holds the keyword and the value, and each later part is one switch.
@@ -562,11 +591,13 @@ namespace ComponentPro.Word
             this.ParseFieldValue(fieldValues[0]);
             this.ParseFieldFormat(fieldValues);
         }
+#endif
 
         /// <summary>
         /// Parses the switches of the field.
         /// </summary>
         /// <param name="fieldValues">The parts of the field code split at the backslashes.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         protected void ParseFieldFormat(string[] fieldValues)
         {
             for (int i = 1; i < fieldValues.Length; i++)
@@ -606,6 +637,7 @@ namespace ComponentPro.Word
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Sets the width of the content control.
