@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 partial class c_K8A : c_H8A {
 	int dataLength;
 	byte[] data;

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 /// <summary>
 /// Container for one drawing shape. It holds its child records (shape, options, anchor, client
 /// data) in c_YCG, plus an optional blip entry that is written right after the container. Members

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 internal class c_GAB : c_J7A
 {
     // Properties

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 #region Visual Widgets
 
 internal class c_L2A : c_N2A

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 internal class c_NAB : c_W7A
 {
     // Properties

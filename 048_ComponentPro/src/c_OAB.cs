@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 internal class c_OAB : c_J7A
 {
     // Fields

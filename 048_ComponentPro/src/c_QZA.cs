@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 using System;
 class c_QZA {
   /// <summary>

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 /// <summary>
 /// One typed property value with its numeric id, optional name, type tag (c_THW) and value (c_KMD);
 /// instances sort by id.

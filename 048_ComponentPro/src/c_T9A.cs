@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 internal class c_T9A : c_B8A
 {
     // Methods

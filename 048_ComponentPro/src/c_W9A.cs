@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 [System.CLSCompliant(false)]
 internal class c_W9A
 {

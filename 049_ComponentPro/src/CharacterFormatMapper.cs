@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 /// <summary>
 /// Maps character formatting between the document model's CharacterFormat and the binary property
 /// list, with every public entry point holding the one SyncRoot lock.

@@ -1,3 +1,5 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.Win32;
 using ComponentPro.Word;
 using ComponentPro.DocCommon.Internal;
 using System;

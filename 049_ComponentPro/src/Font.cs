@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 using System;
 using System.IO;
 using System.Text;

@@ -1,3 +1,4 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
 /// <summary>
 /// Maps paragraph formatting, tabs, borders and table-row properties between the document model and
 /// the binary property list. Measures are stored in twentieths of a point.

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 /// <summary>
 /// Maps text box layout between the binary record and TextBoxFormat. Positions and sizes in the
 /// record are in twentieths of a point and margins are in EMU (12700 per point); the model holds

@@ -1,3 +1,4 @@
+using CP.Word;
 using System;
 using ComponentPro.IO;
 using System.IO;

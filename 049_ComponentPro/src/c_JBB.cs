@@ -1,3 +1,4 @@
+using ComponentPro.Word.Silverlight;
 using System;
 /// <summary>
 /// Bundles the table header, data, table list and PLCF that belong to one table load.

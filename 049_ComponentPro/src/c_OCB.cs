@@ -1,3 +1,5 @@
+using ComponentPro.Word;
+using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]

@@ -1,3 +1,4 @@
+using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]

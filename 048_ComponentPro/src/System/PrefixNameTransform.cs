@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 using System;
 namespace System {
     internal class PrefixNameTransform : c_H4

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 using System;
 using ComponentPro.Layout;
 using System.Drawing;

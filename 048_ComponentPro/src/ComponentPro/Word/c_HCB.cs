@@ -1,3 +1,4 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 using System;
 
 namespace CP.Word

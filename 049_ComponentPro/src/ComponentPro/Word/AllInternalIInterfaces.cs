@@ -1,3 +1,5 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.IO.Cfb;
 using System;
 using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.InteropServices;

@@ -1,3 +1,4 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
 namespace ComponentPro.Word {
 	using System;
 	using ComponentPro.DocCommon;

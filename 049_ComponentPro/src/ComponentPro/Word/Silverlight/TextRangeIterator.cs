@@ -1,3 +1,4 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
 namespace ComponentPro.Word.Silverlight {
   /// <summary>
   /// Base for the story iterators. It tracks the current range and the next file offset at which

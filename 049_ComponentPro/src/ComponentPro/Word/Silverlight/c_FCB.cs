@@ -1,3 +1,5 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.Win32;
 using System;
 namespace ComponentPro.Word.Silverlight
 {

@@ -1,3 +1,4 @@
+using ComponentPro.Win32;
 using System;
 using System.IO;
 
