@@ -1,0 +1,16 @@
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The kind of the RTF token last handled (RtfReader sets it on its tokenizer as it goes): A a group start '{',
+    /// B a group end '}', C a control word, D text, F a ';' delimiter.
+    /// </summary>
+    internal enum c_R1A
+    {
+        A,
+        B,
+        C,
+        D,
+        E,
+        F
+    }
+}
