@@ -80,7 +80,31 @@ namespace ComponentPro.Word
         /// <summary>
         /// Specifies a Docx document format savable.
         /// </summary>
-        Word2010
+        Word2010,
+        /// <summary>
+        /// The format is taken from the file name's extension (048's WordDocument open and save).
+        /// </summary>
+        Automatic,
+        /// <summary>
+        /// Specifies a plain text format.
+        /// </summary>
+        Txt,
+        /// <summary>
+        /// Specifies the document's own XML format.
+        /// </summary>
+        Xml,
+        /// <summary>
+        /// Specifies an HTML format.
+        /// </summary>
+        Html,
+        /// <summary>
+        /// Specifies an RTF format.
+        /// </summary>
+        Rtf,
+        /// <summary>
+        /// Specifies an EPUB format.
+        /// </summary>
+        EPub
     }
 
     /// <summary>
