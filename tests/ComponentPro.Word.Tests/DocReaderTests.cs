@@ -52,6 +52,34 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // Data/bookmarks.doc (LibreOffice, from HTML anchors): "Start " + bookmark First + "one", then a paragraph that
+        // begins with bookmark Second. The FIB gives where the names and the start and end tables lie in the table
+        // stream.
+        [Fact]
+        public void ReadsTheBookmarkTablesThroughTheFib()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "bookmarks.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                using (Stream s = compound.c_YUV.c_ZUV("WordDocument"))
+                    fib.c_TYB(s);
+                Stream table = compound.c_YUV.c_ZUV(fib.c_TE8);
+                table.Position = fib.c_RS5;
+                c_B4A names = new c_B4A(table, fib.c_SS5);
+                ComponentPro.IO.Word.c_Z3A positions = new ComponentPro.IO.Word.c_Z3A(table, names.c_ZQ5, fib.c_YR5, fib.c_BS5, fib.c_CS5, fib.c_DS5);
+                Assert.Equal(2, names.c_PS5);
+                Assert.Equal("First", names[0]);
+                Assert.Equal("Second", names[1]);
+                Assert.Equal("Start ".Length, positions.c_AR5(0));
+                Assert.Equal("Start one\r".Length, positions.c_AR5(1));
+                Assert.Equal(positions.c_AR5(1), positions.c_DR5(1));
+                // A names table shorter than its count needs is refused.
+                table.Position = fib.c_RS5;
+                Assert.Throws<c_S3A>(() => new c_B4A(table, 8));
+            }
+        }
+
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {
