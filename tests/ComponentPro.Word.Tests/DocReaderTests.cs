@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using ComponentPro.Word;
 using Xunit;
 
@@ -77,6 +78,46 @@ namespace ComponentPro.Word.Tests
                 // A names table shorter than its count needs is refused.
                 table.Position = fib.c_RS5;
                 Assert.Throws<c_S3A>(() => new c_B4A(table, 8));
+            }
+        }
+
+        // The piece table: the Clx at the FIB's fcClx holds one Pcdt block (type 2, size, PlcPcd). Its pieces map the
+        // character positions of the text to offsets in the WordDocument stream (bit 30: 8-bit text at half the offset).
+        [Fact]
+        public void PieceTableMapsTheTextAndIsWrittenBackAsTheSameClx()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                byte[] clx = new byte[fib.c_NB6];
+                Array.Copy(table, fib.c_LB6, clx, 0, clx.Length);
+                Assert.Equal(2, clx[0]);
+                byte[] plc = new byte[BitConverter.ToInt32(clx, 1)];
+                Array.Copy(clx, 5, plc, 0, plc.Length);
+
+                c_N5A pieces = new c_N5A(plc);
+                var text = new StringBuilder();
+                for (int i = 0; i < pieces.c_EQ5; i++)
+                {
+                    uint fc = pieces.c_O7V[i].c_QR6;
+                    int length = (int)(pieces.c_DQ5[i + 1] - pieces.c_DQ5[i]);
+                    if ((fc & 0x40000000) != 0)
+                        text.Append(Encoding.GetEncoding(1252).GetString(wordDocument, (int)((fc & ~0x40000000u) / 2), length));
+                    else
+                        text.Append(Encoding.Unicode.GetString(wordDocument, (int)fc, length * 2));
+                }
+                Assert.StartsWith(Text, text.ToString());
+                Assert.Equal(0u, pieces.c_DQ5[0]);
+
+                MemoryStream written = new MemoryStream();
+                pieces.c_CBC(written);
+                Assert.Equal(clx, written.ToArray());
+                Assert.Equal(clx.Length, pieces.c_QYB);
+                Assert.Throws<c_S3A>(() => new c_N5A(new byte[10]));
             }
         }
 
