@@ -121,6 +121,40 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // The bin tables of character and paragraph formatting: each entry names the 512-byte page (FKP) of the
+        // WordDocument stream whose runs start at the entry's file offset; the page's last byte counts its runs.
+        [Fact]
+        public void BinTablesPointAtTheFormattingPagesOfTheirRuns()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                foreach (int[] place in new[] { new[] { fib.c_AA6, fib.c_BA6 }, new[] { fib.c_CA6, fib.c_DA6 } })
+                {
+                    MemoryStream tableStream = new MemoryStream(table);
+                    tableStream.Position = place[0];
+                    c_Y3A bins = new c_Y3A(tableStream, place[1]);
+                    Assert.True(bins.c_EQ5 > 0);
+                    for (int i = 0; i < bins.c_EQ5; i++)
+                    {
+                        MemoryStream pageStream = new MemoryStream(wordDocument);
+                        pageStream.Position = bins.c_O7V[i].c_GBC * 512;
+                        ComponentPro.Win32.c_P6A page = new ComponentPro.Win32.c_P6A(pageStream);
+                        Assert.InRange(page.c_WLC, 1, 101);
+                        Assert.Equal(bins.c_DQ5[i], BitConverter.ToUInt32(page.c_VW5, 0));
+                    }
+                    MemoryStream written = new MemoryStream();
+                    bins.c_CBC(written);
+                    Assert.Equal(table.Skip(place[0]).Take(place[1]).ToArray(), written.ToArray());
+                }
+                Assert.Throws<c_S3A>(() => new c_Y3A(new MemoryStream(new byte[10]), 10));
+            }
+        }
+
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {
