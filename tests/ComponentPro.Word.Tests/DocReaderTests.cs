@@ -31,6 +31,60 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // The document's text, piece by piece (bit 30 of a piece's offset: 8-bit text at half the offset).
+        private static string PieceText(c_N5A pieces, byte[] wordDocument)
+        {
+            var text = new StringBuilder();
+            for (int i = 0; i < pieces.c_EQ5; i++)
+            {
+                uint fc = pieces.c_O7V[i].c_QR6;
+                int length = (int)(pieces.c_DQ5[i + 1] - pieces.c_DQ5[i]);
+                if ((fc & 0x40000000) != 0)
+                    text.Append(Encoding.GetEncoding(1252).GetString(wordDocument, (int)((fc & ~0x40000000u) / 2), length));
+                else
+                    text.Append(Encoding.Unicode.GetString(wordDocument, (int)fc, length * 2));
+            }
+            return text.ToString();
+        }
+
+        private static c_N5A ReadPieces(c_DDB fib, byte[] table)
+        {
+            Assert.Equal(2, table[fib.c_LB6]);
+            byte[] plc = new byte[BitConverter.ToInt32(table, fib.c_LB6 + 1)];
+            Array.Copy(table, fib.c_LB6 + 5, plc, 0, plc.Length);
+            return new c_N5A(plc);
+        }
+
+        // Data/header.doc (LibreOffice, from RTF): body "Body text", header "Head text", footer "Foot text". The header
+        // table gives where each story starts in the header text, which follows the main and footnote text.
+        [Fact]
+        public void HeaderTablePlacesTheHeaderAndFooterStories()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "header.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream tableStream = new MemoryStream(table);
+                tableStream.Position = fib.c_Y95;
+                c_K4A headers = new c_K4A(tableStream, fib.c_Z95);
+                string text = PieceText(ReadPieces(fib, table), wordDocument);
+                int headerText = fib.c_E85 + fib.c_F85;
+                Func<int, string> story = i => text.Substring(headerText + headers.c_EZ5[i], headers.c_EZ5[i + 1] - headers.c_EZ5[i]);
+                // Six separator stories, then the section's even header, odd header, even footer, odd footer, ...
+                Assert.Equal("", story(6));
+                Assert.StartsWith("Head text\r", story(7));
+                Assert.StartsWith("Foot text\r", story(9));
+                Assert.StartsWith("Body text\r", text);
+
+                MemoryStream written = new MemoryStream();
+                Assert.Equal(fib.c_Z95, headers.c_CBC(written));
+                Assert.Equal(table.Skip(fib.c_Y95).Take(fib.c_Z95).ToArray(), written.ToArray());
+            }
+        }
+
         [Fact]
         public void ReadsTheFibOfADocFromItsCompoundFile()
         {
@@ -100,17 +154,7 @@ namespace ComponentPro.Word.Tests
                 Array.Copy(clx, 5, plc, 0, plc.Length);
 
                 c_N5A pieces = new c_N5A(plc);
-                var text = new StringBuilder();
-                for (int i = 0; i < pieces.c_EQ5; i++)
-                {
-                    uint fc = pieces.c_O7V[i].c_QR6;
-                    int length = (int)(pieces.c_DQ5[i + 1] - pieces.c_DQ5[i]);
-                    if ((fc & 0x40000000) != 0)
-                        text.Append(Encoding.GetEncoding(1252).GetString(wordDocument, (int)((fc & ~0x40000000u) / 2), length));
-                    else
-                        text.Append(Encoding.Unicode.GetString(wordDocument, (int)fc, length * 2));
-                }
-                Assert.StartsWith(Text, text.ToString());
+                Assert.StartsWith(Text, PieceText(pieces, wordDocument));
                 Assert.Equal(0u, pieces.c_DQ5[0]);
 
                 MemoryStream written = new MemoryStream();
