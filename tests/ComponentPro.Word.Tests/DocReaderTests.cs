@@ -199,6 +199,36 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // The style sheet: its information record gives the number of styles, each of which follows with its own
+        // length; together they fill the style sheet exactly as long as the FIB says.
+        [Fact]
+        public void StyleSheetInformationCountsTheStylesThatFillTheStyleSheet()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_D95;
+                ushort length = c_J7A.c_DEG(stream);
+                c_A7A info = new c_A7A(stream, length);
+                Assert.True(info.c_D4W > 0);
+                for (int i = 0; i < info.c_D4W; i++)
+                {
+                    int styleLength = c_J7A.c_DEG(stream);
+                    stream.Position += styleLength;
+                }
+                Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
+
+                MemoryStream written = new MemoryStream();
+                info.c_CBC(written);
+                Assert.Equal(length, info.c_QYB);
+                Assert.Equal(table.Skip(fib.c_D95 + 2).Take(length).ToArray(), written.ToArray());
+            }
+        }
+
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// The style sheet information of a .doc file (STSHI, after its 2-byte length at the start of the style sheet in the
+/// table stream): the number of styles (c_D4W), the default fonts for ASCII, East Asian and other text (c_G06) and
+/// for complex scripts (c_H06), and the rest of the record kept as read, so that it is written back unchanged.
+/// </summary>
+internal class c_A7A
+{
+    // cstd, cbSTDBaseInFile, flags, stiMaxWhenSaved, istdMaxFixedWhenSaved, nVerBuiltInNamesWhenSaved, then the
+    // three default fonts and the complex-script font.
+    private const int CountOffset = 0;
+    private const int FontsOffset = 12;
+    private const int ComplexFontOffset = 18;
+
+    private byte[] data;
+    private ushort[] fonts = new ushort[3];
+
+    /// <summary>
+    /// Creates an empty record of the given length.
+    /// </summary>
+    internal c_A7A(ushort length)
+    {
+        data = new byte[length];
+    }
+
+    /// <summary>
+    /// Reads a record of the given length from the stream's position.
+    /// </summary>
+    internal c_A7A(Stream stream, int length)
+    {
+        if (stream == null)
+            throw new ArgumentNullException("stream");
+        if (length < FontsOffset + 6)
+            throw new c_S3A("Invalid style sheet information size");
+        data = new byte[length];
+        if (stream.Read(data, 0, length) != length)
+            throw new c_S3A("Style sheet information beyond the end of the stream");
+        for (int i = 0; i < fonts.Length; i++)
+            fonts[i] = BitConverter.ToUInt16(data, FontsOffset + i * 2);
+    }
+
+    /// <summary>
+    /// Gets or sets the number of styles.
+    /// </summary>
+    internal ushort c_D4W
+    {
+        get { return BitConverter.ToUInt16(data, CountOffset); }
+        set { Buffer.BlockCopy(BitConverter.GetBytes(value), 0, data, CountOffset, 2); }
+    }
+
+    /// <summary>
+    /// Gets the default fonts (indexes into the font table) for ASCII, East Asian and other text.
+    /// </summary>
+    internal ushort[] c_G06
+    {
+        get { return fonts; }
+    }
+
+    /// <summary>
+    /// Gets the default font for complex scripts (0 when the record is too short to hold it).
+    /// </summary>
+    internal ushort c_H06
+    {
+        get { return data.Length >= ComplexFontOffset + 2 ? BitConverter.ToUInt16(data, ComplexFontOffset) : (ushort)0; }
+    }
+
+    /// <summary>
+    /// Gets the record's length.
+    /// </summary>
+    internal int c_QYB
+    {
+        get { return data.Length; }
+    }
+
+    /// <summary>
+    /// Writes the record (the default fonts as they stand now).
+    /// </summary>
+    internal void c_CBC(Stream stream)
+    {
+        if (data.Length >= FontsOffset + 6)
+        {
+            for (int i = 0; i < fonts.Length; i++)
+                Buffer.BlockCopy(BitConverter.GetBytes(fonts[i]), 0, data, FontsOffset + i * 2, 2);
+        }
+        stream.Write(data, 0, data.Length);
+    }
+}
