@@ -229,6 +229,39 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // The font table: each font's name and alternative name, and the style sheet's default font as an index into
+        // it; written back byte for byte.
+        [Fact]
+        public void FontTableNamesTheFontsTheStyleSheetRefersTo()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_GA6;
+                c_U4A fonts = new c_U4A();
+                fonts.c_ZCC(stream, fib.c_HA6);
+                c_T4A serif = fonts.c_TJ6.Single(f => f.c_VUN == "Liberation Serif");
+                Assert.Equal("Times New Roman", serif.c_KJ6);
+                Assert.True(serif.c_XOO);
+                Assert.Equal(400, serif.c_NCE);
+
+                stream.Position = fib.c_D95;
+                ushort length = c_J7A.c_DEG(stream);
+                c_A7A info = new c_A7A(stream, length);
+                Assert.Equal("Times New Roman", fonts.c_TJ6[info.c_G06[0]].c_VUN);
+
+                MemoryStream written = new MemoryStream();
+                fonts.c_CBC(written);
+                Assert.Equal(table.Skip(fib.c_GA6).Take(fib.c_HA6).ToArray(), written.ToArray());
+                stream.Position = fib.c_GA6;
+                Assert.Throws<c_S3A>(() => new c_U4A().c_ZCC(stream, 40));
+            }
+        }
+
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {
