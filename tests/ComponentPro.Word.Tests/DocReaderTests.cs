@@ -262,6 +262,46 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // Data/fields.doc (LibreOffice, from RTF): "Dear " MERGEFIELD Name ", page " PAGE ".". The main story's field
+        // table marks each field's begin (with its type), separator and end (with its has-separator flag); the code
+        // lies between begin and separator, the result between separator and end.
+        [Fact]
+        public void FieldTableMarksBeginSeparatorAndEndOfEachField()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "fields.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                c_R4A fields = new c_R4A(fib, new BinaryReader(new MemoryStream(table)));
+                string text = PieceText(ReadPieces(fib, table), wordDocument);
+
+                var main = fields.c_CH6(c_RDB.A).ToList();
+                Assert.Null(fields.c_CH6(c_RDB.C));
+                Assert.Equal(new byte[] { 19, 20, 21, 19, 20, 21 }, main.Select(f => f.Value.c_MG6).ToArray());
+                Assert.Equal(FieldType.FieldMergeField, main[0].Value.c_RJA);
+                Assert.Equal(FieldType.FieldPage, main[3].Value.c_RJA);
+                Assert.Equal("Dear ".Length, main[0].Key);
+                Assert.Equal(" MERGEFIELD Name ", text.Substring(main[0].Key + 1, main[1].Key - main[0].Key - 1));
+                Assert.Equal("Name", text.Substring(main[1].Key + 1, main[2].Key - main[1].Key - 1));
+                Assert.True(main[2].Value.c_GG6);
+                Assert.False(main[2].Value.c_KG6);
+                Assert.Same(main[3].Value, fields.c_FH6(c_RDB.A, main[3].Key));
+                Assert.Null(fields.c_FH6(c_RDB.A, main[3].Key + 1));
+
+                // Written back with the table's own closing position, the main story's table is the same bytes.
+                int end = BitConverter.ToInt32(table, fib.c_QG6 + main.Count * 4);
+                byte[] original = table.Skip(fib.c_QG6).Take(fib.c_RG6).ToArray();
+                MemoryStream written = new MemoryStream();
+                fields.c_FOB(written, fib, end);
+                Assert.Equal(0, fib.c_QG6);
+                Assert.Equal(original, written.ToArray().Take(fib.c_RG6).ToArray());
+                Assert.Equal(original.Length, fib.c_RG6);
+            }
+        }
+
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {

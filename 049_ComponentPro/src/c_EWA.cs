@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A map kept in key order (character position to a record, story to such a map), as the .doc tables read and write
+/// it: the writers walk Keys and Values in order.
+/// </summary>
+internal class c_EWA<TKey, TValue> : SortedDictionary<TKey, TValue>
+{
+}
+
+/// <summary>
+/// A story of a .doc document, in the order of the text (TableStream.HasStory): A the main text, B footnotes,
+/// C headers and footers, D comments, E endnotes, F text boxes, G header text boxes; H and M the other parts the
+/// readers name.
+/// </summary>
+internal enum c_RDB
+{
+    A,
+    B,
+    C,
+    D,
+    E,
+    F,
+    G,
+    H,
+    M
+}
