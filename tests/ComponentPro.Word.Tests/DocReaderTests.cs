@@ -302,6 +302,35 @@ namespace ComponentPro.Word.Tests
             }
         }
 
+        // The section table: one section over the whole main text, its properties (a SEPX: length, then sprms) at a
+        // 512-byte page of the WordDocument stream, no printer data; written back unchanged.
+        [Fact]
+        public void SectionTableCoversTheTextAndPointsAtTheSectionProperties()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_O95;
+                c_S5A sections = new c_S5A(stream, fib.c_P95);
+                Assert.Equal(1, sections.c_EQ5);
+                Assert.Equal(new[] { 0, fib.c_E85 }, sections.c_EZ5);
+                c_R5A section = sections.c_KZ3[0];
+                Assert.Equal(0u, section.c_AS6 % 512);
+                short sepxLength = BitConverter.ToInt16(wordDocument, (int)section.c_AS6);
+                Assert.InRange(sepxLength, 1, wordDocument.Length - (int)section.c_AS6 - 2);
+                Assert.Equal(-1, section.c_BS6);
+
+                MemoryStream written = new MemoryStream();
+                Assert.Equal(fib.c_P95, sections.c_CBC(written));
+                Assert.Equal(table.Skip(fib.c_O95).Take(fib.c_P95).ToArray(), written.ToArray());
+            }
+        }
+
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {
