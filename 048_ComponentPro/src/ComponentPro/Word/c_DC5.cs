@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 using System;
 using ComponentPro.Layout;
 using System.Drawing;
@@ -8,7 +9,7 @@ namespace ComponentPro.Word
  	/// <summary>
 	/// Represents a cell of a table.
 	/// </summary>
-    public class TableCell : Body, ICompositeNode, INode, c_C2A
+    public partial class TableCell : Body, ICompositeNode, INode, c_C2A
     {
         
         /// <summary>

@@ -1,0 +1,386 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ComponentPro.Word;
+using Xunit;
+
+namespace ComponentPro.Word.Tests
+{
+    // The .doc reader's structures: the compound file a .doc lives in (c_QQ, its root storage c_GVA and streams) and
+    // the file information block (c_DDB) at the start of its WordDocument stream. Data/hello.doc was written by
+    // LibreOffice from the text "Hello Word unit." and "Second paragraph.".
+    public class DocReaderTests
+    {
+        private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+        private const string Text = "Hello Word unit.\rSecond paragraph.\r";
+
+        private static byte[] ReadStream(c_ETA storage, string name)
+        {
+            // A storage hands out one stream object per name, which keeps its position between openings.
+            using (Stream s = storage.c_ZUV(name))
+            {
+                s.Position = 0;
+                byte[] bytes = new byte[s.Length];
+                int read = 0, n;
+                while (read < bytes.Length && (n = s.Read(bytes, read, bytes.Length - read)) > 0)
+                    read += n;
+                Assert.Equal(bytes.Length, read);
+                return bytes;
+            }
+        }
+
+        // The document's text, piece by piece (bit 30 of a piece's offset: 8-bit text at half the offset).
+        private static string PieceText(c_N5A pieces, byte[] wordDocument)
+        {
+            var text = new StringBuilder();
+            for (int i = 0; i < pieces.c_EQ5; i++)
+            {
+                uint fc = pieces.c_O7V[i].c_QR6;
+                int length = (int)(pieces.c_DQ5[i + 1] - pieces.c_DQ5[i]);
+                if ((fc & 0x40000000) != 0)
+                    text.Append(Encoding.GetEncoding(1252).GetString(wordDocument, (int)((fc & ~0x40000000u) / 2), length));
+                else
+                    text.Append(Encoding.Unicode.GetString(wordDocument, (int)fc, length * 2));
+            }
+            return text.ToString();
+        }
+
+        private static c_N5A ReadPieces(c_DDB fib, byte[] table)
+        {
+            Assert.Equal(2, table[fib.c_LB6]);
+            byte[] plc = new byte[BitConverter.ToInt32(table, fib.c_LB6 + 1)];
+            Array.Copy(table, fib.c_LB6 + 5, plc, 0, plc.Length);
+            return new c_N5A(plc);
+        }
+
+        // Data/header.doc (LibreOffice, from RTF): body "Body text", header "Head text", footer "Foot text". The header
+        // table gives where each story starts in the header text, which follows the main and footnote text.
+        [Fact]
+        public void HeaderTablePlacesTheHeaderAndFooterStories()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "header.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream tableStream = new MemoryStream(table);
+                tableStream.Position = fib.c_Y95;
+                c_K4A headers = new c_K4A(tableStream, fib.c_Z95);
+                string text = PieceText(ReadPieces(fib, table), wordDocument);
+                int headerText = fib.c_E85 + fib.c_F85;
+                Func<int, string> story = i => text.Substring(headerText + headers.c_EZ5[i], headers.c_EZ5[i + 1] - headers.c_EZ5[i]);
+                // Six separator stories, then the section's even header, odd header, even footer, odd footer, ...
+                Assert.Equal("", story(6));
+                Assert.StartsWith("Head text\r", story(7));
+                Assert.StartsWith("Foot text\r", story(9));
+                Assert.StartsWith("Body text\r", text);
+
+                MemoryStream written = new MemoryStream();
+                Assert.Equal(fib.c_Z95, headers.c_CBC(written));
+                Assert.Equal(table.Skip(fib.c_Y95).Take(fib.c_Z95).ToArray(), written.ToArray());
+            }
+        }
+
+        [Fact]
+        public void ReadsTheFibOfADocFromItsCompoundFile()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_ETA root = compound.c_YUV;
+                Assert.Contains("WordDocument", root.c_MVV);
+                c_DDB fib = new c_DDB();
+                using (Stream s = root.c_ZUV("WordDocument"))
+                    fib.c_TYB(s);
+                Assert.Equal(0xA5EC, fib.c_D65);
+                Assert.False(fib.c_T57);
+                Assert.Contains(fib.c_TE8, root.c_MVV);
+                Assert.Equal(Text.Length, fib.c_E85);
+                // The streams under 4096 bytes lie in the mini stream: each reads whole, the FIB at its start.
+                byte[] wordDocument = ReadStream(root, "WordDocument");
+                Assert.Equal(0xA5EC, BitConverter.ToUInt16(wordDocument, 0));
+                Assert.Equal(0xFFFE, BitConverter.ToUInt16(ReadStream(root, "\u0005SummaryInformation"), 0));
+            }
+        }
+
+        // Data/bookmarks.doc (LibreOffice, from HTML anchors): "Start " + bookmark First + "one", then a paragraph that
+        // begins with bookmark Second. The FIB gives where the names and the start and end tables lie in the table
+        // stream.
+        [Fact]
+        public void ReadsTheBookmarkTablesThroughTheFib()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "bookmarks.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                using (Stream s = compound.c_YUV.c_ZUV("WordDocument"))
+                    fib.c_TYB(s);
+                Stream table = compound.c_YUV.c_ZUV(fib.c_TE8);
+                table.Position = fib.c_RS5;
+                c_B4A names = new c_B4A(table, fib.c_SS5);
+                ComponentPro.IO.Word.c_Z3A positions = new ComponentPro.IO.Word.c_Z3A(table, names.c_ZQ5, fib.c_YR5, fib.c_BS5, fib.c_CS5, fib.c_DS5);
+                Assert.Equal(2, names.c_PS5);
+                Assert.Equal("First", names[0]);
+                Assert.Equal("Second", names[1]);
+                Assert.Equal("Start ".Length, positions.c_AR5(0));
+                Assert.Equal("Start one\r".Length, positions.c_AR5(1));
+                Assert.Equal(positions.c_AR5(1), positions.c_DR5(1));
+                // A names table shorter than its count needs is refused.
+                table.Position = fib.c_RS5;
+                Assert.Throws<c_S3A>(() => new c_B4A(table, 8));
+            }
+        }
+
+        // The piece table: the Clx at the FIB's fcClx holds one Pcdt block (type 2, size, PlcPcd). Its pieces map the
+        // character positions of the text to offsets in the WordDocument stream (bit 30: 8-bit text at half the offset).
+        [Fact]
+        public void PieceTableMapsTheTextAndIsWrittenBackAsTheSameClx()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                byte[] clx = new byte[fib.c_NB6];
+                Array.Copy(table, fib.c_LB6, clx, 0, clx.Length);
+                Assert.Equal(2, clx[0]);
+                byte[] plc = new byte[BitConverter.ToInt32(clx, 1)];
+                Array.Copy(clx, 5, plc, 0, plc.Length);
+
+                c_N5A pieces = new c_N5A(plc);
+                Assert.StartsWith(Text, PieceText(pieces, wordDocument));
+                Assert.Equal(0u, pieces.c_DQ5[0]);
+
+                MemoryStream written = new MemoryStream();
+                pieces.c_CBC(written);
+                Assert.Equal(clx, written.ToArray());
+                Assert.Equal(clx.Length, pieces.c_QYB);
+                Assert.Throws<c_S3A>(() => new c_N5A(new byte[10]));
+            }
+        }
+
+        // The bin tables of character and paragraph formatting: each entry names the 512-byte page (FKP) of the
+        // WordDocument stream whose runs start at the entry's file offset; the page's last byte counts its runs.
+        [Fact]
+        public void BinTablesPointAtTheFormattingPagesOfTheirRuns()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                foreach (int[] place in new[] { new[] { fib.c_AA6, fib.c_BA6 }, new[] { fib.c_CA6, fib.c_DA6 } })
+                {
+                    MemoryStream tableStream = new MemoryStream(table);
+                    tableStream.Position = place[0];
+                    c_Y3A bins = new c_Y3A(tableStream, place[1]);
+                    Assert.True(bins.c_EQ5 > 0);
+                    for (int i = 0; i < bins.c_EQ5; i++)
+                    {
+                        MemoryStream pageStream = new MemoryStream(wordDocument);
+                        pageStream.Position = bins.c_O7V[i].c_GBC * 512;
+                        ComponentPro.Win32.c_P6A page = new ComponentPro.Win32.c_P6A(pageStream);
+                        Assert.InRange(page.c_WLC, 1, 101);
+                        Assert.Equal(bins.c_DQ5[i], BitConverter.ToUInt32(page.c_VW5, 0));
+                    }
+                    MemoryStream written = new MemoryStream();
+                    bins.c_CBC(written);
+                    Assert.Equal(table.Skip(place[0]).Take(place[1]).ToArray(), written.ToArray());
+                }
+                Assert.Throws<c_S3A>(() => new c_Y3A(new MemoryStream(new byte[10]), 10));
+            }
+        }
+
+        // The style sheet: its information record gives the number of styles, each of which follows with its own
+        // length; together they fill the style sheet exactly as long as the FIB says.
+        [Fact]
+        public void StyleSheetInformationCountsTheStylesThatFillTheStyleSheet()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_D95;
+                ushort length = c_J7A.c_DEG(stream);
+                c_A7A info = new c_A7A(stream, length);
+                Assert.True(info.c_D4W > 0);
+                for (int i = 0; i < info.c_D4W; i++)
+                {
+                    int styleLength = c_J7A.c_DEG(stream);
+                    stream.Position += styleLength;
+                }
+                Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
+
+                MemoryStream written = new MemoryStream();
+                info.c_CBC(written);
+                Assert.Equal(length, info.c_QYB);
+                Assert.Equal(table.Skip(fib.c_D95 + 2).Take(length).ToArray(), written.ToArray());
+            }
+        }
+
+        // The font table: each font's name and alternative name, and the style sheet's default font as an index into
+        // it; written back byte for byte.
+        [Fact]
+        public void FontTableNamesTheFontsTheStyleSheetRefersTo()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_GA6;
+                c_U4A fonts = new c_U4A();
+                fonts.c_ZCC(stream, fib.c_HA6);
+                c_T4A serif = fonts.c_TJ6.Single(f => f.c_VUN == "Liberation Serif");
+                Assert.Equal("Times New Roman", serif.c_KJ6);
+                Assert.True(serif.c_XOO);
+                Assert.Equal(400, serif.c_NCE);
+
+                stream.Position = fib.c_D95;
+                ushort length = c_J7A.c_DEG(stream);
+                c_A7A info = new c_A7A(stream, length);
+                Assert.Equal("Times New Roman", fonts.c_TJ6[info.c_G06[0]].c_VUN);
+
+                MemoryStream written = new MemoryStream();
+                fonts.c_CBC(written);
+                Assert.Equal(table.Skip(fib.c_GA6).Take(fib.c_HA6).ToArray(), written.ToArray());
+                stream.Position = fib.c_GA6;
+                Assert.Throws<c_S3A>(() => new c_U4A().c_ZCC(stream, 40));
+            }
+        }
+
+        // Data/fields.doc (LibreOffice, from RTF): "Dear " MERGEFIELD Name ", page " PAGE ".". The main story's field
+        // table marks each field's begin (with its type), separator and end (with its has-separator flag); the code
+        // lies between begin and separator, the result between separator and end.
+        [Fact]
+        public void FieldTableMarksBeginSeparatorAndEndOfEachField()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "fields.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                c_R4A fields = new c_R4A(fib, new BinaryReader(new MemoryStream(table)));
+                string text = PieceText(ReadPieces(fib, table), wordDocument);
+
+                var main = fields.c_CH6(c_RDB.A).ToList();
+                Assert.Null(fields.c_CH6(c_RDB.C));
+                Assert.Equal(new byte[] { 19, 20, 21, 19, 20, 21 }, main.Select(f => f.Value.c_MG6).ToArray());
+                Assert.Equal(FieldType.FieldMergeField, main[0].Value.c_RJA);
+                Assert.Equal(FieldType.FieldPage, main[3].Value.c_RJA);
+                Assert.Equal("Dear ".Length, main[0].Key);
+                Assert.Equal(" MERGEFIELD Name ", text.Substring(main[0].Key + 1, main[1].Key - main[0].Key - 1));
+                Assert.Equal("Name", text.Substring(main[1].Key + 1, main[2].Key - main[1].Key - 1));
+                Assert.True(main[2].Value.c_GG6);
+                Assert.False(main[2].Value.c_KG6);
+                Assert.Same(main[3].Value, fields.c_FH6(c_RDB.A, main[3].Key));
+                Assert.Null(fields.c_FH6(c_RDB.A, main[3].Key + 1));
+
+                // Written back with the table's own closing position, the main story's table is the same bytes.
+                int end = BitConverter.ToInt32(table, fib.c_QG6 + main.Count * 4);
+                byte[] original = table.Skip(fib.c_QG6).Take(fib.c_RG6).ToArray();
+                MemoryStream written = new MemoryStream();
+                fields.c_FOB(written, fib, end);
+                Assert.Equal(0, fib.c_QG6);
+                Assert.Equal(original, written.ToArray().Take(fib.c_RG6).ToArray());
+                Assert.Equal(original.Length, fib.c_RG6);
+            }
+        }
+
+        // The section table: one section over the whole main text, its properties (a SEPX: length, then sprms) at a
+        // 512-byte page of the WordDocument stream, no printer data; written back unchanged.
+        [Fact]
+        public void SectionTableCoversTheTextAndPointsAtTheSectionProperties()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_O95;
+                c_S5A sections = new c_S5A(stream, fib.c_P95);
+                Assert.Equal(1, sections.c_EQ5);
+                Assert.Equal(new[] { 0, fib.c_E85 }, sections.c_EZ5);
+                c_R5A section = sections.c_KZ3[0];
+                Assert.Equal(0u, section.c_AS6 % 512);
+                short sepxLength = BitConverter.ToInt16(wordDocument, (int)section.c_AS6);
+                Assert.InRange(sepxLength, 1, wordDocument.Length - (int)section.c_AS6 - 2);
+                Assert.Equal(-1, section.c_BS6);
+
+                MemoryStream written = new MemoryStream();
+                Assert.Equal(fib.c_P95, sections.c_CBC(written));
+                Assert.Equal(table.Skip(fib.c_O95).Take(fib.c_P95).ToArray(), written.ToArray());
+            }
+        }
+
+        [Fact]
+        public void FibWrittenAndReadBackKeepsItsFields()
+        {
+            c_DDB fib = new c_DDB();
+            fib.c_E85 = 1234;
+            fib.c_T57 = true;
+            MemoryStream ms = new MemoryStream();
+            fib.c_FOB(ms);
+            ms.Position = 0;
+            c_DDB read = new c_DDB();
+            read.c_TYB(ms);
+            Assert.Equal(0xA5EC, read.c_D65);
+            Assert.Equal(1234, read.c_E85);
+            Assert.True(read.c_T57);
+            Assert.Equal("1Table", read.c_TE8);
+        }
+
+        [Fact]
+        public void RewrittenCompoundFileKeepsEveryStreamAndANewOne()
+        {
+            string source = Path.Combine(DataDir, "hello.doc");
+            string dir = Path.Combine(Path.GetTempPath(), "word-cfb-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string target = Path.Combine(dir, "rewritten.doc");
+            byte[] extra = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+            using (FileStream file = File.OpenRead(source))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                using (Stream s = compound.c_YUV.c_NZQ("Extra"))
+                    s.Write(extra, 0, extra.Length);
+                using (FileStream output = File.Create(target))
+                    compound.c_CBC(output);
+            }
+
+            using (FileStream original = File.OpenRead(source))
+            using (c_QQ before = new c_QQ(original))
+            using (FileStream rewritten = File.OpenRead(target))
+            using (c_QQ after = new c_QQ(rewritten))
+            {
+                foreach (string name in before.c_YUV.c_MVV)
+                    Assert.Equal(ReadStream(before.c_YUV, name), ReadStream(after.c_YUV, name));
+                Assert.Equal(extra, ReadStream(after.c_YUV, "Extra"));
+            }
+
+            // LibreOffice still reads the rewritten file as the same document.
+            Process p = Process.Start(new ProcessStartInfo("soffice",
+                "-env:UserInstallation=file://" + dir + "/profile --headless --convert-to txt:Text --outdir \"" + dir + "\" \"" + target + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            p.WaitForExit(120000);
+            Assert.Equal("Hello Word unit.\nSecond paragraph.", File.ReadAllText(Path.Combine(dir, "rewritten.txt")).Trim('\uFEFF', '\n', '\r').Replace("\r\n", "\n"));
+        }
+    }
+}
