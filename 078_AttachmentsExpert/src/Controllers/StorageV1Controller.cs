@@ -390,7 +390,7 @@ namespace Attachments.Expert.Controllers
                 var result = Storage.UploadTestFile(storageSettingsNew, contentTask.Result, file, orgid, profile);
 
                 //save setting if everything worked
-                using (var context = new SettingsContext())
+                using (var context = new DAL.SettingsContext())
                 {
                     var org = context.Organizations.AsEnumerable().Where(o => o.Id == (string)settings.Organization.Id).FirstOrDefault();
 

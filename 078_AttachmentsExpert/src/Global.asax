@@ -1,0 +1,1 @@
+<%@ Application Inherits="Attachments.Expert.WebApiApplication" Language="C#" %>
