@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -19,21 +20,30 @@ namespace Attachments.Expert.Tests
 	{
 		public const string Org = "00D000000000001AAA";
 		public const string Profile = "default";
-		public const string BaseUrl = "http://127.0.0.1:16580";
+		public readonly int Port;
+		public readonly string BaseUrl;
 		public readonly string Root = Path.Combine(Path.GetTempPath(), "attexp-" + Guid.NewGuid().ToString("N"));
 		public readonly string StorageFolder;
 		public readonly byte[] Key = new byte[64];
-		public readonly HttpClient Client = new HttpClient();
+		public readonly CookieContainer Cookies = new CookieContainer();
+		public readonly HttpClient Client;
 		Process process;
 
-		public AppHost()
+		public AppHost(int port = 16580)
 		{
+			Port = port;
+			BaseUrl = "http://127.0.0.1:" + port;
+			Client = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
 			StorageFolder = Path.Combine(Root, "storage");
 			new Random().NextBytes(Key);
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
 				dir = Path.GetDirectoryName(dir);
 			Copy(Path.Combine(dir, "build", "Attachments.Expert", "site"), Path.Combine(Root, "site"));
+			// the login page's token requests go to the sign-in stand-in (stubs/SalesforceOAuth) on 127.0.0.1:16581
+			string config = Path.Combine(Root, "site", "Web.config");
+			File.WriteAllText(config, File.ReadAllText(config).Replace("<appSettings>", "<appSettings><add key=\"SalesforceTokenUrl\" value=\"http://127.0.0.1:16581/services/oauth2/token\" />"));
+			RepoRoot = dir;
 			Start();
 		}
 
@@ -46,12 +56,14 @@ namespace Attachments.Expert.Tests
 				Copy(sub, Path.Combine(to, Path.GetFileName(sub)));
 		}
 
+		public readonly string RepoRoot;
+
 		public string LicenseFile => Path.Combine(Root, "site", "App_Data", "License.dat");
 
 		public void Start()
 		{
 			string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XspHost.exe");
-			process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --address 127.0.0.1 --port 16580 --root \"{Path.Combine(Root, "site")}\"")
+			process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --address 127.0.0.1 --port {Port} --root \"{Path.Combine(Root, "site")}\"")
 			{ UseShellExecute = false, RedirectStandardOutput = true });
 			process.StandardOutput.ReadLine();
 			// the first request starts the application

@@ -91,7 +91,7 @@ namespace Attachments.Expert.Tests
 
 				// a bad signature is refused
 				var forged = app.Signed(HttpMethod.Get, Api + "/docs/b.bin");
-				forged.RequestUri = new Uri(AppHost.BaseUrl + Api + "/docs/a.txt");
+				forged.RequestUri = new Uri(app.BaseUrl + Api + "/docs/a.txt");
 				response = Send(app, forged);
 				Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
 				Assert.Equal("The received authorization is invalid.", Text(response));

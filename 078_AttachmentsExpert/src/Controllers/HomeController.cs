@@ -29,11 +29,11 @@ namespace Attachments.Expert.Controllers
 		[HttpPost]
 		public ActionResult Login(string instance, string username, string password)
 		{
-			string url = "https://login.salesforce.com/services/oauth2/token";
+			string url = System.Configuration.ConfigurationManager.AppSettings["SalesforceTokenUrl"] ?? "https://login.salesforce.com/services/oauth2/token";
 			// Only the exact, case-sensitive value "Sandbox" selects the sandbox endpoint;
 			// anything else uses production. A null instance throws.
 			if (instance.Equals("Sandbox"))
-				url = "https://test.salesforce.com/services/oauth2/token";
+				url = System.Configuration.ConfigurationManager.AppSettings["SalesforceSandboxTokenUrl"] ?? "https://test.salesforce.com/services/oauth2/token";
 			string client_id = "YOUR_SALESFORCE_CLIENT_ID";
 			string client_secret = "YOUR_SALESFORCE_CLIENT_SECRET";
 			List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
