@@ -23,14 +23,45 @@ namespace Attachments.Expert.Tests
 		public StorageTests()
 		{
 			var context = new DAL.SettingsContext();
+			var org = AddProfile(profile, "localdisk", folder);
+			if (!context.AttachmentSettings.Any(a => a.Organization.Id == org.Id))
+				context.AttachmentSettings.Add(new AttachmentSettings { Organization = org, Debug = true });
+		}
+
+		static Organization AddProfile(string name, string type, string baseFolder, string server = null, string user = null, string password = null)
+		{
+			var context = new DAL.SettingsContext();
 			var org = new Organization { Id = AppHost.Org, Name = "Test org" };
 			context.StorageSettings.Add(new StorageSettings
 			{
-				Name = profile, Organization = org, Organization_Id = org.Id, Type = "localdisk", Base_Folder = folder,
+				Name = name, Organization = org, Organization_Id = org.Id, Type = type, Base_Folder = baseFolder,
+				Server = server, Username = user, Password = password == null ? null : (string)AppHost.Settings("Encrypt", password),
 				Secret_Key = (string)AppHost.Settings("Encrypt", Convert.ToBase64String(Key))
 			});
-			if (!context.AttachmentSettings.Any(a => a.Organization.Id == org.Id))
-				context.AttachmentSettings.Add(new AttachmentSettings { Organization = org, Debug = true });
+			return org;
+		}
+
+		// the FTP (tests/hosts/proftpd) and SFTP (tests/hosts/openssh) profiles: one PUT, a multipart upload, list, get, delete
+		[Theory]
+		[InlineData("ftp", "127.0.0.1:12021", "ftptest", "ftptest")]
+		[InlineData("sftp", "127.0.0.1:13022", "cpsftp", "cpsftp-pw")]
+		public void RemoteProfilesStoreAssembleListAndDelete(string type, string server, string user, string password)
+		{
+			string name = type + Guid.NewGuid().ToString("N").Substring(0, 8);
+			AddProfile(name, type, "attexp-" + name, server, user, password);
+			byte[] data = Encoding.ASCII.GetBytes("remote file");
+			Assert.Equal(AppHost.Md5(data), Storage.UploadFile(AppHost.Org, name, new MemoryStream(data), "d/one.txt", null).Data);
+			string uploadId = (string)Storage.InitUpload(AppHost.Org, name, "d/two.bin").Data;
+			Upload(AppHost.Org, name, uploadId, 2, data);
+			Upload(AppHost.Org, name, uploadId, 1, data);
+			Assert.Equal(uploadId, Storage.GetUploads(AppHost.Org, name).Single().UploadId);
+			Storage.CompleteUpload(AppHost.Org, name, uploadId, new[] { new Storage.Part(1, AppHost.Md5(data)), new Storage.Part(2, AppHost.Md5(data)) });
+			Assert.Equal(new[] { "d/one.txt", "d/two.bin" }, Storage.FindFiles(AppHost.Org, name, "d/"));
+			Assert.Equal(22, Storage.GetLength(AppHost.Org, name, "d/two.bin"));
+			Assert.Equal("remote fileremote file", new StreamReader(Storage.GetDownloadStream(AppHost.Org, name, "d/two.bin")).ReadToEnd());
+			Assert.Empty(Storage.GetUploads(AppHost.Org, name));
+			Storage.DeleteFiles(AppHost.Org, name, new[] { "d/one.txt", "d/two.bin" });
+			Assert.Empty(Storage.FindFiles(AppHost.Org, name, ""));
 		}
 
 		public void Dispose()
