@@ -62,6 +62,12 @@ namespace Attachments.Expert.Tests
 			Assert.Empty(Storage.GetUploads(AppHost.Org, name));
 			Storage.DeleteFiles(AppHost.Org, name, new[] { "d/one.txt", "d/two.bin" });
 			Assert.Empty(Storage.FindFiles(AppHost.Org, name, ""));
+			using (var storage = Storage.GetStorage(AppHost.Org, name))
+			{
+				storage.Connect();
+				storage.DeleteDirectory("");
+				Assert.False(storage.DoesDirectoryExist(""));
+			}
 		}
 
 		public void Dispose()
