@@ -5,3 +5,4 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Ftp.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.SftpServer")]

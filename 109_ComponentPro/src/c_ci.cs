@@ -8,6 +8,19 @@ internal abstract class c_ci
   protected byte[] pg;
   protected byte[] ph;
   protected byte[] d;
+  protected SshExchangeHash pi;
+
+  /// <summary>
+  /// Sets the first inputs of the exchange hash: both versions and both KEXINIT messages, and its hash.
+  /// </summary>
+  internal void c_SetHashInputs(byte[] clientVersion, byte[] serverVersion, byte[] clientKexInit, byte[] serverKexInit, SshExchangeHash hash)
+  {
+    pf = clientVersion;
+    pg = serverVersion;
+    ph = clientKexInit;
+    d = serverKexInit;
+    pi = hash;
+  }
 
   /// <summary>
   /// Handles one key-exchange packet.

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using ComponentPro.Security.Cryptography;
 
-internal class c_cj
+internal partial class c_cj
 {
   private c_go clientToServerCipher;
   private string hostKeyAlgorithm;

@@ -59,4 +59,9 @@ internal class c_ck : Exception
             return this.status;
         }
     }
+
+    // The transport (c_ep) reads the flag and the status under these names.
+    public bool get_CproBoolean() { return primaryFlag; }
+
+    public c_cp get_CproSshServerKeyExchangeExceptionStatus() { return status; }
 }

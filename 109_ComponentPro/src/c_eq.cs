@@ -21,7 +21,7 @@ internal partial class c_eq : c_bu
     session = owner;
     authenticator = provider.c_3bce2c74(owner);
     settings = options;
-    remainingAttempts = owner.get_MaxAuthenticationAttempts();
+    remainingAttempts = owner.MaxAuthenticationAttempts;
     // Zero or a negative setting means no real limit, so 32767 is used.
     if (remainingAttempts <= 0) {
       remainingAttempts = 32767;

@@ -536,7 +536,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    private class c_b : c_cq
+    private partial class c_b : c_cq
     {
         private c_cm message;
         private int dataOffset;

@@ -1,0 +1,483 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using ComponentPro.Net;
+
+// The transport's small types that 109 names and no part defines, written from their callers in c_ep, c_hn, c_cj,
+// c_en, c_dp, c_eq, c_er, c_hq and c_hp (their readable twins are the interfaces of c_b.cs: IClientConnection = c_ce,
+// IChannelInfo = c_eo, IChannel = c_cf, IChannelHandler = c_ch, IServerConfiguration = c_by, IAlgorithmProvider = c_cg,
+// IAuthenticator = c_bz, IUserSession = c_cb, IKeyboardInteractiveHandler = c_cd, ICompressor = c_ca). The cipher, MAC
+// and key math is the Network unit's SSH client core (SshCtrCipher, SshDirection, SecureShellPrivateKey).
+
+/// <summary>Which side of the connection this is.</summary>
+internal enum c_bw
+{
+    a /* client */, b /* server */
+}
+
+/// <summary>The connection's state: a closed, b connected, f disconnect received.</summary>
+internal enum c_bx
+{
+    a, b, c, d, e, f
+}
+
+/// <summary>Channel state flags (see c_hp).</summary>
+[Flags]
+internal enum c_bv
+{
+    a = 1, b = 2, c = 4, d = 8, e = 16, f = 32
+}
+
+/// <summary>Event data carrying one value.</summary>
+internal class c_y<T> : EventArgs
+{
+    private readonly T value;
+
+    public c_y(T value)
+    {
+        this.value = value;
+    }
+
+    public T Value { get { return value; } }
+}
+
+/// <summary>A client connection as the server sees it (IClientConnection).</summary>
+internal interface c_ce
+{
+    c_eo[] c_894cd6ee();
+    c_bx CproCproEnumctorSocketTypeInt32Int32 { get; }
+    DateTime CproDateTime { get; }
+    object CproObject { get; }
+    EndPoint EndPoint { get; }
+}
+
+/// <summary>A channel as the handlers use it (IChannel).</summary>
+internal interface c_cf
+{
+    string ClientName { get; }
+    bool SeldaniaBoolean { get; }
+    int SeldaniaInt321 { get; }
+    int c_88c2cb15(byte[] buffer, int offset, int count);
+    int c_dac03bca(int dataType, byte[] buffer, int offset, int count);
+    void c_fb56414b(int? exitStatus);
+    void c_8db45fd4();
+    void c_8db45fd6();
+}
+
+/// <summary>A channel with its statistics (IChannelInfo).</summary>
+internal interface c_eo : c_cf
+{
+    DateTime SeldaniaDateTime { get; }
+    long SeldaniaInt64 { get; }
+    long SeldaniaInt641 { get; }
+    string SeldaniaString { get; }
+    c_ch Manager { get; }
+    void c_cc4ade4c(c_ch subsystem, string command);
+}
+
+/// <summary>What runs on a channel: shell, exec, subsystem or tunnel (IChannelHandler).</summary>
+internal interface c_ch
+{
+    int SeldaniaInt32 { get; }
+    string Name { get; }
+    void c_cfbb6ac(string terminalType, int width, int height);
+    void c_8db45fd7();
+    void c_8db45fd8();
+    void c_8db45fd9();
+    void c_97690b88(c_cf channel, string command);
+    void c_31c59141(byte[] buffer, int offset, int count);
+}
+
+/// <summary>A logged-in user's session (IUserSession).</summary>
+internal interface c_cb
+{
+    object c_4e057005();
+    bool c_e5f89991(string host, int port, Action<c_ch> callback);
+    c_ch c_b0620b57(string name, string data, out string message);
+}
+
+/// <summary>A keyboard-interactive exchange (IKeyboardInteractiveHandler).</summary>
+internal interface c_cd
+{
+    c_cb c_cd7bf0b7();
+    void c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes);
+    bool c_3159bcff(string[] responses);
+    void c_8db45fd6();
+}
+
+/// <summary>Decides who may log in and how (IAuthenticator).</summary>
+internal interface c_bz
+{
+    bool c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName);
+    bool c_67fb114b(string serviceName, string userName);
+    c_cb c_f53f9c4d(string serviceName, string userName, EndPoint endPoint);
+    c_cd c_c0db6906(string serviceName, string userName, EndPoint endPoint);
+    c_cb c_f602893b(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
+    bool c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
+    c_cb c_f080c371(string serviceName, string userName, EndPoint endPoint, string password);
+    string[] c_7b4d9b64(string serviceName, string userName, EndPoint endPoint);
+}
+
+/// <summary>The server's configuration for one connection (IServerConfiguration).</summary>
+internal interface c_by
+{
+    c_bz c_3bce2c74(c_hn connection);
+    c_cg c_3abd82e1();
+}
+
+/// <summary>The algorithms and host keys the server offers (IAlgorithmProvider).</summary>
+internal interface c_cg
+{
+    int[] c_51f2aa72();
+    string[] c_e51aaf36();
+    string[] c_f3111a38();
+    string[] c_f3111a35();
+    string[] c_f3111a36();
+    string[] c_f3111a3b();
+    c_t c_93c756d2(string hostKeyAlgorithm);
+    bool c_5fafbec2(int keySize, out DiffieHellmanParameters parameters);
+}
+
+/// <summary>A compressor for packet payloads (ICompressor).</summary>
+internal interface c_ca
+{
+    c_if c_42a86d73(c_if source);
+}
+
+/// <summary>A Diffie-Hellman group: prime and generator, big-endian.</summary>
+internal struct DiffieHellmanParameters
+{
+    public byte[] P;
+    public byte[] G;
+}
+
+/// <summary>The session's crypto context; the transport creates it before any key exists.</summary>
+internal class c_fw
+{
+    private readonly object state;
+
+    public c_fw(object state)
+    {
+        this.state = state;
+    }
+}
+
+/// <summary>A running service: "ssh-connection" (c_hq).</summary>
+internal abstract class c_bt
+{
+    public abstract c_eo[] c_894cd6ee();
+    public abstract string CproString { get; }
+    protected internal abstract void c_f04f311c(c_ep owner);
+    protected internal abstract void c_d8a04641(c_co packetType, c_if reader);
+}
+
+/// <summary>The running user authentication (c_eq).</summary>
+internal abstract class c_bu
+{
+    public abstract bool c_6de2bede(c_co packetType, c_if packet);
+    public abstract c_bt c_91993f62();
+    public abstract string CproString { get; }
+}
+
+/// <summary>A host key: its public blob and its signature of the exchange hash, for one host key algorithm.</summary>
+internal class c_t
+{
+    private readonly SecureShellPrivateKey key;
+    private readonly string algorithm;
+
+    public c_t(SecureShellPrivateKey key, string algorithm)
+    {
+        this.key = key;
+        this.algorithm = algorithm;
+    }
+
+    public byte[] c_253bf99f()
+    {
+        return key.GetPublicKeyBlob();
+    }
+
+    public byte[] c_253bf99f(byte[] data)
+    {
+        return key.Sign(data);
+    }
+}
+
+/// <summary>The exchange hash of a key-exchange method, picked by the method name's hash.</summary>
+internal sealed class SshExchangeHash
+{
+    private readonly string name;
+
+    public SshExchangeHash(string keyExchangeAlgorithm)
+    {
+        name = keyExchangeAlgorithm.Contains("sha512") ? "SHA512" : keyExchangeAlgorithm.Contains("nistp384") ? "SHA384"
+            : keyExchangeAlgorithm.Contains("nistp521") ? "SHA512" : keyExchangeAlgorithm.EndsWith("sha1", StringComparison.Ordinal)
+            || keyExchangeAlgorithm.Contains("sha1-") ? "SHA1" : "SHA256";
+    }
+
+    public byte[] c_9231fe04(byte[] data)
+    {
+        using (HashAlgorithm hash = HashAlgorithm.Create(name))
+            return hash.ComputeHash(data);
+    }
+}
+
+/// <summary>The socket of one connection.</summary>
+internal class c_eb
+{
+    private readonly Socket socket;
+
+    public c_eb(Socket socket)
+    {
+        this.socket = socket;
+    }
+
+    public EndPoint CproEndPoint { get { return socket.LocalEndPoint; } }
+
+    public EndPoint CproEndPointgetRemoteEndPoint { get { return socket.RemoteEndPoint; } }
+
+    /// <summary>Receives what arrives into buffer[offset..] and calls back with the count (0 at the end).</summary>
+    public void c_bcaef5eb(byte[] buffer, int offset, int count, Action<SocketException, int> callback)
+    {
+        try
+        {
+            socket.BeginReceive(buffer, offset, count, SocketFlags.None, delegate(IAsyncResult result)
+            {
+                int received = 0;
+                SocketException error = null;
+                try
+                {
+                    received = socket.EndReceive(result);
+                }
+                catch (SocketException ex)
+                {
+                    error = ex;
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+                callback(error, received);
+            }, null);
+        }
+        catch (ObjectDisposedException)
+        {
+            callback(null, 0);
+        }
+    }
+
+    public void Send(byte[] buffer, int offset, int count)
+    {
+        while (count > 0)
+        {
+            int sent = socket.Send(buffer, offset, count, SocketFlags.None);
+            offset += sent;
+            count -= sent;
+        }
+    }
+
+    public void c_c52b12b6()
+    {
+        try
+        {
+            socket.Shutdown(SocketShutdown.Both);
+        }
+        catch (SocketException)
+        {
+        }
+        catch (ObjectDisposedException)
+        {
+        }
+        socket.Close();
+    }
+}
+
+/// <summary>
+/// The inbound packet cipher and MAC: none until the first NEWKEYS, then aes-ctr with an hmac-sha2 or hmac-sha1.
+/// </summary>
+internal class c_ej : c_go
+{
+    private readonly SshCtrCipher cipher;
+    private readonly HMAC mac;
+    private readonly int blockSize = 8;
+
+    public c_ej()
+    {
+    }
+
+    public c_ej(string cipherName, byte[] key, byte[] iv, string macName, byte[] macKey)
+    {
+        cipher = new SshCtrCipher(SshDirection.Truncate(key, SshDirection.CipherKeySize(cipherName)), SshDirection.Truncate(iv, 16));
+        mac = SshDirection.CreateMac(macName, macKey);
+        blockSize = 16;
+    }
+
+    public int BlockSize { get { return blockSize; } }
+
+    public int MacLength { get { return mac == null ? 0 : mac.HashSize / 8; } }
+
+    public void Transform(byte[] buffer, int offset, int count)
+    {
+        if (cipher != null)
+            cipher.Transform(buffer, offset, count);
+    }
+
+    /// <summary>The MAC of a packet (RFC 4253 section 6.4): over the sequence number and the clear packet.</summary>
+    public byte[] ComputeMac(int sequence, byte[] buffer, int offset, int count)
+    {
+        if (mac == null)
+            return new byte[0];
+        byte[] number = { (byte)(sequence >> 24), (byte)(sequence >> 16), (byte)(sequence >> 8), (byte)sequence };
+        mac.Initialize();
+        mac.TransformBlock(number, 0, 4, null, 0);
+        mac.TransformFinalBlock(buffer, offset, count);
+        return mac.Hash;
+    }
+}
+
+/// <summary>A packet cipher (c_ej, c_ek).</summary>
+internal abstract class c_go
+{
+}
+
+/// <summary>The outbound packet cipher and MAC (the same transforms as c_ej).</summary>
+internal class c_ek : c_ej
+{
+    public c_ek()
+    {
+    }
+
+    public c_ek(string cipherName, byte[] key, byte[] iv, string macName, byte[] macKey)
+        : base(cipherName, key, iv, macName, macKey)
+    {
+    }
+}
+
+/// <summary>KexInitPacket under its obfuscated name, keeping the payload as received or sent for the exchange hash.</summary>
+internal class c_fe : KexInitPacket
+{
+    private readonly byte[] payload;
+
+    public c_fe(c_if data) : this(Copy(data), data)
+    {
+    }
+
+    private c_fe(byte[] payload, c_if data) : base(data)
+    {
+        this.payload = payload;
+    }
+
+    public c_fe(string[] keyExchange, string[] hostKeys, string[] ciphers, string[] macs, string[] compressions)
+        : base(keyExchange, hostKeys, ciphers, macs, compressions)
+    {
+        c_if buffer = new c_if();
+        ((c_ih)this).c_c3343a(buffer);
+        payload = buffer.c_8a13c405();
+    }
+
+    /// <summary>The message (type byte and payload) as it went over the wire.</summary>
+    public byte[] Payload { get { return payload; } }
+
+    private static byte[] Copy(c_if data)
+    {
+        byte[] result = new byte[data.Count - data.Index + 1];
+        Buffer.BlockCopy(data.c_c8421f94(), data.Index - 1, result, 0, result.Length);
+        return result;
+    }
+}
+
+/// <summary>KeyExchangeReplyPacket under its obfuscated name.</summary>
+internal abstract class c_fn : KeyExchangeReplyPacket
+{
+    protected c_fn(c_if data, c_co messageCode) : base(data, messageCode)
+    {
+    }
+
+    protected c_fn(byte[] hostKey, byte[] publicValue, byte[] signature, c_co messageCode)
+        : base(hostKey, publicValue, signature, messageCode)
+    {
+    }
+}
+
+/// <summary>DhGroupExchangeRequestPacket under its obfuscated name.</summary>
+internal class c_ff : DhGroupExchangeRequestPacket
+{
+    public c_ff(c_if data, c_co packetType) : base(data, packetType)
+    {
+    }
+
+    public bool get_CproBoolean() { return IsOldRequest; }
+    public int get_CproInt32() { return MinimumSize; }
+    public int get_CproInt321() { return MaximumSize; }
+    public int get_CproInt322() { return PreferredSize; }
+}
+
+/// <summary>DiffieHellmanGroupPacket under its obfuscated name.</summary>
+internal class c_fv : DiffieHellmanGroupPacket
+{
+    public c_fv(byte[] modulus, byte[] generator, c_co packetCode) : base(modulus, generator, packetCode)
+    {
+    }
+}
+
+/// <summary>ChannelOpenConfirmationPacket under its obfuscated name.</summary>
+internal class c_fm : ChannelOpenConfirmationPacket
+{
+    public c_fm(int recipient, int sender, uint windowSize) : base(recipient, sender, windowSize)
+    {
+    }
+
+    public int SeldaniaInt321 { get { return SenderChannel; } }
+    public uint SeldaniaUInt32 { get { return InitialWindowSize; } }
+    public uint SeldaniaUInt321 { get { return MaximumPacketSize; } }
+}
+
+/// <summary>ChannelOpenFailurePacket under its obfuscated name.</summary>
+internal class c_fs : ChannelOpenFailurePacket
+{
+    public c_fs(int recipient, c_cn code, string description) : base(recipient, code, description)
+    {
+    }
+}
+
+/// <summary>GlobalRequestPacket under its obfuscated name.</summary>
+internal class c_fl : GlobalRequestPacket
+{
+    public c_fl(c_if data) : base(data)
+    {
+    }
+
+    public bool SeldaniaBoolean { get { return WantReply; } }
+}
+
+/// <summary>UserAuthRequestPacket under its obfuscated name.</summary>
+internal class c_ft : UserAuthRequestPacket
+{
+    public c_ft(c_if data) : base(data)
+    {
+    }
+}
+
+/// <summary>UserAuthFailurePacket under its obfuscated name.</summary>
+internal class c_fq : UserAuthFailurePacket
+{
+    public c_fq(bool partial, string[] methods) : base(partial, methods)
+    {
+    }
+}
+
+/// <summary>InfoRequestPacket under its obfuscated name.</summary>
+internal class c_fr : InfoRequestPacket
+{
+    public c_fr(string name, string instruction, string[] prompts, bool[] echoes) : base(name, instruction, prompts, echoes)
+    {
+    }
+}
+
+/// <summary>InfoResponsePacket under its obfuscated name.</summary>
+internal class c_fo : InfoResponsePacket
+{
+    public c_fo(c_if data) : base(data)
+    {
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+
+/// <summary>
+/// The negotiation half of the key exchange (RFC 4253 sections 7 and 7.2): the algorithms are picked from both
+/// KEXINIT messages in the client's order, the method runs, and its shared secret and hash give the keys.
+/// </summary>
+internal partial class c_cj
+{
+  private string serverToClientMac;
+
+  public void c_6f825aca(byte[] clientVersion, byte[] serverVersion, c_fe clientKexInit, c_fe serverKexInit)
+  {
+    keyExchangeAlgorithm = serverKexInit.FindKeyExchangeAlgorithm(clientKexInit);
+    hostKeyAlgorithm = serverKexInit.FindServerHostKeyAlgorithm(clientKexInit);
+    string clientCipher = serverKexInit.FindEncryptionAlgorithmClientToServer(clientKexInit);
+    string serverCipher = serverKexInit.FindEncryptionAlgorithmServerToClient(clientKexInit);
+    macAlgorithm = serverKexInit.FindMacAlgorithmClientToServer(clientKexInit);
+    serverToClientMac = serverKexInit.FindMacAlgorithmServerToClient(clientKexInit);
+    clientToServerCompression = serverKexInit.FindCompressionAlgorithmClientToServer(clientKexInit);
+    serverToClientCompression = serverKexInit.FindCompressionAlgorithmServerToClient(clientKexInit);
+    if (keyExchangeAlgorithm == null || hostKeyAlgorithm == null || clientCipher == null || serverCipher == null
+      || macAlgorithm == null || serverToClientMac == null || clientToServerCompression == null || serverToClientCompression == null) {
+      throw new c_ck(true, c_cp.c, "No common key exchange, host key, cipher, MAC or compression algorithm.");
+    }
+    keyExchange = session.c_3a86a53b(keyExchangeAlgorithm, hostKeyAlgorithm);
+    if (keyExchange == null) {
+      throw new c_ck(true, c_cp.c, "Key exchange algorithm not supported.");
+    }
+    clientKexInitPayload = clientKexInit.Payload;
+    serverKexInitPayload = serverKexInit.Payload;
+    keyExchange.c_SetHashInputs(clientVersion, serverVersion, clientKexInitPayload, serverKexInitPayload, new SshExchangeHash(keyExchangeAlgorithm));
+    serverToClientCipher = new c_ek();
+    clientToServerCipher = new c_ej();
+    hashName = keyExchangeAlgorithm;
+    this.clientCipher = clientCipher;
+    this.serverCipher = serverCipher;
+    state = 1;
+  }
+
+  private string hashName;
+  private string clientCipher;
+  private string serverCipher;
+
+  /// <summary>Hands a key-exchange packet to the method; when it is done the keys are made and switched.</summary>
+  public void c_b414ef95(c_co packetType, c_if payload)
+  {
+    if (keyExchange == null || state != 1) {
+      throw new c_ck(true, c_cp.b, "Unexpected key exchange packet.");
+    }
+    if (keyExchange.c_6de2bede(packetType, payload)) {
+      return;
+    }
+    sharedSecret = keyExchange.CproByte__;
+    exchangeHash = keyExchange.CproByte__1;
+    if (sessionId == null) {
+      sessionId = session.get_CproByte__() ?? exchangeHash;
+    }
+    state = 2;
+    c_ej inbound = new c_ej(clientCipher, c_Key('C'), c_Key('A'), macAlgorithm, c_Key('E'));
+    c_ek outbound = new c_ek(serverCipher, c_Key('D'), c_Key('B'), serverToClientMac, c_Key('F'));
+    clientToServerCipher = inbound;
+    serverToClientCipher = outbound;
+    session.c_SetCiphers(inbound, outbound, sessionId);
+  }
+
+  /// <summary>One key (RFC 4253 section 7.2): HASH(K || H || letter || session_id), extended to 64 bytes.</summary>
+  private byte[] c_Key(char letter)
+  {
+    SshExchangeHash hash = new SshExchangeHash(hashName);
+    c_if input = new c_if();
+    input.c_c5f4a398(sharedSecret);
+    input.c_759a07c9(exchangeHash);
+    input.c_22057165((byte)letter);
+    input.c_759a07c9(sessionId);
+    byte[] key = hash.c_9231fe04(input.c_8a13c405());
+    while (key.Length < 64) {
+      input = new c_if();
+      input.c_c5f4a398(sharedSecret);
+      input.c_759a07c9(exchangeHash);
+      input.c_759a07c9(key);
+      byte[] more = hash.c_9231fe04(input.c_8a13c405());
+      byte[] longer = new byte[key.Length + more.Length];
+      Buffer.BlockCopy(key, 0, longer, 0, key.Length);
+      Buffer.BlockCopy(more, 0, longer, key.Length, more.Length);
+      key = longer;
+    }
+    return key;
+  }
+}

@@ -1,0 +1,284 @@
+using System;
+using System.Net.Sockets;
+using System.Text;
+
+/// <summary>
+/// The other half of the transport (RFC 4253), written from the calls of c_ep.cs and its subclasses: version
+/// exchange, packet framing with decryption and MAC check, sending, the transport messages, the service request,
+/// key switching, disconnect and errors.
+/// </summary>
+internal abstract partial class c_ep
+{
+    private const string ServerVersion = "SSH-2.0-ComponentPro.SftpServer";
+    private c_ej pendingInboundCipher;
+
+    /// <summary>The client's version text (the channels give it as ClientName).</summary>
+    public string SeldaniaString
+    {
+        get { return clientVersion == null ? null : Encoding.ASCII.GetString(clientVersion); }
+    }
+
+    /// <summary>Starts the session: sends this side's version line (the reading starts in c_8db45fd4).</summary>
+    private void c_19c8bdf7()
+    {
+        serverVersion = Encoding.ASCII.GetBytes(ServerVersion);
+        byte[] line = Encoding.ASCII.GetBytes(ServerVersion + "\r\n");
+        connection.Send(line, 0, line.Length);
+    }
+
+    /// <summary>Sends this side's KEXINIT once per exchange and gets the key exchange ready.</summary>
+    private void c_443e120f()
+    {
+        if (keyExchange != null && serverKexInit != null)
+            return;
+        keyExchange = c_b8af92ce();
+        serverKexInit = keyExchange.c_9e8610();
+        c_1623a361(serverKexInit);
+    }
+
+    /// <summary>A receive has completed: counts the bytes and processes what is there, or reads on.</summary>
+    private void c_7add7be1(int index, int count, int required, int received, SocketException error)
+    {
+        if (error != null || received <= 0)
+        {
+            c_8615a04f(error != null ? (Exception)error : new c_ck(false, c_cp.j, "Connection closed by the client."));
+            return;
+        }
+        receiveBuffer.Count = count + received;
+        receiveBuffer.Index = index;
+        transferredBytes += received;
+        if (receiveBuffer.Count - index >= required)
+            c_8a2bc5db(null);
+        else
+            c_87410bd4(required);
+    }
+
+    /// <summary>
+    /// Processes the version line and then each whole packet in the receive buffer: the first block is decrypted
+    /// for the length, then the rest, and the MAC is checked before the packet is handled.
+    /// </summary>
+    private void c_4a40e231()
+    {
+        while (sessionState != c_b.f)
+        {
+            byte[] data = receiveBuffer.c_c8421f94();
+            int start = receiveBuffer.Index;
+            int available = receiveBuffer.Count - start;
+            if (clientVersion == null)
+            {
+                int end = Array.IndexOf(data, (byte)'\n', start, available);
+                if (end < 0)
+                {
+                    c_87410bd4(available + 1);
+                    return;
+                }
+                string line = Encoding.ASCII.GetString(data, start, end - start).TrimEnd('\r');
+                receiveBuffer.Index = end + 1;
+                if (!line.StartsWith("SSH-", StringComparison.Ordinal))
+                    continue;
+                if (!line.StartsWith("SSH-2.0-", StringComparison.Ordinal) && !line.StartsWith("SSH-1.99-", StringComparison.Ordinal))
+                    throw new c_ck(true, c_cp.h, "Protocol version not supported.");
+                clientVersion = Encoding.ASCII.GetBytes(line);
+                sessionState = c_b.c;
+                c_443e120f();
+                continue;
+            }
+            int blockSize = inboundCipher.BlockSize;
+            if (available < blockSize)
+            {
+                c_87410bd4(blockSize);
+                return;
+            }
+            if (pendingLength == 0)
+            {
+                inboundCipher.Transform(data, start, blockSize);
+                pendingLength = (data[start] << 24) | (data[start + 1] << 16) | (data[start + 2] << 8) | data[start + 3];
+                if (pendingLength < 5 || pendingLength > 256 * 1024 || (pendingLength + 4) % blockSize != 0)
+                    throw new c_ck(true, c_cp.b, "Invalid packet length.");
+            }
+            int macLength = inboundCipher.MacLength;
+            int total = 4 + pendingLength + macLength;
+            if (available < total)
+            {
+                c_87410bd4(total);
+                return;
+            }
+            inboundCipher.Transform(data, start + blockSize, 4 + pendingLength - blockSize);
+            if (macLength > 0)
+            {
+                byte[] mac = inboundCipher.ComputeMac(inboundSequence, data, start, 4 + pendingLength);
+                for (int i = 0; i < macLength; i++)
+                    if (mac[i] != data[start + 4 + pendingLength + i])
+                        throw new c_ck(true, c_cp.e, "Invalid message authentication code.");
+            }
+            inboundSequence++;
+            int payloadLength = pendingLength - data[start + 4] - 1;
+            pendingLength = 0;
+            if (payloadLength < 1)
+                throw new c_ck(true, c_cp.b, "Invalid packet padding.");
+            if (!c_eb44c84b(total, payloadLength))
+                return;
+        }
+    }
+
+    private int pendingLength;
+
+    /// <summary>Sends one packet: padding, MAC and encryption, under the send lock (RFC 4253 section 6).</summary>
+    public void c_1623a361(c_ih packet)
+    {
+        lock (sendBuffer)
+        {
+            if (connectionState == c_bx.a)
+                throw new c_ck(false, c_cp.j, "The connection is closed.");
+            sendBuffer.c_61854da3();
+            sendBuffer.c_25a5bb06(0);
+            sendBuffer.c_22057165(0);
+            packet.c_c3343a(sendBuffer);
+            int blockSize = outboundCipher.BlockSize;
+            int padding = blockSize - (sendBuffer.Count % blockSize);
+            if (padding < 4)
+                padding += blockSize;
+            sendBuffer.c_759a07c9(ComponentPro.Security.Cryptography.SecuritySettings.GetRandomBytes(padding));
+            byte[] data = sendBuffer.c_c8421f94();
+            int length = sendBuffer.Count;
+            int packetLength = length - 4;
+            data[0] = (byte)(packetLength >> 24);
+            data[1] = (byte)(packetLength >> 16);
+            data[2] = (byte)(packetLength >> 8);
+            data[3] = (byte)packetLength;
+            data[4] = (byte)padding;
+            byte[] mac = outboundCipher.ComputeMac(outboundSequence, data, 0, length);
+            outboundSequence++;
+            outboundCipher.Transform(data, 0, length);
+            sendBuffer.c_759a07c9(mac);
+            connection.Send(sendBuffer.c_c8421f94(), 0, sendBuffer.Count);
+            transferredBytes += sendBuffer.Count;
+        }
+    }
+
+    /// <summary>Installs the keys of a finished exchange for the sending side now, and for the receiving side at the client's NEWKEYS.</summary>
+    internal void c_SetCiphers(c_ej inbound, c_ek outbound, byte[] exchangeSessionId)
+    {
+        if (sessionId == null)
+            sessionId = exchangeSessionId;
+        lock (sendBuffer)
+        {
+            c_1623a361(new c_eu());
+            outboundCipher = outbound;
+        }
+        pendingInboundCipher = inbound;
+    }
+
+    /// <summary>The transport layer messages (types 1-29).</summary>
+    private bool c_591e2fec(c_co packetType, c_if payload)
+    {
+        switch (packetType)
+        {
+            case c_co.a:
+                c_8db45fd5();
+                return false;
+            case c_co.b:
+            case c_co.c:
+            case c_co.d:
+                return true;
+            case c_co.e:
+            {
+                ServiceRequestPacket request = new ServiceRequestPacket(payload);
+                if (request.ServiceName != "ssh-userauth" || authentication != null || service != null || sessionId == null)
+                    throw new c_ck(true, c_cp.g, "Service not available.");
+                authentication = c_30403a3b();
+                c_1623a361(new c_fb(request.ServiceName));
+                return true;
+            }
+            case c_co.g:
+                clientKexInit = new c_fe(payload);
+                c_6b69949f();
+                return true;
+            case c_co.h:
+                if (pendingInboundCipher == null)
+                    throw new c_ck(true, c_cp.b, "Unexpected NEWKEYS.");
+                inboundCipher = pendingInboundCipher;
+                pendingInboundCipher = null;
+                keyExchange = null;
+                serverKexInit = null;
+                clientKexInit = null;
+                return true;
+        }
+        c_1623a361(new UnimplementedPacket((uint)(inboundSequence - 1)));
+        return true;
+    }
+
+    /// <summary>Authentication has succeeded: the requested service starts.</summary>
+    private void c_faf43d9c()
+    {
+        sessionName = authentication.CproString;
+        service = authentication.c_91993f62();
+        authentication = null;
+        service.c_f04f311c(this);
+        EventHandler handler = secondEventHandlers;
+        if (handler != null)
+            handler(this, EventArgs.Empty);
+    }
+
+    /// <summary>Sends a disconnect with the reason and closes the connection.</summary>
+    private void c_9fb1492b(string message, c_cp reason)
+    {
+        if (connectionState == c_bx.a)
+            return;
+        try
+        {
+            c_1623a361(new c_ez(reason, message));
+        }
+        catch (Exception)
+        {
+        }
+        c_8db45fd5();
+    }
+
+    /// <summary>Closes the connection once and tells the listeners.</summary>
+    private void c_8db45fd5()
+    {
+        lock (syncRoot)
+        {
+            if (sessionState == c_b.f)
+                return;
+            sessionState = c_b.f;
+            connectionState = c_bx.a;
+        }
+        timer.Dispose();
+        try
+        {
+            connection.c_c52b12b6();
+        }
+        catch (ObjectDisposedException)
+        {
+        }
+        EventHandler handler = firstEventHandlers;
+        if (handler != null)
+            handler(this, EventArgs.Empty);
+    }
+
+    /// <summary>A failure while reading or handling: the client is told the reason, the error raised, the connection closed.</summary>
+    private void c_8615a04f(Exception error)
+    {
+        if (sessionState == c_b.f)
+            return;
+        c_ck sshError = error as c_ck;
+        EventHandler<c_y<Exception>> handler = errorHandlers;
+        if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == c_cp.j))
+            handler(this, new c_y<Exception>(error));
+        if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != c_cp.j)
+            c_9fb1492b(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
+        else
+            c_8db45fd5();
+    }
+
+    /// <summary>Every 60 seconds: ends sessions past their allowed duration or transfer.</summary>
+    private void c_6fa6ab78(object state)
+    {
+        if (maxSessionDuration > 0 && DateTime.UtcNow - startTime > TimeSpan.FromSeconds(maxSessionDuration))
+            c_9fb1492b("Session time limit reached.", c_cp.k);
+        else if (maxSessionTransferredBytes > 0 && transferredBytes > maxSessionTransferredBytes)
+            c_9fb1492b("Session transfer limit reached.", c_cp.k);
+    }
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Net;
+using ComponentPro.Net;
+
+/// <summary>
+/// The request handlers of c_eq (RFC 4252): none, password, public key (query and signed request) and
+/// keyboard-interactive; a success sends USERAUTH_SUCCESS and ends the authentication.
+/// </summary>
+internal partial class c_eq
+{
+  private bool c_61514218(c_ft request)
+  {
+    EndPoint endPoint = ((c_ce)session).EndPoint;
+    if (allowedMethods == null || request.UserName != userName || request.ServiceName != serviceName) {
+      userName = request.UserName;
+      serviceName = request.ServiceName;
+      allowedMethods = authenticator.c_7b4d9b64(serviceName, userName, endPoint);
+    }
+    if (!bannerSent && bannerText != null) {
+      bannerSent = true;
+      session.c_1623a361(new BannerPacket(bannerText));
+    }
+    c_cb result = null;
+    string method = request.MethodName;
+    bool allowed = Array.IndexOf(allowedMethods, method) >= 0;
+    switch (method) {
+    case "none":
+      result = authenticator.c_f53f9c4d(serviceName, userName, endPoint);
+      break;
+    case "password":
+      if (allowed && request.NewPassword == null) {
+        result = authenticator.c_f080c371(serviceName, userName, endPoint, request.Password);
+      }
+      break;
+    case "publickey":
+      if (!allowed) {
+        break;
+      }
+      SecureShellPublicKey key = new SecureShellPublicKey(request.PublicKey);
+      if (request.Signature == null) {
+        if (authenticator.c_44eadc0f(serviceName, userName, endPoint, key)) {
+          session.c_1623a361(new c_fd(request.PublicKeyAlgorithm, request.PublicKey));
+          return true;
+        }
+        break;
+      }
+      // The signature covers the session id and the request itself (RFC 4252 section 7).
+      c_if signed = new c_if();
+      signed.c_daf67898(session.get_CproByte__());
+      signed.c_22057165((byte)c_co.y);
+      signed.c_759a07c9(userName);
+      signed.c_759a07c9(serviceName);
+      signed.c_759a07c9("publickey");
+      signed.c_759a07c9(true);
+      signed.c_759a07c9(request.PublicKeyAlgorithm);
+      signed.c_daf67898(request.PublicKey);
+      if (SshHostKey.Verify(request.PublicKeyAlgorithm, request.PublicKey, request.Signature, signed.c_8a13c405())) {
+        result = authenticator.c_f602893b(serviceName, userName, endPoint, key);
+      }
+      break;
+    case "keyboard-interactive":
+      interactiveHandler = authenticator.c_c0db6906(serviceName, userName, endPoint);
+      if (interactiveHandler == null && allowed) {
+        interactiveHandler = new PasswordPromptHandler(authenticator, userName, serviceName, endPoint);
+      }
+      if (interactiveHandler != null) {
+        c_6e457583();
+        return true;
+      }
+      break;
+    }
+    return c_Finish(result);
+  }
+
+  private bool c_6f46cecf(c_fo response)
+  {
+    c_cd handler = interactiveHandler;
+    c_cb result = null;
+    if (handler.c_3159bcff(response.Responses)) {
+      result = handler.c_cd7bf0b7();
+    }
+    interactiveHandler = null;
+    if (result == null) {
+      handler.c_8db45fd6();
+    }
+    return c_Finish(result);
+  }
+
+  /// <summary>A user sends the success and ends the authentication (false); no user counts as a failed attempt.</summary>
+  private bool c_Finish(c_cb result)
+  {
+    if (result == null) {
+      c_62aaa59e();
+      return true;
+    }
+    user = result;
+    session.c_1623a361(new c_et());
+    return false;
+  }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Threading;
+
+/// <summary>
+/// The data send and the start of a shell, exec or subsystem of c_hp (RFC 4254 sections 5.2 and 6.5).
+/// </summary>
+internal partial class c_hp
+{
+    /// <summary>
+    /// Sends data in packets no larger than the peer's maximum packet size and its window, waiting for window
+    /// adjustments; a data type of -1 is ordinary data, any other extended data of that type.
+    /// </summary>
+    public int c_dac03bca(int dataType, byte[] buffer, int offset, int count)
+    {
+        int sent = 0;
+        while (sent < count)
+        {
+            int chunk;
+            lock (this.te)
+            {
+                if ((this.a & (c_bv.b | c_bv.d | c_bv.f)) != 0)
+                {
+                    throw new c_ck(false, c_cp.k, "The channel is closed.");
+                }
+                if (this.ti <= 0)
+                {
+                    Monitor.Wait(this.te, 50);
+                    continue;
+                }
+                chunk = (int)Math.Min(Math.Min(count - sent, this.ti), this.th - 64);
+                this.ti -= chunk;
+                this.sv += chunk;
+            }
+            lock (this.tc)
+            {
+                this.tc.c_SetData(dataType, buffer, offset + sent, chunk);
+                this.td.c_1623a361(this.tc);
+            }
+            sent += chunk;
+        }
+        return sent;
+    }
+
+    /// <summary>
+    /// Asks the user's session for the handler of a shell (no names), an exec (a command) or a subsystem (its name),
+    /// answers the request and starts the handler. False when there is none.
+    /// </summary>
+    private bool c_61860889(string subsystemName, string command, bool wantReply)
+    {
+        if (this.sz != null)
+        {
+            return false;
+        }
+        string name = subsystemName ?? (command != null ? "exec" : "shell");
+        string error;
+        c_ch handler = this.ta.c_3636bef(name, command, out error);
+        if (handler == null)
+        {
+            return false;
+        }
+        handler.c_cfbb6ac(this.sw, this.sy, this.sx);
+        handler.c_97690b88(this, command);
+        if (wantReply)
+        {
+            this.c_fcf073ff(c_co.bs);
+        }
+        return this.c_c9f94837(handler);
+    }
+
+    private partial class c_b
+    {
+        public void c_SetData(int typeCode, byte[] buffer, int offset, int length)
+        {
+            this.message = null;
+            this.data = buffer;
+            this.dataOffset = offset;
+            this.dataLength = length;
+            this.dataTypeCode = typeCode;
+            this.PacketType = typeCode == -1 ? c_co.bn : c_co.bo;
+        }
+    }
+}
+
+/// <summary>
+/// A channel request (RFC 4254): its type and want-reply flag, then pty-req's terminal and size, window-change's
+/// size, exec's command, subsystem's name, or exit-status's code.
+/// </summary>
+internal class c_fu : c_cm
+{
+    private readonly string requestType;
+    private readonly bool wantReply;
+    private readonly string text;
+    private readonly int first;
+    private readonly int second;
+    private readonly int? exitStatus;
+
+    public c_fu(c_if reader) : base(c_co.br)
+    {
+        try
+        {
+            requestType = reader.c_c451aec8();
+            wantReply = reader.c_c30cebec();
+            switch (requestType)
+            {
+                case "pty-req":
+                    text = reader.c_c451aec8();
+                    first = reader.c_fe98c5a6();
+                    second = reader.c_fe98c5a6();
+                    break;
+                case "window-change":
+                    first = reader.c_fe98c5a6();
+                    second = reader.c_fe98c5a6();
+                    break;
+                case "exec":
+                case "subsystem":
+                    text = reader.c_c451aec8();
+                    break;
+            }
+        }
+        catch (Exception exception)
+        {
+            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+        }
+    }
+
+    public c_fu(string requestType, int exitStatus) : base(c_co.br)
+    {
+        this.requestType = requestType;
+        this.exitStatus = exitStatus;
+    }
+
+    public c_fu(string requestType, string command) : base(c_co.br)
+    {
+        this.requestType = requestType;
+        this.text = command;
+        this.wantReply = true;
+    }
+
+    public override void c_4a9bcaae(c_if writer)
+    {
+        writer.c_759a07c9(requestType);
+        writer.c_759a07c9(wantReply);
+        if (exitStatus.HasValue)
+        {
+            writer.c_759a07c9(exitStatus.Value);
+        }
+        else if (text != null)
+        {
+            writer.c_759a07c9(text);
+        }
+    }
+
+    public string SeldaniaString { get { return requestType; } }
+    public bool SeldaniaBoolean { get { return wantReply; } }
+    public string SeldaniaString1 { get { return text; } }
+    public int SeldaniaInt32 { get { return first; } }
+    public int SeldaniaInt321 { get { return second; } }
+}
