@@ -44,8 +44,14 @@ internal class c_y<T> : EventArgs
 }
 
 /// <summary>A client connection as the server sees it (IClientConnection).</summary>
-internal interface c_ce
+internal interface c_ce : IDisposable
 {
+    void c_8db45fd7();
+    int Index { get; }
+    string SeldaniaString { get; }
+    DateTime SeldaniaDateTime { get; }
+    c_bx SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get; }
+    object SeldaniaObject { get; }
     c_eo[] c_894cd6ee();
     c_bx CproCproEnumctorSocketTypeInt32Int32 { get; }
     DateTime CproDateTime { get; }
@@ -479,5 +485,24 @@ internal class c_fo : InfoResponsePacket
 {
     public c_fo(c_if data) : base(data)
     {
+    }
+}
+
+/// <summary>
+/// Makes a value the thread's current one (the session handlers run under) until disposed (ServerSession.Attach).
+/// </summary>
+internal sealed class c_d<T> : System.IDisposable where T : class
+{
+    private readonly System.Threading.ThreadLocal<T> slot;
+
+    public c_d(T value, System.Threading.ThreadLocal<T> slot)
+    {
+        this.slot = slot;
+        slot.Value = value;
+    }
+
+    public void Dispose()
+    {
+        slot.Value = null;
     }
 }

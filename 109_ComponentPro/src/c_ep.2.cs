@@ -18,6 +18,13 @@ internal abstract partial class c_ep
         get { return clientVersion == null ? null : Encoding.ASCII.GetString(clientVersion); }
     }
 
+    // The names ServerSession reads the connection by.
+    DateTime c_ce.SeldaniaDateTime { get { return startTime; } }
+
+    c_bx c_ce.SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get { return connectionState; } }
+
+    object c_ce.SeldaniaObject { get { return ((c_ce)this).CproObject; } }
+
     /// <summary>Starts the session: sends this side's version line (the reading starts in c_8db45fd4).</summary>
     private void c_19c8bdf7()
     {

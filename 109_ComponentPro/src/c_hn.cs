@@ -77,6 +77,7 @@ internal class c_hn : c_ep
             case "ecdh-sha2-nistp521":
                 return new c_dp(this, keyStore, hostKey, "1.3.132.0.35", 0x209);
 
+            case "curve25519-sha256":
             case "curve25519-sha256@libssh.org":
                 return new c_dp(this, keyStore, hostKey, "curve25519", 0x100);
 

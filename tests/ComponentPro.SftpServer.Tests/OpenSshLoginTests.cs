@@ -1,50 +1,40 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using ComponentPro.Net;
+using ComponentPro.Net.Servers;
 using Xunit;
 
 namespace ComponentPro.SftpServer.Tests
 {
-    // Debian's ssh client logs into the server transport (c_hn over c_ep) on 127.0.0.1:14022: key exchange with an
-    // ed25519 host key, aes-ctr with hmac-sha2, then password and public-key logins and a refused password.
+    // Debian's ssh client logs into SftpSshServer on 127.0.0.1:14022, set up as program 135 sets it up (a host key
+    // in HostKeyStorage, a user with a home folder, OpenPort, Start): key exchange, password and public-key logins,
+    // a refused password, the login events, ClosePort and Stop.
     public class OpenSshLoginTests : IDisposable
     {
         private const int Port = 14022;
         private readonly string folder = Path.Combine(Path.GetTempPath(), "sftpserver-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
-        private readonly Provider provider;
+        private readonly SftpSshServer server = new SftpSshServer();
+        private readonly List<string> events = new List<string>();
 
         public OpenSshLoginTests()
         {
-            Directory.CreateDirectory(folder);
-            Run("ssh-keygen", "-q -t ed25519 -N \"\" -f " + Path.Combine(folder, "host"));
+            Directory.CreateDirectory(Path.Combine(folder, "root"));
             Run("ssh-keygen", "-q -t ed25519 -N \"\" -f " + Path.Combine(folder, "client"));
-            provider = new Provider(new SecureShellPrivateKey(Path.Combine(folder, "host"), null),
-                File.ReadAllText(Path.Combine(folder, "client.pub")).Split(' ')[1]);
-            listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            SecureShellPrivateKey hostKey = SecureShellPrivateKey.Create(SecureShellHostKeyAlgorithm.SSH2_RSA, 2048);
+            hostKey.Save(Path.Combine(folder, "host.key"), "pass", SecureShellPrivateKeyFormat.FileSsh2);
+            server.HostKeyStorage.Add(new SecureShellPrivateKey(Path.Combine(folder, "host.key"), "pass"));
+            server.Users.Add(new FileServerUser("test", "secret", Path.Combine(folder, "root")));
+            server.OpenPort(Port, FileServerProtocol.SFTP);
+            server.Start();
         }
 
         public void Dispose()
         {
-            listener.Stop();
+            server.Dispose();
             Directory.Delete(folder, true);
-        }
-
-        private void Accept()
-        {
-            try
-            {
-                for (int index = 0; ; index++)
-                    new c_hn(listener.AcceptSocket(), typeof(object), 0, index, provider).c_8db45fd4();
-            }
-            catch (SocketException)
-            {
-            }
         }
 
         private static string Run(string program, string arguments, string password = null)
@@ -81,19 +71,48 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void PasswordLoginIsAcceptedAfterTheKeyExchangeAndAWrongOneRefused()
         {
+            server.PreAuthentication += (sender, e) =>
+            {
+                // A PreAuthentication handler offers only what it accepts: nothing for another user.
+                lock (events)
+                    events.Add("pre " + e.UserName);
+                if (e.UserName == "test")
+                    e.Accept(e.AllowedMethods);
+            };
+            server.Disconnected += (sender, e) =>
+            {
+                lock (events)
+                    events.Add("disconnected");
+            };
             string output = Ssh("-o PreferredAuthentications=password", "secret");
             Assert.Contains("SSH2_MSG_NEWKEYS received", output);
+            Assert.Contains("kex: host key algorithm: rsa-sha2-256", output);
             Assert.Contains("Authenticated to 127.0.0.1", output);
 
             output = Ssh("-o PreferredAuthentications=password", "wrong");
             Assert.DoesNotContain("Authenticated to", output);
             Assert.Contains("Permission denied", output);
+            Assert.Contains("Permission denied", Run("ssh", "-p " + Port + " -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o NumberOfPasswordPrompts=1 other@127.0.0.1 true", "secret"));
+            System.Threading.Thread.Sleep(500);
+            lock (events)
+            {
+                Assert.Contains("pre test", events);
+                Assert.Contains("disconnected", events);
+            }
         }
 
         [Fact]
-        public void EachKeyExchangeAndPublicKeyLoginWork()
+        public void EachKeyExchangeAndAPublicKeyAcceptedByTheAuthenticationEventWork()
         {
-            foreach (string kex in new[] { "curve25519-sha256@libssh.org", "ecdh-sha2-nistp256", "diffie-hellman-group14-sha256" })
+            // Public keys are checked by the Authentication event, once the configuration allows them.
+            server.Config.AllowedAuthenticationMethods = AuthenticationMethods.Password | AuthenticationMethods.PublicKey;
+            string clientKey = File.ReadAllText(Path.Combine(folder, "client.pub")).Split(' ')[1];
+            server.Authentication += (sender, e) =>
+            {
+                if (e.Key != null && e.Key.Fingerprint.ToString() == new SecureShellPublicKey(Convert.FromBase64String(clientKey)).Fingerprint.ToString())
+                    e.Accept(e.Users["test"]);
+            };
+            foreach (string kex in new[] { "curve25519-sha256", "ecdh-sha2-nistp256", "diffie-hellman-group14-sha256" })
             {
                 string output = Ssh("-o KexAlgorithms=" + kex + " -o Ciphers=aes256-ctr -o MACs=hmac-sha2-512 -o PreferredAuthentications=publickey -o IdentitiesOnly=yes -i " + Path.Combine(folder, "client"));
                 Assert.Contains("kex: algorithm: " + kex, output);
@@ -101,53 +120,15 @@ namespace ComponentPro.SftpServer.Tests
             }
         }
 
-        // The server's configuration as the transport asks for it: algorithms, the host key, and the users.
-        private class Provider : c_by, c_cg, c_bz
+        [Fact]
+        public void ClosePortAndStopEndTheListening()
         {
-            private readonly SecureShellPrivateKey hostKey;
-            private readonly string clientKey;
-
-            public Provider(SecureShellPrivateKey hostKey, string clientKey)
-            {
-                this.hostKey = hostKey;
-                this.clientKey = clientKey;
-            }
-
-            public c_bz c_3bce2c74(c_hn connection) { return this; }
-            public c_cg c_3abd82e1() { return this; }
-            public int[] c_51f2aa72() { return new int[0]; }
-            public string[] c_e51aaf36() { return new[] { "curve25519-sha256@libssh.org", "ecdh-sha2-nistp256", "diffie-hellman-group14-sha256" }; }
-            public string[] c_f3111a38() { return new[] { "ssh-ed25519" }; }
-            public string[] c_f3111a35() { return new[] { "aes128-ctr", "aes256-ctr" }; }
-            public string[] c_f3111a36() { return new[] { "hmac-sha2-256", "hmac-sha2-512" }; }
-            public string[] c_f3111a3b() { return new[] { "none" }; }
-            public c_t c_93c756d2(string algorithm) { return new c_t(hostKey, algorithm); }
-            public bool c_5fafbec2(int keySize, out DiffieHellmanParameters parameters) { parameters = default(DiffieHellmanParameters); return false; }
-
-            public bool c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName) { return false; }
-            public bool c_67fb114b(string serviceName, string userName) { return true; }
-            public c_cb c_f53f9c4d(string serviceName, string userName, EndPoint endPoint) { return null; }
-            public c_cd c_c0db6906(string serviceName, string userName, EndPoint endPoint) { return null; }
-            public c_cb c_f602893b(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey)
-            {
-                return c_44eadc0f(serviceName, userName, endPoint, publicKey) ? new User() : null;
-            }
-            public bool c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey)
-            {
-                return publicKey.Fingerprint.ToString() == new SecureShellPublicKey(Convert.FromBase64String(clientKey)).Fingerprint.ToString();
-            }
-            public c_cb c_f080c371(string serviceName, string userName, EndPoint endPoint, string password)
-            {
-                return userName == "test" && password == "secret" ? new User() : null;
-            }
-            public string[] c_7b4d9b64(string serviceName, string userName, EndPoint endPoint) { return new[] { "password", "publickey" }; }
-        }
-
-        private class User : c_cb
-        {
-            public object c_4e057005() { return "test"; }
-            public bool c_e5f89991(string host, int port, Action<c_ch> callback) { return false; }
-            public c_ch c_b0620b57(string name, string data, out string message) { message = null; return null; }
+            server.ClosePort(Port);
+            Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", Port));
+            server.OpenPort(Port, FileServerProtocol.SCP);
+            Assert.Contains("Authenticated to 127.0.0.1", Ssh("-o PreferredAuthentications=password", "secret"));
+            server.Stop();
+            Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", Port));
         }
     }
 }

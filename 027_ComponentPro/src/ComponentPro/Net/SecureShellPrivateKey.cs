@@ -33,6 +33,32 @@ namespace ComponentPro.Net
 			key = Load(new StreamReader(stream).ReadToEnd(), passphrase);
 		}
 
+		private SecureShellPrivateKey(AsymmetricKeyParameter key)
+		{
+			this.key = key;
+		}
+
+		/// <summary>Generates a key (an RSA host key of the given size, as the SSH server's program 135 asks).</summary>
+		public static SecureShellPrivateKey Create(SecureShellHostKeyAlgorithm algorithm, int keySize)
+		{
+			var generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+			generator.Init(new KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), keySize));
+			return new SecureShellPrivateKey(generator.GenerateKeyPair().Private);
+		}
+
+		/// <summary>Saves the key as a PEM file, encrypted with the passphrase (AES-256-CBC) unless it is null.</summary>
+		public void Save(string path, string passphrase, SecureShellPrivateKeyFormat format)
+		{
+			using (StreamWriter writer = new StreamWriter(path))
+			{
+				PemWriter pem = new PemWriter(writer);
+				if (passphrase == null)
+					pem.WriteObject(key);
+				else
+					pem.WriteObject(new Org.BouncyCastle.OpenSsl.MiscPemGenerator(key, "AES-256-CBC", passphrase.ToCharArray(), new Org.BouncyCastle.Security.SecureRandom()));
+			}
+		}
+
 		/// <summary>The key's type as SSH names it: ssh-rsa, ecdsa-sha2-nistp256 or ssh-ed25519.</summary>
 		public string KeyAlgorithm
 		{
@@ -197,5 +223,17 @@ namespace ComponentPro.Net
 				return (value ?? "").ToCharArray();
 			}
 		}
+	}
+
+	/// <summary>The kind of key SecureShellPrivateKey.Create makes.</summary>
+	public enum SecureShellHostKeyAlgorithm
+	{
+		SSH2_RSA = 1
+	}
+
+	/// <summary>The file format SecureShellPrivateKey.Save writes: a PEM private key.</summary>
+	public enum SecureShellPrivateKeyFormat
+	{
+		FileSsh2 = 1
 	}
 }

@@ -116,6 +116,16 @@ namespace ComponentPro.Net
 		SecureShellConnection Connection { get; }
 	}
 
+	/// <summary>The SSH login methods.</summary>
+	[Flags]
+	public enum SecureShellAuthenticationMethod
+	{
+		Password = 1,
+		PublicKey = 2,
+		KeyboardInteractive = 4,
+		All = Password | PublicKey | KeyboardInteractive
+	}
+
 	/// <summary>
 	/// The algorithms a connection offers, each list in the order of preference (names as SSH writes them), and its
 	/// timeout.
@@ -137,6 +147,9 @@ namespace ComponentPro.Net
 		public string[] EncryptionAlgorithms { get; set; }
 
 		public string[] MacAlgorithms { get; set; }
+
+		/// <summary>The login methods a server offers (the SSH server's DefaultSshExtensionHandler reads it).</summary>
+		public SecureShellAuthenticationMethod AuthenticationMethods { get; set; } = SecureShellAuthenticationMethod.All;
 
 		public virtual SecureShellConnectionOptions GetSecureShellConnectionOptions()
 		{

@@ -135,6 +135,7 @@ namespace ComponentPro.Net.Servers
             }
         }
 
+#if SFTP_FILESYSTEM // the per-user file system (UserFileSystem) is not built; see README
         internal c_cr GetFileSystem(SftpSshServer server, ServerSession session,
             c_bm outputPipeline)
         {
@@ -175,6 +176,7 @@ namespace ComponentPro.Net.Servers
         /// Returns the same object when it is already a FileServerUser; otherwise wraps it, and the
         /// wrapper has no root path.
         /// </summary>
+#endif
         internal static FileServerUser Wrap(ServerUser other)
         {
             FileServerUser temp = other as FileServerUser;

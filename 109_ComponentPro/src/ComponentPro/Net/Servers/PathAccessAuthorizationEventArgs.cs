@@ -95,7 +95,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		public string FullPath
 		{
-			get { return m_Path.SeldaniaStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace; }
+			get { return m_Path.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace; }
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		public string Path
 		{
-			get { return m_Path.SeldaniaString; }
+			get { return m_Path.CproString; }
 		}
 
 		/// <summary>

@@ -28,7 +28,10 @@ namespace ComponentPro.Net.Servers
         Sftp = 1,
         Scp = 2,
         Shell = 3,
-        Tunneling = 4
+        Tunneling = 4,
+        // The names program 135 uses for the same values.
+        SFTP = Sftp,
+        SCP = Scp
     }
     [Flags]
     public enum FileSystemOperation : long

@@ -17,13 +17,22 @@ namespace ComponentPro.Net.Servers
 
 		public event EventHandler<PathAccessAuthorizationEventArgs> PathAccessAuthorization;
 
+#if SHELL // the shell (ShellCommandEventArgs, SshConsole and their console types) is not built; see README
 		public event EventHandler<ShellCommandEventArgs> ShellCommand;
+#endif
 
 		public event EventHandler<TunnelRequestedEventArgs> TunnelRequested;
 
 		private readonly SftpSshServerConfig config;
 
 		private readonly UserList users;
+
+		public SftpSshServer()
+		{
+			config = new SftpSshServerConfig(this);
+			users = new UserList(UserMap);
+			base.Config = config;
+		}
 
 		public void OpenPort(FileServerProtocol module)
 		{
@@ -68,13 +77,13 @@ namespace ComponentPro.Net.Servers
 		{
 			SecureShellConfig secureShellConfig = config.SecureShellConfig;
 			DiffieHellmanParametersCache parametersCache = config.DiffieHellmanParametersCache;
-			foreach(ServerModuleHost host in get_ServerModuleHosts())
+			foreach(ServerModuleHost host in ServerModuleHosts)
 			{
 				c_dw sshHost = host as c_dw;
 				if(sshHost != null)
 				{
-					sshHost.set_SecureShellConfig(secureShellConfig);
-					sshHost.set_DiffieHellmanParametersCache(parametersCache);
+					sshHost.SecureShellConfig = secureShellConfig;
+					sshHost.DiffieHellmanParametersCache = parametersCache;
 				}
 			}
 		}
@@ -93,11 +102,11 @@ namespace ComponentPro.Net.Servers
 				PathAccessAuthorizationEventArgs e = new PathAccessAuthorizationEventArgs(session, user, path, operation, action);
 				// Every handler here runs inside the scope session.c_b38af0e8 returns, which is
 				// disposed when the handler returns or throws.
-				using(session.c_b38af0e8())
+				using(session.Attach())
 				{
 					handler(this, e);
 				}
-				return e.get_SeldaniaBoolean();
+				return e.SeldaniaBoolean;
 			}
 			return true;
 		}
@@ -108,7 +117,7 @@ namespace ComponentPro.Net.Servers
 			if(handler != null)
 			{
 				FileTransferredEventArgs e = new FileTransferredEventArgs(session, user, path, bytesTransferred);
-				using(session.c_b38af0e8())
+				using(session.Attach())
 				{
 					handler(this, e);
 				}
@@ -121,31 +130,33 @@ namespace ComponentPro.Net.Servers
 			if(handler != null)
 			{
 				FileTransferredEventArgs e = new FileTransferredEventArgs(session, user, path, bytesTransferred);
-				using(session.c_b38af0e8())
+				using(session.Attach())
 				{
 					handler(this, e);
 				}
 			}
 		}
 
+#if SHELL
 		internal virtual void OnShellCommand(ServerSession session, ShellCommandEventArgs e)
 		{
 			EventHandler<ShellCommandEventArgs> handler = ShellCommand;
 			if(handler != null)
 			{
-				using(session.c_b38af0e8())
+				using(session.Attach())
 				{
 					handler(this, e);
 				}
 			}
 		}
 
+#endif
 		internal void OnTunnelRequested(ServerSession session, TunnelRequestedEventArgs e)
 		{
 			EventHandler<TunnelRequestedEventArgs> handler = TunnelRequested;
 			if(handler != null)
 			{
-				using(session.c_b38af0e8())
+				using(session.Attach())
 				{
 					handler(this, e);
 				}
@@ -161,8 +172,8 @@ namespace ComponentPro.Net.Servers
 			c_dw sshHost = host as c_dw;
 			if(sshHost == null)
 				return;
-			sshHost.set_SecureShellConfig(config.SecureShellConfig);
-			sshHost.set_DiffieHellmanParametersCache(config.DiffieHellmanParametersCache);
+			sshHost.SecureShellConfig = config.SecureShellConfig;
+			sshHost.DiffieHellmanParametersCache = config.DiffieHellmanParametersCache;
 		}
 
 		/// <summary>

@@ -31,7 +31,7 @@ namespace ComponentPro.Net.Servers
                 m_DiffieHellmanParametersCache = value;
                 // Swapping the cache changes how key exchange is configured, so the server is
                 // signalled that its current configuration is no longer valid.
-                m_Server.IssueInvalidConfigException();
+                m_Server.ApplyConfig();
             }
         }
         /// <summary>
@@ -243,7 +243,7 @@ namespace ComponentPro.Net.Servers
                 m_SecureShellConfig = value;
                 // Replacing the SSH configuration signals the server that its current
                 // configuration is no longer valid, just as the Diffie-Hellman cache setter does.
-                m_Server.IssueInvalidConfigException();
+                m_Server.ApplyConfig();
             }
         }
         /// <summary>

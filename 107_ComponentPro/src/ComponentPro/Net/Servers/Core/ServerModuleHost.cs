@@ -36,6 +36,17 @@ namespace ComponentPro.Net.Servers.Core
 		/// </summary>
 		internal abstract bool StartSubsystemAsync(ServerUser user, ServerSession session, string requestPath, int channelId, System.Action<SshSubsystem> callback);
 
+		// The names DefaultSshExtensionHandler (109) calls them by.
+		internal bool c_923279ab(ServerUser user, ServerSession session, string host, int port, System.Action<c_ch> callback)
+		{
+			return StartSubsystemAsync(user, session, host, port, subsystem => callback(subsystem));
+		}
+
+		internal c_ch c_41976a95(ServerUser user, ServerSession session, string name, out string errorMessage)
+		{
+			return ResolveRequest(user, session, name, out errorMessage);
+		}
+
 		protected internal virtual void Add(ServerModule module)
 		{
 			this.modules.Add(module);

@@ -200,7 +200,7 @@ namespace ComponentPro.Net.Servers.Core
                 var ea = new PreAuthenticationEventArgs(userName, session, this.users, methods);
                 // Time spent in the handler is kept out of the session's last-access time, so a
                 // slow handler does not count as session activity.
-                using (session.DisableLastAccessTime())
+                using (session.Attach())
                 {
                     eh(this, ea);
                 }
@@ -220,7 +220,7 @@ namespace ComponentPro.Net.Servers.Core
             {
                 foreach (ServerSession session in moduleHost.EnumerateInternal())
                 {
-                    if (session.State != ConnectionStatus.Disconnected)
+                    if (session.State != SessionState.Closed)
                         yield return session;
                 }
             }
@@ -235,7 +235,7 @@ namespace ComponentPro.Net.Servers.Core
             if (eh != null)
             {
                 var ea = new DisconnectedEventArgs(session);
-                using (session.DisableLastAccessTime())
+                using (session.Attach())
                 {
                     eh(this, ea);
                 }

@@ -55,7 +55,7 @@ namespace ComponentPro.Net.Servers.Core
 			ServerUser existingUser;
 			// A name match is not enough: the user's ServiceUser must be the very instance stored
 			// under that name.
-			return user != null && map.TryGetValue(user.Name, out existingUser) && user.ServiceUser == existingUser;
+			return user != null && map.TryGetValue(user.Name, out existingUser) && user.GetOriginal() == existingUser;
 		}
 
 		public bool Remove(string userName)
@@ -77,7 +77,7 @@ namespace ComponentPro.Net.Servers.Core
 			ServerUser existingUser;
 			if (!map.TryGetValue(user.Name, out existingUser))
 				return false;
-			if (user.ServiceUser != existingUser)
+			if (user.GetOriginal() != existingUser)
 				return false;
 
 			map.Remove(user.Name);
@@ -119,7 +119,7 @@ namespace ComponentPro.Net.Servers.Core
 				{
 					// A new proxy is built on every access, so repeated lookups may return
 					// different objects.
-					userProxy = this.CreateUserProxy(user);
+					userProxy = this.c_f486be72(user);
 				}
 
 				return userProxy;
@@ -131,7 +131,7 @@ namespace ComponentPro.Net.Servers.Core
 			get { return false; }
         }
 
-		internal abstract T CreateUserProxy(ServerUser user);
+		internal abstract T c_f486be72(ServerUser user);
 
         private class Enumerator : IEnumerator<T>
         {
@@ -165,7 +165,7 @@ namespace ComponentPro.Net.Servers.Core
                 {
                     var current = enumerator.Current as T;
                     if (current == null)
-                        current = list.CreateUserProxy(enumerator.Current);
+                        current = list.c_f486be72(enumerator.Current);
                     return current;
                 }
             }

@@ -9,6 +9,9 @@ namespace ComponentPro.Net.Servers.Core {
 		private int _minKeySize;
 		private int[] _supportedKeySizes;
 
+		// The shared cache SftpSshServerConfig starts with.
+		public static readonly DiffieHellmanParametersCache Instance = new DiffieHellmanParametersCache();
+
 		public DiffieHellmanParametersCache() {
 			_minKeySize = 512;
 			_maxKeySize = 4096;

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using ComponentPro.Net;
+
+namespace ComponentPro.Net.Servers.Core
+{
+    // The module types SftpSshServer, Binding, SshServerCore and ServerModuleHost name and no part defines, written
+    // from their callers. A module is what a port serves (SFTP, SCP, shell, tunnelling); its subsystem is what runs on
+    // a channel.
+
+    /// <summary>What a bound port serves.</summary>
+    public abstract class ServerModule
+    {
+        private readonly string name;
+        private readonly FileServerProtocol protocol;
+
+        protected ServerModule(string name, FileServerProtocol protocol)
+        {
+            this.name = name;
+            this.protocol = protocol;
+        }
+
+        public string Name { get { return name; } }
+
+        public FileServerProtocol Protocol { get { return protocol; } }
+
+        /// <summary>The SSH port.</summary>
+        public virtual int GetDefaultPort()
+        {
+            return 22;
+        }
+    }
+
+    /// <summary>A module served over SSH under a subsystem name ("sftp", "shell", "tunneling").</summary>
+    public abstract class SshSubsystemModule : ServerModule
+    {
+        private readonly string subsystemName;
+
+        protected SshSubsystemModule(string name, string subsystemName, FileServerProtocol protocol)
+            : base(name, protocol)
+        {
+            this.subsystemName = subsystemName;
+        }
+
+        public string SubsystemName { get { return subsystemName; } }
+
+        /// <summary>The handler for a user's channel, or null with the reason.</summary>
+        internal abstract SshSubsystem CreateSubsystem(ServerUser user, out string errorMessage);
+    }
+
+    /// <summary>What runs on a channel for a module.</summary>
+    internal interface SshSubsystem : c_ch
+    {
+    }
+
+    /// <summary>A host that takes the sockets accepted on its ports.</summary>
+    internal interface IAcceptSocket
+    {
+        void OnAccepted(System.Net.Sockets.Socket socket);
+    }
+
+    /// <summary>The server's host keys.</summary>
+    internal interface ISecureShellHostKeyStore : ICollection<SecureShellPrivateKey>
+    {
+    }
+
+    /// <summary>The host keys in the order they were added.</summary>
+    internal class HostKeyStore : List<SecureShellPrivateKey>, ISecureShellHostKeyStore
+    {
+    }
+
+    /// <summary>The shell module: the shell's file commands and exec requests (SCP derives from it).</summary>
+    public class ShellModule : SshSubsystemModule
+    {
+        public ShellModule()
+            : this("Shell", "shell", FileServerProtocol.Shell)
+        {
+        }
+
+        protected ShellModule(string name, string subsystemName, FileServerProtocol protocol)
+            : base(name, subsystemName, protocol)
+        {
+        }
+
+        internal override SshSubsystem CreateSubsystem(ServerUser user, out string errorMessage)
+        {
+            errorMessage = "The shell is not available.";
+            return null;
+        }
+    }
+
+    /// <summary>The SFTP module (subsystem "sftp").</summary>
+    public class SftpModule : SshSubsystemModule
+    {
+        public SftpModule()
+            : base("SFTP", "sftp", FileServerProtocol.Sftp)
+        {
+        }
+
+        internal override SshSubsystem CreateSubsystem(ServerUser user, out string errorMessage)
+        {
+            errorMessage = "The SFTP subsystem is not available.";
+            return null;
+        }
+    }
+}

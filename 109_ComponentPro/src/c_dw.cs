@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using ComponentPro.Net;
+using ComponentPro.Net.Servers;
+using ComponentPro.Net.Servers.Core;
+
+/// <summary>
+/// The SSH module host under its obfuscated name (its readable twin SshModuleHost is written against transport
+/// interfaces no part holds): it takes the sockets of its ports as server connections (c_hn), gives them the
+/// algorithms of its SecureShellConfig and the server's host keys, and authenticates through
+/// DefaultSshExtensionHandler. Channels ask it for a module's subsystem by name.
+/// </summary>
+internal class c_dw : ServerModuleHost, c_by, c_cg
+{
+    private readonly SshServerCore server;
+    private readonly Dictionary<c_hn, ServerSession> sessions = new Dictionary<c_hn, ServerSession>();
+    private readonly Dictionary<string, SshSubsystemModule> subsystems = new Dictionary<string, SshSubsystemModule>();
+    private SecureShellConfig secureShellConfig = new SecureShellConfig();
+    private DiffieHellmanParametersCache parametersCache = new DiffieHellmanParametersCache();
+    private int nextIndex;
+
+    public c_dw(SshServerCore server) : base(server)
+    {
+        this.server = server;
+    }
+
+    internal SecureShellConfig SecureShellConfig
+    {
+        get { return secureShellConfig; }
+        set { secureShellConfig = value ?? new SecureShellConfig(); }
+    }
+
+    internal DiffieHellmanParametersCache DiffieHellmanParametersCache
+    {
+        get { return parametersCache; }
+        set { parametersCache = value ?? new DiffieHellmanParametersCache(); }
+    }
+
+    protected internal override void Add(ServerModule module)
+    {
+        SshSubsystemModule subsystem = module as SshSubsystemModule;
+        if (subsystem == null)
+            throw new NotSupportedException("This module cannot be hosted as an SSH subsystem.");
+        if (subsystems.ContainsKey(subsystem.SubsystemName))
+            throw new InvalidOperationException("Module of same kind is already bound.");
+        subsystems.Add(subsystem.SubsystemName, subsystem);
+        base.Add(module);
+    }
+
+    protected internal override bool Remove(ServerModule module)
+    {
+        if (!base.Remove(module))
+            return false;
+        subsystems.Remove(((SshSubsystemModule)module).SubsystemName);
+        return true;
+    }
+
+    protected internal override void OnAccepted(Socket socket)
+    {
+        if (!server.OnConnecting(socket.RemoteEndPoint))
+        {
+            socket.Close();
+            return;
+        }
+        c_hn connection = new c_hn(socket, server.GetType(), 0, System.Threading.Interlocked.Increment(ref nextIndex), this);
+        connection.MaxAuthenticationAttempts = server.Config.MaxAuthenticationAttempts;
+        connection.Banner = server.Config.Banner;
+        ServerSession session = new ServerSession(connection);
+        lock (sessions)
+            sessions.Add(connection, session);
+        connection.add_Event_0(delegate
+        {
+            lock (sessions)
+                sessions.Remove(connection);
+            server.OnDisconnected(session);
+        });
+        try
+        {
+            connection.c_8db45fd4();
+        }
+        catch (Exception)
+        {
+            lock (sessions)
+                sessions.Remove(connection);
+        }
+    }
+
+    internal override IEnumerable<ServerSession> EnumerateInternal()
+    {
+        lock (sessions)
+            return new List<ServerSession>(sessions.Values);
+    }
+
+    internal void CloseAllSessions()
+    {
+        foreach (ServerSession session in EnumerateInternal())
+            session.Close();
+    }
+
+    internal override SshSubsystem ResolveRequest(ServerUser user, ServerSession session, string subsystemName, out string errorMessage)
+    {
+        SshSubsystemModule module;
+        if (!subsystems.TryGetValue(subsystemName == "exec" ? "shell" : subsystemName, out module))
+        {
+            errorMessage = "Subsystem not supported.";
+            return null;
+        }
+        return module.CreateSubsystem(user, out errorMessage);
+    }
+
+    internal override bool StartSubsystemAsync(ServerUser user, ServerSession session, string requestPath, int channelId, Action<SshSubsystem> callback)
+    {
+        return false;
+    }
+
+    c_bz c_by.c_3bce2c74(c_hn connection)
+    {
+        ServerSession session;
+        lock (sessions)
+            sessions.TryGetValue(connection, out session);
+        return new DefaultSshExtensionHandler(server, this, session);
+    }
+
+    c_cg c_by.c_3abd82e1()
+    {
+        return this;
+    }
+
+    int[] c_cg.c_51f2aa72()
+    {
+        return parametersCache.GetSupportedKeySizes(2048);
+    }
+
+    string[] c_cg.c_e51aaf36()
+    {
+        return secureShellConfig.KeyExchangeAlgorithms;
+    }
+
+    /// <summary>The host key algorithms of the server's keys (an RSA key signs with rsa-sha2-256).</summary>
+    string[] c_cg.c_f3111a38()
+    {
+        List<string> names = new List<string>();
+        foreach (SecureShellPrivateKey key in server.HostKeyStorage)
+            names.Add(key.KeyAlgorithm == "ssh-rsa" ? "rsa-sha2-256" : key.KeyAlgorithm);
+        return names.ToArray();
+    }
+
+    /// <summary>The configured ciphers that the packet cipher runs (aes-ctr).</summary>
+    string[] c_cg.c_f3111a35()
+    {
+        return Array.FindAll(secureShellConfig.EncryptionAlgorithms, name => name.EndsWith("-ctr", StringComparison.Ordinal));
+    }
+
+    string[] c_cg.c_f3111a36()
+    {
+        return secureShellConfig.MacAlgorithms;
+    }
+
+    string[] c_cg.c_f3111a3b()
+    {
+        return new[] { "none" };
+    }
+
+    c_t c_cg.c_93c756d2(string hostKeyAlgorithm)
+    {
+        foreach (SecureShellPrivateKey key in server.HostKeyStorage)
+            if (key.KeyAlgorithm == hostKeyAlgorithm || (key.KeyAlgorithm == "ssh-rsa" && hostKeyAlgorithm == "rsa-sha2-256"))
+                return new c_t(key, hostKeyAlgorithm);
+        return null;
+    }
+
+    bool c_cg.c_5fafbec2(int keySize, out DiffieHellmanParameters parameters)
+    {
+        parameters = default(DiffieHellmanParameters);
+        return false;
+    }
+}
