@@ -109,9 +109,119 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
         return module.CreateSubsystem(user, out errorMessage);
     }
 
+    /// <summary>
+    /// A direct-tcpip request (host and port): refused unless the tunnelling module is bound and the
+    /// TunnelRequested event accepts it; the connection is made in the background and handed to the callback.
+    /// </summary>
     internal override bool StartSubsystemAsync(ServerUser user, ServerSession session, string requestPath, int channelId, Action<SshSubsystem> callback)
     {
-        return false;
+        if (!subsystems.ContainsKey("tunneling"))
+            return false;
+        SftpSshServer sftpServer = server as SftpSshServer;
+        if (sftpServer != null)
+        {
+            TunnelRequestedEventArgs e = new TunnelRequestedEventArgs(user, session, requestPath, channelId);
+            sftpServer.OnTunnelRequested(session, e);
+            if (!e.Accept)
+                return false;
+        }
+        System.Threading.ThreadPool.QueueUserWorkItem(delegate
+        {
+            Socket socket = null;
+            try
+            {
+                socket = new TcpClient(requestPath, channelId).Client;
+            }
+            catch (SocketException)
+            {
+            }
+            callback(socket == null ? null : new ForwardedSocket(socket));
+        });
+        return true;
+    }
+
+    /// <summary>
+    /// A direct-tcpip channel: what the client sends goes to the socket, what the socket receives goes back (the
+    /// channel-side twin of 107's ForwardedSocketSubsystem).
+    /// </summary>
+    private class ForwardedSocket : SshSubsystem
+    {
+        private readonly Socket socket;
+        private c_cf channel;
+
+        public ForwardedSocket(Socket socket)
+        {
+            this.socket = socket;
+        }
+
+        public int SeldaniaInt32 { get { return 65536; } }
+
+        public string Name { get { return "direct-tcpip"; } }
+
+        public void c_cfbb6ac(string terminalType, int width, int height)
+        {
+        }
+
+        public void c_97690b88(c_cf channel, string command)
+        {
+            this.channel = channel;
+        }
+
+        /// <summary>Opened: the socket's data is read and sent on the channel until it ends.</summary>
+        public void c_8db45fd7()
+        {
+            new System.Threading.Thread(delegate()
+            {
+                byte[] buffer = new byte[32768];
+                try
+                {
+                    int count;
+                    while ((count = socket.Receive(buffer)) > 0)
+                        channel.c_88c2cb15(buffer, 0, count);
+                    channel.c_8db45fd6();
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    channel.c_fb56414b(null);
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void c_31c59141(byte[] buffer, int offset, int count)
+        {
+            socket.Send(buffer, offset, count, SocketFlags.None);
+        }
+
+        /// <summary>The client's EOF: nothing more goes to the socket.</summary>
+        public void c_8db45fd9()
+        {
+            try
+            {
+                socket.Shutdown(SocketShutdown.Send);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>Closed: the socket closes and the channel's close is answered.</summary>
+        public void c_8db45fd8()
+        {
+            socket.Close();
+            try
+            {
+                channel.c_fb56414b(null);
+            }
+            catch (Exception)
+            {
+            }
+        }
     }
 
     c_bz c_by.c_3bce2c74(c_hn connection)

@@ -37,7 +37,7 @@ namespace ComponentPro.SftpServer.Tests
             Directory.Delete(folder, true);
         }
 
-        private static string Run(string program, string arguments, string password = null)
+        private static string Run(string program, string arguments, string password = null, string input = null)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments)
             {
@@ -55,6 +55,8 @@ namespace ComponentPro.SftpServer.Tests
             }
             using (Process process = Process.Start(start))
             {
+                if (input != null)
+                    process.StandardInput.Write(input);
                 process.StandardInput.Close();
                 string output = process.StandardOutput.ReadToEndAsync().Result + process.StandardError.ReadToEnd();
                 Assert.True(process.WaitForExit(30000), "the client did not finish: " + output);
@@ -117,6 +119,42 @@ namespace ComponentPro.SftpServer.Tests
                 string output = Ssh("-o KexAlgorithms=" + kex + " -o Ciphers=aes256-ctr -o MACs=hmac-sha2-512 -o PreferredAuthentications=publickey -o IdentitiesOnly=yes -i " + Path.Combine(folder, "client"));
                 Assert.Contains("kex: algorithm: " + kex, output);
                 Assert.Contains("Authenticated to 127.0.0.1", output);
+            }
+        }
+
+        [Fact]
+        public void DirectTcpIpTunnelsToALoopbackServiceThatTunnelRequestedAccepts()
+        {
+            // An echo service on 127.0.0.1:14023 answers in upper case; ssh -W carries its standard input there.
+            TcpListener echo = new TcpListener(System.Net.IPAddress.Loopback, 14023);
+            echo.Start();
+            new System.Threading.Thread(delegate()
+            {
+                try
+                {
+                    while (true)
+                        using (Socket client = echo.AcceptSocket())
+                        {
+                            byte[] buffer = new byte[100];
+                            int count = client.Receive(buffer);
+                            client.Send(System.Text.Encoding.ASCII.GetBytes(System.Text.Encoding.ASCII.GetString(buffer, 0, count).ToUpperInvariant()));
+                        }
+                }
+                catch (SocketException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            server.OpenPort(Port, FileServerProtocol.Tunneling);
+            server.TunnelRequested += (sender, e) => e.Accept = e.RemotePort == 14023;
+            try
+            {
+                string options = "-p " + Port + " -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o NumberOfPasswordPrompts=1 ";
+                Assert.Contains("HELLO THROUGH THE TUNNEL", Run("ssh", options + "-W 127.0.0.1:14023 test@127.0.0.1", "secret", "hello through the tunnel"));
+                Assert.Contains("open failed", Run("ssh", options + "-W 127.0.0.1:14025 test@127.0.0.1", "secret", "refused"));
+            }
+            finally
+            {
+                echo.Stop();
             }
         }
 
