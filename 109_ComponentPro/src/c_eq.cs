@@ -154,7 +154,7 @@ internal partial class c_eq : c_bu
       // yet. A null result from the authenticator counts as failure.
       if (responses.Length == 1 && user == null) {
         string password = responses[0];
-        user = authenticator.c_f080c371(userName, serviceName, remoteEndPoint, password);
+        user = authenticator.c_f080c371(serviceName, userName, remoteEndPoint, password);
         return user != null;
       }
       return false;

@@ -91,6 +91,9 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Contains("kex: host key algorithm: rsa-sha2-256", output);
             Assert.Contains("Authenticated to 127.0.0.1", output);
 
+            // The password asked as a keyboard-interactive prompt.
+            Assert.Contains("Authenticated to 127.0.0.1", Ssh("-o PreferredAuthentications=keyboard-interactive", "secret"));
+
             output = Ssh("-o PreferredAuthentications=password", "wrong");
             Assert.DoesNotContain("Authenticated to", output);
             Assert.Contains("Permission denied", output);
@@ -155,6 +158,26 @@ namespace ComponentPro.SftpServer.Tests
             finally
             {
                 echo.Stop();
+            }
+        }
+
+        [Fact]
+        public void AClientOfAnotherProtocolVersionIsDisconnected()
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", Port))
+            {
+                NetworkStream stream = client.GetStream();
+                StreamReader reader = new StreamReader(stream);
+                Assert.StartsWith("SSH-2.0-", reader.ReadLine());
+                byte[] version = System.Text.Encoding.ASCII.GetBytes("SSH-1.5-OldClient\r\n");
+                stream.Write(version, 0, version.Length);
+                // The server's KEXINIT may come first; then the connection ends.
+                client.ReceiveTimeout = 10000;
+                byte[] buffer = new byte[4096];
+                int total = 0, count;
+                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    total += count;
+                Assert.Equal(0, count);
             }
         }
 
