@@ -106,7 +106,7 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
             errorMessage = "Subsystem not supported.";
             return null;
         }
-        return module.CreateSubsystem(user, out errorMessage);
+        return module.CreateSubsystem(server, session, user, out errorMessage);
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using System.Threading;
 /// Channel that buffers incoming data in a 128 KB buffer and hands complete chunks to c_6de2bede
 /// one by one.
 /// </summary>
-internal abstract class c_eg : c_ch
+internal abstract partial class c_eg : c_ch
 {
     private readonly c_if receiveBuffer;
     private bool sending;
@@ -169,7 +169,7 @@ internal abstract class c_eg : c_ch
     {
         return started;
     }
-    int c_ch.CproInt32
+    int c_ch.SeldaniaInt32
     {
         get
         {

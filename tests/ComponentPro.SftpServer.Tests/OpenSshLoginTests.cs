@@ -162,6 +162,42 @@ namespace ComponentPro.SftpServer.Tests
         }
 
         [Fact]
+        public void SftpListsReadsWritesAndChangesTheUsersFolderWithItsEvents()
+        {
+            string root = Path.Combine(folder, "root");
+            File.WriteAllText(Path.Combine(root, "a.txt"), "hello sftp");
+            Directory.CreateDirectory(Path.Combine(root, "secret"));
+            File.WriteAllText(Path.Combine(root, "secret", "x.txt"), "hidden");
+            File.WriteAllText(Path.Combine(folder, "up.txt"), "uploaded");
+            server.FileUploaded += (sender, e) => { lock (events) events.Add("up " + e.Path + " " + e.BytesTransferred); };
+            server.FileDownloaded += (sender, e) => { lock (events) events.Add("down " + e.Path + " " + e.BytesTransferred); };
+            // PathAccessAuthorization refuses everything under /secret.
+            server.PathAccessAuthorization += (sender, e) =>
+            {
+                if (e.Path.StartsWith("/secret", StringComparison.Ordinal))
+                    e.Deny();
+            };
+            string batch = Path.Combine(folder, "batch");
+            File.WriteAllText(batch, "pwd\nls -l\nget a.txt " + Path.Combine(folder, "got.txt") + "\nput " + Path.Combine(folder, "up.txt") +
+                " up.txt\nmkdir sub\nrename up.txt sub/moved.txt\nls sub\ncd ..\npwd\n-get secret/x.txt " + Path.Combine(folder, "x.txt") + "\n-mkdir secret/new\nrm sub/moved.txt\nrmdir sub\nls\n");
+            string output = Run("sftp", "-P " + Port + " -o BatchMode=no -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -b " + batch + " test@127.0.0.1", "secret");
+            Assert.Contains("Remote working directory: /\n", output);
+            Assert.Contains("a.txt", output);
+            Assert.Contains("sub/moved.txt", output);
+            Assert.Contains("remote mkdir \"/secret/new\": Permission denied", output);
+            Assert.False(Directory.Exists(Path.Combine(root, "secret", "new")));
+            Assert.False(File.Exists(Path.Combine(folder, "x.txt")));
+            Assert.Equal("hello sftp", File.ReadAllText(Path.Combine(folder, "got.txt")));
+            Assert.False(Directory.Exists(Path.Combine(root, "sub")));
+            Assert.False(File.Exists(Path.Combine(root, "up.txt")));
+            lock (events)
+            {
+                Assert.Contains("down /a.txt 10", events);
+                Assert.Contains("up /up.txt 8", events);
+            }
+        }
+
+        [Fact]
         public void AClientOfAnotherProtocolVersionIsDisconnected()
         {
             using (TcpClient client = new TcpClient("127.0.0.1", Port))

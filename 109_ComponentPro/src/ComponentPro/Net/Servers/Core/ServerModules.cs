@@ -46,6 +46,12 @@ namespace ComponentPro.Net.Servers.Core
 
         /// <summary>The handler for a user's channel, or null with the reason.</summary>
         internal abstract SshSubsystem CreateSubsystem(ServerUser user, out string errorMessage);
+
+        /// <summary>The handler for a user's channel in a session of the server.</summary>
+        internal virtual SshSubsystem CreateSubsystem(SshServerCore server, ServerSession session, ServerUser user, out string errorMessage)
+        {
+            return CreateSubsystem(user, out errorMessage);
+        }
     }
 
     /// <summary>What runs on a channel for a module.</summary>
@@ -99,8 +105,24 @@ namespace ComponentPro.Net.Servers.Core
 
         internal override SshSubsystem CreateSubsystem(ServerUser user, out string errorMessage)
         {
-            errorMessage = "The SFTP subsystem is not available.";
-            return null;
+            return CreateSubsystem(null, null, user, out errorMessage);
+        }
+
+        /// <summary>109's SFTP engine over the user's home folder; a user without one gets no SFTP.</summary>
+        internal override SshSubsystem CreateSubsystem(SshServerCore server, ServerSession session, ServerUser user, out string errorMessage)
+        {
+            FileServerUser fileUser = user as FileServerUser;
+            if (fileUser == null || fileUser.PhysicalRootPath == null)
+            {
+                errorMessage = "The user has no home folder.";
+                return null;
+            }
+            errorMessage = null;
+            SftpSshServer sftpServer = server as SftpSshServer;
+            System.Text.Encoding encoding = sftpServer != null ? sftpServer.Config.SftpEncoding : System.Text.Encoding.UTF8;
+            return new ComponentPro.Net.Secure.Ssh.Internal.SftpServer(
+                new ComponentPro.Net.Secure.Ssh.Internal.SecureShellParameters(user.Name, encoding, null),
+                new ComponentPro.Net.Secure.Ssh.Internal.FilesystemHandler(fileUser.PhysicalRootPath, sftpServer, session, fileUser));
         }
     }
 }

@@ -193,14 +193,14 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.NoSuchFile, "File not found.");
 				return;
 			}
-			FileAttributes header = ToFileHeader(fileInfo);
+			c_bf header = ToFileHeader(fileInfo);
 			SendMessage(requestId, new SftpAttributesMessage(header));
 		}
 
 		private void HandleFSetStat(Packet buffer, int requestId) {
 			FileBase file;
 			if (GetFileBase(buffer, requestId, out file) != null) {
-				FileAttributes header = new FileAttributes(buffer, clientVersion);
+				c_bf header = new c_bf(buffer, clientVersion);
 				FileSystemInfo fileInfo = ToFileInfo(header);
 				file.SetFileInfo(fileInfo);
 				OnCompleted(requestId);
@@ -255,7 +255,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				return;
 			}
 			DateTime now = DateTime.Now;
-			List<SshPathEntry> list = new List<SshPathEntry>();
+			List<c_be> list = new List<c_be>();
 			SftpNameMessage packet2 = new SftpNameMessage(list);
 			int num = 0;
 			// Stops after 65 entries or once the summed entry lengths reach 16384, keeping one
@@ -265,9 +265,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				if (fileSystemInfo == null) {
 					break;
 				}
-				SshPathEntry sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
+				c_be sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
 				list.Add(sshPathEntry);
-				num += sshPathEntry.Length;
+				num += sshPathEntry.get_CproInt32();
 			}
 			// An empty batch means the directory is exhausted; the client stops asking on
 			// EndOfFile.
@@ -283,7 +283,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			text = ToFullPath(text);
 			switch (commandType) {
 			case SftpPacketType.SSH_FXP_SETSTAT: {
-					FileAttributes header = new FileAttributes(buffer, clientVersion);
+					c_bf header = new c_bf(buffer, clientVersion);
 					FileSystemInfo fileSystemInfo = ToFileInfo(header);
 					filesystemHandler.SetFileInfo(text, fileSystemInfo);
 					break;
@@ -292,7 +292,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				filesystemHandler.DeleteFile(text);
 				break;
 			case SftpPacketType.SSH_FXP_MKDIR: {
-					FileAttributes header = new FileAttributes(buffer, clientVersion);
+					c_bf header = new c_bf(buffer, clientVersion);
 					FileSystemInfo fileSystemInfo = ToFileInfo(header);
 					// A mkdir that asks for permissions is refused rather than silently creating
 					// the folder without them.
@@ -309,7 +309,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			case SftpPacketType.SSH_FXP_REALPATH:
 				// Replies with the resolved full path and returns before the generic success
 				// status.
-				SendMessage(requestId, new SftpNameMessage(new SshPathEntry(clientVersion, text)));
+				SendMessage(requestId, new SftpNameMessage(new c_be(clientVersion, text)));
 				return;
 			case SftpPacketType.SSH_FXP_RENAME: {
 					string newPath = ReadString(buffer);
@@ -347,7 +347,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.Failure, "Unsupported file open mode.");
 				return;
 			}
-			FileAttributes header = new FileAttributes(buffer, clientVersion);
+			c_bf header = new c_bf(buffer, clientVersion);
 			FileOpenMode fileMode = ToFileOpenMode(openFlags);
 			if (fileMode == 0) {
 				SendStatus(requestId, SftpStatus.Failure, "Invalid file open mode.");
@@ -368,13 +368,13 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			SendHandle(requestId, openHandleInfo.Handle);
 		}
 
-		private FileAttributes ToFileHeader(FileSystemInfo fileInfo) {
-			SftpAttributeFlags flags = SftpAttributeFlags.Size | SftpAttributeFlags.Permissions;
+		private c_bf ToFileHeader(FileSystemInfo fileInfo) {
+			c_bi flags = c_bi.a | c_bi.c;
 			// Clients below version 4 only get access time, matching the older attribute layout.
 			if (clientVersion < 4) {
-				flags |= SftpAttributeFlags.AccessTime;
+				flags |= c_bi.d;
 			} else {
-				flags |= SftpAttributeFlags.AccessTime | SftpAttributeFlags.CreateTime | SftpAttributeFlags.ModifyTime;
+				flags |= c_bi.d | c_bi.f | c_bi.g;
 			}
 			// 0x100 and 0x80 are owner read and write; write is left off for read-only items.
 			// 0x8000 marks a regular file and 0x4000 a directory, which also gets owner execute
@@ -383,41 +383,41 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			if ((fileInfo.Attributes & FileSystemAttributes.ReadOnly) == 0) {
 				permissions |= 0x80;
 			}
-			SftpFileType fileType;
+			c_bj fileType;
 			switch (fileInfo.ItemType) {
 			case FileSystemItemType.File:
 				permissions |= 0x8000;
-				fileType = SftpFileType.Regular;
+				fileType = c_bj.a;
 				break;
 			case FileSystemItemType.Directory:
 				permissions |= 0x4040;
-				fileType = SftpFileType.Directory;
+				fileType = c_bj.b;
 				break;
 			case FileSystemItemType.Symlink:
 				permissions = 0x6000;
-				fileType = SftpFileType.Special;
+				fileType = c_bj.d;
 				break;
 			default:
 				permissions = 0;
-				fileType = SftpFileType.Unknown;
+				fileType = c_bj.e;
 				break;
 			}
 			DateTime lastAccessTime = fileInfo.LastAccessTime;
 			DateTime lastWriteTime = fileInfo.LastWriteTime;
 			DateTime creationTime = fileInfo.CreationTime;
-			return new FileAttributes(clientVersion, flags, fileInfo.Length, 0, 0, null, null, permissions, fileType, creationTime, lastAccessTime, lastWriteTime);
+			return new c_bf(clientVersion, flags, fileInfo.Length, 0, 0, null, null, permissions, fileType, creationTime, lastAccessTime, lastWriteTime);
 		}
 
-		private SshPathEntry GetSshPathEntry(FileSystemInfo fileInfo, DateTime now) {
+		private c_be GetSshPathEntry(FileSystemInfo fileInfo, DateTime now) {
 			string longName;
 			// Only clients below version 4 receive a long listing line; newer ones build it from
 			// the attributes.
 			if (clientVersion < 4) {
-				longName = LongNameFormatter.Format(fileInfo, now, isWinScpClient, sshParameters.User, 1);
+				longName = FileListingFormatter.FormatListingLine(fileInfo, now, isWinScpClient, sshParameters.User, 1);
 			} else {
 				longName = null;
 			}
-			return new SshPathEntry(fileInfo.Name, longName, ToFileHeader(fileInfo));
+			return new c_be(fileInfo.Name, longName, ToFileHeader(fileInfo));
 		}
 
 		/// <summary>
