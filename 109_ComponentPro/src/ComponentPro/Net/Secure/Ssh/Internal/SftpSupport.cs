@@ -369,28 +369,16 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         }
     }
 
-    /// <summary>Joins a virtual path to the current one and resolves "." and "..", never above "/".</summary>
+    /// <summary>Joins a virtual path to the current one, "." and ".." resolved, never above "/" (c_i's rule).</summary>
     internal class SafePathResolver
     {
+        private static readonly c_i Virtual = new c_i('/', '/', ':', true, new[] { '\0' });
+
         public string Combine(string basePath, string path)
         {
             if (path.IndexOf('\0') >= 0)
                 throw new ArgumentException("Invalid path.");
-            string combined = path.StartsWith("/", StringComparison.Ordinal) ? path : basePath.TrimEnd('/') + "/" + path;
-            List<string> parts = new List<string>();
-            foreach (string part in combined.Split('/'))
-            {
-                if (part.Length == 0 || part == ".")
-                    continue;
-                if (part == "..")
-                {
-                    if (parts.Count > 0)
-                        parts.RemoveAt(parts.Count - 1);
-                    continue;
-                }
-                parts.Add(part);
-            }
-            return "/" + string.Join("/", parts.ToArray());
+            return Virtual.c_41794192(basePath, path);
         }
     }
 

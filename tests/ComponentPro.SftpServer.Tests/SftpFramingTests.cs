@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using ComponentPro.Net.Secure.Ssh.Internal;
+using Xunit;
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // The SFTP engine reads its requests from channel data however the client splits it (c_eg's framing) and
+    // answers them in order; a path above the virtual root stays at the root.
+    public class SftpFramingTests
+    {
+        private class Channel : c_cf
+        {
+            public readonly MemoryStream Sent = new MemoryStream();
+            public string ClientName { get { return "SSH-2.0-Test"; } }
+            public bool SeldaniaBoolean { get { return false; } }
+            public int SeldaniaInt321 { get { return 0; } }
+            public int c_88c2cb15(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
+            public int c_dac03bca(int dataType, byte[] buffer, int offset, int count) { return c_88c2cb15(buffer, offset, count); }
+            public void c_fb56414b(int? exitStatus) { }
+            public void c_8db45fd4() { }
+            public void c_8db45fd6() { }
+        }
+
+        private static byte[] Request(params object[] fields)
+        {
+            c_if body = new c_if();
+            foreach (object field in fields)
+            {
+                if (field is byte)
+                    body.c_22057165((byte)field);
+                else if (field is int)
+                    body.c_759a07c9((int)field);
+                else
+                    body.c_759a07c9((string)field);
+            }
+            c_if framed = new c_if();
+            framed.c_759a07c9(body.Count);
+            framed.c_759a07c9(body.c_8a13c405());
+            return framed.c_8a13c405();
+        }
+
+        [Fact]
+        public void RequestsSplitAcrossChunksOrSharingOneAreAnsweredInOrder()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "sftpframing-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            try
+            {
+                c_ch engine = new ComponentPro.Net.Secure.Ssh.Internal.SftpServer(
+                    new SecureShellParameters("test", System.Text.Encoding.UTF8, null), new FilesystemHandler(root, null, null, null));
+                Channel channel = new Channel();
+                engine.c_97690b88(channel, null);
+                engine.c_8db45fd7();
+                byte[] init = Request((byte)1, 3);
+                byte[] realpath = Request((byte)16, 7, "../../a/./b");
+                byte[] data = new byte[init.Length + realpath.Length];
+                Buffer.BlockCopy(init, 0, data, 0, init.Length);
+                Buffer.BlockCopy(realpath, 0, data, init.Length, realpath.Length);
+                // The INIT is split inside its length; its tail and the whole REALPATH come in one chunk.
+                engine.c_31c59141(data, 0, 2);
+                engine.c_31c59141(data, 2, data.Length - 2);
+
+                byte[] sent = null;
+                for (int i = 0; i < 100 && (sent == null || sent.Length < 30); i++)
+                {
+                    Thread.Sleep(50);
+                    lock (channel.Sent)
+                        sent = channel.Sent.ToArray();
+                }
+                c_if replies = new c_if(sent);
+                replies.Count = sent.Length;
+                replies.c_fe98c5a6();
+                Assert.Equal(2, replies.c_edb18be4());
+                Assert.Equal(3, replies.c_fe98c5a6());
+                replies.c_fe98c5a6();
+                Assert.Equal(104, replies.c_edb18be4());
+                Assert.Equal(7, replies.c_fe98c5a6());
+                Assert.Equal(1, replies.c_fe98c5a6());
+                Assert.Equal("/a/b", replies.c_c451aec8());
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
