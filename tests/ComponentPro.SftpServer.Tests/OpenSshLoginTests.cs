@@ -198,6 +198,26 @@ namespace ComponentPro.SftpServer.Tests
         }
 
         [Fact]
+        public void ScpCopiesAFileAndATreeBothWaysOverSftp()
+        {
+            // OpenSSH's scp speaks SFTP; 3 MB files go through many channel windows each way.
+            string tree = Path.Combine(folder, "tree");
+            Directory.CreateDirectory(Path.Combine(tree, "inner"));
+            byte[] big = new byte[3 * 1024 * 1024];
+            new Random(7).NextBytes(big);
+            File.WriteAllBytes(Path.Combine(tree, "inner", "big.bin"), big);
+            File.WriteAllText(Path.Combine(tree, "small.txt"), "small");
+            string options = "-P " + Port + " -o BatchMode=no -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null ";
+            Run("scp", options + "-r " + tree + " test@127.0.0.1:/", "secret");
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "root", "tree", "inner", "big.bin")));
+            Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "root", "tree", "small.txt")));
+            Run("scp", options + "-r test@127.0.0.1:/tree " + Path.Combine(folder, "back"), "secret");
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "back", "inner", "big.bin")));
+            Run("scp", options + "test@127.0.0.1:tree/small.txt " + Path.Combine(folder, "one.txt"), "secret");
+            Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "one.txt")));
+        }
+
+        [Fact]
         public void AClientOfAnotherProtocolVersionIsDisconnected()
         {
             using (TcpClient client = new TcpClient("127.0.0.1", Port))
