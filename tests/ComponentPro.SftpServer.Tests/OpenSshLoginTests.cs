@@ -58,9 +58,13 @@ namespace ComponentPro.SftpServer.Tests
                 if (input != null)
                     process.StandardInput.Write(input);
                 process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEndAsync().Result + process.StandardError.ReadToEnd();
-                Assert.True(process.WaitForExit(30000), "the client did not finish: " + output);
-                return output;
+                var standardOutput = process.StandardOutput.ReadToEndAsync();
+                var standardError = process.StandardError.ReadToEndAsync();
+                // A client that hangs is ended, so a fault cannot stall the run.
+                if (!process.WaitForExit(60000))
+                    process.Kill();
+                Assert.True(process.WaitForExit(5000) && process.HasExited, "the client did not finish");
+                return standardOutput.Result + standardError.Result;
             }
         }
 
