@@ -212,7 +212,9 @@ namespace ComponentPro.SftpServer.Tests
             File.WriteAllBytes(Path.Combine(tree, "inner", "big.bin"), big);
             File.WriteAllText(Path.Combine(tree, "small.txt"), "small");
             string options = "-P " + Port + " -o BatchMode=no -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null ";
-            Run("scp", options + "-r " + tree + " test@127.0.0.1:/", "secret");
+            // The upload renews its keys every 1 MB.
+            string upload = Run("scp", options + "-v -o RekeyLimit=1M -r " + tree + " test@127.0.0.1:/", "secret");
+            Assert.True(upload.Split(new[] { "SSH2_MSG_NEWKEYS received" }, StringSplitOptions.None).Length > 3, upload);
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "root", "tree", "inner", "big.bin")));
             Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "root", "tree", "small.txt")));
             Run("scp", options + "-r test@127.0.0.1:/tree " + Path.Combine(folder, "back"), "secret");
