@@ -15,6 +15,7 @@ namespace ComponentPro.SftpServer.Tests
     public class OpenSshLoginTests : IDisposable
     {
         private const int Port = 14022;
+        private static readonly System.Net.IPEndPoint Loopback = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, Port);
         private readonly string folder = Path.Combine(Path.GetTempPath(), "sftpserver-tests-" + Guid.NewGuid().ToString("N"));
         private readonly SftpSshServer server = new SftpSshServer();
         private readonly List<string> events = new List<string>();
@@ -27,7 +28,7 @@ namespace ComponentPro.SftpServer.Tests
             hostKey.Save(Path.Combine(folder, "host.key"), "pass", SecureShellPrivateKeyFormat.FileSsh2);
             server.HostKeyStorage.Add(new SecureShellPrivateKey(Path.Combine(folder, "host.key"), "pass"));
             server.Users.Add(new FileServerUser("test", "secret", Path.Combine(folder, "root")));
-            server.OpenPort(Port, FileServerProtocol.SFTP);
+            server.OpenPort(Loopback, FileServerProtocol.SFTP);
             server.Start();
         }
 
@@ -151,7 +152,7 @@ namespace ComponentPro.SftpServer.Tests
                 {
                 }
             }) { IsBackground = true }.Start();
-            server.OpenPort(Port, FileServerProtocol.Tunneling);
+            server.OpenPort(Loopback, FileServerProtocol.Tunneling);
             server.TunnelRequested += (sender, e) => e.Accept = e.RemotePort == 14023;
             try
             {
@@ -248,7 +249,7 @@ namespace ComponentPro.SftpServer.Tests
         {
             server.ClosePort(Port);
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", Port));
-            server.OpenPort(Port, FileServerProtocol.SCP);
+            server.OpenPort(Loopback, FileServerProtocol.SCP);
             Assert.Contains("Authenticated to 127.0.0.1", Ssh("-o PreferredAuthentications=password", "secret"));
             server.Stop();
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", Port));
