@@ -39,5 +39,22 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal("/", Local.c_41794192("/home", "../../.."));
             Assert.Equal("/etc", Local.c_41794192("/home/docs", "/tmp/../etc"));
         }
+
+        [Fact]
+        public void APathAccessCheckGrantsOnlyOperationsAllowedAndNoneDenied()
+        {
+            Func<ComponentPro.Net.Servers.FileSystemOperation, ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs> request = operations =>
+                new ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs(null, null, new c_p("/a", "/tmp", Local), operations,
+                    ComponentPro.Net.Servers.FileServerAction.OpenFile);
+            var readWrite = request(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Write);
+            Assert.True(readWrite.SeldaniaBoolean);
+            readWrite.Allow(ComponentPro.Net.Servers.FileSystemOperation.Read);
+            Assert.False(readWrite.SeldaniaBoolean);
+            var read = request(ComponentPro.Net.Servers.FileSystemOperation.Read);
+            read.Deny(ComponentPro.Net.Servers.FileSystemOperation.Write);
+            Assert.True(read.SeldaniaBoolean);
+            read.Deny(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Delete);
+            Assert.False(read.SeldaniaBoolean);
+        }
     }
 }
