@@ -69,6 +69,7 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
         ServerSession session = new ServerSession(connection);
         lock (sessions)
             sessions.Add(connection, session);
+        connection.add_OnError((sender, e) => server.OnErrorOccurred(session, null, e.Value));
         connection.add_Event_0(delegate
         {
             lock (sessions)

@@ -91,7 +91,9 @@ namespace ComponentPro.SftpServer.Tests
                 lock (events)
                     events.Add("disconnected");
             };
+            server.Config.Banner = "Welcome to the test server";
             string output = Ssh("-o PreferredAuthentications=password", "secret");
+            Assert.Contains("Welcome to the test server", output);
             Assert.Contains("SSH2_MSG_NEWKEYS received", output);
             Assert.Contains("kex: host key algorithm: rsa-sha2-256", output);
             Assert.Contains("Authenticated to 127.0.0.1", output);
@@ -227,6 +229,7 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void AClientOfAnotherProtocolVersionIsDisconnected()
         {
+            server.ErrorOccurred += (sender, e) => { lock (events) events.Add("error " + e.Error.Message); };
             using (TcpClient client = new TcpClient("127.0.0.1", Port))
             {
                 NetworkStream stream = client.GetStream();
@@ -242,6 +245,8 @@ namespace ComponentPro.SftpServer.Tests
                     total += count;
                 Assert.Equal(0, count);
             }
+            lock (events)
+                Assert.Contains("error Protocol version not supported.", events);
         }
 
         [Fact]

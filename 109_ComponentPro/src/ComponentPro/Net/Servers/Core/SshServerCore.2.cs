@@ -145,6 +145,14 @@ namespace ComponentPro.Net.Servers.Core
             return OnPreAuthentication(session, userName);
         }
 
+        /// <summary>A session's connection failed (a protocol error, a bad packet): ErrorOccurred is raised.</summary>
+        internal void OnErrorOccurred(ServerSession session, Type moduleType, Exception error)
+        {
+            EventHandler<Net.Servers.ErrorEventArgs> handler = ErrorOccurred;
+            if (handler != null)
+                handler(this, new Net.Servers.ErrorEventArgs(session, moduleType, error));
+        }
+
         /// <summary>Called for each new module host, before it serves.</summary>
         internal virtual void c_253c745d(ServerModuleHost host)
         {
