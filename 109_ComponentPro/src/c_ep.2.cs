@@ -166,14 +166,32 @@ internal abstract partial class c_ep
     /// <summary>Installs the keys of a finished exchange for the sending side now, and for the receiving side at the client's NEWKEYS.</summary>
     internal void c_SetCiphers(c_ej inbound, c_ek outbound, byte[] exchangeSessionId)
     {
-        if (sessionId == null)
+        bool first = sessionId == null;
+        if (first)
             sessionId = exchangeSessionId;
         lock (sendBuffer)
         {
             c_1623a361(new c_eu());
             outboundCipher = outbound;
+            // A client that asks for it (ext-info-c) learns the signature algorithms the logins accept (RFC 8308);
+            // without it a current OpenSSH signs RSA keys only with SHA-1, which it no longer allows.
+            string[] extInfo = { "ext-info-c" };
+            if (first && new KexInitPacket(extInfo, extInfo, extInfo, extInfo, extInfo).FindKeyExchangeAlgorithm(clientKexInit) != null)
+                c_1623a361(new ExtInfoPacket());
         }
         pendingInboundCipher = inbound;
+    }
+
+    /// <summary>SSH_MSG_EXT_INFO with server-sig-algs.</summary>
+    private class ExtInfoPacket : c_ih
+    {
+        void c_ih.c_c3343a(c_if storage)
+        {
+            storage.c_22057165(7);
+            storage.c_759a07c9(1);
+            storage.c_759a07c9("server-sig-algs");
+            storage.c_759a07c9("ssh-ed25519,ecdsa-sha2-nistp256,rsa-sha2-256,rsa-sha2-512");
+        }
     }
 
     /// <summary>The transport layer messages (types 1-29).</summary>

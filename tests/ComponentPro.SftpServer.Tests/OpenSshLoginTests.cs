@@ -23,7 +23,7 @@ namespace ComponentPro.SftpServer.Tests
         public OpenSshLoginTests()
         {
             Directory.CreateDirectory(Path.Combine(folder, "root"));
-            Run("ssh-keygen", "-q -t ed25519 -N \"\" -f " + Path.Combine(folder, "client"));
+            Run("ssh-keygen", "-q -t rsa -b 2048 -N \"\" -f " + Path.Combine(folder, "client"));
             SecureShellPrivateKey hostKey = SecureShellPrivateKey.Create(SecureShellHostKeyAlgorithm.SSH2_RSA, 2048);
             hostKey.Save(Path.Combine(folder, "host.key"), "pass", SecureShellPrivateKeyFormat.FileSsh2);
             server.HostKeyStorage.Add(new SecureShellPrivateKey(Path.Combine(folder, "host.key"), "pass"));
