@@ -238,14 +238,20 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
         return this;
     }
 
+    /// <summary>The group sizes of 2048 bits and more that the cache has a group for.</summary>
     int[] c_cg.c_51f2aa72()
     {
-        return parametersCache.GetSupportedKeySizes(2048);
+        DiffieHellmanParameters parameters;
+        return Array.FindAll(parametersCache.GetSupportedKeySizes(2048), size => parametersCache.TryGetDiffieHellmanParameters(size, out parameters));
     }
 
+    /// <summary>The configured key exchanges, and the group exchange when the cache has a group.</summary>
     string[] c_cg.c_e51aaf36()
     {
-        return secureShellConfig.KeyExchangeAlgorithms;
+        List<string> names = new List<string>(secureShellConfig.KeyExchangeAlgorithms);
+        if (((c_cg)this).c_51f2aa72().Length > 0)
+            names.Add("diffie-hellman-group-exchange-sha256");
+        return names.ToArray();
     }
 
     /// <summary>The host key algorithms of the server's keys (an RSA key signs with rsa-sha2-256).</summary>
@@ -283,7 +289,6 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
 
     bool c_cg.c_5fafbec2(int keySize, out DiffieHellmanParameters parameters)
     {
-        parameters = default(DiffieHellmanParameters);
-        return false;
+        return parametersCache.TryGetDiffieHellmanParameters(keySize, out parameters);
     }
 }

@@ -124,7 +124,7 @@ namespace ComponentPro.SftpServer.Tests
                 if (e.Key != null && e.Key.Fingerprint.ToString() == new SecureShellPublicKey(Convert.FromBase64String(clientKey)).Fingerprint.ToString())
                     e.Accept(e.Users["test"]);
             };
-            foreach (string kex in new[] { "curve25519-sha256", "ecdh-sha2-nistp256", "diffie-hellman-group14-sha256" })
+            foreach (string kex in new[] { "curve25519-sha256", "ecdh-sha2-nistp256", "diffie-hellman-group14-sha256", "diffie-hellman-group-exchange-sha256" })
             {
                 string output = Ssh("-o KexAlgorithms=" + kex + " -o Ciphers=aes256-ctr -o MACs=hmac-sha2-512 -o PreferredAuthentications=publickey -o IdentitiesOnly=yes -i " + Path.Combine(folder, "client"));
                 Assert.Contains("kex: algorithm: " + kex, output);

@@ -30,6 +30,29 @@ namespace ComponentPro.Net.Servers.Core {
 			list.Add(parameters);
 		}
 
+		/// <summary>
+		/// A group of the size: one added to the cache, else the well-known group of that size (RFC 2409, RFC 3526);
+		/// false when there is none.
+		/// </summary>
+		internal bool TryGetDiffieHellmanParameters(int keySize, out DiffieHellmanParameters parameters) {
+			List<DiffieHellmanParameters> list;
+			if (_lists.TryGetValue(keySize, out list) && list.Count > 0) {
+				parameters = list[0];
+				return true;
+			}
+			Org.BouncyCastle.Crypto.Parameters.DHParameters group;
+			switch (keySize) {
+				case 1024: group = Org.BouncyCastle.Crypto.Agreement.DHStandardGroups.rfc2409_1024; break;
+				case 2048: group = Org.BouncyCastle.Crypto.Agreement.DHStandardGroups.rfc3526_2048; break;
+				case 3072: group = Org.BouncyCastle.Crypto.Agreement.DHStandardGroups.rfc3526_3072; break;
+				case 4096: group = Org.BouncyCastle.Crypto.Agreement.DHStandardGroups.rfc3526_4096; break;
+				default: parameters = default(DiffieHellmanParameters); return false;
+			}
+			parameters.P = group.P.ToByteArrayUnsigned();
+			parameters.G = group.G.ToByteArrayUnsigned();
+			return IsSupportedKeySize(keySize);
+		}
+
 		public void Clear() {
 			_lists.Clear();
 		}
