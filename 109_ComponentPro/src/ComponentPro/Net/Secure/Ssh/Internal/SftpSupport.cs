@@ -333,12 +333,13 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
             written += count;
         }
 
-        /// <summary>Closes the file and reports what was transferred (an upload when written, else a download).</summary>
+        /// <summary>Closes the file and reports what was transferred (an upload when opened for writing, else a download).</summary>
         public override void Close(bool completed)
         {
+            bool upload = stream.CanWrite;
             stream.Dispose();
             if (closed != null)
-                closed(written > 0 ? written : read, written > 0);
+                closed(upload ? written : read, upload);
         }
 
         public override void SetFileInfo(FileSystemInfo info)
