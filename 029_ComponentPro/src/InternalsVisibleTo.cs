@@ -8,3 +8,4 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Terminal")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Terminal.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Sftp")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.SftpServer")]

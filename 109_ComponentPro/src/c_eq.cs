@@ -21,7 +21,7 @@ internal partial class c_eq : c_bu
     session = owner;
     authenticator = provider.c_3bce2c74(owner);
     settings = options;
-    remainingAttempts = owner.get_MaxAuthenticationAttempts();
+    remainingAttempts = owner.MaxAuthenticationAttempts;
     // Zero or a negative setting means no real limit, so 32767 is used.
     if (remainingAttempts <= 0) {
       remainingAttempts = 32767;
@@ -154,7 +154,7 @@ internal partial class c_eq : c_bu
       // yet. A null result from the authenticator counts as failure.
       if (responses.Length == 1 && user == null) {
         string password = responses[0];
-        user = authenticator.c_f080c371(userName, serviceName, remoteEndPoint, password);
+        user = authenticator.c_f080c371(serviceName, userName, remoteEndPoint, password);
         return user != null;
       }
       return false;
