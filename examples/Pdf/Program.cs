@@ -5,6 +5,7 @@ using ComponentPro;
 using ComponentPro.Licensing.Pdf;
 using ComponentPro.Pdf;
 using ComponentPro.Pdf.Annotations;
+using ComponentPro.Pdf.Forms;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Pdf.Tables;
 
@@ -15,6 +16,7 @@ namespace PdfExample
     ///   PdfExample table out.pdf [rows] [repeat-header]   (a data table laid over pages; prints the row, cell and page events)
     ///   PdfExample text in.pdf                            (the text of each page)
     ///   PdfExample links in.pdf out.pdf                   (adds to the first page a bordered link to each other page)
+    ///   PdfExample forms in.pdf out.pdf [name=value ...]  (prints the form's fields, fills the named ones: text, or true/false for check boxes)
     /// </summary>
     static class Program
     {
@@ -23,7 +25,7 @@ namespace PdfExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf)");
+                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf | forms in.pdf out.pdf [name=value ...])");
                 return 2;
             }
             try
@@ -45,6 +47,9 @@ namespace PdfExample
                         break;
                     case "links":
                         Links(args[1], args[2]);
+                        break;
+                    case "forms":
+                        Forms(args[1], args[2], args);
                         break;
                     default:
                         Console.Error.WriteLine("unknown job " + args[0]);
@@ -77,6 +82,37 @@ namespace PdfExample
                 }
                 document.Save(target);
                 Console.WriteLine("{0} links added to page 1", document.Pages.Count - 1);
+            }
+        }
+
+        static void Forms(string source, string target, string[] args)
+        {
+            using (PdfImportedDocument document = new PdfImportedDocument(source))
+            {
+                for (int i = 3; i < args.Length; i++)
+                {
+                    string[] pair = args[i].Split(new[] { '=' }, 2);
+                    PdfImportedField field = document.Form.Fields[pair[0]];
+                    if (field is PdfImportedTextBoxField)
+                    {
+                        ((PdfImportedTextBoxField)field).Text = pair[1];
+                    }
+                    else if (field is PdfImportedCheckBoxField)
+                    {
+                        ((PdfImportedCheckBoxField)field).Checked = bool.Parse(pair[1]);
+                    }
+                    else
+                    {
+                        throw new ArgumentException("no text box or check box field " + pair[0]);
+                    }
+                }
+                foreach (PdfImportedField field in document.Form.Fields)
+                {
+                    PdfImportedCheckBoxField checkBox = field as PdfImportedCheckBoxField;
+                    Console.WriteLine("{0}: {1}{2}", field.Name, checkBox != null ? checkBox.Checked.ToString() : ((PdfImportedTextBoxField)field).Text,
+                        field.ReadOnly ? " (read-only)" : "");
+                }
+                document.Save(target);
             }
         }
 

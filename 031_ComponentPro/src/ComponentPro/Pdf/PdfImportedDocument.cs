@@ -126,6 +126,7 @@ namespace ComponentPro.Pdf
         private Writer.PdfDocument m_output;
         private Reader.PdfDocument m_reader;
         private readonly PdfImportedPageCollection m_pages;
+        private Forms.PdfImportedForm m_form;
 
         public PdfImportedDocument(string fileName)
             : this(File.ReadAllBytes(fileName))
@@ -158,6 +159,11 @@ namespace ComponentPro.Pdf
             MemoryStream copy = new MemoryStream();
             stream.CopyTo(copy);
             return copy.ToArray();
+        }
+
+        public Forms.PdfImportedForm Form
+        {
+            get { return m_form ?? (m_form = new Forms.PdfImportedForm(this)); }
         }
 
         public PdfImportedPageCollection Pages

@@ -11,3 +11,4 @@ namespace ComponentPro.Pdf.HtmlToPdf { }
 namespace ComponentPro.Pdf.Security { }
 namespace ComponentPro.Pdf.Core { }
 namespace ComponentPro.Pdf.StreamFilter { }
+namespace ComponentPro.Pdf.Xfa { }

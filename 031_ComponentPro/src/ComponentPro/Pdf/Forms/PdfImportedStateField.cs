@@ -323,7 +323,7 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>
     /// Represents the collection of PdfImportedStateItem objects (widgets).
     /// </summary>
-    public class PdfImportedStateItemCollection : PdfCollectionBase
+    public class PdfImportedStateItemCollection : Tables.PdfCollectionBase
     {
         /// <summary>
         /// Gets the <see cref="PdfImportedStateItem"/> at the specified index.

@@ -38,6 +38,16 @@ namespace ComponentPro.Pdf.Graphics
         private readonly Func<SizeF> m_clientSize;
         private readonly Stack<PdfGraphicsState> m_states = new Stack<PdfGraphicsState>();
 
+        /// <summary>The drawing state that 031's fields set a mode on; the modes change nothing here.</summary>
+        internal PdfGraphics c_G1S
+        {
+            get { return this; }
+        }
+
+        internal void c_V0S(Forms.c_U0S mode)
+        {
+        }
+
         internal PdfGraphics(Func<SizeF> clientSize)
         {
             m_clientSize = clientSize;
@@ -352,6 +362,12 @@ namespace ComponentPro.Pdf.Graphics
         {
             m_size = size;
             m_graphics = new PdfGraphics(() => m_size);
+        }
+
+        /// <summary>A stored appearance stream as a template: not read here (flattening is not built).</summary>
+        internal PdfTemplate(Objects.c_NON stream)
+        {
+            throw new NotSupportedException("templates from appearance streams");
         }
 
         public PdfTemplate(float width, float height)

@@ -1,0 +1,411 @@
+using System;
+using System.Drawing;
+using ComponentPro.Pdf.Graphics;
+using ComponentPro.Pdf.Objects;
+using ComponentPro.Pdf.Tables;
+using Writer = PdfSharp.Pdf;
+
+// The form of a loaded PDF and the field bases that 031's imported fields derive from (no part holds them), written
+// from their callers over the object model in Objects/PdfObjectModel.cs; a text box's value is handed to PDFsharp's
+// AcroForm text field, which also draws its appearance.
+namespace ComponentPro.Pdf.Forms
+{
+    /// <summary>The field flags (the Ff entry).</summary>
+    [Flags]
+    internal enum eFieldFlags
+    {
+        Default = 0,
+        ReadOnly = 1,
+        Required = 2,
+        NoExport = 4
+    }
+
+    /// <summary>The border style of a field's widget (the S entry of its BS dictionary).</summary>
+    public enum PdfBorderStyle
+    {
+        Solid,
+        Dashed,
+        Beveled,
+        Inset,
+        Underline
+    }
+
+    /// <summary>The states a check box or radio button is drawn in: checked, unchecked, pressed checked, pressed unchecked.</summary>
+    internal enum c_XDP
+    {
+        c_AEP,
+        c_ZDP,
+        c_BEP,
+        c_CEP
+    }
+
+    /// <summary>The drawing modes of a field's graphics.</summary>
+    internal enum c_U0S
+    {
+        c_APB
+    }
+
+    /// <summary>The drawing properties of a field item.</summary>
+    internal class c_SDP
+    {
+        internal c_SDP(RectangleF bounds, PdfBrush backBrush, PdfBrush foreBrush, PdfPen borderPen, PdfBorderStyle style, int borderWidth, PdfBrush shadowBrush, int rotation)
+        {
+            Bounds = bounds;
+            BackBrush = backBrush;
+            ForeBrush = foreBrush;
+            BorderPen = borderPen;
+            Style = style;
+            BorderWidth = borderWidth;
+            ShadowBrush = shadowBrush;
+            Rotation = rotation;
+        }
+
+        internal RectangleF Bounds;
+        internal PdfBrush BackBrush, ForeBrush, ShadowBrush;
+        internal PdfPen BorderPen;
+        internal PdfBorderStyle Style;
+        internal int BorderWidth, Rotation;
+    }
+
+    /// <summary>A field of a loaded PDF's form.</summary>
+    public abstract class PdfImportedField
+    {
+        private readonly c_T5L m_dictionary;
+        private readonly c_GSN m_crossTable;
+
+        internal PdfImportedField(c_T5L dictionary, c_GSN crossTable)
+        {
+            m_dictionary = dictionary;
+            m_crossTable = crossTable;
+        }
+
+        internal c_T5L c_C6L { get { return m_dictionary; } }
+
+        internal c_GSN c_DVN { get { return m_crossTable; } }
+
+        /// <summary>Set when the field's value was changed.</summary>
+        internal bool c_CVS { get; set; }
+
+        /// <summary>The field's widget kids, or null when the field is its own widget.</summary>
+        internal c_E6L c_GVN { get { return c_DVN.c_GSE(c_C6L["Kids"]) as c_E6L; } }
+
+        /// <summary>The field flags, inherited from the parents.</summary>
+        internal int c_Z8 { get { return ToInt(c_U8(c_C6L, c_DVN, "Ff", true)); } }
+
+        /// <summary>The fully qualified name: the partial names of the field and its parents, joined by dots.</summary>
+        public string Name
+        {
+            get
+            {
+                string name = null;
+                for (c_T5L node = c_C6L; node != null; node = c_DVN.c_GSE(node["Parent"]) as c_T5L)
+                {
+                    Writer.PdfString part = node.Dictionary.Elements["/T"] as Writer.PdfString;
+                    if (part != null) { name = name == null ? part.Value : part.Value + "." + name; }
+                }
+                return name;
+            }
+        }
+
+        public bool ReadOnly
+        {
+            get { return (c_Z8 & (int)eFieldFlags.ReadOnly) != 0; }
+            set { c_C6L.Dictionary.Elements.SetInteger("/Ff", value ? c_Z8 | (int)eFieldFlags.ReadOnly : c_Z8 & ~(int)eFieldFlags.ReadOnly); }
+        }
+
+        public bool Flatten { get; set; }
+
+        /// <summary>Draws the field onto its page (flattening).</summary>
+        internal virtual void c_PYN() { }
+
+        /// <summary>Fills in missing appearances.</summary>
+        internal virtual void c_Q6L() { }
+
+        /// <summary>Reads a field entry, from the parents too when inherit is set; null when none has it.</summary>
+        internal static c_Z5L c_U8(c_T5L dictionary, c_GSN crossTable, string key, bool inherit)
+        {
+            for (c_T5L field = dictionary; field != null; field = inherit ? crossTable.c_GSE(field["Parent"]) as c_T5L : null)
+            {
+                if (field.c_ZD(key)) { return crossTable.c_GSE(field[key]); }
+            }
+            return null;
+        }
+
+        /// <summary>The field's first widget: its first kid, or the field itself.</summary>
+        internal static c_T5L c_FJP(c_T5L dictionary, c_GSN crossTable)
+        {
+            c_E6L kids = crossTable.c_GSE(dictionary["Kids"]) as c_E6L;
+            return kids != null && kids.c_OE > 0 ? crossTable.c_GSE(kids[0]) as c_T5L : dictionary;
+        }
+
+        internal static int ToInt(c_Z5L value)
+        {
+            return value == null ? 0 : value.Item is Writer.PdfInteger ? ((Writer.PdfInteger)value.Item).Value : (int)((Writer.PdfReal)value.Item).Value;
+        }
+    }
+
+    /// <summary>A field with widgets drawn on pages: their bounds, border, colours and font.</summary>
+    public abstract class PdfImportedStyledField : PdfImportedField
+    {
+        internal struct c_M0S
+        {
+            internal RectangleF c_OSS;
+            internal PdfBrush c_UEP, c_PEP, c_TEP;
+            internal PdfPen c_F2Q;
+            internal PdfBorderStyle c_TJN;
+            internal int c_WEP, c_GFP;
+        }
+
+        internal PdfImportedStyledField(c_T5L dictionary, c_GSN crossTable)
+            : base(dictionary, crossTable)
+        {
+        }
+
+        /// <summary>The index of the widget that the field's widget properties read and write.</summary>
+        public int DefaultIndex { get; set; }
+
+        internal int c_M1S { get { return DefaultIndex; } }
+
+        private c_T5L Widget
+        {
+            get { return c_GVN != null ? c_DVN.c_GSE(c_GVN[DefaultIndex]) as c_T5L : c_C6L; }
+        }
+
+        /// <summary>The page that holds the widget: the one whose annotations list it.</summary>
+        public PdfPageBase Page
+        {
+            get
+            {
+                Writer.PdfDictionary widget = Widget.Dictionary;
+                foreach (PdfImportedPage page in c_DVN.Document.Pages)
+                {
+                    Writer.PdfArray annotations = page.Target.Elements.GetArray("/Annots");
+                    for (int i = 0; annotations != null && i < annotations.Elements.Count; i++)
+                    {
+                        if (annotations.Elements.GetDictionary(i) == widget) { return page; }
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>The widget's rectangle, from the top left of its page.</summary>
+        public RectangleF Bounds
+        {
+            get
+            {
+                Writer.PdfRectangle rect = Widget.Dictionary.Elements.GetRectangle("/Rect");
+                return new RectangleF((float)rect.X1, PageHeight - (float)rect.Y2, (float)rect.Width, (float)rect.Height);
+            }
+            set
+            {
+                Widget.Dictionary.Elements.SetRectangle("/Rect", new Writer.PdfRectangle(new PdfSharp.Drawing.XRect(value.X, PageHeight - value.Bottom, value.Width, value.Height)));
+            }
+        }
+
+        private float PageHeight
+        {
+            get { return Page != null ? Page.Size.Height : 0f; }
+        }
+
+        private Writer.PdfDictionary BorderEntry(string key)
+        {
+            c_T5L entry = c_DVN.c_GSE(Widget[key]) as c_T5L;
+            return entry != null ? entry.Dictionary : new Writer.PdfDictionary();
+        }
+
+        public int BorderWidth
+        {
+            get { return BorderEntry("BS").Elements.ContainsKey("/W") ? (int)BorderEntry("BS").Elements.GetReal("/W") : 1; }
+        }
+
+        public PdfBorderStyle BorderStyle
+        {
+            get
+            {
+                switch (BorderEntry("BS").Elements.GetName("/S"))
+                {
+                    case "/D": return PdfBorderStyle.Dashed;
+                    case "/B": return PdfBorderStyle.Beveled;
+                    case "/I": return PdfBorderStyle.Inset;
+                    case "/U": return PdfBorderStyle.Underline;
+                    default: return PdfBorderStyle.Solid;
+                }
+            }
+        }
+
+        /// <summary>The dash pattern of a dashed border.</summary>
+        internal float[] c_O2S
+        {
+            get
+            {
+                Writer.PdfArray dash = BorderEntry("BS").Elements.GetArray("/D");
+                float[] pattern = dash == null ? null : new float[dash.Elements.Count];
+                for (int i = 0; pattern != null && i < pattern.Length; i++) { pattern[i] = (float)dash.Elements.GetReal(i); }
+                return pattern;
+            }
+        }
+
+        private Color? Colour(string key)
+        {
+            Writer.PdfArray colour = BorderEntry("MK").Elements.GetArray(key);
+            if (colour == null || colour.Elements.Count == 0) { return null; }
+            Func<int, int> level = i => (int)(colour.Elements.GetReal(Math.Min(i, colour.Elements.Count - 1)) * 255);
+            return Color.FromArgb(level(0), level(1), level(2));
+        }
+
+        /// <summary>The border pen (MK's BC), or null.</summary>
+        internal PdfPen c_VEP { get { Color? c = Colour("/BC"); return c.HasValue ? new PdfPen(c.Value, BorderWidth) : null; } }
+
+        /// <summary>The background brush (MK's BG), or null.</summary>
+        internal PdfBrush c_UEP { get { Color? c = Colour("/BG"); return c.HasValue ? new PdfSolidBrush(c.Value) : null; } }
+
+        /// <summary>The text brush.</summary>
+        internal PdfBrush c_PEP { get { return new PdfSolidBrush(Color.Black); } }
+
+        /// <summary>The shadow brush of beveled and inset borders.</summary>
+        internal PdfBrush c_TEP { get { return new PdfSolidBrush(Color.Gray); } }
+
+        internal PdfStringFormat c_QGP { get { return new PdfStringFormat(); } }
+
+        /// <summary>The font of the default appearance (DA), in its size (12 when automatic).</summary>
+        public PdfFont Font
+        {
+            get
+            {
+                c_Z5L appearance = c_U8(c_C6L, c_DVN, "DA", true);
+                string[] words = appearance == null ? new string[0] : ((Writer.PdfString)appearance.Item).Value.Split(' ');
+                int tf = Array.IndexOf(words, "Tf");
+                float size = tf > 0 ? float.Parse(words[tf - 1], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+                return new PdfStandardFont(PdfFontFamily.Helvetica, size > 0 ? size : 12f);
+            }
+        }
+
+        internal void GetGraphicsProperties(out c_M0S properties, PdfImportedFieldItem item)
+        {
+            properties = new c_M0S();
+            properties.c_OSS = item == null ? Bounds : item.Bounds;
+            properties.c_UEP = item == null ? c_UEP : item.c_UEP;
+            properties.c_PEP = item == null ? c_PEP : item.c_PEP;
+            properties.c_TEP = item == null ? c_TEP : item.c_TEP;
+            properties.c_F2Q = item == null ? c_VEP : item.c_VEP;
+            properties.c_TJN = item == null ? BorderStyle : item.c_SEP;
+            properties.c_WEP = item == null ? BorderWidth : item.c_WEP;
+        }
+    }
+
+    /// <summary>A text box field: its text is the V entry.</summary>
+    public class PdfImportedTextBoxField : PdfImportedStyledField
+    {
+        internal PdfImportedTextBoxField(c_T5L dictionary, c_GSN crossTable)
+            : base(dictionary, crossTable)
+        {
+        }
+
+        /// <summary>The text; a read-only field keeps its text.</summary>
+        public string Text
+        {
+            get
+            {
+                c_Z5L value = c_U8(c_C6L, c_DVN, "V", true);
+                return value == null ? string.Empty : ((Writer.PdfString)value.Item).Value;
+            }
+            set
+            {
+                if (!ReadOnly)
+                {
+                    Writer.AcroForms.PdfTextField textField = c_C6L.Dictionary as Writer.AcroForms.PdfTextField;
+                    if (textField != null)
+                    {
+                        textField.Text = value;
+                    }
+                    else
+                    {
+                        // A field whose type is inherited: its value is written, and the reader draws it.
+                        c_C6L.Dictionary.Elements.SetString("/V", value);
+                        c_DVN.Document.Output.AcroForm.Elements.SetBoolean("/NeedAppearances", true);
+                    }
+                    c_CVS = true;
+                }
+            }
+        }
+    }
+
+    /// <summary>The fields of a form, by index or by name.</summary>
+    public class PdfImportedFormFieldCollection : PdfCollectionBase
+    {
+        public PdfImportedField this[int index]
+        {
+            get { return (PdfImportedField)List[index]; }
+        }
+
+        public PdfImportedField this[string name]
+        {
+            get
+            {
+                foreach (PdfImportedField field in List)
+                {
+                    if (field.Name == name) { return field; }
+                }
+                return null;
+            }
+        }
+
+        internal void Add(PdfImportedField field)
+        {
+            List.Add(field);
+        }
+    }
+
+    /// <summary>The interactive form of a loaded PDF: its text box and check box fields.</summary>
+    public class PdfImportedForm
+    {
+        private const int RadioFlag = 1 << 15;
+        private const int PushButtonFlag = 1 << 16;
+        private readonly PdfImportedFormFieldCollection m_fields = new PdfImportedFormFieldCollection();
+
+        internal PdfImportedForm(PdfImportedDocument document)
+        {
+            c_GSN crossTable = new c_GSN(document);
+            // PDFsharp reads the fields' fonts as it builds them.
+            PdfFontResolver.Register();
+            if (document.Output.AcroForm != null)
+            {
+                Add(document.Output.AcroForm.Fields, crossTable);
+            }
+        }
+
+        public PdfImportedFormFieldCollection Fields
+        {
+            get { return m_fields; }
+        }
+
+        /// <summary>Adds the terminal fields; the kids of a field that are named are fields themselves.</summary>
+        private void Add(Writer.AcroForms.PdfAcroField.PdfAcroFieldCollection fields, c_GSN crossTable)
+        {
+            for (int i = 0; i < fields.Count; i++)
+            {
+                Writer.AcroForms.PdfAcroField field = fields[i];
+                if (field.HasKids && field.Fields[0].Elements.ContainsKey("/T"))
+                {
+                    Add(field.Fields, crossTable);
+                }
+                else
+                {
+                    // The type may be inherited from a parent, which PDFsharp's own field types do not read.
+                    c_T5L dictionary = new c_T5L(field);
+                    c_V5L type = PdfImportedField.c_U8(dictionary, crossTable, "FT", true) as c_V5L;
+                    int flags = PdfImportedField.ToInt(PdfImportedField.c_U8(dictionary, crossTable, "Ff", true));
+                    if (type != null && type.c_OMA == "Tx")
+                    {
+                        m_fields.Add(new PdfImportedTextBoxField(dictionary, crossTable));
+                    }
+                    else if (type != null && type.c_OMA == "Btn" && (flags & (RadioFlag | PushButtonFlag)) == 0)
+                    {
+                        m_fields.Add(new PdfImportedCheckBoxField(dictionary, crossTable));
+                    }
+                }
+            }
+        }
+    }
+}
