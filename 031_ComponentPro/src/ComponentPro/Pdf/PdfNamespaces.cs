@@ -12,3 +12,4 @@ namespace ComponentPro.Pdf.Security { }
 namespace ComponentPro.Pdf.Core { }
 namespace ComponentPro.Pdf.StreamFilter { }
 namespace ComponentPro.Pdf.Xfa { }
+namespace ComponentPro.Pdf.Objects { }

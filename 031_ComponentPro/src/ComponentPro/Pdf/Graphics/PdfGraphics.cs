@@ -365,7 +365,7 @@ namespace ComponentPro.Pdf.Graphics
         }
 
         /// <summary>A stored appearance stream as a template: not read here (flattening is not built).</summary>
-        internal PdfTemplate(Objects.c_NON stream)
+        internal PdfTemplate(c_NON stream)
         {
             throw new NotSupportedException("templates from appearance streams");
         }

@@ -4,7 +4,7 @@ using Writer = PdfSharp.Pdf;
 
 // The PDF object model that 031's imported form fields call (c_ names as they spell them), written over the objects
 // of PDFsharp: each wraps the PDFsharp item of a loaded document, so edits land in the file that is saved.
-namespace ComponentPro.Pdf.Objects
+namespace ComponentPro.Pdf
 {
     /// <summary>A PDF object.</summary>
     internal class c_Z5L
