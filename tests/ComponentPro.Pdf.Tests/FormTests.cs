@@ -8,7 +8,8 @@ namespace ComponentPro.Pdf.Tests
 {
     /// <summary>
     /// The form fields of a loaded PDF (examples/Pdf/form.pdf: text boxes name, city (read-only) and address.street
-    /// (its type inherited), a check box agree and a check box group colour with the widgets Red and Blue), read,
+    /// (its type inherited), check boxes agree and notice (no AS: its value names its on state) and a check box group
+    /// colour with the widgets Red and Blue), read,
     /// filled and saved.
     /// </summary>
     public class FormTests
@@ -38,7 +39,7 @@ namespace ComponentPro.Pdf.Tests
             using (PdfImportedDocument document = Load())
             {
                 PdfImportedFormFieldCollection fields = document.Form.Fields;
-                Assert.Equal(5, fields.Count);
+                Assert.Equal(6, fields.Count);
                 Assert.Equal("Ada", ((PdfImportedTextBoxField)fields["name"]).Text);
                 Assert.False(((PdfImportedCheckBoxField)fields["agree"]).Checked);
                 ((PdfImportedTextBoxField)fields["name"]).Text = "Grace";
@@ -71,6 +72,19 @@ namespace ComponentPro.Pdf.Tests
                 agree.ReadOnly = true;
                 agree.Checked = true;
                 Assert.False(agree.Checked);
+            }
+        }
+
+        [Fact]
+        public void WithoutAnAppearanceStateTheValueNamingTheOnStateChecks()
+        {
+            using (PdfImportedDocument document = Load())
+            {
+                PdfImportedCheckBoxField notice = (PdfImportedCheckBoxField)document.Form.Fields["notice"];
+                Assert.True(notice.Checked);
+                notice.Checked = false;
+                Assert.False(notice.Checked);
+                Assert.False(FieldDictionary(notice).Elements.ContainsKey("/V"));
             }
         }
 
