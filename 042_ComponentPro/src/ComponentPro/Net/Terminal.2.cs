@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using ComponentPro.Net.Terminal;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Drawing;
+using ComponentPro.Net.Terminal;
 
 namespace ComponentPro.Net
 {
@@ -303,7 +304,7 @@ namespace ComponentPro.Net
 
                 // DisableMatchInfo only suppresses recording a match. A failed match still calls
                 // BreakMatch.
-                bool notifyOption = (Data.Options & ScriptOption.DisableMatchInfo) == 0;
+                bool notifyOption = (Data.Options & ExpectOptions.DisableMatchInfo) == 0;
 
                 if (isMatch && notifyOption)
                 {

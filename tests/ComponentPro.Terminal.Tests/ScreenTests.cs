@@ -1,0 +1,159 @@
+using System;
+using ComponentPro.Net;
+using ComponentPro.Net.Terminal;
+using Xunit;
+using Screen = ComponentPro.Net.TerminalScript.Console;
+
+namespace ComponentPro.Terminal.Tests
+{
+    // The screen the script events run on (VT100/xterm parser) and the waits over a Telnet shell on tests/hosts/telnetd.
+    public class ScreenTests
+    {
+        public ScreenTests()
+        {
+            Licence.Set(1);
+        }
+
+        static Screen Feed(int width, int height, string text)
+        {
+            var screen = new Screen(width, height);
+            foreach (char c in text) screen.Write(c);
+            return screen;
+        }
+
+        static string Row(Screen screen, int row)
+        {
+            return screen.ConsoleTextAtCursor(row, 0, screen.Width).TrimEnd();
+        }
+
+        [Fact]
+        public void CursorMovesPlaceTheText()
+        {
+            Screen screen = Feed(20, 5, "\x1b[3;5Hab\x1b[2Ac\x1b[B\x1b[3Dd\x1b[1;1He\r\n\x1b[10Gf\x1b[3dg");
+            Assert.Equal("e     c", Row(screen, 0));
+            Assert.Equal("    d    f", Row(screen, 1));
+            Assert.Equal("    ab    g", Row(screen, 2));
+            // moves stop at the edges
+            screen = Feed(10, 3, "\x1b[9;99Hx\x1b[50Ay");
+            Assert.Equal('x', screen[2, 9].Character);
+            Assert.Equal(0, screen.CursorTop);
+        }
+
+        [Fact]
+        public void EraseClearsLinesAndScreen()
+        {
+            Screen screen = Feed(10, 3, "aaaaaaaaaa\r\nbbbbbbbbbb\r\ncccccccccc\x1b[2;5H\x1b[K");
+            Assert.Equal("bbbb", Row(screen, 1));
+            Feed2(screen, "\x1b[1K");
+            Assert.Equal("", Row(screen, 1));
+            Feed2(screen, "\x1b[J");
+            Assert.Equal("", Row(screen, 2));
+            Assert.Equal("aaaaaaaaaa", Row(screen, 0));
+            Feed2(screen, "\x1b[2J");
+            Assert.Equal("", Row(screen, 0));
+        }
+
+        static void Feed2(Screen screen, string text)
+        {
+            foreach (char c in text) screen.Write(c);
+        }
+
+        [Fact]
+        public void GraphicRenditionSetsColoursAndAttributes()
+        {
+            Screen screen = Feed(20, 2, "\x1b[1;31;44mA\x1b[0mB\x1b[38;5;200;4mC\x1b[7mD\x1b[94mE");
+            Assert.True(screen[0, 0].Bold);
+            Assert.Equal(1, screen[0, 0].ForeColor);
+            Assert.Equal(4, screen[0, 0].BackColor);
+            Assert.False(screen[0, 1].Bold);
+            Assert.Equal(-1, screen[0, 1].ForeColor);
+            Assert.Equal(200, screen[0, 2].ForeColor);
+            Assert.Equal(ConsoleUnderline.Single, screen[0, 2].Underline);
+            Assert.Equal(200, screen[0, 3].BackColor);
+            Assert.Equal(12, screen[0, 4].ForeColor);
+        }
+
+        [Fact]
+        public void ScrollRegionWrapAndControlSequencesAreNotText()
+        {
+            // lines 2-3 scroll, line 1 stays
+            Screen screen = Feed(5, 4, "top\x1b[2;3r\x1b[2;1Hone\r\ntwo\r\nthree");
+            Assert.Equal("top", Row(screen, 0));
+            Assert.Equal("two", Row(screen, 1));
+            Assert.Equal("three", Row(screen, 2));
+            Assert.Equal("", Row(screen, 3));
+            // the fifth character stays on the last column; the sixth wraps
+            screen = Feed(5, 2, "abcde");
+            Assert.Equal(4, screen.CursorLeft);
+            Assert.Equal(0, screen.CursorTop);
+            Feed2(screen, "f");
+            Assert.Equal("f", Row(screen, 1));
+            Assert.False(screen.Write('\x1b'));
+            Assert.False(screen.Write(']'));
+            Feed2(screen, "0;title\a\x1b[?25l");
+            Assert.False(screen.CursorVisible);
+            Assert.Equal("f", Row(screen, 1));
+            Assert.Equal("f", screen.ReceivedLine.TrimStart('a', 'b', 'c', 'd', 'e'));
+        }
+
+        static TerminalScript Script(TerminalShell shell)
+        {
+            return new TerminalScript(shell, 80, 25) { Prompt = "termuser$ ", Timeout = 10000 };
+        }
+
+        [Fact]
+        public void ReadsUntilThePrompt()
+        {
+            TerminalShell shell = TelnetTests.Login(new TelnetClient("127.0.0.1", TelnetTests.TelnetPort) { Timeout = 20000 });
+            try
+            {
+                TerminalScript script = Script(shell);
+                shell.WriteRawData("echo hello; echo world" + "\n");
+                string text = script.ReadUntilPrompt();
+                Assert.Contains("hello\r\nworld\r\n", text);
+                Assert.False(text.EndsWith("termuser$ "));
+                Assert.True(script.LastResult.IsPrompt);
+                Assert.Throws<TerminalException>(() => new TerminalScript(shell, 80, 25).ReadUntilPrompt());
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+
+        [Fact]
+        public void WaitsForScreenTextCursorRegexAndTimeout()
+        {
+            TerminalShell shell = TelnetTests.Login(new TelnetClient("127.0.0.1", TelnetTests.TelnetPort) { Timeout = 20000 });
+            try
+            {
+                TerminalScript script = Script(shell);
+                // the typed command is echoed too: "ma" "rk" keeps the word itself off the screen until printf runs
+                shell.WriteRawData("printf '\\033[2J\\033[5;10H%s%s' ma rk" + "\n");
+                ScriptEvent onScreen = ScriptEvent.TextOnScreen("mark");
+                ScriptMatch match = script.WaitFor(onScreen & ScriptEvent.CursorAtPosition(4, 13));
+                Assert.True(match.Success);
+                Assert.Equal(new System.Drawing.Point(9, 4), match.GetPosition(onScreen));
+                Assert.Equal(4, script.Screen.CursorTop);
+                script.ReadUntilPrompt();
+
+                shell.WriteRawData("echo $((6*7))" + "\n");
+                Assert.True(script.WaitFor(ScriptEvent.FromRegex("4[0-9]") | ScriptEvent.FromString("never")).Success);
+                script.ReadUntilPrompt();
+
+                // a Not holds while nothing arrives; the Duration ends the wait
+                Assert.True(script.WaitFor(ScriptEvent.Duration(300) & !ScriptEvent.FromString("zzz")).Success);
+
+                script.Timeout = 500;
+                Assert.True(script.WaitFor(ScriptEvent.FromString("never"), ScriptEvent.Timeout).IsTimeout);
+                TerminalException e = Assert.Throws<TerminalException>(() => script.WaitFor(ScriptEvent.FromString("never")));
+                Assert.Equal(TerminalExceptionStatus.Timeout, e.Status);
+                Assert.Throws<TerminalException>(() => script.WaitFor(ScriptEvent.TextAtPosition("x", 30, 0)));
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+    }
+}
