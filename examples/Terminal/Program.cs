@@ -16,7 +16,10 @@ namespace TerminalExample
     /// runs the command on an SSH exec channel and prints its output and exit status;
     ///   ssh-shell HOST PORT USER PASSWORD COMMAND
     /// opens an SSH shell, lets the shell be detected (its prompt and exit code marker), runs the command and prints
-    /// its output and exit code.
+    /// its output and exit code;
+    ///   telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT
+    /// logs in, sends the command and waits (TerminalScript.WaitFor) until TEXT shows on the terminal screen, prints
+    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came.
     /// </summary>
     internal static class Program
     {
@@ -27,11 +30,12 @@ namespace TerminalExample
                 Licence();
                 return Ssh(args);
             }
-            if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls"))
+            if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls" && (args[0] != "telnet-script" || args.Length < 8)))
             {
                 Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
                 Console.Error.WriteLine("       TerminalExample telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]");
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
+                Console.Error.WriteLine("       TerminalExample telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT");
                 return 2;
             }
             Licence();
@@ -51,6 +55,11 @@ namespace TerminalExample
                 shell.SendPassword(args[4]);
                 shell.SetPrompt(args[5], ShellPromptType.RegularText);
                 shell.ReadToEnd();
+                if (args[0] == "telnet-script")
+                {
+                    Script(shell, args[5], args[6], args[7]);
+                    return 0;
+                }
                 string output = async ? shell.ExecuteCommandAsync(args[6], (sender, e) => { }, null).Result : shell.ExecuteCommand(args[6]);
                 Console.WriteLine(output);
                 Console.WriteLine("exit code: " + shell.ExecuteCommand("echo $?").Trim());
@@ -61,6 +70,17 @@ namespace TerminalExample
                 shell.Close();
             }
             return 0;
+        }
+
+        private static void Script(TerminalShell shell, string prompt, string command, string text)
+        {
+            var script = new ComponentPro.Net.TerminalScript(shell, 80, 25) { Prompt = prompt, Timeout = 20000 };
+            shell.WriteRawData(command + "\n");
+            ScriptEvent onScreen = ScriptEvent.TextOnScreen(text);
+            ScriptMatch match = script.WaitFor(onScreen);
+            System.Drawing.Point position = match.GetPosition(onScreen);
+            Console.WriteLine("found \"" + text + "\" at row " + position.Y + ", column " + position.X);
+            Console.Write(script.ReadUntilPrompt());
         }
 
         private static int Ssh(string[] args)
