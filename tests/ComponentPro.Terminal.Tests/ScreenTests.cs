@@ -149,6 +149,13 @@ namespace ComponentPro.Terminal.Tests
                 TerminalException e = Assert.Throws<TerminalException>(() => script.WaitFor(ScriptEvent.FromString("never")));
                 Assert.Equal(TerminalExceptionStatus.Timeout, e.Status);
                 Assert.Throws<TerminalException>(() => script.WaitFor(ScriptEvent.TextAtPosition("x", 30, 0)));
+
+                // the shell's end ends the wait through ScriptEvent.Closed, or fails it
+                script.Timeout = 10000;
+                shell.WriteRawData("exit\n");
+                Assert.True(script.WaitFor(ScriptEvent.Closed).IsClosed);
+                e = Assert.Throws<TerminalException>(() => script.WaitFor(ScriptEvent.FromString("never")));
+                Assert.Equal(TerminalExceptionStatus.ReceivingError, e.Status);
             }
             finally
             {

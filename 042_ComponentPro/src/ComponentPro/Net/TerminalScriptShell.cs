@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using ComponentPro.Net.Terminal;
 
 // Written from the callers of the script evaluator (VirtualTerminal's WaitFor/ReadUntilPrompt, which hand them to
@@ -124,20 +123,10 @@ namespace ComponentPro.Net
         /// <summary>Positive when data came within the time, 0 when none came, negative when the shell is closed.</summary>
         private int Poll(int milliseconds)
         {
-            int end = Environment.TickCount + milliseconds;
-            while (true)
-            {
-                if (!shell.IsConnected) return -1;
-                string data = shell.ReadRawData();
-                if (data.Length > 0)
-                {
-                    pending.Append(data);
-                    return 1;
-                }
-                int left = end - Environment.TickCount;
-                if (left <= 0) return 0;
-                Thread.Sleep(Math.Min(10, left));
-            }
+            if (!shell.IsConnected) return -1;
+            int result = shell.PollRawData(milliseconds);
+            if (result > 0) pending.Append(shell.ReadRawData());
+            return result;
         }
     }
 }

@@ -1851,6 +1851,17 @@ namespace ComponentPro.Net.Terminal {
 			this.stream.Read(stringBuilder);
 			return stringBuilder.ToString();
 		}
+		// Written for TerminalScript's wait loop: positive when data can be read, 0 when none came within the
+		// milliseconds, negative when the channel closed (the shell is then no longer connected, as in ReceiveData).
+		internal int PollRawData(int milliseconds)
+		{
+			int result = this.stream.Poll(Math.Min(milliseconds, int.MaxValue / 1000) * 1000);
+			if (result < 0)
+			{
+				this.connected = false;
+			}
+			return result;
+		}
 		public void SetPrompt(string prompt, ShellPromptType promptType, params char[] stripEndingChars)
 		{
 			this.prompt = prompt;
