@@ -93,7 +93,7 @@ namespace ComponentPro.Terminal.Tests
             Feed2(screen, "0;title\a\x1b[?25l");
             Assert.False(screen.CursorVisible);
             Assert.Equal("f", Row(screen, 1));
-            Assert.Equal("f", screen.ReceivedLine.TrimStart('a', 'b', 'c', 'd', 'e'));
+            Assert.Equal("abcdef", screen.ReceivedLine);
         }
 
         static TerminalScript Script(TerminalShell shell)
