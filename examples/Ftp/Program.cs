@@ -17,6 +17,7 @@ namespace FtpExample
     ///   copy-down remoteDir localDir          a remote folder to the disk through the FileSystem API
     ///   upload-async localFile remoteFile     program 121's upload: UploadFileAsync with progress and completion
     ///   fxp server2 port2 sourceFile destFile a file from this server to a second one (same user), server to server
+    ///   checksum (Crc|MD5|SHA1) remoteFile    the server's checksum of a file (XCRC, XMD5, XSHA1)
     /// --zlib transfers in MODE Z; --proxy connects through a SOCKS5 or HTTP CONNECT proxy.
     /// </summary>
     static class Program
@@ -96,6 +97,9 @@ namespace FtpExample
                         Console.WriteLine("Copied {0} to {1}:{2} {3} ({4} bytes there).", rest[2], rest[0], rest[1], rest[3], second.GetFileLength(rest[3]));
                         second.Disconnect();
                         break;
+                    case "checksum":
+                        Console.WriteLine("{0} {1}", ftp.GetFileChecksum((FileChecksumType)Enum.Parse(typeof(FileChecksumType), rest[0], true), rest[1]), rest[1]);
+                        break;
                     default:
                         return Usage();
                 }
@@ -149,7 +153,7 @@ namespace FtpExample
 
         static int Usage()
         {
-            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile)");
+            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile)");
             return 2;
         }
     }

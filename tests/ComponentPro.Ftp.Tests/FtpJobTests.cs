@@ -232,6 +232,22 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void FileChecksumsComeFromTheServersDigestCommands()
+        {
+            // 12021 loads mod_digest: XCRC, XMD5, XSHA1, whole files and ranges
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(Encoding.ASCII.GetBytes("hello")), "h.txt");
+            Assert.Equal(new[] { FileChecksumType.Crc, FileChecksumType.MD5, FileChecksumType.SHA1 }, ftp.GetSupportedChecksumTypes());
+            Assert.Equal("3610a686", ftp.GetFileChecksum(FileChecksumType.Crc, "h.txt").ToString().ToLowerInvariant());
+            Assert.Equal("5d41402abc4b2a76b9719d911017c592", ftp.GetFileChecksum(FileChecksumType.MD5, "h.txt").ToString().ToLowerInvariant());
+            Assert.Equal("aaf4c61ddcc5e8a2dabede0f3b482cd9aea9434d", ftp.GetFileChecksum(FileChecksumType.SHA1, "h.txt").ToString().ToLowerInvariant());
+            Assert.Equal("1d57a06e", ftp.GetFileChecksum(FileChecksumType.Crc, "h.txt", 1, 2).ToString().ToLowerInvariant());
+            Assert.Throws<FtpException>(() => ftp.GetFileChecksum(FileChecksumType.SHA256, "h.txt"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

@@ -30,7 +30,7 @@ start() { # name port passive-from passive-to extra-config
   done
   echo "proftpd $name did not start" >&2; cat "$run/$name.log" >&2; exit 1
 }
-start main 12021 12100 12199 ""
+start main 12021 12100 12199 "LoadModule mod_digest.c"
 start implicit 12990 12200 12249 "<IfModule mod_tls.c>\n  TLSOptions UseImplicitSSL NoSessionReuseRequired\n</IfModule>"
 start fxp 12022 12250 12299 ""
 start deflate 12023 12300 12349 "LoadModule mod_deflate.c\n<IfModule mod_deflate.c>\n  DeflateEngine on\n  DeflateLog $run/deflate.log\n</IfModule>"

@@ -376,6 +376,8 @@ namespace ComponentPro.Net
                 else if (feature.StartsWith("UTF8", StringComparison.Ordinal)) fa |= FtpFeatures.UTF8;
                 else if (feature.StartsWith("MODE Z", StringComparison.Ordinal)) fa |= FtpFeatures.ModeZlib;
                 else if (feature.StartsWith("XCRC", StringComparison.Ordinal)) fa |= FtpFeatures.CrcChecksum;
+                else if (feature.StartsWith("XMD5", StringComparison.Ordinal)) fa |= FtpFeatures.MD5Hash;
+                else if (feature.StartsWith("XSHA1", StringComparison.Ordinal)) fa |= FtpFeatures.SHA1Hash;
             }
         }
 
@@ -808,9 +810,17 @@ namespace ComponentPro.Net
             return SendData((item.DestinationOffset > 0 ? "APPE " : "STOR ") + item.DestinationFileInfo.FullName, 0, stream, item, asyncOp);
         }
 
+        /// <summary>The server's checksum of a file or a part of it (XCRC, XMD5, XSHA1 with the start and end positions).</summary>
         protected internal override Checksum GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp)
         {
-            throw new NotSupportedException("The server's checksum commands are not built in this unit.");
+            FtpFeatures feature = type == FileChecksumType.Crc ? FtpFeatures.CrcChecksum : type == FileChecksumType.MD5 ? FtpFeatures.MD5Hash : type == FileChecksumType.SHA1 ? FtpFeatures.SHA1Hash : 0;
+            if ((fa & feature) == 0)
+                throw new FtpException(string.Format(ErrStr.UnsupportedChecksum, type), FtpExceptionStatus.OperationFailed);
+            string command = (feature == FtpFeatures.CrcChecksum ? "XCRC " : feature == FtpFeatures.MD5Hash ? "XMD5 " : "XSHA1 ") + (path.IndexOf(' ') < 0 ? path : "\"" + path + "\"");
+            if (length > -1L)
+                command += " " + offset.ToString(CultureInfo.InvariantCulture) + " " + (offset + length).ToString(CultureInfo.InvariantCulture);
+            string[] words = Execute(command, 2, asyncOp).RawResponse.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            return new Checksum(type, words[words.Length - 1]);
         }
 
         #endregion
@@ -980,7 +990,11 @@ namespace ComponentPro.Net
 
         public override FileChecksumType[] GetSupportedChecksumTypes()
         {
-            return new FileChecksumType[0];
+            List<FileChecksumType> types = new List<FileChecksumType>();
+            if ((fa & FtpFeatures.CrcChecksum) != 0) types.Add(FileChecksumType.Crc);
+            if ((fa & FtpFeatures.MD5Hash) != 0) types.Add(FileChecksumType.MD5);
+            if ((fa & FtpFeatures.SHA1Hash) != 0) types.Add(FileChecksumType.SHA1);
+            return types.ToArray();
         }
 
         // Transfers run through TransferDataFromFileToStreamSync and TransferDataFromStreamToFileSync, not streams.
