@@ -18,6 +18,7 @@ namespace FtpExample
     ///   upload-async localFile remoteFile     program 121's upload: UploadFileAsync with progress and completion
     ///   fxp server2 port2 sourceFile destFile a file from this server to a second one (same user), server to server
     ///   checksum (Crc|MD5|SHA1) remoteFile    the server's checksum of a file (XCRC, XMD5, XSHA1)
+    ///   multipart remoteFile localFile parts  a file downloaded in parts over as many connections
     /// --zlib transfers in MODE Z; --proxy connects through a SOCKS5 or HTTP CONNECT proxy.
     /// </summary>
     static class Program
@@ -100,6 +101,13 @@ namespace FtpExample
                     case "checksum":
                         Console.WriteLine("{0} {1}", ftp.GetFileChecksum((FileChecksumType)Enum.Parse(typeof(FileChecksumType), rest[0], true), rest[1]), rest[1]);
                         break;
+                    case "multipart":
+                        MultiPartDownloadResult result = ftp.MultiPartDownload(rest[0], rest[1], int.Parse(rest[2]),
+                            e => Console.Error.WriteLine("Part {0} failed ({1}): {2}", e.Part, e.ErrorType, e.Error.Message),
+                            r => Console.WriteLine("Completed: {0} bytes.", r.Length));
+                        if (result.Exceptions != null)
+                            return 1;
+                        break;
                     default:
                         return Usage();
                 }
@@ -153,7 +161,7 @@ namespace FtpExample
 
         static int Usage()
         {
-            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile)");
+            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts)");
             return 2;
         }
     }

@@ -248,6 +248,25 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void MultiPartDownloadJoinsThePartsOfSeveralConnections()
+        {
+            Net.Ftp ftp = Open(12021, SslSecurityMode.Explicit);
+            NewDir(ftp);
+            byte[] data = Enumerable.Range(0, 100001).Select(i => (byte)(i * 7)).ToArray();
+            ftp.UploadFile(new MemoryStream(data), "m.bin");
+            string local = Path.GetTempFileName();
+            MultiPartDownloadResult completed = null;
+            MultiPartDownloadResult result = ftp.MultiPartDownload(ftp.GetCurrentDirectory() + "/m.bin", local, 3, e => { }, r => completed = r);
+            Assert.Same(result, completed);
+            Assert.Null(result.Exceptions);
+            Assert.Equal(data.Length, result.Length);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            // a missing file fails before any part starts
+            Assert.Throws<FtpException>(() => ftp.MultiPartDownload("missing.bin", local, 2, null, null));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

@@ -963,7 +963,7 @@ namespace ComponentPro.Net
             public long FileSize = -1L;
         }
 
-        private sealed class DownloadPart
+        private sealed partial class DownloadPart
         {
             internal long Offset;
             internal long Length;

@@ -662,8 +662,11 @@ namespace ComponentPro.Net
             }
         }
 
-        /// <summary>Reads the data connection of a command to its end into the stream; returns the bytes read.</summary>
-        long ReceiveData(string command, long restartOffset, Stream output, ProgressFileItem item, AsyncOperation asyncOp)
+        /// <summary>
+        /// Reads the data connection of a command to its end (or its first <paramref name="length"/> bytes, when that is
+        /// not negative) into the stream; returns the bytes read.
+        /// </summary>
+        long ReceiveData(string command, long restartOffset, Stream output, ProgressFileItem item, AsyncOperation asyncOp, long length = -1)
         {
             c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
             long total = 0;
@@ -676,7 +679,7 @@ namespace ComponentPro.Net
                 Stream data = new DataSocketStream(socket);
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream(data);
-                while ((n = data.Read(buffer, 0, buffer.Length)) > 0)
+                while ((length < 0 || total < length) && (n = data.Read(buffer, 0, length < 0 ? buffer.Length : (int)Math.Min(buffer.Length, length - total))) > 0)
                 {
                     output.Write(buffer, 0, n);
                     total += n;
@@ -698,7 +701,8 @@ namespace ComponentPro.Net
                 throw;
             }
             socket.c_ZDB();
-            ReadResponse(2, asyncOp);
+            // a transfer cut short at its length may end with 426 rather than 226
+            ReadResponse(length < 0 ? 2 : 0, asyncOp);
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
         }
@@ -826,6 +830,93 @@ namespace ComponentPro.Net
         #endregion
 
         #region The transfers program 120 calls
+
+        /// <summary>
+        /// Downloads a file in parts, each over its own connection (a clone of this client, connected and logged in
+        /// as this one) from its offset (REST) into its place in the local file. With <paramref name="waitForCompletion"/>
+        /// false it returns null at once and the completion handler receives the result.
+        /// </summary>
+        public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath, long remoteOffset, long localOffset, long length, int parts, bool waitForCompletion, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler downloadCompletedEventHandler)
+        {
+            if (parts <= 0)
+                throw new ArgumentOutOfRangeException("parts");
+            MultiPartDownloadState state = new MultiPartDownloadState();
+            state.RemotePath = remotePath;
+            state.Client = this;
+            state.StartPosition = remoteOffset;
+            state.PartCount = parts;
+            state.ErrorHandler = errorHandler;
+            state.CompletedHandler = downloadCompletedEventHandler;
+            state.CompletedEvent = new System.Threading.ManualResetEvent(false);
+            state.FileSize = GetFileLengthCore(remotePath, null);
+            state.Length = length < 0 || length > state.FileSize - remoteOffset ? state.FileSize - remoteOffset : length;
+            using (FileStream file = new FileStream(localPath, FileMode.OpenOrCreate, FileAccess.Write))
+                file.SetLength(localOffset + state.Length);
+            state.Parts = new DownloadPart[parts];
+            state.RunningParts = parts;
+            long partLength = state.Length / parts;
+            for (int i = 0; i < parts; i++)
+            {
+                DownloadPart part = new DownloadPart(state, i, localPath);
+                part.Offset = partLength * i;
+                part.Length = i == parts - 1 ? state.Length - partLength * i : partLength;
+                state.Parts[i] = part;
+                part.Output = new FileStream(localPath, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
+                part.Output.Seek(localOffset + part.Offset, SeekOrigin.Begin);
+            }
+            foreach (DownloadPart part in state.Parts)
+                new System.Threading.Thread(part.Run) { IsBackground = true }.Start();
+            if (!waitForCompletion)
+                return null;
+            state.CompletedEvent.WaitOne();
+            return state.Result;
+        }
+
+        private sealed partial class DownloadPart
+        {
+            /// <summary>Connects a clone of the client and downloads this part; the last part to end reports the result.</summary>
+            internal void Run()
+            {
+                MultiPartDownloadErrorType stage = MultiPartDownloadErrorType.Connecting;
+                try
+                {
+                    m_client = (Ftp)m_owner.Client.Clone();
+                    object[] conn = m_owner.Client.cr, authn = m_owner.Client.cs;
+                    m_client.Connect((string)conn[0], (int)conn[1], (SslSecurityMode)conn[2]);
+                    m_client.Authenticate((string)authn[0], (string)authn[1], (string)authn[2]);
+                    stage = MultiPartDownloadErrorType.Reading;
+                    if (!m_owner.Aborted && Length > 0)
+                        m_transferred = m_client.ReceiveData("RETR " + m_owner.RemotePath, m_owner.StartPosition + Offset, Output, null, null, Length);
+                    m_client.Disconnect();
+                }
+                catch (Exception e)
+                {
+                    Error = e;
+                    m_owner.Failed = true;
+                    if (m_owner.ErrorHandler != null)
+                    {
+                        MultiPartDownloadErrorEventArgs args = new MultiPartDownloadErrorEventArgs(stage, e, m_client, m_index);
+                        m_owner.ErrorHandler(args);
+                        if (args.Cancel)
+                            m_owner.Aborted = true;
+                    }
+                }
+                finally
+                {
+                    Output.Close();
+                }
+                System.Threading.Interlocked.Add(ref m_owner.BytesTransferred, m_transferred);
+                if (System.Threading.Interlocked.Decrement(ref m_owner.RunningParts) > 0)
+                    return;
+                Exception[] errors = null;
+                if (m_owner.Failed)
+                    errors = Array.ConvertAll(m_owner.Parts, p => p.Error);
+                m_owner.Result = new MultiPartDownloadResult(m_owner.BytesTransferred, errors);
+                if (m_owner.CompletedHandler != null)
+                    m_owner.CompletedHandler(m_owner.Result);
+                m_owner.CompletedEvent.Set();
+            }
+        }
 
         /// <summary>
         /// Downloads a remote file to a local file through the FileSystem transfer (with its Progress events);
@@ -1017,7 +1108,7 @@ namespace ComponentPro.Net
         {
             Ftp clone = new Ftp();
             clone.q = q; clone.ep = ep; clone.ef = ef; clone.eq = eq; clone.ey = ey; clone.ei = ei; clone.eu = eu;
-            clone.cr = cr; clone.cs = cs; clone.socketFactory = socketFactory;
+            clone.cr = cr; clone.cs = cs; clone.socketFactory = socketFactory; clone.certificateReceived = certificateReceived;
             return clone;
         }
 

@@ -752,14 +752,12 @@ namespace ComponentPro.Net
         /// An <see cref="MultiPartDownloadResult">MultiPartDownloadResult</see> object containing information about the result of the download.
         /// </returns>
         /// <seealso cref="Download(string,string)">Download</seealso>
-#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath, int parts, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler downloadCompletedEventHandler)
         {
             // 0, 0 and -1 mean start at the beginning of both files and download to the end of the
             // remote file.
             return MultiPartDownload(remotePath, localPath, 0, 0, -1, parts, true, errorHandler, downloadCompletedEventHandler);
         }
-#endif
 
         /// <summary>
         /// Downloads a file from the FTP server to the local computer using multiple simultaneous connections.
@@ -785,13 +783,11 @@ namespace ComponentPro.Net
         /// An <see cref="MultiPartDownloadResult">MultiPartDownloadResult</see> object containing information about the result of the download.
         /// </returns>
         /// <seealso cref="Download(string,string)">Download</seealso>
-#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath, long remoteOffset, long localOffset, long length, int parts, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler downloadCompletedEventHandler)
         {
             // Passes the caller's offsets and length through to the full overload unchanged.
             return MultiPartDownload(remotePath, localPath, remoteOffset, localOffset, length, parts, true, errorHandler, downloadCompletedEventHandler);
         }
-#endif
 
         /// <summary>
         /// Raises the <see cref="FileSystem.TransferConfirm">TransferConfirm</see> event.

@@ -122,9 +122,29 @@ namespace ComponentPro.Net
     class TransferWorker { }
     class CertificateValidator { }
     enum ListingMode { Auto }
-    public class MultiPartDownloadResult { }
-    public delegate void MultiPartDownloadErrorEventHandler(object sender, EventArgs e);
-    public delegate void MultiPartDownloadCompletedEventHandler(object sender, EventArgs e);
+    /// <summary>The result of a multipart download: the bytes written and the errors of the parts that failed (null when none did).</summary>
+    public class MultiPartDownloadResult
+    {
+        public MultiPartDownloadResult(long length, Exception[] exceptions) { Length = length; Exceptions = exceptions; }
+        public long Length { get; private set; }
+        public Exception[] Exceptions { get; private set; }
+    }
+    public enum MultiPartDownloadErrorType { LocalFile, Connecting, Reading }
+    /// <summary>A part of a multipart download failed; Cancel stops the parts still running.</summary>
+    public class MultiPartDownloadErrorEventArgs : EventArgs
+    {
+        public MultiPartDownloadErrorEventArgs(MultiPartDownloadErrorType type, Exception error, Ftp client, int part)
+        {
+            ErrorType = type; Error = error; Client = client; Part = part;
+        }
+        public MultiPartDownloadErrorType ErrorType { get; private set; }
+        public Exception Error { get; private set; }
+        public Ftp Client { get; private set; }
+        public int Part { get; private set; }
+        public bool Cancel { get; set; }
+    }
+    public delegate void MultiPartDownloadErrorEventHandler(MultiPartDownloadErrorEventArgs e);
+    public delegate void MultiPartDownloadCompletedEventHandler(MultiPartDownloadResult result);
 
     partial class Ftp
     {
