@@ -3,3 +3,7 @@
 global using System.Net.Sockets;
 global using System.Security.Cryptography;
 global using SocketSelectMode = System.Net.Sockets.SelectMode;
+// 090's FtpWebRequest names: its security mode is 094's SslSecurityMode, its handlers the EventHandler<T> forms.
+global using FtpSecurityMode = ComponentPro.Net.SslSecurityMode;
+global using RemoteFileSystemStateChangedEventHandler = System.EventHandler<ComponentPro.IO.RemoteFileSystemStateChangedEventArgs>;
+global using FileSystemProgressEventHandler = System.EventHandler<ComponentPro.IO.FileSystemProgressEventArgs>;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Threading;
 using ComponentPro;
 using ComponentPro.IO;
@@ -19,6 +20,8 @@ namespace FtpExample
     ///   fxp server2 port2 sourceFile destFile a file from this server to a second one (same user), server to server
     ///   checksum (Crc|MD5|SHA1) remoteFile    the server's checksum of a file (XCRC, XMD5, XSHA1)
     ///   multipart remoteFile localFile parts  a file downloaded in parts over as many connections
+    ///   web-get remotePath localFile          an ftp:// download through WebRequest.Create (FtpWebRequest.Creator registered)
+    ///   web-put localFile remotePath          an ftp:// upload the same way
     /// --zlib transfers in MODE Z; --proxy connects through a SOCKS5 or HTTP CONNECT proxy.
     /// </summary>
     static class Program
@@ -108,6 +111,23 @@ namespace FtpExample
                         if (result.Exceptions != null)
                             return 1;
                         break;
+                    case "web-get":
+                    case "web-put":
+                        WebRequest.RegisterPrefix("ftp://", ComponentPro.Net.FtpWebRequest.Creator);
+                        ComponentPro.Net.FtpWebRequest request = (ComponentPro.Net.FtpWebRequest)WebRequest.Create("ftp://" + server + ":" + port + "/" + rest[job == "web-get" ? 0 : 1].TrimStart('/'));
+                        request.Credentials = new NetworkCredential(user, password);
+                        request.Security = security;
+                        request.Method = job == "web-get" ? "RETR" : "STOR";
+                        if (job == "web-put")
+                            using (Stream output = request.GetRequestStream())
+                                File.OpenRead(rest[0]).CopyTo(output);
+                        using (WebResponse response = request.GetResponse())
+                        using (Stream input = response.GetResponseStream())
+                            if (job == "web-get")
+                                using (Stream output = File.Create(rest[1]))
+                                    input.CopyTo(output);
+                        Console.WriteLine("{0} done.", request.RequestUri);
+                        break;
                     default:
                         return Usage();
                 }
@@ -161,7 +181,7 @@ namespace FtpExample
 
         static int Usage()
         {
-            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts)");
+            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts | web-get remotePath localFile | web-put localFile remotePath)");
             return 2;
         }
     }

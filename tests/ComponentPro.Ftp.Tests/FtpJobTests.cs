@@ -267,6 +267,33 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void FtpUrlsUploadAndDownloadThroughWebRequestCreate()
+        {
+            Net.Ftp ftp = Open();
+            string dir = NewDir(ftp);
+            System.Net.WebRequest.RegisterPrefix("ftp://", Net.FtpWebRequest.Creator);
+            string url = "ftp://" + Host + ":12021/" + dir + "/web.txt";
+            byte[] data = Encoding.ASCII.GetBytes("through a web request");
+            System.Net.WebRequest put = System.Net.WebRequest.Create(url);
+            Assert.IsType<Net.FtpWebRequest>(put);
+            put.Credentials = new System.Net.NetworkCredential("ftptest", "ftptest");
+            put.Method = "PUT";
+            using (Stream output = put.GetRequestStream())
+                output.Write(data, 0, data.Length);
+            Assert.Equal(data.Length, ftp.GetFileLength("web.txt"));
+            System.Net.WebRequest get = System.Net.WebRequest.Create(url);
+            get.Credentials = put.Credentials;
+            MemoryStream back = new MemoryStream();
+            using (System.Net.WebResponse response = get.GetResponse())
+                response.GetResponseStream().CopyTo(back);
+            Assert.Equal(data, back.ToArray());
+            get = System.Net.WebRequest.Create(url + ".missing");
+            get.Credentials = put.Credentials;
+            Assert.Throws<System.Net.WebException>(() => get.GetResponse());
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

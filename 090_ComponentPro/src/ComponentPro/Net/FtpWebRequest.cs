@@ -124,7 +124,7 @@ namespace ComponentPro.Net {
 
 		private static IWebRequestCreate s_creator = new RequestCreator ();
 
-		System.Net.IWebProxy m_proxy = new FtpProxy ();
+		System.Net.IWebProxy m_proxy = null; // 094's FtpProxy is no IWebProxy: the default connects directly
 		/// <summary>
 		/// Default option value passed to the Ftp client for downloads.
 		/// </summary>
@@ -393,9 +393,9 @@ namespace ComponentPro.Net {
 				if (m_method != RequestMethod.Stor)
 					throw new ProtocolViolationException ("Cannot send data with this verb-type.");
 				m_ftp = new Ftp ();
-				m_ftp.CommandResponse += new CommandResponseEventHandler (OnCommandResponse);
-				m_ftp.Progress += new FileSystemProgressEventHandler (OnProgress);
-				m_ftp.StateChanged += new RemoteFileSystemStateChangedEventHandler (OnStateChanged);
+				m_ftp.CommandResponse += OnCommandResponse;
+				m_ftp.Progress += OnProgress;
+				m_ftp.StateChanged += OnStateChanged;
 			}
 
 			Stream s = null;
@@ -498,9 +498,9 @@ namespace ComponentPro.Net {
 				if (m_method != RequestMethod.Retr)
 					throw new ProtocolViolationException ("Cannot send data with this verb-type.");
 				m_ftp = new Ftp ();
-				m_ftp.CommandResponse += new CommandResponseEventHandler (OnCommandResponse);
-				m_ftp.Progress += new FileSystemProgressEventHandler (OnProgress);
-				m_ftp.StateChanged += new RemoteFileSystemStateChangedEventHandler (OnStateChanged);
+				m_ftp.CommandResponse += OnCommandResponse;
+				m_ftp.Progress += OnProgress;
+				m_ftp.StateChanged += OnStateChanged;
 				m_ftp.TlsDebug += new c_QF (OnTlsDebug);
 				m_ftp.c_EZ = m_option;
 			}
@@ -536,7 +536,7 @@ namespace ComponentPro.Net {
 				m_ftp.Timeout = Timeout;
 			// Other IWebProxy implementations are ignored and the connection is made directly.
 			if (m_proxy is FtpProxy)
-				m_ftp.Proxy = (FtpProxy)m_proxy;
+				m_ftp.SetSocketFactory ((FtpProxy)m_proxy);
 			m_ftp.Connect (m_uri.Host, m_uri.Port, m_security);
 
 			string username;

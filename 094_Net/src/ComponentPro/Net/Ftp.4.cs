@@ -850,15 +850,12 @@ namespace ComponentPro.Net
         }
         #region File transfer support
 
-#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Download_Stream_12/*'/>
         public Stream GetDownloadStream(string remotePath)
         {
             return GetDownloadStream(remotePath, SeekOrigin.Begin, 0);
         }
-#endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Download_Stream_34/*'/>
         public Stream GetDownloadStream(string remotePath, SeekOrigin origin, long offset)
         {
@@ -866,9 +863,7 @@ namespace ComponentPro.Net
             Validate.SeekOriginAndOffset(origin, offset, "offset");
             return BeginGetDownloadStreamSync(remotePath, origin, offset, null);
         }
-#endif
 
-#if FTP_UNBUILT // calls a member wrapped out above
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_12/*'/>
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_text/*'/>
         public Stream GetUploadStream(string remotePath)
@@ -876,9 +871,7 @@ namespace ComponentPro.Net
             ValidatePath(remotePath, "remotePath");
             return GetUploadStream(remotePath, SeekOrigin.Begin, 0);
         }
-#endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_34/*'/>
         /// <include file='Docs.xml' path='LanbeRen_wNet/Get_Upload_Stream_text/*'/>
         public Stream GetUploadStream(string remotePath, SeekOrigin origin, long offset)
@@ -887,7 +880,6 @@ namespace ComponentPro.Net
             Validate.SeekOriginAndOffset(origin, offset, "offset");
             return BeginGetUploadStreamSync(remotePath, origin, offset, null);
         }
-#endif
         #endregion
         #region File Transfer Methods
 

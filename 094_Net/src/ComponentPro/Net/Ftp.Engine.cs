@@ -752,6 +752,37 @@ namespace ComponentPro.Net
             return total;
         }
 
+        /// <summary>The data connection of a download (RETR from the offset), as a stream; closing it reads the server's reply.</summary>
+        Stream BeginGetDownloadStreamSync(string path, SeekOrigin origin, long offset, AsyncOperation asyncOp)
+        {
+            return new DataTransferStream(this, OpenDataConnection("RETR " + path, offset, asyncOp), asyncOp);
+        }
+
+        /// <summary>The data connection of an upload (STOR, or APPE past the start), as a stream; closing it reads the server's reply.</summary>
+        Stream BeginGetUploadStreamSync(string path, SeekOrigin origin, long offset, AsyncOperation asyncOp)
+        {
+            return new DataTransferStream(this, OpenDataConnection((offset > 0 ? "APPE " : "STOR ") + path, 0, asyncOp), asyncOp);
+        }
+
+        sealed class DataTransferStream : DataSocketStream
+        {
+            readonly Ftp ftp;
+            readonly AsyncOperation asyncOp;
+            c_SA socket;
+
+            public DataTransferStream(Ftp ftp, c_SA socket, AsyncOperation asyncOp) : base(socket) { this.ftp = ftp; this.socket = socket; this.asyncOp = asyncOp; }
+
+            public override void Close()
+            {
+                if (socket == null)
+                    return;
+                socket.c_ZDB();
+                socket = null;
+                ftp.ReadResponse(2, asyncOp);
+                base.Close();
+            }
+        }
+
         /// <summary>Reports the bytes of a file transferred so far (DownloadingData or UploadingData).</summary>
         void OnProgress(ProgressFileItem item, TransferState state, long total, int bytes, AsyncOperation asyncOp)
         {

@@ -148,6 +148,57 @@ namespace ComponentPro.Net
 
     partial class Ftp
     {
+        // 090's TLS debug hook and request option, which FtpWebRequest hands on; the 094 engine has no use for them.
+        internal event c_QF TlsDebug { add { } remove { } }
+        internal c_EZ c_EZ { get; set; }
+    }
+    internal delegate void c_QF(object sender, c_OF e);
+    internal class c_OF : EventArgs { }
+
+    /// <summary>FtpWebRequest's asynchronous call: runs the work on a pool thread, then calls the callback.</summary>
+    internal class c_UO : IAsyncResult
+    {
+        readonly Func<object> work;
+        readonly AsyncCallback callback;
+        readonly System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+        object result;
+
+        public c_UO(Func<object> work, AsyncCallback callback, object state) { this.work = work; this.callback = callback; AsyncState = state; }
+        public object AsyncState { get; private set; }
+        public System.Threading.WaitHandle AsyncWaitHandle { get { return done; } }
+        public bool CompletedSynchronously { get { return false; } }
+        public bool IsCompleted { get; private set; }
+
+        /// <summary>Starts the work.</summary>
+        public void c_WUA()
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                try { result = work(); }
+                catch (Exception e) { result = e; }
+                IsCompleted = true;
+                done.Set();
+                if (callback != null)
+                    callback(this);
+            });
+        }
+
+        /// <summary>Waits for the work; its result, or the exception it threw.</summary>
+        public static object c_EQA(c_UO request)
+        {
+            request.done.WaitOne();
+            return request.result;
+        }
+    }
+
+    static class FtpExceptionWeb
+    {
+        /// <summary>The WebException FtpWebRequest throws for an FTP error.</summary>
+        internal static System.Net.WebException c_S4C(this FtpException e)
+        {
+            return new System.Net.WebException(e.Message, e, e.Status == FtpExceptionStatus.ProtocolError ? System.Net.WebExceptionStatus.ProtocolError
+                : e.Status == FtpExceptionStatus.ConnectionFailed ? System.Net.WebExceptionStatus.ConnectFailure : System.Net.WebExceptionStatus.UnknownError, null);
+        }
     }
 
     partial class FtpFileInfo { protected internal override void ApplyPropertiesFromSync(FileInfoBase f, AsyncOperation a){} protected internal override bool RefreshSync(AsyncOperation a)=>false; }
@@ -161,6 +212,9 @@ namespace ComponentPro
         internal static void Sleep(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
     }
 }
+
+/// <summary>090's FtpWebRequest option (its value is handed to Ftp.c_EZ).</summary>
+enum c_EZ { }
 
 /// <summary>The reply parser's member for the text of a reply without its code (Ftp.4.cs's GetSystemName).</summary>
 sealed partial class FtpResponseParser
