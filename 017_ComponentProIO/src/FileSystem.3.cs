@@ -588,6 +588,14 @@ namespace ComponentPro.IO
 			return CopyToSync(progressItem, asyncOp);
 		}
 
+		/// <summary>Copies a stream from its offset to a file of a file system (Ftp's AppendFile and UploadUniqueFile); returns the bytes copied.</summary>
+		protected internal static long CopyStreamTo(Stream source, long sourceOffset, FileSystem destinationFileSystem, FileInfoBase destinationFileInfo,
+			string destinationFilePath, long destinationOffset, long length, AsyncOperation asyncOp)
+		{
+			return CopyToSync(FileSystemTransferStatistics.CreateStreamItem(asyncOp, new DiskFileSystem(), null, null, source, sourceOffset,
+				destinationFileSystem, destinationFileInfo, destinationFilePath, null, destinationOffset, length), asyncOp);
+		}
+
 		/// <summary> Copies the part of a source file that is missing at the destination, starting at the destination's current length. </summary>
 		/// <param name="sourceFileSystem"> File system on which the source file is found. </param>
 		/// <param name="sourceFileInfo"> <see cref="FileInfoBase" /> object associated with the source file, or null if this object is unavailable. </param>

@@ -20,6 +20,8 @@ namespace FtpExample
     ///   fxp server2 port2 sourceFile destFile a file from this server to a second one (same user), server to server
     ///   checksum (Crc|MD5|SHA1) remoteFile    the server's checksum of a file (XCRC, XMD5, XSHA1)
     ///   multipart remoteFile localFile parts  a file downloaded in parts over as many connections
+    ///   append localFile remoteFile           a local file appended to a remote one (APPE)
+    ///   upload-unique localFile               a local file stored under a name the server chooses (STOU)
     ///   web-get remotePath localFile          an ftp:// download through WebRequest.Create (FtpWebRequest.Creator registered)
     ///   web-put localFile remotePath          an ftp:// upload the same way
     /// --zlib transfers in MODE Z; --proxy connects through a SOCKS5 or HTTP CONNECT proxy.
@@ -111,6 +113,12 @@ namespace FtpExample
                         if (result.Exceptions != null)
                             return 1;
                         break;
+                    case "append":
+                        Console.WriteLine("Appended {0} bytes; {1} is {2} bytes long.", ftp.AppendFile(rest[0], rest[1]), rest[1], ftp.GetFileLength(rest[1]));
+                        break;
+                    case "upload-unique":
+                        Console.WriteLine("Stored as {0}.", ftp.UploadUniqueFile(rest[0]));
+                        break;
                     case "web-get":
                     case "web-put":
                         WebRequest.RegisterPrefix("ftp://", ComponentPro.Net.FtpWebRequest.Creator);
@@ -181,7 +189,7 @@ namespace FtpExample
 
         static int Usage()
         {
-            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts | web-get remotePath localFile | web-put localFile remotePath)");
+            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts | append localFile remoteFile | upload-unique localFile | web-get remotePath localFile | web-put localFile remotePath)");
             return 2;
         }
     }

@@ -294,6 +294,22 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void AppendFileAddsToTheEndAndUploadUniqueFileReturnsTheServersName()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(Encoding.ASCII.GetBytes("first ")), "ap.txt");
+            Assert.Equal(6, ftp.AppendFile(new MemoryStream(Encoding.ASCII.GetBytes("xxsecond")), "ap.txt", 2, 6));
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("ap.txt", back);
+            Assert.Equal("first second", Encoding.ASCII.GetString(back.ToArray()));
+            string name = ftp.UploadUniqueFile(new MemoryStream(new byte[] { 1, 2, 3 }));
+            Assert.NotEqual("ap.txt", name);
+            Assert.Equal(3, ftp.GetFileLength(name));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

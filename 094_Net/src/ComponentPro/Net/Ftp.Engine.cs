@@ -55,6 +55,8 @@ namespace ComponentPro.Net
         object[] cr;                                 // connection parameters
         object[] cs;                                 // authentication parameters
         FtpProxy eq;                                 // Proxy
+        string dh;                                   // the upload command of the next transfer (APPE, STOU), once
+        FtpResponse ct { get { return lastResponse; } } // the last reply (STOU: the one that names the file)
         SslConfig eo;                                // TLS settings of the control connection
         TlsSession ew;                               // TLS session kept for data connections
 
@@ -708,9 +710,10 @@ namespace ComponentPro.Net
         }
 
         /// <summary>Writes the stream to the data connection of a command (STOR, APPE); returns the bytes written.</summary>
-        long SendData(string command, long restartOffset, Stream input, ProgressFileItem item, AsyncOperation asyncOp)
+        long SendData(string command, long restartOffset, Stream input, ProgressFileItem item, AsyncOperation asyncOp, long length = -1)
         {
             c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
+            FtpResponse started = lastResponse;
             long total = 0;
             SetState(RemoteFileSystemState.Sending, asyncOp);
             try
@@ -722,7 +725,7 @@ namespace ComponentPro.Net
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream(data,
                         new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(ey.CompressionLevel)) { IsStreamOwner = false };
-                while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
+                while ((length < 0 || total < length) && (n = input.Read(buffer, 0, length < 0 ? buffer.Length : (int)Math.Min(buffer.Length, length - total))) > 0)
                 {
                     data.Write(buffer, 0, n);
                     total += n;
@@ -748,6 +751,8 @@ namespace ComponentPro.Net
             }
             socket.c_ZDB();
             ReadResponse(2, asyncOp);
+            if (command == "STOU")
+                lastResponse = started;
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
         }
@@ -842,7 +847,13 @@ namespace ComponentPro.Net
 
         protected internal override long TransferDataFromStreamToFileSync(ProgressFileItem item, Stream stream, AsyncOperation asyncOp)
         {
-            return SendData((item.DestinationOffset > 0 ? "APPE " : "STOR ") + item.DestinationFileInfo.FullName, 0, stream, item, asyncOp);
+            string command = dh == "STOU" ? dh : (dh ?? (item.DestinationOffset > 0 ? "APPE" : "STOR")) + " " + item.DestinationFileInfo.FullName;
+            dh = null;
+            // a stream handed in (AppendFile, UploadUniqueFile) is read from its offset for its length
+            if (stream != item.SourceStream)
+                return SendData(command, 0, stream, item, asyncOp);
+            stream.Seek(item.SourceOffset, SeekOrigin.Begin);
+            return SendData(command, 0, stream, item, asyncOp, item.Length);
         }
 
         /// <summary>The server's checksum of a file or a part of it (XCRC, XMD5, XSHA1 with the start and end positions).</summary>

@@ -71,6 +71,14 @@ namespace ComponentPro.Net
                 throw new ArgumentException("The value cannot be empty.", paramName);
         }
 
+        internal static void OffsetAndLength(long offset, string offsetName, long length, string lengthName)
+        {
+            if (offset < 0)
+                throw new ArgumentOutOfRangeException(offsetName, offset, "Argument is out of range of valid values.");
+            if (length < -1)
+                throw new ArgumentOutOfRangeException(lengthName, length, "Argument is out of range of valid values.");
+        }
+
         internal static void SeekOriginAndOffset(SeekOrigin origin, long offset, string paramName)
         {
             if (origin == SeekOrigin.Begin && offset < 0)
@@ -219,6 +227,14 @@ enum c_EZ { }
 /// <summary>The reply parser's member for the text of a reply without its code (Ftp.4.cs's GetSystemName).</summary>
 sealed partial class FtpResponseParser
 {
+    /// <summary>The name a STOU reply gives the stored file ("150 FILE: name", RFC 1123), else its last word.</summary>
+    public static string ParseUniqueFileName(string description)
+    {
+        int file = description.IndexOf("FILE:", StringComparison.OrdinalIgnoreCase);
+        string[] words = description.Substring(file < 0 ? 0 : file + 5).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        return file < 0 ? words[words.Length - 1] : words[0];
+    }
+
     /// <summary>The words of the last line of a reply, after its three-digit code.</summary>
     public static string ExtractCommandWords(string response)
     {
