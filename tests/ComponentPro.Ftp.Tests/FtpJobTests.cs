@@ -310,6 +310,25 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void ListRawNameAsyncAndKeepAliveAsyncRaiseTheirCompletedEvents()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[1]), "n1.txt");
+            string[] names = null;
+            bool alive = false;
+            System.Threading.CountdownEvent done = new System.Threading.CountdownEvent(2);
+            ftp.ListRawNameCompleted += (s, e) => { names = e.Result; done.Signal(); };
+            ftp.KeepAliveCompleted += (s, e) => { alive = e.Error == null; done.Signal(); };
+            Assert.EndsWith(" n1.txt", Assert.Single(ftp.ListRawNameAsync("state").Result));
+            ftp.KeepAliveAsync().Wait();
+            Assert.True(done.Wait(10000));
+            Assert.EndsWith(" n1.txt", Assert.Single(names));
+            Assert.True(alive);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

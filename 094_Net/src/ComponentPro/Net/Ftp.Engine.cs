@@ -1011,9 +1011,29 @@ namespace ComponentPro.Net
             return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(RunAsyncMethod), 0, new object[] { localPath, remotePath });
         }
 
+        /// <summary>Sends NOOP asynchronously; the callback is called at the end.</summary>
+        public Task KeepAliveAsync(AsyncCompletedEventHandler callback, object userState)
+        {
+            return AsyncHelper.RunAsync(this, callback, userState, new AsyncMethod(RunAsyncMethod), 1);
+        }
+
+        /// <summary>Lists a directory's raw LIST lines asynchronously (ListRawName); the callback receives them.</summary>
+        public Task<string[]> ListRawNameAsync(string path, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState)
+        {
+            return AsyncHelper.RunAsync<string[]>(this, callback, userState, new AsyncMethod(RunAsyncMethod), 2, new object[] { path, searchCondition });
+        }
+
         static object RunAsyncMethod(object owner, AsyncOperation asyncOp, int methodId, params object[] args)
         {
-            return ((Ftp)owner).UploadFile((string)args[0], (string)args[1]);
+            Ftp ftp = (Ftp)owner;
+            if (methodId == 1)
+            {
+                ftp.KeepAlive();
+                return null;
+            }
+            if (methodId == 2)
+                return ftp.ListRawName((string)args[0], (SearchCondition)args[1]);
+            return ftp.UploadFile((string)args[0], (string)args[1]);
         }
 
         /// <summary>Uploads a local folder and its tree to a remote folder (created if missing).</summary>

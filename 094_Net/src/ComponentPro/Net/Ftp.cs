@@ -496,12 +496,10 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="System.Threading.Tasks.Task"/> representing the asynchronous operation.</returns>
         /// <seealso cref="KeepAlive">KeepAlive</seealso>
         /// <seealso cref="SendCommandAsync(string, object)">SendCommandAsync</seealso>
-#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public System.Threading.Tasks.Task KeepAliveAsync(object userState = null)
         {
             return KeepAliveAsync(OnKeepAliveCompleted, userState);
         }
-#endif
 
         #endregion
 
@@ -544,12 +542,10 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="Task"/> representing the asynchronous operation, with the result containing an array of item names.</returns>
         /// <seealso cref="ListRawName(string,SearchCondition)">ListRawName</seealso>
         /// <seealso cref="FileInfoBase.Name">FileInfoBase.Name</seealso>
-#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public Task<string[]> ListRawNameAsync(string path, SearchCondition searchCondition, object userState = null)
         {
             return ListRawNameAsync(path, searchCondition, OnListRawNameCompleted, userState);
         }
-#endif
 
         /// <summary>
         /// Asynchronously lists the names of the child items
@@ -560,13 +556,11 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="Task"/> representing the asynchronous operation, with the result containing an array of item names.</returns>
         /// <seealso cref="ListRawName(string,SearchCondition)">ListRawName</seealso>
         /// <seealso cref="FileInfoBase.Name">FileInfoBase.Name</seealso>
-#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public Task<string[]> ListRawNameAsync(ExtendedAsyncCompletedEventHandler<string[]> callback, object userState = null)
         {
             // Null path and condition list every item in the current directory.
             return ListRawNameAsync(null, null, callback, userState);
         }
-#endif
 
         /// <summary>
         /// Asynchronously lists the names of the child items
@@ -576,12 +570,10 @@ namespace ComponentPro.Net
         /// <returns>A <see cref="Task"/> representing the asynchronous operation, with the result containing an array of item names.</returns>
         /// <seealso cref="ListRawName(string,SearchCondition)">ListRawName</seealso>
         /// <seealso cref="FileInfoBase.Name">FileInfoBase.Name</seealso>
-#if FTP_UNBUILT // calls the async and multi-part members of Ftp.2.cs, Ftp.3.cs and Ftp.5.cs, which are out of the build
         public Task<string[]> ListRawNameAsync(object userState = null)
         {
             return ListRawNameAsync(OnListRawNameCompleted, userState);
         }
-#endif
 
         #endregion
 
