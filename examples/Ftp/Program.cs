@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Threading;
 using ComponentPro;
 using ComponentPro.IO;
@@ -17,6 +18,12 @@ namespace FtpExample
     ///   copy-down remoteDir localDir          a remote folder to the disk through the FileSystem API
     ///   upload-async localFile remoteFile     program 121's upload: UploadFileAsync with progress and completion
     ///   fxp server2 port2 sourceFile destFile a file from this server to a second one (same user), server to server
+    ///   checksum (Crc|MD5|SHA1) remoteFile    the server's checksum of a file (XCRC, XMD5, XSHA1)
+    ///   multipart remoteFile localFile parts  a file downloaded in parts over as many connections
+    ///   append localFile remoteFile           a local file appended to a remote one (APPE)
+    ///   upload-unique localFile               a local file stored under a name the server chooses (STOU)
+    ///   web-get remotePath localFile          an ftp:// download through WebRequest.Create (FtpWebRequest.Creator registered)
+    ///   web-put localFile remotePath          an ftp:// upload the same way
     /// --zlib transfers in MODE Z; --proxy connects through a SOCKS5 or HTTP CONNECT proxy.
     /// </summary>
     static class Program
@@ -96,6 +103,39 @@ namespace FtpExample
                         Console.WriteLine("Copied {0} to {1}:{2} {3} ({4} bytes there).", rest[2], rest[0], rest[1], rest[3], second.GetFileLength(rest[3]));
                         second.Disconnect();
                         break;
+                    case "checksum":
+                        Console.WriteLine("{0} {1}", ftp.GetFileChecksum((FileChecksumType)Enum.Parse(typeof(FileChecksumType), rest[0], true), rest[1]), rest[1]);
+                        break;
+                    case "multipart":
+                        MultiPartDownloadResult result = ftp.MultiPartDownload(rest[0], rest[1], int.Parse(rest[2]),
+                            e => Console.Error.WriteLine("Part {0} failed ({1}): {2}", e.Part, e.ErrorType, e.Error.Message),
+                            r => Console.WriteLine("Completed: {0} bytes.", r.Length));
+                        if (result.Exceptions != null)
+                            return 1;
+                        break;
+                    case "append":
+                        Console.WriteLine("Appended {0} bytes; {1} is {2} bytes long.", ftp.AppendFile(rest[0], rest[1]), rest[1], ftp.GetFileLength(rest[1]));
+                        break;
+                    case "upload-unique":
+                        Console.WriteLine("Stored as {0}.", ftp.UploadUniqueFile(rest[0]));
+                        break;
+                    case "web-get":
+                    case "web-put":
+                        WebRequest.RegisterPrefix("ftp://", ComponentPro.Net.FtpWebRequest.Creator);
+                        ComponentPro.Net.FtpWebRequest request = (ComponentPro.Net.FtpWebRequest)WebRequest.Create("ftp://" + server + ":" + port + "/" + rest[job == "web-get" ? 0 : 1].TrimStart('/'));
+                        request.Credentials = new NetworkCredential(user, password);
+                        request.Security = security;
+                        request.Method = job == "web-get" ? "RETR" : "STOR";
+                        if (job == "web-put")
+                            using (Stream output = request.GetRequestStream())
+                                File.OpenRead(rest[0]).CopyTo(output);
+                        using (WebResponse response = request.GetResponse())
+                        using (Stream input = response.GetResponseStream())
+                            if (job == "web-get")
+                                using (Stream output = File.Create(rest[1]))
+                                    input.CopyTo(output);
+                        Console.WriteLine("{0} done.", request.RequestUri);
+                        break;
                     default:
                         return Usage();
                 }
@@ -149,7 +189,7 @@ namespace FtpExample
 
         static int Usage()
         {
-            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile)");
+            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts | append localFile remoteFile | upload-unique localFile | web-get remotePath localFile | web-put localFile remotePath)");
             return 2;
         }
     }

@@ -232,6 +232,103 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void FileChecksumsComeFromTheServersDigestCommands()
+        {
+            // 12021 loads mod_digest: XCRC, XMD5, XSHA1, whole files and ranges
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(Encoding.ASCII.GetBytes("hello")), "h.txt");
+            Assert.Equal(new[] { FileChecksumType.Crc, FileChecksumType.MD5, FileChecksumType.SHA1 }, ftp.GetSupportedChecksumTypes());
+            Assert.Equal("3610a686", ftp.GetFileChecksum(FileChecksumType.Crc, "h.txt").ToString().ToLowerInvariant());
+            Assert.Equal("5d41402abc4b2a76b9719d911017c592", ftp.GetFileChecksum(FileChecksumType.MD5, "h.txt").ToString().ToLowerInvariant());
+            Assert.Equal("aaf4c61ddcc5e8a2dabede0f3b482cd9aea9434d", ftp.GetFileChecksum(FileChecksumType.SHA1, "h.txt").ToString().ToLowerInvariant());
+            Assert.Equal("1d57a06e", ftp.GetFileChecksum(FileChecksumType.Crc, "h.txt", 1, 2).ToString().ToLowerInvariant());
+            Assert.Throws<FtpException>(() => ftp.GetFileChecksum(FileChecksumType.SHA256, "h.txt"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void MultiPartDownloadJoinsThePartsOfSeveralConnections()
+        {
+            Net.Ftp ftp = Open(12021, SslSecurityMode.Explicit);
+            NewDir(ftp);
+            byte[] data = Enumerable.Range(0, 100001).Select(i => (byte)(i * 7)).ToArray();
+            ftp.UploadFile(new MemoryStream(data), "m.bin");
+            string local = Path.GetTempFileName();
+            MultiPartDownloadResult completed = null;
+            MultiPartDownloadResult result = ftp.MultiPartDownload(ftp.GetCurrentDirectory() + "/m.bin", local, 3, e => { }, r => completed = r);
+            Assert.Same(result, completed);
+            Assert.Null(result.Exceptions);
+            Assert.Equal(data.Length, result.Length);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            // a missing file fails before any part starts
+            Assert.Throws<FtpException>(() => ftp.MultiPartDownload("missing.bin", local, 2, null, null));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void FtpUrlsUploadAndDownloadThroughWebRequestCreate()
+        {
+            Net.Ftp ftp = Open();
+            string dir = NewDir(ftp);
+            System.Net.WebRequest.RegisterPrefix("ftp://", Net.FtpWebRequest.Creator);
+            string url = "ftp://" + Host + ":12021/" + dir + "/web.txt";
+            byte[] data = Encoding.ASCII.GetBytes("through a web request");
+            System.Net.WebRequest put = System.Net.WebRequest.Create(url);
+            Assert.IsType<Net.FtpWebRequest>(put);
+            put.Credentials = new System.Net.NetworkCredential("ftptest", "ftptest");
+            put.Method = "PUT";
+            using (Stream output = put.GetRequestStream())
+                output.Write(data, 0, data.Length);
+            Assert.Equal(data.Length, ftp.GetFileLength("web.txt"));
+            System.Net.WebRequest get = System.Net.WebRequest.Create(url);
+            get.Credentials = put.Credentials;
+            MemoryStream back = new MemoryStream();
+            using (System.Net.WebResponse response = get.GetResponse())
+                response.GetResponseStream().CopyTo(back);
+            Assert.Equal(data, back.ToArray());
+            get = System.Net.WebRequest.Create(url + ".missing");
+            get.Credentials = put.Credentials;
+            Assert.Throws<System.Net.WebException>(() => get.GetResponse());
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void AppendFileAddsToTheEndAndUploadUniqueFileReturnsTheServersName()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(Encoding.ASCII.GetBytes("first ")), "ap.txt");
+            Assert.Equal(6, ftp.AppendFile(new MemoryStream(Encoding.ASCII.GetBytes("xxsecond")), "ap.txt", 2, 6));
+            MemoryStream back = new MemoryStream();
+            ftp.DownloadFile("ap.txt", back);
+            Assert.Equal("first second", Encoding.ASCII.GetString(back.ToArray()));
+            string name = ftp.UploadUniqueFile(new MemoryStream(new byte[] { 1, 2, 3 }));
+            Assert.NotEqual("ap.txt", name);
+            Assert.Equal(3, ftp.GetFileLength(name));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void ListRawNameAsyncAndKeepAliveAsyncRaiseTheirCompletedEvents()
+        {
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[1]), "n1.txt");
+            string[] names = null;
+            bool alive = false;
+            System.Threading.CountdownEvent done = new System.Threading.CountdownEvent(2);
+            ftp.ListRawNameCompleted += (s, e) => { names = e.Result; done.Signal(); };
+            ftp.KeepAliveCompleted += (s, e) => { alive = e.Error == null; done.Signal(); };
+            Assert.EndsWith(" n1.txt", Assert.Single(ftp.ListRawNameAsync("state").Result));
+            ftp.KeepAliveAsync().Wait();
+            Assert.True(done.Wait(10000));
+            Assert.EndsWith(" n1.txt", Assert.Single(names));
+            Assert.True(alive);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ARejectedServerCertificateStopsTheConnection()
         {
             // Certificates accepted by earlier tests are remembered for the process: the cache is emptied first.

@@ -55,6 +55,8 @@ namespace ComponentPro.Net
         object[] cr;                                 // connection parameters
         object[] cs;                                 // authentication parameters
         FtpProxy eq;                                 // Proxy
+        string dh;                                   // the upload command of the next transfer (APPE, STOU), once
+        FtpResponse ct { get { return lastResponse; } } // the last reply (STOU: the one that names the file)
         SslConfig eo;                                // TLS settings of the control connection
         TlsSession ew;                               // TLS session kept for data connections
 
@@ -376,6 +378,8 @@ namespace ComponentPro.Net
                 else if (feature.StartsWith("UTF8", StringComparison.Ordinal)) fa |= FtpFeatures.UTF8;
                 else if (feature.StartsWith("MODE Z", StringComparison.Ordinal)) fa |= FtpFeatures.ModeZlib;
                 else if (feature.StartsWith("XCRC", StringComparison.Ordinal)) fa |= FtpFeatures.CrcChecksum;
+                else if (feature.StartsWith("XMD5", StringComparison.Ordinal)) fa |= FtpFeatures.MD5Hash;
+                else if (feature.StartsWith("XSHA1", StringComparison.Ordinal)) fa |= FtpFeatures.SHA1Hash;
             }
         }
 
@@ -660,8 +664,11 @@ namespace ComponentPro.Net
             }
         }
 
-        /// <summary>Reads the data connection of a command to its end into the stream; returns the bytes read.</summary>
-        long ReceiveData(string command, long restartOffset, Stream output, ProgressFileItem item, AsyncOperation asyncOp)
+        /// <summary>
+        /// Reads the data connection of a command to its end (or its first <paramref name="length"/> bytes, when that is
+        /// not negative) into the stream; returns the bytes read.
+        /// </summary>
+        long ReceiveData(string command, long restartOffset, Stream output, ProgressFileItem item, AsyncOperation asyncOp, long length = -1)
         {
             c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
             long total = 0;
@@ -674,7 +681,7 @@ namespace ComponentPro.Net
                 Stream data = new DataSocketStream(socket);
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream(data);
-                while ((n = data.Read(buffer, 0, buffer.Length)) > 0)
+                while ((length < 0 || total < length) && (n = data.Read(buffer, 0, length < 0 ? buffer.Length : (int)Math.Min(buffer.Length, length - total))) > 0)
                 {
                     output.Write(buffer, 0, n);
                     total += n;
@@ -696,15 +703,17 @@ namespace ComponentPro.Net
                 throw;
             }
             socket.c_ZDB();
-            ReadResponse(2, asyncOp);
+            // a transfer cut short at its length may end with 426 rather than 226
+            ReadResponse(length < 0 ? 2 : 0, asyncOp);
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
         }
 
         /// <summary>Writes the stream to the data connection of a command (STOR, APPE); returns the bytes written.</summary>
-        long SendData(string command, long restartOffset, Stream input, ProgressFileItem item, AsyncOperation asyncOp)
+        long SendData(string command, long restartOffset, Stream input, ProgressFileItem item, AsyncOperation asyncOp, long length = -1)
         {
             c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
+            FtpResponse started = lastResponse;
             long total = 0;
             SetState(RemoteFileSystemState.Sending, asyncOp);
             try
@@ -716,7 +725,7 @@ namespace ComponentPro.Net
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream(data,
                         new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(ey.CompressionLevel)) { IsStreamOwner = false };
-                while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
+                while ((length < 0 || total < length) && (n = input.Read(buffer, 0, length < 0 ? buffer.Length : (int)Math.Min(buffer.Length, length - total))) > 0)
                 {
                     data.Write(buffer, 0, n);
                     total += n;
@@ -742,8 +751,41 @@ namespace ComponentPro.Net
             }
             socket.c_ZDB();
             ReadResponse(2, asyncOp);
+            if (command == "STOU")
+                lastResponse = started;
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
+        }
+
+        /// <summary>The data connection of a download (RETR from the offset), as a stream; closing it reads the server's reply.</summary>
+        Stream BeginGetDownloadStreamSync(string path, SeekOrigin origin, long offset, AsyncOperation asyncOp)
+        {
+            return new DataTransferStream(this, OpenDataConnection("RETR " + path, offset, asyncOp), asyncOp);
+        }
+
+        /// <summary>The data connection of an upload (STOR, or APPE past the start), as a stream; closing it reads the server's reply.</summary>
+        Stream BeginGetUploadStreamSync(string path, SeekOrigin origin, long offset, AsyncOperation asyncOp)
+        {
+            return new DataTransferStream(this, OpenDataConnection((offset > 0 ? "APPE " : "STOR ") + path, 0, asyncOp), asyncOp);
+        }
+
+        sealed class DataTransferStream : DataSocketStream
+        {
+            readonly Ftp ftp;
+            readonly AsyncOperation asyncOp;
+            c_SA socket;
+
+            public DataTransferStream(Ftp ftp, c_SA socket, AsyncOperation asyncOp) : base(socket) { this.ftp = ftp; this.socket = socket; this.asyncOp = asyncOp; }
+
+            public override void Close()
+            {
+                if (socket == null)
+                    return;
+                socket.c_ZDB();
+                socket = null;
+                ftp.ReadResponse(2, asyncOp);
+                base.Close();
+            }
         }
 
         /// <summary>Reports the bytes of a file transferred so far (DownloadingData or UploadingData).</summary>
@@ -805,17 +847,118 @@ namespace ComponentPro.Net
 
         protected internal override long TransferDataFromStreamToFileSync(ProgressFileItem item, Stream stream, AsyncOperation asyncOp)
         {
-            return SendData((item.DestinationOffset > 0 ? "APPE " : "STOR ") + item.DestinationFileInfo.FullName, 0, stream, item, asyncOp);
+            string command = dh == "STOU" ? dh : (dh ?? (item.DestinationOffset > 0 ? "APPE" : "STOR")) + " " + item.DestinationFileInfo.FullName;
+            dh = null;
+            // a stream handed in (AppendFile, UploadUniqueFile) is read from its offset for its length
+            if (stream != item.SourceStream)
+                return SendData(command, 0, stream, item, asyncOp);
+            stream.Seek(item.SourceOffset, SeekOrigin.Begin);
+            return SendData(command, 0, stream, item, asyncOp, item.Length);
         }
 
+        /// <summary>The server's checksum of a file or a part of it (XCRC, XMD5, XSHA1 with the start and end positions).</summary>
         protected internal override Checksum GetFileChecksumSync(FileChecksumType type, string path, long offset, long length, AsyncOperation asyncOp)
         {
-            throw new NotSupportedException("The server's checksum commands are not built in this unit.");
+            FtpFeatures feature = type == FileChecksumType.Crc ? FtpFeatures.CrcChecksum : type == FileChecksumType.MD5 ? FtpFeatures.MD5Hash : type == FileChecksumType.SHA1 ? FtpFeatures.SHA1Hash : 0;
+            if ((fa & feature) == 0)
+                throw new FtpException(string.Format(ErrStr.UnsupportedChecksum, type), FtpExceptionStatus.OperationFailed);
+            string command = (feature == FtpFeatures.CrcChecksum ? "XCRC " : feature == FtpFeatures.MD5Hash ? "XMD5 " : "XSHA1 ") + (path.IndexOf(' ') < 0 ? path : "\"" + path + "\"");
+            if (length > -1L)
+                command += " " + offset.ToString(CultureInfo.InvariantCulture) + " " + (offset + length).ToString(CultureInfo.InvariantCulture);
+            string[] words = Execute(command, 2, asyncOp).RawResponse.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            return new Checksum(type, words[words.Length - 1]);
         }
 
         #endregion
 
         #region The transfers program 120 calls
+
+        /// <summary>
+        /// Downloads a file in parts, each over its own connection (a clone of this client, connected and logged in
+        /// as this one) from its offset (REST) into its place in the local file. With <paramref name="waitForCompletion"/>
+        /// false it returns null at once and the completion handler receives the result.
+        /// </summary>
+        public MultiPartDownloadResult MultiPartDownload(string remotePath, string localPath, long remoteOffset, long localOffset, long length, int parts, bool waitForCompletion, MultiPartDownloadErrorEventHandler errorHandler, MultiPartDownloadCompletedEventHandler downloadCompletedEventHandler)
+        {
+            if (parts <= 0)
+                throw new ArgumentOutOfRangeException("parts");
+            MultiPartDownloadState state = new MultiPartDownloadState();
+            state.RemotePath = remotePath;
+            state.Client = this;
+            state.StartPosition = remoteOffset;
+            state.PartCount = parts;
+            state.ErrorHandler = errorHandler;
+            state.CompletedHandler = downloadCompletedEventHandler;
+            state.CompletedEvent = new System.Threading.ManualResetEvent(false);
+            state.FileSize = GetFileLengthCore(remotePath, null);
+            state.Length = length < 0 || length > state.FileSize - remoteOffset ? state.FileSize - remoteOffset : length;
+            using (FileStream file = new FileStream(localPath, FileMode.OpenOrCreate, FileAccess.Write))
+                file.SetLength(localOffset + state.Length);
+            state.Parts = new DownloadPart[parts];
+            state.RunningParts = parts;
+            long partLength = state.Length / parts;
+            for (int i = 0; i < parts; i++)
+            {
+                DownloadPart part = new DownloadPart(state, i, localPath);
+                part.Offset = partLength * i;
+                part.Length = i == parts - 1 ? state.Length - partLength * i : partLength;
+                state.Parts[i] = part;
+                part.Output = new FileStream(localPath, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
+                part.Output.Seek(localOffset + part.Offset, SeekOrigin.Begin);
+            }
+            foreach (DownloadPart part in state.Parts)
+                new System.Threading.Thread(part.Run) { IsBackground = true }.Start();
+            if (!waitForCompletion)
+                return null;
+            state.CompletedEvent.WaitOne();
+            return state.Result;
+        }
+
+        private sealed partial class DownloadPart
+        {
+            /// <summary>Connects a clone of the client and downloads this part; the last part to end reports the result.</summary>
+            internal void Run()
+            {
+                MultiPartDownloadErrorType stage = MultiPartDownloadErrorType.Connecting;
+                try
+                {
+                    m_client = (Ftp)m_owner.Client.Clone();
+                    object[] conn = m_owner.Client.cr, authn = m_owner.Client.cs;
+                    m_client.Connect((string)conn[0], (int)conn[1], (SslSecurityMode)conn[2]);
+                    m_client.Authenticate((string)authn[0], (string)authn[1], (string)authn[2]);
+                    stage = MultiPartDownloadErrorType.Reading;
+                    if (!m_owner.Aborted && Length > 0)
+                        m_transferred = m_client.ReceiveData("RETR " + m_owner.RemotePath, m_owner.StartPosition + Offset, Output, null, null, Length);
+                    m_client.Disconnect();
+                }
+                catch (Exception e)
+                {
+                    Error = e;
+                    m_owner.Failed = true;
+                    if (m_owner.ErrorHandler != null)
+                    {
+                        MultiPartDownloadErrorEventArgs args = new MultiPartDownloadErrorEventArgs(stage, e, m_client, m_index);
+                        m_owner.ErrorHandler(args);
+                        if (args.Cancel)
+                            m_owner.Aborted = true;
+                    }
+                }
+                finally
+                {
+                    Output.Close();
+                }
+                System.Threading.Interlocked.Add(ref m_owner.BytesTransferred, m_transferred);
+                if (System.Threading.Interlocked.Decrement(ref m_owner.RunningParts) > 0)
+                    return;
+                Exception[] errors = null;
+                if (m_owner.Failed)
+                    errors = Array.ConvertAll(m_owner.Parts, p => p.Error);
+                m_owner.Result = new MultiPartDownloadResult(m_owner.BytesTransferred, errors);
+                if (m_owner.CompletedHandler != null)
+                    m_owner.CompletedHandler(m_owner.Result);
+                m_owner.CompletedEvent.Set();
+            }
+        }
 
         /// <summary>
         /// Downloads a remote file to a local file through the FileSystem transfer (with its Progress events);
@@ -868,9 +1011,29 @@ namespace ComponentPro.Net
             return AsyncHelper.RunAsync<long>(this, callback, userState, new AsyncMethod(RunAsyncMethod), 0, new object[] { localPath, remotePath });
         }
 
+        /// <summary>Sends NOOP asynchronously; the callback is called at the end.</summary>
+        public Task KeepAliveAsync(AsyncCompletedEventHandler callback, object userState)
+        {
+            return AsyncHelper.RunAsync(this, callback, userState, new AsyncMethod(RunAsyncMethod), 1);
+        }
+
+        /// <summary>Lists a directory's raw LIST lines asynchronously (ListRawName); the callback receives them.</summary>
+        public Task<string[]> ListRawNameAsync(string path, SearchCondition searchCondition, ExtendedAsyncCompletedEventHandler<string[]> callback, object userState)
+        {
+            return AsyncHelper.RunAsync<string[]>(this, callback, userState, new AsyncMethod(RunAsyncMethod), 2, new object[] { path, searchCondition });
+        }
+
         static object RunAsyncMethod(object owner, AsyncOperation asyncOp, int methodId, params object[] args)
         {
-            return ((Ftp)owner).UploadFile((string)args[0], (string)args[1]);
+            Ftp ftp = (Ftp)owner;
+            if (methodId == 1)
+            {
+                ftp.KeepAlive();
+                return null;
+            }
+            if (methodId == 2)
+                return ftp.ListRawName((string)args[0], (SearchCondition)args[1]);
+            return ftp.UploadFile((string)args[0], (string)args[1]);
         }
 
         /// <summary>Uploads a local folder and its tree to a remote folder (created if missing).</summary>
@@ -980,7 +1143,11 @@ namespace ComponentPro.Net
 
         public override FileChecksumType[] GetSupportedChecksumTypes()
         {
-            return new FileChecksumType[0];
+            List<FileChecksumType> types = new List<FileChecksumType>();
+            if ((fa & FtpFeatures.CrcChecksum) != 0) types.Add(FileChecksumType.Crc);
+            if ((fa & FtpFeatures.MD5Hash) != 0) types.Add(FileChecksumType.MD5);
+            if ((fa & FtpFeatures.SHA1Hash) != 0) types.Add(FileChecksumType.SHA1);
+            return types.ToArray();
         }
 
         // Transfers run through TransferDataFromFileToStreamSync and TransferDataFromStreamToFileSync, not streams.
@@ -1003,7 +1170,7 @@ namespace ComponentPro.Net
         {
             Ftp clone = new Ftp();
             clone.q = q; clone.ep = ep; clone.ef = ef; clone.eq = eq; clone.ey = ey; clone.ei = ei; clone.eu = eu;
-            clone.cr = cr; clone.cs = cs; clone.socketFactory = socketFactory;
+            clone.cr = cr; clone.cs = cs; clone.socketFactory = socketFactory; clone.certificateReceived = certificateReceived;
             return clone;
         }
 

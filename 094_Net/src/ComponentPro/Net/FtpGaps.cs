@@ -71,6 +71,14 @@ namespace ComponentPro.Net
                 throw new ArgumentException("The value cannot be empty.", paramName);
         }
 
+        internal static void OffsetAndLength(long offset, string offsetName, long length, string lengthName)
+        {
+            if (offset < 0)
+                throw new ArgumentOutOfRangeException(offsetName, offset, "Argument is out of range of valid values.");
+            if (length < -1)
+                throw new ArgumentOutOfRangeException(lengthName, length, "Argument is out of range of valid values.");
+        }
+
         internal static void SeekOriginAndOffset(SeekOrigin origin, long offset, string paramName)
         {
             if (origin == SeekOrigin.Begin && offset < 0)
@@ -122,12 +130,83 @@ namespace ComponentPro.Net
     class TransferWorker { }
     class CertificateValidator { }
     enum ListingMode { Auto }
-    public class MultiPartDownloadResult { }
-    public delegate void MultiPartDownloadErrorEventHandler(object sender, EventArgs e);
-    public delegate void MultiPartDownloadCompletedEventHandler(object sender, EventArgs e);
+    /// <summary>The result of a multipart download: the bytes written and the errors of the parts that failed (null when none did).</summary>
+    public class MultiPartDownloadResult
+    {
+        public MultiPartDownloadResult(long length, Exception[] exceptions) { Length = length; Exceptions = exceptions; }
+        public long Length { get; private set; }
+        public Exception[] Exceptions { get; private set; }
+    }
+    public enum MultiPartDownloadErrorType { LocalFile, Connecting, Reading }
+    /// <summary>A part of a multipart download failed; Cancel stops the parts still running.</summary>
+    public class MultiPartDownloadErrorEventArgs : EventArgs
+    {
+        public MultiPartDownloadErrorEventArgs(MultiPartDownloadErrorType type, Exception error, Ftp client, int part)
+        {
+            ErrorType = type; Error = error; Client = client; Part = part;
+        }
+        public MultiPartDownloadErrorType ErrorType { get; private set; }
+        public Exception Error { get; private set; }
+        public Ftp Client { get; private set; }
+        public int Part { get; private set; }
+        public bool Cancel { get; set; }
+    }
+    public delegate void MultiPartDownloadErrorEventHandler(MultiPartDownloadErrorEventArgs e);
+    public delegate void MultiPartDownloadCompletedEventHandler(MultiPartDownloadResult result);
 
     partial class Ftp
     {
+        // 090's TLS debug hook and request option, which FtpWebRequest hands on; the 094 engine has no use for them.
+        internal event c_QF TlsDebug { add { } remove { } }
+        internal c_EZ c_EZ { get; set; }
+    }
+    internal delegate void c_QF(object sender, c_OF e);
+    internal class c_OF : EventArgs { }
+
+    /// <summary>FtpWebRequest's asynchronous call: runs the work on a pool thread, then calls the callback.</summary>
+    internal class c_UO : IAsyncResult
+    {
+        readonly Func<object> work;
+        readonly AsyncCallback callback;
+        readonly System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+        object result;
+
+        public c_UO(Func<object> work, AsyncCallback callback, object state) { this.work = work; this.callback = callback; AsyncState = state; }
+        public object AsyncState { get; private set; }
+        public System.Threading.WaitHandle AsyncWaitHandle { get { return done; } }
+        public bool CompletedSynchronously { get { return false; } }
+        public bool IsCompleted { get; private set; }
+
+        /// <summary>Starts the work.</summary>
+        public void c_WUA()
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                try { result = work(); }
+                catch (Exception e) { result = e; }
+                IsCompleted = true;
+                done.Set();
+                if (callback != null)
+                    callback(this);
+            });
+        }
+
+        /// <summary>Waits for the work; its result, or the exception it threw.</summary>
+        public static object c_EQA(c_UO request)
+        {
+            request.done.WaitOne();
+            return request.result;
+        }
+    }
+
+    static class FtpExceptionWeb
+    {
+        /// <summary>The WebException FtpWebRequest throws for an FTP error.</summary>
+        internal static System.Net.WebException c_S4C(this FtpException e)
+        {
+            return new System.Net.WebException(e.Message, e, e.Status == FtpExceptionStatus.ProtocolError ? System.Net.WebExceptionStatus.ProtocolError
+                : e.Status == FtpExceptionStatus.ConnectionFailed ? System.Net.WebExceptionStatus.ConnectFailure : System.Net.WebExceptionStatus.UnknownError, null);
+        }
     }
 
     partial class FtpFileInfo { protected internal override void ApplyPropertiesFromSync(FileInfoBase f, AsyncOperation a){} protected internal override bool RefreshSync(AsyncOperation a)=>false; }
@@ -142,9 +221,20 @@ namespace ComponentPro
     }
 }
 
+/// <summary>090's FtpWebRequest option (its value is handed to Ftp.c_EZ).</summary>
+enum c_EZ { }
+
 /// <summary>The reply parser's member for the text of a reply without its code (Ftp.4.cs's GetSystemName).</summary>
 sealed partial class FtpResponseParser
 {
+    /// <summary>The name a STOU reply gives the stored file ("150 FILE: name", RFC 1123), else its last word.</summary>
+    public static string ParseUniqueFileName(string description)
+    {
+        int file = description.IndexOf("FILE:", StringComparison.OrdinalIgnoreCase);
+        string[] words = description.Substring(file < 0 ? 0 : file + 5).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        return file < 0 ? words[words.Length - 1] : words[0];
+    }
+
     /// <summary>The words of the last line of a reply, after its three-digit code.</summary>
     public static string ExtractCommandWords(string response)
     {
