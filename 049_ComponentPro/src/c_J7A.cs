@@ -87,6 +87,51 @@ internal abstract class c_J7A
         stream.Write(bytes, 0, bytes.Length);
     }
 
+    // The record's size in bytes as written.
+    internal virtual int c_QYB
+    {
+        get { throw new NotSupportedException(GetType().Name + " has no byte size"); }
+    }
+
+    // Reads the record from data at offset to the end of data.
+    internal void c_ZCC(byte[] data)
+    {
+        c_ZCC(data, 0);
+    }
+
+    // A record reads either from an offset to the end of data or from a counted run: each form hands on to the
+    // other, and a record overrides the one it reads by.
+    internal virtual void c_ZCC(byte[] data, int offset)
+    {
+        c_ZCC(data, offset, data.Length - offset);
+    }
+
+    internal virtual void c_ZCC(byte[] data, int offset, int count)
+    {
+        c_ZCC(data, offset);
+    }
+
+    // Reads count bytes of the stream as the record.
+    internal void c_ZCC(Stream stream, int count)
+    {
+        c_ZCC(ReadBytes(stream, count), 0, count);
+    }
+
+    // Writes the record into data at offset; returns the bytes written.
+    internal virtual int c_CBC(byte[] data, int offset)
+    {
+        throw new NotSupportedException(GetType().Name + " is not written to a buffer");
+    }
+
+    // Writes the record to the stream; returns the bytes written.
+    internal virtual int c_CBC(Stream stream)
+    {
+        byte[] data = new byte[c_QYB];
+        int written = c_CBC(data, 0);
+        stream.Write(data, 0, written);
+        return written;
+    }
+
     // Returns value with the bits under mask replaced by bitValue shifted left by shift.
     internal static int c_D7W(int value, int mask, int shift, int bitValue)
     {

@@ -359,4 +359,23 @@ namespace ComponentPro.Word
         FieldShape = 95,
         FieldUnknown = 1000
     }
+
+    /// <summary>
+    /// The group of a sprm (its sgc bits): which properties it changes.
+    /// </summary>
+    internal enum SprmGroup
+    {
+        Paragraph = 1,
+        Character = 2,
+        Picture = 3,
+        Section = 4,
+        Table = 5
+    }
+
+    /// <summary>
+    /// A sprm's whole 16-bit opcode (Sprm.Code); SprmCodes names the values.
+    /// </summary>
+    internal enum SprmCode : ushort
+    {
+    }
 }

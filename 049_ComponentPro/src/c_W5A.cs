@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+/// <summary>
+/// A grpprl: the sprms (property modifiers) of a run, paragraph, section or style, in the order they were read or
+/// set. A sprm is looked up by its opcode; setting a value for an opcode the list lacks appends a new sprm.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_W5A : c_J7A, IEnumerable
+{
+    private readonly List<c_Y5A> sprms = new List<c_Y5A>();
+
+    internal c_W5A()
+    {
+    }
+
+    internal int Count
+    {
+        get { return sprms.Count; }
+    }
+
+    // The sprm with the opcode, or null.
+    internal c_Y5A this[int sprmCode]
+    {
+        get
+        {
+            for (int i = 0; i < sprms.Count; i++)
+            {
+                if (sprms[i].OpcodeValue == sprmCode)
+                    return sprms[i];
+            }
+            return null;
+        }
+    }
+
+    internal override int c_QYB
+    {
+        get
+        {
+            int length = 0;
+            for (int i = 0; i < sprms.Count; i++)
+                length += sprms[i].Length;
+            return length;
+        }
+    }
+
+    // Reads the sprms that fill count bytes of data from offset.
+    internal override void c_ZCC(byte[] data, int offset, int count)
+    {
+        sprms.Clear();
+        int end = offset + count;
+        while (offset < end)
+        {
+            c_Y5A sprm = new c_Y5A();
+            offset = sprm.Parse(data, offset);
+            sprms.Add(sprm);
+        }
+    }
+
+    internal override int c_CBC(byte[] data, int offset)
+    {
+        int start = offset;
+        for (int i = 0; i < sprms.Count; i++)
+            offset += sprms[i].Save(data, offset);
+        return offset - start;
+    }
+
+    // Writes the sprms through the writer until size bytes are written; returns the bytes written.
+    internal int c_CBC(BinaryWriter writer, Stream stream, int size)
+    {
+        int written = 0;
+        for (int i = 0; i < sprms.Count && written < size; i++)
+            written += sprms[i].Save(writer, stream);
+        return written;
+    }
+
+    internal bool c_S3W(int sprmCode)
+    {
+        return this[sprmCode] != null;
+    }
+
+    // The operand as an unsigned 16-bit value, or the default when the sprm is absent.
+    internal ushort c_TU5(int sprmCode, ushort defaultValue)
+    {
+        c_Y5A sprm = this[sprmCode];
+        return sprm == null ? defaultValue : sprm.c_VY3;
+    }
+
+    // The operand as a toggle, or the default when the sprm is absent.
+    internal bool c_AC3(int sprmCode, bool defaultValue)
+    {
+        c_Y5A sprm = this[sprmCode];
+        return sprm == null ? defaultValue : sprm.c_O72;
+    }
+
+    // The operand as a byte, or the default when the sprm is absent.
+    internal byte c_BQG(int sprmCode, byte defaultValue)
+    {
+        c_Y5A sprm = this[sprmCode];
+        return sprm == null ? defaultValue : sprm.c_FU2;
+    }
+
+    // The sprm with the opcode, appended when the list lacks it.
+    private c_Y5A GetOrAdd(int sprmCode)
+    {
+        c_Y5A sprm = this[sprmCode];
+        if (sprm == null)
+        {
+            sprm = new c_Y5A(sprmCode);
+            sprms.Add(sprm);
+        }
+        return sprm;
+    }
+
+    internal void c_TMG(int sprmCode, ushort value)
+    {
+        GetOrAdd(sprmCode).UShortValue = value;
+    }
+
+    internal void c_TMG(int sprmCode, bool value)
+    {
+        GetOrAdd(sprmCode).ToggleValue = value;
+    }
+
+    internal void c_TMG(int sprmCode, byte value)
+    {
+        GetOrAdd(sprmCode).ByteValue = value;
+    }
+
+    public IEnumerator GetEnumerator()
+    {
+        return sprms.GetEnumerator();
+    }
+}

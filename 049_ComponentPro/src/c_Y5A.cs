@@ -1,0 +1,70 @@
+using ComponentPro.Word;
+
+/// <summary>
+/// One sprm (a property modifier: opcode and operand) under the names the .doc reader and writer use; the same
+/// thing as 049's readable Sprm, which reads, writes and sizes it.
+/// </summary>
+[System.CLSCompliant(false)]
+internal class c_Y5A : Sprm
+{
+    internal c_Y5A()
+    {
+    }
+
+    internal c_Y5A(int sprmCode)
+        : base(sprmCode)
+    {
+    }
+
+    // The opcode.
+    internal ushort c_XFB
+    {
+        get { return Opcode; }
+        set { Opcode = value; }
+    }
+
+    // The operand bytes.
+    internal byte[] c_JT2
+    {
+        get { return Operand; }
+        set { Operand = value; }
+    }
+
+    // The operand as a toggle.
+    internal bool c_O72
+    {
+        get { return ToggleValue; }
+    }
+
+    // The operand as a byte.
+    internal byte c_FU2
+    {
+        get { return ByteValue; }
+    }
+
+    // The operand as a signed 16-bit value.
+    internal short c_X8W
+    {
+        get { return ShortValue; }
+        set { ShortValue = value; }
+    }
+
+    // The operand as an unsigned 16-bit value.
+    internal ushort c_VY3
+    {
+        get { return UShortValue; }
+    }
+
+    // The operand as a 32-bit value.
+    internal int c_CDN
+    {
+        get { return IntValue; }
+        set { IntValue = value; }
+    }
+
+    // The operand as a number of its own size (two or four bytes).
+    internal int c_DW5
+    {
+        get { return OperandLength == 4 ? IntValue : UShortValue; }
+    }
+}

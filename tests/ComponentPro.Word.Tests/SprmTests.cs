@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ComponentPro.Word;
+using Xunit;
+
+namespace ComponentPro.Word.Tests
+{
+    // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, c_W5A a run's or
+    // paragraph's list of them (grpprl), c_J4A a run's character properties (CHPX) read from the formatting pages
+    // the character bin table points at.
+    public class SprmTests
+    {
+        private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+
+        private static byte[] ReadStream(c_ETA storage, string name)
+        {
+            using (Stream s = storage.c_ZUV(name))
+            {
+                s.Position = 0;
+                byte[] bytes = new byte[s.Length];
+                int read = 0, n;
+                while (read < bytes.Length && (n = s.Read(bytes, read, bytes.Length - read)) > 0)
+                    read += n;
+                return bytes;
+            }
+        }
+
+        // Data/runs.doc (LibreOffice, from RTF): "Plain " in 12 pt, "Bold" in bold, "Mono" in Liberation Mono 16 pt. Each
+        // run of its character formatting pages (FKP: run offsets, then a word offset per run to its CHPX, the run
+        // count in the last byte) is read as a CHPX: its sprms fill the CHPX's length exactly, it is written back as
+        // the same bytes; one run is bold, and one names a font of the font table (sprmCRgFtc0) with its size.
+        [Fact]
+        public void CharacterPropertiesOfEachRunAreReadAsSprmsAndWrittenBack()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream tableStream = new MemoryStream(table);
+                tableStream.Position = fib.c_GA6;
+                c_U4A fonts = new c_U4A();
+                fonts.c_ZCC(tableStream, fib.c_HA6);
+                tableStream.Position = fib.c_AA6;
+                c_Y3A bins = new c_Y3A(tableStream, fib.c_BA6);
+
+                var fontNames = new List<string>();
+                int boldRuns = 0;
+                for (int b = 0; b < bins.c_EQ5; b++)
+                {
+                    byte[] page = new byte[512];
+                    Array.Copy(wordDocument, bins.c_O7V[b].c_GBC * 512, page, 0, 512);
+                    int runs = page[511];
+                    for (int r = 0; r < runs; r++)
+                    {
+                        int offset = page[4 * (runs + 1) + r] * 2;
+                        if (offset == 0)
+                            continue;
+                        int length = page[offset];
+                        c_J4A chpx = new c_J4A(page, offset);
+                        Assert.Equal(length + 1, chpx.c_QYB);
+                        Assert.Equal(length, chpx.c_NY2.Cast<c_Y5A>().Sum(s => s.Length));
+                        byte[] written = new byte[chpx.c_QYB];
+                        Assert.Equal(length + 1, chpx.c_CBC(written, 0));
+                        Assert.Equal(page.Skip(offset).Take(length + 1).ToArray(), written);
+                        if (chpx.c_NRH)
+                            boldRuns++;
+                        if (chpx.c_NY2.c_S3W(0x4A4F))
+                        {
+                            fontNames.Add(fonts.c_TJ6[chpx.c_QU5].c_VUN);
+                            Assert.Equal((ushort)32, chpx.c_NY2.c_TU5(0x4A43, 0));
+                        }
+                    }
+                }
+                Assert.Equal(new[] { "Liberation Mono" }, fontNames);
+                Assert.Equal(1, boldRuns);
+            }
+        }
+
+        // The operand's size comes from the opcode's size bits: fixed sizes take no length byte, variable ones one
+        // length byte, and 0xD608 (sprmTDefTable) a two-byte length one more than the operand.
+        [Fact]
+        public void OperandLengthFollowsTheOpcode()
+        {
+            byte[] grpprl =
+            {
+                0x35, 0x08, 0x01,                   // sprmCFBold, toggle: 1 byte
+                0x43, 0x4A, 0x18, 0x00,             // sprmCHps, 2 bytes: 24 half points
+                0x70, 0x68, 0x11, 0x22, 0x33, 0x00, // sprmCCv, 4 bytes
+                0x08, 0xD6, 0x03, 0x00, 0xAA, 0xBB, // sprmTDefTable: length 3 = 2 operand bytes
+                0x34, 0xC6, 0x02, 0x05, 0x06        // variable: one length byte
+            };
+            c_W5A sprms = new c_W5A();
+            sprms.c_ZCC(grpprl, 0, grpprl.Length);
+            Assert.Equal(5, sprms.Count);
+            Assert.True(sprms.c_AC3(0x835, false));
+            Assert.Equal((ushort)24, sprms.c_TU5(0x4A43, 0));
+            Assert.Equal(0x332211, sprms[0x6870].c_CDN);
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].c_JT2);
+            Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].c_JT2);
+            Assert.Equal(grpprl.Length, sprms.c_QYB);
+            byte[] written = new byte[sprms.c_QYB];
+            Assert.Equal(grpprl.Length, sprms.c_CBC(written, 0));
+            Assert.Equal(grpprl, written);
+        }
+
+        // A value set for an opcode the list lacks appends a sprm of the opcode's size; an absent opcode reads as the
+        // default given; a present one is changed in place.
+        [Fact]
+        public void SettingAnAbsentSprmAppendsItAndAbsentOnesReadAsTheDefault()
+        {
+            c_J4A chpx = new c_J4A(new byte[] { 0 }, 0);
+            Assert.Equal((ushort)0xFFFF, chpx.c_QU5);
+            Assert.False(chpx.c_NRH);
+            chpx.c_QU5 = 3;
+            chpx.c_NRH = true;
+            chpx.c_QU5 = 4;
+            Assert.Equal(2, chpx.c_JW5);
+            byte[] written = new byte[chpx.c_QYB];
+            chpx.c_CBC(written, 0);
+            Assert.Equal(new byte[] { 7, 0x4F, 0x4A, 4, 0, 0x35, 0x08, 1 }, written);
+        }
+    }
+}
