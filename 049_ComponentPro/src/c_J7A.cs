@@ -87,10 +87,47 @@ internal abstract class c_J7A
         stream.Write(bytes, 0, bytes.Length);
     }
 
+    protected c_J7A()
+    {
+    }
+
+    // The record read from data (to its end, from offset, or count bytes from offset) or from count bytes of a stream.
+    protected c_J7A(byte[] data)
+    {
+        c_ZCC(data);
+    }
+
+    protected c_J7A(byte[] data, int offset)
+    {
+        c_ZCC(data, offset);
+    }
+
+    protected c_J7A(byte[] data, int offset, int count)
+    {
+        c_ZCC(data, offset, count);
+    }
+
+    protected c_J7A(Stream stream, int count)
+    {
+        c_ZCC(stream, count);
+    }
+
+    // The fixed-size structure that holds a record's fields, where it keeps them in one: the record's size, read and
+    // write are the structure's, unless the record overrides them.
+    protected virtual c_N4A c_DU5
+    {
+        get { return null; }
+    }
+
     // The record's size in bytes as written.
     internal virtual int c_QYB
     {
-        get { throw new NotSupportedException(GetType().Name + " has no byte size"); }
+        get
+        {
+            if (c_DU5 == null)
+                throw new NotSupportedException(GetType().Name + " has no byte size");
+            return c_DU5.c_QYB;
+        }
     }
 
     // Reads the record from data at offset to the end of data.
@@ -103,7 +140,10 @@ internal abstract class c_J7A
     // other, and a record overrides the one it reads by.
     internal virtual void c_ZCC(byte[] data, int offset)
     {
-        c_ZCC(data, offset, data.Length - offset);
+        if (c_DU5 != null)
+            c_DU5.c_ZCC(data, offset);
+        else
+            c_ZCC(data, offset, data.Length - offset);
     }
 
     internal virtual void c_ZCC(byte[] data, int offset, int count)
@@ -120,7 +160,9 @@ internal abstract class c_J7A
     // Writes the record into data at offset; returns the bytes written.
     internal virtual int c_CBC(byte[] data, int offset)
     {
-        throw new NotSupportedException(GetType().Name + " is not written to a buffer");
+        if (c_DU5 == null)
+            throw new NotSupportedException(GetType().Name + " is not written to a buffer");
+        return c_DU5.c_CBC(data, offset);
     }
 
     // Writes the record to the stream; returns the bytes written.
@@ -130,6 +172,46 @@ internal abstract class c_J7A
         int written = c_CBC(data, 0);
         stream.Write(data, 0, written);
         return written;
+    }
+
+    // Reads byteCount bytes of data from offset as UTF-16 text.
+    internal static string c_YHE(byte[] data, int offset, int byteCount)
+    {
+        return Encoding.Unicode.GetString(data, offset, byteCount);
+    }
+
+    // Writes value as UTF-16 text into data at offset, moving offset past it.
+    internal static void c_QKW(byte[] data, string value, ref int offset)
+    {
+        offset += Encoding.Unicode.GetBytes(value, 0, value.Length, data, offset);
+    }
+
+    // Whether the bit is set in value.
+    internal static bool c_XT5(int value, int bit)
+    {
+        return (value & (1 << bit)) != 0;
+    }
+
+    internal static bool c_XT5(uint value, int bit)
+    {
+        return (value & (1u << bit)) != 0;
+    }
+
+    // Returns value with the bit set or cleared.
+    internal static int c_YT5(int value, int bit, bool on)
+    {
+        return on ? value | (1 << bit) : value & ~(1 << bit);
+    }
+
+    internal static uint c_YT5(uint value, int bit, bool on)
+    {
+        return on ? value | (1u << bit) : value & ~(1u << bit);
+    }
+
+    // Returns value with the bits under mask replaced by bitValue.
+    internal static uint c_D7W(uint value, int mask, int bitValue)
+    {
+        return (value & ~(uint)mask) | ((uint)bitValue & (uint)mask);
     }
 
     // Returns value with the bits under mask replaced by bitValue shifted left by shift.

@@ -124,5 +124,70 @@ namespace ComponentPro.Word.Tests
             chpx.c_CBC(written, 0);
             Assert.Equal(new byte[] { 7, 0x4F, 0x4A, 4, 0, 0x35, 0x08, 1 }, written);
         }
+    
+        // The section's properties (SEPX at the section descriptor's offset: a length, then the sprms) read as a
+        // grpprl record: the length is its header, the sprms fill it, the page is A4 or Letter (sprmSXaPage and
+        // sprmSYaPage, in twips), and it is written back as read.
+        [Fact]
+        public void SectionPropertiesAreReadAsAGrpprlRecord()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                MemoryStream tableStream = new MemoryStream(ReadStream(compound.c_YUV, fib.c_TE8));
+                tableStream.Position = fib.c_O95;
+                int offset = (int)new c_S5A(tableStream, fib.c_P95).c_KZ3[0].c_AS6;
+                int length = BitConverter.ToUInt16(wordDocument, offset);
+                byte[] sepx = wordDocument.Skip(offset).Take(length + 2).ToArray();
+
+                GrpprlRecord record = new GrpprlRecord(sepx);
+                Assert.Equal(length, record.Header);
+                Assert.Equal(length + 2, record.c_QYB);
+                ushort width = record.Grpprl.c_TU5(0xB01F, 0), height = record.Grpprl.c_TU5(0xB020, 0);
+                Assert.Contains(new[] { (int)width, height }, new[] { new[] { 11906, 16838 }, new[] { 12240, 15840 } });
+                MemoryStream written = new MemoryStream();
+                Assert.Equal(length + 2, record.c_CBC(written));
+                Assert.Equal(sepx, written.ToArray());
+            }
+        }
+
+        // The font table (SttbfFfn: a count and extra-data size, then each font record behind its length less one)
+        // read record by record as FontFamilyName: the names are the font table's, and each record is written back
+        // as read.
+        [Fact]
+        public void FontRecordsAreReadAndWrittenBackOneByOne()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream tableStream = new MemoryStream(table);
+                tableStream.Position = fib.c_GA6;
+                c_U4A fonts = new c_U4A();
+                fonts.c_ZCC(tableStream, fib.c_HA6);
+
+                int position = fib.c_GA6 + 4;
+                var names = new List<string>();
+                for (int i = 0; i < BitConverter.ToUInt16(table, fib.c_GA6); i++)
+                {
+                    int length = table[position] + 1;
+                    FontFamilyName font = new FontFamilyName();
+                    font.c_ZCC(table, position, length);
+                    names.Add(font.FontName);
+                    Assert.Equal(fonts.c_TJ6[i].c_KJ6 ?? "", font.AlternateName ?? "");
+                    byte[] written = new byte[length];
+                    Assert.Equal(length, font.c_CBC(written, 0));
+                    Assert.Equal(table.Skip(position).Take(length).ToArray(), written);
+                    position += length;
+                }
+                Assert.Equal(fonts.c_TJ6.Select(f => f.c_VUN), names);
+                Assert.Contains("Liberation Mono", names);
+            }
+        }
     }
 }

@@ -158,9 +158,9 @@ namespace ComponentPro.Word
 
 			// Calc actually bytes for variable part
 			int nameLength = c_QYB - fixedLength;
-			// The name area is capped at 65 bytes even if the declared record is longer.
-			if (nameLength > MaxNameLength)
-				nameLength = MaxNameLength;
+			// The name area is capped at 65 characters (two bytes each) even if the declared record is longer.
+			if (nameLength > MaxNameLength * 2)
+				nameLength = MaxNameLength * 2;
 			if (nameLength < 2 || c_E6V < 0 || c_E6V > c_CVM.Length || nameLength > c_CVM.Length - c_E6V)
 				throw new ArgumentException("Length of FFN record data is incorrect!");
 
