@@ -51,6 +51,14 @@ internal class c_A7A
     }
 
     /// <summary>
+    /// Gets the size of each style's fixed part (cbSTDBaseInFile: 10, or 18 with the post-2000 fields).
+    /// </summary>
+    internal ushort StdBaseLength
+    {
+        get { return BitConverter.ToUInt16(data, 2); }
+    }
+
+    /// <summary>
     /// Gets the default fonts (indexes into the font table) for ASCII, East Asian and other text.
     /// </summary>
     internal ushort[] c_G06

@@ -189,5 +189,49 @@ namespace ComponentPro.Word.Tests
                 Assert.Contains("Liberation Mono", names);
             }
         }
+    
+        // The style sheet of Data/runs.doc read style by style (c_Z6A, each behind its length, after the style sheet
+        // information): the Normal style (identifier 0) is a paragraph style based on none whose paragraph properties
+        // carry its own index and whose character properties its 12 pt size; the Heading style is based on Normal and
+        // followed by Text Body; every style's base is a style of the sheet; each style is written back as read.
+        [Fact]
+        public void StylesAreReadWithTheirFormattingAndWrittenBack()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_D95;
+                c_A7A info = new c_A7A(stream, c_J7A.c_DEG(stream));
+                var styles = new List<c_Z6A>();
+                for (int i = 0; i < info.c_D4W; i++)
+                {
+                    ushort length = c_J7A.c_DEG(stream);
+                    long start = stream.Position;
+                    c_Z6A style = new c_Z6A(stream, length, info);
+                    styles.Add(style);
+                    if (style.c_TWX == null)
+                        continue;
+                    Assert.Equal(length, style.c_QYB);
+                    MemoryStream written = new MemoryStream();
+                    style.c_CBC(written);
+                    Assert.Equal(table.Skip((int)start).Take(length).ToArray(), written.ToArray());
+                    Assert.True(style.c_P4W == 0xFFF || style.c_P4W < info.c_D4W);
+                }
+                Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
+                c_Z6A normal = styles[0];
+                Assert.Equal(0, normal.c_OQW);
+                Assert.Equal(c_P7A.A, normal.c_GYE);
+                Assert.Equal(0xFFF, normal.c_P4W);
+                Assert.Equal(0, normal.c_B16.c_AN6);
+                Assert.Equal((ushort)24, normal.c_A16.c_NY2.c_TU5(0x4A43, 0));
+                c_Z6A heading = styles.Single(s => s.c_TWX == "Heading");
+                Assert.Equal(0, heading.c_P4W);
+                Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);
+            }
+        }
     }
 }

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using ComponentPro.Word;
+
+/// <summary>
+/// A paragraph's (or a style's) property record under the names the .doc reader uses: the style index as its
+/// header (c_AN6), then its sprms (c_NY2). The same thing as 049's GrpprlRecord, which reads and writes it.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_K5A : GrpprlRecord
+{
+    internal c_K5A()
+    {
+    }
+
+    internal c_K5A(byte[] data)
+        : base(data)
+    {
+    }
+
+    internal c_K5A(Stream stream, int count, bool noHeader)
+        : base(stream, count, noHeader)
+    {
+    }
+
+    internal c_W5A c_NY2
+    {
+        get { return Grpprl; }
+    }
+
+    internal int c_JW5
+    {
+        get { return SprmCount; }
+    }
+
+    internal ushort c_AN6
+    {
+        get { return Header; }
+        set { Header = value; }
+    }
+}
