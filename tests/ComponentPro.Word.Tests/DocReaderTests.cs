@@ -32,7 +32,7 @@ namespace ComponentPro.Word.Tests
         }
 
         // The document's text, piece by piece (bit 30 of a piece's offset: 8-bit text at half the offset).
-        private static string PieceText(c_N5A pieces, byte[] wordDocument)
+        internal static string PieceText(c_N5A pieces, byte[] wordDocument)
         {
             var text = new StringBuilder();
             for (int i = 0; i < pieces.c_EQ5; i++)
@@ -47,7 +47,7 @@ namespace ComponentPro.Word.Tests
             return text.ToString();
         }
 
-        private static c_N5A ReadPieces(c_DDB fib, byte[] table)
+        internal static c_N5A ReadPieces(c_DDB fib, byte[] table)
         {
             Assert.Equal(2, table[fib.c_LB6]);
             byte[] plc = new byte[BitConverter.ToInt32(table, fib.c_LB6 + 1)];

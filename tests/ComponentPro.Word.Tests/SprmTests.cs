@@ -233,5 +233,40 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);
             }
         }
+    
+        // Data/notes.doc (LibreOffice, from RTF): "Text" and " more" each followed by an auto-numbered footnote. The
+        // footnote tables at the FIB's offsets give two references, each at the reference mark (character 2) in the
+        // main text and auto-numbered, and the positions of the notes' texts in the footnote story (two notes, the
+        // end, and one more); both tables are written back as read, at offsets the FIB is given.
+        [Fact]
+        public void FootnoteTablesPlaceTheReferencesAndTheNotes()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "notes.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
+
+                c_X9A footnotes = new c_X9A(new MemoryStream(table), fib);
+                Assert.Equal(2, footnotes.c_WLC);
+                byte[] references = table.Skip(fib.c_F95).Take(fib.c_G95).ToArray();
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal('\x02', text[BitConverter.ToInt32(references, i * 4)]);
+                    Assert.NotEqual(0, footnotes.c_OA7(i));
+                }
+                Assert.Equal(16, fib.c_J95);
+
+                c_DDB written = new c_DDB();
+                MemoryStream output = new MemoryStream();
+                footnotes.c_FOB(output, written);
+                byte[] bytes = output.ToArray();
+                Assert.Equal(references, bytes.Skip(written.c_F95).Take(written.c_G95).ToArray());
+                Assert.Equal(table.Skip(fib.c_H95).Take(fib.c_J95).ToArray(), bytes.Skip(written.c_H95).Take(written.c_J95).ToArray());
+            }
+        }
     }
 }
