@@ -268,5 +268,36 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(table.Skip(fib.c_H95).Take(fib.c_J95).ToArray(), bytes.Skip(written.c_H95).Take(written.c_J95).ToArray());
             }
         }
+    
+        // Data/comment.doc (LibreOffice, from RTF): "Text", a comment by Ann Bee (initials AB), " more.". The tables
+        // at the FIB's annotation fields give one reference, at the annotation mark (character 5) in the main text,
+        // whose entry starts with the initials (a length, then UTF-16); both tables are written back as read.
+        [Fact]
+        public void AnnotationTablesPlaceTheCommentAndItsAuthor()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
+
+                c_R7A comments = new c_R7A(new MemoryStream(table), fib);
+                Assert.Equal(1, comments.c_WLC);
+                byte[] references = table.Skip(fib.c_K95).Take(fib.c_M95).ToArray();
+                Assert.Equal('\x05', text[BitConverter.ToInt32(references, 0)]);
+                Assert.Equal(2, BitConverter.ToUInt16(references, 8));
+                Assert.Equal("AB", System.Text.Encoding.Unicode.GetString(references, 10, 4));
+
+                c_DDB written = new c_DDB();
+                MemoryStream output = new MemoryStream();
+                comments.c_FOB(output, written);
+                byte[] bytes = output.ToArray();
+                Assert.Equal(references, bytes.Skip(written.c_K95).Take(written.c_M95).ToArray());
+                Assert.Equal(table.Skip(fib.c_L95).Take(fib.c_N95).ToArray(), bytes.Skip(written.c_L95).Take(written.c_N95).ToArray());
+            }
+        }
     }
 }
