@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A map kept in key order (character position to a record, story to such a map), as the .doc tables read and write
-/// it: the writers walk Keys and Values in order.
+/// it: the writers walk Keys and Values in order, and the text box tables take them by index.
 /// </summary>
-internal class c_EWA<TKey, TValue> : SortedDictionary<TKey, TValue>
+internal class c_EWA<TKey, TValue> : SortedList<TKey, TValue>
 {
 }
 

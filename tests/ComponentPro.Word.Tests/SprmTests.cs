@@ -299,5 +299,32 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(table.Skip(fib.c_L95).Take(fib.c_N95).ToArray(), bytes.Skip(written.c_L95).Take(written.c_N95).ToArray());
             }
         }
+    
+        // Data/box.doc (LibreOffice, from RTF): "Before", a text box holding "Box text", " After". The text box tables
+        // at the FIB's offsets give the main text one shape anchor and a text box whose shape identifier is the
+        // anchor's, at the start of the text box story (followed by the entry that closes the story after "Box
+        // text" and its two marks); the text box table is written back as read.
+        [Fact]
+        public void TextBoxTablesJoinTheTextBoxToItsShape()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "box.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+
+                c_Z7A boxes = new c_Z7A(fib, new MemoryStream(table));
+                Assert.Equal(new[] { 0, 10 }, boxes.c_ZMX.Keys);
+                Assert.Single(boxes.c_QC7);
+                Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(c_RDB.F, 0));
+
+                byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
+                c_DDB written = new c_DDB();
+                MemoryStream output = new MemoryStream();
+                boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.c_ZMX.Count), 0);
+                Assert.Equal(boxTable, output.ToArray().Skip(written.c_HD6).Take(written.c_JD6).ToArray());
+            }
+        }
     }
 }
