@@ -1,0 +1,330 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ComponentPro.Word;
+using Xunit;
+
+namespace ComponentPro.Word.Tests
+{
+    // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, c_W5A a run's or
+    // paragraph's list of them (grpprl), c_J4A a run's character properties (CHPX) read from the formatting pages
+    // the character bin table points at.
+    public class SprmTests
+    {
+        private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+
+        private static byte[] ReadStream(c_ETA storage, string name)
+        {
+            using (Stream s = storage.c_ZUV(name))
+            {
+                s.Position = 0;
+                byte[] bytes = new byte[s.Length];
+                int read = 0, n;
+                while (read < bytes.Length && (n = s.Read(bytes, read, bytes.Length - read)) > 0)
+                    read += n;
+                return bytes;
+            }
+        }
+
+        // Data/runs.doc (LibreOffice, from RTF): "Plain " in 12 pt, "Bold" in bold, "Mono" in Liberation Mono 16 pt. Each
+        // run of its character formatting pages (FKP: run offsets, then a word offset per run to its CHPX, the run
+        // count in the last byte) is read as a CHPX: its sprms fill the CHPX's length exactly, it is written back as
+        // the same bytes; one run is bold, and one names a font of the font table (sprmCRgFtc0) with its size.
+        [Fact]
+        public void CharacterPropertiesOfEachRunAreReadAsSprmsAndWrittenBack()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream tableStream = new MemoryStream(table);
+                tableStream.Position = fib.c_GA6;
+                c_U4A fonts = new c_U4A();
+                fonts.c_ZCC(tableStream, fib.c_HA6);
+                tableStream.Position = fib.c_AA6;
+                c_Y3A bins = new c_Y3A(tableStream, fib.c_BA6);
+
+                var fontNames = new List<string>();
+                int boldRuns = 0;
+                for (int b = 0; b < bins.c_EQ5; b++)
+                {
+                    byte[] page = new byte[512];
+                    Array.Copy(wordDocument, bins.c_O7V[b].c_GBC * 512, page, 0, 512);
+                    int runs = page[511];
+                    for (int r = 0; r < runs; r++)
+                    {
+                        int offset = page[4 * (runs + 1) + r] * 2;
+                        if (offset == 0)
+                            continue;
+                        int length = page[offset];
+                        c_J4A chpx = new c_J4A(page, offset);
+                        Assert.Equal(length + 1, chpx.c_QYB);
+                        Assert.Equal(length, chpx.c_NY2.Cast<c_Y5A>().Sum(s => s.Length));
+                        byte[] written = new byte[chpx.c_QYB];
+                        Assert.Equal(length + 1, chpx.c_CBC(written, 0));
+                        Assert.Equal(page.Skip(offset).Take(length + 1).ToArray(), written);
+                        if (chpx.c_NRH)
+                            boldRuns++;
+                        if (chpx.c_NY2.c_S3W(0x4A4F))
+                        {
+                            fontNames.Add(fonts.c_TJ6[chpx.c_QU5].c_VUN);
+                            Assert.Equal((ushort)32, chpx.c_NY2.c_TU5(0x4A43, 0));
+                        }
+                    }
+                }
+                Assert.Equal(new[] { "Liberation Mono" }, fontNames);
+                Assert.Equal(1, boldRuns);
+            }
+        }
+
+        // The operand's size comes from the opcode's size bits: fixed sizes take no length byte, variable ones one
+        // length byte, and 0xD608 (sprmTDefTable) a two-byte length one more than the operand.
+        [Fact]
+        public void OperandLengthFollowsTheOpcode()
+        {
+            byte[] grpprl =
+            {
+                0x35, 0x08, 0x01,                   // sprmCFBold, toggle: 1 byte
+                0x43, 0x4A, 0x18, 0x00,             // sprmCHps, 2 bytes: 24 half points
+                0x70, 0x68, 0x11, 0x22, 0x33, 0x00, // sprmCCv, 4 bytes
+                0x08, 0xD6, 0x03, 0x00, 0xAA, 0xBB, // sprmTDefTable: length 3 = 2 operand bytes
+                0x34, 0xC6, 0x02, 0x05, 0x06        // variable: one length byte
+            };
+            c_W5A sprms = new c_W5A();
+            sprms.c_ZCC(grpprl, 0, grpprl.Length);
+            Assert.Equal(5, sprms.Count);
+            Assert.True(sprms.c_AC3(0x835, false));
+            Assert.Equal((ushort)24, sprms.c_TU5(0x4A43, 0));
+            Assert.Equal(0x332211, sprms[0x6870].c_CDN);
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].c_JT2);
+            Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].c_JT2);
+            Assert.Equal(grpprl.Length, sprms.c_QYB);
+            byte[] written = new byte[sprms.c_QYB];
+            Assert.Equal(grpprl.Length, sprms.c_CBC(written, 0));
+            Assert.Equal(grpprl, written);
+        }
+
+        // A value set for an opcode the list lacks appends a sprm of the opcode's size; an absent opcode reads as the
+        // default given; a present one is changed in place.
+        [Fact]
+        public void SettingAnAbsentSprmAppendsItAndAbsentOnesReadAsTheDefault()
+        {
+            c_J4A chpx = new c_J4A(new byte[] { 0 }, 0);
+            Assert.Equal((ushort)0xFFFF, chpx.c_QU5);
+            Assert.False(chpx.c_NRH);
+            chpx.c_QU5 = 3;
+            chpx.c_NRH = true;
+            chpx.c_QU5 = 4;
+            Assert.Equal(2, chpx.c_JW5);
+            byte[] written = new byte[chpx.c_QYB];
+            chpx.c_CBC(written, 0);
+            Assert.Equal(new byte[] { 7, 0x4F, 0x4A, 4, 0, 0x35, 0x08, 1 }, written);
+        }
+    
+        // The section's properties (SEPX at the section descriptor's offset: a length, then the sprms) read as a
+        // grpprl record: the length is its header, the sprms fill it, the page is A4 or Letter (sprmSXaPage and
+        // sprmSYaPage, in twips), and it is written back as read.
+        [Fact]
+        public void SectionPropertiesAreReadAsAGrpprlRecord()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                MemoryStream tableStream = new MemoryStream(ReadStream(compound.c_YUV, fib.c_TE8));
+                tableStream.Position = fib.c_O95;
+                int offset = (int)new c_S5A(tableStream, fib.c_P95).c_KZ3[0].c_AS6;
+                int length = BitConverter.ToUInt16(wordDocument, offset);
+                byte[] sepx = wordDocument.Skip(offset).Take(length + 2).ToArray();
+
+                GrpprlRecord record = new GrpprlRecord(sepx);
+                Assert.Equal(length, record.Header);
+                Assert.Equal(length + 2, record.c_QYB);
+                ushort width = record.Grpprl.c_TU5(0xB01F, 0), height = record.Grpprl.c_TU5(0xB020, 0);
+                Assert.Contains(new[] { (int)width, height }, new[] { new[] { 11906, 16838 }, new[] { 12240, 15840 } });
+                MemoryStream written = new MemoryStream();
+                Assert.Equal(length + 2, record.c_CBC(written));
+                Assert.Equal(sepx, written.ToArray());
+            }
+        }
+
+        // The font table (SttbfFfn: a count and extra-data size, then each font record behind its length less one)
+        // read record by record as FontFamilyName: the names are the font table's, and each record is written back
+        // as read.
+        [Fact]
+        public void FontRecordsAreReadAndWrittenBackOneByOne()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream tableStream = new MemoryStream(table);
+                tableStream.Position = fib.c_GA6;
+                c_U4A fonts = new c_U4A();
+                fonts.c_ZCC(tableStream, fib.c_HA6);
+
+                int position = fib.c_GA6 + 4;
+                var names = new List<string>();
+                for (int i = 0; i < BitConverter.ToUInt16(table, fib.c_GA6); i++)
+                {
+                    int length = table[position] + 1;
+                    FontFamilyName font = new FontFamilyName();
+                    font.c_ZCC(table, position, length);
+                    names.Add(font.FontName);
+                    Assert.Equal(fonts.c_TJ6[i].c_KJ6 ?? "", font.AlternateName ?? "");
+                    byte[] written = new byte[length];
+                    Assert.Equal(length, font.c_CBC(written, 0));
+                    Assert.Equal(table.Skip(position).Take(length).ToArray(), written);
+                    position += length;
+                }
+                Assert.Equal(fonts.c_TJ6.Select(f => f.c_VUN), names);
+                Assert.Contains("Liberation Mono", names);
+            }
+        }
+    
+        // The style sheet of Data/runs.doc read style by style (c_Z6A, each behind its length, after the style sheet
+        // information): the Normal style (identifier 0) is a paragraph style based on none whose paragraph properties
+        // carry its own index and whose character properties its 12 pt size; the Heading style is based on Normal and
+        // followed by Text Body; every style's base is a style of the sheet; each style is written back as read.
+        [Fact]
+        public void StylesAreReadWithTheirFormattingAndWrittenBack()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                MemoryStream stream = new MemoryStream(table);
+                stream.Position = fib.c_D95;
+                c_A7A info = new c_A7A(stream, c_J7A.c_DEG(stream));
+                var styles = new List<c_Z6A>();
+                for (int i = 0; i < info.c_D4W; i++)
+                {
+                    ushort length = c_J7A.c_DEG(stream);
+                    long start = stream.Position;
+                    c_Z6A style = new c_Z6A(stream, length, info);
+                    styles.Add(style);
+                    if (style.c_TWX == null)
+                        continue;
+                    Assert.Equal(length, style.c_QYB);
+                    MemoryStream written = new MemoryStream();
+                    style.c_CBC(written);
+                    Assert.Equal(table.Skip((int)start).Take(length).ToArray(), written.ToArray());
+                    Assert.True(style.c_P4W == 0xFFF || style.c_P4W < info.c_D4W);
+                }
+                Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
+                c_Z6A normal = styles[0];
+                Assert.Equal(0, normal.c_OQW);
+                Assert.Equal(c_P7A.A, normal.c_GYE);
+                Assert.Equal(0xFFF, normal.c_P4W);
+                Assert.Equal(0, normal.c_B16.c_AN6);
+                Assert.Equal((ushort)24, normal.c_A16.c_NY2.c_TU5(0x4A43, 0));
+                c_Z6A heading = styles.Single(s => s.c_TWX == "Heading");
+                Assert.Equal(0, heading.c_P4W);
+                Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);
+            }
+        }
+    
+        // Data/notes.doc (LibreOffice, from RTF): "Text" and " more" each followed by an auto-numbered footnote. The
+        // footnote tables at the FIB's offsets give two references, each at the reference mark (character 2) in the
+        // main text and auto-numbered, and the positions of the notes' texts in the footnote story (two notes, the
+        // end, and one more); both tables are written back as read, at offsets the FIB is given.
+        [Fact]
+        public void FootnoteTablesPlaceTheReferencesAndTheNotes()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "notes.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
+
+                c_X9A footnotes = new c_X9A(new MemoryStream(table), fib);
+                Assert.Equal(2, footnotes.c_WLC);
+                byte[] references = table.Skip(fib.c_F95).Take(fib.c_G95).ToArray();
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal('\x02', text[BitConverter.ToInt32(references, i * 4)]);
+                    Assert.NotEqual(0, footnotes.c_OA7(i));
+                }
+                Assert.Equal(16, fib.c_J95);
+
+                c_DDB written = new c_DDB();
+                MemoryStream output = new MemoryStream();
+                footnotes.c_FOB(output, written);
+                byte[] bytes = output.ToArray();
+                Assert.Equal(references, bytes.Skip(written.c_F95).Take(written.c_G95).ToArray());
+                Assert.Equal(table.Skip(fib.c_H95).Take(fib.c_J95).ToArray(), bytes.Skip(written.c_H95).Take(written.c_J95).ToArray());
+            }
+        }
+    
+        // Data/comment.doc (LibreOffice, from RTF): "Text", a comment by Ann Bee (initials AB), " more.". The tables
+        // at the FIB's annotation fields give one reference, at the annotation mark (character 5) in the main text,
+        // whose entry starts with the initials (a length, then UTF-16); both tables are written back as read.
+        [Fact]
+        public void AnnotationTablesPlaceTheCommentAndItsAuthor()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
+
+                c_R7A comments = new c_R7A(new MemoryStream(table), fib);
+                Assert.Equal(1, comments.c_WLC);
+                byte[] references = table.Skip(fib.c_K95).Take(fib.c_M95).ToArray();
+                Assert.Equal('\x05', text[BitConverter.ToInt32(references, 0)]);
+                Assert.Equal(2, BitConverter.ToUInt16(references, 8));
+                Assert.Equal("AB", System.Text.Encoding.Unicode.GetString(references, 10, 4));
+
+                c_DDB written = new c_DDB();
+                MemoryStream output = new MemoryStream();
+                comments.c_FOB(output, written);
+                byte[] bytes = output.ToArray();
+                Assert.Equal(references, bytes.Skip(written.c_K95).Take(written.c_M95).ToArray());
+                Assert.Equal(table.Skip(fib.c_L95).Take(fib.c_N95).ToArray(), bytes.Skip(written.c_L95).Take(written.c_N95).ToArray());
+            }
+        }
+    
+        // Data/box.doc (LibreOffice, from RTF): "Before", a text box holding "Box text", " After". The text box tables
+        // at the FIB's offsets give the main text one shape anchor and a text box whose shape identifier is the
+        // anchor's, at the start of the text box story (followed by the entry that closes the story after "Box
+        // text" and its two marks); the text box table is written back as read.
+        [Fact]
+        public void TextBoxTablesJoinTheTextBoxToItsShape()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "box.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+
+                c_Z7A boxes = new c_Z7A(fib, new MemoryStream(table));
+                Assert.Equal(new[] { 0, 10 }, boxes.c_ZMX.Keys);
+                Assert.Single(boxes.c_QC7);
+                Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(c_RDB.F, 0));
+
+                byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
+                c_DDB written = new c_DDB();
+                MemoryStream output = new MemoryStream();
+                boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.c_ZMX.Count), 0);
+                Assert.Equal(boxTable, output.ToArray().Skip(written.c_HD6).Take(written.c_JD6).ToArray());
+            }
+        }
+    }
+}
