@@ -32,3 +32,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ComponentPro.EmailValidator.Tests")]
 [assembly: InternalsVisibleTo("ComponentPro.Terminal")]
 [assembly: InternalsVisibleTo("ComponentPro.Terminal.Tests")]
+[assembly: InternalsVisibleTo("ComponentPro.BounceInspector")]
+[assembly: InternalsVisibleTo("ComponentPro.BounceInspector.Tests")]

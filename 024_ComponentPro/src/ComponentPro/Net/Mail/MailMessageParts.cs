@@ -300,10 +300,10 @@ namespace ComponentPro.Net.Mail
             get { return Entity.ContentDisposition != null && Entity.ContentDisposition.FileName != null; }
         }
 
-        /// <summary>The attachment's name (its file name).</summary>
+        /// <summary>The attachment's name (its file name; empty when it has none, as BounceInspector reads it).</summary>
         public string Name
         {
-            get { return FileName; }
+            get { return FileName ?? string.Empty; }
         }
     }
 

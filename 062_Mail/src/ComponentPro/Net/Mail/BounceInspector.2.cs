@@ -15,8 +15,8 @@ namespace ComponentPro.Net.Mail
 		public static readonly MethodInfo ProcessMessageArray = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(MailMessage[]) });
 		public static readonly MethodInfo ProcessFiles = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(string[]) });
 		public static readonly MethodInfo ProcessDirectory = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(string) });
-		public static readonly MethodInfo ProcessImapMessages = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(ImapClient), typeof(string), typeof(ImapMessageCollection), typeof(string) });
-		public static readonly MethodInfo ProcessPop3Messages = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(Pop3Client), typeof(Pop3MessageCollection), typeof(string) });
+		public static readonly MethodInfo ProcessImapMessages = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(Imap), typeof(string), typeof(ImapMessageCollection), typeof(string) });
+		public static readonly MethodInfo ProcessPop3Messages = typeof(BounceInspector).GetMethod("ProcessMessages", new Type[] { typeof(Pop3), typeof(Pop3MessageCollection), typeof(string) });
 	}
 
 	class BounceSignature

@@ -60,7 +60,7 @@ namespace ComponentPro.Net.Mail
 			}
 			
 			// The id 1 maps to AsyncMethod.ProcessMessage in InvokeAsyncMethod.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -126,7 +126,7 @@ namespace ComponentPro.Net.Mail
 			}
 			
 			// The id 0 maps to AsyncMethod.ProcessFile.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -208,7 +208,7 @@ namespace ComponentPro.Net.Mail
 			}
 			
 			// The id 4 maps to AsyncMethod.ProcessMessages.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -269,7 +269,7 @@ namespace ComponentPro.Net.Mail
 		{
 			// The id 2 maps to AsyncMethod.ProcessFiles. files is not null-checked here, so a null
 			// array fails only inside the operation.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -338,7 +338,7 @@ namespace ComponentPro.Net.Mail
 			}
 			
 			// The id 3 maps to AsyncMethod.ProcessPath.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -506,7 +506,7 @@ namespace ComponentPro.Net.Mail
 			
 			// The id 5 maps to AsyncMethod.ProcessPop3. The argument order (client, messageList,
 			// destinationDirectory) must match the casts in InvokeAsyncMethod.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -742,7 +742,7 @@ namespace ComponentPro.Net.Mail
 			
 			// The id 6 maps to AsyncMethod.ProcessImap. The argument order (client, folder,
 			// messageList, destinationDirectory) must match the casts in InvokeAsyncMethod.
-			return AsyncOperations.Run(
+			return AsyncHelper.RunAsync(
 				this,
 				callback,
 				userState,
@@ -973,10 +973,10 @@ namespace ComponentPro.Net.Mail
 				addresses.Add(new KeyValuePair<string, long>(bounceResult.MailMessage.From[0].Address, 0));
 			}
 				
-			bounceResult.HarvestedEmailAddresses = new string[addresses.Count];
+			bounceResult._addresses = new string[addresses.Count];
 			for (int i = 0; i < addresses.Count; i++)
 			{
-				bounceResult.HarvestedEmailAddresses[i] = addresses[i].Key;
+				bounceResult._addresses[i] = addresses[i].Key;
 			}
 		}
 	

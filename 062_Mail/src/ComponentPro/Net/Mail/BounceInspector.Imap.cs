@@ -235,18 +235,18 @@ namespace ComponentPro.Net.Mail
 						Trace(TraceEventType.Verbose, LogSubsystem.None, "Exception occurred when getting message #{0}, UID:{1}, file:{2}\r\nError: {3}", m.MessageInboxIndex, m.UniqueId, destinationFile, exc.Message);
 						
 						b = new BounceResult();
-						b.Error = exc;
-						b.FileName = destinationFile;
+						b._error = exc;
+						b._filePath = destinationFile;
 						
 						goto ReportProgress;
 					}
 					b = InternalProcess(destinationFile, mm, m.UniqueId, m.MessageInboxIndex, asyncOperation);
 					
 				ReportProgress:
-					ba.Add(b);
+					ba.AddItem(b);
 					if (b.Identified)
 					{
-						ba.IdentifiedCount++;
+						ba._bounceCount++;
 					}
 					// Deletion needs both the result's InboxDelete and AllowInboxDelete. Messages
 					// are only flagged here; removal happens at Purge.
@@ -254,7 +254,7 @@ namespace ComponentPro.Net.Mail
 					{
 						client.DeleteMessage(m.MessageInboxIndex);
 						deleted = true;
-						b.InboxMessageDeleted = true;
+						b._inboxDeleted = true;
 						
 						Trace(TraceEventType.Verbose, LogSubsystem.None, "Message on the server has been deleted #{0}, UID:{1}", m.MessageInboxIndex, m.UniqueId);
 					}
@@ -263,13 +263,13 @@ namespace ComponentPro.Net.Mail
 					OnProgress(this, e);
 					if (b.Error != null)
 					{
-						ba.HasErrors = true;
+						ba._hasErrors = true;
 					}
 				}
 				
 				if (cancelling)
 				{
-					ba.ProcessedCount = i;
+					ba._cancelIndex = i;
 					cancelled = true;
 				}
 				
@@ -279,7 +279,7 @@ namespace ComponentPro.Net.Mail
 			{
 				// Skipped if the connection was lost, because Purge and Select need an
 				// authenticated session.
-				if (client.State == MailClientState.Authenticated)
+				if (client.State == MailClientState.Ready)
 				{
 					if (AllowInboxDelete)
 					{

@@ -210,39 +210,39 @@ namespace ComponentPro.Net.Mail
 					}
 					
 					r = new BounceResult();
-					r.Error = exc;
-					r.FileName = destinationFile;
+					r._error = exc;
+					r._filePath = destinationFile;
 					goto ReportProgress;
 				}
 				
 				r = InternalProcess(destinationFile, mm, m.UniqueId, m.MessageInboxIndex, asyncOperation);
 				
 			ReportProgress:
-				results.Add(r);
+				results.AddItem(r);
 				if (r.Identified)
 				{
-					results.IdentifiedCount++;
+					results._bounceCount++;
 				}
 				
 				// Deletion is attempted only while authenticated, so messages after a dropped
 				// connection are processed but left on the server.
-				if (r.InboxDelete && AllowInboxDelete && client.State == MailClientState.Authenticated)
+				if (r.InboxDelete && AllowInboxDelete && client.State == MailClientState.Ready)
 				{
 					client.Delete(m.MessageInboxIndex);
-					r.InboxMessageDeleted = true;
+					r._inboxDeleted = true;
 				}
 	
 				ProgressEventArgs e = new ProgressEventArgs(asyncOperation, i + 1, messages.Count, r);
 				OnProgress(this, e);
 				if (r.Error != null)
 				{
-					results.HasErrors = true;
+					results._hasErrors = true;
 				}
 			}
 			
 			if (cancelling)
 			{
-				results.ProcessedCount = i;
+				results._cancelIndex = i;
 				cancelled = true;
 			}
 			

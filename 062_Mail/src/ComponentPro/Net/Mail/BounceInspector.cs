@@ -26,7 +26,7 @@ namespace ComponentPro.Net.Mail
 	"EML files, MailMessage objects, IMAP inbox and POP3 inbox. With BounceInspector, you will be able to " +
 	"delete hard bounced e-mail from disk, IMAP or POP3 inbox on the fly with a few lines of code.")]
 	[ToolboxItem(true)]
-	public partial class BounceInspector : Component, IComponentProAsyncComponent
+	public partial class BounceInspector : Component, IAsyncOperationOwner
 	{
 		/// <summary>
 		/// Blank line that separates the per-message DSN fields from each per-recipient block; the
@@ -189,7 +189,7 @@ namespace ComponentPro.Net.Mail
 		{
 			// ArrayList's indexer throws ArgumentOutOfRangeException for an id outside the list.
 			// The false return only covers a null entry stored in the list.
-			BounceSignature bounceSignature = (BounceSignature) BounceSignatures[bounceSignatureId];
+			BounceSignatureEntry bounceSignature = (BounceSignatureEntry) BounceSignatures[bounceSignatureId];
 			
 			if (bounceSignature == null)
 			{
@@ -252,7 +252,7 @@ namespace ComponentPro.Net.Mail
 				bounceTypes.Add(type.Code, type);
 			}
 			
-			BounceSignature bounceSignature = new BounceSignature(regexPattern, category, type, delete, signaturePart);
+			BounceSignatureEntry bounceSignature = new BounceSignatureEntry(regexPattern, category, type, delete, signaturePart);
 			
 			if (checkFirst)
 			{
@@ -311,7 +311,7 @@ namespace ComponentPro.Net.Mail
 			}
 			else
 			{
-				throw new ArgumentException(string.Format(SR.BounceCategoryCodeDoesNotExist, categoryCode), "categoryCode");
+				throw new ArgumentException(string.Format(Exception_R.InvalidCategoryCode, categoryCode), "categoryCode");
 			}
 			
 			BounceType type;
@@ -322,10 +322,10 @@ namespace ComponentPro.Net.Mail
 			}
 			else
 			{
-				throw new ArgumentException(string.Format(SR.BounceTypeCodeDoesNotExist, typeCode), "typeCode");
+				throw new ArgumentException(string.Format(Exception_R.InvalidTypeCode, typeCode), "typeCode");
 			}
 			
-			BounceSignature bounceSignature = new BounceSignature(regexPattern, category, type, delete, signaturePart);
+			BounceSignatureEntry bounceSignature = new BounceSignatureEntry(regexPattern, category, type, delete, signaturePart);
 			
 			if (checkFirst)
 			{
@@ -354,23 +354,23 @@ namespace ComponentPro.Net.Mail
 			// signature untouched.
 			if (!bounceCategories.ContainsKey(categoryCode))
 			{
-				throw new ArgumentException(string.Format(SR.BounceCategoryCodeDoesNotExist, categoryCode), "categoryCode");
+				throw new ArgumentException(string.Format(Exception_R.InvalidCategoryCode, categoryCode), "categoryCode");
 			}
 	
 			if (!bounceTypes.ContainsKey(typeCode))
 			{
-				throw new ArgumentException(string.Format(SR.BounceTypeCodeDoesNotExist, typeCode), "typeCode");
+				throw new ArgumentException(string.Format(Exception_R.InvalidTypeCode, typeCode), "typeCode");
 			}
 	
-			BounceSignature bounceSignature = (BounceSignature)BounceSignatures[index];
+			BounceSignatureEntry bounceSignature = (BounceSignatureEntry)BounceSignatures[index];
 			
 			// The pattern is recompiled on every call. An invalid pattern throws here, after the
 			// code checks but before any field is assigned.
-			bounceSignature.RegexPattern = new Regex(regexPattern, RegexOptions.Compiled);
-			bounceSignature.BounceCategory = bounceCategories[categoryCode];
-			bounceSignature.BounceType = bounceTypes[typeCode];
+			bounceSignature.Pattern = new Regex(regexPattern, RegexOptions.Compiled);
+			bounceSignature.Category = bounceCategories[categoryCode];
+			bounceSignature.Type = bounceTypes[typeCode];
 			bounceSignature.Delete = delete;
-			bounceSignature.SignaturePart = signaturePart;
+			bounceSignature.Part = signaturePart;
 		}
 		
 		/// <summary>
@@ -385,7 +385,7 @@ namespace ComponentPro.Net.Mail
 		
 		private string GetSignaturePattern(int sigId)
 		{
-			return ((BounceSignature)BounceSignatures[sigId]).RegexPattern.ToString();
+			return ((BounceSignatureEntry)BounceSignatures[sigId]).Pattern.ToString();
 		}
 
 		/// <summary>
@@ -427,10 +427,10 @@ namespace ComponentPro.Net.Mail
 			// Create a delivery status notification
 			DeliveryStatusNotification dsn = new DeliveryStatusNotification();
 	
-			result.FileName = fileName;
-			result.MailMessage = mailMessage;
-			result.Uid = uniqueId;
-			result.MessageId = messageId;
+			result._filePath = fileName;
+			result._mail = mailMessage;
+			result._uid = uniqueId;
+			result._seqNumber = messageId;
 			
 			// Raise Processing event
 			string recipientAddress;
@@ -440,9 +440,9 @@ namespace ComponentPro.Net.Mail
 			
 			// A cancel from the event handler or from Cancel() returns before any parsing.
 			// Processed is not raised and the file is not deleted.
-			if (se.Cancel || cancelling)
+			if (se.Skip || cancelling)
 			{
-				result.IsCancelled = true;
+				result._skipped = true;
 				return result;
 			}
 			
@@ -559,11 +559,8 @@ namespace ComponentPro.Net.Mail
 						headerEndPosition = messageBody.Length;
 					}
 	
-					// The separator length is subtracted again, so each block loses its last four
-					// characters. For example, text "abcdefgh\r\n\r\n" at position 0 gives
-					// headerEndPosition 8 and headerLength 4, so the block is "abcd". A block of
-					// four characters or fewer becomes empty.
-					int headerLength = headerEndPosition - position - DsnSectionSeparator.Length;
+					// The block runs up to the next separator.
+					int headerLength = headerEndPosition - position;
 					
 					string perRecipientDsnHeaders = headerLength > 0 ? messageBody.Substring(position, headerLength) : string.Empty;
 					
@@ -764,8 +761,8 @@ namespace ComponentPro.Net.Mail
 							// Rewrites the status with readable text. For example, "5.1.1" becomes
 							// "5.1.1 Bad destination mailbox address" with category 16 and type 3.
 							perRecipientDsn.Status = codes[0] + "." + c + " " + newStatus;
-							perRecipientDsn.BounceCategoryCode = signatureIndex;
-							perRecipientDsn.BounceTypeCode = typeCode;
+							perRecipientDsn.HardCategory = signatureIndex;
+							perRecipientDsn.Flags = typeCode;
 						}
 					}
 				}
@@ -781,9 +778,9 @@ namespace ComponentPro.Net.Mail
 	
 				// Only the first recipient block decides the result. BounceCategoryCode is above 0
 				// only when the status mapping above ran for it.
-				if (dsn.RecipientDsnList.Count > 0 && dsn.RecipientDsnList[0].BounceCategoryCode > 0)
+				if (dsn.RecipientDsnList.Count > 0 && dsn.RecipientDsnList[0].HardCategory > 0)
 				{
-					int signatureIndex = dsn.RecipientDsnList[0].BounceCategoryCode;
+					int signatureIndex = dsn.RecipientDsnList[0].HardCategory;
 					
 					// For "Unknown", the first enabled body signature that matches the report text
 					// gives the category. The type still comes from the status code. If nothing
@@ -792,16 +789,16 @@ namespace ComponentPro.Net.Mail
 					{
 						for (int i = 0; i < BounceSignatures.Count; i++)
 						{
-							BounceSignature signature = (BounceSignature)BounceSignatures[i];
+							BounceSignatureEntry signature = (BounceSignatureEntry)BounceSignatures[i];
 							
 							if (signature.Enabled
-								&& (((signature.SignaturePart & BounceSignaturePart.Body) == BounceSignaturePart.Body) || ((signature.SignaturePart & BounceSignaturePart.BodyHtml) == BounceSignaturePart.BodyHtml))
+								&& (((signature.Part & BounceSignaturePart.Body) == BounceSignaturePart.Body) || ((signature.Part & BounceSignaturePart.BodyHtml) == BounceSignaturePart.BodyHtml))
 							)
 							{
-								m = signature.RegexPattern.Match(messageBody);
+								m = signature.Pattern.Match(messageBody);
 								if (m.Success)
 								{
-									result.BounceCategory = signature.BounceCategory;
+									result.BounceCategory = signature.Category;
 									goto loopexit;
 								}
 							}
@@ -816,11 +813,11 @@ namespace ComponentPro.Net.Mail
 						result.BounceCategory = bounceCategories[signatureIndex];
 					}
 					
-					result.BounceType = bounceTypes[dsn.RecipientDsnList[0].BounceTypeCode];
-					result.DeliveryStatusNotification = dsn;
+					result.BounceType = bounceTypes[dsn.RecipientDsnList[0].Flags];
+					result._dsn = dsn;
 					// -1 marks a result that came from the DSN status code rather than from a
 					// signature.
-					result.SignatureIndex = -1;
+					result._signatureId = -1;
 	
 					result.Identified = true;
 					// DSN-derived results never mark the message for deletion on disk or in the
@@ -860,16 +857,16 @@ namespace ComponentPro.Net.Mail
 			// Recognize the message using the signature list
 			for (signatureId = 0; signatureId < BounceSignatures.Count; signatureId++)
 			{
-				BounceSignature signature = (BounceSignature)BounceSignatures[signatureId];
+				BounceSignatureEntry signature = (BounceSignatureEntry)BounceSignatures[signatureId];
 	
 				if (signature.Enabled)
 				{
 					// A body signature that fails on a non-empty text body skips straight to the
 					// subject check, so the HTML body is tried only when the text body is empty or
 					// the signature lacks the Body flag.
-					if (((signature.SignaturePart & BounceSignaturePart.Body) == BounceSignaturePart.Body) && signatureText.Length > 0)
+					if (((signature.Part & BounceSignaturePart.Body) == BounceSignaturePart.Body) && signatureText.Length > 0)
 					{
-						m = signature.RegexPattern.Match(signatureText);
+						m = signature.Pattern.Match(signatureText);
 						if (!m.Success)
 						{
 							goto skipbody;
@@ -883,10 +880,10 @@ namespace ComponentPro.Net.Mail
 	
 						AddHarvestedEmailAddresses(result, recipientAddress);
 	
-						result.BounceCategory = signature.BounceCategory;
-						result.BounceType = signature.BounceType;
-						result.DeliveryStatusNotification = dsn;
-						result.SignatureIndex = signatureId;
+						result.BounceCategory = signature.Category;
+						result.BounceType = signature.Type;
+						result._dsn = dsn;
+						result._signatureId = signatureId;
 						result.Identified = true;
 						result.Delete = signature.Delete;
 						result.InboxDelete = signature.Delete;
@@ -894,17 +891,17 @@ namespace ComponentPro.Net.Mail
 						goto loopexit2;
 					}
 	
-					if (((signature.SignaturePart & BounceSignaturePart.BodyHtml) == BounceSignaturePart.BodyHtml) && bodyHtml.Length > 0)
+					if (((signature.Part & BounceSignaturePart.BodyHtml) == BounceSignaturePart.BodyHtml) && bodyHtml.Length > 0)
 					{
-						m = signature.RegexPattern.Match(bodyHtml);
+						m = signature.Pattern.Match(bodyHtml);
 						if (m.Success)
 						{
 							recipientAddress = m.Groups.Count > 1 ? TrimAngleBrackets(m.Groups[1].Value) : recipientAddress;
 	
-							result.BounceCategory = signature.BounceCategory;
-							result.BounceType = signature.BounceType;
-							result.DeliveryStatusNotification = dsn;
-							result.SignatureIndex = signatureId;
+							result.BounceCategory = signature.Category;
+							result.BounceType = signature.Type;
+							result._dsn = dsn;
+							result._signatureId = signatureId;
 							result.Identified = true;
 							result.Delete = signature.Delete;
 							result.InboxDelete = signature.Delete;
@@ -917,17 +914,17 @@ namespace ComponentPro.Net.Mail
 	
 				skipbody:
 	
-					if (((signature.SignaturePart & BounceSignaturePart.Subject) == BounceSignaturePart.Subject) && subject.Length > 0)
+					if (((signature.Part & BounceSignaturePart.Subject) == BounceSignaturePart.Subject) && subject.Length > 0)
 					{
-						m = signature.RegexPattern.Match(subject);
+						m = signature.Pattern.Match(subject);
 						if (m.Success)
 						{
 							recipientAddress = m.Groups.Count > 1 ? TrimAngleBrackets(m.Groups[1].Value) : recipientAddress;
 							
-							result.BounceCategory = signature.BounceCategory;
-							result.BounceType = signature.BounceType;
-							result.DeliveryStatusNotification = dsn;
-							result.SignatureIndex = signatureId;
+							result.BounceCategory = signature.Category;
+							result.BounceType = signature.Type;
+							result._dsn = dsn;
+							result._signatureId = signatureId;
 							result.Identified = true;
 							result.Delete = signature.Delete;
 							result.InboxDelete = signature.Delete;
@@ -938,7 +935,7 @@ namespace ComponentPro.Net.Mail
 						}
 					}
 	
-					if (((signature.SignaturePart & BounceSignaturePart.Headers) == BounceSignaturePart.Headers))
+					if (((signature.Part & BounceSignaturePart.Headers) == BounceSignaturePart.Headers))
 					{
 						for (int i = 0; i < mailMessage.Headers.Count; i++)
 						{
@@ -946,16 +943,16 @@ namespace ComponentPro.Net.Mail
 							
 							// Raw header text is lowercased so the lowercase signature patterns
 							// can match it.
-							m = signature.RegexPattern.Match(header.Raw.ToLower());
+							m = signature.Pattern.Match(header.Raw.ToLower());
 							
 							if (m.Success)
 							{
 								recipientAddress = m.Groups.Count > 1 ? TrimAngleBrackets(m.Groups[1].Value) : recipientAddress;
 	
-								result.BounceCategory = signature.BounceCategory;
-								result.BounceType = signature.BounceType;
-								result.DeliveryStatusNotification = dsn;
-								result.SignatureIndex = signatureId;
+								result.BounceCategory = signature.Category;
+								result.BounceType = signature.Type;
+								result._dsn = dsn;
+								result._signatureId = signatureId;
 								result.Identified = true;
 								result.Delete = signature.Delete;
 								result.InboxDelete = signature.Delete;
@@ -967,25 +964,25 @@ namespace ComponentPro.Net.Mail
 						}
 					}
 	
-					if (((signature.SignaturePart & BounceSignaturePart.AttachmentName) == BounceSignaturePart.AttachmentName)
-					|| ((signature.SignaturePart & BounceSignaturePart.AttachmentContent) == BounceSignaturePart.AttachmentContent))
+					if (((signature.Part & BounceSignaturePart.AttachmentName) == BounceSignaturePart.AttachmentName)
+					|| ((signature.Part & BounceSignaturePart.AttachmentContent) == BounceSignaturePart.AttachmentContent))
 					{
 						for (int i = 0; i < mailMessage.Attachments.Count; i++)
 						{
 							Attachment attachment = mailMessage.Attachments[i];
 	
-							if (((signature.SignaturePart & BounceSignaturePart.AttachmentName) == BounceSignaturePart.AttachmentName))
+							if (((signature.Part & BounceSignaturePart.AttachmentName) == BounceSignaturePart.AttachmentName))
 							{
-								m = signature.RegexPattern.Match(attachment.Name.ToLower());
+								m = signature.Pattern.Match(attachment.Name.ToLower());
 								
 								if (m.Success)
 								{
 									recipientAddress = m.Groups.Count > 1 ? TrimAngleBrackets(m.Groups[1].Value) : recipientAddress;
 	
-									result.BounceCategory = signature.BounceCategory;
-									result.BounceType = signature.BounceType;
-									result.DeliveryStatusNotification = dsn;
-									result.SignatureIndex = signatureId;
+									result.BounceCategory = signature.Category;
+									result.BounceType = signature.Type;
+									result._dsn = dsn;
+									result._signatureId = signatureId;
 									result.Identified = true;
 									result.Delete = signature.Delete;
 									result.InboxDelete = signature.Delete;
@@ -996,20 +993,20 @@ namespace ComponentPro.Net.Mail
 								}
 							}
 	
-							if (((signature.SignaturePart & BounceSignaturePart.AttachmentContent) == BounceSignaturePart.AttachmentContent))
+							if (((signature.Part & BounceSignaturePart.AttachmentContent) == BounceSignaturePart.AttachmentContent))
 							{
 								// ContentString must be non-null for every attachment, because
 								// ToLower on null would throw.
-								m = signature.RegexPattern.Match(attachment.ContentString.ToLower());
+								m = signature.Pattern.Match(attachment.ContentString.ToLower());
 								
 								if (m.Success)
 								{
 									recipientAddress = m.Groups.Count > 1 ? TrimAngleBrackets(m.Groups[1].Value) : recipientAddress;
 	
-									result.BounceCategory = signature.BounceCategory;
-									result.BounceType = signature.BounceType;
-									result.DeliveryStatusNotification = dsn;
-									result.SignatureIndex = signatureId;
+									result.BounceCategory = signature.Category;
+									result.BounceType = signature.Type;
+									result._dsn = dsn;
+									result._signatureId = signatureId;
 									result.Identified = true;
 									result.Delete = signature.Delete;
 									result.InboxDelete = signature.Delete;
@@ -1031,8 +1028,8 @@ namespace ComponentPro.Net.Mail
 			{
 				result.BounceCategory = bounceCategories[dsn.Action == DeliveryStatusNotificationAction.Delayed ? 2 : 17];
 				result.BounceType = bounceTypes[dsn.Action == DeliveryStatusNotificationAction.Delayed ? 2 : 7];
-				result.DeliveryStatusNotification = dsn;
-				result.SignatureIndex = -1;
+				result._dsn = dsn;
+				result._signatureId = -1;
 				result.Identified = true;
 				result.Delete = false;
 				result.InboxDelete = false;
@@ -1051,7 +1048,7 @@ namespace ComponentPro.Net.Mail
 			if (AllowDelete && result.Delete && fileName != null)
 			{
 				File.Delete(fileName);
-				result.FileDeleted = true;
+				result._fileDeleted = true;
 				Trace(TraceEventType.Verbose, LogSubsystem.None, "Message on the local disk has been deleted file:{0}", fileName);
 			}
 	
@@ -1140,17 +1137,17 @@ namespace ComponentPro.Net.Mail
 				MailMessage mailMessage = messages[i];
 				BounceResult bresResult = InternalProcess(null, mailMessage, null, 0, asyncOperation);
 				
-				bobjResultCollection.Add(bresResult);
+				bobjResultCollection.AddItem(bresResult);
 				if (bresResult.Identified)
 				{
-					bobjResultCollection.IdentifiedCount++;
+					bobjResultCollection._bounceCount++;
 				}
 	
 				ProgressEventArgs e = new ProgressEventArgs(asyncOperation, i + 1, messages.Length, bresResult);
 				OnProgress(this, e);
 				if (bresResult.Error != null)
 				{
-					bobjResultCollection.HasErrors = true;
+					bobjResultCollection._hasErrors = true;
 				}
 			}
 			
@@ -1158,7 +1155,7 @@ namespace ComponentPro.Net.Mail
 			{
 				// ProcessedCount is set only on cancellation. Otherwise it keeps the collection's
 				// default.
-				bobjResultCollection.ProcessedCount = i;
+				bobjResultCollection._cancelIndex = i;
 				cancelled = true;
 			}
 			
@@ -1212,27 +1209,27 @@ namespace ComponentPro.Net.Mail
 				catch (Exception exc)
 				{
 					r = new BounceResult();
-					r.Error = exc;
-					r.FileName = file;
+					r._error = exc;
+					r._filePath = file;
 				}
 	
-				results.Add(r);
+				results.AddItem(r);
 				if (r.Identified)
 				{
-					results.IdentifiedCount++;
+					results._bounceCount++;
 				}
 	
 				ProgressEventArgs e = new ProgressEventArgs(asyncOperation, i + 1, files.Length, r);
 				OnProgress(this, e);
 				if (r.Error != null)
 				{
-					results.HasErrors = true;
+					results._hasErrors = true;
 				}
 			}
 			
 			if (cancelling)
 			{
-				results.ProcessedCount = i;
+				results._cancelIndex = i;
 				cancelled = true;
 			}
 			
@@ -1308,10 +1305,10 @@ namespace ComponentPro.Net.Mail
 		
 		internal void Trace(TraceEventType eventType, LogSubsystem subsystem, string format, params object[] args)
 		{
-			XTrace.WriteLine(this, eventType, subsystem.ToString(), string.Format(format, args));
+			XTrace.WriteLine(this as ITraceSource, eventType, subsystem.ToString(), string.Format(format, args));
 		}
 		
-		AsyncOperation IComponentProAsyncComponent.AsyncOperation
+		AsyncOperation IAsyncOperationOwner.CurrentOperation
 		{
 			get
 			{

@@ -56,7 +56,7 @@ namespace ComponentPro.Collections.BounceInspector
 		{
 			// Wraps the non-generic enumerator so IEnumerable<TValue> callers such as LINQ receive
 			// typed items.
-			return EnumeratorConverter.ToGeneric<TValue>(GetEnumerator());
+			return EnumeratorHelper.Cast<TValue>(GetEnumerator());
 		}
 
 		/// <summary>
