@@ -137,7 +137,7 @@ namespace ComponentPro.Net.Mail
 				client.Select(imapFolder);
 			}
 			
-			ImapMessageCollection messages = messageList ?? client.ListMessages(ImapEnvelopeParts.UniqueId | ImapEnvelopeParts.Size);
+			ImapMessageCollection messages = messageList ?? client.ListMessages(ImapEnvelopeParts.MessageInboxIndex | ImapEnvelopeParts.UniqueId | ImapEnvelopeParts.Size);
 			
 			BounceResultCollection ba = new BounceResultCollection();
 			
