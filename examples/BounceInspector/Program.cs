@@ -8,7 +8,7 @@ namespace BounceInspectorExample
 {
     /// <summary>
     /// Runs the BounceInspector unit's jobs from the command line:
-    ///   classify FILE | classify-stream FILE | scan DIR | async DIR
+    ///   classify FILE | classify-stream FILE | scan DIR | async DIR|FILE
     ///   pop3 HOST PORT USER PASSWORD [delete] | imap HOST PORT USER PASSWORD FOLDER [delete]
     /// </summary>
     public static class Program
@@ -48,7 +48,7 @@ namespace BounceInspectorExample
                         client.Disconnect();
                         return code;
                     }
-                Console.Error.WriteLine("usage: BounceInspectorExample classify FILE | classify-stream FILE | scan DIR | async DIR");
+                Console.Error.WriteLine("usage: BounceInspectorExample classify FILE | classify-stream FILE | scan DIR | async DIR|FILE");
                 Console.Error.WriteLine("       BounceInspectorExample pop3 HOST PORT USER PASSWORD [delete] | imap HOST PORT USER PASSWORD FOLDER [delete]");
                 return 2;
             }
@@ -107,6 +107,22 @@ namespace BounceInspectorExample
         static int AsyncScan(string folder)
         {
             BounceInspector inspector = new BounceInspector();
+            if (File.Exists(folder))
+            {
+                inspector.Processing += (sender, e) => Console.WriteLine("processing: " + Path.GetFileName(e.Filename));
+                BounceResult result = null;
+                using (System.Threading.ManualResetEventSlim done = new System.Threading.ManualResetEventSlim())
+                {
+                    inspector.ProcessCompleted += (sender, e) =>
+                    {
+                        result = e.Result;
+                        done.Set();
+                    };
+                    inspector.ProcessAsync(folder);
+                    done.Wait();
+                }
+                return Print(result);
+            }
             inspector.Processing += (sender, e) => Console.WriteLine("processing: " + Path.GetFileName(e.Filename));
             inspector.Processed += (sender, e) => Console.WriteLine("processed: " + Path.GetFileName(e.Result.FilePath) + (e.Result.Identified ? " bounce" : ""));
             BounceResultCollection results = null;

@@ -51,6 +51,9 @@ namespace ComponentPro.BounceInspector.Tests
             Assert.Contains("processing: ordinary.eml" + Environment.NewLine + "processed: ordinary.eml" + Environment.NewLine, output);
             Assert.Contains("processed: dsn.eml bounce", output);
             Assert.EndsWith("completed" + Environment.NewLine + "3/4 bounced e-mails found." + Environment.NewLine, output);
+            output = BounceHost.Run(out code, "async", BounceHost.Data("soft.eml"));
+            Assert.StartsWith("processing: soft.eml" + Environment.NewLine, output);
+            Assert.Contains("bounce: soft.eml | Delivery Status Notification (Delay) | full@example.com | Full | Soft | Delayed |", output);
         }
 
         [Fact]
