@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evmeto.Common.Integration.Activity.Null;
+using Evmeto.IntegrationPack.Email.Service;
 using Microsoft.SystemCenter.Orchestrator.Integration;
 
 namespace Evmeto.IntegrationPack.Email.Domain

@@ -138,6 +138,18 @@ namespace Evmeto.IntegrationPack.Email.Service
         [ActivityOutput("Date Received")]
         public DateTime DateReceivedLocal => _messageSummary?.DateReceivedLocal ?? DateTime.MinValue;
 
+        /// <summary>
+        /// The sent date as the message header gives it, with its offset; the server's received
+        /// date is only known in local time and UTC, so its offset is their difference.
+        /// </summary>
+        public DateTime DateSentOriginal => _message.Date.DateTime;
+
+        public TimeSpan DateSentTimeZone => _message.Date.Offset;
+
+        public DateTime DateReceivedOriginal => DateReceivedLocal;
+
+        public TimeSpan DateReceivedTimeZone => DateReceivedLocal - DateReceivedUtc;
+
         public bool IsEncrypted => false;
         public bool IsSigned => false;
         public bool IsReadOnly => false;

@@ -30,7 +30,7 @@ namespace Evmeto.IntegrationPack.Email.Domain.Commands
             string mailboxName = ctx["Mailbox Name"].AsString();
 
             // The publisher emits the three outputs designed above from this info.
-            MailboxInfo info = client.GetMailboxInfo(mailboxName);
+            var info = client.GetMailboxInfo(mailboxName);
             return new MailboxInfoPublisher(info);
         }
 

@@ -25,7 +25,7 @@ namespace Evmeto.IntegrationPack.Email.Domain.Commands
         {
             IEmailClientIncoming client = Utils.GetEmailClientIncoming(ctx);
 
-            MailboxInfo info = client.ListMailboxes();
+            var info = client.ListMailboxes();
             return new MailboxInfoPublisher(info);
         }
 

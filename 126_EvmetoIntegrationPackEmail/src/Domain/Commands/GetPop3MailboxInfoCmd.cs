@@ -19,7 +19,7 @@ namespace Evmeto.IntegrationPack.Email.Domain.Commands
             IEmailClientIncoming client = Utils.GetEmailClientIncoming(ctx);
 
             // The null name is passed because a POP3 mailbox has no folder name.
-            MailboxInfo info = client.GetMailboxInfo(null);
+            var info = client.GetMailboxInfo(null);
             return new MailboxInfoPublisher(info);
         }
 

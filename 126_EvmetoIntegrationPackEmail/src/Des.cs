@@ -1,0 +1,3 @@
+namespace Evmeto.IntegrationPack.Email.Des
+{
+}
