@@ -14,7 +14,7 @@ if [ ! -f "$run/server.crt" ]; then
     -keyout "$run/server.key" -out "$run/server.crt" 2>/dev/null
 fi
 [ -f "$run/dh.pem" ] || openssl genpkey -genparam -algorithm DH -pkeyopt group:ffdhe2048 -out "$run/dh.pem"
-echo "tester:{PLAIN}secret" > "$run/passwd"
+printf "tester:{PLAIN}secret\npacktest:{PLAIN}secret\n" > "$run/passwd"
 chown -R cpmail:cpmail "$run/mail"
 sed -e "s|@RUN@|$run|g" -e "s|@USER@|cpmail|g" "$dir/dovecot.conf.in" > "$run/dovecot.conf"
 /usr/sbin/dovecot -c "$run/dovecot.conf"
