@@ -24,6 +24,39 @@ namespace Evmeto.IntegrationPack.Email.Tests
         }
 
         [Fact]
+        public void SendEmailSendsThroughTheSmtpHost()
+        {
+            string subject = "Pack " + System.Guid.NewGuid().ToString("N");
+            var request = new ActivityRequest();
+            request.Inputs.Add("From", "packtest@localhost");
+            request.Inputs.Add("To", "bob@example.com; carol@example.com");
+            request.Inputs.Add("Subject", subject);
+            request.Inputs.Add("Message Body", "Hello");
+
+            var response = PackHost.Run<SendEmailActivity>("secret", request);
+
+            Assert.Equal(1, response.Common["Message Count"]);
+            var sent = System.IO.Directory.GetFiles("/tmp/cp-smtp/mail", "*.eml")
+                .Select(f => MimeKit.MimeMessage.Load(f)).Single(m => m.Subject == subject);
+            Assert.Equal(new[] { "bob@example.com", "carol@example.com" }, sent.To.Mailboxes.Select(m => m.Address));
+            Assert.Equal("Hello", sent.TextBody.Trim());
+        }
+
+        [Fact]
+        public void SendEmailRefusesAnAddressWithoutItsDomain()
+        {
+            var request = new ActivityRequest();
+            request.Inputs.Add("From", "packtest@localhost");
+            request.Inputs.Add("To", "bob@example.com;bob@");
+            request.Inputs.Add("Subject", "never sent");
+            request.Inputs.Add("Message Body", "Hello");
+
+            var error = Assert.Throws<CommandFailureException>(() => PackHost.Run<SendEmailActivity>("secret", request));
+
+            Assert.Equal("Send Email (SMTP) failure. 'bob@' in property 'To' is not a valid email address.", error.Message);
+        }
+
+        [Fact]
         public void AWrongPasswordIsReportedAsTheCommandsFailure()
         {
             var request = new ActivityRequest();

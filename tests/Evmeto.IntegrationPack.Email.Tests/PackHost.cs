@@ -52,6 +52,12 @@ namespace Evmeto.IntegrationPack.Email.Tests
             activity.Config.IncomingUserName = User;
             activity.Config.IncomingUserPassword = password;
             activity.Config.IncomingMaxRetryCount = 0;
+            activity.Config.OutgoingEmailServer = "127.0.0.1";
+            activity.Config.OutgoingEmailServerPort = 15025;
+            activity.Config.DifferentOutgoingCredentials = true;
+            activity.Config.OutgoingUserName = "tester";
+            activity.Config.OutgoingUserPassword = "secret";
+            activity.Config.OutgoingMaxRetryCount = 0;
             var response = new ActivityResponse(request);
             activity.Execute(request, response);
             return response;

@@ -1,6 +1,7 @@
 """Test SMTP server of the Mail unit (loopback only): STARTTLS and AUTH PLAIN, LOGIN and CRAM-MD5 on one port, the
-same over implicit TLS on another; user tester, password secret. Each accepted message is written to the mail
-folder as <sequence>.eml, with the envelope sender and recipients in <sequence>.env."""
+same over implicit TLS on another, PLAIN and LOGIN or LOGIN alone on two more; user tester, password secret. Each
+accepted message is written to the mail folder as <sequence>.eml, with the envelope sender and recipients in
+<sequence>.env."""
 import asyncio, base64, hashlib, hmac, os, ssl, sys, time
 from aiosmtpd.controller import Controller
 from aiosmtpd.smtp import SMTP, AuthResult, LoginPassword
@@ -58,11 +59,26 @@ class Implicit(Controller):
                     decode_data=False)
 
 
+class Offering(Controller):
+    """Offers only the mechanisms not excluded, so a client that picks one itself must use what is left."""
+    def __init__(self, handler, exclude, **kwargs):
+        super().__init__(handler, **kwargs)
+        self.exclude = exclude
+
+    def factory(self):
+        return SMTP(self.handler, auth_require_tls=False, authenticator=authenticator, hostname="localhost",
+                    decode_data=False, auth_exclude_mechanism=self.exclude)
+
+
 handler = Handler()
 plain = Plain(handler, hostname="127.0.0.1", port=15025)
 implicit = Implicit(handler, hostname="127.0.0.1", port=15465, ssl_context=tls_context())
+plain_login = Offering(handler, ["CRAM-MD5"], hostname="127.0.0.1", port=15026)
+login_only = Offering(handler, ["CRAM-MD5", "PLAIN"], hostname="127.0.0.1", port=15027)
 plain.start()
 implicit.start()
+plain_login.start()
+login_only.start()
 with open(os.path.join(run, "smtpd.pid"), "w") as f:
     f.write(str(os.getpid()))
 try:

@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts the SMTP test host (idempotent): python3-aiosmtpd on 127.0.0.1:15025 (STARTTLS, AUTH PLAIN/LOGIN/CRAM-MD5)
-# and :15465 (implicit TLS); user tester, password secret; received messages go to /tmp/cp-smtp/mail.
+# and :15465 (implicit TLS); :15026 (AUTH PLAIN/LOGIN) and :15027 (AUTH LOGIN) without TLS, for a client that picks its
+# mechanism itself; user tester, password secret; received messages go to /tmp/cp-smtp/mail.
 set -e
 dir="$(cd "$(dirname "$0")" && pwd)"
 run=/tmp/cp-smtp
