@@ -24,6 +24,93 @@ namespace Evmeto.IntegrationPack.Email.Tests
         }
 
         [Fact]
+        public void GetEmailSavesTheAttachmentsToTheFolder()
+        {
+            PackHost.Fill(PackHost.Attached("With file", "notes.txt", "attached words"));
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "packtest-" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            var request = new ActivityRequest();
+            request.Inputs.Add("Mailbox Name", "INBOX");
+            request.Inputs.Add("Unique ID", PackHost.Ids().Single());
+            request.Inputs.Add("Attachment Download Folder", folder);
+
+            var row = PackHost.Run<GetEmailActivity>("secret", request).Rows.Single();
+
+            Assert.Equal("With file", row["Subject"]);
+            Assert.Equal("See attached", ((string)row["Message Body"]).Trim());
+            Assert.Equal(1, row["Attachment Count"]);
+            Assert.Equal("notes.txt", row["Saved Attachments"]);
+            Assert.Equal("attached words", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "notes.txt")).Trim());
+        }
+
+        static int Count(string mailbox)
+        {
+            var request = new ActivityRequest();
+            request.Inputs.Add("Mailbox Name", mailbox);
+            return (int)PackHost.Run<GetMailboxInfoActivity>("secret", request).Rows.Single()["Message Count"];
+        }
+
+        [Fact]
+        public void MoveAndDeleteEmailTakeMessagesOutOfTheMailbox()
+        {
+            PackHost.Folder("Archive");
+            PackHost.Fill(PackHost.Message("Keep", "1"), PackHost.Message("Drop", "2"));
+            string[] ids = PackHost.Ids();
+            var move = new ActivityRequest();
+            move.Inputs.Add("Mailbox Name", "INBOX");
+            move.Inputs.Add("Unique ID", ids[0]);
+            move.Inputs.Add("Move To", "Archive");
+            var delete = new ActivityRequest();
+            delete.Inputs.Add("Mailbox Name", "INBOX");
+            delete.Inputs.Add("Unique ID", ids[1]);
+            delete.Inputs.Add("Permanent Remove", "true");
+
+            var moved = PackHost.Run<MoveEmailActivity>("secret", move).Rows.Single();
+            PackHost.Run<DeleteEmailActivity>("secret", delete);
+
+            Assert.Equal(ids[0], moved["Old Unique ID"]);
+            Assert.Equal(0, Count("INBOX"));
+            Assert.Equal(1, Count("Archive"));
+            var names = PackHost.Run<GetMailboxListActivity>("secret", new ActivityRequest()).Rows.Select(r => (string)r["Mailbox Name"]);
+            Assert.Contains("Archive", names);
+        }
+
+        [Fact]
+        public void EmptyMailboxRemovesEveryMessageOfTheFolder()
+        {
+            PackHost.Folder("Scratch");
+            PackHost.Fill(PackHost.Message("One", "1"), PackHost.Message("Two", "2"));
+            var move = new ActivityRequest();
+            move.Inputs.Add("Mailbox Name", "INBOX");
+            move.Inputs.Add("Unique ID", string.Join(";", PackHost.Ids()));
+            move.Inputs.Add("Move To", "Scratch");
+            PackHost.Run<MoveEmailActivity>("secret", move);
+            Assert.Equal(2, Count("Scratch"));
+            var empty = new ActivityRequest();
+            empty.Inputs.Add("Mailbox Name", "Scratch");
+
+            PackHost.Run<EmptyMailboxActivity>("secret", empty);
+
+            Assert.Equal(0, Count("Scratch"));
+        }
+
+        [Fact]
+        public void MonitorEmailPublishesAMessageThatArrives()
+        {
+            PackHost.Fill(PackHost.Message("Old", "1"));
+            var request = new ActivityRequest();
+            request.Inputs.Add("Mailbox Name", "INBOX");
+            request.Inputs.Add("Monitor Interval (Seconds)", "15");
+            var later = new System.Threading.Thread(() => { System.Threading.Thread.Sleep(3000); PackHost.Deliver(PackHost.Message("Arrived", "2")); });
+            later.Start();
+
+            var response = PackHost.Run<MonitorEmailActivity>("secret", request);
+
+            later.Join();
+            Assert.Equal("Arrived", response.Rows.Single()["Subject"]);
+        }
+
+        [Fact]
         public void SendEmailSendsThroughTheSmtpHost()
         {
             string subject = "Pack " + System.Guid.NewGuid().ToString("N");

@@ -43,6 +43,31 @@ namespace Evmeto.IntegrationPack.Email.Tests
                 Doveadm("save -u " + User, message);
         }
 
+        /// <summary>Makes the folder if packtest has none of that name, and empties it.</summary>
+        public static void Folder(string name)
+        {
+            try { Doveadm("mailbox create -u " + User + " " + name, null); } catch (InvalidOperationException) { }
+            Doveadm("expunge -u " + User + " mailbox " + name + " all", null);
+        }
+
+        public static void Deliver(string message) => Doveadm("save -u " + User, message);
+
+        public static string Attached(string subject, string fileName, string content)
+        {
+            return "From: alice@example.com\r\nTo: packtest@localhost\r\nSubject: " + subject + "\r\nMIME-Version: 1.0\r\n" +
+                "Content-Type: multipart/mixed; boundary=b\r\n\r\n--b\r\nContent-Type: text/plain\r\n\r\nSee attached\r\n" +
+                "--b\r\nContent-Type: text/plain; name=" + fileName + "\r\nContent-Disposition: attachment; filename=" + fileName +
+                "\r\n\r\n" + content + "\r\n--b--\r\n";
+        }
+
+        /// <summary>The unique ids of packtest's INBOX, through Get Email List.</summary>
+        public static string[] Ids()
+        {
+            var request = new ActivityRequest();
+            request.Inputs.Add("Mailbox Name", "INBOX");
+            return Run<GetEmailListActivity>("secret", request).Rows.Select(r => (string)r["Unique ID"]).ToArray();
+        }
+
         public static ActivityResponse Run<T>(string password, ActivityRequest request) where T : ActivityBase, new()
         {
             var activity = new T { Config = new EmailConfiguration() };
