@@ -376,10 +376,10 @@ namespace ComponentPro.Word.Tests
             }
 
             // LibreOffice still reads the rewritten file as the same document.
-            Process p = Process.Start(new ProcessStartInfo("soffice",
+            using (Process p = Process.Start(new ProcessStartInfo("soffice",
                 "-env:UserInstallation=file://" + dir + "/profile --headless --convert-to txt:Text --outdir \"" + dir + "\" \"" + target + "\"")
-                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            p.WaitForExit(120000);
+                { UseShellExecute = false }))
+                p.WaitForExit(120000);
             Assert.Equal("Hello Word unit.\nSecond paragraph.", File.ReadAllText(Path.Combine(dir, "rewritten.txt")).Trim('\uFEFF', '\n', '\r').Replace("\r\n", "\n"));
         }
     }

@@ -1,6 +1,9 @@
 using ComponentPro.Licensing.Word;
 using Xunit;
 
+// One test at a time: Mono's test host crashed now and then while one test waited for soffice and others ran.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ComponentPro.Word.Tests
 {
     public class LicenseTests
