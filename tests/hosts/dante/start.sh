@@ -4,7 +4,7 @@ set -e
 dir="$(cd "$(dirname "$0")" && pwd)"
 run=/tmp/cp-dante
 mkdir -p "$run"
-if [ -f "$run/danted.pid" ] && kill -0 "$(cat "$run/danted.pid")" 2>/dev/null; then exit 0; fi
+if [ -f "$run/danted.pid" ] && kill -0 "$(head -1 "$run/danted.pid")" 2>/dev/null; then exit 0; fi
 /usr/sbin/danted -D -f "$dir/danted.conf" -p "$run/danted.pid"
 for i in $(seq 1 50); do
   ss -Hltn 'sport = :11080' | grep -q 127.0.0.1 && exit 0
