@@ -19,8 +19,8 @@ internal class FileCommandProcess : ShellProcess {
         this.commandLine = commandLine;
         fileServer = manager.FileServer;
         currentDirectory = manager.CurrentDirectory;
-        operations = manager.ServerOperationCore;
-        paths = operations.GetPathUtility();
+        operations = manager.OperationCore;
+        paths = operations.GetPathProvider();
         if (paths.DirectorySeparatorChar == paths.AltDirectorySeparatorChar) {
             separators = new char[] { paths.DirectorySeparatorChar };
             return;
@@ -137,7 +137,7 @@ internal class FileCommandProcess : ShellProcess {
     /// </summary>
     private void List() {
         string client;
-        manager.Environment.TryGetValue("SSH_CLIENT", out client);
+        manager.EnvironmentVariables.TryGetValue("SSH_CLIENT", out client);
         bool isWinScp = client != null && client.StartsWith("WinSCP");
         int format = 0;
         if (commandLine.GetOption("full-time") != null) {
@@ -166,17 +166,17 @@ internal class FileCommandProcess : ShellProcess {
                 }
                 if (item.ItemType != FileItemType.Directory) {
                     builder.Length = 0;
-                    ListingFormatter.FormatItem(builder, item, now, isWinScp, fileServer.User, format);
+                    FileListingFormatter.AppendListingLine(builder, item, now, isWinScp, fileServer.User, format);
                     builder.Append('\n');
                     Write(builder.ToString());
                     continue;
                 }
                 pattern = "*";
             }
-            FileItemEnumerator items = operations.ListItems(path, pattern);
+            IDirectoryListing items = operations.ListDirectory(path, pattern);
             try {
                 FileItem child;
-                while ((child = items.Next()) != null) {
+                while ((child = items.ReadNext()) != null) {
                     // The "." and ".." entries are hidden only in the short format.
                     if (format == 0) {
                         string name = child.Name;
@@ -185,7 +185,7 @@ internal class FileCommandProcess : ShellProcess {
                         }
                     }
                     builder.Length = 0;
-                    ListingFormatter.FormatItem(builder, child, now, isWinScp, fileServer.User, format);
+                    FileListingFormatter.AppendListingLine(builder, child, now, isWinScp, fileServer.User, format);
                     builder.Append('\n');
                     Write(builder.ToString());
                 }
@@ -224,10 +224,10 @@ internal class FileCommandProcess : ShellProcess {
         path = SplitPattern(path, out pattern);
         if (pattern != null) {
             FileItem firstDirectory = null;
-            FileItemEnumerator items = operations.ListItems(path, pattern);
+            IDirectoryListing items = operations.ListDirectory(path, pattern);
             try {
                 FileItem child;
-                while ((child = items.Next()) != null) {
+                while ((child = items.ReadNext()) != null) {
                     string name = child.Name;
                     if (name == "." || name == "..") {
                         continue;
@@ -353,7 +353,7 @@ internal class FileCommandProcess : ShellProcess {
     /// Runs the command; an exception becomes an error message with code 127. Any error with code 0
     /// is also raised to 127, and unknown command names do nothing and exit 0.
     /// </summary>
-    protected override void Execute() {
+    protected override void Run() {
         try {
             switch (commandName) {
             case "ls":

@@ -186,8 +186,8 @@ internal partial class ScpCommand : ShellProcess
 				}
 				this.WriteLine("T{0} 0 {1} 0", new object[]
 				{
-					UnixTime.Format(this.modificationTime),
-					UnixTime.Format(this.accessTime)
+					UnixTimeUtilities.ToUnixTime(this.modificationTime),
+					UnixTimeUtilities.ToUnixTime(this.accessTime)
 				});
 				this.ReadAcknowledgement();
 			}
@@ -476,7 +476,7 @@ internal partial class ScpCommand : ShellProcess
 					this.SendStatus(2, null, "Invalid number of arguments.");
 					result = false;
 				}
-				else if (UnixTime.TryParse(parts[0], out this.modificationTime) && UnixTime.TryParse(parts[2], out this.accessTime))
+				else if (UnixTimeUtilities.TryParseUnixTime(parts[0], out this.modificationTime) && UnixTimeUtilities.TryParseUnixTime(parts[2], out this.accessTime))
 				{
 					if (this.isWinScp)
 					{

@@ -248,28 +248,28 @@ internal class ShellCommandLine
 		return null;
 	}
 
-	public List<string> get_Arguments()
+	public List<string> Arguments
 	{
-		return arguments;
+		get { return arguments; }
 	}
 
-	public List<string> get_Options()
+	public List<string> Options
 	{
-		return options;
+		get { return options; }
 	}
 
-	public List<string> get_Items()
+	public List<string> Items
 	{
-		return items;
+		get { return items; }
 	}
 
-	public string get_Redirection()
+	public string Redirection
 	{
-		return redirection;
+		get { return redirection; }
 	}
 
-	public string get_CommandLine()
+	public string CommandLine
 	{
-		return commandLine;
+		get { return commandLine; }
 	}
 }

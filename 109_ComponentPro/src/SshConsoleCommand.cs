@@ -7,7 +7,7 @@ using ComponentPro.Net.Servers;
 /// <summary>
 /// Runs one console command handler and turns its outcome into an exit code.
 /// </summary>
-internal class SshConsoleCommand: c_gi
+internal class SshConsoleCommand: ShellProcess
 {
 	private int exitCode;
 
@@ -15,13 +15,13 @@ internal class SshConsoleCommand: c_gi
 
 	private string errorMessage;
 
-	private readonly c_dc channel;
+	private readonly IShellManager channel;
 
 	private Func<string[], SshConsole, int> handler;
 
-	private readonly c_bm fileServer;
+	private readonly IFileServer fileServer;
 
-	private readonly c_cr serverOperation;
+	private readonly IServerOperationCore serverOperation;
 
 	private SshConsole console;
 
@@ -29,19 +29,19 @@ internal class SshConsoleCommand: c_gi
 
 	private readonly string[] arguments;
 
-	public SshConsoleCommand(c_dc channel, string commandName, string[] arguments, Func<string[], SshConsole, int> handler): base(channel)
+	public SshConsoleCommand(IShellManager channel, string commandName, string[] arguments, Func<string[], SshConsole, int> handler): base(channel)
 	{
 		this.channel = channel;
 		this.commandName = commandName;
 		this.arguments = arguments;
-		fileServer = channel.get_SeldaniaIFileServer();
+		fileServer = channel.FileServer;
 		this.handler = handler;
-		workingPath = channel.get_SeldaniaString1();
-		serverOperation = channel.get_SeldaniaIServerOperationCore();
-		console = new SshConsole(this, fileServer, channel.get_SeldaniaBoolean(), workingPath);
+		workingPath = channel.CurrentDirectory;
+		serverOperation = channel.OperationCore;
+		console = new SshConsole(this, fileServer, channel.IsInteractive, workingPath);
 	}
 
-	protected override void c_8db453d8()
+	protected override void Run()
 	{
 		try
 		{
@@ -56,27 +56,27 @@ internal class SshConsoleCommand: c_gi
 		}
 		if(errorMessage != null)
 		{
-			c_a30b4fc("{0}: {1}", commandName, errorMessage);
+			WriteLine("{0}: {1}", commandName, errorMessage);
 			// Once an error message is set, a zero exit code is raised to 127 so the failure is
 			// not reported as success.
 			if(exitCode == 0)
 				exitCode = 127;
 		}
-		c_7670c5ee(exitCode);
+		SetExitCode(exitCode);
 	}
 
-	public Stream get_SeldaniaStream()
+	public Stream SeldaniaStream
 	{
-		return get_ReadStream();
+		get { return ReadStream; }
 	}
 
-	public Stream get_SeldaniaStreamgetSeldaniaStream()
+	public Stream SeldaniaStreamgetSeldaniaStream
 	{
-		return base.get_SeldaniaStream();
+		get { return BaseStream; }
 	}
 
-	public Stream get_SeldaniaStreamgetWriteStream()
+	public Stream SeldaniaStreamgetWriteStream
 	{
-		return get_WriteStream();
+		get { return WriteStream; }
 	}
 }

@@ -5,26 +5,26 @@ using ComponentPro.Net;
 /// Text shell for one session: builds the prompt, welcome text and client detection once at
 /// construction, then serves echo, environment listing and directory changes.
 /// </summary>
-internal class VirtualShell : c_gi
+internal partial class VirtualShell : ShellProcess
 {
     private readonly string welcomeMessage;
-    private readonly c_i pathHelper;
+    private readonly IPathProvider pathHelper;
     private readonly string shellName;
-    private readonly IShellSession session;
+    private readonly IShellManager session;
     private bool isWinScpClient;
     private readonly string promptFormat;
     private readonly IFileServer fileServer;
     private readonly string hostName;
-    private readonly ISimpleFileSystem fileSystem;
+    private readonly IServerOperationCore fileSystem;
     private readonly string name;
 
-    public VirtualShell(IShellSession context, string name) : base(context)
+    public VirtualShell(IShellManager context, string name) : base(context)
     {
         this.session = context;
         this.name = name;
         this.fileServer = context.FileServer;
-        this.fileSystem = context.FileSystem;
-        this.pathHelper = this.fileSystem.GetPathHelper();
+        this.fileSystem = context.OperationCore;
+        this.pathHelper = this.fileSystem.GetPathProvider();
         this.hostName = this.fileServer.GetMessage(ShellMessage.HostName, "localhost");
         this.shellName = this.fileServer.GetMessage(ShellMessage.ShellName, "ComponentPro Virtual Shell");
         // Placeholders become positional format slots {0}=user, {1}=host, {2}=current path, so a
@@ -58,7 +58,7 @@ internal class VirtualShell : c_gi
     {
         // Without a console processor there is no terminal to draw a prompt on, so nothing is
         // written.
-        if (base.ShellConsoleProcessor != null)
+        if (base.ConsoleProcessor != null)
         {
             string value = this.session.CurrentDirectory;
             // Paths over 32 characters are shortened to the first 14 and last 15 characters around
@@ -76,10 +76,10 @@ internal class VirtualShell : c_gi
             });
         }
     }
-    private void ShowEnvironment(c_x command)
+    private void ShowEnvironment(ShellCommandLine command)
     {
         // env with any arguments prints nothing; only the bare command lists variables.
-        if (command.CproListG1.Count != 0)
+        if (command.Arguments.Count != 0)
         {
             return;
         }
@@ -96,13 +96,13 @@ internal class VirtualShell : c_gi
             }
         }
     }
-    private void Echo(c_x command)
+    private void Echo(ShellCommandLine command)
     {
         // Arguments are joined by single spaces and a newline is always written, so echo with no
         // arguments prints an empty line.
-        for (int i = 0; i < command.CproListG1.Count; i++)
+        for (int i = 0; i < command.Arguments.Count; i++)
         {
-            string value = command.CproListG1[i];
+            string value = command.Arguments[i];
             if (i > 0)
             {
                 base.Write(" ", new object[0]);
@@ -111,7 +111,7 @@ internal class VirtualShell : c_gi
         }
         base.WriteLine("", new object[0]);
     }
-    private int ChangeDirectory(c_x command)
+    private int ChangeDirectory(ShellCommandLine command)
     {
         int result;
         try
@@ -119,20 +119,20 @@ internal class VirtualShell : c_gi
             string text;
             // cd with no argument goes to the home directory; otherwise the argument is resolved
             // against the current directory.
-            if (command.CproListG1.Count == 0)
+            if (command.Arguments.Count == 0)
             {
                 text = this.fileServer.GetHomeDirectory();
             }
             else
             {
-                text = this.pathHelper.c_41794192(this.session.CurrentDirectory, command.CproListG1[0]);
+                text = this.pathHelper.Combine(this.session.CurrentDirectory, command.Arguments[0]);
             }
-            c_j item = this.fileSystem.GetItemInfo(text);
-            if (item != null && item.ItemType == NodeItemType.Directory)
+            FileItem item = this.fileSystem.GetItem(text);
+            if (item != null && item.ItemType == FileItemType.Directory)
             {
                 // The stored path is rebuilt from the parent plus the item's own name, so the
                 // session keeps the name as the file system reports it rather than as typed.
-                this.session.CurrentDirectory = this.pathHelper.c_41794192(text, string.Concat("../", item.CproString1));
+                this.session.CurrentDirectory = this.pathHelper.Combine(text, string.Concat("../", item.Name));
                 result = 0;
             }
             else

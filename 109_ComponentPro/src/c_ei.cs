@@ -4,14 +4,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 #pragma warning disable 1591
-internal partial class c_ei : c_dc, c_ch
+internal partial class c_ei : IShellManager, c_ch
 {
     private c_cf session;
     private string currentDirectory;
     private Thread errorThread;
     private int terminalWidth;
-    private c_dd consoleProcessor;
-    private c_db runningProcess;
+    private ShellConsoleProcessor consoleProcessor;
+    private IShellProcess runningProcess;
     private c_ds inputPipe;
     private int? exitCode;
     private bool aborted;
@@ -20,45 +20,45 @@ internal partial class c_ei : c_dc, c_ch
     private int senderCount;
     private c_ds errorPipe;
     private Stream inputStream;
-    private c_db shellProcess;
+    private IShellProcess shellProcess;
     private Stream inputWriter;
     private bool inputClosed;
     private readonly Dictionary<string, string> environment;
-    private readonly c_bm fileServer;
+    private readonly IFileServer fileServer;
     private int terminalHeight;
-    private readonly c_cr operations;
+    private readonly IServerOperationCore operations;
     private readonly ShellType shellType;
     private readonly object syncRoot;
     private string terminalType;
-    public c_ei(c_bm fileSystemObject, ShellType type)
+    public c_ei(IFileServer fileSystemObject, ShellType type)
     {
         syncRoot = new object();
         environment = new Dictionary<string, string>();
         fileServer = fileSystemObject;
         shellType = type;
-        operations = fileSystemObject.c_7dfe01ae();
-        // With no operations from the file server, c_du is used instead.
+        operations = fileSystemObject.GetFileSystem();
+        // With no operations from the file server, the empty NullFileSystem is used instead.
         if (operations == null)
         {
-            operations = new c_du();
+            operations = new NullFileSystem();
         }
-        currentDirectory = fileSystemObject.c_47d64447();
+        currentDirectory = fileSystemObject.GetHomeDirectory();
         // HOME keeps the configured directory even when it is missing and PWD falls back to the
         // root.
         environment["HOME"] = currentDirectory;
-        c_j item = operations.c_2b64e712(currentDirectory);
+        c_j item = operations.GetItem(currentDirectory);
         // If the home path is not found or is not of item type c_l.b, the shell starts in the root
         // directory.
         if (((item == null) || (item.get_ItemType() != c_l.b)))
         {
             currentDirectory = "/";
         }
-        environment["USER"] = fileServer.get_User();
-        environment["SHELL"] = fileServer.c_9c09bef6(c_bk.a, "bash");
-        environment["HOSTNAME"] = fileServer.c_9c09bef6(c_bk.b, "localhost");
+        environment["USER"] = fileServer.User;
+        environment["SHELL"] = fileServer.GetMessage(c_bk.a, "bash");
+        environment["HOSTNAME"] = fileServer.GetMessage(c_bk.b, "localhost");
         environment["PWD"] = currentDirectory;
-        environment["OSTYPE"] = fileServer.c_9c09bef6(c_bk.c, "ComponentPro Virtual Shell");
-        environment["OSVERSION"] = fileServer.c_9c09bef6(c_bk.d, "1.0");
+        environment["OSTYPE"] = fileServer.GetMessage(c_bk.c, "ComponentPro Virtual Shell");
+        environment["OSVERSION"] = fileServer.GetMessage(c_bk.d, "1.0");
     }
     private void SendError()
     {
@@ -81,14 +81,14 @@ internal partial class c_ei : c_dc, c_ch
             {
                 errorPipe.CproStream.Close();
             }
-            exitCode = shellProcess.get_CproInt32();
+            exitCode = shellProcess.ExitCode;
             // The exit status is sent here only when no output senders were created; otherwise it
             // is left for the senders.
             flag = (senderCount == 0);
         }
         if (flag)
         {
-            session.c_fb56414b(shellProcess.get_CproInt32());
+            session.c_fb56414b(shellProcess.ExitCode);
         }
     }
     private void UpdateTerminal()
@@ -96,28 +96,28 @@ internal partial class c_ei : c_dc, c_ch
         // Terminal settings only reach the environment when a console processor exists.
         if ((null != consoleProcessor))
         {
-            consoleProcessor.c_bad74a34(terminalType, terminalWidth, terminalHeight);
+            consoleProcessor.SetTerminal(terminalType, terminalWidth, terminalHeight);
             environment["TERM"] = terminalType;
             environment["COLUMNS"] = terminalWidth.ToString();
             environment["ROWS"] = terminalHeight.ToString();
         }
     }
-    int c_dc.c_767fc5ee(c_db process)
+    int IShellManager.RunProcess(IShellProcess process)
     {
         try
         {
             runningProcess = process;
-            process.c_735ac219();
+            process.Start();
             // Waits with -1; runningProcess is cleared even when the wait throws.
-            process.c_ece7eb0(-1);
-            return process.get_CproInt32();
+            process.WaitForExit(-1);
+            return process.ExitCode;
         }
         finally
         {
             runningProcess = null;
         }
     }
-    Stream c_dc.c_10698033()
+    Stream IShellManager.GetInputStream()
     {
         return inputStream;
     }
@@ -125,7 +125,7 @@ internal partial class c_ei : c_dc, c_ch
     /// Output pipe and its sender thread are created once, on first request, under syncRoot;
     /// senderCount counts them.
     /// </summary>
-    Stream c_dc.c_ac54de49()
+    Stream IShellManager.GetOutputStream()
     {
         lock (syncRoot)
         {
@@ -145,7 +145,7 @@ internal partial class c_ei : c_dc, c_ch
             return outputPipe.CproStream;
         }
     }
-    Stream c_dc.c_944b3c1a()
+    Stream IShellManager.GetErrorStream()
     {
         lock (syncRoot)
         {
@@ -165,9 +165,9 @@ internal partial class c_ei : c_dc, c_ch
             return errorPipe.CproStream;
         }
     }
-    bool c_dc.c_f4e0fce6(string command)
+    bool IShellManager.IsCommandSupported(string command)
     {
-        // In SCP mode every command ends the shell; otherwise only the command exit does.
+        // In SCP mode (a user with a home folder) every command is taken; otherwise only exit.
         return ((ShellType.Scp == shellType) || "exit".Equals(command));
     }
     void c_ch.c_cfbb6ac(string terminalType, int width, int height)
@@ -179,8 +179,8 @@ internal partial class c_ei : c_dc, c_ch
     }
     void c_ch.c_8db45fd7()
     {
-        shellProcess.add_Closed(OnShellClosed);
-        shellProcess.c_735ac219();
+        shellProcess.Closed += OnShellClosed;
+        shellProcess.Start();
     }
     void c_ch.c_8db45fd9()
     {
@@ -200,15 +200,15 @@ internal partial class c_ei : c_dc, c_ch
             aborted = true;
         }
         inputWriter.Close();
-        c_db db = runningProcess;
+        IShellProcess db = runningProcess;
         if (null != db)
         {
-            db.c_5df33344();
+            db.Close();
         }
-        shellProcess.c_5df33344();
+        shellProcess.Close();
         // Waits up to 1000 ms after the stop request; if the shell has not exited, both processes
         // are stopped by the second call below.
-        bool flag = shellProcess.c_ece7eb0(1000);
+        bool flag = shellProcess.WaitForExit(1000);
         // Pipes are shut after the wait so senders blocked on reads are released.
         inputPipe.c_7330527();
         lock (syncRoot)
@@ -226,58 +226,58 @@ internal partial class c_ei : c_dc, c_ch
         {
             if (db != null)
             {
-                db.c_88de3344();
+                db.Kill();
             }
-            shellProcess.c_88de3344();
+            shellProcess.Kill();
         }
     }
     private void SendOutput()
     {
         c_7185702c(default(int?), outputPipe.CproStream1);
     }
-    Dictionary<string, string> c_dc.CproDictionaryG2
+    Dictionary<string, string> IShellManager.EnvironmentVariables
     {
         get
         {
             return environment;
         }
     }
-    c_cf c_dc.CproICproctorIShellManagerHandleExceptionCproStringInt32RBooleanHandleExce
+    c_cf IShellManager.Session
     {
         get
         {
             return session;
         }
     }
-    public c_bm CproIFileServer
+    public IFileServer FileServer
     {
         get
         {
             return fileServer;
         }
     }
-    int c_ch.CproInt32
+    int c_ch.SeldaniaInt32
     {
         get
         {
             return inputPipe.CproInt32;
         }
     }
-    c_cr c_dc.CproIServerOperationCore
+    IServerOperationCore IShellManager.OperationCore
     {
         get
         {
             return operations;
         }
     }
-    c_dd c_dc.CproShellConsoleProcessor
+    ShellConsoleProcessor IShellManager.ConsoleProcessor
     {
         get
         {
             return consoleProcessor;
         }
     }
-    string c_dc.CproString1
+    string IShellManager.CurrentDirectory
     {
         get
         {
@@ -297,7 +297,7 @@ internal partial class c_ei : c_dc, c_ch
             return "shell";
         }
     }
-    bool c_dc.CproBoolean
+    bool IShellManager.IsInteractive
     {
         get
         {

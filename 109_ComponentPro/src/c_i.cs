@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// characters), and the joining of a virtual path to the current directory that the shell's cd
 /// uses. Written from its callers: the file systems create it, c_p and VirtualShell read it.
 /// </summary>
-internal class c_i
+internal class c_i : IPathProvider
 {
     private readonly char directorySeparatorChar;
     private readonly char altDirectorySeparatorChar;
@@ -32,6 +32,10 @@ internal class c_i
     public bool CaseSensitive { get { return caseSensitive; } }
 
     public char[] InvalidPathChars { get { return invalidPathChars; } }
+
+    public char[] GetInvalidPathChars() { return invalidPathChars; }
+
+    public string Combine(string currentDirectory, string path) { return c_41794192(currentDirectory, path); }
 
     /// <summary>
     /// Joins a virtual path ('/'-separated) to the current directory: an absolute path replaces

@@ -38,7 +38,7 @@ namespace ComponentPro.SftpServer.Tests
             Directory.Delete(folder, true);
         }
 
-        private static string Run(string program, string arguments, string password = null, string input = null)
+        internal static string Run(string program, string arguments, string password = null, string input = null)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments)
             {

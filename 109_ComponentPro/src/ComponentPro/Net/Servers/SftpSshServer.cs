@@ -17,9 +17,7 @@ namespace ComponentPro.Net.Servers
 
 		public event EventHandler<PathAccessAuthorizationEventArgs> PathAccessAuthorization;
 
-#if SHELL // the shell (ShellCommandEventArgs, SshConsole and their console types) is not built; see README
 		public event EventHandler<ShellCommandEventArgs> ShellCommand;
-#endif
 
 		public event EventHandler<TunnelRequestedEventArgs> TunnelRequested;
 
@@ -137,7 +135,6 @@ namespace ComponentPro.Net.Servers
 			}
 		}
 
-#if SHELL
 		internal virtual void OnShellCommand(ServerSession session, ShellCommandEventArgs e)
 		{
 			EventHandler<ShellCommandEventArgs> handler = ShellCommand;
@@ -150,7 +147,6 @@ namespace ComponentPro.Net.Servers
 			}
 		}
 
-#endif
 		internal void OnTunnelRequested(ServerSession session, TunnelRequestedEventArgs e)
 		{
 			EventHandler<TunnelRequestedEventArgs> handler = TunnelRequested;

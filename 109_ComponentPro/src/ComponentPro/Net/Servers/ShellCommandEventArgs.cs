@@ -10,7 +10,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         private Func<string[], SshConsole, Int32> m_Action;
         private ServerUser m_User;
-        private c_bl m_Writer;
+        private IShellConsole m_Writer;
         private ServerSession m_Session;
         private string m_Command;
         private string[] m_Arguments;
@@ -18,7 +18,7 @@ namespace ComponentPro.Net.Servers
         private bool m_HasWritten;
 
         internal ShellCommandEventArgs(ServerUser user, string command, string[] arguments,
-            ServerSession session, c_bl writer)
+            ServerSession session, IShellConsole writer)
         {
             m_User = user;
             m_Command = command;
@@ -34,7 +34,7 @@ namespace ComponentPro.Net.Servers
         {
             // The flag is set before writing, so it stays true even if the writer throws.
             m_HasWritten = true;
-            m_Writer.c_4e057005(value);
+            m_Writer.Write(value);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace ComponentPro.Net.Servers
         public void Write(string format, params object[] args)
         {
             m_HasWritten = true;
-            m_Writer.c_e5c62807(format, args);
+            m_Writer.Write(format, args);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace ComponentPro.Net.Servers
         public void WriteLine()
         {
             m_HasWritten = true;
-            m_Writer.c_8db45fcd();
+            m_Writer.WriteLine();
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace ComponentPro.Net.Servers
         public void WriteLine(object value)
         {
             m_HasWritten = true;
-            m_Writer.c_8a2bc5db(value);
+            m_Writer.WriteLine(value);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace ComponentPro.Net.Servers
         public void WriteLine(string format, params object[] args)
         {
             m_HasWritten = true;
-            m_Writer.c_a30b4fc(format, args);
+            m_Writer.WriteLine(format, args);
         }
 
         /// <summary>

@@ -9,12 +9,12 @@ namespace ComponentPro.Net.Servers
         /// <summary>
         /// Every console call is forwarded to this object.
         /// </summary>
-        private readonly global::c_gz m_Console;
+        private readonly global::SshConsoleCommand m_Console;
         private readonly string m_CurrentPath;
-        private readonly global::c_bm m_TerminalInfoObject;
+        private readonly global::IFileServer m_TerminalInfoObject;
         private readonly bool m_HasPseudoTerminal;
 
-        internal SshConsole(global::c_gz console, global::c_bm terminalInfoObject, bool hasPseudoTerminal, string currentPath)
+        internal SshConsole(global::SshConsoleCommand console, global::IFileServer terminalInfoObject, bool hasPseudoTerminal, string currentPath)
         {
             m_Console = console;
             m_TerminalInfoObject = terminalInfoObject;
@@ -27,7 +27,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public void Clear()
         {
-            m_Console.c_64c12947();
+            m_Console.Clear();
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace ComponentPro.Net.Servers
         public char? ReadChar()
         {
             // Returns null at the end of input, not a sentinel character.
-            return m_Console.c_fb56414b();
+            return m_Console.ReadChar();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public string ReadLine()
         {
-            return m_Console.c_ad0f3cb3(false);
+            return m_Console.ReadLine(false);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace ComponentPro.Net.Servers
         public string ReadLine(bool passwordMode)
         {
             // In password mode the input is read without being shown back.
-            return m_Console.c_ad0f3cb3(passwordMode);
+            return m_Console.ReadLine(passwordMode);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public void Write(object value)
         {
-            m_Console.c_4e057005(value);
+            m_Console.Write(value);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public void Write(string format, params object[] args)
         {
-            m_Console.c_e5c62807(format, args);
+            m_Console.Write(format, args);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public void WriteLine()
         {
-            m_Console.c_8db45fcd();
+            m_Console.WriteLine();
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public void WriteLine(object value)
         {
-            m_Console.c_8a2bc5db(value);
+            m_Console.WriteLine(value);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public void WriteLine(string format, params object[] args)
         {
-            m_Console.c_a30b4fc(format, args);
+            m_Console.WriteLine(format, args);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace ComponentPro.Net.Servers
 		public ServerUser User
 		{
             // Null when no ServerUser is attached to the terminal.
-            get { return (m_TerminalInfoObject.SeldaniaObject as ServerUser); }
+            get { return (m_TerminalInfoObject.Tag as ServerUser); }
 		}
 	}
 }

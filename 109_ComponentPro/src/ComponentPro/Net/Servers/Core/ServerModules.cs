@@ -90,8 +90,22 @@ namespace ComponentPro.Net.Servers.Core
 
         internal override SshSubsystem CreateSubsystem(ServerUser user, out string errorMessage)
         {
-            errorMessage = "The shell is not available.";
-            return null;
+            return CreateSubsystem(null, null, user, out errorMessage);
+        }
+
+        /// <summary>109's shell channel handler (c_ei) over the user's home folder; a user without one gets no shell.</summary>
+        internal override SshSubsystem CreateSubsystem(SshServerCore server, ServerSession session, ServerUser user, out string errorMessage)
+        {
+            FileServerUser fileUser = user as FileServerUser;
+            if (fileUser == null || fileUser.PhysicalRootPath == null)
+            {
+                errorMessage = "The user has no home folder.";
+                return null;
+            }
+            errorMessage = null;
+            SftpSshServer sftpServer = server as SftpSshServer;
+            IServerOperationCore fileSystem = new ComponentPro.Net.Secure.Ssh.Internal.FilesystemHandler(fileUser.PhysicalRootPath, sftpServer, session, fileUser);
+            return new c_ei(new ShellFileServer(sftpServer, session, fileUser, fileSystem), fileUser.SeldaniaShellType);
         }
     }
 

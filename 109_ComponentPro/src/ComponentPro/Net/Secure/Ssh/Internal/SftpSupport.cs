@@ -57,7 +57,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     [Flags]
     internal enum FileSystemAttributes
     {
-        None = 0, ReadOnly = 1
+        None = 0, ReadOnly = 1, ReparsePoint = 1024
     }
 
     [Flags]
@@ -302,7 +302,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     }
 
     /// <summary>An open file.</summary>
-    internal class FileWrapper : FileBase
+    internal partial class FileWrapper : FileBase
     {
         private readonly FileStream stream;
         private readonly Action<long, bool> closed;
@@ -387,7 +387,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     /// The user's file system on this machine: a virtual path is rooted in the user's folder (c_p refuses a path
     /// that leaves it), and each operation is put to the server's PathAccessAuthorization event first.
     /// </summary>
-    internal class FilesystemHandler
+    internal partial class FilesystemHandler
     {
         private static readonly c_i Local = new c_i(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, true, Path.GetInvalidPathChars());
         private readonly string rootPath;

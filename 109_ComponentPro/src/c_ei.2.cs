@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// The other half of c_ei, the shell channel handler: a shell or exec request starts the virtual shell (with the
+/// exec's command), channel data goes into the input pipe, and each output pipe has a sender thread that hands what
+/// the process writes to the channel (the output as data, the error stream as extended data of the type c_ei gives);
+/// the last sender to finish after the process has closed sends its exit status.
+/// </summary>
+internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
+{
+    void c_ch.c_97690b88(c_cf channel, string command)
+    {
+        session = channel;
+        inputPipe = new c_ds(0x20000);
+        inputPipe.DataRead += OnInputRead;
+        inputStream = inputPipe.CproStream1;
+        inputWriter = inputPipe.CproStream;
+        if (terminalType != null)
+        {
+            consoleProcessor = new ShellConsoleProcessor(this);
+            UpdateTerminal();
+        }
+        shellProcess = new VirtualShell(this, command);
+    }
+
+    void c_ch.c_31c59141(byte[] buffer, int offset, int count)
+    {
+        lock (inputWriter)
+        {
+            if (inputClosed)
+                return;
+            inputWriter.Write(buffer, offset, count);
+        }
+    }
+
+    Stream IShellManager.GetStream()
+    {
+        return ((IShellManager)this).GetErrorStream();
+    }
+
+    /// <summary>Sends what the process writes into one pipe: as data when dataType is null, else as extended data.</summary>
+    private void c_7185702c(int? dataType, Stream source)
+    {
+        byte[] buffer = new byte[16384];
+        try
+        {
+            int count;
+            while ((count = source.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                if (dataType.HasValue)
+                    session.c_dac03bca(dataType.Value, buffer, 0, count);
+                else
+                    session.c_88c2cb15(buffer, 0, count);
+            }
+        }
+        catch (Exception)
+        {
+            // The channel closed under the sender; what is left is dropped.
+        }
+        int? status;
+        lock (syncRoot)
+        {
+            senderCount--;
+            status = senderCount == 0 ? exitCode : null;
+        }
+        if (status.HasValue)
+            session.c_fb56414b(status);
+    }
+}
