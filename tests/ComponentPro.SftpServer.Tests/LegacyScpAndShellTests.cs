@@ -87,5 +87,43 @@ namespace ComponentPro.SftpServer.Tests
                 Assert.Contains("down /tree/inner/big.bin " + big.Length, events);
             }
         }
+
+        [Fact]
+        public void TheShellRunsItsFileCommandsAndTheShellCommandEvent()
+        {
+            File.WriteAllText(Path.Combine(root, "a.txt"), "text");
+            string output = OpenSshLoginTests.Run("ssh", "-p " + Port + " " + Options + "-T test@127.0.0.1", "secret",
+                "mkdir d\ncp a.txt d/b.txt\ncd d\nls -l\nmv b.txt c.txt\nls\necho $PWD\nrm -r /secret\ncd ../..\nrm -r d\nls\nexit\nls\n");
+            Assert.Contains(" 4 ", output.Split('\n')[0]);
+            Assert.EndsWith(" b.txt", output.Split('\n')[0]);
+            Assert.Contains("\nc.txt\n/d\n", output);
+            Assert.Contains("rm: error in `rm': Access denied", output);
+            Assert.Contains("\na.txt\n", output);
+            Assert.False(Directory.Exists(Path.Combine(root, "d")));
+
+            // A command the ShellCommand event takes: one answered by writing, one run as an action with a console.
+            server.ShellCommand += (sender, e) =>
+            {
+                if (e.Command == "hello")
+                    e.WriteLine("hello {0}: {1}", e.User.Name, string.Join(",", e.Arguments));
+                if (e.Command == "ask")
+                    e.Action = (arguments, console) =>
+                    {
+                        console.WriteLine("name?");
+                        console.WriteLine("hi {0} in {1}", console.ReadLine(), console.CurrentPath);
+                        return 3;
+                    };
+            };
+            output = OpenSshLoginTests.Run("ssh", "-p " + Port + " " + Options + "-T test@127.0.0.1", "secret", "hello -l x\nask\nBob\nexit\n");
+            Assert.Contains("hello test: l,x\nname?\nhi Bob in /\n", output);
+            // On a terminal the shell greets, prompts and echoes what is typed (ssh gives no width here: each
+            // character is a line of its own).
+            output = OpenSshLoginTests.Run("ssh", "-tt -p " + Port + " " + Options + "test@127.0.0.1", "secret", "ls\rexit\r").Replace("\r\n", "");
+            Assert.Contains("Welcome to ComponentPro Virtual Shell!", output);
+            Assert.Contains("> lsa.txt> exit", output);
+            // An exec request runs one command, and its exit status is the command's.
+            Assert.Contains("a.txt", OpenSshLoginTests.Run("ssh", "-p " + Port + " " + Options + "test@127.0.0.1 ls", "secret"));
+            Assert.Contains("Exit status 127", OpenSshLoginTests.Run("ssh", "-v -p " + Port + " " + Options + "test@127.0.0.1 nothing", "secret"));
+        }
     }
 }
