@@ -13,7 +13,7 @@ internal partial class NullFileSystem : IServerOperationCore
         throw CreateException();
     }
 
-    void IServerOperationCore.Move(string path, string target)
+    void IServerOperationCore.Copy(string path, string target)
     {
         throw CreateException();
     }
@@ -40,7 +40,7 @@ internal partial class NullFileSystem : IServerOperationCore
         throw CreateException();
     }
 
-    void IServerOperationCore.Copy(string path, string target)
+    void IServerOperationCore.Move(string path, string target)
     {
         throw CreateException();
     }
