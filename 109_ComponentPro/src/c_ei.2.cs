@@ -4,7 +4,8 @@ using System.IO;
 /// <summary>
 /// The other half of c_ei, the shell channel handler: a shell or exec request starts the virtual shell (with the
 /// exec's command), channel data goes into the input pipe, and each output pipe has a sender thread that hands what
-/// the process writes to the channel (the output as data, the error stream as extended data of the type c_ei gives);
+/// the process writes to the channel (the output as data, the error stream, descriptor 2, as extended data of type 1,
+/// SSH_EXTENDED_DATA_STDERR);
 /// the last sender to finish after the process has closed sends its exit status.
 /// </summary>
 internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
@@ -39,8 +40,8 @@ internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
         return ((IShellManager)this).GetErrorStream();
     }
 
-    /// <summary>Sends what the process writes into one pipe: as data when dataType is null, else as extended data.</summary>
-    private void c_7185702c(int? dataType, Stream source)
+    /// <summary>Sends what the process writes into one pipe: as data when descriptor is null, else as the error stream.</summary>
+    private void c_7185702c(int? descriptor, Stream source)
     {
         byte[] buffer = new byte[16384];
         try
@@ -48,8 +49,8 @@ internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
             int count;
             while ((count = source.Read(buffer, 0, buffer.Length)) > 0)
             {
-                if (dataType.HasValue)
-                    session.c_dac03bca(dataType.Value, buffer, 0, count);
+                if (descriptor.HasValue)
+                    session.c_dac03bca(1, buffer, 0, count);
                 else
                     session.c_88c2cb15(buffer, 0, count);
             }

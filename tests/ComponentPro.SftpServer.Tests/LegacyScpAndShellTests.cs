@@ -111,11 +111,13 @@ namespace ComponentPro.SftpServer.Tests
                     {
                         console.WriteLine("name?");
                         console.WriteLine("hi {0} in {1}", console.ReadLine(), console.CurrentPath);
+                        console.GetErrorStream().Write(new byte[] { (byte)'!', 10 }, 0, 2);
                         return 3;
                     };
             };
             output = OpenSshLoginTests.Run("ssh", "-p " + Port + " " + Options + "-T test@127.0.0.1", "secret", "hello -l x\nask\nBob\nexit\n");
             Assert.Contains("hello test: l,x\nname?\nhi Bob in /\n", output);
+            Assert.Contains("!\n", output);
             // On a terminal the shell greets, prompts and echoes what is typed (ssh gives no width here: each
             // character is a line of its own).
             output = OpenSshLoginTests.Run("ssh", "-tt -p " + Port + " " + Options + "test@127.0.0.1", "secret", "ls\rexit\r").Replace("\r\n", "");
