@@ -295,8 +295,8 @@ internal partial class ScpCommand : ShellProcess
 						pattern = "*";
 					}
 					// Without -r, a directory still gets its D/E header but none of its contents
-					// are sent.
-					if (this.recursive)
+					// are sent; a wildcard's folder (no header) sends its matching entries.
+					if (this.recursive || skipDirectoryHeader)
 					{
 						IDirectoryListing listing = this.operationCore.ListDirectory(path, pattern);
 						try

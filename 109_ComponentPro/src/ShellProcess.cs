@@ -303,15 +303,19 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole
 	}
 
 	/// <summary>
-	/// Feeds one byte at a time to the encoding and returns once a character completes. Returns
-	/// null at end of stream, in which case the bytes of a partial multibyte sequence are
-	/// discarded.
+	/// Feeds one byte at a time to the encoding's decoder, which keeps an unfinished multibyte
+	/// sequence between bytes, and returns once a character completes. Returns null at end of
+	/// stream, in which case the bytes of a partial multibyte sequence are discarded.
 	/// </summary>
 	public char? ReadChar()
 	{
 		byte[] bytes = new byte[1];
 		char[] chars = new char[1];
 		Stream readStream = this.ReadStream;
+		if (this.decoder == null)
+		{
+			this.decoder = this.encoding.GetDecoder();
+		}
 		while (true)
 		{
 			int value = readStream.ReadByte();
@@ -320,7 +324,7 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole
 				return null;
 			}
 			bytes[0] = (byte)value;
-			if (this.encoding.GetChars(bytes, 0, 1, chars, 0) != 0)
+			if (this.decoder.GetChars(bytes, 0, 1, chars, 0) != 0)
 			{
 				return chars[0];
 			}
@@ -556,6 +560,7 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole
 	private ShellConsoleProcessor consoleProcessor;
 	private Thread thread;
 	private readonly Encoding encoding;
+	private Decoder decoder;
 	private readonly StringBuilder lineBuffer = new StringBuilder();
 	private readonly ManualResetEvent exitedEvent;
 	private readonly IShellManager shellManager;

@@ -85,6 +85,13 @@ namespace ComponentPro.SftpServer.Tests
             File.WriteAllText(Path.Combine(root, "d", "b"), "x");
             Assert.Equal("C0700 5 a.txt\nhello\0", Run("scp -f a.txt", "\0\0\0"));
             Assert.Equal("D0700 0 d\nC0700 1 b\nx\0E\n", Run("scp -r -f /d", "\0\0\0\0\0"));
+            // A wildcard sends the matching entries of its folder, without the folder's own D and E lines.
+            Assert.Equal("C0700 1 b\nx\0", Run("scp -f /d/?", "\0\0\0"));
+            // Names are UTF-8 on the wire both ways.
+            File.WriteAllText(Path.Combine(root, "\u00e9"), "utf8");
+            Assert.Equal("C0700 4 \u00c3\u00a9\nutf8\0", Run("scp -f /\u00e9", "\0\0\0"));
+            Run("scp -t /", "C0644 1 \u00c3\u00a8\nz\0");
+            Assert.Equal("z", File.ReadAllText(Path.Combine(root, "\u00e8")));
             // A folder without -r, and a sink that refuses the file.
             Assert.Equal("\u0002scp: /d: Not a regular file\n", Run("scp -f /d", "\0"));
             Assert.Equal("C0700 5 a.txt\n", Run("scp -f /a.txt", "\0\u0001no room\n"));
