@@ -466,7 +466,11 @@ namespace ComponentPro.Net.Servers
                     case ShellMessage.ShellName: text = server.Config.ShellName; break;
                     case ShellMessage.Prompt: text = server.Config.ShellPrompt; break;
                     case ShellMessage.Welcome:
-                    case ShellMessage.InteractiveWelcome: text = server.Config.ShellWelcomeMessage; break;
+                    case ShellMessage.InteractiveWelcome:
+                        // Without ForceShellWelcomeMessage an SCP shell (a user with a folder) shows none ("").
+                        text = server.Config.ForceShellWelcomeMessage || user.SeldaniaShellType != ShellType.Scp
+                            ? server.Config.ShellWelcomeMessage : string.Empty;
+                        break;
                 }
             }
             return text ?? defaultText;

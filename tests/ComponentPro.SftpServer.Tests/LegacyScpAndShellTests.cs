@@ -118,8 +118,10 @@ namespace ComponentPro.SftpServer.Tests
             output = OpenSshLoginTests.Run("ssh", "-p " + Port + " " + Options + "-T test@127.0.0.1", "secret", "hello -l x\nask\nBob\nexit\n");
             Assert.Contains("hello test: l,x\nname?\nhi Bob in /\n", output);
             Assert.Contains("!\n", output);
-            // On a terminal the shell greets, prompts and echoes what is typed (ssh gives no width here: each
-            // character is a line of its own).
+            // On a terminal the shell prompts and echoes what is typed (ssh gives no width here: each character is a
+            // line of its own), and greets a user with a folder when the configuration asks for it.
+            Assert.DoesNotContain("Welcome", OpenSshLoginTests.Run("ssh", "-tt -p " + Port + " " + Options + "test@127.0.0.1", "secret", "exit\r"));
+            server.Config.ForceShellWelcomeMessage = true;
             output = OpenSshLoginTests.Run("ssh", "-tt -p " + Port + " " + Options + "test@127.0.0.1", "secret", "ls\rexit\r").Replace("\r\n", "");
             Assert.Contains("Welcome to ComponentPro Virtual Shell!", output);
             Assert.Contains("> lsa.txt> exit", output);
