@@ -16,7 +16,9 @@ namespace PdfExample
     ///   PdfExample table out.pdf [rows] [repeat-header]   (a data table laid over pages; prints the row, cell and page events)
     ///   PdfExample text in.pdf                            (the text of each page)
     ///   PdfExample links in.pdf out.pdf                   (adds to the first page a bordered link to each other page)
-    ///   PdfExample forms in.pdf out.pdf [name=value ...]  (prints the form's fields, fills the named ones: text, or true/false for check boxes)
+    ///   PdfExample forms in.pdf out.pdf [name=value ...]  (prints the form's fields, fills the named ones: text, true/false
+    ///                                                      for check boxes, a button's number in a radio group, a push
+    ///                                                      button's caption, the chosen values of a choice field, comma-separated)
     /// </summary>
     static class Program
     {
@@ -93,27 +95,73 @@ namespace PdfExample
                 {
                     string[] pair = args[i].Split(new[] { '=' }, 2);
                     PdfImportedField field = document.Form.Fields[pair[0]];
+                    int index;
                     if (field is PdfImportedTextBoxField)
                     {
                         ((PdfImportedTextBoxField)field).Text = pair[1];
+                    }
+                    else if (field is PdfImportedCheckBoxField && int.TryParse(pair[1], out index))
+                    {
+                        // A radio button group: the number of the button to turn on.
+                        ((PdfImportedCheckBoxField)field).Items[index].Checked = true;
                     }
                     else if (field is PdfImportedCheckBoxField)
                     {
                         ((PdfImportedCheckBoxField)field).Checked = bool.Parse(pair[1]);
                     }
+                    else if (field is PdfImportedButtonField)
+                    {
+                        ((PdfImportedButtonField)field).Text = pair[1];
+                    }
+                    else if (field is PdfImportedChoiceField)
+                    {
+                        ((PdfImportedChoiceField)field).SelectedValue = pair[1].Split(',');
+                    }
                     else
                     {
-                        throw new ArgumentException("no text box or check box field " + pair[0]);
+                        throw new ArgumentException("no form field " + pair[0]);
                     }
                 }
                 foreach (PdfImportedField field in document.Form.Fields)
                 {
-                    PdfImportedCheckBoxField checkBox = field as PdfImportedCheckBoxField;
-                    Console.WriteLine("{0}: {1}{2}", field.Name, checkBox != null ? checkBox.Checked.ToString() : ((PdfImportedTextBoxField)field).Text,
-                        field.ReadOnly ? " (read-only)" : "");
+                    Console.WriteLine("{0}: {1}{2}", field.Name, Value(field), field.ReadOnly ? " (read-only)" : "");
                 }
                 document.Save(target);
             }
+        }
+
+        /// <summary>A field's value as the example prints it.</summary>
+        static string Value(PdfImportedField field)
+        {
+            PdfImportedCheckBoxField checkBox = field as PdfImportedCheckBoxField;
+            if (checkBox != null && checkBox.Items.Count > 1)
+            {
+                string[] states = new string[checkBox.Items.Count];
+                for (int i = 0; i < states.Length; i++)
+                {
+                    states[i] = checkBox.Items[i].Checked ? "on" : "off";
+                }
+                return string.Join(" ", states);
+            }
+            if (checkBox != null)
+            {
+                return checkBox.Checked.ToString();
+            }
+            if (field is PdfImportedButtonField)
+            {
+                return "button " + ((PdfImportedButtonField)field).Text;
+            }
+            PdfImportedChoiceField choice = field as PdfImportedChoiceField;
+            if (choice != null)
+            {
+                string[] options = new string[choice.Values.Count];
+                for (int i = 0; i < options.Length; i++)
+                {
+                    options[i] = choice.Values[i].Value + "=" + choice.Values[i].Text;
+                }
+                return string.Join(",", choice.SelectedValue) + " of " + string.Join(" ", options);
+            }
+            return ((PdfImportedTextBoxField)field).Text;
         }
 
         static void Table(string path, int rowCount, bool repeatHeader)

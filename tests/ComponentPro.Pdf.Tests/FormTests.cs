@@ -29,7 +29,7 @@ namespace ComponentPro.Pdf.Tests
         {
             const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
             object dictionary = typeof(PdfImportedField).GetProperty("c_C6L", flags).GetValue(field);
-            return (PdfSharp.Pdf.PdfDictionary)dictionary.GetType().GetField("Item", flags).GetValue(dictionary);
+            return (PdfSharp.Pdf.PdfDictionary)dictionary.GetType().GetProperty("Dictionary", flags).GetValue(dictionary);
         }
 
         [Fact]

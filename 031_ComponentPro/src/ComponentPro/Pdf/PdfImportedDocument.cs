@@ -209,6 +209,10 @@ namespace ComponentPro.Pdf
         public void Save(Stream stream)
         {
             PdfFontResolver.Register();
+            if (m_form != null)
+            {
+                m_form.c_BeforeSave();
+            }
             Writer.PdfDocument output = Output;
             PdfPrimitiveWriter writer = new PdfPrimitiveWriter(output,
                 p => p is PdfImportedPage && ((PdfImportedPage)p).Document == this ? ((PdfImportedPage)p).Target : null);

@@ -13,3 +13,5 @@ namespace ComponentPro.Pdf.Core { }
 namespace ComponentPro.Pdf.StreamFilter { }
 namespace ComponentPro.Pdf.Xfa { }
 namespace ComponentPro.Pdf.Objects { }
+namespace ComponentPro.Pdf.OpenType { }
+namespace ComponentPro.Pdf.Implementation { }

@@ -9,18 +9,37 @@ namespace ComponentPro.Pdf
     /// <summary>A PDF object.</summary>
     internal class c_Z5L
     {
-        internal Writer.PdfItem Item;
+        private Writer.PdfItem m_item;
+
+        internal c_Z5L()
+        {
+        }
 
         internal c_Z5L(Writer.PdfItem item)
         {
-            Item = item;
+            m_item = item;
+        }
+
+        /// <summary>The PDFsharp item: the one read, or the one this object writes itself as.</summary>
+        internal Writer.PdfItem Item
+        {
+            get { return m_item ?? (m_item = c_ItemFor(null)); }
+            set { m_item = value; }
+        }
+
+        /// <summary>The item to store in a container of the given document; a read object is stored as it is.</summary>
+        internal virtual Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        {
+            return m_item;
         }
 
         /// <summary>Wraps a PDFsharp item as the model's object of its kind.</summary>
         internal static c_Z5L Wrap(Writer.PdfItem item)
         {
             if (item == null) { return null; }
-            if (item is Writer.Advanced.PdfReference) { return new c_T5O(item); }
+            if (item is Writer.Advanced.PdfReference) { return new c_X5L((Writer.Advanced.PdfReference)item); }
+            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return c_T6L.c_Read(item) ?? new c_Z5L(item); }
+            if (item is Writer.PdfInteger) { return new c_W8L(item); }
             if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new c_NON((Writer.PdfDictionary)item) : new c_T5L((Writer.PdfDictionary)item); }
             if (item is Writer.PdfArray) { return new c_E6L((Writer.PdfArray)item); }
             if (item is Writer.PdfName) { return new c_V5L(((Writer.PdfName)item).Value.Substring(1)); }
@@ -51,7 +70,35 @@ namespace ComponentPro.Pdf
 
         internal bool c_ZD(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
 
-        internal void c_W5L(string key, c_Z5L value) { Dictionary.Elements["/" + key] = value.Item; }
+        /// <summary>Sets an entry; null removes it.</summary>
+        internal void c_W5L(string key, c_Z5L value)
+        {
+            if (value == null) { c_NE(key); }
+            else if (Dictionary.Owner == null && value is c_X5L && ((c_X5L)value).c_NeedsOwner)
+            {
+                // A new dictionary writes its templates once it is stored in the document.
+                (m_pending ?? (m_pending = new List<KeyValuePair<string, c_Z5L>>())).Add(new KeyValuePair<string, c_Z5L>(key, value));
+            }
+            else { Dictionary.Elements["/" + key] = value.c_ItemFor(Dictionary.Owner); }
+        }
+
+        private List<KeyValuePair<string, c_Z5L>> m_pending;
+
+        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        {
+            for (int i = 0; owner != null && m_pending != null && i < m_pending.Count; i++)
+            {
+                Dictionary.Elements["/" + m_pending[i].Key] = m_pending[i].Value.c_ItemFor(owner);
+            }
+            if (owner != null) { m_pending = null; }
+            return base.c_ItemFor(owner);
+        }
+
+        /// <summary>Sets a string value.</summary>
+        internal void c_ZXH(string key, string text) { c_W5L(key, new c_T6L(text)); }
+
+        /// <summary>Sets a number value.</summary>
+        internal void c_M8L(string key, int number) { c_W5L(key, new c_W8L(number)); }
 
         /// <summary>Sets a name value.</summary>
         internal void c_B7L(string key, string name) { c_W5L(key, new c_V5L(name)); }
@@ -68,12 +115,37 @@ namespace ComponentPro.Pdf
     internal class c_NON : c_T5L
     {
         internal c_NON(Writer.PdfDictionary dictionary) : base(dictionary) { }
+
+        /// <summary>The bytes written to a memory stream.</summary>
+        internal static byte[] c_VAN(System.IO.MemoryStream stream) { return stream.ToArray(); }
+    }
+
+    /// <summary>An integer number.</summary>
+    internal class c_W8L : c_Z5L
+    {
+        internal c_W8L(Writer.PdfItem item) : base(item) { }
+
+        internal c_W8L(int value) : base(new Writer.PdfInteger(value)) { }
+
+        internal int c_N3O { get { return ((Writer.PdfInteger)Item).Value; } }
     }
 
     /// <summary>An array.</summary>
     internal class c_E6L : c_Z5L
     {
+        internal c_E6L() : base(new Writer.PdfArray()) { }
+
         internal c_E6L(Writer.PdfArray array) : base(array) { }
+
+        private Writer.PdfArray.ArrayElements Elements { get { return ((Writer.PdfArray)Item).Elements; } }
+
+        internal void c_WD(c_Z5L value) { Elements.Add(value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+
+        internal void c_CD(int index, c_Z5L value) { Elements.Insert(index, value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+
+        internal void c_XQB(int index) { Elements.RemoveAt(index); }
+
+        internal void c_FE() { Elements.Clear(); }
 
         internal c_E6L(int[] values) : base(new Writer.PdfArray())
         {
@@ -93,15 +165,33 @@ namespace ComponentPro.Pdf
         internal string c_OMA { get; private set; }
     }
 
-    /// <summary>A reference holder: a dictionary held directly, or a template drawn as an appearance stream.</summary>
-    internal class c_X5L : c_Z5L
+    /// <summary>A reference holder: a reference read from the file, a dictionary held directly, or a template
+    /// written as a form XObject (an appearance stream) of the document it is stored in.</summary>
+    internal class c_X5L : c_T5O
     {
-        internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { }
+        private readonly PdfTemplate m_template;
 
-        /// <summary>Appearance streams are not drawn from templates here: a saved form asks the reader for them.</summary>
+        internal c_X5L(Writer.Advanced.PdfReference reference) : base(reference) { }
+
+        private readonly c_T5L m_dictionary;
+
+        internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
+
+        /// <summary>Set when what is held can only be written into a document.</summary>
+        internal bool c_NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
+
         internal c_X5L(PdfTemplate template) : base(null)
         {
-            throw new System.NotSupportedException("appearance streams from templates");
+            m_template = template;
+        }
+
+        /// <summary>The object held.</summary>
+        internal c_Z5L c_OSN { get { return c_GSN.c_B4O(this); } }
+
+        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        {
+            if (m_dictionary != null) { return m_dictionary.c_ItemFor(owner); }
+            return m_template == null ? base.c_ItemFor(owner) : PdfReferenceHolder.WriteForm(m_template, owner, 1, 1);
         }
     }
 

@@ -178,15 +178,68 @@ namespace ComponentPro.Pdf
 
         internal override Writer.PdfItem Write(PdfPrimitiveWriter writer)
         {
-            XForm form = new XForm(writer.Output, XUnit.FromPoint(m_template.Width), XUnit.FromPoint(m_template.Height));
+            return WriteForm(m_template, writer.Output, writer.PageNumber, writer.PageCount);
+        }
+
+        /// <summary>Draws a template as a form XObject of the document and returns its reference.</summary>
+        internal static Writer.PdfItem WriteForm(PdfTemplate template, Writer.PdfDocument output, int pageNumber, int pageCount)
+        {
+            XForm form = new XForm(output, XUnit.FromPoint(template.Width), XUnit.FromPoint(template.Height));
+            PdfRenderContext context = new PdfRenderContext { PageNumber = pageNumber, PageCount = pageCount, Streams = new List<KeyValuePair<PdfTemplate, XMatrix>>() };
             using (XGraphics graphics = XGraphics.FromForm(form))
             {
-                m_template.Graphics.Render(new PdfRenderContext { Graphics = graphics, PageNumber = writer.PageNumber, PageCount = writer.PageCount });
+                context.Graphics = graphics;
+                template.Graphics.Render(context);
             }
             // The writer keeps the form's PDF object to itself; its reference is what the
             // appearance dictionary needs.
-            Writer.PdfObject pdfForm = (Writer.PdfObject)typeof(XForm).GetProperty("PdfForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            Writer.PdfDictionary pdfForm = (Writer.PdfDictionary)typeof(XForm).GetProperty("PdfForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            PlaceStreams(pdfForm, template.Height, context.Streams);
             return pdfForm.Reference;
+        }
+
+        /// <summary>Appends to a form's content the stored streams drawn in it, each as an XObject of its
+        /// resources, turned from the drawing's top-down coordinates to the form's.</summary>
+        private static void PlaceStreams(Writer.PdfDictionary form, float height, List<KeyValuePair<PdfTemplate, XMatrix>> streams)
+        {
+            if (streams.Count == 0)
+            {
+                return;
+            }
+            Writer.PdfDictionary resources = form.Elements.GetDictionary("/Resources");
+            if (resources == null)
+            {
+                form.Elements["/Resources"] = resources = new Writer.PdfDictionary();
+            }
+            Writer.PdfDictionary objects = resources.Elements.GetDictionary("/XObject");
+            if (objects == null)
+            {
+                resources.Elements["/XObject"] = objects = new Writer.PdfDictionary();
+            }
+            form.Stream.TryUncompress();
+            System.Text.StringBuilder content = new System.Text.StringBuilder();
+            foreach (KeyValuePair<PdfTemplate, XMatrix> placed in streams)
+            {
+                Writer.PdfDictionary stream = placed.Key.Stream;
+                if (stream.Reference == null)
+                {
+                    form.Owner.Internals.AddObject(stream);
+                }
+                string name = "/Fs" + objects.Elements.Count;
+                objects.Elements[name] = stream.Reference;
+                // The stream's own y runs up from its bottom; the form's too.
+                XMatrix matrix = new XMatrix(1, 0, 0, -1, 0, placed.Key.Height);
+                matrix.Append(placed.Value);
+                matrix.Append(new XMatrix(1, 0, 0, -1, 0, height));
+                content.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "\nq {0} {1} {2} {3} {4} {5} cm {6} Do Q",
+                    matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.OffsetY, name);
+            }
+            byte[] added = System.Text.Encoding.ASCII.GetBytes(content.ToString());
+            byte[] old = form.Stream.Value;
+            byte[] value = new byte[old.Length + added.Length];
+            old.CopyTo(value, 0);
+            added.CopyTo(value, old.Length);
+            form.Stream.Value = value;
         }
     }
 

@@ -9,7 +9,7 @@ namespace ComponentPro.Pdf
     /// parentheses or hexadecimal digits between angle brackets. The bytes are cached in _bytes and
     /// built lazily from _value when first needed.
     /// </summary>
-    internal class c_T6L : c_Z5L, c_FBT
+    internal partial class c_T6L : c_Z5L, c_FBT
     {
         #region Internal fields
 

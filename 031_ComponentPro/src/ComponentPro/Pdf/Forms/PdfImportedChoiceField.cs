@@ -7,7 +7,7 @@ namespace ComponentPro.Pdf.Forms
 	/// <summary>
 	/// Represents base class for list box and combo box fields.
 	/// </summary>
-	public class PdfImportedChoiceField : PdfImportedStyledField
+	public partial class PdfImportedChoiceField : PdfImportedStyledField
 	{
         #region Public Properties
 

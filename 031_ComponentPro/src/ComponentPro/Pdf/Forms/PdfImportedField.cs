@@ -45,26 +45,31 @@ namespace ComponentPro.Pdf.Forms
         c_APB
     }
 
-    /// <summary>The drawing properties of a field item.</summary>
-    internal class c_SDP
+    /// <summary>The drawing properties of a field item: 031's paint parameters (PaintParams) under the fields' name.</summary>
+    internal class c_SDP : PaintParams
     {
         internal c_SDP(RectangleF bounds, PdfBrush backBrush, PdfBrush foreBrush, PdfPen borderPen, PdfBorderStyle style, int borderWidth, PdfBrush shadowBrush, int rotation)
+            : base(bounds, backBrush, foreBrush, borderPen, style, borderWidth, shadowBrush, rotation)
         {
-            Bounds = bounds;
-            BackBrush = backBrush;
-            ForeBrush = foreBrush;
-            BorderPen = borderPen;
-            Style = style;
-            BorderWidth = borderWidth;
-            ShadowBrush = shadowBrush;
-            Rotation = rotation;
         }
+    }
 
-        internal RectangleF Bounds;
-        internal PdfBrush BackBrush, ForeBrush, ShadowBrush;
-        internal PdfPen BorderPen;
-        internal PdfBorderStyle Style;
-        internal int BorderWidth, Rotation;
+    /// <summary>Draws the fields' appearances.</summary>
+    internal static class c_RDP
+    {
+        /// <summary>Draws a push button: its background, border and the caption centred.</summary>
+        internal static void c_NEP(PdfGraphics graphics, c_SDP properties, string text, PdfFont font, PdfStringFormat format)
+        {
+            RectangleF bounds = properties.Bounds;
+            if (properties.BackBrush != null) { graphics.DrawRectangle(properties.BackBrush, bounds); }
+            if (properties.BorderPen != null && properties.BorderWidth > 0)
+            {
+                float inset = properties.BorderWidth / 2f;
+                graphics.DrawRectangle(properties.BorderPen, new RectangleF(bounds.X + inset, bounds.Y + inset, bounds.Width - 2 * inset, bounds.Height - 2 * inset));
+            }
+            PdfStringFormat centred = new PdfStringFormat(PdfTextAlignment.Center, PdfVerticalAlignment.Middle);
+            graphics.DrawString(text, font, properties.ForeBrush, bounds, format != null && format.Alignment != PdfTextAlignment.Left ? format : centred);
+        }
     }
 
     /// <summary>A field of a loaded PDF's form.</summary>
@@ -82,6 +87,9 @@ namespace ComponentPro.Pdf.Forms
         internal c_T5L c_C6L { get { return m_dictionary; } }
 
         internal c_GSN c_DVN { get { return m_crossTable; } }
+
+        /// <summary>The form the field belongs to.</summary>
+        internal PdfImportedForm Form { get { return c_DVN.Document.Form; } }
 
         /// <summary>Set when the field's value was changed.</summary>
         internal bool c_CVS { get; set; }
@@ -154,6 +162,8 @@ namespace ComponentPro.Pdf.Forms
             internal PdfPen c_F2Q;
             internal PdfBorderStyle c_TJN;
             internal int c_WEP, c_GFP;
+            internal PdfFont c_JRG;
+            internal PdfStringFormat c_QGP;
         }
 
         internal PdfImportedStyledField(c_T5L dictionary, c_GSN crossTable)
@@ -291,6 +301,14 @@ namespace ComponentPro.Pdf.Forms
             properties.c_F2Q = item == null ? c_VEP : item.c_VEP;
             properties.c_TJN = item == null ? BorderStyle : item.c_SEP;
             properties.c_WEP = item == null ? BorderWidth : item.c_WEP;
+            properties.c_JRG = item == null ? Font : item.c_JRG;
+            properties.c_QGP = item == null ? c_QGP : item.c_QGP;
+        }
+
+        /// <summary>The largest font size at which the field's text fits its widget.</summary>
+        internal virtual float c_R0S(PdfFontFamily fontFamily)
+        {
+            return Font.Size;
         }
     }
 
@@ -357,10 +375,10 @@ namespace ComponentPro.Pdf.Forms
         }
     }
 
-    /// <summary>The interactive form of a loaded PDF: its text box and check box fields.</summary>
+    /// <summary>The interactive form of a loaded PDF: its text box, check box, radio button, push button and choice
+    /// fields.</summary>
     public class PdfImportedForm
     {
-        private const int RadioFlag = 1 << 15;
         private const int PushButtonFlag = 1 << 16;
         private readonly PdfImportedFormFieldCollection m_fields = new PdfImportedFormFieldCollection();
 
@@ -380,6 +398,20 @@ namespace ComponentPro.Pdf.Forms
             get { return m_fields; }
         }
 
+        /// <summary>Set when a field of the form was changed.</summary>
+        internal bool c_V6O { get; set; }
+
+        /// <summary>Before the document is saved: flattens the fields marked so, and draws the appearances of
+        /// the changed ones.</summary>
+        internal void c_BeforeSave()
+        {
+            foreach (PdfImportedField field in m_fields)
+            {
+                if (field.Flatten) { field.c_PYN(); }
+                else if (field.c_CVS) { field.c_Q6L(); }
+            }
+        }
+
         /// <summary>Adds the terminal fields; the kids of a field that are named are fields themselves.</summary>
         private void Add(Writer.AcroForms.PdfAcroField.PdfAcroFieldCollection fields, c_GSN crossTable)
         {
@@ -396,13 +428,20 @@ namespace ComponentPro.Pdf.Forms
                     c_T5L dictionary = new c_T5L(field);
                     c_V5L type = PdfImportedField.c_U8(dictionary, crossTable, "FT", true) as c_V5L;
                     int flags = PdfImportedField.ToInt(PdfImportedField.c_U8(dictionary, crossTable, "Ff", true));
-                    if (type != null && type.c_OMA == "Tx")
+                    switch (type == null ? null : type.c_OMA)
                     {
-                        m_fields.Add(new PdfImportedTextBoxField(dictionary, crossTable));
-                    }
-                    else if (type != null && type.c_OMA == "Btn" && (flags & (RadioFlag | PushButtonFlag)) == 0)
-                    {
-                        m_fields.Add(new PdfImportedCheckBoxField(dictionary, crossTable));
+                        case "Tx":
+                            m_fields.Add(new PdfImportedTextBoxField(dictionary, crossTable));
+                            break;
+                        case "Btn":
+                            // A radio button group is a state field whose widgets keep each other in step, as the
+                            // check box's do.
+                            if ((flags & PushButtonFlag) != 0) { m_fields.Add(new PdfImportedButtonField(dictionary, crossTable)); }
+                            else { m_fields.Add(new PdfImportedCheckBoxField(dictionary, crossTable)); }
+                            break;
+                        case "Ch":
+                            m_fields.Add(new PdfImportedChoiceField(dictionary, crossTable));
+                            break;
                     }
                 }
             }

@@ -240,7 +240,7 @@ namespace ComponentPro.Pdf.Forms
             if (template != null)
             {
                 RectangleF bounds = (item == null ? Bounds : item.Bounds);
-                graphics.DrawPdfTemplate(template, bounds.Location);
+                graphics.DrawPdfTemplate(template, properties.c_OSS.Location);
             }
         }
         #endregion

@@ -17,6 +17,8 @@ namespace ComponentPro.Pdf.Graphics
         public float Alpha = 1f;
         public Dictionary<PdfGraphicsState, KeyValuePair<XGraphicsState, float>> States =
             new Dictionary<PdfGraphicsState, KeyValuePair<XGraphicsState, float>>();
+        /// <summary>The stored streams drawn, with where they go (top-down); null where none can be placed.</summary>
+        public List<KeyValuePair<PdfTemplate, XMatrix>> Streams;
     }
 
     /// <summary>
@@ -334,6 +336,21 @@ namespace ComponentPro.Pdf.Graphics
             {
                 throw new ArgumentNullException("template");
             }
+            if (template.Stream != null)
+            {
+                // A stored stream is placed where the drawing is written (see PdfReferenceHolder.WriteForm).
+                Add(c =>
+                {
+                    if (c.Streams == null)
+                    {
+                        throw new NotSupportedException("stored appearance streams are placed in templates only");
+                    }
+                    XMatrix place = new XMatrix(size.Width / template.Width, 0, 0, size.Height / template.Height, location.X, location.Y);
+                    place.Append(c.Graphics.Transform);
+                    c.Streams.Add(new KeyValuePair<PdfTemplate, XMatrix>(template, place));
+                });
+                return;
+            }
             Add(c =>
             {
                 XGraphicsState state = c.Graphics.Save();
@@ -364,10 +381,20 @@ namespace ComponentPro.Pdf.Graphics
             m_graphics = new PdfGraphics(() => m_size);
         }
 
-        /// <summary>A stored appearance stream as a template: not read here (flattening is not built).</summary>
+        /// <summary>A stored appearance stream (a form XObject of the document) as a template.</summary>
         internal PdfTemplate(c_NON stream)
+            : this(SizeOf(stream))
         {
-            throw new NotSupportedException("templates from appearance streams");
+            Stream = stream.Dictionary;
+        }
+
+        /// <summary>The stored stream this template is, or null.</summary>
+        internal PdfSharp.Pdf.PdfDictionary Stream { get; private set; }
+
+        private static SizeF SizeOf(c_NON stream)
+        {
+            PdfSharp.Pdf.PdfRectangle box = stream.Dictionary.Elements.GetRectangle("/BBox");
+            return new SizeF((float)box.Width, (float)box.Height);
         }
 
         public PdfTemplate(float width, float height)

@@ -374,3 +374,11 @@ namespace ComponentPro.Pdf.Tables
         }
     }
 }
+
+namespace ComponentPro.Pdf
+{
+    /// <summary>The collection base as 031's forms and annotations name it (the tables name it in their namespace).</summary>
+    public abstract class PdfCollectionBase : Tables.PdfCollectionBase
+    {
+    }
+}

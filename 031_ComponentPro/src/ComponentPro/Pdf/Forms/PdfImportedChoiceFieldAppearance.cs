@@ -1,0 +1,39 @@
+using System.Drawing;
+using ComponentPro.Pdf.Graphics;
+
+// The appearance of a changed choice field, which 031's choice field does not draw: as the push button draws its
+// caption again, the chosen options' texts are drawn into the widget's normal appearance when the form is saved.
+namespace ComponentPro.Pdf.Forms
+{
+    public partial class PdfImportedChoiceField
+    {
+        internal override void c_Q6L()
+        {
+            base.c_Q6L();
+            c_T5L widget = c_FJP(c_C6L, c_DVN);
+            c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
+            if (appearance == null)
+            {
+                appearance = new c_T5L();
+                widget.c_W5L("AP", new c_X5L(appearance));
+            }
+            PdfImportedStyledField.c_M0S properties;
+            GetGraphicsProperties(out properties, null);
+            PdfTemplate normal = new PdfTemplate(properties.c_OSS.Size);
+            RectangleF area = new RectangleF(PointF.Empty, properties.c_OSS.Size);
+            if (properties.c_UEP != null) { normal.Graphics.DrawRectangle(properties.c_UEP, area); }
+            if (properties.c_F2Q != null) { normal.Graphics.DrawRectangle(properties.c_F2Q, area); }
+            // A combo box shows its choice in the middle; a list box its chosen options from the top, a line each.
+            PdfFont font = properties.c_JRG;
+            float lineHeight = font.Size * 1.2f;
+            bool combo = (c_Z8 & (1 << 17)) != 0;
+            float y = combo ? (area.Height - lineHeight) / 2 : 2;
+            foreach (PdfImportedListItem item in SelectedItem)
+            {
+                normal.Graphics.DrawString(item.Text, font, properties.c_PEP, new RectangleF(2, y, area.Width - 4, lineHeight), properties.c_QGP);
+                y += lineHeight;
+            }
+            appearance.c_W5L("N", new c_X5L(normal));
+        }
+    }
+}
