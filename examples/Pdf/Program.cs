@@ -19,6 +19,8 @@ namespace PdfExample
     ///   PdfExample forms in.pdf out.pdf [name=value ...]  (prints the form's fields, fills the named ones: text, true/false
     ///                                                      for check boxes, a button's number in a radio group, a push
     ///                                                      button's caption, the chosen values of a choice field, comma-separated)
+    ///   PdfExample signature-field in.pdf out.pdf [name] [text]  (adds to the first page an unsigned signature field, its
+    ///                                                      widget showing the text in a box)
     /// </summary>
     static class Program
     {
@@ -27,7 +29,7 @@ namespace PdfExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf | forms in.pdf out.pdf [name=value ...])");
+                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf | forms in.pdf out.pdf [name=value ...] | signature-field in.pdf out.pdf [name] [text])");
                 return 2;
             }
             try
@@ -52,6 +54,9 @@ namespace PdfExample
                         break;
                     case "forms":
                         Forms(args[1], args[2], args);
+                        break;
+                    case "signature-field":
+                        SignatureField(args[1], args[2], args.Length > 3 ? args[3] : "signature", args.Length > 4 ? args[4] : "Sign here");
                         break;
                     default:
                         Console.Error.WriteLine("unknown job " + args[0]);
@@ -127,6 +132,22 @@ namespace PdfExample
                     Console.WriteLine("{0}: {1}{2}", field.Name, Value(field), field.ReadOnly ? " (read-only)" : "");
                 }
                 document.Save(target);
+            }
+        }
+
+        static void SignatureField(string source, string target, string name, string text)
+        {
+            using (PdfImportedDocument document = new PdfImportedDocument(source))
+            {
+                PdfImportedPage page = document.Pages[0];
+                PdfSignatureField field = new PdfSignatureField(page, name);
+                field.Bounds = new RectangleF(page.Size.Width - 170, page.Size.Height - 60, 160, 40);
+                PdfGraphics graphics = field.Appearance.Normal.Graphics;
+                graphics.DrawRectangle(new PdfPen(Color.Black), new RectangleF(0.5f, 0.5f, 159, 39));
+                graphics.DrawString(text, new PdfStandardFont(PdfFontFamily.Helvetica, 10), PdfBrushes.Black, new RectangleF(0, 0, 160, 40),
+                    new PdfStringFormat(PdfTextAlignment.Center, PdfVerticalAlignment.Middle));
+                document.Save(target);
+                Console.WriteLine("signature field {0} added to page 1", name);
             }
         }
 

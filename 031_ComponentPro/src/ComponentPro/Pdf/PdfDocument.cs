@@ -99,6 +99,11 @@ namespace ComponentPro.Pdf
             get { return m_section.Document; }
         }
 
+        internal PdfDocument OwnerDocument
+        {
+            get { return c_WTN; }
+        }
+
         public override SizeF Size
         {
             get { return m_section.PageSettings.GetActualSize(); }

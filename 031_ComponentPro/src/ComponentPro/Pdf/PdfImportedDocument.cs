@@ -239,6 +239,10 @@ namespace ComponentPro.Pdf
                 // What was drawn is now part of the page.
                 page.Graphics.Clear();
             }
+            if (m_form != null)
+            {
+                m_form.c_AfterWrite();
+            }
             // The writer's deflate streams lack their end marks (qpdf warns), so nothing is compressed.
             output.Options.NoCompression = true;
             output.Options.CompressContentStreams = false;

@@ -15,3 +15,6 @@ namespace ComponentPro.Pdf.Xfa { }
 namespace ComponentPro.Pdf.Objects { }
 namespace ComponentPro.Pdf.OpenType { }
 namespace ComponentPro.Pdf.Implementation { }
+namespace ComponentPro.IO { }
+namespace ComponentPro.Pdf.Fonts { }
+namespace ComponentPro.Pdf.Text { }

@@ -47,6 +47,12 @@ namespace ComponentPro.Pdf
         }
     }
 
+    /// <summary>An object that holds a PDF object (a dictionary) of its own.</summary>
+    internal interface c_S5L
+    {
+        c_Z5L c_D6L { get; }
+    }
+
     /// <summary>An indirect reference.</summary>
     internal class c_T5O : c_Z5L
     {
@@ -73,25 +79,61 @@ namespace ComponentPro.Pdf
         /// <summary>Sets an entry; null removes it.</summary>
         internal void c_W5L(string key, c_Z5L value)
         {
-            if (value == null) { c_NE(key); }
+            c_NE(key);
+            if (value == null) { }
             else if (Dictionary.Owner == null && value is c_X5L && ((c_X5L)value).c_NeedsOwner)
             {
-                // A new dictionary writes its templates once it is stored in the document.
-                (m_pending ?? (m_pending = new List<KeyValuePair<string, c_Z5L>>())).Add(new KeyValuePair<string, c_Z5L>(key, value));
+                // A new dictionary writes its templates once it is stored in a document.
+                c_Pending[key] = value;
             }
             else { Dictionary.Elements["/" + key] = value.c_ItemFor(Dictionary.Owner); }
         }
 
-        private List<KeyValuePair<string, c_Z5L>> m_pending;
+        /// <summary>Sets an entry to the object another holds.</summary>
+        internal void c_W5L(string key, c_S5L value)
+        {
+            c_W5L(key, value == null ? null : value.c_D6L);
+        }
+
+        /// <summary>Sets an entry to one of the component's PDF objects, written with the document.</summary>
+        internal void c_W5L(string key, IPdfPrimitive value)
+        {
+            c_NE(key);
+            if (value != null) { c_Pending[key] = value; }
+        }
+
+        /// <summary>The entries written once the dictionary is stored in a document.</summary>
+        private Dictionary<string, object> m_pending;
+
+        private Dictionary<string, object> c_Pending { get { return m_pending ?? (m_pending = new Dictionary<string, object>()); } }
 
         internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
         {
-            for (int i = 0; owner != null && m_pending != null && i < m_pending.Count; i++)
+            if (owner != null && m_pending != null)
             {
-                Dictionary.Elements["/" + m_pending[i].Key] = m_pending[i].Value.c_ItemFor(owner);
+                foreach (KeyValuePair<string, object> entry in m_pending)
+                {
+                    Dictionary.Elements["/" + entry.Key] = ((c_Z5L)entry.Value).c_ItemFor(owner);
+                }
+                m_pending = null;
             }
-            if (owner != null) { m_pending = null; }
             return base.c_ItemFor(owner);
+        }
+
+        /// <summary>Copies the entries into a dictionary being written, the component's objects written by the writer.</summary>
+        internal void c_WriteInto(Writer.PdfDictionary target, PdfPrimitiveWriter writer)
+        {
+            foreach (string key in Dictionary.Elements.Keys)
+            {
+                target.Elements[key] = Dictionary.Elements[key];
+            }
+            if (m_pending != null)
+            {
+                foreach (KeyValuePair<string, object> entry in m_pending)
+                {
+                    target.Elements["/" + entry.Key] = entry.Value is c_Z5L ? ((c_Z5L)entry.Value).c_ItemFor(writer.Output) : writer.Write(entry.Value);
+                }
+            }
         }
 
         /// <summary>Sets a string value.</summary>
@@ -103,7 +145,11 @@ namespace ComponentPro.Pdf
         /// <summary>Sets a name value.</summary>
         internal void c_B7L(string key, string name) { c_W5L(key, new c_V5L(name)); }
 
-        internal void c_NE(string key) { Dictionary.Elements.Remove("/" + key); }
+        internal void c_NE(string key)
+        {
+            Dictionary.Elements.Remove("/" + key);
+            if (m_pending != null) { m_pending.Remove(key); }
+        }
 
         internal IEnumerable<c_V5L> c_ZSS
         {
@@ -176,6 +222,8 @@ namespace ComponentPro.Pdf
         private readonly c_T5L m_dictionary;
 
         internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
+
+        internal c_X5L(c_S5L holder) : this((c_T5L)holder.c_D6L) { }
 
         /// <summary>Set when what is held can only be written into a document.</summary>
         internal bool c_NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }

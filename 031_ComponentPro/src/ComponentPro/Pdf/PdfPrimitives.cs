@@ -69,6 +69,11 @@ namespace ComponentPro.Pdf
             return m_items.ContainsKey(key);
         }
 
+        public IPdfPrimitive this[string key]
+        {
+            set { SetItem(key, value); }
+        }
+
         internal override Writer.PdfItem Write(PdfPrimitiveWriter writer)
         {
             Writer.PdfDictionary dictionary = new Writer.PdfDictionary(writer.Output);
@@ -130,9 +135,9 @@ namespace ComponentPro.Pdf
         }
     }
 
-    public class PdfNamePrimitive : PdfPrimitive
+    public class PdfName : PdfPrimitive
     {
-        public PdfNamePrimitive(string value)
+        public PdfName(string value)
         {
             Value = value;
         }
@@ -166,6 +171,17 @@ namespace ComponentPro.Pdf
     public class PdfReferenceHolder : PdfPrimitive
     {
         private readonly PdfTemplate m_template;
+        private readonly IPdfPrimitive m_primitive;
+
+        /// <summary>An indirect reference to an object, written as an object of its own.</summary>
+        public PdfReferenceHolder(IPdfPrimitive primitive)
+        {
+            if (primitive == null)
+            {
+                throw new ArgumentNullException("primitive");
+            }
+            m_primitive = primitive;
+        }
 
         public PdfReferenceHolder(PdfTemplate template)
         {
@@ -178,6 +194,12 @@ namespace ComponentPro.Pdf
 
         internal override Writer.PdfItem Write(PdfPrimitiveWriter writer)
         {
+            if (m_primitive != null)
+            {
+                Writer.PdfObject written = (Writer.PdfObject)writer.Write(m_primitive);
+                writer.Output.Internals.AddObject(written);
+                return written.Reference;
+            }
             return WriteForm(m_template, writer.Output, writer.PageNumber, writer.PageCount);
         }
 
@@ -300,7 +322,7 @@ namespace ComponentPro.Pdf
                 PdfArrayPrimitive array = new PdfArrayPrimitive();
                 array.AddRange(new IPdfPrimitive[]
                 {
-                    new PdfPageReference(Page), new PdfNamePrimitive("XYZ"), new PdfNumberPrimitive(origin.X + Location.X),
+                    new PdfPageReference(Page), new PdfName("XYZ"), new PdfNumberPrimitive(origin.X + Location.X),
                     new PdfNumberPrimitive(size.Height - origin.Y - Location.Y), new PdfNumberPrimitive(Zoom)
                 });
                 return array;
@@ -371,8 +393,10 @@ namespace ComponentPro.Pdf
                 dictionary.Elements["/Rect"] = new Writer.PdfRectangle(new XRect(origin.X + bounds.X,
                     height - origin.Y - bounds.Bottom, bounds.Width, bounds.Height));
                 dictionary.Elements["/P"] = target.Reference;
+                annotation.c_C6L.c_WriteInto(dictionary, this);
                 Output.Internals.AddObject(dictionary);
                 annotations.Elements.Add(dictionary.Reference);
+                annotation.c_Written = dictionary;
             }
         }
     }

@@ -11,19 +11,44 @@ namespace ComponentPro.Pdf.Annotations
     /// A subclass adds its entries to the dictionary in <see cref="Save"/>, which runs when the
     /// document is written.
     /// </summary>
-    public abstract class PdfAnnotation : IPdfPrimitive
+    public abstract class PdfAnnotation : IPdfPrimitive, c_S5L
     {
         protected readonly PdfDictionary m_dictionary = new PdfDictionary();
+        private readonly c_T5L m_entries = new c_T5L();
         private RectangleF m_bounds;
 
         protected PdfAnnotation()
         {
+            Initialize();
         }
 
         protected PdfAnnotation(RectangleF rectangle)
         {
             m_bounds = rectangle;
+            Initialize();
         }
+
+        /// <summary>Sets the annotation's first entries; a subclass adds its own.</summary>
+        protected virtual void Initialize()
+        {
+        }
+
+        /// <summary>The entries that 031's annotations set on their object model; written with the others.</summary>
+        internal c_T5L c_C6L
+        {
+            get { return m_entries; }
+        }
+
+        c_Z5L c_S5L.c_D6L
+        {
+            get { return m_entries; }
+        }
+
+        /// <summary>The annotation's dictionary as the document was last written.</summary>
+        internal PdfSharp.Pdf.PdfDictionary c_Written { get; set; }
+
+        /// <summary>How the annotation is shown and printed (the F entry).</summary>
+        public PdfAnnotationFlags AnnotationFlags { get; set; }
 
         public RectangleF Bounds
         {
@@ -64,7 +89,7 @@ namespace ComponentPro.Pdf.Annotations
 
         protected virtual void Save()
         {
-            m_dictionary.SetProperty("Type", new PdfNamePrimitive("Annot"));
+            m_dictionary.SetProperty("Type", new PdfName("Annot"));
             if (Border != null)
             {
                 m_dictionary.SetProperty("Border", Border);
@@ -82,6 +107,7 @@ namespace ComponentPro.Pdf.Annotations
             {
                 m_dictionary.SetProperty("Contents", new PdfStringPrimitive(Text));
             }
+            m_dictionary.SetProperty("F", AnnotationFlags == PdfAnnotationFlags.Default ? null : new PdfNumberPrimitive((int)AnnotationFlags));
         }
 
         /// <summary>
@@ -97,6 +123,31 @@ namespace ComponentPro.Pdf.Annotations
         {
             get { return m_dictionary; }
         }
+    }
+
+    /// <summary>The annotation flags (the F entry): how an annotation is shown, printed and edited.</summary>
+    [Flags]
+    public enum PdfAnnotationFlags
+    {
+        Default = 0,
+        Invisible = 1,
+        Hidden = 2,
+        Print = 4,
+        NoZoom = 8,
+        NoRotate = 16,
+        NoView = 32,
+        ReadOnly = 64,
+        Locked = 128,
+        ToggleNoView = 256
+    }
+
+    /// <summary>How a widget shows that it is pressed (its H entry).</summary>
+    public enum PdfHighlightMode
+    {
+        NoHighlighting,
+        Invert,
+        Outline,
+        Push
     }
 
     /// <summary>
@@ -116,7 +167,7 @@ namespace ComponentPro.Pdf.Annotations
         protected override void Save()
         {
             base.Save();
-            m_dictionary.SetProperty("Subtype", new PdfNamePrimitive("Link"));
+            m_dictionary.SetProperty("Subtype", new PdfName("Link"));
         }
     }
 

@@ -5,7 +5,7 @@ namespace ComponentPro.Pdf.Annotations
     /// <summary>
     /// Represents a PDF annotation appearance entry.
     /// </summary>
-    public class PdfAppearance : IPdfPrimitive
+    public partial class PdfAppearance : IPdfPrimitive
     {
         /// <summary>
         /// Each state template stays null until its property is first read or assigned, and only

@@ -55,7 +55,7 @@ namespace ComponentPro.Pdf.Forms
     }
 
     /// <summary>Draws the fields' appearances.</summary>
-    internal static class c_RDP
+    internal class c_RDP
     {
         /// <summary>Draws a push button: its background, border and the caption centred.</summary>
         internal static void c_NEP(PdfGraphics graphics, c_SDP properties, string text, PdfFont font, PdfStringFormat format)
@@ -382,12 +382,15 @@ namespace ComponentPro.Pdf.Forms
         private const int PushButtonFlag = 1 << 16;
         private readonly PdfImportedFormFieldCollection m_fields = new PdfImportedFormFieldCollection();
 
+        private readonly PdfImportedDocument m_document;
+
         internal PdfImportedForm(PdfImportedDocument document)
         {
+            m_document = document;
             c_GSN crossTable = new c_GSN(document);
             // PDFsharp reads the fields' fonts as it builds them.
             PdfFontResolver.Register();
-            if (document.Output.AcroForm != null)
+            if (document.Output.Internals.Catalog.Elements.ContainsKey("/AcroForm"))
             {
                 Add(document.Output.AcroForm.Fields, crossTable);
             }
@@ -401,8 +404,22 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>Set when a field of the form was changed.</summary>
         internal bool c_V6O { get; set; }
 
+        /// <summary>Whether the form asks the reader to draw the fields' appearances.</summary>
+        public bool NeedAppearances
+        {
+            get { return m_document.Output.Internals.Catalog.Elements.ContainsKey("/AcroForm") && m_document.Output.AcroForm.Elements.GetBoolean("/NeedAppearances"); }
+        }
+
+        /// <summary>The fields added to the document's pages, put into the form when it is saved.</summary>
+        private readonly System.Collections.Generic.List<PdfSignatureStyledField> m_added = new System.Collections.Generic.List<PdfSignatureStyledField>();
+
+        internal void c_Add(PdfSignatureStyledField field)
+        {
+            m_added.Add(field);
+        }
+
         /// <summary>Before the document is saved: flattens the fields marked so, and draws the appearances of
-        /// the changed ones.</summary>
+        /// the changed ones and of the added ones.</summary>
         internal void c_BeforeSave()
         {
             foreach (PdfImportedField field in m_fields)
@@ -410,6 +427,33 @@ namespace ComponentPro.Pdf.Forms
                 if (field.Flatten) { field.c_PYN(); }
                 else if (field.c_CVS) { field.c_Q6L(); }
             }
+            foreach (PdfSignatureStyledField field in m_added)
+            {
+                field.BeforePageSave();
+            }
+        }
+
+        /// <summary>Once the pages are written: the added fields (their widgets) go into the form's field list.</summary>
+        internal void c_AfterWrite()
+        {
+            Writer.PdfDocument output = m_document.Output;
+            Writer.PdfDictionary form = output.Internals.Catalog.Elements.GetDictionary("/AcroForm");
+            if (form == null && m_added.Count > 0)
+            {
+                form = new Writer.PdfDictionary(output);
+                output.Internals.AddObject(form);
+                output.Internals.Catalog.Elements["/AcroForm"] = form.Reference;
+            }
+            foreach (PdfSignatureStyledField field in m_added)
+            {
+                Writer.PdfArray fields = form.Elements.GetArray("/Fields");
+                if (fields == null)
+                {
+                    form.Elements["/Fields"] = fields = new Writer.PdfArray(output);
+                }
+                fields.Elements.Add(field.c_Widget.c_Written.Reference);
+            }
+            m_added.Clear();
         }
 
         /// <summary>Adds the terminal fields; the kids of a field that are named are fields themselves.</summary>

@@ -1,4 +1,5 @@
 using System.Drawing;
+using ComponentPro.Pdf.Annotations;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Pdf.Security;
 

@@ -11,7 +11,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 	///		Represents an annotation that to specify an appearance for a field object 
 	///		in an interactive form. 
 	/// </summary>
-	internal class WidgetAnnotation : PdfAnnotation
+	internal partial class WidgetAnnotation : PdfAnnotation
 	{
 		/// <summary>
 		/// Save checks these fields, not the properties. Reading a lazily created property is

@@ -1,0 +1,61 @@
+using ComponentPro.Pdf.Graphics;
+
+// The pieces 031's widget annotation (Annotations/Forms/WidgetAnnotation.cs) and its appearances call and no part
+// holds, written from their callers: the actions dictionary, the default appearance string, the appearance state
+// dictionary, the widget's drawn appearance and the normal appearance of an appearance entry.
+namespace ComponentPro.Pdf.Annotations
+{
+    /// <summary>The actions of an annotation (its AA dictionary); none is added here, so it stays empty.</summary>
+    public class PdfAnnotationActions : c_S5L
+    {
+        private readonly c_T5L m_dictionary = new c_T5L();
+
+        c_Z5L c_S5L.c_D6L
+        {
+            get { return m_dictionary; }
+        }
+    }
+
+    /// <summary>An appearance state dictionary: the appearances of one state (normal, rollover or down) by their
+    /// names, e.g. a check box's on and off appearances.</summary>
+    public class PdfAppearanceState : IPdfPrimitive
+    {
+        private readonly PdfDictionary m_dictionary = new PdfDictionary();
+
+        PdfPrimitive IPdfPrimitive.Element
+        {
+            get { return m_dictionary; }
+        }
+    }
+
+    public partial class PdfAppearance
+    {
+        /// <summary>The normal appearance, if one was drawn.</summary>
+        internal PdfTemplate c_WEN()
+        {
+            return m_normal;
+        }
+    }
+}
+
+namespace ComponentPro.Pdf.Annotations.Forms
+{
+    /// <summary>The default appearance of a field's text (its DA string): the form's Helvetica in an automatic size,
+    /// black.</summary>
+    internal class c_GHN
+    {
+        public override string ToString()
+        {
+            return "/Helv 0 Tf 0 g";
+        }
+    }
+
+    internal partial class WidgetAnnotation
+    {
+        /// <summary>The normal appearance drawn for the widget, or null when none was made.</summary>
+        internal PdfTemplate GetAppearanceStream()
+        {
+            return _appearance == null ? null : _appearance.GetNormal();
+        }
+    }
+}
