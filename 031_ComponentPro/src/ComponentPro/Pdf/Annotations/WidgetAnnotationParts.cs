@@ -40,14 +40,10 @@ namespace ComponentPro.Pdf.Annotations
 
 namespace ComponentPro.Pdf.Annotations.Forms
 {
-    /// <summary>The default appearance of a field's text (its DA string): the form's Helvetica in an automatic size,
-    /// black.</summary>
-    internal class c_GHN
+    /// <summary>The default appearance of a field's text (its DA string): 031's DefaultAppearanceInfo under the
+    /// widget's name.</summary>
+    internal class c_GHN : ComponentPro.Pdf.Forms.Appearance.DefaultAppearanceInfo
     {
-        public override string ToString()
-        {
-            return "/Helv 0 Tf 0 g";
-        }
     }
 
     internal partial class WidgetAnnotation
