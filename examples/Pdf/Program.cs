@@ -16,7 +16,11 @@ namespace PdfExample
     ///   PdfExample table out.pdf [rows] [repeat-header]   (a data table laid over pages; prints the row, cell and page events)
     ///   PdfExample text in.pdf                            (the text of each page)
     ///   PdfExample links in.pdf out.pdf                   (adds to the first page a bordered link to each other page)
-    ///   PdfExample forms in.pdf out.pdf [name=value ...]  (prints the form's fields, fills the named ones: text, or true/false for check boxes)
+    ///   PdfExample forms in.pdf out.pdf [name=value ...]  (prints the form's fields, fills the named ones: text, true/false
+    ///                                                      for check boxes, a button's number in a radio group, a push
+    ///                                                      button's caption, the chosen values of a choice field, comma-separated)
+    ///   PdfExample signature-field in.pdf out.pdf [name] [text]  (adds to the first page an unsigned signature field, its
+    ///                                                      widget showing the text in a box)
     /// </summary>
     static class Program
     {
@@ -25,7 +29,7 @@ namespace PdfExample
             LicenseManager.SetLicenseKey(LicenseKey.Key);
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf | forms in.pdf out.pdf [name=value ...])");
+                Console.Error.WriteLine("usage: PdfExample (table out.pdf [rows] [repeat-header] | text in.pdf | links in.pdf out.pdf | forms in.pdf out.pdf [name=value ...] | signature-field in.pdf out.pdf [name] [text])");
                 return 2;
             }
             try
@@ -50,6 +54,9 @@ namespace PdfExample
                         break;
                     case "forms":
                         Forms(args[1], args[2], args);
+                        break;
+                    case "signature-field":
+                        SignatureField(args[1], args[2], args.Length > 3 ? args[3] : "signature", args.Length > 4 ? args[4] : "Sign here");
                         break;
                     default:
                         Console.Error.WriteLine("unknown job " + args[0]);
@@ -93,27 +100,89 @@ namespace PdfExample
                 {
                     string[] pair = args[i].Split(new[] { '=' }, 2);
                     PdfImportedField field = document.Form.Fields[pair[0]];
+                    int index;
                     if (field is PdfImportedTextBoxField)
                     {
                         ((PdfImportedTextBoxField)field).Text = pair[1];
+                    }
+                    else if (field is PdfImportedCheckBoxField && int.TryParse(pair[1], out index))
+                    {
+                        // A radio button group: the number of the button to turn on.
+                        ((PdfImportedCheckBoxField)field).Items[index].Checked = true;
                     }
                     else if (field is PdfImportedCheckBoxField)
                     {
                         ((PdfImportedCheckBoxField)field).Checked = bool.Parse(pair[1]);
                     }
+                    else if (field is PdfImportedButtonField)
+                    {
+                        ((PdfImportedButtonField)field).Text = pair[1];
+                    }
+                    else if (field is PdfImportedChoiceField)
+                    {
+                        ((PdfImportedChoiceField)field).SelectedValue = pair[1].Split(',');
+                    }
                     else
                     {
-                        throw new ArgumentException("no text box or check box field " + pair[0]);
+                        throw new ArgumentException("no form field " + pair[0]);
                     }
                 }
                 foreach (PdfImportedField field in document.Form.Fields)
                 {
-                    PdfImportedCheckBoxField checkBox = field as PdfImportedCheckBoxField;
-                    Console.WriteLine("{0}: {1}{2}", field.Name, checkBox != null ? checkBox.Checked.ToString() : ((PdfImportedTextBoxField)field).Text,
-                        field.ReadOnly ? " (read-only)" : "");
+                    Console.WriteLine("{0}: {1}{2}", field.Name, Value(field), field.ReadOnly ? " (read-only)" : "");
                 }
                 document.Save(target);
             }
+        }
+
+        static void SignatureField(string source, string target, string name, string text)
+        {
+            using (PdfImportedDocument document = new PdfImportedDocument(source))
+            {
+                PdfImportedPage page = document.Pages[0];
+                PdfSignatureField field = new PdfSignatureField(page, name);
+                field.Bounds = new RectangleF(page.Size.Width - 170, page.Size.Height - 60, 160, 40);
+                PdfGraphics graphics = field.Appearance.Normal.Graphics;
+                graphics.DrawRectangle(new PdfPen(Color.Black), new RectangleF(0.5f, 0.5f, 159, 39));
+                graphics.DrawString(text, new PdfStandardFont(PdfFontFamily.Helvetica, 10), PdfBrushes.Black, new RectangleF(0, 0, 160, 40),
+                    new PdfStringFormat(PdfTextAlignment.Center, PdfVerticalAlignment.Middle));
+                document.Save(target);
+                Console.WriteLine("signature field {0} added to page 1", name);
+            }
+        }
+
+        /// <summary>A field's value as the example prints it.</summary>
+        static string Value(PdfImportedField field)
+        {
+            PdfImportedCheckBoxField checkBox = field as PdfImportedCheckBoxField;
+            if (checkBox != null && checkBox.Items.Count > 1)
+            {
+                string[] states = new string[checkBox.Items.Count];
+                for (int i = 0; i < states.Length; i++)
+                {
+                    states[i] = checkBox.Items[i].Checked ? "on" : "off";
+                }
+                return string.Join(" ", states);
+            }
+            if (checkBox != null)
+            {
+                return checkBox.Checked.ToString();
+            }
+            if (field is PdfImportedButtonField)
+            {
+                return "button " + ((PdfImportedButtonField)field).Text;
+            }
+            PdfImportedChoiceField choice = field as PdfImportedChoiceField;
+            if (choice != null)
+            {
+                string[] options = new string[choice.Values.Count];
+                for (int i = 0; i < options.Length; i++)
+                {
+                    options[i] = choice.Values[i].Value + "=" + choice.Values[i].Text;
+                }
+                return string.Join(",", choice.SelectedValue) + " of " + string.Join(" ", options);
+            }
+            return ((PdfImportedTextBoxField)field).Text;
         }
 
         static void Table(string path, int rowCount, bool repeatHeader)

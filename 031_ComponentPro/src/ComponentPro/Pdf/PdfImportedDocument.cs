@@ -209,6 +209,10 @@ namespace ComponentPro.Pdf
         public void Save(Stream stream)
         {
             PdfFontResolver.Register();
+            if (m_form != null)
+            {
+                m_form.c_BeforeSave();
+            }
             Writer.PdfDocument output = Output;
             PdfPrimitiveWriter writer = new PdfPrimitiveWriter(output,
                 p => p is PdfImportedPage && ((PdfImportedPage)p).Document == this ? ((PdfImportedPage)p).Target : null);
@@ -234,6 +238,10 @@ namespace ComponentPro.Pdf
                 }
                 // What was drawn is now part of the page.
                 page.Graphics.Clear();
+            }
+            if (m_form != null)
+            {
+                m_form.c_AfterWrite();
             }
             // The writer's deflate streams lack their end marks (qpdf warns), so nothing is compressed.
             output.Options.NoCompression = true;

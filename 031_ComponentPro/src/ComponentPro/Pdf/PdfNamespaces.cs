@@ -13,3 +13,8 @@ namespace ComponentPro.Pdf.Core { }
 namespace ComponentPro.Pdf.StreamFilter { }
 namespace ComponentPro.Pdf.Xfa { }
 namespace ComponentPro.Pdf.Objects { }
+namespace ComponentPro.Pdf.OpenType { }
+namespace ComponentPro.Pdf.Implementation { }
+namespace ComponentPro.IO { }
+namespace ComponentPro.Pdf.Fonts { }
+namespace ComponentPro.Pdf.Text { }

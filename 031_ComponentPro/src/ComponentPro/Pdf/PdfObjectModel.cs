@@ -2,30 +2,56 @@ using System.Collections.Generic;
 using ComponentPro.Pdf.Graphics;
 using Writer = PdfSharp.Pdf;
 
-// The PDF object model that 031's imported form fields call (c_ names as they spell them), written over the objects
-// of PDFsharp: each wraps the PDFsharp item of a loaded document, so edits land in the file that is saved.
+// The PDF object model that 031's imported form fields and widget annotations call (c_ names as they spell them),
+// written over the objects of PDFsharp: each wraps the PDFsharp item of a loaded document, so edits land in the file
+// that is saved; a new object gives the item it is written as to the document it is stored in.
 namespace ComponentPro.Pdf
 {
     /// <summary>A PDF object.</summary>
     internal class c_Z5L
     {
-        internal Writer.PdfItem Item;
+        private Writer.PdfItem m_item;
+
+        internal c_Z5L()
+        {
+        }
 
         internal c_Z5L(Writer.PdfItem item)
         {
-            Item = item;
+            m_item = item;
+        }
+
+        /// <summary>The PDFsharp item: the one read, or the one this object writes itself as.</summary>
+        internal Writer.PdfItem Item
+        {
+            get { return m_item ?? (m_item = c_ItemFor(null)); }
+            set { m_item = value; }
+        }
+
+        /// <summary>The item to store in a container of the given document; a read object is stored as it is.</summary>
+        internal virtual Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        {
+            return m_item;
         }
 
         /// <summary>Wraps a PDFsharp item as the model's object of its kind.</summary>
         internal static c_Z5L Wrap(Writer.PdfItem item)
         {
             if (item == null) { return null; }
-            if (item is Writer.Advanced.PdfReference) { return new c_T5O(item); }
+            if (item is Writer.Advanced.PdfReference) { return new c_X5L((Writer.Advanced.PdfReference)item); }
+            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return c_T6L.c_Read(item) ?? new c_Z5L(item); }
+            if (item is Writer.PdfInteger) { return new c_W8L(item); }
             if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new c_NON((Writer.PdfDictionary)item) : new c_T5L((Writer.PdfDictionary)item); }
             if (item is Writer.PdfArray) { return new c_E6L((Writer.PdfArray)item); }
             if (item is Writer.PdfName) { return new c_V5L(((Writer.PdfName)item).Value.Substring(1)); }
             return new c_Z5L(item);
         }
+    }
+
+    /// <summary>An object that holds a PDF object (a dictionary) of its own.</summary>
+    internal interface c_S5L
+    {
+        c_Z5L c_D6L { get; }
     }
 
     /// <summary>An indirect reference.</summary>
@@ -51,12 +77,80 @@ namespace ComponentPro.Pdf
 
         internal bool c_ZD(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
 
-        internal void c_W5L(string key, c_Z5L value) { Dictionary.Elements["/" + key] = value.Item; }
+        /// <summary>Sets an entry; null removes it.</summary>
+        internal void c_W5L(string key, c_Z5L value)
+        {
+            c_NE(key);
+            if (value == null) { }
+            else if (Dictionary.Owner == null && value is c_X5L && ((c_X5L)value).c_NeedsOwner)
+            {
+                // A new dictionary writes its templates once it is stored in a document.
+                c_Pending[key] = value;
+            }
+            else { Dictionary.Elements["/" + key] = value.c_ItemFor(Dictionary.Owner); }
+        }
+
+        /// <summary>Sets an entry to the object another holds.</summary>
+        internal void c_W5L(string key, c_S5L value)
+        {
+            c_W5L(key, value == null ? null : value.c_D6L);
+        }
+
+        /// <summary>Sets an entry to one of the component's PDF objects, written with the document.</summary>
+        internal void c_W5L(string key, IPdfPrimitive value)
+        {
+            c_NE(key);
+            if (value != null) { c_Pending[key] = value; }
+        }
+
+        /// <summary>The entries written once the dictionary is stored in a document.</summary>
+        private Dictionary<string, object> m_pending;
+
+        private Dictionary<string, object> c_Pending { get { return m_pending ?? (m_pending = new Dictionary<string, object>()); } }
+
+        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        {
+            if (owner != null && m_pending != null)
+            {
+                foreach (KeyValuePair<string, object> entry in m_pending)
+                {
+                    Dictionary.Elements["/" + entry.Key] = ((c_Z5L)entry.Value).c_ItemFor(owner);
+                }
+                m_pending = null;
+            }
+            return base.c_ItemFor(owner);
+        }
+
+        /// <summary>Copies the entries into a dictionary being written, the component's objects written by the writer.</summary>
+        internal void c_WriteInto(Writer.PdfDictionary target, PdfPrimitiveWriter writer)
+        {
+            foreach (string key in Dictionary.Elements.Keys)
+            {
+                target.Elements[key] = Dictionary.Elements[key];
+            }
+            if (m_pending != null)
+            {
+                foreach (KeyValuePair<string, object> entry in m_pending)
+                {
+                    target.Elements["/" + entry.Key] = entry.Value is c_Z5L ? ((c_Z5L)entry.Value).c_ItemFor(writer.Output) : writer.Write(entry.Value);
+                }
+            }
+        }
+
+        /// <summary>Sets a string value.</summary>
+        internal void c_ZXH(string key, string text) { c_W5L(key, new c_T6L(text)); }
+
+        /// <summary>Sets a number value.</summary>
+        internal void c_M8L(string key, int number) { c_W5L(key, new c_W8L(number)); }
 
         /// <summary>Sets a name value.</summary>
         internal void c_B7L(string key, string name) { c_W5L(key, new c_V5L(name)); }
 
-        internal void c_NE(string key) { Dictionary.Elements.Remove("/" + key); }
+        internal void c_NE(string key)
+        {
+            Dictionary.Elements.Remove("/" + key);
+            if (m_pending != null) { m_pending.Remove(key); }
+        }
 
         internal IEnumerable<c_V5L> c_ZSS
         {
@@ -68,12 +162,37 @@ namespace ComponentPro.Pdf
     internal class c_NON : c_T5L
     {
         internal c_NON(Writer.PdfDictionary dictionary) : base(dictionary) { }
+
+        /// <summary>The bytes written to a memory stream.</summary>
+        internal static byte[] c_VAN(System.IO.MemoryStream stream) { return stream.ToArray(); }
+    }
+
+    /// <summary>An integer number.</summary>
+    internal class c_W8L : c_Z5L
+    {
+        internal c_W8L(Writer.PdfItem item) : base(item) { }
+
+        internal c_W8L(int value) : base(new Writer.PdfInteger(value)) { }
+
+        internal int c_N3O { get { return ((Writer.PdfInteger)Item).Value; } }
     }
 
     /// <summary>An array.</summary>
     internal class c_E6L : c_Z5L
     {
+        internal c_E6L() : base(new Writer.PdfArray()) { }
+
         internal c_E6L(Writer.PdfArray array) : base(array) { }
+
+        private Writer.PdfArray.ArrayElements Elements { get { return ((Writer.PdfArray)Item).Elements; } }
+
+        internal void c_WD(c_Z5L value) { Elements.Add(value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+
+        internal void c_CD(int index, c_Z5L value) { Elements.Insert(index, value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+
+        internal void c_XQB(int index) { Elements.RemoveAt(index); }
+
+        internal void c_FE() { Elements.Clear(); }
 
         internal c_E6L(int[] values) : base(new Writer.PdfArray())
         {
@@ -93,15 +212,35 @@ namespace ComponentPro.Pdf
         internal string c_OMA { get; private set; }
     }
 
-    /// <summary>A reference holder: a dictionary held directly, or a template drawn as an appearance stream.</summary>
-    internal class c_X5L : c_Z5L
+    /// <summary>A reference holder: a reference read from the file, a dictionary held directly, or a template
+    /// written as a form XObject (an appearance stream) of the document it is stored in.</summary>
+    internal class c_X5L : c_T5O
     {
-        internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { }
+        private readonly PdfTemplate m_template;
 
-        /// <summary>Appearance streams are not drawn from templates here: a saved form asks the reader for them.</summary>
+        internal c_X5L(Writer.Advanced.PdfReference reference) : base(reference) { }
+
+        private readonly c_T5L m_dictionary;
+
+        internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
+
+        internal c_X5L(c_S5L holder) : this((c_T5L)holder.c_D6L) { }
+
+        /// <summary>Set when what is held can only be written into a document.</summary>
+        internal bool c_NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
+
         internal c_X5L(PdfTemplate template) : base(null)
         {
-            throw new System.NotSupportedException("appearance streams from templates");
+            m_template = template;
+        }
+
+        /// <summary>The object held.</summary>
+        internal c_Z5L c_OSN { get { return c_GSN.c_B4O(this); } }
+
+        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        {
+            if (m_dictionary != null) { return m_dictionary.c_ItemFor(owner); }
+            return m_template == null ? base.c_ItemFor(owner) : PdfReferenceHolder.WriteForm(m_template, owner, 1, 1);
         }
     }
 
