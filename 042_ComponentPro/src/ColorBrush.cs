@@ -6,15 +6,9 @@ internal class ColorBrush : GdiBrush
 
 	private int colorRef;
 
-	public System.Drawing.Color get_Color()
-	{
-		return color;
-	}
+	public System.Drawing.Color Color { get { return color; } }
 
-	public int get_ColorRef()
-	{
-		return colorRef;
-	}
+	public int ColorRef { get { return colorRef; } }
 
 	[System.Security.SecuritySafeCritical]
 	public ColorBrush(System.Drawing.Color color)

@@ -19,7 +19,11 @@ namespace TerminalExample
     /// its output and exit code;
     ///   telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT
     /// logs in, sends the command and waits (TerminalScript.WaitFor) until TEXT shows on the terminal screen, prints
-    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came.
+    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came;
+    ///   vt HOST PORT USER PASSWORD PROMPT COMMAND [SAVEFILE]
+    /// attaches a VirtualTerminal (80x25) to a Telnet connection, logs in, runs the command, waits for the prompt and
+    /// prints the screen's rows, the cursor and the cells that are not plain (colours, bold, underline); with SAVEFILE
+    /// it saves the screen (.txt, .html, .ans or .png).
     /// </summary>
     internal static class Program
     {
@@ -30,12 +34,18 @@ namespace TerminalExample
                 Licence();
                 return Ssh(args);
             }
+            if (args.Length >= 7 && args[0] == "vt")
+            {
+                Licence();
+                return VirtualTerminalJob(args);
+            }
             if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls" && (args[0] != "telnet-script" || args.Length < 8)))
             {
                 Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
                 Console.Error.WriteLine("       TerminalExample telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]");
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 Console.Error.WriteLine("       TerminalExample telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT");
+                Console.Error.WriteLine("       TerminalExample vt HOST PORT USER PASSWORD PROMPT COMMAND [SAVEFILE]");
                 return 2;
             }
             Licence();
@@ -81,6 +91,45 @@ namespace TerminalExample
             System.Drawing.Point position = match.GetPosition(onScreen);
             Console.WriteLine("found \"" + text + "\" at row " + position.Y + ", column " + position.X);
             Console.Write(script.ReadUntilPrompt());
+        }
+
+        private static int VirtualTerminalJob(string[] args)
+        {
+            var client = new TelnetClient(args[1], int.Parse(args[2])) { Timeout = 20000 };
+            using (var terminal = new VirtualTerminal(client, 80, 25))
+            {
+                terminal.ShellTimeout = 20000;
+                terminal.WaitFor(ScriptEvent.FromString("login:"));
+                terminal.SendCommand(args[3]);
+                terminal.WaitFor(ScriptEvent.FromString("Password:"));
+                terminal.SendCommand(args[4]);
+                terminal.Prompt = args[5];
+                terminal.WaitFor(ScriptEvent.Prompt);
+                terminal.SendCommand(args[6]);
+                terminal.ReadUntilPrompt();
+                TerminalScreen screen = terminal.Screen;
+                string[] rows = screen.GetRegionText(0, 0, screen.Columns, screen.Rows);
+                for (int row = 0; row < rows.Length; row++)
+                    if (rows[row].Trim().Length > 0) Console.WriteLine("row " + row + ": " + rows[row].TrimEnd());
+                Console.WriteLine("cursor: row " + screen.CursorTop + ", column " + screen.CursorLeft);
+                for (int row = 0; row < screen.Rows; row++)
+                    for (int column = 0; column < screen.Columns; column++)
+                    {
+                        TerminalCell cell = screen.GetCell(column, row);
+                        if (cell.ForeColor >= 0 || cell.BackColor >= 0 || cell.Bold || cell.Underline != ConsoleUnderline.None)
+                            Console.WriteLine(string.Format("cell {0},{1} '{2}' fore {3} back {4}{5}{6}", row, column, cell.Character,
+                                cell.ForeColor, cell.BackColor, cell.Bold ? " bold" : "", cell.Underline != ConsoleUnderline.None ? " underline" : ""));
+                    }
+                if (args.Length > 7)
+                {
+                    string extension = System.IO.Path.GetExtension(args[7]).ToLowerInvariant();
+                    terminal.Save(args[7], extension == ".html" ? ScreenshotFileFormat.Html : extension == ".ans" ? ScreenshotFileFormat.Ansi
+                        : extension == ".png" ? ScreenshotFileFormat.Png : ScreenshotFileFormat.Text);
+                    Console.WriteLine("saved " + args[7]);
+                }
+                terminal.SendCommand("exit");
+            }
+            return 0;
         }
 
         private static int Ssh(string[] args)

@@ -15,7 +15,8 @@ namespace ComponentPro.Net
         {
             private enum ParseMode { Text, Escape, Csi, Osc, Charset }
 
-            private TerminalCell[,] cells;
+            private TerminalCell[] cells;
+            private readonly List<TerminalCell[]> history = new List<TerminalCell[]>();
             private ParseMode mode;
             private readonly StringBuilder sequence = new StringBuilder();
             private readonly StringBuilder receivedLine = new StringBuilder();
@@ -32,6 +33,7 @@ namespace ComponentPro.Net
                 Width = width;
                 Height = height;
                 CursorVisible = true;
+                AutoWrap = true;
                 Reset();
             }
 
@@ -50,19 +52,69 @@ namespace ComponentPro.Net
             /// <summary>The text of the cursor's row.</summary>
             public string CurrentLine { get { return ConsoleTextAtCursor(CursorTop, 0, Width); } }
 
-            public TerminalCell this[int row, int column] { get { return cells[row, column]; } }
+            public TerminalCell this[int row, int column] { get { return cells[row * Width + column]; } }
+
+            /// <summary>The screen's cells, row by row.</summary>
+            public TerminalCell[] Cells { get { return cells; } }
+
+            /// <summary>The lines scrolled off the top of the screen, the latest last; at most HistoryMaxLength.</summary>
+            public List<TerminalCell[]> History { get { return history; } }
+
+            public int HistoryMaxLength { get; set; }
+
+            /// <summary>The attributes and colours the next characters are written with.</summary>
+            public TerminalCell Pen { get { return pen; } set { pen = value; } }
+
+            public int ScrollTop { get { return scrollTop; } }
+            public int ScrollBottom { get { return scrollBottom; } }
+
+            /// <summary>False keeps the cursor on the last column instead of wrapping (the parser state's AutoWrap).</summary>
+            public bool AutoWrap { get; set; }
+
+            /// <summary>A line feed also returns the cursor to the first column.</summary>
+            public bool ImplicitCarriageReturn { get; set; }
+
+            /// <summary>A backspace also erases the character it moves onto.</summary>
+            public bool DestructiveBackspace { get; set; }
+
+            /// <summary>Blanks the screen and puts the cursor home.</summary>
+            public void Clear()
+            {
+                for (int r = 0; r < Height; r++) ClearCells(r, 0, Width);
+                MoveTo(0, 0);
+            }
+
+            public void SaveCursor() { savedLeft = CursorLeft; savedTop = CursorTop; }
+
+            public void RestoreCursor() { MoveTo(savedTop, savedLeft); }
+
+            /// <summary>Changes the screen size, keeping the cells that fit; the cursor stays on the screen.</summary>
+            public void Resize(int width, int height)
+            {
+                TerminalCell[] old = cells;
+                int oldWidth = Width, oldHeight = Height;
+                Width = width;
+                Height = height;
+                cells = new TerminalCell[width * height];
+                for (int r = 0; r < height; r++) ClearCells(r, 0, width);
+                for (int r = 0; r < Math.Min(height, oldHeight); r++)
+                    Array.Copy(old, r * oldWidth, cells, r * width, Math.Min(width, oldWidth));
+                scrollTop = 0;
+                scrollBottom = height - 1;
+                MoveTo(CursorTop, CursorLeft);
+            }
 
             public string ConsoleTextAtCursor(int row, int column, int length)
             {
                 var text = new StringBuilder(length);
                 for (int i = column; i < column + length && i < Width; i++)
-                    text.Append(cells[row, i].Character);
+                    text.Append(cells[row * Width + i].Character);
                 return text.ToString();
             }
 
             private void Reset()
             {
-                cells = new TerminalCell[Height, Width];
+                cells = new TerminalCell[Width * Height];
                 pen = Blank();
                 for (int r = 0; r < Height; r++) ClearCells(r, 0, Width);
                 scrollTop = 0;
@@ -104,8 +156,12 @@ namespace ComponentPro.Net
                 {
                     case '\x1b': mode = ParseMode.Escape; sequence.Length = 0; return false;
                     case '\r': CursorLeft = 0; pendingWrap = false; break;
-                    case '\n': case '\v': case '\f': LineFeed(); break;
-                    case '\b': if (CursorLeft > 0) CursorLeft--; pendingWrap = false; break;
+                    case '\n': case '\v': case '\f': if (ImplicitCarriageReturn) CursorLeft = 0; LineFeed(); break;
+                    case '\b':
+                        if (CursorLeft > 0) CursorLeft--;
+                        pendingWrap = false;
+                        if (DestructiveBackspace) ClearCells(CursorTop, CursorLeft, CursorLeft + 1);
+                        break;
                     case '\t': CursorLeft = Math.Min(Width - 1, (CursorLeft / 8 + 1) * 8); break;
                     case '\a': case '\0': case '\x0e': case '\x0f': return false;
                     default:
@@ -128,11 +184,11 @@ namespace ComponentPro.Net
                 }
                 TerminalCell cell = pen;
                 cell.Character = ch;
-                cells[CursorTop, CursorLeft] = cell;
+                cells[CursorTop * Width + CursorLeft] = cell;
                 CharWritten = true;
                 if (Written != null) Written(ch, CursorTop, CursorLeft);
                 // The cursor stays on the last column until the next character wraps it.
-                if (CursorLeft == Width - 1) pendingWrap = true;
+                if (CursorLeft == Width - 1) pendingWrap = AutoWrap;
                 else CursorLeft++;
             }
 
@@ -150,6 +206,14 @@ namespace ComponentPro.Net
                 {
                     if (lines > 0)
                     {
+                        if (scrollTop == 0 && HistoryMaxLength > 0)
+                        {
+                            // A line scrolled off the whole screen's top goes into the history.
+                            var line = new TerminalCell[Width];
+                            Array.Copy(cells, 0, line, 0, Width);
+                            history.Add(line);
+                            if (history.Count > HistoryMaxLength) history.RemoveAt(0);
+                        }
                         for (int r = scrollTop; r < scrollBottom; r++) CopyRow(r + 1, r);
                         ClearCells(scrollBottom, 0, Width);
                     }
@@ -163,14 +227,14 @@ namespace ComponentPro.Net
 
             private void CopyRow(int from, int to)
             {
-                for (int c = 0; c < Width; c++) cells[to, c] = cells[from, c];
+                Array.Copy(cells, from * Width, cells, to * Width, Width);
             }
 
             private void ClearCells(int row, int from, int to)
             {
                 TerminalCell blank = Blank();
                 blank.BackColor = pen.BackColor;
-                for (int c = Math.Max(0, from); c < Math.Min(Width, to); c++) cells[row, c] = blank;
+                for (int c = Math.Max(0, from); c < Math.Min(Width, to); c++) cells[row * Width + c] = blank;
             }
 
             private void Escape(char ch)
@@ -181,8 +245,8 @@ namespace ComponentPro.Net
                     case '[': mode = ParseMode.Csi; break;
                     case ']': mode = ParseMode.Osc; break;
                     case '(': case ')': case '*': case '+': mode = ParseMode.Charset; break;
-                    case '7': savedLeft = CursorLeft; savedTop = CursorTop; break;
-                    case '8': MoveTo(savedTop, savedLeft); break;
+                    case '7': SaveCursor(); break;
+                    case '8': RestoreCursor(); break;
                     case 'D': LineFeed(); break;
                     case 'E': CursorLeft = 0; LineFeed(); break;
                     case 'M':
@@ -193,7 +257,7 @@ namespace ComponentPro.Net
                 }
             }
 
-            private void MoveTo(int row, int column)
+            public void MoveTo(int row, int column)
             {
                 CursorTop = Math.Max(0, Math.Min(Height - 1, row));
                 CursorLeft = Math.Max(0, Math.Min(Width - 1, column));

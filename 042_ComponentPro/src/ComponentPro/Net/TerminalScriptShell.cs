@@ -11,7 +11,8 @@ namespace ComponentPro.Net
 {
     public partial class TerminalScript
     {
-        private readonly TerminalShell shell;
+        private readonly Func<int, int> poll;
+        private readonly Func<string> read;
         private readonly Console console;
         private readonly StringBuilder pending = new StringBuilder();
         private readonly StringBuilder receivedData = new StringBuilder();
@@ -22,8 +23,18 @@ namespace ComponentPro.Net
         public TerminalScript(TerminalShell shell, int columns, int rows)
         {
             if (shell == null) throw new ArgumentNullException("shell");
-            this.shell = shell;
+            poll = milliseconds => shell.IsConnected ? shell.PollRawData(milliseconds) : -1;
+            read = shell.ReadRawData;
             console = new Console(columns, rows);
+            Timeout = 60000;
+        }
+
+        /// <summary>Evaluates script events on the given screen, fed by the data source (VirtualTerminal's ShellWriter).</summary>
+        internal TerminalScript(Func<int, int> poll, Func<string> read, Console console)
+        {
+            this.poll = poll;
+            this.read = read;
+            this.console = console;
             Timeout = 60000;
         }
 
@@ -123,9 +134,8 @@ namespace ComponentPro.Net
         /// <summary>Positive when data came within the time, 0 when none came, negative when the shell is closed.</summary>
         private int Poll(int milliseconds)
         {
-            if (!shell.IsConnected) return -1;
-            int result = shell.PollRawData(milliseconds);
-            if (result > 0) pending.Append(shell.ReadRawData());
+            int result = poll(milliseconds);
+            if (result > 0) pending.Append(read());
             return result;
         }
     }

@@ -514,7 +514,9 @@ namespace ComponentPro.Net.Terminal {
 	public enum AutoWrapMode {
 		Off,
 		On,
-		Dos
+		Dos,
+		// VirtualTerminal's pending wrap: the cursor waits on the last column until the next character
+		Delayed
 	}
 
 	/// <summary>
@@ -616,6 +618,8 @@ namespace ComponentPro.Net.Terminal {
 	public enum TerminalExceptionStatus {
 		UnknownError,
 		OperationFailure,
+		// 042's name for it
+		OperationFailed = OperationFailure,
 		ReceivingError,
 		ProcessingError,
 		Timeout

@@ -29,6 +29,7 @@ namespace ComponentPro.Net.Terminal
     /// <summary>
     /// Values are distinct powers of two, so Text | Scroll = 5.
     /// </summary>
+#if TERMINAL_V63 // 042's ScreenUpdateKind.cs is built
     internal enum ScreenUpdateKind
     {
         Text = 1,
@@ -36,6 +37,7 @@ namespace ComponentPro.Net.Terminal
         Scroll = 4,
         Resize = 8
     }
+#endif
 
     [Flags]
     internal enum MouseButtonFlags

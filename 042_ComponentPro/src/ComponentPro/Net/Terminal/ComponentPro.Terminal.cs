@@ -473,7 +473,7 @@ namespace ComponentPro.Net.Terminal
 		host.c_edca73bd();
 	}
 
-	internal void SetOptions(c_bx options)
+	internal void SetParserState(ParserState options)
 	{
 		processor.Options = options;
 	}

@@ -427,7 +427,7 @@ internal enum c_ca
 
 namespace ComponentPro.Net.Terminal
 {
-	internal sealed partial class TerminalSettings
+	internal partial class TerminalSettings
 	{
 		/// <summary>
 		/// The encoding set, or the terminal's default (UTF-8) when none is.

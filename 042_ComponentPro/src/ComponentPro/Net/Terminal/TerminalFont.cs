@@ -6,6 +6,10 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
+// the brushes under the names the font uses: GdiBrush, PatternBrush and ColorBrush (042_ComponentPro/src)
+using NativeBrush = GdiBrush;
+using PseudoGraphicBrushTemplate = PatternBrush;
+using PseudoGraphicBrush = ColorBrush;
 
 // Do not pollute global namespace.
 namespace ComponentPro.Net.Terminal
@@ -672,7 +676,7 @@ namespace ComponentPro.Net.Terminal
 							Marshal.WriteInt32(samplePalettePtr, 8, backgroundARGB);
 							Marshal.WriteInt32(samplePalettePtr, 12, foregroundARGB);
 
-							NativeMethods.SetPalette(sampleHDC, samplePalettePtr);
+							NativeMethods.GdipSetImagePalette(sampleHDC, samplePalettePtr);
 						}
 						else
 						{ // Need Indexed pixel format and two colors.
@@ -711,7 +715,7 @@ namespace ComponentPro.Net.Terminal
 				return;
 			}
 
-			NativeMethods.RECT drawingRect = new NativeMethods.RECT(x, y, charBounds.Width, charBounds.Height);
+			NativeMethods.NativeRect drawingRect = new NativeMethods.NativeRect(x, y, charBounds.Width, charBounds.Height);
 
 			// A space and the full block are drawn as plain fills even with a bitmap font. The
 			// per-glyph background brush already holds the glyph pattern.
@@ -722,7 +726,7 @@ namespace ComponentPro.Net.Terminal
 
 				if ((style & FontStyle.Underline) != 0)
 				{
-					drawingRect = new NativeMethods.RECT(x, y + (charBounds.Height * 14) / 16, charBounds.Width, 1);
+					drawingRect = new NativeMethods.NativeRect(x, y + (charBounds.Height * 14) / 16, charBounds.Width, 1);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 				}
 				return;
@@ -744,7 +748,7 @@ namespace ComponentPro.Net.Terminal
 					{
 						NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
 
-						drawingRect = new NativeMethods.RECT(0, charBounds.Height - 1, charBounds.Width - 1, 1);
+						drawingRect = new NativeMethods.NativeRect(0, charBounds.Height - 1, charBounds.Width - 1, 1);
 						drawingRect.Offset(x, y);
 						NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 						return;
@@ -752,10 +756,10 @@ namespace ComponentPro.Net.Terminal
 					break;
 
 				case '▀':
-					drawingRect = new NativeMethods.RECT(0, 0, charBounds.Width, charBounds.Height / 2);
+					drawingRect = new NativeMethods.NativeRect(0, 0, charBounds.Width, charBounds.Height / 2);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
-					drawingRect = new NativeMethods.RECT(0, charBounds.Height / 2, charBounds.Width, charBounds.Height - charBounds.Height / 2);
+					drawingRect = new NativeMethods.NativeRect(0, charBounds.Height / 2, charBounds.Width, charBounds.Height - charBounds.Height / 2);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
 					return;
@@ -769,10 +773,10 @@ namespace ComponentPro.Net.Terminal
 				case '▇':
 					int step = '█' - c;
 					int filledRectTop = step * charBounds.Height / 8;
-					drawingRect = new NativeMethods.RECT(0, 0, charBounds.Width, filledRectTop);
+					drawingRect = new NativeMethods.NativeRect(0, 0, charBounds.Width, filledRectTop);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
-					drawingRect = new NativeMethods.RECT(0, filledRectTop, charBounds.Width, charBounds.Height - filledRectTop);
+					drawingRect = new NativeMethods.NativeRect(0, filledRectTop, charBounds.Width, charBounds.Height - filledRectTop);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 					return;
@@ -791,19 +795,19 @@ namespace ComponentPro.Net.Terminal
 					// 1/8th thickness.
 					int thickness = '▐' - c;
 					int xWidth = thickness * charBounds.Width / 8;
-					drawingRect = new NativeMethods.RECT(0, 0, xWidth, charBounds.Height);
+					drawingRect = new NativeMethods.NativeRect(0, 0, xWidth, charBounds.Height);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
-					drawingRect = new NativeMethods.RECT(xWidth, 0, charBounds.Width - xWidth, charBounds.Height);
+					drawingRect = new NativeMethods.NativeRect(xWidth, 0, charBounds.Width - xWidth, charBounds.Height);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
 					return;
 
 				case '▐':
-					drawingRect = new NativeMethods.RECT(0, 0, charBounds.Width / 2, charBounds.Height);
+					drawingRect = new NativeMethods.NativeRect(0, 0, charBounds.Width / 2, charBounds.Height);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
-					drawingRect = new NativeMethods.RECT(charBounds.Width / 2, 0, charBounds.Width - charBounds.Width / 2, charBounds.Height);
+					drawingRect = new NativeMethods.NativeRect(charBounds.Width / 2, 0, charBounds.Width - charBounds.Width / 2, charBounds.Height);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 					return;
@@ -819,20 +823,20 @@ namespace ComponentPro.Net.Terminal
 
 				case '▔':
 					int lineThickness = charBounds.Height / 8;
-					drawingRect = new NativeMethods.RECT(0, 0, charBounds.Width, lineThickness);
+					drawingRect = new NativeMethods.NativeRect(0, 0, charBounds.Width, lineThickness);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
-					drawingRect = new NativeMethods.RECT(0, lineThickness, charBounds.Width, charBounds.Height - lineThickness);
+					drawingRect = new NativeMethods.NativeRect(0, lineThickness, charBounds.Width, charBounds.Height - lineThickness);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
 					return;
 
 				case '▕':
 					int leftWidth = 7 * charBounds.Width / 8;
-					drawingRect = new NativeMethods.RECT(0, 0, leftWidth, charBounds.Height);
+					drawingRect = new NativeMethods.NativeRect(0, 0, leftWidth, charBounds.Height);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
-					drawingRect = new NativeMethods.RECT(leftWidth, 0, charBounds.Width - leftWidth, charBounds.Height);
+					drawingRect = new NativeMethods.NativeRect(leftWidth, 0, charBounds.Width - leftWidth, charBounds.Height);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 					return;
@@ -861,22 +865,22 @@ namespace ComponentPro.Net.Terminal
 						switch (qm)
 						{
 							case 0x01:
-								drawingRect = new NativeMethods.RECT(0, 0, centerX, centerY);
+								drawingRect = new NativeMethods.NativeRect(0, 0, centerX, centerY);
 								drawingRect.Offset(x, y);
 								NativeMethods.FillRect(hdc, ref drawingRect, colorBrush);
 								break;
 							case 0x02:
-								drawingRect = new NativeMethods.RECT(centerX, 0, charBounds.Width - centerX, centerY);
+								drawingRect = new NativeMethods.NativeRect(centerX, 0, charBounds.Width - centerX, centerY);
 								drawingRect.Offset(x, y);
 								NativeMethods.FillRect(hdc, ref drawingRect, colorBrush);
 								break;
 							case 0x04:
-								drawingRect = new NativeMethods.RECT(0, centerY, centerX, charBounds.Height - centerY);
+								drawingRect = new NativeMethods.NativeRect(0, centerY, centerX, charBounds.Height - centerY);
 								drawingRect.Offset(x, y);
 								NativeMethods.FillRect(hdc, ref drawingRect, colorBrush);
 								break;
 							case 0x08:
-								drawingRect = new NativeMethods.RECT(centerX, centerY, charBounds.Width - centerX, charBounds.Height - centerY);
+								drawingRect = new NativeMethods.NativeRect(centerX, centerY, charBounds.Width - centerX, charBounds.Height - centerY);
 								drawingRect.Offset(x, y);
 								NativeMethods.FillRect(hdc, ref drawingRect, colorBrush);
 								break;
@@ -887,7 +891,7 @@ namespace ComponentPro.Net.Terminal
 				case '■':
 					NativeMethods.FillRect(hdc, ref drawingRect, backBrush.Handle);
 
-					drawingRect = new NativeMethods.RECT(charBounds.Width / 4, charBounds.Height / 4, charBounds.Width / 2, charBounds.Height / 2);
+					drawingRect = new NativeMethods.NativeRect(charBounds.Width / 4, charBounds.Height / 4, charBounds.Width / 2, charBounds.Height / 2);
 					drawingRect.Offset(x, y);
 					NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 					return;
@@ -949,7 +953,7 @@ namespace ComponentPro.Net.Terminal
 					}
 					else
 					{
-						drawingRect = new NativeMethods.RECT(0, charBounds.Height - 1, charBounds.Width, 1);
+						drawingRect = new NativeMethods.NativeRect(0, charBounds.Height - 1, charBounds.Width, 1);
 						drawingRect.Offset(x, y);
 						NativeMethods.FillRect(hdc, ref drawingRect, foreBrush.Handle);
 					}
@@ -969,7 +973,7 @@ namespace ComponentPro.Net.Terminal
 						cellBrush = foreBrush.Handle;
 					else
 						cellBrush = backBrush.Handle;
-					drawingRect = new NativeMethods.RECT(pseudoGraphicColumns[column], pseudoGraphicRows[row],
+					drawingRect = new NativeMethods.NativeRect(pseudoGraphicColumns[column], pseudoGraphicRows[row],
 						pseudoGraphicColumns[column + 1] - pseudoGraphicColumns[column],
 						pseudoGraphicRows[row + 1] - pseudoGraphicRows[row]);
 					drawingRect.Offset(x, y);

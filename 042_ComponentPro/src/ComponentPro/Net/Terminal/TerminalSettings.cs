@@ -7,7 +7,7 @@ using System.Text;
 namespace ComponentPro.Net.Terminal
 {
     [Serializable, TypeConverter(typeof(ExpandableObjectConverter))]
-    internal sealed partial class TerminalSettings : ICloneable
+    internal partial class TerminalSettings : ICloneable
     {
         internal const string DefaultTerminalName = "xterm";
         internal const TerminalType DefaultTerminalType = TerminalType.Ansi;

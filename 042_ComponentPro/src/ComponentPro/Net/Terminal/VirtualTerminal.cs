@@ -9,6 +9,8 @@ using System.Text.RegularExpressions;
 using System.Diagnostics;
 using ComponentPro.Net.Terminal.Interop;
 using System.Threading;
+// the connection factory the terminal casts to is IShellChannelFactory (TelnetClient, SshClient)
+using ShellConnectionFactoryCore = ComponentPro.Net.Terminal.IShellChannelFactory;
 
 
 namespace ComponentPro.Net.Terminal {
@@ -18,7 +20,9 @@ namespace ComponentPro.Net.Terminal {
 	public class VirtualTerminal : TerminalModel, IParserStateParent, IDataRecieverParent, ITerminal, IDisposable {
 		private readonly DataReciever m_dataReciever;
 		private readonly Screen m_screen;
+#if TERMINAL_YMODEM
 		private readonly FileTransfers transfers;
+#endif
 		private bool m_isDisposed;
 		private TerminalFont terminalFont;
 		private ParserState m_parserState;
@@ -60,7 +64,9 @@ namespace ComponentPro.Net.Terminal {
 			m_screen.HistoryMaxLength = historyMaxLength;
 			m_dataReciever = new DataReciever();
 			m_input = new ShellWriter(m_dataReciever, this, m_screen);
+#if TERMINAL_YMODEM
 			transfers = new FileTransfers(this, m_dataReciever, m_dataReciever, m_dataReciever);
+#endif
 			receivedData = new StringBuilder();
 			screen = new TerminalScreen(m_screen, m_input.Encoder.SubstituteCharacters);
 			// The setter, not the field, is used so the cloned state reaches the writer, the
@@ -400,7 +406,9 @@ namespace ComponentPro.Net.Terminal {
 		/// <summary>
 		/// Gets FileTransfers object used to manage file transfers.
 		/// </summary>
+#if TERMINAL_YMODEM
 		public FileTransfers Transfers { get { return transfers; } }
+#endif
 
 		/// <summary>
 		/// Occurs when instruction is received from terminal server.

@@ -1550,6 +1550,9 @@ internal class c_cn : c_b, c_f
 		}
 	}
 }
+#endif
+// c_g, the GDI drawing surface, is not built: the controls draw through Screen's managed path.
+#if TERMINAL_GDI
 internal abstract class c_g : IDisposable
 {
 	private bool _isDummy;

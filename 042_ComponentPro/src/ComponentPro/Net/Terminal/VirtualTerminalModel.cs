@@ -1,0 +1,195 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using ComponentPro.Net;
+
+// Written from their callers (VirtualTerminal, and TerminalControl through the subclasses in
+// TerminalControlModel.cs): the terminal's model that no part holds under these names. The screen (Screen) keeps
+// its cells in the one VT100/xterm parser of the tree, TerminalScript.Console (TerminalScriptConsole.cs); the data
+// receiver (DataReciever) reads and writes text over a bound ShellChannel through ShellChannelStream; the writer
+// (ShellWriter) sends text and keys and runs the reads and waits through TerminalScript's wait loop and script
+// events on that screen. The parser state is TerminalSettings (what the channel factories take) with the names
+// VirtualTerminal reads; the connection factory it casts to is IShellChannelFactory.
+namespace ComponentPro.Net.Terminal.Interop
+{
+	/// <summary>A screen kept at the terminal's size (TerminalExtensions.SetCustomScreen hands it to the terminal).</summary>
+	public interface IScreen
+	{
+		void Resize(int columns, int rows);
+	}
+}
+
+namespace ComponentPro.Net.Terminal
+{
+	/// <summary>Base of the terminal models.</summary>
+	public abstract class TerminalModel
+	{
+	}
+
+	/// <summary>What the screen and the writer report to their terminal.</summary>
+	internal interface IParserStateParent
+	{
+		void ResizeScreen(ref int columns, ref int rows);
+		void FocusOut();
+		void FocusIn();
+		void ServerInstructionReceived(ServerInstructionReceivedEventArgs e);
+		void BeginSynchronized();
+	}
+
+	/// <summary>What the data receiver reports to its terminal.</summary>
+	internal interface IDataRecieverParent
+	{
+		void ChannelDisconnected();
+		void ChannelFailed(Exception error);
+	}
+
+	/// <summary>A terminal: VirtualTerminal or TerminalControl.</summary>
+	public interface ITerminal : IDisposable
+	{
+		object ShellObject { get; }
+		bool IsDisposed { get; }
+		TextWriter Recorder { get; set; }
+	}
+
+	/// <summary>The terminal settings under the names VirtualTerminal uses.</summary>
+	internal class ParserState : TerminalSettings
+	{
+		private AutoWrapMode pendingAutoWrapMode = AutoWrapMode.Delayed;
+		private bool destructiveBackspace;
+
+		public ParserState CloneInternal2() { return (ParserState)Clone(); }
+
+		public new Encoding Encoding { get { return GetEncoding(); } set { base.Encoding = value; } }
+
+		public bool TelnetEscapesCarriageReturn { get { return SendCrAsCrNul; } set { SendCrAsCrNul = value; } }
+		public AutoWrapMode AutoWrapMode { get { return AutoWrap; } set { AutoWrap = value; } }
+		public AutoWrapMode PendingAutoWrapMode { get { return pendingAutoWrapMode; } set { pendingAutoWrapMode = value; } }
+		public bool ImplicitCarriageReturnInLinefeed { get { return ImplicitCr; } set { ImplicitCr = value; } }
+		public bool DestructiveBackspace { get { return destructiveBackspace; } set { destructiveBackspace = value; } }
+		public bool IgnoreSubstituteCharacter { get { return IgnoreSubstitute; } set { IgnoreSubstitute = value; } }
+		public bool PersistColorsOnSelectGraphicRendition { get { return PersistColor; } set { PersistColor = value; } }
+		public TerminalCursorStyles CursorStyles { get { return get_CursorStyles(); } set { set_CursorStyles(value); } }
+	}
+
+	/// <summary>The text cursor as a screen shot draws it.</summary>
+	internal sealed class Cursor
+	{
+		/// <summary>A visible block.</summary>
+		public static readonly Cursor Default = new Cursor(CursorStyle.Block, true);
+
+		public Cursor(CursorStyle style, bool visible)
+		{
+			Style = style;
+			Visible = visible;
+		}
+
+		public CursorStyle Style { get; private set; }
+		public bool Visible { get; private set; }
+	}
+
+	internal static class PaletteFactory
+	{
+		/// <summary>A writable copy of the ANSI palette.</summary>
+		public static TerminalPalette CreateDefault() { return new TerminalPalette(); }
+	}
+
+	/// <summary>Reads and writes the text of the channel a terminal is bound to.</summary>
+	internal class DataReciever
+	{
+		private readonly object syncRoot = new object();
+		private readonly TerminalCharset charset = new TerminalCharset();
+		private ShellChannel channel;
+		private ShellChannelStream stream;
+
+		public bool IsBound { get { return channel != null; } }
+
+		public ShellChannel Channel { get { return channel; } }
+
+		public void Bind(ShellChannel shellChannel)
+		{
+			var channelStream = new ShellChannelStream();
+			channelStream.Attach(shellChannel);
+			channelStream.SetCharset(charset);
+			lock (syncRoot)
+			{
+				stream = channelStream;
+				channel = shellChannel;
+			}
+		}
+
+		public void Unbind()
+		{
+			ShellChannel old;
+			lock (syncRoot)
+			{
+				old = channel;
+				channel = null;
+				stream = null;
+			}
+			if (old != null) old.Close();
+		}
+
+		public void SetParserState(ParserState state)
+		{
+			charset.Encoding = state.GetEncoding();
+			charset.TerminalType = state.TerminalType;
+		}
+
+		/// <summary>Positive when data can be read, 0 when none came within the time, negative when unbound or closed.</summary>
+		public int Poll(int milliseconds)
+		{
+			ShellChannelStream s = stream;
+			if (s == null) return -1;
+			return s.Poll(Math.Min(Math.Max(0, milliseconds), int.MaxValue / 1000) * 1000);
+		}
+
+		public string Read()
+		{
+			ShellChannelStream s = stream;
+			var text = new StringBuilder();
+			if (s != null) s.Read(text);
+			return text.ToString();
+		}
+
+		public void Write(string text)
+		{
+			CheckBound().Write(text);
+		}
+
+		public void Send(byte[] data, int offset, int count)
+		{
+			ShellChannel c = channel;
+			if (c == null) CheckBound();
+			while (count > 0)
+			{
+				int sent = c.Send(data, offset, count);
+				offset += sent;
+				count -= sent;
+			}
+		}
+
+		public void SendBreak(int breakLength) { CheckBound().SendBreak(breakLength); }
+
+		public void KeepAlive()
+		{
+			ShellChannel c = channel;
+			if (c != null) c.KeepAlive();
+		}
+
+		public void SetTerminalSize(int columns, int rows)
+		{
+			ShellChannel c = channel;
+			if (c != null) c.SetTerminalSize(columns, rows);
+		}
+
+		public int ExitCode { get { ShellChannel c = channel; return c == null ? 0 : c.ExitCode; } }
+
+		private ShellChannelStream CheckBound()
+		{
+			ShellChannelStream s = stream;
+			if (s == null) throw new TerminalException(TerminalExceptionStatus.OperationFailed, "The terminal is not bound to a channel.");
+			return s;
+		}
+	}
+}
