@@ -114,7 +114,7 @@ internal interface c_h
 internal interface c_p
 {
 	void c_d0bd94b1(char value);
-	ComponentPro.Net.Terminal.ParserState Options { get; set; }
+	TerminalSettings Options { get; set; }
 }
 
 /// <summary>
@@ -137,5 +137,5 @@ internal class c_cr : c_p
 		host.c_759a07c9(value);
 	}
 
-	public ComponentPro.Net.Terminal.ParserState Options { get; set; }
+	public TerminalSettings Options { get; set; }
 }

@@ -23,7 +23,11 @@ namespace TerminalExample
     ///   vt HOST PORT USER PASSWORD PROMPT COMMAND [SAVEFILE]
     /// attaches a VirtualTerminal (80x25) to a Telnet connection, logs in, runs the command, waits for the prompt and
     /// prints the screen's rows, the cursor and the cells that are not plain (colours, bold, underline); with SAVEFILE
-    /// it saves the screen (.txt, .html, .ans or .png).
+    /// it saves the screen (.txt, .html, .ans or .png);
+    ///   control telnet|ssh HOST PORT USER PASSWORD PROMPT COMMAND SAVEFILE
+    /// shows a TelnetTerminalControl or SshTerminalControl in a form, connects (and for SSH authenticates), types the
+    /// login (Telnet) and the command into the control as key presses, waits until the output shows on the control's
+    /// screen, prints the screen and saves it with the control's Save (.txt, .html, .ans or .png).
     /// </summary>
     internal static class Program
     {
@@ -33,6 +37,11 @@ namespace TerminalExample
             {
                 Licence();
                 return Ssh(args);
+            }
+            if (args.Length >= 9 && args[0] == "control")
+            {
+                Licence();
+                return ControlJob(args);
             }
             if (args.Length >= 7 && args[0] == "vt")
             {
@@ -46,6 +55,7 @@ namespace TerminalExample
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 Console.Error.WriteLine("       TerminalExample telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT");
                 Console.Error.WriteLine("       TerminalExample vt HOST PORT USER PASSWORD PROMPT COMMAND [SAVEFILE]");
+                Console.Error.WriteLine("       TerminalExample control telnet|ssh HOST PORT USER PASSWORD PROMPT COMMAND SAVEFILE");
                 return 2;
             }
             Licence();
@@ -130,6 +140,110 @@ namespace TerminalExample
                 terminal.SendCommand("exit");
             }
             return 0;
+        }
+
+        private static ScreenshotFileFormat FormatOf(string path)
+        {
+            string extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
+            return extension == ".html" ? ScreenshotFileFormat.Html : extension == ".ans" ? ScreenshotFileFormat.Ansi
+                : extension == ".png" ? ScreenshotFileFormat.Png : ScreenshotFileFormat.Text;
+        }
+
+        private static int ControlJob(string[] args)
+        {
+            bool telnet = args[1] == "telnet";
+            TerminalControl control = telnet ? (TerminalControl)new TelnetTerminalControl() : new SshTerminalControl();
+            var form = new System.Windows.Forms.Form { Text = "TerminalExample", ClientSize = control.Size };
+            control.Dock = System.Windows.Forms.DockStyle.Fill;
+            form.Controls.Add(control);
+            int result = 1;
+            form.Shown += (sender, e) => System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    if (telnet)
+                    {
+                        ((TelnetTerminalControl)control).Connect(args[2], int.Parse(args[3]));
+                        WaitForScreen(control, "login:");
+                        Type(form, control, args[4]);
+                        WaitForScreen(control, "Password:");
+                        Type(form, control, args[5]);
+                    }
+                    else
+                    {
+                        var ssh = (SshTerminalControl)control;
+                        ssh.HostKeyVerifying += (s, k) => k.Accept = true;
+                        ssh.Connect(args[2], int.Parse(args[3]));
+                        ssh.Authenticate(args[4], args[5]);
+                    }
+                    WaitForScreen(control, args[6]);
+                    int commandRow = control.Screen.CursorTop;
+                    Type(form, control, args[7]);
+                    // the command's output ends with the next prompt, below the command
+                    string screen = WaitForScreen(control, args[6], commandRow);
+                    Console.WriteLine(screen.TrimEnd());
+                    control.Save(args[8], FormatOf(args[8]));
+                    Console.WriteLine("saved " + args[8]);
+                    result = 0;
+                }
+                catch (Exception error)
+                {
+                    Console.Error.WriteLine(error);
+                }
+                finally
+                {
+                    form.BeginInvoke(new Action(form.Close));
+                }
+            });
+            System.Windows.Forms.Application.Run(form);
+            return result;
+        }
+
+        /// <summary>Types the text and Enter into the control as key presses.</summary>
+        /// <summary>Types the text and Enter into the control as key presses of the X display (xdotool).</summary>
+        private static void Type(System.Windows.Forms.Form form, TerminalControl control, string text)
+        {
+            form.Invoke(new Action(() =>
+            {
+                form.Activate();
+                control.Focus();
+            }));
+            string window = Run("xdotool", "search --name ^TerminalExample$").Trim().Split('\n')[0];
+            Run("xdotool", "windowfocus --sync " + window);
+            Run("xdotool", "type --delay 10 -- " + Quote(text));
+            Run("xdotool", "key Return");
+        }
+
+        /// <summary>Quotes an argument of a command line: backslashes before a quote are doubled and the quote escaped.</summary>
+        private static string Quote(string argument)
+        {
+            return "\"" + System.Text.RegularExpressions.Regex.Replace(argument, "(\\\\*)(\"|$)", m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Value.Length > 0 ? "\\\"" : "")) + "\"";
+        }
+
+        private static string Run(string program, string arguments)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>Waits until the control's screen shows the text on the cursor's row, below the given row; returns the screen.</summary>
+        private static string WaitForScreen(TerminalControl control, string text, int belowRow = -1)
+        {
+            int start = Environment.TickCount;
+            while (true)
+            {
+                TerminalScreen screen = control.Screen;
+                string[] rows = screen.GetRegionText(0, 0, screen.Columns, screen.Rows);
+                int row = screen.CursorTop;
+                if (row > belowRow && rows[row].TrimEnd().EndsWith(text.TrimEnd())) return string.Join("\n", rows, 0, row + 1);
+                if (Environment.TickCount - start > 20000) throw new TimeoutException("\"" + text + "\" did not show on the screen:\n" + string.Join("\n", rows));
+                System.Threading.Thread.Sleep(50);
+            }
         }
 
         private static int Ssh(string[] args)

@@ -689,6 +689,8 @@ namespace ComponentPro.Net.Terminal {
 
 		/// <summary>Terminal keys are used in CommonAlternative mode.</summary>
 		CommonAlternative,
+		// TerminalControl's name for it
+		CommonExtended = CommonAlternative,
 
 		/// <summary>Terminal keys are used in Vt52 mode. Applicable to VT100-Additional, VT52-Additional.</summary>
 		Vt52,
@@ -715,7 +717,10 @@ namespace ComponentPro.Net.Terminal {
 		Cr,
 
 		/// <summary>A carriage return followed by a line feed should be sent.</summary>
-		CrLf
+		CrLf,
+		// TerminalControl's names for Cr and CrLf
+		CR = Cr,
+		CRLF = CrLf
 	}
 
 	/// <summary>

@@ -16,6 +16,8 @@ namespace ComponentPro.Net.Terminal {
 		Disconnected,
 		Connected,
 		Sending,
-		ProcessingResponse
+		ProcessingResponse,
+		// SshTerminalControl's name for Disconnected
+		Inactive = Disconnected
 	}
 }

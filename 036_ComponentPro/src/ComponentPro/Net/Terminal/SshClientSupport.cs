@@ -189,8 +189,55 @@ namespace ComponentPro.Net.Terminal
 		public BreakSequence BreakSequence { get; set; }
 	}
 
-	public partial class SshClient
+	public partial class SshClient : IShellChannelFactory
 	{
+		// the names SshTerminalControl calls: the client's async operation, the one sync calls run with, the server
+		// name check and the connect and authenticate cores
+		internal AsyncOperation AsyncOperation
+		{
+			get { return ((IAsyncOperation)this).AsyncOperation; }
+			set { ((IAsyncOperation)this).AsyncOperation = value; }
+		}
+
+		internal AsyncOperation TimeoutOperation { get { return _asyncOperation; } }
+
+		/// <summary>
+		/// The channel a terminal (VirtualTerminal, TerminalControl) is bound to: a shell on a pseudo-terminal of the
+		/// settings' terminal name and the terminal's size (after the v6.3 factory, CreateTerminalShell).
+		/// </summary>
+		ShellChannel IShellChannelFactory.CreateChannel(TerminalSettings settings, int columns, int rows)
+		{
+			try
+			{
+				CheckAuthenticated();
+				SecureShellChannel channel = _connection.OpenSession();
+				channel.RequestPseudoTerminal(settings.TerminalName, columns, rows);
+				channel.RequestShell();
+				return new ShellChannelImp2(this, channel, ShellChannelOptions.Shell | ShellChannelOptions.Terminal | ShellChannelOptions.AwaitingPrompt);
+			}
+			catch (SocketException exc)
+			{
+				throw NormalizeException(exc);
+			}
+			catch (Exception exc)
+			{
+				NormalizeException(exc);
+				throw;
+			}
+		}
+
+		internal static void NormalizeServerName(ref string serverName, int serverPort) { InitStaticProperties(ref serverName, serverPort); }
+
+		internal void ConnectInternal(string serverName, int serverPort, SecureShellConfig serverConfig, AsyncOperation asyncOperation)
+		{
+			ConnectCoreCore(serverName, serverPort, serverConfig, asyncOperation);
+		}
+
+		internal void AuthenticateInternal(string userName, string password, SecureShellPrivateKey privateKey, KeyboardInteractiveAuthenticationEventHandler handler, AsyncOperation asyncOperation)
+		{
+			AuthenticateCore(userName, password, privateKey, handler, asyncOperation);
+		}
+
 		internal void TraceEvent(TraceEventType type, int id, string format, params object[] args)
 		{
 			Trace(type, TraceEventCode.SecureShell, format, args);

@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using ComponentPro.Net;
 
 namespace ComponentPro.Net.Terminal {
+	// the control's async starter (TerminalControlModel.cs)
+	using AsyncHelper = AsyncHelpers;
 	public class SshTerminalControl : TerminalControl, ISecureShellClient {
 
 		private SshClient m_sshClient;
@@ -38,7 +40,7 @@ namespace ComponentPro.Net.Terminal {
 
 		#region IActionsSite Members
 
-		internal override AsyncOperation AsyncOperation {
+		internal override AsyncOperation AsyncOperationContext {
 			get { return m_sshClient.AsyncOperation; }
 			set { m_sshClient.AsyncOperation = value; }
 		}
@@ -64,8 +66,10 @@ namespace ComponentPro.Net.Terminal {
 			switch ((AsyncMethod)methodId) {
 				case AsyncMethod.Authenticate:
 					control.AuthenticateAndAttach((string)args[0], (string)args[1], (SecureShellPrivateKey)args[2], (KeyboardInteractiveAuthenticationEventHandler)args[3], operation); return null;
+#if TERMINAL_GSSAPI
 				case AsyncMethod.AuthenticateGssApi:
 					control.AuthenticateAndAttach((GssApiAuthenticationSettings)args[0], operation); return null;
+#endif
 				case AsyncMethod.Connect:
 					control.m_sshClient.ConnectInternal((string)args[0], (int)args[1], null, operation); return null;
 				case AsyncMethod.Disconnect:
@@ -124,6 +128,7 @@ namespace ComponentPro.Net.Terminal {
 			if (handler != null) handler(sender, e);
 		}
 
+#if TERMINAL_GSSAPI
 		public System.Threading.Tasks.Task AuthenticateAsync(GssApiAuthenticationSettings gssApiAuthenticationSettings, AsyncCompletedEventHandler callback, object userState = null) {
 			if (gssApiAuthenticationSettings == null) throw new ArgumentNullException("gssApiAuthenticationSettings");
 			return AsyncHelper.Run(this, callback, userState, DispatchAsyncMethod, (int)AsyncMethod.AuthenticateGssApi, new object[] { gssApiAuthenticationSettings });
@@ -132,6 +137,7 @@ namespace ComponentPro.Net.Terminal {
 		public System.Threading.Tasks.Task AuthenticateAsync(GssApiAuthenticationSettings gssApiAuthenticationSettings, object userState = null) {
 			return AuthenticateAsync(gssApiAuthenticationSettings, new AsyncCompletedEventHandler(OnAuthenticateCompleted), userState);
 		}
+#endif
 
 		public System.Threading.Tasks.Task AuthenticateAsync(string userName, string password, KeyboardInteractiveAuthenticationEventHandler keyboardInteractiveAuthenticationHandler, AsyncCompletedEventHandler callback, object userState = null) {
 			if (userName == null) throw new ArgumentNullException("userName");
@@ -428,7 +434,7 @@ namespace ComponentPro.Net.Terminal {
 		/// </summary>
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public override bool IsConnected {
-			get { return m_state != ShellSessionState.Inactive && m_sshClient.IsConnected; }
+			get { return fCurrentState != ShellSessionState.Inactive && m_sshClient.IsConnected; }
 		}
 
 		/// <summary>
@@ -564,6 +570,7 @@ namespace ComponentPro.Net.Terminal {
 			AuthenticateAndAttach(userName, password, publicKeyAuthenticationData, null, m_sshClient.TimeoutOperation);
 		}
 
+#if TERMINAL_GSSAPI
 		/// <summary>
 		/// Authenticates using GSSAPI-with-mic authentication method.
 		/// </summary>
@@ -583,6 +590,7 @@ namespace ComponentPro.Net.Terminal {
 			}
 			Attach(m_sshClient);
 		}
+#endif
 
 		private void AuthenticateAndAttach(string userName, string password, SecureShellPrivateKey privateKey, KeyboardInteractiveAuthenticationEventHandler keyboardInteractiveHandler, AsyncOperation operation) {
 			bool success = false;

@@ -473,9 +473,20 @@ namespace ComponentPro.Net.Terminal
 		host.c_edca73bd();
 	}
 
-	internal void SetParserState(ParserState options)
+	internal void SetParserState(TerminalSettings options)
 	{
 		processor.Options = options;
+	}
+
+	// TerminalControl's names: the settings, and a clear with the history
+	internal void ApplySettings(TerminalSettings options)
+	{
+		SetParserState(options);
+	}
+
+	public void ClearAll()
+	{
+		Clear(true);
 	}
 
 	/// <summary>

@@ -21,7 +21,7 @@ namespace ComponentPro.Net.Terminal
             int cellBack,
             int fore,
             int back,
-            bool selected)
+            bool selected = false)
         {
             Blink = !noBlink;
             CellForeColor = cellFore;

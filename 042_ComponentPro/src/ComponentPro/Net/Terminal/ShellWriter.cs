@@ -19,7 +19,10 @@ namespace ComponentPro.Net.Terminal
 		private readonly StringBuilder heldData = new StringBuilder();
 		private readonly EscapeSequenceDecoder decoder = new EscapeSequenceDecoder(new TerminalCharset());
 		private readonly object readLock = new object();
-		private ParserState parserState;
+		private TerminalSettings parserState;
+		private ShellChannel reportedChannel;
+		private System.Threading.Thread processing;
+		private volatile bool processingStopped;
 		private TextWriter recorder;
 		private int? finalExitCode;
 
@@ -40,7 +43,7 @@ namespace ComponentPro.Net.Terminal
 
 		public event EventHandler<DataReceivedEventArgs> Received;
 
-		public void SetParserState(ParserState state) { parserState = state; }
+		public void SetParserState(TerminalSettings state) { parserState = state; }
 
 		public void SetRecorder(TextWriter writer) { recorder = writer; }
 
@@ -50,12 +53,65 @@ namespace ComponentPro.Net.Terminal
 		private int Poll(int milliseconds)
 		{
 			int result = receiver.Poll(milliseconds);
-			if (result < 0 && receiver.IsBound && parent is IDataRecieverParent)
+			ShellChannel channel = receiver.Channel;
+			if (result < 0 && channel != null && channel != reportedChannel)
 			{
+				// the end of a channel is reported once
+				reportedChannel = channel;
 				finalExitCode = receiver.ExitCode;
-				((IDataRecieverParent)parent).ChannelDisconnected();
+				OnClosed();
 			}
 			return result;
+		}
+
+		/// <summary>Tells the terminal that its channel has closed.</summary>
+		protected virtual void OnClosed()
+		{
+			if (parent is IDataRecieverParent) ((IDataRecieverParent)parent).ChannelDisconnected();
+		}
+
+		/// <summary>Runs the received data through the screen on a thread of its own until stopped or the channel ends.</summary>
+		public void StartProcessing()
+		{
+			if (processing != null) return;
+			processingStopped = false;
+			processing = new System.Threading.Thread(() =>
+			{
+				while (!processingStopped && receiver.IsBound && receiver.Channel != reportedChannel)
+				{
+					try
+					{
+						if (!ProcessPending(100)) System.Threading.Thread.Sleep(10);
+					}
+					catch (Exception e)
+					{
+						// a channel closed under the thread (the terminal detached or disposed) ends it quietly
+						if (!receiver.IsBound || !OnProcessingFailed(e)) break;
+					}
+				}
+			});
+			processing.IsBackground = true;
+			processing.Name = "terminal processing";
+			processing.Start();
+		}
+
+		/// <summary>Stops the processing thread; while it ends, the given action runs (the control's queued UI calls).</summary>
+		public void StopProcessing(Action whileWaiting)
+		{
+			System.Threading.Thread thread = processing;
+			processing = null;
+			if (thread == null) return;
+			processingStopped = true;
+			while (!thread.Join(20))
+				if (whileWaiting != null) whileWaiting();
+			if (whileWaiting != null) whileWaiting();
+		}
+
+		/// <summary>An error on the processing thread; returns whether processing goes on.</summary>
+		protected virtual bool OnProcessingFailed(Exception error)
+		{
+			if (parent is IDataRecieverParent) ((IDataRecieverParent)parent).ChannelFailed(error);
+			return false;
 		}
 
 		/// <summary>Reads the received text, records it, holds it and raises Received.</summary>
@@ -293,6 +349,9 @@ namespace ComponentPro.Net.Terminal
 		public ShellEncoder(c_cn host) { this.host = host; }
 
 		public c_cn SubstituteCharacters { get { return host; } }
+
+		/// <summary>The same host (TerminalControl's name).</summary>
+		public c_cn Sender { get { return host; } }
 
 		public KeyEncoder Keys { get { return keys; } }
 	}

@@ -253,7 +253,7 @@ namespace ComponentPro.Net.Terminal
             }
         }
 
-        internal override AsyncOperation AsyncOperation
+        internal override AsyncOperation AsyncOperationContext
         {
             get { return m_AsyncOperation; }
             set { m_AsyncOperation = value; }

@@ -11,6 +11,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ComponentPro;
+// the channel factory and channel state under the names the control uses
+using IChannelFactory = ComponentPro.Net.Terminal.IShellChannelFactory;
+using ShellSessionStatus = ComponentPro.Net.Terminal.ShellChannelState;
 
 namespace ComponentPro.Net.Terminal {
 	/// <summary>
@@ -43,7 +46,9 @@ namespace ComponentPro.Net.Terminal {
 		// Current phase of the blinking text cursor.
 		private bool fCursorBlinkPhase;
 		// The object that controls the file transfers.
+#if TERMINAL_YMODEM
 		private readonly FileTransfers fTransfers;
+#endif
 		// Timer used for blinking the text cursor.
 		private System.Windows.Forms.Timer fCursorBlinkTimer;
 		// Brush for filling the areas not covered by the screen.
@@ -161,7 +166,9 @@ namespace ComponentPro.Net.Terminal {
 			fEmulatorCore = new EmulatorCore(GraphicsWrapper.Wrap(this), null, this, 80, 25, TerminalFont.DefaultFont);
 			fCommunications = new CommunicationsManager();
 			fScriptShellEngine = new ScriptShellEngine(fCommunications, this, fEmulatorCore);
+#if TERMINAL_YMODEM
 			fTransfers = new FileTransfers(this, fCommunications, fCommunications, fCommunications);
+#endif
 			fScreen = new TerminalScreen(fEmulatorCore, fScriptShellEngine.Output.Sender);
 			Options = new TerminalSettings();
 
@@ -1353,9 +1360,11 @@ namespace ComponentPro.Net.Terminal {
 				return;
 			}
 			ConsoleKeyInfo key = new ConsoleKeyInfo(keyChar, (ConsoleKey)fVirtualKey, fShiftPressed, fAltPressed && !fRightAltPressed, fControlPressed);
+#if TERMINAL_YMODEM
 			if (!fTransfers.AcceptsKey(key)) {
 				return;
 			}
+#endif
 			try {
 				fScriptShellEngine.Send(key);
 			}
@@ -1363,7 +1372,11 @@ namespace ComponentPro.Net.Terminal {
 				// A TerminalException is ignored only if sending is no longer possible afterwards.
 				// That happens when the channel closed during the send. Any other exception is
 				// reported.
+#if TERMINAL_YMODEM
 				if (!(ex is TerminalException) || fScriptShellEngine.CanSend && fTransfers.AcceptsKey(key)) {
+#else
+				if (!(ex is TerminalException) || fScriptShellEngine.CanSend) {
+#endif
 					HandleException(ex);
 				}
 			}
@@ -2062,11 +2075,13 @@ namespace ComponentPro.Net.Terminal {
 		/// <summary>
 		/// Gets the object that controls the file transfers.
 		/// </summary>
+#if TERMINAL_YMODEM
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public FileTransfers Transfers {
 			get { return fTransfers; }
 		}
+#endif
 
 		/// <summary>
 		/// Determines whether user input is accepted. Default is True.

@@ -7,6 +7,9 @@ namespace ComponentPro.Net.Terminal
 {
 	public sealed partial class TerminalFont
 	{
+		/// <summary>The default font (TerminalControl's name for Default).</summary>
+		internal static TerminalFont DefaultFont { get { return Default; } }
+
 		/// <summary>A font from DOS font data: 256 characters of 8-pixel rows, as many rows as the data holds per character.</summary>
 		private TerminalFont(byte[] font, bool spacing)
 		{

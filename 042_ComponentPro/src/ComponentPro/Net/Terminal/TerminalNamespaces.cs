@@ -4,3 +4,4 @@ namespace ComponentPro.Debugging { }
 namespace ComponentPro.Net.Win32 { }
 namespace ComponentPro.Net.Channels { }
 namespace ComponentPro.Resources { }
+namespace ComponentPro.Threading { }

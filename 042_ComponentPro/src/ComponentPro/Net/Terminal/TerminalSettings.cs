@@ -389,6 +389,7 @@ namespace ComponentPro.Net.Terminal
         }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
         public Encoding Encoding {
+            get { return this.GetEncoding(); }
             set {
                 if (value == null) {
                     throw new ArgumentNullException("value");

@@ -11,6 +11,8 @@ using ComponentPro.Net.Terminal.Interop;
 using System.Threading;
 // the connection factory the terminal casts to is IShellChannelFactory (TelnetClient, SshClient)
 using ShellConnectionFactoryCore = ComponentPro.Net.Terminal.IShellChannelFactory;
+// the text cursor a screen shot draws
+using Cursor = ComponentPro.Net.Terminal.ScreenCursor;
 
 
 namespace ComponentPro.Net.Terminal {

@@ -52,16 +52,25 @@ namespace ComponentPro.Net.Terminal
 		TextWriter Recorder { get; set; }
 	}
 
-	/// <summary>The terminal settings under the names VirtualTerminal uses.</summary>
+	/// <summary>The terminal settings VirtualTerminal keeps (as parser state).</summary>
 	internal class ParserState : TerminalSettings
+	{
+		public ParserState CloneInternal2() { return (ParserState)Clone(); }
+
+		public new TerminalCursorStyles CursorStyles { get { return CursorStyle; } set { CursorStyle = value; } }
+	}
+
+	/// <summary>The settings under the names VirtualTerminal and TerminalControl read and set.</summary>
+	internal partial class TerminalSettings
 	{
 		private AutoWrapMode pendingAutoWrapMode = AutoWrapMode.Delayed;
 		private bool destructiveBackspace;
 
-		public ParserState CloneInternal2() { return (ParserState)Clone(); }
-
-		public new Encoding Encoding { get { return GetEncoding(); } set { base.Encoding = value; } }
-
+		public bool EscapeCarriageReturn { get { return SendCrAsCrNul; } set { SendCrAsCrNul = value; } }
+		public AutoWrapMode WrapMode { get { return AutoWrap; } set { AutoWrap = value; } }
+		public AutoWrapMode PendingWrapMode { get { return pendingAutoWrapMode; } set { pendingAutoWrapMode = value; } }
+		public bool PersistSgrPenColors { get { return PersistColor; } set { PersistColor = value; } }
+		public TerminalCursorStyles CursorStyle { get { return get_CursorStyles(); } set { set_CursorStyles(value); } }
 		public bool TelnetEscapesCarriageReturn { get { return SendCrAsCrNul; } set { SendCrAsCrNul = value; } }
 		public AutoWrapMode AutoWrapMode { get { return AutoWrap; } set { AutoWrap = value; } }
 		public AutoWrapMode PendingAutoWrapMode { get { return pendingAutoWrapMode; } set { pendingAutoWrapMode = value; } }
@@ -69,16 +78,15 @@ namespace ComponentPro.Net.Terminal
 		public bool DestructiveBackspace { get { return destructiveBackspace; } set { destructiveBackspace = value; } }
 		public bool IgnoreSubstituteCharacter { get { return IgnoreSubstitute; } set { IgnoreSubstitute = value; } }
 		public bool PersistColorsOnSelectGraphicRendition { get { return PersistColor; } set { PersistColor = value; } }
-		public TerminalCursorStyles CursorStyles { get { return get_CursorStyles(); } set { set_CursorStyles(value); } }
 	}
 
 	/// <summary>The text cursor as a screen shot draws it.</summary>
-	internal sealed class Cursor
+	internal sealed class ScreenCursor
 	{
 		/// <summary>A visible block.</summary>
-		public static readonly Cursor Default = new Cursor(CursorStyle.Block, true);
+		public static readonly ScreenCursor Default = new ScreenCursor(CursorStyle.Block, true);
 
-		public Cursor(CursorStyle style, bool visible)
+		public ScreenCursor(CursorStyle style, bool visible)
 		{
 			Style = style;
 			Visible = visible;
@@ -130,7 +138,17 @@ namespace ComponentPro.Net.Terminal
 			if (old != null) old.Close();
 		}
 
-		public void SetParserState(ParserState state)
+		/// <summary>Lets go of the channel without closing it (it has closed).</summary>
+		public void Release()
+		{
+			lock (syncRoot)
+			{
+				channel = null;
+				stream = null;
+			}
+		}
+
+		public void SetParserState(TerminalSettings state)
 		{
 			charset.Encoding = state.GetEncoding();
 			charset.TerminalType = state.TerminalType;

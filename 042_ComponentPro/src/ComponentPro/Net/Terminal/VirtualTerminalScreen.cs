@@ -16,7 +16,6 @@ namespace ComponentPro.Net.Terminal
 		private readonly TerminalScript.Console console;
 		private readonly IParserStateParent parent;
 		private TerminalPalette palette;
-		private ParserState parserState;
 		private Interop.IScreen targetScreen;
 		private c_f window = new NullWindow();
 		private c_cf fontState;
@@ -68,9 +67,8 @@ namespace ComponentPro.Net.Terminal
 
 		public Interop.IScreen TargetScreen { get { return targetScreen; } set { targetScreen = value; } }
 
-		public void SetParserState(ParserState state)
+		public void SetParserState(TerminalSettings state)
 		{
-			parserState = state;
 			console.AutoWrap = state.AutoWrap != AutoWrapMode.Off;
 			console.ImplicitCarriageReturn = state.ImplicitCr;
 			console.DestructiveBackspace = state.DestructiveBackspace;
@@ -112,7 +110,7 @@ namespace ComponentPro.Net.Terminal
 		#region Save
 
 		/// <summary>Saves the screen (with the history when asked) as text, ANSI, HTML or an image.</summary>
-		public void Save(Stream output, ScreenshotFileFormat format, ScreenshotOptions options, TerminalFont font, Cursor cursor)
+		public void Save(Stream output, ScreenshotFileFormat format, ScreenshotOptions options, TerminalFont font, ScreenCursor cursor)
 		{
 			bool history = (options & ScreenshotOptions.SaveHistory) != 0;
 			TerminalCell[][] lines;
@@ -223,8 +221,12 @@ namespace ComponentPro.Net.Terminal
 		public Color GetColor(int index, bool foreground)
 		{
 			if (index < 0) index = foreground ? 7 : 0;
+			if (BlackOnWhite && (index == 0 || index == 7)) return index == 0 ? Color.White : Color.Black;
 			return palette.GetColor(index);
 		}
+
+		/// <summary>Draws the default colours as black text on white (the control's screen shots).</summary>
+		internal bool BlackOnWhite { get; set; }
 
 		private void SaveImage(Stream output, TerminalCell[][] lines, TerminalFont font, ImageFormat format)
 		{
@@ -372,13 +374,13 @@ namespace ComponentPro.Net.Terminal
 
 		public c_bg MouseTracking { get { return mouseTracking; } set { mouseTracking = value; } }
 
-		public int BackgroundColor
+		int c_b.BackgroundColor
 		{
 			get { return console.Pen.BackColor; }
 			set { TerminalCell pen = console.Pen; pen.BackColor = value; console.Pen = pen; }
 		}
 
-		public int ForegroundColor
+		int c_b.ForegroundColor
 		{
 			get { return console.Pen.ForeColor; }
 			set { TerminalCell pen = console.Pen; pen.ForeColor = value; console.Pen = pen; }
