@@ -96,6 +96,48 @@ namespace ComponentPro.Terminal.Tests
             Assert.Equal("abcdef", screen.ReceivedLine);
         }
 
+        [Fact]
+        public void IndexInsertDeleteAndScrollMoveLinesAndFillTheHistory()
+        {
+            Screen screen = new Screen(4, 3) { HistoryMaxLength = 1 };
+            Feed2(screen, "1\r\n2\r\n3\r\n4\u001bD5");
+            // two lines scrolled off the top; the history keeps the last one
+            Assert.Equal(new[] { "3", "4", " 5" }, new[] { Row(screen, 0), Row(screen, 1), Row(screen, 2) });
+            Assert.Equal("2", new string(Array.ConvertAll(screen.History[0], c => c.Character)).TrimEnd());
+            // reverse index at the top scrolls down; next line goes to the first column
+            Feed2(screen, "\u001b[H\u001bM\u001bEa");
+            Assert.Equal(new[] { "", "a", "4" }, new[] { Row(screen, 0), Row(screen, 1), Row(screen, 2) });
+            // insert and delete lines at the cursor's row, within the screen
+            Feed2(screen, "\u001b[L");
+            Assert.Equal(new[] { "", "", "a" }, new[] { Row(screen, 0), Row(screen, 1), Row(screen, 2) });
+            Feed2(screen, "\u001b[2M");
+            Assert.Equal(new[] { "", "", "" }, new[] { Row(screen, 0), Row(screen, 1), Row(screen, 2) });
+            // scroll down and up by lines
+            screen = Feed(4, 3, "x\r\ny\r\nz\u001b[2T");
+            Assert.Equal(new[] { "", "", "x" }, new[] { Row(screen, 0), Row(screen, 1), Row(screen, 2) });
+            Feed2(screen, "\u001b[S");
+            Assert.Equal(new[] { "", "x", "" }, new[] { Row(screen, 0), Row(screen, 1), Row(screen, 2) });
+        }
+
+        [Fact]
+        public void SavedCursorTabsLineMovesCharsetAndReset()
+        {
+            Screen screen = Feed(20, 4, "ab\u001b7\u001b[3;4Hx\u001b8y\u001b[s\u001b[4;1Hz\u001b[uw");
+            Assert.Equal("abyw", Row(screen, 0));
+            Assert.Equal("   x", Row(screen, 2));
+            Assert.Equal("z", Row(screen, 3));
+            Feed2(screen, "\u001b[2;1H\tT\u001b[E\u001b[2Fq\u001b(0r");
+            Assert.Equal("        T", Row(screen, 1));
+            // CSI F went two lines up to the first column; the charset designation is no text
+            Assert.Equal("qryw", Row(screen, 0));
+            Feed2(screen, "\u001b[?25l");
+            Assert.False(screen.CursorVisible);
+            Feed2(screen, "\u001bc");
+            Assert.True(screen.CursorVisible);
+            Assert.Equal("", Row(screen, 0));
+            Assert.Equal(0, screen.CursorLeft + screen.CursorTop);
+        }
+
         static TerminalScript Script(TerminalShell shell)
         {
             return new TerminalScript(shell, 80, 25) { Prompt = "termuser$ ", Timeout = 10000 };

@@ -79,6 +79,30 @@ namespace ComponentPro.Terminal.Tests
             }
         }
 
+        [Fact]
+        public void SettingsChangeWrapLineFeedAndBackspace()
+        {
+            using (var terminal = new VirtualTerminal(5, 3))
+            {
+                TerminalScreen screen = terminal.Screen;
+                terminal.Screen.Write("abcdefg");
+                Assert.Equal(new[] { "abcde", "fg   " }, screen.GetRegionText(0, 0, 5, 2));
+                screen.Clear();
+                terminal.AutoWrap = false;
+                terminal.Screen.Write("abcdefg\bh");
+                // without wrap the last column takes each further character; BS and h go on from it
+                Assert.Equal("abchg", screen.GetRegionText(0, 0, 5, 1)[0]);
+                // a line feed keeps the column; y takes x's place on the last column
+                terminal.Screen.Write("\nxy\b");
+                Assert.Equal("    y", screen.GetRegionText(0, 1, 5, 1)[0]);
+                terminal.ImplicitCarriageReturnInLinefeed = true;
+                terminal.DestructiveBackspace = true;
+                terminal.Screen.Write("\nxy\b");
+                Assert.Equal("x    ", screen.GetRegionText(0, 2, 5, 1)[0]);
+                Assert.Equal(1, screen.CursorLeft);
+            }
+        }
+
         static string Save(VirtualTerminal terminal, ScreenshotFileFormat format, ScreenshotOptions options)
         {
             var output = new MemoryStream();

@@ -33,7 +33,6 @@ namespace ComponentPro.Net
                 Width = width;
                 Height = height;
                 CursorVisible = true;
-                AutoWrap = true;
                 Reset();
             }
 
@@ -68,14 +67,16 @@ namespace ComponentPro.Net
             public int ScrollTop { get { return scrollTop; } }
             public int ScrollBottom { get { return scrollBottom; } }
 
-            /// <summary>False keeps the cursor on the last column instead of wrapping (the parser state's AutoWrap).</summary>
-            public bool AutoWrap { get; set; }
+            /// <summary>
+            /// The terminal's settings (VirtualTerminal's parser state), read as the text comes: AutoWrap Off keeps the
+            /// cursor on the last column, ImplicitCr makes a line feed return it to the first column, and
+            /// DestructiveBackspace makes a backspace erase the character it moves onto. None: wrap only.
+            /// </summary>
+            public TerminalSettings Settings { get; set; }
 
-            /// <summary>A line feed also returns the cursor to the first column.</summary>
-            public bool ImplicitCarriageReturn { get; set; }
-
-            /// <summary>A backspace also erases the character it moves onto.</summary>
-            public bool DestructiveBackspace { get; set; }
+            private bool AutoWrap { get { return Settings == null || Settings.AutoWrap != AutoWrapMode.Off; } }
+            private bool ImplicitCarriageReturn { get { return Settings != null && Settings.ImplicitCr; } }
+            private bool DestructiveBackspace { get { return Settings != null && Settings.DestructiveBackspace; } }
 
             /// <summary>Blanks the screen and puts the cursor home.</summary>
             public void Clear()

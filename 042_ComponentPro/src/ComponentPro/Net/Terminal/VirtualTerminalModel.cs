@@ -66,6 +66,29 @@ namespace ComponentPro.Net.Terminal
 		private AutoWrapMode pendingAutoWrapMode = AutoWrapMode.Delayed;
 		private bool destructiveBackspace;
 
+		/// <summary>Settings with the defaults the class declares (its Default constants).</summary>
+		public TerminalSettings()
+		{
+			terminalName = DefaultTerminalName;
+			terminalType = DefaultTerminalType;
+			AutoWrap = DefaultAutoWrap;
+			backspaceKey = DefaultBackspaceKey;
+			backspaceWrap = DefaultBackspaceWrap;
+			blinkingText = DefaultBlinkingText;
+			breakSequence = DefaultBreakSequence;
+			colorScheme = DefaultColorScheme;
+			cursorKeys = DefaultCursorKeys;
+			delAsBackspace = DefaultDelAsBackspace;
+			keysMode = DefaultKeysMode;
+			homeAndEndKeys = DefaultHomeAndEndKeys;
+			ignoreCursorKeyModeChange = DefaultIgnoreCursorKeyModeChange;
+			ignoreSubstitute = DefaultIgnoreSubstitute;
+			implicitCr = DefaultImplicitCr;
+			localEcho = DefaultLocalEcho;
+			newLineType = DefaultNewLineType;
+			persistColor = DefaultPersistColor;
+		}
+
 		public bool EscapeCarriageReturn { get { return SendCrAsCrNul; } set { SendCrAsCrNul = value; } }
 		public AutoWrapMode WrapMode { get { return AutoWrap; } set { AutoWrap = value; } }
 		public AutoWrapMode PendingWrapMode { get { return pendingAutoWrapMode; } set { pendingAutoWrapMode = value; } }

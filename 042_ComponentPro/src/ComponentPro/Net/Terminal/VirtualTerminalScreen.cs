@@ -69,9 +69,7 @@ namespace ComponentPro.Net.Terminal
 
 		public void SetParserState(TerminalSettings state)
 		{
-			console.AutoWrap = state.AutoWrap != AutoWrapMode.Off;
-			console.ImplicitCarriageReturn = state.ImplicitCr;
-			console.DestructiveBackspace = state.DestructiveBackspace;
+			console.Settings = state;
 		}
 
 		/// <summary>Runs the text through the parser onto the screen.</summary>
