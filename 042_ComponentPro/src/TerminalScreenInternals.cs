@@ -99,13 +99,17 @@ internal interface c_dl : c_ch
 	void c_61854da3();
 }
 
-/// <summary>The channel a parser answers on.</summary>
+/// <summary>The channel a parser answers on and transfers send over (TerminalScreen's DummyChannel, DataReciever).</summary>
 internal interface c_h
 {
+	/// <summary>Flushes what was sent.</summary>
 	void c_8db45fd6();
+	/// <summary>Sends text.</summary>
 	void c_31c59141(string text);
+	/// <summary>Sends bytes.</summary>
 	void c_31c59141(byte[] buffer, int offset, int count);
-	void c_cfba6c0(int count);
+	/// <summary>Sends a break of the given length.</summary>
+	void c_cfba6c0(int breakLength);
 	bool IsBound { get; }
 	bool IsConnected { get; }
 }

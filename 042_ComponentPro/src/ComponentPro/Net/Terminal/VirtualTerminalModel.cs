@@ -44,14 +44,6 @@ namespace ComponentPro.Net.Terminal
 		void ChannelFailed(Exception error);
 	}
 
-	/// <summary>A terminal: VirtualTerminal or TerminalControl.</summary>
-	public interface ITerminal : IDisposable
-	{
-		object ShellObject { get; }
-		bool IsDisposed { get; }
-		TextWriter Recorder { get; set; }
-	}
-
 	/// <summary>The terminal settings VirtualTerminal keeps (as parser state).</summary>
 	internal class ParserState : TerminalSettings
 	{
@@ -125,8 +117,8 @@ namespace ComponentPro.Net.Terminal
 		public static TerminalPalette CreateDefault() { return new TerminalPalette(); }
 	}
 
-	/// <summary>Reads and writes the text of the channel a terminal is bound to.</summary>
-	internal class DataReciever
+	/// <summary>Reads and writes the text of the channel a terminal is bound to; the channel (c_h) its transfers and parser answer on.</summary>
+	internal class DataReciever : c_h
 	{
 		private readonly object syncRoot = new object();
 		private readonly TerminalCharset charset = new TerminalCharset();
@@ -223,6 +215,16 @@ namespace ComponentPro.Net.Terminal
 			ShellChannel c = channel;
 			if (c != null) c.SetTerminalSize(columns, rows);
 		}
+
+		void c_h.c_8db45fd6() { }
+
+		void c_h.c_31c59141(string text) { Write(text); }
+
+		void c_h.c_31c59141(byte[] buffer, int offset, int count) { Send(buffer, offset, count); }
+
+		void c_h.c_cfba6c0(int breakLength) { SendBreak(breakLength); }
+
+		bool c_h.IsConnected { get { ShellChannel c = channel; return c != null && c.Connected; } }
 
 		public int ExitCode { get { ShellChannel c = channel; return c == null ? 0 : c.ExitCode; } }
 

@@ -10,12 +10,12 @@ public static class TerminalExtensions
 		VirtualTerminal virtualTerminal = terminal as VirtualTerminal;
 		if (virtualTerminal != null)
 		{
-			virtualTerminal.c_14eeb4dd(screen);
+			virtualTerminal.SetSubtituteCharacter(screen);
 		}
 		TerminalControl terminalControl = terminal as TerminalControl;
 		if (terminalControl != null)
 		{
-			terminalControl.c_14eeb4dd(screen);
+			terminalControl.MessageTextCreated(screen);
 		}
 	}
 }
