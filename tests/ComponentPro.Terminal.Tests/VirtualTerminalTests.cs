@@ -58,6 +58,35 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void ReadsLinesRecordsDataAndReportsTheEnd()
+        {
+            var recorded = new StringWriter();
+            var received = new StringBuilder();
+            bool disconnected = false;
+            using (VirtualTerminal terminal = Login(80, 25))
+            {
+                terminal.Recorder = recorded;
+                terminal.DataReceived += (sender, e) => received.Append(e.StrippedData);
+                terminal.Disconnected += (sender, e) => disconnected = true;
+                terminal.SendCommand("echo one; echo two");
+                // the echoed command line, then the output lines (a shell may end its line editing with a CR first)
+                Assert.Contains("echo one; echo two", terminal.ReadLine());
+                Assert.EndsWith("one", terminal.ReadLine());
+                Assert.Equal("two", terminal.ReadLine());
+                Assert.Equal("", terminal.ReadUntilPrompt());
+                string output = terminal.Execute("echo $((6*7))", ScriptEvent.Prompt);
+                Assert.Contains("42\r\n", output);
+                Assert.Contains("42", recorded.ToString());
+                Assert.Contains("42", received.ToString());
+                terminal.Prompt = null;
+                Assert.Throws<TerminalException>(() => terminal.ReadUntilPrompt());
+                terminal.SendCommand("exit 3");
+                Assert.True(terminal.WaitFor(ScriptEvent.Closed).IsClosed);
+                Assert.True(disconnected);
+            }
+        }
+
+        [Fact]
         public void SavesTheScreenAsTextAnsiHtmlAndImage()
         {
             using (var terminal = new VirtualTerminal(20, 4, 10))

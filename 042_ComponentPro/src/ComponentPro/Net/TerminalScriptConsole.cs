@@ -48,6 +48,12 @@ namespace ComponentPro.Net
             /// <summary>The text received since the last line feed, that line feed included.</summary>
             public string ReceivedLine { get { return receivedLine.ToString(); } }
 
+            /// <summary>Starts a new received line when the last one has ended (a wait begins after a line's end).</summary>
+            public void EndReceivedLine()
+            {
+                if (receivedLine.Length > 0 && receivedLine[receivedLine.Length - 1] == '\n') receivedLine.Length = 0;
+            }
+
             /// <summary>The text of the cursor's row.</summary>
             public string CurrentLine { get { return ConsoleTextAtCursor(CursorTop, 0, Width); } }
 

@@ -75,6 +75,8 @@ namespace ComponentPro.Net
             Action<char, int, int> written = script.Events.OnCharWritten;
             console.Written += written;
             receivedData.Length = 0;
+            // a line ended before this wait is not a line of it (e.g. when control sequences come first)
+            console.EndReceivedLine();
             try
             {
                 while (true)
