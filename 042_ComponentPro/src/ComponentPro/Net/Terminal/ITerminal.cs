@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 
 // Written from its callers: 042's terminal interface, which VirtualTerminal and TerminalControl implement (TerminalControl
@@ -6,7 +5,7 @@ using System.IO;
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>A terminal that scripts and file transfers run on.</summary>
-	public interface ITerminal : IDisposable
+	public interface ITerminal
 	{
 		/// <summary>The object that holds the terminal's data for a script or a transfer.</summary>
 		object ShellObject { get; }
