@@ -113,16 +113,19 @@ namespace ComponentPro.Net.Terminal
 			bool history = (options & ScreenshotOptions.SaveHistory) != 0;
 			TerminalCell[][] lines;
 			lock (syncRoot) lines = GetLines(history);
+			// the cursor shows in an image only when asked (DoNotHideCursor) and visible
+			if ((options & ScreenshotOptions.DoNotHideCursor) == 0 || !console.CursorVisible || !cursor.Visible) cursor = null;
+			Point cursorCell = new Point(console.CursorLeft, console.CursorTop + (history ? console.History.Count : 0));
 			switch (format)
 			{
 				case ScreenshotFileFormat.Text: SaveText(output, lines); break;
 				case ScreenshotFileFormat.Ansi: SaveAnsi(output, lines, (options & ScreenshotOptions.SaveTerminalResolution) != 0); break;
 				case ScreenshotFileFormat.Html: SaveHtml(output, lines); break;
-				case ScreenshotFileFormat.Bmp: SaveImage(output, lines, font, ImageFormat.Bmp); break;
-				case ScreenshotFileFormat.Jpeg: SaveImage(output, lines, font, ImageFormat.Jpeg); break;
-				case ScreenshotFileFormat.Png: SaveImage(output, lines, font, ImageFormat.Png); break;
-				case ScreenshotFileFormat.Gif: SaveImage(output, lines, font, ImageFormat.Gif); break;
-				case ScreenshotFileFormat.Tiff: SaveImage(output, lines, font, ImageFormat.Tiff); break;
+				case ScreenshotFileFormat.Bmp: SaveImage(output, lines, font, cursor, cursorCell, ImageFormat.Bmp); break;
+				case ScreenshotFileFormat.Jpeg: SaveImage(output, lines, font, cursor, cursorCell, ImageFormat.Jpeg); break;
+				case ScreenshotFileFormat.Png: SaveImage(output, lines, font, cursor, cursorCell, ImageFormat.Png); break;
+				case ScreenshotFileFormat.Gif: SaveImage(output, lines, font, cursor, cursorCell, ImageFormat.Gif); break;
+				case ScreenshotFileFormat.Tiff: SaveImage(output, lines, font, cursor, cursorCell, ImageFormat.Tiff); break;
 				default: throw new ArgumentOutOfRangeException("format", format, "Unknown capture format.");
 			}
 		}
@@ -226,13 +229,20 @@ namespace ComponentPro.Net.Terminal
 		/// <summary>Draws the default colours as black text on white (the control's screen shots).</summary>
 		internal bool BlackOnWhite { get; set; }
 
-		private void SaveImage(Stream output, TerminalCell[][] lines, TerminalFont font, ImageFormat format)
+		private void SaveImage(Stream output, TerminalCell[][] lines, TerminalFont font, ScreenCursor cursor, Point cursorCell, ImageFormat format)
 		{
 			Size cell = font == null ? new Size(8, 16) : new Size(font.Width, font.Height);
 			using (var bitmap = new Bitmap(Columns * cell.Width, lines.Length * cell.Height))
 			using (Graphics g = Graphics.FromImage(bitmap))
 			{
 				Draw(g, lines, 0, cell, font);
+				if (cursor != null)
+				{
+					var bounds = new Rectangle(cursorCell.X * cell.Width, cursorCell.Y * cell.Height, cell.Width, cell.Height);
+					if (cursor.Style == CursorStyle.Underline) bounds = new Rectangle(bounds.X, bounds.Bottom - 2, bounds.Width, 2);
+					else if (cursor.Style == CursorStyle.Bar) bounds = new Rectangle(bounds.X, bounds.Y, 2, bounds.Height);
+					using (var brush = new SolidBrush(GetColor(NormalCursorColorIndex > 0 ? NormalCursorColorIndex : 7, true))) g.FillRectangle(brush, bounds);
+				}
 				bitmap.Save(output, format);
 			}
 		}
