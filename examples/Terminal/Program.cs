@@ -209,9 +209,10 @@ namespace TerminalExample
                 control.Focus();
             }));
             string window = Run("xdotool", "search --name ^TerminalExample$").Trim().Split('\n')[0];
-            // the key events go to the form's window itself, so no other window of the display can take them
-            Run("xdotool", "type --window " + window + " --delay 10 -- " + Quote(text));
-            Run("xdotool", "key --window " + window + " Return");
+            // typed as the keyboard would (XTEST) into the focused window: keys sent to a window (--window) lose Shift
+            Run("xdotool", "windowfocus --sync " + window);
+            Run("xdotool", "type --delay 10 -- " + Quote(text));
+            Run("xdotool", "key Return");
         }
 
         /// <summary>Quotes an argument of a command line: backslashes before a quote are doubled and the quote escaped.</summary>
