@@ -130,10 +130,12 @@ namespace ComponentPro.Terminal.Tests
             Assert.Equal("        T", Row(screen, 1));
             // CSI F went two lines up to the first column; the charset designation is no text
             Assert.Equal("qryw", Row(screen, 0));
-            Feed2(screen, "\u001b[?25l");
+            Feed2(screen, "\u001b[?25l\u001b[?1002h");
             Assert.False(screen.CursorVisible);
+            Assert.Equal(1002, screen.MouseTracking);
             Feed2(screen, "\u001bc");
             Assert.True(screen.CursorVisible);
+            Assert.Equal(0, screen.MouseTracking);
             Assert.Equal("", Row(screen, 0));
             Assert.Equal(0, screen.CursorLeft + screen.CursorTop);
         }

@@ -70,6 +70,9 @@ namespace ComponentPro.Net
             /// <summary>The attributes and colours the next characters are written with.</summary>
             public TerminalCell Pen { get { return pen; } set { pen = value; } }
 
+            /// <summary>The xterm mouse tracking mode the server set (1000, 1002, 1003), or 0.</summary>
+            public int MouseTracking { get; private set; }
+
             public int ScrollTop { get { return scrollTop; } }
             public int ScrollBottom { get { return scrollBottom; } }
 
@@ -128,6 +131,7 @@ namespace ComponentPro.Net
                 scrollBottom = Height - 1;
                 CursorLeft = CursorTop = 0;
                 CursorVisible = true;
+                MouseTracking = 0;
                 pendingWrap = false;
                 mode = ParseMode.Text;
             }
@@ -320,6 +324,9 @@ namespace ComponentPro.Net
                         break;
                     case 'h': case 'l':
                         if (privateMode && args.Contains(25)) CursorVisible = final == 'h';
+                        // xterm mouse tracking: 1000 presses, 1002 also moves with a button down, 1003 all moves
+                        foreach (int mode in new[] { 1000, 1002, 1003 })
+                            if (privateMode && args.Contains(mode)) MouseTracking = final == 'h' ? mode : 0;
                         break;
                     case 'm': SelectGraphicRendition(args); break;
                     case 's': savedLeft = CursorLeft; savedTop = CursorTop; break;

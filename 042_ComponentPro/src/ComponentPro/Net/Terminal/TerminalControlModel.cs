@@ -175,6 +175,7 @@ namespace ComponentPro.Net.Terminal
 		private TerminalFont font;
 		private int scrollOffset;
 		private int lastHistoryLength;
+		private bool lastMouseTracking;
 		private Point selectionStart, selectionEnd;
 		private TextSelectionMode selectionMode;
 		private SelectCountMode selectionUnit;
@@ -194,6 +195,11 @@ namespace ComponentPro.Net.Terminal
 			if (host != null)
 			{
 				host.OnDisplayActivity();
+				if (MouseTrackingEnabled != lastMouseTracking)
+				{
+					lastMouseTracking = MouseTrackingEnabled;
+					host.OnMouseTrackingChanged();
+				}
 				if (HistoryLength != lastHistoryLength)
 				{
 					lastHistoryLength = HistoryLength;
@@ -219,7 +225,18 @@ namespace ComponentPro.Net.Terminal
 
 		public bool MouseTrackingEnabled { get { return MouseTracking != c_bg.a; } }
 
-		public MouseTrackingMode MouseTrackingMode { get { return MouseTrackingEnabled ? MouseTrackingMode.Normal : MouseTrackingMode.None; } }
+		public MouseTrackingMode MouseTrackingMode
+		{
+			get
+			{
+				switch (Console.MouseTracking)
+				{
+					case 1002: return MouseTrackingMode.ButtonEvent;
+					case 1003: return MouseTrackingMode.AnyEvent;
+				}
+				return MouseTrackingEnabled ? MouseTrackingMode.Normal : MouseTrackingMode.None;
+			}
+		}
 
 		public void ApplySettings(TerminalSettings settings) { SetParserState(settings); }
 

@@ -380,7 +380,8 @@ namespace ComponentPro.Net.Terminal
 			set { TerminalCell pen = console.Pen; pen.Italic = value; console.Pen = pen; }
 		}
 
-		public c_bg MouseTracking { get { return mouseTracking; } set { mouseTracking = value; } }
+		/// <summary>On (b) when the server asked for mouse reports (xterm's modes 1000, 1002, 1003) or it was set.</summary>
+		public c_bg MouseTracking { get { return console.MouseTracking != 0 ? c_bg.b : mouseTracking; } set { mouseTracking = value; } }
 
 		int c_b.BackgroundColor
 		{
