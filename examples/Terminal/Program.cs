@@ -19,7 +19,15 @@ namespace TerminalExample
     /// its output and exit code;
     ///   telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT
     /// logs in, sends the command and waits (TerminalScript.WaitFor) until TEXT shows on the terminal screen, prints
-    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came.
+    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came;
+    ///   vt HOST PORT USER PASSWORD PROMPT COMMAND [SAVEFILE]
+    /// attaches a VirtualTerminal (80x25) to a Telnet connection, logs in, runs the command, waits for the prompt and
+    /// prints the screen's rows, the cursor and the cells that are not plain (colours, bold, underline); with SAVEFILE
+    /// it saves the screen (.txt, .html, .ans or .png);
+    ///   control telnet|ssh HOST PORT USER PASSWORD PROMPT COMMAND SAVEFILE
+    /// shows a TelnetTerminalControl or SshTerminalControl in a form, connects (and for SSH authenticates), types the
+    /// login (Telnet) and the command into the control as key presses, waits until the output shows on the control's
+    /// screen, prints the screen and saves it with the control's Save (.txt, .html, .ans or .png).
     /// </summary>
     internal static class Program
     {
@@ -30,12 +38,24 @@ namespace TerminalExample
                 Licence();
                 return Ssh(args);
             }
+            if (args.Length >= 9 && args[0] == "control")
+            {
+                Licence();
+                return ControlJob(args);
+            }
+            if (args.Length >= 7 && args[0] == "vt")
+            {
+                Licence();
+                return VirtualTerminalJob(args);
+            }
             if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls" && (args[0] != "telnet-script" || args.Length < 8)))
             {
                 Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
                 Console.Error.WriteLine("       TerminalExample telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]");
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 Console.Error.WriteLine("       TerminalExample telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT");
+                Console.Error.WriteLine("       TerminalExample vt HOST PORT USER PASSWORD PROMPT COMMAND [SAVEFILE]");
+                Console.Error.WriteLine("       TerminalExample control telnet|ssh HOST PORT USER PASSWORD PROMPT COMMAND SAVEFILE");
                 return 2;
             }
             Licence();
@@ -81,6 +101,150 @@ namespace TerminalExample
             System.Drawing.Point position = match.GetPosition(onScreen);
             Console.WriteLine("found \"" + text + "\" at row " + position.Y + ", column " + position.X);
             Console.Write(script.ReadUntilPrompt());
+        }
+
+        private static int VirtualTerminalJob(string[] args)
+        {
+            var client = new TelnetClient(args[1], int.Parse(args[2])) { Timeout = 20000 };
+            using (var terminal = new VirtualTerminal(client, 80, 25))
+            {
+                terminal.ShellTimeout = 20000;
+                terminal.WaitFor(ScriptEvent.FromString("login:"));
+                terminal.SendCommand(args[3]);
+                terminal.WaitFor(ScriptEvent.FromString("Password:"));
+                terminal.SendCommand(args[4]);
+                terminal.Prompt = args[5];
+                terminal.WaitFor(ScriptEvent.Prompt);
+                terminal.SendCommand(args[6]);
+                terminal.ReadUntilPrompt();
+                TerminalScreen screen = terminal.Screen;
+                string[] rows = screen.GetRegionText(0, 0, screen.Columns, screen.Rows);
+                for (int row = 0; row < rows.Length; row++)
+                    if (rows[row].Trim().Length > 0) Console.WriteLine("row " + row + ": " + rows[row].TrimEnd());
+                Console.WriteLine("cursor: row " + screen.CursorTop + ", column " + screen.CursorLeft);
+                for (int row = 0; row < screen.Rows; row++)
+                    for (int column = 0; column < screen.Columns; column++)
+                    {
+                        TerminalCell cell = screen.GetCell(column, row);
+                        if (cell.ForeColor >= 0 || cell.BackColor >= 0 || cell.Bold || cell.Underline != ConsoleUnderline.None)
+                            Console.WriteLine(string.Format("cell {0},{1} '{2}' fore {3} back {4}{5}{6}", row, column, cell.Character,
+                                cell.ForeColor, cell.BackColor, cell.Bold ? " bold" : "", cell.Underline != ConsoleUnderline.None ? " underline" : ""));
+                    }
+                if (args.Length > 7)
+                {
+                    string extension = System.IO.Path.GetExtension(args[7]).ToLowerInvariant();
+                    terminal.Save(args[7], extension == ".html" ? ScreenshotFileFormat.Html : extension == ".ans" ? ScreenshotFileFormat.Ansi
+                        : extension == ".png" ? ScreenshotFileFormat.Png : ScreenshotFileFormat.Text);
+                    Console.WriteLine("saved " + args[7]);
+                }
+                terminal.SendCommand("exit");
+            }
+            return 0;
+        }
+
+        private static ScreenshotFileFormat FormatOf(string path)
+        {
+            string extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
+            return extension == ".html" ? ScreenshotFileFormat.Html : extension == ".ans" ? ScreenshotFileFormat.Ansi
+                : extension == ".png" ? ScreenshotFileFormat.Png : ScreenshotFileFormat.Text;
+        }
+
+        private static int ControlJob(string[] args)
+        {
+            bool telnet = args[1] == "telnet";
+            TerminalControl control = telnet ? (TerminalControl)new TelnetTerminalControl() : new SshTerminalControl();
+            var form = new System.Windows.Forms.Form { Text = "TerminalExample", ClientSize = control.Size };
+            control.Dock = System.Windows.Forms.DockStyle.Fill;
+            form.Controls.Add(control);
+            int result = 1;
+            form.Shown += (sender, e) => System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    if (telnet)
+                    {
+                        ((TelnetTerminalControl)control).Connect(args[2], int.Parse(args[3]));
+                        WaitForScreen(control, "login:");
+                        Type(form, control, args[4]);
+                        WaitForScreen(control, "Password:");
+                        Type(form, control, args[5]);
+                    }
+                    else
+                    {
+                        var ssh = (SshTerminalControl)control;
+                        ssh.HostKeyVerifying += (s, k) => k.Accept = true;
+                        ssh.Connect(args[2], int.Parse(args[3]));
+                        ssh.Authenticate(args[4], args[5]);
+                    }
+                    WaitForScreen(control, args[6]);
+                    int commandRow = control.Screen.CursorTop;
+                    Type(form, control, args[7]);
+                    // the command's output ends with the next prompt, below the command
+                    string screen = WaitForScreen(control, args[6], commandRow);
+                    Console.WriteLine(screen.TrimEnd());
+                    control.Save(args[8], FormatOf(args[8]));
+                    Console.WriteLine("saved " + args[8]);
+                    result = 0;
+                }
+                catch (Exception error)
+                {
+                    Console.Error.WriteLine(error);
+                }
+                finally
+                {
+                    form.BeginInvoke(new Action(form.Close));
+                }
+            });
+            System.Windows.Forms.Application.Run(form);
+            return result;
+        }
+
+        /// <summary>Types the text and Enter into the control as key presses.</summary>
+        /// <summary>Types the text and Enter into the control as key presses of the X display (xdotool).</summary>
+        private static void Type(System.Windows.Forms.Form form, TerminalControl control, string text)
+        {
+            form.Invoke(new Action(() =>
+            {
+                form.Activate();
+                control.Focus();
+            }));
+            string window = Run("xdotool", "search --name ^TerminalExample$").Trim().Split('\n')[0];
+            // typed as the keyboard would (XTEST) into the focused window: keys sent to a window (--window) lose Shift
+            Run("xdotool", "windowfocus --sync " + window);
+            Run("xdotool", "type --delay 10 -- " + Quote(text));
+            Run("xdotool", "key Return");
+        }
+
+        /// <summary>Quotes an argument of a command line: backslashes before a quote are doubled and the quote escaped.</summary>
+        private static string Quote(string argument)
+        {
+            return "\"" + System.Text.RegularExpressions.Regex.Replace(argument, "(\\\\*)(\"|$)", m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Value.Length > 0 ? "\\\"" : "")) + "\"";
+        }
+
+        private static string Run(string program, string arguments)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>Waits until the control's screen shows the text on the cursor's row, below the given row; returns the screen.</summary>
+        private static string WaitForScreen(TerminalControl control, string text, int belowRow = -1)
+        {
+            int start = Environment.TickCount;
+            while (true)
+            {
+                TerminalScreen screen = control.Screen;
+                string[] rows = screen.GetRegionText(0, 0, screen.Columns, screen.Rows);
+                int row = screen.CursorTop;
+                if (row > belowRow && rows[row].TrimEnd().EndsWith(text.TrimEnd())) return string.Join("\n", rows, 0, row + 1);
+                if (Environment.TickCount - start > 20000) throw new TimeoutException("\"" + text + "\" did not show on the screen:\n" + string.Join("\n", rows));
+                System.Threading.Thread.Sleep(50);
+            }
         }
 
         private static int Ssh(string[] args)

@@ -7,7 +7,7 @@ using System.Text;
 namespace ComponentPro.Net.Terminal
 {
     [Serializable, TypeConverter(typeof(ExpandableObjectConverter))]
-    internal sealed partial class TerminalSettings : ICloneable
+    internal partial class TerminalSettings : ICloneable
     {
         internal const string DefaultTerminalName = "xterm";
         internal const TerminalType DefaultTerminalType = TerminalType.Ansi;
@@ -389,6 +389,7 @@ namespace ComponentPro.Net.Terminal
         }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
         public Encoding Encoding {
+            get { return this.GetEncoding(); }
             set {
                 if (value == null) {
                     throw new ArgumentNullException("value");
