@@ -7,6 +7,8 @@ using ComponentPro.Net;
 using ComponentPro.Tests;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ComponentPro.Ftp.Tests
 {
     // The jobs of the Ftp client against the proftpd host (tests/hosts/proftpd): 127.0.0.1:12021 plain and explicit
