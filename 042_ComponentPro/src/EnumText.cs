@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Terminal;
 
 internal static class EnumText
 {
@@ -16,21 +17,21 @@ internal static class EnumText
     /// Maps each transfer event value to its name. An undefined value throws rather than returning
     /// null.
     /// </summary>
-    public static string GetEventText(c_x value)
+    public static string GetEventText(FileTransferState value)
     {
         switch (value)
         {
-            case c_x.a:
+            case FileTransferState.Requested:
                 return "NewFile";
-            case c_x.b:
+            case FileTransferState.Receiving:
                 return "DataBlock";
-            case c_x.c:
+            case FileTransferState.Completed:
                 return "FileTransferred";
-            case c_x.d:
+            case FileTransferState.Canceled:
                 return "Cancelled";
-            case c_x.e:
+            case FileTransferState.Ready:
                 return "Finished";
-            case c_x.f:
+            case FileTransferState.Failed:
                 return "Failed";
         }
         throw new ArgumentOutOfRangeException("value", value, "Argument is out of range of valid values.");

@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Terminal;
 using System.IO;
 
 /// <summary>
@@ -7,10 +8,10 @@ using System.IO;
 /// </summary>
 [Serializable] internal class FileReceiveReport : EventArgs
 {
-	private FileTransferAction action;
+	private c_cb action;
 	private long fileBytes;
 	private string fileName;
-	private TransferEnumerator eventArgsEnumerator;
+	private YmodemPacket eventArgsEnumerator;
 	private DateTime? lastWriteTime;
 	private long? length;
 	private Stream outputStream;
@@ -18,7 +19,7 @@ using System.IO;
 	private bool streamOwner;
 	private bool waitForExecution;
 
-	public FileReceiveReport(FileTransferState state, TransferEnumerator enumerator, string fileName, long? length, DateTime? lastWriteTime, FileTransferAction action, long fileBytes, long sendBytes, int sendMiss)
+	public FileReceiveReport(FileTransferState state, YmodemPacket enumerator, string fileName, long? length, DateTime? lastWriteTime, c_cb action, long fileBytes, long sendBytes, int sendMiss)
 	{
         this.eventArgsEnumerator = enumerator;
 		State = state;
@@ -50,7 +51,7 @@ using System.IO;
 
 		StreamOwner = false;
 		OutputStream = target;
-        Action = FileTransferAction.Accept;
+        Action = c_cb.b;
 	}
 
 	/// <summary>
@@ -64,14 +65,14 @@ using System.IO;
 			OutputStream.Close();
 
 		OutputStream = null;
-        Action = FileTransferAction.Continue;
+        Action = c_cb.a;
 	}
 
-	public byte[] GetUserData()
+	public byte[] ToArray()
 	{
 		// Returns null when the report has no enumerator.
 		if (this.eventArgsEnumerator != null)
-			return this.eventArgsEnumerator.GetUserData();
+			return this.eventArgsEnumerator.ToArray();
 
 		return null;
 	}
@@ -79,7 +80,7 @@ using System.IO;
 	/// <summary>
 	/// Gets the transfer action of this instance.
 	/// </summary>
-	public FileTransferAction Action
+	public c_cb Action
 	{
 		get { return this.action; }
 		private set { this.action = value; }

@@ -1,4 +1,5 @@
 using System;
+using ComponentPro.Net.Terminal;
 using System.IO;
 
 [Serializable]
@@ -16,7 +17,7 @@ internal class FileRequestEventArgs : EventArgs
 
 	private long? length;
 
-	private c_x state;
+	private FileTransferState state;
 
 	private bool streamOwner;
 
@@ -92,7 +93,7 @@ internal class FileRequestEventArgs : EventArgs
 		}
 	}
 
-	public c_x State
+	public FileTransferState State
 	{
 		get
 		{
@@ -119,7 +120,7 @@ internal class FileRequestEventArgs : EventArgs
 	/// <summary>
 	/// totalBytes and fileCount are accepted but not stored.
 	/// </summary>
-	internal FileRequestEventArgs(c_x state, string fileName, long? length, DateTime? lastWriteTime, c_cc action, long fileBytes, long totalBytes, int fileCount)
+	internal FileRequestEventArgs(FileTransferState state, string fileName, long? length, DateTime? lastWriteTime, c_cc action, long fileBytes, long totalBytes, int fileCount)
 	{
 		State = state;
 		FileName = fileName;
@@ -134,7 +135,7 @@ internal class FileRequestEventArgs : EventArgs
 	/// </summary>
 	public void Finish()
 	{
-		if (State != c_x.a)
+		if (State != FileTransferState.Requested)
 		{
 			throw new InvalidOperationException("Finish method is enabled for new file request only.");
 		}
@@ -152,7 +153,7 @@ internal class FileRequestEventArgs : EventArgs
 
 	public void Next(Stream source, string fileName, long? length, DateTime? lastWriteTime)
 	{
-		if (State != c_x.a)
+		if (State != FileTransferState.Requested)
 		{
 			throw new InvalidOperationException("Next method is enabled for new file request only.");
 		}

@@ -20,7 +20,7 @@ internal partial class YmodemReceiver : YmodemTransfer
 
     private string fileName;
 
-    protected readonly c_s handler;
+    protected readonly ISeldaniaITransferReportReceiver handler;
 
     private readonly bool streaming;
 
@@ -44,7 +44,7 @@ internal partial class YmodemReceiver : YmodemTransfer
     /// A request byte of 71 asks for streaming transfer with no per-block ACK, and 67 asks for
     /// acknowledged blocks. It is also kept as the first byte for the first header read.
     /// </summary>
-    public YmodemReceiver(c_ca connectionType, c_h output, c_i input, c_s handler, Action<TraceEventType, string> trace, bool streaming, bool useResendTimer)
+    public YmodemReceiver(c_ca connectionType, c_h output, c_i input, ISeldaniaITransferReportReceiver handler, Action<TraceEventType, string> trace, bool streaming, bool useResendTimer)
         : base(connectionType, output, input, trace, useResendTimer)
     {
         this.handler = handler;
@@ -67,7 +67,7 @@ internal partial class YmodemReceiver : YmodemTransfer
     private void SendAck(bool reset)
     {
         if (reset)
-            packet.c_bad74a34();
+            packet.Consume();
         if (streaming && !packet.FirstErm)
             return;
         writer.c_f4e5f69f(6);
@@ -101,25 +101,25 @@ internal partial class YmodemReceiver : YmodemTransfer
         return result;
     }
 
-    private c_u CreateEvent(c_x type, c_by source, c_cb action)
+    private FileReceiveReport CreateEvent(FileTransferState type, YmodemPacket source, c_cb action)
     {
-        return new c_u(type, source, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
+        return new FileReceiveReport(type, source, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
     }
 
     private void SendNak()
     {
-        packet.c_bad74a34();
+        packet.Consume();
         writer.c_f4e5f69f(21);
     }
 
     protected override void OnCancelled()
     {
-        Raise(CreateEvent(c_x.d, null, c_cb.b));
+        Raise(CreateEvent(FileTransferState.Canceled, null, c_cb.b));
     }
 
     protected override void OnFailed(Exception error)
     {
-        Raise(CreateEvent(c_x.f, null, c_cb.b));
+        Raise(CreateEvent(FileTransferState.Failed, null, c_cb.b));
     }
 
     /// <summary>
@@ -131,18 +131,18 @@ internal partial class YmodemReceiver : YmodemTransfer
     private bool ReadPacket(byte? first, bool streamingMode)
     {
         bool failed;
-        while (packet.c_210d955d(reader, first, out failed))
+        while (packet.Receive(reader, first, out failed))
         {
-            if (failed && packet.c_cef54c4c(ref cancelCount, ref cancelMarker))
+            if (failed && packet.CheckCancel(ref cancelCount, ref cancelMarker))
             {
                 if (cancelCount >= 2)
                 {
                     cancelledByPeer = true;
                     cancelRequested = true;
-                    int count = packet.c_210d955d(reader);
+                    int count = packet.SkipPackets(reader);
                     trace(TraceEventType.Transfer, string.Format("Put back {0} byte(s).", count));
                 }
-                packet.c_bad74a34();
+                packet.Consume();
                 return false;
             }
             cancelCount = 0;
@@ -152,7 +152,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                     return true;
                 if (packet.ExceedLen || reader.c_47a4a80e(1) > 0)
                 {
-                    packet.c_bad74a34();
+                    packet.Consume();
                     continue;
                 }
             }
@@ -166,9 +166,9 @@ internal partial class YmodemReceiver : YmodemTransfer
         return false;
     }
 
-    private void Raise(c_u args)
+    private void Raise(FileReceiveReport args)
     {
-        InvokeUnlocked(delegate { handler.c_56c5690e(args); });
+        InvokeUnlocked(delegate { handler.TransferReceived(args); });
     }
 
     protected override int ProcessCore(int remaining)
@@ -184,7 +184,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                     {
                         startAttempts++;
                         if (startAttempts > 10)
-                            throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Sender didn’t start to send the file after {0} attempts.", 10));
+                            throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Sender didn’t start to send the file after {0} attempts.", 10));
                     }
                     writer.c_f4e5f69f(requestByte);
                     state = TransferState.Header;
@@ -234,7 +234,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                             SendAck();
                         // The file is counted and its stream closed before the event is raised, so
                         // the handler sees the final totals.
-                        c_u transferred = CreateEvent(c_x.c, null, c_cb.b);
+                        FileReceiveReport transferred = CreateEvent(FileTransferState.Completed, null, c_cb.b);
                         Raise(transferred);
                         switch (transferred.Action)
                         {
@@ -270,15 +270,15 @@ internal partial class YmodemReceiver : YmodemTransfer
                             fileBytes += pendingLength;
                             totalBytes += pendingLength;
                         }
-                        int written = packet.c_759a07c9(stream, packet.LenType, packet.DataLength);
+                        int written = packet.WriteData(stream, packet.LenType, packet.DataLength);
                         fileBytes += written;
                         totalBytes += written;
                         // The part of the block not yet written is kept and flushed before the
                         // next block. For example, a 1024-byte block with 1000 written leaves 24
                         // pending.
                         pendingLength = packet.DataLength - written;
-                        packet.c_bad74a34();
-                        c_u block = CreateEvent(c_x.b, null, c_cb.b);
+                        packet.Consume();
+                        FileReceiveReport block = CreateEvent(FileTransferState.Receiving, null, c_cb.b);
                         Raise(block);
                         switch (block.Action)
                         {
@@ -308,8 +308,8 @@ internal partial class YmodemReceiver : YmodemTransfer
                     }
                     // Any other packet number is NAKed if the packet allows a retry. Otherwise the
                     // transfer fails as a protocol error.
-                    if (!packet.c_f73a9e68())
-                        throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Invalid packet number received (expected 0x{0:X2}, received 0x{1:X2}).", expectedBlock, packet.Id));
+                    if (!packet.CanRetry())
+                        throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Invalid packet number received (expected 0x{0:X2}, received 0x{1:X2}).", expectedBlock, packet.Id));
                     SendNak();
                     return 1;
                 case TransferState.Finished:
@@ -348,18 +348,18 @@ internal partial class YmodemReceiver : YmodemTransfer
                             }
                             startAttempts++;
                             if (startAttempts > 10)
-                                throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Sender didn’t start to send the file after {0} attempts.", 10));
+                                throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Sender didn’t start to send the file after {0} attempts.", 10));
                             SendNak();
                             return 1;
                         }
                         if (packet.Id != 0)
                         {
-                            if (!packet.c_f73a9e68())
-                                throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Invalid packet number received (expected 0x00, received 0x{0:X2}).", packet.Id));
+                            if (!packet.CanRetry())
+                                throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Invalid packet number received (expected 0x00, received 0x{0:X2}).", packet.Id));
                             SendNak();
                             return 1;
                         }
-                        packet.c_25356628(out fileName, out fileLength, out lastWriteTime);
+                        packet.ParseHeader(out fileName, out fileLength, out lastWriteTime);
                         fileBytes = 0;
                         pendingLength = 0;
                         // A header with no file name ends the batch. Bytes read past it are pushed
@@ -367,16 +367,16 @@ internal partial class YmodemReceiver : YmodemTransfer
                         if (fileName == null)
                         {
                             SendAck();
-                            int count = packet.c_210d955d(reader);
+                            int count = packet.SkipPackets(reader);
                             trace(TraceEventType.Transfer, string.Format("Put back {0} byte(s).", count));
                             state = TransferState.Finished;
-                            Raise(CreateEvent(c_x.e, null, c_cb.b));
+                            Raise(CreateEvent(FileTransferState.Ready, null, c_cb.b));
                             return 1;
                         }
                     }
                     if (cancelRequested)
                         return 1;
-                    c_u newFile = CreateEvent(c_x.a, packet, c_cb.a);
+                    FileReceiveReport newFile = CreateEvent(FileTransferState.Requested, packet, c_cb.a);
                     try
                     {
                         Raise(newFile);

@@ -22,7 +22,7 @@ internal class YmodemSender : YmodemTransfer
 
     private string fileName;
 
-    protected readonly c_v handler;
+    protected readonly ISeldaniaITransferReportSender handler;
 
     private long? fileLength;
 
@@ -38,7 +38,7 @@ internal class YmodemSender : YmodemTransfer
 
     private DateTime? lastWriteTime;
 
-    public YmodemSender(c_ca connectionType, c_h output, c_i input, c_v handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
+    public YmodemSender(c_ca connectionType, c_h output, c_i input, ISeldaniaITransferReportSender handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
         : base(connectionType, output, input, trace, useResendTimer)
     {
         this.handler = handler;
@@ -69,14 +69,14 @@ internal class YmodemSender : YmodemTransfer
         }
     }
 
-    private c_w CreateEvent(c_x type, c_cc action)
+    private FileRequestEventArgs CreateEvent(FileTransferState type, c_cc action)
     {
-        return new c_w(type, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
+        return new FileRequestEventArgs(type, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
     }
 
     protected override void OnCancelled()
     {
-        Raise(CreateEvent(c_x.d, c_cc.b));
+        Raise(CreateEvent(FileTransferState.Canceled, c_cc.b));
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ internal class YmodemSender : YmodemTransfer
 
     protected override void OnFailed(Exception error)
     {
-        Raise(CreateEvent(c_x.f, c_cc.b));
+        Raise(CreateEvent(FileTransferState.Failed, c_cc.b));
     }
 
     /// <summary>
@@ -163,9 +163,9 @@ internal class YmodemSender : YmodemTransfer
         return 0;
     }
 
-    private void Raise(c_w args)
+    private void Raise(FileRequestEventArgs args)
     {
-        InvokeUnlocked(delegate { handler.c_2e644393(args); });
+        InvokeUnlocked(delegate { handler.OnFileSending(args); });
     }
 
     /// <summary>
@@ -236,7 +236,7 @@ internal class YmodemSender : YmodemTransfer
                 case TransferState.Data:
                     byte number = blockNumber;
                     blockNumber++;
-                    int read = packet.c_a871ba84(stream, number, largeBlocks, out endOfFile);
+                    int read = packet.BuildData(stream, number, largeBlocks, out endOfFile);
                     fileBytes += read;
                     totalBytes += read;
                     // A cancel during a file cuts it short by sending end-of-file at once, so the
@@ -245,17 +245,17 @@ internal class YmodemSender : YmodemTransfer
                     {
                         CloseStream();
                         endOfFile = true;
-                        packet.c_6baa6b2d();
-                        packet.c_e9de93cc(writer);
+                        packet.BuildEndOfTransmission();
+                        packet.Send(writer);
                         eotSent = true;
                         state = TransferState.DataAck;
                         return 1;
                     }
                     if (endOfFile)
                         CloseStream();
-                    packet.c_e9de93cc(writer);
+                    packet.Send(writer);
                     state = TransferState.DataAck;
-                    c_w block = CreateEvent(c_x.b, c_cc.b);
+                    FileRequestEventArgs block = CreateEvent(FileTransferState.Receiving, c_cc.b);
                     Raise(block);
                     switch (block.Action)
                     {
@@ -280,20 +280,20 @@ internal class YmodemSender : YmodemTransfer
                         // Resends the last packet only after a file has been sent. Before that,
                         // the sender just waits for the first request.
                         if (resend && fileCount > 0)
-                            packet.c_e9de93cc(writer);
+                            packet.Send(writer);
                         continue;
                     }
                     fileName = null;
                     fileLength = default(long?);
                     lastWriteTime = default(DateTime?);
                     fileBytes = 0;
-                    c_w newFile = null;
+                    FileRequestEventArgs newFile = null;
                     // The default is to skip. A skipped or cancelled file is sent as the empty
                     // header, which ends the batch at the receiver.
                     bool skip = true;
                     if (!cancelRequested)
                     {
-                        newFile = CreateEvent(c_x.a, c_cc.a);
+                        newFile = CreateEvent(FileTransferState.Requested, c_cc.a);
                         try
                         {
                             Raise(newFile);
@@ -329,7 +329,7 @@ internal class YmodemSender : YmodemTransfer
                         fileName = newFile.FileName;
                         fileLength = newFile.Length;
                         lastWriteTime = newFile.LastWriteTime;
-                        packet.c_759a07c9(fileName, fileLength, lastWriteTime);
+                        packet.BuildHeader(fileName, fileLength, lastWriteTime);
                     }
                     else
                     {
@@ -337,11 +337,11 @@ internal class YmodemSender : YmodemTransfer
                         fileName = null;
                         fileLength = default(long?);
                         lastWriteTime = default(DateTime?);
-                        packet.c_9e2639c9();
+                        packet.BuildEndOfBatch();
                     }
                     // Data blocks start at 1 because block 0 is the header.
                     blockNumber = 1;
-                    packet.c_e9de93cc(writer);
+                    packet.Send(writer);
                     state = TransferState.Header;
                     continue;
                 case TransferState.Finished:
@@ -363,8 +363,8 @@ internal class YmodemSender : YmodemTransfer
                     if (!resend)
                         continue;
                     if (++retryCount >= 10)
-                        throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Receiver didn’t ACKed the Ymodem packet for {0} consecutive attempts.", 10));
-                    packet.c_e9de93cc(writer);
+                        throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Receiver didn’t ACKed the Ymodem packet for {0} consecutive attempts.", 10));
+                    packet.Send(writer);
                     // When the data request is not answered, the header is sent again and its ACK
                     // awaited once more.
                     state = TransferState.Header;
@@ -382,8 +382,8 @@ internal class YmodemSender : YmodemTransfer
                         if (!resend)
                             continue;
                         if (++retryCount >= 10)
-                            throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Receiver didn’t ACKed the Ymodem packet for {0} consecutive attempts.", 10));
-                        packet.c_e9de93cc(writer);
+                            throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Receiver didn’t ACKed the Ymodem packet for {0} consecutive attempts.", 10));
+                        packet.Send(writer);
                         continue;
                     }
                     retryCount = 0;
@@ -396,8 +396,8 @@ internal class YmodemSender : YmodemTransfer
                     {
                         // End-of-file is sent only after the last data block is ACKed. Its own ACK
                         // completes the file on the next pass.
-                        packet.c_6baa6b2d();
-                        packet.c_e9de93cc(writer);
+                        packet.BuildEndOfTransmission();
+                        packet.Send(writer);
                         eotSent = true;
                         return 1;
                     }
@@ -406,7 +406,7 @@ internal class YmodemSender : YmodemTransfer
                     state = TransferState.Start;
                     if (cancelRequested)
                         return 1;
-                    c_w transferred = CreateEvent(c_x.c, c_cc.b);
+                    FileRequestEventArgs transferred = CreateEvent(FileTransferState.Completed, c_cc.b);
                     Raise(transferred);
                     switch (transferred.Action)
                     {
@@ -428,7 +428,7 @@ internal class YmodemSender : YmodemTransfer
                         {
                             state = TransferState.Finished;
                             if (!cancelRequested)
-                                Raise(CreateEvent(c_x.e, c_cc.c));
+                                Raise(CreateEvent(FileTransferState.Ready, c_cc.c));
                         }
                         return -1;
                     }
@@ -440,7 +440,7 @@ internal class YmodemSender : YmodemTransfer
                         {
                             state = TransferState.Finished;
                             if (!cancelRequested)
-                                Raise(CreateEvent(c_x.e, c_cc.c));
+                                Raise(CreateEvent(FileTransferState.Ready, c_cc.c));
                         }
                         else
                             state = TransferState.DataRequest;
@@ -453,8 +453,8 @@ internal class YmodemSender : YmodemTransfer
                         // Only resends of the final empty header are capped at 15. Resends of file
                         // headers are not counted.
                         if (stream == null && ++finishAttempts >= 15)
-                            throw new TerminalException(TerminalExceptionStatus.ProtocolError, string.Format("Receiver didn’t finish the Ymodem transfer after {0} attempts.", 15));
-                        packet.c_e9de93cc(writer);
+                            throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Receiver didn’t finish the Ymodem transfer after {0} attempts.", 15));
+                        packet.Send(writer);
                     }
                     continue;
                 default:

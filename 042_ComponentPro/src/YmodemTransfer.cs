@@ -8,7 +8,7 @@ using ComponentPro.Net.Terminal;
 /// Shared state machine for one YMODEM transfer. Every call into Process runs under syncRoot, and
 /// handler events are raised with the lock released.
 /// </summary>
-internal abstract class YmodemTransfer : c_bd
+internal abstract class YmodemTransfer : ISeldaniaIFileTransferProtocol
 {
     protected enum TransferState
     {
@@ -28,7 +28,7 @@ internal abstract class YmodemTransfer : c_bd
 
     protected readonly c_bt writer;
 
-    protected readonly c_by packet;
+    protected readonly YmodemPacket packet;
 
     protected readonly c_ca connectionType;
 
@@ -51,7 +51,7 @@ internal abstract class YmodemTransfer : c_bd
     public YmodemTransfer(c_ca connectionType, c_h output, c_i input, Action<TraceEventType, string> trace, bool useResendTimer)
     {
         syncRoot = new object();
-        packet = new c_by();
+        packet = new YmodemPacket();
         this.connectionType = connectionType;
         writer = new c_bt(output);
         reader = input;

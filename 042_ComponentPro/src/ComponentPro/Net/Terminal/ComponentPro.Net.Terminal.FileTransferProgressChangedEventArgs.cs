@@ -92,7 +92,7 @@ public class FileTransferProgressChangedEventArgs : EventArgs
 	/// Only DataBlockTransferred and FileTransferred compute a percentage. The other states leave
 	/// it at 0.
 	/// </summary>
-	internal FileTransferProgressChangedEventArgs(c_x transferState, string fileName, long? length, DateTime? lastWriteTime, long bytesTransferred)
+	internal FileTransferProgressChangedEventArgs(FileTransferState transferState, string fileName, long? length, DateTime? lastWriteTime, long bytesTransferred)
 	{
 		FileName = fileName;
 		Length = length;
@@ -100,14 +100,14 @@ public class FileTransferProgressChangedEventArgs : EventArgs
 		BytesTransferred = bytesTransferred;
 		switch (transferState)
 		{
-		case c_x.a:
+		case FileTransferState.Requested:
 			State = FileTransferProgressState.FileTransferring;
 			break;
-		case c_x.c:
+		case FileTransferState.Completed:
 			State = FileTransferProgressState.FileTransferred;
 			UpdateProgress(true);
 			break;
-		case c_x.e:
+		case FileTransferState.Ready:
 			State = FileTransferProgressState.TransferCompleted;
 			break;
 		default:

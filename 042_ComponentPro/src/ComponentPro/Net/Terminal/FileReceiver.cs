@@ -28,13 +28,13 @@ namespace ComponentPro.Net.Terminal
 		private Stream destination;
 		private FileTransferState receiverState;
 
-		internal FileReceiver(FileTransfers server, ISeldaniaITransportSender sender,
-			ISeldaniaITransportReceiver receiver, IDisposable currentOperation)
+		internal FileReceiver(FileTransfers server, c_h sender,
+			c_i receiver, IDisposable currentOperation)
 		{
 			seldaniaFileTransfers = server;
 			seldaniaCurrentOperation = currentOperation;
 
-			seldaniaFileTransferProtocol = new SeldaniaITransferProtocolBase(server.TransReporter.SeldaniaTerminalPutBackMode,
+			seldaniaFileTransferProtocol = new YmodemReceiver(server.TransReporter.SeldaniaTerminalPutBackMode,
 				sender, receiver, this, SeldaniaTrace, server.EnableStreaming, true);
 
 			// The transfer state starts as Completed and the phase as ReceiveFinished, so the only
@@ -80,7 +80,7 @@ namespace ComponentPro.Net.Terminal
 
 					try
 					{
-						seldaniaFileTransferProtocol.SeldaniaInternalClose();
+						seldaniaFileTransferProtocol.Cancel();
 					}
 					catch (Exception ex)
 					{
@@ -143,7 +143,7 @@ namespace ComponentPro.Net.Terminal
 						break;
 				}
 
-				return new FileTransfers.SeldaniaStateTracker(OnCreatingBlockOnUploadingCompleted);
+				return new FileTransfers.DisposableAction(OnCreatingBlockOnUploadingCompleted);
 			}
 		}
 
@@ -156,22 +156,22 @@ namespace ComponentPro.Net.Terminal
 		{
 			// A negative status means the connection ended, zero leads to protocol negotiation,
 			// and a positive value reports progress.
-			int blockStatus = seldaniaFileTransferProtocol.ReceiveBlock(100);
+			int blockStatus = seldaniaFileTransferProtocol.Process(100);
 
 			if (blockStatus < 0)
 			{
 				// An end of connection is an error only if the protocol has not already finished
 				// the transfer.
 				if (!IsFinished)
-					throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Remote sender closed the connection.");
+					throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Remote sender closed the connection.");
 
 				return;
 			}
 
 			if (blockStatus == 0)
-				seldaniaFileTransfers.AutoNegotiateProtocol();
+				seldaniaFileTransfers.CheckTimeout();
 			else
-				seldaniaFileTransfers.NotifyTransferProgressChanged();
+				seldaniaFileTransfers.ResetTimeout();
 		}
 
 		private void ReceiveNext(Stream target)
@@ -182,14 +182,14 @@ namespace ComponentPro.Net.Terminal
 				// Clearing this flag makes the next Requested report accept the destination stream
 				// rather than wait.
 				seldaniaReceiveNextBlock = false;
-				seldaniaFileTransfers.NotifyTransferProgressChanged();
+				seldaniaFileTransfers.ResetTimeout();
 
 				while(!IsFinished && receiverState != FileTransferState.Completed)
 				{
 					ReceiveBlock();
 
 					if(receiverState == FileTransferState.Canceled)
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "The file transfer was canceled.");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The file transfer was canceled.");
 
 					if(seldaniaCurrentOperation == null)
 						throw new ObjectDisposedException(typeof(FileReceiver).Name);
@@ -225,13 +225,13 @@ namespace ComponentPro.Net.Terminal
 				// While this flag is set, a Requested report only records the header and waits,
 				// and Receive then supplies the stream.
 				seldaniaReceiveNextBlock = true;
-				seldaniaFileTransfers.NotifyTransferProgressChanged();
+				seldaniaFileTransfers.ResetTimeout();
 				while (!IsFinished && receiverState != FileTransferState.Requested)
 				{
 					ReceiveBlock();
 
 					if (receiverState == FileTransferState.Canceled)
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "The file transfer was cancelled.");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The file transfer was cancelled.");
 
 					if (seldaniaCurrentOperation == null)
 						throw new ObjectDisposedException(typeof(FileReceiver).Name);
@@ -261,7 +261,7 @@ namespace ComponentPro.Net.Terminal
 					receiveReport.AcceptOutputStream(destination);
 			}
 			seldaniaFileTransfers.Trace(TraceEventType.Verbose, "OnFileReceiving('{0}', '{1}', {2}B, {3}B)",
-			                        receiveReport.State.ToStringExt(), receiveReport.FileName,
+			                        EnumText.GetEventText(receiveReport.State), receiveReport.FileName,
 			                        receiveReport.FileBytes, receiveReport.Length);
 
 			if (!seldaniaFileTransfers.HasTransferProgressChanged)
@@ -276,7 +276,7 @@ namespace ComponentPro.Net.Terminal
 					// A report held by WaitForExecution is not raised as progress yet. It is
 					// raised when the file is accepted.
 					if (!receiveReport.WaitForExecution)
-						seldaniaFileTransfers.NotifyTransferProgressChanged(this,
+						seldaniaFileTransfers.OnTransferProgressChanged(this,
 						                                                new FileTransferProgressChangedEventArgs(receiveReport.State, receiveReport.FileName,
 						                                                                                         receiveReport.Length, receiveReport.LastWriteTime, receiveReport.FileBytes));
 					break;

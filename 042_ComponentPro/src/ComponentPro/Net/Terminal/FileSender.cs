@@ -31,12 +31,12 @@ namespace ComponentPro.Net.Terminal
 		private readonly FileTransfers seldaniaFileTransfers;
 		private FileTransferState senderState;
 
-		internal FileSender(FileTransfers client, ISeldaniaITransportSender sender, ISeldaniaITransportReceiver receiver, IDisposable currentOperation)
+		internal FileSender(FileTransfers client, c_h sender, c_i receiver, IDisposable currentOperation)
 		{
 			seldaniaFileTransfers = client;
 			seldaniaCurrentOperation = currentOperation;
 
-			seldaniaFileTransferProtocol = new FileTransferSendProtocol(client.SeldaniaIFileTransferChannel.SeldaniaTerminalPutBackMode,
+			seldaniaFileTransferProtocol = new YmodemSender(client.SeldaniaIFileTransferChannel.SeldaniaTerminalPutBackMode,
 			                               sender, receiver, this, SeldaniaTrace, client.BlockSize == FileTransferBlockSize.OneKilobyte, false);
 
 			// Marks the channel as closed and forces escaped CR on sending while the sender is
@@ -69,7 +69,7 @@ namespace ComponentPro.Net.Terminal
 
 					try
 					{
-						seldaniaFileTransferProtocol.SeldaniaInternalClose();
+						seldaniaFileTransferProtocol.Cancel();
 					}
 					catch (Exception ex)
 					{
@@ -122,14 +122,14 @@ namespace ComponentPro.Net.Terminal
 				// With this flag set, the next file request is closed instead of loaded, which
 				// tells the remote end no more files follow.
 				finishing = true;
-				seldaniaFileTransfers.NotifyTransferProgressChanged();
+				seldaniaFileTransfers.ResetTimeout();
 
 				while (!IsFinished)
 				{
 					SendBlock();
 
 					if (senderState == FileTransferState.Canceled)
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "The file transfer was cancelled.");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The file transfer was cancelled.");
 
 					if (seldaniaCurrentOperation == null)
 						throw new ObjectDisposedException(typeof(FileSender).Name);
@@ -156,11 +156,11 @@ namespace ComponentPro.Net.Terminal
 
 				state = newState;
 
-				return new FileTransfers.SeldaniaStateTracker(OnModifyStateCompleted);
+				return new FileTransfers.DisposableAction(OnModifyStateCompleted);
 			}
 		}
 
-		void ISeldaniaITransferReportSender.OnFileSending(ISeldaniaITransferReport sendReport)
+		void ISeldaniaITransferReportSender.OnFileSending(FileRequestEventArgs sendReport)
 		{
 			senderState = sendReport.State;
 			if (sendReport.State == FileTransferState.Requested)
@@ -168,13 +168,13 @@ namespace ComponentPro.Net.Terminal
 				// A request that arrives while finishing is closed. It is also not reported as
 				// progress below, because no file goes with it.
 				if (finishing)
-					sendReport.Close();
+					sendReport.Finish();
 				else
-					sendReport.LoadNewSource(source, fileName, fileLength, lastWriteTime);
+					sendReport.Next(source, fileName, fileLength, lastWriteTime);
 			}
 
 			seldaniaFileTransfers.Trace(TraceEventType.Verbose, "OnFileSending('{0}', '{1}', {2}B, {3}B)",
-			                 sendReport.State.ToStringExt(), sendReport.FileName,
+			                 EnumText.GetEventText(sendReport.State), sendReport.FileName,
 			                 sendReport.FileBytes, sendReport.Length);
 
 			if (!seldaniaFileTransfers.HasTransferProgressChanged)
@@ -187,7 +187,7 @@ namespace ComponentPro.Net.Terminal
 				case FileTransferState.Receiving:
 				case FileTransferState.Completed:
 					if(!(finishing && sendReport.State == FileTransferState.Requested))
-						seldaniaFileTransfers.NotifyTransferProgressChanged(this,
+						seldaniaFileTransfers.OnTransferProgressChanged(this,
 							new FileTransferProgressChangedEventArgs(sendReport.State, sendReport.FileName,
 							                                         sendReport.Length, sendReport.LastWriteTime, sendReport.FileBytes));
 					break;
@@ -198,19 +198,19 @@ namespace ComponentPro.Net.Terminal
 		{
 			// Same status rule as the receiver: negative means the connection ended, zero leads to
 			// negotiation, positive reports progress.
-			int blockStatus = seldaniaFileTransferProtocol.ReceiveBlock(100);
+			int blockStatus = seldaniaFileTransferProtocol.Process(100);
 
 			if (blockStatus < 0)
 			{
 				if (!IsFinished)
-					throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Remote receiver closed the connection.");
+					throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Remote receiver closed the connection.");
 
 				return;
 			}
 			if (blockStatus == 0)
-				seldaniaFileTransfers.AutoNegotiateProtocol();
+				seldaniaFileTransfers.CheckTimeout();
 			else
-				seldaniaFileTransfers.NotifyTransferProgressChanged();
+				seldaniaFileTransfers.ResetTimeout();
 		}
 
 		/// <summary>
@@ -292,7 +292,7 @@ namespace ComponentPro.Net.Terminal
 				// Setting the state to Requested beforehand keeps the loop from stopping on a
 				// Completed left from the previous file.
 				senderState = FileTransferState.Requested;
-				seldaniaFileTransfers.NotifyTransferProgressChanged();
+				seldaniaFileTransfers.ResetTimeout();
 
 				while (!IsFinished)
 				{
@@ -303,7 +303,7 @@ namespace ComponentPro.Net.Terminal
 					SendBlock();
 
 					if (senderState == FileTransferState.Canceled)
-						throw new TerminalException(TerminalExceptionStatus.OperationFailed, "The file transfer was cancelled.");
+						throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The file transfer was cancelled.");
 
 					if (seldaniaCurrentOperation == null)
 						throw new ObjectDisposedException(typeof(FileSender).Name);

@@ -37,9 +37,9 @@ public class FileTransfers
 
 	private readonly c_i input;
 
-	private c_t currentTransfer;
+	private ISeldaniaIFileTransferProgressChangedNotifiable currentTransfer;
 
-	private readonly c_cy terminal;
+	private readonly ITerminal terminal;
 
 	private readonly c_h output;
 
@@ -131,22 +131,19 @@ public class FileTransfers
 		}
 	}
 
-	internal c_j get_SeldaniaIFileTransferChannel()
+	internal c_j SeldaniaIFileTransferChannel => channel;
+
+	internal bool HasTransferProgressChanged => transferProgressChanged != null;
+
+	internal c_k TransReporter => reporter;
+
+	// The terminals create their transfers with one data receiver as output, input and channel; it reports too.
+	internal FileTransfers(ITerminal terminal, c_h output, c_i input, c_j channel)
+		: this(terminal, output, input, channel, (c_k)channel)
 	{
-		return channel;
 	}
 
-	internal bool get_HasTransferProgressChanged()
-	{
-		return transferProgressChanged != null;
-	}
-
-	internal c_k get_TransReporter()
-	{
-		return reporter;
-	}
-
-	internal FileTransfers(c_cy terminal, c_h output, c_i input, c_j channel, c_k reporter)
+	internal FileTransfers(ITerminal terminal, c_h output, c_i input, c_j channel, c_k reporter)
 	{
 		this.terminal = terminal;
 		this.output = output;
@@ -164,7 +161,7 @@ public class FileTransfers
 	{
 		if (currentTransfer != null)
 		{
-			return !currentTransfer.get_IsFinished();
+			return !currentTransfer.IsFinished;
 		}
 		return false;
 	}
@@ -230,22 +227,22 @@ public class FileTransfers
 		{
 			if (get_IsFinished())
 			{
-				throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Cannot start file transfer while another file transfer is still in progress.");
+				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still in progress.");
 			}
-			terminal.ShellObject.c_560c3b52();
+			((c_y)terminal.ShellObject).c_560c3b52();
 			// The lock is acquired before the pending-input check. If any step after this fails,
 			// the lock is released in the catch block, and otherwise ownership passes to the
 			// transfer object.
-			IDisposable lockHandle = terminal.ShellObject.c_459dd83f(true);
+			IDisposable lockHandle = ((c_y)terminal.ShellObject).c_459dd83f(true);
 			try
 			{
 				// Data left unread would be mixed into the transfer stream, so the transfer is
 				// refused.
 				if (input.Available > 0)
 				{
-					throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Cannot start file transfer, make sure you processed all incoming data first.");
+					throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer, make sure you processed all incoming data first.");
 				}
-				var protocolObj = c_ce.c_ad5a03b3(protocol);
+				var protocolObj = EnumText.GetProtocolText(protocol);
 				Trace(TraceEventType.Information, "StartReceiver({0}) [StreamMode={1}]", protocolObj, (object)EnableStreaming);
 				FileReceiver receiver = new FileReceiver(this, output, input, lockHandle);
 				currentTransfer = receiver;
@@ -269,17 +266,17 @@ public class FileTransfers
 	{
 		if (get_IsFinished())
 		{
-			throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Cannot start file transfer while another file transfer is still in progress.");
+			throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still in progress.");
 		}
-		terminal.ShellObject.c_560c3b52();
-		IDisposable lockHandle = terminal.ShellObject.c_459dd83f(true);
+		((c_y)terminal.ShellObject).c_560c3b52();
+		IDisposable lockHandle = ((c_y)terminal.ShellObject).c_459dd83f(true);
 		try
 		{
 			if (input.Available > 0)
 			{
-				throw new TerminalException(TerminalExceptionStatus.OperationFailed, "Cannot start file transfer, make sure you processed all incoming data first.");
+				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer, make sure you processed all incoming data first.");
 			}
-			var protocolObj = c_ce.c_ad5a03b3(protocol);
+			var protocolObj = EnumText.GetProtocolText(protocol);
 			Trace(TraceEventType.Information, "StartSender({0}) [BlockSize={1}]", protocolObj, (object)BlockSize);
 			FileSender sender = new FileSender(this, output, input, lockHandle);
 			currentTransfer = sender;

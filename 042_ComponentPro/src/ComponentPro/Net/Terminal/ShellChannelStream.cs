@@ -206,6 +206,8 @@ namespace ComponentPro.Net.Terminal
 		/// </summary>
 		public int Poll(int microSeconds)
 		{
+			if (putBack.Length > 0)
+				return 1;
 			switch (channel.Poll(microSeconds))
 			{
 				case PollResult.DataAvailable:
@@ -222,9 +224,9 @@ namespace ComponentPro.Net.Terminal
 		/// </summary>
 		public int Read(StringBuilder output)
 		{
-			if (channel.Poll(0) != PollResult.DataAvailable)
+			if (putBack.Length == 0 && channel.Poll(0) != PollResult.DataAvailable)
 				return 0;
-			int count = channel.Receive(receiveBuffer, 0, receiveBuffer.Length);
+			int count = ReceiveRaw(receiveBuffer, 0, receiveBuffer.Length);
 			if (count <= 0)
 				return 0;
 			Encoding encoding = charset.Encoding;
@@ -249,6 +251,48 @@ namespace ComponentPro.Net.Terminal
 		public void SendBreak(int breakLength)
 		{
 			channel.SendBreak(breakLength);
+		}
+
+		// For the file transfers (ShellTransferChannel): the channel's bytes as they come, and the bytes a transfer read
+		// past its end, which Poll, Read and ReceiveRaw hand on first.
+		private byte[] putBack = new byte[0];
+
+		public ShellChannel Channel
+		{
+			get { return channel; }
+		}
+
+		public int PutBackLength
+		{
+			get { return putBack.Length; }
+		}
+
+		public void PutBack(byte[] buffer, int offset, int count)
+		{
+			byte[] joined = new byte[putBack.Length + count];
+			Buffer.BlockCopy(putBack, 0, joined, 0, putBack.Length);
+			Buffer.BlockCopy(buffer, offset, joined, putBack.Length, count);
+			putBack = joined;
+		}
+
+		public int ReceiveRaw(byte[] buffer, int offset, int count)
+		{
+			if (putBack.Length == 0)
+				return channel.Receive(buffer, offset, count);
+			count = Math.Min(count, putBack.Length);
+			Buffer.BlockCopy(putBack, 0, buffer, offset, count);
+			byte[] rest = new byte[putBack.Length - count];
+			Buffer.BlockCopy(putBack, count, rest, 0, rest.Length);
+			putBack = rest;
+			return count;
+		}
+
+		public void SendRaw(byte[] buffer, int offset, int count)
+		{
+			int end = offset + count;
+			int sent;
+			while (offset < end && (sent = channel.Send(buffer, offset, end - offset)) > 0)
+				offset += sent;
 		}
 
 		public void Close()
@@ -423,6 +467,8 @@ namespace ComponentPro.Net.Terminal
 internal enum c_ca
 {
 	a,
+	// Telnet: the YMODEM sender skips the Telnet DM (242) bytes a server sends before the last answer
+	c,
 }
 
 namespace ComponentPro.Net.Terminal

@@ -419,6 +419,11 @@ namespace ComponentPro.Net.Terminal
             offset++;
         }
 
+        internal override c_ca SeldaniaTerminalPutBackMode
+        {
+            get { return c_ca.c; }
+        }
+
         private bool IsCrNulRequired()
         {
             return HasFlag( ShellChannelOptions.SendCrNul ) || m_Settings != null && m_Settings.SendCrAsCrNul;
@@ -638,7 +643,25 @@ namespace ComponentPro.Net.Terminal
                                 m_State = TelnetState.Normal;
                                 return;
 
-                            // Other single-byte commands (NOP, GA, BREAK, DATA MARK and so on) are
+                            // While a file is sent (FileSender sets ForceTelnetSendEscapeCr), a DATA MARK
+                            // is passed on as data: the server sends it when the receiver ends.
+                            case DataMark:
+                                if( ForceTelnetSendEscapeCr )
+                                {
+                                    hasData = true;
+                                    if( maxCount-- == 0 )
+                                    {
+                                        offset--;
+                                        return;
+                                    }
+
+                                    output[outputOffset++] = value;
+                                    outputCount++;
+                                }
+                                m_State = TelnetState.Normal;
+                                return;
+
+                            // Other single-byte commands (NOP, GA, BREAK and so on) are
                             // consumed silently.
                             default:
                                 m_State = TelnetState.Normal;

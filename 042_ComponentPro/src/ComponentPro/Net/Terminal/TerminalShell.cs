@@ -1851,6 +1851,20 @@ namespace ComponentPro.Net.Terminal {
 			this.stream.Read(stringBuilder);
 			return stringBuilder.ToString();
 		}
+		// The YMODEM file transfers over this shell's channel (VirtualTerminal.Transfers runs them over its data receiver).
+		private FileTransfers transfers;
+		public FileTransfers Transfers
+		{
+			get
+			{
+				if (this.transfers == null)
+				{
+					ShellTransferChannel channel = new ShellTransferChannel(this, this.stream);
+					this.transfers = new FileTransfers(channel, channel, channel, channel);
+				}
+				return this.transfers;
+			}
+		}
 		// Written for TerminalScript's wait loop: positive when data can be read, 0 when none came within the
 		// milliseconds, negative when the channel closed (the shell is then no longer connected, as in ReceiveData).
 		internal int PollRawData(int milliseconds)

@@ -8,7 +8,7 @@ namespace ComponentPro.Net.Terminal
     /// One block of the batch file-transfer protocol: header byte, block number, its complement,
     /// data, then a two-byte CRC. The buffer can also hold bytes received past the current block.
     /// </summary>
-    internal class YmodemPacket
+    internal partial class YmodemPacket
     {
         private static readonly Encoding FileNameEncoding;
         private static readonly DateTime UnixEpoch;
@@ -19,12 +19,12 @@ namespace ComponentPro.Net.Terminal
         private int errorCount;
         private bool VerifyCrc()
         {
-            TerminalUtil.ResetCrc();
-            TerminalUtil.UpdateCrc(this.buffer, 3, this.get_DataLength());
+            this.crc.Reset();
+            this.crc.Update(this.buffer, 3, this.DataLength);
             // The CRC sits big-endian right after the data, e.g. 128 data bytes put it at offsets
             // 131 and 132.
-            ushort crc = (ushort)(((int)this.buffer[this.get_DataLength() + 3] << 8) ^ (int)this.buffer[this.get_DataLength() + 4]);
-            if ((int)crc == TerminalUtil.Crc) {
+            ushort crc = (ushort)(((int)this.buffer[this.DataLength + 3] << 8) ^ (int)this.buffer[this.DataLength + 4]);
+            if ((int)crc == this.crc.Value) {
                 return true;
             }
             // Each bad block counts as an error; the tenth in a row throws instead of asking for a
@@ -43,8 +43,8 @@ namespace ComponentPro.Net.Terminal
         }
         public void BuildEndOfBatch()
         {
-            this.set_DataLength(128);
-            this.set_Id(0);
+            this.DataLength = 128;
+            this.Id = 0;
             this.length = 133;
             this.buffer[0] = 1;
             // An empty file name in block 0 marks the end of the batch; the CRC of an all-zero
@@ -54,8 +54,8 @@ namespace ComponentPro.Net.Terminal
         }
         public void BuildEndOfTransmission()
         {
-            this.set_DataLength(0);
-            this.set_Id(-1);
+            this.DataLength = 0;
+            this.Id = -1;
             this.length = 1;
             this.buffer[0] = 4;
         }
@@ -66,7 +66,7 @@ namespace ComponentPro.Net.Terminal
             }
             // With no block parsed the whole received content is returned; otherwise only the
             // current block.
-            byte[] result = new byte[(this.get_DataLength() < 0) ? this.length : this.get_ExtraDataLen()];
+            byte[] result = new byte[(this.DataLength < 0) ? this.length : this.ExtraDataLen];
             Buffer.BlockCopy(this.buffer, 0, result, 0, result.Length);
             return result;
         }
@@ -115,7 +115,7 @@ namespace ComponentPro.Net.Terminal
         {
             bool found = false;
             long value = 0L;
-            while (index < this.get_DataLength() + 3) {
+            while (index < this.DataLength + 3) {
                 int digit = (int)this.buffer[index++];
                 // NUL or space ends a field; an empty field gives null, and a bad digit makes the
                 // whole number null.
@@ -137,15 +137,15 @@ namespace ComponentPro.Net.Terminal
         }
         private string ParseString(ref int index)
         {
-            if (index >= this.get_DataLength() + 3) {
+            if (index >= this.DataLength + 3) {
                 return null;
             }
             int start = index;
             int end;
             // Reads up to the next NUL inside the data area, or to its end if there is none; the
             // index then moves past the terminator.
-            if ((end = Array.IndexOf<byte>(this.buffer, 0, index, this.get_DataLength() + 3 - index)) < 0) {
-                end = this.get_DataLength() + 3;
+            if ((end = Array.IndexOf<byte>(this.buffer, 0, index, this.DataLength + 3 - index)) < 0) {
+                end = this.DataLength + 3;
             }
             index = end + 1;
             if (end > start) {
@@ -197,16 +197,16 @@ namespace ComponentPro.Net.Terminal
         {
             // Bytes beyond the current block are kept at the front for the next block; otherwise
             // the buffer empties.
-            if (this.get_ExtraDataLen() >= 0 && this.get_ExtraDataLen() < this.length) {
-                this.length -= this.get_ExtraDataLen();
-                Buffer.BlockCopy(this.buffer, this.get_ExtraDataLen(), this.buffer, 0, this.length);
+            if (this.ExtraDataLen >= 0 && this.ExtraDataLen < this.length) {
+                this.length -= this.ExtraDataLen;
+                Buffer.BlockCopy(this.buffer, this.ExtraDataLen, this.buffer, 0, this.length);
             } else {
                 this.length = 0;
             }
-            this.set_DataLength(-1);
-            this.set_Id(-1);
+            this.DataLength = -1;
+            this.Id = -1;
         }
-        public int SkipPackets(TerminalReader reader)
+        public int SkipPackets(c_i reader)
         {
             bool error;
             // Reads and throws away valid blocks until one is incomplete or bad, then returns the
@@ -215,17 +215,17 @@ namespace ComponentPro.Net.Terminal
                 this.Consume();
             }
             if (this.length > 0) {
-                reader.PushBack(this.buffer, 0, this.length);
+                reader.c_29a694b6(this.buffer, 0, this.length);
             }
             return this.length;
         }
-        public bool Receive(TerminalReader reader, byte? skipByte, out bool error)
+        public bool Receive(c_i reader, byte? skipByte, out bool error)
         {
             error = false;
             // Reads at most what fits in the free buffer space, and only when data arrives within
             // the wait.
-            if (this.buffer.Length - this.length > 0 && reader.WaitForData(1) > 0) {
-                this.length += reader.Read(this.buffer, this.length, this.buffer.Length - this.length);
+            if (this.buffer.Length - this.length > 0 && reader.c_47a4a80e(1) > 0) {
+                this.length += reader.c_210d955d(this.buffer, this.length, this.buffer.Length - this.length);
             }
             if (this.length == 0) {
                 return false;
@@ -243,18 +243,18 @@ namespace ComponentPro.Net.Terminal
                 }
                 Buffer.BlockCopy(this.buffer, skipped, this.buffer, 0, this.length);
             }
-            if (this.get_DataLength() < 0) {
-                this.set_DataLength(this.ReadDataLength());
-                if (this.get_DataLength() < 0) {
+            if (this.DataLength < 0) {
+                this.DataLength = this.ReadDataLength();
+                if (this.DataLength < 0) {
                     error = true;
                     return true;
                 }
             }
-            if (this.get_FirstEor()) {
+            if (this.FirstEor) {
                 error = true;
                 return true;
             }
-            if (this.get_DataLength() == 0) {
+            if (this.DataLength == 0) {
                 this.errorCount = 0;
                 return true;
             }
@@ -263,15 +263,15 @@ namespace ComponentPro.Net.Terminal
             if (this.length < 3) {
                 return false;
             }
-            if (this.get_Id() < 0) {
-                this.set_Id(this.ReadPacketId());
-                if (this.get_Id() < 0) {
+            if (this.Id < 0) {
+                this.Id = this.ReadPacketId();
+                if (this.Id < 0) {
                     error = true;
                     return true;
                 }
             }
             // Waits for the full block, e.g. 128 + 5 = 133 bytes for a short one.
-            if (this.length < this.get_ExtraDataLen()) {
+            if (this.length < this.ExtraDataLen) {
                 return false;
             }
             if (!this.VerifyCrc()) {
@@ -293,7 +293,7 @@ namespace ComponentPro.Net.Terminal
             }
             return -1;
         }
-        public void Send(TerminalWriter writer)
+        public void Send(c_bt writer)
         {
             writer.Write(this.buffer, 0, this.length);
         }
@@ -313,8 +313,8 @@ namespace ComponentPro.Net.Terminal
         }
         public void BuildHeader(string fileName, long? fileSize, DateTime? modified)
         {
-            this.set_DataLength(128);
-            this.set_Id(0);
+            this.DataLength = 128;
+            this.Id = 0;
             byte[] nameBytes = ComponentPro.Net.Terminal.YmodemPacket.FileNameEncoding.GetBytes(fileName);
             // At most 128 name bytes are copied; a full-length name leaves no room for the
             // terminator inside the data area.
@@ -351,82 +351,96 @@ namespace ComponentPro.Net.Terminal
                 Array.Clear(this.buffer, 3 + i, 128 - i);
             }
             this.length = 133;
-            TerminalUtil.ResetCrc();
+            this.crc.Reset();
             // The CRC is computed over the data area before the header bytes are written, since it
             // covers only the data.
-            TerminalUtil.UpdateCrc(this.buffer, 3, 128);
+            this.crc.Update(this.buffer, 3, 128);
             this.buffer[0] = 1;
             this.buffer[1] = 0;
             this.buffer[2] = 255;
-            this.buffer[this.length - 2] = (byte)((TerminalUtil.Crc & 65280) >> 8);
-            this.buffer[this.length - 1] = (byte)(TerminalUtil.Crc & 255);
+            this.buffer[this.length - 2] = (byte)((this.crc.Value & 65280) >> 8);
+            this.buffer[this.length - 1] = (byte)(this.crc.Value & 255);
         }
-        [System.Runtime.CompilerServices.SpecialName]
-        public int get_DataLength()
+        public int DataLength
         {
-            return this.dataLength;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        private void set_DataLength(int value)
-        {
-            this.dataLength = value;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        public bool get_ExceedLen()
-        {
-            if (this.get_DataLength() >= 0) {
-                return this.length > this.get_ExtraDataLen();
+            get
+            {
+                return this.dataLength;
             }
-            return this.length > 0;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        public int get_ExtraDataLen()
-        {
-            if (this.get_DataLength() < 0) {
-                return -1;
+            private set
+            {
+                this.dataLength = value;
             }
-            if (this.get_DataLength() != 0) {
-                // A data block adds 5 bytes: header, two block-number bytes and two CRC bytes.
-                return this.get_DataLength() + 5;
+        }
+        public bool ExceedLen
+        {
+            get
+            {
+                if (this.DataLength >= 0) {
+                    return this.length > this.ExtraDataLen;
+                }
+                return this.length > 0;
             }
-            return 1;
         }
-        [System.Runtime.CompilerServices.SpecialName]
-        public bool get_FirstEor()
+        public int ExtraDataLen
         {
-            return this.buffer[0] == 24;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        public bool get_FirstErm()
-        {
-            return this.buffer[0] == 4;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        public int get_Id()
-        {
-            return this.packetId;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        private void set_Id(int value)
-        {
-            this.packetId = value;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        public bool get_LastIdKOP()
-        {
-            // Block 0 starting with NUL is the empty header that ends the batch.
-            return this.get_DataLength() > 0 && this.get_Id() == 0 && this.buffer[3] == 0;
-        }
-        [System.Runtime.CompilerServices.SpecialName]
-        public int get_LenType()
-        {
-            if (this.get_DataLength() < 0) {
-                return -1;
+            get
+            {
+                if (this.DataLength < 0) {
+                    return -1;
+                }
+                if (this.DataLength != 0) {
+                    // A data block adds 5 bytes: header, two block-number bytes and two CRC bytes.
+                    return this.DataLength + 5;
+                }
+                return 1;
             }
-            if (this.get_DataLength() != 0) {
-                return 3;
+        }
+        public bool FirstEor
+        {
+            get
+            {
+                return this.buffer[0] == 24;
             }
-            return 0;
+        }
+        public bool FirstErm
+        {
+            get
+            {
+                return this.buffer[0] == 4;
+            }
+        }
+        public int Id
+        {
+            get
+            {
+                return this.packetId;
+            }
+            private set
+            {
+                this.packetId = value;
+            }
+        }
+        public bool LastIdKOP
+        {
+            get
+            {
+                // Block 0 starting with NUL is the empty header that ends the batch.
+                return this.DataLength > 0 && this.Id == 0 && this.buffer[3] == 0;
+            }
+        }
+        public int LenType
+        {
+            get
+            {
+                if (this.DataLength < 0) {
+                    return -1;
+                }
+                if (this.DataLength != 0) {
+                    return 3;
+                }
+                return 0;
+            }
         }
     }
 }
