@@ -3,7 +3,7 @@ using System.Threading;
 using ComponentPro.Net.Terminal;
 using ComponentPro.Diagnostics;
 
-internal class SerialShellChannel : ShellChannel
+internal partial class SerialShellChannel : ShellChannel
 {
 	private IAsyncResult asyncResult;
 	private byte[] buffer;
@@ -106,7 +106,7 @@ internal class SerialShellChannel : ShellChannel
 			int read = port.BaseStream.EndRead(asyncResult);
 
 			Trace(TraceEventType.Verbose, "Received {0} byte(s) of data.", read);
-			Trace(TraceEventType.Data, "Received data: ", buffer, 0, read);
+			Trace(TraceEventType.Transfer, "Received data: ", buffer, 0, read);
 
 			if (read <= 0)
 			{
@@ -172,7 +172,7 @@ internal class SerialShellChannel : ShellChannel
 		port.BaseStream.Write(buffer, offset, count);
 
 		Trace(TraceEventType.Verbose, "Sent {0} byte(s) of data.", count);
-		Trace(TraceEventType.Data, "Sent data: ", buffer, offset, count);
+		Trace(TraceEventType.Transfer, "Sent data: ", buffer, offset, count);
 
 		return count;
 	}

@@ -19,7 +19,10 @@ namespace TerminalExample
     /// its output and exit code;
     ///   telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT
     /// logs in, sends the command and waits (TerminalScript.WaitFor) until TEXT shows on the terminal screen, prints
-    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came.
+    /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came;
+    ///   serial PORT PROMPT COMMAND
+    /// opens the serial port (a tty path), waits for the shell's prompt, runs the command and prints its output and
+    /// exit code.
     /// </summary>
     internal static class Program
     {
@@ -30,12 +33,18 @@ namespace TerminalExample
                 Licence();
                 return Ssh(args);
             }
+            if (args.Length == 4 && args[0] == "serial")
+            {
+                Licence();
+                return Serial(args);
+            }
             if (args.Length < 6 || (args[0] != "telnet" && args[0] != "telnet-tls" && (args[0] != "telnet-script" || args.Length < 8)))
             {
                 Console.Error.WriteLine("usage: TerminalExample telnet HOST PORT USER PASSWORD PROMPT COMMAND [async]");
                 Console.Error.WriteLine("       TerminalExample telnet-tls HOST PORT USER PASSWORD PROMPT COMMAND [CERTFILE]");
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 Console.Error.WriteLine("       TerminalExample telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT");
+                Console.Error.WriteLine("       TerminalExample serial PORT PROMPT COMMAND");
                 return 2;
             }
             Licence();
@@ -81,6 +90,23 @@ namespace TerminalExample
             System.Drawing.Point position = match.GetPosition(onScreen);
             Console.WriteLine("found \"" + text + "\" at row " + position.Y + ", column " + position.X);
             Console.Write(script.ReadUntilPrompt());
+        }
+
+        private static int Serial(string[] args)
+        {
+            TerminalShell shell = new SerialPortChannel(args[1], 115200) { Timeout = 20000 }.CreateShell();
+            try
+            {
+                shell.SetPrompt(args[2], ShellPromptType.RegularText);
+                shell.ReadToEnd();
+                Console.WriteLine(shell.ExecuteCommand(args[3]));
+                Console.WriteLine("exit code: " + shell.ExecuteCommand("echo $?").Trim());
+            }
+            finally
+            {
+                shell.Close();
+            }
+            return 0;
         }
 
         private static int Ssh(string[] args)
