@@ -125,5 +125,26 @@ namespace ComponentPro.Terminal.Tests
                 Assert.ThrowsAny<Exception>(() => client.Authenticate("cpsftp", "wrong"));
             }
         }
+
+        // A local port forward through the openssh host to the telnetd host: a Telnet session runs through it.
+        [Fact]
+        public void TunnelForwardsALocalPortToTheTelnetHost()
+        {
+            using (SshClient client = Connect())
+            {
+                SshTunnel tunnel = new SshTunnel(client, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 13650), "127.0.0.1", TelnetTests.TelnetPort);
+                try
+                {
+                    TerminalShell shell = TelnetTests.Login(new TelnetClient("127.0.0.1", 13650) { Timeout = 20000 });
+                    Assert.Equal("through", shell.ExecuteCommand("echo through").Trim());
+                    shell.Close();
+                }
+                finally
+                {
+                    tunnel.Close();
+                }
+                Assert.ThrowsAny<Exception>(() => new TelnetClient("127.0.0.1", 13650) { Timeout = 2000 }.CreateShell());
+            }
+        }
     }
 }

@@ -133,7 +133,7 @@ namespace ComponentPro.Net
 					case MsgExtendedData:
 						r.ReadUInt32();
 						byte[] error = r.ReadBinary();
-						if (ExtendedDataMode == SecureShellChannelExtendedDataMode.Normal && error.Length > 0)
+						if (ExtendedDataMode != SecureShellChannelExtendedDataMode.StdError && error.Length > 0)
 						{
 							data.Enqueue(error);
 							available += error.Length;
@@ -172,7 +172,14 @@ namespace ComponentPro.Net
 				Close();
 			else
 				AdjustWindow();
+			EventHandler<SshExtendedDataReceivedEventArgs> received = ExtendedDataReceived;
+			int length = message[0] == MsgData ? message.Length - 9 : 0;
+			if (received != null && (length > 0 || message[0] == MsgEof || message[0] == MsgClose))
+				received(this, new SshExtendedDataReceivedEventArgs(null, 0, message, 9, length));
 		}
+
+		/// <summary>Raised on the connection's reader thread when data or the end of data came.</summary>
+		public event EventHandler<SshExtendedDataReceivedEventArgs> ExtendedDataReceived;
 
 		internal void Break()
 		{

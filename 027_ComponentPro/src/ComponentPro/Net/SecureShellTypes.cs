@@ -99,6 +99,8 @@ namespace ComponentPro.Net
 	{
 		StdError,
 		Normal,
+		/// <summary>Read as data too (a forwarded port's channel).</summary>
+		Both,
 	}
 
 	public enum SecureShellChannelState

@@ -54,7 +54,7 @@ namespace ComponentPro.Net.Terminal
 
 		private bool EnsureConnected()
 		{
-			return !this.remoteEof && this.remoteChannel.State == SecureShellChannelState.Opened && this.client.Connected;
+			return !this.remoteEof && this.remoteChannel.State == SecureShellChannelState.Opened && this.client.IsConnected;
 		}
 
 		internal void CloseRemote()

@@ -421,8 +421,10 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
-// The SSH tunnel (SshTunnel, c_e): SshClient has no member that opens one, and its handler c_id stands in no part.
-#if TERMINAL_SSH_TUNNEL
+// The SSH tunnel: SshTunnel is built (TERMINAL_SSH; its constructor, handler c_id and listener are written in
+// SshTunnel.cs); c_e, an older copy of the relay TerminalShellPortForward on channel states and client members the
+// SSH core has not (Connected channels, IsAlive), is not.
+#if TERMINAL_SSH
 namespace ComponentPro.Net.Terminal
 {
 	/// <summary>
@@ -462,6 +464,8 @@ namespace ComponentPro.Net.Terminal
 		private readonly c_id _handler;
 	}
 }
+#endif
+#if TERMINAL_SSH_TUNNEL_C_E
 internal partial class c_e
 {
 	/// <summary>
