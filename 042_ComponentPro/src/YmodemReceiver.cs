@@ -228,6 +228,14 @@ internal partial class YmodemReceiver : YmodemTransfer
                             }
                             eotReceived = false;
                         }
+                        // SUB bytes the last block held back are the file's own where the header's length says so
+                        if (fileLength.HasValue && pendingLength > 0 && fileBytes < fileLength.Value)
+                        {
+                            pendingLength = (int)Math.Min(pendingLength, fileLength.Value - fileBytes);
+                            c_759a07c9();
+                            fileBytes += pendingLength;
+                            totalBytes += pendingLength;
+                        }
                         CloseStream();
                         ++fileCount;
                         if (!headerReceived)

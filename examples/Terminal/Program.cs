@@ -22,12 +22,28 @@ namespace TerminalExample
     /// where it stands, then reads to the prompt (ReadUntilPrompt) and prints what came;
     ///   serial PORT PROMPT COMMAND
     /// opens the serial port (a tty path), waits for the shell's prompt, runs the command and prints its output and
-    /// exit code.
+    /// exit code;
+    ///   ymodem-send HOST PORT USER PASSWORD PROMPT FILE...
+    /// logs in over Telnet, starts rb in the remote shell and sends the files with YMODEM;
+    ///   ymodem-receive HOST PORT USER PASSWORD PROMPT DIRECTORY REMOTEFILE...
+    /// logs in over Telnet, starts sb with the remote files and receives them with YMODEM into the directory;
+    ///   ssh-tunnel HOST PORT USER PASSWORD LOCALPORT TARGETHOST TARGETPORT SECONDS
+    /// forwards 127.0.0.1:LOCALPORT through the SSH server to TARGETHOST:TARGETPORT for the seconds.
     /// </summary>
     internal static class Program
     {
         private static int Main(string[] args)
         {
+            if (args.Length >= 7 && args[0].StartsWith("ymodem-"))
+            {
+                Licence();
+                return Ymodem(args);
+            }
+            if (args.Length == 9 && args[0] == "ssh-tunnel")
+            {
+                Licence();
+                return Tunnel(args);
+            }
             if (args.Length >= 6 && args[0].StartsWith("ssh-"))
             {
                 Licence();
@@ -45,6 +61,9 @@ namespace TerminalExample
                 Console.Error.WriteLine("       TerminalExample ssh-exec|ssh-shell HOST PORT USER PASSWORD COMMAND");
                 Console.Error.WriteLine("       TerminalExample telnet-script HOST PORT USER PASSWORD PROMPT COMMAND TEXT");
                 Console.Error.WriteLine("       TerminalExample serial PORT PROMPT COMMAND");
+                Console.Error.WriteLine("       TerminalExample ymodem-send HOST PORT USER PASSWORD PROMPT FILE...");
+                Console.Error.WriteLine("       TerminalExample ymodem-receive HOST PORT USER PASSWORD PROMPT DIRECTORY REMOTEFILE...");
+                Console.Error.WriteLine("       TerminalExample ssh-tunnel HOST PORT USER PASSWORD LOCALPORT TARGETHOST TARGETPORT SECONDS");
                 return 2;
             }
             Licence();
@@ -105,6 +124,67 @@ namespace TerminalExample
             finally
             {
                 shell.Close();
+            }
+            return 0;
+        }
+
+        private static int Ymodem(string[] args)
+        {
+            TerminalShell shell = new TelnetClient(args[1], int.Parse(args[2])) { Timeout = 20000 }.CreateShell();
+            try
+            {
+                shell.ReadToEnd("login:");
+                shell.SendCommand(args[3]);
+                shell.ReadToEnd("Password:");
+                shell.SendPassword(args[4]);
+                shell.SetPrompt(args[5], ShellPromptType.RegularText);
+                shell.ReadToEnd();
+                if (args[0] == "ymodem-send")
+                {
+                    shell.SendCommand("rb");
+                    using (FileSender sender = shell.Transfers.StartSender())
+                    {
+                        for (int i = 6; i < args.Length; i++)
+                        {
+                            sender.Send(args[i]);
+                            Console.WriteLine("sent " + args[i]);
+                        }
+                        sender.Finish();
+                    }
+                }
+                else
+                {
+                    shell.SendCommand("sb " + string.Join(" ", args, 7, args.Length - 7));
+                    using (FileReceiver receiver = shell.Transfers.StartReceiver())
+                    {
+                        while (receiver.ReadNext())
+                        {
+                            string path = System.IO.Path.Combine(args[6], System.IO.Path.GetFileName(receiver.FileName));
+                            receiver.Receive(path);
+                            Console.WriteLine("received " + receiver.FileName + " (" + receiver.Length + " bytes) to " + path);
+                        }
+                    }
+                }
+                shell.ReadToEnd();
+            }
+            finally
+            {
+                shell.Close();
+            }
+            return 0;
+        }
+
+        private static int Tunnel(string[] args)
+        {
+            using (SshClient client = new SshClient())
+            {
+                client.HostKeyVerifying += (sender, e) => e.Accept = true;
+                client.Connect(args[1], int.Parse(args[2]));
+                client.Authenticate(args[3], args[4]);
+                SshTunnel tunnel = new SshTunnel(client, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, int.Parse(args[5])), args[6], int.Parse(args[7]));
+                Console.WriteLine("forwarding " + tunnel.LocalEndPoint + " to " + args[6] + ":" + args[7]);
+                System.Threading.Thread.Sleep(int.Parse(args[8]) * 1000);
+                tunnel.Close();
             }
             return 0;
         }

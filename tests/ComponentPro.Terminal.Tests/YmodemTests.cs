@@ -69,7 +69,7 @@ namespace ComponentPro.Terminal.Tests
             try
             {
                 shell.ExecuteCommand("head -c 20000 /dev/urandom > a.bin");
-                shell.ExecuteCommand("printf 'x\\r\\n\\377\\030\\032y' > b.bin");
+                shell.ExecuteCommand("printf 'x\\r\\n\\377\\030y\\032\\032' > b.bin");
                 string sums = shell.ExecuteCommand("md5sum a.bin b.bin").Replace("\r", "").Trim();
                 shell.SendCommand("sb a.bin b.bin");
                 string received = "";
