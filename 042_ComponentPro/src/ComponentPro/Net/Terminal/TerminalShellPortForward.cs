@@ -48,8 +48,13 @@ namespace ComponentPro.Net.Terminal
 			this.remoteChannel.ExtendedDataMode = SecureShellChannelExtendedDataMode.Both;
 			this.remoteChannel.ExtendedDataReceived += new EventHandler<SshExtendedDataReceivedEventArgs>(Channel_StdErrReceived);
 			this.localSocket.BeginReceive(this.localBuffer, 0, this.localBuffer.Length, SocketFlags.None, new AsyncCallback(this.LocalReceiveCompleted), null);
-			// Drains anything the channel already buffered before the first event arrives.
-			this.TrySendRemoteToLocal();
+			// Drains anything the channel already buffered before the first event arrives, under the lock and the
+			// flag the channel events take, so that an event meanwhile starts no second send.
+			lock (this.thisLock)
+			{
+				this.headerInserted = true;
+				this.TrySendRemoteToLocal();
+			}
 		}
 
 		private bool EnsureConnected()
