@@ -10,10 +10,19 @@ using ComponentPro.Net.Terminal;
 // that guards it (c_y), the writer of control bytes and packets (c_bt), the answers of the handlers (c_cc, c_cb),
 // the protocol (c_bl), the padding the receiver writes and the packet's buffer and data blocks.
 
-/// <summary>The terminal's output: bytes go to the remote side.</summary>
+/// <summary>The terminal's channel: what it sends goes to the remote side (the transfers send bytes).</summary>
 internal interface c_h
 {
-    void c_31c59141(byte[] data, int offset, int dataLength);
+    /// <summary>Flushes what was sent.</summary>
+    void c_8db45fd6();
+    /// <summary>Sends text.</summary>
+    void c_31c59141(string text);
+    /// <summary>Sends bytes.</summary>
+    void c_31c59141(byte[] buffer, int offset, int count);
+    /// <summary>Sends a break of the given length.</summary>
+    void c_cfba6c0(int breakLength);
+    bool IsBound { get; }
+    bool IsConnected { get; }
 }
 
 /// <summary>The terminal's input: raw bytes from the remote side, with bytes read too far put back.</summary>

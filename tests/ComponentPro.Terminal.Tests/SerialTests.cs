@@ -12,7 +12,10 @@ namespace ComponentPro.Terminal.Tests
         [Fact]
         public void RunsACommandOverTheSerialPort()
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TerminalExample.exe");
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            string exe = Path.Combine(dir, "examples", "Terminal", "bin", "Debug", "net48", "TerminalExample.exe");
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" serial /tmp/cp-serial/port 'serial$ ' 'echo $((6*7)); (exit 4)'")
             {
                 UseShellExecute = false,

@@ -228,6 +228,20 @@ namespace ComponentPro.Terminal.Tests
 
         object ITerminal.ShellObject { get { return this; } }
 
+        bool ITerminal.IsDisposed { get { return false; } }
+
+        TextWriter ITerminal.Recorder { get; set; }
+
+        void c_h.c_8db45fd6() { }
+
+        void c_h.c_31c59141(string text) { }
+
+        void c_h.c_cfba6c0(int breakLength) { }
+
+        bool c_h.IsBound { get { return true; } }
+
+        bool c_h.IsConnected { get { return true; } }
+
         void c_y.c_560c3b52() { }
 
         IDisposable c_y.c_459dd83f(bool checkConnection) { return new MemoryStream(); }

@@ -24,6 +24,13 @@ namespace ComponentPro.Net.Terminal
 			get { return this; }
 		}
 
+		bool ITerminal.IsDisposed
+		{
+			get { return !shell.IsConnected; }
+		}
+
+		System.IO.TextWriter ITerminal.Recorder { get; set; }
+
 		void c_y.c_560c3b52()
 		{
 			if (!shell.IsConnected)
@@ -38,9 +45,33 @@ namespace ComponentPro.Net.Terminal
 			return new FileTransfers.DisposableAction(() => dataLock.Release());
 		}
 
+		void c_h.c_8db45fd6()
+		{
+		}
+
+		void c_h.c_31c59141(string text)
+		{
+			stream.Write(text);
+		}
+
 		void c_h.c_31c59141(byte[] data, int offset, int dataLength)
 		{
 			stream.SendRaw(data, offset, dataLength);
+		}
+
+		void c_h.c_cfba6c0(int breakLength)
+		{
+			stream.SendBreak(breakLength);
+		}
+
+		bool c_h.IsBound
+		{
+			get { return true; }
+		}
+
+		bool c_h.IsConnected
+		{
+			get { return shell.IsConnected; }
 		}
 
 		int c_i.Available
