@@ -197,13 +197,30 @@ namespace ComponentPro.Terminal.Tests
                     return ++naks == 1 ? data.ToArray() : new byte[] { 4 };
                 return sent[0] == Ack && ++acks == 2 ? new byte[] { 4 } : null;
             });
-            FileReceiver receiver = new FileTransfers(peer, peer, peer, peer).StartReceiver();
+            FileTransfers transfers = new FileTransfers(peer, peer, peer, peer);
+            List<string> progress = new List<string>();
+            transfers.TransferProgressChanged += (sender, e) => progress.Add(e.State + " " + e.FileName + " " + e.ProgressPercentage);
+            FileReceiver receiver = transfers.StartReceiver();
             Assert.True(receiver.ReadNext());
             MemoryStream file = new MemoryStream();
             receiver.Receive(file);
             Assert.Equal("hello", Encoding.ASCII.GetString(file.ToArray()));
             Assert.False(receiver.ReadNext());
             Assert.Equal(2, naks);
+            Assert.Equal(new[] { "FileTransferring r.bin 0", "DataBlockTransferred r.bin 100", "FileTransferred r.bin 100", "TransferCompleted  0" }, progress);
+        }
+
+        [Fact]
+        public void ASilentSenderTimesOut()
+        {
+            ScriptedPeer peer = new ScriptedPeer(null);
+            FileTransfers transfers = new FileTransfers(peer, peer, peer, peer) { Timeout = 1000 };
+            FileReceiver receiver = transfers.StartReceiver();
+            int started = Environment.TickCount;
+            TerminalException timeout = Assert.Throws<TerminalException>(() => receiver.ReadNext());
+            Assert.Equal(TerminalExceptionStatus.Timeout, timeout.Status);
+            Assert.InRange(Environment.TickCount - started, 900, 5000);
+            Assert.Equal(new byte[] { C }, peer.Sent[0]);
         }
     }
 

@@ -45,6 +45,7 @@ namespace ComponentPro.Terminal.Tests
                 byte[] first = Data(3000), second = Data(70);
                 first[first.Length - 1] = 0;
                 shell.SendCommand("rb");
+                shell.Transfers.BlockSize = FileTransferBlockSize.OneKilobyte;
                 using (FileSender sender = shell.Transfers.StartSender())
                 {
                     sender.Send(new MemoryStream(first), "first.bin", first.Length, new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc));
