@@ -41,7 +41,9 @@ namespace ComponentPro.Net.Terminal
 		{
 			if (checkConnection && !shell.IsConnected)
 				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The underlying channel is not connected.");
-			dataLock.Wait();
+			// a transfer that ended holds the shell's data until it is closed
+			if (!dataLock.Wait(0))
+				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still open.");
 			return new FileTransfers.DisposableAction(() => dataLock.Release());
 		}
 
