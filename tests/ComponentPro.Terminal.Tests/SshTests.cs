@@ -146,5 +146,28 @@ namespace ComponentPro.Terminal.Tests
                 Assert.ThrowsAny<Exception>(() => new TelnetClient("127.0.0.1", 13650) { Timeout = 2000 }.CreateShell());
             }
         }
+
+        // The server cannot reach the target: the forwarded connection is closed at once, the tunnel stays up.
+        [Fact]
+        public void TunnelClosesAConnectionTheServerCannotForward()
+        {
+            using (SshClient client = Connect())
+            {
+                SshTunnel tunnel = new SshTunnel(client, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 13652), "127.0.0.1", 13699);
+                try
+                {
+                    using (var socket = new System.Net.Sockets.TcpClient("127.0.0.1", 13652))
+                    {
+                        socket.ReceiveTimeout = 10000;
+                        Assert.Equal(0, socket.GetStream().Read(new byte[16], 0, 16));
+                    }
+                    Assert.Equal("still", client.CreateShell("echo still").ReadToEnd().Trim());
+                }
+                finally
+                {
+                    tunnel.Close();
+                }
+            }
+        }
     }
 }
