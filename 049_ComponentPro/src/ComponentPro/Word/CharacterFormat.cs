@@ -1,0 +1,514 @@
+// Written from its callers in 048, 049 and 113 (no part holds it): the keys are those the callers ask for with
+// c_VFX/HasKey (1 colour, 2 font, 3 size, 4 bold, 5 italic, 6 strike, 7 underline, 9 background, 10 sub/superscript,
+// 14 double strike, 18 spacing, 50-55 shadow to small caps, 58-60 the bidi toggles, 63 highlight, 68 the ASCII
+// font, 71 outline, 80 shading colour, 99 complex script, 109 ...); the others have keys of their own.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The character formatting of a run, a style, a list level or a paragraph mark: its values stand in the
+    /// property store, and a value not set here comes from the base format, then the character style, then the
+    /// default.
+    /// </summary>
+    public partial class CharacterFormat : FormatBase
+    {
+        internal enum Prop
+        {
+            StyleName = 70
+        }
+
+        internal const int BorderKey = 120;
+
+        private Style charStyle;
+        private c_W5A sprms;
+        private List<XmlNode> unparsedNodes;
+        internal bool _delPara;
+        internal Color m_TCMShadeColor = Color.Empty;
+        internal int m_TCMShd;
+
+        public CharacterFormat(WordDocument doc) : base(doc)
+        {
+        }
+        public Color TextColor
+        {
+            get { return (Color)this[1]; }
+            set { this[1] = value; }
+        }
+        public string FontName
+        {
+            get { return (string)this[2]; }
+            set { this[2] = value; }
+        }
+        public float FontSize
+        {
+            get { return (float)this[3]; }
+            set { this[3] = value; }
+        }
+        public bool Bold
+        {
+            get { return (bool)this[4]; }
+            set { this[4] = value; }
+        }
+        public bool Italic
+        {
+            get { return (bool)this[5]; }
+            set { this[5] = value; }
+        }
+        public bool Strikeout
+        {
+            get { return (bool)this[6]; }
+            set { this[6] = value; }
+        }
+        public UnderlineStyle UnderlineStyle
+        {
+            get { return (UnderlineStyle)this[7]; }
+            set { this[7] = value; }
+        }
+        public Color TextBackgroundColor
+        {
+            get { return (Color)this[9]; }
+            set { this[9] = value; }
+        }
+        public SubSuperScript SubSuperScript
+        {
+            get { return (SubSuperScript)this[10]; }
+            set { this[10] = value; }
+        }
+        public float Position
+        {
+            get { return (float)this[11]; }
+            set { this[11] = value; }
+        }
+        public bool DoubleStrike
+        {
+            get { return (bool)this[14]; }
+            set { this[14] = value; }
+        }
+        public float CharacterSpacing
+        {
+            get { return (float)this[18]; }
+            set { this[18] = value; }
+        }
+        public bool Shadow
+        {
+            get { return (bool)this[50]; }
+            set { this[50] = value; }
+        }
+        public bool Emboss
+        {
+            get { return (bool)this[51]; }
+            set { this[51] = value; }
+        }
+        public bool Engrave
+        {
+            get { return (bool)this[52]; }
+            set { this[52] = value; }
+        }
+        public bool Hidden
+        {
+            get { return (bool)this[53]; }
+            set { this[53] = value; }
+        }
+        public bool AllCaps
+        {
+            get { return (bool)this[54]; }
+            set { this[54] = value; }
+        }
+        public bool SmallCaps
+        {
+            get { return (bool)this[55]; }
+            set { this[55] = value; }
+        }
+        public bool Bidi
+        {
+            get { return (bool)this[58]; }
+            set { this[58] = value; }
+        }
+        public bool BoldBidi
+        {
+            get { return (bool)this[59]; }
+            set { this[59] = value; }
+        }
+        public bool ItalicBidi
+        {
+            get { return (bool)this[60]; }
+            set { this[60] = value; }
+        }
+        public string FontNameBidi
+        {
+            get { return (string)this[61]; }
+            set { this[61] = value; }
+        }
+        public float FontSizeBidi
+        {
+            get { return (float)this[62]; }
+            set { this[62] = value; }
+        }
+        public Color HighlightColor
+        {
+            get { return (Color)this[63]; }
+            set { this[63] = value; }
+        }
+        public string FontNameAscii
+        {
+            get { return (string)this[68]; }
+            set { this[68] = value; }
+        }
+        public string FontNameFarEast
+        {
+            get { return (string)this[69]; }
+            set { this[69] = value; }
+        }
+        public string CharStyleName
+        {
+            get { return (string)this[70]; }
+            set { this[70] = value; }
+        }
+        public bool OutLine
+        {
+            get { return (bool)this[71]; }
+            set { this[71] = value; }
+        }
+        public Color c_WUN
+        {
+            get { return (Color)this[80]; }
+            set { this[80] = value; }
+        }
+        public TextureStyle TextureStyle
+        {
+            get { return (TextureStyle)this[81]; }
+            set { this[81] = value; }
+        }
+        public bool ComplexScript
+        {
+            get { return (bool)this[99]; }
+            set { this[99] = value; }
+        }
+        public bool c_VE1
+        {
+            get { return (bool)this[109]; }
+            set { this[109] = value; }
+        }
+        public short LocaleIdASCII
+        {
+            get { return (short)this[110]; }
+            set { this[110] = value; }
+        }
+        public short LocaleIdFarEast
+        {
+            get { return (short)this[111]; }
+            set { this[111] = value; }
+        }
+        public string FontNameNonFarEast
+        {
+            get { return (string)this[112]; }
+            set { this[112] = value; }
+        }
+        public bool c_O3W
+        {
+            get { return (bool)this[113]; }
+            set { this[113] = value; }
+        }
+        public bool c_P3W
+        {
+            get { return (bool)this[114]; }
+            set { this[114] = value; }
+        }
+        public bool c_MEY
+        {
+            get { return (bool)this[115]; }
+            set { this[115] = value; }
+        }
+        public bool c_ZEY
+        {
+            get { return (bool)this[116]; }
+            set { this[116] = value; }
+        }
+        public string c_PX2
+        {
+            get { return (string)this[117]; }
+            set { this[117] = value; }
+        }
+        internal string FontNameEastAsia
+        {
+            get { return FontNameFarEast; }
+            set { FontNameFarEast = value; }
+        }
+        internal string FontNameFE
+        {
+            get { return FontNameFarEast; }
+            set { FontNameFarEast = value; }
+        }
+        internal string c_C5W
+        {
+            get { return FontNameFarEast; }
+            set { FontNameFarEast = value; }
+        }
+        internal string FontNameHAnsi
+        {
+            get { return FontNameNonFarEast; }
+            set { FontNameNonFarEast = value; }
+        }
+        internal string FontNameAnsi
+        {
+            get { return FontNameNonFarEast; }
+            set { FontNameNonFarEast = value; }
+        }
+        internal string c_E5W
+        {
+            get { return FontNameNonFarEast; }
+            set { FontNameNonFarEast = value; }
+        }
+        internal string c_E1W
+        {
+            get { return FontNameAscii; }
+            set { FontNameAscii = value; }
+        }
+        internal Color c_GUN
+        {
+            get { return c_WUN; }
+            set { c_WUN = value; }
+        }
+        internal TextureStyle c_AWX
+        {
+            get { return TextureStyle; }
+            set { TextureStyle = value; }
+        }
+        internal TextureStyle c_MVX
+        {
+            get { return TextureStyle; }
+            set { TextureStyle = value; }
+        }
+        /// <summary>The border around the text.</summary>
+        public Border Border
+        {
+            get { return (Border)this[BorderKey]; }
+        }
+
+        /// <summary>The font the text is drawn with.</summary>
+        public Font Font
+        {
+            get
+            {
+                FontStyle style = FontStyle.Regular;
+                if (Bold) style |= FontStyle.Bold;
+                if (Italic) style |= FontStyle.Italic;
+                if (UnderlineStyle != UnderlineStyle.None) style |= FontStyle.Underline;
+                if (Strikeout || DoubleStrike) style |= FontStyle.Strikeout;
+                float size = FontSize > 0 ? FontSize : 10f;
+                return new Font(FontName ?? "Times New Roman", size, style, GraphicsUnit.Point);
+            }
+        }
+
+        /// <summary>True when no toggle of the text is on.</summary>
+        public bool Regular
+        {
+            get { return !Bold && !Italic && UnderlineStyle == UnderlineStyle.None && !Strikeout; }
+        }
+
+        internal bool IsFormatChanged
+        {
+            get { return !IsDefault; }
+        }
+
+        /// <summary>The character style the format names (CharStyleName).</summary>
+        internal Style c_Z30
+        {
+            get
+            {
+                if (charStyle == null && CharStyleName != null && Document != null && Document.Styles != null)
+                    charStyle = Document.Styles.FindByName(CharStyleName) as Style;
+                return charStyle;
+            }
+            set { charStyle = value; }
+        }
+
+        internal Style CharStyle
+        {
+            get { return c_Z30; }
+        }
+
+        /// <summary>The sprms of the run, as a .doc read them or will write them.</summary>
+        internal c_W5A c_CUW
+        {
+            get { return sprms; }
+            set { sprms = value; }
+        }
+
+        /// <summary>Elements of the run's properties that the reader kept as they were.</summary>
+        internal List<XmlNode> c_RCZ
+        {
+            get
+            {
+                if (unparsedNodes == null)
+                    unparsedNodes = new List<XmlNode>();
+                return unparsedNodes;
+            }
+        }
+
+        internal List<Stream> c_YVX
+        {
+            get { return DirectCharacterProps; }
+        }
+
+        internal void LoadProperty(int key)
+        {
+        }
+
+        internal object GetPropertyValue(int key)
+        {
+            return this[key];
+        }
+
+        internal bool GetBoolValue(int key)
+        {
+            object value = this[key];
+            return value is bool && (bool)value;
+        }
+
+        /// <summary>A string value of the key, or null.</summary>
+        internal string c_YOO(int key)
+        {
+            return this[key] as string;
+        }
+
+        /// <summary>True when the toggle is set on in this format.</summary>
+        internal bool c_GFZ(int key)
+        {
+            return HasKey(key) && GetBoolValue(key);
+        }
+
+        /// <summary>True when the toggle is set off in this format.</summary>
+        internal bool c_HFZ(int key)
+        {
+            return HasKey(key) && !GetBoolValue(key);
+        }
+
+        internal override bool OverridesProperty(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object GetDefaultValue(int key)
+        {
+            switch (key)
+            {
+                case 1:
+                case 9:
+                case 63:
+                case 80:
+                    return Color.Empty;
+                case 2:
+                case 61:
+                case 68:
+                case 69:
+                case 112:
+                    return "Times New Roman";
+                case 3:
+                case 62:
+                    return 10f;
+                case 4:
+                case 5:
+                case 6:
+                case 14:
+                case 50:
+                case 51:
+                case 52:
+                case 53:
+                case 54:
+                case 55:
+                case 58:
+                case 59:
+                case 60:
+                case 71:
+                case 99:
+                case 109:
+                case 113:
+                case 114:
+                case 115:
+                case 116:
+                    return false;
+                case 7:
+                    return UnderlineStyle.None;
+                case 10:
+                    return SubSuperScript.None;
+                case 11:
+                case 18:
+                    return 0f;
+                case 70:
+                case 117:
+                    return null;
+                case 81:
+                    return TextureStyle.TextureNone;
+                case 110:
+                case 111:
+                    return (short)1033;
+                default:
+                    return null;
+            }
+        }
+
+        protected override FormatBase GetDefComposite(int key)
+        {
+            if (key == BorderKey)
+                return GetDefComposite(BorderKey, new Border(this, BorderKey));
+            return null;
+        }
+
+        public object Clone()
+        {
+            return c_NV1();
+        }
+
+        internal override object c_NV1()
+        {
+            CharacterFormat clone = (CharacterFormat)base.c_NV1();
+            clone.CopyProperties(this);
+            clone.unparsedNodes = unparsedNodes == null ? null : new List<XmlNode>(unparsedNodes);
+            return clone;
+        }
+
+        /// <summary>Takes every value of another format.</summary>
+        internal void CloneFrom(CharacterFormat source)
+        {
+            c_MMW(source);
+        }
+
+        /// <summary>Takes the values another format sets.</summary>
+        internal void CopyFormat(CharacterFormat source)
+        {
+            c_MMW(source);
+        }
+
+        internal override void c_TS2(FormatBase source)
+        {
+            base.c_TS2(source);
+            CharacterFormat format = source as CharacterFormat;
+            if (format != null)
+            {
+                charStyle = format.charStyle;
+                if (format.sprms != null)
+                    sprms = format.sprms;
+            }
+        }
+
+        /// <summary>Accepts the format's tracked changes: the deletion and insertion marks go.</summary>
+        internal override void c_CJ2()
+        {
+            c_O3W = false;
+            c_P3W = false;
+        }
+
+        /// <summary>Rejects the format's tracked changes.</summary>
+        internal void c_BJ2()
+        {
+            c_O3W = false;
+            c_P3W = false;
+        }
+    }
+}
