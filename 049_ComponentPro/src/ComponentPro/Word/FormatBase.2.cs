@@ -69,6 +69,12 @@ namespace ComponentPro.Word
         {
         }
 
+        /// <summary>Gives the format to its owner (a style, a paragraph, a row).</summary>
+        internal void _SetParent(OwnerHolder owner)
+        {
+            c_DNW(owner);
+        }
+
         /// <summary>Releases the format's values.</summary>
         internal virtual void c_ZNB()
         {

@@ -263,6 +263,18 @@ namespace ComponentPro.Word
             c_DNW(owner);
         }
 
+        internal void SetLevelOwner(OwnerHolder owner)
+        {
+            c_DNW(owner);
+        }
+
+        /// <summary>The paragraph style the level is linked to.</summary>
+        internal string StyleName
+        {
+            get { return ParagraphStyleName; }
+            set { ParagraphStyleName = value; }
+        }
+
         /// <summary>A numbered level (c_BU4) or a bulleted one (c_AU4) at an indent in points.</summary>
         internal static ListLevel c_BU4(int indent, int levelIndex, ListNumberType type, ListNumberAlignment alignment, ListStyle owner)
         {

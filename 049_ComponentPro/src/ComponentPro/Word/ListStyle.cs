@@ -1,6 +1,5 @@
 using System;
 
-using ComponentPro.Word.Properties;
 
 namespace ComponentPro.Word
 {

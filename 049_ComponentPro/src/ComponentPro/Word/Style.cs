@@ -159,7 +159,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Bases the style on the document's style of that name (kept by name until it exists).</summary>
-        public void ApplyBaseStyle(string baseName)
+        public virtual void ApplyBaseStyle(string baseName)
         {
             baseStyleName = baseName;
             Style style = null;

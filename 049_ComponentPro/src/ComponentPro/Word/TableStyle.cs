@@ -1,4 +1,3 @@
-using ComponentPro.Word.Properties;
 
 namespace ComponentPro.Word
 {
