@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// A paragraph item is a <see cref="TextRange"/>, <see cref="Picture"/>, <see cref="Field"/> object or <see cref="Watermark"/> object.
 	/// </summary>
-	public abstract class ParagraphItem : WidgetBase
+	public abstract partial class ParagraphItem : WidgetBase
 	{
 		/// <summary>
 		/// Gets the owner paragraph.

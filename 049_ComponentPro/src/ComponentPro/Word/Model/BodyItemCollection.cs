@@ -1,0 +1,30 @@
+// Written from its callers (048/049): no part holds it.
+using System;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The paragraphs and tables of a text body, in order.
+    /// </summary>
+    public class BodyItemCollection : NodeCollection
+    {
+        private static readonly Type[] bodyItemTypes = new Type[] { typeof(BodyItem) };
+
+        internal BodyItemCollection(Body body) : base(body.Document, body)
+        {
+        }
+
+        /// <summary>
+        /// Gets the paragraph or table at the index.
+        /// </summary>
+        public new BodyItem this[int index]
+        {
+            get { return (BodyItem)InnerList[index]; }
+        }
+
+        protected override Type[] TypesOfElement
+        {
+            get { return bodyItemTypes; }
+        }
+    }
+}

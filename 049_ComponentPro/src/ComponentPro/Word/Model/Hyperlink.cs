@@ -1,0 +1,13 @@
+// Written from its callers (048/049): no part holds it.
+using System;
+using System.Text.RegularExpressions;
+
+namespace ComponentPro.Word
+{
+    public class Hyperlink : object
+    {
+        public Hyperlink(WordField field)
+        {
+        }
+    }
+}

@@ -1,0 +1,47 @@
+// Written from its callers (048/049): no part holds it.
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// A comment mark's end: where the commented range starts or ends.
+    /// </summary>
+    public enum CommentMarkType
+    {
+        CommentStart = 0,
+        Start = CommentStart,
+        CommentBegin = CommentStart,
+        CommentEnd = 1
+    }
+
+    /// <summary>
+    /// A field character of a WordML or DOCX reader: the begin, separator or end of a field, or a simple field.
+    /// </summary>
+    public enum FieldCharType
+    {
+        Unknown,
+        Begin,
+        Seperate,
+        End,
+        SimpleField
+    }
+
+    /// <summary>
+    /// The kind of a form field, as the FFData flags store it (bits 0-1).
+    /// </summary>
+    public enum FormFieldType
+    {
+        TextInput = 0,
+        TextFormField = TextInput,
+        CheckBox = 1,
+        DropDown = 2
+    }
+
+    /// <summary>
+    /// The kind of a field mark: the field's start, separator or end.
+    /// </summary>
+    public enum FieldMarkType
+    {
+        FieldStart,
+        FieldSeparator,
+        FieldEnd
+    }
+}

@@ -1,0 +1,40 @@
+// Written from its callers (048/049): no part holds it.
+using System;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The items of a paragraph (text ranges, fields, pictures, breaks, marks ...), in order.
+    /// </summary>
+    public class ParagraphItemCollection : NodeCollection
+    {
+        private static readonly Type[] paragraphItemTypes = new Type[] { typeof(ParagraphItem) };
+
+        internal ParagraphItemCollection(Paragraph owner) : base(owner.Document, owner)
+        {
+        }
+
+        /// <summary>
+        /// Gets the item at the index.
+        /// </summary>
+        public new ParagraphItem this[int index]
+        {
+            get { return (ParagraphItem)InnerList[index]; }
+        }
+
+        internal override void OnInserted(int index, Node node)
+        {
+            ((ParagraphItem)node).c_VPW((Paragraph)OwnerNode, index);
+        }
+
+        internal override void OnRemoving(int index, Node node)
+        {
+            ((ParagraphItem)node).c_WPW();
+        }
+
+        protected override Type[] TypesOfElement
+        {
+            get { return paragraphItemTypes; }
+        }
+    }
+}

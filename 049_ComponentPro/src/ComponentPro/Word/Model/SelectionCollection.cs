@@ -1,0 +1,11 @@
+// Written from its callers (048/049): no part holds it.
+using System;
+using System.Text.RegularExpressions;
+
+namespace ComponentPro.Word
+{
+    public class SelectionCollection : System.Collections.Generic.List<TextSelection>
+    {
+
+    }
+}

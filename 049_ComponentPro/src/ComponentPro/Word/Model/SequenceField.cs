@@ -1,0 +1,18 @@
+// Written from its callers (048/049): no part holds it.
+using System;
+using System.Text.RegularExpressions;
+
+namespace ComponentPro.Word
+{
+    public class SequenceField : WordField
+    {
+        public SequenceField(WordDocument doc) : base(doc)
+        {
+        }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.SeqField; }
+        }
+    }
+}
