@@ -51,13 +51,13 @@ internal class ListOverrideLevelFormatCollection : ComponentPro.Word.XML.Seriali
         return this.InnerList.Add(overrideLevelFormat);
     }
 
-    internal override ComponentPro.Word.OwnerHolder CreateItem(XmlReaderXWPFWrapper reader)
+    internal override ComponentPro.Word.OwnerHolder CreateSerializingElement(ComponentPro.Word.ReadingContext context)
     {
         // The reader is not used. Each new item is tied only to the document.
         return new OverrideLevelFormat(Document);
     }
 
-    internal override string GetTagItemName()
+    internal override string GetElementName()
     {
         // Element name used for each override level when stored.
         return "override-level";  

@@ -11,7 +11,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Default deserialization helper class.
     /// </summary>
-    class DefaultXmlDeserializer : INodeReader, INodeReaderInternal
+    partial class DefaultXmlDeserializer : INodeReader, INodeReaderInternal
     {
         #region Private Fields
 
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
             ReadNode(node);
             // This must follow ReadNode, because a ref may name an id whose node appears later in
             // the document.
-            node.SerializationInfo.ResolveReferences(node);
+            node.c_K1A.ResolveReferences(node);
         }
         public bool HasAttribute(string name)
         {
@@ -95,10 +95,11 @@ namespace ComponentPro.Word
                 throw (new ArgumentException("name - string " + "can not be empty"));
             }
 
-            reader.GetAttribute(name);
-            Color result = Color.Black;
-
-            return result;
+            // The writer gives "#" and AARRGGBB in hex, or an empty value for an empty colour.
+            string text = reader.GetAttribute(name);
+            if (string.IsNullOrEmpty(text))
+                return Color.Empty;
+            return Color.FromArgb(int.Parse(text.Substring(1), System.Globalization.NumberStyles.HexNumber));
         }
         public DateTime ReadDateTime(string name)
         {
@@ -306,10 +307,10 @@ namespace ComponentPro.Word
                 {
                     // The id is taken before ReadAttributes so the node's own attribute reading
                     // sees it set.
-                    node.SerializationInfo.Id = XmlConvert.ToInt32(reader.GetAttribute("id"));
+                    node.c_K1A.Id = XmlConvert.ToInt32(reader.GetAttribute("id"));
                 }
 
-                node.ReadAttributes(this);
+                node.c_XT1(this);
                 // MoveToAttribute left the reader on an attribute. Without this, IsEmptyElement
                 // and Depth below would describe the attribute, not the element.
                 reader.MoveToElement();
@@ -332,7 +333,7 @@ namespace ComponentPro.Word
                     {
                         reader.Read();
                     }
-                    else if (!node.SerializationInfo.ReadStoreElement(this) && !node.ReadElement(this))
+                    else if (!node.c_K1A.ReadStoreElement(this) && !node.c_JU1(this))
                     {
                         reader.Skip();
                         continue;
@@ -365,7 +366,7 @@ namespace ComponentPro.Word
                     {
                         // The reader is still on the item's start tag here, so CreateItem can
                         // inspect it. If null is returned, ReadNode skips the element.
-                        SerializableNode item = collection.CreateItem(this);
+                        SerializableNode item = collection.CreateSerializingElement(this) as SerializableNode;
                         ReadNode(item);
                     }
                     else

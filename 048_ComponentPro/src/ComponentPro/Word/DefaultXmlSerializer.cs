@@ -12,7 +12,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Default serialization helper class.
     /// </summary>
-    class DefaultXmlSerializer : INodeWriter, INodeWriterInternal
+    partial class DefaultXmlSerializer : INodeWriter, INodeWriterInternal
     {
         #region Поля и конструктор
 
@@ -47,7 +47,7 @@ namespace ComponentPro.Word
         {
             // Ids must be assigned before any node is written, because WriteStores emits them as
             // refs.
-            node.SerializationInfo.PrepareForWrite();
+            node.c_K1A.PrepareForWrite();
             WriteNode(rootName, node, false);
         }
 
@@ -61,7 +61,7 @@ namespace ComponentPro.Word
         {
             // An ignored node emits nothing, not even an empty element. On read, its target keeps
             // its current contents.
-            if (node.SerializationInfo.Ignored == false)
+            if (node.c_K1A.Ignored == false)
             {
                 writer.WriteStartElement(name);
 
@@ -69,18 +69,18 @@ namespace ComponentPro.Word
                 // nodes never carry one, so a ref can only point at a collection item.
                 if (isItem)
                 {
-                    if (node.SerializationInfo.WriteId)
+                    if (node.c_K1A.WriteId)
                     {
                         // write the unique id of this object
-                        WriteAttribute("id", node.SerializationInfo.Id);
+                        WriteAttribute("id", node.c_K1A.Id);
                     }
                 }
 
                 // XML requires attributes before any child element, so WriteAttributes must come
                 // before WriteStores and WriteElements.
-                node.WriteAttributes(this);
-                node.SerializationInfo.WriteStores(this);
-                node.WriteElements(this);
+                node.c_EU1(this);
+                node.c_K1A.WriteStores(this);
+                node.c_GU1(this);
 
                 writer.WriteEndElement();
             }

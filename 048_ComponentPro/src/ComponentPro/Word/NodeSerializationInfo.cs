@@ -108,7 +108,7 @@ namespace ComponentPro.Word
                     // Other values, including ints left by a read, produce no output.
                     if (externalStore[name] is SerializableNode)
                     {
-                        writer.WriteReference(name, ((SerializableNode)externalStore[name]).SerializationInfo.Id);
+                        writer.WriteReference(name, ((SerializableNode)externalStore[name]).c_K1A.Id);
                     }
                 }
             }
@@ -169,7 +169,7 @@ namespace ComponentPro.Word
                     if (value != null)
                     {
                         // Parent
-                        value.SerializationInfo.ResolveReferences(value);
+                        value.c_K1A.ResolveReferences(value);
                     }
                     else
                     {
@@ -181,7 +181,7 @@ namespace ComponentPro.Word
                             {
                                 if (item != null)
                                 {
-                                    item.SerializationInfo.ResolveReferences(item);
+                                    item.c_K1A.ResolveReferences(item);
                                 }
                             }
                         }
@@ -200,7 +200,7 @@ namespace ComponentPro.Word
                     {
                         refId = (int)externalStore[name];
                     }
-                    owner.SetExternalReference(name, refId);
+                    owner.c_JJ2(name, refId);
                 }
             }
 
@@ -224,8 +224,8 @@ namespace ComponentPro.Word
                     if (value != null)
                     {
                         // Parent
-                        value.SerializationInfo.Cleared = true;
-                        value.SerializationInfo.PrepareForWrite();
+                        value.c_K1A.Cleared = true;
+                        value.c_K1A.PrepareForWrite();
                     }
                     else
                     {
@@ -238,9 +238,9 @@ namespace ComponentPro.Word
                             {
                                 if (item != null)
                                 {
-                                    item.SerializationInfo.Cleared = true;
-                                    item.SerializationInfo.Id = index;
-                                    item.SerializationInfo.PrepareForWrite();
+                                    item.c_K1A.Cleared = true;
+                                    item.c_K1A.Id = index;
+                                    item.c_K1A.PrepareForWrite();
                                     index++;
                                 }
                             }

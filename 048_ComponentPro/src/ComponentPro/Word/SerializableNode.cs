@@ -18,16 +18,19 @@ namespace ComponentPro.Word
     /// </remarks>
     public partial class SerializableNode : OwnerHolder
     {
+#if WORD_DUPLICATE // the same members stand in this class's other copy (049) under their c_ names (c_K1A, c_PR3, c_WNW, c_NV1, c_EU1, c_GU1, c_XT1, c_JU1, c_LU1, c_JJ2), which are kept
         /// <summary>
         /// Cache built lazily by the SerializableData property. Clones reset it to null so they
         /// never share it with the source node.
         /// </summary>
         SerializableData serializableData;
+#endif
 
         internal SerializableNode(WordDocument document, Node parent) : base(document, (OwnerHolder)parent)
         {
         }
 
+#if WORD_DUPLICATE // the same members stand in this class's other copy (049) under their c_ names (c_K1A, c_PR3, c_WNW, c_NV1, c_EU1, c_GU1, c_XT1, c_JU1, c_LU1, c_JJ2), which are kept
         #region internal metohds
 
         internal object CloneNode()
@@ -131,5 +134,6 @@ namespace ComponentPro.Word
         }
 
         #endregion
+#endif
     }
 }

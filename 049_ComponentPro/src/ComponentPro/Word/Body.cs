@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using ComponentPro.Word.Properties;
 using ComponentPro.Word.Layout;
-using ComponentPro.Word.Style;
 using ComponentPro.IO;
 
 namespace ComponentPro.Word

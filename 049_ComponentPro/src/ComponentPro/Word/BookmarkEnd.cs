@@ -113,7 +113,8 @@ namespace ComponentPro.Word
             return clone;
         }
 
-        internal override void c_EU1(ComponentPro.DocCommon.c_C1A writer)
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+        internal override void c_EU1(c_C1A writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
@@ -123,8 +124,10 @@ namespace ComponentPro.Word
                 writer.c_FU1("IsCellGroupBkmk", c_TVW);
             }
         }
+#endif
 
-        internal override void c_XT1(ComponentPro.DocCommon.c_D1A reader)
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+        internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
             // This sets the name directly, so no hyphen replacement is applied to loaded names.
@@ -136,5 +139,6 @@ namespace ComponentPro.Word
                 c_TVW = reader.c_SHE("IsCellGroupBkmk");
             }
         }
+#endif
     }
 }

@@ -128,7 +128,8 @@ namespace ComponentPro.Word
             return clone;
         }
 
-        internal override void c_EU1(ComponentPro.DocCommon.c_C1A writer)
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+        internal override void c_EU1(c_C1A writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.BookmarkStart);
@@ -139,8 +140,10 @@ namespace ComponentPro.Word
                 writer.c_FU1("IsCellGroupBkmk", c_TVW);
             }
         }
+#endif
 
-        internal override void c_XT1(ComponentPro.DocCommon.c_D1A reader)
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+        internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
             // The loaded name bypasses c_YYM, so hyphens are kept as read.
@@ -152,5 +155,6 @@ namespace ComponentPro.Word
                 c_TVW = reader.c_SHE("IsCellGroupBkmk");
             }
         }
+#endif
     }
 }

@@ -101,21 +101,25 @@ namespace ComponentPro.Word
         }
 #endif
 
-        internal override void c_EU1(ComponentPro.DocCommon.c_C1A writer)
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+        internal override void c_EU1(c_C1A writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.Break);
             // Only the break type is saved. The text range is not written here.
             writer.c_FU1("BreakType", this.BreakType);
         }
+#endif
 
-        internal override void c_XT1(ComponentPro.DocCommon.c_D1A reader)
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+        internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
             // Loading restores only the type and keeps the empty text range created by the
             // constructor.
             type = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
         }
+#endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()

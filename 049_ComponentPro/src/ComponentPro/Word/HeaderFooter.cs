@@ -1,5 +1,4 @@
 using ComponentPro.Word.Layout;
-using ComponentPro.Word.Style;
 
 namespace ComponentPro.Word
 {

@@ -69,6 +69,7 @@ namespace ComponentPro.Word
             this.InnerList.Clear();
         }
 
+#if WORD_DUPLICATE // the same members stand in this class's other copy (048) under the base's names, which are kept
         internal override ComponentPro.Word.OwnerHolder CreateItem(XmlReaderXWPFWrapper reader)
         {
             // The reader is not used. If the owner is not a ListStyle, the level is built with a
@@ -85,5 +86,6 @@ namespace ComponentPro.Word
             // Element name used for each level when stored.
             return "level";  
         }
+#endif
     }
 }

@@ -11,8 +11,8 @@ namespace ComponentPro.Word.XML
         /// <summary>
         /// Each subclass supplies its element name and its item factory.
         /// </summary>
-        internal abstract string GetTagItemName();
-        internal abstract ComponentPro.Word.OwnerHolder CreateItem(XmlReaderXWPFWrapper reader);
+        internal abstract string GetElementName();
+        internal abstract ComponentPro.Word.OwnerHolder CreateSerializingElement(ReadingContext context);
 
         /// <summary>
         /// Constructs serializable node collection
@@ -29,10 +29,10 @@ namespace ComponentPro.Word.XML
         /// </summary>
         /// <param name="reader">XML Reader.</param>
         /// <returns>Returns node that loaded from store file.</returns>
-        internal ComponentPro.Word.XML.SerializableNode LoadItem(XmlReaderXWPFWrapper reader)
+        internal SerializableNode LoadItem(ReadingContext reader)
         {
             // CreateItem may return null. Then nothing is added and null is returned.
-            ComponentPro.Word.OwnerHolder node = this.CreateItem(reader);
+            ComponentPro.Word.OwnerHolder node = this.CreateSerializingElement(reader);
 
             if (node != null)
             {
@@ -41,7 +41,7 @@ namespace ComponentPro.Word.XML
                 node.SetOwner(this.OwnerObject);
             }
             // A node that is not a SerializableNode is still added, but the caller gets null.
-            return node as ComponentPro.Word.XML.SerializableNode;
+            return node as SerializableNode;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace ComponentPro.Word.XML
         {
             get
             {
-                return this.GetTagItemName();
+                return this.GetElementName();
             }
         }
 
@@ -60,7 +60,7 @@ namespace ComponentPro.Word.XML
             foreach (SerializableNode node in InnerList)
             {
                 // Clones go straight into the target's inner list. Their owner is not set here.
-                toObject.InnerList.Add(node.CloneNode());
+                toObject.InnerList.Add(node.c_PR3());
             }
         }
     }

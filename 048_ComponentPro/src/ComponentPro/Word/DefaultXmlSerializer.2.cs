@@ -1,0 +1,37 @@
+// Written from its callers: the node XML writer under the names the nodes' c_EU1/c_GU1 overrides call (c_C1A,
+// c_E1A), each handed on to the writer's own member; c_L1A, which WordDocument creates to save its XML format.
+using System;
+using System.Drawing;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    partial class DefaultXmlSerializer
+    {
+        void c_C1A.c_FU1(string name, float value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, double value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, int value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, string value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, Enum value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, bool value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, Color value) { WriteAttribute(name, value); }
+        void c_C1A.c_FU1(string name, DateTime value) { WriteAttribute(name, value); }
+        void c_E1A.c_HU1(string name, byte[] value) { WriteBase64(name, value); }
+        void c_E1A.c_DY3(string name, string value) { WriteElementString(name, value); }
+    }
+
+    /// <summary>
+    /// Writes a document (or any serializable node) as the root element of the XML format.
+    /// </summary>
+    internal class c_L1A : DefaultXmlSerializer
+    {
+        internal c_L1A(XmlWriter writer) : base(writer)
+        {
+        }
+
+        internal void c_HPC(SerializableNode node)
+        {
+            Serialize(node);
+        }
+    }
+}
