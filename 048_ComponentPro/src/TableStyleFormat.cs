@@ -73,14 +73,14 @@ internal class TableStyleFormat: ComponentPro.Word.FormatBase
     /// <summary>
     /// True only when the key is stored explicitly.
     /// </summary>
-    internal override bool c_FFX(int key)
+    internal override bool c_VFX(int key)
     {
         if (HasKey(key))
             return true;
         return false;
     }
 
-    internal override Object c_KQ2(int key)
+    internal override Object c_ZQ2(int key)
     {
         Object val = null;
         switch (key)

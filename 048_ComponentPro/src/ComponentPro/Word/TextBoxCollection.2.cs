@@ -17,12 +17,12 @@ namespace ComponentPro.Word
         /// The context argument is ignored; each new item is a text box paragraph item created by
         /// the owning document.
         /// </summary>
-        internal override OwnerHolder c_SGT(c_C1A context)
+        internal override OwnerHolder CreateSerializingElement(ReadingContext context)
         {
             return Document.CreateParagraphItem(ParagraphItemType.TextBox);
         }
 
-        internal override string c_ZMW()
+        internal override string GetElementName()
         {
             return "textboxes";
         }

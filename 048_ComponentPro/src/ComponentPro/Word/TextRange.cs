@@ -88,6 +88,7 @@ namespace ComponentPro.Word
             set { _nLength = value; }
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override int EndRange
         {
             get
@@ -95,6 +96,7 @@ namespace ComponentPro.Word
                 return base.EndRange + _nLength;
             }
         }
+#endif
 
         private bool _isCompRundescrdirty;
         internal bool _isRunDescrDirty
@@ -110,6 +112,7 @@ namespace ComponentPro.Word
             m_charFormat.SetOwner(this);
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void Init(Paragraph owner, int pos)
         {
             // The length is cleared before re-attaching, so that assigning the kept text below
@@ -119,7 +122,9 @@ namespace ComponentPro.Word
             //  Sets the text with new Owner set.
             Text = _text;
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void Reset()
         {
             base.Reset();
@@ -131,18 +136,23 @@ namespace ComponentPro.Word
                 OwnerParagraph.ChangeParaItemText(this, string.Empty);
             }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override object Clone()
         {
             TextRange textRange = (TextRange)base.Clone();
             textRange._text = Text;
             return (object)textRange;
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void InitComparability(WordDocument doc, OwnerHolder owner)
         {
             base.InitComparability(doc, owner);
         }
+#endif
 
         /// <summary>
         /// Applies the text format to the text.
@@ -154,17 +164,22 @@ namespace ComponentPro.Word
                 m_charFormat = charFormat.Clone() as CharacterFormat;
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void SerializeProperties()
         {
             properties.AddSchemaValue("character-format", m_charFormat);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void Serialize(XDLWriter writer)
         {
             base.Serialize(writer);
             writer.WriteValue("text", this.Text);
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override bool Deserialize(XDLReader reader)
         {
             if (reader.NodeName == "text")
@@ -182,6 +197,7 @@ namespace ComponentPro.Word
             }
             return false;
         }
+#endif
 
         /// <summary>
         /// Create an paragraph item layout information corresponding to this paragraph item

@@ -33,7 +33,7 @@ namespace ComponentPro.Word
         internal SprmCollection sprms;		// Collection of sprms. 
         #endregion
 		#region Protected methods
-        internal abstract object GetDefaultValue(int key);
+        internal abstract object c_ZQ2(int key);
 
         #endregion
         #region Internal methods
@@ -105,7 +105,7 @@ namespace ComponentPro.Word
                 // The type-specific default is the last fallback, used only when every earlier
                 // source gave null.
                 if (val == null)
-                    val = GetDefaultValue(key);
+                    val = c_ZQ2(key);
 
                 return val;
             }
@@ -189,7 +189,7 @@ namespace ComponentPro.Word
        #region Internal methods
 
 
-	   internal void CopyFrom(FormatBase source)
+	   internal virtual void c_KZX(FormatBase source)
 		{
             // properties are copied only when the source is none of these types.
             if (!(source is ParagraphFormat) && !(source is CharacterFormat) && !(source is RowFormat))
@@ -201,11 +201,11 @@ namespace ComponentPro.Word
                 updateFlags.Clear();
 
             // also copy the property revision info
-            CopyRevisionInfo(source);
+            c_TS2(source);
 		}
 
         
-        internal virtual void CopyRevisionInfo(FormatBase source)
+        internal virtual void c_TS2(FormatBase source)
         {
        
         }
@@ -346,7 +346,7 @@ namespace ComponentPro.Word
 				this.OwnerFormat.OnChange(format, propKey);
 		}
 
-        internal virtual bool OverridesProperty(int key)
+        internal virtual bool c_VFX(int key)
         {
             return false;
         }
@@ -360,7 +360,7 @@ namespace ComponentPro.Word
         }
 
 
-        internal virtual void Cleanup()
+        internal virtual void c_ZNB()
         {
             if (this.propertyStore != null)
             {
@@ -482,7 +482,7 @@ namespace ComponentPro.Word
 
        #region internal methods
 
-        internal virtual void TruncateSprms()
+        internal virtual void c_CJ2()
         {
             if (sprms == null)// sprms not initialised, do nothing.
                 return;
@@ -568,6 +568,10 @@ namespace ComponentPro.Word
         {
         }
 
+        internal virtual void c_TF2()
+        {
+        }
+
 	internal void CopyProperties(FormatBase source)
         {
             Dictionary<int, Object> sourceProperties = source.Properties;
@@ -591,7 +595,7 @@ namespace ComponentPro.Word
 
             if (format != null && !Properties.ContainsKey(fullKey) && format.CharStyle != null)
             {
-                if (format.CharStyle.CharacterFormat.OverridesProperty(key))
+                if (format.CharStyle.CharacterFormat.c_VFX(key))
                     return true;
             }
 

@@ -105,7 +105,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal virtual int EndPosition
+		internal virtual int c_UPW
 		{
 			get
 			{
@@ -141,7 +141,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		protected ParagraphItem(WordDocument doc) : base(doc, null) { }
 
-		internal virtual void SetStartPosition(Paragraph owner, int position)
+		internal virtual void c_VPW(Paragraph owner, int position)
 		{
 			// Position may be set only by the item's own paragraph, and only while c_NLW is set.
 			if (owner == null) {
@@ -157,6 +157,13 @@ namespace ComponentPro.Word
 			}
 
 			StartPosition = position;
+		}
+
+		/// <summary>
+		/// Called when the item is taken out of its paragraph; the items that put text into the paragraph take it out.
+		/// </summary>
+		internal virtual void c_WPW()
+		{
 		}
 
 		internal virtual void ValidateOwner()
@@ -199,7 +206,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Cleans up the character format of the item.
 		/// </summary>
-		internal virtual void Cleanup()
+		internal virtual void c_ZNB()
 		{
 			if (CharFormat != null) {
 				CharFormat.c_ZNB();

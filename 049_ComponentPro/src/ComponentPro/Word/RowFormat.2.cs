@@ -189,12 +189,14 @@ namespace ComponentPro.Word
 		/// Returns true only when a value is stored for the key, so a default value never counts as
 		/// updated.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override bool IsUpdated( int key )
 		{
 			if (this.HasKey( key ))
 				return true;
 			return false;
 		}
+#endif
 		
 		/// <summary>
 		/// Borders and margins are handled only once a value is stored for them.
@@ -215,6 +217,7 @@ namespace ComponentPro.Word
 		/// RK_CellMargins, throws NotImplementedException, so each new scalar key needs a case
 		/// here.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override object GetDefault( int key )
 		{
 			switch (key)
@@ -241,6 +244,7 @@ namespace ComponentPro.Word
 				    throw new NotImplementedException();
 			}
 		}
+#endif
 		
 		/// <summary>
 		/// Only borders and margins are composite; any other key gets null.

@@ -135,19 +135,19 @@ namespace ComponentPro.Word
             TableStyle clone = (TableStyle)base.c_NV1();
 
             clone._pf = new ParagraphFormat(Document);
-            clone._pf.CopyFrom(_pf);
+            clone._pf.c_KZX(_pf);
             clone._pf._SetParent(clone);
 
             clone._tpe = new TablePropertiesEditor(Document);
-            clone._tpe.CopyFrom(_tpe);
+            clone._tpe.c_KZX(_tpe);
             clone._tpe._SetParent(clone);
 
             clone._tcpe = new TableCellPropertiesEditor(Document);
-            clone._tcpe.CopyFrom(_tcpe);
+            clone._tcpe.c_KZX(_tcpe);
             clone._tcpe._SetParent(clone);
 
             clone._trpe = new TableRowPropertiesEditor(Document);
-            clone._trpe.CopyFrom(_trpe);
+            clone._trpe.c_KZX(_trpe);
             clone._trpe._SetParent(clone);
 
             return clone;

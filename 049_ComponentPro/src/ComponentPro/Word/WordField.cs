@@ -324,6 +324,7 @@ namespace ComponentPro.Word
         /// Write this class to XML stream.
         /// </summary>
         /// <param name="writer">The DocxWriter object.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void ToXmlInternal(XmlTreeWriter writer)
         {
             base.ToXmlInternal(writer);
@@ -342,11 +343,13 @@ namespace ComponentPro.Word
             if (!(fieldValue == null || fieldValue == ""))
                 writer.WriteAttribute("FieldValue", fieldValue);
         }
+#endif
 
         /// <summary>
         /// Reads the document content.
         /// </summary>
         /// <param name="reader">The XML reader.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void FromXmlInternal(XmlTreeReader reader)
         {
             base.FromXmlInternal(reader);
@@ -364,6 +367,7 @@ namespace ComponentPro.Word
             if (reader.HasAttribute("FieldValue"))
                 this.fieldValue = reader.GetAttribute("FieldValue");
         }
+#endif
 
         /// <summary>
         /// Parses a filed code and sets the field's properties.

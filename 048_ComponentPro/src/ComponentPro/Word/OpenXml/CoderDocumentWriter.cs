@@ -667,8 +667,8 @@ namespace ComponentPro.Word.OpenXml
 						if (para.NextSibling == null)
 						{
 							newParagraph = new Paragraph(para.Document);
-							newParagraph.ParagraphFormat.CopyFrom(para.ParagraphFormat);
-							newParagraph.ParagraphBreakFormat.CopyFrom(para.ParagraphBreakFormat);
+							newParagraph.ParagraphFormat.c_KZX(para.ParagraphFormat);
+							newParagraph.ParagraphBreakFormat.c_KZX(para.ParagraphBreakFormat);
 							newParagraph.Items.Add(newTextRange);
 							currentIndex = para.IndexOfSelf() + 1;
 							para.OwnerBody.ChildNodes.Insert(currentIndex, newParagraph);
