@@ -174,6 +174,11 @@ internal abstract class c_J7A
         return written;
     }
 
+    // Releases what the record holds (images, buffers); records that hold nothing keep this.
+    internal virtual void c_ZNB()
+    {
+    }
+
     // Reads byteCount bytes of data from offset as UTF-16 text.
     internal static string c_YHE(byte[] data, int offset, int byteCount)
     {

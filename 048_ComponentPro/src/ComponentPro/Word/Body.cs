@@ -395,9 +395,9 @@ namespace ComponentPro.Word
 			return 0;
 		}
 
-		internal override object Clone()
+		internal override object c_NV1()
 		{
-			Body clonedBody = (Body)base.Clone();
+			Body clonedBody = (Body)base.c_NV1();
 			// The cloned body gets its own item collection filled from this body's children. The
 			// paragraph and table views are rebuilt over it, so none of them point back to this
 			// body.
@@ -408,13 +408,13 @@ namespace ComponentPro.Word
 			return clonedBody;
 		}
 
-		internal override void SetOwnerInDescendants(WordDocument doc, OwnerHolder owner)
+		internal override void c_WNW(WordDocument doc, OwnerHolder owner)
 		{
 			Node child = null;
 			for (int i = 0, count = ChildNodes.Count; i < count; i++)
 			{
 				child = ChildNodes[i];
-				child.SetOwnerInDescendants(doc, owner);
+				child.c_WNW(doc, owner);
 			}
 		}
 
@@ -630,9 +630,9 @@ namespace ComponentPro.Word
 
 		#region protecded methods
 
-		internal override void LinkManaged()
+		internal override void c_LU1()
 		{
-			this.manager.AddManagedObject("paragraphs", this.itemCollection);
+			this.c_K1A.c_SNH("paragraphs", this.itemCollection);
 		}
 
 		/// <summary>

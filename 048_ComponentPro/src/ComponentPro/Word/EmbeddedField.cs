@@ -13,33 +13,33 @@ namespace ComponentPro.Word
             c_MN3 = ParagraphItemType.EmbedField;
 		}
 
-        internal override void c_WT1()
+        internal override void c_LU1()
         {
-            base.c_WT1();
+            base.c_LU1();
         }
 
-        internal override void c_HT1( c_A1A reader )
+        internal override void c_XT1( c_D1A reader )
         {
-            base.c_HT1( reader );
+            base.c_XT1( reader );
             // When StoragePicLocation is absent, neither value is read, so the location stays 0
             // and the item is not an OLE2 object.
-            if ( !reader.c_JT1( "StoragePicLocation" ) )
+            if ( !reader.c_YT1( "StoragePicLocation" ) )
                 return;
 
-            this.m_picLocation = reader.c_WV1( "StoragePicLocation" );
-            this.m_isOle2Object = reader.c_GHE( "Ole2Object" );
+            this.m_picLocation = reader.c_LW1( "StoragePicLocation" );
+            this.m_isOle2Object = reader.c_SHE( "Ole2Object" );
         }
 
-        internal override void c_PT1( c_Z0A writer )
+        internal override void c_EU1( c_C1A writer )
         {
-            base.c_PT1( writer );    
+            base.c_EU1( writer );    
             // A location of zero or less counts as absent, so neither value is written. The reader
             // then keeps its defaults, and a save followed by a load gives the same state.
             if ( m_picLocation <= 0 )
                 return;
 
-            writer.c_QT1( "StoragePicLocation", m_picLocation );
-            writer.c_QT1( "Ole2Object", m_isOle2Object );
+            writer.c_FU1( "StoragePicLocation", m_picLocation );
+            writer.c_FU1( "Ole2Object", m_isOle2Object );
         }
 
         public override NodeType NodeType
@@ -74,10 +74,10 @@ namespace ComponentPro.Word
         }
 
 
-        internal override object c_XU1()
+        internal override object c_NV1()
         {
             // No fields are copied beyond what the base clone does.
-            EmbeddedField clone = (EmbeddedField)base.c_XU1();
+            EmbeddedField clone = (EmbeddedField)base.c_NV1();
             return clone;
         }
     }

@@ -723,6 +723,7 @@ namespace ComponentPro.Word
 		/// Clones this instance.Returns <see cref="T:System.Object">System.Object</see>
 		/// </summary>
 		/// <returns>cloned object</returns>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override object Clone()
 		{
 			Picture pic = (Picture)base.Clone();
@@ -749,8 +750,10 @@ namespace ComponentPro.Word
 			pic.resolved = true;
 			return pic;
 		}
+#endif
 
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void Resolve(WordDocument doc, OwnerHolder owner)
 		{
 
@@ -764,6 +767,7 @@ namespace ComponentPro.Word
 			if (textBoxBody != null)
 				textBoxBody.Resolve(doc, owner);
 		}
+#endif
 
 
 		#region Serialization Helpers
@@ -773,6 +777,7 @@ namespace ComponentPro.Word
 		/// Called before child objects are saved.
 		/// </summary>
 		/// <param name="info">The serialization info.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void BeforeWriteXml(ObjectWriteInfo info)
 		{
 			base.BeforeWriteXml(info);
@@ -806,11 +811,13 @@ namespace ComponentPro.Word
 			}
 
 		}
+#endif
 
 		/// <summary>
 		/// Called after child objects have been read during serialization. 
 		/// </summary>
 		/// <param name="info">The serialization info.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void AfterReadXml(ObjectReadInfo info)
 		{
 			base.AfterReadXml(info);
@@ -856,10 +863,12 @@ namespace ComponentPro.Word
 				isHeader = info.GetBoolean("IsHeader");
 
 		}
+#endif
 		/// <summary>
 		/// Extend the Save method
 		/// </summary>
 		/// <param name="info">The serialization info.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void OnSaveXml(ObjectSaveInfo info)
 		{
 			base.OnSaveXml(info);
@@ -868,11 +877,13 @@ namespace ComponentPro.Word
 				info.AddCompressed("image", _imageBytes);
 
 		}
+#endif
 
 		/// <summary>
 		/// Extend the load
 		/// </summary>
 		/// <param name="info">The SerObjectInfo</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override bool OnLoadXml(ObjectLoadInfo info)
 		{
 			base.OnLoadXml(info);
@@ -893,18 +904,22 @@ namespace ComponentPro.Word
 			}
 			return false;
 		}
+#endif
 
 
 		/// <summary>
 		/// Prepare child item for serialization.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void PrepareChildItemsForSerialize()
 		{
 			this.objInfo.AddNotZero("character-format", format);
 			this.objInfo.AddNotZero("shape-format", inlineObject);
 		}
+#endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void Dispose()
 		{
 			base.Dispose();
@@ -921,6 +936,7 @@ namespace ComponentPro.Word
 				textBoxBody = null;
 			}
 		}
+#endif
 #endif
 
 		#endregion

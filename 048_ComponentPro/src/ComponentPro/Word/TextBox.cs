@@ -77,8 +77,8 @@ namespace ComponentPro.Word {
         /// its owner, or the owner's parent holder, is a HeaderFooter, registered with the
         /// document, and its visited flag is cleared.
         /// </summary>
-        internal override void AttachToDocument(WordDocument document, OwnerHolder owner) {
-            bodyValue.AttachToDocument(document, owner);
+        internal override void c_WNW(WordDocument document, OwnerHolder owner) {
+            bodyValue.c_WNW(document, owner);
             if (owner.ParentHolder != null && owner.ParentHolder is HeaderFooter ||
                  owner is HeaderFooter) {
                 this.TextBoxFormat.IsInHeaderFooter = true;
@@ -93,8 +93,8 @@ namespace ComponentPro.Word {
         /// the copied body gets the copied body as owner. Unlike attaching, a fresh copy starts
         /// with its visited flag set.
         /// </summary>
-        internal override object CloneNode() {
-            TextBox o = (TextBox)base.CloneNode();
+        internal override object c_NV1() {
+            TextBox o = (TextBox)base.c_NV1();
             o.bodyValue = (Body)bodyValue.Clone();
             int i = 0;
             int count = o.bodyValue.InnerItems.Count;
@@ -115,13 +115,13 @@ namespace ComponentPro.Word {
         /// Attaching to a paragraph also adds the box to the document's text box list, and
         /// detaching removes it. DetachFromParagraph does not call the base method.
         /// </summary>
-        internal override void AttachToParagraph(Paragraph paragraph, int index) {
-            base.AttachToParagraph(paragraph, index);
+        internal override void c_VPW(Paragraph paragraph, int index) {
+            base.c_VPW(paragraph, index);
             Document.TextBoxes.AddInternal(this);
         }
 
 
-        internal override void DetachFromParagraph() { Document.TextBoxes.RemoveInternal(this); }
+        internal override void c_WPW() { Document.TextBoxes.RemoveInternal(this); }
 
 
         /// <summary>
@@ -138,8 +138,8 @@ namespace ComponentPro.Word {
         /// After release both the body and the format are null, so ChildNodes throws a
         /// NullReferenceException and Body and TextBoxFormat return null.
         /// </summary>
-        internal override void Release() {
-            base.Release();
+        internal override void c_ZNB() {
+            base.c_ZNB();
             if (bodyValue != null) {
                 bodyValue.Release();
                 bodyValue = null;
@@ -496,15 +496,15 @@ namespace ComponentPro.Word {
         }
 
 
-        internal override void WriteChildren() {
-            propertyWriter.AddChild("body", Body);
-            propertyWriter.AddChild("textbox-format", TextBoxFormat);
+        internal override void c_LU1() {
+            this.c_K1A.c_SNH("body", Body);
+            this.c_K1A.c_SNH("textbox-format", TextBoxFormat);
         }
 
 
-        internal override void WriteAttributes(NodeAttributeWriter writer) {
-            base.WriteAttributes(writer);
-            writer.WriteValue("type", ParagraphItemType.TextBox);
+        internal override void c_EU1(c_C1A writer) {
+            base.c_EU1(writer);
+            writer.c_FU1("type", ParagraphItemType.TextBox);
         }
 
 

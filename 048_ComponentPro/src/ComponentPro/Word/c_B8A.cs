@@ -81,7 +81,7 @@ namespace ComponentPro.Word
             return isL1 - isL;
         }
 
-        internal virtual void c_ZNB()
+        internal override void c_ZNB()
         {
         }
 

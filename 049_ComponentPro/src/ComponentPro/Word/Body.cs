@@ -411,6 +411,7 @@ namespace ComponentPro.Word
 
 		#region 复制
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override object clone()
 		{
 			// The copy gets its own item collection, with the paragraph and table collections
@@ -423,7 +424,9 @@ namespace ComponentPro.Word
 
 			return body;
 		}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void setDocument(WordDocument doc, OwnerHolder holder)
 		{
 			Node node = null;
@@ -434,6 +437,7 @@ namespace ComponentPro.Word
 				node.setDocument(doc, holder);
 			}
 		}
+#endif
 
 		#endregion
 
@@ -635,12 +639,14 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Writes the XML of this instance to document.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void writeXContent()
 		{
 			// Tables and other body items are written under the same "paragraphs" name as
 			// paragraphs.
 			this.m_owner.writeXContent("paragraphs", this.m_Items);
 		}
+#endif
 
 		#endregion
 	}

@@ -702,11 +702,11 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Overrides CloneNodeCore
 		/// </summary>
-		internal override object CloneNodeCore()
+		internal override object c_NV1()
 		{
 			// The base clone copies fields shallowly. Reference-type state is replaced with copies
 			// below.
-			Picture returnPic = (Picture)base.CloneNodeCore();
+			Picture returnPic = (Picture)base.c_NV1();
 
 			// A picture without image bytes is not cloned and null is returned. Reading ImageBytes
 			// here may flush the clone's pending changes.
@@ -745,7 +745,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="doc">doc that will own the cloned doc items.</param>
 		/// <param name="ownerHolder">The owner holder of the cloned items.</param>
-		internal override void InternalClone(WordDocument doc, OwnerHolder ownerHolder)
+		internal override void c_WNW(WordDocument doc, OwnerHolder ownerHolder)
 		{
 			// A picture cloned into a header or footer, directly or through its owner, is flagged
 			// as a header picture. The flag is then written as IsHeader.
@@ -755,57 +755,57 @@ namespace ComponentPro.Word
 			// target document.
 			Document.CheckInsertNode(doc, this);
 
-			shapeFormat.InternalClone(doc, ownerHolder);
+			shapeFormat.c_WNW(doc, ownerHolder);
 
 			//Clear the InternalClone flag in Picture.
 			isInternalClone = false;
 
 			// Recursively clones the body of picture
 			if (pictureGroup != null)
-				pictureGroup.InternalClone(doc, ownerHolder);
+				pictureGroup.c_WNW(doc, ownerHolder);
 		}
 
 		/// <summary>
 		/// Override Write2()
 		/// </summary>
 		/// <param name="writer">WordWriter</param>
-		internal override void Write2(Writer writer)
+		internal override void c_EU1(c_C1A writer)
 		{
 			#region Write attribute
-			base.Write2(writer);
+			base.c_EU1(writer);
 			// Width and height go through ImageSize, which may decode the image to resolve an
 			// unknown size. IsMetafile is written from the wrapper's type, not from the isMetafile
 			// field.
-			writer.WriteAttribute("type", ParagraphItemType.Picture);
+			writer.c_FU1("type", ParagraphItemType.Picture);
 			//write width
-			writer.WriteAttribute("width", ImageSize.Width);
+			writer.c_FU1("width", ImageSize.Width);
 			//write height
-			writer.WriteAttribute("height", ImageSize.Height);
+			writer.c_FU1("height", ImageSize.Height);
 			//write xscale
-			writer.WriteAttribute("WidthScale", this.horzScale);
+			writer.c_FU1("WidthScale", this.horzScale);
 			//write yScale
-			writer.WriteAttribute("HeightScale", this.vertScale);
+			writer.c_FU1("HeightScale", this.vertScale);
 			//write whether is metafile
-			writer.WriteAttribute("IsMetafile", this.SimpleImage is SimpleMetafile);
+			writer.c_FU1("IsMetafile", this.SimpleImage is SimpleMetafile);
 			//write origin attribute if is float picture
 			if (textWrappingStyle != TextWrappingStyle.Inline)
 			{
 				// Only floating pictures write these attributes. Read treats each one as optional,
 				// so inline pictures keep the field defaults.
-				writer.WriteAttribute("HorizontalOrigin", this.horzOrigin);
-				writer.WriteAttribute("VerticalOrigin", this.vertOrigin);
-				writer.WriteAttribute("VerticalPosition", this.vertPos);
-				writer.WriteAttribute("HorizontalPosition", this.horzPos);
-				writer.WriteAttribute("WrappingStyle", this.textWrappingStyle);
-				writer.WriteAttribute("WrappingType", this.textWrappingType);
-				writer.WriteAttribute("IsBelowText", this.isBelowText);
-				writer.WriteAttribute("HorizontalAlignment", this.wordHorzAlign);
-				writer.WriteAttribute("VerticalAlignment", this.wordVertAlign);
-				writer.WriteAttribute("ShapeID", shapeID);
+				writer.c_FU1("HorizontalOrigin", this.horzOrigin);
+				writer.c_FU1("VerticalOrigin", this.vertOrigin);
+				writer.c_FU1("VerticalPosition", this.vertPos);
+				writer.c_FU1("HorizontalPosition", this.horzPos);
+				writer.c_FU1("WrappingStyle", this.textWrappingStyle);
+				writer.c_FU1("WrappingType", this.textWrappingType);
+				writer.c_FU1("IsBelowText", this.isBelowText);
+				writer.c_FU1("HorizontalAlignment", this.wordHorzAlign);
+				writer.c_FU1("VerticalAlignment", this.wordVertAlign);
+				writer.c_FU1("ShapeID", shapeID);
 				// IsHeader is written only when true. Read leaves it false when the attribute is
 				// absent.
 				if (isHeader)
-					writer.WriteAttribute("IsHeader", isHeader);
+					writer.c_FU1("IsHeader", isHeader);
 			}
 			#endregion
 		}
@@ -814,57 +814,57 @@ namespace ComponentPro.Word
 		/// Override Read(Reader word)
 		/// </summary>
 		/// <param name="word">WordReader</param>
-		internal override void Read(Reader word)
+		internal override void c_XT1(c_D1A word)
 		{
 			// Width, height and both scales are read unconditionally because Write2 always writes
 			// them. The remaining attributes are read only if present.
-			base.Read(word);
+			base.c_XT1(word);
 			//read picture size
-			imageSize.Width = (float)word.ReadSingle("width");
-			imageSize.Height = (float)word.ReadSingle("height");
-			horzScale = (float)word.ReadSingle("WidthScale");
-			vertScale = (float)word.ReadSingle("HeightScale");
+			imageSize.Width = (float)word.c_RW1("width");
+			imageSize.Height = (float)word.c_RW1("height");
+			horzScale = (float)word.c_RW1("WidthScale");
+			vertScale = (float)word.c_RW1("HeightScale");
 			//picture is meta file
-			if (word.IsContentExist("IsMetafile"))
-				isMetafile = word.ReadBoolean("IsMetafile");
+			if (word.c_YT1("IsMetafile"))
+				isMetafile = word.c_SHE("IsMetafile");
 
 			//picture is floating
-			if (word.IsContentExist("HorizontalOrigin"))
-				horzOrigin = (HorizontalOrigin)word.ReadEnum("HorizontalOrigin", typeof(HorizontalOrigin));
-			if (word.IsContentExist("VerticalOrigin"))
-				vertOrigin = (VerticalOrigin)word.ReadEnum("VerticalOrigin", typeof(VerticalOrigin));
-			if (word.IsContentExist("VerticalPosition"))
-				vertPos = (float)word.ReadSingle("VerticalPosition");
-			if (word.IsContentExist("HorizontalPosition"))
-				horzPos = (float)word.ReadSingle("HorizontalPosition");
-			if (word.IsContentExist("WrappingStyle"))
-				textWrappingStyle = (TextWrappingStyle)word.ReadEnum("WrappingStyle", typeof(TextWrappingStyle));
-			if (word.IsContentExist("WrappingType"))
-				textWrappingType = (TextWrappingType)word.ReadEnum("WrappingType", typeof(TextWrappingType));
-			if (word.IsContentExist("IsBelowText"))
-				isBelowText = word.ReadBoolean("IsBelowText");
-			if (word.IsContentExist("HorizontalAlignment"))
-				wordHorzAlign = (WordHorizontalAlignment)word.ReadEnum("HorizontalAlignment", typeof(WordHorizontalAlignment));
-			if (word.IsContentExist("VerticalAlignment"))
-				wordVertAlign = (WordVerticalAlignment)word.ReadEnum("VerticalAlignment", typeof(WordVerticalAlignment));
-			if (word.IsContentExist("ShapeID"))
-				shapeID = word.ReadInt("ShapeID");
-			if (word.IsContentExist("IsHeader"))
-				isHeader = word.ReadBoolean("IsHeader");
+			if (word.c_YT1("HorizontalOrigin"))
+				horzOrigin = (HorizontalOrigin)word.c_AU1("HorizontalOrigin", typeof(HorizontalOrigin));
+			if (word.c_YT1("VerticalOrigin"))
+				vertOrigin = (VerticalOrigin)word.c_AU1("VerticalOrigin", typeof(VerticalOrigin));
+			if (word.c_YT1("VerticalPosition"))
+				vertPos = (float)word.c_RW1("VerticalPosition");
+			if (word.c_YT1("HorizontalPosition"))
+				horzPos = (float)word.c_RW1("HorizontalPosition");
+			if (word.c_YT1("WrappingStyle"))
+				textWrappingStyle = (TextWrappingStyle)word.c_AU1("WrappingStyle", typeof(TextWrappingStyle));
+			if (word.c_YT1("WrappingType"))
+				textWrappingType = (TextWrappingType)word.c_AU1("WrappingType", typeof(TextWrappingType));
+			if (word.c_YT1("IsBelowText"))
+				isBelowText = word.c_SHE("IsBelowText");
+			if (word.c_YT1("HorizontalAlignment"))
+				wordHorzAlign = (WordHorizontalAlignment)word.c_AU1("HorizontalAlignment", typeof(WordHorizontalAlignment));
+			if (word.c_YT1("VerticalAlignment"))
+				wordVertAlign = (WordVerticalAlignment)word.c_AU1("VerticalAlignment", typeof(WordVerticalAlignment));
+			if (word.c_YT1("ShapeID"))
+				shapeID = word.c_LW1("ShapeID");
+			if (word.c_YT1("IsHeader"))
+				isHeader = word.c_SHE("IsHeader");
 		}
 
 		/// <summary>
 		/// Override WriteElement()
 		/// </summary>
 		/// <param name="writer">WordWriter</param>
-		internal override void WriteElement(ElementWriter writer)
+		internal override void c_GU1(c_E1A writer)
 		{
-			base.WriteElement(writer);
+			base.c_GU1(writer);
 			// The ImageBytes getter flushes pending changes, so the field written next holds the
 			// current bytes.
 			if (ImageBytes != null)
 			{
-				writer.WriteImageElement("image", imageBytes);
+				writer.c_HU1("image", imageBytes);
 			}
 		}
 
@@ -873,9 +873,9 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="word">Word reader value.</param>
 		/// <returns>Returns true if it has super classes otherwise false.</returns>
-		internal override bool ReadChildNodes(ElementReader word)
+		internal override bool c_JU1(c_F1A word)
 		{
-			base.ReadChildNodes(word);
+			base.c_JU1(word);
 			// Image data has no child nodes to read beyond the base, so false is always returned.
 			return false;
 		}
@@ -883,18 +883,18 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Overrides CreateFormatObjectList abstract method of the base class.
 		/// </summary>
-		internal override void CreateFormatObjectList()
+		internal override void c_LU1()
 		{
-			this.formatObjectList.Add("character-format", charFormat);
-			this.formatObjectList.Add("shape-format", shapeFormat);
+			this.c_K1A.c_SNH("character-format", charFormat);
+			this.c_K1A.c_SNH("shape-format", shapeFormat);
 		}
 
 		/// <summary>
 		/// Overrides Dispose().
 		/// </summary>
-		internal override void Dispose()
+		internal override void c_ZNB()
 		{
-			base.Dispose();
+			base.c_ZNB();
 			// Disposing the wrapper releases the decoded image. The fields are then nulled so
 			// later access sees no image.
 			if (imageWrapper != null)

@@ -88,9 +88,9 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Overrides CloneNodeCore().
 		/// </summary>
-		internal override object CloneNodeCore()
+		internal override object c_NV1()
 		{
-			Symbol returnSym = (Symbol)base.CloneNodeCore();
+			Symbol returnSym = (Symbol)base.c_NV1();
 
 			return returnSym;
 		}
@@ -98,44 +98,44 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Overrides CreateFormatObjectList abstract method of the base class.
 		/// </summary>
-		internal override void CreateFormatObjectList()
+		internal override void c_LU1()
 		{
 			// The base formats are listed first, then this symbol's character format.
-			base.CreateFormatObjectList();
-			this.formatObjectList.Add("character-format", charFormat);
+			base.c_LU1();
+			this.c_K1A.c_SNH("character-format", charFormat);
 		}
 
 		/// <summary>
 		/// Override Write2()
 		/// </summary>
 		/// <param name="writer">WordWriter</param>
-		internal override void Write2(Writer writer)
+		internal override void c_EU1(c_C1A writer)
 		{
-			base.Write2(writer);
+			base.c_EU1(writer);
 
-			writer.WriteAttribute("type", ParagraphItemType.Symbol);
-			writer.WriteAttribute("FontName", this.FontName);
+			writer.c_FU1("type", ParagraphItemType.Symbol);
+			writer.c_FU1("FontName", this.FontName);
 			// Both codes are bytes, so the written ints are always 0 to 255 and fit ReadByte when
 			// read back.
-			writer.WriteAttribute("CharCode", (int)CharacterCode);
-			writer.WriteAttribute("CharCodeExt", (int)SymChar2);
+			writer.c_FU1("CharCode", (int)CharacterCode);
+			writer.c_FU1("CharCodeExt", (int)SymChar2);
 		}
 
 		/// <summary>
 		/// Override Read(Reader word)
 		/// </summary>
 		/// <param name="word">WordReader</param>
-		internal override void Read(Reader word)
+		internal override void c_XT1(c_D1A word)
 		{
-			base.Read(word);
+			base.c_XT1(word);
 			// Each attribute is optional. A missing one keeps the constructor default: the font
 			// "Symbol" and codes of 0.
-			if (word.IsContentExist("FontName"))
-				FontName = (string)word.ReadString("FontName");
-			if (word.IsContentExist("CharCode"))
-				CharacterCode = word.ReadByte("CharCode");
-			if (word.IsContentExist("CharCodeExt"))
-				SymChar2 = word.ReadByte("CharCodeExt");
+			if (word.c_YT1("FontName"))
+				FontName = (string)word.c_YHE("FontName");
+			if (word.c_YT1("CharCode"))
+				CharacterCode = (byte)word.c_LW1("CharCode");
+			if (word.c_YT1("CharCodeExt"))
+				SymChar2 = (byte)word.c_LW1("CharCodeExt");
 		}
 		#endregion
 

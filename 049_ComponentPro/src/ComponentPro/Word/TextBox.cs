@@ -123,6 +123,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="doc">doc that will own the cloned doc items.</param>
 		/// <param name="ownerHolder">The owner holder of the cloned items.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void InternalClone(WordDocument doc, OwnerHolder ownerHolder)
 		{
 			// The content body is cloned into the target document before the textbox itself is
@@ -138,10 +139,12 @@ namespace ComponentPro.Word
 			//Clear the InternalClone flag in TextBox.
 			isInternalClone = false;
 		}
+#endif
 
 		/// <summary>
 		/// Overrides CloneNodeCore()
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override object CloneNodeCore()
 		{
 			TextBox textBox = (TextBox)base.CloneNodeCore();
@@ -160,6 +163,7 @@ namespace ComponentPro.Word
 			textBox.isInternalClone = true;
 			return textBox;
 		}
+#endif
 
 		/// <summary>
 		/// Registers the textbox with the document when it is attached to a paragraph.
@@ -167,6 +171,7 @@ namespace ComponentPro.Word
 		/// <param name="owner">The owner paragraph.</param>
 		/// <param name="itemPos">The position of the item in the paragraph.</param>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void AttachToParagraph(Paragraph owner, int itemPos)
 		{
 			base.AttachToParagraph(owner, itemPos);
@@ -175,15 +180,18 @@ namespace ComponentPro.Word
 			Document.TextBoxes.InternalAdd(this);
 		}
 #endif
+#endif
 
 		/// <summary>
 		/// Unregisters the textbox from the document when it is detached.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void Detach()
 		{
 			// Only the document registration is undone here. The base Detach is not called.
 			Document.TextBoxes.InternalRemove(this);
 		}
+#endif
 
 		/// <summary>
 		/// Gets the body item that owns this textbox.
@@ -202,6 +210,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Cleans up internal links and perfoms other cleanup tasks prior to releasing the object.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void Dispose()
 		{
 			base.Dispose();
@@ -214,6 +223,7 @@ namespace ComponentPro.Word
 			}
 			boxFormat = null;
 		}
+#endif
 
 		/// <summary>
 		/// Sets the body of the textbox.
@@ -232,15 +242,18 @@ namespace ComponentPro.Word
 		/// Override Write Attribute
 		/// </summary>
 		/// <param name="writer"></param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void Write2(Writer writer)
 		{
 			base.Write2(writer);
 			writer.WriteAttribute("type", ParagraphItemType.TextBox);
 		}
+#endif
 
 		/// <summary>
 		/// Overrides CreateFormatObjectList abstract method of the base class.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void CreateFormatObjectList()
 		{
 			// The body is listed as a format object so its content is saved and loaded with the
@@ -248,6 +261,7 @@ namespace ComponentPro.Word
 			this.formatObjectList.Add("body", this.Body);
 			this.formatObjectList.Add("textbox-format", this.TextBoxFormat);
 		}
+#endif
 
 		#endregion
 
