@@ -80,7 +80,12 @@ namespace ComponentPro.Word
             Shadow = shadow;
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             switch (key)
             {
@@ -219,7 +224,12 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             return null;
         }
@@ -279,7 +289,12 @@ namespace ComponentPro.Word
             get { return IsEmpty; }
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             return 0f;
         }

@@ -389,12 +389,12 @@ namespace ComponentPro.Word
             return HasKey(key) && !GetBoolValue(key);
         }
 
-        internal override bool OverridesProperty(int key)
+        internal override bool c_VFX(int key)
         {
             return HasKey(key);
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override object c_ZQ2(int key)
         {
             switch (key)
             {
@@ -491,6 +491,7 @@ namespace ComponentPro.Word
             CharacterFormat format = source as CharacterFormat;
             if (format != null)
             {
+                CopyProperties(format);
                 charStyle = format.charStyle;
                 if (format.sprms != null)
                     sprms = format.sprms;
@@ -502,6 +503,7 @@ namespace ComponentPro.Word
         {
             c_O3W = false;
             c_P3W = false;
+            base.c_CJ2();
         }
 
         /// <summary>Rejects the format's tracked changes.</summary>

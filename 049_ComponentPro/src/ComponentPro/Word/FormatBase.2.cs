@@ -1,5 +1,5 @@
-// Written from its callers in 048, 049 and 113: the members of FormatBase that every format's callers (and the
-// formats' own overrides) use under these names and FormatBase.cs does not declare.
+// Written from its callers in 048, 049 and 113: the members of FormatBase that every format's callers use under
+// these names and FormatBase.cs does not declare.
 namespace ComponentPro.Word
 {
     public abstract partial class FormatBase
@@ -15,12 +15,6 @@ namespace ComponentPro.Word
         {
             get { return IsDefault; }
             set { IsDefault = value; }
-        }
-
-        /// <summary>True when the format holds a value of its own for the key.</summary>
-        internal virtual bool c_VFX(int key)
-        {
-            return HasKey(key);
         }
 
         internal bool ContainsKey(int key)
@@ -39,46 +33,17 @@ namespace ComponentPro.Word
             return this[key];
         }
 
-        /// <summary>Takes the values of another format.</summary>
+        /// <summary>Takes the values of another format (c_KZX copies them).</summary>
         internal void c_MMW(FormatBase source)
         {
             if (source != null)
-                c_TS2(source);
-        }
-
-        internal virtual void c_TS2(FormatBase source)
-        {
-            if (source.propertyStore != null)
-                CopyProperties(source);
-            if (!source.IsDefault)
-                IsDefault = false;
-        }
-
-        /// <summary>Makes another format the base this one inherits from.</summary>
-        internal virtual void c_KZX(FormatBase format)
-        {
-            SetBaseFormat(format);
-        }
-
-        /// <summary>Accepts the format's tracked changes (the formats that keep revision marks drop them).</summary>
-        internal virtual void c_CJ2()
-        {
-        }
-
-        internal virtual void c_TF2()
-        {
+                c_KZX(source);
         }
 
         /// <summary>Gives the format to its owner (a style, a paragraph, a row).</summary>
         internal void _SetParent(OwnerHolder owner)
         {
             c_DNW(owner);
-        }
-
-        /// <summary>Releases the format's values.</summary>
-        internal virtual void c_ZNB()
-        {
-            Cleanup();
         }
     }
 }

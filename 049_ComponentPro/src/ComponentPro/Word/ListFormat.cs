@@ -149,7 +149,12 @@ namespace ComponentPro.Word
             c_Y7W = false;
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             switch (key)
             {

@@ -92,7 +92,12 @@ namespace ComponentPro.Word
             return pageSize;
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             return null;
         }

@@ -172,7 +172,7 @@ namespace ComponentPro.Word
         internal virtual void SetBaseStyle(Style style)
         {
             baseStyle = style;
-            characterFormat.c_KZX(style == null ? null : style.CharacterFormat);
+            characterFormat.SetBaseFormat(style == null ? null : style.CharacterFormat);
         }
 
         /// <summary>Takes the base style away: the style then inherits from none.</summary>
@@ -347,7 +347,7 @@ namespace ComponentPro.Word
         {
             base.SetBaseStyle(style);
             ParagraphStyle paragraphStyle = style as ParagraphStyle;
-            paragraphFormat.c_KZX(paragraphStyle == null ? null : paragraphStyle.ParagraphFormat);
+            paragraphFormat.SetBaseFormat(paragraphStyle == null ? null : paragraphStyle.ParagraphFormat);
         }
 
         public override IStyle Clone()

@@ -10,7 +10,12 @@ namespace ComponentPro.Word
         {
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             return null;
         }
@@ -22,7 +27,12 @@ namespace ComponentPro.Word
         {
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             return null;
         }
@@ -34,7 +44,12 @@ namespace ComponentPro.Word
         {
         }
 
-        internal override object GetDefaultValue(int key)
+        internal override bool c_VFX(int key)
+        {
+            return HasKey(key);
+        }
+
+        internal override object c_ZQ2(int key)
         {
             return null;
         }
