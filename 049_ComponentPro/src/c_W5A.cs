@@ -16,6 +16,66 @@ internal class c_W5A : c_J7A, IEnumerable
     {
     }
 
+    // The sprms that fill the bytes.
+    internal c_W5A(byte[] data)
+    {
+        c_ZCC(data, 0, data.Length);
+    }
+
+    // The sprms in their order.
+    internal List<c_Y5A> c_XTY
+    {
+        get { return sprms; }
+    }
+
+    internal c_Y5A c_VTY(int index)
+    {
+        return sprms[index];
+    }
+
+    internal void c_JEC(c_Y5A sprm)
+    {
+        sprms.Add(sprm);
+    }
+
+    internal void c_KXB()
+    {
+        sprms.Clear();
+    }
+
+    // Removes the sprms with the opcode.
+    internal void c_K4W(int sprmCode)
+    {
+        sprms.RemoveAll(delegate(c_Y5A sprm) { return sprm.OpcodeValue == sprmCode; });
+    }
+
+    // A copy whose sprms are read anew from these sprms' bytes.
+    internal c_W5A c_HBC()
+    {
+        byte[] data = new byte[c_QYB];
+        c_CBC(data, 0);
+        return new c_W5A(data);
+    }
+
+    // The operand bytes of the sprm with the opcode, or null.
+    internal byte[] c_HC3(int sprmCode)
+    {
+        c_Y5A sprm = this[sprmCode];
+        return sprm == null ? null : sprm.c_JT2;
+    }
+
+    // The operand as a signed 16-bit value, or the default when the sprm is absent.
+    internal short c_DC3(int sprmCode, short defaultValue)
+    {
+        c_Y5A sprm = this[sprmCode];
+        return sprm == null ? defaultValue : sprm.c_X8W;
+    }
+
+    internal bool c_OF0(int sprmCode)
+    {
+        return c_S3W(sprmCode);
+    }
+
     internal int Count
     {
         get { return sprms.Count; }

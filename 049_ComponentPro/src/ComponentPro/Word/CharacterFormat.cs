@@ -25,8 +25,6 @@ namespace ComponentPro.Word
         internal const int BorderKey = 120;
 
         private Style charStyle;
-        private c_W5A sprms;
-        private List<XmlNode> unparsedNodes;
         internal bool _delPara;
         internal Color m_TCMShadeColor = Color.Empty;
         internal int m_TCMShd;
@@ -51,17 +49,17 @@ namespace ComponentPro.Word
         }
         public bool Bold
         {
-            get { return (bool)this[4]; }
+            get { return GetToggle(4); }
             set { this[4] = value; }
         }
         public bool Italic
         {
-            get { return (bool)this[5]; }
+            get { return GetToggle(5); }
             set { this[5] = value; }
         }
         public bool Strikeout
         {
-            get { return (bool)this[6]; }
+            get { return GetToggle(6); }
             set { this[6] = value; }
         }
         public UnderlineStyle UnderlineStyle
@@ -86,7 +84,7 @@ namespace ComponentPro.Word
         }
         public bool DoubleStrike
         {
-            get { return (bool)this[14]; }
+            get { return GetToggle(14); }
             set { this[14] = value; }
         }
         public float CharacterSpacing
@@ -96,47 +94,47 @@ namespace ComponentPro.Word
         }
         public bool Shadow
         {
-            get { return (bool)this[50]; }
+            get { return GetToggle(50); }
             set { this[50] = value; }
         }
         public bool Emboss
         {
-            get { return (bool)this[51]; }
+            get { return GetToggle(51); }
             set { this[51] = value; }
         }
         public bool Engrave
         {
-            get { return (bool)this[52]; }
+            get { return GetToggle(52); }
             set { this[52] = value; }
         }
         public bool Hidden
         {
-            get { return (bool)this[53]; }
+            get { return GetToggle(53); }
             set { this[53] = value; }
         }
         public bool AllCaps
         {
-            get { return (bool)this[54]; }
+            get { return GetToggle(54); }
             set { this[54] = value; }
         }
         public bool SmallCaps
         {
-            get { return (bool)this[55]; }
+            get { return GetToggle(55); }
             set { this[55] = value; }
         }
         public bool Bidi
         {
-            get { return (bool)this[58]; }
+            get { return GetToggle(58); }
             set { this[58] = value; }
         }
         public bool BoldBidi
         {
-            get { return (bool)this[59]; }
+            get { return GetToggle(59); }
             set { this[59] = value; }
         }
         public bool ItalicBidi
         {
-            get { return (bool)this[60]; }
+            get { return GetToggle(60); }
             set { this[60] = value; }
         }
         public string FontNameBidi
@@ -171,7 +169,7 @@ namespace ComponentPro.Word
         }
         public bool OutLine
         {
-            get { return (bool)this[71]; }
+            get { return GetToggle(71); }
             set { this[71] = value; }
         }
         public Color c_WUN
@@ -186,7 +184,7 @@ namespace ComponentPro.Word
         }
         public bool ComplexScript
         {
-            get { return (bool)this[99]; }
+            get { return GetToggle(99); }
             set { this[99] = value; }
         }
         public bool c_VE1
@@ -233,6 +231,19 @@ namespace ComponentPro.Word
         {
             get { return (string)this[117]; }
             set { this[117] = value; }
+        }
+
+        /// <summary>The index of the picture bullet the run shows (c_U2W: it shows one).</summary>
+        internal int c_T2W
+        {
+            get { return (int)this[118]; }
+            set { this[118] = value; }
+        }
+
+        internal bool c_U2W
+        {
+            get { return (bool)this[119]; }
+            set { this[119] = value; }
         }
         internal string FontNameEastAsia
         {
@@ -333,24 +344,6 @@ namespace ComponentPro.Word
             get { return c_Z30; }
         }
 
-        /// <summary>The sprms of the run, as a .doc read them or will write them.</summary>
-        internal c_W5A c_CUW
-        {
-            get { return sprms; }
-            set { sprms = value; }
-        }
-
-        /// <summary>Elements of the run's properties that the reader kept as they were.</summary>
-        internal List<XmlNode> c_RCZ
-        {
-            get
-            {
-                if (unparsedNodes == null)
-                    unparsedNodes = new List<XmlNode>();
-                return unparsedNodes;
-            }
-        }
-
         internal List<Stream> c_YVX
         {
             get { return DirectCharacterProps; }
@@ -365,10 +358,26 @@ namespace ComponentPro.Word
             return this[key];
         }
 
-        internal bool GetBoolValue(int key)
+        /// <summary>
+        /// A toggle's value. A .doc reader stores a toggle as 128 (the inherited value: the character style's, else
+        /// the base format's, else off) or 129 (its opposite).
+        /// </summary>
+        private bool GetToggle(int key)
         {
             object value = this[key];
-            return value is bool && (bool)value;
+            if (!(value is byte))
+                return value is bool && (bool)value;
+            bool inherited = false;
+            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.HasKey(key))
+                inherited = c_Z30.CharacterFormat.GetToggle(key);
+            else if (BaseFormat is CharacterFormat && BaseFormat.HasKey(key))
+                inherited = ((CharacterFormat)BaseFormat).GetToggle(key);
+            return (byte)value == 129 ? !inherited : inherited;
+        }
+
+        internal bool GetBoolValue(int key)
+        {
+            return GetToggle(key);
         }
 
         /// <summary>A string value of the key, or null.</summary>
@@ -448,6 +457,10 @@ namespace ComponentPro.Word
                 case 110:
                 case 111:
                     return (short)1033;
+                case 118:
+                    return -1;
+                case 119:
+                    return false;
                 default:
                     return null;
             }
@@ -469,7 +482,6 @@ namespace ComponentPro.Word
         {
             CharacterFormat clone = (CharacterFormat)base.c_NV1();
             clone.CopyProperties(this);
-            clone.unparsedNodes = unparsedNodes == null ? null : new List<XmlNode>(unparsedNodes);
             return clone;
         }
 
@@ -493,8 +505,8 @@ namespace ComponentPro.Word
             {
                 CopyProperties(format);
                 charStyle = format.charStyle;
-                if (format.sprms != null)
-                    sprms = format.sprms;
+                if (format.c_VT2 != null)
+                    c_VT2 = format.c_VT2.c_HBC();
             }
         }
 

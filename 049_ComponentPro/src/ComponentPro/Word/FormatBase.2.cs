@@ -4,6 +4,50 @@ namespace ComponentPro.Word
 {
     public abstract partial class FormatBase
     {
+        /// <summary>The sprms the format was read with from a .doc, or will be written with.</summary>
+        internal c_W5A c_VT2;
+
+        internal c_W5A c_CUW
+        {
+            get { return c_VT2; }
+            set { c_VT2 = value; }
+        }
+
+        private System.Collections.Generic.List<System.Xml.XmlNode> preservedElements;
+
+        /// <summary>Elements of the format that a reader kept as it found them, written back as they are.</summary>
+        internal System.Collections.Generic.List<System.Xml.XmlNode> c_RCZ
+        {
+            get
+            {
+                if (preservedElements == null)
+                    preservedElements = new System.Collections.Generic.List<System.Xml.XmlNode>();
+                return preservedElements;
+            }
+        }
+
+        internal bool c_VDZ()
+        {
+            return preservedElements != null && preservedElements.Count > 0;
+        }
+
+        /// <summary>The node that holds the format (a paragraph, run, style, list level, cell, row).</summary>
+        internal OwnerHolder Owner
+        {
+            get { return c_NLW; }
+        }
+
+        internal void SetPropertyValue(int key, object value)
+        {
+            this[key] = value;
+        }
+
+        /// <summary>Stores a toggle as the .doc does: 128 when it equals the inherited value, 129 when not.</summary>
+        internal void c_YEY(int key, byte toggle)
+        {
+            this[key] = toggle;
+        }
+
         /// <summary>The format this one inherits unset values from.</summary>
         internal FormatBase c_UEY
         {
@@ -18,6 +62,11 @@ namespace ComponentPro.Word
         }
 
         internal bool ContainsKey(int key)
+        {
+            return c_VFX(key);
+        }
+
+        internal bool c_FFX(int key)
         {
             return c_VFX(key);
         }

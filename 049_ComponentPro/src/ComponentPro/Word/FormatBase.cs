@@ -616,7 +616,7 @@ namespace ComponentPro.Word
 
             if ((paraFormat = (this as ParagraphFormat)) != null && key != (int)ParagraphPropertyKey.StyleName)
             {
-                paraFormat.LoadProperty(key);
+                paraFormat.c_DT0(key);
                 return;
             }
         }

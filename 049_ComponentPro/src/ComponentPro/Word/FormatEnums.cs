@@ -202,6 +202,15 @@ namespace ComponentPro.Word
         RestartPage = 2
     }
 
+    /// <summary>
+    /// The keys of a paragraph format that are not loaded from its sprms. The paragraph style is named by the
+    /// paragraph, not stored among the format's keys, so StyleName is no key of the store.
+    /// </summary>
+    internal enum ParagraphPropertyKey
+    {
+        StyleName = -1
+    }
+
     public enum DocumentVersion
     {
         Word97,
