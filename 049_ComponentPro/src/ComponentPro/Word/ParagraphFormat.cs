@@ -6,7 +6,7 @@ namespace ComponentPro.Word {
 	using System.Windows.Media;
 	using System.Windows;
 
-	public class ParagraphFormat : FormatBase {
+	public partial class ParagraphFormat : FormatBase {
 		internal const short c_WDZ = 0;
 		internal const short c_UBZ = 2;
 		internal const short c_E62 = 68;

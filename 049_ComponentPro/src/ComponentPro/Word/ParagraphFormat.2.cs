@@ -1,0 +1,204 @@
+// Written from its callers in 048 and 049: the members of ParagraphFormat that its readers and writers use and
+// ParagraphFormat.cs does not declare. A frame (a positioned paragraph) is kept under keys of its own; its members
+// stand under the several names the callers give them (FrameX, TextFrameXPosition and PageLimit are the frame's
+// horizontal position; the readers keep the horizontal anchor in TextFrameVerticalPositionType and the vertical one
+// in TextFrameHorizontalPositionType, as WordReader names them).
+using System;
+using System.Drawing;
+
+namespace ComponentPro.Word
+{
+    public partial class ParagraphFormat
+    {
+        internal const short FrameKey = 100;
+        internal const short FrameXKey = 101;
+        internal const short FrameYKey = 102;
+        internal const short FrameHorizontalAnchorKey = 103;
+        internal const short FrameVerticalAnchorKey = 104;
+        internal const short FrameWrapKey = 105;
+        internal const short OverriddenListKey = 106;
+
+        /// <summary>True when the paragraph's formatting was changed with revision marks on.</summary>
+        internal bool mChanged;
+
+        private T GetStored<T>(short key, T defaultValue)
+        {
+            return HasKey(key) ? (T)this[key] : defaultValue;
+        }
+
+        /// <summary>True when the paragraph is a frame.</summary>
+        internal bool HasFrame
+        {
+            get { return GetStored(FrameKey, false); }
+            set { this[FrameKey] = value; }
+        }
+
+        /// <summary>The frame's horizontal position in twips, or (negative) its alignment (PageNumberAlignment).</summary>
+        internal short FrameX
+        {
+            get { return GetStored(FrameXKey, (short)0); }
+            set { this[FrameXKey] = value; HasFrame = true; }
+        }
+
+        internal short TextFrameXPosition
+        {
+            get { return FrameX; }
+            set { FrameX = value; }
+        }
+
+        internal short PageLimit
+        {
+            get { return FrameX; }
+            set { FrameX = value; }
+        }
+
+        /// <summary>The frame's vertical position in twips.</summary>
+        internal short FrameY
+        {
+            get { return GetStored(FrameYKey, (short)0); }
+            set { this[FrameYKey] = value; HasFrame = true; }
+        }
+
+        internal short TextFrameYPosition
+        {
+            get { return FrameY; }
+            set { FrameY = value; }
+        }
+
+        /// <summary>What the frame's horizontal position is measured from (FrameHorzAnchor: column, margin, page).</summary>
+        internal byte FrameHorizontalAnchor
+        {
+            get { return GetStored(FrameHorizontalAnchorKey, (byte)0); }
+            set { this[FrameHorizontalAnchorKey] = value; HasFrame = true; }
+        }
+
+        internal byte SizeLimit
+        {
+            get { return FrameHorizontalAnchor; }
+            set { FrameHorizontalAnchor = value; }
+        }
+
+        internal byte TextFrameVerticalPositionType
+        {
+            get { return FrameHorizontalAnchor; }
+            set { FrameHorizontalAnchor = value; }
+        }
+
+        /// <summary>What the frame's vertical position is measured from (FrameVertAnchor: margin, page, text).</summary>
+        internal byte FrameVerticalAnchor
+        {
+            get { return GetStored(FrameVerticalAnchorKey, (byte)0); }
+            set { this[FrameVerticalAnchorKey] = value; HasFrame = true; }
+        }
+
+        internal byte XAnchor
+        {
+            get { return FrameVerticalAnchor; }
+            set { FrameVerticalAnchor = value; }
+        }
+
+        internal byte TextFrameHorizontalPositionType
+        {
+            get { return FrameVerticalAnchor; }
+            set { FrameVerticalAnchor = value; }
+        }
+
+        /// <summary>True when text wraps around the frame.</summary>
+        internal bool FrameWrapAround
+        {
+            get { return GetStored(FrameWrapKey, false); }
+            set { this[FrameWrapKey] = value; HasFrame = true; }
+        }
+
+        internal bool WrapAround
+        {
+            get { return FrameWrapAround; }
+            set { FrameWrapAround = value; }
+        }
+
+        internal bool TextFrameWrap
+        {
+            get { return FrameWrapAround; }
+            set { FrameWrapAround = value; }
+        }
+
+        /// <summary>True when a list level's paragraph format overrides the list's.</summary>
+        internal bool OverriddenList
+        {
+            get { return GetStored(OverriddenListKey, false); }
+            set { this[OverriddenListKey] = value; }
+        }
+
+        /// <summary>No space is added between paragraphs of the same style (contextual spacing).</summary>
+        internal bool ContextualSpacing
+        {
+            get { return c_YFY; }
+            set { c_YFY = value; }
+        }
+
+        internal bool NoSpaceBetweenParagraphsOfSameStyle
+        {
+            get { return c_YFY; }
+            set { c_YFY = value; }
+        }
+
+        internal bool mIsAutoModified
+        {
+            get { return c_YFY; }
+        }
+
+        /// <summary>The colour of the shading pattern.</summary>
+        internal Color ShadingColor
+        {
+            get { return c_WUN; }
+        }
+
+        internal TextureStyle TextureStyle
+        {
+            get { return c_AWX; }
+            set { c_AWX = value; }
+        }
+
+        internal bool IsFormatChanged
+        {
+            get { return !IsDefault; }
+        }
+
+        internal bool HasBackColor()
+        {
+            return c_VFX(c_BU0) && !BackColor.IsEmpty;
+        }
+
+        internal bool HasShading()
+        {
+            return c_VFX(c_WBZ) || c_VFX(c_XBZ);
+        }
+
+        /// <summary>True when the flag under the key is set on this format.</summary>
+        internal bool GetBit(int key)
+        {
+            return HasKey(key) && this[key] is bool && (bool)this[key];
+        }
+
+        internal void SetTabs(TabCollection tabs)
+        {
+            this[c_T1Z] = tabs;
+        }
+    }
+
+    /// <summary>What a frame's horizontal position is measured from (the .doc pcHorz values).</summary>
+    public enum FrameHorzAnchor
+    {
+        Column = 0,
+        Margin = 1,
+        Page = 2
+    }
+
+    /// <summary>What a frame's vertical position is measured from (the .doc pcVert values).</summary>
+    public enum FrameVertAnchor
+    {
+        Margin = 0,
+        Page = 1,
+        Text = 2
+    }
+}
