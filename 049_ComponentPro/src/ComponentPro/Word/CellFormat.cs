@@ -5,7 +5,7 @@ namespace ComponentPro.Word
 {
     //Cell
 
-    internal class CellFormat : FormatBase
+    internal partial class CellFormat : FormatBase
     {
         #region Constants
         /// <summary>

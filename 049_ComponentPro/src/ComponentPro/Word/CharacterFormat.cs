@@ -344,11 +344,6 @@ namespace ComponentPro.Word
             get { return c_Z30; }
         }
 
-        internal List<Stream> c_YVX
-        {
-            get { return DirectCharacterProps; }
-        }
-
         internal void LoadProperty(int key)
         {
         }

@@ -26,6 +26,12 @@ namespace ComponentPro.Word
             }
         }
 
+        /// <summary>Properties a reader kept as streams, as it found them.</summary>
+        internal System.Collections.Generic.List<System.IO.Stream> c_YVX
+        {
+            get { return DirectCharacterProps; }
+        }
+
         internal bool c_VDZ()
         {
             return preservedElements != null && preservedElements.Count > 0;
