@@ -355,7 +355,7 @@ namespace braririx.PickWords
                         c_VNY = (this.c_CYY(item.OwnerParagraph) as HeaderFooter).c_RJA;
                         c_WNY = true;
                     }
-                    c_OWA a_shapes = (item as ShapeObject).c_Z0W;
+                    c_OWA a_shapes = (item as mod.ShapeObject).c_Z0W;
                     this.c_RB0(a_shapes);
                     c_WNY = false;
                     break;

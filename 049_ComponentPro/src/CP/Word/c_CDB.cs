@@ -807,7 +807,7 @@ namespace CP.Word
             return format.c_CC2;
         }
 
-        public void c_X0W(ShapeObject shapeObject)
+        public void c_X0W(ComponentPro.Word.ShapeObject shapeObject)
         {
             int newId = -1;
             c_A8A shape;

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents an item inside a body object. Body items in the current version of Word are <see cref="Paragraph"/> or <see cref="Table"/> objects.
     /// </summary>
-    public abstract class BodyItem : WidgetBase
+    public abstract partial class BodyItem : WidgetBase
     {
         /// <summary>
         /// Finds the first text that matches the given pattern.

@@ -22,6 +22,14 @@ namespace ComponentPro.Word
             get { return (BodyItem)InnerList[index]; }
         }
 
+        /// <summary>
+        /// The body that holds the items.
+        /// </summary>
+        internal OwnerHolder c_BDG
+        {
+            get { return c_NLW; }
+        }
+
         protected override Type[] TypesOfElement
         {
             get { return bodyItemTypes; }

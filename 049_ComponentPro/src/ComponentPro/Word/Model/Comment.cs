@@ -1,5 +1,6 @@
 // Written from its callers (048/049's readers, writers, finders and layout): no part holds it.
 using System;
+using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
@@ -9,10 +10,13 @@ namespace ComponentPro.Word
     public partial class Comment : ParagraphItem, ICompositeNode
     {
         private readonly Body body;
+        private readonly CommentFormat format;
+        private readonly List<ParagraphItem> commentedItems = new List<ParagraphItem>();
 
         public Comment(WordDocument doc) : base(doc)
         {
             body = new Body(doc, this);
+            format = new CommentFormat();
         }
 
         public override NodeType NodeType
@@ -26,6 +30,45 @@ namespace ComponentPro.Word
         public Body Body
         {
             get { return body; }
+        }
+
+        /// <summary>
+        /// Gets the comment's author, initials, date and id.
+        /// </summary>
+        public CommentFormat Format
+        {
+            get { return format; }
+        }
+
+        /// <summary>
+        /// Gets the items of the paragraph the comment is about.
+        /// </summary>
+        internal List<ParagraphItem> CommentedItems
+        {
+            get { return commentedItems; }
+        }
+
+        /// <summary>
+        /// Gets or sets the whole body items the comment is about, where it is about more than part of a
+        /// paragraph.
+        /// </summary>
+        internal TextBodyPart CommentedBody { get; set; }
+
+        internal TextBodyPart c_F7W
+        {
+            get { return CommentedBody; }
+            set { CommentedBody = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the comment is marked by comment marks (a range) rather than at one point.
+        /// </summary>
+        internal bool IsMarkupComment { get; set; }
+
+        internal bool c_Z1W
+        {
+            get { return IsMarkupComment; }
+            set { IsMarkupComment = value; }
         }
 
         /// <summary>

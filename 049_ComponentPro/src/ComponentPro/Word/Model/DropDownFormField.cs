@@ -1,18 +1,107 @@
-// Written from its callers (048/049): no part holds it.
+// Written from its callers (048/049's readers and writers): no part holds it.
 using System;
-using System.Text.RegularExpressions;
+using System.Collections;
 
 namespace ComponentPro.Word
 {
+    /// <summary>
+    /// A drop-down form field: its items, and the selected and default ones.
+    /// </summary>
     public class DropDownFormField : FormField
     {
+        private readonly DropDownItemCollection items;
+
         public DropDownFormField(WordDocument doc) : base(doc)
         {
+            items = new DropDownItemCollection(doc, this);
         }
 
         public override NodeType NodeType
         {
             get { return NodeType.DropDownFormField; }
+        }
+
+        public override FormFieldType FormFieldType
+        {
+            get { return FormFieldType.DropDown; }
+        }
+
+        /// <summary>
+        /// Gets the items.
+        /// </summary>
+        public DropDownItemCollection DropDownItems
+        {
+            get { return items; }
+        }
+
+        /// <summary>
+        /// Gets or sets the index of the selected item.
+        /// </summary>
+        public int DropDownSelectedIndex { get; set; }
+
+        /// <summary>
+        /// Gets or sets the index of the item selected before the field is filled in.
+        /// </summary>
+        public int DefaultDropDownIndex { get; set; }
+
+        internal int c_Z0X
+        {
+            get { return DefaultDropDownIndex; }
+            set { DefaultDropDownIndex = value; }
+        }
+    }
+
+    /// <summary>
+    /// The items of a drop-down form field.
+    /// </summary>
+    public class DropDownItemCollection : CollectionImpl
+    {
+        internal DropDownItemCollection(WordDocument doc, OwnerHolder owner) : base(doc, owner)
+        {
+        }
+
+        /// <summary>
+        /// Gets the item at the index.
+        /// </summary>
+        public DropDownItem this[int index]
+        {
+            get { return (DropDownItem)InnerList[index]; }
+        }
+
+        /// <summary>
+        /// Adds an item of the text, and returns it.
+        /// </summary>
+        public DropDownItem Add(string text)
+        {
+            DropDownItem item = new DropDownItem(Document);
+            item.Text = text;
+            Add(item);
+            return item;
+        }
+
+        /// <summary>
+        /// Adds an item, and returns its index.
+        /// </summary>
+        public int Add(DropDownItem item)
+        {
+            item.c_DNW(c_NLW);
+            return InnerList.Add(item);
+        }
+
+        /// <summary>
+        /// Removes the item at the index.
+        /// </summary>
+        public void RemoveAt(int index)
+        {
+            InnerList.RemoveAt(index);
+        }
+
+        /// <summary>
+        /// Removes every item.
+        /// </summary>
+        public void Clear()
+        {
+            InnerList.Clear();
         }
     }
 }

@@ -9,6 +9,9 @@ namespace ComponentPro.Word
     public partial class Footnote : ParagraphItem, ICompositeNode
     {
         private readonly Body body;
+        private CharacterFormat markerFormat;
+        private string customMarker = string.Empty;
+        private string symbolFontName = string.Empty;
 
         public Footnote(WordDocument doc) : base(doc)
         {
@@ -26,6 +29,84 @@ namespace ComponentPro.Word
         public Body Body
         {
             get { return body; }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the note is a footnote or an endnote.
+        /// </summary>
+        public FootnoteType FootnoteType { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the note's marker is its number (otherwise a custom marker or a symbol).
+        /// </summary>
+        public bool IsAutoNumbered { get; set; } = true;
+
+        /// <summary>
+        /// Gets or sets the text of a custom marker.
+        /// </summary>
+        public string CustomMarker
+        {
+            get { return customMarker; }
+            set { customMarker = value ?? string.Empty; }
+        }
+
+        /// <summary>
+        /// Gets or sets the character code of a symbol marker (0: none).
+        /// </summary>
+        public byte SymbolCode { get; set; }
+
+        /// <summary>
+        /// The font of a symbol marker.
+        /// </summary>
+        internal string c_RJX
+        {
+            get { return symbolFontName; }
+            set { symbolFontName = value ?? string.Empty; }
+        }
+
+        internal string c_BJX
+        {
+            get { return c_RJX; }
+        }
+
+        /// <summary>
+        /// True when the marker is a symbol.
+        /// </summary>
+        internal bool c_BP1
+        {
+            get { return !IsAutoNumbered && SymbolCode != 0; }
+        }
+
+        /// <summary>
+        /// Gets the character format of the marker.
+        /// </summary>
+        public CharacterFormat MarkerCharacterFormat
+        {
+            get
+            {
+                if (markerFormat == null)
+                {
+                    markerFormat = new CharacterFormat(Document);
+                    markerFormat.c_DNW(this);
+                }
+                return markerFormat;
+            }
+        }
+
+        /// <summary>
+        /// Makes sure the note's body holds a paragraph before it is written.
+        /// </summary>
+        internal void c_O1W()
+        {
+            if (body.ChildNodes.Count == 0)
+            {
+                body.AddParagraph();
+            }
+        }
+
+        internal void c_D2W()
+        {
+            c_O1W();
         }
 
         /// <summary>

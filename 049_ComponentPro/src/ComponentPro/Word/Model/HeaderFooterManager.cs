@@ -1,12 +1,13 @@
 // Written from its callers (048/049's readers, writers and layout): no part holds it.
 using System;
+using System.Collections;
 
 namespace ComponentPro.Word
 {
     /// <summary>
     /// A section's six headers and footers (HeaderFooterType's order), made when first asked for.
     /// </summary>
-    public class HeaderFooterManager
+    public class HeaderFooterManager : IEnumerable
     {
         private readonly Section section;
         private readonly HeaderFooter[] items = new HeaderFooter[6];
@@ -48,6 +49,78 @@ namespace ComponentPro.Word
         public int Count
         {
             get { return items.Length; }
+        }
+
+        public HeaderFooter EvenHeader
+        {
+            get { return this[HeaderFooterType.EvenHeader]; }
+        }
+
+        public HeaderFooter OddHeader
+        {
+            get { return this[HeaderFooterType.OddHeader]; }
+        }
+
+        public HeaderFooter EvenFooter
+        {
+            get { return this[HeaderFooterType.EvenFooter]; }
+        }
+
+        public HeaderFooter OddFooter
+        {
+            get { return this[HeaderFooterType.OddFooter]; }
+        }
+
+        public HeaderFooter FirstPageHeader
+        {
+            get { return this[HeaderFooterType.FirstPageHeader]; }
+        }
+
+        public HeaderFooter FirstPageFooter
+        {
+            get { return this[HeaderFooterType.FirstPageFooter]; }
+        }
+
+        /// <summary>
+        /// Gets the document.
+        /// </summary>
+        public WordDocument Document
+        {
+            get { return section.Document; }
+        }
+
+        /// <summary>
+        /// Gets whether no header or footer holds anything.
+        /// </summary>
+        public bool IsEmpty
+        {
+            get
+            {
+                foreach (HeaderFooter item in items)
+                {
+                    if (item != null && item.ChildNodes.Count > 0)
+                    {
+                        return false;
+                    }
+                }
+                return true;
+            }
+        }
+
+        internal void c_H41(bool value)
+        {
+            linkToPrevious = value;
+        }
+
+        /// <summary>
+        /// Enumerates the six headers and footers, in HeaderFooterType's order.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            for (int i = 0; i < items.Length; i++)
+            {
+                yield return this[i];
+            }
         }
 
         /// <summary>

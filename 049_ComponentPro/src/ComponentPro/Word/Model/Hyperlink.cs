@@ -1,13 +1,135 @@
-// Written from its callers (048/049): no part holds it.
+// Written from its callers (048's RTF reader and field layout, 125's sample): no part holds it.
 using System;
 using System.Text.RegularExpressions;
 
 namespace ComponentPro.Word
 {
-    public class Hyperlink : object
+    /// <summary>
+    /// A view of a HYPERLINK field: what it leads to (a web or e-mail address, a file or a bookmark), held in the
+    /// field's code, and the text or picture it shows.
+    /// </summary>
+    public class Hyperlink
     {
+        private static readonly Regex targetRegex = new Regex("\"(?<target>[^\"]*)\"", RegexOptions.Compiled);
+
+        private readonly WordField field;
+        private HyperlinkType type;
+        private Picture picture;
+
         public Hyperlink(WordField field)
         {
+            if (field == null)
+            {
+                throw new ArgumentNullException("field");
+            }
+            this.field = field;
+            string code = field.c_KXW ?? string.Empty;
+            string target = Target;
+            if (code.Contains("\\l"))
+            {
+                type = HyperlinkType.Bookmark;
+            }
+            else if (target.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
+            {
+                type = HyperlinkType.EMailLink;
+            }
+            else if (target.Length > 0)
+            {
+                type = target.IndexOf("://", StringComparison.Ordinal) > 0 || target.StartsWith("www", StringComparison.OrdinalIgnoreCase)
+                    ? HyperlinkType.WebLink : HyperlinkType.FileLink;
+            }
+        }
+
+        /// <summary>
+        /// The hyperlink's field.
+        /// </summary>
+        internal WordField c_NKL
+        {
+            get { return field; }
+        }
+
+        /// <summary>
+        /// Gets or sets what the hyperlink leads to.
+        /// </summary>
+        public HyperlinkType Type
+        {
+            get { return type; }
+            set { type = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the web or e-mail address (a "mailto:" is put before an e-mail address that lacks it).
+        /// </summary>
+        public string Uri
+        {
+            get { return type == HyperlinkType.WebLink || type == HyperlinkType.EMailLink ? Target : null; }
+            set
+            {
+                string uri = value ?? string.Empty;
+                if (type == HyperlinkType.EMailLink && !uri.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
+                {
+                    uri = "mailto:" + uri;
+                }
+                SetCode(uri, false);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the path of the linked file.
+        /// </summary>
+        public string FilePath
+        {
+            get { return type == HyperlinkType.FileLink ? Target : null; }
+            set
+            {
+                type = HyperlinkType.FileLink;
+                SetCode(value, false);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the name of the linked bookmark.
+        /// </summary>
+        public string BookmarkName
+        {
+            get { return type == HyperlinkType.Bookmark ? Target : null; }
+            set
+            {
+                type = HyperlinkType.Bookmark;
+                SetCode(value, true);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the text the hyperlink shows (the field's result).
+        /// </summary>
+        public string TextToDisplay
+        {
+            get { return field.Text; }
+            set { field.Text = value ?? string.Empty; }
+        }
+
+        /// <summary>
+        /// Gets or sets the picture the hyperlink shows instead of text.
+        /// </summary>
+        public Picture PictureToDisplay
+        {
+            get { return picture; }
+            set { picture = value; }
+        }
+
+        private string Target
+        {
+            get
+            {
+                Match match = targetRegex.Match(field.c_KXW ?? string.Empty);
+                return match.Success ? match.Groups["target"].Value : string.Empty;
+            }
+        }
+
+        private void SetCode(string target, bool local)
+        {
+            field.c_KXW = "HYPERLINK " + (local ? "\\l " : string.Empty) + "\"" + (target ?? string.Empty) + "\"";
         }
     }
 }

@@ -45,3 +45,57 @@ namespace ComponentPro.Word
         FieldEnd
     }
 }
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// The direction of a section's text: horizontal (not rotated), or one of the vertical flows.
+    /// </summary>
+    public enum DocTextDirection
+    {
+        LeftToRight = 0,
+        NotRotated = LeftToRight,
+        TopToBottom = 1,
+        RightToLeft = 2,
+        LeftToRightRotated = 3,
+        TopToBottomRotated = 4,
+        RightToLeftRotated = 5
+    }
+}
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Whether a check box takes the size of its text or a size of its own.
+    /// </summary>
+    public enum CheckBoxSizeType
+    {
+        Auto,
+        Automatic = Auto,
+        Exactly
+    }
+
+    /// <summary>
+    /// What a hyperlink leads to.
+    /// </summary>
+    public enum HyperlinkType
+    {
+        None,
+        WebLink,
+        WebUri = WebLink,
+        EMailLink,
+        Email = EMailLink,
+        FileLink,
+        File = FileLink,
+        Bookmark
+    }
+
+    /// <summary>
+    /// Whether a note is a footnote or an endnote.
+    /// </summary>
+    public enum FootnoteType
+    {
+        Footnote,
+        Endnote
+    }
+}

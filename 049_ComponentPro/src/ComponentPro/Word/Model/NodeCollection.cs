@@ -199,6 +199,38 @@ namespace ComponentPro.Word
             return index > 0 ? this[index - 1] : null;
         }
 
+        /// <summary>
+        /// The index of the next (or previous) node of the type after the index, or -1.
+        /// </summary>
+        internal int FindNextIndex(int index, NodeType type, bool forward)
+        {
+            int step = forward ? 1 : -1;
+            for (int i = index + step; i >= 0 && i < Count; i += step)
+            {
+                if (this[i].NodeType == type)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Adds copies of the nodes to another collection.
+        /// </summary>
+        internal void AddToCollection(NodeCollection target)
+        {
+            foreach (Node node in InnerList)
+            {
+                target.Add(node.Clone());
+            }
+        }
+
+        internal void CloneTo(NodeCollection target)
+        {
+            AddToCollection(target);
+        }
+
         private void CheckType(Node node)
         {
             Type[] types = TypesOfElement;

@@ -17,6 +17,11 @@ namespace ComponentPro.Word
         private bool isDeleteRevision;
         private bool hasFormatRevision;
         private bool hasChildRevisions;
+        private ParagraphFormat paragraphFormat;
+        private ListFormat listFormat;
+        private CharacterFormat breakFormat;
+        private string styleName;
+        internal bool m_IsDeletedPara;
 
         public Paragraph(WordDocument doc) : base(doc)
         {
@@ -42,6 +47,351 @@ namespace ComponentPro.Word
         public NodeCollection ChildNodes
         {
             get { return items; }
+        }
+
+        /// <summary>
+        /// Gets the paragraph's format.
+        /// </summary>
+        public ParagraphFormat ParagraphFormat
+        {
+            get
+            {
+                if (paragraphFormat == null)
+                {
+                    paragraphFormat = new ParagraphFormat(Document);
+                    paragraphFormat.c_DNW(this);
+                }
+                return paragraphFormat;
+            }
+        }
+
+        /// <summary>
+        /// Gets the paragraph's list format.
+        /// </summary>
+        public ListFormat ListFormat
+        {
+            get
+            {
+                if (listFormat == null)
+                {
+                    listFormat = new ListFormat(Document);
+                    listFormat.c_DNW(this);
+                }
+                return listFormat;
+            }
+        }
+
+        /// <summary>
+        /// Gets the character format of the paragraph mark.
+        /// </summary>
+        public CharacterFormat ParagraphBreakFormat
+        {
+            get
+            {
+                if (breakFormat == null)
+                {
+                    breakFormat = new CharacterFormat(Document);
+                    breakFormat.c_DNW(this);
+                }
+                return breakFormat;
+            }
+        }
+
+        /// <summary>
+        /// Gets the name of the paragraph's style.
+        /// </summary>
+        public string StyleName
+        {
+            get { return styleName; }
+            internal set { styleName = value; }
+        }
+
+        /// <summary>
+        /// Gets the paragraph's style, or null.
+        /// </summary>
+        public ParagraphStyle GetStyle()
+        {
+            return styleName == null ? null : Document.Styles.FindByName(styleName, StyleType.ParagraphStyle) as ParagraphStyle;
+        }
+
+        internal ParagraphStyle c_JZX
+        {
+            get { return GetStyle(); }
+        }
+
+        /// <summary>
+        /// Applies the style of the name: a paragraph style to the paragraph, a character style to its items.
+        /// </summary>
+        public void ApplyStyle(string name)
+        {
+            IStyle style = Document.Styles.FindByName(name);
+            if (style != null && style.StyleType == StyleType.CharacterStyle)
+            {
+                foreach (ParagraphItem item in items)
+                {
+                    TextRange range = item as TextRange;
+                    if (range != null)
+                    {
+                        range.CharacterFormat.CharStyleName = name;
+                    }
+                }
+                return;
+            }
+            styleName = name;
+        }
+
+        /// <summary>
+        /// Applies a built-in style, adding it to the document first where it is missing.
+        /// </summary>
+        public void ApplyStyle(StyleIdentifier identifier)
+        {
+            ApplyStyle(Document.AddStyle(identifier).Name);
+        }
+
+        internal void c_DGX(IStyle style)
+        {
+            ApplyStyle(style.Name);
+        }
+
+        /// <summary>
+        /// Gets whether the paragraph is in a table cell.
+        /// </summary>
+        public bool IsInCell
+        {
+            get { return Owner is TableCell; }
+        }
+
+        /// <summary>
+        /// Gets the body or node that holds the paragraph.
+        /// </summary>
+        internal Node OwnerBase
+        {
+            get { return Owner; }
+        }
+
+        /// <summary>
+        /// Gets the body item the paragraph stands for in its section's body: the outermost table it is in, or itself.
+        /// </summary>
+        internal BodyItem GetOwnerBodyItem()
+        {
+            BodyItem item = this;
+            for (Node node = Owner; node != null; node = node.Owner)
+            {
+                if (node is Table)
+                {
+                    item = (Table)node;
+                }
+                else if (node is Section || node is HeaderFooter)
+                {
+                    break;
+                }
+            }
+            return item;
+        }
+
+        /// <summary>
+        /// Gets the paragraph's index in its body.
+        /// </summary>
+        internal int GetIndex()
+        {
+            return c_WMW();
+        }
+
+        internal int GetItemIndex()
+        {
+            return c_WMW();
+        }
+
+        internal int IndexOfSelf()
+        {
+            return c_WMW();
+        }
+
+        internal int GetSiblingIndex()
+        {
+            return c_WMW();
+        }
+
+        internal int GetThisNodeIndex()
+        {
+            return c_WMW();
+        }
+
+        internal int c_GMW()
+        {
+            return c_WMW();
+        }
+
+        /// <summary>
+        /// Gets the last item, or null.
+        /// </summary>
+        internal ParagraphItem c_ZEX
+        {
+            get { return items.Count > 0 ? items[items.Count - 1] : null; }
+        }
+
+        /// <summary>
+        /// Set on a paragraph a merge emptied, which the writers leave out while its text is empty.
+        /// </summary>
+        internal bool c_KVW { get; set; }
+
+        /// <summary>
+        /// Tells whether the paragraph has no items.
+        /// </summary>
+        internal bool IsEmpty()
+        {
+            return items.Count == 0;
+        }
+
+        /// <summary>
+        /// Tells whether every item of the paragraph is a deleted revision.
+        /// </summary>
+        internal bool IsContentDeleted()
+        {
+            foreach (ParagraphItem item in items)
+            {
+                if (!item.IsDeleteRevision)
+                {
+                    return false;
+                }
+            }
+            return items.Count > 0;
+        }
+
+        /// <summary>
+        /// Every match of the pattern in the paragraph and the bodies its items hold.
+        /// </summary>
+        internal c_GDB c_P21(Regex pattern)
+        {
+            return c_T1A.c_XBG.c_UUD(this, pattern, false);
+        }
+
+        /// <summary>
+        /// Creates an item of the type, appends it, and returns it.
+        /// </summary>
+        internal ParagraphItem c_YEX(ParagraphItemType type)
+        {
+            ParagraphItem item = Document.CreateParagraphItem(type);
+            items.Add(item);
+            return item;
+        }
+
+        /// <summary>
+        /// Appends a field of the type whose result is the text, with its field marks.
+        /// </summary>
+        public WordField AppendField(string text, FieldType type)
+        {
+            ParagraphItemType itemType;
+            switch (type)
+            {
+                case FieldType.FieldMergeField:
+                    itemType = ParagraphItemType.MergeField;
+                    break;
+                case FieldType.FieldSequence:
+                    itemType = ParagraphItemType.SeqField;
+                    break;
+                case FieldType.FieldFormTextInput:
+                    itemType = ParagraphItemType.TextFormField;
+                    break;
+                case FieldType.FieldFormCheckBox:
+                    itemType = ParagraphItemType.CheckBox;
+                    break;
+                case FieldType.FieldFormDropDown:
+                    itemType = ParagraphItemType.DropDownFormField;
+                    break;
+                default:
+                    itemType = ParagraphItemType.Field;
+                    break;
+            }
+            WordField field = (WordField)c_YEX(itemType);
+            field.FieldType = type;
+            field.Text = text ?? string.Empty;
+            items.Add(new FieldMark(Document, FieldMarkType.FieldSeparator));
+            items.Add(new FieldMark(Document, FieldMarkType.FieldEnd));
+            return field;
+        }
+
+        /// <summary>
+        /// Appends a field mark of the type, and returns it.
+        /// </summary>
+        internal FieldMark c_VF2(FieldMarkType type)
+        {
+            FieldMark mark = new FieldMark(Document, type);
+            items.Add(mark);
+            return mark;
+        }
+
+        /// <summary>
+        /// Appends a break of the type, and returns it.
+        /// </summary>
+        public Break AppendBreak(BreakType type)
+        {
+            Break item = new Break(Document, type);
+            items.Add(item);
+            return item;
+        }
+
+        internal Break c_XCX(BreakType type)
+        {
+            return AppendBreak(type);
+        }
+
+        /// <summary>
+        /// Appends the start of a bookmark of the name, and returns it.
+        /// </summary>
+        public BookmarkStart AppendBookmarkStart(string name)
+        {
+            BookmarkStart start = new BookmarkStart(Document, name);
+            items.Add(start);
+            return start;
+        }
+
+        /// <summary>
+        /// Appends the end of a bookmark of the name, and returns it.
+        /// </summary>
+        public BookmarkEnd AppendBookmarkEnd(string name)
+        {
+            BookmarkEnd end = new BookmarkEnd(Document, name);
+            items.Add(end);
+            return end;
+        }
+
+        /// <summary>
+        /// Appends a symbol of the character code, and returns it.
+        /// </summary>
+        public Symbol AppendSymbol(byte characterCode)
+        {
+            Symbol symbol = new Symbol(Document);
+            symbol.CharacterCode = characterCode;
+            items.Add(symbol);
+            return symbol;
+        }
+
+        /// <summary>
+        /// Appends a picture of the image bytes, and returns it.
+        /// </summary>
+        public Picture AppendPicture(byte[] imageBytes)
+        {
+            Picture picture = new Picture(Document);
+            picture.LoadImage(imageBytes);
+            items.Add(picture);
+            return picture;
+        }
+
+        /// <summary>
+        /// Appends a picture of an image (the .doc reader's picture data), and returns it.
+        /// </summary>
+        internal Picture c_JDX(byte[] imageBytes, bool isMetafile, bool isBitmap)
+        {
+            return AppendPicture(imageBytes);
+        }
+
+        /// <summary>
+        /// Puts new text in place of a text range's slice of the paragraph's text.
+        /// </summary>
+        internal void ChangeParaItemText(TextRange range, string value)
+        {
+            c_DP1(range, value);
         }
 
         /// <summary>

@@ -42,5 +42,63 @@ namespace ComponentPro.Word
         internal virtual void c_WPW()
         {
         }
+    
+
+        /// <summary>
+        /// Marks the item a deleted revision.
+        /// </summary>
+        internal void c_HXX(bool value)
+        {
+            SetDeleteRevision(value);
+        }
+
+        /// <summary>
+        /// Marks the item an inserted revision.
+        /// </summary>
+        internal void c_JXX(bool value)
+        {
+            SetInsertRevision(value);
+        }
+
+        /// <summary>
+        /// Set once a writer or reader has handled the item.
+        /// </summary>
+        internal bool c_B0Y
+        {
+            get { return IsProcessed; }
+            set { IsProcessed = value; }
+        }
+
+        /// <summary>
+        /// The item's character format, made when first asked for.
+        /// </summary>
+        internal CharacterFormat c_FLW
+        {
+            get
+            {
+                if (CharFormat == null)
+                {
+                    CharFormat = new CharacterFormat(Document);
+                    CharFormat.c_DNW(this);
+                }
+                return CharFormat;
+            }
+        }
+
+        /// <summary>
+        /// True for an item whose shape data a copy into another document takes along.
+        /// </summary>
+        internal bool c_P1W
+        {
+            get { return this is ShapeObject; }
+        }
+
+        /// <summary>
+        /// The node after the item.
+        /// </summary>
+        internal Node NextNode
+        {
+            get { return NextSibling as Node; }
+        }
     }
 }

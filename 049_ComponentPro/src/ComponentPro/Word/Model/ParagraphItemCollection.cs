@@ -22,6 +22,14 @@ namespace ComponentPro.Word
             get { return (ParagraphItem)InnerList[index]; }
         }
 
+        /// <summary>
+        /// Removes the item at the index.
+        /// </summary>
+        internal void c_SPW(int index)
+        {
+            RemoveAt(index);
+        }
+
         internal override void OnInserted(int index, Node node)
         {
             ((ParagraphItem)node).c_VPW((Paragraph)OwnerNode, index);

@@ -11,6 +11,8 @@ namespace ComponentPro.Word
         private readonly NodeCollection childNodes;
         private readonly Body body;
         private HeaderFooterManager headersFooters;
+        private PageSetup pageSetup;
+        private ColumnCollection columns;
 
         public Section(WordDocument doc) : base(doc, null)
         {
@@ -46,6 +48,119 @@ namespace ComponentPro.Word
         public HeaderFooterManager HeadersFooters
         {
             get { return headersFooters ?? (headersFooters = new HeaderFooterManager(this)); }
+        }
+
+        /// <summary>
+        /// Gets the page setup.
+        /// </summary>
+        public PageSetup PageSetup
+        {
+            get
+            {
+                if (pageSetup == null)
+                {
+                    pageSetup = new PageSetup(Document);
+                    pageSetup.c_DNW(this);
+                }
+                return pageSetup;
+            }
+        }
+
+        /// <summary>
+        /// Gets the text columns.
+        /// </summary>
+        public ColumnCollection Columns
+        {
+            get { return columns ?? (columns = new ColumnCollection(this)); }
+        }
+
+        /// <summary>
+        /// Gets or sets how the section starts (new page, new column, continuous ...).
+        /// </summary>
+        public SectionBreakType BreakType { get; set; } = SectionBreakType.NewPage;
+
+        /// <summary>
+        /// Gets or sets whether only the form fields of the section may be edited when the document is protected
+        /// for forms.
+        /// </summary>
+        public bool ProtectedForForms { get; set; } = true;
+
+        /// <summary>
+        /// Gets or sets the direction of the section's text.
+        /// </summary>
+        public DocTextDirection TextDirection { get; set; }
+
+        internal DocTextDirection c_XHY
+        {
+            get { return TextDirection; }
+            set { TextDirection = value; }
+        }
+
+        /// <summary>
+        /// The section properties as the .doc reader found them (a grpprl), written back where nothing changed them.
+        /// </summary>
+        internal byte[] c_AM2 { get; set; }
+
+        /// <summary>
+        /// Adds a text column of the width and spacing, and returns it.
+        /// </summary>
+        public Column AddColumn(float width, float spacing)
+        {
+            Column column = new Column(Document);
+            column.Width = width;
+            column.Space = spacing;
+            Columns.Add(column);
+            return column;
+        }
+
+        /// <summary>
+        /// Gets the section's index in the document.
+        /// </summary>
+        internal int GetIndex()
+        {
+            return Document.Sections.IndexOf(this);
+        }
+
+        internal int GetItemIndex()
+        {
+            return GetIndex();
+        }
+
+        /// <summary>
+        /// Accepts (true) or rejects the tracked changes of the body.
+        /// </summary>
+        internal void c_Q21(bool accept)
+        {
+            for (int i = body.ChildNodes.Count - 1; i >= 0; i--)
+            {
+                ((BodyItem)body.ChildNodes[i]).UpdateRevisions(accept);
+            }
+        }
+
+        /// <summary>
+        /// Tells whether the body has tracked changes.
+        /// </summary>
+        internal bool c_W21()
+        {
+            foreach (BodyItem item in body.ChildNodes)
+            {
+                if (item.HasRevision())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Releases the formats of the body's items.
+        /// </summary>
+        internal void c_ZNB()
+        {
+            foreach (BodyItem item in body.ChildNodes)
+            {
+                item.Cleanup();
+            }
         }
 
         /// <summary>

@@ -1,11 +1,12 @@
-// Written from its callers (048/049): no part holds it.
-using System;
-using System.Text.RegularExpressions;
+// Written from its caller (048's Body, which gathers the matches of a pattern): no part holds it.
+using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
-    public class SelectionCollection : System.Collections.Generic.List<TextSelection>
+    /// <summary>
+    /// The text selections a search found, in document order.
+    /// </summary>
+    internal class SelectionCollection : List<TextSelection>
     {
-
     }
 }

@@ -1,13 +1,41 @@
-// Written from its callers (048/049): no part holds it.
+// Written from its callers (048/049's readers, writers and the shape table): no part holds it.
 using System;
-using System.Text.RegularExpressions;
 
 namespace ComponentPro.Word
 {
-    public abstract class ShapeObject : ParagraphItem
+    /// <summary>
+    /// A floating shape in a paragraph (a picture, text box or drawing): its anchor record and shape data.
+    /// </summary>
+    public class ShapeObject : ParagraphItem
     {
-        protected ShapeObject(WordDocument doc) : base(doc)
+        private c_G8A anchor;
+
+        public ShapeObject(WordDocument doc) : base(doc)
         {
         }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.Shape; }
+        }
+
+        /// <summary>
+        /// The shape's anchor record (FSPA: shape id, bounds, wrapping), made when first asked for.
+        /// </summary>
+        internal c_G8A c_WDX
+        {
+            get { return anchor ?? (anchor = new c_G8A()); }
+            set { anchor = value; }
+        }
+
+        /// <summary>
+        /// True when the shape is in a header or footer (its drawing is the header document's).
+        /// </summary>
+        internal bool c_XDX { get; set; }
+
+        /// <summary>
+        /// The shape's drawing data (its records and the text boxes it holds).
+        /// </summary>
+        internal c_OWA c_Z0W { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 // Written from its callers (048/049's readers, writers, layout and samples): no part holds it.
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace ComponentPro.Word
@@ -14,6 +15,9 @@ namespace ComponentPro.Word
         private bool isDeleteRevision;
         private bool hasFormatRevision;
         private bool hasChildRevisions;
+        private RowFormat tableFormat;
+        private readonly List<float> gridColumns = new List<float>();
+        private readonly List<float> gridChangeColumns = new List<float>();
 
         public Table(WordDocument doc) : base(doc)
         {
@@ -63,6 +67,219 @@ namespace ComponentPro.Word
         public TableRow LastRow
         {
             get { return rows.Count > 0 ? rows[rows.Count - 1] : null; }
+        }
+
+        /// <summary>
+        /// Gets the table's format.
+        /// </summary>
+        public RowFormat TableFormat
+        {
+            get
+            {
+                if (tableFormat == null)
+                {
+                    tableFormat = new RowFormat(Document);
+                    tableFormat.c_DNW(this);
+                }
+                return tableFormat;
+            }
+        }
+
+        /// <summary>
+        /// Gets the name of the table's style.
+        /// </summary>
+        public string StyleName { get; internal set; }
+
+        /// <summary>
+        /// Gets the width of the table: the widths of the first row's cells.
+        /// </summary>
+        public float Width
+        {
+            get
+            {
+                float width = 0;
+                if (rows.Count > 0)
+                {
+                    foreach (TableCell cell in rows[0].Cells)
+                    {
+                        width += cell.Width;
+                    }
+                }
+                return width;
+            }
+        }
+
+        /// <summary>
+        /// Gets the indent of the table from the left margin (float.MinValue where none is set).
+        /// </summary>
+        public float IndentFromLeft { get; internal set; } = float.MinValue;
+
+        /// <summary>
+        /// Gets the last cell of the last row, or null.
+        /// </summary>
+        public TableCell LastCell
+        {
+            get
+            {
+                TableRow row = LastRow;
+                return row != null && row.Cells.Count > 0 ? row.Cells[row.Cells.Count - 1] : null;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the table style's first row, last row, first column, last column, and row and
+        /// column banding formats apply.
+        /// </summary>
+        public bool ApplyFirstRowFormat { get; set; } = true;
+
+        public bool ApplyLastRowFormat { get; set; }
+
+        public bool ApplyFirstColumnFormat { get; set; } = true;
+
+        public bool ApplyLastColumnFormat { get; set; }
+
+        public bool ApplyHorizontalBandingFormat { get; set; } = true;
+
+        public bool ApplyVerticalBandingFormat { get; set; }
+
+        internal bool c_QXX
+        {
+            get { return ApplyFirstRowFormat; }
+            set { ApplyFirstRowFormat = value; }
+        }
+
+        internal bool c_RXX
+        {
+            get { return ApplyLastRowFormat; }
+            set { ApplyLastRowFormat = value; }
+        }
+
+        internal bool c_SXX
+        {
+            get { return ApplyFirstColumnFormat; }
+            set { ApplyFirstColumnFormat = value; }
+        }
+
+        internal bool c_TXX
+        {
+            get { return ApplyLastColumnFormat; }
+            set { ApplyLastColumnFormat = value; }
+        }
+
+        internal bool c_UXX
+        {
+            get { return ApplyHorizontalBandingFormat; }
+            set { ApplyHorizontalBandingFormat = value; }
+        }
+
+        internal bool c_VXX
+        {
+            get { return ApplyVerticalBandingFormat; }
+            set { ApplyVerticalBandingFormat = value; }
+        }
+
+        /// <summary>
+        /// The widths of the table grid's columns (twips), as the readers found them.
+        /// </summary>
+        internal List<float> Columns
+        {
+            get { return gridColumns; }
+        }
+
+        internal List<float> c_QXA
+        {
+            get { return gridColumns; }
+        }
+
+        internal List<float> c_NXA
+        {
+            get { return gridColumns; }
+        }
+
+        internal List<float> TableGridWidths
+        {
+            get { return gridColumns; }
+        }
+
+        /// <summary>
+        /// The grid's column widths before a tracked change.
+        /// </summary>
+        internal List<float> GridChangeColumns
+        {
+            get { return gridChangeColumns; }
+        }
+
+        internal List<float> c_OYX
+        {
+            get { return gridChangeColumns; }
+        }
+
+        /// <summary>
+        /// Gets whether the table is in another table's cell, or made from a text box.
+        /// </summary>
+        internal bool IsInsideTable { get; set; }
+
+        internal bool IsTextBoxTable { get; set; }
+
+        /// <summary>
+        /// The format of the text box a table was made from.
+        /// </summary>
+        internal TextBoxFormat SourceTextBoxFormat { get; set; }
+
+        /// <summary>
+        /// Gets whether the table floats (has a position of its own), and whether that position is relative to
+        /// the text.
+        /// </summary>
+        internal bool c_NM2 { get; set; }
+
+        internal bool c_OM2 { get; set; }
+
+        /// <summary>
+        /// Puts a table of the numbers of rows and cells, each cell with an empty paragraph, in place of the rows.
+        /// </summary>
+        public void ResetCells(int rowCount, int columnCount)
+        {
+            rows.Clear();
+            for (int i = 0; i < rowCount; i++)
+            {
+                TableRow row = AddRow();
+                for (int j = 0; j < columnCount; j++)
+                {
+                    row.AddCell().AddParagraph();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Tells whether the table has no rows.
+        /// </summary>
+        internal bool IsEmpty()
+        {
+            return rows.Count == 0;
+        }
+
+        /// <summary>
+        /// Tells whether every row of the table is a deleted revision.
+        /// </summary>
+        internal bool IsContentDeleted()
+        {
+            foreach (TableRow row in rows)
+            {
+                if (!row.c_O3W)
+                {
+                    return false;
+                }
+            }
+            return rows.Count > 0;
+        }
+
+        /// <summary>
+        /// The body item the table stands for in its section's body: the outermost table it is in, or itself.
+        /// </summary>
+        internal BodyItem c_O21()
+        {
+            TableCell cell = Owner as TableCell;
+            return cell != null ? cell.c_O21() : this;
         }
 
         /// <summary>

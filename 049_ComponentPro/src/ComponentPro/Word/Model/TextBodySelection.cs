@@ -1,11 +1,53 @@
-// Written from its callers (048/049): no part holds it.
+// Written from its caller (049's MailMerge, which repeats a group's body range): no part holds it.
 using System;
-using System.Text.RegularExpressions;
 
 namespace ComponentPro.Word
 {
-    public class TextBodySelection : object
+    /// <summary>
+    /// A range of a body: from an item of one of its paragraphs (or tables) to an item of a later one.
+    /// </summary>
+    internal class TextBodySelection
     {
+        private readonly Body body;
 
+        internal TextBodySelection(Body body, int itemStartIndex, int itemEndIndex, int paragraphItemStartIndex, int paragraphItemEndIndex)
+        {
+            this.body = body;
+            ItemStartIndex = itemStartIndex;
+            ItemEndIndex = itemEndIndex;
+            ParagraphItemStartIndex = paragraphItemStartIndex;
+            ParagraphItemEndIndex = paragraphItemEndIndex;
+        }
+
+        internal Body Body
+        {
+            get { return body; }
+        }
+
+        internal int ItemStartIndex { get; set; }
+
+        internal int ItemEndIndex { get; set; }
+
+        internal int ParagraphItemStartIndex { get; set; }
+
+        internal int ParagraphItemEndIndex { get; set; }
+
+        /// <summary>
+        /// Moves the end past what was pasted after it: by the number of body items added, and to the item
+        /// index in the last of them (past that many more items where nothing but items of one paragraph was
+        /// pasted).
+        /// </summary>
+        internal void c_AP4(int itemCount, int paragraphItemIndex)
+        {
+            if (itemCount == 0)
+            {
+                ParagraphItemEndIndex += paragraphItemIndex + 1;
+            }
+            else
+            {
+                ItemEndIndex += itemCount;
+                ParagraphItemEndIndex = paragraphItemIndex;
+            }
+        }
     }
 }

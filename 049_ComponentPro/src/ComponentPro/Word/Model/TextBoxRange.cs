@@ -1,11 +1,12 @@
-// Written from its callers (048/049): no part holds it.
-using System;
-using System.Text.RegularExpressions;
+// Written from its caller (049's WordprocessingWriter, which writes each text box of one): no part holds it.
+using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
-    public class TextBoxRange : object
+    /// <summary>
+    /// Text boxes written one after the other.
+    /// </summary>
+    internal class TextBoxRange : List<TextBox>
     {
-
     }
 }
