@@ -12,7 +12,7 @@ namespace ComponentPro.Word
     {
         private static readonly Regex targetRegex = new Regex("\"(?<target>[^\"]*)\"", RegexOptions.Compiled);
 
-        private readonly WordField field;
+        private readonly WordField linkField;
         private HyperlinkType type;
         private Picture picture;
 
@@ -22,8 +22,8 @@ namespace ComponentPro.Word
             {
                 throw new ArgumentNullException("field");
             }
-            this.field = field;
-            string code = field.c_KXW ?? string.Empty;
+            linkField = field;
+            string code = linkField.c_KXW ?? string.Empty;
             string target = Target;
             if (code.Contains("\\l"))
             {
@@ -45,7 +45,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal WordField c_NKL
         {
-            get { return field; }
+            get { return linkField; }
         }
 
         /// <summary>
@@ -105,8 +105,8 @@ namespace ComponentPro.Word
         /// </summary>
         public string TextToDisplay
         {
-            get { return field.Text; }
-            set { field.Text = value ?? string.Empty; }
+            get { return linkField.Text; }
+            set { linkField.Text = value ?? string.Empty; }
         }
 
         /// <summary>
@@ -122,14 +122,14 @@ namespace ComponentPro.Word
         {
             get
             {
-                Match match = targetRegex.Match(field.c_KXW ?? string.Empty);
+                Match match = targetRegex.Match(linkField.c_KXW ?? string.Empty);
                 return match.Success ? match.Groups["target"].Value : string.Empty;
             }
         }
 
         private void SetCode(string target, bool local)
         {
-            field.c_KXW = "HYPERLINK " + (local ? "\\l " : string.Empty) + "\"" + (target ?? string.Empty) + "\"";
+            linkField.c_KXW = "HYPERLINK " + (local ? "\\l " : string.Empty) + "\"" + (target ?? string.Empty) + "\"";
         }
     }
 }

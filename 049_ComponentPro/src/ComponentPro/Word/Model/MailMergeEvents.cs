@@ -22,7 +22,7 @@ namespace ComponentPro.Word
         private readonly WordDocument document;
         private readonly string groupName;
         private readonly int rowIndex;
-        private readonly MergeField field;
+        private readonly MergeField mergeField;
         private readonly object fieldValue;
         private string text;
 
@@ -31,7 +31,7 @@ namespace ComponentPro.Word
             document = doc;
             this.groupName = groupName;
             this.rowIndex = rowIndex;
-            this.field = field;
+            mergeField = field;
             fieldValue = value;
             text = value == null ? string.Empty : value.ToString();
         }
@@ -57,13 +57,13 @@ namespace ComponentPro.Word
         /// <summary>Gets the merge field.</summary>
         public MergeField CurrentMergeField
         {
-            get { return field; }
+            get { return mergeField; }
         }
 
         /// <summary>Gets the name of the merge field.</summary>
         public string FieldName
         {
-            get { return field.FieldName; }
+            get { return mergeField.FieldName; }
         }
 
         /// <summary>Gets the value of the data source's field.</summary>

@@ -86,12 +86,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// True for an item whose shape data a copy into another document takes along.
+        /// Set on a copy of a shape until it is placed in a document, which then takes the shape's data along.
         /// </summary>
-        internal bool c_P1W
-        {
-            get { return this is ShapeObject; }
-        }
+        internal bool c_P1W { get; set; }
 
         /// <summary>
         /// The node after the item.

@@ -15,9 +15,10 @@ namespace ComponentPro.Word
         private bool isDeleteRevision;
         private bool hasFormatRevision;
         private bool hasChildRevisions;
-        private RowFormat tableFormat;
+        private RowFormat rowFormat;
         private readonly List<float> gridColumns = new List<float>();
         private readonly List<float> gridChangeColumns = new List<float>();
+        private XmlTableFormat xmlTableFormat;
 
         public Table(WordDocument doc) : base(doc)
         {
@@ -76,12 +77,12 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (tableFormat == null)
+                if (rowFormat == null)
                 {
-                    tableFormat = new RowFormat(Document);
-                    tableFormat.c_DNW(this);
+                    rowFormat = new RowFormat(Document);
+                    rowFormat.c_DNW(this);
                 }
-                return tableFormat;
+                return rowFormat;
             }
         }
 
@@ -226,13 +227,75 @@ namespace ComponentPro.Word
         /// </summary>
         internal TextBoxFormat SourceTextBoxFormat { get; set; }
 
-        /// <summary>
-        /// Gets whether the table floats (has a position of its own), and whether that position is relative to
-        /// the text.
-        /// </summary>
-        internal bool c_NM2 { get; set; }
+        internal bool c_NM2
+        {
+            get { return IsTextBoxTable; }
+            set { IsTextBoxTable = value; }
+        }
 
-        internal bool c_OM2 { get; set; }
+        internal bool c_OM2
+        {
+            get { return IsInsideTable; }
+            set { IsInsideTable = value; }
+        }
+
+        internal TextBoxFormat c_PM2
+        {
+            get { return SourceTextBoxFormat; }
+            set { SourceTextBoxFormat = value; }
+        }
+
+        /// <summary>
+        /// The tracked change of the table's grid, or null where the grid has none; OriginalColumnWidths then
+        /// holds the grid before the change.
+        /// </summary>
+        internal object TableGrids { get; set; }
+
+        internal object c_CXY
+        {
+            get { return TableGrids; }
+            set { TableGrids = value; }
+        }
+
+        internal object m_tblGridChange
+        {
+            get { return TableGrids; }
+            set { TableGrids = value; }
+        }
+
+        internal List<float> OriginalColumnWidths
+        {
+            get { return gridChangeColumns; }
+        }
+
+        /// <summary>
+        /// The table's properties that the DOCX reader kept as XML, written back as read.
+        /// </summary>
+        internal XmlTableFormat c_BVX
+        {
+            get { return xmlTableFormat ?? (xmlTableFormat = new XmlTableFormat(this)); }
+        }
+
+        internal XmlTableFormat c_NXX
+        {
+            get { return c_BVX; }
+        }
+
+        /// <summary>
+        /// Gives the table the style of the name.
+        /// </summary>
+        internal void c_F8W(string styleName)
+        {
+            StyleName = styleName;
+        }
+
+        /// <summary>
+        /// Hears of a change of the table's format (the rows read the table's format where they have none of
+        /// their own).
+        /// </summary>
+        internal void c_FL2(FormatBase format, int propKey)
+        {
+        }
 
         /// <summary>
         /// Puts a table of the numbers of rows and cells, each cell with an empty paragraph, in place of the rows.
@@ -271,6 +334,22 @@ namespace ComponentPro.Word
                 }
             }
             return rows.Count > 0;
+        }
+
+        /// <summary>
+        /// Every match of the pattern in the table's cells.
+        /// </summary>
+        internal c_GDB c_P21(Regex pattern)
+        {
+            c_GDB result = new c_GDB();
+            foreach (TableRow row in rows)
+            {
+                foreach (TableCell cell in row.Cells)
+                {
+                    result.AddRange(cell.c_P21(pattern));
+                }
+            }
+            return result;
         }
 
         /// <summary>

@@ -1,0 +1,93 @@
+// Written from its callers (048/049's readers, writers, finders and layout): Body's members under the names they call.
+using System.Text.RegularExpressions;
+
+namespace ComponentPro.Word
+{
+    public partial class Body
+    {
+        /// <summary>
+        /// The body's paragraphs and tables, under the names the callers use.
+        /// </summary>
+        internal BodyItemCollection c_FTD
+        {
+            get { return ItemCollection; }
+        }
+
+        internal BodyItemCollection c_QSD
+        {
+            get { return ItemCollection; }
+        }
+
+        internal BodyItemCollection BodyItems
+        {
+            get { return ItemCollection; }
+        }
+
+        internal BodyItemCollection InnerItems
+        {
+            get { return ItemCollection; }
+        }
+
+        internal BodyItemCollection Items
+        {
+            get { return ItemCollection; }
+        }
+
+        internal BodyItemCollection ChildObjects
+        {
+            get { return ItemCollection; }
+        }
+
+        internal BodyItemCollection Blocks
+        {
+            get { return ItemCollection; }
+        }
+
+        /// <summary>
+        /// The first match of the pattern in the body, or null.
+        /// </summary>
+        internal TextSelection c_UUD(Regex pattern)
+        {
+            foreach (BodyItem item in ItemCollection)
+            {
+                c_GDB found = item.FindFirst(pattern);
+                if (found != null && found.Count > 0)
+                {
+                    return found[0];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Every match of the pattern in the body.
+        /// </summary>
+        internal c_GDB c_P21(Regex pattern)
+        {
+            c_GDB result = new c_GDB();
+            foreach (BodyItem item in ItemCollection)
+            {
+                Paragraph paragraph = item as Paragraph;
+                c_GDB found = paragraph != null ? paragraph.c_P21(pattern) : ((Table)item).c_P21(pattern);
+                if (found != null)
+                {
+                    result.AddRange(found);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Replaces every match of the pattern in the body, and returns their number.
+        /// </summary>
+        internal int c_MZG(Regex pattern, string replacement)
+        {
+            int count = 0;
+            for (int i = 0; i < ItemCollection.Count; i++)
+            {
+                count += ItemCollection[i].Replace(pattern, replacement);
+            }
+            return count;
+        }
+    }
+}
