@@ -6,6 +6,8 @@ using System.Text;
 using System.Xml;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_JXA
 {
     /// <summary>
@@ -1011,4 +1013,5 @@ internal partial class c_JXA
         }
         return hf;
     }
+}
 }

@@ -8,6 +8,8 @@ using System.IO;
 using System.Xml;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_EXA
 {
     /// <summary>
@@ -1110,4 +1112,5 @@ internal partial class c_EXA
                 reader.Read();
         }
     }
+}
 }

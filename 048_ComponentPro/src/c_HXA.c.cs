@@ -9,6 +9,8 @@ using System.Drawing;
 using ComponentPro.OfficeImplementation;
 
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_JXA
 {
     private void c_G2Y(TextBoxFormat format)
@@ -1028,4 +1030,5 @@ internal partial class c_JXA
 
 
     }
+}
 }

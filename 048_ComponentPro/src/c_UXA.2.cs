@@ -8,6 +8,8 @@ using System.Drawing;
 using ComponentPro.Word;
 
 #region c_CUA
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_UXA
 {
     #region FormFields
@@ -1021,3 +1023,4 @@ internal partial class c_UXA
     #endregion
 }
 #endregion
+}

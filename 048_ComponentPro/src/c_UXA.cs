@@ -7,6 +7,8 @@ using System.IO;
 using System.Xml;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_UXA
     {
         /// <summary>
@@ -1113,3 +1115,4 @@ internal partial class c_UXA
             return null;
         }
     }
+}

@@ -1,3 +1,5 @@
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_UXA
 {
     /// <summary>
@@ -1349,4 +1351,5 @@ internal partial class c_UXA
             }
         }
     }
+}
 }

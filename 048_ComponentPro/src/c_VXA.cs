@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_VXA
 {
 	private void WriteNumberFormat(Section section, bool isFootnote)
@@ -618,4 +620,5 @@ internal partial class c_VXA
 			c_JE0(entry.Key, entry.Value);
 		}
 	}
+}
 }

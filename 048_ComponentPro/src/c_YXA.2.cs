@@ -10,6 +10,8 @@ using c_KWA = ComponentPro.Word.c_CBY;
 using c_MZA = ComponentPro.Word.OverrideLevelFormatCollection;
 using c_LU = ComponentPro.Word.c_TR;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_YXA
 {
     #region DocProps
@@ -874,4 +876,5 @@ internal partial class c_YXA
 
     #endregion
     #endregion
+}
 }

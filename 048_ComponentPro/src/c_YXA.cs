@@ -5,6 +5,8 @@ using System.IO;
 using System.Xml;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_YXA
 {
     /// <summary>
@@ -885,4 +887,5 @@ internal partial class c_YXA
         return stream;
 
     }
+}
 }

@@ -1,3 +1,5 @@
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_EXA {
 	private ComponentPro.Word.TextRange ReadText (System.Xml.XmlReader reader, ComponentPro.Word.INode owner) {
 		ComponentPro.Word.TextRange range = null;
@@ -855,4 +857,5 @@ internal partial class c_EXA {
 			}
 		}
 	}
+}
 }

@@ -6,6 +6,8 @@ using System.Xml;
 using ComponentPro.DocCommon;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_EXA
     {
 
@@ -1161,3 +1163,4 @@ internal partial class c_EXA
 
         #endregion
     }
+}

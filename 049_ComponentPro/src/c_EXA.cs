@@ -1,5 +1,7 @@
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_EXA
 {
     private const char c_GSX = '\x1E';
@@ -1313,4 +1315,5 @@ internal partial class c_EXA
                 break;
         }
     }
+}
 }

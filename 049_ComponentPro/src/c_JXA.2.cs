@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_JXA
 {
     /// <summary>
@@ -221,4 +223,5 @@ internal partial class c_JXA
         }
         return true;
     }
+}
 }

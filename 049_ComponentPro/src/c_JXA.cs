@@ -1,3 +1,5 @@
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_JXA
 {
 	private void c_JPY()
@@ -945,4 +947,5 @@ internal partial class c_JXA
 				return (char)(0x0008);
 		}
 	}
+}
 }

@@ -1,11 +1,10 @@
-using c_01;
 using ComponentPro.Word;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-namespace c_01
+namespace ComponentPro.Word
 {
 	internal partial class c_JXA
 	{

@@ -10,6 +10,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using ComponentPro.Licensing.Word;
+using Word.Support;
 namespace ComponentPro.Word
 {
     public partial class WordDocument : WidgetContainer, IXmlSerializable

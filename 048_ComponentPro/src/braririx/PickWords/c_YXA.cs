@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ComponentPro.Word;
 using mod = ComponentPro.Word;
 
-namespace braririx.PickWords
+namespace ComponentPro.Word
 {
     /// <summary>
     /// Docx写出类

@@ -318,7 +318,7 @@ namespace ComponentPro.Word
             Sprm sprm = sprms[sprmOption];
 
             if (sprm != null)
-                sprm.Operand = operand;
+                sprm.ByteValue = operand;
         }
 		
         
@@ -539,7 +539,7 @@ namespace ComponentPro.Word
 
                     foreach (Sprm removedSprm in removedSprms)
                     {
-                        sprms.RemoveKey(removedSprm.Option);
+                        sprms.RemoveKey(removedSprm.OpcodeValue);
                         sprms.RemoveItem(removedSprm);
                     }
                 }

@@ -12,7 +12,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents the collection of styles.
     /// </summary>
-    public partial class StyleCollection : CollectionImpl, System.Collections.IEnumerable
+    public partial class StyleCollection : ComponentPro.Word.XML.SerializableNodeCollection, System.Collections.IEnumerable
     {
 
         /// <summary>

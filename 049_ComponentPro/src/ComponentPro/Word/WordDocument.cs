@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using ComponentPro.Licensing.Word;
+using Word.Support;
 
 namespace ComponentPro.Word
 {
