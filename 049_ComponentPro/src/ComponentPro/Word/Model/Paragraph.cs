@@ -74,7 +74,7 @@ namespace ComponentPro.Word
             {
                 if (listFormat == null)
                 {
-                    listFormat = new ListFormat(Document);
+                    listFormat = new ListFormat(this);
                     listFormat.c_DNW(this);
                 }
                 return listFormat;
@@ -521,7 +521,7 @@ namespace ComponentPro.Word
         {
             foreach (ParagraphItem item in items)
             {
-                item.Cleanup();
+                item.c_ZNB();
             }
         }
 

@@ -13,36 +13,12 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The position after the item: its start, and the length of the text it puts in the paragraph.
-        /// </summary>
-        internal virtual int c_UPW
-        {
-            get { return StartPosition; }
-        }
-
-        /// <summary>
         /// True while the item is in no paragraph.
         /// </summary>
         internal bool c_FJ3
         {
             get { return OwnerParagraph == null; }
         }
-
-        /// <summary>
-        /// The item joined the paragraph at the index: it starts where the item before it ends.
-        /// </summary>
-        internal virtual void c_VPW(Paragraph owner, int index)
-        {
-            StartPosition = index > 0 ? owner[index - 1].c_UPW : 0;
-        }
-
-        /// <summary>
-        /// The item is about to leave its paragraph.
-        /// </summary>
-        internal virtual void c_WPW()
-        {
-        }
-    
 
         /// <summary>
         /// Marks the item a deleted revision.

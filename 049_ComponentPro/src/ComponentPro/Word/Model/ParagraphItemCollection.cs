@@ -32,7 +32,8 @@ namespace ComponentPro.Word
 
         internal override void OnInserted(int index, Node node)
         {
-            ((ParagraphItem)node).c_VPW((Paragraph)OwnerNode, index);
+            Paragraph paragraph = (Paragraph)OwnerNode;
+            ((ParagraphItem)node).c_VPW(paragraph, index > 0 ? paragraph[index - 1].c_UPW : 0);
         }
 
         internal override void OnRemoving(int index, Node node)
