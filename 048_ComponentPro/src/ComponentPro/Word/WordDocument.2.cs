@@ -76,7 +76,7 @@ namespace ComponentPro.Word
                 Section section = LastSection;
                 if (section != null)
                 {
-                    section.Body.Paragraphs.c_QOW();
+                    section.Body.Paragraphs.ResetCache();
                     int count = section.Body.Paragraphs.Count;
                     return count > 0 ? section.Body.Paragraphs[count - 1] : null;
                 }

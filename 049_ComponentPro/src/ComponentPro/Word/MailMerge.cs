@@ -802,7 +802,7 @@ namespace ComponentPro.Word
 				return dataSource;
 			}
 
-			return dataSource.c_FQ4(relation);
+			return dataSource.FindChildTable(relation);
 		}
 		#endregion
 

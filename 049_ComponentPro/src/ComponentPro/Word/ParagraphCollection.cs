@@ -44,7 +44,7 @@ namespace ComponentPro.Word
         public int Add(Paragraph paragraph)
         {
             // Document initialization runs before AddEntity's null and type checks.
-            this.Document.InitializeParagraph(paragraph);
+            this.Document._SetDefaultStyle(paragraph);
             // The result is count - 1, the paragraph's index among paragraphs.
             return this.AddEntity(paragraph);
         }
@@ -66,7 +66,7 @@ namespace ComponentPro.Word
         /// <param name="paragraph">paragraph item to insert</param>
         public void Insert(int index, Paragraph paragraph)
         {
-            this.Document.InitializeParagraph(paragraph);
+            this.Document._SetDefaultStyle(paragraph);
             // The value returned by InsertEntity is discarded.
             this.InsertEntity(index, paragraph);
         }

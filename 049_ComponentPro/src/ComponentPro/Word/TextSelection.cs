@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// Used by the Find and Replace operations.
     /// If the <see cref="Count"/> property value is greater than one then the text was found in more than one text ranges.
     /// </summary>
-    public class TextSelection : IEnumerable
+    public partial class TextSelection : IEnumerable
     {
         public string SelectedText
         {

@@ -490,7 +490,7 @@ namespace ComponentPro.Word
 				Section mySection = LastSection;
 				if ( mySection != null )
 				{
-					mySection.Body.Paragraphs.c_QOW();
+					mySection.Body.Paragraphs.ResetCache();
 					int count = mySection.Body.Paragraphs.Count;
 					if ( count > 0 )
 						return mySection.Body.Paragraphs[ count - 1 ];

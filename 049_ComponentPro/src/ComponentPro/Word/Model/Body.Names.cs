@@ -13,6 +13,12 @@ namespace ComponentPro.Word
             get { return ItemCollection; }
         }
 
+        internal BodyItemCollection c_DO0
+        {
+            get { return itemCollection; }
+            set { itemCollection = value; }
+        }
+
         internal BodyItemCollection c_QSD
         {
             get { return ItemCollection; }

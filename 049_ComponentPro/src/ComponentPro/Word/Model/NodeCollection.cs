@@ -226,6 +226,14 @@ namespace ComponentPro.Word
             }
         }
 
+        /// <summary>
+        /// Adds copies of another collection's nodes.
+        /// </summary>
+        internal void c_ENW(NodeCollection source)
+        {
+            source.AddToCollection(this);
+        }
+
         internal void CloneTo(NodeCollection target)
         {
             AddToCollection(target);

@@ -1,0 +1,73 @@
+// Written from its callers (048/049's finders, replacers and bodies): TextSelection's members under the names they call.
+namespace ComponentPro.Word
+{
+    public partial class TextSelection
+    {
+        /// <summary>
+        /// The matches of one search the selection is one of.
+        /// </summary>
+        internal c_GDB c_E94;
+
+        internal Paragraph c_VEZ
+        {
+            get { return OwnerParagraph; }
+        }
+
+        internal TextRange c_WA2
+        {
+            get { return StartRange; }
+        }
+
+        internal TextRange c_XA2
+        {
+            get { return EndRange; }
+        }
+
+        internal TextRange FirstItem
+        {
+            get { return StartRange; }
+        }
+
+        internal TextRange ParaItemRange
+        {
+            get { return StartRange; }
+        }
+
+        /// <summary>
+        /// The index of the paragraph item the selection starts at.
+        /// </summary>
+        internal int FirstItemIndex()
+        {
+            return startIndex;
+        }
+
+        internal int GetStartIndexFirst()
+        {
+            return startIndex;
+        }
+
+        /// <summary>
+        /// Takes the selected text out of its paragraph, and returns the index of the item it started at.
+        /// </summary>
+        internal int c_UG2()
+        {
+            return Delete();
+        }
+
+        /// <summary>
+        /// Inserts copies of the selected ranges into a paragraph at the item index.
+        /// </summary>
+        internal void c_HLC(Paragraph target, int index, bool applyFormat, CharacterFormat format)
+        {
+            InsertCopy(target, index, applyFormat, format);
+        }
+
+        /// <summary>
+        /// Keeps copies of the selected ranges, before the text they came from changes.
+        /// </summary>
+        internal void c_FA2()
+        {
+            CacheRanges();
+        }
+    }
+}
