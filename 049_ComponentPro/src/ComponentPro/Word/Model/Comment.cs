@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// </summary>
     public partial class Comment : ParagraphItem, ICompositeNode
     {
-        private readonly Body body;
+        private Body body;
         private readonly CommentFormat format;
         private readonly List<ParagraphItem> commentedItems = new List<ParagraphItem>();
 
@@ -69,6 +69,24 @@ namespace ComponentPro.Word
         {
             get { return IsMarkupComment; }
             set { IsMarkupComment = value; }
+        }
+
+        /// <summary>
+        /// Copies the comment with a copy of its body.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            Comment copy = (Comment)base.c_NV1();
+            copy.body = (Body)body.c_NV1();
+            copy.body.c_DNW(copy);
+            return copy;
+        }
+
+        internal override void c_WNW(WordDocument document, OwnerHolder owner)
+        {
+            base.c_WNW(document, owner);
+            body.c_WNW(document, this);
+            body.c_U7Q = document;
         }
 
         /// <summary>

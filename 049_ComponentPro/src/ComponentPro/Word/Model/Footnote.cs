@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// </summary>
     public partial class Footnote : ParagraphItem, ICompositeNode
     {
-        private readonly Body body;
+        private Body body;
         private CharacterFormat markerFormat;
         private string customMarker = string.Empty;
         private string symbolFontName = string.Empty;
@@ -107,6 +107,29 @@ namespace ComponentPro.Word
         internal void c_D2W()
         {
             c_O1W();
+        }
+
+        /// <summary>
+        /// Copies the footnote with a copy of its body.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            Footnote copy = (Footnote)base.c_NV1();
+            copy.body = (Body)body.c_NV1();
+            copy.body.c_DNW(copy);
+            copy.markerFormat = null;
+            if (markerFormat != null)
+            {
+                copy.MarkerCharacterFormat.c_MMW(markerFormat);
+            }
+            return copy;
+        }
+
+        internal override void c_WNW(WordDocument document, OwnerHolder owner)
+        {
+            base.c_WNW(document, owner);
+            body.c_WNW(document, this);
+            body.c_U7Q = document;
         }
 
         /// <summary>

@@ -113,6 +113,38 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// A manager of copies of the headers and footers made so far, for a copy of the section.
+        /// </summary>
+        internal HeaderFooterManager c_CloneFor(Section owner)
+        {
+            HeaderFooterManager copy = new HeaderFooterManager(owner);
+            copy.linkToPrevious = linkToPrevious;
+            for (int i = 0; i < items.Length; i++)
+            {
+                if (items[i] != null)
+                {
+                    copy.items[i] = (HeaderFooter)items[i].c_NV1();
+                    copy.items[i].c_DNW(owner);
+                }
+            }
+            return copy;
+        }
+
+        /// <summary>
+        /// The headers and footers made so far.
+        /// </summary>
+        internal System.Collections.Generic.IEnumerable<HeaderFooter> c_Existing()
+        {
+            foreach (HeaderFooter item in items)
+            {
+                if (item != null)
+                {
+                    yield return item;
+                }
+            }
+        }
+
+        /// <summary>
         /// Enumerates the six headers and footers, in HeaderFooterType's order.
         /// </summary>
         public IEnumerator GetEnumerator()

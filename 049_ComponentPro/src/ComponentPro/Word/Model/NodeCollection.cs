@@ -94,9 +94,12 @@ namespace ComponentPro.Word
             }
             InnerList.Insert(index, node);
             node.c_DNW(c_NLW);
-            if (node.Document == null && Document != null)
+            if (Document != null && node.Document != Document)
             {
+                // The node comes from another document (or none): it takes what it needs from its
+                // source (c_WNW reads the source through its Document), then belongs to this one.
                 node.c_WNW(Document, c_NLW);
+                SetDocument(node, Document);
             }
             OnInserted(index, node);
             OnChange(ChangeItemsType.Add, node);
@@ -227,16 +230,29 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Adds copies of another collection's nodes.
+        /// Adds copies of the nodes to another collection (of this document or another one).
         /// </summary>
-        internal void c_ENW(NodeCollection source)
+        internal void c_ENW(NodeCollection target)
         {
-            source.AddToCollection(this);
+            AddToCollection(target);
         }
 
         internal void CloneTo(NodeCollection target)
         {
             AddToCollection(target);
+        }
+
+        internal static void SetDocument(Node node, WordDocument document)
+        {
+            node.c_U7Q = document;
+            ICompositeNode composite = node as ICompositeNode;
+            if (composite != null)
+            {
+                foreach (Node child in composite.ChildNodes)
+                {
+                    SetDocument(child, document);
+                }
+            }
         }
 
         private void CheckType(Node node)

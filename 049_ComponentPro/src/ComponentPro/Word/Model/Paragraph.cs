@@ -11,8 +11,8 @@ namespace ComponentPro.Word
     /// </summary>
     public partial class Paragraph : BodyItem, ICompositeNode
     {
-        private readonly ParagraphItemCollection items;
-        private readonly StringBuilder text = new StringBuilder();
+        private ParagraphItemCollection items;
+        private StringBuilder text = new StringBuilder();
         private bool isInsertRevision;
         private bool isDeleteRevision;
         private bool hasFormatRevision;
@@ -456,6 +456,45 @@ namespace ComponentPro.Word
         {
             text.Remove(index, length);
             text.Insert(index, value);
+        }
+
+        /// <summary>
+        /// Copies the paragraph with copies of its items and formats.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            Paragraph paragraph = (Paragraph)base.c_NV1();
+            paragraph.text = new StringBuilder();
+            paragraph.items = new ParagraphItemCollection(paragraph);
+            items.AddToCollection(paragraph.items);
+            paragraph.paragraphFormat = null;
+            if (paragraphFormat != null)
+            {
+                paragraph.ParagraphFormat.c_MMW(paragraphFormat);
+            }
+            paragraph.breakFormat = null;
+            if (breakFormat != null)
+            {
+                paragraph.ParagraphBreakFormat.c_MMW(breakFormat);
+            }
+            paragraph.listFormat = null;
+            if (listFormat != null)
+            {
+                paragraph.ListFormat.c_MMW(listFormat);
+            }
+            return paragraph;
+        }
+
+        /// <summary>
+        /// The paragraph joins a document: its items take what they need from the source.
+        /// </summary>
+        internal override void c_WNW(WordDocument document, OwnerHolder owner)
+        {
+            base.c_WNW(document, owner);
+            foreach (ParagraphItem item in items)
+            {
+                item.c_WNW(document, this);
+            }
         }
 
         #region BodyItem

@@ -8,8 +8,8 @@ namespace ComponentPro.Word
     /// </summary>
     public partial class Section : WidgetBase, ICompositeNode
     {
-        private readonly NodeCollection childNodes;
-        private readonly Body body;
+        private NodeCollection childNodes;
+        private Body body;
         private HeaderFooterManager headersFooters;
         private PageSetup pageSetup;
         private ColumnCollection columns;
@@ -160,6 +160,55 @@ namespace ComponentPro.Word
             foreach (BodyItem item in body.ChildNodes)
             {
                 item.Cleanup();
+            }
+        }
+
+        /// <summary>
+        /// Creates a copy of the section: its body, headers and footers, page setup and columns.
+        /// </summary>
+        public new Section Clone()
+        {
+            return (Section)c_NV1();
+        }
+
+        internal override object c_NV1()
+        {
+            Section section = (Section)base.c_NV1();
+            section.childNodes = new NodeCollection(Document, section);
+            section.body = (Body)body.c_NV1();
+            section.childNodes.Add(section.body);
+            section.headersFooters = headersFooters != null ? headersFooters.c_CloneFor(section) : null;
+            section.pageSetup = null;
+            if (pageSetup != null)
+            {
+                section.PageSetup.c_MMW(pageSetup);
+            }
+            section.columns = null;
+            if (columns != null)
+            {
+                for (int i = 0; i < columns.Count; i++)
+                {
+                    section.Columns.Add(columns[i].CloneColumn());
+                }
+            }
+            if (c_AM2 != null)
+            {
+                section.c_AM2 = (byte[])c_AM2.Clone();
+            }
+            return section;
+        }
+
+        internal override void c_WNW(WordDocument document, OwnerHolder owner)
+        {
+            base.c_WNW(document, owner);
+            body.c_WNW(document, this);
+            if (headersFooters != null)
+            {
+                foreach (HeaderFooter item in headersFooters.c_Existing())
+                {
+                    item.c_WNW(document, this);
+                    NodeCollection.SetDocument(item, document);
+                }
             }
         }
 

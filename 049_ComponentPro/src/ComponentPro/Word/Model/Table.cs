@@ -10,14 +10,14 @@ namespace ComponentPro.Word
     /// </summary>
     public partial class Table : BodyItem, ICompositeNode
     {
-        private readonly TableRowCollection rows;
+        private TableRowCollection rows;
         private bool isInsertRevision;
         private bool isDeleteRevision;
         private bool hasFormatRevision;
         private bool hasChildRevisions;
         private RowFormat rowFormat;
-        private readonly List<float> gridColumns = new List<float>();
-        private readonly List<float> gridChangeColumns = new List<float>();
+        private List<float> gridColumns = new List<float>();
+        private List<float> gridChangeColumns = new List<float>();
         private XmlTableFormat xmlTableFormat;
 
         public Table(WordDocument doc) : base(doc)
@@ -369,6 +369,34 @@ namespace ComponentPro.Word
             TableRow row = new TableRow(Document);
             rows.Add(row);
             return row;
+        }
+
+        /// <summary>
+        /// Copies the table with copies of its rows and format.
+        /// </summary>
+        internal override object c_NV1()
+        {
+            Table table = (Table)base.c_NV1();
+            table.rows = new TableRowCollection(table);
+            rows.AddToCollection(table.rows);
+            table.gridColumns = new List<float>(gridColumns);
+            table.gridChangeColumns = new List<float>(gridChangeColumns);
+            table.xmlTableFormat = null;
+            table.rowFormat = null;
+            if (rowFormat != null)
+            {
+                table.TableFormat.c_MMW(rowFormat);
+            }
+            return table;
+        }
+
+        internal override void c_WNW(WordDocument document, OwnerHolder owner)
+        {
+            base.c_WNW(document, owner);
+            foreach (TableRow row in rows)
+            {
+                row.c_WNW(document, this);
+            }
         }
 
         #region BodyItem
