@@ -129,6 +129,18 @@ internal class c_W5A : c_J7A, IEnumerable
         GetOrAdd(sprmCode).ByteValue = value;
     }
 
+    internal void c_TMG(int sprmCode, byte[] value)
+    {
+        GetOrAdd(sprmCode).c_JT2 = value;
+    }
+
+    // The operand bytes of the sprm, or null when it is absent.
+    internal byte[] c_HC3(int sprmCode)
+    {
+        c_Y5A sprm = this[sprmCode];
+        return sprm == null ? null : sprm.c_JT2;
+    }
+
     public IEnumerator GetEnumerator()
     {
         return sprms.GetEnumerator();

@@ -1,0 +1,250 @@
+// Written from their callers (RowFormat, DocTableRowConverter, TableRowInfo, c_CDB): the .doc table row properties (TAP), cell descriptors (TC) and cell paddings.
+using System;
+using System.Collections.Generic;
+using ComponentPro.Word;
+
+/// <summary>
+/// The properties of a table row as its sprms hold them: the cell boundaries and cell descriptors
+/// (sprmTDefTable 0xD608), the left position, row height, header and right-to-left flags, cell spacing,
+/// shadings, paddings and positioning.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_E7A
+{
+    private short[] boundaries = new short[1];
+    private c_D7A[] cells = new c_D7A[0];
+
+    internal short c_FDY;        // left boundary (sprmTDxaLeft 0x9601)
+    internal short c_BSH;        // row height (sprmTDyaRowHeight 0x9407)
+    internal bool c_YUY;         // header row (sprmTTableHeader 0x3404)
+    internal bool c_OF1;         // right to left (sprmTFBiDi 0x560B)
+    internal bool c_GWX = true;  // auto fit (sprmTFAutofit 0x3615)
+    internal int c_K33;          // cell spacing in twips
+    internal short c_TW0;        // preferred table width
+    internal c_V5A c_FC3;        // row shading
+    internal c_V5A[] c_WS2 = new c_V5A[0];
+    internal c_Z5A c_LC3 = new c_Z5A();
+    internal c_Z5A[] c_YL2 = new c_Z5A[0];
+    internal bool c_R43;
+    internal short c_RD1, c_QD1, c_S43, c_T43, c_U43, c_V43;
+    internal AbsoluteHorizontalPosition c_W43;
+    internal AbsoluteVerticalPosition c_X43;
+    internal RelativeHorizontalPosition c_Y43;
+    internal RelativeVerticalPosition c_Z43;
+
+    internal c_E7A()
+    {
+    }
+
+    /// <summary>A row of one cell as wide as the table.</summary>
+    internal c_E7A(int tableWidth)
+    {
+        SetCellCount(1);
+        boundaries[1] = (short)tableWidth;
+    }
+
+    /// <summary>The row properties that the sprms hold.</summary>
+    internal c_E7A(c_W5A sprms)
+    {
+        c_N43(sprms);
+    }
+
+    /// <summary>The count of cells.</summary>
+    internal int c_M33
+    {
+        get { return cells.Length; }
+    }
+
+    internal c_D7A this[int index]
+    {
+        get { return cells[index]; }
+    }
+
+    /// <summary>Sets the width of cell i (its right boundary moves, and those after it with it).</summary>
+    internal void c_N33(int index, short width)
+    {
+        int delta = width - c_ZCT(index);
+        for (int i = index + 1; i < boundaries.Length; i++) boundaries[i] = (short)(boundaries[i] + delta);
+    }
+
+    /// <summary>The width of cell i.</summary>
+    internal short c_ZCT(int index)
+    {
+        return (short)(boundaries[index + 1] - boundaries[index]);
+    }
+
+    internal void SetCellCount(int count)
+    {
+        short[] oldBoundaries = boundaries;
+        boundaries = new short[count + 1];
+        Array.Copy(oldBoundaries, boundaries, Math.Min(oldBoundaries.Length, boundaries.Length));
+        c_D7A[] oldCells = cells;
+        cells = new c_D7A[count];
+        c_WS2 = new c_V5A[count];
+        c_YL2 = new c_Z5A[count];
+        for (int i = 0; i < count; i++)
+        {
+            cells[i] = i < oldCells.Length ? oldCells[i] : new c_D7A();
+            c_WS2[i] = new c_V5A();
+            c_YL2[i] = new c_Z5A();
+        }
+    }
+
+    /// <summary>Reads the row properties from the sprms.</summary>
+    internal void c_N43(c_W5A sprms)
+    {
+        if (sprms == null) return;
+        byte[] table = sprms.c_HC3(0xD608);
+        if (table != null && table.Length > 0)
+        {
+            int offset = table[0] + 1 == table.Length || table.Length > 2 && BitConverter.ToUInt16(table, 0) + 2 == table.Length ? 0 : 0;
+            int count = table[offset];
+            SetCellCount(count);
+            int position = offset + 1;
+            for (int i = 0; i <= count && position + 1 < table.Length; i++, position += 2) boundaries[i] = BitConverter.ToInt16(table, position);
+            for (int i = 0; i < count; i++, position += c_D7A.Size)
+                if (position + c_D7A.Size <= table.Length) cells[i] = new c_D7A(table, position);
+        }
+        c_FDY = (short)sprms.c_TU5(0x9601, (ushort)c_FDY);
+        c_BSH = (short)sprms.c_TU5(0x9407, (ushort)c_BSH);
+        c_YUY = sprms.c_AC3(0x3404, c_YUY);
+        c_OF1 = sprms.c_TU5(0x560B, (ushort)(c_OF1 ? 1 : 0)) != 0;
+        c_GWX = sprms.c_AC3(0x3615, c_GWX);
+        c_RD1 = (short)sprms.c_TU5(0x940E, (ushort)c_RD1);
+        c_QD1 = (short)sprms.c_TU5(0x940F, (ushort)c_QD1);
+        c_U43 = (short)sprms.c_TU5(0x9410, (ushort)c_U43);
+        c_S43 = (short)sprms.c_TU5(0x9411, (ushort)c_S43);
+        c_V43 = (short)sprms.c_TU5(0x941E, (ushort)c_V43);
+        c_T43 = (short)sprms.c_TU5(0x941F, (ushort)c_T43);
+        byte pc = sprms.c_BQG(0x360D, (byte)(((int)c_Z43 << 4) | ((int)c_Y43 << 6)));
+        c_Z43 = (RelativeVerticalPosition)((pc >> 4) & 3);
+        c_Y43 = (RelativeHorizontalPosition)((pc >> 6) & 3);
+    }
+
+    /// <summary>Writes the row properties into the sprms.</summary>
+    internal void c_O43(c_W5A sprms)
+    {
+        c_CBC(sprms);
+    }
+
+    internal void c_CBC(c_W5A sprms)
+    {
+        if (sprms == null) return;
+        byte[] table = new byte[1 + boundaries.Length * 2 + cells.Length * c_D7A.Size];
+        table[0] = (byte)cells.Length;
+        int position = 1;
+        for (int i = 0; i < boundaries.Length; i++, position += 2) BitConverter.GetBytes(boundaries[i]).CopyTo(table, position);
+        for (int i = 0; i < cells.Length; i++, position += c_D7A.Size) cells[i].c_CBC(table, position);
+        sprms.c_TMG(0xD608, table);
+        sprms.c_TMG(0x9601, (ushort)c_FDY);
+        sprms.c_TMG(0x9407, (ushort)c_BSH);
+        sprms.c_TMG(0x3404, c_YUY);
+        sprms.c_TMG(0x560B, (ushort)(c_OF1 ? 1 : 0));
+        sprms.c_TMG(0x3615, c_GWX);
+    }
+
+    internal c_E7A c_HBC()
+    {
+        c_E7A copy = (c_E7A)MemberwiseClone();
+        copy.boundaries = (short[])boundaries.Clone();
+        copy.cells = new c_D7A[cells.Length];
+        for (int i = 0; i < cells.Length; i++) copy.cells[i] = cells[i].c_HBC();
+        return copy;
+    }
+}
+
+/// <summary>
+/// A cell descriptor (TC, twenty bytes): the flags (merges, text direction, vertical alignment, fit
+/// text), the preferred width and four borders (top, left, bottom, right); the border colours beside.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_D7A
+{
+    internal const int Size = 20;
+
+    internal bool c_ET2;   // first of horizontally merged cells
+    internal bool c_FT2;   // merged with the one before
+    internal bool c_CT2;   // vertically merged
+    internal bool c_DT2;   // first of vertically merged cells
+    internal TextDirection c_XHY;
+    internal byte c_VS2;   // vertical alignment
+    internal bool c_ZS2;   // fit text
+    internal short c_FX0;  // preferred width
+    internal c_C4A c_F43 = new c_C4A(), c_E43 = new c_C4A(), c_H43 = new c_C4A(), c_G43 = new c_C4A();
+    internal uint c_C43 = 0xFF000000, c_B43 = 0xFF000000, c_Z33 = 0xFF000000, c_D43 = 0xFF000000;
+
+    internal c_D7A()
+    {
+    }
+
+    internal c_D7A(byte[] data, int offset)
+    {
+        ushort flags = BitConverter.ToUInt16(data, offset);
+        c_ET2 = (flags & 1) != 0;
+        c_FT2 = (flags & 2) != 0;
+        c_XHY = (TextDirection)((flags >> 2) & 7);
+        c_CT2 = (flags & 0x20) != 0;
+        c_DT2 = (flags & 0x40) != 0;
+        c_VS2 = (byte)((flags >> 7) & 3);
+        c_ZS2 = (flags & 0x1000) != 0;
+        c_FX0 = BitConverter.ToInt16(data, offset + 2);
+        c_F43 = new c_C4A(data, offset + 4);
+        c_E43 = new c_C4A(data, offset + 8);
+        c_H43 = new c_C4A(data, offset + 12);
+        c_G43 = new c_C4A(data, offset + 16);
+    }
+
+    internal void c_CBC(byte[] data, int offset)
+    {
+        int flags = (c_ET2 ? 1 : 0) | (c_FT2 ? 2 : 0) | (((int)c_XHY & 7) << 2) | (c_CT2 ? 0x20 : 0) | (c_DT2 ? 0x40 : 0) | ((c_VS2 & 3) << 7) | (c_ZS2 ? 0x1000 : 0);
+        BitConverter.GetBytes((ushort)flags).CopyTo(data, offset);
+        BitConverter.GetBytes(c_FX0).CopyTo(data, offset + 2);
+        c_F43.c_CBC(data, offset + 4);
+        c_E43.c_CBC(data, offset + 8);
+        c_H43.c_CBC(data, offset + 12);
+        c_G43.c_CBC(data, offset + 16);
+    }
+
+    internal c_D7A c_HBC()
+    {
+        return (c_D7A)MemberwiseClone();
+    }
+}
+
+/// <summary>
+/// The paddings of cells (sprmTCellPadding 0xD632, sprmTCellPaddingDefault 0xD634: first cell, end cell,
+/// the sides as bits top 1, left 2, bottom 4, right 8, the width type and the width in twips).
+/// </summary>
+[CLSCompliant(false)]
+internal class c_Z5A
+{
+    internal short c_O5L, c_YBG, c_P5L, c_ZBG;
+
+    internal c_Z5A()
+    {
+    }
+
+    internal c_Z5A(c_Y5A sprm)
+    {
+        c_ZCC(sprm);
+    }
+
+    /// <summary>Takes the sides the sprm sets.</summary>
+    internal void c_ZCC(c_Y5A sprm)
+    {
+        byte[] data = sprm.c_JT2;
+        if (data == null || data.Length < 6) return;
+        int offset = data.Length >= 7 ? data.Length - 6 : 0;
+        int sides = data[offset + 2];
+        short width = BitConverter.ToInt16(data, offset + 4);
+        if ((sides & 1) != 0) c_O5L = width;
+        if ((sides & 2) != 0) c_YBG = width;
+        if ((sides & 4) != 0) c_P5L = width;
+        if ((sides & 8) != 0) c_ZBG = width;
+    }
+
+    internal c_Z5A c_HBC()
+    {
+        return (c_Z5A)MemberwiseClone();
+    }
+}
