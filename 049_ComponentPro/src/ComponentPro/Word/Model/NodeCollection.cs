@@ -94,9 +94,12 @@ namespace ComponentPro.Word
             }
             InnerList.Insert(index, node);
             node.c_DNW(c_NLW);
-            if (node.Document == null && Document != null)
+            if (Document != null && node.Document != Document)
             {
+                // The node comes from another document (or none): it takes what it needs from its
+                // source (c_WNW reads the source through its Document), then belongs to this one.
                 node.c_WNW(Document, c_NLW);
+                SetDocument(node, Document);
             }
             OnInserted(index, node);
             OnChange(ChangeItemsType.Add, node);
@@ -197,6 +200,59 @@ namespace ComponentPro.Word
         {
             int index = IndexOf(node);
             return index > 0 ? this[index - 1] : null;
+        }
+
+        /// <summary>
+        /// The index of the next (or previous) node of the type after the index, or -1.
+        /// </summary>
+        internal int FindNextIndex(int index, NodeType type, bool forward)
+        {
+            int step = forward ? 1 : -1;
+            for (int i = index + step; i >= 0 && i < Count; i += step)
+            {
+                if (this[i].NodeType == type)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Adds copies of the nodes to another collection.
+        /// </summary>
+        internal void AddToCollection(NodeCollection target)
+        {
+            foreach (Node node in InnerList)
+            {
+                target.Add(node.Clone());
+            }
+        }
+
+        /// <summary>
+        /// Adds copies of the nodes to another collection (of this document or another one).
+        /// </summary>
+        internal void c_ENW(NodeCollection target)
+        {
+            AddToCollection(target);
+        }
+
+        internal void CloneTo(NodeCollection target)
+        {
+            AddToCollection(target);
+        }
+
+        internal static void SetDocument(Node node, WordDocument document)
+        {
+            node.c_U7Q = document;
+            ICompositeNode composite = node as ICompositeNode;
+            if (composite != null)
+            {
+                foreach (Node child in composite.ChildNodes)
+                {
+                    SetDocument(child, document);
+                }
+            }
         }
 
         private void CheckType(Node node)

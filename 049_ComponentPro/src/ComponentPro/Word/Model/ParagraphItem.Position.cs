@@ -13,14 +13,6 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The position after the item: its start, and the length of the text it puts in the paragraph.
-        /// </summary>
-        internal virtual int c_UPW
-        {
-            get { return StartPosition; }
-        }
-
-        /// <summary>
         /// True while the item is in no paragraph.
         /// </summary>
         internal bool c_FJ3
@@ -29,18 +21,57 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The item joined the paragraph at the index: it starts where the item before it ends.
+        /// Marks the item a deleted revision.
         /// </summary>
-        internal virtual void c_VPW(Paragraph owner, int index)
+        internal void c_HXX(bool value)
         {
-            StartPosition = index > 0 ? owner[index - 1].c_UPW : 0;
+            SetDeleteRevision(value);
         }
 
         /// <summary>
-        /// The item is about to leave its paragraph.
+        /// Marks the item an inserted revision.
         /// </summary>
-        internal virtual void c_WPW()
+        internal void c_JXX(bool value)
         {
+            SetInsertRevision(value);
+        }
+
+        /// <summary>
+        /// Set once a writer or reader has handled the item.
+        /// </summary>
+        internal bool c_B0Y
+        {
+            get { return IsProcessed; }
+            set { IsProcessed = value; }
+        }
+
+        /// <summary>
+        /// The item's character format, made when first asked for.
+        /// </summary>
+        internal CharacterFormat c_FLW
+        {
+            get
+            {
+                if (CharFormat == null)
+                {
+                    CharFormat = new CharacterFormat(Document);
+                    CharFormat.c_DNW(this);
+                }
+                return CharFormat;
+            }
+        }
+
+        /// <summary>
+        /// Set on a copy of a shape until it is placed in a document, which then takes the shape's data along.
+        /// </summary>
+        internal bool c_P1W { get; set; }
+
+        /// <summary>
+        /// The node after the item.
+        /// </summary>
+        internal Node NextNode
+        {
+            get { return NextSibling as Node; }
         }
     }
 }

@@ -22,9 +22,18 @@ namespace ComponentPro.Word
             get { return (ParagraphItem)InnerList[index]; }
         }
 
+        /// <summary>
+        /// Removes the item at the index.
+        /// </summary>
+        internal void c_SPW(int index)
+        {
+            RemoveAt(index);
+        }
+
         internal override void OnInserted(int index, Node node)
         {
-            ((ParagraphItem)node).c_VPW((Paragraph)OwnerNode, index);
+            Paragraph paragraph = (Paragraph)OwnerNode;
+            ((ParagraphItem)node).c_VPW(paragraph, index > 0 ? paragraph[index - 1].c_UPW : 0);
         }
 
         internal override void OnRemoving(int index, Node node)
