@@ -408,16 +408,32 @@ namespace ComponentPro.Word
         }
     }
 
-    /// <summary>The author data of a comment: author, initials, the annotation's span and its identifiers.</summary>
+    /// <summary>The author data of a comment: author, initials, the commented span and the comment's identifier.</summary>
     public partial class CommentFormat
     {
+        private static int lastId;
+
         public string User;
         public string UserInitials;
         /// <summary>How far the commented text starts before the comment mark, and ends after it.</summary>
         internal int c_H7W;
         internal int c_J7W;
-        internal int c_K7W;
+        /// <summary>The character positions where the commented text starts and ends.</summary>
+        internal int c_WJX;
         internal int c_FCC;
+        /// <summary>The comment's identifier (-1: none yet; c_NJX gives one).</summary>
+        internal int c_K7W = -1;
+
+        internal int Id
+        {
+            get { return c_K7W; }
+        }
+
+        /// <summary>Gives the comment an identifier no other comment has.</summary>
+        internal void c_NJX()
+        {
+            c_K7W = System.Threading.Interlocked.Increment(ref lastId);
+        }
     }
 }
 

@@ -143,15 +143,6 @@ namespace ComponentPro.Word
         Body = BodyText
     }
 
-    [System.Flags]
-    internal enum LineFlags
-    {
-        None = 0,
-        FirstOfBox = 1,
-        LastOfBox = 2,
-        ContainsEnd = 4
-    }
-
     public enum ImageCaptionPosition
     {
         AboveItem,

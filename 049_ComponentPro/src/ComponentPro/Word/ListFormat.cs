@@ -142,6 +142,48 @@ namespace ComponentPro.Word
             }
         }
 
+        /// <summary>True when the paragraph is explicitly in no list (it drops its style's numbering).</summary>
+        internal bool IsEmptyList
+        {
+            get { return c_Y7W; }
+        }
+
+        /// <summary>Numbers the paragraph with the document's first bulleted (or numbered) list style.</summary>
+        public void ApplyDefBulletStyle()
+        {
+            ApplyDefaultStyle(ListType.Bulleted);
+        }
+
+        public void ApplyDefNumberedStyle()
+        {
+            ApplyDefaultStyle(ListType.Numbered);
+        }
+
+        private void ApplyDefaultStyle(ListType type)
+        {
+            ListStyleCollection styles = Document.ListStyles;
+            for (int i = 0; i < styles.Count; i++)
+            {
+                if (styles[i].ListType == type)
+                {
+                    ApplyStyle(styles[i].Name);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>The paragraph continues the numbering of the list before it.</summary>
+        public void ContinueListNumbering()
+        {
+            RestartNumbering = false;
+        }
+
+        /// <summary>Takes the list, level and flags of another list format.</summary>
+        internal void CopyFormat(ListFormat source)
+        {
+            CopyProperties(source);
+        }
+
         /// <summary>Numbers the paragraph with the list style of that name.</summary>
         public void ApplyStyle(string styleName)
         {

@@ -39,8 +39,11 @@ namespace ComponentPro.Word
         public GridPitchType GridPitchType = GridPitchType.None;
         /// <summary>The default width of a table grid column, in points.</summary>
         internal float c_CJY;
-        /// <summary>True when the section's columns are of equal width.</summary>
+        /// <summary>True when a line separates the section's columns.</summary>
         internal bool c_HJY;
+        /// <summary>True when the section's columns are of equal width.</summary>
+        internal bool c_KJY = true;
+        public bool DifferentOddAndEvenPages;
         /// <summary>True once a reader has given the section its own page setup.</summary>
         internal bool c_ZHY;
 
@@ -73,6 +76,19 @@ namespace ComponentPro.Word
         public BorderCollection Borders
         {
             get { return (BorderCollection)this[BordersKey]; }
+        }
+
+        internal bool LineBetweenColumns
+        {
+            get { return c_HJY; }
+            set { c_HJY = value; }
+        }
+
+        /// <summary>The document grid's line pitch in points (as the DOCX writer names it).</summary>
+        internal float LinesPerPage
+        {
+            get { return LinePitch; }
+            set { LinePitch = value; }
         }
 
         internal GridPitchType c_DJY
