@@ -3,7 +3,7 @@ using System;
 
 namespace ComponentPro.Word
 {
-    public class ListStyle : SerializableNode, IStyle
+    public partial class ListStyle : SerializableNode, IStyle
     {
         /// <summary>
         /// Level indents are computed in points, at 72 per inch.

@@ -3,7 +3,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents the margins of a page or section.
     /// </summary>
-    public sealed class MarginsF
+    public sealed partial class MarginsF
     {
         /// <summary>
         /// Sets all margins to the same value. 
