@@ -57,13 +57,6 @@ internal class c_W5A : c_J7A, IEnumerable
         return new c_W5A(data);
     }
 
-    // The operand bytes of the sprm with the opcode, or null.
-    internal byte[] c_HC3(int sprmCode)
-    {
-        c_Y5A sprm = this[sprmCode];
-        return sprm == null ? null : sprm.c_JT2;
-    }
-
     // The operand as a signed 16-bit value, or the default when the sprm is absent.
     internal short c_DC3(int sprmCode, short defaultValue)
     {
