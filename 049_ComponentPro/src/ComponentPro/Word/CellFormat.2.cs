@@ -14,6 +14,10 @@ namespace ComponentPro.Word
         internal const int WidthKey = 13;
         internal const int NoWrapKey = 14;
 
+        internal CellFormat() : base()
+        {
+        }
+
         private T GetStored<T>(int key, T defaultValue)
         {
             return HasKey(key) ? (T)this[key] : defaultValue;

@@ -69,7 +69,8 @@ namespace ComponentPro.Word
     public enum PageBorderDistanceFrom
     {
         Text,
-        PageEdge
+        PageEdge,
+        Page = PageEdge
     }
 
     /// <summary>

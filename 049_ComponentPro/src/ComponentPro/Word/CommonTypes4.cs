@@ -52,7 +52,8 @@ namespace ComponentPro.Word
     {
         NoWatermark,
         PictureWatermark,
-        TextWatermark
+        TextWatermark,
+        None = NoWatermark
     }
 
     /// <summary>
