@@ -379,6 +379,91 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Appends a picture of the image, and returns it.
+        /// </summary>
+        public Picture AppendPicture(System.Drawing.Image image)
+        {
+            Picture picture = new Picture(Document);
+            picture.LoadImage(image);
+            items.Add(picture);
+            return picture;
+        }
+
+        /// <summary>
+        /// Appends a text input form field of the name (a name of its own where null), and returns it.
+        /// </summary>
+        public TextFormField AppendTextFormField(string name)
+        {
+            return AppendTextFormField(name, null);
+        }
+
+        /// <summary>
+        /// Appends a text input form field of the name (a name of its own where null) showing the default text
+        /// (five en spaces where null), and returns it.
+        /// </summary>
+        public TextFormField AppendTextFormField(string name, string defaultText)
+        {
+            string text = defaultText ?? new string('\u2002', 5);
+            TextFormField field = (TextFormField)AppendField(text, FieldType.FieldFormTextInput);
+            field.Name = name ?? "Text" + CountFormFields();
+            field.DefaultText = text;
+            return field;
+        }
+
+        /// <summary>
+        /// Appends a drop-down form field of a name of its own, and returns it.
+        /// </summary>
+        public DropDownFormField AppendDropDownFormField()
+        {
+            DropDownFormField field = (DropDownFormField)AppendField(string.Empty, FieldType.FieldFormDropDown);
+            field.Name = "Dropdown" + CountFormFields();
+            return field;
+        }
+
+        /// <summary>
+        /// Appends a check box form field of a name of its own, and returns it.
+        /// </summary>
+        public CheckBoxFormField AppendCheckBox()
+        {
+            CheckBoxFormField field = (CheckBoxFormField)AppendField(string.Empty, FieldType.FieldFormCheckBox);
+            field.Name = "Check" + CountFormFields();
+            return field;
+        }
+
+        /// <summary>
+        /// The number of form fields in the paragraph's body, the one just appended included.
+        /// </summary>
+        private int CountFormFields()
+        {
+            int count = 0;
+            foreach (ParagraphItem item in items)
+            {
+                if (item is FormField)
+                {
+                    count++;
+                }
+            }
+            Body body = OwnerBody;
+            if (body != null)
+            {
+                foreach (Paragraph paragraph in body.Paragraphs)
+                {
+                    if (paragraph != this)
+                    {
+                        foreach (ParagraphItem item in paragraph.Items)
+                        {
+                            if (item is FormField)
+                            {
+                                count++;
+                            }
+                        }
+                    }
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
         /// Appends a picture of an image (the .doc reader's picture data), and returns it.
         /// </summary>
         internal Picture c_JDX(byte[] imageBytes, bool isMetafile, bool isBitmap)
