@@ -62,12 +62,12 @@ namespace ComponentPro.Word
         /// <summary>
         /// The item a reader creates for the collection's element, and the element's name.
         /// </summary>
-        internal virtual OwnerHolder c_SGT(c_C1A reader)
+        internal virtual OwnerHolder CreateSerializingElement(ReadingContext context)
         {
             return null;
         }
 
-        internal virtual string c_ZMW()
+        internal virtual string GetElementName()
         {
             return null;
         }

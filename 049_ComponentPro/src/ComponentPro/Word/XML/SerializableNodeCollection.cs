@@ -11,8 +11,8 @@ namespace ComponentPro.Word.XML
         /// <summary>
         /// Each subclass supplies its element name and its item factory.
         /// </summary>
-        internal abstract string GetElementName();
-        internal abstract ComponentPro.Word.OwnerHolder CreateSerializingElement(ReadingContext context);
+        internal abstract override string GetElementName();
+        internal abstract override ComponentPro.Word.OwnerHolder CreateSerializingElement(ReadingContext context);
 
         /// <summary>
         /// Constructs serializable node collection
