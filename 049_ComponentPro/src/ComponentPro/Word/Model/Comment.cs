@@ -72,6 +72,27 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The comment joined a paragraph: the document's comments take it.
+        /// </summary>
+        internal override void c_VPW(Paragraph owner, int position)
+        {
+            base.c_VPW(owner, position);
+            if (!Document.Comments.InnerList.Contains(this))
+            {
+                Document.Comments.Add(this);
+            }
+        }
+
+        /// <summary>
+        /// The comment leaves its paragraph, and the document's comments.
+        /// </summary>
+        internal override void c_WPW()
+        {
+            base.c_WPW();
+            Document.Comments.InnerList.Remove(this);
+        }
+
+        /// <summary>
         /// Copies the comment with a copy of its body.
         /// </summary>
         internal override object c_NV1()

@@ -507,8 +507,8 @@ namespace ComponentPro.Word
         public TextRange AppendText(string value)
         {
             TextRange range = new TextRange(Document);
-            range.Text = value ?? string.Empty;
             items.Add(range);
+            range.Text = value ?? string.Empty;
             return range;
         }
 
