@@ -6,6 +6,7 @@ using System.IO;
 
 using System.Drawing.Printing;
 using System.Drawing.Imaging;
+using ComponentPro.Word;
 
 [CLSCompliant(false)]
 internal abstract class PositionTableBase  {

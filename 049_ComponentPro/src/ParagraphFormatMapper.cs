@@ -1,4 +1,5 @@
 using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.Word;
 /// <summary>
 /// Maps paragraph formatting, tabs, borders and table-row properties between the document model and
 /// the binary property list. Measures are stored in twentieths of a point.

@@ -1,5 +1,6 @@
 using System;
 using ComponentPro.IO;
+using ComponentPro.IO.Word;
 
 /// <summary>
 /// 注释表(ATRDTBL)

@@ -1,6 +1,7 @@
 using CP.Word;
 using System;
 using ComponentPro.IO;
+using ComponentPro.IO.Word;
 
 /// <summary>
 /// 文本框表(TBL)

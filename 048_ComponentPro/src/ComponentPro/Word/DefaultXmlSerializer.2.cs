@@ -33,5 +33,11 @@ namespace ComponentPro.Word
         {
             Serialize(node);
         }
+
+        // Writes an image that has no stored bytes (Background's picture) as a base64 "image" element.
+        internal void c_CWW(Image image)
+        {
+            WriteImage(image);
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using ComponentPro.Word;
 using ComponentPro.Word.DataFile;
+using ComponentPro.DF.DocumentModel.Word.Main;
 
 namespace Word.Support {
     /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 using System.Globalization;
+using CP.Word;
 namespace ComponentPro.Word
 {
     /// <summary>

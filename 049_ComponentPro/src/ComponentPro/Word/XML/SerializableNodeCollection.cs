@@ -38,7 +38,7 @@ namespace ComponentPro.Word.XML
             {
                 this.InnerList.Add(node);
                 // Items take the collection's owner, not the collection itself.
-                node.SetOwner(this.OwnerObject);
+                node.c_DNW(this.OwnerObject);
             }
             // A node that is not a SerializableNode is still added, but the caller gets null.
             return node as SerializableNode;
