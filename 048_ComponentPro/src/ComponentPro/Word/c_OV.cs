@@ -1,0 +1,102 @@
+// Written from its callers (WordDocument's RTF save): a document as RTF in its plainest form.
+using System.IO;
+using System.Text;
+
+namespace ComponentPro.Word
+{
+    /// <summary>
+    /// Writes the document as RTF: each paragraph a \par (bold and italic runs as \b and \i), each table row a \trowd
+    /// row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
+    /// </summary>
+    internal class c_OV
+    {
+        private const int CellWidth = 2000; // twips per column
+
+        internal void c_FOB(string fileName, WordDocument document)
+        {
+            using (StreamWriter writer = new StreamWriter(fileName, false, Encoding.ASCII))
+            {
+                c_FOB(writer, document);
+            }
+        }
+
+        internal void c_FOB(TextWriter writer, WordDocument document)
+        {
+            writer.Write("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0 Times New Roman;}}\\pard\\plain ");
+            foreach (Section section in document.Sections)
+                WriteBody(writer, section.Body, false);
+            writer.Write("}");
+            writer.Flush();
+        }
+
+        private void WriteBody(TextWriter writer, Body body, bool inTable)
+        {
+            foreach (Node node in body.ChildNodes)
+            {
+                Paragraph paragraph = node as Paragraph;
+                if (paragraph != null)
+                {
+                    WriteParagraph(writer, paragraph, inTable);
+                    continue;
+                }
+                Table table = node as Table;
+                if (table == null)
+                    continue;
+                foreach (TableRow row in table.Rows)
+                {
+                    writer.Write("\\trowd");
+                    for (int i = 1; i <= row.Cells.Count; i++)
+                        writer.Write("\\cellx" + (i * CellWidth));
+                    writer.WriteLine();
+                    foreach (TableCell cell in row.Cells)
+                    {
+                        writer.Write("\\pard\\intbl ");
+                        WriteBody(writer, cell, true);
+                        writer.Write("\\cell ");
+                    }
+                    writer.WriteLine("\\row");
+                }
+                writer.Write("\\pard ");
+            }
+        }
+
+        // A paragraph in a cell ends with the \cell that follows it, not with \par, unless more follow.
+        private void WriteParagraph(TextWriter writer, Paragraph paragraph, bool inTable)
+        {
+            foreach (Node item in paragraph.ChildNodes)
+            {
+                TextRange range = item as TextRange;
+                if (range == null)
+                    continue;
+                bool bold = range.CharacterFormat.Bold;
+                bool italic = range.CharacterFormat.Italic;
+                writer.Write("{");
+                if (bold) writer.Write("\\b ");
+                if (italic) writer.Write("\\i ");
+                writer.Write(Escape(range.Text));
+                writer.Write("}");
+            }
+            if (!inTable || paragraph.NextSibling != null)
+                writer.WriteLine("\\par");
+        }
+
+        private static string Escape(string text)
+        {
+            StringBuilder result = new StringBuilder();
+            foreach (char c in text)
+            {
+                if (c == '\\' || c == '{' || c == '}')
+                    result.Append('\\').Append(c);
+                else if (c == '\t')
+                    result.Append("\\tab ");
+                else if (c == '\v' || c == '\n')
+                    result.Append("\\line ");
+                else if (c > 127)
+                    result.Append("\\u").Append((short)c).Append('?');
+                else
+                    result.Append(c);
+            }
+            return result.ToString();
+        }
+    }
+}
