@@ -1,3 +1,4 @@
+using ComponentPro.IO.Word;
 using System;
 using System.Collections.Generic;
 using System.Linq;

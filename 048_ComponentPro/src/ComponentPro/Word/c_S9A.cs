@@ -1,0 +1,196 @@
+// Written from their callers (c_D8A, c_GAB, c_HCB, c_CDB, c_MAB, c_LAB, EscherArray, WordChunkWriter): the Escher (OfficeArt) containers and records of the .doc drawings, joined with the readable EscherContainer and ShapeContainer under the names the obfuscated callers use.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ComponentPro.Word;
+
+/// <summary>An Escher container record: the readable EscherContainer under the names its callers use.</summary>
+internal class c_A8A : EscherContainer
+{
+    internal c_A8A()
+    {
+        c_J5O.c_EE7 = true;
+        c_J5O.c_HUD = 15;
+    }
+
+    internal c_A8A(c_GBB recordType) : base(recordType)
+    {
+        c_J5O.c_HUD = 15;
+    }
+
+    /// <summary>The child records.</summary>
+    internal EscherRecordList c_YCG { get { return Children; } }
+
+    /// <summary>The first child record of the type.</summary>
+    internal c_B8A c_WE7(Type type) { return FindRecordOfType(type); }
+
+    /// <summary>The first child record with the record type.</summary>
+    internal c_B8A c_TE7(c_GBB recordType) { return FindRecord(recordType); }
+
+    /// <summary>The container directly holding the given one.</summary>
+    internal c_A8A c_XE7(c_A8A container) { return FindParent(container) as c_A8A; }
+
+    /// <summary>Removes the shape with the id from below the container.</summary>
+    internal static bool c_FE7(c_A8A container, int shapeId) { return RemoveShape(container, shapeId); }
+
+    /// <summary>Numbers the shapes below the container anew.</summary>
+    internal void c_HE7(c_OWA bookmarks, ref int shapeId, ref int textBoxId, ref int drawingPointer, ref int bookmarkIndex)
+    {
+        RenumberShapes(bookmarks, ref shapeId, ref textBoxId, ref drawingPointer, ref bookmarkIndex);
+    }
+
+    internal int c_RE7() { return GetFirstShapeId(); }
+
+    internal bool c_SE7(int id) { return SetFirstShapeId(id); }
+}
+
+/// <summary>A shape container (SpContainer): the readable ShapeContainer under the names its callers use.</summary>
+internal class c_S9A : ShapeContainer
+{
+    internal c_R9A c_K0W { get { return ShapeRecord; } }
+    internal c_X8A c_H0W { get { return Options; } }
+    internal c_P9A c_RDX { get { return Anchor; } }
+    internal c_M8A c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
+    internal int c_NJ7 { get { return BlipId; } }
+    internal bool c_F5Z { get { return IsProcessed; } set { IsProcessed = value; } }
+
+    internal uint c_R6W(int propertyId) { return GetPropertyValue(propertyId); }
+    internal byte[] c_WN7(int propertyId) { return GetComplexPropertyData(propertyId); }
+    internal bool c_PU1() { return IsFilled(); }
+    internal c_EAB c_QU1() { return GetFillType(); }
+    internal BackgroundType c_RU1() { return GetBackgroundType(); }
+    internal System.Drawing.Color c_TU1(bool backColor) { return GetFillColor(backColor); }
+    internal System.Drawing.Image c_UU1(c_D8A escherData) { return GetFillImage(escherData); }
+    internal byte[] c_VU1(c_D8A escherData) { return GetFillImageBytes(escherData); }
+    internal ShapeContainer c_F6W() { return CreateBackground(); }
+    internal void c_K6W(WordDocument document, Background background) { ApplyBackground(document, background); }
+    internal void c_U6W(Background background, int blipIndex) { ApplyPictureFill(background, blipIndex); }
+    internal void c_ER7(int index, TextWatermark watermark) { CreateTextWatermark(index, watermark); }
+    internal void c_NR7(int index, PictureWatermark watermark) { CreatePictureWatermark(index, watermark); }
+    internal ShapeContainer c_PR7(Picture picture, c_YAB format) { return CreatePicture(picture, format); }
+    internal ShapeContainer c_QR7(Picture picture) { return CreateInlinePicture(picture); }
+    internal ShapeContainer c_RR7(TextBoxFormat format) { return CreateTextBox(format); }
+    internal void c_SR7(TextBoxFormat format) { ApplyTextBoxFormat(format); }
+    internal void c_Q0W(c_YAB format) { ApplyPictureFormat(format); }
+    internal void c_P0W() { ResetPictureProperties(); }
+    internal void c_GF7() { ResetPictureProperties(); }
+    internal void c_TR7(Stream stream) { WriteTo(stream); }
+    internal ShapeContainer c_UR7() { return CreateInlineShape(); }
+
+    internal static c_S9A c_VR7(int length, Stream stream) { return Read(length, stream) as c_S9A; }
+    internal static c_AAB c_XR7(c_B8A record) { return GetBlip(record); }
+}
+
+/// <summary>A shape record (FSP, 0xF00A): the shape id and the flags; the shape type is the record's instance.</summary>
+internal class c_R9A : c_B8A
+{
+    private int flags;
+
+    internal c_R9A() : base(c_GBB.M, 2)
+    {
+    }
+
+    internal int c_SZW { get; set; }
+
+    internal c_BAB c_GXA
+    {
+        get { return (c_BAB)c_J5O.c_XBG; }
+        set { c_J5O.c_XBG = (int)value; }
+    }
+
+    private bool Flag(int bit) { return (flags & (1 << bit)) != 0; }
+    private void Flag(int bit, bool value) { flags = value ? flags | (1 << bit) : flags & ~(1 << bit); }
+
+    internal bool c_QVG { get { return Flag(0); } set { Flag(0, value); } }   // group
+    internal bool c_WP7 { get { return Flag(1); } set { Flag(1, value); } }   // child
+    internal bool c_KJ7 { get { return Flag(2); } set { Flag(2, value); } }   // patriarch
+    internal bool c_FF7 { get { return Flag(4); } set { Flag(4, value); } }   // OLE shape
+    internal bool c_XP7 { get { return Flag(10); } set { Flag(10, value); } } // background
+    internal bool c_YP7 { get { return Flag(11); } set { Flag(11, value); } } // has shape type
+
+    protected override void c_YE7(Stream stream)
+    {
+        c_SZW = c_J7A.c_SKE(stream);
+        flags = c_J7A.c_SKE(stream);
+    }
+
+    protected override void c_ZE7(Stream stream)
+    {
+        c_J7A.c_KRC(stream, c_SZW);
+        c_J7A.c_KRC(stream, flags);
+    }
+
+    internal override c_B8A c_HBC()
+    {
+        c_R9A copy = (c_R9A)MemberwiseClone();
+        copy.c_J5O = c_J5O.c_HBC();
+        return copy;
+    }
+}
+
+/// <summary>
+/// A shape's placement record (0xF122): the horizontal and vertical position codes and what they are
+/// relative to, the group flags, kept as property entries (an id of two bytes, a value of four).
+/// </summary>
+internal class c_P9A : c_B8A
+{
+    private readonly SortedDictionary<ushort, uint> values = new SortedDictionary<ushort, uint>();
+
+    internal c_P9A() : base(c_GBB.NA, 3)
+    {
+    }
+
+    private uint Get(ushort id) { uint v; return values.TryGetValue(id, out v) ? v : 0u; }
+    private void Set(ushort id, uint value) { values[id] = value; c_J5O.c_XBG = values.Count; }
+
+    internal uint c_A63 { get { return Get(0x038F); } set { Set(0x038F, value); } }
+    internal uint c_C63 { get { return Get(0x0390); } set { Set(0x0390, value); } }
+    internal uint c_B63 { get { return Get(0x0391); } set { Set(0x0391, value); } }
+    internal uint c_D63 { get { return Get(0x0392); } set { Set(0x0392, value); } }
+    internal uint c_FP7 { get { return Get(0x03BF); } set { Set(0x03BF, value); } }
+    internal uint c_GP7 { get { return Get(0x053F); } set { Set(0x053F, value); } }
+
+    /// <summary>Whether the shape may overlap others (bit 9 of the group flags).</summary>
+    internal bool c_TDX
+    {
+        get { return (c_FP7 & 0x200) != 0; }
+        set { c_FP7 = value ? c_FP7 | 0x200u | 0x2000000u : (c_FP7 & ~0x200u) | 0x2000000u; }
+    }
+
+    protected override void c_YE7(Stream stream)
+    {
+        long end = stream.Position + c_J5O.c_QYB;
+        while (stream.Position + 6 <= end)
+        {
+            ushort id = c_J7A.c_DEG(stream);
+            values[(ushort)(id & 0x3FFF)] = c_J7A.c_THE(stream);
+        }
+        stream.Position = end;
+    }
+
+    protected override void c_ZE7(Stream stream)
+    {
+        foreach (KeyValuePair<ushort, uint> entry in values)
+        {
+            c_J7A.c_HDG(stream, entry.Key);
+            c_J7A.c_UED(stream, entry.Value);
+        }
+    }
+
+
+    internal override c_B8A c_HBC()
+    {
+        c_P9A copy = new c_P9A();
+        foreach (KeyValuePair<ushort, uint> entry in values) copy.Set(entry.Key, entry.Value);
+        return copy;
+    }
+}
+
+/// <summary>The drawings (DgContainers) of a document, and a list of records read one after another.</summary>
+internal class c_C8A : EscherRecordList
+{
+    internal void c_TYB(Stream stream, int length)
+    {
+        Read(stream, length);
+    }
+}
