@@ -3,7 +3,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of textbox items in a Word document.
     /// </summary>
-    public partial class TextBoxCollection : CollectionImpl
+    public partial class TextBoxCollection : NodeCollection
     {
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal TextBoxCollection(WordDocument doc)

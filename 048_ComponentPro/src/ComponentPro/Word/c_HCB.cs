@@ -236,6 +236,17 @@ namespace ComponentPro.Word
 			return c_DH8 ;
         }
 
+		// The field character at the reading position, read by the story readers from their story's field table.
+		public virtual c_Q4A c_WEX() {
+			return null;
+		}
+
+		// The shape anchor (FSPA) at the reading position; only the main and header stories have shapes, and their
+		// readers answer it, the other stories none.
+		public virtual c_G8A c_ADX() {
+			return null;
+		}
+
 		public virtual c_OBB c_HEX() {
 			return c_PE8.c_HEX( c_LE8 , this.c_G4A.c_UXW ) ;
 		}

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represent the collection that contains text box in paragraph.
     /// </summary>
-    public partial class TextBoxCollection : CollectionImpl
+    public partial class TextBoxCollection : NodeCollection
     {
         /// <summary>
         /// Constructs TextBox collection.
