@@ -1,0 +1,42 @@
+// Written from its callers (c_JBB, c_HCB, c_GCB, c_BDB, c_CDB, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
+using System.IO;
+using System.Text;
+
+[System.CLSCompliant(false)]
+internal class c_FDB : TableStream
+{
+    internal c_FDB(c_DDB fib) : base(fib)
+    {
+    }
+
+    internal c_DDB c_WGX { get { return FileInfo; } }
+    internal c_X9A c_OMX { get { return Footnotes; } }
+    internal c_R7A c_QMX { get { return Endnotes; } }
+    internal c_Y7A c_PFQ { get { return Comments; } }
+    internal c_U4A c_MG8 { get { return Fonts; } }
+    internal c_A7A c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
+    internal c_Z6A[] c_RG8 { get { return Styles; } set { Styles = value; } }
+    internal c_O4A c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
+    internal c_KNA c_KNA { get { return Lists; } set { Lists = value; } }
+    internal c_D8A c_QWW { get { return OfficeArt; } set { OfficeArt = value; } }
+    internal c_R4A c_R4A { get { return Fields; } set { Fields = value; } }
+    internal c_KBB c_P5W { get { return HeaderStories; } set { HeaderStories = value; } }
+    internal c_Z3A c_Z3A { get { return BookmarkPositions; } }
+    internal c_B4A c_ZQ8 { get { return BookmarkNames; } }
+    internal byte[] c_SE8 { get { return DocumentOptions; } set { DocumentOptions = value; } }
+    internal byte[] c_L5W { get { return ExtraBlock; } set { ExtraBlock = value; } }
+    internal byte[] c_B6W { get { return TrailingBlock; } set { TrailingBlock = value; } }
+    internal string c_U5W { get { return DefaultAsciiFont; } set { DefaultAsciiFont = value; } }
+    internal string c_V5W { get { return DefaultEastAsianFont; } set { DefaultEastAsianFont = value; } }
+    internal string c_W5W { get { return DefaultOtherFont; } set { DefaultOtherFont = value; } }
+    internal string c_X5W { get { return DefaultComplexFont; } set { DefaultComplexFont = value; } }
+
+    internal void c_TYB(Stream stream) { Read(stream); }
+    internal void c_FOB(Stream stream, bool includeStories) { Write(stream, includeStories); }
+    internal void c_GP8(c_LCB styles) { ApplyStyles(styles); }
+    internal bool c_KJX(c_RDB story) { return HasStory(story); }
+    internal uint c_L77(uint cp) { return GetFileOffset(cp); }
+    internal uint c_VH8(uint fc) { return GetCharacterPosition(fc); }
+    internal Encoding c_XH8(long position) { return GetEncoding(position); }
+    internal c_A4A[] c_D27() { return GetBookmarks(); }
+}
