@@ -1,5 +1,6 @@
 // Written from its callers (c_JBB, c_HCB, c_GCB, c_BDB, c_CDB, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
 using System.IO;
+using ComponentPro.Word;
 using System.Text;
 
 [System.CLSCompliant(false)]
