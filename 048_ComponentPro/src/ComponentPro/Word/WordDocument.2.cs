@@ -10,6 +10,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using ComponentPro.Licensing.Word;
+using Word.Support;
 namespace ComponentPro.Word
 {
     public partial class WordDocument : WidgetContainer, IXmlSerializable
@@ -75,7 +76,7 @@ namespace ComponentPro.Word
                 Section section = LastSection;
                 if (section != null)
                 {
-                    section.Body.Paragraphs.c_QOW();
+                    section.Body.Paragraphs.ResetCache();
                     int count = section.Body.Paragraphs.Count;
                     return count > 0 ? section.Body.Paragraphs[count - 1] : null;
                 }

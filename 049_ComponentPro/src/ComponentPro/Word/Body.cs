@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using ComponentPro.Word.Properties;
 using ComponentPro.Word.Layout;
-using ComponentPro.Word.Style;
 using ComponentPro.IO;
 
 namespace ComponentPro.Word
@@ -412,6 +410,7 @@ namespace ComponentPro.Word
 
 		#region 复制
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override object clone()
 		{
 			// The copy gets its own item collection, with the paragraph and table collections
@@ -424,7 +423,9 @@ namespace ComponentPro.Word
 
 			return body;
 		}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void setDocument(WordDocument doc, OwnerHolder holder)
 		{
 			Node node = null;
@@ -435,6 +436,7 @@ namespace ComponentPro.Word
 				node.setDocument(doc, holder);
 			}
 		}
+#endif
 
 		#endregion
 
@@ -636,12 +638,14 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Writes the XML of this instance to document.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void writeXContent()
 		{
 			// Tables and other body items are written under the same "paragraphs" name as
 			// paragraphs.
 			this.m_owner.writeXContent("paragraphs", this.m_Items);
 		}
+#endif
 
 		#endregion
 	}

@@ -1,10 +1,9 @@
 using System;
 
-using ComponentPro.Word.Properties;
 
 namespace ComponentPro.Word
 {
-    public class ListStyle : SerializableNode, IStyle
+    public partial class ListStyle : SerializableNode, IStyle
     {
         /// <summary>
         /// Level indents are computed in points, at 72 per inch.
