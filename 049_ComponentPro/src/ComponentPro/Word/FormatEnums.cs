@@ -143,15 +143,6 @@ namespace ComponentPro.Word
         Body = BodyText
     }
 
-    [System.Flags]
-    internal enum LineFlags
-    {
-        None = 0,
-        FirstOfBox = 1,
-        LastOfBox = 2,
-        ContainsEnd = 4
-    }
-
     public enum ImageCaptionPosition
     {
         AboveItem,
@@ -200,6 +191,15 @@ namespace ComponentPro.Word
         Continuous = 0,
         RestartSection = 1,
         RestartPage = 2
+    }
+
+    /// <summary>
+    /// The keys of a paragraph format that are not loaded from its sprms. The paragraph style is named by the
+    /// paragraph, not stored among the format's keys, so StyleName is no key of the store.
+    /// </summary>
+    internal enum ParagraphPropertyKey
+    {
+        StyleName = -1
     }
 
     public enum DocumentVersion
