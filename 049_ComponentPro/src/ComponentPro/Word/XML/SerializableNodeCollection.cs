@@ -11,8 +11,8 @@ namespace ComponentPro.Word.XML
         /// <summary>
         /// Each subclass supplies its element name and its item factory.
         /// </summary>
-        internal abstract string GetElementName();
-        internal abstract ComponentPro.Word.OwnerHolder CreateSerializingElement(ReadingContext context);
+        internal abstract override string GetElementName();
+        internal abstract override ComponentPro.Word.OwnerHolder CreateSerializingElement(ReadingContext context);
 
         /// <summary>
         /// Constructs serializable node collection
@@ -38,7 +38,7 @@ namespace ComponentPro.Word.XML
             {
                 this.InnerList.Add(node);
                 // Items take the collection's owner, not the collection itself.
-                node.SetOwner(this.OwnerObject);
+                node.c_DNW(this.OwnerObject);
             }
             // A node that is not a SerializableNode is still added, but the caller gets null.
             return node as SerializableNode;
