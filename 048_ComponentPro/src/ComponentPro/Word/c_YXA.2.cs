@@ -5,6 +5,7 @@ using System.Drawing;
 
 
 using System.Xml.Schema;
+using PatternValue = ComponentPro.Word.TextureStyle;
 
 
 

@@ -299,4 +299,13 @@ namespace ComponentPro.Word
             return 0f;
         }
     }
+
+    /// <summary>The keys of a Paddings' sides, as the cells test them with HasKey.</summary>
+    internal static class PaddingMargin
+    {
+        internal const int Left = Paddings.LeftKey;
+        internal const int Top = Paddings.TopKey;
+        internal const int Right = Paddings.RightKey;
+        internal const int Bottom = Paddings.BottomKey;
+    }
 }

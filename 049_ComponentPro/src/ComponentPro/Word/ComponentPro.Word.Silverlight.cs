@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Collections;
 using System.Globalization;
 using System.Collections.Generic;
+using BorderType = ComponentPro.Word.BorderStyle;
 
 #pragma warning disable 1591
 

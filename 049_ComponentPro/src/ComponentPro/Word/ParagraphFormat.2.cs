@@ -201,4 +201,10 @@ namespace ComponentPro.Word
         Page = 1,
         Text = 2
     }
+
+    /// <summary>The keys of a paragraph format's properties, as the writers test them with c_VFX.</summary>
+    internal static class ParagraphFormatProperty
+    {
+        internal const int Bidi = ParagraphFormat.c_NEY;
+    }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Xml;
 using ComponentPro.Word;
+using BorderType = ComponentPro.Word.BorderStyle;
 
 namespace ComponentPro.Word.OpenXml
 {
