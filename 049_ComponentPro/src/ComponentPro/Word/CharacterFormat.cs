@@ -162,10 +162,18 @@ namespace ComponentPro.Word
             get { return (string)this[69]; }
             set { this[69] = value; }
         }
+        /// <summary>
+        /// The name of the run's character style. Read from this format's own store: the indexer would ask the
+        /// character style for the key, and finding the style needs its name.
+        /// </summary>
         public string CharStyleName
         {
-            get { return (string)this[70]; }
-            set { this[70] = value; }
+            get
+            {
+                object value;
+                return Properties.TryGetValue(GetFullKey((int)Prop.StyleName), out value) ? (string)value : null;
+            }
+            set { this[(int)Prop.StyleName] = value; }
         }
         public bool OutLine
         {
