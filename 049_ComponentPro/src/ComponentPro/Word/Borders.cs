@@ -16,11 +16,55 @@ namespace ComponentPro.Word
         internal const int ShadowKey = 5;
         internal const int ExplicitKey = 6;
 
+        /// <summary>The side of its collection a border stands on (the collection's keys).</summary>
+        internal enum c_a
+        {
+            None = 0,
+            Left = 1,
+            Top = 2,
+            Right = 3,
+            Bottom = 4,
+            Horizontal = 5,
+            Vertical = 6,
+            DiagonalDown = 7,
+            DiagonalUp = 8
+        }
+
         /// <summary>Set while a reader fills the border.</summary>
         internal bool IsReading;
 
+        private readonly c_a position;
+
         internal Border(FormatBase parent, int key) : base(parent, key)
         {
+            position = parent is BorderCollection ? (c_a)key : c_a.None;
+        }
+
+        internal c_a BorderPosition
+        {
+            get { return position; }
+        }
+
+        internal BorderStyle BorderLineStyle
+        {
+            get { return BorderType; }
+            set { BorderType = value; }
+        }
+
+        internal bool IsBorderDefined
+        {
+            get { return IsValid; }
+        }
+
+        internal bool HasNoneStyle
+        {
+            get { return HasExplicitNone; }
+        }
+
+        /// <summary>The line's width in points.</summary>
+        internal float c_d5ea256b()
+        {
+            return LineWidth;
         }
 
         public BorderStyle BorderType

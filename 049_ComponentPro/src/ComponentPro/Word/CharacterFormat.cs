@@ -241,6 +241,37 @@ namespace ComponentPro.Word
             set { this[117] = value; }
         }
 
+        /// <summary>True when the font is kerned.</summary>
+        internal bool IsKernFont
+        {
+            get { return GetToggle(121); }
+            set { this[121] = value; }
+        }
+
+        /// <summary>The width the characters are drawn at, in percent of their own.</summary>
+        internal float Scaling
+        {
+            get { return (float)this[122]; }
+            set { this[122] = value; }
+        }
+
+        internal bool c_d618f17f(int key)
+        {
+            return c_VFX(key);
+        }
+
+        internal string c_378a9403()
+        {
+            return FontName;
+        }
+
+        /// <summary>True when a run with the other format is underlined the same way (one underline goes on).</summary>
+        internal bool c_2533c14(CharacterFormat other)
+        {
+            return other != null && UnderlineStyle == other.UnderlineStyle && TextColor == other.TextColor
+                && SubSuperScript == other.SubSuperScript && Position == other.Position;
+        }
+
         /// <summary>The index of the picture bullet the run shows (c_U2W: it shows one).</summary>
         internal int c_T2W
         {
@@ -462,6 +493,10 @@ namespace ComponentPro.Word
                     return (short)1033;
                 case 118:
                     return -1;
+                case 121:
+                    return false;
+                case 122:
+                    return 100f;
                 case 119:
                     return false;
                 default:

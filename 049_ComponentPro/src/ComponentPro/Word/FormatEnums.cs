@@ -91,7 +91,9 @@ namespace ComponentPro.Word
         None = NoBackground,
         Off = NoBackground,
         Frame = Picture,
-        Loaded = Picture
+        Loaded = Picture,
+        PicType = Picture,
+        ColorType = Color
     }
 
     public enum ListNumberAlignment

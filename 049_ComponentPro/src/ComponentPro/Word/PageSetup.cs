@@ -91,6 +91,12 @@ namespace ComponentPro.Word
             set { LinePitch = value; }
         }
 
+        internal PageBorderDistanceFrom PageBorderOffsetFrom
+        {
+            get { return PageBorderDistanceFrom; }
+            set { PageBorderDistanceFrom = value; }
+        }
+
         internal GridPitchType c_DJY
         {
             get { return GridPitchType; }

@@ -28,6 +28,10 @@ namespace ComponentPro.Word
         public bool FitShapeToText;
         public bool IsBehindText;
         public bool IsInHeaderFooter;
+        /// <summary>The colour the box's text takes from the theme (Empty: none).</summary>
+        public Color TextThemeColor = Color.Empty;
+        public ComponentPro.Word.VerticalAlignment TextVerticalAlignment = ComponentPro.Word.VerticalAlignment.Top;
+        public TextDirection TextDirection = TextDirection.Horizontal;
         public int ZIndexInternal;
         /// <summary>The VML style entries a reader kept as it found them ("name:value").</summary>
         public List<string> CssStyle = new List<string>();

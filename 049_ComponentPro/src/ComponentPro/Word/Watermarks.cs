@@ -24,6 +24,22 @@ namespace ComponentPro.Word
         {
         }
 
+        /// <summary>The width and height of the watermark's shape in points (the text's own size when not given).</summary>
+        internal float Width
+        {
+            get { return c_A4X != -1 ? c_A4X / 20f : c_BZY.Width; }
+        }
+
+        internal float Height
+        {
+            get { return c_Y3X != -1 ? c_Y3X / 20f : c_BZY.Height; }
+        }
+
+        internal SizeF ShapeSize
+        {
+            get { return c_BZY; }
+        }
+
         /// <summary>The size of the text in its font, in points.</summary>
         internal SizeF c_BZY
         {
@@ -62,6 +78,11 @@ namespace ComponentPro.Word
         {
             get { return picture; }
             set { picture = value; }
+        }
+
+        internal Picture WordPicture
+        {
+            get { return picture; }
         }
 
         internal Picture c_O3X
