@@ -114,12 +114,14 @@ namespace ComponentPro.Word
         FromCenter
     }
 
+    /// <summary>The variant of a gradient (the samples number them: Style2 is the second).</summary>
     public enum GradientShadingVariant
     {
         ShadingUp,
         ShadingDown,
         ShadingOut,
-        ShadingMiddle
+        ShadingMiddle,
+        Style2 = ShadingDown
     }
 
     /// <summary>What follows a list level's number (the level's ixchFollow).</summary>
