@@ -1,4 +1,6 @@
 // Written from its callers (048/049's readers and finders): BodyItem's members under the names they call.
+using System.Text.RegularExpressions;
+
 namespace ComponentPro.Word
 {
     public abstract partial class BodyItem
@@ -9,6 +11,24 @@ namespace ComponentPro.Word
         internal BodyItem c_N21
         {
             get { return NextItem; }
+        }
+
+        /// <summary>
+        /// Every match of the pattern in the item (a paragraph, or a table's cells).
+        /// </summary>
+        internal SelectionCollection FindCollection(Regex pattern)
+        {
+            Paragraph paragraph = this as Paragraph;
+            c_GDB found = paragraph != null ? paragraph.c_P21(pattern) : ((Table)this).c_P21(pattern);
+            SelectionCollection selections = new SelectionCollection();
+            if (found != null)
+            {
+                foreach (TextSelection selection in found)
+                {
+                    selections.Add(selection);
+                }
+            }
+            return selections;
         }
 
         /// <summary>

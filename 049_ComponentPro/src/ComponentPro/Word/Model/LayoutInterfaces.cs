@@ -1,5 +1,6 @@
 // Written from its callers (048/049): no part holds it.
 using System.Drawing;
+using ComponentPro.Word.Layout;
 
 namespace ComponentPro.Word
 {
@@ -23,14 +24,14 @@ namespace ComponentPro.Word
     /// <summary>
     /// A block of lines the layout places as one (a merge field's lines).
     /// </summary>
-    public interface IBlock
+    internal interface IBlock
     {
     }
 
     /// <summary>
     /// A piece of a paragraph's line that may be split at the end of the line.
     /// </summary>
-    public interface ISpan
+    internal interface ISpan
     {
         ISpan[] Split(ParagraphLayouter g, SizeF availableSize);
     }
@@ -38,7 +39,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// A span of text: drawn, measured and fitted to a width.
     /// </summary>
-    public interface ITextSpan : ISpan
+    internal interface ITextSpan : ISpan
     {
         void Draw(ParagraphLayouter layouter, DrawingContext context, string text);
 
@@ -50,7 +51,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// A range of a paragraph drawn as lines (a text range or field).
     /// </summary>
-    public interface IWordRange
+    internal interface IWordRange
     {
         string Text { get; }
 
