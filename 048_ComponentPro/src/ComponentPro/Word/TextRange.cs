@@ -6,10 +6,12 @@ namespace ComponentPro.Word
 {
     public partial class TextRange : ParagraphItem, ITextSpan, ISpan, IExtent, ILaidoutParaItem, ICharacterSource
     {
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.TextRange; }
         }
+#endif
 
         string _text = string.Empty;
         int _nLength;
@@ -17,6 +19,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets the text of the text range.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         public virtual string Text
         {
             get
@@ -56,25 +59,31 @@ namespace ComponentPro.Word
                 _isCompRundescrdirty = Document.TrackRunDescriptions;
             }
         }
+#endif
         internal bool _FixedBackupText;
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         internal bool _FixTextBackup
         {
             get { return _FixedBackupText; }
             // Pagination must not change whether the backup is fixed.
             set { if (!Utils.isPaginating) _FixedBackupText = value; }
         }
+#endif
         internal string _backuptext = string.Empty;
         internal string _backupText { get { return _backuptext; } set { _backuptext = value; } }
 
         /// <summary>
         /// Gets the character format of the source.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         public CharacterFormat CharacterFormat
         {
             get { return m_charFormat; }
             internal set { m_charFormat = value; }
         }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         internal int TextLength
         {
             get
@@ -87,6 +96,7 @@ namespace ComponentPro.Word
             }
             set { _nLength = value; }
         }
+#endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override int EndRange
@@ -105,12 +115,14 @@ namespace ComponentPro.Word
             set { _isCompRundescrdirty = value; }
         }
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         public TextRange(WordDocument doc)
             : base(doc)
         {
             m_charFormat = new CharacterFormat(this.Document);
             m_charFormat.SetOwner(this);
         }
+#endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void Init(Paragraph owner, int pos)
@@ -158,11 +170,13 @@ namespace ComponentPro.Word
         /// Applies the text format to the text.
         /// </summary>
         /// <param name="charFormat">The character format you want to apply.</param>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (049), which is kept
         public void ApplyCharacterFormat(CharacterFormat charFormat)
         {
             if (charFormat != null)
                 m_charFormat = charFormat.Clone() as CharacterFormat;
         }
+#endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
         internal override void SerializeProperties()

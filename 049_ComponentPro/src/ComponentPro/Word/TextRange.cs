@@ -22,6 +22,11 @@ namespace ComponentPro.Word
 		/// </summary>
         private string textValue = string.Empty;
 
+        /// <summary>
+        /// Character format of this range.
+        /// </summary>
+        private CharacterFormat c_LF2;
+
 		#endregion
 
 		#region Properties
@@ -29,17 +34,14 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Gets type node, implements <see cref="BodyItemBase.NodeType"/>.
 		/// </summary>
-#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public override NodeType NodeType
         {
             get { return NodeType.TextRange; }
         }
-#endif
 
 		/// <summary>
 		/// Gets or sets text of the TextRange.
 		/// </summary>
-#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public virtual string Text
 		{
 			// While attached, the text is a slice of the owner paragraph's text, starting at c_DCX
@@ -68,12 +70,10 @@ namespace ComponentPro.Word
 				needResetOrder = Document.c_YNW;
 			}
 		}
-#endif
 
 		/// <summary>
 		/// Gets or sets character format of this <see cref="TextRange"/>.
 		/// </summary>
-#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public CharacterFormat CharacterFormat
 		{
 			get { return c_LF2; }
@@ -82,7 +82,6 @@ namespace ComponentPro.Word
 				c_LF2 = value;
 			}
 		}
-#endif
 
 		#endregion
 
@@ -125,14 +124,12 @@ namespace ComponentPro.Word
 		/// Initializes a new instance of the <see cref="TextRange"/> class containing the specified document.
 		/// </summary>
 		/// <param name="doc"><see cref="WordDocument"/> is going to contain this instance.</param>
-#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public TextRange(WordDocument doc)
 			: base(doc)
 		{
 			c_LF2 = new CharacterFormat(Document);
             c_LF2.c_DNW(this);
 		}
-#endif
 
 		#endregion
 
@@ -189,7 +186,6 @@ namespace ComponentPro.Word
 		/// Apply character format for this text range.
 		/// </summary>
 		/// <param name="charFormat">Character format to be applied.</param>
-#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
 		public void ApplyCharacterFormat(CharacterFormat charFormat)
 		{
 			if (charFormat != null)
@@ -197,7 +193,6 @@ namespace ComponentPro.Word
 				c_LF2 = charFormat.c_PR3() as CharacterFormat;
 			}
 		}
-#endif
 
 		#region IDocumentSerialization Implementation
 

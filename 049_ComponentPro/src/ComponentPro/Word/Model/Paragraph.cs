@@ -472,14 +472,6 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Puts new text in place of a text range's slice of the paragraph's text.
-        /// </summary>
-        internal void ChangeParaItemText(TextRange range, string value)
-        {
-            c_DP1(range, value);
-        }
-
-        /// <summary>
         /// Gets the item at the index.
         /// </summary>
         public ParagraphItem this[int index]
