@@ -193,6 +193,15 @@ namespace ComponentPro.Word
 		}
 		#endregion
 
+		/// <summary>
+		/// Fills the document's merge fields with the values of one data row (127's sample calls it).
+		/// </summary>
+		public void Execute(System.Data.DataRow row)
+		{
+			if (row == null) throw new ArgumentNullException("row");
+			ExecuteRows(new DataTableSource(row));
+		}
+
 		#region ExecuteGroup(MailMergeDataTable dataSource)
 		/// <summary>
 		/// Repeat a region of a document for each item in a group, inserting data from the item into mail merge fields in each repetition of the region.
