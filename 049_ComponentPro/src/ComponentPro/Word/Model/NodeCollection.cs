@@ -88,7 +88,17 @@ namespace ComponentPro.Word
                 throw new ArgumentNullException("node");
             }
             CheckType(node);
-            if (node.Owner is ICompositeNode && node.Owner != OwnerNode)
+            int oldIndex = InnerList.IndexOf(node);
+            if (oldIndex >= 0)
+            {
+                // Moved within this collection: it leaves its old place first.
+                RemoveAt(oldIndex);
+                if (oldIndex < index)
+                {
+                    index--;
+                }
+            }
+            else if (node.Owner is ICompositeNode)
             {
                 node.c_BLW();
             }
