@@ -102,14 +102,14 @@ namespace ComponentPro.Word
     }
 
     /// <summary>The device an XML object measures and draws on: its graphics and the fonts of character formats.</summary>
-    internal interface IDevice
+    public interface IDevice
     {
         Graphics Graphics { get; }
         Font GetFont(CharacterFormat format);
     }
 
     /// <summary>Where an XML object is drawn.</summary>
-    internal class DrawParam
+    public class DrawParam
     {
         internal RectangleF Bounds;
         internal DrawParam(RectangleF bounds) { Bounds = bounds; }

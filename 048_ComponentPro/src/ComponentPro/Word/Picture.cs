@@ -1107,6 +1107,18 @@ namespace ComponentPro.Word
 		{
 			return layoutDoc.MeasurePicture(this);
 		}
+
+		ILayoutInfo ILayoutElement.LayoutInfo
+		{
+			get
+			{
+				if (layoutInfo == null)
+					CreateLayoutInfo();
+				return layoutInfo;
+			}
+		}
+
+		void ILayoutElement.Draw(RenderContext context, LayoutArea area) {}
 		protected override void CreateLayoutInfo()
 		{
 			this.layoutInfo = new LayoutInfo(LayoutType.Layout);

@@ -521,5 +521,9 @@ namespace ComponentPro.Word {
 
 
         void ILayoutElement.Draw(RenderContext context, LayoutArea area) {}
+
+        SizeF ILayoutElement.Measure(LayoutDocument layoutDoc) {
+            return layoutDoc.MeasureTextBox(this);
+        }
     }
 }

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-namespace ComponentPro.Word.Layout
+namespace ComponentPro.Word
 {
     /// <summary>An item of a laid-out paragraph that draws itself.</summary>
     internal interface ILaidoutParaItem
@@ -24,7 +24,7 @@ namespace ComponentPro.Word.Layout
     }
 
     /// <summary>Where a paragraph item is drawn: the graphics, the origin and the text to draw in place of the item's own.</summary>
-    internal class DrawingContext
+    public class DrawingContext
     {
         internal string _drawText;
         internal Graphics _graphics;
@@ -38,7 +38,7 @@ namespace ComponentPro.Word.Layout
     }
 
     /// <summary>Measures and draws the runs of a paragraph in points.</summary>
-    internal class ParagraphLayouter : IDisposable
+    public class ParagraphLayouter : IDisposable
     {
         private readonly Bitmap bitmap = new Bitmap(1, 1);
         private readonly Graphics graphics;
@@ -116,7 +116,10 @@ namespace ComponentPro.Word.Layout
             bitmap.Dispose();
         }
     }
+}
 
+namespace ComponentPro.Word.Layout
+{
     /// <summary>The tab stops a run is laid out against.</summary>
     internal class TabForLayout
     {
