@@ -1,0 +1,159 @@
+// Written from their callers (ListTable, ListFormatConverter, the RTF and DOCX readers): the .doc list records, joined with the readable ListData, ListFormatOverride and their collections under the names the obfuscated callers use, and the list level (LVL).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ComponentPro.Word;
+using ComponentPro.DF.DocumentModel.Word.Main;
+
+/// <summary>A list definition (LSTF and its levels): the readable ListData.</summary>
+internal class c_X4A : ListData
+{
+    internal c_X4A(int id) : base(id) { }
+    internal c_X4A(int id, bool hybrid, bool simpleList) : base(id, hybrid, simpleList) { }
+    internal c_X4A(Stream stream) : base(stream) { }
+
+    internal int c_E63 { get { return Id; } set { Id = value; } }
+    internal c_D5A c_H63 { get { return Levels; } }
+    internal bool c_B73 { get { return IsHybrid; } }
+    internal string c_Z63 { get { return Name; } set { Name = value; } }
+
+    internal void c_AM6(Stream stream) { ReadLevels(stream); }
+    internal void c_BM6(Stream stream) { Write(stream); }
+    internal void c_CM6(Stream stream) { WriteLevels(stream); }
+}
+
+/// <summary>A list override (LFO and its levels): the readable ListFormatOverride.</summary>
+internal class c_Y4A : ListFormatOverride
+{
+    internal c_Y4A() { }
+    internal c_Y4A(Stream stream) : base(stream) { }
+
+    internal int c_E63 { get { return Id; } set { Id = value; } }
+    internal List<object> c_H63 { get { return Levels; } }
+    internal int c_TU2 { get { return AutoNumberIndex; } set { AutoNumberIndex = value; } }
+    internal int c_UU2 { get { return Options; } set { Options = value; } }
+
+    internal void c_JM6(Stream stream) { ReadLevels(stream); }
+    internal void c_FM6(Stream stream) { Write(stream); }
+    internal void c_GM6(Stream stream) { WriteLevels(stream); }
+}
+
+/// <summary>The list definitions of a document.</summary>
+internal class c_B5A : ListDataCollection
+{
+    /// <summary>The definition with the id, or null.</summary>
+    internal c_X4A c_F63(int id) { return Find(id) as c_X4A; }
+
+    internal c_X4A c_MM6(int id) { return Find(id) as c_X4A; }
+
+    internal new c_X4A this[int index] { get { return (c_X4A)base[index]; } }
+}
+
+/// <summary>The list overrides of a document.</summary>
+internal class c_A5A : ListFormatOverrideCollection
+{
+    internal new c_Y4A this[int index] { get { return (c_Y4A)base[index]; } }
+}
+
+/// <summary>The lists of a .doc file (definitions and overrides): the readable ListTable.</summary>
+internal class c_KNA : ListTable
+{
+    internal c_KNA() { }
+    internal c_KNA(c_DDB fib, Stream stream) : base(fib, stream) { }
+
+    internal c_A5A c_A5A { get { return Lists; } }
+    internal c_B5A c_B5A { get { return AbstractLists; } }
+}
+
+/// <summary>The levels of a list definition or override (list level records or override levels).</summary>
+internal class c_D5A : List<object>
+{
+    internal new c_C5A this[int index] { get { return (c_C5A)base[index]; } }
+
+    internal void c_JEC(object level) { Add(level); }
+}
+
+/// <summary>
+/// A list level (LVL): the start number, number format, alignment and flags, the positions of the level
+/// numbers in the number text, the follow character, the paragraph and character sprms and the number text.
+/// </summary>
+internal class c_C5A
+{
+    internal int c_DV2 = 1;
+    internal ListNumberType c_F73;
+    internal ListNumberAlignment c_Y11;
+    internal bool c_J73;           // legal numbering
+    internal bool c_K73;           // no restart after a higher level
+    internal bool c_L73;           // indent kept (fIndentSav)
+    internal bool c_G73;           // previous level's pattern used (fPrev)
+    internal bool c_O73;           // tentative
+    internal int c_N73;            // saved indent (dxaIndentSav)
+    internal byte[] c_T73 = new byte[9];
+    internal FollowCharacterType c_H73;
+    internal byte c_RestartLimit;
+    internal byte c_Hic;
+    internal c_H5A c_R73;
+    internal c_G4A c_PW2;
+    internal string c_P73 = string.Empty;
+
+    internal c_C5A()
+    {
+    }
+
+    internal c_C5A(Stream stream)
+    {
+        c_DV2 = c_J7A.c_SKE(stream);
+        c_F73 = (ListNumberType)stream.ReadByte();
+        int flags = stream.ReadByte();
+        c_Y11 = (ListNumberAlignment)(flags & 3);
+        c_J73 = (flags & 4) != 0;
+        c_K73 = (flags & 8) != 0;
+        c_L73 = (flags & 0x10) != 0;
+        c_G73 = (flags & 0x20) != 0;
+        c_O73 = (flags & 0x80) != 0;
+        stream.Read(c_T73, 0, 9);
+        c_H73 = (FollowCharacterType)stream.ReadByte();
+        c_N73 = c_J7A.c_SKE(stream);
+        c_J7A.c_SKE(stream);
+        int chpxLength = stream.ReadByte();
+        int papxLength = stream.ReadByte();
+        c_RestartLimit = (byte)stream.ReadByte();
+        c_Hic = (byte)stream.ReadByte();
+        byte[] papx = new byte[papxLength];
+        stream.Read(papx, 0, papxLength);
+        c_R73 = new c_H5A();
+        c_R73.c_CUW.c_ZCC(papx, 0, papxLength);
+        byte[] chpx = new byte[chpxLength];
+        stream.Read(chpx, 0, chpxLength);
+        c_W5A chpSprms = new c_W5A();
+        chpSprms.c_ZCC(chpx, 0, chpxLength);
+        c_PW2 = new c_G4A(chpSprms, null);
+        c_P73 = c_J7A.c_YHE(stream);
+    }
+
+    /// <summary>Writes the level as the constructor reads it.</summary>
+    internal void c_FOB(Stream stream)
+    {
+        c_W5A papx = c_R73 == null ? new c_W5A() : c_R73.c_CUW;
+        c_W5A chpx = c_PW2 == null ? new c_W5A() : c_PW2.c_CUW;
+        byte[] papxData = new byte[papx.c_QYB];
+        papx.c_CBC(papxData, 0);
+        byte[] chpxData = new byte[chpx.c_QYB];
+        chpx.c_CBC(chpxData, 0);
+        c_J7A.c_KRC(stream, c_DV2);
+        stream.WriteByte((byte)c_F73);
+        int flags = ((int)c_Y11 & 3) | (c_J73 ? 4 : 0) | (c_K73 ? 8 : 0) | (c_L73 ? 0x10 : 0) | (c_G73 ? 0x20 : 0) | (c_O73 ? 0x80 : 0);
+        stream.WriteByte((byte)flags);
+        stream.Write(c_T73, 0, 9);
+        stream.WriteByte((byte)c_H73);
+        c_J7A.c_KRC(stream, c_N73);
+        c_J7A.c_KRC(stream, 0);
+        stream.WriteByte((byte)chpxData.Length);
+        stream.WriteByte((byte)papxData.Length);
+        stream.WriteByte(c_RestartLimit);
+        stream.WriteByte(c_Hic);
+        stream.Write(papxData, 0, papxData.Length);
+        stream.Write(chpxData, 0, chpxData.Length);
+        c_J7A.c_QKW(stream, c_P73);
+    }
+}
