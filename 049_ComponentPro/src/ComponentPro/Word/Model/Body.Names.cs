@@ -50,6 +50,19 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Whether the body's form field collection has been made.
+        /// </summary>
+        internal bool FormFieldsInitialized
+        {
+            get { return HasFormFields; }
+        }
+
+        internal bool IsFormFieldsInitialized
+        {
+            get { return HasFormFields; }
+        }
+
+        /// <summary>
         /// The first match of the pattern in the body, or null.
         /// </summary>
         internal TextSelection c_UUD(Regex pattern)
