@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// The root of the document model: every node, format and collection belongs to one document (c_U7Q, which
     /// WordDocument sets to itself) and is held by an owner (c_NLW, set again by c_DNW when it moves or is cloned).
     /// </summary>
-    public abstract class OwnerHolder
+    public abstract partial class OwnerHolder
     {
         internal WordDocument c_U7Q;
         private OwnerHolder owner;
