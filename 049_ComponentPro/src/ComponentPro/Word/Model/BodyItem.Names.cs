@@ -32,6 +32,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Releases the formats of the item (and of what it holds).
+        /// </summary>
+        internal void c_ZNB()
+        {
+            Cleanup();
+        }
+
+        /// <summary>
         /// Marks the item a deleted revision.
         /// </summary>
         internal void c_HXX(bool value)
