@@ -1,0 +1,271 @@
+// Written from their callers (c_HCB, c_GCB, c_CDB, c_PWA, TableStream, ListTable, ListFormatConverter, CharacterFormatMapper, RtfDocumentReader): the style sheet and font list a .doc reader or writer keeps, its styles, and the character properties of a run.
+using System;
+using System.Collections.Generic;
+using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.Word;
+
+/// <summary>
+/// The styles of a document by their index in the style sheet (empty slots hold c_MCB.c_WOE), with the
+/// font names the runs use by index, and the two fixed style slots (13, 14) the document names.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_LCB
+{
+    private readonly List<c_MCB> styles = new List<c_MCB>();
+    internal readonly List<string> c_QCX = new List<string>();
+    internal readonly Dictionary<string, string> c_LTW = new Dictionary<string, string>();
+    internal string c_LHX;
+    internal string c_OHX;
+    internal bool c_MHX;
+    internal bool c_NHX;
+
+    internal c_LCB()
+    {
+    }
+
+    /// <summary>A style sheet for writing: the first font is the default Times New Roman.</summary>
+    internal c_LCB(bool forWriting) : this()
+    {
+        if (forWriting) c_J1W("Times New Roman");
+    }
+
+    /// <summary>The count of style slots.</summary>
+    internal int c_D4W { get { return styles.Count; } }
+
+    /// <summary>The style in the slot, or c_MCB.c_WOE when the slot is empty or beyond the table.</summary>
+    internal c_MCB c_F4W(int index)
+    {
+        return index >= 0 && index < styles.Count && styles[index] != null ? styles[index] : c_MCB.c_WOE;
+    }
+
+    /// <summary>The index of the style with the name and kind, or -1.</summary>
+    internal int c_C3W(string name, bool characterStyle)
+    {
+        for (int i = 0; i < styles.Count; i++)
+            if (styles[i] != c_MCB.c_WOE && styles[i].c_OZ == name && styles[i].c_CGX == characterStyle) return i;
+        return -1;
+    }
+
+    /// <summary>Makes the table long enough to hold the slot.</summary>
+    internal void c_B4W(int index)
+    {
+        while (styles.Count <= index) styles.Add(c_MCB.c_WOE);
+    }
+
+    /// <summary>Puts the style into the slot (appending it at the end).</summary>
+    internal void c_C4W(int index, c_MCB style)
+    {
+        c_B4W(index - 1);
+        if (index < styles.Count) styles[index] = style;
+        else styles.Add(style);
+    }
+
+    /// <summary>A new style with the name, appended.</summary>
+    internal c_MCB c_E4W(string name, bool characterStyle)
+    {
+        c_MCB style = new c_MCB(this, name);
+        style.c_CGX = characterStyle;
+        styles.Add(style);
+        return style;
+    }
+
+    /// <summary>A new style with the name, in the slot.</summary>
+    internal c_MCB c_UG8(int index, string name)
+    {
+        c_MCB style = new c_MCB(this, name);
+        c_C4W(index, style);
+        return style;
+    }
+
+    /// <summary>Appends an empty slot.</summary>
+    internal void c_WG8()
+    {
+        styles.Add(c_MCB.c_WOE);
+    }
+
+    /// <summary>The index of the font, added when the list lacks it.</summary>
+    internal int c_J1W(string fontName)
+    {
+        if (fontName == null) return 0;
+        int index = c_QCX.IndexOf(fontName);
+        if (index < 0)
+        {
+            c_QCX.Add(fontName);
+            index = c_QCX.Count - 1;
+        }
+        return index;
+    }
+
+    /// <summary>The name of the font at the index, or null.</summary>
+    internal string c_K1W(int index)
+    {
+        return index >= 0 && index < c_QCX.Count ? c_QCX[index] : null;
+    }
+}
+
+/// <summary>A style of the style sheet: name, identifier, base, next and linked styles, kind, and its character and paragraph properties.</summary>
+[CLSCompliant(false)]
+internal class c_MCB
+{
+    /// <summary>The empty slot.</summary>
+    internal static readonly c_MCB c_WOE = new c_MCB(null, null);
+
+    private readonly c_LCB owner;
+    internal string c_OZ;
+    internal int c_PMF = -1;
+    internal int c_R4W = 4095;
+    internal int c_U4W = -1;
+    internal int c_X4W = -1;
+    internal bool c_CGX;
+    internal bool c_M4W;
+    internal bool c_L4W;
+    internal bool c_N4W;
+    internal bool c_MZ6;
+    internal c_P7A c_GYE = c_P7A.A;
+    internal byte[] c_O4W;
+    private c_G4A characterProperties;
+    private c_H5A paragraphProperties;
+
+    internal c_MCB(c_LCB styleSheet, string name)
+    {
+        owner = styleSheet;
+        c_OZ = name;
+    }
+
+    internal c_G4A c_G4A
+    {
+        get
+        {
+            if (characterProperties == null) characterProperties = new c_G4A(owner);
+            return characterProperties;
+        }
+    }
+
+    internal c_H5A c_H5A
+    {
+        get
+        {
+            if (paragraphProperties == null) paragraphProperties = new c_H5A();
+            return paragraphProperties;
+        }
+    }
+
+    internal void c_YG8(c_G4A properties) { characterProperties = properties; }
+
+    internal void c_AH8(c_H5A properties) { paragraphProperties = properties; }
+}
+
+/// <summary>
+/// The character properties of a run or style: the readable sprm list of c_J4A with the properties the
+/// format mappers read and write, the fonts looked up in the style sheet's font list.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_G4A : c_J4A
+{
+    internal c_LCB c_MTW;
+
+    internal c_G4A(c_LCB styleSheet)
+    {
+        c_MTW = styleSheet;
+    }
+
+    internal c_G4A(c_W5A sprms, c_LCB styleSheet) : this(styleSheet)
+    {
+        if (sprms != null) c_NY2 = sprms;
+    }
+
+    internal c_G4A(c_J4A source, c_LCB styleSheet) : this(source == null ? null : source.c_NY2, styleSheet)
+    {
+    }
+
+    internal c_W5A c_CUW { get { return c_NY2; } }
+
+    internal c_J4A c_J4A { get { return this; } }
+
+    /// <summary>The record a writer stores for the run.</summary>
+    internal c_J4A c_GW5() { return this; }
+
+    /// <summary>The sprm with the opcode, or null.</summary>
+    internal c_Y5A c_WY3(int sprmCode) { return c_NY2[sprmCode]; }
+
+    private string Font(int sprmCode)
+    {
+        c_Y5A sprm = c_NY2[sprmCode];
+        return sprm == null || c_MTW == null ? null : c_MTW.c_K1W(sprm.c_VY3);
+    }
+
+    private void Font(int sprmCode, string name)
+    {
+        if (c_MTW != null) c_NY2.c_TMG(sprmCode, (ushort)c_MTW.c_J1W(name));
+    }
+
+    private short Short(int sprmCode, short defaultValue) { return (short)c_NY2.c_TU5(sprmCode, (ushort)defaultValue); }
+    private void SetShort(int sprmCode, short value) { c_NY2.c_TMG(sprmCode, (ushort)value); }
+
+    internal string c_VUN { get { return Font(0x4A4F); } set { Font(0x4A4F, value); } }
+    internal string c_E1W { get { return Font(0x4A4F); } set { Font(0x4A4F, value); } }
+    internal string c_C5W { get { return Font(0x4A50); } set { Font(0x4A50, value); } }
+    internal string c_E5W { get { return Font(0x4A51); } set { Font(0x4A51, value); } }
+    internal string c_VCX { get { return Font(0x4A5E); } set { Font(0x4A5E, value); } }
+
+    internal bool c_V32 { get { return c_NY2.c_AC3(0x0858, false); } set { c_NY2.c_TMG(0x0858, value); } }
+    internal bool c_W32 { get { return c_NY2.c_AC3(0x0854, false); } set { c_NY2.c_TMG(0x0854, value); } }
+    internal bool c_OEX { get { return c_NY2.c_AC3(0x083C, false); } set { c_NY2.c_TMG(0x083C, value); } }
+    internal bool c_X32 { get { return c_NY2.c_AC3(0x083B, false); } set { c_NY2.c_TMG(0x083B, value); } }
+    internal bool c_Y32 { get { return c_NY2.c_AC3(0x083A, false); } set { c_NY2.c_TMG(0x083A, value); } }
+    internal bool c_OF1 { get { return c_NY2.c_AC3(0x085A, false); } set { c_NY2.c_TMG(0x085A, value); } }
+    internal bool c_Z32 { get { return c_NY2.c_AC3(0x085C, false); } set { c_NY2.c_TMG(0x085C, value); } }
+    internal bool c_A42 { get { return c_NY2.c_AC3(0x085D, false); } set { c_NY2.c_TMG(0x085D, value); } }
+    internal bool c_YX2 { get { return c_NY2.c_AC3(0x0875, false); } set { c_NY2.c_TMG(0x0875, value); } }
+    internal bool c_O3W { get { return c_NY2.c_AC3(0x0800, false); } set { c_NY2.c_TMG(0x0800, value); } }
+    internal bool c_P3W { get { return c_NY2.c_AC3(0x0801, false); } set { c_NY2.c_TMG(0x0801, value); } }
+    internal bool c_ZEY { get { return c_NY2.c_AC3(0x0802, false); } set { c_NY2.c_TMG(0x0802, value); } }
+    internal bool c_D42 { get { return c_NY2.c_AC3(0x0856, false); } set { c_NY2.c_TMG(0x0856, value); } }
+    internal bool c_VXW { get { return c_NY2.c_AC3(0x080A, false); } set { c_NY2.c_TMG(0x080A, value); } }
+    internal bool c_ZY2 { get { return c_NY2.c_AC3(0x0882, false); } set { c_NY2.c_TMG(0x0882, value); } }
+    internal bool c_H42 { get { return c_NY2.c_AC3(0x2A53, false); } set { c_NY2.c_TMG(0x2A53, value); } }
+
+    /// <summary>The position of the picture's data (sprmCPicLocation).</summary>
+    internal int c_UXW
+    {
+        get { c_Y5A sprm = c_NY2[0x6A03]; return sprm == null ? 0 : sprm.c_CDN; }
+        set { c_NY2.c_TMG(0x6A03, BitConverter.GetBytes(value)); }
+    }
+
+    /// <summary>The colour value (sprmCCv).</summary>
+    internal uint c_CZ3
+    {
+        get { c_Y5A sprm = c_NY2[0x6870]; return sprm == null ? 0xFF000000u : (uint)sprm.c_CDN; }
+        set { c_NY2.c_TMG(0x6870, BitConverter.GetBytes(value)); }
+    }
+
+    /// <summary>The font size in points (sprmCHps, half-points).</summary>
+    internal float c_JRH
+    {
+        get { return c_NY2.c_TU5(0x4A43, 20) / 2f; }
+        set { c_NY2.c_TMG(0x4A43, (ushort)Math.Round(value * 2)); }
+    }
+
+    internal byte c_LS0 { get { return c_NY2.c_BQG(0x2A48, 0); } set { c_NY2.c_TMG(0x2A48, value); } }
+    internal byte c_M42 { get { return c_NY2.c_BQG(0x2A0C, 0); } set { c_NY2.c_TMG(0x2A0C, value); } }
+    internal byte c_Q42 { get { return c_NY2.c_BQG(0x286F, 0); } set { c_NY2.c_TMG(0x286F, value); } }
+    internal short c_FCC { get { return Short(0x4845, 0); } set { SetShort(0x4845, value); } }
+    internal short c_MK2 { get { return Short(0x8840, 0); } set { SetShort(0x8840, value); } }
+    internal ushort c_J42 { get { return c_NY2.c_TU5(0x4A61, 20); } set { c_NY2.c_TMG(0x4A61, value); } }
+    internal short c_O42 { get { return Short(0x486D, 32767); } set { SetShort(0x486D, value); } }
+    internal short c_P42 { get { return Short(0x486E, 32767); } set { SetShort(0x486E, value); } }
+    internal short c_AY2 { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
+    internal short c_BY2 { get { return Short(0x4874, 32767); } set { SetShort(0x4874, value); } }
+
+    /// <summary>The run's border (sprmCBrc80).</summary>
+    internal c_C4A c_O7M
+    {
+        get { byte[] data = c_NY2.c_HC3(0x6865); return data == null || data.Length < 4 ? null : new c_C4A(data, 0); }
+        set
+        {
+            byte[] data = new byte[4];
+            value.c_CBC(data, 0);
+            c_NY2.c_TMG(0x6865, data);
+        }
+    }
+}
