@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using LocaleIDs = ComponentPro.Word.c_TDB;
 namespace ComponentPro.Word
 {
     #region Saver

@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Security;
 using System.Reflection;
 using ComponentPro.DocCommon;
+using LanguageId = ComponentPro.Word.c_TDB;
 
 namespace ComponentPro.Word
 {
