@@ -1247,7 +1247,7 @@ namespace ComponentPro.Word
 		#region MergeIfField(IfField storeField, c_T0A commandArg)
 		private void MergeIfField(IfField storeField, c_T0A commandArg)
 		{
-			if (storeField.c_HU3.Count == 0)
+			if (storeField.MergeFields.Count == 0)
 			{
 				return; // There was not expression to evaluate.
 			}
@@ -1262,18 +1262,18 @@ namespace ComponentPro.Word
 				entityName = commandArg.c_CGT[j];
 				string entityName2 = entityName.ToUpper();
 				string entityName3 = string.Empty;
-				c_WZA expression = null;
-				for (int k = 0, count3 = storeField.c_HU3.Count; k < count3; k++)
+				IfFieldPart expression = null;
+				for (int k = 0, count3 = storeField.MergeFields.Count; k < count3; k++)
 				{
-					expression = storeField.c_HU3[k];
-					if (expression.c_OZ != null)
+					expression = storeField.MergeFields[k];
+					if (expression.MergeFieldName != null)
 					{
-						entityName3 = expression.c_OZ.ToUpper();
+						entityName3 = expression.MergeFieldName.ToUpper();
 						if (entityName3 == entityName2)
 						{
 							object fieldValue = commandArg.c_SM4(entityName);
 							// Throws if c_SM4 returns null for a matching entity.
-							expression.c_GBC = fieldValue.ToString();
+							expression.Text = fieldValue.ToString();
 						}
 					}
 				}
