@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace ComponentPro.Word
 {
-    public class MailMergeDataTable
+    public partial class MailMergeDataTable
     {
         private string _groupName;
         private IEnumerator _sourceData;

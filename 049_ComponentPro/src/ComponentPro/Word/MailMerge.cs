@@ -220,6 +220,23 @@ namespace ComponentPro.Word
 		}
 		#endregion
 
+		/// <summary>
+		/// Nested group merge of a data set's tables (each table's rows as a group of the table's name), with the
+		/// commands' relations (128's sample calls it).
+		/// </summary>
+		public void ExecuteNestedGroup(System.Data.DataSet dataSet, ArrayList commands)
+		{
+			if (dataSet == null) throw new ArgumentNullException("dataSet");
+			MailMergeDataSet data = new MailMergeDataSet();
+			foreach (System.Data.DataTable table in dataSet.Tables)
+				data.Add(new MailMergeDataTable(table.TableName, table.DefaultView));
+			List<DictionaryEntry> list = new List<DictionaryEntry>();
+			if (commands != null)
+				foreach (DictionaryEntry entry in commands)
+					list.Add(entry);
+			this.ExecuteNestedGroup(data, list);
+		}
+
 		#region ExecuteNestedGroup(MailMergeDataSet dataSource, List<DictionaryEntry> commands)
 		/// <summary>
 		/// Repeat a nested region of a document for each asociated table pair in a data source, inserting data from each table pair into mail merge fields in each repetition of the region.
@@ -811,7 +828,7 @@ namespace ComponentPro.Word
 				return dataSource;
 			}
 
-			return dataSource.FindChildTable(relation);
+			return dataSource.c_FQ4(relation);
 		}
 		#endregion
 

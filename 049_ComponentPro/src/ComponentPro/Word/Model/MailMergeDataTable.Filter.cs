@@ -1,0 +1,63 @@
+// Written from its caller (049's MailMerge, which filters a nested group's table by its relation): no part holds it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace ComponentPro.Word
+{
+    public partial class MailMergeDataTable
+    {
+        /// <summary>
+        /// The rows for which every condition of the relation holds ("A = B AND C = D", the current records'
+        /// values already put in place of the %Group.Field% variables): a side that names a field of the row
+        /// stands for the row's value, any other side for itself. Null when no row matches; the rows keep
+        /// this table's group name.
+        /// </summary>
+        internal MailMergeDataTable c_FQ4(string relation)
+        {
+            string[] conditions = relation.Split(new string[] { " AND ", " and " }, StringSplitOptions.RemoveEmptyEntries);
+            List<object> rows = new List<object>();
+            _sourceData.Reset();
+            while (_sourceData.MoveNext())
+            {
+                object row = _sourceData.Current;
+                bool match = true;
+                foreach (string condition in conditions)
+                {
+                    int equals = condition.IndexOf('=');
+                    if (equals < 0)
+                    {
+                        continue;
+                    }
+                    string left = ValueOf(row, condition.Substring(0, equals).Trim());
+                    string right = ValueOf(row, condition.Substring(equals + 1).Trim());
+                    if (left != right)
+                    {
+                        match = false;
+                        break;
+                    }
+                }
+                if (match)
+                {
+                    rows.Add(row);
+                }
+            }
+            return rows.Count > 0 ? new MailMergeDataTable(GroupName, (IEnumerator)rows.GetEnumerator()) : null;
+        }
+
+        /// <summary>
+        /// The row's value of the field of the name (a property, or a data row view's column), or the text itself.
+        /// </summary>
+        private static string ValueOf(object row, string text)
+        {
+            PropertyDescriptor property = TypeDescriptor.GetProperties(row)[text];
+            if (property == null)
+            {
+                return text.Trim('\'', '"');
+            }
+            object value = property.GetValue(row);
+            return value == null ? string.Empty : value.ToString();
+        }
+    }
+}
