@@ -35,6 +35,22 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Gets the paragraphs of the section's body.
+        /// </summary>
+        public ParagraphCollection Paragraphs
+        {
+            get { return body.Paragraphs; }
+        }
+
+        /// <summary>
+        /// Gets the tables of the section's body.
+        /// </summary>
+        public TableCollection Tables
+        {
+            get { return body.Tables; }
+        }
+
+        /// <summary>
         /// Gets the section's child nodes (its body).
         /// </summary>
         public NodeCollection ChildNodes
