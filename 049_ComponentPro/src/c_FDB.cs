@@ -40,4 +40,11 @@ internal class c_FDB : TableStream
     internal uint c_VH8(uint fc) { return GetCharacterPosition(fc); }
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
     internal c_A4A[] c_D27() { return GetBookmarks(); }
+
+    internal c_Y3A c_D97 { get { return CharacterBins; } }
+    internal c_Y3A c_F97 { get { return ParagraphBins; } }
+    internal c_S5A c_J77 { get { return Sections; } }
+    internal void c_UD8(uint position, int page) { AddParagraphBin(position, page); }
+    internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
+    internal void c_EE8(int position, int page) { AddSection(position, page); }
 }

@@ -1,0 +1,137 @@
+// Written from its callers (c_BDB, c_GCB, SectionPropertyConverter, RtfDocumentReader): a section's properties (SEP) over the sprms of its SEPX.
+using System;
+using System.Collections.Generic;
+using ComponentPro.Word;
+
+/// <summary>
+/// The properties of a section as its sprms hold them (break type, title page, line numbering, page size,
+/// margins, header and footer distances, orientation, borders, columns, page numbering), with the default
+/// tab width and the facing pages flag the document options keep beside.
+/// </summary>
+[CLSCompliant(false)]
+internal class c_T5A
+{
+    /// <summary>The columns of a section (sprmSCcolumns, sprmSDxaColumns, sprmSDxaColWidth, sprmSDxaColSpacing, sprmSFEvenlySpaced).</summary>
+    internal class Columns : List<Columns.Column>
+    {
+        internal class Column
+        {
+            internal ushort c_VQH;
+            internal ushort c_ATH;
+        }
+
+        internal bool c_L23 = true;
+    }
+
+    private c_W5A sprms;
+
+    internal ushort c_KG1 = 720;
+    internal bool c_T5W;
+    internal bool c_NTW;
+
+    internal c_T5A()
+    {
+        sprms = new c_W5A();
+    }
+
+    internal c_T5A(c_U5A properties)
+    {
+        sprms = properties == null ? new c_W5A() : properties.c_NY2;
+    }
+
+    internal c_W5A c_CUW { get { return sprms; } }
+
+    /// <summary>Whether the sprm is set.</summary>
+    internal bool c_QZ3(int sprmCode) { return sprms.c_S3W(sprmCode); }
+
+    /// <summary>A copy of the sprms.</summary>
+    internal c_W5A c_R23()
+    {
+        byte[] data = new byte[sprms.c_QYB];
+        sprms.c_CBC(data, 0);
+        c_W5A copy = new c_W5A();
+        if (data.Length > 0) copy.c_ZCC(data, 0, data.Length);
+        return copy;
+    }
+
+    /// <summary>The section properties record to store.</summary>
+    internal c_U5A c_NS6() { return new c_U5A(sprms); }
+
+    /// <summary>A border sprm's border: four bytes in the older form, eight in the newer.</summary>
+    internal c_C4A c_FQQ(c_Y5A sprm)
+    {
+        byte[] data = sprm.c_JT2;
+        if (data.Length == 4) return new c_C4A(data, 0);
+        c_C4A border = new c_C4A();
+        if (data.Length >= 8) border.c_JC3(data, 0);
+        return border;
+    }
+
+    private short Short(int code, short defaultValue) { return (short)sprms.c_TU5(code, (ushort)defaultValue); }
+    private void SetShort(int code, short value) { sprms.c_TMG(code, (ushort)value); }
+    private c_C4A Border(int code) { byte[] d = sprms.c_HC3(code); return d == null ? new c_C4A() : d.Length == 4 ? new c_C4A(d, 0) : c_FQQ(sprms[code]); }
+    private void Border80(int code, c_C4A value) { byte[] d = new byte[4]; value.c_CBC(d, 0); sprms.c_TMG(code, d); }
+    private void Border(int code, c_C4A value) { byte[] d = new byte[8]; value.c_YS5(d, 0); sprms.c_TMG(code, d); }
+
+    internal byte c_H13 { get { return sprms.c_BQG(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
+    internal bool c_K13 { get { return sprms.c_AC3(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }
+    internal bool c_M23 { get { return sprms.c_AC3(0x3006, false); } set { sprms.c_TMG(0x3006, value); } }
+    internal byte c_N23 { get { return sprms.c_BQG(0x300E, 0); } set { sprms.c_TMG(0x300E, value); } }
+    internal bool c_O23 { get { return sprms.c_AC3(0x3011, false); } set { sprms.c_TMG(0x3011, value); } }
+    internal int c_P23 { get { return sprms.c_TU5(0x501C, 1); } set { sprms.c_TMG(0x501C, (ushort)value); } }
+    internal LineNumberRestartMode c_P13 { get { return (LineNumberRestartMode)sprms.c_BQG(0x3013, 0); } set { sprms.c_TMG(0x3013, (byte)value); } }
+    internal short c_Q13 { get { return Short(0x5015, 0); } set { SetShort(0x5015, value); } }
+    internal short c_R13 { get { return Short(0x501B, 0); } set { SetShort(0x501B, value); } }
+    internal short c_S13 { get { return Short(0x9016, 0); } set { SetShort(0x9016, value); } }
+    internal byte c_QZW { get { return sprms.c_BQG(0x301A, 0); } set { sprms.c_TMG(0x301A, value); } }
+    internal byte c_SFQ { get { return sprms.c_BQG(0x301D, 1); } set { sprms.c_TMG(0x301D, value); } }
+    internal ushort c_S03 { get { return sprms.c_TU5(0xB01F, 12240); } set { sprms.c_TMG(0xB01F, value); } }
+    internal ushort c_U03 { get { return sprms.c_TU5(0xB020, 15840); } set { sprms.c_TMG(0xB020, value); } }
+    internal ushort c_M2Y { get { return sprms.c_TU5(0xB021, 1800); } set { sprms.c_TMG(0xB021, value); } }
+    internal ushort c_L2Y { get { return sprms.c_TU5(0xB022, 1800); } set { sprms.c_TMG(0xB022, value); } }
+    internal short c_N2Y { get { return Short(0x9023, 1440); } set { SetShort(0x9023, value); } }
+    internal short c_O2Y { get { return Short(0x9024, 1440); } set { SetShort(0x9024, value); } }
+    internal ushort c_W03 { get { return sprms.c_TU5(0xB017, 720); } set { sprms.c_TMG(0xB017, value); } }
+    internal ushort c_Y03 { get { return sprms.c_TU5(0xB018, 720); } set { sprms.c_TMG(0xB018, value); } }
+    internal ushort c_RJY { get { return sprms.c_TU5(0xB025, 0); } set { sprms.c_TMG(0xB025, value); } }
+    internal bool c_OF1 { get { return sprms.c_AC3(0x3228, false); } set { sprms.c_TMG(0x3228, value); } }
+    internal bool c_HJY { get { return sprms.c_AC3(0x3019, false); } set { sprms.c_TMG(0x3019, value); } }
+    internal short c_CJY { get { return Short(0x9031, 0); } set { SetShort(0x9031, value); } }
+    internal byte c_DJY { get { return (byte)sprms.c_TU5(0x5032, 0); } set { sprms.c_TMG(0x5032, (ushort)value); } }
+
+    /// <summary>The page border options (sprmSPgbProp): applies to (3 bits), in front (bits 3-4), measured from (bits 5-7).</summary>
+    private ushort PageBorderOptions { get { return sprms.c_TU5(0x522F, 0); } set { sprms.c_TMG(0x522F, value); } }
+    internal PageBorderAppliesTo c_U13 { get { return (PageBorderAppliesTo)(PageBorderOptions & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~7) | ((int)value & 7)); } }
+    internal bool c_V13 { get { return (PageBorderOptions & 0x18) == 0; } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0x18) | (value ? 0 : 0x08)); } }
+    internal PageBorderDistanceFrom c_W13 { get { return (PageBorderDistanceFrom)((PageBorderOptions >> 5) & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0xE0) | (((int)value & 7) << 5)); } }
+
+    internal c_C4A c_NQH { get { return Border(0x702B); } set { Border80(0x702B, value); } }
+    internal c_C4A c_QQH { get { return Border(0x702C); } set { Border80(0x702C, value); } }
+    internal c_C4A c_PQH { get { return Border(0x702D); } set { Border80(0x702D, value); } }
+    internal c_C4A c_OQH { get { return Border(0x702E); } set { Border80(0x702E, value); } }
+    internal c_C4A c_J03 { get { return Border(0xD234); } set { Border(0xD234, value); } }
+    internal c_C4A c_K03 { get { return Border(0xD235); } set { Border(0xD235, value); } }
+    internal c_C4A c_M03 { get { return Border(0xD236); } set { Border(0xD236, value); } }
+    internal c_C4A c_L03 { get { return Border(0xD237); } set { Border(0xD237, value); } }
+
+    /// <summary>The columns the sprms set: their count, the even spacing, and each column's width and space.</summary>
+    internal Columns c_MVH
+    {
+        get
+        {
+            Columns columns = new Columns();
+            int count = sprms.c_TU5(0x500B, 0) + 1;
+            ushort spacing = sprms.c_TU5(0x900C, 720);
+            columns.c_L23 = sprms.c_AC3(0x3005, true);
+            for (int i = 0; i < count; i++) columns.Add(new Columns.Column { c_ATH = spacing });
+            foreach (c_Y5A sprm in sprms)
+            {
+                byte[] data = sprm.c_JT2;
+                if (data == null || data.Length < 3 || data[0] >= count) continue;
+                if (sprm.c_XFB == 0xF203) columns[data[0]].c_VQH = BitConverter.ToUInt16(data, 1);
+                else if (sprm.c_XFB == 0xF204) columns[data[0]].c_ATH = BitConverter.ToUInt16(data, 1);
+            }
+            return columns;
+        }
+    }
+}
