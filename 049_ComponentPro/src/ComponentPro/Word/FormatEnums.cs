@@ -91,7 +91,9 @@ namespace ComponentPro.Word
         None = NoBackground,
         Off = NoBackground,
         Frame = Picture,
-        Loaded = Picture
+        Loaded = Picture,
+        PicType = Picture,
+        ColorType = Color
     }
 
     public enum ListNumberAlignment
@@ -112,12 +114,14 @@ namespace ComponentPro.Word
         FromCenter
     }
 
+    /// <summary>The variant of a gradient (the samples number them: Style2 is the second).</summary>
     public enum GradientShadingVariant
     {
         ShadingUp,
         ShadingDown,
         ShadingOut,
-        ShadingMiddle
+        ShadingMiddle,
+        Style2 = ShadingDown
     }
 
     /// <summary>What follows a list level's number (the level's ixchFollow).</summary>
