@@ -1,0 +1,207 @@
+// Written from their callers (c_GCB reading, c_BDB and c_CDB writing, c_HCB, c_JBB, OleObject, WordDocument): the .doc file as a compound file with its streams, and the property set streams it holds.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ComponentPro.Word;
+
+/// <summary>
+/// A Word binary file: the compound file and the streams a reader uses or a writer fills (WordDocument,
+/// the 0Table or 1Table stream, Data, the summary information streams, the object pool and macros).
+/// </summary>
+internal class c_ECB : IDisposable
+{
+    internal const string DocumentStreamName = "WordDocument";
+    internal const string DataStreamName = "Data";
+    internal const string SummaryStreamName = "\u0005SummaryInformation";
+    internal const string DocumentSummaryStreamName = "\u0005DocumentSummaryInformation";
+
+    /// <summary>The handle of a native storage: the managed compound file has none.</summary>
+    internal class NativeStorage
+    {
+        internal IntPtr c_O2V = IntPtr.Zero;
+    }
+
+    private readonly bool writing;
+    private readonly Stream output;
+    private readonly bool ownsOutput;
+    private readonly c_QQ file;
+    private readonly NativeStorage storage = new NativeStorage();
+    private BinaryWriter writer;
+
+    internal MemoryStream c_D57;
+    internal MemoryStream c_C57;
+    internal MemoryStream c_ZCG;
+    internal MemoryStream c_UA8;
+    internal MemoryStream c_VA8;
+    internal MemoryStream c_M5W;
+    internal MemoryStream c_O5W;
+
+    /// <summary>Opens a file to read (writing false), or gets ready to write one to the stream.</summary>
+    internal c_ECB(Stream stream, bool writing)
+    {
+        this.writing = writing;
+        if (writing)
+        {
+            output = stream;
+            c_D57 = new MemoryStream();
+            c_C57 = new MemoryStream();
+            c_ZCG = new MemoryStream();
+            c_UA8 = new MemoryStream();
+            c_VA8 = new MemoryStream();
+        }
+        else
+        {
+            file = new c_QQ(stream);
+            c_D57 = ReadStream(DocumentStreamName) ?? new MemoryStream();
+            c_ZCG = ReadStream(DataStreamName) ?? new MemoryStream();
+        }
+    }
+
+    internal c_ECB(string fileName, bool writing)
+        : this(writing ? (Stream)new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite) : new FileStream(fileName, FileMode.Open, FileAccess.Read), writing)
+    {
+        ownsOutput = true;
+        if (!writing) output = null;
+    }
+
+    /// <summary>The native storage of the file.</summary>
+    internal NativeStorage c_DVA { get { return storage; } }
+
+    /// <summary>The writer on the WordDocument stream.</summary>
+    internal BinaryWriter c_AB8
+    {
+        get
+        {
+            if (writer == null) writer = new BinaryWriter(c_D57);
+            return writer;
+        }
+    }
+
+    /// <summary>A reader on the Data stream.</summary>
+    internal BinaryReader c_C6J { get { return new BinaryReader(c_ZCG); } }
+
+    private MemoryStream ReadStream(string name)
+    {
+        c_ETA root = file.c_YUV;
+        if (!root.c_BVV(name)) return null;
+        MemoryStream copy = new MemoryStream();
+        Stream stream = root.c_ZUV(name);
+        stream.Position = 0;
+        stream.CopyTo(copy);
+        copy.Position = 0;
+        return copy;
+    }
+
+    /// <summary>Selects the table stream the FIB names (1Table when set, else 0Table).</summary>
+    internal void c_QB8(bool oneTable)
+    {
+        c_C57 = ReadStream(oneTable ? "1Table" : "0Table") ?? new MemoryStream();
+    }
+
+    /// <summary>Puts the streams in place of the current ones (after decryption or encryption).</summary>
+    internal void c_WB8(MemoryStream document, MemoryStream table, MemoryStream data)
+    {
+        c_D57 = document;
+        c_C57 = table;
+        c_ZCG = data;
+        writer = null;
+    }
+
+    /// <summary>Reads the summary information stream.</summary>
+    internal void c_UB8()
+    {
+        if (c_UA8 == null && file != null) c_UA8 = ReadStream(SummaryStreamName);
+    }
+
+    /// <summary>Reads the document summary information stream.</summary>
+    internal void c_VB8()
+    {
+        if (c_VA8 == null && file != null) c_VA8 = ReadStream(DocumentSummaryStreamName);
+    }
+
+    /// <summary>Writes the compound file with all its streams to the output.</summary>
+    internal void c_YB8()
+    {
+        if (!writing) return;
+        if (writer != null) writer.Flush();
+        c_QQ result = new c_QQ("Root Entry", true);
+        c_ETA root = result.c_YUV;
+        WriteStream(root, DocumentStreamName, c_D57);
+        WriteStream(root, "1Table", c_C57);
+        WriteStream(root, DataStreamName, c_ZCG);
+        WriteStream(root, SummaryStreamName, c_UA8);
+        WriteStream(root, DocumentSummaryStreamName, c_VA8);
+        result.c_CBC(output);
+        output.Flush();
+    }
+
+    private static void WriteStream(c_ETA root, string name, MemoryStream data)
+    {
+        if (data == null || (data.Length == 0 && name != DocumentStreamName && name != "1Table")) return;
+        Stream stream = root.c_NZQ(name);
+        byte[] bytes = data.ToArray();
+        stream.Write(bytes, 0, bytes.Length);
+        stream.Flush();
+    }
+
+    /// <summary>Closes the file.</summary>
+    internal void c_BC8()
+    {
+        Dispose();
+    }
+
+    public void Dispose()
+    {
+        if (file != null) file.Dispose();
+        if (ownsOutput && output != null) output.Dispose();
+    }
+}
+
+/// <summary>An OLE property set stream (the summary information streams): the header, then the sections by format id and offset.</summary>
+internal class c_QVA
+{
+    private readonly List<c_BWA> sections = new List<c_BWA>();
+
+    internal c_QVA()
+    {
+    }
+
+    internal c_QVA(Stream stream)
+    {
+        stream.Position = 0;
+        byte[] buffer = new byte[16];
+        stream.Position = 24;
+        int count = c_AX.c_SKE(stream, buffer);
+        for (int i = 0; i < count; i++)
+        {
+            stream.Read(buffer, 0, 16);
+            Guid formatId = new Guid(buffer);
+            int offset = c_AX.c_SKE(stream, new byte[4]);
+            sections.Add(new c_BWA(formatId, offset));
+        }
+        foreach (c_BWA section in sections) section.c_ZCC(stream);
+    }
+
+    internal List<c_BWA> c_JDW { get { return sections; } }
+
+    /// <summary>Writes the stream: byte order mark, version 0, the system id (Windows 32), an empty class id, the section list and the sections.</summary>
+    internal void c_HPC(Stream stream)
+    {
+        stream.Position = 0;
+        stream.Write(new byte[] { 0xFE, 0xFF, 0, 0, 5, 1, 2, 0 }, 0, 8);
+        stream.Write(new byte[16], 0, 16);
+        c_AX.c_KRC(stream, sections.Count);
+        long table = stream.Position;
+        stream.Position += sections.Count * 20;
+        foreach (c_BWA section in sections) section.c_HPC(stream);
+        long end = stream.Position;
+        stream.Position = table;
+        foreach (c_BWA section in sections)
+        {
+            byte[] id = section.c_QZB.ToByteArray();
+            stream.Write(id, 0, id.Length);
+            c_AX.c_KRC(stream, section.c_YSO);
+        }
+        stream.Position = end;
+    }
+}
