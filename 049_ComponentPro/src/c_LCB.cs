@@ -182,8 +182,24 @@ internal class c_G4A : c_J4A
 
     internal c_J4A c_J4A { get { return this; } }
 
-    /// <summary>The record a writer stores for the run.</summary>
-    internal c_J4A c_GW5() { return this; }
+    /// <summary>Whether the properties carry over to the next run when a writer takes them.</summary>
+    internal bool c_NTW = true;
+
+    /// <summary>Takes the properties set so far as the record a writer stores for the run; the next run starts with copies of them when c_NTW is set, else empty.</summary>
+    internal c_J4A c_GW5()
+    {
+        c_J4A result = new c_J4A();
+        result.c_NY2 = c_NY2;
+        c_W5A next = new c_W5A();
+        if (c_NTW)
+        {
+            byte[] data = new byte[c_NY2.c_QYB];
+            c_NY2.c_CBC(data, 0);
+            if (data.Length > 0) next.c_ZCC(data, 0, data.Length);
+        }
+        c_NY2 = next;
+        return result;
+    }
 
     /// <summary>The sprm with the opcode, or null.</summary>
     internal c_Y5A c_WY3(int sprmCode) { return c_NY2[sprmCode]; }
