@@ -220,6 +220,23 @@ namespace ComponentPro.Word
 		}
 		#endregion
 
+		/// <summary>
+		/// Nested group merge of a data set's tables (each table's rows as a group of the table's name), with the
+		/// commands' relations (128's sample calls it).
+		/// </summary>
+		public void ExecuteNestedGroup(System.Data.DataSet dataSet, ArrayList commands)
+		{
+			if (dataSet == null) throw new ArgumentNullException("dataSet");
+			MailMergeDataSet data = new MailMergeDataSet();
+			foreach (System.Data.DataTable table in dataSet.Tables)
+				data.Add(new MailMergeDataTable(table.TableName, table.DefaultView));
+			List<DictionaryEntry> list = new List<DictionaryEntry>();
+			if (commands != null)
+				foreach (DictionaryEntry entry in commands)
+					list.Add(entry);
+			this.ExecuteNestedGroup(data, list);
+		}
+
 		#region ExecuteNestedGroup(MailMergeDataSet dataSource, List<DictionaryEntry> commands)
 		/// <summary>
 		/// Repeat a nested region of a document for each asociated table pair in a data source, inserting data from each table pair into mail merge fields in each repetition of the region.
@@ -811,7 +828,7 @@ namespace ComponentPro.Word
 				return dataSource;
 			}
 
-			return dataSource.FindChildTable(relation);
+			return dataSource.c_FQ4(relation);
 		}
 		#endregion
 
@@ -1247,7 +1264,7 @@ namespace ComponentPro.Word
 		#region MergeIfField(IfField storeField, c_T0A commandArg)
 		private void MergeIfField(IfField storeField, c_T0A commandArg)
 		{
-			if (storeField.c_HU3.Count == 0)
+			if (storeField.MergeFields.Count == 0)
 			{
 				return; // There was not expression to evaluate.
 			}
@@ -1262,18 +1279,18 @@ namespace ComponentPro.Word
 				entityName = commandArg.c_CGT[j];
 				string entityName2 = entityName.ToUpper();
 				string entityName3 = string.Empty;
-				c_WZA expression = null;
-				for (int k = 0, count3 = storeField.c_HU3.Count; k < count3; k++)
+				IfFieldPart expression = null;
+				for (int k = 0, count3 = storeField.MergeFields.Count; k < count3; k++)
 				{
-					expression = storeField.c_HU3[k];
-					if (expression.c_OZ != null)
+					expression = storeField.MergeFields[k];
+					if (expression.MergeFieldName != null)
 					{
-						entityName3 = expression.c_OZ.ToUpper();
+						entityName3 = expression.MergeFieldName.ToUpper();
 						if (entityName3 == entityName2)
 						{
 							object fieldValue = commandArg.c_SM4(entityName);
 							// Throws if c_SM4 returns null for a matching entity.
-							expression.c_GBC = fieldValue.ToString();
+							expression.Text = fieldValue.ToString();
 						}
 					}
 				}
