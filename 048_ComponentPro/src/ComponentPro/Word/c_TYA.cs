@@ -1,0 +1,221 @@
+// Written from their callers (the DOCX reader c_EXA/c_UXA, the DOCX writers c_TXA/c_JXA, WordDocument): the zip archive of a DOCX file and the package tree it is read into.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+
+/// <summary>
+/// A zip archive held in memory: its entries by name in order, read from a file or stream and written to
+/// a stream (deflated at the level set).
+/// </summary>
+internal class c_K4
+{
+    internal class Entry
+    {
+        internal string Name;
+        internal byte[] Data;
+        internal FileAttributes Attributes;
+    }
+
+    private readonly List<Entry> entries = new List<Entry>();
+
+    internal c_X3 c_YSB = c_X3.D;
+
+    internal List<Entry> Entries { get { return entries; } }
+
+    /// <summary>Reads the archive in the file.</summary>
+    internal void c_FBG(string path)
+    {
+        using (FileStream stream = File.OpenRead(path)) c_FBG(stream, false);
+    }
+
+    /// <summary>Reads the archive in the stream; the stream stays open when leaveOpen is set.</summary>
+    internal void c_FBG(Stream stream, bool leaveOpen)
+    {
+        entries.Clear();
+        using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Read, true))
+        {
+            foreach (ZipArchiveEntry source in archive.Entries)
+            {
+                MemoryStream data = new MemoryStream();
+                using (Stream input = source.Open()) input.CopyTo(data);
+                entries.Add(new Entry { Name = source.FullName, Data = data.ToArray(), Attributes = FileAttributes.Archive });
+            }
+        }
+        if (!leaveOpen) stream.Dispose();
+    }
+
+    /// <summary>The index of the entry with the name (backslashes read as slashes), or -1.</summary>
+    internal int c_UUD(string name)
+    {
+        string key = name.Replace('\\', '/');
+        for (int i = 0; i < entries.Count; i++)
+            if (string.Equals(entries[i].Name, key, StringComparison.OrdinalIgnoreCase)) return i;
+        return -1;
+    }
+
+    /// <summary>Adds an entry with the stream's data from its start.</summary>
+    internal void c_WTM(string name, Stream data, bool closeStream, FileAttributes attributes)
+    {
+        MemoryStream copy = new MemoryStream();
+        if (data != null)
+        {
+            if (data.CanSeek) data.Position = 0;
+            data.CopyTo(copy);
+            if (closeStream) data.Dispose();
+        }
+        entries.Add(new Entry { Name = name.Replace('\\', '/'), Data = copy.ToArray(), Attributes = attributes });
+    }
+
+    /// <summary>Writes the archive to the stream.</summary>
+    internal void c_CBC(Stream stream, bool closeStream)
+    {
+        CompressionLevel level = c_YSB == c_X3.A ? CompressionLevel.NoCompression : c_YSB < c_X3.D ? CompressionLevel.Fastest : CompressionLevel.Optimal;
+        using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
+        {
+            foreach (Entry entry in entries)
+            {
+                ZipArchiveEntry target = archive.CreateEntry(entry.Name, level);
+                using (Stream output = target.Open()) output.Write(entry.Data, 0, entry.Data.Length);
+            }
+        }
+        if (closeStream) stream.Dispose();
+    }
+
+    /// <summary>Drops the entries.</summary>
+    internal void c_ZNB()
+    {
+        entries.Clear();
+    }
+}
+
+/// <summary>A file of a package: its name in its folder and its data.</summary>
+internal class c_UYA
+{
+    internal string c_OZ;
+    internal Stream c_ZCG;
+
+    internal c_UYA(string name, byte[] data)
+    {
+        c_OZ = name;
+        c_ZCG = new MemoryStream(data);
+    }
+}
+
+/// <summary>A relationship part of a package (a file of a _rels folder): its full name and its data.</summary>
+internal class c_WYA
+{
+    internal string c_OZ;
+    internal Stream c_ZCG;
+
+    internal c_WYA(string fullName, byte[] data)
+    {
+        c_OZ = fullName;
+        c_ZCG = new MemoryStream(data);
+    }
+}
+
+/// <summary>
+/// A folder of a package: its name (ending with a slash), its files by name, the relationship parts of
+/// its _rels folder by full name, and its subfolders by name.
+/// </summary>
+internal class c_VYA
+{
+    internal string c_OZ;
+    internal readonly Dictionary<string, c_UYA> c_JTX = new Dictionary<string, c_UYA>();
+    internal readonly Dictionary<string, c_WYA> c_WYA = new Dictionary<string, c_WYA>();
+    internal readonly Dictionary<string, c_VYA> c_BSY = new Dictionary<string, c_VYA>();
+
+    internal c_VYA(string name)
+    {
+        c_OZ = name;
+    }
+
+    /// <summary>The subfolder with the name, added when missing.</summary>
+    internal c_VYA GetFolder(string name)
+    {
+        c_VYA folder;
+        if (!c_BSY.TryGetValue(name, out folder))
+        {
+            folder = new c_VYA(name);
+            c_BSY.Add(name, folder);
+        }
+        return folder;
+    }
+}
+
+/// <summary>The package of a DOCX file: its folders and files as the archive holds them.</summary>
+internal class c_TYA : c_VYA
+{
+    internal c_TYA() : base(string.Empty)
+    {
+    }
+
+    /// <summary>Reads the archive's entries into the tree; a file of a _rels folder becomes a relationship part of the folder above it.</summary>
+    internal void c_CFC(c_K4 archive)
+    {
+        foreach (c_K4.Entry entry in archive.Entries) Add(entry.Name, entry.Data);
+    }
+
+    private void Add(string fullName, byte[] data)
+    {
+        string[] parts = fullName.Split('/');
+        if (parts.Length == 0 || parts[parts.Length - 1].Length == 0) return;
+        c_VYA folder = this;
+        int last = parts.Length - 1;
+        bool relationship = last > 0 && parts[last - 1] == "_rels";
+        int folderCount = relationship ? last - 1 : last;
+        for (int i = 0; i < folderCount; i++) folder = folder.GetFolder(parts[i] + "/");
+        if (relationship) folder.c_WYA[fullName] = new c_WYA(fullName, data);
+        else folder.c_JTX[parts[last]] = new c_UYA(parts[last], data);
+    }
+
+    /// <summary>The folder at the path ("word/theme/"); an empty folder when the package has none there.</summary>
+    internal c_VYA c_HTX(string path)
+    {
+        c_VYA folder = this;
+        foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            c_VYA next;
+            if (!folder.c_BSY.TryGetValue(part + "/", out next)) return new c_VYA(part + "/");
+            folder = next;
+        }
+        return folder;
+    }
+
+    /// <summary>The file at the path ("word/media/image1.png"), or null.</summary>
+    internal c_UYA c_ZUX(string path)
+    {
+        int slash = path.LastIndexOf('/');
+        c_VYA folder = slash < 0 ? this : c_HTX(path.Substring(0, slash + 1));
+        c_UYA file;
+        return folder.c_JTX.TryGetValue(path.Substring(slash + 1), out file) ? file : null;
+    }
+
+    /// <summary>A copy of the package, its data copied.</summary>
+    internal c_TYA c_HBC()
+    {
+        c_TYA copy = new c_TYA();
+        CopyInto(this, string.Empty, copy);
+        return copy;
+    }
+
+    private static void CopyInto(c_VYA folder, string prefix, c_TYA target)
+    {
+        prefix += folder.c_OZ;
+        foreach (c_UYA file in folder.c_JTX.Values) target.Add(prefix + file.c_OZ, ReadAll(file.c_ZCG));
+        foreach (c_WYA part in folder.c_WYA.Values) target.Add(part.c_OZ, ReadAll(part.c_ZCG));
+        foreach (c_VYA sub in folder.c_BSY.Values) CopyInto(sub, prefix, target);
+    }
+
+    private static byte[] ReadAll(Stream stream)
+    {
+        if (stream == null) return new byte[0];
+        MemoryStream copy = new MemoryStream();
+        long position = stream.Position;
+        stream.Position = 0;
+        stream.CopyTo(copy);
+        stream.Position = position;
+        return copy.ToArray();
+    }
+}
