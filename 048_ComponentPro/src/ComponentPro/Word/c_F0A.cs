@@ -1,0 +1,33 @@
+// Written from its callers (the DOCX reader c_UXA, the DOCX writers c_HXA/c_YXA, OleObject): a shape or object kept as its DOCX XML, the readable XmlParagraphItem under the names the obfuscated callers use.
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    internal class c_F0A : XmlParagraphItem
+    {
+        internal c_F0A(XmlNode xmlNode, WordDocument document) : base(xmlNode, document)
+        {
+        }
+
+        internal c_F0A(Stream data, WordDocument document) : base(data, document)
+        {
+        }
+
+        /// <summary>The XML of the item.</summary>
+        internal XmlNode c_XB { get { return XmlData; } }
+
+        /// <summary>The item's XML as a stream, where it was read as one.</summary>
+        internal Stream c_U2Y { get { return DataStream; } set { DataStream = value; } }
+
+        /// <summary>The relationships the XML refers to, by id.</summary>
+        internal Dictionary<string, DictionaryEntry> c_WYA { get { return Parameters; } }
+
+        /// <summary>The item's identifier (the linked target it keeps).</summary>
+        internal string c_Y7X { get { return Identifier; } set { Identifier = value; } }
+
+        internal void c_S7X(CharacterFormat format) { ApplyCharacterFormat(format); }
+    }
+}
