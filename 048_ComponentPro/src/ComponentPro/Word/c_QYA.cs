@@ -1,0 +1,27 @@
+// Written from their callers (RtfReader): the entries of an RTF document's colour table, font table and tab stops.
+namespace ComponentPro.Word
+{
+    /// <summary>A colour of the colour table (\red, \green, \blue).</summary>
+    internal class c_QYA
+    {
+        internal int c_BF1;
+        internal int c_CF1;
+        internal int c_DF1;
+    }
+
+    /// <summary>A font of the font table: its key (\fN), character set and name.</summary>
+    internal class c_OYA
+    {
+        internal string c_LC1;
+        internal int c_AF1;
+        internal string c_VUN;
+    }
+
+    /// <summary>A tab stop being read: position in points, justification and leader.</summary>
+    internal class c_PYA
+    {
+        internal float c_XF1;
+        internal TabJustification c_YF1;
+        internal TabLeader c_ZF1;
+    }
+}
