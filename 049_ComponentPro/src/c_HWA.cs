@@ -125,11 +125,18 @@ namespace ComponentPro.Word
         void Clone(out c_CUA clone);
     }
 
-    /// <summary>The override levels of a list style, under the name the list table and the documents use.</summary>
-    internal class c_MZA : OverrideLevelFormatCollection
+    /// <summary>A list override style: the readable ListOverrideStyle under the name its callers use.</summary>
+    internal class c_MZA : ListOverrideStyle
     {
         internal c_MZA(WordDocument document) : base(document)
         {
         }
+
+        /// <summary>The overridden levels.</summary>
+        internal ListOverrideLevelFormatCollection c_FAY { get { return OverrideLevels; } }
+
+        /// <summary>The automatic numbering index and the options the .doc list override keeps.</summary>
+        internal int c_TU2;
+        internal int c_UU2;
     }
 }
