@@ -44,6 +44,9 @@ internal class c_FDB : TableStream
     internal c_Y3A c_D97 { get { return CharacterBins; } }
     internal c_Y3A c_F97 { get { return ParagraphBins; } }
     internal c_S5A c_J77 { get { return Sections; } }
+    internal c_K4A c_B87 { get { return Headers; } }
+    internal c_Z7A c_YMX { get { return TextBoxes; } }
+    internal System.Collections.Generic.List<uint> c_H97 { get { return PieceOffsets; } }
     internal void c_UD8(uint position, int page) { AddParagraphBin(position, page); }
     internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
     internal void c_EE8(int position, int page) { AddSection(position, page); }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class CommentIterator : TextRangeIterator {
+  internal class CommentIterator : c_DCB {
     internal CommentIterator(c_FCB document)
       : base(document) {
     }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class EndnoteIterator : TextRangeIterator {
+  internal class EndnoteIterator : c_DCB {
     internal EndnoteIterator(c_FCB document)
       : base(document) {
     }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class TextBoxIterator : TextRangeIterator {
+  internal class TextBoxIterator : c_DCB {
     internal TextBoxIterator(c_FCB document)
       : base(document) {
     }

@@ -1,0 +1,82 @@
+// Written from their callers (the story readers c_HCB, c_GCB, c_NCB, c_OCB, c_PCB, c_QCB, c_RCB, c_SCB, c_TCB and 049's c_CCB): the iterators over a .doc story's text ranges, the readable TextRangeIterator and its subclasses under the names the obfuscated readers use.
+using System;
+using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.Word;
+using ComponentPro.Word.Silverlight;
+
+/// <summary>
+/// Walks a story's text: its ranges, the character runs and paragraphs of the formatted disk pages, the
+/// piece boundaries. The readable TextRangeIterator under the names the readers use.
+/// </summary>
+[CLSCompliant(false)]
+internal abstract class c_DCB : TextRangeIterator
+{
+    protected c_DCB(c_FCB document) : base(document)
+    {
+    }
+
+    // The iterator's state under the names 049's text box iterators use.
+    protected c_FCB c_D77 { get { return _document; } }
+    protected int c_P77 { get { return _rangeIndex; } set { _rangeIndex = value; } }
+    protected int c_Q77 { get { return _storyStart; } set { _storyStart = value; } }
+    protected int c_R77 { get { return _storyEnd; } set { _storyEnd = value; } }
+    protected int c_U77 { get { return _rangeStart; } set { _rangeStart = value; } }
+    protected int c_V77 { get { return _rangeEnd; } set { _rangeEnd = value; } }
+    protected void c_W77() { SynchronizeBoundaries(); }
+
+    /// <summary>Where the text to read now starts.</summary>
+    internal int c_BCX { get { return RangeStart; } set { RangeStart = value; } }
+    internal int c_T87 { get { return RangeStart; } }
+    internal int c_Q87 { get { return StoryStart; } }
+    internal int c_R87 { get { return RangeEnd; } }
+    internal c_J4A c_U87 { get { return CurrentCharacterRun; } }
+    internal c_K5A c_W87 { get { return CurrentParagraph; } }
+
+    internal void c_N77() { Initialize(); }
+    internal long c_O77(long position) { return GetNextBoundary(position); }
+    internal bool c_M97(long position) { return AdvanceCharacterRun(position); }
+    internal bool c_L97(long position) { return AdvanceParagraph(position); }
+    internal bool c_N97(long position) { return IsBeforeRange(position); }
+    internal bool c_O97(long position) { return IsAtStoryEnd(position); }
+    internal bool c_E87(long position) { return IsRangeContinued(position); }
+    internal bool c_X77(long position) { return AdvanceRange(position); }
+    internal virtual int c_XMX(int index) { return StartRange(index); }
+    internal override int StartRange(int index) { return base.StartRange(index); }
+}
+
+/// <summary>The main story's iterator over sections: the readable SectionIterator.</summary>
+[CLSCompliant(false)]
+internal class c_WBB : SectionIterator
+{
+    internal c_WBB(c_FCB document) : base(document) { }
+
+    internal int c_B77 { get { return SectionIndex; } }
+    internal bool c_K77(long position) { return AdvanceSection(position); }
+    internal c_U5A c_C77 { get { return CurrentSection; } }
+}
+
+/// <summary>The headers and footers story's iterator: the readable HeaderFooterIterator.</summary>
+[CLSCompliant(false)]
+internal class c_YBB : HeaderFooterIterator
+{
+    internal c_YBB(c_FCB document) : base(document) { }
+
+    internal int c_B77 { get { return SectionIndex; } set { SectionIndex = value; } }
+    internal bool c_D87(long position, c_PDB kind) { return TryContinueRange(position, kind); }
+}
+
+/// <summary>The footnotes story's iterator.</summary>
+[CLSCompliant(false)]
+internal class c_XBB : FootnoteIterator { internal c_XBB(c_FCB document) : base(document) { } }
+
+/// <summary>The comments story's iterator.</summary>
+[CLSCompliant(false)]
+internal class c_ZBB : CommentIterator { internal c_ZBB(c_FCB document) : base(document) { } }
+
+/// <summary>The endnotes story's iterator.</summary>
+[CLSCompliant(false)]
+internal class c_ACB : EndnoteIterator { internal c_ACB(c_FCB document) : base(document) { } }
+
+/// <summary>The text boxes story's iterator (049's c_CCB, the header text boxes, derives from it).</summary>
+[CLSCompliant(false)]
+internal class c_BCB : TextBoxIterator { internal c_BCB(c_FCB document) : base(document) { } }
