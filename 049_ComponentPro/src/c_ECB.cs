@@ -144,6 +144,43 @@ internal class c_ECB : IDisposable
         stream.Flush();
     }
 
+    /// <summary>Puts the OLE object held as a compound document in the container into the document's object pool, as storage "_" and the id.</summary>
+    internal static void c_GG2(Stream container, int storageId, WordDocument document)
+    {
+        container.Position = 0;
+        using (c_BVA source = new c_BVA(container))
+        using (c_BVA pool = document.c_N5W == null || document.c_N5W.Length == 0 ? c_BVA.c_CWV() : new c_BVA(new MemoryStream(document.c_N5W)))
+        {
+            c_BVA objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.c_C3V("ObjectPool") : pool.c_E3V("ObjectPool");
+            using (objects)
+            using (c_BVA target = objects.c_E3V("_" + storageId))
+                c_BVA.c_L3V(source, target);
+            MemoryStream output = new MemoryStream();
+            pool.Flush();
+            pool.c_FWV(output);
+            document.c_N5W = output.ToArray();
+        }
+    }
+
+    /// <summary>Copies the object stored as "_" and the id in the source pool into the target pool; bytes is the target pool written anew.</summary>
+    internal static void c_O81(MemoryStream sourcePool, int objectId, MemoryStream targetPool, out byte[] bytes)
+    {
+        string name = "_" + objectId;
+        using (c_BVA source = new c_BVA(sourcePool))
+        using (c_BVA sourceObjects = source.c_C3V("ObjectPool"))
+        using (c_BVA sourceObject = sourceObjects.c_C3V(name))
+        using (c_BVA target = new c_BVA(targetPool))
+        {
+            using (c_BVA targetObjects = target.c_C3V("ObjectPool"))
+            using (c_BVA targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.c_C3V(name) : targetObjects.c_E3V(name))
+                c_BVA.c_L3V(sourceObject, targetObject);
+            MemoryStream output = new MemoryStream();
+            target.Flush();
+            target.c_FWV(output);
+            bytes = output.ToArray();
+        }
+    }
+
     /// <summary>Closes the file.</summary>
     internal void c_BC8()
     {
