@@ -6,6 +6,12 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word
 {
+    /// <summary>A run of text the renderer measures piece by piece when it splits the text to a width.</summary>
+    internal interface c_Y1A
+    {
+        SizeF c_K4S(c_J0A renderer, string text);
+    }
+
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
     internal interface c_C2A
     {

@@ -99,6 +99,17 @@ namespace ComponentPro.Word
         public int Size;
     }
 
+    /// <summary>A property as a property storage enumerates it (STATPROPSTG): its name, id and variant type.</summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    [CLSCompliant(false)]
+    internal struct c_MUA
+    {
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string Name;
+        public uint c_E0V;
+        public c_ZTA VarType;
+    }
+
     /// <summary>Enumerates the properties of a property storage (IEnumSTATPROPSTG).</summary>
     [ComImport]
     [CLSCompliant(false)]
