@@ -105,7 +105,7 @@ namespace ComponentPro.Word
     internal struct c_MUA
     {
         [MarshalAs(UnmanagedType.LPWStr)]
-        public string Name;
+        public string c_D0V;
         public uint c_E0V;
         public c_ZTA VarType;
     }
