@@ -68,7 +68,7 @@ internal class c_M3A
 }
 
 /// <summary>The layout information of a widget: its margins and paddings and how it sits among pages.</summary>
-internal class c_N2A : c_P2A
+internal class c_N2A : LayoutInfo, c_P2A
 {
     private readonly c_Q3A owner;
     private readonly c_M3A margins = new c_M3A();

@@ -10,6 +10,56 @@ namespace ComponentPro.Word
     {
     }
 
+    /// <summary>What a layout information belongs to.</summary>
+    internal enum LayoutType
+    {
+        Layout,
+        Body
+    }
+
+    /// <summary>How a text box's content flows.</summary>
+    internal enum LayoutFlowKind
+    {
+        Default
+    }
+
+    /// <summary>The layout information of an element: whether a space goes before it, whether it takes line numbering, whether it floats.</summary>
+    internal class LayoutInfo : ILayoutInfo
+    {
+        internal readonly LayoutType Type;
+        internal bool HasPrevSpace;
+        internal bool lineNumberingSpan;
+        internal bool FloatingObject;
+
+        internal LayoutInfo() : this(LayoutType.Layout)
+        {
+        }
+
+        internal LayoutInfo(LayoutType type)
+        {
+            Type = type;
+        }
+    }
+
+    /// <summary>The layout information of a body.</summary>
+    internal class BodyLayoutInformation : LayoutInfo
+    {
+        internal BodyLayoutInformation(LayoutType type) : base(type)
+        {
+        }
+    }
+
+    /// <summary>The layout information of a text box: how its content flows.</summary>
+    internal class TextBoxLayoutInfo : LayoutInfo
+    {
+        internal readonly LayoutFlowKind FlowKind;
+
+        internal TextBoxLayoutInfo(LayoutFlowKind flowKind)
+        {
+            FlowKind = flowKind;
+        }
+    }
+
     /// <summary>An element that the layout document measures and draws.</summary>
     internal interface ILayoutElement
     {

@@ -1,7 +1,7 @@
 namespace ComponentPro.Word
 {
     /// <exclude/>
-    public abstract class Node : SerializableNode, INode
+    public abstract partial class Node : SerializableNode, INode
     {
         #region Constructors
 

@@ -120,8 +120,38 @@ namespace ComponentPro.Word
 
 namespace ComponentPro.Word.Layout
 {
+    /// <summary>The layout information of a paragraph item: its direction, whether a break follows it or no new line may, and how far its text is raised or lowered.</summary>
+    internal class ParagraphItemLayoutInfo : LayoutInfo
+    {
+        internal class SplitTextRenderInfo
+        {
+            internal float RaisedHeight;
+            internal float LoweredHeight;
+        }
+
+        internal readonly LayoutDirection Direction;
+        internal bool breakAfter;
+        internal bool NoNewLine;
+        internal readonly SplitTextRenderInfo splitTextRenderInfo = new SplitTextRenderInfo();
+
+        internal ParagraphItemLayoutInfo(LayoutDirection direction)
+        {
+            Direction = direction;
+        }
+    }
+
+    /// <summary>The layout information of a tab: whether it may fit no character.</summary>
+    internal class TabLayoutInfo : ParagraphItemLayoutInfo
+    {
+        internal bool _acceptNoCharfit = true;
+
+        internal TabLayoutInfo(LayoutDirection direction) : base(direction)
+        {
+        }
+    }
+
     /// <summary>The tab stops a run is laid out against.</summary>
-    internal class TabForLayout
+    internal class TabForLayout : TabLayoutInfo
     {
         internal class TabStop
         {
@@ -135,7 +165,7 @@ namespace ComponentPro.Word.Layout
         internal LayoutDirection _direction;
         internal List<TabStop> items = new List<TabStop>();
 
-        internal TabForLayout(LayoutDirection direction)
+        internal TabForLayout(LayoutDirection direction) : base(direction)
         {
             _direction = direction;
         }
