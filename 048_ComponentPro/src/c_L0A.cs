@@ -125,18 +125,42 @@ internal class c_Q2A : c_N2A
     }
 }
 
-/// <summary>The layout information of a tab: where it stops.</summary>
+/// <summary>The layout information of a tab: the tab stops of its paragraph and the one it stops at.</summary>
 internal class c_R2A : c_N2A
 {
-    /// <summary>The tab stops met on the current line.</summary>
-    internal class c_S2A : List<float>
+    /// <summary>A tab stop: its position, alignment and leader.</summary>
+    internal class c_S2A
     {
+        internal float Position;
+        internal c_O3A c_LK2;
+        internal c_P3A Leader;
     }
 
-    internal float c_AFS;
+    internal readonly List<c_S2A> Stops = new List<c_S2A>();
+    internal float DefaultTabWidth = 36f;
+
+    /// <summary>The offset the stops are measured from.</summary>
+    internal float c_AE5;
+
+    private c_S2A current = new c_S2A();
 
     internal c_R2A() : base(c_Q3A.A)
     {
+    }
+
+    /// <summary>The stop the tab went to.</summary>
+    internal c_S2A c_ZD5 { get { return current; } }
+    internal c_O3A c_CE5 { get { return current.c_LK2; } }
+    internal c_P3A c_BE5 { get { return current.Leader; } }
+
+    /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>
+    internal double c_BK2(double x)
+    {
+        foreach (c_S2A stop in Stops)
+            if (stop.Position + c_AE5 > x) { current = stop; return stop.Position + c_AE5 - x; }
+        float step = DefaultTabWidth > 0 ? DefaultTabWidth : 36f;
+        current = new c_S2A { Position = (float)((Math.Floor((x - c_AE5) / step) + 1) * step) };
+        return current.Position + c_AE5 - x;
     }
 }
 
@@ -156,31 +180,29 @@ internal class c_A2A : c_N2A
     }
 }
 
-/// <summary>The bounds a widget is laid out in, with the layout information of its owner.</summary>
-internal class c_G2A
+/// <summary>The area a widget is laid out in: the readable LayoutArea under the names the layouters use.</summary>
+internal class c_G2A : LayoutArea
 {
-    private RectangleF bounds;
-    internal c_P2A c_N2A;
-
-    internal c_G2A(RectangleF bounds)
+    internal c_G2A(RectangleF bounds) : base(bounds)
     {
-        this.bounds = bounds;
     }
 
-    internal c_G2A(RectangleF bounds, c_P2A info) : this(bounds)
+    internal c_G2A(RectangleF bounds, c_P2A owner) : base(bounds, owner)
     {
-        c_N2A = info;
     }
 
-    internal float X { get { return bounds.X; } set { bounds.X = value; } }
-    internal float Width { get { return bounds.Width; } set { bounds.Width = value; } }
-    internal float Height { get { return bounds.Height; } set { bounds.Height = value; } }
-    internal float Right { get { return bounds.Right; } }
-    internal float Bottom { get { return bounds.Bottom; } }
-    internal float c_PYL { get { return bounds.Height; } }
-    internal RectangleF c_KA5 { get { return bounds; } }
+    /// <summary>The area left free.</summary>
+    internal RectangleF c_MA5 { get { return AvailableBounds; } }
 
-    public static implicit operator RectangleF(c_G2A value) { return value.bounds; }
+    /// <summary>The area inside the margins and paddings.</summary>
+    internal RectangleF c_KA5 { get { return ClientBounds; } }
+
+    internal double c_VQH { get { return Width; } }
+    internal double c_PYL { get { return Height; } }
+
+    internal void c_LA5(double x) { MoveLeftEdge(x); }
+    internal void c_NA5(double y) { MoveTopEdge(y); }
+    internal bool c_OA5(SizeF size) { return CanFit(size); }
 }
 
 /// <summary>The part of a split container that goes on: the container and the widgets from an index on.</summary>
@@ -255,6 +277,9 @@ internal class c_L0A : RenderedPage
     internal RectangleF c_ND4() { return GetHeaderBounds(); }
 
     internal RectangleF c_QD4() { return GetFooterBounds(); }
+
+    /// <summary>Draws the page.</summary>
+    internal void c_PQL(c_J0A renderer) { Render(renderer); }
 }
 
 /// <summary>The laid-out pages of a document.</summary>
@@ -289,4 +314,7 @@ internal class c_M0A
     internal string c_UJ4;
     internal RectangleF c_VJ4;
     internal int c_WJ4;
+
+    internal RectangleF c_HF4 { get { return c_VJ4; } set { c_VJ4 = value; } }
+    internal int c_JF4 { get { return c_WJ4; } set { c_WJ4 = value; } }
 }

@@ -88,5 +88,8 @@ namespace ComponentPro.Word
         }
 
         internal WordDocument Document { get { return document; } }
+
+        /// <summary>The override styles as a list.</summary>
+        internal List<c_MZA> c_ULW { get { return this; } }
     }
 }

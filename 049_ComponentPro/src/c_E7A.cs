@@ -110,6 +110,14 @@ internal class c_E7A
         c_YUY = sprms.c_AC3(0x3404, c_YUY);
         c_OF1 = sprms.c_TU5(0x560B, (ushort)(c_OF1 ? 1 : 0)) != 0;
         c_GWX = sprms.c_AC3(0x3615, c_GWX);
+        c_NC3(sprms);
+        c_MC3(sprms);
+    }
+
+    /// <summary>Reads the positioning of the table from the sprms.</summary>
+    internal void c_NC3(c_W5A sprms)
+    {
+        if (sprms == null) return;
         c_RD1 = (short)sprms.c_TU5(0x940E, (ushort)c_RD1);
         c_QD1 = (short)sprms.c_TU5(0x940F, (ushort)c_QD1);
         c_U43 = (short)sprms.c_TU5(0x9410, (ushort)c_U43);
@@ -119,6 +127,24 @@ internal class c_E7A
         byte pc = sprms.c_BQG(0x360D, (byte)(((int)c_Z43 << 4) | ((int)c_Y43 << 6)));
         c_Z43 = (RelativeVerticalPosition)((pc >> 4) & 3);
         c_Y43 = (RelativeHorizontalPosition)((pc >> 6) & 3);
+    }
+
+    /// <summary>Reads the cell paddings from the sprms: the row's default (0xD634) and each cell's (0xD632, first cell and end cell first).</summary>
+    internal void c_MC3(c_W5A sprms)
+    {
+        if (sprms == null) return;
+        foreach (c_Y5A sprm in sprms)
+        {
+            if (sprm.c_XFB == 0xD634) c_LC3.c_ZCC(sprm);
+            else if (sprm.c_XFB == 0xD632)
+            {
+                byte[] data = sprm.c_JT2;
+                if (data == null || data.Length < 2) continue;
+                int offset = data.Length >= 7 ? data.Length - 6 : 0;
+                int first = data[offset], end = Math.Min((int)data[offset + 1], c_YL2.Length);
+                for (int i = first; i < end; i++) c_YL2[i].c_ZCC(sprm);
+            }
+        }
     }
 
     /// <summary>Writes the row properties into the sprms.</summary>

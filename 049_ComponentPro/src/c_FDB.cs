@@ -46,6 +46,13 @@ internal class c_FDB : TableStream
     internal c_S5A c_J77 { get { return Sections; } }
     internal c_K4A c_B87 { get { return Headers; } }
     internal c_Z7A c_YMX { get { return TextBoxes; } }
+    internal c_Z7A c_CG8 { get { return ExistingTextBoxes; } }
+
+    /// <summary>The start positions of the columns of the table row being written, by column.</summary>
+    internal readonly int[] c_DO8 = new int[64];
+
+    internal bool c_SFX() { return HasLists(); }
+    internal void c_ZNB() { Clear(); }
     internal System.Collections.Generic.List<uint> c_H97 { get { return PieceOffsets; } }
     internal void c_UD8(uint position, int page) { AddParagraphBin(position, page); }
     internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }

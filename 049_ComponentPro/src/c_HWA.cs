@@ -149,5 +149,10 @@ namespace ComponentPro.Word
         /// <summary>The automatic numbering index and the options the .doc list override keeps.</summary>
         internal int c_TU2;
         internal int c_UU2;
+
+        /// <summary>Releases the style: nothing is held beyond what the collector frees.</summary>
+        internal void c_ZNB()
+        {
+        }
     }
 }

@@ -96,6 +96,29 @@ internal class c_LCB
         return index;
     }
 
+    /// <summary>The style index a paragraph has before any is set (Normal).</summary>
+    internal int c_MJ8 = 0;
+
+    /// <summary>Keeps a font of the file's font table: its name, and its alternative name where it has one.</summary>
+    internal void c_NG8(c_T4A font)
+    {
+        if (font == null || font.c_VUN == null) return;
+        if (!string.IsNullOrEmpty(font.c_KJ6)) c_LTW[font.c_VUN] = font.c_KJ6;
+    }
+
+    /// <summary>Drops the fonts kept so far.</summary>
+    internal void c_OG8()
+    {
+        c_QCX.Clear();
+    }
+
+    /// <summary>Takes the font names in the order of the file's font table, so indexes read from runs name them.</summary>
+    internal void c_PG8(string[] fontNames)
+    {
+        c_QCX.Clear();
+        c_QCX.AddRange(fontNames);
+    }
+
     /// <summary>The name of the font at the index, or null.</summary>
     internal string c_K1W(int index)
     {
@@ -273,6 +296,35 @@ internal class c_G4A : c_J4A
     internal short c_AY2 { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
     internal short c_BY2 { get { return Short(0x4874, 32767); } set { SetShort(0x4874, value); } }
 
+    internal short c_KGH { get { return Short(0x484B, 0); } set { SetShort(0x484B, value); } }
+    internal short c_CY2 { get { return Short(0x4852, 100); } set { SetShort(0x4852, value); } }
+    internal bool c_MEY { get { return c_NY2.c_AC3(0x0811, false); } set { c_NY2.c_TMG(0x0811, value); } }
+    internal bool c_C42 { get { return c_NY2.c_AC3(0x0818, false); } set { c_NY2.c_TMG(0x0818, value); } }
+
+    internal int c_T2W
+    {
+        get { c_Y5A sprm = c_NY2[0x6816]; return sprm == null ? 0 : sprm.c_CDN; }
+        set { c_NY2.c_TMG(0x6816, BitConverter.GetBytes(value)); }
+    }
+
+    /// <summary>The run's symbol (sprmCSymbol: the font index, then the character).</summary>
+    internal c_B7A c_VAL
+    {
+        get
+        {
+            byte[] data = c_NY2.c_HC3(0x6A09);
+            if (data == null || data.Length < 4) return null;
+            return new c_B7A { c_H1W = BitConverter.ToInt16(data, 0), c_XKO = (byte)BitConverter.ToUInt16(data, 2) };
+        }
+        set
+        {
+            byte[] data = new byte[4];
+            BitConverter.GetBytes(value.c_H1W).CopyTo(data, 0);
+            BitConverter.GetBytes((ushort)(0xF000 | value.c_XKO)).CopyTo(data, 2);
+            c_NY2.c_TMG(0x6A09, data);
+        }
+    }
+
     /// <summary>The run's border (sprmCBrc80).</summary>
     internal c_C4A c_O7M
     {
@@ -284,4 +336,11 @@ internal class c_G4A : c_J4A
             c_NY2.c_TMG(0x6865, data);
         }
     }
+}
+
+/// <summary>A symbol character: the index of its font and its character code.</summary>
+internal class c_B7A
+{
+    internal short c_H1W;
+    internal byte c_XKO;
 }

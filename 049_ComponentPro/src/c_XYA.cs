@@ -45,6 +45,9 @@ internal class c_XYA
 
     internal c_YYA Kind { get { return kind; } }
 
+    /// <summary>Whether the image is a metafile (EMF or WMF).</summary>
+    internal bool c_MDX { get { return kind == c_YYA.C || kind == c_YYA.G; } }
+
     private static bool StartsWith(byte[] data, params byte[] signature)
     {
         if (data.Length < signature.Length) return false;

@@ -41,6 +41,9 @@ internal class c_A8A : EscherContainer
 
     internal int c_RE7() { return GetFirstShapeId(); }
 
+    /// <summary>Updates the shapes below the container (their pictures' properties).</summary>
+    internal void c_EF7() { UpdateShapes(); }
+
     internal bool c_SE7(int id) { return SetFirstShapeId(id); }
 }
 
@@ -53,6 +56,13 @@ internal class c_S9A : ShapeContainer
     internal c_M8A c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
     internal int c_NJ7 { get { return BlipId; } }
     internal bool c_F5Z { get { return IsProcessed; } set { IsProcessed = value; } }
+
+    /// <summary>The shape's break code (the value of its 0xF00D record), 0 when it has none.</summary>
+    internal int c_QE7
+    {
+        get { c_P8A record = c_TE7(c_GBB.O) as c_P8A; return record == null ? 0 : record.c_QE7; }
+        set { c_P8A record = c_TE7(c_GBB.O) as c_P8A; if (record != null) record.c_QE7 = value; }
+    }
 
     internal uint c_R6W(int propertyId) { return GetPropertyValue(propertyId); }
     internal byte[] c_WN7(int propertyId) { return GetComplexPropertyData(propertyId); }

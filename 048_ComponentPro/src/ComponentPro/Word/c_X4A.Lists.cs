@@ -62,6 +62,10 @@ internal class c_KNA : ListTable
     internal c_KNA(c_DDB fib, Stream stream) : base(fib, stream) { }
 
     internal c_A5A c_A5A { get { return Lists; } }
+
+    internal int c_SM6(Stream stream) { return WriteAbstractLists(stream); }
+    internal int c_FM6(Stream stream) { return WriteLists(stream); }
+    internal int c_UM6(Stream stream) { return WriteListNames(stream); }
     internal c_B5A c_B5A { get { return AbstractLists; } }
 }
 
