@@ -113,6 +113,14 @@ internal class c_Q2A : c_N2A
     internal int c_ZAY = -1;
     internal float c_ZJ2;
 
+    internal c_Q2A() : base(c_Q3A.A)
+    {
+    }
+
+    internal c_Q2A(c_Q3A owner) : base(owner)
+    {
+    }
+
     internal c_Q2A(c_Q3A owner, bool rightToLeft) : base(owner)
     {
         c_GK2 = rightToLeft;
@@ -123,6 +131,44 @@ internal class c_Q2A : c_N2A
     {
         c_X3N = 0;
     }
+}
+
+/// <summary>
+/// The layout information of a table row or cell under the names the table layouter uses; the readable
+/// TableLayoutInfo derives from it and holds the values.
+/// </summary>
+internal abstract class c_FZA : c_Q2A
+{
+    protected c_FZA()
+    {
+    }
+
+    protected c_FZA(c_Q3A owner) : base(owner)
+    {
+    }
+
+    private TableLayoutInfo Info { get { return (TableLayoutInfo)this; } }
+
+    /// <summary>Whether the row has exactly its height.</summary>
+    internal bool c_WD5 { get { return Info.IsExactHeight; } set { Info.IsExactHeight = value; } }
+
+    /// <summary>The cell's vertical alignment.</summary>
+    internal byte c_QZW { get { return Info.CellVerticalAlignment; } set { Info.CellVerticalAlignment = value; } }
+
+    /// <summary>Whether the cell goes on a vertical merge.</summary>
+    internal bool c_L3S { get { return Info.IsVerticalMergeContinue; } set { Info.IsVerticalMergeContinue = value; } }
+
+    /// <summary>Whether the cell goes on a horizontal merge.</summary>
+    internal bool c_N3S { get { return Info.IsHorizontalMergeContinue; } set { Info.IsHorizontalMergeContinue = value; } }
+
+    /// <summary>Whether the cell was split over a page break.</summary>
+    internal bool c_XD5 { get { return Info.SecondaryFlag; } set { Info.SecondaryFlag = value; } }
+
+    /// <summary>Whether the cell's bottom border is drawn even where borders are suppressed.</summary>
+    internal bool c_XC4 { get { return Info.AuxFlag; } set { Info.AuxFlag = value; } }
+
+    /// <summary>The cell's left edge.</summary>
+    internal float c_YD5 { get { return Info.AuxValue; } set { Info.AuxValue = value; } }
 }
 
 /// <summary>The layout information of a tab: the tab stops of its paragraph and the one it stops at.</summary>

@@ -343,4 +343,7 @@ internal class c_B7A
 {
     internal short c_H1W;
     internal byte c_XKO;
+
+    /// <summary>The character code as the sprm stores it (0xF000 and the code).</summary>
+    internal ushort c_G1W { get { return (ushort)(0xF000 | c_XKO); } set { c_XKO = (byte)value; } }
 }

@@ -29,6 +29,24 @@ internal class c_XYA
         }
     }
 
+    /// <summary>The image decoded (a new one each time, which the caller owns).</summary>
+    public static implicit operator Image(c_XYA image)
+    {
+        return image == null ? null : Image.FromStream(new MemoryStream(image.data));
+    }
+
+    /// <summary>An image's bytes in its own format (PNG for one made in memory).</summary>
+    public static implicit operator c_XYA(Image image)
+    {
+        if (image == null) return null;
+        MemoryStream data = new MemoryStream();
+        System.Drawing.Imaging.ImageFormat format = image.RawFormat;
+        if (format.Guid == System.Drawing.Imaging.ImageFormat.MemoryBmp.Guid) format = System.Drawing.Imaging.ImageFormat.Png;
+        image.Save(data, format);
+        data.Position = 0;
+        return new c_XYA(data);
+    }
+
     internal static c_XYA c_J01(Stream stream)
     {
         return new c_XYA(stream);

@@ -8,6 +8,8 @@ namespace ComponentPro.Word
     /// <summary>What an element's layout keeps between measuring and drawing.</summary>
     internal interface ILayoutInfo
     {
+        /// <summary>Whether the element's lines take line numbers.</summary>
+        bool lineNumberingSpan { get; }
     }
 
     /// <summary>What a layout information belongs to.</summary>
@@ -28,7 +30,7 @@ namespace ComponentPro.Word
     {
         internal readonly LayoutType Type;
         internal bool HasPrevSpace;
-        internal bool lineNumberingSpan;
+        public bool lineNumberingSpan { get; set; }
         internal bool FloatingObject;
 
         internal LayoutInfo() : this(LayoutType.Layout)
@@ -69,7 +71,7 @@ namespace ComponentPro.Word
     }
 
     /// <summary>An element that lays its own items out into a container.</summary>
-    internal interface ILayoutItemHolder
+    internal interface ILayoutItemHolder : ILayoutElement
     {
         void LayoutItems(LayoutDocument layoutDoc, ILayoutContainer layoutContainer);
     }

@@ -836,7 +836,7 @@ namespace ComponentPro.Word
 /// Layout data shared by rows and cells: merge flags, vertical alignment, row height and height
 /// mode.
 /// </summary>
-internal class TableLayoutInfo : c_Q2A
+internal class TableLayoutInfo : c_FZA
 {
     byte verticalAlignment;
     double rowHeight;
