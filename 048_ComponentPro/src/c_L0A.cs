@@ -32,7 +32,7 @@ internal interface c_B2A : c_C2A
     int c_XM2 { get; }
     int c_YM2 { get; }
     int c_ZM2 { get; }
-    c_C2A c_HL2(int row, int column);
+    c_D2A c_HL2(int row, int column);
     c_C2A c_JL2(int row);
 }
 
@@ -158,8 +158,17 @@ internal abstract class c_FZA : c_Q2A
     /// <summary>Whether the cell goes on a vertical merge.</summary>
     internal bool c_L3S { get { return Info.IsVerticalMergeContinue; } set { Info.IsVerticalMergeContinue = value; } }
 
-    /// <summary>Whether the cell goes on a horizontal merge.</summary>
-    internal bool c_N3S { get { return Info.IsHorizontalMergeContinue; } set { Info.IsHorizontalMergeContinue = value; } }
+    /// <summary>Whether the cell starts a horizontal merge.</summary>
+    internal bool c_N3S { get { return Info.IsHorizontalMergeStart; } set { Info.IsHorizontalMergeStart = value; } }
+
+    /// <summary>Whether the cell is hidden, merged into the one before it.</summary>
+    internal bool c_EO2 { get { return Info.IsHorizontalMergeContinue; } set { Info.IsHorizontalMergeContinue = value; } }
+
+    /// <summary>Whether the cell starts a vertical merge.</summary>
+    internal bool c_DO2 { get { return Info.IsVerticalMergeStart; } set { Info.IsVerticalMergeStart = value; } }
+
+    /// <summary>The row's height (negative for an exact height as the file gives it).</summary>
+    internal double c_BSH { get { return Info.RowHeight; } set { Info.RowHeight = value; } }
 
     /// <summary>Whether the cell was split over a page break.</summary>
     internal bool c_XD5 { get { return Info.SecondaryFlag; } set { Info.SecondaryFlag = value; } }
@@ -248,6 +257,7 @@ internal class c_G2A : LayoutArea
 
     internal void c_LA5(double x) { MoveLeftEdge(x); }
     internal void c_NA5(double y) { MoveTopEdge(y); }
+    internal void c_NA5() { MoveTopEdge(); }
     internal bool c_OA5(SizeF size) { return CanFit(size); }
 }
 
@@ -279,8 +289,15 @@ internal class c_C3A : List<c_C2A>, c_D2A
 }
 
 /// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
-internal class c_B3A
+internal class c_B3A : c_C2A
 {
+    public c_P2A c_N2A { get { return c_EK5 == null ? null : c_EK5.c_N2A; } }
+
+    public void c_PQL(c_J0A renderer, c_H2A layout)
+    {
+        if (c_EK5 != null) c_EK5.c_PQL(renderer, layout);
+    }
+
     internal c_B2A c_EK5;
     internal int c_FK5;
     internal c_C3A[] c_GL5;

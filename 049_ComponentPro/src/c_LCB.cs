@@ -46,6 +46,14 @@ internal class c_LCB
         return -1;
     }
 
+    /// <summary>The index of the style with the name, of either kind, or -1.</summary>
+    internal int c_C3W(string name)
+    {
+        for (int i = 0; i < styles.Count; i++)
+            if (styles[i] != c_MCB.c_WOE && styles[i].c_OZ == name) return i;
+        return -1;
+    }
+
     /// <summary>Makes the table long enough to hold the slot.</summary>
     internal void c_B4W(int index)
     {

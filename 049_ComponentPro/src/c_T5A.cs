@@ -12,14 +12,8 @@ using ComponentPro.Word;
 internal class c_T5A
 {
     /// <summary>The columns of a section (sprmSCcolumns, sprmSDxaColumns, sprmSDxaColWidth, sprmSDxaColSpacing, sprmSFEvenlySpaced).</summary>
-    internal class Columns : List<Columns.Column>
+    internal class Columns : List<c_L4A>
     {
-        internal class Column
-        {
-            internal ushort c_VQH;
-            internal ushort c_ATH;
-        }
-
         internal bool c_L23 = true;
     }
 
@@ -123,7 +117,7 @@ internal class c_T5A
             int count = sprms.c_TU5(0x500B, 0) + 1;
             ushort spacing = sprms.c_TU5(0x900C, 720);
             columns.c_L23 = sprms.c_AC3(0x3005, true);
-            for (int i = 0; i < count; i++) columns.Add(new Columns.Column { c_ATH = spacing });
+            for (int i = 0; i < count; i++) columns.Add(new c_L4A { c_ATH = spacing });
             foreach (c_Y5A sprm in sprms)
             {
                 byte[] data = sprm.c_JT2;
@@ -134,4 +128,11 @@ internal class c_T5A
             return columns;
         }
     }
+}
+
+/// <summary>A column of a section: its width and the space after it, in twips.</summary>
+internal class c_L4A
+{
+    internal ushort c_VQH;
+    internal ushort c_ATH;
 }

@@ -54,7 +54,7 @@ internal class c_S9A : ShapeContainer
     internal c_X8A c_H0W { get { return Options; } }
     internal c_P9A c_RDX { get { return Anchor; } }
     internal c_M8A c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
-    internal int c_NJ7 { get { return BlipId; } }
+    internal int c_NJ7 { get { return BlipId; } set { BlipId = value; } }
     internal bool c_F5Z { get { return IsProcessed; } set { IsProcessed = value; } }
 
     /// <summary>The shape's break code (the value of its 0xF00D record), 0 when it has none.</summary>
