@@ -103,13 +103,13 @@ internal class c_N2A : LayoutInfo, c_P2A
 /// <summary>The layout information of a paragraph's lines: list numbering, alignment, direction and extra widths.</summary>
 internal class c_Q2A : c_N2A
 {
-    internal string c_CF4;
+    internal int c_CF4;
     internal bool c_GK2;
     internal bool c_JK2;
     internal bool c_KK2;
     internal int c_LK2;
     internal bool c_MD5 = true;
-    internal double c_X3N;
+    internal float c_X3N;
     internal int c_ZAY = -1;
     internal float c_ZJ2;
 

@@ -1,3 +1,4 @@
+using ComponentPro.Word;
 internal class c_U9A : c_A8A
 {
     // Properties
