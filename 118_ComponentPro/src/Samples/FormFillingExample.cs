@@ -63,7 +63,7 @@ namespace ComponentPro.Samples
             row.Height = 25;
 
             //Firstly, add existing picture to the file. 
-            Paragraph para = ((TextBody)row.Cells[0]).AddParagraph();
+            Paragraph para = row.Cells[0].AddParagraph();
             // Throws if the logo file is missing from the data folder.
             Image image = Image.FromFile(CommonDataPath + @"\Logo.gif");
             Picture picture = para.AppendPicture(image);
@@ -71,7 +71,7 @@ namespace ComponentPro.Samples
             picture.Width = 137;
 
             //Secondly, add Registration Information text
-            para = ((TextBody)row.Cells[1]).AddParagraph();
+            para = row.Cells[1].AddParagraph();
             row.Cells[1].CellFormat.VerticalAlignment = VerticalAlignment.Middle;
             row.Cells[1].CellFormat.BackColor = Color.FromArgb(97, 160, 255);
             TextRange TRange = para.AppendText("Registration Information");
@@ -93,7 +93,7 @@ namespace ComponentPro.Samples
             row.Cells[0].Width = 500;
 
             //Add Personal information (blue panel)
-            para = ((TextBody)row.Cells[0]).AddParagraph();
+            para = row.Cells[0].AddParagraph();
             row.Cells[0].CellFormat.Borders.BorderLineStyle = BorderStyle.Emboss3D;
             row.Cells[0].CellFormat.Borders.Color = Color.FromArgb(155, 205, 255);
             row.Cells[0].CellFormat.BackColor = Color.FromArgb(97, 160, 255);
@@ -107,7 +107,7 @@ namespace ComponentPro.Samples
 
             //Add text form to form
             row = table.Rows[1];
-            para = ((TextBody)row.Cells[0]).AddParagraph();
+            para = row.Cells[0].AddParagraph();
 
             //Full Name input fields (text form fields)
             row.Cells[0].Width = 500;
@@ -172,7 +172,7 @@ namespace ComponentPro.Samples
             TRange.CharacterFormat.FontSize = 11;
 
             // Field index 4; the item order decides what DropDownSelectedIndex means.
-            DropDown dropDown = para.AppendDropDownFormField();
+            DropDownFormField dropDown = para.AppendDropDownFormField();
             dropDown.DropDownItems.Add("Manager");
             dropDown.DropDownItems.Add("Accountant");
             dropDown.DropDownItems.Add("Developer");
@@ -215,7 +215,7 @@ namespace ComponentPro.Samples
             txtFormField1 = section.Body.FormFields[3] as TextFormField;
             txtFormField1.TextRange.Text = "john@sample.example";
 
-            DropDown dropDown = section.Body.FormFields[4] as DropDown;
+            DropDownFormField dropDown = section.Body.FormFields[4] as DropDownFormField;
             // Index 2 selects the third item, Developer.
             dropDown.DropDownSelectedIndex = 2;
 

@@ -39,7 +39,7 @@ namespace ComponentPro.Samples
 
 			// create web hyperlink
 			p = s.AddParagraph();
-			Field f = p.AppendField("Brightline Software", FieldType.Hyperlink);
+			WordField f = p.AppendField("Brightline Software", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			Hyperlink h = new Hyperlink(f);
 			h.Type = HyperlinkType.WebUri;
@@ -52,7 +52,7 @@ namespace ComponentPro.Samples
 
 			// create email hyperlink
 			p = s.AddParagraph();
-			f = p.AppendField("Brightline Software Sales Team", FieldType.Hyperlink);
+			f = p.AppendField("Brightline Software Sales Team", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			h = new Hyperlink(f);
 			h.Type = HyperlinkType.Email;
@@ -69,7 +69,7 @@ namespace ComponentPro.Samples
 			// The logo, EULA and text files are read from CommonDataPath, so Execute fails if the
 			// data folder was not found or lacks them.
 			pp.LoadImage(System.Drawing.Image.FromFile(CommonDataPath + @"\Logo.gif"));
-			f = p.AppendField("ImageLink", FieldType.Hyperlink);
+			f = p.AppendField("ImageLink", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			h = new Hyperlink(f);
 			h.Type = HyperlinkType.WebUri;
@@ -85,7 +85,7 @@ namespace ComponentPro.Samples
 
 			// create file hyperlink
 			p = s.AddParagraph();
-			f = p.AppendField("FileLink", FieldType.Hyperlink);
+			f = p.AppendField("FileLink", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			h = new Hyperlink(f);
 			h.Type = HyperlinkType.File;
@@ -120,7 +120,7 @@ namespace ComponentPro.Samples
 
 			// create hyperlinks to bookmarks
 			p = s.AddParagraph();
-			f = p.AppendField("About Brightline Software", FieldType.Hyperlink);
+			f = p.AppendField("About Brightline Software", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			h = new Hyperlink(f);
 			h.Type = HyperlinkType.Bookmark;
@@ -129,7 +129,7 @@ namespace ComponentPro.Samples
 			h.BookmarkName = "AboutUs";
 
 			p = s.AddParagraph();
-			f = p.AppendField("UltimateWord Overview", FieldType.Hyperlink);
+			f = p.AppendField("UltimateWord Overview", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			h = new Hyperlink(f);
 			h.Type = HyperlinkType.Bookmark;
