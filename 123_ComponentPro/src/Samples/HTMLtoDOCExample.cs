@@ -77,7 +77,7 @@ namespace ComponentPro.Samples
 			section.AddParagraph();
 
 			// The markup is checked first so invalid HTML produces a message and no output file.
-			if (section.Body.IsValidXHTML(content, XHTMLValidationType.Lenient, ref msg))
+			if (section.Body.IsValidXHTML(content, XHTMLValidationType.Lenient, out msg))
 			{
 				// To convert an HTML string containing MHTML component like embedded image we are using XHTML type conversion
 				doc.XHTMLValidateOption = XHTMLValidationType.Lenient;
