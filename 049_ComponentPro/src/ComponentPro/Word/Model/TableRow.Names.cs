@@ -11,6 +11,11 @@ namespace ComponentPro.Word
             get { return c_APW; }
         }
 
+        internal Table c_MOW
+        {
+            get { return c_APW; }
+        }
+
         /// <summary>
         /// Whether the row is an inserted (c_P3W) or deleted (c_O3W) revision, under the writers' names.
         /// </summary>
