@@ -13,12 +13,13 @@ namespace ComponentPro.Word
 	{
 		// Constants & Fields
 
-		internal BodyItemCollection m_Items;
+		// This copy's fields under its names: the other copy (048) declares and fills them.
+		internal BodyItemCollection m_Items { get { return itemCollection; } set { itemCollection = value; } }
 
-		private ParagraphCollection m_paragraphs;
-		private TableCollection m_tables;
+		private ParagraphCollection m_paragraphs { get { return paragraphCollection; } set { paragraphCollection = value; } }
+		private TableCollection m_tables { get { return tableCollection; } set { tableCollection = value; } }
 
-		private FormFieldCollection m_formFields;
+		private FormFieldCollection m_formFields { get { return formFields; } set { formFields = value; } }
 
 		// Methods
 

@@ -31,10 +31,22 @@ namespace ComponentPro.Word
             return selections;
         }
 
+        internal TextSelectionList getAllMatchedXList(Regex pattern)
+        {
+            TextSelectionList list = new TextSelectionList();
+            list.AddRange(FindCollection(pattern));
+            return list;
+        }
+
         /// <summary>
         /// Releases the formats of the item (and of what it holds).
         /// </summary>
         internal void c_ZNB()
+        {
+            Cleanup();
+        }
+
+        internal void disposeMe()
         {
             Cleanup();
         }
