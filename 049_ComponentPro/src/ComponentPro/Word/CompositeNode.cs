@@ -9,21 +9,22 @@ namespace ComponentPro.Word
     /// </summary>
     public partial class TableCell : Body, ICompositeNode
     {
-        internal TextureStyle c_JN2;
-        internal float c_KN2;
+        // This copy's fields under its names: the other copy (048's c_DC5.cs) declares them.
+        internal TextureStyle c_JN2 { get { return textureStyle; } set { textureStyle = value; } }
+        internal float c_KN2 { get { return reservedValue; } set { reservedValue = value; } }
         internal const int c_ON2 = 13;
-        internal byte c_MN2;
+        internal byte c_MN2 { get { return propertyByte; } set { propertyByte = value; } }
         /// <summary>
         /// Both span values start at 1, so a new cell covers exactly one column.
         /// </summary>
-        private int spanCount = 1;
+        private int spanCount { get { return mergeInfo; } set { mergeInfo = value; } }
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private short gridSpan = 1;
 #endif
 
         #region Variables
-        internal int c_VUY;
-        internal CellFormat c_FUY;
+        internal int c_VUY { get { return internalIndex; } set { internalIndex = value; } }
+        internal CellFormat c_FUY { get { return alternateCellFormat; } set { alternateCellFormat = value; } }
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private CellFormat cellFormat;
 #endif
@@ -31,8 +32,8 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private CharacterFormat characterFormat;
 #endif
-        internal Color c_YVN = Color.Empty;
-        private float percentValue = 100;
+        internal Color c_YVN { get { return backColor; } set { backColor = value; } }
+        private float percentValue { get { return relativeWidth; } set { relativeWidth = value; } }
         #endregion
 
         #region Properties
