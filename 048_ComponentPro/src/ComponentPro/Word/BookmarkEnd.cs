@@ -5,8 +5,9 @@ namespace ComponentPro.Word
 {
     public partial class BookmarkEnd : ParagraphItem, c_E2A, c_C2A
     {
-        private bool m_isCellGroupBookmark;
-        private bool m_pendingRegistration;
+        // This copy's fields under its names: the other copy (049) declares them.
+        private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }
+        private bool m_pendingRegistration { get { return pendingRegistration; } set { pendingRegistration = value; } }
 
         #region Public Members
 
@@ -34,7 +35,7 @@ namespace ComponentPro.Word
 
         #endregion //Public Members
 
-        private string m_name = "";
+        private string m_name { get { return bookmarkName; } set { bookmarkName = value; } }
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal BookmarkEnd(WordDocument doc)

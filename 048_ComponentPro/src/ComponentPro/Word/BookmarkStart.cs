@@ -6,8 +6,9 @@ namespace ComponentPro.Word
 {
     public partial class BookmarkStart : ParagraphItem, c_E2A, c_C2A
     {
-        private bool m_isCellGroupBookmark;
-        private bool m_pendingRegistration;
+        // This copy's fields under its names: the other copy (049) declares them.
+        private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }
+        private bool m_pendingRegistration { get { return pendingRegistration; } set { pendingRegistration = value; } }
 
         #region Public Members
 
@@ -51,12 +52,12 @@ namespace ComponentPro.Word
 
         #endregion //Public Members
 
-        private string m_name = "";
+        private string m_name { get { return bookmarkName; } set { bookmarkName = value; } }
         /// <summary>
         /// Both fields start at -1 until something assigns them through c_LRW and c_NRW.
         /// </summary>
-        private int m_offset = -1;
-        private int m_length = -1;
+        private int m_offset { get { return firstColumn; } set { firstColumn = value; } }
+        private int m_length { get { return lastColumn; } set { lastColumn = value; } }
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal BookmarkStart(WordDocument document)
