@@ -9,6 +9,7 @@ namespace ComponentPro.Word {
         internal Body bodyValue;
         internal TextBoxFormat formatValue;
         private int textBoxIndexValue;
+        private CharacterFormat characterFormatValue;
 
         private Table convertedTable;
 

@@ -24,7 +24,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// TxbxId - unique identifier of this TextBox.
 		/// </summary>
-		private int txbxid;
+		private int txbxid { get { return textBoxIndexValue; } set { textBoxIndexValue = value; } }
 		#endregion
 
 		#region Public Members
@@ -85,7 +85,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		internal CharacterFormat CharFormat
 		{
-			get { return this.charFormat; }
+			get { return this.characterFormatValue; }
 		}
 
 		#endregion
