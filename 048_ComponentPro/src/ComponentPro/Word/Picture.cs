@@ -423,8 +423,8 @@ namespace ComponentPro.Word
 
 		internal CharacterFormat FormatWW
 		{
-			get { return format; }
-			set { format = value; }
+			get { return charFormat; }
+			set { charFormat = value; }
 		}
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

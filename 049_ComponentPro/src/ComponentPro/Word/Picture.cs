@@ -156,6 +156,11 @@ namespace ComponentPro.Word
 		/// </summary>
 		private bool olePackagerFormPict;
 		private bool allowImageOverwriteMode;
+		/// <summary>
+		/// The character format of the picture's run, and whether the picture is a copy not yet placed.
+		/// </summary>
+		private CharacterFormat charFormat;
+		private bool isInternalClone;
 
 		#endregion
 
