@@ -16,6 +16,7 @@ namespace ComponentPro.Word
 		private string symbolFontName = "Symbol";
 		private byte charCode;
 		private byte symchar2;
+		private CharacterFormat charFormat;
 		#endregion
 
 		#region Public Members
