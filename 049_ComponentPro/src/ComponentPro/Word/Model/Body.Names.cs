@@ -97,16 +97,26 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Replaces every match of the pattern in the body, and returns their number.
+        /// Replace, under the name the finders and the document call it.
         /// </summary>
         internal int c_MZG(Regex pattern, string replacement)
         {
-            int count = 0;
-            for (int i = 0; i < ItemCollection.Count; i++)
-            {
-                count += ItemCollection[i].Replace(pattern, replacement);
-            }
-            return count;
+            return Replace(pattern, replacement);
+        }
+
+        internal int c_MZG(Regex pattern, TextSelection replacement, bool keepFormatting)
+        {
+            return Replace(pattern, replacement, keepFormatting);
+        }
+
+        internal int c_MZG(Regex pattern, TextBodyPart replacement, bool keepFormatting)
+        {
+            return Replace(pattern, replacement, keepFormatting);
+        }
+
+        internal int c_MZG(Regex pattern, WordDocument replacement, bool keepFormatting)
+        {
+            return Replace(pattern, replacement, keepFormatting);
         }
     }
 }

@@ -331,9 +331,15 @@ namespace ComponentPro.Word
             return item;
         }
 
-        internal Break c_XCX(BreakType type)
+        /// <summary>
+        /// Appends a line break whose text is the text the .doc reader found for it, and returns it.
+        /// </summary>
+        internal Break c_XCX(string text)
         {
-            return AppendBreak(type);
+            Break item = new Break(Document, BreakType.LineBreak);
+            item.c_C1W.Text = text ?? string.Empty;
+            items.Add(item);
+            return item;
         }
 
         /// <summary>
