@@ -79,6 +79,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Appends a node the caller holds as an INode.
+        /// </summary>
+        public int Add(INode node)
+        {
+            return Add((Node)node);
+        }
+
+        /// <summary>
         /// Inserts a node at the index; a node held by another composite is taken from it first.
         /// </summary>
         public void Insert(int index, Node node)
