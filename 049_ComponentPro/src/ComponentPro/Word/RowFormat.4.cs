@@ -23,5 +23,42 @@ namespace ComponentPro.Word
             get { return LeftIndent; }
             set { LeftIndent = value; }
         }
+
+        internal TextureStyle c_AWX
+        {
+            get { return Texture; }
+            set { Texture = value; }
+        }
+
+        /// <summary>The row's width in percent of the page's (the writers' names).</summary>
+        internal float PreferredWidth
+        {
+            get { return WidthPercent; }
+            set { WidthPercent = value; }
+        }
+
+        internal float c_TVX
+        {
+            get { return WidthPercent; }
+            set { WidthPercent = value; }
+        }
+
+        internal float c_JWX
+        {
+            get { return WidthPercent; }
+            set { WidthPercent = value; }
+        }
+
+        internal c_Q1A c_Q1A
+        {
+            get { return RowInfo; }
+            set { RowInfo = value; }
+        }
+
+        /// <summary>The node before the row the format belongs to.</summary>
+        internal INode PrevRowFormatSiblingNode
+        {
+            get { return Row == null ? null : Row.PreviousSibling; }
+        }
     }
 }
