@@ -21,6 +21,15 @@ namespace ComponentPro.Word
         /// <summary>True when the paragraph's formatting was changed with revision marks on.</summary>
         internal bool mChanged;
 
+        /// <summary>True while a reader reads the paragraph mark's deletion.</summary>
+        internal bool _delPara;
+
+        /// <summary>Paragraph properties a reader kept as streams, as it found them.</summary>
+        internal System.Collections.Generic.List<System.IO.Stream> _formatUnknowns
+        {
+            get { return DirectParagraphProps; }
+        }
+
         private T GetStored<T>(short key, T defaultValue)
         {
             return HasKey(key) ? (T)this[key] : defaultValue;
@@ -178,6 +187,22 @@ namespace ComponentPro.Word
         internal bool GetBit(int key)
         {
             return HasKey(key) && this[key] is bool && (bool)this[key];
+        }
+
+        /// <summary>Takes the values of another paragraph format.</summary>
+        internal void CopyFormat(ParagraphFormat source)
+        {
+            c_KZX(source);
+        }
+
+        /// <summary>True when the paragraph drops the numbering its style gives (its list format is empty).</summary>
+        internal bool IsListIgnored
+        {
+            get
+            {
+                Paragraph paragraph = Owner as Paragraph;
+                return paragraph != null && paragraph.ListFormat.IsEmptyList;
+            }
         }
 
         internal void SetTabs(TabCollection tabs)
