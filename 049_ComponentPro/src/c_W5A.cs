@@ -22,6 +22,12 @@ internal class c_W5A : c_J7A, IEnumerable
         c_ZCC(data, 0, data.Length);
     }
 
+    // The sprms that fill the bytes from the offset on.
+    internal c_W5A(byte[] data, int offset)
+    {
+        c_ZCC(data, offset, data.Length - offset);
+    }
+
     // The sprms in their order.
     internal List<c_Y5A> c_XTY
     {

@@ -23,6 +23,20 @@ internal class c_Y5A : Sprm
         set { Opcode = value; }
     }
 
+    // The opcode as a number (the sprm's key in a grpprl).
+    internal int c_WTY
+    {
+        get { return OpcodeValue; }
+    }
+
+    // A copy of the sprm.
+    internal c_Y5A c_HBC()
+    {
+        c_Y5A copy = new c_Y5A(OpcodeValue);
+        copy.c_JT2 = c_JT2 == null ? null : (byte[])c_JT2.Clone();
+        return copy;
+    }
+
     // The operand bytes.
     internal byte[] c_JT2
     {

@@ -216,7 +216,7 @@ namespace ComponentPro.Word
             string type = context.GetAttribute("type");
             switch (type)
             {
-                case "CharacterStyle": return new CharStyle(Document);
+                case "CharacterStyle": return new CharacterStyle(Document);
                 default: return new ParagraphStyle(Document);
             }
         }

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents a collection of single-line tabs for a paragraph.
     /// </summary>
-    public class TabCollection : SerializableNodeCollection
+    public partial class TabCollection : SerializableNodeCollection
     {
         /// <summary>
         /// While true, UpdateContext does nothing. Changes reach the owner only through a later
