@@ -1,0 +1,75 @@
+// Written from its callers in 048 and 049: the converters between the .doc records and the model's formats under
+// the names the .doc reader and writer call (c_ZZA paragraph formats, c_YZA character formats, c_D0A list
+// formats), joined with 049's readable ParagraphFormatMapper, CharacterFormatMapper and ListFormatConverter, which
+// do the work.
+using ComponentPro.DF.DocumentModel.Word.Main;
+using ComponentPro.Word;
+
+internal static class c_ZZA
+{
+    internal static void c_TFX(c_H5A source, ParagraphFormat format)
+    {
+        ParagraphFormatMapper.ReadParagraphFormat(source, format);
+    }
+
+    internal static void c_QTW(c_H5A target, ParagraphFormat format, Paragraph paragraph)
+    {
+        ParagraphFormatMapper.WriteFormat(target, format, paragraph);
+    }
+
+    internal static void c_QTW(c_H5A target, TableRow row)
+    {
+        ParagraphFormatMapper.WriteFormat(target, row);
+    }
+
+    internal static void c_N42(c_C4A source, Border border)
+    {
+        ParagraphFormatMapper.ReadBorder(source, border);
+    }
+
+    internal static void c_JS2(int key, object value, c_H5A target, ParagraphFormat format)
+    {
+        ParagraphFormatMapper.SetProperty(key, value, target, format);
+    }
+
+    internal static void c_T92(c_F7A source, TabCollection tabs)
+    {
+        ParagraphFormatMapper.ReadTabs(source, tabs);
+    }
+}
+
+internal static class c_YZA
+{
+    internal static void c_MEX(c_MBB run, CharacterFormat format)
+    {
+        CharacterFormatMapper.ReadFormat(run, format);
+    }
+
+    internal static void c_MEX(c_G4A source, CharacterFormat format)
+    {
+        CharacterFormatMapper.ReadFormat(source, format);
+    }
+
+    internal static void c_TWW(CharacterFormat format, c_G4A target)
+    {
+        CharacterFormatMapper.WriteFormat(format, target);
+    }
+}
+
+internal static class c_D0A
+{
+    internal static void c_TFX(int listIndex, int levelNumber, ListFormat listFormat, c_HCB source)
+    {
+        ListFormatConverter.ToListFormat(listIndex, levelNumber, listFormat, source);
+    }
+
+    internal static void c_TFX(ListFormat listFormat, c_HCB source)
+    {
+        ListFormatConverter.ToListFormat(listFormat, source);
+    }
+
+    internal static void c_QTW(ListStyle style, c_X4A listData, c_LCB writer)
+    {
+        ListFormatConverter.FromListStyle(style, listData, writer);
+    }
+}
