@@ -383,8 +383,107 @@ namespace ComponentPro.Word
             get { return c_Z30; }
         }
 
+        // The 16 colours of the .doc colour index (ico), 0 being automatic.
+        private static readonly Color[] IcoColors =
+        {
+            Color.Empty, Color.Black, Color.Blue, Color.Cyan, Color.Lime, Color.Magenta, Color.Red, Color.Yellow,
+            Color.White, Color.DarkBlue, Color.DarkCyan, Color.Green, Color.DarkMagenta, Color.DarkRed, Color.Olive,
+            Color.Gray, Color.LightGray
+        };
+
+        /// <summary>
+        /// Loads a key's value from the run's sprms (c_VT2) before the store is read, once per key: the .doc reader
+        /// hands a format its sprms, and the values are taken from them when first asked for. A toggle keeps its
+        /// operand (0, 1, or 128/129 against the inherited value).
+        /// </summary>
         internal void LoadProperty(int key)
         {
+            if (c_VT2 == null || c_VT2.Count == 0 || IsPropertyUpdated(key))
+                return;
+            SetPropUpdateFlag(key);
+            int fullKey = GetFullKey(key);
+            if (Properties.ContainsKey(fullKey))
+                return;
+            object value = ReadSprmValue(key);
+            if (value != null)
+                Properties[fullKey] = value;
+        }
+
+        private object ReadSprmValue(int key)
+        {
+            switch (key)
+            {
+                case 4: return ReadToggle(0x0835);
+                case 5: return ReadToggle(0x0836);
+                case 6: return ReadToggle(0x0837);
+                case 71: return ReadToggle(0x0838);
+                case 50: return ReadToggle(0x0839);
+                case 55: return ReadToggle(0x083A);
+                case 54: return ReadToggle(0x083B);
+                case 53: return ReadToggle(0x083C);
+                case 52: return ReadToggle(0x0854);
+                case 51: return ReadToggle(0x0858);
+                case 58: return ReadToggle(0x085A);
+                case 59: return ReadToggle(0x085C);
+                case 60: return ReadToggle(0x085D);
+                case 99: return ReadToggle(0x0882);
+                case 14: return ReadToggle(0x2A53);
+            }
+            c_Y5A sprm;
+            switch (key)
+            {
+                case 3:
+                    sprm = c_VT2[0x4A43];
+                    return sprm == null ? null : (object)(sprm.c_VY3 / 2f);
+                case 62:
+                    sprm = c_VT2[0x4A61];
+                    return sprm == null ? null : (object)(sprm.c_VY3 / 2f);
+                case 7:
+                    sprm = c_VT2[0x2A3E];
+                    return sprm == null ? null : (object)(UnderlineStyle)sprm.c_FU2;
+                case 10:
+                    sprm = c_VT2[0x2A48];
+                    return sprm == null ? null : (object)(SubSuperScript)sprm.c_FU2;
+                case 11:
+                    sprm = c_VT2[0x4845];
+                    return sprm == null ? null : (object)(sprm.c_X8W / 2f);
+                case 18:
+                    sprm = c_VT2[0x8840];
+                    return sprm == null ? null : (object)(sprm.c_X8W / 20f);
+                case 1:
+                    sprm = c_VT2[0x6870];
+                    if (sprm != null)
+                    {
+                        int cv = sprm.c_CDN;
+                        return (cv & 0xFF000000) != 0 ? Color.Empty : Color.FromArgb(cv & 0xFF, (cv >> 8) & 0xFF, (cv >> 16) & 0xFF);
+                    }
+                    sprm = c_VT2[0x2A42];
+                    return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
+                case 63:
+                    sprm = c_VT2[0x2A0C];
+                    return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
+                case 110:
+                    sprm = c_VT2[0x486D];
+                    return sprm == null ? null : (object)(short)sprm.c_VY3;
+                case 111:
+                    sprm = c_VT2[0x486E];
+                    return sprm == null ? null : (object)(short)sprm.c_VY3;
+            }
+            return null;
+        }
+
+        private object ReadToggle(int sprmCode)
+        {
+            c_Y5A sprm = c_VT2[sprmCode];
+            if (sprm == null)
+                return null;
+            byte operand = sprm.c_FU2;
+            return operand >= 128 ? (object)operand : operand != 0;
+        }
+
+        private static Color IcoColor(byte ico)
+        {
+            return ico < IcoColors.Length ? IcoColors[ico] : Color.Empty;
         }
 
         internal object GetPropertyValue(int key)

@@ -7,10 +7,16 @@ namespace ComponentPro.Word
         /// <summary>The sprms the format was read with from a .doc, or will be written with.</summary>
         internal c_W5A c_VT2;
 
+        /// <summary>The format's sprms; new sprms make the values load from them again.</summary>
         internal c_W5A c_CUW
         {
             get { return c_VT2; }
-            set { c_VT2 = value; }
+            set
+            {
+                c_VT2 = value;
+                if (updateFlags != null)
+                    updateFlags.Clear();
+            }
         }
 
         private System.Collections.Generic.List<System.Xml.XmlNode> preservedElements;
