@@ -1,7 +1,9 @@
-// Written from its callers in 048, 049 and 113 (no part holds it): the keys are those the callers ask for with
-// c_VFX/HasKey (1 colour, 2 font, 3 size, 4 bold, 5 italic, 6 strike, 7 underline, 9 background, 10 sub/superscript,
-// 14 double strike, 18 spacing, 50-55 shadow to small caps, 58-60 the bidi toggles, 63 highlight, 68 the ASCII
-// font, 71 outline, 80 shading colour, 99 complex script, 109 ...); the others have keys of their own.
+// Written from its callers in 048, 049 and 113 (no part holds it). The keys are those of 049's CharacterFormatMapper,
+// which turns each into a field of the .doc run record, and of the callers' c_VFX/HasKey tests: 1 colour, 2 font,
+// 3 size, 4 bold, 5 italic, 6 strike, 7 underline, 9 background, 10 sub/superscript, 14 double strike, 18 spacing,
+// 50-55 shadow to small caps, 58-60 the bidi toggles, 61 bidi font, 62 bidi size, 63 highlight, 67 border, 68-70
+// the ASCII, East Asian and other fonts, 71 outline, 73/75 languages, 79, 80 shading colour, 81 texture, 99 complex
+// script, 103-105 and 107-109; the style name and the rest have keys of their own.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -19,10 +21,10 @@ namespace ComponentPro.Word
     {
         internal enum Prop
         {
-            StyleName = 70
+            StyleName = 112
         }
 
-        internal const int BorderKey = 120;
+        internal const int BorderKey = 67;
 
         private Style charStyle;
         internal bool _delPara;
@@ -202,38 +204,38 @@ namespace ComponentPro.Word
         }
         public short LocaleIdASCII
         {
-            get { return (short)this[110]; }
-            set { this[110] = value; }
+            get { return (short)this[73]; }
+            set { this[73] = value; }
         }
         public short LocaleIdFarEast
         {
-            get { return (short)this[111]; }
-            set { this[111] = value; }
+            get { return (short)this[75]; }
+            set { this[75] = value; }
         }
         public string FontNameNonFarEast
         {
-            get { return (string)this[112]; }
-            set { this[112] = value; }
+            get { return (string)this[70]; }
+            set { this[70] = value; }
         }
         public bool c_O3W
         {
-            get { return (bool)this[113]; }
-            set { this[113] = value; }
+            get { return (bool)this[104]; }
+            set { this[104] = value; }
         }
         public bool c_P3W
         {
-            get { return (bool)this[114]; }
-            set { this[114] = value; }
+            get { return (bool)this[103]; }
+            set { this[103] = value; }
         }
         public bool c_MEY
         {
-            get { return (bool)this[115]; }
-            set { this[115] = value; }
+            get { return (bool)this[79]; }
+            set { this[79] = value; }
         }
         public bool c_ZEY
         {
-            get { return (bool)this[116]; }
-            set { this[116] = value; }
+            get { return (bool)this[105]; }
+            set { this[105] = value; }
         }
         public string c_PX2
         {
@@ -275,14 +277,14 @@ namespace ComponentPro.Word
         /// <summary>The index of the picture bullet the run shows (c_U2W: it shows one).</summary>
         internal int c_T2W
         {
-            get { return (int)this[118]; }
-            set { this[118] = value; }
+            get { return (int)this[107]; }
+            set { this[107] = value; }
         }
 
         internal bool c_U2W
         {
-            get { return (bool)this[119]; }
-            set { this[119] = value; }
+            get { return (bool)this[108]; }
+            set { this[108] = value; }
         }
         internal string FontNameEastAsia
         {
@@ -462,10 +464,10 @@ namespace ComponentPro.Word
                 case 63:
                     sprm = c_VT2[0x2A0C];
                     return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
-                case 110:
+                case 73:
                     sprm = c_VT2[0x486D];
                     return sprm == null ? null : (object)(short)sprm.c_VY3;
-                case 111:
+                case 75:
                     sprm = c_VT2[0x486E];
                     return sprm == null ? null : (object)(short)sprm.c_VY3;
             }
@@ -549,7 +551,7 @@ namespace ComponentPro.Word
                 case 61:
                 case 68:
                 case 69:
-                case 112:
+                case 70:
                     return "Times New Roman";
                 case 3:
                 case 62:
@@ -570,10 +572,10 @@ namespace ComponentPro.Word
                 case 71:
                 case 99:
                 case 109:
-                case 113:
-                case 114:
-                case 115:
-                case 116:
+                case 104:
+                case 103:
+                case 79:
+                case 105:
                     return false;
                 case 7:
                     return UnderlineStyle.None;
@@ -582,21 +584,21 @@ namespace ComponentPro.Word
                 case 11:
                 case 18:
                     return 0f;
-                case 70:
+                case 112:
                 case 117:
                     return null;
                 case 81:
                     return TextureStyle.TextureNone;
-                case 110:
-                case 111:
+                case 73:
+                case 75:
                     return (short)1033;
-                case 118:
+                case 107:
                     return -1;
                 case 121:
                     return false;
                 case 122:
                     return 100f;
-                case 119:
+                case 108:
                     return false;
                 default:
                     return null;
