@@ -10,7 +10,7 @@ using BorderType = ComponentPro.Word.BorderStyle;
 
 namespace ComponentPro.Word
 {
-    internal partial class WordFileReader2003
+    internal partial class c_EXA // a part of c_EXA: it reads with c_EXA's fields, and c_EXA calls its members
     {
         #region 自有方法
 

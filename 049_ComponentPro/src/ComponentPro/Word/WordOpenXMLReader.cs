@@ -12,7 +12,7 @@ using System.Drawing.Drawing2D;
 using System.Windows;
 #endif
 namespace ComponentPro.Word {
-    internal partial class WordOpenXmlReader { //OpenXML
+    internal partial class c_EXA { //OpenXML (a part of c_EXA: it reads with c_EXA's fields, and c_EXA calls its ReadShading)
         void ReadBorders(XmlReader reader, INode node) {
             BorderCollection borders = null;
             if (node is Table)

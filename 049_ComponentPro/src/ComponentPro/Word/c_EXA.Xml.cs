@@ -1,0 +1,105 @@
+// Written from their callers (the parts of the DOCX reader c_EXA): its XML reading helpers, which no part holds.
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_EXA
+    {
+        private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+
+        // Steps over whitespace, comments and processing instructions to the next element, text or end tag.
+        private void c_AUX(XmlReader reader)
+        {
+            while (!reader.EOF && (reader.NodeType == XmlNodeType.Whitespace || reader.NodeType == XmlNodeType.SignificantWhitespace
+                || reader.NodeType == XmlNodeType.Comment || reader.NodeType == XmlNodeType.ProcessingInstruction
+                || reader.NodeType == XmlNodeType.XmlDeclaration))
+                reader.Read();
+        }
+
+        // A measure in twentieths of a point (twips) as points; float.MaxValue when the attribute is missing or no number.
+        private float c_PWX(XmlReader reader, string name, string ns)
+        {
+            string value = reader.GetAttribute(name, ns);
+            float twips;
+            if (value == null || !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out twips))
+                return float.MaxValue;
+            return twips / 20f;
+        }
+
+        // A toggle property: on unless its val says off ("false", "0", "off").
+        private bool c_T0X(XmlReader reader)
+        {
+            string value = reader.GetAttribute("val", WordNamespace);
+            return value == null || (value != "false" && value != "0" && value != "off");
+        }
+
+        // A colour as "RRGGBB", "#RRGGBB" or a colour name; "auto" or none gives Color.Empty.
+        private Color c_CWX(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value == "auto")
+                return Color.Empty;
+            int rgb;
+            string hex = value.StartsWith("#") ? value.Substring(1) : value;
+            if (hex.Length == 6 && int.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rgb))
+                return Color.FromArgb(255, Color.FromArgb(rgb));
+            try
+            {
+                return ColorTranslator.FromHtml(value);
+            }
+            catch (Exception)
+            {
+                return Color.Empty;
+            }
+        }
+
+        // The element the reader is on, whole, as XML in a stream; the reader is left after it.
+        private MemoryStream c_ZVX(XmlReader reader)
+        {
+            MemoryStream stream = new MemoryStream();
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.CloseOutput = false;
+            using (XmlWriter writer = XmlWriter.Create(stream, settings))
+                writer.WriteNode(reader, false);
+            stream.Position = 0;
+            return stream;
+        }
+
+        // A shading pattern (w:shd's val) as the texture it names.
+        private TextureStyle c_BWX(string pattern)
+        {
+            switch (pattern)
+            {
+                case "clear": return TextureStyle.TextureNone;
+                case "solid": return TextureStyle.TextureSolid;
+                case "horzStripe": return TextureStyle.TextureDarkHorizontal;
+                case "vertStripe": return TextureStyle.TextureDarkVertical;
+                case "reverseDiagStripe": return TextureStyle.TextureDarkDiagonalUp;
+                case "diagStripe": return TextureStyle.TextureDarkDiagonalDown;
+                case "horzCross": return TextureStyle.TextureDarkCross;
+                case "diagCross": return TextureStyle.TextureDarkDiagonalCross;
+                case "thinHorzStripe": return TextureStyle.TextureHorizontal;
+                case "thinVertStripe": return TextureStyle.TextureVertical;
+                case "thinReverseDiagStripe": return TextureStyle.TextureDiagonalUp;
+                case "thinDiagStripe": return TextureStyle.TextureDiagonalDown;
+                case "thinHorzCross": return TextureStyle.TextureCross;
+                case "thinDiagCross": return TextureStyle.TextureDiagonalCross;
+                case "nil": return TextureStyle.TextureNil;
+            }
+            // pct5 ... pct95 as Texture5Percent ...; pct12, pct37, pct62 and pct87 are the half percents (12.5 ...).
+            if (pattern != null && pattern.StartsWith("pct"))
+            {
+                string percent = pattern.Substring(3);
+                if (percent == "12" || percent == "37" || percent == "62" || percent == "87")
+                    percent += "Pt5";
+                string name = "Texture" + percent + "Percent";
+                if (Enum.IsDefined(typeof(TextureStyle), name))
+                    return (TextureStyle)Enum.Parse(typeof(TextureStyle), name);
+            }
+            return TextureStyle.TextureNone;
+        }
+    }
+}
