@@ -8,9 +8,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-	public partial class WordDocument // one class with WordDocument.2.cs and 049's: its base is WidgetContainer (a Node); this copy named Node
-	{
-		internal partial class DOCXDocumentReader
+		internal partial class c_EXA // a part of the DOCX reader c_EXA (it was nested in WordDocument as DOCXDocumentReader): c_EXA calls its members
 		{
 			private void c_MUX(XmlTextReader reader, INode parent)
 			{
@@ -964,5 +962,4 @@ namespace ComponentPro.Word
 				}
 			}
 		}
-	}
 }
