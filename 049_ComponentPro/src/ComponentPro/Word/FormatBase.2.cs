@@ -73,6 +73,11 @@ namespace ComponentPro.Word
             set { IsDefault = value; }
         }
 
+        internal bool c_WUX
+        {
+            get { return IsDefault; }
+        }
+
         internal bool ContainsKey(int key)
         {
             return c_VFX(key);
