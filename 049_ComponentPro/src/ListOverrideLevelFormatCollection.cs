@@ -1,7 +1,7 @@
 using ComponentPro.Word;
 using ComponentPro.Word.XML;
 
-internal class ListOverrideLevelFormatCollection : ComponentPro.Word.XML.SerializableNodeCollection
+internal partial class ListOverrideLevelFormatCollection : ComponentPro.Word.XML.SerializableNodeCollection
 {
     /// <summary>
     /// Returns current override level as specified index.

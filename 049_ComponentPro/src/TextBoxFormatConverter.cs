@@ -136,7 +136,7 @@ internal class TextBoxFormatConverter {
         val = shape.c_R6W(385);
         // An explicit fill color is applied only when no fill effect is in use, so a fill effect
         // is not replaced by a plain color.
-        if (val != uint.MaxValue && format.FillEfects.Type == ComponentPro.Word.FillType.No)
+        if (val != uint.MaxValue && format.FillEfects.Type == ComponentPro.Word.BackgroundType.NoBackground)
         {
             format.FillColor = c_KDB.c_A43(val);
         }

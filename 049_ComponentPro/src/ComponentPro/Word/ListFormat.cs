@@ -236,6 +236,10 @@ namespace ComponentPro.Word
         public float TabSpaceAfter;
         public string ParagraphStyleName;
         internal string _linkStyle;
+        /// <summary>The .doc level's flags and saved indent: the indent is kept (fIndentSav), the level is tentative.</summary>
+        internal bool c_M73;
+        internal int c_LQ1;
+        internal bool c_NQ1;
         internal string c_UHX;
         internal bool c_OAZ;
         internal int c_JAZ;
@@ -551,5 +555,14 @@ namespace ComponentPro.Word
         {
             SetOwner(style);
         }
+    }
+}
+
+/// <summary>The override levels of a list override style, as the .doc list converter adds them.</summary>
+internal partial class ListOverrideLevelFormatCollection
+{
+    internal int c_JEC(ComponentPro.Word.OverrideLevelFormat overrideLevelFormat)
+    {
+        return Add(overrideLevelFormat);
     }
 }

@@ -21,6 +21,9 @@ namespace ComponentPro.Word
         /// <summary>True when the paragraph's formatting was changed with revision marks on.</summary>
         internal bool mChanged;
 
+        /// <summary>A value c_TS2 drops when the format takes another's sprms (nothing reads it).</summary>
+        internal object c_ST2;
+
         /// <summary>True while a reader reads the paragraph mark's deletion.</summary>
         internal bool _delPara;
 

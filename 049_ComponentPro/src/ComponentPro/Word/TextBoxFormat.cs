@@ -40,8 +40,8 @@ namespace ComponentPro.Word
         internal bool c_T6X = true;
         /// <summary>The shape's index among the document's shapes.</summary>
         internal int c_CC2;
-        /// <summary>The shape's text identifier (Office Art lTxid).</summary>
-        internal int c_C0W;
+        /// <summary>The shape's text identifier (Office Art lTxid), as the readers hand it.</summary>
+        internal float c_C0W;
 
         private MarginsF internalMargin = new MarginsF(7.2f, 3.6f, 7.2f, 3.6f);
         private Background fillEffects = new Background(BackgroundType.NoBackground);
@@ -64,11 +64,8 @@ namespace ComponentPro.Word
             set { fillEffects = value; }
         }
 
-        internal WrapType TextWrappingType
-        {
-            get { return c_RD3; }
-            set { c_RD3 = value; }
-        }
+        /// <summary>Which sides of the box the text wraps on.</summary>
+        internal TextWrappingType TextWrappingType = TextWrappingType.Both;
 
         internal bool AutoFit
         {
