@@ -13,6 +13,7 @@ namespace ComponentPro.Word
         internal const int FitTextKey = 12;
         internal const int WidthKey = 13;
         internal const int NoWrapKey = 14;
+        internal const int SamePaddingsKey = 15;
 
         internal CellFormat() : base()
         {
@@ -82,10 +83,13 @@ namespace ComponentPro.Word
             set { TextureStyle = value; }
         }
 
-        /// <summary>True while the cell keeps the table's paddings (it sets none of its own).</summary>
+        /// <summary>
+        /// True when the cell takes the table's paddings: as a reader set it, else while the cell sets none of its own.
+        /// </summary>
         internal bool SamePaddingsAsTable
         {
-            get { return !HasKey(PaddingsKey) || Paddings.IsEmpty; }
+            get { return HasKey(SamePaddingsKey) ? (bool)this[SamePaddingsKey] : !HasKey(PaddingsKey) || Paddings.IsEmpty; }
+            set { this[SamePaddingsKey] = value; }
         }
 
         /// <summary>The cell the format belongs to.</summary>
