@@ -37,6 +37,12 @@ internal class c_Y5A : Sprm
         return copy;
     }
 
+    // The operand bytes (also named c_X23).
+    internal byte[] c_X23
+    {
+        get { return Operand; }
+    }
+
     // The operand bytes.
     internal byte[] c_JT2
     {

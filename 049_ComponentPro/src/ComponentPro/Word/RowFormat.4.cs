@@ -60,5 +60,20 @@ namespace ComponentPro.Word
         {
             get { return Row == null ? null : Row.PreviousSibling; }
         }
+
+        /// <summary>The row the format belongs to.</summary>
+        internal TableRow c_KWY
+        {
+            get { return Row; }
+        }
+    }
+
+    public partial class TablePositioning
+    {
+        /// <summary>The row format the positioning belongs to.</summary>
+        internal RowFormat c_RR2
+        {
+            get { return ownerRowFormat; }
+        }
     }
 }

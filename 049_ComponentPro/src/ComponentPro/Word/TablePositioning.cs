@@ -1,7 +1,7 @@
 namespace ComponentPro.Word
 {
     /// <summary>Specifies positioning parameters for the floating table. </summary>
-    public class TablePositioning : FormatBase
+    public partial class TablePositioning : FormatBase
     {
         /// <summary>
         /// Keys are stored in the owner row's value store, so they must stay distinct from
