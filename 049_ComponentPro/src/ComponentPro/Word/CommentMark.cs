@@ -5,7 +5,7 @@ namespace ComponentPro.Word
 	/// Represents the comment mark that refers to a comment in a <see cref="WordDocument">Word document</see> and
 	/// can be one of two types start and end.
 	/// </summary>
-	public class CommentMark : ParagraphItem
+	public partial class CommentMark : ParagraphItem
 	{
 		/// <summary>
 		/// -1 means the mark refers to no comment, and a copy made from it keeps -1.

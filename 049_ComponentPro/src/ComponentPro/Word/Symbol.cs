@@ -5,7 +5,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents a symbol character.
 	/// </summary>
-	public class Symbol : ParagraphItem
+	public partial class Symbol : ParagraphItem
 	{
 		#region Members
 

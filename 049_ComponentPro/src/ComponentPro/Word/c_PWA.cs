@@ -712,7 +712,7 @@ namespace ComponentPro.Word
             }
             if (field is IfField)
             {
-                (field as IfField).c_DXW();
+                (field as IfField).UpdateFieldCode();
             }
             ApplyCharacterStyle(field.CharacterFormat.CharStyleName, false);
             c_YZA.c_TWW(field.CharacterFormat, Writer.c_G4A);

@@ -101,12 +101,43 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Gets or sets the text the hyperlink shows (the field's result).
+        /// Gets or sets the text the hyperlink shows (the field's result: the text range after its separator).
         /// </summary>
         public string TextToDisplay
         {
-            get { return linkField.Text; }
-            set { linkField.Text = value ?? string.Empty; }
+            get
+            {
+                TextRange result = Result;
+                return result != null ? result.Text : string.Empty;
+            }
+            set
+            {
+                TextRange result = Result;
+                if (result != null)
+                {
+                    result.Text = value ?? string.Empty;
+                }
+            }
+        }
+
+        private TextRange Result
+        {
+            get
+            {
+                for (INode node = linkField.NextSibling; node != null; node = node.NextSibling)
+                {
+                    FieldMark mark = node as FieldMark;
+                    if (mark != null && mark.Type == FieldMarkType.FieldEnd)
+                    {
+                        break;
+                    }
+                    if (node is TextRange && !(node is WordField))
+                    {
+                        return (TextRange)node;
+                    }
+                }
+                return null;
+            }
         }
 
         /// <summary>

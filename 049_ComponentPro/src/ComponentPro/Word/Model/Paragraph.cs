@@ -277,7 +277,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Appends a field of the type whose result is the text, with its field marks.
+        /// Appends a field of the type: the field, its separator, a text range of the result, and its end.
         /// </summary>
         public WordField AppendField(string text, FieldType type)
         {
@@ -305,8 +305,8 @@ namespace ComponentPro.Word
             }
             WordField field = (WordField)c_YEX(itemType);
             field.FieldType = type;
-            field.Text = text ?? string.Empty;
             items.Add(new FieldMark(Document, FieldMarkType.FieldSeparator));
+            AppendText(text ?? string.Empty);
             items.Add(new FieldMark(Document, FieldMarkType.FieldEnd));
             return field;
         }

@@ -55,7 +55,8 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Gets the text range of the field's result (the range after its separator), or the field itself.
+        /// Gets the text range of the field's result (the range after its separator), or the field itself where
+        /// it has none.
         /// </summary>
         public TextRange TextRange
         {

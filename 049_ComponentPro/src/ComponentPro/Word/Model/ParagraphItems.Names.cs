@@ -1,0 +1,109 @@
+// Written from their callers (048/049's readers, writers, text box list and merge field lines): paragraph items'
+// members under the names they call.
+namespace ComponentPro.Word
+{
+    public abstract partial class ParagraphItem
+    {
+        /// <summary>
+        /// The item's index in its paragraph.
+        /// </summary>
+        internal int IndexOfSelf()
+        {
+            return c_WMW();
+        }
+
+        internal int GetThisNodeIndex()
+        {
+            return c_WMW();
+        }
+    }
+
+    public abstract partial class OwnerHolder
+    {
+        /// <summary>
+        /// The object that holds this one (a node's owner).
+        /// </summary>
+        internal OwnerHolder Owner
+        {
+            get { return c_NLW; }
+        }
+    }
+
+    public partial class TextRange
+    {
+        /// <summary>
+        /// The range's text, under the merge field lines' name.
+        /// </summary>
+        internal string mText
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
+        /// <summary>
+        /// The range's text as it was before layout.
+        /// </summary>
+        internal string c_BY3
+        {
+            get { return _backupText; }
+            set { _backupText = value; }
+        }
+    }
+
+    public partial class Break
+    {
+        /// <summary>
+        /// The text range that holds the break's character (a line break's "\v").
+        /// </summary>
+        internal TextRange range
+        {
+            get { return c_C1W; }
+            set { c_C1W = value; }
+        }
+    }
+
+    public partial class Symbol
+    {
+        /// <summary>
+        /// The symbol's font name.
+        /// </summary>
+        internal string c_G1W
+        {
+            get { return FontName; }
+            set { FontName = value; }
+        }
+    }
+
+    public partial class CommentMark
+    {
+        /// <summary>
+        /// The id of the comment the mark refers to.
+        /// </summary>
+        internal int Id
+        {
+            get { return c_N2W; }
+        }
+    }
+
+    public partial class TextBoxCollection
+    {
+        /// <summary>
+        /// A text box joined the document: the collection takes it (once).
+        /// </summary>
+        internal void AddInternal(TextBox textBox)
+        {
+            if (!InnerList.Contains(textBox))
+            {
+                InnerList.Add(textBox);
+            }
+        }
+
+        /// <summary>
+        /// A text box left the document.
+        /// </summary>
+        internal void RemoveInternal(TextBox textBox)
+        {
+            InnerList.Remove(textBox);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Written from its callers (048/049's readers, table of contents and field layout): WordField's members under the
+// names they call.
+namespace ComponentPro.Word
+{
+    public partial class WordField
+    {
+        /// <summary>
+        /// The field's pattern (a table of contents' switches, a NEXT field's text).
+        /// </summary>
+        internal string c_NFX
+        {
+            get { return FieldPattern; }
+            set { FieldPattern = value; }
+        }
+
+        /// <summary>
+        /// The arguments of the field's code after its name (a hyperlink's quoted target, a PAGEREF's bookmark).
+        /// </summary>
+        internal string c_P2W
+        {
+            get { return fieldValue; }
+            set { fieldValue = value; }
+        }
+
+        /// <summary>
+        /// The field's character format.
+        /// </summary>
+        internal CharacterFormat c_YZ2()
+        {
+            return CharacterFormat;
+        }
+
+        /// <summary>
+        /// The field's index in its paragraph.
+        /// </summary>
+        internal int GetFieldIndex()
+        {
+            return c_WMW();
+        }
+    }
+}
