@@ -66,5 +66,91 @@ namespace ComponentPro.Word
         {
             SetInsertRevision(value);
         }
+
+        /// <summary>
+        /// The revision members under the names 048's and 049's bodies call them: the item's insert, delete and
+        /// format marks, and accepting (or rejecting) the changes it holds.
+        /// </summary>
+        internal bool IsInsertChanged
+        {
+            get { return IsInsertRevision; }
+        }
+
+        internal bool IsDeleteChanged
+        {
+            get { return IsDeleteRevision; }
+        }
+
+        internal bool HasDeleteRevisionedChangeCollection
+        {
+            get { return IsDeleteRevision; }
+        }
+
+        internal bool HasFormatRevisionedChange
+        {
+            get { return HasFormatRevision; }
+        }
+
+        internal bool HasRevisions()
+        {
+            return HasRevision();
+        }
+
+        internal bool HasChildDeleteRevision()
+        {
+            return HasChildRevisions;
+        }
+
+        internal void ClearInsertRevision()
+        {
+            SetInsertRevision(false);
+        }
+
+        internal void clearDeleteRevision()
+        {
+            SetDeleteRevision(false);
+        }
+
+        internal void AcceptRevision()
+        {
+            SetInsertRevision(false);
+            SetDeleteRevision(false);
+        }
+
+        internal void RejectRevision()
+        {
+            SetInsertRevision(false);
+            SetDeleteRevision(false);
+        }
+
+        internal void AcceptFormatRevisionedChange()
+        {
+            SetFormatRevision(false);
+        }
+
+        internal void RejectFormatRevisionedChange()
+        {
+            SetFormatRevision(false);
+        }
+
+        internal void RejectDeleteRevisionedChanges()
+        {
+            SetDeleteRevision(false);
+        }
+
+        internal void AcceptOrRejectChanges(bool isReject)
+        {
+            UpdateRevisions(!isReject);
+        }
+
+        internal void acceptRevisions(bool isAccept)
+        {
+            UpdateRevisions(isAccept);
+        }
+
+        internal void CleanNode()
+        {
+            Cleanup();
+        }
     }
 }
