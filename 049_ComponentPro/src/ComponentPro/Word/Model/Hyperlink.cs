@@ -14,7 +14,6 @@ namespace ComponentPro.Word
 
         private readonly WordField linkField;
         private HyperlinkType type;
-        private Picture picture;
 
         public Hyperlink(WordField field)
         {
@@ -141,12 +140,51 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Gets or sets the picture the hyperlink shows instead of text.
+        /// Gets or sets the picture the hyperlink shows instead of text: the field's result is the picture.
         /// </summary>
         public Picture PictureToDisplay
         {
-            get { return picture; }
-            set { picture = value; }
+            get
+            {
+                for (INode node = linkField.NextSibling; node != null && !IsEnd(node); node = node.NextSibling)
+                {
+                    if (node is Picture)
+                    {
+                        return (Picture)node;
+                    }
+                }
+                return null;
+            }
+            set
+            {
+                Paragraph paragraph = linkField.OwnerParagraph;
+                if (paragraph == null || value == null)
+                {
+                    return;
+                }
+                TextRange result = Result;
+                int index;
+                if (result != null)
+                {
+                    index = paragraph.Items.IndexOf(result);
+                    paragraph.Items.RemoveAt(index);
+                }
+                else
+                {
+                    index = paragraph.Items.IndexOf(linkField) + 1;
+                    while (index < paragraph.Items.Count && !IsEnd(paragraph.Items[index]))
+                    {
+                        index++;
+                    }
+                }
+                paragraph.Items.Insert(index, value);
+            }
+        }
+
+        private static bool IsEnd(INode node)
+        {
+            FieldMark mark = node as FieldMark;
+            return mark != null && mark.Type == FieldMarkType.FieldEnd;
         }
 
         private string Target
