@@ -636,6 +636,11 @@ namespace ComponentPro.Word
             c_MMW(source);
         }
 
+        internal void Assign(CharacterFormat source)
+        {
+            c_MMW(source);
+        }
+
         internal override void c_TS2(FormatBase source)
         {
             base.c_TS2(source);

@@ -370,6 +370,38 @@ namespace ComponentPro.Word
             set { variables[name] = value; }
         }
 
+        /// <summary>Reads the variables from their .doc form (as c_QYJ writes it); other bytes leave them as they are.</summary>
+        internal void c_FJX(byte[] data)
+        {
+            if (data == null || data.Length < 6 || data[0] != 0xFF || data[1] != 0xFF)
+                return;
+            int count = data[2] | (data[3] << 8);
+            int offset = 6;
+            string[] names = new string[count];
+            for (int i = 0; i < count; i++)
+                names[i] = ReadString(data, ref offset);
+            for (int i = 0; i < count; i++)
+            {
+                string value = ReadString(data, ref offset);
+                if (names[i] == null || value == null)
+                    return;
+                variables[names[i]] = value;
+            }
+        }
+
+        private static string ReadString(byte[] data, ref int offset)
+        {
+            if (offset + 2 > data.Length)
+                return null;
+            int length = data[offset] | (data[offset + 1] << 8);
+            offset += 2;
+            if (offset + length * 2 > data.Length)
+                return null;
+            string text = Encoding.Unicode.GetString(data, offset, length * 2);
+            offset += length * 2;
+            return text;
+        }
+
         /// <summary>
         /// The variables as a .doc stores them (StwUser): an extended string table of the names (0xFFFF, count,
         /// no extra data, each name with its UTF-16 length), then each value with its length.
@@ -397,14 +429,26 @@ namespace ComponentPro.Word
         }
     }
 
-    /// <summary>The document options (the .doc DOP) seen as document properties.</summary>
+    /// <summary>The document options (the .doc DOP) seen as document properties, and the Word version that wrote it.</summary>
     public partial class DocumentProperties
     {
         private readonly c_O4A options;
+        private DocumentVersion version = DocumentVersion.Word2007;
 
         internal DocumentProperties(c_O4A options)
         {
             this.options = options;
+        }
+
+        /// <summary>The version of Word the document was read from.</summary>
+        public DocumentVersion Version
+        {
+            get { return version; }
+        }
+
+        internal void c_HJX(DocumentVersion readVersion)
+        {
+            version = readVersion;
         }
     }
 
