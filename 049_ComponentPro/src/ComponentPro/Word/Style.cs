@@ -38,8 +38,8 @@ namespace ComponentPro.Word
         private string baseStyleName;
         private int identifier = (int)ComponentPro.Word.StyleIdentifier.User;
 
+        /// <summary>The style's kind as the .doc style sheet stores it (sgc: paragraph, character, table, list).</summary>
         internal c_P7A c_GYE;
-        internal c_L7A c_PXE;
         internal byte[] c_O4W;
         internal string c_S4W;
         internal string c_V4W;
@@ -90,6 +90,11 @@ namespace ComponentPro.Word
         {
             get { return identifier; }
             set { identifier = value; }
+        }
+
+        internal c_P7A c_PXE
+        {
+            get { return c_GYE; }
         }
 
         /// <summary>The style this one is based on.</summary>
