@@ -72,4 +72,9 @@ internal static class c_D0A
     {
         ListFormatConverter.FromListStyle(style, listData, writer);
     }
+
+    internal static void c_H83(c_MZA overrideStyle, c_Y4A overrideData, c_LCB writer)
+    {
+        ListFormatConverter.FromOverrideStyle(overrideStyle, overrideData, writer);
+    }
 }

@@ -243,16 +243,16 @@ namespace ComponentPro.Word
             return Convert.ToInt16(lists.Count);  // 返回列表对应的下标
         }
 
-        private ListLevel CreateBulletLevel(int indent, string bulletText)
+        private c_C5A CreateBulletLevel(int indent, string bulletText)
         {
-            ListLevel lvl = new ListLevel();
+            c_C5A lvl = new c_C5A();
             
             return lvl;
         }
         
-        private ListLevel CreateNumberLevel(int indent, int level, ListNumberType numberType, ListNumberAlignment alignment)
+        private c_C5A CreateNumberLevel(int indent, int level, ListNumberType numberType, ListNumberAlignment alignment)
         {
-            ListLevel lvl = new ListLevel();
+            c_C5A lvl = new c_C5A();
             
             return lvl;
         }
