@@ -225,7 +225,7 @@ namespace ComponentPro.Word
             bool notFirstSection = false, allEmpty = true;
             // With a watermark, every header and footer slot gets an empty paragraph first, so
             // InsertWatermark always has an item 0 to work with.
-            if (document.Watermark.Type != Word.WaterMarkType.None)
+            if (document.Watermark.Type != Word.WatermarkType.None)
             {
                 EnsureHeaderFooterParagraphs();
             }
@@ -260,7 +260,7 @@ namespace ComponentPro.Word
                     for (int j = 0; j < 6; j++)
                     {
                         Word.BodyItemCollection items = (BodyItemCollection)section.HeadersFooters[j].ChildNodes;
-                        if (document.Watermark.Type != Word.WaterMarkType.None)
+                        if (document.Watermark.Type != Word.WatermarkType.None)
                         {
                             if (section.HeadersFooters[j].c_MUW)
                             { InsertWatermark(items, (c_PDB)j); }
