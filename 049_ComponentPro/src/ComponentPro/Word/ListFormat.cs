@@ -236,6 +236,13 @@ namespace ComponentPro.Word
         public float TabSpaceAfter;
         public string ParagraphStyleName;
         internal string _linkStyle;
+
+        internal string NumberSuffix
+        {
+            get { return NumberSufix; }
+            set { NumberSufix = value; }
+        }
+
         /// <summary>The .doc level's flags and saved indent: the indent is kept (fIndentSav), the level is tentative.</summary>
         internal bool c_M73;
         internal int c_LQ1;

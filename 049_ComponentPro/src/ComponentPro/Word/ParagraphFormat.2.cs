@@ -17,6 +17,8 @@ namespace ComponentPro.Word
         internal const short FrameVerticalAnchorKey = 104;
         internal const short FrameWrapKey = 105;
         internal const short OverriddenListKey = 106;
+        internal const short FrameWidthKey = 107;
+        internal const short FrameHeightKey = 108;
 
         /// <summary>True when the paragraph's formatting was changed with revision marks on.</summary>
         internal bool mChanged;
@@ -43,6 +45,45 @@ namespace ComponentPro.Word
         {
             get { return GetStored(FrameKey, false); }
             set { this[FrameKey] = value; }
+        }
+
+        internal bool IsFrame
+        {
+            get { return HasFrame; }
+        }
+
+        /// <summary>The frame's width and height in points (0: as wide or high as its text).</summary>
+        internal float FrameWidth
+        {
+            get { return GetStored(FrameWidthKey, 0f); }
+            set { this[FrameWidthKey] = value; HasFrame = true; }
+        }
+
+        internal float FrameHeight
+        {
+            get { return GetStored(FrameHeightKey, 0f); }
+            set { this[FrameHeightKey] = value; HasFrame = true; }
+        }
+
+        // The names 113's renderer calls: a frame, a paragraph without borders, a shaded one, its alignment.
+        internal bool c_340a940e()
+        {
+            return HasFrame;
+        }
+
+        internal bool c_5f142db3()
+        {
+            return Borders == null || Borders.NoBorder;
+        }
+
+        internal bool c_5e9323c6()
+        {
+            return HasBackColor();
+        }
+
+        internal HorizontalAlignment c_84ae2b1c()
+        {
+            return HorizontalAlignment;
         }
 
         /// <summary>The frame's horizontal position in twips, or (negative) its alignment (PageNumberAlignment).</summary>
@@ -161,6 +202,11 @@ namespace ComponentPro.Word
 
         /// <summary>The colour of the shading pattern.</summary>
         internal Color ShadingColor
+        {
+            get { return c_WUN; }
+        }
+
+        internal Color ForeColor
         {
             get { return c_WUN; }
         }
