@@ -47,8 +47,8 @@ internal class c_RWA : WordChunkWriter
     protected virtual void c_UDX(c_W9A shapeObject, Picture picture) { base.OnPictureShapeAdded(shapeObject, picture); }
     protected sealed override void OnPictureShapeAdded(c_W9A shapeObject, Picture picture) { c_UDX(shapeObject, picture); }
 
-    protected virtual void c_DEX(int shapeId, ShapeObject shape) { base.ProcessShapeChild(shapeId, shape); }
-    protected sealed override void ProcessShapeChild(int shapeId, ShapeObject shape) { c_DEX(shapeId, shape); }
+    protected virtual void c_DEX(int shapeId, ComponentPro.Word.ShapeObject shape) { base.ProcessShapeChild(shapeId, shape); }
+    protected sealed override void ProcessShapeChild(int shapeId, ComponentPro.Word.ShapeObject shape) { c_DEX(shapeId, shape); }
 
     protected virtual void c_FBX(c_HCB reader, Paragraph paragraph) { base.OnParagraphChunkProcessed(reader, paragraph); }
     protected sealed override void OnParagraphChunkProcessed(c_HCB reader, Paragraph paragraph) { c_FBX(reader, paragraph); }
