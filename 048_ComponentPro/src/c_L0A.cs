@@ -6,6 +6,12 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word
 {
+    /// <summary>A run of text the renderer measures piece by piece when it splits the text to a width.</summary>
+    internal interface c_Y1A
+    {
+        SizeF c_K4S(c_J0A renderer, string text);
+    }
+
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
     internal interface c_C2A
     {
@@ -62,7 +68,7 @@ internal class c_M3A
 }
 
 /// <summary>The layout information of a widget: its margins and paddings and how it sits among pages.</summary>
-internal class c_N2A : c_P2A
+internal class c_N2A : LayoutInfo, c_P2A
 {
     private readonly c_Q3A owner;
     private readonly c_M3A margins = new c_M3A();
