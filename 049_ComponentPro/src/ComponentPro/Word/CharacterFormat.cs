@@ -385,14 +385,6 @@ namespace ComponentPro.Word
             get { return c_Z30; }
         }
 
-        // The 16 colours of the .doc colour index (ico), 0 being automatic.
-        private static readonly Color[] IcoColors =
-        {
-            Color.Empty, Color.Black, Color.Blue, Color.Cyan, Color.Lime, Color.Magenta, Color.Red, Color.Yellow,
-            Color.White, Color.DarkBlue, Color.DarkCyan, Color.Green, Color.DarkMagenta, Color.DarkRed, Color.Olive,
-            Color.Gray, Color.LightGray
-        };
-
         /// <summary>
         /// Loads a key's value from the run's sprms (c_VT2) before the store is read, once per key: the .doc reader
         /// hands a format its sprms, and the values are taken from them when first asked for. A toggle keeps its
@@ -485,7 +477,7 @@ namespace ComponentPro.Word
 
         private static Color IcoColor(byte ico)
         {
-            return ico < IcoColors.Length ? IcoColors[ico] : Color.Empty;
+            return c_KDB.c_W33(ico);
         }
 
         internal object GetPropertyValue(int key)
