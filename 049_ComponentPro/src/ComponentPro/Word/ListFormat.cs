@@ -1,8 +1,8 @@
 // Written from its callers in 048, 049 and 113 (no part holds them): a paragraph's or paragraph style's list
 // format, the list level of the document model, and the override list styles with their level overrides. The
-// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs, used only by ListTable, ListDefinition,
-// ListOverride and ListOverrideLevel, which nothing calls): those stay out of the build, and ListLevel here is the
-// model's level that the readers, writers and ListStyle use.
+// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs; the obfuscated callers name that record c_C5A,
+// which ListTable now makes; ListDefinition, ListOverride and ListOverrideLevel, which nothing calls, use it): those
+// stay out of the build, and ListLevel here is the model's level that the readers, writers and ListStyle use.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -236,6 +236,13 @@ namespace ComponentPro.Word
         public float TabSpaceAfter;
         public string ParagraphStyleName;
         internal string _linkStyle;
+
+        internal string NumberSuffix
+        {
+            get { return NumberSufix; }
+            set { NumberSufix = value; }
+        }
+
         /// <summary>The .doc level's flags and saved indent: the indent is kept (fIndentSav), the level is tentative.</summary>
         internal bool c_M73;
         internal int c_LQ1;
