@@ -32,6 +32,19 @@ namespace ComponentPro.Word
             get { return items; }
         }
 
+        internal ArrayList c_ULW
+        {
+            get { return items; }
+        }
+
+        /// <summary>
+        /// Empties the list (a paragraph's tabs, as the readers clear them).
+        /// </summary>
+        internal void c_KXB()
+        {
+            items.Clear();
+        }
+
         internal OwnerHolder OwnerObject
         {
             get { return c_NLW; }
