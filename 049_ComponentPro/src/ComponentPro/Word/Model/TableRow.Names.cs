@@ -17,6 +17,19 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The row's cells changed (or are about to): its layout information is made anew.
+        /// </summary>
+        internal void MakeItDirty()
+        {
+            c_T41 = null;
+        }
+
+        internal void PrepareCellsChange()
+        {
+            c_T41 = null;
+        }
+
+        /// <summary>
         /// Whether the row is an inserted (c_P3W) or deleted (c_O3W) revision, under the writers' names.
         /// </summary>
         internal bool c_Z2W
