@@ -16,6 +16,34 @@ namespace ComponentPro.Word
         {
             return c_WMW();
         }
+
+        /// <summary>
+        /// The readers' marks of a deleted (start boundary) or inserted (end boundary) run, as c_HXX and c_JXX.
+        /// </summary>
+        internal void SetBoundaryAtStartOfText(bool value)
+        {
+            c_HXX(value);
+        }
+
+        internal void SetBoundaryAtEndOfText(bool value)
+        {
+            c_JXX(value);
+        }
+
+        /// <summary>
+        /// Set on a picture or text box whose header is copied, so the copy takes its shape data along (c_P1W).
+        /// </summary>
+        internal bool m_CloneAsObject
+        {
+            get { return c_P1W; }
+            set { c_P1W = value; }
+        }
+
+        internal bool CanSplit
+        {
+            get { return c_P1W; }
+            set { c_P1W = value; }
+        }
     }
 
     public abstract partial class OwnerHolder
