@@ -44,6 +44,56 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The picture's z-order, kept XML layout, parts, text box body, shape id, image hash and bytes under the
+        /// names the readers and writers use.
+        /// </summary>
+        internal int c_V4X
+        {
+            get { return ZOrder; }
+            set { ZOrder = value; }
+        }
+
+        internal System.Collections.Generic.List<System.Xml.XmlNode> c_W5Y
+        {
+            get { return XmlLayout; }
+        }
+
+        internal System.Collections.Generic.List<System.IO.Stream> c_B8X
+        {
+            get { return Parts; }
+        }
+
+        internal Body c_WZW
+        {
+            get { return TextBoxBody; }
+            set { TextBoxBody = value; }
+        }
+
+        internal int ShapeIndex
+        {
+            get { return ShapeID; }
+            set { ShapeID = value; }
+        }
+
+        internal byte[] c_HW3
+        {
+            get { return ImageHashCode; }
+        }
+
+        internal byte[] c_U0W
+        {
+            get { return ImageBytes; }
+        }
+
+        /// <summary>
+        /// The format of the picture's image.
+        /// </summary>
+        internal System.Drawing.Imaging.ImageFormat RawFormat
+        {
+            get { return Image != null ? Image.RawFormat : null; }
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
