@@ -94,6 +94,36 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Whether a floating picture in a table cell is laid out in the cell (DrawingML's layoutInCell), under the
+        /// names the readers and writers use.
+        /// </summary>
+        private bool layoutInCell = true;
+
+        internal bool c_SDX
+        {
+            get { return layoutInCell; }
+            set { layoutInCell = value; }
+        }
+
+        internal bool AllowInTable
+        {
+            get { return layoutInCell; }
+            set { layoutInCell = value; }
+        }
+
+        internal bool LayoutInTableCell
+        {
+            get { return layoutInCell; }
+            set { layoutInCell = value; }
+        }
+
+        internal bool CanMoveInTables
+        {
+            get { return layoutInCell; }
+            set { layoutInCell = value; }
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
