@@ -124,6 +124,52 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The id of the picture's image in the package the writers make; pictures of one image share it.
+        /// </summary>
+        internal int c_SZW { get; set; }
+
+        internal int ImageZipID
+        {
+            get { return c_SZW; }
+            set { c_SZW = value; }
+        }
+
+        /// <summary>
+        /// Tells whether another picture has the same image (its hash, or its bytes where there is no hash).
+        /// </summary>
+        internal bool c_YRG(Picture other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            byte[] mine = ImageHashCode ?? ImageBytes;
+            byte[] theirs = other.ImageHashCode ?? other.ImageBytes;
+            if (mine == null || theirs == null || mine.Length != theirs.Length)
+            {
+                return false;
+            }
+            for (int i = 0; i < mine.Length; i++)
+            {
+                if (mine[i] != theirs[i])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        internal bool HasSameImage(Picture other)
+        {
+            return c_YRG(other);
+        }
+
+        internal bool IsMatching(Picture other)
+        {
+            return c_YRG(other);
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
