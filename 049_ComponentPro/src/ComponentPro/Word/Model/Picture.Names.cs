@@ -170,6 +170,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The picture's borders (a VML picture's bordertop ... elements).
+        /// </summary>
+        internal BorderCollection c_N4X
+        {
+            get { return Borders; }
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
