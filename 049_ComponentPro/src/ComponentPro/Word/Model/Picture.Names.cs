@@ -178,6 +178,44 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Set where the picture was read from a VML shape, which the writers write back as one.
+        /// </summary>
+        internal bool c_YYW { get; set; }
+
+        internal bool IsVMLPicture
+        {
+            get { return c_YYW; }
+        }
+
+        internal bool IsEmu
+        {
+            get { return IsHeader; }
+        }
+
+        /// <summary>
+        /// Whether the picture is in a footnote or endnote.
+        /// </summary>
+        internal bool IsFootnotePicture
+        {
+            get { return GetAncestor(NodeType.Footnote) != null; }
+        }
+
+        /// <summary>
+        /// The DrawingML effect extent elements the reader kept, written back as read.
+        /// </summary>
+        private System.Collections.Generic.List<System.IO.Stream> effectExtent;
+
+        internal System.Collections.Generic.List<System.IO.Stream> EffectExtent
+        {
+            get { return effectExtent ?? (effectExtent = new System.Collections.Generic.List<System.IO.Stream>()); }
+        }
+
+        internal System.Collections.Generic.List<System.IO.Stream> EffectExtentList
+        {
+            get { return EffectExtent; }
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
