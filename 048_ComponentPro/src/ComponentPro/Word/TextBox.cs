@@ -10,6 +10,7 @@ namespace ComponentPro.Word {
         internal TextBoxFormat formatValue;
         private int textBoxIndexValue;
         private CharacterFormat characterFormatValue;
+        private bool visitedValue;
 
         private Table convertedTable;
 

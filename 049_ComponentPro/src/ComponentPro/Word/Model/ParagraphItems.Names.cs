@@ -134,4 +134,27 @@ namespace ComponentPro.Word
             InnerList.Remove(textBox);
         }
     }
+    public partial class TextBox
+    {
+        /// <summary>
+        /// The shape id the .doc writer gives the text box.
+        /// </summary>
+        internal int c_YUW { get; set; }
+
+        /// <summary>
+        /// The character format of the text box's run.
+        /// </summary>
+        internal CharacterFormat DestinationFormat
+        {
+            get { return InternalCharacterFormat; }
+        }
+
+        /// <summary>
+        /// Gives the text box the body.
+        /// </summary>
+        internal void c_A0W(Body body)
+        {
+            SetBody(body);
+        }
+    }
 }
