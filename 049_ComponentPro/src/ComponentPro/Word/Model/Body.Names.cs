@@ -50,6 +50,19 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Releases the body's items and collections (CleanNode), under the names text boxes and pictures call.
+        /// </summary>
+        internal void Release()
+        {
+            CleanNode();
+        }
+
+        internal void Dispose()
+        {
+            CleanNode();
+        }
+
+        /// <summary>
         /// Whether the body's form field collection has been made.
         /// </summary>
         internal bool FormFieldsInitialized
