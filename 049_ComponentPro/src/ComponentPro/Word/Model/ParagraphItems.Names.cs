@@ -157,4 +157,25 @@ namespace ComponentPro.Word
             SetBody(body);
         }
     }
+    public partial class TableOfContent
+    {
+        /// <summary>
+        /// The table of contents' field, its switches rebuilt from its settings, and the switches, under the DOCX
+        /// writer's names.
+        /// </summary>
+        internal WordField m_fc
+        {
+            get { return c_K2W; }
+        }
+
+        internal void GetFieldCode()
+        {
+            c_J2W();
+        }
+
+        internal string FieldStr
+        {
+            get { return c_QFX; }
+        }
+    }
 }
