@@ -595,7 +595,7 @@ namespace ComponentPro.Word
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(BuildRegex(given, caseSensitive, wholeWord), replace);
+            return Replace(c_S1A.c_H1U(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)
@@ -612,16 +612,6 @@ namespace ComponentPro.Word
                 c_U1A.c_XBG.c_OA2(new TextSelection[] { selections[i] }, textSelection);
             }
             return count;
-        }
-
-        internal static Regex BuildRegex(string given, bool caseSensitive, bool wholeWord)
-        {
-            string pattern = Regex.Escape(given);
-            if (wholeWord)
-            {
-                pattern = "\\b" + pattern + "\\b";
-            }
-            return new Regex(pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
         }
 
         internal override c_GDB FindFirst(Regex pattern)
