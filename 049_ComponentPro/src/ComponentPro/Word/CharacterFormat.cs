@@ -28,6 +28,7 @@ namespace ComponentPro.Word
 
         private Style charStyle;
         internal bool _delPara;
+        private c_G4A runProperties;
         internal Color m_TCMShadeColor = Color.Empty;
         internal int m_TCMShd;
 
@@ -631,6 +632,71 @@ namespace ComponentPro.Word
         internal void Assign(CharacterFormat source)
         {
             c_MMW(source);
+        }
+
+        /// <summary>
+        /// The run record of the format for the .doc writer: its sprms are the format's (c_VT2), its fonts are looked up
+        /// in the style sheet c_FZ2 gives it.
+        /// </summary>
+        internal c_G4A c_E50
+        {
+            get
+            {
+                if (runProperties == null)
+                {
+                    if (c_VT2 == null)
+                        c_VT2 = new c_W5A();
+                    runProperties = new c_G4A(c_VT2, null);
+                }
+                return runProperties;
+            }
+        }
+
+        /// <summary>
+        /// Readies the format for the .doc writer: the values set on it (not the toggles kept as a .doc stored them)
+        /// become sprms of its run record, whose fonts go into the writer's style sheet.
+        /// </summary>
+        internal void c_FZ2(c_LCB styleSheet)
+        {
+            c_E50.c_MTW = styleSheet;
+            foreach (int key in new List<int>(Properties.Keys))
+            {
+                object value = Properties[key];
+                if (key <= 128 && value != null && !(value is byte))
+                    CharacterFormatMapper.SetProperty(key, value, c_E50, this);
+            }
+        }
+
+        // The three steps of reading a run record's fonts: the ASCII font, then the East Asian and bidi fonts, then the
+        // other (high ANSI) font; a font the record does not give is left unset.
+        internal void c_AZ2(c_G4A source)
+        {
+            SetFont(2, source.c_VUN);
+            SetFont(68, source.c_E1W);
+        }
+
+        internal void c_TY2(c_G4A source)
+        {
+            SetFont(69, source.c_C5W);
+            SetFont(61, source.c_VCX);
+        }
+
+        internal void c_XY2(c_G4A source)
+        {
+            SetFont(70, source.c_E5W);
+        }
+
+        private void SetFont(int key, string name)
+        {
+            if (name != null)
+                Properties[GetFullKey(key)] = name;
+        }
+
+        /// <summary>The name of the run's style as the record's own sprm gives it.</summary>
+        internal string c_EY2
+        {
+            get { return c_PX2; }
+            set { c_PX2 = value; }
         }
 
         internal override void c_TS2(FormatBase source)
