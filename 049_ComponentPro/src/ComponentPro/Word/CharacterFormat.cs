@@ -642,12 +642,10 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (runProperties == null)
-                {
-                    if (c_VT2 == null)
-                        c_VT2 = new c_W5A();
-                    runProperties = new c_G4A(c_VT2, null);
-                }
+                if (c_VT2 == null)
+                    c_VT2 = new c_W5A();
+                if (runProperties == null || runProperties.c_CUW != c_VT2)
+                    runProperties = new c_G4A(c_VT2, runProperties == null ? null : runProperties.c_MTW);
                 return runProperties;
             }
         }
