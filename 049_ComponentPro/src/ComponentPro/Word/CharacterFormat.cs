@@ -176,7 +176,11 @@ namespace ComponentPro.Word
                 object value;
                 return Properties.TryGetValue(GetFullKey((int)Prop.StyleName), out value) ? (string)value : null;
             }
-            set { this[(int)Prop.StyleName] = value; }
+            set
+            {
+                this[(int)Prop.StyleName] = value;
+                charStyle = null;
+            }
         }
         public bool OutLine
         {
