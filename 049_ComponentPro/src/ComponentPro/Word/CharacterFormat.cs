@@ -29,6 +29,7 @@ namespace ComponentPro.Word
         private Style charStyle;
         internal bool _delPara;
         private c_G4A runProperties;
+        private Font font;
         internal Color m_TCMShadeColor = Color.Empty;
         internal int m_TCMShd;
 
@@ -358,7 +359,11 @@ namespace ComponentPro.Word
                 if (UnderlineStyle != UnderlineStyle.None) style |= FontStyle.Underline;
                 if (Strikeout || DoubleStrike) style |= FontStyle.Strikeout;
                 float size = FontSize > 0 ? FontSize : 10f;
-                return new Font(FontName ?? "Times New Roman", size, style, GraphicsUnit.Point);
+                string name = FontName ?? "Times New Roman";
+                // The font is made again only when its name, size or style changed.
+                if (font == null || font.Size != size || font.Style != style || font.OriginalFontName != name)
+                    font = new Font(name, size, style, GraphicsUnit.Point);
+                return font;
             }
         }
 
