@@ -577,7 +577,7 @@ internal partial class c_JXA
         // c_XYW is set. So a HorizontalPosition of 10 gives posOffset 127000 or 168910.
         int realPxToEmusUnit = picture.c_XYW ? 16891 : 12700;
 
-        if (picture.HorizontalAlignment == HorizontalAlignment.Absolute)
+        if (picture.HorizontalAlignment == WordHorizontalAlignment.None)
         {
             c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             int pixelCount = (int) Math.Round(picture.HorizontalPosition*realPxToEmusUnit);
@@ -597,7 +597,7 @@ internal partial class c_JXA
 
         c_VGR.WriteStartElement("positionV", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
         c_VGR.WriteAttributeString("relativeFrom", picture.VerticalOrigin.ToString().ToLower());
-        if (picture.VerticalAlignment == VerticalAlignment.Absolute)
+        if (picture.VerticalAlignment == WordVerticalAlignment.None)
         {
             c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             int pixelCount = (int) Math.Round(picture.VerticalPosition*realPxToEmusUnit);

@@ -406,12 +406,12 @@ namespace ComponentPro.Word
                 verticalOrigin = format.VerticalOrigin.ToString().ToLower();
             }
 
-            if (format.HorizontalAlignment != HorizontalAlignment.None)
+            if (format.HorizontalAlignment != WordHorizontalAlignment.None)
             {
                 horizontalAlignment = format.HorizontalAlignment.ToString().ToLower();
             }
 
-            if (format.VerticalAlignment != VerticalAlignment.None)
+            if (format.VerticalAlignment != WordVerticalAlignment.None)
             {
                 verticalAlignment = format.VerticalAlignment.ToString().ToLower();
             }

@@ -21,7 +21,8 @@ namespace ComponentPro.Word
     {
         Top,
         Middle,
-        Bottom
+        Bottom,
+        None = -1
     }
 
     /// <summary>

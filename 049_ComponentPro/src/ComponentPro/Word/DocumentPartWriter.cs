@@ -1009,7 +1009,7 @@ namespace ComponentPro.Word
             // Offsets use 12700, or 16891 for header/footer images, which differ from the size
             // factors above. A position of 10 gives 127000.
             int value = graphic.IsHeaderFooterOrtfImage ? 16891 : 12700;
-            if (graphic.HorizontalAlignment == HorizontalAlignment.None)
+            if (graphic.HorizontalAlignment == WordHorizontalAlignment.None)
             {
                 c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
                 int horizontalPosition = (int)Math.Round(graphic.HorizontalPosition * value);
@@ -1026,7 +1026,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
             c_VGR.WriteStartElement("positionV", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             c_VGR.WriteAttributeString("relativeFrom", graphic.VerticalOrigin.ToString().ToLower());
-            if (graphic.VerticalAlignment == VerticalAlignment.None)
+            if (graphic.VerticalAlignment == WordVerticalAlignment.None)
             {
                 c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
                 int verticalPosition = (int)Math.Round(graphic.VerticalPosition * value);

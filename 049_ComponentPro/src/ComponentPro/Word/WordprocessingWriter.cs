@@ -598,10 +598,10 @@ namespace ComponentPro.Word
             if (textBoxFormat.VerticalOrigin != VerticalOrigin.Paragraph)
                 vertRelativeTo = textBoxFormat.VerticalOrigin.ToString().ToLower();
 
-            if (textBoxFormat.HorizontalAlignment != HorizontalAlignment.None)
+            if (textBoxFormat.HorizontalAlignment != WordHorizontalAlignment.None)
                 horPosition = textBoxFormat.HorizontalAlignment.ToString().ToLower();
 
-            if (textBoxFormat.VerticalAlignment != VerticalAlignment.None)
+            if (textBoxFormat.VerticalAlignment != WordVerticalAlignment.None)
                 vertPosition = textBoxFormat.VerticalAlignment.ToString().ToLower();
 
             // Inline boxes get no position:absolute, so they flow with the text. Every other

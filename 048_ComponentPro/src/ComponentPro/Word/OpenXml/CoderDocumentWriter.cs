@@ -61,7 +61,7 @@ namespace ComponentPro.Word.OpenXml
 				// With no alignment the position is written as an absolute offset. 10 points in
 				// the body gives 10 * 12700 = 127000. Any alignment replaces the offset with its
 				// lower-cased enum name, so enum names must stay valid OOXML alignment values.
-				if (pic.HorizontalAlignment == HorizontalAlignment.None)
+				if (pic.HorizontalAlignment == WordHorizontalAlignment.None)
 				{
 					c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 					int offsetHor = (int)Math.Round(pic.HorizontalPosition * emuFactor);
@@ -80,7 +80,7 @@ namespace ComponentPro.Word.OpenXml
 				c_VGR.WriteStartElement("positionV", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 				c_VGR.WriteAttributeString("relativeFrom", pic.VerticalOrigin.ToString().ToLower());
 
-				if (pic.VerticalAlignment == VerticalAlignment.None)
+				if (pic.VerticalAlignment == WordVerticalAlignment.None)
 				{
 					c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 					int offsetVer = (int)Math.Round(pic.VerticalPosition * emuFactor);
@@ -436,12 +436,12 @@ namespace ComponentPro.Word.OpenXml
 				sb.Append(";mso-position-vertical-relative:");
 				sb.Append(pic.VerticalOrigin.ToString().ToLower());
 			}
-			if (pic.HorizontalAlignment != HorizontalAlignment.None)
+			if (pic.HorizontalAlignment != WordHorizontalAlignment.None)
 			{
 				sb.Append(";mso-position-horizontal:");
 				sb.Append(pic.HorizontalAlignment.ToString().ToLower());
 			}
-			if (pic.VerticalAlignment != VerticalAlignment.None)
+			if (pic.VerticalAlignment != WordVerticalAlignment.None)
 			{
 				sb.Append(";mso-position-vertical:");
 				sb.Append(pic.VerticalAlignment.ToString().ToLower());
