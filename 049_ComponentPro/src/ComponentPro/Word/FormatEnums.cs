@@ -154,15 +154,13 @@ namespace ComponentPro.Word
         Above = AboveItem
     }
 
-    /// <summary>A paragraph's alignment (its jc), or a picture's or text box's horizontal alignment.</summary>
+    /// <summary>A paragraph's alignment (its jc).</summary>
     public enum HorizontalAlignment
     {
         Left = 0,
         Center = 1,
         Right = 2,
-        Justify = 3,
-        None = 4,
-        Absolute = 5
+        Justify = 3
     }
 
     /// <summary>Where footnotes stand (the document options' fpc).</summary>
