@@ -75,6 +75,22 @@ internal class c_W5A : c_J7A, IEnumerable
         return c_S3W(sprmCode);
     }
 
+    // The names the WordML reader gives the list (its "modifications" of a format).
+    internal void AddModification(c_Y5A sprm)
+    {
+        sprms.Add(sprm);
+    }
+
+    internal void ClearForRevisions()
+    {
+        sprms.Clear();
+    }
+
+    internal bool ExistsMod(int sprmCode)
+    {
+        return c_S3W(sprmCode);
+    }
+
     internal int Count
     {
         get { return sprms.Count; }

@@ -23,6 +23,12 @@ internal class c_Y5A : Sprm
         set { Opcode = value; }
     }
 
+    // The opcode as a number (the sprm's key in a grpprl; ModKey to the WordML reader).
+    internal int ModKey
+    {
+        get { return OpcodeValue; }
+    }
+
     // The opcode as a number (the sprm's key in a grpprl).
     internal int c_WTY
     {

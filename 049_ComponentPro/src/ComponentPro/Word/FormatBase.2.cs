@@ -8,6 +8,12 @@ namespace ComponentPro.Word
         internal c_W5A c_VT2;
 
         /// <summary>The format's sprms; new sprms make the values load from them again.</summary>
+        /// <summary>The format's sprms as the WordML reader names them.</summary>
+        internal c_W5A _unParsedFormats
+        {
+            get { return c_VT2; }
+        }
+
         internal c_W5A c_CUW
         {
             get { return c_VT2; }

@@ -10,6 +10,8 @@ using System.Security;
 using System.Reflection;
 using ComponentPro.DocCommon;
 using LanguageId = ComponentPro.Word.c_TDB;
+using Modifications = c_W5A;
+using Modification = c_Y5A;
 
 namespace ComponentPro.Word
 {
