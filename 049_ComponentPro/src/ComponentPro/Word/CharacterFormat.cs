@@ -36,131 +36,157 @@ namespace ComponentPro.Word
         public CharacterFormat(WordDocument doc) : base(doc)
         {
         }
+
         public Color TextColor
         {
             get { return (Color)this[1]; }
             set { this[1] = value; }
         }
+
         public string FontName
         {
             get { return (string)this[2]; }
             set { this[2] = value; }
         }
+
         public float FontSize
         {
             get { return (float)this[3]; }
             set { this[3] = value; }
         }
+
         public bool Bold
         {
             get { return GetToggle(4); }
             set { this[4] = value; }
         }
+
         public bool Italic
         {
             get { return GetToggle(5); }
             set { this[5] = value; }
         }
+
         public bool Strikeout
         {
             get { return GetToggle(6); }
             set { this[6] = value; }
         }
+
         public UnderlineStyle UnderlineStyle
         {
             get { return (UnderlineStyle)this[7]; }
             set { this[7] = value; }
         }
+
         public Color TextBackgroundColor
         {
             get { return (Color)this[9]; }
             set { this[9] = value; }
         }
+
         public SubSuperScript SubSuperScript
         {
             get { return (SubSuperScript)this[10]; }
             set { this[10] = value; }
         }
+
         public float Position
         {
             get { return (float)this[11]; }
             set { this[11] = value; }
         }
+
         public bool DoubleStrike
         {
             get { return GetToggle(14); }
             set { this[14] = value; }
         }
+
         public float CharacterSpacing
         {
             get { return (float)this[18]; }
             set { this[18] = value; }
         }
+
         public bool Shadow
         {
             get { return GetToggle(50); }
             set { this[50] = value; }
         }
+
         public bool Emboss
         {
             get { return GetToggle(51); }
             set { this[51] = value; }
         }
+
         public bool Engrave
         {
             get { return GetToggle(52); }
             set { this[52] = value; }
         }
+
         public bool Hidden
         {
             get { return GetToggle(53); }
             set { this[53] = value; }
         }
+
         public bool AllCaps
         {
             get { return GetToggle(54); }
             set { this[54] = value; }
         }
+
         public bool SmallCaps
         {
             get { return GetToggle(55); }
             set { this[55] = value; }
         }
+
         public bool Bidi
         {
             get { return GetToggle(58); }
             set { this[58] = value; }
         }
+
         public bool BoldBidi
         {
             get { return GetToggle(59); }
             set { this[59] = value; }
         }
+
         public bool ItalicBidi
         {
             get { return GetToggle(60); }
             set { this[60] = value; }
         }
+
         public string FontNameBidi
         {
             get { return (string)this[61]; }
             set { this[61] = value; }
         }
+
         public float FontSizeBidi
         {
             get { return (float)this[62]; }
             set { this[62] = value; }
         }
+
         public Color HighlightColor
         {
             get { return (Color)this[63]; }
             set { this[63] = value; }
         }
+
         public string FontNameAscii
         {
             get { return (string)this[68]; }
             set { this[68] = value; }
         }
+
         public string FontNameFarEast
         {
             get { return (string)this[69]; }
@@ -183,66 +209,79 @@ namespace ComponentPro.Word
                 charStyle = null;
             }
         }
+
         public bool OutLine
         {
             get { return GetToggle(71); }
             set { this[71] = value; }
         }
+
         public Color c_WUN
         {
             get { return (Color)this[80]; }
             set { this[80] = value; }
         }
+
         public TextureStyle TextureStyle
         {
             get { return (TextureStyle)this[81]; }
             set { this[81] = value; }
         }
+
         public bool ComplexScript
         {
             get { return GetToggle(99); }
             set { this[99] = value; }
         }
+
         public bool c_VE1
         {
             get { return (bool)this[109]; }
             set { this[109] = value; }
         }
+
         public short LocaleIdASCII
         {
             get { return (short)this[73]; }
             set { this[73] = value; }
         }
+
         public short LocaleIdFarEast
         {
             get { return (short)this[75]; }
             set { this[75] = value; }
         }
+
         public string FontNameNonFarEast
         {
             get { return (string)this[70]; }
             set { this[70] = value; }
         }
+
         public bool c_O3W
         {
             get { return (bool)this[104]; }
             set { this[104] = value; }
         }
+
         public bool c_P3W
         {
             get { return (bool)this[103]; }
             set { this[103] = value; }
         }
+
         public bool c_MEY
         {
             get { return (bool)this[79]; }
             set { this[79] = value; }
         }
+
         public bool c_ZEY
         {
             get { return (bool)this[105]; }
             set { this[105] = value; }
         }
+
         public string c_PX2
         {
             get { return (string)this[117]; }
@@ -292,51 +331,61 @@ namespace ComponentPro.Word
             get { return (bool)this[108]; }
             set { this[108] = value; }
         }
+
         internal string FontNameEastAsia
         {
             get { return FontNameFarEast; }
             set { FontNameFarEast = value; }
         }
+
         internal string FontNameFE
         {
             get { return FontNameFarEast; }
             set { FontNameFarEast = value; }
         }
+
         internal string c_C5W
         {
             get { return FontNameFarEast; }
             set { FontNameFarEast = value; }
         }
+
         internal string FontNameHAnsi
         {
             get { return FontNameNonFarEast; }
             set { FontNameNonFarEast = value; }
         }
+
         internal string FontNameAnsi
         {
             get { return FontNameNonFarEast; }
             set { FontNameNonFarEast = value; }
         }
+
         internal string c_E5W
         {
             get { return FontNameNonFarEast; }
             set { FontNameNonFarEast = value; }
         }
+
         internal string c_E1W
         {
             get { return FontNameAscii; }
             set { FontNameAscii = value; }
         }
+
         internal Color c_GUN
         {
             get { return c_WUN; }
             set { c_WUN = value; }
         }
+
         internal TextureStyle c_AWX
         {
             get { return TextureStyle; }
             set { TextureStyle = value; }
         }
+
         internal TextureStyle c_MVX
         {
             get { return TextureStyle; }
