@@ -748,6 +748,12 @@ namespace ComponentPro.Word
                 Properties[GetFullKey(key)] = name;
         }
 
+        /// <summary>The run's sprms, as the WordML writer asks for them (null while the format has none).</summary>
+        internal c_W5A c_NTW
+        {
+            get { return c_VT2; }
+        }
+
         /// <summary>The name of the run's style as the record's own sprm gives it.</summary>
         internal string c_EY2
         {
