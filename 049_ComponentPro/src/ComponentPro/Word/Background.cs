@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     ///<summary>
     /// Information about the background.
     ///</summary>
-    public class Background : SerializableNode
+    public partial class Background : SerializableNode
     {
         #region Constructors
 
