@@ -671,7 +671,7 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             CharacterFormat clone = (CharacterFormat)base.c_NV1();
-            clone.CopyProperties(this);
+            clone.CopyValues(this);
             return clone;
         }
 
@@ -767,7 +767,7 @@ namespace ComponentPro.Word
             CharacterFormat format = source as CharacterFormat;
             if (format != null)
             {
-                CopyProperties(format);
+                CopyValues(format);
                 charStyle = format.charStyle;
                 if (format.c_VT2 != null)
                     c_VT2 = format.c_VT2.c_HBC();

@@ -112,6 +112,18 @@ namespace ComponentPro.Word
                 c_KZX(source);
         }
 
+        /// <summary>
+        /// Takes another format's values. A nested format (a border, the borders) is not shared: the copy makes its
+        /// own on first use, over the nested values copied with the rest.
+        /// </summary>
+        internal void CopyValues(FormatBase source)
+        {
+            CopyProperties(source);
+            foreach (int key in new System.Collections.Generic.List<int>(propertyStore.Keys))
+                if (propertyStore[key] is FormatBase)
+                    propertyStore.Remove(key);
+        }
+
         /// <summary>Gives the format to its owner (a style, a paragraph, a row).</summary>
         internal void _SetParent(OwnerHolder owner)
         {

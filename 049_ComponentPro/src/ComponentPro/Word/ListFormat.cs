@@ -181,7 +181,7 @@ namespace ComponentPro.Word
         /// <summary>Takes the list, level and flags of another list format.</summary>
         internal void CopyFormat(ListFormat source)
         {
-            CopyProperties(source);
+            CopyValues(source);
         }
 
         /// <summary>Numbers the paragraph with the list style of that name.</summary>

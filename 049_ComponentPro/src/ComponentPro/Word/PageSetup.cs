@@ -135,7 +135,7 @@ namespace ComponentPro.Word
         {
             PageSetup clone = (PageSetup)base.c_NV1();
             clone.margins = margins.Clone();
-            clone.CopyProperties(this);
+            clone.CopyValues(this);
             return clone;
         }
     }
