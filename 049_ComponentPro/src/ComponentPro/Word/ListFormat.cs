@@ -416,7 +416,8 @@ namespace ComponentPro.Word
             ListLevel clone = (ListLevel)base.c_NV1();
             clone.characterFormat = (CharacterFormat)characterFormat.c_NV1();
             clone.characterFormat.c_DNW(clone);
-            clone.paragraphFormat = (ParagraphFormat)paragraphFormat.c_NV1();
+            clone.paragraphFormat = new ParagraphFormat(Document);
+            clone.paragraphFormat.c_KZX(paragraphFormat);
             clone.paragraphFormat.c_DNW(clone);
             return clone;
         }

@@ -363,7 +363,9 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             ParagraphStyle clone = (ParagraphStyle)base.c_NV1();
-            clone.paragraphFormat = (ParagraphFormat)paragraphFormat.c_NV1();
+            // A new format takes the values (as TableStyle copies its formats), so the two styles share none.
+            clone.paragraphFormat = new ParagraphFormat(Document);
+            clone.paragraphFormat.c_KZX(paragraphFormat);
             clone.paragraphFormat.c_DNW(clone);
             clone.listFormat = null;
             return clone;
