@@ -469,6 +469,14 @@ namespace ComponentPro.Word
         {
             return (IStyle)c_NV1();
         }
+
+        internal override object c_NV1()
+        {
+            ListOverrideStyle clone = (ListOverrideStyle)base.c_NV1();
+            clone.levels = new ListOverrideLevelFormatCollection(Document);
+            levels.CloneItemsTo(clone.levels);
+            return clone;
+        }
     }
 
     public partial class OverrideListStyle : ListOverrideStyle
