@@ -571,6 +571,14 @@ namespace ComponentPro.Word
         {
             SetOwner(style);
         }
+
+        internal override object c_NV1()
+        {
+            OverrideLevelFormat clone = (OverrideLevelFormat)base.c_NV1();
+            if (level != null)
+                clone.level = (ListLevel)level.c_NV1();
+            return clone;
+        }
     }
 }
 
