@@ -181,7 +181,7 @@ namespace ComponentPro.Word
         /// <summary>Takes the list, level and flags of another list format.</summary>
         internal void CopyFormat(ListFormat source)
         {
-            CopyProperties(source);
+            CopyValues(source);
         }
 
         /// <summary>Numbers the paragraph with the list style of that name.</summary>
@@ -416,7 +416,8 @@ namespace ComponentPro.Word
             ListLevel clone = (ListLevel)base.c_NV1();
             clone.characterFormat = (CharacterFormat)characterFormat.c_NV1();
             clone.characterFormat.c_DNW(clone);
-            clone.paragraphFormat = (ParagraphFormat)paragraphFormat.c_NV1();
+            clone.paragraphFormat = new ParagraphFormat(Document);
+            clone.paragraphFormat.c_KZX(paragraphFormat);
             clone.paragraphFormat.c_DNW(clone);
             return clone;
         }
@@ -467,6 +468,14 @@ namespace ComponentPro.Word
         public IStyle Clone()
         {
             return (IStyle)c_NV1();
+        }
+
+        internal override object c_NV1()
+        {
+            ListOverrideStyle clone = (ListOverrideStyle)base.c_NV1();
+            clone.levels = new ListOverrideLevelFormatCollection(Document);
+            levels.CloneItemsTo(clone.levels);
+            return clone;
         }
     }
 
@@ -561,6 +570,14 @@ namespace ComponentPro.Word
         internal void SetLevelOwner(ListOverrideStyle style)
         {
             SetOwner(style);
+        }
+
+        internal override object c_NV1()
+        {
+            OverrideLevelFormat clone = (OverrideLevelFormat)base.c_NV1();
+            if (level != null)
+                clone.level = (ListLevel)level.c_NV1();
+            return clone;
         }
     }
 }
