@@ -8,6 +8,12 @@ namespace ComponentPro.Word
         internal c_W5A c_VT2;
 
         /// <summary>The format's sprms; new sprms make the values load from them again.</summary>
+        /// <summary>The format's sprms as the WordML reader names them.</summary>
+        internal c_W5A _unParsedFormats
+        {
+            get { return c_VT2; }
+        }
+
         internal c_W5A c_CUW
         {
             get { return c_VT2; }
@@ -104,6 +110,18 @@ namespace ComponentPro.Word
         {
             if (source != null)
                 c_KZX(source);
+        }
+
+        /// <summary>
+        /// Takes another format's values. A nested format (a border, the borders) is not shared: the copy makes its
+        /// own on first use, over the nested values copied with the rest.
+        /// </summary>
+        internal void CopyValues(FormatBase source)
+        {
+            CopyProperties(source);
+            foreach (int key in new System.Collections.Generic.List<int>(propertyStore.Keys))
+                if (propertyStore[key] is FormatBase)
+                    propertyStore.Remove(key);
         }
 
         /// <summary>Gives the format to its owner (a style, a paragraph, a row).</summary>
