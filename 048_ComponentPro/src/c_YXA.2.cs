@@ -8,7 +8,6 @@ using ComponentPro.Word.CustomXmlSchema;
 using System.IO;
 using c_KWA = ComponentPro.Word.c_CBY;
 using c_MZA = ComponentPro.Word.OverrideLevelFormatCollection;
-using c_LU = ComponentPro.Word.c_TR;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
