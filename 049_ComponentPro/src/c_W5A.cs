@@ -22,6 +22,12 @@ internal class c_W5A : c_J7A, IEnumerable
         c_ZCC(data, 0, data.Length);
     }
 
+    // The sprms that fill the bytes from the offset on.
+    internal c_W5A(byte[] data, int offset)
+    {
+        c_ZCC(data, offset, data.Length - offset);
+    }
+
     // The sprms in their order.
     internal List<c_Y5A> c_XTY
     {
@@ -65,6 +71,22 @@ internal class c_W5A : c_J7A, IEnumerable
     }
 
     internal bool c_OF0(int sprmCode)
+    {
+        return c_S3W(sprmCode);
+    }
+
+    // The names the WordML reader gives the list (its "modifications" of a format).
+    internal void AddModification(c_Y5A sprm)
+    {
+        sprms.Add(sprm);
+    }
+
+    internal void ClearForRevisions()
+    {
+        sprms.Clear();
+    }
+
+    internal bool ExistsMod(int sprmCode)
     {
         return c_S3W(sprmCode);
     }

@@ -9,6 +9,8 @@ namespace ComponentPro.Word {
         internal Body bodyValue;
         internal TextBoxFormat formatValue;
         private int textBoxIndexValue;
+        private CharacterFormat characterFormatValue;
+        private bool visitedValue;
 
         private Table convertedTable;
 

@@ -7,10 +7,22 @@ namespace ComponentPro.Word
         /// <summary>The sprms the format was read with from a .doc, or will be written with.</summary>
         internal c_W5A c_VT2;
 
+        /// <summary>The format's sprms; new sprms make the values load from them again.</summary>
+        /// <summary>The format's sprms as the WordML reader names them.</summary>
+        internal c_W5A _unParsedFormats
+        {
+            get { return c_VT2; }
+        }
+
         internal c_W5A c_CUW
         {
             get { return c_VT2; }
-            set { c_VT2 = value; }
+            set
+            {
+                c_VT2 = value;
+                if (updateFlags != null)
+                    updateFlags.Clear();
+            }
         }
 
         private System.Collections.Generic.List<System.Xml.XmlNode> preservedElements;
@@ -67,6 +79,11 @@ namespace ComponentPro.Word
             set { IsDefault = value; }
         }
 
+        internal bool c_WUX
+        {
+            get { return IsDefault; }
+        }
+
         internal bool ContainsKey(int key)
         {
             return c_VFX(key);
@@ -93,6 +110,18 @@ namespace ComponentPro.Word
         {
             if (source != null)
                 c_KZX(source);
+        }
+
+        /// <summary>
+        /// Takes another format's values. A nested format (a border, the borders) is not shared: the copy makes its
+        /// own on first use, over the nested values copied with the rest.
+        /// </summary>
+        internal void CopyValues(FormatBase source)
+        {
+            CopyProperties(source);
+            foreach (int key in new System.Collections.Generic.List<int>(propertyStore.Keys))
+                if (propertyStore[key] is FormatBase)
+                    propertyStore.Remove(key);
         }
 
         /// <summary>Gives the format to its owner (a style, a paragraph, a row).</summary>

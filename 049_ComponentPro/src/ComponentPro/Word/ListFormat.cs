@@ -1,8 +1,8 @@
 // Written from its callers in 048, 049 and 113 (no part holds them): a paragraph's or paragraph style's list
 // format, the list level of the document model, and the override list styles with their level overrides. The
-// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs, used only by ListTable, ListDefinition,
-// ListOverride and ListOverrideLevel, which nothing calls): those stay out of the build, and ListLevel here is the
-// model's level that the readers, writers and ListStyle use.
+// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs; the obfuscated callers name that record c_C5A,
+// which ListTable now makes; ListDefinition, ListOverride and ListOverrideLevel, which nothing calls, use it): those
+// stay out of the build, and ListLevel here is the model's level that the readers, writers and ListStyle use.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -181,7 +181,7 @@ namespace ComponentPro.Word
         /// <summary>Takes the list, level and flags of another list format.</summary>
         internal void CopyFormat(ListFormat source)
         {
-            CopyProperties(source);
+            CopyValues(source);
         }
 
         /// <summary>Numbers the paragraph with the list style of that name.</summary>
@@ -236,6 +236,17 @@ namespace ComponentPro.Word
         public float TabSpaceAfter;
         public string ParagraphStyleName;
         internal string _linkStyle;
+
+        internal string NumberSuffix
+        {
+            get { return NumberSufix; }
+            set { NumberSufix = value; }
+        }
+
+        /// <summary>The .doc level's flags and saved indent: the indent is kept (fIndentSav), the level is tentative.</summary>
+        internal bool c_M73;
+        internal int c_LQ1;
+        internal bool c_NQ1;
         internal string c_UHX;
         internal bool c_OAZ;
         internal int c_JAZ;
@@ -405,7 +416,8 @@ namespace ComponentPro.Word
             ListLevel clone = (ListLevel)base.c_NV1();
             clone.characterFormat = (CharacterFormat)characterFormat.c_NV1();
             clone.characterFormat.c_DNW(clone);
-            clone.paragraphFormat = (ParagraphFormat)paragraphFormat.c_NV1();
+            clone.paragraphFormat = new ParagraphFormat(Document);
+            clone.paragraphFormat.c_KZX(paragraphFormat);
             clone.paragraphFormat.c_DNW(clone);
             return clone;
         }
@@ -456,6 +468,14 @@ namespace ComponentPro.Word
         public IStyle Clone()
         {
             return (IStyle)c_NV1();
+        }
+
+        internal override object c_NV1()
+        {
+            ListOverrideStyle clone = (ListOverrideStyle)base.c_NV1();
+            clone.levels = new ListOverrideLevelFormatCollection(Document);
+            levels.CloneItemsTo(clone.levels);
+            return clone;
         }
     }
 
@@ -551,5 +571,22 @@ namespace ComponentPro.Word
         {
             SetOwner(style);
         }
+
+        internal override object c_NV1()
+        {
+            OverrideLevelFormat clone = (OverrideLevelFormat)base.c_NV1();
+            if (level != null)
+                clone.level = (ListLevel)level.c_NV1();
+            return clone;
+        }
+    }
+}
+
+/// <summary>The override levels of a list override style, as the .doc list converter adds them.</summary>
+internal partial class ListOverrideLevelFormatCollection
+{
+    internal int c_JEC(ComponentPro.Word.OverrideLevelFormat overrideLevelFormat)
+    {
+        return Add(overrideLevelFormat);
     }
 }

@@ -17,9 +17,23 @@ namespace ComponentPro.Word
         internal const short FrameVerticalAnchorKey = 104;
         internal const short FrameWrapKey = 105;
         internal const short OverriddenListKey = 106;
+        internal const short FrameWidthKey = 107;
+        internal const short FrameHeightKey = 108;
 
         /// <summary>True when the paragraph's formatting was changed with revision marks on.</summary>
         internal bool mChanged;
+
+        /// <summary>A value c_TS2 drops when the format takes another's sprms (nothing reads it).</summary>
+        internal object c_ST2;
+
+        /// <summary>True while a reader reads the paragraph mark's deletion.</summary>
+        internal bool _delPara;
+
+        /// <summary>Paragraph properties a reader kept as streams, as it found them.</summary>
+        internal System.Collections.Generic.List<System.IO.Stream> _formatUnknowns
+        {
+            get { return DirectParagraphProps; }
+        }
 
         private T GetStored<T>(short key, T defaultValue)
         {
@@ -31,6 +45,45 @@ namespace ComponentPro.Word
         {
             get { return GetStored(FrameKey, false); }
             set { this[FrameKey] = value; }
+        }
+
+        internal bool IsFrame
+        {
+            get { return HasFrame; }
+        }
+
+        /// <summary>The frame's width and height in points (0: as wide or high as its text).</summary>
+        internal float FrameWidth
+        {
+            get { return GetStored(FrameWidthKey, 0f); }
+            set { this[FrameWidthKey] = value; HasFrame = true; }
+        }
+
+        internal float FrameHeight
+        {
+            get { return GetStored(FrameHeightKey, 0f); }
+            set { this[FrameHeightKey] = value; HasFrame = true; }
+        }
+
+        // The names 113's renderer calls: a frame, a paragraph without borders, a shaded one, its alignment.
+        internal bool c_340a940e()
+        {
+            return HasFrame;
+        }
+
+        internal bool c_5f142db3()
+        {
+            return Borders == null || Borders.NoBorder;
+        }
+
+        internal bool c_5e9323c6()
+        {
+            return HasBackColor();
+        }
+
+        internal HorizontalAlignment c_84ae2b1c()
+        {
+            return HorizontalAlignment;
         }
 
         /// <summary>The frame's horizontal position in twips, or (negative) its alignment (PageNumberAlignment).</summary>
@@ -153,6 +206,11 @@ namespace ComponentPro.Word
             get { return c_WUN; }
         }
 
+        internal Color ForeColor
+        {
+            get { return c_WUN; }
+        }
+
         internal TextureStyle TextureStyle
         {
             get { return c_AWX; }
@@ -178,6 +236,22 @@ namespace ComponentPro.Word
         internal bool GetBit(int key)
         {
             return HasKey(key) && this[key] is bool && (bool)this[key];
+        }
+
+        /// <summary>Takes the values of another paragraph format.</summary>
+        internal void CopyFormat(ParagraphFormat source)
+        {
+            c_KZX(source);
+        }
+
+        /// <summary>True when the paragraph drops the numbering its style gives (its list format is empty).</summary>
+        internal bool IsListIgnored
+        {
+            get
+            {
+                Paragraph paragraph = Owner as Paragraph;
+                return paragraph != null && paragraph.ListFormat.IsEmptyList;
+            }
         }
 
         internal void SetTabs(TabCollection tabs)

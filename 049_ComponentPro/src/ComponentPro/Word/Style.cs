@@ -38,8 +38,8 @@ namespace ComponentPro.Word
         private string baseStyleName;
         private int identifier = (int)ComponentPro.Word.StyleIdentifier.User;
 
+        /// <summary>The style's kind as the .doc style sheet stores it (sgc: paragraph, character, table, list).</summary>
         internal c_P7A c_GYE;
-        internal c_L7A c_PXE;
         internal byte[] c_O4W;
         internal string c_S4W;
         internal string c_V4W;
@@ -90,6 +90,11 @@ namespace ComponentPro.Word
         {
             get { return identifier; }
             set { identifier = value; }
+        }
+
+        internal c_P7A c_PXE
+        {
+            get { return c_GYE; }
         }
 
         /// <summary>The style this one is based on.</summary>
@@ -358,7 +363,9 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             ParagraphStyle clone = (ParagraphStyle)base.c_NV1();
-            clone.paragraphFormat = (ParagraphFormat)paragraphFormat.c_NV1();
+            // A new format takes the values (as TableStyle copies its formats), so the two styles share none.
+            clone.paragraphFormat = new ParagraphFormat(Document);
+            clone.paragraphFormat.c_KZX(paragraphFormat);
             clone.paragraphFormat.c_DNW(clone);
             clone.listFormat = null;
             return clone;

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents a symbol character.
 	/// </summary>
-	public class Symbol : ParagraphItem
+	public partial class Symbol : ParagraphItem
 	{
 		#region Members
 
@@ -16,6 +16,7 @@ namespace ComponentPro.Word
 		private string symbolFontName = "Symbol";
 		private byte charCode;
 		private byte symchar2;
+		private CharacterFormat charFormat;
 		#endregion
 
 		#region Public Members

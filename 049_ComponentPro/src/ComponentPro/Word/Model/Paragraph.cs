@@ -277,7 +277,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Appends a field of the type whose result is the text, with its field marks.
+        /// Appends a field of the type: the field, its separator, a text range of the result, and its end.
         /// </summary>
         public WordField AppendField(string text, FieldType type)
         {
@@ -305,8 +305,8 @@ namespace ComponentPro.Word
             }
             WordField field = (WordField)c_YEX(itemType);
             field.FieldType = type;
-            field.Text = text ?? string.Empty;
             items.Add(new FieldMark(Document, FieldMarkType.FieldSeparator));
+            AppendText(text ?? string.Empty);
             items.Add(new FieldMark(Document, FieldMarkType.FieldEnd));
             return field;
         }
@@ -331,9 +331,15 @@ namespace ComponentPro.Word
             return item;
         }
 
-        internal Break c_XCX(BreakType type)
+        /// <summary>
+        /// Appends a line break whose text is the text the .doc reader found for it, and returns it.
+        /// </summary>
+        internal Break c_XCX(string text)
         {
-            return AppendBreak(type);
+            Break item = new Break(Document, BreakType.LineBreak);
+            item.c_C1W.Text = text ?? string.Empty;
+            items.Add(item);
+            return item;
         }
 
         /// <summary>
@@ -589,7 +595,7 @@ namespace ComponentPro.Word
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(BuildRegex(given, caseSensitive, wholeWord), replace);
+            return Replace(c_S1A.c_H1U(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)
@@ -606,16 +612,6 @@ namespace ComponentPro.Word
                 c_U1A.c_XBG.c_OA2(new TextSelection[] { selections[i] }, textSelection);
             }
             return count;
-        }
-
-        internal static Regex BuildRegex(string given, bool caseSensitive, bool wholeWord)
-        {
-            string pattern = Regex.Escape(given);
-            if (wholeWord)
-            {
-                pattern = "\\b" + pattern + "\\b";
-            }
-            return new Regex(pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
         }
 
         internal override c_GDB FindFirst(Regex pattern)
