@@ -333,6 +333,19 @@ internal class c_G4A : c_J4A
         }
     }
 
+    /// <summary>The run's shading (sprmCShd: foreground, background, pattern).</summary>
+    internal c_V5A c_V92
+    {
+        get
+        {
+            c_V5A shading = new c_V5A();
+            byte[] data = c_NY2.c_HC3(0xCA71);
+            if (data != null && data.Length >= 10) shading.c_DV5(data, data.Length - 10);
+            return shading;
+        }
+        set { c_NY2.c_TMG(0xCA71, value.c_EV5()); }
+    }
+
     /// <summary>The run's border (sprmCBrc80).</summary>
     internal c_C4A c_O7M
     {

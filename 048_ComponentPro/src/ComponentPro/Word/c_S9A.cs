@@ -4,6 +4,35 @@ using System.Collections.Generic;
 using System.IO;
 using ComponentPro.Word;
 
+/// <summary>The child records of an Escher container, as the obfuscated callers walk and change them (a view of its EscherRecordList).</summary>
+internal class c_XAE : System.Collections.Generic.IEnumerable<object>
+{
+    private readonly EscherRecordList records;
+
+    internal c_XAE(EscherRecordList records)
+    {
+        this.records = records;
+    }
+
+    internal int Count { get { return records.Count; } }
+
+    internal object this[int index]
+    {
+        get { return records[index]; }
+        set { records[index] = value; }
+    }
+
+    internal void Add(object record) { records.Add(record); }
+    internal void Insert(int index, object record) { records.Insert(index, record); }
+    internal bool Remove(object record) { return records.Remove(record); }
+    internal void RemoveAt(int index) { records.RemoveAt(index); }
+    internal int IndexOf(object record) { return records.IndexOf(record); }
+    internal void Clear() { records.Clear(); }
+
+    public System.Collections.Generic.IEnumerator<object> GetEnumerator() { return records.GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return records.GetEnumerator(); }
+}
+
 /// <summary>An Escher container record: the readable EscherContainer under the names its callers use.</summary>
 internal class c_A8A : EscherContainer
 {
@@ -19,7 +48,7 @@ internal class c_A8A : EscherContainer
     }
 
     /// <summary>The child records.</summary>
-    internal EscherRecordList c_YCG { get { return Children; } }
+    internal c_XAE c_YCG { get { return new c_XAE(Children); } }
 
     /// <summary>The first child record of the type.</summary>
     internal c_B8A c_WE7(Type type) { return FindRecordOfType(type); }
