@@ -24,15 +24,19 @@ internal abstract class c_DCB : TextRangeIterator
     protected int c_V77 { get { return _rangeEnd; } set { _rangeEnd = value; } }
     protected void c_W77() { SynchronizeBoundaries(); }
 
-    /// <summary>Where the text to read now starts.</summary>
-    internal int c_BCX { get { return RangeStart; } set { RangeStart = value; } }
+    /// <summary>The character position the reader has reached in the story (advanced by the characters read).</summary>
+    internal int c_BCX;
     internal int c_T87 { get { return RangeStart; } }
     internal int c_Q87 { get { return StoryStart; } }
     internal int c_R87 { get { return RangeEnd; } }
     internal c_J4A c_U87 { get { return CurrentCharacterRun; } }
     internal c_K5A c_W87 { get { return CurrentParagraph; } }
 
-    internal void c_N77() { Initialize(); }
+    internal void c_N77()
+    {
+        c_BCX = 0;
+        Initialize();
+    }
     internal long c_O77(long position) { return GetNextBoundary(position); }
     internal bool c_M97(long position) { return AdvanceCharacterRun(position); }
     internal bool c_L97(long position) { return AdvanceParagraph(position); }
