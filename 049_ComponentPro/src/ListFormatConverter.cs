@@ -1,3 +1,4 @@
+using ComponentPro.DF.DocumentModel.Word.Main;
 using ComponentPro.Word;
 using System;
 
