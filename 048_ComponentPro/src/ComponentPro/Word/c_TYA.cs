@@ -29,8 +29,8 @@ internal class c_K4
         using (FileStream stream = File.OpenRead(path)) c_FBG(stream, false);
     }
 
-    /// <summary>Reads the archive in the stream; the stream stays open when leaveOpen is set.</summary>
-    internal void c_FBG(Stream stream, bool leaveOpen)
+    /// <summary>Reads the archive in the stream; the stream is closed afterwards when closeStream is set.</summary>
+    internal void c_FBG(Stream stream, bool closeStream)
     {
         entries.Clear();
         using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Read, true))
@@ -42,7 +42,7 @@ internal class c_K4
                 entries.Add(new Entry { Name = source.FullName, Data = data.ToArray(), Attributes = FileAttributes.Archive });
             }
         }
-        if (!leaveOpen) stream.Dispose();
+        if (closeStream) stream.Dispose();
     }
 
     /// <summary>The index of the entry with the name (backslashes read as slashes), or -1.</summary>
