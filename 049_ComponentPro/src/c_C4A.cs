@@ -213,21 +213,23 @@ internal class c_F7A
         c_KZ3 = new c_C7A[count];
     }
 
-    internal c_F7A(c_W5A properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode))
+    internal c_F7A(c_W5A properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode), sprmCode == 0xC615)
     {
     }
 
-    internal c_F7A(c_Y5A sprm) : this(sprm.c_JT2)
+    internal c_F7A(c_Y5A sprm) : this(sprm.c_JT2, sprm.c_XFB == 0xC615)
     {
     }
 
-    private c_F7A(byte[] data) : this((byte)0)
+    /// <summary>Reads the operand; sprmPChgTabs (withClose) gives a close distance after each deleted position.</summary>
+    private c_F7A(byte[] data, bool withClose) : this((byte)0)
     {
         if (data == null || data.Length < 2) return;
         int offset = data.Length > 0 && data[0] + 1 == data.Length ? 1 : 0;
         int deleted = data[offset++];
         c_NZ3 = new short[deleted];
         for (int i = 0; i < deleted && offset + 1 < data.Length; i++, offset += 2) c_NZ3[i] = BitConverter.ToInt16(data, offset);
+        if (withClose) offset += deleted * 2;
         if (offset >= data.Length) return;
         int added = data[offset++];
         c_MZ3 = new short[added];
