@@ -97,7 +97,8 @@ internal class c_E7A
         byte[] table = sprms.c_HC3(0xD608);
         if (table != null && table.Length > 0)
         {
-            int offset = table[0] + 1 == table.Length || table.Length > 2 && BitConverter.ToUInt16(table, 0) + 2 == table.Length ? 0 : 0;
+            // The operand may come with its two-byte length first.
+            int offset = table.Length > 2 && BitConverter.ToUInt16(table, 0) + 2 == table.Length ? 2 : 0;
             int count = table[offset];
             SetCellCount(count);
             int position = offset + 1;
