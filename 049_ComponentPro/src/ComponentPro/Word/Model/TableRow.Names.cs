@@ -51,6 +51,16 @@ namespace ComponentPro.Word
         {
             get { return c_O3W; }
         }
+
+        internal bool DeleteMarkInDeleteParentRow
+        {
+            get { return c_O3W; }
+        }
+
+        internal bool InsertMarkInDeleteParentRow
+        {
+            get { return c_P3W; }
+        }
     }
 
     public partial class TableCell
@@ -69,6 +79,14 @@ namespace ComponentPro.Word
         internal CharacterFormat c_QMW
         {
             get { return c_FLW; }
+        }
+
+        /// <summary>
+        /// The cell's format before a tracked change of its properties.
+        /// </summary>
+        internal CellFormat PreviousPropertyFormat
+        {
+            get { return c_PVX; }
         }
     }
 }
