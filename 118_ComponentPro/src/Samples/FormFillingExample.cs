@@ -186,7 +186,7 @@ namespace ComponentPro.Samples
             para.AppendText(("\n"));
 
             // Form-field protection leaves only the fields editable in the saved document.
-            document.ProtectionType = ProtectionType.FormField;
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
             // A new GUID in each name means a run never overwrites an earlier output.
             string outputFileName = OutputDir + @"\" + GetType().Name + "_" + Guid.NewGuid().ToString() + GetExtension(SaveAsFormat);
             document.Save(outputFileName, SaveAsFormat);
@@ -219,7 +219,7 @@ namespace ComponentPro.Samples
             // Index 2 selects the third item, Developer.
             dropDown.DropDownSelectedIndex = 2;
 
-            document.ProtectionType = ProtectionType.FormField;
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
             // Filling saves to a new file, leaving the created form unchanged.
             string outputFileName = Path.Combine(OutputDir, GetType().Name + "_" + Guid.NewGuid().ToString() + GetExtension(SaveAsFormat));
             document.Save(outputFileName, SaveAsFormat);
