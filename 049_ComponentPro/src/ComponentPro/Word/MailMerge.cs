@@ -214,9 +214,9 @@ namespace ComponentPro.Word
 			// A table with an empty name repeats whole sections per record. A named table repeats
 			// only its marked group.
 			if (dataSource.GroupName == string.Empty)
-				ExecuteRows(new c_R0A(dataSource));
+				ExecuteRows(new DataTableSource(dataSource));
 			else
-				ExecuteGroupCommand(new c_R0A(dataSource));
+				ExecuteGroupCommand(new DataTableSource(dataSource));
 		}
 		#endregion
 
@@ -229,7 +229,7 @@ namespace ComponentPro.Word
 			if (dataSet == null) throw new ArgumentNullException("dataSet");
 			MailMergeDataSet data = new MailMergeDataSet();
 			foreach (System.Data.DataTable table in dataSet.Tables)
-				data.Add(new MailMergeDataTable(table.TableName, table.DefaultView));
+				data.Add(new MailMergeDataTable(table.TableName, table.Rows));
 			List<DictionaryEntry> list = new List<DictionaryEntry>();
 			if (commands != null)
 				foreach (DictionaryEntry entry in commands)
@@ -792,7 +792,7 @@ namespace ComponentPro.Word
 			
 			this.TempDataSet.Add(dataSource);
 			
-			c_T0A childCommand = new c_R0A(dataSource);
+			c_T0A childCommand = new DataTableSource(dataSource);
 			
 			childCommand.c_YXB();
 

@@ -47,10 +47,16 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The row's value of the field of the name (a property, or a data row view's column), or the text itself.
+        /// The row's value of the field of the name (a data row's column, a property, or a data row view's
+        /// column), or the text itself.
         /// </summary>
         private static string ValueOf(object row, string text)
         {
+            System.Data.DataRow dataRow = row as System.Data.DataRow;
+            if (dataRow != null)
+            {
+                return dataRow.Table.Columns.Contains(text) ? Convert.ToString(dataRow[text]) : text.Trim('\'', '"');
+            }
             PropertyDescriptor property = TypeDescriptor.GetProperties(row)[text];
             if (property == null)
             {
