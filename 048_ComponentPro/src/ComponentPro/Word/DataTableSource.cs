@@ -170,7 +170,11 @@ namespace ComponentPro.Word
             dataTable.SourceData.MoveNext();
             enumerator = dataTable.SourceData;
             itemType = enumerator.Current.GetType();
-            LoadColumnNames(enumerator);
+            // Data rows name their table's columns; other items their public properties.
+            if (enumerator.Current is DataRow)
+                LoadColumnNames(((DataRow)enumerator.Current).Table);
+            else
+                LoadColumnNames(enumerator);
             CountItems();
         }
 
