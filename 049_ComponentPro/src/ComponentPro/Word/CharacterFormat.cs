@@ -584,8 +584,10 @@ namespace ComponentPro.Word
             return HasKey(key) && !GetBoolValue(key);
         }
 
+        /// <summary>True when the run sets the key: in its store, or in the sprms a .doc gave it (loaded now).</summary>
         internal override bool c_VFX(int key)
         {
+            LoadProperty(key);
             return HasKey(key);
         }
 
