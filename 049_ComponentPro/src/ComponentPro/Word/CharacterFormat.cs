@@ -554,9 +554,9 @@ namespace ComponentPro.Word
             if (!(value is byte))
                 return value is bool && (bool)value;
             bool inherited = false;
-            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.HasKey(key))
+            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.c_VFX(key))
                 inherited = c_Z30.CharacterFormat.GetToggle(key);
-            else if (BaseFormat is CharacterFormat && BaseFormat.HasKey(key))
+            else if (BaseFormat is CharacterFormat && BaseFormat.c_VFX(key))
                 inherited = ((CharacterFormat)BaseFormat).GetToggle(key);
             return (byte)value == 129 ? !inherited : inherited;
         }
