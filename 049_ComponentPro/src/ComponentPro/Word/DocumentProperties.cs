@@ -49,11 +49,22 @@ namespace ComponentPro.Word
         private object Get(BuiltInProperty id)
         {
             DocumentProperty property;
-            return SetOf(id).TryGetValue((int)id, out property) ? property.Value : null;
+            if (SetOf(id).TryGetValue((int)id, out property))
+                return property.Value;
+            // A .doc reader keys some document summary entries by their property set id; they are found by the
+            // property they are.
+            foreach (DocumentProperty entry in SetOf(id).Values)
+                if (entry.c_QX1 == id)
+                    return entry.Value;
+            return null;
         }
 
         private void Set(BuiltInProperty id, object value)
         {
+            // An entry a reader keyed by its property set id gives way to the new one.
+            foreach (KeyValuePair<int, DocumentProperty> entry in new List<KeyValuePair<int, DocumentProperty>>(SetOf(id)))
+                if (entry.Key != (int)id && entry.Value.c_QX1 == id)
+                    SetOf(id).Remove(entry.Key);
             if (value == null)
                 SetOf(id).Remove((int)id);
             else
