@@ -302,6 +302,13 @@ namespace ComponentPro.Word
             set { this[122] = value; }
         }
 
+        /// <summary>Whether the run's text is laid out right to left whatever its characters (113's renderer asks).</summary>
+        internal BiDiOverride BiDirectionalOverride
+        {
+            get { return (BiDiOverride)this[123]; }
+            set { this[123] = value; }
+        }
+
         internal bool c_d618f17f(int key)
         {
             return c_VFX(key);
@@ -651,6 +658,8 @@ namespace ComponentPro.Word
                     return false;
                 case 122:
                     return 100f;
+                case 123:
+                    return BiDiOverride.None;
                 case 108:
                     return false;
                 default:

@@ -204,6 +204,13 @@ namespace ComponentPro.Word
         StyleName = -1
     }
 
+    /// <summary>A run's direction override.</summary>
+    public enum BiDiOverride
+    {
+        None,
+        RightToLeftOverride
+    }
+
     public enum DocumentVersion
     {
         Word97,
