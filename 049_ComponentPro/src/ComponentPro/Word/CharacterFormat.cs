@@ -302,6 +302,13 @@ namespace ComponentPro.Word
             set { this[122] = value; }
         }
 
+        /// <summary>Whether the run's text is laid out right to left whatever its characters (113's renderer asks).</summary>
+        internal BiDiOverride BiDirectionalOverride
+        {
+            get { return (BiDiOverride)this[123]; }
+            set { this[123] = value; }
+        }
+
         internal bool c_d618f17f(int key)
         {
             return c_VFX(key);
@@ -554,9 +561,9 @@ namespace ComponentPro.Word
             if (!(value is byte))
                 return value is bool && (bool)value;
             bool inherited = false;
-            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.HasKey(key))
+            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.c_VFX(key))
                 inherited = c_Z30.CharacterFormat.GetToggle(key);
-            else if (BaseFormat is CharacterFormat && BaseFormat.HasKey(key))
+            else if (BaseFormat is CharacterFormat && BaseFormat.c_VFX(key))
                 inherited = ((CharacterFormat)BaseFormat).GetToggle(key);
             return (byte)value == 129 ? !inherited : inherited;
         }
@@ -584,8 +591,10 @@ namespace ComponentPro.Word
             return HasKey(key) && !GetBoolValue(key);
         }
 
+        /// <summary>True when the run sets the key: in its store, or in the sprms a .doc gave it (loaded now).</summary>
         internal override bool c_VFX(int key)
         {
+            LoadProperty(key);
             return HasKey(key);
         }
 
@@ -649,6 +658,8 @@ namespace ComponentPro.Word
                     return false;
                 case 122:
                     return 100f;
+                case 123:
+                    return BiDiOverride.None;
                 case 108:
                     return false;
                 default:
