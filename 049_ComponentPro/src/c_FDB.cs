@@ -13,7 +13,11 @@ internal class c_FDB : TableStream
     internal c_DDB c_WGX { get { return FileInfo; } }
     internal c_X9A c_OMX { get { return Footnotes; } }
     internal c_R7A c_QMX { get { return Endnotes; } }
-    internal c_Y7A c_PFQ { get { return Comments; } }
+    /// <summary>The comments' tables (author names, one c_X3A per comment, the commented ranges): the readers and
+    /// writers of the comment story ask them by these names. TableStream's own Comments (a c_Y7A, which has no
+    /// authors) stays unused by them.</summary>
+    internal c_FDB.Annotations c_PFQ { get { if (annotations == null) annotations = new Annotations(); return annotations; } }
+    private Annotations annotations;
     internal c_U4A c_MG8 { get { return Fonts; } }
     internal c_A7A c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
     internal c_Z6A[] c_RG8 { get { return Styles; } set { Styles = value; } }
@@ -32,10 +36,28 @@ internal class c_FDB : TableStream
     internal string c_W5W { get { return DefaultOtherFont; } set { DefaultOtherFont = value; } }
     internal string c_X5W { get { return DefaultComplexFont; } set { DefaultComplexFont = value; } }
 
-    internal void c_TYB(Stream stream) { Read(stream); }
-    internal void c_FOB(Stream stream, bool includeStories) { Write(stream, includeStories); }
+    internal void c_TYB(Stream stream)
+    {
+        Read(stream);
+        annotations = (c_WGX.c_M95 > 0 || c_WGX.c_N95 > 0) ? new Annotations(stream, c_WGX) : null;
+    }
+
+    // The comments' tables follow the others; the FIB keeps where they are.
+    internal void c_FOB(Stream stream, bool includeStories)
+    {
+        Write(stream, includeStories);
+        if (includeStories && annotations != null && annotations.c_WLC > 0)
+            annotations.Write(stream, c_WGX);
+    }
     internal void c_GP8(c_LCB styles) { ApplyStyles(styles); }
-    internal bool c_KJX(c_RDB story) { return HasStory(story); }
+    // c_RDB.E is the comment story and c_RDB.D the endnotes' (as the story readers c_QCB and c_RCB set them);
+    // TableStream.HasStory answers E with the endnotes.
+    internal bool c_KJX(c_RDB story)
+    {
+        if (story == c_RDB.E) return annotations != null && annotations.c_WLC > 0;
+        if (story == c_RDB.D) return HasStory(c_RDB.E);
+        return HasStory(story);
+    }
     internal uint c_L77(uint cp) { return GetFileOffset(cp); }
     internal uint c_VH8(uint fc) { return GetCharacterPosition(fc); }
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
@@ -52,9 +74,34 @@ internal class c_FDB : TableStream
     internal readonly int[] c_DO8 = new int[64];
 
     internal bool c_SFX() { return HasLists(); }
-    internal void c_ZNB() { Clear(); }
+    internal void c_ZNB() { Clear(); annotations = null; }
     internal System.Collections.Generic.List<uint> c_H97 { get { return PieceOffsets; } }
     internal void c_UD8(uint position, int page) { AddParagraphBin(position, page); }
     internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
     internal void c_EE8(int position, int page) { AddSection(position, page); }
+
+    /// <summary>The comments' tables under the names the comment story's reader (c_QCB), writer (c_XCB, c_BDB)
+    /// and iterator (CommentIterator) use.</summary>
+    [System.CLSCompliant(false)]
+    internal class Annotations : NamedPositionTable
+    {
+        internal Annotations() { }
+        internal Annotations(Stream stream, c_DDB info) : base(stream, info) { }
+
+        /// <summary>The number of comments.</summary>
+        internal int c_WLC { get { return entries.Count; } }
+        /// <summary>Whether a comment's reference stands at this position of the main text.</summary>
+        internal bool c_YS7(int position) { return ContainsStart(position); }
+        /// <summary>The reference position of comment index.</summary>
+        internal int c_MBG(int index) { return GetStart(index); }
+        /// <summary>A position where a comment's text starts (or, last, where the story ends).</summary>
+        internal void c_ZS7(int position) { AddEnd(position); }
+        internal int c_AT7(int index) { return GetEnd(index); }
+        internal c_X3A c_OA7(int index) { return GetEntry(index); }
+        internal string c_PA7(int index) { return GetName(index); }
+        internal int c_QA7(int index) { return GetStartOffset(index); }
+        internal int c_TA7(int index) { return GetEndOffset(index); }
+        internal int c_LA7(string author) { return GetOrAddName(author); }
+        internal void c_HA7(c_X3A entry, int position, int rangeStart, int rangeEnd) { AddEntry(entry, position, rangeStart, rangeEnd); }
+    }
 }

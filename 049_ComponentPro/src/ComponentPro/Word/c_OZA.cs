@@ -126,5 +126,24 @@ namespace ComponentPro.Word
     internal class c_X0A : CharacterStyle
     {
         internal c_X0A(WordDocument document) : base(document) { }
+
+        /// <summary>ParagraphItem.c_WNW: the target document has no style of this name, so a copy joins its styles.</summary>
+        internal void c_OH2(WordDocument doc)
+        {
+            doc.Styles.Add(Clone());
+        }
+
+        /// <summary>ParagraphItem.c_WNW: the target already has a style of this name; a copy under the first
+        /// free name (name_1, name_2 ...) joins its styles and is the style the run names from now on.</summary>
+        internal IStyle c_QH2(WordDocument doc, IStyle existing)
+        {
+            Style copy = (Style)Clone();
+            string name = existing.Name;
+            for (int i = 1; doc.Styles.FindByName(name, StyleType.CharacterStyle) != null; i++)
+                name = existing.Name + "_" + i;
+            copy.c_CE0(name);
+            doc.Styles.Add(copy);
+            return copy;
+        }
     }
 }
