@@ -145,14 +145,11 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Enumerates the six headers and footers, in HeaderFooterType's order.
+        /// Enumerates the headers and footers made so far, in HeaderFooterType's order (enumerating makes none).
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            for (int i = 0; i < items.Length; i++)
-            {
-                yield return this[i];
-            }
+            return c_Existing().GetEnumerator();
         }
 
         /// <summary>
