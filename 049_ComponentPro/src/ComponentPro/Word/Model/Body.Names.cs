@@ -49,6 +49,11 @@ namespace ComponentPro.Word
             get { return ItemCollection; }
         }
 
+        internal BodyItemCollection ChildEntities
+        {
+            get { return ItemCollection; }
+        }
+
         /// <summary>
         /// Releases the body's items and collections (CleanNode), under the names text boxes and pictures call.
         /// </summary>

@@ -98,6 +98,29 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The paragraph's items, mark format, style and body under the names 113's renderer uses.
+        /// </summary>
+        internal ParagraphItemCollection ChildEntities
+        {
+            get { return items; }
+        }
+
+        internal CharacterFormat BreakCharacterFormat
+        {
+            get { return ParagraphBreakFormat; }
+        }
+
+        internal ParagraphStyle ParaStyle
+        {
+            get { return GetStyle(); }
+        }
+
+        internal Body OwnerTextBody
+        {
+            get { return OwnerBody; }
+        }
+
+        /// <summary>
         /// Gets the name of the paragraph's style.
         /// </summary>
         public string StyleName
