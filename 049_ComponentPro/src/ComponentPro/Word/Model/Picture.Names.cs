@@ -216,6 +216,18 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The picture's image as the model keeps images (c_XYA), or null where it has none.
+        /// </summary>
+        internal c_XYA c_XYA
+        {
+            get
+            {
+                byte[] bytes = ImageBytes;
+                return bytes == null || bytes.Length == 0 ? null : new c_XYA(new System.IO.MemoryStream(bytes));
+            }
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
