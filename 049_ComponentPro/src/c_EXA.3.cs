@@ -769,7 +769,7 @@ internal partial class c_EXA
                             this.c_VVX(reader, format.c_GDY);
                             break;
                         case "tblBorders":
-                            this.c_HDY(reader, format.c_N4X);
+                            this.ReadBorderCollection(reader, format.c_N4X);
                             break;
                         case "shd":
                             this.ReadShading(reader, format);
@@ -861,7 +861,7 @@ internal partial class c_EXA
                             this.c_VVX(reader, format.c_GDY);
                             break;
                         case "tcBorders":
-                            this.c_HDY(reader, format.c_N4X);
+                            this.ReadBorderCollection(reader, format.c_N4X);
                             break;
                         case "shd":
                             this.ReadShading(reader, format);
@@ -1062,7 +1062,7 @@ internal partial class c_EXA
                             this.c_ZDY(reader, format);
                             break;
                         case "bdr":
-                            this.c_HDY(reader, format.Border);
+                            this.ReadBorderCollection(reader, format.Border);
                             break;
                         case "rPrChange":
                             this.c_AEY(reader, format);

@@ -10,7 +10,7 @@ namespace ComponentPro.Word
 {
 		internal partial class c_EXA // a part of the DOCX reader c_EXA (it was nested in WordDocument as DOCXDocumentReader): c_EXA calls its members
 		{
-			private void c_MUX(XmlTextReader reader, INode parent)
+			private void c_MUX(XmlReader reader, INode parent)
 			{
 				string name = reader.GetAttribute("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -50,7 +50,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_LUX(XmlTextReader reader, INode parent)
+			private void c_LUX(XmlReader reader, INode parent)
 			{
 				string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -203,7 +203,7 @@ namespace ComponentPro.Word
 				return img;
 			}
 
-			private void c_V3Z(XmlTextReader reader, INode parent)
+			private void c_V3Z(XmlReader reader, INode parent)
 			{
 				Picture pc = parent as Picture;
 				string tmp;
@@ -355,7 +355,7 @@ namespace ComponentPro.Word
 				this.c_O0Z(reader, name);
 			}
 
-			private void c_A4Z(XmlTextReader reader, Picture picture)
+			private void c_A4Z(XmlReader reader, Picture picture)
 			{
 				string align = reader.ReadString();
 				if (align == null)
@@ -364,7 +364,7 @@ namespace ComponentPro.Word
 				picture.VerticalAlignment = this.c_UDY(align);
 			}
 
-			private void c_B4Z(XmlTextReader reader, Picture picture)
+			private void c_B4Z(XmlReader reader, Picture picture)
 			{
 				string align = reader.ReadString();
 				if (align == null)
@@ -373,7 +373,7 @@ namespace ComponentPro.Word
 				picture.HorizontalAlignment = this.c_C4Z(align);
 			}
 
-			private void c_Z3Z(XmlTextReader reader, Node parent)
+			private void c_Z3Z(XmlReader reader, Node parent)
 			{
 				string tmp = reader.GetAttribute("relativeFrom");
 				if (tmp == null)
@@ -384,7 +384,7 @@ namespace ComponentPro.Word
 				pg.VerticalOrigin = this.c_D4Z(tmp);
 			}
 
-			private void c_Y3Z(XmlTextReader reader, Node parent)
+			private void c_Y3Z(XmlReader reader, Node parent)
 			{
 				string tmp = reader.GetAttribute("relativeFrom");
 				if (tmp == null)
@@ -439,7 +439,8 @@ namespace ComponentPro.Word
 				return pg;
 			}
 
-			private void c_H3X(XmlTextReader reader, INode parent)
+#if WORD_DUPLICATE // the same member stands in c_EXA's other part (048's c_EXA.cs), which is kept
+			private void c_H3X(XmlReader reader, INode parent)
 			{
 				switch (reader.LocalName)
 				{
@@ -452,8 +453,9 @@ namespace ComponentPro.Word
 						break;
 				}
 			}
+#endif
 
-			private void c_J4Z(XmlTextReader reader, INode parent)
+			private void c_J4Z(XmlReader reader, INode parent)
 			{
 				Picture pc = parent as Picture;
 
@@ -506,7 +508,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_H4Z(XmlTextReader reader, INode parent)
+			private void c_H4Z(XmlReader reader, INode parent)
 			{
 				// a:pict>v:shape
 				Picture pc = parent as Picture;
@@ -602,7 +604,7 @@ namespace ComponentPro.Word
 				return tb;
 			}
 
-			private void c_P4Z(XmlTextReader reader, INode parent)
+			private void c_P4Z(XmlReader reader, INode parent)
 			{
 				switch (reader.LocalName)
 				{
@@ -613,7 +615,8 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_B5X(XmlTextReader reader, INode parent)
+#if WORD_DUPLICATE // the same member stands in c_EXA's other part (048's c_EXA.cs), which is kept
+			private void c_B5X(XmlReader reader, INode parent)
 			{
 				switch (reader.LocalName)
 				{
@@ -639,8 +642,9 @@ namespace ComponentPro.Word
 						break;
 				}
 			}
+#endif
 
-			private void c_R4Z(XmlTextReader reader, TextBox textBox)
+			private void c_R4Z(XmlReader reader, TextBox textBox)
 			{
 				string tmp = reader.GetAttribute("inset");
 				if (tmp == null)
@@ -700,7 +704,7 @@ namespace ComponentPro.Word
 				return mount;
 			}
 
-			private void c_S4Z(XmlTextReader reader, INode parent)
+			private void c_S4Z(XmlReader reader, INode parent)
 			{
 				TextBox tb = parent as TextBox;
 
@@ -721,7 +725,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_Q4Z(XmlTextReader reader, INode parent)
+			private void c_Q4Z(XmlReader reader, INode parent)
 			{
 				// w:pict>v:shape>v:textbox
 				TextBox tb = parent as TextBox;
@@ -791,7 +795,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_V4Z(XmlTextReader reader, TextBox textBox)
+			private void c_V4Z(XmlReader reader, TextBox textBox)
 			{
 				// Parse shape line color.
 
@@ -846,7 +850,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_G5X(XmlTextReader reader, TextBox textBox)
+			private void c_G5X(XmlReader reader, TextBox textBox)
 			{
 				// Parse fill type.
 
@@ -878,7 +882,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_M5X(XmlTextReader reader, Background background)
+			private void c_M5X(XmlReader reader, Background background)
 			{
 				// a1:p>a:r>a:pict>v:shape>v:fill
 
@@ -895,7 +899,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_J5X(XmlTextReader reader, TextBox textBox, string fillType)
+			private void c_J5X(XmlReader reader, TextBox textBox, string fillType)
 			{
 				// Parse resource id.
 
@@ -918,7 +922,7 @@ namespace ComponentPro.Word
 																  false);
 			}
 
-			private void c_C5X(XmlTextReader reader, TextBox textBox)
+			private void c_C5X(XmlReader reader, TextBox textBox)
 			{
 				// Parse dashstyle.
 
@@ -948,7 +952,7 @@ namespace ComponentPro.Word
 				return null;
 			}
 
-			private void c_E5X(XmlTextReader reader, TextBox textBox)
+			private void c_E5X(XmlReader reader, TextBox textBox)
 			{
 				// Get parameter style.
 				string style = reader.GetAttribute("style");

@@ -68,6 +68,67 @@ namespace ComponentPro.Word
             return stream;
         }
 
+        /// <summary>
+        /// One border element (w:top, w:left, ... of a border set, or a run's w:bdr): its line style (val), width in
+        /// eighths of a point (sz), distance from the text in points (space), colour and shadow. ReadBorderCollection
+        /// reads each border of a set through it.
+        /// </summary>
+        private void ReadBorderCollection(XmlReader reader, Border border)
+        {
+            string style = reader.GetAttribute("val", WordNamespace);
+            if (style != null)
+                border.BorderType = ParseBorderStyle(style);
+            float size;
+            string value = reader.GetAttribute("sz", WordNamespace);
+            if (value != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out size))
+                border.LineWidth = size / 8f;
+            value = reader.GetAttribute("space", WordNamespace);
+            if (value != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out size))
+                border.Space = size;
+            value = reader.GetAttribute("color", WordNamespace);
+            if (value != null)
+                border.Color = c_CWX(value);
+            value = reader.GetAttribute("shadow", WordNamespace);
+            if (value != null)
+                border.Shadow = value != "false" && value != "0" && value != "off";
+        }
+
+        // A border line style (ST_Border) as the style it names; an unknown one reads as a single line.
+        private static BorderStyle ParseBorderStyle(string style)
+        {
+            switch (style)
+            {
+                case "nil":
+                case "none": return BorderStyle.None;
+                case "single": return BorderStyle.Single;
+                case "thick": return BorderStyle.Thick;
+                case "double": return BorderStyle.Double;
+                case "dotted": return BorderStyle.Dot;
+                case "dashed": return BorderStyle.DashLargeGap;
+                case "dotDash": return BorderStyle.DotDash;
+                case "dotDotDash": return BorderStyle.DotDotDash;
+                case "triple": return BorderStyle.Triple;
+                case "thinThickSmallGap": return BorderStyle.ThinThickSmallGap;
+                case "thickThinSmallGap": return BorderStyle.ThickThinSmallGap;
+                case "thinThickThinSmallGap": return BorderStyle.ThinThickThinSmallGap;
+                case "thinThickMediumGap": return BorderStyle.ThinThickMediumGap;
+                case "thickThinMediumGap": return BorderStyle.ThickThinMediumGap;
+                case "thinThickThinMediumGap": return BorderStyle.ThinThickThinMediumGap;
+                case "thinThickLargeGap": return BorderStyle.ThinThickLargeGap;
+                case "thickThinLargeGap": return BorderStyle.ThickThinLargeGap;
+                case "thinThickThinLargeGap": return BorderStyle.ThinThickThinLargeGap;
+                case "wave": return BorderStyle.Wave;
+                case "doubleWave": return BorderStyle.DoubleWave;
+                case "dashSmallGap": return BorderStyle.DashSmallGap;
+                case "dashDotStroked": return BorderStyle.DashDotStroker;
+                case "threeDEmboss": return BorderStyle.Emboss3D;
+                case "threeDEngrave": return BorderStyle.Engrave3D;
+                case "outset": return BorderStyle.Outset;
+                case "inset": return BorderStyle.Inset;
+            }
+            return BorderStyle.Single;
+        }
+
         // A shading pattern (w:shd's val) as the texture it names.
         private TextureStyle c_BWX(string pattern)
         {
