@@ -10,14 +10,14 @@ using ComponentPro.Word;
 #region c_CUA
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_UXA
+internal partial class c_EXA
 {
     #region FormFields
     /// <summary>
     /// Handles one child of a form field's properties. The cast with as gives null when node is not
     /// a FormField, and the first assignment would then throw.
     /// </summary>
-    private void c_T6Z(System.Xml.XmlTextReader reader, INode node)
+    private void c_T6Z(System.Xml.XmlReader reader, INode node)
     {
         FormField field = node as FormField;
         switch (reader.LocalName)
@@ -72,7 +72,7 @@ internal partial class c_UXA
         }
     }
 
-    private void c_Q0X(System.Xml.XmlTextReader reader, INode node)
+    private void c_Q0X(System.Xml.XmlReader reader, INode node)
     {
         CheckBoxFormField field = node as CheckBoxFormField;
         switch (reader.LocalName)
@@ -100,7 +100,7 @@ internal partial class c_UXA
         }
     }
 
-    private void c_R0X(System.Xml.XmlTextReader reader, INode node)
+    private void c_R0X(System.Xml.XmlReader reader, INode node)
     {
         TextFormField field = node as TextFormField;
         string format;
@@ -133,7 +133,7 @@ internal partial class c_UXA
         }
     }
 
-    private void c_S0X(System.Xml.XmlTextReader reader, INode node)
+    private void c_S0X(System.Xml.XmlReader reader, INode node)
     {
         DropDownFormField field = node as DropDownFormField;
         string listItem;
@@ -162,6 +162,7 @@ internal partial class c_UXA
     /// <summary>
     /// True only for the three form field types, checked against the field currently being read.
     /// </summary>
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
     private bool c_HFX()
     {
         FieldType fieldType = c_XSW.FieldType;
@@ -174,6 +175,7 @@ internal partial class c_UXA
         }
         return false;
     }
+#endif
 
     /// <summary>
     /// Matches exact, case-sensitive strings. Anything else, including null, gives None.
@@ -216,6 +218,7 @@ internal partial class c_UXA
     /// Does nothing when the comments part is missing or empty. The stream is rewound first because
     /// it may have been read before.
     /// </summary>
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
     private void c_JSX()
     {
         c_UYA parts = c_ZUX("word/", "comments.xml");
@@ -229,12 +232,14 @@ internal partial class c_UXA
         // creates its own object in c_NUX.
         c_J0Z(reader, new c_VXA(c_CUX), null);
     }
+#endif
 
     /// <summary>
     /// Creates the id-to-comment map on first use. Dictionary.Add throws on a second comment with
     /// the same id.
     /// </summary>
-    private void c_NUX(System.Xml.XmlTextReader reader)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+    private void c_NUX(System.Xml.XmlReader reader)
     {
         if (c_ZKX == null)
             c_ZKX = new Dictionary<string, Comment>();
@@ -245,8 +250,9 @@ internal partial class c_UXA
         c_Y6Z(reader, comment);
         c_J0Z(reader, new c_VXA(c_CUX), comment);
     }
+#endif
 
-    private void c_Y6Z(System.Xml.XmlTextReader reader, Comment comment)
+    private void c_Y6Z(System.Xml.XmlReader reader, Comment comment)
     {
         // The id must be an integer here, although the dictionary key above keeps it as the raw
         // string.
@@ -267,7 +273,7 @@ internal partial class c_UXA
     /// A start mark that arrives outside a paragraph is held in c_DSX until a paragraph exists.
     /// Only ids found in c_B6G are pushed onto c_KSX.
     /// </summary>
-    private void c_B2Z(System.Xml.XmlTextReader reader, Paragraph paragraph)
+    private void c_B2Z(System.Xml.XmlReader reader, Paragraph paragraph)
     {
         string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         CommentMark mark = new CommentMark(c_U7Q, int.Parse(id));
@@ -280,7 +286,7 @@ internal partial class c_UXA
             c_KSX.Push(c_B6G[id]);
     }
 
-    private void c_C2Z(System.Xml.XmlTextReader reader, Paragraph paragraph)
+    private void c_C2Z(System.Xml.XmlReader reader, Paragraph paragraph)
     {
         int id = int.Parse(reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
         CommentMark mark = new CommentMark(c_U7Q, id, CommentMarkType.CommentEnd);
@@ -306,7 +312,7 @@ internal partial class c_UXA
     /// Returns a control shape, an embedded or linked object, or null. Control is checked first, so
     /// a node with both is treated as a control.
     /// </summary>
-    private ParagraphItem c_FWS(System.Xml.XmlTextReader reader)
+    private ParagraphItem c_FWS(System.Xml.XmlReader reader)
     {
         System.Xml.XmlNode node = c_H0Z(reader);
 
@@ -408,6 +414,7 @@ internal partial class c_UXA
         }
     }
 
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
     private bool c_N2X(OleObjectType objectType)
     {
         bool isOfficeObject = false;
@@ -429,6 +436,7 @@ internal partial class c_UXA
             isOfficeObject = true;
         return isOfficeObject;
     }
+#endif
 
     private void c_B7Z(OleObject oleObject, System.Xml.XmlNode xmlNode)
     {
@@ -460,6 +468,7 @@ internal partial class c_UXA
         }
     }
 
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
     private c_UYA c_M2X(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||
@@ -482,7 +491,9 @@ internal partial class c_UXA
         fileName = fileName.Replace("embeddings/", null);
         return c_ZUX("word/embeddings/", fileName);
     }
+#endif
 
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
     private string c_X2X(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||
@@ -502,6 +513,7 @@ internal partial class c_UXA
 
         return fileName.Replace("file:///", string.Empty);
     }
+#endif
     #endregion
 
     #region Common
@@ -522,7 +534,7 @@ internal partial class c_UXA
     /// are read. Afterwards entry 51849, if it was there, is put back, a new 10883 entry is added,
     /// and every older entry whose key the reader did not set is restored.
     /// </summary>
-    private void c_D1Z(System.Xml.XmlTextReader reader, CharacterFormat format)
+    private void c_D1Z(System.Xml.XmlReader reader, CharacterFormat format)
     {
         format.c_ZEY = true;
         c_W5A extObj = null;
@@ -563,7 +575,7 @@ internal partial class c_UXA
     /// <summary>
     /// Same as c_D1Z for paragraph formats, with keys 50799 and 9828.
     /// </summary>
-    private void c_S1Z(System.Xml.XmlTextReader reader, ParagraphFormat format)
+    private void c_S1Z(System.Xml.XmlReader reader, ParagraphFormat format)
     {
         format.c_ZEY = true;
         c_W5A extObj = null;
@@ -608,7 +620,7 @@ internal partial class c_UXA
         item.c_JXX(true);
     }
 
-    private System.Xml.XmlNode c_P2Z(System.Xml.XmlTextReader reader)
+    private System.Xml.XmlNode c_P2Z(System.Xml.XmlReader reader)
     {
         System.Xml.XmlNode node = c_H0Z(reader);
         if (node.ChildNodes.Count == 0)
@@ -633,7 +645,7 @@ internal partial class c_UXA
     /// element's end tag or at end of file. An empty element has no children, so it returns at once
     /// and the handler is never called.
     /// </summary>
-    private void c_J0Z(System.Xml.XmlTextReader reader, c_VXA handler, INode node)
+    private void c_J0Z(System.Xml.XmlReader reader, c_VXA handler, INode node)
     {
         if (reader.IsEmptyElement)
             return;
@@ -661,7 +673,7 @@ internal partial class c_UXA
         }
     }
 
-    private void c_J0Z(System.Xml.XmlTextReader reader, c_WXA handler, FormatBase format)
+    private void c_J0Z(System.Xml.XmlReader reader, c_WXA handler, FormatBase format)
     {
         if (reader.IsEmptyElement)
             return;
@@ -682,7 +694,7 @@ internal partial class c_UXA
         }
     }
 
-    private void c_J0Z(System.Xml.XmlTextReader reader, c_XXA handler, IStyle style)
+    private void c_J0Z(System.Xml.XmlReader reader, c_XXA handler, IStyle style)
     {
         if (reader.IsEmptyElement)
             return;
@@ -732,7 +744,7 @@ internal partial class c_UXA
     /// Reads at least once, even when already on localName. It loops forever if localName never
     /// appears before end of file, because EOF is not checked.
     /// </summary>
-    private void c_O0Z(System.Xml.XmlTextReader reader, string localName)
+    private void c_O0Z(System.Xml.XmlReader reader, string localName)
     {
         do
         {
@@ -744,7 +756,7 @@ internal partial class c_UXA
     /// Unlike c_O0Z, this does not read when already positioned on localName, and it stops at end
     /// of file.
     /// </summary>
-    private void c_K0Z(System.Xml.XmlTextReader reader, string localName)
+    private void c_K0Z(System.Xml.XmlReader reader, string localName)
     {
         while (reader.LocalName != localName && !reader.EOF)
             reader.Read();
@@ -766,7 +778,7 @@ internal partial class c_UXA
     /// Reads at least once and then skips nameless nodes and whitespace, leaving the reader on the
     /// next named node.
     /// </summary>
-    private void c_K2Z(System.Xml.XmlTextReader reader)
+    private void c_K2Z(System.Xml.XmlReader reader)
     {
         do
         {
@@ -778,7 +790,7 @@ internal partial class c_UXA
     /// Skips the named start tag and any nameless nodes. It returns early on the matching end tag
     /// so an element with no children ends the loop there.
     /// </summary>
-    private void c_V0Z(System.Xml.XmlTextReader reader, string localName)
+    private void c_V0Z(System.Xml.XmlReader reader, string localName)
     {
         while (reader.LocalName == localName || reader.LocalName == string.Empty)
         {
@@ -792,13 +804,13 @@ internal partial class c_UXA
     /// Loads the current element and its subtree into a DOM node and sets c_VYZ, so the next c_X5J
     /// call does not read past a sibling.
     /// </summary>
-    private System.Xml.XmlNode c_H0Z(System.Xml.XmlTextReader reader)
+    private System.Xml.XmlNode c_H0Z(System.Xml.XmlReader reader)
     {
         c_VYZ = true;
         return c_XWT.ReadNode(reader);
     }
 
-    private string c_W0Z(System.Xml.XmlTextReader reader, string name, string namespaceUri)
+    private string c_W0Z(System.Xml.XmlReader reader, string name, string namespaceUri)
     {
         if (reader.AttributeCount == 0)
             return null;
@@ -812,7 +824,7 @@ internal partial class c_UXA
     /// The attribute is in twentieths of a point, so 240 gives 12.0. float.MaxValue marks a missing
     /// attribute.
     /// </summary>
-    private float c_G0Z(System.Xml.XmlTextReader reader, string name, string namespaceUri)
+    private float c_G0Z(System.Xml.XmlReader reader, string name, string namespaceUri)
     {
         string val = c_W0Z(reader, name, namespaceUri);
         if (val != null)
@@ -962,7 +974,7 @@ internal partial class c_UXA
     /// <summary>
     /// An element with no attributes, or with any val other than 0, false or off, reads as true.
     /// </summary>
-    private bool c_T0Z(System.Xml.XmlTextReader reader)
+    private bool c_T0Z(System.Xml.XmlReader reader)
     {
         bool val = true;
         if (reader.AttributeCount > 0)

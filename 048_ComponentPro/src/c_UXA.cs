@@ -9,7 +9,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_UXA
+internal partial class c_EXA
     {
         /// <summary>
         /// Any value not listed, including "bullet" and unknown formats, is treated as a bullet
@@ -203,7 +203,7 @@ internal partial class c_UXA
         /// Fills the map with relationship id to (Type, Target) pairs and records ids whose
         /// TargetMode is External in c_YZZ.
         /// </summary>
-        private void c_U8X(XmlTextReader reader, Dictionary<string, DictionaryEntry> relations)
+        private void c_U8X(XmlReader reader, Dictionary<string, DictionaryEntry> relations)
         {
             reader.MoveToContent();
             if (reader.LocalName != "Relationships")
@@ -248,7 +248,7 @@ internal partial class c_UXA
             } while (reader.LocalName != "Relationships");
         }
 
-        private void c_G6Z(XmlTextReader reader, Background background)
+        private void c_G6Z(XmlReader reader, Background background)
         {
             string type = reader.GetAttribute("type");
             string embedId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
@@ -262,7 +262,7 @@ internal partial class c_UXA
             background.c_T0W = c_F2X(embedId, false, false);
         }
 
-        private void c_Y1Z(XmlTextReader reader)
+        private void c_Y1Z(XmlReader reader)
         {
             Color cl = c_A1Z(reader.GetAttribute("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
             c_U7Q.Background.Color = cl;
@@ -303,7 +303,8 @@ internal partial class c_UXA
         /// Handles a note reference in body text. A custom mark is read only when customMarkFollows
         /// is set to something other than "0".
         /// </summary>
-        private Footnote c_SZX(XmlTextReader reader)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+        private Footnote c_SZX(XmlReader reader)
         {
             string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string customMarkFollows = reader.GetAttribute("customMarkFollows", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -334,10 +335,12 @@ internal partial class c_UXA
 
             return fnote;
         }
+#endif
 
         /// <summary>
         /// Linear search by id string; returns null when no note with that id was loaded.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
         private Footnote c_P1X(bool isFootnote, string id)
         {
             Footnote fnote = null;
@@ -367,11 +370,13 @@ internal partial class c_UXA
 
             return fnote;
         }
+#endif
 
         /// <summary>
         /// Reads footnotes.xml or endnotes.xml. Notes with a type go to the document's node lists;
         /// plain notes are parsed and stored by id.
         /// </summary>
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
         private void c_NSX(bool isFootnote)
         {
             string docPath = string.Empty;
@@ -442,8 +447,10 @@ internal partial class c_UXA
                 }
             } while (!footnoteReader.EOF);
         }
+#endif
 
-        private void c_H1X(XmlTextReader reader, bool isFootnote)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+        private void c_H1X(XmlReader reader, bool isFootnote)
         {
             XmlNode noteNode = c_H0Z(reader);
             if (noteNode == null)
@@ -460,12 +467,13 @@ internal partial class c_UXA
                 c_U7Q.EndnoteNodes.Add(noteNode);
             }
         }
+#endif
 
         /// <summary>
         /// Reads child settings until the reader returns to an element with the starting name,
         /// which is taken to be the closing tag.
         /// </summary>
-        private void c_MHY(XmlTextReader reader, bool isFootnote)
+        private void c_MHY(XmlReader reader, bool isFootnote)
         {
             string name = reader.LocalName;
             reader.Read();
@@ -501,7 +509,7 @@ internal partial class c_UXA
             }
         }
 
-        private void c_N6Z(XmlTextReader reader, bool isFootnote)
+        private void c_N6Z(XmlReader reader, bool isFootnote)
         {
             string numberVal = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (numberVal == null)
@@ -520,7 +528,7 @@ internal partial class c_UXA
             }
         }
 
-        private void c_M6Z(XmlTextReader reader, bool isFootnote)
+        private void c_M6Z(XmlReader reader, bool isFootnote)
         {
             string type = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (type == null)
@@ -597,7 +605,7 @@ internal partial class c_UXA
             }
         }
 
-        private void c_L6Z(XmlTextReader reader, bool isFootnote)
+        private void c_L6Z(XmlReader reader, bool isFootnote)
         {
             string restartVal = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (restartVal == null)
@@ -626,7 +634,7 @@ internal partial class c_UXA
         /// <summary>
         /// Reads a custom note mark: a sym element with font and char, or otherwise plain text.
         /// </summary>
-        private void c_J6Z(XmlTextReader reader, Footnote footnote)
+        private void c_J6Z(XmlReader reader, Footnote footnote)
         {
             footnote.IsAutoNumbered = false;
             // c_K2Z is expected to leave the reader on the mark element whose attributes are read
@@ -652,6 +660,7 @@ internal partial class c_UXA
             }
         }
 
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
         private TextRange c_TZX()
         {
             TextRange tr = new TextRange(c_U7Q);
@@ -664,13 +673,14 @@ internal partial class c_UXA
 
             return tr;
         }
+#endif
 
         /// <summary>
         /// Adds one run of field instruction text. Depending on the open field c_XSW and the
         /// field-char state c_ZRX, the text becomes plain text inside IF, is appended to the open
         /// field's code, becomes result text, or is kept in c_ASX for the next run.
         /// </summary>
-        private void c_RZX(XmlTextReader reader, INode parent)
+        private void c_RZX(XmlReader reader, INode parent)
         {
             string pText = reader.ReadString();
 
@@ -826,7 +836,7 @@ internal partial class c_UXA
         /// Handles a fldChar: begin, separate or end. A fldChar that has children, such as ffData,
         /// is read as form field data instead.
         /// </summary>
-        private void c_K3Z(XmlTextReader reader, INode parent)
+        private void c_K3Z(XmlReader reader, INode parent)
         {
             string fldCharType = reader.GetAttribute("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (fldCharType == null)
@@ -941,7 +951,7 @@ internal partial class c_UXA
             }
         }
 
-        private void c_P6Z(XmlTextReader reader, INode parent)
+        private void c_P6Z(XmlReader reader, INode parent)
         {
             switch (reader.LocalName)
             {
@@ -970,7 +980,7 @@ internal partial class c_UXA
         /// Simple field: the instruction comes from the instr attribute or, failing that, from the
         /// inner XML.
         /// </summary>
-        private void c_D2Z(XmlTextReader reader, INode parent)
+        private void c_D2Z(XmlReader reader, INode parent)
         {
             string instruction = reader.GetAttribute("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             Paragraph para = parent as Paragraph;

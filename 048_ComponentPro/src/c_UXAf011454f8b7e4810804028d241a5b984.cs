@@ -1,6 +1,6 @@
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_UXA
+internal partial class c_EXA
 {
     /// <summary>
     /// Maps a conditional table-style type name to its c_O1A value. Any name not listed, including
@@ -95,7 +95,8 @@ internal partial class c_UXA
     /// Reads the children of a table-properties element into tableFormat. An empty element carries
     /// no children, so nothing is read and tableFormat keeps its values.
     /// </summary>
-    private void ReadTableProperties(System.Xml.XmlTextReader reader, c_OZA tableFormat)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+    private void ReadTableProperties(System.Xml.XmlReader reader, c_OZA tableFormat)
     {
         if (reader.IsEmptyElement) {
             return;
@@ -161,13 +162,13 @@ internal partial class c_UXA
                             {
                                 // Each cell-margin child is handed to ReadPadding, which fills the
                                 // Paddings held in c_GDY.
-                                c_J0Z(reader, new c_UXA.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)tableFormat.c_GDY);
+                                c_J0Z(reader, new c_EXA.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)tableFormat.c_GDY);
                                 break;
                             }
 
                         case "tblBorders":
                             {
-                                c_J0Z(reader, new c_UXA.c_WXA(c_HDY), (ComponentPro.Word.FormatBase)tableFormat.c_N4X);
+                                c_J0Z(reader, new c_EXA.c_WXA(c_HDY), (ComponentPro.Word.FormatBase)tableFormat.c_N4X);
                                 break;
                             }
 
@@ -186,12 +187,14 @@ internal partial class c_UXA
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != elementName);
         }
     }
+#endif
 
     /// <summary>
     /// Reads row-level settings in the same loop shape as ReadTableProperties. Elements not listed
     /// are stepped over without being stored.
     /// </summary>
-    private void ReadRowProperties(System.Xml.XmlTextReader reader, c_NZA rowFormat)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+    private void ReadRowProperties(System.Xml.XmlReader reader, c_NZA rowFormat)
     {
         if (reader.IsEmptyElement) {
             return;
@@ -259,12 +262,14 @@ internal partial class c_UXA
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != elementName);
         }
     }
+#endif
 
     /// <summary>
     /// Reads cell-level settings into cellFormat, using the same loop and end condition as the
     /// table and row readers.
     /// </summary>
-    private void ReadCellProperties(System.Xml.XmlTextReader reader, c_LZA cellFormat)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+    private void ReadCellProperties(System.Xml.XmlReader reader, c_LZA cellFormat)
     {
         if (reader.IsEmptyElement) {
             return;
@@ -297,14 +302,14 @@ internal partial class c_UXA
 
                             case "tcMar":
                                 {
-                                    c_J0Z(reader, new c_UXA.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)cellFormat.c_GDY);
+                                    c_J0Z(reader, new c_EXA.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)cellFormat.c_GDY);
                                     break;
 
                                 }
 
                             case "tcBorders":
                                 {
-                                    c_J0Z(reader, new c_UXA.c_WXA(c_HDY), (ComponentPro.Word.FormatBase)cellFormat.c_N4X);
+                                    c_J0Z(reader, new c_EXA.c_WXA(c_HDY), (ComponentPro.Word.FormatBase)cellFormat.c_N4X);
                                     break;
 
                                 }
@@ -324,11 +329,12 @@ internal partial class c_UXA
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != elementName);
         }
     }
+#endif
 
     /// <summary>
     /// Handles one margin child, either top, left, bottom or right. Any other name changes nothing.
     /// </summary>
-    private void ReadPadding(System.Xml.XmlTextReader reader, ComponentPro.Word.FormatBase formatBase)
+    private void ReadPadding(System.Xml.XmlReader reader, ComponentPro.Word.FormatBase formatBase)
     {
         // The as cast gives null when formatBase is not a Paddings. A matched side would then fail
         // when it is assigned.
@@ -384,7 +390,8 @@ internal partial class c_UXA
     /// Reads the fill colour, pattern colour and pattern of a table shading element. Each attribute
     /// that is absent leaves its property unchanged.
     /// </summary>
-    private void ReadShading(System.Xml.XmlTextReader reader, c_OZA tableFormat)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+    private void ReadShading(System.Xml.XmlReader reader, c_OZA tableFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value != null) {
@@ -413,12 +420,14 @@ internal partial class c_UXA
             tableFormat.c_AWX = c_BWX(value);
         }
     }
+#endif
 
     /// <summary>
     /// This overload does the same work for a cell format. Both overloads map "auto" to transparent
     /// white, so change them together.
     /// </summary>
-    private void ReadShading(System.Xml.XmlTextReader reader, c_LZA cellFormat)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+    private void ReadShading(System.Xml.XmlReader reader, c_LZA cellFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value != null) {
@@ -445,12 +454,13 @@ internal partial class c_UXA
             cellFormat.c_AWX = c_BWX(value);
         }
     }
+#endif
 
     /// <summary>
     /// Applies one child of a run-properties element to a CharacterFormat. The as cast gives null
     /// for any other format type.
     /// </summary>
-    private void ReadCharacterProperty(System.Xml.XmlTextReader reader, ComponentPro.Word.FormatBase formatBase)
+    private void ReadCharacterProperty(System.Xml.XmlReader reader, ComponentPro.Word.FormatBase formatBase)
     {
         ComponentPro.Word.CharacterFormat format = formatBase as ComponentPro.Word.CharacterFormat;
         string fontSize, fontSizeBidi, color;
@@ -795,7 +805,7 @@ internal partial class c_UXA
         }
     }
 
-    private void ReadLanguage(ComponentPro.Word.CharacterFormat format, System.Xml.XmlTextReader reader)
+    private void ReadLanguage(ComponentPro.Word.CharacterFormat format, System.Xml.XmlReader reader)
     {
         string language = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // Language tags are matched to c_TDB member names after hyphens become underscores, so
@@ -822,7 +832,7 @@ internal partial class c_UXA
     /// Walks every attribute of an rFonts element. MoveToAttribute leaves the reader on an
     /// attribute, not on the element.
     /// </summary>
-    private void ReadFonts(ComponentPro.Word.CharacterFormat format, System.Xml.XmlTextReader reader)
+    private void ReadFonts(ComponentPro.Word.CharacterFormat format, System.Xml.XmlReader reader)
     {
         for (int i = 0, count = reader.AttributeCount; i < count; i++) {
             reader.MoveToAttribute(i);
@@ -892,7 +902,7 @@ internal partial class c_UXA
         }
     }
 
-    private void ReadVerticalAlignment(ComponentPro.Word.CharacterFormat format, System.Xml.XmlTextReader reader)
+    private void ReadVerticalAlignment(ComponentPro.Word.CharacterFormat format, System.Xml.XmlReader reader)
     {
         string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value == null) {
@@ -915,7 +925,7 @@ internal partial class c_UXA
         }
     }
 
-    private void ReadUnderline(ComponentPro.Word.CharacterFormat format, System.Xml.XmlTextReader reader)
+    private void ReadUnderline(ComponentPro.Word.CharacterFormat format, System.Xml.XmlReader reader)
     {
         string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value == null) {
@@ -1035,7 +1045,7 @@ internal partial class c_UXA
         }
     }
 
-    private void ReadHighlight(ComponentPro.Word.CharacterFormat format, System.Xml.XmlTextReader reader)
+    private void ReadHighlight(ComponentPro.Word.CharacterFormat format, System.Xml.XmlReader reader)
     {
         string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value == null) {
@@ -1058,7 +1068,7 @@ internal partial class c_UXA
     /// with neither one present true gives 129 and false gives 128. Formats owned by a ListLevel
     /// get nothing stored.
     /// </summary>
-    private void SetToggleProperty(ComponentPro.Word.FormatBase formatBase, short propertyKey, bool value, System.Xml.XmlTextReader reader)
+    private void SetToggleProperty(ComponentPro.Word.FormatBase formatBase, short propertyKey, bool value, System.Xml.XmlReader reader)
     {
         byte toggle = (byte)0;
         if (!(formatBase.c_NLW is ComponentPro.Word.ListLevel)) {
@@ -1089,7 +1099,7 @@ internal partial class c_UXA
     /// <summary>
     /// Applies one child of a paragraph-properties element to a ParagraphFormat.
     /// </summary>
-    private void ReadParagraphProperty(System.Xml.XmlTextReader reader, ComponentPro.Word.FormatBase formatBase)
+    private void ReadParagraphProperty(System.Xml.XmlReader reader, ComponentPro.Word.FormatBase formatBase)
     {
         ComponentPro.Word.ParagraphFormat format = formatBase as ComponentPro.Word.ParagraphFormat;
         string styleId;
@@ -1106,7 +1116,7 @@ internal partial class c_UXA
                     // The element matching c_GZZ is read into the last section before a new
                     // section is added. Reversing these steps would write the settings into the
                     // new section.
-                    c_J0Z(reader, new c_UXA.c_VXA(c_K1Z), (ComponentPro.Word.INode)c_U7Q.LastSection);
+                    c_J0Z(reader, new c_EXA.c_VXA(c_K1Z), (ComponentPro.Word.INode)c_U7Q.LastSection);
                     c_U7Q.AddSection();
                     break;
                 }
@@ -1148,7 +1158,7 @@ internal partial class c_UXA
                     // An rPr inside paragraph properties applies to the paragraph break's
                     // character format, not to the runs.
                     breakFormat = ownerParagraph.ParagraphBreakFormat;
-                    c_J0Z(reader, new c_UXA.c_WXA(ReadCharacterProperty), breakFormat);
+                    c_J0Z(reader, new c_EXA.c_WXA(ReadCharacterProperty), breakFormat);
                     break;
                 }
 
@@ -1159,7 +1169,7 @@ internal partial class c_UXA
                         break;
                     }
 
-                    c_J0Z(reader, new c_UXA.c_WXA(c_O1Z), format);
+                    c_J0Z(reader, new c_EXA.c_WXA(c_O1Z), format);
                     break;
                 }
 
@@ -1237,11 +1247,11 @@ internal partial class c_UXA
                     // Borders go to the owner as a style only when it is an IStyle and the element
                     // has children. Otherwise they go through the INode handler.
                     if (style == null || reader.IsEmptyElement) {
-                        c_J0Z(reader, new c_UXA.c_VXA(c_WVX), format.c_NLW as ComponentPro.Word.INode);
+                        c_J0Z(reader, new c_EXA.c_VXA(c_WVX), format.c_NLW as ComponentPro.Word.INode);
                         break;
                     }
 
-                    c_J0Z(reader, new c_UXA.c_XXA(c_WVX), style);
+                    c_J0Z(reader, new c_EXA.c_XXA(c_WVX), style);
                     break;
                 }
 
@@ -1287,7 +1297,7 @@ internal partial class c_UXA
         }
     }
 
-    private void ReadFrameProperties(System.Xml.XmlTextReader reader, ComponentPro.Word.ParagraphFormat format)
+    private void ReadFrameProperties(System.Xml.XmlReader reader, ComponentPro.Word.ParagraphFormat format)
     {
         // c_AGY is set before the frame attributes are read, so the format is marked as framed
         // even when no anchor is recognised.
@@ -1297,7 +1307,7 @@ internal partial class c_UXA
         ReadFrameAnchors(reader, format);
     }
 
-    private void ReadFrameAnchors(System.Xml.XmlTextReader reader, ComponentPro.Word.ParagraphFormat format)
+    private void ReadFrameAnchors(System.Xml.XmlReader reader, ComponentPro.Word.ParagraphFormat format)
     {
         // read "hanchor"
         string horizontalAnchor = reader.GetAttribute("hAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

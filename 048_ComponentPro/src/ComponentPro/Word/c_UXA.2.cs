@@ -7,13 +7,14 @@ using System.Xml.Schema;
 namespace ComponentPro.Word
 {
     // for format reader
-    partial class c_UXA
+    partial class c_EXA
     {
         /// <summary>
         /// Returns the inline item built from the next element, or null when the element was
         /// consumed as a watermark picture and adds nothing to the paragraph.
         /// </summary>
-        private ParagraphItem c_OZX(XmlTextReader reader, Paragraph paragraph)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+        private ParagraphItem c_OZX(XmlReader reader, Paragraph paragraph)
         {
             XmlNode node = c_H0Z(reader);
             bool isRun = c_B5Z(node);
@@ -46,6 +47,7 @@ namespace ComponentPro.Word
             // Only the picture branch reaches this point.
             return null;
         }
+#endif
 
         private WordHorizontalAlignment c_C4Z(string value)
         {
@@ -174,7 +176,8 @@ namespace ComponentPro.Word
             return TextBoxLineStyle.Simple;
         }
 
-        private void c_L4X(XmlTextReader reader, Border border)
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+        private void c_L4X(XmlReader reader, Border border)
         {
             string value = reader.GetAttribute("type");
             if (value != null)
@@ -183,6 +186,7 @@ namespace ComponentPro.Word
             if (value != null)
                 border.LineWidth = ((float)int.Parse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture)) / 20.0f;
         }
+#endif
 
         /// <summary>
         /// Only the first watermark picture found is applied, because the check runs only while the
@@ -229,7 +233,7 @@ namespace ComponentPro.Word
             c_J0Z(shapeReader, new c_VXA(c_H5Z), watermark);
         }
 
-        private void c_H5Z(XmlTextReader reader, INode node)
+        private void c_H5Z(XmlReader reader, INode node)
         {
             TextWatermark wmark = node as TextWatermark;
 
@@ -267,7 +271,7 @@ namespace ComponentPro.Word
         /// Reads width and height from the shape style and sets a horizontal layout only when no
         /// rotation entry appears. With a rotation the layout keeps its previous value.
         /// </summary>
-        private void c_C4X(XmlTextReader reader, INode node)
+        private void c_C4X(XmlReader reader, INode node)
         {
             TextWatermark wmark = node as TextWatermark;
             string style = reader.GetAttribute("style");
@@ -305,7 +309,7 @@ namespace ComponentPro.Word
         /// Takes the font family from the first style entry and the size from the second. Size and
         /// saved dimensions are set only when the style has exactly two entries.
         /// </summary>
-        private void c_B4X(XmlTextReader reader, INode node,int height,int width)
+        private void c_B4X(XmlReader reader, INode node,int height,int width)
         {
             TextWatermark wmark = node as TextWatermark;
             string style = reader.GetAttribute("style");
@@ -371,7 +375,7 @@ namespace ComponentPro.Word
             return watermark;
         }
 
-        private void c_L5Z(XmlTextReader reader, INode node)
+        private void c_L5Z(XmlReader reader, INode node)
         {
             PictureWatermark watermark = node as PictureWatermark;
 
@@ -418,7 +422,7 @@ namespace ComponentPro.Word
         /// Colours are set before the shading, and the radial branch reads the inner markup of the
         /// element.
         /// </summary>
-        private void c_K5X(XmlTextReader reader, Background background)
+        private void c_K5X(XmlReader reader, Background background)
         {
             string type = reader.GetAttribute("type");
             background.Type = BackgroundType.Gradient;
@@ -431,7 +435,7 @@ namespace ComponentPro.Word
                 c_P5X(reader, background.Gradient);
         }
 
-        private void c_N5X(XmlTextReader reader, Background background)
+        private void c_N5X(XmlReader reader, Background background)
         {
             BackgroundGradient gradient = background.Gradient;
             // An empty background colour gives white as the first gradient colour; a missing
@@ -452,7 +456,7 @@ namespace ComponentPro.Word
         /// Maps the angle to a shading style. Angles other than none, -90, -135 and -45 leave the
         /// style unchanged.
         /// </summary>
-        private void c_P5X(XmlTextReader reader, BackgroundGradient gradient)
+        private void c_P5X(XmlReader reader, BackgroundGradient gradient)
         {
             string focus = reader.GetAttribute("focus");
             string angle = reader.GetAttribute("angle");
@@ -472,7 +476,7 @@ namespace ComponentPro.Word
         /// Any child content makes this a corner gradient whose focus position sets the variant;
         /// with no children it is a centre gradient.
         /// </summary>
-        private void c_O5X(XmlTextReader reader, BackgroundGradient gradient)
+        private void c_O5X(XmlReader reader, BackgroundGradient gradient)
         {
             string focusPosition = reader.GetAttribute("focusposition");
             string focus = reader.GetAttribute("focus");
@@ -514,7 +518,7 @@ namespace ComponentPro.Word
             return GradientShadingVariant.ShadingOut;
         }
 
-        private void c_J9X(XmlTextReader reader, FormatBase format)
+        private void c_J9X(XmlReader reader, FormatBase format)
         {
             ParagraphFormat paragraphFormat = format as ParagraphFormat;
             // Without an owner there is no list format to fill, so nothing is read.
@@ -593,7 +597,7 @@ namespace ComponentPro.Word
         /// Reads children until the reader returns to an element with the same local name as the
         /// one it started on.
         /// </summary>
-        private void c_O9X(XmlTextReader reader, ListFormat listFormat)
+        private void c_O9X(XmlReader reader, ListFormat listFormat)
         {
             string elementName = reader.LocalName;
             reader.Read();
@@ -669,7 +673,7 @@ namespace ComponentPro.Word
             c_J0Z(numberingReader, new c_VXA(c_P5Z), null);
         }
 
-        private void c_P5Z(XmlTextReader reader, INode node)
+        private void c_P5Z(XmlReader reader, INode node)
         {
             switch (reader.LocalName)
             {
@@ -689,7 +693,7 @@ namespace ComponentPro.Word
         /// Loads a picture bullet and records it by bullet id, but only when the id is not empty
         /// and an image was loaded.
         /// </summary>
-        private void c_Q5Z(XmlTextReader reader)
+        private void c_Q5Z(XmlReader reader)
         {
             string bulletId = reader.GetAttribute("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             XmlNode bulletNode = c_H0Z(reader);
@@ -714,7 +718,7 @@ namespace ComponentPro.Word
         /// Links a numbering id to the list style of its abstract definition. The abstract
         /// definition must already be read; otherwise the numId gets no list style.
         /// </summary>
-        private void c_NAY(XmlTextReader reader)
+        private void c_NAY(XmlReader reader)
         {
             string numId = reader.GetAttribute("numId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string elementName = reader.LocalName;
@@ -743,7 +747,7 @@ namespace ComponentPro.Word
         /// Builds a list style from an abstract definition, adds it to the document, and records
         /// its name under the abstract id for later num elements.
         /// </summary>
-        private void c_R5Z(XmlTextReader reader)
+        private void c_R5Z(XmlReader reader)
         {
             string abstractNumId = reader.GetAttribute("abstractNumId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -759,7 +763,7 @@ namespace ComponentPro.Word
             c_A0Z.Add(abstractNumId, listStyle.Name);
         }
 
-        private void c_R5Z(XmlTextReader reader, IStyle style)
+        private void c_R5Z(XmlReader reader, IStyle style)
         {
             ListStyle listStyle = style as ListStyle;
             switch (reader.LocalName)
@@ -786,7 +790,7 @@ namespace ComponentPro.Word
         /// All overrides of one numId share a single override set; its name includes a new GUID so
         /// each set's name is unique.
         /// </summary>
-        private void c_AAY(XmlTextReader reader, string numId)
+        private void c_AAY(XmlReader reader, string numId)
         {
             c_MZA overrides = null;
             string levelText = reader.GetAttribute("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -821,7 +825,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_AAY(XmlTextReader reader, OverrideLevelFormat overrideLevel)
+        private void c_AAY(XmlReader reader, OverrideLevelFormat overrideLevel)
         {
             XmlNode overrideNode = c_H0Z(reader);
 
@@ -863,7 +867,7 @@ namespace ComponentPro.Word
         /// Reads at least one child, and stops at the end of input or at the closing element with
         /// the same name.
         /// </summary>
-        private void c_T5Z(XmlTextReader reader, ListLevel level)
+        private void c_T5Z(XmlReader reader, ListLevel level)
         {
             string elementName = reader.LocalName;
             reader.Read();
@@ -876,7 +880,7 @@ namespace ComponentPro.Word
             while (!reader.EOF && reader.LocalName != elementName);
         }
 
-        private void c_MAY(XmlTextReader reader, ListLevel level)
+        private void c_MAY(XmlReader reader, ListLevel level)
         {
             ListLevel listLevel = level;
             switch (reader.LocalName)

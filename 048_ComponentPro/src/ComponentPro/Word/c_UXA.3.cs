@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Xml;
 namespace ComponentPro.Word
 {
-internal partial class c_UXA
+internal partial class c_EXA
 {
 	private enum c_HXA { A, B, C };
 
-	private delegate void c_VXA(XmlTextReader reader, INode node);
-	private delegate void c_WXA(XmlTextReader reader, FormatBase format);
-	private delegate void c_XXA(XmlTextReader reader, IStyle style);
+	private delegate void c_VXA(XmlReader reader, INode node);
+	private delegate void c_WXA(XmlReader reader, FormatBase format);
+	private delegate void c_XXA(XmlReader reader, IStyle style);
 
 	/// <summary>
 	/// Returns true only for a VML picture that is neither a text box nor an OLE object and whose
@@ -158,7 +158,7 @@ internal partial class c_UXA
 		return text;
 	}
 
-	void c_R0Z(XmlTextReader reader)
+	void c_R0Z(XmlReader reader)
 	{
 		if (reader.LocalName == string.Empty)
 		{

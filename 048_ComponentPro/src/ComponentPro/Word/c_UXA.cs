@@ -8,9 +8,9 @@ using System.Drawing;
 using System.Globalization;
 
 namespace ComponentPro.Word {
-	internal partial class c_UXA {
+	internal partial class c_EXA {
 
-		private void ReadSectionProperty(XmlTextReader reader, INode node) {
+		private void ReadSectionProperty(XmlReader reader, INode node) {
 			switch(reader.LocalName) {
 				case "headerReference":
 				case "footerReference": {
@@ -79,7 +79,7 @@ namespace ComponentPro.Word {
 			}
 		}
 
-		private void ReadPageNumberType(Section section, XmlTextReader reader) {
+		private void ReadPageNumberType(Section section, XmlReader reader) {
 			string format = reader.GetAttribute("fmt", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
 			if (format != null && format != string.Empty) {
@@ -109,7 +109,8 @@ namespace ComponentPro.Word {
 			}
 		}
 
-		private void ReadTextDirection(XmlTextReader reader, INode node) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadTextDirection(XmlReader reader, INode node) {
 			string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
 			if (value == null) return;
@@ -134,8 +135,10 @@ namespace ComponentPro.Word {
 					break;
 			}
 		}
+#endif
 
-		private void ReadColumns(XmlTextReader reader, Section section) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadColumns(XmlReader reader, Section section) {
 			string separator = reader.GetAttribute("sep", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (separator != null && separator == "1") {
 				section.PageSetup.c_HJY = true;
@@ -149,15 +152,17 @@ namespace ComponentPro.Word {
 				ReadEqualColumns(reader, section);
 			}
 		}
+#endif
 
-		private bool IsEqualWidth(XmlTextReader reader) {
+		private bool IsEqualWidth(XmlReader reader) {
 			if(reader.GetAttribute("equalWidth", "http://schemas.openxmlformats.org/wordprocessingml/2006/main") == "0") {
 				return false;
 			}
 			return true;
 		}
 
-		private void ReadEqualColumns(XmlTextReader reader, Section section) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadEqualColumns(XmlReader reader, Section section) {
 			float pageWidth = section.PageSetup.PageSize.Width * 20f;
 			float leftMargin = section.PageSetup.Margins.Left * 20f;
 			float rightMargin = section.PageSetup.Margins.Right * 20f;
@@ -179,8 +184,9 @@ namespace ComponentPro.Word {
 				section.Columns.Add(column);
 			}
 		}
+#endif
 
-		private void ReadColumn(XmlTextReader reader, INode node) {
+		private void ReadColumn(XmlReader reader, INode node) {
 			Section section = node as Section;
 			float space = float.MaxValue, width = float.MaxValue;
 			if (reader.GetAttribute("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main") != null) {
@@ -201,6 +207,7 @@ namespace ComponentPro.Word {
 
 		}
 
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
 		private void SetSectionBreakType(Section section, string type) {
 			switch (type) {
 				case "nextColumn":
@@ -220,7 +227,9 @@ namespace ComponentPro.Word {
 					break;
 			}
 		}
-		private void ReadPageSize(XmlTextReader reader, Section section) {
+#endif
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadPageSize(XmlReader reader, Section section) {
 			float height = float.Parse(reader.GetAttribute("h", "http://schemas.openxmlformats.org/wordprocessingml/2006/main")) / 20f;
 			float width = float.Parse(reader.GetAttribute("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main")) / 20f;
 
@@ -230,8 +239,10 @@ namespace ComponentPro.Word {
 				section.PageSetup.Orientation = (orientation == "landscape") ? PageOrientation.Landscape : PageOrientation.Portrait;
 			}
 		}
+#endif
 
-		private void ReadPageBorders(XmlTextReader reader, Section section) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadPageBorders(XmlReader reader, Section section) {
 			string offsetFrom = reader.GetAttribute("offsetFrom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (offsetFrom != null) {
 				section.PageSetup.PageBorderDistanceFrom = (offsetFrom == "page") ? PageBorderDistanceFrom.Page : PageBorderDistanceFrom.Text;
@@ -244,8 +255,10 @@ namespace ComponentPro.Word {
 			}
 			c_J0Z(reader, new c_VXA(c_WVX), section);
 		}
+#endif
 
-		private void ReadPageMargins(XmlTextReader reader, Section section) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadPageMargins(XmlReader reader, Section section) {
 			float top = ReadMargin(reader, "top"), right = ReadMargin(reader, "right"), bottom = ReadMargin(reader, "bottom"), left = ReadMargin(reader, "left");
 			float footer = ReadMargin(reader, "footer"), header = ReadMargin(reader, "header"), gutter = ReadMargin(reader, "gutter");
 			section.PageSetup.Margins = new MarginsF(left, top, right, bottom);
@@ -259,8 +272,10 @@ namespace ComponentPro.Word {
 			}
 			c_HRX = gutter;
 		}
+#endif
 
-		private float ReadMargin(XmlTextReader reader, string name) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private float ReadMargin(XmlReader reader, string name) {
 			float value = (name == "footer" || name == "header") ? (-1) : 0;
 			string attribute = reader.GetAttribute(name, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (attribute != null) {
@@ -268,8 +283,9 @@ namespace ComponentPro.Word {
 			}
 			return value;
 		}
+#endif
 
-		private void ReadDocGrid(XmlTextReader reader, Section section) {
+		private void ReadDocGrid(XmlReader reader, Section section) {
 			float linePitch = c_G0Z(reader, "linePitch", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (linePitch == float.MaxValue) return;
 			section.PageSetup.c_CJY = linePitch;
@@ -289,7 +305,8 @@ namespace ComponentPro.Word {
 			}
 		}
 
-		private void ReadVerticalAlignment(XmlTextReader reader, Section section) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadVerticalAlignment(XmlReader reader, Section section) {
 			string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (value != null) {
 				switch (value) {
@@ -308,8 +325,10 @@ namespace ComponentPro.Word {
 				}
 			}
 		}
+#endif
 
-		private void ReadLineNumbering(XmlTextReader reader, Section section) {
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+		private void ReadLineNumbering(XmlReader reader, Section section) {
 			PageSetup pageSetup = section.PageSetup;
 			pageSetup.c_ZHY = true;
 			string value = reader.GetAttribute("countBy", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -341,9 +360,10 @@ namespace ComponentPro.Word {
 				}
 			}
 		}
+#endif
 		#region DocumentObject
 
-		private void ReadRunChild(XmlTextReader reader, INode node) {
+		private void ReadRunChild(XmlReader reader, INode node) {
 			Paragraph paragraph = node as Paragraph;
 			ParagraphItem item = null;
 			switch (reader.LocalName) {
@@ -436,7 +456,7 @@ namespace ComponentPro.Word {
 			}
 		}
 		
-		private TextRange ReadText(XmlTextReader reader, INode node) {
+		private TextRange ReadText(XmlReader reader, INode node) {
 			if(c_XSW is MergeField || c_XSW is TextFormField) {
 				TextRange target;
 				if (c_XSW is TextFormField)
@@ -479,7 +499,7 @@ namespace ComponentPro.Word {
 			return textRange;
 		}
 
-		private void ReadSymbol(XmlTextReader reader, INode node) {
+		private void ReadSymbol(XmlReader reader, INode node) {
 			string fontName = reader.GetAttribute("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			string charCode = reader.GetAttribute("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (fontName == null || charCode == null) { return; }
@@ -494,7 +514,7 @@ namespace ComponentPro.Word {
 			c_N3Z(symbol);
 		}
 
-		private ParagraphItem ReadDrawing(XmlTextReader reader) {
+		private ParagraphItem ReadDrawing(XmlReader reader) {
 			var drawingNode = c_H0Z(reader);
 			var isPicture = c_O3Z(drawingNode);
 			if(isPicture == true) {
@@ -503,7 +523,7 @@ namespace ComponentPro.Word {
 				return CreateShape(drawingNode);
 			}
 		}
-		private void ReadBreak(XmlTextReader reader, INode node) {
+		private void ReadBreak(XmlReader reader, INode node) {
 			Paragraph paragraph = node as Paragraph;
 			Break breakItem = null;
 			//<w:br w:type="line"/> or <w:cr/>
@@ -525,6 +545,7 @@ namespace ComponentPro.Word {
 		#region Header/Footer
 
 		/// <param name="isHeader">If true, the part is read into a header; otherwise into a footer.</param>
+#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
 		private void ReadHeaderFooter(HeaderFooterManager headersFooters, c_UYA part, string type, bool isHeader) {
 			HeaderFooter headerFooter = null;
 			XmlTextReader reader = new XmlTextReader(part.c_ZCG);
@@ -555,10 +576,11 @@ namespace ComponentPro.Word {
 				c_J0Z(reader, new c_VXA(c_CUX), headerFooter);
 			}
 		}
+#endif
 		
 		#endregion
 
-		private void ReadHyperlink(XmlTextReader reader, INode node) {
+		private void ReadHyperlink(XmlReader reader, INode node) {
 			string relationId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 			string anchor = reader.GetAttribute("anchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (relationId == null && anchor == null) return;
@@ -619,7 +641,7 @@ namespace ComponentPro.Word {
 			c_RYX(fieldEnd, paragraph);
 		}
 		
-		private void ReadHyperlinkContent(XmlTextReader reader, Paragraph paragraph) {
+		private void ReadHyperlinkContent(XmlReader reader, Paragraph paragraph) {
 			XmlNode hyperlinkNode = c_H0Z(reader);
 			if (hyperlinkNode.ChildNodes.Count != 0) {
 				XmlTextReader contentReader = new XmlTextReader(hyperlinkNode.OuterXml, XmlNodeType.Element, null);

@@ -3,6 +3,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Xml;
 
 namespace ComponentPro.Word
@@ -10,6 +11,21 @@ namespace ComponentPro.Word
     internal partial class c_EXA
     {
         private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+
+        // The fields its parts read and set and no part declares: the relationships part of the part being read
+        // ("header1.xml.rels", ... ; empty for the main document), the character format a run inherits from the
+        // pending field or paragraph mark, the text held back while a merge field's code is read, and the flag that
+        // tells the reading loop its reader has already been advanced.
+        private string c_JRX = string.Empty;
+        private CharacterFormat c_OYZ;
+        private StringBuilder c_ASX = new StringBuilder();
+        private bool c_VYZ;
+
+        // The text of the element the reader is on; the reader is left after it.
+        private string c_G9X(XmlReader reader)
+        {
+            return reader.ReadElementContentAsString();
+        }
 
         // Steps over whitespace, comments and processing instructions to the next element, text or end tag.
         private void c_AUX(XmlReader reader)
