@@ -445,8 +445,8 @@ namespace ComponentPro.Word
 
 		internal InlineShapeObject InlineObject
 		{
-			get { return inlineObject; }
-			set { inlineObject = value; }
+			get { return ShapeFormat; }
+			set { ShapeFormat = value; }
 		}
 
 		internal SizeF DefinedSize

@@ -228,6 +228,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The picture's shape (its inline shape object: descriptor, container).
+        /// </summary>
+        internal InlineShapeObject c_V9A
+        {
+            get { return ShapeFormat; }
+        }
+
+        /// <summary>
         /// The image's own size (before scaling).
         /// </summary>
         internal SizeF c_RYL
