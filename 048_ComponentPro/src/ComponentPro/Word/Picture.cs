@@ -1077,7 +1077,7 @@ namespace ComponentPro.Word
 		{
 			// Init also clears the inline shape parameters so none carry over from the previous
 			// image.
-			inlineObject.Parameters = null;
+			InlineObject.Parameters = null;
 			isMetafile = false;
 			size = new SizeF(Single.MinValue, Single.MinValue);
 			isLinked = false;
