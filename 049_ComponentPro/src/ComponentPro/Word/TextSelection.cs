@@ -375,7 +375,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal TextSelectionList SelectionList;
+        internal List<TextSelection> SelectionList;
 
         /// <summary>
         /// Keeps other selections in the same list valid after this one splits a shared range. A

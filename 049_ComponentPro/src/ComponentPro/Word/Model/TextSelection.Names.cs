@@ -4,9 +4,14 @@ namespace ComponentPro.Word
     public partial class TextSelection
     {
         /// <summary>
-        /// The matches of one search the selection is one of.
+        /// The matches of one search the selection is one of (SelectionList, which the selection updates when it
+        /// splits its ranges).
         /// </summary>
-        internal c_GDB c_E94;
+        internal c_GDB c_E94
+        {
+            get { return SelectionList as c_GDB; }
+            set { SelectionList = value; }
+        }
 
         internal Paragraph c_VEZ
         {
