@@ -49,3 +49,23 @@ internal class c_S1A
 internal class SearchPatternTranslator : c_S1A
 {
 }
+
+/// <summary>
+/// 048's and 049's bodies refuse a replace pattern that matches the empty string (it would match between every
+/// two characters): Helper.IsPatternMatchedEmpty and ReUtils.againstTrivialMatch.
+/// </summary>
+internal static class Helper
+{
+    internal static bool IsPatternMatchedEmpty(Regex pattern)
+    {
+        return pattern.Match(string.Empty).Success;
+    }
+}
+
+internal static class ReUtils
+{
+    internal static bool againstTrivialMatch(Regex pattern)
+    {
+        return Helper.IsPatternMatchedEmpty(pattern);
+    }
+}
