@@ -772,7 +772,7 @@ namespace CP.Word
 
             int position = c_L2W();
             c_G8A shape = new c_G8A();
-            c_C0A.c_QTW((c_A8A)shape, format);
+            c_C0A.c_QTW(shape, format);
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
             c_EVW(c_QDB.H);
 

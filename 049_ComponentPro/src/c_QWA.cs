@@ -1,0 +1,68 @@
+// Written from its callers (c_PWA, ListFormatConverter, RtfDocumentReader, CommentMark, c_YXA, c_K2A): registries
+// the .doc reader and writer share across one run: list ids and override indexes by list style name (c_QWA), the
+// comment ids of copied comment marks (c_PZA), and the layouter's cache (c_A3A).
+using System.Collections.Generic;
+
+/// <summary>The list styles the .doc reader and writer made, by list id (c_TSW) and by list override index
+/// (c_B9W); both are cleared when a document is read or written.</summary>
+internal class c_QWA
+{
+    internal static readonly c_QWA c_XBG = new c_QWA();
+
+    internal readonly Dictionary<int, string> c_TSW = new Dictionary<int, string>();
+    internal readonly Dictionary<int, string> c_B9W = new Dictionary<int, string>();
+
+    /// <summary>Whether a list id was made for this list style.</summary>
+    internal bool c_D8W(string listStyleName)
+    {
+        return c_TSW.ContainsValue(listStyleName);
+    }
+}
+
+/// <summary>Comment ids: the ids the DOCX writer has written (c_A7Y), and new ids for copied comment marks, so a
+/// copied start and end mark pair up with each other and not with the original's.</summary>
+internal static class c_PZA
+{
+    internal static readonly List<int> c_A7Y = new List<int>();
+    private static readonly Dictionary<int, int> openStarts = new Dictionary<int, int>();
+    private static int nextId;
+
+    /// <summary>The id a copy of a mark takes: a start mark draws a new id, above any seen so far; the end mark of
+    /// the same comment then takes the id its start drew (or keeps its own when none was drawn).</summary>
+    internal static int c_L52(int index, bool start)
+    {
+        if (index >= nextId)
+            nextId = index + 1;
+        if (start)
+        {
+            int id = nextId++;
+            openStarts[index] = id;
+            return id;
+        }
+        int startId;
+        if (openStarts.TryGetValue(index, out startId))
+        {
+            openStarts.Remove(index);
+            return startId;
+        }
+        return index;
+    }
+}
+
+/// <summary>The layouter's cache of measured text, which c_K2A.c_EB4 empties before a new layout.</summary>
+internal class c_A3A
+{
+    internal static readonly c_A3A c_XBG = new c_A3A();
+
+    private readonly Dictionary<string, float> widths = new Dictionary<string, float>();
+
+    internal Dictionary<string, float> Widths
+    {
+        get { return widths; }
+    }
+
+    internal void c_GC5()
+    {
+        widths.Clear();
+    }
+}
