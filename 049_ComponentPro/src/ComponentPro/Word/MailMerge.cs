@@ -446,8 +446,9 @@ namespace ComponentPro.Word
 						break;
 				}
 
-				// Paste repeated body data
-				bodyData.PasteAt(bodySelecton.Body, bodySelecton.ItemEndIndex, bodySelecton.ParagraphItemEndIndex);
+				// Paste repeated body data right after the group's end field (ParagraphItemEndIndex is
+				// inclusive; PasteAt takes the position to insert at).
+				bodyData.PasteAt(bodySelecton.Body, bodySelecton.ItemEndIndex, bodySelecton.ParagraphItemEndIndex + 1);
 				
 				// Apend next repeat to items that already pasted.
 				int paragraphItemIndex = 0;

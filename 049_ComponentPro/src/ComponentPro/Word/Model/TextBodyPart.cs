@@ -83,9 +83,10 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Pastes copies of the items after the item of the paragraph at the body's index: one paragraph's items
-        /// go into that paragraph; more items split it, the first's items joining its head and the last's its
-        /// tail.
+        /// Pastes copies of the items into the paragraph at the body's index, at the paragraph item index (the
+        /// position the replacers get back from c_UG2, as TextSelection.InsertCopy takes it): one paragraph's
+        /// items go into that paragraph; more items split it there, the first's items joining its head and the
+        /// last's its tail. At a body item that is not a paragraph, the copies go in after it.
         /// </summary>
         public void PasteAt(Body target, int itemIndex, int paragraphItemIndex)
         {
@@ -119,7 +120,7 @@ namespace ComponentPro.Word
                 }
                 return;
             }
-            int split = Math.Min(paragraphItemIndex + 1, anchor.Items.Count);
+            int split = Math.Min(Math.Max(paragraphItemIndex, 0), anchor.Items.Count);
             Paragraph tail = null;
             if (BodyItems.Count > 1)
             {
