@@ -445,8 +445,8 @@ namespace ComponentPro.Word
 
 		internal InlineShapeObject InlineObject
 		{
-			get { return inlineObject; }
-			set { inlineObject = value; }
+			get { return ShapeFormat; }
+			set { ShapeFormat = value; }
 		}
 
 		internal SizeF DefinedSize
@@ -1077,7 +1077,7 @@ namespace ComponentPro.Word
 		{
 			// Init also clears the inline shape parameters so none carry over from the previous
 			// image.
-			inlineObject.Parameters = null;
+			InlineObject.Parameters = null;
 			isMetafile = false;
 			size = new SizeF(Single.MinValue, Single.MinValue);
 			isLinked = false;
