@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 
 namespace ComponentPro.Word
 {
-  internal class TextFinder
+  internal partial class TextFinder
   {
     private List<Paragraph> m_pendingParagraphs;
 
