@@ -12,7 +12,10 @@ internal class c_FDB : TableStream
 
     internal c_DDB c_WGX { get { return FileInfo; } }
     internal c_X9A c_OMX { get { return Footnotes; } }
-    internal c_R7A c_QMX { get { return Endnotes; } }
+    /// <summary>The endnotes' tables. TableStream's names of the two note tables are the other way round from the
+    /// FIB fields they read: its Comments (c_Y7A, two-byte entries at fcPlcfendRef/Txt) holds the endnotes, its
+    /// Endnotes (c_R7A, 30-byte entries at fcPlcfandRef/Txt) the comments.</summary>
+    internal c_Y7A c_QMX { get { return Comments; } }
     /// <summary>The comments' tables (author names, one c_X3A per comment, the commented ranges): the readers and
     /// writers of the comment story ask them by these names. TableStream's own Comments (a c_Y7A, which has no
     /// authors) stays unused by them.</summary>
@@ -51,11 +54,10 @@ internal class c_FDB : TableStream
     }
     internal void c_GP8(c_LCB styles) { ApplyStyles(styles); }
     // c_RDB.E is the comment story and c_RDB.D the endnotes' (as the story readers c_QCB and c_RCB set them);
-    // TableStream.HasStory answers E with the endnotes.
+    // TableStream.HasStory answers them from the tables at the matching FIB fields (see c_QMX).
     internal bool c_KJX(c_RDB story)
     {
-        if (story == c_RDB.E) return annotations != null && annotations.c_WLC > 0;
-        if (story == c_RDB.D) return HasStory(c_RDB.E);
+        if (story == c_RDB.E && annotations != null) return annotations.c_WLC > 0;
         return HasStory(story);
     }
     internal uint c_L77(uint cp) { return GetFileOffset(cp); }
