@@ -522,7 +522,7 @@ namespace ComponentPro.Word
 				c_QPY();
 				if (c_BPY.Count > 0 || c_EOY.Count > 0)
 				{
-					c_RPY();
+					saveCommentRelations();
 				}
 			}
 			if (c_UOY)
@@ -530,7 +530,7 @@ namespace ComponentPro.Word
 				c_SPY(true);
 				if (c_APY.Count > 0 || c_HOY.Count > 0)
 				{
-					c_TPY();
+					saveEndnoteRelations();
 				}
 			}
 			if (c_TOY)
@@ -538,7 +538,7 @@ namespace ComponentPro.Word
 				c_SPY(false);
 				if (c_ZOY.Count > 0 || c_GOY.Count > 0)
 				{
-					c_UPY();
+					saveFootnoteRelations();
 				}
 			}
 			c_VPY();

@@ -184,7 +184,7 @@ namespace ComponentPro.Word
         private void saveEndnoteRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_APY);
@@ -202,7 +202,7 @@ namespace ComponentPro.Word
         private void saveFootnoteRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_ZOY);
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
         void saveCommentRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_BPY);
@@ -231,7 +231,7 @@ namespace ComponentPro.Word
         void saveDocumentRels()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             string rel;
@@ -312,7 +312,7 @@ namespace ComponentPro.Word
         void saveNumberingRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_ROY);
