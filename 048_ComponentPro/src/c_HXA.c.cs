@@ -727,7 +727,7 @@ internal partial class c_JXA
             oleObject.c_Y3Y.c_DNW(oleObject.Owner);
             this.c_OYY(oleObject.c_Y3Y);
         }
-        else if (oleObject.Container == null && oleObject.LinkType == OlePictureLinking.Store)
+        else if (oleObject.Container == null && oleObject.LinkType == OleLinkType.Embed)
         {
             return;
         }
@@ -759,7 +759,7 @@ internal partial class c_JXA
     private void c_C4Y(OleObject oleObject, string shapeId)
     {
         this.c_VGR.WriteStartElement("OLEObject", "urn:schemas-microsoft-com:office:office");
-        string value = oleObject.LinkType == OlePictureLinking.Store ? "Embed" : "Link";
+        string value = oleObject.LinkType == OleLinkType.Embed ? "Embed" : "Link";
         this.c_VGR.WriteAttributeString("Type", value);
         this.c_VGR.WriteAttributeString("ProgID", oleObject.ObjectType);
         this.c_VGR.WriteAttributeString("ShapeID", shapeId);
@@ -774,7 +774,7 @@ internal partial class c_JXA
         string text = null;
         // A stored object whose storage name was already written reuses its relationship id and
         // adds no second embedding. Linked objects always get a fresh id and are never cached.
-        if (this.c_NOY.ContainsKey(oleObject.OleStorageName) && oleObject.LinkType == OlePictureLinking.Store)
+        if (this.c_NOY.ContainsKey(oleObject.OleStorageName) && oleObject.LinkType == OleLinkType.Embed)
         {
             text = this.c_NOY[oleObject.OleStorageName];
             this.c_VGR.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
@@ -784,12 +784,12 @@ internal partial class c_JXA
         {
             text = this.c_HSY();
             this.c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
-            if (oleObject.LinkType == OlePictureLinking.Store)
+            if (oleObject.LinkType == OleLinkType.Embed)
             {
                 this.c_NOY.Add(oleObject.OleStorageName, text);
             }
             string text2 = null;
-            if (oleObject.LinkType == OlePictureLinking.Store)
+            if (oleObject.LinkType == OleLinkType.Embed)
             {
                 this.c_VGR.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
                 // The embedded file is kept per header or footer when the object lives in one, and

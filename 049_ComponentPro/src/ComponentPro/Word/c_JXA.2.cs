@@ -19,7 +19,7 @@ internal partial class c_JXA
         {
             CellFormat cellFormat = cell.CellFormat;
             if ((cellFormat.BackColor != System.Drawing.Color.Empty) || (cell.c_WUN != Color.Empty)
-                || (cell.c_AWX != ColorBlendMode.Direct))
+                || (cell.c_AWX != TextureStyle.TextureNone))
             {
                 this.c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 // A fill whose Name is "ffffff" is written as "auto" rather than as a hex value.
@@ -48,7 +48,7 @@ internal partial class c_JXA
 
                 this.c_VGR.WriteEndElement();
             }
-            else if ((rowFormat.BackColor != System.Drawing.Color.Empty) || (rowFormat.c_AWX != ColorBlendMode.Direct))
+            else if ((rowFormat.BackColor != System.Drawing.Color.Empty) || (rowFormat.c_AWX != TextureStyle.TextureNone))
             {
                 this.c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 if (rowFormat.BackColor.Name == "ffffff")
@@ -65,7 +65,7 @@ internal partial class c_JXA
 
                 this.c_VGR.WriteEndElement();
             }
-            else if ((tableFormat.BackColor != System.Drawing.Color.Empty) || (tableFormat.c_AWX != ColorBlendMode.Direct))
+            else if ((tableFormat.BackColor != System.Drawing.Color.Empty) || (tableFormat.c_AWX != TextureStyle.TextureNone))
             {
                 this.c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 if (tableFormat.BackColor.Name == "ffffff")

@@ -1,0 +1,72 @@
+// Written from its callers (the Word 2010 writer c_JXA, for paragraphs, list levels, styles and headers/footers): the
+// properties inside a w:pPr the caller opened, which no part of c_JXA writes.
+using System.Globalization;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_JXA
+    {
+        /// <summary>
+        /// Writes the paragraph properties in the order the schema wants them: keep with next, keep lines, page break
+        /// before, widow control, right-to-left, spacing (before, after and line, in twips; a multiple line spacing
+        /// in 240ths of a line), indentation (left, right, first line or hanging) and alignment.
+        /// </summary>
+        private void c_NQY(ParagraphFormat format, Paragraph paragraph)
+        {
+            if (format == null)
+                return;
+            WriteToggle("keepNext", format.KeepFollow);
+            WriteToggle("keepLines", format.Keep);
+            WriteToggle("pageBreakBefore", format.PageBreakBefore);
+            WriteValue("widowControl", format.WidowControl ? "1" : "0");
+            WriteToggle("bidi", format.Bidi);
+
+            c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("before", WordprocessingNamespace, Twips(format.BeforeSpacing));
+            c_VGR.WriteAttributeString("after", WordprocessingNamespace, Twips(format.AfterSpacing));
+            if (format.LineSpacing > 0)
+            {
+                switch (format.LineSpacingRule)
+                {
+                    case LineSpacingRule.Multiple:
+                        // The line spacing counts points of a 12-point line: 12 is single spacing, 240 in the markup.
+                        c_VGR.WriteAttributeString("line", WordprocessingNamespace, ((int)(format.LineSpacing * 20)).ToString(CultureInfo.InvariantCulture));
+                        c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
+                        break;
+                    case LineSpacingRule.Exactly:
+                        c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
+                        c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
+                        break;
+                    default:
+                        c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
+                        c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
+                        break;
+                }
+            }
+            c_VGR.WriteEndElement();
+
+            c_VGR.WriteStartElement("ind", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("left", WordprocessingNamespace, Twips(format.LeftIndent));
+            c_VGR.WriteAttributeString("right", WordprocessingNamespace, Twips(format.RightIndent));
+            if (format.FirstLineIndent >= 0)
+                c_VGR.WriteAttributeString("firstLine", WordprocessingNamespace, Twips(format.FirstLineIndent));
+            else
+                c_VGR.WriteAttributeString("hanging", WordprocessingNamespace, Twips(-format.FirstLineIndent));
+            c_VGR.WriteEndElement();
+
+            switch (format.HorizontalAlignment)
+            {
+                case HorizontalAlignment.Center: WriteValue("jc", "center"); break;
+                case HorizontalAlignment.Right: WriteValue("jc", "right"); break;
+                case HorizontalAlignment.Justify: WriteValue("jc", "both"); break;
+                default: WriteValue("jc", "left"); break;
+            }
+        }
+
+        // Points as twentieths of a point.
+        private static string Twips(float points)
+        {
+            return ((int)System.Math.Round(points * 20)).ToString(CultureInfo.InvariantCulture);
+        }
+    }
+}
