@@ -23,6 +23,13 @@ internal class c_Y5A : Sprm
         set { Opcode = value; }
     }
 
+    // The opcode as a number (the sprm's key in a grpprl; ModKey to the WordML reader, RevisionId to the DOCX
+    // writer's revision sprms).
+    internal int RevisionId
+    {
+        get { return OpcodeValue; }
+    }
+
     // The opcode as a number (the sprm's key in a grpprl; ModKey to the WordML reader).
     internal int ModKey
     {

@@ -759,6 +759,12 @@ namespace ComponentPro.Word
                 Properties[GetFullKey(key)] = name;
         }
 
+        /// <summary>
+        /// The revision sprms a paragraph mark or cell had in the original document (the DOCX writer merges a cell's into
+        /// its last paragraph mark); no reader sets them yet, so they stay null.
+        /// </summary>
+        internal c_W5A RevisionsOriginalIds;
+
         /// <summary>The run's sprms, as the WordML writer asks for them (null while the format has none).</summary>
         internal c_W5A c_NTW
         {

@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Drawing;
+using RevisionFormatCollection = c_W5A;
+using RevisionFormat = c_Y5A;
 
 namespace ComponentPro.Word
 {
