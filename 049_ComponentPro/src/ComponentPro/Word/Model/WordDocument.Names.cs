@@ -1,4 +1,4 @@
-// Written from its callers (048's text boxes and pictures moving into another document, both CellCollections, 048's
+// Written from its callers (048's text boxes and pictures moving into another document, both CellCollections, 049's WordField, 048's
 // reader, both bodies' replace with a document): WordDocument's members under the names they call.
 namespace ComponentPro.Word
 {
@@ -25,6 +25,15 @@ namespace ComponentPro.Word
         {
             get { return c_YNW; }
             set { c_YNW = value; }
+        }
+
+        /// <summary>
+        /// 049's field's name for the same flag: while it is set, a field keeps its cached result (048's twin,
+        /// ClearOldResult, tests c_YNW itself).
+        /// </summary>
+        internal bool IgnoreDataField
+        {
+            get { return c_YNW; }
         }
 
         /// <summary>
