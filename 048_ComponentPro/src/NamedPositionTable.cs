@@ -243,9 +243,9 @@ internal class NamedPositionTable : PositionTableBase {
 
 		internal void Read(BinaryReader reader, c_DDB info) {
 			ReadHeader(reader, info.c_UB6, info.c_VB6);
-			if (count > 0) {
-				positions = new c_Z3A(reader.BaseStream, count, info.c_EC6, info.c_FC6, info.c_GC6, info.c_HC6);
-			}
+			// A table without ranges (comments on a point) still gets its empty position list, which Add and
+			// Write use.
+			positions = count > 0 ? new c_Z3A(reader.BaseStream, count, info.c_EC6, info.c_FC6, info.c_GC6, info.c_HC6) : new c_Z3A();
 		}
 
 		internal void Add(int id, PositionRange range) {

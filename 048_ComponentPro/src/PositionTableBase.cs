@@ -112,12 +112,15 @@ internal abstract class PositionTableBase  {
 	}
 
 	protected virtual void WriteStarts(int finalPosition) {
-		foreach (int j in startPositions) {
-			writer.Write(j);
+		// One start per entry: after a read the list also holds the read closing position, which
+		// finalPosition replaces.
+		int count = System.Math.Min(startPositions.Count, entries.Count);
+		for (int i = 0; i < count; i++) {
+			writer.Write(startPositions[i]);
 		}
 		// The closing position is written only when at least one start exists. An empty table
 		// writes nothing.
-		if (startPositions.Count > 0) {
+		if (count > 0) {
 			writer.Write(finalPosition);
 		}
 	}

@@ -300,6 +300,71 @@ namespace ComponentPro.Word.Tests
             }
         }
     
+        // Data/comment.doc again, through the table the comment story's reader and writer ask (c_FDB.c_PFQ, a
+        // NamedPositionTable read entry by entry through c_O5A): the comment's author, initials and reference; a
+        // table written out and read again gives the same.
+        [Fact]
+        public void CommentTableGivesTheAuthorAndInitials()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+                byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
+                string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
+
+                NamedPositionTable comments = new NamedPositionTable(new MemoryStream(table), fib);
+                Assert.Equal("Ann Bee", comments.GetName(0));
+                Assert.Equal("AB", comments.GetEntry(0).c_HMX);
+                Assert.Equal('\x05', text[comments.GetStart(0)]);
+
+                c_DDB written = new c_DDB();
+                written.c_TYB(new MemoryStream(wordDocument));
+                MemoryStream output = new MemoryStream();
+                comments.Write(output, written);
+                NamedPositionTable again = new NamedPositionTable(new MemoryStream(output.ToArray()), written);
+                Assert.Equal("Ann Bee", again.GetName(0));
+                Assert.Equal("AB", again.GetEntry(0).c_HMX);
+                Assert.Equal(comments.GetStart(0), again.GetStart(0));
+            }
+        }
+
+        // The FIB record c_O6A (base, words, longs, offset/length pairs, each after its count) reads the WordDocument
+        // stream's FIB and writes it back byte for byte; its pairs are where c_DDB finds the comments' tables.
+        [Fact]
+        public void FibRecordIsWrittenBackAsRead()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
+            using (c_QQ compound = new c_QQ(file))
+            {
+                byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(new MemoryStream(wordDocument));
+
+                c_O6A record = new c_O6A();
+                record.c_ZCC(new MemoryStream(wordDocument), true);
+                Assert.Equal(0xA5EC, record.c_UTB.c_D65);
+                Assert.Equal(fib.c_K95, record.c_A95.c_B95.c_K95);
+                Assert.Equal(fib.c_M95, (int)record.c_A95.c_B95.c_M95);
+                byte[] output = new byte[record.c_QYB];
+                Assert.Equal(output.Length, record.c_CBC(output, 0));
+                Assert.Equal(wordDocument.Take(output.Length).ToArray(), output);
+            }
+        }
+
+        // A field's type from its code's first word, and the word of a type.
+        [Fact]
+        public void FieldCodeNamesItsType()
+        {
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, c_S4A.c_JVQ(" PAGE \\* MERGEFORMAT "));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, c_S4A.c_JVQ("PAGEREF _Toc1 \\h"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, c_S4A.c_JVQ("=2+3"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, c_S4A.c_JVQ("NOSUCHFIELD"));
+            Assert.Equal("MERGEFIELD", c_S4A.c_AYW(ComponentPro.Word.FieldType.FieldMergeField));
+        }
+
         // Data/box.doc (LibreOffice, from RTF): "Before", a text box holding "Box text", " After". The text box tables
         // at the FIB's offsets give the main text one shape anchor and a text box whose shape identifier is the
         // anchor's, at the start of the text box story (followed by the entry that closes the story after "Box
