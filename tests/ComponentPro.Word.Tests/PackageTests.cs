@@ -1,0 +1,72 @@
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using ComponentPro.Word;
+using Xunit;
+
+namespace ComponentPro.Word.Tests
+{
+    // The DOCX package under the names the DOCX reader and writer use (c_K4 the zip, c_TYA its folders and parts),
+    // the zlib inflater c_W3, and the OLE object types' program ids (c_UAB).
+    public class PackageTests
+    {
+        private static MemoryStream Text(string text)
+        {
+            return new MemoryStream(Encoding.UTF8.GetBytes(text));
+        }
+
+        // Three parts zipped and read back: a backslash path is the same entry as a slash path, the package gives
+        // a folder's parts (by name) and relationships (by path, as c_UXA asks them), a part's content, and no
+        // part for a missing name.
+        [Fact]
+        public void ZipPackageGivesItsFoldersAndParts()
+        {
+            c_K4 zip = new c_K4();
+            zip.c_WTM("word\\document.xml", Text("<w:document/>"), true, FileAttributes.Archive);
+            zip.c_WTM("word/_rels/document.xml.rels", Text("<Relationships/>"), true, FileAttributes.Archive);
+            zip.c_WTM("word/theme/theme1.xml", Text("<theme/>"), true, FileAttributes.Archive);
+            MemoryStream archive = new MemoryStream();
+            zip.c_CBC(archive, false);
+            archive.Position = 0;
+
+            c_K4 read = new c_K4();
+            read.c_FBG(archive, true);
+            Assert.Equal(3, read.Entries.Count);
+            Assert.True(read.c_UUD("word\\theme\\theme1.xml") >= 0);
+
+            c_TYA package = new c_TYA();
+            package.c_CFC(read);
+            Assert.Contains("document.xml", package.c_HTX("word/").c_JTX.Keys);
+            Assert.Contains("word/_rels/document.xml.rels", package.c_HTX("word/").c_WYA.Keys);
+            Assert.Null(package.c_ZUX("word/x.xml"));
+            Assert.Equal("<theme/>", new StreamReader(package.c_ZUX("word/theme/theme1.xml").c_ZCG).ReadToEnd());
+        }
+
+        // A zlib stream (header 78 9C, then deflate) inflated.
+        [Fact]
+        public void ZlibStreamIsInflated()
+        {
+            byte[] raw = Encoding.ASCII.GetBytes(new string('a', 1000) + "hello");
+            MemoryStream zlib = new MemoryStream();
+            zlib.WriteByte(0x78);
+            zlib.WriteByte(0x9C);
+            using (DeflateStream deflate = new DeflateStream(zlib, CompressionLevel.Optimal, true))
+                deflate.Write(raw, 0, raw.Length);
+            zlib.Position = 0;
+
+            byte[] buffer = new byte[4096];
+            int read = new c_W3(zlib).c_TYB(buffer, 0, buffer.Length);
+            Assert.Equal(raw.Length, read);
+            Assert.Equal("hello", Encoding.ASCII.GetString(buffer, read - 5, 5));
+        }
+
+        [Fact]
+        public void OleObjectTypeAndProgramIdMatch()
+        {
+            Assert.Equal("Excel.Sheet.12", c_UAB.c_EQC(OleObjectType.ExcelWorksheet, false));
+            Assert.Equal(OleObjectType.Word_97_2003_Document, c_UAB.c_KH3("word.document.8"));
+            Assert.Equal(OleObjectType.Unknown, c_UAB.c_KH3("No.Such.Program"));
+            Assert.Equal(new System.Guid("00020906-0000-0000-C000-000000000046"), c_UAB.c_O4Y(OleObjectType.Word_97_2003_Document));
+        }
+    }
+}
