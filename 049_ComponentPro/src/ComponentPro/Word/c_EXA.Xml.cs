@@ -21,6 +21,52 @@ namespace ComponentPro.Word
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
 
+        /// <summary>
+        /// A paragraph's properties (w:pPr) into the format, through the readers of each of them (spacing,
+        /// indentation, alignment, shading, borders) and the toggles; other properties are passed over. The reader is
+        /// left on the closing tag, as ReadRunProperties leaves it on its own.
+        /// </summary>
+        private void c_RUX(XmlReader reader, ParagraphFormat format)
+        {
+            if (reader.LocalName != "pPr")
+                throw new XmlException("Paragraph properties");
+            if (format == null)
+                throw new ArgumentException("Paragraph Format");
+            if (reader.IsEmptyElement)
+                return;
+            reader.Read();
+            c_AUX(reader);
+            while (!reader.EOF && !(reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "pPr"))
+            {
+                if (reader.NodeType == XmlNodeType.Element)
+                {
+                    switch (reader.LocalName)
+                    {
+                        case "spacing": ReadSpacing(reader, format); break;
+                        case "ind": ReadIndentation(reader, format); break;
+                        case "jc": ReadJustification(reader, format); break;
+                        case "shd": ReadShading(reader, format); break;
+                        case "pBdr": ReadBorderCollection(reader, format.Borders); break;
+                        case "keepNext": format.KeepFollow = c_T0X(reader); break;
+                        case "keepLines": format.Keep = c_T0X(reader); break;
+                        case "pageBreakBefore": format.PageBreakBefore = c_T0X(reader); break;
+                        case "widowControl": format.WidowControl = c_T0X(reader); break;
+                        case "bidi": format.Bidi = c_T0X(reader); break;
+                        default:
+                            if (!reader.IsEmptyElement)
+                            {
+                                reader.Skip();
+                                c_AUX(reader);
+                                continue;
+                            }
+                            break;
+                    }
+                }
+                reader.Read();
+                c_AUX(reader);
+            }
+        }
+
         // The text of the element the reader is on; the reader is left after it.
         private string c_G9X(XmlReader reader)
         {
