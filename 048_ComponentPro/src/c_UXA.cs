@@ -201,7 +201,7 @@ internal partial class c_EXA
 
         /// <summary>
         /// Fills the map with relationship id to (Type, Target) pairs and records ids whose
-        /// TargetMode is External in c_YZZ.
+        /// TargetMode is External in c_USX.
         /// </summary>
         private void c_U8X(XmlReader reader, Dictionary<string, DictionaryEntry> relations)
         {
@@ -240,9 +240,9 @@ internal partial class c_EXA
                     targetMode = reader.GetAttribute("TargetMode");
                     bool isExternal = targetMode == "External";
                     // The check keeps a second part that reuses an external id from throwing.
-                    if (isExternal && !c_YZZ.ContainsKey(id))
+                    if (isExternal && !c_USX.ContainsKey(id))
                     {
-                        c_YZZ.Add(id, isExternal);
+                        c_USX.Add(id, isExternal);
                     }
                 }
             } while (reader.LocalName != "Relationships");
@@ -829,7 +829,7 @@ internal partial class c_EXA
             toc.c_QFX = c_XSW.c_QFX;
             c_RYX(toc, para);
             // Cleared so later runs are not taken as part of the TOC code.
-            c_BZZ = false;
+            c_YRX = false;
         }
 
         /// <summary>
@@ -859,12 +859,12 @@ internal partial class c_EXA
             switch (fldCharType)
             {
                 case "begin":
-                    c_BZZ = true;
+                    c_YRX = true;
                     c_ZRX = FieldCharType.Begin;
                     break;
 
                 case "separate":
-                    c_BZZ = false;
+                    c_YRX = false;
                     c_ZRX = FieldCharType.Seperate;
                     // A separator mark is added only when the last item is a field, a TOC or text,
                     // and not a merge field.
@@ -939,7 +939,7 @@ internal partial class c_EXA
                         c_XSW.c_BFX();
                     }
 
-                    c_BZZ = false;
+                    c_YRX = false;
                     if (c_QSW != null && c_QSW.Count > 0)
                     {
                         c_QSW.Pop();

@@ -634,9 +634,9 @@ namespace ComponentPro.Word
                             listStyle = c_U7Q.ListStyles.FindByName(styleName);
                             // A list with a style link is redirected to the list registered for
                             // the linked numbering id, when that id is known.
-                            if (c_TYZ != null && listStyle.c_S9X != null && listStyle.c_S9X != string.Empty && c_TYZ.ContainsKey(listStyle.c_S9X))
+                            if (c_SRX != null && listStyle.c_S9X != null && listStyle.c_S9X != string.Empty && c_SRX.ContainsKey(listStyle.c_S9X))
                             {
-                                string linkedNumId = c_TYZ[listStyle.c_S9X];
+                                string linkedNumId = c_SRX[listStyle.c_S9X];
                                 if (c_QSX.ContainsKey(linkedNumId))
                                 {
                                     styleName = c_QSX[linkedNumId];
@@ -729,8 +729,8 @@ namespace ComponentPro.Word
                 {
                     case "abstractNumId":
                         string abstractNumId = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                        if (c_A0Z.ContainsKey(abstractNumId))
-                            c_QSX.Add(numId, c_A0Z[abstractNumId]);
+                        if (c_RSX.ContainsKey(abstractNumId))
+                            c_QSX.Add(numId, c_RSX[abstractNumId]);
                         break;
                     case "lvlOverride":
                         c_AAY(reader, numId);
@@ -760,7 +760,7 @@ namespace ComponentPro.Word
 
             // Set only when the definition has exactly one level.
             listStyle.c_V8W = listStyle.Levels.Count == 1 ? true : false;
-            c_A0Z.Add(abstractNumId, listStyle.Name);
+            c_RSX.Add(abstractNumId, listStyle.Name);
         }
 
         private void c_R5Z(XmlReader reader, IStyle style)

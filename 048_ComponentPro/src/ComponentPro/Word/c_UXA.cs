@@ -407,7 +407,7 @@ namespace ComponentPro.Word {
 				case "delInstrText": //Deleted field code
 				case "instrText":
 					c_RZX(reader, node);
-					c_BZZ = false;
+					c_YRX = false;
 					break;
 				case "footnoteReference":
 				case "endnoteReference":
@@ -485,9 +485,9 @@ namespace ComponentPro.Word {
 				return null;
 			}
 
-			if(c_BZZ) {				
+			if(c_YRX) {				
 				c_D2Z(reader, node);
-				c_BZZ = false;
+				c_YRX = false;
 				return null;
 			}
 
@@ -627,7 +627,7 @@ namespace ComponentPro.Word {
 					field.c_P2W = "\"" + target.Replace("\\", "\\\\") + "\"";
 
 					if (c_RYZ != null && c_LRX.ContainsKey(relationId)) {
-						bool isExternal = c_YZZ[relationId];
+						bool isExternal = c_USX[relationId];
 						if (isExternal == false)
 							field.c_CMV = true;
 					}
@@ -686,7 +686,7 @@ namespace ComponentPro.Word {
 		private void SetHyperlinkRelation(c_F0A shape, List<string> relationIds) {
 			for (int i = 0, count = relationIds.Count; i < count; i++) {
 				string relationId = relationIds[i];
-				bool isHyperlink = c_YZZ.ContainsKey(relationId);
+				bool isHyperlink = c_USX.ContainsKey(relationId);
 				if (isHyperlink == true)
 					shape.c_Y7X = relationId;
 			}
