@@ -155,6 +155,34 @@ namespace ComponentPro.Word
                 border.Shadow = value != "false" && value != "0" && value != "off";
         }
 
+        /// <summary>
+        /// A border element into a run's border, or into the border of a set its name picks (top, left, bottom,
+        /// right, insideH or between, insideV or bar, tl2br, tr2bl), as c_J0Z hands each child of a border set.
+        /// </summary>
+        private void c_HDY(XmlReader reader, FormatBase format)
+        {
+            Border border = format as Border;
+            BorderCollection borders = format as BorderCollection;
+            if (borders != null)
+            {
+                switch (reader.LocalName)
+                {
+                    case "top": border = borders.Top; break;
+                    case "left": border = borders.Left; break;
+                    case "bottom": border = borders.Bottom; break;
+                    case "right": border = borders.Right; break;
+                    case "between":
+                    case "insideH": border = borders.Horizontal; break;
+                    case "bar":
+                    case "insideV": border = borders.Vertical; break;
+                    case "tl2br": border = borders.c_WGY; break;
+                    case "tr2bl": border = borders.c_XGY; break;
+                }
+            }
+            if (border != null)
+                ReadBorderCollection(reader, border);
+        }
+
         // A border line style (ST_Border) as the style it names; an unknown one reads as a single line.
         private static BorderStyle ParseBorderStyle(string style)
         {
