@@ -272,7 +272,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_E8X(Picture picture, XmlTextReader reader)
+			private void c_E8X(Picture picture, XmlReader reader)
 			{
 				string tmp = reader.GetAttribute("wrapText");
 				if (tmp == null)
@@ -299,7 +299,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_W3Z(Picture picture, XmlTextReader reader)
+			private void c_W3Z(Picture picture, XmlReader reader)
 			{
 				// Read element name.
 
