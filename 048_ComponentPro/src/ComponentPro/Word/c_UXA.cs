@@ -626,7 +626,7 @@ namespace ComponentPro.Word {
 				} else {
 					field.c_P2W = "\"" + target.Replace("\\", "\\\\") + "\"";
 
-					if (c_RYZ != null && c_LRX.ContainsKey(relationId)) {
+					if (c_NRX != null && c_LRX.ContainsKey(relationId)) {
 						bool isExternal = c_USX[relationId];
 						if (isExternal == false)
 							field.c_CMV = true;

@@ -21,6 +21,17 @@ namespace ComponentPro.Word
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
 
+        // The element and attribute names its 048 copy's readers compare with and no part declares, as the branches
+        // they open read them: a table, a paragraph's section properties, a run's drawing and comment reference, a
+        // hyperlink, and the character and paragraph anchors of a shape's position.
+        private const string c_FZZ = "tbl";
+        private const string c_GZZ = "sectPr";
+        private const string c_KZZ = "drawing";
+        private const string c_RZZ = "commentReference";
+        private const string c_MZZ = "hyperlink";
+        private const string c_TZZ = "character";
+        private const string c_SZZ = "paragraph";
+
         /// <summary>
         /// A paragraph's properties (w:pPr) into the format, through the readers of each of them (spacing,
         /// indentation, alignment, shading, borders) and the toggles; other properties are passed over. The reader is
