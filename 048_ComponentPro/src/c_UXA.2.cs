@@ -549,7 +549,7 @@ internal partial class c_EXA
             format.c_CUW.c_KXB();
         }
 
-        c_J0Z(reader, new c_WXA(c_M0Z), format);
+        c_J0Z(reader, new c_WXA(ReadCharacterProperty), format);
         // Runs only if entries existed before reading, so a format that had none gets no 10883
         // entry.
         if (format.c_CUW != null && extObj != null)
@@ -590,7 +590,7 @@ internal partial class c_EXA
             format.c_CUW.c_KXB();
         }
 
-        c_J0Z(reader, new c_WXA(c_L0Z), format);
+        c_J0Z(reader, new c_WXA(ReadParagraphProperty), format);
         if (format.c_CUW != null && extObj != null)
         {
             c_Y5A data = extObj[50799];

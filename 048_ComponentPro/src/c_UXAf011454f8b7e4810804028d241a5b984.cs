@@ -1116,7 +1116,7 @@ internal partial class c_EXA
                     // The element matching c_GZZ is read into the last section before a new
                     // section is added. Reversing these steps would write the settings into the
                     // new section.
-                    c_J0Z(reader, new c_EXA.c_VXA(c_K1Z), (ComponentPro.Word.INode)c_U7Q.LastSection);
+                    c_J0Z(reader, new c_EXA.c_VXA(ReadSectionProperty), (ComponentPro.Word.INode)c_U7Q.LastSection);
                     c_U7Q.AddSection();
                     break;
                 }

@@ -902,10 +902,10 @@ namespace ComponentPro.Word
                     listLevel.NumberAlignment = c_D6Z(alignment);
                     break;
                 case "pPr":
-                    c_J0Z(reader, new c_WXA(c_L0Z), listLevel.ParagraphFormat);
+                    c_J0Z(reader, new c_WXA(ReadParagraphProperty), listLevel.ParagraphFormat);
                     break;
                 case "rPr":
-                    c_J0Z(reader, new c_WXA(c_M0Z), listLevel.CharacterFormat);
+                    c_J0Z(reader, new c_WXA(ReadCharacterProperty), listLevel.CharacterFormat);
                     break;
                 case "isLgl":
                     listLevel.IsLegalStyleNumbering = true;

@@ -375,7 +375,7 @@ namespace ComponentPro.Word {
 					propertiesNode = c_P2Z(reader);
 					if(propertiesNode != null) {
 						XmlTextReader propertiesReader = new XmlTextReader(propertiesNode.OuterXml, XmlNodeType.Element, null);
-						c_J0Z(propertiesReader, new c_WXA(c_M0Z), c_OYZ);
+						c_J0Z(propertiesReader, new c_WXA(ReadCharacterProperty), c_OYZ);
 						c_OEY(c_OYZ);
 						c_VYZ = true;
 					}

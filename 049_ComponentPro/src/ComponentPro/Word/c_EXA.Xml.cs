@@ -194,6 +194,40 @@ namespace ComponentPro.Word
                 ReadBorderCollection(reader, border);
         }
 
+        /// <summary>
+        /// One w:tab of a paragraph's w:tabs (c_J0Z hands each): its alignment (val), position in twips (pos) and
+        /// leader, added to the paragraph's tabs; a cleared tab adds none.
+        /// </summary>
+        private void c_O1Z(XmlReader reader, FormatBase formatBase)
+        {
+            ParagraphFormat format = formatBase as ParagraphFormat;
+            if (format == null || reader.LocalName != "tab")
+                return;
+            string kind = reader.GetAttribute("val", WordNamespace);
+            float position = c_PWX(reader, "pos", WordNamespace);
+            if (kind == "clear" || position == float.MaxValue)
+                return;
+            TabJustification justification = TabJustification.Left;
+            switch (kind)
+            {
+                case "center": justification = TabJustification.Centered; break;
+                case "right":
+                case "end": justification = TabJustification.Right; break;
+                case "decimal": justification = TabJustification.Decimal; break;
+                case "bar": justification = TabJustification.Bar; break;
+            }
+            TabLeader leader = TabLeader.NoLeader;
+            switch (reader.GetAttribute("leader", WordNamespace))
+            {
+                case "dot":
+                case "middleDot": leader = TabLeader.Dotted; break;
+                case "hyphen": leader = TabLeader.Hyphenated; break;
+                case "underscore": leader = TabLeader.Single; break;
+                case "heavy": leader = TabLeader.Heavy; break;
+            }
+            format.Tabs.AddTab(position, justification, leader);
+        }
+
         // A border line style (ST_Border) as the style it names; an unknown one reads as a single line.
         private static BorderStyle ParseBorderStyle(string style)
         {
