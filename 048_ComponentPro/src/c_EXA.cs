@@ -897,7 +897,7 @@ internal partial class c_EXA
                         string type = reader.GetAttribute("type");
                         if (type != null)
                         {
-                            pic.TextWrappingStyle = c_M4X(type);
+                            pic.TextWrappingStyle = c_K4Z(type);
                         }
                         string side = reader.GetAttribute("side");
                         if (side == null)
@@ -999,16 +999,16 @@ internal partial class c_EXA
                     picture.TextWrappingStyle = TextWrappingStyle.InFrontOfText;
                 break;
             case "mso-position-horizontal":
-                picture.HorizontalAlignment = c_W4X(value);
+                picture.HorizontalAlignment = c_C4Z(value);
                 break;
             case "mso-position-vertical":
-                picture.VerticalAlignment = c_X4X(value);
+                picture.VerticalAlignment = c_UDY(value);
                 break;
             case "mso-position-vertical-relative":
-                picture.VerticalOrigin = c_Y4X(value);
+                picture.VerticalOrigin = c_D4Z(value);
                 break;
             case "mso-position-horizontal-relative":
-                picture.HorizontalOrigin = c_Z4X(value);
+                picture.HorizontalOrigin = c_E4Z(value);
                 break;
             case "position":
                 if (!string.IsNullOrEmpty(value) && value == "absolute")
@@ -1099,7 +1099,7 @@ internal partial class c_EXA
                         string type = reader.GetAttribute("type");
                         if (type == null)
                             break;
-                        (node as TextBox).TextBoxFormat.TextWrappingStyle = c_M4X(type);
+                        (node as TextBox).TextBoxFormat.TextWrappingStyle = c_K4Z(type);
                         break;
                     case "fill":
                         // c_G5X reports whether it already advanced the reader, so the extra read

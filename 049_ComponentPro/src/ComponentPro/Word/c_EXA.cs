@@ -751,19 +751,19 @@ namespace ComponentPro.Word
                         picture.TextWrappingStyle = TextWrappingStyle.InFrontOfText;
                     break;
                 case "mso-position-horizontal":
-                    picture.HorizontalAlignment = c_W4X(value);
+                    picture.HorizontalAlignment = c_C4Z(value);
                     break;
 
                 case "mso-position-vertical":
-                    picture.VerticalAlignment = c_X4X(value);
+                    picture.VerticalAlignment = c_UDY(value);
                     break;
 
                 case "mso-position-vertical-relative":
-                    picture.VerticalOrigin = c_Y4X(value);
+                    picture.VerticalOrigin = c_D4Z(value);
                     break;
 
                 case "mso-position-horizontal-relative":
-                    picture.HorizontalOrigin = c_Z4X(value);
+                    picture.HorizontalOrigin = c_E4Z(value);
                     break;
 
                 case "position":
