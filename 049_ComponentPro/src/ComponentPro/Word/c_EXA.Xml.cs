@@ -20,6 +20,8 @@ namespace ComponentPro.Word
         private CharacterFormat c_OYZ;
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
+        // The document c_H0Z loads an element's subtree with.
+        private readonly XmlDocument c_XWT = new XmlDocument();
 
         // The element and attribute names its 048 copy's readers compare with and no part declares, as the branches
         // they open read them: a table, a paragraph's section properties, a run's drawing and comment reference, a
