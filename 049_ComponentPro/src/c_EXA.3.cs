@@ -981,7 +981,7 @@ internal partial class c_EXA
                             if (reader.NodeType != XmlNodeType.Element)
                                 break;
                             format.ComplexScript = c_T0X(reader);
-                            c_PDY(format, 99, format.ComplexScript);
+                            SetToggleProperty(format, 99, format.ComplexScript, reader);
                             break;
                         case "sz":
                             string fontSize = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -1031,7 +1031,7 @@ internal partial class c_EXA
                             break;
                         case "outline":
                             format.OutLine = c_T0X(reader);
-                            c_PDY(format, 71, format.OutLine);
+                            SetToggleProperty(format, 71, format.OutLine, reader);
                             break;
                         case "position":
                             float posValue = c_PWX(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -1069,62 +1069,62 @@ internal partial class c_EXA
                             break;
                         case "b":
                             format.Bold = c_T0X(reader);
-                            c_PDY(format, 4, format.Bold);
+                            SetToggleProperty(format, 4, format.Bold, reader);
                             break;
                         case "bCs":
                             format.BoldBidi = c_T0X(reader);
-                            c_PDY(format, 59, format.BoldBidi);
+                            SetToggleProperty(format, 59, format.BoldBidi, reader);
                             break;
                         case "caps":
                             format.AllCaps = c_T0X(reader);
-                            c_PDY(format, 54, format.AllCaps);
+                            SetToggleProperty(format, 54, format.AllCaps, reader);
                             break;
                         case "dstrike":
                             format.DoubleStrike = c_T0X(reader);
-                            c_PDY(format, 14, format.DoubleStrike);
+                            SetToggleProperty(format, 14, format.DoubleStrike, reader);
                             break;
                         case "vanish":
                             format.Hidden = c_T0X(reader);
-                            c_PDY(format, 53, format.Hidden);
+                            SetToggleProperty(format, 53, format.Hidden, reader);
                             break;
                         case "smallCaps":
                             format.SmallCaps = c_T0X(reader);
-                            c_PDY(format, 55, format.SmallCaps);
+                            SetToggleProperty(format, 55, format.SmallCaps, reader);
                             break;
                         case "imprint":
                             format.Engrave = c_T0X(reader);
-                            c_PDY(format, 52, format.Engrave);
+                            SetToggleProperty(format, 52, format.Engrave, reader);
 
                             break;
                         case "emboss":
                             format.Emboss = c_T0X(reader);
-                            c_PDY(format, 51, format.Emboss);
+                            SetToggleProperty(format, 51, format.Emboss, reader);
                             break;
 
                         case "i":
                             format.Italic = c_T0X(reader);
-                            c_PDY(format, 5, format.Italic);
+                            SetToggleProperty(format, 5, format.Italic, reader);
                             break;
                         case "iCs":
                             format.ItalicBidi = c_T0X(reader);
-                            c_PDY(format, 60, format.ItalicBidi);
+                            SetToggleProperty(format, 60, format.ItalicBidi, reader);
                             break;
                         case "strike":
                             format.Strikeout = c_T0X(reader);
-                            c_PDY(format, 6, format.Strikeout);
+                            SetToggleProperty(format, 6, format.Strikeout, reader);
                             break;
 
                         case "shadow":
                             format.Shadow = c_T0X(reader);
-                            c_PDY(format, 50, format.Shadow);
+                            SetToggleProperty(format, 50, format.Shadow, reader);
                             break;
                         case "noProof":
                             format.c_MEY = c_T0X(reader);
-                            c_PDY(format, 79, format.c_MEY);
+                            SetToggleProperty(format, 79, format.c_MEY, reader);
                             break;
                         case "rtl":
                             format.Bidi = c_T0X(reader);
-                            c_PDY(format, 58, format.Bidi);
+                            SetToggleProperty(format, 58, format.Bidi, reader);
                             break;
 
                         case "del":
