@@ -96,6 +96,8 @@ namespace ComponentPro.Word
     public enum FootnoteType
     {
         Footnote,
-        Endnote
+        Endnote,
+        /// <summary>The .doc writers' name for a footnote (a "normal" note, as against an endnote).</summary>
+        Normal = Footnote
     }
 }
