@@ -253,7 +253,12 @@ namespace ComponentPro.Word
         /// <summary>
         /// Row height is specified with an exact value that doesn't change to fit the content of a table cell. If the content is too big for the row height, the content is clipped. 
         /// </summary>
-        Exactly = 1
+        Exactly = 1,
+        /// <summary>
+        /// A row's stored height type that is never reported: TableRow.HeightType reads it as AtLeast or Exactly
+        /// from the height's sign.
+        /// </summary>
+        Auto = 2
     }
 
     /// <summary>
