@@ -584,7 +584,7 @@ namespace ComponentPro.Word
                 instruction.Append(" " + this.c_NQZ + "@ ");
                 instruction.Append(this.c_V7Z + mergeField.DateFormat + this.c_V7Z);
             }
-            if (mergeField.TextFormat != TextFormat.Text)
+            if (mergeField.TextFormat != TextFormat.None)
             {
                 instruction.Append(" " + this.c_NQZ + "* ");
                 instruction.Append(this.c_B1X(mergeField.TextFormat));
