@@ -184,7 +184,7 @@ namespace ComponentPro.Word
 			this.classNameLength = 0;
 
 			
-			if(linkType == OleLinkType.Embedded)
+			if(linkType == OleLinkType.Embed)
 			{
 				// Embedded objects keep no path, so linkPath stays empty.
 				this.oleType = 8; // OBJ_EMBED = 0x08	
@@ -329,7 +329,7 @@ namespace ComponentPro.Word
 			c_KRC(data, ref offset, this.reserved); // reserved.
 			
 			// Only embedded objects are written, and nothing at all goes to the stream for links.
-			if(this.linkType == OleLinkType.Embedded)
+			if(this.linkType == OleLinkType.Embed)
 			{
                 c_KRC(data, ref offset, this.classNameLength);
 				stream.Write(data, 0, data.Length);
