@@ -762,7 +762,7 @@ namespace CP.Word
                 textBox = this.c_QWW.c_N6W[format.c_CC2] as c_S9A;
             // With no existing data and no text wrapping, the box is written inline as a SHAPE
             // field instead.
-            if (textBox == null && format.TextWrappingStyle == TextWrappingStyle.None)
+            if (textBox == null && format.TextWrappingStyle == TextWrappingStyle.Inline)
                 return c_WQ8(format);
 
             if (textBox == null || textBox.c_H0W.c_QE7 == null)
