@@ -372,6 +372,28 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// Appends a row: with isCopyFormat it takes the last row's format, with autoPopulateCells as many cells as
+        /// the last row (each from TableRow.AddCell(isCopyFormat)). The readers pass false for both, for an empty row.
+        /// </summary>
+        internal TableRow AddRow(bool isCopyFormat, bool autoPopulateCells)
+        {
+            TableRow last = LastRow;
+            TableRow row = AddRow();
+            if (last != null && isCopyFormat)
+            {
+                row.RowFormat.c_MMW(last.RowFormat);
+            }
+            if (last != null && autoPopulateCells)
+            {
+                for (int i = 0; i < last.Cells.Count; i++)
+                {
+                    row.AddCell(isCopyFormat);
+                }
+            }
+            return row;
+        }
+
+        /// <summary>
         /// Copies the table with copies of its rows and format.
         /// </summary>
         internal override object c_NV1()
