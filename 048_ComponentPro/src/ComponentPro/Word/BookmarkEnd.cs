@@ -153,7 +153,7 @@ namespace ComponentPro.Word
         SizeF c_E2A.c_K4S(c_J0A measurer)
         {
             // The size has zero width and the height of one space in the paragraph-break font.
-            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font).Height };
+            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }
 
         #endregion
