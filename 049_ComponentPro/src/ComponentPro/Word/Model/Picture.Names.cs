@@ -233,6 +233,7 @@ namespace ComponentPro.Word
         internal InlineShapeObject c_V9A
         {
             get { return ShapeFormat; }
+            set { ShapeFormat = value; }
         }
 
         /// <summary>
@@ -241,6 +242,7 @@ namespace ComponentPro.Word
         internal SizeF c_RYL
         {
             get { return ImageSize; }
+            set { ImageSize = value; }
         }
     }
 }
