@@ -557,7 +557,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Finds the grid span of a cell and caches it in c_FUY. The start index is derived from
+        /// Finds the grid span of a cell and caches it in the cell's GridSpan. The start index is derived from
         /// the cached spans of the earlier cells, so cells must be processed left to right. A cell
         /// as wide as the table spans the whole grid.
         /// </summary>
@@ -578,14 +578,14 @@ namespace ComponentPro.Word
             TableCell previous = cell.PreviousSibling as TableCell;
             while (previous != null)
             {
-                gridIndex += previous.c_FUY;
+                gridIndex += previous.GridSpan;
                 previous = previous.PreviousSibling as TableCell;
             }
 
             float targetWidth = cellWidth * 20f;
             float start = 0f;
 
-            // If the earlier spans already reach past the grid, a span of 1 is returned and c_FUY
+            // If the earlier spans already reach past the grid, a span of 1 is returned and GridSpan
             // is left unchanged.
             if (gridIndex >= table.c_NXA.Count)
             {
@@ -607,7 +607,7 @@ namespace ComponentPro.Word
             // conversion, so a cell that exactly fills one column is not counted as two.
             if (Math.Round(targetWidth, 2) <= Math.Round(end - start, 2))
             {
-                cell.c_FUY = 1;
+                cell.GridSpan = 1;
                 return 1;
             }
 
@@ -629,7 +629,7 @@ namespace ComponentPro.Word
                 next++;
             }
 
-            cell.c_FUY = span;
+            cell.GridSpan = (short)span;
             return span;
         }
 
