@@ -5,10 +5,6 @@ using ComponentPro.Word;
 
 internal static class c_E0A
 {
-    private const int ProtectedBit = 0x0200;
-    private const int ExactSizeBit = 0x0400;
-    private const int RecalculateBit = 0x4000;
-
     /// <summary>Reads the data into the field: name, help and status texts, macros, and what its kind holds (a text
     /// field's kind, default text and length, a check box's states and size, a drop-down's items and choice).</summary>
     internal static void c_FEX(FormField field, c_V4A data)
@@ -58,9 +54,8 @@ internal static class c_E0A
         data.StatusText = field.StatusBarHelp;
         data.EntryMacro = field.MacroOnStart;
         data.ExitMacro = field.MacroOnEnd;
-        // FormFieldData's own setters of these bits drop their result, so the bits are set here.
-        SetFlag(data, RecalculateBit, field.CalculateOnExit);
-        SetFlag(data, ProtectedBit, !field.Enabled);
+        data.CalculateOnExit = field.CalculateOnExit;
+        data.IsProtected = !field.Enabled;
 
         TextFormField text = field as TextFormField;
         if (text != null)
@@ -74,7 +69,7 @@ internal static class c_E0A
         {
             data.DefaultChecked = checkBox.DefaultCheckBoxValue;
             data.Checked = checkBox.Checked;
-            SetFlag(data, ExactSizeBit, checkBox.SizeType == CheckBoxSizeType.Exactly);
+            data.ExactSize = checkBox.SizeType == CheckBoxSizeType.Exactly;
             data.CheckBoxSize = checkBox.CheckBoxSize * 2;
         }
         DropDownFormField dropDown = field as DropDownFormField;
@@ -108,11 +103,5 @@ internal static class c_E0A
             default:
                 return text;
         }
-    }
-
-    private static void SetFlag(c_V4A data, int bit, bool value)
-    {
-        int flags = (ushort)data.Flags;
-        data.Flags = (short)(value ? flags | bit : flags & ~bit);
     }
 }

@@ -1,6 +1,4 @@
-// Written from its callers (FormFieldData, WordDocument, c.GCB, c_EXA): small .doc helpers: ANSI text (c_HDB), the
-// document's XML schema (c_JDB), the Windows property storage API (c_LTA) and the document summary's property ids
-// (c_WTA).
+// Written from its callers (FormFieldData, WordDocument): ANSI text (c_HDB) and the document's XML schema (c_JDB).
 using System;
 using System.Text;
 using System.Xml.Schema;
@@ -22,25 +20,4 @@ internal static class c_JDB
     {
         return null;
     }
-}
-
-/// <summary>The Windows property storage API (StgCreatePropSetStg) the .doc reader tries first. It is not called:
-/// the result is E_NOTIMPL, so the reader parses the property streams itself, as it does when the API fails.</summary>
-internal static class c_LTA
-{
-    private const int NotImplemented = unchecked((int)0x80004001);
-
-    internal static int c_JXV(IntPtr storage, uint reserved, out c_FUA propertySetStorage)
-    {
-        propertySetStorage = null;
-        return NotImplemented;
-    }
-}
-
-/// <summary>The document summary's property ids (PIDDSI: 5 lines, 6 paragraphs), as the ids BuiltinDocumentProperties
-/// .c_H9X takes (it stores id as BuiltInProperty, whose document summary values are 998 + the PIDDSI).</summary>
-internal static class c_WTA
-{
-    internal const c_VTA D = (c_VTA)(998 + 5);
-    internal const c_VTA E = (c_VTA)(998 + 6);
 }

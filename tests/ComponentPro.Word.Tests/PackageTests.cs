@@ -7,7 +7,7 @@ using Xunit;
 namespace ComponentPro.Word.Tests
 {
     // The DOCX package under the names the DOCX reader and writer use (c_K4 the zip, c_TYA its folders and parts),
-    // the zlib inflater c_W3, and the OLE object types' program ids (c_UAB).
+    // the zlib inflater c_W3, the OLE object types' program ids (c_UAB) and a form field's data (c_V4A).
     public class PackageTests
     {
         private static MemoryStream Text(string text)
@@ -58,6 +58,32 @@ namespace ComponentPro.Word.Tests
             int read = new c_W3(zlib).c_TYB(buffer, 0, buffer.Length);
             Assert.Equal(raw.Length, read);
             Assert.Equal("hello", Encoding.ASCII.GetString(buffer, read - 5, 5));
+        }
+
+        // A check box's form field data (FFData, as c_V4A): its protected, exact-size and recalculate bits set
+        // through their properties, written and read back with its name, default and help text.
+        [Fact]
+        public void FormFieldDataKeepsItsFlags()
+        {
+            c_V4A data = new c_V4A(FieldType.FieldFormCheckBox);
+            data.Name = "Check1";
+            data.DefaultChecked = true;
+            data.HelpText = "help";
+            data.IsProtected = true;
+            data.ExactSize = true;
+            data.CalculateOnExit = true;
+            Assert.Equal(0x4601, data.Flags & 0xFF03);   // the bits between hold the result (none: 25)
+
+            MemoryStream stream = new MemoryStream();
+            data.c_FOB(stream);
+            stream.Position = 0;
+            c_V4A read = new c_V4A(FieldType.FieldFormCheckBox, new BinaryReader(stream));
+            Assert.Equal("Check1", read.Name);
+            Assert.True(read.DefaultChecked);
+            Assert.Equal("help", read.HelpText);
+            Assert.True(read.IsProtected && read.ExactSize && read.CalculateOnExit);
+            data.IsProtected = false;
+            Assert.Equal(0x4401, data.Flags & 0xFF03);
         }
 
         [Fact]
