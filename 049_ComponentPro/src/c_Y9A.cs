@@ -40,6 +40,31 @@ internal abstract class c_Y9A
         get { return c_SA7.Count; }
     }
 
+    // Whether a note's reference stands at this position of the main text (the story readers ask it per run).
+    internal bool c_YS7(int position)
+    {
+        return c_SA7.Contains(position);
+    }
+
+    // Whether the reference at this position is auto-numbered (its entry is not 0).
+    internal bool c_XS7(int position)
+    {
+        int index = c_SA7.IndexOf(position);
+        return index >= 0 && index < c_KC7.Count && c_KC7[index] != 0;
+    }
+
+    // The position in the story where note index's text starts (the last one ends the story).
+    internal int c_AT7(int index)
+    {
+        return c_CB7[index];
+    }
+
+    // A writer adds where a note's text starts in the story (and, last, where the story ends).
+    internal void c_ZS7(int position)
+    {
+        c_CB7.Add(position);
+    }
+
     // Writes the tables to the table stream, setting the FIB's offsets and lengths.
     internal void c_FOB(Stream stream, c_DDB header)
     {

@@ -237,7 +237,8 @@ namespace ComponentPro.Word.Tests
         // Data/notes.doc (LibreOffice, from RTF): "Text" and " more" each followed by an auto-numbered footnote. The
         // footnote tables at the FIB's offsets give two references, each at the reference mark (character 2) in the
         // main text and auto-numbered, and the positions of the notes' texts in the footnote story (two notes, the
-        // end, and one more); both tables are written back as read, at offsets the FIB is given.
+        // end, and one more), which the story readers ask by position (c_YS7, c_XS7) and index (c_AT7); both
+        // tables are written back as read, at offsets the FIB is given.
         [Fact]
         public void FootnoteTablesPlaceTheReferencesAndTheNotes()
         {
@@ -257,7 +258,11 @@ namespace ComponentPro.Word.Tests
                 {
                     Assert.Equal('\x02', text[BitConverter.ToInt32(references, i * 4)]);
                     Assert.NotEqual(0, footnotes.c_OA7(i));
+                    Assert.True(footnotes.c_YS7(BitConverter.ToInt32(references, i * 4)));
+                    Assert.True(footnotes.c_XS7(BitConverter.ToInt32(references, i * 4)));
+                    Assert.Equal(BitConverter.ToInt32(table, fib.c_H95 + i * 4), footnotes.c_AT7(i));
                 }
+                Assert.False(footnotes.c_YS7(0));
                 Assert.Equal(16, fib.c_J95);
 
                 c_DDB written = new c_DDB();
