@@ -14,7 +14,73 @@ internal class c_T5A
     /// <summary>The columns of a section (sprmSCcolumns, sprmSDxaColumns, sprmSDxaColWidth, sprmSDxaColSpacing, sprmSFEvenlySpaced).</summary>
     internal class Columns : List<c_L4A>
     {
-        internal bool c_L23 = true;
+        private readonly c_W5A sprms;
+        private bool evenlySpaced = true;
+
+        internal Columns(c_W5A sprms)
+        {
+            this.sprms = sprms;
+        }
+
+        /// <summary>Whether the columns are evenly spaced (sprmSFEvenlySpaced).</summary>
+        internal bool c_L23
+        {
+            get { return evenlySpaced; }
+            set { evenlySpaced = value; Store(); }
+        }
+
+        /// <summary>No columns: the section's column sprms go too.</summary>
+        internal new void Clear()
+        {
+            base.Clear();
+            Store();
+        }
+
+        /// <summary>A new last column, whose width and spacing the caller sets.</summary>
+        internal c_L4A c_ZV0()
+        {
+            c_L4A column = new c_L4A(this);
+            Add(column);
+            Store();
+            return column;
+        }
+
+        /// <summary>Writes the columns back as the section's sprms: the count less one, each column's width and
+        /// spacing (index byte, twips), and the evenly spaced flag.</summary>
+        internal void Store()
+        {
+            if (sprms == null)
+                return;
+            foreach (int code in new[] { 0x500B, 0xF203, 0xF204, 0x3005 })
+                sprms.c_K4W(code);
+            if (Count == 0)
+                return;
+            sprms.c_TMG(0x500B, (ushort)(Count - 1));
+            sprms.c_TMG(0x3005, evenlySpaced);
+            for (int i = 0; i < Count; i++)
+            {
+                AddColumnSprm(0xF203, i, this[i].c_VQH);
+                AddColumnSprm(0xF204, i, this[i].c_ATH);
+            }
+        }
+
+        private void AddColumnSprm(int code, int index, ushort value)
+        {
+            c_Y5A sprm = new c_Y5A(code);
+            sprm.c_JT2 = new byte[] { (byte)index, (byte)value, (byte)(value >> 8) };
+            sprms.c_JEC(sprm);
+        }
+
+        // Reading fills the list without writing it back.
+        internal void Load(c_L4A column)
+        {
+            Add(column);
+        }
+
+        internal void LoadFlag(bool value)
+        {
+            evenlySpaced = value;
+        }
     }
 
     private c_W5A sprms;
@@ -109,30 +175,64 @@ internal class c_T5A
     internal c_C4A c_L03 { get { return Border(0xD237); } set { Border(0xD237, value); } }
 
     /// <summary>The columns the sprms set: their count, the even spacing, and each column's width and space.</summary>
+    private Columns columns;
+
+    /// <summary>The section's columns, read from its sprms once; changes to them are written back.</summary>
     internal Columns c_MVH
     {
         get
         {
-            Columns columns = new Columns();
+            if (this.columns != null)
+                return this.columns;
+            Columns columns = new Columns(sprms);
             int count = sprms.c_TU5(0x500B, 0) + 1;
             ushort spacing = sprms.c_TU5(0x900C, 720);
-            columns.c_L23 = sprms.c_AC3(0x3005, true);
-            for (int i = 0; i < count; i++) columns.Add(new c_L4A { c_ATH = spacing });
+            columns.LoadFlag(sprms.c_AC3(0x3005, true));
+            ushort[] widths = new ushort[count];
+            ushort[] spaces = new ushort[count];
+            for (int i = 0; i < count; i++) spaces[i] = spacing;
             foreach (c_Y5A sprm in sprms)
             {
                 byte[] data = sprm.c_JT2;
                 if (data == null || data.Length < 3 || data[0] >= count) continue;
-                if (sprm.c_XFB == 0xF203) columns[data[0]].c_VQH = BitConverter.ToUInt16(data, 1);
-                else if (sprm.c_XFB == 0xF204) columns[data[0]].c_ATH = BitConverter.ToUInt16(data, 1);
+                if (sprm.c_XFB == 0xF203) widths[data[0]] = BitConverter.ToUInt16(data, 1);
+                else if (sprm.c_XFB == 0xF204) spaces[data[0]] = BitConverter.ToUInt16(data, 1);
             }
+            for (int i = 0; i < count; i++) columns.Load(new c_L4A(columns, widths[i], spaces[i]));
+            this.columns = columns;
             return columns;
         }
     }
 }
 
-/// <summary>A column of a section: its width and the space after it, in twips.</summary>
+/// <summary>One column of a section: its width (c_VQH) and the space after it (c_ATH), in twips; a change is
+/// written back into its section's sprms.</summary>
 internal class c_L4A
 {
-    internal ushort c_VQH;
-    internal ushort c_ATH;
+    private readonly c_T5A.Columns owner;
+    private ushort width;
+    private ushort space;
+
+    internal c_L4A() { }
+
+    internal c_L4A(c_T5A.Columns owner)
+    {
+        this.owner = owner;
+    }
+
+    internal c_L4A(c_T5A.Columns owner, ushort width, ushort space)
+    {
+        this.owner = owner;
+        this.width = width;
+        this.space = space;
+    }
+
+    internal ushort c_VQH { get { return width; } set { width = value; Changed(); } }
+    internal ushort c_ATH { get { return space; } set { space = value; Changed(); } }
+
+    private void Changed()
+    {
+        if (owner != null && owner.Contains(this))
+            owner.Store();
+    }
 }
