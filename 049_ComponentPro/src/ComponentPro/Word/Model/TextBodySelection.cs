@@ -33,9 +33,11 @@ namespace ComponentPro.Word
         internal int ParagraphItemEndIndex { get; set; }
 
         /// <summary>
-        /// Moves the end past what was pasted after it: by the number of body items added, and to the item
-        /// index in the last of them (past that many more items where nothing but items of one paragraph was
-        /// pasted).
+        /// Moves the end past what was pasted after it. A single paragraph's items went in right after the end
+        /// item, so the end moves past them (paragraphItemIndex is the last of them). After several body items the
+        /// end is in the last one pasted, whose items are copies of the template's last paragraph up to its end
+        /// item, at the same indexes: the end keeps its item index (plus paragraphItemIndex, which the merge passes
+        /// as 0) and moves on by the body items added.
         /// </summary>
         internal void c_AP4(int itemCount, int paragraphItemIndex)
         {
@@ -46,7 +48,7 @@ namespace ComponentPro.Word
             else
             {
                 ItemEndIndex += itemCount;
-                ParagraphItemEndIndex = paragraphItemIndex;
+                ParagraphItemEndIndex += paragraphItemIndex;
             }
         }
     }
