@@ -105,9 +105,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Set when a merge gave the field its value.
+        /// Set when a merge gave the field its value: the flag the merge raises (c_EWW) under the DOCX writer's
+        /// name.
         /// </summary>
-        internal bool Updated { get; set; }
+        internal bool Updated
+        {
+            get { return c_EWW; }
+            set { c_EWW = value; }
+        }
 
         /// <summary>
         /// Reads the name and switches of the field's code ("MERGEFIELD Name \b "x" \@ "d"").
