@@ -375,7 +375,7 @@ namespace ComponentPro.Word {
 					propertiesNode = c_P2Z(reader);
 					if(propertiesNode != null) {
 						XmlTextReader propertiesReader = new XmlTextReader(propertiesNode.OuterXml, XmlNodeType.Element, null);
-						c_J0Z(propertiesReader, new c_WXA(c_M0Z), c_OYZ);
+						c_J0Z(propertiesReader, new c_WXA(ReadCharacterProperty), c_OYZ);
 						c_OEY(c_OYZ);
 						c_VYZ = true;
 					}
@@ -626,7 +626,7 @@ namespace ComponentPro.Word {
 				} else {
 					field.c_P2W = "\"" + target.Replace("\\", "\\\\") + "\"";
 
-					if (c_RYZ != null && c_LRX.ContainsKey(relationId)) {
+					if (c_NRX != null && c_LRX.ContainsKey(relationId)) {
 						bool isExternal = c_USX[relationId];
 						if (isExternal == false)
 							field.c_CMV = true;

@@ -21,6 +21,17 @@ namespace ComponentPro.Word
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
 
+        // The element and attribute names its 048 copy's readers compare with and no part declares, as the branches
+        // they open read them: a table, a paragraph's section properties, a run's drawing and comment reference, a
+        // hyperlink, and the character and paragraph anchors of a shape's position.
+        private const string c_FZZ = "tbl";
+        private const string c_GZZ = "sectPr";
+        private const string c_KZZ = "drawing";
+        private const string c_RZZ = "commentReference";
+        private const string c_MZZ = "hyperlink";
+        private const string c_TZZ = "character";
+        private const string c_SZZ = "paragraph";
+
         /// <summary>
         /// A paragraph's properties (w:pPr) into the format, through the readers of each of them (spacing,
         /// indentation, alignment, shading, borders) and the toggles; other properties are passed over. The reader is
@@ -181,6 +192,40 @@ namespace ComponentPro.Word
             }
             if (border != null)
                 ReadBorderCollection(reader, border);
+        }
+
+        /// <summary>
+        /// One w:tab of a paragraph's w:tabs (c_J0Z hands each): its alignment (val), position in twips (pos) and
+        /// leader, added to the paragraph's tabs; a cleared tab adds none.
+        /// </summary>
+        private void c_O1Z(XmlReader reader, FormatBase formatBase)
+        {
+            ParagraphFormat format = formatBase as ParagraphFormat;
+            if (format == null || reader.LocalName != "tab")
+                return;
+            string kind = reader.GetAttribute("val", WordNamespace);
+            float position = c_PWX(reader, "pos", WordNamespace);
+            if (kind == "clear" || position == float.MaxValue)
+                return;
+            TabJustification justification = TabJustification.Left;
+            switch (kind)
+            {
+                case "center": justification = TabJustification.Centered; break;
+                case "right":
+                case "end": justification = TabJustification.Right; break;
+                case "decimal": justification = TabJustification.Decimal; break;
+                case "bar": justification = TabJustification.Bar; break;
+            }
+            TabLeader leader = TabLeader.NoLeader;
+            switch (reader.GetAttribute("leader", WordNamespace))
+            {
+                case "dot":
+                case "middleDot": leader = TabLeader.Dotted; break;
+                case "hyphen": leader = TabLeader.Hyphenated; break;
+                case "underscore": leader = TabLeader.Single; break;
+                case "heavy": leader = TabLeader.Heavy; break;
+            }
+            format.Tabs.AddTab(position, justification, leader);
         }
 
         // A border line style (ST_Border) as the style it names; an unknown one reads as a single line.
