@@ -22,6 +22,33 @@ internal class c_X4A : ListData
     internal void c_CM6(Stream stream) { WriteLevels(stream); }
 }
 
+/// <summary>One overridden level of a list override (LFOLVL): the readable ListFormatOverrideLevel under the names
+/// ListFormatConverter uses (c_FV2 has a whole level c_G83, c_EV2 has a start c_DV2).</summary>
+internal class c_Z4A : ListFormatOverrideLevel
+{
+    internal c_Z4A(bool withFormat) : base(withFormat) { }
+
+    internal c_Z4A(ListFormatOverrideLevel level) : base(false)
+    {
+        StartAt = level.StartAt;
+        Level = level.Level;
+        HasStartAt = level.HasStartAt;
+        HasFormat = level.HasFormat;
+        Reserved1 = level.Reserved1;
+        Reserved2 = level.Reserved2;
+        Reserved3 = level.Reserved3;
+        Format = level.Format;
+    }
+
+    internal bool c_FV2 { get { return HasFormat; } set { HasFormat = value; } }
+    internal bool c_EV2 { get { return HasStartAt; } set { HasStartAt = value; } }
+    internal int c_DV2 { get { return StartAt; } set { StartAt = value; } }
+    internal int c_HV2 { get { return Reserved1; } set { Reserved1 = value; } }
+    internal int c_JV2 { get { return Reserved2; } set { Reserved2 = value; } }
+    internal int c_KV2 { get { return Reserved3; } set { Reserved3 = value; } }
+    internal c_C5A c_G83 { get { return Format; } }
+}
+
 /// <summary>A list override (LFO and its levels): the readable ListFormatOverride.</summary>
 internal class c_Y4A : ListFormatOverride
 {
@@ -33,7 +60,14 @@ internal class c_Y4A : ListFormatOverride
     internal int c_TU2 { get { return AutoNumberIndex; } set { AutoNumberIndex = value; } }
     internal int c_UU2 { get { return Options; } set { Options = value; } }
 
-    internal void c_JM6(Stream stream) { ReadLevels(stream); }
+    /// <summary>Reads the levels, each as the c_Z4A the override style converter asks for.</summary>
+    internal void c_JM6(Stream stream)
+    {
+        ReadLevels(stream);
+        for (int i = 0; i < Levels.Count; i++)
+            if (!(Levels[i] is c_Z4A))
+                Levels[i] = new c_Z4A((ListFormatOverrideLevel)Levels[i]);
+    }
     internal void c_FM6(Stream stream) { Write(stream); }
     internal void c_GM6(Stream stream) { WriteLevels(stream); }
 }
