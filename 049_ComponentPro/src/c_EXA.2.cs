@@ -704,7 +704,7 @@ internal partial class c_EXA {
 					c_RUX (reader, level.ParagraphFormat);
 					break;
 				case "rPr" :
-					c_MZX (reader, level.CharacterFormat);
+					ReadRunProperties(reader, level.CharacterFormat);
 					break;
 				case "isLgl" :
 					level.IsLegalStyleNumbering = true;

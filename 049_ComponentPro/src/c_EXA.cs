@@ -738,7 +738,7 @@ internal partial class c_EXA
                         handled = c_UUX(reader, paragraph);
                         break;
                     case "drawing":
-                        ParagraphItem item = c_VUX(reader, paragraph);
+                        ParagraphItem item = ReadDrawing(reader);
                         paragraph.Items.Add(item);
                         c_URX = null;
                         // The drawing reader consumes the element itself, so no extra Read

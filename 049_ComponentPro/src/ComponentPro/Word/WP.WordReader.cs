@@ -353,7 +353,7 @@ namespace ComponentPro.Word
                                 c_URX.c_KZX(paragraph.c_JZX.CharacterFormat);
                             }
 
-                            c_MZX(reader, c_URX);
+                            ReadRunProperties(reader, c_URX);
                             break;
                         case "t":
                         case "delText":
@@ -366,13 +366,13 @@ namespace ComponentPro.Word
                             // Fallback drawing is added.
                             if (inAlternateContent && inChoice)
                             {
-                                item = c_VUX(reader, paragraph);
+                                item = ReadDrawing(reader);
                                 item = null;
                                 skipRead = true;
                                 break;
                             }
 
-                            item = c_VUX(reader, paragraph);
+                            item = ReadDrawing(reader);
                             skipRead = true;
                             break;
                         case "pict":
