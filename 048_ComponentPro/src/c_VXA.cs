@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using ComponentPro.Word;
+using c_L7A = ComponentPro.Word.c_P7A;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_VXA
 {
 	private void WriteNumberFormat(Section section, bool isFootnote)
@@ -618,4 +621,5 @@ internal partial class c_VXA
 			c_JE0(entry.Key, entry.Value);
 		}
 	}
+}
 }

@@ -1,5 +1,7 @@
 using ComponentPro.Word;
 
+namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
+{
 internal partial class c_EXA
 {
     private const char c_GSX = '\x1E';
@@ -736,7 +738,7 @@ internal partial class c_EXA
                         handled = c_UUX(reader, paragraph);
                         break;
                     case "drawing":
-                        ParagraphItem item = c_VUX(reader, paragraph);
+                        ParagraphItem item = ReadDrawing(reader);
                         paragraph.Items.Add(item);
                         c_URX = null;
                         // The drawing reader consumes the element itself, so no extra Read
@@ -1313,4 +1315,5 @@ internal partial class c_EXA
                 break;
         }
     }
+}
 }

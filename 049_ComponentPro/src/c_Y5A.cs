@@ -23,6 +23,39 @@ internal class c_Y5A : Sprm
         set { Opcode = value; }
     }
 
+    // The opcode as a number (the sprm's key in a grpprl; ModKey to the WordML reader, RevisionId to the DOCX
+    // writer's revision sprms).
+    internal int RevisionId
+    {
+        get { return OpcodeValue; }
+    }
+
+    // The opcode as a number (the sprm's key in a grpprl; ModKey to the WordML reader).
+    internal int ModKey
+    {
+        get { return OpcodeValue; }
+    }
+
+    // The opcode as a number (the sprm's key in a grpprl).
+    internal int c_WTY
+    {
+        get { return OpcodeValue; }
+    }
+
+    // A copy of the sprm.
+    internal c_Y5A c_HBC()
+    {
+        c_Y5A copy = new c_Y5A(OpcodeValue);
+        copy.c_JT2 = c_JT2 == null ? null : (byte[])c_JT2.Clone();
+        return copy;
+    }
+
+    // The operand bytes (also named c_X23).
+    internal byte[] c_X23
+    {
+        get { return Operand; }
+    }
+
     // The operand bytes.
     internal byte[] c_JT2
     {

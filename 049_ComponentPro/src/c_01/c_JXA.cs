@@ -1,11 +1,10 @@
-using c_01;
 using ComponentPro.Word;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-namespace c_01
+namespace ComponentPro.Word
 {
 	internal partial class c_JXA
 	{
@@ -523,7 +522,7 @@ namespace c_01
 				c_QPY();
 				if (c_BPY.Count > 0 || c_EOY.Count > 0)
 				{
-					c_RPY();
+					saveCommentRelations();
 				}
 			}
 			if (c_UOY)
@@ -531,7 +530,7 @@ namespace c_01
 				c_SPY(true);
 				if (c_APY.Count > 0 || c_HOY.Count > 0)
 				{
-					c_TPY();
+					saveEndnoteRelations();
 				}
 			}
 			if (c_TOY)
@@ -539,7 +538,7 @@ namespace c_01
 				c_SPY(false);
 				if (c_ZOY.Count > 0 || c_GOY.Count > 0)
 				{
-					c_UPY();
+					saveFootnoteRelations();
 				}
 			}
 			c_VPY();

@@ -762,7 +762,7 @@ namespace CP.Word
                 textBox = this.c_QWW.c_N6W[format.c_CC2] as c_S9A;
             // With no existing data and no text wrapping, the box is written inline as a SHAPE
             // field instead.
-            if (textBox == null && format.TextWrappingStyle == TextWrappingStyle.None)
+            if (textBox == null && format.TextWrappingStyle == TextWrappingStyle.Inline)
                 return c_WQ8(format);
 
             if (textBox == null || textBox.c_H0W.c_QE7 == null)
@@ -772,7 +772,7 @@ namespace CP.Word
 
             int position = c_L2W();
             c_G8A shape = new c_G8A();
-            c_C0A.c_QTW((c_A8A)shape, format);
+            c_C0A.c_QTW(shape, format);
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
             c_EVW(c_QDB.H);
 
@@ -807,7 +807,7 @@ namespace CP.Word
             return format.c_CC2;
         }
 
-        public void c_X0W(ShapeObject shapeObject)
+        public void c_X0W(ComponentPro.Word.ShapeObject shapeObject)
         {
             int newId = -1;
             c_A8A shape;

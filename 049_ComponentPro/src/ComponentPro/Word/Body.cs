@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using ComponentPro.Word.Properties;
 using ComponentPro.Word.Layout;
-using ComponentPro.Word.Style;
 using ComponentPro.IO;
 
 namespace ComponentPro.Word
@@ -15,12 +13,13 @@ namespace ComponentPro.Word
 	{
 		// Constants & Fields
 
-		internal BodyItemCollection m_Items;
+		// This copy's fields under its names: the other copy (048) declares and fills them.
+		internal BodyItemCollection m_Items { get { return itemCollection; } set { itemCollection = value; } }
 
-		private ParagraphCollection m_paragraphs;
-		private TableCollection m_tables;
+		private ParagraphCollection m_paragraphs { get { return paragraphCollection; } set { paragraphCollection = value; } }
+		private TableCollection m_tables { get { return tableCollection; } set { tableCollection = value; } }
 
-		private FormFieldCollection m_formFields;
+		private FormFieldCollection m_formFields { get { return formFields; } set { formFields = value; } }
 
 		// Methods
 
@@ -412,6 +411,7 @@ namespace ComponentPro.Word
 
 		#region 复制
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override object clone()
 		{
 			// The copy gets its own item collection, with the paragraph and table collections
@@ -424,7 +424,9 @@ namespace ComponentPro.Word
 
 			return body;
 		}
+#endif
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void setDocument(WordDocument doc, OwnerHolder holder)
 		{
 			Node node = null;
@@ -435,6 +437,7 @@ namespace ComponentPro.Word
 				node.setDocument(doc, holder);
 			}
 		}
+#endif
 
 		#endregion
 
@@ -636,12 +639,14 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Writes the XML of this instance to document.
 		/// </summary>
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) under its c_ name, which is kept
 		internal override void writeXContent()
 		{
 			// Tables and other body items are written under the same "paragraphs" name as
 			// paragraphs.
 			this.m_owner.writeXContent("paragraphs", this.m_Items);
 		}
+#endif
 
 		#endregion
 	}

@@ -21,7 +21,8 @@ namespace ComponentPro.Word
     {
         Top,
         Middle,
-        Bottom
+        Bottom,
+        None = -1
     }
 
     /// <summary>
@@ -52,7 +53,8 @@ namespace ComponentPro.Word
     {
         NoWatermark,
         PictureWatermark,
-        TextWatermark
+        TextWatermark,
+        None = NoWatermark
     }
 
     /// <summary>

@@ -4,12 +4,13 @@ using System.Drawing;
 using System.Collections;
 using System.Globalization;
 using System.Collections.Generic;
+using BorderType = ComponentPro.Word.BorderStyle;
 
 #pragma warning disable 1591
 
 namespace ComponentPro.Word
 {
-    internal partial class WordFileReader2003
+    internal partial class c_EXA // a part of c_EXA: it reads with c_EXA's fields, and c_EXA calls its members
     {
         #region 自有方法
 

@@ -193,6 +193,15 @@ namespace ComponentPro.Word
 		}
 		#endregion
 
+		/// <summary>
+		/// Fills the document's merge fields with the values of one data row (127's sample calls it).
+		/// </summary>
+		public void Execute(System.Data.DataRow row)
+		{
+			if (row == null) throw new ArgumentNullException("row");
+			ExecuteRows(new DataTableSource(row));
+		}
+
 		#region ExecuteGroup(MailMergeDataTable dataSource)
 		/// <summary>
 		/// Repeat a region of a document for each item in a group, inserting data from the item into mail merge fields in each repetition of the region.
@@ -205,11 +214,28 @@ namespace ComponentPro.Word
 			// A table with an empty name repeats whole sections per record. A named table repeats
 			// only its marked group.
 			if (dataSource.GroupName == string.Empty)
-				ExecuteRows(new c_R0A(dataSource));
+				ExecuteRows(new DataTableSource(dataSource));
 			else
-				ExecuteGroupCommand(new c_R0A(dataSource));
+				ExecuteGroupCommand(new DataTableSource(dataSource));
 		}
 		#endregion
+
+		/// <summary>
+		/// Nested group merge of a data set's tables (each table's rows as a group of the table's name), with the
+		/// commands' relations (128's sample calls it).
+		/// </summary>
+		public void ExecuteNestedGroup(System.Data.DataSet dataSet, ArrayList commands)
+		{
+			if (dataSet == null) throw new ArgumentNullException("dataSet");
+			MailMergeDataSet data = new MailMergeDataSet();
+			foreach (System.Data.DataTable table in dataSet.Tables)
+				data.Add(new MailMergeDataTable(table.TableName, table.Rows));
+			List<DictionaryEntry> list = new List<DictionaryEntry>();
+			if (commands != null)
+				foreach (DictionaryEntry entry in commands)
+					list.Add(entry);
+			this.ExecuteNestedGroup(data, list);
+		}
 
 		#region ExecuteNestedGroup(MailMergeDataSet dataSource, List<DictionaryEntry> commands)
 		/// <summary>
@@ -420,8 +446,9 @@ namespace ComponentPro.Word
 						break;
 				}
 
-				// Paste repeated body data
-				bodyData.PasteAt(bodySelecton.Body, bodySelecton.ItemEndIndex, bodySelecton.ParagraphItemEndIndex);
+				// Paste repeated body data right after the group's end field (ParagraphItemEndIndex is
+				// inclusive; PasteAt takes the position to insert at).
+				bodyData.PasteAt(bodySelecton.Body, bodySelecton.ItemEndIndex, bodySelecton.ParagraphItemEndIndex + 1);
 				
 				// Apend next repeat to items that already pasted.
 				int paragraphItemIndex = 0;
@@ -766,7 +793,7 @@ namespace ComponentPro.Word
 			
 			this.TempDataSet.Add(dataSource);
 			
-			c_T0A childCommand = new c_R0A(dataSource);
+			c_T0A childCommand = new DataTableSource(dataSource);
 			
 			childCommand.c_YXB();
 
@@ -1238,7 +1265,7 @@ namespace ComponentPro.Word
 		#region MergeIfField(IfField storeField, c_T0A commandArg)
 		private void MergeIfField(IfField storeField, c_T0A commandArg)
 		{
-			if (storeField.c_HU3.Count == 0)
+			if (storeField.MergeFields.Count == 0)
 			{
 				return; // There was not expression to evaluate.
 			}
@@ -1253,18 +1280,18 @@ namespace ComponentPro.Word
 				entityName = commandArg.c_CGT[j];
 				string entityName2 = entityName.ToUpper();
 				string entityName3 = string.Empty;
-				c_WZA expression = null;
-				for (int k = 0, count3 = storeField.c_HU3.Count; k < count3; k++)
+				IfFieldPart expression = null;
+				for (int k = 0, count3 = storeField.MergeFields.Count; k < count3; k++)
 				{
-					expression = storeField.c_HU3[k];
-					if (expression.c_OZ != null)
+					expression = storeField.MergeFields[k];
+					if (expression.MergeFieldName != null)
 					{
-						entityName3 = expression.c_OZ.ToUpper();
+						entityName3 = expression.MergeFieldName.ToUpper();
 						if (entityName3 == entityName2)
 						{
 							object fieldValue = commandArg.c_SM4(entityName);
 							// Throws if c_SM4 returns null for a matching entity.
-							expression.c_GBC = fieldValue.ToString();
+							expression.Text = fieldValue.ToString();
 						}
 					}
 				}

@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Drawing;
+using RevisionFormatCollection = c_W5A;
+using RevisionFormat = c_Y5A;
 
 namespace ComponentPro.Word
 {
@@ -184,7 +186,7 @@ namespace ComponentPro.Word
         private void saveEndnoteRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_APY);
@@ -202,7 +204,7 @@ namespace ComponentPro.Word
         private void saveFootnoteRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_ZOY);
@@ -217,7 +219,7 @@ namespace ComponentPro.Word
         void saveCommentRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_BPY);
@@ -231,7 +233,7 @@ namespace ComponentPro.Word
         void saveDocumentRels()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             string rel;
@@ -312,7 +314,7 @@ namespace ComponentPro.Word
         void saveNumberingRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = CreateXMLWriter(ms);
+            c_VGR = c_CMY(ms);
             c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_ROY);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 using System.Globalization;
+using CP.Word;
 namespace ComponentPro.Word
 {
     /// <summary>
@@ -224,7 +225,7 @@ namespace ComponentPro.Word
             bool notFirstSection = false, allEmpty = true;
             // With a watermark, every header and footer slot gets an empty paragraph first, so
             // InsertWatermark always has an item 0 to work with.
-            if (document.Watermark.Type != Word.WaterMarkType.None)
+            if (document.Watermark.Type != Word.WatermarkType.None)
             {
                 EnsureHeaderFooterParagraphs();
             }
@@ -259,7 +260,7 @@ namespace ComponentPro.Word
                     for (int j = 0; j < 6; j++)
                     {
                         Word.BodyItemCollection items = (BodyItemCollection)section.HeadersFooters[j].ChildNodes;
-                        if (document.Watermark.Type != Word.WaterMarkType.None)
+                        if (document.Watermark.Type != Word.WatermarkType.None)
                         {
                             if (section.HeadersFooters[j].c_MUW)
                             { InsertWatermark(items, (c_PDB)j); }
@@ -711,7 +712,7 @@ namespace ComponentPro.Word
             }
             if (field is IfField)
             {
-                (field as IfField).c_DXW();
+                (field as IfField).UpdateFieldCode();
             }
             ApplyCharacterStyle(field.CharacterFormat.CharStyleName, false);
             c_YZA.c_TWW(field.CharacterFormat, Writer.c_G4A);

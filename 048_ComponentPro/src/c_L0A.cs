@@ -1,0 +1,383 @@
+// Written from their callers (the page layouter c_G0A, the widget layouters c_K2A, c_T2A, c_V2A, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using ComponentPro.Word;
+
+namespace ComponentPro.Word
+{
+    /// <summary>A run of text the renderer measures piece by piece when it splits the text to a width.</summary>
+    internal interface c_Y1A
+    {
+        SizeF c_K4S(c_J0A renderer, string text);
+    }
+
+    /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
+    internal interface c_C2A
+    {
+        c_P2A c_N2A { get; }
+        void c_PQL(c_J0A renderer, c_H2A layout);
+    }
+}
+
+/// <summary>A widget holding other widgets (a body, a cell).</summary>
+internal interface c_D2A : IElementList
+{
+}
+
+/// <summary>A table widget: its rows and cells and its layout information.</summary>
+internal interface c_B2A : c_C2A
+{
+    c_A2A c_FZA { get; }
+    int c_XM2 { get; }
+    int c_YM2 { get; }
+    int c_ZM2 { get; }
+    c_D2A c_HL2(int row, int column);
+    c_C2A c_JL2(int row);
+}
+
+/// <summary>What a widget layouter reports to: the renderer and the place for each laid-out widget.</summary>
+internal interface c_U2A
+{
+    c_J0A c_J0A { get; }
+    void c_PC5(c_H2A widget);
+}
+
+/// <summary>The page layouter as the paragraph layouter sees it: the next free area, and the laid-out widgets it takes.</summary>
+internal interface c_X1A
+{
+    bool c_FC4(out RectangleF bounds, ref bool splitColumns);
+    void c_RC4(c_H2A newRoot);
+    bool c_YC4(c_C3A splitContainer, c_N3A splitInfo, c_H2A node, ref bool columnBreak);
+    void c_JD4(c_H2A newRoot);
+}
+
+/// <summary>Spacing on four sides (margins, paddings) in points.</summary>
+internal class c_M3A
+{
+    internal double c_YBG;
+    internal double c_ZBG;
+    internal double c_O5L;
+    internal double c_P5L;
+
+    /// <summary>Whether no side is set.</summary>
+    internal bool c_LVX
+    {
+        get { return c_YBG == 0 && c_ZBG == 0 && c_O5L == 0 && c_P5L == 0; }
+    }
+}
+
+/// <summary>The layout information of a widget: its margins and paddings and how it sits among pages.</summary>
+internal class c_N2A : LayoutInfo, c_P2A
+{
+    private readonly c_Q3A owner;
+    private readonly c_M3A margins = new c_M3A();
+    private readonly c_M3A paddings = new c_M3A();
+
+    internal c_N2A() : this(c_Q3A.A)
+    {
+    }
+
+    internal c_N2A(c_Q3A owner)
+    {
+        this.owner = owner;
+    }
+
+    internal c_N2A(c_N3A split) : this(c_Q3A.A)
+    {
+    }
+
+    public c_M3A c_GDY { get { return paddings; } }
+    public c_M3A c_WJ2 { get { return margins; } }
+    public bool c_UJ2 { get; set; }
+    public bool c_VK3 { get; set; }
+    public bool c_KF3 { get; set; }
+    public bool c_OJ2 { get { return owner != c_Q3A.A; } }
+    public c_Q3A c_Q3A { get { return owner; } }
+    public bool c_RP2 { get; set; }
+    public bool c_NDY { get; set; }
+    public bool c_PF3 { get; set; }
+    public float c_MK2 { get; set; }
+}
+
+/// <summary>The layout information of a paragraph's lines: list numbering, alignment, direction and extra widths.</summary>
+internal class c_Q2A : c_N2A
+{
+    internal int c_CF4;
+    internal bool c_GK2;
+    internal bool c_JK2;
+    internal bool c_KK2;
+    internal int c_LK2;
+    internal bool c_MD5 = true;
+    internal float c_X3N;
+    internal int c_ZAY = -1;
+    internal float c_ZJ2;
+
+    internal c_Q2A() : base(c_Q3A.A)
+    {
+    }
+
+    internal c_Q2A(c_Q3A owner) : base(owner)
+    {
+    }
+
+    internal c_Q2A(c_Q3A owner, bool rightToLeft) : base(owner)
+    {
+        c_GK2 = rightToLeft;
+    }
+
+    /// <summary>Takes the pending extra spacing as done.</summary>
+    internal void c_ND5()
+    {
+        c_X3N = 0;
+    }
+}
+
+/// <summary>
+/// The layout information of a table row or cell under the names the table layouter uses; the readable
+/// TableLayoutInfo derives from it and holds the values.
+/// </summary>
+internal abstract class c_FZA : c_Q2A
+{
+    protected c_FZA()
+    {
+    }
+
+    protected c_FZA(c_Q3A owner) : base(owner)
+    {
+    }
+
+    private TableLayoutInfo Info { get { return (TableLayoutInfo)this; } }
+
+    /// <summary>Whether the row has exactly its height.</summary>
+    internal bool c_WD5 { get { return Info.IsExactHeight; } set { Info.IsExactHeight = value; } }
+
+    /// <summary>The cell's vertical alignment.</summary>
+    internal byte c_QZW { get { return Info.CellVerticalAlignment; } set { Info.CellVerticalAlignment = value; } }
+
+    /// <summary>Whether the cell goes on a vertical merge.</summary>
+    internal bool c_L3S { get { return Info.IsVerticalMergeContinue; } set { Info.IsVerticalMergeContinue = value; } }
+
+    /// <summary>Whether the cell starts a horizontal merge.</summary>
+    internal bool c_N3S { get { return Info.IsHorizontalMergeStart; } set { Info.IsHorizontalMergeStart = value; } }
+
+    /// <summary>Whether the cell is hidden, merged into the one before it.</summary>
+    internal bool c_EO2 { get { return Info.IsHorizontalMergeContinue; } set { Info.IsHorizontalMergeContinue = value; } }
+
+    /// <summary>Whether the cell starts a vertical merge.</summary>
+    internal bool c_DO2 { get { return Info.IsVerticalMergeStart; } set { Info.IsVerticalMergeStart = value; } }
+
+    /// <summary>The row's height (negative for an exact height as the file gives it).</summary>
+    internal double c_BSH { get { return Info.RowHeight; } set { Info.RowHeight = value; } }
+
+    /// <summary>Whether the cell was split over a page break.</summary>
+    internal bool c_XD5 { get { return Info.SecondaryFlag; } set { Info.SecondaryFlag = value; } }
+
+    /// <summary>Whether the cell's bottom border is drawn even where borders are suppressed.</summary>
+    internal bool c_XC4 { get { return Info.AuxFlag; } set { Info.AuxFlag = value; } }
+
+    /// <summary>The cell's left edge.</summary>
+    internal float c_YD5 { get { return Info.AuxValue; } set { Info.AuxValue = value; } }
+}
+
+/// <summary>The layout information of a tab: the tab stops of its paragraph and the one it stops at.</summary>
+internal class c_R2A : c_N2A
+{
+    /// <summary>A tab stop: its position, alignment and leader.</summary>
+    internal class c_S2A
+    {
+        internal float Position;
+        internal c_O3A c_LK2;
+        internal c_P3A Leader;
+    }
+
+    internal readonly List<c_S2A> Stops = new List<c_S2A>();
+    internal float DefaultTabWidth = 36f;
+
+    /// <summary>The offset the stops are measured from.</summary>
+    internal float c_AE5;
+
+    private c_S2A current = new c_S2A();
+
+    internal c_R2A() : base(c_Q3A.A)
+    {
+    }
+
+    /// <summary>The stop the tab went to.</summary>
+    internal c_S2A c_ZD5 { get { return current; } }
+    internal c_O3A c_CE5 { get { return current.c_LK2; } }
+    internal c_P3A c_BE5 { get { return current.Leader; } }
+
+    /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>
+    internal double c_BK2(double x)
+    {
+        foreach (c_S2A stop in Stops)
+            if (stop.Position + c_AE5 > x) { current = stop; return stop.Position + c_AE5 - x; }
+        float step = DefaultTabWidth > 0 ? DefaultTabWidth : 36f;
+        current = new c_S2A { Position = (float)((Math.Floor((x - c_AE5) / step) + 1) * step) };
+        return current.Position + c_AE5 - x;
+    }
+}
+
+/// <summary>The layout information of a table: column widths, which are fixed, and its size.</summary>
+internal class c_A2A : c_N2A
+{
+    internal bool c_XL2;
+    internal float[] c_UL2 = new float[0];
+    internal bool[] c_WL2 = new bool[0];
+    internal float c_VQH;
+    internal float c_PYL;
+    internal double c_YL2;
+    internal double c_AN2;
+
+    internal c_A2A() : base(c_Q3A.A)
+    {
+    }
+}
+
+/// <summary>The area a widget is laid out in: the readable LayoutArea under the names the layouters use.</summary>
+internal class c_G2A : LayoutArea
+{
+    internal c_G2A(RectangleF bounds) : base(bounds)
+    {
+    }
+
+    internal c_G2A(RectangleF bounds, c_P2A owner) : base(bounds, owner)
+    {
+    }
+
+    /// <summary>The area left free.</summary>
+    internal RectangleF c_MA5 { get { return AvailableBounds; } }
+
+    /// <summary>The area inside the margins and paddings.</summary>
+    internal RectangleF c_KA5 { get { return ClientBounds; } }
+
+    internal double c_VQH { get { return Width; } }
+    internal double c_PYL { get { return Height; } }
+
+    internal void c_LA5(double x) { MoveLeftEdge(x); }
+    internal void c_NA5(double y) { MoveTopEdge(y); }
+    internal void c_NA5() { MoveTopEdge(); }
+    internal bool c_OA5(SizeF size) { return CanFit(size); }
+}
+
+/// <summary>The part of a split container that goes on: the container and the widgets from an index on.</summary>
+internal class c_C3A : List<c_C2A>, c_D2A
+{
+    private readonly c_D2A source;
+
+    internal c_C3A(c_D2A container) : this(container, null, 0)
+    {
+    }
+
+    internal c_C3A(c_D2A container, c_C2A splitWidget, int index)
+    {
+        source = container;
+        if (splitWidget != null) Add(splitWidget);
+        for (int i = index + 1; container != null && i < container.Count; i++) Add(container[i]);
+    }
+
+    /// <summary>The container split.</summary>
+    internal c_D2A c_DC4 { get { return source; } }
+
+    public c_P2A c_N2A { get { return source == null ? null : source.c_N2A; } }
+
+    public void c_PQL(c_J0A renderer, c_H2A layout)
+    {
+        if (source != null) source.c_PQL(renderer, layout);
+    }
+}
+
+/// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
+internal class c_B3A : c_C2A
+{
+    public c_P2A c_N2A { get { return c_EK5 == null ? null : c_EK5.c_N2A; } }
+
+    public void c_PQL(c_J0A renderer, c_H2A layout)
+    {
+        if (c_EK5 != null) c_EK5.c_PQL(renderer, layout);
+    }
+
+    internal c_B2A c_EK5;
+    internal int c_FK5;
+    internal c_C3A[] c_GL5;
+
+    internal c_B3A(c_B2A table, int row) : this(table, row, null)
+    {
+    }
+
+    internal c_B3A(c_B2A table, int row, c_C3A[] splitCells)
+    {
+        c_EK5 = table;
+        c_FK5 = row;
+        c_GL5 = splitCells;
+    }
+}
+
+/// <summary>A laid-out page: the readable RenderedPage under the names the page layouter uses.</summary>
+internal class c_L0A : RenderedPage
+{
+    internal c_L0A(Section section, int number) : base(section, number)
+    {
+    }
+
+    /// <summary>The page's index.</summary>
+    internal int c_AFS { get { return PageNumber; } }
+
+    internal PageSetup c_BB4 { get { return Setup; } }
+
+    /// <summary>The laid-out widgets on the page.</summary>
+    internal c_J2A c_PB4 { get { return Lines; } }
+
+    internal void c_XA4(int pageCount) { UpdatePageCountFields(pageCount); }
+
+    internal void c_EC4(WordField field) { AddField(field); }
+
+    internal RectangleF c_NC4(int columnIndex, ref float offset) { return GetBodyBounds(columnIndex, ref offset); }
+
+    internal RectangleF c_OC4(int columnIndex, ref float offset, bool lastPage) { return GetSectionBodyBounds(columnIndex, ref offset, lastPage); }
+
+    internal RectangleF c_ND4() { return GetHeaderBounds(); }
+
+    internal RectangleF c_QD4() { return GetFooterBounds(); }
+
+    /// <summary>Draws the page.</summary>
+    internal void c_PQL(c_J0A renderer) { Render(renderer); }
+}
+
+/// <summary>The laid-out pages of a document.</summary>
+internal class c_N0A : List<c_L0A>
+{
+}
+
+/// <summary>The pages drawn so far, kept for later calls.</summary>
+internal class c_O0A
+{
+    internal readonly List<c_P0A> c_FLL = new List<c_P0A>();
+}
+
+/// <summary>A drawn page: its image, and the bookmarks and hyperlinks placed on it.</summary>
+internal class c_P0A
+{
+    internal readonly Image Image;
+    internal readonly object Hyperlinks;
+    internal readonly List<Dictionary<string, c_M0A>> Bookmarks;
+
+    internal c_P0A(Image image, object hyperlinks, List<Dictionary<string, c_M0A>> bookmarks)
+    {
+        Image = image;
+        Hyperlinks = hyperlinks;
+        Bookmarks = bookmarks;
+    }
+}
+
+/// <summary>A bookmark on a drawn page: its name, where it is and the page.</summary>
+internal class c_M0A
+{
+    internal string c_UJ4;
+    internal RectangleF c_VJ4;
+    internal int c_WJ4;
+
+    internal RectangleF c_HF4 { get { return c_VJ4; } set { c_VJ4 = value; } }
+    internal int c_JF4 { get { return c_WJ4; } set { c_WJ4 = value; } }
+}

@@ -1,0 +1,35 @@
+// Written from their callers (the text finder and replacer, c_T1A, WordDocument, the .doc and DOCX writers, NamedPositionTable, c_V9A): the text selections a search finds, the text boxes a writer collects and a picture's floating layout (the annotation record c_X3A is in c_X3A.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using ComponentPro.Word;
+
+/// <summary>The selections a search found, in document order.</summary>
+internal class c_GDB : List<TextSelection>
+{
+}
+
+/// <summary>The text boxes of a document part, in the order a writer meets them.</summary>
+internal class c_OWA : List<TextBox>
+{
+    private readonly WordDocument document;
+
+    internal c_OWA(WordDocument document)
+    {
+        this.document = document;
+    }
+
+    internal WordDocument Document { get { return document; } }
+
+    internal void c_JEC(TextBox textBox)
+    {
+        Add(textBox);
+    }
+}
+
+/// <summary>A floating picture's layout as the .doc shape anchor holds it, with its alternative text.</summary>
+internal class c_YAB : c_U7A
+{
+    internal string c_UZW;
+}
