@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    internal partial class CellFormat
+    public partial class CellFormat
     {
         internal const int HorizontalMergeKey = 9;
         internal const int VerticalMergeKey = 10;

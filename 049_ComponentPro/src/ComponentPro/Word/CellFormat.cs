@@ -5,7 +5,7 @@ namespace ComponentPro.Word
 {
     //Cell
 
-    internal partial class CellFormat : FormatBase
+    public partial class CellFormat : FormatBase
     {
         #region Constants
         /// <summary>

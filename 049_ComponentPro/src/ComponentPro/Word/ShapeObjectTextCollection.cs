@@ -6,7 +6,6 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represent the collection of text box of shape.
     /// </summary>
-    [CLSCompliant(false)]
     public partial class ShapeObjectTextCollection
     {
         #region Fields
