@@ -67,7 +67,7 @@ namespace ComponentPro.Net.Terminal
 				{
 					return ShellChannelState.Connected;
 				}
-				else if (sshChannel.State == SecureShellChannelState.Opened && !closed)
+				else if ((sshChannel.State == SecureShellChannelState.Opened || sshChannel.State == SecureShellChannelState.Transmit) && !closed)
 				{
 					return ShellChannelState.Connected;
 				}
@@ -147,7 +147,7 @@ namespace ComponentPro.Net.Terminal
 					return true;
 				}
 				
-				if (this.sshChannel.State == SecureShellChannelState.Opened && !this.closed)
+				if ((this.sshChannel.State == SecureShellChannelState.Opened || this.sshChannel.State == SecureShellChannelState.Transmit) && !this.closed)
 				{
 					// channel is open and not closed.
 					return true;
