@@ -106,7 +106,38 @@ namespace ComponentPro.Word
         /// <summary>
         /// Specifies an EPUB format.
         /// </summary>
-        EPub
+        EPub,
+        /// <summary>
+        /// Specifies WordprocessingML in one XML file (Word's XML document); no reader or writer of the unit takes it.
+        /// </summary>
+        WordML,
+        /// <summary>
+        /// Specifies an OpenDocument text; no reader or writer of the unit takes it.
+        /// </summary>
+        Odt,
+        /// <summary>
+        /// Specifies a PDF; no writer of the unit makes one.
+        /// </summary>
+        Pdf,
+        // The names the samples (077, 116, 117, 118, 122, 123, 125, 127, 128) give these formats. Each is a value of its
+        // own, as a sample's switch names several of one format, and its low byte is the format it means: WordDocument
+        // opens and saves (format & (WordDocumentFormat)0xFF).
+        WordDoc = Doc | 0x100, Word97 = Doc | 0x200, DOC = Doc | 0x300,
+        WordDocx = Docx | 0x100, DOCX = Docx | 0x200, OpenXml = Docx | 0x300, DocxTemplate = Docx | 0x400,
+        DocxMacroEnable = Docx | 0x500, WordMLTemplate = Docx | 0x600, WordDocxMacroEnabled = Docx | 0x700,
+        Docm = Docx | 0x800, Dotx = Docx | 0x900, Dotm = Docx | 0xA00, MacroEnabledDocx = Docx | 0xB00,
+        MacroEnabledDotx = Docx | 0xC00, MacroDocx = Docx | 0xD00, MacroDotx = Docx | 0xE00,
+        WordML2007 = Word2007 | 0x100, Word2007Template = Word2007 | 0x200, Word2007Macro = Word2007 | 0x300,
+        Word2007TemplateMacro = Word2007 | 0x400, Word2007FlatTemplate = Word2007 | 0x500, Word2007Thumbnail = Word2007 | 0x600,
+        Word2013 = Word2010 | 0x100,
+        Text = Txt | 0x100, MSTxt = Txt | 0x200, TXT = Txt | 0x300,
+        Dls = Xml | 0x100, RawDoc = Xml | 0x200, DML = Xml | 0x300, XmlFile = Xml | 0x400, XmlFileFormat = Xml | 0x500,
+        HTML = Html | 0x100,
+        RTF = Rtf | 0x100,
+        Epub = EPub | 0x100, EBook = EPub | 0x200, EPUB = EPub | 0x300,
+        WordMl = WordML | 0x100, DocML = WordML | 0x200, WordDocWordML = WordML | 0x300, Xml2007 = WordML | 0x400,
+        ODT = Odt | 0x100, OpenDocument = Odt | 0x200,
+        PdfA = Pdf | 0x100
     }
 
     /// <summary>
