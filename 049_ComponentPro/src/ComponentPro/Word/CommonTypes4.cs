@@ -107,21 +107,15 @@ namespace ComponentPro.Word
         /// Specifies an EPUB format.
         /// </summary>
         EPub,
-        /// <summary>
-        /// Specifies WordprocessingML in one XML file (Word's XML document); no reader or writer of the unit takes it.
-        /// </summary>
+        /// <summary>Specifies WordprocessingML in one XML file (Word's XML document); no reader or writer of the unit takes it.</summary>
         WordML,
-        /// <summary>
-        /// Specifies an OpenDocument text; no reader or writer of the unit takes it.
-        /// </summary>
+        /// <summary>Specifies an OpenDocument text; no reader or writer of the unit takes it.</summary>
         Odt,
-        /// <summary>
-        /// Specifies a PDF; no writer of the unit makes one.
-        /// </summary>
+        /// <summary>Specifies a PDF; no writer of the unit makes one.</summary>
         Pdf,
         // The names the samples (077, 116, 117, 118, 122, 123, 125, 127, 128) give these formats. Each is a value of its
-        // own, as a sample's switch names several of one format, and its low byte is the format it means: WordDocument
-        // opens and saves (format & (WordDocumentFormat)0xFF).
+        // own, as a sample's switch names several of one format, and its low byte is the format it means: the format to
+        // open or save is (format & (WordDocumentFormat)0xFF).
         WordDoc = Doc | 0x100, Word97 = Doc | 0x200, DOC = Doc | 0x300,
         WordDocx = Docx | 0x100, DOCX = Docx | 0x200, OpenXml = Docx | 0x300, DocxTemplate = Docx | 0x400,
         DocxMacroEnable = Docx | 0x500, WordMLTemplate = Docx | 0x600, WordDocxMacroEnabled = Docx | 0x700,
