@@ -755,7 +755,7 @@ internal static class DocTableRowConverter
             
             // Only non-default text direction, fit text and c_FX0 values are written, so
             // descriptor defaults stay in place.
-            if (cell.CellFormat.TextDirection != TextDirection.ftdLeftToRightTopToBottom)
+            if (cell.CellFormat.TextDirection != TextDirection.Horizontal)
                 descr.c_XHY = cell.CellFormat.TextDirection;
             
             if (cell.CellFormat.FitText)

@@ -95,9 +95,9 @@ internal class c_EYA
 /// </summary>
 internal class c_V5A
 {
-    internal Color c_LWR = Color.Empty;
+    internal Color c_WUN = Color.Empty;
     internal Color c_AAL = Color.Empty;
-    internal TextureStyle c_WUN;
+    internal TextureStyle c_LWR;
 
     internal c_V5A()
     {
@@ -105,31 +105,31 @@ internal class c_V5A
 
     internal c_V5A(short value)
     {
-        c_LWR = c_KDB.c_W33((byte)(value & 0x1F));
+        c_WUN = c_KDB.c_W33((byte)(value & 0x1F));
         c_AAL = c_KDB.c_W33((byte)((value >> 5) & 0x1F));
-        c_WUN = (TextureStyle)((value >> 10) & 0x3F);
+        c_LWR = (TextureStyle)((value >> 10) & 0x3F);
     }
 
     internal void c_DV5(byte[] data, int offset)
     {
-        c_LWR = ReadColor(data, offset);
+        c_WUN = ReadColor(data, offset);
         c_AAL = ReadColor(data, offset + 4);
-        c_WUN = (TextureStyle)BitConverter.ToUInt16(data, offset + 8);
+        c_LWR = (TextureStyle)BitConverter.ToUInt16(data, offset + 8);
     }
 
     /// <summary>The two-byte form.</summary>
     internal short c_CBC()
     {
-        return (short)((c_KDB.c_EZ3(c_LWR) & 0x1F) | ((c_KDB.c_EZ3(c_AAL) & 0x1F) << 5) | (((int)c_WUN & 0x3F) << 10));
+        return (short)((c_KDB.c_EZ3(c_WUN) & 0x1F) | ((c_KDB.c_EZ3(c_AAL) & 0x1F) << 5) | (((int)c_LWR & 0x3F) << 10));
     }
 
     /// <summary>The ten-byte form.</summary>
     internal byte[] c_EV5()
     {
         byte[] data = new byte[10];
-        WriteColor(c_LWR, data, 0);
+        WriteColor(c_WUN, data, 0);
         WriteColor(c_AAL, data, 4);
-        BitConverter.GetBytes((ushort)c_WUN).CopyTo(data, 8);
+        BitConverter.GetBytes((ushort)c_LWR).CopyTo(data, 8);
         return data;
     }
 
@@ -292,6 +292,12 @@ internal static class c_KDB
     internal static int c_BZ3(Color color)
     {
         return c_EZ3(color);
+    }
+
+    /// <summary>The nearest indexed colour of a colour value.</summary>
+    internal static int c_BZ3(uint value)
+    {
+        return c_EZ3(c_A43(value));
     }
 
     internal static int c_U33(Color color)

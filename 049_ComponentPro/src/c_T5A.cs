@@ -140,20 +140,20 @@ internal class c_T5A
     internal bool c_O23 { get { return sprms.c_AC3(0x3011, false); } set { sprms.c_TMG(0x3011, value); } }
     internal int c_P23 { get { return sprms.c_TU5(0x501C, 1); } set { sprms.c_TMG(0x501C, (ushort)value); } }
     internal LineNumberRestartMode c_P13 { get { return (LineNumberRestartMode)sprms.c_BQG(0x3013, 0); } set { sprms.c_TMG(0x3013, (byte)value); } }
-    internal short c_Q13 { get { return Short(0x5015, 0); } set { SetShort(0x5015, value); } }
+    internal ushort c_Q13 { get { return sprms.c_TU5(0x5015, 0); } set { sprms.c_TMG(0x5015, value); } }
     internal short c_R13 { get { return Short(0x501B, 0); } set { SetShort(0x501B, value); } }
     internal short c_S13 { get { return Short(0x9016, 0); } set { SetShort(0x9016, value); } }
     internal byte c_QZW { get { return sprms.c_BQG(0x301A, 0); } set { sprms.c_TMG(0x301A, value); } }
     internal byte c_SFQ { get { return sprms.c_BQG(0x301D, 1); } set { sprms.c_TMG(0x301D, value); } }
     internal ushort c_S03 { get { return sprms.c_TU5(0xB01F, 12240); } set { sprms.c_TMG(0xB01F, value); } }
     internal ushort c_U03 { get { return sprms.c_TU5(0xB020, 15840); } set { sprms.c_TMG(0xB020, value); } }
-    internal ushort c_M2Y { get { return sprms.c_TU5(0xB021, 1800); } set { sprms.c_TMG(0xB021, value); } }
-    internal ushort c_L2Y { get { return sprms.c_TU5(0xB022, 1800); } set { sprms.c_TMG(0xB022, value); } }
+    internal short c_M2Y { get { return Short(0xB021, 1800); } set { SetShort(0xB021, value); } }
+    internal short c_L2Y { get { return Short(0xB022, 1800); } set { SetShort(0xB022, value); } }
     internal short c_N2Y { get { return Short(0x9023, 1440); } set { SetShort(0x9023, value); } }
     internal short c_O2Y { get { return Short(0x9024, 1440); } set { SetShort(0x9024, value); } }
-    internal ushort c_W03 { get { return sprms.c_TU5(0xB017, 720); } set { sprms.c_TMG(0xB017, value); } }
-    internal ushort c_Y03 { get { return sprms.c_TU5(0xB018, 720); } set { sprms.c_TMG(0xB018, value); } }
-    internal ushort c_RJY { get { return sprms.c_TU5(0xB025, 0); } set { sprms.c_TMG(0xB025, value); } }
+    internal short c_W03 { get { return Short(0xB017, 720); } set { SetShort(0xB017, value); } }
+    internal short c_Y03 { get { return Short(0xB018, 720); } set { SetShort(0xB018, value); } }
+    internal short c_RJY { get { return Short(0xB025, 0); } set { SetShort(0xB025, value); } }
     internal bool c_OF1 { get { return sprms.c_AC3(0x3228, false); } set { sprms.c_TMG(0x3228, value); } }
     internal bool c_HJY { get { return sprms.c_AC3(0x3019, false); } set { sprms.c_TMG(0x3019, value); } }
     internal short c_CJY { get { return Short(0x9031, 0); } set { SetShort(0x9031, value); } }

@@ -8,7 +8,7 @@ using System.IO;
 /// set. A sprm is looked up by its opcode; setting a value for an opcode the list lacks appends a new sprm.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_W5A : c_J7A, IEnumerable
+internal partial class c_W5A : c_J7A, IEnumerable
 {
     private readonly List<c_Y5A> sprms = new List<c_Y5A>();
 

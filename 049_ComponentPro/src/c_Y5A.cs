@@ -5,7 +5,7 @@ using ComponentPro.Word;
 /// thing as 049's readable Sprm, which reads, writes and sizes it.
 /// </summary>
 [System.CLSCompliant(false)]
-internal class c_Y5A : Sprm
+internal partial class c_Y5A : Sprm
 {
     internal c_Y5A()
     {

@@ -15,7 +15,7 @@ internal class c_X4A : ListData
     internal int c_E63 { get { return Id; } set { Id = value; } }
     internal c_D5A c_H63 { get { return Levels; } }
     internal bool c_B73 { get { return IsHybrid; } }
-    internal string c_Z63 { get { return Name; } set { Name = value; } }
+    internal bool c_Z63 { get { return IsSimpleList; } set { IsSimpleList = value; } }
 
     internal void c_AM6(Stream stream) { ReadLevels(stream); }
     internal void c_BM6(Stream stream) { Write(stream); }

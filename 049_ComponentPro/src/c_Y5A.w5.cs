@@ -1,0 +1,17 @@
+// Written from their callers (c_H5A): the sprm's group and opcode under the names c_H5A reads.
+using ComponentPro.Word;
+
+internal partial class c_Y5A
+{
+    // The sprm's group (sgc: paragraph, character, picture, section, table as c_M7A A to E).
+    internal c_M7A c_PP6
+    {
+        get { return (c_M7A)Group; }
+    }
+
+    // The opcode as a number.
+    internal int c_LW5
+    {
+        get { return OpcodeValue; }
+    }
+}
