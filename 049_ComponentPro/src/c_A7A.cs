@@ -59,19 +59,25 @@ internal class c_A7A
     }
 
     /// <summary>
-    /// Gets the default fonts (indexes into the font table) for ASCII, East Asian and other text.
+    /// Gets or sets the default fonts (indexes into the font table) for ASCII, East Asian and other text.
     /// </summary>
     internal ushort[] c_G06
     {
         get { return fonts; }
+        set { fonts = value; }
     }
 
     /// <summary>
-    /// Gets the default font for complex scripts (0 when the record is too short to hold it).
+    /// Gets or sets the default font for complex scripts (0 when the record is too short to hold it; not kept then).
     /// </summary>
     internal ushort c_H06
     {
         get { return data.Length >= ComplexFontOffset + 2 ? BitConverter.ToUInt16(data, ComplexFontOffset) : (ushort)0; }
+        set
+        {
+            if (data.Length >= ComplexFontOffset + 2)
+                Buffer.BlockCopy(BitConverter.GetBytes(value), 0, data, ComplexFontOffset, 2);
+        }
     }
 
     /// <summary>

@@ -98,6 +98,12 @@ internal class c_ECB : IDisposable
         c_C57 = ReadStream(oneTable ? "1Table" : "0Table") ?? new MemoryStream();
     }
 
+    /// <summary>Selects the table stream of the name the FIB gives (c_DDB.c_TE8).</summary>
+    internal void c_QB8(string tableStreamName)
+    {
+        c_C57 = ReadStream(tableStreamName) ?? new MemoryStream();
+    }
+
     /// <summary>Puts the streams in place of the current ones (after decryption or encryption).</summary>
     internal void c_WB8(MemoryStream document, MemoryStream table, MemoryStream data)
     {

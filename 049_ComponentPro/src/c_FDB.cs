@@ -73,7 +73,7 @@ internal class c_FDB : TableStream
     internal c_Z7A c_CG8 { get { return ExistingTextBoxes; } }
 
     /// <summary>The start positions of the columns of the table row being written, by column.</summary>
-    internal readonly int[] c_DO8 = new int[64];
+    internal int[] c_DO8 = new int[64];
 
     internal bool c_SFX() { return HasLists(); }
     internal void c_ZNB() { Clear(); annotations = null; }

@@ -6,7 +6,7 @@ using System.Text;
 /// The base of the binary Word records (Office Art records, list tables, style sheets): it reads and writes their
 /// little-endian values and sets or reads bit fields inside flag words.
 /// </summary>
-internal abstract class c_J7A
+internal abstract partial class c_J7A
 {
     private static byte[] ReadBytes(Stream stream, int count)
     {

@@ -13,7 +13,7 @@ internal class c_LCB
 {
     private readonly List<c_MCB> styles = new List<c_MCB>();
     internal readonly List<string> c_QCX = new List<string>();
-    internal readonly Dictionary<string, string> c_LTW = new Dictionary<string, string>();
+    internal Dictionary<string, string> c_LTW = new Dictionary<string, string>();
     internal string c_LHX;
     internal string c_OHX;
     internal bool c_MHX;

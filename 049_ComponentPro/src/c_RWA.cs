@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using ComponentPro.Word;
 
-internal class c_RWA : WordChunkWriter
+internal partial class c_RWA : WordChunkWriter
 {
     /// <summary>How two values compare.</summary>
     internal enum c_SWA { A, B, C }

@@ -1,4 +1,5 @@
 using Word.Support;
+using ComponentPro.Word.Silverlight;
 using System;
 
 [System.CLSCompliantAttribute(false)]

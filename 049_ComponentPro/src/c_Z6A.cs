@@ -13,7 +13,7 @@ using ComponentPro.Word;
 /// What the reader does not use is kept as read and written back.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_Z6A
+internal partial class c_Z6A
 {
     private const int NoStyle = 0xFFF;
     private const int QFormatBit = 12;

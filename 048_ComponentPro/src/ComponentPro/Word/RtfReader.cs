@@ -3293,9 +3293,9 @@ namespace ComponentPro.Word
             {
                 m_nestingLevel = 1;
             }
-            c_TWA tableState = new c_TWA(m_inTable, m_nestingLevel, m_tableLevel);
+            ValueComparison tableState = new ValueComparison(m_inTable, m_nestingLevel, m_tableLevel);
             ComponentPro.Word.Body currentBody = (m_body != null) ? m_body : CurrentSection.Body;
-            if (tableState.c_SSH && tableState.c_QB != c_RWA.c_SWA.C)
+            if (tableState.Flag && tableState.Result != c_RWA.c_SWA.C)
             {
                 if (m_row == null)
                 {
@@ -3317,17 +3317,17 @@ namespace ComponentPro.Word
             {
                 m_cellEnded = false;
             }
-            switch (tableState.c_QB)
+            switch (tableState.Result)
             {
                 case c_RWA.c_SWA.B:
-                    if (tableState.c_OBX == 0)
+                    if (tableState.Reference == 0)
                     {
                         m_bodyStack.Push(currentBody);
                     }
-                    OpenNestedTables(tableState.c_J9E);
+                    OpenNestedTables(tableState.Current);
                     break;
                 case c_RWA.c_SWA.C:
-                    CloseNestedTables(tableState.c_J9E);
+                    CloseNestedTables(tableState.Current);
                     break;
             }
         }

@@ -13,5 +13,6 @@ namespace ComponentPro.Word
         E = 3,
         F = 4,
         G = 5,
+        H = 6,
     }
 }

@@ -268,6 +268,7 @@ namespace ComponentPro.Word
         internal c_LU c_LU
         {
             get { return type; }
+            set { type = value; }
         }
 
         internal int c_H5V

@@ -889,7 +889,7 @@ namespace ComponentPro.Word
                 {
                     if (fieldData.c_DYW.Length > 0)
                     {
-                        ((formField as TextFormField).TextRange.Text = fieldData.c_DYW);
+                        (formField as TextFormField).TextRange.Text = fieldData.c_DYW;
                     }
                 }
             }

@@ -93,12 +93,13 @@ namespace ComponentPro.Word
     public partial class Symbol
     {
         /// <summary>
-        /// The symbol's font name.
+        /// The symbol's 16-bit character code as the .doc reader and writer hand it (sprmCSymbol's xchar, as
+        /// c_B7A.c_G1W): the extended code (SymChar2) in the high byte, the character code in the low.
         /// </summary>
-        internal string c_G1W
+        internal ushort c_G1W
         {
-            get { return FontName; }
-            set { FontName = value; }
+            get { return (ushort)((SymChar2 << 8) | CharacterCode); }
+            set { CharacterCode = (byte)value; SymChar2 = (byte)(value >> 8); }
         }
     }
 
