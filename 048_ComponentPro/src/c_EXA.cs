@@ -356,7 +356,7 @@ internal partial class c_EXA
         }
         if (style != null)
         {
-            c_G2X(imgBar, style);
+            ApplyPictureSize(imgBar, style);
             // Marks that size and position came from the VML style rather than the image.
             imgBar.c_YYW = true;
         }
@@ -902,7 +902,7 @@ internal partial class c_EXA
                         string side = reader.GetAttribute("side");
                         if (side == null)
                             break;
-                        pic.TextWrappingType = c_HNO(side);
+                        pic.TextWrappingType = c_M4Z(side);
                         break;
                     case "bordertop":
                         c_L4X(reader, pic.c_N4X.Top);
@@ -956,7 +956,7 @@ internal partial class c_EXA
             string[] spltString2 = new string[2];
             for (int i = 0, count = splitedString.Length; i < count; i++)
             {
-                spltString2 = c_S4X(splitedString[i]);
+                spltString2 = c_L4Z(splitedString[i]);
                 if (spltString2 != null)
                 {
                     // c_S4X returns null for items without a usable name and value, such as the
@@ -1051,7 +1051,7 @@ internal partial class c_EXA
                 switch (reader.LocalName)
                 {
                     case "shape":
-                        c_A5X(reader, node);
+                        c_Q4Z(reader, node);
                         c_B5X(reader, node);
                         break;
                 }
@@ -1086,7 +1086,7 @@ internal partial class c_EXA
                         c_C5X(reader, node as TextBox);
                         break;
                     case "textbox":
-                        c_D5X(reader, node as TextBox);
+                        c_R4Z(reader, node as TextBox);
                         c_E5X(reader, node as TextBox);
 
                         // The pending character format is cleared before the contents are read, so
@@ -1104,7 +1104,7 @@ internal partial class c_EXA
                     case "fill":
                         // c_G5X reports whether it already advanced the reader, so the extra read
                         // is skipped and no sibling is lost.
-                        bIsNextNodeRead = c_G5X(reader, node as TextBox);
+                        bIsNextNodeRead = ReadTextBoxFill(reader, node as TextBox);
                         break;
                 }
             }

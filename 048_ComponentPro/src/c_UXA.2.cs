@@ -318,7 +318,7 @@ internal partial class c_EXA
 
         bool isShape = c_W1X(node, "control");
         if (isShape)
-            return c_P3Z(node);
+            return CreateShape(node);
 
         bool isOle = c_W1X(node, "OLEObject");
         if (isOle)

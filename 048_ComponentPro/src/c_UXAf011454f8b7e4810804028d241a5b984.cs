@@ -1207,25 +1207,25 @@ internal partial class c_EXA
 
             case "jc":
                 {
-                    c_Q1Z(format, reader);
+                    ReadJustification(reader, format);
                     break;
                 }
 
             case "ind":
                 {
-                    c_R1Z(format, reader);
+                    ReadIndentation(reader, format);
                     break;
                 }
 
             case "spacing":
                 {
-                    c_WFY(format, reader);
+                    ReadSpacing(reader, format);
                     break;
                 }
 
             case "shd":
                 {
-                    c_JDY(format, reader);
+                    ReadShading(reader, format);
                     break;
                 }
 
@@ -1243,15 +1243,8 @@ internal partial class c_EXA
 
             case "pBdr":
                 {
-                    ComponentPro.Word.IStyle style = format.c_NLW as ComponentPro.Word.IStyle;
-                    // Borders go to the owner as a style only when it is an IStyle and the element
-                    // has children. Otherwise they go through the INode handler.
-                    if (style == null || reader.IsEmptyElement) {
-                        c_J0Z(reader, new c_EXA.c_VXA(c_WVX), format.c_NLW as ComponentPro.Word.INode);
-                        break;
-                    }
-
-                    c_J0Z(reader, new c_EXA.c_XXA(c_WVX), style);
+                    // The border set of the paragraph's or the style's format, as c_RUX reads it.
+                    ReadBorderCollection(reader, format.Borders);
                     break;
                 }
 

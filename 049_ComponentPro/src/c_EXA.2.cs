@@ -484,7 +484,7 @@ internal partial class c_EXA {
 				string name;
 				if ((name = reader.LocalName) != null) {
 					if (name == "numPicBullet") {
-						c_V9X (reader);
+						ReadPictureBullet (reader);
 					} else if (name == "abstractNum") {
 						ReadAbstractNum (reader);
 					} else if (name == "num") {

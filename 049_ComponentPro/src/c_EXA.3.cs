@@ -975,7 +975,7 @@ internal partial class c_EXA
                     switch (reader.LocalName)
                     {
                         case "rFonts":
-                            this.c_ODY(reader, format);
+                            this.ReadFonts(format, reader);
                             break;
                         case "cs":
                             if (reader.NodeType != XmlNodeType.Element)
@@ -1004,13 +1004,13 @@ internal partial class c_EXA
 
                             break;
                         case "lang":
-                            this.c_SDY(reader, format);
+                            this.ReadLanguage(format, reader);
                             break;
                         case "u":
-                            this.c_TDY(reader, format);
+                            this.ReadUnderline(format, reader);
                             break;
                         case "vertAlign":
-                            this.c_UDY(reader, format);
+                            this.ReadVerticalAlignment(format, reader);
                             break;
                         case "color":
                             string colorValue = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -1027,7 +1027,7 @@ internal partial class c_EXA
                             format.TextColor = this.c_CWX(colorValue);
                             break;
                         case "highlight":
-                            this.c_WDY(reader, format);
+                            this.ReadHighlight(format, reader);
                             break;
                         case "outline":
                             format.OutLine = c_T0X(reader);
@@ -1065,7 +1065,7 @@ internal partial class c_EXA
                             this.ReadBorderCollection(reader, format.Border);
                             break;
                         case "rPrChange":
-                            this.c_AEY(reader, format);
+                            this.c_D1Z(reader, format);
                             break;
                         case "b":
                             format.Bold = c_T0X(reader);

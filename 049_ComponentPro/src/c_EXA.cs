@@ -327,7 +327,7 @@ internal partial class c_EXA
         if (folder.c_WYA.ContainsKey("word/_rels/document.xml.rels"))
         {
             c_WYA relationships = folder.c_WYA["word/_rels/document.xml.rels"];
-            c_LTX(relationships.c_ZCG);
+            ReadRelationships(relationships.c_ZCG);
         }
 
         folder = package.c_HTX("word/");
@@ -339,7 +339,7 @@ internal partial class c_EXA
             if (numbering != null && (object)numbering.c_ZCG != null && numbering.c_ZCG.Length > 0)
             {
                 c_CLO = c_FXA.c_OTX(numbering.c_ZCG);
-                c_PTX(c_CLO);
+                ReadNumbering(c_CLO);
                 c_CLO.Close();
             }
         }
@@ -349,7 +349,7 @@ internal partial class c_EXA
         if (folder.c_JTX.ContainsKey("styles.xml"))
         {
             c_CLO = c_FXA.c_OTX(folder.c_JTX["styles.xml"].c_ZCG);
-            c_QTX(c_CLO);
+            ReadStyles(c_CLO);
             c_CLO.Close();
         }
 
@@ -430,17 +430,17 @@ internal partial class c_EXA
             {
                 case "app.xml":
                     c_CLO = c_FXA.c_OTX(part);
-                    c_XTX(c_CLO);
+                    ReadExtendedProperties(c_CLO);
                     c_CLO.Close();
                     break;
                 case "core.xml":
                     c_CLO = c_FXA.c_OTX(part);
-                    c_YTX(c_CLO);
+                    ReadCoreProperties(c_CLO);
                     c_CLO.Close();
                     break;
                 case "custom.xml":
                     c_CLO = c_FXA.c_OTX(part);
-                    c_ZTX(c_CLO);
+                    ReadCustomProperties(c_CLO);
                     c_CLO.Close();
                     break;
             }
@@ -491,7 +491,7 @@ internal partial class c_EXA
                 switch (reader.LocalName)
                 {
                     case "background":
-                        c_BUX(reader);
+                        ReadBackground(reader);
                         handled = true;
                         break;
                     case "body":
@@ -573,7 +573,7 @@ internal partial class c_EXA
                         c_JUX(reader, table);
                         break;
                     case "sectPr":
-                        c_KUX(reader, c_U7Q.LastSection);
+                        ReadSectionProperty(reader, c_U7Q.LastSection);
                         break;
                     case "bookmarkStart":
                         c_MUX(reader, null);
@@ -735,7 +735,7 @@ internal partial class c_EXA
                     case "fldSimple":
                         // fldSimple returns whether it has already moved the reader, so the loop
                         // does not skip a node.
-                        handled = c_UUX(reader, paragraph);
+                        handled = ParseSimpleField(reader, paragraph);
                         break;
                     case "drawing":
                         ParagraphItem item = ReadDrawing(reader);
@@ -1145,7 +1145,7 @@ internal partial class c_EXA
                         c_VVX(reader, cell);
                         break;
                     case "tcBorders":
-                        c_WVX(reader, cell);
+                        ReadBorders(reader, cell);
                         break;
                     case "shd":
                         c_XVX(reader, cell);

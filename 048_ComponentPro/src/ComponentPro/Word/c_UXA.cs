@@ -376,7 +376,7 @@ namespace ComponentPro.Word {
 					if(propertiesNode != null) {
 						XmlTextReader propertiesReader = new XmlTextReader(propertiesNode.OuterXml, XmlNodeType.Element, null);
 						c_J0Z(propertiesReader, new c_WXA(ReadCharacterProperty), c_OYZ);
-						c_OEY(c_OYZ);
+						RegisterUsedFont(c_OYZ);
 						c_VYZ = true;
 					}
 					break;

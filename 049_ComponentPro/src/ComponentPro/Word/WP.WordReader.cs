@@ -93,7 +93,7 @@ namespace ComponentPro.Word
             string instruction = reader.GetAttribute("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (string.IsNullOrEmpty(instruction))
             {
-                instruction = c_BZX(reader.ReadInnerXml());
+                instruction = DecodeXmlEntities(reader.ReadInnerXml());
             }
 
             WordField field = CreateField(instruction);
@@ -357,7 +357,7 @@ namespace ComponentPro.Word
                             break;
                         case "t":
                         case "delText":
-                            item = c_LZX(reader, paragraph);
+                            item = ReadText(reader, paragraph);
                             skipRead = true;
                             break;
                         case "drawing":
@@ -381,7 +381,7 @@ namespace ComponentPro.Word
                             break;
                         case "br":
                         case "cr":
-                            c_PZX(reader, paragraph);
+                            ReadBreak(reader, paragraph);
                             break;
                         case "fldChar":
                             ParseFieldChar(reader, paragraph);

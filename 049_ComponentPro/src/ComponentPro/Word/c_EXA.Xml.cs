@@ -17,7 +17,12 @@ namespace ComponentPro.Word
         // pending field or paragraph mark, the text held back while a merge field's code is read, and the flag that
         // tells the reading loop its reader has already been advanced.
         private string c_JRX = string.Empty;
-        private CharacterFormat c_OYZ;
+        // The 048 copy's name of the run's character format (049's c_URX).
+        private CharacterFormat c_OYZ
+        {
+            get { return c_URX; }
+            set { c_URX = value; }
+        }
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
         // The document c_H0Z loads an element's subtree with.

@@ -709,7 +709,7 @@ namespace ComponentPro.Word
                 for (int i = 0, count = stringValues.Length; i < count; i++)
                 {
                     // Items that do not split into a name and a value are skipped.
-                    property = c_S4X(stringValues[i]);
+                    property = c_L4Z(stringValues[i]);
                     if (property != null)
                         ApplyPictureStyleProperty(picture, property[0], property[1]);
                 }
@@ -809,7 +809,7 @@ namespace ComponentPro.Word
                     switch (reader.LocalName)
                     {
                         case "shape":
-                            c_A5X(reader, node);
+                            c_Q4Z(reader, node);
                             ReadTextBoxShape(reader, node);
                             break;
                     }
@@ -857,7 +857,7 @@ namespace ComponentPro.Word
 
 
                         case "textbox":
-                            c_D5X(reader, node as TextBox);
+                            c_R4Z(reader, node as TextBox);
                             c_E5X(reader, node as TextBox);
                             // The pending character format is cleared before the text box content
                             // is read so it does not carry into it.
