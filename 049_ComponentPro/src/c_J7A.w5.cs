@@ -4,7 +4,7 @@ using System.IO;
 internal abstract partial class c_J7A
 {
     // Reads count bytes.
-    internal static byte[] c_VHE(Stream stream, int count)
+    internal byte[] c_VHE(Stream stream, int count)
     {
         return ReadBytes(stream, count);
     }

@@ -3,22 +3,23 @@ using System;
 
 internal partial class c_W5A
 {
+    // The operand as a signed 16-bit value (a new sprm gets its operand bytes even for 0).
     internal void c_TMG(int sprmCode, short value)
     {
-        GetOrAdd(sprmCode).ShortValue = value;
+        GetOrAdd(sprmCode).c_JT2 = BitConverter.GetBytes(value);
     }
 
-    // A number set in the operand size the opcode gives (one, two or four bytes; four where it is variable).
+    // A number set in the operand size the opcode gives (one, two, three or four bytes; four where it is variable).
     internal void c_TMG(int sprmCode, int value)
     {
         c_Y5A sprm = GetOrAdd(sprmCode);
-        switch (ComponentPro.Word.Sprm.GetOperandLength(sprm.OperandSize))
-        {
-            case 1: sprm.ByteValue = (byte)value; break;
-            case 2: sprm.ShortValue = (short)value; break;
-            case 3: sprm.c_JT2 = new byte[] { (byte)value, (byte)(value >> 8), (byte)(value >> 16) }; break;
-            default: sprm.IntValue = value; break;
-        }
+        byte[] bytes = BitConverter.GetBytes(value);
+        int length = ComponentPro.Word.Sprm.GetOperandLength(sprm.OperandSize);
+        if (length < 1 || length > 4)
+            length = 4;
+        byte[] operand = new byte[length];
+        Array.Copy(bytes, operand, length);
+        sprm.c_JT2 = operand;
     }
 
     // The operand as a 32-bit value, or the default when the sprm is absent.

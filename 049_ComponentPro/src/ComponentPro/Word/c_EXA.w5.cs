@@ -18,6 +18,12 @@ namespace ComponentPro.Word
             ParseRun(reader, node as Paragraph);
         }
 
+        // The names ComponentPro.Word.Silverlight.cs gives the readers of WP.WordReader.cs and WordOpenXMLReader.cs:
+        // a relationship by id, a hyperlink's runs, the border set of a table, row, cell, section or paragraph.
+        private System.Collections.DictionaryEntry c_SYX(string relationshipId) { return GetRelationship(relationshipId); }
+        private void c_WYX(XmlReader reader, Paragraph paragraph) { ParseHyperlink(reader, paragraph); }
+        private void c_WVX(XmlReader reader, INode node) { ReadBorders(reader, node); }
+
         /// <summary>
         /// One child of a paragraph, as the 048 copy's c_J0Z hands each (a run, a hyperlink, a simple field, a
         /// bookmark or comment mark, the paragraph's properties), read as 049's c_GUX reads it in a whole paragraph.
