@@ -775,7 +775,7 @@ using System.Collections.Generic;
 			return;
 		}
 		int count = pieceTable.c_EQ5;
-		int textEnd = (byte)(pieceTable.c_DQ5[count] + 1);
+		int textEnd = (int)pieceTable.c_DQ5[count] + 1;
 		fields.c_FOB(stream,fib,textEnd);
 	}
 	private void ReadFields(c_DDB fib,Stream stream) {

@@ -718,7 +718,7 @@ namespace ComponentPro.Word
 						break;
 					case c_FZZ:
 						Table tbl = tb.Body.AddTable();
-						this.c_J0Z(reader, c_JUX, tbl);
+						this.c_JUX(reader, tbl);
 						break;
 					default:
 						break;

@@ -13,9 +13,9 @@ namespace ComponentPro.Word
         private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 
         // The fields its parts read and set and no part declares: the relationships part of the part being read
-        // ("header1.xml.rels", ... ; empty for the main document), the character format a run inherits from the
-        // pending field or paragraph mark, the text held back while a merge field's code is read, and the flag that
-        // tells the reading loop its reader has already been advanced.
+        // ("header1.xml.rels", ... ; empty for the main document), the run's character format (the 048 copy's name
+        // of c_URX), the text held back while a merge field's code is read, and the flag that tells the reading
+        // loop its reader has already been advanced.
         private string c_JRX = string.Empty;
         // The 048 copy's name of the run's character format (049's c_URX).
         private CharacterFormat c_OYZ
