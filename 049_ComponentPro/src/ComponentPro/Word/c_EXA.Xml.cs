@@ -13,11 +13,16 @@ namespace ComponentPro.Word
         private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 
         // The fields its parts read and set and no part declares: the relationships part of the part being read
-        // ("header1.xml.rels", ... ; empty for the main document), the character format a run inherits from the
-        // pending field or paragraph mark, the text held back while a merge field's code is read, and the flag that
-        // tells the reading loop its reader has already been advanced.
+        // ("header1.xml.rels", ... ; empty for the main document), the run's character format (the 048 copy's name
+        // of c_URX), the text held back while a merge field's code is read, and the flag that tells the reading
+        // loop its reader has already been advanced.
         private string c_JRX = string.Empty;
-        private CharacterFormat c_OYZ;
+        // The 048 copy's name of the run's character format (049's c_URX).
+        private CharacterFormat c_OYZ
+        {
+            get { return c_URX; }
+            set { c_URX = value; }
+        }
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
         // The document c_H0Z loads an element's subtree with.
