@@ -48,7 +48,7 @@ internal class c_K2A : c_U2A
     public static void c_EB4()
     {
         c_A3A.c_XBG.c_GC5();
-        if (global::c_J0A.c_TY0 != null) global::c_J0A.c_TY0.Clear();
+        if (ComponentPro.Word.c_J0A.c_TY0 != null) ComponentPro.Word.c_J0A.c_TY0.Clear();
     }
     #endregion
 

@@ -87,6 +87,33 @@ internal abstract class c_J7A
         stream.Write(bytes, 0, bytes.Length);
     }
 
+    // Reads count bytes.
+    internal byte[] c_VHE(Stream stream, int count)
+    {
+        return ReadBytes(stream, count);
+    }
+
+    // Reads a UInt16 of data at offset.
+    internal static ushort c_DEG(byte[] data, int offset)
+    {
+        return BitConverter.ToUInt16(data, offset);
+    }
+
+    // Reads a UInt16 of data at offset, moving offset past it.
+    internal static ushort c_DEG(byte[] data, ref int offset)
+    {
+        ushort value = BitConverter.ToUInt16(data, offset);
+        offset += 2;
+        return value;
+    }
+
+    // Writes a UInt16 into data at offset, moving offset past it.
+    internal static void c_HDG(byte[] data, ushort value, ref int offset)
+    {
+        data[offset++] = (byte)value;
+        data[offset++] = (byte)(value >> 8);
+    }
+
     protected c_J7A()
     {
     }

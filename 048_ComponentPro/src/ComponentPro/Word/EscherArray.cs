@@ -212,28 +212,28 @@ namespace ComponentPro.Word
 		private void UpdateDrawingPointers(c_X8A properties, ref int drawing_ptr)
 		{
 			int prev = drawing_ptr;
-			EscherSimpleProperty pid = null;
+			c_J8A pid = null;
 			if (properties.c_SMG.ContainsKey(0x0080))
 			{
-				pid = properties.c_SMG[0x0080] as EscherSimpleProperty;
+				pid = properties.c_SMG[0x0080] as c_J8A;
 				// Each shape with property 0x0080 takes the next pointer value, stepping by
 				// 0x10000; starting from 0, successive shapes get 0x10000, 0x20000 and so on.
 				drawing_ptr = drawing_ptr + 0x10000; // spdata id scr
-				pid.Value = (uint)drawing_ptr;
+				pid.c_GBC = (uint)drawing_ptr;
 			}
 			// The cast to c_S9A yields null on other containers, so this branch assumes
 			// RenumberShapes runs on a c_S9A whenever 0x010B is present.
 			if (properties.c_SMG.ContainsKey(0x010B) && ((this as c_S9A).c_K0W.c_GXA == c_BAB.YC))
 			{
-				pid = properties.c_SMG[0x010B] as EscherSimpleProperty;
+				pid = properties.c_SMG[0x010B] as c_J8A;
 				// Property 0x010B reuses the pointer just assigned to 0x0080 on the same shape,
 				// and takes a fresh step only when 0x0080 was absent.
 				if (prev == drawing_ptr) drawing_ptr = drawing_ptr + 0x10000; // spdata id scr
-				pid.Value = (uint)drawing_ptr;
+				pid.c_GBC = (uint)drawing_ptr;
 			}
 			if (properties.c_SMG.ContainsKey(0x008A))
 			{
-				pid = properties.c_SMG[0x008A] as EscherSimpleProperty;
+				pid = properties.c_SMG[0x008A] as c_J8A;
 				properties.c_SMG.Remove(0x008A);
 			}
 		}
@@ -530,15 +530,15 @@ namespace ComponentPro.Word
 		internal int CopyShape(WordDocument wb, c_RDB pt, int ID, int MasterIDNew)
 		{
 			EscherContainer original = null;
-			if (wb.c_QWW.ShapesById.ContainsKey(MasterIDNew))
+			if (wb.c_QWW.c_N6W.ContainsKey(MasterIDNew))
 			{
-				original = wb.c_QWW.ShapesById[MasterIDNew];
+				original = wb.c_QWW.c_N6W[MasterIDNew];
 			}
 
 			while (original != null)
 			{
-				if (!wb.c_QWW.ShapesById.ContainsKey(MasterIDNew)) break;
-				original = wb.c_QWW.ShapesById[MasterIDNew];
+				if (!wb.c_QWW.c_N6W.ContainsKey(MasterIDNew)) break;
+				original = wb.c_QWW.c_N6W[MasterIDNew];
 				MasterIDNew++;
 			}
 
@@ -550,7 +550,7 @@ namespace ComponentPro.Word
             // document keeps its ids.
             var master = (EscherContainer)this.ShapesById[ID].c_HBC();
 			master.SetFirstShapeId(MasterIDNew);
-			wb.c_QWW.AddShape(pt, master);
+			wb.c_QWW.c_MG7(pt, master);
 
 			return MasterIDNew;
 		}
@@ -710,7 +710,7 @@ namespace ComponentPro.Word
 					int cluster = CountShapes(draw.c_PG7);
 					// The cluster count is the shape count plus one, and the same amount is added
 					// to the running total written as the group's shape total below.
-					this.GroupContainer.c_SH7.c_UH7.Add(new EscherFileIdCluster(draw.c_VH7.c_ZH7, cluster + 1));
+					this.GroupContainer.c_SH7.c_UH7.Add(new c_F8A(draw.c_VH7.c_ZH7, cluster + 1));
 					Save += cluster + 1;
 				}
 			}
@@ -841,8 +841,8 @@ namespace ComponentPro.Word
 				}
 				else
 				{
-					EscherSimpleProperty xa = shape.c_H0W.c_SMG[0x0186] as EscherSimpleProperty;
-					if (xa != null) xa.Value = (uint)this.GroupContainer.c_X7A.Children.Count;
+					c_J8A xa = shape.c_H0W.c_SMG[0x0186] as c_J8A;
+					if (xa != null) xa.c_GBC = (uint)this.GroupContainer.c_X7A.Children.Count;
 				}
 			}
 		}
@@ -886,18 +886,18 @@ namespace ComponentPro.Word
 
 		private void AddFileIdCluster(int drawingId, int shapeIdCount)
 		{
-			EscherFileIdCluster entry = new EscherFileIdCluster(drawingId, shapeIdCount);
+			c_F8A entry = new c_F8A(drawingId, shapeIdCount);
 			// Replaces the cluster for the same drawing id if present, otherwise appends one.
 			if (this.GroupContainer.c_SH7.c_UH7.Count == 0 || !this.ReplaceFileIdCluster(drawingId, entry))
 				this.GroupContainer.c_SH7.c_UH7.Add(entry);
 		}
 
-		private bool ReplaceFileIdCluster(int id, EscherFileIdCluster replacement)
+		private bool ReplaceFileIdCluster(int id, c_F8A replacement)
 		{
 			int i = 0;
-			foreach (EscherFileIdCluster entry in this.GroupContainer.c_SH7.c_UH7)
+			foreach (c_F8A entry in this.GroupContainer.c_SH7.c_UH7)
 			{
-				if (entry.DrawingId == id)
+				if (entry.c_YJ7 == id)
 				{
 					this.GroupContainer.c_SH7.c_UH7[i] = replacement;
 					return true;

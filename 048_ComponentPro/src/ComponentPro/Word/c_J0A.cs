@@ -109,7 +109,7 @@ namespace ComponentPro.Word
                 listFormat = paragraph.ListFormat;
             }
 
-            ComponentPro.Word.c_H2A line = null;
+            global::c_H2A line = null;
             
             // The background is filled before any line is drawn, so the text sits on top of it.
             if (!paragraph.ParagraphFormat.BackColor.IsEmpty)
@@ -136,8 +136,8 @@ namespace ComponentPro.Word
                         line.c_MJ2[0].c_XON = new RectangleF(line.c_MJ2[0].c_XON.X, line.c_MJ2[0].c_XON.Y, line.c_MJ2[0].c_XON.Width - Convert.ToSingle(line.c_MJ2[0].c_JCO * line.c_MJ2[0].c_LE4), line.c_MJ2[0].c_XON.Height);
                         for (int j = 1; j < line.c_MJ2.Count; j++)
                         {
-                            ComponentPro.Word.c_H2A previous = line.c_MJ2[j - 1];
-                            ComponentPro.Word.c_H2A current = line.c_MJ2[j];
+                            global::c_H2A previous = line.c_MJ2[j - 1];
+                            global::c_H2A current = line.c_MJ2[j];
                             // The stretch is removed only when c_OE4 is non-zero. A widget with no
                             // extra space keeps its width.
                             float justifiedWidth = current.c_XON.Width - (current.c_OE4 != 0 ? Convert.ToSingle(current.c_JCO * current.c_LE4) : 0);

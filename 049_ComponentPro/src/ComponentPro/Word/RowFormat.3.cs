@@ -657,7 +657,7 @@ namespace ComponentPro.Word
                     else {
                         // A memory-only source is copied value by value, then the composites are
                         // rebuilt.
-                        c_DU2(rf);
+                        CopyValues(rf);
                         EnsureComposites();
                         c_LVX = false;
                     }

@@ -1,0 +1,75 @@
+// Written from their callers (the line widget c_H2A, the item layouter c_X2A and the cell layouter c_W2A): a text
+// widget, and the piece of one that a line holds when the text is split at the end of a line.
+using System.Drawing;
+using ComponentPro.Word;
+
+/// <summary>A widget of text: its text, measured piece by piece, and the height its base line sits at.</summary>
+internal interface c_Z1A : c_Y1A, c_C2A
+{
+    string Text { get; }
+
+    /// <summary>The height from the top of the text to its base line, which the line aligns its texts on.</summary>
+    double c_GY3(c_J0A renderer);
+
+    /// <summary>Draws the text (the widget's own or a piece of it) in the layout's bounds.</summary>
+    void c_VX3(c_J0A renderer, c_H2A layout, string text);
+}
+
+/// <summary>A piece of a text widget's text (<c>c_UB5</c>) laid out on a line of its own: measured and drawn with the
+/// source's format, and split again at a word where it does not fit.</summary>
+internal class c_D3A : c_F2A
+{
+    private readonly c_Z1A source;
+    private string text;
+
+    internal c_D3A(c_Z1A source, string text)
+    {
+        this.source = source;
+        this.text = text;
+    }
+
+    /// <summary>The text widget the piece is of.</summary>
+    internal c_Z1A c_MB5
+    {
+        get { return source; }
+    }
+
+    /// <summary>The piece's text (a line trims its ends).</summary>
+    internal string c_UB5
+    {
+        get { return text; }
+        set { text = value; }
+    }
+
+    /// <summary>The text to count and draw.</summary>
+    internal string c_JOH()
+    {
+        return text;
+    }
+
+    public c_P2A c_N2A
+    {
+        get { return source.c_N2A; }
+    }
+
+    public SizeF c_K4S(c_J0A renderer)
+    {
+        return source.c_K4S(renderer, text ?? string.Empty);
+    }
+
+    /// <summary>The words that fit the width, and the rest; null when no word fits or all of them do.</summary>
+    public c_F2A[] c_OY3(c_J0A renderer, SizeF pageSize)
+    {
+        if (string.IsNullOrEmpty(text))
+            return null;
+        int last = renderer.c_NY3(text, source, pageSize.Width, false, false, pageSize.Width);
+        if (last < 0 || last >= text.Length - 1)
+            return null;
+        return new c_F2A[] { new c_D3A(source, text.Substring(0, last + 1)), new c_D3A(source, text.Substring(last + 1)) };
+    }
+
+    public void c_PQL(c_J0A renderer, c_H2A layout)
+    {
+        source.c_VX3(renderer, layout, text);
+    }
+}
