@@ -641,7 +641,7 @@ namespace ComponentPro.Word
 		/// <returns>Layout information for this element.</returns>
 		protected override void CreateLayoutInfo()
 		{
-			this.m_info = new BodyLayoutInformation(LayoutType.Body);
+			this.layoutInfo = new BodyLayoutInformation(LayoutType.Body);
 		}
 		#endregion
 		#region overriden methods

@@ -1919,7 +1919,7 @@ namespace ComponentPro.Word
             TextSelection[] found = FindNextSingleLine(startItem, pattern);
             while (found != null)
             {
-                TextReplacer.Instance.c_OA2(found, replacement);
+                c_U1A.c_XBG.c_OA2(found, replacement);
                 result++;                 
                 if (ReplaceFirst)
                     break;
@@ -1940,7 +1940,7 @@ namespace ComponentPro.Word
             TextSelection[] found = FindNextSingleLine(startItem, pattern);
             while (found != null)
             {
-                TextReplacer.Instance.c_OA2(found, replacement);
+                c_U1A.c_XBG.c_OA2(found, replacement);
                 result++;                
                 if (ReplaceFirst)
                     break;
@@ -1989,7 +1989,7 @@ namespace ComponentPro.Word
             TextSelection[] finds = FindNextSingleLine(startItem, pattern);
             while (finds != null)
             {
-                TextReplacer.Instance.c_OA2(finds, replace);
+                c_U1A.c_XBG.c_OA2(finds, replace);
                 result++;                
                 if (ReplaceFirst)
                     break;
@@ -2434,7 +2434,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_RDB blip = picture.c_AZW ? c_RDB.c_CZW : c_RDB.c_BZW;
+            c_RDB blip = picture.c_AZW ? c_RDB.C : c_RDB.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
@@ -2449,7 +2449,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_RDB blip = textBox.TextBoxFormat.c_M1W ? c_RDB.c_CZW : c_RDB.c_BZW;
+            c_RDB blip = textBox.TextBoxFormat.c_M1W ? c_RDB.C : c_RDB.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
@@ -2463,7 +2463,7 @@ namespace ComponentPro.Word
         private void ImportShape(WordDocument targetDoc, ShapeObject shape)
         {
             int num = shape.c_WDX.c_RZW;
-            c_RDB blip = shape.c_XDX ? c_RDB.c_CZW : c_RDB.c_BZW;
+            c_RDB blip = shape.c_XDX ? c_RDB.C : c_RDB.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
@@ -2533,7 +2533,7 @@ namespace ComponentPro.Word
         System.Drawing.Image GetBackgroundImage()
         {
             if (this.background.Type == BackgroundType.Picture)
-            { return this.background.Picture; }
+            { return this.background.c_XYA; }
             return null;
         }
         /// <summary>
@@ -2541,7 +2541,8 @@ namespace ComponentPro.Word
         /// </summary>
         void SetBackgroundImage(System.Drawing.Image image)
         {
-            this.background.Picture = image;
+            c_XYA picture = image;
+            this.background.Picture = picture != null ? picture.c_KZ1 : null;
             this.background.Type = BackgroundType.Picture;
         }
         #endregion

@@ -714,11 +714,11 @@ namespace ComponentPro.Word
 				{
 					case "p":
 						Paragraph pg = tb.Body.AddParagraph();
-						this.c_J0Z(reader, c_GUX, pg);
+						this.c_GUX(reader, pg);
 						break;
 					case c_FZZ:
 						Table tbl = tb.Body.AddTable();
-						this.c_J0Z(reader, c_JUX, tbl);
+						this.c_JUX(reader, tbl);
 						break;
 					default:
 						break;
@@ -889,7 +889,9 @@ namespace ComponentPro.Word
 				// External resources.
 
 				string relationshipId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-				background.c_R1Y = this.c_H0Z(reader);
+				// The fill element is kept as its XML text.
+				XmlNode fill = this.c_H0Z(reader);
+				background.c_R1Y = fill != null ? new MemoryStream(System.Text.Encoding.UTF8.GetBytes(fill.OuterXml)) : null;
 				// Get image form resource.
 				if (relationshipId != null)
 				{

@@ -75,8 +75,8 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             XmlParagraphItem cloneNode = base.c_NV1() as XmlParagraphItem;
-            if (this.charProps != null)
-                cloneNode.CharFormat.c_MMW(this.charProps);
+            if (this.format != null)
+                cloneNode.CharFormat.c_MMW(this.format);
             // The XML node and stream are replaced with copies, so the clone does not share them
             // with the original.
             if (cloneNode.xmlnode != null)

@@ -3021,7 +3021,7 @@ namespace ComponentPro.Word
             int oldId = picture.c_SZW;
             if (!_IsShapeOfType(c_BAB.ZC, oldId))
                 return;
-            c_RDB containerType = picture.c_AZW ? c_RDB.HeaderFooter : c_RDB.MainDocument;
+            c_RDB containerType = picture.c_AZW ? c_RDB.C : c_RDB.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             // -1 from c_BC2 means no new id was assigned, so the stored id is kept. _shapeId stays
             // -1 until the next update overwrites it.
@@ -3034,7 +3034,7 @@ namespace ComponentPro.Word
             int oldId = textBox.TextBoxFormat.c_CC2;
             if (!_IsShapeOfType(c_BAB.UE, oldId))
                 return;
-            c_RDB containerType = textBox.TextBoxFormat.c_M1W ? c_RDB.HeaderFooter : c_RDB.MainDocument;
+            c_RDB containerType = textBox.TextBoxFormat.c_M1W ? c_RDB.C : c_RDB.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
                 textBox.TextBoxFormat.c_CC2 = _shapeId;
@@ -3043,7 +3043,7 @@ namespace ComponentPro.Word
         private void _UpdateShapeObjectShapeId(WordDocument newDoc, ShapeObject shape)
         {
             int oldId = shape.c_WDX.c_RZW;
-            c_RDB containerType = shape.c_XDX ? c_RDB.HeaderFooter : c_RDB.MainDocument;
+            c_RDB containerType = shape.c_XDX ? c_RDB.C : c_RDB.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
                 shape.c_WDX.c_RZW = _shapeId;
