@@ -937,11 +937,11 @@ internal class ShapeContainer : c_A8A
 		{
 			this.SetProperty(properties, (uint)num, 459, false);
 		}
-		if (format.LineDashing != ComponentPro.Word.StrokeDashing.Solid)
+		if (format.LineDashing != ComponentPro.Word.DashStyle.Solid)
 		{
 			this.SetProperty(properties, (uint)format.LineDashing, 462, false);
 		}
-		if (format.LineStyle != ComponentPro.Word.StrokeStyle.Single)
+		if (format.LineStyle != ComponentPro.Word.TextBoxLineStyle.Simple)
 		{
 			this.SetProperty(properties, (uint)format.LineStyle, 461, false);
 		}

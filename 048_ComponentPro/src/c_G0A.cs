@@ -805,7 +805,7 @@ internal class c_G0A : c_X1A
         RectangleF totalRect = RectangleF.Empty;
         // A Column section break continues on the current page below the earlier content, except
         // at the very start of the document.
-        if ((c_PB1.BreakType == SectionBreakType.Column) && !isDocumentStart)
+        if ((c_PB1.BreakType == SectionBreakType.NewColumn) && !isDocumentStart)
         {
             if (isNewPage)
             {
@@ -909,7 +909,7 @@ internal class c_G0A : c_X1A
             Section nextSection = c_PB1.Document.Sections[currentSectionIndex + 1];
             // Only a multi-column section followed by a Column section break continues into the
             // next section's columns.
-            if (nextSection.BreakType == SectionBreakType.Column && c_PB1.Columns.Count > 1)
+            if (nextSection.BreakType == SectionBreakType.NewColumn && c_PB1.Columns.Count > 1)
             {
                 splitColumns = true;
                 // Break and balance flags are reset once per section, at its first column.

@@ -132,10 +132,10 @@ internal class c_Y2A : c_T2A
 			{
 				bounds.Height = bounds.Height + (originalTop - bounds.Y);
 			}
-			ComponentPro.Word.TextWrapping textWrapping = table.c_PM2.TextWrappingStyle;
+			ComponentPro.Word.TextWrappingStyle textWrapping = table.c_PM2.TextWrappingStyle;
 			// A wrapped table whose space is shorter than its first row is given that row's height
 			// plus top and bottom padding.
-			if (table.c_NM2 && textWrapping != default(ComponentPro.Word.TextWrapping) && bounds.Height < table.Rows[0].Height)
+			if (table.c_NM2 && textWrapping != default(ComponentPro.Word.TextWrappingStyle) && bounds.Height < table.Rows[0].Height)
 			{
 				bounds.Height = table.Rows[0].Height + table.TableFormat.Paddings.Top + table.TableFormat.Paddings.Bottom;
 			}

@@ -841,7 +841,9 @@ namespace ComponentPro.Word
                 c_M8A wPicture = c_QWW.c_T6W.c_X7A.c_YCG[nImageSegment] as c_M8A;
                 if (wPicture != null && wPicture.c_W7A != null)
                 {
-                    wwPictureWatermark.Picture = wPicture.c_W7A.c_XYA;
+                    Picture watermarkPicture = new Picture(document);
+                    watermarkPicture.LoadImage(wPicture.c_W7A.c_T0W);
+                    wwPictureWatermark.Picture = watermarkPicture;
                     wwPictureWatermark.c_R01 = sdp.c_NJ7;
                     UnitsConvertor convertor = c_RWA.c_S9W;
                     _ = wwPictureWatermark.Picture;

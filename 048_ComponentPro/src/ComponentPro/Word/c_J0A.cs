@@ -1357,7 +1357,7 @@ namespace ComponentPro.Word
 
             // The table's picture fill is drawn last, over the shading and borders.
             if (c_NG4(cell))
-                c_U3O.DrawImage(((cell.Owner.Owner) as ComponentPro.Word.Table).c_PM2.FillEfects.Picture, widget.c_XON);
+                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).c_PM2.FillEfects.c_XYA, widget.c_XON);
         }
 
         internal bool c_NG4(TableCell cell)
@@ -1908,7 +1908,7 @@ namespace ComponentPro.Word
 
         private void DrawPictureWatermark(PictureWatermark watermark, RectangleF bounds)
         {
-            Bitmap bitmap = new Bitmap(watermark.Picture);
+            Bitmap bitmap = new Bitmap(watermark.Picture.Image);
             // The picture is centred in the bounds at its stored size.
             bounds.X += bounds.Width / 2 - watermark.c_O3X.Width / 2;
             bounds.Y += bounds.Height / 2 - watermark.c_O3X.Height / 2;
