@@ -1068,7 +1068,7 @@ namespace ComponentPro.Word
 		private void LoadLinkedImage()
 		{
 			// The stored bytes are handed over and replaced with the loaded result.
-			_imageBytes = ImageLinker.LoadLinkedImage(LinkedImageKind.Default, _imageBytes);
+			_imageBytes = WMF_Emf_WPG_ImageConverter.Save(ImageRawFormat.Default, _imageBytes);
 			isLinked = false;
 
 		}

@@ -1178,9 +1178,9 @@ namespace CP.Word
             System.Drawing.SizeF size = this.GetWatermarkSize(pictureWatermark, resolution, convertor);
             this.InitPictureWatermark(pictureWatermark, result);
 
-            // The factor is 20 when c_AHBA is a c_ZYA and 15 otherwise. Scaling is a percentage.
+            // The factor is 20 when c_AHBA is a metafile (c_ZYA) and 15 otherwise. Scaling is a percentage.
             // For example, 10 pixels at factor 15 and scaling 50 gives 75.
-            float factor = (pictureWatermark.c_AHBA is c_ZYA) ? 20 : 15;
+            float factor = (pictureWatermark.c_AHBA is System.Drawing.Imaging.Metafile) ? 20 : 15;
             float height = convertor.ConvertToPixels(size.Height, PrintUnits.Point) * factor;
             float width = convertor.ConvertToPixels(size.Width, PrintUnits.Point) * factor;
             shape.c_VQH = (int)(width / 100 * pictureWatermark.Scaling);

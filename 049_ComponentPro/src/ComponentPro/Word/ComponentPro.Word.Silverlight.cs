@@ -323,7 +323,7 @@ namespace ComponentPro.Word
                             }
                             break;
                         case "tblBorders":
-                            c_WVX(reader, node);
+                            ReadBorders(reader, node);
                             break;
                         case "tblCellSpacing":
                             float spacing = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -969,7 +969,7 @@ namespace ComponentPro.Word
             else
             {
                 // 获取超级链接信息
-                DictionaryEntry im = c_SYX(id);
+                DictionaryEntry im = GetRelationship(id);
 
                 // 仅处理超级链接类型的关系
                 if (im.Key == null || im.Key.ToString() != "http://schemas.openxmlformats.org/officeDocument/2006/relationships/hyperlink")
@@ -1006,7 +1006,7 @@ namespace ComponentPro.Word
             c_RYX(fieldMark, paragraph);
 
             // 解析域显示的文本及其相关属性
-            c_WYX(reader, paragraph);
+            c_GUX(reader, paragraph);
 
             FieldMark end = new FieldMark(c_U7Q, FieldMarkType.FieldEnd);
             c_RYX(end, paragraph);

@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         internal ControlField(WordDocument doc):
             base(doc)
         {
-            c_AO3 = ParagraphItemType.ControlField;
+            parentItemType = ParagraphItemType.ControlField;
         }
 
 

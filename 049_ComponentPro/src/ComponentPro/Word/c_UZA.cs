@@ -26,7 +26,7 @@ namespace ComponentPro.Word
 
         internal c_UZA(WordDocument doc):base(doc)
         {
-            c_AO3 = ParagraphItemType.EmbedField;
+            parentItemType = ParagraphItemType.EmbedField;
         }
 
 

@@ -244,5 +244,20 @@ namespace ComponentPro.Word
             get { return ImageSize; }
             set { ImageSize = value; }
         }
+
+        /// <summary>
+        /// Whether the picture's image is a metafile (the .doc writer gives a metafile a metafile blip, and sizes it
+        /// at 20 units a pixel).
+        /// </summary>
+        internal bool c_YVM
+        {
+            get { return Image_isMetafile; }
+        }
+
+        /// <summary>
+        /// Set where the picture's size is given in points rather than pixels (the writers then convert it at
+        /// 12689 EMU and 15 units a point); no reader sets it yet.
+        /// </summary>
+        internal bool c_VYW { get; set; }
     }
 }

@@ -120,7 +120,7 @@ namespace ComponentPro.Word.Silverlight
             dataStream.Write(bytes, 0, bytes.Length);
             papx.c_BQ6(dataStream);
             papx = new c_F5A();
-            papx.c_NY2.c_TMG(26182, offset);
+            papx.c_NY2.c_TMG(26182, System.BitConverter.GetBytes(offset));
             papxList.Add(papx);
          }
       }
