@@ -6,7 +6,6 @@ using System.Xml;
 using System.IO;
 using ComponentPro.Word;
 using System.Drawing;
-using ComponentPro.OfficeImplementation;
 
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using ComponentPro.Word;
 using System.Xml;
 using ComponentPro.IO;
-using ComponentPro.Drawing;
-using ComponentPro.Word.CustomXmlSchema;
 using System.IO;
 using c_KWA = ComponentPro.Word.c_CBY;
 using c_MZA = ComponentPro.Word.OverrideLevelFormatCollection;

@@ -1,7 +1,6 @@
 using ComponentPro.DF.DocumentModel.Word.Main;
 using ComponentPro.Win32;
 using ComponentPro.Word;
-using ComponentPro.DocCommon.Internal;
 using System;
 
 /// <summary>

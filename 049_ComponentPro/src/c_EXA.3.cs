@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Xml;
 
-using ComponentPro.DocCommon;
 using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there

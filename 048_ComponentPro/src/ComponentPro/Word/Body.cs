@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ComponentPro.Globalization;
 using System.Text.RegularExpressions;
-using ComponentPro.Word.XPath;
 
 namespace ComponentPro.Word
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-    using ComponentPro.Layout;
-    using ComponentPro.Serialization;
 
 namespace ComponentPro.Word
     {

@@ -1,8 +1,6 @@
 using ComponentPro.Word;
 using System;
-using ComponentPro.Layout;
 using System.Drawing;
-using ComponentPro.Serialization;
 
 namespace ComponentPro.Word
 {

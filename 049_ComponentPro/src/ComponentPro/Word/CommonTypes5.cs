@@ -1,5 +1,4 @@
 using System;
-using ComponentPro.DocCommon;
 using ComponentPro;
 
 namespace ComponentPro.Word

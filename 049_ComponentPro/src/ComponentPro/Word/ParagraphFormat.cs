@@ -1,9 +1,6 @@
 using ComponentPro.DF.DocumentModel.Word.Main;
 namespace ComponentPro.Word {
 	using System;
-	using ComponentPro.DocCommon;
-	using ComponentPro.Office.Doc;
-	using System.Windows.Media;
 	using System.Windows;
 
 	public partial class ParagraphFormat : FormatBase {

@@ -1,6 +1,4 @@
 using System;
-using ComponentPro.DocCommon;
-using System.Windows.Resources;
 
 namespace ComponentPro.Word
 {

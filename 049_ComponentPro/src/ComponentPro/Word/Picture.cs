@@ -1,5 +1,4 @@
 using System;
-using ComponentPro.DocumentServices;
 using System.Windows;
 using System.Drawing;
 using System.IO;

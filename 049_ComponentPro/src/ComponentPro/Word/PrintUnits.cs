@@ -1,4 +1,3 @@
-using ComponentPro.DocCommon;
 using ComponentPro;
 
 namespace ComponentPro.Word

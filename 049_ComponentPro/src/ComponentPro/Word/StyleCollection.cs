@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ComponentPro.Word;
 using ComponentPro.Word.XML;
 
-using ComponentPro.DocCommon;
 
 namespace ComponentPro.Word
 {

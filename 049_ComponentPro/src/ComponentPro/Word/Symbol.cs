@@ -1,4 +1,3 @@
-using ComponentPro.DocumentServices;
 
 namespace ComponentPro.Word
 {

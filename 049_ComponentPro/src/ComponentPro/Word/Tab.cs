@@ -1,4 +1,3 @@
-using ComponentPro.DocCommon;
 
 namespace ComponentPro.Word
 {

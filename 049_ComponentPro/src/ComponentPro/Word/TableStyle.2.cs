@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using ComponentPro.Globalization;
 using ComponentPro;
 
 namespace ComponentPro.Word 

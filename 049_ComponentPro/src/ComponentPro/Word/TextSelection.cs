@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ComponentPro.Office;
 using System.Collections;
 namespace ComponentPro.Word
 {

@@ -3,11 +3,7 @@
 using System;
 using System.IO;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Markup;
-using System.Windows.Media.Animation;
 using System.Collections.Generic;
 using System.Xml;
 

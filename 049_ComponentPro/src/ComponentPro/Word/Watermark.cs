@@ -1,6 +1,4 @@
 using System;
-using System.Windows.Resources;
-using ComponentPro.DocCommon;
 
 namespace ComponentPro.Word
 {

@@ -1,5 +1,3 @@
-using System.Windows.Resources;
-using ComponentPro.DocCommon;
 
 namespace ComponentPro.Word
 {

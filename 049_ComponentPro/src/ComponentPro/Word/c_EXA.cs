@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Xml;
 
-using ComponentPro.DocCommon;
 
 namespace ComponentPro.Word
 {

@@ -5,8 +5,6 @@ using ComponentPro.Word;
 namespace ComponentPro.Word
 {
 	using System.Xml;
-    using ComponentPro.Drawing;
-    using ComponentPro.Collections;
     using System.Drawing;
 
 internal partial class c_JXA

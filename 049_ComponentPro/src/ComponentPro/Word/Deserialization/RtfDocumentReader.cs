@@ -2,7 +2,6 @@ using Word.Support;
 using System;
 using System.Collections.Generic;
 
-using ComponentPro.DocCommon.Interop;
 
 namespace ComponentPro.Word.Deserialization
 {

@@ -2,12 +2,7 @@ using ComponentPro.Word;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
-using ComponentPro.DF.DocumentModel.Word.Pap;
-using ComponentPro.DocCommon;
-using ComponentPro.DF.DocumentModel.Word.Sep;
-using ComponentPro.DF.DocumentModel.Word.Shading;
 using System.Windows;
-using ComponentPro.DF.DocumentModel.Word.SubDoc;
 
 namespace ComponentPro.DF.DocumentModel.Word.Main
 {
