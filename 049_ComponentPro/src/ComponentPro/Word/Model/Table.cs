@@ -19,6 +19,7 @@ namespace ComponentPro.Word
         private List<float> gridColumns = new List<float>();
         private List<float> gridChangeColumns = new List<float>();
         private XmlTableFormat xmlTableFormat;
+        private XmlTableFormat previousXmlTableFormat;
 
         public Table(WordDocument doc) : base(doc)
         {
@@ -276,9 +277,13 @@ namespace ComponentPro.Word
             get { return xmlTableFormat ?? (xmlTableFormat = new XmlTableFormat(this)); }
         }
 
+        /// <summary>
+        /// The table's properties before a tracked change (the DOCX reader's tblPrChange), kept apart from the
+        /// current ones.
+        /// </summary>
         internal XmlTableFormat c_NXX
         {
-            get { return c_BVX; }
+            get { return previousXmlTableFormat ?? (previousXmlTableFormat = new XmlTableFormat(this)); }
         }
 
         /// <summary>
@@ -404,6 +409,7 @@ namespace ComponentPro.Word
             table.gridColumns = new List<float>(gridColumns);
             table.gridChangeColumns = new List<float>(gridChangeColumns);
             table.xmlTableFormat = null;
+            table.previousXmlTableFormat = null;
             table.rowFormat = null;
             if (rowFormat != null)
             {
