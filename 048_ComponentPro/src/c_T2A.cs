@@ -149,7 +149,7 @@ internal abstract class c_T2A
         if (widget is c_B2A)
             tb = widget as c_B2A;
         else if (widget is ComponentPro.Word.TextBox)
-            tb = (widget as ComponentPro.Word.TextBox).c_CX3();
+            tb = (widget as ComponentPro.Word.TextBox).ConvertToTable();
         
         if (tb != null)
         {

@@ -1,5 +1,5 @@
 // Written from its callers (048's and 049's Picture, which clear it before an image is loaded anew): the parameters
-// an inline shape keeps from the markup it was read from.
+// an inline shape keeps for the markup it was read from.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -8,8 +8,8 @@ namespace ComponentPro.Word
     public partial class InlineShapeObject
     {
         /// <summary>
-        /// The parameters kept from the shape's image data markup (a name and its value, as XmlParagraphItem keeps
-        /// its own); null when there are none, and cleared when the picture's image is replaced.
+        /// The relationships the shape's image data markup refers to, by id (as XmlParagraphItem keeps its own);
+        /// null when there are none, and cleared when the picture's image is replaced.
         /// </summary>
         internal Dictionary<string, DictionaryEntry> Parameters { get; set; }
 

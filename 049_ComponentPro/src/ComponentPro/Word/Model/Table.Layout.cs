@@ -1,0 +1,81 @@
+// Written from its callers (the widget layouters c_T2A, c_V2A, c_Y2A and the renderer c_J0A): the table as the table
+// widget the page layouter lays out, its rows and cells, and its layout information.
+namespace ComponentPro.Word
+{
+    public partial class Table : c_B2A
+    {
+        /// <summary>
+        /// The table's layout information: whether it floats (text wraps around it), the widths of its columns (those
+        /// of its row with the most cells; a cell with a width set keeps it), its width and its side paddings.
+        /// </summary>
+        protected override void CreateLayoutInfo()
+        {
+            c_A2A info = new c_A2A();
+            info.c_XL2 = TableFormat.WrapTextAround;
+            int widest = ((c_B2A)this).c_XM2;
+            if (widest >= 0)
+            {
+                CellCollection cells = Rows[widest].Cells;
+                info.c_UL2 = new float[cells.Count];
+                info.c_WL2 = new bool[cells.Count];
+                for (int i = 0; i < cells.Count; i++)
+                {
+                    info.c_WL2[i] = cells[i].HasWidth;
+                    info.c_UL2[i] = cells[i].HasWidth ? cells[i].Width : 0f;
+                    info.c_VQH += info.c_UL2[i];
+                }
+            }
+            info.c_YL2 = TableFormat.Paddings.Left;
+            info.c_AN2 = TableFormat.Paddings.Right;
+            c_T41 = info;
+        }
+
+        c_A2A c_B2A.c_FZA
+        {
+            get { return ((c_C2A)this).c_N2A as c_A2A; }
+        }
+
+        /// <summary>The index of the row with the most cells (-1 for a table with no rows).</summary>
+        int c_B2A.c_XM2
+        {
+            get
+            {
+                int widest = -1;
+                for (int i = 0; i < Rows.Count; i++)
+                    if (widest < 0 || Rows[i].Cells.Count > Rows[widest].Cells.Count)
+                        widest = i;
+                return widest;
+            }
+        }
+
+        /// <summary>The number of columns: the cells of the row with the most.</summary>
+        int c_B2A.c_YM2
+        {
+            get
+            {
+                int widest = ((c_B2A)this).c_XM2;
+                return widest < 0 ? 0 : Rows[widest].Cells.Count;
+            }
+        }
+
+        int c_B2A.c_ZM2
+        {
+            get { return Rows.Count; }
+        }
+
+        c_D2A c_B2A.c_HL2(int row, int column)
+        {
+            return Rows[row].Cells[column];
+        }
+
+        c_C2A c_B2A.c_JL2(int row)
+        {
+            return Rows[row];
+        }
+
+        void c_C2A.c_PQL(c_J0A renderer, c_H2A layout)
+        {
+            renderer.c_KL2(this, layout);
+        }
+    }
+}
