@@ -454,6 +454,7 @@ namespace ComponentPro.Word
 			}
 		}
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) as acceptRevisions(isAccept), which is kept
 		internal void AcceptOrRejectChanges(bool isReject)
 		{
 			BodyItem item = null;
@@ -534,6 +535,7 @@ namespace ComponentPro.Word
 				}
 			}
 		}
+#endif
 
 		//if the node is an accepted insertion or a rejected deletion and it is empty, remove it.
 		private bool DeleteRevisionedItem(BodyItem item, bool isReject, ref int index)
