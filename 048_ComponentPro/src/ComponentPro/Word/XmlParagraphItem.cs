@@ -75,8 +75,12 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             XmlParagraphItem cloneNode = base.c_NV1() as XmlParagraphItem;
+            // The clone takes a format of its own (the member-wise copy shares this one).
             if (this.format != null)
-                cloneNode.CharFormat.c_MMW(this.format);
+            {
+                cloneNode.format = new CharacterFormat(Document);
+                cloneNode.format.c_MMW(this.format);
+            }
             // The XML node and stream are replaced with copies, so the clone does not share them
             // with the original.
             if (cloneNode.xmlnode != null)
