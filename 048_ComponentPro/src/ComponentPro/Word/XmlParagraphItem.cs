@@ -116,10 +116,11 @@ namespace ComponentPro.Word
         internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
         {
             base.c_WNW(document, ownerHolder);
-            // The host font is copied only when the target document has none and this item's
-            // document has one, so an existing target font is kept.
-            if (document.hostFont == null && this.Document.hostFont != null)
-                document.hostFont = this.Document.hostFont.c_HBC();
+            // The host package (c_CTX, which the writers need to write the item's XML) is copied
+            // only when the target document has none and this item's document has one, so an
+            // existing target package is kept.
+            if (document.c_CTX == null && this.Document.c_CTX != null)
+                document.c_CTX = this.Document.c_CTX.c_HBC();
         }
 
     }
