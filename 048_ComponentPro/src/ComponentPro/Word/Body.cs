@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ComponentPro.Globalization;
 using System.Text.RegularExpressions;
-using ComponentPro.Word.XPath;
 
 namespace ComponentPro.Word
 {
@@ -456,6 +454,7 @@ namespace ComponentPro.Word
 			}
 		}
 
+#if WORD_DUPLICATE // the same member stands in this class's other copy (048/049) as acceptRevisions(isAccept), which is kept
 		internal void AcceptOrRejectChanges(bool isReject)
 		{
 			BodyItem item = null;
@@ -536,6 +535,7 @@ namespace ComponentPro.Word
 				}
 			}
 		}
+#endif
 
 		//if the node is an accepted insertion or a rejected deletion and it is empty, remove it.
 		private bool DeleteRevisionedItem(BodyItem item, bool isReject, ref int index)
@@ -641,7 +641,7 @@ namespace ComponentPro.Word
 		/// <returns>Layout information for this element.</returns>
 		protected override void CreateLayoutInfo()
 		{
-			this.m_info = new BodyLayoutInformation(LayoutType.Body);
+			this.layoutInfo = new BodyLayoutInformation(LayoutType.Body);
 		}
 		#endregion
 		#region overriden methods

@@ -75,8 +75,12 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             XmlParagraphItem cloneNode = base.c_NV1() as XmlParagraphItem;
-            if (this.charProps != null)
-                cloneNode.CharFormat.c_MMW(this.charProps);
+            // The clone takes a format of its own (the member-wise copy shares this one).
+            if (this.format != null)
+            {
+                cloneNode.format = new CharacterFormat(Document);
+                cloneNode.format.c_MMW(this.format);
+            }
             // The XML node and stream are replaced with copies, so the clone does not share them
             // with the original.
             if (cloneNode.xmlnode != null)
@@ -112,10 +116,11 @@ namespace ComponentPro.Word
         internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)
         {
             base.c_WNW(document, ownerHolder);
-            // The host font is copied only when the target document has none and this item's
-            // document has one, so an existing target font is kept.
-            if (document.hostFont == null && this.Document.hostFont != null)
-                document.hostFont = this.Document.hostFont.c_HBC();
+            // The host package (c_CTX, which the writers need to write the item's XML) is copied
+            // only when the target document has none and this item's document has one, so an
+            // existing target package is kept.
+            if (document.c_CTX == null && this.Document.c_CTX != null)
+                document.c_CTX = this.Document.c_CTX.c_HBC();
         }
 
     }

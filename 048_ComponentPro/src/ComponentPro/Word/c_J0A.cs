@@ -109,7 +109,7 @@ namespace ComponentPro.Word
                 listFormat = paragraph.ListFormat;
             }
 
-            ComponentPro.Word.c_H2A line = null;
+            global::c_H2A line = null;
             
             // The background is filled before any line is drawn, so the text sits on top of it.
             if (!paragraph.ParagraphFormat.BackColor.IsEmpty)
@@ -136,8 +136,8 @@ namespace ComponentPro.Word
                         line.c_MJ2[0].c_XON = new RectangleF(line.c_MJ2[0].c_XON.X, line.c_MJ2[0].c_XON.Y, line.c_MJ2[0].c_XON.Width - Convert.ToSingle(line.c_MJ2[0].c_JCO * line.c_MJ2[0].c_LE4), line.c_MJ2[0].c_XON.Height);
                         for (int j = 1; j < line.c_MJ2.Count; j++)
                         {
-                            ComponentPro.Word.c_H2A previous = line.c_MJ2[j - 1];
-                            ComponentPro.Word.c_H2A current = line.c_MJ2[j];
+                            global::c_H2A previous = line.c_MJ2[j - 1];
+                            global::c_H2A current = line.c_MJ2[j];
                             // The stretch is removed only when c_OE4 is non-zero. A widget with no
                             // extra space keeps its width.
                             float justifiedWidth = current.c_XON.Width - (current.c_OE4 != 0 ? Convert.ToSingle(current.c_JCO * current.c_LE4) : 0);
@@ -1357,7 +1357,7 @@ namespace ComponentPro.Word
 
             // The table's picture fill is drawn last, over the shading and borders.
             if (c_NG4(cell))
-                c_U3O.DrawImage(((cell.Owner.Owner) as ComponentPro.Word.Table).c_PM2.FillEfects.Picture, widget.c_XON);
+                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).c_PM2.FillEfects.c_XYA, widget.c_XON);
         }
 
         internal bool c_NG4(TableCell cell)
@@ -1908,7 +1908,7 @@ namespace ComponentPro.Word
 
         private void DrawPictureWatermark(PictureWatermark watermark, RectangleF bounds)
         {
-            Bitmap bitmap = new Bitmap(watermark.Picture);
+            Bitmap bitmap = new Bitmap(watermark.Picture.Image);
             // The picture is centred in the bounds at its stored size.
             bounds.X += bounds.Width / 2 - watermark.c_O3X.Width / 2;
             bounds.Y += bounds.Height / 2 - watermark.c_O3X.Height / 2;

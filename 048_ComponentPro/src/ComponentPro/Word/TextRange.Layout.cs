@@ -1,0 +1,47 @@
+// Written from its callers (the line widget c_H2A, the item layouter c_X2A): a text range as the text widget the page
+// layouter splits and aligns.
+using System.Drawing;
+
+namespace ComponentPro.Word
+{
+    public partial class TextRange : c_Z1A
+    {
+        SizeF c_Y1A.c_K4S(c_J0A renderer, string text)
+        {
+            return renderer.c_RF3(this, text);
+        }
+
+        double c_Z1A.c_GY3(c_J0A renderer)
+        {
+            return renderer.c_HY3(this);
+        }
+
+        void c_Z1A.c_VX3(c_J0A renderer, c_H2A layout, string text)
+        {
+            renderer.c_VX3(this, layout, text);
+        }
+    }
+}
+
+namespace ComponentPro.Word
+{
+    public partial class TextRange
+    {
+        /// <summary>Draws what the plain layouter's font leaves out of the drawn text: the underline, at the text's width.</summary>
+        private void DrawRenderShape(ParagraphLayouter layouter, DrawingContext context)
+        {
+            if (context._graphics == null || CharacterFormat.UnderlineStyle == UnderlineStyle.None)
+                return;
+            string text = context._drawText != null ? context._drawText : Text;
+            if (string.IsNullOrEmpty(text))
+                return;
+            SizeF size = layouter.MeasureText(this, text);
+            Color color = CharacterFormat.TextColor.IsEmpty ? Color.Black : CharacterFormat.TextColor;
+            using (Pen pen = new Pen(color, System.Math.Max(0.5f, CharacterFormat.FontSize / 16f)))
+            {
+                float y = context._location.Y + size.Height * 0.9f;
+                context._graphics.DrawLine(pen, context._location.X, y, context._location.X + size.Width, y);
+            }
+        }
+    }
+}
