@@ -1,31 +1,8 @@
-// Written from their callers (c_PWA, ParagraphFormatMapper, and in 048 TableRow and 049 CompositeNode, c_JXA.2,
-// ComponentPro.Word.Silverlight): names the .doc writer and the readers give members RowFormat.3.cs declares.
+// Written from its caller (the .doc writer c_PWA): the table grid from the row's cell widths.
 namespace ComponentPro.Word
 {
     public partial class RowFormat
     {
-        /// <summary>The row's table properties (TAP) as read; null once they are applied to the row.</summary>
-        internal c_E7A c_QYW
-        {
-            get { return TableProperties; }
-            set { TableProperties = value; }
-        }
-
-        /// <summary>Whether the row's format changed since it was read (the writer then builds its table
-        /// properties from the row).</summary>
-        internal bool c_OYW
-        {
-            get { return IsChanged; }
-            set { IsChanged = value; }
-        }
-
-        /// <summary>The width before the row's first cell in points (sprmTWidthBefore).</summary>
-        internal float c_EXX
-        {
-            get { return WidthBefore; }
-            set { WidthBefore = value; }
-        }
-
         /// <summary>
         /// Fills the table's grid (column positions in twips, from 0) from the row's cell widths when the table
         /// has none, as the .doc writer reads the grid for the cells' widths.
