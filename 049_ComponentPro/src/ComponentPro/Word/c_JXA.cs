@@ -781,9 +781,9 @@ namespace ComponentPro.Word
                     // table's row format. Until then it uses the first row's format. The inner
                     // count check is always true inside the outer check, so the else branch never
                     // runs.
-                    if (table.TableFormat.FirstInsertRevisionSaved)
+                    if (table.c_LUX.c_CWX)
                     {
-                        rowFormat = table.TableFormat.RowFormat;
+                        rowFormat = table.c_LUX.c_WYE;
                     }
                     else
                     {
@@ -794,7 +794,7 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    saveTableDefinition(table.TableFormat.RowFormat, table);
+                    saveTableDefinition(table.c_LUX.c_WYE, table);
                 }
                 
                 saveTableProperties(table);

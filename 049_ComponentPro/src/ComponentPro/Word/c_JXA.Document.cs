@@ -1,0 +1,470 @@
+// Written from their callers (the Word 2010 writer c_JXA: its body, cell, header, footer, comment and note writers):
+// a paragraph with its properties and items, the text of a run, the section properties, which no part of c_JXA
+// holds. The item writers it hands each item to are c_JXA's own (c_VXY pictures, c_NYY fields, c_XXY field marks,
+// c_YXY merge fields, c_ZXY symbols, c_LYY notes, c_Q1Y text boxes, c_AYY OLE objects, c_OYY kept XML items).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_JXA
+    {
+        /// <summary>
+        /// Writes a paragraph: its style, list numbering and properties, the cell's conditional format inside a
+        /// table, its mark's run properties, and, for the last paragraph of a section that is not the document's
+        /// last (hasSection false), that section's properties; then its items.
+        /// </summary>
+        void save(Paragraph paragraph, bool hasSection)
+        {
+            c_VGR.WriteStartElement("p", WordprocessingNamespace);
+            c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
+            if (!string.IsNullOrEmpty(paragraph.StyleName))
+            {
+                WriteValue("pStyle", styleIdOf(paragraph.StyleName));
+            }
+            ListFormat listFormat = paragraph.ListFormat;
+            if (listFormat != null && listFormat.ListType != ListType.NoList && listFormat.CurrentListStyle != null)
+            {
+                c_O8W(c_FBZ(listFormat), listFormat.ListLevelNumber);
+            }
+            c_NQY(paragraph.ParagraphFormat, paragraph);
+            if (paragraph.OwnerBody is TableCell)
+            {
+                c_ZTY(paragraph);
+            }
+            setParagraphBreakFormat(paragraph.ParagraphBreakFormat);
+            if (!hasSection && paragraph.NextSibling == null && paragraph.OwnerBody != null)
+            {
+                Section section = paragraph.OwnerBody.Owner as Section;
+                if (section != null && section.NextSibling != null)
+                {
+                    saveSectionProperty(section);
+                }
+            }
+            c_VGR.WriteEndElement();
+
+            saveNoteReference();
+            for (int i = 0; i < paragraph.Items.Count; i++)
+            {
+                saveParagraphItem(paragraph.Items[i]);
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        // The style id written for a style name: the id the document read it under, else the name without spaces
+        // (as the styles part writes it).
+        private string styleIdOf(string name)
+        {
+            Dictionary<string, string> styleIds = c_SKL.c_ZSX;
+            if (styleIds != null && styleIds.ContainsValue(name))
+            {
+                foreach (string id in styleIds.Keys)
+                {
+                    if (styleIds[id] == name)
+                    {
+                        return id;
+                    }
+                }
+            }
+            if (name == "Normal Table")
+            {
+                name = "TableNormal";
+            }
+            return name.Replace(" ", string.Empty);
+        }
+
+        // The run properties of a paragraph's mark, inside its pPr.
+        private void setParagraphBreakFormat(CharacterFormat format)
+        {
+            c_PTY(format);
+        }
+
+        /// <summary>
+        /// Writes one paragraph item by its kind. Items hidden by a field already written (c_B0Y), or inside a field
+        /// whose result is not written (c_PXY), are left out; an inserted or deleted item is wrapped in its revision.
+        /// </summary>
+        private void saveParagraphItem(ParagraphItem item)
+        {
+            if (item == null || item.c_B0Y)
+            {
+                return;
+            }
+            if (c_PXY(item))
+            {
+                return;
+            }
+            bool revision = false;
+            if (item.IsInsertRevision && !(item is FieldMark))
+            {
+                startRevision("ins");
+                revision = true;
+            }
+            else if (item.IsDeleteRevision && !(item is FieldMark))
+            {
+                startRevision("del");
+                revision = true;
+            }
+
+            if (item is Picture)
+            {
+                c_VXY(item as Picture);
+            }
+            else if (item is TextBox)
+            {
+                c_Q1Y(item as TextBox);
+            }
+            else if (item is OleObject)
+            {
+                c_AYY(item as OleObject);
+            }
+            else if (item is c_F0A)
+            {
+                c_OYY(item as c_F0A);
+            }
+            else if (item is MergeField)
+            {
+                c_YXY(item as MergeField);
+            }
+            else if (item is WordField)
+            {
+                WordField field = item as WordField;
+                if (field.FieldType == FieldType.FieldIncludePicture)
+                {
+                    c_WZY(field);
+                }
+                c_NYY(field);
+            }
+            else if (item is FieldMark)
+            {
+                c_XXY(item as FieldMark);
+            }
+            else if (item is Symbol)
+            {
+                c_ZXY(item as Symbol);
+            }
+            else if (item is Footnote)
+            {
+                c_LYY(item as Footnote);
+            }
+            else if (item is Comment)
+            {
+                saveCommentReference(item as Comment);
+            }
+            else if (item is CommentMark)
+            {
+                saveCommentMark(item as CommentMark);
+            }
+            else if (item is BookmarkStart)
+            {
+                BookmarkStart start = item as BookmarkStart;
+                c_VGR.WriteStartElement("bookmarkStart", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("id", WordprocessingNamespace, bookmarkIdOf(start.Name).ToString(CultureInfo.InvariantCulture));
+                c_VGR.WriteAttributeString("name", WordprocessingNamespace, start.Name);
+                c_VGR.WriteEndElement();
+            }
+            else if (item is BookmarkEnd)
+            {
+                BookmarkEnd end = item as BookmarkEnd;
+                c_VGR.WriteStartElement("bookmarkEnd", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("id", WordprocessingNamespace, bookmarkIdOf(end.Name).ToString(CultureInfo.InvariantCulture));
+                c_VGR.WriteEndElement();
+            }
+            else if (item is Break)
+            {
+                saveBreak(item as Break);
+            }
+            else if (item is TextRange)
+            {
+                saveTextRange(item as TextRange);
+            }
+
+            if (revision)
+            {
+                c_VGR.WriteEndElement();
+            }
+        }
+
+        // A bookmark's id: its start and end share the one number, given in the order the names come.
+        private int bookmarkIdOf(string name)
+        {
+            int id;
+            if (!c_JLY.TryGetValue(name, out id))
+            {
+                id = c_JLY.Count;
+                c_JLY.Add(name, id);
+            }
+            return id;
+        }
+
+        /// <summary>
+        /// A text run. A text two places after a FILENAME field is that field's result (c_GZY wrote it), and the text
+        /// of a hyperlink field is written inside its hyperlink element (c_EZY): both are left out here.
+        /// </summary>
+        private void saveTextRange(TextRange textRange)
+        {
+            if (textRange.PreviousSibling != null)
+            {
+                WordField field = textRange.PreviousSibling.PreviousSibling as WordField;
+                if (field != null && field.FieldType == FieldType.FieldFileName)
+                {
+                    return;
+                }
+            }
+            if (c_F5Y(textRange))
+            {
+                return;
+            }
+            c_PYY(textRange);
+        }
+
+        // A text range as a run: its properties and its text (deleted text as w:delText). A merge field's result
+        // item of another kind is written as that item.
+        private void c_PYY(ParagraphItem item)
+        {
+            TextRange textRange = item as TextRange;
+            if (textRange == null)
+            {
+                saveParagraphItem(item);
+                return;
+            }
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_PTY(textRange.CharacterFormat);
+            c_G0Y(textRange.Text, textRange.CharacterFormat != null && textRange.CharacterFormat.c_O3W);
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// The text of a run: w:t (or w:delText when deleted) with its spaces kept, a tab character as w:tab, a line
+        /// break (vertical tab or line feed) as w:br; carriage returns are left out.
+        /// </summary>
+        private void c_G0Y(string text, bool deleted)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            int start = 0;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                char c = i < text.Length ? text[i] : '\0';
+                if (i < text.Length && c != '\t' && c != '\v' && c != '\n' && c != c_XNY)
+                {
+                    continue;
+                }
+                if (i > start)
+                {
+                    c_VGR.WriteStartElement(deleted ? "delText" : "t", WordprocessingNamespace);
+                    c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+                    c_VGR.WriteString(text.Substring(start, i - start));
+                    c_VGR.WriteEndElement();
+                }
+                if (c == '\t')
+                {
+                    c_VGR.WriteStartElement("tab", WordprocessingNamespace);
+                    c_VGR.WriteEndElement();
+                }
+                else if (c == '\v' || c == '\n')
+                {
+                    c_VGR.WriteStartElement("br", WordprocessingNamespace);
+                    c_VGR.WriteEndElement();
+                }
+                start = i + 1;
+            }
+        }
+
+        // A break: a line break as w:br, a page or column break with its type.
+        private void saveBreak(Break @break)
+        {
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_PTY(@break.c_C1W != null ? @break.c_C1W.CharacterFormat : null);
+            c_VGR.WriteStartElement("br", WordprocessingNamespace);
+            switch (@break.BreakType)
+            {
+                case BreakType.PageBreak:
+                    c_VGR.WriteAttributeString("type", WordprocessingNamespace, "page");
+                    break;
+                case BreakType.ColumnBreak:
+                    c_VGR.WriteAttributeString("type", WordprocessingNamespace, "column");
+                    break;
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// A comment's reference run. The comment takes the id its begin mark was given (c_KOY, by the comment's
+        /// id), else the next one; it is kept under that id in c_ATW, which the comments part (c_QPY) writes.
+        /// </summary>
+        private void saveCommentReference(Comment comment)
+        {
+            string id;
+            if (!c_KOY.TryGetValue(comment.Format.c_K7W, out id))
+            {
+                id = nextCommentId();
+            }
+            c_ATW[id] = comment;
+            c_ALY = true;
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_VGR.WriteStartElement("commentReference", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+        }
+
+        // The start and end of a commented range; a begin mark gives the comment its id.
+        private void saveCommentMark(CommentMark mark)
+        {
+            string id;
+            if (mark.Type == CommentMarkType.CommentBegin)
+            {
+                id = nextCommentId();
+                c_KOY[mark.c_N2W] = id;
+                c_VGR.WriteStartElement("commentRangeStart", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
+                c_VGR.WriteEndElement();
+            }
+            else if (c_KOY.TryGetValue(mark.c_N2W, out id))
+            {
+                c_VGR.WriteStartElement("commentRangeEnd", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
+                c_VGR.WriteEndElement();
+            }
+        }
+
+        private string nextCommentId()
+        {
+            return (c_KOY.Count + c_ATW.Count).ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A section's properties (w:sectPr): its headers and footers (each registered in c_YNY under a new
+        /// relationship id, the id the header and footer parts and the document's relationships are written under),
+        /// the break type, page size, margins, page numbering, columns, vertical alignment, first-page title page,
+        /// right-to-left and the document grid.
+        /// </summary>
+        private void saveSectionProperty(Section section)
+        {
+            c_VGR.WriteStartElement("sectPr", WordprocessingNamespace);
+            PageSetup pageSetup = section.PageSetup;
+            foreach (HeaderFooter headerFooter in section.HeadersFooters.c_Existing())
+            {
+                if (headerFooter.c_FTD.Count == 0 && !headerFooter.c_MUW)
+                {
+                    continue;
+                }
+                HeaderFooterType type = headerFooter.c_RJA;
+                bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader || type == HeaderFooterType.FirstPageHeader;
+                string id = c_HSY();
+                if (!c_YNY.ContainsKey(type))
+                {
+                    c_YNY.Add(type, new Dictionary<string, HeaderFooter>());
+                }
+                c_YNY[type].Add(id, headerFooter);
+                c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordprocessingNamespace);
+                string kind = "default";
+                if (type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter)
+                {
+                    kind = "even";
+                }
+                else if (type == HeaderFooterType.FirstPageHeader || type == HeaderFooterType.FirstPageFooter)
+                {
+                    kind = "first";
+                }
+                c_VGR.WriteAttributeString("type", WordprocessingNamespace, kind);
+                c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
+                c_VGR.WriteEndElement();
+            }
+
+            switch (section.BreakType)
+            {
+                case SectionBreakType.NoBreak:
+                    WriteValue("type", "continuous");
+                    break;
+                case SectionBreakType.NewColumn:
+                    WriteValue("type", "nextColumn");
+                    break;
+                case SectionBreakType.EvenPage:
+                    WriteValue("type", "evenPage");
+                    break;
+                case SectionBreakType.Oddpage:
+                    WriteValue("type", "oddPage");
+                    break;
+            }
+
+            c_VGR.WriteStartElement("pgSz", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("w", WordprocessingNamespace, Twips(pageSetup.PageSize.Width));
+            c_VGR.WriteAttributeString("h", WordprocessingNamespace, Twips(pageSetup.PageSize.Height));
+            if (pageSetup.Orientation == PageOrientation.Landscape)
+            {
+                c_VGR.WriteAttributeString("orient", WordprocessingNamespace, "landscape");
+            }
+            c_VGR.WriteEndElement();
+
+            c_VGR.WriteStartElement("pgMar", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("top", WordprocessingNamespace, Twips(pageSetup.Margins.Top));
+            c_VGR.WriteAttributeString("right", WordprocessingNamespace, Twips(pageSetup.Margins.Right));
+            c_VGR.WriteAttributeString("bottom", WordprocessingNamespace, Twips(pageSetup.Margins.Bottom));
+            c_VGR.WriteAttributeString("left", WordprocessingNamespace, Twips(pageSetup.Margins.Left));
+            c_VGR.WriteAttributeString("header", WordprocessingNamespace, Twips(pageSetup.HeaderDistance));
+            c_VGR.WriteAttributeString("footer", WordprocessingNamespace, Twips(pageSetup.FooterDistance));
+            c_VGR.WriteAttributeString("gutter", WordprocessingNamespace, Twips(pageSetup.Margins.Gutter));
+            c_VGR.WriteEndElement();
+
+            c_VGR.WriteStartElement("pgNumType", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("fmt", WordprocessingNamespace, c_M8Y(pageSetup.PageNumberStyle));
+            if (pageSetup.RestartPageNumbering)
+            {
+                c_VGR.WriteAttributeString("start", WordprocessingNamespace, pageSetup.PageStartingNumber.ToString(CultureInfo.InvariantCulture));
+            }
+            c_VGR.WriteEndElement();
+
+            c_VGR.WriteStartElement("cols", WordprocessingNamespace);
+            int columns = section.Columns.Count;
+            if (columns > 1)
+            {
+                c_VGR.WriteAttributeString("num", WordprocessingNamespace, columns.ToString(CultureInfo.InvariantCulture));
+                if (pageSetup.c_HJY)
+                {
+                    c_VGR.WriteAttributeString("sep", WordprocessingNamespace, "1");
+                }
+                c_VGR.WriteAttributeString("equalWidth", WordprocessingNamespace, pageSetup.c_KJY ? "1" : "0");
+                for (int i = 0; i < columns; i++)
+                {
+                    Column column = section.Columns[i];
+                    c_VGR.WriteStartElement("col", WordprocessingNamespace);
+                    c_VGR.WriteAttributeString("w", WordprocessingNamespace, Twips(column.Width));
+                    c_VGR.WriteAttributeString("space", WordprocessingNamespace, Twips(column.Space));
+                    c_VGR.WriteEndElement();
+                }
+            }
+            else
+            {
+                c_VGR.WriteAttributeString("space", WordprocessingNamespace, columns == 1 ? Twips(section.Columns[0].Space) : "720");
+            }
+            c_VGR.WriteEndElement();
+
+            switch (pageSetup.VerticalAlignment)
+            {
+                case PageAlignment.Middle:
+                    WriteValue("vAlign", "center");
+                    break;
+                case PageAlignment.Bottom:
+                    WriteValue("vAlign", "bottom");
+                    break;
+                case PageAlignment.Justified:
+                    WriteValue("vAlign", "both");
+                    break;
+            }
+            WriteToggle("titlePg", pageSetup.DifferentFirstPage);
+            WriteToggle("bidi", pageSetup.Bidi);
+            if (pageSetup.LinePitch > 0)
+            {
+                c_VGR.WriteStartElement("docGrid", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("linePitch", WordprocessingNamespace, Twips(pageSetup.LinePitch));
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+        }
+    }
+}

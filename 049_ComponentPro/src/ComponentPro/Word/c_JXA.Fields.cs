@@ -1,0 +1,125 @@
+// Written from their callers (the Word 2010 writer c_JXA's field, field mark and picture writers): a field's code
+// word and text-case switch, a text form field's result, a VML picture, a wrapping side, which no part of c_JXA
+// holds.
+using System.Globalization;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_JXA
+    {
+        // A field code's word for the type, between spaces (" PAGE "), as the field writers write the words they
+        // know (" NEXT ", " ADVANCE ").
+        private string c_LZY(FieldType fieldType)
+        {
+            return " " + c_S4A.c_AYW(fieldType) + " ";
+        }
+
+        // A field code's text-case switch (\* Upper, \* Lower, \* Caps, \* FirstCap), or nothing.
+        private string c_OZY(TextFormat textFormat)
+        {
+            if (textFormat == TextFormat.None)
+            {
+                return string.Empty;
+            }
+            string name = c_B1X(textFormat);
+            return name.Length == 0 ? string.Empty : c_JMY + "* " + name + " ";
+        }
+
+        /// <summary>
+        /// A text form field's result, after its separator: the entered text, or, when nothing was entered (empty or
+        /// the five en spaces Word shows), the default text; a regular field's text in its text case. As 048's twin
+        /// c_YXA writes it (c_UC0, c_AJ0).
+        /// </summary>
+        private void c_K1Y(TextFormField field)
+        {
+            TextRange result = field.TextRange;
+            string text = result.Text;
+            if (text.Length == 0 || text == "\u2002\u2002\u2002\u2002\u2002")
+            {
+                if (field.DefaultText.Length > 0)
+                {
+                    text = field.Type == TextFormFieldType.Regular ? c_E0A.c_M1Y(field.TextFormat, field.DefaultText) : field.DefaultText;
+                }
+            }
+            else if (field.Type == TextFormFieldType.Regular)
+            {
+                text = c_E0A.c_M1Y(field.TextFormat, text);
+            }
+            result.Text = text;
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_PTY(result.CharacterFormat);
+            c_G0Y(text, result.CharacterFormat != null && result.CharacterFormat.c_O3W);
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// A picture read from a VML shape, written back as one (w:pict, v:shape with its size and position, its
+        /// image by relationship id, its wrapping).
+        /// </summary>
+        private void c_J5Y(Picture picture)
+        {
+            if (picture.ImageBytes == null)
+            {
+                return;
+            }
+            string id = c_SZY(picture, false, null);
+            string style = c_A4Y(picture);
+            if (picture.TextWrappingStyle != TextWrappingStyle.Inline)
+            {
+                style = "position:absolute;margin-left:" + picture.HorizontalPosition.ToString(CultureInfo.InvariantCulture)
+                    + "pt;margin-top:" + picture.VerticalPosition.ToString(CultureInfo.InvariantCulture) + "pt;" + style;
+            }
+            c_VGR.WriteStartElement("pict", WordprocessingNamespace);
+            c_VGR.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString("type", "#_x0000_t75");
+            c_VGR.WriteAttributeString("style", style);
+            c_VGR.WriteStartElement("v", "imagedata", "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
+            c_VGR.WriteAttributeString("o", "title", "urn:schemas-microsoft-com:office:office", string.Empty);
+            c_VGR.WriteEndElement();
+            string wrap = null;
+            switch (picture.TextWrappingStyle)
+            {
+                case TextWrappingStyle.Square:
+                    wrap = "square";
+                    break;
+                case TextWrappingStyle.Tight:
+                    wrap = "tight";
+                    break;
+                case TextWrappingStyle.Through:
+                    wrap = "through";
+                    break;
+                case TextWrappingStyle.TopAndBottom:
+                    wrap = "topAndBottom";
+                    break;
+            }
+            if (wrap != null)
+            {
+                c_VGR.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
+                c_VGR.WriteAttributeString("type", wrap);
+                if (picture.TextWrappingType == TextWrappingType.Left || picture.TextWrappingType == TextWrappingType.Right)
+                {
+                    c_VGR.WriteAttributeString("side", c_V5Y(picture.TextWrappingType));
+                }
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+        }
+
+        // The side text wraps on (wp:wrapSquare's wrapText).
+        private string c_V5Y(TextWrappingType type)
+        {
+            switch (type)
+            {
+                case TextWrappingType.Left:
+                    return "left";
+                case TextWrappingType.Right:
+                    return "right";
+                case TextWrappingType.Largest:
+                    return "largest";
+            }
+            return "bothSides";
+        }
+    }
+}

@@ -1,0 +1,577 @@
+// Written from their callers (c_HPC, the Word 2010 writer c_JXA's entry, and its style, header and note writers):
+// the package parts no part of c_JXA writes: settings, the settings' relationships of the source package,
+// numbering, comments, the notes' separators and notes, the package relationships and the content types, and the
+// styles' defaults. The numbering, settings and comments parts follow 048's twin c_YXA (CreateNumberingStream,
+// CreateSettingsStream, c_MWZ, c_HG0) under c_JXA's members; the package's order follows c_TXA, which drives c_YXA.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_JXA
+    {
+        private const string RelationshipsNamespace = "http://schemas.openxmlformats.org/package/2006/relationships";
+        private const string ContentTypesNamespace = "http://schemas.openxmlformats.org/package/2006/content-types";
+
+        /// <summary>
+        /// word/settings.xml: write protection, view and zoom, proofing state, protection, revisions, tab stop,
+        /// hyphenation, odd and even headers, form shading, the note ids (footnotePr, endnotePr: the separators 0
+        /// and 1 and an id for each note part the reader kept, recorded in c_WOY/c_XOY for c_Z0Y), the kept or
+        /// generated compatibility settings and the document variables. It runs after the body, which sets the note
+        /// flags.
+        /// </summary>
+        private void c_GPY()
+        {
+            WordDocument document = c_SKL;
+            MemoryStream stream = new MemoryStream();
+            c_VGR = c_CMY(stream);
+            c_VGR.WriteStartElement("w", "settings", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            if (document.c_H5W)
+            {
+                c_VGR.WriteStartElement("writeProtection", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("recommended", WordprocessingNamespace, "1");
+                c_VGR.WriteEndElement();
+            }
+            if (document.ViewSetup.DocumentViewType == DocumentLayout.OutlineLayout)
+            {
+                WriteValue("view", "outline");
+            }
+            else if (document.ViewSetup.DocumentViewType == DocumentLayout.WebLayout)
+            {
+                WriteValue("view", "web");
+            }
+            c_VGR.WriteStartElement("zoom", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("percent", WordprocessingNamespace, document.ViewSetup.ZoomPercent.ToString(CultureInfo.InvariantCulture));
+            c_VGR.WriteEndElement();
+            WriteToggle("doNotDisplayPageBoundaries", document.c_Q5W.c_ZJY);
+            WriteToggle("displayBackgroundShape", document.Background.Type != BackgroundType.None);
+            WriteToggle("mirrorMargins", document.c_Q5W.c_YJY);
+            if (document.c_P5W == null || (document.c_P5W.c_W8Y == null && document.c_P5W.c_X8Y == null))
+            {
+                c_VGR.WriteStartElement("proofState", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("spelling", WordprocessingNamespace, "clean");
+                c_VGR.WriteAttributeString("grammar", WordprocessingNamespace, "clean");
+                c_VGR.WriteEndElement();
+            }
+            WriteToggle("trackRevisions", document.TrackChanges);
+            string protection = null;
+            switch (document.ProtectionType)
+            {
+                case ProtectionType.AllowOnlyComments:
+                    protection = "comments";
+                    break;
+                case ProtectionType.AllowOnlyFormFields:
+                    protection = "forms";
+                    break;
+                case ProtectionType.AllowOnlyRevisions:
+                    protection = "trackedChanges";
+                    break;
+            }
+            if (protection != null)
+            {
+                c_VGR.WriteStartElement("documentProtection", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("edit", WordprocessingNamespace, protection);
+                c_VGR.WriteAttributeString("enforcement", WordprocessingNamespace, "1");
+                c_VGR.WriteEndElement();
+            }
+            WriteValue("defaultTabStop", ((int)Math.Round(document.Sections[0].PageSetup.DefaultTabWidth * 20)).ToString(CultureInfo.InvariantCulture));
+            WriteToggle("autoHyphenation", document.c_Q5W.c_A9Y);
+            WriteToggle("evenAndOddHeaders", document.Sections[0].PageSetup.DifferentOddAndEvenPages);
+            WriteToggle("doNotShadeFormData", !document.c_Q5W.c_B9Y);
+            if (c_TOY)
+            {
+                c_VGR.WriteStartElement("footnotePr", WordprocessingNamespace);
+                saveNoteIds("footnote", document.c_M1X.Count, c_WOY);
+                c_VGR.WriteEndElement();
+            }
+            if (c_UOY)
+            {
+                c_VGR.WriteStartElement("endnotePr", WordprocessingNamespace);
+                saveNoteIds("endnote", document.c_L1X.Count, c_XOY);
+                c_VGR.WriteEndElement();
+            }
+            if (document.c_E2Y)
+            {
+                foreach (XmlNode node in document.c_W5Y)
+                {
+                    node.WriteTo(c_VGR);
+                }
+            }
+            else
+            {
+                c_VGR.WriteStartElement("compat", WordprocessingNamespace);
+                WriteToggle("doNotExpandShiftReturn", document.c_Q5W.c_G9Y);
+                WriteToggle("balanceSingleByteDoubleByteWidth", document.c_Q5W.c_F9Y);
+                WriteToggle("adjustLineHeightInTable", document.c_Q5W.c_H9Y);
+                WriteToggle("doNotUseHTMLParagraphAutoSpacing", document.c_Q5W.c_J9Y);
+                WriteToggle("splitPgBreakAndParaMark", true);
+                c_VGR.WriteEndElement();
+            }
+            if (document.Variables.Count > 0)
+            {
+                c_VGR.WriteStartElement("docVars", WordprocessingNamespace);
+                foreach (string name in document.Variables.c_FTD.Keys)
+                {
+                    c_VGR.WriteStartElement("docVar", WordprocessingNamespace);
+                    c_VGR.WriteAttributeString("name", WordprocessingNamespace, name);
+                    c_VGR.WriteAttributeString("val", WordprocessingNamespace, document.Variables.c_FTD[name]);
+                    c_VGR.WriteEndElement();
+                }
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.Flush();
+            c_SVM.c_WTM("word\\settings.xml", stream, false, FileAttributes.Archive);
+        }
+
+        // The separators' ids 0 and 1, then an id (the next note id) for each note part the reader kept.
+        private void saveNoteIds(string elementName, int keptCount, List<int> ids)
+        {
+            saveNoteId(elementName, 0);
+            saveNoteId(elementName, 1);
+            for (int i = 0; i < keptCount; i++)
+            {
+                int id = c_ZLY++;
+                ids.Add(id);
+                saveNoteId(elementName, id);
+            }
+        }
+
+        private void saveNoteId(string elementName, int id)
+        {
+            c_VGR.WriteStartElement(elementName, WordprocessingNamespace);
+            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// The settings' relationships of the document read (word/_rels/settings.xml.rels: an attached template, a
+        /// mail merge data source), copied as they are.
+        /// </summary>
+        private void c_HPY()
+        {
+            c_TYA package = c_SKL.c_CTX;
+            if (package == null)
+            {
+                return;
+            }
+            c_VYA folder = package.c_HTX("word/");
+            if (folder != null && folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
+            {
+                c_WYA relationships = folder.c_WYA["word/_rels/settings.xml.rels"];
+                if (relationships.c_ZCG != null && c_SVM.c_UUD("word/_rels/settings.xml.rels") == -1)
+                {
+                    relationships.c_ZCG.Position = 0;
+                    c_SVM.c_WTM("word\\_rels\\settings.xml.rels", relationships.c_ZCG, false, FileAttributes.Archive);
+                }
+            }
+        }
+
+        /// <summary>
+        /// word/numbering.xml, when the document has list styles or list overrides: the picture bullets (c_P9Y,
+        /// which records their pictures in c_ROY for the numbering relationships), an abstract numbering for each
+        /// list style, a numbering instance numId i+1 for abstract i, and the override instances c_FBZ gave ids to
+        /// (c_QOY), each with its level overrides.
+        /// </summary>
+        private void c_NPY()
+        {
+            WordDocument document = c_SKL;
+            if (document.ListStyles.Count == 0 && document.c_CAY.Count == 0)
+            {
+                return;
+            }
+            c_VOY = true;
+            MemoryStream stream = new MemoryStream();
+            c_VGR = c_CMY(stream);
+            c_VGR.WriteStartElement("w", "numbering", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+            if (document.ListStyles.Count > 0)
+            {
+                c_P9Y(document.ListStyles);
+                int abstractId = 0;
+                foreach (ListStyle listStyle in document.ListStyles)
+                {
+                    c_VGR.WriteStartElement("abstractNum", WordprocessingNamespace);
+                    c_VGR.WriteAttributeString("abstractNumId", WordprocessingNamespace, abstractId.ToString(CultureInfo.InvariantCulture));
+                    for (int i = 0; i < listStyle.Levels.Count; i++)
+                    {
+                        c_BAZ(listStyle.Levels[i], i);
+                    }
+                    c_VGR.WriteEndElement();
+                    abstractId++;
+                }
+                for (int i = 0; i < document.ListStyles.Count; i++)
+                {
+                    saveNumberingInstance(i + 1, i, null);
+                }
+                foreach (int listIndex in c_QOY.Keys)
+                {
+                    Dictionary<int, string> overrides = c_QOY[listIndex];
+                    foreach (int id in overrides.Keys)
+                    {
+                        saveNumberingInstance(id, listIndex, document.c_CAY.c_LPW(overrides[id]));
+                    }
+                }
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.Flush();
+            c_SVM.c_WTM("word\\numbering.xml", stream, false, FileAttributes.Archive);
+        }
+
+        // A w:num: its id, the abstract numbering it takes, and the levels an override list changes (a new start,
+        // a whole level).
+        private void saveNumberingInstance(int id, int abstractId, c_MZA overrides)
+        {
+            c_VGR.WriteStartElement("num", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("numId", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            WriteValue("abstractNumId", abstractId.ToString(CultureInfo.InvariantCulture));
+            if (overrides != null)
+            {
+                for (int i = 0; i < overrides.c_FAY.Count; i++)
+                {
+                    OverrideLevelFormat format = overrides.c_FAY[i];
+                    c_VGR.WriteStartElement("lvlOverride", WordprocessingNamespace);
+                    c_VGR.WriteAttributeString("ilvl", WordprocessingNamespace, i.ToString(CultureInfo.InvariantCulture));
+                    if (format.c_JAY)
+                    {
+                        WriteValue("startOverride", format.c_HAY.ToString(CultureInfo.InvariantCulture));
+                    }
+                    if (format.c_KAY)
+                    {
+                        c_BAZ(format.c_LAY, i);
+                    }
+                    c_VGR.WriteEndElement();
+                }
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// word/comments.xml: each comment the body referred to (c_ATW), with its author, initials and text.
+        /// </summary>
+        private void c_QPY()
+        {
+            MemoryStream stream = new MemoryStream();
+            c_VGR = c_CMY(stream);
+            c_VGR.WriteStartElement("w", "comments", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            foreach (string id in c_ATW.Keys)
+            {
+                Comment comment = c_ATW[id];
+                c_VGR.WriteStartElement("comment", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
+                c_VGR.WriteAttributeString("author", WordprocessingNamespace, comment.Format.User ?? string.Empty);
+                c_VGR.WriteAttributeString("initials", WordprocessingNamespace, comment.Format.UserInitials ?? string.Empty);
+                c_UQY(comment.Body.BodyItems, true);
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.Flush();
+            c_SVM.c_WTM("word\\comments.xml", stream, false, FileAttributes.Archive);
+        }
+
+        /// <summary>
+        /// Opens the notes part's root (w:footnotes or w:endnotes) and writes its separator (id 0) and
+        /// continuation separator (id 1) notes; c_SPY closes the root.
+        /// </summary>
+        private void c_Y0Y(string rootName, string itemName)
+        {
+            c_VGR.WriteStartElement("w", rootName, WordprocessingNamespace);
+            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            saveSeparatorNote(itemName, "separator", 0);
+            saveSeparatorNote(itemName, "continuationSeparator", 1);
+        }
+
+        private void saveSeparatorNote(string itemName, string kind, int id)
+        {
+            c_VGR.WriteStartElement(itemName, WordprocessingNamespace);
+            c_VGR.WriteAttributeString("type", WordprocessingNamespace, kind);
+            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            c_VGR.WriteStartElement("p", WordprocessingNamespace);
+            c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
+            c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("after", WordprocessingNamespace, "0");
+            c_VGR.WriteAttributeString("line", WordprocessingNamespace, "240");
+            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_VGR.WriteStartElement(kind, WordprocessingNamespace);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// One note (w:footnote or w:endnote) under the id its reference was written with, with its text; an
+        /// auto-numbered note's first paragraph begins with the note's number (footnoteRef or endnoteRef).
+        /// </summary>
+        private void c_A1Y(Footnote note, bool isEndnote, int id)
+        {
+            c_VGR.WriteStartElement(isEndnote ? "endnote" : "footnote", WordprocessingNamespace);
+            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            pendingNoteReference = note.IsAutoNumbered ? (isEndnote ? "endnoteRef" : "footnoteRef") : null;
+            pendingNoteFormat = note.MarkerCharacterFormat;
+            c_UQY(note.Body.BodyItems, true);
+            pendingNoteReference = null;
+            pendingNoteFormat = null;
+            c_VGR.WriteEndElement();
+        }
+
+        // The note number run the next paragraph of a note begins with (set by c_A1Y, written by save(Paragraph)).
+        private string pendingNoteReference;
+        private CharacterFormat pendingNoteFormat;
+
+        private void saveNoteReference()
+        {
+            if (pendingNoteReference == null)
+            {
+                return;
+            }
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_PTY(pendingNoteFormat);
+            c_VGR.WriteStartElement(pendingNoteReference, WordprocessingNamespace);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            pendingNoteReference = null;
+        }
+
+        /// <summary>
+        /// _rels/.rels: the main document, the core and extended properties, and the custom properties when the
+        /// document has them.
+        /// </summary>
+        private void c_YPY()
+        {
+            MemoryStream stream = new MemoryStream();
+            c_VGR = c_CMY(stream);
+            c_VGR.WriteStartElement("Relationships", RelationshipsNamespace);
+            saveRelationship(stream, "rId1", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument", "word/document.xml");
+            saveRelationship(stream, "rId2", "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties", "docProps/core.xml");
+            saveRelationship(stream, "rId3", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/extended-properties", "docProps/app.xml");
+            if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
+            {
+                saveRelationship(stream, "rId4", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/custom-properties", "docProps/custom.xml");
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.Flush();
+            c_SVM.c_WTM("_rels\\.rels", stream, false, FileAttributes.Archive);
+        }
+
+        /// <summary>
+        /// [Content_Types].xml, from what the writing recorded: the image formats (c_RMY, c_YMY), the embedded
+        /// objects' types (c_OOY), and an override for each part written: document, styles, settings, numbering,
+        /// fonts, comments, notes, headers and footers (c_YNY), properties, charts (c_AOY), their drawings (c_UNY),
+        /// ActiveX controls (c_ZNY).
+        /// </summary>
+        private void c_ZPY()
+        {
+            MemoryStream stream = new MemoryStream();
+            c_VGR = c_CMY(stream);
+            c_VGR.WriteStartElement("Types", ContentTypesNamespace);
+            saveContentDefault("rels", "application/vnd.openxmlformats-package.relationships+xml");
+            saveContentDefault("xml", "application/xml");
+            if (c_RMY)
+            {
+                saveContentDefault("jpeg", "image/jpeg");
+            }
+            if (c_YMY)
+            {
+                saveContentDefault("wmf", "image/x-wmf");
+            }
+            List<string> extensions = new List<string>();
+            foreach (string contentType in c_OOY)
+            {
+                string extension = embeddingExtensionOf(contentType);
+                if (!extensions.Contains(extension))
+                {
+                    extensions.Add(extension);
+                    saveContentDefault(extension, contentType);
+                }
+            }
+            if (c_ZNY.Count > 0 && !extensions.Contains("bin"))
+            {
+                saveContentDefault("bin", "application/vnd.ms-office.activeX");
+            }
+
+            const string wordprocessing = "application/vnd.openxmlformats-officedocument.wordprocessingml.";
+            saveContentOverride("word/document.xml", wordprocessing + "document.main+xml");
+            saveContentOverride("word/styles.xml", wordprocessing + "styles+xml");
+            saveContentOverride("word/settings.xml", wordprocessing + "settings+xml");
+            if (c_VOY)
+            {
+                saveContentOverride("word/numbering.xml", wordprocessing + "numbering+xml");
+            }
+            if (c_SOY)
+            {
+                saveContentOverride("word/fontTable.xml", wordprocessing + "fontTable+xml");
+            }
+            if (c_ALY)
+            {
+                saveContentOverride("word/comments.xml", wordprocessing + "comments+xml");
+            }
+            if (c_TOY)
+            {
+                saveContentOverride("word/footnotes.xml", wordprocessing + "footnotes+xml");
+            }
+            if (c_UOY)
+            {
+                saveContentOverride("word/endnotes.xml", wordprocessing + "endnotes+xml");
+            }
+            foreach (HeaderFooterType type in c_YNY.Keys)
+            {
+                bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader || type == HeaderFooterType.FirstPageHeader;
+                foreach (string id in c_YNY[type].Keys)
+                {
+                    string number = id.Replace("rId", "");
+                    if (isHeader)
+                    {
+                        saveContentOverride("word/header" + number + ".xml", wordprocessing + "header+xml");
+                    }
+                    else
+                    {
+                        saveContentOverride("word/footer" + number + ".xml", wordprocessing + "footer+xml");
+                    }
+                }
+            }
+            saveContentOverride("docProps/core.xml", "application/vnd.openxmlformats-package.core-properties+xml");
+            saveContentOverride("docProps/app.xml", "application/vnd.openxmlformats-officedocument.extended-properties+xml");
+            if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
+            {
+                saveContentOverride("docProps/custom.xml", "application/vnd.openxmlformats-officedocument.custom-properties+xml");
+            }
+            foreach (string chart in c_AOY)
+            {
+                saveContentOverride(chart, "application/vnd.openxmlformats-officedocument.drawingml.chart+xml");
+            }
+            if (c_TNY)
+            {
+                for (int i = 1; i <= c_UNY; i++)
+                {
+                    saveContentOverride("word/drawings/drawing" + i.ToString(CultureInfo.InvariantCulture) + ".xml", "application/vnd.openxmlformats-officedocument.drawingml.chartshapes+xml");
+                }
+            }
+            foreach (string control in c_ZNY)
+            {
+                saveContentOverride(control, "application/vnd.ms-office.activeX+xml");
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.Flush();
+            c_SVM.c_WTM("[Content_Types].xml", stream, false, FileAttributes.Archive);
+        }
+
+        private void saveContentDefault(string extension, string contentType)
+        {
+            c_VGR.WriteStartElement("Default", ContentTypesNamespace);
+            c_VGR.WriteAttributeString("Extension", extension);
+            c_VGR.WriteAttributeString("ContentType", contentType);
+            c_VGR.WriteEndElement();
+        }
+
+        private void saveContentOverride(string partName, string contentType)
+        {
+            c_VGR.WriteStartElement("Override", ContentTypesNamespace);
+            c_VGR.WriteAttributeString("PartName", "/" + partName.Replace("\\", "/"));
+            c_VGR.WriteAttributeString("ContentType", contentType);
+            c_VGR.WriteEndElement();
+        }
+
+        // The extension an embedded object of the content type (as c_E3Y records it) is stored under.
+        private static string embeddingExtensionOf(string contentType)
+        {
+            switch (contentType)
+            {
+                case "application/vnd.ms-excel": return "xls";
+                case "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet": return "xlsx";
+                case "application/vnd.ms-powerpoint": return "ppt";
+                case "application/vnd.openxmlformats-officedocument.presentationml.presentation": return "pptx";
+                case "application/msword": return "doc";
+                case "application/vnd.openxmlformats-officedocument.wordprocessingml.document": return "docx";
+                case "application/vnd.ms-word.document.macroEnabled.12": return "docm";
+                case "application/vnd.ms-excel.sheet.binary.macroEnabled.12": return "xlsb";
+                case "application/vnd.ms-excel.sheet.macroEnabled.12": return "xlsm";
+                case "application/vnd.ms-powerpoint.presentation.macroEnabled.12": return "pptm";
+                case "application/vnd.ms-powerpoint.slide.macroEnabled.12": return "sldm";
+                case "application/vnd.openxmlformats-officedocument.presentationml.slide": return "sldx";
+            }
+            return "bin";
+        }
+
+        /// <summary>
+        /// The styles part's defaults (w:docDefaults): the document's default run format, or its default fonts and
+        /// the Default Paragraph Font style's sizes; its default paragraph format; then the latent styles the
+        /// reader kept (c_YBZ). As 048's twin c_VXA writes them.
+        /// </summary>
+        private void c_WAZ()
+        {
+            WordDocument document = c_SKL;
+            c_VGR.WriteStartElement("docDefaults", WordprocessingNamespace);
+            c_VGR.WriteStartElement("rPrDefault", WordprocessingNamespace);
+            if (document.c_K4W != null)
+            {
+                c_PTY(document.c_K4W);
+            }
+            else
+            {
+                c_VGR.WriteStartElement("rPr", WordprocessingNamespace);
+                c_VGR.WriteStartElement("rFonts", WordprocessingNamespace);
+                if (!string.IsNullOrEmpty(document.c_E5W))
+                {
+                    c_VGR.WriteAttributeString("ascii", WordprocessingNamespace, document.c_E5W);
+                }
+                if (!string.IsNullOrEmpty(document.c_F5W))
+                {
+                    c_VGR.WriteAttributeString("eastAsia", WordprocessingNamespace, document.c_F5W);
+                }
+                if (!string.IsNullOrEmpty(document.c_G5W))
+                {
+                    c_VGR.WriteAttributeString("hAnsi", WordprocessingNamespace, document.c_G5W);
+                }
+                c_VGR.WriteEndElement();
+                float size = c_ACZ(document, 3);
+                if (size != 0f)
+                {
+                    WriteValue("sz", (size * 2f).ToString(CultureInfo.InvariantCulture));
+                }
+                size = c_ACZ(document, 62);
+                if (size != 0f)
+                {
+                    WriteValue("szCs", (size * 2f).ToString(CultureInfo.InvariantCulture));
+                }
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.WriteStartElement("pPrDefault", WordprocessingNamespace);
+            if (document.c_J4W != null)
+            {
+                c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
+                c_NQY(document.c_J4W, null);
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            c_YBZ();
+        }
+
+        /// <summary>
+        /// The watermark in a header's paragraph: a text or a picture watermark.
+        /// </summary>
+        private void c_OQY(Watermark watermark)
+        {
+            if (watermark is TextWatermark)
+            {
+                c_RYY(watermark as TextWatermark);
+            }
+            else if (watermark is PictureWatermark)
+            {
+                c_SYY(watermark as PictureWatermark);
+            }
+        }
+    }
+}

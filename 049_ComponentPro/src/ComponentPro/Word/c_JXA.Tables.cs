@@ -1,0 +1,262 @@
+// Written from their callers (the table writer of the Word 2010 writer c_JXA, its readable part save(Table),
+// saveTableRow and setCellFormat, and its obfuscated row writer c_KTY): the table properties, grid, borders,
+// margins, a cell's conditional format, width, span, merge and shading, and the revision marks, which no part of
+// c_JXA holds. Their order and choices follow 048's twin writer c_VXA (tblPr from the first row's format or, where
+// c_LUX.c_CWX selects it, the table's; the kept tblPr elements; tblW).
+using System;
+using System.Drawing;
+using System.Globalization;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_JXA
+    {
+        /// <summary>
+        /// The table's properties (w:tblPr) from the row format the caller chose: the format's properties
+        /// (c_DTY), the tblPr elements a reader kept, and the table's width.
+        /// </summary>
+        private void saveTableDefinition(RowFormat rowFormat, Table table)
+        {
+            c_VGR.WriteStartElement("tblPr", WordprocessingNamespace);
+            c_DTY(rowFormat, table);
+            for (int i = 0; i < table.c_LUX.c_TVY.Count; i++)
+            {
+                table.c_LUX.c_TVY[i].WriteTo(c_VGR);
+            }
+            saveTableWidth(table);
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// The table's width (w:tblW): auto when the table and its format resize automatically, a percentage (in
+        /// fiftieths) when the format gives one, else twips: the grid's extent, or the preferred width in twips,
+        /// or the table's width.
+        /// </summary>
+        private void saveTableWidth(Table table)
+        {
+            c_VGR.WriteStartElement("tblW", WordprocessingNamespace);
+            if (table.TableFormat.IsAutoResized && table.c_LUX.c_WYE.IsAutoResized)
+            {
+                c_VGR.WriteAttributeString("w", WordprocessingNamespace, "0");
+                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "auto");
+            }
+            else if (table.TableFormat.c_TVX != 100 && table.TableFormat.c_TVX > 0)
+            {
+                c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(table.TableFormat.c_TVX * 50));
+                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "pct");
+            }
+            else
+            {
+                int width;
+                if (table.c_QXA.Count > 1)
+                {
+                    width = (table.c_BWY.c_EQH != 0 && !table.TableFormat.IsAutoResized)
+                        ? table.c_BWY.c_EQH
+                        : (int)Math.Round(table.c_QXA[table.c_QXA.Count - 1] - table.c_QXA[0]);
+                }
+                else
+                {
+                    width = (int)Math.Round(table.Width * 20);
+                }
+                c_VGR.WriteAttributeString("w", WordprocessingNamespace, width.ToString(CultureInfo.InvariantCulture));
+                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// The table's grid (w:tblGrid): a column for each gap between the grid positions (c_QXA, in twips).
+        /// </summary>
+        private void saveTableProperties(Table table)
+        {
+            c_VGR.WriteStartElement("tblGrid", WordprocessingNamespace);
+            for (int i = 1; i < table.c_QXA.Count; i++)
+            {
+                c_VGR.WriteStartElement("gridCol", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("w", WordprocessingNamespace, ((int)Math.Round(table.c_QXA[i] - table.c_QXA[i - 1])).ToString(CultureInfo.InvariantCulture));
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// A table's or a row's table-level properties (inside w:tblPr, or a row's w:tblPrEx when table is null):
+        /// the table's style, right-to-left, alignment, cell spacing, indent, borders, shading, cell margins and,
+        /// for a table, which of its style's conditional formats apply (tblLook).
+        /// </summary>
+        private void c_DTY(RowFormat format, Table table)
+        {
+            if (table != null && !string.IsNullOrEmpty(table.StyleName))
+            {
+                WriteValue("tblStyle", styleIdOf(table.StyleName));
+            }
+            WriteToggle("bidiVisual", format.Bidi);
+            switch (format.HorizontalAlignment)
+            {
+                case RowAlignment.Center:
+                    WriteValue("jc", "center");
+                    break;
+                case RowAlignment.Right:
+                    WriteValue("jc", "right");
+                    break;
+            }
+            if (format.CellSpacing > 0)
+            {
+                c_VGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(format.CellSpacing * 20f));
+                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_VGR.WriteEndElement();
+            }
+            if (format.LeftIndent != 0)
+            {
+                c_VGR.WriteStartElement("tblInd", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(format.LeftIndent * 20f));
+                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteStartElement("tblBorders", WordprocessingNamespace);
+            setBorders(format.Borders, 8);
+            c_VGR.WriteEndElement();
+            if (format.BackColor != Color.Empty || format.c_AWX != TextureStyle.TextureNone)
+            {
+                c_VGR.WriteStartElement("shd", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_LUY(format.c_AWX));
+                c_VGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
+                c_VGR.WriteAttributeString("fill", WordprocessingNamespace, format.BackColor == Color.Empty ? "auto" : c_SSY(format.BackColor));
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
+            setTablePaddings(format.Paddings);
+            c_VGR.WriteEndElement();
+            if (table != null)
+            {
+                int look = (table.c_QXX ? 0x20 : 0) | (table.c_RXX ? 0x40 : 0) | (table.c_SXX ? 0x80 : 0)
+                    | (table.c_TXX ? 0x100 : 0) | (table.c_UXX ? 0 : 0x200) | (table.c_VXX ? 0 : 0x400);
+                c_VGR.WriteStartElement("tblLook", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, look.ToString("X4", CultureInfo.InvariantCulture));
+                c_VGR.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// The borders of a set (top, left, bottom, right, the inside horizontal and vertical ones) that have a line
+        /// or were set to none on purpose: line style, width (the width factor per point: 8, the markup's eighths),
+        /// distance from the text, colour and shadow.
+        /// </summary>
+        private void setBorders(BorderCollection borders, int widthFactor)
+        {
+            if (borders == null)
+            {
+                return;
+            }
+            setBorder("top", borders.Top, widthFactor);
+            setBorder("left", borders.Left, widthFactor);
+            setBorder("bottom", borders.Bottom, widthFactor);
+            setBorder("right", borders.Right, widthFactor);
+            setBorder("insideH", borders.Horizontal, widthFactor);
+            setBorder("insideV", borders.Vertical, widthFactor);
+        }
+
+        private void setBorder(string name, Border border, int widthFactor)
+        {
+            if (border == null || (border.BorderType == BorderStyle.None && !border.HasNoneStyle))
+            {
+                return;
+            }
+            c_VGR.WriteStartElement(name, WordprocessingNamespace);
+            c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_NPQ(border.BorderType));
+            c_VGR.WriteAttributeString("sz", WordprocessingNamespace, ((int)Math.Round(border.LineWidth * widthFactor)).ToString(CultureInfo.InvariantCulture));
+            c_VGR.WriteAttributeString("space", WordprocessingNamespace, ((int)Math.Round(border.Space)).ToString(CultureInfo.InvariantCulture));
+            c_VGR.WriteAttributeString("color", WordprocessingNamespace, border.Color == Color.Empty ? "auto" : c_SSY(border.Color));
+            if (border.Shadow)
+            {
+                c_VGR.WriteAttributeString("shadow", WordprocessingNamespace, "1");
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// The margins a format sets (top, left, bottom, right), in twips.
+        /// </summary>
+        private void setTablePaddings(Paddings paddings)
+        {
+            if (paddings == null)
+            {
+                return;
+            }
+            setPadding("top", paddings.Top, paddings.HasKey(Paddings.TopKey));
+            setPadding("left", paddings.Left, paddings.HasKey(Paddings.LeftKey));
+            setPadding("bottom", paddings.Bottom, paddings.HasKey(Paddings.BottomKey));
+            setPadding("right", paddings.Right, paddings.HasKey(Paddings.RightKey));
+        }
+
+        private void setPadding(string name, float value, bool isSet)
+        {
+            if (!isSet || value < 0)
+            {
+                return;
+            }
+            c_VGR.WriteStartElement(name, WordprocessingNamespace);
+            c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(value * 20));
+            c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// What a cell's properties take from its table and row: the table style's conditional format that applies
+        /// (cnfStyle), the width, the grid span, the merges and the shading (the cell's, else its row's, else its
+        /// table's).
+        /// </summary>
+        private void setConditionalFormat(TableCell cell, RowFormat tableFormat, RowFormat rowFormat)
+        {
+            c_ZTY(cell);
+            c_AUY(cell);
+            c_BUY(cell);
+            c_CUY(cell.CellFormat);
+            c_EUY(cell, tableFormat, rowFormat);
+        }
+
+        /// <summary>
+        /// Opens a revision element (w:ins, w:del, a property change) with the next revision id and the document's
+        /// author; the caller closes it.
+        /// </summary>
+        private void startRevision(string elementName)
+        {
+            c_VGR.WriteStartElement(elementName, WordprocessingNamespace);
+            c_VGR.WriteAttributeString("id", WordprocessingNamespace, (c_NNY++).ToString(CultureInfo.InvariantCulture));
+            string author = c_SKL.BuiltinDocumentProperties != null ? c_SKL.BuiltinDocumentProperties.Author : null;
+            c_VGR.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
+        }
+
+        // An inserted cell (its mark's format is an insertion).
+        private void saveCellInsertRevision(TableCell cell)
+        {
+            if (cell.c_FLW != null && cell.c_FLW.c_P3W)
+            {
+                startRevision("cellIns");
+                c_VGR.WriteEndElement();
+            }
+        }
+
+        // A deleted cell.
+        private void saveCellDeleteRevision(TableCell cell)
+        {
+            if (cell.c_FLW != null && cell.c_FLW.c_O3W)
+            {
+                startRevision("cellDel");
+                c_VGR.WriteEndElement();
+            }
+        }
+
+        // A cell moved away: the model keeps no such mark for a cell (no reader sets one), so none is written.
+        private void saveCellMoveFromRevision(TableCell cell)
+        {
+        }
+
+        // A change of the cell's properties is written from the cell's previous format (tcPrChange, in
+        // setCellFormat); the format itself carries no further change mark.
+        private void savePropertyChangeRevision(CellFormat format)
+        {
+        }
+    }
+}
