@@ -135,6 +135,15 @@ namespace ComponentPro.Word
                 }
                 c_NYY(field);
             }
+            else if (item is TableOfContent)
+            {
+                // A table of contents is its TOC field's start; its marks and entries follow it.
+                WordField field = (item as TableOfContent).c_K2W;
+                if (field != null)
+                {
+                    c_NYY(field);
+                }
+            }
             else if (item is FieldMark)
             {
                 c_XXY(item as FieldMark);

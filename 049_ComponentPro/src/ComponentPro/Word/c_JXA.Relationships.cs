@@ -6,10 +6,11 @@ namespace ComponentPro.Word
 {
     internal partial class c_JXA
     {
-        // The next id of the part being written: "rId" and the writer's counter.
+        // The next relationship id: the counter (c_HSY) every other relationship of the document's parts takes its
+        // id from (pictures, hyperlinks, headers and footers), so the ids of document.xml.rels never meet.
         private string getNextRelationshipId()
         {
-            return "rId" + c_T4Y();
+            return c_HSY();
         }
 
         /// <summary>
@@ -21,7 +22,8 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("Relationship", "http://schemas.openxmlformats.org/package/2006/relationships");
             c_VGR.WriteAttributeString("Id", id);
             c_VGR.WriteAttributeString("Type", type);
-            c_VGR.WriteAttributeString("Target", target);
+            // A part's target is a URI: its folders are separated by slashes (media\image1.jpeg is media/image1.jpeg).
+            c_VGR.WriteAttributeString("Target", type.EndsWith("/hyperlink") ? target : target.Replace('\\', '/'));
             if (type.EndsWith("/hyperlink"))
                 c_VGR.WriteAttributeString("TargetMode", "External");
             c_VGR.WriteEndElement();
