@@ -260,7 +260,7 @@ namespace ComponentPro.Word
             MemoryStream stream = new MemoryStream();
             c_VGR = c_CMY(stream);
             c_VGR.WriteStartElement("w", "comments", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            saveStoryNamespaces();
             foreach (string id in c_ATW.Keys)
             {
                 Comment comment = c_ATW[id];
@@ -276,6 +276,20 @@ namespace ComponentPro.Word
             c_SVM.c_WTM("word\\comments.xml", stream, false, FileAttributes.Archive);
         }
 
+        // The prefixes a story part's content (pictures, VML shapes, relationship ids) is written with, declared on
+        // its root as on the header and footer parts'.
+        private void saveStoryNamespaces()
+        {
+            c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
+            c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            c_VGR.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+            c_VGR.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+            c_VGR.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+            c_VGR.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        }
+
         /// <summary>
         /// Opens the notes part's root (w:footnotes or w:endnotes) and writes its separator (id 0) and
         /// continuation separator (id 1) notes; c_SPY closes the root.
@@ -283,7 +297,7 @@ namespace ComponentPro.Word
         private void c_Y0Y(string rootName, string itemName)
         {
             c_VGR.WriteStartElement("w", rootName, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            saveStoryNamespaces();
             saveSeparatorNote(itemName, "separator", 0);
             saveSeparatorNote(itemName, "continuationSeparator", 1);
         }

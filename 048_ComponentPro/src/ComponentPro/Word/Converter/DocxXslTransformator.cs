@@ -175,7 +175,7 @@ namespace ComponentPro.Word.Converter
 
             // The document is saved to its own XML form and reloaded with whitespace kept, so that
             // text runs keep their spaces.
-            document.Save(tempStream);
+            document.Save(tempStream, WordDocumentFormat.Xml);
 
             tempStream.Position = 0;
 
