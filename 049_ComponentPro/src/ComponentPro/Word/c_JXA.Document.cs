@@ -4,6 +4,7 @@
 // c_YXY merge fields, c_ZXY symbols, c_LYY notes, c_Q1Y text boxes, c_AYY OLE objects, c_OYY kept XML items).
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 
 namespace ComponentPro.Word
@@ -11,7 +12,7 @@ namespace ComponentPro.Word
     internal partial class c_JXA
     {
         /// <summary>
-        /// Writes a paragraph: its style, list numbering and properties, the cell's conditional format inside a
+        /// Writes a paragraph: its style, properties (with its list numbering), the cell's conditional format inside a
         /// table, its mark's run properties, and, for the last paragraph of a section that is not the document's
         /// last (hasSection false), that section's properties; then its items.
         /// </summary>
@@ -22,11 +23,6 @@ namespace ComponentPro.Word
             if (!string.IsNullOrEmpty(paragraph.StyleName))
             {
                 WriteValue("pStyle", styleIdOf(paragraph.StyleName));
-            }
-            ListFormat listFormat = paragraph.ListFormat;
-            if (listFormat != null && listFormat.ListType != ListType.NoList && listFormat.CurrentListStyle != null)
-            {
-                c_O8W(c_FBZ(listFormat), listFormat.ListLevelNumber);
             }
             c_NQY(paragraph.ParagraphFormat, paragraph);
             if (paragraph.OwnerBody is TableCell)
@@ -112,7 +108,7 @@ namespace ComponentPro.Word
             }
             else if (item is TextBox)
             {
-                c_Q1Y(item as TextBox);
+                saveTextBox(item as TextBox);
             }
             else if (item is OleObject)
             {
@@ -192,6 +188,99 @@ namespace ComponentPro.Word
             {
                 c_VGR.WriteEndElement();
             }
+        }
+
+        /// <summary>
+        /// A text box as a VML text box shape in its run: its position and size, fill and line (c_G2Y the line's
+        /// dashing and style), its text's margins (c_Q1Y) or fitting, its body items, its wrapping.
+        /// </summary>
+        private void saveTextBox(TextBox textBox)
+        {
+            TextBoxFormat format = textBox.TextBoxFormat;
+            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            c_PTY(textBox.c_FLW);
+            c_VGR.WriteStartElement("pict", WordprocessingNamespace);
+            c_VGR.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString("id", "_x0000_s" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
+            c_VGR.WriteAttributeString("type", "#_x0000_t202");
+            string style = "margin-left:" + format.HorizontalPosition.ToString(CultureInfo.InvariantCulture)
+                + "pt;margin-top:" + format.VerticalPosition.ToString(CultureInfo.InvariantCulture)
+                + "pt;width:" + format.Width.ToString(CultureInfo.InvariantCulture)
+                + "pt;height:" + format.Height.ToString(CultureInfo.InvariantCulture) + "pt";
+            if (format.TextWrappingStyle != TextWrappingStyle.Inline)
+            {
+                style = "position:absolute;" + style;
+            }
+            if (format.TextWrappingStyle == TextWrappingStyle.Behind)
+            {
+                style += ";z-index:-251658752";
+            }
+            c_VGR.WriteAttributeString("style", style);
+            if (format.FillColor == Color.Empty)
+            {
+                c_VGR.WriteAttributeString("filled", "f");
+            }
+            else
+            {
+                c_VGR.WriteAttributeString("fillcolor", "#" + c_SSY(format.FillColor));
+            }
+            if (format.LineColor != Color.Empty)
+            {
+                c_VGR.WriteAttributeString("strokecolor", "#" + c_SSY(format.LineColor));
+            }
+            if (format.LineWidth > 0)
+            {
+                c_VGR.WriteAttributeString("strokeweight", format.LineWidth.ToString(CultureInfo.InvariantCulture) + "pt");
+            }
+            if (format.NoLine)
+            {
+                c_VGR.WriteAttributeString("stroked", "f");
+            }
+            else
+            {
+                c_G2Y(format);
+            }
+            c_VGR.WriteStartElement("v", "textbox", "urn:schemas-microsoft-com:vml");
+            if (format.c_A6X)
+            {
+                c_VGR.WriteAttributeString("style", "mso-fit-shape-to-text:t");
+            }
+            else
+            {
+                c_Q1Y(textBox);
+            }
+            c_VGR.WriteStartElement("txbxContent", WordprocessingNamespace);
+            c_UQY(textBox.Body.BodyItems, true);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            string wrap = null;
+            switch (format.TextWrappingStyle)
+            {
+                case TextWrappingStyle.Inline:
+                    wrap = "none";
+                    break;
+                case TextWrappingStyle.Tight:
+                    wrap = "tight";
+                    break;
+                case TextWrappingStyle.Through:
+                    wrap = "through";
+                    break;
+                case TextWrappingStyle.TopAndBottom:
+                    wrap = "topAndBottom";
+                    break;
+                case TextWrappingStyle.Square:
+                    wrap = "square";
+                    break;
+            }
+            if (wrap != null)
+            {
+                c_VGR.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
+                c_VGR.WriteAttributeString("type", wrap);
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
         }
 
         // A bookmark's id: its start and end share the one number, given in the order the names come.

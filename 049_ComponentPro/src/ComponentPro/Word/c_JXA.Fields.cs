@@ -71,6 +71,7 @@ namespace ComponentPro.Word
             }
             c_VGR.WriteStartElement("pict", WordprocessingNamespace);
             c_VGR.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString("id", "_x0000_i" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
             c_VGR.WriteAttributeString("type", "#_x0000_t75");
             c_VGR.WriteAttributeString("style", style);
             c_VGR.WriteStartElement("v", "imagedata", "urn:schemas-microsoft-com:vml");

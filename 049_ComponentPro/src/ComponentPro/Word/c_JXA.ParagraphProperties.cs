@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     {
         /// <summary>
         /// Writes the paragraph properties in the order the schema wants them: keep with next, keep lines, page break
-        /// before, widow control, right-to-left, spacing (before, after and line, in twips; a multiple line spacing
+        /// before, widow control, the paragraph's list numbering, tab stops, right-to-left, spacing (before, after and line, in twips; a multiple line spacing
         /// in 240ths of a line), indentation (left, right, first line or hanging) and alignment.
         /// </summary>
         private void c_NQY(ParagraphFormat format, Paragraph paragraph)
@@ -19,6 +19,11 @@ namespace ComponentPro.Word
             WriteToggle("keepLines", format.Keep);
             WriteToggle("pageBreakBefore", format.PageBreakBefore);
             WriteValue("widowControl", format.WidowControl ? "1" : "0");
+            if (paragraph != null)
+            {
+                saveNumbering(paragraph);
+            }
+            saveTabs(format.Tabs);
             WriteToggle("bidi", format.Bidi);
 
             c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
@@ -61,6 +66,35 @@ namespace ComponentPro.Word
                 case HorizontalAlignment.Justify: WriteValue("jc", "both"); break;
                 default: WriteValue("jc", "left"); break;
             }
+        }
+
+        // A list paragraph's numbering (w:numPr): the numbering instance c_FBZ gives its list, its level.
+        private void saveNumbering(Paragraph paragraph)
+        {
+            ListFormat listFormat = paragraph.ListFormat;
+            if (listFormat != null && listFormat.ListType != ListType.NoList && listFormat.CurrentListStyle != null)
+            {
+                c_O8W(c_FBZ(listFormat), listFormat.ListLevelNumber);
+            }
+        }
+
+        // The tab stops (w:tabs): each one's alignment, leader and position in twips.
+        private void saveTabs(TabCollection tabs)
+        {
+            if (tabs == null || tabs.Count == 0)
+                return;
+            c_VGR.WriteStartElement("tabs", WordprocessingNamespace);
+            for (int i = 0; i < tabs.Count; i++)
+            {
+                Tab tab = tabs[i];
+                c_VGR.WriteStartElement("tab", WordprocessingNamespace);
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_GEZ(tab.Justification));
+                if (tab.TabLeader != TabLeader.NoLeader)
+                    c_VGR.WriteAttributeString("leader", WordprocessingNamespace, c_SGY(tab.TabLeader));
+                c_VGR.WriteAttributeString("pos", WordprocessingNamespace, Twips(tab.Position));
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
         }
 
         // Points as twentieths of a point.
