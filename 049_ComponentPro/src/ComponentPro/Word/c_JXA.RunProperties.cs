@@ -1,6 +1,6 @@
 // Written from its callers (the run writers of the Word 2010 writer c_JXA: symbols, merge fields, pictures, text):
 // a run's properties (w:rPr), which no part of c_JXA holds.
-using System.Drawing;
+using System;
 using System.Globalization;
 
 namespace ComponentPro.Word
@@ -10,45 +10,85 @@ namespace ComponentPro.Word
         private const string WordprocessingNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 
         /// <summary>
-        /// Writes the run's properties the format sets: font, bold, italic, caps, strike, hidden, colour, spacing, size
-        /// (in half points), highlight, underline and vertical alignment. A format with none of them writes nothing.
+        /// Writes the run's properties (w:rPr) the format itself sets (c_VFX; inherited values are left to the style
+        /// and defaults they come from), in the schema's order: character style, fonts, the toggles (written off as
+        /// well, where the format turns off what it would inherit), colour, spacing, position, size (in half points),
+        /// highlight (c_TCZ's name), underline (c_UCZ), shading, vertical alignment.
         /// </summary>
         private void c_PTY(CharacterFormat format)
         {
             if (format == null)
                 return;
             c_VGR.WriteStartElement("rPr", WordprocessingNamespace);
-            if (!string.IsNullOrEmpty(format.FontName))
+            if (!string.IsNullOrEmpty(format.CharStyleName))
+                WriteValue("rStyle", styleIdOf(format.CharStyleName));
+            if (format.c_VFX(2) || format.c_VFX(68) || format.c_VFX(69) || format.c_VFX(61))
             {
                 c_VGR.WriteStartElement("rFonts", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("ascii", WordprocessingNamespace, format.FontName);
-                c_VGR.WriteAttributeString("hAnsi", WordprocessingNamespace, format.FontName);
-                c_VGR.WriteAttributeString("cs", WordprocessingNamespace, format.FontName);
+                string ascii = format.c_VFX(68) ? format.FontNameAscii : format.FontName;
+                if (!string.IsNullOrEmpty(ascii))
+                {
+                    c_VGR.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
+                    c_VGR.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
+                }
+                if (format.c_VFX(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
+                    c_VGR.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
+                string complex = format.c_VFX(61) ? format.FontNameBidi : format.FontName;
+                if (!string.IsNullOrEmpty(complex))
+                    c_VGR.WriteAttributeString("cs", WordprocessingNamespace, complex);
                 c_VGR.WriteEndElement();
             }
-            WriteToggle("b", format.Bold);
-            WriteToggle("i", format.Italic);
-            WriteToggle("caps", format.AllCaps);
-            WriteToggle("smallCaps", format.SmallCaps);
-            WriteToggle("strike", format.Strikeout);
-            WriteToggle("dstrike", format.DoubleStrike);
-            WriteToggle("vanish", format.Hidden);
-            if (!format.TextColor.IsEmpty)
-                WriteValue("color", ColorText(format.TextColor));
-            if (format.CharacterSpacing != 0)
-                WriteValue("spacing", ((int)(format.CharacterSpacing * 20)).ToString(CultureInfo.InvariantCulture));
-            if (format.FontSize > 0)
+            WriteSetToggle(format, 4, "b", format.Bold);
+            WriteSetToggle(format, 59, "bCs", format.BoldBidi);
+            WriteSetToggle(format, 5, "i", format.Italic);
+            WriteSetToggle(format, 60, "iCs", format.ItalicBidi);
+            WriteSetToggle(format, 54, "caps", format.AllCaps);
+            WriteSetToggle(format, 55, "smallCaps", format.SmallCaps);
+            WriteSetToggle(format, 6, "strike", format.Strikeout);
+            WriteSetToggle(format, 14, "dstrike", format.DoubleStrike);
+            WriteSetToggle(format, 71, "outline", format.OutLine);
+            WriteSetToggle(format, 50, "shadow", format.Shadow);
+            WriteSetToggle(format, 51, "emboss", format.Emboss);
+            WriteSetToggle(format, 52, "imprint", format.Engrave);
+            WriteSetToggle(format, 53, "vanish", format.Hidden);
+            if (format.c_VFX(1))
+                WriteValue("color", format.TextColor.IsEmpty ? "auto" : c_SSY(format.TextColor));
+            if (format.c_VFX(18))
+                WriteValue("spacing", ((int)Math.Round(format.CharacterSpacing * 20)).ToString(CultureInfo.InvariantCulture));
+            if (format.c_VFX(11))
+                WriteValue("position", ((int)Math.Round(format.Position * 2)).ToString(CultureInfo.InvariantCulture));
+            if (format.c_VFX(3))
+                WriteValue("sz", ((int)Math.Round(format.FontSize * 2)).ToString(CultureInfo.InvariantCulture));
+            if (format.c_VFX(62))
+                WriteValue("szCs", ((int)Math.Round(format.FontSizeBidi * 2)).ToString(CultureInfo.InvariantCulture));
+            if (format.c_VFX(63) && !format.HighlightColor.IsEmpty)
+                WriteValue("highlight", c_TCZ(format.HighlightColor));
+            if (format.c_VFX(7))
+                WriteValue("u", c_UCZ(format.UnderlineStyle));
+            if (format.c_VFX(9) && !format.TextBackgroundColor.IsEmpty)
+                WriteValue("shd", null, c_SSY(format.TextBackgroundColor));
+            if (format.c_VFX(10))
             {
-                string halfPoints = ((int)(format.FontSize * 2)).ToString(CultureInfo.InvariantCulture);
-                WriteValue("sz", halfPoints);
-                WriteValue("szCs", halfPoints);
+                switch (format.SubSuperScript)
+                {
+                    case SubSuperScript.SuperScript: WriteValue("vertAlign", "superscript"); break;
+                    case SubSuperScript.SubScript: WriteValue("vertAlign", "subscript"); break;
+                    default: WriteValue("vertAlign", "baseline"); break;
+                }
             }
-            if (!format.HighlightColor.IsEmpty)
-                WriteValue("shd", null, ColorText(format.HighlightColor));
-            if (format.UnderlineStyle != UnderlineStyle.None)
-                WriteValue("u", UnderlineText(format.UnderlineStyle));
-            if (format.SubSuperScript != SubSuperScript.None)
-                WriteValue("vertAlign", format.SubSuperScript == SubSuperScript.SuperScript ? "superscript" : "subscript");
+            WriteSetToggle(format, 58, "rtl", format.Bidi);
+            WriteSetToggle(format, 99, "cs", format.ComplexScript);
+            c_VGR.WriteEndElement();
+        }
+
+        // A toggle the format sets: on as the bare element, off with val 0.
+        private void WriteSetToggle(CharacterFormat format, int key, string name, bool on)
+        {
+            if (!format.c_VFX(key))
+                return;
+            c_VGR.WriteStartElement(name, WordprocessingNamespace);
+            if (!on)
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, "0");
             c_VGR.WriteEndElement();
         }
 
@@ -76,36 +116,6 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
             c_VGR.WriteAttributeString("fill", WordprocessingNamespace, fill);
             c_VGR.WriteEndElement();
-        }
-
-        private static string ColorText(Color color)
-        {
-            return (color.ToArgb() & 0xFFFFFF).ToString("X6", CultureInfo.InvariantCulture);
-        }
-
-        // ST_Underline's name for the style.
-        private static string UnderlineText(UnderlineStyle style)
-        {
-            switch (style)
-            {
-                case UnderlineStyle.Words: return "words";
-                case UnderlineStyle.Double: return "double";
-                case UnderlineStyle.Dotted: return "dotted";
-                case UnderlineStyle.Thick: return "thick";
-                case UnderlineStyle.Dash: return "dash";
-                case UnderlineStyle.DotDash: return "dotDash";
-                case UnderlineStyle.DotDotDash: return "dotDotDash";
-                case UnderlineStyle.Wavy: return "wave";
-                case UnderlineStyle.DottedHeavy: return "dottedHeavy";
-                case UnderlineStyle.DashHeavy: return "dashedHeavy";
-                case UnderlineStyle.DotDashHeavy: return "dashDotHeavy";
-                case UnderlineStyle.DotDotDashHeavy: return "dashDotDotHeavy";
-                case UnderlineStyle.WavyHeavy: return "wavyHeavy";
-                case UnderlineStyle.DashLong: return "dashLong";
-                case UnderlineStyle.WavyDouble: return "wavyDouble";
-                case UnderlineStyle.DashLongHeavy: return "dashLongHeavy";
-            }
-            return "single";
         }
     }
 }
