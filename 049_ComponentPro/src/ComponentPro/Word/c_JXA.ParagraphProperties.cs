@@ -7,65 +7,100 @@ namespace ComponentPro.Word
     internal partial class c_JXA
     {
         /// <summary>
-        /// Writes the paragraph properties in the order the schema wants them: keep with next, keep lines, page break
-        /// before, widow control, the paragraph's list numbering, tab stops, right-to-left, spacing (before, after and line, in twips; a multiple line spacing
-        /// in 240ths of a line), indentation (left, right, first line or hanging) and alignment.
+        /// Writes the paragraph properties the format itself sets (c_VFX; inherited values are left to the style and
+        /// defaults they come from) in the order the schema wants them: keep with next, keep lines, page break before,
+        /// widow control, the paragraph's list numbering, tab stops, right-to-left, spacing (before, after and line,
+        /// in twips; a multiple line spacing in 240ths of a line), indentation (left, right, first line or hanging)
+        /// and alignment.
         /// </summary>
         private void c_NQY(ParagraphFormat format, Paragraph paragraph)
         {
             if (format == null)
                 return;
-            WriteToggle("keepNext", format.KeepFollow);
-            WriteToggle("keepLines", format.Keep);
-            WriteToggle("pageBreakBefore", format.PageBreakBefore);
-            WriteValue("widowControl", format.WidowControl ? "1" : "0");
+            WriteSetToggle(format, ParagraphFormat.c_EDZ, "keepNext", format.KeepFollow);
+            WriteSetToggle(format, ParagraphFormat.c_FDZ, "keepLines", format.Keep);
+            WriteSetToggle(format, ParagraphFormat.c_GDZ, "pageBreakBefore", format.PageBreakBefore);
+            WriteSetToggle(format, ParagraphFormat.c_KDZ, "widowControl", format.WidowControl);
             if (paragraph != null)
             {
                 saveNumbering(paragraph);
             }
             saveTabs(format.Tabs);
-            WriteToggle("bidi", format.Bidi);
+            WriteSetToggle(format, ParagraphFormat.c_NEY, "bidi", format.Bidi);
 
-            c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("before", WordprocessingNamespace, Twips(format.BeforeSpacing));
-            c_VGR.WriteAttributeString("after", WordprocessingNamespace, Twips(format.AfterSpacing));
-            if (format.LineSpacing > 0)
+            bool before = format.c_VFX(ParagraphFormat.c_AEZ);
+            bool after = format.c_VFX(ParagraphFormat.c_CEZ);
+            bool line = format.c_VFX(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
+            if (before || after || line)
             {
-                switch (format.LineSpacingRule)
+                c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
+                if (before)
+                    c_VGR.WriteAttributeString("before", WordprocessingNamespace, Twips(format.BeforeSpacing));
+                if (after)
+                    c_VGR.WriteAttributeString("after", WordprocessingNamespace, Twips(format.AfterSpacing));
+                if (line)
                 {
-                    case LineSpacingRule.Multiple:
-                        // The line spacing counts points of a 12-point line: 12 is single spacing, 240 in the markup.
-                        c_VGR.WriteAttributeString("line", WordprocessingNamespace, ((int)(format.LineSpacing * 20)).ToString(CultureInfo.InvariantCulture));
-                        c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
-                        break;
-                    case LineSpacingRule.Exactly:
-                        c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
-                        c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
-                        break;
-                    default:
-                        c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
-                        c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
-                        break;
+                    switch (format.LineSpacingRule)
+                    {
+                        case LineSpacingRule.Multiple:
+                            // The line spacing counts points of a 12-point line: 12 is single spacing, 240 in the markup.
+                            c_VGR.WriteAttributeString("line", WordprocessingNamespace, ((int)(format.LineSpacing * 20)).ToString(CultureInfo.InvariantCulture));
+                            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
+                            break;
+                        case LineSpacingRule.Exactly:
+                            c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
+                            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
+                            break;
+                        default:
+                            c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
+                            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
+                            break;
+                    }
+                }
+                c_VGR.WriteEndElement();
+            }
+
+            bool left = format.c_VFX(ParagraphFormat.c_UBZ);
+            bool right = format.c_VFX(ParagraphFormat.c_YDZ);
+            bool first = format.c_VFX(ParagraphFormat.c_ZDZ);
+            if (left || right || first)
+            {
+                c_VGR.WriteStartElement("ind", WordprocessingNamespace);
+                if (left)
+                    c_VGR.WriteAttributeString("left", WordprocessingNamespace, Twips(format.LeftIndent));
+                if (right)
+                    c_VGR.WriteAttributeString("right", WordprocessingNamespace, Twips(format.RightIndent));
+                if (first)
+                {
+                    if (format.FirstLineIndent >= 0)
+                        c_VGR.WriteAttributeString("firstLine", WordprocessingNamespace, Twips(format.FirstLineIndent));
+                    else
+                        c_VGR.WriteAttributeString("hanging", WordprocessingNamespace, Twips(-format.FirstLineIndent));
+                }
+                c_VGR.WriteEndElement();
+            }
+
+            if (format.c_VFX(ParagraphFormat.c_WDZ))
+            {
+                switch (format.HorizontalAlignment)
+                {
+                    case HorizontalAlignment.Center: WriteValue("jc", "center"); break;
+                    case HorizontalAlignment.Right: WriteValue("jc", "right"); break;
+                    case HorizontalAlignment.Justify: WriteValue("jc", "both"); break;
+                    default: WriteValue("jc", "left"); break;
                 }
             }
-            c_VGR.WriteEndElement();
+        }
 
-            c_VGR.WriteStartElement("ind", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("left", WordprocessingNamespace, Twips(format.LeftIndent));
-            c_VGR.WriteAttributeString("right", WordprocessingNamespace, Twips(format.RightIndent));
-            if (format.FirstLineIndent >= 0)
-                c_VGR.WriteAttributeString("firstLine", WordprocessingNamespace, Twips(format.FirstLineIndent));
-            else
-                c_VGR.WriteAttributeString("hanging", WordprocessingNamespace, Twips(-format.FirstLineIndent));
+        // A toggle the format sets: on as the bare element, off with val 0.
+        private void WriteSetToggle(ParagraphFormat format, int key, string name, bool on)
+        {
+            if (!format.c_VFX(key))
+                return;
+            c_VGR.WriteStartElement(name, WordprocessingNamespace);
+            if (!on)
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, "0");
             c_VGR.WriteEndElement();
-
-            switch (format.HorizontalAlignment)
-            {
-                case HorizontalAlignment.Center: WriteValue("jc", "center"); break;
-                case HorizontalAlignment.Right: WriteValue("jc", "right"); break;
-                case HorizontalAlignment.Justify: WriteValue("jc", "both"); break;
-                default: WriteValue("jc", "left"); break;
-            }
         }
 
         // A list paragraph's numbering (w:numPr): the numbering instance c_FBZ gives its list, its level.
