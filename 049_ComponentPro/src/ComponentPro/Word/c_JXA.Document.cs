@@ -1,7 +1,8 @@
 // Written from their callers (the Word 2010 writer c_JXA: its body, cell, header, footer, comment and note writers):
 // a paragraph with its properties and items, the text of a run, the section properties, which no part of c_JXA
 // holds. The item writers it hands each item to are c_JXA's own (c_VXY pictures, c_NYY fields, c_XXY field marks,
-// c_YXY merge fields, c_ZXY symbols, c_LYY notes, c_Q1Y text boxes, c_AYY OLE objects, c_OYY kept XML items).
+// c_YXY merge fields, c_ZXY symbols, c_LYY notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
+// here as a VML text box, with c_Q1Y its margins and c_G2Y its line.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -296,8 +297,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// A text run. A text two places after a FILENAME field is that field's result (c_GZY wrote it), and the text
-        /// of a hyperlink field is written inside its hyperlink element (c_EZY): both are left out here.
+        /// A text run. A text two places after a FILENAME field is that field's result (c_GZY wrote it), the text of a
+        /// hyperlink field is written inside its hyperlink element (c_EZY), and a text form field's result after its
+        /// separator (c_K1Y): they are left out here.
         /// </summary>
         private void saveTextRange(TextRange textRange)
         {
@@ -310,6 +312,11 @@ namespace ComponentPro.Word
                 }
             }
             if (c_F5Y(textRange))
+            {
+                return;
+            }
+            TextFormField formField = c_D5Y(textRange) as TextFormField;
+            if (formField != null && formField.FieldType == FieldType.FieldFormTextInput && formField.TextRange == textRange)
             {
                 return;
             }
