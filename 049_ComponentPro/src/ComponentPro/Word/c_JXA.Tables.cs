@@ -12,8 +12,8 @@ namespace ComponentPro.Word
     internal partial class c_JXA
     {
         /// <summary>
-        /// The table's properties (w:tblPr) from the row format the caller chose: the format's properties
-        /// (c_DTY), the tblPr elements a reader kept, and the table's width.
+        /// The table's properties (w:tblPr) from the row format the caller chose: the format's properties with the
+        /// table's width (c_DTY), then the tblPr elements a reader kept.
         /// </summary>
         private void saveTableDefinition(RowFormat rowFormat, Table table)
         {
@@ -23,7 +23,6 @@ namespace ComponentPro.Word
             {
                 table.c_LUX.c_TVY[i].WriteTo(c_VGR);
             }
-            saveTableWidth(table);
             c_VGR.WriteEndElement();
         }
 
@@ -81,8 +80,8 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// A table's or a row's table-level properties (inside w:tblPr, or a row's w:tblPrEx when table is null):
-        /// the table's style, right-to-left, alignment, cell spacing, indent, borders, shading, cell margins and,
-        /// for a table, which of its style's conditional formats apply (tblLook).
+        /// for a table its style, right-to-left and width, then the alignment, cell spacing, indent, borders, shading,
+        /// cell margins and, for a table, which of its style's conditional formats apply (tblLook).
         /// </summary>
         private void c_DTY(RowFormat format, Table table)
         {
@@ -90,7 +89,11 @@ namespace ComponentPro.Word
             {
                 WriteValue("tblStyle", styleIdOf(table.StyleName));
             }
-            WriteToggle("bidiVisual", format.Bidi);
+            if (table != null)
+            {
+                WriteToggle("bidiVisual", format.Bidi);
+                saveTableWidth(table);
+            }
             switch (format.HorizontalAlignment)
             {
                 case RowAlignment.Center:
