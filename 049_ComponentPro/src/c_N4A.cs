@@ -46,6 +46,14 @@ internal abstract class c_N4A
         return value;
     }
 
+    // Reads an Int64.
+    internal static long c_UHE(byte[] data, ref int offset)
+    {
+        long value = BitConverter.ToInt64(data, offset);
+        offset += 8;
+        return value;
+    }
+
     // Reads count bytes.
     internal static byte[] c_VHE(byte[] data, int count, ref int offset)
     {
@@ -75,6 +83,12 @@ internal abstract class c_N4A
 
     // Writes a UInt32.
     internal static void c_UED(byte[] data, ref int offset, uint value)
+    {
+        c_B05(data, ref offset, BitConverter.GetBytes(value));
+    }
+
+    // Writes an Int64.
+    internal static void c_RKE(byte[] data, ref int offset, long value)
     {
         c_B05(data, ref offset, BitConverter.GetBytes(value));
     }
