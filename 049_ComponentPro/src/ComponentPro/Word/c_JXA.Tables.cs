@@ -206,9 +206,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// What a cell's properties take from its table and row: the table style's conditional format that applies
-        /// (cnfStyle), the width, the grid span, the merges and the shading (the cell's, else its row's, else its
-        /// table's).
+        /// The first of a cell's properties, which its place in its table and row gives: the table style's conditional
+        /// format that applies (cnfStyle), the width, the grid span and the merges. (Its shading, the cell's, else its
+        /// row's, else its table's, c_EUY, follows the borders.)
         /// </summary>
         private void setConditionalFormat(TableCell cell, RowFormat tableFormat, RowFormat rowFormat)
         {
@@ -216,7 +216,6 @@ namespace ComponentPro.Word
             c_AUY(cell);
             c_BUY(cell);
             c_CUY(cell.CellFormat);
-            c_EUY(cell, tableFormat, rowFormat);
         }
 
         /// <summary>

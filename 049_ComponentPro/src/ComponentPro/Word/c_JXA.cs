@@ -955,54 +955,21 @@ namespace ComponentPro.Word
             //start of cell property intialization
             c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            // The revision elements are written first and borders after them. The order of child
-            // elements inside tcPr follows this sequence, so a new property should be placed at
-            // the matching point rather than appended anywhere.
-            saveCellInsertRevision(c);
-            saveCellDeleteRevision(c);
-            saveCellMoveFromRevision(c);
-            savePropertyChangeRevision(format);
+            // The conditional format, width, span and merges come first, then the borders and the
+            // shading, in the schema's order of tcPr's children.
+            setConditionalFormat(c, tableFormat, rowFormat);
             //borders
             c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // The value 8 passed with the borders is kept as the code gives it.
             setBorders(format.Borders, 8);
             c_VGR.WriteEndElement();
 
-            setConditionalFormat(c, tableFormat, rowFormat);
-
-            // The previous property format is written by recursing into this method inside a
-            // tcPrChange element. The c_SNY flag is set for the duration so that the nested call
-            // does not open another change element. This limits the nesting to one level, and the
-            // flag must be cleared afterwards.
-            if (c.c_FUY != null && !c_SNY)
-            {
-                c_SNY = true;
-                startRevision("tcPrChange");
-
-                setCellFormat(c.PreviousPropertyFormat);
-
-                c_VGR.WriteEndElement();
-                c_SNY = false;
-            }
-            if (format.OtherAttributes.Count > 0)
-            {
-                //Note: Colspan is handled in Cell level 
-                for (int i = 0; i < format.OtherAttributes.Count; i++)
-                {
-                    XmlReader reader = getXmlReader(format.OtherAttributes[i]);
-                    // gridSpan is skipped because column spans are written at cell level. Copying
-                    // it here as well would emit the span twice.
-                    if (reader.LocalName != "gridSpan")  
-                    {
-                        c_VGR.WriteNode(reader, false);
-                    }
-                }
-            }
+            c_EUY(c, tableFormat, rowFormat);
             //write nowrap attribute
             if (!format.TextWrap)
             {
+                // noWrap on (its val "false" would turn it off, letting the text wrap).
                 c_VGR.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "false");
                 c_VGR.WriteEndElement();
             }
             //cell paddings
@@ -1024,6 +991,40 @@ namespace ComponentPro.Word
             //cell vertical alignment
             setVerticalAlignment(format.VerticalAlignment);
 
+            if (format.OtherAttributes.Count > 0)
+            {
+                //Note: Colspan is handled in Cell level 
+                for (int i = 0; i < format.OtherAttributes.Count; i++)
+                {
+                    XmlReader reader = getXmlReader(format.OtherAttributes[i]);
+                    // gridSpan is skipped because column spans are written at cell level. Copying
+                    // it here as well would emit the span twice.
+                    if (reader.LocalName != "gridSpan")  
+                    {
+                        c_VGR.WriteNode(reader, false);
+                    }
+                }
+            }
+            // The revision elements follow the properties and precede the previous properties
+            // (tcPrChange), as the schema orders tcPr's children.
+            saveCellInsertRevision(c);
+            saveCellDeleteRevision(c);
+            saveCellMoveFromRevision(c);
+            savePropertyChangeRevision(format);
+            // The previous property format is written by recursing into this method inside a
+            // tcPrChange element. The c_SNY flag is set for the duration so that the nested call
+            // does not open another change element. This limits the nesting to one level, and the
+            // flag must be cleared afterwards.
+            if (c.c_FUY != null && !c_SNY)
+            {
+                c_SNY = true;
+                startRevision("tcPrChange");
+
+                setCellFormat(c.PreviousPropertyFormat);
+
+                c_VGR.WriteEndElement();
+                c_SNY = false;
+            }
             //end of cell properties
             c_VGR.WriteEndElement();
         }
