@@ -365,32 +365,10 @@ namespace ComponentPro.Word
 				ParagraphStyle paragraphStyle = style as ParagraphStyle;
 				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-				// An explicit list id of zero or more takes precedence over the list format.
-				if (paragraphStyle.c_CBZ >= 0)
-                {
-					c_O8W(paragraphStyle.c_CBZ, paragraphStyle.c_DBZ);
-                }
-                else
-                {
-					// When c_Y7W is set, the list is written with id 0 and level -1, in place of
-					// the values from the current list style.
-					if (paragraphStyle.ListFormat.CurrentListStyle != null || paragraphStyle.ListFormat.c_Y7W)
-					{
-						int listId = 0;
-						int ilvl = -1;
-						if (!paragraphStyle.ListFormat.c_Y7W)
-						{
-							listId = c_FBZ(paragraphStyle.ListFormat);
-							ilvl = paragraphStyle.ListFormat.ListLevelNumber;
-						}
-						c_O8W(listId, ilvl);
-					}
-					else if (paragraphStyle.ListFormat.ListLevelNumber > 0)
-					{
-						c_O8W(-1, paragraphStyle.ListFormat.ListLevelNumber);
-					}
-				}
+				// The style's numbering is written by c_NQY at its place among the properties.
+				numberingStyle = paragraphStyle;
 				c_NQY(paragraphStyle.ParagraphFormat, null);
+				numberingStyle = null;
 				c_VGR.WriteEndElement();
 				c_PTY(style.CharacterFormat);
 			}
@@ -403,6 +381,39 @@ namespace ComponentPro.Word
 				c_PTY(style.CharacterFormat);
 			}
 			c_VGR.WriteEndElement();
+		}
+
+		/// <summary>
+		/// A paragraph style's numbering (w:numPr), which c_NQY writes at its place among the style's paragraph
+		/// properties.
+		/// </summary>
+		private void saveStyleNumbering(ParagraphStyle paragraphStyle)
+		{
+			// An explicit list id of zero or more takes precedence over the list format.
+			if (paragraphStyle.c_CBZ >= 0)
+			{
+				c_O8W(paragraphStyle.c_CBZ, paragraphStyle.c_DBZ);
+			}
+			else
+			{
+				// When c_Y7W is set, the list is written with id 0 and level -1, in place of
+				// the values from the current list style.
+				if (paragraphStyle.ListFormat.CurrentListStyle != null || paragraphStyle.ListFormat.c_Y7W)
+				{
+					int listId = 0;
+					int ilvl = -1;
+					if (!paragraphStyle.ListFormat.c_Y7W)
+					{
+						listId = c_FBZ(paragraphStyle.ListFormat);
+						ilvl = paragraphStyle.ListFormat.ListLevelNumber;
+					}
+					c_O8W(listId, ilvl);
+				}
+				else if (paragraphStyle.ListFormat.ListLevelNumber > 0)
+				{
+					c_O8W(-1, paragraphStyle.ListFormat.ListLevelNumber);
+				}
+			}
 		}
 
 		private void c_HBZ(c_A1A tableStyle)
