@@ -654,13 +654,14 @@ namespace ComponentPro.Word
 				c_DUY(format.c_N4X, 8);
 				c_VGR.WriteEndElement();
 			}
+			// The shading precedes the cell margins in tblPr.
+			c_QBZ(format);
 			if (!format.c_GDY.c_LVX && format.c_VFX(3))
 			{
 				c_VGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				c_JUY(format.c_GDY);
 				c_VGR.WriteEndElement();
 			}
-			c_QBZ(format);
 			c_VGR.WriteEndElement();
 		}
 
