@@ -379,10 +379,10 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// [Content_Types].xml, from what the writing recorded: the image formats (c_RMY, c_YMY), the embedded
-        /// objects' types (c_OOY), and an override for each part written: document, styles, settings, numbering,
-        /// fonts, comments, notes, headers and footers (c_YNY), properties, charts (c_AOY), their drawings (c_UNY),
-        /// ActiveX controls (c_ZNY).
+        /// [Content_Types].xml, from what the writing recorded: the image formats (c_RMY, c_YMY, and those of the
+        /// image parts in the package), the embedded objects' types (c_OOY), and an override for each part written:
+        /// document, styles, settings, numbering, fonts, comments, notes, headers and footers (c_YNY), properties,
+        /// charts (c_AOY), their drawings (c_UNY), ActiveX controls (c_ZNY).
         /// </summary>
         private void c_ZPY()
         {
@@ -391,15 +391,39 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("Types", ContentTypesNamespace);
             saveContentDefault("rels", "application/vnd.openxmlformats-package.relationships+xml");
             saveContentDefault("xml", "application/xml");
-            if (c_RMY)
+            List<string> extensions = new List<string>();
+            extensions.Add("rels");
+            extensions.Add("xml");
+            // The images the writing recorded (c_RMY, c_YMY), and those of the parts already in the package (the
+            // media copied with charts, a WMF picture bullet).
+            bool jpeg = c_RMY, wmf = c_YMY;
+            foreach (c_K4.Entry entry in c_SVM.Entries)
             {
+                string extension = Path.GetExtension(entry.Name).TrimStart('.').ToLowerInvariant();
+                if (extension == "jpeg")
+                {
+                    jpeg = true;
+                }
+                else if (extension == "wmf")
+                {
+                    wmf = true;
+                }
+                else if (!extensions.Contains(extension) && imageContentTypeOf(extension) != null)
+                {
+                    extensions.Add(extension);
+                    saveContentDefault(extension, imageContentTypeOf(extension));
+                }
+            }
+            if (jpeg)
+            {
+                extensions.Add("jpeg");
                 saveContentDefault("jpeg", "image/jpeg");
             }
-            if (c_YMY)
+            if (wmf)
             {
+                extensions.Add("wmf");
                 saveContentDefault("wmf", "image/x-wmf");
             }
-            List<string> extensions = new List<string>();
             foreach (string contentType in c_OOY)
             {
                 string extension = embeddingExtensionOf(contentType);
@@ -494,6 +518,22 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("PartName", "/" + partName.Replace("\\", "/"));
             c_VGR.WriteAttributeString("ContentType", contentType);
             c_VGR.WriteEndElement();
+        }
+
+        // The content type of an image part by its extension, or null for another part.
+        private static string imageContentTypeOf(string extension)
+        {
+            switch (extension)
+            {
+                case "png": return "image/png";
+                case "gif": return "image/gif";
+                case "jpg": return "image/jpeg";
+                case "bmp": return "image/bmp";
+                case "tif":
+                case "tiff": return "image/tiff";
+                case "emf": return "image/x-emf";
+            }
+            return null;
         }
 
         // The extension an embedded object of the content type (as c_E3Y records it) is stored under.
