@@ -717,10 +717,9 @@ namespace ComponentPro.Word
 					}
 					else
 					{
+						// The properties go into the pPr opened above (a pPr in a pPr is not markup).
 						Paragraph paragraph = headerFooter.c_FTD[0] as Paragraph;
-						c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 						c_NQY(paragraph.ParagraphFormat, paragraph);
-						c_VGR.WriteEndElement();
 					}
 					c_VGR.WriteEndElement();
 					if (headerFooter.Document.Watermark.Type != WatermarkType.NoWatermark)
