@@ -92,7 +92,7 @@ namespace ComponentPro.Word
 
             c_VGR.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
             c_VGR.WriteAttributeString("id", "WordPictureWatermark1");
-            c_VGR.WriteAttributeString("type", "##_x0000_t75");
+            c_VGR.WriteAttributeString("type", "#_x0000_t75");
             c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
 
             string style = c_YYY(watermark);
