@@ -142,7 +142,8 @@ internal partial class c_JXA
             // A second span is computed from widths only when the table's c_BVX.c_SWX flag is
             // false. When the explicit GridSpan is also above 1, this branch can write a second
             // gridSpan element.
-            if (cell != null && cell.OwnerRow != null && cell.OwnerRow.c_APW != null 
+            // (Only where no explicit span was written: tcPr holds one gridSpan.)
+            if (cell.GridSpan <= 1 && cell != null && cell.OwnerRow != null && cell.OwnerRow.c_APW != null 
                 && !cell.OwnerRow.c_APW.c_BVX.c_SWX)
             {
                 var span = c_QUY(cell);
