@@ -139,10 +139,8 @@ internal partial class c_JXA
                     (cell.GridSpan - skipped).ToString());
                 this.c_VGR.WriteEndElement();
             }
-            // A second span is computed from widths only when the table's c_BVX.c_SWX flag is
-            // false. When the explicit GridSpan is also above 1, this branch can write a second
-            // gridSpan element.
-            // (Only where no explicit span was written: tcPr holds one gridSpan.)
+            // A span is computed from widths only when the table's c_BVX.c_SWX flag is false, and
+            // only where no explicit GridSpan above 1 was written (tcPr holds one gridSpan).
             if (cell.GridSpan <= 1 && cell != null && cell.OwnerRow != null && cell.OwnerRow.c_APW != null 
                 && !cell.OwnerRow.c_APW.c_BVX.c_SWX)
             {
