@@ -93,12 +93,6 @@ internal abstract class c_N4A
         c_B05(data, ref offset, BitConverter.GetBytes(value));
     }
 
-    // Writes an Int64.
-    internal static void c_RKE(byte[] data, ref int offset, long value)
-    {
-        c_B05(data, ref offset, BitConverter.GetBytes(value));
-    }
-
     // Writes bytes.
     internal static void c_B05(byte[] data, ref int offset, byte[] value)
     {

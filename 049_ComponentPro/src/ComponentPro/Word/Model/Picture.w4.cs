@@ -1,5 +1,4 @@
-// Written from its callers (the Word 2010 writer c_JXA; the .doc writer c_PWA names c_VYW too): Picture's members
-// under the names they call.
+// Written from its caller (the Word 2010 writer c_JXA): Picture's member under the name it calls.
 namespace ComponentPro.Word
 {
     public partial class Picture
@@ -13,13 +12,5 @@ namespace ComponentPro.Word
             get { return isMetafile; }
         }
 
-        /// <summary>
-        /// Whether the picture is in a footnote or endnote, whose pictures take the document's pixel-to-EMU
-        /// unit even where they are also counted as a header's (as 048's readable picture writer chooses it).
-        /// </summary>
-        internal bool c_VYW
-        {
-            get { return IsFootnotePicture; }
-        }
     }
 }
