@@ -427,7 +427,7 @@ internal partial class c_YXA
         }
 
         builder.Append("pt;");
-        if (watermark.Layout == TextWatermarkLayout.Diagonal)
+        if (watermark.Layout == WatermarkLayout.Diagonal)
         {
             // A diagonal layout is a rotation of 315 degrees, which is the same as -45.
             builder.Append("rotation:315;");

@@ -4,12 +4,10 @@ using System.Xml;
 using System.Globalization;
 using System.Drawing;
 using System.Drawing.Imaging;
-using ComponentPro.Serialization.OpenXml;
-using ComponentPro.IO.Packaging;
 
 namespace ComponentPro.Word
 {
-    internal partial class DXmlWriter
+    internal partial class c_YXA
     {
         private void WritePreservedElements(FormatBase format)
         {
@@ -941,7 +939,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private Picture GetMediaPicture(string relationId, DOCXWriter writer)
+        private Picture GetMediaPicture(string relationId, c_F0A writer)
         {
             if (writer.Document.c_CTX == null)
             {
@@ -953,14 +951,14 @@ namespace ComponentPro.Word
             // Passing null to Replace removes "media/" from the relationship target, which leaves
             // the plain file name used as the key in the media folder.
             value = value.Replace("media/", null);
-            VirtualDirectory mediaFolder = writer.Document.c_CTX.c_HTX("word/media/");
+            c_VYA mediaFolder = writer.Document.c_CTX.c_HTX("word/media/");
             if (mediaFolder != null && mediaFolder.c_JTX.ContainsKey(value))
             {
                 return LoadPicture(mediaFolder.c_JTX[value]);
             }
             return null;
         }
-        private Picture LoadPicture(VirtualFile file)
+        private Picture LoadPicture(c_UYA file)
         {
             // The stream is rewound before reading because earlier reads may have left its
             // position at the end.

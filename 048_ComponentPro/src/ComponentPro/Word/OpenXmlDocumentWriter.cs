@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Responsible for generating OpenXml documents.
     /// </summary>
-    partial class OpenXmlDocumentWriter
+    partial class c_YXA
     {
         private const string WordprocessingMainNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 

@@ -60,7 +60,7 @@ namespace ComponentPro.Word
         {
             c_VGR.WriteStartElement("OLEObject", "urn:schemas-microsoft-com:office:office");
             String oleType;
-            if (oleObject.LinkType == OleObjectLinkType.Embed)
+            if (oleObject.LinkType == OleLinkType.Embed)
             {
                 oleType = "Embed";
             }
@@ -85,7 +85,7 @@ namespace ComponentPro.Word
             // storage name reuses the first relation id and writes no second package file. Linked
             // objects always get a new id.
             if (c_NOY.ContainsKey(oleObject.OleStorageName) && 
-                oleObject.LinkType == OleObjectLinkType.Embed)
+                oleObject.LinkType == OleLinkType.Embed)
             {
                 relationId = c_NOY[oleObject.OleStorageName];
                 c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
@@ -97,7 +97,7 @@ namespace ComponentPro.Word
                 relationId = c_UXZ();
                 c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
                     relationId);
-                if (oleObject.LinkType == OleObjectLinkType.Embed)
+                if (oleObject.LinkType == OleLinkType.Embed)
                 {
                     // Recorded before the package file is registered, so later objects with this
                     // storage name take the reuse branch above.
@@ -105,7 +105,7 @@ namespace ComponentPro.Word
                 }
 
                 String target = null;
-                if (oleObject.LinkType == OleObjectLinkType.Embed)
+                if (oleObject.LinkType == OleLinkType.Embed)
                 {
                     // The "_" prefix matches the storage name that c_L4Y reads and creates, so
                     // ObjectID and the embedded storage agree.

@@ -1,0 +1,58 @@
+// Written from its callers (the DOCX writer's parts c_YXA*.cs): the members they call under one name that the
+// writer holds under another, in its own parts (c_YXA*.cs) and in its readable parts DXmlWriter.cs (runs, text
+// boxes, pictures) and OpenXmlDocumentWriter.cs (page setup, borders, shading names), which are c_YXA.
+using System.Drawing;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_YXA
+    {
+        // A run's properties (w:rPr).
+        private void c_MB0(CharacterFormat format) { WriteCharacterFormat(format); }
+
+        // A run's text (or its note reference mark), in a w:r the caller opened.
+        private void c_KC0(ParagraphItem item) { WriteParagraphItemText(item); }
+
+        private void c_QH0(TextRange textRange) { WriteTextRange(textRange); }
+
+        private void c_LB0(string text, bool deleted) { WriteRunText(text, deleted); }
+
+        private void c_DC0(ParagraphItem item) { WriteTextBox(item); }
+
+        private void c_QB0(ParagraphItem item) { WritePicture(item); }
+
+        // The picture of the kept markup's media part that the relationship names.
+        private Picture c_F3Y(string relationId, c_F0A item) { return GetMediaPicture(relationId, item); }
+
+        // The page setup of a section (w:pgSz, w:pgMar, borders, title page, grid, line and page numbers).
+        private void c_K9Z(PageSetup pageSetup) { WriteSectionSettings(pageSetup); }
+
+        // Borders (top, left, bottom, right, inside, diagonal) at the width factor given.
+        private void c_S9Z(BorderCollection borders, int pointsAdjust) { WriteWordBorder(borders, pointsAdjust); }
+
+        private void WriteBorders(BorderCollection borders, int pointsAdjust) { WriteWordBorder(borders, pointsAdjust); }
+
+        // The w:shd pattern of a texture.
+        private string c_X9Z(TextureStyle texture) { return GetTextureStyleName(texture); }
+
+        private string GetStyle(TextureStyle texture) { return GetTextureStyleName(texture); }
+
+        // Twips (a value already in twentieths of a point) as a whole number.
+        private string GetTwips(float value) { return c_EQC(value); }
+
+        private string TwipsString(float value) { return c_EQC(value); }
+
+        private string GetColor(Color color) { return c_HOH(color); }
+
+        private string GetARGB(Color color) { return c_HOH(color); }
+
+        // The highlight colour's name.
+        private string GetWordColor(Color color) { return c_TCZ(color); }
+
+        private void WriteCharacterUnderline(UnderlineStyle style) { c_DF0(style); }
+
+        private void WriteCellMargin(Paddings paddings) { c_ZE0(paddings); }
+
+        private void WriteParagraphFormat(ParagraphFormat format, Paragraph paragraph) { c_EB0(format, paragraph); }
+    }
+}
