@@ -1,6 +1,7 @@
 // Written from its callers (the DOCX writer's parts c_YXA*.cs): the members they call under one name that the
 // writer holds under another, in its own parts (c_YXA*.cs) and in its readable parts DXmlWriter.cs (runs, text
-// boxes, pictures) and OpenXmlDocumentWriter.cs (page setup, borders, shading names), which are c_YXA.
+// boxes, pictures), OpenXmlDocumentWriter.cs (page setup, borders, shading names) and OpenXml/CoderDocumentWriter.cs
+// (drawings, picture bullets, bookmarks, OLE objects), which are c_YXA.
 using System.Drawing;
 
 namespace ComponentPro.Word
@@ -54,5 +55,48 @@ namespace ComponentPro.Word
         private void WriteCellMargin(Paddings paddings) { c_ZE0(paddings); }
 
         private void WriteParagraphFormat(ParagraphFormat format, Paragraph paragraph) { c_EB0(format, paragraph); }
+
+        // From CoderDocumentWriter's parts of the writer.
+        private void c_EK0(Picture picture) { WritePicture(picture); }
+
+        private void c_DK0(Picture picture) { WritePictureContentVML(picture); }
+
+        private void c_XG0(ListLevel level) { ExecutePictureLevel(level); }
+
+        private void c_HC0(OleObject oleObject) { WriteField(oleObject); }
+
+        private void c_SB0(BookmarkStart start) { WriteBookmarkStart(start); }
+
+        private void c_TB0(BookmarkEnd end) { WriteBookmarkEnd(end); }
+
+        // A picture registered under a new relationship id with the part that holds it.
+        private string c_SZY(Picture picture) { return GetPictureId(picture); }
+
+        // The kind of picture a part refers to (a header's or footer's, or another).
+        private void c_TQY(Picture picture) { MarkPicturePart(picture); }
+
+        // A field code with its control characters (field begin, vertical tab) as spaces.
+        private string c_JXW(string code) { return ReplaceControlChars(code); }
+
+        // And, the other way, the writer's members under the names CoderDocumentWriter's parts call.
+        private int GetNextId() { return c_RNZ(); }
+
+        private string GetNextRelationshipId() { return c_UXZ(); }
+
+        private int GetNextShapeId() { return c_T3Y(); }
+
+        private INode GetRootNode(Picture picture) { return c_B6Y(picture); }
+
+        private INode GetParentNode(Picture picture) { return c_B6Y(picture); }
+
+        private void InitializeHeaderFooterPictureId(string id, HeaderFooter headerFooter, Picture picture) { c_X1Y(id, headerFooter, picture); }
+
+        private void WriteHyperlink(Picture picture) { c_VC0(picture); }
+
+        private string GetStyleForOlePicture(Picture picture) { return c_WK0(picture); }
+
+        private void WriteFieldOleObject(OleObject oleObject, string shapeId) { c_YK0(oleObject, shapeId); }
+
+        private void WriteWrap(Picture picture) { WriteWrap(picture.TextWrappingStyle, picture.TextWrappingType); }
     }
 }

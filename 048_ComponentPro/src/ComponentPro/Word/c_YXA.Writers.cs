@@ -191,33 +191,6 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Records the kind of a picture about to be referenced, for the package's content types: a metafile
-        /// (c_XYW) raises c_YMY (wmf), any other picture c_RMY (jpeg).
-        /// </summary>
-        private void c_TQY(Picture picture)
-        {
-            if (picture.c_XYW)
-            {
-                c_YMY = true;
-            }
-            else
-            {
-                c_RMY = true;
-            }
-        }
-
-        /// <summary>
-        /// Registers a picture of the body under a new relationship id and returns the id.
-        /// </summary>
-        private string c_SZY(Picture picture)
-        {
-            string relationId = c_UXZ();
-            c_VKZ.Add(relationId, picture);
-            c_TQY(picture);
-            return relationId;
-        }
-
-        /// <summary>
         /// The platform newline is collapsed before lone line feeds are handled, so "\r\n" gives one "\r"; the
         /// bell and backspace characters are dropped (as c_JXA's c_BZX).
         /// </summary>
@@ -228,14 +201,6 @@ namespace ComponentPro.Word
             text = text.Replace("\x0007", string.Empty);
             text = text.Replace("\x0008", string.Empty);
             return text;
-        }
-
-        // A field code with its control characters (field begin, vertical tab) as spaces.
-        private string c_JXW(string code)
-        {
-            code = code.Replace('\u0001', ' ');
-            code = code.Replace('\u000B', ' ');
-            return code;
         }
 
         /// <summary>
@@ -356,30 +321,6 @@ namespace ComponentPro.Word
             else
             {
                 c_YC0(BreakType.PageBreak);
-            }
-        }
-
-        /// <summary>
-        /// A bookmark's start gets the next id, kept under its name for the end.
-        /// </summary>
-        private void c_SB0(BookmarkStart start)
-        {
-            int id = c_RNZ();
-            c_JLY[start.Name] = id;
-            c_VGR.WriteStartElement("bookmarkStart", c_W8Z);
-            c_VGR.WriteAttributeString("w", "id", c_W8Z, id.ToString());
-            c_VGR.WriteAttributeString("w", "name", c_W8Z, start.Name);
-            c_VGR.WriteEndElement();
-        }
-
-        // A bookmark's end, with its start's id; an end whose start was not written is dropped.
-        private void c_TB0(BookmarkEnd end)
-        {
-            if (c_JLY.ContainsKey(end.Name))
-            {
-                c_VGR.WriteStartElement("bookmarkEnd", c_W8Z);
-                c_VGR.WriteAttributeString("w", "id", c_W8Z, c_JLY[end.Name].ToString());
-                c_VGR.WriteEndElement();
             }
         }
     }

@@ -4,9 +4,9 @@ using System.Xml;
 using ComponentPro.Word;
 using BorderType = ComponentPro.Word.BorderStyle;
 
-namespace ComponentPro.Word.OpenXml
+namespace ComponentPro.Word
 {
-	internal partial class CoderDocumentWriter
+	internal partial class c_YXA
 	{
 		private void WritePicture(Picture pic)
 		{
