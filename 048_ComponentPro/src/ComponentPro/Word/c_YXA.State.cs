@@ -53,6 +53,8 @@ namespace ComponentPro.Word
         private Dictionary<string, DictionaryEntry> c_RLY;
         private Dictionary<int, string> c_SLY;
         private Dictionary<string, Comment> c_TLY;
+        private Dictionary<int, Footnote> c_ULY;
+        private Dictionary<int, Footnote> c_VLY;
         private bool c_ANY;
         private Dictionary<string, string> c_BNY;
         private Dictionary<string, string> c_CNY;
@@ -346,6 +348,29 @@ namespace ComponentPro.Word
                     c_HLY = new Dictionary<string, Dictionary<string, Picture>>();
                 }
                 return c_HLY;
+            }
+        }
+        // The footnotes (c_BTW) and endnotes (c_CTW) whose references the body wrote, by note id.
+        private Dictionary<int, Footnote> c_BTW
+        {
+            get
+            {
+                if (c_ULY == null)
+                {
+                    c_ULY = new Dictionary<int, Footnote>();
+                }
+                return c_ULY;
+            }
+        }
+        private Dictionary<int, Footnote> c_CTW
+        {
+            get
+            {
+                if (c_VLY == null)
+                {
+                    c_VLY = new Dictionary<int, Footnote>();
+                }
+                return c_VLY;
             }
         }
         private List<int> c_WOY

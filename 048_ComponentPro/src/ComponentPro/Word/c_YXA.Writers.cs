@@ -323,5 +323,204 @@ namespace ComponentPro.Word
                 c_YC0(BreakType.PageBreak);
             }
         }
+
+        /// <summary>
+        /// After a body item: the paragraph c_GB0 holds back (the last piece of a run split at line breaks) goes
+        /// into the items at the index of the next item, so the loop writes it next, and it takes the section
+        /// properties where it is the body's last paragraph.
+        /// </summary>
+        private void c_P9Z(BodyItemCollection items, int index)
+        {
+            if (c_H8Z != null)
+            {
+                Paragraph held = c_H8Z;
+                c_H8Z = null;
+                items.Insert(index, held);
+            }
+        }
+
+        // The body's last paragraph is split at the page break markers of its runs first.
+        private void c_CB0(Paragraph paragraph)
+        {
+            ArrangeParagraphs(paragraph);
+        }
+
+        // A run whose text goes on past a line break is split after its paragraph (c_GB0) where the paragraph is
+        // a body's item, so the pieces can follow it.
+        private bool c_CB0(TextRange textRange)
+        {
+            return textRange.OwnerParagraph != null && textRange.OwnerParagraph.OwnerBody != null;
+        }
+
+        /// <summary>
+        /// A note's reference run: the note is kept under the next note id for the notes part (c_NWZ), the notes
+        /// part and the section's note properties are flagged, and a note that is not auto-numbered writes its
+        /// custom mark (a symbol or text) after the reference, as c_JXA's c_LYY.
+        /// </summary>
+        private void c_EC0(Footnote footnote)
+        {
+            footnote.c_D2W();
+            bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote;
+            if (isEndnote)
+            {
+                c_UOY = true;
+                c_C8Z = true;
+                c_CTW.Add(c_ZLY, footnote);
+            }
+            else
+            {
+                c_TOY = true;
+                c_D8Z = true;
+                c_BTW.Add(c_ZLY, footnote);
+            }
+            c_VGR.WriteStartElement("r", c_W8Z);
+            c_MB0(footnote.MarkerCharacterFormat);
+            c_VGR.WriteStartElement(isEndnote ? "endnoteReference" : "footnoteReference", c_W8Z);
+            c_VGR.WriteAttributeString("w", "customMarkFollows", c_W8Z, footnote.IsAutoNumbered ? "0" : "1");
+            c_VGR.WriteAttributeString("w", "id", c_W8Z, c_ZLY.ToString());
+            c_VGR.WriteEndElement();
+            c_ZLY++;
+            if (!footnote.IsAutoNumbered)
+            {
+                if (footnote.SymbolCode != 0)
+                {
+                    c_VGR.WriteStartElement("sym", c_W8Z);
+                    c_VGR.WriteAttributeString("w", "char", c_W8Z, "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
+                    c_VGR.WriteAttributeString("w", "font", c_W8Z, footnote.c_RJX);
+                    c_VGR.WriteEndElement();
+                }
+                else if (footnote.CustomMarker != string.Empty)
+                {
+                    c_VGR.WriteElementString("t", c_W8Z, footnote.CustomMarker);
+                }
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        // The document's footnote (c_JE0) and endnote (c_N9Y) settings: where the notes go and when their numbers
+        // restart.
+        private void c_JE0()
+        {
+            string position;
+            switch (c_U7Q.FootnotePosition)
+            {
+                case FootnotePosition.BeneathText:
+                    position = "beneathText";
+                    break;
+                case FootnotePosition.DisplayEndOfSection:
+                    position = "sectEnd";
+                    break;
+                default:
+                    position = "pageBottom";
+                    break;
+            }
+            c_VGR.WriteStartElement("pos", c_W8Z);
+            c_VGR.WriteAttributeString("w", "val", c_W8Z, position);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteStartElement("numRestart", c_W8Z);
+            c_VGR.WriteAttributeString("w", "val", c_W8Z, c_U7Q.RestartIndexForFootnotes == FootnoteNumberingRule.RestartPage ? "eachPage"
+                : c_U7Q.RestartIndexForFootnotes == FootnoteNumberingRule.RestartSection ? "eachSect" : "continuous");
+            c_VGR.WriteEndElement();
+        }
+
+        private void c_N9Y()
+        {
+            c_VGR.WriteStartElement("pos", c_W8Z);
+            c_VGR.WriteAttributeString("w", "val", c_W8Z, c_U7Q.EndnotePosition == EndnotePosition.EndOfSection ? "sectEnd" : "docEnd");
+            c_VGR.WriteEndElement();
+            c_VGR.WriteStartElement("numRestart", c_W8Z);
+            c_VGR.WriteAttributeString("w", "val", c_W8Z, c_U7Q.RestartIndexForEndnote == EndnoteNumberingRule.RestartPage ? "eachPage"
+                : c_U7Q.RestartIndexForEndnote == EndnoteNumberingRule.RestartSection ? "eachSect" : "continuous");
+            c_VGR.WriteEndElement();
+        }
+
+        // A section's note properties, written once its body has written notes (c_EC0 sets c_D8Z and c_C8Z).
+        private void c_H9Z(Section section)
+        {
+            c_VGR.WriteStartElement("footnotePr", c_W8Z);
+            c_JE0();
+            c_VGR.WriteEndElement();
+        }
+
+        private void c_J9Z(Section section)
+        {
+            c_VGR.WriteStartElement("endnotePr", c_W8Z);
+            c_N9Y();
+            c_VGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// A section's header and footer references: each header or footer with content (or one carrying the
+        /// watermark) gets a new relationship id and is registered under its type (c_B8Y) for its part.
+        /// </summary>
+        private void c_M9Z(HeaderFooterManager headersFooters)
+        {
+            HeaderFooterType[] types = new HeaderFooterType[]
+            {
+                HeaderFooterType.EvenHeader, HeaderFooterType.OddHeader, HeaderFooterType.EvenFooter,
+                HeaderFooterType.OddFooter, HeaderFooterType.FirstPageHeader, HeaderFooterType.FirstPageFooter
+            };
+            foreach (HeaderFooterType type in types)
+            {
+                HeaderFooter headerFooter = headersFooters[type];
+                if (headerFooter == null || (headerFooter.c_FTD.Count == 0 && !headerFooter.c_MUW))
+                {
+                    continue;
+                }
+                bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader
+                    || type == HeaderFooterType.FirstPageHeader;
+                string id = c_UXZ();
+                c_B8Y(headerFooter, type, id);
+                c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", c_W8Z);
+                c_VGR.WriteAttributeString("w", "type", c_W8Z, type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter
+                    ? "even" : type == HeaderFooterType.FirstPageHeader || type == HeaderFooterType.FirstPageFooter ? "first" : "default");
+                c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
+                c_VGR.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// A section's columns (w:cols): their number, the line between them, and each column's width and the space
+        /// after it, in twips; a section with no columns of its own writes the default half-inch space.
+        /// </summary>
+        private void c_L9Z(ColumnCollection columns, bool lineBetween)
+        {
+            c_VGR.WriteStartElement("cols", c_W8Z);
+            if (columns.Count > 0)
+            {
+                c_VGR.WriteAttributeString("w", "num", c_W8Z, columns.Count.ToString());
+                if (lineBetween)
+                {
+                    c_VGR.WriteAttributeString("w", "sep", c_W8Z, "1");
+                }
+                c_VGR.WriteAttributeString("w", "equalWidth", c_W8Z, "0");
+                for (int i = 0; i < columns.Count; i++)
+                {
+                    Column column = columns[i];
+                    c_VGR.WriteStartElement("col", c_W8Z);
+                    c_VGR.WriteAttributeString("w", "w", c_W8Z, c_EQC(column.Width * 20));
+                    c_VGR.WriteAttributeString("w", "space", c_W8Z, c_EQC(column.Space * 20));
+                    c_VGR.WriteEndElement();
+                }
+            }
+            else
+            {
+                c_VGR.WriteAttributeString("w", "space", c_W8Z, "720");
+            }
+            c_VGR.WriteEndElement();
+        }
+
+        // A section's text direction, where it is not left to right (the values in the order of DocTextDirection).
+        private void c_O9Z(Section section)
+        {
+            string[] directions = new string[] { "lrTb", "tbRl", "btLr", "lrTbV", "tbRlV" };
+            int direction = (int)section.TextDirection;
+            if (direction > 0 && direction < directions.Length)
+            {
+                c_VGR.WriteStartElement("textDirection", c_W8Z);
+                c_VGR.WriteAttributeString("w", "val", c_W8Z, directions[direction]);
+                c_VGR.WriteEndElement();
+            }
+        }
     }
 }
