@@ -522,5 +522,102 @@ namespace ComponentPro.Word
                 c_VGR.WriteEndElement();
             }
         }
+
+        /// <summary>
+        /// A table (w:tbl): its properties (style, alignment, indent, cell spacing, borders, cell margins), its
+        /// grid, and its rows (w:tr with the row's conditional format, height and header flag) of cells (w:tc
+        /// with their properties and body; a cell always holds a paragraph).
+        /// </summary>
+        private void c_ZA0(Table table)
+        {
+            RowFormat format = table.TableFormat;
+            c_VGR.WriteStartElement("tbl", c_W8Z);
+            c_VGR.WriteStartElement("tblPr", c_W8Z);
+            if (!string.IsNullOrEmpty(table.StyleName))
+            {
+                c_VGR.WriteStartElement("tblStyle", c_W8Z);
+                c_VGR.WriteAttributeString("w", "val", c_W8Z, table.StyleName.Replace(" ", string.Empty));
+                c_VGR.WriteEndElement();
+            }
+            if (format.Bidi)
+            {
+                c_VGR.WriteStartElement("bidiVisual", c_W8Z);
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteStartElement("tblW", c_W8Z);
+            c_VGR.WriteAttributeString("w", "w", c_W8Z, "0");
+            c_VGR.WriteAttributeString("w", "type", c_W8Z, "auto");
+            c_VGR.WriteEndElement();
+            if (format.HorizontalAlignment != RowAlignment.Left)
+            {
+                c_VGR.WriteStartElement("jc", c_W8Z);
+                c_VGR.WriteAttributeString("w", "val", c_W8Z, format.HorizontalAlignment == RowAlignment.Center ? "center" : "right");
+                c_VGR.WriteEndElement();
+            }
+            if (format.CellSpacing > 0)
+            {
+                c_VGR.WriteStartElement("tblCellSpacing", c_W8Z);
+                c_VGR.WriteAttributeString("w", "w", c_W8Z, c_EQC(format.CellSpacing * 20));
+                c_VGR.WriteAttributeString("w", "type", c_W8Z, "dxa");
+                c_VGR.WriteEndElement();
+            }
+            if (format.LeftIndent != 0)
+            {
+                c_VGR.WriteStartElement("tblInd", c_W8Z);
+                c_VGR.WriteAttributeString("w", "w", c_W8Z, c_EQC(format.LeftIndent * 20));
+                c_VGR.WriteAttributeString("w", "type", c_W8Z, "dxa");
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteStartElement("tblBorders", c_W8Z);
+            c_S9Z(format.Borders, 8);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteStartElement("tblCellMar", c_W8Z);
+            c_ZE0(format.Paddings);
+            c_VGR.WriteEndElement();
+            c_VGR.WriteEndElement();
+
+            c_WA0(table);
+
+            foreach (TableRow row in table.Rows)
+            {
+                c_VGR.WriteStartElement("tr", c_W8Z);
+                c_VGR.WriteStartElement("trPr", c_W8Z);
+                c_HD0(row);
+                if (row.Height != 0)
+                {
+                    c_VGR.WriteStartElement("trHeight", c_W8Z);
+                    c_VGR.WriteAttributeString("w", "val", c_W8Z, c_EQC(Math.Abs(row.Height) * 20f));
+                    if (row.HeightType == TableRowHeightType.Exactly)
+                    {
+                        c_VGR.WriteAttributeString("w", "hRule", c_W8Z, "exact");
+                    }
+                    else if (row.HeightType == TableRowHeightType.AtLeast)
+                    {
+                        c_VGR.WriteAttributeString("w", "hRule", c_W8Z, "atLeast");
+                    }
+                    c_VGR.WriteEndElement();
+                }
+                if (row.IsHeader)
+                {
+                    c_VGR.WriteStartElement("tblHeader", c_W8Z);
+                    c_VGR.WriteEndElement();
+                }
+                c_VGR.WriteEndElement();
+                foreach (TableCell cell in row.Cells)
+                {
+                    c_VGR.WriteStartElement("tc", c_W8Z);
+                    c_ND0(cell.CellFormat);
+                    c_G9Z(cell.c_FTD, true);
+                    if (cell.c_FTD.Count == 0 || !(cell.c_FTD[cell.c_FTD.Count - 1] is Paragraph))
+                    {
+                        c_VGR.WriteStartElement("p", c_W8Z);
+                        c_VGR.WriteEndElement();
+                    }
+                    c_VGR.WriteEndElement();
+                }
+                c_VGR.WriteEndElement();
+            }
+            c_VGR.WriteEndElement();
+        }
     }
 }
