@@ -9,7 +9,7 @@ namespace ComponentPro.Word
 {
     internal partial class c_YXA
     {
-        private const string c_W8Z = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+        private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 
         /// <summary>
         /// RRGGBB in uppercase hex, alpha dropped: the w:color, w:fill and VML colour value.
@@ -25,8 +25,8 @@ namespace ComponentPro.Word
         /// </summary>
         private void WriteOnOffProperty(int key, string elementName, CharacterFormat format)
         {
-            c_VGR.WriteStartElement(elementName, c_W8Z);
-            c_VGR.WriteAttributeString("w", "val", c_W8Z, format.GetBoolValue(key) ? "1" : "0");
+            c_VGR.WriteStartElement(elementName, WordNamespace);
+            c_VGR.WriteAttributeString("w", "val", WordNamespace, format.GetBoolValue(key) ? "1" : "0");
             c_VGR.WriteEndElement();
         }
 
@@ -97,27 +97,27 @@ namespace ComponentPro.Word
             }
             if (paragraph != null && !string.IsNullOrEmpty(paragraph.StyleName))
             {
-                c_VGR.WriteStartElement("pStyle", c_W8Z);
-                c_VGR.WriteAttributeString("w", "val", c_W8Z, paragraph.StyleName.Replace(" ", string.Empty));
+                c_VGR.WriteStartElement("pStyle", WordNamespace);
+                c_VGR.WriteAttributeString("w", "val", WordNamespace, paragraph.StyleName.Replace(" ", string.Empty));
                 c_VGR.WriteEndElement();
             }
             if (format.KeepFollow)
             {
-                c_VGR.WriteStartElement("keepNext", c_W8Z);
+                c_VGR.WriteStartElement("keepNext", WordNamespace);
                 c_VGR.WriteEndElement();
             }
             if (format.Keep)
             {
-                c_VGR.WriteStartElement("keepLines", c_W8Z);
+                c_VGR.WriteStartElement("keepLines", WordNamespace);
                 c_VGR.WriteEndElement();
             }
             if (format.PageBreakBefore)
             {
-                c_VGR.WriteStartElement("pageBreakBefore", c_W8Z);
+                c_VGR.WriteStartElement("pageBreakBefore", WordNamespace);
                 c_VGR.WriteEndElement();
             }
-            c_VGR.WriteStartElement("widowControl", c_W8Z);
-            c_VGR.WriteAttributeString("w", "val", c_W8Z, format.WidowControl ? "1" : "0");
+            c_VGR.WriteStartElement("widowControl", WordNamespace);
+            c_VGR.WriteAttributeString("w", "val", WordNamespace, format.WidowControl ? "1" : "0");
             c_VGR.WriteEndElement();
             if (paragraph != null)
             {
@@ -130,61 +130,61 @@ namespace ComponentPro.Word
             }
             if (c_XDZ(paragraph != null ? paragraph.ParaStyle as ParagraphStyle : null, format))
             {
-                c_VGR.WriteStartElement("bidi", c_W8Z);
+                c_VGR.WriteStartElement("bidi", WordNamespace);
                 c_VGR.WriteEndElement();
             }
 
-            c_VGR.WriteStartElement("spacing", c_W8Z);
-            c_VGR.WriteAttributeString("w", "before", c_W8Z, c_EQC(format.BeforeSpacing * 20));
-            c_VGR.WriteAttributeString("w", "after", c_W8Z, c_EQC(format.AfterSpacing * 20));
+            c_VGR.WriteStartElement("spacing", WordNamespace);
+            c_VGR.WriteAttributeString("w", "before", WordNamespace, c_EQC(format.BeforeSpacing * 20));
+            c_VGR.WriteAttributeString("w", "after", WordNamespace, c_EQC(format.AfterSpacing * 20));
             if (format.LineSpacing > 0)
             {
                 switch (format.LineSpacingRule)
                 {
                     case LineSpacingRule.Multiple:
                         // Points of a 12-point line: 12 is single spacing, 240 in the markup.
-                        c_VGR.WriteAttributeString("w", "line", c_W8Z, c_EQC(format.LineSpacing * 20));
-                        c_VGR.WriteAttributeString("w", "lineRule", c_W8Z, "auto");
+                        c_VGR.WriteAttributeString("w", "line", WordNamespace, c_EQC(format.LineSpacing * 20));
+                        c_VGR.WriteAttributeString("w", "lineRule", WordNamespace, "auto");
                         break;
                     case LineSpacingRule.Exactly:
-                        c_VGR.WriteAttributeString("w", "line", c_W8Z, c_EQC(format.LineSpacing * 20));
-                        c_VGR.WriteAttributeString("w", "lineRule", c_W8Z, "exact");
+                        c_VGR.WriteAttributeString("w", "line", WordNamespace, c_EQC(format.LineSpacing * 20));
+                        c_VGR.WriteAttributeString("w", "lineRule", WordNamespace, "exact");
                         break;
                     default:
-                        c_VGR.WriteAttributeString("w", "line", c_W8Z, c_EQC(format.LineSpacing * 20));
-                        c_VGR.WriteAttributeString("w", "lineRule", c_W8Z, "atLeast");
+                        c_VGR.WriteAttributeString("w", "line", WordNamespace, c_EQC(format.LineSpacing * 20));
+                        c_VGR.WriteAttributeString("w", "lineRule", WordNamespace, "atLeast");
                         break;
                 }
             }
             c_VGR.WriteEndElement();
 
-            c_VGR.WriteStartElement("ind", c_W8Z);
-            c_VGR.WriteAttributeString("w", "left", c_W8Z, c_EQC(format.LeftIndent * 20));
-            c_VGR.WriteAttributeString("w", "right", c_W8Z, c_EQC(format.RightIndent * 20));
+            c_VGR.WriteStartElement("ind", WordNamespace);
+            c_VGR.WriteAttributeString("w", "left", WordNamespace, c_EQC(format.LeftIndent * 20));
+            c_VGR.WriteAttributeString("w", "right", WordNamespace, c_EQC(format.RightIndent * 20));
             if (format.FirstLineIndent >= 0)
             {
-                c_VGR.WriteAttributeString("w", "firstLine", c_W8Z, c_EQC(format.FirstLineIndent * 20));
+                c_VGR.WriteAttributeString("w", "firstLine", WordNamespace, c_EQC(format.FirstLineIndent * 20));
             }
             else
             {
-                c_VGR.WriteAttributeString("w", "hanging", c_W8Z, c_EQC(-format.FirstLineIndent * 20));
+                c_VGR.WriteAttributeString("w", "hanging", WordNamespace, c_EQC(-format.FirstLineIndent * 20));
             }
             c_VGR.WriteEndElement();
 
-            c_VGR.WriteStartElement("jc", c_W8Z);
+            c_VGR.WriteStartElement("jc", WordNamespace);
             switch (format.HorizontalAlignment)
             {
                 case HorizontalAlignment.Center:
-                    c_VGR.WriteAttributeString("w", "val", c_W8Z, "center");
+                    c_VGR.WriteAttributeString("w", "val", WordNamespace, "center");
                     break;
                 case HorizontalAlignment.Right:
-                    c_VGR.WriteAttributeString("w", "val", c_W8Z, "right");
+                    c_VGR.WriteAttributeString("w", "val", WordNamespace, "right");
                     break;
                 case HorizontalAlignment.Justify:
-                    c_VGR.WriteAttributeString("w", "val", c_W8Z, "both");
+                    c_VGR.WriteAttributeString("w", "val", WordNamespace, "both");
                     break;
                 default:
-                    c_VGR.WriteAttributeString("w", "val", c_W8Z, "left");
+                    c_VGR.WriteAttributeString("w", "val", WordNamespace, "left");
                     break;
             }
             c_VGR.WriteEndElement();
@@ -373,25 +373,25 @@ namespace ComponentPro.Word
                 c_D8Z = true;
                 c_BTW.Add(c_ZLY, footnote);
             }
-            c_VGR.WriteStartElement("r", c_W8Z);
+            c_VGR.WriteStartElement("r", WordNamespace);
             c_MB0(footnote.MarkerCharacterFormat);
-            c_VGR.WriteStartElement(isEndnote ? "endnoteReference" : "footnoteReference", c_W8Z);
-            c_VGR.WriteAttributeString("w", "customMarkFollows", c_W8Z, footnote.IsAutoNumbered ? "0" : "1");
-            c_VGR.WriteAttributeString("w", "id", c_W8Z, c_ZLY.ToString());
+            c_VGR.WriteStartElement(isEndnote ? "endnoteReference" : "footnoteReference", WordNamespace);
+            c_VGR.WriteAttributeString("w", "customMarkFollows", WordNamespace, footnote.IsAutoNumbered ? "0" : "1");
+            c_VGR.WriteAttributeString("w", "id", WordNamespace, c_ZLY.ToString());
             c_VGR.WriteEndElement();
             c_ZLY++;
             if (!footnote.IsAutoNumbered)
             {
                 if (footnote.SymbolCode != 0)
                 {
-                    c_VGR.WriteStartElement("sym", c_W8Z);
-                    c_VGR.WriteAttributeString("w", "char", c_W8Z, "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
-                    c_VGR.WriteAttributeString("w", "font", c_W8Z, footnote.c_RJX);
+                    c_VGR.WriteStartElement("sym", WordNamespace);
+                    c_VGR.WriteAttributeString("w", "char", WordNamespace, "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
+                    c_VGR.WriteAttributeString("w", "font", WordNamespace, footnote.c_RJX);
                     c_VGR.WriteEndElement();
                 }
                 else if (footnote.CustomMarker != string.Empty)
                 {
-                    c_VGR.WriteElementString("t", c_W8Z, footnote.CustomMarker);
+                    c_VGR.WriteElementString("t", WordNamespace, footnote.CustomMarker);
                 }
             }
             c_VGR.WriteEndElement();
@@ -414,22 +414,22 @@ namespace ComponentPro.Word
                     position = "pageBottom";
                     break;
             }
-            c_VGR.WriteStartElement("pos", c_W8Z);
-            c_VGR.WriteAttributeString("w", "val", c_W8Z, position);
+            c_VGR.WriteStartElement("pos", WordNamespace);
+            c_VGR.WriteAttributeString("w", "val", WordNamespace, position);
             c_VGR.WriteEndElement();
-            c_VGR.WriteStartElement("numRestart", c_W8Z);
-            c_VGR.WriteAttributeString("w", "val", c_W8Z, c_U7Q.RestartIndexForFootnotes == FootnoteNumberingRule.RestartPage ? "eachPage"
+            c_VGR.WriteStartElement("numRestart", WordNamespace);
+            c_VGR.WriteAttributeString("w", "val", WordNamespace, c_U7Q.RestartIndexForFootnotes == FootnoteNumberingRule.RestartPage ? "eachPage"
                 : c_U7Q.RestartIndexForFootnotes == FootnoteNumberingRule.RestartSection ? "eachSect" : "continuous");
             c_VGR.WriteEndElement();
         }
 
         private void c_N9Y()
         {
-            c_VGR.WriteStartElement("pos", c_W8Z);
-            c_VGR.WriteAttributeString("w", "val", c_W8Z, c_U7Q.EndnotePosition == EndnotePosition.EndOfSection ? "sectEnd" : "docEnd");
+            c_VGR.WriteStartElement("pos", WordNamespace);
+            c_VGR.WriteAttributeString("w", "val", WordNamespace, c_U7Q.EndnotePosition == EndnotePosition.EndOfSection ? "sectEnd" : "docEnd");
             c_VGR.WriteEndElement();
-            c_VGR.WriteStartElement("numRestart", c_W8Z);
-            c_VGR.WriteAttributeString("w", "val", c_W8Z, c_U7Q.RestartIndexForEndnote == EndnoteNumberingRule.RestartPage ? "eachPage"
+            c_VGR.WriteStartElement("numRestart", WordNamespace);
+            c_VGR.WriteAttributeString("w", "val", WordNamespace, c_U7Q.RestartIndexForEndnote == EndnoteNumberingRule.RestartPage ? "eachPage"
                 : c_U7Q.RestartIndexForEndnote == EndnoteNumberingRule.RestartSection ? "eachSect" : "continuous");
             c_VGR.WriteEndElement();
         }
@@ -437,14 +437,14 @@ namespace ComponentPro.Word
         // A section's note properties, written once its body has written notes (c_EC0 sets c_D8Z and c_C8Z).
         private void c_H9Z(Section section)
         {
-            c_VGR.WriteStartElement("footnotePr", c_W8Z);
+            c_VGR.WriteStartElement("footnotePr", WordNamespace);
             c_JE0();
             c_VGR.WriteEndElement();
         }
 
         private void c_J9Z(Section section)
         {
-            c_VGR.WriteStartElement("endnotePr", c_W8Z);
+            c_VGR.WriteStartElement("endnotePr", WordNamespace);
             c_N9Y();
             c_VGR.WriteEndElement();
         }
@@ -471,8 +471,8 @@ namespace ComponentPro.Word
                     || type == HeaderFooterType.FirstPageHeader;
                 string id = c_UXZ();
                 c_B8Y(headerFooter, type, id);
-                c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", c_W8Z);
-                c_VGR.WriteAttributeString("w", "type", c_W8Z, type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter
+                c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordNamespace);
+                c_VGR.WriteAttributeString("w", "type", WordNamespace, type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter
                     ? "even" : type == HeaderFooterType.FirstPageHeader || type == HeaderFooterType.FirstPageFooter ? "first" : "default");
                 c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
                 c_VGR.WriteEndElement();
@@ -485,27 +485,27 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_L9Z(ColumnCollection columns, bool lineBetween)
         {
-            c_VGR.WriteStartElement("cols", c_W8Z);
+            c_VGR.WriteStartElement("cols", WordNamespace);
             if (columns.Count > 0)
             {
-                c_VGR.WriteAttributeString("w", "num", c_W8Z, columns.Count.ToString());
+                c_VGR.WriteAttributeString("w", "num", WordNamespace, columns.Count.ToString());
                 if (lineBetween)
                 {
-                    c_VGR.WriteAttributeString("w", "sep", c_W8Z, "1");
+                    c_VGR.WriteAttributeString("w", "sep", WordNamespace, "1");
                 }
-                c_VGR.WriteAttributeString("w", "equalWidth", c_W8Z, "0");
+                c_VGR.WriteAttributeString("w", "equalWidth", WordNamespace, "0");
                 for (int i = 0; i < columns.Count; i++)
                 {
                     Column column = columns[i];
-                    c_VGR.WriteStartElement("col", c_W8Z);
-                    c_VGR.WriteAttributeString("w", "w", c_W8Z, c_EQC(column.Width * 20));
-                    c_VGR.WriteAttributeString("w", "space", c_W8Z, c_EQC(column.Space * 20));
+                    c_VGR.WriteStartElement("col", WordNamespace);
+                    c_VGR.WriteAttributeString("w", "w", WordNamespace, c_EQC(column.Width * 20));
+                    c_VGR.WriteAttributeString("w", "space", WordNamespace, c_EQC(column.Space * 20));
                     c_VGR.WriteEndElement();
                 }
             }
             else
             {
-                c_VGR.WriteAttributeString("w", "space", c_W8Z, "720");
+                c_VGR.WriteAttributeString("w", "space", WordNamespace, "720");
             }
             c_VGR.WriteEndElement();
         }
@@ -517,8 +517,8 @@ namespace ComponentPro.Word
             int direction = (int)section.TextDirection;
             if (direction > 0 && direction < directions.Length)
             {
-                c_VGR.WriteStartElement("textDirection", c_W8Z);
-                c_VGR.WriteAttributeString("w", "val", c_W8Z, directions[direction]);
+                c_VGR.WriteStartElement("textDirection", WordNamespace);
+                c_VGR.WriteAttributeString("w", "val", WordNamespace, directions[direction]);
                 c_VGR.WriteEndElement();
             }
         }
@@ -531,47 +531,47 @@ namespace ComponentPro.Word
         private void c_ZA0(Table table)
         {
             RowFormat format = table.TableFormat;
-            c_VGR.WriteStartElement("tbl", c_W8Z);
-            c_VGR.WriteStartElement("tblPr", c_W8Z);
+            c_VGR.WriteStartElement("tbl", WordNamespace);
+            c_VGR.WriteStartElement("tblPr", WordNamespace);
             if (!string.IsNullOrEmpty(table.StyleName))
             {
-                c_VGR.WriteStartElement("tblStyle", c_W8Z);
-                c_VGR.WriteAttributeString("w", "val", c_W8Z, table.StyleName.Replace(" ", string.Empty));
+                c_VGR.WriteStartElement("tblStyle", WordNamespace);
+                c_VGR.WriteAttributeString("w", "val", WordNamespace, table.StyleName.Replace(" ", string.Empty));
                 c_VGR.WriteEndElement();
             }
             if (format.Bidi)
             {
-                c_VGR.WriteStartElement("bidiVisual", c_W8Z);
+                c_VGR.WriteStartElement("bidiVisual", WordNamespace);
                 c_VGR.WriteEndElement();
             }
-            c_VGR.WriteStartElement("tblW", c_W8Z);
-            c_VGR.WriteAttributeString("w", "w", c_W8Z, "0");
-            c_VGR.WriteAttributeString("w", "type", c_W8Z, "auto");
+            c_VGR.WriteStartElement("tblW", WordNamespace);
+            c_VGR.WriteAttributeString("w", "w", WordNamespace, "0");
+            c_VGR.WriteAttributeString("w", "type", WordNamespace, "auto");
             c_VGR.WriteEndElement();
             if (format.HorizontalAlignment != RowAlignment.Left)
             {
-                c_VGR.WriteStartElement("jc", c_W8Z);
-                c_VGR.WriteAttributeString("w", "val", c_W8Z, format.HorizontalAlignment == RowAlignment.Center ? "center" : "right");
+                c_VGR.WriteStartElement("jc", WordNamespace);
+                c_VGR.WriteAttributeString("w", "val", WordNamespace, format.HorizontalAlignment == RowAlignment.Center ? "center" : "right");
                 c_VGR.WriteEndElement();
             }
             if (format.CellSpacing > 0)
             {
-                c_VGR.WriteStartElement("tblCellSpacing", c_W8Z);
-                c_VGR.WriteAttributeString("w", "w", c_W8Z, c_EQC(format.CellSpacing * 20));
-                c_VGR.WriteAttributeString("w", "type", c_W8Z, "dxa");
+                c_VGR.WriteStartElement("tblCellSpacing", WordNamespace);
+                c_VGR.WriteAttributeString("w", "w", WordNamespace, c_EQC(format.CellSpacing * 20));
+                c_VGR.WriteAttributeString("w", "type", WordNamespace, "dxa");
                 c_VGR.WriteEndElement();
             }
             if (format.LeftIndent != 0)
             {
-                c_VGR.WriteStartElement("tblInd", c_W8Z);
-                c_VGR.WriteAttributeString("w", "w", c_W8Z, c_EQC(format.LeftIndent * 20));
-                c_VGR.WriteAttributeString("w", "type", c_W8Z, "dxa");
+                c_VGR.WriteStartElement("tblInd", WordNamespace);
+                c_VGR.WriteAttributeString("w", "w", WordNamespace, c_EQC(format.LeftIndent * 20));
+                c_VGR.WriteAttributeString("w", "type", WordNamespace, "dxa");
                 c_VGR.WriteEndElement();
             }
-            c_VGR.WriteStartElement("tblBorders", c_W8Z);
+            c_VGR.WriteStartElement("tblBorders", WordNamespace);
             c_S9Z(format.Borders, 8);
             c_VGR.WriteEndElement();
-            c_VGR.WriteStartElement("tblCellMar", c_W8Z);
+            c_VGR.WriteStartElement("tblCellMar", WordNamespace);
             c_ZE0(format.Paddings);
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
@@ -580,37 +580,37 @@ namespace ComponentPro.Word
 
             foreach (TableRow row in table.Rows)
             {
-                c_VGR.WriteStartElement("tr", c_W8Z);
-                c_VGR.WriteStartElement("trPr", c_W8Z);
+                c_VGR.WriteStartElement("tr", WordNamespace);
+                c_VGR.WriteStartElement("trPr", WordNamespace);
                 c_HD0(row);
                 if (row.Height != 0)
                 {
-                    c_VGR.WriteStartElement("trHeight", c_W8Z);
-                    c_VGR.WriteAttributeString("w", "val", c_W8Z, c_EQC(Math.Abs(row.Height) * 20f));
+                    c_VGR.WriteStartElement("trHeight", WordNamespace);
+                    c_VGR.WriteAttributeString("w", "val", WordNamespace, c_EQC(Math.Abs(row.Height) * 20f));
                     if (row.HeightType == TableRowHeightType.Exactly)
                     {
-                        c_VGR.WriteAttributeString("w", "hRule", c_W8Z, "exact");
+                        c_VGR.WriteAttributeString("w", "hRule", WordNamespace, "exact");
                     }
                     else if (row.HeightType == TableRowHeightType.AtLeast)
                     {
-                        c_VGR.WriteAttributeString("w", "hRule", c_W8Z, "atLeast");
+                        c_VGR.WriteAttributeString("w", "hRule", WordNamespace, "atLeast");
                     }
                     c_VGR.WriteEndElement();
                 }
                 if (row.IsHeader)
                 {
-                    c_VGR.WriteStartElement("tblHeader", c_W8Z);
+                    c_VGR.WriteStartElement("tblHeader", WordNamespace);
                     c_VGR.WriteEndElement();
                 }
                 c_VGR.WriteEndElement();
                 foreach (TableCell cell in row.Cells)
                 {
-                    c_VGR.WriteStartElement("tc", c_W8Z);
+                    c_VGR.WriteStartElement("tc", WordNamespace);
                     c_ND0(cell.CellFormat);
                     c_G9Z(cell.c_FTD, true);
                     if (cell.c_FTD.Count == 0 || !(cell.c_FTD[cell.c_FTD.Count - 1] is Paragraph))
                     {
-                        c_VGR.WriteStartElement("p", c_W8Z);
+                        c_VGR.WriteStartElement("p", WordNamespace);
                         c_VGR.WriteEndElement();
                     }
                     c_VGR.WriteEndElement();
