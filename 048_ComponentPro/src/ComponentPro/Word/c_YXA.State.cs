@@ -55,7 +55,6 @@ namespace ComponentPro.Word
         private Dictionary<string, Comment> c_TLY;
         private Dictionary<int, Footnote> c_ULY;
         private Dictionary<int, Footnote> c_VLY;
-        private bool c_ANY;
         private Dictionary<string, string> c_BNY;
         private Dictionary<string, string> c_CNY;
         private Dictionary<string, string> c_DNY;
@@ -74,8 +73,8 @@ namespace ComponentPro.Word
         private bool c_WNY;
 
         // The paragraph writer's state: the run whose text is split at c_X7Z (c_F8Z) and the paragraph that holds
-        // its last piece (c_H8Z), whether more runs follow it (c_G8Z), and the flags the section and cell writers
-        // set and test.
+        // its last piece (c_H8Z), whether more runs follow it (c_G8Z); a hyperlink was written (c_B8Z); the section
+        // takes endnote (c_C8Z) and footnote (c_D8Z) properties; a cell had no conditional format (c_E8Z).
         private TextRange c_F8Z;
         private bool c_G8Z;
         private Paragraph c_H8Z;
@@ -451,6 +450,11 @@ namespace ComponentPro.Word
         {
             get { return c_SMY; }
             set { c_SMY = value; }
+        }
+        // Hyperlinks were written (c_UB0 sets c_B8Z before a hyperlink field, where the twin c_JXA sets its c_ANY).
+        internal bool c_ANY
+        {
+            get { return c_B8Z; }
         }
         // Comments were written (c_CC0 sets c_ALY).
         internal bool c_KWZ
