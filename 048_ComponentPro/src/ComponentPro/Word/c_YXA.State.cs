@@ -28,7 +28,6 @@ namespace ComponentPro.Word
         private int c_QMY;
         private bool c_RMY;
         private bool c_SMY;
-        private bool c_TMY;
         private List<int> c_BLY = new List<int>();
         private List<int> c_CLY = new List<int>();
         private Dictionary<int, Dictionary<int, string>> c_UMY;
@@ -431,10 +430,10 @@ namespace ComponentPro.Word
         }
 
         // What the package writer asks after the main document is written: which parts it needs.
+        // A font table part: the body named fonts (its symbols' fonts, c_MLY), which CreateFontTableStream writes.
         public bool c_SOY
         {
-            get { return c_TMY; }
-            set { c_TMY = value; }
+            get { return c_MLY != null; }
         }
         public bool c_TOY
         {
