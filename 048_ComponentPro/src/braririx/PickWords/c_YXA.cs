@@ -103,6 +103,9 @@ namespace ComponentPro.Word
 
             c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
+            // The paragraph's properties come before the section's, which the schema puts last in pPr.
+            this.c_EB0(paragraph.ParagraphFormat, paragraph);
+
             // Nested paragraphs never carry section settings.
             if (!isNested)
             {
@@ -133,8 +136,6 @@ namespace ComponentPro.Word
 
                 #endregion
             }
-
-            this.c_EB0(paragraph.ParagraphFormat, paragraph);
 
             c_VGR.WriteEndElement();
 
