@@ -889,9 +889,7 @@ namespace ComponentPro.Word
 				// External resources.
 
 				string relationshipId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-				// The fill element is kept as its XML text.
-				XmlNode fill = this.c_H0Z(reader);
-				background.c_R1Y = fill != null ? new MemoryStream(System.Text.Encoding.UTF8.GetBytes(fill.OuterXml)) : null;
+				background.c_R1Y = this.c_H0Z(reader);
 				// Get image form resource.
 				if (relationshipId != null)
 				{

@@ -1,6 +1,6 @@
 // Written from its callers in 049 (WordprocessingWriter): a fill's picture bytes and its kept VML fill under the
 // names the text box writer uses; Background.cs keeps them as c_T0W and c_R1Y.
-using System.IO;
+using System.Xml;
 
 namespace ComponentPro.Word
 {
@@ -11,7 +11,7 @@ namespace ComponentPro.Word
             get { return c_T0W; }
         }
 
-        internal Stream _vmlFill
+        internal XmlNode _vmlFill
         {
             get { return c_R1Y; }
         }

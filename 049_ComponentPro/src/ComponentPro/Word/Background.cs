@@ -350,7 +350,7 @@ namespace ComponentPro.Word
 
         private Stream sourceStream;
 
-        private Stream targetStream;
+        private System.Xml.XmlNode keptFill;
 
         private byte[] cachedData;
 
@@ -374,10 +374,10 @@ namespace ComponentPro.Word
             set { sourceStream = value; }
         }
 
-        internal Stream c_R1Y
+        internal System.Xml.XmlNode c_R1Y
         {
-            get { return targetStream; }
-            set { targetStream = value; }
+            get { return keptFill; }
+            set { keptFill = value; }
         }
 
         internal byte[] c_X5X
