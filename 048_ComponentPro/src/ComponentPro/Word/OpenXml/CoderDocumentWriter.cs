@@ -306,9 +306,9 @@ namespace ComponentPro.Word
 
 		private void Write3DEffect(Picture pic)
 		{
-			if (pic.Effect3DNodes.Count > 0)
+			if (pic.XmlLayout.Count > 0)
 			{
-				foreach (XmlNode node in pic.Effect3DNodes)
+				foreach (XmlNode node in pic.XmlLayout)
 					node.WriteTo(c_VGR);
 			}
 		}
@@ -640,10 +640,10 @@ namespace ComponentPro.Word
 				if (pItem is TextRange)
 				{
 					currentTextRange = pItem as TextRange;
-					controlledTextRangeText = ControlAndCorrectTextRangeTextString(currentTextRange.Text);
-					// The marker is c_NQZ followed by "r", searched in the corrected text rather
-					// than the raw text.
-					controlCharater = controlledTextRangeText.IndexOf(c_NQZ + "r");
+					controlledTextRangeText = c_BZX(currentTextRange.Text);
+					// The marker is the one character c_X7Z ("\r", which c_BZX makes of every line
+					// break), searched in the corrected text rather than the raw text.
+					controlCharater = controlledTextRangeText.IndexOf(c_X7Z);
 					if (controlCharater != -1)
 					{
 						// The paragraph is first split after this text range, so that the range is
@@ -780,18 +780,18 @@ namespace ComponentPro.Word
 		private void WriteField(OleObject oleObject)
 		{
 			// If there is an Excel generated field then write it and exit this method immediately.
-			if (oleObject.Excel2007Field != null)
+			if (oleObject.c_Y3Y != null)
 			{
 				// The Excel field is given the object's owner before it is written in the object's
 				// place.
-				oleObject.Excel2007Field.SetOwner(oleObject.Owner);
+				oleObject.c_Y3Y.SetOwner(oleObject.Owner);
 
-				WriteField(oleObject.Excel2007Field);
+				c_FC0(oleObject.c_Y3Y);
 				return;
 			}
 
-			// An object with neither embedded data nor a link writes nothing and pushes no field.
-			if (oleObject.Container == null && oleObject.LinkType == OleLinkType.None)
+			// An embedded object without its data writes nothing and pushes no field.
+			if (oleObject.Container == null && oleObject.LinkType == OleLinkType.Embed)
 				return;
 
 			WordField field = new WordField(c_U7Q);
