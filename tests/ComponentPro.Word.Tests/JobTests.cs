@@ -1,0 +1,535 @@
+// WORD_MODEL: this file needs WordDocument, which the unit's build does not have yet. The symbol goes away (with
+// its #if and #endif) once the unit builds as a whole.
+#if WORD_MODEL
+using System;
+using System.Collections;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using ComponentPro.Licensing.Word;
+using Xunit;
+
+namespace ComponentPro.Word.Tests
+{
+    // The Word jobs of issue #25, each called as its sample (077, 116, 117, 118, 122, 123, 125, 127, 128) calls the
+    // library, on the samples' data (build/SampleFramework/WordCommonData), with LibreOffice (and msoffcrypto-tool for
+    // the encrypted .doc) reading what the unit wrote. Not here: saving as PDF (118's list names it; part 113).
+    public class JobTests : IDisposable
+    {
+        // Every WordDocument constructor calls UltimateLicenseManager.c_DNF, which refuses the blank key (LicenseTests).
+        // Each test puts the manager into its licensed state (its cached result, 1) and Dispose puts back what it found.
+        private static readonly FieldInfo LicenceState =
+            typeof(UltimateLicenseManager).GetField("s_state", BindingFlags.NonPublic | BindingFlags.Static);
+        private readonly object savedState;
+        private readonly string dir;
+
+        private static readonly string CommonData = FindCommonData();
+        private static readonly string Profile = Path.Combine(Path.GetTempPath(), "word-jobs-profile-" + Guid.NewGuid().ToString("N"));
+
+        public JobTests()
+        {
+            savedState = LicenceState.GetValue(null);
+            LicenceState.SetValue(null, 1);
+            dir = Path.Combine(Path.GetTempPath(), "word-jobs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            LicenceState.SetValue(null, savedState);
+        }
+
+        private static string FindCommonData()
+        {
+            for (string d = AppDomain.CurrentDomain.BaseDirectory; d != null; d = Path.GetDirectoryName(d.TrimEnd('/')))
+            {
+                string data = Path.Combine(d, "build/SampleFramework/WordCommonData");
+                if (Directory.Exists(data))
+                    return data;
+            }
+            throw new DirectoryNotFoundException("build/SampleFramework/WordCommonData");
+        }
+
+        private static string Data(string name) { return Path.Combine(CommonData, name); }
+        private string Out(string name) { return Path.Combine(dir, name); }
+
+        private static void Run(string program, string arguments)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false }))
+            {
+                Assert.True(p.WaitForExit(180000), program + " did not finish");
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
+
+        // What LibreOffice makes of a file: its text (lines joined by \n) or, with filter "html", its HTML.
+        private string Convert(string file, string filter = "txt:Text")
+        {
+            string outDir = Path.Combine(dir, "lo-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(outDir);
+            Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to " + filter
+                + " --outdir \"" + outDir + "\" \"" + file + "\"");
+            string result = Directory.GetFiles(outDir).Single();
+            return File.ReadAllText(result).Trim('\uFEFF', '\r', '\n').Replace("\r\n", "\n");
+        }
+
+        // Each part found in the text after the one before it.
+        private static void AssertInOrder(string text, params string[] parts)
+        {
+            int at = 0;
+            foreach (string part in parts)
+            {
+                int found = text.IndexOf(part, at, StringComparison.Ordinal);
+                Assert.True(found >= 0, "\"" + part + "\" missing (in order) from:\n" + text);
+                at = found + part.Length;
+            }
+        }
+
+        // 077: the second document's content goes at the end of the first, and only the first is saved.
+        [Fact]
+        public void AppendDocumentPutsTheSecondDocumentAfterTheFirst()
+        {
+            WordDocument firstDoc = new WordDocument(Data("Test Document.doc"));
+            WordDocument secondDoc = new WordDocument(Data("Test Document 2.docx"));
+            firstDoc.AppendDocument(secondDoc, false);
+            string output = Out("append.docx");
+            firstDoc.Save(output, WordDocumentFormat.Docx);
+            firstDoc.Close();
+
+            AssertInOrder(Convert(output), Convert(Data("Test Document.doc")), Convert(Data("Test Document 2.docx")));
+        }
+
+        // 116: a document encrypted with a password (the .doc writer's RC4 encryption) opens with that password only,
+        // in the library and in another implementation (msoffcrypto-tool); opened with it, it is saved in the clear.
+        [Fact]
+        public void EncryptedDocumentOpensWithItsPasswordOnly()
+        {
+            WordDocument document = new WordDocument(Data("Test Document.doc"));
+            TextRange tr = document.LastSection.AddParagraph().AppendText("Ultimate Word - This document is password protected.");
+            tr.CharacterFormat.FontSize = 15;
+            tr.CharacterFormat.FontName = "Tahoma";
+            document.Encrypt("secret");
+            string encrypted = Out("encrypted.doc");
+            document.Save(encrypted, WordDocumentFormat.Doc);
+            document.Close();
+
+            string original = Convert(Data("Test Document.doc"));
+            Run("msoffcrypto-tool", "-p secret \"" + encrypted + "\" \"" + Out("plain.doc") + "\"");
+            AssertInOrder(Convert(Out("plain.doc")), original, "Ultimate Word - This document is password protected.");
+
+            Assert.ThrowsAny<Exception>(() => new WordDocument(encrypted, "Secret"));
+            Assert.ThrowsAny<Exception>(() => new WordDocument(encrypted));
+
+            document = new WordDocument(encrypted, "secret");
+            document.LastSection.AddParagraph().AppendText("Ultimate Word - This document has been decrypted.");
+            string decrypted = Out("decrypted.docx");
+            document.Save(decrypted, WordDocumentFormat.Docx);
+            document.Close();
+            AssertInOrder(Convert(decrypted), original, "password protected.", "has been decrypted.");
+        }
+
+        // 117: every cell of each table scaled by one factor so the widest row fills the printable page width.
+        // Test Document 2.docx: an A4 page with 1134 and 567 twip margins (10205 twips between them); its table is
+        // 1492 + 1562 + 1446 twips wide and holds a nested table in a cell of its second row.
+        [Fact]
+        public void TableIsFittedToThePageWidth()
+        {
+            WordDocument doc = new WordDocument(Data("Test Document 2.docx"));
+            foreach (Section currentSection in doc.Sections)
+                foreach (Table table in currentSection.Tables)
+                {
+                    float tableGridWidth = 0;
+                    foreach (TableRow row in table.Rows)
+                    {
+                        float rowGridWidth = 0;
+                        foreach (TableCell cell in row.Cells)
+                            tableGridWidth = Math.Max(tableGridWidth, rowGridWidth += cell.Width);
+                    }
+                    TableCell parentCell = (TableCell)table.GetAncestor(NodeType.TableCell);
+                    Section section = (Section)table.GetAncestor(NodeType.Section);
+                    float availableWidth = parentCell != null ? parentCell.Width
+                        : section.PageSetup.PageSize.Width - (section.PageSetup.Margins.Left + section.PageSetup.Margins.Right);
+                    foreach (TableRow row in table.Rows)
+                        foreach (TableCell cell in row.Cells)
+                            cell.Width = cell.Width / tableGridWidth * availableWidth;
+                }
+            string output = Out("fitted.docx");
+            doc.Save(output, WordDocumentFormat.Docx);
+            doc.Close();
+
+            // The first row's cell widths as written (w:tcW, twips): they fill the 10205 twips and keep their ratios.
+            string xml;
+            using (ZipArchive zip = ZipFile.OpenRead(output))
+            using (StreamReader reader = new StreamReader(zip.GetEntry("word/document.xml").Open()))
+                xml = reader.ReadToEnd();
+            string firstRow = Regex.Match(xml, "<w:tr[ >].*?</w:tr>", RegexOptions.Singleline).Value;
+            double[] widths = Regex.Matches(firstRow, "<w:tcW [^>]*w:w=\"(\\d+)\"").Cast<Match>()
+                .Select(m => double.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Equal(3, widths.Length);
+            Assert.InRange(widths.Sum(), 10205 - 3, 10205 + 3);
+            Assert.InRange(widths[0] / widths[2], 1492.0 / 1446 - 0.01, 1492.0 / 1446 + 0.01);
+            AssertInOrder(Convert(output), "Product", "Paper", "Net", "Tax", "Pens", "The last paragraph");
+        }
+
+        // 118: a protected form made as the sample makes it (text, date and drop-down form fields in a table cell,
+        // a picture, a gradient background), saved, opened again, filled by index and by name, and saved.
+        [Fact]
+        public void FormFieldsAreFilledAndSaved()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            section.AddParagraph();
+            document.Background.Gradient.Color1 = Color.FromArgb(232, 232, 232);
+            document.Background.Gradient.Color2 = Color.FromArgb(255, 255, 255);
+            document.Background.Type = BackgroundType.Gradient;
+            section.PageSetup.Margins.All = 30;
+            section.PageSetup.PageSize = new SizeF(600, 600);
+
+            Table table = section.Body.AddTable();
+            table.ResetCells(1, 2);
+            Picture picture = table.Rows[0].Cells[0].AddParagraph().AppendPicture(Image.FromFile(Data("Logo.gif")));
+            picture.Height = 29;
+            picture.Width = 137;
+            TextRange title = table.Rows[0].Cells[1].AddParagraph().AppendText("Registration Information");
+            title.CharacterFormat.Bold = true;
+            table.Rows[0].Cells[0].Width = 200;
+            table.Rows[0].Cells[1].Width = 300;
+
+            section.AddParagraph();
+            table = section.Body.AddTable();
+            table.ResetCells(1, 1);
+            Paragraph para = table.Rows[0].Cells[0].AddParagraph();
+            para.AppendText("\n Full Name:\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n\n Birth Date:\t\t\t\t");
+            TextFormField date = para.AppendTextFormField("BirthDayField", DateTime.Now.ToString("M/d/yyyy"));
+            date.StringFormat = "M/d/yyyy";
+            date.Type = TextFormFieldType.Date;
+            para.AppendText("\n\n Phone:\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n\n Email:\t\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n Job Title:\t\t\t\t");
+            DropDownFormField dropDown = para.AppendDropDownFormField();
+            foreach (string item in new[] { "Manager", "Accountant", "Developer", "QA" })
+                dropDown.DropDownItems.Add(item);
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            string form = Out("form.doc");
+            document.Save(form, WordDocumentFormat.Doc);
+            document.Close();
+
+            document = new WordDocument(form);
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            ((TextFormField)fields[0]).TextRange.Text = "John Smith";
+            ((TextFormField)fields["BirthDayField"]).TextRange.Text = "June 15th, 1984";
+            ((TextFormField)fields[2]).TextRange.Text = "(555) 123 3344";
+            ((TextFormField)fields[3]).TextRange.Text = "john@sample.example";
+            ((DropDownFormField)fields[4]).DropDownSelectedIndex = 2;
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            string filled = Out("filled.doc");
+            document.Save(filled, WordDocumentFormat.Doc);
+            document.Close();
+
+            AssertInOrder(Convert(filled), "Registration Information", "Full Name:", "John Smith", "Birth Date:",
+                "June 15th, 1984", "Phone:", "(555) 123 3344", "Email:", "john@sample.example", "Job Title:");
+            document = new WordDocument(filled);
+            Assert.Equal(ProtectionType.AllowOnlyFormFields, document.ProtectionType);
+            Assert.Equal(2, ((DropDownFormField)document.LastSection.Body.FormFields[4]).DropDownSelectedIndex);
+            document.Close();
+        }
+
+        // 122: the format a document was read in (the sample's default file). The sample names the property
+        // ActualWordDocumentFormat; the unit's is ActualFormatType.
+        [Fact]
+        public void DocumentFormatIsDetected()
+        {
+            WordDocument wd1 = new WordDocument(Data("InvoiceTemplate.docx"));
+            Assert.Equal(WordDocumentFormat.Docx, wd1.ActualFormatType);
+            wd1.Close();
+        }
+
+        // The rules under 122: a file without an extension is tried as .doc, then as .docx (a failed .doc read must
+        // leave nothing behind); a memory stream goes by its signature ("PK" a .docx, "{\rtf" RTF, else .doc); an
+        // unknown extension and a missing file are refused.
+        [Fact]
+        public void FormatOfAFileWithoutExtensionOrOfAStreamIsFoundFromItsContent()
+        {
+            File.Copy(Data("Test Document 2.docx"), Out("docx-content"));
+            File.Copy(Data("Test Document.doc"), Out("doc-content"));
+            WordDocument docx = new WordDocument(Out("docx-content"));
+            Assert.Equal(WordDocumentFormat.Docx, docx.ActualFormatType);
+            docx.Save(Out("from-docx-content.docx"), WordDocumentFormat.Docx);
+            Assert.Equal(Convert(Data("Test Document 2.docx")), Convert(Out("from-docx-content.docx")));
+            Assert.Equal(WordDocumentFormat.Doc, new WordDocument(Out("doc-content")).ActualFormatType);
+
+            Assert.Equal(WordDocumentFormat.Docx, new WordDocument(new MemoryStream(File.ReadAllBytes(Data("InvoiceTemplate.docx")))).ActualFormatType);
+            Assert.Equal(WordDocumentFormat.Rtf, new WordDocument(new MemoryStream(File.ReadAllBytes(Data("Source/FollowUp.rtf")))).ActualFormatType);
+            Assert.Equal(WordDocumentFormat.Doc, new WordDocument(new MemoryStream(File.ReadAllBytes(Data("FollowUp.doc")))).ActualFormatType);
+
+            File.Copy(Data("Test Document.doc"), Out("document.odt"));
+            Assert.ThrowsAny<Exception>(() => new WordDocument(Out("document.odt")));
+            Assert.ThrowsAny<Exception>(() => new WordDocument(Out("missing.doc")));
+        }
+
+        // 123: well-formed XHTML checked, then inserted into a new document's body, which is saved as .doc.
+        [Fact]
+        public void HtmlIsConvertedToADoc()
+        {
+            string content = File.ReadAllText(Data("Sample.html"));
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph();
+            string msg;
+            // The sample asks for XHTMLValidationType.Lenient, which the unit's enum lacks; Transitional is the
+            // lenient one it has (well-formed XML, no schema).
+            Assert.True(section.Body.IsValidXHTML(content, XHTMLValidationType.Transitional, out msg), msg);
+            doc.XHTMLValidateOption = XHTMLValidationType.Transitional;
+            section.Body.InsertXHTML(content);
+            string output = Out("html.doc");
+            doc.Save(output, WordDocumentFormat.Doc);
+            doc.Close();
+
+            AssertInOrder(Convert(output), "HTML to DOC", "This page is well-formed XHTML, as the HTML to DOC sample reads it.",
+                "A paragraph with bold and italic text.", "Cell 1", "Cell 2", "Cell 3", "Cell 4");
+        }
+
+        // 123's error path: markup that is not well-formed is refused with a message, and nothing is inserted.
+        [Fact]
+        public void MalformedHtmlIsRefusedWithAMessage()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph();
+            string msg;
+            Assert.False(section.Body.IsValidXHTML("<html><body><p>open<b>bold</p></body></html>", XHTMLValidationType.Transitional, out msg));
+            Assert.False(string.IsNullOrEmpty(msg));
+            doc.Close();
+        }
+
+        // 125: web, e-mail, picture, file and bookmark hyperlinks, saved as .docx; LibreOffice's HTML of it holds
+        // each link's target and text, and the bookmarks the links point at.
+        [Fact]
+        public void HyperlinksPointAtTheirTargets()
+        {
+            WordDocument wd = new WordDocument();
+            Section s = wd.AddSection();
+            Paragraph p = s.AddParagraph();
+            p.AppendText("Hyperlinks");
+            p.ApplyStyle(StyleIdentifier.Title);
+
+            p = s.AddParagraph();
+            Hyperlink h = new Hyperlink(p.AppendField("Brightline Software", FieldType.FieldHyperlink));
+            p.ApplyStyle(StyleIdentifier.Hyperlink);
+            h.Type = HyperlinkType.WebUri;
+            h.Uri = "http://www.brightline.example";
+
+            p = s.AddParagraph();
+            h = new Hyperlink(p.AppendField("Brightline Software Sales Team", FieldType.FieldHyperlink));
+            h.Type = HyperlinkType.Email;
+            h.Uri = "mailto:sales@brightline.example";
+
+            p = s.AddParagraph();
+            Picture pp = new Picture(wd);
+            pp.LoadImage(Image.FromFile(Data("Logo.gif")));
+            h = new Hyperlink(p.AppendField("ImageLink", FieldType.FieldHyperlink));
+            h.Type = HyperlinkType.WebUri;
+            h.Uri = "http://www.brightline.example/logo";
+            h.PictureToDisplay = pp;
+
+            p = s.AddParagraph();
+            h = new Hyperlink(p.AppendField("FileLink", FieldType.FieldHyperlink));
+            h.Type = HyperlinkType.File;
+            h.FilePath = Data("EULA.txt");
+
+            p = s.AddParagraph();
+            p.AppendBookmarkStart("AboutUs");
+            p.AppendText("About Brightline Software");
+            p.ApplyStyle(StyleIdentifier.Heading2);
+            p.AppendBookmarkEnd("AboutUs");
+            p.AppendText(File.ReadAllText(Data("About.txt")));
+
+            p = s.AddParagraph();
+            h = new Hyperlink(p.AppendField("About Brightline Software", FieldType.FieldHyperlink));
+            h.Type = HyperlinkType.Bookmark;
+            h.BookmarkName = "AboutUs";
+
+            string file = Out("links.docx");
+            wd.Save(file, WordDocumentFormat.Docx);
+            wd.Close();
+
+            string html = Convert(file, "html");
+            AssertInOrder(html, "href=\"http://www.brightline.example/\"", "Brightline Software</a>",
+                "href=\"mailto:sales@brightline.example\"", "Brightline Software Sales Team</a>",
+                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"",
+                "name=\"AboutUs\"", "href=\"#AboutUs\"", "About Brightline Software</a>");
+        }
+
+        private static DataRow Customer(params string[] columns)
+        {
+            DataTable table = new DataTable();
+            foreach (string column in columns)
+                table.Columns.Add(column, typeof(string));
+            table.Rows.Add(columns.Select(c => (object)("<" + c + ">")).ToArray());
+            return table.Rows[0];
+        }
+
+        // 127: one row merged into FollowUp.doc, whose "Contact Name" and "Company Name" fields are mapped to the
+        // row's ContactName and CompanyName columns, the other fields taken by their own names.
+        [Fact]
+        public void MailMergeFillsMappedFieldsFromARow()
+        {
+            WordDocument document = new WordDocument(Data("FollowUp.doc"));
+            document.MailMerge.RemoveEmptyParagraphs = true;
+            document.MailMerge.ClearFields = true;
+            document.MailMerge.MappedFields.Clear();
+            document.MailMerge.MappedFields.Add("Contact Name", "ContactName");
+            document.MailMerge.MappedFields.Add("Company Name", "CompanyName");
+            document.MailMerge.Execute(Customer("CustomerID", "CompanyName", "ContactName", "Address", "City", "PostalCode", "Country"));
+            string output = Out("followup.docx");
+            document.Save(output, WordDocumentFormat.Docx);
+            document.Close();
+
+            Assert.Equal("Follow-up\n<ContactName>\n<CompanyName>\n<Address>\n<PostalCode> <City>\n<Country>\n\n"
+                + "Dear <ContactName>,\n\nThank you for your recent order. We would like to know whether <CompanyName> is "
+                + "satisfied with our products and service, and whether we can help with anything else.\n\n"
+                + "Sincerely,\nSales Department", Convert(output));
+        }
+
+        // The merge's clearing rules: a field the row has no column for is cleared (ClearFields), and a paragraph
+        // left empty by it is removed (RemoveEmptyParagraphs); an unmapped field with a space in its name finds no
+        // column.
+        [Fact]
+        public void FieldsWithoutDataAreClearedAndTheirEmptyParagraphsRemoved()
+        {
+            WordDocument document = new WordDocument(Data("FollowUp.doc"));
+            document.MailMerge.RemoveEmptyParagraphs = true;
+            document.MailMerge.ClearFields = true;
+            document.MailMerge.Execute(Customer("ContactName", "City", "PostalCode"));
+            string output = Out("cleared.docx");
+            document.Save(output, WordDocumentFormat.Docx);
+            document.Close();
+
+            Assert.Equal("Follow-up\n<PostalCode> <City>\n\nDear ,\n\nThank you for your recent order. We would like to know "
+                + "whether  is satisfied with our products and service, and whether we can help with anything else.\n\n"
+                + "Sincerely,\nSales Department", Convert(output));
+        }
+
+        // 128: the nested groups Employees > Orders > Customers, each group's rows chosen by its relation, in which
+        // %Table.Column% stands for the current row of an enclosing group.
+        [Fact]
+        public void NestedGroupsMergeEachGroupsOwnRows()
+        {
+            DataSet data = new DataSet();
+            DataTable employees = data.Tables.Add("Employees");
+            foreach (string c in new[] { "EmployeeID", "FirstName", "LastName", "Extension", "Title", "Address", "City", "Country" })
+                employees.Columns.Add(c, c == "EmployeeID" ? typeof(int) : typeof(string));
+            employees.Rows.Add(1000, "Maria", "Anders", "123", "Ms.", "Obere Str. 57", "Berlin", "Germany");
+            employees.Rows.Add(1001, "Thomas", "Hardy", "124", "Mr.", "120 Hanover Sq.", "London", "UK");
+            DataTable customers = data.Tables.Add("Customers");
+            foreach (string c in new[] { "CustomerID", "CustomerName", "ContactName", "City", "Country" })
+                customers.Columns.Add(c, c == "CustomerID" ? typeof(int) : typeof(string));
+            customers.Rows.Add(2000, "Ernst Handel", "Roland Mendel", "Graz", "Austria");
+            customers.Rows.Add(2001, "Island Trading", "Helen Bennett", "Cowes", "UK");
+            DataTable orders = data.Tables.Add("Orders");
+            orders.Columns.Add("OrderID", typeof(int));
+            orders.Columns.Add("CustomerID", typeof(int));
+            orders.Columns.Add("EmployeeID", typeof(int));
+            foreach (string c in new[] { "OrderDate", "ShipDate", "RequiredDate" })
+                orders.Columns.Add(c, typeof(DateTime));
+            DateTime day = new DateTime(2026, 1, 5);
+            orders.Rows.Add(5001, 2000, 1000, day, day, day);
+            orders.Rows.Add(5002, 2001, 1001, day, day, day);
+            orders.Rows.Add(5003, 2001, 1000, day, day, day);
+
+            WordDocument doc = new WordDocument(Data("Nested Group Report Template.doc"));
+            ArrayList commands = new ArrayList
+            {
+                new DictionaryEntry("Employees", ""),
+                new DictionaryEntry("Orders", "EmployeeID = %Employees.EmployeeID% AND CustomerID = %Customers.CustomerID%"),
+                new DictionaryEntry("Customers", "CustomerID = %Orders.CustomerID% AND %Orders.EmployeeID% = %Employees.EmployeeID%"),
+            };
+            doc.MailMerge.ExecuteNestedGroup(data, commands);
+            string path = Out("nested.docx");
+            doc.Save(path, WordDocumentFormat.Docx);
+            doc.Close();
+
+            // The Orders relation names Customers, a group inside it that has no current row at that level: such a
+            // relation is empty, and every order is listed under each employee; the Customers relation's second
+            // condition keeps an order's customer to the employee's own orders.
+            string text = Convert(path);
+            Assert.DoesNotContain("Table", text);
+            string[] perEmployee = text.Split(new[] { "Employee: " }, StringSplitOptions.None);
+            Assert.Equal(3, perEmployee.Length);
+            AssertInOrder(perEmployee[1], "Maria Anders (1000)", "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
+                "Order 5002", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
+            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Order 5002", "Customer 2001", "Order 5003");
+            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+").Cast<Match>().Select(m => m.Value).ToArray();
+            Assert.Equal(new[] { "Customer 2000", "Customer 2001" }, customerLines(perEmployee[1]));
+            Assert.Equal(new[] { "Customer 2001" }, customerLines(perEmployee[2]));
+        }
+
+        // Open and save in each binary or markup format the samples offer: the document read and written again in
+        // its own format reads in LibreOffice as the original does.
+        [Theory]
+        [InlineData("Test Document.doc", WordDocumentFormat.Doc, ".doc")]
+        [InlineData("Test Document 2.docx", WordDocumentFormat.Docx, ".docx")]
+        [InlineData("Source/FollowUp.rtf", WordDocumentFormat.Rtf, ".rtf")]
+        public void DocumentSavedInItsOwnFormatKeepsItsText(string input, WordDocumentFormat format, string extension)
+        {
+            WordDocument document = new WordDocument(Data(input));
+            Assert.Equal(format, document.ActualFormatType);
+            string output = Out("resaved" + extension);
+            document.Save(output, format);
+            document.Close();
+            Assert.Equal(Convert(Data(input)), Convert(output));
+        }
+
+        // Text: a .doc saved as text gives the lines LibreOffice reads from it; a text file opened gives a document
+        // of its lines.
+        [Fact]
+        public void TextIsSavedAndOpened()
+        {
+            WordDocument document = new WordDocument(Data("Test Document.doc"));
+            document.Save(Out("document.txt"), WordDocumentFormat.Txt);
+            document.Close();
+            Assert.Equal(Convert(Data("Test Document.doc")), File.ReadAllText(Out("document.txt")).Trim('\uFEFF', '\r', '\n').Replace("\r\n", "\n"));
+
+            document = new WordDocument(Data("About.txt"));
+            document.Save(Out("about.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            Assert.Equal(File.ReadAllText(Data("About.txt")).Trim('\r', '\n').Replace("\r\n", "\n"), Convert(Out("about.docx")));
+        }
+
+        // The unit's own XML (WordDocumentFormat.Xml): a .doc saved as XML and read back is the same document.
+        [Fact]
+        public void XmlIsSavedAndReadBack()
+        {
+            WordDocument document = new WordDocument(Data("Test Document.doc"));
+            document.Save(Out("document.xml"), WordDocumentFormat.Xml);
+            document.Close();
+            document = new WordDocument(Out("document.xml"), WordDocumentFormat.Xml);
+            document.Save(Out("from-xml.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            Assert.Equal(Convert(Data("Test Document.doc")), Convert(Out("from-xml.docx")));
+        }
+
+        // The samples' format lists name formats by other names (118 and 077: Text; 122: MSTxt, RawDoc, EBook, HTML),
+        // each a value whose low byte is the format it means (WordDocumentFormat's own comment). Saved under such a
+        // name, the document is written in that format.
+        [Fact]
+        public void FormatUnderAnotherNameIsSavedAsTheFormatItMeans()
+        {
+            WordDocument document = new WordDocument(Data("Test Document.doc"));
+            document.Save(Out("named.txt"), WordDocumentFormat.Text);
+            document.Close();
+            Assert.True(File.Exists(Out("named.txt")), "nothing written for WordDocumentFormat.Text");
+            Assert.Equal(Convert(Data("Test Document.doc")), File.ReadAllText(Out("named.txt")).Trim('\uFEFF', '\r', '\n').Replace("\r\n", "\n"));
+        }
+    }
+}
+#endif
