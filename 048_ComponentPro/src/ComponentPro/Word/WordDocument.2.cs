@@ -307,14 +307,13 @@ namespace ComponentPro.Word
             Open(fileName, type, password);
         }
         /// <summary>
-        /// The path is lower-cased first, and the lowered path is both checked and opened. A
-        /// recognised extension selects the format, and GetFormatType throws on any other
-        /// extension. With no extension, the file is tried as binary and then as Docx; if both
+        /// The path is checked and opened as given (lower-cased, a mixed-case path would name no
+        /// file on a case-sensitive file system). A recognised extension selects the format, and
+        /// GetFormatType throws on any other extension. With no extension, the file is tried as binary and then as Docx; if both
         /// fail, the two failures are reported as one generic exception.
         /// </summary>
         private void OpenWithDetection(string fileName, string password)
         {
-            fileName = fileName.ToLower();
             if (File.Exists(fileName))
             {
                 string extension = Path.GetExtension(fileName);
@@ -1029,15 +1028,14 @@ namespace ComponentPro.Word
         #region Word97-2007
 
         /// <summary>
-        /// The extension test is case-sensitive. Anything other than exactly .doc or .dot,
-        /// including .DOC, goes through OpenWithDetection, which lower-cases the path and returns
-        /// here with .doc, so the detour cannot loop. A path with no extension is read directly as
-        /// binary.
+        /// The extension test ignores case. Anything other than .doc or .dot goes through
+        /// OpenWithDetection, which comes back here only with one of them, so the detour cannot
+        /// loop. A path with no extension is read directly as binary.
         /// </summary>
         public void Open(string fileName)
         {
 
-            string fileExtension = System.IO.Path.GetExtension(fileName);
+            string fileExtension = System.IO.Path.GetExtension(fileName).ToLower();
             if (fileExtension != ".doc" && fileExtension != ".dot" && !string.IsNullOrEmpty(fileExtension))
             {
                 OpenWithDetection(fileName, "");
