@@ -74,7 +74,8 @@ namespace ComponentPro.Word.Tests
             Directory.CreateDirectory(outDir);
             Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to " + filter
                 + " --outdir \"" + outDir + "\" \"" + file + "\"");
-            string result = Directory.GetFiles(outDir).Single();
+            // The one file of the filter's extension (an HTML page's pictures are written beside it).
+            string result = Directory.GetFiles(outDir, "*." + filter.Split(':')[0]).Single();
             return File.ReadAllText(result).Trim('\uFEFF', '\r', '\n').Replace("\r\n", "\n");
         }
 
@@ -311,8 +312,8 @@ namespace ComponentPro.Word.Tests
             doc.Close();
         }
 
-        // 125: web, e-mail, picture, file and bookmark hyperlinks, saved as .docx; LibreOffice's HTML of it holds
-        // each link's target and text, and the bookmarks the links point at.
+        // 125: web, e-mail, picture, file and bookmark hyperlinks, saved as .docx; LibreOffice reads the links' texts,
+        // and its HTML of the document holds each link's target and the bookmark a link points at.
         [Fact]
         public void HyperlinksPointAtTheirTargets()
         {
@@ -362,11 +363,10 @@ namespace ComponentPro.Word.Tests
             wd.Save(file, WordDocumentFormat.Docx);
             wd.Close();
 
-            string html = Convert(file, "html");
-            AssertInOrder(html, "href=\"http://www.brightline.example/\"", "Brightline Software</a>",
-                "href=\"mailto:sales@brightline.example\"", "Brightline Software Sales Team</a>",
-                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"",
-                "name=\"AboutUs\"", "href=\"#AboutUs\"", "About Brightline Software</a>");
+            AssertInOrder(Convert(file), "Hyperlinks", "Brightline Software", "Brightline Software Sales Team", "FileLink",
+                "About Brightline Software", "About Brightline Software");
+            AssertInOrder(Convert(file, "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
+                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
         }
 
         private static DataRow Customer(params string[] columns)
