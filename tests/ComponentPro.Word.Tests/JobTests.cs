@@ -106,7 +106,8 @@ namespace ComponentPro.Word.Tests
         }
 
         // 116: a document encrypted with a password (the .doc writer's RC4 encryption) opens with that password only,
-        // in the library and in another implementation (msoffcrypto-tool); opened with it, it is saved in the clear.
+        // in the library and in another implementation (msoffcrypto-tool). Opened with it, a note added, it is saved
+        // "without a password" (the sample's description), in the sample's first format, .doc.
         [Fact]
         public void EncryptedDocumentOpensWithItsPasswordOnly()
         {
@@ -128,9 +129,17 @@ namespace ComponentPro.Word.Tests
 
             document = new WordDocument(encrypted, "secret");
             document.LastSection.AddParagraph().AppendText("Ultimate Word - This document has been decrypted.");
-            string decrypted = Out("decrypted.docx");
-            document.Save(decrypted, WordDocumentFormat.Docx);
+            string decrypted = Out("decrypted.doc");
+            document.Save(decrypted, WordDocumentFormat.Doc);
             document.Close();
+            using (FileStream file = File.OpenRead(decrypted))
+            using (c_QQ compound = new c_QQ(file))
+            using (Stream main = compound.c_YUV.c_ZUV("WordDocument"))
+            {
+                c_DDB fib = new c_DDB();
+                fib.c_TYB(main);
+                Assert.False(fib.c_T57, "the decrypted document was saved encrypted");
+            }
             AssertInOrder(Convert(decrypted), original, "password protected.", "has been decrypted.");
         }
 
