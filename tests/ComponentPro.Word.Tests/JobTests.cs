@@ -42,6 +42,7 @@ namespace ComponentPro.Word.Tests
         public void Dispose()
         {
             LicenceState.SetValue(null, savedState);
+            try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
         private static string FindCommonData()
@@ -308,7 +309,7 @@ namespace ComponentPro.Word.Tests
                 "A paragraph with bold and italic text.", "Cell 1", "Cell 2", "Cell 3", "Cell 4");
         }
 
-        // 123's error path: markup that is not well-formed is refused with a message, and nothing is inserted.
+        // 123's error path: markup that is not well-formed is refused, with the parser's message for the sample to show.
         [Fact]
         public void MalformedHtmlIsRefusedWithAMessage()
         {
