@@ -309,8 +309,9 @@ namespace ComponentPro.Word
         /// <summary>
         /// The path is checked and opened as given (lower-cased, a mixed-case path would name no
         /// file on a case-sensitive file system). A recognised extension selects the format, and
-        /// GetFormatType throws on any other extension. With no extension, the file is tried as binary and then as Docx; if both
-        /// fail, the two failures are reported as one generic exception.
+        /// GetFormatType throws on any other extension. With no extension, the file is tried as
+        /// binary and then as Docx; if both fail, the two failures are reported as one generic
+        /// exception.
         /// </summary>
         private void OpenWithDetection(string fileName, string password)
         {
