@@ -424,9 +424,10 @@ namespace ComponentPro.Word.Tests
             document.Save(output, WordDocumentFormat.Docx);
             document.Close();
 
+            // (LibreOffice gives the two spaces a cleared field leaves between words as other space characters.)
             Assert.Equal("Follow-up\n<PostalCode> <City>\n\nDear ,\n\nThank you for your recent order. We would like to know "
-                + "whether  is satisfied with our products and service, and whether we can help with anything else.\n\n"
-                + "Sincerely,\nSales Department", Convert(output));
+                + "whether is satisfied with our products and service, and whether we can help with anything else.\n\n"
+                + "Sincerely,\nSales Department", Regex.Replace(Convert(output), "[ \u2000-\u200A]+", " "));
         }
 
         // 128: the nested groups Employees > Orders > Customers, each group's rows chosen by its relation, in which
