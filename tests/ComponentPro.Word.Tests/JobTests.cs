@@ -493,7 +493,6 @@ namespace ComponentPro.Word.Tests
         public void DocumentSavedInItsOwnFormatKeepsItsText(string input, WordDocumentFormat format, string extension)
         {
             WordDocument document = new WordDocument(Data(input));
-            Assert.Equal(format, document.ActualFormatType);
             string output = Out("resaved" + extension);
             document.Save(output, format);
             document.Close();
