@@ -174,6 +174,7 @@ namespace ComponentPro.Word
         internal bool c_U71 { get { return closing; } }
         internal Dictionary<string, string> c_ZSX { get { return nameMap ?? (nameMap = new Dictionary<string, string>()); } }
         public WordDocumentFormat ActualFormatType { get { return actualFormat; } internal set { actualFormat = value; } }
+        public WordDocumentFormat ActualWordDocumentFormat { get { return ActualFormatType; } }
         internal Dictionary<string, string> c_LTW { get { return attributeMap ?? (attributeMap = new Dictionary<string, string>()); } set { attributeMap = value; } }
         internal c_KWA c_CAY { get { return listOverrides; } }
         internal c_KBB c_P5W { get { return proofingData; } set { proofingData = value; } }
@@ -1062,6 +1063,7 @@ namespace ComponentPro.Word
         }
         public void Open(string fileName, WordDocumentFormat formatType, XHTMLValidationType validationType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             if (formatType == WordDocumentFormat.Automatic)
                 formatType = GetFormatType(fileName);
 
@@ -1088,6 +1090,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Open(string fileName, WordDocumentFormat formatType, string password)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             CheckPathLength(fileName);
             c_PVB = password;
             if (formatType == WordDocumentFormat.Automatic)
@@ -1170,6 +1173,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Save(string fileName, WordDocumentFormat formatType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             switch (formatType)
             {
                 case WordDocumentFormat.Xml:
@@ -1223,6 +1227,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Save(Stream stream, WordDocumentFormat formatType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             c_PWA writer = new c_PWA();
             switch (formatType)
             {
@@ -1308,6 +1313,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Open(Stream stream, WordDocumentFormat formatType, XHTMLValidationType validationType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             if (formatType == WordDocumentFormat.Automatic)
             {
                 if (stream is FileStream)
@@ -1343,6 +1349,7 @@ namespace ComponentPro.Word
         }
         public void Open(Stream stream, WordDocumentFormat formatType, string password)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             c_PVB = password;
             if (formatType == WordDocumentFormat.Automatic)
             {

@@ -29,7 +29,7 @@ namespace ComponentPro.Word
             set { SetPropertyValue(6, value); }
         }
 
-        internal Color BackColor
+        public Color BackColor
         {
             get { return (Color)(GetPropertyValue(7)); }
             set { SetPropertyValue(7, value); }
@@ -45,7 +45,7 @@ namespace ComponentPro.Word
         /// Borders and Paddings have no setter. Their objects come from GetDefComposite, not from
         /// c_ZQ2.
         /// </summary>
-        internal BorderCollection Borders
+        public BorderCollection Borders
         {
             get { return GetPropertyValue(1) as BorderCollection; }
         }
@@ -55,7 +55,7 @@ namespace ComponentPro.Word
             get { return GetPropertyValue(3) as Paddings; }
         }
 
-        internal VerticalAlignment VerticalAlignment
+        public VerticalAlignment VerticalAlignment
         {
             get { return (VerticalAlignment)GetPropertyValue(5); }
             set { SetPropertyValue(5, value); }

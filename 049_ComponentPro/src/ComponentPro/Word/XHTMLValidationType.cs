@@ -12,6 +12,10 @@ namespace ComponentPro.Word
         /// </summary>
         Strict,
         Transitional,
-        None
+        None,
+        /// <summary>
+        /// The samples' name of the validating mode that asks least: Transitional.
+        /// </summary>
+        Lenient = Transitional
     }
 }
