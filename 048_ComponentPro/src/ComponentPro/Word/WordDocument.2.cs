@@ -174,6 +174,7 @@ namespace ComponentPro.Word
         internal bool c_U71 { get { return closing; } }
         internal Dictionary<string, string> c_ZSX { get { return nameMap ?? (nameMap = new Dictionary<string, string>()); } }
         public WordDocumentFormat ActualFormatType { get { return actualFormat; } internal set { actualFormat = value; } }
+        public WordDocumentFormat ActualWordDocumentFormat { get { return ActualFormatType; } }
         internal Dictionary<string, string> c_LTW { get { return attributeMap ?? (attributeMap = new Dictionary<string, string>()); } set { attributeMap = value; } }
         internal c_KWA c_CAY { get { return listOverrides; } }
         internal c_KBB c_P5W { get { return proofingData; } set { proofingData = value; } }
@@ -307,14 +308,14 @@ namespace ComponentPro.Word
             Open(fileName, type, password);
         }
         /// <summary>
-        /// The path is lower-cased first, and the lowered path is both checked and opened. A
-        /// recognised extension selects the format, and GetFormatType throws on any other
-        /// extension. With no extension, the file is tried as binary and then as Docx; if both
-        /// fail, the two failures are reported as one generic exception.
+        /// The path is checked and opened as given (lower-cased, a mixed-case path would name no
+        /// file on a case-sensitive file system). A recognised extension selects the format, and
+        /// GetFormatType throws on any other extension. With no extension, the file is tried as
+        /// binary and then as Docx; if both fail, the two failures are reported as one generic
+        /// exception.
         /// </summary>
         private void OpenWithDetection(string fileName, string password)
         {
-            fileName = fileName.ToLower();
             if (File.Exists(fileName))
             {
                 string extension = Path.GetExtension(fileName);
@@ -1029,15 +1030,14 @@ namespace ComponentPro.Word
         #region Word97-2007
 
         /// <summary>
-        /// The extension test is case-sensitive. Anything other than exactly .doc or .dot,
-        /// including .DOC, goes through OpenWithDetection, which lower-cases the path and returns
-        /// here with .doc, so the detour cannot loop. A path with no extension is read directly as
-        /// binary.
+        /// The extension test ignores case. Anything other than .doc or .dot goes through
+        /// OpenWithDetection, which comes back here only with one of them, so the detour cannot
+        /// loop. A path with no extension is read directly as binary.
         /// </summary>
         public void Open(string fileName)
         {
 
-            string fileExtension = System.IO.Path.GetExtension(fileName);
+            string fileExtension = System.IO.Path.GetExtension(fileName).ToLower();
             if (fileExtension != ".doc" && fileExtension != ".dot" && !string.IsNullOrEmpty(fileExtension))
             {
                 OpenWithDetection(fileName, "");
@@ -1063,6 +1063,7 @@ namespace ComponentPro.Word
         }
         public void Open(string fileName, WordDocumentFormat formatType, XHTMLValidationType validationType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             if (formatType == WordDocumentFormat.Automatic)
                 formatType = GetFormatType(fileName);
 
@@ -1089,6 +1090,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Open(string fileName, WordDocumentFormat formatType, string password)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             CheckPathLength(fileName);
             c_PVB = password;
             if (formatType == WordDocumentFormat.Automatic)
@@ -1171,6 +1173,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Save(string fileName, WordDocumentFormat formatType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             switch (formatType)
             {
                 case WordDocumentFormat.Xml:
@@ -1224,6 +1227,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Save(Stream stream, WordDocumentFormat formatType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             c_PWA writer = new c_PWA();
             switch (formatType)
             {
@@ -1309,6 +1313,7 @@ namespace ComponentPro.Word
         /// </summary>
         public void Open(Stream stream, WordDocumentFormat formatType, XHTMLValidationType validationType)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             if (formatType == WordDocumentFormat.Automatic)
             {
                 if (stream is FileStream)
@@ -1344,6 +1349,7 @@ namespace ComponentPro.Word
         }
         public void Open(Stream stream, WordDocumentFormat formatType, string password)
         {
+            formatType &= (WordDocumentFormat)0xFF;
             c_PVB = password;
             if (formatType == WordDocumentFormat.Automatic)
             {
