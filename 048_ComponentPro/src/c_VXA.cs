@@ -198,9 +198,9 @@ internal partial class c_VXA
 			{
 				c_FGR.WriteAttributeString("hAnsi", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_G5W);
 			}
-			if (!string.IsNullOrEmpty(document.c_H5W))
+			if (!string.IsNullOrEmpty(document.DefaultFontName_CS))
 			{
-				c_FGR.WriteAttributeString("cs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_H5W);
+				c_FGR.WriteAttributeString("cs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.DefaultFontName_CS);
 			}
 			c_FGR.WriteEndElement();
 			WriteDefaultFontSizes(document);
@@ -453,9 +453,9 @@ internal partial class c_VXA
 			styleType = "numbering";
 			break;
 		default:
-			// Outside the C and D cases, a c_X0A is treated as a table, a ParagraphStyle as a
+			// Outside the C and D cases, a c_A1A is treated as a table, a ParagraphStyle as a
 			// paragraph, and anything else as a character style.
-			styleType = ((!(style is c_X0A)) ? ((style is ParagraphStyle) ? "paragraph" : "character") : "table");
+			styleType = ((!(style is c_A1A)) ? ((style is ParagraphStyle) ? "paragraph" : "character") : "table");
 			break;
 		}
 		c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -470,9 +470,9 @@ internal partial class c_VXA
 			c_FGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 		}
 		string text2 = name;
-		// c_KSX maps a styleId to a style name. When the name appears as a value, the first key
+		// c_ZSX maps a styleId to a style name. When the name appears as a value, the first key
 		// that matches is written as the id. Otherwise the id is the name with its spaces removed.
-		Dictionary<string, string> styleIds = c_E7Q.c_KSX;
+		Dictionary<string, string> styleIds = c_E7Q.c_ZSX;
 		if (styleIds.ContainsValue(name))
 		{
 			foreach (string key in styleIds.Keys)
@@ -508,7 +508,7 @@ internal partial class c_VXA
 		{
 			text = style.c_Z3W.Name;
 			c_FGR.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			Dictionary<string, string> styleIds2 = c_E7Q.c_KSX;
+			Dictionary<string, string> styleIds2 = c_E7Q.c_ZSX;
 			if (styleIds.ContainsValue(text))
 			{
 				foreach (string key2 in styleIds2.Keys)
@@ -533,7 +533,7 @@ internal partial class c_VXA
 		if (!string.IsNullOrEmpty(style.c_F4W))
 		{
 			c_FGR.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			// The link value only has its spaces removed. It is not looked up in c_KSX.
+			// The link value only has its spaces removed. It is not looked up in c_ZSX.
 			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.c_F4W.Replace(" ", string.Empty));
 			c_FGR.WriteEndElement();
 		}
@@ -550,6 +550,7 @@ internal partial class c_VXA
 		if (style is ParagraphStyle)
 		{
 			ParagraphStyle paragraphStyle = style as ParagraphStyle;
+			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// A stored value of zero or more is written as it stands. Otherwise numbering comes
 			// from the list format. When c_J7W is set, 0 is written with level -1. A level above 0
 			// with no list is written with -1 as the first argument.
@@ -572,16 +573,15 @@ internal partial class c_VXA
 			{
 				c_Y7W(-1, paragraphStyle.ListFormat.ListLevelNumber);
 			}
-			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			c_PA0(paragraphStyle.ParagraphFormat, null);
 			c_FGR.WriteEndElement();
 			// Character properties follow pPr, in keeping with the rPr-after-pPr order inside a
 			// style.
 			c_VA0(style.CharacterFormat);
 		}
-		else if (style is c_X0A)
+		else if (style is c_A1A)
 		{
-			WriteTableStyleProperties(style as c_X0A);
+			WriteTableStyleProperties(style as c_A1A);
 		}
 		else
 		{
@@ -590,33 +590,33 @@ internal partial class c_VXA
 		c_FGR.WriteEndElement();
 	}
 
-	private void WriteTableStyleProperties(c_X0A tableStyle)
+	private void WriteTableStyleProperties(c_A1A tableStyle)
 	{
 		// Each property group is written only when its c_WUX flag is false. The conditional
-		// entries in c_PUY are always written, in the order the collection gives them.
-		if (!tableStyle.c_FCY.c_WUX)
+		// entries in c_EVY are always written, in the order the collection gives them.
+		if (!tableStyle.c_VCY.c_WUX)
 		{
 			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_PA0(tableStyle.c_FCY, null);
+			c_PA0(tableStyle.c_VCY, null);
 			c_FGR.WriteEndElement();
 		}
 		if (!tableStyle.CharacterFormat.c_WUX)
 		{
 			c_VA0(tableStyle.CharacterFormat);
 		}
-		if (!tableStyle.c_WBY.c_WUX)
+		if (!tableStyle.c_LCY.c_WUX)
 		{
-			c_FE0(tableStyle.c_WBY);
+			c_FE0(tableStyle.c_LCY);
 		}
-		if (!tableStyle.c_YBY.c_WUX)
+		if (!tableStyle.c_OCY.c_WUX)
 		{
-			c_GE0(tableStyle.c_YBY);
+			c_GE0(tableStyle.c_OCY);
 		}
-		if (!tableStyle.c_ACY.c_WUX)
+		if (!tableStyle.c_QCY.c_WUX)
 		{
-			c_HE0(tableStyle.c_ACY);
+			c_HE0(tableStyle.c_QCY);
 		}
-		foreach (KeyValuePair<c_M1A, c_V0A> entry in tableStyle.c_PUY)
+		foreach (KeyValuePair<c_O1A, c_Y0A> entry in tableStyle.c_EVY)
 		{
 			c_JE0(entry.Key, entry.Value);
 		}

@@ -170,10 +170,10 @@ namespace ComponentPro.Word
             c_FGR.WriteStartElement("tr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             // A tblPrEx is written for a row whose table is nested in a table or row, or when
-            // c_CCX is set, so the row can carry its own table-level properties.
+            // c_SCX is set, so the row can carry its own table-level properties.
             if ((row.c_MOW.Owner != null &&
                 (row.c_MOW.Owner.NodeType == NodeType.Table || row.c_MOW.Owner.NodeType == NodeType.TableRow)) ||
-                row.c_CCX)
+                row.c_SCX)
             {
                 c_FGR.WriteStartElement("tblPrEx", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_KC0(row.RowFormat, null);
@@ -204,7 +204,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteEndElement();
             }
 
-            if (row.IsHeader || row.RowFormat.c_AYW != null && row.RowFormat.c_AYW.c_JUY)
+            if (row.IsHeader || row.RowFormat.c_QYW != null && row.RowFormat.c_QYW.c_YUY)
             {
                 c_FGR.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_FGR.WriteEndElement();
@@ -370,8 +370,8 @@ namespace ComponentPro.Word
                 c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_FGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
-                c_VA0(cell.c_QMW);
                 c_FGR.WriteEndElement();
+                c_VA0(cell.c_QMW);
                 c_FGR.WriteEndElement();
                 c_FGR.WriteEndElement();
             }

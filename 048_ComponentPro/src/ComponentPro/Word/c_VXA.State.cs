@@ -1,0 +1,830 @@
+// Written from its callers (the WordprocessingML writer c_VXA: its styles part, tables and notes in
+// 048_ComponentPro/src/c_VXA.cs and ComponentPro/Word/c_VXA.cs): the writer's state and the helpers those parts call,
+// which no part of c_VXA holds. Its twins are 049's c_JXA (c_JXA.2.cs, c_JXA.4.cs, ComponentPro/Word/c_JXA.cs: the
+// same row, cell and table-style writers under other names) and 048's WordWriter (not built: the same fields under
+// readable names: writer, xmlns, footnotes/endnotes, hasFootnotes, hasSectionFootnoteSettings, the pending tab
+// paragraph).
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Xml;
+
+namespace ComponentPro.Word
+{
+    internal partial class c_VXA
+    {
+        private const string WordprocessingNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+
+        /// <summary>The prefix of the namespace declarations a part's root element carries.</summary>
+        private const string c_D8Z = "xmlns";
+
+        /// <summary>The writer of the part being made; c_L8Z opens it on the part's stream.</summary>
+        private XmlWriter c_FGR;
+
+        /// <summary>The document written.</summary>
+        private WordDocument c_E7Q;
+
+        /// <summary>Set while the styles part is written (WriteStyles).</summary>
+        private bool c_U7Z;
+
+        /// <summary>
+        /// The id the next note reference takes (c_PB0). Footnotes and endnotes share it; 0 and 1 are the separator
+        /// and continuation separator notes c_OD0 writes, so the first note is 2.
+        /// </summary>
+        private int c_KLY = 2;
+
+        /// <summary>The document has footnotes (c_GMY) or endnotes (c_HMY): their parts are written.</summary>
+        private bool c_GMY;
+        private bool c_HMY;
+
+        /// <summary>
+        /// The section being written has footnotes (c_N7Z) or endnotes (c_O7Z), so its section properties take
+        /// footnotePr and endnotePr (WriteFootnoteProperties, WriteEndnoteProperties).
+        /// </summary>
+        private bool c_N7Z;
+        private bool c_O7Z;
+
+        /// <summary>The footnotes and endnotes by the id their references carry; created on first use.</summary>
+        private Dictionary<int, Footnote> c_ELY;
+        private Dictionary<int, Footnote> c_FLY;
+
+        /// <summary>
+        /// The ids the kept endnote (c_LMY) and footnote (c_NMY) nodes of the document (EndnoteNodes, FootnoteNodes)
+        /// take in the notes part, one per node in the same order (c_PD0).
+        /// </summary>
+        private List<int> c_LMY = new List<int>();
+        private List<int> c_NMY = new List<int>();
+
+        /// <summary>
+        /// A paragraph held back to go before, or (with c_VK0 set) its first item into, the next body item (c_Z8Z).
+        /// </summary>
+        private Paragraph c_UK0;
+        private bool c_VK0;
+
+        /// <summary>The id of the next revision mark (c_UC0).</summary>
+        private int c_WK0;
+
+        internal c_VXA(WordDocument document)
+        {
+            c_E7Q = document;
+        }
+
+        private Dictionary<int, Footnote> c_LSW
+        {
+            get
+            {
+                if (c_ELY == null)
+                    c_ELY = new Dictionary<int, Footnote>();
+                return c_ELY;
+            }
+        }
+
+        private Dictionary<int, Footnote> c_NSW
+        {
+            get
+            {
+                if (c_FLY == null)
+                    c_FLY = new Dictionary<int, Footnote>();
+                return c_FLY;
+            }
+        }
+
+        /// <summary>
+        /// Opens c_FGR on a part's stream. The declaration is written as a processing instruction so that it carries
+        /// standalone="yes".
+        /// </summary>
+        private void c_L8Z(Stream stream)
+        {
+            c_FGR = new XmlTextWriter(stream, Encoding.UTF8);
+            c_FGR.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+        }
+
+        /// <summary>A measure (twips, fiftieths of a percent) rounded to a whole number, in the invariant culture.</summary>
+        private string c_LPC(float value)
+        {
+            return ((int)Math.Round(value)).ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Opens a revision mark (ins, del, ...) with its id and author; the caller closes it.</summary>
+        private void c_UC0(string elementName)
+        {
+            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            c_FGR.WriteAttributeString("id", WordprocessingNamespace, (c_WK0++).ToString(CultureInfo.InvariantCulture));
+            string author = c_E7Q.BuiltinDocumentProperties != null ? c_E7Q.BuiltinDocumentProperties.Author : string.Empty;
+            c_FGR.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
+        }
+
+        /// <summary>True when the document has its own normal table style, so the fallback one is not written.</summary>
+        private bool c_PBZ()
+        {
+            foreach (string name in new string[] { "Normal Table", "Table Normal", "NormalTable", "TableNormal" })
+            {
+                if (c_E7Q.Styles.FindByName(name) != null)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The numId of a list format: the position of its list style among the document's list styles, from 1
+        /// (the numbering part numbers them in that order).
+        /// </summary>
+        private int c_QAZ(ListFormat listFormat)
+        {
+            int listId = 0;
+            foreach (ListStyle listStyle in listFormat.Document.ListStyles)
+            {
+                if (listStyle.Name == listFormat.CustomStyleName)
+                    break;
+                listId++;
+            }
+            return listId + 1;
+        }
+
+        /// <summary>Writes numPr; -1 leaves out the level (ilvl) or the list (numId).</summary>
+        private void c_Y7W(int listId, int level)
+        {
+            c_FGR.WriteStartElement("numPr", WordprocessingNamespace);
+            if (level != -1)
+                WriteValueElement("ilvl", level.ToString(CultureInfo.InvariantCulture));
+            if (listId != -1)
+                WriteValueElement("numId", listId.ToString(CultureInfo.InvariantCulture));
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Writes a run's properties (rPr): font, toggles, colour, spacing, size in half points, highlight,
+        /// underline and vertical alignment. A null format writes nothing.
+        /// </summary>
+        private void c_VA0(CharacterFormat format)
+        {
+            if (format == null)
+                return;
+            c_FGR.WriteStartElement("rPr", WordprocessingNamespace);
+            if (!string.IsNullOrEmpty(format.FontName))
+            {
+                c_FGR.WriteStartElement("rFonts", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, format.FontName);
+                c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, format.FontName);
+                c_FGR.WriteAttributeString("cs", WordprocessingNamespace, format.FontName);
+                c_FGR.WriteEndElement();
+            }
+            WriteToggle("b", format.Bold);
+            WriteToggle("i", format.Italic);
+            WriteToggle("caps", format.AllCaps);
+            WriteToggle("smallCaps", format.SmallCaps);
+            WriteToggle("strike", format.Strikeout);
+            WriteToggle("dstrike", format.DoubleStrike);
+            WriteToggle("vanish", format.Hidden);
+            if (!format.TextColor.IsEmpty)
+                WriteValueElement("color", ColorText(format.TextColor));
+            if (format.CharacterSpacing != 0)
+                WriteValueElement("spacing", c_LPC(format.CharacterSpacing * 20));
+            if (format.FontSize > 0)
+            {
+                string halfPoints = c_LPC(format.FontSize * 2);
+                WriteValueElement("sz", halfPoints);
+                WriteValueElement("szCs", halfPoints);
+            }
+            if (!format.HighlightColor.IsEmpty)
+            {
+                c_FGR.WriteStartElement("shd", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("val", WordprocessingNamespace, "clear");
+                c_FGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
+                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorText(format.HighlightColor));
+                c_FGR.WriteEndElement();
+            }
+            if (format.UnderlineStyle != UnderlineStyle.None)
+                WriteValueElement("u", UnderlineText(format.UnderlineStyle));
+            if (format.SubSuperScript != SubSuperScript.None)
+                WriteValueElement("vertAlign", format.SubSuperScript == SubSuperScript.SuperScript ? "superscript" : "subscript");
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Writes the paragraph properties inside the pPr the caller opened, in schema order: keep with next, keep
+        /// lines, page break before, widow control, right-to-left, spacing (twips; a multiple in 240ths of a line),
+        /// indentation and alignment.
+        /// </summary>
+        private void c_PA0(ParagraphFormat format, Paragraph paragraph)
+        {
+            if (format == null)
+                return;
+            WriteToggle("keepNext", format.KeepFollow);
+            WriteToggle("keepLines", format.Keep);
+            WriteToggle("pageBreakBefore", format.PageBreakBefore);
+            WriteValueElement("widowControl", format.WidowControl ? "1" : "0");
+            WriteToggle("bidi", format.Bidi);
+
+            c_FGR.WriteStartElement("spacing", WordprocessingNamespace);
+            c_FGR.WriteAttributeString("before", WordprocessingNamespace, c_LPC(format.BeforeSpacing * 20));
+            c_FGR.WriteAttributeString("after", WordprocessingNamespace, c_LPC(format.AfterSpacing * 20));
+            if (format.LineSpacing > 0)
+            {
+                switch (format.LineSpacingRule)
+                {
+                    case LineSpacingRule.Multiple:
+                        // The spacing counts points of a 12-point line: 12 is single spacing, 240 in the markup.
+                        c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
+                        c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
+                        break;
+                    case LineSpacingRule.Exactly:
+                        c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
+                        c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
+                        break;
+                    default:
+                        c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
+                        c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
+                        break;
+                }
+            }
+            c_FGR.WriteEndElement();
+
+            c_FGR.WriteStartElement("ind", WordprocessingNamespace);
+            c_FGR.WriteAttributeString("left", WordprocessingNamespace, c_LPC(format.LeftIndent * 20));
+            c_FGR.WriteAttributeString("right", WordprocessingNamespace, c_LPC(format.RightIndent * 20));
+            if (format.FirstLineIndent >= 0)
+                c_FGR.WriteAttributeString("firstLine", WordprocessingNamespace, c_LPC(format.FirstLineIndent * 20));
+            else
+                c_FGR.WriteAttributeString("hanging", WordprocessingNamespace, c_LPC(-format.FirstLineIndent * 20));
+            c_FGR.WriteEndElement();
+
+            switch (format.HorizontalAlignment)
+            {
+                case HorizontalAlignment.Center: WriteValueElement("jc", "center"); break;
+                case HorizontalAlignment.Right: WriteValueElement("jc", "right"); break;
+                case HorizontalAlignment.Justify: WriteValueElement("jc", "both"); break;
+                default: WriteValueElement("jc", "left"); break;
+            }
+        }
+
+        /// <summary>
+        /// Writes a body item: a table through c_KA0, a paragraph with its properties and runs (text, tabs, breaks,
+        /// note references). A paragraph whose format breaks the page after it hands the break on first (c_HC0).
+        /// </summary>
+        private void c_JA0(BodyItem item, bool isNested)
+        {
+            if (item is Table)
+            {
+                c_KA0(item as Table);
+                return;
+            }
+            Paragraph paragraph = item as Paragraph;
+            if (paragraph == null)
+                return;
+            if (paragraph.ParagraphFormat.PageBreakAfter)
+                c_HC0(paragraph);
+
+            c_FGR.WriteStartElement("p", WordprocessingNamespace);
+            c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
+            if (!string.IsNullOrEmpty(paragraph.StyleName))
+                WriteValueElement("pStyle", GetStyleId(paragraph.StyleName));
+            if (paragraph.ListFormat.CurrentListStyle != null)
+                c_Y7W(c_QAZ(paragraph.ListFormat), paragraph.ListFormat.ListLevelNumber);
+            c_PA0(paragraph.ParagraphFormat, paragraph);
+            c_VA0(paragraph.ParagraphBreakFormat);
+            c_FGR.WriteEndElement();
+
+            foreach (ParagraphItem paragraphItem in paragraph.Items)
+            {
+                if (paragraphItem is Footnote)
+                {
+                    c_PB0(paragraphItem as Footnote);
+                }
+                else if (paragraphItem is TextRange)
+                {
+                    TextRange textRange = paragraphItem as TextRange;
+                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
+                    c_VA0(textRange.CharacterFormat);
+                    string[] parts = (textRange.Text ?? string.Empty).Split('\t');
+                    for (int i = 0; i < parts.Length; i++)
+                    {
+                        if (i > 0)
+                        {
+                            c_FGR.WriteStartElement("tab", WordprocessingNamespace);
+                            c_FGR.WriteEndElement();
+                        }
+                        if (parts[i].Length > 0)
+                        {
+                            c_FGR.WriteStartElement("t", WordprocessingNamespace);
+                            c_FGR.WriteAttributeString("xml", "space", null, "preserve");
+                            c_FGR.WriteString(parts[i]);
+                            c_FGR.WriteEndElement();
+                        }
+                    }
+                    c_FGR.WriteEndElement();
+                }
+                else if (paragraphItem is Break)
+                {
+                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
+                    c_FGR.WriteStartElement("br", WordprocessingNamespace);
+                    switch ((paragraphItem as Break).BreakType)
+                    {
+                        case BreakType.PageBreak:
+                            c_FGR.WriteAttributeString("type", WordprocessingNamespace, "page");
+                            break;
+                        case BreakType.ColumnBreak:
+                            c_FGR.WriteAttributeString("type", WordprocessingNamespace, "column");
+                            break;
+                    }
+                    c_FGR.WriteEndElement();
+                    c_FGR.WriteEndElement();
+                }
+            }
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// After the item before index is written: a held-back paragraph (c_UK0) goes into the items, its first item
+        /// into the next paragraph when c_VK0 asks so, else the paragraph itself before the next item (or at the end).
+        /// Both are cleared, so a second call does nothing.
+        /// </summary>
+        private void c_Z8Z(BodyItemCollection items, int index)
+        {
+            if (c_UK0 == null)
+                return;
+            BodyItem next = index < items.Count ? items[index] : null;
+            if (c_VK0 && next is Paragraph)
+            {
+                (next as Paragraph).Items.Insert(0, c_UK0.Items[0]);
+            }
+            else
+            {
+                Paragraph copy = c_UK0.Clone() as Paragraph;
+                if (next != null)
+                    items.Insert(index, copy);
+                else
+                    items.Add(copy);
+            }
+            c_UK0 = null;
+            c_VK0 = false;
+        }
+
+        /// <summary>
+        /// Gives the cell's last paragraph mark the cell's original revisions it lacks (by revision id); nothing when
+        /// either side has none.
+        /// </summary>
+        private void c_YSY(CharacterFormat paragraphMarkFormat, CharacterFormat cellFormat)
+        {
+            c_W5A markRevisions = paragraphMarkFormat.c_NTW;
+            c_W5A cellRevisions = cellFormat == null ? null : cellFormat.c_NTW;
+            if (markRevisions == null || cellRevisions == null)
+                return;
+            for (int i = 0, count = cellRevisions.Count; i < count; i++)
+            {
+                c_Y5A revision = cellRevisions.c_VTY(i);
+                if (markRevisions[revision.RevisionId] == null)
+                    markRevisions.c_XTY.Add(revision);
+            }
+        }
+
+        /// <summary>
+        /// Writes the table properties (inside tblPr or a row's tblPrEx): style, look, floating position, indent,
+        /// borders, shading, cell spacing, right-to-left, alignment and cell margins. A row's exception has no table.
+        /// </summary>
+        private void c_KC0(RowFormat format, Table table)
+        {
+            if (table != null)
+            {
+                if (!string.IsNullOrEmpty(table.StyleName))
+                    WriteValueElement("tblStyle", GetStyleId(table.StyleName));
+                if (format.WrapTextAround)
+                    c_GD0(format.Positioning);
+            }
+            if (format.LeftIndent != 0)
+            {
+                c_FGR.WriteStartElement("tblInd", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.LeftIndent * 20));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
+            }
+            c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
+            WriteBorders(format.Borders, true);
+            c_FGR.WriteEndElement();
+            WriteShading(format.BackColor, Color.Empty, format.TextureStyle);
+            if (format.CellSpacing > 0)
+            {
+                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.CellSpacing * 20));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
+            }
+            // In a right-to-left table the sides swap: Right is written as "left", the default as "right".
+            if (format.Bidi)
+            {
+                c_FGR.WriteStartElement("bidiVisual", WordprocessingNamespace);
+                c_FGR.WriteEndElement();
+            }
+            switch (format.HorizontalAlignment)
+            {
+                case RowAlignment.Right: WriteValueElement("jc", format.Bidi ? "left" : "right"); break;
+                case RowAlignment.Center: WriteValueElement("jc", "center"); break;
+                default: WriteValueElement("jc", format.Bidi ? "right" : "left"); break;
+            }
+            if (!format.Paddings.IsPaddingEmpty)
+            {
+                c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
+                WritePaddings(format.Paddings);
+                c_FGR.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// Writes tblGrid: one gridCol per column, the gap between neighbouring grid positions (twips). A table with
+        /// no grid of its own takes the cell edges of its rows (c_BD0).
+        /// </summary>
+        private void c_GA0(Table table)
+        {
+            List<float> positions = table.c_NXA;
+            if (positions.Count == 0)
+            {
+                positions = c_BD0(table);
+                positions.Insert(0, 0f);
+            }
+            c_FGR.WriteStartElement("tblGrid", WordprocessingNamespace);
+            for (int i = 1; i < positions.Count; i++)
+            {
+                c_FGR.WriteStartElement("gridCol", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(positions[i] - positions[i - 1]));
+                c_FGR.WriteEndElement();
+            }
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Writes the row's cnfStyle (first and last row, horizontal bands) when the table's style has conditional
+        /// formats; each flag also needs the table's switch. Nothing when no flag is set.
+        /// </summary>
+        private void c_SC0(TableRow row)
+        {
+            Table table = row.c_MOW;
+            c_A1A style = c_E7Q.Styles.FindByName(table.StyleName) as c_A1A;
+            if (style == null || style.c_EVY.Count == 0)
+                return;
+            int rowIndex = row.GetRowIndex();
+            int last = table.Rows.Count - 1;
+            bool firstRow = false, lastRow = false, oddBand = false, evenBand = false;
+            foreach (c_O1A type in style.c_EVY.Keys)
+            {
+                switch (type)
+                {
+                    case c_O1A.A: firstRow = rowIndex == 0 && table.c_QXX; break;
+                    // A one-row table's row is a first row, never a last row.
+                    case c_O1A.B: lastRow = rowIndex != 0 && rowIndex == last && table.c_RXX; break;
+                    case c_O1A.C: oddBand = rowIndex != last && rowIndex % 2 == 1 && table.c_UXX; break;
+                    case c_O1A.D: evenBand = rowIndex != 0 && rowIndex != last && rowIndex % 2 == 0 && table.c_UXX; break;
+                }
+            }
+            if (!firstRow && !lastRow && !oddBand && !evenBand)
+                return;
+            string f = firstRow ? "1" : "0", l = lastRow ? "1" : "0", o = oddBand ? "1" : "0", e = evenBand ? "1" : "0";
+            c_FGR.WriteStartElement("cnfStyle", WordprocessingNamespace);
+            c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, f + l + "0000" + o + e + "0000");
+            c_FGR.WriteAttributeString("w", "firstRow", WordprocessingNamespace, f);
+            c_FGR.WriteAttributeString("w", "lastRow", WordprocessingNamespace, l);
+            c_FGR.WriteAttributeString("w", "oddHBand", WordprocessingNamespace, o);
+            c_FGR.WriteAttributeString("w", "evenHBand", WordprocessingNamespace, e);
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>Copies the row properties kept as read (unknown trPr elements) into trPr as they are.</summary>
+        private void c_TC0(RowFormat format)
+        {
+            foreach (Stream stream in format.c_YVX)
+            {
+                stream.Position = 0;
+                XmlReader reader = XmlReader.Create(stream);
+                reader.MoveToContent();
+                c_FGR.WriteNode(reader, false);
+            }
+        }
+
+        /// <summary>
+        /// Writes a cell's properties (tcPr): width, grid span, merges, borders, shading, no-wrap, margins, text
+        /// direction, fit text and vertical alignment.
+        /// </summary>
+        private void c_XC0(CellFormat format)
+        {
+            TableCell cell = format.c_XMW as TableCell;
+            c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
+            if (cell != null)
+            {
+                c_FGR.WriteStartElement("tcW", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(cell.Width * 20));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
+                // A table whose grid was not read works its spans out from the cell widths. The columns the row's
+                // gridBefore already covers are taken off.
+                Table table = cell.OwnerRow.c_MOW;
+                int span = table.c_LUX.c_CWX ? cell.GridSpan : c_FD0(cell);
+                int skipped = Math.Max(0, c_YTY(cell.OwnerRow) - cell.c_GMW());
+                if (span - skipped > 1)
+                    WriteValueElement("gridSpan", (span - skipped).ToString(CultureInfo.InvariantCulture));
+            }
+            WriteMerge("hMerge", format.HorizontalMerge);
+            WriteMerge("vMerge", format.VerticalMerge);
+            c_FGR.WriteStartElement("tcBorders", WordprocessingNamespace);
+            WriteBorders(format.Borders, false);
+            c_FGR.WriteEndElement();
+            WriteShading(format.BackColor, format.ForeColor, format.TextureStyle);
+            if (!format.TextWrap)
+            {
+                c_FGR.WriteStartElement("noWrap", WordprocessingNamespace);
+                c_FGR.WriteEndElement();
+            }
+            if (!format.SamePaddingsAsTable)
+            {
+                c_FGR.WriteStartElement("tcMar", WordprocessingNamespace);
+                WritePaddings(format.Paddings);
+                c_FGR.WriteEndElement();
+            }
+            switch (format.TextDirection)
+            {
+                case TextDirection.VerticalBottomToTop: WriteValueElement("textDirection", "btLr"); break;
+                case TextDirection.VerticalTopToBottom: WriteValueElement("textDirection", "tbRl"); break;
+            }
+            WriteToggle("tcFitText", format.FitText);
+            WriteVerticalAlignment(format.VerticalAlignment);
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>A table style's table properties (tblPr): band sizes, alignment, spacing, indent, borders, margins, shading.</summary>
+        private void c_FE0(c_OZA format)
+        {
+            c_FGR.WriteStartElement("tblPr", WordprocessingNamespace);
+            if (format.c_VFX(5))
+                WriteValueElement("tblStyleRowBandSize", format.c_BDY.ToString(CultureInfo.InvariantCulture));
+            if (format.c_VFX(4))
+                WriteValueElement("tblStyleColBandSize", format.c_DDY.ToString(CultureInfo.InvariantCulture));
+            if (format.c_VFX(9))
+                WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
+            if (format.c_VFX(6))
+            {
+                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.c_EDY * 20f));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
+            }
+            if (format.c_VFX(7))
+            {
+                c_FGR.WriteStartElement("tblInd", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.c_FDY * 20f));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
+            }
+            if (format.c_VFX(1) && !format.c_N4X.c_LVX)
+            {
+                c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
+                WriteBorders(format.c_N4X, true);
+                c_FGR.WriteEndElement();
+            }
+            if (format.c_VFX(3) && !format.c_GDY.c_LVX)
+            {
+                c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
+                WritePaddings(format.c_GDY);
+                c_FGR.WriteEndElement();
+            }
+            if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
+                WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>A table style's row properties (trPr): hidden, header, cannot split, cell spacing, alignment.</summary>
+        private void c_GE0(c_NZA format)
+        {
+            c_FGR.WriteStartElement("trPr", WordprocessingNamespace);
+            WriteToggle("hidden", format.c_KDY);
+            WriteToggle("tblHeader", format.c_MDY);
+            WriteToggle("cantSplit", !format.c_LDY);
+            if (format.c_VFX(1))
+            {
+                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.c_EDY * 20f));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
+            }
+            if (format.c_VFX(5))
+                WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>A table style's cell properties (tcPr): borders, shading, no-wrap, margins, vertical alignment.</summary>
+        private void c_HE0(c_LZA format)
+        {
+            c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
+            if (format.c_VFX(1) && !format.c_N4X.c_LVX)
+            {
+                c_FGR.WriteStartElement("tcBorders", WordprocessingNamespace);
+                WriteBorders(format.c_N4X, false);
+                c_FGR.WriteEndElement();
+            }
+            if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
+                WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
+            WriteToggle("noWrap", !format.c_NDY);
+            if (format.c_VFX(3) && !format.c_GDY.c_LVX)
+            {
+                c_FGR.WriteStartElement("tcMar", WordprocessingNamespace);
+                WritePaddings(format.c_GDY);
+                c_FGR.WriteEndElement();
+            }
+            WriteVerticalAlignment(format.c_QZW);
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>One conditional format of a table style (tblStylePr): the part it formats and its properties.</summary>
+        private void c_JE0(c_O1A type, c_Y0A conditionalStyle)
+        {
+            c_FGR.WriteStartElement("w", "tblStylePr", WordprocessingNamespace);
+            c_FGR.WriteAttributeString("type", WordprocessingNamespace, ConditionText(type));
+            if (!conditionalStyle.c_VCY.c_LVX)
+            {
+                c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
+                c_PA0(conditionalStyle.c_VCY, null);
+                c_FGR.WriteEndElement();
+            }
+            if (!conditionalStyle.CharacterFormat.c_LVX)
+                c_VA0(conditionalStyle.CharacterFormat);
+            if (!conditionalStyle.c_LCY.c_LVX)
+                c_FE0(conditionalStyle.c_LCY);
+            if (!conditionalStyle.c_OCY.c_LVX)
+                c_GE0(conditionalStyle.c_OCY);
+            if (!conditionalStyle.c_QCY.c_LVX)
+                c_HE0(conditionalStyle.c_QCY);
+            c_FGR.WriteEndElement();
+        }
+
+        // ST_TblStyleOverrideType of a table part; an unknown one gives an empty type.
+        private static string ConditionText(c_O1A type)
+        {
+            switch (type)
+            {
+                case c_O1A.A: return "firstRow";
+                case c_O1A.B: return "lastRow";
+                case c_O1A.C: return "band1Horz";
+                case c_O1A.D: return "band2Horz";
+                case c_O1A.E: return "firstCol";
+                case c_O1A.F: return "lastCol";
+                case c_O1A.G: return "band1Vert";
+                case c_O1A.H: return "band2Vert";
+                case c_O1A.J: return "neCell";
+                case c_O1A.K: return "nwCell";
+                case c_O1A.L: return "swCell";
+                case c_O1A.M: return "seCell";
+            }
+            return string.Empty;
+        }
+
+        // The id a style is written under (WriteStyle's rule): the key the document read it under, else its name
+        // without spaces.
+        private string GetStyleId(string name)
+        {
+            foreach (KeyValuePair<string, string> pair in c_E7Q.c_ZSX)
+            {
+                if (pair.Value == name)
+                    return pair.Key;
+            }
+            return (name == "Normal Table" ? "TableNormal" : name).Replace(" ", string.Empty);
+        }
+
+        private void WriteToggle(string elementName, bool on)
+        {
+            if (on)
+            {
+                c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+                c_FGR.WriteEndElement();
+            }
+        }
+
+        private void WriteMerge(string elementName, CellMerge merge)
+        {
+            if (merge == CellMerge.None)
+                return;
+            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            if (merge == CellMerge.Start)
+                c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, "restart");
+            else if (merge == CellMerge.Continue)
+                c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, "continue");
+            c_FGR.WriteEndElement();
+        }
+
+        private void WriteVerticalAlignment(VerticalAlignment alignment)
+        {
+            switch (alignment)
+            {
+                case VerticalAlignment.Top: WriteValueElement("vAlign", "top"); break;
+                case VerticalAlignment.Middle: WriteValueElement("vAlign", "center"); break;
+                case VerticalAlignment.Bottom: WriteValueElement("vAlign", "bottom"); break;
+            }
+        }
+
+        /// <summary>
+        /// The sides of a border collection that have a line (top, left, bottom, right, and for a table the inside
+        /// lines): style, width in eighths of a point, space in points, colour.
+        /// </summary>
+        private void WriteBorders(BorderCollection borders, bool inside)
+        {
+            WriteBorder("top", borders.Top);
+            WriteBorder("left", borders.Left);
+            WriteBorder("bottom", borders.Bottom);
+            WriteBorder("right", borders.Right);
+            if (inside)
+            {
+                WriteBorder("insideH", borders.Horizontal);
+                WriteBorder("insideV", borders.Vertical);
+            }
+        }
+
+        private void WriteBorder(string elementName, Border border)
+        {
+            if (border == null || !border.IsBorderDefined)
+                return;
+            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            c_FGR.WriteAttributeString("val", WordprocessingNamespace, BorderText(border.BorderType));
+            c_FGR.WriteAttributeString("sz", WordprocessingNamespace, c_LPC(border.LineWidth * 8));
+            c_FGR.WriteAttributeString("space", WordprocessingNamespace, c_LPC(border.Space));
+            c_FGR.WriteAttributeString("color", WordprocessingNamespace, border.Color.IsEmpty ? "auto" : ColorText(border.Color));
+            c_FGR.WriteEndElement();
+        }
+
+        // ST_Border of the common line styles; others are written as a single line.
+        private static string BorderText(BorderStyle style)
+        {
+            switch (style)
+            {
+                case BorderStyle.None: return "none";
+                case BorderStyle.Cleared: return "nil";
+                case BorderStyle.Double: return "double";
+                case BorderStyle.Triple: return "triple";
+                case BorderStyle.Thick: return "thick";
+                case BorderStyle.Dot: return "dotted";
+                case BorderStyle.DashLargeGap: return "dashed";
+                case BorderStyle.DashSmallGap: return "dashSmallGap";
+                case BorderStyle.DotDash: return "dotDash";
+                case BorderStyle.DotDotDash: return "dotDotDash";
+                case BorderStyle.Wave: return "wave";
+                case BorderStyle.DoubleWave: return "doubleWave";
+            }
+            return "single";
+        }
+
+        /// <summary>Cell margins (top, left, bottom, right) in twips.</summary>
+        private void WritePaddings(Paddings paddings)
+        {
+            WritePadding("top", paddings.Top);
+            WritePadding("left", paddings.Left);
+            WritePadding("bottom", paddings.Bottom);
+            WritePadding("right", paddings.Right);
+        }
+
+        private void WritePadding(string elementName, float points)
+        {
+            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(points * 20));
+            c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+            c_FGR.WriteEndElement();
+        }
+
+        /// <summary>
+        /// A shd element when there is a fill, a pattern colour or a pattern: white is written as "auto"; a solid
+        /// pattern as "solid", no pattern as "clear", any other as "pct50".
+        /// </summary>
+        private void WriteShading(Color fill, Color color, TextureStyle texture)
+        {
+            if (fill.IsEmpty && color.IsEmpty && texture == TextureStyle.TextureNone)
+                return;
+            c_FGR.WriteStartElement("shd", WordprocessingNamespace);
+            c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace,
+                texture == TextureStyle.TextureNone ? "clear" : texture == TextureStyle.TextureSolid ? "solid" : "pct50");
+            if (!color.IsEmpty)
+                c_FGR.WriteAttributeString("color", WordprocessingNamespace, color.Name == "ffffff" ? "auto" : ColorText(color));
+            if (!fill.IsEmpty)
+                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, fill.Name == "ffffff" ? "auto" : ColorText(fill));
+            c_FGR.WriteEndElement();
+        }
+
+        private static string ColorText(Color color)
+        {
+            return (color.ToArgb() & 0xFFFFFF).ToString("X6", CultureInfo.InvariantCulture);
+        }
+
+        // ST_Underline's name for the style.
+        private static string UnderlineText(UnderlineStyle style)
+        {
+            switch (style)
+            {
+                case UnderlineStyle.Words: return "words";
+                case UnderlineStyle.Double: return "double";
+                case UnderlineStyle.Dotted: return "dotted";
+                case UnderlineStyle.Thick: return "thick";
+                case UnderlineStyle.Dash: return "dash";
+                case UnderlineStyle.DotDash: return "dotDash";
+                case UnderlineStyle.DotDotDash: return "dotDotDash";
+                case UnderlineStyle.Wavy: return "wave";
+            }
+            return "single";
+        }
+    }
+}
