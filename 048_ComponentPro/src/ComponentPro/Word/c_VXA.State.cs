@@ -189,6 +189,8 @@ namespace ComponentPro.Word
                 WriteValueElement("sz", halfPoints);
                 WriteValueElement("szCs", halfPoints);
             }
+            if (format.UnderlineStyle != UnderlineStyle.None)
+                WriteValueElement("u", UnderlineText(format.UnderlineStyle));
             if (!format.HighlightColor.IsEmpty)
             {
                 c_FGR.WriteStartElement("shd", WordprocessingNamespace);
@@ -197,8 +199,6 @@ namespace ComponentPro.Word
                 c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorText(format.HighlightColor));
                 c_FGR.WriteEndElement();
             }
-            if (format.UnderlineStyle != UnderlineStyle.None)
-                WriteValueElement("u", UnderlineText(format.UnderlineStyle));
             if (format.SubSuperScript != SubSuperScript.None)
                 WriteValueElement("vertAlign", format.SubSuperScript == SubSuperScript.SuperScript ? "superscript" : "subscript");
             c_FGR.WriteEndElement();
@@ -206,8 +206,8 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes the paragraph properties inside the pPr the caller opened, in schema order: keep with next, keep
-        /// lines, page break before, widow control, right-to-left, spacing (twips; a multiple in 240ths of a line),
-        /// indentation and alignment.
+        /// lines, page break before, widow control, a paragraph's list (numPr; a style's list the style writer writes
+        /// itself), right-to-left, spacing (twips; a multiple in 240ths of a line), indentation and alignment.
         /// </summary>
         private void c_PA0(ParagraphFormat format, Paragraph paragraph)
         {
@@ -217,6 +217,8 @@ namespace ComponentPro.Word
             WriteToggle("keepLines", format.Keep);
             WriteToggle("pageBreakBefore", format.PageBreakBefore);
             WriteValueElement("widowControl", format.WidowControl ? "1" : "0");
+            if (paragraph != null && paragraph.ListFormat.CurrentListStyle != null)
+                c_Y7W(c_QAZ(paragraph.ListFormat), paragraph.ListFormat.ListLevelNumber);
             WriteToggle("bidi", format.Bidi);
 
             c_FGR.WriteStartElement("spacing", WordprocessingNamespace);
@@ -282,8 +284,6 @@ namespace ComponentPro.Word
             c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(paragraph.StyleName))
                 WriteValueElement("pStyle", GetStyleId(paragraph.StyleName));
-            if (paragraph.ListFormat.CurrentListStyle != null)
-                c_Y7W(c_QAZ(paragraph.ListFormat), paragraph.ListFormat.ListLevelNumber);
             c_PA0(paragraph.ParagraphFormat, paragraph);
             c_VA0(paragraph.ParagraphBreakFormat);
             c_FGR.WriteEndElement();
@@ -382,8 +382,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes the table properties (inside tblPr or a row's tblPrEx): style, look, floating position, indent,
-        /// borders, shading, cell spacing, right-to-left, alignment and cell margins. A row's exception has no table.
+        /// Writes the table properties (inside tblPr, or a row's tblPrEx, which has no table) in schema order: style,
+        /// floating position and right-to-left (a table's only), alignment, cell spacing, indent, borders, shading
+        /// and cell margins.
         /// </summary>
         private void c_KC0(RowFormat format, Table table)
         {
@@ -393,6 +394,25 @@ namespace ComponentPro.Word
                     WriteValueElement("tblStyle", GetStyleId(table.StyleName));
                 if (format.WrapTextAround)
                     c_GD0(format.Positioning);
+                if (format.Bidi)
+                {
+                    c_FGR.WriteStartElement("bidiVisual", WordprocessingNamespace);
+                    c_FGR.WriteEndElement();
+                }
+            }
+            // In a right-to-left table the sides swap: Right is written as "left", the default as "right".
+            switch (format.HorizontalAlignment)
+            {
+                case RowAlignment.Right: WriteValueElement("jc", format.Bidi ? "left" : "right"); break;
+                case RowAlignment.Center: WriteValueElement("jc", "center"); break;
+                default: WriteValueElement("jc", format.Bidi ? "right" : "left"); break;
+            }
+            if (format.CellSpacing > 0)
+            {
+                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
+                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.CellSpacing * 20));
+                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                c_FGR.WriteEndElement();
             }
             if (format.LeftIndent != 0)
             {
@@ -405,25 +425,6 @@ namespace ComponentPro.Word
             WriteBorders(format.Borders, true);
             c_FGR.WriteEndElement();
             WriteShading(format.BackColor, Color.Empty, format.TextureStyle);
-            if (format.CellSpacing > 0)
-            {
-                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.CellSpacing * 20));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
-            }
-            // In a right-to-left table the sides swap: Right is written as "left", the default as "right".
-            if (format.Bidi)
-            {
-                c_FGR.WriteStartElement("bidiVisual", WordprocessingNamespace);
-                c_FGR.WriteEndElement();
-            }
-            switch (format.HorizontalAlignment)
-            {
-                case RowAlignment.Right: WriteValueElement("jc", format.Bidi ? "left" : "right"); break;
-                case RowAlignment.Center: WriteValueElement("jc", "center"); break;
-                default: WriteValueElement("jc", format.Bidi ? "right" : "left"); break;
-            }
             if (!format.Paddings.IsPaddingEmpty)
             {
                 c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
@@ -551,7 +552,7 @@ namespace ComponentPro.Word
             c_FGR.WriteEndElement();
         }
 
-        /// <summary>A table style's table properties (tblPr): band sizes, alignment, spacing, indent, borders, margins, shading.</summary>
+        /// <summary>A table style's table properties (tblPr): band sizes, alignment, spacing, indent, borders, shading, margins.</summary>
         private void c_FE0(c_OZA format)
         {
             c_FGR.WriteStartElement("tblPr", WordprocessingNamespace);
@@ -581,14 +582,14 @@ namespace ComponentPro.Word
                 WriteBorders(format.c_N4X, true);
                 c_FGR.WriteEndElement();
             }
+            if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
+                WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
             if (format.c_VFX(3) && !format.c_GDY.c_LVX)
             {
                 c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
                 WritePaddings(format.c_GDY);
                 c_FGR.WriteEndElement();
             }
-            if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
-                WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
             c_FGR.WriteEndElement();
         }
 
