@@ -156,15 +156,17 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes a run's properties (rPr): font, toggles, colour, spacing, size in half points, highlight,
-        /// underline and vertical alignment. A null format writes nothing.
+        /// Writes a run's properties (rPr) the format itself sets (c_FFX; what it inherits is left to its style and
+        /// the document defaults), in schema order: font, toggles (written off too where the format turns one off),
+        /// colour, spacing, position, size in half points, underline, shading, vertical alignment. A null format
+        /// writes nothing.
         /// </summary>
         private void c_VA0(CharacterFormat format)
         {
             if (format == null)
                 return;
             c_FGR.WriteStartElement("rPr", WordprocessingNamespace);
-            if (!string.IsNullOrEmpty(format.FontName))
+            if (format.c_FFX(2) && !string.IsNullOrEmpty(format.FontName))
             {
                 c_FGR.WriteStartElement("rFonts", WordprocessingNamespace);
                 c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, format.FontName);
@@ -172,94 +174,111 @@ namespace ComponentPro.Word
                 c_FGR.WriteAttributeString("cs", WordprocessingNamespace, format.FontName);
                 c_FGR.WriteEndElement();
             }
-            WriteToggle("b", format.Bold);
-            WriteToggle("i", format.Italic);
-            WriteToggle("caps", format.AllCaps);
-            WriteToggle("smallCaps", format.SmallCaps);
-            WriteToggle("strike", format.Strikeout);
-            WriteToggle("dstrike", format.DoubleStrike);
-            WriteToggle("vanish", format.Hidden);
-            if (!format.TextColor.IsEmpty)
-                WriteValueElement("color", ColorText(format.TextColor));
-            if (format.CharacterSpacing != 0)
+            WriteSetToggle(format, 4, "b", format.Bold);
+            WriteSetToggle(format, 5, "i", format.Italic);
+            WriteSetToggle(format, 54, "caps", format.AllCaps);
+            WriteSetToggle(format, 55, "smallCaps", format.SmallCaps);
+            WriteSetToggle(format, 6, "strike", format.Strikeout);
+            WriteSetToggle(format, 14, "dstrike", format.DoubleStrike);
+            WriteSetToggle(format, 53, "vanish", format.Hidden);
+            if (format.c_FFX(1))
+                WriteValueElement("color", format.TextColor.IsEmpty ? "auto" : ColorText(format.TextColor));
+            if (format.c_FFX(18))
                 WriteValueElement("spacing", c_LPC(format.CharacterSpacing * 20));
-            if (format.FontSize > 0)
+            if (format.c_FFX(11))
+                WriteValueElement("position", c_LPC(format.Position * 2));
+            if (format.c_FFX(3))
             {
                 string halfPoints = c_LPC(format.FontSize * 2);
                 WriteValueElement("sz", halfPoints);
                 WriteValueElement("szCs", halfPoints);
             }
-            if (format.UnderlineStyle != UnderlineStyle.None)
+            if (format.c_FFX(7))
                 WriteValueElement("u", UnderlineText(format.UnderlineStyle));
-            if (!format.HighlightColor.IsEmpty)
+            if (format.c_FFX(9) && !format.TextBackgroundColor.IsEmpty)
             {
                 c_FGR.WriteStartElement("shd", WordprocessingNamespace);
                 c_FGR.WriteAttributeString("val", WordprocessingNamespace, "clear");
                 c_FGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
-                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorText(format.HighlightColor));
+                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorText(format.TextBackgroundColor));
                 c_FGR.WriteEndElement();
             }
-            if (format.SubSuperScript != SubSuperScript.None)
-                WriteValueElement("vertAlign", format.SubSuperScript == SubSuperScript.SuperScript ? "superscript" : "subscript");
+            if (format.c_FFX(10))
+            {
+                switch (format.SubSuperScript)
+                {
+                    case SubSuperScript.SuperScript: WriteValueElement("vertAlign", "superscript"); break;
+                    case SubSuperScript.SubScript: WriteValueElement("vertAlign", "subscript"); break;
+                    default: WriteValueElement("vertAlign", "baseline"); break;
+                }
+            }
             c_FGR.WriteEndElement();
         }
 
         /// <summary>
-        /// Writes the paragraph properties inside the pPr the caller opened, in schema order: keep with next, keep
-        /// lines, page break before, widow control, a paragraph's list (numPr; a style's list the style writer writes
-        /// itself), right-to-left, spacing (twips; a multiple in 240ths of a line), indentation and alignment.
+        /// Writes the paragraph properties the format itself sets (c_FFX) inside the pPr the caller opened, in
+        /// schema order: keep with next, keep lines, page break before, widow control, a paragraph's list (numPr; a
+        /// style's list the style writer writes itself), right-to-left, spacing (twips; a multiple in 240ths of a
+        /// line), indentation and alignment.
         /// </summary>
         private void c_PA0(ParagraphFormat format, Paragraph paragraph)
         {
             if (format == null)
                 return;
-            WriteToggle("keepNext", format.KeepFollow);
-            WriteToggle("keepLines", format.Keep);
-            WriteToggle("pageBreakBefore", format.PageBreakBefore);
-            WriteValueElement("widowControl", format.WidowControl ? "1" : "0");
+            WriteSetToggle(format, ParagraphFormat.c_EDZ, "keepNext", format.KeepFollow);
+            WriteSetToggle(format, ParagraphFormat.c_FDZ, "keepLines", format.Keep);
+            WriteSetToggle(format, ParagraphFormat.c_GDZ, "pageBreakBefore", format.PageBreakBefore);
+            WriteSetToggle(format, ParagraphFormat.c_KDZ, "widowControl", format.WidowControl);
             if (paragraph != null && paragraph.ListFormat.CurrentListStyle != null)
                 c_Y7W(c_QAZ(paragraph.ListFormat), paragraph.ListFormat.ListLevelNumber);
-            WriteToggle("bidi", format.Bidi);
+            WriteSetToggle(format, ParagraphFormat.c_NEY, "bidi", format.Bidi);
 
-            c_FGR.WriteStartElement("spacing", WordprocessingNamespace);
-            c_FGR.WriteAttributeString("before", WordprocessingNamespace, c_LPC(format.BeforeSpacing * 20));
-            c_FGR.WriteAttributeString("after", WordprocessingNamespace, c_LPC(format.AfterSpacing * 20));
-            if (format.LineSpacing > 0)
+            bool before = format.c_FFX(ParagraphFormat.c_AEZ);
+            bool after = format.c_FFX(ParagraphFormat.c_CEZ);
+            bool line = format.c_FFX(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
+            if (before || after || line)
             {
-                switch (format.LineSpacingRule)
+                c_FGR.WriteStartElement("spacing", WordprocessingNamespace);
+                if (before)
+                    c_FGR.WriteAttributeString("before", WordprocessingNamespace, c_LPC(format.BeforeSpacing * 20));
+                if (after)
+                    c_FGR.WriteAttributeString("after", WordprocessingNamespace, c_LPC(format.AfterSpacing * 20));
+                if (line)
                 {
-                    case LineSpacingRule.Multiple:
-                        // The spacing counts points of a 12-point line: 12 is single spacing, 240 in the markup.
-                        c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
-                        c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
-                        break;
-                    case LineSpacingRule.Exactly:
-                        c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
-                        c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
-                        break;
-                    default:
-                        c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
-                        c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
-                        break;
+                    // A multiple counts points of a 12-point line: 12 is single spacing, 240 in the markup.
+                    c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
+                    c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace,
+                        format.LineSpacingRule == LineSpacingRule.Multiple ? "auto" : format.LineSpacingRule == LineSpacingRule.Exactly ? "exact" : "atLeast");
                 }
+                c_FGR.WriteEndElement();
             }
-            c_FGR.WriteEndElement();
 
-            c_FGR.WriteStartElement("ind", WordprocessingNamespace);
-            c_FGR.WriteAttributeString("left", WordprocessingNamespace, c_LPC(format.LeftIndent * 20));
-            c_FGR.WriteAttributeString("right", WordprocessingNamespace, c_LPC(format.RightIndent * 20));
-            if (format.FirstLineIndent >= 0)
-                c_FGR.WriteAttributeString("firstLine", WordprocessingNamespace, c_LPC(format.FirstLineIndent * 20));
-            else
-                c_FGR.WriteAttributeString("hanging", WordprocessingNamespace, c_LPC(-format.FirstLineIndent * 20));
-            c_FGR.WriteEndElement();
-
-            switch (format.HorizontalAlignment)
+            bool left = format.c_FFX(ParagraphFormat.c_UBZ);
+            bool right = format.c_FFX(ParagraphFormat.c_YDZ);
+            bool first = format.c_FFX(ParagraphFormat.c_ZDZ);
+            if (left || right || first)
             {
-                case HorizontalAlignment.Center: WriteValueElement("jc", "center"); break;
-                case HorizontalAlignment.Right: WriteValueElement("jc", "right"); break;
-                case HorizontalAlignment.Justify: WriteValueElement("jc", "both"); break;
-                default: WriteValueElement("jc", "left"); break;
+                c_FGR.WriteStartElement("ind", WordprocessingNamespace);
+                if (left)
+                    c_FGR.WriteAttributeString("left", WordprocessingNamespace, c_LPC(format.LeftIndent * 20));
+                if (right)
+                    c_FGR.WriteAttributeString("right", WordprocessingNamespace, c_LPC(format.RightIndent * 20));
+                if (first && format.FirstLineIndent >= 0)
+                    c_FGR.WriteAttributeString("firstLine", WordprocessingNamespace, c_LPC(format.FirstLineIndent * 20));
+                else if (first)
+                    c_FGR.WriteAttributeString("hanging", WordprocessingNamespace, c_LPC(-format.FirstLineIndent * 20));
+                c_FGR.WriteEndElement();
+            }
+
+            if (format.c_FFX(ParagraphFormat.c_WDZ))
+            {
+                switch (format.HorizontalAlignment)
+                {
+                    case HorizontalAlignment.Center: WriteValueElement("jc", "center"); break;
+                    case HorizontalAlignment.Right: WriteValueElement("jc", "right"); break;
+                    case HorizontalAlignment.Justify: WriteValueElement("jc", "both"); break;
+                    default: WriteValueElement("jc", "left"); break;
+                }
             }
         }
 
@@ -699,6 +718,17 @@ namespace ComponentPro.Word
             }
         }
 
+        // A toggle the format sets: on as the bare element, off with val 0.
+        private void WriteSetToggle(FormatBase format, int key, string elementName, bool on)
+        {
+            if (!format.c_FFX(key))
+                return;
+            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            if (!on)
+                c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, "0");
+            c_FGR.WriteEndElement();
+        }
+
         private void WriteMerge(string elementName, CellMerge merge)
         {
             if (merge == CellMerge.None)
@@ -816,6 +846,7 @@ namespace ComponentPro.Word
         {
             switch (style)
             {
+                case UnderlineStyle.None: return "none";
                 case UnderlineStyle.Words: return "words";
                 case UnderlineStyle.Double: return "double";
                 case UnderlineStyle.Dotted: return "dotted";
