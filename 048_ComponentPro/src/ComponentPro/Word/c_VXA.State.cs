@@ -182,7 +182,7 @@ namespace ComponentPro.Word
             WriteSetToggle(format, 14, "dstrike", format.DoubleStrike);
             WriteSetToggle(format, 53, "vanish", format.Hidden);
             if (format.c_FFX(1))
-                WriteValueElement("color", format.TextColor.IsEmpty ? "auto" : ColorText(format.TextColor));
+                WriteValueElement("color", format.TextColor.IsEmpty ? "auto" : ColorHandler.ConvertFromColor(format.TextColor));
             if (format.c_FFX(18))
                 WriteValueElement("spacing", c_LPC(format.CharacterSpacing * 20));
             if (format.c_FFX(11))
@@ -200,7 +200,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteStartElement("shd", WordprocessingNamespace);
                 c_FGR.WriteAttributeString("val", WordprocessingNamespace, "clear");
                 c_FGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
-                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorText(format.TextBackgroundColor));
+                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorHandler.ConvertFromColor(format.TextBackgroundColor));
                 c_FGR.WriteEndElement();
             }
             if (format.c_FFX(10))
@@ -536,10 +536,10 @@ namespace ComponentPro.Word
                 c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(cell.Width * 20));
                 c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
                 c_FGR.WriteEndElement();
-                // A table whose grid was not read works its spans out from the cell widths. The columns the row's
-                // gridBefore already covers are taken off.
-                Table table = cell.OwnerRow.c_MOW;
-                int span = table.c_LUX.c_CWX ? cell.GridSpan : c_FD0(cell);
+                // A cell with no span of its own has it worked out from its width over the table's grid (c_FD0,
+                // which keeps it in the cell for the cells after it). The columns the row's gridBefore already
+                // covers are taken off.
+                int span = cell.GridSpan > 1 ? cell.GridSpan : c_FD0(cell);
                 int skipped = Math.Max(0, c_YTY(cell.OwnerRow) - cell.c_GMW());
                 if (span - skipped > 1)
                     WriteValueElement("gridSpan", (span - skipped).ToString(CultureInfo.InvariantCulture));
@@ -776,7 +776,7 @@ namespace ComponentPro.Word
             c_FGR.WriteAttributeString("val", WordprocessingNamespace, BorderText(border.BorderType));
             c_FGR.WriteAttributeString("sz", WordprocessingNamespace, c_LPC(border.LineWidth * 8));
             c_FGR.WriteAttributeString("space", WordprocessingNamespace, c_LPC(border.Space));
-            c_FGR.WriteAttributeString("color", WordprocessingNamespace, border.Color.IsEmpty ? "auto" : ColorText(border.Color));
+            c_FGR.WriteAttributeString("color", WordprocessingNamespace, border.Color.IsEmpty ? "auto" : ColorHandler.ConvertFromColor(border.Color));
             c_FGR.WriteEndElement();
         }
 
@@ -830,15 +830,10 @@ namespace ComponentPro.Word
             c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace,
                 texture == TextureStyle.TextureNone ? "clear" : texture == TextureStyle.TextureSolid ? "solid" : "pct50");
             if (!color.IsEmpty)
-                c_FGR.WriteAttributeString("color", WordprocessingNamespace, color.Name == "ffffff" ? "auto" : ColorText(color));
+                c_FGR.WriteAttributeString("color", WordprocessingNamespace, color.Name == "ffffff" ? "auto" : ColorHandler.ConvertFromColor(color));
             if (!fill.IsEmpty)
-                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, fill.Name == "ffffff" ? "auto" : ColorText(fill));
+                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, fill.Name == "ffffff" ? "auto" : ColorHandler.ConvertFromColor(fill));
             c_FGR.WriteEndElement();
-        }
-
-        private static string ColorText(Color color)
-        {
-            return (color.ToArgb() & 0xFFFFFF).ToString("X6", CultureInfo.InvariantCulture);
         }
 
         // ST_Underline's name for the style.
