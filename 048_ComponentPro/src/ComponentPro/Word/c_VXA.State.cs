@@ -158,7 +158,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Writes a run's properties (rPr) the format itself sets (c_FFX; what it inherits is left to its style and
         /// the document defaults), in schema order: font, toggles (written off too where the format turns one off),
-        /// colour, spacing, position, size in half points, underline, shading, vertical alignment. A null format
+        /// colour, spacing, position, sizes in half points, underline, shading, vertical alignment. A null format
         /// writes nothing.
         /// </summary>
         private void c_VA0(CharacterFormat format)
@@ -188,11 +188,9 @@ namespace ComponentPro.Word
             if (format.c_FFX(11))
                 WriteValueElement("position", c_LPC(format.Position * 2));
             if (format.c_FFX(3))
-            {
-                string halfPoints = c_LPC(format.FontSize * 2);
-                WriteValueElement("sz", halfPoints);
-                WriteValueElement("szCs", halfPoints);
-            }
+                WriteValueElement("sz", c_LPC(format.FontSize * 2));
+            if (format.c_FFX(62))
+                WriteValueElement("szCs", c_LPC(format.FontSizeBidi * 2));
             if (format.c_FFX(7))
                 WriteValueElement("u", UnderlineText(format.UnderlineStyle));
             if (format.c_FFX(9) && !format.TextBackgroundColor.IsEmpty)
@@ -481,6 +479,8 @@ namespace ComponentPro.Word
         private void c_SC0(TableRow row)
         {
             Table table = row.c_MOW;
+            if (string.IsNullOrEmpty(table.StyleName))
+                return;
             c_A1A style = c_E7Q.Styles.FindByName(table.StyleName) as c_A1A;
             if (style == null || style.c_EVY.Count == 0)
                 return;
