@@ -415,7 +415,7 @@ internal partial class c_VXA
 		{
 			if (dictionary.ContainsKey(style.Name))
 			{
-				// A renamed style is flagged so that WriteStyle marks it custom="1" rather than
+				// A renamed style is flagged so that WriteStyle marks it customStyle="1" rather than
 				// default="1".
 				style.c_JAZ = true;
 				string name = style.Name;
@@ -460,10 +460,10 @@ internal partial class c_VXA
 		}
 		c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", styleType);
-		// custom and default exclude each other, and a renamed duplicate always takes custom.
+		// customStyle and default exclude each other, and a renamed duplicate always takes customStyle.
 		if (style.c_JAZ)
 		{
-			c_FGR.WriteAttributeString("custom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			c_FGR.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 		}
 		else if (IsDefaultStyle(style))
 		{
@@ -497,11 +497,6 @@ internal partial class c_VXA
 		c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", name);
 		c_FGR.WriteEndElement();
-		if (style.c_V3W)
-		{
-			c_FGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
-		}
 		// The base style's id is resolved the same way as this style's own id, so basedOn points
 		// at the styleId that was actually written.
 		if (style.c_Z3W != null)
@@ -545,6 +540,11 @@ internal partial class c_VXA
 		if (style.c_X3W)
 		{
 			c_FGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			c_FGR.WriteEndElement();
+		}
+		if (style.c_V3W)
+		{
+			c_FGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			c_FGR.WriteEndElement();
 		}
 		if (style is ParagraphStyle)

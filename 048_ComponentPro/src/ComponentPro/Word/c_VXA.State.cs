@@ -400,8 +400,8 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes the table properties (inside tblPr, or a row's tblPrEx, which has no table) in schema order: style,
-        /// floating position and right-to-left (a table's only), alignment, cell spacing, indent, borders, shading
-        /// and cell margins.
+        /// floating position, right-to-left and width (c_MC0; a table's only), alignment, cell spacing, indent,
+        /// borders, shading and cell margins.
         /// </summary>
         private void c_KC0(RowFormat format, Table table)
         {
@@ -416,6 +416,7 @@ namespace ComponentPro.Word
                     c_FGR.WriteStartElement("bidiVisual", WordprocessingNamespace);
                     c_FGR.WriteEndElement();
                 }
+                c_MC0(table);
             }
             // In a right-to-left table the sides swap: Right is written as "left", the default as "right".
             switch (format.HorizontalAlignment)

@@ -83,8 +83,6 @@ namespace ComponentPro.Word
                 }
             }
 
-            c_MC0(table);
-
             c_FGR.WriteEndElement();
 
             c_GA0(table);
