@@ -59,13 +59,13 @@ namespace ComponentPro.Word
         private List<int> c_NMY = new List<int>();
 
         /// <summary>
-        /// A paragraph held back to go before, or (with c_VK0 set) its first item into, the next body item (c_Z8Z).
+        /// A paragraph held back to go before, or (with pendingIntoNext set) its first item into, the next body item (c_Z8Z).
         /// </summary>
-        private Paragraph c_UK0;
-        private bool c_VK0;
+        private Paragraph pendingParagraph;
+        private bool pendingIntoNext;
 
         /// <summary>The id of the next revision mark (c_UC0).</summary>
-        private int c_WK0;
+        private int revisionId;
 
         internal c_VXA(WordDocument document)
         {
@@ -112,7 +112,7 @@ namespace ComponentPro.Word
         private void c_UC0(string elementName)
         {
             c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
-            c_FGR.WriteAttributeString("id", WordprocessingNamespace, (c_WK0++).ToString(CultureInfo.InvariantCulture));
+            c_FGR.WriteAttributeString("id", WordprocessingNamespace, (revisionId++).ToString(CultureInfo.InvariantCulture));
             string author = c_E7Q.BuiltinDocumentProperties != null ? c_E7Q.BuiltinDocumentProperties.Author : string.Empty;
             c_FGR.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
         }
@@ -355,29 +355,29 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// After the item before index is written: a held-back paragraph (c_UK0) goes into the items, its first item
-        /// into the next paragraph when c_VK0 asks so, else the paragraph itself before the next item (or at the end).
+        /// After the item before index is written: a held-back paragraph (pendingParagraph) goes into the items, its first item
+        /// into the next paragraph when pendingIntoNext asks so, else the paragraph itself before the next item (or at the end).
         /// Both are cleared, so a second call does nothing.
         /// </summary>
         private void c_Z8Z(BodyItemCollection items, int index)
         {
-            if (c_UK0 == null)
+            if (pendingParagraph == null)
                 return;
             BodyItem next = index < items.Count ? items[index] : null;
-            if (c_VK0 && next is Paragraph)
+            if (pendingIntoNext && next is Paragraph)
             {
-                (next as Paragraph).Items.Insert(0, c_UK0.Items[0]);
+                (next as Paragraph).Items.Insert(0, pendingParagraph.Items[0]);
             }
             else
             {
-                Paragraph copy = c_UK0.Clone() as Paragraph;
+                Paragraph copy = pendingParagraph.Clone() as Paragraph;
                 if (next != null)
                     items.Insert(index, copy);
                 else
                     items.Add(copy);
             }
-            c_UK0 = null;
-            c_VK0 = false;
+            pendingParagraph = null;
+            pendingIntoNext = false;
         }
 
         /// <summary>
