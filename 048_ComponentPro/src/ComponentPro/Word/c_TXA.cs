@@ -7,7 +7,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    class c_TXA : c_RXA
+    partial class c_TXA : c_RXA
     {
         public c_TXA()
         {
@@ -155,8 +155,9 @@ namespace ComponentPro.Word
         private void AddEntry(string entryName, Stream stream)
         {
             // Unlike the byte[] overload, this overload has no duplicate check, so callers adding
-            // streams must not add the same name twice.
-            zipFile.c_WTM(entryName, stream, true,
+            // streams must not add the same name twice. The streams copied from the source package stay
+            // open: c_K4 copies the data at once, and the package is read again (related parts, later saves).
+            zipFile.c_WTM(entryName, stream, false,
                 FileAttributes.Archive);
         }
 
@@ -979,7 +980,7 @@ namespace ComponentPro.Word
                     entry = new DictionaryEntry(type, target);
                     relationships.Add(id, entry);
                 }
-            } while (reader.LocalName != c_SRY);
+            } while (!reader.EOF && reader.LocalName != c_SRY);
         }
 
         private void CopyPackage(c_TYA package)
