@@ -8,6 +8,11 @@ namespace ComponentPro.Word
 {
     partial class c_TXA
     {
+        /// <summary>
+        /// The extensions the content types part has a Default element for.
+        /// </summary>
+        readonly System.Collections.Generic.HashSet<string> defaultExtensions = new System.Collections.Generic.HashSet<string>();
+
         // Part names.
         const string c_OQZ = "word\\document.xml";
         const string c_PQZ = "word\\styles.xml";

@@ -332,6 +332,7 @@ namespace ComponentPro.Word
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
             xmlWriter.WriteStartElement(c_LTZ, c_KTZ);
+            defaultExtensions.Clear();
             WriteDefault(partStream, "xml", c_KSZ);
             WriteDefault(partStream, "rels", c_USZ);
             WriteImageDefaults();
@@ -459,6 +460,12 @@ namespace ComponentPro.Word
 
         private void WriteDefault(MemoryStream stream, string extension, string contentType)
         {
+            // An extension has one Default in a package (a second one, as for "xlsx" with charts and an
+            // embedded workbook, makes the package unreadable): the first written stands.
+            if (!defaultExtensions.Add(extension))
+            {
+                return;
+            }
             xmlWriter.WriteStartElement(c_PTZ);
             xmlWriter.WriteAttributeString(c_RTZ, extension);
             xmlWriter.WriteAttributeString(c_STZ, contentType);
@@ -1034,8 +1041,8 @@ namespace ComponentPro.Word
         //word/embeddings/?.(bin, xlsx), word/media/
         private void WriteEmbeddingOverrides(MemoryStream stream)
         {
-            // The xlsx Default is written here as well as possibly in WriteEmbeddingDefaults, so
-            // [Content_Types].xml can contain that extension twice.
+            // The xlsx Default is asked for here as well as possibly in WriteEmbeddingDefaults;
+            // WriteDefault writes it once.
             if (partWriter.c_AOY.Count > 0)
             {
                 WriteDefault(stream, "xlsx", c_ATZ);
