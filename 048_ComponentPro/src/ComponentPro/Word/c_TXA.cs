@@ -732,9 +732,9 @@ namespace ComponentPro.Word
             bool hasExternal = partWriter.c_JOY.ContainsKey(id);
             bool hasImages = partWriter.c_BOY.ContainsKey(id);
 
-            // A relationships part is produced only when there are pictures or external links.
-            // Image relationships or entry relationships alone do not cause one to be created.
-            if (hasPictures || hasExternal)
+            // A relationships part is produced when the part refers to anything: pictures, external
+            // links, linked images or relationships copied with its content (a chart in a header).
+            if (hasPictures || hasExternal || hasImages || partWriter.c_WSX.ContainsKey(id))
             {
                 partStream = new MemoryStream();
                 xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
