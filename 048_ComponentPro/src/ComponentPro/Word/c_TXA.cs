@@ -154,6 +154,12 @@ namespace ComponentPro.Word
 
         private void AddEntry(string entryName, Stream stream)
         {
+            // A part the part writer did not produce (the numbering of a document without lists) is
+            // not added as an empty entry.
+            if (stream == null)
+            {
+                return;
+            }
             // Unlike the byte[] overload, this overload has no duplicate check, so callers adding
             // streams must not add the same name twice. The streams copied from the source package stay
             // open: c_K4 copies the data at once, and the package is read again (related parts, later saves).
