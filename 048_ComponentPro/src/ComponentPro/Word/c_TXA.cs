@@ -7,7 +7,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    class c_TXA : c_RXA
+    partial class c_TXA : c_RXA
     {
         public c_TXA()
         {
@@ -154,9 +154,16 @@ namespace ComponentPro.Word
 
         private void AddEntry(string entryName, Stream stream)
         {
+            // A part the part writer did not produce (the numbering of a document without lists) is
+            // not added as an empty entry.
+            if (stream == null)
+            {
+                return;
+            }
             // Unlike the byte[] overload, this overload has no duplicate check, so callers adding
-            // streams must not add the same name twice.
-            zipFile.c_WTM(entryName, stream, true,
+            // streams must not add the same name twice. The streams copied from the source package stay
+            // open: c_K4 copies the data at once, and the package is read again (related parts, later saves).
+            zipFile.c_WTM(entryName, stream, false,
                 FileAttributes.Archive);
         }
 
@@ -331,6 +338,7 @@ namespace ComponentPro.Word
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
             xmlWriter.WriteStartElement(c_LTZ, c_KTZ);
+            defaultExtensions.Clear();
             WriteDefault(partStream, "xml", c_KSZ);
             WriteDefault(partStream, "rels", c_USZ);
             WriteImageDefaults();
@@ -458,6 +466,12 @@ namespace ComponentPro.Word
 
         private void WriteDefault(MemoryStream stream, string extension, string contentType)
         {
+            // An extension has one Default in a package (a second one, as for "xlsx" with charts and an
+            // embedded workbook, makes the package unreadable): the first written stands.
+            if (!defaultExtensions.Add(extension))
+            {
+                return;
+            }
             xmlWriter.WriteStartElement(c_PTZ);
             xmlWriter.WriteAttributeString(c_RTZ, extension);
             xmlWriter.WriteAttributeString(c_STZ, contentType);
@@ -724,9 +738,9 @@ namespace ComponentPro.Word
             bool hasExternal = partWriter.c_JOY.ContainsKey(id);
             bool hasImages = partWriter.c_BOY.ContainsKey(id);
 
-            // A relationships part is produced only when there are pictures or external links.
-            // Image relationships or entry relationships alone do not cause one to be created.
-            if (hasPictures || hasExternal)
+            // A relationships part is produced when the part refers to anything: pictures, external
+            // links, linked images or relationships copied with its content (a chart in a header).
+            if (hasPictures || hasExternal || hasImages || partWriter.c_WSX.ContainsKey(id))
             {
                 partStream = new MemoryStream();
                 xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
@@ -979,7 +993,7 @@ namespace ComponentPro.Word
                     entry = new DictionaryEntry(type, target);
                     relationships.Add(id, entry);
                 }
-            } while (reader.LocalName != c_SRY);
+            } while (!reader.EOF && reader.LocalName != c_SRY);
         }
 
         private void CopyPackage(c_TYA package)
@@ -1033,8 +1047,8 @@ namespace ComponentPro.Word
         //word/embeddings/?.(bin, xlsx), word/media/
         private void WriteEmbeddingOverrides(MemoryStream stream)
         {
-            // The xlsx Default is written here as well as possibly in WriteEmbeddingDefaults, so
-            // [Content_Types].xml can contain that extension twice.
+            // The xlsx Default is asked for here as well as possibly in WriteEmbeddingDefaults;
+            // WriteDefault writes it once.
             if (partWriter.c_AOY.Count > 0)
             {
                 WriteDefault(stream, "xlsx", c_ATZ);
