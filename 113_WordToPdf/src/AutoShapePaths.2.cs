@@ -10,7 +10,9 @@ using System.Drawing.Text;
 internal partial class AutoShapePaths
 
 {
+#if WORD_DUPLICATE // the same field stands in AutoShapePaths.cs, which is kept
     private RectangleF bounds;
+#endif
 
     /// <summary>
     /// Each shape asks for its own guide table; every key read below must be present in it, or the

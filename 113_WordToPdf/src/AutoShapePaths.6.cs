@@ -13,7 +13,7 @@ internal partial class AutoShapePaths
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[12];
         // Vertex order runs clockwise from the upper left; reordering the array changes the
-        // outline because c_51d25de1 joins the points in sequence.
+        // outline because AddLines joins the points in sequence.
         points[0] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Y + bounds.Height / 4f);
         points[1] = new System.Drawing.PointF(bounds.X + guides["sx2"], bounds.Y + guides["sy1"]);
         // The top tip sits at the horizontal centre; for a box 200 wide at X = 50 it lands at 150.
@@ -27,7 +27,7 @@ internal partial class AutoShapePaths
         points[9] = new System.Drawing.PointF(bounds.X + guides["sx2"], bounds.Y + guides["sy2"]);
         points[10] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]);
         points[11] = new System.Drawing.PointF(bounds.X + guides["sx1"], bounds.Y + bounds.Height / 2f);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         // Closing the figure joins the last vertex back to the first, so the start point is not
         // repeated in the array.
         path.CloseFigure();
@@ -60,7 +60,7 @@ internal partial class AutoShapePaths
         points[11] = new System.Drawing.PointF(bounds.X + bounds.Width / 2f, bounds.Y + guides["sy4"]);
         points[12] = new System.Drawing.PointF(bounds.X + guides["x3"], bounds.Y + guides["y3"]);
         points[13] = new System.Drawing.PointF(bounds.X + guides["sx2"], bounds.Y + guides["sy3"]);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }
@@ -93,7 +93,7 @@ internal partial class AutoShapePaths
         points[13] = new System.Drawing.PointF(bounds.X + guides["sx2"], bounds.Y + guides["sy4"]);
         points[14] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]);
         points[15] = new System.Drawing.PointF(bounds.X + guides["sx1"], bounds.Y + guides["sy3"]);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }
@@ -114,7 +114,7 @@ internal partial class AutoShapePaths
         barPoints[1] = new System.Drawing.PointF(bounds.X + System.Math.Min(bounds.Width, bounds.Height) / 32f, bounds.Y + guides["y1"]);
         barPoints[2] = new System.Drawing.PointF(bounds.X + System.Math.Min(bounds.Width, bounds.Height) / 32f, bounds.Y + guides["y2"]);
         barPoints[3] = new System.Drawing.PointF(bounds.X, bounds.Y + guides["y2"]);
-        barTarget.c_51d25de1(barPoints);
+        barTarget.AddLines(barPoints);
         path.CloseFigure();
         ComponentPro.Pdf.Graphics.PdfPath stripeTarget = path;
         System.Drawing.PointF[] stripePoints = new System.Drawing.PointF[4];
@@ -124,7 +124,7 @@ internal partial class AutoShapePaths
         stripePoints[1] = new System.Drawing.PointF(bounds.X + System.Math.Min(bounds.Width, bounds.Height) / 8f, bounds.Y + guides["y1"]);
         stripePoints[2] = new System.Drawing.PointF(bounds.X + System.Math.Min(bounds.Width, bounds.Height) / 8f, bounds.Y + guides["y2"]);
         stripePoints[3] = new System.Drawing.PointF(bounds.X + System.Math.Min(bounds.Width, bounds.Height) / 16f, bounds.Y + guides["y2"]);
-        stripeTarget.c_51d25de1(stripePoints);
+        stripeTarget.AddLines(stripePoints);
         path.CloseFigure();
         ComponentPro.Pdf.Graphics.PdfPath arrowTarget = path;
         System.Drawing.PointF[] arrowPoints = new System.Drawing.PointF[7];
@@ -139,7 +139,7 @@ internal partial class AutoShapePaths
         arrowPoints[4] = new System.Drawing.PointF(bounds.X + guides["x5"], bounds.Bottom);
         arrowPoints[5] = new System.Drawing.PointF(bounds.X + guides["x5"], bounds.Y + guides["y2"]);
         arrowPoints[6] = new System.Drawing.PointF(bounds.X + guides["x4"], bounds.Y + guides["y2"]);
-        arrowTarget.c_51d25de1(arrowPoints);
+        arrowTarget.AddLines(arrowPoints);
         path.CloseFigure();
         return path;
     }
@@ -158,9 +158,9 @@ internal partial class AutoShapePaths
         initialPoints[1] = new System.Drawing.PointF(bounds.X + guides["x15"], bounds.Y + guides["y18"]);
         initialPoints[2] = new System.Drawing.PointF(bounds.X + guides["x15"], bounds.Y + guides["y14"]);
         points = initialPoints;
-        // c_51d25de1 must consume the points before the array is overwritten below. If it kept a
+        // AddLines must consume the points before the array is overwritten below. If it kept a
         // reference to the array instead of the values, earlier triangles would change too.
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         // The ref locals write straight into the shared array, so after this point the array no
         // longer holds the first triangle.
@@ -170,7 +170,7 @@ internal partial class AutoShapePaths
         second2 = new System.Drawing.PointF(bounds.X + guides["x16"], bounds.Y + guides["y13"]);
         ref System.Drawing.PointF third2=ref points[2];
         third2 = new System.Drawing.PointF(bounds.X + guides["x17"], bounds.Y + guides["y12"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         ref System.Drawing.PointF first3=ref points[0];
         // The cardinal triangles have their apex at an edge midpoint; the diagonal ones use the
@@ -180,7 +180,7 @@ internal partial class AutoShapePaths
         second3 = new System.Drawing.PointF(bounds.X + guides["x18"], bounds.Y + guides["y10"]);
         ref System.Drawing.PointF third3=ref points[2];
         third3 = new System.Drawing.PointF(bounds.X + guides["x14"], bounds.Y + guides["y10"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         ref System.Drawing.PointF first4=ref points[0];
         first4 = new System.Drawing.PointF(bounds.X + guides["ox2"], bounds.Y + guides["oy1"]);
@@ -188,7 +188,7 @@ internal partial class AutoShapePaths
         second4 = new System.Drawing.PointF(bounds.X + guides["x13"], bounds.Y + guides["y12"]);
         ref System.Drawing.PointF third4=ref points[2];
         third4 = new System.Drawing.PointF(bounds.X + guides["x12"], bounds.Y + guides["y13"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         ref System.Drawing.PointF first5=ref points[0];
         first5 = new System.Drawing.PointF(bounds.X, bounds.Y + bounds.Height / 2f);
@@ -196,7 +196,7 @@ internal partial class AutoShapePaths
         second5 = new System.Drawing.PointF(bounds.X + guides["x10"], bounds.Y + guides["y14"]);
         ref System.Drawing.PointF third5=ref points[2];
         third5 = new System.Drawing.PointF(bounds.X + guides["x10"], bounds.Y + guides["y18"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         ref System.Drawing.PointF first6=ref points[0];
         first6 = new System.Drawing.PointF(bounds.X + guides["ox2"], bounds.Y + guides["oy2"]);
@@ -204,7 +204,7 @@ internal partial class AutoShapePaths
         second6 = new System.Drawing.PointF(bounds.X + guides["x12"], bounds.Y + guides["y17"]);
         ref System.Drawing.PointF third6=ref points[2];
         third6 = new System.Drawing.PointF(bounds.X + guides["x13"], bounds.Y + guides["y16"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         ref System.Drawing.PointF first7=ref points[0];
         first7 = new System.Drawing.PointF(bounds.X + bounds.Width / 2f, bounds.Bottom);
@@ -212,7 +212,7 @@ internal partial class AutoShapePaths
         second7 = new System.Drawing.PointF(bounds.X + guides["x14"], bounds.Y + guides["y15"]);
         ref System.Drawing.PointF third7=ref points[2];
         third7 = new System.Drawing.PointF(bounds.X + guides["x18"], bounds.Y + guides["y15"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         ref System.Drawing.PointF first8=ref points[0];
         first8 = new System.Drawing.PointF(bounds.X + guides["ox1"], bounds.Y + guides["oy2"]);
@@ -220,7 +220,7 @@ internal partial class AutoShapePaths
         second8 = new System.Drawing.PointF(bounds.X + guides["x17"], bounds.Y + guides["y16"]);
         ref System.Drawing.PointF third8=ref points[2];
         third8 = new System.Drawing.PointF(bounds.X + guides["x16"], bounds.Y + guides["y17"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         path.CloseFigure();
         // The ellipse is placed from x19 and centred vertically; hR is a half-height, so the
         // height is 2 * hR and the top is the middle minus hR. With Height 100 and hR 10, the top
@@ -242,7 +242,7 @@ internal partial class AutoShapePaths
         path.AddArc(bounds.X, bounds.Y, bounds.Width, bounds.Height, 180f, 90f);
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[7];
-        // The first three points are identical; with c_a81d3484 they make the curve start tangent
+        // The first three points are identical; with AddBeziers they make the curve start tangent
         // at the arc's end at (x2, top).
         points[0] = new System.Drawing.PointF(bounds.X + guides["x2"], bounds.Y);
         points[1] = new System.Drawing.PointF(bounds.X + guides["x2"], bounds.Y);
@@ -253,7 +253,7 @@ internal partial class AutoShapePaths
         points[4] = new System.Drawing.PointF(bounds.Right, bounds.Y + guides["y2"]);
         points[5] = new System.Drawing.PointF(bounds.Right, bounds.Y + guides["y2"]);
         points[6] = new System.Drawing.PointF(bounds.Right, bounds.Y + bounds.Height / 2f);
-        target.c_a81d3484(points);
+        target.AddBeziers(points);
         // Arcs measured clockwise from 0 at the right: 0 to 90 covers the lower right and 90 to
         // 180 the lower left, returning to the start at the left midpoint.
         path.AddArc(bounds.X, bounds.Y, bounds.Width, bounds.Height, 0f, 90f);
@@ -276,7 +276,7 @@ internal partial class AutoShapePaths
         points[1] = new System.Drawing.PointF(bounds.X + guides["x2"], bounds.Y);
         points[2] = new System.Drawing.PointF(bounds.X + guides["x3"], bounds.Y);
         points[3] = new System.Drawing.PointF(bounds.Right, bounds.Bottom);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }
@@ -294,7 +294,7 @@ internal partial class AutoShapePaths
         points[0] = new System.Drawing.PointF(bounds.X, bounds.Bottom);
         points[1] = new System.Drawing.PointF(bounds.X + guides["x2"], bounds.Y);
         points[2] = new System.Drawing.PointF(bounds.Right, bounds.Bottom);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }
@@ -320,7 +320,7 @@ internal partial class AutoShapePaths
         points[8] = new System.Drawing.PointF(bounds.Right, bounds.Y + guides["y2"]);
         points[9] = new System.Drawing.PointF(bounds.Right, bounds.Bottom);
         points[10] = new System.Drawing.PointF(bounds.X, bounds.Bottom);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }
@@ -342,7 +342,7 @@ internal partial class AutoShapePaths
         points[4] = new System.Drawing.PointF(bounds.X + guides["x2"], bounds.Bottom);
         points[5] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Bottom);
         points[6] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }
@@ -367,7 +367,7 @@ internal partial class AutoShapePaths
         points[7] = new System.Drawing.PointF(bounds.X, bounds.Y + guides["y3"]);
         points[8] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Y + guides["y3"]);
         points[9] = new System.Drawing.PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]);
-        target.c_51d25de1(points);
+        target.AddLines(points);
         path.CloseFigure();
         return path;
     }

@@ -58,7 +58,7 @@ internal partial class AutoShapePaths {
         points[3] = new PointF(bounds.X + guides["x4"], bounds.Y + guides["y4"]);
         points[4] = new PointF(bounds.X + guides["x4"], bounds.Y + guides["y3"]);
         points[5] = new PointF(bounds.X + guides["x3"], bounds.Y + guides["y3"]);
-        path.c_51d25de1(points);
+        path.AddLines(points);
         // A zero radius would give the arc below an empty rectangle. One unit stands in for zero
         // so that the arc keeps a size. This writes into the guides dictionary returned for this
         // call.
@@ -97,7 +97,7 @@ internal partial class AutoShapePaths {
     internal PdfPath CreateNotchedPolygonPath() {
         Dictionary<string, float> guides = c_66610859(AutoShapeType.BentUpArrow);
         PdfPath path = new PdfPath();
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x3"], bounds.Y), new PointF(bounds.Right, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom) });
+        path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x3"], bounds.Y), new PointF(bounds.Right, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom) });
         path.CloseFigure();
         return path;
     }
@@ -105,11 +105,11 @@ internal partial class AutoShapePaths {
     internal PdfPath CreateFramePath() {
         Dictionary<string, float> guides = c_66610859(AutoShapeType.Bevel);
         PdfPath path = new PdfPath();
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Bottom), new PointF(bounds.Left, bounds.Bottom) });
+        path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Bottom), new PointF(bounds.Left, bounds.Bottom) });
         path.CloseFigure();
         // The inner face uses x1 as the top inset as well as the left inset. Its top edge
         // therefore sits x1 below the top of the bounds, not y1.
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X + guides["x1"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]) });
+        path.AddLines(new PointF[] { new PointF(bounds.X + guides["x1"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]) });
         path.CloseFigure();
         // The four corner diagonals are separate closed figures. Each joins an outer corner to the
         // matching corner of the inner face.
@@ -167,7 +167,7 @@ internal partial class AutoShapePaths {
         Dictionary<string, float> guides = c_66610859(AutoShapeType.Chevron);
         PdfPath path = new PdfPath();
         // The right tip sits at half the height. The left notch at x1 mirrors it.
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y), new PointF(bounds.Right, bounds.Y + bounds.Height / 2f), new PointF(bounds.X + guides["x2"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Y + bounds.Height / 2f) });
+        path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y), new PointF(bounds.Right, bounds.Y + bounds.Height / 2f), new PointF(bounds.X + guides["x2"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Y + bounds.Height / 2f) });
         path.CloseFigure();
         return path;
     }
@@ -286,7 +286,7 @@ internal partial class AutoShapePaths {
     internal PdfPath CreateCrossPath() {
         Dictionary<string, float> guides = c_66610859(AutoShapeType.Plus);
         PdfPath path = new PdfPath();
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X, bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x1"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y + guides["x1"]), new PointF(bounds.Right, bounds.Y + guides["x1"]), new PointF(bounds.Right, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]), new PointF(bounds.X, bounds.Y + guides["y2"]) });
+        path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x1"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y + guides["x1"]), new PointF(bounds.Right, bounds.Y + guides["x1"]), new PointF(bounds.Right, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]), new PointF(bounds.X, bounds.Y + guides["y2"]) });
         path.CloseFigure();
         return path;
     }
@@ -296,11 +296,11 @@ internal partial class AutoShapePaths {
         PdfPath path = new PdfPath();
         // The outer outline cuts the top-left corner by y1 on both axes and the bottom-right
         // corner by x4 and y4.
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["y1"], bounds.Y), new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Y + guides["y4"]), new PointF(bounds.X + guides["x4"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom) });
+        path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["y1"], bounds.Y), new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Y + guides["y4"]), new PointF(bounds.X + guides["x4"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom) });
         path.CloseFigure();
         // The second figure is left open. It returns to (x4, y1) after reaching the top-right
         // corner, drawing both inner edges of the front face.
-        path.c_51d25de1(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.Right, bounds.Y), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Bottom) });
+        path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.Right, bounds.Y), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Bottom) });
         return path;
     }
 
@@ -309,7 +309,7 @@ internal partial class AutoShapePaths {
         PdfPath path = new PdfPath();
         // Seven points are passed, the start point followed by two groups of three. That is the
         // count a chain of cubic Béziers with two segments needs.
-        path.c_a81d3484(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.X + guides["x1"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y + bounds.Height / 4f), new PointF(bounds.X + guides["x2"], bounds.Y + bounds.Height / 2f), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y3"]), new PointF(bounds.X + guides["x3"], bounds.Bottom), new PointF(bounds.Right, bounds.Bottom) });
+        path.AddBeziers(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.X + guides["x1"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y + bounds.Height / 4f), new PointF(bounds.X + guides["x2"], bounds.Y + bounds.Height / 2f), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y3"]), new PointF(bounds.X + guides["x3"], bounds.Bottom), new PointF(bounds.Right, bounds.Bottom) });
         return path;
     }
 

@@ -19,7 +19,7 @@ internal partial class AutoShapePaths
       // starts at bounds.X + 20. When num is 0 the bounds are used unchanged.
       if ((double) num < 0.0)
         rectangleF = new RectangleF(this.bounds.X - num, this.bounds.Y, this.bounds.Width, this.bounds.Height);
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(rectangleF.X, rectangleF.Y),
         new PointF(rectangleF.Right, rectangleF.Y),
@@ -42,7 +42,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.LineCallout3AccentBar);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X, this.bounds.Y),
         new PointF(this.bounds.Right, this.bounds.Y),
@@ -75,7 +75,7 @@ internal partial class AutoShapePaths
     {
       this.GetGuides(AutoShapeType.LineCallout3BorderandAccentBar);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[2]);
+      pdfPath.AddLines(new PointF[2]);
       pdfPath.CloseFigure();
       return pdfPath;
     }
@@ -84,7 +84,7 @@ internal partial class AutoShapePaths
     {
       this.GetGuides(AutoShapeType.LineCallout3NoBorder);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[2]);
+      pdfPath.AddLines(new PointF[2]);
       pdfPath.CloseFigure();
       return pdfPath;
     }
@@ -93,7 +93,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.LineCallout3);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X, this.bounds.Y),
         new PointF(this.bounds.Right, this.bounds.Y),
@@ -120,7 +120,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.LineCallout4AccentBar);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X, this.bounds.Y),
         new PointF(this.bounds.Right, this.bounds.Y),
@@ -152,7 +152,7 @@ internal partial class AutoShapePaths
     {
       this.GetGuides(AutoShapeType.LineCallout4BorderandAccentBar);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[2]);
+      pdfPath.AddLines(new PointF[2]);
       pdfPath.CloseFigure();
       return pdfPath;
     }
@@ -161,7 +161,7 @@ internal partial class AutoShapePaths
     {
       this.GetGuides(AutoShapeType.LineCallout4NoBorder);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[2]);
+      pdfPath.AddLines(new PointF[2]);
       pdfPath.CloseFigure();
       return pdfPath;
     }
@@ -170,7 +170,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.LineCallout4);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X, this.bounds.Y),
         new PointF(this.bounds.Right, this.bounds.Y),
@@ -202,7 +202,7 @@ internal partial class AutoShapePaths
       PdfPath pdfPath = new PdfPath();
       // The six points trace an L shape. x1 is the width of the vertical arm and y1 is the top of
       // the horizontal arm.
-      pdfPath.c_51d25de1(new PointF[6]
+      pdfPath.AddLines(new PointF[6]
       {
         new PointF(this.bounds.X, this.bounds.Y),
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y),
@@ -232,7 +232,7 @@ internal partial class AutoShapePaths
       points[1] = new PointF(this.bounds.X + dictionary["x3"], this.bounds.Y + dictionary["y3"]);
       points[2] = new PointF(this.bounds.X + dictionary["x3"], this.bounds.Y + dictionary["y4"]);
       points[3] = new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y + dictionary["y4"]);
-      pdfPath.c_51d25de1(points);
+      pdfPath.AddLines(points);
       pdfPath.CloseFigure();
       return pdfPath;
     }
@@ -241,7 +241,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.MathEqual);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y + dictionary["y1"]),
         new PointF(this.bounds.X + dictionary["x2"], this.bounds.Y + dictionary["y1"]),
@@ -251,7 +251,7 @@ internal partial class AutoShapePaths
       pdfPath.CloseFigure();
       // Each bar of the equals sign is closed as its own figure so the two rectangles stay
       // separate.
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y + dictionary["y3"]),
         new PointF(this.bounds.X + dictionary["x2"], this.bounds.Y + dictionary["y3"]),
@@ -266,7 +266,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.MathMinus);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y + dictionary["y1"]),
         new PointF(this.bounds.X + dictionary["x2"], this.bounds.Y + dictionary["y1"]),
@@ -284,7 +284,7 @@ internal partial class AutoShapePaths
       // The twelve vertices trace the X outline clockwise. The four inner notch points sit on the
       // horizontal or vertical centre line of the bounds, and the guide pairs are mirrored about
       // that centre.
-      pdfPath.c_51d25de1(new PointF[12]
+      pdfPath.AddLines(new PointF[12]
       {
         new PointF(this.bounds.X + dictionary["xA"], this.bounds.Y + dictionary["yA"]),
         new PointF(this.bounds.X + dictionary["xB"], this.bounds.Y + dictionary["yB"]),
@@ -309,7 +309,7 @@ internal partial class AutoShapePaths
       PdfPath pdfPath = new PdfPath();
       // The twenty vertices outline both bars and the slash as a single polygon, so the slash is
       // not drawn as a separate shape overlapping the bars.
-      pdfPath.c_51d25de1(new PointF[20]
+      pdfPath.AddLines(new PointF[20]
       {
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y + dictionary["y1"]),
         new PointF(this.bounds.X + dictionary["x6"], this.bounds.Y + dictionary["y1"]),
@@ -340,7 +340,7 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.MathPlus);
       PdfPath pdfPath = new PdfPath();
-      pdfPath.c_51d25de1(new PointF[12]
+      pdfPath.AddLines(new PointF[12]
       {
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y + dictionary["y2"]),
         new PointF(this.bounds.X + dictionary["x2"], this.bounds.Y + dictionary["y2"]),
@@ -411,7 +411,7 @@ internal partial class AutoShapePaths
       PdfPath pdfPath = new PdfPath();
       // The last vertex, at x1 on the centre line, forms the notch in the tail. When x1 is 0 the
       // tail end is flat.
-      pdfPath.c_51d25de1(new PointF[8]
+      pdfPath.AddLines(new PointF[8]
       {
         new PointF(this.bounds.X, this.bounds.Y + dictionary["y1"]),
         new PointF(this.bounds.X + dictionary["x2"], this.bounds.Y + dictionary["y1"]),
@@ -432,7 +432,7 @@ internal partial class AutoShapePaths
       PdfPath pdfPath = new PdfPath();
       // x1 is used as both the horizontal and the vertical corner cut, so all four cuts are equal.
       // The lower cut rows use y2.
-      pdfPath.c_51d25de1(new PointF[8]
+      pdfPath.AddLines(new PointF[8]
       {
         new PointF(this.bounds.X, this.bounds.Y + dictionary["x1"]),
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y),
@@ -551,7 +551,7 @@ internal partial class AutoShapePaths
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.Parallelogram);
       PdfPath pdfPath = new PdfPath();
       // The parallelogram leans right: the top edge starts at x2 and the bottom edge ends at x5.
-      pdfPath.c_51d25de1(new PointF[4]
+      pdfPath.AddLines(new PointF[4]
       {
         new PointF(this.bounds.X, this.bounds.Bottom),
         new PointF(this.bounds.X + dictionary["x2"], this.bounds.Y),
@@ -588,7 +588,7 @@ internal partial class AutoShapePaths
       PdfPath pdfPath = new PdfPath();
       // The point sits on the vertical centre of the right edge. x1 is where the straight top and
       // bottom edges stop.
-      pdfPath.c_51d25de1(new PointF[5]
+      pdfPath.AddLines(new PointF[5]
       {
         new PointF(this.bounds.X, this.bounds.Y),
         new PointF(this.bounds.X + dictionary["x1"], this.bounds.Y),

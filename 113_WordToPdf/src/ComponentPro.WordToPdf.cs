@@ -332,7 +332,7 @@ partial class AutoShapePaths
 		PdfPath pdfPath = new PdfPath();
 		// The four corner points are passed in drawing order; changing their order changes the
 		// outline that is closed below.
-		pdfPath.c_51d25de1(new PointF[4]
+		pdfPath.AddLines(new PointF[4]
 		{
 			new PointF(this.bounds.X, this.bounds.Y + (float)gdList["y2"]),
 			new PointF(this.bounds.X + (float)gdList["x2"], this.bounds.Y),
@@ -348,7 +348,7 @@ partial class AutoShapePaths
 		PdfPath pdfPath = new PdfPath();
 		// The twelve points walk clockwise from the left edge, so each guide pair appears twice:
 		// x1 and x4 mirror each other across the width, and y1 and y4 across the height.
-		pdfPath.c_51d25de1(new PointF[12]
+		pdfPath.AddLines(new PointF[12]
 		{
 			new PointF(this.bounds.X, this.bounds.Y + (float)gdList["y2"]),
 			new PointF(this.bounds.X + (float)gdList["x1"], this.bounds.Y + (float)gdList["y1"]),
@@ -485,7 +485,7 @@ partial class AutoShapePaths
 		PdfPath pdfPath = new PdfPath();
 		// The eleven points trace the callout box across the top, then the shaft between x2 and
 		// x3, the arrowhead wings at x1 and x4, and the tip at the bottom centre.
-		pdfPath.c_51d25de1(new PointF[11]
+		pdfPath.AddLines(new PointF[11]
 		{
 			new PointF(this.bounds.X, this.bounds.Y),
 			new PointF(this.bounds.Right, this.bounds.Y),
@@ -508,7 +508,7 @@ partial class AutoShapePaths
 		PdfPath pdfPath = new PdfPath();
 		// The seven points trace the wings at height y1, the shaft between x1 and x2, and a single
 		// tip at the bottom centre.
-		pdfPath.c_51d25de1(new PointF[7]
+		pdfPath.AddLines(new PointF[7]
 		{
 			new PointF(this.bounds.X, this.bounds.Y + (float)gdList["y1"]),
 			new PointF(this.bounds.X + (float)gdList["x1"], this.bounds.Y + (float)gdList["y1"]),

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
 
 internal partial class WordPdfRenderer : RendererBase
 {

@@ -6,6 +6,11 @@ using ComponentPro.Pdf;
 using ComponentPro.Word;
 
 using ComponentPro.Pdf.Graphics;
+using Borders = ComponentPro.Word.BorderCollection;
+using CheckBox = ComponentPro.Word.CheckBoxFormField;
+using DropDown = ComponentPro.Word.DropDownFormField;
+using Field = ComponentPro.Word.WordField;
+using WordOleObject = ComponentPro.Word.OleObject;
 
 internal partial class WordPdfRenderer : RendererBase
 {

@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using CP_PDF = ComponentPro.Pdf;
+using Borders = ComponentPro.Word.BorderCollection;
 
 internal partial class WordPdfRenderer : RendererBase
 {
+#if WORD_DUPLICATE // the same field stands in WordPdfRenderer.cs, which is kept
     internal float Scale;	
+#endif
 
     private void DrawHorizontalDoubleBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinLeft, bool joinRight, ComponentPro.Word.Border leftBorder, ComponentPro.Word.Border rightBorder, bool closeLeft, bool closeRight)
     {
@@ -319,7 +322,7 @@ internal partial class WordPdfRenderer : RendererBase
         }
     }     
 
-    private void DrawHorizontalBorderSegment(List<ComponentPro.Word.Border> drawnBorders, RectangleF bounds, ComponentPro.Word.Borders borders, ComponentPro.Word.Border border, bool hasLeft, bool hasRight, bool isDouble, float offset, float leftWidth, float rightWidth)
+    private void DrawHorizontalBorderSegment(List<ComponentPro.Word.Border> drawnBorders, RectangleF bounds, ComponentPro.Word.BorderCollection borders, ComponentPro.Word.Border border, bool hasLeft, bool hasRight, bool isDouble, float offset, float leftWidth, float rightWidth)
     {
         bool joinLeft = false;
         bool joinRight = false;

@@ -327,7 +327,7 @@ internal partial class WordPdfRenderer : RendererBase
    SaveGraphicsState();
   }
  }
- private void DrawLeftBorderEdge(global::System.Collections.Generic.List<global::ComponentPro.Word.Border> borders, global::System.Drawing.RectangleF bounds, global::ComponentPro.Word.Borders cellBorders, global::ComponentPro.Word.Border border, global::ComponentPro.Word.Borders tableBorders, bool isFirstRow, bool isLastRow, bool isMultiLine, bool hasPrevious, float borderWidth, float topWidth, float horizontalWidth, float bottomWidth)
+ private void DrawLeftBorderEdge(global::System.Collections.Generic.List<global::ComponentPro.Word.Border> borders, global::System.Drawing.RectangleF bounds, global::ComponentPro.Word.BorderCollection cellBorders, global::ComponentPro.Word.Border border, global::ComponentPro.Word.BorderCollection tableBorders, bool isFirstRow, bool isLastRow, bool isMultiLine, bool hasPrevious, float borderWidth, float topWidth, float horizontalWidth, float bottomWidth)
  {
   float topOffset = 0f;
   float bottomOffset = 0f;
@@ -419,7 +419,7 @@ internal partial class WordPdfRenderer : RendererBase
   pen.Width /= 3;
   global::ComponentPro.Pdf.Graphics.PdfPath firstPath = new global::ComponentPro.Pdf.Graphics.PdfPath();
   global::System.Drawing.PointF[] points = GetShapeLinePoints(shape, bounds);
-  firstPath.c_51d25de1(points);
+  firstPath.AddLines(points);
   get_PDFGraphics().DrawPath(pen, firstPath);
   global::System.Drawing.PointF start = points[0];
   global::System.Drawing.PointF end = points[1];
@@ -428,7 +428,7 @@ internal partial class WordPdfRenderer : RendererBase
   points[0] = start;
   points[1] = end;
   global::ComponentPro.Pdf.Graphics.PdfPath secondPath = new global::ComponentPro.Pdf.Graphics.PdfPath();
-  secondPath.c_51d25de1(points);
+  secondPath.AddLines(points);
   get_PDFGraphics().DrawPath(pen, secondPath);
  }
  internal void DrawListLabel(global::ComponentPro.Word.Paragraph paragraph, LayoutWidget widget, global::ComponentPro.Word.ListFormat listFormat)

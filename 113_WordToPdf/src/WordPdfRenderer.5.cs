@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
 
 internal partial class WordPdfRenderer : RendererBase
 {

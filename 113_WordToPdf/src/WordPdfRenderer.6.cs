@@ -8,6 +8,7 @@ using System.IO;
 
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
 
 internal partial class WordPdfRenderer : RendererBase {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Word;
+using Field = ComponentPro.Word.WordField;
 
 internal partial class WordPdfRenderer : RendererBase
 {

@@ -198,7 +198,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 System.Drawing.PointF[] diamondPoints = {
                     new System.Drawing.PointF(bounds.X, bounds.Y + bounds.Height / 2), new System.Drawing.PointF(bounds.X + bounds.Width / 2, bounds.Y), new System.Drawing.PointF(bounds.Right, bounds.Y + bounds.Height / 2), new System.Drawing.PointF(bounds.X + bounds.Width / 2, bounds.Bottom)
                 };
-                path.c_51d25de1(diamondPoints);
+                path.AddLines(diamondPoints);
                 path.CloseFigure();
                 break;
             }
@@ -217,7 +217,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 System.Drawing.PointF[] trianglePoints = {
                     new System.Drawing.PointF(bounds.X, bounds.Bottom), new System.Drawing.PointF(bounds.X, bounds.Y), new System.Drawing.PointF(bounds.Right, bounds.Bottom)
                 };
-                path.c_51d25de1(trianglePoints);
+                path.AddLines(trianglePoints);
                 path.CloseFigure();
                 return path;
             }
@@ -693,7 +693,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 // is added only otherwise.
                 DrawArrowheads(shape, pen, bounds, ref arrowsDrawn, ref path, linePoints);
                 if (!arrowsDrawn) {
-                    path.c_51d25de1(linePoints);
+                    path.AddLines(linePoints);
                 }
                 return path;
             }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using ComponentPro;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
+using SectionList = ComponentPro.Word.SectionCollection;
 
 #pragma warning disable 1591
 

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using ComponentPro.Word;
+using Field = ComponentPro.Word.WordField;
 
 
 internal partial class WordPdfRenderer : RendererBase

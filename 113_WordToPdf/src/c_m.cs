@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using ComponentPro.Word;
+using Field = ComponentPro.Word.WordField;
 
 /// <summary>
 /// Doc lib widget layout helper

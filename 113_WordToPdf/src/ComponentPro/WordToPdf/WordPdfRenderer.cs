@@ -4,9 +4,10 @@ using ComponentPro.Word;
 using System.Drawing;
 using ComponentPro.Pdf;
 using System.IO;
+using CheckBox = ComponentPro.Word.CheckBoxFormField;
 
-namespace ComponentPro.WordToPdf
-{
+// One class with the global WordPdfRenderer of the other files, which call its DrawCellBorders, DrawChart and
+// DrawCheckBox: its namespace block (ComponentPro.WordToPdf) is dropped.
     internal partial class WordPdfRenderer : RendererBase
     {
         #region TableCell
@@ -592,4 +593,3 @@ namespace ComponentPro.WordToPdf
         }
         #endregion
     }
-}

@@ -34,7 +34,7 @@ namespace ComponentPro.Pdf.Graphics
     /// (size, orientation, margins) still apply. Coordinates are points from the top left corner of
     /// the client area.
     /// </summary>
-    public class PdfGraphics
+    public partial class PdfGraphics
     {
         private readonly List<Action<PdfRenderContext>> m_operations = new List<Action<PdfRenderContext>>();
         private readonly Func<SizeF> m_clientSize;
