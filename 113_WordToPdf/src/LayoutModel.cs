@@ -1,91 +1,483 @@
 // Stand-in for the layout model that 113's renderer draws from and no part holds (LayoutWidget, RendererBase,
-// LayoutContext, the widgets of text, splits and containers, the layout informations of paragraphs and cells):
-// written from the renderer's calls, with a plain page-by-page layout of each section's paragraphs (text only,
-// lines broken at spaces) instead of the full layouter.
+// LayoutContext, the widgets of text, splits and containers, the layout informations of paragraphs, cells and
+// equations): written from the renderer's calls, with the members it reads. What the full layouter would fill in
+// (line justification, tabs, lists, table borders, floating shapes) stays at its empty value; the pages come from
+// the plain layout in LayoutContext.LayoutDocument (text only, lines broken at spaces, a new page when full).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using ComponentPro.Word;
+using ComponentPro.Word.Layout;
 
+/// <summary>What the renderer's pass keeps for all pages: the page drawn, the bookmark links found.</summary>
 internal abstract class RendererBase
 {
+    /// <summary>The number of the page being drawn (1 for the first).</summary>
+    [ThreadStatic]
+    internal static int PageNumber;
+
+    [ThreadStatic]
+    private static List<Dictionary<string, BookmarkTarget>> bookmarkHyperlinks;
+
+    /// <summary>For each page, the bookmark hyperlinks drawn on it, by bookmark name.</summary>
+    internal static List<Dictionary<string, BookmarkTarget>> BookmarkHyperlinks
+    {
+        get { return bookmarkHyperlinks ?? (bookmarkHyperlinks = new List<Dictionary<string, BookmarkTarget>>()); }
+        set { bookmarkHyperlinks = value; }
+    }
+
+    /// <summary>A link from a hyperlink or table of contents entry to a bookmark: where each stands.</summary>
     internal class BookmarkTarget
     {
+        internal string HyperlinkValue;
+        internal RectangleF SourceBounds;
+        internal int SourcePageNumber;
+        internal RectangleF TargetBounds;
+        internal int TargetPageNumber;
+        internal string TOCText;
+        internal int TOCLevel;
     }
 }
 
+/// <summary>An element the layout places: a node of the document or a widget of the layout's own.</summary>
 internal interface LayoutElement
+{
+    WidgetLayoutInfo LayoutInfo { get; }
+}
+
+/// <summary>A piece of text the renderer draws (a text range or a part of one).</summary>
+internal interface TextSegmentWidget : LayoutElement
 {
 }
 
+/// <summary>A text that measures its pieces.</summary>
+internal interface StringWidget : TextSegmentWidget
+{
+    /// <summary>The size of a piece of the text in the element's font.</summary>
+    SizeF c_b2d7632(string text);
+}
+
+/// <summary>A font as the layout keeps it; the renderer asks it for the System.Drawing font.</summary>
+internal class LayoutFont
+{
+    private readonly Font font;
+
+    internal LayoutFont(Font font)
+    {
+        this.font = font;
+    }
+
+    internal Font c_2016456a()
+    {
+        return font;
+    }
+}
+
+/// <summary>Left, top, right and bottom distances.</summary>
+internal class PaddingMargins
+{
+    internal float Left;
+    internal float Top;
+    internal float Right;
+    internal float Bottom;
+
+    internal PaddingMargins()
+    {
+    }
+
+    internal PaddingMargins(float left, float top, float right, float bottom)
+    {
+        Left = left;
+        Top = top;
+        Right = right;
+        Bottom = bottom;
+    }
+}
+
+/// <summary>How a line's items are spread.</summary>
+internal enum HorizontalAlignment2
+{
+    Left,
+    Center,
+    Right,
+    Justify,
+    Justified,
+    Distribute
+}
+
+/// <summary>The alignment of a formatted text widget's text.</summary>
+internal enum TextAlignment
+{
+    Left,
+    Center,
+    Right,
+    Justify
+}
+
+/// <summary>What fills the space before a tab stop.</summary>
+internal enum TabLeaderKind
+{
+    Spaces,
+    Dotted,
+    Hyphenated,
+    Underlined,
+    Single
+}
+
+/// <summary>A tab stop as the layout uses it: its position, justification and leader.</summary>
+internal class LayoutTab
+{
+    internal float Position;
+    internal TabJustification Justification;
+    internal TabLeaderKind TabLeader;
+}
+
+/// <summary>What the layout keeps of an element between measuring and drawing.</summary>
+internal class WidgetLayoutInfo
+{
+    internal bool IsVerticalText;
+    internal bool IsSkip;
+    internal bool IsFirstItemInPage;
+    internal SizeF Size;
+    internal LayoutFont Font;
+}
+
+/// <summary>A paragraph's layout: its margins and paddings, the borders left out at a page break, its list label.</summary>
+internal class ParagraphLayoutInfo : WidgetLayoutInfo
+{
+    internal PaddingMargins Margins = new PaddingMargins();
+    internal PaddingMargins Paddings = new PaddingMargins();
+    internal float FirstLineIndent;
+    internal float BottomMargin;
+    internal bool IsFirstLine = true;
+    internal bool IsSectionEndMark;
+    internal bool SkipTopBorder;
+    internal bool SkipBottomBorder;
+    internal bool SkipLeftBorder;
+    internal bool SkipRightBorder;
+    internal bool SkipHorizonatalBorder;
+    internal CharacterFormat CharacterFormat;
+    internal ListType CurrentListType;
+    internal string ListValue = string.Empty;
+    internal LayoutFont ListFont;
+    internal ListNumberAlignment ListAlignment;
+    internal float ListTab;
+    internal LayoutTab ListTabStop;
+}
+
+/// <summary>A tab's layout: the tab stop it reached and the page margins it was measured against.</summary>
+internal class ParagraphLayoutInfo2 : WidgetLayoutInfo
+{
+    internal LayoutTab m_currTab = new LayoutTab();
+    internal double PageMarginLeft;
+    internal double PageMarginRight;
+    internal TabLeaderKind CurrTabLeader;
+    internal bool IsTabWidthUpdatedBasedOnIndent;
+}
+
+/// <summary>A footnote reference's layout: the text range drawn and the footnote's number.</summary>
+internal class FootnoteLayoutInfo : WidgetLayoutInfo
+{
+    internal TextRange TextRange;
+    internal string FootnoteID;
+}
+
+/// <summary>A table cell's layout: the borders drawn on each side (after the conflicts with its neighbours are
+/// settled), its margins and paddings, and whether it continues a merge.</summary>
+internal class CellLayoutInfo : WidgetLayoutInfo
+{
+    /// <summary>One border of a cell as drawn: style, width and colour, and the borders of the cells beside it.</summary>
+    internal class BorderDescriptor
+    {
+        internal BorderStyle BorderLineStyle;
+        internal float BorderLineWidth;
+        internal Color BorderColor;
+        internal Color BorderThemeColor;
+        internal BorderDescriptor AdjCellLeftBorder;
+        internal BorderDescriptor AdjCellRightBorder;
+
+        internal BorderDescriptor(BorderStyle style, Color color, Color themeColor, float lineWidth)
+        {
+            BorderLineStyle = style;
+            BorderColor = color.IsEmpty ? themeColor : color;
+            BorderThemeColor = themeColor;
+            BorderLineWidth = lineWidth;
+        }
+
+        /// <summary>The width the border takes on the page: none for no border, at least a hairline.</summary>
+        internal float RenderingLineWidth
+        {
+            get
+            {
+                if (BorderLineStyle == BorderStyle.None)
+                    return 0f;
+                return BorderLineWidth > 0f ? BorderLineWidth : 0.5f;
+            }
+        }
+    }
+
+    internal BorderDescriptor LeftBorder;
+    internal BorderDescriptor TopBorder;
+    internal BorderDescriptor RightBorder;
+    internal BorderDescriptor BottomBorder;
+    internal BorderDescriptor PrevCellTopBorder;
+    internal BorderDescriptor PrevCellBottomBorder;
+    internal BorderDescriptor NextCellTopBorder;
+    internal BorderDescriptor NextCellBottomBorder;
+    /// <summary>The top border in segments (where the cells above differ), each with its width.</summary>
+    internal Dictionary<BorderDescriptor, float> UpdatedTopBorders = new Dictionary<BorderDescriptor, float>();
+    /// <summary>The segments for the row's part after a page break under a repeated header row.</summary>
+    internal Dictionary<BorderDescriptor, float> UpdatedSplittedTopBorders;
+    internal PaddingMargins Margins = new PaddingMargins();
+    internal PaddingMargins Paddings = new PaddingMargins();
+    internal float TopPadding;
+    internal float BottomPadding;
+    internal float UpdatedTopPadding;
+    internal bool SkipLeftBorder;
+    internal bool SkipTopBorder;
+    internal bool SkipRightBorder;
+    internal bool SkipBottomBorder;
+    internal bool IsRowMergeContinue;
+    internal bool IsColumnMergeContinue;
+}
+
+/// <summary>A laid-out equation field (EQ) and its switches' parts.</summary>
 internal class LayoutElement2
 {
     internal enum SwitchKind
     {
+        None,
         Radical,
         Array
     }
+
+    internal SwitchKind SwitchType;
+    internal RectangleF Bounds;
+    internal StringAlignment Alignment;
+    internal List<LayoutElement2> ChildEQFileds = new List<LayoutElement2>();
 }
 
-internal class LayoutWidget
+/// <summary>A layout widget of its own (not a node of the document), with its layout information.</summary>
+internal abstract class LayoutWidgetBase : LayoutElement
 {
-}
+    internal WidgetLayoutInfo m_layoutInfo;
 
-internal class LayoutContext
-{
-}
-
-internal class DocumentContext
-{
-}
-
-internal class FormattedTextWidget
-{
-}
-
-internal class StringWidget
-{
-}
-
-internal class TextSegmentWidget
-{
-}
-
-internal class SplitTextWidget
-{
-}
-
-internal class FloatingWidget
-{
-}
-
-internal class ContainerWidget
-{
-}
-
-internal class WidgetList
-{
-}
-
-internal class ParagraphLayoutInfo
-{
-}
-
-internal class ParagraphLayoutInfo2
-{
-}
-
-internal class CellLayoutInfo
-{
-    internal class BorderDescriptor
+    public WidgetLayoutInfo LayoutInfo
     {
+        get { return m_layoutInfo ?? (m_layoutInfo = new WidgetLayoutInfo()); }
     }
 }
 
-internal class RenderContainer
+/// <summary>Part of a node's children placed as one (a paragraph's line, a cell's part on a page).</summary>
+internal class ContainerWidget : LayoutWidgetBase
+{
+    /// <summary>The node whose children these are (a paragraph, a cell, a section).</summary>
+    internal object RealWidgetContainer;
+    /// <summary>How many of the container's children it holds.</summary>
+    internal int Count;
+
+    internal ContainerWidget(object realWidgetContainer, int count)
+    {
+        RealWidgetContainer = realWidgetContainer;
+        Count = count;
+    }
+}
+
+/// <summary>The part of a text placed on one line: the text element and the piece of its text.</summary>
+internal class SplitTextWidget : LayoutWidgetBase
+{
+    internal StringWidget RealStringWidget;
+    internal string SplittedText;
+
+    internal SplitTextWidget(StringWidget realStringWidget, string splittedText)
+    {
+        RealStringWidget = realStringWidget;
+        SplittedText = splittedText;
+    }
+}
+
+/// <summary>A text the layout makes (a tab's leader): its format, paragraph and alignment.</summary>
+internal class FormattedTextWidget : LayoutWidgetBase
+{
+    internal CharacterFormat CharacterFormat;
+    internal TextAlignment Alignment;
+    private readonly Paragraph paragraph;
+
+    internal FormattedTextWidget(Paragraph paragraph, CharacterFormat format)
+    {
+        this.paragraph = paragraph;
+        CharacterFormat = format;
+    }
+
+    internal WordDocument Document
+    {
+        get { return paragraph == null ? null : paragraph.Document; }
+    }
+
+    /// <summary>The paragraph the text stands in.</summary>
+    internal Paragraph c_7d73367a()
+    {
+        return paragraph;
+    }
+}
+
+/// <summary>A floating item's place holder in the text flow (it draws nothing there).</summary>
+internal class FloatingWidget : LayoutWidgetBase
 {
 }
 
+/// <summary>A widget whose children the renderer draws in a container of their own.</summary>
+internal class RenderContainer : LayoutWidgetBase
+{
+}
+
+/// <summary>Widgets kept aside for a later pass (shapes behind the text).</summary>
+internal class WidgetList : List<LayoutWidget>
+{
+}
+
+/// <summary>Font metrics in points, measured on a point-unit graphics.</summary>
+internal class DocumentContext
+{
+    /// <summary>The font's line spacing.</summary>
+    internal double c_8e029546(Font font)
+    {
+        return font.GetHeight(72f);
+    }
+
+    /// <summary>The font's cell height (ascent and descent).</summary>
+    internal double c_b9cc64d2(Font font)
+    {
+        FontFamily family = font.FontFamily;
+        int cell = family.GetCellAscent(font.Style) + family.GetCellDescent(font.Style);
+        return font.SizeInPoints * cell / family.GetEmHeight(font.Style);
+    }
+}
+
+/// <summary>The pages of a document, in order.</summary>
+internal class SectionList : List<LayoutContext>
+{
+}
+
+/// <summary>A transformation built step by step.</summary>
 internal class MatrixBuilder
 {
+    internal Matrix Matrix = new Matrix();
+
+    /// <summary>Scales by x and y after what the matrix does.</summary>
+    internal void c_2d7cad2d(float x, float y)
+    {
+        Matrix.Scale(x, y, MatrixOrder.Append);
+    }
+
+    /// <summary>Applies the other matrix after what this one does.</summary>
+    internal void c_dd8b2baa(MatrixBuilder other)
+    {
+        Matrix.Multiply(other.Matrix, MatrixOrder.Append);
+    }
+}
+
+/// <summary>An element placed on a page: its bounds, the element, the widgets inside it.</summary>
+internal class LayoutWidget
+{
+    internal LayoutElement Widget;
+    internal RectangleF Bounds;
+    internal LayoutWidget Owner;
+    private readonly List<LayoutWidget> childWidgets = new List<LayoutWidget>();
+
+    /// <summary>The text drawn in place of the element's own (a page number).</summary>
+    internal string TextTag;
+    /// <summary>Width added to the line by justification, spread over its spaces.</summary>
+    internal float SubWidth;
+    internal int Spaces;
+    internal float WordSpace;
+    internal bool IsLastLine;
+    internal bool IsLastItemInPage;
+    internal bool IsContainsSpaceCharAtEnd;
+    internal HorizontalAlignment2 HorizontalAlign;
+    internal TabJustification PrevTabJustification;
+    /// <summary>Where floating items cut into the widget.</summary>
+    internal List<RectangleF> IntersectingBounds = new List<RectangleF>();
+    private bool drawn;
+
+    internal LayoutWidget(LayoutElement widget)
+    {
+        Widget = widget;
+    }
+
+    internal LayoutWidget(LayoutElement widget, RectangleF bounds) : this(widget)
+    {
+        Bounds = bounds;
+    }
+
+    internal List<LayoutWidget> ChildWidgets
+    {
+        get { return childWidgets; }
+    }
+
+    internal void Add(LayoutWidget child)
+    {
+        child.Owner = this;
+        childWidgets.Add(child);
+    }
+
+    internal void RemoveAll()
+    {
+        childWidgets.Clear();
+    }
+
+    /// <summary>True when the element was drawn already on an earlier page (a widget repeated by the layout).</summary>
+    internal bool IsAlreadyRendered(LayoutElement element)
+    {
+        return drawn && element == Widget;
+    }
+
+    internal void MarkRendered()
+    {
+        drawn = true;
+    }
+
+    internal void ResetDrawState()
+    {
+        drawn = false;
+        for (int i = 0; i < childWidgets.Count; i++)
+            childWidgets[i].ResetDrawState();
+    }
+
+    /// <summary>The bounds of a framed paragraph: the frame's size (its width and height where set, the
+    /// paragraph's own otherwise) at the widget's place, inside the paragraph's margins.</summary>
+    internal RectangleF CalculateFrameBounds(RectangleF bounds, ParagraphFormat format, ParagraphLayoutInfo info)
+    {
+        float width = format.FrameWidth != 0f ? format.FrameWidth : bounds.Width;
+        float height = format.FrameHeight != 0f ? format.FrameHeight : bounds.Height;
+        return new RectangleF(bounds.X - info.Margins.Left, bounds.Y - info.Margins.Top,
+            width + info.Margins.Left + info.Margins.Right, height + info.Margins.Top + info.Margins.Bottom);
+    }
+}
+
+/// <summary>
+/// One laid-out page: its section and page setup, and its widgets in the order the renderer draws them (the
+/// header, the body, the footer), with the page's notes and the shapes behind its text.
+/// </summary>
+internal class LayoutContext
+{
+    internal Section DocSection;
+    internal PageSetup Setup;
+    internal int Number;
+    internal List<LayoutWidget> PageWidgets = new List<LayoutWidget>();
+    internal List<LayoutWidget> FootnoteWidgets = new List<LayoutWidget>();
+    internal List<LayoutWidget> EndnoteWidgets = new List<LayoutWidget>();
+    internal WidgetList BehindWidgets = new WidgetList();
+    internal int NumberOfBehindWidgetsInHeader;
+    internal int NumberOfBehindWidgetsInFooter;
+    internal Image BackgroundImage;
+    internal Color BackgroundColor;
+
+    internal LayoutContext(Section section, int number)
+    {
+        DocSection = section;
+        Setup = section.PageSetup;
+        Number = number;
+    }
 }

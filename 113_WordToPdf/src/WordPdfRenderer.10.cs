@@ -520,7 +520,7 @@ internal partial class WordPdfRenderer : RendererBase  {
         PdfImage newImage = PdfImage.FromImage(image);
         // Quality applies only to bitmap images. Other image kinds are returned unchanged.
         if (newImage is PdfBitmap)
-            ((PdfBitmap)newImage).Quality = (long)ImageQuality;
+            ((PdfBitmap)newImage).Quality = (long)get_ImageQuality();
         return newImage;
     }
 
@@ -532,7 +532,7 @@ internal partial class WordPdfRenderer : RendererBase  {
     private PdfImage LoadPdfImage(MemoryStream stream) {
         PdfImage newImage = PdfImage.FromStream(stream);
         if (newImage is PdfBitmap)
-            ((PdfBitmap)newImage).Quality = (long)ImageQuality;
+            ((PdfBitmap)newImage).Quality = (long)get_ImageQuality();
         return newImage;
     }
 

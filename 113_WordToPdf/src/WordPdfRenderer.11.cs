@@ -640,7 +640,7 @@ internal partial class WordPdfRenderer : RendererBase
 		ComponentPro.Word.TextRange textRange = widget.Widget as ComponentPro.Word.TextRange;
 		// Only single-underlined, non-bidi ASCII field runs with a non-zero size qualify.
 		// Justified or distributed lines qualify only on their last line.
-		return !this.IsListCharacter && node != null && node.NodeType == ComponentPro.Word.NodeType.Field && widget.Bounds.Height != 0f && widget.Bounds.Width != 0f && !((node as LayoutElement).LayoutInfo is ParagraphLayoutInfo2) && !(textRange.Text == "\u0003") && !(textRange.Text == "\u0004") && !this.HasNonAsciiChars(textRange.Text) && !textRange.CharacterFormat.Bidi && ((widget.HorizontalAlign != HorizontalAlignment2.Distribute && widget.HorizontalAlign != HorizontalAlignment2.Justify) || widget.IsLastLine) && textRange.CharacterFormat.UnderlineStyle == ComponentPro.Word.UnderlineStyle.Single;
+		return !this.get_IsListCharacter() && node != null && node.NodeType == ComponentPro.Word.NodeType.Field && widget.Bounds.Height != 0f && widget.Bounds.Width != 0f && !((node as LayoutElement).LayoutInfo is ParagraphLayoutInfo2) && !(textRange.Text == "\u0003") && !(textRange.Text == "\u0004") && !this.HasNonAsciiChars(textRange.Text) && !textRange.CharacterFormat.Bidi && ((widget.HorizontalAlign != HorizontalAlignment2.Distribute && widget.HorizontalAlign != HorizontalAlignment2.Justify) || widget.IsLastLine) && textRange.CharacterFormat.UnderlineStyle == ComponentPro.Word.UnderlineStyle.Single;
 	}
 	internal bool IsCommaOrPeriod(char character)
 	{

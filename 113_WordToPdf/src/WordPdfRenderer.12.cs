@@ -416,13 +416,13 @@ internal partial class WordPdfRenderer : RendererBase
         float width;
         if (characterFormat.IsKernFont)
         {
-            width = this.Graphics.MeasureString(upperText, font, new PointF(0f, 0f), format).Width;
-            width += this.Graphics.MeasureString(lowerText.ToUpper(), smallFont, new PointF(0f, 0f), format).Width;
+            width = this.get_Graphics().MeasureString(upperText, font, new PointF(0f, 0f), format).Width;
+            width += this.get_Graphics().MeasureString(lowerText.ToUpper(), smallFont, new PointF(0f, 0f), format).Width;
         }
         else
         {
-            width = this.GraphicsBmp.MeasureString(upperText, font, new PointF(0f, 0f), format).Width;
-            width += this.GraphicsBmp.MeasureString(lowerText.ToUpper(), smallFont, new PointF(0f, 0f), format).Width;
+            width = this.get_GraphicsBmp().MeasureString(upperText, font, new PointF(0f, 0f), format).Width;
+            width += this.get_GraphicsBmp().MeasureString(lowerText.ToUpper(), smallFont, new PointF(0f, 0f), format).Width;
         }
         // Only width is replaced; the height measured earlier is kept.
         size.Width = width;
@@ -455,7 +455,7 @@ internal partial class WordPdfRenderer : RendererBase
         text = text.Replace('\u00AD'.ToString(), "-");
         if (format == null)
         {
-            format = this.StringFormt;
+            format = this.get_StringFormt();
         }
         string fontName = font.Name;
         // Arial Unicode MS is measured without bold in every overload, so bold runs in it measure
@@ -508,7 +508,7 @@ internal partial class WordPdfRenderer : RendererBase
         text = text.Replace('\u00AD'.ToString(), "-");
         if (format == null)
         {
-            format = new StringFormat(this.StringFormt);
+            format = new StringFormat(this.get_StringFormt());
         }
         string fontName = font.Name;
         if (fontName == "Arial Unicode MS")
@@ -542,15 +542,15 @@ internal partial class WordPdfRenderer : RendererBase
         Font scaledFont = (characterFormat != null && characterFormat.SubSuperScript != SubSuperScript.None) ? new Font(fontName, this.GetFontScale(font), font.Style) : font;
         if (characterFormat != null && characterFormat.IsKernFont)
         {
-            size = this.Graphics.MeasureString(text.ToString(), font, new PointF(0f, 0f), format);
+            size = this.get_Graphics().MeasureString(text.ToString(), font, new PointF(0f, 0f), format);
         }
         else
         {
-            size.Width = this.GraphicsBmp.MeasureString(text, scaledFont, new PointF(0f, 0f), format).Width;
+            size.Width = this.get_GraphicsBmp().MeasureString(text, scaledFont, new PointF(0f, 0f), format).Width;
             // Height comes from the first character alone, measured with the unscaled font on
             // Graphics, while width uses the scaled font on GraphicsBmp; a subscript or
             // superscript run therefore keeps the full line height.
-            size.Height = this.Graphics.MeasureString(text[0].ToString(), font, new PointF(0f, 0f), format).Height;
+            size.Height = this.get_Graphics().MeasureString(text[0].ToString(), font, new PointF(0f, 0f), format).Height;
         }
         if (characterFormat != null && characterFormat.SmallCaps)
         {
@@ -597,7 +597,7 @@ internal partial class WordPdfRenderer : RendererBase
             characterFormat = paragraph.BreakCharacterFormat;
         }
         Font font = (textRange.m_layoutInfo != null) ? textRange.m_layoutInfo.Font.c_2016456a() : this.GetRunFont(textRange, characterFormat, text);
-        StringFormat format = new StringFormat(this.StringFormt);
+        StringFormat format = new StringFormat(this.get_StringFormt());
         if (characterFormat.Bidi)
         {
             format.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
@@ -610,7 +610,7 @@ internal partial class WordPdfRenderer : RendererBase
         // from the run.
         if (this.IsTableOfContentsEntry(textRange) && textRange.c_7d73367a().ParaStyle != null)
         {
-            format = new StringFormat(this.StringFormt);
+            format = new StringFormat(this.get_StringFormt());
             if ((textRange.OwnerParagraph.ParaStyle as Style).CharacterFormat.Bidi)
             {
                 format.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
@@ -669,11 +669,11 @@ internal partial class WordPdfRenderer : RendererBase
                     Font eastAsianFont = (characterFormat != null && characterFormat.SubSuperScript != SubSuperScript.None) ? new Font(font.Name, this.GetFontScale(font), font.Style) : font;
                     if (characterFormat.IsKernFont)
                     {
-                        width += this.Graphics.MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
+                        width += this.get_Graphics().MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
                     }
                     else
                     {
-                        width += this.GraphicsBmp.MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
+                        width += this.get_GraphicsBmp().MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
                     }
                     eastAsianText = null;
                 }
@@ -686,11 +686,11 @@ internal partial class WordPdfRenderer : RendererBase
                     Font runFont = (characterFormat != null && characterFormat.SubSuperScript != SubSuperScript.None) ? new Font(latinFont.Name, this.GetFontScale(latinFont), latinFont.Style) : latinFont;
                     if (characterFormat.IsKernFont)
                     {
-                        width += this.Graphics.MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
+                        width += this.get_Graphics().MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
                     }
                     else
                     {
-                        width += this.GraphicsBmp.MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
+                        width += this.get_GraphicsBmp().MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
                     }
                     latinText = null;
                 }
@@ -703,11 +703,11 @@ internal partial class WordPdfRenderer : RendererBase
             Font eastAsianFont = (characterFormat != null && characterFormat.SubSuperScript != SubSuperScript.None) ? new Font(font.Name, this.GetFontScale(font), font.Style) : font;
             if (characterFormat.IsKernFont)
             {
-                width += this.Graphics.MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
+                width += this.get_Graphics().MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
             }
             else
             {
-                width += this.GraphicsBmp.MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
+                width += this.get_GraphicsBmp().MeasureString(eastAsianText, eastAsianFont, new PointF(0f, 0f), format).Width;
             }
         }
         else if (latinText != null)
@@ -715,16 +715,16 @@ internal partial class WordPdfRenderer : RendererBase
             Font runFont = (characterFormat != null && characterFormat.SubSuperScript != SubSuperScript.None) ? new Font(latinFont.Name, this.GetFontScale(latinFont), latinFont.Style) : latinFont;
             if (characterFormat.IsKernFont)
             {
-                width += this.Graphics.MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
+                width += this.get_Graphics().MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
             }
             else
             {
-                width += this.GraphicsBmp.MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
+                width += this.get_GraphicsBmp().MeasureString(latinText, runFont, new PointF(0f, 0f), format).Width;
             }
         }
         // The returned height is that of the first character in the substituted font, not of the
         // mixed runs; text is known to be non-empty because callers return early on empty input.
-        SizeF size = this.Graphics.MeasureString(text[0].ToString(), font, new PointF(0f, 0f), format);
+        SizeF size = this.get_Graphics().MeasureString(text[0].ToString(), font, new PointF(0f, 0f), format);
         size.Width = width;
         return size;
     }
@@ -764,7 +764,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawPdfString(string text, PdfFont font, PdfBrush brush, float x, float y, PdfStringFormat format)
     {
-        this.PDFGraphics.c_d424c55c(text, font, brush, new RectangleF(x, y, 0f, 0f), format, true);
+        this.get_PDFGraphics().c_d424c55c(text, font, brush, new RectangleF(x, y, 0f, 0f), format, true);
     }
 
     private MatrixBuilder CreateRotationMatrix(Matrix matrix, float scale)

@@ -9,12 +9,12 @@ internal partial class WordPdfRenderer : RendererBase
 {
     private void SaveGraphicsState()
     {
-        PDFGraphics.c_33f9f59a();
+        get_PDFGraphics().c_33f9f59a();
     }
 
     private void RestoreGraphicsState()
     {
-        PDFGraphics.c_4f0a689();
+        get_PDFGraphics().c_4f0a689();
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ internal partial class WordPdfRenderer : RendererBase
         matrix.Rotate(rotateAngle);
         matrix.Scale(horizontalScale, 1);
         matrix.Translate(translatePoint.X, translatePoint.Y, MatrixOrder.Append);
-        PDFGraphics.Transform = matrix;
+        get_PDFGraphics().Transform = matrix;
 
         // X and Width are divided by the scale so that, once the matrix multiplies them back, they
         // land where they were. With a scale of 0.5, X 100 and width 40 become 200 and 80, which
@@ -80,7 +80,7 @@ internal partial class WordPdfRenderer : RendererBase
         Bitmap bitmap = new Bitmap(newWidth, newHeight);
         bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
         ComponentPro.Pdf.Graphics.PdfImage pdfImage = LoadPdfImage(bitmap);
-        PDFGraphics.DrawImage(pdfImage, new Rectangle(x, y, newWidth, newHeight));
+        get_PDFGraphics().DrawImage(pdfImage, new Rectangle(x, y, newWidth, newHeight));
         return bitmap;
     }
 
@@ -88,7 +88,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         // RectangleF.Empty means no clip, so the current clip region is kept.
         if (clipBound != RectangleF.Empty)
-            PDFGraphics.c_92bc1a23(SnapToGrid(clipBound, clipBound.Width, 0f), System.Drawing.Drawing2D.CombineMode.Replace);
+            get_PDFGraphics().c_92bc1a23(SnapToGrid(clipBound, clipBound.Width, 0f), System.Drawing.Drawing2D.CombineMode.Replace);
     }
 
     /// <summary>
@@ -204,9 +204,9 @@ internal partial class WordPdfRenderer : RendererBase
                             rotateAngle = 90;
                             if (!isHeaderorFooter)
                             {
-                                PDFGraphics.TranslateTransform(translatePoint.X,
+                                get_PDFGraphics().TranslateTransform(translatePoint.X,
                                     translatePoint.Y);
-                                PDFGraphics.RotateTransform(rotateAngle);
+                                get_PDFGraphics().RotateTransform(rotateAngle);
                             }
                         }
                         else
@@ -219,9 +219,9 @@ internal partial class WordPdfRenderer : RendererBase
                             rotateAngle = 270;
                             if (!isHeaderorFooter)
                             {
-                                PDFGraphics.TranslateTransform(translatePoint.X,
+                                get_PDFGraphics().TranslateTransform(translatePoint.X,
                                     translatePoint.Y);
-                                PDFGraphics.RotateTransform(rotateAngle);
+                                get_PDFGraphics().RotateTransform(rotateAngle);
                             }
                         }
                     }
@@ -243,8 +243,8 @@ internal partial class WordPdfRenderer : RendererBase
                         rotateAngle = 90;
                         if (!isHeaderorFooter)
                         {
-                            PDFGraphics.TranslateTransform(textBox.TextLayoutingBounds.X + textBox.TextLayoutingBounds.Y + textBox.TextLayoutingBounds.Height - verticalAlignmentValue, textBox.TextLayoutingBounds.Y - textBox.TextLayoutingBounds.X);
-                            PDFGraphics.RotateTransform(90);
+                            get_PDFGraphics().TranslateTransform(textBox.TextLayoutingBounds.X + textBox.TextLayoutingBounds.Y + textBox.TextLayoutingBounds.Height - verticalAlignmentValue, textBox.TextLayoutingBounds.Y - textBox.TextLayoutingBounds.X);
+                            get_PDFGraphics().RotateTransform(90);
                         }
                     }
                     else
@@ -253,8 +253,8 @@ internal partial class WordPdfRenderer : RendererBase
                         rotateAngle = 270;
                         if (!isHeaderorFooter)
                         {
-                            PDFGraphics.TranslateTransform(textBox.TextLayoutingBounds.X - textBox.TextLayoutingBounds.Y + verticalAlignmentValue, textBox.TextLayoutingBounds.X + textBox.TextLayoutingBounds.Y + textBox.TextLayoutingBounds.Width);
-                            PDFGraphics.RotateTransform(270);
+                            get_PDFGraphics().TranslateTransform(textBox.TextLayoutingBounds.X - textBox.TextLayoutingBounds.Y + verticalAlignmentValue, textBox.TextLayoutingBounds.X + textBox.TextLayoutingBounds.Y + textBox.TextLayoutingBounds.Width);
+                            get_PDFGraphics().RotateTransform(270);
                         }
                     }
 
@@ -271,8 +271,8 @@ internal partial class WordPdfRenderer : RendererBase
                         rotateAngle = 90;
                         if (!isHeaderorFooter)
                         {
-                            PDFGraphics.TranslateTransform(shape.TextLayoutingBounds.X + shape.TextLayoutingBounds.Y + shape.TextLayoutingBounds.Height, shape.TextLayoutingBounds.Y - shape.TextLayoutingBounds.X);
-                            PDFGraphics.RotateTransform(90);
+                            get_PDFGraphics().TranslateTransform(shape.TextLayoutingBounds.X + shape.TextLayoutingBounds.Y + shape.TextLayoutingBounds.Height, shape.TextLayoutingBounds.Y - shape.TextLayoutingBounds.X);
+                            get_PDFGraphics().RotateTransform(90);
                         }
                     }
                     else
@@ -281,8 +281,8 @@ internal partial class WordPdfRenderer : RendererBase
                         rotateAngle = 270;
                         if (!isHeaderorFooter)
                         {
-                            PDFGraphics.TranslateTransform(shape.TextLayoutingBounds.X - shape.TextLayoutingBounds.Y, shape.TextLayoutingBounds.Width + shape.TextLayoutingBounds.X + shape.TextLayoutingBounds.Y);
-                            PDFGraphics.RotateTransform(270);
+                            get_PDFGraphics().TranslateTransform(shape.TextLayoutingBounds.X - shape.TextLayoutingBounds.Y, shape.TextLayoutingBounds.Width + shape.TextLayoutingBounds.X + shape.TextLayoutingBounds.Y);
+                            get_PDFGraphics().RotateTransform(270);
                         }
                     }
                 }
@@ -300,7 +300,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         ParagraphLayoutInfo2 layoutInfo = trange.m_layoutInfo as ParagraphLayoutInfo2;
         text = string.Empty;
-        StringFormat tempFormat = new StringFormat(StringFormt);
+        StringFormat tempFormat = new StringFormat(get_StringFormt());
         CharacterFormat format = (trange).CharacterFormat;
         // Right-to-left runs need the direction flag so that the leader fills from the correct
         // side.
@@ -361,10 +361,10 @@ internal partial class WordPdfRenderer : RendererBase
         if (currNode.PreviousSibling is BookmarkStart)
         {
             BookmarkStart bkmarkObj = currNode.PreviousSibling as BookmarkStart;
-            for (int blkIndex = 0; blkIndex < BookmarkHyperlinksList.Count; blkIndex++)
+            for (int blkIndex = 0; blkIndex < get_BookmarkHyperlinksList().Count; blkIndex++)
             {
 
-                foreach (KeyValuePair<string, RendererBase.BookmarkTarget> keyValue in BookmarkHyperlinksList[blkIndex])
+                foreach (KeyValuePair<string, RendererBase.BookmarkTarget> keyValue in get_BookmarkHyperlinksList()[blkIndex])
                 {
                     if (keyValue.Key == bkmarkObj.Name)
                     {
@@ -765,7 +765,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         ParagraphLayoutInfo2 layoutInfo = textRange.m_layoutInfo as ParagraphLayoutInfo2;
         text = string.Empty;
-        StringFormat tempFormat = new StringFormat(StringFormt);
+        StringFormat tempFormat = new StringFormat(get_StringFormt());
         if (textRange.CharacterFormat.Bidi)
             tempFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
         else
@@ -775,7 +775,7 @@ internal partial class WordPdfRenderer : RendererBase
         // run.
         if (IsTableOfContentsEntry(textRange) && textRange.c_7d73367a().ParaStyle != null)
         {
-            tempFormat = StringFormt;
+            tempFormat = get_StringFormt();
             Style paraStyle = textRange.c_7d73367a().ParaStyle as Style;
             if (paraStyle.CharacterFormat.Bidi)
                 tempFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;

@@ -39,7 +39,7 @@ internal partial class WordPdfRenderer : RendererBase
         } else if (rightWidths != null) {
             outerEnd = new PointF(outerEnd.X - SumBorderSpacing(rightWidths, false), outerEnd.Y); 
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.Color); 
         PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] / 2); 
@@ -54,7 +54,7 @@ internal partial class WordPdfRenderer : RendererBase
         } else if (rightWidths != null) {
             innerEnd = new PointF(innerEnd.X - SumBorderSpacing(rightWidths, false), innerEnd.Y); 
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
        
         // A cap is drawn only for a side whose vertical border was drawn before this one; it
         // closes the open end of the two parallel lines with a vertical stroke in the outer pen,
@@ -63,13 +63,13 @@ internal partial class WordPdfRenderer : RendererBase
             if (closeLeft) {
                 PointF leftCapStart = new PointF(start.X + widths[0] / 2, start.Y); 
                 PointF leftCapEnd = new PointF(start.X + widths[0] / 2, start.Y + widths[0] + widths[1] + widths[2]); 
-                this.PDFGraphics.DrawLine(outerPen, leftCapStart, leftCapEnd);
+                this.get_PDFGraphics().DrawLine(outerPen, leftCapStart, leftCapEnd);
             }
             if (closeRight) {
                 // The right cap is set in by half the outer width so its stroke lies inside end.X.
                 PointF rightCapStart = new PointF(end.X - widths[0] / 2, end.Y); 
                 PointF rightCapEnd = new PointF(end.X - widths[0] / 2, end.Y + widths[0] + widths[1] + widths[2]); 
-                this.PDFGraphics.DrawLine(outerPen, rightCapStart, rightCapEnd);
+                this.get_PDFGraphics().DrawLine(outerPen, rightCapStart, rightCapEnd);
             }
         }
     }
@@ -95,7 +95,7 @@ internal partial class WordPdfRenderer : RendererBase
         } else if (!isRightToLeft && cell.RightBorder != null && cell.RightBorder.BorderLineStyle == cell.BottomBorder.BorderLineStyle && cell.RightBorder.RenderingLineWidth == cell.BottomBorder.RenderingLineWidth) {
             outerEnd = new PointF(outerEnd.X + widths[0], outerEnd.Y); 
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(cell.BottomBorder.BorderLineStyle, widths[2], cell.BottomBorder.BorderColor); 
         PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] / 2); 
         // The inner end takes its Y from start.Y, not end.Y, so the inner line stays level with
@@ -108,7 +108,7 @@ internal partial class WordPdfRenderer : RendererBase
         } else if (isRightToLeft && cell.LeftBorder != null && cell.LeftBorder.BorderLineStyle == cell.BottomBorder.BorderLineStyle && cell.LeftBorder.RenderingLineWidth == cell.BottomBorder.RenderingLineWidth) {
             innerEnd = new PointF(innerEnd.X + widths[0] + widths[1] + widths[2], innerEnd.Y); 
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     /// <summary>
@@ -127,11 +127,11 @@ internal partial class WordPdfRenderer : RendererBase
         if (joinRight) {
             outerEnd = new PointF(outerEnd.X - (widths[1] + widths[2]), outerEnd.Y);
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.Color);
         PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] / 2);
         PointF innerEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2] / 2);
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     private void DrawLeftVerticalBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinTop, bool joinPrevious, bool extendBottom)
@@ -145,7 +145,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (extendBottom) {
             outerEnd = new PointF(outerEnd.X, outerEnd.Y + widths[0] + widths[1] + widths[2]); 
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.Color); 
         PointF innerStart = new PointF(start.X + widths[0] + widths[1] + widths[2] / 2, start.Y); 
         PointF innerEnd = new PointF(end.X + widths[0] + widths[1] + widths[2] / 2, end.Y); 
@@ -154,7 +154,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (joinTop || joinPrevious) {
             innerStart = new PointF(innerStart.X, innerStart.Y + widths[0] + widths[1]);
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     private void DrawLeftVerticalBorder(CellLayoutInfo cell, CellLayoutInfo.BorderDescriptor border, PointF start, PointF end, bool useTopBorder, bool checkAdjacentBottom, bool extendLeftToBottom, bool extendRightToBottom)
@@ -175,7 +175,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (checkAdjacentBottom && cell.PrevCellBottomBorder != null && cell.PrevCellBottomBorder.BorderLineStyle != border.BorderLineStyle && cell.PrevCellBottomBorder.RenderingLineWidth != border.RenderingLineWidth && cell.BottomBorder != null && cell.BottomBorder.BorderLineStyle == border.BorderLineStyle && cell.BottomBorder.RenderingLineWidth == border.RenderingLineWidth || extendLeftToBottom && cell.BottomBorder != null && cell.BottomBorder.BorderLineStyle == border.BorderLineStyle && cell.BottomBorder.RenderingLineWidth == border.RenderingLineWidth) {
             outerEnd = new PointF(outerEnd.X, outerEnd.Y + widths[0] + widths[1] + widths[2]);
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
 
         PointF innerStart = new PointF(start.X + widths[0] + widths[1] + widths[2] / 2, start.Y); 
         PointF innerEnd = new PointF(end.X + widths[0] + widths[1] + widths[2] / 2, end.Y); 
@@ -187,7 +187,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (topBorder != null && topBorder.BorderLineStyle == border.BorderLineStyle && topBorder.RenderingLineWidth == border.RenderingLineWidth) {
             innerStart = new PointF(innerStart.X, innerStart.Y + widths[0] + widths[1]);
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }                   
 
     private void DrawRightVerticalBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinTop, bool joinPrevious, bool extendBottom)
@@ -201,14 +201,14 @@ internal partial class WordPdfRenderer : RendererBase
         if (joinTop || joinPrevious) {
             outerStart = new PointF(outerStart.X, outerStart.Y + widths[0] + widths[1]);
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.Color); 
         PointF innerStart = new PointF(start.X + widths[0] + widths[1] + widths[2] / 2, start.Y); 
         PointF innerEnd = new PointF(end.X + widths[0] + widths[1] + widths[2] / 2, end.Y); 
         if (extendBottom) {
             innerEnd = new PointF(innerEnd.X, innerEnd.Y + widths[0] + widths[1] + widths[2]); 
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     private void DrawRightVerticalBorder(CellLayoutInfo cell, CellLayoutInfo.BorderDescriptor border, PointF start, PointF end, bool useTopBorder, bool checkAdjacentBottom, bool extendLeftToBottom, bool extendRightToBottom)
@@ -223,7 +223,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (topBorder != null && topBorder.BorderLineStyle == border.BorderLineStyle && topBorder.RenderingLineWidth == border.RenderingLineWidth) {
             outerStart = new PointF(outerStart.X, outerStart.Y + widths[0] + widths[1]);
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         PointF innerStart = new PointF(start.X + widths[0] + widths[1] + widths[2] / 2, start.Y); 
         PointF innerEnd = new PointF(end.X + widths[0] + widths[1] + widths[2] / 2, end.Y); 
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.BorderColor); 
@@ -236,7 +236,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (checkAdjacentBottom && cell.NextCellBottomBorder != null && cell.NextCellBottomBorder.BorderLineStyle != border.BorderLineStyle && cell.NextCellBottomBorder.RenderingLineWidth != border.RenderingLineWidth && cell.BottomBorder != null && cell.BottomBorder.BorderLineStyle == border.BorderLineStyle && cell.BottomBorder.RenderingLineWidth == border.RenderingLineWidth || extendRightToBottom && cell.BottomBorder != null && cell.BottomBorder.BorderLineStyle == border.BorderLineStyle && cell.BottomBorder.RenderingLineWidth == border.RenderingLineWidth) {
             innerEnd = new PointF(innerEnd.X, innerEnd.Y + widths[0] + widths[1] + widths[2]);
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     private void DrawTopBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinLeft, bool joinRight)
@@ -245,7 +245,7 @@ internal partial class WordPdfRenderer : RendererBase
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.Color); 
         PointF outerStart = new PointF(start.X, start.Y + widths[0] / 2);
         PointF outerEnd = new PointF(end.X, end.Y + widths[0] / 2);
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.Color); 
         PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] / 2); 
         PointF innerEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2] / 2); 
@@ -257,7 +257,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (joinRight) {
             innerEnd = new PointF(innerEnd.X - (widths[1] + widths[2]), innerEnd.Y);
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     private void DrawTopBorder(CellLayoutInfo cell, CellLayoutInfo.BorderDescriptor border, PointF start, PointF end, bool isFirstColumn, bool isLastColumn)
@@ -275,7 +275,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (border.AdjCellRightBorder != null && border.AdjCellRightBorder.BorderLineStyle == border.BorderLineStyle && border.AdjCellRightBorder.RenderingLineWidth == border.RenderingLineWidth) {
             outerEnd = new PointF(outerEnd.X - (widths[1] + widths[2]), outerEnd.Y);
         }
-        this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+        this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
         CP_PDF::Graphics.PdfPen innerPen = CreateBorderPen(border.BorderLineStyle, widths[2], border.BorderColor); 
         PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] / 2); 
         PointF innerEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2] / 2);
@@ -285,14 +285,14 @@ internal partial class WordPdfRenderer : RendererBase
         if (isLastColumn && cell.RightBorder != null && cell.RightBorder.BorderLineStyle == border.BorderLineStyle && cell.RightBorder.RenderingLineWidth == border.RenderingLineWidth) {
             innerEnd = new PointF(innerEnd.X - (widths[1] + widths[2]), innerEnd.Y);
         }
-        this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+        this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }  
 
     internal void DrawEquationFields(LayoutElement2 field, ComponentPro.Word.CharacterFormat format)
     {
         Color color = GetAutomaticTextColor(format);   
         CreateBrush(color);  
-        StringFormat stringFormat = new StringFormat(this.StringFormt);
+        StringFormat stringFormat = new StringFormat(this.get_StringFormt());
         // The right-to-left flag is cleared so that equation text always lays out left to right,
         // whatever the surrounding paragraph direction.
         stringFormat.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;    
@@ -300,16 +300,16 @@ internal partial class WordPdfRenderer : RendererBase
             if (field.ChildEQFileds[i] is BoxElement) {    
                 BoxElement box = field.ChildEQFileds[i] as BoxElement; 
                 Font font = box.Font != null ? box.Font : format.Font;
-                CP_PDF::Graphics.PdfFont pdfFont = new CP_PDF::Graphics.PdfTrueTypeFont(font, this.EmbedFonts);  
-                CP_PDF::Graphics.PdfStringFormat pdfFormat = this.PDFGraphics.c_ccd800a3(stringFormat);  
+                CP_PDF::Graphics.PdfFont pdfFont = new CP_PDF::Graphics.PdfTrueTypeFont(font, this.get_EmbedFonts());  
+                CP_PDF::Graphics.PdfStringFormat pdfFormat = this.get_PDFGraphics().c_ccd800a3(stringFormat);  
                 CP_PDF::Graphics.PdfBrush brush = new CP_PDF::Graphics.PdfSolidBrush(color); 
-                this.PDFGraphics.c_d424c55c(box.Text, pdfFont, brush, box.Bounds, pdfFormat, true); 
+                this.get_PDFGraphics().c_d424c55c(box.Text, pdfFont, brush, box.Bounds, pdfFormat, true); 
             } else if (field.ChildEQFileds[i] is EquationLine) {    
                 EquationLine line = field.ChildEQFileds[i] as EquationLine; 
                 // Equation lines always use a black pen 0.5 wide; they do not follow the text
                 // colour worked out above.
                 CP_PDF::Graphics.PdfPen pen = new CP_PDF::Graphics.PdfPen(new CP_PDF::Graphics.PdfColor(Color.Black), 0.5f);
-                this.PDFGraphics.DrawLine(pen, line.Point1, line.Point2);
+                this.get_PDFGraphics().DrawLine(pen, line.Point1, line.Point2);
             } else if (field.ChildEQFileds[i] != null) {
                 if (field.ChildEQFileds[i].SwitchType == LayoutElement2.SwitchKind.Radical) { 
                     this.DrawEquationRadical(field.ChildEQFileds[i], format);
@@ -384,10 +384,10 @@ internal partial class WordPdfRenderer : RendererBase
             CP_PDF::Graphics.PdfImage washedImage = this.LoadPdfImage(bitmap);
             // Bounds are truncated to int before drawing, which can lose up to one unit of
             // position and size.
-            this.PDFGraphics.DrawImage(washedImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
+            this.get_PDFGraphics().DrawImage(washedImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
         } else {
             CP_PDF::Graphics.PdfImage image = this.LoadPdfImage(bitmap);
-            this.PDFGraphics.DrawImage(image, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
+            this.get_PDFGraphics().DrawImage(image, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
         }
     }
     
@@ -418,7 +418,7 @@ internal partial class WordPdfRenderer : RendererBase
         CP_PDF::Graphics.PdfImage pdfImage = this.LoadPdfImage(image);
         // The image is placed inside the left and top border widths, with its own size, so the
         // borders are drawn around it and not over it.
-        this.PDFGraphics.DrawImage(pdfImage, new RectangleF(bounds.X + leftWidth, bounds.Y + topWidth, imageSize.Width, imageSize.Height));
+        this.get_PDFGraphics().DrawImage(pdfImage, new RectangleF(bounds.X + leftWidth, bounds.Y + topWidth, imageSize.Width, imageSize.Height));
         Color bottomColor = picture.PictureShape.PictureDescriptor.BorderBottom.LineColorExt;
         Color leftColor = picture.PictureShape.PictureDescriptor.BorderLeft.LineColorExt;
         Color rightColor = picture.PictureShape.PictureDescriptor.BorderRight.LineColorExt;
@@ -461,25 +461,25 @@ internal partial class WordPdfRenderer : RendererBase
             pen.Width = leftWidth;
             pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderLeft, pen);
             // Each line is set in by half its width so the stroke lies fully inside bounds.
-            this.PDFGraphics.DrawLine(pen, new PointF(bounds.Left + leftWidth / 2, bounds.Top), new PointF(bounds.Left + leftWidth / 2, bounds.Bottom)); 
+            this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Left + leftWidth / 2, bounds.Top), new PointF(bounds.Left + leftWidth / 2, bounds.Bottom)); 
         }
         if (topWidth > 0) {
             pen.Color = topColor;
             pen.Width = topWidth;
             pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderTop, pen);
-            this.PDFGraphics.DrawLine(pen, new PointF(bounds.Left, bounds.Top + topWidth / 2), new PointF(bounds.Right, bounds.Top + topWidth / 2)); 
+            this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Left, bounds.Top + topWidth / 2), new PointF(bounds.Right, bounds.Top + topWidth / 2)); 
         } 
         if (rightWidth > 0) {
             pen.Color = rightColor;
             pen.Width = rightWidth;
             pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderRight, pen);       
-            this.PDFGraphics.DrawLine(pen, new PointF(bounds.Right - rightWidth / 2, bounds.Top), new PointF(bounds.Right - rightWidth / 2, bounds.Bottom));   
+            this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Right - rightWidth / 2, bounds.Top), new PointF(bounds.Right - rightWidth / 2, bounds.Bottom));   
         }  
         if (bottomWidth > 0) {
             pen.Color = bottomColor;
             pen.Width = bottomWidth;
             pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderBottom, pen);
-            this.PDFGraphics.DrawLine(pen, new PointF(bounds.Left, bounds.Bottom - bottomWidth / 2), new PointF(bounds.Right, bounds.Bottom - bottomWidth / 2)); 
+            this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Left, bounds.Bottom - bottomWidth / 2), new PointF(bounds.Right, bounds.Bottom - bottomWidth / 2)); 
         }
     }       
 }

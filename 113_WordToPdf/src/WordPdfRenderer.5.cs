@@ -53,13 +53,13 @@ internal partial class WordPdfRenderer : RendererBase
 							// The translation makes a 90° rotation turn the cell's content area
 							// back onto the cell. The 270° branch below mirrors it for the other
 							// text direction.
-							PDFGraphics.TranslateTransform(cellBounds.X + cellBounds.Y + cellBounds.Width, cellBounds.Y - cellBounds.X);
-							PDFGraphics.RotateTransform(90f);
+							get_PDFGraphics().TranslateTransform(cellBounds.X + cellBounds.Y + cellBounds.Width, cellBounds.Y - cellBounds.X);
+							get_PDFGraphics().RotateTransform(90f);
 						}
 						else
 						{
-							PDFGraphics.TranslateTransform(cellBounds.X - cellBounds.Y, cellBounds.X + cellBounds.Y + cellBounds.Height);
-							PDFGraphics.RotateTransform(270f);
+							get_PDFGraphics().TranslateTransform(cellBounds.X - cellBounds.Y, cellBounds.X + cellBounds.Y + cellBounds.Height);
+							get_PDFGraphics().RotateTransform(270f);
 						}
 					}
 				}
@@ -74,12 +74,12 @@ internal partial class WordPdfRenderer : RendererBase
 					{
 						float contentHeight = GetTextBoxContentHeight(layoutWidget);
 						float verticalOffset = GetVerticalOffset(textBox.TextBoxFormat.TextVerticalAlignment, contentHeight, textBox.TextLayoutingBounds.Height);
-						PDFGraphics.TranslateTransform(textBox.TextLayoutingBounds.X + textBox.TextLayoutingBounds.Y + textBox.TextLayoutingBounds.Height - verticalOffset, textBox.TextLayoutingBounds.Y - textBox.TextLayoutingBounds.X);
-						PDFGraphics.RotateTransform(90f);
+						get_PDFGraphics().TranslateTransform(textBox.TextLayoutingBounds.X + textBox.TextLayoutingBounds.Y + textBox.TextLayoutingBounds.Height - verticalOffset, textBox.TextLayoutingBounds.Y - textBox.TextLayoutingBounds.X);
+						get_PDFGraphics().RotateTransform(90f);
 					}
 					else
 					{
-						PDFGraphics.TranslateTransform(bounds.Y - top, offset);
+						get_PDFGraphics().TranslateTransform(bounds.Y - top, offset);
 					}
 				}
 				else if (node is Shape)
@@ -92,11 +92,11 @@ internal partial class WordPdfRenderer : RendererBase
 					if (shape.TextFrame.TextDirection == TextDirection.TopToBottomRotatedFarEast || shape.TextFrame.TextDirection == TextDirection.Horizontal90Rotated)
 					{
 						float translateX = GetCellContentWidth(picture) + shapeLeft - bounds.Y - bounds.Width - shapeMargin;
-						PDFGraphics.TranslateTransform(translateX, shapeOffset);
+						get_PDFGraphics().TranslateTransform(translateX, shapeOffset);
 					}
 					else
 					{
-						PDFGraphics.TranslateTransform(bounds.Y - shapeTop, shapeOffset);
+						get_PDFGraphics().TranslateTransform(bounds.Y - shapeTop, shapeOffset);
 					}
 				}
 			}
@@ -110,7 +110,7 @@ internal partial class WordPdfRenderer : RendererBase
 				spacing = GetVerticalOffset(bounds, true) * 2f;
 				if (spacing > 0f)
 				{
-					spacing += (float)FontMetric.c_b9cc64d2(((ParagraphItem)picture).c_7d73367a().BreakCharacterFormat.Font);
+					spacing += (float)get_FontMetric().c_b9cc64d2(((ParagraphItem)picture).c_7d73367a().BreakCharacterFormat.Font);
 				}
 			}
 			float width = bounds.Width;
@@ -135,9 +135,9 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				// An empty clip means nothing would be visible. The method returns early here,
 				// which skips the final restore and save.
-				if (PDFGraphics.ClipBounds.Width == 0f)
+				if (get_PDFGraphics().ClipBounds.Width == 0f)
 				{
-					PDFGraphics.c_4f0a689();
+					get_PDFGraphics().c_4f0a689();
 					return;
 				}
 			}
@@ -167,7 +167,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				else
 				{
-					PDFGraphics.c_92bc1a23(bounds, CombineMode.Replace);
+					get_PDFGraphics().c_92bc1a23(bounds, CombineMode.Replace);
 					FillOffsets fillRectangle = picture.FillRectangle;
 					float visibleHeight = size.Height - size.Height * (fillRectangle.TopOffset + fillRectangle.BottomOffset) / 100f;
 					float visibleWidth = size.Width - size.Width * (fillRectangle.LeftOffset + fillRectangle.RightOffset) / 100f;
@@ -232,7 +232,7 @@ internal partial class WordPdfRenderer : RendererBase
 				// The origin is shifted by the offset of the rotated box, so the rotation pivots
 				// the picture within its laid-out position.
 				bounds = new RectangleF(bounds.X - rotatedBounds.X, bounds.Y - rotatedBounds.Y, picture.Width, picture.Height);
-				PDFGraphics.Transform = CreateRotationMatrix(bounds, rotation);
+				get_PDFGraphics().Transform = CreateRotationMatrix(bounds, rotation);
 			}
 			if (picture.IsShape)
 			{
@@ -244,12 +244,12 @@ internal partial class WordPdfRenderer : RendererBase
 				ComponentPro.Pdf.Graphics.PdfImage pdfImage = LoadPdfImage(image);
 				// The image is inset by the border width, and the border is then stroked along its
 				// centre line. This keeps the whole stroke inside the bounds.
-				PDFGraphics.DrawImage(pdfImage, new RectangleF(bounds.X + borderWidth, bounds.Y + borderWidth, size.Width, size.Height));
+				get_PDFGraphics().DrawImage(pdfImage, new RectangleF(bounds.X + borderWidth, bounds.Y + borderWidth, size.Width, size.Height));
 				if (borderWidth > 0f)
 				{
 					ComponentPro.Pdf.Graphics.PdfPen pdfPen = CreateShapePen(picture.PictureShape);
 					pdfPen.Width = borderWidth;
-					PDFGraphics.DrawRectangle(pdfPen, bounds.X + borderWidth / 2f, bounds.Y + borderWidth / 2f, bounds.Width - borderWidth, bounds.Height - borderWidth);
+					get_PDFGraphics().DrawRectangle(pdfPen, bounds.X + borderWidth / 2f, bounds.Y + borderWidth / 2f, bounds.Width - borderWidth, bounds.Height - borderWidth);
 				}
 			}
 			if (CurrentHyperlink != null)
@@ -273,7 +273,7 @@ internal partial class WordPdfRenderer : RendererBase
 	{
 		Color color = GetAutomaticTextColor(format);
 		CreateBrush(color);
-		StringFormat stringFormat = new StringFormat(StringFormt);
+		StringFormat stringFormat = new StringFormat(get_StringFormt());
 		stringFormat.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
 		Pen pen = new Pen(Color.Black, 0.7f);
 		pen.LineJoin = LineJoin.Round;
@@ -299,10 +299,10 @@ internal partial class WordPdfRenderer : RendererBase
 			{
 				BoxElement boxElement = element.ChildEQFileds[index] as BoxElement;
 				Font font = ((boxElement.Font != null) ? boxElement.Font : format.Font);
-				ComponentPro.Pdf.Graphics.PdfFont pdfFont = new PdfTrueTypeFont(font, EmbedFonts);
-				ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = PDFGraphics.c_ccd800a3(stringFormat);
+				ComponentPro.Pdf.Graphics.PdfFont pdfFont = new PdfTrueTypeFont(font, get_EmbedFonts());
+				ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
 				ComponentPro.Pdf.Graphics.PdfSolidBrush brush = new ComponentPro.Pdf.Graphics.PdfSolidBrush(color);
-				PDFGraphics.c_d424c55c(boxElement.Text, pdfFont, brush, ((LayoutElement2)boxElement).Bounds, pdfFormat, true);
+				get_PDFGraphics().c_d424c55c(boxElement.Text, pdfFont, brush, ((LayoutElement2)boxElement).Bounds, pdfFormat, true);
 			}
 			else if (index < element.ChildEQFileds.Count)
 			{
@@ -351,7 +351,7 @@ internal partial class WordPdfRenderer : RendererBase
 	internal void DrawMiddleLine(TextRange textRange, LayoutWidget layoutWidget)
 	{
 		PdfPen pen = new PdfPen(new ComponentPro.Pdf.Graphics.PdfColor(Color.Black), 0.5f);
-		PDFGraphics.DrawLine(pen, new PointF(layoutWidget.Bounds.X, layoutWidget.Bounds.Y + layoutWidget.Bounds.Height / 2f), new PointF(layoutWidget.Bounds.Right, layoutWidget.Bounds.Y + layoutWidget.Bounds.Height / 2f));
+		get_PDFGraphics().DrawLine(pen, new PointF(layoutWidget.Bounds.X, layoutWidget.Bounds.Y + layoutWidget.Bounds.Height / 2f), new PointF(layoutWidget.Bounds.Right, layoutWidget.Bounds.Y + layoutWidget.Bounds.Height / 2f));
 	}
 
 	internal void DrawShape(Shape shape, LayoutWidget layoutWidget)
@@ -393,7 +393,7 @@ internal partial class WordPdfRenderer : RendererBase
 				if (fillColor != Color.Empty)
 				{
 					PdfSolidBrush brush = new PdfSolidBrush(fillColor);
-					PDFGraphics.DrawPath(brush, pdfPath);
+					get_PDFGraphics().DrawPath(brush, pdfPath);
 				}
 			}
 			if (shape.LineFormat.Line)
@@ -406,7 +406,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				else
 				{
-					PDFGraphics.DrawPath(pen, pdfPath);
+					get_PDFGraphics().DrawPath(pen, pdfPath);
 				}
 			}
 		}
@@ -480,9 +480,9 @@ internal partial class WordPdfRenderer : RendererBase
 				else
 				{
 					ComponentPro.Pdf.Graphics.PdfFont capitalPdfFont = new PdfTrueTypeFont(capitalFont, true);
-					ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = PDFGraphics.c_ccd800a3(stringFormat);
+					ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
 					ComponentPro.Pdf.Graphics.PdfBrush pdfBrush = CreateSolidBrush(GetAutomaticTextColor(format));
-					PDFGraphics.c_d424c55c(parts[j], capitalPdfFont, pdfBrush, new RectangleF(bounds.X + offsetX, bounds.Y, bounds.Width, bounds.Height), pdfFormat, true);
+					get_PDFGraphics().c_d424c55c(parts[j], capitalPdfFont, pdfBrush, new RectangleF(bounds.X + offsetX, bounds.Y, bounds.Width, bounds.Height), pdfFormat, true);
 				}
 				// The advance uses the width measured with the unscaled font, even when a scaled
 				// font is drawn for sub- or superscript.
@@ -501,9 +501,9 @@ internal partial class WordPdfRenderer : RendererBase
 			else
 			{
 				ComponentPro.Pdf.Graphics.PdfFont smallPdfFont = new PdfTrueTypeFont(smallCapsFont, true);
-				ComponentPro.Pdf.Graphics.PdfStringFormat smallPdfFormat = PDFGraphics.c_ccd800a3(stringFormat);
+				ComponentPro.Pdf.Graphics.PdfStringFormat smallPdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
 				ComponentPro.Pdf.Graphics.PdfSolidBrush solidBrush = new ComponentPro.Pdf.Graphics.PdfSolidBrush(GetAutomaticTextColor(format));
-				PDFGraphics.c_d424c55c(parts[j], smallPdfFont, solidBrush, new RectangleF(bounds.X + offsetX, bounds.Y + (fontHeight - smallFontHeight), bounds.Width, bounds.Height), smallPdfFormat, true);
+				get_PDFGraphics().c_d424c55c(parts[j], smallPdfFont, solidBrush, new RectangleF(bounds.X + offsetX, bounds.Y + (fontHeight - smallFontHeight), bounds.Width, bounds.Height), smallPdfFormat, true);
 			}
 			offsetX += sizeF.Width;
 		}

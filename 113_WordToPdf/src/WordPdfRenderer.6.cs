@@ -81,17 +81,17 @@ internal partial class WordPdfRenderer : RendererBase {
 			    // The PDF graphics state is saved before the rotation and restored after the draw,
 			    // so the -45 degree rotation and the translation never leak into content drawn
 			    // later on the page.
-			    System.Drawing.Drawing2D.GraphicsState semiDiagonalState = this.PDFGraphics.Save();
+			    System.Drawing.Drawing2D.GraphicsState semiDiagonalState = this.get_PDFGraphics().Save();
 			    float semiDiagonalCenterX = bounds.X + bounds.Width/2f;
 			    // Prepend applies the rotation before any transform already in place, so the text
 			    // runs upward from left to right in the page's existing coordinate space.
-			    this.PDFGraphics.RotateTransform(-45f, MatrixOrder.Prepend);
+			    this.get_PDFGraphics().RotateTransform(-45f, MatrixOrder.Prepend);
 			    if (isTall)
 			    {
 				    // For a tall box, the shift undoes the box's horizontal centre, and the drawn
 				    // width shrinks to 83 percent so the rotated image fits within the narrower
 				    // side.
-				    this.PDFGraphics.TranslateTransform(-semiDiagonalCenterX, -50f);
+				    this.get_PDFGraphics().TranslateTransform(-semiDiagonalCenterX, -50f);
 				    bounds.Width = (float) (bounds.Width*0.83);
 			    }
 			    else
@@ -99,7 +99,7 @@ internal partial class WordPdfRenderer : RendererBase {
 				    // For a wide box, the shift is half of three quarters of the diagonal, and the
 				    // drawn width becomes three quarters. For example, a diagonal of 565.7 gives a
 				    // shift of 212.1.
-				    this.PDFGraphics.TranslateTransform(-(3f*diagonalLength/4f)/2f, 50f);
+				    this.get_PDFGraphics().TranslateTransform(-(3f*diagonalLength/4f)/2f, 50f);
 				    bounds.Width = 3f*bounds.Width/4f;
 			    }
 			    MemoryStream semiDiagonalStream = new MemoryStream();
@@ -112,8 +112,8 @@ internal partial class WordPdfRenderer : RendererBase {
 			    semiDiagonalBitmap.Dispose();
 			    // The bounds are cast to int here, so any fractional position or size is truncated
 			    // before drawing.
-			    this.PDFGraphics.DrawImage(semiDiagonalImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
-			    this.PDFGraphics.Restore(semiDiagonalState);
+			    this.get_PDFGraphics().DrawImage(semiDiagonalImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
+			    this.get_PDFGraphics().Restore(semiDiagonalState);
 			    return;
 		    }
 		    // This path is identical to the semitransparent diagonal path above. Semitransparent
@@ -130,17 +130,17 @@ internal partial class WordPdfRenderer : RendererBase {
 		    Color diagonalColor = watermark.Color;
 		    diagonalColor = this.ShadeColor(diagonalColor, 0.5f);
 		    diagonalGraphics.DrawString(watermark.Text, font, new SolidBrush(diagonalColor), 0f, 0f);
-		    System.Drawing.Drawing2D.GraphicsState diagonalState = this.PDFGraphics.Save();
+		    System.Drawing.Drawing2D.GraphicsState diagonalState = this.get_PDFGraphics().Save();
 		    float diagonalCenterX = bounds.X + bounds.Width/2f;
-		    this.PDFGraphics.RotateTransform(-45f, MatrixOrder.Prepend);
+		    this.get_PDFGraphics().RotateTransform(-45f, MatrixOrder.Prepend);
 		    if (isTall)
 		    {
-			    this.PDFGraphics.TranslateTransform(-diagonalCenterX, -50f);
+			    this.get_PDFGraphics().TranslateTransform(-diagonalCenterX, -50f);
 			    bounds.Width = (float) (bounds.Width*0.83);
 		    }
 		    else
 		    {
-			    this.PDFGraphics.TranslateTransform(-(3f*diagonalLength/4f)/2f, 50f);
+			    this.get_PDFGraphics().TranslateTransform(-(3f*diagonalLength/4f)/2f, 50f);
 			    bounds.Width = 3f*bounds.Width/4f;
 		    }
 		    MemoryStream diagonalStream = new MemoryStream();
@@ -148,8 +148,8 @@ internal partial class WordPdfRenderer : RendererBase {
 		    PdfImage diagonalImage = this.LoadPdfImage(diagonalStream);
 		    diagonalStream.Dispose();
 		    diagonalBitmap.Dispose();
-		    this.PDFGraphics.DrawImage(diagonalImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
-		    this.PDFGraphics.Restore(diagonalState);
+		    this.get_PDFGraphics().DrawImage(diagonalImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
+		    this.get_PDFGraphics().Restore(diagonalState);
 		    return;
 	    }
 	    // Horizontal watermarks are drawn without any rotation, directly into the recentred box.
@@ -173,7 +173,7 @@ internal partial class WordPdfRenderer : RendererBase {
 		    PdfImage semiImage = this.LoadPdfImage(semiStream);
 		    semiStream.Dispose();
 		    semiBitmap.Dispose();
-		    this.PDFGraphics.DrawImage(semiImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
+		    this.get_PDFGraphics().DrawImage(semiImage, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
 		    return;
 	    }
 	    Bitmap bitmap = new Bitmap(1, 1);
@@ -193,7 +193,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    PdfImage image = this.LoadPdfImage(stream);
 	    stream.Dispose();
 	    bitmap.Dispose();
-	    this.PDFGraphics.DrawImage(image, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
+	    this.get_PDFGraphics().DrawImage(image, new Rectangle((int) bounds.X, (int) bounds.Y, (int) bounds.Width, (int) bounds.Height));
     }
 
     /// <summary>
@@ -265,7 +265,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    outerEnd = new PointF(outerEnd.X - this.SumBorderSpacing(endWidths, false), outerEnd.Y);
 	    }
-	    this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+	    this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
 	    PdfPen middlePen = this.CreateBorderPen(border.BorderLineStyle, widths[2], border.Color);
 	    PointF middleStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2]/2f);
 	    PointF middleEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2]/2f);
@@ -288,7 +288,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    middleEnd = new PointF(middleEnd.X - this.SumBorderSpacing(endWidths, false), middleEnd.Y);
 	    }
-	    this.PDFGraphics.DrawLine(middlePen, middleStart, middleEnd);
+	    this.get_PDFGraphics().DrawLine(middlePen, middleStart, middleEnd);
 	    PdfPen innerPen = this.CreateBorderPen(border.BorderLineStyle, widths[4], border.Color);
 	    PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] +
 	                                   widths[3] + widths[4]/2f);
@@ -311,7 +311,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    innerEnd = new PointF(innerEnd.X - this.SumBorderSpacing(endWidths, false), innerEnd.Y);
 	    }
-	    this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+	    this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
 	    // Caps are short vertical strokes across the whole band, drawn at the outer line and the
 	    // middle line. Both strokes use the outer pen's width.
 	    if (capEnd || capStart)
@@ -321,20 +321,20 @@ internal partial class WordPdfRenderer : RendererBase {
 			    PointF startCapTop = new PointF(start.X + widths[0]/2f, start.Y);
 			    PointF startCapBottom = new PointF(startCapTop.X, start.Y + widths[0] + widths[1] + widths[2] +
 			                                   widths[3] + widths[4]);
-			    this.PDFGraphics.DrawLine(outerPen, startCapTop, startCapBottom);
+			    this.get_PDFGraphics().DrawLine(outerPen, startCapTop, startCapBottom);
 			    startCapTop = new PointF(start.X + widths[0] + widths[1] + widths[2]/2f, start.Y);
 			    startCapBottom = new PointF(startCapTop.X, startCapBottom.Y);
-			    this.PDFGraphics.DrawLine(outerPen, startCapTop, startCapBottom);
+			    this.get_PDFGraphics().DrawLine(outerPen, startCapTop, startCapBottom);
 		    }
 		    if (capEnd)
 		    {
 			    PointF endCapTop = new PointF(end.X - widths[0]/2f, end.Y);
 			    PointF endCapBottom = new PointF(endCapTop.X, end.Y + widths[0] + widths[1] + widths[2] +
 			                                 widths[3] + widths[4]);
-			    this.PDFGraphics.DrawLine(outerPen, endCapTop, endCapBottom);
+			    this.get_PDFGraphics().DrawLine(outerPen, endCapTop, endCapBottom);
 			    endCapTop = new PointF(end.X - (widths[0] + widths[1] + widths[2]/2f), end.Y);
 			    endCapBottom = new PointF(endCapTop.X, endCapBottom.Y);
-			    this.PDFGraphics.DrawLine(outerPen, endCapTop, endCapBottom);
+			    this.get_PDFGraphics().DrawLine(outerPen, endCapTop, endCapBottom);
 		    }
 	    }
     }
@@ -357,7 +357,7 @@ internal partial class WordPdfRenderer : RendererBase {
 		    outerEnd = new PointF(outerEnd.X - (widths[1] + widths[2] + widths[3] + widths[4]), outerEnd
 		                                                                .Y);
 	    }
-	    this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+	    this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
 	    PdfPen middlePen = this.CreateBorderPen(border.BorderLineStyle, widths[2], border.Color);
 	    PointF middleStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2]/2f);
 	    PointF middleEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2]/2f);
@@ -369,13 +369,13 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    middleEnd = new PointF(middleEnd.X - (widths[1] + widths[2]), middleEnd.Y);
 	    }
-	    this.PDFGraphics.DrawLine(middlePen, middleStart, middleEnd);
+	    this.get_PDFGraphics().DrawLine(middlePen, middleStart, middleEnd);
 	    PdfPen innerPen = this.CreateBorderPen(border.BorderLineStyle, widths[4], border.Color);
 	    PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] + widths[3
 	                                                                    ] + widths[4]/2f);
 	    PointF innerEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2] + widths[3] +
 	                                 widths[4]/2f);
-	    this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+	    this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     /// <summary>
@@ -393,7 +393,7 @@ internal partial class WordPdfRenderer : RendererBase {
 		    outerEnd = new PointF(outerEnd.X, outerEnd.Y + widths[0] + widths[1] + widths[2] + widths[3] +
 		                            widths[4]);
 	    }
-	    this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+	    this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
 	    PdfPen middlePen = this.CreateBorderPen(border.BorderLineStyle, widths[2], border.Color);
 	    PointF middleStart = new PointF(start.X + (widths[0] + widths[1] + widths[2]/2f), start.Y);
 	    PointF middleEnd = new PointF(end.X + (widths[0] + widths[1] + widths[2]/2f), end.Y);
@@ -405,7 +405,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    middleEnd = new PointF(middleEnd.X, middleEnd.Y + widths[0] + widths[1] + widths[2]);
 	    }
-	    this.PDFGraphics.DrawLine(middlePen, middleStart, middleEnd);
+	    this.get_PDFGraphics().DrawLine(middlePen, middleStart, middleEnd);
 	    PdfPen innerPen = this.CreateBorderPen(border.BorderLineStyle, widths[4], border.Color);
 	    PointF innerStart = new PointF(start.X + widths[0] + widths[1] + widths[2] + widths[3] + widths[4]/
 	                                    2f, start.Y);
@@ -415,7 +415,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    innerStart = new PointF(innerStart.X, innerStart.Y + widths[0] + widths[1] + widths[2] + widths[3]);
 	    }
-	    this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+	    this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     /// <summary>
@@ -431,7 +431,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    outerStart = new PointF(outerStart.X, outerStart.Y + widths[0] + widths[1] + widths[2] + widths[3]);
 	    }
-	    this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+	    this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
 	    PdfPen middlePen = this.CreateBorderPen(border.BorderLineStyle, widths[2], border.Color);
 	    PointF middleStart = new PointF(start.X + widths[0] + widths[1] + widths[2]/2f, start.Y);
 	    PointF middleEnd = new PointF(end.X + widths[0] + widths[1] + widths[2]/2f, end.Y);
@@ -443,7 +443,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    middleEnd = new PointF(middleEnd.X, middleEnd.Y + widths[0] + widths[1] + widths[2]);
 	    }
-	    this.PDFGraphics.DrawLine(middlePen, middleStart, middleEnd);
+	    this.get_PDFGraphics().DrawLine(middlePen, middleStart, middleEnd);
 	    PdfPen innerPen = this.CreateBorderPen(border.BorderLineStyle, widths[4], border.Color);
 	    PointF innerStart = new PointF(start.X + widths[0] + widths[1] + (widths[2] + widths[3] + widths[4]
 	                                                    /2f), start.Y);
@@ -454,7 +454,7 @@ internal partial class WordPdfRenderer : RendererBase {
 		    innerEnd = new PointF(innerEnd.X, innerEnd.Y + widths[0] + widths[1] + widths[2] + widths[3] +
 		                            widths[4]);
 	    }
-	    this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+	    this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     /// <summary>
@@ -466,7 +466,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    PdfPen outerPen = this.CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
 	    PointF outerStart = new PointF(start.X, start.Y + widths[0]/2f);
 	    PointF outerEnd = new PointF(end.X, end.Y + widths[0]/2f);
-	    this.PDFGraphics.DrawLine(outerPen, outerStart, outerEnd);
+	    this.get_PDFGraphics().DrawLine(outerPen, outerStart, outerEnd);
 	    PdfPen middlePen = this.CreateBorderPen(border.BorderLineStyle, widths[2], border.Color);
 	    PointF middleStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2]/2f);
 	    PointF middleEnd = new PointF(end.X, end.Y + widths[0] + widths[1] + widths[2]/2f);
@@ -478,7 +478,7 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    middleEnd = new PointF(middleEnd.X - (widths[3] + widths[4]), middleEnd.Y);
 	    }
-	    this.PDFGraphics.DrawLine(middlePen, middleStart, middleEnd);
+	    this.get_PDFGraphics().DrawLine(middlePen, middleStart, middleEnd);
 	    PdfPen innerPen = this.CreateBorderPen(border.BorderLineStyle, widths[4], border.Color);
 	    PointF innerStart = new PointF(start.X, start.Y + widths[0] + widths[1] + widths[2] + widths[3
 	                                                                    ] + widths[4]/2f);
@@ -493,7 +493,7 @@ internal partial class WordPdfRenderer : RendererBase {
 		    innerEnd = new PointF(innerEnd.X - (widths[1] + widths[2] + widths[3] + widths[4]), innerEnd
 		                                                                .Y);
 	    }
-	    this.PDFGraphics.DrawLine(innerPen, innerStart, innerEnd);
+	    this.get_PDFGraphics().DrawLine(innerPen, innerStart, innerEnd);
     }
 
     /// <summary>
@@ -576,15 +576,15 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    text = text.Replace(ControlChar.NonBreakingSpaceChar, ControlChar.SpaceChar);
 	    }
-	    PdfFont pdfFont = new PdfTrueTypeFont(runFont, this.EmbedFonts);
+	    PdfFont pdfFont = new PdfTrueTypeFont(runFont, this.get_EmbedFonts());
 	    PdfBrush pdfBrush = new PdfSolidBrush((PdfColor)this.GetAutomaticTextColor(format));
-	    PdfStringFormat pdfFormat = this.PDFGraphics.ConvertStringFormat(stringFormat);
+	    PdfStringFormat pdfFormat = this.get_PDFGraphics().ConvertStringFormat(stringFormat);
 	    // A Bidi format only sets the PDF string format to right-to-left. The characters of the
 	    // text are passed through unchanged.
 	    if (format.Bidi)
 	    {
 		    pdfFormat.RightToLeft = true;
 	    }
-	    this.PDFGraphics.DrawString(text, pdfFont, pdfBrush, bounds, pdfFormat, true);
+	    this.get_PDFGraphics().DrawString(text, pdfFont, pdfBrush, bounds, pdfFormat, true);
     }
 }

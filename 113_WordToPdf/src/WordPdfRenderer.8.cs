@@ -905,7 +905,7 @@ internal partial class WordPdfRenderer : RendererBase
             }
         }
 
-        if (IsListCharacter && (CurrentParagraph != null) &&
+        if (get_IsListCharacter() && (CurrentParagraph != null) &&
             (CurrentParagraph.ListFormat.ListType == ComponentPro.Word.ListType.Numbered)
             && (CurrentParagraph.ListFormat.CurrentListLevel != null))
         {

@@ -5,7 +5,6 @@ using System.Drawing;
 using ComponentPro;
 using ComponentPro.Word;
 using Borders = ComponentPro.Word.BorderCollection;
-using SectionList = ComponentPro.Word.SectionCollection;
 
 #pragma warning disable 1591
 
@@ -96,25 +95,25 @@ internal partial class WordPdfRenderer : RendererBase
 
 	internal void FlushOverlappedShapes(bool insterBeforeShape)
 	{
-		List<int> orderedIndex = new List<int>(this.OverLappedShapeWidgets.Keys);
+		List<int> orderedIndex = new List<int>(this.get_OverLappedShapeWidgets().Keys);
 		// Keys are sorted so that overlapped shapes are drawn in their index order, which sets
 		// which shape ends up on top.
 		orderedIndex.Sort();
 
 		foreach (var index in orderedIndex)
 		{
-			this.CurrentParagraph = this.FindWidgetParagraph(this.OverLappedShapeWidgets[index]);
-			this.renderOverlappWidget(this.OverLappedShapeWidgets[index], insterBeforeShape);
-			this.FindContainerNode(this.OverLappedShapeWidgets[index].Widget as Node);
+			this.CurrentParagraph = this.FindWidgetParagraph(this.get_OverLappedShapeWidgets()[index]);
+			this.renderOverlappWidget(this.get_OverLappedShapeWidgets()[index], insterBeforeShape);
+			this.FindContainerNode(this.get_OverLappedShapeWidgets()[index].Widget as Node);
 			if (insterBeforeShape)
 			{
 				// Widgets are emptied only when inserting before the shape; the dictionary itself
 				// is always cleared and the nesting depth reset to 1.
-				this.OverLappedShapeWidgets[index].RemoveAll();
+				this.get_OverLappedShapeWidgets()[index].RemoveAll();
 			}
 		}
 
-		this.OverLappedShapeWidgets.Clear();
+		this.get_OverLappedShapeWidgets().Clear();
 		this.NestingDepth = 1;
 	}
 
@@ -271,7 +270,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				else if (!paragraphFormat.BackColor.IsEmpty)
 				{
-					this.PDFGraphics.DrawRectangle(new ComponentPro.Pdf.Graphics.PdfSolidBrush(paragraphFormat.BackColor),
+					this.get_PDFGraphics().DrawRectangle(new ComponentPro.Pdf.Graphics.PdfSolidBrush(paragraphFormat.BackColor),
 						backRec);
 				}
 			}
@@ -358,7 +357,7 @@ internal partial class WordPdfRenderer : RendererBase
 		    borderLine.BorderLineStyle != BorderStyle.None)
 		{
 			ComponentPro.Pdf.Graphics.PdfPen pen = this.CreateBorderPen(borderLine, true);
-			this.PDFGraphics.DrawLine(pen, start, end);
+			this.get_PDFGraphics().DrawLine(pen, start, end);
 		}
 	}
 

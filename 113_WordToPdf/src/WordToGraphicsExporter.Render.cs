@@ -25,7 +25,7 @@ internal partial class WordPdfRenderer : RendererBase
 
         // The font comes from the current text range when one is set; list characters, and runs
         // with no range, build the font from the character format alone.
-        if (!IsListCharacter && CurrentTextRange != null)
+        if (!get_IsListCharacter() && CurrentTextRange != null)
         {
             objFont = GetRunFont(CurrentTextRange, charFormat, text);
         }
@@ -37,7 +37,7 @@ internal partial class WordPdfRenderer : RendererBase
         Color strColor = Color.Black;
         // Each run gets its own copy of the shared StringFormat, so setting or clearing the
         // right-to-left flag here never leaks into later runs.
-        StringFormat format = new StringFormat(StringFormt);
+        StringFormat format = new StringFormat(get_StringFormt());
 
         if (charFormat.Bidi)
         {
@@ -69,7 +69,7 @@ internal partial class WordPdfRenderer : RendererBase
         // the run, replacing the format set above.
         if (IsTableOfContentsEntry(CurrentTextRange) && CurrentParagraph != null && CurrentParagraph.ParaStyle != null)
         {
-            format = new StringFormat(StringFormt);
+            format = new StringFormat(get_StringFormt());
 
             if (((Style)CurrentParagraph.ParaStyle).CharacterFormat.Bidi)
             {
@@ -177,7 +177,7 @@ internal partial class WordPdfRenderer : RendererBase
         // The text background is painted before the highlight, and both come before any glyphs, so
         // text is always drawn on top.
         if (!charFormat.TextBackgroundColor.IsEmpty)
-            PDFGraphics.DrawRectangle(new PdfSolidBrush(charFormat.TextBackgroundColor), bounds.X, y, bounds.Width, height);
+            get_PDFGraphics().DrawRectangle(new PdfSolidBrush(charFormat.TextBackgroundColor), bounds.X, y, bounds.Width, height);
 
         if (!charFormat.HighlightColor.IsEmpty)
         {
@@ -190,12 +190,12 @@ internal partial class WordPdfRenderer : RendererBase
                 highlightColor = Color.FromArgb(255, 128, 128, 0);
             if (highlightColor.Name == "808080")
                 highlightColor = Color.FromArgb(255, 128, 128, 128);
-            PDFGraphics.DrawRectangle(CreateSolidBrush(highlightColor), bounds.X, y, bounds.Width, height);
+            get_PDFGraphics().DrawRectangle(CreateSolidBrush(highlightColor), bounds.X, y, bounds.Width, height);
         }
 
         // A list character is measured again so its fill and glyph use the character's own width,
         // not the width of the laid-out run.
-        if (IsListCharacter)    //Actual character should be rendered with its own bounds
+        if (get_IsListCharacter())    //Actual character should be rendered with its own bounds
             bounds.Width = MeasureText(text, objFont, null, charFormat, true).Width;
 
         bool isBaseline = charFormat.SubSuperScript == SubSuperScript.None;
@@ -205,8 +205,8 @@ internal partial class WordPdfRenderer : RendererBase
         if (charFormat.Emboss)
         {
             Font embossFont = !isBaseline ? new Font(charFormat.FontName, GetFontScale(charFormat.Font), charFormat.Font.Style) : charFormat.Font;
-            PdfFont embossPdfFont = new PdfTrueTypeFont(embossFont, EmbedFonts);
-            PdfStringFormat embossStringFormat = PDFGraphics.GetFontFormat(format);
+            PdfFont embossPdfFont = new PdfTrueTypeFont(embossFont, get_EmbedFonts());
+            PdfStringFormat embossStringFormat = get_PDFGraphics().GetFontFormat(format);
 
             PdfBrush embossBrush = new PdfSolidBrush(new PdfColor(Color.Gray));
             // Text containing non-ASCII characters goes through DrawPdfString instead of a
@@ -216,20 +216,20 @@ internal partial class WordPdfRenderer : RendererBase
                 DrawPdfString(text, embossPdfFont, embossBrush, bounds.X - 0.2f, bounds.Y - 0.2f, embossStringFormat);
             }
             else
-                PDFGraphics.DrawString(text, embossPdfFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), embossStringFormat, true);
+                get_PDFGraphics().DrawString(text, embossPdfFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), embossStringFormat, true);
         }
 
         if (charFormat.Engrave)
         {
             Font engravefont = !isBaseline ? new Font(charFormat.FontName, charFormat.FontSize / BorderInset, charFormat.Font.Style) : charFormat.Font;
-            PdfStringFormat engraveStringFormat = PDFGraphics.GetFontFormat(format);
+            PdfStringFormat engraveStringFormat = get_PDFGraphics().GetFontFormat(format);
             PdfBrush engraveBrush = new PdfSolidBrush(new PdfColor(Color.Gray));
             if (HasNonAsciiChars(text))
             {
                 DrawPdfString(text, new PdfTrueTypeFont(engravefont, true), engraveBrush, bounds.X - 0.2f, bounds.Y - 0.2f, engraveStringFormat);
             }
             else
-                PDFGraphics.DrawString(text, new PdfTrueTypeFont(engravefont, EmbedFonts), engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveStringFormat, true);
+                get_PDFGraphics().DrawString(text, new PdfTrueTypeFont(engravefont, get_EmbedFonts()), engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveStringFormat, true);
         }
 
         // Upper-casing happens after the emboss and engrave copies, which therefore use the text
@@ -265,10 +265,10 @@ internal partial class WordPdfRenderer : RendererBase
                     }
                     else
                     {
-                        PdfFont pdffont1 = new PdfTrueTypeFont(font1, EmbedFonts);
-                        PdfStringFormat format1 = PDFGraphics.GetFontFormat(format);
+                        PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
+                        PdfStringFormat format1 = get_PDFGraphics().GetFontFormat(format);
                         PdfBrush brush = new PdfSolidBrush(strColor);
-                        PDFGraphics.DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1, true);
+                        get_PDFGraphics().DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1, true);
                     }
                 }
             }
@@ -282,7 +282,7 @@ internal partial class WordPdfRenderer : RendererBase
             SaveGraphicsState();
         }
         // The list-character flag covers one run only and is cleared here.
-        IsListCharacter = false;
+        set_IsListCharacter(false);
     }
 
     /// <summary>
@@ -304,21 +304,21 @@ internal partial class WordPdfRenderer : RendererBase
         {
             char ch = text[index];
             float len = MeasureText(ch.ToString(), ff, format).Width;
-            PdfFont pdffont1 = new PdfTrueTypeFont(ff, EmbedFonts);
+            PdfFont pdffont1 = new PdfTrueTypeFont(ff, get_EmbedFonts());
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(charFormat));
-            PdfStringFormat format1 = PDFGraphics.GetFontFormat(format);
+            PdfStringFormat format1 = get_PDFGraphics().GetFontFormat(format);
             // Once the running offset goes negative, the glyph is pinned to the left edge so it is
             // never placed before the start of the bounds.
             if (bounds.X <= bounds.X + beforeLen)
             {
-                PDFGraphics.DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X + beforeLen, bounds.Y, len, bounds.Height), format1, true);
+                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X + beforeLen, bounds.Y, len, bounds.Height), format1, true);
 
                 if (extraSpace > 0)
-                    PDFGraphics.DrawString(" ", pdffont1, brush, new RectangleF(bounds.X + beforeLen + len, bounds.Y, extraSpace, bounds.Height), format1, true);
+                    get_PDFGraphics().DrawString(" ", pdffont1, brush, new RectangleF(bounds.X + beforeLen + len, bounds.Y, extraSpace, bounds.Height), format1, true);
             }
             else
             {
-                PDFGraphics.DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X, bounds.Y, len, bounds.Height), format1, true);
+                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X, bounds.Y, len, bounds.Height), format1, true);
             }
             beforeLen += len + extraSpace;
         }
@@ -366,9 +366,9 @@ internal partial class WordPdfRenderer : RendererBase
         }
 
         if (clipingNeeded)
-            PDFGraphics.SetClip(reverseBounds, CombineMode.Replace);
+            get_PDFGraphics().SetClip(reverseBounds, CombineMode.Replace);
 
-        StringFormat format = new StringFormat(StringFormt);
+        StringFormat format = new StringFormat(get_StringFormt());
 
         if (charFormat.Bidi)
         {
@@ -387,14 +387,14 @@ internal partial class WordPdfRenderer : RendererBase
         }
         else
         {
-            PdfFont pdffont1 = new PdfTrueTypeFont(font1, EmbedFonts);
-            PdfStringFormat format1 = PDFGraphics.GetFontFormat(format);
+            PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
+            PdfStringFormat format1 = get_PDFGraphics().GetFontFormat(format);
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(symbol.CharacterFormat));
-            PDFGraphics.DrawString(text, pdffont1, brush, bounds, format1, true);
+            get_PDFGraphics().DrawString(text, pdffont1, brush, bounds, format1, true);
         }
 
         if (clipingNeeded)
-            PDFGraphics.ResetClip();
+            get_PDFGraphics().ResetClip();
     }
 
     #region Methods
@@ -435,7 +435,7 @@ internal partial class WordPdfRenderer : RendererBase
             if (table.TableFormat.TextureStyle != TextureStyle.TextureNone)
                 FillTexture(table.TableFormat.TextureStyle, table.TableFormat.ForeColor, table.TableFormat.BackColor, widget.Bounds);
             else if (!table.TableFormat.BackColor.IsEmpty)
-                PDFGraphics.DrawRectangle(new PdfSolidBrush(table.TableFormat.BackColor), widget.Bounds);
+                get_PDFGraphics().DrawRectangle(new PdfSolidBrush(table.TableFormat.BackColor), widget.Bounds);
 
             bounds = widget.Bounds;
 
@@ -526,7 +526,7 @@ internal partial class WordPdfRenderer : RendererBase
             if (cell.TextureStyle != TextureStyle.TextureNone)
                 FillTexture(cell.CellFormat.TextureStyle, cell.CellFormat.ForeColor, cell.CellFormat.BackColor, bounds);
             else if (!cell.CellFormat.BackColor.IsEmpty)
-                PDFGraphics.DrawRectangle(CreateSolidBrush(cell.CellFormat.BackColor), bounds);
+                get_PDFGraphics().DrawRectangle(CreateSolidBrush(cell.CellFormat.BackColor), bounds);
 
             if (IsClip)
                 SaveGraphicsState();
@@ -571,12 +571,12 @@ internal partial class WordPdfRenderer : RendererBase
         }
         else
         {
-            PDFGraphics.DrawRectangle(new PdfSolidBrush(color), widget.Bounds);
+            get_PDFGraphics().DrawRectangle(new PdfSolidBrush(color), widget.Bounds);
         }
         if (HasPictureFill(shape))
         {
             PdfImage picture = LoadPdfImage(textboxFormat.FillEfects.Picture);
-            PDFGraphics.DrawImage(picture, widget.Bounds);
+            get_PDFGraphics().DrawImage(picture, widget.Bounds);
         }
         borders.Color = textboxFormat.LineColor;
         borders.BorderLineStyle = shape.GetBorderStyle(textboxFormat.LineStyle);
@@ -593,7 +593,7 @@ internal partial class WordPdfRenderer : RendererBase
             borders.LineWidth = linewidth;
             borders.Color = textboxFormat.LineColor;
             PdfPen pen = CreateBorderPen(borders.Left, false);
-            PDFGraphics.DrawRectangle(pen, widget.Bounds.X, widget.Bounds.Y, widget.Bounds.Width, widget.Bounds.Height);
+            get_PDFGraphics().DrawRectangle(pen, widget.Bounds.X, widget.Bounds.Y, widget.Bounds.Width, widget.Bounds.Height);
         }
     }
 
@@ -612,7 +612,7 @@ internal partial class WordPdfRenderer : RendererBase
         float y = widget.Bounds.Top;
         float height = widget.Bounds.Height;
 
-        StringFormat format = new StringFormat(StringFormt);
+        StringFormat format = new StringFormat(get_StringFormt());
 
         if (breakTextRange.CharacterFormat.Bidi)
         {
@@ -713,7 +713,7 @@ internal partial class WordPdfRenderer : RendererBase
             string s = textureStyle.ToString().Replace("Texture", "").Replace("Percent", "").Replace("Pt", ".");
             float perValue = float.Parse(s, CultureInfo.InvariantCulture);
             Color resColor = BlendColors(foreColor, backColor, perValue);
-            PDFGraphics.DrawRectangle(CreateSolidBrush(resColor), bounds);
+            get_PDFGraphics().DrawRectangle(CreateSolidBrush(resColor), bounds);
         }
         DrawTextureFill(textureStyle, foreColor, backColor, bounds);
     }
