@@ -72,6 +72,11 @@ internal class LayoutFont
     {
         return font;
     }
+
+    internal Font ToFont()
+    {
+        return font;
+    }
 }
 
 /// <summary>Left, top, right and bottom distances.</summary>
@@ -238,6 +243,7 @@ internal class CellLayoutInfo : WidgetLayoutInfo
     internal bool SkipTopBorder;
     internal bool SkipRightBorder;
     internal bool SkipBottomBorder;
+    internal bool IsRowMergeStart;
     internal bool IsRowMergeContinue;
     internal bool IsColumnMergeContinue;
 }
@@ -273,11 +279,11 @@ internal abstract class LayoutWidgetBase : LayoutElement
 internal class ContainerWidget : LayoutWidgetBase
 {
     /// <summary>The node whose children these are (a paragraph, a cell, a section).</summary>
-    internal object RealWidgetContainer;
+    internal LayoutElement RealWidgetContainer;
     /// <summary>How many of the container's children it holds.</summary>
     internal int Count;
 
-    internal ContainerWidget(object realWidgetContainer, int count)
+    internal ContainerWidget(LayoutElement realWidgetContainer, int count)
     {
         RealWidgetContainer = realWidgetContainer;
         Count = count;

@@ -764,7 +764,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawPdfString(string text, PdfFont font, PdfBrush brush, float x, float y, PdfStringFormat format)
     {
-        this.get_PDFGraphics().c_d424c55c(text, font, brush, new RectangleF(x, y, 0f, 0f), format, true);
+        this.get_PDFGraphics().DrawString(text, font, brush, new RectangleF(x, y, 0f, 0f), format);
     }
 
     private MatrixBuilder CreateRotationMatrix(Matrix matrix, float scale)

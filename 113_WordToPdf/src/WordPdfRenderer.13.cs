@@ -9,12 +9,12 @@ internal partial class WordPdfRenderer : RendererBase
 {
     private void SaveGraphicsState()
     {
-        get_PDFGraphics().c_33f9f59a();
+        get_PDFGraphics().SaveGraphicsState();
     }
 
     private void RestoreGraphicsState()
     {
-        get_PDFGraphics().c_4f0a689();
+        get_PDFGraphics().RestoreGraphicsState();
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         // RectangleF.Empty means no clip, so the current clip region is kept.
         if (clipBound != RectangleF.Empty)
-            get_PDFGraphics().c_92bc1a23(SnapToGrid(clipBound, clipBound.Width, 0f), System.Drawing.Drawing2D.CombineMode.Replace);
+            get_PDFGraphics().SetClip(SnapToGrid(clipBound, clipBound.Width, 0f), System.Drawing.Drawing2D.CombineMode.Replace);
     }
 
     /// <summary>

@@ -528,10 +528,10 @@ internal partial class WordPdfRenderer : RendererBase
 				PdfFont cf = new PdfTrueTypeFont(ce, get_EmbedFonts());
 
 
-				PdfStringFormat cg = get_PDFGraphics().c_ccd800a3(cb);
+				PdfStringFormat cg = get_PDFGraphics().ConvertStringFormat(cb);
 				
 				PdfBrush ch = new PdfSolidBrush(ca);
-				get_PDFGraphics().c_d424c55c(cd.Text, cf, ch, cd.Bounds, cg, true);
+				get_PDFGraphics().DrawString(cd.Text, cf, ch, cd.Bounds, cg);
 			}
 			else if (g.ChildEQFileds[cc] is EquationLine)
 			{

@@ -301,9 +301,9 @@ internal partial class WordPdfRenderer : RendererBase
                 BoxElement box = field.ChildEQFileds[i] as BoxElement; 
                 Font font = box.Font != null ? box.Font : format.Font;
                 CP_PDF::Graphics.PdfFont pdfFont = new CP_PDF::Graphics.PdfTrueTypeFont(font, this.get_EmbedFonts());  
-                CP_PDF::Graphics.PdfStringFormat pdfFormat = this.get_PDFGraphics().c_ccd800a3(stringFormat);  
+                CP_PDF::Graphics.PdfStringFormat pdfFormat = this.get_PDFGraphics().ConvertStringFormat(stringFormat);  
                 CP_PDF::Graphics.PdfBrush brush = new CP_PDF::Graphics.PdfSolidBrush(color); 
-                this.get_PDFGraphics().c_d424c55c(box.Text, pdfFont, brush, box.Bounds, pdfFormat, true); 
+                this.get_PDFGraphics().DrawString(box.Text, pdfFont, brush, box.Bounds, pdfFormat); 
             } else if (field.ChildEQFileds[i] is EquationLine) {    
                 EquationLine line = field.ChildEQFileds[i] as EquationLine; 
                 // Equation lines always use a black pen 0.5 wide; they do not follow the text

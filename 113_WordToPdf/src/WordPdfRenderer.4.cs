@@ -125,7 +125,7 @@ internal partial class WordPdfRenderer : RendererBase
    }
    else
    {
-    get_PDFGraphics().c_d424c55c(text, embossPdfFont, embossBrush, new global::System.Drawing.RectangleF(bounds.X + 0.2f, bounds.Y + 0.2f, bounds.Width, bounds.Height), embossFormat, true);
+    get_PDFGraphics().DrawString(text, embossPdfFont, embossBrush, new global::System.Drawing.RectangleF(bounds.X + 0.2f, bounds.Y + 0.2f, bounds.Width, bounds.Height), embossFormat);
    }
   }
   if (charFormat.Engrave)
@@ -135,14 +135,14 @@ internal partial class WordPdfRenderer : RendererBase
    global::System.Drawing.Font engraveFont = isNormalScript ? charFormat.Font : new global::System.Drawing.Font(charFormat.FontName, ((float)charFormat.FontSize / 1.5f), charFormat.Font.Style);
    global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont engravePdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(engraveFont, get_EmbedFonts());
    global::ComponentPro.Pdf.Graphics.PdfSolidBrush engraveBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(global::System.Drawing.Color.Gray);
-   global::ComponentPro.Pdf.Graphics.PdfStringFormat engraveFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+   global::ComponentPro.Pdf.Graphics.PdfStringFormat engraveFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
    if (HasNonAsciiChars(text))
    {
     DrawPdfString(text, engravePdfFont, engraveBrush, bounds.X - 0.2f, bounds.Y - 0.2f, engraveFormat);
    }
    else
    {
-    get_PDFGraphics().c_d424c55c(text, engravePdfFont, engraveBrush, new global::System.Drawing.RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveFormat, true);
+    get_PDFGraphics().DrawString(text, engravePdfFont, engraveBrush, new global::System.Drawing.RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveFormat);
    }
   }
   if (charFormat.AllCaps)
@@ -261,7 +261,7 @@ internal partial class WordPdfRenderer : RendererBase
     // saved so that the pairing stays the same as on the normal path at the end of the loop.
     if (get_PDFGraphics().ClipBounds.Width == 0)
     {
-     get_PDFGraphics().c_4f0a689();
+     get_PDFGraphics().RestoreGraphicsState();
      SaveGraphicsState();
      continue;
     }
@@ -280,8 +280,8 @@ internal partial class WordPdfRenderer : RendererBase
      {
       global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont wordPdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(wordFont, get_EmbedFonts());
       global::ComponentPro.Pdf.Graphics.PdfSolidBrush wordBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(textColor);
-      global::ComponentPro.Pdf.Graphics.PdfStringFormat wordFormat = get_PDFGraphics().c_ccd800a3(typographicFormat);
-      get_PDFGraphics().c_d424c55c(words[i], wordPdfFont, wordBrush, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), wordFormat, true);
+      global::ComponentPro.Pdf.Graphics.PdfStringFormat wordFormat = get_PDFGraphics().ConvertStringFormat(typographicFormat);
+      get_PDFGraphics().DrawString(words[i], wordPdfFont, wordBrush, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), wordFormat);
      }
     }
    }
@@ -304,8 +304,8 @@ internal partial class WordPdfRenderer : RendererBase
     float gapTextWidth = MeasureText(gapText, gapFont, stringFormat).Width;
     global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont gapPdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(font, get_EmbedFonts());
     global::ComponentPro.Pdf.Graphics.PdfSolidBrush gapBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(GetAutomaticTextColor(charFormat));
-    global::ComponentPro.Pdf.Graphics.PdfStringFormat gapFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
-    get_PDFGraphics().c_d424c55c(gapText, gapPdfFont, gapBrush, new global::System.Drawing.RectangleF(bounds.X + wordWidth, bounds.Y, gapTextWidth, bounds.Height), gapFormat, true);
+    global::ComponentPro.Pdf.Graphics.PdfStringFormat gapFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
+    get_PDFGraphics().DrawString(gapText, gapPdfFont, gapBrush, new global::System.Drawing.RectangleF(bounds.X + wordWidth, bounds.Y, gapTextWidth, bounds.Height), gapFormat);
    }
    // Words on the last line, and the final word of a run, do not get justification spacing. The
    // pen moves only by the natural space width.

@@ -137,7 +137,7 @@ internal partial class WordPdfRenderer : RendererBase
 				// which skips the final restore and save.
 				if (get_PDFGraphics().ClipBounds.Width == 0f)
 				{
-					get_PDFGraphics().c_4f0a689();
+					get_PDFGraphics().RestoreGraphicsState();
 					return;
 				}
 			}
@@ -167,7 +167,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				else
 				{
-					get_PDFGraphics().c_92bc1a23(bounds, CombineMode.Replace);
+					get_PDFGraphics().SetClip(bounds, CombineMode.Replace);
 					FillOffsets fillRectangle = picture.FillRectangle;
 					float visibleHeight = size.Height - size.Height * (fillRectangle.TopOffset + fillRectangle.BottomOffset) / 100f;
 					float visibleWidth = size.Width - size.Width * (fillRectangle.LeftOffset + fillRectangle.RightOffset) / 100f;
@@ -300,9 +300,9 @@ internal partial class WordPdfRenderer : RendererBase
 				BoxElement boxElement = element.ChildEQFileds[index] as BoxElement;
 				Font font = ((boxElement.Font != null) ? boxElement.Font : format.Font);
 				ComponentPro.Pdf.Graphics.PdfFont pdfFont = new PdfTrueTypeFont(font, get_EmbedFonts());
-				ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+				ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
 				ComponentPro.Pdf.Graphics.PdfSolidBrush brush = new ComponentPro.Pdf.Graphics.PdfSolidBrush(color);
-				get_PDFGraphics().c_d424c55c(boxElement.Text, pdfFont, brush, ((LayoutElement2)boxElement).Bounds, pdfFormat, true);
+				get_PDFGraphics().DrawString(boxElement.Text, pdfFont, brush, ((LayoutElement2)boxElement).Bounds, pdfFormat);
 			}
 			else if (index < element.ChildEQFileds.Count)
 			{
@@ -480,9 +480,9 @@ internal partial class WordPdfRenderer : RendererBase
 				else
 				{
 					ComponentPro.Pdf.Graphics.PdfFont capitalPdfFont = new PdfTrueTypeFont(capitalFont, true);
-					ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+					ComponentPro.Pdf.Graphics.PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
 					ComponentPro.Pdf.Graphics.PdfBrush pdfBrush = CreateSolidBrush(GetAutomaticTextColor(format));
-					get_PDFGraphics().c_d424c55c(parts[j], capitalPdfFont, pdfBrush, new RectangleF(bounds.X + offsetX, bounds.Y, bounds.Width, bounds.Height), pdfFormat, true);
+					get_PDFGraphics().DrawString(parts[j], capitalPdfFont, pdfBrush, new RectangleF(bounds.X + offsetX, bounds.Y, bounds.Width, bounds.Height), pdfFormat);
 				}
 				// The advance uses the width measured with the unscaled font, even when a scaled
 				// font is drawn for sub- or superscript.
@@ -501,9 +501,9 @@ internal partial class WordPdfRenderer : RendererBase
 			else
 			{
 				ComponentPro.Pdf.Graphics.PdfFont smallPdfFont = new PdfTrueTypeFont(smallCapsFont, true);
-				ComponentPro.Pdf.Graphics.PdfStringFormat smallPdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+				ComponentPro.Pdf.Graphics.PdfStringFormat smallPdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
 				ComponentPro.Pdf.Graphics.PdfSolidBrush solidBrush = new ComponentPro.Pdf.Graphics.PdfSolidBrush(GetAutomaticTextColor(format));
-				get_PDFGraphics().c_d424c55c(parts[j], smallPdfFont, solidBrush, new RectangleF(bounds.X + offsetX, bounds.Y + (fontHeight - smallFontHeight), bounds.Width, bounds.Height), smallPdfFormat, true);
+				get_PDFGraphics().DrawString(parts[j], smallPdfFont, solidBrush, new RectangleF(bounds.X + offsetX, bounds.Y + (fontHeight - smallFontHeight), bounds.Width, bounds.Height), smallPdfFormat);
 			}
 			offsetX += sizeF.Width;
 		}

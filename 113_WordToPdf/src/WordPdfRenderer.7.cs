@@ -51,7 +51,7 @@ internal partial class WordPdfRenderer : RendererBase
 
                         PdfFont pdfFont = new PdfTrueTypeFont(drawFont, true);
                         PdfBrush pdfBrush = new PdfSolidBrush(GetAutomaticTextColor(format));
-                        PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+                        PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
                         DrawPdfString(unicodeText, pdfFont, pdfBrush, bounds.X, bounds.Y, pdfFormat);
                     }
 
@@ -110,7 +110,7 @@ internal partial class WordPdfRenderer : RendererBase
 
                 PdfFont pdfFont = new PdfTrueTypeFont(drawFont, true);
                 PdfBrush pdfBrush = new PdfSolidBrush(GetAutomaticTextColor(format));
-                PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+                PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
                 DrawPdfString(unicodeText, pdfFont, pdfBrush, bounds.X, bounds.Y, pdfFormat);
             }
         }

@@ -206,7 +206,7 @@ internal partial class WordPdfRenderer : RendererBase
         {
             Font embossFont = !isBaseline ? new Font(charFormat.FontName, GetFontScale(charFormat.Font), charFormat.Font.Style) : charFormat.Font;
             PdfFont embossPdfFont = new PdfTrueTypeFont(embossFont, get_EmbedFonts());
-            PdfStringFormat embossStringFormat = get_PDFGraphics().GetFontFormat(format);
+            PdfStringFormat embossStringFormat = get_PDFGraphics().ConvertStringFormat(format);
 
             PdfBrush embossBrush = new PdfSolidBrush(new PdfColor(Color.Gray));
             // Text containing non-ASCII characters goes through DrawPdfString instead of a
@@ -222,7 +222,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (charFormat.Engrave)
         {
             Font engravefont = !isBaseline ? new Font(charFormat.FontName, charFormat.FontSize / BorderInset, charFormat.Font.Style) : charFormat.Font;
-            PdfStringFormat engraveStringFormat = get_PDFGraphics().GetFontFormat(format);
+            PdfStringFormat engraveStringFormat = get_PDFGraphics().ConvertStringFormat(format);
             PdfBrush engraveBrush = new PdfSolidBrush(new PdfColor(Color.Gray));
             if (HasNonAsciiChars(text))
             {
@@ -266,7 +266,7 @@ internal partial class WordPdfRenderer : RendererBase
                     else
                     {
                         PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
-                        PdfStringFormat format1 = get_PDFGraphics().GetFontFormat(format);
+                        PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
                         PdfBrush brush = new PdfSolidBrush(strColor);
                         get_PDFGraphics().DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1, true);
                     }
@@ -306,7 +306,7 @@ internal partial class WordPdfRenderer : RendererBase
             float len = MeasureText(ch.ToString(), ff, format).Width;
             PdfFont pdffont1 = new PdfTrueTypeFont(ff, get_EmbedFonts());
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(charFormat));
-            PdfStringFormat format1 = get_PDFGraphics().GetFontFormat(format);
+            PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
             // Once the running offset goes negative, the glyph is pinned to the left edge so it is
             // never placed before the start of the bounds.
             if (bounds.X <= bounds.X + beforeLen)
@@ -388,7 +388,7 @@ internal partial class WordPdfRenderer : RendererBase
         else
         {
             PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
-            PdfStringFormat format1 = get_PDFGraphics().GetFontFormat(format);
+            PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(symbol.CharacterFormat));
             get_PDFGraphics().DrawString(text, pdffont1, brush, bounds, format1, true);
         }

@@ -45,7 +45,7 @@ namespace ComponentPro.Pdf.Graphics
     /// <summary>
     /// How text is aligned in its rectangle and how its lines are spaced.
     /// </summary>
-    public class PdfStringFormat
+    public partial class PdfStringFormat
     {
         public PdfStringFormat()
         {

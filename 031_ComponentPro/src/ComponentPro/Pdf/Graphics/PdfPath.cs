@@ -98,6 +98,12 @@ namespace ComponentPro.Pdf.Graphics
             m_path.AddLines(points);
         }
 
+        /// <summary>Lines through the points (the shape outlines' name for <see cref="AddLines"/>).</summary>
+        public void AddLine(PointF[] points)
+        {
+            AddLines(points);
+        }
+
 
         public void AddPolygon(PointF[] points)
         {
@@ -128,6 +134,12 @@ namespace ComponentPro.Pdf.Graphics
         public void AddBeziers(PointF[] points)
         {
             m_path.AddBeziers(points);
+        }
+
+        /// <summary>Bezier curves through the points (the shape outlines' name for <see cref="AddBeziers"/>).</summary>
+        public void AddBezier(PointF[] points)
+        {
+            AddBeziers(points);
         }
 
 

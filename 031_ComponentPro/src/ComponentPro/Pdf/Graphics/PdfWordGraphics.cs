@@ -1,0 +1,277 @@
+// Written from its callers (113's Word-to-PDF renderer): what the renderer draws with besides the graphics'
+// own members: pen dashes, caps, joins and compound lines, clipping, a transformation set as a whole, string
+// formats converted from System.Drawing's, TrueType fonts from System.Drawing fonts, images from System.Drawing
+// images, lines between points and images and rectangles in a rectangle.
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using PdfSharp.Drawing;
+
+namespace ComponentPro.Pdf.Graphics
+{
+    /// <summary>How a pen's line is dashed.</summary>
+    public enum PdfDashStyle
+    {
+        Solid,
+        Dash,
+        Dot,
+        DashDot,
+        DashDotDot,
+        Custom
+    }
+
+    public partial class PdfPen
+    {
+        private PdfDashStyle m_dashStyle = PdfDashStyle.Solid;
+        private float[] m_dashPattern;
+
+        public PdfPen(PdfColor color, float width)
+            : this(color)
+        {
+            m_width = width;
+        }
+
+        public PdfDashStyle DashStyle
+        {
+            get { return m_dashStyle; }
+            set { m_dashStyle = value; }
+        }
+
+        /// <summary>Dash and gap lengths in line widths; setting one makes the style Custom.</summary>
+        public float[] DashPattern
+        {
+            get { return m_dashPattern; }
+            set
+            {
+                m_dashPattern = value;
+                if (value != null)
+                    m_dashStyle = PdfDashStyle.Custom;
+            }
+        }
+
+        /// <summary>The parts of a compound line across the pen's width (kept; the line is drawn whole).</summary>
+        public float[] CompoundArray { get; set; }
+
+        public PdfLineCap LineCap { get; set; }
+
+        /// <summary>The cap of a line's start (the writer draws both ends with one cap: the start's, or LineCap's).</summary>
+        public PdfLineCap StartCap
+        {
+            get { return LineCap; }
+            set { LineCap = value; }
+        }
+
+        public PdfLineCap EndCap { get; set; }
+
+        public PdfLineJoin LineJoin { get; set; }
+
+        private XPen ApplyStyle(XPen pen)
+        {
+            switch (m_dashStyle)
+            {
+                case PdfDashStyle.Dash:
+                    pen.DashStyle = XDashStyle.Dash;
+                    break;
+                case PdfDashStyle.Dot:
+                    pen.DashStyle = XDashStyle.Dot;
+                    break;
+                case PdfDashStyle.DashDot:
+                    pen.DashStyle = XDashStyle.DashDot;
+                    break;
+                case PdfDashStyle.DashDotDot:
+                    pen.DashStyle = XDashStyle.DashDotDot;
+                    break;
+                case PdfDashStyle.Custom:
+                    if (m_dashPattern != null && m_dashPattern.Length > 0)
+                    {
+                        double[] pattern = new double[m_dashPattern.Length];
+                        for (int i = 0; i < pattern.Length; i++)
+                            pattern[i] = m_dashPattern[i];
+                        pen.DashPattern = pattern;
+                    }
+                    break;
+            }
+            pen.LineCap = LineCap == PdfLineCap.Round ? XLineCap.Round : LineCap == PdfLineCap.Square ? XLineCap.Square : XLineCap.Flat;
+            pen.LineJoin = LineJoin == PdfLineJoin.Round ? XLineJoin.Round : LineJoin == PdfLineJoin.Bevel ? XLineJoin.Bevel : XLineJoin.Miter;
+            return pen;
+        }
+    }
+
+    public partial class PdfStringFormat
+    {
+        /// <summary>The text runs right to left.</summary>
+        public bool RightToLeft { get; set; }
+    }
+
+    /// <summary>A TrueType font given as a System.Drawing font (family, size in points, style).</summary>
+    public class PdfTrueTypeFont : PdfFont
+    {
+        private readonly string m_family;
+        private readonly bool m_embed;
+
+        public PdfTrueTypeFont(Font font, bool embed)
+            : base(font.SizeInPoints, ToStyle(font.Style))
+        {
+            m_family = font.FontFamily.Name;
+            m_embed = embed;
+        }
+
+        /// <summary>Whether the font's file goes into the document (the writer always embeds the glyphs used).</summary>
+        public bool Embed
+        {
+            get { return m_embed; }
+        }
+
+        internal override string FamilyName
+        {
+            get { return m_family; }
+        }
+
+        private static PdfFontStyle ToStyle(FontStyle style)
+        {
+            PdfFontStyle result = PdfFontStyle.Regular;
+            if ((style & FontStyle.Bold) != 0) result |= PdfFontStyle.Bold;
+            if ((style & FontStyle.Italic) != 0) result |= PdfFontStyle.Italic;
+            if ((style & FontStyle.Underline) != 0) result |= PdfFontStyle.Underline;
+            if ((style & FontStyle.Strikeout) != 0) result |= PdfFontStyle.Strikeout;
+            return result;
+        }
+    }
+
+    public abstract partial class PdfImage
+    {
+        /// <summary>The image as a PNG (a metafile as the bitmap it draws).</summary>
+        public static PdfImage FromImage(Image image)
+        {
+            if (image == null)
+                throw new ArgumentNullException("image");
+            MemoryStream stream = new MemoryStream();
+            image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+            stream.Position = 0;
+            return new PdfBitmap(stream);
+        }
+
+        public static PdfImage FromStream(Stream stream)
+        {
+            return new PdfBitmap(stream);
+        }
+    }
+
+    public partial class PdfBitmap
+    {
+        /// <summary>The JPEG quality asked for (kept; the writer stores the image as it was read).</summary>
+        public long Quality { get; set; }
+    }
+
+    public partial class PdfGraphics
+    {
+        private RectangleF? m_clip;
+        private readonly System.Collections.Generic.Stack<RectangleF?> m_clips = new System.Collections.Generic.Stack<RectangleF?>();
+
+        /// <summary>The unit the caller measures in (the writer draws in points).</summary>
+        public GraphicsUnit PageUnit { get; set; }
+
+        /// <summary>The Word page's bounds the drawing is made for.</summary>
+        public RectangleF WordPageBounds { get; set; }
+
+        /// <summary>The clip in force: the page's area when none was set.</summary>
+        public RectangleF ClipBounds
+        {
+            get
+            {
+                if (m_clip.HasValue)
+                    return m_clip.Value;
+                SizeF size = ClientSize;
+                return new RectangleF(0, 0, size.Width, size.Height);
+            }
+        }
+
+        /// <summary>Saves the drawing state (with the clip), to be restored by <see cref="RestoreGraphicsState"/>.</summary>
+        public void SaveGraphicsState()
+        {
+            m_clips.Push(m_clip);
+            Save();
+        }
+
+        /// <summary>Restores the state the last <see cref="SaveGraphicsState"/> saved.</summary>
+        public void RestoreGraphicsState()
+        {
+            if (m_clips.Count > 0)
+                m_clip = m_clips.Pop();
+            Restore();
+        }
+
+        /// <summary>Clips what is drawn next to the rectangle: Replace and Intersect narrow the clip in force to it
+        /// (a PDF clip only narrows: a caller widens it by restoring a saved state first).</summary>
+        public void SetClip(RectangleF rectangle, CombineMode mode)
+        {
+            RectangleF clip = rectangle;
+            if (mode != CombineMode.Replace && m_clip.HasValue)
+                clip = RectangleF.Intersect(m_clip.Value, rectangle);
+            m_clip = clip;
+            Add(c => c.Graphics.IntersectClip(new XRect(clip.X, clip.Y, clip.Width, clip.Height)));
+        }
+
+        /// <summary>Forgets the clip set since the last saved state (the drawing keeps it until that state is restored).</summary>
+        public void ResetClip()
+        {
+            m_clip = null;
+        }
+
+        /// <summary>The transformation of what is drawn next, set as a whole (not multiplied with the one in force).</summary>
+        public Matrix Transform
+        {
+            set
+            {
+                float[] e = value.Elements;
+                XMatrix matrix = new XMatrix(e[0], e[1], e[2], e[3], e[4], e[5]);
+                Add(c =>
+                {
+                    XMatrix current = c.Graphics.Transform;
+                    current.Invert();
+                    c.Graphics.MultiplyTransform(XMatrix.Multiply(matrix, current), XMatrixOrder.Prepend);
+                });
+            }
+        }
+
+        /// <summary>A System.Drawing string format as the writer's: alignments and direction.</summary>
+        public PdfStringFormat ConvertStringFormat(StringFormat format)
+        {
+            PdfStringFormat result = new PdfStringFormat();
+            if (format == null)
+                return result;
+            result.Alignment = format.Alignment == StringAlignment.Center ? PdfTextAlignment.Center
+                : format.Alignment == StringAlignment.Far ? PdfTextAlignment.Right : PdfTextAlignment.Left;
+            result.LineAlignment = format.LineAlignment == StringAlignment.Center ? PdfVerticalAlignment.Middle
+                : format.LineAlignment == StringAlignment.Far ? PdfVerticalAlignment.Bottom : PdfVerticalAlignment.Top;
+            result.RightToLeft = (format.FormatFlags & StringFormatFlags.DirectionRightToLeft) != 0;
+            return result;
+        }
+
+        public void DrawLine(PdfPen pen, PointF point1, PointF point2)
+        {
+            DrawLine(pen, point1.X, point1.Y, point2.X, point2.Y);
+        }
+
+        public void DrawRectangle(PdfPen pen, float x, float y, float width, float height)
+        {
+            DrawRectangle(pen, null, new RectangleF(x, y, width, height));
+        }
+
+        public void DrawRectangle(PdfBrush brush, float x, float y, float width, float height)
+        {
+            DrawRectangle(null, brush, new RectangleF(x, y, width, height));
+        }
+
+        public void DrawImage(PdfImage image, RectangleF rectangle)
+        {
+            DrawImage(image, rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
+        }
+
+        public void DrawImage(PdfImage image, PointF point, SizeF size)
+        {
+            DrawImage(image, point.X, point.Y, size.Width, size.Height);
+        }
+    }
+}
