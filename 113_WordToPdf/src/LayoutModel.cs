@@ -148,11 +148,16 @@ internal class WidgetLayoutInfo
     internal LayoutFont Font;
 }
 
-/// <summary>A paragraph's layout: its margins and paddings, the borders left out at a page break, its list label.</summary>
-internal class ParagraphLayoutInfo : WidgetLayoutInfo
+/// <summary>The layout of an element with margins and paddings (a paragraph, a cell, a row).</summary>
+internal class LayoutInfoWithMargins : WidgetLayoutInfo
 {
     internal PaddingMargins Margins = new PaddingMargins();
     internal PaddingMargins Paddings = new PaddingMargins();
+}
+
+/// <summary>A paragraph's layout: its margins and paddings, the borders left out at a page break, its list label.</summary>
+internal class ParagraphLayoutInfo : LayoutInfoWithMargins
+{
     internal float FirstLineIndent;
     internal float BottomMargin;
     internal bool IsFirstLine = true;
@@ -181,6 +186,12 @@ internal class ParagraphLayoutInfo2 : WidgetLayoutInfo
     internal bool IsTabWidthUpdatedBasedOnIndent;
 }
 
+/// <summary>A table row's layout: whether its height is exact (its cells' content clipped to it), its paddings.</summary>
+internal class RowLayoutInfo : LayoutInfoWithMargins
+{
+    internal bool IsExactlyRowHeight;
+}
+
 /// <summary>A footnote reference's layout: the text range drawn and the footnote's number.</summary>
 internal class FootnoteLayoutInfo : WidgetLayoutInfo
 {
@@ -190,7 +201,7 @@ internal class FootnoteLayoutInfo : WidgetLayoutInfo
 
 /// <summary>A table cell's layout: the borders drawn on each side (after the conflicts with its neighbours are
 /// settled), its margins and paddings, and whether it continues a merge.</summary>
-internal class CellLayoutInfo : WidgetLayoutInfo
+internal class CellLayoutInfo : LayoutInfoWithMargins
 {
     /// <summary>One border of a cell as drawn: style, width and colour, and the borders of the cells beside it.</summary>
     internal class BorderDescriptor
@@ -234,8 +245,8 @@ internal class CellLayoutInfo : WidgetLayoutInfo
     internal Dictionary<BorderDescriptor, float> UpdatedTopBorders = new Dictionary<BorderDescriptor, float>();
     /// <summary>The segments for the row's part after a page break under a repeated header row.</summary>
     internal Dictionary<BorderDescriptor, float> UpdatedSplittedTopBorders;
-    internal PaddingMargins Margins = new PaddingMargins();
-    internal PaddingMargins Paddings = new PaddingMargins();
+    /// <summary>Where the cell's content is laid out (inside its margins and paddings).</summary>
+    internal RectangleF CellContentLayoutingBounds;
     internal float TopPadding;
     internal float BottomPadding;
     internal float UpdatedTopPadding;
@@ -262,6 +273,20 @@ internal class LayoutElement2
     internal RectangleF Bounds;
     internal StringAlignment Alignment;
     internal List<LayoutElement2> ChildEQFileds = new List<LayoutElement2>();
+}
+
+/// <summary>A text of an equation (a box of its layout), in its font.</summary>
+internal class BoxElement : LayoutElement2
+{
+    internal string Text;
+    internal Font Font;
+}
+
+/// <summary>A line of an equation (a fraction bar, a radical's stroke) between two points.</summary>
+internal class EquationLine : LayoutElement2
+{
+    internal PointF Point1;
+    internal PointF Point2;
 }
 
 /// <summary>A layout widget of its own (not a node of the document), with its layout information.</summary>
@@ -326,6 +351,11 @@ internal class FormattedTextWidget : LayoutWidgetBase
     {
         return paragraph;
     }
+}
+
+/// <summary>An item the layout adds to a page of its own (it draws nothing of itself; its children are drawn).</summary>
+internal class PageLayoutItem : LayoutWidgetBase
+{
 }
 
 /// <summary>A floating item's place holder in the text flow (it draws nothing there).</summary>

@@ -1,3 +1,4 @@
+using Field = ComponentPro.Word.WordField;
 internal partial class WordPdfRenderer : RendererBase
 {
 	private System.Drawing.Color GetAutomaticTextColor(ComponentPro.Word.CharacterFormat characterFormat)

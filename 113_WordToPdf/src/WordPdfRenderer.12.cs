@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Text;
 using ComponentPro.Word;
 using ComponentPro.Pdf.Graphics;
+using Field = ComponentPro.Word.WordField;
 
 internal partial class WordPdfRenderer : RendererBase
 {

@@ -11,6 +11,7 @@ using ComponentPro.DocCommon;
 using Font = System.Drawing.Font;
 using RectangleF = System.Drawing.RectangleF;
 using SolidBrush = System.Drawing.SolidBrush;
+using TextBody = ComponentPro.Word.Body;
 
 #endregion // Namespace importing
 

@@ -839,7 +839,7 @@ internal partial class WordPdfRenderer : RendererBase {
     /// is not inside a text box.
     /// </summary>
     private System.Single GetTextBoxContentHeight(LayoutWidget widget) {
-        for (; widget != null && !(widget.Widget is ComponentPro.Word.TextBody); widget = widget.Owner) {
+        for (; widget != null && !(widget.Widget is ComponentPro.Word.Body); widget = widget.Owner) {
         }
         if (widget != null && widget.Owner != null && widget.Owner.Widget is ComponentPro.Word.TextBox) {
             ComponentPro.Word.TextBox textBox = widget.Owner.Widget as ComponentPro.Word.TextBox;

@@ -7,6 +7,9 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using ComponentPro.Word;
 using Field = ComponentPro.Word.WordField;
+using CheckBox = ComponentPro.Word.CheckBoxFormField;
+using DropDown = ComponentPro.Word.DropDownFormField;
+using WordOleObject = ComponentPro.Word.OleObject;
 
 
 internal partial class WordPdfRenderer : RendererBase

@@ -5,6 +5,7 @@ using System.Globalization;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Pdf;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
 
 /// <summary>
 /// Represents class to export to word document to pdf document.
