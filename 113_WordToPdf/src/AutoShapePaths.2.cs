@@ -26,7 +26,7 @@ internal partial class AutoShapePaths
 
             // Guide values are offsets from the top-left corner of bounds, so each is added to
             // bounds.X or bounds.Y.
-            list = c_66610859(AutoShapeType.CurvedDownRibbon);
+            list = GetGuides(AutoShapeType.CurvedDownRibbon);
             pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
 
             System.Drawing.PointF[] p;
@@ -95,7 +95,7 @@ internal partial class AutoShapePaths
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
         {
-            list = c_66610859(AutoShapeType.CurvedLeftArrow);
+            list = GetGuides(AutoShapeType.CurvedLeftArrow);
             // Arcs are built in a GDI+ GraphicsPath, which joins consecutive arcs and lines within
             // a figure with straight segments. The result is converted at the end.
             GraphicsPath graphicsPath = new System.Drawing.Drawing2D.GraphicsPath();
@@ -134,7 +134,7 @@ internal partial class AutoShapePaths
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
         {
-            list = c_66610859(AutoShapeType.CurvedRightArrow);
+            list = GetGuides(AutoShapeType.CurvedRightArrow);
             GraphicsPath graphicsPath = new System.Drawing.Drawing2D.GraphicsPath();
             System.Drawing.PointF[] p;
             p = new PointF[7];
@@ -170,7 +170,7 @@ internal partial class AutoShapePaths
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
         {
-            list = c_66610859(AutoShapeType.CurvedUpArrow);
+            list = GetGuides(AutoShapeType.CurvedUpArrow);
             GraphicsPath graphicsPath = new System.Drawing.Drawing2D.GraphicsPath();
             System.Drawing.PointF[] p;
             p = new PointF[7];
@@ -222,7 +222,7 @@ internal partial class AutoShapePaths
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
         {
-            list = c_66610859(AutoShapeType.CurvedUpRibbon);
+            list = GetGuides(AutoShapeType.CurvedUpRibbon);
             pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
             // The figure starts at the bottom-left corner, and line 203 ends back at the same
             // corner, so the outline closes without a gap.
@@ -274,7 +274,7 @@ internal partial class AutoShapePaths
     {
         // The guides supply two x pairs (x1 to x4) and two y pairs (y1 to y4). The left and right
         // vertices sit at half height, which gives ten vertices in total.
-        var list = c_66610859(AutoShapeType.Decagon);
+        var list = GetGuides(AutoShapeType.Decagon);
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         // Vertices run clockwise on screen, starting at the left middle point and passing across
         // the top edge before coming back along the bottom.

@@ -17,7 +17,7 @@ partial class AutoShapePaths
     {
         // Every guide key read below (x2 to x10, y1 to y6, hR) must be in this dictionary, or the
         // indexer throws KeyNotFoundException.
-        Dictionary<string, float> adjVal = GetGeometryAdjustValue(AutoShapeType.Ribbon);
+        Dictionary<string, float> adjVal = GetGuides(AutoShapeType.Ribbon);
         my.PdfPath path = new my.PdfPath();
         PointF[] pts = new PointF[23];
         pts[0] = new PointF(bounds.X, bounds.Y);
@@ -83,37 +83,37 @@ partial class AutoShapePaths
 
     internal my.PdfPath TwentyFourPointStarPath()
     {
-        GetGeometryAdjustValue(AutoShapeType.IrregularSeal1);
+        GetGuides(AutoShapeType.IrregularSeal1);
         my.PdfPath path = new my.PdfPath();
 
         PointF[] pts = new PointF[24];
         // The star points share the denominator 21600, so the outline scales with the bounds. The
         // order of the points is the drawing order, alternating between outer tips and inner
         // notches.
-        pts[0] = GetAbsolutePosition(10800, 5800, 21600);
-        pts[1] = GetAbsolutePosition(14522, 0, 21600);
-        pts[2] = GetAbsolutePosition(14155, 5325, 21600);
-        pts[3] = GetAbsolutePosition(18380, 4457, 21600);
-        pts[4] = GetAbsolutePosition(16702, 7315, 21600);
-        pts[5] = GetAbsolutePosition(21097, 8137, 21600);
-        pts[6] = GetAbsolutePosition(17607, 10475, 21600);
-        pts[7] = GetAbsolutePosition(21600, 13290, 21600);
-        pts[8] = GetAbsolutePosition(16837, 12942, 21600);
-        pts[9] = GetAbsolutePosition(18145, 18095, 21600);
-        pts[10] = GetAbsolutePosition(14020, 14457, 21600);
-        pts[11] = GetAbsolutePosition(13247, 19737, 21600);
-        pts[12] = GetAbsolutePosition(10532, 14935, 21600);
-        pts[13] = GetAbsolutePosition(8485, 21600, 21600);
-        pts[14] = GetAbsolutePosition(7715, 15627, 21600);
-        pts[15] = GetAbsolutePosition(4762, 17617, 21600);
-        pts[16] = GetAbsolutePosition(5667, 13937, 21600);
-        pts[17] = GetAbsolutePosition(135, 14587, 21600);
-        pts[18] = GetAbsolutePosition(3722, 11775, 21600);
-        pts[19] = GetAbsolutePosition(0, 8615, 21600);
-        pts[20] = GetAbsolutePosition(4627, 7617, 21600);
-        pts[21] = GetAbsolutePosition(370, 2295, 21600);
-        pts[22] = GetAbsolutePosition(7312, 6320, 21600);
-        pts[23] = GetAbsolutePosition(8352, 2295, 21600);
+        pts[0] = GetScaledPoint(10800, 5800, 21600);
+        pts[1] = GetScaledPoint(14522, 0, 21600);
+        pts[2] = GetScaledPoint(14155, 5325, 21600);
+        pts[3] = GetScaledPoint(18380, 4457, 21600);
+        pts[4] = GetScaledPoint(16702, 7315, 21600);
+        pts[5] = GetScaledPoint(21097, 8137, 21600);
+        pts[6] = GetScaledPoint(17607, 10475, 21600);
+        pts[7] = GetScaledPoint(21600, 13290, 21600);
+        pts[8] = GetScaledPoint(16837, 12942, 21600);
+        pts[9] = GetScaledPoint(18145, 18095, 21600);
+        pts[10] = GetScaledPoint(14020, 14457, 21600);
+        pts[11] = GetScaledPoint(13247, 19737, 21600);
+        pts[12] = GetScaledPoint(10532, 14935, 21600);
+        pts[13] = GetScaledPoint(8485, 21600, 21600);
+        pts[14] = GetScaledPoint(7715, 15627, 21600);
+        pts[15] = GetScaledPoint(4762, 17617, 21600);
+        pts[16] = GetScaledPoint(5667, 13937, 21600);
+        pts[17] = GetScaledPoint(135, 14587, 21600);
+        pts[18] = GetScaledPoint(3722, 11775, 21600);
+        pts[19] = GetScaledPoint(0, 8615, 21600);
+        pts[20] = GetScaledPoint(4627, 7617, 21600);
+        pts[21] = GetScaledPoint(370, 2295, 21600);
+        pts[22] = GetScaledPoint(7312, 6320, 21600);
+        pts[23] = GetScaledPoint(8352, 2295, 21600);
 
         // AddLines joins consecutive points and CloseFigure supplies the last edge back to pts[0],
         // so the first point is not repeated at the end.
@@ -125,40 +125,40 @@ partial class AutoShapePaths
 
     internal my.PdfPath TwentyEightPointStarPath()
     {
-        GetGeometryAdjustValue(AutoShapeType.IrregularSeal2);
+        GetGuides(AutoShapeType.IrregularSeal2);
         my.PdfPath path = new my.PdfPath();
 
         PointF[] pts = new PointF[28];
         // There are 28 fixed vertices on the same 21600 grid, alternating tip and notch, and they
         // are drawn in array order.
-        pts[0] = GetAbsolutePosition(11462, 4342, 21600);
-        pts[1] = GetAbsolutePosition(14790, 0, 21600);
-        pts[2] = GetAbsolutePosition(14525, 5777, 21600);
-        pts[3] = GetAbsolutePosition(18007, 3172, 21600);
-        pts[4] = GetAbsolutePosition(16380, 6532, 21600);
-        pts[5] = GetAbsolutePosition(21600, 6645, 21600);
-        pts[6] = GetAbsolutePosition(16985, 9402, 21600);
-        pts[7] = GetAbsolutePosition(18270, 11290, 21600);
-        pts[8] = GetAbsolutePosition(16380, 12310, 21600);
-        pts[9] = GetAbsolutePosition(18877, 15632, 21600);
-        pts[10] = GetAbsolutePosition(14640, 14350, 21600);
-        pts[11] = GetAbsolutePosition(14942, 17370, 21600);
-        pts[12] = GetAbsolutePosition(12180, 15935, 21600);
-        pts[13] = GetAbsolutePosition(11612, 18842, 21600);
-        pts[14] = GetAbsolutePosition(9872, 17370, 21600);
-        pts[15] = GetAbsolutePosition(8700, 19712, 21600);
-        pts[16] = GetAbsolutePosition(7527, 18125, 21600);
-        pts[17] = GetAbsolutePosition(4917, 21600, 21600);
-        pts[18] = GetAbsolutePosition(4805, 18240, 21600);
-        pts[19] = GetAbsolutePosition(1285, 17825, 21600);
-        pts[20] = GetAbsolutePosition(3330, 15370, 21600);
-        pts[21] = GetAbsolutePosition(0, 12877, 21600);
-        pts[22] = GetAbsolutePosition(3935, 11592, 21600);
-        pts[23] = GetAbsolutePosition(1172, 8270, 21600);
-        pts[24] = GetAbsolutePosition(5372, 7817, 21600);
-        pts[25] = GetAbsolutePosition(4502, 3625, 21600);
-        pts[26] = GetAbsolutePosition(8550, 6382, 21600);
-        pts[27] = GetAbsolutePosition(9722, 1887, 21600);
+        pts[0] = GetScaledPoint(11462, 4342, 21600);
+        pts[1] = GetScaledPoint(14790, 0, 21600);
+        pts[2] = GetScaledPoint(14525, 5777, 21600);
+        pts[3] = GetScaledPoint(18007, 3172, 21600);
+        pts[4] = GetScaledPoint(16380, 6532, 21600);
+        pts[5] = GetScaledPoint(21600, 6645, 21600);
+        pts[6] = GetScaledPoint(16985, 9402, 21600);
+        pts[7] = GetScaledPoint(18270, 11290, 21600);
+        pts[8] = GetScaledPoint(16380, 12310, 21600);
+        pts[9] = GetScaledPoint(18877, 15632, 21600);
+        pts[10] = GetScaledPoint(14640, 14350, 21600);
+        pts[11] = GetScaledPoint(14942, 17370, 21600);
+        pts[12] = GetScaledPoint(12180, 15935, 21600);
+        pts[13] = GetScaledPoint(11612, 18842, 21600);
+        pts[14] = GetScaledPoint(9872, 17370, 21600);
+        pts[15] = GetScaledPoint(8700, 19712, 21600);
+        pts[16] = GetScaledPoint(7527, 18125, 21600);
+        pts[17] = GetScaledPoint(4917, 21600, 21600);
+        pts[18] = GetScaledPoint(4805, 18240, 21600);
+        pts[19] = GetScaledPoint(1285, 17825, 21600);
+        pts[20] = GetScaledPoint(3330, 15370, 21600);
+        pts[21] = GetScaledPoint(0, 12877, 21600);
+        pts[22] = GetScaledPoint(3935, 11592, 21600);
+        pts[23] = GetScaledPoint(1172, 8270, 21600);
+        pts[24] = GetScaledPoint(5372, 7817, 21600);
+        pts[25] = GetScaledPoint(4502, 3625, 21600);
+        pts[26] = GetScaledPoint(8550, 6382, 21600);
+        pts[27] = GetScaledPoint(9722, 1887, 21600);
 
         path.AddLines(pts);
         path.CloseFigure();
@@ -168,7 +168,7 @@ partial class AutoShapePaths
 
     internal my.PdfPath RoundedRectanglePath()
     {
-        GetGeometryAdjustValue(AutoShapeType.FlowChartAlternateProcess);
+        GetGuides(AutoShapeType.FlowChartAlternateProcess);
         my.PdfPath path = new my.PdfPath();
         // AddArc takes the width and height of the arc's ellipse, so the corner radius ssd6 is
         // doubled into a diameter. For ssd6 = 10 each corner ellipse is 20 by 20.
@@ -187,10 +187,10 @@ partial class AutoShapePaths
     internal my.PdfPath SquareOutlinePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 1, 5), GetAbsolutePosition(1, 0, 5));
-        path.AddLine(GetAbsolutePosition(1, 0, 5), GetAbsolutePosition(5, 0, 5));
-        path.AddLine(GetAbsolutePosition(5, 0, 5), GetAbsolutePosition(5, 5, 5));
-        path.AddLine(GetAbsolutePosition(5, 5, 5), GetAbsolutePosition(0, 5, 5));
+        path.AddLine(GetScaledPoint(0, 1, 5), GetScaledPoint(1, 0, 5));
+        path.AddLine(GetScaledPoint(1, 0, 5), GetScaledPoint(5, 0, 5));
+        path.AddLine(GetScaledPoint(5, 0, 5), GetScaledPoint(5, 5, 5));
+        path.AddLine(GetScaledPoint(5, 5, 5), GetScaledPoint(0, 5, 5));
         path.CloseFigure();
         return path;
     }
@@ -198,11 +198,11 @@ partial class AutoShapePaths
     internal my.PdfPath ZigzagBowtiePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 0, 2), GetAbsolutePosition(2, 0, 2));
-        path.AddLine(GetAbsolutePosition(2, 0, 2), GetAbsolutePosition(1, 1, 2));
-        path.AddLine(GetAbsolutePosition(1, 1, 2), GetAbsolutePosition(2, 2, 2));
-        path.AddLine(GetAbsolutePosition(2, 2, 2), GetAbsolutePosition(0, 2, 2));
-        path.AddLine(GetAbsolutePosition(0, 2, 2), GetAbsolutePosition(1, 1, 2));
+        path.AddLine(GetScaledPoint(0, 0, 2), GetScaledPoint(2, 0, 2));
+        path.AddLine(GetScaledPoint(2, 0, 2), GetScaledPoint(1, 1, 2));
+        path.AddLine(GetScaledPoint(1, 1, 2), GetScaledPoint(2, 2, 2));
+        path.AddLine(GetScaledPoint(2, 2, 2), GetScaledPoint(0, 2, 2));
+        path.AddLine(GetScaledPoint(0, 2, 2), GetScaledPoint(1, 1, 2));
         path.CloseFigure();
         return path;
     }
@@ -246,21 +246,21 @@ partial class AutoShapePaths
         // Each end arc is one third of the width and the full height. The rectangle is placed so
         // the point given by GetAbsolutePosition is the arc's centre column.
         SizeF szArc = new SizeF(bounds.Width / 3f, bounds.Height);
-        PointF pt = GetAbsolutePosition(5, 6, 6);
+        PointF pt = GetScaledPoint(5, 6, 6);
         RectangleF rcArc = new RectangleF(pt.X - szArc.Width / 2, pt.Y - szArc.Height, szArc.Width, szArc.Height);
         path.AddArc(rcArc, 90, 180);
 
         // The left brace arc is kept separate from the top line by StartFigure, so the two are not
         // joined by a connecting segment.
         path.StartFigure();
-        path.AddLine(GetAbsolutePosition(1, 0, 6), GetAbsolutePosition(5, 0, 6));
-        pt = GetAbsolutePosition(5, 0, 6);
+        path.AddLine(GetScaledPoint(1, 0, 6), GetScaledPoint(5, 0, 6));
+        pt = GetScaledPoint(5, 0, 6);
 
         rcArc = new RectangleF(pt.X - szArc.Width / 2, pt.Y, szArc.Width, szArc.Height);
         path.AddArc(rcArc, 270, 180);
 
-        path.AddLine(new PointF(rcArc.X, rcArc.Y + szArc.Height), GetAbsolutePosition(1, 6, 6));
-        pt = GetAbsolutePosition(1, 6, 6);
+        path.AddLine(new PointF(rcArc.X, rcArc.Y + szArc.Height), GetScaledPoint(1, 6, 6));
+        pt = GetScaledPoint(1, 6, 6);
         rcArc = new RectangleF(pt.X - szArc.Width / 2, pt.Y - szArc.Height, szArc.Width, szArc.Height);
         // StartFigure keeps the final left arc from being joined to the bottom line just drawn.
         path.StartFigure();
@@ -272,12 +272,12 @@ partial class AutoShapePaths
     internal my.PdfPath FlatTabPath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 3, 6), GetAbsolutePosition(1, 0, 6));
-        path.AddLine(GetAbsolutePosition(1, 0, 6), GetAbsolutePosition(5, 0, 6));
+        path.AddLine(GetScaledPoint(0, 3, 6), GetScaledPoint(1, 0, 6));
+        path.AddLine(GetScaledPoint(1, 0, 6), GetScaledPoint(5, 0, 6));
         // This arc has the same geometry as the one computed above: Width / 3 wide and full
         // height, with its left edge Width / 6 left of the anchor point.
-        path.AddArc(GetAbsolutePosition(5, 0, 6).X - bounds.Width / 6, GetAbsolutePosition(5, 0, 6).Y, bounds.Width / 3, bounds.Height, 270, 180);
-        path.AddLine(new PointF(GetAbsolutePosition(5, 0, 6).X - bounds.Width / 6, GetAbsolutePosition(5, 0, 6).Y + bounds.Height), GetAbsolutePosition(1, 6, 6));
+        path.AddArc(GetScaledPoint(5, 0, 6).X - bounds.Width / 6, GetScaledPoint(5, 0, 6).Y, bounds.Width / 3, bounds.Height, 270, 180);
+        path.AddLine(new PointF(GetScaledPoint(5, 0, 6).X - bounds.Width / 6, GetScaledPoint(5, 0, 6).Y + bounds.Height), GetScaledPoint(1, 6, 6));
         path.CloseFigure();
         return path;
     }
@@ -290,12 +290,12 @@ partial class AutoShapePaths
         // 216 it stops at 173.22, where the curled Bezier takes over.
         path.AddLine(new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Y + bounds.Height * 17322 / 21600));
 
-        PointF pt1 = GetAbsolutePosition(21600, 17322, 21600);
-        PointF pt2 = GetAbsolutePosition(10800, 17322, 21600);
+        PointF pt1 = GetScaledPoint(21600, 17322, 21600);
+        PointF pt2 = GetScaledPoint(10800, 17322, 21600);
         // A control y of 23922 lies outside the 21600 grid. This pulls the curve down toward the
         // bottom edge, while the end point at 20172 stays inside the bounds.
-        PointF pt3 = GetAbsolutePosition(10800, 23922, 21600);
-        PointF pt4 = GetAbsolutePosition(0, 20172, 21600);
+        PointF pt3 = GetScaledPoint(10800, 23922, 21600);
+        PointF pt4 = GetScaledPoint(0, 20172, 21600);
         path.AddBezier(pt1, pt2, pt3, pt4);
         path.CloseFigure();
         return path;
@@ -304,8 +304,8 @@ partial class AutoShapePaths
     internal my.PdfPath TriangleOutlinePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 2, 2), GetAbsolutePosition(1, 0, 2));
-        path.AddLine(GetAbsolutePosition(1, 0, 2), GetAbsolutePosition(2, 2, 2));
+        path.AddLine(GetScaledPoint(0, 2, 2), GetScaledPoint(1, 0, 2));
+        path.AddLine(GetScaledPoint(1, 0, 2), GetScaledPoint(2, 2, 2));
         path.CloseFigure();
 
         return path;
@@ -333,19 +333,19 @@ partial class AutoShapePaths
         // Each wave arc is the full width and one third of the height, with its vertical centre on
         // the 1/6 or 5/6 line.
         SizeF szArc = new SizeF(bounds.Width, bounds.Height / 3f);
-        PointF pt = GetAbsolutePosition(6, 1, 6);
+        PointF pt = GetScaledPoint(6, 1, 6);
         RectangleF rcArc = new RectangleF(pt.X - szArc.Width, pt.Y - szArc.Height / 2, szArc.Width, szArc.Height);
         path.AddArc(rcArc, 0, 180);
 
         // The top arc opens downward and the next opens upward, so a new figure is started to
         // avoid a stray joining line between them.
         path.StartFigure();
-        pt = GetAbsolutePosition(0, 1, 6);
+        pt = GetScaledPoint(0, 1, 6);
         rcArc = new RectangleF(pt.X, pt.Y - szArc.Height / 2, szArc.Width, szArc.Height);
         path.AddArc(rcArc, 180, 180);
 
-        path.AddLine(new PointF(rcArc.X + rcArc.Width, rcArc.Y + szArc.Height), GetAbsolutePosition(6, 5, 6));
-        pt = GetAbsolutePosition(6, 5, 6);
+        path.AddLine(new PointF(rcArc.X + rcArc.Width, rcArc.Y + szArc.Height), GetScaledPoint(6, 5, 6));
+        pt = GetScaledPoint(6, 5, 6);
         rcArc = new RectangleF(pt.X - szArc.Width, pt.Y - szArc.Height / 2, szArc.Width, szArc.Height);
         path.AddArc(rcArc, 0, 180);
         path.CloseFigure();
@@ -355,9 +355,9 @@ partial class AutoShapePaths
     internal my.PdfPath OpenTrianglePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 1, 5), GetAbsolutePosition(5, 0, 5));
-        path.AddLine(GetAbsolutePosition(5, 0, 5), GetAbsolutePosition(5, 5, 5));
-        path.AddLine(GetAbsolutePosition(5, 5, 5), GetAbsolutePosition(0, 5, 5));
+        path.AddLine(GetScaledPoint(0, 1, 5), GetScaledPoint(5, 0, 5));
+        path.AddLine(GetScaledPoint(5, 0, 5), GetScaledPoint(5, 5, 5));
+        path.AddLine(GetScaledPoint(5, 5, 5), GetScaledPoint(0, 5, 5));
         path.CloseFigure();
         return path;
     }
@@ -365,9 +365,9 @@ partial class AutoShapePaths
     internal my.PdfPath SlantedTrapezoidPath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 0, 5), GetAbsolutePosition(5, 0, 5));
-        path.AddLine(GetAbsolutePosition(5, 0, 5), GetAbsolutePosition(4, 5, 5));
-        path.AddLine(GetAbsolutePosition(4, 5, 5), GetAbsolutePosition(1, 5, 5));
+        path.AddLine(GetScaledPoint(0, 0, 5), GetScaledPoint(5, 0, 5));
+        path.AddLine(GetScaledPoint(5, 0, 5), GetScaledPoint(4, 5, 5));
+        path.AddLine(GetScaledPoint(4, 5, 5), GetScaledPoint(1, 5, 5));
         path.CloseFigure();
         return path;
     }
@@ -375,8 +375,8 @@ partial class AutoShapePaths
     internal my.PdfPath ThinTrianglePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 0, 2), GetAbsolutePosition(2, 0, 2));
-        path.AddLine(GetAbsolutePosition(2, 0, 2), GetAbsolutePosition(1, 2, 2));
+        path.AddLine(GetScaledPoint(0, 0, 2), GetScaledPoint(2, 0, 2));
+        path.AddLine(GetScaledPoint(2, 0, 2), GetScaledPoint(1, 2, 2));
         path.CloseFigure();
         return path;
     }
@@ -386,22 +386,22 @@ partial class AutoShapePaths
         my.PdfPath path = new my.PdfPath();
         // The front sheet is built on the 21600 grid and closed. The two back sheets behind it are
         // left open, so only their top and side edges are drawn.
-        path.AddLine(GetAbsolutePosition(0, 3675, 21600), GetAbsolutePosition(18595, 3675, 21600));
-        path.AddLine(GetAbsolutePosition(18595, 3675, 21600), GetAbsolutePosition(18595, 18022, 21600));
-        path.AddBezier(GetAbsolutePosition(18595, 18022, 21600), GetAbsolutePosition(9298, 18022, 21600), GetAbsolutePosition(9298, 23542, 21600), GetAbsolutePosition(0, 20782, 21600));
+        path.AddLine(GetScaledPoint(0, 3675, 21600), GetScaledPoint(18595, 3675, 21600));
+        path.AddLine(GetScaledPoint(18595, 3675, 21600), GetScaledPoint(18595, 18022, 21600));
+        path.AddBezier(GetScaledPoint(18595, 18022, 21600), GetScaledPoint(9298, 18022, 21600), GetScaledPoint(9298, 23542, 21600), GetScaledPoint(0, 20782, 21600));
         path.CloseFigure();
 
-        path.AddLine(GetAbsolutePosition(1532, 3675, 21600), GetAbsolutePosition(1532, 1815, 21600));
-        path.AddLine(GetAbsolutePosition(1532, 1815, 21600), GetAbsolutePosition(20000, 1815, 21600));
-        path.AddLine(GetAbsolutePosition(20000, 1815, 21600), GetAbsolutePosition(20000, 16252, 21600));
-        path.AddBezier(GetAbsolutePosition(20000, 16252, 21600), GetAbsolutePosition(19298, 16252, 21600), GetAbsolutePosition(18595, 16352, 21600), GetAbsolutePosition(18595, 16352, 21600));
+        path.AddLine(GetScaledPoint(1532, 3675, 21600), GetScaledPoint(1532, 1815, 21600));
+        path.AddLine(GetScaledPoint(1532, 1815, 21600), GetScaledPoint(20000, 1815, 21600));
+        path.AddLine(GetScaledPoint(20000, 1815, 21600), GetScaledPoint(20000, 16252, 21600));
+        path.AddBezier(GetScaledPoint(20000, 16252, 21600), GetScaledPoint(19298, 16252, 21600), GetScaledPoint(18595, 16352, 21600), GetScaledPoint(18595, 16352, 21600));
         // StartFigure keeps the third sheet's edge from being linked to the end of the second
         // sheet's curve.
         path.StartFigure();
-        path.AddLine(GetAbsolutePosition(2972, 1815, 21600), GetAbsolutePosition(2972, 0, 21600));
-        path.AddLine(GetAbsolutePosition(2972, 0, 21600), GetAbsolutePosition(21600, 0, 21600));
-        path.AddLine(GetAbsolutePosition(21600, 0, 21600), GetAbsolutePosition(21600, 14392, 21600));
-        path.AddBezier(GetAbsolutePosition(21600, 14392, 21600), GetAbsolutePosition(20800, 14392, 21600), GetAbsolutePosition(20000, 14467, 21600), GetAbsolutePosition(20000, 14467, 21600));
+        path.AddLine(GetScaledPoint(2972, 1815, 21600), GetScaledPoint(2972, 0, 21600));
+        path.AddLine(GetScaledPoint(2972, 0, 21600), GetScaledPoint(21600, 0, 21600));
+        path.AddLine(GetScaledPoint(21600, 0, 21600), GetScaledPoint(21600, 14392, 21600));
+        path.AddBezier(GetScaledPoint(21600, 14392, 21600), GetScaledPoint(20800, 14392, 21600), GetScaledPoint(20000, 14467, 21600), GetScaledPoint(20000, 14467, 21600));
 
         return path;
     }
@@ -409,10 +409,10 @@ partial class AutoShapePaths
     internal my.PdfPath PentagonHousePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 0, 10), GetAbsolutePosition(10, 0, 10));
-        path.AddLine(GetAbsolutePosition(10, 0, 10), GetAbsolutePosition(10, 8, 10));
-        path.AddLine(GetAbsolutePosition(10, 8, 10), GetAbsolutePosition(5, 10, 10));
-        path.AddLine(GetAbsolutePosition(5, 10, 10), GetAbsolutePosition(0, 8, 10));
+        path.AddLine(GetScaledPoint(0, 0, 10), GetScaledPoint(10, 0, 10));
+        path.AddLine(GetScaledPoint(10, 0, 10), GetScaledPoint(10, 8, 10));
+        path.AddLine(GetScaledPoint(10, 8, 10), GetScaledPoint(5, 10, 10));
+        path.AddLine(GetScaledPoint(5, 10, 10), GetScaledPoint(0, 8, 10));
         path.CloseFigure();
         return path;
     }
@@ -420,18 +420,18 @@ partial class AutoShapePaths
     internal my.PdfPath OpenCapsulePath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(1, 0, 6), GetAbsolutePosition(6, 0, 6));
+        path.AddLine(GetScaledPoint(1, 0, 6), GetScaledPoint(6, 0, 6));
         // Width / 6 * 2 is the arc's ellipse width, giving an end-cap radius of Width / 6. Height
         // / 2 * 2 is the full height.
         SizeF szArc = new SizeF(bounds.Width / 6 * 2, bounds.Height / 2 * 2);
-        PointF pt = GetAbsolutePosition(6, 0, 6);
+        PointF pt = GetScaledPoint(6, 0, 6);
         RectangleF rcArc = new RectangleF(pt.X - szArc.Width / 2, pt.Y, szArc.Width, szArc.Height);
         // The negative sweep traces the right cap from top to bottom through its left side, so the
         // cap curves inward.
         path.AddArc(rcArc, 270, -180);
-        path.AddLine(new PointF(pt.X, pt.Y + szArc.Height), GetAbsolutePosition(1, 6, 6));
+        path.AddLine(new PointF(pt.X, pt.Y + szArc.Height), GetScaledPoint(1, 6, 6));
 
-        pt = GetAbsolutePosition(1, 0, 6);
+        pt = GetScaledPoint(1, 0, 6);
         rcArc = new RectangleF(pt.X - szArc.Width / 2, pt.Y, szArc.Width, szArc.Height);
         path.AddArc(rcArc, 90, 180);
 
@@ -443,7 +443,7 @@ partial class AutoShapePaths
     {
         my.PdfPath path = new my.PdfPath();
 
-        GetGeometryAdjustValue(AutoShapeType.FlowChartOr);
+        GetGuides(AutoShapeType.FlowChartOr);
 
         // The cross lines are separate open figures. The ellipse comes last and is the only closed
         // figure.
@@ -479,11 +479,11 @@ partial class AutoShapePaths
     {
         my.PdfPath path = new my.PdfPath();
 
-        path.AddLine(GetAbsolutePosition(0, 5, 10), GetAbsolutePosition(2, 0, 10));
-        path.AddLine(GetAbsolutePosition(2, 0, 10), GetAbsolutePosition(8, 0, 10));
-        path.AddLine(GetAbsolutePosition(8, 0, 10), GetAbsolutePosition(10, 5, 10));
-        path.AddLine(GetAbsolutePosition(10, 5, 10), GetAbsolutePosition(8, 10, 10));
-        path.AddLine(GetAbsolutePosition(8, 10, 10), GetAbsolutePosition(2, 10, 10));
+        path.AddLine(GetScaledPoint(0, 5, 10), GetScaledPoint(2, 0, 10));
+        path.AddLine(GetScaledPoint(2, 0, 10), GetScaledPoint(8, 0, 10));
+        path.AddLine(GetScaledPoint(8, 0, 10), GetScaledPoint(10, 5, 10));
+        path.AddLine(GetScaledPoint(10, 5, 10), GetScaledPoint(8, 10, 10));
+        path.AddLine(GetScaledPoint(8, 10, 10), GetScaledPoint(2, 10, 10));
         path.CloseFigure();
 
         return path;
@@ -492,7 +492,7 @@ partial class AutoShapePaths
     internal my.PdfPath ScalloppedRingPath()
     {
         my.PdfPath path = new my.PdfPath();
-        RectangleF rc = new RectangleF(GetAbsolutePosition(0, 2, 20),
+        RectangleF rc = new RectangleF(GetScaledPoint(0, 2, 20),
                                         new SizeF(bounds.Width * 5 / 20 * 2, bounds.Height * 2 / 20 * 2));
         // A negative sweep from 180 traces the top half of the ellipse backward. Paired with the
         // following +180 arc, the bumps alternate direction.
@@ -503,12 +503,12 @@ partial class AutoShapePaths
         path.AddArc(rc, 180, 180);
 
         path.AddLine(new PointF(rc.X + rc.Width, rc.Y + rc.Height),
-            GetAbsolutePosition(20, 18, 20));
-        PointF ptLine = GetAbsolutePosition(20, 18, 20);
+            GetScaledPoint(20, 18, 20));
+        PointF ptLine = GetScaledPoint(20, 18, 20);
 
         // The bottom arcs are anchored to the right end of the 18/20 line and step left by one arc
         // width each.
-        rc = new RectangleF(new PointF(ptLine.X - rc.Width, GetAbsolutePosition(20, 18, 20).Y),
+        rc = new RectangleF(new PointF(ptLine.X - rc.Width, GetScaledPoint(20, 18, 20).Y),
                                         new SizeF(bounds.Width * 5 / 20 * 2, bounds.Height * 2 / 20 * 2));
         path.AddArc(rc, 0, -180);
 
@@ -525,7 +525,7 @@ partial class AutoShapePaths
     {
         my.PdfPath path = new my.PdfPath();
 
-        Dictionary<string, float> adjVal = GetGeometryAdjustValue(AutoShapeType.FlowChartMagneticTape);
+        Dictionary<string, float> adjVal = GetGuides(AutoShapeType.FlowChartMagneticTape);
         SizeF szDoc = new SizeF(bounds.Width, bounds.Height);
         RectangleF rc = new RectangleF(bounds.X, bounds.Y, szDoc.Width, szDoc.Height);
         path.AddArc(rc, 90, 90);
@@ -543,11 +543,11 @@ partial class AutoShapePaths
     internal my.PdfPath StarDiamondPath()
     {
         my.PdfPath path = new my.PdfPath();
-        path.AddLine(GetAbsolutePosition(0, 1, 2), GetAbsolutePosition(2, 1, 2));
-        path.AddLine(GetAbsolutePosition(2, 1, 2), GetAbsolutePosition(0, 1, 2));
-        path.AddLine(GetAbsolutePosition(0, 1, 2), GetAbsolutePosition(1, 0, 2));
-        path.AddLine(GetAbsolutePosition(1, 0, 2), GetAbsolutePosition(2, 1, 2));
-        path.AddLine(GetAbsolutePosition(2, 1, 2), GetAbsolutePosition(1, 2, 2));
+        path.AddLine(GetScaledPoint(0, 1, 2), GetScaledPoint(2, 1, 2));
+        path.AddLine(GetScaledPoint(2, 1, 2), GetScaledPoint(0, 1, 2));
+        path.AddLine(GetScaledPoint(0, 1, 2), GetScaledPoint(1, 0, 2));
+        path.AddLine(GetScaledPoint(1, 0, 2), GetScaledPoint(2, 1, 2));
+        path.AddLine(GetScaledPoint(2, 1, 2), GetScaledPoint(1, 2, 2));
         path.CloseFigure();
         return path;
     }
@@ -555,7 +555,7 @@ partial class AutoShapePaths
     internal my.PdfPath CrossedRoundedSquarePath()
     {
         my.PdfPath path = new my.PdfPath();
-        Dictionary<string, float> adjVal = GetGeometryAdjustValue(AutoShapeType.FlowChartSummingJunction);
+        Dictionary<string, float> adjVal = GetGuides(AutoShapeType.FlowChartSummingJunction);
         // The diagonals run between the inner guide box corners (il, it, ir, ib), so the cross
         // stays inside the inscribed ellipse.
         path.AddLine(new PointF(bounds.X + adjVal["il"], bounds.Y + adjVal["it"]), new PointF(bounds.X + adjVal["ir"], bounds.Y + adjVal["ib"]));

@@ -9,8 +9,8 @@ internal partial class AutoShapePaths
     {
         // Every value in the map is an offset from the top-left of bounds, so each point below
         // adds bounds.X or bounds.Y. A key the map lacks throws KeyNotFoundException, so the key
-        // names here must match those GetAdjustmentMap produces for this shape type.
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.SmileyFace);
+        // names here must match those GetGuides produces for this shape type.
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SmileyFace);
         // Index 0 holds the face outline and both eyes, and index 1 holds only the mouth. The
         // mouth is an open curve, and keeping it in its own path stops it being joined to or
         // closed with the ellipses.
@@ -57,7 +57,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildRoundCornerRectangle()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.SnipRoundRectangle);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipRoundRectangle);
         PdfPath path = new PdfPath();
         PointF[] pointArray = new PointF[6];
         // The arc is drawn in a square box from the top-left of bounds. A box 2*x1 wide gives a
@@ -94,7 +94,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildOctagonShape()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.SnipDiagCornerRectangle);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipDiagCornerRectangle);
         PdfPath path1 = new PdfPath();
         // path and path1 name the same object, so adding lines through one and closing through the
         // other act on a single figure.
@@ -121,7 +121,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildTopBottomSnipRectangle()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.SnipSameSideCornerRectangle);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipSameSideCornerRectangle);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[8];
@@ -146,7 +146,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildSnipCornerPentagon()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.SnipSingleCornerRectangle);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipSingleCornerRectangle);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[5];
@@ -170,7 +170,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildStar20Burst()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.TenPointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.TenPointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[20];
@@ -210,7 +210,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildStar24Burst()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.TwelvePointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.TwelvePointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[24];
@@ -254,7 +254,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildStar32Burst()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.SixteenPointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SixteenPointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[32];
@@ -304,7 +304,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildStar48Burst()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.TwentyFourPointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.TwentyFourPointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[48];
@@ -371,7 +371,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildStar64Burst()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.ThirtyTwoPointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.ThirtyTwoPointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[64];
@@ -453,7 +453,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildDiamondShape()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.FourPointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.FourPointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[8];
@@ -479,7 +479,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath BuildStar10Burst()
     {
-        Dictionary<string, float> s_AdjustmentMap = GetAdjustmentMap(AutoShapeType.FivePointStar);
+        Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.FivePointStar);
         PdfPath path1 = new PdfPath();
         PdfPath path = path1;
         PointF[] pointArray = new PointF[10];

@@ -7,8 +7,8 @@ internal partial class AutoShapePaths
     internal ComponentPro.Pdf.Graphics.PdfPath CreateTwelvePointPath()
     {
         // Each guide lookup throws KeyNotFoundException if the dictionary for this shape type
-        // lacks the key, so the keys used below must match what c_66610859 returns for type 147.
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(147));
+        // lacks the key, so the keys used below must match what GetGuides returns for type 147.
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(147));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[12];
@@ -40,7 +40,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateFourteenPointPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(148));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(148));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[14];
@@ -71,7 +71,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateSixteenPointPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(93));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(93));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[16];
@@ -104,7 +104,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateBarredArrowPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(49));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(49));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath barTarget = path;
         System.Drawing.PointF[] barPoints = new System.Drawing.PointF[4];
@@ -150,7 +150,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateOrnamentedPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(23));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(23));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         System.Drawing.PointF[] points;
         System.Drawing.PointF[] initialPoints = new System.Drawing.PointF[3];
@@ -236,7 +236,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateCurvedCornerPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(160));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(160));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         // The arc runs from 180 to 270 degrees; the following points continue from where it ends.
         path.AddArc(bounds.X, bounds.Y, bounds.Width, bounds.Height, 180f, 90f);
@@ -268,7 +268,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateTrapezoidPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(3));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(3));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[4];
@@ -287,7 +287,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateTrianglePath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(7));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(7));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[3];
@@ -305,7 +305,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateElevenPointPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(55));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(55));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[11];
@@ -331,7 +331,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateSevenPointPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(35));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(35));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[7];
@@ -353,7 +353,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateTenPointPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(38));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(38));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         ComponentPro.Pdf.Graphics.PdfPath target = path;
         System.Drawing.PointF[] points = new System.Drawing.PointF[10];
@@ -379,7 +379,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal ComponentPro.Pdf.Graphics.PdfPath CreateScrollPath()
     {
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(97));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(97));
         ComponentPro.Pdf.Graphics.PdfPath path = new ComponentPro.Pdf.Graphics.PdfPath();
         System.Drawing.PointF[] points = new System.Drawing.PointF[25];
         points[0] = new System.Drawing.PointF(bounds.X, bounds.Bottom);
@@ -449,9 +449,9 @@ internal partial class AutoShapePaths
     {
         // Builds one closed outline with rounded outer corners (radius bd) and rounded inner
         // corners (radius bd2).
-        System.Collections.Generic.Dictionary<string, float> guides = c_66610859((ComponentPro.Word.AutoShapeType)(42));
+        System.Collections.Generic.Dictionary<string, float> guides = GetGuides((ComponentPro.Word.AutoShapeType)(42));
         // A zero bd2 would give zero-size arc rectangles below. It is forced to 1, which writes
-        // into the dictionary returned by c_66610859.
+        // into the dictionary returned by GetGuides.
         if (guides["bd2"] == 0f)
         {
             guides["bd2"] = 1f;

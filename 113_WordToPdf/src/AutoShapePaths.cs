@@ -29,7 +29,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath[] CreateArcAndPiePaths() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Arc);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Arc);
         PdfPath[] paths = new PdfPath[2];
         for (int i = 0; i < paths.Length; i++) {
             paths[i] = new PdfPath();
@@ -45,7 +45,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateBracePath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.BentArrow);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.BentArrow);
         PdfPath path = new PdfPath();
         PointF[] points = new PointF[6];
         // The outline runs up the left edge to y5, rounds the outer corner, goes out to the arrow
@@ -75,7 +75,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateStepLinesPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.BentConnector3);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.BentConnector3);
         // The connector is three segments: across to x1, down the full height, and across to the
         // right edge.
         var points = new PointF[4] { new PointF(bounds.X, bounds.Y), new PointF(bounds.X + guides["x1"], bounds.Y), new PointF(bounds.X + guides["x1"], bounds.Bottom), new PointF(bounds.Right, bounds.Bottom) };
@@ -95,7 +95,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateNotchedPolygonPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.BentUpArrow);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.BentUpArrow);
         PdfPath path = new PdfPath();
         path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x3"], bounds.Y), new PointF(bounds.Right, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom) });
         path.CloseFigure();
@@ -103,7 +103,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateFramePath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Bevel);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Bevel);
         PdfPath path = new PdfPath();
         path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Bottom), new PointF(bounds.Left, bounds.Bottom) });
         path.CloseFigure();
@@ -125,7 +125,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateCornerRoundedPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.BlockArc);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.BlockArc);
         PdfPath path = new PdfPath();
         RectangleF rect = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height);
         // Both inner radii get the same zero guard as in CreateBracePath, so the inner arc never
@@ -148,7 +148,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateScrollEndsPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Can);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Can);
         PdfPath path = new PdfPath();
         // The top ellipse is drawn in two halves, so its back edge stays visible. Its height is
         // 2*y1.
@@ -164,7 +164,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateChevronPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Chevron);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Chevron);
         PdfPath path = new PdfPath();
         // The right tip sits at half the height. The left notch at x1 mirrors it.
         path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y), new PointF(bounds.Right, bounds.Y + bounds.Height / 2f), new PointF(bounds.X + guides["x2"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Y + bounds.Height / 2f) });
@@ -173,7 +173,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateArcPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Chord);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Chord);
         PdfPath path = new PdfPath();
         path.AddArc(bounds.X, bounds.Y, bounds.Width, bounds.Height, guides["stAng"], guides["swAng"]);
         path.CloseFigure();
@@ -181,7 +181,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateCurvedRibbonPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.CurvedLeftArrow);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.CurvedLeftArrow);
         PdfPath path = new PdfPath();
         var points = new PointF[5];
         SizeF size1 = new SizeF(guides["rw1"], guides["rh1"]);
@@ -208,10 +208,10 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateCloudPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Cloud);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Cloud);
         PdfPath path = new PdfPath();
         // The anchor's Y is shifted by g30 but never read. Only anchor.X positions the fourth arc.
-        PointF anchor = this.c_9be2d326(3900f, 14370f, 43200f);
+        PointF anchor = this.GetScaledPoint(3900f, 14370f, 43200f);
         anchor.X += guides["g27"];
         anchor.Y -= guides["g30"];
         // Each lobe size scales a fixed fraction of a 43200-unit square to the bounds and doubles
@@ -249,9 +249,9 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateCloudOutlinePath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.CloudCallout);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.CloudCallout);
         PdfPath path = new PdfPath();
-        PointF anchor = this.c_9be2d326(3900f, 14370f, 43200f);
+        PointF anchor = this.GetScaledPoint(3900f, 14370f, 43200f);
         anchor.X += guides["g27"];
         anchor.Y -= guides["g30"];
         // Everything from here on matches CreateCloudPath except for the guide set requested. Any
@@ -284,7 +284,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateCrossPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Plus);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Plus);
         PdfPath path = new PdfPath();
         path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["x1"]), new PointF(bounds.X + guides["x1"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y), new PointF(bounds.X + guides["x2"], bounds.Y + guides["x1"]), new PointF(bounds.Right, bounds.Y + guides["x1"]), new PointF(bounds.Right, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Bottom), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y2"]), new PointF(bounds.X, bounds.Y + guides["y2"]) });
         path.CloseFigure();
@@ -292,7 +292,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateFoldedCornerPath2() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.Cube);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.Cube);
         PdfPath path = new PdfPath();
         // The outer outline cuts the top-left corner by y1 on both axes and the bottom-right
         // corner by x4 and y4.
@@ -305,7 +305,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateCurvedStepPath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.CurvedConnector3);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.CurvedConnector3);
         PdfPath path = new PdfPath();
         // Seven points are passed, the start point followed by two groups of three. That is the
         // count a chain of cubic Béziers with two segments needs.
@@ -314,7 +314,7 @@ internal partial class AutoShapePaths {
     }
 
     internal PdfPath CreateWavyEdgePath() {
-        Dictionary<string, float> guides = c_66610859(AutoShapeType.CurvedUpArrow);
+        Dictionary<string, float> guides = GetGuides(AutoShapeType.CurvedUpArrow);
         // The curve is built in a System.Drawing path first. Its point and type arrays are then
         // copied into the returned PdfPath.
         Path path = new Path();

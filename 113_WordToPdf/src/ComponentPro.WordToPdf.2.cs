@@ -566,7 +566,7 @@ internal partial class AutoShapePaths
     {
       // The keys are copied into a list before the loop because the loop assigns dictionary values
       // through the indexer. Doing that while enumerating Keys directly throws on this framework.
-      Dictionary<string, float> c = this.EvaluateGuides((AutoShapeType)(-1), this.GuideValues, true);
+      Dictionary<string, float> c = this.EvaluateFormulas((AutoShapeType)(-1), this.GuideValues, true);
       List<string> list = new List<string>((IEnumerable<string>) c.Keys);
       if (shapeType == AutoShapeType.CircularArrow)
       {

@@ -328,7 +328,7 @@ partial class AutoShapePaths
 	{
 		// Every coordinate read from the guide list is an offset relative to the top left of the
 		// bounds, so each one is added to bounds.X or bounds.Y.
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.DiagonalStripe);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DiagonalStripe);
 		PdfPath pdfPath = new PdfPath();
 		// The four corner points are passed in drawing order; changing their order changes the
 		// outline that is closed below.
@@ -344,7 +344,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateTwelveSidedPath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.Dodecagon);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.Dodecagon);
 		PdfPath pdfPath = new PdfPath();
 		// The twelve points walk clockwise from the left edge, so each guide pair appears twice:
 		// x1 and x4 mirror each other across the width, and y1 and y4 across the height.
@@ -368,7 +368,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateDonutPath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.Donut);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.Donut);
 
 		PdfPath pdfPath = new PdfPath();
 
@@ -406,7 +406,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateDoubleArcPath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.DoubleBrace);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DoubleBrace);
 		PdfPath pdfPath = new PdfPath();
 		// Every brace arc uses a square of side 2 times x1, so x1 serves as the corner radius; x1
 		// at 10 gives 20 by 20 arc squares.
@@ -429,7 +429,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateLeftBracketPath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.DoubleBracket);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DoubleBracket);
 		PdfPath pdfPath = new PdfPath();
 		// Both bracket arcs are quarter circles of radius x1 placed on the left edge, one at the
 		// bottom and one at the top.
@@ -443,7 +443,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateBezierWavePath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.DoubleWave);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DoubleWave);
 		PdfPath pdfPath = new PdfPath();
 		PointF[] array = new PointF[4]
 		{
@@ -481,7 +481,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateCalloutArrowPath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.DownArrowCallout);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DownArrowCallout);
 		PdfPath pdfPath = new PdfPath();
 		// The eleven points trace the callout box across the top, then the shaft between x2 and
 		// x3, the arrowhead wings at x1 and x4, and the tip at the bottom centre.
@@ -504,7 +504,7 @@ partial class AutoShapePaths
 	}
 	internal PdfPath CreateUpArrowPath()
 	{
-		Dictionary<string, float> gdList = c_66610859(AutoShapeType.DownArrow);
+		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DownArrow);
 		PdfPath pdfPath = new PdfPath();
 		// The seven points trace the wings at height y1, the shaft between x1 and x2, and a single
 		// tip at the bottom centre.

@@ -42,7 +42,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_FoldedCorner
     internal PdfPath AutoShape_FoldedCorner()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_FoldedCorner);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_FoldedCorner);
 
         PdfPath path = new PdfPath();
 
@@ -85,7 +85,7 @@ internal partial class AutoShapePaths
             {
                 // The partial result is passed by reference, so the argument lookup sees every
                 // value evaluated before this formula.
-                float[] arguments = GetArgumentValues(autoShape, ref values, parts, useBounds);
+                float[] arguments = GetOperands(autoShape, ref values, parts, useBounds);
                 float value = EvaluateFormula(parts[0], arguments);
                 // Keys come from a dictionary and so are unique, which means Add cannot meet a
                 // duplicate here.
@@ -99,7 +99,7 @@ internal partial class AutoShapePaths
 
     internal PdfPath AutoShape_Frame()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Frame);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Frame);
 
         PdfPath path = new PdfPath();
 
@@ -128,7 +128,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_Trapezoid
     internal PdfPath AutoShape_Trapezoid()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Trapezoid);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Trapezoid);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[6];
@@ -148,7 +148,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_5Pointed_Star
     internal PdfPath AutoShape_5Pointed_Star()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_5Pointed_Star);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_5Pointed_Star);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[7];
@@ -172,7 +172,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_Heptagon
     internal PdfPath AutoShape_Heptagon()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Heptagon);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Heptagon);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[7];
@@ -193,7 +193,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_Hexagon
     internal PdfPath AutoShape_Hexagon()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Hexagon);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Hexagon);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[6];
@@ -218,7 +218,7 @@ internal partial class AutoShapePaths
     /// </summary>
     internal PdfPath[] AutoShape_Ribbon2()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Ribbon2);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Ribbon2);
         
         PdfPath[] path = { new PdfPath(), new PdfPath(),new PdfPath(),
             new PdfPath(),new PdfPath(),new PdfPath(),new PdfPath()};
@@ -298,7 +298,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_LeftArrowCallout
     internal PdfPath AutoShape_LeftArrowCallout()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_LeftArrowCallout);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_LeftArrowCallout);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[11];
@@ -325,7 +325,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_LeftArrow
     internal PdfPath AutoShape_LeftArrow()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_LeftArrow);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_LeftArrow);
        
         PdfPath path = new PdfPath();
 
@@ -350,7 +350,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_Plaque
     internal PdfPath AutoShape_Plaque()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Plaque);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Plaque);
        
         PdfPath path = new PdfPath();
 
@@ -374,7 +374,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_Donut
     internal PdfPath AutoShape_Donut()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_Donut);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_Donut);
         PdfPath path = new PdfPath();
 
         // Ellipses twice the box width wide, centred on the right edge. Each quarter sweep
@@ -391,7 +391,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_NoSymbol
     internal PdfPath AutoShape_NoSymbol()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_NoSymbol);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_NoSymbol);
 
         PdfPath path = new PdfPath();
 
@@ -427,7 +427,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_LeftRightArrow
     internal PdfPath AutoShape_LeftRightArrow()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_LeftRightArrow);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_LeftRightArrow);
 
         PdfPath path = new PdfPath();
 
@@ -454,7 +454,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_LeftRightUpArrow
     internal PdfPath AutoShape_LeftRightUpArrow()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_LeftRightUpArrow);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_LeftRightUpArrow);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[17];
@@ -487,7 +487,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_LeftUpArrow
     internal PdfPath AutoShape_LeftUpArrow()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_LeftUpArrow);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_LeftUpArrow);
        
         PdfPath path = new PdfPath();
        
@@ -518,7 +518,7 @@ internal partial class AutoShapePaths
     {
         // The return value is not used. The bolt's points are fixed positions on the 21600 grid
         // and do not depend on any adjustment values.
-        GetPropType(AutoShapeType.AutoShape_LightningBolt);
+        GetGuides(AutoShapeType.AutoShape_LightningBolt);
         PdfPath path = new PdfPath();
 
         PointF[] points = new PointF[11];
@@ -546,7 +546,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_TextPlainText
     internal PdfPath AutoShape_TextPlainText()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_TextPlainText);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_TextPlainText);
         PdfPath path = new PdfPath();
        
         PointF[] point = {new PointF(bounds.X,bounds.Y),new PointF(bounds.Right,bounds.Y),
@@ -575,7 +575,7 @@ internal partial class AutoShapePaths
 
     internal PdfPath AutoShape_StraightConnector_1()
     {
-        GetPropType(AutoShapeType.AutoShape_StraightConnector_1);
+        GetGuides(AutoShapeType.AutoShape_StraightConnector_1);
         PdfPath path = new PdfPath();
         PointF[] point1 = new PointF[2];
         path.AddPolygon(point1);
@@ -589,7 +589,7 @@ internal partial class AutoShapePaths
     #region AutoShapeType.AutoShape_TextSlantUp
     internal PdfPath AutoShape_TextSlantUp()
     {
-        Dictionary<string, float> dic = GetPropType(AutoShapeType.AutoShape_TextSlantUp);
+        Dictionary<string, float> dic = GetGuides(AutoShapeType.AutoShape_TextSlantUp);
         PdfPath path = new PdfPath();
 
         PointF[] point = {new PointF(bounds.X, bounds.Y),new PointF(bounds.Right, bounds.Y),

@@ -181,7 +181,7 @@ internal partial class WordPdfRenderer : RendererBase {
 
             case ComponentPro.Word.AutoShapeType.Parallelogram:
             case ComponentPro.Word.AutoShapeType.FlowChartData:
-                return shapePaths.CreateParallelogramPath();
+                return shapePaths.GetParallelogramPath();
 
             case ComponentPro.Word.AutoShapeType.Trapezoid:
                 // Shapes flagged Is2007Shape use a different trapezoid outline from the older
@@ -207,7 +207,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateRoundRectPath();
 
             case ComponentPro.Word.AutoShapeType.Octagon:
-                return shapePaths.CreateOctagonPath();
+                return shapePaths.GetOctagonPath();
 
             case ComponentPro.Word.AutoShapeType.IsoscelesTriangle:
                 return shapePaths.CreateTrianglePath();
@@ -227,13 +227,13 @@ internal partial class WordPdfRenderer : RendererBase {
                 return path;
 
             case ComponentPro.Word.AutoShapeType.Hexagon:
-                return shapePaths.CreateHexagonPath();
+                return shapePaths.HexagonPath();
 
             case ComponentPro.Word.AutoShapeType.Cross:
                 return shapePaths.CreateCrossPath();
 
             case ComponentPro.Word.AutoShapeType.RegularPentagon:
-                return shapePaths.CreatePentagonPath();
+                return shapePaths.GetPentagonPath();
 
             case ComponentPro.Word.AutoShapeType.Can:
                 return shapePaths.CreateScrollEndsPath();
@@ -279,7 +279,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateDonutPath();
 
             case ComponentPro.Word.AutoShapeType.NoSymbol:
-                return shapePaths.CreateNoSymbolPath();
+                return shapePaths.GetNoSymbolPath();
 
             case ComponentPro.Word.AutoShapeType.BlockArc:
                 return shapePaths.CreateCornerRoundedPath();
@@ -294,7 +294,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateOrnamentedPath();
 
             case ComponentPro.Word.AutoShapeType.Moon:
-                return shapePaths.CreateMoonPath();
+                return shapePaths.GetMoonPath();
 
             case ComponentPro.Word.AutoShapeType.Arc: {
                 // Element 1 is the filled pie area and element 0 is the arc outline. The fill is
@@ -326,7 +326,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateDoubleArcPath();
 
             case ComponentPro.Word.AutoShapeType.Plaque:
-                return shapePaths.CreatePlaquePath();
+                return shapePaths.GetPlaquePath();
 
             case ComponentPro.Word.AutoShapeType.LeftBracket:
                 return shapePaths.CreateSquareBracketPath();
@@ -344,7 +344,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateArrowHeadPath();
 
             case ComponentPro.Word.AutoShapeType.LeftArrow:
-                return shapePaths.CreateLeftArrowPath();
+                return shapePaths.BuildLeftArrowPath();
 
             case ComponentPro.Word.AutoShapeType.UpArrow:
                 return shapePaths.CreateSevenPointPath();
@@ -392,7 +392,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateBarredArrowPath();
 
             case ComponentPro.Word.AutoShapeType.NotchedRightArrow:
-                return shapePaths.CreateNotchedRightArrowPath();
+                return shapePaths.GetNotchedRightArrowPath();
 
             case ComponentPro.Word.AutoShapeType.Pentagon:
                 return shapePaths.CreateHomePlatePath();
@@ -568,22 +568,22 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateWavePath();
 
             case ComponentPro.Word.AutoShapeType.OvalCallout:
-                return shapePaths.CreateOvalCalloutPath();
+                return shapePaths.GetOvalCalloutPath();
 
             case ComponentPro.Word.AutoShapeType.CloudCallout:
                 return shapePaths.CreateCloudPath();
 
             case ComponentPro.Word.AutoShapeType.LineCallout1:
             case ComponentPro.Word.AutoShapeType.LineCallout1AccentBar:
-                return shapePaths.CreateLineCallout1Path();
+                return shapePaths.GetLineCallout1Path();
 
             case ComponentPro.Word.AutoShapeType.LineCallout3:
             case ComponentPro.Word.AutoShapeType.LineCallout3NoBorder:
-                return shapePaths.CreateLineCallout3Path();
+                return shapePaths.GetLineCallout3Path();
 
             case ComponentPro.Word.AutoShapeType.LineCallout4:
             case ComponentPro.Word.AutoShapeType.LineCallout4NoBorder:
-                return shapePaths.CreateLineCallout4Path();
+                return shapePaths.GetLineCallout4Path();
 
             case ComponentPro.Word.AutoShapeType.LineCallout2AccentBar:
             case ComponentPro.Word.AutoShapeType.LineCallout2BorderAndAccentBar:
@@ -601,7 +601,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateQuadrilateralPath();
 
             case ComponentPro.Word.AutoShapeType.Pie:
-                return shapePaths.CreatePiePath();
+                return shapePaths.GetPiePath();
 
             case ComponentPro.Word.AutoShapeType.Decagon:
                 return shapePaths.BuildDecagonPath();
@@ -661,22 +661,22 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateLShapePath();
 
             case ComponentPro.Word.AutoShapeType.MathPlus:
-                return shapePaths.CreateMathPlusPath();
+                return shapePaths.GetMathPlusPath();
 
             case ComponentPro.Word.AutoShapeType.MathMinus:
-                return shapePaths.CreateMathMinusPath();
+                return shapePaths.GetMathMinusPath();
 
             case ComponentPro.Word.AutoShapeType.MathMultiply:
-                return shapePaths.CreateMathMultiplyPath();
+                return shapePaths.GetMathMultiplyPath();
 
             case ComponentPro.Word.AutoShapeType.MathDivision:
-                return shapePaths.CreateMathDivisionPath();
+                return shapePaths.GetMathDividePath();
 
             case ComponentPro.Word.AutoShapeType.MathEqual:
-                return shapePaths.CreateMathEqualPath();
+                return shapePaths.GetMathEqualPath();
 
             case ComponentPro.Word.AutoShapeType.MathNotEqual:
-                return shapePaths.CreateMathNotEqualPath();
+                return shapePaths.GetMathNotEqualPath();
 
             case ComponentPro.Word.AutoShapeType.Cloud:
                 return shapePaths.CreateCloudOutlinePath();
