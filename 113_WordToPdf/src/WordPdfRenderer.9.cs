@@ -227,13 +227,13 @@ internal partial class WordPdfRenderer : RendererBase {
                 return path;
 
             case ComponentPro.Word.AutoShapeType.Hexagon:
-                return shapePaths.HexagonPath();
+                return shapePaths.AutoShape_Hexagon();
 
             case ComponentPro.Word.AutoShapeType.Cross:
                 return shapePaths.CreateCrossPath();
 
             case ComponentPro.Word.AutoShapeType.RegularPentagon:
-                return shapePaths.GetPentagonPath();
+                return shapePaths.CreatePentagonPath();
 
             case ComponentPro.Word.AutoShapeType.Can:
                 return shapePaths.CreateScrollEndsPath();
@@ -245,7 +245,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateFramePath();
 
             case ComponentPro.Word.AutoShapeType.FoldedCorner:
-                return shapePaths.CreateFoldedPagePath();
+                return shapePaths.AutoShape_FoldedCorner();
 
             case ComponentPro.Word.AutoShapeType.SmileyFace: {
                 // Each part of the face is filled and stroked here, one after another. Fill colour
@@ -288,7 +288,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateHeartPath();
 
             case ComponentPro.Word.AutoShapeType.LightningBolt:
-                return shapePaths.CreateLightningBoltPath();
+                return shapePaths.AutoShape_LightningBolt();
 
             case ComponentPro.Word.AutoShapeType.Sun:
                 return shapePaths.CreateOrnamentedPath();
@@ -353,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateUpArrowPath();
 
             case ComponentPro.Word.AutoShapeType.LeftRightArrow:
-                return shapePaths.CreateLeftRightArrowPath();
+                return shapePaths.AutoShape_LeftRightArrow();
 
             case ComponentPro.Word.AutoShapeType.UpDownArrow:
                 return shapePaths.CreateTenPointPath();
@@ -362,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateCornerCrossPath();
 
             case ComponentPro.Word.AutoShapeType.LeftRightUpArrow:
-                return shapePaths.CreateLeftRightUpArrowPath();
+                return shapePaths.AutoShape_LeftRightUpArrow();
 
             case ComponentPro.Word.AutoShapeType.BentArrow:
                 return shapePaths.CreateBracePath();
@@ -371,7 +371,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateBorderedFramePath();
 
             case ComponentPro.Word.AutoShapeType.LeftUpArrow:
-                return shapePaths.CreateLeftUpArrowPath();
+                return shapePaths.AutoShape_LeftUpArrow();
 
             case ComponentPro.Word.AutoShapeType.BentUpArrow:
                 return shapePaths.CreateNotchedPolygonPath();
@@ -395,7 +395,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.GetNotchedRightArrowPath();
 
             case ComponentPro.Word.AutoShapeType.Pentagon:
-                return shapePaths.CreateHomePlatePath();
+                return shapePaths.GetPentagonPath();
 
             case ComponentPro.Word.AutoShapeType.Chevron:
                 return shapePaths.CreateChevronPath();
@@ -404,7 +404,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateArrowPath();
 
             case ComponentPro.Word.AutoShapeType.LeftArrowCallout:
-                return shapePaths.CreateLeftArrowCalloutPath();
+                return shapePaths.AutoShape_LeftArrowCallout();
 
             case ComponentPro.Word.AutoShapeType.UpArrowCallout:
                 return shapePaths.CreateElevenPointPath();
@@ -607,7 +607,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.BuildDecagonPath();
 
             case ComponentPro.Word.AutoShapeType.Heptagon:
-                return shapePaths.CreateHeptagonPath();
+                return shapePaths.AutoShape_Heptagon();
 
             case ComponentPro.Word.AutoShapeType.Dodecagon:
                 return shapePaths.CreateTwelveSidedPath();
@@ -646,7 +646,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.BuildOctagonShape();
 
             case ComponentPro.Word.AutoShapeType.Frame:
-                return shapePaths.CreateRectFramePath();
+                return shapePaths.AutoShape_Frame();
 
             case ComponentPro.Word.AutoShapeType.HalfFrame:
                 return shapePaths.CreateHalfFramePath();
@@ -658,7 +658,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateArcPath();
 
             case ComponentPro.Word.AutoShapeType.Corner:
-                return shapePaths.CreateLShapePath();
+                return shapePaths.GetCornerPath();
 
             case ComponentPro.Word.AutoShapeType.MathPlus:
                 return shapePaths.GetMathPlusPath();
