@@ -516,4 +516,177 @@ internal class LayoutContext
         Setup = section.PageSetup;
         Number = number;
     }
+
+    /// <summary>
+    /// The document's pages from a plain layout: each section starts a page of its page setup; its paragraphs
+    /// go one under another in the area inside the margins (spacing before and after, left and first-line
+    /// indents), their text ranges broken into lines at spaces, each line's pieces of a range placed as split
+    /// text widgets under the paragraph's widget; a new page begins where a line does not fit. The header and
+    /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
+    /// footer distances. Tables, pictures, shapes, tabs, lists, justification and notes are not laid out.
+    /// </summary>
+    internal static SectionList LayoutDocument(WordDocument document)
+    {
+        SectionList pages = new SectionList();
+        for (int s = 0; s < document.Sections.Count; s++)
+        {
+            Section section = document.Sections[s];
+            LayoutContext page = NewPage(pages, section);
+            RectangleF area = page.PageWidgets[1].Bounds;
+            float y = area.Top;
+            for (int p = 0; p < section.Paragraphs.Count; p++)
+            {
+                Paragraph paragraph = section.Paragraphs[p];
+                y = LayoutParagraph(paragraph, pages, ref page, 1, area.Left, area.Right, y, area.Bottom);
+            }
+        }
+        return pages;
+    }
+
+    private static LayoutContext NewPage(SectionList pages, Section section)
+    {
+        LayoutContext page = new LayoutContext(section, pages.Count + 1);
+        SizeF size = page.Setup.PageSize;
+        MarginsF margins = page.Setup.Margins;
+        RectangleF body = new RectangleF(margins.Left, margins.Top, size.Width - margins.Left - margins.Right,
+            size.Height - margins.Top - margins.Bottom);
+        HeaderFooter header = section.HeadersFooters[HeaderFooterType.OddHeader];
+        HeaderFooter footer = section.HeadersFooters[HeaderFooterType.OddFooter];
+        page.PageWidgets.Add(new LayoutWidget(header, new RectangleF(body.Left, page.Setup.HeaderDistance, body.Width,
+            Math.Max(0f, margins.Top - page.Setup.HeaderDistance))));
+        page.PageWidgets.Add(new LayoutWidget(section, body));
+        page.PageWidgets.Add(new LayoutWidget(footer, new RectangleF(body.Left, body.Bottom, body.Width,
+            Math.Max(0f, size.Height - page.Setup.FooterDistance - body.Bottom))));
+        pages.Add(page);
+        LayoutHeaderFooter(header, page, 0, true);
+        LayoutHeaderFooter(footer, page, 2, false);
+        return page;
+    }
+
+    // A header's paragraphs go down from its top; a footer's end at its bottom (they never start a new page).
+    private static void LayoutHeaderFooter(HeaderFooter headerFooter, LayoutContext page, int slot, bool fromTop)
+    {
+        if (headerFooter == null || headerFooter.Paragraphs.Count == 0)
+            return;
+        SectionList none = new SectionList();
+        LayoutContext target = page;
+        RectangleF area = page.PageWidgets[slot].Bounds;
+        float y = area.Top;
+        for (int p = 0; p < headerFooter.Paragraphs.Count; p++)
+            y = LayoutParagraph(headerFooter.Paragraphs[p], none, ref target, slot, area.Left, area.Right, y, float.MaxValue);
+        if (!fromTop)
+        {
+            // Moved up so the last line ends at the footer distance from the page's bottom.
+            float shift = y - area.Bottom;
+            if (shift > 0f)
+                Offset(page.PageWidgets[slot], 0f, -shift, true);
+        }
+    }
+
+    private static void Offset(LayoutWidget widget, float dx, float dy, bool childrenOnly)
+    {
+        if (!childrenOnly)
+            widget.Bounds = new RectangleF(widget.Bounds.X + dx, widget.Bounds.Y + dy, widget.Bounds.Width, widget.Bounds.Height);
+        for (int i = 0; i < widget.ChildWidgets.Count; i++)
+            Offset(widget.ChildWidgets[i], dx, dy, false);
+    }
+
+    // Lays the paragraph out from y under the page widget in the slot; returns the y under it.
+    private static float LayoutParagraph(Paragraph paragraph, SectionList pages, ref LayoutContext page, int slot,
+        float areaLeft, float areaRight, float y, float bottom)
+    {
+        ParagraphFormat format = paragraph.ParagraphFormat;
+        y += format.BeforeSpacing;
+        float left = areaLeft + format.LeftIndent;
+        float firstLeft = left + format.FirstLineIndent;
+        float right = areaRight - format.RightIndent;
+        LayoutWidget paragraphWidget = new LayoutWidget(paragraph, new RectangleF(left, y, right - left, 0f));
+        ParagraphLayoutInfo info = new ParagraphLayoutInfo();
+        info.Margins = new PaddingMargins(format.LeftIndent, format.BeforeSpacing, format.RightIndent, format.AfterSpacing);
+        info.FirstLineIndent = format.FirstLineIndent;
+        info.CharacterFormat = paragraph.BreakCharacterFormat;
+        paragraph.m_layoutInfo = info;
+        page.PageWidgets[slot].Add(paragraphWidget);
+
+        List<LayoutWidget> line = new List<LayoutWidget>();
+        float x = firstLeft;
+        float lineHeight = 0f;
+        using (ParagraphLayouter layouter = new ParagraphLayouter())
+        {
+            foreach (ParagraphItem item in paragraph.Items)
+            {
+                TextRange range = item as TextRange;
+                if (range == null || string.IsNullOrEmpty(range.Text))
+                    continue;
+                foreach (string word in Words(range.Text))
+                {
+                    SizeF measured = layouter.MeasureText(range, word);
+                    if (x + measured.Width > right && line.Count > 0)
+                    {
+                        y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
+                        line.Clear();
+                        lineHeight = 0f;
+                        x = left;
+                    }
+                    // A word of the same range as the line's last piece joins that piece.
+                    LayoutWidget last = line.Count > 0 ? line[line.Count - 1] : null;
+                    SplitTextWidget piece = last == null ? null : last.Widget as SplitTextWidget;
+                    if (piece != null && piece.RealStringWidget == range)
+                    {
+                        piece.SplittedText += word;
+                        last.Bounds = new RectangleF(last.Bounds.X, 0f, last.Bounds.Width + measured.Width, measured.Height);
+                    }
+                    else
+                        line.Add(new LayoutWidget(new SplitTextWidget(range, word), new RectangleF(x, 0f, measured.Width, measured.Height)));
+                    x += measured.Width;
+                    lineHeight = Math.Max(lineHeight, measured.Height);
+                }
+            }
+            if (lineHeight == 0f)
+                lineHeight = layouter.MeasureText(new TextRange(paragraph.Document), " ").Height;
+        }
+        y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
+        y += format.AfterSpacing;
+        return y;
+    }
+
+    // Places the line's pieces at y (on a new page when it does not fit above the bottom); returns the y under it.
+    private static float PlaceLine(SectionList pages, ref LayoutContext page, int slot, ref LayoutWidget paragraphWidget,
+        List<LayoutWidget> line, float y, float height, float bottom)
+    {
+        RectangleF area = page.PageWidgets[slot].Bounds;
+        if (y + height > bottom && y > area.Top && pages.Count > 0)
+        {
+            page = NewPage(pages, page.DocSection);
+            area = page.PageWidgets[slot].Bounds;
+            y = area.Top;
+            // The paragraph goes on in a widget of its own on the new page.
+            LayoutWidget rest = new LayoutWidget(paragraphWidget.Widget,
+                new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, 0f));
+            page.PageWidgets[slot].Add(rest);
+            paragraphWidget = rest;
+        }
+        foreach (LayoutWidget piece in line)
+        {
+            piece.Bounds = new RectangleF(piece.Bounds.X, y, piece.Bounds.Width, height);
+            paragraphWidget.Add(piece);
+        }
+        RectangleF bounds = paragraphWidget.Bounds;
+        paragraphWidget.Bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, y + height - bounds.Y);
+        return y + height;
+    }
+
+    // Words with the spaces after them, so a line breaks after a space.
+    private static IEnumerable<string> Words(string text)
+    {
+        int start = 0;
+        for (int i = 0; i < text.Length; i++)
+        {
+            if (text[i] == ' ' || i == text.Length - 1)
+            {
+                yield return text.Substring(start, i - start + 1);
+                start = i + 1;
+            }
+        }
+    }
 }
