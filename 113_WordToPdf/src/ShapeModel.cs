@@ -379,6 +379,27 @@ namespace ComponentPro.Word
         Narrow
     }
 
+    internal enum ArrowheadWidth
+    {
+        Narrow,
+        Medium,
+        Wide
+    }
+
+    /// <summary>The head at a line's end (the names DrawingML and VML give the same heads both stand).</summary>
+    internal enum ArrowheadStyle
+    {
+        None,
+        Triangle,
+        ArrowheadTriangle,
+        Open,
+        ArrowheadOpen,
+        Closed,
+        Oval,
+        CurvedOval,
+        Diamond
+    }
+
     internal enum LineDashing
     {
         Solid,
@@ -391,16 +412,146 @@ namespace ComponentPro.Word
         LongDashDotDotGEL
     }
 
-    internal class Shape
+    /// <summary>A shape's outline: single or compound.</summary>
+    internal enum LineStyle
     {
+        Single,
+        Double,
+        ThickThin,
+        ThinThick,
+        Triple
     }
 
-    internal class Chart
+    internal enum FillType
     {
+        Solid,
+        Gradient,
+        Pattern,
+        Picture,
+        Texture
     }
 
+    /// <summary>A colour at a position of a gradient.</summary>
+    internal class GradientStopEntry
+    {
+        internal Color Color;
+        internal float Position;
+    }
+
+    internal class GradientFill
+    {
+        internal List<GradientStopEntry> GradientStops = new List<GradientStopEntry>();
+    }
+
+    /// <summary>How a shape is filled.</summary>
+    internal class FillFormat
+    {
+        internal bool Fill = true;
+        internal FillType FillType;
+        internal Color Color;
+        internal Color ForeColor;
+        internal GradientFill GradientFill;
+    }
+
+    /// <summary>A shape's outline: whether it has one, colour, weight, style, dashes and arrowheads.</summary>
+    internal class LineFormat
+    {
+        internal bool Line = true;
+        internal Color Color;
+        internal Color ForeColor;
+        internal float Weight = 0.75f;
+        internal LineStyle Style;
+        internal LineDashing DashStyle;
+        internal ArrowheadStyle BeginArrowheadStyle;
+        internal ArrowheadStyle EndArrowheadStyle;
+        internal ArrowheadWidth BeginArrowheadWidth = ArrowheadWidth.Medium;
+        internal ArrowheadWidth EndArrowheadWidth = ArrowheadWidth.Medium;
+        internal ArrowheadLength BeginArrowheadLength = ArrowheadLength.Medium;
+        internal ArrowheadLength EndArrowheadLength = ArrowheadLength.Medium;
+    }
+
+    /// <summary>The text inside a shape: its direction and margins.</summary>
+    internal class TextFrame
+    {
+        internal TextDirection TextDirection;
+        internal MarginsF InternalMargin = new MarginsF();
+    }
+
+    /// <summary>How the text wraps around a floating item.</summary>
+    internal class WrapFormat
+    {
+        internal TextWrappingStyle TextWrappingStyle;
+    }
+
+    /// <summary>A DrawingML shape in a paragraph (the model's floating shape with its geometry, fill, outline and text).</summary>
+    internal class Shape : ShapeObject
+    {
+        internal Shape(WordDocument doc) : base(doc)
+        {
+        }
+
+        internal AutoShapeType AutoShapeType = AutoShapeType.Rectangle;
+        /// <summary>The shape's own adjustments by name (formulas such as "val 25000").</summary>
+        internal Dictionary<string, string> ShapeGuide = new Dictionary<string, string>();
+        internal FillFormat FillFormat = new FillFormat();
+        internal LineFormat LineFormat = new LineFormat();
+        internal TextFrame TextFrame = new TextFrame();
+        internal WrapFormat WrapFormat = new WrapFormat();
+        /// <summary>Where the shape's text is laid out.</summary>
+        internal RectangleF TextLayoutingBounds;
+        internal bool FlipHorizantal;
+        internal bool FlipVertical;
+        internal bool IsBelowText;
+        internal bool IsHorizontalRule;
+        internal bool Is2007Shape = true;
+        internal int ZOrderPosition;
+        /// <summary>The text colour the shape's style gives.</summary>
+        internal Color FontRefColor;
+    }
+
+    /// <summary>What draws a chart as an image (no chart engine is in the tree: it writes nothing, and the renderer
+    /// draws no image for an empty one).</summary>
+    internal class ChartImageSource
+    {
+        internal double Width;
+        internal double Height;
+
+        internal void SaveAsImage(System.IO.Stream stream)
+        {
+        }
+    }
+
+    /// <summary>A chart in a paragraph: its size and wrapping, and what draws it.</summary>
+    internal class Chart : ShapeObject
+    {
+        internal Chart(WordDocument doc) : base(doc)
+        {
+        }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.Chart; }
+        }
+
+        internal float Width;
+        internal float Height;
+        internal bool IsBelowText;
+        internal WrapFormat WrapFormat = new WrapFormat();
+        internal ChartImageSource MsChart = new ChartImageSource();
+
+        /// <summary>Readies the chart's image source for drawing: its size.</summary>
+        internal void c_129ab074()
+        {
+            MsChart.Width = Width;
+            MsChart.Height = Height;
+        }
+    }
+
+    /// <summary>A border as a shape's outline gives it.</summary>
     internal class BorderFormat
     {
+        internal BorderStyle BorderLineStyle;
+        internal float LineWidth;
     }
 
     internal class BlockContentControl

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using ComponentPro.Word;
 using Borders = ComponentPro.Word.BorderCollection;
+using ShapeHorizontalAlignment = ComponentPro.Word.WordHorizontalAlignment;
+using ShapeVerticalAlignment = ComponentPro.Word.WordVerticalAlignment;
 
 internal partial class WordPdfRenderer : RendererBase
 {
