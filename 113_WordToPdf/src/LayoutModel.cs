@@ -13,6 +13,16 @@ using ComponentPro.Word.Layout;
 /// <summary>What the renderer's pass keeps for all pages: the page drawn, the bookmark links found.</summary>
 internal abstract class RendererBase
 {
+    /// <summary>The equation fields (EQ) of the document with their layouts, which the renderer draws in their fields' place.</summary>
+    internal List<EquationFieldLayout> EquationFields = new List<EquationFieldLayout>();
+
+    /// <summary>An equation field and its laid-out parts.</summary>
+    internal class EquationFieldLayout
+    {
+        internal WordField EQFieldEntity;
+        internal LayoutElement2 LayouttedEQField;
+    }
+
     /// <summary>The number of the page being drawn (1 for the first).</summary>
     [ThreadStatic]
     internal static int PageNumber;

@@ -5,6 +5,8 @@ using System.Drawing;
 using ComponentPro;
 using ComponentPro.Word;
 using Borders = ComponentPro.Word.BorderCollection;
+using PageBorderOffsetFrom = ComponentPro.Word.PageBorderDistanceFrom;
+using PageBordersApplyType = ComponentPro.Word.PageBorderAppliesTo;
 
 #pragma warning disable 1591
 

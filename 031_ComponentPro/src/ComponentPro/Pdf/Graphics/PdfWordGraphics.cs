@@ -98,6 +98,77 @@ namespace ComponentPro.Pdf.Graphics
         }
     }
 
+    /// <summary>The hatch of a pattern brush: lines across, down or diagonal, or crossed, light (thin) or dark (thick).</summary>
+    public enum PatternKind
+    {
+        Horizontal,
+        LightHorizontal,
+        DarkHorizontal,
+        Vertical,
+        LightVertical,
+        DarkVertical,
+        DownwardDiagonal,
+        LightDownwardDiagonal,
+        DarkDownwardDiagonal,
+        UpwardDiagonal,
+        LightUpwardDiagonal,
+        DarkUpwardDiagonal,
+        Cross,
+        DiagonalCross
+    }
+
+    /// <summary>
+    /// A hatched fill. The writer has no tiling patterns: the area is filled with the background colour mixed
+    /// with the hatch colour in the share of the area its lines cover (a quarter for light hatches and single
+    /// lines, a half for dark ones and crossed).
+    /// </summary>
+    public class PatternBrush : PdfBrush
+    {
+        private readonly PatternKind m_kind;
+        private readonly PdfColor m_foreColor;
+        private readonly PdfColor m_backColor;
+
+        public PatternBrush(PatternKind kind, PdfColor foreColor, PdfColor backColor)
+        {
+            m_kind = kind;
+            m_foreColor = foreColor;
+            m_backColor = backColor;
+        }
+
+        public PatternKind Kind
+        {
+            get { return m_kind; }
+        }
+
+        internal override XBrush ToXBrush(float alpha)
+        {
+            float share;
+            switch (m_kind)
+            {
+                case PatternKind.DarkHorizontal:
+                case PatternKind.DarkVertical:
+                case PatternKind.DarkDownwardDiagonal:
+                case PatternKind.DarkUpwardDiagonal:
+                case PatternKind.Cross:
+                case PatternKind.DiagonalCross:
+                    share = 0.5f;
+                    break;
+                default:
+                    share = 0.25f;
+                    break;
+            }
+            PdfColor back = m_backColor.IsEmpty ? new PdfColor(Color.White) : m_backColor;
+            PdfColor mixed = new PdfColor(Mix(m_foreColor.R, back.R, share), Mix(m_foreColor.G, back.G, share),
+                Mix(m_foreColor.B, back.B, share));
+            return new XSolidBrush(mixed.ToXColor(alpha));
+        }
+
+        private static byte Mix(byte fore, byte back, float share)
+        {
+            return (byte)Math.Round(fore * share + back * (1 - share));
+        }
+    }
+
     public partial class PdfStringFormat
     {
         /// <summary>The text runs right to left.</summary>
