@@ -15,15 +15,15 @@ namespace ComponentPro.Word
     /// <summary>Colours as Word stores and shows them.</summary>
     internal static class WordColor
     {
-        /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by c_C4A).</summary>
+        /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by c_KDB).</summary>
         internal static Color ConvertRGBToColor(uint value)
         {
-            return c_C4A.c_A43(value);
+            return c_KDB.c_A43(value);
         }
 
         internal static Color ConvertRGBToColor(int value)
         {
-            return c_C4A.c_A43((uint)value);
+            return c_KDB.c_A43((uint)value);
         }
 
         /// <summary>True for a light colour, on which automatic text is black (white on a dark one): its
