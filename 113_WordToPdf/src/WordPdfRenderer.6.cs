@@ -81,7 +81,7 @@ internal partial class WordPdfRenderer : RendererBase {
 			    // The PDF graphics state is saved before the rotation and restored after the draw,
 			    // so the -45 degree rotation and the translation never leak into content drawn
 			    // later on the page.
-			    System.Drawing.Drawing2D.GraphicsState semiDiagonalState = this.get_PDFGraphics().Save();
+			    ComponentPro.Pdf.Graphics.PdfGraphicsState semiDiagonalState = this.get_PDFGraphics().Save();
 			    float semiDiagonalCenterX = bounds.X + bounds.Width/2f;
 			    // Prepend applies the rotation before any transform already in place, so the text
 			    // runs upward from left to right in the page's existing coordinate space.
@@ -130,7 +130,7 @@ internal partial class WordPdfRenderer : RendererBase {
 		    Color diagonalColor = watermark.Color;
 		    diagonalColor = this.ShadeColor(diagonalColor, 0.5f);
 		    diagonalGraphics.DrawString(watermark.Text, font, new SolidBrush(diagonalColor), 0f, 0f);
-		    System.Drawing.Drawing2D.GraphicsState diagonalState = this.get_PDFGraphics().Save();
+		    ComponentPro.Pdf.Graphics.PdfGraphicsState diagonalState = this.get_PDFGraphics().Save();
 		    float diagonalCenterX = bounds.X + bounds.Width/2f;
 		    this.get_PDFGraphics().RotateTransform(-45f, MatrixOrder.Prepend);
 		    if (isTall)
@@ -585,6 +585,6 @@ internal partial class WordPdfRenderer : RendererBase {
 	    {
 		    pdfFormat.RightToLeft = true;
 	    }
-	    this.get_PDFGraphics().DrawString(text, pdfFont, pdfBrush, bounds, pdfFormat, true);
+	    this.get_PDFGraphics().DrawString(text, pdfFont, pdfBrush, bounds, pdfFormat);
     }
 }

@@ -123,7 +123,7 @@ internal partial class WordPdfRenderer : RendererBase
         by.HyperlinkValue = this.get_CurrentBookmarkName();
         by.SourceBounds = g;
         by.SourcePageNumber = RendererBase.PageNumber;
-        foreach (Bookmark ca in this.get_Bookmarks())
+        foreach (Bookmark ca in get_Bookmarks())
         {
             if (ca.get_BookmarkName() == this.get_CurrentBookmarkName())
             {
@@ -135,7 +135,7 @@ internal partial class WordPdfRenderer : RendererBase
         // A one-entry dictionary is used per link so that duplicate names can appear in separate
         // entries without Add throwing.
         @as.Add(by.HyperlinkValue, by);
-        this.get_BookmarkHyperlinksList().Add(@as);
+        get_BookmarkHyperlinksList().Add(@as);
     }
 
     /// <summary>
@@ -194,7 +194,7 @@ internal partial class WordPdfRenderer : RendererBase
                 }
                 cc.SourcePageNumber = RendererBase.PageNumber;
                 cb.Add(cc.HyperlinkValue, cc);
-                this.get_BookmarkHyperlinksList().Add(cb);
+                get_BookmarkHyperlinksList().Add(cb);
                 return;
         }
 
@@ -784,7 +784,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         if (!g.Name.StartsWith("_"))
         {
-            this.get_Bookmarks().Add(new Bookmark(g.Name, RendererBase.PageNumber, @as.Bounds));
+            get_Bookmarks().Add(new Bookmark(g.Name, RendererBase.PageNumber, @as.Bounds));
         }
     }
     #endregion

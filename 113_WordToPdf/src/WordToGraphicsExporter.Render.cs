@@ -217,7 +217,7 @@ internal partial class WordPdfRenderer : RendererBase
                 DrawPdfString(text, embossPdfFont, embossBrush, bounds.X - 0.2f, bounds.Y - 0.2f, embossStringFormat);
             }
             else
-                get_PDFGraphics().DrawString(text, embossPdfFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), embossStringFormat, true);
+                get_PDFGraphics().DrawString(text, embossPdfFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), embossStringFormat);
         }
 
         if (charFormat.Engrave)
@@ -230,7 +230,7 @@ internal partial class WordPdfRenderer : RendererBase
                 DrawPdfString(text, new PdfTrueTypeFont(engravefont, true), engraveBrush, bounds.X - 0.2f, bounds.Y - 0.2f, engraveStringFormat);
             }
             else
-                get_PDFGraphics().DrawString(text, new PdfTrueTypeFont(engravefont, get_EmbedFonts()), engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveStringFormat, true);
+                get_PDFGraphics().DrawString(text, new PdfTrueTypeFont(engravefont, get_EmbedFonts()), engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveStringFormat);
         }
 
         // Upper-casing happens after the emboss and engrave copies, which therefore use the text
@@ -269,7 +269,7 @@ internal partial class WordPdfRenderer : RendererBase
                         PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
                         PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
                         PdfBrush brush = new PdfSolidBrush(strColor);
-                        get_PDFGraphics().DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1, true);
+                        get_PDFGraphics().DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1);
                     }
                 }
             }
@@ -312,14 +312,14 @@ internal partial class WordPdfRenderer : RendererBase
             // never placed before the start of the bounds.
             if (bounds.X <= bounds.X + beforeLen)
             {
-                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X + beforeLen, bounds.Y, len, bounds.Height), format1, true);
+                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X + beforeLen, bounds.Y, len, bounds.Height), format1);
 
                 if (extraSpace > 0)
-                    get_PDFGraphics().DrawString(" ", pdffont1, brush, new RectangleF(bounds.X + beforeLen + len, bounds.Y, extraSpace, bounds.Height), format1, true);
+                    get_PDFGraphics().DrawString(" ", pdffont1, brush, new RectangleF(bounds.X + beforeLen + len, bounds.Y, extraSpace, bounds.Height), format1);
             }
             else
             {
-                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X, bounds.Y, len, bounds.Height), format1, true);
+                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X, bounds.Y, len, bounds.Height), format1);
             }
             beforeLen += len + extraSpace;
         }
@@ -391,7 +391,7 @@ internal partial class WordPdfRenderer : RendererBase
             PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
             PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(symbol.CharacterFormat));
-            get_PDFGraphics().DrawString(text, pdffont1, brush, bounds, format1, true);
+            get_PDFGraphics().DrawString(text, pdffont1, brush, bounds, format1);
         }
 
         if (clipingNeeded)

@@ -320,6 +320,18 @@ namespace ComponentPro.Pdf.Graphics
             return result;
         }
 
+        /// <summary>Rotates what is drawn next, before (Prepend) or after (Append) the transformation in force.</summary>
+        public void RotateTransform(float angle, MatrixOrder order)
+        {
+            XMatrixOrder xorder = order == MatrixOrder.Append ? XMatrixOrder.Append : XMatrixOrder.Prepend;
+            Add(c => c.Graphics.RotateTransform(angle, xorder));
+        }
+
+        public void DrawString(string s, PdfFont font, PdfBrush brush, RectangleF layoutRectangle)
+        {
+            DrawString(s, font, brush, layoutRectangle, null);
+        }
+
         public void DrawLine(PdfPen pen, PointF point1, PointF point2)
         {
             DrawLine(pen, point1.X, point1.Y, point2.X, point2.Y);
