@@ -183,46 +183,76 @@ namespace ComponentPro.Pdf.Graphics
             m_path.Dispose();
         }
 
-        /// <summary>The path as PDFsharp draws it: each figure's lines and Bezier curves, closed where it was closed.</summary>
-        internal XGraphicsPath ToXGraphicsPath()
+        /// <summary>The path as PDFsharp fills it: every figure closed (a fill closes each figure anyway, and
+        /// PDFsharp starts a figure after a closed one only).</summary>
+        internal XGraphicsPath ToFillPath()
         {
             XGraphicsPath result = new XGraphicsPath();
             result.FillMode = m_path.FillMode == FillMode.Winding ? XFillMode.Winding : XFillMode.Alternate;
-            PointF[] points = PathPoints;
-            byte[] types = PathTypes;
-            int i = 0;
-            while (i < points.Length)
+            foreach (int[] figure in Figures())
             {
-                // One figure: from its start point (type 0) to the point before the next start.
-                int end = i + 1;
-                while (end < points.Length && (types[end] & 0x07) != 0)
-                    end++;
-                result.StartFigure();
-                bool closed = false;
-                int j = i + 1;
-                if (j == end)
-                    result.AddLine(points[i].X, points[i].Y, points[i].X, points[i].Y);
-                while (j < end)
-                {
-                    if ((types[j] & 0x07) == 3 && j + 2 < end)
-                    {
-                        result.AddBezier(points[j - 1].X, points[j - 1].Y, points[j].X, points[j].Y,
-                            points[j + 1].X, points[j + 1].Y, points[j + 2].X, points[j + 2].Y);
-                        closed |= (types[j + 2] & 0x80) != 0;
-                        j += 3;
-                    }
-                    else
-                    {
-                        result.AddLine(points[j - 1].X, points[j - 1].Y, points[j].X, points[j].Y);
-                        closed |= (types[j] & 0x80) != 0;
-                        j++;
-                    }
-                }
-                if (closed)
-                    result.CloseFigure();
-                i = end;
+                AddFigure(result, figure[0], figure[1]);
+                result.CloseFigure();
             }
             return result;
+        }
+
+        /// <summary>The path as PDFsharp strokes it: a path of each figure, closed where it was closed (in one
+        /// path PDFsharp would join an open figure's end to the next figure's start).</summary>
+        internal XGraphicsPath[] ToStrokePaths()
+        {
+            System.Collections.Generic.List<XGraphicsPath> result = new System.Collections.Generic.List<XGraphicsPath>();
+            foreach (int[] figure in Figures())
+            {
+                XGraphicsPath path = new XGraphicsPath();
+                if (AddFigure(path, figure[0], figure[1]))
+                    path.CloseFigure();
+                result.Add(path);
+            }
+            return result.ToArray();
+        }
+
+        // Each figure's first and last point index (a figure begins at a start point, type 0).
+        private System.Collections.Generic.IEnumerable<int[]> Figures()
+        {
+            byte[] types = PathTypes;
+            int i = 0;
+            while (i < types.Length)
+            {
+                int end = i + 1;
+                while (end < types.Length && (types[end] & 0x07) != 0)
+                    end++;
+                yield return new int[] { i, end };
+                i = end;
+            }
+        }
+
+        // The figure's lines and Bezier curves; true when it was closed.
+        private bool AddFigure(XGraphicsPath result, int start, int end)
+        {
+            PointF[] points = PathPoints;
+            byte[] types = PathTypes;
+            bool closed = false;
+            int j = start + 1;
+            if (j == end)
+                result.AddLine(points[start].X, points[start].Y, points[start].X, points[start].Y);
+            while (j < end)
+            {
+                if ((types[j] & 0x07) == 3 && j + 2 < end)
+                {
+                    result.AddBezier(points[j - 1].X, points[j - 1].Y, points[j].X, points[j].Y,
+                        points[j + 1].X, points[j + 1].Y, points[j + 2].X, points[j + 2].Y);
+                    closed |= (types[j + 2] & 0x80) != 0;
+                    j += 3;
+                }
+                else
+                {
+                    result.AddLine(points[j - 1].X, points[j - 1].Y, points[j].X, points[j].Y);
+                    closed |= (types[j] & 0x80) != 0;
+                    j++;
+                }
+            }
+            return closed;
         }
     }
 
@@ -244,9 +274,19 @@ namespace ComponentPro.Pdf.Graphics
                 throw new ArgumentNullException("path");
             if (pen == null && brush == null)
                 throw new ArgumentNullException("pen");
-            XGraphicsPath xpath = path.ToXGraphicsPath();
-            Add(c => c.Graphics.DrawPath(pen == null ? null : pen.ToXPen(c.Alpha),
-                brush == null ? null : brush.ToXBrush(c.Alpha), xpath));
+            XGraphicsPath fill = brush == null ? null : path.ToFillPath();
+            XGraphicsPath[] strokes = pen == null ? null : path.ToStrokePaths();
+            Add(c =>
+            {
+                if (fill != null)
+                    c.Graphics.DrawPath(brush.ToXBrush(c.Alpha), fill);
+                if (strokes != null)
+                {
+                    XPen xpen = pen.ToXPen(c.Alpha);
+                    foreach (XGraphicsPath stroke in strokes)
+                        c.Graphics.DrawPath(xpen, stroke);
+                }
+            });
         }
     }
 }
