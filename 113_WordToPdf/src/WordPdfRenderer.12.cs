@@ -10,7 +10,7 @@ internal partial class WordPdfRenderer : RendererBase
 {
     private bool HasFollowingBookmarkEnd(string bookmarkName)
     {
-        Paragraph paragraph = this.CurrentTextRange.c_7d73367a();
+        Paragraph paragraph = this.CurrentTextRange.OwnerParagraph;
         int start = paragraph.ChildEntities.IndexOf(this.CurrentTextRange) + 1;
         for (int i = start; i < paragraph.ChildEntities.Count; i++)
         {
@@ -609,7 +609,7 @@ internal partial class WordPdfRenderer : RendererBase
         }
         // Table of contents entries take their text direction from the paragraph style rather than
         // from the run.
-        if (this.IsTableOfContentsEntry(textRange) && textRange.c_7d73367a().ParaStyle != null)
+        if (this.IsTableOfContentsEntry(textRange) && textRange.OwnerParagraph.ParaStyle != null)
         {
             format = new StringFormat(this.get_StringFormt());
             if ((textRange.OwnerParagraph.ParaStyle as Style).CharacterFormat.Bidi)
@@ -746,10 +746,10 @@ internal partial class WordPdfRenderer : RendererBase
                 break;
             }
             string nextText = next.Text;
-            if (nextText == '\u0002'.ToString() && next.c_7d73367a().OwnerTextBody.Owner is Footnote)
+            if (nextText == '\u0002'.ToString() && next.OwnerParagraph.OwnerTextBody.Owner is Footnote)
             {
                 // A footnote mark run (0x02) is joined using the footnote's ID text.
-                nextText = ((FootnoteLayoutInfo)((Footnote)next.c_7d73367a().OwnerTextBody.Owner).m_layoutInfo).FootnoteID;
+                nextText = ((FootnoteLayoutInfo)((Footnote)next.OwnerParagraph.OwnerTextBody.Owner).m_layoutInfo).FootnoteID;
             }
             // The last item of a paragraph loses trailing white space unless it is only white
             // space.

@@ -186,7 +186,7 @@ internal partial class WordPdfRenderer : RendererBase
                 Paragraph owner = CurrentTextRange.Owner as Paragraph;
 
                 if (owner == null)
-                    owner = CurrentTextRange.c_7d73367a();
+                    owner = CurrentTextRange.OwnerParagraph;
 
                 Node ownerContainer = owner.c_2564d22c();
                 if (owner.IsInCell)
@@ -775,10 +775,10 @@ internal partial class WordPdfRenderer : RendererBase
 
         // Table of contents entries take their direction from the paragraph style rather than the
         // run.
-        if (IsTableOfContentsEntry(textRange) && textRange.c_7d73367a().ParaStyle != null)
+        if (IsTableOfContentsEntry(textRange) && textRange.OwnerParagraph.ParaStyle != null)
         {
             tempFormat = get_StringFormt();
-            Style paraStyle = textRange.c_7d73367a().ParaStyle as Style;
+            Style paraStyle = textRange.OwnerParagraph.ParaStyle as Style;
             if (paraStyle.CharacterFormat.Bidi)
                 tempFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
             else

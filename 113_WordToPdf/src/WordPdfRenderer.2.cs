@@ -306,12 +306,12 @@ internal partial class WordPdfRenderer : RendererBase
 			case FieldType.FieldNumPages:
 				
 				CurrentTextRange = g.c_bb12f845();
-				DrawTextRun(g.FieldResult, CurrentTextRange.CharacterFormat, g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				DrawTextRun(g.FieldResult, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				return;
 			case FieldType.FieldPage:
 				
 				CurrentTextRange = g.c_bb12f845();
-				DrawTextRun(@as.TextTag, CurrentTextRange.CharacterFormat, g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				DrawTextRun(@as.TextTag, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				return;
 			case FieldType.FieldRef:
 			case FieldType.FieldPageRef:
@@ -353,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase
 				if (g.FieldEnd == null)
 				{
 					CurrentTextRange = g;
-					DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+					DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				}
 				return;
 		}
@@ -362,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase
 		if (g != null && g.FieldType != FieldType.FieldHyperlink && g.Range.Count == 0)
 		{
 			CurrentTextRange = g;
-			DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+			DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 		}
 	}
 	

@@ -39,7 +39,7 @@ internal partial class WordPdfRenderer : RendererBase
 			}
 			if (layoutWidget.Widget.LayoutInfo.IsVerticalText)
 			{
-				Paragraph paragraph = ((ParagraphItem)(layoutWidget.Widget as Picture)).c_7d73367a();
+				Paragraph paragraph = ((ParagraphItem)(layoutWidget.Widget as Picture)).OwnerParagraph;
 				Node node = paragraph.c_2564d22c();
 				if (paragraph.IsInCell)
 				{
@@ -101,7 +101,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 			}
 			float spacing = 0f;
-			Paragraph ownerParagraph = ((ParagraphItem)picture).c_7d73367a();
+			Paragraph ownerParagraph = ((ParagraphItem)picture).OwnerParagraph;
 			if (picture.TextWrappingStyle == TextWrappingStyle.Inline && ownerParagraph != null && !ownerParagraph.IsInCell)
 			{
 				// Inline pictures outside table cells get twice the vertical offset as spacing,
@@ -110,7 +110,7 @@ internal partial class WordPdfRenderer : RendererBase
 				spacing = GetVerticalOffset(bounds, true) * 2f;
 				if (spacing > 0f)
 				{
-					spacing += (float)get_FontMetric().c_b9cc64d2(((ParagraphItem)picture).c_7d73367a().BreakCharacterFormat.Font);
+					spacing += (float)get_FontMetric().c_b9cc64d2(((ParagraphItem)picture).OwnerParagraph.BreakCharacterFormat.Font);
 				}
 			}
 			float width = bounds.Width;

@@ -302,7 +302,7 @@ internal partial class WordPdfRenderer : RendererBase
     /// </summary>
     private float GetCellContentWidth(Node currentEntry)
     {
-        TableCell cell = (currentEntry as ParagraphItem).c_7d73367a().OwnerTextBody as TableCell;
+        TableCell cell = (currentEntry as ParagraphItem).OwnerParagraph.OwnerTextBody as TableCell;
         float cellSpacing = 0;
         if (cell.OwnerRow.OwnerTable.TableFormat.CellSpacing > 0)
             cellSpacing = cell.OwnerRow.OwnerTable.TableFormat.CellSpacing * 2;
@@ -349,7 +349,7 @@ internal partial class WordPdfRenderer : RendererBase
             // paragraph, so the paragraph is looked up another way.
             if ((item as ParagraphItem).Owner is InlineContentControl || (item as ParagraphItem).Owner is TextContainer)
             {
-                para = item.c_7d73367a() as Paragraph;
+                para = item.OwnerParagraph as Paragraph;
             }
             else if (item is TextRange && ((TextRange)item).ParaItemCharFormat.BaseFormat.OwnerBase is Paragraph)
             {

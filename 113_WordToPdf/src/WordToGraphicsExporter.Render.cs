@@ -640,9 +640,9 @@ internal partial class WordPdfRenderer : RendererBase
         SizeF size = new SizeF(widget.Widget.LayoutInfo.Size);
 
         // This control string inside a footnote is replaced by that footnote's ID.
-        if (rangeText == '\u0002'.ToString() && breakTextRange.GetOwnerParagraph().OwnerTextBody.Owner is Footnote)
+        if (rangeText == '\u0002'.ToString() && breakTextRange.OwnerParagraph.OwnerTextBody.Owner is Footnote)
         {
-            rangeText = ((breakTextRange.GetOwnerParagraph().OwnerTextBody.Owner as Footnote).m_layoutInfo as FootnoteLayoutInfo).FootnoteID;
+            rangeText = ((breakTextRange.OwnerParagraph.OwnerTextBody.Owner as Footnote).m_layoutInfo as FootnoteLayoutInfo).FootnoteID;
         }
         // For the last non-blank item of its paragraph, trailing spaces are trimmed and the layout
         // size is kept. Every other case measures the text again.
