@@ -133,7 +133,7 @@ internal partial class WordPdfRenderer : RendererBase
 				// A section counts as a first page when it is the first in the list or its setup
 				// owner differs from the previous entry's, so a new owner starts its first-page
 				// border again.
-				if (sectionIndex == 0 || sectionIndex > 0 && curPage.Setup.OwnerBase != pages[sectionIndex - 1].Setup.OwnerBase)
+				if (sectionIndex == 0 || sectionIndex > 0 && curPage.Setup.Owner != pages[sectionIndex - 1].Setup.Owner)
 				{
 					needsToDraw = true;
 				}
@@ -142,7 +142,7 @@ internal partial class WordPdfRenderer : RendererBase
 			case PageBordersApplyType.OtherPages:
 				// This is the inverse of the first-page test: index 0 never qualifies, and later
 				// entries qualify only when they share the previous entry's owner.
-				if (sectionIndex > 0 && curPage.Setup.OwnerBase == pages[sectionIndex - 1].Setup.OwnerBase)
+				if (sectionIndex > 0 && curPage.Setup.Owner == pages[sectionIndex - 1].Setup.Owner)
 				{
 					needsToDraw = true;
 				}

@@ -159,9 +159,9 @@ internal partial class WordPdfRenderer : RendererBase
     {
         string by = "";
         string ca = string.Empty;
-        if (g.Field.IsLocal && g.Field.LocalReference != null && g.Field.LocalReference != string.Empty)
+        if (g.c_NKL.IsLocal && g.c_NKL.LocalReference != null && g.c_NKL.LocalReference != string.Empty)
         {
-            ca = "#" + g.Field.LocalReference;
+            ca = "#" + g.c_NKL.LocalReference;
         }
         Dictionary<string, RendererBase.BookmarkTarget> cb;
         RendererBase.BookmarkTarget cc;
@@ -180,7 +180,7 @@ internal partial class WordPdfRenderer : RendererBase
                 cb = new Dictionary<string, RendererBase.BookmarkTarget>();
                 cc = new RendererBase.BookmarkTarget();
                 // Quotes are stripped so that the value matches the bookmark name.
-                cc.HyperlinkValue = g.Field.FieldValue.Replace("\"", string.Empty);
+                cc.HyperlinkValue = g.c_NKL.FieldValue.Replace("\"", string.Empty);
 
                 // TOC bookmark links use the TOC entry's saved bounds instead of the run's bounds.
                 // The check is case-insensitive.
