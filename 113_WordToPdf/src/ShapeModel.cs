@@ -483,8 +483,19 @@ namespace ComponentPro.Word
         internal TextWrappingStyle TextWrappingStyle;
     }
 
+    /// <summary>A floating shape with a size (the base of the DrawingML shape).</summary>
+    internal abstract class ShapeBase : ShapeObject
+    {
+        protected ShapeBase(WordDocument doc) : base(doc)
+        {
+        }
+
+        internal float Width;
+        internal float Height;
+    }
+
     /// <summary>A DrawingML shape in a paragraph (the model's floating shape with its geometry, fill, outline and text).</summary>
-    internal class Shape : ShapeObject
+    internal class Shape : ShapeBase
     {
         internal Shape(WordDocument doc) : base(doc)
         {

@@ -451,7 +451,7 @@ internal partial class WordPdfRenderer : RendererBase
 			{
 				((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds = new System.Drawing.RectangleF(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.X + delta, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Y, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Width, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Height);
 			}
-			else if (((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].PrevTabJustification == TabJustification.Right && !(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Widget.LayoutInfo is ParagraphLayoutInfo2) && shiftRightTabbed)
+			else if (((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].PrevTabJustification == ComponentPro.Word.TabJustification.Right && !(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Widget.LayoutInfo is ParagraphLayoutInfo2) && shiftRightTabbed)
 			{
 				((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds = new System.Drawing.RectangleF(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.X + delta, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Y, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Width, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Height);
 			}
@@ -552,7 +552,7 @@ internal partial class WordPdfRenderer : RendererBase
 			LayoutWidget child = ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[i];
 			if (child.Widget is ComponentPro.Word.Field)
 			{
-				ComponentPro.Word.Field field = child.Widget as ComponentPro.Word.Field;
+				ComponentPro.Word.WordField field = child.Widget as ComponentPro.Word.WordField;
 				if (field.FieldType == ComponentPro.Word.FieldType.FieldEquation)
 				{
 					ComponentPro.Word.CharacterFormat characterFormat = field.c_75aeb9d3();

@@ -261,7 +261,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 }
                 if (shape.FillFormat.FillType == ComponentPro.Word.FillType.Gradient && shape.FillFormat.GradientFill != null &&
                 shape.FillFormat.GradientFill.GradientStops.Count > 0) {
-                    GradientStopEntry faceStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
+                    ComponentPro.Word.GradientStopEntry faceStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
                     faceColor = faceStop.Color;
                 }
                 foreach (ComponentPro.Pdf.Graphics.PdfPath facePath in facePaths) {
@@ -308,7 +308,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 }
                 if (shape.FillFormat.FillType == ComponentPro.Word.FillType.Gradient && shape.FillFormat.GradientFill != null &&
                 shape.FillFormat.GradientFill.GradientStops.Count > 0) {
-                    GradientStopEntry arcStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
+                    ComponentPro.Word.GradientStopEntry arcStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
                     arcColor = arcStop.Color;
                 }
                 if (arcColor != System.Drawing.Color.Empty) {
@@ -542,7 +542,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 System.Drawing.Color scrollColor = !shape.FillFormat.Color.IsEmpty ? shape.FillFormat.Color : !shape.FillFormat.ForeColor.IsEmpty ? shape.FillFormat.ForeColor : System.Drawing.Color.Empty;
                 if (shape.FillFormat.FillType == ComponentPro.Word.FillType.Gradient && shape.FillFormat.GradientFill != null &&
                 shape.FillFormat.GradientFill.GradientStops.Count > 0) {
-                    GradientStopEntry scrollStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
+                    ComponentPro.Word.GradientStopEntry scrollStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
                     scrollColor = scrollStop.Color;
                 }
                 foreach (ComponentPro.Pdf.Graphics.PdfPath scrollPath in scrollPaths) {

@@ -315,7 +315,7 @@ internal partial class WordPdfRenderer : RendererBase
 						// has shrunk.
 						if (!(curWidget.Widget is Picture) && !(curWidget.Widget is Shape)
 						                                      && curWidget.PrevTabJustification !=
-						                                      TabJustification.Center &&
+						                                      TabJustification.Centered &&
 						                                      curWidget.PrevTabJustification !=
 						                                      TabJustification.Right)
 						{
