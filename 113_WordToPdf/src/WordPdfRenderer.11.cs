@@ -550,7 +550,7 @@ internal partial class WordPdfRenderer : RendererBase
 		for (int i = 0; i < ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets).Count; i++)
 		{
 			LayoutWidget child = ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[i];
-			if (child.Widget is ComponentPro.Word.Field)
+			if (child.Widget is ComponentPro.Word.WordField)
 			{
 				ComponentPro.Word.WordField field = child.Widget as ComponentPro.Word.WordField;
 				if (field.FieldType == ComponentPro.Word.FieldType.FieldEquation)
