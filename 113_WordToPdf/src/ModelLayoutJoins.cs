@@ -1,5 +1,6 @@
 // Written from 113's renderer: what it asks of the Word unit's nodes as layout elements (the stand-in layout
-// model in LayoutModel.cs): a node's layout information, and a text range as a text that measures its pieces.
+// model in LayoutModel.cs): a node's layout information, a text range as a text that measures its pieces, and the
+// layout and drawing state the renderer keeps on paragraphs and text boxes.
 using System.Drawing;
 using ComponentPro.Word.Layout;
 
@@ -14,6 +15,18 @@ namespace ComponentPro.Word
         {
             get { return m_layoutInfo ?? (m_layoutInfo = new WidgetLayoutInfo()); }
         }
+    }
+
+    public partial class Paragraph
+    {
+        /// <summary>Set once the renderer has drawn the whole of a paragraph split by a page or column break.</summary>
+        internal bool SplitWidgetContainerDrawn;
+    }
+
+    public partial class TextBox
+    {
+        /// <summary>Where the layout placed the text box's text (empty while the stand-in layout places no text boxes).</summary>
+        internal RectangleF TextLayoutingBounds;
     }
 
     public partial class TextRange : StringWidget
