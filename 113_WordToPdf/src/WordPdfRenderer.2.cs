@@ -561,7 +561,7 @@ internal partial class WordPdfRenderer : RendererBase
 				DrawPolylineStart(g, @as, by, cc, ref cd, ref ca, ref cb);
 				break;
 			case ArrowheadStyle.Diamond:
-				DrawOpenShapeEndSegment(g, @as, by, cc, ref cd, ref ca, ref cb);
+				drawLineForShape(g, @as, by, cc, ref cd, ref ca, ref cb);
 				break;
 		}
 
