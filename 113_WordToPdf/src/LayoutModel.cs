@@ -652,8 +652,10 @@ internal class LayoutContext
                     lineHeight = Math.Max(lineHeight, measured.Height);
                 }
             }
+            // An empty paragraph is one line of its mark's font.
             if (lineHeight == 0f)
-                lineHeight = layouter.MeasureText(new TextRange(paragraph.Document), " ").Height;
+                using (Font font = ParagraphLayouter.GetFont(paragraph.BreakCharacterFormat))
+                    lineHeight = font.GetHeight(layouter.Graphics);
         }
         y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
         y += format.AfterSpacing;

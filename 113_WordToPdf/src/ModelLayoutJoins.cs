@@ -31,11 +31,16 @@ namespace ComponentPro.Word
 
     public partial class TextRange : StringWidget
     {
-        /// <summary>The size of a piece of the range's text in its font.</summary>
+        [System.ThreadStatic]
+        private static ParagraphLayouter measuringLayouter;
+
+        /// <summary>The size of a piece of the range's text in its font (the renderer asks it character by character:
+        /// one measuring layouter serves each thread).</summary>
         SizeF StringWidget.c_b2d7632(string text)
         {
-            using (ParagraphLayouter layouter = new ParagraphLayouter())
-                return layouter.MeasureText(this, text);
+            if (measuringLayouter == null)
+                measuringLayouter = new ParagraphLayouter();
+            return measuringLayouter.MeasureText(this, text);
         }
     }
 }
