@@ -639,7 +639,7 @@ internal partial class WordPdfRenderer : RendererBase  {
     /// <param name="pdfBorder">Old border.</param>
     /// <returns>PdfBorder.</returns>
     private PdfPen CreateTextBoxPen(InlineShapeObject obj, BorderFormat borderStyle, PdfPen pdfBorder) {
-        TextBoxLineStyle lineStyle = TextBoxLineStyle.Single;
+        TextBoxLineStyle lineStyle = TextBoxLineStyle.Simple;
         // The call maps the border style to a dash pattern, and that pattern is applied to the
         // given pen.
         LineDashing lineDash = obj.c_1a7ca2ff((BorderStyle)(int)borderStyle.BorderLineStyle, ref lineStyle);

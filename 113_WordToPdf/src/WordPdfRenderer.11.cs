@@ -283,7 +283,7 @@ internal partial class WordPdfRenderer : RendererBase
 	{
 		float result = 0f;
 		ComponentPro.Word.VerticalAlignment verticalAlignment = alignment;
-		if (verticalAlignment != ComponentPro.Word.VerticalAlignment.Center)
+		if (verticalAlignment != ComponentPro.Word.VerticalAlignment.Middle)
 		{
 			if (verticalAlignment == ComponentPro.Word.VerticalAlignment.Bottom)
 			{

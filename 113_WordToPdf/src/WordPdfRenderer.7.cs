@@ -122,10 +122,10 @@ internal partial class WordPdfRenderer : RendererBase
         {
             case WatermarkType.None:
                 break;
-            case WatermarkType.Picture:
+            case WatermarkType.PictureWatermark:
                 DrawPictureWatermark(watermark as PictureWatermark, bounds, pageSetup);
                 break;
-            case WatermarkType.Text:
+            case WatermarkType.TextWatermark:
                 DrawTextWatermark(watermark as TextWatermark, bounds);
                 break;
         }

@@ -170,7 +170,7 @@ internal partial class WordPdfRenderer : RendererBase
             case HyperlinkType.File:
                 by = g.FilePath + ca;
                 break;
-            case HyperlinkType.Url:
+            case HyperlinkType.WebLink:
                 by = g.Uri + ca;
                 break;
             case HyperlinkType.Email:
