@@ -413,7 +413,7 @@ internal partial class WordPdfRenderer : RendererBase  {
     internal int GetZOrderIndex(LayoutElement obj) {
         int index = 0;
         if (obj is Picture)
-            index = ((Picture)obj).OrderIndex;
+            index = ((Picture)obj).ZOrder;
         else if (obj is Shape)
             index = ((Shape)obj).ZOrderPosition;
         else if (obj is TextBox)

@@ -200,7 +200,7 @@ internal partial class WordPdfRenderer : RendererBase
                     Picture picture = paragraph.ChildEntities[i] as Picture;
                     // Each floating object overwrites the result, but the loop returns at the
                     // first true one, so no match is lost.
-                    found = this.IsBeforeWatermark(picture.OrderIndex, picture.IsBelowText, context);
+                    found = this.IsBeforeWatermark(picture.ZOrder, picture.IsBelowText, context);
                 }
             }
             else if (paragraph.ChildEntities[i] is Shape && (paragraph.ChildEntities[i] as Shape).WrapFormat.TextWrappingStyle != TextWrappingStyle.Inline)
@@ -367,10 +367,10 @@ internal partial class WordPdfRenderer : RendererBase
     {
         float width;
         float height;
-        SizeF size = picture.Size;
+        SizeF size = picture.ImageSize;
         // WidthScale and HeightScale are percentages, so 50 halves the stored size.
         width = size.Width * picture.WidthScale / 100f;
-        height = picture.Size.Height * picture.HeightScale / 100f;
+        height = picture.ImageSize.Height * picture.HeightScale / 100f;
         return new SizeF(width, height);
     }
 

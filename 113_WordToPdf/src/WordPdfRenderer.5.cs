@@ -121,7 +121,7 @@ internal partial class WordPdfRenderer : RendererBase
 				RestoreGraphicsState();
 				return;
 			}
-			if (((!picture.LayoutInCell || ((OwnerHolder)picture).Document.Settings.CompatibilityMode != CompatibilityMode.Word2013) && picture.TextWrappingStyle != TextWrappingStyle.Inline) || !ownerParagraph.IsInCell || !IsNestedInTextBox(ownerParagraph.c_2564d22c()))
+			if (((!picture.LayoutInTableCell || ((OwnerHolder)picture).Document.Settings.CompatibilityMode != CompatibilityMode.Word2013) && picture.TextWrappingStyle != TextWrappingStyle.Inline) || !ownerParagraph.IsInCell || !IsNestedInTextBox(ownerParagraph.c_2564d22c()))
 			{
 				RectangleF clipRect = SnapToGrid(bounds, width, spacing);
 				if (IsOutsideClipRect(clipRect))
