@@ -417,7 +417,7 @@ internal partial class WordPdfRenderer : RendererBase  {
         else if (obj is Shape)
             index = ((Shape)obj).ZOrderPosition;
         else if (obj is TextBox)
-            index = ((TextBox)obj).TextBoxFormat.OrderIndex;
+            index = ((TextBox)obj).TextBoxFormat._zOrder;
         // Zero and Int32.MaxValue both count as "no order set". Each such element takes the
         // current NestingDepth and advances it, so unordered floating objects keep the order in
         // which they are first asked for.

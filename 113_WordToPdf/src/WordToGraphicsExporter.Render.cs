@@ -514,7 +514,7 @@ internal partial class WordPdfRenderer : RendererBase
             }
 
             bool IsClip = false;
-            if (cell.TextureStyle != TextureStyle.TextureNone || !cell.CellFormat.BackColor.IsEmpty)
+            if (cell.CellFormat.TextureStyle != TextureStyle.TextureNone || !cell.CellFormat.BackColor.IsEmpty)
             {
                 // Only a fill that extends past the current clip is clipped to the innermost
                 // stacked bounds.
@@ -524,7 +524,7 @@ internal partial class WordPdfRenderer : RendererBase
                     ClipToRectangle(BoundsStack.Peek());
                 }
             }
-            if (cell.TextureStyle != TextureStyle.TextureNone)
+            if (cell.CellFormat.TextureStyle != TextureStyle.TextureNone)
                 FillTexture(cell.CellFormat.TextureStyle, cell.CellFormat.ForeColor, cell.CellFormat.BackColor, bounds);
             else if (!cell.CellFormat.BackColor.IsEmpty)
                 get_PDFGraphics().DrawRectangle(CreateSolidBrush(cell.CellFormat.BackColor), bounds);
