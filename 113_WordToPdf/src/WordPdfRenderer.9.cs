@@ -591,11 +591,11 @@ internal partial class WordPdfRenderer : RendererBase {
 
             case ComponentPro.Word.AutoShapeType.LineCallout3AccentBar:
             case ComponentPro.Word.AutoShapeType.LineCallout3BorderAndAccentBar:
-                return shapePaths.CreateAccentCallout3Path();
+                return shapePaths.GetLineCallout3AccentBarPath();
 
             case ComponentPro.Word.AutoShapeType.LineCallout4AccentBar:
             case ComponentPro.Word.AutoShapeType.LineCallout4BorderAndAccentBar:
-                return shapePaths.CreateAccentCallout4Path();
+                return shapePaths.GetLineCallout4AccentBarPath();
 
             case ComponentPro.Word.AutoShapeType.DiagonalStripe:
                 return shapePaths.CreateQuadrilateralPath();
