@@ -292,7 +292,7 @@ internal partial class WordPdfRenderer : RendererBase
 			}
 			if (graphicsPath.PointCount > 0)
 			{
-				Graphics.DrawPath(pen, graphicsPath);
+				get_Graphics().DrawPath(pen, graphicsPath);
 				graphicsPath.Reset();
 			}
 			if (index < element.ChildEQFileds.Count && element.ChildEQFileds[index] is BoxElement)

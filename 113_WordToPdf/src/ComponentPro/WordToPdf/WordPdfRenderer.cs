@@ -52,9 +52,9 @@ using CheckBox = ComponentPro.Word.CheckBoxFormField;
             if (!rowFirst && (tableWidget.ChildWidgets[rowIndex - 1].Widget as TableRow).IsHeader && layoutInfo.UpdatedSplittedTopBorders != null)
             {
                 layoutInfo.UpdatedTopBorders.Clear();
-                foreach (CellLayoutInfo.BorderDescriptor border in layoutInfo.UpdatedSplittedTopBorders.Keys)
+                foreach (CellLayoutInfo.BorderDescriptor splitBorder in layoutInfo.UpdatedSplittedTopBorders.Keys)
                 {
-                    layoutInfo.UpdatedTopBorders.Add(border, layoutInfo.UpdatedSplittedTopBorders[border]);
+                    layoutInfo.UpdatedTopBorders.Add(splitBorder, layoutInfo.UpdatedSplittedTopBorders[splitBorder]);
                 }
             }
 
