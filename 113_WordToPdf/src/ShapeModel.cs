@@ -565,11 +565,30 @@ namespace ComponentPro.Word
         internal float LineWidth;
     }
 
-    internal class BlockContentControl
+    /// <summary>A content control around body items (a block of paragraphs and tables): a node the renderer passes
+    /// over, drawing its items.</summary>
+    internal class BlockContentControl : WidgetBase
     {
+        internal BlockContentControl(WordDocument doc) : base(doc, null)
+        {
+        }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.BlockContentControl; }
+        }
     }
 
-    internal class InlineContentControl
+    /// <summary>A content control around runs of a paragraph: a node the renderer passes over, drawing its runs.</summary>
+    internal class InlineContentControl : ParagraphItem
     {
+        internal InlineContentControl(WordDocument doc) : base(doc)
+        {
+        }
+
+        public override NodeType NodeType
+        {
+            get { return NodeType.InlineContentControl; }
+        }
     }
 }
