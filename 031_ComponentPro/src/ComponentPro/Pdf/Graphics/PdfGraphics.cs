@@ -144,6 +144,11 @@ namespace ComponentPro.Pdf.Graphics
 
         public void DrawLine(PdfPen pen, float x1, float y1, float x2, float y2)
         {
+            if (pen.CompoundArray != null && pen.CompoundArray.Length >= 4)
+            {
+                DrawCompoundLine(pen, x1, y1, x2, y2);
+                return;
+            }
             Add(c => c.Graphics.DrawLine(pen.ToXPen(c.Alpha), x1, y1, x2, y2));
         }
 

@@ -50,7 +50,8 @@ namespace ComponentPro.Pdf.Graphics
             }
         }
 
-        /// <summary>The parts of a compound line across the pen's width (kept; the line is drawn whole).</summary>
+        /// <summary>The bands of a compound line across the pen's width (start and end pairs, 0 to 1): a line is drawn
+        /// as its bands; a rectangle or path is drawn whole.</summary>
         public float[] CompoundArray { get; set; }
 
         public PdfLineCap LineCap { get; set; }
@@ -330,6 +331,34 @@ namespace ComponentPro.Pdf.Graphics
         public void DrawString(string s, PdfFont font, PdfBrush brush, RectangleF layoutRectangle)
         {
             DrawString(s, font, brush, layoutRectangle, null);
+        }
+
+        /// <summary>A line of a compound pen: each band of its compound array (start and end pairs across the
+        /// pen's width, from its left side) drawn as a line of that band's width beside the centre line.</summary>
+        private void DrawCompoundLine(PdfPen pen, float x1, float y1, float x2, float y2)
+        {
+            float[] parts = pen.CompoundArray;
+            float width = pen.Width;
+            double length = Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1));
+            if (length == 0)
+                return;
+            // The unit normal, to the left of the line's direction.
+            float nx = (float)(-(y2 - y1) / length);
+            float ny = (float)((x2 - x1) / length);
+            for (int i = 0; i + 1 < parts.Length; i += 2)
+            {
+                float bandWidth = (parts[i + 1] - parts[i]) * width;
+                if (bandWidth <= 0)
+                    continue;
+                float offset = ((parts[i] + parts[i + 1]) / 2f - 0.5f) * width;
+                float bx1 = x1 + nx * offset, by1 = y1 + ny * offset, bx2 = x2 + nx * offset, by2 = y2 + ny * offset;
+                Add(c =>
+                {
+                    XPen band = pen.ToXPen(c.Alpha);
+                    band.Width = bandWidth;
+                    c.Graphics.DrawLine(band, bx1, by1, bx2, by2);
+                });
+            }
         }
 
         public void DrawLine(PdfPen pen, PointF point1, PointF point2)
