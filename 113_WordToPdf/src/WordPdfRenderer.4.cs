@@ -267,7 +267,7 @@ internal partial class WordPdfRenderer : RendererBase
     }
     if (charFormat.SmallCaps)
     {
-     c_e1e39e8b(words[i], charFormat, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), drawFont, typographicFormat, textBrush, false);
+     DrawSmallCapsText(words[i], charFormat, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), drawFont, typographicFormat, textBrush, false);
     }
     else
     {

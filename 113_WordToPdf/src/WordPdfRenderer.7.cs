@@ -12,7 +12,7 @@ internal partial class WordPdfRenderer : RendererBase
         // Bidirectional text goes to its own path and skips the script split entirely.
         if (format.Bidi)
         {
-            c_64daba6f(text, format, font, brush, bounds, stringFormat);
+            DrawBidiTextRuns(text, format, font, brush, bounds, stringFormat);
             return;
         }
         char[] chars = text.ToCharArray();
@@ -37,7 +37,7 @@ internal partial class WordPdfRenderer : RendererBase
 
                     float unicodeWidth = MeasureText(unicodeText, unicodeFont, stringFormat, format, false, true).Width;
                     if (format.SmallCaps)
-                        c_e1e39e8b(unicodeText, format, bounds, unicodeFont, stringFormat, brush, false);
+                        DrawSmallCapsText(unicodeText, format, bounds, unicodeFont, stringFormat, brush, false);
                     else
                     {
                         Font drawFont;
@@ -94,7 +94,7 @@ internal partial class WordPdfRenderer : RendererBase
             // The trailing run is drawn with the original font, not unicodeFont. The Arial Unicode
             // MS swap above applies only to runs that a later Latin character ends.
             if (format.SmallCaps)
-                c_e1e39e8b(unicodeText, format, bounds, font, stringFormat, brush, false);
+                DrawSmallCapsText(unicodeText, format, bounds, font, stringFormat, brush, false);
             else
             {
                 Font drawFont;
