@@ -353,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase
 				if (g.FieldEnd == null)
 				{
 					CurrentTextRange = g;
-					DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+					DrawTextRun(g.m_fieldCode, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				}
 				return;
 		}
@@ -362,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase
 		if (g != null && g.FieldType != FieldType.FieldHyperlink && g.Range.Count == 0)
 		{
 			CurrentTextRange = g;
-			DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+			DrawTextRun(g.m_fieldCode, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 		}
 	}
 	
