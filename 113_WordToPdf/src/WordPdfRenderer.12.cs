@@ -753,7 +753,7 @@ internal partial class WordPdfRenderer : RendererBase
             }
             // The last item of a paragraph loses trailing white space unless it is only white
             // space.
-            if (next.Owner is Paragraph && next.Text == nextText && next.c_332acc4a() == next.OwnerParagraph.Items.Count - 1 && next.Text.Trim() != string.Empty)
+            if (next.Owner is Paragraph && next.Text == nextText && next.c_WMW() == next.OwnerParagraph.Items.Count - 1 && next.Text.Trim() != string.Empty)
             {
                 nextText = nextText.TrimEnd(new char[0]);
             }

@@ -174,7 +174,7 @@ internal partial class WordPdfRenderer : RendererBase
 			{
 				// An underlined text range that is not the last item of its paragraph is merged
 				// with the following runs, so the whole span is drawn in a single pass.
-				if (cc.Widget is TextRange && ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph != null && (cc.Widget as TextRange).Index != ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(cc))
+				if (cc.Widget is TextRange && ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph != null && (cc.Widget as TextRange).c_WMW() != ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(cc))
 				{
 					int ci = ca;
 					float cj = 0f;

@@ -432,7 +432,7 @@ internal partial class WordPdfRenderer : RendererBase
     /// <returns>The frame bounds, or an empty rectangle.</returns>
     private System.Drawing.RectangleF GetFrameBounds(LayoutWidget cellWidget)
     {
-        if (cellWidget.Widget is TableCell && ((TableCell)cellWidget.Widget).Index == 0)
+        if (cellWidget.Widget is TableCell && ((TableCell)cellWidget.Widget).GetCellIndex() == 0)
         {
             Paragraph paragraph = ((TableCell)cellWidget.Widget).ChildEntities.Count > 0 ? ((TableCell)cellWidget.Widget).ChildEntities[0] as Paragraph : null;
             if (paragraph != null && paragraph.ParagraphFormat.IsFrame)

@@ -646,7 +646,7 @@ internal partial class WordPdfRenderer : RendererBase
         }
         // For the last non-blank item of its paragraph, trailing spaces are trimmed and the layout
         // size is kept. Every other case measures the text again.
-        if (breakTextRange.Owner is Paragraph && breakTextRange.Text == rangeText && breakTextRange.GetIndexInOwnerCollection() == (breakTextRange.OwnerParagraph.Items.Count - 1) && breakTextRange.Text.Trim() != string.Empty)
+        if (breakTextRange.Owner is Paragraph && breakTextRange.Text == rangeText && breakTextRange.c_WMW() == (breakTextRange.OwnerParagraph.Items.Count - 1) && breakTextRange.Text.Trim() != string.Empty)
         {
             rangeText = rangeText.TrimEnd();
         }
