@@ -1,6 +1,6 @@
 // Written from 113's renderer: what it asks of the Word unit's nodes as layout elements (the stand-in layout
 // model in LayoutModel.cs): a node's layout information, a text range as a text that measures its pieces, and the
-// layout and drawing state the renderer keeps on paragraphs and text boxes.
+// layout and drawing state the renderer keeps on paragraphs and text boxes, and how a floating item wraps.
 using System.Drawing;
 using ComponentPro.Word.Layout;
 
@@ -17,6 +17,24 @@ namespace ComponentPro.Word
         }
     }
 
+    public abstract partial class ParagraphItem
+    {
+        /// <summary>How the text wraps around the item: inline for an item of the text; a floating picture's,
+        /// text box's, shape's or chart's own wrapping.</summary>
+        internal virtual TextWrappingStyle c_5b3103f5()
+        {
+            return TextWrappingStyle.Inline;
+        }
+    }
+
+    public partial class Picture
+    {
+        internal override TextWrappingStyle c_5b3103f5()
+        {
+            return TextWrappingStyle;
+        }
+    }
+
     public partial class Paragraph
     {
         /// <summary>Set once the renderer has drawn the whole of a paragraph split by a page or column break.</summary>
@@ -25,6 +43,11 @@ namespace ComponentPro.Word
 
     public partial class TextBox
     {
+        internal override TextWrappingStyle c_5b3103f5()
+        {
+            return TextBoxFormat.TextWrappingStyle;
+        }
+
         /// <summary>Where the layout placed the text box's text (empty while the stand-in layout places no text boxes).</summary>
         internal RectangleF TextLayoutingBounds;
     }

@@ -518,6 +518,11 @@ namespace ComponentPro.Word
         internal int ZOrderPosition;
         /// <summary>The text colour the shape's style gives.</summary>
         internal Color FontRefColor;
+
+        internal override TextWrappingStyle c_5b3103f5()
+        {
+            return WrapFormat.TextWrappingStyle;
+        }
     }
 
     /// <summary>What draws a chart as an image (no chart engine is in the tree: it writes nothing, and the renderer
@@ -549,6 +554,11 @@ namespace ComponentPro.Word
         internal bool IsBelowText;
         internal WrapFormat WrapFormat = new WrapFormat();
         internal ChartImageSource MsChart = new ChartImageSource();
+
+        internal override TextWrappingStyle c_5b3103f5()
+        {
+            return WrapFormat.TextWrappingStyle;
+        }
 
         /// <summary>Readies the chart's image source for drawing: its size.</summary>
         internal void c_129ab074()
