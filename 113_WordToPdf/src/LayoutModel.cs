@@ -37,6 +37,36 @@ internal abstract class RendererBase
         set { bookmarkHyperlinks = value; }
     }
 
+    /// <summary>Where a bookmark was drawn: its name, page and bounds (the renderer keeps these to link to it).</summary>
+    internal class Bookmark
+    {
+        private readonly string name;
+        private readonly int pageNumber;
+        private readonly RectangleF bounds;
+
+        internal Bookmark(string name, int pageNumber, RectangleF bounds)
+        {
+            this.name = name;
+            this.pageNumber = pageNumber;
+            this.bounds = bounds;
+        }
+
+        internal string get_BookmarkName()
+        {
+            return name;
+        }
+
+        internal int get_PageNumber()
+        {
+            return pageNumber;
+        }
+
+        internal RectangleF get_Bounds()
+        {
+            return bounds;
+        }
+    }
+
     /// <summary>A link from a hyperlink or table of contents entry to a bookmark: where each stands.</summary>
     internal class BookmarkTarget
     {
