@@ -1,3 +1,4 @@
+using Field = ComponentPro.Word.WordField;
 internal partial class WordPdfRenderer : RendererBase
 {
 	private System.Drawing.Color GetAutomaticTextColor(ComponentPro.Word.CharacterFormat characterFormat)
@@ -282,7 +283,7 @@ internal partial class WordPdfRenderer : RendererBase
 	{
 		float result = 0f;
 		ComponentPro.Word.VerticalAlignment verticalAlignment = alignment;
-		if (verticalAlignment != ComponentPro.Word.VerticalAlignment.Center)
+		if (verticalAlignment != ComponentPro.Word.VerticalAlignment.Middle)
 		{
 			if (verticalAlignment == ComponentPro.Word.VerticalAlignment.Bottom)
 			{
@@ -450,7 +451,7 @@ internal partial class WordPdfRenderer : RendererBase
 			{
 				((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds = new System.Drawing.RectangleF(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.X + delta, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Y, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Width, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Height);
 			}
-			else if (((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].PrevTabJustification == TabJustification.Right && !(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Widget.LayoutInfo is ParagraphLayoutInfo2) && shiftRightTabbed)
+			else if (((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].PrevTabJustification == ComponentPro.Word.TabJustification.Right && !(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Widget.LayoutInfo is ParagraphLayoutInfo2) && shiftRightTabbed)
 			{
 				((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds = new System.Drawing.RectangleF(((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.X + delta, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Y, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Width, ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[startIndex].Bounds.Height);
 			}
@@ -549,12 +550,12 @@ internal partial class WordPdfRenderer : RendererBase
 		for (int i = 0; i < ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets).Count; i++)
 		{
 			LayoutWidget child = ((System.Collections.Generic.List<LayoutWidget>)line.ChildWidgets)[i];
-			if (child.Widget is ComponentPro.Word.Field)
+			if (child.Widget is ComponentPro.Word.WordField)
 			{
-				ComponentPro.Word.Field field = child.Widget as ComponentPro.Word.Field;
+				ComponentPro.Word.WordField field = child.Widget as ComponentPro.Word.WordField;
 				if (field.FieldType == ComponentPro.Word.FieldType.FieldEquation)
 				{
-					ComponentPro.Word.CharacterFormat characterFormat = field.c_75aeb9d3();
+					ComponentPro.Word.CharacterFormat characterFormat = field.c_YZ2();
 					System.Drawing.SizeF sizeF = this.MeasureText(" ", characterFormat.Font, null, characterFormat, false);
 					float extraHeight = sizeF.Height - this.GetFontHeight(characterFormat.Font);
 					// The baseline offset is the field's height less its equation offset and the
@@ -640,7 +641,7 @@ internal partial class WordPdfRenderer : RendererBase
 		ComponentPro.Word.TextRange textRange = widget.Widget as ComponentPro.Word.TextRange;
 		// Only single-underlined, non-bidi ASCII field runs with a non-zero size qualify.
 		// Justified or distributed lines qualify only on their last line.
-		return !this.IsListCharacter && node != null && node.NodeType == ComponentPro.Word.NodeType.Field && widget.Bounds.Height != 0f && widget.Bounds.Width != 0f && !((node as LayoutElement).LayoutInfo is ParagraphLayoutInfo2) && !(textRange.Text == "\u0003") && !(textRange.Text == "\u0004") && !this.HasNonAsciiChars(textRange.Text) && !textRange.CharacterFormat.Bidi && ((widget.HorizontalAlign != HorizontalAlignment2.Distribute && widget.HorizontalAlign != HorizontalAlignment2.Justify) || widget.IsLastLine) && textRange.CharacterFormat.UnderlineStyle == ComponentPro.Word.UnderlineStyle.Single;
+		return !this.get_IsListCharacter() && node != null && node.NodeType == ComponentPro.Word.NodeType.Field && widget.Bounds.Height != 0f && widget.Bounds.Width != 0f && !((node as LayoutElement).LayoutInfo is ParagraphLayoutInfo2) && !(textRange.Text == "\u0003") && !(textRange.Text == "\u0004") && !this.HasNonAsciiChars(textRange.Text) && !textRange.CharacterFormat.Bidi && ((widget.HorizontalAlign != HorizontalAlignment2.Distribute && widget.HorizontalAlign != HorizontalAlignment2.Justify) || widget.IsLastLine) && textRange.CharacterFormat.UnderlineStyle == ComponentPro.Word.UnderlineStyle.Single;
 	}
 	internal bool IsCommaOrPeriod(char character)
 	{
@@ -687,6 +688,6 @@ internal partial class WordPdfRenderer : RendererBase
 				return true;
 			}
 		}
-		return widget.Widget is ComponentPro.Word.TextBox && ((widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle != ComponentPro.Word.TextWrappingStyle.Inline && (widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle != ComponentPro.Word.TextWrappingStyle.Behind && (((widget.Widget as ComponentPro.Word.TextBox).Document.Settings.CompatibilityMode == ComponentPro.Word.CompatibilityMode.COMPAT97SP6 || !(widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.IsBelowText) || ((widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle != ComponentPro.Word.TextWrappingStyle.Tight && !((widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle == ComponentPro.Word.TextWrappingStyle.Through))));
+		return widget.Widget is ComponentPro.Word.TextBox && ((widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle != ComponentPro.Word.TextWrappingStyle.Inline && (widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle != ComponentPro.Word.TextWrappingStyle.Behind && (((widget.Widget as ComponentPro.Word.TextBox).Document.Settings.CompatibilityMode == ComponentPro.Word.CompatibilityMode.COMPAT97SP6 || !(widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.IsBehindText) || ((widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle != ComponentPro.Word.TextWrappingStyle.Tight && !((widget.Widget as ComponentPro.Word.TextBox).TextBoxFormat.TextWrappingStyle == ComponentPro.Word.TextWrappingStyle.Through))));
 	}
 }

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using ComponentPro;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
+using PageBorderOffsetFrom = ComponentPro.Word.PageBorderDistanceFrom;
+using PageBordersApplyType = ComponentPro.Word.PageBorderAppliesTo;
 
 #pragma warning disable 1591
 
@@ -94,25 +97,25 @@ internal partial class WordPdfRenderer : RendererBase
 
 	internal void FlushOverlappedShapes(bool insterBeforeShape)
 	{
-		List<int> orderedIndex = new List<int>(this.OverLappedShapeWidgets.Keys);
+		List<int> orderedIndex = new List<int>(this.get_OverLappedShapeWidgets().Keys);
 		// Keys are sorted so that overlapped shapes are drawn in their index order, which sets
 		// which shape ends up on top.
 		orderedIndex.Sort();
 
 		foreach (var index in orderedIndex)
 		{
-			this.CurrentParagraph = this.FindWidgetParagraph(this.OverLappedShapeWidgets[index]);
-			this.renderOverlappWidget(this.OverLappedShapeWidgets[index], insterBeforeShape);
-			this.FindContainerNode(this.OverLappedShapeWidgets[index].Widget as Node);
+			this.CurrentParagraph = this.FindWidgetParagraph(this.get_OverLappedShapeWidgets()[index]);
+			this.renderOverlappWidget(this.get_OverLappedShapeWidgets()[index], insterBeforeShape);
+			this.FindContainerNode(this.get_OverLappedShapeWidgets()[index].Widget as Node);
 			if (insterBeforeShape)
 			{
 				// Widgets are emptied only when inserting before the shape; the dictionary itself
 				// is always cleared and the nesting depth reset to 1.
-				this.OverLappedShapeWidgets[index].RemoveAll();
+				this.get_OverLappedShapeWidgets()[index].RemoveAll();
 			}
 		}
 
-		this.OverLappedShapeWidgets.Clear();
+		this.get_OverLappedShapeWidgets().Clear();
 		this.NestingDepth = 1;
 	}
 
@@ -130,7 +133,7 @@ internal partial class WordPdfRenderer : RendererBase
 				// A section counts as a first page when it is the first in the list or its setup
 				// owner differs from the previous entry's, so a new owner starts its first-page
 				// border again.
-				if (sectionIndex == 0 || sectionIndex > 0 && curPage.Setup.OwnerBase != pages[sectionIndex - 1].Setup.OwnerBase)
+				if (sectionIndex == 0 || sectionIndex > 0 && curPage.Setup.Owner != pages[sectionIndex - 1].Setup.Owner)
 				{
 					needsToDraw = true;
 				}
@@ -139,7 +142,7 @@ internal partial class WordPdfRenderer : RendererBase
 			case PageBordersApplyType.OtherPages:
 				// This is the inverse of the first-page test: index 0 never qualifies, and later
 				// entries qualify only when they share the previous entry's owner.
-				if (sectionIndex > 0 && curPage.Setup.OwnerBase == pages[sectionIndex - 1].Setup.OwnerBase)
+				if (sectionIndex > 0 && curPage.Setup.Owner == pages[sectionIndex - 1].Setup.Owner)
 				{
 					needsToDraw = true;
 				}
@@ -269,7 +272,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				else if (!paragraphFormat.BackColor.IsEmpty)
 				{
-					this.PDFGraphics.DrawRectangle(new ComponentPro.Pdf.Graphics.PdfSolidBrush(paragraphFormat.BackColor),
+					this.get_PDFGraphics().DrawRectangle(new ComponentPro.Pdf.Graphics.PdfSolidBrush(paragraphFormat.BackColor),
 						backRec);
 				}
 			}
@@ -312,7 +315,7 @@ internal partial class WordPdfRenderer : RendererBase
 						// has shrunk.
 						if (!(curWidget.Widget is Picture) && !(curWidget.Widget is Shape)
 						                                      && curWidget.PrevTabJustification !=
-						                                      TabJustification.Center &&
+						                                      TabJustification.Centered &&
 						                                      curWidget.PrevTabJustification !=
 						                                      TabJustification.Right)
 						{
@@ -356,7 +359,7 @@ internal partial class WordPdfRenderer : RendererBase
 		    borderLine.BorderLineStyle != BorderStyle.None)
 		{
 			ComponentPro.Pdf.Graphics.PdfPen pen = this.CreateBorderPen(borderLine, true);
-			this.PDFGraphics.DrawLine(pen, start, end);
+			this.get_PDFGraphics().DrawLine(pen, start, end);
 		}
 	}
 

@@ -6,6 +6,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using ComponentPro.Word;
+using Field = ComponentPro.Word.WordField;
+using CheckBox = ComponentPro.Word.CheckBoxFormField;
+using DropDown = ComponentPro.Word.DropDownFormField;
+using WordOleObject = ComponentPro.Word.OleObject;
 
 
 internal partial class WordPdfRenderer : RendererBase
@@ -119,7 +123,7 @@ internal partial class WordPdfRenderer : RendererBase
         by.HyperlinkValue = this.get_CurrentBookmarkName();
         by.SourceBounds = g;
         by.SourcePageNumber = RendererBase.PageNumber;
-        foreach (Bookmark ca in this.get_Bookmarks())
+        foreach (Bookmark ca in get_Bookmarks())
         {
             if (ca.get_BookmarkName() == this.get_CurrentBookmarkName())
             {
@@ -131,7 +135,7 @@ internal partial class WordPdfRenderer : RendererBase
         // A one-entry dictionary is used per link so that duplicate names can appear in separate
         // entries without Add throwing.
         @as.Add(by.HyperlinkValue, by);
-        this.get_BookmarkHyperlinksList().Add(@as);
+        get_BookmarkHyperlinksList().Add(@as);
     }
 
     /// <summary>
@@ -155,9 +159,9 @@ internal partial class WordPdfRenderer : RendererBase
     {
         string by = "";
         string ca = string.Empty;
-        if (g.Field.IsLocal && g.Field.LocalReference != null && g.Field.LocalReference != string.Empty)
+        if (g.c_NKL.IsLocal && g.c_NKL.LocalReference != null && g.c_NKL.LocalReference != string.Empty)
         {
-            ca = "#" + g.Field.LocalReference;
+            ca = "#" + g.c_NKL.LocalReference;
         }
         Dictionary<string, RendererBase.BookmarkTarget> cb;
         RendererBase.BookmarkTarget cc;
@@ -166,7 +170,7 @@ internal partial class WordPdfRenderer : RendererBase
             case HyperlinkType.File:
                 by = g.FilePath + ca;
                 break;
-            case HyperlinkType.Url:
+            case HyperlinkType.WebLink:
                 by = g.Uri + ca;
                 break;
             case HyperlinkType.Email:
@@ -176,7 +180,7 @@ internal partial class WordPdfRenderer : RendererBase
                 cb = new Dictionary<string, RendererBase.BookmarkTarget>();
                 cc = new RendererBase.BookmarkTarget();
                 // Quotes are stripped so that the value matches the bookmark name.
-                cc.HyperlinkValue = g.Field.FieldValue.Replace("\"", string.Empty);
+                cc.HyperlinkValue = g.c_NKL.FieldValue.Replace("\"", string.Empty);
 
                 // TOC bookmark links use the TOC entry's saved bounds instead of the run's bounds.
                 // The check is case-insensitive.
@@ -190,7 +194,7 @@ internal partial class WordPdfRenderer : RendererBase
                 }
                 cc.SourcePageNumber = RendererBase.PageNumber;
                 cb.Add(cc.HyperlinkValue, cc);
-                this.get_BookmarkHyperlinksList().Add(cb);
+                get_BookmarkHyperlinksList().Add(cb);
                 return;
         }
 
@@ -780,7 +784,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         if (!g.Name.StartsWith("_"))
         {
-            this.get_Bookmarks().Add(new Bookmark(g.Name, RendererBase.PageNumber, @as.Bounds));
+            get_Bookmarks().Add(new Bookmark(g.Name, RendererBase.PageNumber, @as.Bounds));
         }
     }
     #endregion

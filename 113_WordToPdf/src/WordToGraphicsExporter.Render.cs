@@ -5,6 +5,7 @@ using System.Globalization;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Pdf;
 using ComponentPro.Word;
+using Borders = ComponentPro.Word.BorderCollection;
 
 /// <summary>
 /// Represents class to export to word document to pdf document.
@@ -25,7 +26,7 @@ internal partial class WordPdfRenderer : RendererBase
 
         // The font comes from the current text range when one is set; list characters, and runs
         // with no range, build the font from the character format alone.
-        if (!IsListCharacter && CurrentTextRange != null)
+        if (!get_IsListCharacter() && CurrentTextRange != null)
         {
             objFont = GetRunFont(CurrentTextRange, charFormat, text);
         }
@@ -37,7 +38,7 @@ internal partial class WordPdfRenderer : RendererBase
         Color strColor = Color.Black;
         // Each run gets its own copy of the shared StringFormat, so setting or clearing the
         // right-to-left flag here never leaks into later runs.
-        StringFormat format = new StringFormat(StringFormt);
+        StringFormat format = new StringFormat(get_StringFormt());
 
         if (charFormat.Bidi)
         {
@@ -69,7 +70,7 @@ internal partial class WordPdfRenderer : RendererBase
         // the run, replacing the format set above.
         if (IsTableOfContentsEntry(CurrentTextRange) && CurrentParagraph != null && CurrentParagraph.ParaStyle != null)
         {
-            format = new StringFormat(StringFormt);
+            format = new StringFormat(get_StringFormt());
 
             if (((Style)CurrentParagraph.ParaStyle).CharacterFormat.Bidi)
             {
@@ -177,7 +178,7 @@ internal partial class WordPdfRenderer : RendererBase
         // The text background is painted before the highlight, and both come before any glyphs, so
         // text is always drawn on top.
         if (!charFormat.TextBackgroundColor.IsEmpty)
-            PDFGraphics.DrawRectangle(new PdfSolidBrush(charFormat.TextBackgroundColor), bounds.X, y, bounds.Width, height);
+            get_PDFGraphics().DrawRectangle(new PdfSolidBrush(charFormat.TextBackgroundColor), bounds.X, y, bounds.Width, height);
 
         if (!charFormat.HighlightColor.IsEmpty)
         {
@@ -190,12 +191,12 @@ internal partial class WordPdfRenderer : RendererBase
                 highlightColor = Color.FromArgb(255, 128, 128, 0);
             if (highlightColor.Name == "808080")
                 highlightColor = Color.FromArgb(255, 128, 128, 128);
-            PDFGraphics.DrawRectangle(CreateSolidBrush(highlightColor), bounds.X, y, bounds.Width, height);
+            get_PDFGraphics().DrawRectangle(CreateSolidBrush(highlightColor), bounds.X, y, bounds.Width, height);
         }
 
         // A list character is measured again so its fill and glyph use the character's own width,
         // not the width of the laid-out run.
-        if (IsListCharacter)    //Actual character should be rendered with its own bounds
+        if (get_IsListCharacter())    //Actual character should be rendered with its own bounds
             bounds.Width = MeasureText(text, objFont, null, charFormat, true).Width;
 
         bool isBaseline = charFormat.SubSuperScript == SubSuperScript.None;
@@ -205,8 +206,8 @@ internal partial class WordPdfRenderer : RendererBase
         if (charFormat.Emboss)
         {
             Font embossFont = !isBaseline ? new Font(charFormat.FontName, GetFontScale(charFormat.Font), charFormat.Font.Style) : charFormat.Font;
-            PdfFont embossPdfFont = new PdfTrueTypeFont(embossFont, EmbedFonts);
-            PdfStringFormat embossStringFormat = PDFGraphics.GetFontFormat(format);
+            PdfFont embossPdfFont = new PdfTrueTypeFont(embossFont, get_EmbedFonts());
+            PdfStringFormat embossStringFormat = get_PDFGraphics().ConvertStringFormat(format);
 
             PdfBrush embossBrush = new PdfSolidBrush(new PdfColor(Color.Gray));
             // Text containing non-ASCII characters goes through DrawPdfString instead of a
@@ -216,20 +217,20 @@ internal partial class WordPdfRenderer : RendererBase
                 DrawPdfString(text, embossPdfFont, embossBrush, bounds.X - 0.2f, bounds.Y - 0.2f, embossStringFormat);
             }
             else
-                PDFGraphics.DrawString(text, embossPdfFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), embossStringFormat, true);
+                get_PDFGraphics().DrawString(text, embossPdfFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), embossStringFormat);
         }
 
         if (charFormat.Engrave)
         {
             Font engravefont = !isBaseline ? new Font(charFormat.FontName, charFormat.FontSize / BorderInset, charFormat.Font.Style) : charFormat.Font;
-            PdfStringFormat engraveStringFormat = PDFGraphics.GetFontFormat(format);
+            PdfStringFormat engraveStringFormat = get_PDFGraphics().ConvertStringFormat(format);
             PdfBrush engraveBrush = new PdfSolidBrush(new PdfColor(Color.Gray));
             if (HasNonAsciiChars(text))
             {
                 DrawPdfString(text, new PdfTrueTypeFont(engravefont, true), engraveBrush, bounds.X - 0.2f, bounds.Y - 0.2f, engraveStringFormat);
             }
             else
-                PDFGraphics.DrawString(text, new PdfTrueTypeFont(engravefont, EmbedFonts), engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveStringFormat, true);
+                get_PDFGraphics().DrawString(text, new PdfTrueTypeFont(engravefont, get_EmbedFonts()), engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveStringFormat);
         }
 
         // Upper-casing happens after the emboss and engrave copies, which therefore use the text
@@ -265,10 +266,10 @@ internal partial class WordPdfRenderer : RendererBase
                     }
                     else
                     {
-                        PdfFont pdffont1 = new PdfTrueTypeFont(font1, EmbedFonts);
-                        PdfStringFormat format1 = PDFGraphics.GetFontFormat(format);
+                        PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
+                        PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
                         PdfBrush brush = new PdfSolidBrush(strColor);
-                        PDFGraphics.DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1, true);
+                        get_PDFGraphics().DrawString(text, pdffont1, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), format1);
                     }
                 }
             }
@@ -282,7 +283,7 @@ internal partial class WordPdfRenderer : RendererBase
             SaveGraphicsState();
         }
         // The list-character flag covers one run only and is cleared here.
-        IsListCharacter = false;
+        set_IsListCharacter(false);
     }
 
     /// <summary>
@@ -304,21 +305,21 @@ internal partial class WordPdfRenderer : RendererBase
         {
             char ch = text[index];
             float len = MeasureText(ch.ToString(), ff, format).Width;
-            PdfFont pdffont1 = new PdfTrueTypeFont(ff, EmbedFonts);
+            PdfFont pdffont1 = new PdfTrueTypeFont(ff, get_EmbedFonts());
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(charFormat));
-            PdfStringFormat format1 = PDFGraphics.GetFontFormat(format);
+            PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
             // Once the running offset goes negative, the glyph is pinned to the left edge so it is
             // never placed before the start of the bounds.
             if (bounds.X <= bounds.X + beforeLen)
             {
-                PDFGraphics.DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X + beforeLen, bounds.Y, len, bounds.Height), format1, true);
+                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X + beforeLen, bounds.Y, len, bounds.Height), format1);
 
                 if (extraSpace > 0)
-                    PDFGraphics.DrawString(" ", pdffont1, brush, new RectangleF(bounds.X + beforeLen + len, bounds.Y, extraSpace, bounds.Height), format1, true);
+                    get_PDFGraphics().DrawString(" ", pdffont1, brush, new RectangleF(bounds.X + beforeLen + len, bounds.Y, extraSpace, bounds.Height), format1);
             }
             else
             {
-                PDFGraphics.DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X, bounds.Y, len, bounds.Height), format1, true);
+                get_PDFGraphics().DrawString(ch.ToString(), pdffont1, brush, new RectangleF(bounds.X, bounds.Y, len, bounds.Height), format1);
             }
             beforeLen += len + extraSpace;
         }
@@ -366,9 +367,9 @@ internal partial class WordPdfRenderer : RendererBase
         }
 
         if (clipingNeeded)
-            PDFGraphics.SetClip(reverseBounds, CombineMode.Replace);
+            get_PDFGraphics().SetClip(reverseBounds, CombineMode.Replace);
 
-        StringFormat format = new StringFormat(StringFormt);
+        StringFormat format = new StringFormat(get_StringFormt());
 
         if (charFormat.Bidi)
         {
@@ -387,14 +388,14 @@ internal partial class WordPdfRenderer : RendererBase
         }
         else
         {
-            PdfFont pdffont1 = new PdfTrueTypeFont(font1, EmbedFonts);
-            PdfStringFormat format1 = PDFGraphics.GetFontFormat(format);
+            PdfFont pdffont1 = new PdfTrueTypeFont(font1, get_EmbedFonts());
+            PdfStringFormat format1 = get_PDFGraphics().ConvertStringFormat(format);
             PdfBrush brush = new PdfSolidBrush(GetAutomaticTextColor(symbol.CharacterFormat));
-            PDFGraphics.DrawString(text, pdffont1, brush, bounds, format1, true);
+            get_PDFGraphics().DrawString(text, pdffont1, brush, bounds, format1);
         }
 
         if (clipingNeeded)
-            PDFGraphics.ResetClip();
+            get_PDFGraphics().ResetClip();
     }
 
     #region Methods
@@ -435,7 +436,7 @@ internal partial class WordPdfRenderer : RendererBase
             if (table.TableFormat.TextureStyle != TextureStyle.TextureNone)
                 FillTexture(table.TableFormat.TextureStyle, table.TableFormat.ForeColor, table.TableFormat.BackColor, widget.Bounds);
             else if (!table.TableFormat.BackColor.IsEmpty)
-                PDFGraphics.DrawRectangle(new PdfSolidBrush(table.TableFormat.BackColor), widget.Bounds);
+                get_PDFGraphics().DrawRectangle(new PdfSolidBrush(table.TableFormat.BackColor), widget.Bounds);
 
             bounds = widget.Bounds;
 
@@ -513,7 +514,7 @@ internal partial class WordPdfRenderer : RendererBase
             }
 
             bool IsClip = false;
-            if (cell.TextureStyle != TextureStyle.TextureNone || !cell.CellFormat.BackColor.IsEmpty)
+            if (cell.CellFormat.TextureStyle != TextureStyle.TextureNone || !cell.CellFormat.BackColor.IsEmpty)
             {
                 // Only a fill that extends past the current clip is clipped to the innermost
                 // stacked bounds.
@@ -523,10 +524,10 @@ internal partial class WordPdfRenderer : RendererBase
                     ClipToRectangle(BoundsStack.Peek());
                 }
             }
-            if (cell.TextureStyle != TextureStyle.TextureNone)
+            if (cell.CellFormat.TextureStyle != TextureStyle.TextureNone)
                 FillTexture(cell.CellFormat.TextureStyle, cell.CellFormat.ForeColor, cell.CellFormat.BackColor, bounds);
             else if (!cell.CellFormat.BackColor.IsEmpty)
-                PDFGraphics.DrawRectangle(CreateSolidBrush(cell.CellFormat.BackColor), bounds);
+                get_PDFGraphics().DrawRectangle(CreateSolidBrush(cell.CellFormat.BackColor), bounds);
 
             if (IsClip)
                 SaveGraphicsState();
@@ -571,12 +572,12 @@ internal partial class WordPdfRenderer : RendererBase
         }
         else
         {
-            PDFGraphics.DrawRectangle(new PdfSolidBrush(color), widget.Bounds);
+            get_PDFGraphics().DrawRectangle(new PdfSolidBrush(color), widget.Bounds);
         }
         if (HasPictureFill(shape))
         {
             PdfImage picture = LoadPdfImage(textboxFormat.FillEfects.Picture);
-            PDFGraphics.DrawImage(picture, widget.Bounds);
+            get_PDFGraphics().DrawImage(picture, widget.Bounds);
         }
         borders.Color = textboxFormat.LineColor;
         borders.BorderLineStyle = shape.GetBorderStyle(textboxFormat.LineStyle);
@@ -593,7 +594,7 @@ internal partial class WordPdfRenderer : RendererBase
             borders.LineWidth = linewidth;
             borders.Color = textboxFormat.LineColor;
             PdfPen pen = CreateBorderPen(borders.Left, false);
-            PDFGraphics.DrawRectangle(pen, widget.Bounds.X, widget.Bounds.Y, widget.Bounds.Width, widget.Bounds.Height);
+            get_PDFGraphics().DrawRectangle(pen, widget.Bounds.X, widget.Bounds.Y, widget.Bounds.Width, widget.Bounds.Height);
         }
     }
 
@@ -612,7 +613,7 @@ internal partial class WordPdfRenderer : RendererBase
         float y = widget.Bounds.Top;
         float height = widget.Bounds.Height;
 
-        StringFormat format = new StringFormat(StringFormt);
+        StringFormat format = new StringFormat(get_StringFormt());
 
         if (breakTextRange.CharacterFormat.Bidi)
         {
@@ -639,13 +640,13 @@ internal partial class WordPdfRenderer : RendererBase
         SizeF size = new SizeF(widget.Widget.LayoutInfo.Size);
 
         // This control string inside a footnote is replaced by that footnote's ID.
-        if (rangeText == '\u0002'.ToString() && breakTextRange.GetOwnerParagraph().OwnerTextBody.Owner is Footnote)
+        if (rangeText == '\u0002'.ToString() && breakTextRange.OwnerParagraph.OwnerTextBody.Owner is Footnote)
         {
-            rangeText = ((breakTextRange.GetOwnerParagraph().OwnerTextBody.Owner as Footnote).m_layoutInfo as FootnoteLayoutInfo).FootnoteID;
+            rangeText = ((breakTextRange.OwnerParagraph.OwnerTextBody.Owner as Footnote).m_layoutInfo as FootnoteLayoutInfo).FootnoteID;
         }
         // For the last non-blank item of its paragraph, trailing spaces are trimmed and the layout
         // size is kept. Every other case measures the text again.
-        if (breakTextRange.Owner is Paragraph && breakTextRange.Text == rangeText && breakTextRange.GetIndexInOwnerCollection() == (breakTextRange.OwnerParagraph.Items.Count - 1) && breakTextRange.Text.Trim() != string.Empty)
+        if (breakTextRange.Owner is Paragraph && breakTextRange.Text == rangeText && breakTextRange.c_WMW() == (breakTextRange.OwnerParagraph.Items.Count - 1) && breakTextRange.Text.Trim() != string.Empty)
         {
             rangeText = rangeText.TrimEnd();
         }
@@ -713,7 +714,7 @@ internal partial class WordPdfRenderer : RendererBase
             string s = textureStyle.ToString().Replace("Texture", "").Replace("Percent", "").Replace("Pt", ".");
             float perValue = float.Parse(s, CultureInfo.InvariantCulture);
             Color resColor = BlendColors(foreColor, backColor, perValue);
-            PDFGraphics.DrawRectangle(CreateSolidBrush(resColor), bounds);
+            get_PDFGraphics().DrawRectangle(CreateSolidBrush(resColor), bounds);
         }
         DrawTextureFill(textureStyle, foreColor, backColor, bounds);
     }

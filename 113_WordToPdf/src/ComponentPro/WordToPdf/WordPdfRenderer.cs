@@ -4,9 +4,10 @@ using ComponentPro.Word;
 using System.Drawing;
 using ComponentPro.Pdf;
 using System.IO;
+using CheckBox = ComponentPro.Word.CheckBoxFormField;
 
-namespace ComponentPro.WordToPdf
-{
+// One class with the global WordPdfRenderer of the other files, which call its DrawCellBorders, DrawChart and
+// DrawCheckBox: its namespace block (ComponentPro.WordToPdf) is dropped.
     internal partial class WordPdfRenderer : RendererBase
     {
         #region TableCell
@@ -51,9 +52,9 @@ namespace ComponentPro.WordToPdf
             if (!rowFirst && (tableWidget.ChildWidgets[rowIndex - 1].Widget as TableRow).IsHeader && layoutInfo.UpdatedSplittedTopBorders != null)
             {
                 layoutInfo.UpdatedTopBorders.Clear();
-                foreach (CellLayoutInfo.BorderDescriptor border in layoutInfo.UpdatedSplittedTopBorders.Keys)
+                foreach (CellLayoutInfo.BorderDescriptor splitBorder in layoutInfo.UpdatedSplittedTopBorders.Keys)
                 {
-                    layoutInfo.UpdatedTopBorders.Add(border, layoutInfo.UpdatedSplittedTopBorders[border]);
+                    layoutInfo.UpdatedTopBorders.Add(splitBorder, layoutInfo.UpdatedSplittedTopBorders[splitBorder]);
                 }
             }
 
@@ -592,4 +593,3 @@ namespace ComponentPro.WordToPdf
         }
         #endregion
     }
-}
