@@ -413,11 +413,11 @@ internal partial class WordPdfRenderer : RendererBase  {
     internal int GetZOrderIndex(LayoutElement obj) {
         int index = 0;
         if (obj is Picture)
-            index = ((Picture)obj).OrderIndex;
+            index = ((Picture)obj).ZOrder;
         else if (obj is Shape)
             index = ((Shape)obj).ZOrderPosition;
         else if (obj is TextBox)
-            index = ((TextBox)obj).TextBoxFormat.OrderIndex;
+            index = ((TextBox)obj).TextBoxFormat._zOrder;
         // Zero and Int32.MaxValue both count as "no order set". Each such element takes the
         // current NestingDepth and advances it, so unordered floating objects keep the order in
         // which they are first asked for.
@@ -520,7 +520,7 @@ internal partial class WordPdfRenderer : RendererBase  {
         PdfImage newImage = PdfImage.FromImage(image);
         // Quality applies only to bitmap images. Other image kinds are returned unchanged.
         if (newImage is PdfBitmap)
-            ((PdfBitmap)newImage).Quality = (long)ImageQuality;
+            ((PdfBitmap)newImage).Quality = (long)get_ImageQuality();
         return newImage;
     }
 
@@ -532,7 +532,7 @@ internal partial class WordPdfRenderer : RendererBase  {
     private PdfImage LoadPdfImage(MemoryStream stream) {
         PdfImage newImage = PdfImage.FromStream(stream);
         if (newImage is PdfBitmap)
-            ((PdfBitmap)newImage).Quality = (long)ImageQuality;
+            ((PdfBitmap)newImage).Quality = (long)get_ImageQuality();
         return newImage;
     }
 
@@ -639,7 +639,7 @@ internal partial class WordPdfRenderer : RendererBase  {
     /// <param name="pdfBorder">Old border.</param>
     /// <returns>PdfBorder.</returns>
     private PdfPen CreateTextBoxPen(InlineShapeObject obj, BorderFormat borderStyle, PdfPen pdfBorder) {
-        TextBoxLineStyle lineStyle = TextBoxLineStyle.Single;
+        TextBoxLineStyle lineStyle = TextBoxLineStyle.Simple;
         // The call maps the border style to a dash pattern, and that pattern is applied to the
         // given pen.
         LineDashing lineDash = obj.c_1a7ca2ff((BorderStyle)(int)borderStyle.BorderLineStyle, ref lineStyle);

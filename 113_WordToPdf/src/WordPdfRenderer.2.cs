@@ -6,6 +6,11 @@ using ComponentPro.Pdf;
 using ComponentPro.Word;
 
 using ComponentPro.Pdf.Graphics;
+using Borders = ComponentPro.Word.BorderCollection;
+using CheckBox = ComponentPro.Word.CheckBoxFormField;
+using DropDown = ComponentPro.Word.DropDownFormField;
+using Field = ComponentPro.Word.WordField;
+using WordOleObject = ComponentPro.Word.OleObject;
 
 internal partial class WordPdfRenderer : RendererBase
 {
@@ -169,7 +174,7 @@ internal partial class WordPdfRenderer : RendererBase
 			{
 				// An underlined text range that is not the last item of its paragraph is merged
 				// with the following runs, so the whole span is drawn in a single pass.
-				if (cc.Widget is TextRange && ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph != null && (cc.Widget as TextRange).Index != ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(cc))
+				if (cc.Widget is TextRange && ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph != null && (cc.Widget as TextRange).c_WMW() != ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(cc))
 				{
 					int ci = ca;
 					float cj = 0f;
@@ -301,12 +306,12 @@ internal partial class WordPdfRenderer : RendererBase
 			case FieldType.FieldNumPages:
 				
 				CurrentTextRange = g.c_bb12f845();
-				DrawTextRun(g.FieldResult, CurrentTextRange.CharacterFormat, g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				DrawTextRun(g.FieldResult, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				return;
 			case FieldType.FieldPage:
 				
 				CurrentTextRange = g.c_bb12f845();
-				DrawTextRun(@as.TextTag, CurrentTextRange.CharacterFormat, g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				DrawTextRun(@as.TextTag, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				return;
 			case FieldType.FieldRef:
 			case FieldType.FieldPageRef:
@@ -348,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase
 				if (g.FieldEnd == null)
 				{
 					CurrentTextRange = g;
-					DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+					DrawTextRun(g.m_fieldCode, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				}
 				return;
 		}
@@ -357,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase
 		if (g != null && g.FieldType != FieldType.FieldHyperlink && g.Range.Count == 0)
 		{
 			CurrentTextRange = g;
-			DrawTextRun(g.m_fieldCode, g.c_75aeb9d3(), g.c_7d73367a().ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+			DrawTextRun(g.m_fieldCode, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 		}
 	}
 	
@@ -523,10 +528,10 @@ internal partial class WordPdfRenderer : RendererBase
 				PdfFont cf = new PdfTrueTypeFont(ce, get_EmbedFonts());
 
 
-				PdfStringFormat cg = get_PDFGraphics().c_ccd800a3(cb);
+				PdfStringFormat cg = get_PDFGraphics().ConvertStringFormat(cb);
 				
 				PdfBrush ch = new PdfSolidBrush(ca);
-				get_PDFGraphics().c_d424c55c(cd.Text, cf, ch, cd.Bounds, cg, true);
+				get_PDFGraphics().DrawString(cd.Text, cf, ch, cd.Bounds, cg);
 			}
 			else if (g.ChildEQFileds[cc] is EquationLine)
 			{
@@ -556,7 +561,7 @@ internal partial class WordPdfRenderer : RendererBase
 				DrawPolylineStart(g, @as, by, cc, ref cd, ref ca, ref cb);
 				break;
 			case ArrowheadStyle.Diamond:
-				DrawOpenShapeEndSegment(g, @as, by, cc, ref cd, ref ca, ref cb);
+				drawLineForShape(g, @as, by, cc, ref cd, ref ca, ref cb);
 				break;
 		}
 

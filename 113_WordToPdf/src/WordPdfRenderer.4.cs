@@ -20,7 +20,7 @@ internal partial class WordPdfRenderer : RendererBase
   }
   float leadingOffset = 0;
   string[] words = text.Split(' ');
-  global::System.Drawing.Font font = (CurrentTextRange != null && CurrentTextRange.LayoutInfo != null) ? CurrentTextRange.LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
+  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
   global::System.Drawing.StringFormat stringFormat = new global::System.Drawing.StringFormat(get_StringFormt());
   if (charFormat.Bidi)
   {
@@ -125,7 +125,7 @@ internal partial class WordPdfRenderer : RendererBase
    }
    else
    {
-    get_PDFGraphics().c_d424c55c(text, embossPdfFont, embossBrush, new global::System.Drawing.RectangleF(bounds.X + 0.2f, bounds.Y + 0.2f, bounds.Width, bounds.Height), embossFormat, true);
+    get_PDFGraphics().DrawString(text, embossPdfFont, embossBrush, new global::System.Drawing.RectangleF(bounds.X + 0.2f, bounds.Y + 0.2f, bounds.Width, bounds.Height), embossFormat);
    }
   }
   if (charFormat.Engrave)
@@ -135,14 +135,14 @@ internal partial class WordPdfRenderer : RendererBase
    global::System.Drawing.Font engraveFont = isNormalScript ? charFormat.Font : new global::System.Drawing.Font(charFormat.FontName, ((float)charFormat.FontSize / 1.5f), charFormat.Font.Style);
    global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont engravePdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(engraveFont, get_EmbedFonts());
    global::ComponentPro.Pdf.Graphics.PdfSolidBrush engraveBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(global::System.Drawing.Color.Gray);
-   global::ComponentPro.Pdf.Graphics.PdfStringFormat engraveFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+   global::ComponentPro.Pdf.Graphics.PdfStringFormat engraveFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
    if (HasNonAsciiChars(text))
    {
     DrawPdfString(text, engravePdfFont, engraveBrush, bounds.X - 0.2f, bounds.Y - 0.2f, engraveFormat);
    }
    else
    {
-    get_PDFGraphics().c_d424c55c(text, engravePdfFont, engraveBrush, new global::System.Drawing.RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveFormat, true);
+    get_PDFGraphics().DrawString(text, engravePdfFont, engraveBrush, new global::System.Drawing.RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveFormat);
    }
   }
   if (charFormat.AllCaps)
@@ -261,13 +261,13 @@ internal partial class WordPdfRenderer : RendererBase
     // saved so that the pairing stays the same as on the normal path at the end of the loop.
     if (get_PDFGraphics().ClipBounds.Width == 0)
     {
-     get_PDFGraphics().c_4f0a689();
+     get_PDFGraphics().RestoreGraphicsState();
      SaveGraphicsState();
      continue;
     }
     if (charFormat.SmallCaps)
     {
-     c_e1e39e8b(words[i], charFormat, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), drawFont, typographicFormat, textBrush, false);
+     DrawSmallCapsText(words[i], charFormat, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), drawFont, typographicFormat, textBrush, false);
     }
     else
     {
@@ -280,8 +280,8 @@ internal partial class WordPdfRenderer : RendererBase
      {
       global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont wordPdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(wordFont, get_EmbedFonts());
       global::ComponentPro.Pdf.Graphics.PdfSolidBrush wordBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(textColor);
-      global::ComponentPro.Pdf.Graphics.PdfStringFormat wordFormat = get_PDFGraphics().c_ccd800a3(typographicFormat);
-      get_PDFGraphics().c_d424c55c(words[i], wordPdfFont, wordBrush, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), wordFormat, true);
+      global::ComponentPro.Pdf.Graphics.PdfStringFormat wordFormat = get_PDFGraphics().ConvertStringFormat(typographicFormat);
+      get_PDFGraphics().DrawString(words[i], wordPdfFont, wordBrush, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), wordFormat);
      }
     }
    }
@@ -304,8 +304,8 @@ internal partial class WordPdfRenderer : RendererBase
     float gapTextWidth = MeasureText(gapText, gapFont, stringFormat).Width;
     global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont gapPdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(font, get_EmbedFonts());
     global::ComponentPro.Pdf.Graphics.PdfSolidBrush gapBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(GetAutomaticTextColor(charFormat));
-    global::ComponentPro.Pdf.Graphics.PdfStringFormat gapFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
-    get_PDFGraphics().c_d424c55c(gapText, gapPdfFont, gapBrush, new global::System.Drawing.RectangleF(bounds.X + wordWidth, bounds.Y, gapTextWidth, bounds.Height), gapFormat, true);
+    global::ComponentPro.Pdf.Graphics.PdfStringFormat gapFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
+    get_PDFGraphics().DrawString(gapText, gapPdfFont, gapBrush, new global::System.Drawing.RectangleF(bounds.X + wordWidth, bounds.Y, gapTextWidth, bounds.Height), gapFormat);
    }
    // Words on the last line, and the final word of a run, do not get justification spacing. The
    // pen moves only by the natural space width.
@@ -327,7 +327,7 @@ internal partial class WordPdfRenderer : RendererBase
    SaveGraphicsState();
   }
  }
- private void DrawLeftBorderEdge(global::System.Collections.Generic.List<global::ComponentPro.Word.Border> borders, global::System.Drawing.RectangleF bounds, global::ComponentPro.Word.Borders cellBorders, global::ComponentPro.Word.Border border, global::ComponentPro.Word.Borders tableBorders, bool isFirstRow, bool isLastRow, bool isMultiLine, bool hasPrevious, float borderWidth, float topWidth, float horizontalWidth, float bottomWidth)
+ private void DrawLeftBorderEdge(global::System.Collections.Generic.List<global::ComponentPro.Word.Border> borders, global::System.Drawing.RectangleF bounds, global::ComponentPro.Word.BorderCollection cellBorders, global::ComponentPro.Word.Border border, global::ComponentPro.Word.BorderCollection tableBorders, bool isFirstRow, bool isLastRow, bool isMultiLine, bool hasPrevious, float borderWidth, float topWidth, float horizontalWidth, float bottomWidth)
  {
   float topOffset = 0f;
   float bottomOffset = 0f;
@@ -419,7 +419,7 @@ internal partial class WordPdfRenderer : RendererBase
   pen.Width /= 3;
   global::ComponentPro.Pdf.Graphics.PdfPath firstPath = new global::ComponentPro.Pdf.Graphics.PdfPath();
   global::System.Drawing.PointF[] points = GetShapeLinePoints(shape, bounds);
-  firstPath.c_51d25de1(points);
+  firstPath.AddLines(points);
   get_PDFGraphics().DrawPath(pen, firstPath);
   global::System.Drawing.PointF start = points[0];
   global::System.Drawing.PointF end = points[1];
@@ -428,7 +428,7 @@ internal partial class WordPdfRenderer : RendererBase
   points[0] = start;
   points[1] = end;
   global::ComponentPro.Pdf.Graphics.PdfPath secondPath = new global::ComponentPro.Pdf.Graphics.PdfPath();
-  secondPath.c_51d25de1(points);
+  secondPath.AddLines(points);
   get_PDFGraphics().DrawPath(pen, secondPath);
  }
  internal void DrawListLabel(global::ComponentPro.Word.Paragraph paragraph, LayoutWidget widget, global::ComponentPro.Word.ListFormat listFormat)

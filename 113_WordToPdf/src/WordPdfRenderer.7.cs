@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using ComponentPro.Pdf.Graphics;
 using ComponentPro.Word;
+using Field = ComponentPro.Word.WordField;
 
 internal partial class WordPdfRenderer : RendererBase
 {
@@ -11,7 +12,7 @@ internal partial class WordPdfRenderer : RendererBase
         // Bidirectional text goes to its own path and skips the script split entirely.
         if (format.Bidi)
         {
-            c_64daba6f(text, format, font, brush, bounds, stringFormat);
+            DrawBidiTextRuns(text, format, font, brush, bounds, stringFormat);
             return;
         }
         char[] chars = text.ToCharArray();
@@ -36,7 +37,7 @@ internal partial class WordPdfRenderer : RendererBase
 
                     float unicodeWidth = MeasureText(unicodeText, unicodeFont, stringFormat, format, false, true).Width;
                     if (format.SmallCaps)
-                        c_e1e39e8b(unicodeText, format, bounds, unicodeFont, stringFormat, brush, false);
+                        DrawSmallCapsText(unicodeText, format, bounds, unicodeFont, stringFormat, brush, false);
                     else
                     {
                         Font drawFont;
@@ -50,7 +51,7 @@ internal partial class WordPdfRenderer : RendererBase
 
                         PdfFont pdfFont = new PdfTrueTypeFont(drawFont, true);
                         PdfBrush pdfBrush = new PdfSolidBrush(GetAutomaticTextColor(format));
-                        PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+                        PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
                         DrawPdfString(unicodeText, pdfFont, pdfBrush, bounds.X, bounds.Y, pdfFormat);
                     }
 
@@ -93,7 +94,7 @@ internal partial class WordPdfRenderer : RendererBase
             // The trailing run is drawn with the original font, not unicodeFont. The Arial Unicode
             // MS swap above applies only to runs that a later Latin character ends.
             if (format.SmallCaps)
-                c_e1e39e8b(unicodeText, format, bounds, font, stringFormat, brush, false);
+                DrawSmallCapsText(unicodeText, format, bounds, font, stringFormat, brush, false);
             else
             {
                 Font drawFont;
@@ -109,7 +110,7 @@ internal partial class WordPdfRenderer : RendererBase
 
                 PdfFont pdfFont = new PdfTrueTypeFont(drawFont, true);
                 PdfBrush pdfBrush = new PdfSolidBrush(GetAutomaticTextColor(format));
-                PdfStringFormat pdfFormat = get_PDFGraphics().c_ccd800a3(stringFormat);
+                PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
                 DrawPdfString(unicodeText, pdfFont, pdfBrush, bounds.X, bounds.Y, pdfFormat);
             }
         }
@@ -121,10 +122,10 @@ internal partial class WordPdfRenderer : RendererBase
         {
             case WatermarkType.None:
                 break;
-            case WatermarkType.Picture:
+            case WatermarkType.PictureWatermark:
                 DrawPictureWatermark(watermark as PictureWatermark, bounds, pageSetup);
                 break;
-            case WatermarkType.Text:
+            case WatermarkType.TextWatermark:
                 DrawTextWatermark(watermark as TextWatermark, bounds);
                 break;
         }

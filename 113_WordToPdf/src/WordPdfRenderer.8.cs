@@ -11,6 +11,7 @@ using ComponentPro.DocCommon;
 using Font = System.Drawing.Font;
 using RectangleF = System.Drawing.RectangleF;
 using SolidBrush = System.Drawing.SolidBrush;
+using TextBody = ComponentPro.Word.Body;
 
 #endregion // Namespace importing
 
@@ -301,7 +302,7 @@ internal partial class WordPdfRenderer : RendererBase
     /// </summary>
     private float GetCellContentWidth(Node currentEntry)
     {
-        TableCell cell = (currentEntry as ParagraphItem).c_7d73367a().OwnerTextBody as TableCell;
+        TableCell cell = (currentEntry as ParagraphItem).OwnerParagraph.OwnerTextBody as TableCell;
         float cellSpacing = 0;
         if (cell.OwnerRow.OwnerTable.TableFormat.CellSpacing > 0)
             cellSpacing = cell.OwnerRow.OwnerTable.TableFormat.CellSpacing * 2;
@@ -348,7 +349,7 @@ internal partial class WordPdfRenderer : RendererBase
             // paragraph, so the paragraph is looked up another way.
             if ((item as ParagraphItem).Owner is InlineContentControl || (item as ParagraphItem).Owner is TextContainer)
             {
-                para = item.c_7d73367a() as Paragraph;
+                para = item.OwnerParagraph as Paragraph;
             }
             else if (item is TextRange && ((TextRange)item).ParaItemCharFormat.BaseFormat.OwnerBase is Paragraph)
             {
@@ -431,7 +432,7 @@ internal partial class WordPdfRenderer : RendererBase
     /// <returns>The frame bounds, or an empty rectangle.</returns>
     private System.Drawing.RectangleF GetFrameBounds(LayoutWidget cellWidget)
     {
-        if (cellWidget.Widget is TableCell && ((TableCell)cellWidget.Widget).Index == 0)
+        if (cellWidget.Widget is TableCell && ((TableCell)cellWidget.Widget).GetCellIndex() == 0)
         {
             Paragraph paragraph = ((TableCell)cellWidget.Widget).ChildEntities.Count > 0 ? ((TableCell)cellWidget.Widget).ChildEntities[0] as Paragraph : null;
             if (paragraph != null && paragraph.ParagraphFormat.IsFrame)
@@ -905,7 +906,7 @@ internal partial class WordPdfRenderer : RendererBase
             }
         }
 
-        if (IsListCharacter && (CurrentParagraph != null) &&
+        if (get_IsListCharacter() && (CurrentParagraph != null) &&
             (CurrentParagraph.ListFormat.ListType == ComponentPro.Word.ListType.Numbered)
             && (CurrentParagraph.ListFormat.CurrentListLevel != null))
         {

@@ -181,7 +181,7 @@ internal partial class WordPdfRenderer : RendererBase {
 
             case ComponentPro.Word.AutoShapeType.Parallelogram:
             case ComponentPro.Word.AutoShapeType.FlowChartData:
-                return shapePaths.CreateParallelogramPath();
+                return shapePaths.GetParallelogramPath();
 
             case ComponentPro.Word.AutoShapeType.Trapezoid:
                 // Shapes flagged Is2007Shape use a different trapezoid outline from the older
@@ -198,7 +198,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 System.Drawing.PointF[] diamondPoints = {
                     new System.Drawing.PointF(bounds.X, bounds.Y + bounds.Height / 2), new System.Drawing.PointF(bounds.X + bounds.Width / 2, bounds.Y), new System.Drawing.PointF(bounds.Right, bounds.Y + bounds.Height / 2), new System.Drawing.PointF(bounds.X + bounds.Width / 2, bounds.Bottom)
                 };
-                path.c_51d25de1(diamondPoints);
+                path.AddLines(diamondPoints);
                 path.CloseFigure();
                 break;
             }
@@ -207,7 +207,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateRoundRectPath();
 
             case ComponentPro.Word.AutoShapeType.Octagon:
-                return shapePaths.CreateOctagonPath();
+                return shapePaths.GetOctagonPath();
 
             case ComponentPro.Word.AutoShapeType.IsoscelesTriangle:
                 return shapePaths.CreateTrianglePath();
@@ -217,7 +217,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 System.Drawing.PointF[] trianglePoints = {
                     new System.Drawing.PointF(bounds.X, bounds.Bottom), new System.Drawing.PointF(bounds.X, bounds.Y), new System.Drawing.PointF(bounds.Right, bounds.Bottom)
                 };
-                path.c_51d25de1(trianglePoints);
+                path.AddLines(trianglePoints);
                 path.CloseFigure();
                 return path;
             }
@@ -227,7 +227,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return path;
 
             case ComponentPro.Word.AutoShapeType.Hexagon:
-                return shapePaths.CreateHexagonPath();
+                return shapePaths.AutoShape_Hexagon();
 
             case ComponentPro.Word.AutoShapeType.Cross:
                 return shapePaths.CreateCrossPath();
@@ -245,7 +245,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateFramePath();
 
             case ComponentPro.Word.AutoShapeType.FoldedCorner:
-                return shapePaths.CreateFoldedPagePath();
+                return shapePaths.AutoShape_FoldedCorner();
 
             case ComponentPro.Word.AutoShapeType.SmileyFace: {
                 // Each part of the face is filled and stroked here, one after another. Fill colour
@@ -261,7 +261,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 }
                 if (shape.FillFormat.FillType == ComponentPro.Word.FillType.Gradient && shape.FillFormat.GradientFill != null &&
                 shape.FillFormat.GradientFill.GradientStops.Count > 0) {
-                    GradientStopEntry faceStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
+                    ComponentPro.Word.GradientStopEntry faceStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
                     faceColor = faceStop.Color;
                 }
                 foreach (ComponentPro.Pdf.Graphics.PdfPath facePath in facePaths) {
@@ -279,7 +279,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateDonutPath();
 
             case ComponentPro.Word.AutoShapeType.NoSymbol:
-                return shapePaths.CreateNoSymbolPath();
+                return shapePaths.GetNoSymbolPath();
 
             case ComponentPro.Word.AutoShapeType.BlockArc:
                 return shapePaths.CreateCornerRoundedPath();
@@ -288,13 +288,13 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateHeartPath();
 
             case ComponentPro.Word.AutoShapeType.LightningBolt:
-                return shapePaths.CreateLightningBoltPath();
+                return shapePaths.AutoShape_LightningBolt();
 
             case ComponentPro.Word.AutoShapeType.Sun:
                 return shapePaths.CreateOrnamentedPath();
 
             case ComponentPro.Word.AutoShapeType.Moon:
-                return shapePaths.CreateMoonPath();
+                return shapePaths.GetMoonPath();
 
             case ComponentPro.Word.AutoShapeType.Arc: {
                 // Element 1 is the filled pie area and element 0 is the arc outline. The fill is
@@ -308,7 +308,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 }
                 if (shape.FillFormat.FillType == ComponentPro.Word.FillType.Gradient && shape.FillFormat.GradientFill != null &&
                 shape.FillFormat.GradientFill.GradientStops.Count > 0) {
-                    GradientStopEntry arcStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
+                    ComponentPro.Word.GradientStopEntry arcStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
                     arcColor = arcStop.Color;
                 }
                 if (arcColor != System.Drawing.Color.Empty) {
@@ -326,7 +326,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateDoubleArcPath();
 
             case ComponentPro.Word.AutoShapeType.Plaque:
-                return shapePaths.CreatePlaquePath();
+                return shapePaths.GetPlaquePath();
 
             case ComponentPro.Word.AutoShapeType.LeftBracket:
                 return shapePaths.CreateSquareBracketPath();
@@ -344,7 +344,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateArrowHeadPath();
 
             case ComponentPro.Word.AutoShapeType.LeftArrow:
-                return shapePaths.CreateLeftArrowPath();
+                return shapePaths.BuildLeftArrowPath();
 
             case ComponentPro.Word.AutoShapeType.UpArrow:
                 return shapePaths.CreateSevenPointPath();
@@ -353,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateUpArrowPath();
 
             case ComponentPro.Word.AutoShapeType.LeftRightArrow:
-                return shapePaths.CreateLeftRightArrowPath();
+                return shapePaths.AutoShape_LeftRightArrow();
 
             case ComponentPro.Word.AutoShapeType.UpDownArrow:
                 return shapePaths.CreateTenPointPath();
@@ -362,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateCornerCrossPath();
 
             case ComponentPro.Word.AutoShapeType.LeftRightUpArrow:
-                return shapePaths.CreateLeftRightUpArrowPath();
+                return shapePaths.AutoShape_LeftRightUpArrow();
 
             case ComponentPro.Word.AutoShapeType.BentArrow:
                 return shapePaths.CreateBracePath();
@@ -371,7 +371,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateBorderedFramePath();
 
             case ComponentPro.Word.AutoShapeType.LeftUpArrow:
-                return shapePaths.CreateLeftUpArrowPath();
+                return shapePaths.AutoShape_LeftUpArrow();
 
             case ComponentPro.Word.AutoShapeType.BentUpArrow:
                 return shapePaths.CreateNotchedPolygonPath();
@@ -392,10 +392,10 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateBarredArrowPath();
 
             case ComponentPro.Word.AutoShapeType.NotchedRightArrow:
-                return shapePaths.CreateNotchedRightArrowPath();
+                return shapePaths.GetNotchedRightArrowPath();
 
             case ComponentPro.Word.AutoShapeType.Pentagon:
-                return shapePaths.CreateHomePlatePath();
+                return shapePaths.GetPentagonPath();
 
             case ComponentPro.Word.AutoShapeType.Chevron:
                 return shapePaths.CreateChevronPath();
@@ -404,7 +404,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateArrowPath();
 
             case ComponentPro.Word.AutoShapeType.LeftArrowCallout:
-                return shapePaths.CreateLeftArrowCalloutPath();
+                return shapePaths.AutoShape_LeftArrowCallout();
 
             case ComponentPro.Word.AutoShapeType.UpArrowCallout:
                 return shapePaths.CreateElevenPointPath();
@@ -542,7 +542,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 System.Drawing.Color scrollColor = !shape.FillFormat.Color.IsEmpty ? shape.FillFormat.Color : !shape.FillFormat.ForeColor.IsEmpty ? shape.FillFormat.ForeColor : System.Drawing.Color.Empty;
                 if (shape.FillFormat.FillType == ComponentPro.Word.FillType.Gradient && shape.FillFormat.GradientFill != null &&
                 shape.FillFormat.GradientFill.GradientStops.Count > 0) {
-                    GradientStopEntry scrollStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
+                    ComponentPro.Word.GradientStopEntry scrollStop = shape.FillFormat.GradientFill.GradientStops[shape.FillFormat.GradientFill.GradientStops.Count - 1];
                     scrollColor = scrollStop.Color;
                 }
                 foreach (ComponentPro.Pdf.Graphics.PdfPath scrollPath in scrollPaths) {
@@ -568,22 +568,22 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateWavePath();
 
             case ComponentPro.Word.AutoShapeType.OvalCallout:
-                return shapePaths.CreateOvalCalloutPath();
+                return shapePaths.GetOvalCalloutPath();
 
             case ComponentPro.Word.AutoShapeType.CloudCallout:
                 return shapePaths.CreateCloudPath();
 
             case ComponentPro.Word.AutoShapeType.LineCallout1:
             case ComponentPro.Word.AutoShapeType.LineCallout1AccentBar:
-                return shapePaths.CreateLineCallout1Path();
+                return shapePaths.GetLineCallout1Path();
 
             case ComponentPro.Word.AutoShapeType.LineCallout3:
             case ComponentPro.Word.AutoShapeType.LineCallout3NoBorder:
-                return shapePaths.CreateLineCallout3Path();
+                return shapePaths.GetLineCallout3Path();
 
             case ComponentPro.Word.AutoShapeType.LineCallout4:
             case ComponentPro.Word.AutoShapeType.LineCallout4NoBorder:
-                return shapePaths.CreateLineCallout4Path();
+                return shapePaths.GetLineCallout4Path();
 
             case ComponentPro.Word.AutoShapeType.LineCallout2AccentBar:
             case ComponentPro.Word.AutoShapeType.LineCallout2BorderAndAccentBar:
@@ -591,23 +591,23 @@ internal partial class WordPdfRenderer : RendererBase {
 
             case ComponentPro.Word.AutoShapeType.LineCallout3AccentBar:
             case ComponentPro.Word.AutoShapeType.LineCallout3BorderAndAccentBar:
-                return shapePaths.CreateAccentCallout3Path();
+                return shapePaths.GetLineCallout3AccentBarPath();
 
             case ComponentPro.Word.AutoShapeType.LineCallout4AccentBar:
             case ComponentPro.Word.AutoShapeType.LineCallout4BorderAndAccentBar:
-                return shapePaths.CreateAccentCallout4Path();
+                return shapePaths.GetLineCallout4AccentBarPath();
 
             case ComponentPro.Word.AutoShapeType.DiagonalStripe:
                 return shapePaths.CreateQuadrilateralPath();
 
             case ComponentPro.Word.AutoShapeType.Pie:
-                return shapePaths.CreatePiePath();
+                return shapePaths.GetPiePath();
 
             case ComponentPro.Word.AutoShapeType.Decagon:
                 return shapePaths.BuildDecagonPath();
 
             case ComponentPro.Word.AutoShapeType.Heptagon:
-                return shapePaths.CreateHeptagonPath();
+                return shapePaths.AutoShape_Heptagon();
 
             case ComponentPro.Word.AutoShapeType.Dodecagon:
                 return shapePaths.CreateTwelveSidedPath();
@@ -646,7 +646,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.BuildOctagonShape();
 
             case ComponentPro.Word.AutoShapeType.Frame:
-                return shapePaths.CreateRectFramePath();
+                return shapePaths.AutoShape_Frame();
 
             case ComponentPro.Word.AutoShapeType.HalfFrame:
                 return shapePaths.CreateHalfFramePath();
@@ -658,25 +658,25 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateArcPath();
 
             case ComponentPro.Word.AutoShapeType.Corner:
-                return shapePaths.CreateLShapePath();
+                return shapePaths.GetCornerPath();
 
             case ComponentPro.Word.AutoShapeType.MathPlus:
-                return shapePaths.CreateMathPlusPath();
+                return shapePaths.GetMathPlusPath();
 
             case ComponentPro.Word.AutoShapeType.MathMinus:
-                return shapePaths.CreateMathMinusPath();
+                return shapePaths.GetMathMinusPath();
 
             case ComponentPro.Word.AutoShapeType.MathMultiply:
-                return shapePaths.CreateMathMultiplyPath();
+                return shapePaths.GetMathMultiplyPath();
 
             case ComponentPro.Word.AutoShapeType.MathDivision:
-                return shapePaths.CreateMathDivisionPath();
+                return shapePaths.GetMathDividePath();
 
             case ComponentPro.Word.AutoShapeType.MathEqual:
-                return shapePaths.CreateMathEqualPath();
+                return shapePaths.GetMathEqualPath();
 
             case ComponentPro.Word.AutoShapeType.MathNotEqual:
-                return shapePaths.CreateMathNotEqualPath();
+                return shapePaths.GetMathNotEqualPath();
 
             case ComponentPro.Word.AutoShapeType.Cloud:
                 return shapePaths.CreateCloudOutlinePath();
@@ -693,7 +693,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 // is added only otherwise.
                 DrawArrowheads(shape, pen, bounds, ref arrowsDrawn, ref path, linePoints);
                 if (!arrowsDrawn) {
-                    path.c_51d25de1(linePoints);
+                    path.AddLines(linePoints);
                 }
                 return path;
             }
@@ -839,7 +839,7 @@ internal partial class WordPdfRenderer : RendererBase {
     /// is not inside a text box.
     /// </summary>
     private System.Single GetTextBoxContentHeight(LayoutWidget widget) {
-        for (; widget != null && !(widget.Widget is ComponentPro.Word.TextBody); widget = widget.Owner) {
+        for (; widget != null && !(widget.Widget is ComponentPro.Word.Body); widget = widget.Owner) {
         }
         if (widget != null && widget.Owner != null && widget.Owner.Widget is ComponentPro.Word.TextBox) {
             ComponentPro.Word.TextBox textBox = widget.Owner.Widget as ComponentPro.Word.TextBox;

@@ -34,7 +34,7 @@ namespace ComponentPro.Pdf.Graphics
     /// (size, orientation, margins) still apply. Coordinates are points from the top left corner of
     /// the client area.
     /// </summary>
-    public class PdfGraphics
+    public partial class PdfGraphics
     {
         private readonly List<Action<PdfRenderContext>> m_operations = new List<Action<PdfRenderContext>>();
         private readonly Func<SizeF> m_clientSize;
@@ -144,6 +144,11 @@ namespace ComponentPro.Pdf.Graphics
 
         public void DrawLine(PdfPen pen, float x1, float y1, float x2, float y2)
         {
+            if (pen.CompoundArray != null && pen.CompoundArray.Length >= 4)
+            {
+                DrawCompoundLine(pen, x1, y1, x2, y2);
+                return;
+            }
             Add(c => c.Graphics.DrawLine(pen.ToXPen(c.Alpha), x1, y1, x2, y2));
         }
 
