@@ -1005,7 +1005,8 @@ namespace ComponentPro.Word
         private void ReadPatternFill(XmlReader reader, Background background)
         {
             string relationId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            background.c_W5X = c_ZVX(reader);
+            // The fill element is kept whole (as 048's c_M5X keeps it) for the DOCX writer to write back.
+            background.c_R1Y = c_XWT.ReadNode(reader);
 
             if (relationId != null)
             {
