@@ -30,9 +30,9 @@ namespace ComponentPro.Word
 		private Image image = null;
 
 		/// <summary>
-		/// The bitmap bytes
+		/// The bitmap bytes (049's imageBytes, which ImageBytes returns and LoadImage(byte[]) sets)
 		/// </summary>
-		private byte[] _imageBytes;
+		private byte[] _imageBytes { get { return imageBytes; } set { imageBytes = value; } }
 
 		/// <summary>
 		/// hashCode of imageBytes
