@@ -108,6 +108,10 @@ namespace ComponentPro.Word
             get
             {
                 object value = Get(BuiltInProperty.EditTime);
+                // A .doc's summary information stores the time as a FILETIME, which its reader (c_GCB) hands on as
+                // the DateTime of that many 100 ns ticks.
+                if (value is DateTime)
+                    return TimeSpan.FromTicks(((DateTime)value).ToFileTime());
                 return value is TimeSpan ? (TimeSpan)value : value == null ? TimeSpan.MinValue : TimeSpan.FromMinutes(Convert.ToDouble(value));
             }
             set { Set(BuiltInProperty.EditTime, value); }
