@@ -333,6 +333,7 @@ namespace ComponentPro.Word
             while (reader.LocalName != "r")
             {
                 skipRead = false;
+                item = null;
 
                 if (reader.NodeType == System.Xml.XmlNodeType.Element)
                 {
@@ -462,8 +463,8 @@ namespace ComponentPro.Word
                 }
 
                 c_AUX(reader);
-                // item is not reset after it is added. A later non-element node therefore passes
-                // the same item to c_RYX and c_XZX again.
+                // The item of this step only: it was kept across steps, so each later step added the
+                // same item again, which moved it after the breaks read since.
                 if (item != null)
                 {
                     c_RYX(item, paragraph);
