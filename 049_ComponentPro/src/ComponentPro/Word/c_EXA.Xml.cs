@@ -40,9 +40,10 @@ namespace ComponentPro.Word
         private const string c_SZZ = "paragraph";
 
         /// <summary>
-        /// A paragraph's properties (w:pPr) into the format, through the readers of each of them (spacing,
-        /// indentation, alignment, shading, borders) and the toggles; other properties are passed over. The reader is
-        /// left on the closing tag, as ReadRunProperties leaves it on its own.
+        /// A paragraph's properties (w:pPr) into the format, as the 048 copy reads them (c_S1Z, through
+        /// ReadParagraphProperty: the style, numbering, tabs, frame, a section break's properties, the break's run
+        /// format, spacing, indentation, alignment, shading, borders, the toggles). The reader is left on the closing
+        /// tag, as ReadRunProperties leaves it on its own.
         /// </summary>
         private void c_RUX(XmlReader reader, ParagraphFormat format)
         {
@@ -50,39 +51,7 @@ namespace ComponentPro.Word
                 throw new XmlException("Paragraph properties");
             if (format == null)
                 throw new ArgumentException("Paragraph Format");
-            if (reader.IsEmptyElement)
-                return;
-            reader.Read();
-            c_AUX(reader);
-            while (!reader.EOF && !(reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "pPr"))
-            {
-                if (reader.NodeType == XmlNodeType.Element)
-                {
-                    switch (reader.LocalName)
-                    {
-                        case "spacing": ReadSpacing(reader, format); break;
-                        case "ind": ReadIndentation(reader, format); break;
-                        case "jc": ReadJustification(reader, format); break;
-                        case "shd": ReadShading(reader, format); break;
-                        case "pBdr": ReadBorderCollection(reader, format.Borders); break;
-                        case "keepNext": format.KeepFollow = c_T0X(reader); break;
-                        case "keepLines": format.Keep = c_T0X(reader); break;
-                        case "pageBreakBefore": format.PageBreakBefore = c_T0X(reader); break;
-                        case "widowControl": format.WidowControl = c_T0X(reader); break;
-                        case "bidi": format.Bidi = c_T0X(reader); break;
-                        default:
-                            if (!reader.IsEmptyElement)
-                            {
-                                reader.Skip();
-                                c_AUX(reader);
-                                continue;
-                            }
-                            break;
-                    }
-                }
-                reader.Read();
-                c_AUX(reader);
-            }
+            c_S1Z(reader, format);
         }
 
         // The text of the element the reader is on; the reader is left after it.
