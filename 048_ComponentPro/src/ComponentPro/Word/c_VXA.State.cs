@@ -59,7 +59,8 @@ namespace ComponentPro.Word
         private List<int> c_NMY = new List<int>();
 
         /// <summary>
-        /// A paragraph held back to go before, or (with pendingIntoNext set) its first item into, the next body item (c_Z8Z).
+        /// A paragraph held back to go before, or (with pendingIntoNext set) its first item into, the next body item
+        /// (c_Z8Z).
         /// </summary>
         private Paragraph pendingParagraph;
         private bool pendingIntoNext;
@@ -355,8 +356,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// After the item before index is written: a held-back paragraph (pendingParagraph) goes into the items, its first item
-        /// into the next paragraph when pendingIntoNext asks so, else the paragraph itself before the next item (or at the end).
+        /// After the item before index is written: a held-back paragraph (pendingParagraph) goes into the items, its
+        /// first item into the next paragraph when pendingIntoNext asks so, else the paragraph itself before the next
+        /// item (or at the end).
         /// Both are cleared, so a second call does nothing.
         /// </summary>
         private void c_Z8Z(BodyItemCollection items, int index)
