@@ -158,25 +158,39 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes a run's properties (rPr) the format itself sets (c_FFX; what it inherits is left to its style and
-        /// the document defaults), in schema order: font, toggles (written off too where the format turns one off),
-        /// colour, spacing, position, sizes in half points, underline, shading, vertical alignment. A null format
-        /// writes nothing.
+        /// the document defaults), in schema order: character style, fonts, toggles (written off too where the format
+        /// turns one off), colour, spacing, position, sizes in half points, underline, shading, vertical alignment.
+        /// A null format writes nothing.
         /// </summary>
         private void c_VA0(CharacterFormat format)
         {
             if (format == null)
                 return;
             c_FGR.WriteStartElement("rPr", WordprocessingNamespace);
-            if (format.c_FFX(2) && !string.IsNullOrEmpty(format.FontName))
+            if (!string.IsNullOrEmpty(format.CharStyleName))
+                WriteValueElement("rStyle", GetStyleId(format.CharStyleName));
+            if (format.c_FFX(2) || format.c_FFX(68) || format.c_FFX(69) || format.c_FFX(61))
             {
+                // The ASCII and complex-script fonts fall back on the run's font; the East Asian one is written
+                // only when set.
                 c_FGR.WriteStartElement("rFonts", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, format.FontName);
-                c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, format.FontName);
-                c_FGR.WriteAttributeString("cs", WordprocessingNamespace, format.FontName);
+                string ascii = format.c_FFX(68) ? format.FontNameAscii : format.FontName;
+                if (!string.IsNullOrEmpty(ascii))
+                {
+                    c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
+                    c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
+                }
+                if (format.c_FFX(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
+                    c_FGR.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
+                string complex = format.c_FFX(61) ? format.FontNameBidi : format.FontName;
+                if (!string.IsNullOrEmpty(complex))
+                    c_FGR.WriteAttributeString("cs", WordprocessingNamespace, complex);
                 c_FGR.WriteEndElement();
             }
             WriteSetToggle(format, 4, "b", format.Bold);
+            WriteSetToggle(format, 59, "bCs", format.BoldBidi);
             WriteSetToggle(format, 5, "i", format.Italic);
+            WriteSetToggle(format, 60, "iCs", format.ItalicBidi);
             WriteSetToggle(format, 54, "caps", format.AllCaps);
             WriteSetToggle(format, 55, "smallCaps", format.SmallCaps);
             WriteSetToggle(format, 6, "strike", format.Strikeout);
