@@ -68,6 +68,9 @@ namespace ComponentPro.Word
         /// <summary>The id of the next revision mark (c_UC0).</summary>
         private int revisionId;
 
+        /// <summary>The ids bookmarkStart and bookmarkEnd share, by bookmark name (c_JA0).</summary>
+        private Dictionary<string, int> bookmarkIds = new Dictionary<string, int>();
+
         internal c_VXA(WordDocument document)
         {
             c_E7Q = document;
@@ -297,7 +300,8 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes a body item: a table through c_KA0, a paragraph with its properties and runs (text, tabs, breaks,
-        /// note references). A paragraph whose format breaks the page after it hands the break on first (c_HC0).
+        /// symbols, note references) and bookmarks. A paragraph whose format breaks the page after it hands the break
+        /// on first (c_HC0).
         /// </summary>
         private void c_JA0(BodyItem item, bool isNested)
         {
@@ -347,6 +351,34 @@ namespace ComponentPro.Word
                             c_FGR.WriteEndElement();
                         }
                     }
+                    c_FGR.WriteEndElement();
+                }
+                else if (paragraphItem is Symbol)
+                {
+                    // The character as "F0" and its code in upper-case hex: 0x2A is "F02A".
+                    Symbol symbol = paragraphItem as Symbol;
+                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
+                    c_VA0(symbol.CharacterFormat);
+                    c_FGR.WriteStartElement("sym", WordprocessingNamespace);
+                    c_FGR.WriteAttributeString("font", WordprocessingNamespace, symbol.FontName);
+                    c_FGR.WriteAttributeString("char", WordprocessingNamespace, "F0" + Convert.ToString(symbol.CharacterCode, 16).ToUpper());
+                    c_FGR.WriteEndElement();
+                    c_FGR.WriteEndElement();
+                }
+                else if (paragraphItem is BookmarkStart || paragraphItem is BookmarkEnd)
+                {
+                    bool start = paragraphItem is BookmarkStart;
+                    string name = start ? (paragraphItem as BookmarkStart).Name : (paragraphItem as BookmarkEnd).Name;
+                    int id;
+                    if (!bookmarkIds.TryGetValue(name, out id))
+                    {
+                        id = bookmarkIds.Count;
+                        bookmarkIds.Add(name, id);
+                    }
+                    c_FGR.WriteStartElement(start ? "bookmarkStart" : "bookmarkEnd", WordprocessingNamespace);
+                    c_FGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+                    if (start)
+                        c_FGR.WriteAttributeString("name", WordprocessingNamespace, name);
                     c_FGR.WriteEndElement();
                 }
                 else if (paragraphItem is Break)
