@@ -400,8 +400,9 @@ internal partial class c_VXA
 		{
 			return true;
 		}
-		// Apart from the names above, a style whose c_YPW is 0 is also treated as default.
-		if (style.c_YPW == 0)
+		// Apart from the names above, a style whose built-in identifier (c_OQW) is 0, Normal's, is also
+		// treated as default.
+		if (style.c_OQW == 0)
 		{
 			return true;
 		}
