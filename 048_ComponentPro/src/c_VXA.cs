@@ -526,11 +526,11 @@ internal partial class c_VXA
 			}
 			c_FGR.WriteEndElement();
 		}
-		if (!string.IsNullOrEmpty(style.c_F4W))
+		if (!string.IsNullOrEmpty(style.LinkedStyleName))
 		{
 			c_FGR.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// The link value only has its spaces removed. It is not looked up in c_ZSX.
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.c_F4W.Replace(" ", string.Empty));
+			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.LinkedStyleName.Replace(" ", string.Empty));
 			c_FGR.WriteEndElement();
 		}
 		if (style.c_W3W)
