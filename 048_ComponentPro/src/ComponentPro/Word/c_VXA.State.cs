@@ -59,13 +59,17 @@ namespace ComponentPro.Word
         private List<int> c_NMY = new List<int>();
 
         /// <summary>
-        /// A paragraph held back to go before, or (with pendingIntoNext set) its first item into, the next body item (c_Z8Z).
+        /// A paragraph held back to go before, or (with pendingIntoNext set) its first item into, the next body item
+        /// (c_Z8Z).
         /// </summary>
         private Paragraph pendingParagraph;
         private bool pendingIntoNext;
 
         /// <summary>The id of the next revision mark (c_UC0).</summary>
         private int revisionId;
+
+        /// <summary>The ids bookmarkStart and bookmarkEnd share, by bookmark name (c_JA0).</summary>
+        private Dictionary<string, int> bookmarkIds = new Dictionary<string, int>();
 
         internal c_VXA(WordDocument document)
         {
@@ -157,25 +161,39 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes a run's properties (rPr) the format itself sets (c_FFX; what it inherits is left to its style and
-        /// the document defaults), in schema order: font, toggles (written off too where the format turns one off),
-        /// colour, spacing, position, sizes in half points, underline, shading, vertical alignment. A null format
-        /// writes nothing.
+        /// the document defaults), in schema order: character style, fonts, toggles (written off too where the format
+        /// turns one off), colour, spacing, position, sizes in half points, underline, shading, vertical alignment.
+        /// A null format writes nothing.
         /// </summary>
         private void c_VA0(CharacterFormat format)
         {
             if (format == null)
                 return;
             c_FGR.WriteStartElement("rPr", WordprocessingNamespace);
-            if (format.c_FFX(2) && !string.IsNullOrEmpty(format.FontName))
+            if (!string.IsNullOrEmpty(format.CharStyleName))
+                WriteValueElement("rStyle", GetStyleId(format.CharStyleName));
+            if (format.c_FFX(2) || format.c_FFX(68) || format.c_FFX(69) || format.c_FFX(61))
             {
+                // The ASCII and complex-script fonts fall back on the run's font; the East Asian one is written
+                // only when set.
                 c_FGR.WriteStartElement("rFonts", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, format.FontName);
-                c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, format.FontName);
-                c_FGR.WriteAttributeString("cs", WordprocessingNamespace, format.FontName);
+                string ascii = format.c_FFX(68) ? format.FontNameAscii : format.FontName;
+                if (!string.IsNullOrEmpty(ascii))
+                {
+                    c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
+                    c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
+                }
+                if (format.c_FFX(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
+                    c_FGR.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
+                string complex = format.c_FFX(61) ? format.FontNameBidi : format.FontName;
+                if (!string.IsNullOrEmpty(complex))
+                    c_FGR.WriteAttributeString("cs", WordprocessingNamespace, complex);
                 c_FGR.WriteEndElement();
             }
             WriteSetToggle(format, 4, "b", format.Bold);
+            WriteSetToggle(format, 59, "bCs", format.BoldBidi);
             WriteSetToggle(format, 5, "i", format.Italic);
+            WriteSetToggle(format, 60, "iCs", format.ItalicBidi);
             WriteSetToggle(format, 54, "caps", format.AllCaps);
             WriteSetToggle(format, 55, "smallCaps", format.SmallCaps);
             WriteSetToggle(format, 6, "strike", format.Strikeout);
@@ -282,7 +300,8 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes a body item: a table through c_KA0, a paragraph with its properties and runs (text, tabs, breaks,
-        /// note references). A paragraph whose format breaks the page after it hands the break on first (c_HC0).
+        /// symbols, note references) and bookmarks. A paragraph whose format breaks the page after it hands the break
+        /// on first (c_HC0).
         /// </summary>
         private void c_JA0(BodyItem item, bool isNested)
         {
@@ -334,6 +353,34 @@ namespace ComponentPro.Word
                     }
                     c_FGR.WriteEndElement();
                 }
+                else if (paragraphItem is Symbol)
+                {
+                    // The character as "F0" and its code in upper-case hex: 0x2A is "F02A".
+                    Symbol symbol = paragraphItem as Symbol;
+                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
+                    c_VA0(symbol.CharacterFormat);
+                    c_FGR.WriteStartElement("sym", WordprocessingNamespace);
+                    c_FGR.WriteAttributeString("font", WordprocessingNamespace, symbol.FontName);
+                    c_FGR.WriteAttributeString("char", WordprocessingNamespace, "F0" + Convert.ToString(symbol.CharacterCode, 16).ToUpper());
+                    c_FGR.WriteEndElement();
+                    c_FGR.WriteEndElement();
+                }
+                else if (paragraphItem is BookmarkStart || paragraphItem is BookmarkEnd)
+                {
+                    bool start = paragraphItem is BookmarkStart;
+                    string name = start ? (paragraphItem as BookmarkStart).Name : (paragraphItem as BookmarkEnd).Name;
+                    int id;
+                    if (!bookmarkIds.TryGetValue(name, out id))
+                    {
+                        id = bookmarkIds.Count;
+                        bookmarkIds.Add(name, id);
+                    }
+                    c_FGR.WriteStartElement(start ? "bookmarkStart" : "bookmarkEnd", WordprocessingNamespace);
+                    c_FGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+                    if (start)
+                        c_FGR.WriteAttributeString("name", WordprocessingNamespace, name);
+                    c_FGR.WriteEndElement();
+                }
                 else if (paragraphItem is Break)
                 {
                     c_FGR.WriteStartElement("r", WordprocessingNamespace);
@@ -355,8 +402,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// After the item before index is written: a held-back paragraph (pendingParagraph) goes into the items, its first item
-        /// into the next paragraph when pendingIntoNext asks so, else the paragraph itself before the next item (or at the end).
+        /// After the item before index is written: a held-back paragraph (pendingParagraph) goes into the items, its
+        /// first item into the next paragraph when pendingIntoNext asks so, else the paragraph itself before the next
+        /// item (or at the end).
         /// Both are cleared, so a second call does nothing.
         /// </summary>
         private void c_Z8Z(BodyItemCollection items, int index)
