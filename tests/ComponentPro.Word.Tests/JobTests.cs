@@ -1,6 +1,3 @@
-// WORD_MODEL: this file needs WordDocument, which the unit's build does not have yet. The symbol goes away (with
-// its #if and #endif) once the unit builds as a whole.
-#if WORD_MODEL
 using System;
 using System.Collections;
 using System.Data;
@@ -542,4 +539,3 @@ namespace ComponentPro.Word.Tests
         }
     }
 }
-#endif
