@@ -33,10 +33,11 @@ internal partial class c_VXA
 	private void WriteFootnoteProperties(Section section)
 	{
 		c_FGR.WriteStartElement("footnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		// numFmt, then pos, then numRestart, then numStart is the element order used inside
-		// footnotePr.
-		WriteNumberFormat(section, isFootnote: true);
+		// pos, then numFmt, then numStart, then numRestart is the element order the schema gives
+		// footnotePr (CT_FtnProps).
 		WriteFootnotePosition();
+		WriteNumberFormat(section, isFootnote: true);
+		WriteValueElement("numStart", section.Document.InitialFootnoteNumber.ToString());
 		// A rule other than per page or per section writes no numRestart, which leaves numbering
 		// continuous.
 		if (section.Document.RestartIndexForFootnotes == FootnoteNumberingRule.RestartPage)
@@ -47,7 +48,6 @@ internal partial class c_VXA
 		{
 			WriteValueElement("numRestart", "eachSect");
 		}
-		WriteValueElement("numStart", section.Document.InitialFootnoteNumber.ToString());
 		c_FGR.WriteEndElement();
 	}
 
@@ -82,12 +82,12 @@ internal partial class c_VXA
 	{
 		c_FGR.WriteStartElement("endnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		WriteNumberFormat(section, isFootnote: false);
+		WriteValueElement("numStart", section.Document.InitialEndnoteNumber.ToString());
 		// Endnotes can only restart per section, so no eachPage value is written for them.
 		if (section.Document.RestartIndexForEndnote == EndnoteNumberingRule.RestartSection)
 		{
 			WriteValueElement("numRestart", "eachSect");
 		}
-		WriteValueElement("numStart", section.Document.InitialEndnoteNumber.ToString());
 		c_FGR.WriteEndElement();
 	}
 
