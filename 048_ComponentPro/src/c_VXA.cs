@@ -552,29 +552,11 @@ internal partial class c_VXA
 		{
 			ParagraphStyle paragraphStyle = style as ParagraphStyle;
 			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			// A stored value of zero or more is written as it stands. Otherwise numbering comes
-			// from the list format. When c_J7W is set, 0 is written with level -1. A level above 0
-			// with no list is written with -1 as the first argument.
-			if (paragraphStyle.c_NAZ >= 0)
-			{
-				c_Y7W(paragraphStyle.c_NAZ, paragraphStyle.c_OAZ);
-			}
-			else if (paragraphStyle.ListFormat.CurrentListStyle != null || paragraphStyle.ListFormat.c_J7W)
-			{
-				int num = 0;
-				int ilvl = -1;
-				if (!paragraphStyle.ListFormat.c_J7W)
-				{
-					num = c_QAZ(paragraphStyle.ListFormat);
-					ilvl = paragraphStyle.ListFormat.ListLevelNumber;
-				}
-				c_Y7W(num, ilvl);
-			}
-			else if (paragraphStyle.ListFormat.ListLevelNumber > 0)
-			{
-				c_Y7W(-1, paragraphStyle.ListFormat.ListLevelNumber);
-			}
+			// The style's numbering is written by c_PA0 at its place among the properties
+			// (WriteStyleNumbering).
+			numberingStyle = paragraphStyle;
 			c_PA0(paragraphStyle.ParagraphFormat, null);
+			numberingStyle = null;
 			c_FGR.WriteEndElement();
 			// Character properties follow pPr, in keeping with the rPr-after-pPr order inside a
 			// style.
@@ -589,6 +571,36 @@ internal partial class c_VXA
 			c_VA0(style.CharacterFormat);
 		}
 		c_FGR.WriteEndElement();
+	}
+
+	/// <summary>
+	/// A paragraph style's numbering (numPr), which c_PA0 writes at its place among the style's
+	/// paragraph properties.
+	/// </summary>
+	private void WriteStyleNumbering(ParagraphStyle paragraphStyle)
+	{
+		// A stored value of zero or more is written as it stands. Otherwise numbering comes
+		// from the list format. When c_J7W is set, 0 is written with level -1. A level above 0
+		// with no list is written with -1 as the first argument.
+		if (paragraphStyle.c_NAZ >= 0)
+		{
+			c_Y7W(paragraphStyle.c_NAZ, paragraphStyle.c_OAZ);
+		}
+		else if (paragraphStyle.ListFormat.CurrentListStyle != null || paragraphStyle.ListFormat.c_J7W)
+		{
+			int num = 0;
+			int ilvl = -1;
+			if (!paragraphStyle.ListFormat.c_J7W)
+			{
+				num = c_QAZ(paragraphStyle.ListFormat);
+				ilvl = paragraphStyle.ListFormat.ListLevelNumber;
+			}
+			c_Y7W(num, ilvl);
+		}
+		else if (paragraphStyle.ListFormat.ListLevelNumber > 0)
+		{
+			c_Y7W(-1, paragraphStyle.ListFormat.ListLevelNumber);
+		}
 	}
 
 	private void WriteTableStyleProperties(c_A1A tableStyle)

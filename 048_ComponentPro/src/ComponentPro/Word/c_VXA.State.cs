@@ -68,6 +68,9 @@ namespace ComponentPro.Word
         /// <summary>The id of the next revision mark (c_UC0).</summary>
         private int revisionId;
 
+        /// <summary>The paragraph style whose properties WriteStyle has c_PA0 write (with its numbering), or null.</summary>
+        private ParagraphStyle numberingStyle;
+
         /// <summary>The ids bookmarkStart and bookmarkEnd share, by bookmark name (c_JA0).</summary>
         private Dictionary<string, int> bookmarkIds = new Dictionary<string, int>();
 
@@ -233,9 +236,9 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes the paragraph properties the format itself sets (c_FFX) inside the pPr the caller opened, in
-        /// schema order: keep with next, keep lines, page break before, widow control, a paragraph's list (numPr; a
-        /// style's list the style writer writes itself), right-to-left, spacing (twips; a multiple in 240ths of a
-        /// line), indentation and alignment.
+        /// schema order: keep with next, keep lines, page break before, widow control, the paragraph's or style's
+        /// list (numPr; a style's through WriteStyleNumbering), right-to-left, spacing (twips; a multiple in 240ths
+        /// of a line), indentation and alignment.
         /// </summary>
         private void c_PA0(ParagraphFormat format, Paragraph paragraph)
         {
@@ -247,6 +250,8 @@ namespace ComponentPro.Word
             WriteSetToggle(format, ParagraphFormat.c_KDZ, "widowControl", format.WidowControl);
             if (paragraph != null && paragraph.ListFormat.CurrentListStyle != null)
                 c_Y7W(c_QAZ(paragraph.ListFormat), paragraph.ListFormat.ListLevelNumber);
+            else if (paragraph == null && numberingStyle != null)
+                WriteStyleNumbering(numberingStyle);
             WriteSetToggle(format, ParagraphFormat.c_NEY, "bidi", format.Bidi);
 
             bool before = format.c_FFX(ParagraphFormat.c_AEZ);
@@ -680,11 +685,20 @@ namespace ComponentPro.Word
             c_FGR.WriteEndElement();
         }
 
-        /// <summary>A table style's cell properties (tcPr): borders, shading, no-wrap, margins, vertical alignment.</summary>
+        /// <summary>
+        /// A table style's cell properties (tcPr): shading, no-wrap, margins, vertical alignment; the schema gives the
+        /// whole style's tcPr no borders (the table's borders are its tblBorders).
+        /// </summary>
         private void c_HE0(c_LZA format)
         {
+            WriteStyleCellProperties(format, false);
+        }
+
+        // A table style's or one of its conditional formats' cell properties; only the latter take borders.
+        private void WriteStyleCellProperties(c_LZA format, bool borders)
+        {
             c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
-            if (format.c_VFX(1) && !format.c_N4X.c_LVX)
+            if (borders && format.c_VFX(1) && !format.c_N4X.c_LVX)
             {
                 c_FGR.WriteStartElement("tcBorders", WordprocessingNamespace);
                 WriteBorders(format.c_N4X, false);
@@ -721,7 +735,7 @@ namespace ComponentPro.Word
             if (!conditionalStyle.c_OCY.c_LVX)
                 c_GE0(conditionalStyle.c_OCY);
             if (!conditionalStyle.c_QCY.c_LVX)
-                c_HE0(conditionalStyle.c_QCY);
+                WriteStyleCellProperties(conditionalStyle.c_QCY, true);
             c_FGR.WriteEndElement();
         }
 
