@@ -731,7 +731,7 @@ namespace ComponentPro.Word
             }
             else if (item is TextRange)
             {
-                c_VGR.WriteStartElement("w:r");
+                c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 this.c_MB0((item as TextRange).CharacterFormat);
                 this.c_KC0(item);
 
