@@ -199,6 +199,7 @@ namespace ComponentPro.Word
         private void SetCode(string target, bool local)
         {
             linkField.c_KXW = "HYPERLINK " + (local ? "\\l " : string.Empty) + "\"" + (target ?? string.Empty) + "\"";
+            linkField.ParseFieldCode(linkField.c_KXW);
         }
     }
 }
