@@ -22,7 +22,7 @@ namespace ComponentPro.Word
         bool c_F1A.c_YPW(Type enumType, out Enum value) { return TryReadEnumType(enumType, out value); }
         bool c_F1A.c_EV4(object value) { return ReadObject(value); }
         object c_F1A.c_EV4(Type type) { return ReadObject(type); }
-        string c_F1A.c_EY3() { return ReadContent(); }
+        string c_F1A.c_EY3() { return BaseReader.ReadString(); }
         byte[] c_F1A.c_MU1() { return ReadBase64(); }
         XmlReader c_F1A.c_DX1 { get { return BaseReader; } }
         c_D1A c_F1A.c_Q34 { get { return Deserializer; } }

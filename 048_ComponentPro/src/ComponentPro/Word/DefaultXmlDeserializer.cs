@@ -366,7 +366,7 @@ namespace ComponentPro.Word
                     {
                         // The reader is still on the item's start tag here, so CreateItem can
                         // inspect it. If null is returned, ReadNode skips the element.
-                        SerializableNode item = collection.CreateSerializingElement(this) as SerializableNode;
+                        SerializableNode item = collection.LoadItem(this);
                         ReadNode(item);
                     }
                     else

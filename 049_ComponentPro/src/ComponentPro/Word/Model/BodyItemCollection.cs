@@ -34,5 +34,18 @@ namespace ComponentPro.Word
         {
             get { return bodyItemTypes; }
         }
+
+        /// <summary>
+        /// In the XML format each item is a "paragraph" element, read back as a paragraph.
+        /// </summary>
+        internal override string GetElementName()
+        {
+            return "paragraph";
+        }
+
+        internal override OwnerHolder CreateSerializingElement(ReadingContext context)
+        {
+            return new Paragraph(Document);
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// The child nodes of a composite node: adding a node makes the collection's owner its owner, and the
     /// handlers registered (the typed subsets, EntitySubsetCollection) hear of each change.
     /// </summary>
-    public class NodeCollection : CollectionImpl, INodeCollection
+    public class NodeCollection : ComponentPro.Word.XML.SerializableNodeCollection, INodeCollection
     {
         /// <summary>What changed in a collection.</summary>
         public enum ChangeItemsType
@@ -25,6 +25,20 @@ namespace ComponentPro.Word
 
         internal NodeCollection(WordDocument doc, OwnerHolder owner) : base(doc, owner)
         {
+        }
+
+        /// <summary>
+        /// The element of an item in the XML format, and the item a reader creates for it: a plain node collection
+        /// (a section's child nodes) is not stored, the typed ones name and create their items.
+        /// </summary>
+        internal override string GetElementName()
+        {
+            return null;
+        }
+
+        internal override OwnerHolder CreateSerializingElement(ReadingContext context)
+        {
+            return null;
         }
 
         /// <summary>

@@ -768,5 +768,34 @@ namespace ComponentPro.Word
         }
 
         #endregion
+
+        /// <summary>
+        /// The parts the XML format keeps of a paragraph: its formats and its items; its style by name.
+        /// </summary>
+        internal override void c_LU1()
+        {
+            c_K1A.c_SNH("paragraph-format", ParagraphFormat);
+            c_K1A.c_SNH("list-format", ListFormat);
+            c_K1A.c_SNH("character-format", ParagraphBreakFormat);
+            c_K1A.c_SNH("items", items);
+        }
+
+        internal override void c_EU1(c_C1A writer)
+        {
+            base.c_EU1(writer);
+            if (styleName != null)
+            {
+                writer.c_FU1("style", styleName);
+            }
+        }
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            base.c_XT1(reader);
+            if (reader.c_YT1("style"))
+            {
+                styleName = reader.c_YHE("style");
+            }
+        }
     }
 }

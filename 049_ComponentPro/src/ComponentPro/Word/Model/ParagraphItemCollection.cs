@@ -45,5 +45,21 @@ namespace ComponentPro.Word
         {
             get { return paragraphItemTypes; }
         }
+
+        /// <summary>
+        /// In the XML format each item is an "item" element: its "type" attribute (a ParagraphItemType, which the
+        /// items other than text ranges write) tells what the reader creates; a text range writes none.
+        /// </summary>
+        internal override string GetElementName()
+        {
+            return "item";
+        }
+
+        internal override OwnerHolder CreateSerializingElement(ReadingContext context)
+        {
+            string type = context.GetAttribute("type");
+            return Document.CreateParagraphItem(type == null ? ParagraphItemType.TextRange
+                : (ParagraphItemType)Enum.Parse(typeof(ParagraphItemType), type));
+        }
     }
 }

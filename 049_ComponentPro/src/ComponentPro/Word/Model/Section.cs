@@ -247,5 +247,14 @@ namespace ComponentPro.Word
             body.Tables.Add(table);
             return table;
         }
+
+        /// <summary>
+        /// The parts the XML format keeps of a section: its page setup and its body.
+        /// </summary>
+        internal override void c_LU1()
+        {
+            c_K1A.c_SNH("page-setup", PageSetup);
+            c_K1A.c_SNH("body", body);
+        }
     }
 }
