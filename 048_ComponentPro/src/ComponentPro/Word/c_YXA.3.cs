@@ -530,16 +530,16 @@ namespace ComponentPro.Word
         /// </summary>
         void c_WB0(TableOfContent toc)
         {
-            c_VGR.WriteStartElement("w:r");
+            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_MB0(toc.c_K2W.CharacterFormat);
-            c_VGR.WriteStartElement("w:fldChar");
-            c_VGR.WriteAttributeString("w:fldCharType", "begin");
+            c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
 
-            c_VGR.WriteStartElement("w:r");
+            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_MB0(toc.c_K2W.CharacterFormat);
-            c_VGR.WriteStartElement("w:instrText");
+            c_VGR.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteString(this.c_MC0(FieldType.FieldTOC));
             // c_J2W is called before c_QFX is read, so the switch text reflects the TOC's current
             // settings.
