@@ -122,9 +122,11 @@ internal class RtfTokenReader
             return token + currentChar;
         }
 
+        // A word of letters (and its numeric parameter) also ends at any other character, as "\u171?" or "\b0,".
         while (currentChar != ' ' && currentChar != closeBrace && currentChar != backslash &&
                currentChar != openBrace && currentChar != ';' && currentChar != carriageReturn &&
-               currentChar != lineFeed)
+               currentChar != lineFeed &&
+               (token.Length < 2 || !char.IsLetter(token[1]) || char.IsLetterOrDigit(currentChar) || currentChar == '-'))
         {
             token = token + currentChar;
             currentChar = reader.c_GRG();

@@ -633,6 +633,11 @@ namespace ComponentPro.Word
             {
                 text = TrimLeadingSpace(text);
             }
+            // A \uN's fallback written as a plain '?' stands for the character as its \'3f form does.
+            if (text != null && text.StartsWith("?") && m_previousToken == m_lastControlWord && m_lastKeyword == "u")
+            {
+                text = DecodeHexChar("'3f" + text.Substring(1));
+            }
 
             if (m_inListText == false && text != null && m_inPnText != true)
             {

@@ -5,8 +5,8 @@ using System.Text;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes the document as RTF: each paragraph a \par (bold and italic runs as \b and \i), each table row a \trowd
-    /// row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
+    /// Writes the document as RTF: each paragraph a \par (bold and italic runs as \b and \i, fields as \field), each
+    /// table row a \trowd row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
     /// </summary>
     internal class c_OV
     {
@@ -61,10 +61,27 @@ namespace ComponentPro.Word
         }
 
         // A paragraph in a cell ends with the \cell that follows it, not with \par, unless more follow.
+        // A field (itself a text range) is a \field group: its code in \fldinst, the items up to its end in \fldrslt.
         private void WriteParagraph(TextWriter writer, Paragraph paragraph, bool inTable)
         {
+            int openFields = 0;
             foreach (Node item in paragraph.ChildNodes)
             {
+                WordField field = item as WordField;
+                if (field != null)
+                {
+                    string code = string.IsNullOrEmpty(field.c_KXW) ? c_S4A.c_AYW(field.FieldType) : field.c_KXW;
+                    writer.Write("{\\field{\\*\\fldinst " + Escape(code) + "}{\\fldrslt ");
+                    openFields++;
+                    continue;
+                }
+                FieldMark mark = item as FieldMark;
+                if (mark != null && mark.Type == FieldMarkType.FieldEnd && openFields > 0)
+                {
+                    writer.Write("}}");
+                    openFields--;
+                    continue;
+                }
                 TextRange range = item as TextRange;
                 if (range == null)
                     continue;
@@ -76,6 +93,8 @@ namespace ComponentPro.Word
                 writer.Write(Escape(range.Text));
                 writer.Write("}");
             }
+            for (; openFields > 0; openFields--)
+                writer.Write("}}");
             if (!inTable || paragraph.NextSibling != null)
                 writer.WriteLine("\\par");
         }
