@@ -61,7 +61,8 @@ namespace ComponentPro.Word
         }
 
         // A paragraph in a cell ends with the \cell that follows it, not with \par, unless more follow.
-        // A field (itself a text range) is a \field group: its code in \fldinst, the items up to its end in \fldrslt.
+        // A field (itself a text range) is a \field group: its code in \fldinst, in \fldrslt the items up to its end
+        // mark where a separator follows it (as the RTF reader appends one), else its own text (as the .doc reader's).
         private void WriteParagraph(TextWriter writer, Paragraph paragraph, bool inTable)
         {
             int openFields = 0;
@@ -72,7 +73,10 @@ namespace ComponentPro.Word
                 {
                     string code = string.IsNullOrEmpty(field.c_KXW) ? c_S4A.c_AYW(field.FieldType) : field.c_KXW;
                     writer.Write("{\\field{\\*\\fldinst " + Escape(code) + "}{\\fldrslt ");
-                    openFields++;
+                    if (field.NextSibling is FieldMark)
+                        openFields++;
+                    else
+                        writer.Write("{" + Escape(field.Text) + "}}}");
                     continue;
                 }
                 FieldMark mark = item as FieldMark;
