@@ -314,6 +314,11 @@ namespace ComponentPro.Word
                         //styl akapitu
                         AddParagraphStyle();
                     }
+                    else
+                    {
+                        // outside the tables a semicolon is text
+                        ProcessText(m_token);
+                    }
                 }
                 else if (m_token.StartsWith(Backslash))
                 {
@@ -599,7 +604,7 @@ namespace ComponentPro.Word
         /// <returns></returns>
         private string TrimLeadingSpace(string text)
         {
-            if (m_previousToken == "}" || m_tokenizer.c_Q60 == ComponentPro.Word.c_R1A.D)
+            if (m_previousToken == "}" || m_tokenizer.c_Q60 != ComponentPro.Word.c_R1A.C)
             {
                 return text;
             }
