@@ -907,6 +907,7 @@ namespace ComponentPro.Word
             MergeField mergeField = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldMergeField) as MergeField;
             mergeField.Text = fieldResult;
             mergeField.c_KXW = fieldCode;
+            mergeField.ParseFieldCode(fieldCode);
             ApplyCharacterFormat(mergeField.CharacterFormat, m_charFormat);
         }
 
