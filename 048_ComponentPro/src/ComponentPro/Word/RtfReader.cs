@@ -575,6 +575,7 @@ namespace ComponentPro.Word
                         m_isKnownField = false;
                     }
                     m_inField = false;
+                    m_nestedField = false;
                     m_inFieldResult = false;
                 }
             }
