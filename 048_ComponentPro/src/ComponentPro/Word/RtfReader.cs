@@ -314,6 +314,11 @@ namespace ComponentPro.Word
                         //styl akapitu
                         AddParagraphStyle();
                     }
+                    else
+                    {
+                        // outside the tables a semicolon is text
+                        ProcessText(m_token);
+                    }
                 }
                 else if (m_token.StartsWith(Backslash))
                 {
@@ -570,6 +575,7 @@ namespace ComponentPro.Word
                         m_isKnownField = false;
                     }
                     m_inField = false;
+                    m_nestedField = false;
                     m_inFieldResult = false;
                 }
             }
@@ -599,7 +605,7 @@ namespace ComponentPro.Word
         /// <returns></returns>
         private string TrimLeadingSpace(string text)
         {
-            if (m_previousToken == "}" || m_tokenizer.c_Q60 == ComponentPro.Word.c_R1A.D)
+            if (m_previousToken == "}" || m_tokenizer.c_Q60 != ComponentPro.Word.c_R1A.C)
             {
                 return text;
             }
@@ -632,6 +638,11 @@ namespace ComponentPro.Word
             if (text.StartsWith(" "))
             {
                 text = TrimLeadingSpace(text);
+            }
+            // A \uN's fallback written as a plain '?' stands for the character as its \'3f form does.
+            if (text != null && text.StartsWith("?") && m_previousToken == m_lastControlWord && m_lastKeyword == "u")
+            {
+                text = DecodeHexChar("'3f" + text.Substring(1));
             }
 
             if (m_inListText == false && text != null && m_inPnText != true)
@@ -897,6 +908,7 @@ namespace ComponentPro.Word
             MergeField mergeField = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldMergeField) as MergeField;
             mergeField.Text = fieldResult;
             mergeField.c_KXW = fieldCode;
+            mergeField.ParseFieldCode(fieldCode);
             ApplyCharacterFormat(mergeField.CharacterFormat, m_charFormat);
         }
 
