@@ -468,15 +468,18 @@ namespace ComponentPro.Word.Tests
 
             // The Orders relation names Customers, a group inside it that has no current row at that level: such a
             // relation is empty, and every order is listed under each employee; the Customers relation's second
-            // condition keeps an order's customer to the employee's own orders.
+            // condition keeps an order's customer to the employee's own orders. Where no customer matches, the
+            // filter gives no table and the Customers group stays as it is: the order's own fields fill it (its
+            // CustomerID) and the others are cleared.
             string text = Convert(path);
             Assert.DoesNotContain("Table", text);
             string[] perEmployee = text.Split(new[] { "Employee: " }, StringSplitOptions.None);
             Assert.Equal(3, perEmployee.Length);
             AssertInOrder(perEmployee[1], "Maria Anders (1000)", "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
-                "Order 5002", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
-            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Order 5002", "Customer 2001", "Order 5003");
-            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+").Cast<Match>().Select(m => m.Value).ToArray();
+                "Order 5002", "Customer 2001: , contact , ,", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
+            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Customer 2000: , contact , ,",
+                "Order 5002", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK", "Order 5003", "Customer 2001: , contact , ,");
+            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+(?=: [^,])").Cast<Match>().Select(m => m.Value).ToArray();
             Assert.Equal(new[] { "Customer 2000", "Customer 2001" }, customerLines(perEmployee[1]));
             Assert.Equal(new[] { "Customer 2001" }, customerLines(perEmployee[2]));
         }
