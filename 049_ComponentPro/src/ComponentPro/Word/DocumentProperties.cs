@@ -310,12 +310,12 @@ namespace ComponentPro.Word
             return Convert.ToDateTime(value);
         }
 
-        /// <summary>The type a value is stored as: 4-byte integer, double, bool, date or (by default) a string.</summary>
+        /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as c_BY1 writes it), bool, date or (by default) a string.</summary>
         internal static c_LU c_UW1(object value)
         {
             if (value is int || value is short || value is byte)
                 return c_LU.C;
-            if (value is double || value is float)
+            if (value is double || value is float || value is TimeSpan)
                 return c_LU.L;
             if (value is bool)
                 return c_LU.A;
