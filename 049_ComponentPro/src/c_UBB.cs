@@ -21,6 +21,7 @@ internal class c_UBB
     private readonly Stream table;
     private readonly Stream main;
     private readonly Stream data;
+    private readonly c_DDB fib;
     private byte[] keyBase;
 
     internal c_UBB(Stream tableStream, Stream mainStream, Stream dataStream, c_DDB fib)
@@ -28,6 +29,7 @@ internal class c_UBB
         table = tableStream;
         main = mainStream;
         data = dataStream;
+        this.fib = fib;
     }
 
     // The streams decrypted (c_CMC) or encrypted (c_AMC).
@@ -62,12 +64,15 @@ internal class c_UBB
         return true;
     }
 
-    // Decrypts the three streams with the key c_UHN accepted.
+    // Decrypts the three streams with the key c_UHN accepted; the FIB, read while its part past the first 68 bytes
+    // was still encrypted, is read again from the decrypted WordDocument stream.
     internal void c_CMC()
     {
         if (keyBase == null)
             throw new InvalidOperationException("The password has not been verified");
         c_D57 = Crypt(main, PlainMainLength);
+        fib.c_TYB(c_D57);
+        c_D57.Position = 0;
         c_C57 = Crypt(table, HeaderLength);
         c_ZCG = data == null ? null : Crypt(data, 0);
     }
