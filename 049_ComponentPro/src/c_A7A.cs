@@ -18,11 +18,13 @@ internal class c_A7A
     private ushort[] fonts = new ushort[3];
 
     /// <summary>
-    /// Creates an empty record of the given length.
+    /// Creates an empty record of the given length, its styles' fixed part 10 bytes long (the length new styles,
+    /// c_Z6A, are written with).
     /// </summary>
     internal c_A7A(ushort length)
     {
         data = new byte[length];
+        data[2] = 10;
     }
 
     /// <summary>
