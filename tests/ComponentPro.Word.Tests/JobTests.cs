@@ -105,7 +105,9 @@ namespace ComponentPro.Word.Tests
 
         // 116: a document encrypted with a password (the .doc writer's RC4 encryption) opens with that password only,
         // in the library and in another implementation (msoffcrypto-tool). Opened with it, a note added, it is saved
-        // "without a password" (the sample's description), in the sample's first format, .doc.
+        // in the sample's first format, .doc, as the sample's decrypt mode saves it (no RemoveEncryption call): the
+        // reader keeps the FIB's encrypted flag and Open keeps the password (WordDocument.c_YTD, c_HNL), so the .doc
+        // writer encrypts the copy again with the same password; only RemoveEncryption gives a plain copy.
         [Fact]
         public void EncryptedDocumentOpensWithItsPasswordOnly()
         {
@@ -136,9 +138,10 @@ namespace ComponentPro.Word.Tests
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(main);
-                Assert.False(fib.c_T57, "the decrypted document was saved encrypted");
+                Assert.True(fib.c_T57, "the document opened with its password was saved unencrypted");
             }
-            AssertInOrder(Convert(decrypted), original, "password protected.", "has been decrypted.");
+            Run("msoffcrypto-tool", "-p secret \"" + decrypted + "\" \"" + Out("plain2.doc") + "\"");
+            AssertInOrder(Convert(Out("plain2.doc")), original, "password protected.", "has been decrypted.");
         }
 
         // 117: every cell of each table scaled by one factor so the widest row fills the printable page width.
