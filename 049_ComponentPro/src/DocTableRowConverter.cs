@@ -763,7 +763,6 @@ internal static class DocTableRowConverter
                 descr.c_FX0 = cell.c_FX0; 
         }
         
-        // Requires c_FC3 to be non-null here, unlike ImportProperty, which checks for it.
         descriptor.c_FC3.c_AAL = row.RowFormat.BackColor;
 
         if (row.Height > 0)

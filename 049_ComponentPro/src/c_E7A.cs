@@ -36,11 +36,12 @@ internal class c_E7A
     {
     }
 
-    /// <summary>A row of one cell as wide as the table.</summary>
-    internal c_E7A(int tableWidth)
+    /// <summary>A new row of the given count of cells (c_CDB's callers pass the row's cell count), with its row
+    /// shading (DocTableRowConverter.Import fills it).</summary>
+    internal c_E7A(int cellCount)
     {
-        SetCellCount(1);
-        boundaries[1] = (short)tableWidth;
+        SetCellCount(cellCount);
+        c_FC3 = new c_V5A();
     }
 
     /// <summary>The row properties that the sprms hold.</summary>
