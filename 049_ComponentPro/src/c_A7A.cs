@@ -18,11 +18,13 @@ internal class c_A7A
     private ushort[] fonts = new ushort[3];
 
     /// <summary>
-    /// Creates an empty record of the given length.
+    /// Creates an empty record of the given length, for styles with the 10-byte fixed part that new styles
+    /// (c_Z6A) are written with.
     /// </summary>
     internal c_A7A(ushort length)
     {
         data = new byte[length];
+        Buffer.BlockCopy(BitConverter.GetBytes((ushort)10), 0, data, 2, 2);
     }
 
     /// <summary>
