@@ -6,6 +6,18 @@ using System.Collections.Generic;
 /// </summary>
 internal class c_EWA<TKey, TValue> : SortedList<TKey, TValue>
 {
+    /// <summary>The value under the key, or the default (null) where the key is missing: the callers test the
+    /// value for null (a shape's options, c_O9A, looked up by property id).</summary>
+    internal new TValue this[TKey key]
+    {
+        get
+        {
+            TValue value;
+            TryGetValue(key, out value);
+            return value;
+        }
+        set { base[key] = value; }
+    }
 }
 
 /// <summary>
