@@ -6,8 +6,8 @@ using ComponentPro.Word;
 /// <summary>
 /// The document properties (DOP) as the table stream holds them. The bytes read are kept and written back;
 /// the fields of the base part that the model reads and sets (facing pages, footnote and endnote positions,
-/// restarts and starting numbers, the default tab width) are taken from and put into them; the others
-/// (view, zoom, protection, compatibility flags) are kept beside.
+/// restarts and starting numbers, the default tab width, the protection) are taken from and put into them; the
+/// others (view, zoom, compatibility flags) are kept beside.
 /// </summary>
 [CLSCompliant(false)]
 internal class c_O4A
@@ -63,6 +63,10 @@ internal class c_O4A
         c_K71 = (byte)(endnotes & 3);
         c_Q71 = endnotes >> 2;
         c_M71 = (byte)(c_Y6W[0x36] & 3);
+        // The protection: fLockAtn (comments), fProtEnabled (form fields), fLockRev (revisions).
+        if ((c_Y6W[7] & 0x40) != 0) c_GJX = ProtectionType.AllowOnlyRevisions;
+        else if ((c_Y6W[6] & 0x10) != 0) c_GJX = ProtectionType.AllowOnlyComments;
+        else if ((c_Y6W[7] & 0x02) != 0) c_GJX = ProtectionType.AllowOnlyFormFields;
     }
 
     /// <summary>A record of the default size with its fields zero.</summary>
@@ -82,6 +86,9 @@ internal class c_O4A
             BitConverter.GetBytes(c_KG1).CopyTo(data, 0x0A);
             BitConverter.GetBytes((ushort)((c_K71 & 3) | (c_Q71 << 2))).CopyTo(data, 0x34);
             data[0x36] = (byte)((data[0x36] & ~3) | (c_M71 & 3));
+            data[6] = (byte)((data[6] & ~0x10) | (c_GJX == ProtectionType.AllowOnlyComments ? 0x10 : 0));
+            data[7] = (byte)((data[7] & ~0x42) | (c_GJX == ProtectionType.AllowOnlyFormFields ? 0x02 : 0)
+                | (c_GJX == ProtectionType.AllowOnlyRevisions ? 0x40 : 0));
             if (words > 0) BitConverter.GetBytes(words).CopyTo(data, 0x26);
             if (characters > 0) BitConverter.GetBytes(characters).CopyTo(data, 0x2A);
             if (pages > 0) BitConverter.GetBytes((short)pages).CopyTo(data, 0x2E);
