@@ -573,7 +573,7 @@ internal partial class c_EXA
                         c_JUX(reader, table);
                         break;
                     case "sectPr":
-                        ReadSectionProperty(reader, c_U7Q.LastSection);
+                        c_J0Z(reader, new c_EXA.c_VXA(ReadSectionProperty), (INode)c_U7Q.LastSection);
                         break;
                     case "bookmarkStart":
                         c_MUX(reader, null);
