@@ -271,6 +271,8 @@ internal class c_G4A : c_J4A
     internal bool c_VXW { get { return c_NY2.c_AC3(0x080A, false); } set { c_NY2.c_TMG(0x080A, value); } }
     /// <summary>The run's mark has data in the data stream (sprmCFData: a form field's data), over c_J4A's stand-in.</summary>
     internal new bool c_ZJV { get { return c_NY2.c_AC3(0x0806, false); } set { c_NY2.c_TMG(0x0806, value); } }
+    /// <summary>The run's character is a special one (sprmCFSpec: field marks, pictures, note references), over c_J4A's stand-in.</summary>
+    internal new bool c_DY2 { get { return c_NY2.c_AC3(0x0855, false); } set { c_NY2.c_TMG(0x0855, value); } }
     internal bool c_ZY2 { get { return c_NY2.c_AC3(0x0882, false); } set { c_NY2.c_TMG(0x0882, value); } }
     internal bool c_H42 { get { return c_NY2.c_AC3(0x2A53, false); } set { c_NY2.c_TMG(0x2A53, value); } }
 
