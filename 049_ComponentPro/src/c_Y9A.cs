@@ -34,10 +34,11 @@ internal abstract class c_Y9A
         c_VA7();
     }
 
-    // The number of notes.
+    // The reference table's positions with its closing one (the number of notes and one; 0 without notes), as the
+    // story readers count them (a note story of c_WLC - 1 notes, ended at index c_WLC - 1).
     internal int c_WLC
     {
-        get { return c_SA7.Count; }
+        get { return c_SA7.Count == 0 ? 0 : c_SA7.Count + 1; }
     }
 
     // Whether a note's reference stands at this position of the main text (the story readers ask it per run).
@@ -69,6 +70,9 @@ internal abstract class c_Y9A
     internal void c_FOB(Stream stream, c_DDB header)
     {
         c_UA7 = header;
+        // A writer's table has no closing position read (0): its references end with the main text.
+        if (c_SA7.Count > 0 && c_AB7 <= c_SA7[c_SA7.Count - 1])
+            c_AB7 = header.c_E85;
         c_VGR = new BinaryWriter(stream);
         c_YA7();
         c_BB7();

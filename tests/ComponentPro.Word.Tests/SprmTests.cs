@@ -252,7 +252,7 @@ namespace ComponentPro.Word.Tests
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
 
                 c_X9A footnotes = new c_X9A(new MemoryStream(table), fib);
-                Assert.Equal(2, footnotes.c_WLC);
+                Assert.Equal(3, footnotes.c_WLC); // two notes: the story readers read c_WLC - 1
                 byte[] references = table.Skip(fib.c_F95).Take(fib.c_G95).ToArray();
                 for (int i = 0; i < 2; i++)
                 {
@@ -290,7 +290,7 @@ namespace ComponentPro.Word.Tests
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
 
                 c_R7A comments = new c_R7A(new MemoryStream(table), fib);
-                Assert.Equal(1, comments.c_WLC);
+                Assert.Equal(2, comments.c_WLC); // one comment, and the reference table's closing position
                 byte[] references = table.Skip(fib.c_K95).Take(fib.c_M95).ToArray();
                 Assert.Equal('\x05', text[BitConverter.ToInt32(references, 0)]);
                 Assert.Equal(2, BitConverter.ToUInt16(references, 8));
