@@ -379,6 +379,41 @@ namespace ComponentPro.Word.Tests
                 "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
         }
 
+        // The .doc writer's special characters: FollowUp.doc's merge fields with a hyperlink appended, and the
+        // footnotes of a LibreOffice .doc (Data/notes.doc), saved as .doc, read in LibreOffice as fields with
+        // their codes and as notes with their texts.
+        [Fact]
+        public void FieldsAndNotesSavedAsDocKeepTheirCodesAndTexts()
+        {
+            WordDocument document = new WordDocument(Data("FollowUp.doc"));
+            Hyperlink h = new Hyperlink(document.LastSection.AddParagraph().AppendField("Brightline Software", FieldType.FieldHyperlink));
+            h.Type = HyperlinkType.WebUri;
+            h.Uri = "http://www.brightline.example";
+            string fields = Out("fields.doc");
+            document.Save(fields, WordDocumentFormat.Doc);
+            document.Close();
+            document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "notes.doc"));
+            string notes = Out("notes.doc");
+            document.Save(notes, WordDocumentFormat.Doc);
+            document.Close();
+
+            AssertInOrder(LibreOfficeDocx(fields, "word/document.xml"), "<w:instrText", " MERGEFIELD &quot;Contact Name&quot; ",
+                "«Contact Name»", " MERGEFIELD Country ", "«Country»", "<w:hyperlink", "Brightline Software</w:t></w:r></w:hyperlink>");
+            Assert.Contains("Target=\"http://www.brightline.example/\"", LibreOfficeDocx(fields, "word/_rels/document.xml.rels"));
+            Assert.Equal(2, Regex.Matches(LibreOfficeDocx(notes, "word/document.xml"), "<w:footnoteReference ").Count);
+            AssertInOrder(LibreOfficeDocx(notes, "word/footnotes.xml"), "First note.", "Second note.");
+        }
+
+        // A part of the .docx LibreOffice makes of a file.
+        private string LibreOfficeDocx(string file, string part)
+        {
+            string outDir = Path.Combine(dir, "lo-" + Guid.NewGuid().ToString("N"));
+            Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to docx --outdir \"" + outDir + "\" \"" + file + "\"");
+            using (ZipArchive zip = ZipFile.OpenRead(Directory.GetFiles(outDir, "*.docx").Single()))
+            using (StreamReader reader = new StreamReader(zip.GetEntry(part).Open()))
+                return reader.ReadToEnd();
+        }
+
         private static DataRow Customer(params string[] columns)
         {
             DataTable table = new DataTable();
