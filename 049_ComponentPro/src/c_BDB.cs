@@ -346,8 +346,8 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
 
     private void AddProperties(c_BWA section, ICollection properties)
     {
-        // Property IDs start at 2 in every section and rise by one per property in collection
-        // order.
+        // The seed starts at 2 in every section and rises by one per property in collection
+        // order; c_BY1 gives it to custom properties, built-in ones keep their own IDs.
         int seed = 0x02; //从2开始编号
         foreach (ComponentPro.Word.DocumentProperty property in properties)
         {

@@ -543,5 +543,23 @@ namespace ComponentPro.Word.Tests
             Assert.True(File.Exists(Out("named.txt")), "nothing written for WordDocumentFormat.Text");
             Assert.Equal(Convert(Data("Test Document.doc")), File.ReadAllText(Out("named.txt")).Trim('\uFEFF', '\r', '\n').Replace("\r\n", "\n"));
         }
+
+        // A .doc's title (from the file) and author (given) survive open-and-save twice, as LibreOffice reads them: the
+        // summary information keeps each property under its own id.
+        [Fact]
+        public void DocPropertiesSurviveOpenAndSave()
+        {
+            WordDocument document = new WordDocument(Data("Test Document.doc"));
+            document.BuiltinDocumentProperties.Author = "Ann Author";
+            document.Save(Out("first.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            document = new WordDocument(Out("first.doc"));
+            document.Save(Out("second.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to odt --outdir \"" + dir + "\" \"" + Out("second.doc") + "\"");
+            using (ZipArchive zip = ZipFile.OpenRead(Out("second.odt")))
+            using (StreamReader reader = new StreamReader(zip.GetEntry("meta.xml").Open()))
+                AssertInOrder(reader.ReadToEnd(), "<dc:title>Test Document</dc:title>", "<meta:initial-creator>Ann Author</meta:initial-creator>");
+        }
     }
 }

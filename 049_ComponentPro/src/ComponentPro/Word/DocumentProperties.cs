@@ -65,7 +65,8 @@ namespace ComponentPro.Word
             foreach (KeyValuePair<int, DocumentProperty> entry in new List<KeyValuePair<int, DocumentProperty>>(SetOf(id)))
                 if (entry.Key != (int)id && entry.Value.c_QX1 == id)
                     SetOf(id).Remove(entry.Key);
-            if (value == null)
+            // The getters' "not given" (int.MinValue, TimeSpan.MinValue), as readers copy it, stores nothing.
+            if (value == null || int.MinValue.Equals(value) || TimeSpan.MinValue.Equals(value))
                 SetOf(id).Remove((int)id);
             else
                 SetOf(id)[(int)id] = new DocumentProperty(id, value);
@@ -239,16 +240,15 @@ namespace ComponentPro.Word
             this.type = type;
         }
 
-        /// <summary>A property read from a property set entry (by id when usePrimaryIds, else by name).</summary>
+        /// <summary>A property read from a property set entry: its name if it has one, and its id (as the summary and
+        /// custom sets give it when usePrimaryIds, else a document summary id, which BuiltInProperty holds as 998 + it).</summary>
         internal DocumentProperty(c_TVA entry, bool usePrimaryIds)
         {
             c_SOLLETRO property = (c_SOLLETRO)entry;
             value = property.c_GBC;
             type = property.c_THW;
-            if (usePrimaryIds)
-                id = (BuiltInProperty)property.c_QZB;
-            else
-                name = property.c_OZ;
+            id = (BuiltInProperty)(usePrimaryIds ? property.c_QZB : property.c_QZB + 998);
+            name = property.c_OZ;
             if (type == c_LU.L && value is double && id == BuiltInProperty.EditTime)
                 value = TimeSpan.FromMinutes((double)value);
         }
@@ -332,10 +332,11 @@ namespace ComponentPro.Word
             c_YX1 = entry.c_GBC as string;
         }
 
-        /// <summary>Fills a property set entry with the property's id and value.</summary>
+        /// <summary>Fills a property set entry with the property's id and value: a custom (named) property takes
+        /// entryId, a built-in one its own id in its set (a document summary one BuiltInProperty - 998).</summary>
         internal void c_BY1(c_SOLLETRO entry, int entryId)
         {
-            entry.c_QZB = entryId;
+            entry.c_QZB = name != null ? entryId : (int)id < (int)BuiltInProperty.Category ? (int)id : (int)id - 998;
             entry.c_TMG(value is TimeSpan ? (object)((TimeSpan)value).TotalMinutes : value, type);
             if (name != null)
                 entry.c_OZ = name;
