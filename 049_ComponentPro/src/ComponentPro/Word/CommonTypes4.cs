@@ -106,12 +106,10 @@ namespace ComponentPro.Word
         /// Specifies an EPUB format.
         /// </summary>
         EPub,
-        /// <summary>Specifies WordprocessingML in one XML file (Word's XML document); no reader or writer of the unit takes it.</summary>
-        WordML,
         /// <summary>Specifies an OpenDocument text; no reader or writer of the unit takes it.</summary>
-        Odt,
+        Odt = 12,
         /// <summary>Specifies a PDF; no writer of the unit makes one.</summary>
-        Pdf,
+        Pdf = 13,
         // The names the samples (077, 116, 117, 118, 122, 123, 125, 127, 128) give these formats. Each is a value of its
         // own, as a sample's switch names several of one format, and its low byte is the format it means: the format to
         // open or save is (format & (WordDocumentFormat)0xFF).
@@ -128,7 +126,8 @@ namespace ComponentPro.Word
         HTML = Html | 0x100,
         RTF = Rtf | 0x100,
         Epub = EPub | 0x100, EBook = EPub | 0x200, EPUB = EPub | 0x300,
-        WordMl = WordML | 0x100, DocML = WordML | 0x200, WordDocWordML = WordML | 0x300, Xml2007 = WordML | 0x400,
+        // Word ML, one XML file: the unit's Xml format (118 names Xml at its "Word ML" item).
+        WordML = Xml | 0x600, WordMl = Xml | 0x700, DocML = Xml | 0x800, WordDocWordML = Xml | 0x900, Xml2007 = Xml | 0xA00,
         ODT = Odt | 0x100, OpenDocument = Odt | 0x200,
         PdfA = Pdf | 0x100
     }
