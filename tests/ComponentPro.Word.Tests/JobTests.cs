@@ -410,6 +410,28 @@ namespace ComponentPro.Word.Tests
                 + "Sincerely,\nSales Department", Convert(output));
         }
 
+        // 127 on the RTF template: its merge fields hold their result as their own text, as the .doc reader's do, so
+        // each merged value shows once (no «Contact Name» left beside it).
+        [Fact]
+        public void MailMergeIntoTheRtfTemplateGivesEachValueOnce()
+        {
+            WordDocument document = new WordDocument(Data("Source/FollowUp.rtf"));
+            document.MailMerge.RemoveEmptyParagraphs = true;
+            document.MailMerge.ClearFields = true;
+            document.MailMerge.MappedFields.Clear();
+            document.MailMerge.MappedFields.Add("Contact Name", "ContactName");
+            document.MailMerge.MappedFields.Add("Company Name", "CompanyName");
+            document.MailMerge.Execute(Customer("CustomerID", "CompanyName", "ContactName", "Address", "City", "PostalCode", "Country"));
+            string output = Out("followup-rtf.docx");
+            document.Save(output, WordDocumentFormat.Docx);
+            document.Close();
+
+            string text = Convert(output);
+            AssertInOrder(text, "Follow-up\n<ContactName>\n<CompanyName>\n<Address>\n<PostalCode> <City>\n<Country>\n",
+                "Dear <ContactName>,\n", "whether <CompanyName> is satisfied");
+            Assert.DoesNotContain("\u00AB", text);
+        }
+
         // The merge's clearing rules: a field the row has no column for is cleared (ClearFields), and a paragraph
         // left empty by it is removed (RemoveEmptyParagraphs); an unmapped field with a space in its name finds no
         // column.

@@ -62,14 +62,15 @@ namespace ComponentPro.Word
 
         // A paragraph in a cell ends with the \cell that follows it, not with \par, unless more follow.
         // A field (itself a text range) is a \field group: its code in \fldinst, in \fldrslt the items up to its end
-        // mark where a separator follows it (as the RTF reader appends one), else its own text (as the .doc reader's).
+        // mark where a separator follows it, else its own text (a merge field's); a field a merge gave its value (c_EWW)
+        // is its text alone, as the .doc writer writes it.
         private void WriteParagraph(TextWriter writer, Paragraph paragraph, bool inTable)
         {
             int openFields = 0;
             foreach (Node item in paragraph.ChildNodes)
             {
                 WordField field = item as WordField;
-                if (field != null)
+                if (field != null && !field.c_EWW)
                 {
                     string code = string.IsNullOrEmpty(field.c_KXW) ? c_S4A.c_AYW(field.FieldType) : field.c_KXW;
                     writer.Write("{\\field{\\*\\fldinst " + Escape(code) + "}{\\fldrslt ");

@@ -300,7 +300,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Appends a field of the type: the field, its separator, a text range of the result, and its end.
+        /// Appends a field of the type: the field, its separator, a text range of the result, and its end; a merge
+        /// or NEXT field holds its result as its own text, with no separator or end (as the .doc and DOCX readers
+        /// build it).
         /// </summary>
         public WordField AppendField(string text, FieldType type)
         {
@@ -328,6 +330,11 @@ namespace ComponentPro.Word
             }
             WordField field = (WordField)c_YEX(itemType);
             field.FieldType = type;
+            if (type == FieldType.FieldMergeField || type == FieldType.FieldNext)
+            {
+                field.Text = text ?? string.Empty;
+                return field;
+            }
             items.Add(new FieldMark(Document, FieldMarkType.FieldSeparator));
             AppendText(text ?? string.Empty);
             items.Add(new FieldMark(Document, FieldMarkType.FieldEnd));
