@@ -573,7 +573,8 @@ internal partial class c_EXA
                         c_JUX(reader, table);
                         break;
                     case "sectPr":
-                        ReadSectionProperty(reader, c_U7Q.LastSection);
+                        // ReadSectionProperty reads one child of the section's properties (c_J0Z hands it each).
+                        c_J0Z(reader, new c_VXA(ReadSectionProperty), c_U7Q.LastSection);
                         break;
                     case "bookmarkStart":
                         c_MUX(reader, null);
