@@ -510,10 +510,11 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // A section's text direction, where it is not left to right (the values in the order of DocTextDirection).
+        // A section's text direction, where it is not the default LeftToRight, by DocTextDirection's values as the
+        // readers (ReadTextDirection) and the readable writers (WordWriter's AddTextDirection) map them.
         private void c_O9Z(Section section)
         {
-            string[] directions = new string[] { "lrTb", "tbRl", "btLr", "lrTbV", "tbRlV" };
+            string[] directions = new string[] { null, "lrTb", "tbRl", "tbLrV", "lrTbV", "tbRlV" };
             int direction = (int)section.TextDirection;
             if (direction > 0 && direction < directions.Length)
             {
