@@ -830,6 +830,8 @@ namespace ComponentPro.Word
 					{
 						textBox.TextBoxFormat.FillEfects.Color = this.c_A1Z(bp);
 						textBox.TextBoxFormat.FillEfects.Type = BackgroundType.Color;
+						// The writers and the renderer take a box's solid fill from FillColor.
+						textBox.TextBoxFormat.FillColor = textBox.TextBoxFormat.FillEfects.Color;
 					}
 				}
 
