@@ -271,8 +271,11 @@ internal partial class c_YXA
         {
             c_VGR.WriteStartElement("view", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string viewType = string.Empty;
-            // Any other layout that reaches this point gets an empty val.
-            if (document.ViewSetup.DocumentViewType == DocumentLayout.OutlineLayout)
+            // None is the schema's "none" (the default view); any other layout that reaches this point gets an
+            // empty val.
+            if (document.ViewSetup.DocumentViewType == DocumentLayout.None)
+                viewType = "none";
+            else if (document.ViewSetup.DocumentViewType == DocumentLayout.OutlineLayout)
                 viewType = "outline";
             else if (document.ViewSetup.DocumentViewType == DocumentLayout.WebLayout)
                 viewType = "web";
