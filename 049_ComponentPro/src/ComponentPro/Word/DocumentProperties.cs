@@ -114,7 +114,7 @@ namespace ComponentPro.Word
                     return TimeSpan.FromTicks(((DateTime)value).ToFileTime());
                 return value is TimeSpan ? (TimeSpan)value : value == null ? TimeSpan.MinValue : TimeSpan.FromMinutes(Convert.ToDouble(value));
             }
-            set { Set(BuiltInProperty.EditTime, value); }
+            set { Set(BuiltInProperty.EditTime, value == TimeSpan.MinValue ? null : (object)value); }
         }
 
         public DateTime LastPrinted { get { return GetDate(BuiltInProperty.LastPrinted); } set { Set(BuiltInProperty.LastPrinted, value); } }
@@ -336,7 +336,11 @@ namespace ComponentPro.Word
         internal void c_BY1(c_SOLLETRO entry, int entryId)
         {
             entry.c_QZB = entryId;
-            entry.c_TMG(value is TimeSpan ? (object)((TimeSpan)value).TotalMinutes : value, type);
+            // The edit time goes out as the FILETIME of its ticks, as c_GCB reads it back.
+            if (value is TimeSpan)
+                entry.c_TMG(DateTime.FromFileTimeUtc(((TimeSpan)value).Ticks), c_LU.H);
+            else
+                entry.c_TMG(value, type);
             if (name != null)
                 entry.c_OZ = name;
         }
