@@ -341,7 +341,8 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// The text of a run: w:t (or w:delText when deleted) with its spaces kept, a tab character as w:tab, a line
-        /// break (vertical tab or line feed) as w:br; carriage returns are left out.
+        /// break (vertical tab or line feed) as w:br; carriage returns and a note's number mark (U+0002, which the
+        /// note's footnoteRef or endnoteRef run stands for; c_YXA drops it too) are left out.
         /// </summary>
         private void c_G0Y(string text, bool deleted)
         {
@@ -353,7 +354,7 @@ namespace ComponentPro.Word
             for (int i = 0; i <= text.Length; i++)
             {
                 char c = i < text.Length ? text[i] : '\0';
-                if (i < text.Length && c != '\t' && c != '\v' && c != '\n' && c != c_XNY)
+                if (i < text.Length && c != '\t' && c != '\v' && c != '\n' && c != c_XNY && c != '\u0002')
                 {
                     continue;
                 }
