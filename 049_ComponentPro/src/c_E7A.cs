@@ -36,11 +36,13 @@ internal class c_E7A
     {
     }
 
-    /// <summary>A row of one cell as wide as the table.</summary>
-    internal c_E7A(int tableWidth)
+    /// <summary>A row of the given count of cells (c_CDB counts a row's cell marks into it, c_PWA hands a row's
+    /// cell count), their boundaries set as their widths are (c_N33).</summary>
+    internal c_E7A(int cellCount)
     {
-        SetCellCount(1);
-        boundaries[1] = (short)tableWidth;
+        SetCellCount(cellCount);
+        // The row shading the model's row fills in (DocTableRowConverter.Import sets it without a test).
+        c_FC3 = new c_V5A();
     }
 
     /// <summary>The row properties that the sprms hold.</summary>
