@@ -23,6 +23,10 @@ internal class c_A7A
     internal c_A7A(ushort length)
     {
         data = new byte[length];
+        // Its styles are written with the 10-byte fixed part (c_Z6A adds the post-2000 fields only where the record
+        // gives a longer one), and a reader takes their layout from here.
+        if (length >= 4)
+            Buffer.BlockCopy(BitConverter.GetBytes((ushort)10), 0, data, 2, 2);
     }
 
     /// <summary>
