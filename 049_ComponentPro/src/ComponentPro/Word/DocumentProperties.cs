@@ -65,7 +65,8 @@ namespace ComponentPro.Word
             foreach (KeyValuePair<int, DocumentProperty> entry in new List<KeyValuePair<int, DocumentProperty>>(SetOf(id)))
                 if (entry.Key != (int)id && entry.Value.c_QX1 == id)
                     SetOf(id).Remove(entry.Key);
-            if (value == null)
+            // The values the getters give for a property not given (int.MinValue, DateTime.MinValue) store nothing.
+            if (value == null || (value is int && (int)value == int.MinValue) || (value is DateTime && (DateTime)value == DateTime.MinValue))
                 SetOf(id).Remove((int)id);
             else
                 SetOf(id)[(int)id] = new DocumentProperty(id, value);
@@ -335,7 +336,11 @@ namespace ComponentPro.Word
         /// <summary>Fills a property set entry with the property's id and value.</summary>
         internal void c_BY1(c_SOLLETRO entry, int entryId)
         {
-            entry.c_QZB = entryId;
+            // A built-in property goes out under its own property set id: BuiltInProperty's values 2-19 are the
+            // summary set's, 1000-1014 the document summary set's from 2 on; others under the running id given.
+            int own = (int)id;
+            entry.c_QZB = name == null && own >= 2 && own <= 19 ? own
+                : name == null && own >= 1000 && own <= 1014 ? own - 998 : entryId;
             // The edit time goes out as the FILETIME of its ticks, as c_GCB reads it back.
             if (value is TimeSpan)
                 entry.c_TMG(DateTime.FromFileTimeUtc(((TimeSpan)value).Ticks), c_LU.H);
