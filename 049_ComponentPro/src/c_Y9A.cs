@@ -34,10 +34,11 @@ internal abstract class c_Y9A
         c_VA7();
     }
 
-    // The number of notes.
+    // The text table's entries up to the story's end: one per note and the end of the last (its one more CP left
+    // out), as the story readers count them (they read c_WLC - 1 notes, and entry c_WLC - 1 ends the story).
     internal int c_WLC
     {
-        get { return c_SA7.Count; }
+        get { return Math.Max(c_CB7.Count - 1, 0); }
     }
 
     // Whether a note's reference stands at this position of the main text (the story readers ask it per run).

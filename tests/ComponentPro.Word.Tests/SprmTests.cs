@@ -252,7 +252,8 @@ namespace ComponentPro.Word.Tests
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
 
                 c_X9A footnotes = new c_X9A(new MemoryStream(table), fib);
-                Assert.Equal(2, footnotes.c_WLC);
+                // The story readers' count: the two notes and the end (c_WLC - 1 notes are read).
+                Assert.Equal(3, footnotes.c_WLC);
                 byte[] references = table.Skip(fib.c_F95).Take(fib.c_G95).ToArray();
                 for (int i = 0; i < 2; i++)
                 {
@@ -290,7 +291,8 @@ namespace ComponentPro.Word.Tests
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
 
                 c_R7A comments = new c_R7A(new MemoryStream(table), fib);
-                Assert.Equal(1, comments.c_WLC);
+                // The one comment and the end.
+                Assert.Equal(2, comments.c_WLC);
                 byte[] references = table.Skip(fib.c_K95).Take(fib.c_M95).ToArray();
                 Assert.Equal('\x05', text[BitConverter.ToInt32(references, 0)]);
                 Assert.Equal(2, BitConverter.ToUInt16(references, 8));
