@@ -101,11 +101,13 @@ internal abstract class c_Y9A
             c_CB7.Add(c_CLO.ReadInt32());
     }
 
-    // Writes the references' positions and the closing one.
+    // Writes the references' positions and the closing one (past the last reference where none was read).
     protected void c_ZA7(int last)
     {
         foreach (int position in c_SA7)
             c_VGR.Write(position);
+        if (c_SA7.Count > 0 && last <= c_SA7[c_SA7.Count - 1])
+            last = c_SA7[c_SA7.Count - 1] + 1;
         c_VGR.Write(last);
     }
 
