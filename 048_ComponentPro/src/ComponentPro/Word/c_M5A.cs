@@ -40,8 +40,11 @@ internal class c_M5A
 
     internal short c_ER6 { get { return GetShort(8); } set { SetShort(8, value); } }
     internal short c_EQ6 { get { return GetShort(10); } set { SetShort(10, value); } }
-    internal int c_OQ6 { get { return BitConverter.ToInt32(data, 14); } set { BitConverter.GetBytes(value).CopyTo(data, 14); } }
-    internal int c_V9E { get { return BitConverter.ToInt32(data, 18); } set { BitConverter.GetBytes(value).CopyTo(data, 18); } }
+    /// <summary>The width scale (mx) in tenths of a percent, which c_S0W writes.</summary>
+    internal int c_OQ6 { get { return GetShort(32); } set { SetShort(32, value); } }
+
+    /// <summary>The height scale (my) in tenths of a percent, which c_S0W writes.</summary>
+    internal int c_V9E { get { return GetShort(34); } set { SetShort(34, value); } }
 
     /// <summary>The goal width in twips.</summary>
     internal short c_LQ6 { get { return GetShort(28); } set { SetShort(28, value); } }
