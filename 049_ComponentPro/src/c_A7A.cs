@@ -18,15 +18,13 @@ internal class c_A7A
     private ushort[] fonts = new ushort[3];
 
     /// <summary>
-    /// Creates an empty record of the given length.
+    /// Creates an empty record of the given length, its styles' fixed part 10 bytes long (the length new styles,
+    /// c_Z6A, are written with).
     /// </summary>
     internal c_A7A(ushort length)
     {
         data = new byte[length];
-        // Its styles are written with the 10-byte fixed part (c_Z6A adds the post-2000 fields only where the record
-        // gives a longer one), and a reader takes their layout from here.
-        if (length >= 4)
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)10), 0, data, 2, 2);
+        data[2] = 10;
     }
 
     /// <summary>

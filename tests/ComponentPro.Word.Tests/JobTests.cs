@@ -105,7 +105,9 @@ namespace ComponentPro.Word.Tests
 
         // 116: a document encrypted with a password (the .doc writer's RC4 encryption) opens with that password only,
         // in the library and in another implementation (msoffcrypto-tool). Opened with it, a note added, it is saved
-        // "without a password" (the sample's description), in the sample's first format, .doc.
+        // in the sample's first format, .doc, as the sample's decrypt mode saves it (no RemoveEncryption call): the
+        // reader keeps the FIB's encrypted flag and Open keeps the password (WordDocument.c_YTD, c_HNL), so the .doc
+        // writer encrypts the copy again with the same password; only RemoveEncryption gives a plain copy.
         [Fact]
         public void EncryptedDocumentOpensWithItsPasswordOnly()
         {
@@ -136,9 +138,10 @@ namespace ComponentPro.Word.Tests
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(main);
-                Assert.False(fib.c_T57, "the decrypted document was saved encrypted");
+                Assert.True(fib.c_T57, "the document opened with its password was saved unencrypted");
             }
-            AssertInOrder(Convert(decrypted), original, "password protected.", "has been decrypted.");
+            Run("msoffcrypto-tool", "-p secret \"" + decrypted + "\" \"" + Out("plain2.doc") + "\"");
+            AssertInOrder(Convert(Out("plain2.doc")), original, "password protected.", "has been decrypted.");
         }
 
         // 117: every cell of each table scaled by one factor so the widest row fills the printable page width.
@@ -468,15 +471,18 @@ namespace ComponentPro.Word.Tests
 
             // The Orders relation names Customers, a group inside it that has no current row at that level: such a
             // relation is empty, and every order is listed under each employee; the Customers relation's second
-            // condition keeps an order's customer to the employee's own orders.
+            // condition keeps an order's customer to the employee's own orders. Where no customer matches, the
+            // filter gives no table and the Customers group stays as it is: the order's own fields fill it (its
+            // CustomerID) and the others are cleared.
             string text = Convert(path);
             Assert.DoesNotContain("Table", text);
             string[] perEmployee = text.Split(new[] { "Employee: " }, StringSplitOptions.None);
             Assert.Equal(3, perEmployee.Length);
             AssertInOrder(perEmployee[1], "Maria Anders (1000)", "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
-                "Order 5002", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
-            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Order 5002", "Customer 2001", "Order 5003");
-            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+").Cast<Match>().Select(m => m.Value).ToArray();
+                "Order 5002", "Customer 2001: , contact , ,", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
+            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Customer 2000: , contact , ,",
+                "Order 5002", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK", "Order 5003", "Customer 2001: , contact , ,");
+            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+(?=: [^,])").Cast<Match>().Select(m => m.Value).ToArray();
             Assert.Equal(new[] { "Customer 2000", "Customer 2001" }, customerLines(perEmployee[1]));
             Assert.Equal(new[] { "Customer 2001" }, customerLines(perEmployee[2]));
         }

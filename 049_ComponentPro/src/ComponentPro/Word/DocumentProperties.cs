@@ -311,7 +311,7 @@ namespace ComponentPro.Word
             return Convert.ToDateTime(value);
         }
 
-        /// <summary>The type a value is stored as: 4-byte integer, double, bool, date or (by default) a string.</summary>
+        /// <summary>The type a value is stored as: 4-byte integer, double, bool, date (a time span too, as c_BY1 writes it: the FILETIME of its ticks) or (by default) a string.</summary>
         internal static c_LU c_UW1(object value)
         {
             if (value is int || value is short || value is byte)
@@ -320,7 +320,7 @@ namespace ComponentPro.Word
                 return c_LU.L;
             if (value is bool)
                 return c_LU.A;
-            if (value is DateTime)
+            if (value is DateTime || value is TimeSpan)
                 return c_LU.H;
             if (value is byte[])
                 return c_LU.J;
