@@ -798,11 +798,19 @@ internal partial class c_YXA
 
         c_VGR.WriteEndElement();
 
-        WriteLevelAlignment(level);
+        // The level's elements in the schema's order (numFmt, lvlRestart, pStyle, isLgl, suff, lvlText,
+        // lvlPicBulletId, lvlJc, pPr, rPr).
         c_GH0(level);
-        // c_HH0 takes a one-based level number, so level 0 is passed as 1.
-        c_HH0(level, levelIndex + 1);
-        c_JH0(level);
+
+        // When NoRestartByHigher is set, lvlRestart is written with 0.
+        if (level.NoRestartByHigher)
+        {
+            c_VGR.WriteStartElement("lvlRestart", 
+              "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteAttributeString("val", 
+              "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+            c_VGR.WriteEndElement();
+        }
 
         if (level.c_UHX != null)
         {
@@ -823,15 +831,9 @@ internal partial class c_YXA
             c_VGR.WriteEndElement();
         }
 
-        // When NoRestartByHigher is set, lvlRestart is written with 0.
-        if (level.NoRestartByHigher)
-        {
-            c_VGR.WriteStartElement("lvlRestart", 
-              "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("val", 
-              "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-            c_VGR.WriteEndElement();
-        }
+        c_JH0(level);
+        // c_HH0 takes a one-based level number, so level 0 is passed as 1.
+        c_HH0(level, levelIndex + 1);
 
         // A picture bullet id is written only when it is above 0, so 0 means no picture bullet.
         if (level.c_JAZ > 0)
@@ -841,6 +843,8 @@ internal partial class c_YXA
                 level.c_JAZ.ToString());
             c_VGR.WriteEndElement();
         }
+
+        WriteLevelAlignment(level);
 
         c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
