@@ -163,6 +163,19 @@ namespace ComponentPro.Word
             {
                 c_VGR.WriteStartElement("sectPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
+                // The header and footer references and the note properties come first in the schema's order.
+                c_M9Z(section.HeadersFooters);
+
+                if (c_D8Z)
+                {
+                    this.c_H9Z(section);
+                }
+
+                if (c_C8Z)
+                {
+                    this.c_J9Z(section);
+                }
+
                 c_VGR.WriteStartElement("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 // Break types that are not listed are written as continuous.
                 switch (section.BreakType)
@@ -185,23 +198,11 @@ namespace ComponentPro.Word
                 }
                 c_VGR.WriteEndElement();
 
-                // Page setup, headers and footers, and columns follow the type element in this
-                // order.
+                // Page setup and columns follow the type element in this order.
                 c_K9Z(section.PageSetup);
-                c_M9Z(section.HeadersFooters);
                 c_L9Z(section.Columns, section.PageSetup.c_HJY);
 
                 c_O9Z(section);
-
-                if (c_D8Z)
-                {
-                    this.c_H9Z(section);
-                }
-
-                if (c_C8Z)
-                {
-                    this.c_J9Z(section);
-                }
 
                 c_VGR.WriteEndElement();
             }
