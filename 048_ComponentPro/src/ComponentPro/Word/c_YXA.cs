@@ -416,6 +416,9 @@ namespace ComponentPro.Word
     {
       c_VGR.WriteStartElement("rPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
+      // The properties in the schema's order (rStyle, rFonts, b, bCs, i, iCs, caps, smallCaps, strike, dstrike,
+      // outline, shadow, emboss, imprint, noProof, vanish, color, spacing, position, sz, szCs, highlight, u, bdr,
+      // shd, vertAlign, rtl, cs, lang).
       //Write character style id if a character style is set.
       if (p_Pr.CharStyleName != null && p_Pr.CharStyleName.Length != 0)
       {
@@ -444,24 +447,6 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      //Write border.
-      WriteWordBorder(p_Pr.Border);
-
-      if (p_Pr.c_VFX(3))
-      {
-        c_VGR.WriteStartElement("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        // Font sizes are stored in points but written in half-points, so 11 pt becomes 22.
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.FontSize * 2));
-        c_VGR.WriteEndElement();
-      }
-
-      if (p_Pr.c_VFX(62))
-      {
-        c_VGR.WriteStartElement("szCs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.FontSizeBidi * 2));
-        c_VGR.WriteEndElement();
-      }
-
       // All four font slots are written together, taken from separate properties, with the
       // complex-script slot taken from FontName.
       if (CharacterHasFont(p_Pr))
@@ -474,11 +459,14 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      // This uses HasKey rather than c_VFX, unlike the other on/off properties, so the cs element
-      // is written whenever key 99 is present.
-      if (p_Pr.HasKey(99))
+      if (p_Pr.c_VFX(4))
       {
-        WriteOnOffProperty(99, "cs", p_Pr);
+        WriteOnOffProperty(4, "b", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(59))
+      {
+        WriteOnOffProperty(59, "bCs", p_Pr);
       }
 
       if (p_Pr.c_VFX(5))
@@ -491,24 +479,56 @@ namespace ComponentPro.Word
         WriteOnOffProperty(60, "iCs", p_Pr);
       }
 
-      if (p_Pr.c_VFX(4))
+      if (p_Pr.c_VFX(54))
       {
-        WriteOnOffProperty(4, "b", p_Pr);
+        WriteOnOffProperty(54, "caps", p_Pr);
       }
 
-      if (p_Pr.c_VFX(59))
+      if (p_Pr.c_VFX(55))
       {
-        WriteOnOffProperty(59, "bCs", p_Pr);
+        WriteOnOffProperty(55, "smallCaps", p_Pr);
       }
 
-      if (p_Pr.c_VFX(7))
+      if (p_Pr.c_VFX(6))
       {
-        WriteCharacterUnderline(p_Pr.UnderlineStyle);
+        WriteOnOffProperty(6, "strike", p_Pr);
       }
 
-      if (p_Pr.c_VFX(58))
+      // dstrike is written only when it is both set and true, so an explicit false double strike
+      // is never emitted.
+      if (p_Pr.c_VFX(14) && p_Pr.DoubleStrike)
       {
-        WriteOnOffProperty(58, "rtl", p_Pr);
+        WriteOnOffProperty(14, "dstrike", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(71))
+      {
+        WriteOnOffProperty(71, "outline", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(50))
+      {
+        WriteOnOffProperty(50, "shadow", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(51))
+      {
+        WriteOnOffProperty(51, "emboss", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(52))
+      {
+        WriteOnOffProperty(52, "imprint", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(79))
+      {
+        WriteOnOffProperty(79, "noProof", p_Pr);
+      }
+
+      if (p_Pr.c_VFX(53))
+      {
+        WriteOnOffProperty(53, "vanish", p_Pr);
       }
 
       if (p_Pr.c_VFX(1) || p_Pr.c_VFX(89))
@@ -526,14 +546,35 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(6))
+      if (p_Pr.c_VFX(18))
       {
-        WriteOnOffProperty(6, "strike", p_Pr);
+        c_VGR.WriteStartElement("spacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        // Character spacing is written in twentieths of a point. For example, 0.5 becomes 10.
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.CharacterSpacing * 20));
+        c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(50))
+      if (p_Pr.c_VFX(17))
       {
-        WriteOnOffProperty(50, "shadow", p_Pr);
+        c_VGR.WriteStartElement("position", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        // The value is scaled by 20 before it is written. For example, a position of 3 becomes 60.
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.Position * 20));
+        c_VGR.WriteEndElement();
+      }
+
+      if (p_Pr.c_VFX(3))
+      {
+        c_VGR.WriteStartElement("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        // Font sizes are stored in points but written in half-points, so 11 pt becomes 22.
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.FontSize * 2));
+        c_VGR.WriteEndElement();
+      }
+
+      if (p_Pr.c_VFX(62))
+      {
+        c_VGR.WriteStartElement("szCs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.FontSizeBidi * 2));
+        c_VGR.WriteEndElement();
       }
 
       if (p_Pr.c_VFX(63) && p_Pr.HighlightColor != Color.Empty)
@@ -549,6 +590,21 @@ namespace ComponentPro.Word
           c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetWordColor(p_Pr.HighlightColor));
           c_VGR.WriteEndElement();
         }
+      }
+
+      if (p_Pr.c_VFX(7))
+      {
+        WriteCharacterUnderline(p_Pr.UnderlineStyle);
+      }
+
+      //Write border.
+      WriteWordBorder(p_Pr.Border);
+
+      // Character shading is triggered by any of four keys, and once written it always carries
+      // both color and fill, using "auto" for an empty color.
+      if (p_Pr.c_VFX(9) || p_Pr.c_VFX(100) || p_Pr.c_VFX(80) || (p_Pr.c_VFX(101)))
+      {
+        WriteShading(p_Pr);
       }
 
       if (p_Pr.c_VFX(10))
@@ -575,76 +631,22 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(51))
+      if (p_Pr.c_VFX(58))
       {
-        WriteOnOffProperty(51, "emboss", p_Pr);
+        WriteOnOffProperty(58, "rtl", p_Pr);
       }
 
-      if (p_Pr.c_VFX(52))
+      // This uses HasKey rather than c_VFX, unlike the other on/off properties, so the cs element
+      // is written whenever key 99 is present.
+      if (p_Pr.HasKey(99))
       {
-        WriteOnOffProperty(52, "imprint", p_Pr);
-      }
-
-      if (p_Pr.c_VFX(53))
-      {
-        WriteOnOffProperty(53, "vanish", p_Pr);
-      }
-
-      // dstrike is written only when it is both set and true, so an explicit false double strike
-      // is never emitted.
-      if (p_Pr.c_VFX(14) && p_Pr.DoubleStrike)
-      {
-        WriteOnOffProperty(14, "dstrike", p_Pr);
-      }
-
-      if (p_Pr.c_VFX(54))
-      {
-        WriteOnOffProperty(54, "caps", p_Pr);
-      }
-
-      if (p_Pr.c_VFX(55))
-      {
-        WriteOnOffProperty(55, "smallCaps", p_Pr);
-      }
-
-      if (p_Pr.c_VFX(17))
-      {
-        c_VGR.WriteStartElement("position", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        // The value is scaled by 20 before it is written. For example, a position of 3 becomes 60.
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.Position * 20));
-        c_VGR.WriteEndElement();
-      }
-
-      if (p_Pr.c_VFX(18))
-      {
-        c_VGR.WriteStartElement("spacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        // Character spacing is written in twentieths of a point. For example, 0.5 becomes 10.
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.CharacterSpacing * 20));
-        c_VGR.WriteEndElement();
-      }
-
-      // Character shading is triggered by any of four keys, and once written it always carries
-      // both color and fill, using "auto" for an empty color.
-      if (p_Pr.c_VFX(9) || p_Pr.c_VFX(100) || p_Pr.c_VFX(80) || (p_Pr.c_VFX(101)))
-      {
-        WriteShading(p_Pr);
-      }
-
-      if (p_Pr.c_VFX(79))
-      {
-        WriteOnOffProperty(79, "noProof", p_Pr);
-      }
-
-      if (p_Pr.c_VFX(71))
-      {
-        WriteOnOffProperty(71, "outline", p_Pr);
+        WriteOnOffProperty(99, "cs", p_Pr);
       }
 
       if (p_Pr.c_VFX(73) || p_Pr.c_VFX(74))
       {
         WriteLocale(p_Pr);
       }
-
 
       // The insertion revision is written only when c_ZEY is true, while the deletion revision
       // call below is made unconditionally.
