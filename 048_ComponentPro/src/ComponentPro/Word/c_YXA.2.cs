@@ -394,6 +394,8 @@ namespace ComponentPro.Word
 
       c_WF0(cell);
 
+      // The cell's properties in the schema's order (gridSpan, hMerge, vMerge, tcBorders, shd, noWrap, tcMar,
+      // textDirection, tcFitText, vAlign).
       // Columns the row reports past this cell's index are taken off the span, clamped at 0 so the
       // span never grows. Example: GridSpan 3, c_OUY gives 4 and cell index 3, so the offset is 1
       // and gridSpan is written as 2.
@@ -410,25 +412,30 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-      // tcBorders is always opened and closed, even when c_S9Z writes nothing inside it.
-      c_S9Z(cellFormat.Borders, 8);
-      c_VGR.WriteEndElement();
-
-      if(cellFormat.VerticalAlignment != VerticalAlignment.None)
+      TableCell ownerCell = cellFormat.c_NLW as TableCell;
+      // This second gridSpan is driven by c_VD0 and applies only when the table's c_BVX.c_SWX is
+      // false. It uses the same offset as the first one.
+      if(ownerCell != null && ownerCell.OwnerRow != null && ownerCell.OwnerRow.c_APW != null && ownerCell.OwnerRow.c_APW.c_BVX.c_SWX == false)
       {
-        c_VGR.WriteStartElement("vAlign", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");        
-
-        switch(cellFormat.VerticalAlignment)
+        int gridSpan = c_VD0(ownerCell);
+        if(gridSpan > 1)
         {
-          case VerticalAlignment.Top:
-            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "top");     
+          c_VGR.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+          c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (gridSpan - spanOffset).ToString());      
+          c_VGR.WriteEndElement();
+        }
+      }
+
+      if(cellFormat.HorizontalMerge != CellMerge.None)
+      {
+        c_VGR.WriteStartElement("hMerge", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");        
+        switch(cellFormat.HorizontalMerge)
+        {
+          case CellMerge.Start:
+            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "restart");     
             break;
-          case VerticalAlignment.Middle:
-            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");     
-            break;
-          case VerticalAlignment.Bottom:
-            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "bottom");     
+          case CellMerge.Continue:
+            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continue");     
             break;
         }
         c_VGR.WriteEndElement();
@@ -451,20 +458,10 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if(cellFormat.HorizontalMerge != CellMerge.None)
-      {
-        c_VGR.WriteStartElement("hMerge", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");        
-        switch(cellFormat.HorizontalMerge)
-        {
-          case CellMerge.Start:
-            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "restart");     
-            break;
-          case CellMerge.Continue:
-            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continue");     
-            break;
-        }
-        c_VGR.WriteEndElement();
-      }
+      c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+      // tcBorders is always opened and closed, even when c_S9Z writes nothing inside it.
+      c_S9Z(cellFormat.Borders, 8);
+      c_VGR.WriteEndElement();
 
       // Shading goes from most to least specific: cell first, then row, then table. Only the first
       // level with a color or pattern is written, so a cell's own shading hides the row and table
@@ -537,7 +534,7 @@ namespace ComponentPro.Word
 
         c_VGR.WriteEndElement();
       }
-      
+
       // noWrap is written only when wrapping is turned off.
       if(cellFormat.TextWrap == false)
       {
@@ -546,10 +543,11 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if(cellFormat.FitText == true)
+      // Margins are written only when the cell does not share the table's paddings.
+      if(cellFormat.SamePaddingsAsTable == false)
       {
-        c_VGR.WriteStartElement("tcFitText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "true");         
+        c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        c_ZE0(cellFormat.Paddings);
         c_VGR.WriteEndElement();
       }
 
@@ -573,25 +571,29 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      TableCell ownerCell = cellFormat.c_NLW as TableCell;
-      // This second gridSpan is driven by c_VD0 and applies only when the table's c_BVX.c_SWX is
-      // false. It uses the same offset as the first one.
-      if(ownerCell != null && ownerCell.OwnerRow != null && ownerCell.OwnerRow.c_APW != null && ownerCell.OwnerRow.c_APW.c_BVX.c_SWX == false)
+      if(cellFormat.FitText == true)
       {
-        int gridSpan = c_VD0(ownerCell);
-        if(gridSpan > 1)
-        {
-          c_VGR.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-          c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (gridSpan - spanOffset).ToString());      
-          c_VGR.WriteEndElement();
-        }
+        c_VGR.WriteStartElement("tcFitText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "true");         
+        c_VGR.WriteEndElement();
       }
 
-      // Margins are written only when the cell does not share the table's paddings.
-      if(cellFormat.SamePaddingsAsTable == false)
+      if(cellFormat.VerticalAlignment != VerticalAlignment.None)
       {
-        c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_ZE0(cellFormat.Paddings);
+        c_VGR.WriteStartElement("vAlign", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");        
+
+        switch(cellFormat.VerticalAlignment)
+        {
+          case VerticalAlignment.Top:
+            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "top");     
+            break;
+          case VerticalAlignment.Middle:
+            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");     
+            break;
+          case VerticalAlignment.Bottom:
+            c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "bottom");     
+            break;
+        }
         c_VGR.WriteEndElement();
       }
       
