@@ -255,6 +255,9 @@ internal partial class c_YXA
 
         c_VGR.WriteStartElement("w", "settings", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
+        // The settings in the schema's order (writeProtection, view, zoom, doNotDisplayPageBoundaries,
+        // displayBackgroundShape, mirrorMargins, proofState, trackRevisions, documentProtection, defaultTabStop,
+        // autoHyphenation, evenAndOddHeaders, doNotShadeFormData, footnotePr, endnotePr, compat, docVars).
         // This marks write protection as recommended only. The enforced editing restriction is
         // written separately by WriteProtectionInfo.
         if (document.c_H5W)
@@ -283,16 +286,16 @@ internal partial class c_YXA
                 viewType);
             c_VGR.WriteEndElement();
         }
+
         // The zoom element is always written, even at the default percent.
         c_VGR.WriteStartElement("zoom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("percent", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
             document.ViewSetup.ZoomPercent.ToString());
         c_VGR.WriteEndElement();
-        // Odd and even headers are taken from the first section only, so the document must have at
-        // least one section.
-        if (document.Sections[0].PageSetup.DifferentOddAndEvenPages)
+
+        if (document.c_Q5W.c_ZJY)
         {
-            c_VGR.WriteStartElement("evenAndOddHeaders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteStartElement("doNotDisplayPageBoundaries", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteEndElement();
         }
 
@@ -301,38 +304,10 @@ internal partial class c_YXA
             c_VGR.WriteStartElement("displayBackgroundShape", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteEndElement();
         }
-        if (document.ProtectionType != ProtectionType.NoProtection)
-        {
-            WriteProtectionInfo(document.ProtectionType);
-        }
-
-        if (document.TrackChanges)
-        {
-            c_VGR.WriteStartElement("trackRevisions", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteEndElement();
-        }
-
-        if (document.c_Q5W.c_A9Y)
-        {
-            c_VGR.WriteStartElement("autoHyphenation", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteEndElement();
-        }
 
         if (document.c_Q5W.c_YJY)
         {
             c_VGR.WriteStartElement("mirrorMargins", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteEndElement();
-        }
-
-        if (!document.c_Q5W.c_B9Y)
-        {
-            c_VGR.WriteStartElement("doNotShadeFormData", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteEndElement();
-        }
-
-        if (document.c_Q5W.c_ZJY)
-        {
-            c_VGR.WriteStartElement("doNotDisplayPageBoundaries", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteEndElement();
         }
 
@@ -349,6 +324,17 @@ internal partial class c_YXA
             c_VGR.WriteEndElement();
         }
 
+        if (document.TrackChanges)
+        {
+            c_VGR.WriteStartElement("trackRevisions", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteEndElement();
+        }
+
+        if (document.ProtectionType != ProtectionType.NoProtection)
+        {
+            WriteProtectionInfo(document.ProtectionType);
+        }
+
         c_VGR.WriteStartElement("defaultTabStop", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // The tab width of the first section is scaled by 20 and rounded. For example 36 becomes
         // 720 and 35.53 becomes 711.
@@ -356,11 +342,31 @@ internal partial class c_YXA
         c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", w.ToString());
         c_VGR.WriteEndElement();
 
-
-        if (document.Variables.Count > 0)
+        if (document.c_Q5W.c_A9Y)
         {
-            WriteVariables(document.Variables);
+            c_VGR.WriteStartElement("autoHyphenation", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteEndElement();
         }
+
+        // Odd and even headers are taken from the first section only, so the document must have at
+        // least one section.
+        if (document.Sections[0].PageSetup.DifferentOddAndEvenPages)
+        {
+            c_VGR.WriteStartElement("evenAndOddHeaders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteEndElement();
+        }
+
+        if (!document.c_Q5W.c_B9Y)
+        {
+            c_VGR.WriteStartElement("doNotShadeFormData", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            c_VGR.WriteEndElement();
+        }
+
+        
+
+        // Note properties come before compat and docVars. WriteNoteProperties also records the note ids
+        // in c_WOY and c_XOY, so the ids written here are the ones collected there.
+        WriteNoteProperties();
 
         // When c_E2Y is set, the stored c_W5Y entries are written as they are, in place of the
         // generated compat block.
@@ -375,11 +381,11 @@ internal partial class c_YXA
         {
             WriteCompatibility(document);
         }
-        
 
-        // Note properties come last inside settings. WriteNoteProperties also records the note ids
-        // in c_WOY and c_XOY, so the ids written here are the ones collected there.
-        WriteNoteProperties();
+        if (document.Variables.Count > 0)
+        {
+            WriteVariables(document.Variables);
+        }
 
         c_VGR.WriteEndElement();
         c_VGR.Flush();
