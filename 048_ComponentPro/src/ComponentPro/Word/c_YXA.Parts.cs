@@ -142,11 +142,9 @@ namespace ComponentPro.Word
             {
                 ParagraphStyle paragraphStyle = style as ParagraphStyle;
                 c_VGR.WriteStartElement("pPr", WordNamespace);
-                if (paragraphStyle.ListFormat.CurrentListStyle != null)
-                {
-                    c_SF0(paragraphStyle.ListFormat);
-                }
-                c_EB0(paragraphStyle.ParagraphFormat, null);
+                // The style's list goes where the schema has numPr, after the keep and widow control toggles.
+                c_EB0(paragraphStyle.ParagraphFormat, null,
+                    paragraphStyle.ListFormat.CurrentListStyle != null ? paragraphStyle.ListFormat : null);
                 c_VGR.WriteEndElement();
                 c_MB0(style.CharacterFormat);
             }

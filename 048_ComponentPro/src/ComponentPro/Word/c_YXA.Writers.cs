@@ -85,11 +85,11 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes the paragraph properties inside the w:pPr the caller opened, in the schema's order: style, keep
-        /// with next, keep lines, page break before, widow control, the list (for a paragraph), borders, tabs,
+        /// with next, keep lines, page break before, widow control, the list (a paragraph's, or a style's: styleList), borders, tabs,
         /// right to left, spacing (twips; a multiple line spacing in 240ths of a line), indentation and alignment.
         /// A list level's format comes with no paragraph.
         /// </summary>
-        private void c_EB0(ParagraphFormat format, Paragraph paragraph)
+        private void c_EB0(ParagraphFormat format, Paragraph paragraph, ListFormat styleList = null)
         {
             if (format == null)
             {
@@ -122,6 +122,11 @@ namespace ComponentPro.Word
             if (paragraph != null)
             {
                 CollectListInfo(paragraph);
+            }
+            else if (styleList != null)
+            {
+                // A paragraph style's list, at the same place.
+                c_SF0(styleList);
             }
             WriteWordBorderSettings(format, 8);
             if (format.Tabs != null && format.Tabs.Count > 0)
