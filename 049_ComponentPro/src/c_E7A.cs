@@ -36,12 +36,11 @@ internal class c_E7A
     {
     }
 
-    /// <summary>A row of the given count of cells (c_CDB counts a row's cell marks into it, c_PWA hands a row's
-    /// cell count), their boundaries set as their widths are (c_N33).</summary>
+    /// <summary>A new row of the given count of cells (c_CDB's callers pass the row's cell count), with its row
+    /// shading (DocTableRowConverter.Import fills it).</summary>
     internal c_E7A(int cellCount)
     {
         SetCellCount(cellCount);
-        // The row shading the model's row fills in (DocTableRowConverter.Import sets it without a test).
         c_FC3 = new c_V5A();
     }
 

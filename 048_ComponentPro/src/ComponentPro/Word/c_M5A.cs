@@ -40,10 +40,10 @@ internal class c_M5A
 
     internal short c_ER6 { get { return GetShort(8); } set { SetShort(8, value); } }
     internal short c_EQ6 { get { return GetShort(10); } set { SetShort(10, value); } }
-    /// <summary>The width scale (mx) in tenths of a percent, which c_S0W writes.</summary>
+    /// <summary>The width scale in tenths of a percent (mx; c_LAB reads it as the picture's width scale).</summary>
     internal int c_OQ6 { get { return GetShort(32); } set { SetShort(32, value); } }
 
-    /// <summary>The height scale (my) in tenths of a percent, which c_S0W writes.</summary>
+    /// <summary>The height scale in tenths of a percent (my; c_LAB reads it as the picture's height scale).</summary>
     internal int c_V9E { get { return GetShort(34); } set { SetShort(34, value); } }
 
     /// <summary>The goal width in twips.</summary>

@@ -65,8 +65,8 @@ namespace ComponentPro.Word
             foreach (KeyValuePair<int, DocumentProperty> entry in new List<KeyValuePair<int, DocumentProperty>>(SetOf(id)))
                 if (entry.Key != (int)id && entry.Value.c_QX1 == id)
                     SetOf(id).Remove(entry.Key);
-            // The values the getters give for a property not given (int.MinValue, DateTime.MinValue) store nothing.
-            if (value == null || (value is int && (int)value == int.MinValue) || (value is DateTime && (DateTime)value == DateTime.MinValue))
+            // The getters' "not given" (int.MinValue, TimeSpan.MinValue, DateTime.MinValue), as readers copy it, stores nothing.
+            if (value == null || int.MinValue.Equals(value) || TimeSpan.MinValue.Equals(value) || DateTime.MinValue.Equals(value))
                 SetOf(id).Remove((int)id);
             else
                 SetOf(id)[(int)id] = new DocumentProperty(id, value);
@@ -115,7 +115,7 @@ namespace ComponentPro.Word
                     return TimeSpan.FromTicks(((DateTime)value).ToFileTime());
                 return value is TimeSpan ? (TimeSpan)value : value == null ? TimeSpan.MinValue : TimeSpan.FromMinutes(Convert.ToDouble(value));
             }
-            set { Set(BuiltInProperty.EditTime, value == TimeSpan.MinValue ? null : (object)value); }
+            set { Set(BuiltInProperty.EditTime, value); }
         }
 
         public DateTime LastPrinted { get { return GetDate(BuiltInProperty.LastPrinted); } set { Set(BuiltInProperty.LastPrinted, value); } }
@@ -240,16 +240,15 @@ namespace ComponentPro.Word
             this.type = type;
         }
 
-        /// <summary>A property read from a property set entry (by id when usePrimaryIds, else by name).</summary>
+        /// <summary>A property read from a property set entry: its name if it has one, and its id (as the summary and
+        /// custom sets give it when usePrimaryIds, else a document summary id, which BuiltInProperty holds as 998 + it).</summary>
         internal DocumentProperty(c_TVA entry, bool usePrimaryIds)
         {
             c_SOLLETRO property = (c_SOLLETRO)entry;
             value = property.c_GBC;
             type = property.c_THW;
-            if (usePrimaryIds)
-                id = (BuiltInProperty)property.c_QZB;
-            else
-                name = property.c_OZ;
+            id = (BuiltInProperty)(usePrimaryIds ? property.c_QZB : property.c_QZB + 998);
+            name = property.c_OZ;
             if (type == c_LU.L && value is double && id == BuiltInProperty.EditTime)
                 value = TimeSpan.FromMinutes((double)value);
         }
@@ -311,16 +310,16 @@ namespace ComponentPro.Word
             return Convert.ToDateTime(value);
         }
 
-        /// <summary>The type a value is stored as: 4-byte integer, double, bool, date (a time span too, as c_BY1 writes it: the FILETIME of its ticks) or (by default) a string.</summary>
+        /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as c_BY1 writes it), bool, date or (by default) a string.</summary>
         internal static c_LU c_UW1(object value)
         {
             if (value is int || value is short || value is byte)
                 return c_LU.C;
-            if (value is double || value is float)
+            if (value is double || value is float || value is TimeSpan)
                 return c_LU.L;
             if (value is bool)
                 return c_LU.A;
-            if (value is DateTime || value is TimeSpan)
+            if (value is DateTime)
                 return c_LU.H;
             if (value is byte[])
                 return c_LU.J;
@@ -333,19 +332,12 @@ namespace ComponentPro.Word
             c_YX1 = entry.c_GBC as string;
         }
 
-        /// <summary>Fills a property set entry with the property's id and value.</summary>
+        /// <summary>Fills a property set entry with the property's id and value: a custom (named) property takes
+        /// entryId, a built-in one its own id in its set (a document summary one BuiltInProperty - 998).</summary>
         internal void c_BY1(c_SOLLETRO entry, int entryId)
         {
-            // A built-in property goes out under its own property set id: BuiltInProperty's values 2-19 are the
-            // summary set's, 1000-1014 the document summary set's from 2 on; others under the running id given.
-            int own = (int)id;
-            entry.c_QZB = name == null && own >= 2 && own <= 19 ? own
-                : name == null && own >= 1000 && own <= 1014 ? own - 998 : entryId;
-            // The edit time goes out as the FILETIME of its ticks, as c_GCB reads it back.
-            if (value is TimeSpan)
-                entry.c_TMG(DateTime.FromFileTimeUtc(((TimeSpan)value).Ticks), c_LU.H);
-            else
-                entry.c_TMG(value, type);
+            entry.c_QZB = name != null ? entryId : (int)id < (int)BuiltInProperty.Category ? (int)id : (int)id - 998;
+            entry.c_TMG(value is TimeSpan ? (object)((TimeSpan)value).TotalMinutes : value, type);
             if (name != null)
                 entry.c_OZ = name;
         }
