@@ -34,10 +34,11 @@ internal abstract class c_Y9A
         c_VA7();
     }
 
-    // The number of notes.
+    // The text table's entries up to the story's end: one per note and the end of the last (its one more CP left
+    // out), as the story readers count them (they read c_WLC - 1 notes, and entry c_WLC - 1 ends the story).
     internal int c_WLC
     {
-        get { return c_SA7.Count; }
+        get { return Math.Max(c_CB7.Count - 1, 0); }
     }
 
     // Whether a note's reference stands at this position of the main text (the story readers ask it per run).
@@ -100,11 +101,13 @@ internal abstract class c_Y9A
             c_CB7.Add(c_CLO.ReadInt32());
     }
 
-    // Writes the references' positions and the closing one.
+    // Writes the references' positions and the closing one (past the last reference where none was read).
     protected void c_ZA7(int last)
     {
         foreach (int position in c_SA7)
             c_VGR.Write(position);
+        if (c_SA7.Count > 0 && last <= c_SA7[c_SA7.Count - 1])
+            last = c_SA7[c_SA7.Count - 1] + 1;
         c_VGR.Write(last);
     }
 

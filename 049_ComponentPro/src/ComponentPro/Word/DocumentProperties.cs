@@ -65,8 +65,8 @@ namespace ComponentPro.Word
             foreach (KeyValuePair<int, DocumentProperty> entry in new List<KeyValuePair<int, DocumentProperty>>(SetOf(id)))
                 if (entry.Key != (int)id && entry.Value.c_QX1 == id)
                     SetOf(id).Remove(entry.Key);
-            // The getters' "not given" (int.MinValue, TimeSpan.MinValue), as readers copy it, stores nothing.
-            if (value == null || int.MinValue.Equals(value) || TimeSpan.MinValue.Equals(value))
+            // The getters' "not given" (int.MinValue, TimeSpan.MinValue, DateTime.MinValue), as readers copy it, stores nothing.
+            if (value == null || int.MinValue.Equals(value) || TimeSpan.MinValue.Equals(value) || DateTime.MinValue.Equals(value))
                 SetOf(id).Remove((int)id);
             else
                 SetOf(id)[(int)id] = new DocumentProperty(id, value);
