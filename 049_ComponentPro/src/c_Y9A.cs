@@ -34,11 +34,11 @@ internal abstract class c_Y9A
         c_VA7();
     }
 
-    // The reference table's positions with its closing one (the number of notes and one; 0 without notes), as the
-    // story readers count them (a note story of c_WLC - 1 notes, ended at index c_WLC - 1).
+    // The text table's entries up to the story's end: one per note and the end of the last (its one more CP left
+    // out), as the story readers count them (they read c_WLC - 1 notes, and entry c_WLC - 1 ends the story).
     internal int c_WLC
     {
-        get { return c_SA7.Count == 0 ? 0 : c_SA7.Count + 1; }
+        get { return Math.Max(c_CB7.Count - 1, 0); }
     }
 
     // Whether a note's reference stands at this position of the main text (the story readers ask it per run).
@@ -70,9 +70,6 @@ internal abstract class c_Y9A
     internal void c_FOB(Stream stream, c_DDB header)
     {
         c_UA7 = header;
-        // A writer's table has no closing position read (0): its references end with the main text.
-        if (c_SA7.Count > 0 && c_AB7 <= c_SA7[c_SA7.Count - 1])
-            c_AB7 = header.c_E85;
         c_VGR = new BinaryWriter(stream);
         c_YA7();
         c_BB7();
@@ -104,11 +101,13 @@ internal abstract class c_Y9A
             c_CB7.Add(c_CLO.ReadInt32());
     }
 
-    // Writes the references' positions and the closing one.
+    // Writes the references' positions and the closing one (past the last reference where none was read).
     protected void c_ZA7(int last)
     {
         foreach (int position in c_SA7)
             c_VGR.Write(position);
+        if (c_SA7.Count > 0 && last <= c_SA7[c_SA7.Count - 1])
+            last = c_SA7[c_SA7.Count - 1] + 1;
         c_VGR.Write(last);
     }
 

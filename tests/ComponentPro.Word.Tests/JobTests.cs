@@ -445,6 +445,28 @@ namespace ComponentPro.Word.Tests
                 + "Sincerely,\nSales Department", Convert(output));
         }
 
+        // 127 on the RTF template: its merge fields hold their result as their own text, as the .doc reader's do, so
+        // each merged value shows once (no «Contact Name» left beside it).
+        [Fact]
+        public void MailMergeIntoTheRtfTemplateGivesEachValueOnce()
+        {
+            WordDocument document = new WordDocument(Data("Source/FollowUp.rtf"));
+            document.MailMerge.RemoveEmptyParagraphs = true;
+            document.MailMerge.ClearFields = true;
+            document.MailMerge.MappedFields.Clear();
+            document.MailMerge.MappedFields.Add("Contact Name", "ContactName");
+            document.MailMerge.MappedFields.Add("Company Name", "CompanyName");
+            document.MailMerge.Execute(Customer("CustomerID", "CompanyName", "ContactName", "Address", "City", "PostalCode", "Country"));
+            string output = Out("followup-rtf.docx");
+            document.Save(output, WordDocumentFormat.Docx);
+            document.Close();
+
+            string text = Convert(output);
+            AssertInOrder(text, "Follow-up\n<ContactName>\n<CompanyName>\n<Address>\n<PostalCode> <City>\n<Country>\n",
+                "Dear <ContactName>,\n", "whether <CompanyName> is satisfied");
+            Assert.DoesNotContain("\u00AB", text);
+        }
+
         // The merge's clearing rules: a field the row has no column for is cleared (ClearFields), and a paragraph
         // left empty by it is removed (RemoveEmptyParagraphs); an unmapped field with a space in its name finds no
         // column.
@@ -577,6 +599,24 @@ namespace ComponentPro.Word.Tests
             document.Close();
             Assert.True(File.Exists(Out("named.txt")), "nothing written for WordDocumentFormat.Text");
             Assert.Equal(Convert(Data("Test Document.doc")), File.ReadAllText(Out("named.txt")).Trim('\uFEFF', '\r', '\n').Replace("\r\n", "\n"));
+        }
+
+        // A .doc's title (from the file) and author (given) survive open-and-save twice, as LibreOffice reads them: the
+        // summary information keeps each property under its own id.
+        [Fact]
+        public void DocPropertiesSurviveOpenAndSave()
+        {
+            WordDocument document = new WordDocument(Data("Test Document.doc"));
+            document.BuiltinDocumentProperties.Author = "Ann Author";
+            document.Save(Out("first.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            document = new WordDocument(Out("first.doc"));
+            document.Save(Out("second.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to odt --outdir \"" + dir + "\" \"" + Out("second.doc") + "\"");
+            using (ZipArchive zip = ZipFile.OpenRead(Out("second.odt")))
+            using (StreamReader reader = new StreamReader(zip.GetEntry("meta.xml").Open()))
+                AssertInOrder(reader.ReadToEnd(), "<dc:title>Test Document</dc:title>", "<meta:initial-creator>Ann Author</meta:initial-creator>");
         }
     }
 }
