@@ -65,7 +65,7 @@ namespace ComponentPro.Samples
             //Firstly, add existing picture to the file. 
             Paragraph para = row.Cells[0].AddParagraph();
             // Throws if the logo file is missing from the data folder.
-            Image image = Image.FromFile(CommonDataPath + @"\Logo.gif");
+            Image image = Image.FromFile(Path.Combine(CommonDataPath, "Logo.gif"));
             Picture picture = para.AppendPicture(image);
             picture.Height = 29;
             picture.Width = 137;

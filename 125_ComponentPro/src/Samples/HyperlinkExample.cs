@@ -68,7 +68,7 @@ namespace ComponentPro.Samples
 			Picture pp = new Picture(wd);
 			// The logo, EULA and text files are read from CommonDataPath, so Execute fails if the
 			// data folder was not found or lacks them.
-			pp.LoadImage(System.Drawing.Image.FromFile(CommonDataPath + @"\Logo.gif"));
+			pp.LoadImage(System.Drawing.Image.FromFile(Path.Combine(CommonDataPath, "Logo.gif")));
 			f = p.AppendField("ImageLink", FieldType.FieldHyperlink);
 			p.ApplyStyle(StyleIdentifier.Hyperlink);
 			h = new Hyperlink(f);
