@@ -72,8 +72,8 @@ internal class c_FDB : TableStream
     internal c_Z7A c_YMX { get { return TextBoxes; } }
     internal c_Z7A c_CG8 { get { return ExistingTextBoxes; } }
 
-    /// <summary>The start positions of the columns of the table row being written, by column.</summary>
-    internal int[] c_DO8 = new int[64];
+    /// <summary>The header story positions being written (the PlcfHdd that PrepareTables writes): HeaderPositions.</summary>
+    internal int[] c_DO8 { get { return HeaderPositions; } set { HeaderPositions = value; } }
 
     internal bool c_SFX() { return HasLists(); }
     internal void c_ZNB() { Clear(); annotations = null; }
