@@ -583,5 +583,18 @@ namespace ComponentPro.Word.Tests
             using (StreamReader reader = new StreamReader(zip.GetEntry("meta.xml").Open()))
                 AssertInOrder(reader.ReadToEnd(), "<dc:title>Test Document</dc:title>", "<meta:initial-creator>Ann Author</meta:initial-creator>");
         }
+
+        // Data/headerfooter.doc (LibreOffice, from headerfooter.rtf beside it): its header and footer are read into the
+        // section and survive a save as .doc (the header story positions, PlcfHdd, written again), as LibreOffice reads them.
+        [Fact]
+        public void DocHeaderAndFooterSurviveOpenAndSave()
+        {
+            WordDocument document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "headerfooter.doc"));
+            Assert.Equal("Head line", document.Sections[0].HeadersFooters.OddHeader.Paragraphs[0].Text);
+            Assert.Equal("Foot line", document.Sections[0].HeadersFooters.OddFooter.Paragraphs[0].Text);
+            document.Save(Out("headerfooter.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            AssertInOrder(Convert(Out("headerfooter.doc"), "html"), "title=\"header\"", "Head line", "Body line", "title=\"footer\"", "Foot line");
+        }
     }
 }
