@@ -573,6 +573,8 @@ namespace ComponentPro.Word
     {
         internal BorderStyle BorderLineStyle;
         internal float LineWidth;
+        /// <summary>The border's colour (empty: automatic).</summary>
+        internal Color LineColorExt;
     }
 
     /// <summary>A content control around body items (a block of paragraphs and tables): a node the renderer passes

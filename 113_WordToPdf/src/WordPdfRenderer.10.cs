@@ -217,9 +217,9 @@ internal partial class WordPdfRenderer : RendererBase  {
     /// <returns>Ballon border line width.</returns>
     internal float GetPictureLineWidth(Picture picture) {
         float width = 0;
-        if (picture.PictureShape.ShapeContainer.ShapeOptions != null && picture.PictureShape.ShapeContainer.ShapeOptions.LineProperties.Line) {
-            if (picture.PictureShape.ShapeContainer.ShapeOptions.Properties.ContainsKey(459)) {
-                string lineWidth = picture.PictureShape.ShapeContainer.c_2c12fee2(459).ToString();
+        if (picture.ShapeFormat != null && picture.ShapeFormat.HasLine) {
+            if (picture.ShapeFormat.c_J0W.Options.c_SMG.ContainsKey(459)) {
+                string lineWidth = picture.ShapeFormat.c_J0W.GetPropertyValue(459).ToString();
                 if (float.TryParse(lineWidth, NumberStyles.Number, CultureInfo.InvariantCulture, out width))
                     width = (float)(width / 12700.0);
                 else
@@ -243,7 +243,7 @@ internal partial class WordPdfRenderer : RendererBase  {
         float tab = -Math.Abs(format.ListTab);
         SizeF size = new SizeF();
         Font font = format.ListFont.c_2016456a();
-        ListLevel level = para.c_dc2f7b2f(format2);
+        ListLevel level = format2.CurrentListLevel;
         if (format.CurrentListType == ListType.Bulleted && null != level.PicBullet) {
             // Picture bullets return the picture width as a positive value and skip the alignment
             // and right-to-left adjustments applied to text list values below.

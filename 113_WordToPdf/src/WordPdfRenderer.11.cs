@@ -14,7 +14,7 @@ internal partial class WordPdfRenderer : RendererBase
 		ComponentPro.Word.Node owner = null;
 		if (paragraph != null)
 		{
-			owner = paragraph.c_2564d22c();
+			owner = paragraph.OwnerBase;
 		}
 		// Table-of-contents entries take their colour from the paragraph style, ignoring the run's
 		// own colour; an empty style colour falls through to the automatic rules.
@@ -56,7 +56,7 @@ internal partial class WordPdfRenderer : RendererBase
 			textColor = System.Drawing.Color.Black;
 			if (paragraph.IsInCell)
 			{
-				ComponentPro.Word.CellFormat cellFormat = (paragraph.c_2564d22c() as ComponentPro.Word.TableCell).CellFormat;
+				ComponentPro.Word.CellFormat cellFormat = (paragraph.OwnerBase as ComponentPro.Word.TableCell).CellFormat;
 				if (!cellFormat.BackColor.IsEmpty && !ComponentPro.Word.WordColor.c_f0e188a9(cellFormat.BackColor))
 				{
 					textColor = System.Drawing.Color.White;

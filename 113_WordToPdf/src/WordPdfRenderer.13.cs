@@ -188,10 +188,10 @@ internal partial class WordPdfRenderer : RendererBase
                 if (owner == null)
                     owner = CurrentTextRange.OwnerParagraph;
 
-                Node ownerContainer = owner.c_2564d22c();
+                Node ownerContainer = owner.OwnerBase;
                 if (owner.IsInCell)
                 {
-                    TableCell cell = owner.c_2564d22c() as TableCell;
+                    TableCell cell = owner.OwnerBase as TableCell;
                     LayoutWidget cellWidget = FindEnclosingTableCellWidget(widget);
                     if (cellWidget != null)
                     {

@@ -16,11 +16,11 @@ internal partial class WordPdfRenderer : RendererBase
         // The compound widths are read as [outer line, gap, inner line]; every offset below
         // depends on that order. For example, widths {1, 2, 1} put the outer centre at Y+0.5 and
         // the inner centre at Y+3.5, for a total height of 4.
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.LineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth); 
         // Neighbour widths are needed only when a side is not joined; a joined side is shortened
         // by this border's own widths instead.
-        float[] leftWidths = leftBorder != null && !joinLeft ? GetCompoundLineWidths(leftBorder.BorderLineStyle, leftBorder.LineWidth) : null;
-        float[] rightWidths = rightBorder != null && !joinRight ? GetCompoundLineWidths(rightBorder.BorderLineStyle, rightBorder.LineWidth) : null;
+        float[] leftWidths = leftBorder != null && !joinLeft ? CreateBorderDashPattern(leftBorder.BorderLineStyle, leftBorder.LineWidth) : null;
+        float[] rightWidths = rightBorder != null && !joinRight ? CreateBorderDashPattern(rightBorder.BorderLineStyle, rightBorder.LineWidth) : null;
 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);  
         PointF outerStart = new PointF(start.X, start.Y + widths[0] / 2); 
@@ -76,7 +76,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawBottomBorder(CellLayoutInfo cell, PointF start, PointF end, bool isRightToLeft)
     {
-        float[] widths = GetCompoundLineWidths(cell.BottomBorder.BorderLineStyle, cell.BottomBorder.BorderLineWidth); 
+        float[] widths = CreateBorderDashPattern(cell.BottomBorder.BorderLineStyle, cell.BottomBorder.BorderLineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(cell.BottomBorder.BorderLineStyle, widths[0], cell.BottomBorder.BorderColor); 
         PointF outerStart = new PointF(start.X, start.Y + widths[0] / 2); 
         PointF outerEnd = new PointF(end.X, end.Y + widths[0] / 2); 
@@ -117,7 +117,7 @@ internal partial class WordPdfRenderer : RendererBase
     /// </summary>
     private void DrawBottomBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinLeft, bool joinRight)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.LineWidth);
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth);
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
         PointF outerStart = new PointF(start.X, start.Y + widths[0] / 2);
         PointF outerEnd = new PointF(end.X, end.Y + widths[0] / 2);
@@ -136,7 +136,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawLeftVerticalBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinTop, bool joinPrevious, bool extendBottom)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.LineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.Color); 
         PointF outerStart = new PointF(start.X + widths[0] / 2, start.Y);
         PointF outerEnd = new PointF(end.X + widths[0] / 2, end.Y);
@@ -159,7 +159,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawLeftVerticalBorder(CellLayoutInfo cell, CellLayoutInfo.BorderDescriptor border, PointF start, PointF end, bool useTopBorder, bool checkAdjacentBottom, bool extendLeftToBottom, bool extendRightToBottom)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.BorderLineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.BorderLineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.BorderColor); 
         PointF outerStart = new PointF(start.X + widths[0] / 2, start.Y); 
         PointF outerEnd = new PointF(end.X + widths[0] / 2, end.Y); 
@@ -192,7 +192,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawRightVerticalBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinTop, bool joinPrevious, bool extendBottom)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.LineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.Color); 
         PointF outerStart = new PointF(start.X + widths[0] / 2, start.Y);
         PointF outerEnd = new PointF(end.X + widths[0] / 2, end.Y);
@@ -213,7 +213,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawRightVerticalBorder(CellLayoutInfo cell, CellLayoutInfo.BorderDescriptor border, PointF start, PointF end, bool useTopBorder, bool checkAdjacentBottom, bool extendLeftToBottom, bool extendRightToBottom)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.BorderLineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.BorderLineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.BorderColor); 
         // Takes the last key of UpdatedTopBorders, the mirror of the left side, which takes the
         // first one.
@@ -241,7 +241,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawTopBorder(ComponentPro.Word.Border border, PointF start, PointF end, bool joinLeft, bool joinRight)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.LineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.Color); 
         PointF outerStart = new PointF(start.X, start.Y + widths[0] / 2);
         PointF outerEnd = new PointF(end.X, end.Y + widths[0] / 2);
@@ -262,7 +262,7 @@ internal partial class WordPdfRenderer : RendererBase
 
     private void DrawTopBorder(CellLayoutInfo cell, CellLayoutInfo.BorderDescriptor border, PointF start, PointF end, bool isFirstColumn, bool isLastColumn)
     {
-        float[] widths = GetCompoundLineWidths(border.BorderLineStyle, border.BorderLineWidth); 
+        float[] widths = CreateBorderDashPattern(border.BorderLineStyle, border.BorderLineWidth); 
         CP_PDF::Graphics.PdfPen outerPen = CreateBorderPen(border.BorderLineStyle, widths[0], border.BorderColor); 
         PointF outerStart = new PointF(start.X, start.Y + widths[0] / 2); 
         PointF outerEnd = new PointF(end.X, end.Y + widths[0] / 2); 
@@ -410,33 +410,33 @@ internal partial class WordPdfRenderer : RendererBase
     
     private void DrawPictureBorders(ComponentPro.Word.Picture picture, RectangleF bounds, SizeF imageSize, Image image)
     {
-        float leftWidth = GetBorderLineWidth(picture.PictureShape.PictureDescriptor.BorderLeft); 
-        float topWidth = GetBorderLineWidth(picture.PictureShape.PictureDescriptor.BorderTop); 
-        float rightWidth = GetBorderLineWidth(picture.PictureShape.PictureDescriptor.BorderRight); 
-        float bottomWidth = GetBorderLineWidth(picture.PictureShape.PictureDescriptor.BorderBottom); 
+        float leftWidth = GetBorderLineWidth(picture.ShapeFormat.c_R0W.BorderLeft); 
+        float topWidth = GetBorderLineWidth(picture.ShapeFormat.c_R0W.BorderTop); 
+        float rightWidth = GetBorderLineWidth(picture.ShapeFormat.c_R0W.BorderRight); 
+        float bottomWidth = GetBorderLineWidth(picture.ShapeFormat.c_R0W.BorderBottom); 
 
         CP_PDF::Graphics.PdfImage pdfImage = this.LoadPdfImage(image);
         // The image is placed inside the left and top border widths, with its own size, so the
         // borders are drawn around it and not over it.
         this.get_PDFGraphics().DrawImage(pdfImage, new RectangleF(bounds.X + leftWidth, bounds.Y + topWidth, imageSize.Width, imageSize.Height));
-        Color bottomColor = picture.PictureShape.PictureDescriptor.BorderBottom.LineColorExt;
-        Color leftColor = picture.PictureShape.PictureDescriptor.BorderLeft.LineColorExt;
-        Color rightColor = picture.PictureShape.PictureDescriptor.BorderRight.LineColorExt;
-        Color topColor = picture.PictureShape.PictureDescriptor.BorderTop.LineColorExt;
+        Color bottomColor = picture.ShapeFormat.c_R0W.BorderBottom.LineColorExt;
+        Color leftColor = picture.ShapeFormat.c_R0W.BorderLeft.LineColorExt;
+        Color rightColor = picture.ShapeFormat.c_R0W.BorderRight.LineColorExt;
+        Color topColor = picture.ShapeFormat.c_R0W.BorderTop.LineColorExt;
         // Colours from the shape's position properties, when present, replace the descriptor
         // colours on each side one at a time.
-        if (picture.PictureShape.ShapeContainer != null && picture.PictureShape.ShapeContainer.ShapePosition != null) {
-            if (picture.PictureShape.ShapeContainer.ShapePosition.Properties.ContainsKey(0x39c)) {
-                leftColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.PictureShape.ShapeContainer.ShapePosition.c_2c12fee2(0x39c));
+        if (picture.ShapeFormat.c_J0W != null && picture.ShapeFormat.c_J0W.Anchor != null) {
+            if (picture.ShapeFormat.c_J0W.Anchor.Contains(0x39c)) {
+                leftColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.ShapeFormat.c_J0W.Anchor.GetValue(0x39c));
             }
-            if (picture.PictureShape.ShapeContainer.ShapePosition.Properties.ContainsKey(0x39e)) {
-                rightColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.PictureShape.ShapeContainer.ShapePosition.c_2c12fee2(0x39e));
+            if (picture.ShapeFormat.c_J0W.Anchor.Contains(0x39e)) {
+                rightColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.ShapeFormat.c_J0W.Anchor.GetValue(0x39e));
             }
-            if (picture.PictureShape.ShapeContainer.ShapePosition.Properties.ContainsKey(0x39b)) {
-                topColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.PictureShape.ShapeContainer.ShapePosition.c_2c12fee2(0x39b));
+            if (picture.ShapeFormat.c_J0W.Anchor.Contains(0x39b)) {
+                topColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.ShapeFormat.c_J0W.Anchor.GetValue(0x39b));
             }
-            if (picture.PictureShape.ShapeContainer.ShapePosition.Properties.ContainsKey(0x39d)) {
-                bottomColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.PictureShape.ShapeContainer.ShapePosition.c_2c12fee2(0x39d));
+            if (picture.ShapeFormat.c_J0W.Anchor.Contains(0x39d)) {
+                bottomColor = ComponentPro.Word.WordColor.ConvertRGBToColor(picture.ShapeFormat.c_J0W.Anchor.GetValue(0x39d));
             }
         }
         // Empty colours, and colours whose ARGB is zero (fully transparent black), fall back to
@@ -459,26 +459,26 @@ internal partial class WordPdfRenderer : RendererBase
         if (leftWidth > 0) { 
             pen.Color = leftColor;
             pen.Width = leftWidth;
-            pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderLeft, pen);
+            pen = this.CreateTextBoxPen(picture.ShapeFormat, picture.ShapeFormat.c_R0W.BorderLeft, pen);
             // Each line is set in by half its width so the stroke lies fully inside bounds.
             this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Left + leftWidth / 2, bounds.Top), new PointF(bounds.Left + leftWidth / 2, bounds.Bottom)); 
         }
         if (topWidth > 0) {
             pen.Color = topColor;
             pen.Width = topWidth;
-            pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderTop, pen);
+            pen = this.CreateTextBoxPen(picture.ShapeFormat, picture.ShapeFormat.c_R0W.BorderTop, pen);
             this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Left, bounds.Top + topWidth / 2), new PointF(bounds.Right, bounds.Top + topWidth / 2)); 
         } 
         if (rightWidth > 0) {
             pen.Color = rightColor;
             pen.Width = rightWidth;
-            pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderRight, pen);       
+            pen = this.CreateTextBoxPen(picture.ShapeFormat, picture.ShapeFormat.c_R0W.BorderRight, pen);       
             this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Right - rightWidth / 2, bounds.Top), new PointF(bounds.Right - rightWidth / 2, bounds.Bottom));   
         }  
         if (bottomWidth > 0) {
             pen.Color = bottomColor;
             pen.Width = bottomWidth;
-            pen = this.CreateTextBoxPen(picture.PictureShape, picture.PictureShape.PictureDescriptor.BorderBottom, pen);
+            pen = this.CreateTextBoxPen(picture.ShapeFormat, picture.ShapeFormat.c_R0W.BorderBottom, pen);
             this.get_PDFGraphics().DrawLine(pen, new PointF(bounds.Left, bounds.Bottom - bottomWidth / 2), new PointF(bounds.Right, bounds.Bottom - bottomWidth / 2)); 
         }
     }       

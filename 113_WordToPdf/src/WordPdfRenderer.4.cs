@@ -380,7 +380,7 @@ internal partial class WordPdfRenderer : RendererBase
   // widget is the last item on the page.
   if (widget.Owner.ChildWidgets[((global::System.Collections.Generic.List<LayoutWidget>)widget.Owner.ChildWidgets).Count - 1] == widget && paragraph.IsInCell)
   {
-   if (!(((LayoutElement)(paragraph.c_2564d22c() as global::ComponentPro.Word.TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
+   if (!(((LayoutElement)(paragraph.OwnerBase as global::ComponentPro.Word.TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
    {
     bool keepAfterSpacing = false;
     if (nextNode != null && nextNode is global::ComponentPro.Word.Paragraph)
@@ -443,7 +443,7 @@ internal partial class WordPdfRenderer : RendererBase
   global::System.Drawing.SizeF labelSize = new global::System.Drawing.SizeF();
   bool isPictureBullet = false;
   global::System.Drawing.Font listFont = layoutInfo.ListFont.c_2016456a();
-  global::ComponentPro.Word.ListLevel listLevel = paragraph.c_dc2f7b2f(listFormat);
+  global::ComponentPro.Word.ListLevel listLevel = listFormat.CurrentListLevel;
   if (layoutInfo.CurrentListType == global::ComponentPro.Word.ListType.Bulleted && listLevel.PicBullet != null)
   { 
    isPictureBullet = true;

@@ -40,10 +40,10 @@ internal partial class WordPdfRenderer : RendererBase
 			if (layoutWidget.Widget.LayoutInfo.IsVerticalText)
 			{
 				Paragraph paragraph = ((ParagraphItem)(layoutWidget.Widget as Picture)).OwnerParagraph;
-				Node node = paragraph.c_2564d22c();
+				Node node = paragraph.OwnerBase;
 				if (paragraph.IsInCell)
 				{
-					TableCell tableCell = paragraph.c_2564d22c() as TableCell;
+					TableCell tableCell = paragraph.OwnerBase as TableCell;
 					LayoutWidget cellWidget = FindEnclosingTableCellWidget(layoutWidget);
 					if (cellWidget != null)
 					{
@@ -121,7 +121,7 @@ internal partial class WordPdfRenderer : RendererBase
 				RestoreGraphicsState();
 				return;
 			}
-			if (((!picture.LayoutInTableCell || ((OwnerHolder)picture).Document.Settings.CompatibilityMode != CompatibilityMode.Word2013) && picture.TextWrappingStyle != TextWrappingStyle.Inline) || !ownerParagraph.IsInCell || !IsNestedInTextBox(ownerParagraph.c_2564d22c()))
+			if (((!picture.LayoutInTableCell || ((OwnerHolder)picture).Document.Settings.CompatibilityMode != CompatibilityMode.Word2013) && picture.TextWrappingStyle != TextWrappingStyle.Inline) || !ownerParagraph.IsInCell || !IsNestedInTextBox(ownerParagraph.OwnerBase))
 			{
 				RectangleF clipRect = SnapToGrid(bounds, width, spacing);
 				if (IsOutsideClipRect(clipRect))
@@ -247,7 +247,7 @@ internal partial class WordPdfRenderer : RendererBase
 				get_PDFGraphics().DrawImage(pdfImage, new RectangleF(bounds.X + borderWidth, bounds.Y + borderWidth, size.Width, size.Height));
 				if (borderWidth > 0f)
 				{
-					ComponentPro.Pdf.Graphics.PdfPen pdfPen = CreateShapePen(picture.PictureShape);
+					ComponentPro.Pdf.Graphics.PdfPen pdfPen = CreateShapePen(picture.ShapeFormat);
 					pdfPen.Width = borderWidth;
 					get_PDFGraphics().DrawRectangle(pdfPen, bounds.X + borderWidth / 2f, bounds.Y + borderWidth / 2f, bounds.Width - borderWidth, bounds.Height - borderWidth);
 				}

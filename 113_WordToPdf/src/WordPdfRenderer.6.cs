@@ -233,15 +233,15 @@ internal partial class WordPdfRenderer : RendererBase {
     /// 0.5, y + 2.5 and y + 4.5.
     /// </summary>
     private  void DrawTripleLineBorderWithJoins(Border border, PointF start, PointF end, bool joinStart, bool joinEnd, Border startBorder, Border endBorder, bool capStart, bool capEnd) {
-	    float[] widths = this.GetTripleLineWidths(border.BorderLineStyle, border.LineWidth);
+	    float[] widths = this.CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth);
 	    // The neighbour's widths are needed only when it meets this border without a join. In that
 	    // case, each line is pulled back by the neighbour's total thickness as computed by
 	    // SumBorderSpacing.
 	    float[] startWidths = (startBorder != null && !joinStart)
-	                     ? this.GetTripleLineWidths(startBorder.BorderLineStyle, startBorder.LineWidth)
+	                     ? this.CreateBorderDashPattern(startBorder.BorderLineStyle, startBorder.LineWidth)
 	                     : null;
 	    float[] endWidths = (endBorder != null && !joinEnd)
-	                     ? this.GetTripleLineWidths(endBorder.BorderLineStyle, endBorder.LineWidth)
+	                     ? this.CreateBorderDashPattern(endBorder.BorderLineStyle, endBorder.LineWidth)
 	                     : null;
 	    PdfPen outerPen = this.CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
 	    PointF outerStart = new PointF(start.X, start.Y + widths[0]/2f);
@@ -344,7 +344,7 @@ internal partial class WordPdfRenderer : RendererBase {
     /// caps. The inner line is never shortened here, even at a join.
     /// </summary>
     private  void DrawTripleLineBorderPlain(Border border, PointF start, PointF end, bool joinStart, bool joinEnd) {
-	    float[] widths = this.GetTripleLineWidths(border.BorderLineStyle, border.LineWidth);
+	    float[] widths = this.CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth);
 	    PdfPen outerPen = this.CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
 	    PointF outerStart = new PointF(start.X, start.Y + widths[0]/2f);
 	    PointF outerEnd = new PointF(end.X, end.Y + widths[0]/2f);
@@ -384,7 +384,7 @@ internal partial class WordPdfRenderer : RendererBase {
     /// middle and inner lines so they stop at the top border's matching lines.
     /// </summary>
     private  void DrawLeftTripleBorder(Border border, PointF start, PointF end, bool joinTop, bool joinTopInner, bool joinBottom) {
-	    float[] widths = this.GetTripleLineWidths(border.BorderLineStyle, border.LineWidth);
+	    float[] widths = this.CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth);
 	    PdfPen outerPen = this.CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
 	    PointF outerStart = new PointF(start.X + widths[0]/2f, start.Y);
 	    PointF outerEnd = new PointF(end.X + widths[0]/2f, end.Y);
@@ -423,7 +423,7 @@ internal partial class WordPdfRenderer : RendererBase {
     /// bottom, the inner line is extended through the full band.
     /// </summary>
     private  void DrawRightTripleBorder(Border border, PointF start, PointF end, bool joinTop, bool joinTopOuter, bool joinBottom) {
-	    float[] widths = this.GetTripleLineWidths(border.BorderLineStyle, border.LineWidth);
+	    float[] widths = this.CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth);
 	    PdfPen outerPen = this.CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
 	    PointF outerStart = new PointF(start.X + widths[0]/2f, start.Y);
 	    PointF outerEnd = new PointF(end.X + widths[0]/2f, end.Y);
@@ -462,7 +462,7 @@ internal partial class WordPdfRenderer : RendererBase {
     /// joined start or end.
     /// </summary>
     private  void DrawBottomBorder2(Border border, PointF start, PointF end, bool joinStart, bool joinEnd) {
-	    float[] widths = this.GetTripleLineWidths(border.BorderLineStyle, border.LineWidth);
+	    float[] widths = this.CreateBorderDashPattern(border.BorderLineStyle, border.LineWidth);
 	    PdfPen outerPen = this.CreateBorderPen(border.BorderLineStyle, widths[0], border.Color);
 	    PointF outerStart = new PointF(start.X, start.Y + widths[0]/2f);
 	    PointF outerEnd = new PointF(end.X, end.Y + widths[0]/2f);

@@ -655,9 +655,9 @@ internal partial class WordPdfRenderer : RendererBase
 
     private System.Drawing.Color GetShapeLineColor(InlineShapeObject shape)
     {
-        if (shape.ShapeContainer.ShapeOptions.Properties.ContainsKey(0x01c0))
+        if (shape.c_J0W.Options != null && shape.c_J0W.Options.c_SMG.ContainsKey(0x01c0))
         {
-            var value = shape.ShapeContainer.ShapeOptions.c_2c12fee2(448);
+            var value = shape.c_J0W.Options.c_R6W(448);
             return WordColor.ConvertRGBToColor(value);
         }
         return System.Drawing.Color.Black;
@@ -750,8 +750,8 @@ internal partial class WordPdfRenderer : RendererBase
         ComponentPro.Pdf.Graphics.PdfPen textPen = pen;
         // The dash style is applied first, so the compound setting works on the pen that
         // ApplyDashStyle returns.
-        ComponentPro.Word.LineDashing lstyle = (ComponentPro.Word.LineDashing)(int)shape.ShapeContainer.c_2c12fee2(462);
-        ComponentPro.Word.TextBoxLineStyle tlstyle = (ComponentPro.Word.TextBoxLineStyle)(int)shape.ShapeContainer.c_2c12fee2(461);
+        ComponentPro.Word.LineDashing lstyle = (ComponentPro.Word.LineDashing)(int)shape.c_J0W.GetPropertyValue(462);
+        ComponentPro.Word.TextBoxLineStyle tlstyle = (ComponentPro.Word.TextBoxLineStyle)(int)shape.c_J0W.GetPropertyValue(461);
         textPen = ApplyDashStyle(lstyle, pen);
 
         switch (tlstyle)

@@ -227,7 +227,7 @@ internal partial class WordPdfRenderer : RendererBase
 	internal void RenderParagraph(Paragraph paragraph, LayoutWidget parentWidget)
 	{
 		paragraph.GetStyle();
-		ListFormat listFormat = paragraph.c_812b589c();
+		ListFormat listFormat = paragraph.ListFormat;
 		this.CurrentParagraph = paragraph;
 		this.CurrentTextRange = null;
 		this.TocSourceBounds = parentWidget.Bounds;
@@ -255,7 +255,7 @@ internal partial class WordPdfRenderer : RendererBase
 				// In a table cell whose row height is not exact, the after-spacing is cut from the
 				// shading. It stays when the next sibling is a paragraph with no back colour and
 				// this widget is the last item on the page.
-				if (paragraph.IsInCell && !(((LayoutElement)(paragraph.c_2564d22c() as TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
+				if (paragraph.IsInCell && !(((LayoutElement)(paragraph.OwnerBase as TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
 				{
 					if (nextNode == null || !(nextNode is Paragraph)
 						|| !(nextNode as Paragraph).ParagraphFormat.BackColor.IsEmpty
@@ -404,7 +404,7 @@ internal partial class WordPdfRenderer : RendererBase
 		}
 
 		// Fix paragraph's height issue.
-		TableCell ownerCell = paragraph.c_2564d22c() as TableCell;
+		TableCell ownerCell = paragraph.OwnerBase as TableCell;
 		if (ownerCell != null)
 		{
 			TableRow ownerRow = ownerCell.Owner as TableRow;
@@ -649,7 +649,7 @@ internal partial class WordPdfRenderer : RendererBase
 			if (borders.Count > 0)
 			{
 				RectangleF textBounds = RectangleF.Empty;
-				if (this.BoundsStack != null && this.BoundsStack.Count > 0 && !(paragraph.c_2564d22c() is TextBox))
+				if (this.BoundsStack != null && this.BoundsStack.Count > 0 && !(paragraph.OwnerBase is TextBox))
 				{
 					textBounds = this.BoundsStack.Peek();
 				}

@@ -430,8 +430,8 @@ internal partial class WordPdfRenderer : RendererBase
         System.Drawing.Color @as = this.GetShapeLineColor(g);
         CPPDFGraphics.PdfPen by = new CPPDFGraphics.PdfPen(new CPPDFGraphics.PdfColor(@as));
         by = this.ApplyCompoundStyle(g, by);
-        by.LineJoin = this.NormalizeLineJoin((CPPDFGraphics.PdfLineJoin)(int)g.ShapeContainer.c_2c12fee2(470u));
-        by.LineCap = this.NormalizeLineCap((CPPDFGraphics.PdfLineCap)(int)g.ShapeContainer.c_2c12fee2(471u));
+        by.LineJoin = this.NormalizeLineJoin((CPPDFGraphics.PdfLineJoin)(int)g.c_J0W.GetPropertyValue(470));
+        by.LineCap = this.NormalizeLineCap((CPPDFGraphics.PdfLineCap)(int)g.c_J0W.GetPropertyValue(471));
         return by;
     }
 

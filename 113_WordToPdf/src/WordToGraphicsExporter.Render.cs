@@ -133,7 +133,7 @@ internal partial class WordPdfRenderer : RendererBase
         if (BoundsStack != null && BoundsStack.Count > 0)
         {
             RectangleF rtlClip = BoundsStack.Peek();
-            if (CurrentParagraph != null && CurrentParagraph.GetOwnerEntity() is TextBox)
+            if (CurrentParagraph != null && CurrentParagraph.OwnerBase is TextBox)
             {
                 if (!CurrentParagraph.IsInCell && (reverseBounds.Bottom > rtlClip.Bottom || reverseBounds.X < rtlClip.X))
                     clipingNeeded = true;

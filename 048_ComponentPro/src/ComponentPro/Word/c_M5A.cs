@@ -8,7 +8,7 @@ using ComponentPro.Word;
 /// mapping mode and extents, the goal size in twips and the scales in tenths of a percent, the rest
 /// kept as read.
 /// </summary>
-internal class c_M5A
+internal partial class c_M5A
 {
     internal const int Size = 68;
 

@@ -171,7 +171,7 @@ internal class c_R9A : c_B8A
 /// A shape's placement record (0xF122): the horizontal and vertical position codes and what they are
 /// relative to, the group flags, kept as property entries (an id of two bytes, a value of four).
 /// </summary>
-internal class c_P9A : c_B8A
+internal partial class c_P9A : c_B8A
 {
     private readonly SortedDictionary<ushort, uint> values = new SortedDictionary<ushort, uint>();
 
