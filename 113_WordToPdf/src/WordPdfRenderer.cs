@@ -537,7 +537,7 @@ internal partial class WordPdfRenderer : RendererBase
         // The left margin is used normally. With mirror margins, even-numbered pages use the right
         // margin instead.
         this.Scale = g.Setup.Margins.Left;
-        if (g.DocSection.Document.DOP.MirrorMargins && g.Number % 2 == 0)
+        if (g.DocSection.Document.c_Q5W.c_YJY && g.Number % 2 == 0)
         {
             this.Scale = g.Setup.Margins.Right;
         }

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents the watermark in a word document.
 	/// </summary>
-	public class Watermark : ParagraphItem
+	public partial class Watermark : ParagraphItem
 	{
 		WatermarkType type;
 
