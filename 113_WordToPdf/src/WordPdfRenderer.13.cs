@@ -196,7 +196,7 @@ internal partial class WordPdfRenderer : RendererBase
                     if (cellWidget != null)
                     {
                         RectangleF cellBounds = cellWidget.Owner.Bounds;
-                        if (cell.CellFormat.TextDirection == TextDirection.FarEastVertical)
+                        if (cell.CellFormat.TextDirection == TextDirection.VerticalTopToBottom)
                         {
                             // A translate followed by a 90 degree rotation maps (x, y) to (tx - y,
                             // ty + x). With tx = X+Y+W and ty = Y-X, the cell's top-left (X, Y)
@@ -237,7 +237,7 @@ internal partial class WordPdfRenderer : RendererBase
                     // the 270 degree case, because the two rotations point in opposite directions.
                     float verticalAlignmentValue = GetVerticalOffset(textBox.TextBoxFormat.TextVerticalAlignment, verticalValue, textBox.TextLayoutingBounds.Height);
 
-                    if (textBox.TextBoxFormat.TextDirection == TextDirection.FarEastVertical || textBox.TextBoxFormat.TextDirection == TextDirection.Vertical)
+                    if (textBox.TextBoxFormat.TextDirection == TextDirection.VerticalTopToBottom)
                     {
                         // This uses the same corner mapping as for a cell, but based on the box
                         // height rather than the width.
@@ -264,8 +264,7 @@ internal partial class WordPdfRenderer : RendererBase
                 else if (ownerContainer is Shape)
                 {
                     Shape shape = ownerContainer as Shape;
-                    if (shape.TextFrame.TextDirection == TextDirection.FarEastVertical
-                        || shape.TextFrame.TextDirection == TextDirection.Vertical)
+                    if (shape.TextFrame.TextDirection == TextDirection.VerticalTopToBottom)
                     {
                         // Shapes use the same formulas as text boxes, without any vertical
                         // alignment offset.
@@ -580,7 +579,6 @@ internal partial class WordPdfRenderer : RendererBase
                         break;
                     }
                 case VerticalOrigin.Page:
-                case VerticalOrigin.PageLayout:
                     {
                         // Page origins measure from the page edge, so the offset is taken as it
                         // stands rather than added to rect.

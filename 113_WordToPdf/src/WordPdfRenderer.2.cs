@@ -353,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase
 				if (g.FieldEnd == null)
 				{
 					CurrentTextRange = g;
-					DrawTextRun(g.m_fieldCode, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+					DrawTextRun(g.FieldPattern, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				}
 				return;
 		}
@@ -362,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase
 		if (g != null && g.FieldType != FieldType.FieldHyperlink && g.Range.Count == 0)
 		{
 			CurrentTextRange = g;
-			DrawTextRun(g.m_fieldCode, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+			DrawTextRun(g.FieldPattern, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 		}
 	}
 	
@@ -408,7 +408,7 @@ internal partial class WordPdfRenderer : RendererBase
 		by.Y += g.TextBoxFormat.InternalMargin.Top;
         by.Height -= g.TextBoxFormat.InternalMargin.Top + g.TextBoxFormat.InternalMargin.Bottom;
 
-		if (g.TextBoxFormat.TextDirection != TextDirection.Horizontal && g.TextBoxFormat.TextDirection != TextDirection.Horizontal270)
+		if (g.TextBoxFormat.TextDirection != TextDirection.Horizontal)
 		{
             // Width and height are swapped without a temporary for rotated text. With W=10 and
             // H=4, the steps give 14, then H=10, then W=4.

@@ -48,7 +48,7 @@ internal partial class WordPdfRenderer : RendererBase
 					if (cellWidget != null)
 					{
 						RectangleF cellBounds = cellWidget.Owner.Bounds;
-						if (tableCell.CellFormat.TextDirection == TextDirection.TopToBottomRotatedFarEast)
+						if (tableCell.CellFormat.TextDirection == TextDirection.VerticalTopToBottom)
 						{
 							// The translation makes a 90° rotation turn the cell's content area
 							// back onto the cell. The 270° branch below mirrors it for the other
@@ -70,7 +70,7 @@ internal partial class WordPdfRenderer : RendererBase
 					float top = textBox.TextLayoutingBounds.Top;
 					float leftMargin = textBox.TextBoxFormat.InternalMargin.Left;
 					float offset = top - bounds.Y + (bounds.X - left) + leftMargin;
-					if (textBox.TextBoxFormat.TextDirection == TextDirection.TopToBottomRotatedFarEast)
+					if (textBox.TextBoxFormat.TextDirection == TextDirection.VerticalTopToBottom)
 					{
 						float contentHeight = GetTextBoxContentHeight(layoutWidget);
 						float verticalOffset = GetVerticalOffset(textBox.TextBoxFormat.TextVerticalAlignment, contentHeight, textBox.TextLayoutingBounds.Height);
@@ -89,7 +89,7 @@ internal partial class WordPdfRenderer : RendererBase
 					float shapeTop = shape.TextLayoutingBounds.Top;
 					float shapeMargin = shape.TextFrame.InternalMargin.Left;
 					float shapeOffset = shapeTop - bounds.Y + (bounds.X - shapeLeft) + shapeMargin;
-					if (shape.TextFrame.TextDirection == TextDirection.TopToBottomRotatedFarEast || shape.TextFrame.TextDirection == TextDirection.Horizontal90Rotated)
+					if (shape.TextFrame.TextDirection == TextDirection.VerticalTopToBottom)
 					{
 						float translateX = GetCellContentWidth(picture) + shapeLeft - bounds.Y - bounds.Width - shapeMargin;
 						get_PDFGraphics().TranslateTransform(translateX, shapeOffset);

@@ -159,9 +159,9 @@ internal partial class WordPdfRenderer : RendererBase
     {
         string by = "";
         string ca = string.Empty;
-        if (g.c_NKL.IsLocal && g.c_NKL.LocalReference != null && g.c_NKL.LocalReference != string.Empty)
+        if (g.c_NKL.IsLocal && g.c_NKL.c_S7W != null && g.c_NKL.c_S7W != string.Empty)
         {
-            ca = "#" + g.c_NKL.LocalReference;
+            ca = "#" + g.c_NKL.c_S7W;
         }
         Dictionary<string, RendererBase.BookmarkTarget> cb;
         RendererBase.BookmarkTarget cc;

@@ -502,7 +502,7 @@ internal partial class WordPdfRenderer : RendererBase
             target.LineWidth = source.LineWidth;
             target.Shadow = source.Shadow;
             target.Space = source.Space;
-            target.HasNoneStyle = source.HasNoneStyle;
+            target.HasExplicitNone = source.HasExplicitNone;
         }
         #endregion //ctor
 

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// A drop-down form field: its items, and the selected and default ones.
     /// </summary>
-    public class DropDownFormField : FormField
+    public partial class DropDownFormField : FormField
     {
         private readonly DropDownItemCollection items;
 
