@@ -223,7 +223,7 @@ internal partial class WordPdfRenderer : RendererBase
 		float leadingWidth = this.MeasureLeadingTextWidth(line, startIndex, lastIndex);
 		ComponentPro.Word.ParagraphFormat paragraphFormat = this.GetEffectiveTabFormat(paragraph);
 		float tabPosition = 0f;
-		if (paragraphFormat != null && ((ComponentPro.Word.CollectionEx)paragraphFormat.Tabs).Count > 0)
+		if (paragraphFormat != null && paragraphFormat.Tabs.Count > 0)
 		{
 			tabPosition = paragraphFormat.Tabs[0].Position;
 		}
@@ -478,7 +478,7 @@ internal partial class WordPdfRenderer : RendererBase
 	internal bool IsEmptyParagraph(ComponentPro.Word.Paragraph paragraph)
 	{
 		bool result = false;
-		if (paragraph != null && paragraph.Text == "" && ((ComponentPro.Word.CollectionEx)paragraph.Items).Count == 0)
+		if (paragraph != null && paragraph.Text == "" && paragraph.Items.Count == 0)
 		{
 			result = true;
 		}

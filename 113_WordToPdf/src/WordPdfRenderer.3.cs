@@ -369,7 +369,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         // A copy is taken so that washout changes the pixels of the copy and not those of the
         // watermark's own picture.
-        Bitmap bitmap = new Bitmap(watermark.Picture);   
+        Bitmap bitmap = new Bitmap(watermark.Picture.Image);   
         bounds = this.ComputePictureBounds(watermark.WordPicture, pageSetup, bounds);    
         if (watermark.Washout) {
             for (int x = 0; x < bitmap.Width; x++) {

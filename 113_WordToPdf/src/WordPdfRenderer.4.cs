@@ -114,9 +114,7 @@ internal partial class WordPdfRenderer : RendererBase
    global::System.Drawing.Font embossFont = isNormalScript ? charFormat.Font : new global::System.Drawing.Font(charFormat.FontName, (GetFontScale(charFormat.Font)), charFormat.Font.Style);
    global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont embossPdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(embossFont, get_EmbedFonts());
    global::ComponentPro.Pdf.Graphics.PdfSolidBrush embossBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(global::System.Drawing.Color.Gray);
-   global::ComponentPro.Pdf.Graphics.PdfStringFormat embossFormat = new global::ComponentPro.Pdf.Graphics.PdfStringFormat();
-   embossFormat.Alignment = stringFormat.Alignment;
-   embossFormat.LineAlignment = stringFormat.LineAlignment;
+   global::ComponentPro.Pdf.Graphics.PdfStringFormat embossFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
    // Emboss draws a gray copy shifted 0.2 down and to the right. Engrave below shifts its copy 0.2
    // the other way.
    if (HasNonAsciiChars(text))

@@ -347,13 +347,13 @@ internal partial class WordPdfRenderer : RendererBase
         {
             // Items inside inline content controls or text containers are not owned directly by a
             // paragraph, so the paragraph is looked up another way.
-            if ((item as ParagraphItem).Owner is InlineContentControl || (item as ParagraphItem).Owner is TextContainer)
+            if ((item as ParagraphItem).Owner is InlineContentControl)
             {
                 para = item.OwnerParagraph as Paragraph;
             }
-            else if (item is TextRange && ((TextRange)item).ParaItemCharFormat.BaseFormat.OwnerBase is Paragraph)
+            else if (item is TextRange && ((TextRange)item).CharacterFormat.BaseFormat.Owner is Paragraph)
             {
-                para = ((((TextRange)item).ParaItemCharFormat.BaseFormat).OwnerBase as Paragraph);
+                para = ((((TextRange)item).CharacterFormat.BaseFormat).Owner as Paragraph);
             }
         }
         TextBody textBody = para.OwnerTextBody;

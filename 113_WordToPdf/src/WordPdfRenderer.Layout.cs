@@ -105,7 +105,7 @@ internal partial class WordPdfRenderer : RendererBase
 		foreach (var index in orderedIndex)
 		{
 			this.CurrentParagraph = this.FindWidgetParagraph(this.get_OverLappedShapeWidgets()[index]);
-			this.renderOverlappWidget(this.get_OverLappedShapeWidgets()[index], insterBeforeShape);
+			this.Draw(this.get_OverLappedShapeWidgets()[index], insterBeforeShape);
 			this.FindContainerNode(this.get_OverLappedShapeWidgets()[index].Widget as Node);
 			if (insterBeforeShape)
 			{
@@ -251,7 +251,7 @@ internal partial class WordPdfRenderer : RendererBase
 			if (!this.HasIntersectingBounds(parentWidget, true))
 			{
 				RectangleF backRec = this.ComputeParagraphBounds(paragraph, parentWidget, isHiddenMark, false);
-				Node nextNode = paragraph.NextSibling;
+				Node nextNode = paragraph.NextSibling as Node;
 				// In a table cell whose row height is not exact, the after-spacing is cut from the
 				// shading. It stays when the next sibling is a paragraph with no back colour and
 				// this widget is the last item on the page.
@@ -343,7 +343,7 @@ internal partial class WordPdfRenderer : RendererBase
 		// leading content.
 		if (!this.HasLeadingContent(parentWidget))
 		{
-			this.drawParagraphShading(paragraph, parentWidget, listFormat);
+			this.DrawParagraphShading(paragraph, parentWidget);
 		}
 	}
 
@@ -449,7 +449,7 @@ internal partial class WordPdfRenderer : RendererBase
 
 			float left = lLayoutParagraph.Paddings.Left + leftIndent;
 			float right = lLayoutParagraph.Paddings.Right;
-			Node nextNode = paragraph.NextSibling;
+			Node nextNode = paragraph.NextSibling as Node;
 			if (parentWidget.IsLastItemInPage && parentWidget.TextTag == "Splitted")
 			{
 				needBottomBorder = true;
@@ -477,7 +477,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 			}
 
-			Node preNode = paragraph.PreviousSibling;
+			Node preNode = paragraph.PreviousSibling as Node;
 			Borders preBorders = null;
 			if (preNode is Paragraph && !lLayoutInfo.IsFirstItemInPage)
 			{
@@ -717,7 +717,7 @@ internal partial class WordPdfRenderer : RendererBase
 					this.DrawTopBorder(listBorder, widgetBoundsRec, border, boderItem, existTopBorder, topOffset, leftOffset, rightOffset);
 					break;
 				case Border.c_a.Right:
-					this.DrawRightBorderEdge(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existHorizontalBorder, existRightBorder, existBottomBorder, rightOffset, topOffset, horizontalOffset, bottomOffset);
+					this.DrawRightBorder(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existHorizontalBorder, existRightBorder, existBottomBorder, rightOffset, topOffset, horizontalOffset, bottomOffset);
 					break;
 				case Border.c_a.Bottom:
 					this.DrawBorderJoin(listBorder, widgetBoundsRec, border, boderItem, existBottomBorder, leftOffset, bottomOffset, rightOffset);

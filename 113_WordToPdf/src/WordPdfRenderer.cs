@@ -148,7 +148,7 @@ internal partial class WordPdfRenderer : RendererBase
         ca = new System.Drawing.PointF[] { g[1], g[2], g[3] };
         @as.AddPolygon(ca);
         @as.CloseFigure();
-        this.get_Graphics().FillPolygon(new SolidBrush(by.Color), ca);
+        this.get_Graphics().FillPolygon(new SolidBrush(Color.FromArgb(by.Color.R, by.Color.G, by.Color.B)), ca);
     }
 
     /// <summary>
@@ -330,7 +330,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         if (graphics != null)
         {
-            pdfGraphics.c_87db2();
+            // The page's PDF graphics need no finishing: the PDF document draws what they recorded when it is saved.
             graphics = null;
         }
 

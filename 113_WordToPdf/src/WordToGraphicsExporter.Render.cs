@@ -576,7 +576,7 @@ internal partial class WordPdfRenderer : RendererBase
         }
         if (HasPictureFill(shape))
         {
-            PdfImage picture = LoadPdfImage(textboxFormat.FillEfects.Picture);
+            PdfImage picture = LoadPdfImage(new System.IO.MemoryStream(textboxFormat.FillEfects.Picture));
             get_PDFGraphics().DrawImage(picture, widget.Bounds);
         }
         borders.Color = textboxFormat.LineColor;
