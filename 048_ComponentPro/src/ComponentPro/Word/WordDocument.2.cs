@@ -1205,6 +1205,9 @@ namespace ComponentPro.Word
                 case WordDocumentFormat.EPub:
                     SaveEPub(fileName);
                     break;
+                case WordDocumentFormat.Pdf: // PdfA too (Pdf | 0x100, masked above): written as plain PDF
+                    using (FileStream file = new FileStream(fileName, FileMode.Create)) PdfDocumentConverter.Save(this, file);
+                    break;
             }
         }
 
@@ -1263,6 +1266,9 @@ namespace ComponentPro.Word
 
                     c_FYA htmlWrite = new c_FYA();
                     htmlWrite.c_TN0(this, stream);
+                    break;
+                case WordDocumentFormat.Pdf: // PdfA too (Pdf | 0x100, masked above): written as plain PDF
+                    PdfDocumentConverter.Save(this, stream);
                     break;
             }
             writer = null;
