@@ -560,8 +560,9 @@ internal class LayoutContext
     /// <summary>
     /// The document's pages from a plain layout: each section starts a page of its page setup; its paragraphs
     /// go one under another in the area inside the margins (spacing before and after, left and first-line
-    /// indents), their text ranges broken into lines at spaces, each line's pieces of a range placed as split
-    /// text widgets under the paragraph's widget; a new page begins where a line does not fit. The header and
+    /// indents), their text ranges broken into lines at spaces, each line a widget of the paragraph under the
+    /// paragraph's widget holding its pieces of a range as split text widgets (the sides with no border marked
+    /// left out of the paragraph's border box); a new page begins where a line does not fit. The header and
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
     /// footer distances. Tables, pictures, shapes, tabs, lists, justification and notes are not laid out.
     /// </summary>
@@ -645,6 +646,13 @@ internal class LayoutContext
         info.Margins = new PaddingMargins(format.LeftIndent, format.BeforeSpacing, format.RightIndent, format.AfterSpacing);
         info.FirstLineIndent = format.FirstLineIndent;
         info.CharacterFormat = paragraph.BreakCharacterFormat;
+        // The sides with no border are left out of the paragraph's border box.
+        BorderCollection borders = format.Borders;
+        info.SkipLeftBorder = borders.Left.BorderLineStyle == BorderStyle.None;
+        info.SkipRightBorder = borders.Right.BorderLineStyle == BorderStyle.None;
+        info.SkipTopBorder = borders.Top.BorderLineStyle == BorderStyle.None;
+        info.SkipBottomBorder = borders.Bottom.BorderLineStyle == BorderStyle.None;
+        info.SkipHorizonatalBorder = borders.Horizontal.BorderLineStyle == BorderStyle.None;
         paragraph.m_layoutInfo = info;
         page.PageWidgets[slot].Add(paragraphWidget);
 
@@ -708,11 +716,16 @@ internal class LayoutContext
             page.PageWidgets[slot].Add(rest);
             paragraphWidget = rest;
         }
+        // A line is a widget of the paragraph holding its pieces (the renderer draws a paragraph's borders and
+        // shading from its first line).
+        LayoutWidget lineWidget = new LayoutWidget(paragraphWidget.Widget,
+            new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, height));
         foreach (LayoutWidget piece in line)
         {
             piece.Bounds = new RectangleF(piece.Bounds.X, y, piece.Bounds.Width, height);
-            paragraphWidget.Add(piece);
+            lineWidget.Add(piece);
         }
+        paragraphWidget.Add(lineWidget);
         RectangleF bounds = paragraphWidget.Bounds;
         paragraphWidget.Bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, y + height - bounds.Y);
         return y + height;

@@ -1,7 +1,8 @@
-// Written for the Word unit's save as PDF (WordDocumentFormat.Pdf, which the enum holds and no case of
-// WordDocument.Save takes yet): the document laid out by the stand-in layout (LayoutContext.LayoutDocument), each
-// page drawn by the renderer on a PDF page of its page setup's size (the page's own coordinates: no margins), the
-// PDF written to the stream. It needs the PDF unit's licence, as every PdfDocument does.
+// Written for the Word unit's save as PDF (WordDocument.Save's case WordDocumentFormat.Pdf, PdfA through its
+// format mask): the document laid out by the stand-in layout (LayoutContext.LayoutDocument), each
+// page drawn by the renderer on a PDF page of its page setup's size (the page's own coordinates: no margins), with
+// its page borders where its section's setup applies them, the PDF written to the stream. It needs the PDF unit's
+// licence, as every PdfDocument does.
 using System.Drawing;
 using System.IO;
 using ComponentPro.Pdf;
@@ -28,6 +29,7 @@ internal static class PdfDocumentConverter
                 WordPdfRenderer renderer = new WordPdfRenderer(pdfPage.Graphics, measure, GraphicsUnit.Point);
                 RendererBase.PageNumber = page.Number;
                 renderer.Draw(page);
+                renderer.DrawPageBordersForSection(i, pages);
             }
             pdf.Save(stream);
         }
