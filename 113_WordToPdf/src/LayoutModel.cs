@@ -564,7 +564,8 @@ internal class LayoutContext
     /// paragraph's widget holding its pieces of a range as split text widgets (the sides with no border marked
     /// left out of the paragraph's border box); a new page begins where a line does not fit. The header and
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
-    /// footer distances. Tables, pictures, shapes, tabs, lists, justification and notes are not laid out.
+    /// footer distances; a centred or right-aligned line is moved by the room at its end. Tables, pictures,
+    /// shapes, tabs, lists, justification and notes are not laid out.
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
     {
@@ -726,6 +727,15 @@ internal class LayoutContext
             lineWidget.Add(piece);
         }
         paragraphWidget.Add(lineWidget);
+        // A centred or right-aligned line is moved by (half) the room left at its end.
+        Paragraph paragraph = paragraphWidget.Widget as Paragraph;
+        HorizontalAlignment alignment = paragraph == null ? HorizontalAlignment.Left : paragraph.ParagraphFormat.HorizontalAlignment;
+        if (line.Count > 0 && (alignment == HorizontalAlignment.Center || alignment == HorizontalAlignment.Right))
+        {
+            float room = paragraphWidget.Bounds.Right - line[line.Count - 1].Bounds.Right;
+            if (room > 0f)
+                Offset(lineWidget, alignment == HorizontalAlignment.Center ? room / 2f : room, 0f, true);
+        }
         RectangleF bounds = paragraphWidget.Bounds;
         paragraphWidget.Bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, y + height - bounds.Y);
         return y + height;
