@@ -564,8 +564,9 @@ internal class LayoutContext
     /// paragraph's widget holding its pieces of a range as split text widgets (the sides with no border marked
     /// left out of the paragraph's border box); a new page begins where a line does not fit. The header and
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
-    /// footer distances; a centred or right-aligned line is moved by the room at its end. Tables, pictures,
-    /// shapes, tabs, lists, justification and notes are not laid out.
+    /// footer distances; a centred or right-aligned line is moved by the room at its end; an inline picture is
+    /// a piece of its line. Tables, floating pictures, shapes, tabs, lists, justification and notes are not laid
+    /// out.
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
     {
@@ -664,6 +665,26 @@ internal class LayoutContext
         {
             foreach (ParagraphItem item in paragraph.Items)
             {
+                Picture picture = item as Picture;
+                SizeF size = picture == null ? SizeF.Empty
+                    : new SizeF(picture.ImageSize.Width * picture.WidthScale / 100f, picture.ImageSize.Height * picture.HeightScale / 100f);
+                // An inline picture is a piece of the line, of its scaled size (as the renderer scales it); one whose
+                // size is not known (not positive) is left out.
+                if (picture != null && picture.TextWrappingStyle == TextWrappingStyle.Inline && picture.Image != null
+                    && size.Width > 0f && size.Height > 0f && !float.IsInfinity(size.Width) && !float.IsInfinity(size.Height))
+                {
+                    if (x + size.Width > right && line.Count > 0)
+                    {
+                        y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
+                        line.Clear();
+                        lineHeight = 0f;
+                        x = left;
+                    }
+                    line.Add(new LayoutWidget(picture, new RectangleF(x, 0f, size.Width, size.Height)));
+                    x += size.Width;
+                    lineHeight = Math.Max(lineHeight, size.Height);
+                    continue;
+                }
                 TextRange range = item as TextRange;
                 if (range == null || string.IsNullOrEmpty(range.Text))
                     continue;
@@ -723,7 +744,9 @@ internal class LayoutContext
             new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, height));
         foreach (LayoutWidget piece in line)
         {
-            piece.Bounds = new RectangleF(piece.Bounds.X, y, piece.Bounds.Width, height);
+            // Each piece keeps its own height and stands on the line's bottom (a picture, a larger font).
+            float pieceHeight = piece.Bounds.Height > 0f ? piece.Bounds.Height : height;
+            piece.Bounds = new RectangleF(piece.Bounds.X, y + height - pieceHeight, piece.Bounds.Width, pieceHeight);
             lineWidget.Add(piece);
         }
         paragraphWidget.Add(lineWidget);
