@@ -565,8 +565,8 @@ internal class LayoutContext
     /// left out of the paragraph's border box); a new page begins where a line does not fit. The header and
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
     /// footer distances; a centred or right-aligned line is moved by the room at its end; an inline picture is
-    /// a piece of its line. Tables, floating pictures, shapes, tabs, lists, justification and notes are not laid
-    /// out.
+    /// a piece of its line; a page or column break goes on on a new page, a line break on a new line. Tables,
+    /// floating pictures, shapes, tabs, lists, justification and notes are not laid out.
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
     {
@@ -685,6 +685,26 @@ internal class LayoutContext
                     lineHeight = Math.Max(lineHeight, size.Height);
                     continue;
                 }
+                Break lineBreak = item as Break;
+                if (lineBreak != null)
+                {
+                    // A page (or column) break ends the line and goes on at the top of a new page; a line break
+                    // ends the line.
+                    if (line.Count > 0 || lineBreak.BreakType == BreakType.LineBreak || lineBreak.BreakType == BreakType.TextWrapping)
+                    {
+                        // An empty line is one line of the paragraph mark's font.
+                        if (lineHeight == 0f)
+                            using (Font font = ParagraphLayouter.GetFont(paragraph.BreakCharacterFormat))
+                                lineHeight = font.GetHeight(layouter.Graphics);
+                        y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
+                    }
+                    line.Clear();
+                    lineHeight = 0f;
+                    x = left;
+                    if ((lineBreak.BreakType == BreakType.PageBreak || lineBreak.BreakType == BreakType.ColumnBreak) && pages.Count > 0)
+                        y = ContinueOnNewPage(pages, ref page, slot, ref paragraphWidget);
+                    continue;
+                }
                 TextRange range = item as TextRange;
                 if (range == null || string.IsNullOrEmpty(range.Text))
                     continue;
@@ -728,16 +748,7 @@ internal class LayoutContext
     {
         RectangleF area = page.PageWidgets[slot].Bounds;
         if (y + height > bottom && y > area.Top && pages.Count > 0)
-        {
-            page = NewPage(pages, page.DocSection);
-            area = page.PageWidgets[slot].Bounds;
-            y = area.Top;
-            // The paragraph goes on in a widget of its own on the new page.
-            LayoutWidget rest = new LayoutWidget(paragraphWidget.Widget,
-                new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, 0f));
-            page.PageWidgets[slot].Add(rest);
-            paragraphWidget = rest;
-        }
+            y = ContinueOnNewPage(pages, ref page, slot, ref paragraphWidget);
         // A line is a widget of the paragraph holding its pieces (the renderer draws a paragraph's borders and
         // shading from its first line).
         LayoutWidget lineWidget = new LayoutWidget(paragraphWidget.Widget,
@@ -762,6 +773,18 @@ internal class LayoutContext
         RectangleF bounds = paragraphWidget.Bounds;
         paragraphWidget.Bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, y + height - bounds.Y);
         return y + height;
+    }
+
+    // Starts a page of the section; the paragraph goes on in a widget of its own at its top, the y returned.
+    private static float ContinueOnNewPage(SectionList pages, ref LayoutContext page, int slot, ref LayoutWidget paragraphWidget)
+    {
+        page = NewPage(pages, page.DocSection);
+        float y = page.PageWidgets[slot].Bounds.Top;
+        LayoutWidget rest = new LayoutWidget(paragraphWidget.Widget,
+            new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, 0f));
+        page.PageWidgets[slot].Add(rest);
+        paragraphWidget = rest;
+        return y;
     }
 
     // Words with the spaces after them, so a line breaks after a space.
