@@ -1,8 +1,8 @@
 // Written for the Word unit's save as PDF (WordDocument.Save's case WordDocumentFormat.Pdf, PdfA through its
 // format mask): the document laid out by the stand-in layout (LayoutContext.LayoutDocument), each
 // page drawn by the renderer on a PDF page of its page setup's size (the page's own coordinates: no margins), with
-// its page borders where its section's setup applies them, the PDF written to the stream. It needs the PDF unit's
-// licence, as every PdfDocument does.
+// its page borders where its section's setup applies them (its resources released after it), the PDF written to
+// the stream. It needs the PDF unit's licence, as every PdfDocument does.
 using System.Drawing;
 using System.IO;
 using ComponentPro.Pdf;
@@ -30,6 +30,7 @@ internal static class PdfDocumentConverter
                 RendererBase.PageNumber = page.Number;
                 renderer.Draw(page);
                 renderer.DrawPageBordersForSection(i, pages);
+                renderer.ReleaseResources();
             }
             pdf.Save(stream);
         }
