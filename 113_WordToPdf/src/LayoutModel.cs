@@ -565,7 +565,8 @@ internal class LayoutContext
     /// left out of the paragraph's border box); a new page begins where a line does not fit. The header and
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
     /// footer distances; a centred or right-aligned line is moved by the room at its end; an inline picture is
-    /// a piece of its line; a page or column break goes on on a new page, a line break on a new line. Tables,
+    /// a piece of its line; a page or column break goes on on a new page, a line break on a new line; a PAGE
+    /// field is its page's number (its stored result passed over). Tables,
     /// floating pictures, shapes, tabs, lists, justification and notes are not laid out.
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
@@ -663,8 +664,29 @@ internal class LayoutContext
         float lineHeight = 0f;
         using (ParagraphLayouter layouter = new ParagraphLayouter())
         {
+            FieldMark skipTo = null;
             foreach (ParagraphItem item in paragraph.Items)
             {
+                // A PAGE field's stored result is passed over: the field shows the number of its page.
+                if (skipTo != null)
+                {
+                    if (item == skipTo)
+                        skipTo = null;
+                    continue;
+                }
+                WordField field = item as WordField;
+                if (field != null && field.FieldType == FieldType.FieldPage)
+                {
+                    string number = page.Number.ToString();
+                    SizeF measured = layouter.MeasureText(field.c_bb12f845(), number);
+                    LayoutWidget numberWidget = new LayoutWidget(field, new RectangleF(x, 0f, measured.Width, measured.Height));
+                    numberWidget.TextTag = number;
+                    line.Add(numberWidget);
+                    x += measured.Width;
+                    lineHeight = Math.Max(lineHeight, measured.Height);
+                    skipTo = field.FieldEnd;
+                    continue;
+                }
                 Picture picture = item as Picture;
                 SizeF size = picture == null ? SizeF.Empty
                     : new SizeF(picture.ImageSize.Width * picture.WidthScale / 100f, picture.ImageSize.Height * picture.HeightScale / 100f);
@@ -748,7 +770,13 @@ internal class LayoutContext
     {
         RectangleF area = page.PageWidgets[slot].Bounds;
         if (y + height > bottom && y > area.Top && pages.Count > 0)
+        {
             y = ContinueOnNewPage(pages, ref page, slot, ref paragraphWidget);
+            // A PAGE field on the line shows the new page's number.
+            foreach (LayoutWidget piece in line)
+                if (piece.Widget is WordField && ((WordField)piece.Widget).FieldType == FieldType.FieldPage)
+                    piece.TextTag = page.Number.ToString();
+        }
         // A line is a widget of the paragraph holding its pieces (the renderer draws a paragraph's borders and
         // shading from its first line).
         LayoutWidget lineWidget = new LayoutWidget(paragraphWidget.Widget,

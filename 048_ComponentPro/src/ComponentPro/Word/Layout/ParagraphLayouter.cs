@@ -67,7 +67,11 @@ namespace ComponentPro.Word
         {
             using (Font font = GetFont(range.CharacterFormat))
             {
+                // Measured in pixels and turned into points: Mono's GDI+ gives pixels even in the Point page unit.
+                graphics.PageUnit = GraphicsUnit.Pixel;
                 SizeF size = graphics.MeasureString(text ?? string.Empty, font, PointF.Empty, format);
+                graphics.PageUnit = GraphicsUnit.Point;
+                size.Width = size.Width * 72f / graphics.DpiX;
                 size.Height = font.GetHeight(graphics);
                 return size;
             }
