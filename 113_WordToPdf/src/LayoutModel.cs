@@ -2,7 +2,8 @@
 // LayoutContext, the widgets of text, splits and containers, the layout informations of paragraphs, cells and
 // equations): written from the renderer's calls, with the members it reads. What the full layouter would fill in
 // (line justification, tabs, lists, table borders, floating shapes) stays at its empty value; the pages come from
-// the plain layout in LayoutContext.LayoutDocument (text only, lines broken at spaces, a new page when full).
+// the plain layout in LayoutContext.LayoutDocument (text and inline pictures, lines broken at spaces, a new page
+// when full).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -567,7 +568,8 @@ internal class LayoutContext
     /// footer distances; a centred or right-aligned line is moved by the room at its end; an inline picture is
     /// a piece of its line; a page or column break goes on on a new page, a line break on a new line; a PAGE
     /// field is its page's number (its stored result passed over). Tables,
-    /// floating pictures, shapes, tabs, lists, justification and notes are not laid out.
+    /// floating pictures, shapes, tabs, lists, justification and notes are not laid out (a justified line would
+    /// be drawn word by word from the renderer's own measures, which Mono's GDI+ gives in pixels, not points).
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
     {

@@ -20,7 +20,7 @@ internal partial class WordPdfRenderer : RendererBase
   }
   float leadingOffset = 0;
   string[] words = text.Split(' ');
-  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
+  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null && ((LayoutElement)CurrentTextRange).LayoutInfo.Font != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
   global::System.Drawing.StringFormat stringFormat = new global::System.Drawing.StringFormat(get_StringFormt());
   if (charFormat.Bidi)
   {
