@@ -2,7 +2,8 @@
 // LayoutContext, the widgets of text, splits and containers, the layout informations of paragraphs, cells and
 // equations): written from the renderer's calls, with the members it reads. What the full layouter would fill in
 // (line justification, tabs, lists, table borders, floating shapes) stays at its empty value; the pages come from
-// the plain layout in LayoutContext.LayoutDocument (text only, lines broken at spaces, a new page when full).
+// the plain layout in LayoutContext.LayoutDocument (text and inline pictures, lines broken at spaces, a new page
+// when full).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -560,10 +561,15 @@ internal class LayoutContext
     /// <summary>
     /// The document's pages from a plain layout: each section starts a page of its page setup; its paragraphs
     /// go one under another in the area inside the margins (spacing before and after, left and first-line
-    /// indents), their text ranges broken into lines at spaces, each line's pieces of a range placed as split
-    /// text widgets under the paragraph's widget; a new page begins where a line does not fit. The header and
+    /// indents), their text ranges broken into lines at spaces, each line a widget of the paragraph under the
+    /// paragraph's widget holding its pieces of a range as split text widgets (the sides with no border marked
+    /// left out of the paragraph's border box); a new page begins where a line does not fit. The header and
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
-    /// footer distances. Tables, pictures, shapes, tabs, lists, justification and notes are not laid out.
+    /// footer distances; a centred or right-aligned line is moved by the room at its end; an inline picture is
+    /// a piece of its line; a page or column break goes on on a new page, a line break on a new line; a PAGE
+    /// field is its page's number (its stored result passed over). Tables,
+    /// floating pictures, shapes, tabs, lists, justification and notes are not laid out (a justified line would
+    /// be drawn word by word from the renderer's own measures, which Mono's GDI+ gives in pixels, not points).
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
     {
@@ -645,6 +651,13 @@ internal class LayoutContext
         info.Margins = new PaddingMargins(format.LeftIndent, format.BeforeSpacing, format.RightIndent, format.AfterSpacing);
         info.FirstLineIndent = format.FirstLineIndent;
         info.CharacterFormat = paragraph.BreakCharacterFormat;
+        // The sides with no border are left out of the paragraph's border box.
+        BorderCollection borders = format.Borders;
+        info.SkipLeftBorder = borders.Left.BorderLineStyle == BorderStyle.None;
+        info.SkipRightBorder = borders.Right.BorderLineStyle == BorderStyle.None;
+        info.SkipTopBorder = borders.Top.BorderLineStyle == BorderStyle.None;
+        info.SkipBottomBorder = borders.Bottom.BorderLineStyle == BorderStyle.None;
+        info.SkipHorizonatalBorder = borders.Horizontal.BorderLineStyle == BorderStyle.None;
         paragraph.m_layoutInfo = info;
         page.PageWidgets[slot].Add(paragraphWidget);
 
@@ -653,8 +666,69 @@ internal class LayoutContext
         float lineHeight = 0f;
         using (ParagraphLayouter layouter = new ParagraphLayouter())
         {
+            FieldMark skipTo = null;
             foreach (ParagraphItem item in paragraph.Items)
             {
+                // A PAGE field's stored result is passed over: the field shows the number of its page.
+                if (skipTo != null)
+                {
+                    if (item == skipTo)
+                        skipTo = null;
+                    continue;
+                }
+                WordField field = item as WordField;
+                if (field != null && field.FieldType == FieldType.FieldPage)
+                {
+                    string number = page.Number.ToString();
+                    SizeF measured = layouter.MeasureText(field.c_bb12f845(), number);
+                    LayoutWidget numberWidget = new LayoutWidget(field, new RectangleF(x, 0f, measured.Width, measured.Height));
+                    numberWidget.TextTag = number;
+                    line.Add(numberWidget);
+                    x += measured.Width;
+                    lineHeight = Math.Max(lineHeight, measured.Height);
+                    skipTo = field.FieldEnd;
+                    continue;
+                }
+                Picture picture = item as Picture;
+                SizeF size = picture == null ? SizeF.Empty
+                    : new SizeF(picture.ImageSize.Width * picture.WidthScale / 100f, picture.ImageSize.Height * picture.HeightScale / 100f);
+                // An inline picture is a piece of the line, of its scaled size (as the renderer scales it); one whose
+                // size is not known (not positive) is left out.
+                if (picture != null && picture.TextWrappingStyle == TextWrappingStyle.Inline && picture.Image != null
+                    && size.Width > 0f && size.Height > 0f && !float.IsInfinity(size.Width) && !float.IsInfinity(size.Height))
+                {
+                    if (x + size.Width > right && line.Count > 0)
+                    {
+                        y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
+                        line.Clear();
+                        lineHeight = 0f;
+                        x = left;
+                    }
+                    line.Add(new LayoutWidget(picture, new RectangleF(x, 0f, size.Width, size.Height)));
+                    x += size.Width;
+                    lineHeight = Math.Max(lineHeight, size.Height);
+                    continue;
+                }
+                Break lineBreak = item as Break;
+                if (lineBreak != null)
+                {
+                    // A page (or column) break ends the line and goes on at the top of a new page; a line break
+                    // ends the line.
+                    if (line.Count > 0 || lineBreak.BreakType == BreakType.LineBreak || lineBreak.BreakType == BreakType.TextWrapping)
+                    {
+                        // An empty line is one line of the paragraph mark's font.
+                        if (lineHeight == 0f)
+                            using (Font font = ParagraphLayouter.GetFont(paragraph.BreakCharacterFormat))
+                                lineHeight = font.GetHeight(layouter.Graphics);
+                        y = PlaceLine(pages, ref page, slot, ref paragraphWidget, line, y, lineHeight, bottom);
+                    }
+                    line.Clear();
+                    lineHeight = 0f;
+                    x = left;
+                    if ((lineBreak.BreakType == BreakType.PageBreak || lineBreak.BreakType == BreakType.ColumnBreak) && pages.Count > 0)
+                        y = ContinueOnNewPage(pages, ref page, slot, ref paragraphWidget);
+                    continue;
+                }
                 TextRange range = item as TextRange;
                 if (range == null || string.IsNullOrEmpty(range.Text))
                     continue;
@@ -699,23 +773,48 @@ internal class LayoutContext
         RectangleF area = page.PageWidgets[slot].Bounds;
         if (y + height > bottom && y > area.Top && pages.Count > 0)
         {
-            page = NewPage(pages, page.DocSection);
-            area = page.PageWidgets[slot].Bounds;
-            y = area.Top;
-            // The paragraph goes on in a widget of its own on the new page.
-            LayoutWidget rest = new LayoutWidget(paragraphWidget.Widget,
-                new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, 0f));
-            page.PageWidgets[slot].Add(rest);
-            paragraphWidget = rest;
+            y = ContinueOnNewPage(pages, ref page, slot, ref paragraphWidget);
+            // A PAGE field on the line shows the new page's number.
+            foreach (LayoutWidget piece in line)
+                if (piece.Widget is WordField && ((WordField)piece.Widget).FieldType == FieldType.FieldPage)
+                    piece.TextTag = page.Number.ToString();
         }
+        // A line is a widget of the paragraph holding its pieces (the renderer draws a paragraph's borders and
+        // shading from its first line).
+        LayoutWidget lineWidget = new LayoutWidget(paragraphWidget.Widget,
+            new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, height));
         foreach (LayoutWidget piece in line)
         {
-            piece.Bounds = new RectangleF(piece.Bounds.X, y, piece.Bounds.Width, height);
-            paragraphWidget.Add(piece);
+            // Each piece keeps its own height and stands on the line's bottom (a picture, a larger font).
+            float pieceHeight = piece.Bounds.Height > 0f ? piece.Bounds.Height : height;
+            piece.Bounds = new RectangleF(piece.Bounds.X, y + height - pieceHeight, piece.Bounds.Width, pieceHeight);
+            lineWidget.Add(piece);
+        }
+        paragraphWidget.Add(lineWidget);
+        // A centred or right-aligned line is moved by (half) the room left at its end.
+        Paragraph paragraph = paragraphWidget.Widget as Paragraph;
+        HorizontalAlignment alignment = paragraph == null ? HorizontalAlignment.Left : paragraph.ParagraphFormat.HorizontalAlignment;
+        if (line.Count > 0 && (alignment == HorizontalAlignment.Center || alignment == HorizontalAlignment.Right))
+        {
+            float room = paragraphWidget.Bounds.Right - line[line.Count - 1].Bounds.Right;
+            if (room > 0f)
+                Offset(lineWidget, alignment == HorizontalAlignment.Center ? room / 2f : room, 0f, true);
         }
         RectangleF bounds = paragraphWidget.Bounds;
         paragraphWidget.Bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, y + height - bounds.Y);
         return y + height;
+    }
+
+    // Starts a page of the section; the paragraph goes on in a widget of its own at its top, the y returned.
+    private static float ContinueOnNewPage(SectionList pages, ref LayoutContext page, int slot, ref LayoutWidget paragraphWidget)
+    {
+        page = NewPage(pages, page.DocSection);
+        float y = page.PageWidgets[slot].Bounds.Top;
+        LayoutWidget rest = new LayoutWidget(paragraphWidget.Widget,
+            new RectangleF(paragraphWidget.Bounds.X, y, paragraphWidget.Bounds.Width, 0f));
+        page.PageWidgets[slot].Add(rest);
+        paragraphWidget = rest;
+        return y;
     }
 
     // Words with the spaces after them, so a line breaks after a space.

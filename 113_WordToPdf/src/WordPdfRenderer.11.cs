@@ -14,7 +14,7 @@ internal partial class WordPdfRenderer : RendererBase
 		ComponentPro.Word.Node owner = null;
 		if (paragraph != null)
 		{
-			owner = paragraph.c_2564d22c();
+			owner = paragraph.OwnerBase;
 		}
 		// Table-of-contents entries take their colour from the paragraph style, ignoring the run's
 		// own colour; an empty style colour falls through to the automatic rules.
@@ -56,7 +56,7 @@ internal partial class WordPdfRenderer : RendererBase
 			textColor = System.Drawing.Color.Black;
 			if (paragraph.IsInCell)
 			{
-				ComponentPro.Word.CellFormat cellFormat = (paragraph.c_2564d22c() as ComponentPro.Word.TableCell).CellFormat;
+				ComponentPro.Word.CellFormat cellFormat = (paragraph.OwnerBase as ComponentPro.Word.TableCell).CellFormat;
 				if (!cellFormat.BackColor.IsEmpty && !ComponentPro.Word.WordColor.c_f0e188a9(cellFormat.BackColor))
 				{
 					textColor = System.Drawing.Color.White;
@@ -223,7 +223,7 @@ internal partial class WordPdfRenderer : RendererBase
 		float leadingWidth = this.MeasureLeadingTextWidth(line, startIndex, lastIndex);
 		ComponentPro.Word.ParagraphFormat paragraphFormat = this.GetEffectiveTabFormat(paragraph);
 		float tabPosition = 0f;
-		if (paragraphFormat != null && ((ComponentPro.Word.CollectionEx)paragraphFormat.Tabs).Count > 0)
+		if (paragraphFormat != null && paragraphFormat.Tabs.Count > 0)
 		{
 			tabPosition = paragraphFormat.Tabs[0].Position;
 		}
@@ -478,7 +478,7 @@ internal partial class WordPdfRenderer : RendererBase
 	internal bool IsEmptyParagraph(ComponentPro.Word.Paragraph paragraph)
 	{
 		bool result = false;
-		if (paragraph != null && paragraph.Text == "" && ((ComponentPro.Word.CollectionEx)paragraph.Items).Count == 0)
+		if (paragraph != null && paragraph.Text == "" && paragraph.Items.Count == 0)
 		{
 			result = true;
 		}

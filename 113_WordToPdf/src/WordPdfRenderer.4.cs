@@ -20,7 +20,7 @@ internal partial class WordPdfRenderer : RendererBase
   }
   float leadingOffset = 0;
   string[] words = text.Split(' ');
-  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
+  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null && ((LayoutElement)CurrentTextRange).LayoutInfo.Font != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
   global::System.Drawing.StringFormat stringFormat = new global::System.Drawing.StringFormat(get_StringFormt());
   if (charFormat.Bidi)
   {
@@ -114,9 +114,7 @@ internal partial class WordPdfRenderer : RendererBase
    global::System.Drawing.Font embossFont = isNormalScript ? charFormat.Font : new global::System.Drawing.Font(charFormat.FontName, (GetFontScale(charFormat.Font)), charFormat.Font.Style);
    global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont embossPdfFont = new global::ComponentPro.Pdf.Graphics.PdfTrueTypeFont(embossFont, get_EmbedFonts());
    global::ComponentPro.Pdf.Graphics.PdfSolidBrush embossBrush = new global::ComponentPro.Pdf.Graphics.PdfSolidBrush(global::System.Drawing.Color.Gray);
-   global::ComponentPro.Pdf.Graphics.PdfStringFormat embossFormat = new global::ComponentPro.Pdf.Graphics.PdfStringFormat();
-   embossFormat.Alignment = stringFormat.Alignment;
-   embossFormat.LineAlignment = stringFormat.LineAlignment;
+   global::ComponentPro.Pdf.Graphics.PdfStringFormat embossFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
    // Emboss draws a gray copy shifted 0.2 down and to the right. Engrave below shifts its copy 0.2
    // the other way.
    if (HasNonAsciiChars(text))
@@ -380,7 +378,7 @@ internal partial class WordPdfRenderer : RendererBase
   // widget is the last item on the page.
   if (widget.Owner.ChildWidgets[((global::System.Collections.Generic.List<LayoutWidget>)widget.Owner.ChildWidgets).Count - 1] == widget && paragraph.IsInCell)
   {
-   if (!(((LayoutElement)(paragraph.c_2564d22c() as global::ComponentPro.Word.TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
+   if (!(((LayoutElement)(paragraph.OwnerBase as global::ComponentPro.Word.TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
    {
     bool keepAfterSpacing = false;
     if (nextNode != null && nextNode is global::ComponentPro.Word.Paragraph)
@@ -443,7 +441,7 @@ internal partial class WordPdfRenderer : RendererBase
   global::System.Drawing.SizeF labelSize = new global::System.Drawing.SizeF();
   bool isPictureBullet = false;
   global::System.Drawing.Font listFont = layoutInfo.ListFont.c_2016456a();
-  global::ComponentPro.Word.ListLevel listLevel = paragraph.c_dc2f7b2f(listFormat);
+  global::ComponentPro.Word.ListLevel listLevel = listFormat.CurrentListLevel;
   if (layoutInfo.CurrentListType == global::ComponentPro.Word.ListType.Bulleted && listLevel.PicBullet != null)
   { 
    isPictureBullet = true;

@@ -40,15 +40,15 @@ internal partial class WordPdfRenderer : RendererBase
 			if (layoutWidget.Widget.LayoutInfo.IsVerticalText)
 			{
 				Paragraph paragraph = ((ParagraphItem)(layoutWidget.Widget as Picture)).OwnerParagraph;
-				Node node = paragraph.c_2564d22c();
+				Node node = paragraph.OwnerBase;
 				if (paragraph.IsInCell)
 				{
-					TableCell tableCell = paragraph.c_2564d22c() as TableCell;
+					TableCell tableCell = paragraph.OwnerBase as TableCell;
 					LayoutWidget cellWidget = FindEnclosingTableCellWidget(layoutWidget);
 					if (cellWidget != null)
 					{
 						RectangleF cellBounds = cellWidget.Owner.Bounds;
-						if (tableCell.CellFormat.TextDirection == TextDirection.TopToBottomRotatedFarEast)
+						if (tableCell.CellFormat.TextDirection == TextDirection.VerticalTopToBottom)
 						{
 							// The translation makes a 90° rotation turn the cell's content area
 							// back onto the cell. The 270° branch below mirrors it for the other
@@ -70,7 +70,7 @@ internal partial class WordPdfRenderer : RendererBase
 					float top = textBox.TextLayoutingBounds.Top;
 					float leftMargin = textBox.TextBoxFormat.InternalMargin.Left;
 					float offset = top - bounds.Y + (bounds.X - left) + leftMargin;
-					if (textBox.TextBoxFormat.TextDirection == TextDirection.TopToBottomRotatedFarEast)
+					if (textBox.TextBoxFormat.TextDirection == TextDirection.VerticalTopToBottom)
 					{
 						float contentHeight = GetTextBoxContentHeight(layoutWidget);
 						float verticalOffset = GetVerticalOffset(textBox.TextBoxFormat.TextVerticalAlignment, contentHeight, textBox.TextLayoutingBounds.Height);
@@ -89,7 +89,7 @@ internal partial class WordPdfRenderer : RendererBase
 					float shapeTop = shape.TextLayoutingBounds.Top;
 					float shapeMargin = shape.TextFrame.InternalMargin.Left;
 					float shapeOffset = shapeTop - bounds.Y + (bounds.X - shapeLeft) + shapeMargin;
-					if (shape.TextFrame.TextDirection == TextDirection.TopToBottomRotatedFarEast || shape.TextFrame.TextDirection == TextDirection.Horizontal90Rotated)
+					if (shape.TextFrame.TextDirection == TextDirection.VerticalTopToBottom)
 					{
 						float translateX = GetCellContentWidth(picture) + shapeLeft - bounds.Y - bounds.Width - shapeMargin;
 						get_PDFGraphics().TranslateTransform(translateX, shapeOffset);
@@ -121,7 +121,7 @@ internal partial class WordPdfRenderer : RendererBase
 				RestoreGraphicsState();
 				return;
 			}
-			if (((!picture.LayoutInTableCell || ((OwnerHolder)picture).Document.Settings.CompatibilityMode != CompatibilityMode.Word2013) && picture.TextWrappingStyle != TextWrappingStyle.Inline) || !ownerParagraph.IsInCell || !IsNestedInTextBox(ownerParagraph.c_2564d22c()))
+			if (((!picture.LayoutInTableCell || ((OwnerHolder)picture).Document.Settings.CompatibilityMode != CompatibilityMode.Word2013) && picture.TextWrappingStyle != TextWrappingStyle.Inline) || !ownerParagraph.IsInCell || !IsNestedInTextBox(ownerParagraph.OwnerBase))
 			{
 				RectangleF clipRect = SnapToGrid(bounds, width, spacing);
 				if (IsOutsideClipRect(clipRect))
@@ -247,7 +247,7 @@ internal partial class WordPdfRenderer : RendererBase
 				get_PDFGraphics().DrawImage(pdfImage, new RectangleF(bounds.X + borderWidth, bounds.Y + borderWidth, size.Width, size.Height));
 				if (borderWidth > 0f)
 				{
-					ComponentPro.Pdf.Graphics.PdfPen pdfPen = CreateShapePen(picture.PictureShape);
+					ComponentPro.Pdf.Graphics.PdfPen pdfPen = CreateShapePen(picture.ShapeFormat);
 					pdfPen.Width = borderWidth;
 					get_PDFGraphics().DrawRectangle(pdfPen, bounds.X + borderWidth / 2f, bounds.Y + borderWidth / 2f, bounds.Width - borderWidth, bounds.Height - borderWidth);
 				}

@@ -105,7 +105,7 @@ internal partial class WordPdfRenderer : RendererBase
 		foreach (var index in orderedIndex)
 		{
 			this.CurrentParagraph = this.FindWidgetParagraph(this.get_OverLappedShapeWidgets()[index]);
-			this.renderOverlappWidget(this.get_OverLappedShapeWidgets()[index], insterBeforeShape);
+			this.Draw(this.get_OverLappedShapeWidgets()[index], insterBeforeShape);
 			this.FindContainerNode(this.get_OverLappedShapeWidgets()[index].Widget as Node);
 			if (insterBeforeShape)
 			{
@@ -227,7 +227,7 @@ internal partial class WordPdfRenderer : RendererBase
 	internal void RenderParagraph(Paragraph paragraph, LayoutWidget parentWidget)
 	{
 		paragraph.GetStyle();
-		ListFormat listFormat = paragraph.c_812b589c();
+		ListFormat listFormat = paragraph.ListFormat;
 		this.CurrentParagraph = paragraph;
 		this.CurrentTextRange = null;
 		this.TocSourceBounds = parentWidget.Bounds;
@@ -251,11 +251,11 @@ internal partial class WordPdfRenderer : RendererBase
 			if (!this.HasIntersectingBounds(parentWidget, true))
 			{
 				RectangleF backRec = this.ComputeParagraphBounds(paragraph, parentWidget, isHiddenMark, false);
-				Node nextNode = paragraph.NextSibling;
+				Node nextNode = paragraph.NextSibling as Node;
 				// In a table cell whose row height is not exact, the after-spacing is cut from the
 				// shading. It stays when the next sibling is a paragraph with no back colour and
 				// this widget is the last item on the page.
-				if (paragraph.IsInCell && !(((LayoutElement)(paragraph.c_2564d22c() as TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
+				if (paragraph.IsInCell && !(((LayoutElement)(paragraph.OwnerBase as TableCell).OwnerRow).LayoutInfo as RowLayoutInfo).IsExactlyRowHeight)
 				{
 					if (nextNode == null || !(nextNode is Paragraph)
 						|| !(nextNode as Paragraph).ParagraphFormat.BackColor.IsEmpty
@@ -343,7 +343,7 @@ internal partial class WordPdfRenderer : RendererBase
 		// leading content.
 		if (!this.HasLeadingContent(parentWidget))
 		{
-			this.drawParagraphShading(paragraph, parentWidget, listFormat);
+			this.DrawParagraphShading(paragraph, parentWidget);
 		}
 	}
 
@@ -404,7 +404,7 @@ internal partial class WordPdfRenderer : RendererBase
 		}
 
 		// Fix paragraph's height issue.
-		TableCell ownerCell = paragraph.c_2564d22c() as TableCell;
+		TableCell ownerCell = paragraph.OwnerBase as TableCell;
 		if (ownerCell != null)
 		{
 			TableRow ownerRow = ownerCell.Owner as TableRow;
@@ -449,7 +449,7 @@ internal partial class WordPdfRenderer : RendererBase
 
 			float left = lLayoutParagraph.Paddings.Left + leftIndent;
 			float right = lLayoutParagraph.Paddings.Right;
-			Node nextNode = paragraph.NextSibling;
+			Node nextNode = paragraph.NextSibling as Node;
 			if (parentWidget.IsLastItemInPage && parentWidget.TextTag == "Splitted")
 			{
 				needBottomBorder = true;
@@ -477,7 +477,7 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 			}
 
-			Node preNode = paragraph.PreviousSibling;
+			Node preNode = paragraph.PreviousSibling as Node;
 			Borders preBorders = null;
 			if (preNode is Paragraph && !lLayoutInfo.IsFirstItemInPage)
 			{
@@ -649,7 +649,7 @@ internal partial class WordPdfRenderer : RendererBase
 			if (borders.Count > 0)
 			{
 				RectangleF textBounds = RectangleF.Empty;
-				if (this.BoundsStack != null && this.BoundsStack.Count > 0 && !(paragraph.c_2564d22c() is TextBox))
+				if (this.BoundsStack != null && this.BoundsStack.Count > 0 && !(paragraph.OwnerBase is TextBox))
 				{
 					textBounds = this.BoundsStack.Peek();
 				}
@@ -717,7 +717,7 @@ internal partial class WordPdfRenderer : RendererBase
 					this.DrawTopBorder(listBorder, widgetBoundsRec, border, boderItem, existTopBorder, topOffset, leftOffset, rightOffset);
 					break;
 				case Border.c_a.Right:
-					this.DrawRightBorderEdge(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existHorizontalBorder, existRightBorder, existBottomBorder, rightOffset, topOffset, horizontalOffset, bottomOffset);
+					this.DrawRightBorder(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existHorizontalBorder, existRightBorder, existBottomBorder, rightOffset, topOffset, horizontalOffset, bottomOffset);
 					break;
 				case Border.c_a.Bottom:
 					this.DrawBorderJoin(listBorder, widgetBoundsRec, border, boderItem, existBottomBorder, leftOffset, bottomOffset, rightOffset);

@@ -148,7 +148,7 @@ internal partial class WordPdfRenderer : RendererBase
         ca = new System.Drawing.PointF[] { g[1], g[2], g[3] };
         @as.AddPolygon(ca);
         @as.CloseFigure();
-        this.get_Graphics().FillPolygon(new SolidBrush(by.Color), ca);
+        this.get_Graphics().FillPolygon(new SolidBrush(Color.FromArgb(by.Color.R, by.Color.G, by.Color.B)), ca);
     }
 
     /// <summary>
@@ -159,9 +159,9 @@ internal partial class WordPdfRenderer : RendererBase
     {
         string by = "";
         string ca = string.Empty;
-        if (g.c_NKL.IsLocal && g.c_NKL.LocalReference != null && g.c_NKL.LocalReference != string.Empty)
+        if (g.c_NKL.IsLocal && g.c_NKL.c_S7W != null && g.c_NKL.c_S7W != string.Empty)
         {
-            ca = "#" + g.c_NKL.LocalReference;
+            ca = "#" + g.c_NKL.c_S7W;
         }
         Dictionary<string, RendererBase.BookmarkTarget> cb;
         RendererBase.BookmarkTarget cc;
@@ -330,7 +330,7 @@ internal partial class WordPdfRenderer : RendererBase
     {
         if (graphics != null)
         {
-            pdfGraphics.c_87db2();
+            // The page's PDF graphics need no finishing: the PDF document draws what they recorded when it is saved.
             graphics = null;
         }
 
@@ -430,8 +430,8 @@ internal partial class WordPdfRenderer : RendererBase
         System.Drawing.Color @as = this.GetShapeLineColor(g);
         CPPDFGraphics.PdfPen by = new CPPDFGraphics.PdfPen(new CPPDFGraphics.PdfColor(@as));
         by = this.ApplyCompoundStyle(g, by);
-        by.LineJoin = this.NormalizeLineJoin((CPPDFGraphics.PdfLineJoin)(int)g.ShapeContainer.c_2c12fee2(470u));
-        by.LineCap = this.NormalizeLineCap((CPPDFGraphics.PdfLineCap)(int)g.ShapeContainer.c_2c12fee2(471u));
+        by.LineJoin = this.NormalizeLineJoin((CPPDFGraphics.PdfLineJoin)(int)g.c_J0W.GetPropertyValue(470));
+        by.LineCap = this.NormalizeLineCap((CPPDFGraphics.PdfLineCap)(int)g.c_J0W.GetPropertyValue(471));
         return by;
     }
 
@@ -537,7 +537,7 @@ internal partial class WordPdfRenderer : RendererBase
         // The left margin is used normally. With mirror margins, even-numbered pages use the right
         // margin instead.
         this.Scale = g.Setup.Margins.Left;
-        if (g.DocSection.Document.DOP.MirrorMargins && g.Number % 2 == 0)
+        if (g.DocSection.Document.c_Q5W.c_YJY && g.Number % 2 == 0)
         {
             this.Scale = g.Setup.Margins.Right;
         }
