@@ -388,26 +388,32 @@ namespace ComponentPro.Word.Tests
             return table.Rows[0];
         }
 
-        // 127: one row merged into FollowUp.doc, whose "Contact Name" and "Company Name" fields are mapped to the
-        // row's ContactName and CompanyName columns, the other fields taken by their own names.
-        [Fact]
-        public void MailMergeFillsMappedFieldsFromARow()
+        // 127's merge of one customer row into a FollowUp template (the two tests below), saved as DOCX: the saved
+        // document's text.
+        private string MergeFollowUp(string template, string outputName)
         {
-            WordDocument document = new WordDocument(Data("FollowUp.doc"));
+            WordDocument document = new WordDocument(Data(template));
             document.MailMerge.RemoveEmptyParagraphs = true;
             document.MailMerge.ClearFields = true;
             document.MailMerge.MappedFields.Clear();
             document.MailMerge.MappedFields.Add("Contact Name", "ContactName");
             document.MailMerge.MappedFields.Add("Company Name", "CompanyName");
             document.MailMerge.Execute(Customer("CustomerID", "CompanyName", "ContactName", "Address", "City", "PostalCode", "Country"));
-            string output = Out("followup.docx");
+            string output = Out(outputName);
             document.Save(output, WordDocumentFormat.Docx);
             document.Close();
+            return Convert(output);
+        }
 
+        // 127: one row merged into FollowUp.doc, whose "Contact Name" and "Company Name" fields are mapped to the
+        // row's ContactName and CompanyName columns, the other fields taken by their own names.
+        [Fact]
+        public void MailMergeFillsMappedFieldsFromARow()
+        {
             Assert.Equal("Follow-up\n<ContactName>\n<CompanyName>\n<Address>\n<PostalCode> <City>\n<Country>\n\n"
                 + "Dear <ContactName>,\n\nThank you for your recent order. We would like to know whether <CompanyName> is "
                 + "satisfied with our products and service, and whether we can help with anything else.\n\n"
-                + "Sincerely,\nSales Department", Convert(output));
+                + "Sincerely,\nSales Department", MergeFollowUp("FollowUp.doc", "followup.docx"));
         }
 
         // 127 on the RTF template: its merge fields hold their result as their own text, as the .doc reader's do, so
@@ -415,18 +421,7 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void MailMergeIntoTheRtfTemplateGivesEachValueOnce()
         {
-            WordDocument document = new WordDocument(Data("Source/FollowUp.rtf"));
-            document.MailMerge.RemoveEmptyParagraphs = true;
-            document.MailMerge.ClearFields = true;
-            document.MailMerge.MappedFields.Clear();
-            document.MailMerge.MappedFields.Add("Contact Name", "ContactName");
-            document.MailMerge.MappedFields.Add("Company Name", "CompanyName");
-            document.MailMerge.Execute(Customer("CustomerID", "CompanyName", "ContactName", "Address", "City", "PostalCode", "Country"));
-            string output = Out("followup-rtf.docx");
-            document.Save(output, WordDocumentFormat.Docx);
-            document.Close();
-
-            string text = Convert(output);
+            string text = MergeFollowUp("Source/FollowUp.rtf", "followup-rtf.docx");
             AssertInOrder(text, "Follow-up\n<ContactName>\n<CompanyName>\n<Address>\n<PostalCode> <City>\n<Country>\n",
                 "Dear <ContactName>,\n", "whether <CompanyName> is satisfied");
             Assert.DoesNotContain("\u00AB", text);

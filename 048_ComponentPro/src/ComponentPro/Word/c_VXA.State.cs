@@ -479,19 +479,9 @@ namespace ComponentPro.Word
                 default: WriteValueElement("jc", format.Bidi ? "right" : "left"); break;
             }
             if (format.CellSpacing > 0)
-            {
-                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.CellSpacing * 20));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
-            }
+                WritePadding("tblCellSpacing", format.CellSpacing);
             if (format.LeftIndent != 0)
-            {
-                c_FGR.WriteStartElement("tblInd", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.LeftIndent * 20));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
-            }
+                WritePadding("tblInd", format.LeftIndent);
             c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
             WriteBorders(format.Borders, true);
             c_FGR.WriteEndElement();
@@ -586,10 +576,7 @@ namespace ComponentPro.Word
             c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
             if (cell != null)
             {
-                c_FGR.WriteStartElement("tcW", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(cell.Width * 20));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
+                WritePadding("tcW", cell.Width);
                 // A cell with no span of its own has it worked out from its width over the table's grid (c_FD0,
                 // which keeps it in the cell for the cells after it). The columns the row's gridBefore already
                 // covers are taken off.
@@ -636,19 +623,9 @@ namespace ComponentPro.Word
             if (format.c_VFX(9))
                 WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
             if (format.c_VFX(6))
-            {
-                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.c_EDY * 20f));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
-            }
+                WritePadding("tblCellSpacing", format.c_EDY);
             if (format.c_VFX(7))
-            {
-                c_FGR.WriteStartElement("tblInd", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.c_FDY * 20f));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
-            }
+                WritePadding("tblInd", format.c_FDY);
             if (format.c_VFX(1) && !format.c_N4X.c_LVX)
             {
                 c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
@@ -674,12 +651,7 @@ namespace ComponentPro.Word
             WriteToggle("tblHeader", format.c_MDY);
             WriteToggle("cantSplit", !format.c_LDY);
             if (format.c_VFX(1))
-            {
-                c_FGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(format.c_EDY * 20f));
-                c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_FGR.WriteEndElement();
-            }
+                WritePadding("tblCellSpacing", format.c_EDY);
             if (format.c_VFX(5))
                 WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
             c_FGR.WriteEndElement();
@@ -873,6 +845,7 @@ namespace ComponentPro.Word
             WritePadding("right", paddings.Right);
         }
 
+        // An element with a length in twips (w, type dxa): a cell margin, and as well a cell spacing, an indent, a width.
         private void WritePadding(string elementName, float points)
         {
             c_FGR.WriteStartElement(elementName, WordprocessingNamespace);

@@ -254,25 +254,7 @@ namespace ComponentPro.Word
             c_UQY(textBox.Body.BodyItems, true);
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
-            string wrap = null;
-            switch (format.TextWrappingStyle)
-            {
-                case TextWrappingStyle.Inline:
-                    wrap = "none";
-                    break;
-                case TextWrappingStyle.Tight:
-                    wrap = "tight";
-                    break;
-                case TextWrappingStyle.Through:
-                    wrap = "through";
-                    break;
-                case TextWrappingStyle.TopAndBottom:
-                    wrap = "topAndBottom";
-                    break;
-                case TextWrappingStyle.Square:
-                    wrap = "square";
-                    break;
-            }
+            string wrap = vmlWrapTypeOf(format.TextWrappingStyle);
             if (wrap != null)
             {
                 c_VGR.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");

@@ -1,5 +1,5 @@
 // Written from their callers (the Word 2010 writer c_JXA's field, field mark and picture writers): a field's code
-// word and text-case switch, a text form field's result, a VML picture, a wrapping side, which no part of c_JXA
+// word and text-case switch, a text form field's result, a VML picture, a VML wrapping and a wrapping side, which no part of c_JXA
 // holds.
 using System.Globalization;
 
@@ -78,22 +78,8 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
             c_VGR.WriteAttributeString("o", "title", "urn:schemas-microsoft-com:office:office", string.Empty);
             c_VGR.WriteEndElement();
-            string wrap = null;
-            switch (picture.TextWrappingStyle)
-            {
-                case TextWrappingStyle.Square:
-                    wrap = "square";
-                    break;
-                case TextWrappingStyle.Tight:
-                    wrap = "tight";
-                    break;
-                case TextWrappingStyle.Through:
-                    wrap = "through";
-                    break;
-                case TextWrappingStyle.TopAndBottom:
-                    wrap = "topAndBottom";
-                    break;
-            }
+            // An inline picture has no wrapping element.
+            string wrap = picture.TextWrappingStyle == TextWrappingStyle.Inline ? null : vmlWrapTypeOf(picture.TextWrappingStyle);
             if (wrap != null)
             {
                 c_VGR.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
@@ -106,6 +92,25 @@ namespace ComponentPro.Word
             }
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
+        }
+
+        // A VML shape's wrapping (w10:wrap's type): none for inline, nothing for a style it has no word for.
+        private static string vmlWrapTypeOf(TextWrappingStyle style)
+        {
+            switch (style)
+            {
+                case TextWrappingStyle.Inline:
+                    return "none";
+                case TextWrappingStyle.Square:
+                    return "square";
+                case TextWrappingStyle.Tight:
+                    return "tight";
+                case TextWrappingStyle.Through:
+                    return "through";
+                case TextWrappingStyle.TopAndBottom:
+                    return "topAndBottom";
+            }
+            return null;
         }
 
         // The side text wraps on (wp:wrapSquare's wrapText).
