@@ -96,8 +96,8 @@ namespace ComponentPro.Word
             }
         }
 
-        // A toggle the format sets: on as the bare element, off with val 0.
-        private void WriteSetToggle(ParagraphFormat format, int key, string name, bool on)
+        // A toggle the format (a paragraph's or a run's) sets: on as the bare element, off with val 0.
+        private void WriteSetToggle(FormatBase format, int key, string name, bool on)
         {
             if (!format.c_VFX(key))
                 return;

@@ -81,17 +81,6 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // A toggle the format sets: on as the bare element, off with val 0.
-        private void WriteSetToggle(CharacterFormat format, int key, string name, bool on)
-        {
-            if (!format.c_VFX(key))
-                return;
-            c_VGR.WriteStartElement(name, WordprocessingNamespace);
-            if (!on)
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, "0");
-            c_VGR.WriteEndElement();
-        }
-
         private void WriteToggle(string name, bool on)
         {
             if (on)
