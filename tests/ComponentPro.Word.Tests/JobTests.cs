@@ -251,7 +251,27 @@ namespace ComponentPro.Word.Tests
             document = new WordDocument(filled);
             Assert.Equal(ProtectionType.AllowOnlyFormFields, document.ProtectionType);
             Assert.Equal(2, ((DropDownFormField)document.LastSection.Body.FormFields[4]).DropDownSelectedIndex);
+            // 118 also saves as PDF (113's renderer), read back by pdftotext.
+            // The PDF unit's licence check stands in front of it too: this test puts its manager into the licensed
+            // state by reflection and back.
+            FieldInfo pdfKey = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo pdfValid = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static);
+            object oldKey = pdfKey.GetValue(null), oldValid = pdfValid.GetValue(null);
+            string pdf = Out("filled.pdf");
+            try
+            {
+                pdfKey.SetValue(null, "test");
+                pdfValid.SetValue(null, 1);
+                document.Save(pdf, WordDocumentFormat.Pdf);
+            }
+            finally
+            {
+                pdfKey.SetValue(null, oldKey);
+                pdfValid.SetValue(null, oldValid);
+            }
             document.Close();
+            Run("pdftotext", "\"" + pdf + "\" \"" + pdf + ".txt\"");
+            AssertInOrder(File.ReadAllText(pdf + ".txt"), "Registration Information", "Full Name:", "John Smith");
         }
 
         // 122: the format a document was read in (the sample's default file). The sample names the property
