@@ -1,9 +1,10 @@
 // Stand-in for the layout model that 113's renderer draws from and no part holds (LayoutWidget, RendererBase,
 // LayoutContext, the widgets of text, splits and containers, the layout informations of paragraphs, cells and
 // equations): written from the renderer's calls, with the members it reads. What the full layouter would fill in
-// (line justification, tabs, lists, table borders, floating shapes) stays at its empty value; the pages come from
-// the plain layout in LayoutContext.LayoutDocument (text and inline pictures, lines broken at spaces, a new page
-// when full).
+// (line justification, tabs, lists, floating shapes, merged cells, cell alignment) stays at its empty value; the
+// pages come from the plain layout in LayoutContext.LayoutDocument (text and inline pictures, lines broken at
+// spaces, a new page when full; tables as rows stacked, each cell's paragraphs and nested tables laid out in the
+// cell's width, a row as high as its tallest cell, the cells' borders their own or the table's).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -567,8 +568,8 @@ internal class LayoutContext
     /// footer of each page are the section's odd (default) ones, their paragraphs laid out from the header and
     /// footer distances; a centred or right-aligned line is moved by the room at its end; an inline picture is
     /// a piece of its line; a page or column break goes on on a new page, a line break on a new line; a PAGE
-    /// field is its page's number (its stored result passed over). Tables,
-    /// floating pictures, shapes, tabs, lists, justification and notes are not laid out (a justified line would
+    /// field is its page's number (its stored result passed over). A table goes row by row (see LayoutTable).
+    /// Floating pictures, shapes, tabs, lists, justification and notes are not laid out (a justified line would
     /// be drawn word by word from the renderer's own measures, which Mono's GDI+ gives in pixels, not points).
     /// </summary>
     internal static SectionList LayoutDocument(WordDocument document)
@@ -580,13 +581,102 @@ internal class LayoutContext
             LayoutContext page = NewPage(pages, section);
             RectangleF area = page.PageWidgets[1].Bounds;
             float y = area.Top;
-            for (int p = 0; p < section.Paragraphs.Count; p++)
+            NodeCollection items = section.Body.ChildNodes;
+            for (int p = 0; p < items.Count; p++)
             {
-                Paragraph paragraph = section.Paragraphs[p];
-                y = LayoutParagraph(paragraph, pages, ref page, 1, area.Left, area.Right, y, area.Bottom);
+                if (items[p] is Paragraph)
+                    y = LayoutParagraph((Paragraph)items[p], pages, ref page, 1, area.Left, area.Right, y, area.Bottom, null);
+                else if (items[p] is Table)
+                    y = LayoutTable((Table)items[p], pages, ref page, 1, area.Left, area.Right, y, area.Bottom, null);
             }
         }
         return pages;
+    }
+
+    // Lays the table out from y under the container (the page widget in the slot when null); returns the y under
+    // it. Its rows go one under another, a row that does not fit on a new page (under a widget of the table of its
+    // own); each cell's width is its own (an equal share where none is set), all scaled down to the room between
+    // left and right if they need more; a cell's paragraphs and tables are laid out inside the table's left and
+    // right paddings (on no new page); the row is as high as its tallest cell. A cell's borders are its own where
+    // defined, else the table's.
+    private static float LayoutTable(Table table, SectionList pages, ref LayoutContext page, int slot,
+        float areaLeft, float areaRight, float y, float bottom, LayoutWidget container)
+    {
+        RowFormat tableFormat = table.TableFormat;
+        float left = areaLeft + tableFormat.LeftIndent;
+        LayoutWidget tableWidget = new LayoutWidget(table, new RectangleF(left, y, areaRight - left, 0f));
+        (container ?? page.PageWidgets[slot]).Add(tableWidget);
+        float top = y;
+        for (int r = 0; r < table.Rows.Count; r++)
+        {
+            TableRow row = table.Rows[r];
+            row.m_layoutInfo = new RowLayoutInfo();
+            float total = 0f;
+            for (int c = 0; c < row.Cells.Count; c++)
+                total += row.Cells[c].Width > 0f ? row.Cells[c].Width : (areaRight - left) / row.Cells.Count;
+            float scale = total > areaRight - left && total > 0f ? (areaRight - left) / total : 1f;
+            LayoutWidget rowWidget = new LayoutWidget(row, new RectangleF(left, y, total * scale, 0f));
+            tableWidget.Add(rowWidget);
+            float x = left;
+            float height = 0f;
+            for (int c = 0; c < row.Cells.Count; c++)
+            {
+                TableCell cell = row.Cells[c];
+                float width = (cell.Width > 0f ? cell.Width : (areaRight - left) / row.Cells.Count) * scale;
+                LayoutWidget cellWidget = new LayoutWidget(cell, new RectangleF(x, y, width, 0f));
+                rowWidget.Add(cellWidget);
+                CellLayoutInfo info = new CellLayoutInfo();
+                info.LeftBorder = CellBorder(cell.CellFormat.Borders.Left, tableFormat.Borders.Left);
+                info.TopBorder = CellBorder(cell.CellFormat.Borders.Top, tableFormat.Borders.Top);
+                info.RightBorder = CellBorder(cell.CellFormat.Borders.Right, tableFormat.Borders.Right);
+                info.BottomBorder = CellBorder(cell.CellFormat.Borders.Bottom, tableFormat.Borders.Bottom);
+                if (info.TopBorder != null)
+                    info.UpdatedTopBorders.Add(info.TopBorder, width);
+                float contentLeft = x + tableFormat.Paddings.Left;
+                float contentRight = x + width - tableFormat.Paddings.Right;
+                info.CellContentLayoutingBounds = new RectangleF(contentLeft, y, Math.Max(0f, contentRight - contentLeft), 0f);
+                cell.m_layoutInfo = info;
+                float cellY = y + tableFormat.Paddings.Top;
+                SectionList none = new SectionList();
+                for (int i = 0; i < cell.ChildNodes.Count; i++)
+                {
+                    if (cell.ChildNodes[i] is Paragraph)
+                        cellY = LayoutParagraph((Paragraph)cell.ChildNodes[i], none, ref page, slot, contentLeft, contentRight, cellY, float.MaxValue, cellWidget);
+                    else if (cell.ChildNodes[i] is Table)
+                        cellY = LayoutTable((Table)cell.ChildNodes[i], none, ref page, slot, contentLeft, contentRight, cellY, float.MaxValue, cellWidget);
+                }
+                height = Math.Max(height, cellY + tableFormat.Paddings.Bottom - y);
+                x += width;
+            }
+            if (y + height > bottom && y > page.PageWidgets[slot].Bounds.Top && pages.Count > 0)
+            {
+                // The row goes on a new page, under a widget of the table there.
+                tableWidget.ChildWidgets.Remove(rowWidget);
+                tableWidget.Bounds = new RectangleF(tableWidget.Bounds.X, top, tableWidget.Bounds.Width, y - top);
+                page = NewPage(pages, page.DocSection);
+                float newY = page.PageWidgets[slot].Bounds.Top;
+                tableWidget = new LayoutWidget(table, new RectangleF(left, newY, areaRight - left, 0f));
+                page.PageWidgets[slot].Add(tableWidget);
+                tableWidget.Add(rowWidget);
+                Offset(rowWidget, 0f, newY - y, false);
+                top = y = newY;
+            }
+            rowWidget.Bounds = new RectangleF(rowWidget.Bounds.X, y, rowWidget.Bounds.Width, height);
+            foreach (LayoutWidget cellWidget in rowWidget.ChildWidgets)
+                cellWidget.Bounds = new RectangleF(cellWidget.Bounds.X, y, cellWidget.Bounds.Width, height);
+            y += height;
+        }
+        tableWidget.Bounds = new RectangleF(tableWidget.Bounds.X, top, tableWidget.Bounds.Width, y - top);
+        return y;
+    }
+
+    // A cell's border as drawn: the cell's own where defined, else the table's; none for no line.
+    private static CellLayoutInfo.BorderDescriptor CellBorder(Border cellBorder, Border tableBorder)
+    {
+        Border border = cellBorder.IsBorderDefined ? cellBorder : tableBorder;
+        if (border.BorderLineStyle == BorderStyle.None || (int)border.BorderLineStyle == 255)
+            return null;
+        return new CellLayoutInfo.BorderDescriptor(border.BorderLineStyle, border.Color, border.GetBorderThemeColor(), border.LineWidth);
     }
 
     private static LayoutContext NewPage(SectionList pages, Section section)
@@ -619,7 +709,7 @@ internal class LayoutContext
         RectangleF area = page.PageWidgets[slot].Bounds;
         float y = area.Top;
         for (int p = 0; p < headerFooter.Paragraphs.Count; p++)
-            y = LayoutParagraph(headerFooter.Paragraphs[p], none, ref target, slot, area.Left, area.Right, y, float.MaxValue);
+            y = LayoutParagraph(headerFooter.Paragraphs[p], none, ref target, slot, area.Left, area.Right, y, float.MaxValue, null);
         if (!fromTop)
         {
             // Moved up so the last line ends at the footer distance from the page's bottom.
@@ -637,9 +727,9 @@ internal class LayoutContext
             Offset(widget.ChildWidgets[i], dx, dy, false);
     }
 
-    // Lays the paragraph out from y under the page widget in the slot; returns the y under it.
+    // Lays the paragraph out from y under the container (the page widget in the slot when null); returns the y under it.
     private static float LayoutParagraph(Paragraph paragraph, SectionList pages, ref LayoutContext page, int slot,
-        float areaLeft, float areaRight, float y, float bottom)
+        float areaLeft, float areaRight, float y, float bottom, LayoutWidget container)
     {
         ParagraphFormat format = paragraph.ParagraphFormat;
         y += format.BeforeSpacing;
@@ -659,7 +749,7 @@ internal class LayoutContext
         info.SkipBottomBorder = borders.Bottom.BorderLineStyle == BorderStyle.None;
         info.SkipHorizonatalBorder = borders.Horizontal.BorderLineStyle == BorderStyle.None;
         paragraph.m_layoutInfo = info;
-        page.PageWidgets[slot].Add(paragraphWidget);
+        (container ?? page.PageWidgets[slot]).Add(paragraphWidget);
 
         List<LayoutWidget> line = new List<LayoutWidget>();
         float x = firstLeft;
