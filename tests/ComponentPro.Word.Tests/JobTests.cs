@@ -603,6 +603,39 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(Convert(Data("Test Document.doc")), Convert(Out("from-xml.docx")));
         }
 
+        // A document built as the samples build one (a table of cells without widths, a header with a text watermark,
+        // a footer), saved as .docx, opened by the unit and saved again: LibreOffice reads both copies alike. The reader
+        // takes the writer's empty w:tcW, and the header the reader marks as the watermark's stays the section's own.
+        [Fact]
+        public void DocxWithTableHeaderAndFooterSurvivesSaveOpenSave()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph().AppendText("Before the table.");
+            Table table = section.Body.AddTable();
+            table.ResetCells(2, 2);
+            table.Rows[0].Cells[0].AddParagraph().AppendText("A1");
+            table.Rows[1].Cells[1].AddParagraph().AppendText("B2");
+            section.AddParagraph().AppendText("After the table.");
+            section.HeadersFooters.OddHeader.AddParagraph().AppendText("The header");
+            section.HeadersFooters.OddFooter.AddParagraph().AppendText("The footer");
+            doc.Watermark = new TextWatermark(doc) { Text = "DRAFT" };
+            section.HeadersFooters.OddHeader.c_MUW = true; // as the readers mark the header that holds a watermark
+            string first = Out("first.docx");
+            doc.Save(first, WordDocumentFormat.Docx);
+            doc.Close();
+
+            doc = new WordDocument(first);
+            Assert.Equal("DRAFT", ((TextWatermark)doc.Watermark).Text);
+            string second = Out("second.docx");
+            doc.Save(second, WordDocumentFormat.Docx);
+            doc.Close();
+
+            string html = Convert(first, "html");
+            AssertInOrder(Regex.Replace(html, "\\s+", " "), "The header", "Before the table.", "A1", "B2", "After the table.", "The footer");
+            Assert.Equal(html, Convert(second, "html"));
+        }
+
         // The samples' format lists name formats by other names (118 and 077: Text; 122: MSTxt, RawDoc, EBook, HTML),
         // each a value whose low byte is the format it means (WordDocumentFormat's own comment). Saved under such a
         // name, the document is written in that format.

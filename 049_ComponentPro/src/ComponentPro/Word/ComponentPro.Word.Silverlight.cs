@@ -31,6 +31,7 @@ namespace ComponentPro.Word
             }
 
             string width = reader.GetAttribute("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            if (width == null) return; // the writers write an empty tcW for a cell without a width
             int unit = int.Parse(width, NumberStyles.Integer, CultureInfo.InvariantCulture);
             if (type == "pct")
             {

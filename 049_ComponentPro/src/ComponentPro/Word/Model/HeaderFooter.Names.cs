@@ -4,13 +4,9 @@ namespace ComponentPro.Word
     public partial class HeaderFooter
     {
         /// <summary>
-        /// Gets whether the header or footer is the previous section's.
+        /// Whether the header carries the document's watermark (set by the readers, written by the writers).
         /// </summary>
-        internal bool c_MUW
-        {
-            get { return LinkToPrevious; }
-            set { LinkToPrevious = value; }
-        }
+        internal bool c_MUW { get; set; }
 
         /// <summary>
         /// Gets which header or footer of its section this is.
