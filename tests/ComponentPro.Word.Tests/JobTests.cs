@@ -604,8 +604,9 @@ namespace ComponentPro.Word.Tests
         }
 
         // A document built as the samples build one (a table of cells without widths, a header with a text watermark,
-        // a footer), saved as .docx, opened by the unit and saved again: LibreOffice reads both copies alike. The reader
-        // takes the writer's empty w:tcW, and the header the reader marks as the watermark's stays the section's own.
+        // a footer, page borders), saved as .docx, opened by the unit and saved again: LibreOffice reads both copies
+        // alike. The reader takes the writer's empty w:tcW, the header the reader marks as the watermark's stays the
+        // section's own, and the page borders keep their width (w:sz, eighths of a point).
         [Fact]
         public void DocxWithTableHeaderAndFooterSurvivesSaveOpenSave()
         {
@@ -619,6 +620,8 @@ namespace ComponentPro.Word.Tests
             section.AddParagraph().AppendText("After the table.");
             section.HeadersFooters.OddHeader.AddParagraph().AppendText("The header");
             section.HeadersFooters.OddFooter.AddParagraph().AppendText("The footer");
+            section.PageSetup.Borders.BorderLineStyle = BorderStyle.Single;
+            section.PageSetup.Borders.LineWidth = 0.75f;
             doc.Watermark = new TextWatermark(doc) { Text = "DRAFT" };
             section.HeadersFooters.OddHeader.c_MUW = true; // as the readers mark the header that holds a watermark
             string first = Out("first.docx");

@@ -68,9 +68,8 @@ namespace ComponentPro.Word
             if (ps.PageBordersApplyType == PageBorderAppliesTo.FirstPage)
                 c_VGR.WriteAttributeString("display", WordprocessingMainNamespace, "firstPage");
 
-            // Page borders are written with a width factor of 20 for the outer edges, while the
-            // inside and diagonal borders use 8 inside WriteWordBorder.
-            WriteWordBorder(ps.Borders, 20);
+            // Page borders are written in eighths of a point (sz), as the reader reads them.
+            WriteWordBorder(ps.Borders, 8);
             c_VGR.WriteEndElement();
 
             // titlePg is an empty flag element; writing it turns on a separate first-page header

@@ -515,7 +515,9 @@ namespace ComponentPro.Word {
 		}
 
 		private ParagraphItem ReadDrawing(XmlReader reader) {
-			var drawingNode = c_H0Z(reader);
+			// Its callers (c_EXA's paragraph and run readers) keep their place themselves: c_H0Z's flag would skip a Read
+			// of the next c_X5J loop, e.g. the sectPr's, which then read its headerReference again.
+			var drawingNode = c_XWT.ReadNode(reader);
 			var isPicture = c_O3Z(drawingNode);
 			if(isPicture == true) {
 				return c_M7X(drawingNode);
