@@ -634,6 +634,26 @@ namespace ComponentPro.Word.Tests
                 AssertInOrder(reader.ReadToEnd(), "<dc:title>Test Document</dc:title>", "<meta:initial-creator>Ann Author</meta:initial-creator>");
         }
 
+        // A document built in code saved as RTF: its bold title stays bold and its plain paragraph plain, as LibreOffice
+        // reads the file and as the unit reads it back (each run one text range).
+        [Fact]
+        public void BoldStaysOnItsOwnRunAfterAnRtfSave()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            section.AddParagraph().AppendText("Title").CharacterFormat.Bold = true;
+            section.AddParagraph().AppendText("Body");
+            document.Save(Out("built.rtf"), WordDocumentFormat.Rtf);
+            document.Close();
+
+            string html = Convert(Out("built.rtf"), "html");
+            AssertInOrder(html, "<b>Title</b>", "Body");
+            Assert.DoesNotContain("<b>Body", html);
+            Paragraph plain = new WordDocument(Out("built.rtf")).Sections[0].Paragraphs[1];
+            Assert.Equal(1, plain.ChildNodes.Count);
+            Assert.False(((TextRange)plain.ChildNodes[0]).CharacterFormat.Bold);
+        }
+
         // Data/headerfooter.doc (LibreOffice, from headerfooter.rtf beside it): its header and footer are read into the
         // section and survive a save as .doc (the header story positions, PlcfHdd, written again), as LibreOffice reads them.
         [Fact]

@@ -5,7 +5,7 @@ using System.Text;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes the document as RTF: each paragraph a \par (bold and italic runs as \b and \i, fields as \field), each
+    /// Writes the document as RTF: each paragraph a \par (each run's bold and italic as \b or \b0 and \i or \i0, fields as \field), each
     /// table row a \trowd row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
     /// </summary>
     internal class c_OV
@@ -77,7 +77,7 @@ namespace ComponentPro.Word
                     if (field.NextSibling is FieldMark)
                         openFields++;
                     else
-                        writer.Write("{" + Escape(field.Text) + "}}}");
+                        writer.Write(Run(field) + "}}");
                     continue;
                 }
                 FieldMark mark = item as FieldMark;
@@ -90,18 +90,20 @@ namespace ComponentPro.Word
                 TextRange range = item as TextRange;
                 if (range == null)
                     continue;
-                bool bold = range.CharacterFormat.Bold;
-                bool italic = range.CharacterFormat.Italic;
-                writer.Write("{");
-                if (bold) writer.Write("\\b ");
-                if (italic) writer.Write("\\i ");
-                writer.Write(Escape(range.Text));
-                writer.Write("}");
+                writer.Write(Run(range));
             }
             for (; openFields > 0; openFields--)
                 writer.Write("}}");
             if (!inTable || paragraph.NextSibling != null)
                 writer.WriteLine("\\par");
+        }
+
+        // A run states both toggles: the unit's reader keeps no character state per group, and its tokenizer reads
+        // text as one run only after a control word's space.
+        private static string Run(TextRange range)
+        {
+            return (range.CharacterFormat.Bold ? "{\\b" : "{\\b0") + (range.CharacterFormat.Italic ? "\\i " : "\\i0 ")
+                + Escape(range.Text) + "}";
         }
 
         private static string Escape(string text)
