@@ -7,6 +7,9 @@ using ComponentPro.Net;
 using ComponentPro.Net.Servers;
 using Xunit;
 
+// One test at a time: Mono's test host crashed now and then under load while tests of this assembly ran openssh clients side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ComponentPro.SftpServer.Tests
 {
     // Debian's ssh client logs into SftpSshServer on 127.0.0.1:14022, set up as program 135 sets it up (a host key
