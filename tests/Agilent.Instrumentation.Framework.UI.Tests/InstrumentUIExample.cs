@@ -15,8 +15,9 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     {
         public const int Port = 16230;
 
-        private readonly Process process;
+        private Process process;
         private readonly List<string> lines = new List<string>();
+        private readonly List<string> errors = new List<string>();
 
         public InstrumentUIExample()
         {
@@ -24,24 +25,37 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
-            process = new Process
+            for (int attempt = 0; ; attempt++)
             {
-                StartInfo = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
-                    ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
-                    : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120")
+                process = new Process
                 {
-                    WorkingDirectory = exeDir,
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true
+                    StartInfo = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
+                        ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
+                        : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120")
+                    {
+                        WorkingDirectory = exeDir,
+                        UseShellExecute = false,
+                        RedirectStandardOutput = true,
+                        RedirectStandardError = true
+                    }
+                };
+                process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) { lines.Add(e.Data); Monitor.PulseAll(lines); } };
+                process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) errors.Add(e.Data); };
+                process.Start();
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                try
+                {
+                    WaitFor(l => l == "driven", 90);
+                    break;
                 }
-            };
-            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) { lines.Add(e.Data); Monitor.PulseAll(lines); } };
-            process.ErrorDataReceived += (s, e) => { };
-            process.Start();
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            WaitFor(l => l == "driven", 90);
+                catch (TimeoutException) when (attempt == 0 && process.HasExited && errors.Any(e => e.Contains("Could not open display")))
+                {
+                    // Under the parallel test run the X display now and then refuses a connection (the program ends
+                    // at once): it starts once more.
+                    lock (lines) { lines.Clear(); errors.Clear(); }
+                }
+            }
         }
 
         public string[] Lines
@@ -62,7 +76,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
                         return found;
                     TimeSpan left = until - DateTime.UtcNow;
                     if (left <= TimeSpan.Zero || process.HasExited && !Monitor.Wait(lines, 500))
-                        throw new TimeoutException("no such line; output:\n" + string.Join("\n", lines));
+                        throw new TimeoutException("no such line; output:\n" + string.Join("\n", lines) + "\nerrors:\n" + string.Join("\n", errors));
                     Monitor.Wait(lines, left < TimeSpan.FromSeconds(1) ? left : TimeSpan.FromSeconds(1));
                 }
             }

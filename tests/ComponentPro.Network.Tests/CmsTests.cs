@@ -11,6 +11,7 @@ namespace ComponentPro.Network.Tests
     /// <summary>
     /// SignedMessage and EnvelopedMessage, cross-checked with `openssl cms`.
     /// </summary>
+    [Collection(RootStore.Name)]
     public class CmsTests : IDisposable
     {
         private readonly CertificateFiles files = new CertificateFiles();

@@ -15,6 +15,7 @@ namespace ComponentPro.Network.Tests
     /// TlsSocket against `openssl s_server -rev` (it answers each line reversed) on 127.0.0.1 with
     /// the certificates of CertificateFiles, which chain to a CA no store trusts.
     /// </summary>
+    [Collection(RootStore.Name)]
     public class TlsSocketTests : IDisposable
     {
         private readonly CertificateFiles files = new CertificateFiles();

@@ -10,6 +10,7 @@ namespace ComponentPro.Network.Tests
     /// <summary>
     /// 029's X509Certificate over certificates made by openssl.
     /// </summary>
+    [Collection(RootStore.Name)]
     public class X509CertificateTests : IClassFixture<CertificateFiles>
     {
         private readonly CertificateFiles files;
@@ -112,5 +113,15 @@ namespace ComponentPro.Network.Tests
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// VerifiesTheChainUpToATrustedRoot puts its Test-CA in the user's root store for a moment; the classes whose
+    /// chains to another Test-CA (same name, other key) must be untrusted don't run beside it.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class RootStore
+    {
+        public const string Name = "Test-CA in the user's root store";
     }
 }
