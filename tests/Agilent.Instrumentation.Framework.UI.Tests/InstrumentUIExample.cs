@@ -27,18 +27,14 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
             for (int attempt = 0; ; attempt++)
             {
-                process = new Process
-                {
-                    StartInfo = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
-                        ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
-                        : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120")
-                    {
-                        WorkingDirectory = exeDir,
-                        UseShellExecute = false,
-                        RedirectStandardOutput = true,
-                        RedirectStandardError = true
-                    }
-                };
+                ProcessStartInfo start = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
+                    ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
+                    : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
+                start.WorkingDirectory = exeDir;
+                start.UseShellExecute = false;
+                start.RedirectStandardOutput = true;
+                start.RedirectStandardError = true;
+                process = new Process { StartInfo = start };
                 process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) { lines.Add(e.Data); Monitor.PulseAll(lines); } };
                 process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) errors.Add(e.Data); };
                 process.Start();
@@ -53,6 +49,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
                 {
                     // Under the parallel test run the X display now and then refuses a connection (the program ends
                     // at once): it starts once more.
+                    process.Dispose();
                     lock (lines) { lines.Clear(); errors.Clear(); }
                 }
             }
