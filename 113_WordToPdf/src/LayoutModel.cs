@@ -611,9 +611,13 @@ internal class LayoutContext
         {
             TableRow row = table.Rows[r];
             row.m_layoutInfo = new RowLayoutInfo();
+            float[] widths = new float[row.Cells.Count];
             float total = 0f;
             for (int c = 0; c < row.Cells.Count; c++)
-                total += row.Cells[c].Width > 0f ? row.Cells[c].Width : (areaRight - left) / row.Cells.Count;
+            {
+                widths[c] = row.Cells[c].Width > 0f ? row.Cells[c].Width : (areaRight - left) / row.Cells.Count;
+                total += widths[c];
+            }
             float scale = total > areaRight - left && total > 0f ? (areaRight - left) / total : 1f;
             LayoutWidget rowWidget = new LayoutWidget(row, new RectangleF(left, y, total * scale, 0f));
             tableWidget.Add(rowWidget);
@@ -622,7 +626,7 @@ internal class LayoutContext
             for (int c = 0; c < row.Cells.Count; c++)
             {
                 TableCell cell = row.Cells[c];
-                float width = (cell.Width > 0f ? cell.Width : (areaRight - left) / row.Cells.Count) * scale;
+                float width = widths[c] * scale;
                 LayoutWidget cellWidget = new LayoutWidget(cell, new RectangleF(x, y, width, 0f));
                 rowWidget.Add(cellWidget);
                 CellLayoutInfo info = new CellLayoutInfo();
