@@ -15,7 +15,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     {
         public const int Port = 16230;
 
-        private Process process;
+        private readonly Process process;
         private readonly List<string> lines = new List<string>();
         private readonly List<string> errors = new List<string>();
 
@@ -25,34 +25,20 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
-            for (int attempt = 0; ; attempt++)
-            {
-                ProcessStartInfo start = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
-                    ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
-                    : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
-                start.WorkingDirectory = exeDir;
-                start.UseShellExecute = false;
-                start.RedirectStandardOutput = true;
-                start.RedirectStandardError = true;
-                process = new Process { StartInfo = start };
-                process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) { lines.Add(e.Data); Monitor.PulseAll(lines); } };
-                process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) errors.Add(e.Data); };
-                process.Start();
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                try
-                {
-                    WaitFor(l => l == "driven", 90);
-                    break;
-                }
-                catch (TimeoutException) when (attempt == 0 && process.HasExited && errors.Any(e => e.Contains("Could not open display")))
-                {
-                    // Under the parallel test run the X display now and then refuses a connection (the program ends
-                    // at once): it starts once more.
-                    process.Dispose();
-                    lock (lines) { lines.Clear(); errors.Clear(); }
-                }
-            }
+            ProcessStartInfo start = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
+                ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
+                : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
+            start.WorkingDirectory = exeDir;
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            process = new Process { StartInfo = start };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) { lines.Add(e.Data); Monitor.PulseAll(lines); } };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) errors.Add(e.Data); };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            WaitFor(l => l == "driven", 90);
         }
 
         public string[] Lines
