@@ -36,7 +36,10 @@ namespace ComponentPro.Network.Tests
                 Assert.Contains("verify OK", text);
                 Assert.Contains("Serial Number: 1092", text);
                 Assert.Contains("Key Compromise", text);
-                Assert.Contains("Serial Number: " + BitConverter.ToString(server.GetSerialNumber()).Replace("-", ""), text);
+                // openssl prints the serial's value: without the 00 that keeps a serial whose first bit is set positive.
+                byte[] serial = server.GetSerialNumber();
+                int sign = serial.Length > 1 && serial[0] == 0 ? 1 : 0;
+                Assert.Contains("Serial Number: " + BitConverter.ToString(serial, sign).Replace("-", ""), text);
 
                 CertificateRevocationList read = new CertificateRevocationList(crl.GetEncoded());
                 Assert.Equal(2, read.RevokedCertificates.Count);
