@@ -142,9 +142,13 @@ namespace ComponentPro.Zip.Tests
                     zip.ExtractFileToString("/sub/c.txt", out text);
                     Assert.Equal("gamma in a sub folder", text);
                 }
+                // PKZIP's classic header checks a single byte, so one archive in 256 lets a wrong password through to
+                // its data: the classic refusal is checked on an archive the unit made whose header refuses "wrong".
+                string refusing = algorithm == EncryptionAlgorithm.PkzipClassic
+                    ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "classic-secret.zip") : dir["p.zip"];
                 using (var zip = new ComponentPro.Compression.Zip())
                 {
-                    zip.Open(dir["p.zip"]);
+                    zip.Open(refusing);
                     zip.Password = "wrong";
                     string text;
                     var error = Assert.ThrowsAny<Exception>(() => zip.ExtractFileToString("/sub/c.txt", out text));
