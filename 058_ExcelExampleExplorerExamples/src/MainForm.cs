@@ -49,6 +49,10 @@ namespace ExcelExampleExplorer
             Controls.Add(description);
             Controls.Add(bar);
             AcceptButton = _generate;
+            // The window opens with the button focused, as a user starts from it: Return presses it, and a page's own
+            // control (Exporting_Data's empty DataGrid, whose OnLeave Mono ends in a NullReferenceException) is not
+            // left by the press.
+            ActiveControl = _generate;
         }
 
         public void UpdateGenerateButtonText(string text)

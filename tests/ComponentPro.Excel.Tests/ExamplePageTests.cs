@@ -98,7 +98,23 @@ namespace ComponentPro.Excel.Tests
         [Fact]
         public void ExportingDataFillsTheGridFromTheFile()
         {
-            var table = (DataTable)((System.Windows.Forms.DataGrid)Field(Generate<Exporting_Data>(2007), "dataGrid")).DataSource;
+            // Pressed in the explorer's window as a user presses it: the focus goes to the button (Return presses the
+            // focused one), then the click. Mono's DataGrid fails when the focus leaves it empty.
+            DataTable table = null;
+            OnUiThread(() =>
+            {
+                var page = new Exporting_Data();
+                using (var window = new ExcelExampleExplorer.MainForm(page))
+                {
+                    window.Show();
+                    System.Windows.Forms.Application.DoEvents();
+                    var load = (System.Windows.Forms.Button)window.AcceptButton;
+                    Assert.Same(load, window.ActiveControl);
+                    load.Focus();
+                    load.PerformClick();
+                    table = (DataTable)((System.Windows.Forms.DataGrid)Field(page, "dataGrid")).DataSource;
+                }
+            });
             Assert.Equal(3, table.Columns.Count);
             Assert.Equal(10, table.Rows.Count);
             Assert.Equal("Product Name", table.Rows[0][1]);

@@ -70,6 +70,16 @@ namespace ComponentPro.Excel.Tests
         }
     
         [Fact]
+        public void TheExplorerHasEveryDataFileUnderItsOwnName()
+        {
+            // 058's pages open both logo.gif and Logo.gif from the explorer's own ExcelCommonData.
+            string data = ExcelTestSupport.TreePath("build/SampleFramework/ExcelCommonData");
+            string copied = ExcelTestSupport.TreePath("build/ExcelExampleExplorer/bin/Debug/net48/ExcelCommonData");
+            Assert.Equal(Directory.GetFiles(data).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal),
+                Directory.GetFiles(copied).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+        }
+
+        [Fact]
         public void PivotChartWritesAPivotTableAndAStackedColumnChartOfIt()
         {
             object example = ExcelTestSupport.CreateExample("PivotChart", ExcelTestSupport.NewFolder());

@@ -66,6 +66,23 @@ namespace ComponentPro.Pdf.Tests
         }
 
         [Fact]
+        public void AChoiceFieldWithNoStoredAppearanceGetsOneThatShowsTheChoice()
+        {
+            // choices.pdf with the combo box's /AP blanked out (same length, so the cross-reference table still holds).
+            string folder = PdfTestSupport.NewFolder();
+            string source = Path.Combine(folder, "noap.pdf"), file = Path.Combine(folder, "chosen.pdf");
+            string pdf = File.ReadAllText(PdfTestSupport.TreePath("examples/Pdf/choices.pdf"), System.Text.Encoding.GetEncoding(28591));
+            File.WriteAllText(source, pdf.Replace("/AP << /N 16 0 R >>", new string(' ', 19)), System.Text.Encoding.GetEncoding(28591));
+            using (PdfImportedDocument document = new PdfImportedDocument(source))
+            {
+                ((PdfImportedChoiceField)document.Form.Fields["country"]).SelectedValue = new[] { "de" };
+                document.Save(file);
+            }
+            PdfTestSupport.Run("qpdf", "--check", file);
+            Assert.Contains("Germany", PdfTestSupport.Run("pdftotext", file, "-"));
+        }
+
+        [Fact]
         public void ChoicesAreTheOptionsExportValuesOrTheirTexts()
         {
             using (PdfImportedDocument document = Load())

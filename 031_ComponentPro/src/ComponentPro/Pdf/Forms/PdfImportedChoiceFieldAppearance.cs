@@ -12,11 +12,8 @@ namespace ComponentPro.Pdf.Forms
             base.c_Q6L();
             c_T5L widget = c_FJP(c_C6L, c_DVN);
             c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
-            if (appearance == null)
-            {
-                appearance = new c_T5L();
-                widget.c_W5L("AP", new c_X5L(appearance));
-            }
+            bool created = appearance == null;
+            if (created) { appearance = new c_T5L(); }
             PdfImportedStyledField.c_M0S properties;
             GetGraphicsProperties(out properties, null);
             PdfTemplate normal = new PdfTemplate(properties.c_OSS.Size);
@@ -34,6 +31,9 @@ namespace ComponentPro.Pdf.Forms
                 y += lineHeight;
             }
             appearance.c_W5L("N", new c_X5L(normal));
+            // A new appearance dictionary goes into the widget once it holds its /N: stored before, the /N stayed
+            // pending in it and was never written.
+            if (created) { widget.c_W5L("AP", new c_X5L(appearance)); }
         }
     }
 }
