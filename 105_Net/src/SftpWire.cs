@@ -14,6 +14,9 @@ internal class c_ig
 
 	public Encoding Encoding = Encoding.UTF8;
 
+	/// <summary>The session's version reply, which the attribute sets are written for (null: version 3's layout).</summary>
+	public SftpVersionResponse Version;
+
 	public void WriteRaw(byte[] data, int offset, int count) { buffer.Write(data, offset, count); }
 
 	public void WriteUInt32(uint value)

@@ -107,6 +107,24 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void UploadsDownloadsAndMakesFoldersOverVersion4()
+        {
+            // proftpd's mod_sftp speaks version 4, whose attributes (in OPEN and MKDIR) carry a type byte
+            string remote = SftpHost.NewFolder("v4-test");
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, Data(70000));
+            Assert.Contains("70000 bytes uploaded.", SftpHost.RunExampleOn(13023, 0, "upload", local, remote + "/up.bin"));
+            Assert.Equal(Data(70000), File.ReadAllBytes(Path.Combine(remote, "up.bin")));
+            string back = Path.GetTempFileName();
+            Assert.Contains("70000 bytes downloaded.", SftpHost.RunExampleOn(13023, 0, "download", remote + "/up.bin", back));
+            Assert.Equal(Data(70000), File.ReadAllBytes(back));
+            SftpHost.RunExampleOn(13023, 0, "mkdir", remote + "/made");
+            Assert.True(Directory.Exists(Path.Combine(remote, "made")));
+            SftpHost.RunExampleOn(13023, 0, "write-stream", remote + "/s.txt", "streamed");
+            Assert.Contains("streamed", SftpHost.RunExampleOn(13023, 0, "read-stream", remote + "/s.txt"));
+        }
+
+        [Fact]
         public void SetsPermissionsOnAFolderTree()
         {
             string remote = SftpHost.NewFolder("chmod-test");

@@ -167,7 +167,7 @@ namespace ComponentPro.Net
 	public delegate void MultiPartDownloadErrorEventHandler(MultiPartDownloadErrorEventArgs e);
 
 	public delegate void MultiPartDownloadCompletedEventHandler(MultiPartDownloadResult result);
-	/// <summary>The attribute set as the Fxp request packets write it: in version 3's layout.</summary>
+	/// <summary>The attribute set as the Fxp request packets write it: in the layout of the session's version (3 before it is known).</summary>
 	public partial class SftpFileAttributes
 	{
 		private static readonly SftpVersionResponse Version3 = new SftpVersionResponse(new byte[] { 2, 0, 0, 0, 3 }, 0, 5, Encoding.UTF8);
@@ -176,7 +176,7 @@ namespace ComponentPro.Net
 		{
 			if (fileClose != null)
 				fileClose(this);
-			c_759a07c9(encoder, Version3);
+			c_759a07c9(encoder, encoder.Version ?? Version3);
 		}
 	}
 }

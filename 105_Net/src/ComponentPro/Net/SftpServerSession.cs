@@ -89,6 +89,7 @@ namespace ComponentPro.Net
 		{
 			SftpPacketWriter writer = new SftpPacketWriter();
 			writer.Encoding = Encoding;
+			writer.Version = serverVersion;
 			writer.WriteUInt32(0);
 			packet.WriteTo(writer);
 			byte[] data = writer.ToArray();
