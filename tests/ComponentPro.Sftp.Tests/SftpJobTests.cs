@@ -127,5 +127,40 @@ namespace ComponentPro.Sftp.Tests
                 client.Disconnect();
             }
         }
+
+        [Fact]
+        public void SftpAndScpConnectThroughTheirProxy()
+        {
+            // dante (SOCKS5, 127.0.0.1:11080) and tinyproxy (HTTP CONNECT, 127.0.0.1:18888, tester/secret) of tests/hosts
+            string dir = SftpHost.NewFolder("proxy-test");
+            File.WriteAllText(Path.Combine(dir, "p.txt"), "proxied");
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int deadPort = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            SftpHost.AcceptLicence();
+            using (ComponentPro.Net.Sftp client = new ComponentPro.Net.Sftp())
+            {
+                client.Proxy = new WebProxyEx(ProxyType.Socks5, "127.0.0.1", deadPort);
+                Assert.Equal(SftpExceptionStatus.ConnectionFailed, Assert.Throws<SftpException>(() => client.Connect(SftpHost.Host, SftpHost.Port)).Status);
+                client.Proxy = new WebProxyEx(ProxyType.Socks5, "127.0.0.1", 11080);
+                client.Connect(SftpHost.Host, SftpHost.Port);
+                client.Authenticate(SftpHost.User, SftpHost.Password);
+                Assert.True(client.FileExists(dir + "/p.txt"));
+                client.Disconnect();
+            }
+            using (Scp scp = new Scp())
+            {
+                scp.Proxy = new WebProxyEx(ProxyType.HttpConnect, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", deadPort, new System.Net.NetworkCredential("tester", "secret"));
+                Assert.Throws<ProxySocketException>(() => scp.Connect(SftpHost.Host, SftpHost.Port));
+                scp.Proxy = new WebProxyEx(ProxyType.HttpConnect, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", 18888, new System.Net.NetworkCredential("tester", "secret"));
+                scp.Connect(SftpHost.Host, SftpHost.Port);
+                scp.Authenticate(SftpHost.User, SftpHost.Password);
+                string back = Path.GetTempFileName();
+                scp.DownloadFile(dir + "/p.txt", back);
+                Assert.Equal("proxied", File.ReadAllText(back));
+                scp.Disconnect();
+            }
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace ComponentPro.Net
 					throw new InvalidOperationException("Already connected to the server.");
 			}
 			SetState(RemoteFileSystemState.Connecting, asyncOp);
-			SecureShellConnection connection = new SecureShellConnection(serverName, serverPort);
+			SecureShellConnection connection = new SecureShellConnection(serverName, serverPort, _proxy);
 			try
 			{
 				connection.Timeout = _timeout;

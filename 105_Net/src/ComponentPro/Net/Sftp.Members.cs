@@ -192,7 +192,7 @@ namespace ComponentPro.Net
 			}
 			try
 			{
-				connection = new SecureShellConnection(serverNameOrIp, serverPort);
+				connection = new SecureShellConnection(serverNameOrIp, serverPort, dg);
 				connection.Timeout = g;
 				if (config != null)
 					connection.Parameters = config;
@@ -212,6 +212,11 @@ namespace ComponentPro.Net
 			{
 				SetState(RemoteFileSystemState.Disconnected, asyncOp);
 				throw ReplaceException(ex, asyncOp);
+			}
+			catch (ProxySocketException ex)
+			{
+				SetState(RemoteFileSystemState.Disconnected, asyncOp);
+				throw ReplaceException(ex);
 			}
 			catch (Exception)
 			{
