@@ -162,5 +162,50 @@ namespace ComponentPro.Sftp.Tests
                 scp.Disconnect();
             }
         }
+
+        [Fact]
+        public void TransfersGoOnAcrossTheServersKeyReExchange()
+        {
+            // a private sshd of tests/hosts/openssh's user on a free port, with its own config and host key in a temp
+            // folder, that starts a key re-exchange after each megabyte (RekeyLimit 1M)
+            string folder = Path.Combine(Path.GetTempPath(), "cp-sshd-rekey");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            System.Diagnostics.Process.Start("ssh-keygen", "-q -t ed25519 -N \"\" -f " + folder + "/host_key").WaitForExit();
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            File.WriteAllText(Path.Combine(folder, "sshd_config"), "ListenAddress 127.0.0.1\nPort " + port + "\nHostKey " + folder +
+                "/host_key\nPidFile " + folder + "/sshd.pid\nAllowUsers cpsftp\nPasswordAuthentication yes\nUsePAM yes\n" +
+                "Subsystem sftp /usr/lib/openssh/sftp-server\nRekeyLimit 1M\n");
+            System.Diagnostics.Process server = System.Diagnostics.Process.Start("/usr/sbin/sshd", "-D -f " + folder + "/sshd_config -E " + folder + "/sshd.log");
+            try
+            {
+                for (int i = 0; i < 50 && !File.Exists(Path.Combine(folder, "sshd.pid")); i++)
+                    System.Threading.Thread.Sleep(100);
+                string dir = SftpHost.NewFolder("rekey-test");
+                byte[] data = Enumerable.Range(0, 3000000).Select(i => (byte)(i * 13 + i / 4099)).ToArray();
+                string local = Path.GetTempFileName();
+                File.WriteAllBytes(local, data);
+                SftpHost.AcceptLicence();
+                using (ComponentPro.Net.Sftp client = new ComponentPro.Net.Sftp())
+                {
+                    client.Connect(SftpHost.Host, port);
+                    client.Authenticate(SftpHost.User, SftpHost.Password);
+                    client.UploadFile(local, dir + "/up.bin");
+                    Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "up.bin")));
+                    string back = Path.GetTempFileName();
+                    client.DownloadFile(dir + "/up.bin", back);
+                    Assert.Equal(data, File.ReadAllBytes(back));
+                    client.Disconnect();
+                }
+            }
+            finally
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+        }
     }
 }
