@@ -196,5 +196,27 @@ namespace ComponentPro.Sftp.Tests
             Assert.Contains("over the same SSH connection", SftpHost.RunExample(0, "reuse-scp-upload", Path.Combine(local, "one.bin"), remote + "/again.bin"));
             Assert.Equal(Data(50000), File.ReadAllBytes(Path.Combine(remote, "again.bin")));
         }
+
+        [Fact]
+        public void ScpKeepsNonAsciiNamesOfFilesAndFolders()
+        {
+            string remote = SftpHost.NewFolder("scp-names-test");
+            string local = Path.Combine(Path.GetTempPath(), "scp-names");
+            if (Directory.Exists(local)) Directory.Delete(local, true);
+            Directory.CreateDirectory(Path.Combine(local, "Ördner"));
+            File.WriteAllText(Path.Combine(local, "Ördner", "Grüße.txt"), "grüße");
+            SftpHost.RunExample(0, "scp-upload", Path.Combine(local, "Ördner", "Grüße.txt"), remote + "/Grüße.txt");
+            Assert.Equal("grüße", File.ReadAllText(Path.Combine(remote, "Grüße.txt")));
+            string back = Path.GetTempFileName();
+            SftpHost.RunExample(0, "scp-download", remote + "/Grüße.txt", back);
+            Assert.Equal("grüße", File.ReadAllText(back));
+            SftpHost.RunExample(0, "scp-upload-tree", local, remote);
+            Assert.Equal("grüße", File.ReadAllText(Path.Combine(remote, "scp-names", "Ördner", "Grüße.txt")));
+            string tree = Path.Combine(Path.GetTempPath(), "scp-names-back");
+            if (Directory.Exists(tree)) Directory.Delete(tree, true);
+            Directory.CreateDirectory(tree);
+            SftpHost.RunExample(0, "scp-download-tree", remote + "/scp-names", tree);
+            Assert.Equal("grüße", File.ReadAllText(Path.Combine(tree, "scp-names", "Ördner", "Grüße.txt")));
+        }
     }
 }

@@ -207,5 +207,33 @@ namespace ComponentPro.Sftp.Tests
                 server.WaitForExit();
             }
         }
+
+        [Fact]
+        public void ScpNamesGoInTheEncodingSetBeforeConnect()
+        {
+            // the exec command's path and the C line's name both in Latin-1: the file sent is found again
+            string dir = SftpHost.NewFolder("scp-latin1-test");
+            string local = Path.GetTempFileName();
+            File.WriteAllText(local, "latin");
+            SftpHost.AcceptLicence();
+            try
+            {
+                using (Scp scp = new Scp())
+                {
+                    scp.Encoding = Encoding.GetEncoding(28591);
+                    scp.Connect(SftpHost.Host, SftpHost.Port);
+                    scp.Authenticate(SftpHost.User, SftpHost.Password);
+                    scp.UploadFile(local, dir + "/Grüße.txt");
+                    string back = Path.GetTempFileName();
+                    scp.DownloadFile(dir + "/Grüße.txt", back);
+                    Assert.Equal("latin", File.ReadAllText(back));
+                    scp.Disconnect();
+                }
+            }
+            finally
+            {
+                System.Diagnostics.Process.Start("rm", "-rf " + dir).WaitForExit(); // a Latin-1 name Mono does not delete
+            }
+        }
     }
 }

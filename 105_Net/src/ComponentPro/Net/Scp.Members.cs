@@ -10,10 +10,10 @@ using ComponentPro.IO;
 
 namespace ComponentPro.Net
 {
-	/// <summary>The encoding of the names in SCP commands when none is set.</summary>
+	/// <summary>The encoding of the names in SCP commands when none is set: UTF-8, the server's names' and the exec command's.</summary>
 	internal static class AnsiEncoding
 	{
-		public static readonly System.Text.Encoding Default = System.Text.Encoding.GetEncoding(28591);
+		public static readonly System.Text.Encoding Default = System.Text.Encoding.UTF8;
 	}
 
 	// The members of Scp that its other files call and no file holds, written from their callers: the licence check
@@ -46,6 +46,7 @@ namespace ComponentPro.Net
 			try
 			{
 				connection.Timeout = _timeout;
+				connection.Encoding = _ansiEncoding;
 				if (config != null)
 					connection.Parameters = config;
 				if (Banner != null)
