@@ -107,6 +107,24 @@ namespace ComponentPro.Sftp.Tests
         }
 
         [Fact]
+        public void UploadsDownloadsAndMakesFoldersOverVersion4()
+        {
+            // proftpd's mod_sftp speaks version 4, whose attributes (in OPEN and MKDIR) carry a type byte
+            string remote = SftpHost.NewFolder("v4-test");
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, Data(70000));
+            Assert.Contains("70000 bytes uploaded.", SftpHost.RunExampleOn(13023, 0, "upload", local, remote + "/up.bin"));
+            Assert.Equal(Data(70000), File.ReadAllBytes(Path.Combine(remote, "up.bin")));
+            string back = Path.GetTempFileName();
+            Assert.Contains("70000 bytes downloaded.", SftpHost.RunExampleOn(13023, 0, "download", remote + "/up.bin", back));
+            Assert.Equal(Data(70000), File.ReadAllBytes(back));
+            SftpHost.RunExampleOn(13023, 0, "mkdir", remote + "/made");
+            Assert.True(Directory.Exists(Path.Combine(remote, "made")));
+            SftpHost.RunExampleOn(13023, 0, "write-stream", remote + "/s.txt", "streamed");
+            Assert.Contains("streamed", SftpHost.RunExampleOn(13023, 0, "read-stream", remote + "/s.txt"));
+        }
+
+        [Fact]
         public void SetsPermissionsOnAFolderTree()
         {
             string remote = SftpHost.NewFolder("chmod-test");
@@ -177,6 +195,28 @@ namespace ComponentPro.Sftp.Tests
             Assert.Equal("two", File.ReadAllText(Path.Combine(tree, "scp-src", "inner", "two.txt")));
             Assert.Contains("over the same SSH connection", SftpHost.RunExample(0, "reuse-scp-upload", Path.Combine(local, "one.bin"), remote + "/again.bin"));
             Assert.Equal(Data(50000), File.ReadAllBytes(Path.Combine(remote, "again.bin")));
+        }
+
+        [Fact]
+        public void ScpKeepsNonAsciiNamesOfFilesAndFolders()
+        {
+            string remote = SftpHost.NewFolder("scp-names-test");
+            string local = Path.Combine(Path.GetTempPath(), "scp-names");
+            if (Directory.Exists(local)) Directory.Delete(local, true);
+            Directory.CreateDirectory(Path.Combine(local, "Ördner"));
+            File.WriteAllText(Path.Combine(local, "Ördner", "Grüße.txt"), "grüße");
+            SftpHost.RunExample(0, "scp-upload", Path.Combine(local, "Ördner", "Grüße.txt"), remote + "/Grüße.txt");
+            Assert.Equal("grüße", File.ReadAllText(Path.Combine(remote, "Grüße.txt")));
+            string back = Path.GetTempFileName();
+            SftpHost.RunExample(0, "scp-download", remote + "/Grüße.txt", back);
+            Assert.Equal("grüße", File.ReadAllText(back));
+            SftpHost.RunExample(0, "scp-upload-tree", local, remote);
+            Assert.Equal("grüße", File.ReadAllText(Path.Combine(remote, "scp-names", "Ördner", "Grüße.txt")));
+            string tree = Path.Combine(Path.GetTempPath(), "scp-names-back");
+            if (Directory.Exists(tree)) Directory.Delete(tree, true);
+            Directory.CreateDirectory(tree);
+            SftpHost.RunExample(0, "scp-download-tree", remote + "/scp-names", tree);
+            Assert.Equal("grüße", File.ReadAllText(Path.Combine(tree, "scp-names", "Ördner", "Grüße.txt")));
         }
     }
 }

@@ -127,5 +127,113 @@ namespace ComponentPro.Sftp.Tests
                 client.Disconnect();
             }
         }
+
+        [Fact]
+        public void SftpAndScpConnectThroughTheirProxy()
+        {
+            // dante (SOCKS5, 127.0.0.1:11080) and tinyproxy (HTTP CONNECT, 127.0.0.1:18888, tester/secret) of tests/hosts
+            string dir = SftpHost.NewFolder("proxy-test");
+            File.WriteAllText(Path.Combine(dir, "p.txt"), "proxied");
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int deadPort = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            SftpHost.AcceptLicence();
+            using (ComponentPro.Net.Sftp client = new ComponentPro.Net.Sftp())
+            {
+                client.Proxy = new WebProxyEx(ProxyType.Socks5, "127.0.0.1", deadPort);
+                Assert.Equal(SftpExceptionStatus.ConnectionFailed, Assert.Throws<SftpException>(() => client.Connect(SftpHost.Host, SftpHost.Port)).Status);
+                client.Proxy = new WebProxyEx(ProxyType.Socks5, "127.0.0.1", 11080);
+                client.Connect(SftpHost.Host, SftpHost.Port);
+                client.Authenticate(SftpHost.User, SftpHost.Password);
+                Assert.True(client.FileExists(dir + "/p.txt"));
+                client.Disconnect();
+            }
+            using (Scp scp = new Scp())
+            {
+                scp.Proxy = new WebProxyEx(ProxyType.HttpConnect, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", deadPort, new System.Net.NetworkCredential("tester", "secret"));
+                Assert.Throws<ProxySocketException>(() => scp.Connect(SftpHost.Host, SftpHost.Port));
+                scp.Proxy = new WebProxyEx(ProxyType.HttpConnect, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", 18888, new System.Net.NetworkCredential("tester", "secret"));
+                scp.Connect(SftpHost.Host, SftpHost.Port);
+                scp.Authenticate(SftpHost.User, SftpHost.Password);
+                string back = Path.GetTempFileName();
+                scp.DownloadFile(dir + "/p.txt", back);
+                Assert.Equal("proxied", File.ReadAllText(back));
+                scp.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TransfersGoOnAcrossTheServersKeyReExchange()
+        {
+            // a private sshd of tests/hosts/openssh's user on a free port, with its own config and host key in a temp
+            // folder, that starts a key re-exchange after each megabyte (RekeyLimit 1M)
+            string folder = Path.Combine(Path.GetTempPath(), "cp-sshd-rekey");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            System.Diagnostics.Process.Start("ssh-keygen", "-q -t ed25519 -N \"\" -f " + folder + "/host_key").WaitForExit();
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            File.WriteAllText(Path.Combine(folder, "sshd_config"), "ListenAddress 127.0.0.1\nPort " + port + "\nHostKey " + folder +
+                "/host_key\nPidFile " + folder + "/sshd.pid\nAllowUsers cpsftp\nPasswordAuthentication yes\nUsePAM yes\n" +
+                "Subsystem sftp /usr/lib/openssh/sftp-server\nRekeyLimit 1M\n");
+            System.Diagnostics.Process server = System.Diagnostics.Process.Start("/usr/sbin/sshd", "-D -f " + folder + "/sshd_config -E " + folder + "/sshd.log");
+            try
+            {
+                for (int i = 0; i < 50 && !File.Exists(Path.Combine(folder, "sshd.pid")); i++)
+                    System.Threading.Thread.Sleep(100);
+                string dir = SftpHost.NewFolder("rekey-test");
+                byte[] data = Enumerable.Range(0, 3000000).Select(i => (byte)(i * 13 + i / 4099)).ToArray();
+                string local = Path.GetTempFileName();
+                File.WriteAllBytes(local, data);
+                SftpHost.AcceptLicence();
+                using (ComponentPro.Net.Sftp client = new ComponentPro.Net.Sftp())
+                {
+                    client.Connect(SftpHost.Host, port);
+                    client.Authenticate(SftpHost.User, SftpHost.Password);
+                    client.UploadFile(local, dir + "/up.bin");
+                    Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "up.bin")));
+                    string back = Path.GetTempFileName();
+                    client.DownloadFile(dir + "/up.bin", back);
+                    Assert.Equal(data, File.ReadAllBytes(back));
+                    client.Disconnect();
+                }
+            }
+            finally
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public void ScpNamesGoInTheEncodingSetBeforeConnect()
+        {
+            // the exec command's path and the C line's name both in Latin-1: the file sent is found again
+            string dir = SftpHost.NewFolder("scp-latin1-test");
+            string local = Path.GetTempFileName();
+            File.WriteAllText(local, "latin");
+            SftpHost.AcceptLicence();
+            try
+            {
+                using (Scp scp = new Scp())
+                {
+                    scp.Encoding = Encoding.GetEncoding(28591);
+                    scp.Connect(SftpHost.Host, SftpHost.Port);
+                    scp.Authenticate(SftpHost.User, SftpHost.Password);
+                    scp.UploadFile(local, dir + "/Grüße.txt");
+                    string back = Path.GetTempFileName();
+                    scp.DownloadFile(dir + "/Grüße.txt", back);
+                    Assert.Equal("latin", File.ReadAllText(back));
+                    scp.Disconnect();
+                }
+            }
+            finally
+            {
+                System.Diagnostics.Process.Start("rm", "-rf " + dir).WaitForExit(); // a Latin-1 name Mono does not delete
+            }
+        }
     }
 }
