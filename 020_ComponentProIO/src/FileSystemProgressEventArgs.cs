@@ -39,7 +39,6 @@ namespace ComponentPro.IO
 			// Assigned before the Copying check so the item's state matches the event even when no
 			// bytes are counted.
 			currentProgressFile.State = state;
-			// (the FTP client reports its data as UploadingData and DownloadingData)
 			if (state == TransferState.Copying || state == TransferState.UploadingData || state == TransferState.DownloadingData)
 				currentProgressFile.TransferStatistics.TotalBytesTransferred += bytesSinceLastEvent;
 			currentProgressFile.BytesTransferred = bytesTransferred;

@@ -149,17 +149,42 @@ namespace ComponentPro.Ftp.Tests
             Assert.Null(completed.Error);
             Assert.Equal(300000, completed.Result);
             Assert.Equal(300000, ftp.GetFileLength("async.bin"));
-            Assert.NotEmpty(progress);
+            // 121's progress bar moves during the data
+            Assert.Contains(progress, p => p > 0 && p < 100);
 
             done.Reset();
             File.WriteAllBytes(local, new byte[20000000]);
             bool cancelled = false;
-            ftp.Progress += (s, e) => { if (!cancelled && e.State == TransferState.UploadingData) { cancelled = true; ftp.Cancel(); } };
+            ftp.Progress += (s, e) => { if (!cancelled && e.State == TransferState.Uploading) { cancelled = true; ftp.Cancel(); } };
             ftp.UploadFileAsync(local, "cancelled.bin", null);
             Assert.True(done.WaitOne(20000));
             Assert.True(completed.Cancelled || completed.Error != null);
             // the session goes on after the canceled transfer
             Assert.Equal(300000, ftp.GetFileLength("async.bin"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void DataTransfersReportTheirPercentageUnderTheStatesProgram120Reads()
+        {
+            // program 120's Progress handler: the percentage of FileUpload and FileDownload, as put and get run
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, new byte[300000]);
+            System.Collections.Generic.List<float> up = new System.Collections.Generic.List<float>();
+            System.Collections.Generic.List<float> down = new System.Collections.Generic.List<float>();
+            ftp.Progress += (s, e) =>
+            {
+                if (e.State == TransferState.FileUpload)
+                    up.Add(e.Percentage);
+                if (e.State == TransferState.FileDownload)
+                    down.Add(e.Percentage);
+            };
+            ftp.UploadFile(local, "up.bin");
+            ftp.DownloadFile("up.bin", local + ".back");
+            Assert.Contains(up, p => p > 0 && p < 100);
+            Assert.Contains(down, p => p > 0 && p < 100);
             ftp.Disconnect();
         }
 

@@ -30,7 +30,7 @@ namespace ComponentPro.Sftp.Tests
             string back = Path.Combine(Path.GetTempPath(), "sftp-tree-back");
             if (Directory.Exists(back)) Directory.Delete(back, true);
             Directory.CreateDirectory(back);
-            SftpHost.RunExample(0, "download-tree", remote + "/sftp-tree-src", back);
+            Assert.Contains("2 files, 70004 bytes transferred.", SftpHost.RunExample(0, "download-tree", remote + "/sftp-tree-src", back));
             Assert.Equal("deep", File.ReadAllText(Path.Combine(back, "sftp-tree-src", "a", "b", "deep.txt")));
         }
 
@@ -168,7 +168,7 @@ namespace ComponentPro.Sftp.Tests
             string back = Path.GetTempFileName();
             Assert.Contains("50000 bytes downloaded.", SftpHost.RunExample(0, "scp-download", remote + "/one.bin", back));
             Assert.Equal(Data(50000), File.ReadAllBytes(back));
-            SftpHost.RunExample(0, "scp-upload-tree", local, remote);
+            Assert.Contains("2 files, 50003 bytes transferred.", SftpHost.RunExample(0, "scp-upload-tree", local, remote));
             Assert.Equal("two", File.ReadAllText(Path.Combine(remote, "scp-src", "inner", "two.txt")));
             string tree = Path.Combine(Path.GetTempPath(), "scp-back");
             if (Directory.Exists(tree)) Directory.Delete(tree, true);

@@ -62,8 +62,8 @@ namespace ComponentPro.IO
         /// <summary>A listed item that waits for its copy: the state an item has when the file list is built.</summary>
         WaitingForCopy = None,
         // the names program 120 (the FTP console client) reads the data and completion states of a file under
-        FileUpload = UploadingData,
-        FileDownload = DownloadingData,
+        FileUpload = Uploading,
+        FileDownload = Downloading,
         FileUploadComplete = FileUploaded,
         FileDownloadComplete = FileDownloaded
     }

@@ -687,7 +687,7 @@ namespace ComponentPro.Net
                     total += n;
                     if (item != null)
                     {
-                        OnProgress(item, TransferState.DownloadingData, total, n, asyncOp);
+                        OnProgress(item, TransferState.Copying, total, n, asyncOp);
                         item.CheckForCancellation();
                     }
                 }
@@ -731,7 +731,7 @@ namespace ComponentPro.Net
                     total += n;
                     if (item != null)
                     {
-                        OnProgress(item, TransferState.UploadingData, total, n, asyncOp);
+                        OnProgress(item, TransferState.Copying, total, n, asyncOp);
                         item.CheckForCancellation();
                     }
                 }
@@ -788,7 +788,7 @@ namespace ComponentPro.Net
             }
         }
 
-        /// <summary>Reports the bytes of a file transferred so far (DownloadingData or UploadingData).</summary>
+        /// <summary>Reports the bytes of a file transferred so far (Copying, which the event names Downloading or Uploading by side).</summary>
         void OnProgress(ProgressFileItem item, TransferState state, long total, int bytes, AsyncOperation asyncOp)
         {
             FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, state, total, bytes, item));

@@ -64,7 +64,7 @@ namespace ComponentPro.Net
 
         // Progress is raised before each chunk and once more at completion. The count reported is
         // the size of the chunk just received, not a total.
-        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.Downloading, received, count, item));
+        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.Copying, received, count, item));
 
         if (item.CheckForCancellation())
           return received;
@@ -326,7 +326,7 @@ namespace ComponentPro.Net
       int count = 0;
       while (true)
       {
-        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.Uploading, num, count, rpFi));
+        FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOperation, TransferState.Copying, num, count, rpFi));
 
         count = data.Length;
         // A negative length means it is unknown, so the copy runs until the source stream reports

@@ -199,7 +199,7 @@ namespace ComponentPro.Net
 
                 SshFileHandle fileHandle = transport.OpenFile(path, openFlags, true, asyncOp);
                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp,
-                    isUpload ? TransferState.Uploading : TransferState.Downloading,
+                    isUpload ? TransferState.Uploading : TransferState.Copying,
                     0, 0, entry));
 
                 long lastProgressValue = 0;
@@ -330,7 +330,7 @@ namespace ComponentPro.Net
                             {
                                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
                                     asyncOp,
-                                    isUpload ? TransferState.Uploading : TransferState.Downloading,
+                                    isUpload ? TransferState.Uploading : TransferState.Copying,
                                     totalBytesTransferred,
                                     lastProgressValue + blockSize, entry));
                                 lastProgressReport = tickCountNow;
@@ -414,7 +414,7 @@ namespace ComponentPro.Net
                     {
                         FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
                             asyncOp,
-                            isUpload ? TransferState.Uploading : TransferState.Downloading,
+                            isUpload ? TransferState.Uploading : TransferState.Copying,
                             totalBytesTransferred,
                             lastProgressValue, entry));
                     }
@@ -1093,7 +1093,7 @@ namespace ComponentPro.Net
                     long lastProgressValue = 0;
                     long lastReportedValue = 0;
                     int tickCountNow = 0;
-                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Uploading,
+                    FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Copying,
                         0, 0, entry));
                     int lastProgressReport = Environment.TickCount;
                     // The SHA-1 hash is only written to the log. It does not affect the transfer.
@@ -1180,7 +1180,7 @@ namespace ComponentPro.Net
                             if (totalBytesTransferred > lastReportedValue)
                             {
                                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
-                                    asyncOp, TransferState.Uploading, totalBytesTransferred,
+                                    asyncOp, TransferState.Copying, totalBytesTransferred,
                                     lastProgressValue, entry));
                             }
                             break;
@@ -1241,7 +1241,7 @@ namespace ComponentPro.Net
                         {
                             if (ProgressInterval == 0 || (tickCountNow = Environment.TickCount) - lastProgressReport >= ProgressInterval)
                             {
-                                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Uploading,
+                                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, TransferState.Copying,
                                     totalBytesTransferred, lastProgressValue + blockSize, entry));
                                 lastProgressReport = tickCountNow;
                                 lastProgressValue = 0;
