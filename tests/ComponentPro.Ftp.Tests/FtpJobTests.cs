@@ -158,7 +158,8 @@ namespace ComponentPro.Ftp.Tests
             ftp.Progress += (s, e) => { if (!cancelled && e.State == TransferState.Uploading) { cancelled = true; ftp.Cancel(); } };
             ftp.UploadFileAsync(local, "cancelled.bin", null);
             Assert.True(done.WaitOne(20000));
-            Assert.True(completed.Cancelled || completed.Error != null);
+            // the completion tells a cancel (Common's AsyncHelper: Cancelled set, the cancel as Error), not a failure
+            Assert.True(completed.Cancelled);
             // the session goes on after the canceled transfer
             Assert.Equal(300000, ftp.GetFileLength("async.bin"));
             ftp.Disconnect();

@@ -1033,7 +1033,15 @@ namespace ComponentPro.Net
             }
             if (methodId == 2)
                 return ftp.ListRawName((string)args[0], (SearchCondition)args[1]);
-            return ftp.UploadFile((string)args[0], (string)args[1]);
+            try
+            {
+                return ftp.UploadFile((string)args[0], (string)args[1]);
+            }
+            catch (FileSystemOperationCanceledException ex)
+            {
+                // Cancel stopped the transfer: AsyncHelper completes the operation as cancelled on this exception.
+                throw new OperationCanceledException(ex.Message, ex);
+            }
         }
 
         /// <summary>Uploads a local folder and its tree to a remote folder (created if missing).</summary>
