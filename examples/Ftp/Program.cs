@@ -16,7 +16,9 @@ namespace FtpExample
     ///   list [remoteDir]                      the folder's entries
     ///   copy-up localDir remoteDir            a local folder to the server through the FileSystem API
     ///   copy-down remoteDir localDir          a remote folder to the disk through the FileSystem API
-    ///   upload-async localFile remoteFile     program 121's upload: UploadFileAsync with progress and completion
+    ///   upload-async localFile remoteFile [cancelAfterMs]
+    ///                                         program 121's upload: UploadFileAsync with progress and completion; with
+    ///                                         cancelAfterMs, 121's Cancel: the first progress after that delay calls Cancel
     ///   fxp server2 port2 sourceFile destFile a file from this server to a second one (same user), server to server
     ///   checksum (Crc|MD5|SHA1) remoteFile    the server's checksum of a file (XCRC, XMD5, XSHA1)
     ///   multipart remoteFile localFile parts  a file downloaded in parts over as many connections
@@ -93,7 +95,7 @@ namespace FtpExample
                         Report(ftp.Download(rest[0], rest[1]));
                         break;
                     case "upload-async":
-                        return UploadAsync(ftp, rest[0], rest[1]);
+                        return UploadAsync(ftp, rest[0], rest[1], rest.Length > 2 ? int.Parse(rest[2]) : -1);
                     case "fxp":
                         Ftp second = new Ftp();
                         second.CertificateReceived += (s, e) => e.Accept = true;
@@ -154,22 +156,33 @@ namespace FtpExample
             Console.WriteLine("Transferred {0} files, {1} bytes.", statistics.FilesProcessed, statistics.TotalBytesTransferred);
         }
 
-        /// <summary>Program 121's Upload button: UploadFileAsync, the progress, UploadFileCompleted.</summary>
-        static int UploadAsync(Ftp ftp, string localFile, string remoteFile)
+        /// <summary>
+        /// Program 121's Upload button: UploadFileAsync, the progress, UploadFileCompleted; and its Cancel button, pressed
+        /// while the transfer runs, when cancelAfter is not negative.
+        /// </summary>
+        static int UploadAsync(Ftp ftp, string localFile, string remoteFile, int cancelAfter)
         {
             ManualResetEvent done = new ManualResetEvent(false);
             Exception error = null;
+            bool cancelled = false, cancelCalled = false;
             long bytes = 0;
             int lastPercent = -25;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
             ftp.Progress += (s, e) =>
             {
                 int percent = (int)e.Percentage;
                 if (percent / 25 != lastPercent / 25)
                     Console.WriteLine("{0}% uploaded", percent);
                 lastPercent = percent;
+                if (cancelAfter >= 0 && !cancelCalled && e.State == TransferState.Uploading && watch.ElapsedMilliseconds >= cancelAfter)
+                {
+                    cancelCalled = true;
+                    ftp.Cancel();
+                }
             };
             ftp.UploadFileCompleted += (s, e) =>
             {
+                cancelled = e.Cancelled;
                 error = e.Error;
                 if (error == null)
                     bytes = e.Result;
@@ -178,6 +191,11 @@ namespace FtpExample
             ftp.UploadFileAsync(localFile, remoteFile, null);
             done.WaitOne();
             ftp.Disconnect();
+            if (cancelled)
+            {
+                Console.WriteLine("Upload canceled.");
+                return 0;
+            }
             if (error != null)
             {
                 Console.Error.WriteLine("Error: " + error.Message);
@@ -189,7 +207,7 @@ namespace FtpExample
 
         static int Usage()
         {
-            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts | append localFile remoteFile | upload-unique localFile | web-get remotePath localFile | web-put localFile remotePath)");
+            Console.Error.WriteLine("Usage: FtpExample [--proxy (Socks5|HttpConnect) host port [--proxy-auth user password]] [--zlib] server port (plain|explicit|implicit) user password (list [dir] | copy-up localDir remoteDir | copy-down remoteDir localDir | upload-async localFile remoteFile [cancelAfterMs] | fxp server2 port2 sourceFile destFile | checksum (Crc|MD5|SHA1) remoteFile | multipart remoteFile localFile parts | append localFile remoteFile | upload-unique localFile | web-get remotePath localFile | web-put localFile remotePath)");
             return 2;
         }
     }

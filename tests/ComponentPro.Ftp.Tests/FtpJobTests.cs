@@ -166,6 +166,30 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void TheExamplesUploadAsyncCancelsAfterItsDelayAs121sCancelButtonDoes()
+        {
+            Net.Ftp ftp = Open();
+            string dir = NewDir(ftp);
+            ftp.Disconnect();
+            string local = Path.GetTempFileName();
+            File.WriteAllBytes(local, new byte[20000000]);
+            System.Reflection.MethodInfo main = System.Reflection.Assembly.Load("FtpExample").GetType("FtpExample.Program")
+                .GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, main.Invoke(null, new object[] { new[] { Host, "12021", "plain", "ftptest", "ftptest", "upload-async", local, dir + "/big.bin", "0" } }));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Upload canceled.", output.ToString());
+        }
+
+        [Fact]
         public void DataTransfersReportTheirPercentageUnderTheStatesProgram120Reads()
         {
             // program 120's Progress handler: the percentage of FileUpload and FileDownload, as put and get run
