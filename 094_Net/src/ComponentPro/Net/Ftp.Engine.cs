@@ -687,7 +687,7 @@ namespace ComponentPro.Net
                     total += n;
                     if (item != null)
                     {
-                        OnProgress(item, TransferState.DownloadingData, total, n, asyncOp);
+                        OnProgress(item, TransferState.Copying, total, n, asyncOp);
                         item.CheckForCancellation();
                     }
                 }
@@ -731,7 +731,7 @@ namespace ComponentPro.Net
                     total += n;
                     if (item != null)
                     {
-                        OnProgress(item, TransferState.UploadingData, total, n, asyncOp);
+                        OnProgress(item, TransferState.Copying, total, n, asyncOp);
                         item.CheckForCancellation();
                     }
                 }
@@ -788,7 +788,7 @@ namespace ComponentPro.Net
             }
         }
 
-        /// <summary>Reports the bytes of a file transferred so far (DownloadingData or UploadingData).</summary>
+        /// <summary>Reports the bytes of a file transferred so far (Copying, which the event names Downloading or Uploading by side).</summary>
         void OnProgress(ProgressFileItem item, TransferState state, long total, int bytes, AsyncOperation asyncOp)
         {
             FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(asyncOp, state, total, bytes, item));
@@ -1033,7 +1033,15 @@ namespace ComponentPro.Net
             }
             if (methodId == 2)
                 return ftp.ListRawName((string)args[0], (SearchCondition)args[1]);
-            return ftp.UploadFile((string)args[0], (string)args[1]);
+            try
+            {
+                return ftp.UploadFile((string)args[0], (string)args[1]);
+            }
+            catch (FileSystemOperationCanceledException ex)
+            {
+                // Cancel stopped the transfer: AsyncHelper completes the operation as cancelled on this exception.
+                throw new OperationCanceledException(ex.Message, ex);
+            }
         }
 
         /// <summary>Uploads a local folder and its tree to a remote folder (created if missing).</summary>
