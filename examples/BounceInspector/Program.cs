@@ -137,7 +137,7 @@ namespace BounceInspectorExample
                 inspector.ProcessMessagesAsync(folder);
                 completed.Wait();
             }
-            return Summary(results);
+            return results == null ? 1 : Summary(results);
         }
     }
 }

@@ -57,6 +57,28 @@ namespace ComponentPro.BounceInspector.Tests
         }
 
         [Fact]
+        public void AnAsynchronousScanOfAMissingFolderReportsItsErrorAlone()
+        {
+            BounceHost.Licensed();
+            int code;
+            TextWriter saved = Console.Error;
+            StringWriter error = new StringWriter();
+            Console.SetError(error);
+            string output;
+            try
+            {
+                output = BounceHost.Run(out code, "async", BounceHost.Data("missing"));
+            }
+            finally
+            {
+                Console.SetError(saved);
+            }
+            Assert.StartsWith("completed: ", output);
+            Assert.Equal("", error.ToString());
+            Assert.Equal(1, code);
+        }
+
+        [Fact]
         public void TheLicenceCheckRefusesBeforeAnyWork()
         {
             typeof(ComponentPro.Licensing.BounceInspector.UltimateLicenseManager).GetField("licenseState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
