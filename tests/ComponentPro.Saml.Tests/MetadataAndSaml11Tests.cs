@@ -36,6 +36,9 @@ namespace ComponentPro.Saml.Tests
             Assert.True(parsed.Validate(Saml.Idp));
             Assert.False(new EntityDescriptor(Saml.Load(xml.Replace("/idp/sso", "/evil"))).Validate(Saml.Idp));
             Assert.True(Saml.SignedResponse("_req").ValidateUsingMetadata(parsed));
+            // The key comes first in the role, as the schema has it, and once again when the read metadata is written.
+            Assert.Equal("KeyDescriptor", entity.GetXml().GetElementsByTagName("md:IDPSSODescriptor")[0].FirstChild.LocalName);
+            Assert.Equal(1, parsed.GetXml().GetElementsByTagName("md:KeyDescriptor").Count);
         }
 
         [Fact]

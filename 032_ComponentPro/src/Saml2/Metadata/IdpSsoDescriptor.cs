@@ -23,7 +23,6 @@ namespace ComponentPro.Saml2.Metadata
 		private IList<Attribute> attributes = new List<Attribute>();
 		private IList<NameIdMappingService> nameIdMappingServices = new List<NameIdMappingService>();
 		private IList<SingleSignOnService> singleSignOnServices = new List<SingleSignOnService>();
-		private IList<KeyDescriptor> keyDescriptors = new List<KeyDescriptor>();
 		private bool wantAuthnRequestsSigned;
 
 
@@ -78,10 +77,6 @@ namespace ComponentPro.Saml2.Metadata
 						{
 							attributeProfiles.Add(new AttributeProfile(childElement));
 						}
-						else if (KeyDescriptor.IsValid(childElement))
-						{
-							keyDescriptors.Add(new KeyDescriptor(childElement));
-						}
 
 					}
 					else if (Attribute.IsValid(childElement))
@@ -115,7 +110,7 @@ namespace ComponentPro.Saml2.Metadata
 			// Output order is fixed by the loops below, not by the order of children in a parsed
 			// element, so a round trip can reorder siblings.
 			XmlElement xmlElement = xmlDocument.CreateElement("md", "IDPSSODescriptor", "urn:oasis:names:tc:SAML:2.0:metadata");
-			// The base content is written first so that the endpoint and key children follow it.
+			// The base content is written first (its KeyDescriptors among it) so that the endpoint children follow it.
 			UpdateXml(xmlElement);
 
 			// The attribute is always written, even when false, so the output carries it even if
@@ -140,11 +135,6 @@ namespace ComponentPro.Saml2.Metadata
 			foreach (AttributeProfile attributeProfile in attributeProfiles)
 			{
 				xmlElement.AppendChild(attributeProfile.GetXml(xmlDocument));
-			}
-
-			foreach (KeyDescriptor keyDescriptor in keyDescriptors)
-			{
-				xmlElement.AppendChild(keyDescriptor.GetXml(xmlDocument));
 			}
 
 			foreach (Attribute attribute in attributes)
@@ -212,16 +202,6 @@ namespace ComponentPro.Saml2.Metadata
 		{
 			get { return singleSignOnServices; }
 			set { singleSignOnServices = value; }
-		}
-
-
-		/// <summary>
-		/// Represents a set of zero or more <KeyDescriptor> elements containing key information. 
-		/// </summary>
-		public IList<KeyDescriptor> KeyDescriptors
-		{
-			get { return keyDescriptors; }
-			set { keyDescriptors = value; }
 		}
 
 
