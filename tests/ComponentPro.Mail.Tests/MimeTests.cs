@@ -107,6 +107,18 @@ namespace ComponentPro.Mail.Tests
         }
 
         [Fact]
+        public void RawUtf8HeaderBytesAreReadAsUtf8AndSavedAsRead()
+        {
+            // As Imap.UploadMessage loads a file and writes it to the server.
+            const string text = "From: a@b.c\r\nSubject: caf\u00c3\u00a9\r\n\r\nx\r\n";
+            MimeMessage message = Load(text);
+            Assert.Equal("café", message.Subject);
+            MemoryStream saved = new MemoryStream();
+            message.Save(saved);
+            Assert.Equal(Encoding.GetEncoding(28591).GetBytes(text), saved.ToArray());
+        }
+
+        [Fact]
         public void BrokenMessagesThrowUnlessAccepted()
         {
             const string noClosingBoundary = "Content-Type: multipart/mixed; boundary=b\r\n\r\n--b\r\n\r\npart\r\n";

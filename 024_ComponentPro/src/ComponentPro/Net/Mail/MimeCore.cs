@@ -199,6 +199,7 @@ namespace ComponentPro.Net.Mail
         private readonly string name;
         private object value;
         private readonly string rawValue;
+        private readonly string text;
 
         public Header(string name, object value)
         {
@@ -215,13 +216,14 @@ namespace ComponentPro.Net.Mail
             this.value = ParseValue(name, (value ?? string.Empty).Replace("\r\n", ""));
         }
 
-        /// <summary>A header read from a message: the text after the colon, as read (folded); the value is parsed from
-        /// its unfolded form.</summary>
-        internal Header(string name, string rawValue, bool parse)
+        /// <summary>A header read from a message: the bytes after the colon, as read (folded, a character each), and
+        /// their text; the value is parsed from the text's unfolded form.</summary>
+        internal Header(string name, string rawValue, string text)
         {
             this.name = name;
             this.rawValue = rawValue;
-            value = ParseValue(name, rawValue.Replace("\r\n", ""));
+            this.text = text;
+            value = ParseValue(name, text.Replace("\r\n", ""));
         }
 
         public string Name
@@ -236,7 +238,7 @@ namespace ComponentPro.Net.Mail
             set { this.value = value; }
         }
 
-        /// <summary>The text as read, before parsing (null for a header made in code).</summary>
+        /// <summary>The bytes as read, a character each, before parsing (null for a header made in code).</summary>
         internal string RawValue
         {
             get { return rawValue; }
@@ -245,13 +247,13 @@ namespace ComponentPro.Net.Mail
         /// <summary>The value's text: as read, unfolded and trimmed, or the value's own text.</summary>
         public string Raw
         {
-            get { return rawValue != null ? rawValue.Replace("\r\n", "").Trim() : Convert.ToString(value, CultureInfo.InvariantCulture); }
+            get { return rawValue != null ? text.Replace("\r\n", "").Trim() : Convert.ToString(value, CultureInfo.InvariantCulture); }
         }
 
         /// <summary>A copy whose value can be changed on its own.</summary>
         public Header Clone()
         {
-            Header copy = rawValue != null ? new Header(name, rawValue, true) : new Header(name, (object)null);
+            Header copy = rawValue != null ? new Header(name, rawValue, text) : new Header(name, (object)null);
             copy.value = value is IHeader ? ((IHeader)value).Clone() : value;
             return copy;
         }

@@ -635,7 +635,7 @@ namespace ComponentPro.Net.Mail
             }
             try
             {
-                Headers.Add(new Header(name, text, true));
+                Headers.Add(new Header(name, rawValue, text));
             }
             catch (Exception ex) when (!(ex is MimeException))
             {
