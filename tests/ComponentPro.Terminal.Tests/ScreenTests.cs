@@ -53,6 +53,22 @@ namespace ComponentPro.Terminal.Tests
             Assert.Equal("", Row(screen, 0));
         }
 
+        [Fact]
+        public void CharactersAreDeletedInsertedAndErasedAtTheCursor()
+        {
+            // DCH, ICH and ECH, as xterm's terminfo and bash's line editing send them
+            Screen screen = Feed(10, 2, "abcdefgh\x1b[1;3H\x1b[2P");
+            Assert.Equal("abefgh", Row(screen, 0));
+            Feed2(screen, "\x1b[2@");
+            Assert.Equal("ab  efgh", Row(screen, 0));
+            Feed2(screen, "\x1b[1;2H\x1b[3X");
+            Assert.Equal("a   efgh", Row(screen, 0));
+            Assert.Equal(1, screen.CursorLeft);
+            // what is shifted past the last column is lost
+            Feed2(screen, "\x1b[20@");
+            Assert.Equal("a", Row(screen, 0));
+        }
+
         static void Feed2(Screen screen, string text)
         {
             foreach (char c in text) screen.Write(c);
@@ -71,6 +87,11 @@ namespace ComponentPro.Terminal.Tests
             Assert.Equal(ConsoleUnderline.Single, screen[0, 2].Underline);
             Assert.Equal(200, screen[0, 3].BackColor);
             Assert.Equal(12, screen[0, 4].ForeColor);
+            // reverse video swaps the default colours too (fore 7 on back 0), and SGR 27 ends it
+            screen = Feed(20, 1, "\x1b[31mA\x1b[7mB\x1b[27mC\x1b[0m\x1b[7mD");
+            Assert.Equal(new[] { 0, 1 }, new[] { screen[0, 1].ForeColor, screen[0, 1].BackColor });
+            Assert.Equal(new[] { 1, -1 }, new[] { screen[0, 2].ForeColor, screen[0, 2].BackColor });
+            Assert.Equal(new[] { 0, 7 }, new[] { screen[0, 3].ForeColor, screen[0, 3].BackColor });
         }
 
         [Fact]

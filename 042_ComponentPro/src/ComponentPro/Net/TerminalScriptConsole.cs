@@ -5,7 +5,8 @@ using ComponentPro.Net.Terminal;
 
 // Written from its callers (TerminalScript's ScriptEventValidator and WaitforScript, Terminal.cs and
 // Terminal.2.cs): the screen the script events are evaluated on. No part holds it. It keeps a grid of
-// TerminalCell and feeds it through a VT100/xterm escape-sequence parser: cursor moves, erase, SGR
+// TerminalCell and feeds it through a VT100/xterm escape-sequence parser: cursor moves, erase, character
+// insert/delete/erase, SGR
 // colours and attributes, scroll region, cursor visibility, save/restore cursor.
 namespace ComponentPro.Net
 {
@@ -24,6 +25,7 @@ namespace ComponentPro.Net
             private int scrollTop, scrollBottom;
             private int savedLeft, savedTop;
             private TerminalCell pen;
+            private bool reverse;
 
             /// <summary>Called with the character, row and column of each character put on the screen.</summary>
             public event Action<char, int, int> Written;
@@ -133,6 +135,7 @@ namespace ComponentPro.Net
                 CursorVisible = true;
                 MouseTracking = 0;
                 pendingWrap = false;
+                reverse = false;
                 mode = ParseMode.Text;
             }
 
@@ -195,6 +198,9 @@ namespace ComponentPro.Net
                 }
                 TerminalCell cell = pen;
                 cell.Character = ch;
+                // In reverse video the pen's colours are swapped: the default ones (fore 7 on back 0) show as 0 on 7.
+                if (reverse && cell.ForeColor < 0) cell.ForeColor = 0;
+                if (reverse && cell.BackColor < 0) cell.BackColor = 7;
                 cells[CursorTop * Width + CursorLeft] = cell;
                 CharWritten = true;
                 if (Written != null) Written(ch, CursorTop, CursorLeft);
@@ -302,6 +308,15 @@ namespace ComponentPro.Net
                         else if (args[0] == 1) { ClearCells(CursorTop, 0, CursorLeft + 1); for (int r = 0; r < CursorTop; r++) ClearCells(r, 0, Width); }
                         else for (int r = 0; r < Height; r++) ClearCells(r, 0, Width);
                         break;
+                    case '@': case 'P':
+                        // ICH inserts blanks at the cursor, DCH deletes characters there; the rest of the line shifts.
+                        n = Math.Min(n, Width - CursorLeft);
+                        int at = CursorTop * Width + CursorLeft;
+                        if (final == '@') Array.Copy(cells, at, cells, at + n, Width - CursorLeft - n);
+                        else Array.Copy(cells, at + n, cells, at, Width - CursorLeft - n);
+                        ClearCells(CursorTop, final == '@' ? CursorLeft : Width - n, final == '@' ? CursorLeft + n : Width);
+                        break;
+                    case 'X': ClearCells(CursorTop, CursorLeft, CursorLeft + n); break;
                     case 'K':
                         if (args[0] == 0) ClearCells(CursorTop, CursorLeft, Width);
                         else if (args[0] == 1) ClearCells(CursorTop, 0, CursorLeft + 1);
@@ -339,12 +354,12 @@ namespace ComponentPro.Net
                 for (int i = 0; i < args.Count; i++)
                 {
                     int a = args[i];
-                    if (a == 0) { TerminalCell blank = Blank(); pen = blank; }
+                    if (a == 0) { TerminalCell blank = Blank(); pen = blank; reverse = false; }
                     else if (a == 1) pen.Bold = true;
                     else if (a == 3) pen.Italic = true;
                     else if (a == 4) pen.Underline = ConsoleUnderline.Single;
                     else if (a == 5) pen.Blink = true;
-                    else if (a == 7) { int fore = pen.ForeColor; pen.ForeColor = pen.BackColor; pen.BackColor = fore; }
+                    else if ((a == 7 || a == 27) && reverse != (a == 7)) { reverse = a == 7; int fore = pen.ForeColor; pen.ForeColor = pen.BackColor; pen.BackColor = fore; }
                     else if (a == 21) pen.Underline = ConsoleUnderline.Double;
                     else if (a == 22) pen.Bold = false;
                     else if (a == 23) pen.Italic = false;
