@@ -67,6 +67,20 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void AnActiveModeDownloadIsAsQuickAsAPassiveOne()
+        {
+            // 300 KB: the accepted data socket took about 4 s, curl 0.04 s
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[300000]), "big.bin");
+            ftp.Passive = false;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Equal(300000, ftp.DownloadFile("big.bin", new MemoryStream()));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 1000);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ResumeDownloadAndUploadContinueAtTheLengthAlreadyThere()
         {
             Net.Ftp ftp = Open();

@@ -628,6 +628,9 @@ namespace ComponentPro.Net
                     IPEndPoint local = (IPEndPoint)dy.LocalEndPoint;
                     listener = new System.Net.Sockets.Socket(local.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     listener.Bind(new IPEndPoint(local.Address, 0));
+                    // The accepted socket is wrapped in a ProxySocket, which sets its buffers to 8 KB: the listener
+                    // has them from the start, so the handshake does not announce a window the socket then shrinks.
+                    listener.ReceiveBufferSize = listener.SendBufferSize = 8192;
                     listener.Listen(1);
                     Execute(FtpResponseParser.GetPortCommand(listener.LocalEndPoint, false), 2, asyncOp);
                     socket = null;
