@@ -198,6 +198,38 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void RecursiveWorkWithAMaskEntersTheSubfolders()
+        {
+            // program 120's calc -r DIR/*.txt and del -r DIR/*.txt: the subfolders are walked though their names do not match
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.CreateDirectory("t");
+            ftp.CreateDirectory("t/sub");
+            ftp.UploadFile(new MemoryStream(new byte[10]), "t/a.txt");
+            ftp.UploadFile(new MemoryStream(new byte[100]), "t/sub/b.txt");
+            ftp.UploadFile(new MemoryStream(new byte[1000]), "t/sub/c.bin");
+            Assert.Equal(110, ftp.GetDirectorySize("t", true, "*.txt"));
+            ftp.Delete("t", true, null, false, true, true, "*.txt");
+            Assert.Equal(new[] { "c.bin" }, ftp.ListDirectory("t/sub").Cast<FileInfoBase>().Select(i => i.Name).ToArray());
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void DeletingFilesByAMaskKeepsTheirFolder()
+        {
+            // program 120's del m/*.txt
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.CreateDirectory("m");
+            ftp.UploadFile(new MemoryStream(new byte[1]), "m/a.txt");
+            ftp.UploadFile(new MemoryStream(new byte[1]), "m/b.txt");
+            ftp.Delete("m", true, null, false, false, true, "*.txt");
+            Assert.True(ftp.DirectoryExists("m"));
+            Assert.Empty(ftp.ListDirectory("m"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void RemoteCopyMovesAFileBetweenTwoServers()
         {
             // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home

@@ -169,7 +169,8 @@ namespace ComponentPro.IO
                     else
                         statistics.DirectoriesSkipped++;
                 }
-                if (includeBaseDirectory && !string.IsNullOrEmpty(baseDirectoryPath) && filesToDelete == null)
+                // With a mask or a condition only the matching items go: the base directory stays.
+                if (includeBaseDirectory && !string.IsNullOrEmpty(baseDirectoryPath) && filesToDelete == null && options.SearchCondition == null)
                 {
                     statistics.TotalDirectories++;
                     DeleteDirectorySync(baseDirectoryPath, null, asyncOp);

@@ -836,7 +836,8 @@ namespace ComponentPro.Net
                     continue;
                 if (directory != null)
                     info.UpdateFullName(CombinePath(directory, info.Name));
-                if (searchCondition != null && !searchCondition.Matches(info))
+                // With AlwaysIncludeDirs every subfolder is kept, so a recursive walk goes down into it.
+                if (searchCondition != null && !(info.IsDirectory && (flags & ListDirFlags.AlwaysIncludeDirs) != 0) && !searchCondition.Matches(info))
                     continue;
                 list.Add(info);
             }
