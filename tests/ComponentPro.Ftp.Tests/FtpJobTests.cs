@@ -230,6 +230,26 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void TheServerTimeDifferenceDoesNotDependOnTheClientsTimeZone()
+        {
+            // the server is this machine: its clock differs by the second MDTM rounds to at most
+            Net.Ftp ftp = Open();
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.InRange(ftp.GetServerTimeDifference().TotalSeconds, -2, 2);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void RemoteCopyMovesAFileBetweenTwoServers()
         {
             // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home

@@ -1129,8 +1129,9 @@ namespace ComponentPro.Net
             UploadFile(new MemoryStream(new byte[1]), name);
             try
             {
+                // MDTM gives UTC (RFC 3659); the parser leaves its Kind unspecified, so ToUniversalTime would take it for local time.
                 DateTime remote = GetLastWriteTimeCore(name, null);
-                return remote.ToUniversalTime() - local;
+                return remote - local;
             }
             finally
             {
