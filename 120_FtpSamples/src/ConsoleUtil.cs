@@ -52,7 +52,8 @@ namespace FtpSamples
                     any = true;
                 }
             }
-            if (any)
+            // an empty line gives one empty element: the command loop reads parameters[0]
+            if (any || parameters.Count == 0)
                 parameters.Add(current.ToString());
             return parameters.ToArray();
         }
