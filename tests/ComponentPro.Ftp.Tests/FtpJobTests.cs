@@ -334,6 +334,24 @@ namespace ComponentPro.Ftp.Tests
             ftp.Disconnect();
         }
 
+        [Theory]
+        [InlineData(12021, SslSecurityMode.Explicit)]
+        [InlineData(12990, SslSecurityMode.Implicit)]
+        public void MultiPartDownloadOverTlsStopsEachPartAtItsEnd(int port, SslSecurityMode security)
+        {
+            // 3 MB in 4 parts: each part but the last stops while the server still sends
+            Net.Ftp ftp = Open(port, security);
+            NewDir(ftp);
+            byte[] data = Enumerable.Range(0, 3000000).Select(i => (byte)(i * 13 + i / 977)).ToArray();
+            ftp.UploadFile(new MemoryStream(data), "m3.bin");
+            string local = Path.GetTempFileName();
+            MultiPartDownloadResult result = ftp.MultiPartDownload(ftp.GetCurrentDirectory() + "/m3.bin", local, 4, e => { }, r => { });
+            Assert.Null(result.Exceptions);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            Assert.Equal(data.Length, ftp.GetFileLength("m3.bin"));
+            ftp.Disconnect();
+        }
+
         [Fact]
         public void FtpUrlsUploadAndDownloadThroughWebRequestCreate()
         {

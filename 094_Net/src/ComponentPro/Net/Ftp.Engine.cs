@@ -675,6 +675,7 @@ namespace ComponentPro.Net
         {
             c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
             long total = 0;
+            bool aborted = false;
             SetState(RemoteFileSystemState.Receiving, asyncOp);
             try
             {
@@ -694,6 +695,14 @@ namespace ComponentPro.Net
                         item.CheckForCancellation();
                     }
                 }
+                // A TLS transfer cut short at its length while the server still sends: ABOR, and the rest read away
+                // until the server closes (closing a TLS data connection under the server's writes ends its session).
+                if (secured && length >= 0 && total >= length && data.Read(buffer, 0, buffer.Length) > 0)
+                {
+                    SendCommand("ABOR", asyncOp);
+                    while (data.Read(buffer, 0, buffer.Length) > 0) { }
+                    aborted = true;
+                }
             }
             catch
             {
@@ -706,7 +715,9 @@ namespace ComponentPro.Net
                 throw;
             }
             socket.c_ZDB();
-            // a transfer cut short at its length may end with 426 rather than 226
+            // a transfer cut short at its length may end with 426 rather than 226; after ABOR the reply to it follows
+            if (aborted)
+                ReadResponse(0, asyncOp);
             ReadResponse(length < 0 ? 2 : 0, asyncOp);
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
