@@ -250,6 +250,19 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void ItemInfoOfAFileHoldsItsModificationTime()
+        {
+            // GetItemInfo reads MLST; MDTM gives the same time
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[7]), "i.txt");
+            FileInfoBase info = ftp.GetItemInfo("i.txt");
+            Assert.Equal(7, info.Length);
+            Assert.Equal(ftp.GetLastWriteTime("i.txt"), info.LastWriteTime);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void RemoteCopyMovesAFileBetweenTwoServers()
         {
             // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home

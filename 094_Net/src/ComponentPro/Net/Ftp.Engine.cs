@@ -514,7 +514,8 @@ namespace ComponentPro.Net
                 string[] lines = resp.RawResponse.Split('\n');
                 if (lines.Length > 1)
                 {
-                    FtpFileInfo info = FtpFileInfo.Parse(this, lines[1].TrimEnd('\r'), FtpListingType.MachineProcessingList, false);
+                    // the MLST line begins with a space (RFC 3659), which MLSD lines lack
+                    FtpFileInfo info = FtpFileInfo.Parse(this, lines[1].TrimEnd('\r').TrimStart(' '), FtpListingType.MachineProcessingList, false);
                     if (info != null)
                     {
                         info.UpdateFullName(path);
