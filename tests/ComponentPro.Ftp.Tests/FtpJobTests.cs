@@ -81,6 +81,25 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void MaxUploadAndDownloadSpeedThrottleTransfers()
+        {
+            // 150 KB at 100 KB/s: more than a second each way (unthrottled on loopback: a few ms)
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            byte[] data = new byte[150 * 1024];
+            ftp.MaxUploadSpeed = 100;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            ftp.UploadFile(new MemoryStream(data), "slow.bin");
+            Assert.InRange(watch.ElapsedMilliseconds, 1000, 10000);
+            ftp.MaxUploadSpeed = 0;
+            ftp.MaxDownloadSpeed = 100;
+            watch.Restart();
+            Assert.Equal(data.Length, ftp.DownloadFile("slow.bin", new MemoryStream()));
+            Assert.InRange(watch.ElapsedMilliseconds, 1000, 10000);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ResumeDownloadAndUploadContinueAtTheLengthAlreadyThere()
         {
             Net.Ftp ftp = Open();

@@ -682,8 +682,8 @@ namespace ComponentPro.Net
             {
                 byte[] buffer = dq;
                 int n;
-                // MODE Z: the data comes as a zlib stream.
-                Stream data = new DataSocketStream(socket);
+                // MODE Z: the data comes as a zlib stream; MaxDownloadSpeed throttles it (ed: the stream the property adjusts).
+                Stream data = ed = new RateLimitStream(new DataSocketStream(socket)) { MaximumReadKilobytesPerSecond = l };
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream(data);
                 while ((length < 0 || total < length) && (n = data.Read(buffer, 0, length < 0 ? buffer.Length : (int)Math.Min(buffer.Length, length - total))) > 0)
@@ -735,8 +735,9 @@ namespace ComponentPro.Net
             {
                 byte[] buffer = dq;
                 int n;
-                // MODE Z: the data goes as a zlib stream, finished before the connection closes.
-                Stream data = new DataSocketStream(socket);
+                // MODE Z: the data goes as a zlib stream, finished before the connection closes; MaxUploadSpeed
+                // throttles it (ed: the stream the property adjusts).
+                Stream data = ed = new RateLimitStream(new DataSocketStream(socket)) { MaximumWriteKilobytesPerSecond = m };
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream(data,
                         new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(ey.CompressionLevel)) { IsStreamOwner = false };
