@@ -300,6 +300,29 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void RemoteCopyBetweenTwoTlsSessionsProtectsTheirDataConnection()
+        {
+            // both sessions explicit TLS with PROT P: the servers make the TLS handshake between themselves (SSCN)
+            Net.Ftp source = Open(12021, SslSecurityMode.Explicit);
+            Net.Ftp target = Open(12022, SslSecurityMode.Explicit);
+            source.Timeout = target.Timeout = 5000;
+            string dir = NewDir(source);
+            target.SetCurrentDirectory(dir);
+            byte[] data = Encoding.ASCII.GetBytes("secure server to server");
+            source.UploadFile(new MemoryStream(data), "fxp.txt");
+            source.RemoteCopy(target, "fxp.txt", "copy.txt");
+            MemoryStream back = new MemoryStream();
+            target.DownloadFile("copy.txt", back);
+            Assert.Equal(data, back.ToArray());
+            // the source's own transfers go on as before
+            back = new MemoryStream();
+            source.DownloadFile("fxp.txt", back);
+            Assert.Equal(data, back.ToArray());
+            source.Disconnect();
+            target.Disconnect();
+        }
+
+        [Fact]
         public void ModeZTransfersCompressedDataBothWays()
         {
             // 12023: the server with mod_deflate
