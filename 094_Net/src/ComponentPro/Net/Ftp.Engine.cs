@@ -573,25 +573,19 @@ namespace ComponentPro.Net
             bool sscn = secured && destination.secured;
             if (sscn)
                 Execute("SSCN ON", 2, asyncOp);
-            try
-            {
-                FtpResponse pasv = Execute("PASV", 2, asyncOp);
-                IPEndPoint endPoint = FtpResponseParser.ParsePassiveEndPoint(dy.RemoteEndPoint, "PASV", pasv.RawResponse);
-                destination.Execute(FtpResponseParser.GetPortCommand(endPoint, false), 2, asyncOp);
-                destination.SendCommand("STOR " + destinationPath, asyncOp);
-                Execute("RETR " + sourcePath, 1, asyncOp);
-                FtpResponse stored = destination.ReadResponse(0, asyncOp);
-                if (stored.Group == 1)
-                    stored = destination.ReadResponse(0, asyncOp);
-                ReadResponse(2, asyncOp);
-                if (stored.Group != 2)
-                    throw new FtpException(stored);
-            }
-            finally
-            {
-                if (sscn)
-                    Execute("SSCN OFF", 2, asyncOp);
-            }
+            FtpResponse pasv = Execute("PASV", 2, asyncOp);
+            IPEndPoint endPoint = FtpResponseParser.ParsePassiveEndPoint(dy.RemoteEndPoint, "PASV", pasv.RawResponse);
+            destination.Execute(FtpResponseParser.GetPortCommand(endPoint, false), 2, asyncOp);
+            destination.SendCommand("STOR " + destinationPath, asyncOp);
+            Execute("RETR " + sourcePath, 1, asyncOp);
+            FtpResponse stored = destination.ReadResponse(0, asyncOp);
+            if (stored.Group == 1)
+                stored = destination.ReadResponse(0, asyncOp);
+            ReadResponse(2, asyncOp);
+            if (sscn)
+                Execute("SSCN OFF", 2, asyncOp);
+            if (stored.Group != 2)
+                throw new FtpException(stored);
         }
 
         #endregion
