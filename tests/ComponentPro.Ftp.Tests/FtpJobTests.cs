@@ -67,6 +67,39 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void AnActiveModeDownloadIsAsQuickAsAPassiveOne()
+        {
+            // 300 KB: the accepted data socket took about 4 s, curl 0.04 s
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[300000]), "big.bin");
+            ftp.Passive = false;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Equal(300000, ftp.DownloadFile("big.bin", new MemoryStream()));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 1000);
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void MaxUploadAndDownloadSpeedThrottleTransfers()
+        {
+            // 150 KB at 100 KB/s: more than a second each way (unthrottled on loopback: a few ms)
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            byte[] data = new byte[150 * 1024];
+            ftp.MaxUploadSpeed = 100;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            ftp.UploadFile(new MemoryStream(data), "slow.bin");
+            Assert.InRange(watch.ElapsedMilliseconds, 1000, 10000);
+            ftp.MaxUploadSpeed = 0;
+            ftp.MaxDownloadSpeed = 100;
+            watch.Restart();
+            Assert.Equal(data.Length, ftp.DownloadFile("slow.bin", new MemoryStream()));
+            Assert.InRange(watch.ElapsedMilliseconds, 1000, 10000);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void ResumeDownloadAndUploadContinueAtTheLengthAlreadyThere()
         {
             Net.Ftp ftp = Open();
@@ -234,6 +267,71 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void RecursiveWorkWithAMaskEntersTheSubfolders()
+        {
+            // program 120's calc -r DIR/*.txt and del -r DIR/*.txt: the subfolders are walked though their names do not match
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.CreateDirectory("t");
+            ftp.CreateDirectory("t/sub");
+            ftp.UploadFile(new MemoryStream(new byte[10]), "t/a.txt");
+            ftp.UploadFile(new MemoryStream(new byte[100]), "t/sub/b.txt");
+            ftp.UploadFile(new MemoryStream(new byte[1000]), "t/sub/c.bin");
+            Assert.Equal(110, ftp.GetDirectorySize("t", true, "*.txt"));
+            ftp.Delete("t", true, null, false, true, true, "*.txt");
+            Assert.Equal(new[] { "c.bin" }, ftp.ListDirectory("t/sub").Cast<FileInfoBase>().Select(i => i.Name).ToArray());
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void DeletingFilesByAMaskKeepsTheirFolder()
+        {
+            // program 120's del m/*.txt
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.CreateDirectory("m");
+            ftp.UploadFile(new MemoryStream(new byte[1]), "m/a.txt");
+            ftp.UploadFile(new MemoryStream(new byte[1]), "m/b.txt");
+            ftp.Delete("m", true, null, false, false, true, "*.txt");
+            Assert.True(ftp.DirectoryExists("m"));
+            Assert.Empty(ftp.ListDirectory("m"));
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void TheServerTimeDifferenceDoesNotDependOnTheClientsTimeZone()
+        {
+            // the server is this machine: its clock differs by the second MDTM rounds to at most
+            Net.Ftp ftp = Open();
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.InRange(ftp.GetServerTimeDifference().TotalSeconds, -2, 2);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+            ftp.Disconnect();
+        }
+
+        [Fact]
+        public void ItemInfoOfAFileHoldsItsModificationTime()
+        {
+            // GetItemInfo reads MLST; MDTM gives the same time
+            Net.Ftp ftp = Open();
+            NewDir(ftp);
+            ftp.UploadFile(new MemoryStream(new byte[7]), "i.txt");
+            FileInfoBase info = ftp.GetItemInfo("i.txt");
+            Assert.Equal(7, info.Length);
+            Assert.Equal(ftp.GetLastWriteTime("i.txt"), info.LastWriteTime);
+            ftp.Disconnect();
+        }
+
+        [Fact]
         public void RemoteCopyMovesAFileBetweenTwoServers()
         {
             // FXP: 12021 sends, 12022 (the second server) stores; both log in to the same home
@@ -246,6 +344,29 @@ namespace ComponentPro.Ftp.Tests
             source.RemoteCopy(target, "fxp.txt", "copy.txt");
             MemoryStream back = new MemoryStream();
             target.DownloadFile("copy.txt", back);
+            Assert.Equal(data, back.ToArray());
+            source.Disconnect();
+            target.Disconnect();
+        }
+
+        [Fact]
+        public void RemoteCopyBetweenTwoTlsSessionsProtectsTheirDataConnection()
+        {
+            // both sessions explicit TLS with PROT P: the servers make the TLS handshake between themselves (SSCN)
+            Net.Ftp source = Open(12021, SslSecurityMode.Explicit);
+            Net.Ftp target = Open(12022, SslSecurityMode.Explicit);
+            source.Timeout = target.Timeout = 5000;
+            string dir = NewDir(source);
+            target.SetCurrentDirectory(dir);
+            byte[] data = Encoding.ASCII.GetBytes("secure server to server");
+            source.UploadFile(new MemoryStream(data), "fxp.txt");
+            source.RemoteCopy(target, "fxp.txt", "copy.txt");
+            MemoryStream back = new MemoryStream();
+            target.DownloadFile("copy.txt", back);
+            Assert.Equal(data, back.ToArray());
+            // the source's own transfers go on as before
+            back = new MemoryStream();
+            source.DownloadFile("fxp.txt", back);
             Assert.Equal(data, back.ToArray());
             source.Disconnect();
             target.Disconnect();
@@ -315,6 +436,24 @@ namespace ComponentPro.Ftp.Tests
             Assert.Equal(data, File.ReadAllBytes(local));
             // a missing file fails before any part starts
             Assert.Throws<FtpException>(() => ftp.MultiPartDownload("missing.bin", local, 2, null, null));
+            ftp.Disconnect();
+        }
+
+        [Theory]
+        [InlineData(12021, SslSecurityMode.Explicit)]
+        [InlineData(12990, SslSecurityMode.Implicit)]
+        public void MultiPartDownloadOverTlsStopsEachPartAtItsEnd(int port, SslSecurityMode security)
+        {
+            // 3 MB in 4 parts: each part but the last stops while the server still sends
+            Net.Ftp ftp = Open(port, security);
+            NewDir(ftp);
+            byte[] data = Enumerable.Range(0, 3000000).Select(i => (byte)(i * 13 + i / 977)).ToArray();
+            ftp.UploadFile(new MemoryStream(data), "m3.bin");
+            string local = Path.GetTempFileName();
+            MultiPartDownloadResult result = ftp.MultiPartDownload(ftp.GetCurrentDirectory() + "/m3.bin", local, 4, e => { }, r => { });
+            Assert.Null(result.Exceptions);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            Assert.Equal(data.Length, ftp.GetFileLength("m3.bin"));
             ftp.Disconnect();
         }
 

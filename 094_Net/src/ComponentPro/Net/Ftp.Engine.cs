@@ -514,7 +514,8 @@ namespace ComponentPro.Net
                 string[] lines = resp.RawResponse.Split('\n');
                 if (lines.Length > 1)
                 {
-                    FtpFileInfo info = FtpFileInfo.Parse(this, lines[1].TrimEnd('\r'), FtpListingType.MachineProcessingList, false);
+                    // the MLST line begins with a space (RFC 3659), which MLSD lines lack
+                    FtpFileInfo info = FtpFileInfo.Parse(this, lines[1].TrimEnd('\r').TrimStart(' '), FtpListingType.MachineProcessingList, false);
                     if (info != null)
                     {
                         info.UpdateFullName(path);
@@ -567,6 +568,11 @@ namespace ComponentPro.Net
             destination.EnsureConnectedCore();
             SetTransferType(FileTransferType.Binary, asyncOp);
             destination.SetTransferType(FileTransferType.Binary, asyncOp);
+            // Both data connections protected (PROT P): the servers make the TLS handshake between themselves, the
+            // listening source as its client (SSCN ON, as Ftp.8's TransferBetweenServers sets it), off again after.
+            bool sscn = secured && destination.secured;
+            if (sscn)
+                Execute("SSCN ON", 2, asyncOp);
             FtpResponse pasv = Execute("PASV", 2, asyncOp);
             IPEndPoint endPoint = FtpResponseParser.ParsePassiveEndPoint(dy.RemoteEndPoint, "PASV", pasv.RawResponse);
             destination.Execute(FtpResponseParser.GetPortCommand(endPoint, false), 2, asyncOp);
@@ -576,6 +582,8 @@ namespace ComponentPro.Net
             if (stored.Group == 1)
                 stored = destination.ReadResponse(0, asyncOp);
             ReadResponse(2, asyncOp);
+            if (sscn)
+                Execute("SSCN OFF", 2, asyncOp);
             if (stored.Group != 2)
                 throw new FtpException(stored);
         }
@@ -628,6 +636,9 @@ namespace ComponentPro.Net
                     IPEndPoint local = (IPEndPoint)dy.LocalEndPoint;
                     listener = new System.Net.Sockets.Socket(local.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     listener.Bind(new IPEndPoint(local.Address, 0));
+                    // The accepted socket is wrapped in a ProxySocket, which sets its buffers to 8 KB: the listener
+                    // has them from the start, so the handshake does not announce a window the socket then shrinks.
+                    listener.ReceiveBufferSize = listener.SendBufferSize = 8192;
                     listener.Listen(1);
                     Execute(FtpResponseParser.GetPortCommand(listener.LocalEndPoint, false), 2, asyncOp);
                     socket = null;
@@ -672,13 +683,14 @@ namespace ComponentPro.Net
         {
             c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
             long total = 0;
+            bool aborted = false;
             SetState(RemoteFileSystemState.Receiving, asyncOp);
             try
             {
                 byte[] buffer = dq;
                 int n;
-                // MODE Z: the data comes as a zlib stream.
-                Stream data = new DataSocketStream(socket);
+                // MODE Z: the data comes as a zlib stream; MaxDownloadSpeed throttles it (ed: the stream the property adjusts).
+                Stream data = ed = new RateLimitStream(new DataSocketStream(socket)) { MaximumReadKilobytesPerSecond = l };
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream(data);
                 while ((length < 0 || total < length) && (n = data.Read(buffer, 0, length < 0 ? buffer.Length : (int)Math.Min(buffer.Length, length - total))) > 0)
@@ -690,6 +702,14 @@ namespace ComponentPro.Net
                         OnProgress(item, TransferState.Copying, total, n, asyncOp);
                         item.CheckForCancellation();
                     }
+                }
+                // A TLS transfer cut short at its length while the server still sends: ABOR, and the rest read away
+                // until the server closes (closing a TLS data connection under the server's writes ends its session).
+                if (secured && length >= 0 && total >= length && data.Read(buffer, 0, buffer.Length) > 0)
+                {
+                    SendCommand("ABOR", asyncOp);
+                    while (data.Read(buffer, 0, buffer.Length) > 0) { }
+                    aborted = true;
                 }
             }
             catch
@@ -703,7 +723,9 @@ namespace ComponentPro.Net
                 throw;
             }
             socket.c_ZDB();
-            // a transfer cut short at its length may end with 426 rather than 226
+            // a transfer cut short at its length may end with 426 rather than 226; after ABOR the reply to it follows
+            if (aborted)
+                ReadResponse(0, asyncOp);
             ReadResponse(length < 0 ? 2 : 0, asyncOp);
             SetState(RemoteFileSystemState.Ready, asyncOp);
             return total;
@@ -720,8 +742,9 @@ namespace ComponentPro.Net
             {
                 byte[] buffer = dq;
                 int n;
-                // MODE Z: the data goes as a zlib stream, finished before the connection closes.
-                Stream data = new DataSocketStream(socket);
+                // MODE Z: the data goes as a zlib stream, finished before the connection closes; MaxUploadSpeed
+                // throttles it (ed: the stream the property adjusts).
+                Stream data = ed = new RateLimitStream(new DataSocketStream(socket)) { MaximumWriteKilobytesPerSecond = m };
                 if (currentTransferMode == FtpTransferMode.Zlib)
                     data = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream(data,
                         new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(ey.CompressionLevel)) { IsStreamOwner = false };
@@ -833,7 +856,8 @@ namespace ComponentPro.Net
                     continue;
                 if (directory != null)
                     info.UpdateFullName(CombinePath(directory, info.Name));
-                if (searchCondition != null && !searchCondition.Matches(info))
+                // With AlwaysIncludeDirs every subfolder is kept, so a recursive walk goes down into it.
+                if (searchCondition != null && !(info.IsDirectory && (flags & ListDirFlags.AlwaysIncludeDirs) != 0) && !searchCondition.Matches(info))
                     continue;
                 list.Add(info);
             }
@@ -1133,8 +1157,9 @@ namespace ComponentPro.Net
             UploadFile(new MemoryStream(new byte[1]), name);
             try
             {
+                // MDTM gives UTC (RFC 3659); the parser leaves its Kind unspecified, so ToUniversalTime would take it for local time.
                 DateTime remote = GetLastWriteTimeCore(name, null);
-                return remote.ToUniversalTime() - local;
+                return remote - local;
             }
             finally
             {
