@@ -262,5 +262,16 @@ namespace ComponentPro.SftpServer.Tests
             server.Stop();
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", Port));
         }
+
+        [Fact]
+        public void ASecondServerOnAPortInUseDoesNotStart()
+        {
+            // A second program 135 on the same port: its start fails, the first keeps the port.
+            using (SftpSshServer second = new SftpSshServer())
+            {
+                second.OpenPort(Loopback, FileServerProtocol.SFTP);
+                Assert.Throws<SocketException>(() => second.Start());
+            }
+        }
     }
 }

@@ -174,7 +174,6 @@ namespace ComponentPro.Net.Servers.Core
             public void Start()
             {
                 socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 socket.Bind(endPoint);
                 socket.Listen(32);
                 Socket listening = socket;
