@@ -39,14 +39,15 @@ internal abstract partial class c_eg : c_ch
     }
     private void CloseAll()
     {
-        CloseSession();
+        CloseSession(0);
         c_8db453da();
     }
     /// <summary>
     /// Runs at most once: closed is set under sendLock, so a second call, or a sender waiting on
-    /// that lock, sees it closed.
+    /// that lock, sees it closed. The client's end of the subsystem closes it with exit status 0
+    /// (ssh's scp fails without one), a failure with none.
     /// </summary>
-    private void CloseSession()
+    private void CloseSession(int? exitStatus)
     {
         lock (sendLock)
         {
@@ -55,7 +56,7 @@ internal abstract partial class c_eg : c_ch
                 closed = true;
                 try
                 {
-                    session.c_fb56414b(null);
+                    session.c_fb56414b(exitStatus);
                 }
                 catch (Exception ex)
                 {
@@ -121,7 +122,7 @@ internal abstract partial class c_eg : c_ch
                     }
                 }
             }
-            CloseSession();
+            CloseSession(null);
         }
         catch (Exception ex)
         {
@@ -130,7 +131,7 @@ internal abstract partial class c_eg : c_ch
             {
                 processing = false;
             }
-            CloseSession();
+            CloseSession(null);
         }
     }
     protected virtual void c_41e9f7c6(Exception e)

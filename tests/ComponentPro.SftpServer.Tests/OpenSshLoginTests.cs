@@ -41,6 +41,9 @@ namespace ComponentPro.SftpServer.Tests
             Directory.Delete(folder, true);
         }
 
+        /// <summary>The exit code of the last client Run waited for (the tests run one at a time).</summary>
+        internal static int LastExitCode;
+
         internal static string Run(string program, string arguments, string password = null, string input = null)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments)
@@ -68,6 +71,7 @@ namespace ComponentPro.SftpServer.Tests
                 if (!process.WaitForExit(60000))
                     process.Kill();
                 Assert.True(process.WaitForExit(5000) && process.HasExited, "the client did not finish");
+                LastExitCode = process.ExitCode;
                 return standardOutput.Result + standardError.Result;
             }
         }
@@ -220,12 +224,16 @@ namespace ComponentPro.SftpServer.Tests
             string options = "-P " + Port + " -o BatchMode=no -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null ";
             // The upload renews its keys every 1 MB.
             string upload = Run("scp", options + "-v -o RekeyLimit=1M -r " + tree + " test@127.0.0.1:/", "secret");
+            // Each run ends with success: the SFTP channel closes with exit status 0.
+            Assert.Equal(0, LastExitCode);
             Assert.True(upload.Split(new[] { "SSH2_MSG_NEWKEYS received" }, StringSplitOptions.None).Length > 3, upload);
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "root", "tree", "inner", "big.bin")));
             Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "root", "tree", "small.txt")));
             Run("scp", options + "-r test@127.0.0.1:/tree " + Path.Combine(folder, "back"), "secret");
+            Assert.Equal(0, LastExitCode);
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "back", "inner", "big.bin")));
             Run("scp", options + "test@127.0.0.1:tree/small.txt " + Path.Combine(folder, "one.txt"), "secret");
+            Assert.Equal(0, LastExitCode);
             Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "one.txt")));
         }
 
