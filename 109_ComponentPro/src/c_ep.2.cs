@@ -260,7 +260,7 @@ internal abstract partial class c_ep
         c_8db45fd5();
     }
 
-    /// <summary>Closes the connection once and tells the listeners.</summary>
+    /// <summary>Closes the connection once, then its channels (ending their shells and subsystems), and tells the listeners.</summary>
     private void c_8db45fd5()
     {
         lock (syncRoot)
@@ -278,6 +278,9 @@ internal abstract partial class c_ep
         catch (ObjectDisposedException)
         {
         }
+        foreach (c_eo channel in ((c_ce)this).c_894cd6ee())
+            if (channel != null)
+                ((c_hp)channel).c_fcde73ff();
         EventHandler handler = firstEventHandlers;
         if (handler != null)
             handler(this, EventArgs.Empty);

@@ -129,5 +129,36 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Contains("a.txt", OpenSshLoginTests.Run("ssh", "-p " + Port + " " + Options + "test@127.0.0.1 ls", "secret"));
             Assert.Contains("Exit status 127", OpenSshLoginTests.Run("ssh", "-v -p " + Port + " " + Options + "test@127.0.0.1 nothing", "secret"));
         }
+
+        [Fact]
+        public void ASessionThatEndsEndsItsShell()
+        {
+            // A command whose action waits for a line: it ends when its session ends, as the shell's threads do.
+            System.Threading.ManualResetEventSlim started = new System.Threading.ManualResetEventSlim(), ended = new System.Threading.ManualResetEventSlim();
+            server.ShellCommand += (sender, e) =>
+            {
+                if (e.Command == "wait")
+                    e.Action = (arguments, console) =>
+                    {
+                        started.Set();
+                        try
+                        {
+                            console.ReadLine();
+                        }
+                        finally
+                        {
+                            ended.Set();
+                        }
+                        return 0;
+                    };
+            };
+            // The client is gone (killed, its input still open).
+            using (System.Diagnostics.Process client = OpenSshLoginTests.Start("ssh", "-T -p " + Port + " " + Options + "test@127.0.0.1 wait", "secret"))
+            {
+                Assert.True(started.Wait(20000), "the command did not start");
+                client.Kill();
+                Assert.True(ended.Wait(10000), "the shell went on after its client was gone");
+            }
+        }
     }
 }

@@ -44,7 +44,8 @@ namespace ComponentPro.SftpServer.Tests
         /// <summary>The exit code of the last client Run waited for (the tests run one at a time).</summary>
         internal static int LastExitCode;
 
-        internal static string Run(string program, string arguments, string password = null, string input = null)
+        /// <summary>Starts a client with its input, output and errors redirected (the password given by askpass).</summary>
+        internal static Process Start(string program, string arguments, string password = null)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments)
             {
@@ -60,7 +61,12 @@ namespace ComponentPro.SftpServer.Tests
                 start.EnvironmentVariables["SSH_ASKPASS_REQUIRE"] = "force";
                 start.EnvironmentVariables["DISPLAY"] = ":0";
             }
-            using (Process process = Process.Start(start))
+            return Process.Start(start);
+        }
+
+        internal static string Run(string program, string arguments, string password = null, string input = null)
+        {
+            using (Process process = Start(program, arguments, password))
             {
                 if (input != null)
                     process.StandardInput.Write(input);
