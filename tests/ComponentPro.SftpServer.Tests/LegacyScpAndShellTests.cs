@@ -159,6 +159,17 @@ namespace ComponentPro.SftpServer.Tests
                 client.Kill();
                 Assert.True(ended.Wait(10000), "the shell went on after its client was gone");
             }
+            // Stop after the port was closed ends the sessions the port still has.
+            started.Reset();
+            ended.Reset();
+            using (System.Diagnostics.Process client = OpenSshLoginTests.Start("ssh", "-T -p " + Port + " " + Options + "test@127.0.0.1 wait", "secret"))
+            {
+                Assert.True(started.Wait(20000), "the command did not start");
+                server.ClosePort(Port);
+                server.Stop();
+                Assert.True(ended.Wait(10000), "the shell went on after Stop");
+                Assert.True(client.WaitForExit(10000), "the session went on after Stop");
+            }
         }
     }
 }

@@ -57,7 +57,10 @@ namespace ComponentPro.Net.Servers.Core
             }
         }
 
-        /// <summary>Unbinds these bindings; an endpoint left with no module stops listening.</summary>
+        /// <summary>
+        /// Unbinds these bindings; an endpoint left with no module stops listening. Its host stays in moduleHosts, so its
+        /// sessions still count and a later Stop closes them.
+        /// </summary>
         private void ClosePort(BindingCollection closing)
         {
             lock (lockObject)
@@ -74,7 +77,6 @@ namespace ComponentPro.Net.Servers.Core
                     {
                         listener.Stop();
                         listeners.Remove(binding.EndPoint);
-                        moduleHosts.Remove(listener.Host);
                         UnregisterModuleHost(listener.Host);
                     }
                 }
