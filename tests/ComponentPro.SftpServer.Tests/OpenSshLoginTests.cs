@@ -41,7 +41,11 @@ namespace ComponentPro.SftpServer.Tests
             Directory.Delete(folder, true);
         }
 
-        internal static string Run(string program, string arguments, string password = null, string input = null)
+        /// <summary>The exit code of the last client Run waited for (the tests run one at a time).</summary>
+        internal static int LastExitCode;
+
+        /// <summary>Starts a client with its input, output and errors redirected (the password given by askpass).</summary>
+        internal static Process Start(string program, string arguments, string password = null)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments)
             {
@@ -57,7 +61,12 @@ namespace ComponentPro.SftpServer.Tests
                 start.EnvironmentVariables["SSH_ASKPASS_REQUIRE"] = "force";
                 start.EnvironmentVariables["DISPLAY"] = ":0";
             }
-            using (Process process = Process.Start(start))
+            return Process.Start(start);
+        }
+
+        internal static string Run(string program, string arguments, string password = null, string input = null)
+        {
+            using (Process process = Start(program, arguments, password))
             {
                 if (input != null)
                     process.StandardInput.Write(input);
@@ -68,6 +77,7 @@ namespace ComponentPro.SftpServer.Tests
                 if (!process.WaitForExit(60000))
                     process.Kill();
                 Assert.True(process.WaitForExit(5000) && process.HasExited, "the client did not finish");
+                LastExitCode = process.ExitCode;
                 return standardOutput.Result + standardError.Result;
             }
         }
@@ -220,12 +230,16 @@ namespace ComponentPro.SftpServer.Tests
             string options = "-P " + Port + " -o BatchMode=no -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null ";
             // The upload renews its keys every 1 MB.
             string upload = Run("scp", options + "-v -o RekeyLimit=1M -r " + tree + " test@127.0.0.1:/", "secret");
+            // Each run ends with success: the SFTP channel closes with exit status 0.
+            Assert.Equal(0, LastExitCode);
             Assert.True(upload.Split(new[] { "SSH2_MSG_NEWKEYS received" }, StringSplitOptions.None).Length > 3, upload);
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "root", "tree", "inner", "big.bin")));
             Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "root", "tree", "small.txt")));
             Run("scp", options + "-r test@127.0.0.1:/tree " + Path.Combine(folder, "back"), "secret");
+            Assert.Equal(0, LastExitCode);
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(folder, "back", "inner", "big.bin")));
             Run("scp", options + "test@127.0.0.1:tree/small.txt " + Path.Combine(folder, "one.txt"), "secret");
+            Assert.Equal(0, LastExitCode);
             Assert.Equal("small", File.ReadAllText(Path.Combine(folder, "one.txt")));
         }
 
@@ -261,6 +275,17 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Contains("Authenticated to 127.0.0.1", Ssh("-o PreferredAuthentications=password", "secret"));
             server.Stop();
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", Port));
+        }
+
+        [Fact]
+        public void ASecondServerOnAPortInUseDoesNotStart()
+        {
+            // A second program 135 on the same port: its start fails, the first keeps the port.
+            using (SftpSshServer second = new SftpSshServer())
+            {
+                second.OpenPort(Loopback, FileServerProtocol.SFTP);
+                Assert.Throws<SocketException>(() => second.Start());
+            }
         }
     }
 }
