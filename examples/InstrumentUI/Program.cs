@@ -178,6 +178,7 @@ namespace InstrumentUI
                 graph.LegendFilter = new List<int> { 0 };
                 graph.UnitFilter = new List<int> { 0 };
                 graph.LineColor = new List<Color> { Color.Blue };
+                graph.Settings.XTotalPoints = data.Length;     // the x axis spans the points plotted
                 graph.UpdatePoint(data);
             });
             Step(controls, "profile1", c =>

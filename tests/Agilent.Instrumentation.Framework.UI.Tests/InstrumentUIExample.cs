@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -25,9 +26,10 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
+            // The program prints the display it runs on first: the tests touch it and take its pictures there.
             ProcessStartInfo start = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
-                ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
-                : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
+                ? new ProcessStartInfo("xvfb-run", "-a sh -c 'echo display $DISPLAY $XAUTHORITY; exec mono InstrumentUI.exe --port " + Port + " --hold 120'")
+                : new ProcessStartInfo("sh", "-c 'echo display $DISPLAY $XAUTHORITY; exec mono InstrumentUI.exe --port " + Port + " --hold 120'");
             start.WorkingDirectory = exeDir;
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
@@ -39,6 +41,37 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             WaitFor(l => l == "driven", 90);
+            // The tests' pictures and xdotool go to the same display; xvfb-run's takes its own key (XAUTHORITY).
+            string[] display = WaitFor(l => l.StartsWith("display "), 1).Split(' ');
+            Environment.SetEnvironmentVariable("DISPLAY", display[1]);
+            if (display.Length > 2 && display[2] != "")
+                Environment.SetEnvironmentVariable("XAUTHORITY", display[2]);
+            string[] window = Xdo("search --name \"^Instrument UI$\" getwindowgeometry --shell").Split('\n');
+            Form = new Point(int.Parse(window.First(l => l.StartsWith("X=")).Substring(2)), int.Parse(window.First(l => l.StartsWith("Y=")).Substring(2)));
+        }
+
+        /// <summary>The screen point of the form's top left corner (the controls' layout places are from it).</summary>
+        public Point Form { get; }
+
+        /// <summary>Runs xdotool and gives what it prints.</summary>
+        public string Xdo(string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process xdo = Process.Start(info))
+            {
+                string output = xdo.StandardOutput.ReadToEnd();
+                xdo.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>A picture of a part of the form, as it shows on the display.</summary>
+        public Bitmap Picture(Rectangle onForm)
+        {
+            Bitmap picture = new Bitmap(onForm.Width, onForm.Height);
+            using (Graphics g = Graphics.FromImage(picture))
+                g.CopyFromScreen(Form.X + onForm.X, Form.Y + onForm.Y, 0, 0, onForm.Size);
+            return picture;
         }
 
         public string[] Lines

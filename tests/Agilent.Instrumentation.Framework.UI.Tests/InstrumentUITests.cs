@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.Linq;
+using System.Threading;
 using Agilent.Instrumentation.Framework.RemoteInterface.Tests;
 using Xunit;
 
@@ -94,6 +96,27 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
                 // A remote event naming a control that is not loaded is dropped; the next command is answered.
                 client.Send("pc:1:MainScreen:Demo:nosuch event|x");
                 Assert.Equal("\nUIButton\r", client.Ask("pc:1:MainScreen:Demo:button1:gettype?"));
+            }
+        }
+
+        [Fact]
+        public void TheGraphsLineRunsAcrossItsPlotArea()
+        {
+            // graph1 (layout 270,270, 250 by 200) plots 20 points in blue; its plot area starts 50 pixels in, ends 5 before the right.
+            using (Bitmap graph = example.Picture(new Rectangle(270, 270, 250, 200)))
+            {
+                int left = graph.Width, right = -1;
+                for (int x = 0; x < graph.Width; x++)
+                    for (int y = 0; y < graph.Height; y++)
+                    {
+                        Color c = graph.GetPixel(x, y);
+                        if (c.B > 150 && c.R < 80 && c.G < 80)
+                        {
+                            left = Math.Min(left, x);
+                            right = Math.Max(right, x);
+                        }
+                    }
+                Assert.True(left >= 50 && right > 200, "blue from " + left + " to " + right);
             }
         }
     }
