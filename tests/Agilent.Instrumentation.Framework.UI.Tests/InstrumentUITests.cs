@@ -119,5 +119,30 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
                 Assert.True(left >= 50 && right > 200, "blue from " + left + " to " + right);
             }
         }
+
+        [Fact]
+        public void RemoteScrollsMoveTheLists()
+        {
+            // A scroll of the whole screen drags each control; the file explorer's list (layout 10,270) is longer than it shows.
+            Rectangle files = new Rectangle(10, 270, 250, 200);
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            using (Bitmap before = example.Picture(files))
+            {
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen scrolldown"));
+                Thread.Sleep(500);
+                using (Bitmap after = example.Picture(files))
+                    Assert.False(SamePicture(before, after), "the file list did not move");
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen scrollup"));
+            }
+        }
+
+        private static bool SamePicture(Bitmap a, Bitmap b)
+        {
+            for (int x = 0; x < a.Width; x++)
+                for (int y = 0; y < a.Height; y++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y))
+                        return false;
+            return true;
+        }
     }
 }

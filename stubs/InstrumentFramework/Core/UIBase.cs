@@ -248,6 +248,8 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
                 case AccessMethod.Right: case AccessMethod.Precision_Right: dx = step; break;
             }
             Point start = new Point(Width / 2, Height / 2);
+            // A touch puts the pointer where it lands; the lists scroll only while the pointer is over them.
+            Cursor.Position = PointToScreen(start);
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, start.X - dx / 2, start.Y - dy / 2, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, start.X - dx, start.Y - dy, 0));
