@@ -136,6 +136,28 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             }
         }
 
+        [Fact]
+        public void RemoteClicksByRowIndexSelectThatRow()
+        {
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                foreach (int row in new[] { 3, 0 })
+                {
+                    Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:list1 mouse|" + row));
+                    Assert.Contains(";Index:" + row + "|", client.Ask("pc:1:MainScreen:Demo:list1:getinfo?"));
+                }
+                // table1 (layout 200,60) has a 24 pixel header and rows of 30; the selected row is highlighted.
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:table1 mouse|0"));
+                Thread.Sleep(500);
+                using (Bitmap table = example.Picture(new Rectangle(200, 60, 200, 120)))
+                {
+                    Color row0 = table.GetPixel(5, 24 + 15), row1 = table.GetPixel(5, 54 + 15), row2 = table.GetPixel(5, 84 + 15);
+                    Assert.NotEqual(row2, row0);
+                    Assert.Equal(row2, row1);
+                }
+            }
+        }
+
         private static bool SamePicture(Bitmap a, Bitmap b)
         {
             for (int x = 0; x < a.Width; x++)

@@ -1284,10 +1284,10 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
             // Convert to point.
             int index = 0;
             // The argument must be a string holding a row index. It selects that row and returns
-            // the centre point of the row in parent coordinates, 10 pixels in from the left edge.
+            // the centre point of the row on the screen, 10 pixels in from the left edge.
             index = int.Parse((string)args);
             SelectedIndex = index;
-            Point mousePoint = new Point(Location.X + 10, Location.Y + ItemHeight * index + (ItemHeight / 2));
+            Point mousePoint = new Point(GetScreenLocation().X + 10, GetScreenLocation().Y + ItemHeight * index + (ItemHeight / 2));
 
             rets = mousePoint;
 

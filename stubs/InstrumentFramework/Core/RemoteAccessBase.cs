@@ -188,10 +188,13 @@ namespace Agilent.Instrumentation.Framework.Core.Remote
                         break;
                     case AccessMethod.Mouse:
                         // The control names the screen point of the part the data picks (an item, a key);
-                        // with no data, or a point it cannot give, the control itself is touched.
+                        // with no data, or a point it cannot give, the control itself is touched. A control
+                        // that answers nothing has acted on the data itself (a table selects its row).
                         object point = null;
                         if (data != null)
                             c.RaiseRemoteAccessMethod(data, ref point);
+                        if (data != null && point == null)
+                            break;
                         if (!(point is Point) || !UIBase.Touch((Point)point))
                             c.RemoteClick();
                         break;
