@@ -1243,21 +1243,38 @@ namespace Agilent.Instrumentation.Framework.RemoteInterface
                     triggerRemote = ":remote:event:form:" + Data + "\r";
                     break;
                 case TriggerType.Text:
+                case TriggerType.LabelText:
+                case TriggerType.UItemp_eventWithPayload:
                     triggerRemote = ":remote:event:text:" + Data + "\r";
                     break;
                 case TriggerType.Visible:
+                case TriggerType.VisibleChanged:
+                case TriggerType.visiblechange:
+                case TriggerType.PropertyChange:
+                case TriggerType.UIControlVisible:
+                case TriggerType.UIVisibilityChange:
+                case TriggerType.LabelVisibility:
+                case TriggerType.VisibilityChange_UIControl:
+                case TriggerType.UItemp_eventVisibility:
                     triggerRemote = ":remote:event:visible:" + Data + "\r";
                     break;
                 case TriggerType.SelectedIndex:
                     triggerRemote = ":remote:event:selectedindex:" + Data + "\r";
                     break;
                 case TriggerType.CheckedChanged:
+                case TriggerType.PropertyChange_UIControl:
                     triggerRemote = ":remote:event:checkchanged:" + Data + "\r";
                     break;
                 case TriggerType.RadioChanged:
+                case TriggerType.UIRadioButton:
+                case TriggerType.ValueChanged:
                     triggerRemote = ":remote:event:radiochanged:" + Data + "\r";
                     break;
                 case TriggerType.BackColor:
+                case TriggerType.backgroundColorchange:
+                case TriggerType.LabelBackColor:
+                case TriggerType.UILayerEvent:
+                case TriggerType.UItemp_eventChanged:
                     triggerRemote = ":remote:event:backcolorchanged:" + Data + "\r";
                     break;
             }

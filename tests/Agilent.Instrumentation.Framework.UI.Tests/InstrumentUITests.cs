@@ -158,6 +158,23 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             }
         }
 
+        [Fact]
+        public void ChangesArePushedToAClientThatAskedForThem()
+        {
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                client.Send("pc:1:enableresponsechanges");
+                bool check = client.Ask("pc:1:MainScreen:Demo:check1:getinfo?").Contains("IsChecked:True");
+                client.Send("pc:1:MainScreen:Demo:check1 event|" + !check);
+                Assert.Equal(":remote:event:checkchanged:MainScreen:Demo:check1`" + !check + "\r", client.ReadReply());
+                Assert.Equal("\nACK|OK\r", client.ReadReply());
+                client.Send("pc:1:MainScreen:Demo:radio1 mouse");
+                Assert.Equal(":remote:event:radiochanged:MainScreen:Demo:radio1 True\r", client.ReadReply());
+                Assert.Equal("\nACK|OK\r", client.ReadReply());
+                client.Send("pc:1:disableresponsechanges");
+            }
+        }
+
         private static bool SamePicture(Bitmap a, Bitmap b)
         {
             for (int x = 0; x < a.Width; x++)
