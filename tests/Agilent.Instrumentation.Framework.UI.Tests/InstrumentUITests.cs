@@ -175,6 +175,22 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             }
         }
 
+        [Fact]
+        public void ATouchOnACheckOrRadioMarkActsOnItsControl()
+        {
+            // The marks sit at the left of check1 (layout 140,10) and radio1 (270,10); a real pointer click lands on them.
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                bool check = client.Ask("pc:1:MainScreen:Demo:check1:getinfo?").Contains("IsChecked:True");
+                int checks = example.Count("event Demo.check1.StateChanged"), radios = example.Count("event Demo.radio1.StateChanged");
+                example.Xdo("mousemove " + (example.Form.X + 140 + 15) + " " + (example.Form.Y + 10 + 20) + " click 1");
+                example.Xdo("mousemove " + (example.Form.X + 270 + 18) + " " + (example.Form.Y + 10 + 18) + " click 1");
+                example.WaitFor(l => example.Count("event Demo.radio1.StateChanged") > radios, 10);
+                Assert.Equal(checks + 1, example.Count("event Demo.check1.StateChanged"));
+                Assert.Contains("IsChecked:" + !check + "\r", client.Ask("pc:1:MainScreen:Demo:check1:getinfo?"));
+            }
+        }
+
         private static bool SamePicture(Bitmap a, Bitmap b)
         {
             for (int x = 0; x < a.Width; x++)

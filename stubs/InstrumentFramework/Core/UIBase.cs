@@ -175,6 +175,12 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
                 UIBaseRightClicked(this);
             else if (wasPressed && ClientRectangle.Contains(e.Location) && !LockComponent)
             {
+                // A part of another control (a check box's mark) is touched as its owner is.
+                if (!isStandAloneComponent && Parent is UIBase)
+                {
+                    ((UIBase)Parent).RemoteClick(new Point(e.X + Left, e.Y + Top));
+                    return;
+                }
                 UIBaseClicked();
                 UIBaseSelected(this);
             }
