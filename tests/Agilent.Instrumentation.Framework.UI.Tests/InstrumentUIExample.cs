@@ -9,7 +9,7 @@ using System.Threading;
 namespace Agilent.Instrumentation.Framework.UI.Tests
 {
     /// <summary>
-    /// Runs examples/InstrumentUI under xvfb-run: it builds the controls, drives them, prints the broker events it
+    /// Runs examples/InstrumentUI on an X display of its own: it builds the controls, drives them, prints the broker events it
     /// receives, then serves remote commands on 127.0.0.1 until a remote "app:quit" (or its hold time) ends it.
     /// </summary>
     public sealed class InstrumentUIExample : IDisposable
@@ -17,6 +17,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
         public const int Port = 16230;
 
         private readonly Process process;
+        private readonly Process xvfb;
         private readonly List<string> lines = new List<string>();
         private readonly List<string> errors = new List<string>();
 
@@ -26,10 +27,12 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
-            // The program prints the display it runs on first: the tests touch it and take its pictures there.
-            ProcessStartInfo start = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
-                ? new ProcessStartInfo("xvfb-run", "-a sh -c 'echo display $DISPLAY $XAUTHORITY; exec mono InstrumentUI.exe --port " + Port + " --hold 120'")
-                : new ProcessStartInfo("sh", "-c 'echo display $DISPLAY $XAUTHORITY; exec mono InstrumentUI.exe --port " + Port + " --hold 120'");
+            // The tests click with the pointer and take pictures of the screen: the program gets an X display of its
+            // own, where no other test's window covers it (Xvfb writes the number it took once it listens).
+            xvfb = new Process { StartInfo = new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp -noreset") { UseShellExecute = false, RedirectStandardOutput = true } };
+            xvfb.Start();
+            Environment.SetEnvironmentVariable("DISPLAY", ":" + xvfb.StandardOutput.ReadLine());
+            ProcessStartInfo start = new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
             start.WorkingDirectory = exeDir;
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
@@ -41,11 +44,6 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             WaitFor(l => l == "driven", 90);
-            // The tests' pictures and xdotool go to the same display; xvfb-run's takes its own key (XAUTHORITY).
-            string[] display = WaitFor(l => l.StartsWith("display "), 1).Split(' ');
-            Environment.SetEnvironmentVariable("DISPLAY", display[1]);
-            if (display.Length > 2 && display[2] != "")
-                Environment.SetEnvironmentVariable("XAUTHORITY", display[2]);
             string[] window = Xdo("search --name \"^Instrument UI$\" getwindowgeometry --shell").Split('\n');
             Form = new Point(int.Parse(window.First(l => l.StartsWith("X=")).Substring(2)), int.Parse(window.First(l => l.StartsWith("Y=")).Substring(2)));
         }
@@ -114,6 +112,8 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             if (!process.WaitForExit(30000))
                 process.Kill();
             process.Dispose();
+            xvfb.Kill();
+            xvfb.Dispose();
         }
     }
 }
