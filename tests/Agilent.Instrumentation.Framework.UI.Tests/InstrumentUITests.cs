@@ -128,10 +128,13 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
             using (Bitmap before = example.Picture(files))
             {
+                string check = client.Ask("pc:1:MainScreen:Demo:check1:getinfo?");
                 Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen scrolldown"));
                 Thread.Sleep(500);
                 using (Bitmap after = example.Picture(files))
                     Assert.False(SamePicture(before, after), "the file list did not move");
+                // A drag is no touch: the check box it crosses (and its mark) stays as it was.
+                Assert.Equal(check, client.Ask("pc:1:MainScreen:Demo:check1:getinfo?"));
                 Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen scrollup"));
             }
         }

@@ -259,6 +259,7 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, start.X - dx / 2, start.Y - dy / 2, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, start.X - dx, start.Y - dy, 0));
+            pressed = false;    // a drag is no touch: where it is let go clicks nothing
             OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, start.X - dx, start.Y - dy, 0));
         }
         #endregion
