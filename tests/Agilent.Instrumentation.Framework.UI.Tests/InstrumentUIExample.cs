@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -8,7 +9,7 @@ using System.Threading;
 namespace Agilent.Instrumentation.Framework.UI.Tests
 {
     /// <summary>
-    /// Runs examples/InstrumentUI under xvfb-run: it builds the controls, drives them, prints the broker events it
+    /// Runs examples/InstrumentUI on an X display of its own: it builds the controls, drives them, prints the broker events it
     /// receives, then serves remote commands on 127.0.0.1 until a remote "app:quit" (or its hold time) ends it.
     /// </summary>
     public sealed class InstrumentUIExample : IDisposable
@@ -16,6 +17,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
         public const int Port = 16230;
 
         private readonly Process process;
+        private readonly Process xvfb;
         private readonly List<string> lines = new List<string>();
         private readonly List<string> errors = new List<string>();
 
@@ -25,9 +27,12 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             string exeDir = Path.Combine(dir, "examples", "InstrumentUI", "bin", "Debug", "net48");
-            ProcessStartInfo start = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
-                ? new ProcessStartInfo("xvfb-run", "-a mono InstrumentUI.exe --port " + Port + " --hold 120")
-                : new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
+            // The tests click with the pointer and take pictures of the screen: the program gets an X display of its
+            // own, where no other test's window covers it (Xvfb writes the number it took once it listens).
+            xvfb = new Process { StartInfo = new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp -noreset") { UseShellExecute = false, RedirectStandardOutput = true } };
+            xvfb.Start();
+            Environment.SetEnvironmentVariable("DISPLAY", ":" + xvfb.StandardOutput.ReadLine());
+            ProcessStartInfo start = new ProcessStartInfo("mono", "InstrumentUI.exe --port " + Port + " --hold 120");
             start.WorkingDirectory = exeDir;
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
@@ -39,6 +44,32 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             WaitFor(l => l == "driven", 90);
+            string[] window = Xdo("search --name \"^Instrument UI$\" getwindowgeometry --shell").Split('\n');
+            Form = new Point(int.Parse(window.First(l => l.StartsWith("X=")).Substring(2)), int.Parse(window.First(l => l.StartsWith("Y=")).Substring(2)));
+        }
+
+        /// <summary>The screen point of the form's top left corner (the controls' layout places are from it).</summary>
+        public Point Form { get; }
+
+        /// <summary>Runs xdotool and gives what it prints.</summary>
+        public string Xdo(string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process xdo = Process.Start(info))
+            {
+                string output = xdo.StandardOutput.ReadToEnd();
+                xdo.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>A picture of a part of the form, as it shows on the display.</summary>
+        public Bitmap Picture(Rectangle onForm)
+        {
+            Bitmap picture = new Bitmap(onForm.Width, onForm.Height);
+            using (Graphics g = Graphics.FromImage(picture))
+                g.CopyFromScreen(Form.X + onForm.X, Form.Y + onForm.Y, 0, 0, onForm.Size);
+            return picture;
         }
 
         public string[] Lines
@@ -81,6 +112,8 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             if (!process.WaitForExit(30000))
                 process.Kill();
             process.Dispose();
+            xvfb.Kill();
+            xvfb.Dispose();
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.Linq;
+using System.Threading;
 using Agilent.Instrumentation.Framework.RemoteInterface.Tests;
 using Xunit;
 
@@ -95,6 +97,110 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
                 client.Send("pc:1:MainScreen:Demo:nosuch event|x");
                 Assert.Equal("\nUIButton\r", client.Ask("pc:1:MainScreen:Demo:button1:gettype?"));
             }
+        }
+
+        [Fact]
+        public void TheGraphsLineRunsAcrossItsPlotArea()
+        {
+            // graph1 (layout 270,270, 250 by 200) plots 20 points in blue; its plot area starts 50 pixels in, ends 5 before the right.
+            using (Bitmap graph = example.Picture(new Rectangle(270, 270, 250, 200)))
+            {
+                int left = graph.Width, right = -1;
+                for (int x = 0; x < graph.Width; x++)
+                    for (int y = 0; y < graph.Height; y++)
+                    {
+                        Color c = graph.GetPixel(x, y);
+                        if (c.B > 150 && c.R < 80 && c.G < 80)
+                        {
+                            left = Math.Min(left, x);
+                            right = Math.Max(right, x);
+                        }
+                    }
+                Assert.True(left >= 50 && right > 200, "blue from " + left + " to " + right);
+            }
+        }
+
+        [Fact]
+        public void RemoteScrollsMoveTheLists()
+        {
+            // A scroll of the whole screen drags each control; the file explorer's list (layout 10,270) is longer than it shows.
+            Rectangle files = new Rectangle(10, 270, 250, 200);
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            using (Bitmap before = example.Picture(files))
+            {
+                string check = client.Ask("pc:1:MainScreen:Demo:check1:getinfo?");
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen scrolldown"));
+                Thread.Sleep(500);
+                using (Bitmap after = example.Picture(files))
+                    Assert.False(SamePicture(before, after), "the file list did not move");
+                // A drag is no touch: the check box it crosses (and its mark) stays as it was.
+                Assert.Equal(check, client.Ask("pc:1:MainScreen:Demo:check1:getinfo?"));
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen scrollup"));
+            }
+        }
+
+        [Fact]
+        public void RemoteClicksByRowIndexSelectThatRow()
+        {
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                foreach (int row in new[] { 3, 0 })
+                {
+                    Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:list1 mouse|" + row));
+                    Assert.Contains(";Index:" + row + "|", client.Ask("pc:1:MainScreen:Demo:list1:getinfo?"));
+                }
+                // table1 (layout 200,60) has a 24 pixel header and rows of 30; the selected row is highlighted.
+                Assert.Equal("\nACK|OK\r", client.Ask("pc:1:MainScreen:Demo:table1 mouse|0"));
+                Thread.Sleep(500);
+                using (Bitmap table = example.Picture(new Rectangle(200, 60, 200, 120)))
+                {
+                    Color row0 = table.GetPixel(5, 24 + 15), row1 = table.GetPixel(5, 54 + 15), row2 = table.GetPixel(5, 84 + 15);
+                    Assert.NotEqual(row2, row0);
+                    Assert.Equal(row2, row1);
+                }
+            }
+        }
+
+        [Fact]
+        public void ChangesArePushedToAClientThatAskedForThem()
+        {
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                client.Send("pc:1:enableresponsechanges");
+                bool check = client.Ask("pc:1:MainScreen:Demo:check1:getinfo?").Contains("IsChecked:True");
+                client.Send("pc:1:MainScreen:Demo:check1 event|" + !check);
+                Assert.Equal(":remote:event:checkchanged:MainScreen:Demo:check1`" + !check + "\r", client.ReadReply());
+                Assert.Equal("\nACK|OK\r", client.ReadReply());
+                client.Send("pc:1:MainScreen:Demo:radio1 mouse");
+                Assert.Equal(":remote:event:radiochanged:MainScreen:Demo:radio1 True\r", client.ReadReply());
+                Assert.Equal("\nACK|OK\r", client.ReadReply());
+                client.Send("pc:1:disableresponsechanges");
+            }
+        }
+
+        [Fact]
+        public void ATouchOnACheckOrRadioMarkActsOnItsControl()
+        {
+            // The marks sit at the left of check1 (layout 140,10) and radio1 (270,10); a real pointer click lands on them.
+            using (RemoteClient client = new RemoteClient(InstrumentUIExample.Port))
+            {
+                bool check = client.Ask("pc:1:MainScreen:Demo:check1:getinfo?").Contains("IsChecked:True");
+                int checks = example.Count("event Demo.check1.StateChanged"), radios = example.Count("event Demo.radio1.StateChanged");
+                example.Xdo("mousemove " + (example.Form.X + 140 + 15) + " " + (example.Form.Y + 10 + 20) + " click 1");
+                example.Xdo("mousemove " + (example.Form.X + 270 + 18) + " " + (example.Form.Y + 10 + 18) + " click 1");
+                example.WaitFor(l => example.Count("event Demo.radio1.StateChanged") > radios, 10);
+                Assert.Equal(checks + 1, example.Count("event Demo.check1.StateChanged"));
+                Assert.Contains("IsChecked:" + !check + "\r", client.Ask("pc:1:MainScreen:Demo:check1:getinfo?"));
+            }
+        }
+
+        private static bool SamePicture(Bitmap a, Bitmap b)
+        {
+            for (int x = 0; x < a.Width; x++)
+                for (int y = 0; y < a.Height; y++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y))
+                        return false;
+            return true;
         }
     }
 }

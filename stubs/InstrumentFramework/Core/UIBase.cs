@@ -175,6 +175,12 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
                 UIBaseRightClicked(this);
             else if (wasPressed && ClientRectangle.Contains(e.Location) && !LockComponent)
             {
+                // A part of another control (a check box's mark) is touched as its owner is.
+                if (!isStandAloneComponent && Parent is UIBase)
+                {
+                    ((UIBase)Parent).RemoteClick(new Point(e.X + Left, e.Y + Top));
+                    return;
+                }
                 UIBaseClicked();
                 UIBaseSelected(this);
             }
@@ -248,9 +254,12 @@ namespace Agilent.Instrumentation.Framework.Core.UIControlBase
                 case AccessMethod.Right: case AccessMethod.Precision_Right: dx = step; break;
             }
             Point start = new Point(Width / 2, Height / 2);
+            // A touch puts the pointer where it lands; the lists scroll only while the pointer is over them.
+            Cursor.Position = PointToScreen(start);
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, start.X - dx / 2, start.Y - dy / 2, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, start.X - dx, start.Y - dy, 0));
+            pressed = false;    // a drag is no touch: where it is let go clicks nothing
             OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, start.X - dx, start.Y - dy, 0));
         }
         #endregion
