@@ -184,6 +184,10 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(3, widths.Length);
             Assert.InRange(widths.Sum(), 10205 - 3, 10205 + 3);
             Assert.InRange(widths[0] / widths[2], 1492.0 / 1446 - 0.01, 1492.0 / 1446 + 0.01);
+            // The table's grid (w:tblGrid, by which LibreOffice lays the table out) is the fitted cells', not the one read.
+            double[] grid = Regex.Matches(Regex.Match(xml, "<w:tblGrid>.*?</w:tblGrid>").Value, "<w:gridCol [^>]*w:w=\"(\\d+)\"").Cast<Match>()
+                .Select(m => double.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Equal(widths, grid);
             AssertInOrder(Convert(output), "Product", "Paper", "Net", "Tax", "Pens", "The last paragraph");
         }
 

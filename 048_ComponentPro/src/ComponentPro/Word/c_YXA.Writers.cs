@@ -530,6 +530,40 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
+        /// The table's grid (positions in twips) made anew from its rows' cell edges where an edge is not on it:
+        /// cells resized after reading (117 fits them to the page) leave the grid read, by which LibreOffice lays
+        /// the table out and c_VD0 counts a cell's span.
+        /// </summary>
+        private void FitGridToCells(Table table)
+        {
+            List<float> grid = table.c_QXA;
+            List<float> edges = new List<float> { 0f };
+            foreach (TableRow row in table.Rows)
+            {
+                float position = 0f;
+                foreach (TableCell cell in row.Cells)
+                {
+                    if (cell.Width <= 0)
+                    {
+                        return;
+                    }
+                    position += (float)Math.Round(cell.Width * 20f);
+                    if (!edges.Contains(position))
+                    {
+                        edges.Add(position);
+                    }
+                }
+            }
+            if (grid.Count < 2 || edges.TrueForAll(edge => grid.Exists(at => Math.Abs(at - grid[0] - edge) <= 1f)))
+            {
+                return;
+            }
+            edges.Sort();
+            grid.Clear();
+            grid.AddRange(edges);
+        }
+
+        /// <summary>
         /// A table (w:tbl): its properties (style, alignment, indent, cell spacing, borders, cell margins), its
         /// grid, and its rows (w:tr with the row's conditional format, height and header flag) of cells (w:tc
         /// with their properties and body; a cell always holds a paragraph).
@@ -582,6 +616,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
 
+            FitGridToCells(table);
             c_WA0(table);
 
             foreach (TableRow row in table.Rows)
