@@ -516,6 +516,7 @@ namespace ComponentPro.Word.Tests
             foreach (string c in new[] { "EmployeeID", "FirstName", "LastName", "Extension", "Title", "Address", "City", "Country" })
                 employees.Columns.Add(c, c == "EmployeeID" ? typeof(int) : typeof(string));
             employees.Rows.Add(1000, "Maria", "Anders", "123", "Ms.", "Obere Str. 57", "Berlin", "Germany");
+            employees.Rows.Add(1002, "Hanna", "Moos", "125", "Ms.", "Forsterstr. 57", "Mannheim", "Germany");
             employees.Rows.Add(1001, "Thomas", "Hardy", "124", "Mr.", "120 Hanover Sq.", "London", "UK");
             DataTable customers = data.Tables.Add("Customers");
             foreach (string c in new[] { "CustomerID", "CustomerName", "ContactName", "City", "Country" })
@@ -545,22 +546,22 @@ namespace ComponentPro.Word.Tests
             doc.Save(path, WordDocumentFormat.Docx);
             doc.Close();
 
-            // The Orders relation names Customers, a group inside it that has no current row at that level: such a
-            // relation is empty, and every order is listed under each employee; the Customers relation's second
-            // condition keeps an order's customer to the employee's own orders. Where no customer matches, the
-            // filter gives no table and the Customers group stays as it is: the order's own fields fill it (its
-            // CustomerID) and the others are cleared.
+            // Each employee lists their own orders, each order its customer (the Orders relation's condition on
+            // Customers, a group inside it with no current row there, is left out); an employee with no orders
+            // lists none (the group's text stays once, its fields cleared), and the employee after it its own.
             string text = Convert(path);
             Assert.DoesNotContain("Table", text);
+            Assert.DoesNotContain("Group:", text);
             string[] perEmployee = text.Split(new[] { "Employee: " }, StringSplitOptions.None);
-            Assert.Equal(3, perEmployee.Length);
-            AssertInOrder(perEmployee[1], "Maria Anders (1000)", "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
-                "Order 5002", "Customer 2001: , contact , ,", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
-            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Customer 2000: , contact , ,",
-                "Order 5002", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK", "Order 5003", "Customer 2001: , contact , ,");
-            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+(?=: [^,])").Cast<Match>().Select(m => m.Value).ToArray();
-            Assert.Equal(new[] { "Customer 2000", "Customer 2001" }, customerLines(perEmployee[1]));
-            Assert.Equal(new[] { "Customer 2001" }, customerLines(perEmployee[2]));
+            Assert.Equal(4, perEmployee.Length);
+            Func<string, string[]> lines = part => Regex.Matches(part, "Order \\d+|Customer \\d+: [^\\n]*").Cast<Match>().Select(m => m.Value).ToArray();
+            Assert.StartsWith("Maria Anders (1000)", perEmployee[1]);
+            Assert.Equal(new[] { "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
+                "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK" }, lines(perEmployee[1]));
+            Assert.StartsWith("Hanna Moos (1002)", perEmployee[2]);
+            Assert.Empty(lines(perEmployee[2]));
+            Assert.StartsWith("Thomas Hardy (1001)", perEmployee[3]);
+            Assert.Equal(new[] { "Order 5002", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK" }, lines(perEmployee[3]));
         }
 
         // Open and save in each binary or markup format the samples offer: the document read and written again in

@@ -164,11 +164,16 @@ namespace ComponentPro.Word
         public DataTableSource(MailMergeDataTable dataTable)
         {
             groupName = dataTable.GroupName;
-            // Moves onto the first item to learn its type, so the list must hold at least one
-            // item; the type of that first item gives the column names for all items.
+            // Moves onto the first item to learn its type; the type of that first item gives the
+            // column names for all items. A list with none (a filter that kept no row) has no items.
             dataTable.SourceData.Reset();
-            dataTable.SourceData.MoveNext();
             enumerator = dataTable.SourceData;
+            if (!enumerator.MoveNext())
+            {
+                itemCount = 0;
+                columnNames = new string[0];
+                return;
+            }
             itemType = enumerator.Current.GetType();
             // Data rows name their table's columns; other items their public properties.
             if (enumerator.Current is DataRow)

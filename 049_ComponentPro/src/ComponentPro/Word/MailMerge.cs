@@ -895,8 +895,17 @@ namespace ComponentPro.Word
 					commandArg = this.MappedCommands[varParts[0]];
 				}
 
+				// A group with no current record here (one nested inside this group) leaves its conditions out;
+				// the others hold.
 				if (commandArg == null)
-					return string.Empty;
+				{
+					List<string> kept = new List<string>();
+					foreach (string condition in Regex.Split(relation, "\\s+AND\\s+", RegexOptions.IgnoreCase))
+						if (condition.IndexOf(mc[i].Value) < 0)
+							kept.Add(condition);
+					relation = string.Join(" AND ", kept.ToArray());
+					continue;
+				}
 
 				variable = commandArg.c_SM4(varParts[1]).ToString();
 
@@ -1700,6 +1709,11 @@ namespace ComponentPro.Word
 
 			field.Text = string.Empty;
 			field.c_EWW = true;
+			// A nested merge's cleared group field (in a group with no records) loses its name, as OnGroupFound's
+			// do, so no later group is found there.
+			MergeField mergeField = field as MergeField;
+			if (m_IsExecuteNestedGroup && mergeField != null && (IsGroupStart(mergeField) || IsGroupEnd(mergeField)))
+				mergeField.FieldName = string.Empty;
 		}
 		#endregion
 

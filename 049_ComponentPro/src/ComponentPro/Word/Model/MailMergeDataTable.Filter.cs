@@ -11,7 +11,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The rows for which every condition of the relation holds ("A = B AND C = D", the current records'
         /// values already put in place of the %Group.Field% variables): a side that names a field of the row
-        /// stands for the row's value, any other side for itself. Null when no row matches; the rows keep
+        /// stands for the row's value, any other side for itself. The rows (none where no row matches) keep
         /// this table's group name.
         /// </summary>
         internal MailMergeDataTable c_FQ4(string relation)
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
                     rows.Add(row);
                 }
             }
-            return rows.Count > 0 ? new MailMergeDataTable(GroupName, (IEnumerator)rows.GetEnumerator()) : null;
+            return new MailMergeDataTable(GroupName, (IEnumerator)rows.GetEnumerator());
         }
 
         /// <summary>
