@@ -278,6 +278,18 @@ namespace ComponentPro.Word.Tests
             AssertInOrder(File.ReadAllText(pdf + ".txt"), "Registration Information", "Full Name:", "John Smith");
         }
 
+        // 118's labels and fields are set in Arial (CharacterFormat.FontName): saved as .docx, LibreOffice shows them in
+        // Arial (the writer's w:ascii and w:hAnsi are the run's fonts apart from its FontName).
+        [Fact]
+        public void RunFontNameIsWrittenForEveryScript()
+        {
+            WordDocument document = new WordDocument();
+            document.AddSection().AddParagraph().AppendText("Full Name:").CharacterFormat.FontName = "Arial";
+            document.Save(Out("font.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            AssertInOrder(Convert(Out("font.docx"), "html"), "<font face=\"Arial", "Full Name:");
+        }
+
         // 122: the format a document was read in (the sample's default file). The sample names the property
         // ActualWordDocumentFormat; the unit's is ActualFormatType.
         [Fact]

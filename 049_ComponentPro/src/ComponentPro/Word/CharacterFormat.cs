@@ -43,10 +43,18 @@ namespace ComponentPro.Word
             set { this[1] = value; }
         }
 
+        /// <summary>
+        /// The run's font; set, it is the ASCII and other (hAnsi) font too, which the writers write apart from it.
+        /// </summary>
         public string FontName
         {
             get { return (string)this[2]; }
-            set { this[2] = value; }
+            set
+            {
+                this[2] = value;
+                this[68] = value;
+                this[70] = value;
+            }
         }
 
         public float FontSize
