@@ -290,6 +290,44 @@ namespace ComponentPro.Word.Tests
             AssertInOrder(Convert(Out("font.docx"), "html"), "<font face=\"Arial", "Full Name:");
         }
 
+        // Save as PDF (113's renderer on its layout): text with no size or weight of its own takes its paragraph
+        // style's. Data/styles.doc (LibreOffice's, from styles.fodt beside it): a Heading 1 at 18 pt bold, Text Body
+        // at 12 pt from its base style, a run set at 20 pt; pdftotext gives the words' heights, pdffonts the faces.
+        [Fact]
+        public void PdfTextTakesItsParagraphStylesSizeAndBold()
+        {
+            WordDocument document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "styles.doc"));
+            FieldInfo pdfKey = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo pdfValid = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static);
+            object oldKey = pdfKey.GetValue(null), oldValid = pdfValid.GetValue(null);
+            string pdf = Out("styles.pdf");
+            try
+            {
+                pdfKey.SetValue(null, "test");
+                pdfValid.SetValue(null, 1);
+                document.Save(pdf, WordDocumentFormat.Pdf);
+            }
+            finally
+            {
+                pdfKey.SetValue(null, oldKey);
+                pdfValid.SetValue(null, oldValid);
+            }
+            document.Close();
+
+            Run("pdftotext", "-bbox \"" + pdf + "\" \"" + pdf + ".html\"");
+            string boxes = File.ReadAllText(pdf + ".html");
+            Func<string, double> height = word =>
+            {
+                Match box = Regex.Match(boxes, "yMin=\"([\\d.]+)\" xMax=\"[\\d.]+\" yMax=\"([\\d.]+)\">" + word + "<");
+                return double.Parse(box.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture)
+                    - double.Parse(box.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            };
+            Assert.InRange(height("Styled") / height("twenty"), 18 / 20.0 - 0.03, 18 / 20.0 + 0.03);
+            Assert.InRange(height("Body") / height("twenty"), 12 / 20.0 - 0.03, 12 / 20.0 + 0.03);
+            Run("sh", "-c \"pdffonts '" + pdf + "' > '" + pdf + ".fonts'\"");
+            Assert.Contains(",Bold", File.ReadAllText(pdf + ".fonts"));
+        }
+
         // 122: the format a document was read in (the sample's default file). The sample names the property
         // ActualWordDocumentFormat; the unit's is ActualFormatType.
         [Fact]

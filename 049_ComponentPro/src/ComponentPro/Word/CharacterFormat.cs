@@ -14,8 +14,8 @@ namespace ComponentPro.Word
 {
     /// <summary>
     /// The character formatting of a run, a style, a list level or a paragraph mark: its values stand in the
-    /// property store, and a value not set here comes from the base format, then the character style, then the
-    /// default.
+    /// property store, and a value not set here comes from the base format, then the character style, then (for a
+    /// run or paragraph mark) the paragraph's style, then the default.
     /// </summary>
     public partial class CharacterFormat : FormatBase
     {
@@ -608,6 +608,12 @@ namespace ComponentPro.Word
 
         internal override object c_ZQ2(int key)
         {
+            // A run's or paragraph mark's value that neither it nor its character style sets is its paragraph
+            // style's (a .doc run holds only its own sprms); the defaults below stand after it.
+            Paragraph paragraph = Owner as Paragraph ?? (Owner is ParagraphItem ? ((ParagraphItem)Owner).OwnerParagraph : null);
+            ParagraphStyle paragraphStyle = paragraph == null ? null : paragraph.GetStyle();
+            if (paragraphStyle != null && key != (int)Prop.StyleName)
+                return paragraphStyle.CharacterFormat[key];
             switch (key)
             {
                 case 1:
