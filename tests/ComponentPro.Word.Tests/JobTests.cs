@@ -658,6 +658,26 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(Convert(Data("Test Document.doc")), Convert(Out("from-xml.docx")));
         }
 
+        // The unit's XML as 118 saves it ("Word ML"): Data/xmlparts.doc (LibreOffice's, from xmlparts.fodt beside it: a
+        // table, and runs of whitespace alone between formatted runs, in a cell too) saved and read back reads in
+        // LibreOffice as the original. A Word 2003 XML file (LibreOffice's, Data/xmlparts-2003.xml), which is not the
+        // unit's XML, is refused when opened (it was read as a document of nameless styles and no section, which no
+        // writer could save).
+        [Fact]
+        public void XmlKeepsTablesAndWhitespaceRuns()
+        {
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            WordDocument document = new WordDocument(Path.Combine(data, "xmlparts.doc"));
+            document.Save(Out("parts.xml"), WordDocumentFormat.WordML);
+            document.Close();
+            document = new WordDocument(Out("parts.xml"), WordDocumentFormat.Xml);
+            document.Save(Out("parts.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            Assert.Equal(Convert(Path.Combine(data, "xmlparts.doc")), Convert(Out("parts.docx")));
+
+            Assert.Throws<NotSupportedException>(() => new WordDocument(Path.Combine(data, "xmlparts-2003.xml"), WordDocumentFormat.Xml));
+        }
+
         // A document built as the samples build one (a table of cells without widths, a header with a text watermark,
         // a footer, page borders), saved as .docx, opened by the unit and saved again: LibreOffice reads both copies
         // alike. The reader takes the writer's empty w:tcW, the header the reader marks as the watermark's stays the

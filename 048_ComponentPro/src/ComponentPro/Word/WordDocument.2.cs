@@ -892,6 +892,10 @@ namespace ComponentPro.Word
             settings.ValidationType = ValidationType.Schema;
             settings.ValidationFlags |= System.Xml.Schema.XmlSchemaValidationFlags.ReportValidationWarnings;
             System.Xml.XmlReader reader = XmlReader.Create(stream, settings);
+            // The document's XML names no namespace: a file of another XML format (a Word 2003 XML file is one) is not
+            // read as one, which gave a document of nameless styles and no section.
+            if (reader.MoveToContent() == XmlNodeType.Element && reader.NamespaceURI.Length != 0)
+                throw new System.NotSupportedException("The file is not in the document XML format.");
             DeserializeXml(reader);
         }
         /// <summary>

@@ -36,7 +36,8 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// In the XML format each item is a "paragraph" element, read back as a paragraph.
+        /// In the XML format each item is a "paragraph" element, read back as a paragraph, or as a table where its
+        /// "type" says so (a table writes it).
         /// </summary>
         internal override string GetElementName()
         {
@@ -45,6 +46,8 @@ namespace ComponentPro.Word
 
         internal override OwnerHolder CreateSerializingElement(ReadingContext context)
         {
+            if (context.GetAttribute("type") == NodeType.Table.ToString())
+                return new Table(Document);
             return new Paragraph(Document);
         }
     }

@@ -603,5 +603,21 @@ namespace ComponentPro.Word
         }
 
         #endregion
+
+        /// <summary>
+        /// The parts the XML format keeps of a table: its rows and its format; its "type" tells the body's item
+        /// collection to read it back as a table.
+        /// </summary>
+        internal override void c_LU1()
+        {
+            c_K1A.c_SNH("rows", rows);
+            c_K1A.c_SNH("table-format", TableFormat);
+        }
+
+        internal override void c_EU1(c_C1A writer)
+        {
+            base.c_EU1(writer);
+            writer.c_FU1("type", NodeType.Table);
+        }
     }
 }
