@@ -184,6 +184,10 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(3, widths.Length);
             Assert.InRange(widths.Sum(), 10205 - 3, 10205 + 3);
             Assert.InRange(widths[0] / widths[2], 1492.0 / 1446 - 0.01, 1492.0 / 1446 + 0.01);
+            // The table's grid (w:tblGrid, by which LibreOffice lays the table out) is the fitted cells', not the one read.
+            double[] grid = Regex.Matches(Regex.Match(xml, "<w:tblGrid>.*?</w:tblGrid>").Value, "<w:gridCol [^>]*w:w=\"(\\d+)\"").Cast<Match>()
+                .Select(m => double.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Equal(widths, grid);
             AssertInOrder(Convert(output), "Product", "Paper", "Net", "Tax", "Pens", "The last paragraph");
         }
 
@@ -272,6 +276,56 @@ namespace ComponentPro.Word.Tests
             document.Close();
             Run("pdftotext", "\"" + pdf + "\" \"" + pdf + ".txt\"");
             AssertInOrder(File.ReadAllText(pdf + ".txt"), "Registration Information", "Full Name:", "John Smith");
+        }
+
+        // 118's labels and fields are set in Arial (CharacterFormat.FontName): saved as .docx, LibreOffice shows them in
+        // Arial (the writer's w:ascii and w:hAnsi are the run's fonts apart from its FontName).
+        [Fact]
+        public void RunFontNameIsWrittenForEveryScript()
+        {
+            WordDocument document = new WordDocument();
+            document.AddSection().AddParagraph().AppendText("Full Name:").CharacterFormat.FontName = "Arial";
+            document.Save(Out("font.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            AssertInOrder(Convert(Out("font.docx"), "html"), "<font face=\"Arial", "Full Name:");
+        }
+
+        // Save as PDF (113's renderer on its layout): text with no size or weight of its own takes its paragraph
+        // style's. Data/styles.doc (LibreOffice's, from styles.fodt beside it): a Heading 1 at 18 pt bold, Text Body
+        // at 12 pt from its base style, a run set at 20 pt; pdftotext gives the words' heights, pdffonts the faces.
+        [Fact]
+        public void PdfTextTakesItsParagraphStylesSizeAndBold()
+        {
+            WordDocument document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "styles.doc"));
+            FieldInfo pdfKey = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo pdfValid = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static);
+            object oldKey = pdfKey.GetValue(null), oldValid = pdfValid.GetValue(null);
+            string pdf = Out("styles.pdf");
+            try
+            {
+                pdfKey.SetValue(null, "test");
+                pdfValid.SetValue(null, 1);
+                document.Save(pdf, WordDocumentFormat.Pdf);
+            }
+            finally
+            {
+                pdfKey.SetValue(null, oldKey);
+                pdfValid.SetValue(null, oldValid);
+            }
+            document.Close();
+
+            Run("pdftotext", "-bbox \"" + pdf + "\" \"" + pdf + ".html\"");
+            string boxes = File.ReadAllText(pdf + ".html");
+            Func<string, double> height = word =>
+            {
+                Match box = Regex.Match(boxes, "yMin=\"([\\d.]+)\" xMax=\"[\\d.]+\" yMax=\"([\\d.]+)\">" + word + "<");
+                return double.Parse(box.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture)
+                    - double.Parse(box.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            };
+            Assert.InRange(height("Styled") / height("twenty"), 18 / 20.0 - 0.03, 18 / 20.0 + 0.03);
+            Assert.InRange(height("Body") / height("twenty"), 12 / 20.0 - 0.03, 12 / 20.0 + 0.03);
+            Run("sh", "-c \"pdffonts '" + pdf + "' > '" + pdf + ".fonts'\"");
+            Assert.Contains(",Bold", File.ReadAllText(pdf + ".fonts"));
         }
 
         // 122: the format a document was read in (the sample's default file). The sample names the property
@@ -512,6 +566,7 @@ namespace ComponentPro.Word.Tests
             foreach (string c in new[] { "EmployeeID", "FirstName", "LastName", "Extension", "Title", "Address", "City", "Country" })
                 employees.Columns.Add(c, c == "EmployeeID" ? typeof(int) : typeof(string));
             employees.Rows.Add(1000, "Maria", "Anders", "123", "Ms.", "Obere Str. 57", "Berlin", "Germany");
+            employees.Rows.Add(1002, "Hanna", "Moos", "125", "Ms.", "Forsterstr. 57", "Mannheim", "Germany");
             employees.Rows.Add(1001, "Thomas", "Hardy", "124", "Mr.", "120 Hanover Sq.", "London", "UK");
             DataTable customers = data.Tables.Add("Customers");
             foreach (string c in new[] { "CustomerID", "CustomerName", "ContactName", "City", "Country" })
@@ -541,22 +596,22 @@ namespace ComponentPro.Word.Tests
             doc.Save(path, WordDocumentFormat.Docx);
             doc.Close();
 
-            // The Orders relation names Customers, a group inside it that has no current row at that level: such a
-            // relation is empty, and every order is listed under each employee; the Customers relation's second
-            // condition keeps an order's customer to the employee's own orders. Where no customer matches, the
-            // filter gives no table and the Customers group stays as it is: the order's own fields fill it (its
-            // CustomerID) and the others are cleared.
+            // Each employee lists their own orders, each order its customer (the Orders relation's condition on
+            // Customers, a group inside it with no current row there, is left out); an employee with no orders
+            // lists none (the group's text stays once, its fields cleared), and the employee after it its own.
             string text = Convert(path);
             Assert.DoesNotContain("Table", text);
+            Assert.DoesNotContain("Group:", text);
             string[] perEmployee = text.Split(new[] { "Employee: " }, StringSplitOptions.None);
-            Assert.Equal(3, perEmployee.Length);
-            AssertInOrder(perEmployee[1], "Maria Anders (1000)", "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
-                "Order 5002", "Customer 2001: , contact , ,", "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK");
-            AssertInOrder(perEmployee[2], "Thomas Hardy (1001)", "Order 5001", "Customer 2000: , contact , ,",
-                "Order 5002", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK", "Order 5003", "Customer 2001: , contact , ,");
-            Func<string, string[]> customerLines = part => Regex.Matches(part, "Customer \\d+(?=: [^,])").Cast<Match>().Select(m => m.Value).ToArray();
-            Assert.Equal(new[] { "Customer 2000", "Customer 2001" }, customerLines(perEmployee[1]));
-            Assert.Equal(new[] { "Customer 2001" }, customerLines(perEmployee[2]));
+            Assert.Equal(4, perEmployee.Length);
+            Func<string, string[]> lines = part => Regex.Matches(part, "Order \\d+|Customer \\d+: [^\\n]*").Cast<Match>().Select(m => m.Value).ToArray();
+            Assert.StartsWith("Maria Anders (1000)", perEmployee[1]);
+            Assert.Equal(new[] { "Order 5001", "Customer 2000: Ernst Handel, contact Roland Mendel, Graz, Austria",
+                "Order 5003", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK" }, lines(perEmployee[1]));
+            Assert.StartsWith("Hanna Moos (1002)", perEmployee[2]);
+            Assert.Empty(lines(perEmployee[2]));
+            Assert.StartsWith("Thomas Hardy (1001)", perEmployee[3]);
+            Assert.Equal(new[] { "Order 5002", "Customer 2001: Island Trading, contact Helen Bennett, Cowes, UK" }, lines(perEmployee[3]));
         }
 
         // Open and save in each binary or markup format the samples offer: the document read and written again in
@@ -601,6 +656,26 @@ namespace ComponentPro.Word.Tests
             document.Save(Out("from-xml.docx"), WordDocumentFormat.Docx);
             document.Close();
             Assert.Equal(Convert(Data("Test Document.doc")), Convert(Out("from-xml.docx")));
+        }
+
+        // The unit's XML as 118 saves it ("Word ML"): Data/xmlparts.doc (LibreOffice's, from xmlparts.fodt beside it: a
+        // table, and runs of whitespace alone between formatted runs, in a cell too) saved and read back reads in
+        // LibreOffice as the original. A Word 2003 XML file (LibreOffice's, Data/xmlparts-2003.xml), which is not the
+        // unit's XML, is refused when opened (it was read as a document of nameless styles and no section, which no
+        // writer could save).
+        [Fact]
+        public void XmlKeepsTablesAndWhitespaceRuns()
+        {
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            WordDocument document = new WordDocument(Path.Combine(data, "xmlparts.doc"));
+            document.Save(Out("parts.xml"), WordDocumentFormat.WordML);
+            document.Close();
+            document = new WordDocument(Out("parts.xml"), WordDocumentFormat.Xml);
+            document.Save(Out("parts.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            Assert.Equal(Convert(Path.Combine(data, "xmlparts.doc")), Convert(Out("parts.docx")));
+
+            Assert.Throws<NotSupportedException>(() => new WordDocument(Path.Combine(data, "xmlparts-2003.xml"), WordDocumentFormat.Xml));
         }
 
         // A document built as the samples build one (a table of cells without widths, a header with a text watermark,
