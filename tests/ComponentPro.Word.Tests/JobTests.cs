@@ -690,6 +690,20 @@ namespace ComponentPro.Word.Tests
             Assert.False(((TextRange)plain.ChildNodes[0]).CharacterFormat.Bold);
         }
 
+        // RTF from LibreOffice: it ends a control word with a line break, so in "{\loch<newline> here.}" the space is
+        // the text's own and stays.
+        [Fact]
+        public void RtfFromLibreOfficeKeepsTheSpaceAfterALineBreak()
+        {
+            File.WriteAllText(Out("words.html"), "<html><body><p>Some <b>bold words</b> here.</p></body></html>");
+            Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to \"rtf:Rich Text Format\" --outdir \""
+                + dir + "\" \"" + Out("words.html") + "\"");
+            Assert.Contains("{\\loch\n here.}", File.ReadAllText(Out("words.rtf")));
+            WordDocument document = new WordDocument(Out("words.rtf"));
+            Assert.Equal("Some bold words here.", document.Sections[0].Paragraphs[0].Text);
+            document.Close();
+        }
+
         // Data/headerfooter.doc (LibreOffice, from headerfooter.rtf beside it): its header and footer are read into the
         // section and survive a save as .doc (the header story positions, PlcfHdd, written again), as LibreOffice reads them.
         [Fact]

@@ -335,6 +335,8 @@ namespace ComponentPro.Word
                 else if (m_token == CarriageReturn || m_token == LineFeed || m_token == String.Empty)
                 {
                     m_tokenType = ComponentPro.Word.c_R1A.F;
+                    // A line break ends a control word: a space after it is text.
+                    m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.F;
                 }
                 else
                 {
