@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using ComponentPro.Licensing.Word;
@@ -500,6 +501,29 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("Follow-up\n<PostalCode> <City>\n\nDear ,\n\nThank you for your recent order. We would like to know "
                 + "whether is satisfied with our products and service, and whether we can help with anything else.\n\n"
                 + "Sincerely,\nSales Department", Regex.Replace(Convert(output), "[ \u2000-\u200A]+", " "));
+        }
+
+        // 127 saved in the other formats its list offers: the RTF, text and HTML writers leave out the paragraphs the
+        // merge removed (RemoveEmptyParagraphs), as the .doc and .docx writers do.
+        [Fact]
+        public void ParagraphsRemovedByTheMergeAreLeftOutOfRtfTextAndHtml()
+        {
+            WordDocument document = new WordDocument(Data("FollowUp.doc"));
+            document.MailMerge.RemoveEmptyParagraphs = true;
+            document.MailMerge.ClearFields = true;
+            document.MailMerge.Execute(Customer("ContactName", "City", "PostalCode"));
+            document.Save(Out("cleared.rtf"), WordDocumentFormat.Rtf);
+            document.Save(Out("cleared.txt"), WordDocumentFormat.Text);
+            document.Save(Out("cleared.html"), WordDocumentFormat.Html);
+            document.Close();
+
+            const string start = "Follow-up\n<PostalCode> <City>\n\nDear ,";
+            Assert.StartsWith(start, Regex.Replace(Convert(Out("cleared.rtf")), "[ \u2000-\u200A]+", " "));
+            Assert.StartsWith(start, File.ReadAllText(Out("cleared.txt")).Trim('\uFEFF').Replace("\r\n", "\n"));
+            // The page's paragraphs one a line (LibreOffice reads no empty p).
+            string html = File.ReadAllText(Out("cleared.html"));
+            Assert.StartsWith(start, WebUtility.HtmlDecode(string.Join("\n", Regex.Matches(html, "<p>(.*?)</p>").Cast<Match>()
+                .Select(m => Regex.Replace(m.Groups[1].Value, "<[^>]+>", "")))));
         }
 
         // 128: the nested groups Employees > Orders > Customers, each group's rows chosen by its relation, in which

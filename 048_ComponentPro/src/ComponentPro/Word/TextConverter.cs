@@ -30,7 +30,9 @@ namespace ComponentPro.Word
                 Paragraph paragraph = node as Paragraph;
                 if (paragraph != null)
                 {
-                    writer.WriteLine(paragraph.Text);
+                    // A paragraph the merge removed (c_KVW, left empty) is not written, as in the .doc and .docx writers.
+                    if (!paragraph.c_KVW || paragraph.Text != string.Empty)
+                        writer.WriteLine(paragraph.Text);
                     continue;
                 }
                 Table table = node as Table;

@@ -41,7 +41,9 @@ namespace ComponentPro.Word
                 Paragraph paragraph = node as Paragraph;
                 if (paragraph != null)
                 {
-                    WriteParagraph(writer, paragraph);
+                    // A paragraph the merge removed (c_KVW, left empty) is not written, as in the .doc and .docx writers.
+                    if (!paragraph.c_KVW || paragraph.Text != string.Empty)
+                        WriteParagraph(writer, paragraph);
                     continue;
                 }
                 Table table = node as Table;
