@@ -348,6 +348,35 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void HyperlinksPointAtTheirTargets()
         {
+            WordDocument wd = Hyperlinks();
+            string file = Out("links.docx");
+            wd.Save(file, WordDocumentFormat.Docx);
+            wd.Close();
+
+            AssertInOrder(Convert(file), "Hyperlinks", "Brightline Software", "Brightline Software Sales Team", "FileLink",
+                "About Brightline Software", "About Brightline Software");
+            AssertInOrder(Convert(file, "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
+                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
+        }
+
+        // 125 saved as HTML: the page holds the links, the picture and the bookmark; saved as RTF, the bookmark a link
+        // points at is there too, as LibreOffice reads each.
+        [Fact]
+        public void HyperlinksSavedAsHtmlAndRtfKeepTheirTargets()
+        {
+            WordDocument wd = Hyperlinks();
+            wd.Save(Out("links.html"), WordDocumentFormat.Html);
+            wd.Save(Out("links.rtf"), WordDocumentFormat.Rtf);
+            wd.Close();
+
+            AssertInOrder(Convert(Out("links.html"), "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
+                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
+            AssertInOrder(Convert(Out("links.rtf"), "html"), "name=\"AboutUs\"", "href=\"#AboutUs\"");
+        }
+
+        // The document 125 builds (its links, the picture link and a bookmark with a link to it).
+        private static WordDocument Hyperlinks()
+        {
             WordDocument wd = new WordDocument();
             Section s = wd.AddSection();
             Paragraph p = s.AddParagraph();
@@ -390,14 +419,7 @@ namespace ComponentPro.Word.Tests
             h.Type = HyperlinkType.Bookmark;
             h.BookmarkName = "AboutUs";
 
-            string file = Out("links.docx");
-            wd.Save(file, WordDocumentFormat.Docx);
-            wd.Close();
-
-            AssertInOrder(Convert(file), "Hyperlinks", "Brightline Software", "Brightline Software Sales Team", "FileLink",
-                "About Brightline Software", "About Brightline Software");
-            AssertInOrder(Convert(file, "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
-                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
+            return wd;
         }
 
         // The .doc writer's special characters: FollowUp.doc's merge fields with a hyperlink appended, and the

@@ -1,5 +1,8 @@
 // Written from its callers (WordDocument's HTML save, and the EPub writer c_AYA, which packs its output): a document
 // as an XHTML page in its plainest form.
+using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -7,8 +10,9 @@ using System.Text;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes the document as UTF-8 XHTML: each paragraph a p element (bold and italic runs as b and i), each table a
-    /// table element whose cells hold their paragraphs.
+    /// Writes the document as UTF-8 XHTML: each paragraph a p element (bold and italic runs as b and i, a hyperlink an a
+    /// element, a bookmark an anchor, a picture an img with its bytes in a data URI), each table a table element whose
+    /// cells hold their paragraphs.
     /// </summary>
     internal class c_FYA
     {
@@ -69,8 +73,31 @@ namespace ComponentPro.Word
         private void WriteParagraph(TextWriter writer, Paragraph paragraph)
         {
             writer.Write("<p>");
+            // Each field with a separator is open up to its end mark; a hyperlink's result is an a element to its target.
+            Stack<bool> fields = new Stack<bool>();
             foreach (Node item in paragraph.ChildNodes)
             {
+                WordField field = item as WordField;
+                if (field != null && field.NextSibling is FieldMark)
+                {
+                    fields.Push(field.FieldType == FieldType.FieldHyperlink);
+                    if (fields.Peek())
+                    {
+                        Hyperlink link = new Hyperlink(field);
+                        string target = link.Type == HyperlinkType.Bookmark ? "#" + link.BookmarkName : link.Uri ?? link.FilePath;
+                        writer.Write("<a href=\"" + WebUtility.HtmlEncode(target) + "\">");
+                        continue;
+                    }
+                }
+                FieldMark mark = item as FieldMark;
+                if (mark != null && mark.Type == FieldMarkType.FieldEnd && fields.Count > 0 && fields.Pop())
+                    writer.Write("</a>");
+                BookmarkStart bookmark = item as BookmarkStart;
+                if (bookmark != null)
+                    writer.Write("<a id=\"" + WebUtility.HtmlEncode(bookmark.Name) + "\" name=\"" + WebUtility.HtmlEncode(bookmark.Name) + "\"></a>");
+                Picture picture = item as Picture;
+                if (picture != null && picture.ImageBytes != null)
+                    writer.Write("<img src=\"data:" + MimeType(picture) + ";base64," + Convert.ToBase64String(picture.ImageBytes) + "\" alt=\"\" />");
                 TextRange range = item as TextRange;
                 if (range == null)
                     continue;
@@ -82,7 +109,19 @@ namespace ComponentPro.Word
                 if (italic) writer.Write("</i>");
                 if (bold) writer.Write("</b>");
             }
+            while (fields.Count > 0)
+                if (fields.Pop())
+                    writer.Write("</a>");
             writer.WriteLine("</p>");
+        }
+
+        // The type of the picture's image, as its decoder gives it.
+        private static string MimeType(Picture picture)
+        {
+            foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageDecoders())
+                if (picture.RawFormat != null && codec.FormatID == picture.RawFormat.Guid)
+                    return codec.MimeType;
+            return "image/png";
         }
     }
 }

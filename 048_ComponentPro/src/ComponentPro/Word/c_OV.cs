@@ -5,7 +5,8 @@ using System.Text;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes the document as RTF: each paragraph a \par (each run's bold and italic as \b or \b0 and \i or \i0, fields as \field), each
+    /// Writes the document as RTF: each paragraph a \par (each run's bold and italic as \b or \b0 and \i or \i0, fields as \field,
+    /// bookmarks as \bkmkstart and \bkmkend), each
     /// table row a \trowd row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
     /// </summary>
     internal class c_OV
@@ -89,6 +90,12 @@ namespace ComponentPro.Word
                     openFields--;
                     continue;
                 }
+                BookmarkStart start = item as BookmarkStart;
+                if (start != null)
+                    writer.Write("{\\*\\bkmkstart " + Escape(start.Name) + "}");
+                BookmarkEnd end = item as BookmarkEnd;
+                if (end != null)
+                    writer.Write("{\\*\\bkmkend " + Escape(end.Name) + "}");
                 TextRange range = item as TextRange;
                 if (range == null)
                     continue;
