@@ -193,44 +193,7 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void FormFieldsAreFilledAndSaved()
         {
-            WordDocument document = new WordDocument();
-            Section section = document.AddSection();
-            section.AddParagraph();
-            document.Background.Gradient.Color1 = Color.FromArgb(232, 232, 232);
-            document.Background.Gradient.Color2 = Color.FromArgb(255, 255, 255);
-            document.Background.Type = BackgroundType.Gradient;
-            section.PageSetup.Margins.All = 30;
-            section.PageSetup.PageSize = new SizeF(600, 600);
-
-            Table table = section.Body.AddTable();
-            table.ResetCells(1, 2);
-            Picture picture = table.Rows[0].Cells[0].AddParagraph().AppendPicture(Image.FromFile(Data("Logo.gif")));
-            picture.Height = 29;
-            picture.Width = 137;
-            TextRange title = table.Rows[0].Cells[1].AddParagraph().AppendText("Registration Information");
-            title.CharacterFormat.Bold = true;
-            table.Rows[0].Cells[0].Width = 200;
-            table.Rows[0].Cells[1].Width = 300;
-
-            section.AddParagraph();
-            table = section.Body.AddTable();
-            table.ResetCells(1, 1);
-            Paragraph para = table.Rows[0].Cells[0].AddParagraph();
-            para.AppendText("\n Full Name:\t\t\t\t");
-            para.AppendTextFormField(null);
-            para.AppendText("\n\n Birth Date:\t\t\t\t");
-            TextFormField date = para.AppendTextFormField("BirthDayField", DateTime.Now.ToString("M/d/yyyy"));
-            date.StringFormat = "M/d/yyyy";
-            date.Type = TextFormFieldType.Date;
-            para.AppendText("\n\n Phone:\t\t\t\t");
-            para.AppendTextFormField(null);
-            para.AppendText("\n\n Email:\t\t\t\t\t");
-            para.AppendTextFormField(null);
-            para.AppendText("\n Job Title:\t\t\t\t");
-            DropDownFormField dropDown = para.AppendDropDownFormField();
-            foreach (string item in new[] { "Manager", "Accountant", "Developer", "QA" })
-                dropDown.DropDownItems.Add(item);
-            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            WordDocument document = Form();
             string form = Out("form.doc");
             document.Save(form, WordDocumentFormat.Doc);
             document.Close();
@@ -273,6 +236,63 @@ namespace ComponentPro.Word.Tests
             document.Close();
             Run("pdftotext", "\"" + pdf + "\" \"" + pdf + ".txt\"");
             AssertInOrder(File.ReadAllText(pdf + ".txt"), "Registration Information", "Full Name:", "John Smith");
+        }
+
+        // 118's form created as .docx: its labels ("Full Name:" and the others, each a run beginning with a line
+        // break that other items follow) are written with their text, as LibreOffice reads them.
+        [Fact]
+        public void FormCreatedAsDocxKeepsItsLabels()
+        {
+            WordDocument document = Form();
+            string form = Out("form.docx");
+            document.Save(form, WordDocumentFormat.Docx);
+            document.Close();
+
+            AssertInOrder(Convert(form), "Registration Information", "Full Name:", "Birth Date:", "Phone:", "Email:", "Job Title:");
+        }
+
+        // The form 118 creates (its picture, title and labels, each field after its label).
+        private static WordDocument Form()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            section.AddParagraph();
+            document.Background.Gradient.Color1 = Color.FromArgb(232, 232, 232);
+            document.Background.Gradient.Color2 = Color.FromArgb(255, 255, 255);
+            document.Background.Type = BackgroundType.Gradient;
+            section.PageSetup.Margins.All = 30;
+            section.PageSetup.PageSize = new SizeF(600, 600);
+
+            Table table = section.Body.AddTable();
+            table.ResetCells(1, 2);
+            Picture picture = table.Rows[0].Cells[0].AddParagraph().AppendPicture(Image.FromFile(Data("Logo.gif")));
+            picture.Height = 29;
+            picture.Width = 137;
+            TextRange title = table.Rows[0].Cells[1].AddParagraph().AppendText("Registration Information");
+            title.CharacterFormat.Bold = true;
+            table.Rows[0].Cells[0].Width = 200;
+            table.Rows[0].Cells[1].Width = 300;
+
+            section.AddParagraph();
+            table = section.Body.AddTable();
+            table.ResetCells(1, 1);
+            Paragraph para = table.Rows[0].Cells[0].AddParagraph();
+            para.AppendText("\n Full Name:\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n\n Birth Date:\t\t\t\t");
+            TextFormField date = para.AppendTextFormField("BirthDayField", DateTime.Now.ToString("M/d/yyyy"));
+            date.StringFormat = "M/d/yyyy";
+            date.Type = TextFormFieldType.Date;
+            para.AppendText("\n\n Phone:\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n\n Email:\t\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n Job Title:\t\t\t\t");
+            DropDownFormField dropDown = para.AppendDropDownFormField();
+            foreach (string item in new[] { "Manager", "Accountant", "Developer", "QA" })
+                dropDown.DropDownItems.Add(item);
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            return document;
         }
 
         // 122: the format a document was read in (the sample's default file). The sample names the property

@@ -67,8 +67,8 @@ namespace ComponentPro.Word
             {
                 string text = NormalizeLineBreaks(textRange.Text);
                 // The text is split at the first c_X7Z, which is the same character that
-                // NormalizeLineBreaks puts in place of CR/LF and LF. Only the part before it is
-                // written here.
+                // NormalizeLineBreaks puts in place of CR/LF and LF. The part before it is written
+                // first.
                 int index = text.IndexOf(c_X7Z);
                 if (index != -1)
                 {
@@ -86,6 +86,8 @@ namespace ComponentPro.Word
                         textRange.Text = text;
                         return;
                     }
+                    // Not split after its paragraph: the rest of the run is written here, its line breaks as breaks.
+                    WriteRunText(str2.Replace(c_X7Z, '\v'), deleted);
                 }
                 else
                 {

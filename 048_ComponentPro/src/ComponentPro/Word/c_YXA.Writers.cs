@@ -351,10 +351,11 @@ namespace ComponentPro.Word
         }
 
         // A run whose text goes on past a line break is split after its paragraph (c_GB0) where the paragraph is
-        // a body's item, so the pieces can follow it.
+        // a body's item and the run its last item, so the pieces can follow it (the one run c_F8Z holds; items
+        // after it would come before its pieces).
         private bool c_CB0(TextRange textRange)
         {
-            return textRange.OwnerParagraph != null && textRange.OwnerParagraph.OwnerBody != null;
+            return textRange.NextSibling == null && textRange.OwnerParagraph != null && textRange.OwnerParagraph.OwnerBody != null;
         }
 
         /// <summary>
