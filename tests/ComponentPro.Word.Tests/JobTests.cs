@@ -199,13 +199,7 @@ namespace ComponentPro.Word.Tests
             document.Close();
 
             document = new WordDocument(form);
-            FormFieldCollection fields = document.LastSection.Body.FormFields;
-            ((TextFormField)fields[0]).TextRange.Text = "John Smith";
-            ((TextFormField)fields["BirthDayField"]).TextRange.Text = "June 15th, 1984";
-            ((TextFormField)fields[2]).TextRange.Text = "(555) 123 3344";
-            ((TextFormField)fields[3]).TextRange.Text = "john@sample.example";
-            ((DropDownFormField)fields[4]).DropDownSelectedIndex = 2;
-            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            Fill(document);
             string filled = Out("filled.doc");
             document.Save(filled, WordDocumentFormat.Doc);
             document.Close();
@@ -251,6 +245,32 @@ namespace ComponentPro.Word.Tests
             AssertInOrder(Convert(form), "Registration Information", "Full Name:", "Birth Date:", "Phone:", "Email:", "Job Title:");
         }
 
+        // 118 filled into RTF, the form made as .doc or as RTF (the sample fills the file it made last): the filled
+        // copy holds the values, as LibreOffice reads it and as the unit reads it back (its fields by index and name).
+        [Theory]
+        [InlineData(WordDocumentFormat.Doc, ".doc")]
+        [InlineData(WordDocumentFormat.Rtf, ".rtf")]
+        public void FormIsFilledIntoRtf(WordDocumentFormat created, string extension)
+        {
+            WordDocument document = Form();
+            string form = Out("form" + extension);
+            document.Save(form, created);
+            document.Close();
+            document = new WordDocument(form);
+            Fill(document);
+            string filled = Out("filled.rtf");
+            document.Save(filled, WordDocumentFormat.Rtf);
+            document.Close();
+
+            AssertInOrder(Convert(filled), "Registration Information", "Full Name:", "John Smith", "Birth Date:",
+                "June 15th, 1984", "Phone:", "(555) 123 3344", "Email:", "john@sample.example", "Job Title:");
+            document = new WordDocument(filled);
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            Assert.Equal("June 15th, 1984", ((TextFormField)fields["BirthDayField"]).TextRange.Text);
+            Assert.Equal(2, ((DropDownFormField)fields[4]).DropDownSelectedIndex);
+            document.Close();
+        }
+
         // The form 118 creates (its picture, title and labels, each field after its label).
         private static WordDocument Form()
         {
@@ -293,6 +313,18 @@ namespace ComponentPro.Word.Tests
                 dropDown.DropDownItems.Add(item);
             document.ProtectionType = ProtectionType.AllowOnlyFormFields;
             return document;
+        }
+
+        // 118's fill: its fields by index and by name, as the sample fills them.
+        private static void Fill(WordDocument document)
+        {
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            ((TextFormField)fields[0]).TextRange.Text = "John Smith";
+            ((TextFormField)fields["BirthDayField"]).TextRange.Text = "June 15th, 1984";
+            ((TextFormField)fields[2]).TextRange.Text = "(555) 123 3344";
+            ((TextFormField)fields[3]).TextRange.Text = "john@sample.example";
+            ((DropDownFormField)fields[4]).DropDownSelectedIndex = 2;
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
         }
 
         // 122: the format a document was read in (the sample's default file). The sample names the property

@@ -214,6 +214,12 @@ namespace ComponentPro.Word
         private Boolean m_isMetafile = false;
         private Boolean m_isKnownField = false;
         private Boolean m_nestedField;
+        // A form field's data in its \formfield group: the destination whose text comes next (ffname, ffl), the
+        // name, a drop-down's items and its selected index (ffres).
+        private string m_formFieldText;
+        private string m_formFieldName = string.Empty;
+        private List<string> m_formFieldItems = new List<string>();
+        private int m_formFieldResult;
 
         private Boolean m_defaultSectionSaved;
         private RtfReader.SectionInfo m_defaultPageSetup;
@@ -233,7 +239,7 @@ namespace ComponentPro.Word
 
         private string[] m_supportedFields = {"PAGE","NUMPAGES","HYPERLINK", "MERGEFIELD", "NEXT", "NEXTIF", "PRINTDATE", "CREATEDATE",
                                  "AUTHOR", "COMMENTS", "KEYWORD", "AUTONUM", "NUMWORD", "INFO", "AUTOTEXT", "SAVEDATE", "IF",
-                                 "DATE" };
+                                 "DATE", "FORMTEXT", "FORMDROPDOWN" };
 
         public c_OYA CurrentFont { get { return m_font; } set { m_font = value; } }
         public c_QYA CurrentColor { get { return m_color; } set { m_color = value; } }
@@ -504,6 +510,7 @@ namespace ComponentPro.Word
         private void OnGroupEnd()
         {
             m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.B;
+            m_formFieldText = null;
             //Czyścimy Wszystko 
             if (IsCountingGroups() == true)
             {
@@ -675,6 +682,14 @@ namespace ComponentPro.Word
                 {
                     //dane dokumentu
                     ProcessInfo();
+                }
+                else if (m_formFieldText != null)
+                {
+                    if (m_formFieldText == "ffname")
+                        m_formFieldName = text;
+                    else
+                        m_formFieldItems.Add(text);
+                    m_formFieldText = null;
                 }
                 else if (m_inFieldInstruction == true && m_lastControlWord != "datafield" && IsPictureData() != true
                      && m_inField == true && m_nestedField != true)
@@ -891,6 +906,18 @@ namespace ComponentPro.Word
                     break;
                 case "DATE":
                     field = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldData);
+                    break;
+                case "FORMTEXT":
+                    field = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldFormTextInput);
+                    ((FormField)field).Name = m_formFieldName;
+                    break;
+                case "FORMDROPDOWN":
+                    DropDownFormField dropDown = (DropDownFormField)CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldFormDropDown);
+                    dropDown.Name = m_formFieldName;
+                    foreach (string item in m_formFieldItems)
+                        dropDown.DropDownItems.Add(item);
+                    dropDown.DropDownSelectedIndex = m_formFieldResult;
+                    field = dropDown;
                     break;
 
                 default:
@@ -2862,6 +2889,9 @@ namespace ComponentPro.Word
                     case "field":
                         if (m_inField != true)
                         {
+                            m_formFieldName = string.Empty;
+                            m_formFieldItems.Clear();
+                            m_formFieldResult = 0;
                             m_fieldStack.Clear();
                             m_inField = true;
                             m_fieldPictureData = null;
@@ -2871,6 +2901,13 @@ namespace ComponentPro.Word
                         {
                             m_nestedField = true;
                         }
+                        break;
+                    case "ffname":
+                    case "ffl":
+                        m_formFieldText = keyword;
+                        break;
+                    case "ffres":
+                        m_formFieldResult = Convert.ToInt32(parameter);
                         break;
                     case "fldinst":
                         m_inFieldInstruction = true;

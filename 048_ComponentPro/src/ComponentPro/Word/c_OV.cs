@@ -60,6 +60,9 @@ namespace ComponentPro.Word
                     writer.WriteLine("\\row");
                 }
                 writer.Write("\\pard ");
+                // A reader takes a table in at the paragraph after it: a body that ends with one ends with a paragraph.
+                if (node.NextSibling == null && !inTable)
+                    writer.WriteLine("\\par");
             }
         }
 
@@ -76,9 +79,14 @@ namespace ComponentPro.Word
                 if (field != null && !field.c_EWW)
                 {
                     string code = string.IsNullOrEmpty(field.c_KXW) ? c_S4A.c_AYW(field.FieldType) : field.c_KXW;
-                    writer.Write("{\\field{\\*\\fldinst " + Escape(code) + "}{\\fldrslt ");
+                    writer.Write("{\\field{\\*\\fldinst " + Escape(code) + FormFieldData(field) + "}{\\fldrslt ");
                     if (field.NextSibling is FieldMark)
+                    {
                         openFields++;
+                        // A form field the .doc reader reads (and its fill) holds its result as its own text.
+                        if (field.Text != string.Empty)
+                            writer.Write(Run(field));
+                    }
                     else
                         writer.Write(Run(field) + "}}");
                     continue;
@@ -105,6 +113,20 @@ namespace ComponentPro.Word
                 writer.Write("}}");
             if (!inTable || paragraph.NextSibling != null)
                 writer.WriteLine("\\par");
+        }
+
+        // A text or drop-down form field's data (its kind, name, a drop-down's selected index and items), which the
+        // RTF reader reads back into a form field.
+        private static string FormFieldData(WordField field)
+        {
+            DropDownFormField dropDown = field as DropDownFormField;
+            if (!(field is TextFormField) && dropDown == null)
+                return string.Empty;
+            StringBuilder data = new StringBuilder(" {\\*\\formfield{\\fftype" + (dropDown != null ? "2\\ffres" + dropDown.DropDownSelectedIndex : "0"));
+            data.Append("{\\*\\ffname " + Escape(((FormField)field).Name) + "}");
+            for (int i = 0; dropDown != null && i < dropDown.DropDownItems.Count; i++)
+                data.Append("{\\*\\ffl " + Escape(dropDown.DropDownItems[i].Text) + "}");
+            return data.Append("}}").ToString();
         }
 
         // A run states both toggles: the unit's reader keeps no character state per group, and its tokenizer reads
