@@ -271,8 +271,37 @@ namespace ComponentPro.Word.Tests
             document.Close();
         }
 
-        // The form 118 creates (its picture, title and labels, each field after its label).
-        private static WordDocument Form()
+        // 118 filled into the unit's XML (what "Word ML" saves), the form made as .doc or as that XML: the filled copy
+        // read back holds the values in its fields (by index and name). The fields stand in a paragraph of the body:
+        // the form's table is the XML's own matter.
+        [Theory]
+        [InlineData(WordDocumentFormat.Doc, ".doc")]
+        [InlineData(WordDocumentFormat.Xml, ".xml")]
+        public void FormIsFilledIntoXml(WordDocumentFormat created, string extension)
+        {
+            WordDocument document = Form(false);
+            string form = Out("form" + extension);
+            document.Save(form, created);
+            document.Close();
+            document = new WordDocument(form, created);
+            Fill(document);
+            string filled = Out("filled.xml");
+            document.Save(filled, WordDocumentFormat.Xml);
+            document.Close();
+
+            document = new WordDocument(filled, WordDocumentFormat.Xml);
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            Assert.Equal("John Smith", ((TextFormField)fields[0]).TextRange.Text);
+            Assert.Equal("June 15th, 1984", ((TextFormField)fields["BirthDayField"]).TextRange.Text);
+            Assert.Equal(new[] { "Manager", "Accountant", "Developer", "QA" },
+                Enumerable.Range(0, 4).Select(i => ((DropDownFormField)fields[4]).DropDownItems[i].Text));
+            Assert.Equal(2, ((DropDownFormField)fields[4]).DropDownSelectedIndex);
+            document.Close();
+        }
+
+        // The form 118 creates (its picture, title and labels, each field after its label), its fields in a table
+        // cell as the sample puts them or in a paragraph of the body.
+        private static WordDocument Form(bool fieldsInTable = true)
         {
             WordDocument document = new WordDocument();
             Section section = document.AddSection();
@@ -293,10 +322,13 @@ namespace ComponentPro.Word.Tests
             table.Rows[0].Cells[0].Width = 200;
             table.Rows[0].Cells[1].Width = 300;
 
-            section.AddParagraph();
-            table = section.Body.AddTable();
-            table.ResetCells(1, 1);
-            Paragraph para = table.Rows[0].Cells[0].AddParagraph();
+            Paragraph para = section.AddParagraph();
+            if (fieldsInTable)
+            {
+                table = section.Body.AddTable();
+                table.ResetCells(1, 1);
+                para = table.Rows[0].Cells[0].AddParagraph();
+            }
             para.AppendText("\n Full Name:\t\t\t\t");
             para.AppendTextFormField(null);
             para.AppendText("\n\n Birth Date:\t\t\t\t");

@@ -19,6 +19,19 @@ namespace ComponentPro.Word
             Enabled = true;
         }
 
+        // In the unit's XML: the field's name beside the field's own values.
+        internal override void c_EU1(c_C1A writer)
+        {
+            base.c_EU1(writer);
+            writer.c_FU1("Name", name);
+        }
+
+        internal override void c_XT1(c_D1A reader)
+        {
+            base.c_XT1(reader);
+            name = reader.c_YHE("Name");
+        }
+
         /// <summary>
         /// Gets the kind of the form field.
         /// </summary>

@@ -14,6 +14,7 @@ namespace ComponentPro.Word
 
         public TextFormField(WordDocument doc) : base(doc)
         {
+            parentItemType = ParagraphItemType.TextFormField; // the type the unit's XML writes
         }
 
         public override NodeType NodeType
