@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using ComponentPro.Licensing.Word;
@@ -196,56 +197,13 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void FormFieldsAreFilledAndSaved()
         {
-            WordDocument document = new WordDocument();
-            Section section = document.AddSection();
-            section.AddParagraph();
-            document.Background.Gradient.Color1 = Color.FromArgb(232, 232, 232);
-            document.Background.Gradient.Color2 = Color.FromArgb(255, 255, 255);
-            document.Background.Type = BackgroundType.Gradient;
-            section.PageSetup.Margins.All = 30;
-            section.PageSetup.PageSize = new SizeF(600, 600);
-
-            Table table = section.Body.AddTable();
-            table.ResetCells(1, 2);
-            Picture picture = table.Rows[0].Cells[0].AddParagraph().AppendPicture(Image.FromFile(Data("Logo.gif")));
-            picture.Height = 29;
-            picture.Width = 137;
-            TextRange title = table.Rows[0].Cells[1].AddParagraph().AppendText("Registration Information");
-            title.CharacterFormat.Bold = true;
-            table.Rows[0].Cells[0].Width = 200;
-            table.Rows[0].Cells[1].Width = 300;
-
-            section.AddParagraph();
-            table = section.Body.AddTable();
-            table.ResetCells(1, 1);
-            Paragraph para = table.Rows[0].Cells[0].AddParagraph();
-            para.AppendText("\n Full Name:\t\t\t\t");
-            para.AppendTextFormField(null);
-            para.AppendText("\n\n Birth Date:\t\t\t\t");
-            TextFormField date = para.AppendTextFormField("BirthDayField", DateTime.Now.ToString("M/d/yyyy"));
-            date.StringFormat = "M/d/yyyy";
-            date.Type = TextFormFieldType.Date;
-            para.AppendText("\n\n Phone:\t\t\t\t");
-            para.AppendTextFormField(null);
-            para.AppendText("\n\n Email:\t\t\t\t\t");
-            para.AppendTextFormField(null);
-            para.AppendText("\n Job Title:\t\t\t\t");
-            DropDownFormField dropDown = para.AppendDropDownFormField();
-            foreach (string item in new[] { "Manager", "Accountant", "Developer", "QA" })
-                dropDown.DropDownItems.Add(item);
-            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            WordDocument document = Form();
             string form = Out("form.doc");
             document.Save(form, WordDocumentFormat.Doc);
             document.Close();
 
             document = new WordDocument(form);
-            FormFieldCollection fields = document.LastSection.Body.FormFields;
-            ((TextFormField)fields[0]).TextRange.Text = "John Smith";
-            ((TextFormField)fields["BirthDayField"]).TextRange.Text = "June 15th, 1984";
-            ((TextFormField)fields[2]).TextRange.Text = "(555) 123 3344";
-            ((TextFormField)fields[3]).TextRange.Text = "john@sample.example";
-            ((DropDownFormField)fields[4]).DropDownSelectedIndex = 2;
-            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            Fill(document);
             string filled = Out("filled.doc");
             document.Save(filled, WordDocumentFormat.Doc);
             document.Close();
@@ -328,6 +286,133 @@ namespace ComponentPro.Word.Tests
             Assert.Contains(",Bold", File.ReadAllText(pdf + ".fonts"));
         }
 
+        // 118's form created as .docx: its labels ("Full Name:" and the others, each a run beginning with a line
+        // break that other items follow) are written with their text, as LibreOffice reads them.
+        [Fact]
+        public void FormCreatedAsDocxKeepsItsLabels()
+        {
+            WordDocument document = Form();
+            string form = Out("form.docx");
+            document.Save(form, WordDocumentFormat.Docx);
+            document.Close();
+
+            AssertInOrder(Convert(form), "Registration Information", "Full Name:", "Birth Date:", "Phone:", "Email:", "Job Title:");
+        }
+
+        // 118 filled into RTF, the form made as .doc or as RTF (the sample fills the file it made last): the filled
+        // copy holds the values, as LibreOffice reads it and as the unit reads it back (its fields by index and name).
+        [Theory]
+        [InlineData(WordDocumentFormat.Doc, ".doc")]
+        [InlineData(WordDocumentFormat.Rtf, ".rtf")]
+        public void FormIsFilledIntoRtf(WordDocumentFormat created, string extension)
+        {
+            WordDocument document = Form();
+            string form = Out("form" + extension);
+            document.Save(form, created);
+            document.Close();
+            document = new WordDocument(form);
+            Fill(document);
+            string filled = Out("filled.rtf");
+            document.Save(filled, WordDocumentFormat.Rtf);
+            document.Close();
+
+            AssertInOrder(Convert(filled), "Registration Information", "Full Name:", "John Smith", "Birth Date:",
+                "June 15th, 1984", "Phone:", "(555) 123 3344", "Email:", "john@sample.example", "Job Title:");
+            document = new WordDocument(filled);
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            Assert.Equal("June 15th, 1984", ((TextFormField)fields["BirthDayField"]).TextRange.Text);
+            Assert.Equal(2, ((DropDownFormField)fields[4]).DropDownSelectedIndex);
+            document.Close();
+        }
+
+        // 118 filled into the unit's XML (what "Word ML" saves), the form made as .doc or as that XML: the filled copy
+        // read back holds the values in its fields (by index and name). The fields stand in a paragraph of the body:
+        // the form's table is the XML's own matter.
+        [Theory]
+        [InlineData(WordDocumentFormat.Doc, ".doc")]
+        [InlineData(WordDocumentFormat.Xml, ".xml")]
+        public void FormIsFilledIntoXml(WordDocumentFormat created, string extension)
+        {
+            WordDocument document = Form(false);
+            string form = Out("form" + extension);
+            document.Save(form, created);
+            document.Close();
+            document = new WordDocument(form, created);
+            Fill(document);
+            string filled = Out("filled.xml");
+            document.Save(filled, WordDocumentFormat.Xml);
+            document.Close();
+
+            document = new WordDocument(filled, WordDocumentFormat.Xml);
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            Assert.Equal("John Smith", ((TextFormField)fields[0]).TextRange.Text);
+            Assert.Equal("June 15th, 1984", ((TextFormField)fields["BirthDayField"]).TextRange.Text);
+            Assert.Equal(new[] { "Manager", "Accountant", "Developer", "QA" },
+                Enumerable.Range(0, 4).Select(i => ((DropDownFormField)fields[4]).DropDownItems[i].Text));
+            Assert.Equal(2, ((DropDownFormField)fields[4]).DropDownSelectedIndex);
+            document.Close();
+        }
+
+        // The form 118 creates (its picture, title and labels, each field after its label), its fields in a table
+        // cell as the sample puts them or in a paragraph of the body.
+        private static WordDocument Form(bool fieldsInTable = true)
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            section.AddParagraph();
+            document.Background.Gradient.Color1 = Color.FromArgb(232, 232, 232);
+            document.Background.Gradient.Color2 = Color.FromArgb(255, 255, 255);
+            document.Background.Type = BackgroundType.Gradient;
+            section.PageSetup.Margins.All = 30;
+            section.PageSetup.PageSize = new SizeF(600, 600);
+
+            Table table = section.Body.AddTable();
+            table.ResetCells(1, 2);
+            Picture picture = table.Rows[0].Cells[0].AddParagraph().AppendPicture(Image.FromFile(Data("Logo.gif")));
+            picture.Height = 29;
+            picture.Width = 137;
+            TextRange title = table.Rows[0].Cells[1].AddParagraph().AppendText("Registration Information");
+            title.CharacterFormat.Bold = true;
+            table.Rows[0].Cells[0].Width = 200;
+            table.Rows[0].Cells[1].Width = 300;
+
+            Paragraph para = section.AddParagraph();
+            if (fieldsInTable)
+            {
+                table = section.Body.AddTable();
+                table.ResetCells(1, 1);
+                para = table.Rows[0].Cells[0].AddParagraph();
+            }
+            para.AppendText("\n Full Name:\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n\n Birth Date:\t\t\t\t");
+            TextFormField date = para.AppendTextFormField("BirthDayField", DateTime.Now.ToString("M/d/yyyy"));
+            date.StringFormat = "M/d/yyyy";
+            date.Type = TextFormFieldType.Date;
+            para.AppendText("\n\n Phone:\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n\n Email:\t\t\t\t\t");
+            para.AppendTextFormField(null);
+            para.AppendText("\n Job Title:\t\t\t\t");
+            DropDownFormField dropDown = para.AppendDropDownFormField();
+            foreach (string item in new[] { "Manager", "Accountant", "Developer", "QA" })
+                dropDown.DropDownItems.Add(item);
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+            return document;
+        }
+
+        // 118's fill: its fields by index and by name, as the sample fills them.
+        private static void Fill(WordDocument document)
+        {
+            FormFieldCollection fields = document.LastSection.Body.FormFields;
+            ((TextFormField)fields[0]).TextRange.Text = "John Smith";
+            ((TextFormField)fields["BirthDayField"]).TextRange.Text = "June 15th, 1984";
+            ((TextFormField)fields[2]).TextRange.Text = "(555) 123 3344";
+            ((TextFormField)fields[3]).TextRange.Text = "john@sample.example";
+            ((DropDownFormField)fields[4]).DropDownSelectedIndex = 2;
+            document.ProtectionType = ProtectionType.AllowOnlyFormFields;
+        }
+
         // 122: the format a document was read in (the sample's default file). The sample names the property
         // ActualWordDocumentFormat; the unit's is ActualFormatType.
         [Fact]
@@ -401,6 +486,35 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void HyperlinksPointAtTheirTargets()
         {
+            WordDocument wd = Hyperlinks();
+            string file = Out("links.docx");
+            wd.Save(file, WordDocumentFormat.Docx);
+            wd.Close();
+
+            AssertInOrder(Convert(file), "Hyperlinks", "Brightline Software", "Brightline Software Sales Team", "FileLink",
+                "About Brightline Software", "About Brightline Software");
+            AssertInOrder(Convert(file, "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
+                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
+        }
+
+        // 125 saved as HTML: the page holds the links, the picture and the bookmark; saved as RTF, the bookmark a link
+        // points at is there too, as LibreOffice reads each.
+        [Fact]
+        public void HyperlinksSavedAsHtmlAndRtfKeepTheirTargets()
+        {
+            WordDocument wd = Hyperlinks();
+            wd.Save(Out("links.html"), WordDocumentFormat.Html);
+            wd.Save(Out("links.rtf"), WordDocumentFormat.Rtf);
+            wd.Close();
+
+            AssertInOrder(Convert(Out("links.html"), "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
+                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
+            AssertInOrder(Convert(Out("links.rtf"), "html"), "name=\"AboutUs\"", "href=\"#AboutUs\"");
+        }
+
+        // The document 125 builds (its links, the picture link and a bookmark with a link to it).
+        private static WordDocument Hyperlinks()
+        {
             WordDocument wd = new WordDocument();
             Section s = wd.AddSection();
             Paragraph p = s.AddParagraph();
@@ -443,14 +557,7 @@ namespace ComponentPro.Word.Tests
             h.Type = HyperlinkType.Bookmark;
             h.BookmarkName = "AboutUs";
 
-            string file = Out("links.docx");
-            wd.Save(file, WordDocumentFormat.Docx);
-            wd.Close();
-
-            AssertInOrder(Convert(file), "Hyperlinks", "Brightline Software", "Brightline Software Sales Team", "FileLink",
-                "About Brightline Software", "About Brightline Software");
-            AssertInOrder(Convert(file, "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
-                "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
+            return wd;
         }
 
         // The .doc writer's special characters: FollowUp.doc's merge fields with a hyperlink appended, and the
@@ -554,6 +661,29 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("Follow-up\n<PostalCode> <City>\n\nDear ,\n\nThank you for your recent order. We would like to know "
                 + "whether is satisfied with our products and service, and whether we can help with anything else.\n\n"
                 + "Sincerely,\nSales Department", Regex.Replace(Convert(output), "[ \u2000-\u200A]+", " "));
+        }
+
+        // 127 saved in the other formats its list offers: the RTF, text and HTML writers leave out the paragraphs the
+        // merge removed (RemoveEmptyParagraphs), as the .doc and .docx writers do.
+        [Fact]
+        public void ParagraphsRemovedByTheMergeAreLeftOutOfRtfTextAndHtml()
+        {
+            WordDocument document = new WordDocument(Data("FollowUp.doc"));
+            document.MailMerge.RemoveEmptyParagraphs = true;
+            document.MailMerge.ClearFields = true;
+            document.MailMerge.Execute(Customer("ContactName", "City", "PostalCode"));
+            document.Save(Out("cleared.rtf"), WordDocumentFormat.Rtf);
+            document.Save(Out("cleared.txt"), WordDocumentFormat.Text);
+            document.Save(Out("cleared.html"), WordDocumentFormat.Html);
+            document.Close();
+
+            const string start = "Follow-up\n<PostalCode> <City>\n\nDear ,";
+            Assert.StartsWith(start, Regex.Replace(Convert(Out("cleared.rtf")), "[ \u2000-\u200A]+", " "));
+            Assert.StartsWith(start, File.ReadAllText(Out("cleared.txt")).Trim('\uFEFF').Replace("\r\n", "\n"));
+            // The page's paragraphs one a line (LibreOffice reads no empty p).
+            string html = File.ReadAllText(Out("cleared.html"));
+            Assert.StartsWith(start, WebUtility.HtmlDecode(string.Join("\n", Regex.Matches(html, "<p>(.*?)</p>").Cast<Match>()
+                .Select(m => Regex.Replace(m.Groups[1].Value, "<[^>]+>", "")))));
         }
 
         // 128: the nested groups Employees > Orders > Customers, each group's rows chosen by its relation, in which
@@ -763,6 +893,20 @@ namespace ComponentPro.Word.Tests
             Paragraph plain = new WordDocument(Out("built.rtf")).Sections[0].Paragraphs[1];
             Assert.Equal(1, plain.ChildNodes.Count);
             Assert.False(((TextRange)plain.ChildNodes[0]).CharacterFormat.Bold);
+        }
+
+        // RTF from LibreOffice: it ends a control word with a line break, so in "{\loch<newline> here.}" the space is
+        // the text's own and stays.
+        [Fact]
+        public void RtfFromLibreOfficeKeepsTheSpaceAfterALineBreak()
+        {
+            File.WriteAllText(Out("words.html"), "<html><body><p>Some <b>bold words</b> here.</p></body></html>");
+            Run("soffice", "-env:UserInstallation=file://" + Profile + " --headless --convert-to \"rtf:Rich Text Format\" --outdir \""
+                + dir + "\" \"" + Out("words.html") + "\"");
+            Assert.Contains("{\\loch\n here.}", File.ReadAllText(Out("words.rtf")));
+            WordDocument document = new WordDocument(Out("words.rtf"));
+            Assert.Equal("Some bold words here.", document.Sections[0].Paragraphs[0].Text);
+            document.Close();
         }
 
         // Data/headerfooter.doc (LibreOffice, from headerfooter.rtf beside it): its header and footer are read into the

@@ -5,7 +5,8 @@ using System.Text;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes the document as RTF: each paragraph a \par (each run's bold and italic as \b or \b0 and \i or \i0, fields as \field), each
+    /// Writes the document as RTF: each paragraph a \par (each run's bold and italic as \b or \b0 and \i or \i0, fields as \field,
+    /// bookmarks as \bkmkstart and \bkmkend), each
     /// table row a \trowd row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
     /// </summary>
     internal class c_OV
@@ -36,7 +37,9 @@ namespace ComponentPro.Word
                 Paragraph paragraph = node as Paragraph;
                 if (paragraph != null)
                 {
-                    WriteParagraph(writer, paragraph, inTable);
+                    // A paragraph the merge removed (c_KVW, left empty) is not written, as in the .doc and .docx writers.
+                    if (!paragraph.c_KVW || paragraph.Text != string.Empty)
+                        WriteParagraph(writer, paragraph, inTable);
                     continue;
                 }
                 Table table = node as Table;
@@ -57,6 +60,9 @@ namespace ComponentPro.Word
                     writer.WriteLine("\\row");
                 }
                 writer.Write("\\pard ");
+                // A reader takes a table in at the paragraph after it: a body that ends with one ends with a paragraph.
+                if (node.NextSibling == null && !inTable)
+                    writer.WriteLine("\\par");
             }
         }
 
@@ -73,9 +79,14 @@ namespace ComponentPro.Word
                 if (field != null && !field.c_EWW)
                 {
                     string code = string.IsNullOrEmpty(field.c_KXW) ? c_S4A.c_AYW(field.FieldType) : field.c_KXW;
-                    writer.Write("{\\field{\\*\\fldinst " + Escape(code) + "}{\\fldrslt ");
+                    writer.Write("{\\field{\\*\\fldinst " + Escape(code) + FormFieldData(field) + "}{\\fldrslt ");
                     if (field.NextSibling is FieldMark)
+                    {
                         openFields++;
+                        // A form field the .doc reader reads (and its fill) holds its result as its own text.
+                        if (field.Text != string.Empty)
+                            writer.Write(Run(field));
+                    }
                     else
                         writer.Write(Run(field) + "}}");
                     continue;
@@ -87,6 +98,12 @@ namespace ComponentPro.Word
                     openFields--;
                     continue;
                 }
+                BookmarkStart start = item as BookmarkStart;
+                if (start != null)
+                    writer.Write("{\\*\\bkmkstart " + Escape(start.Name) + "}");
+                BookmarkEnd end = item as BookmarkEnd;
+                if (end != null)
+                    writer.Write("{\\*\\bkmkend " + Escape(end.Name) + "}");
                 TextRange range = item as TextRange;
                 if (range == null)
                     continue;
@@ -96,6 +113,20 @@ namespace ComponentPro.Word
                 writer.Write("}}");
             if (!inTable || paragraph.NextSibling != null)
                 writer.WriteLine("\\par");
+        }
+
+        // A text or drop-down form field's data (its kind, name, a drop-down's selected index and items), which the
+        // RTF reader reads back into a form field.
+        private static string FormFieldData(WordField field)
+        {
+            DropDownFormField dropDown = field as DropDownFormField;
+            if (!(field is TextFormField) && dropDown == null)
+                return string.Empty;
+            StringBuilder data = new StringBuilder(" {\\*\\formfield{\\fftype" + (dropDown != null ? "2\\ffres" + dropDown.DropDownSelectedIndex : "0"));
+            data.Append("{\\*\\ffname " + Escape(((FormField)field).Name) + "}");
+            for (int i = 0; dropDown != null && i < dropDown.DropDownItems.Count; i++)
+                data.Append("{\\*\\ffl " + Escape(dropDown.DropDownItems[i].Text) + "}");
+            return data.Append("}}").ToString();
         }
 
         // A run states both toggles: the unit's reader keeps no character state per group, and its tokenizer reads
