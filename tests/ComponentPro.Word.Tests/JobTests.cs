@@ -326,14 +326,13 @@ namespace ComponentPro.Word.Tests
         }
 
         // 118 filled into the unit's XML (what "Word ML" saves), the form made as .doc or as that XML: the filled copy
-        // read back holds the values in its fields (by index and name). The fields stand in a paragraph of the body:
-        // the form's table is the XML's own matter.
+        // read back holds the values in its fields (by index and name).
         [Theory]
         [InlineData(WordDocumentFormat.Doc, ".doc")]
         [InlineData(WordDocumentFormat.Xml, ".xml")]
         public void FormIsFilledIntoXml(WordDocumentFormat created, string extension)
         {
-            WordDocument document = Form(false);
+            WordDocument document = Form();
             string form = Out("form" + extension);
             document.Save(form, created);
             document.Close();
@@ -353,9 +352,8 @@ namespace ComponentPro.Word.Tests
             document.Close();
         }
 
-        // The form 118 creates (its picture, title and labels, each field after its label), its fields in a table
-        // cell as the sample puts them or in a paragraph of the body.
-        private static WordDocument Form(bool fieldsInTable = true)
+        // The form 118 creates (its picture, title and labels, each field after its label, in a table cell).
+        private static WordDocument Form()
         {
             WordDocument document = new WordDocument();
             Section section = document.AddSection();
@@ -376,13 +374,10 @@ namespace ComponentPro.Word.Tests
             table.Rows[0].Cells[0].Width = 200;
             table.Rows[0].Cells[1].Width = 300;
 
-            Paragraph para = section.AddParagraph();
-            if (fieldsInTable)
-            {
-                table = section.Body.AddTable();
-                table.ResetCells(1, 1);
-                para = table.Rows[0].Cells[0].AddParagraph();
-            }
+            section.AddParagraph();
+            table = section.Body.AddTable();
+            table.ResetCells(1, 1);
+            Paragraph para = table.Rows[0].Cells[0].AddParagraph();
             para.AppendText("\n Full Name:\t\t\t\t");
             para.AppendTextFormField(null);
             para.AppendText("\n\n Birth Date:\t\t\t\t");
