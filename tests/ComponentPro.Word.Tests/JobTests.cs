@@ -214,12 +214,19 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(ProtectionType.AllowOnlyFormFields, document.ProtectionType);
             Assert.Equal(2, ((DropDownFormField)document.LastSection.Body.FormFields[4]).DropDownSelectedIndex);
             // 118 also saves as PDF (113's renderer), read back by pdftotext.
-            // The PDF unit's licence check stands in front of it too: this test puts its manager into the licensed
-            // state by reflection and back.
+            string pdf = SaveAsPdf(document, "filled.pdf");
+            Run("pdftotext", "\"" + pdf + "\" \"" + pdf + ".txt\"");
+            AssertInOrder(File.ReadAllText(pdf + ".txt"), "Registration Information", "Full Name:", "John Smith");
+        }
+
+        // Saves and closes the document as PDF (113's renderer) in the output folder. The PDF unit's licence check
+        // stands in front of it too: its manager is put into the licensed state by reflection for the save, and back.
+        private string SaveAsPdf(WordDocument document, string name)
+        {
             FieldInfo pdfKey = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static);
             FieldInfo pdfValid = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static);
             object oldKey = pdfKey.GetValue(null), oldValid = pdfValid.GetValue(null);
-            string pdf = Out("filled.pdf");
+            string pdf = Out(name);
             try
             {
                 pdfKey.SetValue(null, "test");
@@ -232,8 +239,7 @@ namespace ComponentPro.Word.Tests
                 pdfValid.SetValue(null, oldValid);
             }
             document.Close();
-            Run("pdftotext", "\"" + pdf + "\" \"" + pdf + ".txt\"");
-            AssertInOrder(File.ReadAllText(pdf + ".txt"), "Registration Information", "Full Name:", "John Smith");
+            return pdf;
         }
 
         // 118's labels and fields are set in Arial (CharacterFormat.FontName): saved as .docx, LibreOffice shows them in
@@ -255,22 +261,7 @@ namespace ComponentPro.Word.Tests
         public void PdfTextTakesItsParagraphStylesSizeAndBold()
         {
             WordDocument document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "styles.doc"));
-            FieldInfo pdfKey = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("licenseKey", BindingFlags.NonPublic | BindingFlags.Static);
-            FieldInfo pdfValid = typeof(ComponentPro.Licensing.Pdf.LicenseManager).GetField("isValid", BindingFlags.NonPublic | BindingFlags.Static);
-            object oldKey = pdfKey.GetValue(null), oldValid = pdfValid.GetValue(null);
-            string pdf = Out("styles.pdf");
-            try
-            {
-                pdfKey.SetValue(null, "test");
-                pdfValid.SetValue(null, 1);
-                document.Save(pdf, WordDocumentFormat.Pdf);
-            }
-            finally
-            {
-                pdfKey.SetValue(null, oldKey);
-                pdfValid.SetValue(null, oldValid);
-            }
-            document.Close();
+            string pdf = SaveAsPdf(document, "styles.pdf");
 
             Run("pdftotext", "-bbox \"" + pdf + "\" \"" + pdf + ".html\"");
             string boxes = File.ReadAllText(pdf + ".html");
