@@ -5,8 +5,8 @@ using System.IO;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes each paragraph of each section as one line (a table's cells in order, row by row), and reads each line of
-    /// a text as one paragraph of a new section.
+    /// Writes each paragraph of each section as one line, a line break in it as a line end (a table's cells in order, row
+    /// by row), and reads each line of a text as one paragraph of a new section.
     /// </summary>
     internal class TextConverter
     {
@@ -32,7 +32,7 @@ namespace ComponentPro.Word
                 {
                     // A paragraph the merge removed (c_KVW, left empty) is not written, as in the .doc and .docx writers.
                     if (!paragraph.c_KVW || paragraph.Text != string.Empty)
-                        writer.WriteLine(paragraph.Text);
+                        writer.WriteLine(paragraph.Text.Replace("\v", writer.NewLine));
                     continue;
                 }
                 Table table = node as Table;

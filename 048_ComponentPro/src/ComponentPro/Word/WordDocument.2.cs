@@ -891,6 +891,8 @@ namespace ComponentPro.Word
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.ValidationType = ValidationType.Schema;
             settings.ValidationFlags |= System.Xml.Schema.XmlSchemaValidationFlags.ReportValidationWarnings;
+            // The writer (XmlTextWriter, c_B91) writes a line break's character as &#xB;, which is read back.
+            settings.CheckCharacters = false;
             System.Xml.XmlReader reader = XmlReader.Create(stream, settings);
             // The document's XML names no namespace: a file of another XML format (a Word 2003 XML file is one) is not
             // read as one, which gave a document of nameless styles and no section.

@@ -95,6 +95,9 @@ namespace ComponentPro.Word
                 BookmarkStart bookmark = item as BookmarkStart;
                 if (bookmark != null)
                     writer.Write("<a id=\"" + WebUtility.HtmlEncode(bookmark.Name) + "\" name=\"" + WebUtility.HtmlEncode(bookmark.Name) + "\"></a>");
+                Break lineBreak = item as Break;
+                if (lineBreak != null && lineBreak.BreakType == BreakType.LineBreak)
+                    writer.Write("<br />");
                 Picture picture = item as Picture;
                 if (picture != null && picture.ImageBytes != null)
                     writer.Write("<img src=\"data:" + MimeType(picture) + ";base64," + Convert.ToBase64String(picture.ImageBytes) + "\" alt=\"\" />");

@@ -75,6 +75,9 @@ namespace ComponentPro.Word
             int openFields = 0;
             foreach (Node item in paragraph.ChildNodes)
             {
+                Break lineBreak = item as Break;
+                if (lineBreak != null && lineBreak.BreakType == BreakType.LineBreak)
+                    writer.Write("\\line ");
                 WordField field = item as WordField;
                 if (field != null && !field.c_EWW)
                 {
