@@ -483,8 +483,8 @@ namespace ComponentPro.Word.Tests
                 "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
         }
 
-        // 125 saved as HTML: the page holds the links, the picture and the bookmark; saved as RTF, the bookmark a link
-        // points at is there too, as LibreOffice reads each.
+        // 125 saved as HTML: the page holds the links, the picture and the bookmark; saved as RTF, the picture in its link
+        // and the bookmark a link points at are there too, as LibreOffice reads each.
         [Fact]
         public void HyperlinksSavedAsHtmlAndRtfKeepTheirTargets()
         {
@@ -495,7 +495,8 @@ namespace ComponentPro.Word.Tests
 
             AssertInOrder(Convert(Out("links.html"), "html"), "href=\"http://www.brightline.example/\"", "href=\"mailto:sales@brightline.example\"",
                 "href=\"http://www.brightline.example/logo\"", "<img", "EULA.txt\"", "name=\"AboutUs\"", "href=\"#AboutUs\"");
-            AssertInOrder(Convert(Out("links.rtf"), "html"), "name=\"AboutUs\"", "href=\"#AboutUs\"");
+            AssertInOrder(Convert(Out("links.rtf"), "html"), "href=\"http://www.brightline.example/logo\"", "<img", "name=\"AboutUs\"",
+                "href=\"#AboutUs\"");
         }
 
         // The document 125 builds (its links, the picture link and a bookmark with a link to it).
@@ -879,6 +880,23 @@ namespace ComponentPro.Word.Tests
             Paragraph plain = new WordDocument(Out("built.rtf")).Sections[0].Paragraphs[1];
             Assert.Equal(1, plain.ChildNodes.Count);
             Assert.False(((TextRange)plain.ChildNodes[0]).CharacterFormat.Bold);
+        }
+
+        // Pictures saved as RTF: a PNG (a bitmap made in code) is a \pict group of its bytes with its size in twips, and
+        // it and 118's logo (Logo.gif, in its form's table cell) are read back by the unit with their bytes.
+        [Fact]
+        public void PicturesAreSavedAsRtf()
+        {
+            WordDocument document = new WordDocument();
+            Picture png = document.AddSection().AddParagraph().AppendPicture(new Bitmap(60, 30));
+            document.Save(Out("png.rtf"), WordDocumentFormat.Rtf);
+            WordDocument form = Form();
+            form.Save(Out("form.rtf"), WordDocumentFormat.Rtf);
+
+            Assert.Contains("{\\pict\\pngblip\\picwgoal900\\pichgoal450", File.ReadAllText(Out("png.rtf")));
+            Assert.Equal(png.ImageBytes, ((Picture)new WordDocument(Out("png.rtf")).Sections[0].Paragraphs[0].ChildNodes[0]).ImageBytes);
+            Assert.Equal(((Picture)form.Sections[0].Body.Tables[0].Rows[0].Cells[0].Paragraphs[1].ChildNodes[0]).ImageBytes,
+                ((Picture)new WordDocument(Out("form.rtf")).Sections[0].Body.Tables[0].Rows[0].Cells[0].Paragraphs[1].ChildNodes[0]).ImageBytes);
         }
 
         // RTF from LibreOffice: it ends a control word with a line break, so in "{\loch<newline> here.}" the space is

@@ -1,4 +1,6 @@
 // Written from its callers (WordDocument's RTF save): a document as RTF in its plainest form.
+using System;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 
@@ -98,6 +100,9 @@ namespace ComponentPro.Word
                     openFields--;
                     continue;
                 }
+                Picture picture = item as Picture;
+                if (picture != null && picture.ImageBytes != null)
+                    writer.Write(Pict(picture));
                 BookmarkStart start = item as BookmarkStart;
                 if (start != null)
                     writer.Write("{\\*\\bkmkstart " + Escape(start.Name) + "}");
@@ -127,6 +132,19 @@ namespace ComponentPro.Word
             for (int i = 0; dropDown != null && i < dropDown.DropDownItems.Count; i++)
                 data.Append("{\\*\\ffl " + Escape(dropDown.DropDownItems[i].Text) + "}");
             return data.Append("}}").ToString();
+        }
+
+        // A picture is a \pict group of its bytes as they are, in hex, with its width and height (points) as goal sizes
+        // in twips and its scales. The blip is the one the .doc writer picks: PNG for a lossless bitmap (PNG, BMP, or one
+        // made in memory, whose bytes the model keeps as PNG), JPEG for the rest (RTF has no GIF blip: a GIF's bytes
+        // stand under it, which LibreOffice and the unit's reader, reading the image from its bytes, show).
+        private static string Pict(Picture picture)
+        {
+            ImageFormat format = picture.RawFormat;
+            bool lossless = format != null && (format.Equals(ImageFormat.Png) || format.Equals(ImageFormat.Bmp) || format.Equals(ImageFormat.MemoryBmp));
+            return "{\\pict" + (lossless ? "\\pngblip" : "\\jpegblip") + "\\picwgoal" + (int)Math.Round(picture.Width * 20)
+                + "\\pichgoal" + (int)Math.Round(picture.Height * 20) + "\\picscalex" + (int)Math.Round(picture.WidthScale)
+                + "\\picscaley" + (int)Math.Round(picture.HeightScale) + " " + BitConverter.ToString(picture.ImageBytes).Replace("-", string.Empty) + "}";
         }
 
         // A run states both toggles: the unit's reader keeps no character state per group, and its tokenizer reads
