@@ -1,4 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using ComponentPro.Licensing.Ssh;
 using ComponentPro.Net;
 using ComponentPro.Net.Terminal;
@@ -167,6 +174,85 @@ namespace ComponentPro.Terminal.Tests
                 {
                     tunnel.Close();
                 }
+            }
+        }
+
+        // Two connections at once through one tunnel (100,000 and 5,000 bytes) to a server of the test's own that
+        // answers each with its bytes reversed, in 100 rounds: each is answered intact, and the tunnel works after.
+        [Fact]
+        public void TunnelCarriesTwoConnectionsAtOnce()
+        {
+            TcpListener target = new TcpListener(IPAddress.Loopback, 13654);
+            target.Start();
+            List<Socket> answered = new List<Socket>();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        Socket accepted = target.AcceptSocket();
+                        ThreadPool.QueueUserWorkItem(_ => Reverse(accepted, answered));
+                    }
+                }
+                catch (Exception)
+                {
+                    // the listener was stopped
+                }
+            }) { IsBackground = true }.Start();
+            using (SshClient client = Connect())
+            {
+                SshTunnel tunnel = new SshTunnel(client, new IPEndPoint(IPAddress.Loopback, 13653), "127.0.0.1", 13654);
+                try
+                {
+                    for (int round = 0; round < 100; round++)
+                    {
+                        Task<bool> large = Task.Run(() => ThroughTunnel(100000));
+                        Task<bool> small = Task.Run(() => ThroughTunnel(5000));
+                        Assert.True(large.Result && small.Result, "round " + round);
+                    }
+                    Assert.True(ThroughTunnel(1000));
+                }
+                finally
+                {
+                    tunnel.Close();
+                    target.Stop();
+                    lock (answered)
+                        answered.ForEach(socket => socket.Close());
+                }
+            }
+        }
+
+        // The target reads a length and that many bytes and answers them reversed; it leaves its end open until the
+        // test ends, so the client closes first (which keeps the rounds short).
+        static void Reverse(Socket socket, List<Socket> answered)
+        {
+            lock (answered)
+                answered.Add(socket);
+            try
+            {
+                socket.ReceiveTimeout = 5000;
+                BinaryReader reader = new BinaryReader(new NetworkStream(socket));
+                byte[] data = reader.ReadBytes(reader.ReadInt32());
+                Array.Reverse(data);
+                socket.Send(data);
+            }
+            catch (Exception)
+            {
+                // the test ended
+            }
+        }
+
+        static bool ThroughTunnel(int length)
+        {
+            byte[] request = new byte[4 + length];
+            new Random(length).NextBytes(request);
+            BitConverter.GetBytes(length).CopyTo(request, 0);
+            using (TcpClient socket = new TcpClient("127.0.0.1", 13653) { ReceiveTimeout = 5000, SendTimeout = 5000 })
+            {
+                socket.GetStream().Write(request, 0, request.Length);
+                byte[] answer = new BinaryReader(socket.GetStream()).ReadBytes(length);
+                return answer.SequenceEqual(request.Skip(4).Reverse());
             }
         }
     }

@@ -406,13 +406,12 @@ namespace ComponentPro.Net.Terminal
 			if( socket == null)
 				return null;
 				
-			// Probes the live socket with a zero-byte, non-blocking send. WouldBlock means the
-			// connection is still up. Any other socket error means it is gone, and the session is
-			// torn down.
-			bool blocking = socket.Blocking;
+			// Probes the live socket with a zero-byte send in the mode it is in: the SSH reader thread
+			// reads it meanwhile (in non-blocking mode a read with no data failed and ended the connection).
+			// WouldBlock means the connection is still up. Any other socket error means it is gone, and the
+			// session is torn down.
 			try
 			{
-				socket.Blocking = false;
 				socket.Send( new byte[1], 0, SocketFlags.None);
 			}
 			catch( SocketException exc)
@@ -424,7 +423,6 @@ namespace ComponentPro.Net.Terminal
 					return exc;
 				}
 			}
-			socket.Blocking = blocking;
 			return null;
 		}
 
