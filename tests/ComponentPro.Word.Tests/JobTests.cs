@@ -776,33 +776,25 @@ namespace ComponentPro.Word.Tests
         }
 
         // Line breaks in a paragraph (Break items, w:br): InvoiceTemplate.docx saved as RTF, HTML and text keeps each
-        // broken line its own, as LibreOffice reads the RTF and the HTML, and in the text (a line end, no 0x0B).
+        // broken line its own, as LibreOffice reads the RTF and the HTML, and in the text (a line end, no 0x0B); saved as
+        // the unit's XML ("Word ML"), whose writer gives a line break as &#xB;, it opens again and saves as .docx alike.
         [Fact]
-        public void LineBreaksAreWrittenToRtfHtmlAndText()
+        public void LineBreaksAreWrittenToRtfHtmlTextAndXml()
         {
             WordDocument document = new WordDocument(Data("InvoiceTemplate.docx"));
             document.Save(Out("invoice.rtf"), WordDocumentFormat.Rtf);
             document.Save(Out("invoice.html"), WordDocumentFormat.Html);
             document.Save(Out("invoice.txt"), WordDocumentFormat.Txt);
-            document.Close();
-            string[] lines = { "Invoice No.: 1001\nDate: 14 December 2026\n", "Bill to:\nMaria Anders\nAlfreds Futterkiste\n" };
-            AssertInOrder(Convert(Out("invoice.rtf")), lines);
-            AssertInOrder(Convert(Out("invoice.html")), lines);
-            AssertInOrder(File.ReadAllText(Out("invoice.txt")).Replace("\r\n", "\n"), lines);
-        }
-
-        // InvoiceTemplate.docx saved as the unit's XML ("Word ML"), whose writer gives a line break as &#xB;, opens
-        // again and saves as .docx with its lines apart.
-        [Fact]
-        public void XmlWithLineBreaksOpensAgain()
-        {
-            WordDocument document = new WordDocument(Data("InvoiceTemplate.docx"));
             document.Save(Out("invoice.xml"), WordDocumentFormat.WordML);
             document.Close();
             document = new WordDocument(Out("invoice.xml"), WordDocumentFormat.Xml);
             document.Save(Out("invoice.docx"), WordDocumentFormat.Docx);
             document.Close();
-            AssertInOrder(Convert(Out("invoice.docx")), "Invoice No.: 1001\nDate: 14 December 2026\n", "Bill to:\nMaria Anders\n");
+            string[] lines = { "Invoice No.: 1001\nDate: 14 December 2026\n", "Bill to:\nMaria Anders\nAlfreds Futterkiste\n" };
+            AssertInOrder(Convert(Out("invoice.rtf")), lines);
+            AssertInOrder(Convert(Out("invoice.html")), lines);
+            AssertInOrder(File.ReadAllText(Out("invoice.txt")).Replace("\r\n", "\n"), lines);
+            AssertInOrder(Convert(Out("invoice.docx")), lines);
         }
 
         // The unit's XML as 118 saves it ("Word ML"): Data/xmlparts.doc (LibreOffice's, from xmlparts.fodt beside it: a
