@@ -1,10 +1,9 @@
 // Example for the Email integration pack (126): does the Orchestrator host's part. It finds the activity by its
 // [Activity] name, sets the configuration through its [ActivityInput] names, hands it inputs and filters, runs it
 // and prints what it publishes, or the error it reports.
-// The pack's licence check stays in force: this example's own code puts Evmeto.Management.LicenseValidator into
-// its licensed state by reflection (no key is made) before the activity runs, as a licensed host would be.
+// The pack's licence check stays in force: the activity runs it before it connects, and with no licence held the
+// example prints its refusal.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -45,7 +44,6 @@ namespace EmailPackExample
             // The test hosts' certificates are self-signed: the host trusts the ones named on the command line.
             ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) =>
                 errors == System.Net.Security.SslPolicyErrors.None || trusted.Any(t => t.Thumbprint == new X509Certificate2(cert).Thumbprint);
-            Licensed();
             var response = new ActivityResponse(request);
             try
             {
@@ -75,15 +73,6 @@ namespace EmailPackExample
         {
             var property = typeof(EmailConfiguration).GetProperties().First(p => p.GetCustomAttribute<ActivityInputAttribute>()?.Name == name);
             property.SetValue(config, Convert.ChangeType(value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        /// <summary>The licensed state the product's own licence would give, set from here by reflection.</summary>
-        public static void Licensed()
-        {
-            var key = (string)typeof(ActivityBase).GetField("ProductKey", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
-            var licenses = (IDictionary)typeof(Evmeto.Management.LicenseValidator)
-                .GetField("licenses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            lock (licenses) licenses[key] = DateTime.MaxValue;
         }
 
         private static void Print(ActivityResponse response)

@@ -159,6 +159,8 @@ namespace SamlExample
         static bool EasySamlJob()
         {
             LoadEasySaml();
+            // Every SAML message meets the licence check; the job meets it here, before it starts its servers.
+            new Issuer("http://sp.saml.test");
             using (LoopbackServer spServer = new LoopbackServer(16180))
             using (LoopbackServer idpServer = new LoopbackServer(16184))
             {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
@@ -25,8 +24,7 @@ namespace SamlExample
     ///   SamlExample easysaml       EasySaml: SP-initiated SSO and single logout between the example's SP and IdP,
     ///                              then IdP-initiated SSO; both configured from their JSON files (sp.json, idp.json)
     ///   SamlExample write-signed file   writes a signed Response (for xmlsec1 --verify)
-    /// The SAML licence check refuses the placeholder key; like the tests, this example sets the licence manager's
-    /// checked state itself, by reflection, before it runs a job.
+    /// The SAML licence check refuses the placeholder key: every job stops at it, and the example reports the refusal.
     /// </summary>
     static partial class Program
     {
@@ -35,8 +33,20 @@ namespace SamlExample
 
         static int Main(string[] args)
         {
+            try
+            {
+                return Run(args);
+            }
+            catch (ComponentPro.Licensing.Saml.UltimateLicenseException ex)
+            {
+                Console.Error.WriteLine("Licence: " + ex.Message);
+                return 3;
+            }
+        }
+
+        static int Run(string[] args)
+        {
             ComponentPro.Licensing.Saml.LicenseManager.SetLicenseKey(LicenseKey.Key);
-            AcceptLicence();
 
             int a = 0;
             if (args.Length > 1 && args[0] == "--certs")
@@ -72,16 +82,6 @@ namespace SamlExample
             }
             Console.WriteLine(ok ? "OK" : "FAILED");
             return ok ? 0 : 1;
-        }
-
-        /// <summary>
-        /// Puts the SAML licence managers into their checked, valid state (the placeholder key does not pass them).
-        /// </summary>
-        static void AcceptLicence()
-        {
-            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-            typeof(ComponentPro.Licensing.Saml.LicenseManager).GetField("licenseCheckResult", flags).SetValue(null, 1);
-            typeof(ComponentPro.Licensing.Saml.UltimateLicenseManager).GetField("licenseStatus", flags).SetValue(null, 1);
         }
 
         static bool Check(string what, bool value)

@@ -42,6 +42,19 @@ namespace TerminalExample
     {
         private static int Main(string[] args)
         {
+            try
+            {
+                return RunJob(args);
+            }
+            catch (UltimateLicenseException ex)
+            {
+                Console.Error.WriteLine("Licence: " + ex.Message);
+                return 3;
+            }
+        }
+
+        private static int RunJob(string[] args)
+        {
             if (args.Length >= 7 && args[0].StartsWith("ymodem-"))
             {
                 Licence();
@@ -392,8 +405,8 @@ namespace TerminalExample
         }
 
         /// <summary>
-        /// The terminal's licence manager refuses the placeholder key; the example, like the tests, puts it into its
-        /// licensed state itself.
+        /// Sets the licence key. The terminal's licence manager refuses the placeholder key; the job goes on to the
+        /// unit's own check, which every client and channel runs before it connects, and Main reports its refusal.
         /// </summary>
         private static void Licence()
         {
@@ -401,11 +414,10 @@ namespace TerminalExample
             {
                 UltimateLicenseManager.SetLicenseKey("{TrialLicenseKey}");
             }
-            catch (UltimateLicenseException e)
+            catch (UltimateLicenseException)
             {
-                Console.Error.WriteLine("licence: " + e.Message);
+                // the check before the connection decides on the licence state the manager holds
             }
-            typeof(UltimateLicenseManager).GetField("licenseState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Evmeto.Management's licence check, which no registry serves. It stays in force: a product is
 // licensed only when a licence for its key that covers the build date is held, and no key or licence is made
-// here, so every run is refused unless a test's or example's own code sets the state.
+// here, so every run is refused unless a test's own code sets the state.
 using System;
 using System.Collections.Generic;
 

@@ -47,6 +47,26 @@ namespace ComponentPro.Saml.EasySaml.Tests
         }
 
         [Fact]
+        public void ExampleAsShippedReportsTheRefusedLicenceBeforeItsServersStart()
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(Example, "bin/Debug/net48/SamlExample.exe") + "\" easysaml")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (var example = System.Diagnostics.Process.Start(start))
+            {
+                string output = example.StandardOutput.ReadToEnd();
+                string error = example.StandardError.ReadToEnd();
+                example.WaitForExit();
+                Assert.Equal(3, example.ExitCode);
+                Assert.StartsWith("Licence: Your license key for ComponentPro.Saml is expired", error);
+                Assert.Equal("", output);
+            }
+        }
+
+        [Fact]
         public void SpInitiatedSingleSignOnAndLogout()
         {
             Run((browser, sp, idp) =>

@@ -5,17 +5,15 @@ using Xunit;
 
 namespace ComponentPro.Terminal.Tests
 {
-    // The serial channel on the pty of tests/hosts/serial (socat, a bash on the other end); the example opens it as
-    // its serial port, with the host's pty stand-in preloaded (Mono's SerialPort sets modem lines a pty lacks).
+    // The serial channel on the pty of tests/hosts/serial (socat, a bash on the other end); the example, behind its
+    // licence check through tests/LicensedTerminalExample, opens it as its serial port, with the host's pty stand-in
+    // preloaded (Mono's SerialPort sets modem lines a pty lacks).
     public class SerialTests
     {
         [Fact]
         public void RunsACommandOverTheSerialPort()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            string exe = Path.Combine(dir, "examples", "Terminal", "bin", "Debug", "net48", "TerminalExample.exe");
+            string exe = ExampleLicenceTests.Exe("tests/LicensedTerminalExample", "LicensedTerminalExample");
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" serial /tmp/cp-serial/port 'serial$ ' 'echo $((6*7)); (exit 4)'")
             {
                 UseShellExecute = false,

@@ -5,17 +5,15 @@ using Xunit;
 
 namespace ComponentPro.Terminal.Tests
 {
-    // TelnetTerminalControl and SshTerminalControl shown in a form (examples/Terminal "control", under the X display
-    // in DISPLAY or an xvfb-run of its own): the login and the command are typed into the control as X key presses
-    // (xdotool, tests/hosts/x11-tools), the output shows on the control's screen, and the control saves the screen.
+    // TelnetTerminalControl and SshTerminalControl shown in a form (examples/Terminal "control", behind its licence
+    // check through tests/LicensedTerminalExample, under the X display in DISPLAY or an xvfb-run of its own): the login
+    // and the command are typed into the control as X key presses (xdotool, tests/hosts/x11-tools), the output shows
+    // on the control's screen, and the control saves the screen.
     public class TerminalControlTests
     {
         static string Run(string arguments, out string output)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "ComponentPro.sln")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            string exe = Path.Combine(dir, "examples", "Terminal", "bin", "Debug", "net48", "TerminalExample.exe");
+            string exe = ExampleLicenceTests.Exe("tests/LicensedTerminalExample", "LicensedTerminalExample");
             bool display = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"));
             var info = new ProcessStartInfo(display ? "mono" : "xvfb-run", (display ? "" : "-a mono ") + "\"" + exe + "\" " + arguments)
             {

@@ -9,6 +9,26 @@ namespace Evmeto.IntegrationPack.Email.Tests
     public class ActivityTests
     {
         [Fact]
+        public void ExampleAsShippedReportsTheRefusedLicence()
+        {
+            string exe = System.IO.Path.GetFullPath(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory,
+                "../../../../../examples/EmailPack/bin/Debug/net48/EmailPackExample.exe"));
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" \"Get Email List\" \"config:Incoming Server=127.0.0.1\" " +
+                "\"config:Incoming Server Port=15143\" \"config:Incoming User Name=" + PackHost.User + "\" \"config:Incoming User Password=secret\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            using (var example = System.Diagnostics.Process.Start(start))
+            {
+                string output = example.StandardOutput.ReadToEnd();
+                example.WaitForExit();
+                Assert.Equal(1, example.ExitCode);
+                Assert.Equal("Error: LicenseException: No license is installed for product 29DC61CC-0344-4752-B17A-8BBE1AECBBD5.\n", output);
+            }
+        }
+
+        [Fact]
         public void GetEmailListPublishesTheMessagesTheFiltersLetThrough()
         {
             PackHost.Fill(PackHost.Message("Report 1", "one"), PackHost.Message("Report 2", "two"), PackHost.Message("Other 2", "three"));
