@@ -172,6 +172,8 @@ namespace ComponentPro.Net {
 
             client.EndConnect(result);
 
+            bool greeted = false;
+            try {
             MyNetworkStream stream  = client.NetworkStream;
 
             // A greeting can arrive in several pieces, so reading goes on while bytes remain
@@ -199,11 +201,17 @@ namespace ComponentPro.Net {
                 du(thread, response.Response, false);
 
                 if (ValidateSmtpResponse(response)) {
+                    greeted = true;
                     return client;
                 }
             }
             // Null means no usable greeting, and the caller must check for it.
             return null;
+            } finally {
+                if (!greeted) {
+                    client.Close();
+                }
+            }
         }
 
         /// <summary>

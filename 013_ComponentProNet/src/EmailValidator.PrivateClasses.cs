@@ -86,6 +86,9 @@ namespace ComponentPro.Net
 			// connect to the host
 			socket.Connect(host, m_SmtpPort);
 
+			bool greeted = false;
+			try
+			{
 			// read the response from the server
 			byte[] responseBuffer = new byte[2000];
 			// The greeting may arrive in pieces. Reading continues while more bytes are queued, up
@@ -111,11 +114,20 @@ namespace ComponentPro.Net
                 smtpTranscript(threadId, response.Text, false, asyncOp);
 
                 // The greeting's final 2 bytes (CRLF) are dropped above, and the reply must be 3
-                // bytes or longer. On failure, null is returned and the socket is left open.
+                // bytes or longer. On failure, null is returned and the socket is closed.
                 if (IsSuccess(response))
+				{
+					greeted = true;
 					return socket;
+				}
             }
 			return null;
+			}
+			finally
+			{
+				if (!greeted)
+					socket.Close();
+			}
 		}
 
 

@@ -53,6 +53,9 @@ namespace ComponentPro.Net
             // Connect the socket
             st.Connect(host, this.port);
 
+            bool greeted = false;
+            try
+            {
             // The greeting is read into a fixed 2000-byte buffer. Reads continue while more data
             // is already available, so a greeting split across packets is joined, but anything
             // beyond 2000 bytes is not read here.
@@ -76,9 +79,18 @@ namespace ComponentPro.Net
                 ResponseObject receivedResponse = new ResponseObject(ASCII.GetString(bytes, 0, bytesRead - 2));
                 asyncOp(id, receivedResponse.Raw, false, asyncOperation);
                 if (receivedResponse.Success)
+                {
+                    greeted = true;
                     return st;
+                }
             }
             return null;
+            }
+            finally
+            {
+                if (!greeted)
+                    st.Close();
+            }
         }
 
         /// <summary>

@@ -252,6 +252,8 @@ namespace ComponentPro.Net {
             // SmtpTimeout.
             socket.Connect(host, _port);
 
+            var greeted = false;
+            try {
             var tempBuffer = new byte[c_bufferSize];
             var lengthTemp = 0;
             // Reads the greeting until no more bytes are buffered. A greeting longer than 2000
@@ -261,15 +263,18 @@ namespace ComponentPro.Net {
                 if (length > 0) lengthTemp += length;
             } while (socket.Available > 0);
             // A greeting of two bytes or fewer is treated as a failure and null is returned; so is
-            // a non-success reply. The socket is not closed in either case.
+            // a non-success reply. The socket is then closed.
             if (lengthTemp > 2) {
                 var response = new SmtpResponse(_encoding.GetString(tempBuffer, 0, lengthTemp - 2));
 
                 report(status, response.Raw, false, asyncOp);
-                if (IsSuccess(response)) return socket;
+                if (IsSuccess(response)) { greeted = true; return socket; }
             }
 
             return null;
+            } finally {
+                if (!greeted) socket.Close();
+            }
         }
         public bool WaitOne(IAsyncResult msg, int timoutMs)
         {

@@ -110,6 +110,38 @@ namespace ComponentPro.EmailValidator.Tests
             }
         }
 
+        [Fact]
+        public void ConnectionWithANegativeGreetingIsClosed()
+        {
+            // A server of the test's own greets with 554: the validator hangs up rather than leave the connection open.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task<int> server = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    byte[] greeting = System.Text.Encoding.ASCII.GetBytes("554 5.3.2 No service\r\n");
+                    stream.Write(greeting, 0, greeting.Length);
+                    stream.ReadTimeout = 3000;
+                    try { return stream.Read(new byte[16], 0, 16); }
+                    catch (System.IO.IOException) { return -1; }
+                }
+            });
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.SmtpConnection);
+                validator.SmtpPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                Assert.Equal(ValidationLevel.SmtpConnection, Validate(validator, "someone@ev.zz").ValidatedLevel);
+                Assert.Equal(0, server.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         static void Serve(TcpListener listener, string rcptReply)
         {
             using (TcpClient client = listener.AcceptTcpClient())

@@ -64,6 +64,9 @@ namespace ComponentPro.Net
 			// connect to the SMTP server
 			socket.Connect(host, _port);
 
+			bool greeted = false;
+			try
+			{
 			// The greeting is read into a fixed 2000-byte buffer, and each read is limited to the
 			// space left. Reading continues while socket.Available is above zero.
 			byte[] bytes = new byte[2000];
@@ -85,11 +88,20 @@ namespace ComponentPro.Net
 				SmtpResponse response = new SmtpResponse(_encoding.GetString(bytes, 0, count - 2));
 				log(threadIndex, response.Raw, false, asyncOperation);
                 if (IsPositiveResponse(response))
+				{
+					greeted = true;
 					return socket;
+				}
 			}
 
 			// Callers must handle null, which means no greeting or a non-positive one.
 			return null;
+			}
+			finally
+			{
+				if (!greeted)
+					socket.Close();
+			}
 		}
 
         /// <summary>
