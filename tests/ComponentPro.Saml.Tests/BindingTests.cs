@@ -91,6 +91,8 @@ namespace ComponentPro.Saml.Tests
             Assert.Equal(SamlArtifact.GetSourceId("http://idp.saml.test"), parsed.SourceId);
             Assert.Equal(artifact.MessageHandle, parsed.MessageHandle);
             Assert.NotEqual(SamlArtifact.GetSourceId("http://idp.saml.test"), SamlArtifact.GetSourceId("http://sp.saml.test"));
+            // The source ID is the SHA-1 of the issuer's URL, as a peer computes it to find the issuer.
+            Assert.Equal("AE-90-23-DC-F9-A5-03-32-FA-E2-FD-60-ED-99-C3-4F-37-A8-15-F2", BitConverter.ToString(parsed.SourceId));
         }
 
         [Fact]

@@ -201,24 +201,24 @@ namespace ComponentPro.Saml.Binding
 		}
 
 		/// <summary>
-		/// Computes a 20 byte SourceID value, by taking the MD5 hash of the 
+		/// Computes a 20 byte SourceID value, by taking the SHA-1 hash of the 
 		/// specified identification URL.
 		/// </summary>
-		/// <param name="identificationUrl">The identification URL to MD5 hash to
+		/// <param name="identificationUrl">The identification URL to SHA-1 hash to
 		/// produce the source identifier.</param>
-		/// <returns>The SourceId produced by taking the MD5 hash of identificationUrl</returns>
+		/// <returns>The SourceId produced by taking the SHA-1 hash of identificationUrl</returns>
 		public static byte[] GetSourceId(string identificationUrl)
 		{
 			var sourceId=new byte[20];
 
 			var url=Encoding.UTF8.GetBytes(identificationUrl);
 
-			// MD5 yields 16 bytes, so bytes 16 to 19 of the source ID are zero. A null URL throws
+			// SHA-1 yields 20 bytes, which fill the source ID. A null URL throws
 			// in GetBytes.
-			url=MD5.Create().ComputeHash(url);
+			url=SHA1.Create().ComputeHash(url);
 			var length=Math.Min(sourceId.Length,url.Length);
 			Array.Copy(url,0,sourceId,0,length);
-			// pad remainder with zeros if MD5 (16 bytes) was not > than 20 bytes
+			// pad remainder with zeros if the hash was shorter than 20 bytes
 			Array.Clear(sourceId,length,sourceId.Length-length);
 			return sourceId;
 		}
