@@ -20,6 +20,7 @@ namespace ComponentPro.Word
 
 		private CharacterReader mReader;
 		private Graphics mGraphics;
+		private int mFirstLineLength;
 
 		public MeasureStringCompatibile()
 		{
@@ -181,6 +182,8 @@ namespace ComponentPro.Word
 				{
 					MeasuredLine measureLine = appendResult.mLines[i];
 					offset += measureLine.mText.Length;
+					if (lines.Count == 0)
+						mFirstLineLength = measureLine.mText.Length;
 					measureLine = TrimLine(measureLine, lines.Count == 0);
 					lines.Add(measureLine);
 
@@ -229,7 +232,8 @@ namespace ComponentPro.Word
 		}
 
 		/// <summary>
-		/// Needs at least one collected line whenever input remains, or lines[0] throws.
+		/// The remaining text follows the first line as measured, before trimming; with no line
+		/// collected it is the whole text.
 		/// </summary>
 		private void EndupLines(SubStringResult resultTwice, List<MeasuredLine> lines)
 		{
@@ -244,9 +248,9 @@ namespace ComponentPro.Word
 
 			if (!mReader.IsEnd)
 			{
-				// The offset is the first line's length only. With "Hello " first in "Hello
-				// world", "world" remains.
-				int lineCount = lines[0].mText.Length;
+				// The offset is the first line's untrimmed length: the caller shows the first line
+				// and takes the rest. With "Hello " first in "Hello world", "world" remains.
+				int lineCount = lines.Count > 0 ? mFirstLineLength : 0;
 				resultTwice.mRemainingText = mText.Substring(lineCount, mText.Length - lineCount).TrimStart(CharacterReader.SpaceHyphen);
 			}
 
@@ -291,8 +295,8 @@ namespace ComponentPro.Word
 
 			LineFlags options = LineFlags.FirstOfBox;
 
-			// A width of zero or less never fits whole, so the line goes word by word.
-			if (maxWidth > 0 && width <= maxWidth)
+			// A width of zero or less means no limit, so the line fits whole.
+			if (maxWidth <= 0 || width <= maxWidth)
 			{
 				CreateMeasuredLine(measure, lines, line, width,
 					LineFlags.LastOfBox | options);
@@ -347,6 +351,11 @@ namespace ComponentPro.Word
 							}
 							else
 							{
+								if (!isTrimPrefix)
+								{
+									measure.mRemainingText = line.Substring(reader.TextIndex);
+									break;
+								}
 								isTrimPrefix = false;
 
 								measuredAppend.Length = 0;
