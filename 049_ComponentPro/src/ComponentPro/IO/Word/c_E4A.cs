@@ -22,6 +22,7 @@ namespace ComponentPro.IO.Word
         const Int32 FlagBit1 = 1;
         const Int32 FlagBit2 = 2;
         const Int32 FlagBit3 = 3;
+        const Int32 FlagBit4 = 4;
 
         internal const Int32 c_OT5 = 6;
 
@@ -95,7 +96,7 @@ namespace ComponentPro.IO.Word
         {
             get
             {
-                // Bits 0 to 3 of the flag word each back one named bool property.
+                // Bits 0 to 4 of the flag word each back one named bool property.
                 return c_XT5(c_XFB, FlagBit0);
             }
 
@@ -149,12 +150,12 @@ namespace ComponentPro.IO.Word
         {
             get
             {
-                return c_XT5(c_XFB, FlagBit2);
+                return c_XT5(c_XFB, FlagBit4);
             }
 
             set
             {
-                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit2, value));
+                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit4, value));
             }
         }
 
