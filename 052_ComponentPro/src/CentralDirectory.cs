@@ -108,7 +108,11 @@ internal class CentralDirectory : ICentralDirectory
         {
             ArchiveEntry newItem = sourceItems[i].Clone();
             items.Add(newItem);
-            NameEntry oldEntry = source.nameMap[newItem.Name];
+            NameEntry oldEntry;
+            if (!source.nameMap.TryGetValue(newItem.Name, out oldEntry))
+            {
+                continue;
+            }
             NameEntry newEntry = new NameEntry();
             newEntry.ChildCount = oldEntry.ChildCount;
             newEntry.Index = oldEntry.Index;
@@ -140,6 +144,11 @@ internal class CentralDirectory : ICentralDirectory
             NameEntry existingEntry = nameMap[renamedItem.OldName];
             UpdateDirectories(renamedItem.OldName, renamedItem.Name, renamedItem);
             nameMap.Remove(renamedItem.OldName);
+            NameEntry targetEntry;
+            if (nameMap.TryGetValue(renamedItem.Name, out targetEntry))
+            {
+                existingEntry.ChildCount = targetEntry.ChildCount;
+            }
             nameMap[renamedItem.Name] = existingEntry;
             
         }
@@ -174,6 +183,11 @@ internal class CentralDirectory : ICentralDirectory
         string fileName = item.Name;
         NameEntry entry = new NameEntry();
         entry.Index = items.Count;
+        NameEntry existingEntry;
+        if (nameMap.TryGetValue(fileName, out existingEntry))
+        {
+            entry.ChildCount = existingEntry.ChildCount;
+        }
         nameMap[fileName] = entry;
         items.Add(item);
         item.ItemNameChanged += new EventHandler(OnItemNameChanged);
@@ -376,14 +390,18 @@ internal class CentralDirectory : ICentralDirectory
     }
 
     /// <summary>
-    /// Each item's name must still be in nameMap, or the indexer throws. A new entry is made for
-    /// each item, so the old object is left unchanged.
+    /// Items marked deleted are skipped, since MarkDeleted removed their names from nameMap. A new
+    /// entry is made for each other item, so the old object is left unchanged.
     /// </summary>
     private void ReindexEntries()
     {
         for (int i = 0; i < items.Count; ++i)
         {
             ArchiveEntry item = items[i];
+            if (item.State == EntryState.Deleted)
+            {
+                continue;
+            }
             NameEntry oldEntry = nameMap[item.Name];
             NameEntry newEntry = new NameEntry();
             newEntry.ChildCount = oldEntry.ChildCount;

@@ -144,10 +144,15 @@ internal class ArchiveEntryCollection
         {
             // The key is moved only after UpdatePathInfos runs, because that call needs the old
             // key present to undo the old path's folder counts. The same PathInfo moves to the new
-            // key, so Index and ChildCount are kept.
+            // key, so Index is kept; a folder key already there gives its ChildCount.
             PathInfo item = m_pathInfos[value.OldName];
             UpdatePathInfos(value.OldName, value.Name, value);
             m_pathInfos.Remove(value.OldName);
+            PathInfo oldInfo;
+            if (m_pathInfos.TryGetValue(value.Name, out oldInfo))
+            {
+                item.ChildCount = oldInfo.ChildCount;
+            }
             m_pathInfos[value.Name] = item;
         }
     }
@@ -175,8 +180,13 @@ internal class ArchiveEntryCollection
         string fullName = value.Name;
         PathInfo info = new PathInfo();
         // The index is the slot the item is about to take. A name that is already present is
-        // repointed to the new slot.
+        // repointed to the new slot and keeps its ChildCount.
         info.Index = m_items.Count;
+        PathInfo oldInfo;
+        if (m_pathInfos.TryGetValue(fullName, out oldInfo))
+        {
+            info.ChildCount = oldInfo.ChildCount;
+        }
         m_pathInfos[fullName] = info;
         m_items.Add(value);
         value.ItemNameChanged += new EventHandler(OnItemNameChanged);

@@ -126,6 +126,27 @@ namespace ComponentPro.Zip.Tests
             }
         }
 
+        [Fact]
+        public void A_folder_entry_added_after_its_files_is_not_empty()
+        {
+            using (var dir = new TempDir())
+            {
+                using (var zip = new ComponentPro.Compression.Zip())
+                {
+                    zip.Create(dir["late.zip"]);
+                    zip.AddFileFromString("d/1.txt", "one");
+                    zip.CreateDirectory("/d");
+                    Assert.Throws<ZipException>(() => zip.DeleteDirectory("/d"));
+                }
+                using (var zip = new ComponentPro.Compression.Zip())
+                {
+                    zip.Open(dir["late.zip"]);
+                    Assert.Throws<ZipException>(() => zip.DeleteDirectory("/d"));
+                }
+                Assert.Equal(new[] { "/d", "/d/1.txt" }, Names(dir["late.zip"]));
+            }
+        }
+
         [Theory]
         [InlineData(EncryptionAlgorithm.PkzipClassic)]
         [InlineData(EncryptionAlgorithm.Aes256)]
