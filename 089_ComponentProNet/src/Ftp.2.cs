@@ -871,7 +871,7 @@ namespace ComponentPro.Net
         {
             // Arguments go in local, remote order here, the reverse of the synchronous
             // ResumeDownloadFile.
-            return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, userToken);
+            return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, userToken);
         }
         #endregion
 

@@ -824,7 +824,7 @@ namespace ComponentPro.Net
         /// </summary>
         public Task<long> ResumeDownloadFileAsync(string localPath, string remotePath, object userToken)
         {
-            return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, userToken);
+            return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, userToken);
         }
 
         /// <summary>
@@ -836,7 +836,7 @@ namespace ComponentPro.Net
         /// </summary>
         public Task<long> ResumeDownloadFileAsync(string localPath, string remotePath)
         {
-            return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, null);
+            return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, null);
         }
 
         #endregion

@@ -1154,7 +1154,7 @@ namespace ComponentPro.Net {
         public Task<long> ResumeDownloadFileAsync(String localPath, String remotePath, Object userToken) {
             // Omitting the callback routes completion through OnResumeDownloadFileCompleted, which
             // raises ResumeDownloadFileCompleted.
-            return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, userToken);
+            return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, userToken);
         }
 
         /// <summary>
@@ -1164,7 +1164,7 @@ namespace ComponentPro.Net {
         /// <param name="remotePath">The path of the remote file.</param>
         /// <returns>A <see cref="System.Threading.Tasks.Task{T}"/> object whose <see cref="System.Threading.Tasks.Task{T}.Result"/> property gets set with the total number of bytes transferred.</returns>
         public Task<long> ResumeDownloadFileAsync(String localPath, String remotePath) {
-            return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, null);
+            return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, null);
         }
 
         #endregion

@@ -1602,7 +1602,7 @@ namespace ComponentPro.Net
 		/// <seealso cref="ResumeDownloadFileCompleted"/>
 		public Task<long> ResumeDownloadFileAsync(string localPath, string remotePath, object userToken)
 		{
-			return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, userToken);
+			return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, userToken);
 		}
 
 		/// <summary>
@@ -1648,7 +1648,7 @@ namespace ComponentPro.Net
 		/// <seealso cref="ResumeDownloadFileCompleted"/>
 		public Task<long> ResumeDownloadFileAsync(string localPath, string remotePath)
 		{
-			return ResumeDownloadFileAsync(localPath, remotePath, OnResumeDownloadFileCompleted, null);
+			return ResumeDownloadFileAsync(remotePath, localPath, OnResumeDownloadFileCompleted, null);
 		}
 
 		#endregion ResumeDownloadFileAsync
