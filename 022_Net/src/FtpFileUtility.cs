@@ -1339,7 +1339,7 @@ static class FtpFileUtility
             modified = DateTime.MinValue;
         }
 
-        var isize = GetInt(a);
+        var isize = ParseSign(a);
 
         FtpFileType fileType;
         if (type == "*DIR")

@@ -1234,7 +1234,7 @@ internal static class Pal
             modTime = DateTime.MinValue;
         }
 
-        int ul = FactFileInt(sizeToken);
+        long ul = FactFileLong(sizeToken);
         FtpFileType ft;
 
         if (objectType == "*DIR")

@@ -1425,7 +1425,7 @@ internal static class FtpListingParser
         int minute;
         int second;
         System.DateTime modified;
-        int size;
+        long size;
         ComponentPro.Net.FtpFileType type;
         char[] dateSeparators = new char[] { '.', '/', '-' };
 
@@ -1516,7 +1516,7 @@ internal static class FtpListingParser
         {
             modified = System.DateTime.MinValue;
         }
-        size = ParseInt(sizeToken);
+        size = ParseLong(sizeToken);
         if (objectType == "*DIR")
         {
             type = ComponentPro.Net.FtpFileType.Directory;

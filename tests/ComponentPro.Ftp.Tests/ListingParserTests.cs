@@ -42,6 +42,14 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void As400LinesKeepSizesPastTwoGigabytes()
+        {
+            FtpFileInfo file = FtpFileInfo.Parse(Client, "QSYS        3221225472 07/23/21 10:15:00 *STMF      big.iso");
+            Assert.Equal("big.iso", file.Name);
+            Assert.Equal(3221225472L, file.Length);
+        }
+
+        [Fact]
         public void MlsdLinesAreReadByTheirFactsAndKeepLeadingBlanksOfNames()
         {
             FtpFileInfo file = FtpFileInfo.Parse(Client, "modify=20210305101112;perm=adfrw;size=77;type=file;UNIX.mode=0644;  two spaces.txt", FtpListingType.MachineProcessingList);

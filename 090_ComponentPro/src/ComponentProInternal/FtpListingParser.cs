@@ -33,9 +33,9 @@ namespace ComponentProInternal
             }
             try
             {
-                // ParseExact yields an unspecified kind, so ToLocalTime treats the value as UTC
-                // and shifts it into local time.
-                date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToLocalTime();
+                // ParseExact yields an unspecified kind; the date is kept as listed, without
+                // conversion to local time.
+                date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
             }
             catch (FormatException)
             {
@@ -386,7 +386,7 @@ namespace ComponentProInternal
             {
                 modified = DateTime.MinValue;
             }
-            int size = ParseInt(sizeText);
+            long size = ParseLong(sizeText);
             if (objectType == "*DIR")
             {
                 type = FtpFileType.Directory;
