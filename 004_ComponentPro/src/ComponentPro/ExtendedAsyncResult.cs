@@ -161,8 +161,18 @@ namespace ComponentPro
             // wait sees IsCompleted as true.
             Interlocked.Exchange(ref _isCompleted, completedSynchronously ? CompletedSynchronouslyStatus : CompletedAsynchronouslyStatus);
             Interlocked.Exchange(ref _exception, exception);
-            // Throws if the object was disposed before the worker finished.
-            _completeWaitHandle.Set();
+            // Nothing to signal if the object was disposed before the worker finished.
+            ManualResetEvent handle = _completeWaitHandle;
+            if (handle != null)
+            {
+                try
+                {
+                    handle.Set();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
         }
 
         /// <summary>

@@ -182,8 +182,18 @@ namespace ComponentPro.HtmlToPdf
             // wait sees IsCompleted as true.
             Interlocked.Exchange(ref _isCompleted, completedSynchronously ? CompletedSynchronouslyStatus : CompletedAsynchronouslyStatus);
             Interlocked.Exchange(ref _exception, exception);
-            // Throws if the object was disposed before the worker finished.
-            _completeWaitHandle.Set();
+            // Nothing to signal if the object was disposed before the worker finished.
+            ManualResetEvent handle = _completeWaitHandle;
+            if (handle != null)
+            {
+                try
+                {
+                    handle.Set();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
         }
 
         /// <summary>
@@ -232,25 +242,18 @@ namespace ComponentPro.HtmlToPdf
                         try
                         {
                             T result = function();
-                            if (asyncCallback != null)
-                            {
-                                // The callback runs before SetAsCompleted. Inside it, IsCompleted
-                                // is still false and reading Result from the same thread blocks
-                                // forever.
-                                asyncCallback(this);
-                            }
                             SetAsCompleted(null, false, result);
                         }
                         catch (Exception ex)
                         {
-                            if (asyncCallback != null)
-                            {
-                                asyncCallback(this);
-                            }
-                            // The caught exception is wrapped in an AggregateException. If the
-                            // callback itself throws in the try block, this catch also runs, so
-                            // the callback is invoked a second time.
+                            // The caught exception is wrapped in an AggregateException.
                             SetAsCompleted(new AggregateException(ex), false, default(T));
+                        }
+                        // The callback runs after SetAsCompleted, so inside it IsCompleted is
+                        // true and reading Result does not block.
+                        if (asyncCallback != null)
+                        {
+                            asyncCallback(this);
                         }
                     });
                 th.Start();
