@@ -130,7 +130,9 @@ namespace Sellaro.compact.framework.IO
 						}
 						newLookupTable[fileFullName] = info.Value;
 					}
-					_fileLookupTable = newLookupTable;
+					FileLookupTable.Clear();
+					foreach (var info in newLookupTable)
+						FileLookupTable[info.Key] = info.Value;
 				}
 			}
 		}
@@ -300,7 +302,10 @@ namespace Sellaro.compact.framework.IO
 			long bytesCopied = 0;
 			while (!item.CheckForCancellation())
 			{
-				long lengthToRead = Math.Min(item.Length - bytesCopied, DefaultBufferSize);
+				// A Length of 0 or less means unknown size and reads until the source is exhausted.
+				long lengthToRead = item.Length > 0
+					? Math.Min(item.Length - bytesCopied, DefaultBufferSize)
+					: DefaultBufferSize;
 				bytesRead = source.Read(fileBuffer, 0, (int)lengthToRead);
 				if (bytesRead == 0)
 					break;
@@ -315,7 +320,8 @@ namespace Sellaro.compact.framework.IO
 						item
 					);
 				FileSystemProgressEventArgs.RaiseEvent(e);
-				if (bytesRead < lengthToRead)
+				// A short read only means more data may follow.
+				if (item.Length > 0 && bytesCopied >= item.Length)
 					break;
 			}
 			return bytesCopied;
@@ -596,7 +602,7 @@ namespace Sellaro.compact.framework.IO
 			MemoryFileSystem clone = new MemoryFileSystem();
 			CopyMembersToAnotherSystem(clone);
 
-			clone._fileLookupTable = _fileLookupTable;
+			clone._fileLookupTable = FileLookupTable;
 
 			return clone;
 		}

@@ -21,7 +21,7 @@ namespace ComponentPro.IO
 
         /// <summary>
         /// Created lazily on first use. Every access in this class locks on the object this
-        /// returns, so replacing the table swaps the lock object as well.
+        /// returns, which a folder rename refills in place, so the lock object never changes.
         /// </summary>
         private Dictionary<string, MemoryFileInfo> FileLookupTable
         {
@@ -172,9 +172,13 @@ namespace ComponentPro.IO
                         newLookup[ fullName ] = pair.Value;
                     }
 
-                    // This swaps the table and with it the object other callers lock on. Any clone
-                    // that shared the old table keeps the old one.
-                    _fileLookupTable = newLookup;
+                    // The entries are copied back into the same table, so the object other callers
+                    // lock on, and any clone that shares it, sees the new keys.
+                    FileLookupTable.Clear();
+                    foreach( KeyValuePair<string, MemoryFileInfo> pair in newLookup )
+                    {
+                        FileLookupTable[ pair.Key ] = pair.Value;
+                    }
                 }
             }
         }
@@ -351,7 +355,7 @@ namespace ComponentPro.IO
 
         /// <summary>
         /// Copies at most the item's Length bytes, in chunks of TransferBufferSize, and returns the
-        /// byte count. It stops on cancellation, on a zero read, or on a short read.
+        /// byte count. It stops on cancellation, on a zero read, or once Length bytes are copied.
         /// </summary>
         internal static long WriteFromStreamToStreamHelper( ProgressFileItem currentProgressFileItem, Stream source, Stream destinationStream, AsyncOperation asyncOp )
         {
@@ -370,8 +374,8 @@ namespace ComponentPro.IO
             // For each chunk...
             while( !currentProgressFileItem.CheckForCancellation() )
             {
-                // Read in a packet
-                long maxBytesToRead = Math.Min( currentProgressFileItem.Length - totalBytesWritten, TransferBufferSize );
+                // Read in a packet. A Length of 0 or less means unknown size and reads until the source is exhausted.
+                long maxBytesToRead = currentProgressFileItem.Length > 0 ? Math.Min( currentProgressFileItem.Length - totalBytesWritten, TransferBufferSize ) : TransferBufferSize;
                 bytesRead = source.Read( buffer, 0, (int)maxBytesToRead );
 
                 // If packet size is zero, it means operation is complete and we break out of the while loop
@@ -387,9 +391,9 @@ namespace ComponentPro.IO
                 FileSystemProgressEventArgs fileSystemProgressEventArgs = new FileSystemProgressEventArgs( asyncOp, TransferState.Copying, totalBytesWritten, bytesRead, currentProgressFileItem );
 
                 FileSystemProgressEventArgs.RaiseEvent( fileSystemProgressEventArgs );
-                // A read that returns less than was asked for is taken as the end of the source. A
-                // stream that returns partial reads before its end would stop the copy early.
-                if( bytesRead < maxBytesToRead )
+                // A short read only means more data may follow; the loop ends once Length bytes
+                // are copied.
+                if( currentProgressFileItem.Length > 0 && totalBytesWritten >= currentProgressFileItem.Length )
                 {
                     break;
                 }
@@ -399,7 +403,7 @@ namespace ComponentPro.IO
         }
 
         /// <summary>
-        /// Unlike the helper above, a Length of 0 or less means unknown, so it reads full buffers
+        /// As in the helper above, a Length of 0 or less means unknown, so it reads full buffers
         /// until the source returns nothing. The returned count excludes any skipped source offset.
         /// </summary>
         internal static long TransferFileToStreamHelper( bool forComparison, ProgressFileItem currentProgressFileItem, Stream source, Stream destinationStream, AsyncOperation asyncOp )
@@ -743,7 +747,7 @@ namespace ComponentPro.IO
             CopyMembersToAnotherSystem( cloneFS );
 
             // The clone maintains the same lookup table...
-            cloneFS._fileLookupTable = _fileLookupTable;
+            cloneFS._fileLookupTable = FileLookupTable;
 
             return cloneFS;
         }

@@ -136,6 +136,26 @@ namespace ComponentPro.FileSystem.Tests
                 Assert.Equal("0123456789", new StreamReader(s).ReadToEnd());
         }
 
+        // A source that hands out three bytes a read, as a network stream may, and that may not know its length.
+        class Trickle : MemoryStream
+        {
+            readonly bool seekable;
+            public Trickle(string text, bool seekable) : base(Encoding.ASCII.GetBytes(text)) { this.seekable = seekable; }
+            public override bool CanSeek { get { return seekable; } }
+            public override long Length { get { if (!seekable) throw new NotSupportedException(); return base.Length; } }
+            public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, Math.Min(count, 3)); }
+        }
+
+        [Fact]
+        public void CopyFromStreamsWithShortReadsAndUnknownLengths()
+        {
+            MemoryFileSystem memory = new MemoryFileSystem();
+            Assert.Equal(10L, memory.CopyFrom(new Trickle("0123456789", true), "/known.log"));
+            Assert.Equal(10L, memory.CopyFrom(new Trickle("0123456789", false), "/unknown.log"));
+            using (Stream s = ((MemoryFileInfo)memory.GetItemInfo("/unknown.log")).OpenRead(FileShare.Read))
+                Assert.Equal("0123456789", new StreamReader(s).ReadToEnd());
+        }
+
         [Fact]
         public void Checksum()
         {

@@ -23,8 +23,8 @@ namespace ComponentPro.IO
         {
             get
             {
-                // The table is created when first used. Clone assigns the field directly, so a
-                // clone made before first use gets null and then creates its own table.
+                // The table is created when first used. Clone copies this property, so a clone
+                // made before first use shares the table created here.
                 if (fileLookupTable == null)
                     fileLookupTable = new Dictionary<string, MemoryFileInfo>();
 
@@ -67,9 +67,8 @@ namespace ComponentPro.IO
             path = NormalizePath(path);
 
             MemoryFileInfo memoryFile;
-            // Locking uses the table object itself. Because a rename can replace that object, a
-            // thread that already holds the old table's lock does not block a thread locking the
-            // new one.
+            // Locking uses the table object itself. A rename refills that same object, so every
+            // lock is taken on one table.
             lock (FileLookupTable)
             {
                 // A directory at this path is reported as not found, so this method never removes
@@ -118,14 +117,14 @@ namespace ComponentPro.IO
                 if (!this.FileLookupTable.TryGetValue(path, out memoryFile))
                     throw new FileSystemException(String.Format("File '{0}' not found.", path));
 
+                // An item already stored at newPath makes the rename fail before anything is changed.
+                if (newPath != path && FileLookupTable.ContainsKey(newPath))
+                    throw new FileSystemException(String.Format("{0} already exists", newPath));
                 // The stored name is updated before the key swap so that the object and its key
                 // agree inside the lock.
                 memoryFile.UpdateFullName(newPath);
 
                 FileLookupTable.Remove(path);
-                // Add throws if newPath is already a key. In that case the old entry has already
-                // been removed and the object renamed, so a failed rename still removes the item
-                // from its old path.
                 FileLookupTable.Add(newPath, memoryFile);
 
                 // If this item is a directory, we need to rename all the children items under it.
@@ -138,9 +137,8 @@ namespace ComponentPro.IO
                     Dictionary<string, MemoryFileInfo> newLookupTable = new Dictionary<string, MemoryFileInfo>();
 
                     // Rebuilds the whole table rather than editing it in place, because keys
-                    // cannot be changed while the dictionary is being enumerated. The rebuilt
-                    // table replaces the field, so any clone that shared the old table keeps the
-                    // old keys from here on.
+                    // cannot be changed while the dictionary is being enumerated. Its entries are
+                    // then copied back into the same instance, so a clone sharing it sees the new keys.
                     foreach (KeyValuePair<string, MemoryFileInfo> pair in this.FileLookupTable)
                     {
                         string currentPath = pair.Key;
@@ -161,7 +159,9 @@ namespace ComponentPro.IO
                         }
                         newLookupTable[currentPath] = pair.Value;
                     }
-                    this.fileLookupTable = newLookupTable;
+                    FileLookupTable.Clear();
+                    foreach (KeyValuePair<string, MemoryFileInfo> pair in newLookupTable)
+                        FileLookupTable[pair.Key] = pair.Value;
                 }
             }
         }
@@ -358,11 +358,10 @@ namespace ComponentPro.IO
             // Loop to read/write until end of file or cancelled by user.
             while (!currentProgressFileItem.CheckForCancellation())
             {
-                // The read size is capped at the bytes still expected. When the source ends early,
-                // a short read stops the loop. A Length of zero makes bytesToRead zero, so the
-                // first Read returns 0 and nothing is copied. A Length below zero gives a negative
-                // count to Read.
-                long bytesToRead = Math.Min(currentProgressFileItem.Length - totalBytesTransferred, InMemoryFileBufferSize);
+                // The read size is capped at the bytes still expected. A Length of 0 or less means
+                // unknown size and reads until the source is exhausted.
+                long bytesToRead = currentProgressFileItem.Length > 0 ?
+                    Math.Min(currentProgressFileItem.Length - totalBytesTransferred, InMemoryFileBufferSize) : InMemoryFileBufferSize;
 
                 int bytesRead = sourceStream.Read(buffer, 0, (int)bytesToRead);
                 if (bytesRead == 0)
@@ -376,10 +375,9 @@ namespace ComponentPro.IO
                     bytesRead, currentProgressFileItem);
                 FileSystemProgressEventArgs.RaiseEvent(progressArgs);
 
-                // A read shorter than requested is treated as the end of data, even if more data
-                // would come on a later read. This suits in-memory sources, which fill each
-                // request when they can.
-                if (bytesRead < bytesToRead)
+                // A short read only means more data may follow; the loop ends once Length bytes
+                // are copied.
+                if (currentProgressFileItem.Length > 0 && totalBytesTransferred >= currentProgressFileItem.Length)
                     break; // End of file.
             }
 
@@ -414,7 +412,7 @@ namespace ComponentPro.IO
             // Loop to read/write until end of file or cancelled by user.
             while (!currentProgressFileItem.CheckForCancellation())
             {
-                // Unlike the upload path, a Length of zero or less means unknown, so the copy runs
+                // As in the upload path, a Length of zero or less means unknown, so the copy runs
                 // in full buffers until the source returns 0.
                 long bytesToRead = currentProgressFileItem.Length > 0 ?
                     Math.Min(currentProgressFileItem.Length - totalBytesTransferred, InMemoryFileBufferSize) : InMemoryFileBufferSize;
@@ -779,9 +777,9 @@ namespace ComponentPro.IO
             CopyMembersToAnotherSystem(clone);
 
             // The clone shares the same dictionary instance, so items added or removed in either
-            // system are visible in both. A directory rename swaps in a new table on one side
-            // only, after which the two diverge.
-            clone.fileLookupTable = this.fileLookupTable;
+            // system are visible in both. A directory rename refills that same instance, so the
+            // two stay in step.
+            clone.fileLookupTable = this.FileLookupTable;
 
             return clone;
         }

@@ -46,8 +46,8 @@ namespace ComponentPro.IO
         string m_currentDirectory = "/";
 
         /// <summary>
-        /// Created lazily on first access. Clone shares the backing field, so the clone sees the
-        /// same entries until a folder rename on either instance replaces the table with a new one.
+        /// Created lazily on first access. Clone shares the table returned here, so the clone sees
+        /// the same entries, also after a folder rename, which refills this same table.
         /// </summary>
         LookupTable<string, MemoryFileInfo> FileLookupTable
         {
@@ -162,10 +162,12 @@ namespace ComponentPro.IO
             lock (FileLookupTable)
             {
                 MemoryFileInfo mfi;
-                // The source may be either a file or a directory. Nothing checks whether newPath
-                // is already taken, so Add throws if another item already uses that key.
+                // The source may be either a file or a directory.
                 if (!FileLookupTable.TryGetValue(path, out mfi))
                     throw new FileSystemException(String.Format("File '{0}' not found.", path));
+                // An item already stored at newPath makes the rename fail before anything is changed.
+                if (newPath != path && FileLookupTable.ContainsKey(newPath))
+                    throw new FileSystemException(String.Format("{0} already exists", newPath));
                 // The entry is re-keyed before the directory handling, so the same-key branch in
                 // the loop below finds the renamed folder under newPath rather than under path.
                 mfi.UpdateFullName(newPath);
@@ -181,8 +183,8 @@ namespace ComponentPro.IO
                     // treatment of folder renaming
                     var newDictionary = new LookupTable<string, MemoryFileInfo>();
                     // Keys cannot be changed in place while the table is being enumerated, so
-                    // every entry, whether moved or not, is copied into a new table that then
-                    // replaces the old one.
+                    // every entry, whether moved or not, is copied into a new table whose entries
+                    // are then copied back into this one.
                     foreach (KeyValuePair<string, MemoryFileInfo> file in FileLookupTable)
                     {
                         string key = file.Key;
@@ -200,10 +202,11 @@ namespace ComponentPro.IO
 
                         newDictionary[key] = file.Value;
                     }
-                    // Only the backing field is replaced. A file system created by Clone keeps its
-                    // reference to the old table, and any other thread that locked the old table
-                    // object no longer blocks work on this one.
-                    _fileLookupTable = newDictionary;
+                    // The same table instance is refilled, so a file system created by Clone and
+                    // any other thread that locks this table see the new keys.
+                    FileLookupTable.Clear();
+                    foreach (KeyValuePair<string, MemoryFileInfo> file in newDictionary)
+                        FileLookupTable[file.Key] = file.Value;
                 }
             }
         }
@@ -396,7 +399,7 @@ namespace ComponentPro.IO
 
         /// <summary>
         /// Upload loop. It writes at DestinationOffset and copies up to item.Length bytes. It ends
-        /// on cancellation, when the source returns 0 bytes, or after a short read.
+        /// on cancellation, when the source returns 0 bytes, or once Length bytes are copied.
         /// </summary>
         internal static long TransferDataFromStreamToStream(ProgressFileItem currentProgressFileItem, Stream source, Stream destinationStream, AsyncOperation asyncOp)
         {
@@ -410,10 +413,8 @@ namespace ComponentPro.IO
 
             while (!currentProgressFileItem.CheckForCancellation())
             {
-                // This version does not allow for an unknown length. If Length is 0 or less, the
-                // byte count here is 0 or negative, and Read with that count either returns 0 at
-                // once or throws.
-                long bytesToRead = Math.Min(currentProgressFileItem.Length - totalBytesRead, BufferSize);
+                // A Length of 0 or less means unknown size and reads until the source is exhausted.
+                long bytesToRead = currentProgressFileItem.Length > 0 ? Math.Min(currentProgressFileItem.Length - totalBytesRead, BufferSize) : BufferSize;
 
                 bytesRead = source.Read(buffer, 0, (int)bytesToRead);
                 if (bytesRead == 0)
@@ -430,9 +431,9 @@ namespace ComponentPro.IO
                     currentProgressFileItem
                     ));
 
-                // A read shorter than requested is taken as end of data. With the limit above,
-                // this also ends the loop exactly when Length bytes have been copied.
-                if (bytesRead < bytesToRead)
+                // A short read only means more data may follow; the loop ends once Length bytes
+                // are copied.
+                if (currentProgressFileItem.Length > 0 && totalBytesRead >= currentProgressFileItem.Length)
                     break;
             }
             return totalBytesRead;
@@ -776,8 +777,8 @@ namespace ComponentPro.IO
             CopyMembersToAnotherSystem(result);
 
             // Shares the table by reference, so items added or deleted through either instance
-            // show in both, until a folder rename replaces one instance's table.
-            result._fileLookupTable = this._fileLookupTable;
+            // show in both, also after a folder rename, which refills the shared table.
+            result._fileLookupTable = this.FileLookupTable;
             return result;
         }
 

@@ -52,8 +52,7 @@ namespace ComponentPro.IO
         FileInfoTable<string, MemoryFileInfo> fileLookupTable;
         /// <summary>
         /// The table is created lazily, and every reader and writer locks on the instance returned
-        /// here. RenameSync can replace the field with a new table, so a caller that locked the old
-        /// instance may be working on a table that is no longer current.
+        /// here. RenameSync refills this same instance, so every lock is taken on one table.
         /// </summary>
         FileInfoTable<string, MemoryFileInfo> FileLookupTable
         {
@@ -167,9 +166,13 @@ namespace ComponentPro.IO
                         }
                         newTable[key] = f.Value;
                     }
-                    // The field is written directly because the property getter would only return
-                    // the old instance.
-                    fileLookupTable = newTable;
+                    // The entries are then copied back into the same instance, so every lock and
+                    // every clone keeps working on one table.
+                    FileLookupTable.Clear();
+                    foreach (var f in newTable)
+                    {
+                        FileLookupTable.Set(f.Key, f.Value);
+                    }
                 }
             }
         }
@@ -348,8 +351,9 @@ namespace ComponentPro.IO
             while (!currentProgressFileItem.CheckForCancellation())
             {
                 // Each read is capped at the bytes still expected. For example, Length 40000 gives
-                // reads of 16384, 16384 and then 7232.
-                long bytesToRead = Math.Min(currentProgressFileItem.Length - totalTransferred, TransferBufferSize);
+                // reads of 16384, 16384 and then 7232. A Length of 0 or less means unknown size and
+                // reads until the source is exhausted.
+                long bytesToRead = (currentProgressFileItem.Length > 0 ? Math.Min(currentProgressFileItem.Length - totalTransferred, TransferBufferSize) : TransferBufferSize);
                 nBytesRead = inputStream.Read(copyBuffer, 0, (int)bytesToRead);
                 if (nBytesRead == 0)
                 {
@@ -363,9 +367,9 @@ namespace ComponentPro.IO
                 FileSystemProgressEventArgs args = new FileSystemProgressEventArgs(asyncOp, TransferState.Copying, totalTransferred, nBytesRead, currentProgressFileItem);
                 FileSystemProgressEventArgs.RaiseEvent(args);
 
-                // A short read is treated as the end of the input, so the loop stops without
-                // issuing another read.
-                if (nBytesRead < bytesToRead)
+                // A short read only means more data may follow; the loop ends once Length bytes
+                // are copied.
+                if (currentProgressFileItem.Length > 0 && totalTransferred >= currentProgressFileItem.Length)
                 {
                     break;
                 }
@@ -689,7 +693,7 @@ namespace ComponentPro.IO
             CopyMembersToAnotherSystem(newFileSystem);
             // The clone shares the same table instance, so both systems see each other's files and
             // locking on either locks the same object.
-            newFileSystem.fileLookupTable = fileLookupTable; 
+            newFileSystem.fileLookupTable = FileLookupTable; 
             return newFileSystem;
         }
 

@@ -26,9 +26,8 @@ namespace ComponentPro.IO
 		Dictionary<string, CustomMemoryFileInfo> _fileLookupTable;
 
 		protected Dictionary<string, CustomMemoryFileInfo> FileLookupTable {
-			// Created lazily on first access. RenameSync replaces the field with a rebuilt table,
-			// so code that locks the old instance and code that locks the new one do not exclude
-			// each other during the swap.
+			// Created lazily on first access. RenameSync refills this same instance, so every
+			// lock is taken on one table.
 			get {
 				if(_fileLookupTable == null){
 					_fileLookupTable = new Dictionary<string, CustomMemoryFileInfo>();
@@ -127,8 +126,9 @@ namespace ComponentPro.IO
 				CustomMemoryFileInfo file;
 				if(!FileLookupTable.TryGetValue(path, out file)) 
 					throw new FileSystemException(string.Format("{0} not found", path));
-				// Add throws if newPath already exists. The rename then fails with the item
-				// already renamed in memory and its old key already removed.
+				// An item already stored at newPath makes the rename fail before anything is changed.
+				if(newPath != path && FileLookupTable.ContainsKey(newPath))
+					throw new FileSystemException(string.Format("{0} already exists", newPath));
 				file.UpdateFullName(newPath);
 				FileLookupTable.Remove(path);
 				FileLookupTable.Add(newPath, file);
@@ -152,8 +152,10 @@ namespace ComponentPro.IO
 						newTable[k] = pair.Value;
 					}
 					// A new dictionary is built because keys cannot be changed while the table is
-					// being enumerated.
-					_fileLookupTable = newTable;
+					// being enumerated. Its entries are then copied back into the same instance.
+					FileLookupTable.Clear();
+					foreach (KeyValuePair<string, CustomMemoryFileInfo> pair in newTable)
+						FileLookupTable[pair.Key] = pair.Value;
 				}
 			}
 		}
@@ -336,7 +338,7 @@ namespace ComponentPro.IO
 		/// <summary>
 		/// Copies at most currentProgressFileItem.Length bytes in BufferSize chunks. For example,
 		/// Length 20000 reads 16384 bytes and then 3616. The loop stops on cancellation, on end of
-		/// source, or on a short read.
+		/// source, or once Length bytes are copied.
 		/// </summary>
 		internal static long StreamToFile(ProgressFileItem currentProgressFileItem, Stream source, Stream s, AsyncOperation asyncOp)
 		{
@@ -348,9 +350,10 @@ namespace ComponentPro.IO
 			int chunk;
 			long total = 0;
 			while (!currentProgressFileItem.CheckForCancellation()) {
-				// If Length is 0 or smaller than total, maxLength is not positive. Read then gets
-				// a count of 0 and returns nothing, or throws on a negative count.
-				long maxLength = Math.Min(currentProgressFileItem.Length - total, BufferSize);
+				// A Length of 0 or less means unknown size and reads until the source is exhausted.
+				long maxLength = currentProgressFileItem.Length > 0
+					? Math.Min(currentProgressFileItem.Length - total, BufferSize)
+					: BufferSize;
 				chunk = source.Read(buf, 0, (int)maxLength);
 				if (chunk == 0)
 					break;
@@ -359,9 +362,8 @@ namespace ComponentPro.IO
 
 				FileSystemProgressEventArgs e = new FileSystemProgressEventArgs(asyncOp, TransferState.UploadingData, total, chunk, currentProgressFileItem);
 				FileSystemProgressEventArgs.RaiseEvent(e);
-				// A read shorter than requested is taken as end of data, so a source that returns
-				// partial reads before its end is cut short.
-				if (chunk < maxLength) break;
+				// The loop ends once Length bytes are copied; a short read only means more data may follow.
+				if (currentProgressFileItem.Length > 0 && total >= currentProgressFileItem.Length) break;
 			}
 
 			return total;
@@ -671,7 +673,7 @@ namespace ComponentPro.IO
 			CopyMembersToAnotherSystem(fs);
 			// The clone shares the same dictionary, so items created or deleted through either
 			// instance show in both. Only the lock on that shared instance orders their changes.
-			fs._fileLookupTable = this._fileLookupTable;
+			fs._fileLookupTable = this.FileLookupTable;
 			return fs;
 		}
 
