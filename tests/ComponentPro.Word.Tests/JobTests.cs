@@ -14,7 +14,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The Word jobs of issue #25, each called as its sample (077, 116, 117, 118, 122, 123, 125, 127, 128) calls the
+    // The Word jobs, each called as its sample (077, 116, 117, 118, 122, 123, 125, 127, 128) calls the
     // library, on the samples' data (build/SampleFramework/WordCommonData), with LibreOffice (and msoffcrypto-tool for
     // the encrypted .doc) reading what the unit wrote. Not here: saving as PDF (118's list names it; part 113).
     public class JobTests : IDisposable
