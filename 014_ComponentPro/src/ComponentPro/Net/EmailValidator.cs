@@ -32,7 +32,7 @@ namespace ComponentPro.Net {
         /// <summary>
         /// Set when the current operation has to be cancelled.
         /// </summary>
-        internal bool c_ZCC;
+        internal bool AbortRequested;
 
         /// <summary>
         /// Occurs after an email is validated.
@@ -111,7 +111,7 @@ namespace ComponentPro.Net {
         public void Cancel() {
             // This only sets the flag. Loops and stages check it between steps, and a running
             // network call finishes first.
-            c_ZCC = true;
+            AbortRequested = true;
         }
 
         #endregion Declares
@@ -431,7 +431,7 @@ namespace ComponentPro.Net {
                     // Stopped is shared: a cancel or error on one thread makes all the others
                     // leave after their current address.
                     while (!state.Stopped) {
-                        if (c_ZCC) {
+                        if (AbortRequested) {
                             throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                         }
                         
@@ -520,7 +520,7 @@ namespace ComponentPro.Net {
         private void StartThreads(int threads, EntryProvider provider, object list, object columnIndex, bool asynchronous) {
             // The cancel flag is cleared before the arguments are checked, so a call that throws
             // here still discards an earlier Cancel.
-            c_ZCC = false;
+            AbortRequested = false;
 
             if (list == null) {
                 throw new ArgumentNullException("list");
@@ -1001,7 +1001,7 @@ namespace ComponentPro.Net {
         /// Validates a single email address up to the configured validation level.
         /// </summary>
         private ValidationLevel ValidateEmail(int total, ref int processed, int index, string emailAddress, IDataReader reader, DataRow row, int threadId, AsyncOperation operation) {
-            c_ZCC = false;
+            AbortRequested = false;
 
             EmailValidatingEventArgs validatingArgs = new EmailValidatingEventArgs(operation, threadId, total, processed, index, emailAddress, reader, row);
             OnEmailValidating(validatingArgs);
@@ -1089,7 +1089,7 @@ namespace ComponentPro.Net {
                     if (valid && ValidationLevel != ValidationLevel.Lists) {
                         // Cancellation is checked before each network step, and an abort is
                         // reported as this address's error.
-                        if (c_ZCC) {
+                        if (AbortRequested) {
                             throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                         }
 
@@ -1109,7 +1109,7 @@ namespace ComponentPro.Net {
                         // Without mail exchange records, the domain host itself is tried as the
                         // SMTP server. The address stays invalid unless that connection succeeds.
                         if (records == null || records.Length == 0) {
-                            if (c_ZCC) {
+                            if (AbortRequested) {
                                 throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                             }
 
@@ -1120,7 +1120,7 @@ namespace ComponentPro.Net {
                             // A null session means the connection attempt failed.
                             hostSession = smtpChecker.Connect(threadId, host, logger, operation);
 
-                            if (c_ZCC) {
+                            if (AbortRequested) {
                                 throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                             }
 
@@ -1150,7 +1150,7 @@ namespace ComponentPro.Net {
                                 Log(threadId, string.Format(null, LocalizationSettings.ConnectionToFailedString, host), false, operation);
                             }
                         } else {
-                            if (c_ZCC) {
+                            if (AbortRequested) {
                                 throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                             }
 
@@ -1165,7 +1165,7 @@ namespace ComponentPro.Net {
                                 // the first server that accepts a connection is used; see the
                                 // break below.
                                 foreach (MailExchangeRecord record in records) {
-                                    if (c_ZCC) {
+                                    if (AbortRequested) {
                                         throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                                     }
 
@@ -1174,7 +1174,7 @@ namespace ComponentPro.Net {
                                     SmtpMailboxChecker smtpChecker = new SmtpMailboxChecker(this, _smtpHeloDomain, _smtpFromEmail, _smtpPort, _smtpTimeout, _deepMailboxCheck);
                                     exchangeSession = smtpChecker.Connect(threadId, record.ExchangeName, logger, operation);
 
-                                    if (c_ZCC) {
+                                    if (AbortRequested) {
                                         throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                                     }
 
@@ -1319,7 +1319,7 @@ namespace ComponentPro.Net {
         /// <param name="list">The email list.</param>
         /// <param name="operation">The asynchronous operation.</param>
         private void ValidateEmailsCore(IList list, AsyncOperation operation) {
-            c_ZCC = false;
+            AbortRequested = false;
 
             if (list == null) {
                 throw new ArgumentNullException("list");
@@ -1329,7 +1329,7 @@ namespace ComponentPro.Net {
             // but still counted.
             int index = 0;
             foreach (object item in list) {
-                if (c_ZCC) {
+                if (AbortRequested) {
                     throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                 }
 
@@ -1457,7 +1457,7 @@ namespace ComponentPro.Net {
             int index = 0;
             int count = table.Rows.Count;
             foreach (DataRow row in table.Rows) {
-                if (c_ZCC) {
+                if (AbortRequested) {
                     throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                 }
 
@@ -1502,7 +1502,7 @@ namespace ComponentPro.Net {
         /// <param name="fieldName">The email field name.</param>
         /// <param name="operation">The asynchronous operation.</param>
         private void ValidateEmailsCore(IDataReader reader, string fieldName, AsyncOperation operation) {
-            c_ZCC = false;
+            AbortRequested = false;
 
             int fieldIndex;
             if (!string.IsNullOrEmpty(fieldName)) {
@@ -1520,7 +1520,7 @@ namespace ComponentPro.Net {
 
             // Data reader rows have no known total, so each address is validated with -1 counters.
             while (reader.Read()) {
-                if (c_ZCC) {
+                if (AbortRequested) {
                     throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
                 }
 

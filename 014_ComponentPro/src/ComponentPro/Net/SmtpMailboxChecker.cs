@@ -54,7 +54,7 @@ namespace ComponentPro.Net
 		public ProxySocket Connect(int threadIndex, string host, ValidatorLogCallback log, AsyncOperation asyncOperation)
 		{
 			// check for abort
-			if (_validator.c_ZCC)
+			if (_validator.AbortRequested)
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
 
 			// create a socket
@@ -134,7 +134,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		private SmtpResponse SendCommand(AsyncOperation asyncOperation, int threadIndex, System.Text.Encoding encoding, ProxySocket socket, ValidatorLogCallback log, string command)
 		{
-			if (_validator.c_ZCC)
+			if (_validator.AbortRequested)
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
 
 			log(threadIndex, command, false, asyncOperation);
@@ -195,7 +195,7 @@ namespace ComponentPro.Net
 
             while (!result.IsCompleted)
             {
-                if (_validator.c_ZCC)
+                if (_validator.AbortRequested)
                     throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationAborted);
 
                 // A timeout of zero or less waits without limit, though an abort still ends the
