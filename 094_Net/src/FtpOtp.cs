@@ -13,9 +13,9 @@ namespace ComponentPro.Security.Cryptography
 }
 
 /// <summary>The hash service of a one-time-password login, for the algorithm its challenge names.</summary>
-internal sealed class c_he
+internal sealed class FtpOtp
 {
-    public c_he(HashingAlgorithmId algorithm)
+    public FtpOtp(HashingAlgorithmId algorithm)
     {
         Algorithm = algorithm;
     }

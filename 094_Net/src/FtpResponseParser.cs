@@ -152,7 +152,7 @@ sealed partial class FtpResponseParser {
    /// Expects a 331 reply such as "Response to otp-md5 499 seed", giving the hash service, the
    /// sequence and the seed; any other form returns null.
    /// </summary>
-   public static string ParseOtpChallenge(FtpResponse response, out c_he cryptoService, out int sequence) {
+   public static string ParseOtpChallenge(FtpResponse response, out FtpOtp cryptoService, out int sequence) {
       cryptoService = null;
       sequence = 0;
       var responseTag = "Response to otp-";
@@ -165,10 +165,10 @@ sealed partial class FtpResponseParser {
       }
       switch (items[0]) {
       case "md4":
-         cryptoService = new c_he(HashingAlgorithmId.Md4);
+         cryptoService = new FtpOtp(HashingAlgorithmId.Md4);
          break;
       case "md5":
-         cryptoService = new c_he(HashingAlgorithmId.Md5);
+         cryptoService = new FtpOtp(HashingAlgorithmId.Md5);
          break;
       default:
          return null;

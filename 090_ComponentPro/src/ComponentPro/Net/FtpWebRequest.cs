@@ -21,7 +21,7 @@ namespace ComponentPro.Net {
 		Uri m_uri;
 		int m_timeout;
 		Ftp m_ftp = null;
-		c_UO m_request = null;
+		WebRequestAsyncResult m_request = null;
 		FtpSecurityMode m_security;
 
 		event CommandResponseEventHandler _CommandResponse;
@@ -67,7 +67,7 @@ namespace ComponentPro.Net {
 			set {m_option = value;}
 		}
 
-		internal SslConfig c_SBD {
+		internal SslConfig SslConfig {
 			get { return m_sslConfig; }
 			set {
 				if (value == null)
@@ -335,8 +335,8 @@ namespace ComponentPro.Net {
 			}
 			// The asynchronous work calls the synchronous method, so the same checks and cleanup
 			// apply.
-			m_request = new c_UO (() => { return GetRequestStream (); }, callback, state);
-			m_request.c_WUA ();
+			m_request = new WebRequestAsyncResult (() => { return GetRequestStream (); }, callback, state);
+			m_request.Start ();
 			return m_request;
 		}
 
@@ -353,13 +353,13 @@ namespace ComponentPro.Net {
 		/// method on this class.</exception><exception cref="WebException">An error
 		/// occurred while attempting to communicate with the FTP server.</exception>
 		public override Stream EndGetRequestStream (IAsyncResult asyncResult) {
-			var request = asyncResult as c_UO;
+			var request = asyncResult as WebRequestAsyncResult;
 			if (request == null || m_request != request)
 				throw new ArgumentException (string.Format ("The IAsyncResult object supplied to End{0} was not returned from"
 					+ " the corresponding Begin{0} method on this class.", "GetRequestStream"));
 
 			// Returns either the stream or the exception thrown by the worker.
-			var result = c_UO.c_EQA (request);
+			var result = WebRequestAsyncResult.GetResult (request);
 			lock (this) {
 				// Both are cleared so the request can start another operation.
 				m_request = null;
@@ -369,7 +369,7 @@ namespace ComponentPro.Net {
 			var error = result as Exception;
 			if (error != null) {
 				if (error is FtpException)
-					throw ((FtpException)error).c_S4C ();
+					throw ((FtpException)error).ToWebException ();
 				throw new WebException ("Asynchronous call exception.", error, WebExceptionStatus.RequestCanceled, null);
 			}
 
@@ -404,7 +404,7 @@ namespace ComponentPro.Net {
 				s = m_ftp.GetUploadStream (m_uri.PathAndQuery);
 				return new FtpWebRequestStream (s, m_ftp);
 			} catch (FtpException ex) {
-				throw ex.c_S4C ();
+				throw ex.ToWebException ();
 			} catch (Exception ex) {
 				throw new WebException (ex.Message, ex, WebExceptionStatus.ConnectFailure, null);
 			}
@@ -438,8 +438,8 @@ namespace ComponentPro.Net {
 				if (m_request != null || m_ftp != null)
 					throw new InvalidOperationException ("Cannot do another operation because the Ftp object is locked by another operation which is still in progress.");
 			}
-			m_request = new c_UO (() => { return GetResponse (); }, callback, state);
-			m_request.c_WUA ();
+			m_request = new WebRequestAsyncResult (() => { return GetResponse (); }, callback, state);
+			m_request.Start ();
 			return m_request;
 		}
 
@@ -456,12 +456,12 @@ namespace ComponentPro.Net {
 		/// class.</exception><exception cref="WebException">An error occurred while
 		/// attempting to communicate with the FTP server.</exception>
 		public override WebResponse EndGetResponse (IAsyncResult asyncResult) {
-			var request = asyncResult as c_UO;
+			var request = asyncResult as WebRequestAsyncResult;
 			if (request == null || m_request != request)
 				throw new ArgumentException (string.Format ("The IAsyncResult object supplied to End{0} was not returned from"
 					+ " the corresponding Begin{0} method on this class.", "GetResponse"));
 
-			var result = c_UO.c_EQA (request);
+			var result = WebRequestAsyncResult.GetResult (request);
 			lock (this) {
 				m_request = null;
 				m_ftp = null;
@@ -470,7 +470,7 @@ namespace ComponentPro.Net {
 			var error = result as Exception;
 			if (error != null) {
 				if (error is FtpException)
-					throw ((FtpException)error).c_S4C ();
+					throw ((FtpException)error).ToWebException ();
 				throw new WebException ("Asynchronous call exception.", error, WebExceptionStatus.RequestCanceled, null);
 			}
 
@@ -513,7 +513,7 @@ namespace ComponentPro.Net {
 				s = m_ftp.GetDownloadStream (m_uri.PathAndQuery.Replace ("%20", " "));
 				return new FtpWebResponse (new FtpWebRequestStream (s, m_ftp), m_uri);
 			} catch (FtpException ex) {
-				throw ex.c_S4C ();
+				throw ex.ToWebException ();
 			} catch (Exception ex) {
 				throw new WebException (ex.Message, ex, WebExceptionStatus.ConnectFailure, null);
 			}
@@ -621,7 +621,7 @@ namespace ComponentPro.Net {
 			try {
 				return m_stream.Read (buffer, offset, count);
 			} catch (FtpException e) {
-				throw e.c_S4C ();
+				throw e.ToWebException ();
 			}
 		}
 
@@ -629,7 +629,7 @@ namespace ComponentPro.Net {
 			try {
 				m_stream.Write (buffer, offset, count);
 			} catch (FtpException e) {
-				throw e.c_S4C ();
+				throw e.ToWebException ();
 			}
 		}
 
@@ -671,7 +671,7 @@ namespace ComponentPro.Net {
 				try {
 					m_stream.Close ();
 				} catch (FtpException e) {
-					throw e.c_S4C ();
+					throw e.ToWebException ();
 				}
 			} finally {
 				// Disconnect runs even if closing the inner stream throws, so the control

@@ -74,7 +74,7 @@ namespace ComponentPro.Net
 		}
 
 		internal FtpException(SocketException socketException, FtpExceptionStatus status)
-			: this(global::c_eq.c_78fbe83b(socketException), socketException, status)
+			: this(global::SocketErrorMessage.GetSocketExceptionMessage(socketException), socketException, status)
 		{
 		}
 

@@ -164,21 +164,21 @@ namespace ComponentPro.Net
     internal class c_OF : EventArgs { }
 
     /// <summary>FtpWebRequest's asynchronous call: runs the work on a pool thread, then calls the callback.</summary>
-    internal class c_UO : IAsyncResult
+    internal class WebRequestAsyncResult : IAsyncResult
     {
         readonly Func<object> work;
         readonly AsyncCallback callback;
         readonly System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
         object result;
 
-        public c_UO(Func<object> work, AsyncCallback callback, object state) { this.work = work; this.callback = callback; AsyncState = state; }
+        public WebRequestAsyncResult(Func<object> work, AsyncCallback callback, object state) { this.work = work; this.callback = callback; AsyncState = state; }
         public object AsyncState { get; private set; }
         public System.Threading.WaitHandle AsyncWaitHandle { get { return done; } }
         public bool CompletedSynchronously { get { return false; } }
         public bool IsCompleted { get; private set; }
 
         /// <summary>Starts the work.</summary>
-        public void c_WUA()
+        public void Start()
         {
             System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
@@ -192,7 +192,7 @@ namespace ComponentPro.Net
         }
 
         /// <summary>Waits for the work; its result, or the exception it threw.</summary>
-        public static object c_EQA(c_UO request)
+        public static object GetResult(WebRequestAsyncResult request)
         {
             request.done.WaitOne();
             return request.result;
@@ -202,7 +202,7 @@ namespace ComponentPro.Net
     static class FtpExceptionWeb
     {
         /// <summary>The WebException FtpWebRequest throws for an FTP error.</summary>
-        internal static System.Net.WebException c_S4C(this FtpException e)
+        internal static System.Net.WebException ToWebException(this FtpException e)
         {
             return new System.Net.WebException(e.Message, e, e.Status == FtpExceptionStatus.ProtocolError ? System.Net.WebExceptionStatus.ProtocolError
                 : e.Status == FtpExceptionStatus.ConnectionFailed ? System.Net.WebExceptionStatus.ConnectFailure : System.Net.WebExceptionStatus.UnknownError, null);
