@@ -156,7 +156,7 @@ internal class AesCipher : EntryCipher
         System.Array.Copy(input, inputOffset, array, 0, count);
         // Encrypt first, then feed the ciphertext to the HMAC, so the code covers the stored
         // bytes.
-        this.cipher.c_b698cbcf(array, array, count);
+        this.cipher.Encrypt(array, array, count);
         System.Array.Copy(array, 0, output, outputOffset, count);
         this.hmac.TransformBlock(array, 0, count, output, outputOffset);
         return count;
@@ -169,7 +169,7 @@ internal class AesCipher : EntryCipher
         this.hmac.TransformBlock(input, inputOffset, count, output, outputOffset);
         byte[] array = new byte[count];
         System.Array.Copy(output, outputOffset, array, 0, count);
-        this.cipher.c_988fc7cc(array, array, count);
+        this.cipher.Decrypt(array, array, count);
         System.Array.Copy(array, 0, output, outputOffset, count);
         return count;
     }

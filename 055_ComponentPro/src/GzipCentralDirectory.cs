@@ -2,16 +2,16 @@
 /// Holds the entry headers read from one stream and writes them back, each followed by an 8-byte
 /// trailer.
 /// </summary>
-internal class c_en : ComponentPro.Compression.CentralDirectory
+internal class GzipCentralDirectory : ComponentPro.Compression.CentralDirectory
 {
-    readonly c_l ZipReader;
+    readonly GzipHeaderReader ZipReader;
     readonly int m_Encoding;
     ArchiveEntryCollection _ItemsArray;
     ArchiveEntryCollection _ItemsArrayBackup;
-    public c_en(System.IO.Stream readStream)
+    public GzipCentralDirectory(System.IO.Stream readStream)
     {
         m_Encoding = ComponentPro.Compression.ArchiverBase.DefaultOemCodePage;
-        ZipReader = new c_l(readStream, m_Encoding);
+        ZipReader = new GzipHeaderReader(readStream, m_Encoding);
         ItemsArray = new ComponentPro.Compression.ItemsCollection();
         ItemsArrayBackup = new ComponentPro.Compression.ItemsCollection();
     }
@@ -27,7 +27,7 @@ internal class c_en : ComponentPro.Compression.CentralDirectory
     }
     public override void EnsureCentralDirectoryRead()
     {
-        c_em ItemToRead = new c_em();
+        GzipEntry ItemToRead = new GzipEntry();
         ZipReader.ReadHeaderFromFile(ref ItemToRead);
         ItemsArray.Add(ItemToRead);
     }
@@ -35,19 +35,19 @@ internal class c_en : ComponentPro.Compression.CentralDirectory
     {
         for (int xCounter = 0; xCounter < ItemsArray.Count; ++xCounter)
         {
-            ReadLocalFileDataForCurrentItem(((c_em)ItemsArray[xCounter]).DestinationStream, xCounter);
+            ReadLocalFileDataForCurrentItem(((GzipEntry)ItemsArray[xCounter]).DestinationStream, xCounter);
         }
     }
     public override void WriteCentralDirectory(System.IO.Stream destinationStream)
     {
         for (int xCounter = 0; xCounter < ItemsArray.Count; ++xCounter)
         {
-            ReadLocalFileDataForCurrentItem(((c_em)ItemsArray[xCounter]).DestinationStream, xCounter);
+            ReadLocalFileDataForCurrentItem(((GzipEntry)ItemsArray[xCounter]).DestinationStream, xCounter);
         }
     }
     private void ReadLocalFileDataForCurrentItem( System.IO.Stream destinationStream, int currentElement)
     {
-        c_em currentZippedItem = (c_em)ItemsArray[currentElement];
+        GzipEntry currentZippedItem = (GzipEntry)ItemsArray[currentElement];
 
         // The destination must support seeking. The header is rewritten in place at the entry's
         // offset, then the compressed data is skipped.
@@ -62,7 +62,7 @@ internal class c_en : ComponentPro.Compression.CentralDirectory
 
         System.IO.BinaryWriter bw = new System.IO.BinaryWriter( new System.IO.MemoryStream(advancedEncryptionCode));
         // Trailer: CRC-32, then the uncompressed size modulo 2^32, both little-endian, which is
-        // what c_l reads from the last 8 bytes. E.g. a size of 0x140000000 is stored as
+        // what GzipHeaderReader reads from the last 8 bytes. E.g. a size of 0x140000000 is stored as
         // 0x40000000.
         bw.Write(currentZippedItem.Crc32);
         bw.Write((uint)(currentZippedItem.UncompressedSize % 0x100000000));

@@ -2,7 +2,7 @@
 /// Entry record with a self-written header. Bits in m_byNumber gate the optional parts after the
 /// fixed fields: bit 2 extra field, bit 3 name, bit 4 comment, bit 1 a trailing two-byte checksum.
 /// </summary>
-internal class c_em : ComponentPro.Compression.CentralDirectoryItem
+internal class GzipEntry : ComponentPro.Compression.CentralDirectoryItem
 {
     readonly int m_Encoding;
     private string m_strName = string.Empty;
@@ -31,12 +31,12 @@ internal class c_em : ComponentPro.Compression.CentralDirectoryItem
     /// <summary>
     /// Clean runs first, so the bit byte starts at zero with bits 3 and 4 clear.
     /// </summary>
-    public c_em()
+    public GzipEntry()
     {
         Clear();
         m_Encoding = ComponentPro.Compression.ArchiverBase.DefaultOemCodePage;
     }
-    public c_em(string name) : this()
+    public GzipEntry(string name) : this()
     {
         Name = name;
     }
@@ -97,7 +97,7 @@ internal class c_em : ComponentPro.Compression.CentralDirectoryItem
         // old name. The Comment, Name and NeedToStoreHeaderCRC setters re-derive bits 4, 3 and 1
         // after m_byNumber is copied. DestinationStream is shared with the original, and
         // ItemNameChanged handlers are not carried over.
-        c_em zde = new c_em { m_byCompressionMode = m_byCompressionMode, m_byNumber = m_byNumber, CompressionMethod=CompressionMethod, m_byEncryptionMode = m_byEncryptionMode, ExtraFieldLenToRead=ExtraFieldLenToRead, Comment=Comment, m_tsUnknown = m_tsUnknown,ExtraFieldData= (byte[])ExtraFieldData.Clone(), CompressedSize=CompressedSize, Crc32= Crc32, Name = Name, m_strOldName= m_strOldName, IsModified= IsModified, StreamPosition = StreamPosition, NeedDestroyStream= NeedDestroyStream, UncompressedSize = UncompressedSize, RelativeLocalHeaderOffset = RelativeLocalHeaderOffset, LastFileModificationTime = LastFileModificationTime, ExternalAttributes = ExternalAttributes, DestinationStream = DestinationStream, NeedToDestroyDestinationStream = NeedToDestroyDestinationStream, NeedToStoreHeaderCRC= NeedToStoreHeaderCRC, OemEncoding = OemEncoding };
+        GzipEntry zde = new GzipEntry { m_byCompressionMode = m_byCompressionMode, m_byNumber = m_byNumber, CompressionMethod=CompressionMethod, m_byEncryptionMode = m_byEncryptionMode, ExtraFieldLenToRead=ExtraFieldLenToRead, Comment=Comment, m_tsUnknown = m_tsUnknown,ExtraFieldData= (byte[])ExtraFieldData.Clone(), CompressedSize=CompressedSize, Crc32= Crc32, Name = Name, m_strOldName= m_strOldName, IsModified= IsModified, StreamPosition = StreamPosition, NeedDestroyStream= NeedDestroyStream, UncompressedSize = UncompressedSize, RelativeLocalHeaderOffset = RelativeLocalHeaderOffset, LastFileModificationTime = LastFileModificationTime, ExternalAttributes = ExternalAttributes, DestinationStream = DestinationStream, NeedToDestroyDestinationStream = NeedToDestroyDestinationStream, NeedToStoreHeaderCRC= NeedToStoreHeaderCRC, OemEncoding = OemEncoding };
         return zde;
     }
     public string OldSystemFileName
@@ -234,7 +234,7 @@ internal class c_em : ComponentPro.Compression.CentralDirectoryItem
         // MemoryStream therefore throws when the code page needs more bytes than that.
         byte[] LocalHeader = new byte[GetLocalFileHeaderSize()];
         System.IO.BinaryWriter bw = new System.IO.BinaryWriter(new System.IO.MemoryStream(LocalHeader));
-        // The order must match UpdateLocalHeaderCRC. Optional parts follow the bit order c_l reads
+        // The order must match UpdateLocalHeaderCRC. Optional parts follow the bit order GzipHeaderReader reads
         // them in: 2, 3, 4, then 1. The fixed fields written here total 10 bytes.
         bw.Write(m_byZipVersion);
         bw.Write(m_byHostOS);

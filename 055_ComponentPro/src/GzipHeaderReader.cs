@@ -1,8 +1,8 @@
-internal class c_l
+internal class GzipHeaderReader
 {
     readonly System.IO.Stream ZipStream;
     readonly int _Encoding;
-    public c_l(System.IO.Stream stream, int encoding)
+    public GzipHeaderReader(System.IO.Stream stream, int encoding)
     {
         ZipStream = stream;
         _Encoding = encoding;
@@ -11,7 +11,7 @@ internal class c_l
     /// Reads the fixed fields, then the optional parts in the writer's bit order: extra field,
     /// name, comment, checksum. The stream must be seekable and report its Length.
     /// </summary>
-    public void ReadHeaderFromFile(ref c_em m_CurrentFile)
+    public void ReadHeaderFromFile(ref GzipEntry m_CurrentFile)
     {
         byte[] Header = new byte[ComponentPro.Compression.GzipFileHeader.GetArchiveItemEntrySize1()];
         int uCurrentBytesRead;
@@ -56,7 +56,7 @@ internal class c_l
         m_CurrentFile.UncompressedSize = ((long)Header[7] << 24) + (Header[6] << 16) + (Header[5] << 8) + Header[4];
         ZipStream.Position = currentPosition;
     }
-    void ReadExtraFieldFromFile(ref c_em m_CurrentFile)
+    void ReadExtraFieldFromFile(ref GzipEntry m_CurrentFile)
     {
         byte[] sBuffer = new byte[2];
         int uCurrentBytesRead;
@@ -69,7 +69,7 @@ internal class c_l
             throw new ComponentPro.Compression.ZipException("Read from stream failed.");
         m_CurrentFile.ExtraFieldData = (byte[])sBuffer2.Clone();
     }
-    void ReadItemNameFromFile(ref c_em m_CurrentFile)
+    void ReadItemNameFromFile(ref GzipEntry m_CurrentFile)
     {
         // Each byte is decoded on its own, so names round-trip only in single-byte code pages.
         byte[] buffer = new byte[1];
@@ -86,7 +86,7 @@ internal class c_l
         // Backslashes become '/'; the terminating zero byte is consumed but not kept.
         m_CurrentFile.Name = bufferNameBuilder.Replace('\\', '/').ToString();
     }
-    void ReadCommentFromFile(ref c_em m_CurrentFile)
+    void ReadCommentFromFile(ref GzipEntry m_CurrentFile)
     {
         byte[] buffer = new byte[1];
         m_CurrentFile.Comment = string.Empty;
@@ -101,7 +101,7 @@ internal class c_l
         }
         while (buffer[0] != 0);
     }
-    void ReadLocalExtraFieldVersionFromFile(ref c_em m_CurrentFile)
+    void ReadLocalExtraFieldVersionFromFile(ref GzipEntry m_CurrentFile)
     {
         byte[] sBuffer = new byte[2];
         int uCurrentBytesRead;

@@ -87,7 +87,7 @@ namespace ComponentPro.Compression
             this.m_centralDirectory.ItemsArray[itemsPos].WriteLocalHeader(existingStream, 0);
             // The size comes from the backup copy of the item, which describes the data as it sits
             // in the old archive stream.
-            long length = ((c_em)this.m_centralDirectory.ItemsArrayBackup[itemsBackupPos]).CompressedSize;
+            long length = ((GzipEntry)this.m_centralDirectory.ItemsArrayBackup[itemsBackupPos]).CompressedSize;
             length += 8; // the CRC32 and size.
 
             #region Savings progress...
@@ -106,7 +106,7 @@ namespace ComponentPro.Compression
         {
             if (index >= this.m_centralDirectory.ItemsArray.Count)
                 return 0;
-            c_em itemToCheck = (c_em)this.m_centralDirectory.ItemsArray[index];
+            GzipEntry itemToCheck = (GzipEntry)this.m_centralDirectory.ItemsArray[index];
             if (itemToCheck.DestinationStream == null)
                 return 0;
 
@@ -140,7 +140,7 @@ namespace ComponentPro.Compression
                 this._toCompressOutLength = bufferSize;
             }
 
-            CompressionEngine dsc = new DeflateEngine(c_de.a, (byte)this.CompressionLevel, false, baseProgressItem, false);
+            CompressionEngine dsc = new DeflateEngine(InitializationMode.a, (byte)this.CompressionLevel, false, baseProgressItem, false);
             // Reading always restarts at the beginning of the buffered stream.
             bufferedStream.Seek(0, System.IO.SeekOrigin.Begin);
             // An empty input still gets one pass, so the member holds the final empty deflate block.
@@ -186,16 +186,16 @@ namespace ComponentPro.Compression
                 totalAmount = totalAmount + thisCompressOut;
             }
 
-            ((c_em)newItem).CompressedSize = totalAmount;
+            ((GzipEntry)newItem).CompressedSize = totalAmount;
             // UncompressedSize is the full input length even if the loop stopped early. The CRC
             // stored next is complemented, which completes a CRC32 that began from all ones.
             newItem.UncompressedSize = totalLength;
-            ((c_em)newItem).Crc32 = ~newCrc;
+            ((GzipEntry)newItem).Crc32 = ~newCrc;
         }
 
         internal override CentralDirectory ReadCentralDirectory(System.IO.Stream stream, bool isComment)
         {
-            return new c_en(stream);
+            return new GzipCentralDirectory(stream);
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace ComponentPro.Compression
         internal void AfterAddInternal(CentralDirectoryItem itemDetails)
         {
             int baseItemPos = GetBackupIndex(itemDetails);
-            c_em cdh = (c_em)this.m_centralDirectory.ItemsArrayBackup[baseItemPos];
+            GzipEntry cdh = (GzipEntry)this.m_centralDirectory.ItemsArrayBackup[baseItemPos];
             // GetTempFileName creates an empty file, and FileMode.Create below truncates and
             // reuses it.
             cdh.TempLocalHeaderFile = System.IO.Path.GetTempFileName();
@@ -220,7 +220,7 @@ namespace ComponentPro.Compression
         /// </summary>
         internal override void BackupArchive(int itemPos, ref string archiveItemPath, ref System.IO.Stream archiveItemStream)
         {
-            c_em origItem = (c_em)this.m_centralDirectory.ItemsArrayBackup[itemPos];
+            GzipEntry origItem = (GzipEntry)this.m_centralDirectory.ItemsArrayBackup[itemPos];
             if ((!origItem.DestinationStream.CanRead) &&
                 (!string.IsNullOrEmpty(origItem.TempLocalHeaderFile)) &&
                 (((FileSystem)DiskFileSystem.Default).FileExists(origItem.TempLocalHeaderFile)))
@@ -249,7 +249,7 @@ namespace ComponentPro.Compression
         /// </summary>
         internal override void CopyUnchangedItem(int itemPos, Stream archiveStream, long position, Stream stream)
         {
-            c_em itemToAdd = (c_em)this.m_centralDirectory.ItemsArray[itemPos];
+            GzipEntry itemToAdd = (GzipEntry)this.m_centralDirectory.ItemsArray[itemPos];
 
             bool destinationStreamNeedsDestroy = itemToAdd.NeedToDestroyDestinationStream;
             // Captured before the base call, so the stream owned on entry is the one closed
@@ -278,7 +278,7 @@ namespace ComponentPro.Compression
 
         internal override bool WriteModifiedItem(int itemPos, Stream archiveStream, ref TransferConfirmNextActions lastAction, FileSystemTransferStatistics transferStats)
         {
-            c_em itemToRestore = (c_em)this.m_centralDirectory.ItemsArray[itemPos];
+            GzipEntry itemToRestore = (GzipEntry)this.m_centralDirectory.ItemsArray[itemPos];
             // reopen the stream before calling items restart since this function depends on the container stream not the items stream.
             if (itemToRestore.DestinationStream == null)
             {
@@ -305,7 +305,7 @@ namespace ComponentPro.Compression
                 {
                     for (int i = 0; i < this.m_centralDirectory.ItemsArray.Count; i++)
                     {
-                        c_em item = (c_em)this.m_centralDirectory.ItemsArray[i];
+                        GzipEntry item = (GzipEntry)this.m_centralDirectory.ItemsArray[i];
                         if (item.NeedToDestroyDestinationStream)
                             item.DestinationStream.Close();
                     }
@@ -325,7 +325,7 @@ namespace ComponentPro.Compression
                 if (this.m_centralDirectory != null)
                     for (int i = 0; i < this.m_centralDirectory.ItemsArray.Count; i++)
                     {
-                        c_em item = (c_em)this.m_centralDirectory.ItemsArray[i];
+                        GzipEntry item = (GzipEntry)this.m_centralDirectory.ItemsArray[i];
                         if (item.DestinationStream != null && item.NeedToDestroyDestinationStream)
                             item.DestinationStream.Close();
                     }
@@ -345,7 +345,7 @@ namespace ComponentPro.Compression
 
         internal override void InitializeItem(CentralDirectoryItem item, bool directory)
         {
-            c_em cdh = (c_em)item;
+            GzipEntry cdh = (GzipEntry)item;
             cdh.Clear();
             cdh.IsModified = true;
             cdh.CompressionMethod = ZipDefinitions.DEFLATE;
@@ -417,12 +417,12 @@ namespace ComponentPro.Compression
             else
                 this.m_centralDirectory.ItemsArray[i].Name = eventArgs.ArchiveItemName;
 
-            ((c_em)this.m_centralDirectory.ItemsArray[i]).AddToCropMode(Compression.ItemCropMode.Path);
+            ((GzipEntry)this.m_centralDirectory.ItemsArray[i]).AddToCropMode(Compression.ItemCropMode.Path);
         }
 
         internal override CentralDirectoryItem CreateCentralDirectoryItem()
         {
-            return new c_em();
+            return new GzipEntry();
         }
 
         internal override ArchiveItem CreateArchiveItem()
@@ -454,7 +454,7 @@ namespace ComponentPro.Compression
         {
             ValidatePath(archiveItemPath, "archiveItemPath");
 
-            c_em zdh = (c_em)this.GetCentralDirItem(archiveItemPath);
+            GzipEntry zdh = (GzipEntry)this.GetCentralDirItem(archiveItemPath);
             if(zdh==null)
                 throw new FileSystemItemNotFoundException(this, archiveItemPath, true);
 
@@ -724,7 +724,7 @@ namespace ComponentPro.Compression
         protected internal override void SetLastWriteTimeSync(string path, DateTime lastWriteTime, System.ComponentModel.AsyncOperation asyncOp)
         {
             this.CheckOpened();
-            c_em cdh = (c_em)this.GetCentralDirItem(path);
+            GzipEntry cdh = (GzipEntry)this.GetCentralDirItem(path);
             if (cdh == null)
                 throw new FileSystemItemNotFoundException(path);
 

@@ -14,7 +14,7 @@ namespace ComponentPro.Compression
         {
             // The "as" cast makes entries that are not gzip headers skip the stream cleanup and go
             // straight to base removal.
-            c_em cdh = this[index] as c_em;
+            GzipEntry cdh = this[index] as GzipEntry;
             // Close destination file stream if opened for this item
             if (cdh != null && cdh.NeedToDestroyDestinationStream)
             {

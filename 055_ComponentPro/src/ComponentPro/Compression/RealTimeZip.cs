@@ -1267,7 +1267,7 @@ namespace ComponentPro.Compression
             byte[] writeBuf1 = new byte[(long)(1.1 * bufferSize)];
 
             CompressionEngine compressor = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod,
-                item.CompressionMode, c_de.a, true, currentProgressFileItem, false);
+                item.CompressionMode, InitializationMode.a, true, currentProgressFileItem, false);
 
             EntryCipher encryptTransform = null;
             if (isEncrypted)
@@ -1680,7 +1680,7 @@ namespace ComponentPro.Compression
             if (!item.DecodeBit(DataDescriptorFlagBit) || item.ActualCompressionMethod != 0)
             {
                 CompressionEngine decompressor = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod,
-                    item.CompressionMode, c_de.b, true, progressFileItem, false);
+                    item.CompressionMode, InitializationMode.b, true, progressFileItem, false);
                 decompressor.OnDecompressedBufferReady += new CompressionEngine.DecompressedBufferReadyHandler(OnDecompressedBufferReady);
                 try
                 {

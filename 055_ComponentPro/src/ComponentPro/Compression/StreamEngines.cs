@@ -16,7 +16,7 @@ namespace ComponentPro.Compression
 		/// <summary>
 		/// CompressionMethod.None ignores mode, level and rawInflate.
 		/// </summary>
-		public static CompressionEngine Create( CompressionMethod method, byte level, c_de mode, bool rawInflate, ProgressFileItem progressItem, bool option )
+		public static CompressionEngine Create( CompressionMethod method, byte level, InitializationMode mode, bool rawInflate, ProgressFileItem progressItem, bool option )
 		{
 			switch( method )
 			{
@@ -42,46 +42,46 @@ namespace ComponentPro.Compression
     internal class DeflateEngine : CompressionEngine
 	{
 		private bool initialized;
-		private readonly c_de mode;
+		private readonly InitializationMode mode;
 		private readonly byte level;
-		private readonly c_dh stream = new c_dh();
+		private readonly ZLibEnvironment stream = new ZLibEnvironment();
 
-		public DeflateEngine(c_de engineMode, byte compressionLevel, bool rawInflate, ProgressFileItem progressItem, bool option ) : base(progressItem, option)
+		public DeflateEngine(InitializationMode engineMode, byte compressionLevel, bool rawInflate, ProgressFileItem progressItem, bool option ) : base(progressItem, option)
         {			
 			initialized=true;
 
-			if(engineMode==c_de.a)
+			if(engineMode==InitializationMode.a)
 			{
 				stream.set_next_out(null);
 				stream.set_avail_out(0);
 				stream.set_total_out(0);
 				try
 				{
-					if(stream.get_dstate()==null) stream.c_7951bcc2(compressionLevel);
+					if(stream.get_dstate()==null) stream.DeflateInit(compressionLevel);
 					else if(stream.get_dstate().get_level()!=compressionLevel)
 					{						
-						stream.c_722d2b25();
-						stream.c_7951bcc2(compressionLevel);
+						stream.DeflateEnd();
+						stream.DeflateInit(compressionLevel);
 					}
-					else stream.get_dstate().c_2b8ce7a2(stream);
-				}catch{ stream.c_722d2b25(); throw; }
-				mode=c_de.a;			
+					else stream.get_dstate().DeflateReset(stream);
+				}catch{ stream.DeflateEnd(); throw; }
+				mode=InitializationMode.a;			
 			}
 			else
 			{
 				stream.set_next_out(null);
 				stream.set_avail_out(0);
 				stream.set_total_out(0);
-				stream.c_9b4aebd3();
-				mode=c_de.b;
+				stream.InflateInit();
+				mode=InitializationMode.b;
 			}
 			level=compressionLevel;			
-			if(rawInflate==true) stream.c_9b4aebd3(-15);
+			if(rawInflate==true) stream.InflateInit(-15);
 		}
 
 		public override bool Compress(uint totalLength,long length,bool isLast, byte[] input, ref long outputLength, ref byte[] output)
 		{
-			if(initialized==false || mode!=c_de.a) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
+			if(initialized==false || mode!=InitializationMode.a) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
 			long startTotalOut=0;
 			// Room for the worst case: input plus a tenth plus 12 bytes, rounded up to a multiple
@@ -99,10 +99,10 @@ namespace ComponentPro.Compression
 			// shorter block, or the last one, finishes the stream with FlushType.Finish.
 			if(length!=totalLength || isLast)
 			{
-				if (stream.c_c4625bb2(FlushType.Finish) < 0)
+				if (stream.Deflate(FlushType.Finish) < 0)
 					return false;
 			}
-			else if (stream.c_c4625bb2(FlushType.SyncFlush) < 0)
+			else if (stream.Deflate(FlushType.SyncFlush) < 0)
 				return false;
 
 			// A zero outputLength on entry marks the first block. Its output starts with a
@@ -123,7 +123,7 @@ namespace ComponentPro.Compression
 
 		public override bool Decompress(long position, int length, bool isLast, byte[] input, out long written)
 		{
-			if(initialized==false || mode!=c_de.b) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
+			if(initialized==false || mode!=InitializationMode.b) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
 			written=0;
 			if(length<=0) return false;
@@ -154,7 +154,7 @@ namespace ComponentPro.Compression
 				stream.set_next_out_index(0);
 				while(true)
 				{
-					int err = stream.c_c5695d1f(FlushType.NoFlush);
+					int err = stream.Inflate(FlushType.NoFlush);
 					// -5 is taken as no further progress and ends the call as success. Any other
 					// negative result is a failure.
 					if(err<0 && err!=-5) return false;
@@ -171,13 +171,13 @@ namespace ComponentPro.Compression
 					stream.set_next_out_index(0);
 					stream.set_avail_out(stream.get_next_out().Length);
 				}//while
-			}catch{ stream.c_94145a36(); throw; }
+			}catch{ stream.InflateEnd(); throw; }
 			return true;
 		}
 
 		public override bool Decompress(long position, int length, ref byte[] input, out long written, out bool endReached)
 		{
-			if(initialized==false || mode!=c_de.b) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
+			if(initialized==false || mode!=InitializationMode.b) throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
 			written=0;
 			endReached=false;
@@ -194,7 +194,7 @@ namespace ComponentPro.Compression
 				stream.set_next_out_index(0);
 				while(true)
 				{
-					int err = stream.c_c5695d1f(FlushType.NoFlush);
+					int err = stream.Inflate(FlushType.NoFlush);
 					if(err<0 && err!=-5) return false;
 					if(err==-5)
 					{
@@ -225,7 +225,7 @@ namespace ComponentPro.Compression
 					stream.set_next_out_index(0);
 					stream.set_avail_out(stream.get_next_out().Length);
 				}//while
-			}catch{ stream.c_94145a36(); throw; }
+			}catch{ stream.InflateEnd(); throw; }
 			return true;
 		}
 
@@ -234,7 +234,7 @@ namespace ComponentPro.Compression
 		{
 			// Only decompression has stream state to end. A compressing engine is just marked
 			// closed.
-			if(mode==c_de.b) stream.c_94145a36();
+			if(mode==InitializationMode.b) stream.InflateEnd();
 			initialized=false;
 		}
 
@@ -270,7 +270,7 @@ namespace ComponentPro.Compression
 	{
 		private bool initialized = false;
 		private byte level;
-		private c_de mode;
+		private InitializationMode mode;
         private c_ds? decompressor;
 		private c_dt? compressor;
         private MemoryStream? outputBuffer;
@@ -278,12 +278,12 @@ namespace ComponentPro.Compression
         private const int BufferSize = 0x00000800;
 		private byte[] buffer = new byte[BufferSize];
 
-		public BZip2Engine(c_de engineMode,byte compressionLevel, ProgressFileItem progressItem, bool option) : base(progressItem, option)
+		public BZip2Engine(InitializationMode engineMode,byte compressionLevel, ProgressFileItem progressItem, bool option) : base(progressItem, option)
         {
             initialized = true;
             mode = engineMode;
             level = compressionLevel;
-            if (engineMode == c_de.a)
+            if (engineMode == InitializationMode.a)
             {
                 outputBuffer = new();
 				// The two magic bytes go into the output here, ahead of anything c_dt writes. The
@@ -298,7 +298,7 @@ namespace ComponentPro.Compression
 
 		public override bool Compress(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
         {
-            if (initialized == false || mode != c_de.a)
+            if (initialized == false || mode != InitializationMode.a)
                 throw new ZipException("Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation);
 
             MemoryStream ms = new MemoryStream(input, 0, (int)length);
@@ -327,7 +327,7 @@ namespace ComponentPro.Compression
 		public override bool Decompress(long position, int length, bool isLast, byte[] input, out long written)
         {
 			written=0;
-			if(initialized==false || mode!=c_de.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
+			if(initialized==false || mode!=InitializationMode.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
             if (decompressor == null)
             {
                 // The first chunk starts with the two magic bytes, which are skipped, so length
@@ -372,7 +372,7 @@ namespace ComponentPro.Compression
         {
 			long consumed=0;
 			written=0;
-			if(initialized==false || mode!=c_de.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
+			if(initialized==false || mode!=InitializationMode.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 			if(decompressor==null)
 			{
 				inputBuffer.Write(input, 2, length-2);
@@ -465,13 +465,13 @@ namespace ComponentPro.Compression
 	{
 		private bool initialized = false;
 		private byte level;
-		private c_de mode;
+		private InitializationMode mode;
 		private int memorySize;
 		private int modelOrder;
 		private c_dm restorationMethod;
 		private MemoryStream? inputBuffer;
 
-		public PpmdEngine(c_de engineMode,byte compressionLevel, ProgressFileItem progressItem, bool option ) : base(progressItem, option)
+		public PpmdEngine(InitializationMode engineMode,byte compressionLevel, ProgressFileItem progressItem, bool option ) : base(progressItem, option)
         {
             initialized = true;
             mode = engineMode;
@@ -479,13 +479,13 @@ namespace ComponentPro.Compression
             modelOrder = 8;
             memorySize = 50;
             restorationMethod = c_dm.a;
-            if (engineMode == c_de.a)
+            if (engineMode == InitializationMode.a)
                 c_di.c_a15dad3c(memorySize);
 		}
 
 		public override bool Compress(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
         {
-            if (initialized == false || mode != c_de.a)
+            if (initialized == false || mode != InitializationMode.a)
                 throw new ZipException("Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation);
 
             MemoryStream ms = new MemoryStream();
@@ -521,7 +521,7 @@ namespace ComponentPro.Compression
 		public override bool Decompress(long position, int length, bool isLast, byte[] input, out long written)
         {
 			written=0;
-			if(initialized==false || mode!=c_de.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
+			if(initialized==false || mode!=InitializationMode.b)  throw new ZipException( "Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation );
 
 			if(inputBuffer==null)
 			{
@@ -563,7 +563,7 @@ namespace ComponentPro.Compression
 		public override bool Decompress(long position, int length, ref byte[] input, out long written, out bool endReached)
         {
             written = 0;
-            if (initialized == false || mode != c_de.b)
+            if (initialized == false || mode != InitializationMode.b)
                 throw new ZipException("Compression engine is not initialized.", ZipExceptionStatus.InvalidOperation);
 
 			if(inputBuffer==null)

@@ -268,7 +268,7 @@ namespace ComponentPro.Compression
             }
             var item = (ZipEntry)fileItem;
             var comp = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod, item.CompressionMode,
-                c_de.a, false, progressFileInfo, false);
+                InitializationMode.a, false, progressFileInfo, false);
             if (usingEncryption)
             {
                 // ignore crc if wrapped with WinZip AES
@@ -464,7 +464,7 @@ namespace ComponentPro.Compression
 
             block = new byte[0x100002];
             var comp = CompressionEngineFactory.Create((CompressionMethod)item.ActualCompressionMethod, item.CompressionMode,
-                c_de.b, false, progressFileInfo, forComparison);
+                InitializationMode.b, false, progressFileInfo, forComparison);
             comp.OnDecompressedBufferReady += onCompressedBufferReady;
             try
             {

@@ -33,13 +33,13 @@ internal class c_fp
 	}
 
 	/// <summary>Encrypts count bytes of input into output.</summary>
-	public void c_b698cbcf(byte[] input, byte[] output, int count)
+	public void Encrypt(byte[] input, byte[] output, int count)
 	{
 		Transform(input, output, count);
 	}
 
 	/// <summary>Decrypts count bytes of input into output.</summary>
-	public void c_988fc7cc(byte[] input, byte[] output, int count)
+	public void Decrypt(byte[] input, byte[] output, int count)
 	{
 		Transform(input, output, count);
 	}

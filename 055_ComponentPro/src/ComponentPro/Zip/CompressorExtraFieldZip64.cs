@@ -56,7 +56,7 @@ namespace ComponentPro.Compression
 
             public static CompressorExtraFieldZip64 Deserialize(Stream stream, ZipEntry entry)
             {
-                // c_y consumes the two-byte tag before calling this, so the stream is positioned
+                // ZipExtraFieldCollection consumes the two-byte tag before calling this, so the stream is positioned
                 // at the data-size word.
                 BinaryReader binaryReader = new BinaryReader(stream);
                 ushort dataSize = binaryReader.ReadUInt16();

@@ -229,7 +229,7 @@ namespace ComponentPro.Zip
                 bw.Write(f_DiskNumber);
                 bw.Write(f_StartDiskNumber);
                 // Entry counts fit in 16 bits (at most 65535), and size and offset fit in 32 bits
-                // (at most 4294967295). Larger values need the 8-byte fields of c_ba.
+                // (at most 4294967295). Larger values need the 8-byte fields of Zip64EndOfCentralDirectoryRecord.
                 bw.Write(f_EntriesOnDisk);
                 bw.Write(f_EntriesCentralDir);
                 bw.Write(f_CentralDirSize);

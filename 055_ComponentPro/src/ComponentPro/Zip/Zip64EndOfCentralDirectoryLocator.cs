@@ -135,7 +135,7 @@ namespace ComponentPro.Zip
 
                 f_Signature = br.ReadUInt32();
                 f_StartDiskNumber = br.ReadUInt32();
-                // An 8-byte offset to the c_ba record, so that record can be found past 4 GB. It
+                // An 8-byte offset to the Zip64EndOfCentralDirectoryRecord record, so that record can be found past 4 GB. It
                 // is read as signed.
                 f_OffsetStartDirEnd = br.ReadInt64();
                 f_TotalNumberOfDisks = br.ReadUInt32();

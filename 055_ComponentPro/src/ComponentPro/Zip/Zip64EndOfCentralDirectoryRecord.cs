@@ -281,7 +281,7 @@ namespace ComponentPro.Zip
                 bw.Write(f_VersionNeededToExtract);
                 bw.Write(f_DiskNumber);
                 bw.Write(f_StartDiskNumber);
-                // Counts, size and offset are 8 bytes here, against 2 and 4 bytes in c_bb. This is
+                // Counts, size and offset are 8 bytes here, against 2 and 4 bytes in EndOfCentralDirectoryRecord. This is
                 // what lets an archive go past 65535 entries or 4 GB.
                 bw.Write(f_EntriesOnDisk);
                 bw.Write(f_EntriesCentralDir);

@@ -105,7 +105,7 @@ namespace ComponentPro.Zip
                 DateAndTime = br.ReadUInt16();
                 DateAndTime2 = br.ReadUInt16();
                 Checksum = br.ReadUInt32();
-                // Sizes are 32-bit. Larger values go in the tag-1 extra field, which c_ew reads
+                // Sizes are 32-bit. Larger values go in the tag-1 extra field, which CompressorExtraFieldZip64 reads
                 // when the entry reports 4294967295.
                 CompressedSize = br.ReadUInt32();
                 UncompressedSize = br.ReadUInt32();

@@ -807,7 +807,7 @@ namespace ComponentPro.Compression {
       // last byte of a chunk.
       buffer = new byte[1048576 + 2];
 
-      c_i decompressor = c_h.c_f8bd1bdc((CompressionMethod)entry.get_ActualCompressionMethod(), entry.get_CompressionMode(), c_de.b, false, progressItem, forComparison);
+      c_i decompressor = c_h.c_f8bd1bdc((CompressionMethod)entry.get_ActualCompressionMethod(), entry.get_CompressionMode(), InitializationMode.b, false, progressItem, forComparison);
       decompressor.add_OnDecompressedBufferReady(OnDecompressedBufferReady);
 
       try {
@@ -1362,7 +1362,7 @@ namespace ComponentPro.Compression {
         inputBuffer = new byte[blockSize]; inputBufferSize = blockSize; outputBuffer = new byte[(blockSize * 110) / 100]; outputBufferSize = blockSize;
       }
       c_et entry = (c_et)item;
-      c_i compressor = c_h.c_f8bd1bdc((CompressionMethod)entry.get_ActualCompressionMethod(), entry.get_CompressionMode(), c_de.a, false, progressItem, false);
+      c_i compressor = c_h.c_f8bd1bdc((CompressionMethod)entry.get_ActualCompressionMethod(), entry.get_CompressionMode(), InitializationMode.a, false, progressItem, false);
 
       if(encrypt) {
         if(c_bf.c_307778b9(entry.get_EncryptionAlgorithm())) {

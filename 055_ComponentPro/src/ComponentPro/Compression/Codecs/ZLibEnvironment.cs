@@ -4,7 +4,7 @@ using ICSharpCode.SharpZipLib.Zip.Compression;
 
 namespace ComponentPro.Compression
 {
-	internal class c_dh
+	internal class ZLibEnvironment
 	{
 		private Deflater deflater;
 		private Inflater inflater;
@@ -34,11 +34,11 @@ namespace ComponentPro.Compression
 		public long get_total_in() { return totalIn; }
 
 		/// <summary>The deflate state: null until deflateInit.</summary>
-		public c_dh get_dstate() { return deflater == null ? null : this; }
+		public ZLibEnvironment get_dstate() { return deflater == null ? null : this; }
 		public int get_level() { return level; }
 
 		/// <summary>deflateInit(level).</summary>
-		public int c_7951bcc2(int compressionLevel)
+		public int DeflateInit(int compressionLevel)
 		{
 			level = compressionLevel;
 			deflater = new Deflater(compressionLevel, false);
@@ -46,7 +46,7 @@ namespace ComponentPro.Compression
 		}
 
 		/// <summary>deflateReset.</summary>
-		public int c_2b8ce7a2(c_dh stream)
+		public int DeflateReset(ZLibEnvironment stream)
 		{
 			deflater.Reset();
 			totalIn = totalOut = 0;
@@ -54,16 +54,16 @@ namespace ComponentPro.Compression
 		}
 
 		/// <summary>deflateEnd.</summary>
-		public int c_722d2b25()
+		public int DeflateEnd()
 		{
 			deflater = null;
 			return ZlibConstants.Ok;
 		}
 
 		/// <summary>inflateInit; negative window bits ask for raw deflate data without the zlib header.</summary>
-		public int c_9b4aebd3() { return c_9b4aebd3(ZlibConstants.DefaultWindowBits); }
+		public int InflateInit() { return InflateInit(ZlibConstants.DefaultWindowBits); }
 
-		public int c_9b4aebd3(int windowBits)
+		public int InflateInit(int windowBits)
 		{
 			inflater = new Inflater(windowBits < 0);
 			totalIn = 0;
@@ -71,14 +71,14 @@ namespace ComponentPro.Compression
 		}
 
 		/// <summary>inflateEnd.</summary>
-		public int c_94145a36()
+		public int InflateEnd()
 		{
 			inflater = null;
 			return ZlibConstants.Ok;
 		}
 
 		/// <summary>deflate(flush).</summary>
-		public int c_c4625bb2(FlushType flush)
+		public int Deflate(FlushType flush)
 		{
 			if (deflater == null) return ZlibConstants.StreamError;
 			if (inputPending && availIn > 0)
@@ -105,7 +105,7 @@ namespace ComponentPro.Compression
 		}
 
 		/// <summary>inflate(flush).</summary>
-		public int c_c5695d1f(FlushType flush)
+		public int Inflate(FlushType flush)
 		{
 			if (inflater == null) return ZlibConstants.StreamError;
 			if (inputPending && availIn > 0 && inflater.IsNeedingInput)
