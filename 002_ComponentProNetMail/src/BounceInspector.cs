@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -51,6 +52,7 @@ namespace ComponentPro.Net.Mail
 		/// Builds the shared report regexes once for all instances. Only m_ActionRegex is checked,
 		/// so once it is set, all eight are treated as ready. The patterns expect lowercased text.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private static void CreateRegexPool()
 		{
 			if(m_ActionRegex!=null)
@@ -1241,7 +1243,7 @@ namespace ComponentPro.Net.Mail
 			if (messages == null)
 				throw new ArgumentNullException("messages");
 
-			return ComponentPro.AsyncHelper.RunAsync<BounceResultCollection>(this, callback, userState, InvokeAsyncMethod, 4, messages);
+			return ComponentPro.AsyncHelper.RunAsync<BounceResultCollection>(this, callback, userState, InvokeAsyncMethod, 4, (object)messages);
 		}
 		/// <summary>
 		/// Processes the specified messages array. The method returns
@@ -1274,7 +1276,7 @@ namespace ComponentPro.Net.Mail
 		/// </summary>
 		public Task<BounceResultCollection> ProcessMessagesAsync(string[] files, ExtendedAsyncCompletedEventHandler<BounceResultCollection> callback, object userState)
 		{
-			return ComponentPro.AsyncHelper.RunAsync<BounceResultCollection>(this, callback, userState, InvokeAsyncMethod, 2, files);
+			return ComponentPro.AsyncHelper.RunAsync<BounceResultCollection>(this, callback, userState, InvokeAsyncMethod, 2, (object)files);
 		}
 		/// <summary>
 		/// Processes the specified files array. The method returns
