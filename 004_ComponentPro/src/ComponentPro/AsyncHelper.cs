@@ -42,6 +42,8 @@ namespace ComponentPro {
                     asyncState.Operation.PostOperationCompleted(new System.Threading.SendOrPostCallback(operationState => {
                         asyncState.CompletedHandler(asyncState.Owner, eventArgs);
                     }), eventArgs);
+                } else {
+                    asyncState.Operation.OperationCompleted();
                 }
                 // Restoring happens in finally, after the task is completed, so a continuation may
                 // briefly still see this operation as current.
@@ -99,6 +101,8 @@ namespace ComponentPro {
                     asyncState.Operation.PostOperationCompleted(new System.Threading.SendOrPostCallback(operationState => {
                         asyncState.CompletedHandler(asyncState.Owner, eventArgs);
                     }), eventArgs);
+                } else {
+                    asyncState.Operation.OperationCompleted();
                 }
                 if (asyncState.Owner != null) {
                     asyncState.Owner.CurrentOperation = previousOperation;
@@ -153,6 +157,8 @@ namespace ComponentPro {
                     asyncState.Operation.PostOperationCompleted(new System.Threading.SendOrPostCallback(operationState => {
                         asyncState.CompletedHandler(asyncState.Owner, eventArgs);
                     }), eventArgs);
+                } else {
+                    asyncState.Operation.OperationCompleted();
                 }
                 if (asyncState.Owner != null) {
                     asyncState.Owner.CurrentOperation = previousOperation;
