@@ -94,7 +94,7 @@ namespace ComponentPro
 				{
 					vs.completionSource.TrySetResult(true);
 				}
-				// With no handler, nothing is posted and the operation is never completed; only
+				// With no handler, nothing is posted and the operation is completed directly; only
 				// the task reports the outcome.
 				if (vs.completed != null)
 				{
@@ -108,6 +108,10 @@ namespace ComponentPro
 						{
 							vs.completed(vs.asyncOperation, (AsyncCompletedEventArgs)operationState);
 						}, args);
+				}
+				else
+				{
+					vs.operation.OperationCompleted();
 				}
 				// Restored in finally so a throwing invoker still leaves the object's previous
 				// operation in place.
@@ -217,6 +221,10 @@ namespace ComponentPro
 							vs.completed(vs.asyncOperation, (TEventArgs)operationState);
 						}, args);
 				}
+				else
+				{
+					vs.operation.OperationCompleted();
+				}
 				if (vs.asyncOperation != null)
 					vs.asyncOperation.AsyncOperation = current;
 			}
@@ -321,6 +329,10 @@ namespace ComponentPro
 						{
 							vs.completed(vs.asyncOperation, (ExtendedAsyncCompletedEventArgs<TResult>)operationState);
 						}, args);
+				}
+				else
+				{
+					vs.operation.OperationCompleted();
 				}
 				if (vs.asyncOperation != null)
 					vs.asyncOperation.AsyncOperation = current;
