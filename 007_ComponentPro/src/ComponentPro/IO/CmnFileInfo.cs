@@ -200,12 +200,13 @@ namespace ComponentPro.IO
 		}
 
 		/// <summary>
-		/// Names come from Folder and are joined onto FullName. An empty folder gives an empty
-		/// array.
+		/// Names come from the folder this item refers to and are joined onto FullName. An empty
+		/// folder gives an empty array.
 		/// </summary>
 		public string[] GetDirectories()
 		{
-			var dirTask = this.Folder.GetFoldersAsync().AsTask<System.Collections.Generic.IReadOnlyList<StorageFolder>>();
+			this.FileIfExists();
+			var dirTask = ((StorageFolder)this.StorageItem).GetFoldersAsync().AsTask<System.Collections.Generic.IReadOnlyList<StorageFolder>>();
 			var dirList = QCore.WaitTask<System.Collections.Generic.IReadOnlyList<StorageFolder>>(dirTask);
 
 			var result = new string[dirList.Count];
@@ -219,7 +220,8 @@ namespace ComponentPro.IO
 		}
 		public string[] GetFiles()
 		{
-			var fileTask = this.Folder.GetFilesAsync().AsTask<System.Collections.Generic.IReadOnlyList<StorageFile>>();
+			this.FileIfExists();
+			var fileTask = ((StorageFolder)this.StorageItem).GetFilesAsync().AsTask<System.Collections.Generic.IReadOnlyList<StorageFile>>();
 			var fileList = QCore.WaitTask<System.Collections.Generic.IReadOnlyList<StorageFile>>(fileTask);
 
 
