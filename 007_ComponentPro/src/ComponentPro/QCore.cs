@@ -39,8 +39,8 @@ namespace ComponentPro
 		}
 
 		/// <summary>
-		/// Blocks the calling thread until the task finishes. Failures surface as
-		/// UnauthorizedAccessException.
+		/// Blocks the calling thread until the task finishes. A missing file surfaces as
+		/// FileNotFoundException; other failures surface as UnauthorizedAccessException.
 		/// </summary>
 		public static void WaitTask(Task task, bool throwIfAccessDenied)
 		{
@@ -48,8 +48,8 @@ namespace ComponentPro
 			var exp = task.Exception;
 			if (exp != null)
 			{
-				if (exp is FileNotFoundException)
-					throw exp;
+				if (exp.InnerException is FileNotFoundException)
+					throw exp.InnerException;
 				throw new UnauthorizedAccessException(exp.Message, exp);
 			}
 		}
