@@ -11,7 +11,7 @@ static class TaskWaitExtensions
 	/// </summary>
 	public static void WaitAndCheck(this Task task)
 	{
-		task.Wait();
+		((IAsyncResult)task).AsyncWaitHandle.WaitOne();
 
 		task.CheckStatus();
 	}
