@@ -238,16 +238,31 @@ namespace ComponentPro.Net
         {
             StringBuilder builder = new StringBuilder(32);
 
-            string[] tmp = address.ToString().Split('.');
-            if (tmp.Length > 0)
+            if (address.AddressFamily == AddressFamily.InterNetworkV6)
             {
-                for (int i = tmp.Length - 1; i >= 0; i--)
+                byte[] bytes = address.GetAddressBytes();
+                for (int i = bytes.Length - 1; i >= 0; i--)
                 {
-                    builder.Append(tmp[i]);
+                    builder.Append((bytes[i] & 0x0F).ToString("x"));
+                    builder.Append(".");
+                    builder.Append(((bytes[i] >> 4) & 0x0F).ToString("x"));
                     builder.Append(".");
                 }
+                builder.Append("IP6.ARPA");
             }
-            builder.Append("IN-ADDR.ARPA");
+            else
+            {
+                string[] tmp = address.ToString().Split('.');
+                if (tmp.Length > 0)
+                {
+                    for (int i = tmp.Length - 1; i >= 0; i--)
+                    {
+                        builder.Append(tmp[i]);
+                        builder.Append(".");
+                    }
+                }
+                builder.Append("IN-ADDR.ARPA");
+            }
             DnsQueryMessage query = new DnsQueryMessage(builder.ToString(), DnsRecordType.PTR, DnsQueryClass.Internet);
 
             query.OptionCode = DnsOptionCode.Query;
@@ -421,7 +436,7 @@ namespace ComponentPro.Net
             {
                 throw new ArgumentException(string.Format("Parameter '{0}' cannot be empty.", "mailDomain"));
             }
-            if (DnsServers.Count == 0)
+            if (DnsServers.Count == 0 && GetLocalDnsServers().Count == 0)
             {
                 throw new DnsException(DnsExceptionStatus.NoAvailableDnsServers);
             }
