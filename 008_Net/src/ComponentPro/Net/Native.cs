@@ -45,7 +45,7 @@ namespace ComponentPro.Net
 			for (ptr = ppQueryResults; !ptr.Equals(IntPtr.Zero); ptr = recA.pNext)		// traverse linked list
 			{
 				recA = (Win32DnsRecord)Marshal.PtrToStructure(ptr, typeof(Win32DnsRecord));
-				if ((DnsRecordType)recA.wType == DnsRecordType.MX)
+				if ((Win32DnsRecordType)recA.wType == Win32DnsRecordType.A)
 					ialist.Add(Marshal.PtrToStringAuto(recA.ip4Address));
 			}
 
