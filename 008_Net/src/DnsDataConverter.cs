@@ -101,7 +101,8 @@ internal static class DnsDataConverter
                 {
                     throw new FormatException("Invalid DNS name compression pointer.");
                 }
-                builder.Append(ReadDomainName(data, ref value, ref remaining));
+                int pointedRemaining = remaining;
+                builder.Append(ReadDomainName(data, ref value, ref pointedRemaining));
                 return builder.ToString(); //pointers always at the end
             }
             else
