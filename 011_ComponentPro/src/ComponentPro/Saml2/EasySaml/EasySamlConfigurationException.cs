@@ -41,8 +41,7 @@ namespace ComponentPro.Saml2.EasySaml
                 throw new ArgumentNullException("info");
             }
 
-            // Reads "Status" back as an int. The base class writes no such entry, so
-            // deserialization fails unless a derived or surrogate writer adds it.
+            // Reads "Status" back as an int, as EasySamlException.GetObjectData writes it.
             this.status = (EasySamlConfigurationExceptionStatus)info.GetInt32("Status");
         }
 
