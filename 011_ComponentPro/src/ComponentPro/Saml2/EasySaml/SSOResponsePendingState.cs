@@ -4,9 +4,10 @@ namespace ComponentPro.Saml2.EasySaml
     using System.Text;
 
     /// <summary>
-    /// Not marked [Serializable], but LocalSessionState holds it. BinaryFormatter throws when the
-    /// property is non-null.
+    /// Marked [Serializable] because LocalSessionState holds it and BinaryFormatter serializes it
+    /// when the property is non-null.
     /// </summary>
+    [Serializable]
     internal class SSOResponsePendingState
     {
         public SSOAction Action { get; set; }
