@@ -141,7 +141,7 @@ namespace ComponentPro.Saml2.EasySaml
             }
             catch (Exception e)
             {
-                throw new EasySamlException(string.Format("Error loading the X.509 certificate from the string {0}.", certificateString), e);
+                throw new EasySamlException("Error loading the X.509 certificate from the configured string.", e);
             }
 
             return certificate;
