@@ -555,7 +555,16 @@ namespace ComponentPro.Saml2.EasySaml
         {
             CheckLogoutRequest(httpRequest, logoutRequest, issuer, xmlContent);
 
-            ProviderSessionState.PendingResponseState.InResponseTo = logoutRequest.Id;
+            if (ProviderSessionState.PendingResponseState == null)
+            {
+                ProviderSessionState.PendingResponseState = new SSOResponsePendingState(SSOAction.Logout,
+                                                                                      _providersConfig.Partner.Name, null,
+                                                                                      logoutRequest.Id, null);
+            }
+            else
+            {
+                ProviderSessionState.PendingResponseState.InResponseTo = logoutRequest.Id;
+            }
 
             logoutReason = logoutRequest.Reason;
         }
@@ -578,8 +587,6 @@ namespace ComponentPro.Saml2.EasySaml
             {
                 CheckInResponseTo(logoutResponse.InResponseTo);
             }
-
-            logoutResponse.IsSuccess();
         }
 
         internal void CheckInResponseTo(string inResponseTo)

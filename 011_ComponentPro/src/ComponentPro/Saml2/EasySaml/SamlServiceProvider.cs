@@ -94,6 +94,10 @@ namespace ComponentPro.Saml2.EasySaml
 				else
 				{
 					ProcessResponseMessage(httpRequest, logoutResponse, signature, samlEncoding);
+					if (!logoutResponse.IsSuccess())
+					{
+						throw new EasySamlException("The logout response indicates that logout did not succeed.");
+					}
 				}
 			}
 			finally
