@@ -295,7 +295,9 @@ namespace EasySaml.Json
             Action<IJsonWriter, object> write;
             // string has an entry in s_WriteFuncs, so it is handled here before the IEnumerable
             // branch could write it as an array of chars.
-            if(s_WriteFuncs.TryGetValue(t, out write)) {
+            bool found;
+            lock (s_WriteFuncs) { found = s_WriteFuncs.TryGetValue(t, out write); }
+            if(found) {
                 write(this, o);
             }
             else if(t.IsEnum)
@@ -361,7 +363,7 @@ namespace EasySaml.Json
                     // Caches the reflected writer so the lookup runs once per type. A null result
                     // is not cached, so a type that cannot be written retries the factory each
                     // time before throwing.
-                    s_WriteFuncs[t] = x;
+                    lock (s_WriteFuncs) { s_WriteFuncs[t] = x; }
                     x(this, o);
                     return;
                 }
@@ -634,7 +636,7 @@ namespace ComponentPro.Saml.Diagnostics
         public SamlConfigurationWatcher(string configFile)
         {
             // No events are raised until Start sets EnableRaisingEvents.
-            this.watcher = new FileSystemWatcher(configFile);
+            this.watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(configFile)), Path.GetFileName(configFile));
 
             // Add event handlers.
             watcher.Changed += new FileSystemEventHandler(OnChanged);
@@ -819,6 +821,7 @@ namespace ComponentPro.Saml.Session
         ExecuteAuto
     }
 
+    [Serializable]
     class PendingResponseState
     {
         public RequestAction Action
