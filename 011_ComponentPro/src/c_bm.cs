@@ -264,7 +264,9 @@ internal class c_bm : c_l {
             var j = Nullable.GetUnderlyingType(i);
             if (j != null) i = j;
             Action<c_l, object> k;
-            if (kb.TryGetValue(i, out k)) {
+            bool found;
+            lock (kb) found = kb.TryGetValue(i, out k);
+            if (found) {
                 k(this, h);
             }
             else if (i.IsEnum) {
@@ -305,9 +307,8 @@ internal class c_bm : c_l {
             else {
                 var l = a(i);
                 if (l != null) {
-                    // The shared static table is written without a lock, so concurrent first
-                    // writes of a new type can race.
-                    kb[i] = l; // cache locally for better perf
+                    // The shared static table is written under a lock on the table itself.
+                    lock (kb) kb[i] = l; // cache locally for better perf
                     l(this, h);
                 } else
                     throw new InvalidDataException(String.Format("Don't know how to write '{0}' to json", h.GetType()));
