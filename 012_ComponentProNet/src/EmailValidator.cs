@@ -446,7 +446,7 @@ namespace ComponentPro.Net
             WorkItem item;
             string strEmailAddress;
             ValidationLevel vlReturn;
-            EmailValidatorThreadInfo tiThreadInfo;
+            bool blReported = false;
 
             try
             {
@@ -484,19 +484,37 @@ namespace ComponentPro.Net
                     }
                     else if (vlReturn == ValidationLevel.Success)
                     {
-                        state.ValidCount++;
+                        Interlocked.Increment(ref state.ValidCount);
                         intValidCount++;
                     }
 
                     // Per-thread totals go to ThreadCompleted. The shared ProcessedCount and
                     // ValidCount go to ThreadsCompleted.
                     intTotal++;
-                    state.ProcessedCount++;
+                    Interlocked.Increment(ref state.ProcessedCount);
                     // move to next record
                     state.Position ++;
                 }
 
 
+                blReported = true;
+                ReportThreadCompleted(threadId, state, intTotal, intValidCount);
+            }
+            catch (Exception e)
+            {
+                // report thread has been completed
+                if (!(e is ThreadAbortException))
+                {
+                    state.Error = e;
+                    state.Stopped = true;
+                    if (!blReported) ReportThreadCompleted(threadId, state, intTotal, intValidCount);
+                }
+            }
+        }
+
+        private void ReportThreadCompleted(int threadId, EmailValidator.WorkState state, int intTotal, int intValidCount)
+        {
+                EmailValidatorThreadInfo tiThreadInfo;
                 // The lock keeps the completion counter and ThreadInfos slots consistent, so
                 // exactly one worker sees CompletedThreads reach ThreadCount.
                 lock (state)
@@ -517,16 +535,6 @@ namespace ComponentPro.Net
                         state.CompletedEvent.Set();
                     }
                 }
-            }
-            catch (Exception e)
-            {
-                // report thread has been completed
-                if (!(e is ThreadAbortException))
-                {
-                    state.Error = e;
-                    state.Stopped = true;
-                }
-            }
         }
 		/// <summary>
 		/// Completes the BeginInvoke call for each worker. The handler travels as AsyncState so
@@ -1737,6 +1745,7 @@ namespace ComponentPro.Net
         /// </summary>
         private void ValidateEmailsCore(DataTable table, string columnName, AsyncOperation asyncOp)
         {
+            CancelRequested = false;
             int intColumnIndex;
             if (!string.IsNullOrEmpty(columnName))
             {
