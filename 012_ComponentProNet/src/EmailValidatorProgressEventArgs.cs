@@ -56,7 +56,7 @@ namespace ComponentPro.Net
 			m_threadId = threadId;
 			m_totalEmails = totalEmails;
 			// An example: a total of 50 gives 50*100/50 = 100. A total of 0 makes
-			// ProgressPercentage throw DivideByZeroException.
+			// ProgressPercentage report 100 as well.
 			m_emailsProcessed = totalEmails;
 			m_passed = passed;
 		}
@@ -123,6 +123,9 @@ namespace ComponentPro.Net
 			{
 				if(m_totalEmails==-1)
 					throw new InvalidOperationException("ProgressPercentage property is not available in this context.");
+
+				if(m_totalEmails==0)
+					return 100;
 
 				// The percentage truncates: 1 of 3 gives 33.
 				return (m_emailsProcessed*100)/m_totalEmails;
