@@ -97,12 +97,12 @@ namespace ComponentPro.Net
 			do
 			{
 				// Each read asks only for the space left, so the total can never exceed 2000. Once
-				// the buffer is full, the request is for zero bytes.
+				// the buffer is full, reading stops.
 				int count = socket.Receive(responseBuffer, numberOfBytesReceived, 2000 - numberOfBytesReceived, SocketFlags.None);
 				if (count > 0)
 					numberOfBytesReceived += count;
 			}
-			while (socket.Available > 0);
+			while (socket.Available > 0 && numberOfBytesReceived < 2000);
 
 			// interpret the received string if any data was received from the server
 			if (numberOfBytesReceived > 2)
@@ -200,9 +200,11 @@ namespace ComponentPro.Net
 			completed = WaitForCompletion(asyncResult, Owner.SmtpTimeout);
 			if (!completed)
 				throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationTimeout);
-			// If the server closes the connection, this is 0. The length passed on the next line
-			// is then -2, and GetString throws.
+			// If the server closes the connection, this is 0. A reply shorter than the CRLF
+			// counts as a failure.
 			int received = socket.EndReceive(asyncResult);
+			if (received < 2)
+				return null;
 
 			// get the smtp server's ack response
             SmtpValidatorResponse response = new SmtpValidatorResponse(encoding.GetString(buffer, 0, received - 2));	// remove crlf
