@@ -176,7 +176,7 @@ namespace ComponentPro.Net
             OnMessageLogging(logEventArgs);
             // The transcript keeps growing across addresses and runs. Only the SmtpTranscript
             // setter replaces it.
-            this.smtpTranscript.Append(message);
+            lock (this.smtpTranscript) this.smtpTranscript.Append(message);
 
             if (logger != null) logger.Write(message);
         }
@@ -191,10 +191,13 @@ namespace ComponentPro.Net
             // re-enabled may clear it at once.
             if (!useMailExchangeRecordCache) return;
 
-            if (DateTime.Now.Subtract(lastMailExchangeRecordCacheChecking).Minutes >= mailExchangeRecordCacheTimeout.Minutes)
+            lock (mailExchangeRecordsCache)
             {
-                mailExchangeRecordsCache.Clear();    
-                lastMailExchangeRecordCacheChecking = DateTime.Now;
+                if (DateTime.Now.Subtract(lastMailExchangeRecordCacheChecking) >= mailExchangeRecordCacheTimeout)
+                {
+                    mailExchangeRecordsCache.Clear();    
+                    lastMailExchangeRecordCacheChecking = DateTime.Now;
+                }
             }
         }
 
@@ -207,7 +210,7 @@ namespace ComponentPro.Net
         /// </summary>
         public static void ClearDnsCache()
         {
-            mailExchangeRecordsCache.Clear();
+            lock (mailExchangeRecordsCache) mailExchangeRecordsCache.Clear();
         }
 
         #endregion
@@ -393,18 +396,18 @@ namespace ComponentPro.Net
                             parameters.threadStopped = true;
                         else if (result == ValidationLevel.Success) 
                         {
-                            parameters.totalLiveEmail++;
+                            Interlocked.Increment(ref parameters.totalLiveEmail);
                             totalLiveEmail++;
                         }
 
                         totalValidated++;
-                        parameters.lastTotalValidated++;
+                        Interlocked.Increment(ref parameters.lastTotalValidated);
                     }
 
                     // Advanced for every item taken, including blank ones. lastTotalValidated and
                     // the local counter count only non-blank addresses that were actually
                     // validated.
-                    parameters.totalValidated++;
+                    Interlocked.Increment(ref parameters.totalValidated);
                 }
             }
             catch (Exception ex)
@@ -569,9 +572,9 @@ namespace ComponentPro.Net
                 dataRow = emailIndex >= rows.Count ? null : rows[parameters.emailIndex++];
             }
 
-            // For data tables, userState carries the boxed column index chosen by the caller. A
-            // cell that is not a string fails this cast.
-            return new EmailValidator.EmailData(total, emailIndex, dataRow != null ? (string)dataRow[(int)parameters.userState] : null, dataRow);
+            // For data tables, userState carries the boxed column index chosen by the caller. The
+            // cell is converted to text, so an empty cell gives a blank entry that is skipped.
+            return new EmailValidator.EmailData(total, emailIndex, dataRow != null ? dataRow[(int)parameters.userState].ToString() : null, dataRow);
         }
 
         /// <summary>
@@ -920,7 +923,7 @@ namespace ComponentPro.Net
         {
             get
             {
-                return this.smtpTranscript.ToString();
+                lock (this.smtpTranscript) return this.smtpTranscript.ToString();
             }
             set
             {
@@ -1081,6 +1084,7 @@ namespace ComponentPro.Net
 
             // -1 marks a standalone call with no batch position. The event then reports 1 as the
             // count.
+            mCanceled = false;
             int totalValidated = -1;
             emailAddress = emailAddress.Trim(valuesToRemove);
             return ValidateEmail(-1, ref totalValidated, -1, emailAddress, null, null, 0, null);
@@ -1094,9 +1098,8 @@ namespace ComponentPro.Net
         /// </summary>
         private ValidationLevel ValidateEmail(int totalRows, ref int totalValidated, int rows, string email, IDataReader dataReader, DataRow dataRow, int threadId, AsyncOperation asyncOp)
         {
-            // Resets the shared cancel flag at the start of every address, so a Cancel only
-            // affects the address currently being checked, or the loop check that follows it.
-            mCanceled = false;
+            // The shared cancel flag is cleared when a run starts, not per address, so a Cancel
+            // reaches every thread of the run.
             
             EmailValidatingEventArgs e = new EmailValidatingEventArgs(asyncOp, threadId, totalRows, totalValidated, rows, email, dataReader, dataRow);
             OnEmailValidating(e);
@@ -1304,6 +1307,7 @@ namespace ComponentPro.Net
 
                                     if (conn != null)
                                     {
+                                        result = true;
                                         OnProgress(new EmailValidatorProgressEventArgs(asyncOp, threadId, totalRows, totalValidated, rows, email, dataReader, dataRow, ValidationLevel.SmtpConnection, true));
 
                                         if (ValidationLevel > ValidationLevel.SmtpConnection)
@@ -1315,8 +1319,7 @@ namespace ComponentPro.Net
                                             if (helperConn.CheckRecipient(asyncOp, conn, email, msgLogging, threadId))
                                             {
                                                 // Reaching the connection without a mailbox check
-                                                // leaves result as it was, which is true from the
-                                                // list stage.
+                                                // leaves result true, as set on connecting.
                                                 result = true;
                                                 msgLogging(threadId, string.Format(LocalizationSettings.MailboxValidString, email), false, asyncOp);
                                             }
@@ -1541,6 +1544,7 @@ namespace ComponentPro.Net
                 if (columnIndex == - 1) throw new EmailValidatorException(EmailValidatorExceptionStatus.DataTableNoDataColumn);
             }
 
+            mCanceled = false;
             int j = 0;
             int total = validateDataTable.Rows.Count;
 
@@ -1586,8 +1590,8 @@ namespace ComponentPro.Net
 
         private void ValidateEmails(IDataReader validateDataReader, string emailFieldName, AsyncOperation asyncOp)
         {
-            // Only the reader and list paths clear the flag at entry. The data table path relies
-            // on ValidateEmail clearing it per address.
+            // Every batch path clears the flag at entry, so a Cancel from an earlier run does not
+            // stop this one.
             mCanceled = false;
 
             int index;
@@ -1665,24 +1669,32 @@ namespace ComponentPro.Net
                 // A placeholder entry with null records marks the domain as known but not yet
                 // resolved. Only a non-null answer is served from the cache, so a null result is
                 // looked up again next time.
-                if (mailExchangeRecordsCache[domain] == null)
+                lock (mailExchangeRecordsCache)
                 {
-                    // Check, add and fill are not under a lock. Concurrent threads may both
-                    // resolve the same domain.
-                    var mer = new clsMailExchangeObjectClass();
-                    mer.Name = domain;
-                    mer.MailExchangeRecords = null;
-                    mailExchangeRecordsCache.Add(mer);
+                    if (mailExchangeRecordsCache[domain] == null)
+                    {
+                        // Check and add are under the lock, but the lookup is not, so concurrent
+                        // threads may both resolve the same domain.
+                        var mer = new clsMailExchangeObjectClass();
+                        mer.Name = domain;
+                        mer.MailExchangeRecords = null;
+                        mailExchangeRecordsCache.Add(mer);
+                    }
+
+                    mers = mailExchangeRecordsCache[domain].MailExchangeRecords;
                 }
 
-                if (mailExchangeRecordsCache[domain].MailExchangeRecords == null)
+                if (mers == null)
                 {
                     mers = resolver.DnsResolveMailExchangeRecords(domain);
-                    mailExchangeRecordsCache[domain].MailExchangeRecords = mers;
-                    return mers;
+                    lock (mailExchangeRecordsCache)
+                    {
+                        var entry = mailExchangeRecordsCache[domain];
+                        if (entry != null) entry.MailExchangeRecords = mers;
+                    }
                 }
-                else
-                    return mailExchangeRecordsCache[domain].MailExchangeRecords;
+
+                return mers;
                 
             }
             else
@@ -1707,6 +1719,7 @@ namespace ComponentPro.Net
             switch ((AsyncMethod)methodId)
             {
                 case AsyncMethod.Validate:
+                    validator.mCanceled = false;
                     int totalValidated = -1;
                     // Only the single-address path trims here. The batch paths trim each entry
                     // inside their loops.
