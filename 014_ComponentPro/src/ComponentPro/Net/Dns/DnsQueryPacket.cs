@@ -157,6 +157,9 @@ namespace ComponentPro.Net.Dns
 				// exception thrown while performing query
 				Exception cachedException = null;
 
+				// true once any DNS server has answered without an error code
+				bool responseReceived = false;
+
 				// repeat until successfully query from a DNS servers OR
 				// repeat until all the DNS Servers are exhausted
 				while (dnsServersCount < _DNSServers.Count)
@@ -194,6 +197,8 @@ namespace ComponentPro.Net.Dns
 
 								// parse response obtained from this DNS server
 								_ResponsePacket = DnsMessage.Parse(packetFromServer, 0, packetFromServer.Length);
+								if (_ResponsePacket.ResponseCode == DnsResponseCode.NoError)
+									responseReceived = true;
 
 								// break out of the loop if query was successful
 								if (_ResponsePacket.HasRecord)
@@ -209,6 +214,10 @@ namespace ComponentPro.Net.Dns
 						}
 					} // end if( !dnsSelected[currentServerIndex] )
 				} // end while
+
+				// a server answered that the name exists, but has no records of the requested type
+				if (responseReceived)
+					return false;
 
 				if (cachedException != null)
 				{
