@@ -101,7 +101,8 @@ namespace ComponentPro.Net.Dns
 					size -= 2;
 					if (pointer >= start)
 						throw new InvalidDataException("Invalid compression pointer in domain name.");
-					name.Append(ReadDomainName(data, ref pointer, ref size));
+					int remaining = offset + size - pointer;
+					name.Append(ReadDomainName(data, ref pointer, ref remaining));
 					return name.ToString();
 				}
 				int length = data[offset] & 63;
