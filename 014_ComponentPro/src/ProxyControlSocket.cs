@@ -363,12 +363,18 @@ internal abstract class Socks4ControlSocketBase : ProxyBaseSocket
 			// sleeps, and this loop has no timeout of its own.
 			while (received < 8)
 			{
-				while (Available == 0)
+				while (Available == 0 && !InnerSocket.Poll(0, SelectMode.SelectRead))
 				{
 					Thread.Sleep(1);
 				}
 
-				received += InnerSocket.Receive(reply, received, 8 - received, SocketFlags.None);
+				int count = InnerSocket.Receive(reply, received, 8 - received, SocketFlags.None);
+				if (count == 0)
+				{
+					throw new ProxySocketException("Connection closed by the proxy before the full reply was received.", ProxySocketExceptionStatus.ConnectionFailed, null);
+				}
+
+				received += count;
 			}
 
 			// Status 90 means the request was granted; any other code is reported with its value.
