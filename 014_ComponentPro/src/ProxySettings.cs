@@ -496,9 +496,9 @@ internal class ProxySettings : IWebProxy
         this.AuthMethod = authMethod;
         this.Address = host;
         this.Port = port;
-        this.m_userName = userName;
-        this.m_password = password;
-        this.m_domain = domain;
+        this.UserName = userName;
+        this.Password = password;
+        this.Domain = domain;
     }
 
     public ProxySettings(ProxyType proxyType, ProxyHttpConnectAuthMethod authMethod, string host, int port, bool bypassProxyOnLocal, 
@@ -509,9 +509,9 @@ internal class ProxySettings : IWebProxy
         this.Address = host;
         this.Port = port;
         this.BypassProxyOnLocal = bypassProxyOnLocal;
-        this.m_userName = userName;
-        this.m_password = password;
-        this.m_domain = domain;
+        this.UserName = userName;
+        this.Password = password;
+        this.Domain = domain;
     }
 
     public ProxySettings(ProxyType proxyType, ProxyHttpConnectAuthMethod authMethod, string host, int port, bool bypassProxyOnLocal, 
@@ -523,9 +523,9 @@ internal class ProxySettings : IWebProxy
         this.Port = port;
         this.BypassProxyOnLocal = bypassProxyOnLocal;
         this.BypassList = bypassList;
-        this.m_userName = userName;
-        this.m_password = password;
-        this.m_domain = domain;
+        this.UserName = userName;
+        this.Password = password;
+        this.Domain = domain;
     }
 #endregion
 }
