@@ -129,6 +129,7 @@ internal abstract class c_ED {
 		} else {
 			// Other types need a public parameterless constructor for Activator.
 			q = (c_ED)Activator.CreateInstance(source.GetType());
+            q.c_LSB = source.c_LSB;
             q.c_CTB = source.c_CTB;
 			q.c_DTB = source.c_DTB;
             q.c_ZSB = source.c_ZSB;
@@ -229,11 +230,11 @@ internal abstract class c_ED {
 
 	protected void c_PUB(IAsyncResult asyncResult) {
 		WaitCallback WaitCallback = null;
-		// Only a negative timeout waits without limit. On expiry the socket is closed on a pool
+		// A timeout of 0 or below waits without limit. On expiry the socket is closed on a pool
 		// thread and a timeout is thrown.
-		if (this.timeout >= 0 && !asyncResult.AsyncWaitHandle.WaitOne(this.timeout, false)) {
+		if (this.timeout > 0 && !asyncResult.AsyncWaitHandle.WaitOne(this.timeout, false)) {
 			if (WaitCallback == null) {
-				WaitCallback = delegate(object state) { socket.Close(); };
+				WaitCallback = delegate(object state) { System.Net.Sockets.Socket s = socket; if (s != null) s.Close(); };
 			}
 			ThreadPool.QueueUserWorkItem(WaitCallback);
 			throw new ProxySocketException("An operation timed out.", ProxySocketExceptionStatus.Timeout);
