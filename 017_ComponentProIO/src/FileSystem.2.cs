@@ -41,10 +41,6 @@ namespace ComponentPro.IO
             bool retainParentFolder, MultiFileOperationOptions options,
             int maxErrorCount, bool migrate, AsyncOperation asyncOp)
         {
-            // This changes the caller's options object. Path restrictions stay off for every
-            // transfer started through this method.
-            options.PathRestrictions = PathRestrictionFlags.None;
-
             // The source intent is always created. A destination intent is created only when
             // retainParentFolder is true, and without it the per-directory skip prompt in
             // TransferFilesImpl never fires.
