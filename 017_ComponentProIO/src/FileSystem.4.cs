@@ -585,9 +585,9 @@ namespace ComponentPro.IO {
 				}
 			}
 
-			// The stream is read from its current position. Only the destination offset moves to
-			// the end of the existing data.
-			return CopyFromStream(source, 0, destSystem, destInfo, destFilePath, destLength, -1, asyncOp);
+			// Both the source offset and the destination offset move to the end of the existing
+			// data.
+			return CopyFromStream(source, destLength, destSystem, destInfo, destFilePath, destLength, -1, asyncOp);
 		}
 
 		/// <summary>
