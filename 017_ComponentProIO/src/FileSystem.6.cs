@@ -565,7 +565,7 @@ namespace ComponentPro.IO {
 
 			FileInfoCollection c;
 
-			ListDirFlags flags = (ListDirFlags)(ListDirFlags.IncludeInfo | (options.Recursive ? ListDirFlags.Recursive : 0));
+			ListDirFlags flags = ListDirFlags.IncludeInfo;
 
 			//Get list that must be synchronized
 			c = dest.ListDirectorySync(dirEntry2.OriginalPath, dirEntry2.OriginalPath, options.SearchCondition, flags, asyncOp);
