@@ -67,9 +67,9 @@ namespace ComponentPro.IO
 			// when the condition's flags include File; a directory-only condition leaves this
 			// false.
 			bool atLeastOneFilePassed = options.SearchCondition == null || (options.SearchCondition.Flags & SearchConditionFlags.File) != 0;
-			// The base directory can be renamed as a unit only when files pass the condition.
+			// The base directory can be renamed as a unit only when no search condition applies.
 			// Otherwise renaming it would also carry along entries the condition excludes.
-			options.RenameSourceBaseDirectory = options.TryRenameDirectory && (atLeastOneFilePassed);
+			options.RenameSourceBaseDirectory = options.TryRenameDirectory && (options.SearchCondition == null);
 
 			// Conflicting source and destination parameters are checked only on the copy path. A
 			// pure rename within one system skips this check.
@@ -572,9 +572,9 @@ namespace ComponentPro.IO
 		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive, ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> callback, object userState)
 		{
 			ValidatePathCanBeEmpty(directoryPath, "directoryPath");
-			// This always runs as a recursive deletion that also removes empty directories, with
-			// the base directory included.
-			return DeleteAsync(directoryPath, true, null, false, true, true, null, callback, userState);
+			// This runs as a deletion that also removes empty directories, with the base
+			// directory included, recursing only when requested.
+			return DeleteAsync(directoryPath, true, null, false, recursive, true, null, callback, userState);
 		}
 
 		public Task<FileSystemTransferStatistics> DeleteDirectoryAsync(string directoryPath, bool recursive, object userState)
