@@ -298,7 +298,13 @@ namespace ComponentPro.IO {
 
     public void Reset() {
       Stop();
+      // The options live on the statistics, so they are carried over to the new ones.
+      MultiFileOperationOptions options = TransferContext.Options;
       TransferContext.TransferStatistics = new FileSystemTransferStatistics();
+      TransferContext.TransferStatistics.GlobalTransferInfo = TransferContext;
+      TransferContext.Options = options;
+      if (multiThreads)
+        TransferContext.TransferStatistics.FileList.ItemAdded += new Action<ProgressFileItem>(OnItemAdded);
     }
 
     /// <summary>
@@ -721,9 +727,8 @@ namespace ComponentPro.IO {
         extension = null;
       } else {
         newNameWithoutExt = name.Substring(0, lastDot);
-        // The extension keeps its dot, so a pattern with "{name}{ext}" gives back the same name
-        // without a counter.
-        extension = name.Substring(lastDot);
+        // The extension is taken without its dot, since the pattern supplies the dot itself.
+        extension = name.Substring(lastDot + 1);
       }
 
       int counter = 1;
@@ -793,10 +798,6 @@ namespace ComponentPro.IO {
       FileSystem sourceFileSystem = null;
       FileSystem destFileSystem = null;
 
-      // While dealing with directories, it's important synchronize root directory item state.
-      if (item.SourceFileInfo.IsDirectory && multiThreads)
-        System.Threading.Monitor.Enter(item.tempLock);
-
       // A destination info set before this call came from the local queue and is kept in the
       // finally block.
       bool fromLocalQueue = (item.DestinationFileInfo != null);
@@ -805,6 +806,10 @@ namespace ComponentPro.IO {
       TransferOptions options = (TransferOptions)this.TransferContext.Options;
       FileSystemTransferStatistics tStatistics = this.TransferContext.TransferStatistics;
       while (true) {
+        // While dealing with directories, it's important synchronize root directory item state.
+        if (item.SourceFileInfo.IsDirectory && multiThreads)
+          System.Threading.Monitor.Enter(item.tempLock);
+
         TransferConfirmReason confReason = TransferConfirmReason.FileTransferFailed;
         try {
           if (!options.Flatten) {
