@@ -959,8 +959,11 @@ namespace ComponentPro.IO
                     if ((sourceInfo == null || sourceInfo.FileSystem.c_PCA == 0) &&
                         (destinationInfo == null || destinationInfo.FileSystem.c_PCA == 0))
                     {
-                        step.Item.Error = ex;
-                        step.Item.State = step.FailedState;
+                        if (step.Item != null)
+                        {
+                            step.Item.Error = ex;
+                            step.Item.State = step.FailedState;
+                        }
                         throw;
                     }
 
