@@ -185,6 +185,7 @@ namespace ComponentPro.IO
             sourceFileSystem.c_SCA(c_D.B, stats.c_FQA.c_JNA);//Source fs is new owner.
             if(sourceFileSystem!=destinationFileSystem)
                 destinationFileSystem.c_SCA(c_D.A, stats.c_FQA.c_JNA);
+            bool workersResumed=false;
 
             try
             {
@@ -198,7 +199,7 @@ namespace ComponentPro.IO
                 if(destinationFileSystem!=sourceFileSystem)
                     destinationFileSystem.OnProgress(prgrE);
 
-                // Returning here still runs the finally block, so the threads 0 cleanup happens
+                // Returning here still runs the finally block, so the cleanup happens
                 // even when the transfer is skipped.
                 if(prgrE.Skip)
                     return stats.c_FQA.c_JNA;
@@ -235,6 +236,7 @@ namespace ComponentPro.IO
                 stats.c_UQA=srcIsBlack;
                 stats.c_VQA=destIsBlack;
                 stats.c_FQA.c_WQA.ResumeAll();
+                workersResumed=true;
 
                 // Without waitForThreads the method returns at once, and the returned statistics
                 // keep changing until the workers finish.
@@ -252,9 +254,10 @@ namespace ComponentPro.IO
             }
             finally
             {
-                // Cleanup here happens only for the calling-thread mode. With worker threads the
-                // transfer may still be running when this method returns.
-                if(threads==0)
+                // Cleanup here happens for the calling-thread mode, and for worker mode when the
+                // workers were never resumed. Once resumed, the transfer may still be running when
+                // this method returns.
+                if(threads==0 || !workersResumed)
                     stats.c_YQA();
             }
         }
@@ -352,7 +355,7 @@ namespace ComponentPro.IO
 
             // No owner instance is passed because the method is static, so completion reaches only
             // the supplied callback.
-            return c_RU.c_WHA<FileSystemTransferStatistics>(null, callback, userState, new c_NA(c_LHA), 0, new object[] { sourceFileSystem, sourceBaseDirectoryPath, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options });
+            return c_RU.c_WHA<FileSystemTransferStatistics>(null, callback, userState, new c_NA(c_LHA), 0, new object[] { sourceFileSystem, sourceBaseDirectoryPath, sourceFilesToTransfer, destinationFileSystem, destinationDirectoryPath, options, 0, false });
         }
 
         /// <summary>
