@@ -1519,10 +1519,11 @@ namespace ComponentPro.IO {
 							destinationFileSystem.EndGuard( guard );
 						}
 					}
-					// The item keeps its guard reference only when the destination supports
+					// A guard begun by this call is always detached once it has ended. An outer
+					// guard stays attached only when the destination supports
 					// DirectFileCopyFromDiskFileSystem. In every other case the next CopyFile call
 					// on this item begins a fresh guard.
-					if (destinationFileSystem == null || (destinationFileSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
+					if (guard != null || destinationFileSystem == null || (destinationFileSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
 						fileItem.m_CurrentGuard = null;
 					}
 				}
