@@ -278,8 +278,8 @@ namespace ComponentPro.IO
 			}
 
 			// The length passed is -1, so the copy runs to the end of the source, beginning at
-			// source offset 0 and writing at dstOffset.
-			return CopyFrom(source, 0, destinationFileSystem, dstInfo, destFilePath, dstOffset, -1, aop);
+			// source offset dstOffset and writing at dstOffset.
+			return CopyFrom(source, dstOffset, destinationFileSystem, dstInfo, destFilePath, dstOffset, -1, aop);
 		}
 
 		/// <summary>
