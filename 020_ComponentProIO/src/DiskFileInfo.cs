@@ -181,7 +181,7 @@ namespace ComponentPro.IO
 				if ( orjSlash == -1 )
 					this._OriginalName = newFullName;
 				else
-					this._OriginalName = _OriginalName.Substring( 0, orjSlash ) + newFullName.Substring( _LastSlash + 1 );
+					this._OriginalName = _OriginalName.Substring( 0, orjSlash + 1 ) + newFullName.Substring( _LastSlash + 1 );
 			}
 		}
 
