@@ -547,7 +547,6 @@ namespace ComponentPro.IO
                        FileSystemFeatures.ReconnectAfterCancel | FileSystemFeatures.ListDirectory |
                        FileSystemFeatures.CopyFileFromAnotherFileSystem |
                        FileSystemFeatures.CopyFileToAnotherFileSystem |
-                       FileSystemFeatures.ResolveSymlink |
                        FileSystemFeatures.ResumeCopyFrom |
                        FileSystemFeatures.ResumeCopyTo |
                        FileSystemFeatures.RequirePathNormalization |
