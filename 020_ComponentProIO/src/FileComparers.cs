@@ -291,8 +291,8 @@ namespace ComponentPro.IO
     {
         TimeResolution resolution;
         /// <summary>
-        /// checkDone is an instance field, so once a non-disk file system has been seen it stays
-        /// set for every later Compare call on this comparer.
+        /// checkDone is an instance field that is reset at the start of every Compare call on
+        /// this comparer.
         /// </summary>
         bool checkDone;
 
@@ -318,6 +318,7 @@ namespace ComponentPro.IO
 
             DateTime masterLastModified = masterFile.LastWriteTime;
             TimeResolution effectiveResolution = resolution;
+            checkDone = false;
 
             if (masterFile.FileSystem != null)
             {
