@@ -617,10 +617,10 @@ namespace ComponentPro.IO {
             if (path == null) {
                 throw new ArgumentNullException("path");
             }
-            // The dot is not limited to the last segment, so in "a.b/c" the result is ".b/c". The
+            // Only a dot in the last segment counts, so "a.b/c" has no extension. The
             // returned extension includes the dot.
             int lastDotInd = path.LastIndexOf('.');
-            if (lastDotInd == -1) {
+            if (lastDotInd == -1 || lastDotInd < path.LastIndexOfAny(DefaultDirectorySeparators)) {
                 return "";
             }
             return path.Substring(lastDotInd);
