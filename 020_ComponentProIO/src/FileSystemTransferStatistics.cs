@@ -260,7 +260,7 @@ namespace ComponentPro.IO
 				// Cancel throws, and any other answer drops the item by returning null.
 				while (true) {
 					try {
-						var symlinkPath = sourceItem.SymlinkPath;
+						var symlinkPath = symlink.SymlinkPath;
 						sourceItem = sourceFileSystem.GetItemInfoSync(symlinkPath, sourceFileSystem.FileInfoPartsToGetBeforeTransferring, ao);
 						if (sourceItem == null) {
 							throw new FileSystemException(String.Format("Cannot resolve symlink '{0}'.", symlinkPath),
@@ -362,7 +362,7 @@ namespace ComponentPro.IO
 			// Directory trees are expanded right away only when BuildDirectoryTree is set and
 			// expansion is not left for later; otherwise the directory stays as a single entry.
 			if (pfd != null && sourceItem.IsDirectory && Options.BuildDirectoryTree && !Options.searchDirOnlyForExpansion) {
-				BuildDirectoryStructure(position, sourceFileSystem, destinationFileSystem, pfd, sourceItem.FullName, createDirectory, singularProgressHandler, ao);
+				BuildDirectoryStructure(position != -1 ? position + 1 : -1, sourceFileSystem, destinationFileSystem, pfd, sourceItem.FullName, createDirectory, singularProgressHandler, ao);
 			}
 			return pfd;
 		}
@@ -1108,7 +1108,7 @@ namespace ComponentPro.IO
 							if (nFilesProcessedAndSkipped == totalFiles) {
 								percentage = 100;
 							} else {
-								percentage = ((float)FilesProcessed) * 100 / totalFiles;
+								percentage = ((float)nFilesProcessedAndSkipped) * 100 / totalFiles;
 							}
 						}
 						break;
