@@ -826,10 +826,11 @@ namespace ComponentPro.IO
             DateTime now = DateTime.Now;
 
             // For read it's the read time...
-            if( _readRef > 0 )
+            MemoryFileInfo owner = _fileRef ?? this;
+            if( owner._readRef > 0 )
             {
-                _readRef--;
-                if( _readRef <= 0 )
+                owner._readRef--;
+                if( owner._readRef <= 0 )
                 {
                     _accessTime = now;
                 }
@@ -837,8 +838,8 @@ namespace ComponentPro.IO
             // For write...
             else
             {
-                _writeRef--;
-                if( _writeRef <= 0 )
+                owner._writeRef--;
+                if( owner._writeRef <= 0 )
                 {
                     _accessTime = now;
                     _modifiedTime = now;
@@ -858,19 +859,19 @@ namespace ComponentPro.IO
         /// <inheritdoc/>
         public override Stream OpenRead( FileShare share )
         {
-            // Exists is defined outside this file. For a copy, a refresh replaces these counters
-            // with the stored entry's, which is what blocks a second stream on the same file.
+            // Exists is defined outside this file. For a copy, the stored entry's counters are
+            // checked, which is what blocks a second stream on the same file.
             if( !Exists )
             {
                 throw new FileSystemItemNotFoundException( this );
             }
 
-            if( _writeRef > 0 )
+            if( ( _fileRef ?? this )._writeRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot read and write from a MemoryFileInfo." );
             }
 
-            if( _readRef > 0 )
+            if( ( _fileRef ?? this )._readRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot open a MemoryFileInfo for reading more than once at a time." );
             }
@@ -880,12 +881,20 @@ namespace ComponentPro.IO
                 // A copy taken before any write has null contents, so the stored entry's contents
                 // stream is pulled in here.
                 RefreshSync( null );
+                if( _contents == null )
+                {
+                    _contents = new MemoryStream();
+                    if( _fileRef != null )
+                    {
+                        _fileRef._contents = _contents;
+                    }
+                }
             }
 
             // Every read starts at the beginning, and callers seek afterwards.
             _contents.Seek( 0, SeekOrigin.Begin );
             TransientStream stream = new TransientStream( _contents, true, false );
-            _readRef++;
+            ( _fileRef ?? this )._readRef++;
             stream.Closing += new EventHandler( TransientStreamClosing );
             return stream;
         }
@@ -893,12 +902,12 @@ namespace ComponentPro.IO
         /// <inheritdoc/>
         public override Stream OpenWrite( bool overwrite, FileShare share )
         {
-            if( _writeRef > 0 )
+            if( ( _fileRef ?? this )._writeRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot open a MemoryFileInfo for writing more than once at a time." );
             }
 
-            if( _readRef > 0 )
+            if( ( _fileRef ?? this )._readRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot read and write from a MemoryFileInfo." );
             }
@@ -949,6 +958,10 @@ namespace ComponentPro.IO
                 if( _contents == null )
                 {
                     _contents = new MemoryStream();
+                    if( _fileRef != null )
+                    {
+                        _fileRef._contents = _contents;
+                    }
                 }
                 else
                 {
@@ -960,7 +973,7 @@ namespace ComponentPro.IO
 
             // CanRead = false, because our stream will buffer the write in this case.
             TransientStream stream = new TransientStream( _contents, false, true );
-            _writeRef++;
+            ( _fileRef ?? this )._writeRef++;
             stream.Closing += new EventHandler( TransientStreamClosing );
             return stream;
         }
@@ -987,8 +1000,8 @@ namespace ComponentPro.IO
             _accessTime = newInfo._accessTime;
             _modifiedTime = newInfo._modifiedTime;
             _contents = newInfo._contents;
-            // The counters are copied from the stored entry, so the single-open checks apply
-            // across copies.
+            // The counters are copied from the stored entry; the single-open checks read the
+            // stored entry's counters directly.
             _readRef = newInfo._readRef;
             _length = newInfo._length;
             _writeRef = newInfo._writeRef;
