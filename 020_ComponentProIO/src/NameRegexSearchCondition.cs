@@ -34,7 +34,7 @@ namespace ComponentPro.IO
 		/// <param name="pattern">The pattern to match such as *.exe, c:\windows\*.txt, regex:^.*\.txt$, etc.
 		/// </param>
 		/// <param name="directoryPathMask">Force a directory match based on the specified directory mask. </param>
-		public NameRegexSearchCondition(string directoryPathMask, string pattern) : this(directoryPathMask, pattern == null ? null : new Regex(pattern), SearchConditionFileTypes.FileOrSymlink)
+		public NameRegexSearchCondition(string directoryPathMask, string pattern) : this(directoryPathMask, pattern == null ? null : CreateRegex(pattern), SearchConditionFileTypes.FileOrSymlink)
         {
         }
 
@@ -55,8 +55,18 @@ namespace ComponentPro.IO
 		/// </summary>
 		/// <param name="pattern">The pattern to match such as *.exe, c:\windows\*.txt, regex:^.*\.txt$, etc.
 		/// </param>
-		public NameRegexSearchCondition(string pattern) : this(pattern == null ? null : new Regex(pattern), SearchConditionFileTypes.FileOrSymlink)
+		public NameRegexSearchCondition(string pattern) : this(pattern == null ? null : CreateRegex(pattern), SearchConditionFileTypes.FileOrSymlink)
         {
+        }
+
+        /// <summary>
+        /// Builds a regular expression from a wildcard mask or a "regex:" prefixed pattern.
+        /// </summary>
+        private static Regex CreateRegex(string pattern)
+        {
+            if (pattern.StartsWith("regex:", StringComparison.Ordinal))
+                return new Regex(pattern.Substring(6));
+            return new Regex("^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$");
         }
 
         /// <summary>
