@@ -68,6 +68,7 @@ namespace ComponentPro.IO {
 		/// </summary>
 		internal NameSearchCondition(string pattern, bool ignoreCase, SearchConditionFileTypes fileTypes) : base(fileTypes) {
 			if (pattern == null || pattern.Length == 0) {
+				this.ignoreCase = ignoreCase;
 				ValidateFileCheckingForResults(pattern);
 				// will return everything if FileTypes includes a file type since fileMasks and directoryPathMasks will be null
 				return;
