@@ -176,7 +176,7 @@ namespace ComponentPro.IO
 
 			if ( this._CurrentState._Value == CancelState.Skip )
 			{
-				State = TransferState.Canceled;
+				State = TransferState.ItemSkipped;
 				return true;
 			}
 
