@@ -163,10 +163,10 @@ namespace ComponentPro.IO {
 
 			/// <summary>
 			/// Marks the clones in remoteFileSystems as free (on true) or busy. Null entries and
-			/// file systems that are not clones never match. Only the first match is updated before
-			/// returning.
+			/// file systems that are not clones never match. Every match is updated.
 			/// </summary>
 			public bool FreeFileSystem(bool on, params FileSystem[] remoteFileSystems) {
+				bool found = false;
 				lock (fileSystems) {
 					for (int i = 0; i < fileSystems.Count; i++) {
 						FileSystemInfo info = fileSystems[i];
@@ -180,12 +180,12 @@ namespace ComponentPro.IO {
 									// counts from release, not from creation.
 									info.ticks = Environment.TickCount;
 								}
-								return true;
+								found = true;
 							}
 						}
 					}
 				}
-				return false;
+				return found;
 			}
 
 			private void ConnectionManagement() {
@@ -723,7 +723,7 @@ namespace ComponentPro.IO {
 
 		/// <summary>
 		/// Called during a transfer: when a pause is requested, the item lock is released for the
-		/// pause and taken again afterwards, unless the pause turns into a stop, which throws to
+		/// pause and taken again afterwards; if the pause turns into a stop, it then throws to
 		/// cancel.
 		/// </summary>
 		private void CheckPausing(ProgressFileItem item) {
@@ -733,12 +733,12 @@ namespace ComponentPro.IO {
 				}
 				OnBrowsingThreadPausing(browsingInfo);
 				
-				if (browsingInfo.State == TransferThreadState.Stopping) {
-					throw new FileSystemOperationCanceledException("The operation was canceled.", item);
-				}
-
 				if (workingItem != null) {
 					Monitor.Enter(workingItem.SyncObject);
+				}
+
+				if (browsingInfo.State == TransferThreadState.Stopping) {
+					throw new FileSystemOperationCanceledException("The operation was canceled.", item);
 				}
 			}
 		}
