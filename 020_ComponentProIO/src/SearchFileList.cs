@@ -586,9 +586,9 @@ namespace ComponentPro.IO
 				if (fileMask.m_Exclude)
 					hasExclude = true;
 			}
-			// With only exclude rules there is no directory to start from, so the base path is
-			// searched recursively.
-			if (hasExclude && directories.Count == 0)
+			// When no rule gives a directory to start from, the base path is searched
+			// recursively.
+			if (directories.Count == 0)
 				directories.Add(new DirectoryItem(m_BasePath, true));
 			return masks;
 		}
@@ -684,14 +684,13 @@ namespace ComponentPro.IO
 						bool hasExclude;
 						List<FileMask> fileMasks = GetFileMasks(fullBasePath, out directories, out hasExclude);
 
-						// With no rules the previous cache is kept, so the result may be null or
-						// stale.
+						// With no rules the result is an empty list.
+						m_listCache = m_FileSystem.CreateItemCollection();
 						if (fileMasks.Count > 0)
 						{
 							StringComparison comparisonType = m_CaseSensitive
 													? StringComparison.Ordinal
 													: StringComparison.OrdinalIgnoreCase;
-							m_listCache = m_FileSystem.CreateItemCollection();
 							foreach (DirectoryItem item in directories)
 							{
 								//normalize search condition path to produce valid paths
@@ -707,7 +706,7 @@ namespace ComponentPro.IO
 									{
 										bPath = "";
 									}
-									else if (path.StartsWith(fullBasePath + separatorCharacters[0], comparisonType))
+									else if (path.StartsWith(fullBasePath.Length > 1 ? fullBasePath + separatorCharacters[0] : fullBasePath, comparisonType))
 									{
 										//trim fileMask relative path because it is handled by basePath
 										bPath = path.Substring(fullBasePath.Length > 1 ? fullBasePath.Length + 1 : 1);
