@@ -153,7 +153,12 @@ namespace ComponentPro.IO
             Stop();
             // This does not wait. A worker that has not reached its pause point yet may still
             // report into the old statistics object.
+            var options = _commonInfo.Options;
             _commonInfo.TransferStatistics = new FileSystemTransferStatistics();
+            _commonInfo.TransferStatistics.GlobalTransferInfo = _commonInfo;
+            _commonInfo.Options = options;
+            if (_multiThreads)
+                _commonInfo.TransferStatistics.FileList.ItemAdded += FileList_ItemAdded;
         }
 
         public void Sort(bool ascending)
@@ -754,12 +759,10 @@ namespace ComponentPro.IO
 
             FileSystem currSrc = null;
             FileSystem currDst = null;
-            // In multi-threaded mode, a directory item holds StateChangeLock for the whole
-            // attempt, including retries. This keeps other threads out of
+            // In multi-threaded mode, a directory item holds StateChangeLock for each whole
+            // attempt. This keeps other threads out of
             // TransferParentHierarchyIfNeeded for it. It is released in finally, whose exit check
-            // must match this one.
-            if (me.SourceFileInfo.IsDirectory && _multiThreads)
-                Monitor.Enter(me.StateChangeLock);
+            // must match the enter check at the top of the loop.
             // Remembered so that finally can clear a destination FileInfo only when this call
             // created it, and only when the file list is not retained.
             bool hadDestFileInfoAtStart = me.DestinationFileInfo != null;
@@ -772,6 +775,8 @@ namespace ComponentPro.IO
             // every other path returns or breaks after one pass.
             for (; ; )
             {
+                if (me.SourceFileInfo.IsDirectory && _multiThreads)
+                    Monitor.Enter(me.StateChangeLock);
                 TransferConfirmReason r = TransferConfirmReason.FileTransferFailed;
                 try
                 {
