@@ -171,13 +171,18 @@ namespace ComponentPro.IO
                 FileComparisonResult[] tempResults = _compareProviders[i].Compare(masterFile, targetFiles);
                 for (int j = 0; j < results.Length; j++)
                 {
-                    // Last matching comparer wins between Equal and Resumable: Equal then
-                    // Resumable yields Resumable, Resumable then Equal yields Equal. NotEqual and
+                    // Equal outranks Resumable regardless of order: Equal then Resumable yields
+                    // Equal, Resumable then Equal yields Equal. NotEqual and
                     // other values never overwrite.
                     switch (tempResults[j])
                     {
                         case FileComparisonResult.Equal: results[j] = FileComparisonResult.Equal; break;
-                        case FileComparisonResult.Resumable: results[j] = FileComparisonResult.Resumable; break;
+                        case FileComparisonResult.Resumable:
+                            if (results[j] != FileComparisonResult.Equal)
+                            {
+                                results[j] = FileComparisonResult.Resumable;
+                            }
+                            break;
                     }
                 }
             }
