@@ -99,14 +99,17 @@ namespace ComponentPro.IO
         /// <inheritdoc/>
         public override void AddRange(FileInfoCollection c)
         {
-            // The AddRange overloads append only to the list, so items added this way are not
-            // found by name lookup or Remove(string).
+            // The AddRange overloads index each item by name the same way Add does.
             lock (_fileList)
             {
                 if (c == null)
                     throw new ArgumentNullException("c");
                 for (int i = 0; i < c.Count; i++)
-                    _fileList.Add(c.InternalGetAt(i));
+                {
+                    var item = c.InternalGetAt(i);
+                    _fileList.Add(item);
+                    IndexByName(item);
+                }
             }
         }
 
@@ -118,7 +121,10 @@ namespace ComponentPro.IO
                 if (c == null)
                     throw new ArgumentNullException("c");
                 foreach (FileInfoBase item in c)
+                {
                     _fileList.Add(item);
+                    IndexByName(item);
+                }
             }
         }
 
@@ -130,8 +136,17 @@ namespace ComponentPro.IO
                 if (c == null)
                     throw new ArgumentNullException("c");
                 foreach (TFileInfo item in c)
+                {
                     _fileList.Add(item);
+                    IndexByName(item);
+                }
             }
+        }
+
+        private void IndexByName(FileInfoBase item)
+        {
+            if (item != null && !_files.Contains(item.Name))
+                _files.Add(item.Name, item);
         }
 
         internal override bool InternalRemove(FileInfoBase item)
@@ -200,7 +215,7 @@ namespace ComponentPro.IO
 
         /// <summary>
         /// Unlike Add, this throws on a duplicate name, so replacing an item with one of the same
-        /// name fails. The old item's name key is kept.
+        /// name fails. The old item's name key is removed when it points to the old item.
         /// </summary>
         internal override void InternalSet(int index, FileInfoBase value)
         {
@@ -210,6 +225,9 @@ namespace ComponentPro.IO
             var name = value.Name;
             if (_files.ContainsKey(name))
                 throw new ArgumentException(string.Format("{0} already contains file '{1}'.", typeof(FileInfoCollection).Name, name));
+            var old = (FileInfoBase)_fileList[index];
+            if (old != null && _files[old.Name] == old)
+                _files.Remove(old.Name);
             _fileList[index] = value;
             _files[name] = value;
         }
