@@ -75,8 +75,8 @@ namespace ComponentPro.IO {
       // when the basis is Bytes, so Basis must be set before Ended for that to take effect on this
       // object.
       m_Statistics.Started = minStart;
-      m_Statistics.Ended = maxEnd;
       m_Statistics.Basis = basis;
+      m_Statistics.Ended = maxEnd;
       return m_Statistics;
     }
     
@@ -144,7 +144,9 @@ namespace ComponentPro.IO {
               prevSibling.NextSibling = itemQueued;
             }
             prevSibling = itemQueued;
-            ++added;
+            if(itemQueued != null) {
+              ++added;
+            }
           }
         }
         // True when the last item looked at was queued, not when any item was queued.
