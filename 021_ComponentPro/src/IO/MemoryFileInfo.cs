@@ -348,13 +348,14 @@ namespace ComponentPro.IO
 
             if (_stream == null)
                 RefreshSync(null);
+            MemoryStream source = _stream ?? new MemoryStream();
 
             // Every reader starts from offset 0 because the underlying MemoryStream is shared and
             // its position is left wherever the last user stopped.
-            _stream.Seek(0, SeekOrigin.Begin);
+            source.Seek(0, SeekOrigin.Begin);
             // The wrapper allows reads only. Closing it raises Closing, which lowers the reader
             // count and updates the access time.
-            var mms = new MemoryFileInfoStream(_stream, true, false);
+            var mms = new MemoryFileInfoStream(source, true, false);
             _numReaders++;
             mms.Closing += new EventHandler(closeHandler);
             return mms;
