@@ -116,12 +116,12 @@ public sealed class TransferThreadInfo
                         break;
 
                     case TransferThreadState.Paused:
-                        // Destination is used without its own null check, so whenever Source is
-                        // set Destination must be set too.
+                        // Destination may be null when the source file system does not support
+                        // file copy, so it is reset only when present.
                         if (Source != null)
                         {
                             Source.ResetIOCLocked();
-                            Destination.ResetIOCLocked();
+                            Destination?.ResetIOCLocked();
                         }
                         PauseSignal.Reset();
                         break;
