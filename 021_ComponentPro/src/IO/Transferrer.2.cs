@@ -941,6 +941,12 @@ namespace ComponentPro.IO
 								this._globalTransferInfo.TransferStatistics.IncreaseReadyLength(fileItem, fileItem.Length);
 								goto SUCCEEDED;
 							case TransferConfirmNextActions.Retry:
+								// The finally block releases the directory lock once per pass,
+								// so it is taken again for the next pass.
+								if (fileItem.SourceFileInfo.IsDirectory == true && multiThreaded == true)
+								{
+									System.Threading.Monitor.Enter(fileItem.SyncRoot);
+								}
 								continue;
 							case TransferConfirmNextActions.Cancel:
 								if (_globalTransferInfo.ContinueTransferOnError == false)
@@ -967,7 +973,7 @@ namespace ComponentPro.IO
 							}
 					}
 
-					if (_globalTransferInfo.ContinueTransferOnError == true)
+					if (_globalTransferInfo.ContinueTransferOnError == false)
 					{
 						WriteDiag(TraceEventType.Verbose, "Thread {0} has error: {1}", threadInfo.ThreadId, ex);
 						threadInfo.Exceptions.Add((Exception)fex);
