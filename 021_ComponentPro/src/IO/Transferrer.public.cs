@@ -132,9 +132,16 @@ namespace ComponentPro.IO
         public void Reset()
         {
             Stop();
-            // Only the statistics object is replaced. The thread list and the file-list handler
-            // attached in the constructor stay on the old statistics.
+            // Only the statistics object is replaced. The thread list stays, and the new statistics
+            // get the same global-info link, options and file-list handler.
+            var options = _globalTransferInfo.Options;
             _globalTransferInfo.TransferStatistics = new FileSystemTransferStatistics();
+            _globalTransferInfo.TransferStatistics.GlobalTransferInfo = _globalTransferInfo;
+            _globalTransferInfo.Options = options;
+            if (multiThreaded)
+            {
+                _globalTransferInfo.TransferStatistics.FileList.ItemAdded += new Action<ProgressFileItem>(FileList_ItemAdded);
+            }
         }
 
         /// <summary>
@@ -191,19 +198,18 @@ namespace ComponentPro.IO
             for (int i = 0; i < _globalTransferInfo.ThreadList.Count; i++)
             {
                 TransferThreadInfo threadInfo = _globalTransferInfo.ThreadList[i];
-                // Only threads that are not Running are woken for stopping. A thread that is
-                // Running at this moment is left alone.
+                // Every thread is marked for stopping and its transfers are cancelled. Only threads
+                // that are not Running are reported as woken.
+                threadInfo.State = TransferThreadState.Stopping;
+                // Only the destination is checked for null, so the source file system is
+                // assumed to be set whenever the destination is.
+                if (threadInfo.DestinationFileSystem != null)
+                {
+                    threadInfo.DestinationFileSystem.Cancel();
+                    threadInfo.SourceFileSystem.Cancel();
+                }
                 if (threadInfo.ThreadMainLogicOperation.ThreadState != ThreadState.Running)
                 {
-                    threadInfo.State = TransferThreadState.Stopping;
-                    // Only the destination is checked for null, so the source file system is
-                    // assumed to be set whenever the destination is.
-                    if (threadInfo.DestinationFileSystem != null)
-                    {
-                        threadInfo.DestinationFileSystem.Cancel();
-                        threadInfo.SourceFileSystem.Cancel();
-                    }
-
                     WriteDiag(TraceEventType.Verbose, string.Format("Waking up thread {0} on disposal", threadInfo.ThreadId));
                 }
             }
