@@ -441,7 +441,7 @@ namespace ComponentPro.Net {
 			CultureInfo culture = CultureInfo.InvariantCulture;
 			// Removes leading spaces, each "code-" or "code " at a line start, and trailing blanks
 			// and carriage returns on each line; Multiline makes ^ and $ match at every line.
-			String patternFormat = @"(?:^\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))";
+			String patternFormat = @"(?:^{0}(?:-{1}| )|^\x20*|[ \t\r]*$)";
 			String pattern = String.Format(culture, patternFormat, ftpResponse.Code, "");
 			Regex regex = new Regex(pattern, System.Text.RegularExpressions.RegexOptions.Multiline);
 			String result = regex.Replace(ftpResponse.RawResponse, "");
