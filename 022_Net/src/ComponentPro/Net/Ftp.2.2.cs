@@ -451,12 +451,8 @@ namespace ComponentPro.Net {
                     // try reconnect.
                     DoReconnect(ex, asyncOp);
 
-                    // After a reconnect, the operation counts as done whenever the file exists.
-                    // ChangeAttributesCore is not run again in that case.
-                    if (FileExistsCore(actualSourcePath, asyncOp)) {
-                        break;
-                    }
-
+                    // After a reconnect, the file's existence does not show whether the attributes
+                    // were applied, so ChangeAttributesCore is run again.
                     continue;
                 }
                 break;
