@@ -965,7 +965,7 @@ namespace ComponentPro.Net {
                     }
 
                     if (c_T6K == c_LJ.B) {
-                        if (!possiblyBrokenPassiveMode || !c_J9K) {
+                        if (!possiblyBrokenPassiveMode || !(c_J9K || c_Y5K.c_K9K)) {
                             try {
                                 dataConnection.c_SQF(c_HCD, c_UTE, startState, c_M9K);
                             } catch (c_OP e) {
