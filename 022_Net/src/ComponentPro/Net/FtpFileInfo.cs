@@ -229,7 +229,7 @@ namespace ComponentPro.Net {
             this.nameIndex = fullName.LastIndexOfAny(ftp.DirectorySeparators);
             // A trailing separator is skipped: for "/a/b/" with '/' as separator the scan stops at
             // index 2, so Name becomes "b/".
-            if (nameIndex == fullName.Length - 1) {
+            if (nameIndex >= 0 && nameIndex == fullName.Length - 1) {
                 nameIndex--;
                 while (nameIndex >= 0 && !global::ComponentPro.IO.FileSystemPath.c_a0abc069(fullName[nameIndex], ftp.DirectorySeparators)) {
                     nameIndex--;
