@@ -34,6 +34,8 @@ namespace ComponentPro.Net
 
         public FtpFileInfoCollection GetItems()
         {
+            if (_pendingLine != null)
+                AddItem(_pendingLine, _pendingItem);
             // The total counts every parsed entry, including ones filtered out or skipped, so it
             // can exceed the number kept.
             _items.c_CRH = _totalCount;
