@@ -25,7 +25,11 @@ namespace ComponentPro.Mail
                 // Read may return fewer bytes than asked for, so reading repeats until the result
                 // array is full.
                 while (offset < result.Length) {
-                    offset += contentStream.Read(result, offset, result.Length - offset);
+                    int read = contentStream.Read(result, offset, result.Length - offset);
+                    if (read <= 0) {
+                        throw new c_LN("The 'CONTENTS' stream ends before its stated length.");
+                    }
+                    offset += read;
                 }
                 return result;
             }
