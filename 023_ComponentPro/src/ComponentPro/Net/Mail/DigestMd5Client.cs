@@ -27,7 +27,7 @@ namespace ComponentPro.Net.Mail {
             // Each byte becomes the char with the same code, so the challenge is read as Latin-1
             // text.
             challengeText = ToByteString(challenge);
-            challengeParts = challengeText.Split(new char[1] {','});
+            challengeParts = SplitChallenge(challengeText);
             serviceName = service;
             md5 = MD5.Create();
 
@@ -126,7 +126,7 @@ namespace ComponentPro.Net.Mail {
             // If there are multiple qops available, we pick the highest-valued 
             // supported qop.
 
-            char[] delimiters = new char[] { ' ', '\t', '\r', '\n' };
+            char[] delimiters = new char[] { ' ', '\t', '\r', '\n', ',' };
             // Runs of whitespace yield empty entries, skipped below. Example: "auth auth-int"
             // gives auth-int, rank 2 beating rank 1.
             string[] qops = s.Split(delimiters);
@@ -257,9 +257,26 @@ namespace ComponentPro.Net.Mail {
             }
             string s = GetParameter("charset");
             if (s.Length > 0) {
-                return value;
+                return ToByteString(Encoding.UTF8.GetBytes(value));
             }
             throw new CryptographicException(EncodingNotSupportedMessage);
+        }
+
+        private static string[] SplitChallenge(string text) {
+            // Splits on commas that are not inside a quoted value.
+            ArrayList parts = new ArrayList();
+            bool quoted = false;
+            int start = 0;
+            for (int i = 0; i < text.Length; i++) {
+                if (text[i] == '"') {
+                    quoted = !quoted;
+                } else if (text[i] == ',' && !quoted) {
+                    parts.Add(text.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return (string[])parts.ToArray(typeof(string));
         }
 
         /// <summary>
