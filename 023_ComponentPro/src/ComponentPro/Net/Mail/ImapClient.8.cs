@@ -318,7 +318,7 @@ public ImapMessageCollection ListMessages(ImapMessageIdSet messageSet, EnvelopeP
 		uint uidValidity = (uint) c_F8E.UidValidity;
 		bool usAscii = true;
 		// This stays true only when every criterion is null. An empty array also leaves it true,
-		// and in both cases an empty collection is returned.
+		// and in both cases the search matches all messages in the set.
 		bool parametersSet = true;
 		for (int i = 0; i < parameters.Length; i++) {
 			if (parameters[i] != null) {
@@ -330,9 +330,9 @@ public ImapMessageCollection ListMessages(ImapMessageIdSet messageSet, EnvelopeP
 						+ "cannot be encoded using the current encoding.", "parameters");
 			}
 		}
-		if (parametersSet)
-			return new ImapMessageCollection();
 		ArrayList list = new ArrayList();
+		if (parametersSet)
+			list.Add("ALL");
 		// CHARSET and the upper-cased web name of the current encoding must come first in the
 		// SEARCH arguments, ahead of the message set and the criteria.
 		if (!usAscii) {
