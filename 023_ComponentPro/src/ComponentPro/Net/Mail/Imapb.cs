@@ -77,6 +77,9 @@ namespace ComponentPro.Net.Mail {
 					}
 					ImapResponseLine okLine = response.c_JLE("OK");
 					if (okLine == null) {
+						okLine = response.c_JLE("PREAUTH");
+					}
+					if (okLine == null) {
 						c_W9.c_WKE();
 						c_W9 = null;
 						throw new ImapException("Unexpected IMAP response.", MailClientExceptionStatus.InvalidResponse);
