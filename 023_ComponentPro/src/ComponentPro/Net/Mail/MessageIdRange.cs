@@ -40,10 +40,10 @@ namespace ComponentPro.Net.Mail {
 
 		public MessageIdRange Merge(MessageIdRange other) {
 			// The caller is expected to have sorted the ranges by their first id (CompareTo); the
-			// result keeps this range's start and takes the other range's end, so 1..5 merged with
+			// result keeps this range's start and takes the later of the two ends, so 1..5 merged with
 			// 6..9 gives 1..9, and a gap returns null.
 			if (this.Contains(other._first) || _last == other._first - 1) {
-				return new MessageIdRange(_first, other._last);
+				return new MessageIdRange(_first, Math.Max(_last, other._last));
 			}
 			return null;
 		}
