@@ -257,9 +257,6 @@ namespace ComponentPro.Net.Mail
                          };
                         throw new ArgumentException(string.Format(message, args), "item");
                     }
-                    // The ID is indexed before the sequence number check, so a sequence number
-                    // clash leaves a stale ID entry.
-                    this.m_indexedByUid.Add(item.UniqueId, item);
                 }
                 if (item.MessageInboxIndex != 0)
                 {
@@ -271,7 +268,6 @@ namespace ComponentPro.Net.Mail
                          };
                         throw new ArgumentException(string.Format(text2, objArray2), "item");
                     }
-                    this.m_indexedBySeqNo.Add(item.MessageInboxIndex, item);
                 }
                 if (index >= 0)
                 {
@@ -280,6 +276,15 @@ namespace ComponentPro.Net.Mail
                 else
                 {
                     this.m_list.Add(item);
+                }
+                // Keys are indexed only after both checks pass and the list has accepted the item.
+                if (item.UniqueId != null)
+                {
+                    this.m_indexedByUid.Add(item.UniqueId, item);
+                }
+                if (item.MessageInboxIndex != 0)
+                {
+                    this.m_indexedBySeqNo.Add(item.MessageInboxIndex, item);
                 }
             }
             finally
