@@ -100,7 +100,7 @@ namespace ComponentPro.Net.Mail{
 		/// <param name="message">The message to be signed. </param>
 		/// <param name="inputCerts">The certificates of the signers. </param>
 		public static void Sign(MailMessage message, params X509Certificate2[] inputCerts){
-			Smime.Sign(message, HashAlgorithmType.SHA1, inputCerts);
+			Smime.Sign(message, HashAlgorithmType.SHA256, inputCerts);
 		}
 
 		#endregion
