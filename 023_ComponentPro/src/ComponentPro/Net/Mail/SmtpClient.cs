@@ -606,7 +606,7 @@ namespace ComponentPro.Net.Mail {
       WriteCommand(chunkHeader);
 
       int sizeToSend = 0;
-      while (sizeToSend < chunkSize && !_cancelled) {
+      while (sizeToSend < chunkSize) {
         // The chunk goes out in 3 KiB pieces so Progress fires during large chunks. Example: a
         // full 98304-byte chunk gives 32 events of 3072 bytes.
         int bufferSize = Math.Min(3 * 1024, chunkSize - sizeToSend);
@@ -636,6 +636,13 @@ namespace ComponentPro.Net.Mail {
           totalSent += bufferSize;
           OnProgress(new SmtpProgressEventArgs(_transferState, _transferTotal, totalSent, bufferSize));
         } while (!data.IsEnd && !_cancelled);
+
+        // A cancelled transfer closes the connection without the closing sequence, so the partial
+        // message is not accepted by the server.
+        if (IsCancelled) {
+          DoDispose();
+          throw new SmtpException("The operation was aborted.", MailClientExceptionStatus.OperationCancelled);
+        }
 
         // The five-byte closing sequence goes out in full when the data did not end with a line
         // break. Otherwise sending starts at offset 2 and only its last three bytes are written.
@@ -744,11 +751,13 @@ namespace ComponentPro.Net.Mail {
       ArrayList rejected = new ArrayList();
       int successCount = 0;
       int responseCount = 0;
+      int sentCount = 0;
       for (int i = 0; i < recipients.Length; i++) {
         if (IsCancelled)
           break;
 
         WriteCommand("RCPT TO:<"+recipients[i]+">"+recipientParameters);
+        sentCount++;
         // The reply check does not block; if nothing has arrived yet, the next RCPT is written
         // anyway.
         SmtpResponse response = ReadResponseCore(0, false);
@@ -769,7 +778,7 @@ namespace ComponentPro.Net.Mail {
 
       // The replies not yet seen are collected here, blocking. Example: with 5 recipients and 2
       // replies read in the first loop, 3 more are read here for recipients 3 to 5.
-      while (responseCount < recipients.Length) {
+      while (responseCount < sentCount) {
         SmtpResponse response = ReadResponseCore(0);
         responseCount++;
 
@@ -1024,7 +1033,7 @@ namespace ComponentPro.Net.Mail {
         features |= SmtpFeatures.Chunking;
       if (GetExtension("ETRN") != null)
         features |= SmtpFeatures.EnhancedTurnCommand;
-      if (GetExtension("ENHANCEDSTATUSCODE") != null)
+      if (GetExtension("ENHANCEDSTATUSCODES") != null)
         features |= SmtpFeatures.EnhancedStatusCodes;
       if (GetExtension("DSN") != null)
         features |= SmtpFeatures.DeliveryStatusNotifications;
@@ -2467,7 +2476,7 @@ namespace ComponentPro.Net.Mail {
       if (serverName.Trim().Length == 0)
         throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-      return BeginAsync(callback, state, SmtpClientMethods.Connect, serverName, DefaultPort);
+      return BeginAsync(callback, state, SmtpClientMethods.Connect, serverName, DefaultPort, SecurityMode.None);
     }
 
     /// <summary>
@@ -3818,7 +3827,7 @@ namespace ComponentPro.Net.Mail {
         try {
           try {
             WriteCommand("QUIT");
-            if (_state == MailClientState.Ready || _state == MailClientState.Processing) {
+            if (_state == MailClientState.Reading) {
               SmtpResponse response = ReadResponseCore(2);
               return response.Description;
             }
