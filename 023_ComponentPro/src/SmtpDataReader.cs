@@ -130,7 +130,9 @@ internal class SmtpDataReader {
 
             // Peeking one byte ahead lets IsEndOfStream become true as soon as the last data byte
             // has been returned.
-            _peekedByte = _stream.ReadByte();
+            if ( _peekedByte < 0 ) {
+                _peekedByte = _stream.ReadByte();
+            }
             if ( _peekedByte < 0 ) {
                 _endOfStream = true;
             }
