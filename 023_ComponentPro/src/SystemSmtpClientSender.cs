@@ -231,10 +231,16 @@ internal class SystemSmtpClientSender {
             Send( _message );
         }
         catch ( System.Net.Mail.SmtpFailedRecipientException _A ) {
-            // SmtpClient reports only one failed recipient, so the resulting array always has a
-            // single entry.
-            SmtpRejectedRecipient[] _B = new SmtpRejectedRecipient[1];
-            _B[0] = new SmtpRejectedRecipient( _A.FailedRecipient, _A );
+            // SmtpClient reports several failed recipients through the plural exception type, so
+            // each of its inner exceptions becomes one entry.
+            System.Net.Mail.SmtpFailedRecipientsException _D = _A as System.Net.Mail.SmtpFailedRecipientsException;
+            System.Net.Mail.SmtpFailedRecipientException[] _E = ( _D != null && _D.InnerExceptions != null && _D.InnerExceptions.Length > 0 )
+                ? _D.InnerExceptions
+                : new System.Net.Mail.SmtpFailedRecipientException[] { _A };
+            SmtpRejectedRecipient[] _B = new SmtpRejectedRecipient[_E.Length];
+            for ( int _I = 0; _I < _E.Length; _I++ ) {
+                _B[_I] = new SmtpRejectedRecipient( _E[_I].FailedRecipient, _E[_I] );
+            }
 
             throw new SmtpException( "One or more recipients rejected. Call " +
                                      "SmtpException.GetRejectedRecipients() to get a collection of " +
