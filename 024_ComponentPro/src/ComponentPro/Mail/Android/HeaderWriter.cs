@@ -303,7 +303,7 @@ namespace ComponentPro.Mail.Android {
 					// Flushing only on the last character lets the encoder keep a surrogate pair's
 					// state across calls. A high surrogate alone yields 0 bytes and the loop goes
 					// on.
-					int len = encoder.GetBytes (chars, index, 1, buffer, count, index < chars.Length - 1);
+					int len = encoder.GetBytes (chars, index, 1, buffer, count, index == chars.Length - 1);
 					index++;
 					count += len;
 
