@@ -208,9 +208,9 @@ namespace ComponentPro.Net.Mail
 				return;
 			case "EXPUNGE":
 				// An unparsable EXPUNGE value defaults to int.MaxValue so it never decrements;
-				// only numbers below the current total reduce it by one.
+				// only numbers not above the current total reduce it by one.
 				int expunged = global::c_JV.c_KZD(value, int.MaxValue);
-				if (expunged < this.totalMessages)
+				if (expunged <= this.totalMessages)
 				{
 					this.totalMessages--;
 				}
@@ -378,7 +378,7 @@ namespace ComponentPro.Net.Mail
 			{
 				if (this.shortName == null)
 				{
-					int num = this.name.LastIndexOf(this.delimiter);
+					int num = (this.delimiter == null) ? -1 : this.name.LastIndexOf(this.delimiter);
 					this.shortName = ((num < 0) ? this.name : this.name.Substring(num + 1));
 				}
 				return this.shortName;
