@@ -287,8 +287,8 @@ namespace ComponentPro.Net.Mail
 			}
 			else
 			{
-				// We accept by default.
-				e.Accept = true;
+				// We reject by default.
+				e.Accept = false;
 			}
 		}
 
