@@ -134,27 +134,27 @@ namespace ComponentPro.Net.Mail
                 if (item == null)
                     throw new ArgumentNullException("item");
 
-                // Both lookup tables are updated before the list. If the sequence-number check
-                // throws after the UID was registered, the UID entry stays in the table without
-                // its message in the list.
+                // Both identifiers are checked before anything is changed, and the lookup tables
+                // are updated only after the message is in the list.
                 if (item.UniqueId != null)
                 {
                     if (m_uidToMessageHash.Contains(item.UniqueId))
                         throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Message collection already contains message with unique ID '{0}'.", item.UniqueId), "item");
-                    m_uidToMessageHash.Add(item.UniqueId, item);
                 }
                 if (item.MessageInboxIndex != 0)
                 {
                     if (m_seqNumToMessageHash.Contains(item.MessageInboxIndex))
                         throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Message collection already contains message with sequence number '{0}'.", item.MessageInboxIndex), "item");
-                    m_seqNumToMessageHash.Add(item.MessageInboxIndex, item);
                 }
-                // If Insert throws for an index past the end, both table entries have already been
-                // added for a message that is not in the list.
+                // If Insert throws for an index past the end, no table entry has been added yet.
                 if (index >= 0)
                     m_list.Insert(index, item);
                 else
                     m_list.Add(item);
+                if (item.UniqueId != null)
+                    m_uidToMessageHash.Add(item.UniqueId, item);
+                if (item.MessageInboxIndex != 0)
+                    m_seqNumToMessageHash.Add(item.MessageInboxIndex, item);
             }
             finally
             {
