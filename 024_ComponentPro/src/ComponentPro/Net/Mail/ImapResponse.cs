@@ -121,9 +121,8 @@ namespace ComponentPro.Net.Mail
 							}
 							
 							// code is still its default here because the switch below runs later,
-							// so the line gets the default enum value's name rather than the
-							// parsed status.
-							responseLines.Add(string.Format(CultureInfo.InvariantCulture, "* {0} {1}", code, translatedTag.Substring(0, endBracket + 1)));
+							// so the line carries the status text as received.
+							responseLines.Add(string.Format(CultureInfo.InvariantCulture, "* {0} {1}", statusText, translatedTag.Substring(0, endBracket + 1)));
 						}
 						else
 						{
