@@ -260,6 +260,7 @@ namespace MailExample
         {
             using (Pop3 client = new Pop3())
             {
+                client.CertificateReceived += (sender, e) => e.Accept = true;
                 client.Connect(args[1], int.Parse(args[2]), ParseSecurity(args[3]));
                 client.Authenticate(args[4], args[5]);
                 string job = args.Length > 6 ? args[6] : "stat";

@@ -302,7 +302,7 @@ namespace ComponentPro.Net.Mail
         ///
         /// <para>
         /// This event can be used to examine the received server certificate prior to completing authentication.
-        /// If no handler is attached, the certificate is accepted.
+        /// If no handler is attached, a certificate that fails verification is rejected.
         /// </para>
         ///
         /// <para>
@@ -344,8 +344,9 @@ namespace ComponentPro.Net.Mail
         {
             CertificateReceivedEventHandler temp = CertificateReceived;
             if ( temp == null )
-                e.Accept = true;
-            else if ( e.AsyncOp == null )
+                return;
+
+            if ( e.AsyncOp == null )
                 temp( sender, e );
             else e.AsyncOp.SynchronizationContext.Send( delegate { temp( sender, e ); }, null );
         }
