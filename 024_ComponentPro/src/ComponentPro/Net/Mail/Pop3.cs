@@ -1183,10 +1183,10 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 				EnsureConnected(); if ( responseState < 0 ) throw new InvalidOperationException( "Not awaiting response." );
+				if ( responseState == 3 ) { responseState = -1; return null; }
 				string line = ReadLine();
 				switch ( responseState )
 				{
-					case 3: responseState = -1; return null;
 					case 2: responseBytes += line.Length + 2; OnProgress( this, new Pop3ProgressEventArgs( asyncOp, transferState, responseBytes, line.Length + 2 ) ); break;
 					case 1: c_NSE( line ); if ( ( line.Length > 2 ) && ( line[ 0 ] == '+' ) ) { SetState( MailClientState.Downloading ); SetTransferState( MailClientTransferState.Downloading ); responseState = 2; } else { SetState( MailClientState.Ready ); responseState = 3; } return line;
 					case 0: c_NSE( line ); SetState( MailClientState.Ready ); responseState = -1; return line;
