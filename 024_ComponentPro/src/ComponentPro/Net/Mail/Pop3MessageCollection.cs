@@ -75,8 +75,8 @@ namespace ComponentPro.Net.Mail {
 			}
 		}
 		/// <summary>
-		/// A negative index appends. A duplicate sequence number throws after the ID was already
-		/// indexed, leaving that entry behind.
+		/// A negative index appends. Both identifiers are checked before anything is changed, and
+		/// the tables are updated only after the message is in the list.
 		/// </summary>
 		private void InternalInsert(int index, Pop3Message item) {
 			lock (list) {
@@ -86,21 +86,23 @@ namespace ComponentPro.Net.Mail {
 				if (item.UniqueId != null) {
 					if (uniqueIdTable.Contains(item.UniqueId)) {
 						throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Message collection already contains message with unique ID '{0}'.", item.UniqueId), nameof(item));
-					} else {
-						uniqueIdTable.Add(item.UniqueId, item);
 					}
 				}
 				if (item.MessageInboxIndex != 0) {
 					if (sequenceNumberTable.Contains(item.MessageInboxIndex)) {
 						throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Message collection already contains message with sequence number '{0}'.", item.MessageInboxIndex), nameof(item));
-					} else {
-						sequenceNumberTable.Add(item.MessageInboxIndex, item);
 					}
 				}
 				if (index >= 0) {
 					list.Insert(index, item);
 				} else {
 					list.Add(item);
+				}
+				if (item.UniqueId != null) {
+					uniqueIdTable.Add(item.UniqueId, item);
+				}
+				if (item.MessageInboxIndex != 0) {
+					sequenceNumberTable.Add(item.MessageInboxIndex, item);
 				}
 			}
 		}
