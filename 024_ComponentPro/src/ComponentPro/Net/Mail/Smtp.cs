@@ -684,6 +684,7 @@ namespace ComponentPro.Net.Mail
 			ArrayList rejected = new ArrayList();
 			int accepted = 0;
 			int responses = 0;
+			int written = 0;
 			for (int i = 0; i < recipients.Length; i++)
 			{
 				if (IsAborting)
@@ -691,6 +692,7 @@ namespace ComponentPro.Net.Mail
 					break;
 				} // if
 				WriteCommand("RCPT TO:<" + recipients[i] + ">" + rcptParams);
+				written++;
 				// Non-blocking read, so replies that are already available are consumed while the
 				// remaining RCPT commands are still being written. Null means no reply is
 				// available yet.
@@ -715,9 +717,9 @@ namespace ComponentPro.Net.Mail
 				} // if
 			} // for
 			// Drains the replies still owed for recipients written above. This loop also runs
-			// after an abort broke the write loop early, so a count below recipients.Length is
-			// waited for here.
-			while (responses < recipients.Length)
+			// after an abort broke the write loop early, so only replies to commands actually
+			// written are waited for here.
+			while (responses < written)
 			{
 				SmtpResponse response = ReadResponseCore(0);
 				responses++;
@@ -976,9 +978,9 @@ namespace ComponentPro.Net.Mail
 					try
 					{
 						WriteCommand("QUIT");
-						// The QUIT reply is read only if the write left the client ready. Write
+						// The QUIT reply is read only if the write left the client reading. Write
 						// errors are swallowed, because the connection is closed in any case.
-						if (_state == MailClientState.Ready || _state == MailClientState.Processing)
+						if (_state == MailClientState.Reading)
 						{
 							SmtpResponse response = ReadResponseCore(2);
 							return response.Description;
