@@ -195,7 +195,8 @@ namespace ComponentPro.Net.Mail
 					default:
 						if ((Message.Options & MimeOptions.IgnoreInvalidMime) == 0)
 							throw new MailException("Invalid TNEF message part.");
-						return;
+						done = true;
+						break;
 				}
 			}
 
@@ -344,6 +345,7 @@ namespace ComponentPro.Net.Mail
 			attribType = reader.ReadInt32();
 
 			int length = reader.ReadInt32();
+			CheckRemaining(reader, length);
 			byte[] buffer = reader.ReadBytes(length);
 
 			// Checksum.
@@ -593,8 +595,10 @@ namespace ComponentPro.Net.Mail
 						break;
 
 					case PropertyId.BodyHtml:
-						text = (byte[])attribValue;
-						SetMessageBodyContent(text, "html");
+						if (attribValue is string)
+							SetMessageBodyContent((string)attribValue, "html");
+						else
+							SetMessageBodyContent(attribValue as byte[], "html");
 						break;
 				}
 
@@ -798,10 +802,15 @@ namespace ComponentPro.Net.Mail
 
 		void SetMessageBodyContent(byte[] text, string fileType)
 		{
+			SetMessageBodyContent(text == null ? null : HeaderEncoding.GetString(text, 0, text.Length), fileType);
+		}
+
+		void SetMessageBodyContent(string body, string fileType)
+		{
 			// If it's NULL, dont try to add empty body content.
-			if (text != null)
+			if (body != null)
 			{
-				string body = HeaderEncoding.GetString(text, 0, text.Length).TrimEnd('\0');
+				body = body.TrimEnd('\0');
 				if (AlwaysSaveAttachmentAsIs)
 				{
 					Attachment attachment = new Attachment();
