@@ -107,10 +107,13 @@ internal class DotStuffingReader
 			}
 			// Reads one byte ahead so EndOfStream is known right away. The next Read returns that
 			// byte first.
-			_peekedByte = _stream.ReadByte();
 			if (_peekedByte < 0)
 			{
-				_endOfStream = true;
+				_peekedByte = _stream.ReadByte();
+				if (_peekedByte < 0)
+				{
+					_endOfStream = true;
+				}
 			}
 			return num;
 		}
