@@ -64,7 +64,7 @@ namespace ComponentPro.Net.Mail.Headers
                 do {
                     int used = _encoder.GetBytes (_value, _position, 1, _buffer,
                                                   bytesUsed,
-                                                  _position <
+                                                  _position ==
                                                   _value.Length - 1);
                     _position++;
 
