@@ -278,9 +278,9 @@ namespace ComponentPro.Net.Mail
               if (name.Length == 0)
                   return name;
               int value;
-              if (name[0] == '#' && name.Length > 1 && StringUtil.TryParseInt32(name.Remove(0, 1), out value))
+              if (name[0] == '#' && name.Length > 1 && StringUtil.TryParseInt32(name.Remove(0, 1), out value) && value >= 0 && value <= 0x10FFFF)
               {
-                  return ((char)(value)).ToString();
+                  return value > 0xFFFF ? char.ConvertFromUtf32(value) : ((char)(value)).ToString();
               }
 
 
