@@ -753,7 +753,7 @@ namespace ComponentPro.Net.Mail
                     _socket = null;
                     throw new ImapException("The server has closed the connection.", MailClientExceptionStatus.ConnectionClosed);
                 }
-                ImapResponseLine line = response.FindFirstLine("OK");
+                ImapResponseLine line = response.FindFirstLine("OK") ?? response.FindFirstLine("PREAUTH");
                 if (line == null)
                 {
                     _socket.Dispose();
