@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ComponentPro.Net.Mail.Rtf
 {
@@ -50,7 +51,7 @@ namespace ComponentPro.Net.Mail.Rtf
                 // becomes 9.
                 math = Math.Round((double) (math * 0.6), 1);
             }
-            return string.Format("font-size:{0}pt;", math);
+            return string.Format(CultureInfo.InvariantCulture, "font-size:{0}pt;", math);
         }
 
         internal string ToStyleString()
