@@ -103,10 +103,10 @@ namespace ComponentPro.Net.Mail {
 			}
 
 			// Is it first line and starts with a dot.
-			if (this.atLineStart && count > 0 && buffer[0] == '.') {
+			if (this.atLineStart && count > 0 && buffer[offset] == '.') {
 				// A lone dot is the terminator line and is never written. Otherwise only the first
 				// dot is removed, so "..x" becomes ".x".
-				if (count == 1) {
+				if (count == 1 && lineEnd) {
 					// It's the message termination sequence
 					// (dot followed by CRLF).
 					this.terminated = true;
