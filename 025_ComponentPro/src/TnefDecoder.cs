@@ -182,7 +182,8 @@ class TnefDecoder {
 						throw new ComponentPro.Net.Mail.MailException(
 							"Invalid TNEF message part.");
 					}
-					return;
+					done = true;
+					break;
 			}
 		}
 
