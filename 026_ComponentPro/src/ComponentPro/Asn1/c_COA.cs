@@ -33,7 +33,7 @@ namespace ComponentPro.Asn1 {
         {
 			// The tag check runs before base validation, so a mismatched tag fails before any base
 			// work.
-			c_ZJA.c_BKA (c_YJA.c_TKA, tag, flag);
+			c_ZJA.c_BKA (c_YJA.c_WKA, tag, flag);
 			base.c_VAA (tag, flag, value);
 		}
 		public static c_COA c_EOA (byte[] encoded)
