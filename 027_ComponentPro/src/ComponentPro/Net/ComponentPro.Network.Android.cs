@@ -119,7 +119,7 @@ internal abstract class CertificateValidators
 	{
 	}
 
-	public static readonly c_UB DefaultValidator = new AcceptAllCertificateValidator();
+	public static readonly c_UB DefaultValidator = new StrictCertificateValidator();
 	public static readonly c_UB StrictValidator = new StrictCertificateValidator();
 
 	private class AcceptAllCertificateValidator : c_UB
