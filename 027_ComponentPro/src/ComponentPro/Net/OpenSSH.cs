@@ -557,6 +557,8 @@ namespace ComponentPro.Net
       languagesClientToServer = reader.ReadNameList();
       languagesServerToClient = reader.ReadNameList();
       firstKexPacketFollows = reader.ReadBoolean();
+      // reserved uint32
+      reader.ReadBytes(4);
 
       reader.EnsureEnd();
     }
