@@ -121,9 +121,13 @@ namespace ComponentPro.Net
 					sig = signature;
 				} else {
 					sig = hashedParams;
+					hashedParams = null;
 				}
 				c_KP md5Sha1 = new c_BJ();
 				UpdateDigest (md5Sha1, clientRandom, serverRandom);
+				if (signature == null) {
+					hashedParams = sig;
+				}
 				return certificate.c_TOB (md5Sha1.c_BJB(), HashAlgorithmType.MD5SHA1, sig);
 			}
 
