@@ -38,7 +38,8 @@ namespace ComponentPro.Network.Internal
 
 		public void CopyItemsTo(byte[][] array, int index)
 		{
-			CopyTo(array, index);
+			for (int i = 0; i < Count; i++)
+				array[index + i] = this[i];
 		}
 	}
 }
