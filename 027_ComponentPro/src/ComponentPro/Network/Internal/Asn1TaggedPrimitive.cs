@@ -55,9 +55,8 @@ namespace ComponentPro.Network.Internal
 				byte[] bits = m_stream.GetBuffer();
 				// The first byte of the collected data is the unused-bits count.
 				m_owner.UnusedBits = bits[0];
-				// The owner's AppendData also reads the first byte as the unused-bits count when
-				// its stream is empty, so the whole buffer, count byte included, is passed on.
-				m_owner.AppendData(bits, 0, (int)m_stream.Length);
+				// Only the bit data after the count byte is added to the owner's stream.
+				m_owner.m_stream.Write(bits, 1, (int)m_stream.Length - 1);
 			}
 
 			void Asn1Node.Encode(Asn1Formatter formatter)
