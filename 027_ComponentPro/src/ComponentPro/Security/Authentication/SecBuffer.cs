@@ -14,8 +14,8 @@ namespace ComponentPro.Security.Authentication
         private IntPtr Token;
         public SecBuffer(IntPtr pointer, int length)
         {
-            Count = 0;
-            Type = length;
+            Count = length;
+            Type = 0;
             Token = pointer;
         }
     }
