@@ -63,7 +63,7 @@ namespace ComponentPro.Security
 
 		public static HashAlgorithm CreateHashAlgorithm(string name, bool throwException)
 		{
-			HashAlgorithm ret = CreateAlgorithm(name, true) as HashAlgorithm;
+			HashAlgorithm ret = CreateAlgorithm(name, throwException) as HashAlgorithm;
 
 			if(ret == null)
 				if(throwException)
@@ -95,7 +95,7 @@ namespace ComponentPro.Security
 		public static SymmetricAlgorithm CreateSymmetricAlgorithm(string name, CipherMode mode, PaddingMode padding,
 			bool throwException)
 		{
-			SymmetricAlgorithm ret = CreateAlgorithm(name, true) as SymmetricAlgorithm;
+			SymmetricAlgorithm ret = CreateAlgorithm(name, throwException) as SymmetricAlgorithm;
 
 			if(ret == null)
 				if(throwException)
