@@ -319,8 +319,8 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 			int version;
 			if (recipientInfos.OriTags)
 				version = 3;
-			else if (originatorInfo.IsEmpty || unprotectedAttributes.Count == 0)
-				version = 0;
+			else if (!(originatorInfo.IsEmpty && unprotectedAttributes.Count == 0))
+				version = 2;
 			else
 			{
 				version = 0;
