@@ -462,6 +462,7 @@ internal class SignedMessage : ComponentPro.Security.Cryptography.Pkcs.PkcsBase,
 			if (!used)
 			{
 				_digestAlgorithms.RemoveAt(i);
+				_digests.RemoveAt(i);
 				i--;
 			}
 		}
