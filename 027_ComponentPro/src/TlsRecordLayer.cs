@@ -592,7 +592,7 @@ internal abstract class TlsRecordLayer {
 			if (this.receiving || this.sendPending) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			this.state = ComponentPro.Net.c_GD.D;
+			this.state = ComponentPro.Net.c_GD.A;
 		}
 		else {
 			this.SendAlert(1, 0, true);
