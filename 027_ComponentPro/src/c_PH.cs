@@ -15,7 +15,7 @@ internal abstract class c_PH: c_CH {
         resolveRemotely= resolveOnServer;
     }
     public override IAsyncResult c_T8C(string serverName, int serverPort, AsyncCallback callback, object state) {
-        if (destinationHost != null) {
+        if (serverName == null) {
             throw new ArgumentNullException("serverName");
         }
         command= 0x01;
@@ -205,10 +205,12 @@ internal abstract class c_PH: c_CH {
                 byte[] packet= (byte[]) asyncResult.AsyncState;
                 int dataRead= c_OUB.EndReceive(asyncResult);
                 while (dataRead < 8) {
-                    while (c_SUB == 0) {
-                        Thread.Sleep(1);
+                    c_OUB.Poll(-1, SelectMode.SelectRead);
+                    int received= c_OUB.Receive(packet, dataRead, 8 - dataRead, SocketFlags.None);
+                    if (received == 0) {
+                        throw new SocketException((int) SocketError.ConnectionReset);
                     }
-                    dataRead+= c_OUB.Receive(packet, dataRead, 8 - dataRead, SocketFlags.None);
+                    dataRead+= received;
                 }
                 if (packet[1] != 0x5A) {
                     throw new ProxySocketException(string.Format(c_LH.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
