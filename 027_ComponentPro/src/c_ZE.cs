@@ -45,9 +45,10 @@ class c_ZE
         {
             hash.c_AZA();
             hash.c_CZA(secretAndHash, 0, secretAndHash.Length);
-            // The first round hashes the letter and the session id. Each later round hashes only
-            // the previous digest after K and H.
-            hash.c_CZA(block, 0, block.Length);
+            // The first round hashes the letter and the session id. Each later round hashes all
+            // prior digests after K and H.
+            if (position == 0) hash.c_CZA(block, 0, block.Length);
+            else hash.c_CZA(result, 0, position);
             // Cloned because the next round overwrites block while the digest must stay in result.
             block = (byte[])hash.c_BJB().Clone();
             block.CopyTo(result, position);
