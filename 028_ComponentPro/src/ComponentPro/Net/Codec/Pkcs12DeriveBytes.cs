@@ -203,20 +203,20 @@ namespace ComponentPro.Net.Codec
                 byte[] oImageArray=ComputeBlock();
                 num1=cb-num;
 
-                // Assumes 20 bytes per hash block; the unused tail of the last block is kept for
-                // the next call.
-                if (num1<=20)
+                // Each hash block yields one digest of output; the unused tail of the last block is
+                // kept for the next call.
+                if (num1<=oImageArray.Length)
                 {
                     Array.Copy(oImageArray, 0 , OArray, num, num1);
                     num+=num1;
-                    Array.Copy(oImageArray, num1, buffer, bufferStart, 20-num1);
-                    bufferEnd=bufferEnd+20-num1;
+                    Array.Copy(oImageArray, num1, buffer, bufferStart, oImageArray.Length-num1);
+                    bufferEnd=bufferEnd+oImageArray.Length-num1;
                     return OArray;
                 }
 
-                Array.Copy(oImageArray, 0 , OArray, num, 20);
+                Array.Copy(oImageArray, 0 , OArray, num, oImageArray.Length);
 
-                num+=20;
+                num+=oImageArray.Length;
             }
 
             return OArray;
