@@ -525,9 +525,6 @@ namespace ComponentPro.Net.Internal
 					applicationData.c_HQH (copied);
 					result = copied;
 				} finally {
-					lock (syncRoot) {
-						receiving = false;
-					}
 				}
 			}
 			return result;
