@@ -272,9 +272,6 @@ internal class ServerCertCallbackWrapper : ServerCertValidationCallback
             return ServerCertValidationStatus.Accept;
         }
 
-        if (sslInfo.Config.Protocol == SslProtocol.TLS10)
-            hostName = null;
-
         CertificateVerificationResult verificationResult
             = server.GetVerificationResult(hostName, CertificateValidationOptions.Default);
 
