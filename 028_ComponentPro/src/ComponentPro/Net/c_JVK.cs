@@ -18,9 +18,9 @@ namespace ComponentPro.Net
         public override void c_YNC(SecureShellConnection connection, byte[] clientVersion, byte[] serverVersion, byte[] clientKexInit, byte[] serverKexInit, out byte[] sharedSecret, out byte[] exchangeHash, out SecureShellPublicKey hostKey)
         {
             byte[] packet;
-            // The requested group size is fixed at 1024 bits. The same 4 bytes are hashed later,
+            // The requested group size is fixed at 2048 bits. The same 4 bytes are hashed later,
             // so both uses must change together.
-            int groupSize = 1024;
+            int groupSize = 2048;
             byte[] groupSizeBytes = BitConverter.GetBytes(groupSize);
             if (BitConverter.IsLittleEndian)
             {
