@@ -31,7 +31,7 @@ internal static class CryptographyHelper
 
     public static HashAlgorithm CreateHashAlgorithm(string algorithmName, bool throwOnError)
     {
-        HashAlgorithm algorithm = CreateAlgorithm(algorithmName, true) as HashAlgorithm;
+        HashAlgorithm algorithm = CreateAlgorithm(algorithmName, throwOnError) as HashAlgorithm;
 
         if (algorithm == null)
         {
@@ -49,7 +49,7 @@ internal static class CryptographyHelper
 
     public static SymmetricAlgorithm CreateSymmetricAlgorithm(string algorithmName, CipherMode mode, PaddingMode padding, bool throwOnError)
     {
-        SymmetricAlgorithm algorithm = CreateAlgorithm(algorithmName, true) as SymmetricAlgorithm;
+        SymmetricAlgorithm algorithm = CreateAlgorithm(algorithmName, throwOnError) as SymmetricAlgorithm;
 
         if (algorithm == null)
         {
