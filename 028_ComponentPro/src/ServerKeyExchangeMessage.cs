@@ -88,6 +88,11 @@ internal class ServerKeyExchangeMessage : HandshakeMessage
     /// </summary>
     void HashParameters(HashContext hash, byte[] clientRandom, byte[] serverRandom)
     {
+        HashParameters(hash, clientRandom, serverRandom, true);
+    }
+
+    void HashParameters(HashContext hash, byte[] clientRandom, byte[] serverRandom, bool includePublicValue)
+    {
         MemoryStream constParamsHashBase = new MemoryStream();
         constParamsHashBase.Write(clientRandom, 0, clientRandom.Length);
         constParamsHashBase.Write(serverRandom, 0, serverRandom.Length);
@@ -97,8 +102,8 @@ internal class ServerKeyExchangeMessage : HandshakeMessage
         constParamsHashBase.WriteByte((byte)(_exponent.Length >> 8));
         constParamsHashBase.WriteByte((byte)(_exponent.Length & 0x00FF));
         constParamsHashBase.Write(_exponent, 0, _exponent.Length);
-        // A null public value is left out of the hash entirely, prefix included.
-        if (_publicValue != null)
+        // A null or excluded public value is left out of the hash entirely, prefix included.
+        if (_publicValue != null && includePublicValue)
         {
             constParamsHashBase.WriteByte((byte)(_publicValue.Length >> 8));
             constParamsHashBase.WriteByte((byte)(_publicValue.Length & 0x00FF));
@@ -124,7 +129,7 @@ internal class ServerKeyExchangeMessage : HandshakeMessage
                 signature = _publicValue;
 
             HashContext hash = new Md5Sha1HashContext();
-            HashParameters(hash, clientRandom, serverRandom);
+            HashParameters(hash, clientRandom, serverRandom, _signature != null);
             return certificate.VerifyHash(hash.Final(), HashAlgorithmType.MD5SHA1, signature);
         }
         else
