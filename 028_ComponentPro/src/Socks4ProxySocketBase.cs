@@ -220,13 +220,18 @@ internal abstract class Socks4ProxySocketBase : c_F3 {
             try {
                 byte[] reply = (byte[])result.AsyncState;
                 int received = c_T5.EndReceive(result);
+                int count = received;
                 // A receive can return fewer than 8 bytes, so this keeps reading until the reply
                 // is complete.
                 while (received < 8) {
-                    while (c_W5 == 0) {
+                    if (count == 0) {
+                        throw new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionReset);
+                    }
+                    while (c_W5 == 0 && !c_T5.Poll(0, System.Net.Sockets.SelectMode.SelectRead)) {
                         System.Threading.Thread.Sleep(1);
                     }
-                    received += c_T5.Receive(reply, received, 8 - received, System.Net.Sockets.SocketFlags.None);
+                    count = c_T5.Receive(reply, received, 8 - received, System.Net.Sockets.SocketFlags.None);
+                    received += count;
                 }
                 // 90 is the SOCKS4 "request granted" status.
                 if (reply[1] != 90) {
