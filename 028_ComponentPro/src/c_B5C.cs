@@ -7,6 +7,8 @@ internal class c_B5C {
 
     private static int cacheStartTime = System.Environment.TickCount;
 
+    private static bool cacheWarm;
+
     private string key;
 
     private int lastAccessTime;
@@ -125,7 +127,11 @@ internal class c_B5C {
         {
             int tickCount = System.Environment.TickCount;
             int num = tickCount - cacheStartTime;
-            if (num >= 60000 && sessions.Count >= 100)
+            if (num >= 60000 || num < 0)
+            {
+                cacheWarm = true;
+            }
+            if (cacheWarm && sessions.Count >= 100)
             {
                 System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                 System.Collections.IEnumerator enumerator = sessions.Values.GetEnumerator();
