@@ -365,7 +365,7 @@ internal class c_USM : c_WPM
                         preMasterSecret = null;
                     } else if ((c_HUC.c_EG & c_WNC.c_CTM) != 0) {
                         int version = (preMasterSecret[0] << 8) + preMasterSecret[1];
-                        if (version != _serverHello.c_CLM) {
+                        if (version != _clientHello.c_CLM) {
                             System.Array.Clear(preMasterSecret, 0, preMasterSecret.Length);
                             preMasterSecret = null;
                         }
