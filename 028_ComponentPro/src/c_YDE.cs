@@ -433,6 +433,7 @@ internal class c_YDE : PkcsBase, c_WUH
 			if (!referenced)
 			{
 				recipientInfos.c_BUE(i);
+				encryptedContents.RemoveAt(i);
 				i--;
 			}
 		}
