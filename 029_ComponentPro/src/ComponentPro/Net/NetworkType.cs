@@ -446,10 +446,10 @@ namespace ComponentPro.Net
 					// Keys are gathered first and removed after the loop, because changing a
 					// Hashtable while enumerating it makes the enumerator throw.
 					ArrayList removals = new ArrayList();
-					IEnumerator it = sessions.Values.GetEnumerator();
+					IDictionaryEnumerator it = sessions.GetEnumerator();
 					while (it.MoveNext())
 					{
-						TlsSession session = (TlsSession)it.Current;
+						TlsSession session = (TlsSession)it.Value;
 
 						// Tick subtraction stays correct across the wrap of Environment.TickCount
 						// as long as the real span is below int.MaxValue ms (about 24.8 days).
@@ -461,16 +461,16 @@ namespace ComponentPro.Net
 						{
 							if (lastAccessSpan > 300000)
 							{
-								removals.Add(session.Key);
+								removals.Add(it.Key);
 							}
 						}
 						else if (lastAccessSpan > 1800000)
 						{
-							removals.Add(session.Key);
+							removals.Add(it.Key);
 						}
 						else if ((tickCount - session.CreationTime) > 86400000)
 						{
-							removals.Add(session.Key);
+							removals.Add(it.Key);
 						}
 					}
 
