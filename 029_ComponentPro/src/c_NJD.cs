@@ -8,8 +8,8 @@ internal abstract class c_NJD
 	internal abstract c_NJD c_L7C();
 
 	/// <summary>
-	/// A non-null owner can be set only once, and a second one throws. Passing null leaves the
-	/// current owner unchanged.
+	/// A non-null owner can be set only once, and a second one throws. Passing null clears the
+	/// current owner.
 	/// </summary>
 	internal virtual void c_SVB(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner)
 	{
@@ -22,6 +22,10 @@ internal abstract class c_NJD
 			}
 			
 			_owner = owner;
+		}
+		else
+		{
+			_owner = null;
 		}
 	}
 
