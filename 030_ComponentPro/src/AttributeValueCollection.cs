@@ -19,6 +19,9 @@ internal class AttributeValueCollection : c_QF, c_GB
 
 	public void CopyToArray(byte[][] array, int index)
 	{
-		CopyTo(array, index);
+		for (int i = 0; i < Count; i++)
+		{
+			array[index + i] = this[i];
+		}
 	}
 }
