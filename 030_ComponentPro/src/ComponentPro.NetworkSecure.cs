@@ -181,7 +181,7 @@ internal class TlsParameters
 			CheckUnlocked();
 			if (value == null)
 			{
-				value = global::CertificateVerifier.None;
+				value = global::CertificateVerifier.Default;
 			}
 			_certificateVerifier = value;
 		}
