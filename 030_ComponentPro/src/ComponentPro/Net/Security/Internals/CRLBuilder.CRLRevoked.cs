@@ -33,8 +33,8 @@ namespace ComponentPro.Net.Security.Internals
 			// Every entry built this way carries one non-critical reason extension, 2.5.29.21. Its
 			// value is the reason enum cast to a single byte, so reasons above 255 would be
 			// truncated.
-			this.m_Extensions.Add(new CertificateExt(new ASNObjectIdentifier("2.5.29.21"), false, new ASNOctetString(
-				new byte[] { (byte)reason }).GetBinaryData()));
+			this.m_Extensions.Add(new CertificateExt(new ASNObjectIdentifier("2.5.29.21"), false,
+				new byte[] { 0x0A, 0x01, (byte)reason }));
 		}
 		
 		/// <summary>
