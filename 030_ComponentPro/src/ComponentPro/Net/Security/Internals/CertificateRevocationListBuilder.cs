@@ -58,7 +58,7 @@ namespace ComponentPro.Net.Security.Internals
 		/// </summary>
 		public CertificateAlgorithmIdentifier SignatureAlgorithm
 		{
-			get{ return this.m_Issuer.OidObject; }
+			get{ return this.m_Signature.OidObject; }
 		}
 
 		/// <summary>
