@@ -127,7 +127,18 @@ namespace ComponentPro.Net
 				RSAParameters keyParameters = certificate.c_XDC();
 				rsa.ImportParameters(keyParameters);
 				HashAlgorithm hash = c_AE.c_Y1B();
-				ComputeHash(hash, clientRandom, serverRandom);
+				// When Y carries the signature it was not part of the signed data.
+				byte[] y = _y;
+				if (_signature == null)
+					_y = null;
+				try
+				{
+					ComputeHash(hash, clientRandom, serverRandom);
+				}
+				finally
+				{
+					_y = y;
+				}
 				return rsa.c_CHC(hash.Hash, "MD5SHA1", signature);
 			}
 			else
