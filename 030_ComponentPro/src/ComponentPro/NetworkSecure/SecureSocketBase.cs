@@ -745,9 +745,6 @@ namespace ComponentPro.NetworkSecure {
 
                     return retrieved;
                 } finally {
-                    lock (_syncRoot) {
-                        _receiving = false;
-                    }
                 }
             }
         }
@@ -772,6 +769,7 @@ namespace ComponentPro.NetworkSecure {
             ResetOperationTimer();
 
             // Run receive loop till negotiations are complete.
+            try {
             while (_negotiating) {
                 ReceivePacket();
 
@@ -788,6 +786,12 @@ namespace ComponentPro.NetworkSecure {
                     // No any requests allowed and proceed.
                     throw new TlsSslException("Secure connection was closed by the remote connection end.");
                 }
+            }
+            } catch {
+                lock (_syncRoot) {
+                    _negotiating = false;
+                }
+                throw;
             }
         }
 
