@@ -82,7 +82,14 @@ internal class CertificateAsn : IAsn1Encodable {
     /// </summary>
     public byte[] RawData {
         get {
-            return tbsCertificate.RawData;
+            MemoryStream stream = new MemoryStream();
+            DerWriter writer = new DerWriter(stream);
+            writer.BeginSequence();
+            writer.WriteObject(this);
+            writer.EndSequence();
+
+            writer.Close();
+            return stream.ToArray();
         }
     }
     /// <summary>
