@@ -10,15 +10,21 @@ namespace ComponentPro.Html;
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 internal interface IOleClientSite
 {
+	[PreserveSig]
 	int SaveObject();
 
-	int GetMoniker(uint dwAssign, uint dwWhichMoniker, object ppmk);
+	[PreserveSig]
+	int GetMoniker(uint dwAssign, uint dwWhichMoniker, [MarshalAs(UnmanagedType.Interface)] out object ppmk);
 
-	int GetContainer(object ppContainer);
+	[PreserveSig]
+	int GetContainer([MarshalAs(UnmanagedType.Interface)] out object ppContainer);
 
+	[PreserveSig]
 	int ShowObject();
 
+	[PreserveSig]
 	int OnShowWindow(bool fShow);
 
+	[PreserveSig]
 	int RequestNewObjectLayout();
 }

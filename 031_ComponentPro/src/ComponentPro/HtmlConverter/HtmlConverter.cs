@@ -2260,12 +2260,13 @@ namespace ComponentPro.HtmlConverter
 			return 0;
 		}
 
-		int IOleClientSite.GetMoniker(uint dwAssign, uint dwWhichMoniker, object ppmk)
+		int IOleClientSite.GetMoniker(uint dwAssign, uint dwWhichMoniker, out object ppmk)
 		{
+			ppmk = null;
 			return 0;
 		}
 
-		int IOleClientSite.GetContainer(object ppContainer)
+		int IOleClientSite.GetContainer(out object ppContainer)
 		{
 			ppContainer = this;
 			return 0;
