@@ -70,9 +70,9 @@ namespace ComponentPro.Pdf.Forms.Appearance
             builder.Append("/");
             builder.Append(FontName);
             builder.Append(" ");
-            // The size uses the current culture, so a culture with a comma decimal separator
-            // writes 10,5 instead of 10.5.
-            builder.Append(_fontSize.ToString());
+            // The size uses the invariant culture, so a culture with a comma decimal separator
+            // still writes 10.5 rather than 10,5.
+            builder.Append(_fontSize.ToString(System.Globalization.CultureInfo.InvariantCulture));
             builder.Append(" ");
             builder.Append("Tf");
             builder.Append(" ");
