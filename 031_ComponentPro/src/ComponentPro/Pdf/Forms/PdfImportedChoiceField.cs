@@ -225,7 +225,12 @@ namespace ComponentPro.Pdf.Forms
 
                 // When the stored value is a single string, only the first value is written back.
                 if (value == null || value is c_T6L)
-                    this.c_C6L.c_ZXH("V", values[0]);
+                {
+                    if (values.Length > 0)
+                        this.c_C6L.c_ZXH("V", values[0]);
+                    else
+                        this.c_C6L.c_W5L("V", new c_E6L());
+                }
                 else
                 {
                     c_E6L array = value as c_E6L;
