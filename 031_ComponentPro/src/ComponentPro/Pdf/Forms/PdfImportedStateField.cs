@@ -82,7 +82,7 @@ namespace ComponentPro.Pdf.Forms
             string stateName = (state == c_XDP.c_AEP ? c_S0S(widget, c_DVN) : "Off");
             c_T5L appearance = c_GSN.c_B4O(widget["AP"]) as c_T5L;
             c_T5L normal = c_GSN.c_B4O(appearance["N"]) as c_T5L;
-            c_NON stream = c_GSN.c_B4O(normal[stateName]) as c_NON;
+            c_NON stream = (normal != null ? c_GSN.c_B4O(normal[stateName]) as c_NON : null);
             PdfTemplate template = null;
             if (stream != null) { template = new PdfTemplate(stream); }
             return template;
