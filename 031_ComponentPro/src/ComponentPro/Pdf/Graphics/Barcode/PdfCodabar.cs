@@ -61,7 +61,7 @@ namespace ComponentPro.Pdf.Graphics.Barcode
             this.c_XKN['.'] = new c_FKN('.', 0, new byte[]{2, 1, 2, 1, 2, 1, 1});
             this.c_XKN['+'] = new c_FKN('+', 0, new byte[]{1, 1, 2, 1, 2, 1, 2});
             this.c_XKN['A'] = new c_FKN('A', 0, new byte[]{1, 1, 2, 2, 1, 2, 1});
-            this.c_XKN['B'] = new c_FKN('B', 0, new byte[]{1, 1, 1, 2, 1, 2, 2});
+            this.c_XKN['B'] = new c_FKN('B', 0, new byte[]{1, 2, 1, 2, 1, 1, 2});
         }
     }
 }
