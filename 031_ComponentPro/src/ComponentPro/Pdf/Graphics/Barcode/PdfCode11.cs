@@ -99,7 +99,7 @@ namespace ComponentPro.Pdf.Graphics.Barcode
         {
             this.c_UKN = '*';
             this.c_VKN = '*';
-            this.c_WKN = "^[\\x41-\\x5A\\x30-\\x39\\x20\\-\\*\\.\\$\\/\\+\\%]+$";
+            this.c_WKN = "^[\\x30-\\x39\\-]+$";
             this.c_XKN['0'] = new c_FKN('0', 0, new byte[]{1, 1, 1, 1, 2});
             // The second argument is the check value. '0' to '9' map to 0 to 9 and '-' maps to 10,
             // and GetCharByCheckValue looks this value up.
