@@ -292,6 +292,7 @@ namespace ComponentPro.Pdf.Graphics {
 										bounds = new RectangleF(0, 0, 0, _carryHeight);
 									}
 									state = LayoutPage(page, bounds, elementBounds, p);
+									if (state.BoundsLayouted.Height <= 0) { break; }
 									elementBounds.Y += state.BoundsLayouted.Height;
 									elementBounds.Height -= state.BoundsLayouted.Height;
 
@@ -357,9 +358,9 @@ namespace ComponentPro.Pdf.Graphics {
 			bounds = GetLayoutBounds(currentPage, bounds, elementBounds, param);
 
 			bool fits = FitsToPage(bounds, elementBounds);
-			// With FitElement, a shape that does not fit on a page other than the first is not
-			// drawn there, so it moves on whole.
-			bool sgtm = (param.Format.Break == PdfLayoutBreakType.FitElement) && !fits && currentPage != param.Page;
+			// With FitElement, a shape that does not fit on the first page is not drawn there, so
+			// it moves on whole.
+			bool sgtm = (param.Format.Break == PdfLayoutBreakType.FitElement) && !fits && currentPage == param.Page;
 			bool breakRequired = false;
 			if (!sgtm) {
 				RectangleF clipBounds = GetClipBounds(bounds, elementBounds);
