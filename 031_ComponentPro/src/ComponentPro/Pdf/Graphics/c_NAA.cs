@@ -231,10 +231,14 @@ namespace ComponentPro.Pdf.Graphics
 					result = unitConvertor.ConvertFromPixels(result, PdfGraphicsUnit.Point);
 					bool lineSplit = result != 0;
 
-					result = unitConvertor.ConvertToPixels(result, PdfGraphicsUnit.Point);
-					result = ImageSplitter.c_F2N(result);
-					result = unitConvertor.ConvertFromPixels(result, PdfGraphicsUnit.Point);
-					bool imageSplit = result != 0;
+					float imageResult = unitConvertor.ConvertToPixels(elementBounds.Y + i, PdfGraphicsUnit.Point);
+					imageResult = ImageSplitter.c_F2N(imageResult);
+					imageResult = unitConvertor.ConvertFromPixels(imageResult, PdfGraphicsUnit.Point);
+					bool imageSplit = imageResult != 0;
+					if (imageSplit && (!lineSplit || imageResult < result))
+					{
+						result = imageResult;
+					}
 					restart = lineSplit || imageSplit;
 					if (restart)
 					{
