@@ -29,6 +29,8 @@ internal interface IPersistMoniker
 	/// </summary>
 	void Load([In] int fFullyAvailable, [In][MarshalAs(UnmanagedType.Interface)] IMoniker pimkName, [In][MarshalAs(UnmanagedType.Interface)] object pibc, [In][MarshalAs(UnmanagedType.U4)] uint grfMode);
 
+	void Save([In][MarshalAs(UnmanagedType.Interface)] IMoniker pimkName, [In][MarshalAs(UnmanagedType.Interface)] object pbc, [In] int fRemember);
+
 	void SaveCompleted([In][MarshalAs(UnmanagedType.Interface)] IMoniker pimkName, [In][MarshalAs(UnmanagedType.Interface)] object pibc);
 
 	[return: MarshalAs(UnmanagedType.Interface)]
