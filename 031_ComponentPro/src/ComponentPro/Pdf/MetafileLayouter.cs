@@ -198,15 +198,13 @@ namespace ComponentPro.Pdf
                     PdfUnitConvertor convertor = new PdfUnitConvertor(Element.VerticalResolution);
                     imgEndPoint = convertor.ConvertToPixels(imgEndPoint, 
                         PdfGraphicsUnit.Point);
-                    imgEndPoint = m_textSplitter.GetOverlapPosition(imgEndPoint);
-                    imgEndPoint = convertor.ConvertFromPixels(imgEndPoint, 
+                    float textEndPoint = m_textSplitter.GetOverlapPosition(imgEndPoint);
+                    textEndPoint = convertor.ConvertFromPixels(textEndPoint, 
                         PdfGraphicsUnit.Point);
                     // A zero overlap position means nothing overlaps at this end point.
-                    bool isTextWrongHeight = imgEndPoint == 0 ? false : true;
-                    imgEndPoint = convertor.ConvertToPixels(imgEndPoint,
-                        PdfGraphicsUnit.Point);
-                    // The text result is passed on as the image query input, so a text overlap
-                    // also moves the point used to check images.
+                    bool isTextWrongHeight = textEndPoint == 0 ? false : true;
+                    // Images are checked at the same end point as text; when both overlap,
+                    // the higher region decides the cut.
                     imgEndPoint = m_imageSplitter.GetOverlapPosition(imgEndPoint);
                     imgEndPoint = convertor.ConvertFromPixels(imgEndPoint, 
                         PdfGraphicsUnit.Point);
@@ -214,6 +212,8 @@ namespace ComponentPro.Pdf
                     isWrongHeight = isTextWrongHeight ? true : isImageWrongHeight;
                     if (isWrongHeight)
                     {
+                        if (isTextWrongHeight && (!isImageWrongHeight || textEndPoint < imgEndPoint))
+                            imgEndPoint = textEndPoint;
                         imgEndPoint = imgEndPoint - currentBounds.Y;
                         resultBounds.Height = (imgEndPoint - 1);
                         wrongTimes++;
