@@ -181,6 +181,8 @@ namespace ComponentPro.Pdf {
                 throw new ArgumentNullException("header");
             }
 
+            MetafileRenderer previousRenderer = (meta != null && meta.Renderer != null) ? meta.Renderer : mRenderer;
+
             switch (header.Type) {
                 case MetafileType.EmfPlusOnly: {
                         meta = new EmfPlusMetafile(MetafileType.EmfPlusOnly, resolution);
@@ -200,10 +202,10 @@ namespace ComponentPro.Pdf {
                     }
             }
 
-            // Since meta was just replaced, its renderer is unset and this reads mRenderer through
-            // the getter's fallback.
-            if (this.Renderer != null) {
-                meta.Renderer = this.Renderer;
+            // Since meta was just replaced, its renderer is unset, so the renderer captured
+            // before the switch is carried over.
+            if (previousRenderer != null) {
+                meta.Renderer = previousRenderer;
             }
 
             // SourceMetafile returns targetMetafile, so Tag holds the converted metafile rather
