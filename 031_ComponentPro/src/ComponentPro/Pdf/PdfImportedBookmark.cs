@@ -223,13 +223,12 @@ namespace ComponentPro.Pdf
         }
 
         /// <summary>
-        /// The new style is ORed into the flags already stored. Assigning a style therefore adds
-        /// bits and never clears a bit that is already set.
+        /// The new style replaces the flags already stored, so the stored style matches the
+        /// assigned one.
         /// </summary>
         private void WriteTextStyle(PdfTextStyle style)
         {
-            Int32 flags = (Int32)ReadTextStyle();
-            flags |= (Int32)style;
+            Int32 flags = (Int32)style;
             c_C6L.c_M8L("F", flags);
         }
 
@@ -263,6 +262,10 @@ namespace ComponentPro.Pdf
 
                 // The first array element is either an indirect reference to a page object or a
                 // plain number, which is used as an index into Pages.
+                if (destArray == null)
+                {
+                    return base.Destination;
+                }
                 c_X5L pageReference = destArray[0] as c_X5L;
                 PdfPageBase page = null;
                 if (pageReference == null && (destArray[0] as c_W8L) != null)
