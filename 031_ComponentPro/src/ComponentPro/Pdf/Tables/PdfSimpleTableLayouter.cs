@@ -731,9 +731,9 @@ namespace ComponentPro.Pdf.Tables
                             text = " ";
                         }
 
-                        // Text conversion for the font is applied only the first time a row is
-                        // measured. Leftover text that is measured again is already converted.
-                        if (m_lastLaidOutRow != rowIndex)
+                        // Text conversion for the font is applied to text fetched from the
+                        // table. Leftover text that is measured again is already converted.
+                        if (row != m_remainderCells)
                         {
                             text = PdfGraphics.c_CYT(cellStyle.Font, text);
                         }
@@ -744,7 +744,7 @@ namespace ComponentPro.Pdf.Tables
                     }
 
                     var layouter = new PdfStringLayouter();
-                    var format = columns[columnIndex].StringFormat;
+                    var format = columns[columnIndex + m_startColumn].StringFormat;
                     if (format == null)
                     {
                         format = cellStyle.StringFormat;
@@ -922,7 +922,7 @@ namespace ComponentPro.Pdf.Tables
 
             if (!result.c_OUE)
             {
-                var column = Table.Columns[columnIndex];
+                var column = Table.Columns[columnIndex + m_startColumn];
                 var format = ignoreColumnFormat ? cellStyle.StringFormat : column.StringFormat;
                 if (format == null)
                 {
