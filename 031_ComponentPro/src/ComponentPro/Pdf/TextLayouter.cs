@@ -63,7 +63,7 @@ namespace ComponentPro.Pdf
                 bounds = GetPaginateBounds(param);
                 remainder = layoutResult.Remainder;
                 layoutPage = e == null || e.NextPage == null ?
-                    GetNextPage(layoutPage) : e.NextPage;
+                    GetNextPage(layoutResult.Page) : e.NextPage;
             }
             result = GetLayoutResult(layoutResult);
             return result;
@@ -110,7 +110,7 @@ namespace ComponentPro.Pdf
                 currentPage = GetNextPage(currentPage);
                 PdfMargins margins = currentPage.Section.PageSettings.Margins;
                 layoutResult.Page = currentPage;
-                bounds = new RectangleF(bounds.X, margins.Top, bounds.Width, bounds.Height);
+                bounds = new RectangleF(bounds.X, 0, bounds.Width, bounds.Height);
             }
 
             PdfStringLayouter stringLayouter = new PdfStringLayouter();
