@@ -386,10 +386,8 @@ namespace ComponentPro.Pdf.Texts
             //
             System.Drawing.Graphics graphics;
 			// synchronize access to static image shared object
-			lock (MeasureImage)
-			{
-				graphics = System.Drawing.Graphics.FromImage(MeasureImage);
-			}
+			System.Threading.Monitor.Enter(MeasureImage);
+			graphics = System.Drawing.Graphics.FromImage(MeasureImage);
 			//
 			IntPtr hdc = graphics.GetHdc();
             IntPtr oldFont = GdiNativeMethods.SelectObject(hdc, fontHandle);
@@ -455,6 +453,7 @@ namespace ComponentPro.Pdf.Texts
                 graphics.ReleaseHdc(hdc);
 				graphics.Dispose();
 				graphics = null;
+				System.Threading.Monitor.Exit(MeasureImage);
 				GdiNativeMethods.DeleteObject(fontHandle);
             }
             glyphs = (ushort[])allGlyphs.ToArray(typeof(ushort));
