@@ -125,7 +125,8 @@ namespace ComponentPro.Pdf.Xmp {
 				throw new ArgumentNullException("parent");
 			}
 
-			string str = value.ToString(c_DefaultDateTimeFormat);
+			DateTime local = value.Kind == DateTimeKind.Utc ? value.ToLocalTime() : value;
+			string str = local.ToString(c_DefaultDateTimeFormat, CultureInfo.InvariantCulture);
 			XmlHelper.SetInnerXml(parent, str);
 		}
 
@@ -134,7 +135,7 @@ namespace ComponentPro.Pdf.Xmp {
 				throw new ArgumentNullException("value");
 			}
 
-			DateTime result = DateTime.Parse(value);
+			DateTime result = DateTime.Parse(value, CultureInfo.InvariantCulture);
 			return result;
 		}
 
