@@ -243,7 +243,7 @@ namespace ComponentPro.Pdf
                     else if ((objValue as c_B4U).c_BCR is c_B4U)
                     {
                         c_Y3U seq = new c_Y3U();
-                        buffer = seq.c_C4U((objValue as c_B4U).c_BCR);
+                        buffer = seq.c_C4U(new c_Z3U(new List<c_R3U> { (objValue as c_B4U).c_BCR }));
                     }
                     else if ((objValue as c_B4U).c_BCR is c_H4U)
                     {
@@ -313,6 +313,10 @@ namespace ComponentPro.Pdf
                 else if(objValue is c_X3U)
                 {
                     buffer = (objValue as c_X3U).c_T3U();
+                }
+                else if (objValue is c_W3U)
+                {
+                    buffer = (objValue as c_W3U).c_T3U();
                 }
 
                 _stream.Write(buffer, 0, buffer.Length);
@@ -844,6 +848,10 @@ namespace ComponentPro.Pdf
                 else if (objValue is c_J4U)
                 {
                     buffer = (objValue as c_J4U).c_T3U();
+                }
+                else if (objValue is c_W3U)
+                {
+                    buffer = (objValue as c_W3U).c_T3U();
                 }
                 c.Write(buffer, 0, buffer.Length);
             }
