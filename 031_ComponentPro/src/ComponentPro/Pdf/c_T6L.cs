@@ -362,8 +362,8 @@ namespace ComponentPro.Pdf
                 {
                     StringBuilder sbTemplate = new StringBuilder();
                     // A data buffer that starts with the 10-byte marker "ColorFound" is passed on
-                    // without escaping. The bytes are shifted left by 10, but the array keeps its
-                    // length, so the last 10 bytes remain duplicated.
+                    // without escaping. The bytes are shifted left by 10 and the array is shortened
+                    // by 10, so the marker is dropped.
                     if (data.Length > 10)
                     {
                         for (int i = 0; i < 10; i++)
@@ -377,6 +377,7 @@ namespace ComponentPro.Pdf
                         {
                             data[j] = data[j + 10];
                         }
+                        Array.Resize(ref data, data.Length - 10);
                     }
                     else
                     {
@@ -399,18 +400,15 @@ namespace ComponentPro.Pdf
 
             string nums = c_G3U ? c_NVU : c_LVU;
 
-            bool execBrackets = false;
+            bool execBrackets = true;
             // Encryption has to run before the hex check and the delimiters. Encrypted output is
             // binary, so the loop below decides again whether hex encoding is needed.
             data = EncryptData(data, document);
             for (int i = 0; i < data.Length; i++)
             {
-                // Only the last byte affects the result, because each pass overwrites
-                // execBrackets. If that byte is not an ASCII hex digit, hex data is hex-encoded
-                // once more.
-                if (data[i] >= 48 && data[i] <= 57 || (data[i] >= 65 && data[i] <= 70 || data[i] >= 97 && data[i] <= 102))
-                { execBrackets = true; }
-                else { execBrackets = false; }
+                // If any byte is not an ASCII hex digit, hex data is hex-encoded once more.
+                if (!(data[i] >= 48 && data[i] <= 57 || (data[i] >= 65 && data[i] <= 70 || data[i] >= 97 && data[i] <= 102)))
+                { execBrackets = false; break; }
             }
             if (c_G3U && !execBrackets)
             {
