@@ -16,5 +16,5 @@ internal interface ICustomDoc
 	/// Returns the HRESULT as an int. Registers the handler the document uses for host UI calls.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.PreserveSig)]
-	int SetUIHandler(ref IDocHostUIHandler pUIHandler);
+	int SetUIHandler(IDocHostUIHandler pUIHandler);
 }
