@@ -465,7 +465,7 @@ class CrossReferenceTable : IDisposable {
 		WriteObjects(writer); //Serializes objects and writes them to output stream adding the tracking information for them.
 		if(document.FileStructure.CrossReferenceType == PdfCrossReferenceType.CrossReferenceTable && 
 			security != null && 
-			security.c_L9H && 
+			savedIdFlag && 
 			security.c_DNN.c_LMC && 
 			document is PdfDocument && 
 			security.c_DNN.c_YAS.Length == 0 &&
@@ -833,6 +833,9 @@ class CrossReferenceTable : IDisposable {
 					item.Reference = reference;
 				}
 				document.c_PMN = reference;	//Target.
+				if(writer.c_LER().CanSeek && writer.c_RCC != writer.c_BZB) {
+					writer.c_RCC = writer.c_BZB;
+				}
 				AddEntry(writer.c_RCC, reference);
 				WriteIndirectObject(item.Stream, reference, writer);
 			}
@@ -928,6 +931,9 @@ class CrossReferenceTable : IDisposable {
 			 reference.c_UAS == 0) {
 			AddToObjectStream(obj, reference, writer); //object will be serialized to an object stream.
 			return;
+		}
+		if(writer.c_LER().CanSeek && writer.c_RCC != writer.c_BZB) {
+			writer.c_RCC = writer.c_BZB;
 		}
 		AddEntry(writer.c_RCC, reference);
 		WriteIndirectObject(obj, reference, writer);
