@@ -42,6 +42,7 @@ internal class EmbeddedFileStream : IPdfObjectProvider
         int read = 0;
 
         data = new byte[stream.Length];
+        stream.Position = 0;
         while (len > 0)
         {
             read = stream.Read(data, pos, len);
