@@ -29,7 +29,7 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 	/// Compressed coordinates are 2 bytes each instead of 4. A rectangle then takes 8 bytes instead
 	/// of 16.
 	/// </summary>
-	const int FlagMatrixOrderPrep	= 0x00002000;	// Prepend matrix order flag
+	const int FlagMatrixOrderPrep	= 0x00002000;	// Append matrix order flag; clear means Prepend
 
 
 	private ComponentPro.Pdf.Graphics.PdfUnitConvertor widthConvertor;
@@ -108,8 +108,9 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 					m_EmfHeader(bRecordData);
 					break;
 				case EmfPlusRecordType.EmfEof:
-				case EmfPlusRecordType.EndOfFile:
 					m_EndOfFile();
+					break;
+				case EmfPlusRecordType.EndOfFile:
 					break;
 				case EmfPlusRecordType.BeginContainer:
 					m_BeginContainer(bRecordData, flags);
@@ -255,10 +256,10 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 				case EmfPlusRecordType.TranslateWorldTransform:
 					m_TranslateWorldTransform(bRecordData, flags);
 					break;
-				// Record types not handled here go to the base renderer. A false result throws,
-				// and the catch below swallows that too.
+				// Record types not handled here go to the base renderer, unless callRecordLog already
+				// forwarded them. A false result throws, and the catch below swallows that too.
 				default:
-					if (!base.metafileRecordCallback(recordType, flags, dataSize, recordData, callbackData)) {
+					if (!this.recordingGdiRecords && !base.metafileRecordCallback(recordType, flags, dataSize, recordData, callbackData)) {
 						throw new Exception("Record not properly implemented");
 					}
 					break;
@@ -380,8 +381,8 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 		int count = SizeOf.Float;
 		RectangleF dest = readRectangleF(data, ref index, count);
 		RectangleF src = readRectangleF(data, ref index, count);
-		// The whole flags value is taken as the unit.
-		GraphicsUnit unit = (GraphicsUnit)flags;
+		// The unit is taken from the high byte of the flags.
+		GraphicsUnit unit = (GraphicsUnit)((flags >> 8) & 0xff);
 		GraphicsContainer container = this.Canvas.BeginContainer(dest, src, unit);
 
 		// The state-stack id follows the two rectangles, at byte 32. m_EndContainer later looks up
@@ -504,9 +505,9 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 		int index = 0;
 		float tens = readFloat(data, index, SizeOf.Int32);
 		index += SizeOf.Int32;
-		float st = readFloat(data, index, SizeOf.Int32);
+		int st = BitConverter.ToInt32(data, index);
 		index += SizeOf.Int32;
-		float nt = readFloat(data, index, SizeOf.Int32);
+		int nt = BitConverter.ToInt32(data, index);
 		index += SizeOf.Int32;
 		int size = BitConverter.ToInt32(data, index);
 		index += SizeOf.Int32;
@@ -518,9 +519,8 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 		if (this.okPath != null) {
 			path = this.okPath.PathPoints;
 		}
-		// The start-segment value read as a float is truncated to an int. The segment count passed
-		// is fixed at 1.
-		this.Canvas.DrawCurve(pen, points, path, (int)st, 1, tens);
+		// The start offset and the segment count are passed as read.
+		this.Canvas.DrawCurve(pen, points, path, st, nt, tens);
 	}
 
 	void m_DrawEllipse(byte[] data, int flags) {
@@ -1297,11 +1297,17 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 				length = stride * height;
 				byte[] bytes = new byte[length];
 				Array.Copy(data, offset, bytes, 0, length);
-				// The Bitmap is built over this unmanaged buffer rather than over its own copy of
-				// the pixels, so the buffer has to outlive the image.
+				// A temporary Bitmap is built over this unmanaged buffer and copied, so the buffer
+				// can be freed afterwards.
 				IntPtr ptr = Marshal.AllocHGlobal(length);
-				Marshal.Copy(bytes, 0, ptr, length);
-				img = new Bitmap(width, height, stride, format, ptr );
+				try {
+					Marshal.Copy(bytes, 0, ptr, length);
+					using (Bitmap view = new Bitmap(width, height, stride, format, ptr )) {
+						img = new Bitmap(view);
+					}
+				} finally {
+					Marshal.FreeHGlobal(ptr);
+				}
 			}
 			else
             {
@@ -1894,9 +1900,9 @@ class EmfPlusRecordRenderer : MetafileRecordRenderer {
 	MatrixOrder readMatrixOrder(int flags)
 	{
 	
-		// When bit 0x2000 is clear the order is Append, and when it is set the order is Prepend.
+		// When bit 0x2000 is clear the order is Prepend, and when it is set the order is Append.
 		MatrixOrder mtxOrder = ((flags & FlagMatrixOrderPrep) == 0) ? 
-						MatrixOrder.Append : MatrixOrder.Prepend;
+						MatrixOrder.Prepend : MatrixOrder.Append;
 		
 		return mtxOrder;
 
