@@ -408,7 +408,7 @@ internal class PdfStandardSecurityHandler
 		obj.Permissions = Permissions;
 		// The byte arrays are copied so that a clone's RC4 state and keys never alias this
 		// instance's.
-		obj._documentId = _documentId.Clone() as byte[];
+		obj._documentId = (_documentId == null) ? null : _documentId.Clone() as byte[];
 		obj._rc4State = _rc4State.Clone() as byte[];
 		obj._revision = _revision;
 		if (_encryptionKey != null)
@@ -416,8 +416,8 @@ internal class PdfStandardSecurityHandler
 			obj._encryptionKey = _encryptionKey.Clone() as byte[];
 		}
 		obj._rc4State = _rc4State.Clone() as byte[];
-		obj._ownerKey = _ownerKey.Clone() as byte[];
-		obj._userKey = _userKey.Clone() as byte[];
+		obj._ownerKey = (_ownerKey == null) ? null : _ownerKey.Clone() as byte[];
+		obj._userKey = (_userKey == null) ? null : _userKey.Clone() as byte[];
 		obj._keysComputed = _keysComputed;
 		obj._modified = _modified;
 		return obj;
@@ -976,8 +976,8 @@ internal class PdfStandardSecurityHandler
 	{
 		byte[] key = null;
 		byte[] encryptedKey = null;
-		// The owner salt is used first, so once an owner check has run, the file key is unwrapped
-		// with OE even on a later user check.
+		// The owner salt is used first. A user check clears it, so only an owner check unwraps
+		// the file key with OE.
 		if (_ownerSalt != null)
 		{
 			byte[] validationSalt = new byte[8];
@@ -1311,6 +1311,7 @@ internal class PdfStandardSecurityHandler
 		byte[] validationSalt = new byte[8];
 		byte[] storedHash = new byte[32];
 		_userSalt = new byte[16];
+		_ownerSalt = null;
 		byte[] bytes = Encoding.UTF8.GetBytes(password);
 		Array.Copy(_userKey, 0, storedHash, 0, storedHash.Length);
 		// The U entry is laid out as a 32-byte hash, an 8-byte validation salt and an 8-byte key
