@@ -16,20 +16,23 @@ namespace ComponentPro.Saml
         public static IAttributeValueParser GetAttributeValueParser(String attributeName, String attributeExtensionValue)
         {
             string key = GetKey(attributeExtensionValue, attributeName);
-            // Reads take no lock while writers lock, so lookups can run alongside an add or
+            // Reads take the same lock as writers, so lookups never run alongside an add or
             // remove.
-            if (_attributeValueParsers.TryGetValue(key, out IAttributeValueParser parser)) return parser;
+            lock (_attributeValueParsers)
+            {
+                if (_attributeValueParsers.TryGetValue(key, out IAttributeValueParser parser)) return parser;
 
-            key = GetKey(null, attributeName);
-            if (_attributeValueParsers.TryGetValue(key, out parser)) return _attributeValueParsers[key];
+                key = GetKey(null, attributeName);
+                if (_attributeValueParsers.TryGetValue(key, out parser)) return _attributeValueParsers[key];
 
-            key = GetKey(attributeExtensionValue, null);
-            if (_attributeValueParsers.TryGetValue(key, out parser)) return _attributeValueParsers[key];
+                key = GetKey(attributeExtensionValue, null);
+                if (_attributeValueParsers.TryGetValue(key, out parser)) return _attributeValueParsers[key];
 
-            key = GetKey(null, null);
-            return _attributeValueParsers.TryGetValue(key, out parser)
-                ? parser
-                : new SimpleTextAttributeValueParser();
+                key = GetKey(null, null);
+                return _attributeValueParsers.TryGetValue(key, out parser)
+                    ? parser
+                    : new SimpleTextAttributeValueParser();
+            }
         }
 
         /// <summary>
@@ -38,7 +41,10 @@ namespace ComponentPro.Saml
         public static bool IsAttributeValueParserRegistered(string attributeNamespace, string attributeName)
         {
             string key = GetKey(attributeNamespace, attributeName);
-            return _attributeValueParsers.ContainsKey(key);
+            lock (_attributeValueParsers)
+            {
+                return _attributeValueParsers.ContainsKey(key);
+            }
         }
 
         public static void AddAttributeValueParser(string attributeNamespace, string attributeName, IAttributeValueParser parser)
