@@ -142,12 +142,13 @@ namespace ComponentPro.Saml.Diagnostics
 			// with no length are not dumped.
 			if(httpRequest.ContentLength>0)
 			{
+				httpRequest.EnableBuffering();
 				var stm=httpRequest.Body;
 				// The reader is not disposed because disposing it would close the request body
 				// that later handlers still need.
 				var tr=new StreamReader(stm,Encoding.UTF8);
 				sb.AppendLine();
-				sb.Append(tr.ReadToEnd());
+				sb.Append(tr.ReadToEndAsync().GetAwaiter().GetResult());
 				// Rewinding lets the rest of the pipeline read the body again; this needs a
 				// seekable body stream or Seek throws.
 				stm.Seek(0,SeekOrigin.Begin);
