@@ -43,7 +43,7 @@ namespace ComponentPro.Saml
             // AppendFormat treats braces as placeholders, so a replacement template must escape
             // any literal brace as a doubled brace or formatting fails.
             form.AppendFormat(_postBindingHtmlFormTemplate,
-                ActionUrl, inputElements.ToString());
+                SamlUtil.EncodeHtmlAttribute(ActionUrl), inputElements.ToString());
 
             return form.ToString();
         }
