@@ -14,7 +14,7 @@ namespace ComponentPro.Saml
         }
 
         public SecureIdentifierGenerator()
-            :this("SHA1PRNG")
+            :this("MD5")
         {
             
         }
