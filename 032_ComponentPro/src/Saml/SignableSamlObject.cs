@@ -62,7 +62,7 @@ namespace ComponentPro.Saml
             if (SignatureXmlElement == null)
                 throw new SamlException(SamlExceptionStatus.SamlObjectIsNotSigned);
 
-            xmlElement.AppendChild(SignatureXmlElement);
+            xmlElement.AppendChild(xmlElement.OwnerDocument.ImportNode(SignatureXmlElement, true));
         }
 
         public void ExportSignature(XmlDocument document)
