@@ -38,14 +38,15 @@ namespace ComponentPro.Saml
 
             if (attributeValue is XmlNodeList)
             {
+                XmlDocumentFragment fragment = document.CreateDocumentFragment();
                 foreach (XmlNode node in (XmlNodeList)attributeValue)
                 {
-                    document.ImportNode(node, true);
+                    fragment.AppendChild(document.ImportNode(node, true));
                 }
 
-                // The imported nodes are not appended anywhere; the result is the document's root
-                // element, or null when the document has none.
-                return document.DocumentElement;
+                // The imported nodes are collected in a detached document fragment, for the caller
+                // to insert.
+                return fragment;
             }
 
             // A null value fails here with a NullReferenceException from GetType, not a
