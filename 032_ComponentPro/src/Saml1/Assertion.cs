@@ -926,8 +926,9 @@ namespace ComponentPro.Saml1 {
                 );
                 return null;
             }
-            // Only the first match in document order is returned, even when several assertions
-            // share the ID.
+            // When several assertions share the ID, no element is returned.
+            if (nodeList.Count > 1)
+                return null;
             XmlElement elem = (XmlElement)nodeList[0];
             return elem;
         }
