@@ -457,16 +457,16 @@ namespace ComponentPro.Net {
                             if (result == ValidationLevel.Cancelled) {
                                 state.Stopped = true;
                             } else if (result == ValidationLevel.Success) {
-                                state.SuccessCount++;
+                                Interlocked.Increment(ref state.SuccessCount);
                                 succeeded += 1;
                             }
                             validated += 1;
-                            state.ValidatedCount++;
+                            Interlocked.Increment(ref state.ValidatedCount);
                         }
 
                         // Processed, ValidatedCount and SuccessCount are changed outside the state
-                        // lock.
-                        state.Processed++;
+                        // lock, so they are incremented atomically.
+                        Interlocked.Increment(ref state.Processed);
                     }
                 } catch (Exception ex) {
                     // A thread abort is not recorded as an error, so aborted threads still report
@@ -624,8 +624,9 @@ namespace ComponentPro.Net {
                 rc = ((DataTable) state.Source).Rows;
                 index = state.NextIndex;
                 row = index >= rc.Count ? null : rc[state.NextIndex++];
-                // The column value is cast directly to string, so the column must hold strings.
-                return new EmailEntry(rc.Count, index, row == null ? null : (string) row[(int) state.ColumnIndex], row);
+                // The column value goes through ToString, so DBNull becomes an empty string and is
+                // skipped.
+                return new EmailEntry(rc.Count, index, row == null ? null : row[(int) state.ColumnIndex].ToString(), row);
             }
         }
 
@@ -1001,8 +1002,8 @@ namespace ComponentPro.Net {
         /// Validates a single email address up to the configured validation level.
         /// </summary>
         private ValidationLevel ValidateEmail(int total, ref int processed, int index, string emailAddress, IDataReader reader, DataRow row, int threadId, AsyncOperation operation) {
-            AbortRequested = false;
-
+            // The cancel flag is cleared when a call or run starts, not per address, so a Cancel
+            // reaches every thread of the run.
             EmailValidatingEventArgs validatingArgs = new EmailValidatingEventArgs(operation, threadId, total, processed, index, emailAddress, reader, row);
             OnEmailValidating(validatingArgs);
 
@@ -1182,6 +1183,7 @@ namespace ComponentPro.Net {
                                     // for the address, even if later records would answer
                                     // differently.
                                     if (exchangeSession != null) {
+                                        valid = true;
                                         OnProgress(new EmailValidatorProgressEventArgs(operation, threadId, total, processed, index, emailAddress, reader, row, ValidationLevel.SmtpConnection, true));
                                         if (ValidationLevel > ValidationLevel.SmtpConnection) {
                                             Log(threadId, string.Format(null, LocalizationSettings.MailboxValidationStartedString), false, operation);
@@ -1266,6 +1268,7 @@ namespace ComponentPro.Net {
                 throw new ArgumentNullException("emailAddress");
             }
 
+            AbortRequested = false;
             int processed = -1;
             // Single calls use -1 for total, processed and index, which the validated event turns
             // into a count of 1.
@@ -1454,6 +1457,7 @@ namespace ComponentPro.Net {
                 }
             }
 
+            AbortRequested = false;
             int index = 0;
             int count = table.Rows.Count;
             foreach (DataRow row in table.Rows) {
@@ -1604,6 +1608,7 @@ namespace ComponentPro.Net {
 
             switch ((AsyncMethod) methodId) {
                 case AsyncMethod.Validate:
+                    validator.AbortRequested = false;
                     int processed = -1;
                     // The asynchronous single validation trims RemoveChars here, as the
                     // synchronous Validate does.
