@@ -68,7 +68,8 @@ namespace ComponentPro.Net
 			try
 			{
 			// The greeting is read into a fixed 2000-byte buffer, and each read is limited to the
-			// space left. Reading continues while socket.Available is above zero.
+			// space left. Reading continues while socket.Available is above zero and the buffer
+			// is not full.
 			byte[] bytes = new byte[2000];
 			int count = 0;
 
@@ -79,7 +80,7 @@ namespace ComponentPro.Net
 				if (read > 0)
 					count += read;
 
-			} while (socket.Available > 0);
+			} while (socket.Available > 0 && count < 2000);
 
 			// The last two bytes are cut off before parsing, which removes a trailing CRLF. Two
 			// bytes or fewer yield null.
@@ -166,6 +167,9 @@ namespace ComponentPro.Net
 			}
 
 			int received = socket.EndReceive(result);
+			// A closed connection (0 bytes) or a reply shorter than the CRLF counts as a failure.
+			if (received < 2)
+				return null;
 
 			// The final two bytes, the line terminator, are removed before parsing.
 			SmtpResponse response = new SmtpResponse(encoding.GetString(bytes, 0, received - 2));
