@@ -235,17 +235,33 @@ namespace ComponentPro.Net
         private DnsQueryMessage ReverseLookupInternal(IPAddress host, AsyncOperation asyncOp)
         {
             StringBuilder sb = new StringBuilder(16 * 2);
-            string[] tokens = host.ToString().Split('.');
 
-            if (tokens.Length != 0)
+            if (host.AddressFamily == AddressFamily.InterNetworkV6)
             {
-                for (int i = tokens.Length - 1; i >= 0; i--)
+                byte[] bytes = host.GetAddressBytes();
+                for (int i = bytes.Length - 1; i >= 0; i--)
                 {
-                    sb.Append(tokens[i]);
+                    sb.Append((bytes[i] & 0x0F).ToString("x"));
+                    sb.Append(".");
+                    sb.Append(((bytes[i] >> 4) & 0x0F).ToString("x"));
                     sb.Append(".");
                 }
+                sb.Append("IP6.ARPA");
             }
-            sb.Append("IN-ADDR.ARPA");
+            else
+            {
+                string[] tokens = host.ToString().Split('.');
+
+                if (tokens.Length != 0)
+                {
+                    for (int i = tokens.Length - 1; i >= 0; i--)
+                    {
+                        sb.Append(tokens[i]);
+                        sb.Append(".");
+                    }
+                }
+                sb.Append("IN-ADDR.ARPA");
+            }
             DnsQueryMessage queryMessage = new DnsQueryMessage(sb.ToString(), DnsRecordType.PTR, DnsQueryClass.Internet);
 
             queryMessage.OptionCode = DnsOptionCode.Query;
