@@ -214,7 +214,7 @@ namespace ComponentPro.Net.Mail
 				userState,
 				InvokeAsyncMethod,
 				4, // async method id
-				messages // async method parameters
+				(object)messages // async method parameters
 			);
 		}
 		
@@ -275,7 +275,7 @@ namespace ComponentPro.Net.Mail
 				userState,
 				InvokeAsyncMethod,
 				2, // async method id
-				files // async method parameters
+				(object)files // async method parameters
 			);
 		}
 
