@@ -97,10 +97,14 @@ internal EmailValidatorProgressEventArgs(AsyncOperation operation_local, int thr
 		get
 		{
 			// -1 means the total is unknown. A total of 0, for example from the short constructor
-			// with an empty list, throws DivideByZeroException.
+			// after a one-address list, reports 100 as well.
 			if (totalEmails == -1)
 			{
 				throw new InvalidOperationException("ProgressPercentage property is not available in this context.");
+			}
+			if (totalEmails == 0)
+			{
+				return 100;
 			}
 			// The result is truncated toward zero, so 2 of 3 gives 66.
 			return (emailsProcessed * 100) / totalEmails;
