@@ -34,6 +34,33 @@ namespace ComponentPro.Common.Tests
             Assert.Null(owner.CurrentOperation);
         }
 
+        sealed class CountingContext : SynchronizationContext
+        {
+            public int Pending;
+            public readonly ManualResetEvent Idle = new ManualResetEvent(false);
+            public override void OperationStarted() { Interlocked.Increment(ref Pending); }
+            public override void OperationCompleted() { if (Interlocked.Decrement(ref Pending) == 0) Idle.Set(); }
+        }
+
+        [Fact]
+        public void RunWithoutCompletedHandlerCompletesItsOperation()
+        {
+            var context = new CountingContext();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                AsyncHelper.RunAsync(null, null, null, (o, operation, id, a) => null, 1);
+                AsyncHelper.RunAsync<int>(null, null, null, (o, operation, id, a) => 2, 2);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.True(context.Idle.WaitOne(10000));
+        }
+
         [Fact]
         public void CompletedEventCarriesErrorAndCancellation()
         {
