@@ -44,6 +44,15 @@ namespace ComponentPro.Dns.Tests
         }
 
         [Fact]
+        public void ReverseLookupOfAnIPv6AddressFindsThePointerRecord()
+        {
+            DnsQueryMessage reply = new DnsClient(Host).ReverseLookup(IPAddress.Parse("2001:db8::10"));
+
+            PTRRecord ptr = Assert.IsType<PTRRecord>(Assert.Single(reply.Answers.Cast<IDnsResourceRecord>()));
+            Assert.Equal("www.dns.test", ptr.PointerDomainName);
+        }
+
+        [Fact]
         public void LookupMailExchangeOrdersByPreference()
         {
             // The server lists mail1 (20) before mail2 (10); a fresh client has no server list.
