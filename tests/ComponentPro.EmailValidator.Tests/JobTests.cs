@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using ComponentPro.Licensing.EmailValidator;
@@ -60,12 +62,70 @@ namespace ComponentPro.EmailValidator.Tests
         }
 
         [Fact]
+        public void ConnectsToTheNextExchangerWhenTheFirstRefusesTheSession()
+        {
+            // Servers of the test's own: DNS gives two.zz the exchanger 127.0.0.1 twice (preferences 10 and 20); the
+            // SMTP server there greets the first connection with 554 and the second with 220.
+            TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
+            smtp.Start();
+            using (UdpClient dns = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                Task.Run(() =>
+                {
+                    IPEndPoint client = new IPEndPoint(IPAddress.Any, 0);
+                    List<byte> reply = new List<byte>(dns.Receive(ref client));
+                    reply[2] |= 0x80;
+                    reply[7] = 2;
+                    foreach (byte preference in new byte[] { 10, 20 })
+                        reply.AddRange(new byte[] { 0xC0, 0x0C, 0, 15, 0, 1, 0, 0, 0, 60, 0, 13, 0, preference, 3, 49, 50, 55, 1, 48, 1, 48, 1, 49, 0 });
+                    dns.Send(reply.ToArray(), reply.Count, client);
+                });
+                Task.Run(() =>
+                {
+                    foreach (string greeting in new[] { "554 No service\r\n", "220 ready\r\n" })
+                        using (TcpClient client = smtp.AcceptTcpClient())
+                        {
+                            client.GetStream().Write(System.Text.Encoding.ASCII.GetBytes(greeting), 0, greeting.Length);
+                            client.GetStream().ReadTimeout = 5000;
+                            try { client.GetStream().Read(new byte[16], 0, 16); } catch (IOException) { }
+                        }
+                });
+                try
+                {
+                    ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.SmtpConnection);
+                    validator.UseMailExchangeRecordCache = false;
+                    validator.DnsServers.Clear();
+                    validator.DnsServers.Add("127.0.0.1:" + ((IPEndPoint)dns.Client.LocalEndPoint).Port);
+                    validator.SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port;
+
+                    Assert.Equal(ValidationLevel.Success, Validate(validator, "good@two.zz").ValidatedLevel);
+                }
+                finally
+                {
+                    smtp.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public async Task ValidatesAsynchronouslyWithTheTaskApi()
         {
             ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
 
             Assert.Equal(ValidationLevel.Success, await validator.ValidateAsync(Accepted));
             Assert.Equal(ValidationLevel.Mailbox, await validator.ValidateAsync(Refused));
+        }
+
+        [Fact]
+        public void ProgressOfAOneAddressListEndsAtAHundredPercent()
+        {
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Syntax);
+            List<int> percentages = new List<int>();
+            validator.Progress += (sender, e) => percentages.Add(e.ProgressPercentage);
+
+            validator.ValidateEmails(new List<string> { Accepted });
+
+            Assert.Equal(100, percentages[percentages.Count - 1]);
         }
 
         [Fact]
@@ -155,6 +215,17 @@ namespace ComponentPro.EmailValidator.Tests
             validator.UseMailExchangeRecordCache = true;
             ComponentPro.Net.EmailValidator.ClearDnsCache();
             Assert.ThrowsAny<Exception>(() => validator.GetMailExchangeRecords("ev.zz"));
+        }
+
+        [Fact]
+        public void FindsNoMailExchangeRecordsForANameWithoutThem()
+        {
+            // www.dns.test (the Dns unit's zone on the same dnsmasq) has an address but no MX: the server answers
+            // without error and without records.
+            ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.MailExchangeRecords);
+            validator.UseMailExchangeRecordCache = false;
+
+            Assert.Empty(validator.GetMailExchangeRecords("www.dns.test"));
         }
 
         [Theory]

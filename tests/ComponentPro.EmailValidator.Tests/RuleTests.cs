@@ -142,6 +142,38 @@ namespace ComponentPro.EmailValidator.Tests
             }
         }
 
+        [Fact]
+        public void GreetingLongerThanTheBufferIsRead()
+        {
+            // A server of the test's own greets with one line of 2100 bytes, more than the 2000 the greeting is read into.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task server = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    byte[] greeting = System.Text.Encoding.ASCII.GetBytes("220 " + new string('x', 2094) + "\r\n");
+                    stream.Write(greeting, 0, greeting.Length);
+                    stream.ReadTimeout = 5000;
+                    try { stream.Read(new byte[16], 0, 16); } catch (System.IO.IOException) { }
+                }
+            });
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.SmtpConnection);
+                validator.SmtpPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                Task<EmailValidatedEventArgs> validation = Task.Run(() => Validate(validator, "someone@ev.zz"));
+                Assert.True(validation.Wait(10000));
+                Assert.Equal(ValidationLevel.Success, validation.Result.ValidatedLevel);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         static void Serve(TcpListener listener, string rcptReply)
         {
             using (TcpClient client = listener.AcceptTcpClient())
