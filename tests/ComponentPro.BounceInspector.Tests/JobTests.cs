@@ -57,6 +57,24 @@ namespace ComponentPro.BounceInspector.Tests
         }
 
         [Fact]
+        public void ClassifiesArraysOfFilesAndMessagesAsynchronously()
+        {
+            BounceHost.Licensed();
+            string[] files = { BounceHost.Data("dsn.eml"), BounceHost.Data("ordinary.eml") };
+            ComponentPro.Net.Mail.MailMessage[] messages = Array.ConvertAll(files, file =>
+            {
+                ComponentPro.Net.Mail.MailMessage message = new ComponentPro.Net.Mail.MailMessage();
+                using (Stream stream = File.OpenRead(file))
+                    message.Load(stream);
+                return message;
+            });
+            ComponentPro.Net.Mail.BounceInspector inspector = new ComponentPro.Net.Mail.BounceInspector();
+
+            Assert.Equal(1, inspector.ProcessMessagesAsync(files, null).Result.BounceCount);
+            Assert.Equal(1, inspector.ProcessMessagesAsync(messages, null).Result.BounceCount);
+        }
+
+        [Fact]
         public void AnAsynchronousScanOfAMissingFolderReportsItsErrorAlone()
         {
             BounceHost.Licensed();
