@@ -142,10 +142,7 @@ namespace ComponentPro.Saml2.EasySaml
             }
             catch (Exception ex)
             {
-				// The message includes the whole input string, so the certificate text appears in
-				// the exception.
-				throw new EasySamlException(string.Format("Error loading the X.509 certificate from the string {0}.", 
-					certificateString), ex);
+				throw new EasySamlException("Error loading the X.509 certificate from the configured string.", ex);
             }
             return cert;
         }
