@@ -57,7 +57,7 @@ namespace ComponentPro.Saml
                 "<input type=\"hidden\" name=\"{0}\" value=\"{1}\"/>", fieldName, Util.HtmlEncode(fieldValue));
             }
             StringBuilder htmlDoc = new StringBuilder();
-            htmlDoc.AppendFormat(htmlDocFormat, m_Action, sbFields);
+            htmlDoc.AppendFormat(htmlDocFormat, Util.HtmlEncode(m_Action), sbFields);
 
             return htmlDoc.ToString();
         }
