@@ -32,7 +32,7 @@ namespace ComponentPro.Saml
         /// <summary>
         /// Initializes a new instance of the <see cref="SecureIdentifierGenerator"/> class.
         /// </summary>
-        public SecureIdentifierGenerator() : this("SHA1PRNG")
+        public SecureIdentifierGenerator() : this("MD5")
         {}
 
         /// <see cref="ISamlIdentifierGenerator.Generate" />
