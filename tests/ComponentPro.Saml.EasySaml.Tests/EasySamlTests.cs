@@ -172,9 +172,9 @@ namespace ComponentPro.Saml.EasySaml.Tests
         /// Sends the SP an authentication request of its own (kept pending in the session), then posts it the given
         /// response; returns the SP's refusal, if any.
         /// </summary>
-        static Exception PostToAcs(Func<string, Response> response)
+        static Exception PostToAcs(Func<string, Response> response, MemorySession session = null)
         {
-            MemorySession session = new MemorySession();
+            session = session ?? new MemorySession();
             MemoryContext login = new MemoryContext(MemoryRequest.Get("http://127.0.0.1:16180/sp/login"), session);
             Program.spManager.ServiceProvider.InitiateSingleSignOn(login, null, null, null, null, null);
             string location = login.MemoryResponse.RedirectLocation;
@@ -228,6 +228,30 @@ namespace ComponentPro.Saml.EasySaml.Tests
             Response first = null;
             Assert.Null(PostToAcs(id => first = IdpResponse(id, acs, Idp, now.AddMinutes(-1), now.AddMinutes(5))));
             Assert.Contains("already been received", PostToAcs(id => { first.InResponseTo = id; return first; }).Message);
+        }
+
+        [Fact]
+        public void SpRefusesALogoutResponseReportingFailure()
+        {
+            MemorySession session = new MemorySession();
+            DateTime now = DateTime.UtcNow;
+            Assert.Null(PostToAcs(id => IdpResponse(id, "http://127.0.0.1:16180/sp/acs", Idp, now.AddMinutes(-1), now.AddMinutes(5)), session));
+            SamlServiceProvider sp = Program.spManager.ServiceProvider;
+            MemoryContext logout = new MemoryContext(MemoryRequest.Get("http://127.0.0.1:16180/sp/logout"), session);
+            sp.InitiateSingleLogOut(logout, null, null, null);
+            LogoutRequest request = LogoutRequest.CreateFromHttpRedirect(logout.MemoryResponse.RedirectLocation, "SAMLRequest", null);
+
+            LogoutResponse response = new LogoutResponse();
+            response.Issuer = new Issuer("http://idp.saml.test");
+            response.InResponseTo = request.Id;
+            response.Status = new Status("urn:oasis:names:tc:SAML:2.0:status:Responder", null);
+            MemoryResponse redirect = new MemoryResponse();
+            response.Redirect(redirect, "http://127.0.0.1:16180/sp/slo", null, Idp.PrivateKey);
+            bool isRequest;
+            string reason, partnerIdp, relayState;
+            Assert.Contains("did not succeed", Assert.Throws<EasySamlException>(() => sp.ReceiveSingleLogOut(
+                new MemoryContext(MemoryRequest.Get(redirect.RedirectLocation), session),
+                out isRequest, out reason, out partnerIdp, out relayState)).Message);
         }
     }
 }
