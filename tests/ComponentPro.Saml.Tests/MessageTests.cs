@@ -119,5 +119,11 @@ namespace ComponentPro.Saml.Tests
                 Saml.Accept();
             }
         }
+
+        [Fact]
+        public void SecureIdentifierGeneratorMakesIdentifiers()
+        {
+            Assert.Matches("^_[0-9a-f]+$", new SecureIdentifierGenerator().Generate());
+        }
     }
 }
