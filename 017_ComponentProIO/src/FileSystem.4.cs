@@ -315,9 +315,9 @@ namespace ComponentPro.IO {
 							destSystem.RemoveCancelInfo(cancelInfo);
 						}
 					}
-					// The cancel information attached to the item is cleared unless the
-					// destination supports direct disk copies.
-					if (destSystem == null || (destSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
+					// Cancel information registered by this attempt is always cleared from the item;
+					// an outer one is cleared unless the destination supports direct disk copies.
+					if (cancelInfo != null || destSystem == null || (destSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
 						currentProgressFileItem._CurrentState = null;
 					}
 					#endregion Finally
