@@ -1129,10 +1129,10 @@ namespace ComponentPro.IO
             if(isFTPB)
             {
                 fsB.c_YDA(tfDirPath, fsMainOp);
-                items=fsB.c_LDA(null, options.SearchCondition, options.Recursive==RecursionMode.Recursive, fsMainOp);
+                items=fsB.c_LDA(null, options.SearchCondition, false, fsMainOp);
             }
             else
-                items=fsB.c_LDA(tfDirPath, options.SearchCondition, options.Recursive==RecursionMode.Recursive, fsMainOp);
+                items=fsB.c_LDA(tfDirPath, options.SearchCondition, false, fsMainOp);
 
             // Symlinks on the target are left out, so they are never compared with source items or
             // deleted. Dictionary.Add throws ArgumentException if two listed items share a Name.
@@ -1146,10 +1146,10 @@ namespace ComponentPro.IO
             if(isFTPA)
             {
                 fsA.c_YDA(aDirPath, fsMainOp);
-                items=fsA.c_LDA(null, options.SearchCondition, options.Recursive==RecursionMode.Recursive, fsMainOp);
+                items=fsA.c_LDA(null, options.SearchCondition, false, fsMainOp);
             }
             else
-                items=fsA.c_LDA(aDirPath, options.SearchCondition, options.Recursive==RecursionMode.Recursive, fsMainOp);
+                items=fsA.c_LDA(aDirPath, options.SearchCondition, false, fsMainOp);
 
             // Each source item is compared by Name against the target listing. This works only
             // because both listings were built from the same directory level.
