@@ -30,11 +30,11 @@ namespace ComponentPro.IO
                 dest.c_CWB(destPath, operation);
                 // Listed with a null path because c_CWB was just called with destPath; names in
                 // the result are used as relative to that call.
-                fileInfos = dest.c_RVB(null, options.SearchCondition, (options.Recursive == RecursionMode.Recursive), operation);
+                fileInfos = dest.c_RVB(null, options.SearchCondition, false, operation);
             }
             else
             {
-                fileInfos = dest.c_RVB(destPath, options.SearchCondition, (options.Recursive == RecursionMode.Recursive), operation);
+                fileInfos = dest.c_RVB(destPath, options.SearchCondition, false, operation);
             }
 
             // Keys are item names, so a second item with the same name makes Add throw
@@ -53,11 +53,11 @@ namespace ComponentPro.IO
             if (sourceFullPath)
             {
                 source.c_CWB(sourcePath, operation);
-                fileInfos = source.c_RVB(null, options.SearchCondition, (options.Recursive == RecursionMode.Recursive), operation);
+                fileInfos = source.c_RVB(null, options.SearchCondition, false, operation);
             }
             else
             {
-                fileInfos = source.c_RVB(sourcePath, options.SearchCondition, (options.Recursive == RecursionMode.Recursive), operation);
+                fileInfos = source.c_RVB(sourcePath, options.SearchCondition, false, operation);
             }
 
             // Check each source file and directory. Take actions if conditions are satisfied.
