@@ -199,7 +199,7 @@ namespace ComponentPro.IO {
                     return 0;
             }
 
-            return FileSystem.CopyFrom(source, 0, destFileSystem, destFile, destFilePath,
+            return FileSystem.CopyFrom(source, destinationOffset, destFileSystem, destFile, destFilePath,
                 destinationOffset, -1, asyncOperation);
         }
          #endregion
