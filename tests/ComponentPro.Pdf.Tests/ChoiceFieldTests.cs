@@ -105,6 +105,17 @@ namespace ComponentPro.Pdf.Tests
         }
 
         [Fact]
+        public void AnEmptyChoiceClearsASingleStoredValue()
+        {
+            using (PdfImportedDocument document = Load())
+            {
+                PdfImportedChoiceField country = (PdfImportedChoiceField)document.Form.Fields["country"];
+                country.SelectedValue = new string[0];
+                Assert.Empty(country.SelectedValue);
+            }
+        }
+
+        [Fact]
         public void CaptionsWithDelimitersAndCharactersBeyondLatin1AreWrittenAndReadBack()
         {
             string file = Path.Combine(PdfTestSupport.NewFolder(), "caption.pdf");

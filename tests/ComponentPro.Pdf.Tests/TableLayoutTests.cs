@@ -170,6 +170,24 @@ namespace ComponentPro.Pdf.Tests
         }
 
         [Fact]
+        public void CroppedColumnsKeepTheirOwnStringFormat()
+        {
+            PdfDocument document = new PdfDocument();
+            PdfSimpleTable table = new PdfSimpleTable { DataSource = Orders(1) };
+            table.Columns[2].StringFormat = new PdfStringFormat(PdfTextAlignment.Right);
+            table.Draw(document.Pages.Add(), new PointF(0, 0), new PdfSimpleTableLayoutSettings { StartColumnIndex = 2, EndColumnIndex = 2 });
+
+            string file = Path.Combine(PdfTestSupport.NewFolder(), "range.pdf");
+            document.Save(file);
+            using (Reader pdf = Reader.Open(file))
+            {
+                // The Amount column is right-aligned, though it is the first one drawn.
+                UglyToad.PdfPig.Content.Page page = pdf.GetPage(1);
+                Assert.True(page.GetWords().Single(w => w.Text == "2.5").BoundingBox.Left > page.Width / 2);
+            }
+        }
+
+        [Fact]
         public void RowEventsSkipSpanAndBreakThePage()
         {
             PdfDocument document = new PdfDocument();
