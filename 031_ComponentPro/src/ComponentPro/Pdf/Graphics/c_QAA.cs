@@ -86,7 +86,7 @@ namespace ComponentPro.Pdf.Graphics
 				data = helper.Remainder;
 				// A page chosen by the after-layout handler takes the place of the default next
 				// page.
-				page = (args == null || args.NextPage == null) ? c_R0N(page) : args.NextPage;
+				page = (args == null || args.NextPage == null) ? c_R0N(helper.Page) : args.NextPage;
 			}
 			result = ToLayoutResult(helper);
             return result;
@@ -136,7 +136,7 @@ namespace ComponentPro.Pdf.Graphics
 				currentPage = c_R0N(currentPage);
 				PdfMargins margins = currentPage.Section.PageSettings.Margins;
 				result.Page = currentPage;
-				bounds = new RectangleF(bounds.X, margins.Top, bounds.Width, bounds.Height);
+				bounds = new RectangleF(bounds.X, 0, bounds.Width, bounds.Height);
 			}
 			PdfStringLayouter layouter = new PdfStringLayouter();
 			PdfStringLayoutResult stringResult = layouter.Layout(text, c_DZ.Font, stringFormat, bounds.Size);
