@@ -647,7 +647,7 @@ namespace ComponentPro.Net
                         ChangeDataConnectionState(dataConnectionNewState);
                     }
 
-                    if (et == DataChannelProtection.Private && !(xfb && ep))
+                    if (et == DataChannelProtection.Private && !(xfb && howToConnect))
                     {
                         try
                         {
