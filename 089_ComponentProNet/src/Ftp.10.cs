@@ -359,7 +359,7 @@ namespace ComponentPro.Net {
 						// Every case except XFB in passive mode does the data channel TLS
 						// handshake here, after the connection exists. XFB in passive mode already
 						// did it before the command.
-						if (!isXfb || !c_BXE) {
+						if (!isXfb || !(c_BXE || c_MSE.c_CXE)) {
 							try {
 								transfer.c_DXE(c_MTB, c_OSB, state, c_EXE);
 							} catch (c_WC ex) {
