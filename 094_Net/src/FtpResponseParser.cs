@@ -299,7 +299,7 @@ sealed partial class FtpResponseParser {
       }
       // Removes leading spaces, the code prefix "NNN-" or "NNN " at line starts, and trailing
       // whitespace on each line.
-      var i = new Regex(string.Format(CultureInfo.InvariantCulture, "(?:^\\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))", response.Code, ""), RegexOptions.Multiline);
+      var i = new Regex(string.Format(CultureInfo.InvariantCulture, "(?:^{0}(?:-{1}| )|^\\x20*|[ \t\r]*$)", response.Code, ""), RegexOptions.Multiline);
       var resp = i.Replace(response.RawResponse, "");
       return resp;
    }
