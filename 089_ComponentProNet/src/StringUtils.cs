@@ -306,7 +306,7 @@ namespace ComponentPro.Net
 
 			// Strips leading spaces, the code with its "-" or " " separator at line starts, and
 			// trailing whitespace on each line.
-			var theRegex = new Regex(string.Format(CultureInfo.InvariantCulture, "(?:^\\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))", response.Code, ""), System.Text.RegularExpressions.RegexOptions.Multiline);
+			var theRegex = new Regex(string.Format(CultureInfo.InvariantCulture, "(?:^{0}(?:-{1}| )|^\\x20*|[ \t\r]*$)", response.Code, ""), System.Text.RegularExpressions.RegexOptions.Multiline);
 			string result = theRegex.Replace(response.RawResponse, "");
 			return result;
 		}
