@@ -413,7 +413,7 @@ namespace ComponentPro.Net.Internal
 
             // Strips leading spaces, each line's "code-" or "code " prefix and trailing whitespace
             // from the raw reply.
-            string regex = string.Format(CultureInfo.InvariantCulture, @"(?:^\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))", response.Code, "");
+            string regex = string.Format(CultureInfo.InvariantCulture, @"(?:^{0}(?:-{1}| )|^\x20*|[ \t\r]*$)", response.Code, "");
             Regex pattern = new Regex(regex, RegexOptions.Multiline);
             string text = pattern.Replace(response.RawResponse, "");
         
