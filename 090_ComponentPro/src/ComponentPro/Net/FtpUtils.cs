@@ -355,7 +355,7 @@ namespace ComponentPro.Net
             CultureInfo ci = CultureInfo.InvariantCulture;
             // Removes leading spaces, the "code-" or "code " prefix of each line and trailing
             // whitespace, leaving the reply text only.
-            string pattern = @"(?:^\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))";
+            string pattern = @"(?:^{0}(?:-{1}| )|^\x20*|[ \t\r]*$)";
             Regex regex = new Regex(string.Format(ci, pattern, resp.Code, string.Empty), RegexOptions.Multiline);
             return regex.Replace(resp.RawResponse, string.Empty);
         }
