@@ -1170,7 +1170,7 @@ namespace ComponentPro.Net
                         if (!IsReconnectionRequired(ex, asyncOp))
                             throw;
                         Reconnect(ex, asyncOp);
-                        if (FileExistsCore(path, asyncOp))
+                        if (!FileExistsCore(path, asyncOp))
                             break;
                         continue;
                     }
@@ -1203,7 +1203,7 @@ namespace ComponentPro.Net
                         if (!IsReconnectionRequired(ex, asyncOp))
                             throw;
                         Reconnect(ex, asyncOp);
-                        if (DirectoryExistsCore(path, asyncOp))
+                        if (!DirectoryExistsCore(path, asyncOp))
                             break;
                         continue;
                     }
