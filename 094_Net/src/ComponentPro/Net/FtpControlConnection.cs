@@ -145,8 +145,9 @@ namespace ComponentPro.Net
             secureSocket.Timeout = ftp.Timeout;
 
             secureSocket.ReInitSecurityContext();
-            // After the downgrade the secure wrapper is dropped. Later polls go back to
-            // controlSocket because secured is false.
+            // After the downgrade the secure wrapper is dropped. Later sends, receives and polls
+            // go back to controlSocket.
+            activeSocket = controlSocket;
             secureSocket = null;
             ftp.Log(TraceEventType.Information, 0, "downgraded.");
         }
