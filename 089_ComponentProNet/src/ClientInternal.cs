@@ -236,6 +236,7 @@ namespace ComponentPro.Net {
             _connectionSecure.Timeout = _parent.Timeout;
             _connectionSecure.UnAuthenticateAsClient();
             _connectionSecure = null;
+            _currentConnection = _connection;
             _parent.OnTrace(StatusTraceLevel, TraceCategory, "Control connection downgraded to unsecure.");
         }
 
