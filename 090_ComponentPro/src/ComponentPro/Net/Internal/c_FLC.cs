@@ -233,6 +233,7 @@ namespace ComponentPro.Net.Internal
 			_secureSocket.c_LOC();
 			
             _secureSocket = null;
+			_activeSocket = _socket;
 
 			_ftp.c_NL(TraceEventType.Information, default(c_TS), "Control connection downgraded to unsecure.");
 		}
