@@ -449,7 +449,7 @@ namespace ComponentPro.Net
 			name_pos = full_name.LastIndexOfAny(fs.DirectorySeparators);
 
 			// Ignore a directory separator at the end of the path
-			if (name_pos == (full_name.Length - 1))
+			if (name_pos >= 0 && name_pos == (full_name.Length - 1))
 			{
 				// Steps back past the trailing separator and searches for the previous one. If
 				// there is none, name_pos ends at -1 and Name is the whole string.
