@@ -40,6 +40,9 @@ internal class FtpFileInfoListingStream : ListItemStream {
     /// The count includes entries that were parsed but then filtered out.
     /// </summary>
     public FtpFileInfoCollection GetFiles() {
+        if (_pendingLine != null) {
+            AddFile(_pendingLine, _pendingInfo);
+        }
         _files.c_BFB = _itemCount;
         return _files;
     }
