@@ -309,6 +309,8 @@ namespace ComponentPro.Net
 
         public FtpFileInfoCollection GetFileInfoCollection()
         {
+            if (_prevItemName != null)
+                ProduceEventForAndAddToArray(_prevItemName, _prevItemInfo);
             // ItemCount is the total parsed, which may exceed the number of items the collection
             // holds.
             _collection.ItemCount = _itemCount;
