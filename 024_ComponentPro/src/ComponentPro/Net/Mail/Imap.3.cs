@@ -714,12 +714,11 @@ namespace ComponentPro.Net.Mail
                                "parameters");
                     }
                 }
-                // A search with only null criteria returns nothing rather than sending an empty
-                // SEARCH.
-                if (noCriteria)
-                    return new ImapMessageCollection();
                 ArrayList
                     arguments = new ArrayList();
+                // A search with only null criteria matches all messages in the set.
+                if (noCriteria)
+                    arguments.Add("ALL");
                 if (!asciiOnly)
                 {
                     arguments.Add("CHARSET");
