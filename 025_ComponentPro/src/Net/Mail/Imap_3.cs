@@ -595,13 +595,11 @@ namespace ComponentPro.Net.Mail {
                     }
                 }
 
-                // When every criterion is null no search is sent and the result is empty.
-                if (asciiOnly) {
-                    retval = new ImapMessageCollection();
-                    return retval;
-                }
-
                 var command = new ArrayList();
+                // When every criterion is null the search matches all messages in the set.
+                if (asciiOnly) {
+                    command.Add("ALL");
+                }
 
                 if (!encoding) {
                     command.Add("CHARSET");
