@@ -2994,7 +2994,7 @@ namespace ComponentPro.Net.Mail
                 throw new ArgumentNullException("signers");
 
             // Detached is the default signature style.
-            ComponentPro.Security.Certificates.HashAlgorithmType algorithm = (ComponentPro.Security.Certificates.HashAlgorithmType)1;
+            ComponentPro.Security.Certificates.HashAlgorithmType algorithm = ComponentPro.Security.Certificates.HashAlgorithmType.SHA256;
             this.Sign(algorithm, MailSignatureStyle.Detached, signers);
         }
 
