@@ -74,5 +74,12 @@ namespace ComponentPro.Ftp.Tests
             Assert.Equal(new[] { "a.txt", "b" }, new[] { list[0].Name, list[1].Name });
             Assert.Equal(2, list.Count);
         }
+
+        [Fact]
+        public void AnEntryWithAnEmptyFullNameHasAnEmptyName()
+        {
+            FtpFileInfo entry = new FtpFileInfo(Client, "", null, 0, FtpFileType.File, DateTime.MinValue, DateTime.MinValue);
+            Assert.Equal("", entry.Name);
+        }
     }
 }
