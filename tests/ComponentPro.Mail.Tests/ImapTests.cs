@@ -73,6 +73,7 @@ namespace ComponentPro.Mail.Tests
                 ImapMessageCollection found = client.ListMessages(ImapEnvelopeParts.UniqueId, ImapCriterion.SubjectHas("second"));
                 Assert.Single(found);
                 Assert.Equal(list[1].UniqueId, found[0].UniqueId);
+                Assert.Equal(2, client.ListMessages(ImapEnvelopeParts.UniqueId, (ImapCriterion)null).Count);
 
                 MemoryStream raw = new MemoryStream();
                 client.DownloadMessage(1, raw);

@@ -104,6 +104,14 @@ namespace ComponentPro.Mail.Tests
         }
 
         [Fact]
+        public void DigestMd5PicksTheBestQopOfAQuotedList()
+        {
+            string challenge = Convert.ToBase64String(Encoding.ASCII.GetBytes("realm=\"r\",nonce=\"abc\",qop=\"auth,auth-int\",charset=utf-8,algorithm=md5-sess"));
+            string reply = Encoding.UTF8.GetString(Convert.FromBase64String(new DigestMd5Client(challenge, "pop").CreateResponse("u", "p")));
+            Assert.Contains(",qop=auth-int", reply);
+        }
+
+        [Fact]
         public void WrongPasswordIsReported()
         {
             using (Pop3 client = new Pop3())
