@@ -972,7 +972,7 @@ namespace ComponentPro.Net
                     // The data-channel TLS handshake runs after the connection exists. If it
                     // fails, a 4xx/5xx reply from the server within the wait is reported in
                     // preference to a generic closed-connection error.
-                    if (ew == c_eu.Private && !(isXfb && es))
+                    if (ew == c_eu.Private && !(isXfb && passive))
                     {
                         try
                         {
