@@ -347,10 +347,10 @@ namespace ComponentPro.IO {
       ProgressFileItem itemQueued = DoAddFileRequest(asyncOp, insertPosition, source, destination, ref fileInfo, sourceItem, null, keepRelativePath, false); 
 
       // With BuildDirectoryTree on and grouping off, a directory reached through a link is
-      // expanded at once. Its children use the same insert position, so they land above the
-      // directory entry.
+      // expanded at once. Its children go one slot after it, so they follow the directory
+      // entry.
       if(itemQueued != null && fileInfo.IsDirectory && Options.BuildDirectoryTree && !Options.GroupSameDirectoryFiles) {
-        UpdateDirectoryMemberItems(insertPosition, source, destination, itemQueued, fileInfo.FullName, keepRelativePath, infoGetter, asyncOp);
+        UpdateDirectoryMemberItems(insertPosition != -1 ? (insertPosition + 1) : -1, source, destination, itemQueued, fileInfo.FullName, keepRelativePath, infoGetter, asyncOp);
       }
       
       return itemQueued;
@@ -1095,9 +1095,8 @@ namespace ComponentPro.IO {
                 overall = 100;
               }
               else {
-                // The File basis counts only processed files below 100 but adds in skipped files
-                // for the 100 check, so the value can jump to 100 at the end.
-                overall = this.FilesProcessed * 100.0F / m_TotalFiles;
+                // The File basis counts processed and skipped files, as the 100 check does.
+                overall = (m_FilesProcessed + m_FilesSkipped) * 100.0F / m_TotalFiles;
               }
             }
             break;
