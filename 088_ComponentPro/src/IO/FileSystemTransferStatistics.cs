@@ -278,9 +278,9 @@ namespace ComponentPro.IO {
 			}
 			ProgressFileItem fileItem = AddItemToTransfer(operation, idx, sourceFileSystem, destFileSystem, ref fileToAdd, parent, null, buildDestPath, false);
 			// Only real directories, while building a tree that is not an optimized clone, are
-			// expanded here, and they are expanded at the same idx.
+			// expanded here, and their children go at idx + 1, right after them.
 			if (fileItem != null && fileToAdd.IsDirectory && Options.BuildDirectoryTree && !Options.OptimizeClone)
-				AddFilesToListOverride(idx, sourceFileSystem, destFileSystem, fileItem, fileToAdd.FullName, 
+				AddFilesToListOverride(idx != -1 ? idx + 1 : -1, sourceFileSystem, destFileSystem, fileItem, fileToAdd.FullName, 
 					buildDestPath, overrideOperation, operation);
 			return fileItem;
 		}
