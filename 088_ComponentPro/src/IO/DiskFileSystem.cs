@@ -451,7 +451,7 @@ namespace ComponentPro.IO
          get
             {
             return FileSystemFeatures.DiskFileSystemCompatible | FileSystemFeatures.ReconnectAfterCancel | FileSystemFeatures.ListDirectory | FileSystemFeatures.CopyFileFromAnotherFileSystem |
-                  FileSystemFeatures.CopyFileToAnotherFileSystem | FileSystemFeatures.ResolveSymlink | FileSystemFeatures.ResumeCopyFrom | 
+                  FileSystemFeatures.CopyFileToAnotherFileSystem | FileSystemFeatures.ResumeCopyFrom | 
                   FileSystemFeatures.ResumeCopyTo | FileSystemFeatures.RequirePathNormalization | FileSystemFeatures.MultipleOperationOnSingleInstance |
                      FileSystemFeatures.SameSystemFileCopy;
             }
