@@ -610,19 +610,18 @@ namespace ComponentPro.IO
                             if (sci.Exclude)
                                 excludeExists = true;
                         }
-                        // Exclusions alone give no directory to search, so the whole base path is
+                        // When no condition gives a directory to search, the whole base path is
                         // searched recursively.
-                        if (excludeExists && pathMasks.Count == 0)
+                        if (pathMasks.Count == 0)
                         {
                             pathMasks.Add(new SearchItemBase(_basePath, true));
                         }
 
-                        // With no conditions the search does not run and innerList keeps its
-                        // previous value, which may be null.
+                        // With no conditions the search does not run and the list is empty.
+                        innerList = _fileSys.CreateItemCollection();
                         if (customConditions.Count > 0)
                         {
                             StringComparison sc = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-                            innerList = _fileSys.CreateItemCollection(); ;
                             foreach (SearchItemBase item in pathMasks)
                             {
                                 string dir = FileSystemPath.NormalizePathImpl((string)item.Path, seps, false, OptionValue.No, OptionValue.Yes);
@@ -637,7 +636,7 @@ namespace ComponentPro.IO
                                     {
                                         clippedPath = "";
                                     }
-                                    else if (dir.StartsWith(basePath + seps[0], sc))
+                                    else if (dir.StartsWith(basePath.Length > 1 ? basePath + seps[0] : basePath, sc))
                                     {
                                         // For a root base path of length 1, only its single
                                         // character is skipped, e.g. "/" and "/a" give "a".
