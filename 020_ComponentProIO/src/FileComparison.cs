@@ -105,8 +105,7 @@ namespace ComponentPro.IO
 			FileComparisonResult[] result = new FileComparisonResult[targetFiles.Length];
 
 
-			// Later comparers overwrite earlier ones for Equal and Resumable, so with Resumable
-			// then Equal the result is Equal; the order of the comparers matters.
+			// Equal outranks Resumable whatever the order of the comparers.
 			for(int i = 0; i < this.comparers.Length; i++)
 			{
 				FileComparisonResult[] res = this.comparers[i].Compare(masterFile, targetFiles);
@@ -118,7 +117,7 @@ namespace ComponentPro.IO
 					switch (res[j])
 					{
 						case FileComparisonResult.Equal: result[j] = FileComparisonResult.Equal;	break;
-						case FileComparisonResult.Resumable: result[j] = FileComparisonResult.Resumable; break;
+						case FileComparisonResult.Resumable: if (result[j] != FileComparisonResult.Equal) result[j] = FileComparisonResult.Resumable; break;
 					}
 				}
 			}
