@@ -207,10 +207,13 @@ namespace ComponentPro.IO
 				if (c == null)
 					throw new ArgumentNullException("c");
 
-				// AddRange skips the name index, so items added this way cannot be found by name
-				// and Contains(string) reports false for them.
+				// Each item is indexed by name the same way Add does.
 				for (int i = 0; i < c.Count; i++)
-					this.itemList.Add(c.GetInternal(i));
+				{
+					FileInfoBase fi = c.GetInternal(i);
+					this.itemList.Add(fi);
+					AddToIndex(fi);
+				}
 			}
 		}
 
@@ -227,7 +230,10 @@ namespace ComponentPro.IO
 					throw new ArgumentNullException("c");
 
 				foreach (FileInfoBase fi in c)
+				{
 					this.itemList.Add(fi);
+					AddToIndex(fi);
+				}
 			}
 		}
 
@@ -244,8 +250,17 @@ namespace ComponentPro.IO
 					throw new ArgumentNullException("c");
 
 				foreach (TFileInfo fi in c)
+				{
 					this.itemList.Add(fi);
+					AddToIndex(fi);
+				}
 			}
+		}
+
+		private void AddToIndex(FileInfoBase item)
+		{
+			if (item != null && !this.itemHashtable.Contains(item.Name))
+				this.itemHashtable.Add(item.Name, item);
 		}
 
 		/// <summary>
@@ -341,10 +356,13 @@ namespace ComponentPro.IO
 			string name = value.Name;
 
 			// Rejects any name already indexed, including the name of the item being replaced; the
-			// old item's name key is left in place.
+			// old item's name key is dropped when it points to the old item.
 			if (this.itemHashtable.ContainsKey(name))
 				throw new ArgumentException(string.Format("FileInfoCollection already contains file '{0}'.", name));
 
+			FileInfoBase old = (FileInfoBase)this.itemList[index];
+			if (old != null && this.itemHashtable[old.Name] == old)
+				this.itemHashtable.Remove(old.Name);
 			this.itemList[index] = value;
 			this.itemHashtable[name] = value;
 		}
