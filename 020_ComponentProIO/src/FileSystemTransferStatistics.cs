@@ -201,7 +201,9 @@ namespace ComponentPro.IO
 							prev.NextSibling = child;
 						}
 						prev = child;
-						index++;
+						if (child != null) {
+							index++;
+						}
 					} else if (Options.Recursive && FileSystem.CanTransferDirectory(Options.SearchCondition, fi, globalTransferInfo.SourcePath, false)) {
 						child = CreateProgressItem(ao, start + index, fileSystem, dstFs, ref fi
 							, parent, null, createDirectory, false);
@@ -209,7 +211,9 @@ namespace ComponentPro.IO
 							prev.NextSibling = child;
 						}
 						prev = child;
-						index++;
+						if (child != null) {
+							index++;
+						}
 					}
 				}
 				// The result is true when at least one child was added.
