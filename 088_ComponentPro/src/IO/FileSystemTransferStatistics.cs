@@ -142,7 +142,8 @@ namespace ComponentPro.IO {
 						if (previous != null)
 							previous.NextSibling = added;
 						previous = added;
-						count++;
+						if (added != null)
+							count++;
 					}
 				}
 			}
