@@ -1153,7 +1153,7 @@ namespace ComponentPro.IO
                                 if (!_commonInfo.IgnoreErrors)
                                     throw lastFsEx;
                                 // When IgnoreErrors is set and the user chose Cancel, handling
-                                // carries on below, which stops only this worker.
+                                // carries on below, which marks the item failed and goes on.
                                 break;
                         }
                     }
@@ -1183,12 +1183,12 @@ namespace ComponentPro.IO
                         }
                     }
 
-                    if (_commonInfo.IgnoreErrors)
+                    if (!_commonInfo.IgnoreErrors)
                     {
                         TraceOnThisThread(TraceEventType.Verbose, "Thread " + threadInfo.Index + " has error: " + ex);
                         threadInfo.Exceptions.Add(lastFsEx);
 
-                        // With IgnoreErrors set, the first error stops this worker, and the error
+                        // With IgnoreErrors not set, the first error stops this worker, and the error
                         // is kept for ThrowIfAnyThreadFailed.
                         threadInfo.State = TransferThreadState.Stopping;
                         return 0; // stop processing immediately and use LastException as indication that an error happened.
