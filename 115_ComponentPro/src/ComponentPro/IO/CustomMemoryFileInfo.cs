@@ -276,23 +276,24 @@ namespace ComponentPro.IO
 		private void ClosingStream( object sender, EventArgs e )
 		{
 			DateTime now = DateTime.Now;
+			CustomMemoryFileInfo owner = _clonedObject ?? this;
 
-			if ( _readRef > 0 )
+			if ( owner._readRef > 0 )
 			{
-				_readRef--;
+				owner._readRef--;
 
-				if ( _readRef <= 0 )
+				if ( owner._readRef <= 0 )
 				{
 					_lastAccessTime = now;
 				}
 			}
 			else
 			{
-				_writeRef--;
+				owner._writeRef--;
 
 				// Times and size are set only after the last writer closes. Length is read from
 				// the shared buffer, so it includes every byte written or appended.
-				if ( _writeRef <= 0 )
+				if ( owner._writeRef <= 0 )
 				{
 					_lastAccessTime = now;
 					_lastWriteTime = now;
@@ -316,22 +317,28 @@ namespace ComponentPro.IO
 				throw new FileSystemItemNotFoundException( this );
 
 			// Only one stream at a time, reader or writer, may use the shared buffer. The ref
-			// counts enforce this.
-			if ( _writeRef > 0 )
+			// counts of the stored entry enforce this across copies.
+			if ( ( _clonedObject ?? this )._writeRef > 0 )
 				throw new InvalidOperationException( "Cannot read and write from a CustomMemoryFileInfo." );
 
-			if ( _readRef > 0 )
+			if ( ( _clonedObject ?? this )._readRef > 0 )
 				throw new InvalidOperationException( "Cannot open a CustomMemoryFileInfo for reading more than once at a time." );
 
-			// Loads the stored entry's stream and state when this instance has none.
+			// Loads the stored entry's stream and state when this instance has none; a file
+			// never written gets an empty buffer, shared with the stored entry.
 			if ( _memoryStream == null )
 				RefreshSync( null );
+			if ( _memoryStream == null )
+			{
+				_memoryStream = new MemoryStream();
+				if ( _clonedObject != null ) _clonedObject._memoryStream = _memoryStream;
+			}
 
 			// The buffer is shared with writers, so its position is reset to read from the start.
 			_memoryStream.Seek( 0, SeekOrigin.Begin );
 
 			MemoryFileStream stream = new MemoryFileStream( _memoryStream, true, false );
-			_readRef++;
+			( _clonedObject ?? this )._readRef++;
 
 			stream.Closing += ClosingStream;
 
@@ -341,14 +348,14 @@ namespace ComponentPro.IO
 		///<inheritdoc />
 		public override Stream OpenWrite( bool overwrite, FileShare share )
 		{
-			if ( _writeRef > 0 )
+			if ( ( _clonedObject ?? this )._writeRef > 0 )
 				throw new InvalidOperationException( "Cannot open a CustomMemoryFileInfo for writing more than once at a time." );
 
-			if ( _readRef > 0 )
+			if ( ( _clonedObject ?? this )._readRef > 0 )
 				throw new InvalidOperationException( "Cannot read and write from a CustomMemoryFileInfo." );
 
 			// Refreshes before the Exists check, so the check uses the stored entry's current
-			// state and ref counts.
+			// state.
 			if ( _memoryStream == null )
 				RefreshSync( null );
 
@@ -384,12 +391,16 @@ namespace ComponentPro.IO
 			{
 				// Append mode keeps the existing content and writes after its last byte.
 				this.Refresh();
-				if ( _memoryStream == null ) _memoryStream = new MemoryStream();
+				if ( _memoryStream == null )
+				{
+					_memoryStream = new MemoryStream();
+					if ( _clonedObject != null ) _clonedObject._memoryStream = _memoryStream;
+				}
 				else _memoryStream.Seek( 0, SeekOrigin.End );
 			}
 
 			MemoryFileStream stream = new MemoryFileStream( _memoryStream, false, true );
-			_writeRef++;
+			( _clonedObject ?? this )._writeRef++;
 
 			stream.Closing += ClosingStream;
 
@@ -400,9 +411,8 @@ namespace ComponentPro.IO
 		protected override bool RefreshSync( AsyncOperation asyncOp )
 		{
 			// State is taken from the entry registered in the file system, including the ref
-			// counts and the stream. Open and close limits therefore apply across every copy that
-			// shares it. Returns false and leaves this instance unchanged when the path is not
-			// found.
+			// counts and the stream; the open and close limits read the entry's own counts.
+			// Returns false and leaves this instance unchanged when the path is not found.
 			CustomMemoryFileInfo updated = (CustomMemoryFileInfo)this.FileSystem.GetItemInfo( this.FullName );
 
 			if ( updated == null ) return false;
