@@ -7,7 +7,8 @@ using Xunit;
 namespace ComponentPro.FileSystem.Tests
 {
     /// <summary>
-    /// Search lists, regex name conditions and memory file streams over a small memory tree.
+    /// Search lists, regex name conditions, time comparers and memory file streams over a small
+    /// memory tree.
     /// </summary>
     public class SearchListAndMemoryFileTests
     {
@@ -50,6 +51,18 @@ namespace ComponentPro.FileSystem.Tests
         {
             Assert.Equal(2, memory.ListDirectory("/d", new NameRegexSearchCondition("*.log")).Count);
             Assert.Equal(1, memory.ListDirectory("/d", new NameRegexSearchCondition(@"regex:^a\d\.log$")).Count);
+        }
+
+        [Fact]
+        public void ReusedTimeComparerKeepsRelaxingMillisecondsOffDisk()
+        {
+            DateTime t = new DateTime(2026, 1, 1);
+            memory.SetLastWriteTime("/d/a1.log", t);
+            memory.SetLastWriteTime("/d/a22.log", t.AddMilliseconds(500));
+            FileLastWriteTimeComparer comparer = new FileLastWriteTimeComparer(TimeResolution.Milliseconds);
+            FileInfoBase[] target = { memory.GetItemInfo("/d/a22.log") };
+            Assert.Equal(FileComparisonResult.Equal, comparer.Compare(memory.GetItemInfo("/d/a1.log"), target)[0]);
+            Assert.Equal(FileComparisonResult.Equal, comparer.Compare(memory.GetItemInfo("/d/a1.log"), target)[0]);
         }
 
         [Fact]
