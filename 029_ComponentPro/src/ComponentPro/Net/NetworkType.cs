@@ -439,9 +439,9 @@ namespace ComponentPro.Net
 			{
 				int tickCount = Environment.TickCount;
 				// A sweep runs only when at least 60000 ms (one minute) have passed since
-				// lastCleanup and the cache holds 100 or more entries. A smaller cache is never
-				// pruned here.
-				if ((tickCount - lastCleanup) >= 60000 && sessions.Count >= 100)
+				// lastCleanup (a difference wrapped negative counts as passed) and the cache holds
+				// 100 or more entries. A smaller cache is never pruned here.
+				if (((tickCount - lastCleanup) >= 60000 || (tickCount - lastCleanup) < 0) && sessions.Count >= 100)
 				{
 					// Keys are gathered first and removed after the loop, because changing a
 					// Hashtable while enumerating it makes the enumerator throw.
