@@ -119,10 +119,11 @@ internal class Socks5ProxySocket : c_CH {
     }
     private void ReceiveExact(byte[] buffer, int offset, int count) {
         while (count > 0) {
-            while (c_SUB == 0) {
-                System.Threading.Thread.Sleep(1);
-            }
+            c_OUB.Poll(-1, System.Net.Sockets.SelectMode.SelectRead);
             var received = c_OUB.Receive(buffer, offset, count, System.Net.Sockets.SocketFlags.None);
+            if (received == 0) {
+                throw new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionReset);
+            }
             offset += received;
             count -= received;
         }
