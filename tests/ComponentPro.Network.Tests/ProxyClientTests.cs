@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using ComponentPro.Net;
 using Xunit;
 
@@ -97,6 +98,35 @@ namespace ComponentPro.Network.Tests
             {
                 ProxySocketException error = Assert.Throws<ProxySocketException>(() => client.Connect("127.0.0.1", closedPort));
                 Assert.Equal(ProxySocketExceptionStatus.ProtocolError, error.Status);
+            }
+        }
+
+        [Theory]
+        [InlineData(ProxyType.Socks4, (byte)0x00)]
+        [InlineData(ProxyType.Socks5, (byte)0x05)]
+        public void ProxyClosingBeforeItsFullReplyFailsTheConnect(ProxyType type, byte firstReplyByte)
+        {
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            try
+            {
+                Task.Run(() =>
+                {
+                    using (TcpClient peer = proxy.AcceptTcpClient())
+                    {
+                        peer.GetStream().Read(new byte[64], 0, 64);
+                        peer.GetStream().Write(new[] { firstReplyByte }, 0, 1);
+                    }
+                });
+                using (ProxyClient client = new ProxyClient(type, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port, null, null, null))
+                {
+                    Task connect = Task.Run(() => client.Connect("127.0.0.1", 9));
+                    Assert.ThrowsAny<System.Exception>(() => connect.Wait(15000));
+                }
+            }
+            finally
+            {
+                proxy.Stop();
             }
         }
 
