@@ -6,7 +6,8 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
 
     public void CopyTo(byte[][] array, int index)
     {
-        base.CopyTo(array, index);
+        for (int i = 0; i < Count; i++)
+            array[index + i] = this[i];
     }
 
     /// <summary>
