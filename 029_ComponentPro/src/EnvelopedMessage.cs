@@ -334,12 +334,14 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
 
       void c_A1B.c_H1B(c_E1B writer) {
             int versionNumber;
-            // Version is 3 if the recipient list reports c_WKD. It is 2 only when originator info
-            // is written, unprotected attributes exist and some recipient has a nonzero c_TA.
+            // Version is 3 if the recipient list reports c_WKD. It is 2 when originator info is
+            // written, unprotected attributes exist or some recipient has a nonzero c_TA.
             // Otherwise it is 0.
             if (recipients.c_WKD)
                   versionNumber = 3;
-            else if (!originatorInfo.c_XKD && unprotectedAttributes.Count > 0) {
+            else if (!(originatorInfo.c_XKD && unprotectedAttributes.Count == 0))
+                  versionNumber = 2;
+            else {
                   versionNumber = 0;
                   IEnumerator enumerator = recipients.GetEnumerator();
                   while(enumerator.MoveNext() )
@@ -348,8 +350,6 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                               break;
                         }
             }
-            else
-                  versionNumber = 0;
             // Unencrypted content is marked by folding the version below zero. For example, 2
             // becomes -1 - 2 = -3, and reading it back restores 2.
             if (!encrypted)
