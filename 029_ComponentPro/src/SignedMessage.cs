@@ -396,6 +396,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 			if (!flag)
 			{
 				digestAlgorithms.c_A8C(k);
+				digests.RemoveAt(k);
 				k--;
 			}
 		}
