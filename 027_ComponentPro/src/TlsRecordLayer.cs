@@ -526,9 +526,6 @@ internal abstract class TlsRecordLayer {
 				return copied;
 			}
 			finally {
-				lock (this.syncRoot) {
-					this.receiving = false;
-				}
 			}
 		}
 	}
@@ -545,6 +542,7 @@ internal abstract class TlsRecordLayer {
 			this.receivedLength += received;
 		}
 		this.StartNegotiation();
+		try {
 		while (this.negotiating) {
 			this.ReceiveRecord();
 			if (this.state == ComponentPro.Net.c_GD.D) {
@@ -555,6 +553,13 @@ internal abstract class TlsRecordLayer {
 				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, "Negotiation canceled due to TLS socket closure.");
 				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
+		}
+		}
+		catch {
+			lock (this.syncRoot) {
+				this.negotiating = false;
+			}
+			throw;
 		}
 	}
 	
