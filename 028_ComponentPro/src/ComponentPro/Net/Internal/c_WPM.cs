@@ -548,6 +548,7 @@ namespace ComponentPro.Net.Internal
 			c_LQM ();
 
 			// Server Hello, ...
+			try {
 			while (negotiating) {
 				c_J1 ();
 				if (state == c_XPM.c_TGM) {
@@ -558,6 +559,12 @@ namespace ComponentPro.Net.Internal
 					c_NL (TraceEventType.Error, c_FS.Info, "Negotiation canceled due to TLS socket closure.");
 					throw new c_PDC ("Secure connection was closed by the remote connection end.");
 				}
+			}
+			} catch {
+				lock (syncRoot) {
+					negotiating = false;
+				}
+				throw;
 			}
 		}
 
