@@ -450,7 +450,7 @@ namespace ComponentPro.Net
                         else if (0 != (Config.Flags & SslFlags.CheckPreMasterSecretVersion))
                         {
                             int version = (pre_master_secret[0] << 8) + pre_master_secret[1];
-                            if (version != server_hello.Version)
+                            if (version != client_hello.Version)
                             {
                                 Array.Clear(pre_master_secret, 0, pre_master_secret.Length);
                                 pre_master_secret = null;
