@@ -161,6 +161,57 @@ namespace ComponentPro.Network.Tests
             Assert.Equal(CertificateVerificationStatus.CNNotMatch, chain.Validate("127.0.0.2").Status & CertificateVerificationStatus.CNNotMatch);
         }
         [Fact]
+        public void StrictServerAcceptsAClientOfferingANewerVersion()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Exception failure = null;
+            Thread serverThread = new Thread(() =>
+            {
+                try
+                {
+                    TlsSocket tls = new TlsSocket(listener.AcceptSocket());
+                    try
+                    {
+                        tls.Timeout = 10000;
+                        tls.Parameters.Owner = TlsSslOwner.Server;
+                        tls.Parameters.AllowedVersions = TlsSslVersion.TLS10;
+                        tls.Parameters.AllowedSuites = TlsSslCipherSuite.RSA_WITH_AES_128_CBC_SHA;
+                        tls.Parameters.Flags = SslFlags.CheckPreMasterSecretVersion;
+                        tls.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password));
+                        tls.Secure();
+                        byte[] reply = Encoding.ASCII.GetBytes(ReadLine(tls).ToUpperInvariant() + "\n");
+                        tls.c_UDB(reply, 0, reply.Length, SocketFlags.None);
+                    }
+                    finally
+                    {
+                        tls.c_ZDB();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            serverThread.Start();
+            TlsSocket socket = Connect(((IPEndPoint)listener.LocalEndpoint).Port, (sender, e) => e.Accept = true);
+            try
+            {
+                socket.Secure();
+                byte[] data = Encoding.ASCII.GetBytes("tls 1.1 offered\n");
+                socket.c_UDB(data, 0, data.Length, SocketFlags.None);
+                Assert.Equal("TLS 1.1 OFFERED", ReadLine(socket));
+            }
+            finally
+            {
+                socket.c_ZDB();
+                serverThread.Join(10000);
+                listener.Stop();
+            }
+            Assert.Null(failure);
+        }
+
+        [Fact]
         public void ServerSideAnswersOpenSslClient()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
