@@ -212,6 +212,21 @@ namespace ComponentPro.Network.Tests
         }
 
         [Fact]
+        public void SessionCleanupRemovesAnIdlePlaceholder()
+        {
+            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+            for (int i = 0; i < 100; i++)
+                TlsSession.AddEmpty("placeholder " + Guid.NewGuid());
+            TlsSession.AddEmpty("idle placeholder");
+            object idle = ((System.Collections.Hashtable)typeof(TlsSession).GetField("sessions", hidden).GetValue(null))["idle placeholder"];
+            // stands for five minutes of idling and one since the cache started
+            typeof(TlsSession).GetField("lastAccessTime", hidden).SetValue(idle, Environment.TickCount - 400000);
+            typeof(TlsSession).GetField("lastCleanup", hidden).SetValue(null, Environment.TickCount - 120000);
+            TlsSession.Cleanup();
+            Assert.False(TlsSession.Contains("idle placeholder"));
+        }
+
+        [Fact]
         public void ServerSideAnswersOpenSslClient()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
