@@ -24,7 +24,7 @@ internal abstract class Socks4ProxySocketBase : c_F3 {
     }
 
     public override System.IAsyncResult c_J5(string hostName, int port, System.AsyncCallback callback, object state) {
-        if (_hostName != null) {
+        if (hostName == null) {
             throw new System.ArgumentNullException("serverName");
         }
         _command = 1;
