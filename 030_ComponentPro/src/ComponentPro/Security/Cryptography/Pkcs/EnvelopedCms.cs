@@ -699,9 +699,9 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 			{
 				version = 3;
 			}
-			else if ( m_OriginatorInfo.IsEmpty || m_UnprotectedAttributes.Count == 0)
+			else if ( !(m_OriginatorInfo.IsEmpty && m_UnprotectedAttributes.Count == 0))
 			{
-				version = 0;
+				version = 2;
 			}
 			else
 			{
