@@ -42,7 +42,7 @@ internal abstract class RecipientInfoBase
 
 	internal virtual void AttachToMessage(c_QG message)
 	{
-		// A null message is ignored, leaving any existing binding unchanged.
+		// A null message clears any existing binding.
 		if (message != null)
 		{
 			// Re-attaching throws even when passed the same message again.
@@ -53,6 +53,10 @@ internal abstract class RecipientInfoBase
 			}
 
 			_message = message;
+		}
+		else
+		{
+			_message = null;
 		}
 	}
 }
