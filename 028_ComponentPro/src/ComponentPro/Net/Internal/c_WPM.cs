@@ -646,7 +646,7 @@ namespace ComponentPro.Net.Internal
 				if (receiving || sendPending) {
 					throw new c_PDC ("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 				}
-				state = c_XPM.c_TGM;
+				state = c_XPM.c_KQM;
 				return;
 			}
 			c_AGM (1, 0, true); // Closed
