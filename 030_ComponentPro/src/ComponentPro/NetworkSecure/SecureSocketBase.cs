@@ -838,7 +838,7 @@ namespace ComponentPro.NetworkSecure {
                     throw new TlsSslException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
                 }
 
-                _state = SecureSocketState.Closed;
+                _state = SecureSocketState.Plain;
                 return;
             }
 
