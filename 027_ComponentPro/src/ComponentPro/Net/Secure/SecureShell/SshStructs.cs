@@ -41,10 +41,10 @@ namespace ComponentPro.Net.Secure.SecureShell
 		public override void InitializePrimeAndGenerator(SecureShellConnection connection, byte[] clientVersion, byte[] serverVersion, byte[] clientKexInitRead, byte[] serverKexInitRead, out byte[] sharedSecret, out byte[] exchangeHash, out SecureShellPublicKey serverPublicKey)
 		{
 			// Preferred group size in bits that the client sends in its request.
-			int num = 1024;
+			int num = 2048;
 			byte[] array = BitConverter.GetBytes(num);
 			// The size is hashed as a big-endian 32-bit value, so on little-endian hosts the bytes
-			// are reversed; 1024 becomes 00 00 04 00.
+			// are reversed; 2048 becomes 00 00 08 00.
 			if (BitConverter.IsLittleEndian)
 			{
 				Array.Reverse(array, 0, array.Length);
