@@ -329,6 +329,8 @@ internal class SshKexInit : c_MUJ {
         languagesClientToServer = reader.c_OGK();
         languagesServerToClient = reader.c_OGK();
         firstKexPacketFollows = reader.c_QUJ();
+        // reserved uint32
+        reader.c_KGK(4);
         reader.c_MTD();
     }
 
