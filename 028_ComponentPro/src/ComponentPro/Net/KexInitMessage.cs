@@ -295,6 +295,8 @@ namespace ComponentPro.Net
       this.languagesClientToServer = reader.c_FTK();
       this.languagesServerToClient = reader.c_FTK();
       this.firstKexPacketFollows = reader.c_CTK();
+      // reserved uint32
+      reader.c_WSK(4);
       reader.c_N3D();
     }
   }
