@@ -447,7 +447,7 @@ internal class TlsSession
 			System.Threading.Monitor.Enter(SyncRoot, ref lockTaken);
 			int tickCount = System.Environment.TickCount;
 			int sinceLastCleanup = tickCount - _lastCleanup;
-			if (sinceLastCleanup < 60000)
+			if (sinceLastCleanup >= 0 && sinceLastCleanup < 60000)
 			{
 				return;
 			}
