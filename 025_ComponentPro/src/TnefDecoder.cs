@@ -628,8 +628,12 @@ class TnefDecoder {
 						AddBody(body, "rtf");
 						break;
 					case c_ABH.c_DBH: // HTML body
-						body = (byte[])value;
-						AddBody(body, "html");
+						if (value is string) {
+							AddBody((string)value, "html");
+						}
+						else {
+							AddBody(value as byte[], "html");
+						}
 						break;
 				}
 
@@ -725,7 +729,12 @@ class TnefDecoder {
 
 	private void AddBody(byte[] data, string subtype) {
 		if (data != null) {
-			string rawText = encoding.GetString(data, 0, data.Length);
+			AddBody(encoding.GetString(data, 0, data.Length), subtype);
+		}
+	}
+
+	private void AddBody(string rawText, string subtype) {
+		if (rawText != null) {
 			// Trailing NUL characters are removed before the text is stored.
 			string text = rawText.TrimEnd('\0');
 			// The counter is shared by RTF and HTML bodies. An RTF body followed by an HTML body
