@@ -66,11 +66,11 @@ namespace ComponentPro.Net.Mail
         {
             get
             {
-                // Computed once and cached; the delimiter must be set first, which
-                // FromListResponse does before anyone reads this.
+                // Computed once and cached; a folder without a delimiter (from a status response or
+                // the constructor) keeps its whole name.
                 if (shortName == null)
                 {
-                    int i = name.LastIndexOf(delimiter);
+                    int i = (delimiter == null) ? -1 : name.LastIndexOf(delimiter);
                     shortName = (i >= 0) ? name.Substring(i + 1) : name;
                 }
 
@@ -477,9 +477,9 @@ namespace ComponentPro.Net.Mail
                     uidValidity = ImapUtil.GetUintValue(value, 0u);
                     break;
                 case "EXPUNGE":
-                    // decrease total messages in the folder if the expunged sequence number is less than the total
+                    // decrease total messages in the folder if the expunged sequence number is not above the total
                     int expungedMessageIndex = ImapUtil.GetIntValue(value, int.MaxValue);
-                    if (expungedMessageIndex < total)
+                    if (expungedMessageIndex <= total)
                     {
                         total--;
                     }
