@@ -196,15 +196,14 @@ namespace ComponentPro.Net.Mail
                 {
                     throw new ArgumentNullException("item");
                 }
-                // Both duplicate checks happen before the list is changed, but a UID already added
-                // stays in the index if the sequence-number check then throws.
+                // Both duplicate checks happen before anything is changed, and the indexes are
+                // updated only after the message is in the list.
                 if (item.UniqueId != null)
                 {
                     if (uidMessages.ContainsKey(item.UniqueId))
                     {
                         throw new ArgumentException(string.Format("ImapMessageCollection already contains message with unique ID '{0}'.", item.UniqueId), "item");
                     }
-                    uidMessages.Add(item.UniqueId, item);
                 }
                 // Sequence number 0 means none and is never indexed.
                 if (item.MessageInboxIndex != 0)
@@ -213,15 +212,16 @@ namespace ComponentPro.Net.Mail
                     {
                         throw new ArgumentException(string.Format("ImapMessageCollection already contains message with sequence number '{0}'.", item.MessageInboxIndex), "item");
                     }
-                    indexMessages.Add(item.MessageInboxIndex, item);
                 }
 
                 if (index >= 0)
-                {
                     list.Insert(index, item);
-                    return;
-                }
-                list.Add(item);
+                else
+                    list.Add(item);
+                if (item.UniqueId != null)
+                    uidMessages.Add(item.UniqueId, item);
+                if (item.MessageInboxIndex != 0)
+                    indexMessages.Add(item.MessageInboxIndex, item);
             }
         }
 
