@@ -60,7 +60,7 @@ namespace ComponentPro.Net.Mail{
 						connection = null;
 						throw new ImapException("The server has closed the connection.", MailClientExceptionStatus.ConnectionClosed);
 					}
-					ImapResponseLine okLine = greeting.FindLine("OK");
+					ImapResponseLine okLine = greeting.FindLine("OK") ?? greeting.FindLine("PREAUTH");
 					if(okLine == null){
 						connection.Close();
 						connection = null;
