@@ -920,7 +920,7 @@ using ComponentPro.Security;
 		
         /// <event cref="CertificateReceivedEventArgs">
         /// <para>Occurs during the SSL negotiation phase after the component was presented with the server's certificate.
-        /// When no handler is attached, the certificate is accepted.</para>
+        /// When no handler is attached, a certificate that fails verification is rejected.</para>
         /// </event>
 		public event System.EventHandler<CertificateReceivedEventArgs> CertificateReceived {
 			[MethodImpl(MethodImplOptions.Synchronized)]
@@ -938,9 +938,6 @@ using ComponentPro.Security;
 			System.EventHandler<CertificateReceivedEventArgs> h = bc;
 			if ((h != null)) {
 				ComponentPro.AsyncMethod.Post<CertificateReceivedEventArgs>(((System.EventHandler<CertificateReceivedEventArgs>)h), ((IAsyncProvider)(sender)), e);
-			}
-			 else {
-				e.Accept = true;
 			}
 			
 
