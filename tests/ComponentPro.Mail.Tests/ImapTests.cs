@@ -94,6 +94,7 @@ namespace ComponentPro.Mail.Tests
 
                 client.DeleteMessage(1);
                 client.Purge();
+                Assert.Equal(0, client.WorkingFolder.TotalMessages);
                 client.Select("INBOX");
                 Assert.Equal(0, client.WorkingFolder.TotalMessages);
 

@@ -36,6 +36,16 @@ namespace ComponentPro.Mail.Tests
         }
 
         [Fact]
+        public void SubjectOutsideTheBasicPlaneIsEncoded()
+        {
+            MimeMessage message = new MimeMessage();
+            message.Subject = "Smile \U0001F600";
+            MemoryStream saved = new MemoryStream();
+            message.Save(saved);
+            Assert.Equal("Smile \U0001F600", Load(Encoding.ASCII.GetString(saved.ToArray())).Subject);
+        }
+
+        [Fact]
         public void BuiltMessageSavesAndLoadsAgain()
         {
             MimeMessage message = new MimeMessage();

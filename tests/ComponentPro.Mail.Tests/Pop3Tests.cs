@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using ComponentPro.Licensing.Mail;
 using ComponentPro.Net;
@@ -18,6 +19,8 @@ namespace ComponentPro.Mail.Tests
         static Pop3 Connect(int port, SecurityMode security, Pop3AuthenticationMethod method = Pop3AuthenticationMethod.Auto)
         {
             Pop3 client = new Pop3();
+            // The test server's certificate is self-signed: the handler accepts it.
+            client.CertificateReceived += (sender, e) => e.Accept = true;
             client.Connect(MailHost.Host, port, security);
             client.Authenticate(MailHost.User, MailHost.Password, method);
             return client;
@@ -44,6 +47,11 @@ namespace ComponentPro.Mail.Tests
                 client.DownloadMessage(1, output);
                 string text = Encoding.UTF8.GetString(output.ToArray());
                 Assert.Equal(first, text);
+
+                // A multiline command answered with an error has no data lines to read.
+                client.SendCommand("RETR 99", true);
+                Assert.StartsWith("-ERR", client.ReadResponse());
+                Assert.Null(client.ReadResponse());
 
                 client.Delete(2);
                 client.Disconnect();
@@ -90,6 +98,14 @@ namespace ComponentPro.Mail.Tests
                 client.DownloadMessage(1, output);
                 Assert.EndsWith("secret body\r\n", Encoding.UTF8.GetString(output.ToArray()));
             }
+            // Without a handler a certificate that fails verification is refused (one a handler accepted earlier in
+            // this process is remembered, so that is forgotten first).
+            ((System.Collections.Hashtable)typeof(TlsException).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator")
+                .GetField("acceptedCertificates", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            using (Pop3 client = new Pop3())
+                Assert.Throws<TlsException>(() => client.Connect(MailHost.Host, MailHost.Pop3sPort, SecurityMode.Implicit));
+            using (Imap client = new Imap())
+                Assert.Throws<TlsException>(() => client.Connect(MailHost.Host, MailHost.ImapsPort, SecurityMode.Implicit));
         }
 
         [Fact]

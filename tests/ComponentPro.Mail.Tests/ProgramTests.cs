@@ -29,10 +29,12 @@ namespace ComponentPro.Mail.Tests
                     FormDriver.Field<ComboBox>(form, "cbxSecurity").SelectedIndex = security;
                     FormDriver.Field<TextBox>(form, "txtUserName").Text = MailHost.User;
                     FormDriver.Field<TextBox>(form, "txtPassword").Text = MailHost.Password;
+                    ComponentPro.Net.Mail.Pop3 client = FormDriver.Field<ComponentPro.Net.Mail.Pop3>(form, "pop3");
+                    // The test server's certificate is self-signed: accepted as its user would accept it.
+                    client.CertificateReceived += (sender, e) => e.Accept = true;
                     if (socksPort != 0)
                     {
                         // What the Proxy button sets from its dialog.
-                        ComponentPro.Net.Mail.Pop3 client = FormDriver.Field<ComponentPro.Net.Mail.Pop3>(form, "pop3");
                         client.Proxy.ProxyType = ComponentPro.Net.ProxyType.Socks5;
                         client.Proxy.Server = MailHost.Host;
                         client.Proxy.Port = socksPort;
@@ -85,10 +87,12 @@ namespace ComponentPro.Mail.Tests
                     FormDriver.Field<TextBox>(form, "txtUserName").Text = MailHost.User;
                     FormDriver.Field<TextBox>(form, "txtPassword").Text = MailHost.Password;
                     FormDriver.Field<TextBox>(form, "txtFolder").Text = "INBOX";
+                    ComponentPro.Net.Mail.Imap client = FormDriver.Field<ComponentPro.Net.Mail.Imap>(form, "imapClient");
+                    // The test server's certificate is self-signed: accepted as its user would accept it.
+                    client.CertificateReceived += (sender, e) => e.Accept = true;
                     if (socksPort != 0)
                     {
                         // What the Proxy button sets from its dialog.
-                        ComponentPro.Net.Mail.Imap client = FormDriver.Field<ComponentPro.Net.Mail.Imap>(form, "imapClient");
                         client.Proxy.ProxyType = ComponentPro.Net.ProxyType.Socks5;
                         client.Proxy.Server = MailHost.Host;
                         client.Proxy.Port = socksPort;

@@ -54,7 +54,8 @@ namespace ComponentPro.Mail.Tests
                     using (Smtp client = Connect(c.Item1, c.Item2, c.Item3))
                     {
                         client.Send("Alice <alice@example.com>", "bob@example.com, Carol <carol@example.com>", "Grüße " + c.Item3, "Hello Bob\r\n.leading dot\r\n");
-                        client.Disconnect();
+                        // The QUIT reply's text.
+                        Assert.NotEqual("", client.Disconnect());
                     }
                 });
                 Assert.Equal("alice@example.com\nbob@example.com\ncarol@example.com\n", got[1]);

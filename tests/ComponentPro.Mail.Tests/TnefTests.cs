@@ -33,13 +33,15 @@ namespace ComponentPro.Mail.Tests
                 writer.Write((byte)0);
         }
 
-        static byte[] Winmail(byte[] rtfBody = null)
+        static byte[] Winmail(byte[] rtfBody = null, string unicodeHtml = null)
         {
             MemoryStream props = new MemoryStream();
             BinaryWriter p = new BinaryWriter(props);
             p.Write(2);
             Property(p, 30, 0x0037, Encoding.ASCII.GetBytes("Quarterly report\0"));
-            if (rtfBody == null)
+            if (unicodeHtml != null)
+                Property(p, 31, 0x1013, Encoding.Unicode.GetBytes(unicodeHtml + "\0"));
+            else if (rtfBody == null)
                 Property(p, 258, 0x1013, Encoding.ASCII.GetBytes("<p>See the <b>report</b>.</p>"));
             else
                 Property(p, 258, 0x1009, rtfBody);
@@ -56,12 +58,13 @@ namespace ComponentPro.Mail.Tests
             return tnef.ToArray();
         }
 
-        static MailMessage LoadWinmail(byte[] winmail)
+        static MailMessage LoadWinmail(byte[] winmail, MimeOptions options = 0)
         {
             string eml = "From: a@example.com\r\nSubject: fallback\r\nMIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"b\"\r\n\r\n" +
                 "--b\r\nContent-Type: application/ms-tnef; name=\"winmail.dat\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
                 Convert.ToBase64String(winmail, Base64FormattingOptions.InsertLineBreaks) + "\r\n--b--\r\n";
             MailMessage message = new MailMessage();
+            message.Options = options;
             message.Load(Encoding.ASCII.GetBytes(eml));
             return message;
         }
@@ -81,6 +84,17 @@ namespace ComponentPro.Mail.Tests
             MailMessage message = LoadWinmail(Winmail(body.ToArray()));
             Assert.Equal("<p>report</p>", message.BodyHtml);
             Assert.Equal("report.txt", message.Attachments[0].FileName);
+        }
+
+        [Fact]
+        public void UnicodeHtmlBodyAndAStrayByteAfterTheAttributes()
+        {
+            Assert.Equal("<p>Grüße</p>", LoadWinmail(Winmail(unicodeHtml: "<p>Grüße</p>")).BodyHtml);
+            // With invalid MIME ignored, a stray byte after the attributes ends the stream: the attachment stays.
+            byte[] winmail = Winmail();
+            Array.Resize(ref winmail, winmail.Length + 1);
+            winmail[winmail.Length - 1] = 7;
+            Assert.Equal("report.txt", LoadWinmail(winmail, MimeOptions.IgnoreInvalidMime).Attachments[0].FileName);
         }
 
         [Fact]
