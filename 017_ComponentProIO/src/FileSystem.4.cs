@@ -315,9 +315,9 @@ namespace ComponentPro.IO {
 							destSystem.RemoveCancelInfo(cancelInfo);
 						}
 					}
-					// The cancel information attached to the item is cleared unless the
-					// destination supports direct disk copies.
-					if (destSystem == null || (destSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
+					// Cancel information registered by this attempt is always cleared from the item;
+					// an outer one is cleared unless the destination supports direct disk copies.
+					if (cancelInfo != null || destSystem == null || (destSystem.FileSystemFeatures & FileSystemFeatures.DirectFileCopyFromDiskFileSystem) == 0) {
 						currentProgressFileItem._CurrentState = null;
 					}
 					#endregion Finally
@@ -585,9 +585,9 @@ namespace ComponentPro.IO {
 				}
 			}
 
-			// The stream is read from its current position. Only the destination offset moves to
-			// the end of the existing data.
-			return CopyFromStream(source, 0, destSystem, destInfo, destFilePath, destLength, -1, asyncOp);
+			// Both the source offset and the destination offset move to the end of the existing
+			// data.
+			return CopyFromStream(source, destLength, destSystem, destInfo, destFilePath, destLength, -1, asyncOp);
 		}
 
 		/// <summary>

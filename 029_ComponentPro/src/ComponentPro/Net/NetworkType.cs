@@ -439,17 +439,17 @@ namespace ComponentPro.Net
 			{
 				int tickCount = Environment.TickCount;
 				// A sweep runs only when at least 60000 ms (one minute) have passed since
-				// lastCleanup and the cache holds 100 or more entries. A smaller cache is never
-				// pruned here.
-				if ((tickCount - lastCleanup) >= 60000 && sessions.Count >= 100)
+				// lastCleanup (a difference wrapped negative counts as passed) and the cache holds
+				// 100 or more entries. A smaller cache is never pruned here.
+				if (((tickCount - lastCleanup) >= 60000 || (tickCount - lastCleanup) < 0) && sessions.Count >= 100)
 				{
 					// Keys are gathered first and removed after the loop, because changing a
 					// Hashtable while enumerating it makes the enumerator throw.
 					ArrayList removals = new ArrayList();
-					IEnumerator it = sessions.Values.GetEnumerator();
+					IDictionaryEnumerator it = sessions.GetEnumerator();
 					while (it.MoveNext())
 					{
-						TlsSession session = (TlsSession)it.Current;
+						TlsSession session = (TlsSession)it.Value;
 
 						// Tick subtraction stays correct across the wrap of Environment.TickCount
 						// as long as the real span is below int.MaxValue ms (about 24.8 days).
@@ -461,16 +461,16 @@ namespace ComponentPro.Net
 						{
 							if (lastAccessSpan > 300000)
 							{
-								removals.Add(session.Key);
+								removals.Add(it.Key);
 							}
 						}
 						else if (lastAccessSpan > 1800000)
 						{
-							removals.Add(session.Key);
+							removals.Add(it.Key);
 						}
 						else if ((tickCount - session.CreationTime) > 86400000)
 						{
-							removals.Add(session.Key);
+							removals.Add(it.Key);
 						}
 					}
 

@@ -525,9 +525,6 @@ namespace ComponentPro.Net.Internal
 					applicationData.c_HQH (copied);
 					result = copied;
 				} finally {
-					lock (syncRoot) {
-						receiving = false;
-					}
 				}
 			}
 			return result;
@@ -551,6 +548,7 @@ namespace ComponentPro.Net.Internal
 			c_LQM ();
 
 			// Server Hello, ...
+			try {
 			while (negotiating) {
 				c_J1 ();
 				if (state == c_XPM.c_TGM) {
@@ -561,6 +559,12 @@ namespace ComponentPro.Net.Internal
 					c_NL (TraceEventType.Error, c_FS.Info, "Negotiation canceled due to TLS socket closure.");
 					throw new c_PDC ("Secure connection was closed by the remote connection end.");
 				}
+			}
+			} catch {
+				lock (syncRoot) {
+					negotiating = false;
+				}
+				throw;
 			}
 		}
 
@@ -642,7 +646,7 @@ namespace ComponentPro.Net.Internal
 				if (receiving || sendPending) {
 					throw new c_PDC ("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 				}
-				state = c_XPM.c_TGM;
+				state = c_XPM.c_KQM;
 				return;
 			}
 			c_AGM (1, 0, true); // Closed
