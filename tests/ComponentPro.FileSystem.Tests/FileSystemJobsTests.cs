@@ -206,5 +206,42 @@ namespace ComponentPro.FileSystem.Tests
             Assert.True(File.Exists(P("dst", "sub", "c.txt")));
             Assert.False(File.Exists(P("dst", "extra.txt")));
         }
+
+        [Fact]
+        public void MoveWithNameConditionLeavesOtherFiles()
+        {
+            Directory.CreateDirectory(P("dst"));
+            disk.Move(P("src") + Path.DirectorySeparatorChar, P("dst"), new NameSearchCondition("*.txt"));
+            Assert.True(File.Exists(P("src", "b.log")));
+            Assert.Equal("hello", File.ReadAllText(P("dst", "src", "a.txt")));
+        }
+
+        [Fact]
+        public void DeleteDirectoryAsyncNonRecursiveKeepsSubdirectories()
+        {
+            Record.Exception(() => disk.DeleteDirectoryAsync(P("src"), false).Wait());
+            Assert.Equal("deep file", File.ReadAllText(P("src", "sub", "c.txt")));
+        }
+
+        [Fact]
+        public void RenameModeNamesTheCopyWithOneDot()
+        {
+            Directory.CreateDirectory(P("dst"));
+            File.WriteAllText(P("dst", "b.log"), "old");
+            TransferOptions options = new TransferOptions(new NameSearchCondition("b.log"), FileOverwriteMode.Rename);
+            ComponentPro.IO.FileSystem.TransferFiles(disk, P("src"), false, null, disk, P("dst"), options);
+            Assert.Equal("0123456789", File.ReadAllText(P("dst", "b(1).log")));
+        }
+
+        [Fact]
+        public void ResumeUploadAppendsOnlyTheMissingTail()
+        {
+            MemoryFileSystem memory = new MemoryFileSystem();
+            memory.CopyFrom(new MemoryStream(Encoding.ASCII.GetBytes("01234")), "/r.log");
+            MethodInfo resume = typeof(ComponentPro.IO.FileSystem).GetMethod("ResumeCopyFromStream", BindingFlags.NonPublic | BindingFlags.Static);
+            resume.Invoke(null, new object[] { new MemoryStream(Encoding.ASCII.GetBytes("0123456789")), memory, "/r.log", null });
+            using (Stream s = ((MemoryFileInfo)memory.GetItemInfo("/r.log")).OpenRead(FileShare.Read))
+                Assert.Equal("0123456789", new StreamReader(s).ReadToEnd());
+        }
     }
 }

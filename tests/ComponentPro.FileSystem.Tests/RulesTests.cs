@@ -7,7 +7,8 @@ using Xunit;
 namespace ComponentPro.FileSystem.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: search conditions and wildcards, overwrite decisions.
+    /// The rules the jobs rest on: search conditions and wildcards, search lists, overwrite decisions, time comparison
+    /// and one stream at a time per memory file.
     /// </summary>
     public class RulesTests
     {
@@ -74,6 +75,52 @@ namespace ComponentPro.FileSystem.Tests
             ComponentPro.IO.FileSystem.TransferFiles(memory, "/d", target, "/", bySize);
             Assert.Equal("1", Read(target, "/a1.log"));
             Assert.Equal("xx", Read(target, "/a22.log"));
+        }
+
+        SearchFileList List()
+        {
+            SearchFileList list = new SearchFileList("/");
+            list.FileSystem = memory;
+            return list;
+        }
+
+        [Fact]
+        public void SearchListFindsItemsByConditionAndByName()
+        {
+            Assert.Equal(0, List().Count);
+
+            SearchFileList byCondition = List().Include(new NameSearchCondition("*.log"));
+            Assert.Equal(2, byCondition.Count);
+            Assert.True(byCondition.Contains("a1.log"));
+        }
+
+        [Fact]
+        public void RegexConditionTakesWildcardsAndPrefixedPatterns()
+        {
+            Assert.Equal(2, memory.ListDirectory("/d", new NameRegexSearchCondition("*.log")).Count);
+            Assert.Equal(1, memory.ListDirectory("/d", new NameRegexSearchCondition(@"regex:^a\d\.log$")).Count);
+        }
+
+        [Fact]
+        public void ReusedTimeComparerKeepsRelaxingMillisecondsOffDisk()
+        {
+            DateTime t = new DateTime(2026, 1, 1);
+            memory.SetLastWriteTime("/d/a1.log", t);
+            memory.SetLastWriteTime("/d/a22.log", t.AddMilliseconds(500));
+            FileLastWriteTimeComparer comparer = new FileLastWriteTimeComparer(TimeResolution.Milliseconds);
+            FileInfoBase[] target = { memory.GetItemInfo("/d/a22.log") };
+            Assert.Equal(FileComparisonResult.Equal, comparer.Compare(memory.GetItemInfo("/d/a1.log"), target)[0]);
+            Assert.Equal(FileComparisonResult.Equal, comparer.Compare(memory.GetItemInfo("/d/a1.log"), target)[0]);
+        }
+
+        [Fact]
+        public void SecondLookupCannotOverwriteAFileBeingRead()
+        {
+            using (Stream reading = memory.GetItemInfo("/d/report.TXT").OpenRead(FileShare.Read))
+            {
+                Assert.Throws<InvalidOperationException>(() => memory.GetItemInfo("/d/report.TXT").OpenWrite(true, FileShare.None));
+                Assert.Equal("12345", new StreamReader(reading).ReadToEnd());
+            }
         }
     }
 }

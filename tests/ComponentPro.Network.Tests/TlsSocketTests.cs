@@ -71,6 +71,40 @@ namespace ComponentPro.Network.Tests
             return socket;
         }
 
+        /// <summary>
+        /// Serves one TLS connection from the listener on a thread of its own: reads a line and answers it upper-cased.
+        /// </summary>
+        private Thread UpperCaseServer(TcpListener listener, Action<TlsSocket> configure, Action<Exception> failed)
+        {
+            Thread serverThread = new Thread(() =>
+            {
+                try
+                {
+                    TlsSocket tls = new TlsSocket(listener.AcceptSocket());
+                    try
+                    {
+                        tls.Timeout = 10000;
+                        tls.Parameters.Owner = TlsSslOwner.Server;
+                        configure(tls);
+                        tls.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password));
+                        tls.Secure();
+                        byte[] reply = Encoding.ASCII.GetBytes(ReadLine(tls).ToUpperInvariant() + "\n");
+                        tls.c_UDB(reply, 0, reply.Length, SocketFlags.None);
+                    }
+                    finally
+                    {
+                        tls.c_ZDB();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failed(e);
+                }
+            });
+            serverThread.Start();
+            return serverThread;
+        }
+
         private static string ReadLine(TlsSocket socket)
         {
             StringBuilder text = new StringBuilder();
@@ -166,34 +200,12 @@ namespace ComponentPro.Network.Tests
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Exception failure = null;
-            Thread serverThread = new Thread(() =>
+            Thread serverThread = UpperCaseServer(listener, tls =>
             {
-                try
-                {
-                    TlsSocket tls = new TlsSocket(listener.AcceptSocket());
-                    try
-                    {
-                        tls.Timeout = 10000;
-                        tls.Parameters.Owner = TlsSslOwner.Server;
-                        tls.Parameters.AllowedVersions = TlsSslVersion.TLS10;
-                        tls.Parameters.AllowedSuites = TlsSslCipherSuite.RSA_WITH_AES_128_CBC_SHA;
-                        tls.Parameters.Flags = SslFlags.CheckPreMasterSecretVersion;
-                        tls.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password));
-                        tls.Secure();
-                        byte[] reply = Encoding.ASCII.GetBytes(ReadLine(tls).ToUpperInvariant() + "\n");
-                        tls.c_UDB(reply, 0, reply.Length, SocketFlags.None);
-                    }
-                    finally
-                    {
-                        tls.c_ZDB();
-                    }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            serverThread.Start();
+                tls.Parameters.AllowedVersions = TlsSslVersion.TLS10;
+                tls.Parameters.AllowedSuites = TlsSslCipherSuite.RSA_WITH_AES_128_CBC_SHA;
+                tls.Parameters.Flags = SslFlags.CheckPreMasterSecretVersion;
+            }, e => failure = e);
             TlsSocket socket = Connect(((IPEndPoint)listener.LocalEndpoint).Port, (sender, e) => e.Accept = true);
             try
             {
@@ -233,31 +245,7 @@ namespace ComponentPro.Network.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Exception failure = null;
-            Thread serverThread = new Thread(() =>
-            {
-                try
-                {
-                    TlsSocket tls = new TlsSocket(listener.AcceptSocket());
-                    try
-                    {
-                        tls.Timeout = 10000;
-                        tls.Parameters.Owner = TlsSslOwner.Server;
-                        tls.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password));
-                        tls.Secure();
-                        byte[] reply = Encoding.ASCII.GetBytes(ReadLine(tls).ToUpperInvariant() + "\n");
-                        tls.c_UDB(reply, 0, reply.Length, SocketFlags.None);
-                    }
-                    finally
-                    {
-                        tls.c_ZDB();
-                    }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            serverThread.Start();
+            Thread serverThread = UpperCaseServer(listener, tls => { }, e => failure = e);
             try
             {
                 ProcessStartInfo start = new ProcessStartInfo("openssl",
