@@ -826,7 +826,7 @@ namespace ComponentPro.IO
             DateTime now = DateTime.Now;
 
             // For read it's the read time...
-            MemoryFileInfo owner = _fileRef ?? this;
+            MemoryFileInfo owner = StoredEntry;
             if( owner._readRef > 0 )
             {
                 owner._readRef--;
@@ -856,6 +856,27 @@ namespace ComponentPro.IO
             }
         }
 
+        /// <summary>
+        /// The stored entry that this copy refers to, or this object itself: its counters allow one stream at a time
+        /// across every copy of the file.
+        /// </summary>
+        private MemoryFileInfo StoredEntry
+        {
+            get { return _fileRef ?? this; }
+        }
+
+        /// <summary>
+        /// Gives a file with no contents yet an empty stream, shared with the stored entry.
+        /// </summary>
+        private void NewSharedContents()
+        {
+            _contents = new MemoryStream();
+            if( _fileRef != null )
+            {
+                _fileRef._contents = _contents;
+            }
+        }
+
         /// <inheritdoc/>
         public override Stream OpenRead( FileShare share )
         {
@@ -866,12 +887,12 @@ namespace ComponentPro.IO
                 throw new FileSystemItemNotFoundException( this );
             }
 
-            if( ( _fileRef ?? this )._writeRef > 0 )
+            if( StoredEntry._writeRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot read and write from a MemoryFileInfo." );
             }
 
-            if( ( _fileRef ?? this )._readRef > 0 )
+            if( StoredEntry._readRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot open a MemoryFileInfo for reading more than once at a time." );
             }
@@ -883,18 +904,14 @@ namespace ComponentPro.IO
                 RefreshSync( null );
                 if( _contents == null )
                 {
-                    _contents = new MemoryStream();
-                    if( _fileRef != null )
-                    {
-                        _fileRef._contents = _contents;
-                    }
+                    NewSharedContents();
                 }
             }
 
             // Every read starts at the beginning, and callers seek afterwards.
             _contents.Seek( 0, SeekOrigin.Begin );
             TransientStream stream = new TransientStream( _contents, true, false );
-            ( _fileRef ?? this )._readRef++;
+            StoredEntry._readRef++;
             stream.Closing += new EventHandler( TransientStreamClosing );
             return stream;
         }
@@ -902,12 +919,12 @@ namespace ComponentPro.IO
         /// <inheritdoc/>
         public override Stream OpenWrite( bool overwrite, FileShare share )
         {
-            if( ( _fileRef ?? this )._writeRef > 0 )
+            if( StoredEntry._writeRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot open a MemoryFileInfo for writing more than once at a time." );
             }
 
-            if( ( _fileRef ?? this )._readRef > 0 )
+            if( StoredEntry._readRef > 0 )
             {
                 throw new InvalidOperationException( "Cannot read and write from a MemoryFileInfo." );
             }
@@ -957,11 +974,7 @@ namespace ComponentPro.IO
                 Refresh();
                 if( _contents == null )
                 {
-                    _contents = new MemoryStream();
-                    if( _fileRef != null )
-                    {
-                        _fileRef._contents = _contents;
-                    }
+                    NewSharedContents();
                 }
                 else
                 {
@@ -973,7 +986,7 @@ namespace ComponentPro.IO
 
             // CanRead = false, because our stream will buffer the write in this case.
             TransientStream stream = new TransientStream( _contents, false, true );
-            ( _fileRef ?? this )._writeRef++;
+            StoredEntry._writeRef++;
             stream.Closing += new EventHandler( TransientStreamClosing );
             return stream;
         }

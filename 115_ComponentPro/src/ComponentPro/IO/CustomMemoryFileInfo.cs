@@ -270,13 +270,31 @@ namespace ComponentPro.IO
 		}
 
 		/// <summary>
+		/// The stored entry that this copy refers to, or this object itself: its ref counts allow one stream at a
+		/// time across every copy of the file.
+		/// </summary>
+		private CustomMemoryFileInfo StoredEntry
+		{
+			get { return _clonedObject ?? this; }
+		}
+
+		/// <summary>
+		/// Gives a file with no buffer yet an empty one, shared with the stored entry.
+		/// </summary>
+		private void NewSharedStream()
+		{
+			_memoryStream = new MemoryStream();
+			if ( _clonedObject != null ) _clonedObject._memoryStream = _memoryStream;
+		}
+
+		/// <summary>
 		/// Runs once per opened stream, when that stream is disposed. Reads and writes never
 		/// overlap, so a positive _readRef means a read stream is closing.
 		/// </summary>
 		private void ClosingStream( object sender, EventArgs e )
 		{
 			DateTime now = DateTime.Now;
-			CustomMemoryFileInfo owner = _clonedObject ?? this;
+			CustomMemoryFileInfo owner = StoredEntry;
 
 			if ( owner._readRef > 0 )
 			{
@@ -318,10 +336,10 @@ namespace ComponentPro.IO
 
 			// Only one stream at a time, reader or writer, may use the shared buffer. The ref
 			// counts of the stored entry enforce this across copies.
-			if ( ( _clonedObject ?? this )._writeRef > 0 )
+			if ( StoredEntry._writeRef > 0 )
 				throw new InvalidOperationException( "Cannot read and write from a CustomMemoryFileInfo." );
 
-			if ( ( _clonedObject ?? this )._readRef > 0 )
+			if ( StoredEntry._readRef > 0 )
 				throw new InvalidOperationException( "Cannot open a CustomMemoryFileInfo for reading more than once at a time." );
 
 			// Loads the stored entry's stream and state when this instance has none; a file
@@ -329,16 +347,13 @@ namespace ComponentPro.IO
 			if ( _memoryStream == null )
 				RefreshSync( null );
 			if ( _memoryStream == null )
-			{
-				_memoryStream = new MemoryStream();
-				if ( _clonedObject != null ) _clonedObject._memoryStream = _memoryStream;
-			}
+				NewSharedStream();
 
 			// The buffer is shared with writers, so its position is reset to read from the start.
 			_memoryStream.Seek( 0, SeekOrigin.Begin );
 
 			MemoryFileStream stream = new MemoryFileStream( _memoryStream, true, false );
-			( _clonedObject ?? this )._readRef++;
+			StoredEntry._readRef++;
 
 			stream.Closing += ClosingStream;
 
@@ -348,10 +363,10 @@ namespace ComponentPro.IO
 		///<inheritdoc />
 		public override Stream OpenWrite( bool overwrite, FileShare share )
 		{
-			if ( ( _clonedObject ?? this )._writeRef > 0 )
+			if ( StoredEntry._writeRef > 0 )
 				throw new InvalidOperationException( "Cannot open a CustomMemoryFileInfo for writing more than once at a time." );
 
-			if ( ( _clonedObject ?? this )._readRef > 0 )
+			if ( StoredEntry._readRef > 0 )
 				throw new InvalidOperationException( "Cannot read and write from a CustomMemoryFileInfo." );
 
 			// Refreshes before the Exists check, so the check uses the stored entry's current
@@ -391,16 +406,12 @@ namespace ComponentPro.IO
 			{
 				// Append mode keeps the existing content and writes after its last byte.
 				this.Refresh();
-				if ( _memoryStream == null )
-				{
-					_memoryStream = new MemoryStream();
-					if ( _clonedObject != null ) _clonedObject._memoryStream = _memoryStream;
-				}
+				if ( _memoryStream == null ) NewSharedStream();
 				else _memoryStream.Seek( 0, SeekOrigin.End );
 			}
 
 			MemoryFileStream stream = new MemoryFileStream( _memoryStream, false, true );
-			( _clonedObject ?? this )._writeRef++;
+			StoredEntry._writeRef++;
 
 			stream.Closing += ClosingStream;
 
