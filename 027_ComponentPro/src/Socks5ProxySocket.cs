@@ -117,17 +117,6 @@ internal class Socks5ProxySocket : c_CH {
             c_ZBB();
         }
     }
-    private void ReceiveExact(byte[] buffer, int offset, int count) {
-        while (count > 0) {
-            c_OUB.Poll(-1, System.Net.Sockets.SelectMode.SelectRead);
-            var received = c_OUB.Receive(buffer, offset, count, System.Net.Sockets.SocketFlags.None);
-            if (received == 0) {
-                throw new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionReset);
-            }
-            offset += received;
-            count -= received;
-        }
-    }
     private void NegotiateAuthentication() {
         var greeting = new[]
         {

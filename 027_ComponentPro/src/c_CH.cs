@@ -60,6 +60,22 @@ internal abstract class c_CH
         get { return innerSocket; }
     }
 
+    /// <summary>
+    /// Reads exactly count bytes of the proxy's reply; a proxy that closes before the reply is whole fails the read.
+    /// </summary>
+    protected void ReceiveExact(byte[] buffer, int offset, int count)
+    {
+        while (count > 0)
+        {
+            innerSocket.Poll(-1, SelectMode.SelectRead);
+            int received = innerSocket.Receive(buffer, offset, count, SocketFlags.None);
+            if (received == 0)
+                throw new SocketException((int)SocketError.ConnectionReset);
+            offset += received;
+            count -= received;
+        }
+    }
+
     public int c_SUB
     {
         get { return innerSocket == null ? 0 : innerSocket.Available; }

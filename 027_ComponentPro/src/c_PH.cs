@@ -204,14 +204,7 @@ internal abstract class c_PH: c_CH {
             try {
                 byte[] packet= (byte[]) asyncResult.AsyncState;
                 int dataRead= c_OUB.EndReceive(asyncResult);
-                while (dataRead < 8) {
-                    c_OUB.Poll(-1, SelectMode.SelectRead);
-                    int received= c_OUB.Receive(packet, dataRead, 8 - dataRead, SocketFlags.None);
-                    if (received == 0) {
-                        throw new SocketException((int) SocketError.ConnectionReset);
-                    }
-                    dataRead+= received;
-                }
+                ReceiveExact(packet, dataRead, 8 - dataRead);
                 if (packet[1] != 0x5A) {
                     throw new ProxySocketException(string.Format(c_LH.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
                 }
