@@ -65,11 +65,11 @@ namespace ComponentPro.Saml1
             if (xmlElement == null)
                 throw new ArgumentNullException("xmlElement");
 
-            // The match uses the assertion namespace, not the protocol namespace; the method hides
+            // The match uses the protocol namespace; the method hides
             // the base IsValid.
             return
                 (xmlElement.LocalName.Equals("AttributeQuery")
-                && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:assertion"));
+                && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:protocol"));
         }
 
         #endregion
@@ -88,9 +88,9 @@ namespace ComponentPro.Saml1
                 throw new ArgumentNullException("xmlDocument");
 
             //create the AttributeQuery element
-            XmlElement xmlElement = xmlDocument.CreateElement("saml",
+            XmlElement xmlElement = xmlDocument.CreateElement("samlp",
                                                                 "AttributeQuery",
-                                                                "urn:oasis:names:tc:SAML:1.0:assertion");
+                                                                "urn:oasis:names:tc:SAML:1.0:protocol");
 
             //add Subject element
             xmlElement.AppendChild(base.GetXml(xmlDocument));
