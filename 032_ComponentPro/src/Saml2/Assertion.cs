@@ -103,7 +103,7 @@ namespace ComponentPro.Saml2
           }
           else if (Advice.IsValid(childElement))
           {
-            // Advice is parsed and stored here, but GetXml does not write it out.
+            // Advice is parsed and stored here, and GetXml writes it back out.
             this.advice = new Advice(childElement);
           }
           else if (AuthnStatement.IsValid(childElement))
@@ -447,6 +447,10 @@ namespace ComponentPro.Saml2
       if (this.conditions != null)
       {
         xmlElement.AppendChild(this.conditions.GetXml(xmlDocument));
+      }
+      if (this.advice != null)
+      {
+        xmlElement.AppendChild(this.advice.GetXml(xmlDocument));
       }
       foreach (var statement in this.statements)
       {
