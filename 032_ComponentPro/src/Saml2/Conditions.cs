@@ -105,17 +105,17 @@ namespace ComponentPro.Saml2
         public bool IsWithinTimePeriod(TimeSpan clockSkew)
         {
             var now = DateTime.UtcNow;
-            // Subtracting skew from a NotBefore of MinValue throws ArgumentOutOfRangeException, so
-            // a positive skew needs a set NotBefore.
-            if (now < notBefore - clockSkew)
+            // Skew is applied to now rather than to NotBefore, so an open start of MinValue stays
+            // in range.
+            if (now + clockSkew < notBefore)
             {
                 SamlTrace.Log(LogLevel.Verbose, "The current UTC date/time is {0}. The clock skew is {1}. The NotBefore date/time is {2}. The NotBefore date/time with skew is {3}.", now, clockSkew, notBefore, notBefore - clockSkew);
                 return false;
             }
 
-            // Adding skew to a NotOnOrAfter of MaxValue throws too, so a positive skew needs a set
-            // NotOnOrAfter.
-            if (now >= notOnOrAfter + clockSkew)
+            // Skew is applied to now rather than to NotOnOrAfter, so an open end of MaxValue stays
+            // in range.
+            if (now - clockSkew >= notOnOrAfter)
             {
                 SamlTrace.Log(LogLevel.Verbose, "The current UTC date/time is {0}. The clock skew is {1}. The NotOnOrAfter date/time is {2}. The NotOnOrAfter date/time with skew is {3}.", now, clockSkew, notOnOrAfter, notOnOrAfter + clockSkew);
                 return false;
