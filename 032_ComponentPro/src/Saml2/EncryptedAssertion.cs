@@ -33,16 +33,16 @@ namespace ComponentPro.Saml2
         }
                 
         /// <summary>
-        /// Shorter overloads default to RSA 1.5 key transport and AES-256 content encryption.
+        /// Shorter overloads default to RSA-OAEP key transport and AES-256 content encryption.
         /// </summary>
         public EncryptedAssertion(XmlElement samlAssertion, AsymmetricAlgorithm keyEncryptingKey, KeyInfo keyInfo)
             :
-            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo)
+            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo)
         {
         }
         public EncryptedAssertion(XmlElement samlAssertion, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
             :
-            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod, keyInfo)
+            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo)
         {
         }
         /// <summary>
@@ -62,7 +62,7 @@ namespace ComponentPro.Saml2
         }
         public EncryptedAssertion(XmlElement samlAssertion, X509Certificate2 x509Certificate)
             :
-            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url))
+            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url))
         {
         }
         public EncryptedAssertion(XmlElement samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod)
@@ -78,17 +78,17 @@ namespace ComponentPro.Saml2
         }
         public EncryptedAssertion(XmlElement samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
             :
-            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod)
+            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod)
         {
         }
         public EncryptedAssertion(Assertion samlAssertion, AsymmetricAlgorithm keyEncryptingKey, KeyInfo keyInfo)
             :
-            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo)
+            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo)
         {
         }
         public EncryptedAssertion(Assertion samlAssertion, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
             :
-            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod, keyInfo)
+            this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo)
         {
         }
         /// <summary>
@@ -113,12 +113,12 @@ namespace ComponentPro.Saml2
         }
         public EncryptedAssertion(Assertion samlAssertion, X509Certificate2 x509Certificate)
             :
-            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url))
+            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url))
         {
         }
         public EncryptedAssertion(Assertion samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
             :
-            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod)
+            this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod)
         {
         }
         /// <summary>
