@@ -34,10 +34,10 @@ namespace ComponentPro.Saml2
 		}
 
 		/// <summary>
-		/// When no key transport method is given, the session key is wrapped with RSA PKCS#1 v1.5.
+		/// When no key transport method is given, the session key is wrapped with RSA-OAEP.
 		/// </summary>
 		public EncryptedAttribute(Attribute samlAttribute, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-			: this(samlAttribute, keyEncryptingKey, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"), dataEncryptionMethod, keyInfo)
+			: this(samlAttribute, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo)
 		{
 		}
 
@@ -62,7 +62,7 @@ namespace ComponentPro.Saml2
 		}
 
 		public EncryptedAttribute(Attribute samlAttribute, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-			: this(samlAttribute, x509Certificate, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"), dataEncryptionMethod)
+			: this(samlAttribute, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod)
 		{
 		}
 
