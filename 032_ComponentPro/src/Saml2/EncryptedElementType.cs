@@ -49,9 +49,9 @@ namespace ComponentPro.Saml2
 			// Only a direct child EncryptedData is taken; if several exist, the first wins, and if
 			// none, this stays null.
 			encryptedData = (XmlElement)xmlElement.SelectSingleNode("*[local-name(.) = 'EncryptedData' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
-			// descendant-or-self also finds keys nested inside EncryptedData, so those keys are
-			// gathered too and written again as siblings by UpdateXml.
-			encryptedKeys = xmlElement.SelectNodes("descendant-or-self::*[local-name(.) = 'EncryptedKey' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
+			// Only direct child keys are taken; keys nested inside EncryptedData stay within it
+			// and are written out with it by UpdateXml.
+			encryptedKeys = xmlElement.SelectNodes("*[local-name(.) = 'EncryptedKey' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
 		}
 
 		/// <summary>
