@@ -215,10 +215,10 @@ namespace ComponentPro.Saml2.Metadata
 			}
 			// Seconds are written when they are non-zero, or when years, months and hours are all
 			// zero. For example, an all-zero duration prints "PT0S". Seconds are formatted with
-			// the current culture.
+			// the invariant culture.
 			if (_seconds != decimal.Zero || (_years == 0 && _months == 0 && _hours == 0))
 			{
-				stringBuilder.AppendFormat("{0}S", _seconds);
+				stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}S", _seconds);
 			}
 			return stringBuilder.ToString();
 		}
