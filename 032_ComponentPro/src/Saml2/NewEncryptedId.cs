@@ -202,7 +202,7 @@ namespace ComponentPro.Saml2
         {
             return (
                 xmlElement.LocalName.Equals("NewEncryptedId") &&
-                xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:assertion")
+                xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:protocol")
                 );
         }
 
@@ -215,7 +215,7 @@ namespace ComponentPro.Saml2
         {
             var xmlElement = xmlDocument.CreateElement("samlp",
                                                        "NewEncryptedId",
-                                                       "urn:oasis:names:tc:SAML:2.0:assertion");
+                                                       "urn:oasis:names:tc:SAML:2.0:protocol");
 
             UpdateXml(xmlElement);
             return xmlElement;
