@@ -230,9 +230,9 @@ namespace ComponentPro.Saml2
                 }
 
                 // Wait for the response
-                webRequest.GetResponse();
+                webRequest.GetResponse().Dispose();
 
-                // The result of GetResponse is discarded and not disposed. A non-success HTTP
+                // The result of GetResponse is discarded and disposed at once. A non-success HTTP
                 // status throws WebException, which is wrapped as FailedToSendResponseOverPaos.
                 SamlTrace.Log(LogLevel.Verbose, "Response sent over PAOS");
             }
