@@ -425,7 +425,7 @@ namespace ComponentPro.Saml2
                 // content type is not set here.
                 string htmlsContent = ToString();
                 byte[] htmlFormBytes = Encoding.UTF8.GetBytes(htmlsContent);
-                stream.Write(htmlFormBytes, 0, htmlFormBytes.Length);
+                stream.WriteAsync(htmlFormBytes, 0, htmlFormBytes.Length).GetAwaiter().GetResult();
             }
         }
     }
