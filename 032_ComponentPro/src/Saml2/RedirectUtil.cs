@@ -227,7 +227,9 @@ namespace ComponentPro.Saml2
                 }
             }
             else if (signatureAlgorithm == "http://www.w3.org/2000/09/xmldsig#rsa-sha1" ||
-                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256")
+                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256" ||
+                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384" ||
+                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512")
             {
                 if (!(key is RSA))
                 {
@@ -259,7 +261,9 @@ namespace ComponentPro.Saml2
                 }
             }
             else if (signatureAlgorithm == "http://www.w3.org/2000/09/xmldsig#rsa-sha1" ||
-                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256")
+                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256" ||
+                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384" ||
+                signatureAlgorithm == "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512")
             {
                 if (!(key is RSA))
                 {
