@@ -63,7 +63,7 @@ namespace ComponentPro.Saml2
             // StatusDetail element.
             if(xmlAnyList != null)
             {
-				foreach(XmlElement anyElement in xmlAnyList)
+				foreach(XmlNode anyElement in xmlAnyList)
 				{
 					// Each child is deep-copied into the target document, because nodes from
 					// another document cannot be appended directly.
