@@ -57,9 +57,9 @@ namespace ComponentPro.Saml2
 		///	</exception>
 		protected SubjectQuery(XmlElement xmlElement): base(xmlElement){
 
-			// The base constructor has already read this element. Only a SubjectQuery element in
-			// the SAML 2.0 protocol namespace passes; anything else throws.
-			if (!IsValid(xmlElement))
+			// The base constructor has already read this element. Only an element in the SAML 2.0
+			// protocol namespace passes; anything else throws.
+			if (!xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:protocol"))
 				throw new SamlException(SamlExceptionStatus.XmlIsNotASubjectQuery);
 
 			// Non-element children are skipped. If several Subject children appear, the last one
