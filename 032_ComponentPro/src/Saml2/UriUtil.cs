@@ -102,7 +102,9 @@ namespace ComponentPro.Saml2
                 Stream outputStream = httpResponse.Body;
                 // Saving the owner document writes the whole document, not only samlMessage. If
                 // the element is nested inside a larger document, all of that document is sent.
-                samlMessage.OwnerDocument.Save(outputStream);
+                MemoryStream buffer = new MemoryStream();
+                samlMessage.OwnerDocument.Save(buffer);
+                outputStream.WriteAsync(buffer.ToArray(), 0, (int)buffer.Length).GetAwaiter().GetResult();
                 // The body stream is closed here, so this call must be the last write to the
                 // response.
                 outputStream.Close();
