@@ -409,7 +409,7 @@ namespace ComponentPro.IO {
 					return "E";
 
 				case ScpCommand.SetTime:
-					return "T" + this.mtime + " 0 " + this.atime + " 0 ";
+					return "T" + this.mtime + " 0 " + this.atime + " 0";
 
 				default:
 					return "X";
