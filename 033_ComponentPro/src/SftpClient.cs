@@ -475,7 +475,7 @@ internal class SftpProtocolClient
 			if (packetLength >= 5)
 			{
 				length = (int)packetLength + 4;
-				if (length <= 2097152)
+				if (length > 4 && length <= 2097152)
 				{
 					break;
 				}
