@@ -49,8 +49,8 @@ internal class SimpleFileInfo : IFileInfo
 	}
 
 	public DateTime CreationTime {
-		// All three timestamps report the file system default; the modified time passed to the
-		// constructor is stored but never returned here.
+		// Creation and access times report the file system default; the modified time passed to
+		// the constructor is returned by LastWriteTime.
 		get { return FileSystem.DefaultFileDateTime; }
 	}
 
@@ -59,7 +59,7 @@ internal class SimpleFileInfo : IFileInfo
 	}
 
 	public DateTime LastWriteTime {
-		get { return FileSystem.DefaultFileDateTime; }
+		get { return modifiedTime; }
 	}
 
 	public FileAttributes Attributes {
