@@ -292,7 +292,7 @@ namespace ComponentPro.Net.Terminal
 								// turns on pass-through mode.
 								if(c=='m')
 								{
-									var i = sequence.ToString().Split(new char[] { ';' });
+									var i = sequence.ToString(0, sequence.Length - 1).Split(new char[] { ';' });
 									for(int j=0;j<i.Length;j++)
 									{
 										if(i[j]=="10")
