@@ -384,7 +384,7 @@ namespace ComponentPro.Net.Terminal
                         WriteRaw(command + '\n');
 
                         if (nativelyEchoing)
-                            ReadLine();
+                            RawRead(true, null);
 
                         return;
                     }
@@ -645,6 +645,7 @@ namespace ComponentPro.Net.Terminal
                                 if (!nativelyEchoing || 
                                     requiresEchoOff ||
                                     skipIndex != 0 || 
+                                    found + statusPattern.Length >= message.Length ||
                                     message[found + statusPattern.Length] != '$') 
                                 {
                                     break;   
@@ -985,7 +986,7 @@ namespace ComponentPro.Net.Terminal
                     {
                         Thread.Sleep(ShortSleepPeriod);
 
-                        if (socket.ReceiveRaw() != 0) {
+                        if (socket.ReceiveRaw() > 0) {
                             lastEcho = -2;
                             continue;
                         }
