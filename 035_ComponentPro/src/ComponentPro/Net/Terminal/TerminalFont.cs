@@ -872,7 +872,7 @@ namespace ComponentPro.Net.Terminal
                     // FontStyle bit 4 is Underline.
                     if ((s2 & 0x04) != 0)
                     {
-                        if (cellBounds.Height >= 16)
+                        if (cellBounds.Height >= 16 && fontHandles != null)
                         {
                             selectedStyle = s2;
                             if (selectedStyle != 0)
