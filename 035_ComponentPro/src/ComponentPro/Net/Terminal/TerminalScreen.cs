@@ -487,7 +487,7 @@ namespace ComponentPro.Net.Terminal
 			}
 
 			// If clamping turns the range empty or reversed, the selection is dropped.
-			if (_begin.Y > _end.Y || (_begin.Y == _end.Y && _begin.X <= _end.X))
+			if (_begin.Y > _end.Y || (_begin.Y == _end.Y && _begin.X >= _end.X))
 				_selectionMode = TextSelectionMode.Undefined;
 		}
 
@@ -1925,6 +1925,7 @@ namespace ComponentPro.Net.Terminal
 									int cursorHeight = font.Height/4;
 									NativeMethods.RECT cursorRect = new NativeMethods.RECT(screenX*cw, screenY*ch+(font.Height-cursorHeight), font.Width, cursorHeight);
 									NativeMethods.FillRect(hdc, ref cursorRect, cursorBrush.Handle);
+									cursorBrush.Dispose();
 								}
 
 								// move to the next column
