@@ -899,7 +899,7 @@ namespace ComponentPro.Net.Terminal {
         /// </summary>
         private static int ParseExitCode(string response) {
             int result;
-            int.TryParse(response, NumberStyles.None, CultureInfo.InvariantCulture, out result);
+            int.TryParse(response.TrimEnd('\r'), NumberStyles.None, CultureInfo.InvariantCulture, out result);
             return result;
         }
 
@@ -2188,6 +2188,9 @@ namespace ComponentPro.Net.Terminal {
                             // before anything is returned.
                             if (c == -3) {
                                 // buffer may hold the start of the marker - wait for more data
+                                if (n == 0 && _timeout > 0 && (Environment.TickCount - _lastActivity) > _timeout) {
+                                    throw new TerminalException(TerminalExceptionStatus.Timeout, "Response reading timed out.");
+                                }
                                 System.Threading.Thread.Sleep(1);
                                 continue;
                             }
