@@ -431,10 +431,10 @@ namespace ComponentPro.Shell
                 if (mod > 0)
                     maddon = ";" + mod;
 
-                // In Default mode, F1 to F4 use SS3 P to S. The modifier, when present, follows
-                // the final letter.
+                // In Default mode, F1 to F4 use SS3 P to S. With a modifier, they use CSI 1, the
+                // modifier parameter, then the final letter.
                 if (_options.FunctionKeysMode == TerminalKeysMode.Default && (int)e <= (int)ConsoleKey.F4)
-                    return Ss3 + (char)('P' + ((int)e - (int)ConsoleKey.F1)) + maddon;
+                    return (maddon.Length > 0 ? Csi + "1" + maddon : Ss3) + (char)('P' + ((int)e - (int)ConsoleKey.F1));
             }
             else if (_options.FunctionKeysMode == TerminalKeysMode.Wyse60)
             {
@@ -555,9 +555,9 @@ namespace ComponentPro.Shell
             {
                 if (e == ConsoleKey.F10)
                     return Esc + '0';
-                // This sends ESC followed by the control char 0x01 to 0x09, not a digit.
+                // This sends ESC followed by the digit 1 to 9.
                 if ((int)e >= (int)ConsoleKey.F1 && (int)e <= (int)ConsoleKey.F9)
-                    return Esc + (char)(1 + ((int)e - (int)ConsoleKey.F1));
+                    return Esc + (char)('1' + ((int)e - (int)ConsoleKey.F1));
             }
             else
             {
