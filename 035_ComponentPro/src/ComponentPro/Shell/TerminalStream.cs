@@ -176,11 +176,16 @@ namespace ComponentPro.Shell
                                 }
                                 else
                                 {
-                                    // Trail bytes are not checked here. Only the first char
-                                    // decoded from the bc bytes is kept, so a 4-byte sequence that
-                                    // decodes to a surrogate pair yields just its high half.
-                                    _options.Encoding.GetChars(_readBuffer, index, bc, _charBuffer, 0);
-                                    c = _charBuffer[0];
+                                    // Trail bytes are not checked here. When the bc bytes decode
+                                    // to a surrogate pair, the high half is appended here and the
+                                    // low half is kept as c.
+                                    int n = _options.Encoding.GetChars(_readBuffer, index, bc, _charBuffer, 0);
+                                    if (n > 1)
+                                    {
+                                        output.Append(_charBuffer[0]);
+                                        nc++;
+                                    }
+                                    c = _charBuffer[n > 1 ? 1 : 0];
                                     index += bc;
                                 }
                             }
@@ -265,7 +270,7 @@ namespace ComponentPro.Shell
                 _exitStatus = ch.ExitStatus;
                 _exitStatusSet = true;
 			}
-            ch = null;
+            _channel = null;
 		}
 
         public void Resize(int columns, int rows)
