@@ -149,14 +149,16 @@ class ControlSequenceFilter {
 
         int start = 0, end = _sequence.Length - 1;
 
-        // Drops a non-digit byte just before the final one. The computed length is checked against
-        // the string only in the cases where ToString would accept it.
+        // Drops a non-digit byte just before the final one.
         if (_sequence[end - 1] < '0' || _sequence[end - 1] > '9') {
             end--;
         }
         if (_sequence[0] < '0' || _sequence[0] > '9') {
             start = 1;
             end--;
+        }
+        if (end < 1) {
+            return 1;
         }
 
         try {
