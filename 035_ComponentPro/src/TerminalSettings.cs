@@ -466,9 +466,9 @@ internal sealed class TerminalSettings : ICloneable {
         get { return (_modes & TerminalModes.Vt52) != 0 || _functionKeys == TerminalKeysMode.Vt52; }
     }
     internal bool ApplicationCursorKeys {
-        // When IgnoreCursorKeysModeChange is set, this is false even if CursorKeys set the
-        // Application bit itself.
-        get { return !_ignoreCursorKeysModeChange && (_modes & TerminalModes.ApplicationCursorKeys) != 0; }
+        // When IgnoreCursorKeysModeChange is set, this follows the CursorKeys setting and
+        // ignores later changes to the mode bit.
+        get { return _ignoreCursorKeysModeChange ? _cursorKeys == TerminalCursorKeys.Application : (_modes & TerminalModes.ApplicationCursorKeys) != 0; }
     }
     internal string GetNewLine() {
         if (_newLineType == TerminalNewLineType.CrLf) {
