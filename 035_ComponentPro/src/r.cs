@@ -31,7 +31,7 @@ internal sealed class EncodingHelper {
   for (int n=0;n<count;n++) { byte b=data[n];
    // The count includes the lead byte and is decremented below for it too; 0xC2 to 0xF4 excludes
    // overlong two-byte leads and values above U+10FFFF.
-   if (bytesLeft==0) { if (b<0x7f) bytesLeft=1;
+   if (bytesLeft==0) { if (b<=0x7f) bytesLeft=1;
     else if (b>=0xc2&&b<=0xdf) bytesLeft=2;
     else if (b>=0xe0&&b<=0xef) bytesLeft=3;
     else if (b>=0xf0&&b<=0xf4) bytesLeft=4;
