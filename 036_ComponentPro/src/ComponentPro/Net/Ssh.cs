@@ -217,16 +217,16 @@ namespace ComponentPro.Net {
 			if (serverPort < 1 || serverPort > 65535)
 				throw new ArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 
-			try {
-				// validated state
-				lock (m_instanceLock) {
-					if (m_connectionStarted)
-						throw new InvalidOperationException("Already connecting to the server.");
-					m_connectionStarted = true;
-				}
+			// validated state
+			lock (m_instanceLock) {
+				if (m_connectionStarted)
+					throw new InvalidOperationException("Already connecting to the server.");
 				if (m_session != null)
 					throw new InvalidOperationException("Already connected to the server.");
+				m_connectionStarted = true;
+			}
 
+			try {
 				// prepare to connect
 				Proxy proxy = m_proxy;
 				if (proxy == null)
@@ -312,17 +312,17 @@ namespace ComponentPro.Net {
 			// validate args
 			if (userName == null)
 				throw new ArgumentNullException("userName");
-			if (password == null && privateKey == null)
+			if (password == null && privateKey == null && privateKeyStream == null)
 				throw new ArgumentException("Either private key or password must be specified.");
 
 			// lock
 			lock (m_instanceLock) {
+				this.ValidateDisposed();
+				if (m_session == null)
+					throw new InvalidOperationException("Not connected to the server.");
+				if (m_authenticated)
+					throw new InvalidOperationException("Already authenticated to the server.");
 				try {
-					this.ValidateDisposed();
-					if (m_session == null)
-						throw new InvalidOperationException("Not connected to the server.");
-					if (m_authenticated)
-						throw new InvalidOperationException("Already authenticated to the server.");
 					SecureShellKey key = privateKey != null? new SecureShellKey(privateKey, passphrase):
 						privateKeyStream != null? new SecureShellKey(privateKeyStream, passphrase): null;
 
