@@ -631,6 +631,7 @@ namespace ComponentPro.Net.Terminal {
 				Deinitialize();
 				m_sshClient = new SshClient();
 				Initialize();
+				m_autoCreated = false;
 			}
 		}
 
