@@ -36,10 +36,9 @@ namespace ComponentPro.Collections.TemplateEngine
                 throw new ArgumentNullException("value");
             }
 
-            internallist.AddRange(value);
             for (int i = 0; i < value.Length; i++)
             {
-                checkDict.Add(value[i], true);
+                Add(value[i]);
             }
         }
 
@@ -133,7 +132,7 @@ namespace ComponentPro.Collections.TemplateEngine
         /// <param name="value">The object to insert. The value can be null.</param>
         public void Insert(int index, string value)
         {
-            internallist.Insert(index, value); checkDict.Add(value, true);
+            checkDict.Add(value, true); internallist.Insert(index, value);
         }
 
         /// <summary>
@@ -214,7 +213,16 @@ namespace ComponentPro.Collections.TemplateEngine
         public string this[int index]
         {
             get { return (string)internallist[index]; }
-            set { internallist[index] = value; }
+            set
+            {
+                string old = (string)internallist[index];
+                if (old != value)
+                {
+                    checkDict.Add(value, true);
+                    checkDict.Remove(old);
+                }
+                internallist[index] = value;
+            }
         }
 
         /// <summary>
