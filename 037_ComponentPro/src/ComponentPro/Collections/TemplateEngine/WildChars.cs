@@ -219,7 +219,7 @@ namespace ComponentPro.Collections.TemplateEngine
                                 else
                                 {
                                     currWild = wildChar;
-                                    wild = mask[++iMask];
+                                    wild = ++iMask < mask.Length ? mask[iMask] : (char)0;
                                     //move to the next symbol after the slash
 
                                     if (wild == currWild)
