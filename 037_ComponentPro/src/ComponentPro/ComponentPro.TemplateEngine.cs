@@ -1281,7 +1281,7 @@ internal class Tokenizer
 
                 // Pending text is emitted first. The next call starts here with an empty token and
                 // pushes the expression state.
-                if (tokenStart != position)
+                if (tokenStart != position || text.Length > 0)
                 {
                     break;
                 }
@@ -1299,7 +1299,7 @@ internal class Tokenizer
                 // in the Tag state.
                 if ((next = Peek(1)) == '%')
                 {
-                    if (tokenStart != position)
+                    if (tokenStart != position || text.Length > 0)
                     {
                         break;
                     }
@@ -1311,7 +1311,7 @@ internal class Tokenizer
 
                 if (next == '$')
                 {
-                    if (position != tokenStart)
+                    if (position != tokenStart || text.Length > 0)
                     {
                         break;
                     }
@@ -1358,7 +1358,7 @@ internal class Tokenizer
             {
                 // At the end of content, pending text is returned first. EndOfContent comes on the
                 // next call.
-                if (tokenStart != position)
+                if (tokenStart != position || text.Length > 0)
                 {
                     break;
                 }
