@@ -1497,9 +1497,27 @@ namespace ComponentPro
 						return null;
 				}
 			}
-			if(leftVal is float || leftVal is double || bLeftInt)
+			if((leftVal is long || leftVal is short || bLeftInt) && (rightVal is long || rightVal is short || bRightInt))
 			{
-				if(rightVal is float || rightVal is double || bRightInt)
+				long lLeft = Convert.ToInt64(leftVal);
+				long lRight = Convert.ToInt64(rightVal);
+				switch(op.Operator)
+				{
+					case BinaryOperator.Add:
+						return lLeft + lRight;
+					case BinaryOperator.Subtract:
+						return lLeft - lRight;
+					case BinaryOperator.Multiply:
+						return lLeft * lRight;
+					case BinaryOperator.Divide:
+						return lLeft / lRight;
+					case BinaryOperator.Modulo:
+						return lLeft % lRight;
+				}
+			}
+			if(leftVal is float || leftVal is double || leftVal is long || leftVal is short || bLeftInt)
+			{
+				if(rightVal is float || rightVal is double || rightVal is long || rightVal is short || bRightInt)
 				{
 					switch(op.Operator)
 					{
@@ -2172,7 +2190,7 @@ namespace ComponentPro
 					for(int j = 0; j < args.Length; j++)
 					{
 						args[j] = engine.EvaluateUnaryExpression(field.Arguments[j]);
-						argTypes[j] = args[j].GetType();
+						argTypes[j] = args[j] != null ? args[j].GetType() : typeof(object);
 					}
 
 					if(! isBaseOnVariable)
@@ -2455,6 +2473,7 @@ namespace ComponentPro
 		static System.Type GetTypeNamespace(TemplateEngine engine, string typeName)
 		{
 			System.Type type;
+			lock(typeCache)
 			if(!typeCache.TryGetValue(typeName, out type))
 			{
 				type = System.Type.GetType(typeName, false, true);
@@ -2608,6 +2627,7 @@ namespace ComponentPro
 				return null;
 			}
 			MethodEntry methodEntry;
+			lock (methodTable)
 			if((! methodTable.TryGetValue(key, out methodEntry)) || methodEntry.MethodInfo.ReflectedType.Module.Name != type.Module.Name)
 			{
 				lock (methodTable) 
@@ -2643,6 +2663,7 @@ namespace ComponentPro
 				return null;
 			}
 			MethodEntry methodEntry;
+			lock (methodTable)
 			if((! methodTable.TryGetValue(key, out methodEntry)) || methodEntry.MethodInfo.ReflectedType.Module.Name != type.Module.Name)
 			{
 				lock (methodTable) 
@@ -2681,29 +2702,32 @@ namespace ComponentPro
 				return null;
 			}
 			FieldInfo fieldInfo;
-			if(fieldTable.TryGetValue(fullName, out fieldInfo))
-			{
-				bFound = true;
-				object result = fieldInfo.GetValue(null);
-				return result;
-			}
 			PropertyInfo propInfo;
-			if((! propertyTable.TryGetValue(fullName, out propInfo)) || propInfo.ReflectedType.Module.Name != type.Module.Name) 
+			lock (propertyTable)
 			{
-				propInfo = type.GetProperty(name, BindingFlags.IgnoreCase | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static | BindingFlags.GetProperty);
-				if(propInfo != null)
+				if(fieldTable.TryGetValue(fullName, out fieldInfo))
 				{
-					propertyTable[fullName] = propInfo;
+					bFound = true;
+					object result = fieldInfo.GetValue(null);
+					return result;
 				}
-				else
+				if((! propertyTable.TryGetValue(fullName, out propInfo)) || propInfo.ReflectedType.Module.Name != type.Module.Name) 
 				{
-					fieldInfo = type.GetField(name, BindingFlags.IgnoreCase | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static | BindingFlags.GetField);
-					if(fieldInfo != null)
+					propInfo = type.GetProperty(name, BindingFlags.IgnoreCase | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static | BindingFlags.GetProperty);
+					if(propInfo != null)
 					{
-						fieldTable[fullName] = fieldInfo;
-						bFound = true;
-						object result = fieldInfo.GetValue(null);
-						return result;
+						propertyTable[fullName] = propInfo;
+					}
+					else
+					{
+						fieldInfo = type.GetField(name, BindingFlags.IgnoreCase | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static | BindingFlags.GetField);
+						if(fieldInfo != null)
+						{
+							fieldTable[fullName] = fieldInfo;
+							bFound = true;
+							object result = fieldInfo.GetValue(null);
+							return result;
+						}
 					}
 				}
 			}
@@ -2730,6 +2754,7 @@ namespace ComponentPro
 			}
 
 			PropertyInfo propInfo;
+			lock (propertyTable)
 			if((! propertyTable.TryGetValue(fullName, out propInfo)) || propInfo.ReflectedType.Module.Name != type.Module.Name) 
 			{
 				lock (propertyTable) 
@@ -2776,7 +2801,7 @@ namespace ComponentPro
 			for(int i = 0; i < types.Length && i < args.Length; i++)
 			{
 				System.Type type = types[i];
-				if(type != null && !VerifyTypes(args[i].GetType(), type))
+				if(type != null && args[i] != null && !VerifyTypes(args[i].GetType(), type))
 				{
 					dt.SetParsingError(dt.curPos.Position, dt.curPos.Line, dt.curPos.Column, "Invalid casting parameter number {0} in method '{1}' from '{2}' to '{3}'", i + 1, name, args[i].GetType().FullName, types[i].FullName);
 					return false;
@@ -2811,7 +2836,7 @@ namespace ComponentPro
 			for(int i = 0; i < types.Length && i < args.Length; i++)
 			{
 				System.Type type = types[i];
-				if(type != null && !VerifyTypes(args[i].GetType(), type))
+				if(type != null && args[i] != null && !VerifyTypes(args[i].GetType(), type))
 				{
 					dt.SetParsingError(dt.curPos.Position, dt.curPos.Line, dt.curPos.Column, "Invalid casting parameter number {0} in method '{1}' from '{2}' to '{3}'", i + 1, name, args[i].GetType().FullName, types[i].FullName);
 					return false;
@@ -2832,6 +2857,7 @@ namespace ComponentPro
 			{
 				return string.Empty;
 			}
+			lock(typeCache)
 			if(typesDict == null)
 			{
 				typesDict = new Dictionary<string, System.Type>();
@@ -3608,6 +3634,7 @@ namespace ComponentPro
 			{
 				if (index == maxIndex)
 				{
+					engine.SetValue(FOREACH_IS_FIRST, index == 0);
 					engine.SetValue(FOREACH_IS_LAST, true);
 				}
 				else if (index > 0)
@@ -3698,6 +3725,7 @@ namespace ComponentPro
 			{
 				if (i == end)
 				{
+					engine.SetValue(FOREACH_IS_FIRST, i == start);
 					engine.SetValue(FOREACH_IS_LAST, true);
 				}
 				else if (i > start)
