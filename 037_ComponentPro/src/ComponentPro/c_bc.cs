@@ -1191,6 +1191,7 @@ namespace ComponentPro
                                         cur_ch == '&' ||
                                         cur_ch == '^' ||
                                         cur_ch == ':' ||
+                                        cur_ch == '=' ||
                                         cur_ch == Settings.BeginEndExpressionChar);
                                     break;
                                 }
