@@ -828,10 +828,10 @@ internal class TemplateLexer
 	EndOfText:
 		if (stringBuilder.Length > 0)
 		{
-			// Content passed explicitly skips the escaped-delimiter replacement CreateToken does
-			// for sliced text.
+			// Content passed explicitly gets the same escaped-delimiter replacement CreateToken
+			// does for sliced text.
 			stringBuilder.Append(_source.Substring(_savePos, _currentPos - _savePos));
-			return CreateToken(LexicalUnitKind.Text, stringBuilder.ToString());
+			return CreateToken(LexicalUnitKind.Text, stringBuilder.ToString().Replace(_settings.EscapedExpressionDelimiter, _settings.ExpressionDelimiter));
 		}
 		
 		return CreateToken(LexicalUnitKind.Text);
