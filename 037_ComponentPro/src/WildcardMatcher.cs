@@ -37,6 +37,11 @@ internal static class WildcardMatcher
             return String.Compare(name, pattern, ignoreCase) == 0;
         }
 
+        if (name == null)
+        {
+            return false;
+        }
+
         if (ignoreCase)
         {
             // Lowering both sides lets the loops below compare characters with plain equality.
