@@ -170,7 +170,7 @@ namespace ComponentPro {
         private readonly int column;
         private readonly int position;
 
-    public TemplateEngineException() : this(0, 0, 0, ComponentPro.TemplateEngineExceptionStatus.GeneralFailure) {
+    public TemplateEngineException() : this(0, 0, 0, ComponentPro.TemplateEngineExceptionStatus.GeneralFailure, string.Empty) {
         }
 
     /// <summary>
