@@ -615,6 +615,12 @@ namespace ComponentPro {
 		private static object EvaluateBinary(TemplateEngine engine, c_bb expression) {
 			c_bq	binary = (c_bq) expression;
 			object	left = engine.Evaluate(binary.get_Lhs());
+			if(binary.get_Operator() == c_k.f) {
+				return c_d.c_a74ac658(left) || c_d.c_a74ac658(engine.Evaluate(binary.get_Rhs()));
+			}
+			if(binary.get_Operator() == c_k.g) {
+				return c_d.c_a74ac658(left) && c_d.c_a74ac658(engine.Evaluate(binary.get_Rhs()));
+			}
 			object	right = engine.Evaluate(binary.get_Rhs());
 			switch(binary.get_Operator()) {
 				case c_k.f:
@@ -1042,7 +1048,7 @@ namespace ComponentPro {
 					Type[]	argumentTypes = new Type[member.get_Arguments().Count];
 					for(int argIndex = 0; argIndex < arguments.Length; argIndex++) {
 						arguments[argIndex] = engine.Evaluate(member.get_Arguments()[argIndex]);
-						argumentTypes[argIndex] = arguments[argIndex].GetType();
+						argumentTypes[argIndex] = arguments[argIndex] != null ? arguments[argIndex].GetType() : typeof(object);
 					}
 					if(!isTypeName) {
 						try {
@@ -1708,7 +1714,7 @@ namespace ComponentPro {
 				functions.Remove(name);
 				return;
 			}
-			functions.Add(name, fn);
+			functions[name] = fn;
 		}
 
 		/// <summary>
@@ -1878,28 +1884,30 @@ namespace ComponentPro {
 
 		private static Type ResolveType(TemplateEngine engine, string typeName) {
 			Type val2;
-			if (typeCache.TryGetValue(typeName, out val2)) return val2;
-			val2 = Type.GetType(typeName, false, true);
-			if (val2 != null) {
-				typeCache[typeName] = val2;
+			lock (typeCache) {
+				if (typeCache.TryGetValue(typeName, out val2)) return val2;
+				val2 = Type.GetType(typeName, false, true);
+				if (val2 != null) {
+					typeCache[typeName] = val2;
+					return val2;
+				}
+				for (int iterator = 0; iterator < engine.usingNamespaces.Count; ++iterator) {
+					NamespaceEntry valueStruct = engine.usingNamespaces[iterator];
+					string key;
+					if (valueStruct.Assembly != null) {
+						key = valueStruct.Namespace + "." + typeName + "," + valueStruct.Assembly;
+					}
+					else {
+						key = valueStruct.Namespace + "." + typeName;
+					}
+					if (typeCache.TryGetValue(key, out val2)) break;
+					val2 = Type.GetType(key, false, true);
+					if (val2 == null) continue;
+					typeCache[key] = val2;
+					break;
+				}
 				return val2;
 			}
-			for (int iterator = 0; iterator < engine.usingNamespaces.Count; ++iterator) {
-				NamespaceEntry valueStruct = engine.usingNamespaces[iterator];
-				string key;
-				if (valueStruct.Assembly != null) {
-					key = valueStruct.Namespace + "." + typeName + "," + valueStruct.Assembly;
-				}
-				else {
-					key = valueStruct.Namespace + "." + typeName;
-				}
-				if (typeCache.TryGetValue(key, out val2)) break;
-				val2 = Type.GetType(key, false, true);
-				if (val2 == null) continue;
-				typeCache[key] = val2;
-				break;
-			}
-			return val2;
 		}
 
 		private static object GetPropertyValue(TemplateEngine engine, string typeName, string propertyName, ref bool found) {
@@ -1915,22 +1923,24 @@ namespace ComponentPro {
 				found = true;
 				return null;
 			}
-			if (fieldCache.TryGetValue(fullName, out field)) {
-				found = true;
-				return field.GetValue((object)null);
-			}
-			if (!propertyCache.TryGetValue(fullName, out property) || property.ReflectedType.Module.Name != type.Module.Name) {
-				property = type.GetProperty(propertyName, BindingFlags.GetProperty | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
-				if (property != null) {
-					propertyCache[fullName] = property;
+			lock (propertyCache) {
+				if (fieldCache.TryGetValue(fullName, out field)) {
+					found = true;
+					return field.GetValue((object)null);
 				}
-				else {
-					field = type.GetField(propertyName, BindingFlags.GetField | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
-					if (field != null) {
-						fieldCache[fullName] = field;
-						found = true;
-						object fieldValue = field.GetValue((object)null);
-						return fieldValue;
+				if (!propertyCache.TryGetValue(fullName, out property) || property.ReflectedType.Module.Name != type.Module.Name) {
+					property = type.GetProperty(propertyName, BindingFlags.GetProperty | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
+					if (property != null) {
+						propertyCache[fullName] = property;
+					}
+					else {
+						field = type.GetField(propertyName, BindingFlags.GetField | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
+						if (field != null) {
+							fieldCache[fullName] = field;
+							found = true;
+							object fieldValue = field.GetValue((object)null);
+							return fieldValue;
+						}
 					}
 				}
 			}
@@ -1951,8 +1961,8 @@ namespace ComponentPro {
 				found = true;
 				return null;
 			}
-			if (!propertyCache.TryGetValue(fullName, out property) || property.ReflectedType.Module.Name != type.Module.Name) {
-				lock (propertyCache) {
+			lock (propertyCache) {
+				if (!propertyCache.TryGetValue(fullName, out property) || property.ReflectedType.Module.Name != type.Module.Name) {
 					property = type.GetProperty(propertyName, BindingFlags.GetProperty | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public);
 					if(property != null) {
 						propertyCache[fullName] = property;
@@ -2055,8 +2065,8 @@ namespace ComponentPro {
 				return null;
 			}
 			MethodCacheEntry	entry;
-			if (!methodCache.TryGetValue(key, out entry) || entry.Method.ReflectedType.Module.Name != type.Module.Name) {
-				lock (methodCache) {
+			lock (methodCache) {
+				if (!methodCache.TryGetValue(key, out entry) || entry.Method.ReflectedType.Module.Name != type.Module.Name) {
 					entry = new MethodCacheEntry();
 					entry.Method = FindMethod(type, methodName, true, arguments, argumentTypes, ref entry.ParamsArrayIndex);
 					if (entry.Method != null) {
@@ -2083,8 +2093,8 @@ namespace ComponentPro {
 				return null;
 			}
 			MethodCacheEntry entry;
-			if (!methodCache.TryGetValue(key, out entry) || entry.Method.ReflectedType.Module.Name != type.Module.Name) {
-				lock (methodCache) {
+			lock (methodCache) {
+				if (!methodCache.TryGetValue(key, out entry) || entry.Method.ReflectedType.Module.Name != type.Module.Name) {
 					entry = new MethodCacheEntry();
 					entry.Method = FindMethod(type, methodName, false, arguments, argumentTypes, ref entry.ParamsArrayIndex);
 					if (entry.Method != null) {
@@ -2128,7 +2138,7 @@ namespace ComponentPro {
 		public static bool VerifyParameters(TemplateEngine dt, string name, object[] args, int count, params Type[] types) {
 			for(int iterator = 0; iterator < types.Length && iterator < args.Length; iterator++) {
 				Type type = types[iterator];
-				if(type != null && !IsTypeCompatible(args[iterator].GetType(), type)) {
+				if(type != null && args[iterator] != null && !IsTypeCompatible(args[iterator].GetType(), type)) {
 					dt.ReportError(dt.currentExpression.get_Position(), dt.currentExpression.get_Line(), dt.currentExpression.get_Column(), "Invalid casting parameter number {0} in method '{1}' from '{2}' to '{3}'", iterator + 1, name, args[iterator].GetType().FullName, types[iterator].FullName);
 					return false;
 				}
@@ -2151,7 +2161,7 @@ namespace ComponentPro {
 		public static bool VerifyParameters(TemplateEngine dt, string name, object[] args, int countFrom, int countTo, params Type[] types) {
 			for(int iterator = 0; iterator < types.Length && iterator < args.Length; iterator++) {
 				Type type = types[iterator];
-				if(type != null && !IsTypeCompatible(args[iterator].GetType(), type)) {
+				if(type != null && args[iterator] != null && !IsTypeCompatible(args[iterator].GetType(), type)) {
 					dt.ReportError(dt.currentExpression.get_Position(), dt.currentExpression.get_Line(), dt.currentExpression.get_Column(), "Invalid casting parameter number {0} in method '{1}' from '{2}' to '{3}'", iterator + 1, name, args[iterator].GetType().FullName, types[iterator].FullName);
 					return false;
 				}
@@ -2959,6 +2969,7 @@ namespace ComponentPro {
 			while(enumerator.MoveNext()) {
 				if(position == lastIndex) {
 					engine.SetValue(IsLastVariable, true);
+					engine.SetValue(IsFirstVariable, position == 0);
 				}
 				else if (position > 0) {
 					engine.SetValue(IsLastVariable, false);
@@ -3038,6 +3049,7 @@ namespace ComponentPro {
 			for(int index = start; index <= end; index++) {
 				if(index == end) {
 					engine.SetValue(IsLastVariable, true);
+					engine.SetValue(IsFirstVariable, index == start);
 				}
 				else if (index > start) {
 					engine.SetValue(IsLastVariable, false);
