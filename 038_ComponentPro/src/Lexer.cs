@@ -140,14 +140,20 @@ internal class Lexer {
                     // "{", CommentChar, EndChar already counts as a whole comment.
                     while (true) {
                         char cCurent = this.Peek(1);
+                        char cSkipped = this.Peek(0);
                         if (cCurent == this.Settings.CommentChar && this.Peek(2) == this.Settings.EndChar) {
-                            this._currentPos += 3;
+                            this.Advance();
+                            if (cSkipped == '\n' || (cSkipped == '\r' && cCurent != '\n'))
+                                this.AdvanceLine();
+                            this.Advance(2);
                             break;
                         }
                         if (cCurent == EOF)
                             throw new TemplateEngineException(this._currentPos, this._currentLine, this._currentColumn, TemplateEngineExceptionStatus.ParserExpectingAnotherToken, "EndOfContent", this.Settings.CommentChar.ToString() + this.Settings.EndChar.ToString() +" (EndComment)");
 
-                        this._currentPos++;
+                        this.Advance();
+                        if (cSkipped == '\n' || (cSkipped == '\r' && cCurent != '\n'))
+                            this.AdvanceLine();
                     }
                     // Rescan after the comment, so comments never produce a token.
                     continue;
