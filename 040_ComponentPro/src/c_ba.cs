@@ -747,7 +747,8 @@ namespace ComponentPro
 
                                 if (ch == '.' || ch == '*' || ch == '%' || ch == '!' || ch == '~' || ch == '+' || ch == '-' ||
                                     ch == '|' || ch == '/' || ch == '<' || ch == '>' || ch == '?' || ch == '#' || ch == '[' ||
-                                    ch == '&' || ch == '^' || ch == ':' || ch==Settings.BeginEndExpressionChar)
+                                    ch == '&' || ch == '^' || ch == ':' || ch == '=' || ch == ',' || ch == ')' ||
+                                    ch==Settings.BeginEndExpressionChar)
                                     return ParseUnaryPostfixExpression();
                                 break;
                             }
