@@ -906,6 +906,10 @@ namespace ComponentPro {
     private static object Evaluate_Binary(TemplateEngine engine, TplExpression pExpr) {
       TplBinaryExpression expr = (TplBinaryExpression)pExpr;
       object left = engine.GetRuntimeValue(expr.Left);
+      if (expr.Operator == BinaryOperator.BooleanAnd && !TplConvert.ToBoolean(left))
+        return false;
+      if (expr.Operator == BinaryOperator.BooleanOr && TplConvert.ToBoolean(left))
+        return true;
       object right = engine.GetRuntimeValue(expr.Right);
       switch (expr.Operator) {
         case BinaryOperator.BooleanOr: {
@@ -1281,7 +1285,7 @@ namespace ComponentPro {
           Type[] types = new Type[member.Arguments.Count];
           for (int j = 0; j < args.Length; j++) {
             args[j] = engine.GetRuntimeValue(member.Arguments[j]);
-            types[j] = args[j].GetType();
+            types[j] = args[j] != null ? args[j].GetType() : typeof(object);
           }
           if (!isStatic) {
             try {
@@ -1606,12 +1610,18 @@ namespace ComponentPro {
       return null;
     }
 
+    private static bool TryGetCached<T>(Dictionary<string, T> cache, string key, out T value) {
+      lock (cache) {
+        return cache.TryGetValue(key, out value);
+      }
+    }
+
     static Type FindType(TemplateEngine engine, string typename) {
       Type type;
-      if (!m_fullNameCache.TryGetValue(typename, out type)) {
+      if (!TryGetCached(m_fullNameCache, typename, out type)) {
         type = Type.GetType(typename, false, true);
         if (type != null) {
-          m_fullNameCache[typename] = type;
+          lock (m_fullNameCache) m_fullNameCache[typename] = type;
         } else {
           for (int i = 0; i < engine.m_namespaces.Count; i++) {
             Namespace ns = engine.m_namespaces[i];
@@ -1621,12 +1631,12 @@ namespace ComponentPro {
             } else {
               fname = ns.Value + '.' + typename;
             }
-            if (m_fullNameCache.TryGetValue(fname, out type))
+            if (TryGetCached(m_fullNameCache, fname, out type))
               break;
 
             type = Type.GetType(fname, false, true);
             if (type != null) {
-              m_fullNameCache[fname] = type;
+              lock (m_fullNameCache) m_fullNameCache[fname] = type;
               break;
             }
           }
@@ -1651,25 +1661,25 @@ namespace ComponentPro {
       }
       // check field cache and return from field cache first
       FieldInfo fi;
-      if (m_fieldCache.TryGetValue(fullName, out fi)) {
+      if (TryGetCached(m_fieldCache, fullName, out fi)) {
         found = true;
         object rslt = fi.GetValue(null);
         return rslt;
       }
       PropertyInfo pi;
-      if (!m_propertyCache.TryGetValue(fullName, out pi) || 
+      if (!TryGetCached(m_propertyCache, fullName, out pi) || 
         (pi.ReflectedType.Module.Name != type.Module.Name)) {
         pi = type.GetProperty(propname,
           BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.GetProperty);
         if (pi != null) {
-          m_propertyCache[fullName] = pi;
+          lock (m_propertyCache) m_propertyCache[fullName] = pi;
         }
         else {
           fi = type.GetField(propname,
             BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.GetField);
           // if found field, then return it directly and store it to field cache
           if (fi != null) {
-            m_fieldCache[fullName] = fi;
+            lock (m_fieldCache) m_fieldCache[fullName] = fi;
             found = true;
             object rslt = fi.GetValue(null);
             return rslt;
@@ -1696,7 +1706,7 @@ namespace ComponentPro {
         return null;
       }
       PropertyInfo pi;
-      if (!m_propertyCache.TryGetValue(fullName, out pi) || 
+      if (!TryGetCached(m_propertyCache, fullName, out pi) || 
         (pi.ReflectedType.Module.Name != type.Module.Name)) {
         lock (m_propertyCache) {
           pi = type.GetProperty(propname,
@@ -1818,7 +1828,7 @@ namespace ComponentPro {
         return null;
       }
       MethodInfoCacheItem methodItem;
-      if (!m_methodCache.TryGetValue(ss, out methodItem) || 
+      if (!TryGetCached(m_methodCache, ss, out methodItem) || 
         (methodItem.TargetMethod.ReflectedType.Module.Name != type.Module.Name)) {
         lock (m_methodCache) {
           methodItem = new MethodInfoCacheItem();
@@ -1850,7 +1860,7 @@ namespace ComponentPro {
         return null;
       }
       MethodInfoCacheItem methodItem;
-      if (!m_methodCache.TryGetValue(ss, out methodItem) || 
+      if (!TryGetCached(m_methodCache, ss, out methodItem) || 
         (methodItem.TargetMethod.ReflectedType.Module.Name != type.Module.Name)) {
         lock (m_methodCache) {
           methodItem = new MethodInfoCacheItem();
@@ -1887,7 +1897,7 @@ namespace ComponentPro {
       for (int i = 0; i < types.Length; i++) {
         if (i >= args.Length) break;
         if (types[i] != null) {
-          if (!CompareTypes(args[i].GetType(), types[i])) {
+          if (args[i] != null && !CompareTypes(args[i].GetType(), types[i])) {
             dt.WriteError(dt.m_currentExpression.StartIndex, dt.m_currentExpression.Column,
               dt.m_currentExpression.Line, Resources.ArgumentType, i + 1, name, args[i].GetType().FullName,
               types[i].FullName);
@@ -1918,7 +1928,7 @@ namespace ComponentPro {
       for (int i = 0; i < types.Length; i++) {
         if (i >= args.Length) break;
         if (types[i] != null) {
-          if (!CompareTypes(args[i].GetType(), types[i])) {
+          if (args[i] != null && !CompareTypes(args[i].GetType(), types[i])) {
             dt.WriteError(dt.m_currentExpression.StartIndex, dt.m_currentExpression.Column,
               dt.m_currentExpression.Line, Resources.ArgumentType, i + 1, name, args[i].GetType().FullName,
               types[i].FullName);
