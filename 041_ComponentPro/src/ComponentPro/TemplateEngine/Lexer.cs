@@ -738,10 +738,10 @@ namespace ComponentPro.TemplateEngine
                 }
             }
             // When a comment was removed the joined text is passed in, and the c_W2J replacement
-            // in CreateToken does not run on it.
+            // is applied to it here as CreateToken would for plain text.
             if (text.Length > 0) {
                 text.Append(source.Substring(tokenStart, position - tokenStart));
-                return CreateToken(c_FJK.c_EJK, text.ToString());
+                return CreateToken(c_FJK.c_EJK, text.ToString().Replace(settings.c_W2J, settings.c_V2J));
             }
             else {
                 return CreateToken(c_FJK.c_EJK);
