@@ -919,8 +919,9 @@ namespace ComponentPro
                     }
                 // Tells a cast apart from a parenthesized expression by scanning the raw text
                 // instead of the tokens. It finds the first ')' after the current position and
-                // skips spaces. If the next character is an operator, '.', '[', ':', '?', '#' or
-                // the expression delimiter, "(...)" is parsed as a grouping through ParsePostfix.
+                // skips spaces. If the next character is an operator, '.', '[', ':', '?', '#', ',',
+                // ')', ';', '=' or the expression delimiter, "(...)" is parsed as a grouping
+                // through ParsePostfix.
                 // So "(a) + b" is a grouping and "(int)x" is a cast. Only the first ')' is
                 // examined. If no ')' is found, or the scan reaches the end of the text, the cast
                 // path is taken.
@@ -961,6 +962,10 @@ namespace ComponentPro
                                         case '&':
                                         case '^':
                                         case ':':
+                                        case ',':
+                                        case ')':
+                                        case ';':
+                                        case '=':
                                             {
                                                 return ParsePostfix();
                                             }
