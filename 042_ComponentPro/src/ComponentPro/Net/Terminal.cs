@@ -271,7 +271,7 @@ namespace ComponentPro.Net
                                 if ((match_pos = textLines[i].IndexOf(Data.Text, StringComparison.Ordinal)) >= 0)
                                 {
                                     isMatch = true;
-                                    position = new Point(match_pos, Data.Position.Y + i);
+                                    position = new Point(Data.Position.X + match_pos, Data.Position.Y + i);
                                 }
                             }
 
@@ -289,7 +289,7 @@ namespace ComponentPro.Net
                                     isMatch = true;
                                     // After the first call, only the row of the most recent write
                                     // inside the area is searched.
-                                    position = new Point(match_pos, WrittenCharRow);
+                                    position = new Point(Data.Position.X + match_pos, WrittenCharRow);
                                 }
                             }
                         }
