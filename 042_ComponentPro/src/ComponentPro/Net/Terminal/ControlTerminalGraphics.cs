@@ -20,6 +20,7 @@ namespace ComponentPro.Net.Terminal
         public ControlTerminalGraphics(Control c)
         {
             graphics = c.CreateGraphics();
+            ownsGraphics = true;
             backBuffer = new Bitmap(
                 Math.Max(
                     c.Width,
@@ -110,6 +111,10 @@ namespace ComponentPro.Net.Terminal
             {
                 lock (syncRoot)
                 {
+                    if (control != null)
+                    {
+                        control.SizeChanged -= new EventHandler(OnControlSizeChanged);
+                    }
                     this.graphics.Dispose();
                     if (this.backBuffer != null)
                     {
