@@ -224,15 +224,18 @@ namespace ComponentPro.Net.Terminal
             }
             catch( ProxySocketException ex )
             {
+                Close();
                 throw CreateException( ex );
             }
             catch( SocketException ex )
             {
+                Close();
                 throw CreateException( ex );
             }
             catch( Exception ex )
             {
                 LogException( ex );
+                Close();
                 throw;
             }
         }
