@@ -55,6 +55,7 @@ namespace ComponentPro.Net.Terminal
             tc = new TelnetClient(serverName, serverPort);
             tc.Timeout = timeout;
             tc.SetSocketFactory(webProxy);
+            tc.InvokeFromCurrentThreads = InvokeFromCurrentThread;
             // The flag only turns true once Attach returns, so the finally block can tell a
             // throwing Attach from a successful one without catching the exception.
             bool ex = false;
