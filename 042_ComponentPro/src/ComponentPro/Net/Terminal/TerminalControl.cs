@@ -2759,6 +2759,7 @@ namespace ComponentPro.Net.Terminal {
 		/// <param name="recorder">Recorder to use.</param>
 		public void StartRecording(TextWriter recorder) {
 			this.fRecorder = recorder;
+			fScriptShellEngine.SetRecorder(recorder);
 		}
 
 		/// <summary>
@@ -2774,6 +2775,7 @@ namespace ComponentPro.Net.Terminal {
 		/// <param name="close">Indicates whether to also close the underlying <see cref="System.IO.TextWriter"/>.</param>
 		public void StopRecording(bool close) {
 			// StopRecording(false) keeps the writer open so the caller can keep using it.
+			fScriptShellEngine.SetRecorder(null);
 			if (close && this.fRecorder != null) {
 				this.fRecorder.Close();
 			}
