@@ -63,7 +63,7 @@ namespace ComponentPro.Net.Terminal
 
             while (this.m_oPendingLog.Count > 0)
             {
-                this.m_oLog.Write(this.m_oPendingLog.Dequeue());
+                this.m_oLogBuffer.Append(this.m_oPendingLog.Dequeue());
             }
         }
 
