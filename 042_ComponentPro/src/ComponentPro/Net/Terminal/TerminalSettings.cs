@@ -146,6 +146,9 @@ namespace ComponentPro.Net.Terminal
                 this.schemeColors = (int[])DefaultSchemeColors.Clone();
             }
             fontStyle = this.GetFontStyle(italic, underline, bold, blink);
+            if (this.colorScheme == TerminalColorScheme.Color) {
+                return;
+            }
             Color fore = palette.GetColor(foreColor);
             Color back = palette.GetColor(backColor);
             // Weighted brightness with green heaviest, e.g. pure white gives 255*310 = 79050 and
@@ -171,8 +174,8 @@ namespace ComponentPro.Net.Terminal
                     foreColor = this.schemeColors[2];
                 }
             } else {
-                // Outside the custom scheme the palette is fixed: index 0 behind, 7 for plain text
-                // and 15 for any emphasis.
+                // Outside the colour and custom schemes the palette is fixed: index 0 behind, 7 for
+                // plain text and 15 for any emphasis.
                 backColor = 0;
                 if (!italic && underline == ConsoleUnderline.None && !bold) {
                     foreColor = 7;
