@@ -271,7 +271,7 @@ namespace ComponentPro.Net.Terminal {
 								this.markerFound = true;
 								if (stringBuilder.Length > 0)
 								{
-									this.exitCode = ParseExitCode(stringBuilder.ToString());
+									this.exitCode = ParseExitCode(stringBuilder.ToString().TrimEnd('\r'));
 								}
 								return true;
 							}
