@@ -159,12 +159,24 @@ namespace ComponentPro.Net.Terminal
 
 		public void SaveCursor()
 		{
-			this.shell.SaveCursor();
+			lock (this.lockObj)
+			{
+				this.FlushLinePrompt();
+				this.shell.SaveCursor();
+			}
 		}
 
 		public void RestoreCursor()
 		{
-			this.shell.RestoreCursor();
+			lock (this.lockObj)
+			{
+				this.FlushLinePrompt();
+				this.OnAliveCheck();
+				this.shell.RestoreCursor();
+				this.promptLength = this.shell.ConsolePosition;
+				this.OnCursorMoved();
+				this.OnBracketPaste();
+			}
 		}
 
 		public void CopyRectangle(int sourceTop, int sourceLeft, int sourceBottom, int sourceRight, int top, int left)
