@@ -103,7 +103,7 @@ namespace ComponentPro.Terminal {
 		}
 
 		private bool InBounds() {
-			return bounds.Contains(regionBounds) || regionBounds.Equals(regionBounds);
+			return bounds.Contains(regionBounds) || regionBounds.Equals(bounds);
 		}
 
 		/// <summary>
