@@ -967,7 +967,7 @@ namespace ComponentPro.Terminal {
 							// This depends on exactly rowCount lines having been added on the
 							// switch to Alternate. A resize or a history trim in between could
 							// break that count.
-							history.RemoveRange(0, rowCount);
+							history.RemoveRange(0, Math.Min(rowCount, history.Count));
 							if (history.Count < historyLength - 1) {
 								historyChanged = true;
 							}
@@ -1578,6 +1578,7 @@ namespace ComponentPro.Terminal {
 									var cursorBrush = new TerminalBrush(palette.GetColor(cellBack));
 									int barHeight = renderFont.Height / 4;
 									target.Clear(cursorBrush, column * cellWidth, row * cellHeight + (renderFont.Height - barHeight), renderFont.Width, barHeight);
+									cursorBrush.Dispose();
 								}
 
 								column++;
@@ -1716,13 +1717,13 @@ namespace ComponentPro.Terminal {
 			// Extra rows are filled with blank cells. In the alternate buffer each one also pushes
 			// an empty history line, so that history keeps the rowCount extra lines the alternate
 			// switch depends on.
-			if (newRows > copyRows && historyLength > 0) {
+			if (newRows > copyRows) {
 				for (sourceRow = copyRows; sourceRow < newRows; sourceRow++) {
 					Array.Copy(blankRow, 0, newCells, index, newColumns);
 					Array.Copy(blankRow, 0, newAlternateCells, index, newColumns);
 					index += newColumns;
 
-					if (bufferMode == ScreenBufferMode.Alternate) {
+					if (bufferMode == ScreenBufferMode.Alternate && historyLength > 0) {
 						AddHistoryLine(new TerminalCell[0]);
 						historyChanged = true;
 					}
