@@ -53,7 +53,10 @@ internal class ScriptConsole : c_cn, c_b
 
     public void ResetReceivedLine()
     {
-        c_5ef468cf();
+        lock (syncRoot)
+        {
+            c_5ef468cf();
+        }
     }
 
     public void BeginUpdate()
@@ -109,11 +112,23 @@ internal class ScriptConsole : c_cn, c_b
 
     public string CurrentLine
     {
-        get { return currentLine.ToString(); }
+        get
+        {
+            lock (syncRoot)
+            {
+                return currentLine.ToString();
+            }
+        }
     }
 
     public string ReceivedLine
     {
-        get { return receivedLine.ToString(); }
+        get
+        {
+            lock (syncRoot)
+            {
+                return receivedLine.ToString();
+            }
+        }
     }
 }
