@@ -42,10 +42,11 @@ internal class YmodemReceiver : FileReceiverBase {
 
     private void Acknowledge(bool resetPacket)
     {
+        bool eot = packet.IsEot;
         if (resetPacket)
             packet.Reset();
         // In streaming mode only EOT is acknowledged; data blocks get no ACK.
-        if (streaming && !packet.IsEot)
+        if (streaming && !eot)
             return;
         sender.SendByte(Ack);
     }
@@ -338,6 +339,8 @@ internal class YmodemReceiver : FileReceiverBase {
         }
         if (f == 0 && timeoutFromLastSend)
             wait = wait - (System.Environment.TickCount - sender.LastSendTime);
+        else if (f == 0)
+            wait = unchecked(wait - (System.Environment.TickCount - (unchecked(sender.LastSendTime - processStartTime) > 0 ? sender.LastSendTime : processStartTime)));
         // unchecked keeps this difference correct when TickCount wraps around.
         remaining = unchecked(processTimeout - (System.Environment.TickCount - processStartTime));
         return f;
