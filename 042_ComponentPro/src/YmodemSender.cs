@@ -194,7 +194,10 @@ internal class YmodemSender : YmodemTransfer
             resend = false;
             int available = reader.c_47a4a80e(1);
             if (available < 0)
+            {
+                state = TransferState.Finished;
                 return -1;
+            }
             if (available == 0)
                 return bufferLength;
             if (bufferLength < buffer.Length)
