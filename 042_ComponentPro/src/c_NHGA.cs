@@ -84,7 +84,7 @@ internal class c_NHGA : c_HHGA {
 				// An empty array means no area needs a repaint.
 				return new Rectangle[0];
 			} else {
-				return new Rectangle[0];
+				return new Rectangle[] { new Rectangle(x, y, width, height) };
 			}
 		}
 	}
@@ -97,9 +97,11 @@ internal class c_NHGA : c_HHGA {
 		if (disposed)
 			return;
 		disposed = true;
-		// The Graphics is only disposed when this object owns it.
-		if (disposing && ownsGraphics) {
+		// The Graphics is only disposed when this object owns it or created it.
+		if (disposing && (ownsGraphics || control != null)) {
 			lock (syncRoot) {
+				if (control != null)
+					control.SizeChanged -= OnControlSizeChanged;
 				graphics.Dispose();
 				if (backBuffer != null) {
 					backGraphics.Dispose();
