@@ -132,10 +132,12 @@ internal class c_THGA : c_UHGA, c_VHGA, c_WHGA {
 					remaining = 0;
 					return false;
 				}
-			} else if (available < 32 && channel.Poll(0) == PollResult.DataAvailable) {
+			} else if (available < 32 && channel != null && channel.Poll(0) == PollResult.DataAvailable) {
 				text.Remove(0, textPosition);
 				textPosition = 0;
-				c_AKE(text);
+				string pending = text.ToString();
+				if (c_AKE(text) == 0 && text.Length == 0)
+					text.Append(pending);
 			}
 			ch = text[textPosition];
 			++textPosition;
