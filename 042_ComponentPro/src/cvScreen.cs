@@ -1334,7 +1334,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 		{
 			int offset = row * columns + column;
 			int available = columns - column;
-			for (int i = 0; i < available; i++)
+			for (int i = 0; i < available && i < length; i++)
 			{
 				text.Append(cells[offset + i].Character);
 			}
@@ -2008,6 +2008,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 								// 16-pixel font that is the last 4 pixels.
 								int cursorHeight = drawFont.Height / 4;
 								target.FillRectangle(cursorBrush, column * fontWidth, row * fontHeight + (drawFont.Height - cursorHeight), drawFont.Width, cursorHeight);
+								cursorBrush.Dispose();
 							}
 
 							if (clippingGraphics != null && (int)cursorStyle != 0)
