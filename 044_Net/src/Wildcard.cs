@@ -167,7 +167,9 @@ internal static class Wildcard {
 							continue;
 						}
 						terminalGlob = multiglob;
-						c = pattern[++p];
+						if (++p >= pattern.Length)
+							continue;
+						c = pattern[p];
 						if (c == terminalGlob)
 							terminalGlob = (char) 0;
 						continue;
