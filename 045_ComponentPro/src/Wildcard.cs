@@ -189,7 +189,7 @@ internal static class Wildcard
                         }
                             
             	        stopChar = separator;
-                        if( ( ch = wildcard[ ++wildcardIndex ] ) == stopChar ) {
+                        if( ++wildcardIndex < wildcard.Length && ( ch = wildcard[ wildcardIndex ] ) == stopChar ) {
                         	stopChar = '\0';
                         }
                     }
