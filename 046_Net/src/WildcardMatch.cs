@@ -189,7 +189,7 @@ internal static class WildcardMatch
 
                         mask = intentionalSymbol;
                         j++;
-                        c = pattern[j];
+                        c = j < pattern.Length ? pattern[j] : '\0';
                         if (c == mask)
                         {
                             mask = '\0';
