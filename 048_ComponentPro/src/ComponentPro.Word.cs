@@ -845,7 +845,7 @@ class c_X8A : c_B8A {
 		c_H8A property;
 		foreach (object item in properties.Values) {
 		    property = item as c_H8A;
-		    if (property.c_QZB < 1000) {
+		    if (property != null) {
 		        count++;
 		    }
 		}
