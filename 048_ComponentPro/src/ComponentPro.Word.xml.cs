@@ -962,7 +962,7 @@ internal partial class c_JXA
         }
         else
         {
-            body = picture.OwnerParagraph.Owner;
+            body = pg.Owner;
         }
         hf = body.Owner;
         // A text box anchored in a header or footer resolves to that HeaderFooter, so its pictures
