@@ -130,7 +130,7 @@ namespace ComponentPro.Word
         {
             TableCell cell = this[index];
             WordDocument doc = cell.Document;
-            for (int j = 0, cnt = doc.Bookmarks.Count; j < cnt; ++j)
+            for (int j = doc.Bookmarks.Count - 1; j >= 0; --j)
             {
                 Bookmark bookmark = doc.Bookmarks[j];
                 int curCell = cell.GetCellIndex();
