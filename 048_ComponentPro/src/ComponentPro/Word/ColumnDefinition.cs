@@ -187,7 +187,7 @@ namespace ComponentPro.Word
 				// 3 columns they sit at bytes 12, 13 and 14.
 				int counter = (columnCount + 1) * 2;
 
-				for (int i = 0; i < columnCount; i++)
+				for (int i = 0; i < columnCount && counter + widthsSize < data.Length; i++)
 				{
 					settings[i] = new c_C7A(data[counter + widthsSize]);
 
