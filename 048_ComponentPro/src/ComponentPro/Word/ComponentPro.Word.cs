@@ -246,7 +246,7 @@ namespace ComponentPro.Word
           selections=new c_GDB();
           localStart=matchStart-paragraphStart;
         }
-        if (paragraphStart<=matchEnd&&matchEnd<=paragraphEnd+1) {
+        if (paragraphStart<=matchEnd&&matchEnd<=paragraphEnd) {
           localEnd=matchEnd-paragraphStart;
         }
         if (localStart!=-1||localEnd!=-1) {
@@ -312,7 +312,7 @@ namespace ComponentPro.Word
           range.c_YWW=false;
           // If this range already covers the whole match, only its length changes, by delta.
           // Otherwise the match spilled into later ranges, which are removed up to the match end.
-          if (rangeEnd>start+length) {
+          if (rangeEnd>=start+length) {
             range.c_EH2+=delta;
           }
           else {
