@@ -255,7 +255,8 @@ namespace ComponentPro.Word.Converter
             MemoryStream outputStream = new MemoryStream();
 
             // Compiled stylesheets are cached per resource name for the life of the process and
-            // shared by all instances. The Hashtable is read and written without a lock.
+            // shared by all instances. The Hashtable is read and written under a lock.
+            lock (s_transforms)
             if (!s_transforms.Contains(transformURI))
             {
                 xslt = new XslCompiledTransform();
@@ -502,9 +503,9 @@ namespace ComponentPro.Word.Converter
             {
                 if (node.Attributes["type"].InnerText == c_PARAGRAPH)
                 {
-                    formatItems(node);
                     formatMultilevelListFormat(node);
                     convertStylesId(node);
+                    formatItems(node);
                 }
                 if (node.Attributes["type"].InnerText == c_TABLE)
                 {
@@ -632,6 +633,8 @@ namespace ComponentPro.Word.Converter
                     else
                     {
                         formatRun(item);
+                        if (node.ParentNode == null)
+                            return;
                     }
                     #endregion Items
                     itemCounter++;
@@ -670,6 +673,9 @@ namespace ComponentPro.Word.Converter
                         para.AppendChild(paragraph.SelectSingleNode("paragraph-format").Clone());
                         para.AppendChild(paragraph.SelectSingleNode("character-format").Clone());
                         para.AppendChild(paragraph.SelectSingleNode("list-format").Clone());
+                        XmlNode style = paragraph.SelectSingleNode("style");
+                        if (style != null)
+                            para.AppendChild(style.Clone());
 
                         XmlNode items = m_originalDocument.CreateElement("items");
 
@@ -1044,9 +1050,10 @@ namespace ComponentPro.Word.Converter
 
             // A row whose table-format differs from the next row's starts a new table. The
             // following rows are moved into a new sibling table item, which is then processed
-            // recursively. The node list was taken before the move, so this loop still walks over
-            // the rows that were moved out.
-            for (int i = 0; i < tablerows.Count - 1; i++)
+            // recursively. The node list was taken before the move, so the loops stop at the last
+            // row that stayed in this table.
+            int rowCount = tablerows.Count;
+            for (int i = 0; i < rowCount - 1; i++)
             {
                 if (tablerows[i].InnerXml != tablerows[i + 1].InnerXml)
                 {
@@ -1066,6 +1073,7 @@ namespace ComponentPro.Word.Converter
                     newTableNode.AppendChild(newTableRowsNode);
                     table.ParentNode.InsertAfter(newTableNode, table);
                     formatTable(newTableNode);
+                    rowCount = i + 1;
                 }
 
             }
@@ -1075,16 +1083,16 @@ namespace ComponentPro.Word.Converter
             adjuster.SetTableNode(table);
             adjuster.CalculateColsWidth();
 
-            for (int i = 1; i < tablerows.Count; i++)
+            for (int i = 1; i < rowCount; i++)
             {
                 if (tablerows[i].Attributes["LeftOffset"] != null)
                 {
                     //left offset of rows must be the same but some time not the same. so we need to calculate the right left offset
-                    float lefteOffset1 = float.Parse(tablerows[i].Attributes["LeftOffset"].Value.Replace('.', ','));
+                    float lefteOffset1 = float.Parse(tablerows[i].Attributes["LeftOffset"].Value, CultureInfo.InvariantCulture);
                     float lefteOffset2 = 0;
                     if (tablerows[i - 1].Attributes["LeftOffset"] != null)
                     {
-                        lefteOffset2 = float.Parse(tablerows[i - 1].Attributes["LeftOffset"].Value.Replace('.', ','));
+                        lefteOffset2 = float.Parse(tablerows[i - 1].Attributes["LeftOffset"].Value, CultureInfo.InvariantCulture);
                     }
 
                     // GridBefore is set when the previous row has no offset, or when this row
@@ -1099,7 +1107,7 @@ namespace ComponentPro.Word.Converter
                         int collIndex = 0;
                         foreach (XmlNode gridcoll in gridcolls)
                         {
-                            float w = float.Parse(gridcoll.Attributes["w"].Value.Replace('.', ','));
+                            float w = float.Parse(gridcoll.Attributes["w"].Value, CultureInfo.InvariantCulture);
                             sum += w;
                             if (sum >= (lefteOffset1 * 20))
                                 break;
@@ -1114,7 +1122,7 @@ namespace ComponentPro.Word.Converter
                             XmlElement newgridcoll = m_originalDocument.CreateElement("gridCol");
                             XmlAttribute gridWidthAttribute = m_originalDocument.CreateAttribute("w");
 
-                            gridWidthAttribute.Value = ((lefteOffset1 * 20) - sum).ToString();
+                            gridWidthAttribute.Value = ((lefteOffset1 * 20) - sum).ToString(CultureInfo.InvariantCulture);
                             newgridcoll.Attributes.Append(gridWidthAttribute);
                             table.SelectSingleNode("tblGrid").AppendChild(newgridcoll);
                             collIndex++;
