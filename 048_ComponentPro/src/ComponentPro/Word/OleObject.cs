@@ -523,6 +523,7 @@ namespace ComponentPro.Word
             if (this.Container != null)
             {
                 byte[] buffer = new byte[this.m_Container.Length];
+                this.m_Container.Position = 0;
                 this.m_Container.Read(buffer, 0, buffer.Length);
                 this.m_Container.Position = 0;
                 MemoryStream ms = new MemoryStream(buffer);
