@@ -662,10 +662,11 @@ namespace ComponentPro.Word
 							newTextRange.Text = string.Empty;
 						// Create paragraph after current and Add modified paragraph
 						newParagraph = null;
-						// For the last paragraph, a new one is created with the same paragraph and
-						// break formatting and inserted right after it. Otherwise the remainder is
-						// put at the start of the existing next sibling.
-						if (para.NextSibling == null)
+						// For the last paragraph, or one followed by a non-paragraph node, a new one
+						// is created with the same paragraph and break formatting and inserted right
+						// after it. Otherwise the remainder is put at the start of the existing next
+						// sibling.
+						if (!(para.NextSibling is Paragraph))
 						{
 							newParagraph = new Paragraph(para.Document);
 							newParagraph.ParagraphFormat.c_KZX(para.ParagraphFormat);
@@ -676,8 +677,6 @@ namespace ComponentPro.Word
 						}
 						else
 						{
-							// The next sibling is assumed to be a Paragraph here. A non-paragraph
-							// sibling leaves newParagraph null.
 							newParagraph = para.NextSibling as Paragraph;
 							newParagraph.Items.Insert(0, newTextRange);
 						}
