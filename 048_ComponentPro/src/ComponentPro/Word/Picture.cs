@@ -650,6 +650,7 @@ namespace ComponentPro.Word
                 if (Image.RawFormat.Equals(ImageFormat.Tiff) || Image.RawFormat.Equals(ImageFormat.Bmp))
                 {
                     LoadTiffBmp(Image);
+                    ImageHashCode = sha.ComputeHash(_imageBytes);
                     return;
                 }
             }
