@@ -870,6 +870,7 @@ namespace ComponentPro.Word
         {
             // Creats a list of heading styles. There will be the heading
             // styles on which the TOC will be based.
+            this.HeadingStyleNames.Clear();
             if (this.c_O50.Count > 0 && !this.UseHeadingStyles)
             {
                 foreach (KeyValuePair<int, ParagraphStyle> kvPair in c_O50)
