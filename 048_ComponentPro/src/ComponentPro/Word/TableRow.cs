@@ -460,9 +460,9 @@ namespace ComponentPro.Word
             if (rowFormat.c_UN2())
                 return;
 
-            // Only a positive height is written. HeightType is still written, so an exact height
-            // can be rebuilt from it.
-            if (this.Height > 0)
+            // Any non-zero height is written, negative ones included. HeightType is also written,
+            // so the type can be rebuilt from it.
+            if (this.Height != 0)
             {
                 writer.c_FU1("RowHeight", this.Height);
             }
