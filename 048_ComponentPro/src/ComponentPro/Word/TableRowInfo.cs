@@ -409,7 +409,9 @@ internal TableRowInfo(c_W5A sprms) {
 
 			WriteCellExtents(sprms);
 
-            sprms.c_TMG(0x941E, DistanceRight);
+			if (DistanceRight != 0) {
+				sprms.c_TMG(0x941E, DistanceRight);
+			}
 			
 
 			if (DistanceBottom != 0) {
