@@ -44,7 +44,7 @@ namespace ComponentPro.Word
             }
             set
             {
-                if (_isComparing)
+                if (_isComparing || this.OwnerParagraph == null)
                 {
                     _text = value;
                 }
