@@ -1810,7 +1810,7 @@ namespace ComponentPro.Word
                         return result;
                 }
             }
-            if (c_U7Q.c_N5W != null)
+            if (c_U7Q.c_N5W != null && replaceDoc.c_N5W != null)
             {
                 c_J81(replaceDoc);
             }
@@ -2095,9 +2095,9 @@ namespace ComponentPro.Word
             return null;
         }
         /// <summary>
-        /// Accepts only a match whose item span covers the resume item: first item index &lt;=
-        /// resume index &lt;= last item index. Example: with the resume item at index 4, a match
-        /// over items 3 to 5 is accepted and a match over items 6 to 7 is not.
+        /// Accepts the first match whose item span ends at or after the resume item: resume index
+        /// &lt;= last item index. Example: with the resume item at index 4, matches over items 3
+        /// to 5 or 6 to 7 are accepted and a match over items 1 to 2 is not.
         /// </summary>
         TextSelection FindInCurrentParagraph(System.Text.RegularExpressions.Regex pattern)
         {
@@ -2110,14 +2110,10 @@ namespace ComponentPro.Word
                 {
                     if (HasSelection(range))
                     {
-                        int currItemIndex = range.c_WA2.c_WMW();
-                        if (startIndex >= currItemIndex)
+                        int currItemEndIndex = range.c_XA2.c_WMW();
+                        if (startIndex <= currItemEndIndex)
                         {
-                            int currItemEndIndex = range.c_XA2.c_WMW();
-                            if (startIndex <= currItemEndIndex)
-                            {
-                                return range;
-                            }
+                            return range;
                         }
                     }
                 }
