@@ -133,7 +133,8 @@ namespace ComponentPro.Word
 
 					embed = c_RXA.c_JUZ(drawingNode, "docPr", "descr", null);
 
-					image = this.c_L7X(embed != null ? embed.Value : null);
+					// Alt text is descriptive only and is not used as an image location.
+					image = null;
 					if (image != null)
 					{
 						pictureContent.LoadImage(image);
