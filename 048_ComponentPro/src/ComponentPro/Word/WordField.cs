@@ -532,9 +532,14 @@ namespace ComponentPro.Word
                 datetime = datetimeReplacement(datetime, datetime.IndexOf("\\@"));
                 // AM/PM markers must be cut before checkday runs, or the M in "AM/PM" would become
                 // the month and the m in "am/pm" the minute. Example: \@ "h:mm am/pm" leaves "h:mm
-                // ", which becomes "15:05 ", and then "15:05 PM".
+                // ", which becomes "3:05 ", and then "3:05 PM".
                 datetime = checkAMPM(datetime, out AMPM);
-                datetime = checkday(datetime, date);
+                DateTime shown = date;
+                if (AMPM && date.Hour == 0)
+                    shown = date.AddHours(12);
+                else if (AMPM && date.Hour > 12)
+                    shown = date.AddHours(-12);
+                datetime = checkday(datetime, shown);
 
                 if (AMPM)
                     datetime = checkTimeAmPmFormat(datetime, date);
@@ -563,8 +568,8 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Drops the first character, which is the switch letter, and then trims only double
-        /// quotes, not spaces. Example: "*Upper" gives "Upper".
+        /// Drops the first character, which is the switch letter, and then trims spaces and
+        /// double quotes. Example: "*Upper" gives "Upper".
         /// </summary>
         private static string ParseStringIntoValues(string fieldValue)
         {
@@ -572,7 +577,7 @@ namespace ComponentPro.Word
 
             char[] charArray;
             charArray = new char[] { '"' };
-            v = v.Trim(charArray);
+            v = v.Trim().Trim(charArray);
             return v;
         }
 
@@ -708,9 +713,8 @@ namespace ComponentPro.Word
 
         private string checkTimeAmPmFormat(string datetime, DateTime date)
         {
-            // The designator comes from the current culture's default DateTime string. If that
-            // string contains no "AM", "PM" is always appended.
-            if (date.ToString().Contains("AM"))
+            // The designator follows the hour of the date: "AM" before noon, "PM" from noon on.
+            if (date.Hour < 12)
                 datetime += "AM";
             else
                 datetime += "PM";
@@ -806,7 +810,8 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
                 value += "d";
 
-            text = text + value;
+            string head = text;
+            text = value;
             // 1 gives no padding and 2 pads to two digits, e.g. 7 becomes "07". 3 gives the first
             // three letters of the DayOfWeek enum name, and 4 or more the full name. Enum names do
             // not depend on the culture.
@@ -831,7 +836,7 @@ namespace ComponentPro.Word
                     text = text.Replace(value, date.DayOfWeek.ToString());
                     break;
             }
-            return text;
+            return head + text;
         }
 
         private string replaceMonth(string text, DateTime date, int count)
@@ -841,7 +846,8 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
                 value += "M";
 
-            text = text + value;
+            string head = text;
+            text = value;
             switch (count)
             {
                 case 1:
@@ -866,7 +872,7 @@ namespace ComponentPro.Word
                     break;
 
             }
-            return text;
+            return head + text;
         }
 
         private string replaceYear(string text, DateTime date, int count)
@@ -876,7 +882,8 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
                 value += "y";
 
-            text = text + value;
+            string head = text;
+            text = value;
             switch (count)
             {
                 // One or two y's keep the last two digits by removing the first two, e.g. 2024
@@ -894,7 +901,7 @@ namespace ComponentPro.Word
                     text = text.Replace(value, date.Year.ToString());
                     break;
             }
-            return text;
+            return head + text;
         }
 
         private string replaceHour(string text, DateTime date, int count)
@@ -904,7 +911,8 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
                 value += "h";
 
-            text = text + value;
+            string head = text;
+            text = value;
             switch (count)
             {
                 case 1:
@@ -920,7 +928,7 @@ namespace ComponentPro.Word
                     text = text.Replace(value, date.Hour.ToString());
                     break;
             }
-            return text;
+            return head + text;
         }
 
         private string replaceMinute(string text, DateTime date, int count)
@@ -930,7 +938,8 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
                 value += "m";
 
-            text = text + value;
+            string head = text;
+            text = value;
             switch (count)
             {
                 case 1:
@@ -946,7 +955,7 @@ namespace ComponentPro.Word
                     text = text.Replace(value, date.Minute.ToString());
                     break;
             }
-            return text;
+            return head + text;
         }
 
         private string replaceSecond(string text, DateTime date, int count)
@@ -956,7 +965,8 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
                 value += "s";
 
-            text = text + value;
+            string head = text;
+            text = value;
             switch (count)
             {
                 case 1:
@@ -972,7 +982,7 @@ namespace ComponentPro.Word
                     text = text.Replace(value, date.Second.ToString());
                     break;
             }
-            return text;
+            return head + text;
         }
 
         /// <summary>
@@ -992,9 +1002,9 @@ namespace ComponentPro.Word
                 if (item is TextRange)
                 {
                     (item as TextRange).Text = datetime;
-                    while (para.Items[++pos] is TextRange)
+                    while (pos + 1 < para.Items.Count && para.Items[pos + 1] is TextRange)
                     {
-                        para.Items.Remove(para.Items[pos]);
+                        para.Items.Remove(para.Items[pos + 1]);
                     }
                 }
             }
