@@ -154,7 +154,7 @@ internal partial class WordWriter
 				else if (textAlign == TextAlign.Right)
 				{
 					c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-					c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "both");
+					c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
 				}
 				c_VGR.WriteEndElement();
 			}
