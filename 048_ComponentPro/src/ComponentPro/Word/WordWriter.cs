@@ -985,7 +985,8 @@ namespace ComponentPro.Word
                 writer.WriteAttributeString("equalWidth", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
                 // Space is multiplied by 20 before formatting, which turns points into twentieths
                 // of a point. For example, a space of 36 is written as 720.
-                writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", this.c_EQC(columns[0].Space * 20));
+                if (columns.Count > 0)
+                    writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", this.c_EQC(columns[0].Space * 20));
             }
                 
             else if (columns.Count > 0)
