@@ -647,6 +647,10 @@ namespace ComponentPro.Word
         /// </summary>
         private void closeDocVars(XmlTextReader reader)
         {
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
             reader.Read();
             do
             {
@@ -1124,7 +1128,7 @@ namespace ComponentPro.Word
             {
                 style = c_Document.Styles.FindByName(cur) as Style;
                 linkId = c_DelayedLinkMap[cur];
-                if (c_AvailableStyles.ContainsKey(linkId))
+                if (style != null && c_AvailableStyles.ContainsKey(linkId))
                 {
                     style.LinkedStyleName = c_AvailableStyles[linkId];
                 }
