@@ -62,9 +62,9 @@ namespace ComponentPro.Word {
       clone.c_OZE.c_MMW(m_rowFormat);
       clone.c_TWX = m_text;
       clone.c_BDG.c_DNW(table.OwnerBody);
-      // The clone shares this node list instead of copying it, so c_ZNB on either instance clears
-      // the list for both.
-      clone.c_JWY = m_xmlNodes;
+      // The clone gets its own copy of this node list, so c_ZNB on either instance leaves
+      // the other's list intact.
+      clone.c_JWY = m_xmlNodes != null ? new List<XmlNode>(m_xmlNodes) : null;
       return clone;
     }
     internal void c_ZNB() {
