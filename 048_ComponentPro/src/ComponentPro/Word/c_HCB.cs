@@ -892,6 +892,7 @@ namespace ComponentPro.Word
 					return length ;
 				}
 				
+				int leading = c_CH8.Length - c_CH8.TrimStart( '\0' ).Length ;
 				c_CH8 = c_CH8.Trim( '\0' ) ;
 				if ( ( index = c_CH8.IndexOfAny( c_ODB.c_KK8 ) ) > NotFound ) {
 					// A terminator in first place is kept as a one-character piece, so every call
@@ -904,8 +905,8 @@ namespace ComponentPro.Word
 					// counts characters and the length counts bytes, so the index is scaled by
 					// c_T77. For example, a 20-byte Unicode read with the terminator at index 3
 					// moves back by 20 - 3*2 = 14 bytes.
-					c_LE8.c_D57.Position -= length - index*c_T77 ;
-					return index ;
+					c_LE8.c_D57.Position -= length - ( leading + index )*c_T77 ;
+					return leading + index ;
 				}
 			}
 			return length ;
