@@ -563,6 +563,7 @@ namespace ComponentPro.Word
                             // items, even though its counter has already been advanced above.
                             if (text != "" && !c_EF4(paragraph))
                                 c_ZJP(text, format, paragraph.ParagraphFormat, new RectangleF(x, y, float.MaxValue, float.MaxValue));
+                            m_drawingListPrefix = false;
                         }
                     }
         }
@@ -1892,7 +1893,7 @@ namespace ComponentPro.Word
             {
                 // The size grows by 1 pt from 8 while the text still fits maxWidth, and the last
                 // fitting size is returned. If 8 pt is already too wide, 8 is still returned.
-                while (measuredWidth<= maxWidth)
+                while (measuredWidth<= maxWidth && !string.IsNullOrEmpty(textWatermark.Text))
                 {
                     Font font = new Font(textWatermark.FontName, candidateSize);
                     measuredWidth = (int)graphics.MeasureString(textWatermark.Text, font).Width;
@@ -2009,7 +2010,7 @@ namespace ComponentPro.Word
              if (text != null && format.AllCaps)
                  size = c_GF3(text.ToUpper(), font, stringFormat);
              else if (text != null && format.SmallCaps)
-                 size = c_GF3(text.ToLower(), font, stringFormat);
+                 size = c_GF3(text.ToUpper(), font, stringFormat);
              else
                  size = c_GF3(text, font, stringFormat);
              return size;
