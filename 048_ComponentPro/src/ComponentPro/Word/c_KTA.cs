@@ -17,6 +17,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// bytesRead can be less than count. Only that many bytes of buffer are valid.
         /// </summary>
+        [PreserveSig]
         int c_HWV(
           ulong offset,
           [MarshalAs(UnmanagedType.LPArray)] byte[] buffer,
@@ -26,23 +27,29 @@ namespace ComponentPro.Word
         /// <summary>
         /// bytesWritten can be less than count, so the caller must compare it.
         /// </summary>
+        [PreserveSig]
         int c_MWV(
           ulong offset,
           [MarshalAs(UnmanagedType.LPArray)] byte[] buffer,
           uint count,
           out uint bytesWritten);
 
+        [PreserveSig]
         int c_BOB();
 
+        [PreserveSig]
         int c_RUN(ulong size);
 
+        [PreserveSig]
         int c_RWV(ulong offset, ulong count, uint lockType);
 
+        [PreserveSig]
         int c_UWV(ulong offset, ulong count, uint lockType);
 
         /// <summary>
         /// statFlags controls what is filled into the statistics out structure.
         /// </summary>
+        [PreserveSig]
         int c_SGU(out c_GUA statistics, uint statFlags);
     }
 }
