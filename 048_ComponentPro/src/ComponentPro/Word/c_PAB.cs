@@ -183,7 +183,7 @@ namespace ComponentPro.Word
 				if (marker == 0xFFFFFFFF || marker == 0xFFFFFFFE)
 				{
 					Byte[] formatBytes = c_N4A.c_VHE(buffer, 0x04, ref offset);
-					this.userType = ascii.GetString(formatBytes) ;
+					this.clipboardFormat = ascii.GetString(formatBytes) ;
 				}
 				else if (marker > MaxClipboardFormatLength)
 				{
