@@ -87,11 +87,11 @@ namespace ComponentPro.Word
 			// count before it.
 			Byte[] asciiPart = new Byte[position - MarkerSize];
 
-			int readOffset = 0;
-			this.asciiBytes = c_N4A.c_VHE(buffer, position - MarkerSize, ref readOffset);
-			readOffset += MarkerSize;
+			int readOffset = 2;
+			this.asciiBytes = c_N4A.c_VHE(buffer, position - MarkerSize - 4, ref readOffset);
+			readOffset += 2 + MarkerSize + 2;
 
-			int unicodeLength = buffer.Length - asciiPart.Length - MarkerSize;
+			int unicodeLength = buffer.Length - asciiPart.Length - MarkerSize - 2 - 2;
 			this.unicodeBytes = c_N4A.c_VHE(buffer, unicodeLength, ref readOffset);
 		}
 
