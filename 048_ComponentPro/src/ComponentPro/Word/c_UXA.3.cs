@@ -297,11 +297,11 @@ internal partial class c_EXA
 	{
 		if (value.EndsWith("in"))
 		{
-			// Inches must be whole numbers; "1.5in" makes int.Parse throw, and "2in" becomes 144
+			// Inches may be fractional; "1.5in" becomes 108 points and "2in" becomes 144
 			// points at 72 points per inch.
-			int vleInch = int.Parse(value.Replace("in", string.Empty));
-			return (float)UnitsConvertor.Instance.ConvertUnits(vleInch, 
-				PrintUnits.Inch, PrintUnits.Point);
+			float vleInch = c_U4X(value.Replace("in", string.Empty));
+			return (float)(vleInch * UnitsConvertor.Instance.ConvertUnits(1, 
+				PrintUnits.Inch, PrintUnits.Point));
 		}
 		else
 		{
