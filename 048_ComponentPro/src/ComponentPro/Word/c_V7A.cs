@@ -78,9 +78,12 @@ namespace ComponentPro.Word
                 throw new InvalidDataException("Invalid picture record length.");
             }
             byte[] buffer = new byte[dataLength];
-            // A single Read call; it may return fewer bytes than asked and the count is not
-            // checked.
-            stream.Read(buffer, 0, buffer.Length);
+            // Reads until the buffer is full or the stream ends.
+            int read = 0, n;
+            while (read < buffer.Length && (n = stream.Read(buffer, read, buffer.Length - read)) > 0)
+            {
+                read += n;
+            }
             c_T0W = new System.IO.MemoryStream(buffer, 0, buffer.Length);
             // The bitmap keeps reading from the memory stream, so the stream must stay open for
             // the life of the returned image.
