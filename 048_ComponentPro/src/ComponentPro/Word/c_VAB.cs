@@ -281,9 +281,9 @@ namespace ComponentPro.Word
 			c_KRC(data, ref offset, this.oleType); // ole type.
 			c_KRC(data, ref offset, this.classIndex);
 			c_KRC(data, ref offset, this.reserved); // reserved.
-			// Only type 0 stops here. data must be large enough for every field that follows, and
+			// Types 0 and 8 stop here. data must be large enough for every field that follows, and
 			// the return value is the buffer length, not the bytes written.
-			if(this.oleType == 0) // == 0x00, no different info.
+			if((this.oleType == 0) || (this.oleType == EmbeddedType)) // == 0x00, no different info.
 			{
 				return data.Length;
 			}
