@@ -387,7 +387,7 @@ namespace ComponentPro.Word
                 listOverride = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
             }
             HybridDictionary levelValues = null;
-            if (listOverride == null)
+            if (listOverride == null || listOverride.c_FAY.Count == 0)
             {
                 levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
             }
