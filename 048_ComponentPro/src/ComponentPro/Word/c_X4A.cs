@@ -412,7 +412,7 @@ namespace ComponentPro.Word
 
 		internal override int c_CBC(byte[] c_CVM, int c_E6V)
 		{
-			// The value returned is always 0 rather than the end offset, and the count is always
+			// The value returned is the end offset, and the count is always
 			// written in the short form without the 0xFFFF marker.
 			int result = 0;
 			fontCount = (UInt16)fonts.Length;
@@ -422,6 +422,7 @@ namespace ComponentPro.Word
 			{
 				c_E6V = fonts[i].c_CBC(c_CVM, c_E6V);
 			}
+			result = c_E6V;
 			return result;
 		}
 	}
