@@ -85,10 +85,13 @@ namespace ComponentPro.Word
                     }
                     blip = new c_NAB();
                     break;
-                // An unknown blip type leaves blip unset, or keeps it from an earlier call, so the
-                // call below can fail.
+                // An unknown blip type has no reader, so its data is skipped and no image is
+                // produced.
                 default:
-                    break;
+                    blip = null;
+                    image = null;
+                    stream.Seek((int)recordHeader.c_QYB, SeekOrigin.Current);
+                    return;
             }
             image = blip.c_TYB(stream, (int)recordHeader.c_QYB, hasSecondHash);
         }
