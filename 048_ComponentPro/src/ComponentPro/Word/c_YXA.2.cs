@@ -539,7 +539,7 @@ namespace ComponentPro.Word
       if(cellFormat.TextWrap == false)
       {
         c_VGR.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "false");     
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "true");     
         c_VGR.WriteEndElement();
       }
 
