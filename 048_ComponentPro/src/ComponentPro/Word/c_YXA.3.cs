@@ -483,11 +483,11 @@ namespace ComponentPro.Word
                             headerFooterKey = key;
                     }
                 }
-                // The existence check uses c_JOY but the lookup reads c_ENY, so both dictionaries
-                // must hold the same keys for this branch to find the entry.
+                // The existence check and the lookup both use c_JOY, the dictionary the links
+                // are added to.
                 if (this.c_JOY.ContainsKey(headerFooterKey))
                 {
-                    Dictionary<string, string> links = this.c_ENY[headerFooterKey];
+                    Dictionary<string, string> links = this.c_JOY[headerFooterKey];
                     links.Add(relationId, target);
                 }
                 else
@@ -649,8 +649,8 @@ namespace ComponentPro.Word
                     // Commas are turned into points before invariant parsing, so "1,5" parses as
                     // 1.5; a value with thousands separators such as "1,234.5" then fails to
                     // parse.
-                    mergeField.Text = mergeField.Text.Replace(",", ".");
-                    double number = double.Parse(mergeField.Text, System.Globalization.CultureInfo.InvariantCulture);
+                    string numberText = mergeField.Text.Replace(",", ".");
+                    double number = double.Parse(numberText, System.Globalization.CultureInfo.InvariantCulture);
                     // Percent formats multiply by 100, so the value is divided first; e.g. 25 with
                     // "0%" prints "25%".
                     if (mergeField.NumberFormat.Contains("%"))
