@@ -84,7 +84,7 @@ namespace ComponentPro.Word
 				}
 				if (this.c_BOY.ContainsKey(key))
 				{
-					System.Collections.Generic.Dictionary<string, string> dictionary2 = this.c_JNY[key];
+					System.Collections.Generic.Dictionary<string, string> dictionary2 = this.c_BOY[key];
 					dictionary2.Add(empty, value);
 				}
 				else
