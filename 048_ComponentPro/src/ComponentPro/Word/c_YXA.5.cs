@@ -452,7 +452,15 @@ namespace ComponentPro.Word
                     request.AllowWriteStreamBuffering = true;
                     System.Net.WebResponse response = request.GetResponse();
                     Stream stream = response.GetResponseStream();
-                    image = Image.FromStream(stream);
+                    MemoryStream memory = new MemoryStream();
+                    byte[] buffer = new byte[4096];
+                    int read;
+                    while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        memory.Write(buffer, 0, read);
+                    }
+                    memory.Position = 0;
+                    image = Image.FromStream(memory);
                     response.Close();
                 }
             }
