@@ -557,8 +557,8 @@ namespace ComponentPro.Word
       if (p_Pr.c_VFX(17))
       {
         c_VGR.WriteStartElement("position", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        // The value is scaled by 20 before it is written. For example, a position of 3 becomes 60.
-        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.Position * 20));
+        // The value is written in half-points. For example, a position of 3 becomes 6.
+        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.Position * 2));
         c_VGR.WriteEndElement();
       }
 
