@@ -17,6 +17,7 @@ namespace ComponentPro.Word
         c_EWA<c_RDB, c_EWA<int, c_D4A>> textBoxBreaks;
         int mainLastPosition;
         int headerLastPosition;
+        int headerTextBoxEnd;
 
         internal c_EWA<int, c_G8A> c_QC7
         {
@@ -187,7 +188,8 @@ namespace ComponentPro.Word
         {
             documentStream = stream;
             WriteShapeAnchors(fib, mainEnd, headerEnd);
-            // Both text-box tables end at mainEnd; headerEnd is only used for the anchor tables.
+            // The main text-box table ends at mainEnd and the header text-box table at headerEnd.
+            headerTextBoxEnd = headerEnd;
             WriteTextBoxes(fib, mainEnd);
             WriteTextBoxBreaks(fib);
         }
@@ -334,7 +336,7 @@ namespace ComponentPro.Word
                 if (c_ELX != null)
                 {
                     fib.c_BD7 = (int)documentStream.Position;
-                    WriteTextBoxTable(c_ELX, lastPosition);
+                    WriteTextBoxTable(c_ELX, headerTextBoxEnd);
                     fib.c_CD7 = (int)(documentStream.Position - fib.c_BD7);
                 }
             }
