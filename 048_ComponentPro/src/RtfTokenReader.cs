@@ -150,11 +150,11 @@ internal class RtfTokenReader
     string ReadText(string token)
     {
         // In text mode a space is followed by the rest of the run from c_U60 unless the next
-        // character starts a control word.
+        // character starts a control word or is a brace.
         if (TextMode)
         {
             currentChar = reader.c_GRG();
-            if (currentChar != backslash)
+            if (currentChar != backslash && currentChar != openBrace && currentChar != closeBrace)
             {
                 token = currentChar.ToString();
                 token = token + reader.c_U60();
@@ -163,7 +163,7 @@ internal class RtfTokenReader
             }
             else
             {
-                // Returns just the space and keeps the backslash for the next call.
+                // Returns just the space and keeps the backslash or brace for the next call.
                 readNext = false;
                 pendingChar = currentChar;
                 return token;
