@@ -505,7 +505,7 @@ internal class ShapeContainer : c_A8A
 		{
 			options.c_SMG.c_JEC(new c_J8A(386, false, 32768u));
 		}
-		options.c_SMG.c_JEC(new c_J8A(447, false, 1048529u));
+		options.c_SMG.c_JEC(new c_J8A(447, false, 1048592u));
 		options.c_SMG.c_JEC(new c_J8A(511, false, 524288u));
 		options.c_SMG.c_JEC(new c_J8A(959, false, 2097184u));
 		string s = TextWatermarkName + index.ToString();
