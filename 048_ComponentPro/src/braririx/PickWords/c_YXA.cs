@@ -618,7 +618,7 @@ namespace ComponentPro.Word
                 case FieldType.FieldNumPages:
                     return "NUMPAGES ";
                 case FieldType.FieldNumWords:
-                    return "NUMWORD ";
+                    return "NUMWORDS ";
                 case FieldType.FieldPage:
                     return "PAGE ";
                 case FieldType.FieldPageRef:
@@ -709,9 +709,8 @@ namespace ComponentPro.Word
         /// number of siblings. Fields, field marks and text runs are written. Other items are
         /// passed over.
         /// </summary>
-        private void c_PC0(ParagraphItem item)
+        private void c_PC0(ParagraphItem item, int depth = 0)
         {
-            int i = 0;
             if (item == null)
             {
                 return;
@@ -719,15 +718,19 @@ namespace ComponentPro.Word
 
             if (item is WordField)
             {
-                ++i;
+                ++depth;
                 this.c_UB0(item as WordField);
             }
             else if (item is mod.FieldMark)
             {
                 this.c_QC0(item as mod.FieldMark);
-                if ((item as mod.FieldMark).Type == FieldMarkType.FieldEnd && i == 0)
+                if ((item as mod.FieldMark).Type == FieldMarkType.FieldEnd)
                 {
-                    return;
+                    if (depth == 0)
+                    {
+                        return;
+                    }
+                    --depth;
                 }
             }
             else if (item is TextRange)
@@ -738,7 +741,7 @@ namespace ComponentPro.Word
 
                 c_VGR.WriteEndElement();
             }
-            this.c_PC0(item.NextSibling as ParagraphItem);
+            this.c_PC0(item.NextSibling as ParagraphItem, depth);
         }
 
         /// <summary>
@@ -892,7 +895,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                o_body = picture.OwnerParagraph.Owner;
+                o_body = paragraph.Owner;
             }
 
             a_owner = o_body.Owner;
