@@ -99,7 +99,7 @@ internal static class c_AX {
 
 	/// <summary>
 	/// Always writes a NUL terminator; empty and null both become a single NUL. The prefix is the
-	/// character count, not the byte count.
+	/// character count for UTF-16 and the byte count for other encodings.
 	/// </summary>
 	public static int c_QKW (System.IO.Stream stream, string value, System.Text.Encoding encoding, bool pad) {
 		if (System.String.IsNullOrEmpty (value)) {
@@ -110,7 +110,7 @@ internal static class c_AX {
 		}
 		byte[] bytes = encoding.GetBytes(value);
 		int byteCount = bytes.Length;
-		int charCount = value.Length;
+		int charCount = (encoding is System.Text.UnicodeEncoding) ? value.Length : byteCount;
 		byte[] lengthBytes = System.BitConverter.GetBytes (charCount);
 		stream.Write (lengthBytes, 0, lengthBytes.Length);
 		stream.Write (bytes, 0, byteCount);
