@@ -197,10 +197,11 @@ internal class c_BWA {
 
 	/// <summary>
 	/// Adds an id 0 name table at the front when any property has a name. Called on every write, so
-	/// repeated writes insert the table again. Duplicate ids throw.
+	/// any table from an earlier write is replaced. Duplicate ids throw.
 	/// </summary>
 	private System.Collections.Generic.Dictionary<int, string> BuildDictionary() {
 		System.Collections.Generic.Dictionary<int, string> names = new System.Collections.Generic.Dictionary<int, string>();
+		m_properties.RemoveAll(delegate(c_SOLLETRO existing) { return existing.c_QZB == 0; });
 		
 		for (int i = 0, propertyCount = m_properties.Count; i < propertyCount; i++) {
 			c_SOLLETRO property = m_properties[i];
