@@ -85,10 +85,10 @@ internal partial class c_EXA
             type = xtr.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             // Nodes without a w:id, such as whitespace, end elements and the root, are passed
-            // over; the loop still advances because bIsNextNodeRead stays as it was only after a
-            // plain read.
+            // over; the loop still advances because bIsNextNodeRead is cleared before moving on.
             if (id == null || id == string.Empty)
             {
+                bIsNextNodeRead = false;
                 continue;
             }
             // Note ids 0 and 1 are the ones that may carry a type; with a non-null type this
@@ -336,10 +336,9 @@ internal partial class c_EXA
 
         string style = reader.GetAttribute("style");
 
-        // Searches forward in document order, which may leave the shape and land on imagedata
-        // belonging to a later element; the name check below only catches the case where none is
-        // found.
-        reader.ReadToFollowing("imagedata", "urn:schemas-microsoft-com:vml");
+        // Searches inside the shape only; when none is found the reader stays on the shape's end
+        // tag and the name check below returns.
+        reader.ReadToDescendant("imagedata", "urn:schemas-microsoft-com:vml");
         if (reader.LocalName != "imagedata")
             return;
 
@@ -540,6 +539,7 @@ internal partial class c_EXA
             case c_GXA.A:
                 return c_G3X(objMemory);
             case c_GXA.C:
+                objMemory.Position = 0;
                 return c_H3X(objMemory);
             case c_GXA.D:
                 // A watermark is stored on the document, not in the paragraph, so null is returned
@@ -620,8 +620,9 @@ internal partial class c_EXA
         if (reader.IsEmptyElement)
             return;
         string rootNode = reader.LocalName;
-        // Stops at the first end tag of any element, so only the nodes before it are inspected.
-        while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != rootNode)
+        reader.Read();
+        // Stops at the root's end tag, so a shape type written before the shape is passed over.
+        while (reader.LocalName != rootNode)
         {
             if (reader.NodeType == XmlNodeType.Element)
             {
