@@ -322,6 +322,11 @@ internal class c_G0A : c_X1A
         // A pass always rebuilds the page list from scratch; needsRelayout is then set by
         // OnLeafLayoutAfter during this pass.
         needsRelayout = false;
+        forcePageBreak = false;
+        balanceColumns = false;
+        sectionOffset = 0f;
+        maxColumnHeight = 0f;
+        accumulatedHeight = 0f;
         this.pages.Clear();
         pageCounter = 0;
         c_K2A.c_EB4();
@@ -1215,7 +1220,7 @@ internal class c_G0A : c_X1A
                         }
                     }
                 }
-                if (root.c_P9M is ComponentPro.Word.Picture)
+                if (node.c_P9M is ComponentPro.Word.Picture)
                 {
                     ComponentPro.Word.Picture pic = node.c_P9M as ComponentPro.Word.Picture;
                     if (pic.TextWrappingStyle != TextWrappingStyle.Inline)
