@@ -178,6 +178,7 @@ internal class c_LAB : c_OBB
                     this.buffer.Position = (long)0;
                     byte[] allBytes = new byte[this.buffer.Length];
                     this.buffer.Read(allBytes, 0, allBytes.Length);
+                    size = System.Math.Min(size, System.Math.Max(0, allBytes.Length - this.dataOffset));
                     this.rawData = new byte[size];
                     for (int index = 0; index < size; index++)
                     {
