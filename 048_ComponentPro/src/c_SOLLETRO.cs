@@ -84,7 +84,7 @@ internal class c_SOLLETRO : c_TVA, System.IComparable {
 			stream.Position += (2);
 			break;
 		case c_LU.E:
-			value = (uint)c_AX.c_UKE(stream, buffer);
+			value = (uint)c_AX.c_SKE(stream, buffer);
 			break;
 		case c_LU.F:
 			value = c_AX.c_KRR(stream, size - 4);
@@ -196,6 +196,7 @@ internal class c_SOLLETRO : c_TVA, System.IComparable {
 			// Id 0 is the name table, which has no type tag, so the tag just written is
 			// overwritten by the entry count.
 			stream.Position -= 4;
+			written -= 4;
 			written += WriteDictionary(stream, (System.Collections.Generic.Dictionary<int, string>)c_KMD);			
 		} else {
 			written += WriteValue(stream, c_KMD, c_THW);
