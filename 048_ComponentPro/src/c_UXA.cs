@@ -245,7 +245,7 @@ internal partial class c_EXA
                         c_USX.Add(id, isExternal);
                     }
                 }
-            } while (reader.LocalName != "Relationships");
+            } while (reader.LocalName != "Relationships" && !reader.EOF);
         }
 
         private void c_G6Z(XmlReader reader, Background background)
@@ -287,7 +287,7 @@ internal partial class c_EXA
 
             // Any type starting with "gradient" goes to the gradient reader, whatever follows the
             // prefix.
-            if (bgType.StartsWith("gradient"))
+            if (bgType != null && bgType.StartsWith("gradient"))
             {
                 c_K5X(pictureBgReader, c_U7Q.Background);
                 return;
