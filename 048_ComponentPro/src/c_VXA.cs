@@ -81,6 +81,7 @@ internal partial class c_VXA
 	private void WriteEndnoteProperties(Section section)
 	{
 		c_FGR.WriteStartElement("endnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		WriteEndnotePosition();
 		WriteNumberFormat(section, isFootnote: false);
 		WriteValueElement("numStart", section.Document.InitialEndnoteNumber.ToString());
 		// Endnotes can only restart per section, so no eachPage value is written for them.
@@ -424,6 +425,11 @@ internal partial class c_VXA
 				// as "Heading", "Heading_0" and "Heading_1". The count for the original name rises
 				// with each repeat.
 				string text = style.Name + "_" + dictionary[style.Name].ToString();
+				while (dictionary.ContainsKey(text))
+				{
+					dictionary[name]++;
+					text = name + "_" + dictionary[name].ToString();
+				}
 				style.c_CE0(text);
 				dictionary[name]++;
 			}
