@@ -548,9 +548,9 @@ internal class c_X2A : c_T2A {
                                         rect.Width = c_KE5.c_MA5.Right - c_V2A.c_KB4[i].Right;
 
                                         if (rect.Width < WrapTolerance) {
+                                            rect.Height = rect.Height - (c_V2A.c_KB4[i].Bottom - rect.Y);
                                             rect.Y = c_V2A.c_KB4[i].Bottom;
                                             rect.Width = c_KE5.c_KA5.Width;
-                                            rect.Height = rect.Height - (c_V2A.c_KB4[i].Bottom - rect.Y);
                                             c_SE5(rect);
                                             continue;
                                         }
@@ -583,6 +583,8 @@ internal class c_X2A : c_T2A {
                                         continue;
                                     }
                                     else {
+                                        rect.X = c_V2A.c_KB4[i].Right;
+                                        c_SE5(rect);
                                         continue;
                                     }
                                 }
@@ -680,7 +682,9 @@ internal class c_X2A : c_T2A {
                     copy.Text = rest;
                     range.Text = "\t";
                 }
-                paragraph.Items.Insert(position + 1, copy);
+                if (tabIndex > 0 || rest != string.Empty) {
+                    paragraph.Items.Insert(position + 1, copy);
+                }
             }
             return;
         }
