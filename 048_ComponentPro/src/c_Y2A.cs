@@ -372,9 +372,9 @@ internal class c_Y2A : c_T2A
 			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.c_P9M.c_N2A.c_GDY.c_P5L + cell.c_P9M.c_N2A.c_GDY.c_O5L);
 			// The last row has no row below to continue the merge, so its cells always count as
 			// ending it.
-			if (c_GK5 != c_EK5.c_ZM2 - 1)
+			if (c_GK5 != c_EK5.c_ZM2 - 1 && i < table.Rows[c_GK5 + 1].Cells.Count)
 			{
-				cellContinued = (c_EK5.c_HL2(c_GK5, i).c_N2A as c_FZA).c_L3S;
+				cellContinued = (c_EK5.c_HL2(c_GK5 + 1, i).c_N2A as c_FZA).c_L3S;
 			}
 			// The row that closes a vertical merge grows to hold whatever merged height is still
 			// pending.
@@ -391,9 +391,10 @@ internal class c_Y2A : c_T2A
 		}
 		// Unless c_WD5 is set, the largest vertical cell padding in the row is added to the row
 		// height.
+		double rowHeight = rowFormat.c_BSH;
 		if (!rowFormat.c_WD5)
 		{
-			rowFormat.c_BSH += (float)maxVerticalPadding;
+			rowHeight += (float)maxVerticalPadding;
 		}
 		rowBounds.Width = c_KE5.c_MA5.Width;
 		// With c_WD5 and a positive height the row takes exactly that height; otherwise, outside
@@ -404,7 +405,7 @@ internal class c_Y2A : c_T2A
 		}
 		else if (!layoutHeader && !rowFormat.c_XD5)
 		{
-			rowBounds.Height = (float)Math.Max(rowBounds.Height, rowFormat.c_BSH);
+			rowBounds.Height = (float)Math.Max(rowBounds.Height, rowHeight);
 		}
 		rowLayout.c_XON = rowBounds;
 	}
@@ -616,7 +617,7 @@ internal class c_Y2A : c_T2A
 				{
 					if (isContinuedTable && !isHeader)
 					{
-						if (content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
+						if (content.c_MJ2.Count != 0 && content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
 						{
 							c_H2A firstLine = content.c_MJ2[0];
 							RectangleF contentBounds = content.c_XON;
@@ -961,7 +962,7 @@ internal class c_Y2A : c_T2A
 					float shrink = Convert.ToSingle(tableWidth - (offset + width));
 					if (width > shrink)
 					{
-						width -= shrink;
+						width += shrink;
 					}
 				}
 			}
