@@ -209,7 +209,7 @@ internal partial class c_YXA
             // own paragraphs, and items that c_PQY accepts as page-number paragraphs are left out.
             if (header.c_FTD.Count > 0)
             {
-                if (header.c_FTD.Count > 1 || ((header.c_FTD[0] is Paragraph) && (header.c_FTD[0] as Paragraph).Items.Count > 0))
+                if (header.c_FTD.Count > 1 || !(header.c_FTD[0] is Paragraph) || (header.c_FTD[0] as Paragraph).Items.Count > 0)
                 {
                     foreach (BodyItem item in header.c_FTD)
                     {
@@ -808,9 +808,9 @@ internal partial class c_YXA
             if (properties.TotalEditingTime != TimeSpan.MinValue)
             {
                 c_VGR.WriteStartElement("TotalTime");
-                // TotalMinutes is a double formatted with the current culture. For example, 90
-                // seconds is written as 1.5.
-                c_VGR.WriteString(properties.TotalEditingTime.TotalMinutes.ToString());
+                // TotalMinutes is truncated to whole minutes and written culture-invariantly. For
+                // example, 90 seconds is written as 1.
+                c_VGR.WriteString(XmlConvert.ToString((int)properties.TotalEditingTime.TotalMinutes));
                 c_VGR.WriteEndElement();
             }
             if (properties.PageCount != int.MinValue)
