@@ -596,8 +596,7 @@ namespace CP.Word
         /// <param name="result">Field result</param>
         public void c_PQ8(string fieldCode, string result)
         {
-            // A null result starts the field without a separator. c_CXW is still called with the
-            // null result.
+            // A null result starts the field without a separator, and no result text is written.
             if ((result != null))
             {
                 c_OXW(fieldCode, true);
@@ -606,7 +605,8 @@ namespace CP.Word
             {
                 c_OXW(fieldCode, false);
             }
-            this.c_CXW(result);
+            if (result != null)
+                this.c_CXW(result);
             this.c_QXW();
         }
 
@@ -676,7 +676,8 @@ namespace CP.Word
         /// </summary>
         public void c_O0W(Picture picture)
         {
-            c_O0W(picture, picture.c_XYA.c_PYL, picture.c_XYA.c_VQH);
+            if (picture.c_XYA != null)
+                c_O0W(picture, picture.c_XYA.c_PYL, picture.c_XYA.c_VQH);
         }
 
         /// <summary>
