@@ -67,7 +67,7 @@ class ChartDataStreamInfo
         }
         // A sentinel end offset lets the last sub-stream's length be computed like the others as
         // nextOffset minus its own offset.
-        offsets.Add((int)stream.Length);
+        offsets.Add(_length);
 
         // read sub stream         
         System.Collections.Generic.Dictionary<int, string> names = null;
@@ -213,6 +213,7 @@ class ChartDataStreamInfo
         c_SOLLETRO s = new c_SOLLETRO(1);
         s.c_THW = c_LU.D;
         s.c_GBC = (names.Count == 0 ? (short)1251 : (short)(-535));
+        _subStreams.Insert(names.Count > 0 ? 1 : 0, s);
 
         int TCount = _subStreams.Count;
         c_AX.c_KRC(stream, TCount);
@@ -237,6 +238,7 @@ class ChartDataStreamInfo
             c_AX.c_KRC(stream, _subStreams[index].c_QZB);
             c_AX.c_KRC(stream, pos);
         }
+        _subStreams.RemoveRange(0, names.Count > 0 ? 2 : 1);
 
         // The total length is only known after all sub-streams are written, so it is patched over
         // the leading placeholder.
