@@ -443,12 +443,12 @@ namespace ComponentPro.IO.CompoundFile
 
         internal long GetSectorOffset(int sector)
         {
-            return (sector << sectorShift) + HeaderSize;
+            return ((long)sector << sectorShift) + HeaderSize;
         }
 
         internal long GetSectorOffset(int sector, int offset)
         {
-            return (sector << sectorShift) + offset;
+            return ((long)sector << sectorShift) + offset;
         }
 
         private static readonly byte[] ExpectedSignature = new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 };
