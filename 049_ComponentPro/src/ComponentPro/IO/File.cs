@@ -159,7 +159,9 @@ namespace ComponentPro.IO
             }
             else
             {
-                readCount = c_FBW.c_AYD(c_ZX, _position, buffer, count);
+                byte[] temp = new byte[count];
+                readCount = c_FBW.c_AYD(c_ZX, _position, temp, count);
+                Buffer.BlockCopy(temp, 0, buffer, offset, readCount);
             }
             _position += readCount;
             return readCount;
