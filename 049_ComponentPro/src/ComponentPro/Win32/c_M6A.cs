@@ -73,6 +73,7 @@ namespace ComponentPro.Win32
 		{
 			stc = arrData[iOffset];
 			iOffset++;
+			grpPrl.c_MN6.c_ZCC(arrData, iOffset);
 		} // end of ZCC
 
 		#endregion
