@@ -108,8 +108,8 @@ namespace ComponentPro.Win32
 			// write the c_ExtendedUsed.
 			arrData[iOffset] = extendedUsed;
 
-			// Returns the offset just past the record, not its size: starting at 100 gives 612.
-			return iOffset = iOffset + 1;
+			// Returns the size of the record, whatever the starting offset.
+			return c_OT5;
 		} // end of CBC
 
 		#endregion
