@@ -74,11 +74,12 @@ namespace ComponentPro.Word
 
 
     /// <summary>
-    /// No InterfaceType attribute, so the interop default applies here, unlike the neighbouring
+    /// IUnknown-based, like the neighbouring
     /// contracts.
     /// </summary>
     [Guid("0000013b-0000-0000-c000-000000000046")]
     [CLSCompliant(false)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IComEnumStatPropSetStg
     {
         void Next(uint count, out ComStatPropSetStg element, out uint fetched);
@@ -97,19 +98,30 @@ namespace ComponentPro.Word
         /// <summary>
         /// bytesRead may be less than count; zero marks end of stream.
         /// </summary>
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Read([MarshalAs(UnmanagedType.LPArray)] byte[] buffer, uint count, ref uint bytesRead);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Write([MarshalAs(UnmanagedType.LPArray)] byte[] buffer, uint count, ref uint bytesWritten);
         /// <summary>
         /// SeekOrigin values 0, 1 and 2 match the native seek origins, so they pass unconverted.
         /// </summary>
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Seek(long offset, System.IO.SeekOrigin origin, out long newPosition);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int SetSize(ulong newSize);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int CopyTo(IComStream target, ulong count, ref ulong bytesRead, ref ulong bytesWritten);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Commit(uint commitFlags);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Revert();
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int LockRegion(ulong offset, ulong count, uint lockType);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int UnlockRegion(ulong offset, ulong count, uint lockType);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Stat(ref ComStatStg stat, uint statFlag);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Clone(ref IComStream clone);
     }
 
@@ -122,9 +134,13 @@ namespace ComponentPro.Word
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     interface IComEnumStatStg
     {
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Next(uint count, ref ComStatStg elements, ref uint fetched);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Skip(uint count);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Reset();
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Clone(ref IComEnumStatStg clone);
     }
     [CLSCompliant(false)]
@@ -135,12 +151,19 @@ namespace ComponentPro.Word
         /// <summary>
         /// Offsets are absolute from the start of the byte array; no stream position is kept.
         /// </summary>
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int ReadAt(ulong offset, [MarshalAs(UnmanagedType.LPArray)] byte[] buffer, uint count, out uint bytesRead);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int WriteAt(ulong offset, [MarshalAs(UnmanagedType.LPArray)] byte[] buffer, uint count, out uint bytesWritten);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Flush();
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int SetSize(ulong count);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int LockRegion(ulong offset, ulong count, uint lockType);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int UnlockRegion(ulong offset, ulong count, uint lockType);
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Stat(out ComStatStg stat, uint statFlag);
     }
 
