@@ -68,7 +68,8 @@ namespace ComponentPro.Word
                 {
                     // LoadPicture stores the decoded image in picture, so later reads skip
                     // decoding.
-                    return LoadPicture().c_KZ1;
+                    c_XYA loaded = LoadPicture();
+                    return loaded == null ? null : loaded.c_KZ1;
                 }
                 return picture.c_KZ1;
             }
