@@ -421,6 +421,7 @@ namespace ComponentPro.Word
 			ChildNodes.CloneTo(body.m_Items);
 			body.m_paragraphs = new ParagraphCollection(body.m_Items);
 			body.m_tables = new TableCollection(body.m_Items);
+			body.m_formFields = null;
 
 			return body;
 		}
