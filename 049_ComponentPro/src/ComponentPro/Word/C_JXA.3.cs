@@ -550,13 +550,17 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes the siblings after a hyperlink field into the hyperlink element. fieldCount is a
-        /// local reset on every call, so the stop test sees 0 whenever a FieldEnd is reached, and
-        /// the walk ends at the first FieldEnd.
+        /// Writes the siblings after a hyperlink field into the hyperlink element. fieldCount is
+        /// carried through the walk to count nested fields, so the walk ends at the FieldEnd that
+        /// closes the hyperlink.
         /// </summary>
         private void c_M0Y(ParagraphItem item)
         {
-            int fieldCount = 0;
+            c_M0Y(item, 0);
+        }
+
+        private void c_M0Y(ParagraphItem item, int fieldCount)
+        {
             if (item == null)
                 return;
 
@@ -568,8 +572,12 @@ namespace ComponentPro.Word
             else if (item is FieldMark)
             {
                 c_XXY(item as FieldMark);
-                if (((item as FieldMark).Type == FieldMarkType.FieldEnd) && fieldCount == 0)
-                    return;
+                if ((item as FieldMark).Type == FieldMarkType.FieldEnd)
+                {
+                    if (fieldCount == 0)
+                        return;
+                    fieldCount--;
+                }
             }
             else if (item is TextRange)
             {
@@ -580,7 +588,7 @@ namespace ComponentPro.Word
                 c_VGR.WriteEndElement();
             }
 
-            c_M0Y(item.NextSibling as ParagraphItem);
+            c_M0Y(item.NextSibling as ParagraphItem, fieldCount);
         }
 
         private void c_K0Y(WordField field)
@@ -864,9 +872,10 @@ namespace ComponentPro.Word
 
                         c_VGR.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
 
-                        // Attributes are copied only for footnote and endnote elements. Attributes
-                        // on every other element are skipped, so those elements come out bare.
-                        if (reader.LocalName == "footnote" || reader.LocalName == "endnote")
+                        // Attributes are copied for every element. The id is replaced only on
+                        // footnote and endnote elements.
+                        bool isNote = reader.LocalName == "footnote" || reader.LocalName == "endnote";
+                        if (reader.HasAttributes)
                         {
                             for (int attributeIndex = 0; attributeIndex < reader.AttributeCount; attributeIndex++)
                             {
@@ -878,7 +887,9 @@ namespace ComponentPro.Word
                                         // The id attribute is swapped for the new id, so a copied
                                         // note lines up with the reference written for it. An
                                         // empty id is dropped rather than written.
-                                        if (reader.Value != null && reader.Value.Length > 0)
+                                        if (!isNote)
+                                            c_VGR.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
+                                        else if (reader.Value != null && reader.Value.Length > 0)
                                             c_VGR.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, id);
                                         break;
                                     default:
@@ -886,6 +897,7 @@ namespace ComponentPro.Word
                                         break;
                                 }
                             }
+                            reader.MoveToElement();
                         }
 
                         // An empty element has no EndElement node in the reader, so it is closed
