@@ -486,13 +486,14 @@ namespace ComponentPro.Word
             c_KRC(stream, right);
             c_KRC(stream, bottom);
             // This undoes the mapping done in Read. When belowText is set, a Behind style is
-            // stored as InFrontOfText with the below-text bit. This changes the object's own
-            // WrappingStyle, not only the bytes written.
+            // stored as InFrontOfText with the below-text bit. This changes the
+            // WrappingStyle only in the bytes written, not on the object itself.
+            int storedWrappingStyle = wrappingStyle;
             if (WrappingStyle == TextWrappingStyle.Behind)
             {
                 if (belowText)
                 {
-                    WrappingStyle = TextWrappingStyle.InFrontOfText;
+                    storedWrappingStyle = (int)TextWrappingStyle.InFrontOfText;
                 }
             }
             int flags = 0;
@@ -502,7 +503,7 @@ namespace ComponentPro.Word
             // Each value is shifted without being masked. A value wider than its field would spill
             // into the neighbouring bits, so each must fit its width: 2 bits for each origin, 4
             // bits for each wrapping value.
-            flags |= wrappingStyle << 5;
+            flags |= storedWrappingStyle << 5;
             flags |= wrappingType << 9;
             flags |= rcaSimple ? (1 << 13) : 0;
             flags |= belowText ? (1 << 14) : 0;
