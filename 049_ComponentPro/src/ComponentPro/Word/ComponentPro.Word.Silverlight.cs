@@ -70,7 +70,7 @@ namespace ComponentPro.Word
             List<float> grids = cell.OwnerRow.c_APW.c_QXA;
 
             // 获取表格宽度
-            float width = grids[grids.Count - 1];
+            float width = grids[grids.Count - 1] / 20f;
 
             // 按表格的百分比宽度换算
             width = width * cell.OwnerRow.c_APW.c_BVX.c_OZE.c_JWX / 100f;
@@ -869,9 +869,9 @@ namespace ComponentPro.Word
         /// <param name="inGridChange"></param>
         private void c_EVX(XmlReader reader, Table table, bool inGridChange)
         {
-            // Only a tblGrid element is accepted here. The nested tblGridChange is entered through
+            // Only a tblGrid or tblGridChange element is accepted here. The nested tblGridChange is entered through
             // the recursive call with inGridChange set.
-            if (reader.LocalName != "tblGrid" || reader.LocalName == "tblGridChange")
+            if (reader.LocalName != "tblGrid" && reader.LocalName != "tblGridChange")
                 throw new XmlException("table grid");
 
             string label = reader.LocalName;
@@ -879,6 +879,9 @@ namespace ComponentPro.Word
 
             // A grid change fills c_OYX, so the grid actually in force, c_QXA, is not disturbed.
             List<float> grids = inGridChange ? table.c_OYX : table.c_QXA;
+            // The grid change's running sums start at 0, as c_QXA's do.
+            if (inGridChange && grids.Count == 0)
+                grids.Add(0);
 
             reader.Read();
             c_AUX(reader);
