@@ -367,11 +367,11 @@ namespace ComponentPro.Word.Deserialization
             }
 
             // A view type of 1 and a zoom of 0 or 100 are the defaults, so they are not written.
-            if ( state.c_Q5W.c_Y5W != 1 )
+            if ( state.c_Q5W != null && state.c_Q5W.c_Y5W != 1 )
                 c_Q9W.ViewSetup.DocumentViewType = ( DocumentLayout ) state.c_Q5W.c_Y5W;
-            if ( state.c_Q5W.c_Z5W != 0 )
+            if ( state.c_Q5W != null && state.c_Q5W.c_Z5W != 0 )
                 c_Q9W.ViewSetup.ZoomType = ( ZoomType ) state.c_Q5W.c_Z5W;
-            if ( state.c_Q5W.c_A6W != 0 && state.c_Q5W.c_A6W != 100 )
+            if ( state.c_Q5W != null && state.c_Q5W.c_A6W != 0 && state.c_Q5W.c_A6W != 100 )
                 c_Q9W.ViewSetup.ZoomPercent = state.c_Q5W.c_A6W;
 
             c_Q9W.c_U5W = state.c_U5W;
@@ -657,7 +657,7 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, state.c_WJX,
                             comment.Format.c_WJX );
 
-                        SplitTextRange( paragraph, state.c_WJX,
+                        SplitTextRange( paragraph, comment.Format.c_WJX,
                             comment.Format.c_FCC );
 
                         comment.CommentedItems.Add( paragraph.c_ZEX.PreviousSibling as ParagraphItem );
