@@ -1014,9 +1014,10 @@ namespace ComponentPro.Word
 			if (font == null || value == null)
 				return null;
 
-			// Every "F0" in the value is removed before parsing, so "F0A5" becomes "A5". The
-			// remainder must fit in a byte, or byte.Parse throws.
-			value = value.Replace("F0", string.Empty);
+			// A leading "F0" is removed before parsing, so "F0A5" becomes "A5" and "F0F0" becomes
+			// "F0". The remainder must fit in a byte, or byte.Parse throws.
+			if (value.Length > 2 && value.StartsWith("F0", StringComparison.OrdinalIgnoreCase))
+				value = value.Substring(2);
 			byte code = byte.Parse(value, NumberStyles.HexNumber
 				| NumberStyles.AllowLeadingWhite
 				| NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture);
