@@ -929,7 +929,7 @@ namespace ComponentPro.Word
             {
                 OOXMLPackaging.BookmarkStartIDs.Add(cm.Id);
                 commentID = this.GenerateID().ToString();
-                this.m_dicMainDocPictures.Add(cm.Id, commentID);
+                this.m_dicCustomBookmarkIDs.Add(cm.Id, commentID);
                 this.WriteCommentRangeStart(commentID);
                 return;
             }
