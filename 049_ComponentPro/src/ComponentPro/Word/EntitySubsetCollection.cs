@@ -165,7 +165,7 @@ namespace ComponentPro.Word
 		{
 			//Calc real index in Body
 			int realIndexInBody = this.GetRealIndex(bodyItemIndex);
-			this.innerCollection.Insert(bodyItemIndex, entity);
+			this.innerCollection.Insert(realIndexInBody < 0 ? this.innerCollection.Count : realIndexInBody, entity);
 			realIndexInBody++;
 
 			return realIndexInBody;
