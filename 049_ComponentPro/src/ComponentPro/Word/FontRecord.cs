@@ -51,7 +51,7 @@ namespace ComponentPro.Word
 			{
 				if (IsTrueType != value)
 				{
-					_header.Flags = (byte)BinaryRecord.SetFlag(_header.Flags, TrueTypeSetMask, value);
+					_header.Flags = (byte)BinaryRecord.SetFlag(_header.Flags, TrueTypeGetMask, value);
 				}
 
 			}
@@ -125,6 +125,8 @@ namespace ComponentPro.Word
 			set
 			{
 				_alternateName = value;
+				var encoding = System.Text.Encoding.Unicode;
+				_header.LengthMinusOne = (byte)(_header.Size + encoding.GetByteCount(_fontName) + 1 + (string.IsNullOrEmpty(value) ? 0 : encoding.GetByteCount(value) + 2));
 			}
 		}
 
@@ -144,10 +146,10 @@ namespace ComponentPro.Word
 			base.Read(sourceData, offset, length);
 			offset += headerSize;
 			int nameLength = Size - headerSize;
-			// Longer names are cut to 65 bytes before decoding, so the rest of the record is not
-			// read.
-			if (nameLength > MaxNameLength)
-				nameLength = MaxNameLength;
+			// Longer names are cut to 65 characters plus separator and terminator before decoding,
+			// so the rest of the record is not read.
+			if (nameLength > (MaxNameLength + 2) * 2)
+				nameLength = (MaxNameLength + 2) * 2;
 			// At least the two-byte terminator must be present, and the name must lie inside the
 			// buffer.
 			if (nameLength < 2 || nameLength > sourceData.Length - offset)
@@ -175,16 +177,16 @@ namespace ComponentPro.Word
 		internal override int Write(byte[] data, int offset)
 		{
 			int startOffset = offset;
-			// Joining the names here changes _fontName itself, so a second Write on the same
-			// record appends the alternate again.
+			// The names are joined into a local copy, so _fontName keeps only the main name.
+			string fullName = _fontName;
 			if (AlternateName != string.Empty)
 			{
 				_header.AlternateNameOffset = (byte)(_fontName.Length + 1);
-				_fontName = _fontName + '\0' + AlternateName;
+				fullName = _fontName + '\0' + AlternateName;
 			}
 			base.Write(data, offset);
 			offset += _header.Size;
-			BinaryRecord.WriteUnicodeString(data, _fontName, ref offset);
+			BinaryRecord.WriteUnicodeString(data, fullName, ref offset);
 			data[offset++] = 0;
 			data[offset++] = 0;
 
