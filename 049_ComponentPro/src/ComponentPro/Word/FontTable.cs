@@ -97,7 +97,7 @@ namespace ComponentPro.Word
 			for (int i = 0; i < _fonts.Length; i++)
 				offset = _fonts[i].Write(data, offset);
 
-			return result;
+			return offset;
 		}
 	}
 }
