@@ -98,7 +98,7 @@ namespace ComponentPro.Word
         {
             this.InnerList.Remove(field);
 
-            if (this.formFieldsByName.ContainsKey(field.Name))
+            if (this.formFieldsByName.ContainsKey(field.Name) && this.formFieldsByName[field.Name] == field)
             {
                 this.formFieldsByName.Remove(field.Name);
             }
