@@ -414,7 +414,7 @@ namespace ComponentPro.Word
         /// </summary>		
         protected int GetBaseKey(int key)
         {
-            return key - ((int)this.parentKey << (int)this.offset);
+            return key - ((int)this.parentKey << (int)this.offset) - this.GetOwnerHeader();
         }
 
 
@@ -427,9 +427,10 @@ namespace ComponentPro.Word
             if (key > (int)MaxKey)
                 throw new System.ArgumentOutOfRangeException("key");
 
-            // Places parentKey above the key's bits. Top level (parentKey 0, offset 0): key 3
-            // stays 3. Nested with parentKey 5 at offset 8: key 3 becomes 3 + (5 << 8) = 1283.
-            return key + ((int)this.parentKey << (int)this.offset);
+            // Places parentKey, and each owner's parentKey, above the key's bits. Top level
+            // (parentKey 0, offset 0): key 3 stays 3. Nested with parentKey 5 at offset 8: key 3
+            // becomes 3 + (5 << 8) = 1283.
+            return key + ((int)this.parentKey << (int)this.offset) + this.GetOwnerHeader();
         }
 
 
@@ -463,6 +464,14 @@ namespace ComponentPro.Word
         #endregion
 
         #region private methods
+        private int GetOwnerHeader()
+        {
+            int header = 0;
+            for (FormatBase owner = this.ownerFormat; owner != null; owner = owner.ownerFormat)
+                header += (int)owner.parentKey << (int)owner.offset;
+            return header;
+        }
+
         private void MarkNotDefault()
 		{
 			isDefault = false;	
