@@ -71,7 +71,7 @@ namespace ComponentPro.Word
             // expects the header.
             if (!withoutHeader)
             {
-                header = BitConverter.ToUInt16(c_CVM, 0);
+                header = BitConverter.ToUInt16(c_CVM, c_E6V);
                 c_E6V += 2;
                 c_PXN -= 2;
             }
