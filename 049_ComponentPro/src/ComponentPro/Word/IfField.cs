@@ -129,7 +129,7 @@ namespace ComponentPro.Word
             // Switches follow the first backslash; only the text before it is the expression.
             string[] pFields = fieldCode.Split(new char[] { '\\' });
             ParseFieldFormat(pFields);
-            c_P2W = pFields[0].Replace("IF", string.Empty);           
+            c_P2W = new Regex("IF").Replace(pFields[0], string.Empty, 1);
         }
 
         private void EnsureParsed()
@@ -150,7 +150,7 @@ namespace ComponentPro.Word
             comparisonOperator = pMatch.Groups[0].Value;
             // With no operator found, Index is 0 and the left operand becomes empty.
             int pStart = pMatch.Index;
-            leftOperandText = c_P2W.Substring(0, pStart).Replace("IF", string.Empty);
+            leftOperandText = c_P2W.Substring(0, pStart);
             pStart += comparisonOperator.Length;
             string pField = c_P2W.Substring(pStart, c_P2W.Length - pStart);
             MatchCollection pMatches = QuotedTextRegex.Matches(pField);
@@ -220,6 +220,7 @@ namespace ComponentPro.Word
             pd.rightOperand = null;
             pd.trueResult = null;
             pd.falseResult = null;
+            pd.mergeFields = null;
             return pd;
         }
     }
