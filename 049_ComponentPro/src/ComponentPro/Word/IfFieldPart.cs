@@ -63,7 +63,7 @@ namespace ComponentPro.Word
             // Text stays null here until a value is assigned, so UpdateFieldCode keeps this part's
             // raw code.
             Match msMatch = MergeFieldRegex.Match(code);
-            if (msMatch.Groups.Count > 1)
+            if (msMatch.Success)
             {
                 mergeFieldName = msMatch.Groups[1].Value;
                 isMergeField = true;
