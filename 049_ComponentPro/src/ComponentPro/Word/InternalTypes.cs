@@ -56,7 +56,7 @@ namespace ComponentPro.Word
         /// Every member has an explicit value, so adding or moving one anywhere changes no other
         /// member's number; member order follows neither name nor value.
         /// </summary>
-        Afrikaans = 1072,
+        Afrikaans = 1078,
         Albanian = 1052,
         Amharic = 1118,
         Alsatian = 1156,
