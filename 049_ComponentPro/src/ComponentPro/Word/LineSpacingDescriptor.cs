@@ -25,6 +25,7 @@ namespace ComponentPro.Word
 				// 240 under Exactly stores -240.
 				switch (Rule)
 				{
+					case LineSpacingRule.Multiple:
 					case LineSpacingRule.AtLeast: _height = value; break;
 					case LineSpacingRule.Exactly: _height = ((Int16)(-value)); break;
 					default: throw new Exception("Trying to set unsupported line spacing rule.");
