@@ -52,7 +52,11 @@ namespace ComponentPro.Word
                 abstractLists.Add(new c_X4A(stream));
 
             foreach (c_X4A abstractList in abstractLists)
+            {
                 abstractList.c_AM6(stream);
+                if (abstractList.c_E63 >= nextListId)
+                    nextListId = abstractList.c_E63 + 1;
+            }
         }
 
         internal void ReadLists(c_DDB fib, Stream stream)
@@ -175,9 +179,15 @@ namespace ComponentPro.Word
         /// </summary>
         internal ListTable Clone()
         {
-            // MemberwiseClone copies field references, so the clone shares both list collections
-            // with this table.
+            // MemberwiseClone copies field references, so both list collections are rebuilt for
+            // the clone.
             ListTable cloneList = MemberwiseClone() as ListTable;
+            cloneList.abstractLists = new c_B5A();
+            foreach (c_X4A abstractList in abstractLists)
+                cloneList.abstractLists.Add(abstractList);
+            cloneList.lists = new c_A5A();
+            foreach (c_Y4A list in lists)
+                cloneList.lists.Add(list);
             
             return cloneList;
         }
