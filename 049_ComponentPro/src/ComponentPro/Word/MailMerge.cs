@@ -563,9 +563,9 @@ namespace ComponentPro.Word
 					case NodeType.Paragraph:
 						Paragraph templatePara = eachBodyItem as Paragraph;
 
-						// A start offset inside a paragraph applies only when i is 0. For any
-						// other first index, the whole paragraph is scanned.
-						int firstItemIndex = (i == 0) ? paragraphItemStartIndex
+						// A start offset inside a paragraph applies only to the first item of the
+						// range. Later paragraphs are scanned whole.
+						int firstItemIndex = (i == itemStartIndex) ? paragraphItemStartIndex
 							: 0;
 						// A paragraphItemEndIndex of -1 means "to the end of the last paragraph".
 						int lastItemIndex = (i == end) && (paragraphItemEndIndex > -1) ? paragraphItemEndIndex
@@ -675,11 +675,11 @@ namespace ComponentPro.Word
 					case NodeType.Table:
 						Table table = eachBodyItem as Table;
 
-						for (int rowIndex = 0, rowCount = table.Rows.Count; rowIndex < rowCount; rowIndex++)
+						for (int rowIndex = 0; rowIndex < table.Rows.Count; )
 						{
 							// Each row is merged one at a time, so nested table groups are
 							// resolved per row.
-							this.MergeTableRows(table, rowIndex, 1, commandArg);
+							rowIndex += this.MergeTableRows(table, rowIndex, 1, commandArg);
 						}
 						break;
 				}
@@ -2028,6 +2028,7 @@ namespace ComponentPro.Word
 							// Rows inserted while the group was repeated push the scan's last row
 							// down. Without this adjustment, rows near the end would be skipped.
 							lastRowIndex += table.Rows.Count - rowCount;
+							rowCount = table.Rows.Count;
 
 							// Scanning resumes from the selection start. The for loop then
 							// advances one row past it.
