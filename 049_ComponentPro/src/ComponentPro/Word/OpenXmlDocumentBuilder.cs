@@ -140,7 +140,9 @@ namespace ComponentPro.Word
 		{
 			// Every node up to the closing docVars tag is visited; nodes without both attributes
 			// add nothing. A repeated name makes Dictionary.Add throw. An empty docVars element
-			// has no end tag, so this loop relies on reaching one.
+			// has no end tag, so it is left without reading.
+			if (tr.IsEmptyElement)
+				return;
 			tr.Read();
 			do
 			{
