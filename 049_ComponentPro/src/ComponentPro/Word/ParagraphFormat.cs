@@ -345,6 +345,8 @@ namespace ComponentPro.Word {
 			if(copySprmsOnWrite && c_VT2!=null){
 				c_VT2=c_VT2.c_HBC();
 				copySprmsOnWrite=false;
+				if(paraProps!=null)
+					paraProps.c_K5A.c_NY2=c_VT2;
 			}
 			EnsureParaProps();
 			this.SetPropUpdateFlag(key);
@@ -676,7 +678,7 @@ namespace ComponentPro.Word {
 				return false;
 			}
 			c_Y5A sprm=c_VT2[num];
-			return false;
+			return sprm!=null;
 		}
 
 		/// <summary>
