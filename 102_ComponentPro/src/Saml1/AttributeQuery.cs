@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace ComponentPro.Saml1 {
 	/// <summary>
-	/// Represents the saml:AttributeQuery element.
+	/// Represents the samlp:AttributeQuery element.
 	/// </summary>
 	public class AttributeQuery : SubjectQuery
 	{
@@ -57,7 +57,7 @@ namespace ComponentPro.Saml1 {
 			if(xmlElement==null)
 				throw new ArgumentNullException("xmlElement");
 			return xmlElement.LocalName.Equals( "AttributeQuery" )
-				&& xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:assertion");
+				&& xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:protocol");
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace ComponentPro.Saml1 {
 		{
 			if(xmlDocument == null)
 				throw new ArgumentNullException("xmlDocument");
-			XmlElement element = xmlDocument.CreateElement( "saml", "AttributeQuery", "urn:oasis:names:tc:SAML:1.0:assertion");
+			XmlElement element = xmlDocument.CreateElement( "samlp", "AttributeQuery", "urn:oasis:names:tc:SAML:1.0:protocol");
 			// The base returns the subject element itself, so it becomes the first child, ahead of
 			// the designators.
 			element.AppendChild( base.GetXml(xmlDocument) );
