@@ -161,14 +161,14 @@ namespace ComponentPro.Saml2
 
 			// The skew widens both ends. For example, with a 2-minute skew and a window of 10:00
 			// to 10:05, the accepted range is 09:58 to 10:07.
-			if (now < notBefore - clockSkew)
+			if (now + clockSkew < notBefore)
 			{
 				SamlTrace.Log(LogLevel.Verbose, "The current UTC date/time is {0}. The clock skew is {1}. The NotBefore date/time is {2}. The NotBefore date/time with skew is {3}.",
 					now, clockSkew, notBefore, notBefore - clockSkew);
 				return false;
 			}
 
-			if (now >= notOnOrAfter + clockSkew)
+			if (now - clockSkew >= notOnOrAfter)
 			{
 				SamlTrace.Log(LogLevel.Verbose, "The current UTC date/time is {0}. The clock skew is {1}. The NotOnOrAfter date/time is {2}. The NotOnOrAfter date/time with skew is {3}.",
 					now, clockSkew, notOnOrAfter, notOnOrAfter + clockSkew);
