@@ -285,9 +285,9 @@ namespace ComponentPro.Saml2
 			// EncryptedData must be a direct child. Only the first match is kept, and the field is
 			// null when none is present.
 			this.encryptedData = (XmlElement)xmlElement.SelectSingleNode("*[local-name(.) = 'EncryptedData' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
-			// Keys are searched in all descendants, so EncryptedKey elements nested inside
-			// EncryptedData's KeyInfo are included as well as sibling keys.
-			this.encryptedKeys = xmlElement.SelectNodes("descendant-or-self::*[local-name(.) = 'EncryptedKey' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
+			// Only direct child keys are taken; keys nested inside EncryptedData's KeyInfo stay
+			// within it and are written out with it by UpdateXml.
+			this.encryptedKeys = xmlElement.SelectNodes("*[local-name(.) = 'EncryptedKey' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
 		}
 
 		/// <summary>
