@@ -24,10 +24,10 @@ namespace ComponentPro.Saml2
 			: base(encryptedData, encryptedKeys) { }
 
 		public EncryptedAssertion(XmlElement samlAssertion, AsymmetricAlgorithm keyEncryptingKey, KeyInfo keyInfo)
-			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo) { }
+			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo) { }
 
 		public EncryptedAssertion(XmlElement samlAssertion, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod, keyInfo) { }
+			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo) { }
 
 		public EncryptedAssertion(XmlElement samlAssertion, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
 		{
@@ -44,7 +44,7 @@ namespace ComponentPro.Saml2
 
 
 		public EncryptedAssertion(XmlElement samlAssertion, X509Certificate2 x509Certificate)
-			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url)) { }
+			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url)) { }
 
 		public EncryptedAssertion(XmlElement samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod)
 		{
@@ -59,14 +59,14 @@ namespace ComponentPro.Saml2
 		}
 
 		public EncryptedAssertion(XmlElement samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod) { }
+			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod) { }
 
 
 		public EncryptedAssertion(Assertion samlAssertion, AsymmetricAlgorithm keyEncryptingKey, KeyInfo keyInfo)
-			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo) { }
+			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url), keyInfo) { }
 
 		public EncryptedAssertion(Assertion samlAssertion, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod, keyInfo) { }
+			: this(samlAssertion, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo) { }
 
 		public EncryptedAssertion(Assertion samlAssertion, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
 		{
@@ -88,10 +88,10 @@ namespace ComponentPro.Saml2
 
 
 		public EncryptedAssertion(Assertion samlAssertion, X509Certificate2 x509Certificate)
-			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), new EncryptionMethod(EncryptedXml.XmlEncAES256Url)) { }
+			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), new EncryptionMethod(EncryptedXml.XmlEncAES256Url)) { }
 
 		public EncryptedAssertion(Assertion samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod) { }
+			: this(samlAssertion, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod) { }
 
 		public EncryptedAssertion(Assertion samlAssertion, X509Certificate2 x509Certificate, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod)
 		{
