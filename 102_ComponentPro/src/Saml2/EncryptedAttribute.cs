@@ -25,7 +25,7 @@ namespace ComponentPro.Saml2
 
 
 		public EncryptedAttribute(Attribute samlAttribute, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-			: this(samlAttribute, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod, keyInfo) { }
+			: this(samlAttribute, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo) { }
 
 		public EncryptedAttribute(Attribute samlAttribute, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
 		{
@@ -45,7 +45,7 @@ namespace ComponentPro.Saml2
 
 
 		public EncryptedAttribute(Attribute samlAttribute, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-			: this(samlAttribute, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod) { }
+			: this(samlAttribute, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod) { }
 
 		public EncryptedAttribute(Attribute samlAttribute, X509Certificate2 x509Certificate, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod)
 		{
