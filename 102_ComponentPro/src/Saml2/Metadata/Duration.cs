@@ -135,8 +135,8 @@ namespace ComponentPro.Saml2.Metadata
         }
         /// <summary>
         /// Fields equal to zero are left out. An all-zero duration still writes "PT0S", since at
-        /// least one field must appear. Seconds are written with AppendFormat under the current
-        /// culture, so the decimal separator follows that culture.
+        /// least one field must appear. Seconds are written with AppendFormat under the invariant
+        /// culture, so the decimal separator is always a point.
         /// </summary>
         public override string ToString()
         {
@@ -182,7 +182,7 @@ namespace ComponentPro.Saml2.Metadata
 
             if (_seconds != decimal.Zero || (_years == 0 && _months == 0 && _hours == 0))
             {
-                stringBuilder.AppendFormat("{0}S", _seconds);
+                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}S", _seconds);
             }
 
             return stringBuilder.ToString();
