@@ -199,9 +199,9 @@ namespace ComponentPro.Saml2
     /// <returns>Returns true if it is valid or false otherwise.</returns>
     public static bool IsValid(XmlElement xmlElement)
     {
-      // The name is matched in the assertion namespace only.
+      // The name is matched in the protocol namespace only.
       return xmlElement.LocalName.Equals("NewEncryptedId")
-        && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:assertion");
+        && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:protocol");
     }
 
     /// <summary>
@@ -211,12 +211,10 @@ namespace ComponentPro.Saml2
     /// <returns>The XML element representing this new encrypted name id.</returns>
     public override XmlElement GetXml(XmlDocument xmlDocument)
     {
-      // Prefix "samlp" is paired here with the assertion namespace; matching on read goes by
-      // namespace URI, not prefix.
       XmlElement xmlElement = xmlDocument.CreateElement(
         "samlp",
         "NewEncryptedId",
-        "urn:oasis:names:tc:SAML:2.0:assertion");
+        "urn:oasis:names:tc:SAML:2.0:protocol");
 
       UpdateXml(xmlElement);
 
