@@ -269,7 +269,7 @@ namespace ComponentPro.Saml2
                 }
 
                 // get response.
-                webRequest.GetResponse();
+                webRequest.GetResponse().Dispose();
                 SamlTrace.Log(LogLevel.Verbose, "Response sent over PAOS");
             }
             catch (SamlException)
