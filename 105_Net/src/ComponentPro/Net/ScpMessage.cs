@@ -98,7 +98,7 @@ namespace ComponentPro.Net
         case ScpMessageType.Time:
           // The two zero fields are the sub-second parts, in the same layout ReceiveCommand
           // parses.
-          return "T" + this.modificationTimeUnix + " 0 " + this.accessTimeUnix + " 0 ";
+          return "T" + this.modificationTimeUnix + " 0 " + this.accessTimeUnix + " 0";
         default:
           // This text is used for kinds that have no wire form, such as status bytes.
           return "X";
