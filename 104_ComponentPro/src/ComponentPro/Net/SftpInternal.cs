@@ -789,7 +789,7 @@ namespace ComponentPro.Net
 
                 case ScpCommand.SetTime:
                     // Sub-second fields are always sent as 0.
-                    return "T" + modifiedTime + " 0 " + accessTime + " 0 ";
+                    return "T" + modifiedTime + " 0 " + accessTime + " 0";
             }
 
             // Messages without a text form, such as status bytes, fall back to "X".
