@@ -749,7 +749,7 @@ internal class c_NW
             {
                 packetLength = (int)length + 4;
 
-                if (packetLength <= MaxPacketLength)
+                if (packetLength > 4 && packetLength <= MaxPacketLength)
                 {
                     FillBuffer(packetLength);
                     break;
