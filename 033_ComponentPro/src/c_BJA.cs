@@ -628,7 +628,7 @@ internal class c_BJA {
 		while ( true ) {
 			EnsureReceived( 4 );
 			packetLength = c_LLE( receiveBuffer, 0 );
-			if ( ( packetLength >= 5 ) && ( ( totalLength = (int)packetLength + 4 ) <= MaxPacketLength ) ) {
+			if ( ( packetLength >= 5 ) && ( ( totalLength = (int)packetLength + 4 ) > 4 ) && ( totalLength <= MaxPacketLength ) ) {
 				EnsureReceived( totalLength );
 				break;
 			}
