@@ -50,5 +50,13 @@ namespace ComponentPro.Saml.Tests
             EncryptedId id = new EncryptedId(new NameId("bob@saml.test"), Saml.Sp, Oaep, Aes256);
             Assert.Throws<SamlException>(() => id.Decrypt(Saml.Idp, Oaep, Aes256));
         }
+
+        [Fact]
+        public void EncryptedAssertionKeepsOneKeyOnRoundTrip()
+        {
+            EncryptedAssertion encrypted = new EncryptedAssertion(Saml.Assertion("_req", System.TimeSpan.FromMinutes(5)), Saml.Sp, Oaep, Aes256);
+            System.Xml.XmlElement xml = new EncryptedAssertion(Saml.Load(encrypted.GetXml().OuterXml)).GetXml();
+            Assert.Equal(1, xml.GetElementsByTagName("EncryptedKey", EncryptedXml.XmlEncNamespaceUrl).Count);
+        }
     }
 }

@@ -125,5 +125,25 @@ namespace ComponentPro.Saml.Tests
         {
             Assert.Matches("^_[0-9a-f]+$", new SecureIdentifierGenerator().Generate());
         }
+
+        [Fact]
+        public void AttributeQueryParsesBack()
+        {
+            AttributeQuery query = new AttributeQuery();
+            query.Issuer = new Issuer("http://sp.saml.test");
+            query.Subject = new Subject(new NameId("alice@saml.test"));
+            AttributeQuery parsed = new AttributeQuery(Saml.Load(query.GetXml().OuterXml));
+            Assert.Equal("alice@saml.test", parsed.Subject.NameId.NameIdentifier);
+        }
+
+        [Fact]
+        public void AssertionAdviceRoundTrips()
+        {
+            Assertion assertion = Saml.Assertion("_req", TimeSpan.FromMinutes(5));
+            assertion.Advice = new Advice();
+            assertion.Advice.Children.Add(new AssertionIdRef("_other"));
+            Assertion parsed = new Assertion(Saml.Load(assertion.GetXml().OuterXml));
+            Assert.Equal("_other", parsed.Advice.AssertionIdReferences[0].Reference);
+        }
     }
 }

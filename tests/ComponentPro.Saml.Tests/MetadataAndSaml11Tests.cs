@@ -73,5 +73,14 @@ namespace ComponentPro.Saml.Tests
             Assert.Equal(Saml1.AuthenticationMethodIdenfifiers.Password, parsed.GetAssertions()[0].AuthenticationStatements[0].AuthenticationMethod);
             Assert.False(new Saml1.Response(Saml.Load(xml.Replace(request.Id, "_other"))).Validate(Saml.Idp));
         }
+
+        [Fact]
+        public void Saml11AttributeQueryIsAProtocolElement()
+        {
+            Saml1.AttributeQuery query = new Saml1.AttributeQuery(Saml.Load("<samlp:AttributeQuery xmlns:samlp=\"urn:oasis:names:tc:SAML:1.0:protocol\" xmlns:saml=\"urn:oasis:names:tc:SAML:1.0:assertion\">"
+                + "<saml:Subject><saml:NameIdentifier>alice</saml:NameIdentifier></saml:Subject></samlp:AttributeQuery>"));
+            Assert.Equal("alice", query.Subject.NameIdentifier.Value);
+            Assert.Equal("urn:oasis:names:tc:SAML:1.0:protocol", query.GetXml(new System.Xml.XmlDocument()).NamespaceURI);
+        }
     }
 }

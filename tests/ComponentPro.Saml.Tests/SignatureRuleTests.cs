@@ -141,5 +141,14 @@ namespace ComponentPro.Saml.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void ConditionsWithoutBoundsHoldWithClockSkew()
+        {
+            Conditions parsed = new Conditions(Saml.Load("<saml:Conditions xmlns:saml=\"urn:oasis:names:tc:SAML:2.0:assertion\" NotBefore=\""
+                + DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ssZ") + "\"/>"));
+            Assert.True(parsed.IsWithinTimePeriod(TimeSpan.FromMinutes(5)));
+            Assert.True(new Conditions().IsWithinTimePeriod(TimeSpan.FromMinutes(5)));
+        }
     }
 }
