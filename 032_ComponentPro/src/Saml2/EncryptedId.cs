@@ -32,10 +32,10 @@ namespace ComponentPro.Saml2
 		}
 
 		/// <summary>
-		/// Defaults key transport to RSA PKCS#1 v1.5 when no key method is given.
+		/// Defaults key transport to RSA-OAEP when no key method is given.
 		/// </summary>
 		public EncryptedId(NameId nameId, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-			: this(nameId, keyEncryptingKey, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"), dataEncryptionMethod, keyInfo)
+			: this(nameId, keyEncryptingKey, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p"), dataEncryptionMethod, keyInfo)
 		{
 		}
 
@@ -59,7 +59,7 @@ namespace ComponentPro.Saml2
 		}
 
 		public EncryptedId(NameId nameId, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-			: this(nameId, x509Certificate, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"), dataEncryptionMethod)
+			: this(nameId, x509Certificate, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p"), dataEncryptionMethod)
 		{
 		}
 
