@@ -55,7 +55,7 @@ namespace ComponentPro.Saml2
         /// <param name="dataEncryptionMethod"><see cref="EncryptionMethod" /> used to encrypt and decrypt data.</param>
         /// <param name="keyInfo"><see cref="KeyInfo" /> to be included with the key encrypting key the the encrypted data.</param>
         public NewEncryptedId(NameId nameId, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-            : this(nameId, keyEncryptingKey, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"), dataEncryptionMethod, keyInfo)
+            : this(nameId, keyEncryptingKey, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p"), dataEncryptionMethod, keyInfo)
         {
 
         }
@@ -96,7 +96,7 @@ namespace ComponentPro.Saml2
         /// <param name="x509Certificate"><see cref="X509Certificate2" /> used to encrypt the symmetric key used for data encryption.</param>
         /// <param name="dataEncryptionMethod"><see cref="EncryptionMethod" /> used to encrypt and decrypt data.</param>
         public NewEncryptedId(NameId nameId, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-            : this(nameId, x509Certificate, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"), dataEncryptionMethod)
+            : this(nameId, x509Certificate, new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p"), dataEncryptionMethod)
         {
 
         }
