@@ -25,7 +25,7 @@ namespace ComponentPro.Saml2
 
 
         public EncryptedId(NameId nameId, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
-			: this(nameId, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod, keyInfo) { }
+			: this(nameId, keyEncryptingKey, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod, keyInfo) { }
 
         public EncryptedId(NameId nameId, AsymmetricAlgorithm keyEncryptingKey, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod, KeyInfo keyInfo)
 		{
@@ -46,7 +46,7 @@ namespace ComponentPro.Saml2
 
 
         public EncryptedId(NameId nameId, X509Certificate2 x509Certificate, EncryptionMethod dataEncryptionMethod)
-			: this(nameId, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSA15Url), dataEncryptionMethod) { }
+			: this(nameId, x509Certificate, new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), dataEncryptionMethod) { }
 
         public EncryptedId(NameId nameId, X509Certificate2 x509Certificate, EncryptionMethod keyEncryptionMethod, EncryptionMethod dataEncryptionMethod)
 		{
