@@ -50,7 +50,7 @@ namespace ComponentPro.Saml2
 
     /// <summary>
     /// Constructs an instance of <see cref="NewEncryptedId"/> by encrypting a name identifier
-    /// with an asymmetric key, using RSA PKCS #1 v1.5 as the key encryption method.
+    /// with an asymmetric key, using RSA-OAEP as the key encryption method.
     /// </summary>
     /// <param name="nameId">The name identifier to encrypt.</param>
     /// <param name="keyEncryptingKey">The key used to encrypt the data encryption key.</param>
@@ -63,7 +63,7 @@ namespace ComponentPro.Saml2
       : this(
       nameId,
       keyEncryptingKey,
-      new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"),
+      new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p"),
       dataEncryptionMethod,
       keyInfo)
     {
@@ -96,15 +96,14 @@ namespace ComponentPro.Saml2
     }
 
     /// <summary>
-    /// Same as the certificate overload below, with the key encryption method fixed to RSA PKCS #1
-    /// v1.5.
+    /// Same as the certificate overload below, with the key encryption method fixed to RSA-OAEP.
     /// </summary>
     public NewEncryptedId(NameId nameId,
       X509Certificate2 x509Certificate,
       EncryptionMethod dataEncryptionMethod)
       : this(nameId,
       x509Certificate,
-      new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-1_5"),
+      new EncryptionMethod("http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p"),
       dataEncryptionMethod)
     {
     }
