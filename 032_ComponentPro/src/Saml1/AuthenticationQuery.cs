@@ -50,7 +50,7 @@ namespace ComponentPro.Saml1
         public static bool IsValid(XmlElement xmlElement)
         {
             if (xmlElement == null) throw new ArgumentNullException("xmlElement");
-            return xmlElement.LocalName.Equals("AuthenticationQuery") && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:assertion");
+            return xmlElement.LocalName.Equals("AuthenticationQuery") && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:protocol");
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace ComponentPro.Saml1
 		public override XmlElement GetXml(XmlDocument xmlDocument)
 		{
 			if(xmlDocument == null) throw new ArgumentNullException("xmlDocument");
-			XmlElement xmlElement = xmlDocument.CreateElement("saml", "AuthenticationQuery", "urn:oasis:names:tc:SAML:1.0:assertion");
+			XmlElement xmlElement = xmlDocument.CreateElement("samlp", "AuthenticationQuery", "urn:oasis:names:tc:SAML:1.0:protocol");
 			// The subject content from the base class is appended before the attribute is set.
 			// Attributes do not affect child order, so the Subject stays the first child.
 			xmlElement.AppendChild(base.GetXml(xmlDocument));
