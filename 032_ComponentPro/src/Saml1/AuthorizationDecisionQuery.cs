@@ -61,7 +61,7 @@ namespace ComponentPro.Saml1
 		public static bool IsValid(XmlElement xmlElement)
 		{
 			if(xmlElement == null) throw new ArgumentNullException("xmlElement");
-			return xmlElement.LocalName.Equals("AuthorizationDecisionQuery") && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:assertion");
+			return xmlElement.LocalName.Equals("AuthorizationDecisionQuery") && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:1.0:protocol");
 		}
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace ComponentPro.Saml1
 		{
 			if(xmlDocument == null) throw new ArgumentNullException("xmlDocument");
 
-			XmlElement xmlElement = xmlDocument.CreateElement("saml", "AuthorizationDecisionQuery", "urn:oasis:names:tc:SAML:1.0:assertion");
+			XmlElement xmlElement = xmlDocument.CreateElement("samlp", "AuthorizationDecisionQuery", "urn:oasis:names:tc:SAML:1.0:protocol");
 			// The subject content from the base class comes first, then Actions in list order,
 			// then optional Evidence.
 			xmlElement.AppendChild(base.GetXml(xmlDocument));
