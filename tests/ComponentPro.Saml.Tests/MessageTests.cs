@@ -145,5 +145,12 @@ namespace ComponentPro.Saml.Tests
             Assertion parsed = new Assertion(Saml.Load(assertion.GetXml().OuterXml));
             Assert.Equal("_other", parsed.Advice.AssertionIdReferences[0].Reference);
         }
+
+        [Fact]
+        public void StatusDetailWithIndentationWritesBack()
+        {
+            StatusDetail detail = new StatusDetail(Saml.Load("<samlp:StatusDetail xmlns:samlp=\"urn:oasis:names:tc:SAML:2.0:protocol\">\n  <reason>locked</reason>\n</samlp:StatusDetail>"));
+            Assert.Equal("locked", detail.GetXml(new System.Xml.XmlDocument()).InnerText.Trim());
+        }
     }
 }
