@@ -35,7 +35,9 @@ namespace ComponentPro.Saml2
                 SamlTrace.Log(LogLevel.Verbose, "Sending SOAP request: " + soapElement.OuterXml);
 
                 // Send SOAP request to the response stream
-                soapElement.OwnerDocument.Save(httpResponse.Body);
+                MemoryStream buffer = new MemoryStream();
+                soapElement.OwnerDocument.Save(buffer);
+                httpResponse.Body.WriteAsync(buffer.ToArray(), 0, (int)buffer.Length).GetAwaiter().GetResult();
 
                 SamlTrace.Log(LogLevel.Verbose, "Request sent over PAOS");
             }
