@@ -143,7 +143,9 @@ namespace ComponentPro.Saml2
                 httpResponse.ContentType = "text/xml";
                 httpResponse.Headers.Add("SOAPAction", "http://oasis-open.org/committees/security");
                 Stream outputStream = httpResponse.Body;
-                soapEnvelop.OwnerDocument.Save(outputStream);
+                MemoryStream buffer = new MemoryStream();
+                soapEnvelop.OwnerDocument.Save(buffer);
+                outputStream.WriteAsync(buffer.ToArray(), 0, (int)buffer.Length).GetAwaiter().GetResult();
                 // Closes the response body, so nothing more can be written to this response after
                 // Send.
                 outputStream.Close();
