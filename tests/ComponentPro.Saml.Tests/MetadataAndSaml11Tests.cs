@@ -82,5 +82,20 @@ namespace ComponentPro.Saml.Tests
             Assert.Equal("alice", query.Subject.NameIdentifier.Value);
             Assert.Equal("urn:oasis:names:tc:SAML:1.0:protocol", query.GetXml(new System.Xml.XmlDocument()).NamespaceURI);
         }
+
+        [Fact]
+        public void DurationSecondsKeepTheirPointUnderACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("PT1.5S", new Duration(false, 0, 0, 0, 0, 0, 1.5m).ToString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
