@@ -1434,6 +1434,10 @@ namespace ComponentPro
 		{
 			BinaryExpression op = (BinaryExpression) exp;
 			object leftVal = engine.EvaluateUnaryExpression(op.Lhs);
+			if(op.Operator == BinaryOperator.Or && ValueHelper.ToBoolean(leftVal))
+				return true;
+			if(op.Operator == BinaryOperator.And && !ValueHelper.ToBoolean(leftVal))
+				return false;
 			object rightVal = engine.EvaluateUnaryExpression(op.Rhs);
 
 			bool lval;
