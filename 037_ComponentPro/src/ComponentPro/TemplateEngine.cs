@@ -508,7 +508,7 @@ namespace ComponentPro
 			}
 			else
 			{
-				functions.Add(name, fn);
+				functions[name] = fn;
 			}
 		}
 
