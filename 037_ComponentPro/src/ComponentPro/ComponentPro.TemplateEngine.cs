@@ -1381,12 +1381,12 @@ internal class Tokenizer
             }
         }
 
-        // When a comment was removed, the token is built from the joined pieces. Its position is
-        // then the end of the text rather than its start.
+        // When a comment was removed, the token is built from the joined pieces, with the same
+        // escaped-delimiter replacement. Its position is then the end of the text rather than its start.
         if (text.Length > 0)
         {
             text.Append(content.Substring(tokenStart, position - tokenStart));
-            return CreateToken(TokenType.Text, text.ToString());
+            return CreateToken(TokenType.Text, text.ToString().Replace(settings.beginEndExpressionCharDouble, settings.beginEndExpressionString));
         }
 
         return CreateToken(TokenType.Text);
