@@ -158,10 +158,13 @@ protected Token NextToken()
             if (cn == get_Settings().CommentChar) { 
                 while (true) {
                     var cnn = Peek(1);
+                    var skipped = Peek(0);
                     // Offsets are relative to position. When the pair is found at p+1 and p+2,
-                    // adding 3 lands just past EndChar.
+                    // stepping 3 lands just past EndChar. Line breaks inside count as lines.
                     if (cnn == get_Settings().CommentChar && Peek(2) == get_Settings().EndChar) { 
-                        this.position += 3;
+                        Advance();
+                        if (skipped == '\n' || (skipped == '\r' && cnn != '\n')) NewLine();
+                        Advance(2);
                         break;
                     }
                     // Hitting '\0' before the closing pair means the comment is unterminated.
@@ -169,7 +172,8 @@ protected Token NextToken()
                         throw new TemplateEngineException(this.position,this.currentLine,this.currentColumn,TemplateEngineExceptionStatus.TokenExpected, 
                         new String[] { "EndOfContent", get_Settings().CommentChar + "" + get_Settings().EndChar + " (EndComment)" });
                     }
-                    this.position++;
+                    Advance();
+                    if (skipped == '\n' || (skipped == '\r' && cnn != '\n')) NewLine();
                 }
                 // A comment yields no token, so lexing restarts at the next character.
                 continue;
