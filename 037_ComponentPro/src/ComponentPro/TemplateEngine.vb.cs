@@ -181,9 +181,9 @@ namespace ComponentPro {
 
         #region "Constructors"
         /// <summary>
-        /// Uses GeneralFailure at position, line and column 0, and passes no message parameters.
+        /// Uses GeneralFailure at position, line and column 0, with an empty message parameter.
         /// </summary>
-        public TemplateEngineException() : this(0, 0, 0, TemplateEngineExceptionStatus.GeneralFailure) { }
+        public TemplateEngineException() : this(0, 0, 0, TemplateEngineExceptionStatus.GeneralFailure, string.Empty) { }
 
         /// <summary>
         /// Position is stored but is not part of the message. Only line and column appear in the
