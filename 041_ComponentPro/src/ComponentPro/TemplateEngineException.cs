@@ -19,7 +19,7 @@ namespace ComponentPro
         /// zero, so zero cannot be told apart from a real first position.
         /// </summary>
         public TemplateEngineException()
-            : this(0, 0, 0, TemplateEngineExceptionStatus.GeneralFailure)
+            : this(0, 0, 0, TemplateEngineExceptionStatus.GeneralFailure, string.Empty)
         {
         }
 
