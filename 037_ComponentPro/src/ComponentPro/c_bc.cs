@@ -1170,9 +1170,9 @@ namespace ComponentPro
                                     if (cur_ch == ' ')
                                         continue;
 
-                                    // A member dot, an index bracket, an operator or the
-                                    // expression delimiter after ')' means the parentheses only
-                                    // group. If no ')' is found, or only spaces follow it, isCast
+                                    // A member dot, an index bracket, an operator, ',', ')', ';'
+                                    // or the expression delimiter after ')' means the parentheses
+                                    // only group. If no ')' is found, or only spaces follow it, isCast
                                     // stays true.
                                     isCast = !(cur_ch == '.' ||
                                         cur_ch == '*' ||
@@ -1192,6 +1192,9 @@ namespace ComponentPro
                                         cur_ch == '^' ||
                                         cur_ch == ':' ||
                                         cur_ch == '=' ||
+                                        cur_ch == ',' ||
+                                        cur_ch == ')' ||
+                                        cur_ch == ';' ||
                                         cur_ch == Settings.BeginEndExpressionChar);
                                     break;
                                 }
