@@ -747,7 +747,7 @@ namespace ComponentPro
 
                                 if (ch == '.' || ch == '*' || ch == '%' || ch == '!' || ch == '~' || ch == '+' || ch == '-' ||
                                     ch == '|' || ch == '/' || ch == '<' || ch == '>' || ch == '?' || ch == '#' || ch == '[' ||
-                                    ch == '&' || ch == '^' || ch == ':' || ch == '=' || ch == ',' || ch == ')' ||
+                                    ch == '&' || ch == '^' || ch == ':' || ch == '=' || ch == ',' || ch == ')' || ch == ';' ||
                                     ch==Settings.BeginEndExpressionChar)
                                     return ParseUnaryPostfixExpression();
                                 break;
