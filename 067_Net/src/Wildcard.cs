@@ -231,9 +231,8 @@ internal static class Wildcard
               else
               {
                 stop = separator;
-                // Reads the character after '^'; a pattern that ends in a single '^' indexes past
-                // its end here.
-                current = pattern[++patternIndex];
+                // Reads the character after '^'; a pattern that ends in a single '^' reads '\0'.
+                current = ++patternIndex < pattern.Length ? pattern[patternIndex] : '\0';
                 if (current != stop) //Set stop flag
                   continue;
                 else
