@@ -214,7 +214,7 @@ internal static class WildcardMatcher
 					}
 
 					pendingSeparator = separator;
-					current = pattern[patternIndex = patternIndex + 1];
+					current = (patternIndex = patternIndex + 1) < pattern.Length ? pattern[patternIndex] : '\0';
 					if (current != pendingSeparator)
 					{
 						continue;
