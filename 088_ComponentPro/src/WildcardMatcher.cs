@@ -176,7 +176,7 @@ internal static class WildcardMatcher {
                             continue;
                         }
                         activeSeparators = separators;
-                        ch = pattern[++patternPos];
+                        ch = ++patternPos < patternLength ? pattern[patternPos] : '\0';
                         if (ComponentPro.IO.FileSystemPath.IsDirectorySeparator(ch, activeSeparators)) {
                             activeSeparators = NoSeparators;
                         }
