@@ -44,6 +44,10 @@ internal static class Wildcard
     {
       return string.Compare(name, pattern, ignoreCase) == 0;
     }
+    if (name == null)
+    {
+      return false;
+    }
     // Both sides are lowered with the current culture before the character-by-character loop; the
     // plain comparison above relies on the ignoreCase flag instead.
     if (ignoreCase)
