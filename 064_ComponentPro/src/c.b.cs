@@ -17,8 +17,8 @@ internal static class WildcardMatcher
 
 	public static bool IsMatch(string pattern, string text, bool ignoreCase)
 	{
-		// A null pattern, "*" or "*.*" matches anything without looking at the text, so text may
-		// be null in that case only.
+		// A null pattern, "*" or "*.*" matches anything without looking at the text, even a null
+		// one.
 		if (pattern == null || (pattern.Length == 3 && string.CompareOrdinal(pattern, "*.*") == 0) || (pattern.Length == 1 && pattern[0] == '*'))
 		{
 			return true;
@@ -29,6 +29,11 @@ internal static class WildcardMatcher
 		if (pattern.IndexOfAny(WildcardChars) == -1)
 		{
 			return string.Compare(text, pattern, ignoreCase) == 0;
+		}
+
+		if (text == null)
+		{
+			return false;
 		}
 
 		// Both strings are lowered up front so the loops below can compare characters exactly.
