@@ -19,6 +19,9 @@ internal static class WildcardMatcher {
         if (pattern.IndexOfAny(Wildcards) == -1) {
             return string.Compare(name, pattern, ignoreCase) == 0;
         }
+        if (name == null) {
+            return false;
+        }
         if (ignoreCase) {
             pattern = pattern.ToLower();
             name = name.ToLower();
