@@ -33,6 +33,13 @@ namespace TemplateEngineTests
             Assert.Equal(status, Assert.Throws<TemplateEngineException>(() => engine.LoadTemplateClassesFromString(classes)).Status);
         }
 
+        [Fact]
+        public void ErrorAfterCommentInTemplateClassGivesItsLine()
+        {
+            ComponentPro.TemplateEngine engine = new ComponentPro.TemplateEngine();
+            Assert.Equal(3, Assert.Throws<TemplateEngineException>(() => engine.LoadTemplateClassesFromString("{! a\nb !}\n templateclass C { U() {#u } }")).Line);
+        }
+
         [Theory]
         [InlineData("x{%else%}y{$if%}", TemplateEngineExceptionStatus.TemplateInvalidElseStatement)]
         [InlineData("{%foreach x of l%}{$foreach%}", TemplateEngineExceptionStatus.TemplateInvalidForEachStatement)]

@@ -16,6 +16,9 @@ namespace TemplateEngineTests
         [InlineData("{%template t x%}<$x$>{$template%}{%rendertemplate t x = a * 3/}", "<6>")]
         [InlineData("a{! comment !}b", "ab")]
         [InlineData("c$$d", "c$d")]
+        [InlineData("{%foreach x in {7, 8}%}{%if _IsFirst%}F{$if%}$x${$foreach%}{%for i = 1 to 2%}{%if _IsFirst%}f{$if%}$i${$for%}", "F78f12")]
+        [InlineData("a{! comment !}{%if true%}b{$if%}c{! comment !}$a$", "abc2")]
+        [InlineData("c$$d{! comment !}e", "c$de")]
         public void Statements(string source, string expected)
         {
             Assert.Equal(expected, Run.Template(source, "a", 2));
@@ -27,6 +30,10 @@ namespace TemplateEngineTests
         [InlineData("$(string)a + \"x\"$ $(double)a / 4$ $1.5 + 1$ $2.5f$ $5L$ $'c'$ $'\\x41'$ $\"v=$a$!\"$", "2x 0.5 2.5 2.5 5 c A v=2!")]
         [InlineData("{%set d = [\"k\", 1, \"j\", 2]/}$d[\"j\"]$ {%set l = {3, 4, 5}/}$l[1]$ $Len(l)$", "2 4 3")]
         [InlineData("$\"abc\".Substring(1).Length$ $System.Math.Max(3, 9)$ $Upper(\"ab\")$ $IsDefined(\"zz\")$", "2 9 AB False")]
+        [InlineData("$5L + 6L$ $10000000000000000L + 1L$ $7L / 2L$", "11 10000000000000001 3")]
+        [InlineData("$IsEmpty(zz)$ $Lower(zz)$ $\"abc\".Equals(zz)$", "True  False")]
+        [InlineData("$a == 2 || zz.Length > 0$ $a == 3 && zz.Length > 0$", "True False")]
+        [InlineData("$(a + 1) == 3$ $System.Math.Max((a + 1), 2)$", "True 3")]
         public void Expressions(string source, string expected)
         {
             Assert.Equal(expected, Run.Template(source, "a", 2));
