@@ -1081,11 +1081,11 @@ internal class TemplateLexer {
                 ReadChar();
             }
         }
-        // When a comment was skipped, the text is built from the buffer plus the remaining span.
-        // This overload takes the current position and does not apply the newline replacement.
+        // When a comment was skipped, the text is built from the buffer plus the remaining span,
+        // with the same replacement. This overload takes the current position.
         if (text.Length > 0) {
             text.Append(content.Substring(tokenStart, currentPos - tokenStart));
-            return CreateToken(TokenKind.Text, text.ToString());
+            return CreateToken(TokenKind.Text, text.ToString().Replace(settings.SourceNewLine, settings.NewLine));
         }
         return CreateToken(TokenKind.Text);
     }
