@@ -261,7 +261,7 @@ namespace ComponentPro {
         m_functions.Remove(name);
         return;
       }
-      m_functions.Add(name, fn);
+      m_functions[name] = fn;
     }
 
     public TplRuntimeFunction GetFunction(string name) {
