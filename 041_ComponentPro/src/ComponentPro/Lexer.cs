@@ -191,10 +191,15 @@ namespace ComponentPro {
 						} else if (l == this.Setting.CommentChar) {
 							// The scan compares characters one ahead of Pos. It stops when
 							// CommentChar is followed by EndChar, and the closing two characters
-							// plus the opening "{" are then stepped over.
+							// plus the opening "{" are then stepped over. Line breaks count as lines.
 							while (true) {
 								c = this.Lookahead(1);
+								char skipped = this.Lookahead(0);
 								if (c == this.Setting.CommentChar && this.Lookahead(2) == this.Setting.EndChar) {
+									Advance();
+									if (skipped == '\n' || (skipped == '\r' && c != '\n'))
+										NewLine();
+									Advance(2);
 									break;
 								} else if (c == Lexer.EOF) {
 									// Unterminated comment
@@ -207,10 +212,10 @@ namespace ComponentPro {
 										"EndOfContent", this.Setting.CommentChar.ToString() + this.Setting.EndChar + " (EndComment)");
 								}
 								// Advance past CommentChar
-								this.Pos++;
+								Advance();
+								if (skipped == '\n' || (skipped == '\r' && c != '\n'))
+									NewLine();
 							}
-							// End of comment
-							this.Pos += 3;
 							// Comments produce no token, so scanning restarts with a fresh mark.
 							continue;
 						} else {
