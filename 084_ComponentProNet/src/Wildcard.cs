@@ -39,8 +39,7 @@ namespace ComponentPro.Net {
         /// <param name="s">The string to check against the wildcard.</param>
         /// <param name="ignoreCase"> true to ignore case. </param>
         public static bool Compare(string wildcard, string s, bool ignoreCase) {
-            // A null pattern, "*" and "*.*" match anything without looking at s, so s may be null
-            // only on this path.
+            // A null pattern, "*" and "*.*" match anything without looking at s, even a null s.
             if (wildcard == null ||
                 (wildcard.Length == 3 && String.CompareOrdinal(wildcard, "*.*") == 0) ||
                 (wildcard.Length == 1 && wildcard[0] == '*')) {
@@ -51,6 +50,9 @@ namespace ComponentPro.Net {
             // which also handles a null s.
             if (wildcard.IndexOfAny(CharsToEscape) == -1) {
                 return String.Compare(s, wildcard, ignoreCase) == 0;
+            }
+            if (s == null) {
+                return false;
             }
 
             // Both sides are lowered here so the character loops below can compare with == alone.
