@@ -39,6 +39,9 @@ internal static class Wildcard {
             if (pattern.IndexOfAny(glob_chars) == -1) {
                 return string.Compare(literal, pattern, ignoreCase) == 0;
             }
+            if (literal == null) {
+                return false;
+            }
 
 			// Both strings are lowered before walking so that the character comparisons below can
 			// stay exact.
