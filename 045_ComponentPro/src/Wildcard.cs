@@ -43,6 +43,9 @@ internal static class Wildcard
 		    // no wildcard characters, direct compare
             return String.Compare( input, wildcard, ignoreCase ) == 0 ;
         }
+        if( input == null ) {
+            return false;
+        }
         		
         // check if ignore case is required
         if( ignoreCase ) {
