@@ -36,6 +36,11 @@ internal static class WildcardMatch
             return String.Compare(source, pattern, ignoreCase) == 0;
         }
 
+        if (source == null)
+        {
+            return false;
+        }
+
         if (ignoreCase)
         {
             pattern = pattern.ToLower();
