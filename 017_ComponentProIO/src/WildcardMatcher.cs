@@ -28,6 +28,10 @@ namespace ComponentPro.IO
             {
                 result = (string.Compare(name, mask, ignoreCase) == 0);
             }
+            else if (name == null)
+            {
+                result = false;
+            }
             else
             {
                 // Both strings are lowered once up front so that the character comparisons below
