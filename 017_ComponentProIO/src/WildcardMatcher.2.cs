@@ -24,6 +24,10 @@ static class WildcardMatcher {
             return string.Compare(name, pattern, ignoreCase) == 0;
         }
 
+        if (name == null) {
+            return false;
+        }
+
         if (ignoreCase) {
             pattern = pattern.ToLower();
             name = name.ToLower();
