@@ -23,6 +23,9 @@ namespace ComponentPro.IO
             if (pattern.IndexOfAny(maskChars) == -1)
                 return string.Compare(fileName, pattern, ignoreCase) == 0;
 
+            if (fileName == null)
+                return false;
+
             if (ignoreCase)
             {
                 // Both strings are lowercased once so the loops below can compare characters
