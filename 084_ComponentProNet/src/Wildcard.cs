@@ -206,9 +206,9 @@ namespace ComponentPro.Net {
                             continue;
                         }
                         stopChar = separator;
-                        // Reads the character after the '^' marker; if it is the separator itself,
-                        // the stop is lifted again.
-                        yc = wildcard[++y];
+                        // Reads the character after the '^' marker ('\0' at the pattern's end); if it
+                        // is the separator itself, the stop is lifted again.
+                        yc = ++y < wildcard.Length ? wildcard[y] : '\0';
                         if (yc == stopChar) {
                             stopChar = '\0';
                         }
