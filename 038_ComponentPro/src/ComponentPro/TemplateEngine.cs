@@ -671,7 +671,23 @@ namespace ComponentPro {
 						return null;
 				}
 			}
-			if((left is float || left is double || leftIsInt) && (right is float || right is double || rightIsInt)) {
+			if((left is long || left is short || leftIsInt) && (right is long || right is short || rightIsInt)) {
+				long	leftLong = Convert.ToInt64(left);
+				long	rightLong = Convert.ToInt64(right);
+				switch(binary.get_Operator()) {
+					case c_k.a:
+						return leftLong + rightLong;
+					case c_k.b:
+						return leftLong - rightLong;
+					case c_k.c:
+						return leftLong * rightLong;
+					case c_k.d:
+						return leftLong / rightLong;
+					case c_k.e:
+						return leftLong % rightLong;
+				}
+			}
+			if((left is float || left is double || left is long || left is short || leftIsInt) && (right is float || right is double || right is long || right is short || rightIsInt)) {
 				switch(binary.get_Operator()) {
 					case c_k.a:
 						return Convert.ToDouble(left) + Convert.ToDouble(right);
