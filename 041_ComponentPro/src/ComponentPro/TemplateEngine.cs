@@ -951,7 +951,18 @@ namespace ComponentPro {
             return null;
         }
       }
-      if ((left is float || left is double || leftInt) && (right is float || right is double || rightInt)) {
+      if ((left is long || left is short || leftInt) && (right is long || right is short || rightInt)) {
+        long l = Convert.ToInt64(left);
+        long r = Convert.ToInt64(right);
+        switch (expr.Operator) {
+          case BinaryOperator.Plus: return l + r;
+          case BinaryOperator.Minus: return l - r;
+          case BinaryOperator.Multiply: return l * r;
+          case BinaryOperator.Divide: return l / r;
+          case BinaryOperator.Remainder: return l % r;
+        }
+      }
+      if ((left is float || left is double || left is long || left is short || leftInt) && (right is float || right is double || right is long || right is short || rightInt)) {
         switch (expr.Operator) {
           case BinaryOperator.Plus: return Convert.ToDouble(left) + Convert.ToDouble(right);
           case BinaryOperator.Minus: return Convert.ToDouble(left) - Convert.ToDouble(right);
