@@ -36,10 +36,9 @@ namespace ComponentPro.Collections.EmailValidator {
 			if (value == null) {
 				throw new ArgumentNullException ("value");
 			}
-			items.AddRange (value);
 			for (int i = 0; i < value.Length; i++) {
-				// Dictionary.Add throws on a null or repeated string in value.
-				lookup.Add (value [i], true);
+				// Add throws on a null or repeated string in value, before the list changes.
+				Add (value [i]);
 			}
 		}
 
