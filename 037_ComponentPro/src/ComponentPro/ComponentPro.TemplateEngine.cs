@@ -803,13 +803,18 @@ internal class Tokenizer
                     while (true)
                     {
                         current = Peek(1);
+                        char skipped = Peek(0);
 
                         if (current == settings.CommentChar && Peek(2) == settings.EndChar)
                         {
-                            // This steps past the begin char, the comment char and the end char
-                            // together. It moves only position, so the column and line are not
-                            // advanced for the skipped comment text.
-                            position += 3;
+                            // This steps past the last skipped char, the comment char and the end
+                            // char. Line breaks inside the comment count as lines.
+                            ReadChar();
+                            if (skipped == '\n' || (skipped == '\r' && current != '\n'))
+                            {
+                                NewLine();
+                            }
+                            Skip(2);
                             MarkTokenStart();
                             break;
                         }
@@ -821,7 +826,11 @@ internal class Tokenizer
                             throw new TemplateEngineException(position, currentLine, currentColumn, TemplateEngineExceptionStatus.ContentParsingUnexpectedContent, new object[2] { "EndOfContent", settings.CommentChar.ToString() + settings.EndChar + " (EndComment)" });
                         }
 
-                        position++;
+                        ReadChar();
+                        if (skipped == '\n' || (skipped == '\r' && current != '\n'))
+                        {
+                            NewLine();
+                        }
                     }
 
                     continue;
@@ -1330,10 +1339,16 @@ internal class Tokenizer
                     while (true)
                     {
                         next = Peek(1);
+                        char skipped = Peek(0);
 
                         if (next == settings.CommentChar && Peek(2) == settings.EndChar)
                         {
-                            position += 3;
+                            ReadChar();
+                            if (skipped == '\n' || (skipped == '\r' && next != '\n'))
+                            {
+                                NewLine();
+                            }
+                            Skip(2);
                             MarkTokenStart();
                             break;
                         }
@@ -1343,7 +1358,11 @@ internal class Tokenizer
                             throw new TemplateEngineException(position, currentLine, currentColumn, TemplateEngineExceptionStatus.ContentParsingUnexpectedContent, new object[2] { "EndOfContent", this.Settings.CommentChar.ToString() + this.Settings.EndChar + " (EndComment)" });
                         }
 
-                        position++;
+                        ReadChar();
+                        if (skipped == '\n' || (skipped == '\r' && next != '\n'))
+                        {
+                            NewLine();
+                        }
                     }
 
                     continue;
