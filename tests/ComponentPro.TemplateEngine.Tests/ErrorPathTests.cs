@@ -34,10 +34,11 @@ namespace TemplateEngineTests
         }
 
         [Fact]
-        public void ErrorAfterCommentInTemplateClassGivesItsLine()
+        public void ErrorAfterCommentGivesItsLine()
         {
             ComponentPro.TemplateEngine engine = new ComponentPro.TemplateEngine();
             Assert.Equal(3, Assert.Throws<TemplateEngineException>(() => engine.LoadTemplateClassesFromString("{! a\nb !}\n templateclass C { U() {#u } }")).Line);
+            Assert.Contains("Error at line: 3 - column: 10,", Run.Template("{! a\nb !}\n $Nope()$"));
         }
 
         [Theory]
