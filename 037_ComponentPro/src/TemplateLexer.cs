@@ -341,22 +341,27 @@ internal class TemplateLexer
 			{
 				if (PeekChar(1) == _settings.CommentChar)
 				{
-					// Skips a comment inside markup; positions move without updating line or
-					// column, so locations after a multi-line comment are off.
+					// Skips a comment inside markup; line breaks inside it count as lines.
 					while (true)
 					{
 						current = PeekChar(1);
+						char skipped = PeekChar(0);
 						if (current == _settings.CommentChar && PeekChar(2) == _settings.EndChar)
 						{
-							// Steps past the begin char, comment char and end char, then restarts
-							// the token after the comment.
-							_currentPos += 3;
+							// Steps past the last skipped char, comment char and end char, then
+							// restarts the token after the comment.
+							Advance();
+							if (skipped == '\n' || (skipped == '\r' && current != '\n'))
+								NewLine();
+							Advance(2);
 							MarkStart();
 							break;
 						}
 						if (current == EndOfContentChar)
 							throw new TemplateEngineException(_currentPos, _currentLine, _currentColumn, TemplateEngineExceptionStatus.TemplateUnexpectedTokenExpected, "EndOfContent", _settings.CommentChar.ToString() + _settings.EndChar + " (EndComment)");
-						_currentPos++;
+						Advance();
+						if (skipped == '\n' || (skipped == '\r' && current != '\n'))
+							NewLine();
 					}
 					continue;
 				}
@@ -788,15 +793,21 @@ internal class TemplateLexer
 					while (true)
 					{
 						ch = PeekChar(1);
+						char skipped = PeekChar(0);
 						if (ch == _settings.CommentChar && PeekChar(2) == _settings.EndChar)
 						{
-							_currentPos += 3;
+							Advance();
+							if (skipped == '\n' || (skipped == '\r' && ch != '\n'))
+								NewLine();
+							Advance(2);
 							MarkStart();
 							break;
 						}
 						if (ch == EndOfContentChar)
 							throw new TemplateEngineException(_currentPos, _currentLine, _currentColumn, TemplateEngineExceptionStatus.TemplateUnexpectedTokenExpected, "EndOfContent", Settings.CommentChar.ToString() + Settings.EndChar + " (EndComment)");
-						_currentPos++;
+						Advance();
+						if (skipped == '\n' || (skipped == '\r' && ch != '\n'))
+							NewLine();
 					}
 					continue;
 				}
