@@ -596,23 +596,29 @@ internal class TemplateLexer {
             if (ch == settings.BeginChar) {
                 // A comment inside an expression is skipped without producing a token. The scan
                 // looks one character ahead, so the opening comment character can also close the
-                // comment when the end character follows it directly. The raw position is advanced
-                // without updating the line or column.
+                // comment when the end character follows it directly. Line breaks inside count as
+                // lines.
                 if (PeekChar(1) == settings.CommentChar) {
                     while (true) {
                         ch = PeekChar(1);
+                        char skipped = PeekChar(0);
                         if (ch == settings.CommentChar && PeekChar(2) == settings.EndChar) {
+                            ReadChar();
+                            if (skipped == '\n' || (skipped == '\r' && ch != '\n')) {
+                                NewLine();
+                            }
                             break;
                         }
                         if (ch == NullChar) {
                             throw new ComponentPro.TemplateEngineException(currentPos, currentLine, currentColumn, ComponentPro.TemplateEngineExceptionStatus.ParserExpectingAnotherToken, "EndOfContent", string.Concat(settings.CommentChar.ToString(), settings.EndChar.ToString(), " (EndComment)"));
                         }
-                        currentPos++;
+                        ReadChar();
+                        if (skipped == '\n' || (skipped == '\r' && ch != '\n')) {
+                            NewLine();
+                        }
                     }
-                    // At the break, PeekChar(1) is the closing comment character and PeekChar(2)
-                    // is the end character. Adding 3 moves past the begin character's slot and
-                    // both closing characters.
-                    currentPos += 3;
+                    // At the break, the closing comment character and the end character are next.
+                    ReadChar(2);
                     // The token start is reset so that whatever follows the comment begins a fresh
                     // token.
                     MarkTokenStart();
@@ -1053,17 +1059,24 @@ internal class TemplateLexer {
                     text.Append(content.Substring(tokenStart, currentPos - tokenStart));
                     while (true) {
                         next = PeekChar(1);
+                        char skipped = PeekChar(0);
                         if (next == settings.CommentChar && PeekChar(2) == settings.EndChar) {
+                            ReadChar();
+                            if (skipped == '\n' || (skipped == '\r' && next != '\n')) {
+                                NewLine();
+                            }
                             break;
                         }
                         if (next == NullChar) {
                             throw new ComponentPro.TemplateEngineException(currentPos, currentLine, currentColumn, ComponentPro.TemplateEngineExceptionStatus.ParserExpectingAnotherToken, "EndOfContent", string.Concat(settings.CommentChar.ToString(), settings.EndChar.ToString(), " (EndComment)"));
                         }
-                        currentPos++;
+                        ReadChar();
+                        if (skipped == '\n' || (skipped == '\r' && next != '\n')) {
+                            NewLine();
+                        }
                     }
-                    // At the break, PeekChar(1) and PeekChar(2) are the closing pair. Adding 3
-                    // lands just past the end character.
-                    currentPos += 3;
+                    // At the break, the closing pair is next.
+                    ReadChar(2);
                     MarkTokenStart();
                     continue;
                 }
