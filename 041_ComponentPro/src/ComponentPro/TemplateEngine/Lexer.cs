@@ -258,23 +258,28 @@ namespace ComponentPro.TemplateEngine
                     return CreateToken(c_FJK.c_OKK);
                 } else if (c == settings.BeginChar) {
                     if (Peek(1) == settings.CommentChar) {
-                        // Scans the comment without touching the column or line counters, so
-                        // positions reported after a comment that spans lines are off.
+                        // Scans the comment; line breaks inside it count as lines.
                         while (true) {
                             c = Peek(1);
-                            if (c == settings.CommentChar && Peek(2) == settings.EndChar)
+                            char skipped = Peek(0);
+                            if (c == settings.CommentChar && Peek(2) == settings.EndChar) {
+                                Advance();
+                                if (skipped == '\n' || (skipped == '\r' && c != '\n'))
+                                    NewLine();
                                 break;
+                            }
                             if (c == EndOfInput)
                                 throw new TemplateEngineException(this.Position, this.Line, this.Column,
                                                                   TemplateEngineExceptionStatus.ClosingTokenExpected, new object[] {
                                                                       "EndOfContent",
                                                                       settings.CommentChar.ToString() + settings.EndChar + " (EndComment)"
                                                                   });
-                            position++;
+                            Advance();
+                            if (skipped == '\n' || (skipped == '\r' && c != '\n'))
+                                NewLine();
                         }
-                        // Steps over the begin char together with the two closing chars, comment
-                        // char and end char.
-                        position += 3;
+                        // Steps over the two closing chars, comment char and end char.
+                        Advance(2);
                         MarkTokenStart();
                         continue;
                     }
@@ -696,8 +701,12 @@ namespace ComponentPro.TemplateEngine
                             source.Substring(tokenStart, position - tokenStart));
                         while (true) {
                             next = Peek(1);
+                            char skipped = Peek(0);
                             if (next == settings.CommentChar &&
                                 Peek(2) == settings.EndChar) {
+                                Advance();
+                                if (skipped == '\n' || (skipped == '\r' && next != '\n'))
+                                    NewLine();
                                 break;
                             }
                             else if (next == EndOfInput) {
@@ -710,12 +719,12 @@ namespace ComponentPro.TemplateEngine
                                                                   });
                             }
                             else {
-                                position++;
+                                Advance();
+                                if (skipped == '\n' || (skipped == '\r' && next != '\n'))
+                                    NewLine();
                             }
                         }
-                        // Like the code-side comment skip, this does not update the column or line
-                        // counters.
-                        position += 3;
+                        Advance(2);
                         MarkTokenStart();
                     }
                     else {
