@@ -135,8 +135,8 @@ namespace ComponentPro.Collections.EmailValidator {
 		/// <param name="index">The zero-based index at which value should be inserted.</param>
 		/// <param name="value">The string to insert.</param>
 		public void Insert (int index, string value) {
-			items.Insert (index, value);
 			lookup.Add (value, true);
+			items.Insert (index, value);
 		}
 
 		/// <summary>
