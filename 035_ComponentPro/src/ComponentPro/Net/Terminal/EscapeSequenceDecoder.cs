@@ -180,6 +180,7 @@ namespace ComponentPro.Net.Terminal
 			// A leading non-digit is skipped. The length also shrinks by one so that the final
 			// letter stays out of the parsed text.
 			if (sequence[0] < '0' || sequence[0] > '9') { start = 1; end--; }
+			if (end < 1) return 1;
 
 			try
 			{
