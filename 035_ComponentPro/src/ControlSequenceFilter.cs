@@ -285,7 +285,7 @@ class ControlSequenceFilter {
                 if (ch >= '\x40' && ch < '\x7F') {
                     if (ch == 'm') {
                         // Select graphic rendition; track primary and alternate font selection.
-                        String[] parts = _sequence.ToString().Split(';');
+                        String[] parts = _sequence.ToString(0, _sequence.Length - 1).Split(';');
 
                         for (int i = 0; i < parts.Length; i++) {
                             if (parts[i] == "10") {
