@@ -883,6 +883,8 @@ namespace ComponentPro.Net.Terminal
                                     (Environment.TickCount - lastRawReceiveTime > LongSleepPeriod));
 
                             if (read == -3) {
+                                if (receivedCount == 0 && timeout >= 0 && Environment.TickCount - lastRawReceiveTime > timeout)
+                                    throw new TerminalException(TerminalExceptionStatus.Timeout, "Response reading timed out.");
                                 Thread.Sleep(1);
                                 continue;
                             }
