@@ -683,7 +683,7 @@ namespace ComponentPro.Net.Terminal
                                 this.statusReceived = true;
 
                                 if (sb.Length > 0)
-                                    this.exitCode = CvtInt(sb.ToString());
+                                    this.exitCode = CvtInt(sb.ToString().TrimEnd('\r'));
 
                                 return true;
                             }
