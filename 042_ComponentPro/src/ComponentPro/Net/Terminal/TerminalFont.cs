@@ -924,7 +924,7 @@ namespace ComponentPro.Net.Terminal
 				{
 					// Large cells draw the underline as two underscores offset by a fifth of the
 					// width to either side, drawn transparently over the glyph.
-					if (charBounds.Height >= 0x10)
+					if (charBounds.Height >= 0x10 && hFonts != null)
 					{
 						// The cache is updated before the switch to the regular font, so the next
 						// character with a different style reselects its own font.
