@@ -659,7 +659,7 @@ namespace ComponentPro.Net.Terminal
 			}
 
 			// The selection is dropped when scrolling collapsed or reversed it.
-			if (_selectionStart.Y > _selectionEnd.Y || (_selectionStart.Y == _selectionEnd.Y && _selectionStart.X <= _selectionEnd.X))
+			if (_selectionStart.Y > _selectionEnd.Y || (_selectionStart.Y == _selectionEnd.Y && _selectionStart.X >= _selectionEnd.X))
 				_selectionMode = NoSelection;
 		}
 
