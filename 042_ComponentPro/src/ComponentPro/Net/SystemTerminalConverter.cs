@@ -504,7 +504,7 @@ namespace ComponentPro.Net {
                     modifier = ";" + modifierCode;
                 }
                 if (_currentTerminal.KeysMode == default(TerminalKeysMode) && key <= ConsoleKey.F4) {
-                    return SS3 + (char)('P' + (key - ConsoleKey.F1)) + modifier;
+                    return (modifier.Length > 0 ? ESC_START + "1" + modifier : SS3) + (char)('P' + (key - ConsoleKey.F1));
                 }
             }
 
