@@ -114,7 +114,7 @@ internal class TerminalChannel {
  public void Close() { TerminalConnection t=connection; if (t==null) return;
   // The exit status is kept only if the connection reports receiving it; GetExitStatus falls back
   // to the caller's default otherwise.
-  t.Close(); if ((t.Flags&ConnectionFlags.ExitStatusReceived)!=0) { exitStatus=t.ExitStatus; hasExitStatus=true; } }
+  t.Close(); if ((t.Flags&ConnectionFlags.ExitStatusReceived)!=0) { exitStatus=t.ExitStatus; hasExitStatus=true; } connection=null; }
  public void SetSize(int columns,int rows) { TerminalConnection terminal=connection; if (terminal==null) return; terminal.SetSize(columns,rows); }
  public void SendSignal(int signal) { connection.SendSignal(signal); }
  public int GetExitStatus(int defaultValue) { if (hasExitStatus) return exitStatus; return defaultValue; }
