@@ -579,9 +579,9 @@ namespace ComponentPro.Net.Terminal
 
         internal bool IsApplicationCursorKeys
         {
-            // When requests are ignored, this is false even if CursorKeys was set to Application
-            // at start.
-            get { return !_ignoreCursorKeysModeRequests && (_modeFlags & c_CQX.c_GRX) != 0; }
+            // When requests are ignored, this follows the CursorKeys setting and ignores later
+            // changes to the mode flag.
+            get { return _ignoreCursorKeysModeRequests ? _cursorKeys == TerminalCursorKeys.Application : (_modeFlags & c_CQX.c_GRX) != 0; }
         }
 
         /// <summary>
