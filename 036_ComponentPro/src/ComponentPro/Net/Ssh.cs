@@ -348,12 +348,12 @@ namespace ComponentPro.Net {
 
 			// lock
 			lock (m_instanceLock) {
+				this.ValidateDisposed();
+				if (m_session == null)
+					throw new InvalidOperationException("Not connected to the server.");
+				if (m_authenticated)
+					throw new InvalidOperationException("Already authenticated to the server.");
 				try {
-					this.ValidateDisposed();
-					if (m_session == null)
-						throw new InvalidOperationException("Not connected to the server.");
-					if (m_authenticated)
-						throw new InvalidOperationException("Already authenticated to the server.");
 					authSettings = authSettings.Clone();
 					if (authSettings.TargetHost == null) {
 						if (m_host == null)
