@@ -213,19 +213,18 @@ namespace ComponentPro.Net.Terminal
 		// Performs the main connect logic.
 		internal void ConnectCoreCore( string serverName, int serverPort, SecureShellConfig serverConfig, AsyncOperation asyncOperation)
 		{
-			try
+			lock( _syncRoot)
 			{
-				lock( _syncRoot)
-				{
-					// The flag is tested and set under the lock, so two concurrent Connect calls
-					// cannot both pass. The second gets an InvalidOperationException.
-					if( _connecting)
-						throw new InvalidOperationException( "Already connecting to the server.");
-					_connecting = true;
-				}
+				// The flag is tested and set under the lock, so two concurrent Connect calls
+				// cannot both pass. The second gets an InvalidOperationException.
+				if( _connecting)
+					throw new InvalidOperationException( "Already connecting to the server.");
 				if( _connection != null)
 					throw new InvalidOperationException( "Already connected to the server.");
-
+				_connecting = true;
+			}
+			try
+			{
 				ProxyBase proxy = _proxy;
 				// With no proxy configured, a default WebProxyEx is used for this attempt only.
 				// The _proxy field is left null.
@@ -317,14 +316,13 @@ namespace ComponentPro.Net.Terminal
 		{
 			lock( _syncRoot)
 			{
+				CheckConnected();
+				if( _connection == null )
+					throw new InvalidOperationException( "Not connected to the server.");
+				if( _authSucceeded)
+					throw new InvalidOperationException( "Already authenticated to the server.");
 				try
 				{
-					CheckConnected();
-					if( _connection == null )
-						throw new InvalidOperationException( "Not connected to the server.");
-					if( _authSucceeded)
-						throw new InvalidOperationException( "Already authenticated to the server.");
-
 					_connection.Authenticate( userName, password, privateKey, false, keyboardInteractiveAuthenticationHandler, asyncOperation);
 
 					// The user name is taken from the connection rather than from the argument.
@@ -352,14 +350,13 @@ namespace ComponentPro.Net.Terminal
 		{
 			lock( _syncRoot)
 			{
+				CheckConnected();
+				if( _connection == null )
+					throw new InvalidOperationException( "Not connected to the server.");
+				if( _authSucceeded)
+					throw new InvalidOperationException( "Already authenticated to the server.");
 				try
 				{
-					CheckConnected();
-					if( _connection == null )
-						throw new InvalidOperationException( "Not connected to the server.");
-					if( _authSucceeded)
-						throw new InvalidOperationException( "Already authenticated to the server.");
-
 					// Works on a clone, so filling in TargetName never changes the caller's
 					// settings object.
 					gssApiAuthenticationSettings = gssApiAuthenticationSettings.Clone();
