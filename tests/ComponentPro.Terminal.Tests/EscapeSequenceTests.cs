@@ -35,6 +35,24 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void CursorMoveWithAPrivatePrefixAndNoCountCountsOne()
+        {
+            EscapeSequenceDecoder decoder = NewDecoder();
+            foreach (char c in "\x1b[?A") decoder.Consume(c);
+            Assert.True(decoder.IsCursorUp);
+            Assert.Equal(1, decoder.CursorUpCount);
+        }
+
+        // SGR 11 selects an alternate font, whose characters pass through; SGR 10 goes back.
+        [Fact]
+        public void FontSelectionSwitchesPassThrough()
+        {
+            EscapeSequenceDecoder decoder = NewDecoder();
+            Assert.Equal("a\u000Eb", decoder.Filter("\x1b[11ma\u000Eb"));
+            Assert.Equal("cd", decoder.Filter("\x1b[1;10mc\u000Ed"));
+        }
+
+        [Fact]
         public void SequenceSplitAcrossChunksIsSkipped()
         {
             EscapeSequenceDecoder decoder = NewDecoder();

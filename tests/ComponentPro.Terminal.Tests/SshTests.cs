@@ -103,6 +103,20 @@ namespace ComponentPro.Terminal.Tests
             }
         }
 
+        // A second Connect or Authenticate on a working session is refused and leaves the session working.
+        [Fact]
+        public void SecondConnectOrAuthenticateLeavesTheSessionWorking()
+        {
+            using (SshClient client = Connect())
+            {
+                Assert.Throws<InvalidOperationException>(() => client.Connect("127.0.0.1", SshPort));
+                Assert.Throws<InvalidOperationException>(() => client.Authenticate("cpsftp", "cpsftp-pw"));
+                TerminalShell shell = client.CreateShell("echo still");
+                Assert.Equal("still", shell.ReadToEnd().Trim());
+                shell.Close();
+            }
+        }
+
         // A second client runs its channels on the first one's SSH session.
         [Fact]
         public void ReusesAnotherClientsConnection()
