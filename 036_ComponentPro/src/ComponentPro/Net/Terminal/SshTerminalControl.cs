@@ -586,7 +586,7 @@ namespace ComponentPro.Net.Terminal {
 				m_sshClient.AuthenticateInternal(settings, operation);
 				success = true;
 			} finally {
-				if (!success) m_sshClient.Disconnect();
+				if (!success && !m_sshClient.IsAuthenticated) m_sshClient.Disconnect();
 			}
 			Attach(m_sshClient);
 		}
@@ -598,7 +598,7 @@ namespace ComponentPro.Net.Terminal {
 				m_sshClient.AuthenticateInternal(userName, password, privateKey, keyboardInteractiveHandler, operation);
 				success = true;
 			} finally {
-				if (!success) m_sshClient.Disconnect();
+				if (!success && !m_sshClient.IsAuthenticated) m_sshClient.Disconnect();
 			}
 			Attach(m_sshClient);
 		}
