@@ -98,7 +98,7 @@ namespace ComponentPro.Net
 
             private bool ValidateAreaInScreenBounds()
             {
-                return ScreenBounds.Contains(ValidateArea) || ValidateArea.Equals(ValidateArea);
+                return ScreenBounds.Contains(ValidateArea) || ValidateArea.Equals(ScreenBounds);
             }
 
             /// <summary>
