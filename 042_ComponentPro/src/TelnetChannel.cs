@@ -499,11 +499,14 @@ internal partial class TelnetChannel : ShellChannel
 				RequestOption(echoOption);
 			}
 		} catch (ProxySocketException ex5) {
+			Close();
 			throw ToTelnetException(ex5);
 		} catch (SocketException ex6) {
+			Close();
 			throw c_41e9f7c6(ex6);
 		} catch (Exception ex7) {
 			LogException(ex7);
+			Close();
 			throw;
 		}
 	}
