@@ -51,7 +51,7 @@ internal class TerminalDataProcessor
         {
             while (pendingLogText.Count > 0)
             {
-                logWriter.Write(pendingLogText.Dequeue());
+                logBuffer.Append(pendingLogText.Dequeue());
             }
         }
     }
