@@ -88,7 +88,7 @@ namespace ComponentPro.Net.Terminal
             {
                 if (disposed || control == null || backGraphics == null)
                 {
-                    return new Rectangle[] { };
+                    return new Rectangle[] { new Rectangle(targetX, targetY, width, height) };
                 }
                 Rectangle sourceRect = new Rectangle(sourceX, sourceY, width, height);
                 Rectangle targetRect = new Rectangle(targetX, targetY, width, height);
