@@ -1281,7 +1281,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 					{
 						// Leaving the alternate screen removes the rows pushed on entry, which
 						// must still be at the head of history.
-						history.RemoveRange(0, rows);
+						history.RemoveRange(0, Math.Min(rows, history.Count));
 						if (history.Count < historyMaxLength - 1)
 						{
 							historyChanged = true;
