@@ -2202,7 +2202,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 		}
 
 		// Add lines to the bottom if window is enlarged.
-		if (newRows > copyHeight && historyMaxLength > 0)
+		if (newRows > copyHeight)
 		{
 			sourceRow = copyHeight;
 			for (; sourceRow < newRows; sourceRow++)
@@ -2213,7 +2213,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 				destinationIndex += newColumns;
 
 				// In the alternate screen, each added row also gets an empty history entry.
-				if (fontState == cvFontState.Alternate)
+				if (fontState == cvFontState.Alternate && historyMaxLength > 0)
 				{
 					AppendRowToHistory(new TerminalCell[0]);
 					historyChanged = true;
