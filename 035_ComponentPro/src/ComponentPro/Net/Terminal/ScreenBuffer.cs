@@ -1664,13 +1664,13 @@ namespace ComponentPro.Net.Terminal
 
 					// The normal screen rows are kept at the front of history while the alternate
 					// screen is active, in the newest-first order the history uses. Switching back
-					// removes exactly _rows of them.
+					// removes _rows of them, or what a clear of the history left.
 					for (int row = 0; row < _rows; row++)
 						_history.Insert(0, GetTrimmedLine(row));
 				}
 				else
 				{
-					_history.RemoveRange(0, _rows);
+					_history.RemoveRange(0, Math.Min(_rows, _history.Count));
 					if (_history.Count < _historySize - 1)
 						historyChanged = true;
 				}
