@@ -1036,14 +1036,14 @@ namespace ComponentPro.Terminal {
 		}
 
 		/// <summary>
-		/// Reads from column to the end of the row and pads with spaces up to length when length is
-		/// longer.
+		/// Reads length characters from column, padded with spaces where length runs past the end
+		/// of the row.
 		/// </summary>
 		void ITerminalBuffer.ReadLine(int row, int column, int length, StringBuilder builder) {
 			lock (syncRoot) {
 				int offset = row * columnCount + column;
 				int count = columnCount - column;
-				for (int i = 0; i < count; i++) {
+				for (int i = 0; i < count && i < length; i++) {
 					builder.Append(cells[offset + i].Character);
 				}
 				if (length > count) {
