@@ -97,6 +97,8 @@ internal partial class YmodemReceiver : YmodemTransfer
         }
         if (result == 0 && useResendTimer)
             resendTimeout = resendTimeout - (Environment.TickCount - writer.LastSend);
+        else if (result == 0)
+            resendTimeout = resendTimeout - (Environment.TickCount - (writer.LastSend - processStarted > 0 ? writer.LastSend : processStarted));
         remaining = processTimeout - (Environment.TickCount - processStarted);
         return result;
     }
