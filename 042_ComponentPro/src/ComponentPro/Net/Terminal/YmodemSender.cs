@@ -554,6 +554,7 @@ namespace ComponentPro.Net.Terminal
                 int r = c_L0HA.c_UDF(1);
                 if (r < 0)
                 {
+                    c_O0HA = c_XZHA.c_YZHA.c_EED;
                     return -1;
                 }
                 if (r == 0)
