@@ -187,6 +187,26 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void TextInRegionReportsItsScreenPosition()
+        {
+            TerminalShell shell = TelnetTests.Login(new TelnetClient("127.0.0.1", TelnetTests.TelnetPort) { Timeout = 20000 });
+            try
+            {
+                TerminalScript script = Script(shell);
+                shell.WriteRawData("printf '\\033[2J\\033[5;10H%s%s' ma rk" + "\n");
+                // the region starts at row 3, column 5: "mark" stands 4 columns into it
+                ScriptEvent inRegion = ScriptEvent.TextInRegion("mark", 3, 5, 20, 3);
+                ScriptMatch match = script.WaitFor(inRegion);
+                Assert.True(match.Success);
+                Assert.Equal(new System.Drawing.Point(9, 4), match.GetPosition(inRegion));
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+
+        [Fact]
         public void WaitsForScreenTextCursorRegexAndTimeout()
         {
             TerminalShell shell = TelnetTests.Login(new TelnetClient("127.0.0.1", TelnetTests.TelnetPort) { Timeout = 20000 });

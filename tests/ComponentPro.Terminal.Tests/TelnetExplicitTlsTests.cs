@@ -61,6 +61,48 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void RefusedAuthenticationClosesTheConnection()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
+            listener.Start();
+            Exception failure = null;
+            bool closed = false;
+            Thread server = new Thread(() =>
+            {
+                try
+                {
+                    Socket s = listener.AcceptSocket();
+                    s.ReceiveTimeout = 10000;
+                    ReadUntil(s, 255, 251, 37);                        // WILL AUTHENTICATION
+                    s.Send(new byte[] { 255, 254, 37 });               // DONT AUTHENTICATION
+                    byte[] rest = new byte[256];
+                    while (s.Receive(rest) > 0)
+                    {
+                    }
+                    closed = true;
+                    s.Close();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            server.Start();
+            try
+            {
+                TelnetClient client = new TelnetClient("127.0.0.1", Port, SecurityMode.Explicit) { Timeout = 3000 };
+                Assert.ThrowsAny<Exception>(() => client.CreateShell());
+                server.Join(15000);
+                Assert.Null(failure);
+                Assert.True(closed);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void NegotiatesAuthenticationThenSecuresTheSession()
         {
             string dir = Dir();

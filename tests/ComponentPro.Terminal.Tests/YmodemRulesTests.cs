@@ -159,6 +159,36 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void SenderClosesWhenTheInputEndsAfterAHeaderAck()
+        {
+            // the header's ACK comes with the next request byte, then the input ends
+            ScriptedPeer peer = null;
+            peer = new ScriptedPeer(sent =>
+            {
+                if (sent.Length > 1 && sent[1] == 0 && sent[0] == 1)
+                {
+                    peer.Ended = true;
+                    return new byte[] { Ack, C };
+                }
+                return null;
+            }, C);
+            FileSender sender = new FileTransfers(peer, peer, peer, peer).StartSender();
+            System.Threading.Tasks.Task close = System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    sender.Send(new MemoryStream(new byte[300]), "f.bin");
+                }
+                catch (TerminalException)
+                {
+                }
+                sender.Close();
+            });
+            Assert.True(close.Wait(10000));
+            Assert.True(sender.IsFinished);
+        }
+
+        [Fact]
         public void OneTransferAtATimeAndNoneWithUnreadData()
         {
             ScriptedPeer peer = new ScriptedPeer(null);
@@ -231,6 +261,7 @@ namespace ComponentPro.Terminal.Tests
         private readonly Func<byte[], byte[]> answer;
         private int putBack;
         public readonly List<byte[]> Sent = new List<byte[]>();
+        public bool Ended;
 
         public ScriptedPeer(Func<byte[], byte[]> answer, params byte[] first)
         {
@@ -275,7 +306,7 @@ namespace ComponentPro.Terminal.Tests
 
         int c_i.Available { get { return putBack; } }
 
-        int c_i.c_47a4a80e(int microSeconds) { return input.Count > 0 ? 1 : 0; }
+        int c_i.c_47a4a80e(int microSeconds) { return input.Count > 0 ? 1 : Ended ? -1 : 0; }
 
         int c_i.c_210d955d(byte[] buffer, int offset, int count)
         {
