@@ -693,7 +693,7 @@ namespace ComponentPro.Word
 
             if (this.rowFormat.c_UN2()) return;
 
-            if (Height > 0)
+            if (Height != 0)
                 writer.c_FU1("RowHeight", this.Height);
             writer.c_FU1("HeightType", (Enum)this.HeightType);
 
