@@ -62,10 +62,10 @@ internal class c_U1A
                 oldRange.c_YWW = false;
 
                 // insert the same rsid of 1st range at end or in the middle of old range.
-                if (oldRangeCursor > (matchIndex + matchLength))
+                if (oldRangeCursor >= (matchIndex + matchLength))
                 {
-                    // The first range reaches past the match, so it alone absorbs the length
-                    // change.
+                    // The first range reaches to the match end or past it, so it alone absorbs
+                    // the length change.
                     oldRange.c_EH2 += deleteCount;
                 }
                 else
