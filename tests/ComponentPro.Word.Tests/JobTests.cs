@@ -947,5 +947,79 @@ namespace ComponentPro.Word.Tests
             document.Close();
             AssertInOrder(Convert(Out("headerfooter.doc"), "html"), "title=\"header\"", "Head line", "Body line", "title=\"footer\"", "Foot line");
         }
+
+        // Replace: a match that ends where its text range ends is replaced in that range, and the bookmark that follows
+        // it stays in the paragraph.
+        [Fact]
+        public void ReplaceKeepsTheBookmarkAfterAMatchEndingItsRun()
+        {
+            WordDocument document = new WordDocument();
+            Paragraph paragraph = document.AddSection().AddParagraph();
+            paragraph.AppendText("Hello world");
+            paragraph.AppendBookmarkStart("mark");
+            paragraph.AppendText(" and more");
+            paragraph.AppendBookmarkEnd("mark");
+            Assert.Equal(1, document.Replace("world", "there", true, false));
+            Assert.Equal("Hello there and more", paragraph.Text);
+            Assert.IsType<BookmarkStart>(paragraph.Items[1]);
+        }
+
+        // FindNext called again with the same start item goes on to the next match, here in a later run of the same
+        // paragraph.
+        [Fact]
+        public void FindNextFindsTheNextMatchInALaterRunOfTheParagraph()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            Paragraph paragraph = section.AddParagraph();
+            paragraph.AppendText("one cat");
+            paragraph.AppendText(" and ");
+            paragraph.AppendText("two cats");
+            section.AddParagraph().AppendText("no match");
+            TextSelection first = document.FindNext(paragraph, "cat", true, false);
+            TextSelection second = document.FindNext(paragraph, "cat", true, false);
+            Assert.Equal("cat", first.SelectedText);
+            Assert.NotNull(second);
+            Assert.Equal("two ", ((TextRange)second.GetRanges()[0].PreviousSibling).Text);
+        }
+
+        // A DATE field of a .docx (its old result in three runs) is given the date in its \@ pattern when opened: the
+        // day name, then the day, in one run.
+        [Fact]
+        public void DateFieldTakesItsPatternWhenOpened()
+        {
+            string file = Out("date.docx");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                foreach (string[] part in new[] {
+                    new[] { "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>" },
+                    new[] { "_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>" },
+                    new[] { "word/document.xml", "<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p>"
+                        + "<w:r><w:t xml:space=\"preserve\">Today: </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r>"
+                        + "<w:r><w:instrText xml:space=\"preserve\"> DATE \\@ \"dddd d\" </w:instrText></w:r><w:r><w:fldChar w:fldCharType=\"separate\"/></w:r>"
+                        + "<w:r><w:t>Mon</w:t></w:r><w:r><w:t>day</w:t></w:r><w:r><w:t xml:space=\"preserve\"> 1</w:t></w:r>"
+                        + "<w:r><w:fldChar w:fldCharType=\"end\"/></w:r><w:r><w:t xml:space=\"preserve\"> end</w:t></w:r></w:p><w:sectPr/></w:body></w:document>" } })
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(part[0]).Open()))
+                        writer.Write(part[1]);
+            }
+            DateTime before = DateTime.Now;
+            Paragraph paragraph = new WordDocument(file).Sections[0].Paragraphs[0];
+            DateTime after = DateTime.Now;
+            Assert.Contains(paragraph.Text, new[] { before, after }.Select(d => "Today: " + d.DayOfWeek + " " + d.Day + " end"));
+        }
+
+        // A line break in a document's last paragraph saved as .docx: the paragraph is split at the break, and the text
+        // after it keeps its first character.
+        [Fact]
+        public void LastParagraphSplitAtALineBreakKeepsItsText()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            section.AddParagraph().AppendText("First");
+            section.AddParagraph().AppendText("last\nline");
+            document.Save(Out("break.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            Assert.Equal("First\nlast\nline", Convert(Out("break.docx")));
+        }
     }
 }
