@@ -43,7 +43,11 @@ internal class c_NAB : c_W7A
         this.filter = (byte)stream.ReadByte();
         long available = stream.CanSeek ? System.Math.Max(0L, stream.Length - stream.Position) : (long)this.compressedSize;
         this.compressedData = new byte[(int)System.Math.Min((long)this.compressedSize, available)];
-        stream.Read(this.compressedData, 0, this.compressedData.Length);
+        int done = 0, n;
+        while (done < this.compressedData.Length && (n = stream.Read(this.compressedData, done, this.compressedData.Length - done)) > 0)
+        {
+            done += n;
+        }
         System.IO.MemoryStream dataStream = new System.IO.MemoryStream(this.compressedData);
         if (((int)this.compression) == 0)
         {
