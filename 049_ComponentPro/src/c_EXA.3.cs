@@ -104,8 +104,8 @@ internal partial class c_EXA
         {
             if (value.EndsWith("in"))
             {
-                // Only whole inches parse here; a value like "0.5in" makes int.Parse throw.
-                int inch = int.Parse(value.Replace("in", string.Empty));
+                // Inches may be fractional, as "0.5in".
+                float inch = this.c_U4X(value.Replace("in", string.Empty));
                 return (float)UnitsConvertor.Instance.ConvertUnits(inch, PrintUnits.Inch, PrintUnits.Point);
             }
             value = value.Replace("pt", string.Empty);
