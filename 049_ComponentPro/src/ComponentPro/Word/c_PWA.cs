@@ -833,8 +833,8 @@ namespace ComponentPro.Word
                 {
                     // Commas are turned into dots before parsing with the invariant culture. For
                     // example, "1,5" becomes 1.5, but "1,000" becomes 1.0.
-                    mergeField.Text = mergeField.Text.Replace(",", ".");
-                    double number = double.Parse(mergeField.Text, CultureInfo.InvariantCulture);
+                    string numberText = mergeField.Text.Replace(",", ".");
+                    double number = double.Parse(numberText, CultureInfo.InvariantCulture);
                     // With a percent format the value is divided by 100 first, because the percent
                     // specifier multiplies by 100. For example, 25 becomes 0.25 and then "25%".
                     if (mergeField.NumberFormat.Contains("%"))
