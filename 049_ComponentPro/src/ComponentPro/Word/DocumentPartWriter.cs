@@ -755,10 +755,9 @@ namespace ComponentPro.Word
                 if (field.NumberFormat != string.Empty)
                 {
                     // Commas become points before parsing with the invariant culture, so "1,5"
-                    // parses as 1.5. The replacement is stored on the field first, so if parsing
-                    // then fails, the written text keeps points in place of commas.
-                    field.Text = field.Text.Replace(",", ".");
-                    double temp = double.Parse(field.Text, CultureInfo.InvariantCulture);
+                    // parses as 1.5. If parsing fails, the text is written as it was.
+                    string numberText = field.Text.Replace(",", ".");
+                    double temp = double.Parse(numberText, CultureInfo.InvariantCulture);
                     // A format containing "%" multiplies by 100 when formatting, so the value is
                     // divided first: "25" with "0%" gives 0.25 and then "25%".
                     if (field.NumberFormat.Contains("%"))
