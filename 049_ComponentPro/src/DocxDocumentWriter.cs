@@ -655,7 +655,8 @@ internal partial class DocxDocumentWriter
          if (columns.m_Document.PageSetup.EqualColumnWidth)
          {
              m_xWriter.WriteAttributeString("equalWidth", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-             m_xWriter.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ConvertTwipToString((float)columns[0].Space * 20));
+             if (columns.Count > 0)
+                 m_xWriter.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ConvertTwipToString((float)columns[0].Space * 20));
          }
          else if (columns.Count > 0)
          {
