@@ -1021,5 +1021,62 @@ namespace ComponentPro.Word.Tests
             document.Close();
             Assert.Equal("First\nlast\nline", Convert(Out("break.docx")));
         }
+
+        // A .docx whose watermark shape gives its size in fractional inches ("width:1.5in", as VML often does) opens,
+        // and the size is read in points (108 pt, kept in twentieths).
+        [Fact]
+        public void WatermarkSizeInFractionalInchesIsRead()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph().AppendText("Body");
+            section.HeadersFooters.OddHeader.AddParagraph().AppendText("The header");
+            doc.Watermark = new TextWatermark(doc) { Text = "DRAFT" };
+            section.HeadersFooters.OddHeader.c_MUW = true;
+            string file = Out("inches.docx");
+            doc.Save(file, WordDocumentFormat.Docx);
+            doc.Close();
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Update))
+                foreach (ZipArchiveEntry entry in zip.Entries.Where(e => e.FullName.StartsWith("word/header")).ToList())
+                {
+                    string xml;
+                    using (StreamReader reader = new StreamReader(entry.Open()))
+                        xml = reader.ReadToEnd();
+                    entry.Delete();
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(entry.FullName).Open()))
+                        writer.Write(Regex.Replace(xml, "width:[0-9.]+pt", "width:1.5in"));
+                }
+
+            doc = new WordDocument(file);
+            Assert.Equal("DRAFT", ((TextWatermark)doc.Watermark).Text);
+            Assert.Equal(108 * 20, ((TextWatermark)doc.Watermark).c_A4X);
+            doc.Close();
+        }
+
+        // A merge value that a field's number format cannot read ("1,234.5": a thousands separator) is written as
+        // it came, in .docx and in .doc alike; one it reads is formatted.
+        [Fact]
+        public void MergeValueThatIsNoNumberIsWrittenAsItCame()
+        {
+            WordDocument document = new WordDocument();
+            Paragraph paragraph = document.AddSection().AddParagraph();
+            MergeField total = (MergeField)paragraph.AppendField("\u00ABTotal\u00BB", FieldType.FieldMergeField);
+            paragraph.AppendText(" ");
+            MergeField rate = (MergeField)paragraph.AppendField("\u00ABRate\u00BB", FieldType.FieldMergeField);
+            total.FieldName = "Total";
+            rate.FieldName = "Rate";
+            total.NumberFormat = rate.NumberFormat = "0.00";
+            DataTable table = new DataTable();
+            table.Columns.Add("Total", typeof(string));
+            table.Columns.Add("Rate", typeof(string));
+            table.Rows.Add("1,234.5", "2,5");
+            document.MailMerge.Execute(table.Rows[0]);
+            document.Save(Out("merged.docx"), WordDocumentFormat.Docx);
+            document.Save(Out("merged.doc"), WordDocumentFormat.Doc);
+            document.Close();
+
+            Assert.Equal("1,234.5 2.50", Convert(Out("merged.docx")));
+            Assert.Equal("1,234.5 2.50", Convert(Out("merged.doc")));
+        }
     }
 }
