@@ -116,6 +116,8 @@ namespace ComponentPro.Word
                         isPositioned = false;
                     }
                 }
+                else
+                    isPositioned = false;
             } while (!reader.EOF);
         }
 
@@ -267,6 +269,7 @@ namespace ComponentPro.Word
                     return ReadTextBox(content);
 
                 case c_GXA.C:
+                    content.Position = 0;
                     return ReadShapePicture(content);
 
                 case c_GXA.D:
@@ -334,7 +337,8 @@ namespace ComponentPro.Word
                 return;
 
             string rootName = reader.LocalName;
-            while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != rootName)
+            reader.Read();
+            while (reader.LocalName != rootName)
             {
                 if (reader.NodeType == XmlNodeType.Element)
                 {
