@@ -445,6 +445,10 @@ internal partial class c_EXA
                         parseFootnote = false;
                     }
                 }
+                else
+                {
+                    parseFootnote = false;
+                }
             } while (!footnoteReader.EOF);
         }
 #endif
