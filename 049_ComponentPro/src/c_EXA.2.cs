@@ -154,7 +154,7 @@ internal partial class c_EXA {
 					c_USX.Add (id, isExternal);
 				}
 			}
-		} while (reader.LocalName != "Relationships");
+		} while (reader.LocalName != "Relationships" && ! reader.EOF);
 	}
 
 	private void ReadCustomProperties (System.Xml.XmlReader reader) {
