@@ -203,8 +203,8 @@ internal partial class c_JXA
 			if (props.TotalEditingTime != System.TimeSpan.MinValue)
 			{
 				c_VGR.WriteStartElement("TotalTime");
-				// TotalMinutes is a double, so a partial minute produces a fractional value here.
-				c_VGR.WriteString(props.TotalEditingTime.TotalMinutes.ToString());
+				// TotalMinutes is truncated to whole minutes and written culture-invariantly.
+				c_VGR.WriteString(System.Xml.XmlConvert.ToString((int)props.TotalEditingTime.TotalMinutes));
 				c_VGR.WriteEndElement();
 			}
 			if (props.PageCount != int.MinValue)
