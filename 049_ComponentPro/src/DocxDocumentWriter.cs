@@ -364,7 +364,7 @@ internal partial class DocxDocumentWriter
              case FieldType.FieldNoteRef: return "NOTEREF ";
              case FieldType.FieldNumChars: return "NUMCHARS ";
              case FieldType.FieldNumPages: return "NUMPAGES ";
-             case FieldType.FieldNumWords: return "NUMWORD ";
+             case FieldType.FieldNumWords: return "NUMWORDS ";
              case FieldType.FieldPage: return "PAGE ";
              case FieldType.FieldPageRef: return "PAGEREF ";
              case FieldType.FieldPrint: return "PRINT ";
