@@ -481,9 +481,9 @@ namespace ComponentPro.Word
 			if (charFormat.HasValue(17))
 			{
 				_XmlWriter.WriteStartElement("position", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				// Position uses the same ×20 conversion, so a 3 pt raise is written as 60 and a
+				// Position is written in half-points, so a 3 pt raise is written as 6 and a
 				// negative value lowers the run.
-				_XmlWriter.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ConvertToWords(charFormat.Position * 20));
+				_XmlWriter.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ConvertToWords(charFormat.Position * 2));
 				_XmlWriter.WriteEndElement();
 			}
 
