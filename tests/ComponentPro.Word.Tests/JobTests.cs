@@ -1078,5 +1078,98 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("1,234.5 2.50", Convert(Out("merged.docx")));
             Assert.Equal("1,234.5 2.50", Convert(Out("merged.doc")));
         }
+
+        // A custom property whose name is not plain ASCII, added to a .doc from LibreOffice (hello.doc, which holds
+        // none), survives a save as .doc: the name's length is counted in the bytes written (c_AX), and the code page
+        // of the file read is not taken for a property (c_BWA).
+        [Fact]
+        public void CustomPropertyWithANonAsciiNameSurvivesADocSave()
+        {
+            WordDocument document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "hello.doc"));
+            Assert.Equal(0, document.CustomDocumentProperties.Count);
+            document.CustomDocumentProperties.Add("Größe", "groß");
+            document.Save(Out("props.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            document = new WordDocument(Out("props.doc"));
+            Assert.Equal(1, document.CustomDocumentProperties.Count);
+            Assert.Equal("groß", document.CustomDocumentProperties["Größe"].Value);
+            document.Close();
+        }
+
+        // A .docx made of its main part, the package and document relationships and, where given, more parts.
+        private string Docx(string name, string documentRelationships, string body, params string[] parts)
+        {
+            string file = Out(name);
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                string[] all = new[] {
+                    "[Content_Types].xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Default Extension=\"png\" ContentType=\"image/png\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>",
+                    "_rels/.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>",
+                    "word/_rels/document.xml.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"" + (documentRelationships == null ? "/>" : ">" + documentRelationships + "</Relationships>"),
+                    "word/document.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><w:body>" + body + "</w:body></w:document>" }.Concat(parts).ToArray();
+                for (int i = 0; i < all.Length; i += 2)
+                    using (Stream part = zip.CreateEntry(all[i]).Open())
+                    {
+                        byte[] bytes = all[i + 1].StartsWith("base64:") ? System.Convert.FromBase64String(all[i + 1].Substring(7)) : System.Text.Encoding.UTF8.GetBytes(all[i + 1]);
+                        part.Write(bytes, 0, bytes.Length);
+                    }
+            }
+            return file;
+        }
+
+        // Opened on a thread of its own: a reader that loops for ever fails the test instead of stopping the run.
+        private static WordDocument OpenWithin(string file)
+        {
+            System.Threading.Tasks.Task<WordDocument> open = System.Threading.Tasks.Task.Run(() => new WordDocument(file));
+            Assert.True(open.Wait(30000), "opening " + Path.GetFileName(file) + " did not finish");
+            return open.Result;
+        }
+
+        // A .docx whose main part has no relationships (an empty Relationships element) opens with its text.
+        [Fact]
+        public void DocxWithoutRelationshipsOpens()
+        {
+            string file = Docx("norels.docx", null, "<w:p><w:r><w:t>Plain words</w:t></w:r></w:p>");
+            Assert.Equal("Plain words", OpenWithin(file).Sections[0].Paragraphs[0].Text);
+        }
+
+        // A .docx whose notes part is indented (a separator note followed by white space) opens with its footnote.
+        [Fact]
+        public void DocxWithAnIndentedNotesPartOpens()
+        {
+            const string w = "xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"";
+            string file = Docx("notes.docx", null, "<w:p><w:r><w:t>Noted</w:t></w:r><w:r><w:footnoteReference w:id=\"1\"/></w:r></w:p>",
+                "word/footnotes.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<w:footnotes " + w + ">\n"
+                + "  <w:footnote w:type=\"separator\" w:id=\"-1\"><w:p><w:r><w:separator/></w:r></w:p></w:footnote>\n"
+                + "  <w:footnote w:id=\"1\"><w:p><w:r><w:t>The note</w:t></w:r></w:p></w:footnote>\n</w:footnotes>");
+            WordDocument document = OpenWithin(file);
+            Assert.StartsWith("Noted", document.Sections[0].Paragraphs[0].Text);
+        }
+
+        // A picture watermark as Word writes it, its shape type before its shape, takes the size its shape's style gives.
+        [Fact]
+        public void PictureWatermarkTakesTheSizeOfItsShape()
+        {
+            byte[] png;
+            using (Bitmap bitmap = new Bitmap(4, 4))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = stream.ToArray();
+            }
+            string file = Docx("watermark.docx",
+                "<Relationship Id=\"rId7\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/header\" Target=\"header1.xml\"/>",
+                "<w:p><w:r><w:t>Body</w:t></w:r></w:p><w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId7\"/></w:sectPr>",
+                "word/_rels/header1.xml.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/image\" Target=\"media/image1.png\"/></Relationships>",
+                "word/media/image1.png", "base64:" + System.Convert.ToBase64String(png),
+                "word/header1.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><w:hdr xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><w:p><w:r><w:pict>"
+                + "<v:shapetype id=\"_x0000_t75\" coordsize=\"21600,21600\" o:spt=\"75\" path=\"m@4@5l@4@11@9@11@9@5xe\" filled=\"f\" stroked=\"f\"><v:stroke joinstyle=\"miter\"/><v:formulas><v:f eqn=\"if lineDrawn pixelLineWidth 0\"/></v:formulas><v:path o:connecttype=\"rect\"/><o:lock v:ext=\"edit\" aspectratio=\"t\"/></v:shapetype>"
+                + "<v:shape id=\"WordPictureWatermark1\" type=\"#_x0000_t75\" style=\"position:absolute;margin-left:0;margin-top:0;width:200pt;height:100pt\" o:allowincell=\"f\"><v:imagedata r:id=\"rId1\" o:title=\"logo\"/></v:shape>"
+                + "</w:pict></w:r></w:p></w:hdr>");
+            WordDocument document = OpenWithin(file);
+            Picture picture = ((PictureWatermark)document.Watermark).Picture;
+            Assert.Equal(200f, picture.Width);
+            Assert.Equal(100f, picture.Height);
+        }
     }
 }
