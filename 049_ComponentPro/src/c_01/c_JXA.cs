@@ -737,7 +737,7 @@ namespace ComponentPro.Word
 				}
 				// This condition is the opposite of the one above, so exactly one of the two
 				// branches writes the header content.
-				if (headerFooter.c_FTD.Count > 0 && (headerFooter.c_FTD.Count > 1 || (headerFooter.c_FTD[0] is Paragraph && (headerFooter.c_FTD[0] as Paragraph).Items.Count > 0)))
+				if (headerFooter.c_FTD.Count > 0 && (headerFooter.c_FTD.Count > 1 || !(headerFooter.c_FTD[0] is Paragraph) || (headerFooter.c_FTD[0] as Paragraph).Items.Count > 0))
 				{
 					foreach (BodyItem current in headerFooter.c_FTD)
 					{
