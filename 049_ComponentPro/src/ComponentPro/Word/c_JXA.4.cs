@@ -235,13 +235,15 @@ namespace ComponentPro.Word
 					string text = current.Name;
 					// Renames the style object itself, so the new name persists on the document
 					// after saving.
+					while (dictionary.ContainsKey(text + "_" + dictionary[text]))
+						dictionary[text]++;
 					current.Name = current.Name + "_" + dictionary[current.Name];
 					string text2 = text;
 					dictionary[text] = dictionary[text2] + 1;
 				}
 				this.c_ZAZ(current, this.c_SKL);
-				// The renamed name is added here as well. A style whose original name equals an
-				// earlier generated name, such as "Heading_0", makes Add throw.
+				// The renamed name is added here as well; a generated name skips any name already
+				// taken, such as an earlier style's own "Heading_0".
 				dictionary.Add(current.Name, 0);
 			}
 		}
