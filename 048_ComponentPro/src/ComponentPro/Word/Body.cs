@@ -403,6 +403,7 @@ namespace ComponentPro.Word
 			this.ChildNodes.AddToCollection(clonedBody.itemCollection);
 			clonedBody.paragraphCollection = new ParagraphCollection(clonedBody.itemCollection);
 			clonedBody.tableCollection = new TableCollection(clonedBody.itemCollection);
+			clonedBody.formFields = null;
 			return clonedBody;
 		}
 
