@@ -92,7 +92,7 @@ namespace ComponentPro.Word
         internal void RemoveItem(FormField formField)
         {
             InnerList.Remove(formField);
-            if (formFieldMap.ContainsKey(formField.Name))
+            if (formFieldMap.ContainsKey(formField.Name) && formFieldMap[formField.Name] == formField)
                 formFieldMap.Remove(formField.Name);
         }
 
