@@ -503,7 +503,8 @@ namespace ComponentPro.Word {
 			string fontName = reader.GetAttribute("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			string charCode = reader.GetAttribute("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (fontName == null || charCode == null) { return; }
-			charCode = charCode.Replace("F0", string.Empty);
+			if (charCode.Length > 2 && charCode.StartsWith("F0", StringComparison.OrdinalIgnoreCase))
+				charCode = charCode.Substring(2);
 			byte code = byte.Parse(charCode, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 			Paragraph paragraph = node as Paragraph;
 			Symbol symbol = paragraph.AppendSymbol(code);
