@@ -224,9 +224,10 @@ namespace ComponentPro.Word
             {
                 note.c_RJX = fontName;
                 // Symbol codes in the private-use range are written with an "F0" prefix, as in
-                // "F0A7"; the prefix is dropped so the remaining two hex digits fit in a byte,
-                // giving 0xA7.
-                symbol = symbol.Replace("F0", string.Empty);
+                // "F0A7"; the leading prefix is dropped so the remaining two hex digits fit in a
+                // byte, giving 0xA7 ("F0F0" gives 0xF0).
+                if (symbol.Length > 2 && symbol.StartsWith("F0", StringComparison.OrdinalIgnoreCase))
+                    symbol = symbol.Substring(2);
                 byte symbolCode = byte.Parse(symbol, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
                 note.SymbolCode = symbolCode;
             }
