@@ -382,5 +382,27 @@ namespace ComponentPro.Word.Tests
                 p.WaitForExit(120000);
             Assert.Equal("Hello Word unit.\nSecond paragraph.", File.ReadAllText(Path.Combine(dir, "rewritten.txt")).Trim('\uFEFF', '\n', '\r').Replace("\r\n", "\n"));
         }
+
+        // A paragraph formatting page (PAPX FKP) read and written again keeps each paragraph's height record (PHE:
+        // the 12 bytes after the PAPX's word offset in its BX entry).
+        [Fact]
+        public void ParagraphPageKeepsItsHeightRecords()
+        {
+            byte[] data = new byte[512];
+            BitConverter.GetBytes(0x400u).CopyTo(data, 0);
+            BitConverter.GetBytes(0x420u).CopyTo(data, 4);
+            data[8] = 0xFC;
+            for (int i = 0; i < 12; i++)
+                data[9 + i] = (byte)(i + 1);
+            // At byte 0x1F8: a count of 3 words less one byte, style 0, sprmPJc (0x2403) with operand 1.
+            new byte[] { 3, 0, 0, 0x03, 0x24, 1 }.CopyTo(data, 0x1F8);
+            data[511] = 1;
+            ComponentPro.Win32.c_P6A page = new ComponentPro.Win32.c_P6A();
+            page.c_ZCC(data, 0);
+
+            byte[] written = new ComponentPro.DF.DocumentModel.Word.Main.c_J5A(page).c_CBC().c_VW5;
+            Assert.Equal(0xFC, written[8]);
+            Assert.Equal(data.Skip(9).Take(12).ToArray(), written.Skip(9).Take(12).ToArray());
+        }
     }
 }

@@ -1171,5 +1171,87 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(200f, picture.Width);
             Assert.Equal(100f, picture.Height);
         }
+
+        // A DOCX whose table grid holds a tracked change (w:tblGridChange inside w:tblGrid, as Word writes it when a
+        // column width changed with track changes on) opens with its table and the text after it.
+        [Fact]
+        public void DocxTableWithATrackedGridChangeOpens()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            Table table = section.Body.AddTable();
+            table.ResetCells(1, 2);
+            table.Rows[0].Cells[0].AddParagraph().AppendText("A1");
+            table.Rows[0].Cells[1].AddParagraph().AppendText("B1");
+            section.AddParagraph().AppendText("After the table.");
+            doc.Save(Out("grid.docx"), WordDocumentFormat.Docx);
+            doc.Close();
+
+            File.Copy(Out("grid.docx"), Out("gridchange.docx"));
+            using (ZipArchive zip = ZipFile.Open(Out("gridchange.docx"), ZipArchiveMode.Update))
+            {
+                ZipArchiveEntry entry = zip.GetEntry("word/document.xml");
+                string xml;
+                using (StreamReader reader = new StreamReader(entry.Open()))
+                    xml = reader.ReadToEnd();
+                entry.Delete();
+                string changed = Regex.Replace(xml, "<w:tblGrid\\s*/>|<w:tblGrid>.*?</w:tblGrid>", "<w:tblGrid><w:gridCol w:w=\"2000\"/>"
+                    + "<w:gridCol w:w=\"2000\"/><w:tblGridChange w:id=\"1\"><w:tblGrid><w:gridCol w:w=\"1500\"/><w:gridCol w:w=\"1500\"/>"
+                    + "</w:tblGrid></w:tblGridChange></w:tblGrid>", RegexOptions.Singleline);
+                Assert.Contains("tblGridChange", changed);
+                using (StreamWriter writer = new StreamWriter(zip.CreateEntry("word/document.xml").Open()))
+                    writer.Write(changed);
+            }
+
+            doc = new WordDocument(Out("gridchange.docx"));
+            Body body = doc.Sections[0].Body;
+            TableCell cell = body.Tables[0].Rows[0].Cells[1];
+            Assert.Equal("B1", cell.Paragraphs[cell.Paragraphs.Count - 1].Text);
+            Assert.Equal("After the table.", body.Paragraphs[body.Paragraphs.Count - 1].Text);
+            doc.Close();
+        }
+
+        // A paragraph inserted into a body's paragraphs at an index goes to that place among the paragraphs, whatever
+        // tables stand before them: after a table and one paragraph, index 1 is after that paragraph.
+        [Fact]
+        public void ParagraphInsertedAfterATableTakesItsPlaceAmongTheParagraphs()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.Body.AddTable().ResetCells(1, 1);
+            section.AddParagraph().AppendText("First");
+            Paragraph second = new Paragraph(doc);
+            second.AppendText("Second");
+            section.Body.Paragraphs.Insert(1, second);
+            Assert.Same(second, section.Body.Paragraphs[1]);
+            Assert.Equal("First", section.Body.Paragraphs[0].Text);
+        }
+
+        // An IF field whose operands and results hold the letters IF keeps them: only the field's keyword goes.
+        [Fact]
+        public void IfFieldKeepsTheLettersIfInItsOperandsAndResults()
+        {
+            IfField field = new IfField(new WordDocument());
+            field.ParseFieldCode(" IF \"GIFT\" = \"GIFT\" \"IF YES\" \"no\" ");
+            Assert.Equal("GIFT", field.LeftOperand.Text);
+            Assert.Equal("GIFT", field.RightOperand.Text);
+            Assert.Equal("IF YES", field.TrueResult.Text);
+        }
+
+        // A section copied after its form fields were listed lists its own fields, not the source's.
+        [Fact]
+        public void CopiedSectionListsItsOwnFormFields()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph().AppendTextFormField("Name", "Ann");
+            FormField source = section.Body.FormFields["Name"];
+            Assert.NotNull(source);
+            Section copy = section.Clone();
+            FormField copied = copy.Body.FormFields["Name"];
+            Assert.NotNull(copied);
+            Assert.NotSame(source, copied);
+            Assert.Same(copy.Body, copied.OwnerParagraph.OwnerBody);
+        }
     }
 }
