@@ -21,6 +21,7 @@ namespace ComponentPro.Word
 			{
 				switch (Rule)
 				{
+					case LineSpacingRule.Multiple:
 					case LineSpacingRule.AtLeast:
 						{
 							spacing = value;
@@ -29,7 +30,6 @@ namespace ComponentPro.Word
 						{
 							spacing = (short)(-value);
 						} break;
-					// Multiple is rejected here; set the Rule after the value instead.
 					default:
 						throw new Exception("Trying to set unsupported line spacing rule.");
 				}
