@@ -58,12 +58,12 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_XT5(header.c_XFB, 0x4) ? true : false;
+				return c_XT5(header.c_XFB, TrueTypeBit) ? true : false;
 			}
 			set
 			{
 				if (IsTrueType != value)
-					header.c_XFB = (byte)c_YT5(header.c_XFB, 2, value);
+					header.c_XFB = (byte)c_YT5(header.c_XFB, TrueTypeBit, value);
 			}
 		}
 
@@ -142,6 +142,8 @@ namespace ComponentPro.Word
 			set
 			{
 				alternateName = value;
+				System.Text.Encoding encoding = System.Text.Encoding.Unicode;
+				header.c_CJ6 = (byte)(header.c_QYB + encoding.GetByteCount(fontName) + 1 + (string.IsNullOrEmpty(value) ? 0 : encoding.GetByteCount(value) + 2));
 			}
 		}
 		#endregion
@@ -158,9 +160,10 @@ namespace ComponentPro.Word
 
 			// Calc actually bytes for variable part
 			int nameLength = c_QYB - fixedLength;
-			// The name area is capped at 65 characters (two bytes each) even if the declared record is longer.
-			if (nameLength > MaxNameLength * 2)
-				nameLength = MaxNameLength * 2;
+			// The name area is capped at 65 characters plus separator and terminator (two bytes each) even if the
+			// declared record is longer.
+			if (nameLength > (MaxNameLength + 2) * 2)
+				nameLength = (MaxNameLength + 2) * 2;
 			if (nameLength < 2 || c_E6V < 0 || c_E6V > c_CVM.Length || nameLength > c_CVM.Length - c_E6V)
 				throw new ArgumentException("Length of FFN record data is incorrect!");
 
@@ -185,12 +188,13 @@ namespace ComponentPro.Word
 		internal override int c_CBC(byte[] c_CVM, int c_E6V)
 		{
 			int start = c_E6V;
-			// Appends the alternate name after a null and records its offset. This changes
-			// fontName itself, so calling this again appends the alternate name a second time.
+			// Appends the alternate name after a null and records its offset. The names are joined
+			// into a local copy, so fontName keeps only the main name.
+			string fullName = fontName;
 			if (AlternateName != String.Empty)
 			{
 				header.c_LJ6 = (byte)(fontName.Length + 1);
-				fontName += '\0' + AlternateName;
+				fullName = fontName + '\0' + AlternateName;
 			}
 
 			// This block add information from zero-record
@@ -198,7 +202,7 @@ namespace ComponentPro.Word
 
 			c_E6V += header.c_QYB;
 
-			c_QKW(c_CVM, fontName, ref c_E6V);
+			c_QKW(c_CVM, fullName, ref c_E6V);
 
 			c_CVM[c_E6V++] = 0x00;
 			c_CVM[c_E6V++] = 0x00;
