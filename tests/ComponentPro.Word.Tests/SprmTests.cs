@@ -398,5 +398,32 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(boxTable, output.ToArray().Skip(written.c_HD6).Take(written.c_JD6).ToArray());
             }
         }
+
+        // A font record given an alternative name after its name and the TrueType flag is written twice alike, and
+        // the font table's reader (c_T4A) and FontFamilyName read both names and the flag back from it.
+        [Fact]
+        public void FontRecordWithAnAlternativeNameAndTheTrueTypeFlagIsWrittenAndReadBack()
+        {
+            FontFamilyName font = new FontFamilyName();
+            font.FontName = "Liberation Serif";
+            font.AlternateName = "Times New Roman";
+            font.IsTrueType = true;
+            byte[] first = new byte[font.c_QYB];
+            Assert.Equal(first.Length, font.c_CBC(first, 0));
+            byte[] second = new byte[font.c_QYB];
+            Assert.Equal(second.Length, font.c_CBC(second, 0));
+            Assert.Equal(first, second);
+
+            c_T4A record = new c_T4A();
+            record.c_ZCC(first, 0, first.Length);
+            Assert.Equal("Liberation Serif", record.c_VUN);
+            Assert.Equal("Times New Roman", record.c_KJ6);
+            Assert.True(record.c_XOO);
+            FontFamilyName read = new FontFamilyName();
+            read.c_ZCC(first, 0, first.Length);
+            Assert.Equal("Liberation Serif", read.FontName);
+            Assert.Equal("Times New Roman", read.AlternateName);
+            Assert.True(read.IsTrueType);
+        }
     }
 }
