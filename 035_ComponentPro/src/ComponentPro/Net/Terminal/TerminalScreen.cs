@@ -1314,7 +1314,7 @@ namespace ComponentPro.Net.Terminal
 						}
 						else
 						{
-							_scrollbackBuffer.RemoveRange(0, _height);
+							_scrollbackBuffer.RemoveRange(0, Math.Min(_height, _scrollbackBuffer.Count));
 							if (_scrollbackBuffer.Count < _scrollbackCapacity-1)
 								changed = true;
 						}
