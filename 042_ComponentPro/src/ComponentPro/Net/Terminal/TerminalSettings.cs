@@ -488,9 +488,9 @@ namespace ComponentPro.Net.Terminal
         }
         internal bool get_IsCursorKeyApplication()
         {
-            // A server-side switch to application mode is ignored when IgnoreCursorKeyModeChange
-            // is set.
-            return !this.ignoreCursorKeyModeChange && (this.modes & TerminalModes.ApplicationCursor) != (TerminalModes)0;
+            // When IgnoreCursorKeyModeChange is set, this follows the CursorKeys setting and
+            // ignores later changes to the mode bit.
+            return this.ignoreCursorKeyModeChange ? this.cursorKeys == TerminalCursorKeys.Application : (this.modes & TerminalModes.ApplicationCursor) != (TerminalModes)0;
         }
         internal bool get_IsDosWrap()
         {
