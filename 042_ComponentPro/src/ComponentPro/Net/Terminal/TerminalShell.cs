@@ -617,6 +617,10 @@ namespace ComponentPro.Net.Terminal {
 							num4 = this.TakeChar(Environment.TickCount - this.lastActivity > MarkerWaitThreshold);
 							if (num4 == -3)
 							{
+								if (num == 0 && this.timeout > 0 && Environment.TickCount - this.lastActivity > this.timeout)
+								{
+									throw new TerminalException(TerminalExceptionStatus.Timeout, "Response reading timed out.");
+								}
 								Thread.Sleep(1);
 								continue;
 							}
