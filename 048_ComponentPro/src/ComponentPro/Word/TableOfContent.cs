@@ -1652,7 +1652,7 @@ namespace ComponentPro.Word
                 oTC = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
-            if (oTC == null)
+            if (oTC == null || oTC.c_FAY.Count == 0)
             {
                 currlistItems = c_UK3[listFormat.CustomStyleName] as HybridDictionary;
             }
