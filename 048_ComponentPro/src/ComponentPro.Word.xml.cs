@@ -303,8 +303,8 @@ internal partial class c_JXA
             // "1,5" parses as 1.5 and "1,234.5" fails.
             if (mergeField.NumberFormat != string.Empty)
             {
-					mergeField.Text = mergeField.Text.Replace(",", ".");
-                double number = double.Parse(mergeField.Text, CultureInfo.InvariantCulture);
+					string numberText = mergeField.Text.Replace(",", ".");
+                double number = double.Parse(numberText, CultureInfo.InvariantCulture);
 						// A "%" format multiplies by 100 itself, so the value is divided first.
 						// "50" with format "0%" gives "50%" rather than "5000%".
 						if(mergeField.NumberFormat.Contains("%"))
