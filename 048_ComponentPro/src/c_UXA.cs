@@ -650,9 +650,10 @@ internal partial class c_EXA
             if (symFont != null && hexVal != null)
             {
                 footnote.c_RJX = symFont;
-                // Removes every "F0" in the code, not only a prefix. For example "F0A7" becomes
-                // "A7" and parses as 0xA7.
-                hexVal = hexVal.Replace("F0", string.Empty);
+                // Removes a leading "F0" from the code. For example "F0A7" becomes "A7" and
+                // parses as 0xA7 ("F0F0" gives 0xF0).
+                if (hexVal.Length > 2 && hexVal.StartsWith("F0", StringComparison.OrdinalIgnoreCase))
+                    hexVal = hexVal.Substring(2);
                 // Throws on values that are still longer than one byte or are not hex after the
                 // removal.
                 byte symChar = byte.Parse(hexVal, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
