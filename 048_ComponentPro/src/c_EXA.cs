@@ -233,7 +233,8 @@ internal partial class c_EXA
             footnote.c_RJX = strFont;
             // A symbol code such as "F0A7" becomes "A7", which then parses as 0xA7 = 167; a code
             // that still has more than two hex digits after this overflows byte and throws.
-            strChar = strChar.Replace("F0", string.Empty);
+            if (strChar.Length > 2 && strChar.StartsWith("F0", StringComparison.OrdinalIgnoreCase))
+                strChar = strChar.Substring(2);
             byte charCode = byte.Parse(strChar, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
             footnote.SymbolCode = charCode;
         }
