@@ -149,14 +149,16 @@ class ControlSequenceFilter {
 
         int start = 0, end = _sequence.Length - 1;
 
-        // Drops a non-digit byte just before the final one. The computed length is checked against
-        // the string only in the cases where ToString would accept it.
+        // Drops a non-digit byte just before the final one.
         if (_sequence[end - 1] < '0' || _sequence[end - 1] > '9') {
             end--;
         }
         if (_sequence[0] < '0' || _sequence[0] > '9') {
             start = 1;
             end--;
+        }
+        if (end < 1) {
+            return 1;
         }
 
         try {
@@ -283,7 +285,7 @@ class ControlSequenceFilter {
                 if (ch >= '\x40' && ch < '\x7F') {
                     if (ch == 'm') {
                         // Select graphic rendition; track primary and alternate font selection.
-                        String[] parts = _sequence.ToString().Split(';');
+                        String[] parts = _sequence.ToString(0, _sequence.Length - 1).Split(';');
 
                         for (int i = 0; i < parts.Length; i++) {
                             if (parts[i] == "10") {

@@ -31,7 +31,7 @@ internal sealed class EncodingHelper {
   for (int n=0;n<count;n++) { byte b=data[n];
    // The count includes the lead byte and is decremented below for it too; 0xC2 to 0xF4 excludes
    // overlong two-byte leads and values above U+10FFFF.
-   if (bytesLeft==0) { if (b<0x7f) bytesLeft=1;
+   if (bytesLeft==0) { if (b<=0x7f) bytesLeft=1;
     else if (b>=0xc2&&b<=0xdf) bytesLeft=2;
     else if (b>=0xe0&&b<=0xef) bytesLeft=3;
     else if (b>=0xf0&&b<=0xf4) bytesLeft=4;
@@ -114,7 +114,7 @@ internal class TerminalChannel {
  public void Close() { TerminalConnection t=connection; if (t==null) return;
   // The exit status is kept only if the connection reports receiving it; GetExitStatus falls back
   // to the caller's default otherwise.
-  t.Close(); if ((t.Flags&ConnectionFlags.ExitStatusReceived)!=0) { exitStatus=t.ExitStatus; hasExitStatus=true; } }
+  t.Close(); if ((t.Flags&ConnectionFlags.ExitStatusReceived)!=0) { exitStatus=t.ExitStatus; hasExitStatus=true; } connection=null; }
  public void SetSize(int columns,int rows) { TerminalConnection terminal=connection; if (terminal==null) return; terminal.SetSize(columns,rows); }
  public void SendSignal(int signal) { connection.SendSignal(signal); }
  public int GetExitStatus(int defaultValue) { if (hasExitStatus) return exitStatus; return defaultValue; }

@@ -1281,7 +1281,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 					{
 						// Leaving the alternate screen removes the rows pushed on entry, which
 						// must still be at the head of history.
-						history.RemoveRange(0, rows);
+						history.RemoveRange(0, Math.Min(rows, history.Count));
 						if (history.Count < historyMaxLength - 1)
 						{
 							historyChanged = true;
@@ -1334,7 +1334,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 		{
 			int offset = row * columns + column;
 			int available = columns - column;
-			for (int i = 0; i < available; i++)
+			for (int i = 0; i < available && i < length; i++)
 			{
 				text.Append(cells[offset + i].Character);
 			}
@@ -2008,6 +2008,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 								// 16-pixel font that is the last 4 pixels.
 								int cursorHeight = drawFont.Height / 4;
 								target.FillRectangle(cursorBrush, column * fontWidth, row * fontHeight + (drawFont.Height - cursorHeight), drawFont.Width, cursorHeight);
+								cursorBrush.Dispose();
 							}
 
 							if (clippingGraphics != null && (int)cursorStyle != 0)
@@ -2201,7 +2202,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 		}
 
 		// Add lines to the bottom if window is enlarged.
-		if (newRows > copyHeight && historyMaxLength > 0)
+		if (newRows > copyHeight)
 		{
 			sourceRow = copyHeight;
 			for (; sourceRow < newRows; sourceRow++)
@@ -2212,7 +2213,7 @@ internal class cvScreen : ITerminalScreenBuffer, ITerminalScreen
 				destinationIndex += newColumns;
 
 				// In the alternate screen, each added row also gets an empty history entry.
-				if (fontState == cvFontState.Alternate)
+				if (fontState == cvFontState.Alternate && historyMaxLength > 0)
 				{
 					AppendRowToHistory(new TerminalCell[0]);
 					historyChanged = true;

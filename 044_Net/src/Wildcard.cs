@@ -39,6 +39,9 @@ internal static class Wildcard {
             if (pattern.IndexOfAny(glob_chars) == -1) {
                 return string.Compare(literal, pattern, ignoreCase) == 0;
             }
+            if (literal == null) {
+                return false;
+            }
 
 			// Both strings are lowered before walking so that the character comparisons below can
 			// stay exact.
@@ -167,7 +170,9 @@ internal static class Wildcard {
 							continue;
 						}
 						terminalGlob = multiglob;
-						c = pattern[++p];
+						if (++p >= pattern.Length)
+							continue;
+						c = pattern[p];
 						if (c == terminalGlob)
 							terminalGlob = (char) 0;
 						continue;

@@ -43,6 +43,9 @@ internal static class Wildcard
 		    // no wildcard characters, direct compare
             return String.Compare( input, wildcard, ignoreCase ) == 0 ;
         }
+        if( input == null ) {
+            return false;
+        }
         		
         // check if ignore case is required
         if( ignoreCase ) {
@@ -189,7 +192,7 @@ internal static class Wildcard
                         }
                             
             	        stopChar = separator;
-                        if( ( ch = wildcard[ ++wildcardIndex ] ) == stopChar ) {
+                        if( ++wildcardIndex < wildcard.Length && ( ch = wildcard[ wildcardIndex ] ) == stopChar ) {
                         	stopChar = '\0';
                         }
                     }

@@ -36,6 +36,11 @@ internal static class WildcardMatch
             return String.Compare(source, pattern, ignoreCase) == 0;
         }
 
+        if (source == null)
+        {
+            return false;
+        }
+
         if (ignoreCase)
         {
             pattern = pattern.ToLower();
@@ -189,7 +194,7 @@ internal static class WildcardMatch
 
                         mask = intentionalSymbol;
                         j++;
-                        c = pattern[j];
+                        c = j < pattern.Length ? pattern[j] : '\0';
                         if (c == mask)
                         {
                             mask = '\0';

@@ -245,7 +245,7 @@ internal partial class c_EXA
                         c_USX.Add(id, isExternal);
                     }
                 }
-            } while (reader.LocalName != "Relationships");
+            } while (reader.LocalName != "Relationships" && !reader.EOF);
         }
 
         private void c_G6Z(XmlReader reader, Background background)
@@ -287,7 +287,7 @@ internal partial class c_EXA
 
             // Any type starting with "gradient" goes to the gradient reader, whatever follows the
             // prefix.
-            if (bgType.StartsWith("gradient"))
+            if (bgType != null && bgType.StartsWith("gradient"))
             {
                 c_K5X(pictureBgReader, c_U7Q.Background);
                 return;
@@ -444,6 +444,10 @@ internal partial class c_EXA
 
                         parseFootnote = false;
                     }
+                }
+                else
+                {
+                    parseFootnote = false;
                 }
             } while (!footnoteReader.EOF);
         }
@@ -646,9 +650,10 @@ internal partial class c_EXA
             if (symFont != null && hexVal != null)
             {
                 footnote.c_RJX = symFont;
-                // Removes every "F0" in the code, not only a prefix. For example "F0A7" becomes
-                // "A7" and parses as 0xA7.
-                hexVal = hexVal.Replace("F0", string.Empty);
+                // Removes a leading "F0" from the code. For example "F0A7" becomes "A7" and
+                // parses as 0xA7 ("F0F0" gives 0xF0).
+                if (hexVal.Length > 2 && hexVal.StartsWith("F0", StringComparison.OrdinalIgnoreCase))
+                    hexVal = hexVal.Substring(2);
                 // Throws on values that are still longer than one byte or are not hex after the
                 // removal.
                 byte symChar = byte.Parse(hexVal, NumberStyles.HexNumber, CultureInfo.InvariantCulture);

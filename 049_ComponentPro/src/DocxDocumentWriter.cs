@@ -364,7 +364,7 @@ internal partial class DocxDocumentWriter
              case FieldType.FieldNoteRef: return "NOTEREF ";
              case FieldType.FieldNumChars: return "NUMCHARS ";
              case FieldType.FieldNumPages: return "NUMPAGES ";
-             case FieldType.FieldNumWords: return "NUMWORD ";
+             case FieldType.FieldNumWords: return "NUMWORDS ";
              case FieldType.FieldPage: return "PAGE ";
              case FieldType.FieldPageRef: return "PAGEREF ";
              case FieldType.FieldPrint: return "PRINT ";
@@ -655,7 +655,8 @@ internal partial class DocxDocumentWriter
          if (columns.m_Document.PageSetup.EqualColumnWidth)
          {
              m_xWriter.WriteAttributeString("equalWidth", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-             m_xWriter.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ConvertTwipToString((float)columns[0].Space * 20));
+             if (columns.Count > 0)
+                 m_xWriter.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ConvertTwipToString((float)columns[0].Space * 20));
          }
          else if (columns.Count > 0)
          {

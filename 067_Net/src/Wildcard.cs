@@ -44,6 +44,10 @@ internal static class Wildcard
     {
       return string.Compare(name, pattern, ignoreCase) == 0;
     }
+    if (name == null)
+    {
+      return false;
+    }
     // Both sides are lowered with the current culture before the character-by-character loop; the
     // plain comparison above relies on the ignoreCase flag instead.
     if (ignoreCase)
@@ -231,9 +235,8 @@ internal static class Wildcard
               else
               {
                 stop = separator;
-                // Reads the character after '^'; a pattern that ends in a single '^' indexes past
-                // its end here.
-                current = pattern[++patternIndex];
+                // Reads the character after '^'; a pattern that ends in a single '^' reads '\0'.
+                current = ++patternIndex < pattern.Length ? pattern[patternIndex] : '\0';
                 if (current != stop) //Set stop flag
                   continue;
                 else

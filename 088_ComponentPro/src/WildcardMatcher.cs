@@ -19,6 +19,9 @@ internal static class WildcardMatcher {
         if (pattern.IndexOfAny(Wildcards) == -1) {
             return string.Compare(name, pattern, ignoreCase) == 0;
         }
+        if (name == null) {
+            return false;
+        }
         if (ignoreCase) {
             pattern = pattern.ToLower();
             name = name.ToLower();
@@ -176,7 +179,7 @@ internal static class WildcardMatcher {
                             continue;
                         }
                         activeSeparators = separators;
-                        ch = pattern[++patternPos];
+                        ch = ++patternPos < patternLength ? pattern[patternPos] : '\0';
                         if (ComponentPro.IO.FileSystemPath.IsDirectorySeparator(ch, activeSeparators)) {
                             activeSeparators = NoSeparators;
                         }

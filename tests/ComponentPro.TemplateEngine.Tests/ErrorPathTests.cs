@@ -33,6 +33,14 @@ namespace TemplateEngineTests
             Assert.Equal(status, Assert.Throws<TemplateEngineException>(() => engine.LoadTemplateClassesFromString(classes)).Status);
         }
 
+        [Fact]
+        public void ErrorAfterCommentGivesItsLine()
+        {
+            ComponentPro.TemplateEngine engine = new ComponentPro.TemplateEngine();
+            Assert.Equal(3, Assert.Throws<TemplateEngineException>(() => engine.LoadTemplateClassesFromString("{! a\nb !}\n templateclass C { U() {#u } }")).Line);
+            Assert.Contains("Error at line: 3 - column: 10,", Run.Template("{! a\nb !}\n $Nope()$"));
+        }
+
         [Theory]
         [InlineData("x{%else%}y{$if%}", TemplateEngineExceptionStatus.TemplateInvalidElseStatement)]
         [InlineData("{%foreach x of l%}{$foreach%}", TemplateEngineExceptionStatus.TemplateInvalidForEachStatement)]

@@ -947,5 +947,311 @@ namespace ComponentPro.Word.Tests
             document.Close();
             AssertInOrder(Convert(Out("headerfooter.doc"), "html"), "title=\"header\"", "Head line", "Body line", "title=\"footer\"", "Foot line");
         }
+
+        // Replace: a match that ends where its text range ends is replaced in that range, and the bookmark that follows
+        // it stays in the paragraph.
+        [Fact]
+        public void ReplaceKeepsTheBookmarkAfterAMatchEndingItsRun()
+        {
+            WordDocument document = new WordDocument();
+            Paragraph paragraph = document.AddSection().AddParagraph();
+            paragraph.AppendText("Hello world");
+            paragraph.AppendBookmarkStart("mark");
+            paragraph.AppendText(" and more");
+            paragraph.AppendBookmarkEnd("mark");
+            Assert.Equal(1, document.Replace("world", "there", true, false));
+            Assert.Equal("Hello there and more", paragraph.Text);
+            Assert.IsType<BookmarkStart>(paragraph.Items[1]);
+        }
+
+        // FindNext called again with the same start item goes on to the next match, here in a later run of the same
+        // paragraph.
+        [Fact]
+        public void FindNextFindsTheNextMatchInALaterRunOfTheParagraph()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            Paragraph paragraph = section.AddParagraph();
+            paragraph.AppendText("one cat");
+            paragraph.AppendText(" and ");
+            paragraph.AppendText("two cats");
+            section.AddParagraph().AppendText("no match");
+            TextSelection first = document.FindNext(paragraph, "cat", true, false);
+            TextSelection second = document.FindNext(paragraph, "cat", true, false);
+            Assert.Equal("cat", first.SelectedText);
+            Assert.NotNull(second);
+            Assert.Equal("two ", ((TextRange)second.GetRanges()[0].PreviousSibling).Text);
+        }
+
+        // A DATE field of a .docx (its old result in three runs) is given the date in its \@ pattern when opened: the
+        // day name, then the day, in one run.
+        [Fact]
+        public void DateFieldTakesItsPatternWhenOpened()
+        {
+            string file = Out("date.docx");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                foreach (string[] part in new[] {
+                    new[] { "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>" },
+                    new[] { "_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>" },
+                    new[] { "word/document.xml", "<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p>"
+                        + "<w:r><w:t xml:space=\"preserve\">Today: </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r>"
+                        + "<w:r><w:instrText xml:space=\"preserve\"> DATE \\@ \"dddd d\" </w:instrText></w:r><w:r><w:fldChar w:fldCharType=\"separate\"/></w:r>"
+                        + "<w:r><w:t>Mon</w:t></w:r><w:r><w:t>day</w:t></w:r><w:r><w:t xml:space=\"preserve\"> 1</w:t></w:r>"
+                        + "<w:r><w:fldChar w:fldCharType=\"end\"/></w:r><w:r><w:t xml:space=\"preserve\"> end</w:t></w:r></w:p><w:sectPr/></w:body></w:document>" } })
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(part[0]).Open()))
+                        writer.Write(part[1]);
+            }
+            DateTime before = DateTime.Now;
+            Paragraph paragraph = new WordDocument(file).Sections[0].Paragraphs[0];
+            DateTime after = DateTime.Now;
+            Assert.Contains(paragraph.Text, new[] { before, after }.Select(d => "Today: " + d.DayOfWeek + " " + d.Day + " end"));
+        }
+
+        // A line break in a document's last paragraph saved as .docx: the paragraph is split at the break, and the text
+        // after it keeps its first character.
+        [Fact]
+        public void LastParagraphSplitAtALineBreakKeepsItsText()
+        {
+            WordDocument document = new WordDocument();
+            Section section = document.AddSection();
+            section.AddParagraph().AppendText("First");
+            section.AddParagraph().AppendText("last\nline");
+            document.Save(Out("break.docx"), WordDocumentFormat.Docx);
+            document.Close();
+            Assert.Equal("First\nlast\nline", Convert(Out("break.docx")));
+        }
+
+        // A .docx whose watermark shape gives its size in fractional inches ("width:1.5in", as VML often does) opens,
+        // and the size is read in points (108 pt, kept in twentieths).
+        [Fact]
+        public void WatermarkSizeInFractionalInchesIsRead()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph().AppendText("Body");
+            section.HeadersFooters.OddHeader.AddParagraph().AppendText("The header");
+            doc.Watermark = new TextWatermark(doc) { Text = "DRAFT" };
+            section.HeadersFooters.OddHeader.c_MUW = true;
+            string file = Out("inches.docx");
+            doc.Save(file, WordDocumentFormat.Docx);
+            doc.Close();
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Update))
+                foreach (ZipArchiveEntry entry in zip.Entries.Where(e => e.FullName.StartsWith("word/header")).ToList())
+                {
+                    string xml;
+                    using (StreamReader reader = new StreamReader(entry.Open()))
+                        xml = reader.ReadToEnd();
+                    entry.Delete();
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(entry.FullName).Open()))
+                        writer.Write(Regex.Replace(xml, "width:[0-9.]+pt", "width:1.5in"));
+                }
+
+            doc = new WordDocument(file);
+            Assert.Equal("DRAFT", ((TextWatermark)doc.Watermark).Text);
+            Assert.Equal(108 * 20, ((TextWatermark)doc.Watermark).c_A4X);
+            doc.Close();
+        }
+
+        // A merge value that a field's number format cannot read ("1,234.5": a thousands separator) is written as
+        // it came, in .docx and in .doc alike; one it reads is formatted.
+        [Fact]
+        public void MergeValueThatIsNoNumberIsWrittenAsItCame()
+        {
+            WordDocument document = new WordDocument();
+            Paragraph paragraph = document.AddSection().AddParagraph();
+            MergeField total = (MergeField)paragraph.AppendField("\u00ABTotal\u00BB", FieldType.FieldMergeField);
+            paragraph.AppendText(" ");
+            MergeField rate = (MergeField)paragraph.AppendField("\u00ABRate\u00BB", FieldType.FieldMergeField);
+            total.FieldName = "Total";
+            rate.FieldName = "Rate";
+            total.NumberFormat = rate.NumberFormat = "0.00";
+            DataTable table = new DataTable();
+            table.Columns.Add("Total", typeof(string));
+            table.Columns.Add("Rate", typeof(string));
+            table.Rows.Add("1,234.5", "2,5");
+            document.MailMerge.Execute(table.Rows[0]);
+            document.Save(Out("merged.docx"), WordDocumentFormat.Docx);
+            document.Save(Out("merged.doc"), WordDocumentFormat.Doc);
+            document.Close();
+
+            Assert.Equal("1,234.5 2.50", Convert(Out("merged.docx")));
+            Assert.Equal("1,234.5 2.50", Convert(Out("merged.doc")));
+        }
+
+        // A custom property whose name is not plain ASCII, added to a .doc from LibreOffice (hello.doc, which holds
+        // none), survives a save as .doc: the name's length is counted in the bytes written (c_AX), and the code page
+        // of the file read is not taken for a property (c_BWA).
+        [Fact]
+        public void CustomPropertyWithANonAsciiNameSurvivesADocSave()
+        {
+            WordDocument document = new WordDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "hello.doc"));
+            Assert.Equal(0, document.CustomDocumentProperties.Count);
+            document.CustomDocumentProperties.Add("Größe", "groß");
+            document.Save(Out("props.doc"), WordDocumentFormat.Doc);
+            document.Close();
+            document = new WordDocument(Out("props.doc"));
+            Assert.Equal(1, document.CustomDocumentProperties.Count);
+            Assert.Equal("groß", document.CustomDocumentProperties["Größe"].Value);
+            document.Close();
+        }
+
+        // A .docx made of its main part, the package and document relationships and, where given, more parts.
+        private string Docx(string name, string documentRelationships, string body, params string[] parts)
+        {
+            string file = Out(name);
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                string[] all = new[] {
+                    "[Content_Types].xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Default Extension=\"png\" ContentType=\"image/png\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>",
+                    "_rels/.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>",
+                    "word/_rels/document.xml.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"" + (documentRelationships == null ? "/>" : ">" + documentRelationships + "</Relationships>"),
+                    "word/document.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><w:body>" + body + "</w:body></w:document>" }.Concat(parts).ToArray();
+                for (int i = 0; i < all.Length; i += 2)
+                    using (Stream part = zip.CreateEntry(all[i]).Open())
+                    {
+                        byte[] bytes = all[i + 1].StartsWith("base64:") ? System.Convert.FromBase64String(all[i + 1].Substring(7)) : System.Text.Encoding.UTF8.GetBytes(all[i + 1]);
+                        part.Write(bytes, 0, bytes.Length);
+                    }
+            }
+            return file;
+        }
+
+        // Opened on a thread of its own: a reader that loops for ever fails the test instead of stopping the run.
+        private static WordDocument OpenWithin(string file)
+        {
+            System.Threading.Tasks.Task<WordDocument> open = System.Threading.Tasks.Task.Run(() => new WordDocument(file));
+            Assert.True(open.Wait(30000), "opening " + Path.GetFileName(file) + " did not finish");
+            return open.Result;
+        }
+
+        // A .docx whose main part has no relationships (an empty Relationships element) opens with its text.
+        [Fact]
+        public void DocxWithoutRelationshipsOpens()
+        {
+            string file = Docx("norels.docx", null, "<w:p><w:r><w:t>Plain words</w:t></w:r></w:p>");
+            Assert.Equal("Plain words", OpenWithin(file).Sections[0].Paragraphs[0].Text);
+        }
+
+        // A .docx whose notes part is indented (a separator note followed by white space) opens with its footnote.
+        [Fact]
+        public void DocxWithAnIndentedNotesPartOpens()
+        {
+            const string w = "xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"";
+            string file = Docx("notes.docx", null, "<w:p><w:r><w:t>Noted</w:t></w:r><w:r><w:footnoteReference w:id=\"1\"/></w:r></w:p>",
+                "word/footnotes.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<w:footnotes " + w + ">\n"
+                + "  <w:footnote w:type=\"separator\" w:id=\"-1\"><w:p><w:r><w:separator/></w:r></w:p></w:footnote>\n"
+                + "  <w:footnote w:id=\"1\"><w:p><w:r><w:t>The note</w:t></w:r></w:p></w:footnote>\n</w:footnotes>");
+            WordDocument document = OpenWithin(file);
+            Assert.StartsWith("Noted", document.Sections[0].Paragraphs[0].Text);
+        }
+
+        // A picture watermark as Word writes it, its shape type before its shape, takes the size its shape's style gives.
+        [Fact]
+        public void PictureWatermarkTakesTheSizeOfItsShape()
+        {
+            byte[] png;
+            using (Bitmap bitmap = new Bitmap(4, 4))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = stream.ToArray();
+            }
+            string file = Docx("watermark.docx",
+                "<Relationship Id=\"rId7\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/header\" Target=\"header1.xml\"/>",
+                "<w:p><w:r><w:t>Body</w:t></w:r></w:p><w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId7\"/></w:sectPr>",
+                "word/_rels/header1.xml.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/image\" Target=\"media/image1.png\"/></Relationships>",
+                "word/media/image1.png", "base64:" + System.Convert.ToBase64String(png),
+                "word/header1.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><w:hdr xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><w:p><w:r><w:pict>"
+                + "<v:shapetype id=\"_x0000_t75\" coordsize=\"21600,21600\" o:spt=\"75\" path=\"m@4@5l@4@11@9@11@9@5xe\" filled=\"f\" stroked=\"f\"><v:stroke joinstyle=\"miter\"/><v:formulas><v:f eqn=\"if lineDrawn pixelLineWidth 0\"/></v:formulas><v:path o:connecttype=\"rect\"/><o:lock v:ext=\"edit\" aspectratio=\"t\"/></v:shapetype>"
+                + "<v:shape id=\"WordPictureWatermark1\" type=\"#_x0000_t75\" style=\"position:absolute;margin-left:0;margin-top:0;width:200pt;height:100pt\" o:allowincell=\"f\"><v:imagedata r:id=\"rId1\" o:title=\"logo\"/></v:shape>"
+                + "</w:pict></w:r></w:p></w:hdr>");
+            WordDocument document = OpenWithin(file);
+            Picture picture = ((PictureWatermark)document.Watermark).Picture;
+            Assert.Equal(200f, picture.Width);
+            Assert.Equal(100f, picture.Height);
+        }
+
+        // A DOCX whose table grid holds a tracked change (w:tblGridChange inside w:tblGrid, as Word writes it when a
+        // column width changed with track changes on) opens with its table and the text after it.
+        [Fact]
+        public void DocxTableWithATrackedGridChangeOpens()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            Table table = section.Body.AddTable();
+            table.ResetCells(1, 2);
+            table.Rows[0].Cells[0].AddParagraph().AppendText("A1");
+            table.Rows[0].Cells[1].AddParagraph().AppendText("B1");
+            section.AddParagraph().AppendText("After the table.");
+            doc.Save(Out("grid.docx"), WordDocumentFormat.Docx);
+            doc.Close();
+
+            File.Copy(Out("grid.docx"), Out("gridchange.docx"));
+            using (ZipArchive zip = ZipFile.Open(Out("gridchange.docx"), ZipArchiveMode.Update))
+            {
+                ZipArchiveEntry entry = zip.GetEntry("word/document.xml");
+                string xml;
+                using (StreamReader reader = new StreamReader(entry.Open()))
+                    xml = reader.ReadToEnd();
+                entry.Delete();
+                string changed = Regex.Replace(xml, "<w:tblGrid\\s*/>|<w:tblGrid>.*?</w:tblGrid>", "<w:tblGrid><w:gridCol w:w=\"2000\"/>"
+                    + "<w:gridCol w:w=\"2000\"/><w:tblGridChange w:id=\"1\"><w:tblGrid><w:gridCol w:w=\"1500\"/><w:gridCol w:w=\"1500\"/>"
+                    + "</w:tblGrid></w:tblGridChange></w:tblGrid>", RegexOptions.Singleline);
+                Assert.Contains("tblGridChange", changed);
+                using (StreamWriter writer = new StreamWriter(zip.CreateEntry("word/document.xml").Open()))
+                    writer.Write(changed);
+            }
+
+            doc = new WordDocument(Out("gridchange.docx"));
+            Body body = doc.Sections[0].Body;
+            TableCell cell = body.Tables[0].Rows[0].Cells[1];
+            Assert.Equal("B1", cell.Paragraphs[cell.Paragraphs.Count - 1].Text);
+            Assert.Equal("After the table.", body.Paragraphs[body.Paragraphs.Count - 1].Text);
+            doc.Close();
+        }
+
+        // A paragraph inserted into a body's paragraphs at an index goes to that place among the paragraphs, whatever
+        // tables stand before them: after a table and one paragraph, index 1 is after that paragraph.
+        [Fact]
+        public void ParagraphInsertedAfterATableTakesItsPlaceAmongTheParagraphs()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.Body.AddTable().ResetCells(1, 1);
+            section.AddParagraph().AppendText("First");
+            Paragraph second = new Paragraph(doc);
+            second.AppendText("Second");
+            section.Body.Paragraphs.Insert(1, second);
+            Assert.Same(second, section.Body.Paragraphs[1]);
+            Assert.Equal("First", section.Body.Paragraphs[0].Text);
+        }
+
+        // An IF field whose operands and results hold the letters IF keeps them: only the field's keyword goes.
+        [Fact]
+        public void IfFieldKeepsTheLettersIfInItsOperandsAndResults()
+        {
+            IfField field = new IfField(new WordDocument());
+            field.ParseFieldCode(" IF \"GIFT\" = \"GIFT\" \"IF YES\" \"no\" ");
+            Assert.Equal("GIFT", field.LeftOperand.Text);
+            Assert.Equal("GIFT", field.RightOperand.Text);
+            Assert.Equal("IF YES", field.TrueResult.Text);
+        }
+
+        // A section copied after its form fields were listed lists its own fields, not the source's.
+        [Fact]
+        public void CopiedSectionListsItsOwnFormFields()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            section.AddParagraph().AppendTextFormField("Name", "Ann");
+            FormField source = section.Body.FormFields["Name"];
+            Assert.NotNull(source);
+            Section copy = section.Clone();
+            FormField copied = copy.Body.FormFields["Name"];
+            Assert.NotNull(copied);
+            Assert.NotSame(source, copied);
+            Assert.Same(copy.Body, copied.OwnerParagraph.OwnerBody);
+        }
     }
 }

@@ -35,7 +35,9 @@ namespace ComponentPro.Saml2
                 SamlTrace.Log(LogLevel.Verbose, "Sending SOAP request: " + soapElement.OuterXml);
 
                 // Send SOAP request to the response stream
-                soapElement.OwnerDocument.Save(httpResponse.Body);
+                MemoryStream buffer = new MemoryStream();
+                soapElement.OwnerDocument.Save(buffer);
+                httpResponse.Body.WriteAsync(buffer.ToArray(), 0, (int)buffer.Length).GetAwaiter().GetResult();
 
                 SamlTrace.Log(LogLevel.Verbose, "Request sent over PAOS");
             }
@@ -230,9 +232,9 @@ namespace ComponentPro.Saml2
                 }
 
                 // Wait for the response
-                webRequest.GetResponse();
+                webRequest.GetResponse().Dispose();
 
-                // The result of GetResponse is discarded and not disposed. A non-success HTTP
+                // The result of GetResponse is discarded and disposed at once. A non-success HTTP
                 // status throws WebException, which is wrapped as FailedToSendResponseOverPaos.
                 SamlTrace.Log(LogLevel.Verbose, "Response sent over PAOS");
             }

@@ -803,13 +803,18 @@ internal class Tokenizer
                     while (true)
                     {
                         current = Peek(1);
+                        char skipped = Peek(0);
 
                         if (current == settings.CommentChar && Peek(2) == settings.EndChar)
                         {
-                            // This steps past the begin char, the comment char and the end char
-                            // together. It moves only position, so the column and line are not
-                            // advanced for the skipped comment text.
-                            position += 3;
+                            // This steps past the last skipped char, the comment char and the end
+                            // char. Line breaks inside the comment count as lines.
+                            ReadChar();
+                            if (skipped == '\n' || (skipped == '\r' && current != '\n'))
+                            {
+                                NewLine();
+                            }
+                            Skip(2);
                             MarkTokenStart();
                             break;
                         }
@@ -821,7 +826,11 @@ internal class Tokenizer
                             throw new TemplateEngineException(position, currentLine, currentColumn, TemplateEngineExceptionStatus.ContentParsingUnexpectedContent, new object[2] { "EndOfContent", settings.CommentChar.ToString() + settings.EndChar + " (EndComment)" });
                         }
 
-                        position++;
+                        ReadChar();
+                        if (skipped == '\n' || (skipped == '\r' && current != '\n'))
+                        {
+                            NewLine();
+                        }
                     }
 
                     continue;
@@ -1281,7 +1290,7 @@ internal class Tokenizer
 
                 // Pending text is emitted first. The next call starts here with an empty token and
                 // pushes the expression state.
-                if (tokenStart != position)
+                if (tokenStart != position || text.Length > 0)
                 {
                     break;
                 }
@@ -1299,7 +1308,7 @@ internal class Tokenizer
                 // in the Tag state.
                 if ((next = Peek(1)) == '%')
                 {
-                    if (tokenStart != position)
+                    if (tokenStart != position || text.Length > 0)
                     {
                         break;
                     }
@@ -1311,7 +1320,7 @@ internal class Tokenizer
 
                 if (next == '$')
                 {
-                    if (position != tokenStart)
+                    if (position != tokenStart || text.Length > 0)
                     {
                         break;
                     }
@@ -1330,10 +1339,16 @@ internal class Tokenizer
                     while (true)
                     {
                         next = Peek(1);
+                        char skipped = Peek(0);
 
                         if (next == settings.CommentChar && Peek(2) == settings.EndChar)
                         {
-                            position += 3;
+                            ReadChar();
+                            if (skipped == '\n' || (skipped == '\r' && next != '\n'))
+                            {
+                                NewLine();
+                            }
+                            Skip(2);
                             MarkTokenStart();
                             break;
                         }
@@ -1343,7 +1358,11 @@ internal class Tokenizer
                             throw new TemplateEngineException(position, currentLine, currentColumn, TemplateEngineExceptionStatus.ContentParsingUnexpectedContent, new object[2] { "EndOfContent", this.Settings.CommentChar.ToString() + this.Settings.EndChar + " (EndComment)" });
                         }
 
-                        position++;
+                        ReadChar();
+                        if (skipped == '\n' || (skipped == '\r' && next != '\n'))
+                        {
+                            NewLine();
+                        }
                     }
 
                     continue;
@@ -1358,7 +1377,7 @@ internal class Tokenizer
             {
                 // At the end of content, pending text is returned first. EndOfContent comes on the
                 // next call.
-                if (tokenStart != position)
+                if (tokenStart != position || text.Length > 0)
                 {
                     break;
                 }
@@ -1381,12 +1400,12 @@ internal class Tokenizer
             }
         }
 
-        // When a comment was removed, the token is built from the joined pieces. Its position is
-        // then the end of the text rather than its start.
+        // When a comment was removed, the token is built from the joined pieces, with the same
+        // escaped-delimiter replacement. Its position is then the end of the text rather than its start.
         if (text.Length > 0)
         {
             text.Append(content.Substring(tokenStart, position - tokenStart));
-            return CreateToken(TokenType.Text, text.ToString());
+            return CreateToken(TokenType.Text, text.ToString().Replace(settings.beginEndExpressionCharDouble, settings.beginEndExpressionString));
         }
 
         return CreateToken(TokenType.Text);

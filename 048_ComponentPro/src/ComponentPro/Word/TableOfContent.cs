@@ -870,6 +870,7 @@ namespace ComponentPro.Word
         {
             // Creats a list of heading styles. There will be the heading
             // styles on which the TOC will be based.
+            this.HeadingStyleNames.Clear();
             if (this.c_O50.Count > 0 && !this.UseHeadingStyles)
             {
                 foreach (KeyValuePair<int, ParagraphStyle> kvPair in c_O50)
@@ -1651,7 +1652,7 @@ namespace ComponentPro.Word
                 oTC = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
-            if (oTC == null)
+            if (oTC == null || oTC.c_FAY.Count == 0)
             {
                 currlistItems = c_UK3[listFormat.CustomStyleName] as HybridDictionary;
             }

@@ -384,7 +384,7 @@ namespace ComponentPro.Net.Terminal
                         WriteRaw(command + '\n');
 
                         if (nativelyEchoing)
-                            ReadLine();
+                            RawRead(true, null);
 
                         return;
                     }
@@ -645,6 +645,7 @@ namespace ComponentPro.Net.Terminal
                                 if (!nativelyEchoing || 
                                     requiresEchoOff ||
                                     skipIndex != 0 || 
+                                    found + statusPattern.Length >= message.Length ||
                                     message[found + statusPattern.Length] != '$') 
                                 {
                                     break;   
@@ -682,7 +683,7 @@ namespace ComponentPro.Net.Terminal
                                 this.statusReceived = true;
 
                                 if (sb.Length > 0)
-                                    this.exitCode = CvtInt(sb.ToString());
+                                    this.exitCode = CvtInt(sb.ToString().TrimEnd('\r'));
 
                                 return true;
                             }
@@ -882,6 +883,8 @@ namespace ComponentPro.Net.Terminal
                                     (Environment.TickCount - lastRawReceiveTime > LongSleepPeriod));
 
                             if (read == -3) {
+                                if (receivedCount == 0 && timeout >= 0 && Environment.TickCount - lastRawReceiveTime > timeout)
+                                    throw new TerminalException(TerminalExceptionStatus.Timeout, "Response reading timed out.");
                                 Thread.Sleep(1);
                                 continue;
                             }
@@ -985,7 +988,7 @@ namespace ComponentPro.Net.Terminal
                     {
                         Thread.Sleep(ShortSleepPeriod);
 
-                        if (socket.ReceiveRaw() != 0) {
+                        if (socket.ReceiveRaw() > 0) {
                             lastEcho = -2;
                             continue;
                         }

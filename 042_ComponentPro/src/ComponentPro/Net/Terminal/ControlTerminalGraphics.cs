@@ -20,6 +20,7 @@ namespace ComponentPro.Net.Terminal
         public ControlTerminalGraphics(Control c)
         {
             graphics = c.CreateGraphics();
+            ownsGraphics = true;
             backBuffer = new Bitmap(
                 Math.Max(
                     c.Width,
@@ -87,7 +88,7 @@ namespace ComponentPro.Net.Terminal
             {
                 if (disposed || control == null || backGraphics == null)
                 {
-                    return new Rectangle[] { };
+                    return new Rectangle[] { new Rectangle(targetX, targetY, width, height) };
                 }
                 Rectangle sourceRect = new Rectangle(sourceX, sourceY, width, height);
                 Rectangle targetRect = new Rectangle(targetX, targetY, width, height);
@@ -110,6 +111,10 @@ namespace ComponentPro.Net.Terminal
             {
                 lock (syncRoot)
                 {
+                    if (control != null)
+                    {
+                        control.SizeChanged -= new EventHandler(OnControlSizeChanged);
+                    }
                     this.graphics.Dispose();
                     if (this.backBuffer != null)
                     {

@@ -36,10 +36,9 @@ namespace ComponentPro.Collections.EmailValidator {
 			if (value == null) {
 				throw new ArgumentNullException ("value");
 			}
-			items.AddRange (value);
 			for (int i = 0; i < value.Length; i++) {
-				// Dictionary.Add throws on a null or repeated string in value.
-				lookup.Add (value [i], true);
+				// Add throws on a null or repeated string in value, before the list changes.
+				Add (value [i]);
 			}
 		}
 
@@ -136,8 +135,8 @@ namespace ComponentPro.Collections.EmailValidator {
 		/// <param name="index">The zero-based index at which value should be inserted.</param>
 		/// <param name="value">The string to insert.</param>
 		public void Insert (int index, string value) {
-			items.Insert (index, value);
 			lookup.Add (value, true);
+			items.Insert (index, value);
 		}
 
 		/// <summary>
