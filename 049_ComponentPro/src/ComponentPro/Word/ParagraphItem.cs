@@ -127,7 +127,9 @@ namespace ComponentPro.Word
 				// When Owner is not a Paragraph, OwnerParagraph is null and this throws a
 				// NullReferenceException.
 				if (CharFormat == null) {
-					CharFormat = OwnerParagraph.ParagraphBreakFormat;
+					CharacterFormat breakFormat = OwnerParagraph.ParagraphBreakFormat;
+					CharFormat = new CharacterFormat(Document);
+					CharFormat.c_MMW(breakFormat);
 				}
 
 				return CharFormat;
