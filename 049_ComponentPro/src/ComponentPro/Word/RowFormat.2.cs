@@ -231,7 +231,7 @@ namespace ComponentPro.Word
 				case RK_CellSpacing:
 				    return 0.0f;
 				case RK_IsTableHeader:
-				    return true;
+				    return false;
 				case RK_RowAlignment:
 				    return RowAlignment.Left;
 				case RK_BackColor:
