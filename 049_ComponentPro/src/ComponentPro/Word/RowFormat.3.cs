@@ -543,7 +543,7 @@ namespace ComponentPro.Word
             if (this.IsAutoResized) {
                 writer.c_FU1("IsAutoResized", this.IsAutoResized);
             }
-            if (this.IsBreakAcrossPages) {
+            if (!this.IsBreakAcrossPages) {
                 writer.c_FU1("IsBreakAcrossPages", this.IsBreakAcrossPages);
             }
             if (this.Bidi) {
