@@ -480,7 +480,7 @@ namespace ComponentPro.Word
             // The width is LineWidth times the caller's multiplier, truncated toward zero. With a
             // multiplier of 8, 0.75 becomes 6.
             int width = (int)(border.LineWidth * widthMultiplier);
-            float space = border.Space * 20f;
+            float space = border.Space;
             // A None border that is not default, and a Cleared border that is default, both write
             // nothing.
             if (style == BorderStyle.None && !border.IsDefault || style == BorderStyle.Cleared && border.IsDefault)
@@ -757,7 +757,10 @@ namespace ComponentPro.Word
             // covered by a single xlsx Default entry.
             if (_ChartIds.Count > 0)
             {
-                WriteContentTypeDefault(document, "xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
+                if (!(isExistOleObject && _OleObjectIds.Contains("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")))
+                {
+                    WriteContentTypeDefault(document, "xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
+                }
                 for (int i = 0, j = _ChartIds.Count; i < j; i++)
                 {
                     WriteContentTypeOverride(document, _ChartIds[i], "application/vnd.openxmlformats-officedocument.drawingml.chart+xml");
