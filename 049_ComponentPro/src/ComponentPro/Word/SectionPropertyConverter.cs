@@ -382,7 +382,7 @@ namespace ComponentPro.Word
             }
             props.c_HJY = section.PageSetup.c_HJY;
             props.c_H13 = (byte)(section.BreakType);//分节符类型
-            props.c_M23 = section.ProtectedForForms;
+            props.c_M23 = !section.ProtectedForForms;
         }
         /// <summary>
         /// 用内部边框信息设置边框对象的值
