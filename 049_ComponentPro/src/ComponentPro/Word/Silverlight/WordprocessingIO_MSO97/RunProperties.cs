@@ -315,11 +315,11 @@ namespace ComponentPro.Word.Silverlight.WordprocessingIO_MSO97
 			}
 			set
 			{
-				// Turning all caps on also turns underline off. Setting it to false leaves
-				// underline as it was.
+				// Turning all caps on also turns small caps off. Setting it to false leaves
+				// small caps as it was.
 				if (value)
 				{
-					Underline = false;
+					SmallCaps = false;
 				}
 
 				Sprms.Set(10835, value);
@@ -1338,10 +1338,9 @@ namespace ComponentPro.Word.Silverlight.WordprocessingIO_MSO97
 			}
 			set
 			{
-                // Only the first byte is set. The setter always writes "on", whatever value is
-                // assigned.
+                // Only the first byte is set. It is 1 for on and 0 for off.
                 byte[] data = new byte[7];
-                data[0] = 1;
+                data[0] = (byte)(value ? 1 : 0);
 				Sprms.Set(51849, data);
 			}
 		}
