@@ -465,7 +465,7 @@ namespace ComponentPro.Word
                 {
                     // Written as operand length + 1 to match Parse, so 10 operand bytes give a
                     // prefix of 11.
-                    UInt16 iOpCodeUInt16 = (ushort)(operand.Length + 1);
+                    UInt16 iOpCodeUInt16 = (ushort)(OperandLength + 1);
                     byte[] arrOpcodeHex = BitConverter.GetBytes(iOpCodeUInt16);
                     arrData[iOffset++] = arrOpcodeHex[0];
                     arrData[iOffset++] = arrOpcodeHex[1];
@@ -474,7 +474,7 @@ namespace ComponentPro.Word
                 {
                     // Only the low 8 bits of the length are stored, so only operands up to 255
                     // bytes round-trip.
-                    byte bOpCode = (byte)operand.Length;
+                    byte bOpCode = (byte)OperandLength;
                     arrData[iOffset++] = bOpCode;
                 }
             }
@@ -501,19 +501,19 @@ namespace ComponentPro.Word
             {
                 if (opcode == 0xD608)
                 {
-                    UInt16 iOpCodeUInt16 = (ushort)(operand.Length + 1);
+                    UInt16 iOpCodeUInt16 = (ushort)(OperandLength + 1);
                     chunkBuilder.Write(iOpCodeUInt16);
                 }
                 else
                 {
-                    byte bOpCode = (byte)operand.Length;
+                    byte bOpCode = (byte)OperandLength;
                     chunkBuilder.Write(bOpCode);
                 }
             }
             if (this.operand == null)
             {
                 // For a fixed size, a missing operand is written as zeros of that size.
-                this.operand = new byte[GetOperandLength(this.OperandSize)];
+                this.operand = new byte[Math.Max(0, GetOperandLength(this.OperandSize))];
             }
             chunkBuilder.Write(this.operand);
 
