@@ -146,7 +146,11 @@ namespace ComponentPro.Word
         public bool UseTableEntryFields
         {
             get { return useTableEntryFields; }
-            set { useTableEntryFields = value; }
+            set
+            {
+                MarkSwitchesChanged();
+                useTableEntryFields = value;
+            }
         }
 #endif
 
@@ -157,7 +161,11 @@ namespace ComponentPro.Word
         public string TableID
         {
             get { return tableId; }
-            set { tableId = value; }
+            set
+            {
+                MarkSwitchesChanged();
+                tableId = value;
+            }
         }
 #endif
 
@@ -344,12 +352,11 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public string GetTOCLevelStyle(int levelNumber)
         {
-            // The range check uses the fields before any parse, so it may not reflect levels held
-            // only in the switch text.
+            // The range check uses the fields after the switch text is parsed.
+            ParseSwitches();
             if (levelNumber < lowerHeadingLevel || levelNumber > upperHeadingLevel)
                 throw new ArgumentException("Level index must be >= LowerHeadingLevel and <= UpperHeadingLevel");
 
-            ParseSwitches();
             ParagraphStyle toc = null;
             if (!c_O50.ContainsKey(levelNumber))
             {
