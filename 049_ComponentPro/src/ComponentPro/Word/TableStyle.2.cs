@@ -132,6 +132,7 @@ namespace ComponentPro.Word
             // Each settings object is rebuilt and re-parented below, so the clone never shares
             // them with this style and edits to one stay out of the other.
             TableStyle clone = (TableStyle)base.c_NV1();
+            clone._conditionalStyles = new Dictionary<c_O1A, c_Y0A>(_conditionalStyles);
 
             clone._pf = new ParagraphFormat(Document);
             clone._pf.c_KZX(_pf);
