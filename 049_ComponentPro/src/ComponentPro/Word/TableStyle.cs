@@ -96,13 +96,13 @@ namespace ComponentPro.Word
             style._paragraphFormat.c_DNW(style);
             style._lzaFormat = new c_LZA(Document);
             style._lzaFormat.c_MMW(c_QCY);
-            style._lzaFormat.c_DNW(this);
+            style._lzaFormat.c_DNW(style);
             style._nzaFormat = new c_NZA(Document);
             style._nzaFormat.c_MMW(c_OCY);
-            style._nzaFormat.c_DNW(this);
+            style._nzaFormat.c_DNW(style);
             style._ozaFormat = new c_OZA(Document);
             style._ozaFormat.c_MMW(c_LCY);
-            style._ozaFormat.c_DNW(this);
+            style._ozaFormat.c_DNW(style);
             return style;
         }
 #endif
