@@ -131,6 +131,7 @@ namespace ComponentPro.Word
                     if (item is TextRange)
                     {
                         range = item as TextRange;
+                        endIndex = i - 1;
                         break;
                     }
                 }
