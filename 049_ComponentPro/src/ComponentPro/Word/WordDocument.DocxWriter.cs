@@ -549,11 +549,14 @@ namespace ComponentPro.Word
 				return;
 			}
 
-			// A bottom-of-page footnote position writes no footnote pos of its own. Instead it
-			// defers to the endnote position, which emits pos "sectEnd" only when endnotes go at
-			// the end of a section.
+			// A bottom-of-page footnote position writes its own pos "pageBottom", independent of
+			// the endnote position.
 			if ( m_document.FootnotePosition == FootnotePosition.BottomOfPage )
-				WriteEndNotePositionPoint();
+			{
+				m_Writer.WriteStartElement( "pos", "http://schemas.openxmlformats.org/wordprocessingml/2006/main" );
+				m_Writer.WriteAttributeString( "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "pageBottom" );
+				m_Writer.WriteEndElement();
+			}
 		}
 		#endregion
 
@@ -666,11 +669,11 @@ namespace ComponentPro.Word
 		private void GetLevelOverried( int i, OverrideLevelFormat overriedLevelFormat )
 		{
 			m_Writer.WriteStartElement( "lvlOverride", "http://schemas.openxmlformats.org/wordprocessingml/2006/main" );
-			// The ilvl attribute is written only when a start override exists. An override that
-			// replaces only the level format gets no ilvl.
+			// The ilvl attribute is always written, whether the override sets a start value, a
+			// level format, or both.
+			m_Writer.WriteAttributeString( "ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", i.ToString() );
 			if ( overriedLevelFormat.IsStart )
 			{
-				m_Writer.WriteAttributeString( "ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", i.ToString() );
 				m_Writer.WriteStartElement( "startOverride", "http://schemas.openxmlformats.org/wordprocessingml/2006/main" );
 				m_Writer.WriteAttributeString( "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", overriedLevelFormat.StartAt.ToString() );
 				m_Writer.WriteEndElement();
