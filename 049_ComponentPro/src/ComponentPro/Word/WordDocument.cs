@@ -81,7 +81,7 @@ namespace ComponentPro.Word
         internal c_O4A c_Q5W
         {
             get { return _documentOptions; }
-            set { _documentOptions = value; }
+            set { _documentOptions = value; _properties = null; }
         }
 #endif
 
@@ -997,7 +997,7 @@ namespace ComponentPro.Word
                 c_EJX = doc.CustomDocumentProperties.Clone();
             }
 
-            if (doc.Watermark.Type != WatermarkType.NoWatermark)
+            if (doc.Watermark != null && doc.Watermark.Type != WatermarkType.NoWatermark)
             {
                 Watermark = (Watermark)doc.Watermark.Clone();
             }
@@ -1666,6 +1666,7 @@ namespace ComponentPro.Word
             }
 
             _mailMerge = null;
+            _properties = null;
 
             _viewSetup = null;
             _watermark = null;
@@ -2176,13 +2177,15 @@ namespace ComponentPro.Word
                     max += childNode.c_MZG(pattern, replaceDoc, saveFormatting);
                     if (ReplaceFirst && max > 0)
                     {
+                        if(c_U7Q.c_N5W==null )
+                            _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
                         return max;
                     }
                 }
             }
             // When this document has no object pool, the replacement document's pool is copied in,
-            // so embedded objects it brought along stay resolvable. This runs only after a full
-            // pass. An early ReplaceFirst return skips it.
+            // so embedded objects it brought along stay resolvable. This runs after a full pass,
+            // and the early ReplaceFirst return does the same.
             if(c_U7Q.c_N5W==null )
                 _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
             return max;
@@ -2515,8 +2518,8 @@ namespace ComponentPro.Word
 #endif
 
         /// <summary>
-        /// Returns a match in the cursor's paragraph whose item span contains the cursor item's
-        /// index. Matches that lie wholly before or wholly after the cursor are ignored.
+        /// Returns the first match in the cursor's paragraph whose item span contains or follows
+        /// the cursor item's index. Matches that lie wholly before the cursor are ignored.
         /// </summary>
         private TextSelection _FindFromLineStart(Regex pattern)
         {
@@ -2529,14 +2532,10 @@ namespace ComponentPro.Word
                 {
                     if (_IsMatched(selection))
                     {
-                        int startIndex = selection.c_WA2.c_WMW();
-                        if (itemIndex >= startIndex)
+                        int endIndex = selection.c_XA2.c_WMW();
+                        if (itemIndex <= endIndex)
                         {
-                            int endIndex = selection.c_XA2.c_WMW();
-                            if (itemIndex <= endIndex)
-                            {
-                                return selection;
-                            }
+                            return selection;
                         }
                     }
                 }
@@ -3164,6 +3163,7 @@ namespace ComponentPro.Word
                 byte[] dopData = reader.c_MU1();
                 MemoryStream dopStream = new MemoryStream(dopData);
                 _documentOptions = new c_O4A(dopStream, 0, (int)dopStream.Length, false);
+                _properties = null;
                 dopStream.Close();
                 dopStream = null;
                 dopData = null;
@@ -3194,7 +3194,7 @@ namespace ComponentPro.Word
                 writer.c_FU1("StandardNonFarEast", _standardNonFarEastFont);
             // Only the watermark type is stored. On read, _SetWatermarkType rebuilds an empty
             // watermark of that type, and other watermark settings are not part of this record.
-            if (_watermark.Type != WatermarkType.NoWatermark)
+            if (_watermark != null && _watermark.Type != WatermarkType.NoWatermark)
                 writer.c_FU1("WatermarkType", _watermark.Type);
         }
 #endif
