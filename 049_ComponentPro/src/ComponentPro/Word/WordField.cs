@@ -1,6 +1,7 @@
 namespace ComponentPro.Word
 {
     using System;
+    using System.Globalization;
     using System.Text.RegularExpressions;
 
     /// <summary>
@@ -743,9 +744,8 @@ namespace ComponentPro.Word
         /// <returns>The formatted string.</returns>
         private string GetDateFormatText(string str, DateTime dtm)
         {
-            // The AM or PM suffix is chosen by searching the default string of dtm, formatted by
-            // the current culture, for "AM". Any other text gives "PM".
-            if (dtm.ToString().Contains("AM"))
+            // The AM suffix is chosen for hours before noon. Any later hour gives "PM".
+            if (dtm.Hour < 12)
             {
                 str = str + "AM";
             }
@@ -809,15 +809,22 @@ namespace ComponentPro.Word
 
                     case 'h':
                     case 'H':
-                        // 'h' and 'H' count as one run. Both give the 0 to 23 hour of dtm. The
+                        // 'h' and 'H' count as one run. A run starting with 'h' gives the 1 to 12
+                        // hour and one starting with 'H' gives the 0 to 23 hour of dtm. The
                         // helper always appends lowercase letters, so its Replace still finds
                         // them.
+                        bool twelveHour = str[i] == 'h';
                         for (; i < str.Length && (str[i] == 'h' || str[i] == 'H'); ++i)
                         {
                             count++;
                         }
 
-                        strSub = this.SetHours(strSub, dtm, count);
+                        strSub = this.SetHours(
+                            strSub,
+                            twelveHour
+                                ? new DateTime(dtm.Year, dtm.Month, dtm.Day, ((dtm.Hour + 11) % 12) + 1, dtm.Minute, dtm.Second)
+                                : dtm,
+                            count);
                         count = 0;
                         break;
 
@@ -940,17 +947,17 @@ namespace ComponentPro.Word
                     strSub =
                         strSub.Replace(
                             strSource,
-                            Enum.GetName(typeof(MonthValue), Convert.ToInt32(dtm.Month.ToString())).Substring(0, 3));
+                            CultureInfo.InvariantCulture.DateTimeFormat.GetAbbreviatedMonthName(dtm.Month));
                     break;
                 case 4:
                     strSub =
                         strSub.Replace(
-                            strSource, Enum.GetName(typeof(MonthValue), Convert.ToInt32(dtm.Month.ToString())));
+                            strSource, CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(dtm.Month));
                     break;
                 default:
                     strSub =
                         strSub.Replace(
-                            strSource, Enum.GetName(typeof(MonthValue), Convert.ToInt32(dtm.Month.ToString())));
+                            strSource, CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(dtm.Month));
                     break;
             }
 
