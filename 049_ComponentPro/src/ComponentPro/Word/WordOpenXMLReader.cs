@@ -65,9 +65,9 @@ namespace ComponentPro.Word {
             value = c_PWX(reader, "after", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.AfterSpacing = value;
             string autoSpacing = reader.GetAttribute("beforeAutospacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            if (autoSpacing != null) format.SpaceAfterAuto = autoSpacing == "1";
-            autoSpacing = reader.GetAttribute("afterAutospacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (autoSpacing != null) format.SpaceBeforeAuto = autoSpacing == "1";
+            autoSpacing = reader.GetAttribute("afterAutospacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            if (autoSpacing != null) format.SpaceAfterAuto = autoSpacing == "1";
             ReadLineSpacing(reader, format);
         }
         void ReadLineSpacing(XmlReader reader, ParagraphFormat format) {
@@ -204,6 +204,7 @@ namespace ComponentPro.Word {
         }
         void ReadNoteProperties(XmlReader reader, bool isFootnote) {
             string elementName = reader.LocalName;
+            if (reader.IsEmptyElement) return;
             reader.Read();
             c_AUX(reader);
             while (reader.LocalName != elementName) {
