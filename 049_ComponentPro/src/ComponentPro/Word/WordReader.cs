@@ -576,10 +576,14 @@ namespace ComponentPro.Word
                             break;
                         }
                         ParagraphStyle style = paraFormat.Owner as ParagraphStyle;
-                        // A style owner that is not a paragraph style leaves the method entirely,
-                        // and the remaining properties are not read.
+                        // A style owner that is not a paragraph style skips the element, and the
+                        // remaining properties are still read.
                         if (style == null)
-                            return;
+                        {
+                            reader.Skip();
+                            readParsed = true;
+                            break;
+                        }
                         BorderCollection styleBorders = style.ParagraphFormat.Borders;
                         if (styleBorders == null)
                             break;
@@ -847,7 +851,8 @@ namespace ComponentPro.Word
             }
           
             // The format being read is the live one, so the revision values are written straight
-            // into it.
+            // into it. The read starts on the inner pPr, past any white space before it.
+            reader.ReadToDescendant(_paragraphPropsTag, _wordMainNamespace);
             ReadParagraphProperties(reader, paraFormat);          
 
             {
