@@ -704,9 +704,8 @@ internal class Std : BaseWordRecord
     {
         get
         {
-            // Uses the larger of the header's declared base length and the 12-byte fixed part,
-            // rounded up to even; for example 11 becomes 12.
-            int length = Math.Max((int)this._styleSheetInfo.CbSTDBaseInFile, this._stdBase.GetDataLength);
+            // Uses the header's declared base length, rounded up to even; for example 11 becomes 12.
+            int length = (int)this._styleSheetInfo.CbSTDBaseInFile;
             if (length % 2 != 0)
             {
                 length++;
@@ -971,7 +970,7 @@ internal class Std : BaseWordRecord
 
         byte[] baseData = new byte[this._stdBase.GetDataLength];
         base.ToByteArray(baseData, 0);
-        stream.Write(baseData, 0, baseData.Length);
+        stream.Write(baseData, 0, Math.Min(baseData.Length, (int)this._styleSheetInfo.CbSTDBaseInFile));
 
         // Pads with zeros up to the header's declared base length so readers using that length
         // find the name at the expected offset.
