@@ -12,11 +12,13 @@ internal class ImageReader : IDisposable
 
 	/// <summary>
 	/// The TIFF header puts the value 42 right after the two byte-order bytes; IsTiff compares it
-	/// with the third header byte.
+	/// with the third header byte for little-endian files and the fourth for big-endian files.
 	/// </summary>
 	private const int TiffMagicNumber = 42;
 
 	private Stream stream;
+
+	private bool tiffBigEndian;
 
 	private int height = 0;
 	private int width = 0;
@@ -184,10 +186,17 @@ internal class ImageReader : IDisposable
 	{
 		Rewind();
 
-		byte[] header = new byte[3];
+		byte[] header = new byte[4];
 		stream.Read(header, 0, header.Length);
-		if (((header[0] == tiffLittleEndianSignature[0]) && (header[1] == tiffLittleEndianSignature[1])) || ((header[0] == tiffBigEndianSignature[0]) && (header[1] == tiffBigEndianSignature[1]))) {
+		if ((header[0] == tiffLittleEndianSignature[0]) && (header[1] == tiffLittleEndianSignature[1])) {
 			if (header[2] == TiffMagicNumber) {
+				tiffBigEndian = false;
+				return true;
+			}
+		}
+		if ((header[0] == tiffBigEndianSignature[0]) && (header[1] == tiffBigEndianSignature[1])) {
+			if (header[3] == TiffMagicNumber) {
+				tiffBigEndian = true;
 				return true;
 			}
 		}
@@ -387,7 +396,7 @@ internal class ImageReader : IDisposable
 		// read til offset 4
 		stream.Position = 4;
 
-		int directoryOffset = ReadInt32LittleEndian();
+		int directoryOffset = tiffBigEndian ? ReadInt32BigEndian() : ReadInt32LittleEndian();
 
 		// An offset outside the stream throws instead of seeking past the end.
 		if ((directoryOffset < 0) || (directoryOffset > stream.Length)) {
@@ -399,13 +408,17 @@ internal class ImageReader : IDisposable
 
 		// read the entries of the first directory
 		while (stream.Position < stream.Length) {
-			// Each entry is 12 bytes: the tag, a 16-bit and a 32-bit field that are ignored, then
-			// a 32-bit value.
-			int tag = ReadUInt16LittleEndian();
-			ReadUInt16LittleEndian();
+			// Each entry is 12 bytes: the tag, a 16-bit field type, a 32-bit count that is ignored,
+			// then a 32-bit value.
+			int tag = tiffBigEndian ? ReadInt16BigEndian() : ReadUInt16LittleEndian();
+			int fieldType = tiffBigEndian ? ReadInt16BigEndian() : ReadUInt16LittleEndian();
 			ReadInt32LittleEndian();
 
-			int value = ReadInt32LittleEndian();
+			int value = tiffBigEndian ? ReadInt32BigEndian() : ReadInt32LittleEndian();
+			if (tiffBigEndian && (fieldType == 3)) {
+				// a 16-bit value sits in the first two bytes of the field
+				value = (value >> 16) & 0xFFFF;
+			}
 
 			if (tag == widthTag) {
 				width = value;
