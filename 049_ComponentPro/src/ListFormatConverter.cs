@@ -90,7 +90,7 @@ internal class ListFormatConverter {
     private static void ApplyListOverride(ComponentPro.Word.ListFormat listFormat, c_HCB  source) {
         int ls = source.c_H5A.c_T63;
         // 32767 and values of 0 or less mean there is no override index to resolve.
-        if (ls != 32767 && ls>0) {
+        if (ls != 32767 && ls>0 && ls <= source.c_KNA.c_A5A.Count) {
             c_KNA lst = source.c_KNA;
             int lsfLvc = lst.c_A5A[ls - 1].c_E63;
             c_X4A wLS = (c_X4A)lst.c_B5A.c_F63(lsfLvc);
