@@ -384,7 +384,9 @@ internal class WordChunkWriter
         // The loop leaves tableStack.Count equal to level; at level 0 it empties the stack.
         while (tableStack.Count > level)
         {
-            tableStack.Pop();
+            ComponentPro.Word.Table parentTable = tableStack.Pop();
+            parentTable.LastCell.c_FTD.Add(currentTable);
+            currentTable = parentTable;
         }
         if (level == 0)
         {
