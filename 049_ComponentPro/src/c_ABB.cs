@@ -103,9 +103,9 @@ internal class c_ABB : c_J7A
     }
     private void ReadProperties(Stream stream, c_OAB header)
     {
-        // Each fixed property entry is 6 bytes; variable data follows all entries, so at most
-        // length / 6 entries fit.
-        int count = (int)header.c_QYB / PropertySize;
+        // Each fixed property entry is 6 bytes; variable data follows all entries, so the entry
+        // count is taken from the record instance.
+        int count = (int)header.c_SB7;
         for (int read = 0, index = 0; index < count && read < header.c_QYB; index++)
         {
             c_JAB property = new c_JAB();
@@ -126,7 +126,7 @@ internal class c_ABB : c_J7A
     {
         c_OAB header = new c_OAB();
         header.c_RB7 = c_GBB.L;
-        header.c_QYB = (uint)GetPropertiesSize();
+        header.c_QYB = (uint)(GetPropertiesSize() - PropertyTableHeaderSize);
         header.c_SB7 = 4u;
         header.c_HUD = 3u;
         header.c_FOB(stream);
