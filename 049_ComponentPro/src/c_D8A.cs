@@ -393,7 +393,7 @@ internal class c_D8A
       if (kind == c_CAB.A) {
          c_S9A background = new c_S9A();
          drawing.c_YCG.Add(background.c_F6W());
-         c_N6W.Add(background.c_K0W.c_SZW, groupShape);
+         c_N6W.Add(background.c_K0W.c_SZW, background);
       } 
       drawing.c_YCG.Add(new c_Q9A());
    }
