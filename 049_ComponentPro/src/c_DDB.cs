@@ -1661,9 +1661,9 @@ internal class c_DDB
         }
         if (c_Y18)
         {
-            // Sets both 0x200 and 0x400, unlike the reader, which takes c_Y18 from bit 0x04 of the
+            // Sets only 0x400, matching the reader, which takes c_Y18 from bit 0x04 of the
             // second byte only.
-            d |= 0x600;
+            d |= 0x400;
         }
         if (c_K18)
         {
