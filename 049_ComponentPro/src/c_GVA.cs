@@ -237,6 +237,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
   public void Flush()
   {
     entry.c_Q7V = -1;
+    entry.c_S7V = -1;
     
     foreach (c_FVA item in items.Values)
       item.Flush();
@@ -256,6 +257,12 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
           entry.c_S7V = current.c_ZX.c_P7V;
         
         previous = current;
+      }
+      
+      if (previous != null)
+      {
+        previous.c_ZX.c_R7V = -1;
+        previous.c_ZX.c_Q7V = -1;
       }
     }
   }
