@@ -49,7 +49,7 @@ using ComponentPro.Word;
       internal override c_H8A c_HBC()
       {
          c_K8A copy = new c_K8A(c_QZB, c_EM7, _length);
-         copy._data = new byte[_length];
+         copy._data = new byte[_data.Length];
          _data.CopyTo(copy._data, 0);
          return copy;
       }
