@@ -224,15 +224,15 @@ internal class c_T1A
             c_GDB selections;
             int start = match.Index;
             int end = start + match.Length;
-            // When the match covers the whole joined text, each paragraph whose own length equals
-            // the match length is selected in full.
+            // When the match covers the whole joined text, each non-empty paragraph is selected in
+            // full, as is any paragraph whose own length equals the match length.
             if (start == 0 && end == text.Length)
             {
                 selections = new c_GDB();
                 TextSelection selection;
                 foreach (Paragraph item in this.collectedParagraphs)
                 {
-                    if (match.Length == item.Text.Length)
+                    if (match.Length == item.Text.Length || item.Text.Length > 0)
                     {
                         selection = new TextSelection(item, 0, item.Text.Length);
                         selections.Add(selection);
@@ -300,7 +300,7 @@ internal class c_T1A
                 selections = new c_GDB();
                 selStart = matchStart - start;
             }
-            if (start <= matchEnd && matchEnd <= itemLength + 1)
+            if (start <= matchEnd && matchEnd <= itemLength)
                 selEnd = matchEnd - start;
 
             if (selStart != -1 || selEnd != -1)
