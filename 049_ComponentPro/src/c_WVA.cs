@@ -91,10 +91,9 @@ internal class RedBlackTree : IEnumerable
 
     public void Remove(object key)
     {
-        // The first node with a matching key is removed, but if key is missing the next larger
-        // node is removed instead, because no equality check is made here.
+        // The first node with a matching key is removed; if key is missing nothing is removed.
         c_VVA node = LowerBound(key);
-        if (node.c_ABW)
+        if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
         {
             return;
         }
@@ -648,12 +647,12 @@ internal class RedBlackTree : IEnumerable
     internal delegate void NodeVisitor(c_VVA node);
     internal void Traverse(NodeVisitor visitor)
     {
-        Traverse(header, visitor);
+        Traverse(header.c_B0D, visitor);
     }
 
     /// <summary>
-    /// Pre-order walk of the real nodes starting at the header; it returns at once when the tree is
-    /// empty, because then all the header's links point back at the header.
+    /// Pre-order walk of the real nodes starting at the root; it returns at once on reaching the
+    /// header, which stands for every empty child and for the root of an empty tree.
     /// </summary>
     void Traverse(c_VVA node, NodeVisitor visitor)
     {
@@ -662,7 +661,7 @@ internal class RedBlackTree : IEnumerable
             return;
         }
 
-        if (node.c_ABW && node.c_YBG.c_ABW && node.c_ZBG.c_ABW)
+        if (node.c_ABW)
         {
             return;
         }
@@ -672,8 +671,7 @@ internal class RedBlackTree : IEnumerable
             visitor(node);
         }
 
-        // From the header, c_YBG and c_ZBG are the leftmost and rightmost nodes rather than real
-        // children, so the walk starts from those two and not from the root.
+        // The walk starts from the root and follows real children only.
         Traverse(node.c_YBG, visitor);
         Traverse(node.c_ZBG, visitor);
         return;
