@@ -153,11 +153,11 @@ namespace ComponentPro.Compression
         }
         catch
         {
-          // Any failure in this block finishes the deflater and returns without rethrowing. That
+          // Any failure in this block finishes the deflater and passes the exception on. That
           // includes the invalid-format exception just above. The item's sizes and CRC are then
           // left as they were.
           gzipDeflater.ForceFinish();
-          return;
+          throw;
         }
 
         if (!StreamBufferUtility.WriteBufferToStream(CompressedLocalHeaderTruncated, 0, (int) uncompressedBytesProcessed,
@@ -1187,7 +1187,7 @@ namespace ComponentPro.Compression
 
       SaveProgressEventArgs progress =
         new SaveProgressEventArgs(AsyncOperation, SaveProgressState.PreserveFile, totalBytesToCopy);
-      ZippingUtility.CopyStreamData(inputStream, reader, totalBytesToCopy, progressInfo, this, progress);
+      ZippingUtility.CopyStreamData(inputStream, destinationStream, totalBytesToCopy, progressInfo, this, progress);
     }
 
     internal override long GetLocalHeaderOffsetForEvents(int fileIndex)
