@@ -171,7 +171,7 @@ namespace ComponentPro.Compression
 					// Any failure while checksumming or compressing ends the write here. Size,
 					// UncompressedSize and Crc32 are then left as they were.
 					deflater.DisposeInternal();
-					return;
+					throw;
 				}
 
 				if (!StreamUtil.CopyStream(m_sourceBuffer, 0, (int)destLength, dest))
