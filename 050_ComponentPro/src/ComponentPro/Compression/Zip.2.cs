@@ -2031,6 +2031,7 @@ namespace ComponentPro.Compression
 		{
 			// The name is captured first because base.Close may clear it.
 			string fileName = m_fileName;
+			bool volumesCreated = m_openMode == FileMode.Create || m_openMode == FileMode.CreateNew || ( m_openMode == FileMode.OpenOrCreate && !string.IsNullOrEmpty( fileName ) && !DiskFileSystem.Default.FileExists( fileName ) );
 			if( spanningMode != SpanningMode.None && m_updateLevel > 0 && m_isCreateBackup )
 			{
 				m_updateLevel = 0;
@@ -2038,9 +2039,9 @@ namespace ComponentPro.Compression
 
 			base.Close();
 
-			// The volume written last is renamed to the last-volume name, replacing any file
-			// already there. Backup updates keep their names.
-			if( spanningMode != SpanningMode.None && !string.IsNullOrEmpty( fileName ) && !string.IsNullOrEmpty( strVolume ) && strVolume != fileName && !m_isCreateBackup )
+			// When volumes were created, the volume written last is renamed to the last-volume
+			// name, replacing any file already there. Backup updates keep their names.
+			if( volumesCreated && spanningMode != SpanningMode.None && !string.IsNullOrEmpty( fileName ) && !string.IsNullOrEmpty( strVolume ) && strVolume != fileName && !m_isCreateBackup )
 			{
 				string lastVolumeName = fileName;
 				CreateVolumeName( ref lastVolumeName, -1 );
@@ -2239,7 +2240,7 @@ namespace ComponentPro.Compression
 				this.AbortUpdate();
 			}
 			// A position other than 0 is taken to mean the archive was modified since opening.
-			if( mainStream.Position != 0 )
+			if( bOpened && mainStream.Position != 0 )
 			{
 				throw new ZipException( "Archive has been modified. To make an SFX archive, please make sure the archive has not been modified since it's opened.", ZipExceptionStatus.InvalidOperation );
 			}
@@ -2449,6 +2450,7 @@ namespace ComponentPro.Compression
 				}
 				finally
 				{
+					zip.Close();
 					this.bOpenCorrupted = blockCorrupt;
 				}
 			}
