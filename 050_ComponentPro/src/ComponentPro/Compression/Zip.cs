@@ -827,8 +827,8 @@ namespace ComponentPro.Compression
 				SwitchVolume(volumeSettings.AskFirstVolume, !volumeSettings.AskFirstVolume, -1, -1);
 
 				itemsHandler=CreateItemsHandler(archiveStream, false);
-				CurrentItemsHandler.FindEndOfCentralDirectory();
-				DetectSpanningMode();
+				if(CurrentItemsHandler.FindEndOfCentralDirectory())
+					DetectSpanningMode();
 			}
 			while(!CurrentItemsHandler.FindEndOfCentralDirectory()&&SpanningMode!=SpanningMode.None);
 		}
@@ -1666,7 +1666,7 @@ namespace ComponentPro.Compression
 				CommitUpdate();
 			// The position must still be 0, meaning nothing has been written since the archive was
 			// opened.
-			if(archiveStream.Position!=0)
+			if(isOpened&&archiveStream.Position!=0)
 				throw new ZipException("Archive has been modified. To make an SFX archive, please make sure the archive has not been modified since it's opened.", ZipExceptionStatus.InvalidOperation);
 			Stream source=archiveStream;
 			Stream stub=null;
@@ -1815,6 +1815,7 @@ namespace ComponentPro.Compression
 				}
 				finally {
 					this.openCorruptedArchives=openCorrupted;
+					repaired.Close();
 				}
 			}
 			finally {
