@@ -157,9 +157,9 @@ namespace Compression
 			}
 			EndOfCentralDirectory.c_XCEA = 0;
 
-			// ZIP64 records are written only once the archive reaches 0xFFFFFFFF bytes, and they
+			// ZIP64 records are written once the archive reaches 0xFFFFFFFF bytes or 65535 entries, and they
 			// go before the classic end record so the locator sits directly ahead of it.
-			if (position >= 4294967295)
+			if (position >= 4294967295 || this.Headers.c_OE >= 65535)
 			{ 
 				// Write ZIP64 End of central directory record
 				WriteZip64EndOfCentralDirectory(stream, oldLocation, ref position);
