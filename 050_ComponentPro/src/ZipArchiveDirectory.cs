@@ -736,7 +736,7 @@ internal class ZipArchiveDirectory : c_A9CA {
             needsZip64 = true;
         }
         if (Comment != null) {
-            EndRecord.c_WCEA = (ushort)Comment.Length;
+            EndRecord.c_WCEA = (ushort)c_F8CA.c_DDK(Comment, CodePage).Length;
         } else {
             EndRecord.c_WCEA = 0;
         }
@@ -756,7 +756,7 @@ internal class ZipArchiveDirectory : c_A9CA {
         ArchiveStream.Write(EndRecord.c_A5C(), 0, c_D7CA.c_YCEA);
         if (!string.IsNullOrEmpty(Comment)) {
             commentBytes = new byte[EndRecord.c_WCEA];
-            System.Array.Copy(c_F8CA.c_DDK(Comment, CodePage), 0, commentBytes, 0, Comment.Length);
+            System.Array.Copy(c_F8CA.c_DDK(Comment, CodePage), 0, commentBytes, 0, EndRecord.c_WCEA);
             ArchiveStream.Write(commentBytes, 0, EndRecord.c_WCEA);
         }
     }
