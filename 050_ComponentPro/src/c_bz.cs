@@ -199,6 +199,6 @@ internal class c_bz
 
     public object c_d24ac227()
     {
-        return new c_bz(this.crc, this.compressedSize, this.uncompressedSize);
+        return new c_bz(this.crc, this.compressedSize, this.uncompressedSize, this.isZip64, this.hasSignature);
     }
 }
