@@ -86,6 +86,10 @@ internal class c_fd : c_cc
             return base.c_fefe03ab(headerType);
         }
         byte[] array = new byte[this.c_98c7be4e(headerType)];
+        if (array.Length == 0)
+        {
+            return array;
+        }
         BinaryWriter binaryWriter = new BinaryWriter(new MemoryStream(array));
         binaryWriter.Write(this.sd);
         binaryWriter.Write(this.c_409b2aec(headerType));
@@ -110,7 +114,7 @@ internal class c_fd : c_cc
             base.c_a24a0127(stream, position, headerType);
             return;
         }
-        if (this.GetDataSize(headerType) >= 0)
+        if (this.GetDataSize(headerType) > 0)
         {
             if (position != 0L)
             {
