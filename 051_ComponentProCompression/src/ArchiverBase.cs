@@ -487,7 +487,9 @@ namespace ComponentPro.Compression
             {
                 throw new ZipException(string.Format("File '{0}' already exists.", c_AKG), ZipExceptionStatus.FileAlreadyExists);
             }
+            string fileName = c_AKG;
             Close();
+            c_AKG = fileName;
             c_GTK = false;
             c_ETK = mode;
             c_DTK = access;
@@ -2946,9 +2948,15 @@ namespace ComponentPro.Compression
                         foreach (ProgressFileItem directoryItem in emptyDirectories.Keys)
                         {
                             AbstractFileInfo directory = directoryItem.SourceFileInfo;
-                            if (directory.Exists && directory.GetItems(false, null).Count == 0)
+                            try
                             {
-                                directory.Delete();
+                                if (directory.Exists && directory.GetItems(false, null).Count == 0)
+                                {
+                                    directory.Delete();
+                                }
+                            }
+                            catch
+                            {
                             }
                         }
                     }
@@ -3134,7 +3142,7 @@ namespace ComponentPro.Compression
                 string itemPath = CombinePath(path, info.Name);
                 if (info.IsFile)
                 {
-                    SetFileAttributes(info.Name, attributes);
+                    SetFileAttributes(info.FullName, attributes);
                 }
                 else if (recursion != RecursionMode.NoRecursive && info.IsDirectory)
                 {
