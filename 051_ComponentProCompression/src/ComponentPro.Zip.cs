@@ -391,10 +391,10 @@ namespace ComponentPro.Compression
             output.Write(nameBytes, 0, (int)e.NameLength);
             output.Write(extraFields, 0, extraFields.Length);
             ZipEntry original = (ZipEntry)zipFileData.OriginalHeaders[oldIndex];
-            // The copy length covers the original local header, its compressed data and any data
-            // descriptor.
-            long length = original.HeaderLength;
-            length += original.CompressedSize;
+            // The original local header is skipped because a new one has been written. The copy
+            // length covers the compressed data and any data descriptor.
+            input.Seek(original.HeaderLength, SeekOrigin.Current);
+            long length = original.CompressedSize;
             if (original.DataDescriptor != null)
                 length += original.DataDescriptor.GetLength();
             SaveProgressEventArgs args = new SaveProgressEventArgs(eventSource, SaveProgressState.PreserveFile, length);
@@ -961,8 +961,8 @@ namespace ComponentPro.Compression
                 // the last volume reopens the file.
                 OpenStream(volumeSettings.StartWithFirstVolume, !volumeSettings.StartWithFirstVolume, -1, -1);
                 zipFileData = NewZipFileData(stream, false);
-                ZipData.FindEndOfCentralDirectory();
-                DetectSpanningMode();
+                if (ZipData.FindEndOfCentralDirectory())
+                    DetectSpanningMode();
             } while (!ZipData.FindEndOfCentralDirectory() && spanningMode != SpanningMode.None);
         }
 
@@ -1845,7 +1845,7 @@ namespace ComponentPro.Compression
                 this.FinishUpdate();
             // The stub is prepended to the archive as last saved. A stream not at position 0
             // counts as modified and is refused.
-            if (this.stream.Position != 0)
+            if (this.bOpened && this.stream.Position != 0)
             {
                 throw new ZipException("Archive has been modified. To make an SFX archive, please make sure the archive has not been modified since it's opened.", ZipExceptionStatus.InvalidOperation);
             }
@@ -1982,6 +1982,7 @@ namespace ComponentPro.Compression
                 throw new ZipException(string.Format("Cannot create file '{0}'.", tmpFileName), ZipExceptionStatus.CannotOpenFile, e);
             }
             System.IO.Stream streamForGetHeader = null;
+            string tempFile = null;
             try
             {
                 // open source file
@@ -1995,7 +1996,7 @@ namespace ComponentPro.Compression
                 // prepare new file
                 var ziperObject = new Zip();
                 ziperObject.Create(outFileName);
-                string tempFile = System.IO.Path.GetTempFileName();
+                tempFile = System.IO.Path.GetTempFileName();
                 streamForGetHeader = new System.IO.FileStream(tempFile, System.IO.FileMode.Open);
 
                 try
@@ -2032,6 +2033,7 @@ namespace ComponentPro.Compression
                 }
                 finally
                 {
+                    ziperObject.Close();
                     this.bOpenCorruptedArchives = saveOpenCorruptFlag;
                 }
             }
@@ -2039,6 +2041,8 @@ namespace ComponentPro.Compression
             {
                 if (streamForGetHeader != null)
                     streamForGetHeader.Close();
+                if (tempFile != null)
+                    System.IO.File.Delete(tempFile);
                 this.Close();
                 this.ExtractCorruptedFiles = bSaveExtractFail;
             }
