@@ -216,7 +216,7 @@ namespace ComponentPro.Compression
                 catch
                 {
                     deflater.CleanupStream();
-                    return;
+                    throw;
                 }
                 if (!StreamOperations.Write(mOutBuffer, 0, (int)outputSize, outStream))
                 {
@@ -235,6 +235,7 @@ namespace ComponentPro.Compression
                 // Only output that was written successfully is added to compressedSize.
                 compressedSize += outputSize;
             }
+            deflater.CleanupStream();
             ((GZipHeader)archiveItem).CompressedSize = compressedSize;
             archiveItem.OriginalSize = length;
             ((GZipHeader)archiveItem).CRC = ~crc;
@@ -611,7 +612,7 @@ namespace ComponentPro.Compression
 
                 // Archive opened in read mode.
 
-                if (this.archiveStream != null)
+                if (this.archiveStream != null && this.leaveArchiveStreamOpen == false)
                     this.archiveStream.Close();
 
                 this.archiveStream = null;
