@@ -1252,7 +1252,7 @@ namespace ComponentPro.Compression
         {
             item.c_AZA();
             item.c_FDB = _password;
-            item.c_SCM = _compressionLevelValue;
+            item.c_SCM = c_Z8.c_PXM(_compressionLevel);
             item.c_EVM = _compressionMethod;
             item.c_YNB = 33639248;
             // The high byte of the version-made-by value depends on whether the archive's end
@@ -1391,7 +1391,7 @@ namespace ComponentPro.Compression
 				// Sizes above uint.MaxValue need Zip64 fields. This is only known after
 				// compression, so with Zip64 disabled it throws after the data has already been
 				// written.
-				if(item.c_WBM > 4294967295)
+				if(item.c_WBM > 4294967295 || item.c_NQK > 4294967295)
 				{
 					item.c_ZVM = true;
 					if(_zip64Mode == Zip64Mode.Disabled)
@@ -1651,8 +1651,8 @@ namespace ComponentPro.Compression
 				cipher.c_DXM(headerStream, 0);
 				headerStream.Seek(0, System.IO.SeekOrigin.Begin);
 				headerCipher.c_DXM(headerStream, 0);
-				retry = !cipher.c_EXM(_password, item);
-				headerCipher.c_EXM(_password, item);
+				retry = !cipher.c_EXM(password, item);
+				headerCipher.c_EXM(password, item);
 				if(retry)
 				{
 					PasswordNeededEventArgs passwordArgs = new PasswordNeededEventArgs(c_FAA, item.c_CQK, _password);
