@@ -486,7 +486,7 @@ namespace ComponentPro
                     // currentBufferSize is passed as the code page of the encoding.
                     var data = new System.IO.MemoryStream(System.Text.Encoding.GetEncoding(currentBufferSize).GetBytes(path));
                    Tar tw = new Tar(outstream, currentBufferSize);
-                   tw.Write(data, path.Length, entry.FileName, entry.OwnerId, entry.GroupId, entry.Mode, entry.LastModTime, entry.TypeFlag);
+                   tw.Write(data, data.Length, entry.FileName, entry.OwnerId, entry.GroupId, entry.Mode, entry.LastModTime, entry.TypeFlag);
             }
 
             /// <summary>
