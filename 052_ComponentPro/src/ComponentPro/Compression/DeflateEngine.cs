@@ -111,9 +111,9 @@ namespace ComponentPro.Compression
 			// difference.
 			size = zEnvironment.TotalOut;
 
-			// Z_FINISH is used only when sourceSizeInBytes equals the crc32 argument; every other
+			// Z_FINISH is used only for the last buffer; every other
 			// call uses SYNC_FLUSH.
-			if (sourceSizeInBytes != (long)crc32)
+			if (!lastBuffer)
 			{
 				if (zEnvironment.Deflate(ZLibEnvironment.SYNC_FLUSH) < 0) 
 				{
