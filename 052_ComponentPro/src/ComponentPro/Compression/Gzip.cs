@@ -133,7 +133,7 @@ namespace ComponentPro.Compression
                     // item's sizes and CRC are set. bytesProcessed still excludes the failed
                     // block.
                     gzipStream.Abort();
-                    return;
+                    throw;
                 }
 
                 if (!StreamHelper.TryWrite(outputBuffer, 0, (int)outputLength, outStream))
@@ -221,7 +221,7 @@ namespace ComponentPro.Compression
         {          
             if (!openedForWrite)
             {
-                if (archiveStream != null)
+                if (!leaveStreamOpen && archiveStream != null)
                 {
                     archiveStream.Close();
                 }
