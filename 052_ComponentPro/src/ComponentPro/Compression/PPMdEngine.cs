@@ -231,10 +231,10 @@ namespace ComponentPro.Compression
 				ModelPPM.Release();
 
 				// The offset comes from sourceStream, which may also hold bytes carried over from
-				// earlier chunks, so it is used directly as an index into sourceBuffer.
+				// earlier chunks, so the leftover input is copied from sourceStream's own buffer.
 				int newSize = (int)this.sourceStream.Length - (int)this.sourceStream.Position;
 				byte[] outBuffer = new byte[newSize];
-				Buffer.BlockCopy(sourceBuffer, (int)this.sourceStream.Position, outBuffer, 0, newSize);
+				Buffer.BlockCopy(this.sourceStream.GetBuffer(), (int)this.sourceStream.Position, outBuffer, 0, newSize);
 				sourceBuffer = outBuffer;
 				
 			}
