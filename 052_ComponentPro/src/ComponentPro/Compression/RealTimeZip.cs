@@ -70,8 +70,8 @@ namespace ComponentPro.Compression
             // compressionMethod gets its None check.
             Comment = string.Empty;
             compressionLevel = CompressionLevel.Low;
-            // The mode flags are computed once, from the default level. compressorModeFlags is
-            // readonly, so a later change to CompressionLevel does not reach the headers.
+            // The mode flags are computed from the default level here, and again whenever
+            // CompressionLevel is set, so the chosen level reaches the headers.
             compressorModeFlags = MathUtil.GetCompressionModeFlags(compressionLevel);
             CompressionMethod = CompressionMethod.Deflate;
             encryptionAlgorithm = EncryptionAlgorithm.None;
@@ -139,10 +139,11 @@ namespace ComponentPro.Compression
             set
             {
                 compressionLevel = value;
+                compressorModeFlags = MathUtil.GetCompressionModeFlags(compressionLevel);
             }
         }
 
-        private readonly byte compressorModeFlags;
+        private byte compressorModeFlags;
         private EncryptionAlgorithm encryptionAlgorithm;
 
         private ushort compressionMethod;
@@ -1438,7 +1439,7 @@ namespace ComponentPro.Compression
                     read = compressedStream.Read(inputBuffer, 0, bufferSize);
                 }
 
-                if (read == 0)
+                if (read == 0 && totalRead == 0)
                 {
                     break;
                 }
@@ -2010,8 +2011,8 @@ namespace ComponentPro.Compression
 
                 // The check is run on dataDecryptor as well so its key state matches, but only the
                 // encryptor's result decides the outcome.
-                wrongPassword = !encryptor.CheckPassword(password, fileHeader);
-                dataDecryptor.CheckPassword(password, fileHeader);
+                wrongPassword = !encryptor.CheckPassword(currentPassword, fileHeader);
+                dataDecryptor.CheckPassword(currentPassword, fileHeader);
 
                 if (wrongPassword)
                 {
