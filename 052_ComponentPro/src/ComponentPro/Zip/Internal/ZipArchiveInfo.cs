@@ -777,8 +777,8 @@ namespace ComponentPro.Zip.Internal
             Zip64End.c_P6M = c_J9.c_Q6M - 12;
             Zip64End.c_R6M = 45; //Zip version made by version - 4.5
             Zip64End.c_T6M = 45; //Zip version to extract
-            Zip64End.c_D6M = 0;
-            Zip64End.c_O5M = 0;
+            Zip64End.c_D6M = EndRecord.c_D6M == 65535 ? Zip64End.c_D6M : EndRecord.c_D6M;
+            Zip64End.c_O5M = EndRecord.c_O5M == 0xFFFF ? Zip64End.c_O5M : EndRecord.c_O5M;
             Zip64End.c_Z5M = CentralHeaders.c_CHD;
             Zip64End.c_A6M = CentralHeaders.c_CHD;
             Zip64End.c_R5M = ArchiveStream.Position - dirStart;
@@ -873,7 +873,15 @@ namespace ComponentPro.Zip.Internal
             }
             else
             {
-                ArchiveStream.Position = endPos - EndRecord.c_R5M;
+                long zip64Pos = endPos;
+                if (FindZip64Locator(ref zip64Pos) && ReadZip64EndRecord(ref zip64Pos))
+                {
+                    ArchiveStream.Position = zip64Pos - Zip64End.c_R5M;
+                }
+                else
+                {
+                    ArchiveStream.Position = endPos - EndRecord.c_R5M;
+                }
             }
             Comment = archiveC;
 
@@ -976,7 +984,7 @@ namespace ComponentPro.Zip.Internal
             // Archive file comment.
             if (Comment != null)
             {
-                EndRecord.c_C6M = (ushort)Comment.Length;
+                EndRecord.c_C6M = (ushort)c_U5.c_GBB(Comment, CodePage).Length;
             }
             else
             {
@@ -1005,7 +1013,7 @@ namespace ComponentPro.Zip.Internal
             if (!string.IsNullOrEmpty(Comment))
             {
                 byte[] comment = new byte[EndRecord.c_C6M];
-                Array.Copy(c_U5.c_GBB(Comment, CodePage), 0, comment, 0, Comment.Length);
+                Array.Copy(c_U5.c_GBB(Comment, CodePage), 0, comment, 0, comment.Length);
 
                 ArchiveStream.Write(comment, 0, EndRecord.c_C6M);
             }
