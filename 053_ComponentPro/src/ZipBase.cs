@@ -320,7 +320,7 @@ internal class BlockCipherTransformModule : TransformModule {
 			length = _keySize;
 		}
 		Initialize(key, length, iv);
-		Encrypt(key, key, key.Length);
+		SetInitialVector(iv);
 		ResetVector();
 		_initialized = true;
 	}
@@ -506,8 +506,10 @@ internal class BlockCipherTransformModule : TransformModule {
 		Encrypt(input, output, count);
 	}
 	protected override void BeginOperation(TransformOperation operation) {
+		base.BeginOperation(operation);
 	}
 	protected override void EndOperation(TransformOperation operation) {
+		base.EndOperation(operation);
 	}
 	/// <summary>
 	/// Decrypts before forwarding and encrypts after forwarding, so in both directions later
