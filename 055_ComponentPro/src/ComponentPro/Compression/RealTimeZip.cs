@@ -42,7 +42,7 @@ namespace ComponentPro.Compression
         private bool cancel;
         private string comment;
 
-        // Compression mode stored into archive items.
+        // Compression mode for the level set at construction.
         private readonly Byte compLevel;
 
         private ZipCentralDirectory centralDirectoryStructure;
@@ -250,6 +250,10 @@ namespace ComponentPro.Compression
         /// </summary>
         public void Open(Stream stream, bool createArchive)
         {
+            if (stream != null)
+            {
+                compressedStream = stream;
+            }
             if (compressedStream == null)
             {
                 new ZipException("CompressedStream not specified.", ZipExceptionStatus.InvalidOperation);
@@ -258,6 +262,7 @@ namespace ComponentPro.Compression
             centralDirectoryStructure.Comment = comment;
             centralDirectoryStructure.CodePage = ArchiverBase.DefaultOemCodePage;
             opened = true;
+            absolutePosition = 0;
             writingMode = createArchive;
             currentDirectory = "/";
         }
@@ -1397,7 +1402,7 @@ namespace ComponentPro.Compression
         {
             item.Clear();
             item.Password = archivePassword;
-            item.CompressionMode = compLevel;
+            item.CompressionMode = (byte)ZipIntUtil.CalculateCompressionLevel(zipLevel);
             item.ActualCompressionMethod = compMethod;
 
             item.Signature = CentralDirEntrySignature;
@@ -1561,7 +1566,7 @@ namespace ComponentPro.Compression
                 absolutePosition += item.CompressedSize;
                 // The size limit can only be checked after the data is written. A Zip64-disabled
                 // archive then throws, with the data already in the stream.
-                if (item.CompressedSize > 0xFFFFFFFFL)
+                if (item.CompressedSize > 0xFFFFFFFFL || item.UncompressedSize > 0xFFFFFFFFL)
                 {
                     item.IsHugeFile = true;
                     if (zip64 == Zip64Mode.Disabled)
@@ -1864,10 +1869,10 @@ namespace ComponentPro.Compression
                 encryptTransform.ReadHeader(header, 0L);
                 header.Seek(0L, SeekOrigin.Begin);
                 decryptor.ReadHeader(header, 0L);
-                // The check always uses archivePassword. A new password from the handler therefore
-                // takes effect for the check only when UpdateArchivePassword is set.
-                invalidPassword = !encryptTransform.CheckPassword(archivePassword, item);
-                decryptor.CheckPassword(archivePassword, item);
+                // The check uses the password last supplied. With UpdateArchivePassword set, that
+                // password also replaces archivePassword.
+                invalidPassword = !encryptTransform.CheckPassword(password, item);
+                decryptor.CheckPassword(password, item);
                 if (invalidPassword)
                 {
                     PasswordNeededEventArgs args = new PasswordNeededEventArgs(AsyncOperation, item.SystemFileName, archivePassword);
@@ -2443,7 +2448,12 @@ namespace ComponentPro.Compression
             if (item != null)
             {
                 // A failure caused by a cancel is returned quietly. Any other failure throws.
-                if (!CopyItemDataToCompressedStream(currentProgressFileItem, item) && !cancel)
+                bool copied = CopyItemDataToCompressedStream(currentProgressFileItem, item);
+                if (!copied)
+                {
+                    centralDirectoryStructure.Entries.Remove(item);
+                }
+                if (!copied && !cancel)
                 {
                     throw new ZipException(
                         String.Format("Error occurs during saving file stream to '{0}' in the archive.", systemFileName));
