@@ -450,7 +450,7 @@ namespace ComponentPro.Compression
             else
                 bytes = buffer;
 			int total = source.Read(bytes, 0, count);
-			destination.Write(bytes, 0, count);
+			destination.Write(bytes, 0, total);
             return total;
         }
     }
