@@ -190,7 +190,7 @@ namespace ComponentPro.Compression
 
 		public object Clone()
 		{
-			return new Zip64Ext(this.crc32, this.compressedSize, this.uncompressedSize); 
+			return new Zip64Ext(this.crc32, this.compressedSize, this.uncompressedSize, this.zip64, this.HasZip64ExtSignature); 
 		}
 	}
 	
