@@ -43,8 +43,8 @@ internal class GzipHeaderReader
 
         m_CurrentFile.DestinationStream = ZipStream;
         m_CurrentFile.NeedToDestroyDestinationStream = false;
-        // Derived from the total stream length, not from the position after the header.
-        m_CurrentFile.CompressedSize = ZipStream.Length - 10;
+        // Derived from the position after the header and the 8-byte trailer at the end.
+        m_CurrentFile.CompressedSize = ZipStream.Length - ZipStream.Position - 8;
 
         long currentPosition = ZipStream.Position;
         // The last 8 bytes hold the CRC-32 and the low 32 bits of the uncompressed size,
