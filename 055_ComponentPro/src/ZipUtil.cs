@@ -36,7 +36,7 @@ internal class ZipUtil
         // Writes at most bytesToFetch bytes, in chunks of up to BufferSize, and stops early when
         // source runs out. Progress gets the cumulative count, e.g. 20000 bytes report 16384, then
         // 20000.
-        while ((currentBytesRead = source.Read(Buffer, 0, BufferSize)) > 0 && totalRead < bytesToFetch)
+        while (totalRead < bytesToFetch && (currentBytesRead = source.Read(Buffer, 0, (int)System.Math.Min(BufferSize, bytesToFetch - totalRead))) > 0)
         {
             long readLeft = bytesToFetch - totalRead;
             if (readLeft > currentBytesRead)
