@@ -106,7 +106,7 @@ class BlowfishCipher : BlockCipher
 
         byte[] sBoxes = BitUtil.ToBytes(CipherTables.BlowfishSBoxes);
         int sBoxCount = CipherTables.BlowfishSBoxes.Length; sBoxes.CopyTo(get_User(), 0);
-        BitUtil.ToBytesBigEndian(CipherTables.BlowfishPArray).CopyTo(get_User(), sBoxCount << 2);
+        BitUtil.ToBytes(CipherTables.BlowfishPArray).CopyTo(get_User(), sBoxCount << 2);
 
         keyIndex = 0;
 
