@@ -1208,8 +1208,12 @@ namespace ComponentPro.Compression {
 
       long copied = 0;
       while(copied < total) {
-        // A zero-byte read adds nothing, so a source that ends before length would loop forever.
-        long read = source.Read(copyBuffer, 0, (int)chunkSize); copied += c_a24a0127(copyBuffer, read, ref stream, ref volume, reserve);
+        // A zero-byte read means the source has ended, so copying stops short of length.
+        long read = source.Read(copyBuffer, 0, (int)Math.Min(chunkSize, total - copied));
+        if(read == 0) {
+          break;
+        }
+        copied += c_a24a0127(copyBuffer, read, ref stream, ref volume, reserve);
       }
       return copied;
     }
@@ -1418,6 +1422,7 @@ namespace ComponentPro.Compression {
         }
         bytesWritten += compressedLength;
       }
+      compressor.c_cfa1c227();
 
       // The authentication code is appended after all data and counted in bytesWritten so the
       // compressed size includes it.
