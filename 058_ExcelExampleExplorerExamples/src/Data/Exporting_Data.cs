@@ -25,7 +25,7 @@ namespace ExcelExampleExplorer.Examples.Data
 		{
 			// Open the Excel file.
 			WorkbookManager manager = new WorkbookManager();
-			Workbook workbook = manager.Workbooks.Open( Util.DataDir + @"\Data Table.xlsx", LoadFormat.Excel97To2003 );
+			Workbook workbook = manager.Workbooks.Open( Util.DataDir + @"\Data Table.xlsx" );
 			// Only A1:C10 of the first sheet is exported. Cells outside that block never reach the
 			// grid.
 			Worksheet sheet = workbook.Worksheets[0];
