@@ -93,7 +93,12 @@ namespace ExcelExampleExplorer.Examples.Formatting
             sheet["A1:C5"].UnMerge();
 
             string fileName = null;
-            if (this.ExcelVersion == 2007)
+            if (this.ExcelVersion == 97)
+            {
+                fileName = this.OutputFile + "_Unmerged.xls";
+                workbook.SaveAs(fileName, ComponentPro.Excel.ExcelVersion.XL97);
+            }
+            else if (this.ExcelVersion == 2007)
             {
                 // The "_Unmerged" suffix writes to a separate file, so the merged source is kept
                 // and can be unmerged again.
