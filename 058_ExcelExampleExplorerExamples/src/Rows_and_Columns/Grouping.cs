@@ -123,14 +123,19 @@ namespace ExcelExampleExplorer.Examples.Rows_and_Columns
 			worksheet.Range["A1:C10"].Ungroup(ExcelGroupBy.ByRows);
 
 			string outputFileName = null;
-			if ( ExcelVersion == 2007 )
+			if ( ExcelVersion == 97 )
+			{
+				outputFileName = OutputFile + "_Ungrouped" + ".xls";
+				workbook.SaveAs( outputFileName, ComponentPro.Excel.ExcelVersion.Excel97To2003 );
+			}
+			else if ( ExcelVersion == 2007 )
 			{
 				// The suffix keeps the grouped file beside the ungrouped one instead of
 				// overwriting it.
 				outputFileName = OutputFile + "_Ungrouped" + ".xlsx";
 				workbook.SaveAs(outputFileName);
 			}
-			else if ( ExcelVersion == 2010 )
+			else
 			{
 				outputFileName = OutputFile + "_Ungrouped" + ".xlsx";
 				workbook.SaveAs(outputFileName);
