@@ -126,13 +126,18 @@ namespace ExcelExampleExplorer.Examples.Rows_and_Columns
 
 
 			string outputFileName = null;
-			if ( ExcelVersion == 2007 )
+			if ( ExcelVersion == 97 )
+			{
+				outputFileName = OutputFile + "_RowsColumnsDeleted" + ".xls";
+				workbook.SaveAs( outputFileName, ComponentPro.Excel.ExcelVersion.Excel97To2003 );
+			}
+			else if ( ExcelVersion == 2007 )
 			{
 				// The suffix keeps the inserted file beside the result instead of overwriting it.
 				outputFileName = OutputFile + "_RowsColumnsDeleted" + ".xlsx";
 				workbook.SaveAs(outputFileName);
 			}
-			else if ( ExcelVersion == 2010 )
+			else
 			{
 				outputFileName = OutputFile + "_RowsColumnsDeleted" + ".xlsx";
 				workbook.SaveAs(outputFileName);
