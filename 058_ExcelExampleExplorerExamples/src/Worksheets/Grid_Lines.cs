@@ -115,9 +115,14 @@ namespace ExcelExampleExplorer.Examples.Worksheets
 			worksheet.IsGridLinesVisible = true;
 
             // The "_GridLinesShown" suffix gives a separate path, so the file with hidden grid
-            // lines stays on disk. SaveAs receives no format argument here.
+            // lines stays on disk. SaveAs receives a format argument only for the Excel 97 file.
             string newName = null;
-            if (this.ExcelVersion == 2007)
+            if (this.ExcelVersion == 97)
+            {
+                newName = OutputFile + "_GridLinesShown.xls";
+                workbook.SaveAs(newName, ComponentPro.Excel.ExcelVersion.Excel97);
+            }
+            else if (this.ExcelVersion == 2007)
             {
 
                 newName = OutputFile + "_GridLinesShown.xlsx";
