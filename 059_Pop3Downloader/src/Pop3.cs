@@ -390,8 +390,7 @@ namespace Pop3Downloader
 				{
 					port = int.Parse(txtPort.Text);
 
-					// int.Parse can also throw OverflowException, which this catch does not
-					// handle.
+					// int.Parse can also throw OverflowException, which is handled below.
 					if (port < 1 || port > 65535)
 					{
 						MessageBox.Show("Invalid port, port must be from 1->65535", "Error");
@@ -399,6 +398,11 @@ namespace Pop3Downloader
 					}
 				}
 				catch (FormatException)
+				{
+					MessageBox.Show("Invalid port, port must be from 1->65535", "Error");
+					return;
+				}
+				catch (OverflowException)
 				{
 					MessageBox.Show("Invalid port, port must be from 1->65535", "Error");
 					return;
@@ -642,7 +646,17 @@ namespace Pop3Downloader
 			WriteLine("Logged In.");
 
 			// Called synchronously between the async steps, only to report the message count.
-			Pop3MailboxInfo info = pop3Client.GetMailboxInfo();
+			Pop3MailboxInfo info;
+			try
+			{
+				info = pop3Client.GetMailboxInfo();
+			}
+			catch (Exception exc)
+			{
+				ShowError(exc);
+				Disconnect();
+				return;
+			}
 			WriteLine("{0} messages found.", info.MessageCount);
 			WriteLine("Retrieving the list of messages...");
             
