@@ -133,7 +133,7 @@ namespace ComponentPro.Samples
             // now list the content of the remote path
             try
             {
-                ftp.SetCurrentDirectory(uri.AbsolutePath);
+                ftp.SetCurrentDirectory(Uri.UnescapeDataString(uri.AbsolutePath));
                 Console.WriteLine(" SFTP server: {0}:{1}\r\n", uri.Host, port);
                 Console.WriteLine(" Directory of {0}\r\n", uri.AbsolutePath);
 
