@@ -23,7 +23,7 @@ namespace ComponentPro.Net
             additionalRecords = new DnsResourceRecordCollection();
             answers = new DnsResourceRecordCollection();
             authorities = new DnsResourceRecordCollection();
-            header = new Hdr();
+            header = CreateHeader();
         }
 
         internal DnsQueryMessage(Question question)
@@ -158,7 +158,8 @@ namespace ComponentPro.Net
         {
             using (MemoryStream memoryStream = new MemoryStream(0x100))
             {
-                byte[] array = CreateHeader().ToBytes();
+                header.set_QueriesCount((UInt16)queries.Count);
+                byte[] array = header.ToBytes();
 
                 memoryStream.Write(array, 0, array.Length);
 
