@@ -133,8 +133,9 @@ internal static class DnsDataHelper
                 length -= 2;
 
                 int nameStart = pointerIndex;
+                int pointerLength = length;
 
-                sb.Append(ReadDomainName(data, ref pointerIndex, ref length, nameStart));
+                sb.Append(ReadDomainName(data, ref pointerIndex, ref pointerLength, nameStart));
 
                 return sb.ToString();
             }
