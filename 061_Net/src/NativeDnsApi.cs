@@ -50,7 +50,7 @@ internal static class NativeDnsApi
                 pThisQueryResult = queryResult.Next;
             }
 
-            DnsRecordListFree(pQueryResults, 0);
+            DnsRecordListFree(pQueryResults, 1);
 
             return (string[])results.ToArray(typeof(string));
         }
