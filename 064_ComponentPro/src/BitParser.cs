@@ -103,16 +103,18 @@ internal static class BitParser
     internal static string ReadDomainName(byte[] data, ref int offset, ref int length)
     {
         var sb = new StringBuilder(255);
+        var nameStart = offset;
         while (data[offset] != 0)
         {
             if ((data[offset] & 0xC0) == 0xC0)
             {
                 var pointerAt = offset;
                 var newoffset = ((data[offset++] & 0x3F) << 8) + data[offset++];
-                if (newoffset >= pointerAt)
+                if (newoffset >= pointerAt || newoffset >= nameStart)
                     throw new InvalidDataException("DNS name pointer does not refer to an earlier position.");
                 length -= 2;
-                sb.Append(ReadDomainName(data, ref newoffset, ref length));
+                var targetLength = length;
+                sb.Append(ReadDomainName(data, ref newoffset, ref targetLength));
                 return sb.ToString();
             }
             else
@@ -149,9 +151,12 @@ internal static class BitParser
         bool pointer;
         string label;
         StringBuilder sb = new StringBuilder();
+		int nameStart = offset;
 		do
 		{
 			pointer = (data[offset] & 0xc0) != 0;
+			if (pointer && (((data[offset] & 0x3f) << 8) | data[offset + 1]) >= nameStart)
+				throw new InvalidDataException("DNS name pointer does not refer to an earlier position.");
 			if (pointer) label = ReadPointerName(data, ref offset, ref length);
 			else label = ReadLabel(data, ref offset, ref length);
 			if (label == null)
