@@ -54,6 +54,11 @@ internal class DnsRecordCollection : ICollection, IEnumerable, ICollection<IDnsR
 		return items.GetEnumerator ();
     }
 
+    IEnumerator<IDnsRecord> IEnumerable<IDnsRecord>.GetEnumerator() {
+		foreach (object item in items)
+			yield return (IDnsRecord) item;
+    }
+
     public int Count {
       get {
 		return items.Count;
