@@ -32,8 +32,8 @@ namespace ComponentPro.Net
 			{
 				this.code = int.Parse(codeStr, NumberFormatInfo.InvariantInfo);
 				// Text starts after the code and the separator character, for example "250 OK"
-				// becomes "OK". A bare three-character reply makes Substring(4) throw.
-				this.text = response.Substring(4).Trim();
+				// becomes "OK". A bare three-character reply gives empty text.
+				this.text = response.Length > 4 ? response.Substring(4).Trim() : string.Empty;
 				this.raw = response;
 				this.ParseEnchancedCode();
 			}
@@ -76,7 +76,7 @@ namespace ComponentPro.Net
 
 			try
 			{
-				text = text.Substring(spaceIndex + 1);
+				text = spaceIndex < text.Length ? text.Substring(spaceIndex + 1) : string.Empty;
 			}
 			catch (FormatException)
 			{
