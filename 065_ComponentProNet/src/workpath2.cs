@@ -796,9 +796,8 @@ namespace ComponentPro.Net {
         }
 
         /// <summary>
-        /// Peeks at the record type using copies of pos and the length, so the caller's position
-        /// moves only when a record is actually built. Only MX records are built. Every other type
-        /// returns null.
+        /// Peeks at the record type using copies of pos and the length. Only MX records are built.
+        /// Every other type is read past, so the caller's position still moves, and returns null.
         /// </summary>
         internal static DnsRecordBase CreateFromRawData(byte[] result, ref int pos, ref int responseLength)
         {
@@ -814,6 +813,11 @@ namespace ComponentPro.Net {
             {
                 return new MailExchangeRecord(result, ref pos, ref responseLength);
             }
+            string recordName = null;
+            QueryClass queryClass = QueryClass.Internet;
+            int timeToLive = 0;
+            byte[] rawData = null;
+            ReadRecord(result, ref pos, ref responseLength, ref recordName, ref type, ref queryClass, ref timeToLive, ref rawData);
             return null;
         }
 
