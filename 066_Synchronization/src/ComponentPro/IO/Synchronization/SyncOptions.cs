@@ -52,7 +52,7 @@ namespace ComponentPro.IO.Synchronization
 		#endregion
 
 		/// <summary>
-		/// TimeResolution is not copied, so clones and Reset leave the target's value as it was.
+		/// TimeResolution is copied along with the other options.
 		/// </summary>
 		public void CopyTo(SyncOptions options) {
 			options.PreviewOnly = PreviewOnly;
@@ -66,6 +66,7 @@ namespace ComponentPro.IO.Synchronization
 			options.Recursive = Recursive;
 			options.PerformSecondSyncOnUnnecessaryFolders = PerformSecondSyncOnUnnecessaryFolders;
 			options.UseMetaData = UseMetaData;
+			options.TimeResolution = TimeResolution;
 		}
 
 		/// <summary>
