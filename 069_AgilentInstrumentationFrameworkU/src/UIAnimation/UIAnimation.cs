@@ -406,6 +406,14 @@ namespace Agilent.Instrumentation.Framework.UI.UIAnimation
                                             labelText += tempStr;
                                             tempStr = "";
                                         }
+                                        else if (tempStr.Length == 1 || tempStr[tempStr.Length - 2] == '\n')
+                                        {
+                                            // A single character wider than the rectangle stays on its own line.
+                                            if (i == chrText.Length - 1)
+                                                labelText += tempStr;
+                                            else
+                                                tempStr = tempStr + '\n';
+                                        }
                                         else
                                         {
                                             tempStr = tempStr.Remove(tempStr.Length - 1, 1);
