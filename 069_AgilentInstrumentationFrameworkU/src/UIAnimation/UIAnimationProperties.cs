@@ -459,6 +459,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIAnimation
                             {
                                 frame.Caption.Multiline = bool.Parse(CXML.GetAttributeData(node, "frames.frame" + i + ".text.multiline"));
                             }
+
+                            frame.Caption.Font = new Font(fontname, fontsize, fontstyle);
                         }
                     }
                     Frames.Add(frame);
