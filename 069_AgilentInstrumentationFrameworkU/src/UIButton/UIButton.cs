@@ -1467,7 +1467,7 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
             // The edge flag is reset on every press, so it only affects the MouseUp and Selected
             // handlers of the same press.
             m_edgeClicked = false;
-            if (m_enableEdgeDetection)
+            if (m_enableEdgeDetection && (Math.Abs(e.X) < 15 || Math.Abs(Width - e.X) < 15))
             {
                 // A press within 15 pixels of the left or right edge counts as an edge click. It
                 // does not set the pressed state, does not raise MouseDown, and later suppresses
