@@ -469,7 +469,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIButton
                             }
                             if (CXML.GetAttributeData(node, "text.text" + index + ".size") != "")
                             {
-                                size = float.Parse(CXML.GetAttributeData(node, "text.text" + index + ".size"));
+                                size = float.Parse(CXML.GetAttributeData(node, "text.text" + index + ".size"), CultureInfo.InvariantCulture);
                             }
                             if (CXML.GetAttributeData(node, "text.text" + index + ".textboxsize") != "")
                             {
