@@ -688,7 +688,10 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
 
 					// Keeps a copy of the last rendering. Refresh disposes it, unless layout is
 					// suspended.
+					Image oldImage = this.BackgroundImage;
 					this.BackgroundImage = new Bitmap(bmpImage);
+					if (oldImage != null)
+						oldImage.Dispose();
 				}
 			}
 			catch (OutOfMemoryException oom)
@@ -812,7 +815,8 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
                 base.Invalidate();
 				base.Update();
 
-                StateChanged(this, null);
+                if (StateChanged != null)
+                    StateChanged(this, null);
             }
         }
 
@@ -1088,6 +1092,8 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
                 CEventBroker.getInstance().RemovePublication(PubKey, this, ref StateChanged);
             }
 
+            if (!isStandAloneComponent)
+                UnRegisterEvents();
             this.prop = null;
 
             UnRegisterEvents();
