@@ -567,7 +567,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIComboBox
             // The list starts 5 px above the bottom of the box, so it overlaps the box edge
             // slightly.
             comboList.Location = new Point(xPos, prop.CtrlComboBox.Size.Height - 5);
-            comboList.Size = new Size(prop.CtrlComboList.Size.Width, prop.CtrlComboList.Size.Height);
+            if (prop.CtrlComboList != null)
+                comboList.Size = new Size(prop.CtrlComboList.Size.Width, prop.CtrlComboList.Size.Height);
             comboList.Visible = false;
             comboList.Name = this.Name + "_cbList";
             comboList.Parent = this;
@@ -655,8 +656,10 @@ namespace Agilent.Instrumentation.Framework.UI.UIComboBox
                         return;
                     // Pixel offset of the item below the top visible row. With row 3 at the top,
                     // item 5 and a 30 px item height this is (5 − 3) × 30 = 60. Items above the
-                    // top row use their absolute index.
-                    itemDisplayPixel = listItemIndex >= cbItemIndexUnderDisplayY ? (listItemIndex - cbItemIndexUnderDisplayY) * comboList.ItemHeight : listItemIndex * comboList.ItemHeight;
+                    // top row give no point.
+                    if (listItemIndex < cbItemIndexUnderDisplayY)
+                        return;
+                    itemDisplayPixel = (listItemIndex - cbItemIndexUnderDisplayY) * comboList.ItemHeight;
                     // An item that lies below the visible height of the list gives no point.
                     if (itemDisplayPixel >= comboList.Height)
                         return;
