@@ -453,7 +453,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
                 {
                     this.singleListRoot = value;
                     Root = string.Empty;
-                    this.currentDirectoryContent.Clear();
+                    if (this.currentDirectoryContent != null)
+                        this.currentDirectoryContent.Clear();
                     this.listBox.ClearList();
 
                     if (this.singleList != null)
@@ -1150,8 +1151,24 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
                         // filter is set, it also counts when it holds a file whose extension
                         // matches a filter entry, ignoring case: entry "csv" matches "run.CSV".
                         // With no filter, files alone leave it with the empty-folder icon.
-                        string[] fielfInDir = Directory.GetDirectories(file.Path);
-                        string[] folderInDir = Directory.GetFiles(file.Path);
+                        // A folder that cannot be read is shown as empty.
+                        string[] fielfInDir;
+                        string[] folderInDir;
+                        try
+                        {
+                            fielfInDir = Directory.GetDirectories(file.Path);
+                            folderInDir = Directory.GetFiles(file.Path);
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                            fielfInDir = new string[0];
+                            folderInDir = new string[0];
+                        }
+                        catch (IOException)
+                        {
+                            fielfInDir = new string[0];
+                            folderInDir = new string[0];
+                        }
 
                         hasExtendedFolder = false;
 
@@ -1294,8 +1311,24 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
                 {
                     foreach (FileEntry file in Folders)
                     {
-                        string[] fielfInDir = Directory.GetDirectories(file.Path);
-                        string[] folderInDir = Directory.GetFiles(file.Path);
+                        // A folder that cannot be read is shown as empty.
+                        string[] fielfInDir;
+                        string[] folderInDir;
+                        try
+                        {
+                            fielfInDir = Directory.GetDirectories(file.Path);
+                            folderInDir = Directory.GetFiles(file.Path);
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                            fielfInDir = new string[0];
+                            folderInDir = new string[0];
+                        }
+                        catch (IOException)
+                        {
+                            fielfInDir = new string[0];
+                            folderInDir = new string[0];
+                        }
 
                         hasExtendedFolder = false;
 
@@ -2305,7 +2338,17 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
             if (singleList == null)
                 singleList = new List<FileEntry>();
             else
+            {
+                // The previous single-list rows and entries follow the root at index 0.
+                int oldCount = this.currentDirectoryContent.Count - 1;
+                if (oldCount > 0)
+                {
+                    this.currentDirectoryContent.RemoveRange(1, oldCount);
+                    this.listBox.Items.RemoveRange(1, oldCount);
+                    SelectedIndex = 0;
+                }
                 singleList.Clear();
+            }
 
             foreach (string t in paths)
             {
