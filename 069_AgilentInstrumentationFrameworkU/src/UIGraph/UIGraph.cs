@@ -463,7 +463,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
                     // Grows the maximum by YGrowthFactor at each step until it covers the data, so
                     // the scale moves in coarse steps and redraws less often. Example: current
                     // 100, factor 1.5, data 200 gives 150, then 200 because 225 would overshoot. A
-                    // factor of 1 or less makes no progress here.
+                    // step that does not grow goes straight to the data maximum.
                     while (settings.YMaxCurrent < m_YMax)
                     {
                         // * settings.YGrowthFactor only allow the Y auto adjust when Y Max value grow beyond less than 
@@ -472,7 +472,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
 
                         // With no filtered data m_YMax stays negative infinity, so this loop does
                         // not run.
-                        if ((m_YMax > tempVar) && (!float.IsNaN(tempVar)))
+                        if ((m_YMax > tempVar) && (tempVar > settings.YMaxCurrent) && (!float.IsNaN(tempVar)))
                             settings.YMaxCurrent = tempVar;
                         else
                             settings.YMaxCurrent = m_YMax;
@@ -487,7 +487,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
                         // *	settings.YGrowthFactor * current YMin value
                         float tempVar2 = settings.YMinCurrent * (2 - settings.YGrowthFactor);
 
-                        if ((m_YMin < tempVar2) && (!float.IsNaN(tempVar2)))
+                        if ((m_YMin < tempVar2) && (tempVar2 < settings.YMinCurrent) && (!float.IsNaN(tempVar2)))
                             settings.YMinCurrent = tempVar2;
                         else
                             settings.YMinCurrent = m_YMin;
@@ -548,12 +548,14 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
             // the interval is 2 or more.
             settings.YMinCurrent = (float.IsInfinity(settings.YMinCurrent) ? 0 : settings.YMinCurrent) - m_YInterval / 2;
             // Equal limits would give zero span and an infinite pixel gap. A value of zero stays
-            // zero after scaling, so this step does not widen a range at zero.
+            // zero after scaling, so a range at zero is widened by one.
             if (settings.YMaxCurrent == settings.YMinCurrent)
             {
                 // this handles the situation when YMax and YMin are equal
                 settings.YMaxCurrent = settings.YMaxCurrent * (1 + (float)0.1);
                 settings.YMinCurrent = settings.YMinCurrent * (1 - (float)0.1);
+                if (settings.YMaxCurrent == settings.YMinCurrent)
+                    settings.YMaxCurrent = settings.YMinCurrent + 1;
             }
 
             // Y point interval, i.e. how many points each grid on y axis represents
