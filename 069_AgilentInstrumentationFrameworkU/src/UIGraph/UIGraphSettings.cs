@@ -295,11 +295,13 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
 			YMinValue = settings.YMinValue;
 			YAutoScale = settings.YAutoScale;
 			YGrowthFactor = settings.YGrowthFactor;
+			YAxisLabel = settings.YAxisLabel;
 
 			XMaxValue = settings.XMaxValue;
 			XMinValue = settings.XMinValue;
 			XTotalPoints = settings.XTotalPoints;
 			XAxisAllowFloat = settings.XAxisAllowFloat;
+			XAxisLabel = settings.XAxisLabel;
 
 			XStartFromZero = settings.XStartFromZero;
 
