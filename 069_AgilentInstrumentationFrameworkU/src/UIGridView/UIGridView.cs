@@ -432,7 +432,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridView
 
                 // Each paint works on a copy of the off-screen image. The active-cell outline goes
                 // onto the copy only, so it never sticks in the buffer when the active cell moves.
+                Image oldBackground = BackgroundImage;
                 BackgroundImage = new Bitmap(ImgOffScreen.Bitmap);
+                if (oldBackground != null) oldBackground.Dispose();
                 // Reading ActiveIndex here can set m_activeIndex, which the next lines then use
                 // directly.
                 if (m_enableActiveCell && ActiveIndex >= 0)
@@ -951,8 +953,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridView
                 m_mouseUpPoint = null;
                 m_mouseMovePoint = null;
 
-                // Passes mouse-up to the base through the base mouse-down handler.
-                base.UIBaseMouseDown(sender, e);
+                // Passes mouse-up to the base mouse-up handler.
+                base.UIBaseMouseUp(sender, e);
             }
             catch (Exception ex)
             {
