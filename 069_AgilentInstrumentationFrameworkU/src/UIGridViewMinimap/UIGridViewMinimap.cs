@@ -171,7 +171,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
         /// <summary>
         /// Maps the press point to a cell: there is a 5 px margin, then fixed-size cells in rows of
         /// numOfRegionsPerRow. With 40x30 cells, a press at (95, 40) gives column 2, row 1, and
-        /// cell 1*perRow+2. A press outside the grid yields an index with no drawn cell.
+        /// cell 1*perRow+2. A press left of, above or right of the grid selects nothing; one below
+        /// it yields an index with no drawn cell.
         /// </summary>
         protected override void UIBaseSelected(object sender)
         {
@@ -181,9 +182,12 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
                 int column = (mouseDownPoint.X - 5) / picWidth;
                 int row = (mouseDownPoint.Y - 5) / picHeight;
                 int pos = row * numOfRegionsPerRow + column;
-                this.CurrentRegion = pos;
-                UIGridViewMinimap_Click(this, null);
-                UIGridViewMinimap_Internal_Click(this, new UIGridViewMinimapEventArgs() { CurrentRegion = pos });
+                if (mouseDownPoint.X >= 5 && mouseDownPoint.Y >= 5 && column < numOfRegionsPerRow)
+                {
+                    this.CurrentRegion = pos;
+                    UIGridViewMinimap_Click(this, null);
+                    UIGridViewMinimap_Internal_Click(this, new UIGridViewMinimapEventArgs() { CurrentRegion = pos });
+                }
             }
             base.UIBaseSelected(sender);
         }
@@ -265,8 +269,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
                 Rectangle rc = new Rectangle(5, 5, picWidth, picHeight);
                 // Rows are filled whole, so when numOfRegions is not a multiple of the row length,
                 // the last row still draws full width and index runs past numOfRegions. If
-                // numOfRegionsPerRow is 0 or less while numOfRegions > 0, the loop never ends.
-                while (index < numOfRegions)
+                // numOfRegionsPerRow is 0 or less, no cells are drawn.
+                while (numOfRegionsPerRow > 0 && index < numOfRegions)
                 {
                     for (int ic = 0; ic < numOfRegionsPerRow; ic++, index++)
                     {
