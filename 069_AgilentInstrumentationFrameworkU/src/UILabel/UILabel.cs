@@ -755,7 +755,9 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
         {
              // Click handlers run before the base selection handling. The sender passed is this
              // label, and the event arguments are null.
-             m_uiLabelClick(this, null);
+             System.EventHandler handler = m_uiLabelClick;
+             if (handler != null)
+                 handler(this, null);
 
              base.UIBaseSelected(sender);
         }
@@ -795,6 +797,8 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                     else
                         NativeMethods.Rectangle(hdc, 0, 0, ClientSize.Width, ClientSize.Height);
 
+                    NativeMethods.SelectObject(hdc, hPrePen);
+                    NativeMethods.SelectObject(hdc, hPreBrush);
                     graphics.ReleaseHdc(hdc);
 
                     NativeMethods.DeleteObject(hBrush);
@@ -985,6 +989,8 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                 else
                     NativeMethods.Rectangle(hdc, 0, 0, ClientSize.Width, ClientSize.Height);
 
+                NativeMethods.SelectObject(hdc, hPrePen);
+                NativeMethods.SelectObject(hdc, hPreBrush);
                 graphics.ReleaseHdc(hdc);
 
                 NativeMethods.DeleteObject(hBrush);
@@ -997,10 +1003,12 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                 graphics = Graphics.FromImage(roundedRectImage);
 
                 //Temp background image
+                if (layer != null)
+                    layer.Dispose();
                 try
                 {
                     // The ref argument is replaced with a new bitmap. The caller's bitmap is not
-                    // drawn on and is not disposed here.
+                    // drawn on; it is disposed just above.
                     layer = new Bitmap(ClientSize.Width, ClientSize.Height, PixelFormat.Format32bppRgb);
                 }
                 catch (OutOfMemoryException)
@@ -1287,17 +1295,18 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                                                 tempString += tempString1;
                                                 tempString1 = "";
                                             }
-                                            else
+                                            else if (tempString1.Length > 1 && tempString1[tempString1.Length - 2] != '\n')
                                             {
                                                 tempString1 = tempString1.Remove(tempString1.Length - 1, 1);
                                                 tempString1 += '\n';
                                                 i--;
                                             }
+                                            else if (i == charArray.Length - 1)
+                                                tempString += tempString1;
                                         }
                                     }
-                                    // The wrapped text is laid out from the top, because lines are
-                                    // now stacked from the start of the box.
-                                    lText.Alignment.LineAlignment = StringAlignment.Near;
+                                    // The stored alignment stays as it is, so every paint wraps
+                                    // the text again.
                                 }
                                 else
                                 {
@@ -1342,10 +1351,16 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                         // The box is used only for fitting. The text itself is drawn at
                         // lText.Location with NoWrap and NoClip, so explicit line breaks are what
                         // split the lines.
-                        if (Enabled)
-                            labelGraphics.DrawString(tempString, RotateFont(lText.Font, lText.Rotation), new SolidBrush(lText.Color), lText.Location.X, lText.Location.Y, new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip));
-                        else
-                            labelGraphics.DrawString(tempString, RotateFont(lText.Font, lText.Rotation), new SolidBrush(Color.DarkGray), lText.Location.X, lText.Location.Y, new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip));
+                        using (Font rotatedFont = RotateFont(lText.Font, lText.Rotation))
+                        using (StringFormat textFormat = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip))
+                        {
+                            if (Enabled)
+                                using (SolidBrush textBrush = new SolidBrush(lText.Color))
+                                    labelGraphics.DrawString(tempString, rotatedFont, textBrush, lText.Location.X, lText.Location.Y, textFormat);
+                            else
+                                using (SolidBrush textBrush = new SolidBrush(Color.DarkGray))
+                                    labelGraphics.DrawString(tempString, rotatedFont, textBrush, lText.Location.X, lText.Location.Y, textFormat);
+                        }
 
                         tempString = null;
                     }
@@ -1484,7 +1499,9 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                         BackgroundImage = null;
                     }
 
-                    if (!m_suspendLayout) UIBeginPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                    if (!m_suspendLayout)
+                        using (Graphics graphics = CreateGraphics())
+                            UIBeginPaint(new PaintEventArgs(graphics, ClientRectangle));
                 }
             }
             catch (Exception ex)
