@@ -108,6 +108,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
             textboxSize = p.textboxSize;
             textboxType = p.textboxType;
             multiline = p.multiline;
+            rotation = p.rotation;
         }
     }
 
