@@ -87,7 +87,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
 			{
 				// The image being replaced is disposed, so the caller gives ownership of the new
 				// image to this instance.
-				if (image != null)
+				if (image != null && !object.ReferenceEquals(image, value))
 				{
 					image.Dispose();
 					image = null;
