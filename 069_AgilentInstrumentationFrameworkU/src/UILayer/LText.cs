@@ -221,17 +221,16 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
         }
 
         /// <summary>
-        /// Reference fields are assigned directly rather than cloned, so the copy and the source
-        /// hold the same StringFormat and Font objects. Replacing one of these on either instance
-        /// disposes the object the other one still holds.
+        /// The StringFormat and Font objects are cloned, so the copy and the source each own
+        /// separate instances.
         /// </summary>
         public LText(LText p)
         {
-            textAlignment = p.textAlignment;
+            textAlignment = p.textAlignment == null ? null : (StringFormat)p.textAlignment.Clone();
             textColor = p.textColor;
             text = p.text;
             textLocation = p.textLocation;
-            textFont = p.textFont;
+            textFont = p.textFont == null ? null : (Font)p.textFont.Clone();
             textboxSize = p.textboxSize;
             textboxType = p.textboxType;
             multiline = p.multiline;
@@ -239,18 +238,20 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
             rotateangle = p.rotateangle;
             rotatehalignment = p.rotatehalignment;
             rotatevalignment = p.rotatevalignment;
-            rotatefont = p.rotatefont;
+            rotatefont = p.rotatefont == null ? null : (Font)p.rotatefont.Clone();
         }
 
         /// <summary>
-        /// The finalizer disposes all three objects without a null check. Assigning null through a
-        /// property therefore leads to a NullReferenceException during finalization.
+        /// The finalizer disposes each of the three objects that is not null.
         /// </summary>
         ~LText()
         {
-            textAlignment.Dispose();
-            textFont.Dispose();
-            rotatefont.Dispose();
+            if (textAlignment != null)
+                textAlignment.Dispose();
+            if (textFont != null)
+                textFont.Dispose();
+            if (rotatefont != null)
+                rotatefont.Dispose();
         }
     }
 }
