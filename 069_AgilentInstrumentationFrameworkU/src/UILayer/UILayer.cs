@@ -1242,9 +1242,17 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                                         {
                                             // A line with no space is broken inside the word by
                                             // moving the last character to the next line.
-                                            currentString = currentString.Remove(currentString.Length - 1, 1);
-                                            currentString = currentString + '\n';
-                                            i--;
+                                            if (currentString.Length - currentString.LastIndexOf('\n') > 2)
+                                            {
+                                                currentString = currentString.Remove(currentString.Length - 1, 1);
+                                                currentString = currentString + '\n';
+                                                i--;
+                                            }
+                                            else
+                                            {
+                                                showText = showText + currentString + (i < eachChar.Length - 1 ? "\n" : "");
+                                                currentString = "";
+                                            }
                                         }
                                     }
 
@@ -1284,11 +1292,16 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                                                 showText = showText + currentString;
                                                 currentString = "";
                                             }
-                                            else 
+                                            else if (currentString.Length - currentString.LastIndexOf('\n') > 2)
                                             {
                                                 currentString = currentString.Remove(currentString.Length - 1, 1);
                                                 currentString = currentString + '\n';
                                                 i--;
+                                            }
+                                            else
+                                            {
+                                                showText = showText + currentString + (i < eachChar.Length - 1 ? "\n" : "");
+                                                currentString = "";
                                             }
                                         }
 
