@@ -159,9 +159,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIPictureBox
 		}
 
 		public override void RaiseRemoteAccessAction() {
-			// This does not check for subscribers, so it throws when nothing is registered for
-			// Click.
-			UIPictureBox_Click(this, null);
+			// Raised only when something is registered for Click.
+			if(UIPictureBox_Click != null)
+				UIPictureBox_Click(this, null);
 		}
 
 		/// <summary>
@@ -199,10 +199,10 @@ namespace Agilent.Instrumentation.Framework.UI.UIPictureBox
 								break;
 							case PictureBoxSizeMode.CenterImage:
 							default:
-								// The third and fourth values are the image's right and bottom
-								// edges, not a width and height. With a 100x60 client area and a
-								// 40x20 image this gives 30,20,70,40.
-								targetRect = new Rectangle((ClientSize.Width - (int)image.ImageInfo.Width) / 2, (ClientSize.Height - (int)image.ImageInfo.Height) / 2, (ClientSize.Width + (int)image.ImageInfo.Width) / 2, (ClientSize.Height + (int)image.ImageInfo.Height) / 2);
+								// The third and fourth values are the image's width and height.
+								// With a 100x60 client area and a
+								// 40x20 image this gives 30,20,40,20.
+								targetRect = new Rectangle((ClientSize.Width - (int)image.ImageInfo.Width) / 2, (ClientSize.Height - (int)image.ImageInfo.Height) / 2, (int)image.ImageInfo.Width, (int)image.ImageInfo.Height);
 								break;
 						}
 						Image.DrawImage(image, targetRect);
