@@ -85,11 +85,11 @@ namespace Agilent.Instrumentation.Framework.UI.UIProgressBar {
 			}
 			else
 			{
-				// Each item's width is rounded up, so the bar can reach its full width before the
-				// last item. Width 100 with 3 items gives 34 per item, and 3 items give 102.
+				// Each item's width is rounded up, but the drawn width is scaled from the whole
+				// bar so it reaches full width only at the last item.
 				one_item_size = (this.Width%total_item_count == 0? this.Width/total_item_count : this.Width/total_item_count+1);
 
-				remain_width = current_item_count * one_item_size;
+				remain_width = (int)((long)current_item_count * this.Width / total_item_count);
 			}
 
 			return remain_width;
