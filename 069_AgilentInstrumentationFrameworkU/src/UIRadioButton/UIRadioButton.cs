@@ -246,8 +246,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIRadioButton
 
             picMark.Location = new Point(mMark_xPos, m_ctrlPadding);
 
-            // picImage exists only when CtrlPicture is set. Style 3 needs it, because the mark is
-            // added into it below.
+            // picImage exists only when CtrlPicture is set. Style 3 uses it when present, because
+            // the mark is added into it below.
             if (prop.CtrlPicture != null)
             {
                 picImage = new UIPictureBox.UIPictureBox(prop, path + prop.CtrlPicture.Image, false);
@@ -265,7 +265,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIRadioButton
             }
 
             // Style 3 places the mark inside the picture so it draws over it.
-            if (prop.CtrlBehavior.Style != "3")
+            if (prop.CtrlBehavior.Style != "3" || picImage == null)
                 this.Controls.Add(picMark);
             else
                 picImage.Controls.Add(picMark);
