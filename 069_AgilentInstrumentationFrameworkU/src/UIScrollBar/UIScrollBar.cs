@@ -95,7 +95,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollBar
                     if ((Loc + m_ThumbSize) > this.Height)
                         Loc = this.Height - m_ThumbSize;
 
-                    picScroll.Location = new Point(picScroll.Location.X, Loc);
+                    if (picScroll != null)
+                        picScroll.Location = new Point(picScroll.Location.X, Loc);
                     repaint();
                 }
                 else
@@ -382,7 +383,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollBar
                         picScroll.Size = new Size(picScroll.Width, this.Height);
                     // Rows that fit, rounded up: 300 / 32 = 9.375, giving 10.
                     int MinrowsVisible = (int)Math.Ceiling((double)this.Height / (double)prop.ItemHeight);
-                    if (ItemCount > MinrowsVisible)
+                    if (ItemCount > MinrowsVisible && Maximum > MinrowsVisible)
                     {
                         // Free track is spread over Maximum - MinrowsVisible steps: (300 - 75) /
                         // (20 - 10) = 22 px per step, with the remainder dropped.
@@ -397,8 +398,11 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollBar
             }
             else
             {
-                // The standard bar keeps a fixed width of 34 and is 2 px shorter than the control.
-                m_ScrollBar.Size = new Size(34, this.Height - 2);
+                // The standard bar keeps a fixed thickness of 34 and is 2 px shorter than the control along its length.
+                if (m_ScrollBar is HScrollBar)
+                    m_ScrollBar.Size = new Size(this.Width - 2, 34);
+                else
+                    m_ScrollBar.Size = new Size(34, this.Height - 2);
             }
 
             repaint();
