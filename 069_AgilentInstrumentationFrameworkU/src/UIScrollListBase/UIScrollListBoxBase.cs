@@ -1148,10 +1148,10 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBase
             {
                 int dy = top - TopOffset;
                 int absDy = Math.Abs(dy);
-                int columnCount = Height / ItemHeight;
+                int columnCount = Math.Max(Height / ItemHeight, 1);
                 // Takes the per-item path only for jumps smaller than about one full content
-                // height; larger jumps repaint without a delta. Zero when Height is less than
-                // ItemHeight, so the division here then fails.
+                // height; larger jumps repaint without a delta. One when Height is less than
+                // ItemHeight, so the division here stays valid.
                 if (absDy < (ItemCount / columnCount + 1) * Height)
                 {
                     if (dy > 0) MoveUp(absDy);
