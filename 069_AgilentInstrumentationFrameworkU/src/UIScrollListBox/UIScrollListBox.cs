@@ -278,7 +278,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
         {
             get 
             {
-                // This getter needs a valid SelectedIndex; with no selection, Items[-1] is used.
+                // With no selection the getter returns null.
+                if (SelectedIndex < 0)
+                    return null;
                 return Items[SelectedIndex];
             }
             set
@@ -1081,7 +1083,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                         item.ItemImage.Size = new Size(ClientSize.Width, ItemHeight);
                     else if (item.ItemImage.Size.Width > ClientSize.Width)
                         item.ItemImage.Size = new Size(ClientSize.Width, item.ItemImage.Size.Height);
-                    else if (item.ItemImage.Size.Height > ClientSize.Height)
+                    else if (item.ItemImage.Size.Height > ItemHeight)
                         item.ItemImage.Size = new Size(item.ItemImage.Size.Width, ItemHeight);
                 }
 
