@@ -631,9 +631,11 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                 // When no text.itemcount is given, every text kind falls back to black 12pt
                 // Tahoma.
                 this.MainTextColor = this.SubText1Color = this.SubText2Color = Color.Black;
-                // A single Font instance ends up shared by all three text kinds. Each setter only
+                // Each text kind gets its own Font instance. Each setter only
                 // disposes the value its own field held before.
-                this.MainTextFont = this.SubText1Font = this.SubText2Font = new Font("Tahoma", 12, FontStyle.Regular);
+                this.MainTextFont = new Font("Tahoma", 12, FontStyle.Regular);
+                this.SubText1Font = new Font("Tahoma", 12, FontStyle.Regular);
+                this.SubText2Font = new Font("Tahoma", 12, FontStyle.Regular);
                 // These write into the formats created at the start of the method, which are still
                 // in place because the loop above did not run.
                 this.MainTextFormat.Alignment = this.SubText1Format.Alignment = this.SubText2Format.Alignment = StringAlignment.Near;
