@@ -203,8 +203,8 @@ public bool EnabledSelectedItem
             m_AltColor = p.AltColor;
             this.BackColor = p.BackColor;
 
-            // Widths that ClearList restores, indexed by column position. There must be at least
-            // one per column.
+            // Widths that ClearList restores, indexed by column position. Columns added later
+            // have none and keep their width.
             DefaultHeaderWidth = p.ColumnsDefault;
 
 
@@ -270,8 +270,10 @@ public bool EnabledSelectedItem
             this.SelectedIndex = -1;
 
             _displaywidth = 0;
+            tableItems.Clear();
+            currentTableItems.Clear();
             // Column widths grown while drawing go back to their defaults.
-            for (int i = 0; i < m_columns.Count; i++)
+            for (int i = 0; DefaultHeaderWidth != null && i < m_columns.Count && i < DefaultHeaderWidth.Count; i++)
             {
                 if (m_columns[i].Width != DefaultHeaderWidth[i])
                     m_columns[i].Width = DefaultHeaderWidth[i];
@@ -439,9 +441,9 @@ public bool EnabledSelectedItem
             int nowLevel = currentTableItems[this.SelectedIndex].level;
             if (currentTableItems[this.SelectedIndex].isExpandable)
             {
-                // The row is looked up in the full list by its first cell text, so the first item
-                // whose first cell matches is the one whose children are gathered.
-                TableItem selectedItem = tableItems.Find(x => x.ColumnItems[0] == currentTableItems[this.SelectedIndex].ColumnItems[0]);
+                // The row is looked up in the full list as the same item object, so its own
+                // children are gathered.
+                TableItem selectedItem = tableItems.Find(x => object.ReferenceEquals(x, currentTableItems[this.SelectedIndex]));
                 int j = this.SelectedIndex;
 
                 if (currentTableItems[this.SelectedIndex].isExpanded == false)
@@ -676,7 +678,7 @@ public bool EnabledSelectedItem
                         // comparison.
                         if (x + leftOffset > DisplayWidth)
                         {
-                            _displaywidth = x;
+                            _displaywidth = x + leftOffset;
                         }
                         y += ItemHeight;
                     }
@@ -739,7 +741,7 @@ public bool EnabledSelectedItem
                     {
                         nDisplayWidth += c.Width;
                     }
-                    this.DisplayWidth = nDisplayWidth;
+                    _displaywidth = nDisplayWidth;
 
                     this.Refresh();
                 }
@@ -848,12 +850,11 @@ public bool EnabledSelectedItem
         {
             if (IsMoving) { return; }
 
-            int y = Control.MousePosition.Y;
+            int y = this.PointToClient(Control.MousePosition).Y;
             // The double-click is used only if the mouse Y falls inside the selected row's band.
-            // Mouse Y is in screen coordinates and is compared with the control's Top plus the row
-            // position.
-            if (y < this.Top + (this.SelectedIndex * this.ItemHeight - this.topOffset + this.m_headerHeight) ||
-                y > this.Top + (this.SelectedIndex + 1) * this.ItemHeight - this.topOffset + this.m_headerHeight)
+            // Mouse Y is in client coordinates and is compared with the row position.
+            if (y < (this.SelectedIndex * this.ItemHeight - this.topOffset + this.m_headerHeight) ||
+                y > (this.SelectedIndex + 1) * this.ItemHeight - this.topOffset + this.m_headerHeight)
             {
                 return;
             }
