@@ -418,7 +418,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollTable
             {
                 int count = 0;
                 this.ListBoxItems = new List<string[]>();
-                string temp = null;
+                string temp = string.Empty;
                 
                 if (CXML.GetAttributeData(node, "listitem.itemheight") != "")
                 {
