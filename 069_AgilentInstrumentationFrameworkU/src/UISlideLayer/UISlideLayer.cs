@@ -828,7 +828,7 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
                                 string sub1text = string.Empty;
                                 string sub2text = string.Empty;
 
-                                string maintext = m_mainText.Replace(":", "~");
+                                string maintext = m_mainText != null ? m_mainText.Replace(":", "~") : string.Empty;
 
                                 if (SubText1 != null)
                                     sub1text = m_subText1.Replace(":", "~");
@@ -982,7 +982,7 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
                                 string sub1text = string.Empty;
                                 string sub2text = string.Empty;
 
-                                string maintext = m_mainText.Replace(":", "~");
+                                string maintext = m_mainText != null ? m_mainText.Replace(":", "~") : string.Empty;
 
                                 if (SubText1 != null)
                                     sub1text = m_subText1.Replace(":", "~");
@@ -1264,6 +1264,8 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
 
                     // The DC is handed back to the Graphics before the GDI pen and brush are
                     // deleted.
+                    NativeMethods.SelectObject(layerDC, oldBrush2);
+                    NativeMethods.SelectObject(layerDC, oldBrush1);
                     g.ReleaseHdc(layerDC);
                     NativeMethods.DeleteObject(layerFill);
                     NativeMethods.DeleteObject(penPropertiesBrush);
@@ -1481,6 +1483,8 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
                     NativeMethods.Rectangle(layerDC, 0, 0, this.ClientSize.Width, this.ClientSize.Height);
                 }
 
+                NativeMethods.SelectObject(layerDC, oldBrush2);
+                NativeMethods.SelectObject(layerDC, oldPen2);
                 g1.ReleaseHdc(layerDC);
                 NativeMethods.DeleteObject(blackFill);
                 NativeMethods.DeleteObject(pen);
@@ -1723,7 +1727,7 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
                         {
                             if (tb.TextBoxSize.IsEmpty)
                             {
-                                if (m_thisProperties.LayerPictures != null)
+                                if (m_thisProperties.LayerPictures != null && m_thisProperties.LayerPictures.Exists(delegate(LPicture picture) { return picture.IsBackground == false; }))
                                 {
                                     // Text is laid out around the first picture that is not a
                                     // background. The layout below uses that picture's alignment
