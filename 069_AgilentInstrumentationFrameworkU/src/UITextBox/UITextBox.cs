@@ -92,7 +92,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
             {
                 // The hint state is cleared before assigning, so the new value is shown in the
                 // normal colour and is not hidden by the getter.
-                if (prop.CtrlBehavior.Watermark && IsWaterMarkEnabled)
+                if (IsWaterMarkEnabled)
                 {
                     IsWaterMarkEnabled = false;
                     this.textbox.ForeColor = prop.CtrlTextBox.ForeColor;
@@ -500,7 +500,10 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
                         // The buffer is drawn at this control's screen position. The kept copy is
                         // a new bitmap, because imageBuffer is disposed when the using block ends.
                         base.DrawImage(imageBuffer, e.Graphics, this.PointToScreen(new Point(0, 0)));
+                        Image oldBackground = this.BackgroundImage;
                         this.BackgroundImage = new Bitmap(imageBuffer);
+                        if (oldBackground != null)
+                            oldBackground.Dispose();
                     }
                 }
             }
@@ -569,12 +572,15 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
             if (!this.LockComponent)
             {
                 if (prop.CtrlBehavior.Readonly)
+                {
                     CoreForm.EnableOnScreenKeyboard(false);
+                    this.textbox.Focus();
+                }
                 else
                 {
                     // The hint is removed when entry starts, and its text is cleared so it cannot
                     // become part of the value.
-                    if (prop.CtrlBehavior.Watermark && IsWaterMarkEnabled)
+                    if (IsWaterMarkEnabled)
                     {
                         IsWaterMarkEnabled = false;
                         this.textbox.Text = string.Empty;
@@ -765,7 +771,10 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
                 for (int i = prop.CtrlTextBox.Type.Length - 1; i > 0; i--)
                     format += "#";
                 format += "0.0";
-                for (int i = prop.CtrlTextBox.Type.DecimalPlace - 1; i > 0; i--)
+                int decimalPlace = prop.CtrlTextBox.Type.DecimalPlace;
+                if (decimalPlace == -1)
+                    decimalPlace = this.textbox.Text.Length - this.textbox.Text.IndexOf('.') - 1;
+                for (int i = decimalPlace - 1; i > 0; i--)
                     format += "#";
                 format += "}";
                 this.textbox.Text = string.Format(format, value);
@@ -779,7 +788,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
 
         private void WaterMark_Toggle()
         {
-            if (this.textbox.Text.Length <= 0)
+            if (IsWaterMarkEnabled || this.textbox.Text.Length <= 0)
             {
                 // Enable watermark
                 IsWaterMarkEnabled = true;
