@@ -65,9 +65,15 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
             this.blnIsNewSegment = p.blnIsNewSegment;
             this.blnIsError = p.blnIsError;
             this.objTag = p.objTag;
-            // Copies the list reference only, so both segments share the same points and a change
-            // through one shows in the other.
-            this.ltSegmentContent = p.ltSegmentContent;
+            // Copies the point list and its points, so adding, removing or editing points on one
+            // segment does not change the other.
+            this.ltSegmentContent = p.ltSegmentContent == null ? null : p.ltSegmentContent.ConvertAll(x => new TimeTemperaturePair
+            {
+                m_dblTemperature = x.m_dblTemperature,
+                m_dlbTime = x.m_dlbTime,
+                AquiredData = x.AquiredData,
+                Marker = x.Marker
+            });
             this.strSegmentName = p.strSegmentName;
             this.intCycleCount = p.CycleCount;
         }
