@@ -93,7 +93,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
 
         /// <summary>
         /// Reports the flag kept by the focus handlers, not the window focus of this control. The
-        /// handlers below read it through this.Focused.
+        /// got-focus handler below reads it through this.Focused.
         /// </summary>
         public override bool Focused
         {
@@ -558,7 +558,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
         {
             // Moving between inner boxes is not a loss of focus. Focus is sent back to box 0 and
             // nothing is published.
-            if (!this.Focused)
+            if (!base.Focused)
             {
                 foreach (TextBox txt in textbox)
                     if (txt.Focused)
@@ -709,6 +709,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                             txt.Text = "00";
                         txt.HideSelection = true;
                     }
+                    e.Handled = true;
                 }
                 textbox[0].Select(textbox[0].TextLength, 0);
                 // Any edit returns the boxes to the configured back colour, which clears a colour
