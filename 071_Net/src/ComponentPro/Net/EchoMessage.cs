@@ -44,6 +44,7 @@ namespace ComponentPro.Net
 		private int CalculateChecksum()
 		{
 			int sum = ( ( MessageType << 8 ) | Code );
+			sum += Checksum;
 			sum += identifier;
 			sum += sequenceNumber;
 			sum += IcmpMessage.SumWords( this.data );
@@ -115,8 +116,8 @@ namespace ComponentPro.Net
 
 			index += count;
 			count = 0;
-			// Since the sum leaves out the received checksum, this is 0 only when the whole
-			// message sums to 0 without it.
+			// Since the sum includes the received checksum, this is 0 only when the whole
+			// message, checksum included, is intact.
 			if ( ( this.CalculateChecksum() != 0 ) )
 			{
 				throw new IcmpException( IcmpExceptionStatus.EchoMessageChecksumIsInvalid );
@@ -127,6 +128,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		public override byte[] ToByteArray()
 		{
+			Checksum = 0;
 			Checksum = CalculateChecksum();
 			byte[] header = base.ToByteArray();
 			int length = ( header.Length + 4 );
