@@ -78,6 +78,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		public override byte[] ToByteArray()
 		{
+			Checksum = 0;
 			Checksum = CalculateChecksum();
 			byte[] header = base.ToByteArray();
 			// Fixed length: the type carries identifier and sequence number but no payload.
