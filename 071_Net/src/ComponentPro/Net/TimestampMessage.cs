@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 
 namespace ComponentPro.Net
 {
@@ -101,12 +102,12 @@ namespace ComponentPro.Net
                    new BinaryReader(
                            new MemoryStream(bytes, index, count)))
             {
-                // BinaryReader reads little-endian values.
-                this.identifier = reader.ReadInt16();
-                this.sequenceNumber = reader.ReadInt16();
-                this.originateTimestamp = reader.ReadInt32();
-                this.receiveTimestamp = reader.ReadInt32();
-                this.transmitTimestamp = reader.ReadInt32();
+                // The fields arrive in network byte order.
+                this.identifier = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
+                this.sequenceNumber = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
+                this.originateTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                this.receiveTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                this.transmitTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             }
 
             // Advances the caller's cursor over everything that was left, including any bytes past
@@ -128,6 +129,7 @@ namespace ComponentPro.Net
         /// </summary>
         public override byte[] ToByteArray()
         {
+            this.Checksum = 0;
             this.Checksum = ComputeChecksum();
 
             byte[] baseBytes = base.ToByteArray();
@@ -139,11 +141,11 @@ namespace ComponentPro.Net
                    new BinaryWriter(new MemoryStream(bytes)))
             {
                 writer.Write(baseBytes);
-                writer.Write((Int16)identifier);
-                writer.Write((Int16)sequenceNumber);
-                writer.Write(originateTimestamp);
-                writer.Write(receiveTimestamp);
-                writer.Write(transmitTimestamp);
+                writer.Write(IPAddress.HostToNetworkOrder((Int16)identifier));
+                writer.Write(IPAddress.HostToNetworkOrder((Int16)sequenceNumber));
+                writer.Write(IPAddress.HostToNetworkOrder(originateTimestamp));
+                writer.Write(IPAddress.HostToNetworkOrder(receiveTimestamp));
+                writer.Write(IPAddress.HostToNetworkOrder(transmitTimestamp));
             }
 
             return bytes;
@@ -155,8 +157,8 @@ namespace ComponentPro.Net
         /// </summary>
         public override bool IsMessage(TimestampReplyMessage response)
         {
-            return (this.identifier == response.Identifier) &&
-                   (this.sequenceNumber == response.SequenceNumber);
+            return ((Int16)this.identifier == (Int16)response.Identifier) &&
+                   ((Int16)this.sequenceNumber == (Int16)response.SequenceNumber);
         }
     }
 }
