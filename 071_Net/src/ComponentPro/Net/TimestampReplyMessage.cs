@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 
 namespace ComponentPro.Net
 {
@@ -97,11 +98,11 @@ namespace ComponentPro.Net
                    new BinaryReader(
                            new MemoryStream(bytes, index, count)))
             {
-                this.identifier = reader.ReadInt16();
-                this.sequenceNumber = reader.ReadInt16();
-                this.originateTimestamp = reader.ReadInt32();
-                this.receiveTimestamp = reader.ReadInt32();
-                this.transmitTimestamp = reader.ReadInt32();
+                this.identifier = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
+                this.sequenceNumber = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
+                this.originateTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                this.receiveTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                this.transmitTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             }
 
             // Advances the caller's cursor over all remaining bytes, not just the 16 that were
@@ -133,11 +134,11 @@ namespace ComponentPro.Net
                    new BinaryWriter(new MemoryStream(bytes)))
             {
                 writer.Write(baseBytes);
-                writer.Write((Int16)identifier);
-                writer.Write((Int16)sequenceNumber);
-                writer.Write(originateTimestamp);
-                writer.Write(receiveTimestamp);
-                writer.Write(transmitTimestamp);
+                writer.Write(IPAddress.HostToNetworkOrder((Int16)identifier));
+                writer.Write(IPAddress.HostToNetworkOrder((Int16)sequenceNumber));
+                writer.Write(IPAddress.HostToNetworkOrder(originateTimestamp));
+                writer.Write(IPAddress.HostToNetworkOrder(receiveTimestamp));
+                writer.Write(IPAddress.HostToNetworkOrder(transmitTimestamp));
             }
 
             return bytes;
