@@ -220,7 +220,15 @@ namespace ComponentPro.Net
 			catch (FormatException)
 			{
 				System.Net.IPHostEntry entry = System.Net.Dns.GetHostEntry(address);
-				return LookupByHostAddress(entry.AddressList[0]);
+				foreach (IPAddress ip in entry.AddressList)
+				{
+					if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+					{
+						return LookupByHostAddress(ip);
+					}
+				}
+				// No IPv4 address: no range matches, so the unknown country is used.
+				return LookupByHostAddress(-1L);
 			}
 		}
 
