@@ -22,6 +22,8 @@ namespace Attachments.Expert.Code
 
             if (SecretKey == null)
             {
+                lock (dictHMAC)
+                {
                 Dictionary<string, HMACSHA512> dictOrgHmacs = null;
                 if (dictHMAC.ContainsKey(strOrgId))
                 {
@@ -45,6 +47,7 @@ namespace Attachments.Expert.Code
                     hasher = new HMACSHA512(Convert.FromBase64String(Settings.Decrypt(settings.Secret_Key)));
                     dictOrgHmacs[strProfile] = hasher;
                 }
+                }
             }
             else
             {
@@ -61,9 +64,12 @@ namespace Attachments.Expert.Code
 
         public static void ClearCache(string strOrgId)
         {
+            lock (dictHMAC)
+            {
             if (dictHMAC.ContainsKey(strOrgId))
             {
                 dictHMAC.Remove(strOrgId);
+            }
             }
         }
 
@@ -230,7 +236,7 @@ namespace Attachments.Expert.Code
             var dictHeaders = headers == null ? new Dictionary<string, KeyValuePair<string, string>>() : headers.ToDictionary(p => p.Key, StringComparer.InvariantCultureIgnoreCase);
 
             Uri uri = new Uri(strUrl);
-            sb.Append(uri.AbsolutePath);
+            sb.Append(HttpUtility.UrlDecode(uri.AbsolutePath, Encoding.UTF8));
             NameValueCollection queryParams = uri.ParseQueryString();
             if (queryParams.Count > 0)
             {
@@ -281,7 +287,11 @@ namespace Attachments.Expert.Code
 
         public static string GetSignature(string strOrgId, string strProfile, string strRequest, string SecretKey)
         {
-            return Convert.ToBase64String(GetHasher(strOrgId, strProfile, SecretKey).ComputeHash(Encoding.UTF8.GetBytes(strRequest)));
+            var hasher = GetHasher(strOrgId, strProfile, SecretKey);
+            lock (hasher)
+            {
+                return Convert.ToBase64String(hasher.ComputeHash(Encoding.UTF8.GetBytes(strRequest)));
+            }
         }
     }
 }
