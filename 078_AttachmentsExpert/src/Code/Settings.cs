@@ -24,27 +24,30 @@ namespace Attachments.Expert.Code
 
         public static StorageSettings GetStorageSettings(string orgId, string profile)
         {
-            Dictionary<string, StorageSettings> dictOrgStorageSetting = null;
-            if (StorageSettings.ContainsKey(orgId))
+            lock (SettingsDB)
             {
-                dictOrgStorageSetting = StorageSettings[orgId];
-            }
-            else
-            {
-                dictOrgStorageSetting = new Dictionary<string, StorageSettings>();
-                StorageSettings[orgId] = dictOrgStorageSetting;
-            }
+                Dictionary<string, StorageSettings> dictOrgStorageSetting = null;
+                if (StorageSettings.ContainsKey(orgId))
+                {
+                    dictOrgStorageSetting = StorageSettings[orgId];
+                }
+                else
+                {
+                    dictOrgStorageSetting = new Dictionary<string, StorageSettings>();
+                    StorageSettings[orgId] = dictOrgStorageSetting;
+                }
 
-            StorageSettings settings = null;
-            if (dictOrgStorageSetting.ContainsKey(profile))
-            {
-                return dictOrgStorageSetting[profile];
-            }
-            settings = SettingsDB.StorageSettings.AsEnumerable().Where(s => string.Compare(s.Organization.Id, orgId, StringComparison.InvariantCultureIgnoreCase) == 0 && string.Compare(s.Name, profile, StringComparison.InvariantCultureIgnoreCase) == 0).FirstOrDefault();
-            if (settings != null)
-            {
-                dictOrgStorageSetting[profile] = settings;
-                return settings;
+                StorageSettings settings = null;
+                if (dictOrgStorageSetting.ContainsKey(profile))
+                {
+                    return dictOrgStorageSetting[profile];
+                }
+                settings = SettingsDB.StorageSettings.AsEnumerable().Where(s => string.Compare(s.Organization.Id, orgId, StringComparison.InvariantCultureIgnoreCase) == 0 && string.Compare(s.Name, profile, StringComparison.InvariantCultureIgnoreCase) == 0).FirstOrDefault();
+                if (settings != null)
+                {
+                    dictOrgStorageSetting[profile] = settings;
+                    return settings;
+                }
             }
             throw new AttachmentException(ErrorCode.SettingNotFound, orgId, profile);
         }
@@ -52,7 +55,7 @@ namespace Attachments.Expert.Code
         public static AttachmentSettings GetAttachmentSettings(string orgId)
         {
             AttachmentSettings settings = null;
-            lock (SettingsDB.AttachmentSettings)
+            lock (SettingsDB)
             {
                 if (AttachmentSettings.ContainsKey(orgId))
                 {
