@@ -48,22 +48,25 @@ namespace Attachments.Expert.Code
 				// Combine the key
 				string strKey = string.Format("{0}:{1}", strOrg, strProfile);
 
-				if (StoragePool.ContainsKey(strKey))
+				lock (StoragePool)
 				{
-					// Get from the pool
-					storage = StoragePool[strKey].GetObject();
-				}
-				else
-				{
-					// Create a pool for each Org + Profile combination
-					Storages.StoragePool pool = new Storages.StoragePool(() =>
+					if (StoragePool.ContainsKey(strKey))
 					{
-						return GetStorage(strOrg, strProfile);
-					});
+						// Get from the pool
+						storage = StoragePool[strKey].GetObject();
+					}
+					else
+					{
+						// Create a pool for each Org + Profile combination
+						Storages.StoragePool pool = new Storages.StoragePool(() =>
+						{
+							return GetStorage(strOrg, strProfile);
+						});
 
-					storage = pool.GetObject();
+						storage = pool.GetObject();
 
-					StoragePool.Add(strKey, pool);
+						StoragePool.Add(strKey, pool);
+					}
 				}
 			}
 
@@ -767,6 +770,9 @@ namespace Attachments.Expert.Code
 				// Check if the upload directory exists
 				if (!storage.DoesDirectoryExist("uploads"))
 				{
+					// Release the connection
+					ReleaseCon(strOrg, strProfile, storage.ConIndex);
+
 					return new Upload[0];
 				}
 
@@ -798,6 +804,9 @@ namespace Attachments.Expert.Code
 					// Add the entry
 					uploads.Add(new Upload(Path.GetFileName(folder), fileInfo.File, fileInfo.CreatedOn));
 				}
+
+				// Release the connection
+				ReleaseCon(strOrg, strProfile, storage.ConIndex);
 
 				// Return the uploads
 				return uploads.ToArray();
@@ -844,7 +853,7 @@ namespace Attachments.Expert.Code
 
 					// For the Final Block, call TransformFinalBlock with the length parameter to
 					// get the leftover bytes
-					if (iRead < buffer.Length)
+					if (iRead < buffer.Length && stream.CanSeek && stream.Position == stream.Length)
 					{
 						md5.TransformFinalBlock(buffer, 0, iRead);
 
