@@ -37,6 +37,7 @@ namespace Attachments.Expert.Controllers
         {
             var response = new HttpResponseMessage();
             AttachmentSettings attachmentSettings = null;
+            IDisposable connection = null;
 
             try
             {
@@ -50,6 +51,7 @@ namespace Attachments.Expert.Controllers
 
                 var storage = Storage.GetStorage(orgid, profile, file, true);
                 storage.Connect();
+                connection = storage;
 
                 if (storage.DoesFileExist(file) == false)
                 {
@@ -105,6 +107,8 @@ namespace Attachments.Expert.Controllers
             }
             catch (Exception exception)
             {
+                if (connection != null)
+                    connection.Dispose();
                 return ProcessException(exception, attachmentSettings == null || attachmentSettings.Debug);
             }
         }
