@@ -134,9 +134,9 @@ namespace ComponentPro.Net {
 				// The preference is read as an unsigned 16-bit value, so it always fits in an int
 				// in the range 0 to 65535.
 				_preference = NetUtil.ResolveMessageUShort(msg,ref startpos,ref pos);
-				// Only startpos is passed here, so pos is not advanced by the host text. That does
-				// not matter, because both cursors are restored just below.
-				_rt = NetUtil.ResolveMessageText(msg,ref startpos);
+				// The intermediate host is a domain name, read like the other record names. Both
+				// cursors are restored just below.
+				_rt = NetUtil.ResolveHostName(msg,ref startpos,ref pos);
 				startpos = curpos;
 				pos = curmsgpos;	
 			}
