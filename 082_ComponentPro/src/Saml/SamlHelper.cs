@@ -23,7 +23,10 @@ namespace ComponentPro.Saml
             else if (relativeUrl.StartsWith("/"))
                 path = relativeUrl;
             else
-                path = request.Path + relativeUrl;
+            {
+                string current = request.Path.HasValue ? request.Path.Value : "/";
+                path = current.Substring(0, current.LastIndexOf('/') + 1) + relativeUrl;
+            }
 
             return String.Concat(request.Scheme, "://", request.Host, path);
         }
