@@ -263,7 +263,10 @@ namespace ComponentPro.Saml.Serialization
 			}
 
 			Action<IJsonWriter, object> typeWriter;
-			if (typewriters.TryGetValue (t, out typeWriter)) {
+			bool cached;
+			lock (typewriters)
+				cached = typewriters.TryGetValue (t, out typeWriter);
+			if (cached) {
 				typeWriter (this, o);
 				return;
 			}
@@ -325,7 +328,8 @@ namespace ComponentPro.Saml.Serialization
 			// Types with no FormatJson method and no serializable members return null and end in
 			// the exception below on every call, since failures are not cached.
 			if (tw != null) {
-				typewriters [t] = tw;
+				lock (typewriters)
+					typewriters [t] = tw;
 				tw (this, o);
 				return;
 			}
