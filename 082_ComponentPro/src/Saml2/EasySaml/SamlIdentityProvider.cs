@@ -1203,6 +1203,7 @@ namespace ComponentPro.Saml2.EasySaml
 			string partnerUrl = null;
 			AuthnRequest samlRequest = this.ReceiveAuthnRequest(httpContext.Request,
 				out requestSignatureAlgorithm, out binding, out partnerUrl);
+			relayState = samlRequest.RelayState;
 			partnerSP = samlRequest.Issuer.NameIdentifier;
 			this.Config.Partner = this.GetPartnerConfig(partnerSP);
 
