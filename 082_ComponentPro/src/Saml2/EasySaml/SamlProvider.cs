@@ -404,7 +404,10 @@ namespace ComponentPro.Saml2.EasySaml
         {
             ValidateLogoutRequest(request, logoutRequest, partnerName, relayState);
 
-            ProviderSessionState.PendingResponseState.InResponseTo = logoutRequest.Id;
+            if (ProviderSessionState.PendingResponseState == null)
+                ProviderSessionState.PendingResponseState = new PendingResponseState(PendingResponseAction.Logout, m_config.Partner.Name, null, logoutRequest.Id, null);
+            else
+                ProviderSessionState.PendingResponseState.InResponseTo = logoutRequest.Id;
             reason = logoutRequest.Reason;
         }
 
