@@ -19,6 +19,7 @@ namespace ComponentPro.Saml2.EasySaml
         private SessionState providerSessionState;
         private bool publicKeyEncryptionCertificateLookup;
         private IList<X509Certificate2> localEncryptionCertificates;
+        private PartnerIdentityProviderConfig localEncryptionCertificatesPartner;
 
         internal SamlServiceProvider(SamlManager manager)
             : base(manager)
@@ -189,6 +190,7 @@ namespace ComponentPro.Saml2.EasySaml
         /// <returns>Whether there is at least one IDP to which SLO messages can be sent.</returns>
         public virtual bool CanSlo(HttpContext httpContext)
         {
+            this.LoadSessionState(httpContext);
             this.LogSessionState(httpContext);
 
             bool sloIdpExists = this.providerSessionState.SSOSessions.Count > 0;
@@ -634,8 +636,9 @@ namespace ComponentPro.Saml2.EasySaml
         /// <returns>The X509 certificates.</returns>
         protected internal virtual IList<X509Certificate2> GetLocalEncryptionCertificates()
         {
-            if (this.localEncryptionCertificates == null)
+            if (this.localEncryptionCertificates == null || this.localEncryptionCertificatesPartner != this.Config.Partner)
             {
+                this.localEncryptionCertificatesPartner = this.Config.Partner;
                 this.localEncryptionCertificates = new List<X509Certificate2>();
                 foreach (var certificateInfo in this.Config.Partner.LocalEncryptionCertificates)
                 {
