@@ -179,19 +179,15 @@ namespace ComponentPro.Encryption
 			// in order to obtain different ciphertext from identical plaintext
 			passwordKey.InvalidateSecretPassword ();
 
-			if (algorithm == FileEncryptionAlgorithm.TripleDes) {
-				return new Ttc3XorStream (stream, passwordKey.Password);
-			} else {
-				if (passwordKey.Salt.Length != CbcPasswordDerivedKey.DefaultSaltSize) {
-					throw new InvalidOperationException ("Salt length is not valid.");
-				}
-
-				HandleHeader (stream, action);
-				var transform = GetEncryptTransform (action);
-				var cryptoStream = CreateFileCryptoStream (stream, transform, action);
-				WriteTrailer (cryptoStream, action);
-				return cryptoStream;
+			if (passwordKey.Salt.Length != CbcPasswordDerivedKey.DefaultSaltSize) {
+				throw new InvalidOperationException ("Salt length is not valid.");
 			}
+
+			HandleHeader (stream, action);
+			var transform = GetEncryptTransform (action);
+			var cryptoStream = CreateFileCryptoStream (stream, transform, action);
+			WriteTrailer (cryptoStream, action);
+			return cryptoStream;
 		}
 
 		static Stream CreateFileCryptoStream (Stream stream, ICryptoTransform transform, CipherType action)
