@@ -7,7 +7,7 @@ namespace ComponentPro.Encryption
     {
         internal int DecryptNumberBytes(Stream stream)
         {
-            if (stream.Read(this._longBuffer, 0, 4) != 4)
+            if (StreamUtilities.ReadAll(stream, this._longBuffer, 0, 4) != 4)
             {
                 throw new InvalidOperationException("The header is corrupt.");
             }
@@ -21,7 +21,7 @@ namespace ComponentPro.Encryption
 
         internal long DecryptNumberLong(Stream stream)
         {
-            if (stream.Read(this._longBuffer, 0, 8) != 8)
+            if (StreamUtilities.ReadAll(stream, this._longBuffer, 0, 8) != 8)
             {
                 throw new InvalidOperationException("The header is corrupt.");
             }
