@@ -136,7 +136,7 @@ namespace ComponentPro.Encryption
                     var salt = new byte[PasswordDeriver.Rfc2898SaltSize];
 
                     // read salt
-                    if (stream.Read(salt, 0, PasswordDeriver.Rfc2898SaltSize) != PasswordDeriver.Rfc2898SaltSize)
+                    if (StreamUtilities.ReadAll(stream, salt, 0, PasswordDeriver.Rfc2898SaltSize) != PasswordDeriver.Rfc2898SaltSize)
                         throw new CryptographicException("Header of provided stream is not in correct format. It is possible it was not encrypted by this utility.");
 
                     // copy salt
