@@ -77,10 +77,9 @@ namespace ComponentPro.IO {
             if (result != 0) {
                 return result;
             }
-            // The mode is chosen from this instance only. Comparing a byte-backed checksum with a
-            // text-backed one dereferences the other's null bytes.
-            if (checksumBytes == null) {
-                return string.Compare(checksumText, other.checksumText, StringComparison.OrdinalIgnoreCase);
+            // When either side has no bytes, both sides are compared as text.
+            if (checksumBytes == null || other.checksumBytes == null) {
+                return string.Compare(checksumBytes == null ? checksumText : ToString(), other.checksumBytes == null ? other.checksumText : other.ToString(), StringComparison.OrdinalIgnoreCase);
             }
             byte[] otherBytes = other.checksumBytes;
             result = checksumBytes.Length.CompareTo(otherBytes.Length);
