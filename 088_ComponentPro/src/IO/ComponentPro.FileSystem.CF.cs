@@ -23,6 +23,7 @@ internal sealed class TransferWorkerThread
         // The argument is stored before Start so the new thread reads it in StartClosure.Run. A
         // Thread can be started only once, so Start must be called at most once per instance.
         startArgument = argument;
+        isAlive = true;
         thread.Start();
     }
 
@@ -59,8 +60,8 @@ internal sealed class TransferWorkerThread
         {
             try
             {
-                // The flags become true only once the new thread actually runs. Between Start and
-                // this line IsAlive is still false and ThreadState is still Unstarted.
+                // ThreadState becomes Running only once the new thread actually runs. IsAlive is
+                // already true from Start, so a started thread is not started again.
                 owner.isAlive = true;
                 owner.state = WorkerThreadState.Running;
                 action.Invoke(owner.startArgument);
@@ -526,12 +527,12 @@ namespace ComponentPro.IO
                             // TransferWorkerThread is built from the saved threadProc; this is why
                             // the constructor keeps the delegate in threadProc.
                             case global::WorkerThreadState.Stopped:
+                            case global::WorkerThreadState.Running:
                                 thread = new global::TransferWorkerThread(threadProc);
                                 thread.Start(this);
                                 break;
 
                             case global::WorkerThreadState.Unstarted:
-                            case global::WorkerThreadState.Running:
                                 // IsAlive guards against starting the same thread twice. A second
                                 // Start on the same thread object throws.
                                 if (!thread.IsAlive)
