@@ -335,8 +335,10 @@ namespace ComponentPro.IO {
 					// the original exception is rethrown unchanged.
 					if (sourceFileInfo == null || sourceFileInfo.FileSystem.c_VXB == 0) {
 						if (destinationFileInfo == null || destinationFileInfo.FileSystem.c_VXB == 0) {
-							gp.transferState.Error = ex;
-							gp.transferState.State = gp.failedState;
+							if (gp.transferState != null) {
+								gp.transferState.Error = ex;
+								gp.transferState.State = gp.failedState;
+							}
 							throw;
 						}
 					}
@@ -926,7 +928,7 @@ namespace ComponentPro.IO {
 						}
 					}
 				}
-				else if (recursive != 0 && info.IsDirectory) {
+				else if (info.IsDirectory) {
 					// A directory is added only if includesDirectories is true, it matches the
 					// condition and fileFound accepts it. The descent below still happens when it
 					// is not added, so files inside non-matching directories can still be found.
@@ -941,7 +943,9 @@ namespace ComponentPro.IO {
 					}
 					// A directory is added before its contents, so each parent appears in the
 					// result ahead of its children.
-					InternalSearch(ret, sub, recursive, includesFiles, includesDirectories, searchCondition, fileFound, asyncOp);
+					if (recursive != 0) {
+						InternalSearch(ret, sub, recursive, includesFiles, includesDirectories, searchCondition, fileFound, asyncOp);
+					}
 				}
 			}
 		}
