@@ -42,10 +42,10 @@ namespace ComponentPro.IO
             public uint FileSizeLow;
             public uint ObjectId;
             /// <summary>
-            /// The name is inlined as a fixed block of 128 characters, so longer names cannot be
+            /// The name is inlined as a fixed block of 260 characters, so longer names cannot be
             /// returned here.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string FileName;
         }
 
