@@ -193,7 +193,7 @@ internal static class NativeMethods {
     }
     /// <summary>
     /// This mirrors the native find-data layout. The field order must not change, and FileName is
-    /// marshalled inline as a fixed 128-character buffer.
+    /// marshalled inline as a fixed MAX_PATH (260-character) buffer.
     /// </summary>
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
     public struct FindData {
@@ -204,7 +204,7 @@ internal static class NativeMethods {
         public uint FileSizeHigh;
         public uint FileSizeLow;
         public uint ObjectId;
-        [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 128)]
+        [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 260)]
         public string FileName;
     }
 }
