@@ -723,15 +723,16 @@ namespace ComponentPro.Net
                         }
 						catch (Exception exception)
 						{
-							SetState(RemoteFileSystemState.Ready, asyncOperation);
+							if (state != RemoteFileSystemState.Unconnected && state != RemoteFileSystemState.Closed)
+								SetState(RemoteFileSystemState.Ready, asyncOperation);
 							Trace(TraceEventType.Verbose, c_TF.General, "Flush failed with error: {0}. But we still keep going. The State is reset to Ready.", exception.ToString());
 						}
                         finally
                         {
                             // Restored in finally because ReadResponse can throw out of the flush.
                             c_KTB = savedTimeout;
+                            flushing = false;
                         }
-						flushing = false;
 					}
 				}
 			}
