@@ -131,12 +131,12 @@ namespace ComponentPro.Net
         {
             // Stream paths are mapped because the server may have been moved into a subdirectory
             // by EnsureWorkingDirectory.
-            return OpenUploadStream(MapToWorkingPath(file.OriginalPath), SeekOrigin.Begin, offset, asyncOp);
+            return OpenUploadStream(MapToWorkingPath(file.FullName), SeekOrigin.Begin, offset, asyncOp);
         }
 
         protected internal override Stream GetStreamForReading(FileInfoBase file, long offset, AsyncOperation asyncOp)
         {
-            return OpenDownloadStream(MapToWorkingPath(file.OriginalPath), SeekOrigin.Begin, offset, asyncOp);
+            return OpenDownloadStream(MapToWorkingPath(file.FullName), SeekOrigin.Begin, offset, asyncOp);
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
