@@ -417,7 +417,7 @@ namespace ComponentPro.Net
       {
         if (response.Description == "Can't check for file existence")
         {
-          exists = c_RF.False;
+          exists = c_RF.None;
         }
         else if (response.Description == "I can only retrieve regular files")
         {
@@ -943,7 +943,7 @@ namespace ComponentPro.Net
           var items = (FtpFileInfoCollection)c_LDA(null,
             new NameSearchCondition(name), false, asyncOp);
 
-          if (items.Count == 0)
+          if (items.Count == 0 || items[0].IsDirectory)
             return false;
         }
         catch (FtpException ex)
