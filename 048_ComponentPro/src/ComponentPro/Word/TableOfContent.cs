@@ -231,6 +231,7 @@ namespace ComponentPro.Word
             }
             set
             {
+                MarkChanged(); // Must change the value.
                 useTableEntryFields = value;
             }
         }
@@ -247,6 +248,7 @@ namespace ComponentPro.Word
             }
             set
             {
+                MarkChanged(); // Must change the value.
                 tableId = value;
             }
         }
@@ -502,13 +504,12 @@ namespace ComponentPro.Word
         /// <returns>The name of the paragraph style assigned to the specified level.</returns>
         public string GetTOCLevelStyle(int levelNumber)
         {
-            // The range check reads the fields before the switches are parsed, so it uses the
-            // stored or default range.
+            // The range check reads the fields after the switches are parsed.
+            AnalyzeSwitches();
             if (levelNumber < lowerHeadingLevel || levelNumber > upperHeadingLevel)
             {
                 throw new ArgumentException("Level index must be >= LowerHeadingLevel and <= UpperHeadingLevel");
             }
-            AnalyzeSwitches();
             ParagraphStyle style = null;
             if (!c_O50.ContainsKey(levelNumber))
             {
