@@ -178,7 +178,7 @@ namespace ComponentPro.Word
         internal Dictionary<string, string> c_LTW { get { return attributeMap ?? (attributeMap = new Dictionary<string, string>()); } set { attributeMap = value; } }
         internal c_KWA c_CAY { get { return listOverrides; } }
         internal c_KBB c_P5W { get { return proofingData; } set { proofingData = value; } }
-        internal c_O4A c_Q5W { get { return documentOptions; } set { documentOptions = value; } }
+        internal c_O4A c_Q5W { get { return documentOptions; } set { documentOptions = value; properties = null; } }
         internal c_D8A c_QWW { get { return drawingData; } set { drawingData = value; } }
         internal Section c_V71 { get { return currentSection; } set { currentSection = value; } }
         internal byte[] c_N5W { get { return objectPool; } set { objectPool = value; } }
@@ -454,7 +454,7 @@ namespace ComponentPro.Word
                 c_EJX = doc.CustomDocumentProperties.Clone();
             // The watermark goes through the setter, which attaches it to this document. No
             // sections exist yet at this point, so ResetHeaderLinks has nothing to change.
-            if (doc.Watermark.Type != WatermarkType.NoWatermark)
+            if (doc.Watermark != null && doc.Watermark.Type != WatermarkType.NoWatermark)
                 this.Watermark = (Watermark)doc.Watermark.Clone();
             if (doc.Background.Type != BackgroundType.NoBackground)
             {
@@ -1524,6 +1524,7 @@ namespace ComponentPro.Word
                 textBoxes = null;
             }
             mailMerge = null;
+            properties = null;
             viewSetup = null;
             watermark = null;
             background = null;
@@ -1793,9 +1794,9 @@ namespace ComponentPro.Word
             return Replace(pattern, replaceDoc, saveFormatting);
         }
         /// <summary>
-        /// The object-pool step runs only when the loop completes, so an early ReplaceFirst return
-        /// skips it. When this document has a pool, replaceDoc's pool is merged into it; otherwise
-        /// this document takes a copy of replaceDoc's pool, if it has one.
+        /// The object-pool step runs after the loop, also when ReplaceFirst ends it early. When
+        /// this document has a pool, replaceDoc's pool is merged into it; otherwise this document
+        /// takes a copy of replaceDoc's pool, if it has one.
         /// </summary>
         public int Replace(System.Text.RegularExpressions.Regex pattern, WordDocument replaceDoc, bool saveFormatting)
         {
@@ -1807,8 +1808,10 @@ namespace ComponentPro.Word
                 {
                     result += body.c_MZG(pattern, replaceDoc, saveFormatting);
                     if (ReplaceFirst && result > 0)
-                        return result;
+                        break;
                 }
+                if (ReplaceFirst && result > 0)
+                    break;
             }
             if (c_U7Q.c_N5W != null && replaceDoc.c_N5W != null)
             {
@@ -2864,7 +2867,7 @@ namespace ComponentPro.Word
                 writer.c_FU1("StandardNonFarEast", standardNonFarEastFont);
             // NoWatermark is not written, so a document without this attribute keeps the
             // NoWatermark default on reading.
-            if (watermark.Type != WatermarkType.NoWatermark)
+            if (watermark != null && watermark.Type != WatermarkType.NoWatermark)
                 writer.c_FU1("WatermarkType", (Enum)watermark.Type);
         }
         /// <summary>
@@ -2907,6 +2910,7 @@ namespace ComponentPro.Word
                 byte[] objBuffer = reader.c_MU1();
                 MemoryStream dopStream = new MemoryStream(objBuffer);
                 documentOptions = new c_O4A(dopStream, 0, (int)dopStream.Length, false);
+                properties = null;
                 dopStream.Close();
                 dopStream = null;
                 objBuffer = null;
