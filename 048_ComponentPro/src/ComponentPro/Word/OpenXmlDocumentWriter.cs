@@ -448,9 +448,9 @@ namespace ComponentPro.Word
             // Width is LineWidth times pointsAdjust, truncated rather than rounded. With a factor
             // of 8, a 0.75 pt line gives 6 and a 1.1 pt line gives 8, not 9.
             int lw = (int)((float)(b.LineWidth * pointsAdjust));
-            // Space is scaled by 20 and left as a float, so it is written from float.ToString and
-            // can carry a fractional part, unlike the integer width.
-            float ss = b.Space * 20f;
+            // Space is in points, as w:space is, and left as a float, so it is written from
+            // float.ToString and can carry a fractional part, unlike the integer width.
+            float ss = b.Space;
             String c = GetARGB(b.Color);
             bool isShadow = b.Shadow;
 
