@@ -773,11 +773,11 @@ internal partial class c_YXA
     private void WriteLevelOverride(int levelIndex, OverrideLevelFormat format)
     {
         c_VGR.WriteStartElement("lvlOverride", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        // ilvl is written for a start override, a replacement level or both.
+        c_VGR.WriteAttributeString("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", levelIndex.ToString());
 
         if (format.c_JAY)
         {
-            // ilvl is written only when a start override is present.
-            c_VGR.WriteAttributeString("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", levelIndex.ToString());
             c_VGR.WriteStartElement("startOverride", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_HAY.ToString());
             c_VGR.WriteEndElement();
