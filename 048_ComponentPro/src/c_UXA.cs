@@ -480,6 +480,7 @@ internal partial class c_EXA
         private void c_MHY(XmlReader reader, bool isFootnote)
         {
             string name = reader.LocalName;
+            if (reader.IsEmptyElement) return;
             reader.Read();
             while (reader.LocalName != name)
             {
