@@ -904,6 +904,9 @@ namespace ComponentPro.Word
                     case "gradient":
                     case "gradientRadial":
                         ReadGradientFill(reader, textBox.TextBoxFormat.FillEfects);
+                        // A radial fill reads the element's inner XML, which leaves the reader past
+                        // it, so the caller must not read again.
+                        isPositioned = fillType == "gradientRadial";
                         break;
 
                     case "pattern":
