@@ -831,9 +831,12 @@ namespace ComponentPro.Word
             {
                 if (mergeField.NumberFormat != "")
                 {
-                    // Commas are turned into dots before parsing with the invariant culture. For
-                    // example, "1,5" becomes 1.5, but "1,000" becomes 1.0.
-                    string numberText = mergeField.Text.Replace(",", ".");
+                    // Commas are turned into dots before parsing with the invariant culture, so
+                    // "1,5" becomes 1.5; commas that group thousands in a number with no dot, as in
+                    // "1,000", are read as thousands separators.
+                    string numberText = mergeField.Text;
+                    if (numberText.IndexOf('.') >= 0 || !System.Text.RegularExpressions.Regex.IsMatch(numberText, @"^[-+]?\d{1,3}(,\d{3})+$"))
+                        numberText = numberText.Replace(",", ".");
                     double number = double.Parse(numberText, CultureInfo.InvariantCulture);
                     // With a percent format the value is divided by 100 first, because the percent
                     // specifier multiplies by 100. For example, 25 becomes 0.25 and then "25%".
@@ -1511,9 +1514,9 @@ namespace ComponentPro.Word
                             styleIndex = styleTable.c_D4W;
                             if (document.Styles.FixedIndex14HasStyle && !String.IsNullOrEmpty(document.Styles.FixedIndex14StyleName))
                             {
-                                // When a named style already owns index 14, the loop moves on to
-                                // the next style without writing this one. That lets index 14 be
-                                // filled by its named style on a later pass.
+                                // When a named style already owns index 14, the current style is
+                                // retried, so index 14 is filled by its named style first.
+                                i--;
                                 continue; // back to get style id again
                             }
                             else
@@ -2033,9 +2036,10 @@ namespace ComponentPro.Word
             {
                 code = code + " " + fieldName;
             }
-            // The field value is added only when it differs from the merge name, so it is not
-            // repeated.
-            if (field.FieldValue != null && field.FieldValue.Length != 0 && fieldName != field.FieldValue)
+            // The field value is added only when it differs from the merge name and a hyperlink
+            // with switches and a target frame has not written it already, so it is not repeated.
+            if (field.FieldValue != null && field.FieldValue.Length != 0 && fieldName != field.FieldValue
+                && !(field.FieldType == Word.FieldType.FieldHyperlink && switches.Length != 0 && !string.IsNullOrEmpty(field.c_S7W)))
             {
                 code = code + " " + field.FieldValue;
             }
