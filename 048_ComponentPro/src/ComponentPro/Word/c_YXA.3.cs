@@ -647,9 +647,11 @@ namespace ComponentPro.Word
                 if (mergeField.NumberFormat != string.Empty)
                 {
                     // Commas are turned into points before invariant parsing, so "1,5" parses as
-                    // 1.5; a value with thousands separators such as "1,234.5" then fails to
-                    // parse.
-                    string numberText = mergeField.Text.Replace(",", ".");
+                    // 1.5; a value with thousands separators and a point such as "1,234.5" then
+                    // fails to parse, while one with no point such as "1,000" reads as 1000.
+                    string numberText = mergeField.Text;
+                    if (numberText.IndexOf('.') >= 0 || !System.Text.RegularExpressions.Regex.IsMatch(numberText, @"^[-+]?\d{1,3}(,\d{3})+$"))
+                        numberText = numberText.Replace(",", ".");
                     double number = double.Parse(numberText, System.Globalization.CultureInfo.InvariantCulture);
                     // Percent formats multiply by 100, so the value is divided first; e.g. 25 with
                     // "0%" prints "25%".
