@@ -300,10 +300,13 @@ internal partial class c_JXA
         try
         {
             // The number format wins over the date format. Commas become dots before parsing, so
-            // "1,5" parses as 1.5 and "1,234.5" fails.
+            // "1,5" parses as 1.5 and "1,234.5" fails; commas grouping thousands in a number with
+            // no dot, as in "1,000", are read as thousands separators.
             if (mergeField.NumberFormat != string.Empty)
             {
-					string numberText = mergeField.Text.Replace(",", ".");
+					string numberText = mergeField.Text;
+					if (numberText.IndexOf('.') >= 0 || !System.Text.RegularExpressions.Regex.IsMatch(numberText, @"^[-+]?\d{1,3}(,\d{3})+$"))
+						numberText = numberText.Replace(",", ".");
                 double number = double.Parse(numberText, CultureInfo.InvariantCulture);
 						// A "%" format multiplies by 100 itself, so the value is divided first.
 						// "50" with format "0%" gives "50%" rather than "5000%".
