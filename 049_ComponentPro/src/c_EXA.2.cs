@@ -90,7 +90,7 @@ internal partial class c_EXA {
 						fillType = backgroundReader.GetAttribute ("type");
 						// Any fill type that starts with "gradient" goes to the gradient reader;
 						// "frame" and "tile" load an image; other types keep the plain color.
-						if (fillType.StartsWith ("gradient")) {
+						if (fillType != null && fillType.StartsWith ("gradient")) {
 							c_K5X (backgroundReader, c_U7Q.Background);
 						} else if (fillType == "frame" || fillType == "tile") {
 							ReadBackgroundImage (backgroundReader, c_U7Q.Background);
@@ -200,9 +200,9 @@ internal partial class c_EXA {
 		ComponentPro.Word.DocumentProperty property = null;
 		string name = null;
 		if (!reader.IsEmptyElement) {
-			// Walks the property element and its children until the first end element; the first
+			// Walks the property element and its children until the property end tag; the first
 			// text node met after the name is read becomes the value, stored as a string.
-			while (reader.NodeType != System.Xml.XmlNodeType.EndElement) {
+			while (! (reader.NodeType == System.Xml.XmlNodeType.EndElement && reader.LocalName == "property")) {
 				if (reader.NodeType == System.Xml.XmlNodeType.Element && reader.LocalName == "property") {
 					if (reader.MoveToAttribute ("name")) {
 						name = reader.Value;
@@ -218,6 +218,8 @@ internal partial class c_EXA {
 				reader.Read ();
 			}
 		}
+		// The reader leaves the property, so the caller goes on with the next one.
+		reader.Read ();
 	}
 
 	private void ReadCoreProperties (System.Xml.XmlReader reader) {
