@@ -789,9 +789,8 @@ namespace ComponentPro.Word
 			{
 				c_S9A background = new c_S9A();
 				drawing.Children.Add(background.c_F6W());
-				// The background shape is indexed with the group shape as its value, not the
-				// background itself.
-				this.ShapesById.Add(background.c_K0W.c_SZW, sp);
+				// The background shape is indexed under its own id.
+				this.ShapesById.Add(background.c_K0W.c_SZW, background);
 			}
 
 			// The c_Q9A record is appended last, after the group and any background.
