@@ -31,7 +31,7 @@ partial class c_K8A : c_H8A {
 
 	internal override c_H8A c_HBC () {
 		c_K8A copy = new c_K8A (c_QZB, c_EM7, dataLength);
-		copy.data = new byte[dataLength];
+		copy.data = new byte[data.Length];
 		data.CopyTo (copy.data, 0);
 		return copy;
 	}
