@@ -190,12 +190,12 @@ namespace ComponentPro.Word
         int start=match.Index;
         int end=start+match.Length;
         c_GDB selections;
-        // When the match covers all the joined text, only paragraphs whose own length equals the
-        // match length are selected.
+        // When the match covers all the joined text, each non-empty paragraph is selected in
+        // full, as is any paragraph whose own length equals the match length.
         if (start==0&&end==text.Length) {
           selections=new c_GDB();
           foreach(Paragraph item in m_pendingParagraphs) {
-            if (match.Length==item.Text.Length) {
+            if (match.Length==item.Text.Length||item.Text.Length>0) {
               TextSelection selection=new TextSelection(item,0,item.Text.Length);
               selections.Add(selection);
             }
