@@ -149,7 +149,7 @@ namespace Compression
 
 			if (Comment != null)
 			{
-				EndOfCentralDirectory.c_WCEA = (ushort)this.Comment.Length;
+				EndOfCentralDirectory.c_WCEA = (ushort)c_F8CA.c_DDK(this.Comment, this.CodePage).Length;
 			}
 			else
 			{
@@ -175,7 +175,7 @@ namespace Compression
 			if (string.IsNullOrEmpty(this.Comment) == false)
 			{
 				byte[] commentData = new byte[(int)EndOfCentralDirectory.c_WCEA];
-				System.Array.Copy(c_F8CA.c_DDK(this.Comment, this.CodePage), 0, commentData, 0, this.Comment.Length);
+				System.Array.Copy(c_F8CA.c_DDK(this.Comment, this.CodePage), 0, commentData, 0, commentData.Length);
 				stream.Write(commentData, 0, (int)EndOfCentralDirectory.c_WCEA);
 
 				position = position + EndOfCentralDirectory.c_WCEA;
