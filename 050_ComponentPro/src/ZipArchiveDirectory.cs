@@ -573,7 +573,8 @@ internal class ZipArchiveDirectory : c_A9CA {
 
     /// <summary>
     /// Writes the zip64 end record at the current position and stores that position in the locator.
-    /// Disk fields are zeroed and both entry counts hold the full count.
+    /// Disk fields take the end record's, or the zip64 values set when those are saturated, and
+    /// both entry counts hold the full count.
     /// </summary>
     internal void WriteZip64End(long directoryStart) {
         Zip64Locator.c_DDEA = ArchiveStream.Position;
@@ -582,8 +583,8 @@ internal class ZipArchiveDirectory : c_A9CA {
         Zip64End.c_FDEA = c_D7CA.c_GDEA - 12;
         Zip64End.c_NZL = 45;
         Zip64End.c_LZL = 45;
-        Zip64End.c_XCEA = 0u;
-        Zip64End.c_NCEA = 0u;
+        Zip64End.c_XCEA = EndRecord.c_XCEA == 65535 ? Zip64End.c_XCEA : EndRecord.c_XCEA;
+        Zip64End.c_NCEA = EndRecord.c_NCEA == 65535 ? Zip64End.c_NCEA : EndRecord.c_NCEA;
         Zip64End.c_TCEA = Entries.c_OE;
         Zip64End.c_UCEA = Entries.c_OE;
         // Taken before the record is written, this equals the directory size.
@@ -662,7 +663,12 @@ internal class ZipArchiveDirectory : c_A9CA {
             }
             ArchiveStream.Position = ArchiveStream.Length;
         } else {
-            ArchiveStream.Position = directoryStart - EndRecord.c_TBEA;
+            long zip64Position = directoryStart;
+            if (ReadZip64Locator(ref zip64Position) && ReadZip64End(ref zip64Position)) {
+                ArchiveStream.Position = zip64Position - Zip64End.c_TBEA;
+            } else {
+                ArchiveStream.Position = directoryStart - EndRecord.c_TBEA;
+            }
         }
         Comment = savedComment;
         // Cuts off everything after the directory start, including the old directory and end
