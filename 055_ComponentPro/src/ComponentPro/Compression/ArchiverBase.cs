@@ -968,7 +968,9 @@ namespace ComponentPro.Compression {
 				throw new ZipException(String.Format("In memory archive can be created only: '{0}'.", m_fileName), ZipExceptionStatus.InvalidOperation);
 			if (fileMode == FileMode.CreateNew && DiskFileSystem.Default.FileExists(m_fileName))
 				throw new ZipException(String.Format("File '{0}' already exists.", m_fileName), ZipExceptionStatus.FileAlreadyExists);
+			string fileName = m_fileName;
 			Close();
+			m_fileName = fileName;
 			m_isStreamCreated = false;
 			m_fileMode = fileMode;
 			m_fileAccess = fileAccess;
@@ -2242,11 +2244,14 @@ namespace ComponentPro.Compression {
 						SaveArchive();
 						foreach (ProgressFileItem directoryItem in directoriesToDelete.Keys) {
 							FileInfoBase directory = directoryItem.SourceFileInfo;
-							if (directory.Exists && directory.GetItems(false, null).Count == 0) {
-								directory.Delete();
-								ProgressFileItem parent = directoryItem.Parent;
-								if (parent != null && parent._length == -2 && ((TransferOptions)parent.TransferStatistics.GlobalTransferInfo.Options).DeleteEmptyDirectories && parent.SourceFileInfo.GetItems(false, null).Count == 0)
-									parent.SourceFileInfo.Delete();
+							try {
+								if (directory.Exists && directory.GetItems(false, null).Count == 0) {
+									directory.Delete();
+									ProgressFileItem parent = directoryItem.Parent;
+									if (parent != null && parent._length == -2 && ((TransferOptions)parent.TransferStatistics.GlobalTransferInfo.Options).DeleteEmptyDirectories && parent.SourceFileInfo.GetItems(false, null).Count == 0)
+										parent.SourceFileInfo.Delete();
+								}
+							} catch {
 							}
 						}
 					}
