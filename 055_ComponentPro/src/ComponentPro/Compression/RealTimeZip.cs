@@ -1320,7 +1320,7 @@ namespace ComponentPro.Compression
                 else
                     cB = sourceStream.Read(writeBuf, 0, bufferSize);
 
-                if (cB == 0)
+                if (cB == 0 && total == 0)
                     break;
 
                 // The block is filled completely, because a short block is what signals the last
