@@ -99,7 +99,7 @@ internal class ZipCentralDirectory
 		}
 		if (Comment != null)
 		{
-			EndOfCentralDirectory.CommentLength = (ushort)Comment.Length;
+			EndOfCentralDirectory.CommentLength = (ushort)ZipUtil.EncodeName(Comment, CodePage).Length;
 		}
 		else
 		{
@@ -108,8 +108,8 @@ internal class ZipCentralDirectory
 		EndOfCentralDirectory.DiskNumber = 0;
 		// The large-archive end record and its locator go before the classic end record, because
 		// readers find the classic record at the end and step back to the locator. Its offset is
-		// taken at this point, before either is written.
-		if (position >= uint.MaxValue)
+		// taken at this point, before either is written. They are needed from 4 GB or 65535 entries.
+		if (position >= uint.MaxValue || Entries.Count >= 65535)
 		{
 			WriteZip64EndOfCentralDirectory(stream, longPos, ref position);
 			WriteZip64Locator(stream, ref position);
@@ -119,10 +119,9 @@ internal class ZipCentralDirectory
 		position += ZipConstants.EndOfCentralDirectorySize;
 		if (!string.IsNullOrEmpty(Comment))
 		{
-			// The buffer size comes from the character count, so the bytes copied equal the
-			// comment's length in characters.
+			// The buffer size is the comment's length in encoded bytes.
 			byte[] array5 = new byte[EndOfCentralDirectory.CommentLength];
-			Array.Copy(ZipUtil.EncodeName(Comment, CodePage), 0, array5, 0, Comment.Length);
+			Array.Copy(ZipUtil.EncodeName(Comment, CodePage), 0, array5, 0, array5.Length);
 			stream.Write(array5, 0, (int)EndOfCentralDirectory.CommentLength);
 			position += EndOfCentralDirectory.CommentLength;
 		}
