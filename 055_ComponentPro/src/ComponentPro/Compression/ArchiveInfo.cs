@@ -582,8 +582,8 @@ namespace ComponentPro.Compression
 			zip64EndOfCdHeader.VersionMadeBy		= 45;
 			zip64EndOfCdHeader.VersionNeededToExtract = 45;
 
-			zip64EndOfCdHeader.DiskNumber		= (uint)0;
-			zip64EndOfCdHeader.StartDiskNumber	= (uint)0;
+			zip64EndOfCdHeader.DiskNumber		= endRecord.DiskNumber == 0xFFFF ? zip64EndOfCdHeader.DiskNumber : endRecord.DiskNumber;
+			zip64EndOfCdHeader.StartDiskNumber	= endRecord.StartDiskNumber == 0xFFFF ? zip64EndOfCdHeader.StartDiskNumber : endRecord.StartDiskNumber;
 			zip64EndOfCdHeader.EntriesOnDisk	= ItemsArray.Count;
 			zip64EndOfCdHeader.EntriesCentralDir = ItemsArray.Count;
 			zip64EndOfCdHeader.CentralDirSize	= this.stream.Position - cdHeaderOffset; 
@@ -724,8 +724,13 @@ namespace ComponentPro.Compression
 			else 
 			{
 				// the archive already has a central directory, overwrite it; 
-				// all entries' info is already in memory
-				stream.Position = pos - endRecord.CentralDirSize;		
+				// all entries' info is already in memory. With Zip64 records the directory ends
+				// where the Zip64 end record starts.
+				long zip64Pos = pos;
+				if (FindZip64Info(ref zip64Pos) && FindZip64EndOfCdHeader(ref zip64Pos))
+					stream.Position = zip64Pos - zip64EndOfCdHeader.CentralDirSize;
+				else
+					stream.Position = pos - endRecord.CentralDirSize;		
 			}
 			
 			zipComment = OldComment; 
@@ -841,7 +846,7 @@ namespace ComponentPro.Compression
 
 			if (zipComment != null) 
 			{
-				endRecord.CommentLength = (ushort)zipComment.Length; 
+				endRecord.CommentLength = (ushort)ZipUtil.EncodeName(zipComment, systemCodePageIdentifier).Length; 
 			}
 			else 
 			{
@@ -874,7 +879,7 @@ namespace ComponentPro.Compression
 			if (!String.IsNullOrEmpty(zipComment))
 			{
 				arr = new byte[endRecord.CommentLength];
-				Array.Copy(ZipUtil.EncodeName(zipComment, systemCodePageIdentifier), 0, arr, 0, zipComment.Length);
+				Array.Copy(ZipUtil.EncodeName(zipComment, systemCodePageIdentifier), 0, arr, 0, arr.Length);
 				stream.Write(arr, 0, endRecord.CommentLength);
 			}			
 		}
