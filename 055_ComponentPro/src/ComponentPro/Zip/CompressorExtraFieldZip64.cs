@@ -124,6 +124,10 @@ namespace ComponentPro.Compression
                 // array cannot grow, so that size must match the bytes written below or the write
                 // throws NotSupportedException.
                 byte[] array = new byte[Length(format)];
+                if (array.Length == 0)
+                {
+                    return array;
+                }
                 MemoryStream output = new MemoryStream(array);
                 BinaryWriter binaryWriter = new BinaryWriter(output);
                 // The order is tag, data size, then data.
@@ -161,7 +165,7 @@ namespace ComponentPro.Compression
                     base.Write(stream, position, format);
                     return;
                 }
-                if (GetZip64DataSize(format) >= 0)
+                if (GetZip64DataSize(format) > 0)
                 {
                     // A non-zero position is an absolute offset to seek to. At 0, only format
                     // ExtraFieldLocation.LocalHeader is written, at the stream's current position and without seeking.
