@@ -602,7 +602,7 @@ namespace ComponentPro.Compression
 				c_di.c_b86205dc();
 				int remaining = (int)inputBuffer.Length-(int)inputBuffer.Position;
                 byte[] bytes = new byte[remaining];
-				Buffer.BlockCopy( input, (int)inputBuffer.Position, bytes, 0, remaining);
+				Buffer.BlockCopy( inputBuffer.GetBuffer(), (int)inputBuffer.Position, bytes, 0, remaining);
                 input = bytes;
 			}
             else input = new byte[0];
