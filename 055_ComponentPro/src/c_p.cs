@@ -20,9 +20,8 @@ internal class c_p
     public void WriteEntry(System.IO.Stream streamToWrite)
     {
         System.IO.MemoryStream newMemoryStream = new System.IO.MemoryStream(System.Text.Encoding.GetEncoding(m_Encoding).GetBytes(_FileName));
-        // The size passed is the name's character count, which equals the encoded bytes only in
-        // single-byte code pages.
-        new TarWriterBase(streamToWrite, m_Encoding).WriteEntry(newMemoryStream, _FileName.Length, Header.FileName, Header.UserId , Header.GroupId, Header.Mode, Header.LastModification, Header.TypeFlag);
+        // The size passed is the name's encoded byte count.
+        new TarWriterBase(streamToWrite, m_Encoding).WriteEntry(newMemoryStream, newMemoryStream.Length, Header.FileName, Header.UserId , Header.GroupId, Header.Mode, Header.LastModification, Header.TypeFlag);
     }
 
     /// <summary>
@@ -30,7 +29,8 @@ internal class c_p
     /// </summary>
     public int GetWriteSize()
     {
-        // E.g. 600 characters give 512 + 512 + 512 = 1536.
-        return 512 + (_FileName.Length / 512) * 512 + ((_FileName.Length % 512 == 0) ? 0 : 512);
+        // E.g. 600 encoded bytes give 512 + 512 + 512 = 1536.
+        int length = System.Text.Encoding.GetEncoding(m_Encoding).GetByteCount(_FileName);
+        return 512 + (length / 512) * 512 + ((length % 512 == 0) ? 0 : 512);
     }
 }
