@@ -321,6 +321,7 @@ namespace ComponentPro.Compression
                 }
                 totalWrittenLen += compressedLen;
             }
+            comp.Dispose();
             if (usingEncryption)
             {
                 WriteBlock(pkzipClassEncryption.GetTrailer(), 0, pkzipClassEncryption.GetTrailerSize(), output);
