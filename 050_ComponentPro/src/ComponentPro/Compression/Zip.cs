@@ -687,9 +687,10 @@ namespace ComponentPro.Compression
 			}
 			long written=0;
 			while(written<total) {
-				// A read that returns 0 before total is reached makes this loop spin without
-				// progress.
-				long read = input.Read(copyBuffer, 0, (int)chunkSize);
+				// A read that returns 0 means the input has ended, so copying stops short of total.
+				long read = input.Read(copyBuffer, 0, (int)Math.Min(chunkSize, total-written));
+				if(read==0)
+					break;
 				written += WriteData(copyBuffer, read, ref stream, ref volumeNumber, requiredSpace);
 			}
 			return written;
@@ -1256,6 +1257,7 @@ namespace ComponentPro.Compression
 				}
 				written+=compressedLength;
 			}
+			compressor.Finish();
 			if(encrypt) {
 				SafeWrite(cipher.GetTrailer(), 0, cipher.GetTrailerSize(), output);
 				written+=cipher.GetTrailerSize();
