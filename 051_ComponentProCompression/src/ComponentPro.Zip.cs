@@ -815,7 +815,9 @@ namespace ComponentPro.Compression
             long written = 0;
             while (written < total)
             {
-                long read = input.Read(copyBuffer, 0, (int)chunkSize);
+                long read = input.Read(copyBuffer, 0, (int)Math.Min(chunkSize, total - written));
+                if (read == 0)
+                    break;
                 written += WriteSpanned(copyBuffer, read, ref output, ref volumeNumber, reserved);
             }
             return written;
@@ -1635,6 +1637,7 @@ namespace ComponentPro.Compression
                 }
                 rawWritten += sizeDone;
             }
+            compressor.Release();
             if (bSecure)
             {
                 WriteSafe(secure.GetAuthenticationData(), 0, secure.GetAuthenticationLength(), outputStream);
