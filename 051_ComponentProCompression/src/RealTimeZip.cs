@@ -2354,6 +2354,10 @@ namespace ComponentPro.Compression
 			if(item != null)
 			{
 				bool written = WriteItem(progressItem, item);
+				if(!written)
+				{
+					_archive.c_RSM.c_YND(item);
+				}
 				if(!written && !_cancelled)
 				{
 					throw new ZipException(string.Format("Error occurs during saving file stream to '{0}' in the archive.", archiveItemName));
@@ -2614,6 +2618,10 @@ namespace ComponentPro.Compression
 		/// <param name="createArchive">true to create a new archive; false to read items from an existing archive.</param>
 		public void Open(System.IO.Stream stream, bool createArchive)
 		{
+			if(stream != null)
+			{
+				_compressedStream = stream;
+			}
 			if(_compressedStream == null)
 			{
 				new ZipException("CompressedStream not specified.", ZipExceptionStatus.InvalidOperation);
@@ -2623,6 +2631,7 @@ namespace ComponentPro.Compression
 			_archive.c_QSM = _comment;
 			_archive.c_TSM = 437;
 			_opened = true;
+			_position = 0;
 			_createMode = createArchive;
 			_currentDirectory = "/";
 		}
