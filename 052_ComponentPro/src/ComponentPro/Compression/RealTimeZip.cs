@@ -375,6 +375,7 @@ namespace ComponentPro.Compression
             archive.SelfFileNameEncoding = DefaultNameEncoding;
 
             opened = true;
+            totalWritten = 0;
             createArchiveMode = createArchive;
 
             // Relative archive paths are resolved against the current directory, which starts at
@@ -1679,7 +1680,7 @@ namespace ComponentPro.Compression
                 totalWritten += dirItem.CompressedSize;
 
                 // If size is too big for 32-bits then need to set the file as Zip64 format.
-                if (dirItem.CompressedSize > UInt32.MaxValue)
+                if (dirItem.CompressedSize > UInt32.MaxValue || dirItem.UncompressedSize > UInt32.MaxValue)
                 {
                     dirItem.IsHugeFile = true;
                     if (huge == Zip64Mode.Disabled)
@@ -3543,6 +3544,10 @@ namespace ComponentPro.Compression
             if (currentDirItem != null)
             {
                 bool compressResult = StoreInArchiveDirectory(currentProgressFileItem, currentDirItem);
+                if (!compressResult)
+                {
+                    archive.Directory.RemoveFile(currentDirItem);
+                }
                 // A failure throws only if it was not caused by a cancel. A cancelled entry
                 // returns normally with the progress item's length.
                 if (!compressResult && !cancel)
