@@ -163,6 +163,11 @@ namespace Pop3Downloader
 					MessageBox.Show("Invalid port, port must be from 1->65535", "Error");
 					return;
 				}
+				catch (OverflowException)
+				{
+					MessageBox.Show("Invalid port, port must be from 1->65535", "Error");
+					return;
+				}
 
 				if (string.IsNullOrEmpty(txtUserName.Text))
 				{
