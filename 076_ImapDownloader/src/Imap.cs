@@ -188,6 +188,11 @@ namespace ImapDownloader
                     MessageBox.Show(@"Invalid port, port must be from 1->65535", @"Error");
                     return;
                 }
+                catch (OverflowException)
+                {
+                    MessageBox.Show(@"Invalid port, port must be from 1->65535", @"Error");
+                    return;
+                }
 
                 if (string.IsNullOrEmpty(txtUserName.Text))
                 {
