@@ -35,7 +35,7 @@ namespace ComponentPro.Net
 			_additionalRecords = new DnsResourceRecordCollection();
 			_answers = new DnsResourceRecordCollection();
 			_authorities = new DnsResourceRecordCollection();
-			_header = new MessageHeader();
+			_header = CreateHeader();
 		}
 
 		/// <summary>
@@ -160,9 +160,8 @@ namespace ComponentPro.Net
 		#region Packet Methods
 
 		/// <summary>
-		/// Built fresh on every call. The packet always has RD set, opcode Query, zero
-		/// answer/authority/additional counts and a new random ID, whatever was set through the
-		/// properties.
+		/// Built once for the message: RD set, opcode Query, zero answer/authority/additional
+		/// counts and a new random ID, which the properties can change before the packet is made.
 		/// </summary>
 		private MessageHeader CreateHeader()
 		{
@@ -194,14 +193,14 @@ namespace ComponentPro.Net
 		}
 
 		/// <summary>
-		/// Each call draws a new ID, so two calls for the same message produce packets with
-		/// different IDs.
+		/// The packet carries the message's own header, so its ID is the one Identifier returns.
 		/// </summary>
 		internal byte[] GetPacket()
 		{
 			using (var mem = new MemoryStream(256))
 			{
-				byte[] headerPacket = CreateHeader().GetPacket();
+				_header.QdCount = (ushort)_questions.Count;
+				byte[] headerPacket = _header.GetPacket();
 				mem.Write(headerPacket, 0, headerPacket.Length);
 				for (int i = 0; i < _questions.Count; i++)
 				{
