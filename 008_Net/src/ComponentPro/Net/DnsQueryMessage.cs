@@ -23,7 +23,7 @@ namespace ComponentPro.Net
             m_AdditionalRecords = new DnsResourceRecordCollection();
             m_Answers = new DnsResourceRecordCollection();
             m_Authorities = new DnsResourceRecordCollection();
-            m_header = new MessageHeader();
+            m_header = CreateHeader();
         }
         
         /// <summary>
@@ -147,7 +147,8 @@ namespace ComponentPro.Net
         {
             using (MemoryStream stream = new MemoryStream(256))
             {
-                byte[] header = CreateHeader().ToBytes();
+                m_header.QDCount = (ushort)m_queries.Count;
+                byte[] header = m_header.ToBytes();
                 stream.Write(header, 0, header.Length);
                 for (int i = 0; i < m_queries.Count; i++)
                     m_queries[i].ToBytes(stream);
