@@ -35,7 +35,7 @@ namespace ComponentPro.Net.Dns
 					hosts.Add(Marshal.PtrToStringAuto(record.NameExchange));
 				current = record.Next;
 			}
-			DnsRecordListFree(results, 0);
+			DnsRecordListFree(results, 1);
 			return (string[])hosts.ToArray(typeof(string));
 		}
 	}
