@@ -75,7 +75,7 @@ namespace ComponentPro.Net
 				currRecordPtr = dnsRecord.pNext;
 			}
 			// The list is freed only after every name has been copied into managed strings.
-			DnsRecordListFree(queryResultsSetPtr, 0);
+			DnsRecordListFree(queryResultsSetPtr, 1);
 			return (string[])addList.ToArray(typeof(string));
 		}
 	}
