@@ -136,6 +136,21 @@ namespace ComponentPro.Dns.Tests
             }
         }
 
+        [Fact]
+        public void QuerySendsTheMessagesOwnIdentifierAndRecursionSetting()
+        {
+            byte[] sent = null;
+            byte[] answer = { 0xC0, 0x0C, 0, 1, 0, 1, 0, 0, 0, 60, 0, 4, 192, 0, 2, 10 };
+            using (FakeDnsServer server = new FakeDnsServer(q => { sent = q; return new[] { FakeDnsServer.Reply(q, answer) }; }))
+            {
+                DnsQueryMessage query = new DnsQueryMessage("www.dns.test", DnsRecordType.A) { RecursionDesired = false };
+                new DnsClient(server.EndPoint).Lookup(query);
+
+                Assert.Equal(query.Identifier, (sent[0] << 8) | sent[1]);
+                Assert.Equal(0, sent[2] & 1);
+            }
+        }
+
         [Theory]
         [InlineData("self-pointer")]
         [InlineData("data-past-end")]
