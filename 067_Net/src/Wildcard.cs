@@ -251,6 +251,8 @@ internal static class Wildcard
 
           patternIndex = backtrackPattern;
           nameIndex = backtrackName++;
+          if (nameIndex > 0 && name[nameIndex - 1] == stop)
+            return false;
           // The backtracked name position lands on the stop character: a single '*' may not pass
           // it unless the pattern also has the separator next.
           if (nameIndex < name.Length && name[nameIndex] == stop) //Stop Support
