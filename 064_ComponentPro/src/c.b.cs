@@ -231,6 +231,10 @@ internal static class WildcardMatcher
 
 				patternIndex = backtrackPattern;
 				textIndex = backtrackText++;
+				if (textIndex > 0 && text[textIndex - 1] == pendingSeparator)
+				{
+					return false;
+				}
 				// When backtracking reaches the separator a single '*' may not cross, matching
 				// restarts from there, but only if the pattern also has that separator at the
 				// star's resume point.
