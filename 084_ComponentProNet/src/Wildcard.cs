@@ -216,6 +216,9 @@ namespace ComponentPro.Net {
                     }
                     y = yr;
                     x = xr++;
+                    if (x > 0 && s[x - 1] == stopChar) {
+                        return false;
+                    }
                     // A single '*' may not swallow a separator. The pattern must also have the
                     // separator at this point, and matching restarts from both positions as a new
                     // anchored segment.
