@@ -201,6 +201,9 @@ internal static class Wildcard
                 
 		        wildcardIndex = starIndex ; 
                 inputIndex = nextInputIndex ++ ;
+                if( inputIndex > 0 && input[ inputIndex - 1 ] == stopChar ) {
+                	return false;
+                }
 
                 // A single '*' may not take a separator: the pattern must hold the same separator
                 // at its resume point, or the match fails.
