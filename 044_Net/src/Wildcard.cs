@@ -181,6 +181,8 @@ internal static class Wildcard {
                     // fail this try and try again as appropriate
                     p = lastglob;
                     x = nexttry++;
+					if (x > 0 && literal[x - 1] == terminalGlob)
+						return false;
 
 					// A single star reached a separator in the literal: the pattern must also have
 					// the separator here, or the match fails.
