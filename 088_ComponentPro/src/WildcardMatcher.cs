@@ -191,6 +191,9 @@ internal static class WildcardMatcher {
                 // fails.
                 patternPos = patternRetry;
                 pathPos = pathRetry++;
+                if (pathPos > 0 && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos - 1], activeSeparators)) {
+                    return false;
+                }
                 if (pathPos < path.Length && ComponentPro.IO.FileSystemPath.IsDirectorySeparator(path[pathPos], activeSeparators)) {
                     if (patternPos >= patternLength || !ComponentPro.IO.FileSystemPath.IsDirectorySeparator(pattern[patternPos], activeSeparators)) {
                         return false;
