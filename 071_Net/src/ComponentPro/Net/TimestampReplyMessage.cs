@@ -123,6 +123,7 @@ namespace ComponentPro.Net
         /// </summary>
         public override byte[] ToByteArray()
         {
+            this.Checksum = 0;
             this.Checksum = ComputeChecksum();
 
             byte[] baseBytes = base.ToByteArray();
