@@ -104,6 +104,7 @@ namespace ComponentPro.Net
 		public override byte[] ToByteArray()
 		{
 			// Must run before base.ToByteArray so the header carries the computed checksum.
+			Checksum = 0;
 			Checksum = this.CalculateChecksum();
 			byte[] header = base.ToByteArray();
 			// 4 common header bytes plus the 4-byte unused field.
