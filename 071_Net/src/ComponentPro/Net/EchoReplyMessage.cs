@@ -99,6 +99,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		public override byte[] ToByteArray()
 		{
+			Checksum = 0;
 			Checksum = CalculateChecksum();
 			byte[] header = base.ToByteArray();
 			int length = ( header.Length + 4 );
