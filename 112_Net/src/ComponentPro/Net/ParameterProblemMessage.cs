@@ -72,6 +72,7 @@ namespace ComponentPro.Net {
 		}
 
 		public override byte[] ToByteArray() {
+			Checksum = 0;
 			Checksum = ComputeChecksum();
 
 			var bytes = base.ToByteArray();
