@@ -66,6 +66,7 @@ namespace ComponentPro.Net {
 		}
 
 		public override Byte[] ToByteArray() {
+			Checksum = 0;
 			Checksum = ComputeChecksum();
 			
 			var bytes = base.ToByteArray();
