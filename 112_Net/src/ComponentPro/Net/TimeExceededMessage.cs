@@ -58,6 +58,7 @@ namespace ComponentPro.Net {
 		}
 
 		public override Byte[] ToByteArray() {
+			Checksum = 0;
 			Checksum = ComputeChecksum();
 			
 			var bytes = base.ToByteArray();
