@@ -57,8 +57,7 @@ namespace ComponentPro.Net {
 		}
 		
 		public override Byte[] ToByteArray() {
-			// Checksum is already set at this point, so the new value also counts the old one
-			// unless it was zero.
+			Checksum = 0;
 			Checksum = ComputeChecksum();
 			
 			var bytes = base.ToByteArray();
