@@ -62,11 +62,10 @@ namespace ComponentPro.Net {
 		}
 		
 		/// <summary>
-		/// Leaves out the stored Checksum, so this gives the value to send rather than a zero
-		/// check.
+		/// Includes the stored Checksum, so an intact received message checks as zero.
 		/// </summary>
 		Int32 ComputeChecksum() {
-			var sum = MessageType << 8 | Code;
+			var sum = (MessageType << 8 | Code) + Checksum;
 			sum += identifier;
 			sum += sequence_number;
 			sum += SumWords(data);
@@ -114,14 +113,13 @@ namespace ComponentPro.Net {
 			index += count;
 			count = 0;
 			
-			// Since the stored checksum is not added, this passes only when the fields sum to
-			// 0xFFFF before the complement.
 			if (ComputeChecksum() != 0) {
 				throw new IcmpException(IcmpExceptionStatus.EchoMessageChecksumIsInvalid);
 			}
 		}
 
 		public override Byte[] ToByteArray() {
+			Checksum = 0;
 			Checksum = ComputeChecksum();
 			
 			var bytes = base.ToByteArray();
