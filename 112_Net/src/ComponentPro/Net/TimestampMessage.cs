@@ -62,11 +62,11 @@ namespace ComponentPro.Net {
 
 
 			using ( var reader = new BinaryReader ( new MemoryStream ( bytes, index, count ) ) ) {
-				Identifier = reader.ReadUInt16 ();
-				SequenceNumber = reader.ReadUInt16 ();
-				OriginateTimestamp = reader.ReadInt32 ();
-				ReceiveTimestamp = reader.ReadInt32 ();
-				TransmitTimestamp = reader.ReadInt32 ();
+				Identifier = BinaryHelper.ReadUInt16 ( reader );
+				SequenceNumber = BinaryHelper.ReadUInt16 ( reader );
+				OriginateTimestamp = BinaryHelper.ReadUInt32 ( reader );
+				ReceiveTimestamp = BinaryHelper.ReadUInt32 ( reader );
+				TransmitTimestamp = BinaryHelper.ReadUInt32 ( reader );
 			}
 
 			// Consumes the rest of the range, even bytes beyond the 16 that were read.
@@ -82,7 +82,8 @@ namespace ComponentPro.Net {
 
 		public override byte[] ToByteArray () {
 			// Computed before the base header is serialized, so that the header carries the new
-			// checksum. The sum still includes the old Checksum value.
+			// checksum.
+			Checksum = 0;
 			Checksum = GetChecksum ();
 
 			var bb = base.ToByteArray ();
@@ -93,11 +94,11 @@ namespace ComponentPro.Net {
 			using ( var writer = new BinaryWriter ( new MemoryStream ( bytes ) ) ) {
 				writer.Write ( bb );
 				// Only the low 16 bits are written, matching the two-byte read on parsing.
-				writer.Write ( (ushort) Identifier );
-				writer.Write ( (ushort) SequenceNumber );
-				writer.Write ( OriginateTimestamp );
-				writer.Write ( ReceiveTimestamp );
-				writer.Write ( TransmitTimestamp );
+				BinaryHelper.WriteUInt16 ( writer, Identifier );
+				BinaryHelper.WriteUInt16 ( writer, SequenceNumber );
+				BinaryHelper.WriteUInt32 ( writer, OriginateTimestamp );
+				BinaryHelper.WriteUInt32 ( writer, ReceiveTimestamp );
+				BinaryHelper.WriteUInt32 ( writer, TransmitTimestamp );
 			}
 
 			return bytes;
