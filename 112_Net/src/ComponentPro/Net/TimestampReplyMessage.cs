@@ -59,11 +59,11 @@ namespace ComponentPro.Net {
 			// Reads Identifier and SequenceNumber as unsigned 16-bit values, so they fall between
 			// 0 and 65535.
 			using ( var reader = new BinaryReader ( new MemoryStream ( bytes, index, count ) ) ) {
-				Identifier = reader.ReadUInt16 ();
-				SequenceNumber = reader.ReadUInt16 ();
-				OriginateTimestamp = reader.ReadInt32 ();
-				ReceiveTimestamp = reader.ReadInt32 ();
-				TransmitTimestamp = reader.ReadInt32 ();
+				Identifier = BinaryHelper.ReadUInt16 ( reader );
+				SequenceNumber = BinaryHelper.ReadUInt16 ( reader );
+				OriginateTimestamp = BinaryHelper.ReadUInt32 ( reader );
+				ReceiveTimestamp = BinaryHelper.ReadUInt32 ( reader );
+				TransmitTimestamp = BinaryHelper.ReadUInt32 ( reader );
 			}
 
 			// Consumes the whole remaining range, so nothing after this message is parsed from the
@@ -80,6 +80,7 @@ namespace ComponentPro.Net {
 
 		public override byte[] ToByteArray () {
 			// Set before base.ToByteArray, so that the serialized header includes it.
+			Checksum = 0;
 			Checksum = GetChecksum ();
 
 			var bb = base.ToByteArray ();
@@ -89,11 +90,11 @@ namespace ComponentPro.Net {
 
 			using ( var writer = new BinaryWriter ( new MemoryStream ( bytes ) ) ) {
 				writer.Write ( bb );
-				writer.Write ( (ushort) Identifier );
-				writer.Write ( (ushort) SequenceNumber );
-				writer.Write ( OriginateTimestamp );
-				writer.Write ( ReceiveTimestamp );
-				writer.Write ( TransmitTimestamp );
+				BinaryHelper.WriteUInt16 ( writer, Identifier );
+				BinaryHelper.WriteUInt16 ( writer, SequenceNumber );
+				BinaryHelper.WriteUInt32 ( writer, OriginateTimestamp );
+				BinaryHelper.WriteUInt32 ( writer, ReceiveTimestamp );
+				BinaryHelper.WriteUInt32 ( writer, TransmitTimestamp );
 			}
 
 			return bytes;
