@@ -273,10 +273,17 @@ namespace ComponentPro.Net
       catch (FormatException)
       {
       }
-      // Anything that is not a literal address is resolved through DNS, and only the first
-      // returned address is used. If DNS returns IPv6 first, the check above throws.
+      // Anything that is not a literal address is resolved through DNS, and its first IPv4
+      // address is used. With none, no range matches, so the unknown country is used.
       IPHostEntry hostEntry = Dns.GetHostEntry(address);
-      return LookupByHostAddress(hostEntry.AddressList[0]);
+      foreach (IPAddress ip in hostEntry.AddressList)
+      {
+        if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+        {
+          return LookupByHostAddress(ip);
+        }
+      }
+      return LookupByHostAddress(-1L);
     }
 
     // ******************************************************************
