@@ -252,11 +252,17 @@ namespace ComponentPro.Net
             }
             catch (FormatException)
             {
-                // Input that is not an IP literal is treated as a host name. Only the first
-                // resolved address is used, and if that one is IPv6 the IPAddress overload throws
-                // ArgumentException.
+                // Input that is not an IP literal is treated as a host name. Its first IPv4
+                // address is used; with none, no range matches, so the unknown country is used.
                 IPHostEntry ipE = Dns.GetHostEntry(address);
-                return this.LookupByHostAddress(ipE.AddressList[0]);              
+                foreach (IPAddress ip in ipE.AddressList)
+                {
+                    if (ip.AddressFamily == AddressFamily.InterNetwork)
+                    {
+                        return this.LookupByHostAddress(ip);
+                    }
+                }
+                return this.LookupByHostAddress(-1L);              
             }
         }
 
