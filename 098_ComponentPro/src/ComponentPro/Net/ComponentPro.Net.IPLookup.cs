@@ -330,10 +330,17 @@ namespace ComponentPro.Net
             }
             catch (FormatException)
             {
-                // This is a blocking DNS query, and its exceptions reach the caller. Only the
-                // first returned address is used, so an IPv6 first entry throws ArgumentException.
+                // This is a blocking DNS query, and its exceptions reach the caller. The first
+                // IPv4 address is used; with none, no range matches, so the unknown country is used.
                 IPHostEntry entry = Dns.GetHostEntry(address);
-                return this.LookupByHostAddress(entry.AddressList[0]);
+                foreach (IPAddress ip in entry.AddressList)
+                {
+                    if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                    {
+                        return this.LookupByHostAddress(ip);
+                    }
+                }
+                return this.LookupByHostAddress(-1L);
             }
         }
 
