@@ -205,7 +205,7 @@ namespace ComponentPro.Net
             {
                 // It's not an IP address. It's maybe a host name.
                 var entry = Dns.GetHostEntry(address);
-                IPAddress hostAddress = entry.AddressList[0];
+                IPAddress hostAddress = null;
                 foreach (IPAddress candidate in entry.AddressList)
                 {
                     if (candidate.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
@@ -214,7 +214,7 @@ namespace ComponentPro.Net
                         break;
                     }
                 }
-                return this.LookupByHostAddress(hostAddress);
+                return hostAddress != null ? this.LookupByHostAddress(hostAddress) : this.LookupByHostAddress(-1L);
             }
         }
 
