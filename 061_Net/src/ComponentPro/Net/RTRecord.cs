@@ -32,9 +32,9 @@ namespace ComponentPro.Net
 			// Preference is a 16 bit field that precedes the host. Swapping these two reads would
 			// misparse both.
 			preference = DnsDataHelper.ReadUInt16( message, ref index, ref dataLength );
-			// The host is read with ReadCharacterString, which does not update dataLength. Restoring both
+			// The intermediate host is a domain name, read like the other record names. Restoring both
 			// values below keeps the caller's count correct.
-			intermediateHost = DnsDataHelper.ReadCharacterString( message, ref index );
+			intermediateHost = DnsDataHelper.ReadDomainName( message, ref index, ref dataLength );
 			
 			index = localIndex;
 			dataLength = localDataLength;
