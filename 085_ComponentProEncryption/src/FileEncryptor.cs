@@ -369,10 +369,9 @@ namespace ComponentPro.Encryption
                 stream.Write(passwordDeriveBytes.Salt, 0, passwordDeriveBytes.Salt.Length);
             else if (mode == FileEncryptionAlgorithmMode.Decrypt)
             {
-                // Reads the salt once without retrying. A short read, including one from a stream
-                // that returns fewer bytes than are available, is treated as a bad header.
+                // Reads until the whole salt is in; only a stream that ends first is a bad header.
                 byte[] buffer = new byte[PasswordDeriveBytes.SaltLength];
-                int bytesRead = stream.Read(buffer, 0, PasswordDeriveBytes.SaltLength);
+                int bytesRead = StreamHelper.ReadStream(stream, buffer, 0, PasswordDeriveBytes.SaltLength);
 
                 if (bytesRead != PasswordDeriveBytes.SaltLength)
                 {
