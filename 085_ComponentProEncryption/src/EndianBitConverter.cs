@@ -18,7 +18,7 @@ namespace ComponentPro.Encryption
 
 		public int ReadInt32(Stream stream)
 		{
-			if (stream.Read(buffer, 0, intSize) != intSize)
+			if (StreamHelper.ReadStream(stream, buffer, 0, intSize) != intSize)
 				throw new InvalidOperationException
 					("The header is corrupt.");
 
@@ -30,9 +30,7 @@ namespace ComponentPro.Encryption
 
 		public long ReadLong64(Stream stream)
 		{
-			// A single read that returns fewer than 8 bytes is treated as corruption, with no
-			// retry.
-			if (stream.Read(buffer, 0, longSize)
+			if (StreamHelper.ReadStream(stream, buffer, 0, longSize)
 				!= longSize)
 				throw new InvalidOperationException
 					("The header is corrupt.");
