@@ -198,14 +198,15 @@ namespace ComponentPro.Collections.EmailValidator {
 				return items [index];
 			}
 			set {
-				// The old key leaves the lookup and the new one enters it. Nulls are skipped
+				// The new key enters the lookup first, so a string present at another index
+				// throws before the list changes; then the old key leaves it. Nulls are skipped
 				// because dictionary keys cannot be null.
 				string previous = items [index];
+				if (value != null && value != previous)
+					lookup.Add (value, true);
 				items [index] = value;
-				if (previous != null)
+				if (previous != null && previous != value)
 					lookup.Remove (previous);
-				if (value != null)
-					lookup [value] = true;
 			}
 		}
 
