@@ -52,7 +52,7 @@ namespace ComponentPro.Net
                                 {
                                     try
                                     {
-                                        _message = _message.Substring(i + 1);
+                                        _message = i < _message.Length ? _message.Substring(i + 1) : string.Empty;
                                     }
                                     catch (FormatException) { }
                                 }
@@ -64,8 +64,8 @@ namespace ComponentPro.Net
         }
 
         /// <summary>
-        /// Expects at least four characters: three digits, a separator, then the text. A reply of
-        /// exactly four characters leaves an empty message.
+        /// Expects three digits, then a separator and the text; a bare code leaves an empty
+        /// message.
         /// </summary>
         internal void Parse(string response)
         {
@@ -74,7 +74,7 @@ namespace ComponentPro.Net
             try
             {
                 _code = Int32.Parse(temp, NumberStyles.Integer, CultureInfo.InvariantCulture);
-                _message = response.Substring(4).Trim();
+                _message = response.Length > 4 ? response.Substring(4).Trim() : string.Empty;
                 _raw = response;
 
                 StripEnhancedStatusCode();
