@@ -81,15 +81,14 @@ namespace ComponentPro.Net {
         /// <param name="response">   The response.</param>
         /// <exception cref="EmailValidatorException"></exception>
         internal void Parse(string response) {
-            // The reply must start with three digits. Strings shorter than four characters throw
-            // ArgumentOutOfRangeException, not the typed exception.
+            // The reply must start with three digits; the text after them may be missing.
             var rNumber = response.Substring(0, 3);
 
             try {
                 this._number = int.Parse(rNumber, CultureInfo.InvariantCulture);
                 // Skips the separator after the code, which may be a space or '-' on continuation
                 // lines.
-                _message = response.Substring(4).Trim();
+                _message = response.Length > 4 ? response.Substring(4).Trim() : String.Empty;
                 _raw = response;
                 ReparceResponceMessage();
             } catch (FormatException ex) {
