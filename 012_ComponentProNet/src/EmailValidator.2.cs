@@ -376,12 +376,11 @@ namespace ComponentPro.Net {
         }
 
         internal void Parse(string response) {
-            // The reply needs at least 4 characters (3 code digits and a separator), or Substring
-            // throws an ArgumentOutOfRangeException rather than the FormatException handled below.
+            // The reply needs 3 code digits; the separator and text after them may be missing.
             string code     = response.Substring(0, 3);
             try {
                 _code       = int.Parse(code, CultureInfo.InvariantCulture);
-                _message    = response.Substring(4).Trim();
+                _message    = response.Length > 4 ? response.Substring(4).Trim() : string.Empty;
                 _response   = response;
                 StripEnhancedStatusCode();
             } catch (FormatException ex) {
