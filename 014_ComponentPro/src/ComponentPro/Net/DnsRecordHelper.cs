@@ -47,8 +47,7 @@ namespace ComponentPro.Net {
 
 		/// <summary>
 		/// Peeks at the type with a scratch cursor so the record's constructor starts again at the
-		/// name. Types other than MX return null with the cursor left unmoved, so the caller must
-		/// skip them some other way.
+		/// name. Types other than MX are read past and return null.
 		/// </summary>
 		internal static c_DF CreateRecord (byte[] buffer, ref int index, ref int count)
 		{
@@ -66,6 +65,11 @@ namespace ComponentPro.Net {
 				return new MailExchangeRecord (buffer, ref index, ref count);
 
 			default:
+				string name = null;
+				DnsClass recordClass = DnsClass.Internet;
+				int ttl = 0;
+				byte[] rawData = null;
+				ReadRecord (buffer, ref index, ref count, ref name, ref type, ref recordClass, ref ttl, ref rawData);
 				return null;
 			}
 		}
