@@ -49,9 +49,12 @@ internal static class DnsNameReader
 		bool pointer;
 		string label;
 		StringBuilder sb = new StringBuilder();
+		int nameStart = offset;
 		do
 		{
 			pointer = (data[offset] & 0xc0) != 0;
+			if (pointer && (((data[offset] & 0x3f) << 8) | data[offset + 1]) >= nameStart)
+				throw new InvalidDataException("DNS name pointer does not refer to an earlier position.");
 			if (pointer)
 				label = ReadPointerName(data, ref offset, ref length);
 			else
