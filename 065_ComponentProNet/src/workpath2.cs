@@ -699,6 +699,12 @@ namespace ComponentPro.Net {
             return this._list.GetEnumerator();
         }
 
+        IEnumerator<DnsRecordBase> IEnumerable<DnsRecordBase>.GetEnumerator()
+        {
+            foreach (object item in this._list)
+                yield return (DnsRecordBase)item;
+        }
+
         [SecurityCritical]
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
