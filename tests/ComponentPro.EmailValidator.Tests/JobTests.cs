@@ -228,6 +228,30 @@ namespace ComponentPro.EmailValidator.Tests
             Assert.Empty(validator.GetMailExchangeRecords("www.dns.test"));
         }
 
+        [Fact]
+        public void FindsTheMailExchangerAfterACnameInTheAnswer()
+        {
+            using (UdpClient dns = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                Task.Run(() =>
+                {
+                    IPEndPoint client = new IPEndPoint(IPAddress.Any, 0);
+                    List<byte> reply = new List<byte>(dns.Receive(ref client));
+                    reply[2] |= 0x80;
+                    reply[7] = 2;
+                    reply.AddRange(new byte[] { 0xC0, 0x0C, 0, 5, 0, 1, 0, 0, 0, 60, 0, 4, 1, 109, 0xC0, 0x0C });
+                    reply.AddRange(new byte[] { 0xC0, 0x0C, 0, 15, 0, 1, 0, 0, 0, 60, 0, 13, 0, 10, 3, 49, 50, 55, 1, 48, 1, 48, 1, 49, 0 });
+                    dns.Send(reply.ToArray(), reply.Count, client);
+                });
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.MailExchangeRecords);
+                validator.UseMailExchangeRecordCache = false;
+                validator.DnsServers.Clear();
+                validator.DnsServers.Add("127.0.0.1:" + ((IPEndPoint)dns.Client.LocalEndPoint).Port);
+
+                Assert.Equal("127.0.0.1", Assert.Single(validator.GetMailExchangeRecords("alias.zz")).ExchangeName);
+            }
+        }
+
         [Theory]
         [InlineData(ProxyType.Socks5, SocksPort, null, null)]
         [InlineData(ProxyType.Socks4, SocksPort, null, null)]

@@ -71,6 +71,8 @@ namespace ComponentPro.EmailValidator.Tests
 
         [Theory]
         [InlineData("250 2.1.5 OK", true)]
+        [InlineData("250", true)]
+        [InlineData("250 2.1.0", true)]
         [InlineData("354 End data with <CR><LF>.<CR><LF>", true)]
         [InlineData("550 5.1.1 <nobody@ev.zz>: Recipient address rejected", false)]
         [InlineData("452 4.2.2 Mailbox full", false)]

@@ -109,6 +109,26 @@ namespace ComponentPro.FileSync.Tests
         }
 
         [Fact]
+        public void DatesAreComparedInTheChosenTimeResolution()
+        {
+            using (Folders f = new Folders())
+            {
+                f.Write("a.txt", "first", T0);
+                f.Write("b.txt", "other", T0.AddSeconds(30));
+                FileInfoBase[] files = { f.File_("a.txt"), f.File_("b.txt") };
+                Synchronizer synchronizer = new Synchronizer();
+                SyncConflictReason[] reasons = null;
+                synchronizer.Conflict += (sender, e) => reasons = (SyncConflictReason[])e.ConflictReasons.Clone();
+                SyncOptions options = new SyncOptions();
+                options.TimeResolution = TimeResolution.Minutes;
+
+                synchronizer.Synchronize(options, 0, f.Folder("meta"), files, null, null, null);
+
+                Assert.Equal(SyncConflictReason.SameDateAsMasterDifferentData, reasons[1]);
+            }
+        }
+
+        [Fact]
         public void AMissingMasterDeletesTheCopiesOnlyWhenDeletionsAreAllowedAndOtherwiseSkips()
         {
             using (Folders f = new Folders())

@@ -86,5 +86,19 @@ namespace ComponentPro.TraceRoute.Tests
             index = 0; count = 19;
             Assert.Equal(IcmpExceptionStatus.MessageIsTooSmallForIpHeader, Assert.Throws<IcmpException>(() => IcmpMessage.Create(datagram, ref index, ref count)).Status);
         }
+
+        [Fact]
+        public void AnEchoRequestSentTwiceIsReadBack()
+        {
+            EchoMessage request = new EchoMessage(new byte[] { 1, 2, 3 });
+            request.ToByteArray();
+            byte[] icmp = request.ToByteArray();
+            byte[] datagram = new byte[20 + icmp.Length];
+            datagram[0] = 0x45;
+            icmp.CopyTo(datagram, 20);
+
+            int index = 0, count = datagram.Length;
+            Assert.Equal(request.Identifier, Assert.IsType<EchoMessage>(IcmpMessage.Create(datagram, ref index, ref count)).Identifier);
+        }
     }
 }
