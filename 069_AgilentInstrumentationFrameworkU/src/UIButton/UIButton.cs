@@ -1141,6 +1141,14 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
                                             resultString = resultString + tempStr;
                                             tempStr = "";
                                         }
+                                        else if (tempStr.Length == 1 || tempStr[tempStr.Length - 2] == '\n')
+                                        {
+                                            // A single character wider than the area stays on its own line.
+                                            if (i == chArr.Length - 1)
+                                                resultString = resultString + tempStr;
+                                            else
+                                                tempStr = tempStr + "\n";
+                                        }
                                         else
                                         {
                                             tempStr = tempStr.Remove((tempStr.Length - 1), 1);
