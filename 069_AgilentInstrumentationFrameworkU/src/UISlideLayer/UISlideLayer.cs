@@ -2017,6 +2017,15 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
 
                                                     line = "";
                                                 }
+                                                else if (line.Length == 1 || line[line.Length - 2] == '\n')
+                                                {
+                                                    // A single character wider than the text box stays
+                                                    // on its own line.
+                                                    if (i == chars.Length - 1)
+                                                        Text += line;
+                                                    else
+                                                        line = line + '\n';
+                                                }
                                                 else
                                                 {
                                                     // With no space to break at, the character that
