@@ -315,7 +315,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIAnimation
                 }
                 if (CXML.GetAttributeData(node, "text.size") != "")
                 {
-                    fontsize = float.Parse(CXML.GetAttributeData(node, "text.size"));
+                    fontsize = float.Parse(CXML.GetAttributeData(node, "text.size"), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (CXML.GetAttributeData(node, "text.textboxsize") != "")
                 {
@@ -443,7 +443,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIAnimation
                             }
                             if (CXML.GetAttributeData(node, "frames.frame" + i + ".text.size") != "")
                             {
-                                fontsize = float.Parse(CXML.GetAttributeData(node, "frames.frame" + i + ".text.size"));
+                                fontsize = float.Parse(CXML.GetAttributeData(node, "frames.frame" + i + ".text.size"), System.Globalization.CultureInfo.InvariantCulture);
                             }
                             if (CXML.GetAttributeData(node, "frames.frame" + i + ".text.textboxsize") != "")
                             {
