@@ -166,7 +166,7 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
                     // Fontsize
                     if (CXML.GetAttributeData(node, "text.text" + i + ".fontsize") != "")
                     {
-                        fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".fontsize"));
+                        fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".fontsize"), System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     // FontStyle
