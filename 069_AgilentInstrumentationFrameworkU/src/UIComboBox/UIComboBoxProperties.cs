@@ -220,7 +220,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIComboBox
                     //Font size
                     if (CXML.GetAttributeData(node, "text.text" + i + ".size") != "")
                     {
-                        fontsize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"));
+                        fontsize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"), CultureInfo.InvariantCulture);
                     }
 
                     //Font style
@@ -410,7 +410,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIComboBox
                     //Combo Font Size
                     if (CXML.GetAttributeData(node, "combobox.fontsize") != "")
                     {
-                        fontsize = float.Parse(CXML.GetAttributeData(node, "combobox.fontsize"));
+                        fontsize = float.Parse(CXML.GetAttributeData(node, "combobox.fontsize"), CultureInfo.InvariantCulture);
                     }
 
                     //Combo Font Style
@@ -591,7 +591,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIComboBox
                             //Font size
                             if (CXML.GetAttributeData(node, "combolist.label" + i + ".size") != "")
                             {
-                                fontsize = float.Parse(CXML.GetAttributeData(node, "combolist.label" + i + ".size"));
+                                fontsize = float.Parse(CXML.GetAttributeData(node, "combolist.label" + i + ".size"), CultureInfo.InvariantCulture);
                             }
 
                             if (i == 1)
