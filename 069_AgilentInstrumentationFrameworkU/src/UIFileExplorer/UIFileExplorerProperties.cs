@@ -315,9 +315,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
 
                 if (CXML.GetAttributeData(node, "list.text.size") != "")
                 {
-                    // float.Parse uses the current culture, so the decimal separator follows the
-                    // machine's settings.
-                    this._fontSize = float.Parse(CXML.GetAttributeData(node, "list.text.size"));
+                    // The size is read with the invariant culture, so the decimal separator is a
+                    // point whatever the machine's settings.
+                    this._fontSize = float.Parse(CXML.GetAttributeData(node, "list.text.size"), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
