@@ -575,7 +575,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
 
                         if (CXML.GetAttributeData(node, "text.text" + i + ".size") != "")
                         {
-                            fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"));
+                            fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         if (CXML.GetAttributeData(node, "text.text" + i + ".textboxsize") != "")
