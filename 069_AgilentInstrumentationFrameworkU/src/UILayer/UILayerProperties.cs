@@ -390,7 +390,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                             }
                             if (CXML.GetAttributeData(node, "text.text" + i + ".size") != "")
                             {
-                                fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"));
+                                fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"), CultureInfo.InvariantCulture);
                             }
 
                             if (CXML.GetAttributeData(node, "text.text" + i + ".textboxsize") != "")
