@@ -148,7 +148,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIRadioButton
                     }
                     if (CXML.GetAttributeData(node, "text.text" + i + ".fontsize") != "")
                     {
-                        fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".fontsize"));
+                        fontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".fontsize"), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     if (CXML.GetAttributeData(node, "text.text" + i + ".fontstyle") != "")
                     {
