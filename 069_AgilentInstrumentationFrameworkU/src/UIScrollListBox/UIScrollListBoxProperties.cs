@@ -593,9 +593,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                     //FONTSIZE
                     if (CXML.GetAttributeData(node, "text.text" + i + ".size") != "")
                     { 
-                        // float.Parse uses the current culture, so the decimal separator follows
-                        // the device settings.
-                        fontsize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"));
+                        // The size is read with the invariant culture, so the decimal separator is
+                        // a point whatever the device settings.
+                        fontsize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     //Label Type (Main, sub1, sub2)
                     if (CXML.GetAttributeData(node, "text.text" + i + ".type") != "")
@@ -821,7 +821,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                                 //FONTSIZE
                                 if (CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size") != "")
                                 {
-                                    fontsize = float.Parse(CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size"));
+                                    fontsize = float.Parse(CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                                 }
                             }
                         }
