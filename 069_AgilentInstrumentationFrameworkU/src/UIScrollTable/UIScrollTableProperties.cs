@@ -278,7 +278,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollTable
 
                 if (CXML.GetAttributeData(node, "header.text.size") != "")
                 {
-                    _size = float.Parse(CXML.GetAttributeData(node, "header.text.size"));
+                    _size = float.Parse(CXML.GetAttributeData(node, "header.text.size"), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // _font starts with the base font's name, so this condition is true whenever that
@@ -354,7 +354,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollTable
 
                 if (CXML.GetAttributeData(node, "item.text.size") != "")
                 {
-                    _size = float.Parse(CXML.GetAttributeData(node, "item.text.size"));
+                    _size = float.Parse(CXML.GetAttributeData(node, "item.text.size"), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // Same fallbacks as the header font: Tahoma, 10 points, Regular.
