@@ -423,7 +423,7 @@ namespace Agilent.Instrumentation.Framework.UI.UISlideLayer
                         }
                         if (CXML.GetAttributeData(node, "text.text" + i + ".size") != "")
                         {
-                            _fFontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"));
+                            _fFontSize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         if (CXML.GetAttributeData(node, "text.text" + i + ".textboxsize") != "")
