@@ -181,7 +181,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
 
                 if (CXML.GetAttributeData(node, "text.text1.fontsize") != "")
                 {
-                    FontSize = float.Parse(CXML.GetAttributeData(node, "text.text1.fontsize"));
+                    FontSize = float.Parse(CXML.GetAttributeData(node, "text.text1.fontsize"), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 if (CXML.GetAttributeData(node, "text.text1.fontstyle") != "")
@@ -345,7 +345,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITextBox
 
                 if (CXML.GetAttributeData(node, "textbox.inputbox.fontsize") != "")
                 {
-                    FontSize = float.Parse(CXML.GetAttributeData(node, "textbox.inputbox.fontsize"));
+                    FontSize = float.Parse(CXML.GetAttributeData(node, "textbox.inputbox.fontsize"), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 if (CXML.GetAttributeData(node, "textbox.inputbox.fontstyle") != "")
