@@ -351,7 +351,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
                     // The font name is stored in lower case.
                     if (CXML.GetAttributeData(node, "style.segment.text.font") != "") t_fontName = CXML.GetAttributeData(node, "style.segment.text.font").ToLower();
                     if (CXML.GetAttributeData(node, "style.segment.text.fontstyle") != "") t_fontStyle = CXML.GetAttributeData(node, "style.segment.text.fontstyle");
-                    if (CXML.GetAttributeData(node, "style.segment.text.size") != "") t_fontSize = float.Parse(CXML.GetAttributeData(node, "style.segment.text.size"));
+                    if (CXML.GetAttributeData(node, "style.segment.text.size") != "") t_fontSize = float.Parse(CXML.GetAttributeData(node, "style.segment.text.size"), System.Globalization.CultureInfo.InvariantCulture);
 
 
                     // A font is built only if at least one of name, size or style is given. Each
