@@ -207,7 +207,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                 }
                 if (CXML.GetAttributeData(node, "text.text1.fontsize") != "")
                 {
-                    fFontSize = float.Parse(CXML.GetAttributeData(node, "text.text1.fontsize"));
+                    fFontSize = float.Parse(CXML.GetAttributeData(node, "text.text1.fontsize"), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (CXML.GetAttributeData(node, "text.text1.fontstyle") != "")
                 {
@@ -354,7 +354,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                 }
                 if (CXML.GetAttributeData(node, "textbox.inputbox.fontsize") != "")
                 {
-                    fFontSize = float.Parse(CXML.GetAttributeData(node, "textbox.inputbox.fontsize"));
+                    fFontSize = float.Parse(CXML.GetAttributeData(node, "textbox.inputbox.fontsize"), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (CXML.GetAttributeData(node, "textbox.inputbox.fontstyle") != "")
                 {
