@@ -1903,7 +1903,9 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
                         // A copy of the rendered bitmap is kept as BackgroundImage. Refresh
                         // disposes it unless layout is suspended, and while it is suspended the
                         // last rendering is kept.
+                        Image oldBackground = this.BackgroundImage;
                         this.BackgroundImage = new Bitmap(gxZBuffer.Bitmap);
+                        if (oldBackground != null) oldBackground.Dispose();
                     }
                 }
                 catch (OutOfMemoryException)
