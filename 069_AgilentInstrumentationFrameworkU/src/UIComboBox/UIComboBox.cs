@@ -1133,7 +1133,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIComboBox
                         DrawImage(buffer, e.Graphics, GetOnContainerPoint(this));
                         // Draw the bitmap as the control's background
                         // Use this backup buffer as the background for this control
+                        Image oldBackground = BackgroundImage;
                         BackgroundImage = new Bitmap(buffer);
+                        if (oldBackground != null) oldBackground.Dispose();
                     }
                     catch (OutOfMemoryException ex)
                     {
