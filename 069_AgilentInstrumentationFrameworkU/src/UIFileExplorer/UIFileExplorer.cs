@@ -654,7 +654,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
 
                         DrawImage(bmpTemp, e.Graphics, this.PointToScreen(new Point(0, 0)));
                         // A copy is kept because bmpTemp is disposed when the using block ends.
+                        Image oldBackground = this.BackgroundImage;
                         this.BackgroundImage = new Bitmap(bmpTemp);
+                        if (oldBackground != null) oldBackground.Dispose();
                     }
                 }
             }
