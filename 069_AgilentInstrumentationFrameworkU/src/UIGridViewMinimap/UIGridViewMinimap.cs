@@ -292,6 +292,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
                 this.DrawImage(bitmapBuffer, e.Graphics, GetOnContainerPoint(this));
 
                 // Cache the drawn image
+                Image oldBackground = this.BackgroundImage;
                 try
                 {
                     this.BackgroundImage = new Bitmap(bitmapBuffer);
@@ -301,6 +302,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
                     System.GC.WaitForPendingFinalizers();
                     this.BackgroundImage = new Bitmap(bitmapBuffer);
                 }
+                if (oldBackground != null) oldBackground.Dispose();
 
                 graphics.Dispose();
                 bitmapBuffer.Dispose();
