@@ -1857,7 +1857,9 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                     // Refresh disposes that copy and sets it to null, so the next paint rebuilds
                     // from scratch unless UISuspendLayout is set.
                     base.DrawImage(gxDestination.Bitmap, e.Graphics, PointToScreen(new Point(0, 0)));
+                    Image oldBackground = BackgroundImage;
                     BackgroundImage = new Bitmap(gxDestination.Bitmap);
+                    if (oldBackground != null) oldBackground.Dispose();
                 }
             }
             catch (OutOfMemoryException)
