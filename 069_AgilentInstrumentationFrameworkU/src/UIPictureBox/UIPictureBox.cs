@@ -210,7 +210,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIPictureBox
 					DrawImage(Image.Bitmap, e.Graphics, GetOnContainerPoint(this));
 					// The bitmap is copied because the composed image is disposed when the using
 					// block ends.
+					System.Drawing.Image oldBackground = base.BackgroundImage;
 					base.BackgroundImage = new Bitmap(Image.Bitmap);
+					if (oldBackground != null) oldBackground.Dispose();
 				}
 			} catch (Exception err) {
 				HandleException.Process("UIPictureBox.cs - UIBeginPaint() - (" + this.Name + "): " + err.Message + ", StackTrace: " + err.StackTrace);
