@@ -64,7 +64,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIProgressBar {
 					}
 					
 					DrawImage(m_offScreen, e.Graphics, GetOnContainerPoint(this));
+					Image oldBackground = base.BackgroundImage;
 					base.BackgroundImage = new Bitmap(m_offScreen);
+					if (oldBackground != null) oldBackground.Dispose();
 				}	
 			} catch (Exception err) {
 				HandleException.Process("Error on UIVirtualScrollBar.cs - UIBeginPaint : " + err.Message);
