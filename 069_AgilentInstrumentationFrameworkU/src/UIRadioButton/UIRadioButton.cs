@@ -712,7 +712,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIRadioButton
                         DrawImage(bmpBuffer, e.Graphics, base.GetOnContainerPoint(this));
 
                         // Takes a copy because bmpBuffer is disposed when the using block ends.
+                        Image oldBackground = BackgroundImage;
                         BackgroundImage = new Bitmap(bmpBuffer);
+                        if (oldBackground != null) oldBackground.Dispose();
 
                     }
                 }
