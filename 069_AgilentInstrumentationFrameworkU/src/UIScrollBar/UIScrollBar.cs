@@ -316,7 +316,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollBar
                     DrawImage(bitmap, e.Graphics, GetOnContainerPoint(this));
 
                     // save the background image
+                    Image oldBackground = BackgroundImage;
                     BackgroundImage = new Bitmap(bitmap);
+                    if (oldBackground != null) oldBackground.Dispose();
                 }
             }
             catch (Exception ex)
