@@ -1475,7 +1475,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
 
                     // NOTE: TO FIX REFRESH PROBLEM FROM CHANGING TO ANOTHER APP AND COMING BACK...
                     // CREATE A BACKGROUND IMAGE, WHICH IS REFRESHED ANYTIME YOU DRAW AN IMAGE TO THE SCREEN
+                    Image oldBackground = BackgroundImage;
                     BackgroundImage = new Bitmap(m_offScreen);
+                    if (oldBackground != null) oldBackground.Dispose();
                 }
             }
             catch (System.OutOfMemoryException) 
