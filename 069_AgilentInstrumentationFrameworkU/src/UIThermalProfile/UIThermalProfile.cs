@@ -1158,7 +1158,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
 
                     // The background image also carries the edit buttons. SetRunInfo redraws the
                     // run status on top of a copy of it without a full repaint.
+                    Image oldBackground = base.BackgroundImage;
                     base.BackgroundImage = new Bitmap(offScreen.Bitmap);
+                    if (oldBackground != null) oldBackground.Dispose();
 
                     DrawThermalStatus(graphics);
 
