@@ -466,7 +466,9 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                         DrawImage(bmp, e.Graphics, this.PointToScreen(new Point(0, 0)));
                         // A copy is stored because bmp is disposed when the using block ends.
                         // Refresh disposes this copy before redrawing.
+                        Image oldBackground = this.BackgroundImage;
                         this.BackgroundImage = new Bitmap(bmp);
+                        if (oldBackground != null) oldBackground.Dispose();
                     }
                 }
             }
