@@ -305,7 +305,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIGraph
                 this.DrawImage(ImgGridLabel.Bitmap, e.Graphics, Drawing.Point.Empty);
                 // A copy of the cache is kept as the background image; Refresh disposes it before
                 // each repaint.
+                Drawing.Image oldBackground = this.BackgroundImage;
                 this.BackgroundImage = new Drawing.Bitmap(ImgGridLabel.Bitmap);
+                if (oldBackground != null) oldBackground.Dispose();
             }
             catch (OutOfMemoryException ex)
             {
