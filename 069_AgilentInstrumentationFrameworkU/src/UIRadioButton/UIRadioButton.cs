@@ -677,6 +677,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIRadioButton
                                 subLblTop = lblTop + lblHeight + m_xyPadding;
                                 #endregion
                             }
+                            else if (mlabel.Subtext != string.Empty)
+                                subLblTop = lblTop + lblHeight + m_xyPadding;
 
                             using (StringFormat strF = new StringFormat())
                             {
