@@ -353,12 +353,12 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                 textbox[0].Text = valueArr[0];
                 textbox[1].Text = "00";
             }
-            m_UITextChanged(this, null);    
+            if (m_UITextChanged != null) m_UITextChanged(this, null);
         }
 
         public override void RaiseRemoteAccessAction()
         {
-            m_UITextChanged(this, null);    
+            if (m_UITextChanged != null) m_UITextChanged(this, null);
         }
 
         public override void UIFinalizePaint()
