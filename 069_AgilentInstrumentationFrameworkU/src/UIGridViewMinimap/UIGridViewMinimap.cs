@@ -203,7 +203,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIGridViewMinimap
 
         public override void RaiseRemoteAccessAction()
         {
-            UIGridViewMinimap_Click(this, null);
+            if (UIGridViewMinimap_Click != null)
+                UIGridViewMinimap_Click(this, null);
         }
         #endregion
 
