@@ -1054,7 +1054,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                     //set each text's location
                     if (text.TextBoxSize.IsEmpty)
                     {
-                        if (m_thisProperties.LayerPictures != null)
+                        if (m_thisProperties.LayerPictures != null && m_thisProperties.LayerPictures.Count > 0)
                         {
                             // Only the first picture decides the text layout; any further pictures
                             // are ignored here.
