@@ -884,10 +884,8 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
                     // text takes the upper half and SUB1 and SUB2 share the lower half.
                     if (text.TextBoxSize.IsEmpty)
                     {
-                        if (m_thisProperties.LayerPictures != null)
+                        if (m_thisProperties.LayerPictures != null && m_thisProperties.LayerPictures.Count > 0)
                         {
-                            // First() throws on an empty picture list. That exception ends the
-                            // whole DrawString call through the catch.
                             LPicture pic = m_thisProperties.LayerPictures.First();
                             switch (text.TextBoxType)
                             {
