@@ -409,9 +409,9 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
                 Controls.Add(picImage);
             }
 
-            // In style "3" the mark becomes a child of the picture, so its location is measured
-            // from the picture's corner.
-            if(prop.CtrlBehavior.Style != "3")
+            // In style "3" the mark becomes a child of the picture, if there is one, so its
+            // location is measured from the picture's corner.
+            if(prop.CtrlBehavior.Style != "3" || picImage == null)
                 this.Controls.Add(picMark);
             else
                 picImage.Controls.Add(picMark);
@@ -620,9 +620,12 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
 								break;
 
 							case "3":
-								lblWidth = picImage.Width;
-								txtXPos = m_ctrlPadding;
-								txtYPos = picImage.Height + m_xyPadding;
+								if (picImage != null)
+								{
+									lblWidth = picImage.Width;
+									txtXPos = m_ctrlPadding;
+									txtYPos = picImage.Height + m_xyPadding;
+								}
 								break;
 						}
 
@@ -663,6 +666,8 @@ namespace Agilent.Instrumentation.Framework.UI.UICheckBox
 							if (lbl.Subtext != string.Empty)
 								subTextYPos = (txtYPos + lblHeight) + m_xyPadding;
 						}
+						else if (lbl.Subtext != string.Empty)
+							subTextYPos = (txtYPos + lblHeight) + m_xyPadding;
 
 						using (StringFormat sf = new StringFormat())
 						{
