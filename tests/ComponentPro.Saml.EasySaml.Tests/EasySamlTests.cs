@@ -119,6 +119,18 @@ namespace ComponentPro.Saml.EasySaml.Tests
         }
 
         [Fact]
+        public void IdpReturnsTheRelayStateOfTheAuthnRequest()
+        {
+            MemoryContext login = new MemoryContext(MemoryRequest.Get("http://127.0.0.1:16180/sp/login"), new MemorySession());
+            Program.spManager.ServiceProvider.InitiateSingleSignOn(login, "state-1", null, null, null, null);
+            MemoryContext sso = new MemoryContext(MemoryRequest.Get(login.MemoryResponse.RedirectLocation), new MemorySession());
+            string partnerSp, action;
+            Program.idpManager.IdentityProvider.ReceiveSingleSignOnRequest(sso, out partnerSp);
+            Program.idpManager.IdentityProvider.SendSingleSignOnResponse(sso, "alice", new System.Collections.Generic.Dictionary<string, string>());
+            Assert.Equal("state-1", HtmlForm.Read(sso.MemoryResponse.Body, out action)["RelayState"]);
+        }
+
+        [Fact]
         public void LogoutRequestSignatureIsChecked()
         {
             LogoutRequest request = new LogoutRequest();
