@@ -23,6 +23,7 @@ namespace ComponentPro.Saml2.EasySaml
 
 		static readonly TimeSpan TimeGap = new TimeSpan(1, 0, 0);
 		IList<X509Certificate2> localEncryptionCertificates;
+		PartnerIdentityProviderConfig localEncryptionCertificatesPartner;
 		// Provider session state 
 		ProviderSessionState providerState;
 		bool providerStateChanged;
@@ -782,8 +783,9 @@ namespace ComponentPro.Saml2.EasySaml
 		/// <summary>Returns the array of local certificate private keys used to decrypt the SAML response.</summary>
 		protected internal virtual IList<X509Certificate2> GetLocalEncryptionCertificates()
 		{
-			if (localEncryptionCertificates == null)
+			if (localEncryptionCertificates == null || localEncryptionCertificatesPartner != Config.Partner)
 			{
+				localEncryptionCertificatesPartner = Config.Partner;
 				localEncryptionCertificates = new List<X509Certificate2>();
 				foreach (CertificateInfo certificateInfo in Config.Partner.LocalEncryptionCertificates)
 				{
