@@ -192,13 +192,14 @@ namespace ComponentPro.Saml2.EasySaml
 
         protected internal virtual IList<X509Certificate2> GetPartnerProviderSignatureCertificates()
         {
-            if (partnerSignatureCertificates != null)
+            PartnerProviderConfig partnerProvider = _providersConfig.Partner;
+            if (partnerSignatureCertificates != null && partnerSignatureCertificatesPartner == partnerProvider)
             {
                 return partnerSignatureCertificates;
             }
 
             partnerSignatureCertificates = new List<X509Certificate2>();
-            PartnerProviderConfig partnerProvider = _providersConfig.Partner;
+            partnerSignatureCertificatesPartner = partnerProvider;
 
             // Get the signature certificate.
             foreach (CertificateInfo certificateInfo in partnerProvider.PartnerSignatureCertificates)
@@ -210,6 +211,7 @@ namespace ComponentPro.Saml2.EasySaml
         }
 
         private IList<X509Certificate2> partnerSignatureCertificates;
+        private PartnerProviderConfig partnerSignatureCertificatesPartner;
 
         ///<summary>
         /// Stores user's information in the session.
