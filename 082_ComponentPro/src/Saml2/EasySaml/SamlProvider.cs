@@ -34,6 +34,9 @@ namespace ComponentPro.Saml2.EasySaml
         //holds the partner provider certificates used for signatures
         private IList<X509Certificate2> m_partnerSignatureCertificates;
 
+        //holds the partner provider whose certificates are held
+        private PartnerProviderConfig m_partnerSignatureCertificatesPartner;
+
         internal SamlProvider(SamlManager eSamlManager)
         {
             m_config = new SamlProvidersConfig<TLocalConfig, TPartnerConfig>();
@@ -157,8 +160,9 @@ namespace ComponentPro.Saml2.EasySaml
         /// <returns>The internal X.509 certificates for signing parter providers.</returns>
         protected internal virtual IList<X509Certificate2> GetPartnerProviderSignatureCertificates()
         {
-            if (m_partnerSignatureCertificates == null)
+            if (m_partnerSignatureCertificates == null || m_partnerSignatureCertificatesPartner != m_config.Partner)
             {
+                m_partnerSignatureCertificatesPartner = m_config.Partner;
                 m_partnerSignatureCertificates = new List<X509Certificate2>();
 
                 foreach (CertificateInfo certificateInfo in m_config.Partner.PartnerSignatureCertificates)
