@@ -43,6 +43,7 @@ namespace ComponentPro.Saml2.EasySaml
 
 		private IdentityProviderSessionState identityProviderSession;
 		private IList<X509Certificate2> partnerProviderEncryptionCertificates;
+		private PartnerServiceProviderConfig partnerProviderEncryptionCertificatesPartner;
 
 		private void LoadSessionState(HttpContext httpContext)
 		{
@@ -344,8 +345,9 @@ namespace ComponentPro.Saml2.EasySaml
 		/// </summary>
 		protected internal virtual IList<X509Certificate2> GetPartnerProviderEncryptionCertificates()
 		{
-			if (this.partnerProviderEncryptionCertificates == null)
+			if (this.partnerProviderEncryptionCertificates == null || this.partnerProviderEncryptionCertificatesPartner != this.Config.Partner)
 			{
+				this.partnerProviderEncryptionCertificatesPartner = this.Config.Partner;
 				this.partnerProviderEncryptionCertificates = new List<X509Certificate2>();
 				foreach (CertificateInfo certInfo in Config.Partner.PartnerEncryptionCertificates)
 				{
