@@ -321,8 +321,8 @@ namespace ComponentPro.IO
                         State = TransferThreadState.Processing;
                         // A finished Thread object cannot be restarted, so it is replaced. An
                         // unstarted one is started as it is. A thread that is still alive, for
-                        // example one finishing after a stop, is left alone and keeps running.
-                        if (_thread.ThreadState == ThreadState.Stopped)
+                        // example one finishing after a stop, takes no more work, so it is replaced too.
+                        if (_thread.ThreadState == ThreadState.Stopped || _thread.IsAlive)
                         {
                             _thread = new Thread(_start);
                             _thread.Start(this);
