@@ -139,11 +139,12 @@ namespace ComponentPro.IO {
 						// is set. count advances only for items actually added, so skipped links
 						// leave no gaps.
 						ProgressFileItem added = AddItemToTransfer(operation, start + count, sourceFileSystem, destFileSystem, ref item, parent, null, buildDestPath, false);
+						if (added == null)
+							continue;
 						if (previous != null)
 							previous.NextSibling = added;
 						previous = added;
-						if (added != null)
-							count++;
+						count++;
 					}
 				}
 			}
@@ -843,13 +844,15 @@ namespace ComponentPro.IO {
 				if (record != null)
 					return record.TotalPercentage;
 				TransferStatisticsComparisonTarget target = fileComparisonTarget;
-				// Auto falls back to item count when the total size is 0. A total of -1 (unknown)
-				// reports 0 percent.
+				// Auto counts bytes, and falls back to item count when the total size is 0. A
+				// total of -1 (unknown) reports 0 percent.
 				if (target == TransferStatisticsComparisonTarget.Auto) {
 					if (totalBytes == 0)
 						target = TransferStatisticsComparisonTarget.ItemCount;
 					else if (totalBytes == -1)
 						return 0;
+					else if (totalBytes > 0)
+						target = TransferStatisticsComparisonTarget.TotalBytes;
 				}
 				float percentage = 0;
 				switch (target) {
