@@ -197,23 +197,25 @@ namespace ComponentPro.IO
 					if (!fi.IsDirectory) {
 						child = CreateProgressItem(ao, start + index, fileSystem, dstFs, ref fi
 							, parent, null, createDirectory, false);
+						if (child == null) {
+							continue;
+						}
 						if (prev != null) {
 							prev.NextSibling = child;
 						}
 						prev = child;
-						if (child != null) {
-							index++;
-						}
+						index++;
 					} else if (Options.Recursive && FileSystem.CanTransferDirectory(Options.SearchCondition, fi, globalTransferInfo.SourcePath, false)) {
 						child = CreateProgressItem(ao, start + index, fileSystem, dstFs, ref fi
 							, parent, null, createDirectory, false);
+						if (child == null) {
+							continue;
+						}
 						if (prev != null) {
 							prev.NextSibling = child;
 						}
 						prev = child;
-						if (child != null) {
-							index++;
-						}
+						index++;
 					}
 				}
 				// The result is true when at least one child was added.
