@@ -138,18 +138,19 @@ namespace ComponentPro.IO {
           // condition and filter.
           if(!info.IsDirectory || (Options.Recursive && FileSystem.MatchDirectory(Options.SearchCondition, info, GlobalTransferInfo.Filter, false))) {
             ProgressFileItem itemQueued = DoAddFileRequest(asyncOp, startPosition + added, source, destination, ref info, parentItem, null, keepRelativePath, false);
-            // Chains queued siblings in order. A skipped item returns null, so the chain is broken
-            // at it and the next queued item starts fresh.
+            // Chains queued siblings in order. A skipped item returns null and is left out of the
+            // chain.
+            if(itemQueued == null) {
+              continue;
+            }
             if(prevSibling != null) {
               prevSibling.NextSibling = itemQueued;
             }
             prevSibling = itemQueued;
-            if(itemQueued != null) {
-              ++added;
-            }
+            ++added;
           }
         }
-        // True when the last item looked at was queued, not when any item was queued.
+        // True when at least one item was queued.
         return prevSibling != null;
       }
     }
