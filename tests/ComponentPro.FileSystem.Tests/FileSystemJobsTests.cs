@@ -163,6 +163,7 @@ namespace ComponentPro.FileSystem.Tests
             Checksum md5 = disk.GetFileChecksum(FileChecksumType.MD5, P("src", "a.txt"));
             Assert.Equal("3610a686", crc.ToString().ToLowerInvariant());
             Assert.Equal("5d41402abc4b2a76b9719d911017c592", md5.ToString().ToLowerInvariant());
+            Assert.True(md5 == new Checksum(FileChecksumType.MD5, "5D41402ABC4B2A76B9719D911017C592"));
         }
 
         [Fact]
