@@ -149,7 +149,7 @@ namespace Compression
 
 			if (Comment != null)
 			{
-				EndOfCentralDirectory.c_WCEA = (ushort)this.Comment.Length;
+				EndOfCentralDirectory.c_WCEA = (ushort)c_F8CA.c_DDK(this.Comment, this.CodePage).Length;
 			}
 			else
 			{
@@ -157,9 +157,9 @@ namespace Compression
 			}
 			EndOfCentralDirectory.c_XCEA = 0;
 
-			// ZIP64 records are written only once the archive reaches 0xFFFFFFFF bytes, and they
+			// ZIP64 records are written once the archive reaches 0xFFFFFFFF bytes or 65535 entries, and they
 			// go before the classic end record so the locator sits directly ahead of it.
-			if (position >= 4294967295)
+			if (position >= 4294967295 || this.Headers.c_OE >= 65535)
 			{ 
 				// Write ZIP64 End of central directory record
 				WriteZip64EndOfCentralDirectory(stream, oldLocation, ref position);
@@ -175,7 +175,7 @@ namespace Compression
 			if (string.IsNullOrEmpty(this.Comment) == false)
 			{
 				byte[] commentData = new byte[(int)EndOfCentralDirectory.c_WCEA];
-				System.Array.Copy(c_F8CA.c_DDK(this.Comment, this.CodePage), 0, commentData, 0, this.Comment.Length);
+				System.Array.Copy(c_F8CA.c_DDK(this.Comment, this.CodePage), 0, commentData, 0, commentData.Length);
 				stream.Write(commentData, 0, (int)EndOfCentralDirectory.c_WCEA);
 
 				position = position + EndOfCentralDirectory.c_WCEA;

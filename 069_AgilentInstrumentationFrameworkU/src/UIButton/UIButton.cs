@@ -884,10 +884,8 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
                     // text takes the upper half and SUB1 and SUB2 share the lower half.
                     if (text.TextBoxSize.IsEmpty)
                     {
-                        if (m_thisProperties.LayerPictures != null)
+                        if (m_thisProperties.LayerPictures != null && m_thisProperties.LayerPictures.Count > 0)
                         {
-                            // First() throws on an empty picture list. That exception ends the
-                            // whole DrawString call through the catch.
                             LPicture pic = m_thisProperties.LayerPictures.First();
                             switch (text.TextBoxType)
                             {
@@ -1140,6 +1138,14 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
                                             tempStr = tempStr + "\n";
                                             resultString = resultString + tempStr;
                                             tempStr = "";
+                                        }
+                                        else if (tempStr.Length == 1 || tempStr[tempStr.Length - 2] == '\n')
+                                        {
+                                            // A single character wider than the area stays on its own line.
+                                            if (i == chArr.Length - 1)
+                                                resultString = resultString + tempStr;
+                                            else
+                                                tempStr = tempStr + "\n";
                                         }
                                         else
                                         {
@@ -1467,7 +1473,7 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
             // The edge flag is reset on every press, so it only affects the MouseUp and Selected
             // handlers of the same press.
             m_edgeClicked = false;
-            if (m_enableEdgeDetection)
+            if (m_enableEdgeDetection && (Math.Abs(e.X) < 15 || Math.Abs(Width - e.X) < 15))
             {
                 // A press within 15 pixels of the left or right edge counts as an edge click. It
                 // does not set the pressed state, does not raise MouseDown, and later suppresses
@@ -1895,7 +1901,9 @@ namespace  Agilent.Instrumentation.Framework.UI.UIButton
                         // A copy of the rendered bitmap is kept as BackgroundImage. Refresh
                         // disposes it unless layout is suspended, and while it is suspended the
                         // last rendering is kept.
+                        Image oldBackground = this.BackgroundImage;
                         this.BackgroundImage = new Bitmap(gxZBuffer.Bitmap);
+                        if (oldBackground != null) oldBackground.Dispose();
                     }
                 }
                 catch (OutOfMemoryException)

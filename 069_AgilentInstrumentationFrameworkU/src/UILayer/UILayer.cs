@@ -1054,7 +1054,7 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                     //set each text's location
                     if (text.TextBoxSize.IsEmpty)
                     {
-                        if (m_thisProperties.LayerPictures != null)
+                        if (m_thisProperties.LayerPictures != null && m_thisProperties.LayerPictures.Count > 0)
                         {
                             // Only the first picture decides the text layout; any further pictures
                             // are ignored here.
@@ -1242,9 +1242,17 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                                         {
                                             // A line with no space is broken inside the word by
                                             // moving the last character to the next line.
-                                            currentString = currentString.Remove(currentString.Length - 1, 1);
-                                            currentString = currentString + '\n';
-                                            i--;
+                                            if (currentString.Length - currentString.LastIndexOf('\n') > 2)
+                                            {
+                                                currentString = currentString.Remove(currentString.Length - 1, 1);
+                                                currentString = currentString + '\n';
+                                                i--;
+                                            }
+                                            else
+                                            {
+                                                showText = showText + currentString + (i < eachChar.Length - 1 ? "\n" : "");
+                                                currentString = "";
+                                            }
                                         }
                                     }
 
@@ -1284,11 +1292,16 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                                                 showText = showText + currentString;
                                                 currentString = "";
                                             }
-                                            else 
+                                            else if (currentString.Length - currentString.LastIndexOf('\n') > 2)
                                             {
                                                 currentString = currentString.Remove(currentString.Length - 1, 1);
                                                 currentString = currentString + '\n';
                                                 i--;
+                                            }
+                                            else
+                                            {
+                                                showText = showText + currentString + (i < eachChar.Length - 1 ? "\n" : "");
+                                                currentString = "";
                                             }
                                         }
 
@@ -1844,7 +1857,9 @@ namespace Agilent.Instrumentation.Framework.UI.UILayer
                     // Refresh disposes that copy and sets it to null, so the next paint rebuilds
                     // from scratch unless UISuspendLayout is set.
                     base.DrawImage(gxDestination.Bitmap, e.Graphics, PointToScreen(new Point(0, 0)));
+                    Image oldBackground = BackgroundImage;
                     BackgroundImage = new Bitmap(gxDestination.Bitmap);
+                    if (oldBackground != null) oldBackground.Dispose();
                 }
             }
             catch (OutOfMemoryException)

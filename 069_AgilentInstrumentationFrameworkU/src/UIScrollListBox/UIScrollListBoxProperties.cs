@@ -593,9 +593,9 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                     //FONTSIZE
                     if (CXML.GetAttributeData(node, "text.text" + i + ".size") != "")
                     { 
-                        // float.Parse uses the current culture, so the decimal separator follows
-                        // the device settings.
-                        fontsize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"));
+                        // The size is read with the invariant culture, so the decimal separator is
+                        // a point whatever the device settings.
+                        fontsize = float.Parse(CXML.GetAttributeData(node, "text.text" + i + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     //Label Type (Main, sub1, sub2)
                     if (CXML.GetAttributeData(node, "text.text" + i + ".type") != "")
@@ -631,9 +631,11 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                 // When no text.itemcount is given, every text kind falls back to black 12pt
                 // Tahoma.
                 this.MainTextColor = this.SubText1Color = this.SubText2Color = Color.Black;
-                // A single Font instance ends up shared by all three text kinds. Each setter only
+                // Each text kind gets its own Font instance. Each setter only
                 // disposes the value its own field held before.
-                this.MainTextFont = this.SubText1Font = this.SubText2Font = new Font("Tahoma", 12, FontStyle.Regular);
+                this.MainTextFont = new Font("Tahoma", 12, FontStyle.Regular);
+                this.SubText1Font = new Font("Tahoma", 12, FontStyle.Regular);
+                this.SubText2Font = new Font("Tahoma", 12, FontStyle.Regular);
                 // These write into the formats created at the start of the method, which are still
                 // in place because the loop above did not run.
                 this.MainTextFormat.Alignment = this.SubText1Format.Alignment = this.SubText2Format.Alignment = StringAlignment.Near;
@@ -819,7 +821,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                                 //FONTSIZE
                                 if (CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size") != "")
                                 {
-                                    fontsize = float.Parse(CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size"));
+                                    fontsize = float.Parse(CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                                 }
                             }
                         }

@@ -93,7 +93,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
 
         /// <summary>
         /// Reports the flag kept by the focus handlers, not the window focus of this control. The
-        /// handlers below read it through this.Focused.
+        /// got-focus handler below reads it through this.Focused.
         /// </summary>
         public override bool Focused
         {
@@ -353,12 +353,12 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                 textbox[0].Text = valueArr[0];
                 textbox[1].Text = "00";
             }
-            m_UITextChanged(this, null);    
+            if (m_UITextChanged != null) m_UITextChanged(this, null);
         }
 
         public override void RaiseRemoteAccessAction()
         {
-            m_UITextChanged(this, null);    
+            if (m_UITextChanged != null) m_UITextChanged(this, null);
         }
 
         public override void UIFinalizePaint()
@@ -466,7 +466,9 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                         DrawImage(bmp, e.Graphics, this.PointToScreen(new Point(0, 0)));
                         // A copy is stored because bmp is disposed when the using block ends.
                         // Refresh disposes this copy before redrawing.
+                        Image oldBackground = this.BackgroundImage;
                         this.BackgroundImage = new Bitmap(bmp);
+                        if (oldBackground != null) oldBackground.Dispose();
                     }
                 }
             }
@@ -558,7 +560,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
         {
             // Moving between inner boxes is not a loss of focus. Focus is sent back to box 0 and
             // nothing is published.
-            if (!this.Focused)
+            if (!base.Focused)
             {
                 foreach (TextBox txt in textbox)
                     if (txt.Focused)
@@ -709,6 +711,7 @@ namespace Agilent.Instrumentation.Framework.UI.UITimeTextBox
                             txt.Text = "00";
                         txt.HideSelection = true;
                     }
+                    e.Handled = true;
                 }
                 textbox[0].Select(textbox[0].TextLength, 0);
                 // Any edit returns the boxes to the configured back colour, which clears a colour

@@ -687,9 +687,10 @@ namespace ComponentPro.Compression
 			}
 			long written=0;
 			while(written<total) {
-				// A read that returns 0 before total is reached makes this loop spin without
-				// progress.
-				long read = input.Read(copyBuffer, 0, (int)chunkSize);
+				// A read that returns 0 means the input has ended, so copying stops short of total.
+				long read = input.Read(copyBuffer, 0, (int)Math.Min(chunkSize, total-written));
+				if(read==0)
+					break;
 				written += WriteData(copyBuffer, read, ref stream, ref volumeNumber, requiredSpace);
 			}
 			return written;
@@ -827,8 +828,8 @@ namespace ComponentPro.Compression
 				SwitchVolume(volumeSettings.AskFirstVolume, !volumeSettings.AskFirstVolume, -1, -1);
 
 				itemsHandler=CreateItemsHandler(archiveStream, false);
-				CurrentItemsHandler.FindEndOfCentralDirectory();
-				DetectSpanningMode();
+				if(CurrentItemsHandler.FindEndOfCentralDirectory())
+					DetectSpanningMode();
 			}
 			while(!CurrentItemsHandler.FindEndOfCentralDirectory()&&SpanningMode!=SpanningMode.None);
 		}
@@ -1256,6 +1257,7 @@ namespace ComponentPro.Compression
 				}
 				written+=compressedLength;
 			}
+			compressor.Finish();
 			if(encrypt) {
 				SafeWrite(cipher.GetTrailer(), 0, cipher.GetTrailerSize(), output);
 				written+=cipher.GetTrailerSize();
@@ -1666,7 +1668,7 @@ namespace ComponentPro.Compression
 				CommitUpdate();
 			// The position must still be 0, meaning nothing has been written since the archive was
 			// opened.
-			if(archiveStream.Position!=0)
+			if(isOpened&&archiveStream.Position!=0)
 				throw new ZipException("Archive has been modified. To make an SFX archive, please make sure the archive has not been modified since it's opened.", ZipExceptionStatus.InvalidOperation);
 			Stream source=archiveStream;
 			Stream stub=null;
@@ -1815,6 +1817,7 @@ namespace ComponentPro.Compression
 				}
 				finally {
 					this.openCorruptedArchives=openCorrupted;
+					repaired.Close();
 				}
 			}
 			finally {

@@ -70,8 +70,8 @@ namespace ComponentPro.Compression
             // compressionMethod gets its None check.
             Comment = string.Empty;
             compressionLevel = CompressionLevel.Low;
-            // The mode flags are computed once, from the default level. compressorModeFlags is
-            // readonly, so a later change to CompressionLevel does not reach the headers.
+            // The mode flags are computed from the default level here, and again whenever
+            // CompressionLevel is set, so the chosen level reaches the headers.
             compressorModeFlags = MathUtil.GetCompressionModeFlags(compressionLevel);
             CompressionMethod = CompressionMethod.Deflate;
             encryptionAlgorithm = EncryptionAlgorithm.None;
@@ -139,10 +139,11 @@ namespace ComponentPro.Compression
             set
             {
                 compressionLevel = value;
+                compressorModeFlags = MathUtil.GetCompressionModeFlags(compressionLevel);
             }
         }
 
-        private readonly byte compressorModeFlags;
+        private byte compressorModeFlags;
         private EncryptionAlgorithm encryptionAlgorithm;
 
         private ushort compressionMethod;
@@ -374,6 +375,7 @@ namespace ComponentPro.Compression
             archive.SelfFileNameEncoding = DefaultNameEncoding;
 
             opened = true;
+            totalWritten = 0;
             createArchiveMode = createArchive;
 
             // Relative archive paths are resolved against the current directory, which starts at
@@ -1438,7 +1440,7 @@ namespace ComponentPro.Compression
                     read = compressedStream.Read(inputBuffer, 0, bufferSize);
                 }
 
-                if (read == 0)
+                if (read == 0 && totalRead == 0)
                 {
                     break;
                 }
@@ -1678,7 +1680,7 @@ namespace ComponentPro.Compression
                 totalWritten += dirItem.CompressedSize;
 
                 // If size is too big for 32-bits then need to set the file as Zip64 format.
-                if (dirItem.CompressedSize > UInt32.MaxValue)
+                if (dirItem.CompressedSize > UInt32.MaxValue || dirItem.UncompressedSize > UInt32.MaxValue)
                 {
                     dirItem.IsHugeFile = true;
                     if (huge == Zip64Mode.Disabled)
@@ -2010,8 +2012,8 @@ namespace ComponentPro.Compression
 
                 // The check is run on dataDecryptor as well so its key state matches, but only the
                 // encryptor's result decides the outcome.
-                wrongPassword = !encryptor.CheckPassword(password, fileHeader);
-                dataDecryptor.CheckPassword(password, fileHeader);
+                wrongPassword = !encryptor.CheckPassword(currentPassword, fileHeader);
+                dataDecryptor.CheckPassword(currentPassword, fileHeader);
 
                 if (wrongPassword)
                 {
@@ -3542,6 +3544,10 @@ namespace ComponentPro.Compression
             if (currentDirItem != null)
             {
                 bool compressResult = StoreInArchiveDirectory(currentProgressFileItem, currentDirItem);
+                if (!compressResult)
+                {
+                    archive.Directory.RemoveFile(currentDirItem);
+                }
                 // A failure throws only if it was not caused by a cancel. A cancelled entry
                 // returns normally with the progress item's length.
                 if (!compressResult && !cancel)
