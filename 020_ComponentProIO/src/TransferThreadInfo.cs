@@ -327,7 +327,7 @@ namespace ComponentPro.IO
                             _thread = new Thread(_start);
                             _thread.Start(this);
                         }
-                        else if (!_thread.IsAlive)
+                        else
                         {
                             _thread.Start(this);
                         }

@@ -108,9 +108,8 @@ internal static class BitParser
         {
             if ((data[offset] & 0xC0) == 0xC0)
             {
-                var pointerAt = offset;
                 var newoffset = ((data[offset++] & 0x3F) << 8) + data[offset++];
-                if (newoffset >= pointerAt || newoffset >= nameStart)
+                if (newoffset >= nameStart)
                     throw new InvalidDataException("DNS name pointer does not refer to an earlier position.");
                 length -= 2;
                 var targetLength = length;

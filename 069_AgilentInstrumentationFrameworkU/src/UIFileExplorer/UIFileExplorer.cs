@@ -1154,23 +1154,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
                         // matches a filter entry, ignoring case: entry "csv" matches "run.CSV".
                         // With no filter, files alone leave it with the empty-folder icon.
                         // A folder that cannot be read is shown as empty.
-                        string[] fielfInDir;
-                        string[] folderInDir;
-                        try
-                        {
-                            fielfInDir = Directory.GetDirectories(file.Path);
-                            folderInDir = Directory.GetFiles(file.Path);
-                        }
-                        catch (UnauthorizedAccessException)
-                        {
-                            fielfInDir = new string[0];
-                            folderInDir = new string[0];
-                        }
-                        catch (IOException)
-                        {
-                            fielfInDir = new string[0];
-                            folderInDir = new string[0];
-                        }
+                        string[] fielfInDir, folderInDir;
+                        ReadFolder(file.Path, out fielfInDir, out folderInDir);
 
                         hasExtendedFolder = false;
 
@@ -1268,6 +1253,23 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
         }
 
         /// <summary>
+        /// The subfolders and files of a folder; a folder that cannot be read gives none of either.
+        /// </summary>
+        private static void ReadFolder(string path, out string[] folders, out string[] files)
+        {
+            try
+            {
+                folders = Directory.GetDirectories(path);
+                files = Directory.GetFiles(path);
+            }
+            catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
+            {
+                folders = new string[0];
+                files = new string[0];
+            }
+        }
+
+        /// <summary>
         /// Isolate_ContructList_Add method.
         /// </summary>
         private void Isolate_ContructList_Add()
@@ -1313,24 +1315,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIFileExplorer
                 {
                     foreach (FileEntry file in Folders)
                     {
-                        // A folder that cannot be read is shown as empty.
-                        string[] fielfInDir;
-                        string[] folderInDir;
-                        try
-                        {
-                            fielfInDir = Directory.GetDirectories(file.Path);
-                            folderInDir = Directory.GetFiles(file.Path);
-                        }
-                        catch (UnauthorizedAccessException)
-                        {
-                            fielfInDir = new string[0];
-                            folderInDir = new string[0];
-                        }
-                        catch (IOException)
-                        {
-                            fielfInDir = new string[0];
-                            folderInDir = new string[0];
-                        }
+                        string[] fielfInDir, folderInDir;
+                        ReadFolder(file.Path, out fielfInDir, out folderInDir);
 
                         hasExtendedFolder = false;
 

@@ -1353,14 +1353,8 @@ namespace Agilent.Instrumentation.Framework.UI.UILabel
                         // split the lines.
                         using (Font rotatedFont = RotateFont(lText.Font, lText.Rotation))
                         using (StringFormat textFormat = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip))
-                        {
-                            if (Enabled)
-                                using (SolidBrush textBrush = new SolidBrush(lText.Color))
-                                    labelGraphics.DrawString(tempString, rotatedFont, textBrush, lText.Location.X, lText.Location.Y, textFormat);
-                            else
-                                using (SolidBrush textBrush = new SolidBrush(Color.DarkGray))
-                                    labelGraphics.DrawString(tempString, rotatedFont, textBrush, lText.Location.X, lText.Location.Y, textFormat);
-                        }
+                        using (SolidBrush textBrush = new SolidBrush(Enabled ? lText.Color : Color.DarkGray))
+                            labelGraphics.DrawString(tempString, rotatedFont, textBrush, lText.Location.X, lText.Location.Y, textFormat);
 
                         tempString = null;
                     }

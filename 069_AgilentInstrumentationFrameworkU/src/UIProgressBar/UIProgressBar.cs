@@ -78,8 +78,6 @@ namespace Agilent.Instrumentation.Framework.UI.UIProgressBar {
 			int remain_width = 0;
 
 
-			int one_item_size = 0;
-
 			// A zero total draws an empty bar and avoids dividing by zero.
 			if(total_item_count == 0)
 			{
@@ -87,10 +85,8 @@ namespace Agilent.Instrumentation.Framework.UI.UIProgressBar {
 			}
 			else
 			{
-				// Each item's width is rounded up, but the drawn width is scaled from the whole
-				// bar so it reaches full width only at the last item.
-				one_item_size = (this.Width%total_item_count == 0? this.Width/total_item_count : this.Width/total_item_count+1);
-
+				// The drawn width is scaled from the whole bar, so it reaches full width only at
+				// the last item.
 				remain_width = (int)((long)current_item_count * this.Width / total_item_count);
 			}
 

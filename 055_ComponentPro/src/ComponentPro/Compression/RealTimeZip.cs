@@ -42,9 +42,6 @@ namespace ComponentPro.Compression
         private bool cancel;
         private string comment;
 
-        // Compression mode for the level set at construction.
-        private readonly Byte compLevel;
-
         private ZipCentralDirectory centralDirectoryStructure;
         private bool opened;
 
@@ -76,7 +73,6 @@ namespace ComponentPro.Compression
             comment = string.Empty;
             zipLevel = CompressionLevel.Low;
 
-            compLevel = (byte)ZipIntUtil.CalculateCompressionLevel(zipLevel);
             CompressionMethod = CompressionMethod.Deflate;
             EncryptionAlgorithm = EncryptionAlgorithm.None;
             archivePassword = string.Empty;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 
 namespace ComponentPro.Net
 {
@@ -98,11 +97,11 @@ namespace ComponentPro.Net
                    new BinaryReader(
                            new MemoryStream(bytes, index, count)))
             {
-                this.identifier = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
-                this.sequenceNumber = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
-                this.originateTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
-                this.receiveTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
-                this.transmitTimestamp = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                this.identifier = ByteOrder.ReadUInt16(reader);
+                this.sequenceNumber = ByteOrder.ReadUInt16(reader);
+                this.originateTimestamp = ByteOrder.ReadUInt32(reader);
+                this.receiveTimestamp = ByteOrder.ReadUInt32(reader);
+                this.transmitTimestamp = ByteOrder.ReadUInt32(reader);
             }
 
             // Advances the caller's cursor over all remaining bytes, not just the 16 that were
@@ -135,11 +134,11 @@ namespace ComponentPro.Net
                    new BinaryWriter(new MemoryStream(bytes)))
             {
                 writer.Write(baseBytes);
-                writer.Write(IPAddress.HostToNetworkOrder((Int16)identifier));
-                writer.Write(IPAddress.HostToNetworkOrder((Int16)sequenceNumber));
-                writer.Write(IPAddress.HostToNetworkOrder(originateTimestamp));
-                writer.Write(IPAddress.HostToNetworkOrder(receiveTimestamp));
-                writer.Write(IPAddress.HostToNetworkOrder(transmitTimestamp));
+                ByteOrder.WriteUInt16(writer, identifier);
+                ByteOrder.WriteUInt16(writer, sequenceNumber);
+                ByteOrder.WriteUInt32(writer, originateTimestamp);
+                ByteOrder.WriteUInt32(writer, receiveTimestamp);
+                ByteOrder.WriteUInt32(writer, transmitTimestamp);
             }
 
             return bytes;
