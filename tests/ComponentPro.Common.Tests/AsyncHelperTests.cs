@@ -31,7 +31,8 @@ namespace ComponentPro.Common.Tests
             Assert.Null(args.Error);
             Assert.Equal("state", args.UserState);
             Assert.NotNull(seen);
-            Assert.Null(owner.CurrentOperation);
+            // The handler is posted before the owner's operation is put back, so wait for that.
+            Assert.True(SpinWait.SpinUntil(() => owner.CurrentOperation == null, 10000));
         }
 
         sealed class CountingContext : SynchronizationContext
