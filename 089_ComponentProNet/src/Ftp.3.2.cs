@@ -36,7 +36,9 @@ namespace ComponentPro.Net
 					return new DiskFileSystem().c_WAA(null, (string) args[0], (long) args[2], client, null, (string) args[1], 0L, (long) args[3], asyncOperation);
 				
 				// Same layout as case B, except [0] is the source stream instead of a local path.
-				case Ftp.c_G.C: return FileSystem.c_QGA((System.IO.Stream) args[0], (long) args[2], client, null, (string) args[1], 0L, (long) args[3], asyncOperation);
+				case Ftp.c_G.C:
+					client.c_H1E = "APPE";
+					return FileSystem.c_QGA((System.IO.Stream) args[0], (long) args[2], client, null, (string) args[1], 0L, (long) args[3], asyncOperation);
 
 				case Ftp.c_G.G: return client.c_J1E(asyncOperation);
 
