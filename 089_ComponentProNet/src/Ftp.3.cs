@@ -592,6 +592,7 @@ namespace ComponentPro.Net
                     ftp.storeCommand = "APPE";
                     return new DiskFileSystem().CopyToSync(null, (string)args[0], (long)args[2], ftp, null, (string)args[1], 0L, (long)args[3], asyncOp);
                 case AsyncMethod.AppendStream:
+                    ftp.storeCommand = "APPE";
                     return FileSystem.CopyStreamToSync((Stream)args[0], (long)args[2], ftp, null, (string)args[1], 0L, (long)args[3], asyncOp);
                 case AsyncMethod.GetFeatures:
                     return ftp.GetFeaturesSync(asyncOp);
