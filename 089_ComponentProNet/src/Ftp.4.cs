@@ -393,9 +393,9 @@ namespace ComponentPro.Net
                 }
                 try
                 {
-                    // QUIT is sent only in the Transferring or AbortingTransfer states; in every
-                    // other state the connection is closed without it.
-                    if (rfsState == RemoteFileSystemState.Transferring || rfsState == RemoteFileSystemState.AbortingTransfer)
+                    // QUIT is not sent in the Transferring or AbortingTransfer states; in those
+                    // states the connection is closed without it.
+                    if (rfsState != RemoteFileSystemState.Transferring && rfsState != RemoteFileSystemState.AbortingTransfer)
                     {
                         WriteCommand("QUIT", t);
                         FtpResponse response = ReadResponse(2, t);
