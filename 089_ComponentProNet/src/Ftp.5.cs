@@ -231,11 +231,11 @@ namespace ComponentPro.Net
 				SendCommand("REIN", asyncOperation);
 				FtpResponse response = ReadResponse(0, asyncOperation);
 
-				// A 1xx reply is followed by the final reply, but success is judged on the first
+				// A 1xx reply is followed by the final reply, and success is judged on the final
 				// reply.
 				if (response.Group == 1)
 				{
-					ReadResponse(0, asyncOperation);
+					response = ReadResponse(0, asyncOperation);
 				}
 				if (response.Group != 2)
 				{
@@ -600,10 +600,10 @@ namespace ComponentPro.Net
 				string passiveCommand = source.GetPassiveCommand(out passiveEndPoint, out extended);
 				source.SendCommand(passiveCommand, asyncOperation);
 				sourceResponse = source.ReadResponse(2, asyncOperation);
-				// The address in the source's passive reply is parsed with the destination's
+				// The address in the source's passive reply is parsed with the source's
 				// remote end point as the reference and then sent to the destination as a PORT
 				// target.
-				EndPoint dataEndPoint = global::FtpHelper.ParsePassiveEndPoint(destination.RemoteEndPoint, passiveCommand, sourceResponse.RawResponse);
+				EndPoint dataEndPoint = global::FtpHelper.ParsePassiveEndPoint(source.RemoteEndPoint, passiveCommand, sourceResponse.RawResponse);
 
 				destination.SendCommand(global::FtpHelper.FormatPortCommand(dataEndPoint, extended), asyncOperation);
 				destination.ReadResponse(2, asyncOperation);
@@ -625,7 +625,7 @@ namespace ComponentPro.Net
 				string passiveCommand = destination.GetPassiveCommand(out passiveEndPoint, out extended);
 				destination.SendCommand(passiveCommand, asyncOperation);
 				destinationResponse = destination.ReadResponse(2, asyncOperation);
-				EndPoint dataEndPoint = global::FtpHelper.ParsePassiveEndPoint(source.RemoteEndPoint, passiveCommand, destinationResponse.RawResponse);
+				EndPoint dataEndPoint = global::FtpHelper.ParsePassiveEndPoint(destination.RemoteEndPoint, passiveCommand, destinationResponse.RawResponse);
 
 				source.SendCommand(global::FtpHelper.FormatPortCommand(dataEndPoint, extended), asyncOperation);
 				source.ReadResponse(2, asyncOperation);
