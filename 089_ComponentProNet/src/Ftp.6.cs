@@ -144,8 +144,12 @@ namespace ComponentPro.Net {
 							return;
 						}
 						// A read of zero means the server ended the stream early. The part ends
-						// without an error, and its shorter byte count shows in the total.
+						// with an error, which aborts the download.
 						if (read == 0) {
+							if (_transferred < _length) {
+								_error = new global::System.IO.EndOfStreamException("The data stream ended before the whole part was read.");
+								_state.Aborted = true;
+							}
 							return;
 						}
 						if (!WriteChunk(buffer, read)) {
