@@ -56,6 +56,10 @@ namespace ComponentPro.Net
 
 		private void WriteInternal(byte[] buffer, int offset, int length)
 		{
+			if (m_uploadFinished)
+			{
+				return;
+			}
 			try
 			{
 				if (m_sslStream != null)
@@ -109,6 +113,10 @@ namespace ComponentPro.Net
 
 		private void CheckFinalResponse()
 		{
+			if (m_uploadFinished)
+			{
+				return;
+			}
 			// ensure we don't overuse CPU and network resources when checking FTP status
 			int now = Environment.TickCount;
 			// Subtraction copes with TickCount wrap. A negative result also forces a check, so the
