@@ -28,6 +28,7 @@ namespace ComponentPro.Net
         private System.ComponentModel.AsyncOperation _asyncOp;
         private readonly SearchCondition _condition;
         private readonly bool _traverseDirs;
+        private bool _extraDisposed;
 
         #endregion
 
@@ -239,10 +240,11 @@ namespace ComponentPro.Net
 
         protected override void Dispose(bool i_bDisposing)
         {
-            if (i_bDisposing)
+            if (i_bDisposing && !_extraDisposed)
             {
                 // Only an explicit dispose flushes the pending line, since the finalizer path must
                 // not call into the listener.
+                _extraDisposed = true;
                 DisposeExtra();
             }
 
