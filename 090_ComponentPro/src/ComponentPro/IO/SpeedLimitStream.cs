@@ -351,6 +351,7 @@ namespace ComponentPro.IO
                 // Charges only the bytes actually read, since a short read can return fewer than
                 // size.
                 UpdateNextTick(SpeedLimitStream.Direction.Download, start, read, downloadChunkSize);
+                break;
             }
             return total;
         }
