@@ -781,6 +781,7 @@ namespace ComponentPro.Net
 					return new DiskFileSystem().CopyToSync(null, (string)args[0], (long)args[2], cs, (FileInfoBase)null, (string)args[1], 0L, (long)args[3], asyncOp);
 
 				case AsyncMethodId.AppendFileAsync2:
+					cs.transferCommand = "APPE";
 					return FileSystem.CopyToSync((Stream)args[0], (long)args[2], cs, null, (string)args[1], 0L, (long)args[3], asyncOp);
 
 				case AsyncMethodId.AbortAsync:
