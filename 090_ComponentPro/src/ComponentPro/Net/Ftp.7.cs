@@ -1097,11 +1097,10 @@ namespace ComponentPro.Net
 					throw new InvalidOperationException(String.Format("Cannot flush control connection because the Ftp object is in '{0}' state.", state.ToString().ToLower()));
 			}
 
-			// Poll takes microseconds, so the timeout in seconds is scaled by 1000 only once more
-			// than the unit needs; for example a timeout of 5 waits 5000 microseconds. A timeout
-			// of 0 polls without waiting.
+			// Poll takes microseconds, so the timeout in seconds is scaled by 1000000; for example
+			// a timeout of 5 waits 5 seconds. A timeout of 0 polls without waiting.
 			if (state != RemoteFileSystemState.DataTransferWaitingResponse && 
-				!socket.Poll(timeout * 1000, SocketSelectMode.SelectRead)) 
+				!socket.Poll(timeout * 1000000, SocketSelectMode.SelectRead)) 
 			{
 				// On timeout the object is left in DataTransferWaitingResponse so the next Flush
 				// call only does a short check instead of waiting the full timeout again.
