@@ -328,6 +328,7 @@ namespace ComponentPro.Net
 			if (directory.Length == 0)
 			{
 				SendCommand("CWD", asyncOperation);
+				myServerCurrentDirectoryPath = null;
 				return;
 			}
 			if (directory == ".")
