@@ -855,12 +855,12 @@ namespace ComponentPro.Net
 
                 Execute("REIN", aop);
                 FtpResponse response = ReadResponse(0, aop);
-                // REIN can answer 1xx first; the final reply is read, but the 2xx check still
-                // looks at the first reply stored in response.
+                // REIN can answer 1xx first; the final reply is then read into response for the
+                // 2xx check.
                 if (response.Group == 1)
                 {
                     // Read the final reply after the preliminary one;
-                    ReadResponse(0, aop);
+                    response = ReadResponse(0, aop);
                 }
 
                 if (response.Group != 2)
