@@ -327,7 +327,7 @@ namespace ComponentPro.Net
                 // gets its own message because the server claimed success too early.
                 if (cr != null)
                 {
-                    SetStatus(FtpXferStatus.EotMarkerSent);
+                    SetStatus(FtpXferStatus.CommandResponseReceived);
                     if (cr.Group == 2)
                         throw new FtpException("Premature success response was received from the server even though the upload is still in progress.", FtpExceptionStatus.OperationFailed);
                     else
