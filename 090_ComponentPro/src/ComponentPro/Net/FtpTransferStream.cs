@@ -135,6 +135,7 @@ namespace ComponentPro.Net
             if (_secureDataSocket != null)
             {
                 _secureDataSocket.Close();
+                _secureDataSocket = null;
                 _dataSocket = null;
             }
             else if (_dataSocket != null)
