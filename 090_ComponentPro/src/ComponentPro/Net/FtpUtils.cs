@@ -364,17 +364,17 @@ namespace ComponentPro.Net
     internal class Authenticator
     {
         /// <summary>
-        /// The password is lowercased and the seed appended; the loop then hashes count+1 times,
-        /// each time folding the 16-byte digest to 8 bytes by XOR of its two halves.
+        /// The lowercased seed is followed by the password as given; the loop then hashes
+        /// count+1 times, each time folding the 16-byte digest to 8 bytes by XOR of its halves.
         /// </summary>
         public static string BuildOtpHexString(FtpOtp fto, int count, string seed, string password)
         {
-            byte[] sd = FtpEncoding.Default.GetBytes(seed);
-            byte[] passwd = FtpEncoding.Default.GetBytes(password.ToLower(CultureInfo.InvariantCulture));
+            byte[] sd = FtpEncoding.Default.GetBytes(seed.ToLower(CultureInfo.InvariantCulture));
+            byte[] passwd = FtpEncoding.Default.GetBytes(password);
             
             byte[] tmp = new byte[passwd.Length + sd.Length];
-            passwd.CopyTo(tmp, 0);
-            sd.CopyTo(tmp, passwd.Length);
+            sd.CopyTo(tmp, 0);
+            passwd.CopyTo(tmp, sd.Length);
             passwd = tmp;
 
             byte[] part;
