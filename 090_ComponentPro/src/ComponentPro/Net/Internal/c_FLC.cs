@@ -232,6 +232,11 @@ namespace ComponentPro.Net.Internal
             _secureSocket.c_Q5 = _ftp.Timeout;
 			_secureSocket.c_LOC();
 			
+			if (_dataCallback != null)
+			{
+				_secureSocket.c_FYC -= _dataCallback;
+				_dataCallback = null;
+			}
             _secureSocket = null;
 			_activeSocket = _socket;
 
