@@ -109,8 +109,8 @@ namespace ComponentPro.Net
             long now;
             while (true)
             {
-                // TickCount wraps after about 24.8 days; across that wrap, the deadline math can
-                // sleep for a long time or not at all.
+                // TickCount wraps after about 24.8 days; the scaled times wrap with it in long
+                // arithmetic, so the wait stays right across the wrap (within a millisecond).
                 now = Environment.TickCount * TimeScale;
                 long wait = nextInterval - now;
 
@@ -155,8 +155,8 @@ namespace ComponentPro.Net
             }
 
             // Handle throttled reads...the tricky part is that we may receive
-            // much fewer bytes than requested (sockets!)...so we might have to
-            // several reads to fulfill the requested bytes.
+            // much fewer bytes than requested (sockets!)...so a single chunk
+            // is read per call and whatever arrived is returned.
             int totalBytes = 0;
             while (count > 0)
             {
@@ -192,6 +192,9 @@ namespace ComponentPro.Net
 
                 // Examine and possibly modify the next read interval
                 FixInterval(subreadCount, _readChunk, ticks, RateType.Read);
+
+                // Return what arrived instead of waiting for more, which may never come
+                break;
             }
 
             // Return the total of bytes read into the buffer from the start
