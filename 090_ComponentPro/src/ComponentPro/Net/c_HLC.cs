@@ -90,6 +90,7 @@ namespace ComponentPro.Net {
             if (this._secureSocket != null)
             {
                 this._secureSocket.c_E6();
+                this._secureSocket = null;
                 _socket = null;
             }
             else if (_socket != null)
@@ -422,13 +423,14 @@ namespace ComponentPro.Net {
             } catch (SocketException e) {
                 // 10054 and 10053 are the Winsock connection-reset and connection-aborted codes.
                 // Here the server is treated as having ended the transfer, and completion is
-                // reported with the bytes sent so far instead of throwing.
+                // reported with the bytes sent so far before the error is rethrown.
                 if (e.ErrorCode == 10054 || e.ErrorCode == 10053) {
                     _ftp.c_NL(TraceEventType.Verbose, c_TS.c_YI, "FTP data connection closed: {0}", e);
                     _socket.c_E6();
                     _socket = null;
                     _finished = true;
                     _ftp.c_TNC(this, _response, _command, _transferred + _position, _address, true, false, this._noClose, _asyncOp);
+                    throw;
                 } else {
                     _socket.c_E6();
                     _socket = null;
