@@ -175,7 +175,7 @@ internal class ListItemStream : MemoryStream {
     }
 
     private void ProcessRemaining() {
-        if (_aborted) {
+        if (_aborted || !CanRead) {
             return;
         }
 
