@@ -44,7 +44,7 @@ internal class c_ZF : c_XF {
 
 	internal int c_UWA (byte [] buffer, int offset, int count) {
 		try {
-			if (m_allReceived)
+			if (m_allReceived && m_blockRemaining == 0)
 				return 0;
 
 			c_EP socket = c_SQA;
@@ -101,7 +101,9 @@ internal class c_ZF : c_XF {
 						case 64:
 							m_allReceived = true;
 							c_VAD = Environment.TickCount;
-							return 0;
+							if (m_blockRemaining == 0)
+								return 0;
+							break;
 						default:
 							throw new ComponentPro.Net.FtpException ("Unsupported block descriptor.", 
 								ComponentPro.Net.FtpExceptionStatus.InvalidResponse);
