@@ -405,11 +405,12 @@ namespace ComponentPro.Net
 
         private SslConfigBase PrepareSslConfig(SslConfigBase sslConfig, AsyncOperation asyncOp)
         {
-            // Without an explicit configuration the shared instance is used directly. An explicit
-            // one is cloned so it is never changed.
+            // Without an explicit configuration the shared instance is cloned, and an explicit one
+            // is cloned too, so neither is ever changed.
             if (sslConfig == null)
             {
                 sslConfig = fb;
+                sslConfig = sslConfig.Clone();
             }
             else
             {
