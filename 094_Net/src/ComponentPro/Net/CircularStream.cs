@@ -41,6 +41,7 @@ namespace ComponentPro.Net
 		int desired_write_block_size;
 		long estimated_write_block_time;
 		bool closed;
+		readonly int start_tick = Environment.TickCount;
 
 		public CircularStream(Stream baseStream)
 		{
@@ -236,7 +237,7 @@ namespace ComponentPro.Net
 					estimated_read_block_time = (1000 * desired_read_block_size * uint.MaxValue) / bytesPerSecond;
 					// The schedule starts at the current time, so the first block goes out without
 					// waiting.
-					next_safe_read_time = Environment.TickCount * uint.MaxValue;
+					next_safe_read_time = CurrentTime();
 					return;
 
 				case StreamOperation.Write:
@@ -244,9 +245,14 @@ namespace ComponentPro.Net
 					long bytesPerSecond2 = value * 1024;
 					desired_write_block_size = DoublesUntil(bytesPerSecond2, 512, 65536);
 					estimated_write_block_time = (1000 * desired_write_block_size * uint.MaxValue) / bytesPerSecond2;
-					next_safe_write_time = Environment.TickCount * uint.MaxValue;
+					next_safe_write_time = CurrentTime();
 					return;
 			}
+		}
+
+		private long CurrentTime()
+		{
+			return unchecked(Environment.TickCount - start_tick) * uint.MaxValue;
 		}
 
 		private long SafeThrottle(StreamOperation operation)
@@ -272,7 +278,7 @@ namespace ComponentPro.Net
 			long current;
 			while (true)
 			{
-				current = Environment.TickCount * uint.MaxValue;
+				current = CurrentTime();
 				long difference = timer - current;
 
 				if (difference <= 0)
