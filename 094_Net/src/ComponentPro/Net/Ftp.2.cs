@@ -737,6 +737,7 @@ namespace ComponentPro.Net
 							// final status.
 							if (response.Group == 1 || response.Group == 3)
 								response = ReadResponse(0, asyncOp);
+							SetState(RemoteFileSystemState.Ready, asyncOp);
 							TraceMessage(TraceEventType.Transfer, TraceLevels.Info, "Flush successfully. State changed to Ready.");
 						}
 						catch (Exception ex)
@@ -774,6 +775,7 @@ namespace ComponentPro.Net
 					ftp.dh = "APPE";
 					return new DiskFileSystem().CopyToSync(null, (string)args[0], (long)args[2], ftp, null, (string)args[1], 0, (long)args[3], asyncOp);
 				case AsyncMethodId.AppendFileFromStreamSync:
+					ftp.dh = "APPE";
 					return FileSystem.UploadStream((Stream)args[0], (long)args[2], ftp, null, (string)args[1], 0, (long)args[3], asyncOp);
 				case AsyncMethodId.AllocateSpaceSync:
 					return ftp.AllocateSpaceCore((int)args[0], asyncOp);
