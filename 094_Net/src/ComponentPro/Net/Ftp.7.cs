@@ -156,7 +156,7 @@ namespace ComponentPro.Net
                         {
                             // Strips cz and the single separator after it, so "cz/sub" becomes
                             // "sub". This relies on the separator being one character long.
-                            rel = path.Substring(cz.Length + 1);
+                            rel = path.Length > cz.Length ? path.Substring(cz.Length + 1) : String.Empty;
                         }
                         else
                         {
