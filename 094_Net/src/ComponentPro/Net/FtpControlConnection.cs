@@ -175,8 +175,8 @@ namespace ComponentPro.Net
         {
             try
             {
-                // Text already buffered counts as an available reply without touching the socket.
-                if (remainingResponse.Length > 0)
+                // Text or bytes already buffered count as an available reply without touching the socket.
+                if (remainingResponse.Length > 0 || available > 0)
                     return true;
                 return PollSocket(microseconds);
             }
