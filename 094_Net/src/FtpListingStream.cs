@@ -43,7 +43,9 @@ partial class FtpListingStream : MemoryStream {
          if (aborted) {
             return;
          }
-         ProcessLine(ToArray(), 0, (Int32)Length);
+         if (Length > 0) {
+            ProcessLine(ToArray(), 0, (Int32)Length);
+         }
       }
       base.Dispose(disposing);
    }
