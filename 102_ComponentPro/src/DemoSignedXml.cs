@@ -37,10 +37,11 @@ internal class DemoSignedXml : PrefixSignedXml
 		if (nodeList != null) {
 			foreach (XmlNode node in nodeList) {
 				XmlElement candidate = node as XmlElement;
-				// If an ID repeats, the first match in document order wins.
+				// If an ID repeats, no element is returned.
 				if (candidate != null && candidate.GetAttribute("AssertionID") == (id ?? string.Empty)) {
+					if (element != null)
+						return null;
 					element = candidate;
-					break;
 				}
 			}
 		}
