@@ -81,7 +81,7 @@ namespace ComponentPro.Saml.Diagnostics
             // message would be dropped.
             if (level > LogLevel || SamlSettings.LogWriter == null)
                 return;
-            Log(level, HttpRequestToString(httpRequest));
+            Log(level, "{0}", HttpRequestToString(httpRequest));
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace ComponentPro.Saml.Diagnostics
         {
             if (level > LogLevel || SamlSettings.LogWriter == null)
                 return;
-            Log(level, HttpRequestToString(httpRequest));
+            Log(level, "{0}", HttpRequestToString(httpRequest));
         }
 
         /// <summary>
