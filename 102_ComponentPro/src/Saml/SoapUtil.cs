@@ -435,8 +435,8 @@ namespace ComponentPro.Saml
 
                 // write the response back to the caller
                 httpResponse.ContentType = "text/xml";
-                // This uses Headers.Add, whereas the HttpResponseBase overload uses AddHeader.
-                httpResponse.Headers.Add(SoapActionHeader, SoapActionValue);
+                // This uses AddHeader, as the HttpResponseBase overload does.
+                httpResponse.AddHeader(SoapActionHeader, SoapActionValue);
                 Stream outputStream = httpResponse.OutputStream;
                 soapMessage.OwnerDocument.Save(outputStream);
                 outputStream.Close();
