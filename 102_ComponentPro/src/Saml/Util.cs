@@ -758,7 +758,7 @@ namespace ComponentPro.Saml
             // The leading "//" searches the whole owning document, and the match requires the
             // namespace given here, not just the local name.
             return (XmlElement)xmlElement.SelectSingleNode(
-                "//*[local-name(.) = 'X509Certificate' and namespace-uri(.) = 'http://www.w3.org/2001/04/xmlenc#']");
+                "//*[local-name(.) = 'X509Certificate' and namespace-uri(.) = 'http://www.w3.org/2000/09/xmldsig#']");
         }
 
         /// <summary>
