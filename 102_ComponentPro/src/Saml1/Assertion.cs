@@ -151,7 +151,7 @@ namespace ComponentPro.Saml1 {
 			IList<XmlElement> elements = new List<XmlElement>();
 			// Matched by local name and namespace URI, so any prefix the sender chose is accepted.
 			foreach(XmlElement element in xmlElement.SelectNodes(
-				"//*[local-name(.) = 'Assertion' and namespace-uri(.) = 'urn:oasis:names:tc:SAML:1.0:assertion']"))
+				"descendant-or-self::*[local-name(.) = 'Assertion' and namespace-uri(.) = 'urn:oasis:names:tc:SAML:1.0:assertion']"))
 			{
 				// Signed assertions are passed through PrepareForSignatureValidation before they
 				// are returned. Unsigned ones are returned as found.
@@ -201,12 +201,8 @@ namespace ComponentPro.Saml1 {
 			element.SetAttribute("AssertionID", assertionId);
 			element.SetAttribute("Issuer", issuer);
 			// The stored signature may belong to another document, so a deep copy is imported.
-			// Child order is signature, then conditions, then advice, then statements in list
-			// order.
-			if (SignatureElement != null)
-			{
-				element.AppendChild(xmlDocument.ImportNode(SignatureElement, true));
-			}
+			// Child order is conditions, then advice, then statements in list order, then
+			// signature.
 			element.SetAttribute("IssueInstant", SamlUtil.ToDateTimeString(issueInstant));
 			if(conditions != null)
 				element.AppendChild(conditions.GetXml(xmlDocument));
@@ -214,6 +210,10 @@ namespace ComponentPro.Saml1 {
 				element.AppendChild(advice.GetXml(xmlDocument));
 			foreach(Statement statement in statements)
 				element.AppendChild(statement.GetXml(xmlDocument));
+			if (SignatureElement != null)
+			{
+				element.AppendChild(xmlDocument.ImportNode(SignatureElement, true));
+			}
 			return element;
 		}
 
