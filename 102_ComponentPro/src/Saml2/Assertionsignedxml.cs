@@ -67,10 +67,10 @@ namespace ComponentPro.Saml2
 
       StringBuilder xPathQueryBuilder = new StringBuilder();
       // The query matches on local name, namespace and ID together; for ID "x1" an element must
-      // have local name "AssertionSignedXml", the assertion namespace and @ID='x1'.
+      // have local name "Assertion", the assertion namespace and @ID='x1'.
       xPathQueryBuilder.AppendFormat(
         "//*[local-name(.) = '{0}' and namespace-uri(.) = '{1}' and @{2}='{3}']",
-        "AssertionSignedXml",
+        "Assertion",
         "urn:oasis:names:tc:SAML:2.0:assertion",
         "ID",
         idValue);
