@@ -42,9 +42,9 @@ namespace ComponentPro.Saml2
       if (!IsValid(xmlElement))
         throw new SamlException(SamlExceptionStatus.XmlIsNotAnAuthnContextDecl);
 
-      // Markup is kept as decoded text, so both entity-escaped and literal XML contents become the
-      // same string.
-      _declaration = System.Web.HttpUtility.HtmlDecode(xmlElement.InnerXml);
+      // Literal markup is kept as XML and escaped text is decoded, so both entity-escaped and literal
+      // XML contents become the same string.
+      _declaration = xmlElement.SelectSingleNode("*") != null ? xmlElement.InnerXml : xmlElement.InnerText;
     }
 
     /// <summary>
