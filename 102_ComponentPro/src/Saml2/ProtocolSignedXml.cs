@@ -28,7 +28,9 @@ namespace ComponentPro.Saml2
             if (doc == null) return null;
             string query = string.Format("//*[namespace-uri(.) = '{0}' and @{1}={2}]", "urn:oasis:names:tc:SAML:2.0:protocol", "ID", ToXPathLiteral(id));
 
-            XmlElement idElement = (XmlElement)doc.SelectSingleNode(query);
+            XmlNodeList matches = doc.SelectNodes(query);
+            if (matches.Count > 1) return null;
+            XmlElement idElement = matches.Count == 1 ? (XmlElement)matches[0] : null;
 
             if (idElement == null)
             {
@@ -37,7 +39,9 @@ namespace ComponentPro.Saml2
                 if (r != null)
                 {
                     query = string.Format("//*[namespace-uri(.) = '{0}' and @{1}={2}]", "urn:oasis:names:tc:SAML:2.0:assertion", "ID", ToXPathLiteral(id));
-                    idElement = (XmlElement)r.SelectSingleNode(query);
+                    XmlNodeList assertionMatches = r.SelectNodes(query);
+                    if (assertionMatches.Count > 1) return null;
+                    idElement = assertionMatches.Count == 1 ? (XmlElement)assertionMatches[0] : null;
                 }
             }
             if (idElement == null)
