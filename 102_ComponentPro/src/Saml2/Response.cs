@@ -538,8 +538,8 @@ namespace ComponentPro.Saml2
     /// <param name="signatureAlgorithm">The algorithm to sign the message with.</param>
     public void Redirect(HttpResponseBase httpResponse, string baseUrl, string relayState, AsymmetricAlgorithm key, string signatureAlgorithm)
     {
-      // This calls SendRequest, while the static overload calls SendResponse.
-      RedirectUtil.SendRequest(httpResponse, baseUrl, GetXml(), relayState, key, signatureAlgorithm);
+      // This calls SendResponse, as the static overload does.
+      RedirectUtil.SendResponse(httpResponse, baseUrl, GetXml(), relayState, key, signatureAlgorithm);
     }
 
     /// <summary>
@@ -578,8 +578,8 @@ namespace ComponentPro.Saml2
     /// <param name="signatureAlgorithm">The algorithm to sign the message with.</param>
     public void Redirect(HttpResponse httpResponse, string baseUrl, string relayState, AsymmetricAlgorithm key, string signatureAlgorithm)
     {
-      // This calls SendRequest, while the static overload calls SendResponse.
-      RedirectUtil.SendRequest(httpResponse, baseUrl, GetXml(), relayState, key, signatureAlgorithm);
+      // This calls SendResponse, as the static overload does.
+      RedirectUtil.SendResponse(httpResponse, baseUrl, GetXml(), relayState, key, signatureAlgorithm);
     }
 
     /// <summary>
