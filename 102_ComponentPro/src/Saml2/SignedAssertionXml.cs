@@ -25,7 +25,7 @@ namespace ComponentPro.Saml2
         {
             if (doc == null) return null;
             StringBuilder sb = new StringBuilder();
-            sb.AppendFormat("//*[local-name(.) = '{0}' and namespace-uri(.) = '{1}' and @{2}={3}]", "AssertionSignedXml", "urn:oasis:names:tc:SAML:2.0:assertion", "ID", ToXPathLiteral(id));
+            sb.AppendFormat("//*[local-name(.) = '{0}' and namespace-uri(.) = '{1}' and @{2}={3}]", "Assertion", "urn:oasis:names:tc:SAML:2.0:assertion", "ID", ToXPathLiteral(id));
 
             string query = sb.ToString();
             XmlElement idElement = (XmlElement)doc.SelectSingleNode(query);
