@@ -34,7 +34,7 @@ namespace ComponentPro.Saml2
             Time = "time",
             GregorianYear = "gYear",
             GregorianYearMonth = "gYearMonth",
-            GregorianMonth = "gmonth",
+            GregorianMonth = "gMonth",
             GregorianMonthDay = "gMonthDay",
             GregorianDay = "gDay",
             Name = "Name",
