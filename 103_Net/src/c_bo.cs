@@ -340,15 +340,15 @@ internal partial class c_bo {
         return items[0].FullName;
     }
 
-    public string RealPath(string path, bool ignoreErrors, ComponentPro.AsyncOperation asyncOperation) {
+    public string RealPath(string path, bool throwOnFailure, ComponentPro.AsyncOperation asyncOperation) {
         uint id = GenerateRequestId();
         c_w request = new c_w(id, path);
         c_fc response = ExecuteRequest(request, id, null, asyncOperation);
         c_bc rejected = response as c_bc;
         if (rejected != null) {
-            // Code 2 always yields null. Code 4 yields null only when ignoreErrors is false, so
-            // with ignoreErrors set a code-4 status throws.
-            if (rejected.Code == 2 || (!ignoreErrors && rejected.Code == 4)) {
+            // Code 2 always yields null. Code 4 yields null only when throwOnFailure is false, so
+            // with throwOnFailure set a code-4 status throws.
+            if (rejected.Code == 2 || (!throwOnFailure && rejected.Code == 4)) {
                 return null;
             }
         }
