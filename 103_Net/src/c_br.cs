@@ -78,9 +78,9 @@ internal class c_br : c_es {
         while (count > 0) {
             int num2 = Math.Min(count, bufferSize);
             byte[] buffer2 = sftp.ReadFile(handle, position, num2, null);
-            // Stops at end of file (null). An empty chunk stops the loop only once some bytes have
-            // already been read.
-            if (buffer2 == null || (buffer2.Length == 0 && offset > num)) {
+            // Stops at end of file (null). An empty chunk also stops the loop, whether or not any
+            // bytes have already been read.
+            if (buffer2 == null || buffer2.Length == 0) {
                 break;
             }
             buffer2.CopyTo(buffer, offset);
@@ -121,7 +121,7 @@ internal class c_br : c_es {
                 throw new ArgumentOutOfRangeException("origin", "Argument is out of range of valid values.");
         }
         if (num < 0) {
-            new IOException("An attempt was made to move the position before the beginning of the stream.");
+            throw new IOException("An attempt was made to move the position before the beginning of the stream.");
         }
         position = num;
         return position;
