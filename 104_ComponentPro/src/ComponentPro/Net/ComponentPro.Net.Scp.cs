@@ -814,6 +814,9 @@ namespace ComponentPro.Net {
 			// empty string, which is read here as the root of the local disk.
 			if(sourceDir.Length == 0)
 				sourceDir = Path.DirectorySeparatorChar.ToString();
+			// A bare drive letter such as "C:" keeps its separator so it still names the root.
+			else if(sourceDir[sourceDir.Length - 1] == Path.VolumeSeparatorChar)
+				sourceDir += Path.DirectorySeparatorChar;
 			// A remote path of "/" or "///" trims to an empty string and is mapped back to "/".
 			// The root is kept as it is below and is not reduced to its parent.
 			remoteSourcePath = remoteSourcePath.TrimEnd('/');
