@@ -679,7 +679,8 @@ namespace ComponentPro.Net
         /// <summary>
         /// Download with reconnection. After a reconnect the whole transfer is repeated, so this
         /// file's bytes are removed from the running total and its counter is zeroed; otherwise the
-        /// statistics would count them twice. The output stream is not moved back.
+        /// statistics would count them twice. A seekable output stream is moved back to where the
+        /// attempt started.
         /// </summary>
         internal override long c_SCF(bool flag, ProgressFileItem fileItem, Stream outputStream, AsyncOperation asyncOp)
         {
@@ -690,9 +691,19 @@ namespace ComponentPro.Net
             }
 
             long  oldBytesTransferred;
+            long oldPos;
 
             while (true)
             {
+                if (outputStream != null && outputStream.CanSeek)
+                {
+                    oldPos = outputStream.Position;
+                }
+                else
+                {
+                    oldPos = -1L;
+                }
+
                 try
                 {
                     oldBytesTransferred = this.c_J7F(flag, fileItem, outputStream, asyncOp);
@@ -705,6 +716,10 @@ namespace ComponentPro.Net
                     }
 
                     this.Reconnect(e, asyncOp);
+                    if (oldPos != -1L)
+                    {
+                        outputStream.Position = oldPos;
+                    }
                     // For example, a total of 10000 with 3000 of them from this file leaves 7000
                     // before the retry.
                     fileItem.TransferStatistics.TotalBytesTransferred -= fileItem.BytesTransferred;
