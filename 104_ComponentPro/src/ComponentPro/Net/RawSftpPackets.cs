@@ -66,7 +66,7 @@ namespace ComponentPro.Net
             _checksumAlgorithms = checksumAlgorithms;
             _checksumLength = length;
             _startPosition = start_position;
-            // The value passed as blockSize is stored here and written last as a 64-bit value.
+            // The value passed as blockSize is stored here and written last as a 32-bit value.
             _startOffset = blockSize;
         }
 
@@ -93,15 +93,15 @@ namespace ComponentPro.Net
         public override void Write(Ssh2DataWriter writer)
         {
             // Field order is fixed by the wire format: type, id, extension name, path, algorithms,
-            // length, start position, block size.
+            // start position, length, block size.
             SftpPacket.Write(writer, (byte)ComponentPro.Net.SftpPacketType.SSH_FXP_EXTENDED);
             SftpPacket.Write(writer, _requestId);
             SftpPacket.Write(writer, SSH_FILEXFER_EXT_CHECK_FILE);
             SftpPacket.Write(writer, _targetPath);
             SftpPacket.Write(writer, _checksumAlgorithms);
-            SftpPacket.Write(writer, _checksumLength);
             SftpPacket.Write(writer, _startPosition);
-            SftpPacket.Write(writer, (long)_startOffset);
+            SftpPacket.Write(writer, _checksumLength);
+            SftpPacket.Write(writer, (uint)_startOffset);
         }
 
         public override Type SftpPacketType
@@ -150,15 +150,15 @@ namespace ComponentPro.Net
         private string _targetPath;
 
         /// <summary>
-        /// isLinkFirst chooses which path goes first on the wire. When it is false the two
-        /// arguments are swapped, because servers differ on the SSH_FXP_SYMLINK argument order.
+        /// isLinkFirst chooses which path goes first on the wire. When it is false the target path
+        /// goes first, because servers differ on the SSH_FXP_SYMLINK argument order.
         /// </summary>
         public SftpCreateLink(uint requestId, string linkPath, string targetPath, bool isLinkFirst)
             : base(SftpPacketType.SSH_FXP_SYMLINK)
         {
             _requestId = requestId;
 
-            if (isLinkFirst)
+            if (!isLinkFirst)
             {
                 _targetPath = targetPath;
                 _linkPath = linkPath;
