@@ -1003,10 +1003,16 @@ namespace ComponentPro.Net
 					c_GTG = true;
 			}
 
-			// This check runs after the connecting flag is set. When it throws, the finally block
-			// still clears the flag.
+			// This check runs after the connecting flag is set. When it throws, the flag is
+			// cleared first, because this check sits outside the try block.
 			if (c_KLE != null)
+			{
+				lock (c_YDB)
+				{
+					c_GTG = false;
+				}
 				throw new InvalidOperationException("Already connected to the server.");
+			}
 
 			try
 			{
