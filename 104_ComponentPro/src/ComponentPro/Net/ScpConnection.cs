@@ -102,8 +102,13 @@ namespace ComponentPro.Net
 				}
 				// Can add more data.
 				c = client.Receive(buffer, stored, emptyCount);
+				if (c == 0)
+				{
+					scp.WriteTrace(TraceEventType.Drop, TraceDirection.None, "This connection has been closed.");
+					throw new ScpException("The server has closed the connection.", ScpExceptionStatus.ConnectionClosed);
+				}
 
-				// A receive of 0 is added without any check; the loop then reads again.
+				// A receive of 0 means the channel has been closed.
 				stored += c;
 			}
 		}
