@@ -23,6 +23,7 @@ namespace ComponentPro.Net
 			// values.
 			this.c_REG=new object[]{host,port,config};
 			bool finalLockTaken=false;
+			bool ownsConnect=false;
 			bool lockTaken=false;
 			Monitor.Enter(this.c_YDB,ref lockTaken);
 			try
@@ -41,7 +42,13 @@ namespace ComponentPro.Net
 						throw new System.InvalidOperationException("Already connecting to the server.");
 					}
 
+					if(this.c_B6F)
+					{
+						throw new System.InvalidOperationException("Already connected to the server.");
+					}
+
 					this.c_GTG=true;
+					ownsConnect=true;
 				}
 				finally
 				{
@@ -49,11 +56,6 @@ namespace ComponentPro.Net
 					{
 						Monitor.Exit(this.c_YDB);
 					}
-				}
-
-				if(this.c_B6F)
-				{
-					throw new System.InvalidOperationException("Already connected to the server.");
 				}
 
 				// From here on the lock is released, so the slow network steps do not block other
@@ -116,19 +118,25 @@ namespace ComponentPro.Net
 			}
 			catch(System.Exception ex)
 			{
-				this.c_MYB(asyncOperation,false);
+				if(ownsConnect)
+				{
+					this.c_MYB(asyncOperation,false);
+				}
 				((FileSystem)this).c_NOE(ex);
 				throw;
 			}
 			finally
 			{
-				// The connecting flag is cleared on every path, success or failure, so a later
-				// connect call is not refused.
+				// The connecting flag is cleared on every path, success or failure, by the call that
+				// set it, so a later connect call is not refused.
 				finalLockTaken=false;
 				Monitor.Enter(this.c_YDB,ref finalLockTaken);
 				try
 				{
-					this.c_GTG=false;
+					if(ownsConnect)
+					{
+						this.c_GTG=false;
+					}
 				}
 				finally
 				{
