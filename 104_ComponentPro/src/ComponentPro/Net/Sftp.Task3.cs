@@ -152,24 +152,23 @@ namespace ComponentPro.Net
 					}
 				}
 				SftpFileInfoCollection list=new SftpFileInfoCollection();
-				global::c_KW handle;
-				SftpFileInfo fileInfo=this.OpenDirectoryHandle(client,path,condition,out handle,asyncOperation);
-				if(handle==null)
-				{
-					if(fileInfo!=null)
-					{
-						bool skip;
-						this.ReportListItem(out skip,fileInfo,fileInfo.c_GYG,operationState,null,allDirectories);
-						if(!skip)
-						{
-							list.c_BMA(fileInfo);
-						}
-					}
-					return list;
-				}
+				global::c_KW handle=null;
 				try
 				{
 					bool skip;
+					SftpFileInfo fileInfo=this.OpenDirectoryHandle(client,path,condition,out handle,asyncOperation);
+					if(handle==null)
+					{
+						if(fileInfo!=null)
+						{
+							this.ReportListItem(out skip,fileInfo,fileInfo.c_GYG,operationState,null,allDirectories);
+							if(!skip)
+							{
+								list.c_BMA(fileInfo);
+							}
+						}
+						return list;
+					}
 					bool proceed=true;
 					int itemCount=0;
 					while(proceed)
@@ -218,7 +217,10 @@ namespace ComponentPro.Net
 							Monitor.Exit(this.c_YDB);
 						}
 					}
-					client.c_ZUB(handle,true,asyncOperation);
+					if(handle!=null)
+					{
+						client.c_ZUB(handle,true,asyncOperation);
+					}
 				}
 			}
 			catch(System.Net.Sockets.SocketException ex)
@@ -257,16 +259,16 @@ namespace ComponentPro.Net
 						path=this.GetAbsolutePath(path);
 					}
 				}
-				global::c_KW handle;
-				SftpFileInfo fileInfo=this.OpenDirectoryHandle(client,path,condition,out handle,asyncOperation);
-				if(handle==null)
-				{
-					// Raw listing lines need a directory handle, so a single file path is rejected
-					// here.
-					throw new SftpException("Server doesn't support retrieving ListRawName for single file, use GetFileInfo method instead.",SftpExceptionStatus.UnknownError);
-				}
+				global::c_KW handle=null;
 				try
 				{
+					SftpFileInfo fileInfo=this.OpenDirectoryHandle(client,path,condition,out handle,asyncOperation);
+					if(handle==null)
+					{
+						// Raw listing lines need a directory handle, so a single file path is rejected
+						// here.
+						throw new SftpException("Server doesn't support retrieving ListRawName for single file, use GetFileInfo method instead.",SftpExceptionStatus.UnknownError);
+					}
 					ArrayList lines=new ArrayList();
 					bool skip;
 					bool proceed=true;
@@ -316,7 +318,10 @@ namespace ComponentPro.Net
 							Monitor.Exit(this.c_YDB);
 						}
 					}
-					client.c_ZUB(handle,true,asyncOperation);
+					if(handle!=null)
+					{
+						client.c_ZUB(handle,true,asyncOperation);
+					}
 				}
 			}
 			catch(System.Net.Sockets.SocketException ex)
@@ -355,25 +360,24 @@ namespace ComponentPro.Net
 						path=this.GetAbsolutePath(path);
 					}
 				}
-				global::c_KW handle;
-				SftpFileInfo fileInfo=this.OpenDirectoryHandle(client,path,condition,out handle,asyncOperation);
-				if(handle==null)
-				{
-					if(fileInfo!=null)
-					{
-						bool skip;
-						this.ReportListItem(out skip,fileInfo,fileInfo.Name,operationState,null,false);
-						if(!skip)
-						{
-							return new string[]{fileInfo.Name};
-						}
-					}
-					return new string[0];
-				}
+				global::c_KW handle=null;
 				try
 				{
-					ArrayList names=new ArrayList();
 					bool skip;
+					SftpFileInfo fileInfo=this.OpenDirectoryHandle(client,path,condition,out handle,asyncOperation);
+					if(handle==null)
+					{
+						if(fileInfo!=null)
+						{
+							this.ReportListItem(out skip,fileInfo,fileInfo.Name,operationState,null,false);
+							if(!skip)
+							{
+								return new string[]{fileInfo.Name};
+							}
+						}
+						return new string[0];
+					}
+					ArrayList names=new ArrayList();
 					bool proceed=true;
 					while(proceed)
 					{
@@ -417,7 +421,10 @@ namespace ComponentPro.Net
 							Monitor.Exit(this.c_YDB);
 						}
 					}
-					client.c_ZUB(handle,true,asyncOperation);
+					if(handle!=null)
+					{
+						client.c_ZUB(handle,true,asyncOperation);
+					}
 				}
 			}
 			catch(System.Net.Sockets.SocketException ex)
