@@ -100,9 +100,8 @@ internal class SftpStream : c_dq
 	{
 	    int num2 = Math.Min(count, blockSize);
 	    byte[] array = sftp.c_19bbef13(handle, position, num2, null); /* Read */
-	    // A null reply, or an empty reply after some data has been copied, ends the read with a
-	    // short count.
-	    if (array == null || (array.Length == 0 && offset > num))
+	    // A null or empty reply ends the read with a short count.
+	    if (array == null || array.Length == 0)
 	    {
 		break;
 	    }
@@ -141,7 +140,7 @@ internal class SftpStream : c_dq
 	}
 	if (num < 0)
 	{
-	    new IOException("An attempt was made to move the position before the beginning of the stream.");
+	    throw new IOException("An attempt was made to move the position before the beginning of the stream.");
 	}
 	// Only the local position changes; the server learns of it with the next read or write.
 	position = num;
