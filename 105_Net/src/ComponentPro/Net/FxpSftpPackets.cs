@@ -93,11 +93,11 @@ namespace ComponentPro.Net {
 			FxpSftpPacket.EncodeString(encoder, ExtensionIdentifier);
 			FxpSftpPacket.EncodeString(encoder, m_filename);
 			FxpSftpPacket.EncodeString(encoder, m_hash);
-			// The offsets and the block size are each sent as 64-bit values, after the name and
-			// algorithm strings.
+			// The offsets are each sent as 64-bit values and the block size as a 32-bit value,
+			// after the name and algorithm strings.
 			FxpSftpPacket.EncodeUInt64(encoder, m_beginOffset);
 			FxpSftpPacket.EncodeUInt64(encoder, m_endOffset);
-			FxpSftpPacket.EncodeUInt64(encoder, m_blockSize);
+			FxpSftpPacket.EncodeUInt32(encoder, (uint)m_blockSize);
 		}
 
 		public override Type SftpPacketType {
