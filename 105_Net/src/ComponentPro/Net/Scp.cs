@@ -254,7 +254,7 @@ namespace ComponentPro.Net
         public bool IsAuthenticated
         {
             get {
-                return (_connection != null &&
+                return (_connection != null && _authenticated &&
                     _state != RemoteFileSystemState.Disconnected &&
                     _state != RemoteFileSystemState.Disposed);
             }
