@@ -772,7 +772,8 @@ namespace ComponentPro.Net
                 throw new ArgumentException("Either private key or password must be specified.");
             }
 
-            return AuthenticateAsync(userName, password, new SecureShellPrivateKey(privateKeyFilePath, passphrase),
+            return AuthenticateAsync(userName, password,
+                (privateKeyFilePath != null ? new SecureShellPrivateKey(privateKeyFilePath, passphrase) : null),
                 callback, userState);
         }
 
@@ -826,7 +827,8 @@ namespace ComponentPro.Net
                 throw new ArgumentException("Either private key or password must be specified.");
             }
 
-            return AuthenticateAsync(userName, password, new SecureShellPrivateKey(privateKeyStream, passphrase),
+            return AuthenticateAsync(userName, password,
+                (privateKeyStream != null ? new SecureShellPrivateKey(privateKeyStream, passphrase) : null),
                 callback, userState);
         }
 
