@@ -373,6 +373,7 @@ namespace ComponentPro.Net
                                 if (requestQueue.Count > 0)
                                 {
                                     // Discard old requests.
+                                    streamWrapper.discardWrites = true;
                                     bool throwException = true;
                                     TraceLog(TraceEventType.Verbose, 0, "{0} SSH read requests are in queue.", requestQueue.Count);
                                     // The queued responses must still be consumed from the
