@@ -145,7 +145,7 @@ internal class c_br : c_es
     }
     if (position < 0)
     {
-      new IOException("An attempt was made to move the position before the beginning of the stream.");
+      throw new IOException("An attempt was made to move the position before the beginning of the stream.");
     }
 
     this.position = position;
