@@ -36,7 +36,7 @@ namespace ComponentPro.IO.FileSystem
 
         private void Dispose(Boolean disposing)
         {
-            if (disposing)
+            if (disposing && _stream != null)
             {
                 _stream.Object.Dispose();
             }
