@@ -87,9 +87,10 @@ namespace ComponentPro.Net.Servers.Core
 
 		void ICollection<T>.CopyTo(T[] array, int arrayIndex)
 		{
-			// Copies the stored values directly with no proxy wrapping, so entries not of type T
-			// fail the array copy.
-			map.Values.CopyTo(array, arrayIndex);
+			// Copies the values through the typed enumerator, so entries not of type T are
+			// wrapped in proxies.
+			foreach (T user in this)
+				array[arrayIndex++] = user;
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
