@@ -44,7 +44,7 @@ namespace ComponentPro.Sftp.Sftp
 			{
 				throw new SshException(false, SshDisconnectReason.ProtocolError, "Broken packet - insufficient padding.");
 			}
-			if (length <= padding)
+			if (length - 5 < padding)
 			{
 				throw new SshException(false, SshDisconnectReason.ProtocolError, "Broken packet - padding too long.");
 			}
