@@ -10,7 +10,7 @@ namespace ComponentPro.Sftp.Sftp
 
 		/// <summary>
 		/// Each round hashes the secret-and-hash prefix followed first by the letter and session
-		/// id, then by the previous digest, until length bytes are filled; with a 20-byte digest,
+		/// id, then by all key bytes produced so far, until length bytes are filled; with a 20-byte digest,
 		/// 40 bytes takes two rounds.
 		/// </summary>
 		public byte[] DeriveKey(char letter, int length)
@@ -32,13 +32,13 @@ namespace ComponentPro.Sftp.Sftp
 			while (length > 0)
 			{
 				_hash.Update(_secretAndHash, 0, _secretAndHash.Length);
-				_hash.Update(input, 0, input.Length);
+				_hash.Update(input, 0, input == key ? offset : input.Length);
 				byte[] digest = _hash.Final();
 				int count = Math.Min(digest.Length, length);
 				Array.Copy(digest, 0, key, offset, count);
 				offset += count;
 				length -= count;
-				input = digest;
+				input = key;
 				_hash.Reset();
 			}
 			return key;
