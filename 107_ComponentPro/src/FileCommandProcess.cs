@@ -32,7 +32,7 @@ internal class FileCommandProcess : ShellProcess {
     /// sources require an existing directory target, and the first failing source stops the rest.
     /// </summary>
     private void CopyOrMove(bool move) {
-        if (commandLine.Arguments.Count < 2) {
+        if (commandLine.Arguments.Count < (commandLine.GetOption("target-directory") != null ? 1 : 2)) {
             errorMessage = "missing operand";
             resultCode = 1;
             return;
@@ -259,6 +259,9 @@ internal class FileCommandProcess : ShellProcess {
             item = operations.GetItem(path);
         }
         if (item == null) {
+            if (force) {
+                return true;
+            }
             errorMessage = "cannot remove `" + path + "': No such file or directory";
             return false;
         }
