@@ -216,7 +216,7 @@ internal partial class LocalFileSystemDriver : FileSystemDriver
 
 		/// <summary>
 		/// Returns the two leading items first, each only once, then the items for the paths; null
-		/// means the end. A path that no longer exists also yields null.
+		/// means the end. A path that no longer exists is skipped.
 		/// </summary>
 		public FileSystemItem GetNext()
 		{
@@ -235,21 +235,26 @@ internal partial class LocalFileSystemDriver : FileSystemDriver
 			}
 
 			string path = null;
-			try
+			do
 			{
-				path = NextPath();
-			}
-			catch (Exception ex)
-			{
-				throw LocalFileSystemDriver.ConvertException(ex);
-			}
+				try
+				{
+					path = NextPath();
+				}
+				catch (Exception ex)
+				{
+					throw LocalFileSystemDriver.ConvertException(ex);
+				}
 
-			if (path == null)
-			{
-				return null;
-			}
+				if (path == null)
+				{
+					return null;
+				}
 
-			return LocalFileSystemDriver.GetItemInfo(path);
+				item = LocalFileSystemDriver.GetItemInfo(path);
+			} while (item == null);
+
+			return item;
 		}
 
 		public void SetInfo(FileSystemItem item)
