@@ -144,7 +144,7 @@ internal static partial class PathUtilities
         // For "/d/f.txt" this gives "f"; the extension's length is cut off the end of the node
         // name.
         string lastNodeWithExtension = path.GetNodeNameUC();
-        if (String.IsNullOrEmpty(lastNodeWithExtension))
+        if (String.IsNullOrEmpty(lastNodeWithExtension) || lastNodeWithExtension == EOF)
         {
             return string.Empty;
         }
@@ -195,7 +195,7 @@ internal static partial class PathUtilities
         }
 
         string toParse = (CheckPathAndTrimLastSlash(absolutePath)) ? 
-              absolutePath.Substring(0, absolutePath.Length - 2) : absolutePath;
+              absolutePath.Substring(0, absolutePath.Length - 1) : absolutePath;
         // A path with no separator has no parent and yields EOF.
         int lastNodePos = toParse.LastIndexOf(SEPARATOR_CHAR);
         if (lastNodePos == -1)
