@@ -207,7 +207,7 @@ internal partial class ScpCommand : c_de {
                 if (mask == null) {
                     mask = "*";
                 }
-                if (this.recursive) {
+                if (this.recursive || isRoot) {
                     c_dl listing = this.fileSystem.c_d7597d3a(path, mask);
                     try {
                         while (true) {
