@@ -77,6 +77,9 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole {
                         // 1 is shown, so down-arrow can return to the unfinished line.
                         if (historyIndex == -1) {
                             AddToHistory(lineBuffer.ToString());
+                            if (history.Count < 2) {
+                                break;
+                            }
                             historyIndex = 1;
                         } else {
                             // Entry 0 holds the line being typed, so it is refreshed before moving
@@ -241,7 +244,10 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole {
         if (lineBuffer.Length == 0) {
             return null;
         }
-        return lineBuffer.ToString();
+        text = lineBuffer.ToString();
+        lineBuffer.Length = 0;
+        cursorPosition = 0;
+        return text;
     }
     public void Clear() {
         ThrowIfShutDown();
@@ -306,6 +312,10 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole {
         lineBuffer.Length = 0;
         lineBuffer.Append(line);
         cursorPosition = padded.Length;
+        if (padded.Length > line.Length) {
+            console.MoveCursorLeft(padded.Length - line.Length);
+            cursorPosition = line.Length;
+        }
         MoveCursorEnd();
     }
     public string ReadLine() {
@@ -416,8 +426,8 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole {
         }
     }
     /// <summary>
-    /// Each stream is resolved once and cached. With a console processor, reads and writes go
-    /// through its inner stream; otherwise the manager's streams are used.
+    /// Each stream is resolved once and cached. With a console processor, writes go through its
+    /// write-only inner stream; reads always come from the manager's input stream.
     /// </summary>
     protected System.IO.Stream Stream {
         get {
