@@ -25,7 +25,7 @@ internal class TerminalWriter {
     }
     public void ClearScreen() {
         this.WriteText("\x1b[2J");
-        this.column = 0;
+        this.column = 1;
         this.row = 0;
     }
     private void CloseOutput() {
@@ -209,7 +209,7 @@ internal class TerminalWriter {
             newRow = position / this.columns + 1;
             newColumn = position % this.columns + 1;
         } else {
-            newRow = position / this.columns;
+            newRow = (position + 1) / this.columns;
             // A negative position counts from the right edge, e.g. with 80 columns -1 gives row 0,
             // column 80, and -81 gives row -1, column 80.
             newColumn = this.columns - -(position + 1) % this.columns;
