@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 
 
@@ -22,12 +23,13 @@ internal class UserAuthInfoResponsePacket : SshPacket
     {
         try {
             int count = reader.c_fe98c5a6();
-            // The count is read from the wire and used as the array size without any limit.
-            this.responses = new string[count];
+            // The count is read from the wire; the list grows only as strings are actually read.
+            List<string> list = new List<string>();
             for (int index = 0; index < count; index++)
             {
-                this.responses[index] = reader.c_c451aec8();
+                list.Add(reader.c_c451aec8());
             }
+            this.responses = list.ToArray();
         }
         catch (Exception ex) {
             throw new c_cu(false, c_cs.b, "Error while parsing packet.", ex);
