@@ -66,7 +66,7 @@ namespace ComponentPro.IO.FileSystem
 		/// <summary>
 		/// The virtual format uses '/' as its separator. '?' and '*' stay valid so wildcard
 		/// patterns pass. Backslash becomes the alternate separator only if it appears in
-		/// Path.GetInvalidPathChars and the base format does not reject it; otherwise it is
+		/// Path.GetInvalidFileNameChars and the base format does not reject it; otherwise it is
 		/// invalid.
 		/// </summary>
 		private static PathFormat CreateVirtualPathFormat( PathFormat format )
@@ -76,7 +76,7 @@ namespace ComponentPro.IO.FileSystem
 			char[] baseInvalidChars = format.GetInvalidPathChars();
 			List<char> invalidChars = new List<char>();
 
-			foreach ( char ch in Path.GetInvalidPathChars() )
+			foreach ( char ch in Path.GetInvalidFileNameChars() )
 			{
 				if ( ch == separator || ch == '?' || ch == '*' )
 					continue;
