@@ -232,7 +232,7 @@ namespace ComponentPro.IO.FileSystem
         /// </returns>
         public override int GetHashCode()
         {
-            return this.BeginWithSlash.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.BeginWithSlash);
         }
 
         /// <summary>
@@ -661,7 +661,7 @@ namespace ComponentPro.IO.FileSystem
 
             public int GetHashCode(NodePath obj)
             {
-                return obj.BeginWithSlash.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.BeginWithSlash);
             }
         }
 
