@@ -89,11 +89,12 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         throw new SecureSessionException(false, SecureSessionExceptionState.Error, "Broken packet - not a multiple of block length");
       }
       int padBytes = buffer[4];
-      // At least four bytes of padding are required, and padding must be shorter than the packet.
+      // At least four bytes of padding are required, and padding must fit in the packet after the
+      // length and padding-length bytes, so the payload length is never negative.
       if (padBytes < 4) {
         throw new SecureSessionException(false, SecureSessionExceptionState.Error, "Broken packet - insufficient padding.");
       }
-      if (length <= padBytes) {
+      if (length - 5 < padBytes) {
         throw new SecureSessionException(false, SecureSessionExceptionState.Error, "Broken packet - padding too long.");
       }
       IncrementSequenceNumber();
