@@ -79,6 +79,9 @@ namespace ComponentPro.Net.Servers.Core {
 		}
 
 		void ISshChannelData.OnException(ISshChannelHandle handle, Exception exc) {
+			if (_sshServer == null) {
+				return;
+			}
 			_sshServer.OnRaiseExceptionEvent(_session, _module.GetType(), exc);
 		}
 
@@ -300,6 +303,7 @@ namespace ComponentPro.Net.Servers.Core {
 
 		private void MarkDisposed() {
 			_disposed = true;
+			_receiveResult.WriteBytes(new byte[0], 0, 0);
 			base.Close();
 		}
 
