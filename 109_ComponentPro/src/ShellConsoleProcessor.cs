@@ -261,7 +261,7 @@ internal class ShellConsoleProcessor
 		}
 		else
 		{
-			newRow = position / this.width;
+			newRow = (position + 1) / this.width;
 			newColumn = this.width - -(position + 1) % this.width;
 		}
 		int columnDelta = newColumn - this.column;
