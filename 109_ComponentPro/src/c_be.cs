@@ -21,8 +21,8 @@ internal class c_be
     {
         version = protocolVersion;
         name = packet.c_5592fd22();
-        longName = packet.c_5592fd22();
-        // Attributes follow the two strings on the wire, so they must be decoded last.
+        longName = protocolVersion < 4 ? packet.c_5592fd22() : name;
+        // Attributes follow the strings on the wire, so they must be decoded last.
         attributes = new c_bf(packet, protocolVersion);
     }
     public c_be(string name, string longName, c_bf attributes)
