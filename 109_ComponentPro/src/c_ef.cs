@@ -19,9 +19,9 @@ internal class c_ef : c_bg
     }
     public c_ef(c_if packet, int protocolVersion) : base(c_bn.ba)
     {
-        // The count comes straight from the packet and sizes the list before any entry is read.
+        // The count comes straight from the packet; the list grows as each entry is read.
         int count = packet.c_fe98c5a6();
-        entries = new List<c_be>(count);
+        entries = new List<c_be>();
         for (int i = 0; i < count; i++)
         {
             c_be item = new c_be(packet, protocolVersion);
