@@ -252,11 +252,12 @@ internal abstract partial class c_eg : c_ch
                         offset = segment.Offset;
                         remaining = segment.Count;
                         nextBuffer = null;
+                        startTime = Environment.TickCount;
                     }
                     else
                     {
-                        // The 180000 ms limit is measured from the first attempt, across all
-                        // buffers sent in this loop.
+                        // The 180000 ms limit is measured from the first attempt on the
+                        // buffer currently being sent.
                         if ((Environment.TickCount - startTime) > 180000)
                         {
                             break;
