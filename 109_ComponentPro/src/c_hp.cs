@@ -40,7 +40,7 @@ internal partial class c_hp : c_cf, c_eo
             this.d = confirmation.SeldaniaInt321;
             this.ti = confirmation.SeldaniaUInt32;
             this.c = openRequest.SeldaniaInt321;
-            this.tg = confirmation.SeldaniaUInt32;
+            this.tg = openRequest.SeldaniaUInt32;
             // The peer's maximum packet size is clamped to the range 256 to 32768. For example,
             // 0x10 becomes 0x100, and 0x100000 becomes 0x8000.
             this.th = Math.Min(0x8000u, Math.Max(confirmation.SeldaniaUInt321, 0x100u));
