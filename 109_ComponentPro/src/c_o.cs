@@ -231,7 +231,7 @@ static partial class c_o
     public static string c_7ca4c233(this string path)
     {
         string name = c_5a6854f6(path);
-        if (string.IsNullOrEmpty(name))
+        if (string.IsNullOrEmpty(name) || name == e)
         {
             return string.Empty;
         }
@@ -275,7 +275,7 @@ static partial class c_o
 
         if (IsVolumeRoot(absolutePath))
         {
-            return absolutePath;
+            return e;
         }
         // Drops two characters, the slash and the last character of the name; this still leaves
         // the parent intact because only the text before the last slash is kept.
