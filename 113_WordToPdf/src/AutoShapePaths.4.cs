@@ -1012,9 +1012,9 @@ internal partial class AutoShapePaths
                 c.Add("idy", "*/ q11 h q7");
                 c.Add("maxAdj3", "*/ 100000 idy ss");
                 c.Add("a3", "pin 0 adj3 maxAdj3");
-                // ah is computed from the raw adj3, not from the clamped a3 on the line before.
-                // This is unlike the horizontal cases, so ah is not bounded by maxAdj3.
-                c.Add("ah", "*/ ss adj3 100000");
+                // ah is computed from the clamped a3 on the line before, as in the horizontal
+                // cases, so ah is bounded by maxAdj3.
+                c.Add("ah", "*/ ss a3 100000");
                 c.Add("x3", "+- wR th 0");
                 c.Add("q2", "*/ h h 1");
                 c.Add("q3", "*/ ah ah 1");
@@ -1060,9 +1060,9 @@ internal partial class AutoShapePaths
                 c.Add("idy", "*/ q11 h q7");
                 c.Add("maxAdj3", "*/ 100000 idy ss");
                 c.Add("a3", "pin 0 adj3 maxAdj3");
-                // This also uses the raw adj3, so q4 = h² - ah² can be negative when adj3 is
+                // This also uses the clamped a3, so q4 = h² - ah² stays not negative when adj3 is
                 // large.
-                c.Add("ah", "*/ ss adj3 100000");
+                c.Add("ah", "*/ ss a3 100000");
                 c.Add("x3", "+- wR th 0");
                 c.Add("q2", "*/ h h 1");
                 c.Add("q3", "*/ ah ah 1");
