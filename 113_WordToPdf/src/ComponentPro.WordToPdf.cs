@@ -422,7 +422,7 @@ partial class AutoShapePaths
 		pdfPath.AddArc(this.bounds.X + (float)gdList["x3"] - (float)gdList["x1"], this.bounds.Top, (float)gdList["x1"] * 2f, (float)gdList["x1"] * 2f, 270f, 90f);
 		pdfPath.AddArc(this.bounds.Right - (float)gdList["x1"], this.bounds.Y + (float)gdList["y2"] - (float)gdList["x1"], (float)gdList["x1"] * 2f, (float)gdList["x1"] * 2f, 180f, -90f);
 		pdfPath.AddArc(this.bounds.Right - (float)gdList["x1"], this.bounds.Y + (float)gdList["y2"] + (float)gdList["x1"], (float)gdList["x1"] * 2f, (float)gdList["x1"] * 2f, 270f, -90f);
-		pdfPath.AddArc(this.bounds.X + (float)gdList["x3"] - (float)gdList["x1"], this.bounds.Y + (float)gdList["y4"], (float)gdList["x1"] * 2f, (float)gdList["x1"], 0f, 90f);
+		pdfPath.AddArc(this.bounds.X + (float)gdList["x3"] - (float)gdList["x1"], this.bounds.Bottom - (float)gdList["x1"] * 2f, (float)gdList["x1"] * 2f, (float)gdList["x1"] * 2f, 0f, 90f);
 		// The braces are returned as open figures with no CloseFigure, so they render as strokes
 		// only.
 		return pdfPath;
