@@ -577,7 +577,7 @@ internal partial class AutoShapePaths
     {
         GetGuides(AutoShapeType.AutoShape_StraightConnector_1);
         PdfPath path = new PdfPath();
-        PointF[] point1 = new PointF[2];
+        PointF[] point1 = { new PointF(bounds.X, bounds.Y), new PointF(bounds.Right, bounds.Bottom) };
         path.AddPolygon(point1);
         path.CloseFigure();
 
