@@ -338,7 +338,8 @@ internal partial class WordPdfRenderer : RendererBase
     }
 
     /// <summary>
-    /// Returns the width left for content inside the enclosing table cell, clamped at zero.
+    /// Returns the width left for content inside the enclosing table cell, clamped at zero; zero
+    /// when the item is in no table cell.
     /// </summary>
     internal float GetAvailableWidth(ParagraphItem item)
     {
@@ -362,6 +363,10 @@ internal partial class WordPdfRenderer : RendererBase
             if (textBody.Owner is BlockContentControl)
             {
                 textBody = (((textBody.Owner as BlockContentControl)).Owner as TextBody);
+            }
+            else
+            {
+                return 0;
             }
         }
 
