@@ -830,7 +830,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 }
             }
         }
-        return new System.Drawing.RectangleF(bounds.X, bounds.Y, right - left, bounds.Height);
+        return new System.Drawing.RectangleF(bounds.X, bounds.Y, left == System.Single.MaxValue ? 0 : right - left, bounds.Height);
     }
     /// <summary>
     /// Climbs the owner chain to the nearest text body. If that body belongs to a text box, the
