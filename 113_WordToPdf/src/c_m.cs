@@ -37,6 +37,7 @@ internal partial class WordPdfRenderer : RendererBase
                     {
                         tabStartIndex = i;
                         isTabAlgined = false;
+                        difWidth = 0;
 
                         // The i != 0 test is what guards the i - 1 and tabStartIndex - 1 lookups;
                         // the count test is always true once i is at least 0.
@@ -128,11 +129,11 @@ internal partial class WordPdfRenderer : RendererBase
                 }
             }
 
-            // The second pass starts from fresh run state, but difWidth is not reset, so a centred
-            // run with no adjustment of its own still shifts by the last value left from the
-            // right-tab pass.
+            // The second pass starts from fresh run state, including difWidth, so the right-tab
+            // pass leaves no shift behind for centred runs.
             isTabAlgined = true;
             tabStartIndex = 0;
+            difWidth = 0;
 
             for (int i = 0; i < block.ChildWidgets.Count; i++)
             {
@@ -149,6 +150,7 @@ internal partial class WordPdfRenderer : RendererBase
                         tabStartIndex = i;
 
                         isTabAlgined = false;
+                        difWidth = 0;
 
                         if (block.ChildWidgets.Count > i - 1 && i != 0)
                         {
@@ -196,8 +198,8 @@ internal partial class WordPdfRenderer : RendererBase
                                                  (float)prevParaCellInfo.PageMarginRight);
                                     }
 
-                                    // When the shift is skipped, difWidth keeps its earlier value,
-                                    // and that value is still applied to the run below.
+                                    // When the shift is skipped, difWidth stays 0, so the run
+                                    // below is not moved.
                                     if (!exceedsRightMargin)
                                     {
                                         difWidth = prevParaToCurTabIndent - startToNextWidgetCenter;
