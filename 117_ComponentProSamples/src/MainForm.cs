@@ -133,6 +133,8 @@ namespace ComponentPro.Samples
         {
             // set save as format
             var example = (WordExampleBase)this._example;
+            if (example == null)
+                return;
 
             // Index -1 or any index outside this switch falls to default, which leaves the
             // previous SaveAsFormat in place.
