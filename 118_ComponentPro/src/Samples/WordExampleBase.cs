@@ -22,7 +22,7 @@ namespace ComponentPro.Samples
         }
 
         /// <summary>
-        /// Maps a format to the file extension used for output; Pdf, PdfA and OpenXml also get
+        /// Maps a format to the file extension used for output; OpenXml also gets
         /// ".docx".
         /// </summary>
         public virtual string GetExtension(WordDocumentFormat format)
@@ -31,9 +31,9 @@ namespace ComponentPro.Samples
             {
                 case WordDocumentFormat.Doc: return ".doc";
                 case WordDocumentFormat.Docx:
-                case WordDocumentFormat.OpenXml:
+                case WordDocumentFormat.OpenXml: return ".docx";
                 case WordDocumentFormat.PdfA:
-                case WordDocumentFormat.Pdf: return ".docx";
+                case WordDocumentFormat.Pdf: return ".pdf";
                 case WordDocumentFormat.Xml: return ".xml";
                 case WordDocumentFormat.Rtf: return ".rtf";
                 case WordDocumentFormat.Text: return ".txt";
