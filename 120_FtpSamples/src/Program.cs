@@ -1598,13 +1598,15 @@ namespace FtpSamples
                         // Check whether the connection needs to be closed
                         if (fe != null)
                         {
-                            // The connection is dropped only when all three hold: the status is
-                            // neither StatusUnknown nor Canceled, and the message starts with "not
-                            // supported" (IndexOf returning 0 means a match at the very start).
-                            // Any other error leaves the session open.
+                            // The connection is dropped only when all hold: the status is
+                            // neither StatusUnknown, Canceled nor ProtocolError (the server refused
+                            // the command; the session goes on), and the message does not start
+                            // with "not supported" (IndexOf returning 0 means a match at the very
+                            // start). Any other error leaves the session open.
                             if (fe.Status != FtpExceptionStatus.StatusUnknown &&
                                 fe.Status != FtpExceptionStatus.Canceled &&
-                            fe.Message.IndexOf("not supported") == 0)
+                                fe.Status != FtpExceptionStatus.ProtocolError &&
+                            fe.Message.IndexOf("not supported") != 0)
                             {
                                 _client.Disconnect();
                             }
