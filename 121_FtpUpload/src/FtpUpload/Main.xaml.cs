@@ -28,6 +28,7 @@ namespace FtpUpload
 
           	// Populate SslSecurityMode enumeration. 
             PopulateEnum(typeof(SslSecurityMode), cbxMode);
+            cbxMode.SelectedIndex = 0;
         }
 
         // Populate given enum type into given combobox. 
@@ -128,7 +129,7 @@ namespace FtpUpload
                 {
                     // The mode is cast from the combo box index, which matches the enum value only
                     // while the items stay in GetValues order and the values run from zero in
-                    // steps of one. With nothing selected the index is -1.
+                    // steps of one. The first item is selected at start.
                     client.Connect(txtServer.Text, port, (SslSecurityMode)cbxMode.SelectedIndex);
                     connected = true;
 
@@ -148,7 +149,7 @@ namespace FtpUpload
                 }
 
                 // Start upload file asynchronously. 
-                client.UploadFileAsync(txtPath.Text, ComponentPro.IO.FileSystemPath.Combine(ComponentPro.IO.FileSystemPath.GetRemoteFileName(txtPath.Text), txtRemotePath.Text), null);
+                client.UploadFileAsync(txtPath.Text, ComponentPro.IO.FileSystemPath.Combine(txtRemotePath.Text, ComponentPro.IO.FileSystemPath.GetRemoteFileName(txtPath.Text)), null);
 
                 // Disable dialog during transfer. 
                 EnableDialog(false);
