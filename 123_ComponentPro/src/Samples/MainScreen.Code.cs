@@ -133,6 +133,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			var frm = new HtmlViewer(_example.Descripiton);
 			frm.Text = _example.Title;
 			frm.ShowDialog();
