@@ -35,6 +35,8 @@ namespace ComponentPro.Samples
 	    protected override void OnGenerate(object sender, EventArgs e)
 	    {
             var example = (HTMLtoDOCExample)_example;
+            if (example == null)
+                return;
             // Value and Type are copied from the chosen option on every click, so the example
             // always converts what is on screen.
             if (rbtUrl.Checked)
