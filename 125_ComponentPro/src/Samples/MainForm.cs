@@ -150,6 +150,8 @@ namespace ComponentPro.Samples
             // The cast assumes the created example derives from WordExampleBase; if it does not,
             // an InvalidCastException is thrown before the try block.
             WordExampleBase w = (WordExampleBase)_example;
+            if (w == null)
+                return;
             switch (cbxFormat.SelectedIndex)
             {
                 case 0: w.SaveAsFormat = ComponentPro.Word.WordDocumentFormat.Doc; break;
