@@ -197,9 +197,9 @@ namespace Evmeto.IntegrationPack.Email.Activities
         }
 
         /// <summary>
-        /// Has no ActivityInput attribute, so it can only be set in code; without different
-        /// credentials it returns the incoming secret.
+        /// Without different credentials it returns the incoming secret.
         /// </summary>
+        [ActivityInput("Outgoing Client Secret", PasswordProtected = true)]
         public string OutgoingClientSecret
         {
             get => DifferentOutgoingCredentials ? OutgoingConfig.ClientSecret : IncomingConfig.ClientSecret;
