@@ -188,10 +188,10 @@ namespace Evmeto.IntegrationPack.Email.Service
         }
 
         /// <summary>
-        /// The ESearch capability is what decides whether expunging by UID is used.
+        /// The UIDPLUS capability is what decides whether expunging by UID is used.
         /// </summary>
         public bool SupportsPurgeMessage =>
-          (bool)Repeater.Call(() => Client.Capabilities.HasFlag(ImapCapabilities.ESearch), "SupportsPurgeMessage failure");
+          (bool)Repeater.Call(() => Client.Capabilities.HasFlag(ImapCapabilities.UidPlus), "SupportsPurgeMessage failure");
 
         public void PurgeMessages(string mailboxName, ICollection<string> uniqueIds)
         {
