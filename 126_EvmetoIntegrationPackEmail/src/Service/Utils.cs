@@ -47,7 +47,7 @@ namespace Evmeto.IntegrationPack.Email.Service
             if (mailboxName.IsNullOrEmpty()) return false;
             if (ctx.Configuration.TrashFolders.IsNullOrEmpty()) return false;
 
-            return Split(ctx.Configuration.TrashFolders).Any(trashFolder => mailboxName.EndsWith(trashFolder, StringComparison.InvariantCultureIgnoreCase)); 
+            return Split(ctx.Configuration.TrashFolders).Any(trashFolder => !trashFolder.IsNullOrEmpty() && mailboxName.EndsWith(trashFolder, StringComparison.InvariantCultureIgnoreCase)); 
         }
 
         public static IList<string> GetTrashMailboxNames(IEnumerable<string> mailboxNames, IEmailContext ctx)
