@@ -112,7 +112,7 @@ namespace ComponentPro.Samples
 			MapFieldsExample example = (MapFieldsExample)_example;
 			// Takes the row at the current cell; Execute reads it, so it must be set before the
 			// base call.
-			example.row = _table.Rows[dataGrid.CurrentCell.RowNumber];
+			example.row = _table.DefaultView[dataGrid.CurrentCell.RowNumber].Row;
 
 			base.OnGenerate( sender, e );
 		}
