@@ -37,8 +37,8 @@ namespace ComponentPro.Samples
 			DataSourceName.Add(item);
 
 			// %Table.Column% is replaced with the current row of the enclosing group, so orders
-			// are limited to the current employee and customer.
-			item = new DictionaryEntry("Orders", "EmployeeID = %Employees.EmployeeID% AND CustomerID = %Customers.CustomerID%");
+			// are limited to the current employee.
+			item = new DictionaryEntry("Orders", "EmployeeID = %Employees.EmployeeID%");
 			DataSourceName.Add(item);
 
 			// Customers are nested inside the orders group and limited to the order's customer and
