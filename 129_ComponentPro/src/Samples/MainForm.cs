@@ -99,7 +99,10 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
-            // Reached only through the About button, and used with _example already set.
+            // Reached only through the About button, which can stay visible without an example.
+            if (_example == null)
+                return;
+
             HtmlViewer dlg = new HtmlViewer(_example.Descripiton);
             dlg.Text = _example.Title;
             dlg.ShowDialog();
