@@ -106,9 +106,9 @@ namespace ComponentPro.Samples
 			cell = sheet["C9"]; cell.Value = "2000";
 			cell = sheet["C10"]; cell.Value = "3430";
 
-			// The pivot source A4:C13 starts at the BMW rows, so row 4 ("BMW", "Qtr3", "1600")
-			// becomes the field headers. Rows 11-13 are empty.
-			var cache = workbook.PivotCaches.Add(sheet["A4:C13"]);
+			// The pivot source A1:C10 covers the header row ("Brand", "Quarter", "Sales")
+			// and all data rows.
+			var cache = workbook.PivotCaches.Add(sheet["A1:C10"]);
 			// The table goes at F15, clear of the data in A1:C10.
 			var table = sheet.PivotTables.Add("PivotTableForChart", sheet["F15"], cache);
 
