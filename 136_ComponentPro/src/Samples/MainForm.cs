@@ -97,6 +97,8 @@ namespace ComponentPro.Samples
         protected virtual void OnGenerate(object sender, EventArgs e)
         {
             ExampleBase example = this._example;
+			if (example == null)
+				return;
 			try
 			{
 				// A null result means validation failed, and AskAndOpen then does nothing.
