@@ -8,8 +8,8 @@ namespace ComponentPro.Samples
     {
         public MyMainForm()
         {
-            // ResumeLayout is never called after SuspendLayout, so layout stays suspended as the
-            // form is first shown.
+            // Layout is suspended while the controls are created and the form is sized, and
+            // resumed before the form is first shown.
             SuspendLayout();
 
             CreateControls();
@@ -22,6 +22,8 @@ namespace ComponentPro.Samples
             ClientSize = new Size(522, 220);
             Name = "MyMainForm";
             StartPosition = FormStartPosition.CenterScreen;
+            ResumeLayout(false);
+            PerformLayout();
         }
 
         protected override void OnGenerate(object sender, EventArgs e)
