@@ -98,6 +98,8 @@ namespace ComponentPro.Samples
 		/// </summary>
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			HtmlViewer hv = new HtmlViewer(_example.Descripiton);
 			hv.Text = _example.Title;
 			hv.ShowDialog();
