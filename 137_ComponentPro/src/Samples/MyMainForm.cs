@@ -13,6 +13,8 @@ namespace ComponentPro.Samples
         protected override void OnGenerate(object sender, EventArgs e)
         {
             TextExtractorExample example = _example as TextExtractorExample;
+            if (example == null)
+                return;
             // The source path is set before the base handler runs Execute; the cast assumes the
             // example loaded is a TextExtractorExample.
             example.SourcePdf = CommonDataPath + "\\PDF\\Technical Specification.pdf";
