@@ -26,6 +26,7 @@ namespace ComponentPro
 		bool cancel;
 		int tasksCount;
 		int completeTasksCount;
+		bool installingToolboxes;
 
 		/// <summary>
 		/// Closing while work is still running asks to confirm. On yes, the window hides and waits
@@ -52,6 +53,13 @@ namespace ComponentPro
 
 				// Clear the thread
 				this.Hide();
+				// A close that the toolbox work's message pumping takes in on this thread cannot wait
+				// for that work here: the form stays hidden, and AddToolboxes closes it when done.
+				if (installingToolboxes)
+				{
+					e.Cancel = true;
+					return;
+				}
 				// Set during the wait so that the Close a finishing worker posts back returns
 				// early here instead of asking the question again.
 				isClosed = true;
@@ -142,32 +150,32 @@ namespace ComponentPro
 			if (parameters.IntegrateToolboxes == IntegrationStatus.None)
 				return;
 
-			// Add one worker to install the toolboxes
-			taskCount++;
+			// The toolbox task was already counted in DoWork
 
 			// Beging install
+			installingToolboxes = true;
 			ToolBoxInstaller.InstallToolboxes(this, parameters);
+			installingToolboxes = false;
 
 			// Complete task and close
-			completeTaskCount++;
 			// With no help workers this makes 1 == 1, so the form closes as soon as the toolboxes
 			// are done.
-			if (completeTaskCount == taskCount)
+			if (Interlocked.Increment(ref completeTaskCount) == taskCount)
 				this.Close();
 		}
 
 		/// <summary>
-		/// Starts one thread per worker. The task count is set from the list before any thread
-		/// starts, so a fast worker cannot compare its count against a total that is still growing.
+		/// Starts one thread per worker. The task count is set from the list, plus the toolbox task,
+		/// before any thread starts, so a fast worker cannot compare its count against a total that is still growing.
 		/// </summary>
 		private void DoWork(IList<InstallerWorker> workers)
 		{
 			// Inialize
-			taskCount = workers.Count;
+			taskCount = workers.Count + (parameters.IntegrateToolboxes == IntegrationStatus.None ? 0 : 1);
 			InstallWorkerInfo[] workosInfo = new InstallWorkerInfo[workers.Count];
 
 			// Loop through all workers and run
-			for (int i = 0; i < taskCount; i++)
+			for (int i = 0; i < workers.Count; i++)
 			{
 				// Create info
 				workosInfo[i] = new InstallWorkerInfo();
@@ -184,10 +192,9 @@ namespace ComponentPro
 					info.worker(this, parameters);
 
 					// Complete task and close
-					completeTaskCount++;
 					// This runs on a worker thread, so Close is posted to the UI thread rather
 					// than called here.
-					if (completeTaskCount == taskCount)
+					if (Interlocked.Increment(ref completeTaskCount) == taskCount)
 						this.BeginInvoke((ThreadStart)Close);
 				};
 
@@ -221,8 +228,8 @@ namespace ComponentPro
 		{
 			// Increment the task count
 			completeTasksCount += count;
-			// Waits for the UI thread, so the bar is updated before the worker goes on.
-			Invoke(new UpdateProgressDelegate(UpdateProgress));
+			// Posts to the UI thread, so the worker goes on without waiting for the bar.
+			BeginInvoke(new UpdateProgressDelegate(UpdateProgress));
 		}
 
 		/// <summary>
@@ -240,9 +247,9 @@ namespace ComponentPro
 			// Add the string to the list and update the scroll position
 			lsb.Items.Add(str);
 			lsb.TopIndex = lsb.Items.Count - 1;
-			// Pumps messages so the new line is drawn even while the UI thread is busy with
+			// Redraws the list so the new line is drawn even while the UI thread is busy with
 			// toolbox work.
-			Application.DoEvents();
+			lsb.Update();
 		}
 
 		/// <summary>
