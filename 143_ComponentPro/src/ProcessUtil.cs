@@ -30,15 +30,16 @@ class ProcessUtil
 		Process p = Process.Start(info);
 		System.IO.StreamReader stdOut = p.StandardOutput;
 
-		// Standard output is read only after exit, so output that fills the pipe buffer can stall
-		// the child.
+		// Standard output is read to the end before waiting, so the child cannot stall on a full
+		// pipe buffer.
+		string stdOutText = stdOut.ReadToEnd();
 		p.WaitForExit();
 		if (p.HasExited)
 		{
 			exitCode = p.ExitCode;
 			if (p.ExitCode != 0)
 			{
-				output = stdOut.ReadToEnd();
+				output = stdOutText;
 				System.Console.WriteLine(output);
 				return false;
 			}
