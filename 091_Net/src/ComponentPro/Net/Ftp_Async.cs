@@ -48,6 +48,7 @@ namespace ComponentPro.Net
 					return new DiskFileSystem().CopyToSync(null, (String)args[0], (Int64)(args[2]), self, null, (String)args[1], 0L, (Int64)(args[3]), op);
 				case AsyncIds.AppendFileWithStream:
 					// Same argument layout as the file append, but [0] is the source stream.
+					self.transferUniqueNameAllowedCommand = "APPE";
 					return CopyToSync((Stream)(args[0]), (Int64)(args[2]), self, null, (String)args[1], 0L, (Int64)(args[3]), op);
 				case AsyncIds.BinaryTransfer:
 					return self.BinaryTransfer(op);
