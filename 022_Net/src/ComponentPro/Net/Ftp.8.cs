@@ -373,6 +373,7 @@ namespace ComponentPro.Net
 						null, (string)parameters[0], (long)parameters[2], obj,
 						null, (string)parameters[1], 0, (long)parameters[3], operation);
 				case c_RA.C: // AppendFileAsync (8)
+					obj.c_OKM = "APPE";
 					// Argument order for this queue id is sourceStream, remotePath, localOffset,
 					// length, as packed by the stream overload of AppendFileAsync.
 					return FileSystem.c_KWK((System.IO.Stream)parameters[0],
