@@ -553,7 +553,12 @@ namespace ComponentPro.Net
         void ReinitializeSync(AsyncOperation asyncOp)
         {
             EnsureConnectedCore();
-            Execute("REIN", 2, asyncOp);
+            // A 1xx reply is followed by the final reply, which decides.
+            FtpResponse resp = Execute("REIN", 0, asyncOp);
+            if (resp.Group == 1)
+                resp = ReadResponse(0, asyncOp);
+            if (resp.Group != 2)
+                throw new FtpException(resp);
             currentType = null;
             SetState(RemoteFileSystemState.Connected, asyncOp);
         }
