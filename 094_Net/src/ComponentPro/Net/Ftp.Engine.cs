@@ -959,6 +959,9 @@ namespace ComponentPro.Net
                     if (!m_owner.Aborted && Length > 0)
                         m_transferred = m_client.ReceiveData("RETR " + m_owner.RemotePath, m_owner.StartPosition + Offset, Output, null, null, Length);
                     m_client.Disconnect();
+                    // A data stream that ends before the part's length fails the part.
+                    if (!m_owner.Aborted && m_transferred < Length)
+                        throw new EndOfStreamException("The data stream ended before the whole part was read.");
                 }
                 catch (Exception e)
                 {
