@@ -259,7 +259,10 @@ namespace ComponentPro.Net
             }
 
             // Reports the final line that had no trailing LF; skipped after a cancel.
-            ProcessItemName(GetBuffer(), 0, (int) Length);
+            if (Length > 0)
+            {
+                ProcessItemName(GetBuffer(), 0, (int) Length);
+            }
             base.Close();
         }
 
