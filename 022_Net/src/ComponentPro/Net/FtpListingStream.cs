@@ -175,7 +175,8 @@ namespace ComponentPro.Net
                 return;
 
             // Flushes a last line that had no closing line feed; after a stop it is not reported.
-            ProcessLine(GetBuffer(), 0, (int)Length);
+            if (Length > 0)
+                ProcessLine(GetBuffer(), 0, (int)Length);
 
             base.Close();
         }
