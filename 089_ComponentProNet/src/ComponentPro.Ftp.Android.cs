@@ -719,6 +719,7 @@ namespace ComponentPro.Net
 						    {
 							    response = ReadResponse(0, asyncOperation);
 						    }
+						    SetState(RemoteFileSystemState.Ready, asyncOperation);
 						    Trace(TraceEventType.Transfer, c_TF.General, "Flush successfully. State changed to Ready.");
                         }
 						catch (Exception exception)
