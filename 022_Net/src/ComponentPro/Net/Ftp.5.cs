@@ -411,6 +411,7 @@ namespace ComponentPro.Net {
                             if (r.Group == 1 || r.Group == 3) {
                                 r = ReadControlResponse(0, operation);
                             }
+                            c_ONF(RemoteFileSystemState.Ready, operation);
                             c_Q4B(TraceEventType.Transfer, c_OJ.A, "Flush successfully. State changed to Ready.");
                         } catch (Exception e) {
                             // A failed flush is logged and ignored, and the state is forced back
