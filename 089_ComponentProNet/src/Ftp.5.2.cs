@@ -375,10 +375,10 @@ namespace ComponentPro.Net {
             if (passive) {
                 source.c_GUE("PASV", asyncOperation);
                 sourceResponse2 = source.c_UUE(2, asyncOperation);
-                // The PASV reply is parsed relative to the destination's RemoteEndPoint, which is
-                // the session that will receive the address.
+                // The PASV reply is parsed relative to the source's RemoteEndPoint, the session
+                // that sent it.
                 destinationEndPoint = c_LQ.c_PVE(
-                    destination.RemoteEndPoint, "PASV", sourceResponse2.RawResponse);
+                    source.RemoteEndPoint, "PASV", sourceResponse2.RawResponse);
                 destination.c_GUE(c_LQ.c_JVE(destinationEndPoint), asyncOperation);
                 destination.c_UUE(2, asyncOperation);
                 destination.c_GUE("STOR " + destinationFilePath, asyncOperation);
@@ -399,7 +399,7 @@ namespace ComponentPro.Net {
                 destination.c_GUE("PASV", asyncOperation);
                 sourceResponse1 = destination.c_UUE(2, asyncOperation);
                 sourceEndPoint = c_LQ.c_PVE(
-                    source.RemoteEndPoint, "PASV", sourceResponse1.RawResponse);
+                    destination.RemoteEndPoint, "PASV", sourceResponse1.RawResponse);
                 source.c_GUE(c_LQ.c_JVE(sourceEndPoint), asyncOperation);
                 source.c_UUE(2, asyncOperation);
                 source.c_GUE("RETR " + sourceFilePath, asyncOperation);
