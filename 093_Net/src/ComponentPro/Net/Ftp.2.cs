@@ -360,9 +360,9 @@ namespace ComponentPro.Net
 
                 sourceResponse = source.c_1a4378d4(2, asyncOperation);
 
-                // The listening server's reply is parsed into an endpoint built against the other
-                // server's control address.
-                EndPoint endPoint = c_f.c_f1f78eca(target.RemoteEndPoint, command, sourceResponse.RawResponse);
+                // The listening server's reply is parsed into an endpoint built against its own
+                // control address.
+                EndPoint endPoint = c_f.c_f1f78eca(source.RemoteEndPoint, command, sourceResponse.RawResponse);
 
                 target.c_fcd1d74f(c_f.c_fa7b3a41(endPoint, extended), asyncOperation);
                 target.c_1a4378d4(2, asyncOperation);
@@ -387,7 +387,7 @@ namespace ComponentPro.Net
 
                 targetResponse = target.c_1a4378d4(2, asyncOperation);
 
-                EndPoint endPoint = c_f.c_f1f78eca(source.RemoteEndPoint, command, targetResponse.RawResponse);
+                EndPoint endPoint = c_f.c_f1f78eca(target.RemoteEndPoint, command, targetResponse.RawResponse);
                 source.c_fcd1d74f(c_f.c_fa7b3a41(endPoint, extended), asyncOperation);
                 source.c_1a4378d4(2, asyncOperation);
 
