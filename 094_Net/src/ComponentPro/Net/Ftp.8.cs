@@ -103,7 +103,7 @@ namespace ComponentPro.Net
                 sourceFtp.ServerReply(response, asyncOp);
                 sourceResponse = sourceFtp.CompleteTransaction(2, asyncOp);
                 destinationSocketEndPoint = FtpUtil.CreateEndPointFromPortPasvResponse(
-                    destFtp.RemoteEndPoint, response, sourceResponse.RawResponse);
+                    sourceFtp.RemoteEndPoint, response, sourceResponse.RawResponse);
                 destFtp.ServerReply(FtpUtil.FormatPortPasvResponse(destinationSocketEndPoint, clearIp), asyncOp);
                 destFtp.CompleteTransaction(2, asyncOp);
 
@@ -128,7 +128,7 @@ namespace ComponentPro.Net
                 destFtp.ServerReply(destResponseInCaseOfPassive, asyncOp);
                 destResponse = destFtp.CompleteTransaction(2, asyncOp);
                 sourceSocketEndPoint = FtpUtil.CreateEndPointFromPortPasvResponse(
-                    sourceFtp.RemoteEndPoint, destResponseInCaseOfPassive, destResponse.RawResponse);
+                    destFtp.RemoteEndPoint, destResponseInCaseOfPassive, destResponse.RawResponse);
                 sourceFtp.ServerReply(
                     FtpUtil.FormatPortPasvResponse(sourceSocketEndPoint, passiveClearIp), asyncOp);
                 sourceFtp.CompleteTransaction(2, asyncOp);
