@@ -266,8 +266,8 @@ internal class ThrottledStream : StreamBase, IDisposable
         }
 
         int total = 0;
-        // When throttled, this keeps reading until count is filled or the inner stream ends,
-        // rather than returning a short read.
+        // When throttled, one chunk is read per call and whatever arrived is returned, so a
+        // short reply does not wait for bytes that may never come.
         while (count > 0)
         {
             long startTime = WaitForSlot(Direction.Read);
@@ -283,6 +283,7 @@ internal class ThrottledStream : StreamBase, IDisposable
             }
 
             AdvanceSchedule(Direction.Read, startTime, read, _readBlockSize);
+            break;
         }
 
         return total;
