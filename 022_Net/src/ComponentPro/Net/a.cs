@@ -283,9 +283,10 @@ internal abstract class FtpDataStream : Stream
             secureConnection.c_AUB();
         else if (connection != null)
             connection.c_AUB();
-        // The old reference is cleared before the replacement is built. If building it throws, no
+        // The old references are cleared before the replacement is built. If building it throws, no
         // closed connection is left referenced.
         connection = null;
+        secureConnection = null;
 
         transferMode = mode;
         resumeMode = newResumeMode;
