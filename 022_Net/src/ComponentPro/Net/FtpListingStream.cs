@@ -171,7 +171,7 @@ namespace ComponentPro.Net
 
         public override void Close()
         {
-            if (_aborted)
+            if (_aborted || !CanRead)
                 return;
 
             // Flushes a last line that had no closing line feed; after a stop it is not reported.
