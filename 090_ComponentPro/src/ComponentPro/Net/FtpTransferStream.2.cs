@@ -76,7 +76,7 @@ namespace ComponentPro.Net
         {
             if (disposing)
             {
-                if (aborted)
+                if (aborted || !CanRead)
                     return;
                 AddText(GetBuffer(), 0, (int) Length);
             }
