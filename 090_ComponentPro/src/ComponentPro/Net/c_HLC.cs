@@ -580,7 +580,7 @@ namespace ComponentPro.Net {
 
         internal int ReadData(byte[] buffer, int offset, int count) {
             try {
-                if (_endOfData)
+                if (_endOfData && _blockRemaining == 0)
                     return 0;
 
                 c_FOC socket = this._socket;
@@ -633,7 +633,9 @@ namespace ComponentPro.Net {
                             case 64:
                                 _endOfData = true;
                                 _lastUsed = Environment.TickCount;
-                                return 0;
+                                if (_blockRemaining == 0)
+                                    return 0;
+                                break;
                             default:
                                 throw new FtpException("Unsupported block descriptor.",
                                     FtpExceptionStatus.InvalidResponse);
