@@ -1048,8 +1048,9 @@ internal class FtpDownloadStream : FtpDataStream
         {
             if (this.connection == null)
                 throw new ObjectDisposedException("FtpStream");
-            // Once end of data is seen, every later call returns 0 without touching the socket.
-            if (this.endOfData)
+            // Once end of data is seen and its block is read, every later call returns 0 without
+            // touching the socket.
+            if (this.endOfData && this.blockRemaining == 0)
                 return 0;
             c_Y source = this.connection;
             if (this.secureConnection != null)
@@ -1104,11 +1105,13 @@ internal class FtpDownloadStream : FtpDataStream
                         case 0:
                             break;
                         // Descriptor 64 is end of file. The connection is kept and stamped for
-                        // reuse, and any length field it carries is ignored.
+                        // reuse, and any data the block carries is still read.
                         case 64:
                             this.endOfData = true;
                             this.lastActivity = Environment.TickCount;
-                            return 0;
+                            if (this.blockRemaining == 0)
+                                return 0;
+                            break;
                         // Other descriptor values are rejected, not skipped.
                         default:
                             throw new FtpException("Unsupported block descriptor.", FtpExceptionStatus.InvalidResponse);
