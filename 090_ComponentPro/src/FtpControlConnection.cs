@@ -303,6 +303,7 @@ internal class FtpControlConnection
 		_sslChannel.c_WQA = _client.Timeout;
 		_sslChannel.c_A0C();
 		_sslChannel = null;
+		_secureConnectionCallback = null;
 		_activeChannel = _channel;
 		_client.c_FJA(TraceEventType.Information, c_DB.N, "Control connection downgraded to unsecure.");
 	}
