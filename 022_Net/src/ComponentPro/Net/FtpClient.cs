@@ -250,6 +250,7 @@ namespace ComponentPro.Net
 
             _secureChannel.SslBeginDisconnect();
             _secureChannel = null;
+            _debugHandler = null;
             // Later sends and receives go through the plain channel again.
             _activeChannel = _channel;
             _ftp.TraceOut(TraceEventType.Verbose, TraceCategory.None, "Control connection downgraded to unsecure.");
