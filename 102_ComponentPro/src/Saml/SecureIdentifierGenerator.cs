@@ -15,6 +15,8 @@ namespace ComponentPro.Saml
 
         private readonly RSAPKCS1SignatureFormatter signer;
 
+        private readonly string hashName;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="SecureIdentifierGenerator"/> class.
         /// </summary>
@@ -27,6 +29,7 @@ namespace ComponentPro.Saml
             // The algorithm name is resolved here, so an unknown name fails in the constructor
             // rather than on the first Generate call.
             signer.SetHashAlgorithm(algorithm);
+            hashName = algorithm;
         }
 
         /// <summary>
@@ -46,10 +49,13 @@ namespace ComponentPro.Saml
         {
             byte[] bytes = new byte[size];
             random.GetBytes(bytes);
-            // The random bytes are replaced by their RSA signature, so the identifier length
-            // follows the key size, not size. For example, a 1024-bit key gives 128 bytes whether
-            // size is 16 or 32.
-            bytes = signer.CreateSignature(bytes);
+            // The random bytes are replaced by the RSA signature of their digest, so the identifier
+            // length follows the key size, not size. For example, a 1024-bit key gives 128 bytes
+            // whether size is 16 or 32.
+            using (HashAlgorithm hash = HashAlgorithm.Create(hashName))
+            {
+                bytes = signer.CreateSignature(hash.ComputeHash(bytes));
+            }
 
             return "_" + Hex.ToString(bytes);
         }
