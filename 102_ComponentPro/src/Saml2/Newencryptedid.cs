@@ -199,7 +199,7 @@ namespace ComponentPro.Saml2
     public static bool IsValid(XmlElement xmlElement)
     {
       // The name is matched in the protocol namespace only.
-      return xmlElement.LocalName.Equals("NewEncryptedId")
+      return xmlElement.LocalName.Equals("NewEncryptedID")
         && xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:protocol");
     }
 
@@ -212,7 +212,7 @@ namespace ComponentPro.Saml2
     {
       XmlElement xmlElement = xmlDocument.CreateElement(
         "samlp",
-        "NewEncryptedId",
+        "NewEncryptedID",
         "urn:oasis:names:tc:SAML:2.0:protocol");
 
       UpdateXml(xmlElement);
