@@ -201,7 +201,7 @@ namespace ComponentPro.Saml2
         public static bool IsValid(XmlElement xmlElement)
         {
             return (
-                xmlElement.LocalName.Equals("NewEncryptedId") &&
+                xmlElement.LocalName.Equals("NewEncryptedID") &&
                 xmlElement.NamespaceURI.Equals("urn:oasis:names:tc:SAML:2.0:protocol")
                 );
         }
@@ -214,7 +214,7 @@ namespace ComponentPro.Saml2
         public override XmlElement GetXml(XmlDocument xmlDocument)
         {
             var xmlElement = xmlDocument.CreateElement("samlp",
-                                                       "NewEncryptedId",
+                                                       "NewEncryptedID",
                                                        "urn:oasis:names:tc:SAML:2.0:protocol");
 
             UpdateXml(xmlElement);
