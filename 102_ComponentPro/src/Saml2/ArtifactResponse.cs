@@ -187,7 +187,7 @@ namespace ComponentPro.Saml2
                 SamlTrace.Log(LogLevel.Verbose, "SOAP response to send: " + soap.OuterXml);
 
                 httpResponse.ContentType = "text/xml";
-                httpResponse.Headers.Add("SOAPAction", "http://oasis-open.org/committees/security");
+                httpResponse.AddHeader("SOAPAction", "http://oasis-open.org/committees/security");
                 System.IO.Stream outputStream = httpResponse.OutputStream;
                 soap.OwnerDocument.Save(outputStream);
                 outputStream.Close();
