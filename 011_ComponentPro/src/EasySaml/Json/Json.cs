@@ -543,7 +543,7 @@ namespace EasySaml.Xml.XmlSchema
             public const string Time = "time";
             public const string GYear = "gYear";
             public const string GYearMonth = "gYearMonth";
-            public const string GMonth = "gmonth";
+            public const string GMonth = "gMonth";
             public const string GMonthDay = "gMonthDay";
             public const string GDay = "gDay";
             public const string Name = "Name";
