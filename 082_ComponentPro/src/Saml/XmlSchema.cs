@@ -50,7 +50,7 @@ namespace ComponentPro.Saml
             public const string Time = "time";
             public const string GYear = "gYear";
             public const string GYearMonth = "gYearMonth";
-            public const string GMonth = "gmonth";
+            public const string GMonth = "gMonth";
             public const string GMonthDay = "gMonthDay";
             public const string GDay = "gDay";
             public const string Name = "Name";
