@@ -279,7 +279,7 @@ namespace ComponentPro.Saml
                 using (StreamReader streamReader = new StreamReader(webResponse.GetResponseStream()))
                 {
                     string receivedSoap = streamReader.ReadToEnd();
-                    SamlTrace.Log(LogLevel.Verbose, "Received SOAP response: " + receivedSoap);
+                    SamlTrace.Log(LogLevel.Verbose, "Received SOAP response: {0}", receivedSoap);
 
                     // The reply goes through the DTD-prohibiting loader, and the reply is expected
                     // as SOAP 1.1 too.
@@ -361,7 +361,7 @@ namespace ComponentPro.Saml
                 using (StreamReader streamReader = new StreamReader(inputStream))
                 {
                     string soapRequest = streamReader.ReadToEnd();
-                    SamlTrace.Log(LogLevel.Verbose, "Received SOAP request: " + soapRequest);
+                    SamlTrace.Log(LogLevel.Verbose, "Received SOAP request: {0}", soapRequest);
 
                     XmlDocument xmlDocument = XmlHelper.LoadXmlDocument(soapRequest);
 
