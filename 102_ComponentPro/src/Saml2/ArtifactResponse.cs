@@ -184,7 +184,7 @@ namespace ComponentPro.Saml2
 			{
                 XmlElement soap = SoapUtil.ToSoap(GetXml());
 
-                SamlTrace.Log(LogLevel.Verbose, "SOAP response to send: " + soap.OuterXml);
+                SamlTrace.Log(LogLevel.Verbose, "SOAP response to send: {0}", soap.OuterXml);
 
                 httpResponse.ContentType = "text/xml";
                 httpResponse.AddHeader("SOAPAction", "http://oasis-open.org/committees/security");
