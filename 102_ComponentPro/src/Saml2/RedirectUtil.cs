@@ -81,7 +81,7 @@ namespace ComponentPro.Saml2
 
                     byte[] output = outputStream.ToArray();
                     string rawXml = Encoding.UTF8.GetString(output);
-                    SamlTrace.Log(LogLevel.Verbose, "Decoded SAML message: " + rawXml);
+                    SamlTrace.Log(LogLevel.Verbose, "Decoded SAML message: {0}", rawXml);
 
                     var samlMessageDocument = XmlUtil.XmlDocumentFromString(rawXml);
                     message = samlMessageDocument.DocumentElement;
@@ -283,7 +283,7 @@ namespace ComponentPro.Saml2
             signedValues.Add("SigAlg", queryStringParameters["SigAlg"]);
 
             String signedQueryString = SamlUtil.GenerateQueryString(signedValues, false);
-            SamlTrace.Log(LogLevel.Verbose, "CheckSignature - Signed data: " + signedQueryString);
+            SamlTrace.Log(LogLevel.Verbose, "CheckSignature - Signed data: {0}", signedQueryString);
             byte[] signedData = Encoding.UTF8.GetBytes(signedQueryString);
 
             if (!VerifySignature(key, signedData, signature, signatureAlgorithm))
