@@ -165,11 +165,9 @@ namespace ComponentPro.Saml1 {
         /// <param name="xmlElement">The XmlElement to be used for searching "Assertion" XML elements.</param>
         /// <returns>A list of "Assertion" XML elements which are children of the given XmlElement</returns>
         public static IList<XmlElement> Select(XmlElement xmlElement) {
-            // The XPath starts with "//", so it searches the whole owner document, not only
-            // descendants of xmlElement.
             IList<XmlElement> assertionElementList = new List<XmlElement>();
             XmlNodeList signedAssertionNodeList = xmlElement.SelectNodes(
-                "//*[local-name(.) = 'Assertion' and namespace-uri(.) = 'urn:oasis:names:tc:SAML:1.0:assertion']"
+                "descendant-or-self::*[local-name(.) = 'Assertion' and namespace-uri(.) = 'urn:oasis:names:tc:SAML:1.0:assertion']"
                 );
             foreach(XmlElement signedAssertionElement in signedAssertionNodeList) {
                 // Signed assertions are replaced by whatever PrepareForSignatureValidation
