@@ -220,14 +220,6 @@ namespace ComponentPro.Saml1 {
             xmlElement.SetAttribute("AssertionID", assertionId);
             xmlElement.SetAttribute("Issuer", issuer);
 
-            // The existing signature is imported deeply and placed as the first child, ahead of
-            // Conditions, Advice and the statements.
-            if (SignatureElement != null) {
-                xmlElement.AppendChild(xmlDocument.ImportNode(SignatureElement, true));
-            }
-
-            // IssueInstant is set after the signature is appended; attribute order does not affect
-            // child element order.
             xmlElement.SetAttribute("IssueInstant", SamlUtil.ToDateTimeString(issueInstant));
 
             //add child elements
@@ -242,6 +234,11 @@ namespace ComponentPro.Saml1 {
             foreach (Statement statement in statements)
                 xmlElement.AppendChild(statement.GetXml(xmlDocument));
 
+            // The existing signature is imported deeply and placed as the last child, after
+            // Conditions, Advice and the statements.
+            if (SignatureElement != null) {
+                xmlElement.AppendChild(xmlDocument.ImportNode(SignatureElement, true));
+            }
 
             return xmlElement;
         }
