@@ -50,10 +50,10 @@ namespace ComponentPro.Saml2
             {
                 throw new SamlException(SamlExceptionStatus.XmlIsNotAnAuthnContextDecl);
             }
-            // InnerXml keeps child markup. HtmlDecode then turns escaped text, for example
+            // InnerXml keeps child markup, and InnerText turns escaped text, for example
             // "&lt;x/&gt;", back into markup, so both embedded XML and escaped XML load into the
             // same string.
-            this.declaration = HttpUtility.HtmlDecode(xmlElement.InnerXml);
+            this.declaration = xmlElement.SelectSingleNode("*") != null ? xmlElement.InnerXml : xmlElement.InnerText;
         }
         /// <summary>
         /// Checks whether the specified XmlElement is an AuthnContextDecl.
