@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml;
 
 namespace ComponentPro.Saml
@@ -27,26 +28,27 @@ namespace ComponentPro.Saml
         {
             if (document == null || idValue == null)
                 return null;
-            return Find(document.DocumentElement, idValue);
+            // An ID that several elements carry resolves to none of them.
+            List<XmlElement> found = new List<XmlElement>();
+            Find(document.DocumentElement, idValue, found);
+            return found.Count == 1 ? found[0] : null;
         }
 
-        private static XmlElement Find(XmlElement element, string idValue)
+        private static void Find(XmlElement element, string idValue, List<XmlElement> found)
         {
             if (element == null)
-                return null;
+                return;
             foreach (string name in IdAttributes)
             {
                 XmlAttribute attribute = element.Attributes[name];
                 if (attribute != null && attribute.Value == idValue)
-                    return element;
+                {
+                    found.Add(element);
+                    break;
+                }
             }
             foreach (XmlNode child in element.ChildNodes)
-            {
-                XmlElement found = Find(child as XmlElement, idValue);
-                if (found != null)
-                    return found;
-            }
-            return null;
+                Find(child as XmlElement, idValue, found);
         }
     }
 
