@@ -47,6 +47,11 @@ namespace ComponentPro.Saml
                 Diagnostics.SamlTrace.Log(Diagnostics.LogLevel.Error, "No XML element was found with a message ID of {0} in the document {1}", id, xmlDocument.OuterXml);
                 return null;
             }
+            // If several elements share the id, none is used and the reference fails to resolve.
+            if (list.Count > 1)
+            {
+                return null;
+            }
             XmlElement element = (XmlElement)list[0];
             return element;
         }
