@@ -791,7 +791,12 @@ namespace ComponentPro.Saml1
                 return null;
             }
 
-            // if we have a match return the first one
+            // if several elements share the identifier, none is used
+            if (nodeList.Count > 1)
+            {
+                return null;
+            }
+
             var retVal = (XmlElement)nodeList[0];
             return retVal;
         }
