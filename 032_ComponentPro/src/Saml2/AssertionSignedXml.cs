@@ -68,9 +68,11 @@ namespace ComponentPro.Saml2
 
             string xpath = xpathExpression.ToString();
 
-            // SelectSingleNode returns the first match in document order, so with duplicate IDs
-            // only the first is used.
-            XmlElement xmlElement = (XmlElement)document.SelectSingleNode(xpath);
+            // With duplicate IDs no element is used.
+            XmlNodeList nodeList = document.SelectNodes(xpath);
+            if (nodeList.Count > 1)
+                return null;
+            XmlElement xmlElement = (XmlElement)nodeList[0];
             if (xmlElement == null)
             {
                 // A miss is only logged; the null result is left to the caller to handle.
