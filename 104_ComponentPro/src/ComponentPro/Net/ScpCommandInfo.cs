@@ -219,9 +219,9 @@ namespace ComponentPro.Net
 				case ScpCommand.CreateFile:
 					return "C" + mode + " " + size + " " + fileName;
 				case ScpCommand.SetTime:
-					// The pattern is "T<atime> 0 <mtime> 0", with zero microsecond fields; 10 and 20
-					// give "T10 0 20 0".
-					return "T" + accessTime + " 0 " + modificationTime + " 0";
+					// The pattern is "T<mtime> 0 <atime> 0", with zero microsecond fields; access 10
+					// and modification 20 give "T20 0 10 0".
+					return "T" + modificationTime + " 0 " + accessTime + " 0";
 				case ScpCommand.FinishDirectory:
 					return "E";
 				default:
