@@ -502,6 +502,17 @@ namespace ComponentPro.Net
                 // Reads append after the leftovers; i keeps its value so bytes already scanned are
                 // not examined twice.
                 int chars = this.sshSession.Receive(this.buffer, this.bufferStart, remaining);
+                if (chars == 0)
+                {
+                    scpClient.TraceInformation(
+                        TraceEventType.Error,
+                        ScpServiceTraceDataId.Info,
+                        "Connection has been closed.");
+
+                    throw new ScpException(
+                        "The server has closed the connection.",
+                        ScpExceptionStatus.ConnectionClosed);
+                }
                 this.bufferStart += chars;
 
                 // The scan resumes from i, so the loop only examines the newly received bytes.
