@@ -100,9 +100,9 @@ internal class c_br : c_es
       int requestCount = Math.Min(count, this.maxRequestSize);
 
       byte[] data = this.sftp.c_19bbef13(this.handle, this.position, requestCount, null);
-      // A null result ends the read. An empty chunk ends it only after some data has arrived. The
+      // A null result or an empty chunk ends the read. The
       // return value is the byte count, which can be less than requested at end of file.
-      if (data == null || (data.Length == 0 && offset > start))
+      if (data == null || data.Length == 0)
       {
         break;
       }
