@@ -97,7 +97,7 @@ namespace ComponentPro.Net
 
         /// <summary>
         /// The fields are written in wire order: type, id, extension name, handle, file name,
-        /// offset, block size, block number. The block number is widened to 64 bits.
+        /// offset, block size, block number. The block number is sent as 32 bits.
         /// </summary>
         public override void Compose(PacketBuilder buf)
         {
@@ -108,7 +108,7 @@ namespace ComponentPro.Net
             Compose(buf, filename);
             Compose(buf, startOffset);
             Compose(buf, blockSize);
-            Compose(buf, (long)blockNumber);
+            Compose(buf, (uint)blockNumber);
         }
 
         public override Type SftpPacketType
