@@ -155,7 +155,7 @@ namespace ComponentPro.Net
 			{
 				throw new ArgumentException("Either private key or password must be specified.");
 			}
-            return this.AuthenticateAsync(userName, password, new SecureShellPrivateKey(privateKeyFilePath, passphrase), callback, userState);
+            return this.AuthenticateAsync(userName, password, privateKeyFilePath == null ? null : new SecureShellPrivateKey(privateKeyFilePath, passphrase), callback, userState);
 		}
 
 		public Task AuthenticateAsync(string userName, string password, string privateKeyFilePath, string passphrase, object userState = null)
@@ -177,7 +177,7 @@ namespace ComponentPro.Net
 			{
 				throw new ArgumentException("Either private key or password must be specified.");
 			}
-            return this.AuthenticateAsync(userName, password, new SecureShellPrivateKey(privateKeyStream, passphrase), callback, userState);
+            return this.AuthenticateAsync(userName, password, privateKeyStream == null ? null : new SecureShellPrivateKey(privateKeyStream, passphrase), callback, userState);
 		}
 
 		public Task AuthenticateAsync(string userName, string password, Stream privateKeyStream, string passphrase, object userState = null)
