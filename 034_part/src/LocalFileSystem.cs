@@ -342,7 +342,8 @@ internal partial class LocalFileSystem : FileSystemBase
             {
                 return null;
             }
-            return LocalFileSystem.CreateItemInfo(text);
+            // A path deleted since the listing began is skipped, not taken as the end.
+            return LocalFileSystem.CreateItemInfo(text) ?? this.GetNextItem();
         }
         public void SetInfo(ItemInfo info)
         {
