@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using ComponentPro.Net.Secure.Ssh.Internal;
+using ComponentPro.Net.Servers;
+using ComponentPro.Net.Servers.Core;
+using Xunit;
+
+namespace ComponentPro.SftpServer.Tests
+{
+    // The shell's file commands (107's FileCommandProcess) as an ssh shell request runs them through c_ei, and the
+    // server's user list as a program reads it.
+    public class ShellFileCommandsAndUsersH5Tests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "shellcommands-h5-" + Guid.NewGuid().ToString("N"));
+        private readonly string root;
+
+        private class Channel : c_cf
+        {
+            public readonly MemoryStream Sent = new MemoryStream();
+            public readonly ManualResetEvent Closed = new ManualResetEvent(false);
+            public string ClientName { get { return "SSH-2.0-Test"; } }
+            public bool SeldaniaBoolean { get { return false; } }
+            public int SeldaniaInt321 { get { return 0; } }
+            public int c_88c2cb15(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
+            public int c_dac03bca(int dataType, byte[] buffer, int offset, int count) { return c_88c2cb15(buffer, offset, count); }
+            public void c_fb56414b(int? exitStatus) { Closed.Set(); }
+            public void c_8db45fd4() { }
+            public void c_8db45fd6() { }
+        }
+
+        public ShellFileCommandsAndUsersH5Tests()
+        {
+            root = Path.Combine(folder, "root");
+            Directory.CreateDirectory(root);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>Runs the shell on its input lines; what it wrote back.</summary>
+        private string Shell(string input)
+        {
+            FileServerUser user = new FileServerUser("test", "secret", root);
+            c_ch handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
+            Channel channel = new Channel();
+            handler.c_cfbb6ac(null, 0, 0);
+            handler.c_97690b88(channel, null);
+            handler.c_8db45fd7();
+            byte[] data = Encoding.UTF8.GetBytes(input);
+            handler.c_31c59141(data, 0, data.Length);
+            handler.c_8db45fd9();
+            Assert.True(channel.Closed.WaitOne(10000), "the shell did not end");
+            lock (channel.Sent)
+                return Encoding.UTF8.GetString(channel.Sent.ToArray());
+        }
+
+        [Fact]
+        public void RmWithForceOnAMissingPathSaysNothing()
+        {
+            string output = Shell("rm -f missing.txt\nexit\n");
+            Assert.DoesNotContain("cannot remove", output);
+        }
+
+        [Fact]
+        public void CpWithTheTargetDirectoryOptionTakesOneSource()
+        {
+            File.WriteAllText(Path.Combine(root, "a.txt"), "hello");
+            Directory.CreateDirectory(Path.Combine(root, "d"));
+            string output = Shell("cp --target-directory=d a.txt\nexit\n");
+            Assert.DoesNotContain("missing operand", output);
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(root, "d", "a.txt")));
+        }
+
+        [Fact]
+        public void TheFileUserListCopiesAUserAddedAsAPlainServerUser()
+        {
+            using (SftpSshServer server = new SftpSshServer())
+            {
+                ((SshServerCore)server).Users.Add("plain", "secret");
+                server.Users.Add(new FileServerUser("test", "secret", root));
+                List<FileServerUser> users = new List<FileServerUser>(server.Users);
+                Assert.Equal(2, users.Count);
+                Assert.Contains(users, u => u.Name == "plain");
+            }
+        }
+    }
+}
