@@ -19,7 +19,7 @@ internal class ShellConsoleProcessor
 	public void Clear()
 	{
 		this.WriteRaw("\x001B[2J");
-		this.column = 0;
+		this.column = 1;
 		this.row = 0;
 	}
 
