@@ -254,13 +254,16 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole
 				}
 			}
 		}
-		// At end of input, a partially typed line is returned. Null is returned only when nothing
-		// has been buffered.
+		// At end of input, a partially typed line is returned once and the buffer cleared, so the
+		// next call returns null.
 		if (this.lineBuffer.Length == 0)
 		{
 			return null;
 		}
-		return this.lineBuffer.ToString();
+		string text = this.lineBuffer.ToString();
+		this.lineBuffer.Length = 0;
+		this.cursorPosition = 0;
+		return text;
 	}
 
 	public void Clear()
