@@ -277,9 +277,8 @@ static partial class c_o
         {
             return e;
         }
-        // Drops two characters, the slash and the last character of the name; this still leaves
-        // the parent intact because only the text before the last slash is kept.
-        string trimmed = EndsWithSlash(absolutePath) ? absolutePath.Substring(0, absolutePath.Length - 2) : absolutePath;
+        // Drops the trailing slash; only the text before the last slash that remains is kept.
+        string trimmed = EndsWithSlash(absolutePath) ? absolutePath.Substring(0, absolutePath.Length - 1) : absolutePath;
         int slashIndex = trimmed.LastIndexOf('/');
         if (slashIndex == -1)
         {
