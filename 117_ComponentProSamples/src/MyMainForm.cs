@@ -28,6 +28,8 @@ namespace ComponentPro.Samples
         protected override void OnGenerate(object sender, EventArgs e)
         {
             var example = (FitTabletoPageWidthExample)this._example;
+            if (example == null)
+                return;
             // FileName must be set before base.OnGenerate, because that call runs Execute.
             example.FileName = txtFileName.Text;
 
