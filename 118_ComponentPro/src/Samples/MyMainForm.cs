@@ -31,6 +31,8 @@ namespace ComponentPro.Samples
         protected override void OnGenerate(object sender, EventArgs e)
         {
             FormFillingExample ffe = (FormFillingExample)_example;
+            if (ffe == null)
+                return;
             // Fill mode reads the file written by the previous run, so OutputFile must be passed
             // in before generating.
             ffe.UpdateForm = rbtUpdateForm.Checked;
