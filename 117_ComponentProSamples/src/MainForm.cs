@@ -124,6 +124,8 @@ namespace ComponentPro.Samples
         #region Events
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer html = new HtmlViewer(this._example.Descripiton);
             html.Text = this._example.Title;
             html.ShowDialog();
