@@ -136,6 +136,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer d = new HtmlViewer(_example.Descripiton);
             d.Text = _example.Title;
             d.ShowDialog();
