@@ -138,6 +138,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer v = new HtmlViewer(_example.Descripiton);
             v.Text = _example.Title;
             v.ShowDialog();
