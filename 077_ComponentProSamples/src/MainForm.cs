@@ -137,6 +137,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			var form = new HtmlViewer(_example.Descripiton);
 			form.Text = _example.Title;
 			form.ShowDialog();
