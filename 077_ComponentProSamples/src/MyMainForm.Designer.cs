@@ -30,6 +30,8 @@ namespace ComponentPro.Samples
 		protected override void OnGenerate(object sender, EventArgs e)
 		{
 			var example = (AppendDocumentExample)_example;
+			if (example == null)
+				return;
 			example.FirstFileName = txtSecondFileName.Text;
 			example.SecondFileName = txtFirstFileName.Text;
 			base.OnGenerate(sender, e);
