@@ -129,6 +129,8 @@ namespace ComponentPro.Samples {
         }
 
         protected void OnViewDescription(object sender, EventArgs e) {
+            if (_example == null)
+                return;
             HtmlViewer htmlViewer = new HtmlViewer(_example.Descripiton);
             htmlViewer.Text = _example.Title;
             htmlViewer.ShowDialog();
