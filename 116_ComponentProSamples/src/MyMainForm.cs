@@ -33,6 +33,8 @@ namespace ComponentPro.Samples
         protected override void OnGenerate(object sender, EventArgs e)
         {
 			EncryptDecryptExample example = (EncryptDecryptExample)_example; 
+			if (example == null)
+				return;
 		
 			// Both pairs of inputs are copied on every click. Execute reads only the pair that
 			// matches ToEncrypt.
