@@ -148,6 +148,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             var hv = new HtmlViewer(_example.Descripiton);
             hv.Text = _example.Title;
             hv.ShowDialog();
