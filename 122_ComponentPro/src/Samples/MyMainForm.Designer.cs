@@ -33,6 +33,8 @@ namespace ComponentPro.Samples
         protected override void OnGenerate(object sender, EventArgs e)
         {
             var example = (GetDocumentFormatExample)_example;
+            if (example == null)
+                return;
             example.FileName = this.txtFileName.Text;
             base.OnGenerate(sender, e);
         }
