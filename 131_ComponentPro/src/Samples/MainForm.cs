@@ -140,6 +140,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             var form = new HtmlViewer(_example.Descripiton);
             form.Text = _example.Title;
             form.ShowDialog();
@@ -152,6 +154,8 @@ namespace ComponentPro.Samples
         {
             // This cast assumes the example derives from ExcelExampleBase.
             var ex = (ExcelExampleBase)_example;
+            if (ex == null)
+                return;
             // The case numbers follow the order of the combo box items; adding or reordering an
             // item requires a matching change here.
             switch (cbxFormat.SelectedIndex)
