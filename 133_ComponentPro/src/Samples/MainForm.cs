@@ -155,6 +155,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer viewer = new HtmlViewer(_example.Descripiton);
             viewer.Text = _example.Title;
             viewer.ShowDialog();
@@ -164,6 +166,8 @@ namespace ComponentPro.Samples
         {
             // The cast fails unless the loaded example derives from ExcelExampleBase.
             ExcelExampleBase example = (ExcelExampleBase)_example;
+            if (example == null)
+                return;
 
             // If nothing is selected, SaveAsFormat keeps its previous value.
             switch (this.cbxFormat.SelectedIndex)
