@@ -43,10 +43,10 @@ namespace ComponentPro.Excel.Tests
                 Assert.True(sheet.Cell("A1").IsMerged());
                 Assert.Equal("Brand", sheet.Cell("A3").GetString());
                 Assert.Equal(2500, sheet.Cell("C4").GetDouble());
-                // The pivot table's source A4:C13 starts at a data row: its field names are BMW, Qtr3 and 1600.
+                // The pivot table's source A1:C10 starts at the header row: its field names are Brand, Quarter and Sales.
                 IXLPivotTable table = sheet.PivotTables.Single();
                 Assert.Equal("PivotTableForChart", table.Name);
-                Assert.Equal(new[] { "Qtr3", "BMW" }, table.RowLabels.Select(f => f.SourceName).ToArray());
+                Assert.Equal(new[] { "Quarter", "Brand" }, table.RowLabels.Select(f => f.SourceName).ToArray());
                 Assert.Equal("Sum of Sales", table.Values.Single().CustomName);
             }
             // The right header's picture is the logo, in the header pictures' drawing the sheet names.
@@ -57,7 +57,7 @@ namespace ComponentPro.Excel.Tests
             ISheet report = ExcelTestSupport.ReadXlsx(xlsx).GetSheetAt(0);
             Assert.Equal("Row Labels", report.GetRow(16).GetCell(5).StringCellValue);
             Assert.Equal("Qtr3", report.GetRow(17).GetCell(5).StringCellValue);
-            Assert.Equal(2020 + 3420 + 3430, report.GetRow(17).GetCell(6).NumericCellValue);
+            Assert.Equal(2500 + 1600 + 2020 + 3420 + 3430, report.GetRow(17).GetCell(6).NumericCellValue);
 
             string xls = ExcelTestSupport.Execute(example, ExcelVersion.Excel97To2003);
             Assert.EndsWith(".xls", xls);
@@ -66,7 +66,7 @@ namespace ComponentPro.Excel.Tests
             Assert.Equal("&P", first.Header.Center);
             Assert.Equal(8, first.PrintSetup.PaperSize);
             Assert.Equal("Qtr3", first.GetRow(17).GetCell(5).StringCellValue);
-            Assert.Equal(2020 + 3420 + 3430, first.GetRow(17).GetCell(6).NumericCellValue);
+            Assert.Equal(2500 + 1600 + 2020 + 3420 + 3430, first.GetRow(17).GetCell(6).NumericCellValue);
         }
     
         [Fact]
