@@ -148,6 +148,8 @@ namespace ComponentPro.Samples
 		{
 			// This cast requires every example used with this form to derive from WordExampleBase.
 			WordExampleBase example = (WordExampleBase)_example;
+			if (example == null)
+				return;
 			// An index outside 0-7 leaves SaveAsFormat at its previous value.
 			switch (cbxFormat.SelectedIndex)
 			{
