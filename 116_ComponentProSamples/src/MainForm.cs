@@ -138,6 +138,8 @@ namespace ComponentPro.Samples {
 
         protected virtual void OnGenerate(object sender, EventArgs e) {         
             WordExampleBase example = (WordExampleBase)_example;
+            if (example == null)
+                return;
        
             // These cases must match the cbxFormat item order. Any other index, such as -1, leaves
             // SaveAsFormat at its previous value.
