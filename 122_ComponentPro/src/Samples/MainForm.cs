@@ -161,6 +161,8 @@ namespace ComponentPro.Samples
         protected virtual void OnGenerate(object sender, EventArgs e)
         {
             var example = ((WordExampleBase)_example);
+            if (example == null)
+                return;
              
             // Each index maps to the item at the same position in cbxFormat; an index with no case
             // leaves the previous SaveAsFormat in place.
