@@ -135,6 +135,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription( object sender, EventArgs e )
 		{
+			if ( _example == null )
+				return;
 			HtmlViewer viewer = new HtmlViewer( _example.Descripiton );
 			viewer.Text = _example.Title;
 			viewer.ShowDialog( );
@@ -144,6 +146,8 @@ namespace ComponentPro.Samples
 		{
 			// The cast requires the example to derive from WordExampleBase.
 			WordExampleBase example = (WordExampleBase)_example;
+			if ( example == null )
+				return;
 
 			// Each index maps to a list item in CreateControls; with no selection the earlier
 			// format is kept.
