@@ -110,6 +110,8 @@ namespace ComponentPro.Samples
 		protected override void OnGenerate( object sender, EventArgs e )
 		{
 			MapFieldsExample example = (MapFieldsExample)_example;
+			if ( example == null )
+				return;
 			// Takes the row at the current cell; Execute reads it, so it must be set before the
 			// base call.
 			example.row = _table.DefaultView[dataGrid.CurrentCell.RowNumber].Row;
