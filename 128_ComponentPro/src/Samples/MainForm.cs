@@ -128,6 +128,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer form = new HtmlViewer(_example.Descripiton);
             form.Text = _example.Title;
             form.ShowDialog();
@@ -138,6 +140,8 @@ namespace ComponentPro.Samples
             // Only Word examples can be generated, since the cast throws for any other
             // ExampleBase.
             WordExampleBase exp = (WordExampleBase)_example;
+            if (exp == null)
+                return;
 
 			// Each case index must match the order of the items added to cbxFormat; if they are
 			// reordered, this must be updated too.
