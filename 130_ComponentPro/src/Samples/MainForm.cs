@@ -115,6 +115,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			var viewer = new HtmlViewer(_example.Descripiton);
 			viewer.Text = _example.Title;
 			viewer.ShowDialog();
@@ -123,6 +125,8 @@ namespace ComponentPro.Samples
 		protected virtual void OnGenerate(object sender, EventArgs e)
 		{
 			var ex = (ExcelExampleBase)_example;
+			if (ex == null)
+				return;
 
 			// The index follows the order of the combo items. Any other index leaves SaveAsFormat
 			// as it was.
