@@ -85,6 +85,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			HtmlViewer form = new HtmlViewer(_example.Descripiton);
 			form.Text = this._example.Title;
 			form.ShowDialog();
