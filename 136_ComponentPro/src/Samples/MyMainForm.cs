@@ -31,6 +31,8 @@ namespace ComponentPro.Samples
             // The form has no input boxes: the source and the text are set here, as the text
             // extractor sample sets its source.
             StampAndWatermarkExample example = _example as StampAndWatermarkExample;
+            if (example == null)
+                return;
             example.SourcePdf = CommonDataPath + "\\PDF\\Technical Specification.pdf";
             example.WatermarkText = "Confidential";
             base.OnGenerate(sender, e);
