@@ -219,9 +219,10 @@ namespace ComponentPro.Net {
             // as "/" survives as is.
             if (c_F2E && path.Length > 1)
                 path = path.TrimEnd(FileSystemPath.DefaultDirectorySeparators);
-            // An empty path sends a bare CWD, and the cache is left untouched.
+            // An empty path sends a bare CWD; the server picks the directory, so the cache is cleared.
             if (path.Length == 0) {
                 c_K4E("CWD", asyncOperation);
+                c_YTE = null;
                 return;
             }
             if (path.IndexOfAny(FileSystemPath.c_GCA) >= 0)
