@@ -1078,8 +1078,9 @@ public partial class Ftp : FileSystem, ITraceSource, IRemoteFileSystem
 
         if (path.Length == 0)
         {
-            // An empty path sends a bare CWD and leaves the cache unchanged.
+            // An empty path sends a bare CWD; the new directory is not known, so the cache is cleared.
             ExecuteCommand("CWD", asyncOp);
+            dj = null;
             return;
         }
 
