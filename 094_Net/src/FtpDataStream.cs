@@ -222,6 +222,7 @@ abstract partial class FtpDataStream : c_dt {
       }
       if (secureSocket != null) {
          secureSocket.Close();
+         secureSocket = null;
          socket = null;
       }
       else if (socket != null) {
