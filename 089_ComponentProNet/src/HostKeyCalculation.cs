@@ -12,14 +12,14 @@ namespace ComponentPro.Net
 		public static string GetDHKSTOSig(CryptographyParameters cryptoParameters, int iterations, string domain,
 			string password)
 		{
-			byte[] domainBytes = StringEncodingUtilities.DefaultAnsiEncoding.GetBytes(domain);
+			byte[] domainBytes = StringEncodingUtilities.DefaultAnsiEncoding.GetBytes(domain.ToLower(System.Globalization.CultureInfo.InvariantCulture));
 
-			// lowercase the password and change to bytes
-			byte[] passwordBytes = StringEncodingUtilities.DefaultAnsiEncoding.GetBytes(password.ToLower(System.Globalization.CultureInfo.InvariantCulture));
+			// the lowercased domain goes first, then the password as given
+			byte[] passwordBytes = StringEncodingUtilities.DefaultAnsiEncoding.GetBytes(password);
 
 			byte[] saltBuffer = new byte[passwordBytes.Length + domainBytes.Length];
-			passwordBytes.CopyTo(saltBuffer, 0);
-			domainBytes.CopyTo(saltBuffer, passwordBytes.Length);
+			domainBytes.CopyTo(saltBuffer, 0);
+			passwordBytes.CopyTo(saltBuffer, domainBytes.Length);
 			passwordBytes = saltBuffer;
 
 			// The loop runs iterations + 1 rounds because the bound is inclusive. ComputeHash must
