@@ -40,7 +40,7 @@ partial class FtpListingStream : MemoryStream {
    /// </summary>
    protected override void Dispose(bool disposing) {
       if (disposing) {
-         if (aborted) {
+         if (aborted || !CanRead) {
             return;
          }
          if (Length > 0) {
