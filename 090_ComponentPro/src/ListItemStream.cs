@@ -179,7 +179,9 @@ internal class ListItemStream : MemoryStream {
             return;
         }
 
-        AddLine(GetBuffer(), 0, (int)Length);
+        if (Length > 0) {
+            AddLine(GetBuffer(), 0, (int)Length);
+        }
 
         base.Close();
     }
