@@ -189,7 +189,7 @@ namespace ComponentPro.Net
 					throw new ObjectDisposedException("FtpStream");
 				// After the end of the transfer every later read returns 0, the usual
 				// end-of-stream signal.
-				if (transferCompleted)
+				if (transferCompleted && blockBytesLeft == 0)
 					return 0;
 
 				ISocket socket = iy;
@@ -252,14 +252,16 @@ namespace ComponentPro.Net
 							case 0:
 								// Continue data transfer until the block byte count reaches zero.
 								break;
-							// Descriptor 64 marks end of file. Its byte count is still stored in
-							// blockBytesLeft, but it is not read because transferCompleted stops
-							// later reads.
+							// Descriptor 64 marks end of file. Its byte count is stored in
+							// blockBytesLeft, and those last bytes are still read before reads
+							// return 0.
 							case 64:
 								// Transfer is complete.
 								transferCompleted = true;
 								iq = Environment.TickCount;
-								return 0;
+								if (blockBytesLeft == 0)
+									return 0;
+								break;
 							default:
 								throw new FtpException("Unsupported block descriptor.", FtpExceptionStatus.InvalidResponse);
 						}
