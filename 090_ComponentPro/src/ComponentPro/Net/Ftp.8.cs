@@ -501,8 +501,8 @@ namespace ComponentPro.Net
 		}
 
         /// <summary>
-        /// With no config given, the shared options object itself is changed; a given config is
-        /// cloned so the caller's object is not altered. An empty common name falls back to the
+        /// With no config given, the shared options object is cloned, and a given config is
+        /// cloned too, so neither is altered. An empty common name falls back to the
         /// server name.
         /// </summary>
         private SslConfigBase CreateSslConfig(SslConfigBase sslConfig, AsyncOperation asyncOperation)
@@ -510,6 +510,7 @@ namespace ComponentPro.Net
             if (sslConfig == null)
             {
                 sslConfig = myFtpOptions;
+                sslConfig = sslConfig.Clone();
             }
             else
             {
