@@ -494,11 +494,12 @@ namespace ComponentPro.Net
 
         SslConfigBase PrepareSslConfig(SslConfigBase config, AsyncOperation asyncOp)
 		{
-			// Without a config the shared one in ey is used as it is; a given config is cloned so
-			// the handlers set below do not change the caller's object.
+			// Without a config the shared one in ey is cloned, and a given config is cloned too, so
+			// the common name and handlers set below change neither.
 			if (config == null)
 			{
 				config = this.ey;
+				config = config.Clone();
 			}
 			else
 			{
