@@ -50,8 +50,8 @@ namespace ComponentPro.IO.FileSystem
 
         private void CopyOrMove(bool move)
         {
-            // At least one source and one target are required.
-            if (m_commandContext.ArgumentsList.Count < 2)
+            // At least one source and one target are required; --target-directory gives the target.
+            if (m_commandContext.ArgumentsList.Count < (m_commandContext.GetOption("target-directory") is not null ? 1 : 2))
             {
                 m_error = "missing operand";
                 m_exitCode = 1;
@@ -436,6 +436,11 @@ namespace ComponentPro.IO.FileSystem
             item ??= m_serverOperation.ResolveItem(itemPath);
             if (item is null)
             {
+                if (force)
+                {
+                    return true;
+                }
+
                 m_error = "cannot remove `" + itemPath + "': No such file or directory";
                 return false;
             }
