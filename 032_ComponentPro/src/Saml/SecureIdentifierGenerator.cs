@@ -6,11 +6,13 @@ namespace ComponentPro.Saml
     {
         private readonly RSAPKCS1SignatureFormatter sign;
         private static readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
+        private readonly string hashName;
 
         public SecureIdentifierGenerator(string algorithm)
         {
             sign = new RSAPKCS1SignatureFormatter(new RSACryptoServiceProvider());
             sign.SetHashAlgorithm(algorithm);
+            hashName = algorithm;
         }
 
         public SecureIdentifierGenerator()
@@ -30,7 +32,10 @@ namespace ComponentPro.Saml
 
             random.GetBytes(data);
             
-            data = sign.CreateSignature(data);
+            using (var hash = HashAlgorithm.Create(hashName))
+            {
+                data = sign.CreateSignature(hash.ComputeHash(data));
+            }
 
             return "_" + Hex.ToString(data);
         }
