@@ -64,10 +64,7 @@ namespace Installer.Tests
 
 		/// <summary>
 		/// Runs program 143 in a session of its own (setsid), so that the whole run, xvfb-run, Xvfb
-		/// and mono, can be ended. Mono's Application.DoEvents takes the quit message of a main form
-		/// that closes inside it (the window's status handler calls DoEvents, and a quick help worker
-		/// can finish meanwhile), and Application.Run then waits on with no window, where .NET posts
-		/// the quit again; the work is done by then, and such a run is ended here.
+		/// and mono, can be ended if it does not end by itself.
 		/// </summary>
 		void Installer(params string[] args)
 		{
