@@ -6,7 +6,7 @@ namespace ComponentPro.Sftp.Tests
 {
     /// <summary>Scp's login against the openssh host: what IsAuthenticated tells, and the async password login.</summary>
     [Collection("sftp host")]
-    public class ScpLoginRulesH4Tests
+    public class ScpLoginRulesTests
     {
         [Fact]
         public void ScpIsNotAuthenticatedUntilItLogsIn()

@@ -13,9 +13,9 @@ namespace ComponentPro.Saml.Tests
     /// <summary>
     /// The response's own Redirect, verbose logging of a received request, and the secure identifier generator.
     /// </summary>
-    public class SamlSendAndLogRulesH3Tests
+    public class SamlSendAndLogRulesTests
     {
-        public SamlSendAndLogRulesH3Tests() { Saml.Accept(); }
+        public SamlSendAndLogRulesTests() { Saml.Accept(); }
 
         [Fact]
         public void ResponseRedirectSendsASamlResponse()

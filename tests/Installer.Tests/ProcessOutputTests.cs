@@ -4,7 +4,7 @@ using Xunit;
 namespace Installer.Tests
 {
 	/// <summary>The installer's runs of the Help Viewer tools (ProcessUtil): a tool's long output.</summary>
-	public class ProcessOutputH8Tests
+	public class ProcessOutputTests
 	{
 		[Fact]
 		public void AFailingToolsOutputLongerThanThePipeBufferIsReadAndTheRunEnds()

@@ -12,9 +12,9 @@ namespace ComponentPro.SftpServer.Tests
 {
     // The shell's file commands (107's FileCommandProcess) as an ssh shell request runs them through c_ei, and the
     // server's user list as a program reads it.
-    public class ShellFileCommandsAndUsersH5Tests : IDisposable
+    public class ShellFileCommandsAndUsersTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "shellcommands-h5-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "shellcommands-" + Guid.NewGuid().ToString("N"));
         private readonly string root;
 
         private class Channel : c_cf
@@ -31,7 +31,7 @@ namespace ComponentPro.SftpServer.Tests
             public void c_8db45fd6() { }
         }
 
-        public ShellFileCommandsAndUsersH5Tests()
+        public ShellFileCommandsAndUsersTests()
         {
             root = Path.Combine(folder, "root");
             Directory.CreateDirectory(root);

@@ -7,7 +7,7 @@ using Xunit;
 namespace ComponentPro.Ftp.Tests
 {
     // The read throttle the Ftp client puts over a data connection (MaxDownloadSpeed), on a loopback socket.
-    public class FtpRateLimitReadH2Tests
+    public class FtpRateLimitReadTests
     {
         [Fact]
         public void ThrottledReadReturnsAShortReplyWithoutWaitingForMore()

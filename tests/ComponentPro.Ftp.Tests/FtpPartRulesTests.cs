@@ -8,7 +8,7 @@ using Xunit;
 namespace ComponentPro.Ftp.Tests
 {
     // Multi-part downloads against the proftpd host (tests/hosts/proftpd), 127.0.0.1:12021, user ftptest/ftptest.
-    public class FtpPartRulesH1Tests
+    public class FtpPartRulesTests
     {
         const string Host = "127.0.0.1";
 

@@ -13,7 +13,7 @@ namespace ComponentPro.Word.Tests
     /// NullReferenceException out of the click. The program's files are copied to a new folder and the form runs in an
     /// application domain based there, so that it looks for its data folder from there, as the program does.
     /// </summary>
-    public class SampleWithoutDataFolderH7Tests
+    public class SampleWithoutDataFolderTests
     {
         private static string BuiltProgram(string name)
         {
@@ -43,7 +43,7 @@ namespace ComponentPro.Word.Tests
             Directory.CreateDirectory(folder);
             foreach (string file in Directory.GetFiles(BuiltProgram(program)))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-            string tests = typeof(SampleWithoutDataFolderH7Tests).Assembly.Location;
+            string tests = typeof(SampleWithoutDataFolderTests).Assembly.Location;
             File.Copy(tests, Path.Combine(folder, Path.GetFileName(tests)), true);
             Exception error = null;
             Thread thread = new Thread(() =>

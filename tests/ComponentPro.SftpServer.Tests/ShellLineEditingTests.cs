@@ -10,7 +10,7 @@ namespace ComponentPro.SftpServer.Tests
 {
     // The shell's lines: its editing on a terminal (ShellConsoleProcessor, fed as ShellProcess feeds it: the typed
     // characters echoed through its stream, then a cursor key), and the last line of a client's input.
-    public class ShellLineEditingH6Tests
+    public class ShellLineEditingTests
     {
         private sealed class Terminal : IShellManager
         {
@@ -49,7 +49,7 @@ namespace ComponentPro.SftpServer.Tests
         public void AShellWhoseInputEndsWithoutALineEndRunsThatLastCommandOnce()
         {
             // The SCP port of program 135 on 127.0.0.1:14096; the client's input ends after a command with no line end.
-            string folder = Path.Combine(Path.GetTempPath(), "shell-h6-tests-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "shell-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(folder, "root"));
             SftpSshServer server = new SftpSshServer();
             try
