@@ -137,6 +137,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			var form = new HtmlViewer(_example.Descripiton);
 			form.Text = _example.Title;
 			form.ShowDialog();
@@ -146,6 +148,8 @@ namespace ComponentPro.Samples
 		{
 			// This cast requires every example used with this form to derive from WordExampleBase.
 			WordExampleBase example = (WordExampleBase)_example;
+			if (example == null)
+				return;
 			// An index outside 0-7 leaves SaveAsFormat at its previous value.
 			switch (cbxFormat.SelectedIndex)
 			{

@@ -175,11 +175,13 @@ internal class ListItemStream : MemoryStream {
     }
 
     private void ProcessRemaining() {
-        if (_aborted) {
+        if (_aborted || !CanRead) {
             return;
         }
 
-        AddLine(GetBuffer(), 0, (int)Length);
+        if (Length > 0) {
+            AddLine(GetBuffer(), 0, (int)Length);
+        }
 
         base.Close();
     }

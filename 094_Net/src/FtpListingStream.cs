@@ -40,10 +40,12 @@ partial class FtpListingStream : MemoryStream {
    /// </summary>
    protected override void Dispose(bool disposing) {
       if (disposing) {
-         if (aborted) {
+         if (aborted || !CanRead) {
             return;
          }
-         ProcessLine(ToArray(), 0, (Int32)Length);
+         if (Length > 0) {
+            ProcessLine(ToArray(), 0, (Int32)Length);
+         }
       }
       base.Dispose(disposing);
    }

@@ -19,7 +19,7 @@ internal class ShellConsoleProcessor
 	public void Clear()
 	{
 		this.WriteRaw("\x001B[2J");
-		this.column = 0;
+		this.column = 1;
 		this.row = 0;
 	}
 
@@ -261,7 +261,7 @@ internal class ShellConsoleProcessor
 		}
 		else
 		{
-			newRow = position / this.width;
+			newRow = (position + 1) / this.width;
 			newColumn = this.width - -(position + 1) % this.width;
 		}
 		int columnDelta = newColumn - this.column;

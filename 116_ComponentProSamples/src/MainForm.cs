@@ -129,6 +129,8 @@ namespace ComponentPro.Samples {
         }
 
         protected void OnViewDescription(object sender, EventArgs e) {
+            if (_example == null)
+                return;
             HtmlViewer htmlViewer = new HtmlViewer(_example.Descripiton);
             htmlViewer.Text = _example.Title;
             htmlViewer.ShowDialog();
@@ -136,6 +138,8 @@ namespace ComponentPro.Samples {
 
         protected virtual void OnGenerate(object sender, EventArgs e) {         
             WordExampleBase example = (WordExampleBase)_example;
+            if (example == null)
+                return;
        
             // These cases must match the cbxFormat item order. Any other index, such as -1, leaves
             // SaveAsFormat at its previous value.

@@ -124,6 +124,8 @@ namespace ComponentPro.Samples
         #region Events
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer html = new HtmlViewer(this._example.Descripiton);
             html.Text = this._example.Title;
             html.ShowDialog();
@@ -133,6 +135,8 @@ namespace ComponentPro.Samples
         {
             // set save as format
             var example = (WordExampleBase)this._example;
+            if (example == null)
+                return;
 
             // Index -1 or any index outside this switch falls to default, which leaves the
             // previous SaveAsFormat in place.

@@ -165,11 +165,9 @@ namespace ComponentPro.Saml1 {
         /// <param name="xmlElement">The XmlElement to be used for searching "Assertion" XML elements.</param>
         /// <returns>A list of "Assertion" XML elements which are children of the given XmlElement</returns>
         public static IList<XmlElement> Select(XmlElement xmlElement) {
-            // The XPath starts with "//", so it searches the whole owner document, not only
-            // descendants of xmlElement.
             IList<XmlElement> assertionElementList = new List<XmlElement>();
             XmlNodeList signedAssertionNodeList = xmlElement.SelectNodes(
-                "//*[local-name(.) = 'Assertion' and namespace-uri(.) = 'urn:oasis:names:tc:SAML:1.0:assertion']"
+                "descendant-or-self::*[local-name(.) = 'Assertion' and namespace-uri(.) = 'urn:oasis:names:tc:SAML:1.0:assertion']"
                 );
             foreach(XmlElement signedAssertionElement in signedAssertionNodeList) {
                 // Signed assertions are replaced by whatever PrepareForSignatureValidation
@@ -222,14 +220,6 @@ namespace ComponentPro.Saml1 {
             xmlElement.SetAttribute("AssertionID", assertionId);
             xmlElement.SetAttribute("Issuer", issuer);
 
-            // The existing signature is imported deeply and placed as the first child, ahead of
-            // Conditions, Advice and the statements.
-            if (SignatureElement != null) {
-                xmlElement.AppendChild(xmlDocument.ImportNode(SignatureElement, true));
-            }
-
-            // IssueInstant is set after the signature is appended; attribute order does not affect
-            // child element order.
             xmlElement.SetAttribute("IssueInstant", SamlUtil.ToDateTimeString(issueInstant));
 
             //add child elements
@@ -244,6 +234,11 @@ namespace ComponentPro.Saml1 {
             foreach (Statement statement in statements)
                 xmlElement.AppendChild(statement.GetXml(xmlDocument));
 
+            // The existing signature is imported deeply and placed as the last child, after
+            // Conditions, Advice and the statements.
+            if (SignatureElement != null) {
+                xmlElement.AppendChild(xmlDocument.ImportNode(SignatureElement, true));
+            }
 
             return xmlElement;
         }

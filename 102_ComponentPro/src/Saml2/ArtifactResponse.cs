@@ -184,10 +184,10 @@ namespace ComponentPro.Saml2
 			{
                 XmlElement soap = SoapUtil.ToSoap(GetXml());
 
-                SamlTrace.Log(LogLevel.Verbose, "SOAP response to send: " + soap.OuterXml);
+                SamlTrace.Log(LogLevel.Verbose, "SOAP response to send: {0}", soap.OuterXml);
 
                 httpResponse.ContentType = "text/xml";
-                httpResponse.Headers.Add("SOAPAction", "http://oasis-open.org/committees/security");
+                httpResponse.AddHeader("SOAPAction", "http://oasis-open.org/committees/security");
                 System.IO.Stream outputStream = httpResponse.OutputStream;
                 soap.OwnerDocument.Save(outputStream);
                 outputStream.Close();

@@ -138,6 +138,8 @@ namespace ComponentPro.Samples
 
         protected void OnViewDescription(object sender, EventArgs e)
         {
+            if (_example == null)
+                return;
             HtmlViewer v = new HtmlViewer(_example.Descripiton);
             v.Text = _example.Title;
             v.ShowDialog();
@@ -150,6 +152,8 @@ namespace ComponentPro.Samples
             // The cast assumes the created example derives from WordExampleBase; if it does not,
             // an InvalidCastException is thrown before the try block.
             WordExampleBase w = (WordExampleBase)_example;
+            if (w == null)
+                return;
             switch (cbxFormat.SelectedIndex)
             {
                 case 0: w.SaveAsFormat = ComponentPro.Word.WordDocumentFormat.Doc; break;

@@ -85,6 +85,8 @@ namespace ComponentPro.Samples
 
 		protected void OnViewDescription(object sender, EventArgs e)
 		{
+			if (_example == null)
+				return;
 			HtmlViewer form = new HtmlViewer(_example.Descripiton);
 			form.Text = this._example.Title;
 			form.ShowDialog();
@@ -97,6 +99,8 @@ namespace ComponentPro.Samples
         protected virtual void OnGenerate(object sender, EventArgs e)
         {
             ExampleBase example = this._example;
+			if (example == null)
+				return;
 			try
 			{
 				// A null result means validation failed, and AskAndOpen then does nothing.

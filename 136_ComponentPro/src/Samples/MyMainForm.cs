@@ -8,8 +8,8 @@ namespace ComponentPro.Samples
     {
         public MyMainForm()
         {
-            // ResumeLayout is never called after SuspendLayout, so layout stays suspended as the
-            // form is first shown.
+            // Layout is suspended while the controls are created and the form is sized, and
+            // resumed before the form is first shown.
             SuspendLayout();
 
             CreateControls();
@@ -22,6 +22,8 @@ namespace ComponentPro.Samples
             ClientSize = new Size(522, 220);
             Name = "MyMainForm";
             StartPosition = FormStartPosition.CenterScreen;
+            ResumeLayout(false);
+            PerformLayout();
         }
 
         protected override void OnGenerate(object sender, EventArgs e)
@@ -29,6 +31,8 @@ namespace ComponentPro.Samples
             // The form has no input boxes: the source and the text are set here, as the text
             // extractor sample sets its source.
             StampAndWatermarkExample example = _example as StampAndWatermarkExample;
+            if (example == null)
+                return;
             example.SourcePdf = CommonDataPath + "\\PDF\\Technical Specification.pdf";
             example.WatermarkText = "Confidential";
             base.OnGenerate(sender, e);

@@ -171,11 +171,12 @@ namespace ComponentPro.Net
 
         public override void Close()
         {
-            if (_aborted)
+            if (_aborted || !CanRead)
                 return;
 
             // Flushes a last line that had no closing line feed; after a stop it is not reported.
-            ProcessLine(GetBuffer(), 0, (int)Length);
+            if (Length > 0)
+                ProcessLine(GetBuffer(), 0, (int)Length);
 
             base.Close();
         }

@@ -553,7 +553,12 @@ namespace ComponentPro.Net
         void ReinitializeSync(AsyncOperation asyncOp)
         {
             EnsureConnectedCore();
-            Execute("REIN", 2, asyncOp);
+            // A 1xx reply is followed by the final reply, which decides.
+            FtpResponse resp = Execute("REIN", 0, asyncOp);
+            if (resp.Group == 1)
+                resp = ReadResponse(0, asyncOp);
+            if (resp.Group != 2)
+                throw new FtpException(resp);
             currentType = null;
             SetState(RemoteFileSystemState.Connected, asyncOp);
         }
@@ -954,6 +959,9 @@ namespace ComponentPro.Net
                     if (!m_owner.Aborted && Length > 0)
                         m_transferred = m_client.ReceiveData("RETR " + m_owner.RemotePath, m_owner.StartPosition + Offset, Output, null, null, Length);
                     m_client.Disconnect();
+                    // A data stream that ends before the part's length fails the part.
+                    if (!m_owner.Aborted && m_transferred < Length)
+                        throw new EndOfStreamException("The data stream ended before the whole part was read.");
                 }
                 catch (Exception e)
                 {
