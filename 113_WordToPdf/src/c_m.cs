@@ -129,11 +129,10 @@ internal partial class WordPdfRenderer : RendererBase
                 }
             }
 
-            // The second pass starts from fresh run state, including difWidth, so the right-tab
-            // pass leaves no shift behind for centred runs.
+            // The second pass starts from fresh run state; difWidth is reset where each centred run
+            // starts, before any run reads it, so the right-tab pass leaves no shift behind.
             isTabAlgined = true;
             tabStartIndex = 0;
-            difWidth = 0;
 
             for (int i = 0; i < block.ChildWidgets.Count; i++)
             {

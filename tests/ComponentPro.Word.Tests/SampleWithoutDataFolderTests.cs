@@ -39,7 +39,7 @@ namespace ComponentPro.Word.Tests
 
         private static Exception ClickWithoutDataFolder(string program, string form, string button)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "H7NoData_" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "NoData_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             foreach (string file in Directory.GetFiles(BuiltProgram(program)))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
