@@ -983,7 +983,7 @@ namespace ComponentPro.Net
             }
         }
 
-#if FTP_UNBUILT // the multi-file permission operation of Ftp.5.cs (out of the build), on a FileSystemOperation constructor and transfer states the FileSystem unit does not have
+#if FTP_UNBUILT // the multi-file permission operation of Ftp.PermissionsAndAbort.cs (out of the build), on a FileSystemOperation constructor and transfer states the FileSystem unit does not have
         private sealed partial class SetFilePermissionsOperation : FileSystemOperation
         {
             private string m_permissions;

@@ -13,14 +13,14 @@ using ComponentPro.Security;
 namespace ComponentPro.Net
 {
     /// <summary>
-    /// The engine of the Ftp class that no part holds, written in the names its callers in Ftp.cs, Ftp.4.cs and
-    /// Ftp.8.cs use: the short fields of the obfuscated parts (declared here with the types their use demands), the
+    /// The engine of the Ftp class that no part holds, written in the names its callers in Ftp.cs, Ftp.PropertiesAndMethods.cs and
+    /// Ftp.ControlChannelAndOptions.cs use: the short fields of the obfuscated parts (declared here with the types their use demands), the
     /// reply reader and command sender over FtpControlConnection, the data connections (passive and active, plain or
     /// TLS) and the XxxCore operations.
     /// </summary>
     public partial class Ftp
     {
-        // The short fields of Ftp.4.cs, by the public property that reads each.
+        // The short fields of Ftp.PropertiesAndMethods.cs, by the public property that reads each.
         readonly object fb = new object();           // lock of the session
         FtpControlConnection dy;                     // control connection
         FtpConfig ey = new FtpConfig();              // Config
@@ -574,7 +574,7 @@ namespace ComponentPro.Net
             SetTransferType(FileTransferType.Binary, asyncOp);
             destination.SetTransferType(FileTransferType.Binary, asyncOp);
             // Both data connections protected (PROT P): the servers make the TLS handshake between themselves, the
-            // listening source as its client (SSCN ON, as Ftp.8's TransferBetweenServers sets it), off again after.
+            // listening source as its client (SSCN ON, as Ftp.ControlChannelAndOptions.cs's TransferBetweenServers sets it), off again after.
             bool sscn = secured && destination.secured;
             if (sscn)
                 Execute("SSCN ON", 2, asyncOp);

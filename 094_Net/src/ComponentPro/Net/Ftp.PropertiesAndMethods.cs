@@ -23,7 +23,7 @@ namespace ComponentPro.Net
     /// </summary>
     public partial class Ftp : FileSystem, ITraceSource, IRemoteFileSystem
     {
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <summary>
         /// Occurs when a listing operation makes progress.
         /// </summary>
@@ -69,7 +69,7 @@ namespace ComponentPro.Net
             return cs;
         }
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <summary>
         /// Returns the parts of the item information that need to be retrieved before a transfer.
         /// </summary>
@@ -91,7 +91,7 @@ namespace ComponentPro.Net
             get { return FileSystemPath.DefaultDirectorySeparators; }
         }
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <summary>
         /// Gets the characters that are not allowed in a path.
         /// </summary>
@@ -101,14 +101,14 @@ namespace ComponentPro.Net
         }
 #endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         protected internal override CanGetStreamResult CanGetStreamForWriting
         {
             get { return CanGetStreamResult.SupportsOffset; }
         }
 #endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         protected internal override CanGetStreamResult CanGetStreamForReading
         {
             get { return CanGetStreamResult.SupportsOffset; }
@@ -160,14 +160,14 @@ namespace ComponentPro.Net
             return new FileInfoCollection<FtpFileInfo>();
         }
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         protected internal override Stream GetStreamForWriting(FileInfoBase file, long offset, AsyncOperation asyncOp)
         {
             return BeginGetUploadStreamSync(NormalizeFileSystemPath(file.OriginalPath), SeekOrigin.Begin, offset, asyncOp);
         }
 #endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         protected internal override Stream GetStreamForReading(FileInfoBase file, long offset, AsyncOperation asyncOp)
         {
             return BeginGetDownloadStreamSync(NormalizeFileSystemPath(file.OriginalPath), SeekOrigin.Begin, offset, asyncOp);
@@ -200,7 +200,7 @@ namespace ComponentPro.Net
             set { cw = value; }
         }
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         protected internal override FileSystem Clone()
         {
             Ftp clone = new Ftp();
@@ -243,7 +243,7 @@ namespace ComponentPro.Net
         }
 #endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         protected internal override void EnsureFileSystem(FileSystem fileSystem, object[] conn, object[] authn)
         {
             cx = FileSystem.IsSameConnection(this, conn, authn);
@@ -635,7 +635,7 @@ namespace ComponentPro.Net
         }
         #region FileSystem Members
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <summary>
         /// Disposes this object.
         /// </summary>
@@ -683,7 +683,7 @@ namespace ComponentPro.Net
             return base.Cancel();
         }
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_wNet/Cancel1/*'/>
         public override bool Cancel(object userState)
         {
@@ -912,7 +912,7 @@ namespace ComponentPro.Net
         }
         #region Connection management and Log On / Log Off
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/UpgradeConnection/*'/>
         public void UpgradeConnection()
         {
@@ -1082,7 +1082,7 @@ namespace ComponentPro.Net
         #endregion
         #region Get Supported Checksum Types
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/GetSupportedChecksumTypes/*'/>
         public override FileChecksumType[] GetSupportedChecksumTypes()
         {
@@ -1341,7 +1341,7 @@ namespace ComponentPro.Net
         }
 #endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         FtpResponse FlushSync(int timeout, AsyncOperation asyncOp)
         {
             // The state transition is always closed in finally. Exceptions are passed to
@@ -1364,7 +1364,7 @@ namespace ComponentPro.Net
         }
 #endif
 
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         FtpResponse FlushCore(int timeout, AsyncOperation asyncOp)
         {
             ISocket controlSocket = dy.ControlSocket;
@@ -1410,7 +1410,7 @@ namespace ComponentPro.Net
 #endif
         #endregion
         #region Set Active Transfer Type
-#if FTP_UNBUILT // rests on members of the parts out of the build (Ftp.2, Ftp.3, Ftp.5-Ftp.7) or on FileSystem members the unit does not have
+#if FTP_UNBUILT // rests on members of the parts out of the build (the other Ftp pieces of 094) or on FileSystem members the unit does not have
         /// <include file='Docs.xml' path='LanbeRen_Network/SetActiveTransferType/*'/>
         public void SetActiveTransferType(FileTransferType transferType)
         {

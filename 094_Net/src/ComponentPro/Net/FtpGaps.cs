@@ -4,7 +4,7 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using ComponentPro.IO;
 
-// Types the built Ftp parts (094's Ftp.cs, Ftp.4.cs, Ftp.8.cs, FtpControlConnection.cs) name and no part holds,
+// Types the built Ftp parts (094's Ftp.cs, Ftp.PropertiesAndMethods.cs, Ftp.ControlChannelAndOptions.cs, FtpControlConnection.cs) name and no part holds,
 // written from their callers.
 namespace ComponentPro.Net
 {
@@ -60,7 +60,7 @@ namespace ComponentPro.Net
 
     enum ConnectionCloseMode { Reconnect }
 
-    /// <summary>The argument checks Ftp.4.cs calls.</summary>
+    /// <summary>The argument checks Ftp.PropertiesAndMethods.cs calls.</summary>
     static class Validate
     {
         internal static void NullOrEmptyString(string value, string paramName)
@@ -224,7 +224,7 @@ namespace ComponentPro
 /// <summary>090's FtpWebRequest option (its value is handed to Ftp.c_EZ).</summary>
 enum c_EZ { }
 
-/// <summary>The reply parser's member for the text of a reply without its code (Ftp.4.cs's GetSystemName).</summary>
+/// <summary>The reply parser's member for the text of a reply without its code (Ftp.PropertiesAndMethods.cs's GetSystemName).</summary>
 sealed partial class FtpResponseParser
 {
     /// <summary>The name a STOU reply gives the stored file ("150 FILE: name", RFC 1123), else its last word.</summary>
