@@ -85,13 +85,13 @@ namespace ComponentPro.Net {
 			set { m_security = value; }
 		}
 
-		event c_QF _TlsDebug;
-		internal event c_QF TlsDebug {
+		event TlsDebugEventHandler _TlsDebug;
+		internal event TlsDebugEventHandler TlsDebug {
 			add { _TlsDebug += value; }
 			remove{ _TlsDebug -= value; }
 		}
 
-		void OnTlsDebug(object sender, c_OF e) {
+		void OnTlsDebug(object sender, TlsDebugEventArgs e) {
 			if(_TlsDebug != null)
 				_TlsDebug(this, e);
 		}
@@ -501,7 +501,7 @@ namespace ComponentPro.Net {
 				m_ftp.CommandResponse += OnCommandResponse;
 				m_ftp.Progress += OnProgress;
 				m_ftp.StateChanged += OnStateChanged;
-				m_ftp.TlsDebug += new c_QF (OnTlsDebug);
+				m_ftp.TlsDebug += new TlsDebugEventHandler (OnTlsDebug);
 				m_ftp.c_EZ = m_option;
 			}
 

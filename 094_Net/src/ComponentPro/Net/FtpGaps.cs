@@ -157,11 +157,11 @@ namespace ComponentPro.Net
     partial class Ftp
     {
         // 090's TLS debug hook and request option, which FtpWebRequest hands on; the 094 engine has no use for them.
-        internal event c_QF TlsDebug { add { } remove { } }
+        internal event TlsDebugEventHandler TlsDebug { add { } remove { } }
         internal c_EZ c_EZ { get; set; }
     }
-    internal delegate void c_QF(object sender, c_OF e);
-    internal class c_OF : EventArgs { }
+    internal delegate void TlsDebugEventHandler(object sender, TlsDebugEventArgs e);
+    internal class TlsDebugEventArgs : EventArgs { }
 
     /// <summary>FtpWebRequest's asynchronous call: runs the work on a pool thread, then calls the callback.</summary>
     internal class WebRequestAsyncResult : IAsyncResult
