@@ -62,9 +62,9 @@ namespace ComponentPro.Net {
 			remove {_Progress -= value;}
 		}
 
-		internal c_EZ c_EZ {
-			get {return m_option;}
-			set {m_option = value;}
+		internal TlsDebugMask TlsDebugMask {
+			get {return m_debugMask;}
+			set {m_debugMask = value;}
 		}
 
 		internal SslConfig SslConfig {
@@ -126,9 +126,9 @@ namespace ComponentPro.Net {
 
 		System.Net.IWebProxy m_proxy = null; // 094's FtpProxy is no IWebProxy: the default connects directly
 		/// <summary>
-		/// Default option value passed to the Ftp client for downloads.
+		/// Default TLS debug mask passed to the Ftp client.
 		/// </summary>
-		private c_EZ m_option = (global::c_EZ)2;
+		private TlsDebugMask m_debugMask = (global::TlsDebugMask)2;
 		SslConfig m_sslConfig = new SslConfig ();
 
 		internal FtpWebRequest(Uri uri) {
@@ -502,7 +502,7 @@ namespace ComponentPro.Net {
 				m_ftp.Progress += OnProgress;
 				m_ftp.StateChanged += OnStateChanged;
 				m_ftp.TlsDebug += new TlsDebugEventHandler (OnTlsDebug);
-				m_ftp.c_EZ = m_option;
+				m_ftp.TlsDebugMask = m_debugMask;
 			}
 
 			Stream s = null;

@@ -156,9 +156,9 @@ namespace ComponentPro.Net
 
     partial class Ftp
     {
-        // 090's TLS debug hook and request option, which FtpWebRequest hands on; the 094 engine has no use for them.
+        // 090's TLS debug hook and debug mask, which FtpWebRequest hands on; the 094 engine has no use for them.
         internal event TlsDebugEventHandler TlsDebug { add { } remove { } }
-        internal c_EZ c_EZ { get; set; }
+        internal TlsDebugMask TlsDebugMask { get; set; }
     }
     internal delegate void TlsDebugEventHandler(object sender, TlsDebugEventArgs e);
     internal class TlsDebugEventArgs : EventArgs { }
@@ -221,8 +221,8 @@ namespace ComponentPro
     }
 }
 
-/// <summary>090's FtpWebRequest option (its value is handed to Ftp.c_EZ).</summary>
-enum c_EZ { }
+/// <summary>090's TLS debug mask (FtpWebRequest hands its value to Ftp.TlsDebugMask).</summary>
+enum TlsDebugMask { }
 
 /// <summary>The reply parser's member for the text of a reply without its code (Ftp.PropertiesAndMethods.cs's GetSystemName).</summary>
 sealed partial class FtpResponseParser
