@@ -6,7 +6,7 @@ using System;
 internal class BannerPacket : Packet
 {
     private string message;
-    public BannerPacket(c_if data) : base(c_co.bb)
+    public BannerPacket(SshDataBuffer data) : base(SshMessageType.bb)
     {
         try
         {
@@ -16,16 +16,16 @@ internal class BannerPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public BannerPacket(string text) : base(c_co.bb)
+    public BannerPacket(string text) : base(SshMessageType.bb)
     {
         message = text;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_759a07c9(message);
         // Always sends an empty language tag.

@@ -11,7 +11,7 @@ internal class BinaryValuePacket : Packet
     /// Constructs a new packet holding the given bytes.
     /// </summary>
     /// <param name="bytes">The bytes to send.</param>
-    public BinaryValuePacket(byte[] bytes) : base(c_co.j)
+    public BinaryValuePacket(byte[] bytes) : base(SshMessageType.j)
     {
         // The array is kept by reference, not copied.
         value = bytes;
@@ -21,7 +21,7 @@ internal class BinaryValuePacket : Packet
     /// Constructs a new packet from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public BinaryValuePacket(c_if data) : base(c_co.j)
+    public BinaryValuePacket(SshDataBuffer data) : base(SshMessageType.j)
     {
         try
         {
@@ -30,11 +30,11 @@ internal class BinaryValuePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_daf67898(value);
     }

@@ -11,7 +11,7 @@ internal class ByteStringPacket : Packet
     /// Constructs a new packet from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public ByteStringPacket(c_if data) : base(c_co.n)
+    public ByteStringPacket(SshDataBuffer data) : base(SshMessageType.n)
     {
         try
         {
@@ -20,7 +20,7 @@ internal class ByteStringPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
@@ -28,13 +28,13 @@ internal class ByteStringPacket : Packet
     /// Constructs a new packet holding the given bytes.
     /// </summary>
     /// <param name="value">The bytes to send.</param>
-    public ByteStringPacket(byte[] value) : base(c_co.n)
+    public ByteStringPacket(byte[] value) : base(SshMessageType.n)
     {
         // Holds the caller's array without copying, so later changes to it show in the payload.
         bytes = value;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_daf67898(bytes);
     }

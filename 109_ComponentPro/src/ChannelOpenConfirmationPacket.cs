@@ -10,7 +10,7 @@ internal class ChannelOpenConfirmationPacket : Packet
     private int senderChannel;
     private uint initialWindowSize;
 
-    public ChannelOpenConfirmationPacket(c_if data) : base(c_co.bk)
+    public ChannelOpenConfirmationPacket(SshDataBuffer data) : base(SshMessageType.bk)
     {
         try
         {
@@ -23,11 +23,11 @@ internal class ChannelOpenConfirmationPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(c_co.bk)
+    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(SshMessageType.bk)
     {
         recipientChannel = recipient;
         senderChannel = sender;
@@ -36,7 +36,7 @@ internal class ChannelOpenConfirmationPacket : Packet
         maximumPacketSize = 65536;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // Order is recipient, sender, window, maximum packet size; it must match the parse order.
         data.c_759a07c9(recipientChannel);

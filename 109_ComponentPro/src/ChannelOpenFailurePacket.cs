@@ -6,26 +6,26 @@ using System;
 internal class ChannelOpenFailurePacket : Packet
 {
     private int recipientChannel;
-    private c_cn failureCode;
+    private ChannelOpenFailureReason failureCode;
     private string description;
 
-    public ChannelOpenFailurePacket(c_if data) : base(c_co.bl)
+    public ChannelOpenFailurePacket(SshDataBuffer data) : base(SshMessageType.bl)
     {
         try
         {
             recipientChannel = data.c_fe98c5a6();
-            failureCode = (c_cn)data.c_fe98c5a6();
+            failureCode = (ChannelOpenFailureReason)data.c_fe98c5a6();
             description = data.c_c451aec8();
             // Reads and drops the language tag.
             data.c_c451aec8();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public ChannelOpenFailurePacket(int receiverChannel, c_cn code, string errorMessage) : base(c_co.bl)
+    public ChannelOpenFailurePacket(int receiverChannel, ChannelOpenFailureReason code, string errorMessage) : base(SshMessageType.bl)
     {
         recipientChannel = receiverChannel;
         failureCode = code;
@@ -35,19 +35,19 @@ internal class ChannelOpenFailurePacket : Packet
     public override string ToString()
     {
         string text = "Unable to open channel.";
-        c_cn code = failureCode;
+        ChannelOpenFailureReason code = failureCode;
         switch (code)
         {
-            case c_cn.a:
+            case ChannelOpenFailureReason.a:
                 text += " Administratively prohibited.";
                 break;
-            case c_cn.b:
+            case ChannelOpenFailureReason.b:
                 text += " Connect failed.";
                 break;
-            case c_cn.c:
+            case ChannelOpenFailureReason.c:
                 text += " Unknown channel type.";
                 break;
-            case c_cn.d:
+            case ChannelOpenFailureReason.d:
                 text += " Resource shortage.";
                 break;
             default:
@@ -67,7 +67,7 @@ internal class ChannelOpenFailurePacket : Packet
         return text;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_759a07c9(recipientChannel);
         data.c_759a07c9((int)failureCode);
@@ -75,7 +75,7 @@ internal class ChannelOpenFailurePacket : Packet
         data.c_759a07c9("");
     }
 
-    public c_cn FailureCode { get { return failureCode; } }
+    public ChannelOpenFailureReason FailureCode { get { return failureCode; } }
 
 
     public int RecipientChannel { get { return recipientChannel; } }

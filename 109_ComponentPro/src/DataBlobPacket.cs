@@ -8,7 +8,7 @@ internal class DataBlobPacket : c_fc
     private byte[] blob;
 
 
-    public DataBlobPacket(c_if data) : base(data, c_co.i)
+    public DataBlobPacket(SshDataBuffer data) : base(data, SshMessageType.i)
     {
     }
 
@@ -16,7 +16,7 @@ internal class DataBlobPacket : c_fc
     /// The blob precedes the base data on the wire, so it is read before the base parse and written
     /// before the base payload.
     /// </summary>
-    protected override void c_4a9bcaae(c_if data)
+    protected override void c_4a9bcaae(SshDataBuffer data)
     {
         try
         {
@@ -24,13 +24,13 @@ internal class DataBlobPacket : c_fc
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
         // Runs outside the try, so base parse errors are not wrapped here.
         base.c_4a9bcaae(data);
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_daf67898(blob);
         base.WritePayload(data);

@@ -9,7 +9,7 @@ internal class DebugPacket : Packet
     private readonly bool alwaysDisplay;
     private readonly string message;
 
-    public DebugPacket(c_if data) : base(c_co.d)
+    public DebugPacket(SshDataBuffer data) : base(SshMessageType.d)
     {
         try
         {
@@ -20,11 +20,11 @@ internal class DebugPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public DebugPacket(bool alwaysDisplay, string message) : base(c_co.d)
+    public DebugPacket(bool alwaysDisplay, string message) : base(SshMessageType.d)
     {
         this.alwaysDisplay = alwaysDisplay;
         this.message = message;
@@ -32,7 +32,7 @@ internal class DebugPacket : Packet
         languageTag = "";
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_759a07c9(alwaysDisplay);
         data.c_759a07c9(message);

@@ -12,7 +12,7 @@ internal class DhGroupExchangeRequestPacket : Packet
     /// <summary>
     /// Constructs a new request that only carries the preferred group size.
     /// </summary>
-    public DhGroupExchangeRequestPacket(int preferred) : base(c_co.i)
+    public DhGroupExchangeRequestPacket(int preferred) : base(SshMessageType.i)
     {
         preferredSize = preferred;
         // The legacy request carries only the preferred size, so the bounds are derived. Example:
@@ -27,13 +27,13 @@ internal class DhGroupExchangeRequestPacket : Packet
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
     /// <param name="packetTypeParameter">The packet type.</param>
-    public DhGroupExchangeRequestPacket(c_if data, c_co packetTypeParameter) : base(packetTypeParameter)
+    public DhGroupExchangeRequestPacket(SshDataBuffer data, SshMessageType packetTypeParameter) : base(packetTypeParameter)
     {
         try
         {
-            // Type c_co.i is the old single-value form; any other type reads minimum, preferred
+            // Type SshMessageType.i is the old single-value form; any other type reads minimum, preferred
             // and maximum in that order.
-            if (PacketType == c_co.i)
+            if (PacketType == SshMessageType.i)
             {
                 preferredSize = data.c_fe98c5a6();
                 minimumSize = Math.Min(512, preferredSize);
@@ -48,26 +48,26 @@ internal class DhGroupExchangeRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // The old form writes only the preferred size; the derived bounds stay local and must not
         // go on the wire.
-        if (PacketType != c_co.i)
+        if (PacketType != SshMessageType.i)
         {
             data.c_759a07c9(minimumSize);
         }
         data.c_759a07c9(preferredSize);
-        if (PacketType != c_co.i)
+        if (PacketType != SshMessageType.i)
         {
             data.c_759a07c9(maximumSize);
         }
     }
 
-    public bool IsOldRequest { get { return PacketType == c_co.i; } }
+    public bool IsOldRequest { get { return PacketType == SshMessageType.i; } }
 
 
     public int MinimumSize { get { return minimumSize; } }

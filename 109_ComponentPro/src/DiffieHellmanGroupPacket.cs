@@ -13,7 +13,7 @@ internal class DiffieHellmanGroupPacket : Packet
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
     /// <param name="packetCode">The packet type.</param>
-    public DiffieHellmanGroupPacket(c_if data, c_co packetCode) : base(packetCode)
+    public DiffieHellmanGroupPacket(SshDataBuffer data, SshMessageType packetCode) : base(packetCode)
     {
         try
         {
@@ -23,17 +23,17 @@ internal class DiffieHellmanGroupPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public DiffieHellmanGroupPacket(byte[] modulus, byte[] generator, c_co packetCode) : base(packetCode)
+    public DiffieHellmanGroupPacket(byte[] modulus, byte[] generator, SshMessageType packetCode) : base(packetCode)
     {
         this.modulus = modulus;
         this.generator = generator;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_c5f4a398(modulus);
         data.c_c5f4a398(generator);

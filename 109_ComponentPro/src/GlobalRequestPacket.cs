@@ -9,7 +9,7 @@ internal class GlobalRequestPacket : Packet
     private bool wantReply;
     private byte[] requestData;
 
-    public GlobalRequestPacket(c_if data) : base(c_co.bg)
+    public GlobalRequestPacket(SshDataBuffer data) : base(SshMessageType.bg)
     {
         try
         {
@@ -21,11 +21,11 @@ internal class GlobalRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_759a07c9(requestName);
         data.c_759a07c9(wantReply);

@@ -10,7 +10,7 @@ internal class IgnorePacket : Packet
     /// Constructs a new Ignore object from queued data.
     /// </summary>
     /// <param name="source">The data to construct the object from.</param>
-    public IgnorePacket(c_if source) : base(c_co.b)
+    public IgnorePacket(SshDataBuffer source) : base(SshMessageType.b)
     {
         try
         {
@@ -18,21 +18,21 @@ internal class IgnorePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public IgnorePacket(byte[] bytes) : base(c_co.b)
+    public IgnorePacket(byte[] bytes) : base(SshMessageType.b)
     {
         data = bytes;
     }
 
-    public IgnorePacket(string text) : base(c_co.b)
+    public IgnorePacket(string text) : base(SshMessageType.b)
     {
         data = System.Text.Encoding.UTF8.GetBytes(text);
     }
 
-    protected override void WritePayload(c_if target)
+    protected override void WritePayload(SshDataBuffer target)
     {
         // A null payload writes a 32-bit zero, which on the wire equals an empty byte string.
         if (data != null)

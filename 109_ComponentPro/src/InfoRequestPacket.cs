@@ -12,7 +12,7 @@ internal class InfoRequestPacket : Packet
     private string instruction;
     private string[] prompts;
 
-    public InfoRequestPacket(c_if data) : base(c_co.bc)
+    public InfoRequestPacket(SshDataBuffer data) : base(SshMessageType.bc)
     {
         try
         {
@@ -39,11 +39,11 @@ internal class InfoRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(c_co.bc)
+    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(SshMessageType.bc)
     {
         this.name = name;
         this.instruction = instruction;
@@ -54,11 +54,11 @@ internal class InfoRequestPacket : Packet
         // index.
         if (this.prompts.Length != this.echos.Length)
         {
-            throw new c_ck(false, c_cp.k, "Number of prompts and echos mismatch.");
+            throw new c_ck(false, DisconnectReason.k, "Number of prompts and echos mismatch.");
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_759a07c9(name);
         data.c_759a07c9(instruction);

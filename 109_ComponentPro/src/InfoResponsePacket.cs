@@ -7,11 +7,11 @@ using System.Collections.Generic;
 internal class InfoResponsePacket : Packet
 {
     private string[] responses;
-    protected InfoResponsePacket() : base(c_co.bf)
+    protected InfoResponsePacket() : base(SshMessageType.bf)
     {
     }
 
-    public InfoResponsePacket(c_if data) : base(c_co.bf)
+    public InfoResponsePacket(SshDataBuffer data) : base(SshMessageType.bf)
     {
         try
         {
@@ -31,16 +31,16 @@ internal class InfoResponsePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public InfoResponsePacket(params string[] values) : base(c_co.bf)
+    public InfoResponsePacket(params string[] values) : base(SshMessageType.bf)
     {
         responses = values;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // The count is written unsigned; a null array throws here.
         data.c_25a5bb06((uint)responses.Length);

@@ -18,7 +18,7 @@ internal class KexInitPacket : Packet
     private readonly byte[] cookie;
     private readonly bool firstKexPacketFollows;
     
-    public KexInitPacket(c_if data) : base(c_co.g)
+    public KexInitPacket(SshDataBuffer data) : base(SshMessageType.g)
     {
         try
         {
@@ -44,7 +44,7 @@ internal class KexInitPacket : Packet
         {
             // Any read failure, including truncated data, is rethrown as a single parse error with
             // the original as inner exception.
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
@@ -56,7 +56,7 @@ internal class KexInitPacket : Packet
     /// <param name="serverMACAlgorithms">Servers MAC algorithms, in order of preference.</param>
     /// <param name="serverCompressionAlgorithms">Servers compression algorithms, in order of preference.</param>
     /// </summary>
-    public KexInitPacket(string[] serverKeyExchangeAlgorithms, string[] serverPublicKeyAlgorithms, string[] serverEncryptionAlgorithms, string[] serverMACAlgorithms, string[] serverCompressionAlgorithms) : base(c_co.g)
+    public KexInitPacket(string[] serverKeyExchangeAlgorithms, string[] serverPublicKeyAlgorithms, string[] serverEncryptionAlgorithms, string[] serverMACAlgorithms, string[] serverCompressionAlgorithms) : base(SshMessageType.g)
     {
         // A fresh random cookie for every outgoing packet, so two key exchanges never hash
         // identical init messages.
@@ -168,7 +168,7 @@ internal class KexInitPacket : Packet
         return null;
     }
 
-    protected override void WritePayload(c_if s)
+    protected override void WritePayload(SshDataBuffer s)
     {
         s.c_759a07c9(cookie, 0, cookie.Length);
         s.c_d8d233f5(keyExchangeAlgorithms);

@@ -10,7 +10,7 @@ internal abstract class KeyExchangeReplyPacket : Packet
     private byte[] publicValue;
 
 
-    public KeyExchangeReplyPacket(c_if data, c_co messageCode) : base(messageCode)
+    public KeyExchangeReplyPacket(SshDataBuffer data, SshMessageType messageCode) : base(messageCode)
     {
         try
         {
@@ -22,18 +22,18 @@ internal abstract class KeyExchangeReplyPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public KeyExchangeReplyPacket(byte[] hostKey, byte[] publicValue, byte[] signature, c_co messageCode) : base(messageCode)
+    public KeyExchangeReplyPacket(byte[] hostKey, byte[] publicValue, byte[] signature, SshMessageType messageCode) : base(messageCode)
     {
         this.hostKey = hostKey;
         this.publicValue = publicValue;
         this.signature = signature;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_daf67898(hostKey);
         // Written with the matching number writer, so the round trip keeps the same encoding.

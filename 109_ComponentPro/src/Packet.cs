@@ -1,14 +1,14 @@
-internal abstract class Packet : c_ih
+internal abstract class Packet : ISshPayload
 {
-    private c_co messageCode;
+    private SshMessageType messageCode;
 
 
-    public Packet(c_co theMessageCode)
+    public Packet(SshMessageType theMessageCode)
     {
         messageCode = theMessageCode;
     }
 
-    void c_ih.c_c3343a(c_if storage)
+    void ISshPayload.c_c3343a(SshDataBuffer storage)
     {
         // The message code goes out as the single first byte, then the subclass payload.
         storage.c_22057165((byte)messageCode);
@@ -20,7 +20,7 @@ internal abstract class Packet : c_ih
     /// Writes queued data.
     /// </summary>
     /// <param name="data">The data to write.</param>
-    protected abstract void WritePayload(c_if data);
+    protected abstract void WritePayload(SshDataBuffer data);
 
     /// <summary>
     /// Packets are ignorable unless a subclass overrides this.
@@ -30,7 +30,7 @@ internal abstract class Packet : c_ih
     /// <summary>
     /// Gets or sets the message code associated with this packet.
     /// </summary>
-    public c_co PacketType
+    public SshMessageType PacketType
     {
         get { return messageCode; }
         set { messageCode = value; }

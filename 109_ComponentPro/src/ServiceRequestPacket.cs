@@ -12,7 +12,7 @@ internal class ServiceRequestPacket : Packet
     /// Constructs a new ServiceRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public ServiceRequestPacket(c_if data) : base(c_co.e)
+    public ServiceRequestPacket(SshDataBuffer data) : base(SshMessageType.e)
     {
         try
         {
@@ -22,7 +22,7 @@ internal class ServiceRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
@@ -30,13 +30,13 @@ internal class ServiceRequestPacket : Packet
     /// Constructs a new ServiceRequest object.
     /// </summary>
     /// <param name="service">The service to request.</param>
-    public ServiceRequestPacket(string service) : base(c_co.e)
+    public ServiceRequestPacket(string service) : base(SshMessageType.e)
     {
         // A null name is passed straight to the writer as is.
         serviceName = service;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         data.c_759a07c9(serviceName);
     }

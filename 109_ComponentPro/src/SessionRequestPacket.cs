@@ -16,7 +16,7 @@ internal class SessionRequestPacket : c_cm
     /// Constructs a new SessionRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public SessionRequestPacket(c_if data) : base(c_co.br)
+    public SessionRequestPacket(SshDataBuffer data) : base(SshMessageType.br)
     {
         try
         {
@@ -59,11 +59,11 @@ internal class SessionRequestPacket : c_cm
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public SessionRequestPacket(string request, string command) : base(c_co.br)
+    public SessionRequestPacket(string request, string command) : base(SshMessageType.br)
     {
         requestType = request;
         this.command = command;
@@ -71,14 +71,14 @@ internal class SessionRequestPacket : c_cm
         wantReply = true;
     }
 
-    public SessionRequestPacket(string request, int status) : base(c_co.br)
+    public SessionRequestPacket(string request, int status) : base(SshMessageType.br)
     {
         requestType = request;
         wantReply = false;
         exitStatus = new Nullable<int>(status);
     }
 
-    public override void c_4a9bcaae(c_if data)
+    public override void c_4a9bcaae(SshDataBuffer data)
     {
         data.c_759a07c9(requestType);
         data.c_759a07c9(wantReply);

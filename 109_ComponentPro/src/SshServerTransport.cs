@@ -149,7 +149,7 @@ internal interface c_cg
 /// <summary>A compressor for packet payloads (ICompressor).</summary>
 internal interface c_ca
 {
-    c_if c_42a86d73(c_if source);
+    SshDataBuffer c_42a86d73(SshDataBuffer source);
 }
 
 /// <summary>A Diffie-Hellman group: prime and generator, big-endian.</summary>
@@ -176,13 +176,13 @@ internal abstract class c_bt
     public abstract c_eo[] c_894cd6ee();
     public abstract string CproString { get; }
     protected internal abstract void c_f04f311c(c_ep owner);
-    protected internal abstract void c_d8a04641(c_co packetType, c_if reader);
+    protected internal abstract void c_d8a04641(SshMessageType packetType, SshDataBuffer reader);
 }
 
 /// <summary>The running user authentication (c_eq).</summary>
 internal abstract class c_bu
 {
-    public abstract bool c_6de2bede(c_co packetType, c_if packet);
+    public abstract bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet);
     public abstract c_bt c_91993f62();
     public abstract string CproString { get; }
 }
@@ -364,11 +364,11 @@ internal class c_fe : KexInitPacket
 {
     private readonly byte[] payload;
 
-    public c_fe(c_if data) : this(Copy(data), data)
+    public c_fe(SshDataBuffer data) : this(Copy(data), data)
     {
     }
 
-    private c_fe(byte[] payload, c_if data) : base(data)
+    private c_fe(byte[] payload, SshDataBuffer data) : base(data)
     {
         this.payload = payload;
     }
@@ -376,15 +376,15 @@ internal class c_fe : KexInitPacket
     public c_fe(string[] keyExchange, string[] hostKeys, string[] ciphers, string[] macs, string[] compressions)
         : base(keyExchange, hostKeys, ciphers, macs, compressions)
     {
-        c_if buffer = new c_if();
-        ((c_ih)this).c_c3343a(buffer);
+        SshDataBuffer buffer = new SshDataBuffer();
+        ((ISshPayload)this).c_c3343a(buffer);
         payload = buffer.c_8a13c405();
     }
 
     /// <summary>The message (type byte and payload) as it went over the wire.</summary>
     public byte[] Payload { get { return payload; } }
 
-    private static byte[] Copy(c_if data)
+    private static byte[] Copy(SshDataBuffer data)
     {
         byte[] result = new byte[data.Count - data.Index + 1];
         Buffer.BlockCopy(data.c_c8421f94(), data.Index - 1, result, 0, result.Length);
@@ -395,11 +395,11 @@ internal class c_fe : KexInitPacket
 /// <summary>KeyExchangeReplyPacket under its obfuscated name.</summary>
 internal abstract class c_fn : KeyExchangeReplyPacket
 {
-    protected c_fn(c_if data, c_co messageCode) : base(data, messageCode)
+    protected c_fn(SshDataBuffer data, SshMessageType messageCode) : base(data, messageCode)
     {
     }
 
-    protected c_fn(byte[] hostKey, byte[] publicValue, byte[] signature, c_co messageCode)
+    protected c_fn(byte[] hostKey, byte[] publicValue, byte[] signature, SshMessageType messageCode)
         : base(hostKey, publicValue, signature, messageCode)
     {
     }
@@ -408,7 +408,7 @@ internal abstract class c_fn : KeyExchangeReplyPacket
 /// <summary>DhGroupExchangeRequestPacket under its obfuscated name.</summary>
 internal class c_ff : DhGroupExchangeRequestPacket
 {
-    public c_ff(c_if data, c_co packetType) : base(data, packetType)
+    public c_ff(SshDataBuffer data, SshMessageType packetType) : base(data, packetType)
     {
     }
 
@@ -421,7 +421,7 @@ internal class c_ff : DhGroupExchangeRequestPacket
 /// <summary>DiffieHellmanGroupPacket under its obfuscated name.</summary>
 internal class c_fv : DiffieHellmanGroupPacket
 {
-    public c_fv(byte[] modulus, byte[] generator, c_co packetCode) : base(modulus, generator, packetCode)
+    public c_fv(byte[] modulus, byte[] generator, SshMessageType packetCode) : base(modulus, generator, packetCode)
     {
     }
 }
@@ -441,7 +441,7 @@ internal class c_fm : ChannelOpenConfirmationPacket
 /// <summary>ChannelOpenFailurePacket under its obfuscated name.</summary>
 internal class c_fs : ChannelOpenFailurePacket
 {
-    public c_fs(int recipient, c_cn code, string description) : base(recipient, code, description)
+    public c_fs(int recipient, ChannelOpenFailureReason code, string description) : base(recipient, code, description)
     {
     }
 }
@@ -449,7 +449,7 @@ internal class c_fs : ChannelOpenFailurePacket
 /// <summary>GlobalRequestPacket under its obfuscated name.</summary>
 internal class c_fl : GlobalRequestPacket
 {
-    public c_fl(c_if data) : base(data)
+    public c_fl(SshDataBuffer data) : base(data)
     {
     }
 
@@ -459,7 +459,7 @@ internal class c_fl : GlobalRequestPacket
 /// <summary>UserAuthRequestPacket under its obfuscated name.</summary>
 internal class c_ft : UserAuthRequestPacket
 {
-    public c_ft(c_if data) : base(data)
+    public c_ft(SshDataBuffer data) : base(data)
     {
     }
 }
@@ -483,7 +483,7 @@ internal class c_fr : InfoRequestPacket
 /// <summary>InfoResponsePacket under its obfuscated name.</summary>
 internal class c_fo : InfoResponsePacket
 {
-    public c_fo(c_if data) : base(data)
+    public c_fo(SshDataBuffer data) : base(data)
     {
     }
 }

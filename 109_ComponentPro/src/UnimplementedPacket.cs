@@ -6,7 +6,7 @@ using System;
 internal class UnimplementedPacket : Packet
 {
     private readonly uint sequenceNumber;
-    public UnimplementedPacket(c_if data) : base(c_co.c)
+    public UnimplementedPacket(SshDataBuffer data) : base(SshMessageType.c)
     {
         try
         {
@@ -16,16 +16,16 @@ internal class UnimplementedPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public UnimplementedPacket(uint number) : base(c_co.c)
+    public UnimplementedPacket(uint number) : base(SshMessageType.c)
     {
         sequenceNumber = number;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // Written unsigned to match the read side.
         data.c_25a5bb06(sequenceNumber);

@@ -17,7 +17,7 @@ internal class c_be
         name = longName;
         this.longName = longName;
     }
-    public c_be(c_if packet, int protocolVersion)
+    public c_be(SshDataBuffer packet, int protocolVersion)
     {
         version = protocolVersion;
         name = packet.c_5592fd22();
@@ -34,7 +34,7 @@ internal class c_be
         this.longName = longName;
         this.attributes = attributes;
     }
-    public void c_71d81278(c_if packet)
+    public void c_71d81278(SshDataBuffer packet)
     {
         packet.c_759a07c9(name);
         // The long name exists on the wire only below version 4; from version 4 it is never

@@ -15,27 +15,27 @@ internal class c_bf
     private readonly long writeSeconds;
     private readonly string group;
     private int version;
-    private readonly c_bi flags;
-    private readonly c_bj fileType;
+    private readonly SftpAttributeFlags flags;
+    private readonly SftpFileType fileType;
     private readonly int uid;
     private readonly long size;
     private readonly string owner;
     private readonly uint permissions;
-    public c_bf(c_if packet, int protocolVersion)
+    public c_bf(SshDataBuffer packet, int protocolVersion)
     {
         version = protocolVersion;
         // Read order must match the write order in c_dc0f6ad0 field for field, or every later
         // field is misread.
-        flags = (c_bi)packet.c_69beebce();
+        flags = (SftpAttributeFlags)packet.c_69beebce();
         if (version >= 4)
         {
-            fileType = (c_bj)packet.c_edb18be4();
+            fileType = (SftpFileType)packet.c_edb18be4();
         }
-        if ((flags & c_bi.a) != 0)
+        if ((flags & SftpAttributeFlags.a) != 0)
         {
             size = packet.c_1446a7e1();
         }
-        if ((flags & c_bi.b) != 0)
+        if ((flags & SftpAttributeFlags.b) != 0)
         {
             // Below version 4 the owner and group are numeric ids; from version 4 they are
             // strings.
@@ -50,7 +50,7 @@ internal class c_bf
                 group = packet.c_c451aec8();
             }
         }
-        if ((flags & c_bi.c) != 0)
+        if ((flags & SftpAttributeFlags.c) != 0)
         {
             permissions = packet.c_69beebce();
         }
@@ -58,7 +58,7 @@ internal class c_bf
         // no creation time and no nanoseconds.
         if (version < 4)
         {
-            if ((flags & c_bi.d) != 0)
+            if ((flags & SftpAttributeFlags.d) != 0)
             {
                 accessSeconds = packet.c_69beebce();
                 writeSeconds = packet.c_69beebce();
@@ -66,35 +66,35 @@ internal class c_bf
         }
         else
         {
-            if ((flags & c_bi.d) != 0)
+            if ((flags & SftpAttributeFlags.d) != 0)
             {
                 // 64-bit seconds are clamped to Int64.MaxValue so the cast to long cannot turn
                 // negative.
                 accessSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
-                if ((flags & c_bi.j) != 0)
+                if ((flags & SftpAttributeFlags.j) != 0)
                 {
                     // Nanoseconds are clamped to 999999999 so a bad value cannot carry into a
                     // whole second.
                     accessNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
                 }
             }
-            if ((flags & c_bi.f) != 0)
+            if ((flags & SftpAttributeFlags.f) != 0)
             {
                 creationSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
-                if ((flags & c_bi.j) != 0)
+                if ((flags & SftpAttributeFlags.j) != 0)
                 {
                     creationNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
                 }
             }
-            if ((flags & c_bi.g) != 0)
+            if ((flags & SftpAttributeFlags.g) != 0)
             {
                 writeSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
-                if ((flags & c_bi.j) != 0)
+                if ((flags & SftpAttributeFlags.j) != 0)
                 {
                     writeNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
                 }
             }
-            if ((flags & c_bi.h) != 0)
+            if ((flags & SftpAttributeFlags.h) != 0)
             {
                 // This field is read and dropped so the reader stays aligned with the data that
                 // follows.
@@ -102,11 +102,11 @@ internal class c_bf
             }
         }
     }
-    public c_bf(int protocolVersion, c_bi flags, long size, int uid, int gid, string owner, string group, uint permissions, c_bj fileType, DateTime creationTime, DateTime lastAccessTime, DateTime lastWriteTime)
+    public c_bf(int protocolVersion, SftpAttributeFlags flags, long size, int uid, int gid, string owner, string group, uint permissions, SftpFileType fileType, DateTime creationTime, DateTime lastAccessTime, DateTime lastWriteTime)
     {
         version = protocolVersion;
         // The mask clears bit 0x40 and the top bit, so those flags are never encoded.
-        this.flags = flags & (c_bi)0x7fffffbf;
+        this.flags = flags & (SftpAttributeFlags)0x7fffffbf;
         this.fileType = fileType;
         this.size = size;
         this.owner = owner;
@@ -121,18 +121,18 @@ internal class c_bf
         writeSeconds = c_v.c_5706cd0c(lastWriteTime);
         writeNanoseconds = c_v.c_de9fcc10(lastWriteTime);
     }
-    public void c_dc0f6ad0(c_if packet)
+    public void c_dc0f6ad0(SshDataBuffer packet)
     {
         packet.c_25a5bb06((uint)flags);
         if (version >= 4)
         {
             packet.c_22057165((byte)fileType);
         }
-        if ((flags & c_bi.a) != 0)
+        if ((flags & SftpAttributeFlags.a) != 0)
         {
             packet.c_67bba44d(size);
         }
-        if ((flags & c_bi.b) != 0)
+        if ((flags & SftpAttributeFlags.b) != 0)
         {
             if (version < 4)
             {
@@ -145,13 +145,13 @@ internal class c_bf
                 packet.c_759a07c9(group);
             }
         }
-        if ((flags & c_bi.c) != 0)
+        if ((flags & SftpAttributeFlags.c) != 0)
         {
             packet.c_25a5bb06(permissions);
         }
         if (version < 4)
         {
-            if ((flags & c_bi.d) != 0)
+            if ((flags & SftpAttributeFlags.d) != 0)
             {
                 // 32-bit times are clamped to 0..4294967295; a time before the epoch writes 0.
                 packet.c_25a5bb06((uint)Math.Min(4294967295L, Math.Max(0L, accessSeconds)));
@@ -160,27 +160,27 @@ internal class c_bf
         }
         else
         {
-            if ((flags & c_bi.d) != 0)
+            if ((flags & SftpAttributeFlags.d) != 0)
             {
                 // Negative seconds are written as 0 so the unsigned cast does not wrap.
                 packet.c_dea90227((ulong)Math.Max(0L, accessSeconds));
-                if ((flags & c_bi.j) != 0)
+                if ((flags & SftpAttributeFlags.j) != 0)
                 {
                     packet.c_759a07c9(accessNanoseconds);
                 }
             }
-            if ((flags & c_bi.f) != 0)
+            if ((flags & SftpAttributeFlags.f) != 0)
             {
                 packet.c_dea90227((ulong)Math.Max(0L, creationSeconds));
-                if ((flags & c_bi.j) != 0)
+                if ((flags & SftpAttributeFlags.j) != 0)
                 {
                     packet.c_759a07c9(creationNanoseconds);
                 }
             }
-            if ((flags & c_bi.g) != 0)
+            if ((flags & SftpAttributeFlags.g) != 0)
             {
                 packet.c_dea90227((ulong)Math.Max(0L, writeSeconds));
-                if ((flags & c_bi.j) != 0)
+                if ((flags & SftpAttributeFlags.j) != 0)
                 {
                     packet.c_759a07c9(writeNanoseconds);
                 }
@@ -188,12 +188,12 @@ internal class c_bf
         }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public c_bi get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int()
+    public SftpAttributeFlags get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int()
     {
         return flags;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public c_bj get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate()
+    public SftpFileType get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate()
     {
         return fileType;
     }

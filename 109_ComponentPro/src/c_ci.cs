@@ -25,7 +25,7 @@ internal abstract class c_ci
   /// <summary>
   /// Handles one key-exchange packet.
   /// </summary>
-  public abstract bool c_6de2bede(c_co p0, c_if p1);
+  public abstract bool c_6de2bede(SshMessageType p0, SshDataBuffer p1);
 
   public abstract byte[] CproByte__ {
     get;

@@ -20,11 +20,11 @@ internal partial class c_cj
     serverToClientCompression = serverKexInit.FindCompressionAlgorithmServerToClient(clientKexInit);
     if (keyExchangeAlgorithm == null || hostKeyAlgorithm == null || clientCipher == null || serverCipher == null
       || macAlgorithm == null || serverToClientMac == null || clientToServerCompression == null || serverToClientCompression == null) {
-      throw new c_ck(true, c_cp.c, "No common key exchange, host key, cipher, MAC or compression algorithm.");
+      throw new c_ck(true, DisconnectReason.c, "No common key exchange, host key, cipher, MAC or compression algorithm.");
     }
     keyExchange = session.c_3a86a53b(keyExchangeAlgorithm, hostKeyAlgorithm);
     if (keyExchange == null) {
-      throw new c_ck(true, c_cp.c, "Key exchange algorithm not supported.");
+      throw new c_ck(true, DisconnectReason.c, "Key exchange algorithm not supported.");
     }
     clientKexInitPayload = clientKexInit.Payload;
     serverKexInitPayload = serverKexInit.Payload;
@@ -42,10 +42,10 @@ internal partial class c_cj
   private string serverCipher;
 
   /// <summary>Hands a key-exchange packet to the method; when it is done the keys are made and switched.</summary>
-  public void c_b414ef95(c_co packetType, c_if payload)
+  public void c_b414ef95(SshMessageType packetType, SshDataBuffer payload)
   {
     if (keyExchange == null || state != 1) {
-      throw new c_ck(true, c_cp.b, "Unexpected key exchange packet.");
+      throw new c_ck(true, DisconnectReason.b, "Unexpected key exchange packet.");
     }
     if (keyExchange.c_6de2bede(packetType, payload)) {
       return;
@@ -67,14 +67,14 @@ internal partial class c_cj
   private byte[] c_Key(char letter)
   {
     SshExchangeHash hash = new SshExchangeHash(hashName);
-    c_if input = new c_if();
+    SshDataBuffer input = new SshDataBuffer();
     input.c_c5f4a398(sharedSecret);
     input.c_759a07c9(exchangeHash);
     input.c_22057165((byte)letter);
     input.c_759a07c9(sessionId);
     byte[] key = hash.c_9231fe04(input.c_8a13c405());
     while (key.Length < 64) {
-      input = new c_if();
+      input = new SshDataBuffer();
       input.c_c5f4a398(sharedSecret);
       input.c_759a07c9(exchangeHash);
       input.c_759a07c9(key);

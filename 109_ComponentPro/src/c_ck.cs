@@ -8,7 +8,7 @@ internal class c_ck : Exception
 {
     private readonly bool secondaryFlag;
     private readonly bool primaryFlag;
-    private readonly c_cp status;
+    private readonly DisconnectReason status;
 
     // Methods
     public c_ck(c_ck other) : this(other.primaryFlag, other.status, other.Message, other)
@@ -18,19 +18,19 @@ internal class c_ck : Exception
         this.secondaryFlag = other.SeldaniaBoolean1;
     }
 
-    public c_ck(bool primaryFlag, c_cp status, string message) : this(primaryFlag, status, message, null)
+    public c_ck(bool primaryFlag, DisconnectReason status, string message) : this(primaryFlag, status, message, null)
     {
     }
 
     /// <summary>
     /// This overload is the only one that sets secondaryFlag; the other overloads leave it false.
     /// </summary>
-    public c_ck(bool primaryFlag, bool secondaryFlag, c_cp status, string message) : this(primaryFlag, status, message, null)
+    public c_ck(bool primaryFlag, bool secondaryFlag, DisconnectReason status, string message) : this(primaryFlag, status, message, null)
     {
         this.secondaryFlag = secondaryFlag;
     }
 
-    public c_ck(bool primaryFlag, c_cp status, string message, Exception innerException) : base(message, innerException)
+    public c_ck(bool primaryFlag, DisconnectReason status, string message, Exception innerException) : base(message, innerException)
     {
         this.primaryFlag = primaryFlag;
         this.status = status;
@@ -52,7 +52,7 @@ internal class c_ck : Exception
         }
     }
 
-    public c_cp SeldaniaSshServerKeyExchangeExceptionStatus
+    public DisconnectReason SeldaniaSshServerKeyExchangeExceptionStatus
     {
         get
         {
@@ -63,5 +63,5 @@ internal class c_ck : Exception
     // The transport (c_ep) reads the flag and the status under these names.
     public bool get_CproBoolean() { return primaryFlag; }
 
-    public c_cp get_CproSshServerKeyExchangeExceptionStatus() { return status; }
+    public DisconnectReason get_CproSshServerKeyExchangeExceptionStatus() { return status; }
 }

@@ -3,15 +3,15 @@
 /// </summary>
 internal abstract class c_cm 
 {
-    private readonly c_co packetType;
+    private readonly SshMessageType packetType;
 
-    public abstract void c_4a9bcaae(c_if writer);
-    public c_cm(c_co packetType)
+    public abstract void c_4a9bcaae(SshDataBuffer writer);
+    public c_cm(SshMessageType packetType)
     {
         this.packetType = packetType;
     }
 
-    public c_co SeldaniaSftpAuthPacketType
+    public SshMessageType SeldaniaSftpAuthPacketType
     {
         get
         {

@@ -4,14 +4,14 @@
 /// </summary>
 internal abstract class c_cq : Packet
 {
-    protected c_cq(c_co packetType) : base(packetType)
+    protected c_cq(SshMessageType packetType) : base(packetType)
     {
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         c_759a07c9(data);
     }
 
-    protected abstract void c_759a07c9(c_if writer);
+    protected abstract void c_759a07c9(SshDataBuffer writer);
 }

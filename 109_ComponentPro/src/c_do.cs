@@ -9,7 +9,7 @@ class c_do : c_cq
     private byte[] hostKey;
     private byte[] serverValue;
     private byte[] signature;
-    public c_do(c_if reader) : base(c_co.j)
+    public c_do(SshDataBuffer reader) : base(SshMessageType.j)
     {
         try
         {
@@ -19,12 +19,12 @@ class c_do : c_cq
         }
         catch (Exception exception)
         {
-            // Any read failure is turned into a c_ck exception with c_cp.b, so a short or
+            // Any read failure is turned into a c_ck exception with DisconnectReason.b, so a short or
             // malformed packet never escapes as a raw exception.
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
-    public c_do(byte[] hostKey, byte[] serverValue, byte[] signature) : base(c_co.j)
+    public c_do(byte[] hostKey, byte[] serverValue, byte[] signature) : base(SshMessageType.j)
     {
         this.hostKey = hostKey;
         this.serverValue = serverValue;
@@ -42,7 +42,7 @@ class c_do : c_cq
     {
         return hostKey;
     }
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_daf67898(hostKey);
         writer.c_daf67898(serverValue);

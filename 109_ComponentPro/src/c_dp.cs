@@ -15,7 +15,7 @@ partial class c_dp : c_ci
         ey = name;
         eu = size;
     }
-    public override bool c_6de2bede(c_co messageType, c_if reader)
+    public override bool c_6de2bede(SshMessageType messageType, SshDataBuffer reader)
     {
         // The request is parsed before any server value exists; a bad packet throws here and
         // nothing is sent.
@@ -34,7 +34,7 @@ partial class c_dp : c_ci
     }
     protected void c_8e75031e(byte[] hostKeyData, byte[] clientValue, byte[] serverValue)
     {
-        c_if writer = new c_if();
+        SshDataBuffer writer = new SshDataBuffer();
         // The hash input order is fixed and must be the same on both sides; changing it breaks the
         // signature check.
         writer.c_daf67898(pf);

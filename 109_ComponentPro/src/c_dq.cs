@@ -6,7 +6,7 @@ using System;
 class c_dq : c_cq
 {
     private byte[] clientValue;
-    public c_dq(c_if reader) : base(c_co.i)
+    public c_dq(SshDataBuffer reader) : base(SshMessageType.i)
     {
         try
         {
@@ -14,10 +14,10 @@ class c_dq : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
-    public c_dq(byte[] clientValue) : base(c_co.i)
+    public c_dq(byte[] clientValue) : base(SshMessageType.i)
     {
         this.clientValue = clientValue;
     }
@@ -25,7 +25,7 @@ class c_dq : c_cq
     {
         return clientValue;
     }
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_daf67898(clientValue);
     }

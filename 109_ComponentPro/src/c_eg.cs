@@ -9,7 +9,7 @@ using System.Threading;
 /// </summary>
 internal abstract partial class c_eg : c_ch
 {
-    private readonly c_if receiveBuffer;
+    private readonly SshDataBuffer receiveBuffer;
     private bool sending;
     private readonly Queue<Tuple<ArraySegment<byte>, Action<Exception>>> pendingBuffers;
     private volatile bool started;
@@ -25,12 +25,12 @@ internal abstract partial class c_eg : c_ch
     private readonly Queue<int> pendingLengths;
     private readonly object receiveLock;
     private readonly object sendLock;
-    protected abstract bool c_6de2bede(c_if p0);
+    protected abstract bool c_6de2bede(SshDataBuffer p0);
     public c_eg(string name)
     {
         this.name = name;
         lengthBuffer = new byte[4];
-        receiveBuffer = new c_if(new byte[0x20000]);
+        receiveBuffer = new SshDataBuffer(new byte[0x20000]);
         receiveBuffer.Count = 0;
         receiveLock = new object();
         sendLock = new object();

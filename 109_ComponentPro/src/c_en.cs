@@ -25,9 +25,9 @@ internal partial class c_en : c_ci
     ox = hostKey;
   }
 
-  public override bool c_6de2bede(c_co packetType, c_if packet)
+  public override bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet)
   {
-    c_co replyType;
+    SshMessageType replyType;
     int[] supportedSizes;
     int preferredSize;
     int selectedSize;
@@ -36,14 +36,14 @@ internal partial class c_en : c_ci
     if (exchangeStep != 0 || !isGroupExchange) {
       c_fc request;
       if (isGroupExchange) {
-        if (packetType != c_co.m) {
-          throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+        if (packetType != SshMessageType.m) {
+          throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
         }
         request = new c_ht(packet);
       }
       else {
-        if (packetType != c_co.i) {
-          throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+        if (packetType != SshMessageType.i) {
+          throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
         }
         request = new c_hu(packet);
       }
@@ -67,15 +67,15 @@ internal partial class c_en : c_ci
       return false;
     }
     switch (packetType) {
-    case c_co.w:
-      replyType = c_co.x;
+    case SshMessageType.w:
+      replyType = SshMessageType.x;
       break;
-    case c_co.i:
-    case c_co.o:
-      replyType = c_co.j;
+    case SshMessageType.i:
+    case SshMessageType.o:
+      replyType = SshMessageType.j;
       break;
     default:
-      throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+      throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
     }
     // The request records minimum, preferred and maximum sizes, plus a flag for the older
     // single-size form.
@@ -106,7 +106,7 @@ internal partial class c_en : c_ci
     }
 
     // Reached when no size matched or the provider returned no group.
-    throw new c_ck(true, c_cp.b, "Requested key size is not supported.");
+    throw new c_ck(true, DisconnectReason.b, "Requested key size is not supported.");
   }
 
   /// <summary>
@@ -115,7 +115,7 @@ internal partial class c_en : c_ci
   /// </summary>
   protected void c_8e75031e(byte[] hostKeyBlob, byte[] clientValue, byte[] serverValue)
   {
-    c_if buffer = new c_if();
+    SshDataBuffer buffer = new SshDataBuffer();
     buffer.c_daf67898(pf);
     buffer.c_daf67898(pg);
     buffer.c_daf67898(ph);

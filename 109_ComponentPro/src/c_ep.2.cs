@@ -48,7 +48,7 @@ internal abstract partial class c_ep
     {
         if (error != null || received <= 0)
         {
-            c_8615a04f(error != null ? (Exception)error : new c_ck(false, c_cp.j, "Connection closed by the client."));
+            c_8615a04f(error != null ? (Exception)error : new c_ck(false, DisconnectReason.j, "Connection closed by the client."));
             return;
         }
         receiveBuffer.Count = count + received;
@@ -84,7 +84,7 @@ internal abstract partial class c_ep
                 if (!line.StartsWith("SSH-", StringComparison.Ordinal))
                     continue;
                 if (!line.StartsWith("SSH-2.0-", StringComparison.Ordinal) && !line.StartsWith("SSH-1.99-", StringComparison.Ordinal))
-                    throw new c_ck(true, c_cp.h, "Protocol version not supported.");
+                    throw new c_ck(true, DisconnectReason.h, "Protocol version not supported.");
                 clientVersion = Encoding.ASCII.GetBytes(line);
                 sessionState = c_b.c;
                 c_443e120f();
@@ -101,7 +101,7 @@ internal abstract partial class c_ep
                 inboundCipher.Transform(data, start, blockSize);
                 pendingLength = (data[start] << 24) | (data[start + 1] << 16) | (data[start + 2] << 8) | data[start + 3];
                 if (pendingLength < 5 || pendingLength > 256 * 1024 || (pendingLength + 4) % blockSize != 0)
-                    throw new c_ck(true, c_cp.b, "Invalid packet length.");
+                    throw new c_ck(true, DisconnectReason.b, "Invalid packet length.");
             }
             int macLength = inboundCipher.MacLength;
             int total = 4 + pendingLength + macLength;
@@ -116,13 +116,13 @@ internal abstract partial class c_ep
                 byte[] mac = inboundCipher.ComputeMac(inboundSequence, data, start, 4 + pendingLength);
                 for (int i = 0; i < macLength; i++)
                     if (mac[i] != data[start + 4 + pendingLength + i])
-                        throw new c_ck(true, c_cp.e, "Invalid message authentication code.");
+                        throw new c_ck(true, DisconnectReason.e, "Invalid message authentication code.");
             }
             inboundSequence++;
             int payloadLength = pendingLength - data[start + 4] - 1;
             pendingLength = 0;
             if (payloadLength < 1)
-                throw new c_ck(true, c_cp.b, "Invalid packet padding.");
+                throw new c_ck(true, DisconnectReason.b, "Invalid packet padding.");
             if (!c_eb44c84b(total, payloadLength))
                 return;
         }
@@ -131,12 +131,12 @@ internal abstract partial class c_ep
     private int pendingLength;
 
     /// <summary>Sends one packet: padding, MAC and encryption, under the send lock (RFC 4253 section 6).</summary>
-    public void c_1623a361(c_ih packet)
+    public void c_1623a361(ISshPayload packet)
     {
         lock (sendBuffer)
         {
             if (connectionState == c_bx.a)
-                throw new c_ck(false, c_cp.j, "The connection is closed.");
+                throw new c_ck(false, DisconnectReason.j, "The connection is closed.");
             sendBuffer.c_61854da3();
             sendBuffer.c_25a5bb06(0);
             sendBuffer.c_22057165(0);
@@ -183,9 +183,9 @@ internal abstract partial class c_ep
     }
 
     /// <summary>SSH_MSG_EXT_INFO with server-sig-algs.</summary>
-    private class ExtInfoPacket : c_ih
+    private class ExtInfoPacket : ISshPayload
     {
-        void c_ih.c_c3343a(c_if storage)
+        void ISshPayload.c_c3343a(SshDataBuffer storage)
         {
             storage.c_22057165(7);
             storage.c_759a07c9(1);
@@ -195,33 +195,33 @@ internal abstract partial class c_ep
     }
 
     /// <summary>The transport layer messages (types 1-29).</summary>
-    private bool c_591e2fec(c_co packetType, c_if payload)
+    private bool c_591e2fec(SshMessageType packetType, SshDataBuffer payload)
     {
         switch (packetType)
         {
-            case c_co.a:
+            case SshMessageType.a:
                 c_8db45fd5();
                 return false;
-            case c_co.b:
-            case c_co.c:
-            case c_co.d:
+            case SshMessageType.b:
+            case SshMessageType.c:
+            case SshMessageType.d:
                 return true;
-            case c_co.e:
+            case SshMessageType.e:
             {
                 ServiceRequestPacket request = new ServiceRequestPacket(payload);
                 if (request.ServiceName != "ssh-userauth" || authentication != null || service != null || sessionId == null)
-                    throw new c_ck(true, c_cp.g, "Service not available.");
+                    throw new c_ck(true, DisconnectReason.g, "Service not available.");
                 authentication = c_30403a3b();
                 c_1623a361(new c_fb(request.ServiceName));
                 return true;
             }
-            case c_co.g:
+            case SshMessageType.g:
                 clientKexInit = new c_fe(payload);
                 c_6b69949f();
                 return true;
-            case c_co.h:
+            case SshMessageType.h:
                 if (pendingInboundCipher == null)
-                    throw new c_ck(true, c_cp.b, "Unexpected NEWKEYS.");
+                    throw new c_ck(true, DisconnectReason.b, "Unexpected NEWKEYS.");
                 inboundCipher = pendingInboundCipher;
                 pendingInboundCipher = null;
                 keyExchange = null;
@@ -246,7 +246,7 @@ internal abstract partial class c_ep
     }
 
     /// <summary>Sends a disconnect with the reason and closes the connection.</summary>
-    private void c_9fb1492b(string message, c_cp reason)
+    private void c_9fb1492b(string message, DisconnectReason reason)
     {
         if (connectionState == c_bx.a)
             return;
@@ -293,9 +293,9 @@ internal abstract partial class c_ep
             return;
         c_ck sshError = error as c_ck;
         EventHandler<c_y<Exception>> handler = errorHandlers;
-        if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == c_cp.j))
+        if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.j))
             handler(this, new c_y<Exception>(error));
-        if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != c_cp.j)
+        if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.j)
             c_9fb1492b(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
         else
             c_8db45fd5();
@@ -305,8 +305,8 @@ internal abstract partial class c_ep
     private void c_6fa6ab78(object state)
     {
         if (maxSessionDuration > 0 && DateTime.UtcNow - startTime > TimeSpan.FromSeconds(maxSessionDuration))
-            c_9fb1492b("Session time limit reached.", c_cp.k);
+            c_9fb1492b("Session time limit reached.", DisconnectReason.k);
         else if (maxSessionTransferredBytes > 0 && transferredBytes > maxSessionTransferredBytes)
-            c_9fb1492b("Session transfer limit reached.", c_cp.k);
+            c_9fb1492b("Session transfer limit reached.", DisconnectReason.k);
     }
 }

@@ -8,7 +8,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
 {
   private EventHandler firstEventHandlers;
   private EventHandler secondEventHandlers;
-  private readonly c_if sendBuffer;
+  private readonly SshDataBuffer sendBuffer;
   private readonly EndPoint remoteEndPoint;
   private readonly int index;
   private int lastActivityTicks;
@@ -35,7 +35,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
   private readonly c_eb connection;
   private string sessionName;
   private readonly object syncRoot;
-  private readonly c_if receiveBuffer;
+  private readonly SshDataBuffer receiveBuffer;
   private c_ej inboundCipher;
   private readonly c_bw kind;
   private c_bx connectionState;
@@ -82,9 +82,9 @@ internal abstract partial class c_ep : IDisposable, c_ce
     localEndPoint = connection.CproEndPoint;
     remoteEndPoint = connection.CproEndPointgetRemoteEndPoint;
     index = sessionIndex;
-    receiveBuffer = new c_if();
+    receiveBuffer = new SshDataBuffer();
     inboundCipher = new c_ej();
-    sendBuffer = new c_if();
+    sendBuffer = new SshDataBuffer();
     outboundCipher = new c_ek();
     cryptoContext = new c_fw(null);
     // The timer is created stopped (due time -1) and only armed once the session starts.
@@ -110,26 +110,26 @@ internal abstract partial class c_ep : IDisposable, c_ce
     // Skips the 5-byte header of packet length plus padding length.
     receiveBuffer.c_7c5bfb5(5);
     receiveBuffer.Count = receiveBuffer.Index + length;
-    c_if payload;
+    SshDataBuffer payload;
     if (decompressor != null) {
       try {
         payload = decompressor.c_42a86d73(receiveBuffer);
       }
       catch (Exception ex) {
-        throw new c_ck(true, c_cp.f, "Error while decompressing data packet.", ex);
+        throw new c_ck(true, DisconnectReason.f, "Error while decompressing data packet.", ex);
       }
     }
     else {
       payload = receiveBuffer;
     }
     // Reads the type byte from the decompressed payload.
-    c_co packetType = (c_co) payload.c_edb18be4();
+    SshMessageType packetType = (SshMessageType) payload.c_edb18be4();
     switch (packetType) {
-    case c_co.a:
+    case SshMessageType.a:
       connectionState = c_bx.f;
       sessionState = c_ep.c_b.e;
       break;
-    case c_co.b:
+    case SshMessageType.b:
       break;
     }
     // The type's tens digit picks the handler: 0-29 transport, 30-49 key exchange, 50-79
@@ -151,7 +151,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       case 4:
         if (keyExchange == null)
         {
-          throw new c_ck(true, c_cp.b, "No negotiation in progress.");
+          throw new c_ck(true, DisconnectReason.b, "No negotiation in progress.");
         }
         keyExchange.c_b414ef95(packetType, payload);
         result = true;
@@ -161,12 +161,12 @@ internal abstract partial class c_ep : IDisposable, c_ce
       case 7:
         if (authentication == null)
         {
-          throw new c_ck(true, c_cp.b, "No authentication in progress.");
+          throw new c_ck(true, DisconnectReason.b, "No authentication in progress.");
         }
         // Authentication packets are refused while a key exchange is running.
         if (keyExchange != null)
         {
-          throw new c_ck(true, c_cp.b, "Authentication protocol packet received while negotiation was in progress.");
+          throw new c_ck(true, DisconnectReason.b, "Authentication protocol packet received while negotiation was in progress.");
         }
         if (!authentication.c_6de2bede(packetType, payload))
         {
@@ -177,7 +177,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       default:
         if (service == null)
         {
-          throw new c_ck(true, c_cp.b, "No service started yet.");
+          throw new c_ck(true, DisconnectReason.b, "No service started yet.");
         }
         service.c_d8a04641(packetType, payload);
         result = true;
@@ -191,7 +191,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       // Errors that are not the library's own type are wrapped with a false first flag.
       if (sshError == null)
       {
-        throw new c_ck(false, c_cp.b, message, ex);
+        throw new c_ck(false, DisconnectReason.b, message, ex);
       }
       // Errors whose flag is set are rethrown through the copy constructor; others get the packet
       // name added to the message.
@@ -260,66 +260,66 @@ internal abstract partial class c_ep : IDisposable, c_ce
   /// Turns a packet type into a readable name for error messages; types not listed become
   /// "SSH_MSG_PACKET" plus the number.
   /// </summary>
-  private static string c_3f6357c3(c_co packetType)
+  private static string c_3f6357c3(SshMessageType packetType)
   {
     switch (packetType) {
-    case c_co.a:
+    case SshMessageType.a:
       return "SSH_MSG_DISCONNECT";
-    case c_co.b:
+    case SshMessageType.b:
       return "SSH_MSG_IGNORE";
-    case c_co.c:
+    case SshMessageType.c:
       return "SSH_MSG_UNIMPLEMENTED";
-    case c_co.d:
+    case SshMessageType.d:
       return "SSH_MSG_DEBUG";
-    case c_co.e:
+    case SshMessageType.e:
       return "SSH_MSG_SERVICE_REQUEST";
-    case c_co.f:
+    case SshMessageType.f:
       return "SSH_MSG_SERVICE_ACCEPT";
-    case c_co.g:
+    case SshMessageType.g:
       return "SSH_MSG_KEXINIT";
-    case c_co.h:
+    case SshMessageType.h:
       return "SSH_MSG_NEWKEYS";
-    case c_co.i:
+    case SshMessageType.i:
       return "SSH_MSG_KEXDH_INIT";
-    case c_co.j:
+    case SshMessageType.j:
       return "SSH_MSG_KEXDH_REPLY";
-    case c_co.y:
+    case SshMessageType.y:
       return "SSH_MSG_USERAUTH_REQUEST";
-    case c_co.z:
+    case SshMessageType.z:
       return "SSH_MSG_USERAUTH_FAILURE";
-    case c_co.ba:
+    case SshMessageType.ba:
       return "SSH_MSG_USERAUTH_SUCCESS";
-    case c_co.bb:
+    case SshMessageType.bb:
       return "SSH_MSG_USERAUTH_BANNER";
-    case c_co.bf:
+    case SshMessageType.bf:
       return "SSH_MSG_USERAUTH_INFO_RESPONSE";
-    case c_co.bg:
+    case SshMessageType.bg:
       return "SSH_MSG_GLOBAL_REQUEST";
-    case c_co.bh:
+    case SshMessageType.bh:
       return "SSH_MSG_REQUEST_SUCCESS";
-    case c_co.bi:
+    case SshMessageType.bi:
       return "SSH_MSG_REQUEST_FAILURE";
-    case c_co.bj:
+    case SshMessageType.bj:
       return "SSH_MSG_CHANNEL_OPEN";
-    case c_co.bk:
+    case SshMessageType.bk:
       return "SSH_MSG_CHANNEL_OPEN_CONFIRMATION";
-    case c_co.bl:
+    case SshMessageType.bl:
       return "SSH_MSG_CHANNEL_OPEN_FAILURE";
-    case c_co.bm:
+    case SshMessageType.bm:
       return "SSH_MSG_CHANNEL_WINDOW_ADJUST";
-    case c_co.bn:
+    case SshMessageType.bn:
       return "SSH_MSG_CHANNEL_DATA";
-    case c_co.bo:
+    case SshMessageType.bo:
       return "SSH_MSG_CHANNEL_EXTENDED_DATA";
-    case c_co.bp:
+    case SshMessageType.bp:
       return "SSH_MSG_CHANNEL_EOF";
-    case c_co.bq:
+    case SshMessageType.bq:
       return "SSH_MSG_CHANNEL_CLOSE";
-    case c_co.br:
+    case SshMessageType.br:
       return "SSH_MSG_CHANNEL_REQUEST";
-    case c_co.bs:
+    case SshMessageType.bs:
       return "SSH_MSG_CHANNEL_SUCCESS";
-    case c_co.bt:
+    case SshMessageType.bt:
       return "SSH_MSG_CHANNEL_FAILURE";
     }
     return "SSH_MSG_PACKET" + (int) packetType;
@@ -364,7 +364,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       if (ex as SocketException != null) {
         throw;
       }
-      throw new c_ck(false, c_cp.k, "Session initialization failure.", ex);
+      throw new c_ck(false, DisconnectReason.k, "Session initialization failure.", ex);
     }
   }
 
@@ -372,7 +372,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
   {
     object obj = syncRoot;
     lock (obj) {
-      c_9fb1492b("Session closed.", c_cp.k);
+      c_9fb1492b("Session closed.", DisconnectReason.k);
     }
   }
 

@@ -27,7 +27,7 @@ internal partial class c_eq : c_bu
       remainingAttempts = 32767;
     }
     if (authenticator == null) {
-      throw new c_ck(true, c_cp.k, "Authentication is not possible.");
+      throw new c_ck(true, DisconnectReason.k, "Authentication is not possible.");
     }
   }
 
@@ -53,21 +53,21 @@ internal partial class c_eq : c_bu
   {
     remainingAttempts--;
     if (remainingAttempts <= 0) {
-      throw new c_ck(true, true, c_cp.k, "Too many authentication attempts.");
+      throw new c_ck(true, true, DisconnectReason.k, "Too many authentication attempts.");
     }
     c_7db6ba55();
   }
 
-  public override bool c_6de2bede(c_co packetType, c_if packet)
+  public override bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet)
   {
     c_ft request;
-    if (packetType != c_co.y) {
+    if (packetType != SshMessageType.y) {
       // Keyboard-interactive responses are accepted only once an interactive exchange has started.
-      if (packetType == c_co.bf && interactiveHandler != null) {
+      if (packetType == SshMessageType.bf && interactiveHandler != null) {
         c_fo response = new c_fo(packet);
         return c_6f46cecf(response);
       }
-      throw new c_ck(true, c_cp.b, "Unexpected packet.");
+      throw new c_ck(true, DisconnectReason.b, "Unexpected packet.");
     }
     request = new c_ft(packet);
     return c_61514218(request);

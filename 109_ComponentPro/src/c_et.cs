@@ -4,11 +4,11 @@
 internal class c_et : c_cq
 {
     // Methods
-    public c_et() : base(c_co.ba)
+    public c_et() : base(SshMessageType.ba)
     {
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
     }
 }

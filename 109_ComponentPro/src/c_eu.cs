@@ -4,14 +4,14 @@
 internal class c_eu : c_cq 
 {
     // Methods
-    public c_eu() : base(c_co.h)
+    public c_eu() : base(SshMessageType.h)
     {
     }
-    public c_eu(c_if reader) : base(c_co.h)
+    public c_eu(SshDataBuffer reader) : base(SshMessageType.h)
     {
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
     }
 }

@@ -10,14 +10,14 @@ internal class c_ev : c_cq
     private byte[] optionalData;
 
     // Methods
-    public c_ev(byte[] firstData, byte[] secondData, byte[] optionalData) : base(c_co.m)
+    public c_ev(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.m)
     {
         this.firstData = firstData;
         this.secondData = secondData;
         this.optionalData = optionalData;
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         // The first field uses a different writer method from the other two, so their encodings
         // may differ.

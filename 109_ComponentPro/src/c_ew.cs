@@ -7,12 +7,12 @@ internal class c_ew : c_cm
     private readonly uint bytesToAdd;
 
     // Methods
-    public c_ew(uint bytesToAdd) : base(c_co.bm)
+    public c_ew(uint bytesToAdd) : base(SshMessageType.bm)
     {
         this.bytesToAdd = bytesToAdd;
     }
 
-    public override void c_4a9bcaae(c_if writer)
+    public override void c_4a9bcaae(SshDataBuffer writer)
     {
         writer.c_25a5bb06(this.bytesToAdd);
     }

@@ -4,11 +4,11 @@
 internal class c_ex : c_cq 
 {
     // Methods
-    public c_ex() : base(c_co.bi)
+    public c_ex() : base(SshMessageType.bi)
     {
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
     }
 }

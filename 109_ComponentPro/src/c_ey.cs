@@ -15,7 +15,7 @@ internal class c_ey : c_cq
     private string channelType;
 
     // Methods
-    public c_ey(c_if reader) : base(c_co.bj)
+    public c_ey(SshDataBuffer reader) : base(SshMessageType.bj)
     {
         try
         {
@@ -33,11 +33,11 @@ internal class c_ey : c_cq
         {
             // Any read failure, including a short packet, becomes a protocol error whose first
             // flag is false.
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public c_ey(string channelType, int senderChannel, uint initialWindowSize) : base(c_co.bj)
+    public c_ey(string channelType, int senderChannel, uint initialWindowSize) : base(SshMessageType.bj)
     {
         this.channelType = channelType;
         this.senderChannel = senderChannel;
@@ -49,7 +49,7 @@ internal class c_ey : c_cq
     /// <summary>
     /// The target host and port are never written, so only the common open fields are serialised.
     /// </summary>
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_759a07c9(this.channelType);
         writer.c_759a07c9(this.senderChannel);

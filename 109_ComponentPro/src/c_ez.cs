@@ -9,7 +9,7 @@ internal class c_ez : c_cq
     private readonly string description;
 
     // Methods
-    public c_ez(c_cp reason, string description) : base(c_co.a)
+    public c_ez(DisconnectReason reason, string description) : base(SshMessageType.a)
     {
         this.reasonCode = (int)reason;
         this.description = description;
@@ -17,7 +17,7 @@ internal class c_ez : c_cq
         this.languageTag = "";
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_759a07c9(this.reasonCode);
         writer.c_759a07c9(this.description);

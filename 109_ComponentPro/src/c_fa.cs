@@ -9,7 +9,7 @@ internal class c_fa : c_cq
     private int minorCode;
     private string message;
 
-    public c_fa(c_if reader) : base(c_co.o)
+    public c_fa(SshDataBuffer reader) : base(SshMessageType.o)
     {
         try
         {
@@ -21,11 +21,11 @@ internal class c_fa : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fa(int majorCode, int minorCode, string message) : base(c_co.o)
+    public c_fa(int majorCode, int minorCode, string message) : base(SshMessageType.o)
     {
         this.majorCode = majorCode;
         this.minorCode = minorCode;
@@ -41,7 +41,7 @@ internal class c_fa : c_cq
         return (obj2 + "(" + this.majorCode + "." + this.minorCode + ").");
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_759a07c9(this.majorCode);
         writer.c_759a07c9(this.minorCode);

@@ -7,7 +7,7 @@ internal class c_fb : c_cq
 {
     // Fields
     private readonly string name;
-    public c_fb(c_if reader) : base(c_co.f)
+    public c_fb(SshDataBuffer reader) : base(SshMessageType.f)
     {
         try
         {
@@ -15,16 +15,16 @@ internal class c_fb : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fb(string name) : base(c_co.f)
+    public c_fb(string name) : base(SshMessageType.f)
     {
         this.name = name;
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_759a07c9(this.name);
     }

@@ -9,19 +9,19 @@ internal abstract class c_fc : c_cq
     private byte[] data;
 
     // Methods
-    public c_fc(c_if reader, c_co packetType) : base(packetType)
+    public c_fc(SshDataBuffer reader, SshMessageType packetType) : base(packetType)
     {
         // This calls a virtual method from the constructor, so an override runs before the
         // subclass fields are initialised.
         this.c_4a9bcaae(reader);
     }
 
-    public c_fc(byte[] data, c_co packetType) : base(packetType)
+    public c_fc(byte[] data, SshMessageType packetType) : base(packetType)
     {
         this.data = data;
     }
 
-    protected virtual void c_4a9bcaae(c_if reader)
+    protected virtual void c_4a9bcaae(SshDataBuffer reader)
     {
         try
         {
@@ -29,11 +29,11 @@ internal abstract class c_fc : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_c5f4a398(this.data);
     }

@@ -11,7 +11,7 @@ internal class c_fd : c_cq
     private byte[] data;
     
     // Methods
-    public c_fd(c_if reader) : base(c_co.bc)
+    public c_fd(SshDataBuffer reader) : base(SshMessageType.bc)
     {
         try
         {
@@ -20,17 +20,17 @@ internal class c_fd : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fd(string name, byte[] data) : base(c_co.bc)
+    public c_fd(string name, byte[] data) : base(SshMessageType.bc)
     {
         this.name = name;
         this.data = data;
     }
 
-    protected override void c_759a07c9(c_if writer)
+    protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_759a07c9(this.name);
         writer.c_daf67898(this.data);

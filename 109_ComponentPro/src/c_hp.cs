@@ -73,7 +73,7 @@ internal partial class c_hp : c_cf, c_eo
         return this.c_dac03bca(-1, buffer, offset, count);
     }
 
-    private void c_fcf073ff(c_co packetType)
+    private void c_fcf073ff(SshMessageType packetType)
     {
         lock (this.tc)
         {
@@ -157,21 +157,21 @@ internal partial class c_hp : c_cf, c_eo
                 {
                     this.c_fce173ff(new c_fu("exit-status", exitStatus.Value));
                 }
-                this.c_fcf073ff(c_co.bq);
+                this.c_fcf073ff(SshMessageType.bq);
             }
         }
     }
 
-    internal void c_3d04769e(c_co packetType, c_if reader)
+    internal void c_3d04769e(SshMessageType packetType, SshDataBuffer reader)
     {
         if ((this.a & c_bv.b) == c_bv.b)
         {
-            throw new c_ck(true, c_cp.k, "Received packet in an unsuitable channel state.");
+            throw new c_ck(true, DisconnectReason.k, "Received packet in an unsuitable channel state.");
         }
         
         switch (packetType)
         {
-            case c_co.bm:
+            case SshMessageType.bm:
                 {
                     uint bytesToAdd = reader.c_69beebce();
                     this.ti += bytesToAdd;
@@ -179,17 +179,17 @@ internal partial class c_hp : c_cf, c_eo
                     // detected instead of wrapping.
                     if (this.ti > 4294967295L)
                     {
-                        throw new c_ck(true, c_cp.b, "Remote window size overflow.");
+                        throw new c_ck(true, DisconnectReason.b, "Remote window size overflow.");
                     }
                 }
                 return;
 
-            case c_co.bn:
-            case c_co.bo:
+            case SshMessageType.bn:
+            case SshMessageType.bo:
                 {
                     // Extended data carries a type code before the length, and this code skips the
                     // type code.
-                    if (packetType == c_co.bo)
+                    if (packetType == SshMessageType.bo)
                     {
                         reader.c_fe98c5a6();
                     }
@@ -205,13 +205,13 @@ internal partial class c_hp : c_cf, c_eo
                         // EOF.
                         if ((this.a & (c_bv.a | c_bv.e)) != c_bv.a)
                         {
-                            throw new c_ck(true, c_cp.b, "Received data in an unsuitable channel state.");
+                            throw new c_ck(true, DisconnectReason.b, "Received data in an unsuitable channel state.");
                         }
                         // The peer must not send more than the window we advertised. Each accepted
                         // payload shrinks the local window.
                         if (length > this.tg)
                         {
-                            throw new c_ck(true, c_cp.b, "Received too much data, exceeding the local window size.");
+                            throw new c_ck(true, DisconnectReason.b, "Received too much data, exceeding the local window size.");
                         }
                         this.tg -= length;
                         this.b += length;
@@ -221,12 +221,12 @@ internal partial class c_hp : c_cf, c_eo
                 }
                 return;
 
-            case c_co.bp:
+            case SshMessageType.bp:
                 lock (this.te)
                 {
                     if ((this.a & c_bv.e) == c_bv.e)
                     {
-                        throw new c_ck(true, c_cp.b, "Received EOF in an unsuitable channel state.");
+                        throw new c_ck(true, DisconnectReason.b, "Received EOF in an unsuitable channel state.");
                     }
                     c_bv a = this.a;
                     c_bv iflag = c_bv.e;
@@ -242,12 +242,12 @@ internal partial class c_hp : c_cf, c_eo
                 this.sz.c_8db45fd9();
                 return;
 
-            case c_co.bq:
+            case SshMessageType.bq:
                 lock (this.te)
                 {
                     if ((this.a & c_bv.f) == c_bv.f)
                     {
-                        throw new c_ck(true, c_cp.b, "Received EOF in an unsuitable channel state.");
+                        throw new c_ck(true, DisconnectReason.b, "Received EOF in an unsuitable channel state.");
                     }
                     c_bv a = this.a;
                     c_bv iflag = c_bv.f;
@@ -260,7 +260,7 @@ internal partial class c_hp : c_cf, c_eo
                 this.sz.c_8db45fd8();
                 return;
 
-            case c_co.br:
+            case SshMessageType.br:
                 {
                     c_fu request = new c_fu(reader);
                     string requestType = request.SeldaniaString;
@@ -297,7 +297,7 @@ internal partial class c_hp : c_cf, c_eo
                             this.sx = request.SeldaniaInt321;
                             if (request.SeldaniaBoolean)
                             {
-                                this.c_fcf073ff(c_co.bs);
+                                this.c_fcf073ff(SshMessageType.bs);
                             }
                             return;
                         }
@@ -312,7 +312,7 @@ internal partial class c_hp : c_cf, c_eo
                         }
                         if (request.SeldaniaBoolean)
                         {
-                            this.c_fcf073ff(c_co.bs);
+                            this.c_fcf073ff(SshMessageType.bs);
                         }
                         return;
                     }
@@ -320,13 +320,13 @@ internal partial class c_hp : c_cf, c_eo
                     // reply.
                     if (request.SeldaniaBoolean)
                     {
-                        this.c_fcf073ff(c_co.bt);
+                        this.c_fcf073ff(SshMessageType.bt);
                     }
                     return;
                 }
 
-            case c_co.bs:
-            case c_co.bt:
+            case SshMessageType.bs:
+            case SshMessageType.bt:
                 {
                     // Each reply must match a request we sent, in order. A reply with no matching
                     // request leaves pending as a, which is rejected.
@@ -340,9 +340,9 @@ internal partial class c_hp : c_cf, c_eo
                     }
                     if (pending != c_a.b)
                     {
-                        throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+                        throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
                     }
-                    if (packetType == c_co.bs)
+                    if (packetType == SshMessageType.bs)
                     {
                         lock (this.te)
                         {
@@ -361,7 +361,7 @@ internal partial class c_hp : c_cf, c_eo
                 }
 
             default:
-                throw new c_ck(true, c_cp.b, "Unknown packet received.");
+                throw new c_ck(true, DisconnectReason.b, "Unknown packet received.");
         }
     }
 
@@ -398,7 +398,7 @@ internal partial class c_hp : c_cf, c_eo
                 c_bv a = this.a;
                 c_bv iflag = c_bv.c;
                 this.a = a | iflag;
-                this.c_fcf073ff(c_co.bp);
+                this.c_fcf073ff(SshMessageType.bp);
             }
         }
     }
@@ -409,11 +409,11 @@ internal partial class c_hp : c_cf, c_eo
         {
             if (this.a != 0)
             {
-                throw new c_ck(true, c_cp.k, "Subsystem cannot be requested in the current state.");
+                throw new c_ck(true, DisconnectReason.k, "Subsystem cannot be requested in the current state.");
             }
             if (this.sz != null)
             {
-                throw new c_ck(true, c_cp.k, "Subsystem was already requested.");
+                throw new c_ck(true, DisconnectReason.k, "Subsystem was already requested.");
             }
             this.sz = subsystem;
         }
@@ -548,7 +548,7 @@ internal partial class c_hp : c_cf, c_eo
         /// <summary>
         /// The packet type is a placeholder until one of the setters assigns the real type.
         /// </summary>
-        public c_b(int recipientChannel) : base(default(c_co))
+        public c_b(int recipientChannel) : base(default(SshMessageType))
         {
             this.recipientChannel = recipientChannel;
         }
@@ -563,14 +563,14 @@ internal partial class c_hp : c_cf, c_eo
             this.PacketType = message.SeldaniaSftpAuthPacketType;
         }
 
-        public void c_c47f5f60(c_co packetType)
+        public void c_c47f5f60(SshMessageType packetType)
         {
             this.message = null;
             this.data = null;
             this.PacketType = packetType;
         }
 
-        protected override void c_759a07c9(c_if writer)
+        protected override void c_759a07c9(SshDataBuffer writer)
         {
             writer.c_759a07c9(this.recipientChannel);
             if (this.message != null)

@@ -12,7 +12,7 @@ internal class c_hq : c_er
     {
     }
 
-    private void SendOpenFailure(c_ey request, c_cn reason, string description)
+    private void SendOpenFailure(c_ey request, ChannelOpenFailureReason reason, string description)
     {
         c_fs failure = new c_fs(request.SeldaniaInt321, reason, description);
         this.session.c_1623a361(failure);
@@ -26,7 +26,7 @@ internal class c_hq : c_er
         // A refusal at this point fails the open at once. Otherwise OnTunnelStarted replies later.
         if (!this.c_e5f89991(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<c_ch>(state.OnTunnelStarted)))
         {
-            this.SendOpenFailure(state.request, c_cn.a, "Unable to start tunnel.");
+            this.SendOpenFailure(state.request, ChannelOpenFailureReason.a, "Unable to start tunnel.");
         }
     }
 
@@ -38,11 +38,11 @@ internal class c_hq : c_er
         this.session = session;
     }
 
-    protected internal override void c_d8a04641(c_co packetType, c_if reader)
+    protected internal override void c_d8a04641(SshMessageType packetType, SshDataBuffer reader)
     {
         switch (packetType)
         {
-            case c_co.bg:
+            case SshMessageType.bg:
                 {
                     c_fl request = new c_fl(reader);
                     // A global request is answered only when a reply is wanted, and the answer is
@@ -54,13 +54,13 @@ internal class c_hq : c_er
                     }
                     return;
                 }
-            case c_co.bh:
-            case c_co.bi:
-            case c_co.bk:
-            case c_co.bl:
-                throw new c_ck(true, c_cp.b, "Unexpected packet received.");
+            case SshMessageType.bh:
+            case SshMessageType.bi:
+            case SshMessageType.bk:
+            case SshMessageType.bl:
+                throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
 
-            case c_co.bj:
+            case SshMessageType.bj:
                 {
                     c_ey openRequest = new c_ey(reader);
                     string channelType = openRequest.Name;
@@ -74,17 +74,17 @@ internal class c_hq : c_er
                         this.OpenDirectTcpIp(openRequest);
                         return;
                     }
-                    this.SendOpenFailure(openRequest, c_cn.c, "Unsupported channel type.");
+                    this.SendOpenFailure(openRequest, ChannelOpenFailureReason.c, "Unsupported channel type.");
                     return;
                 }
-            case c_co.bm:
-            case c_co.bn:
-            case c_co.bo:
-            case c_co.bp:
-            case c_co.bq:
-            case c_co.br:
-            case c_co.bs:
-            case c_co.bt:
+            case SshMessageType.bm:
+            case SshMessageType.bn:
+            case SshMessageType.bo:
+            case SshMessageType.bp:
+            case SshMessageType.bq:
+            case SshMessageType.br:
+            case SshMessageType.bs:
+            case SshMessageType.bt:
                 {
                     int channelNumber;
                     try
@@ -95,20 +95,20 @@ internal class c_hq : c_er
                     }
                     catch (Exception exception)
                     {
-                        throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+                        throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
                     }
                     c_hp channel = this.c_ce5b48fb(channelNumber);
                     channel.c_3d04769e(packetType, reader);
                     // The channel is released only after the channel itself has processed the
                     // close.
-                    if (packetType == c_co.bq)
+                    if (packetType == SshMessageType.bq)
                     {
                         this.c_b44b1892(channelNumber);
                     }
                     return;
                 }
             default:
-                throw new c_ck(true, c_cp.b, "Unknown packet received.");
+                throw new c_ck(true, DisconnectReason.b, "Unknown packet received.");
         }
     }
 
@@ -149,7 +149,7 @@ internal class c_hq : c_er
         {
             if (subsystem == null)
             {
-                this.owner.SendOpenFailure(this.request, c_cn.b, "Unable to start tunnel.");
+                this.owner.SendOpenFailure(this.request, ChannelOpenFailureReason.b, "Unable to start tunnel.");
             }
             else
             {

@@ -4,11 +4,11 @@
 internal class c_ht : c_fc 
 {
     // Methods
-    public c_ht(c_if reader) : base(reader, c_co.m)
+    public c_ht(SshDataBuffer reader) : base(reader, SshMessageType.m)
     {
     }
 
-    public c_ht(byte[] data) : base(data, c_co.m)
+    public c_ht(byte[] data) : base(data, SshMessageType.m)
     {
     }
 }

@@ -4,11 +4,11 @@
 internal class c_hu : c_fc 
 {
     // Methods
-    public c_hu(c_if reader) : base(reader, c_co.i)
+    public c_hu(SshDataBuffer reader) : base(reader, SshMessageType.i)
     {
     }
 
-    public c_hu(byte[] data) : base(data, c_co.i)
+    public c_hu(byte[] data) : base(data, SshMessageType.i)
     {
     }
 }

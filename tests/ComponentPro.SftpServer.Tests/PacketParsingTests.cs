@@ -6,9 +6,9 @@ namespace ComponentPro.SftpServer.Tests
     // The SSH packets read from and written to the wire buffer, as the transport hands them on.
     public class PacketParsingTests
     {
-        private static c_if Written(c_ih packet)
+        private static SshDataBuffer Written(ISshPayload packet)
         {
-            c_if buffer = new c_if();
+            SshDataBuffer buffer = new SshDataBuffer();
             packet.c_c3343a(buffer);
             return buffer;
         }
@@ -19,14 +19,14 @@ namespace ComponentPro.SftpServer.Tests
             KexInitPacket server = new KexInitPacket(
                 new[] { "diffie-hellman-group14-sha1", "diffie-hellman-group14-sha256" },
                 new[] { "ssh-rsa" }, new[] { "aes128-ctr", "aes256-ctr" }, new[] { "hmac-sha2-256" }, new[] { "none" });
-            c_if wire = Written(server);
+            SshDataBuffer wire = Written(server);
             Assert.Equal(20, wire.c_edb18be4());
             KexInitPacket parsed = new KexInitPacket(wire);
             Assert.Equal(wire.Count, wire.Index);
             Assert.Equal("diffie-hellman-group14-sha1", parsed.PreferredKeyExchange);
 
             // A client's list: its first choice that the server holds wins, whatever the server's order.
-            c_if client = new c_if();
+            SshDataBuffer client = new SshDataBuffer();
             client.c_759a07c9(new byte[16]);
             foreach (string list in new[] { "curve25519-sha256,diffie-hellman-group14-sha256,diffie-hellman-group14-sha1",
                 "rsa-sha2-512,ssh-rsa", "aes256-ctr,aes128-ctr", "aes256-ctr,aes128-ctr", "hmac-sha1", "hmac-sha2-256",
@@ -46,7 +46,7 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void UserAuthRequestsReadPasswordAndPublicKeyFields()
         {
-            c_if wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
+            SshDataBuffer wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
             wire.c_edb18be4();
             UserAuthRequestPacket password = new UserAuthRequestPacket(wire);
             Assert.Equal("test", password.UserName);
@@ -56,13 +56,13 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Null(password.NewPassword);
 
             // A public key query carries no signature; the signed request does.
-            c_if query = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1, 2, 3 }, null));
+            SshDataBuffer query = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1, 2, 3 }, null));
             query.c_edb18be4();
             UserAuthRequestPacket key = new UserAuthRequestPacket(query);
             Assert.Equal("publickey", key.MethodName);
             Assert.Equal(new byte[] { 1, 2, 3 }, key.PublicKey);
             Assert.Null(key.Signature);
-            c_if signed = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1 }, new byte[] { 9, 9 }));
+            SshDataBuffer signed = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1 }, new byte[] { 9, 9 }));
             signed.c_edb18be4();
             Assert.Equal(new byte[] { 9, 9 }, new UserAuthRequestPacket(signed).Signature);
         }
@@ -70,18 +70,18 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void ATruncatedPacketIsAProtocolError()
         {
-            c_if wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
+            SshDataBuffer wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
             wire.c_edb18be4();
             wire.Count -= 3;
             c_ck error = Assert.Throws<c_ck>(() => new UserAuthRequestPacket(wire));
-            Assert.Equal(c_cp.b, error.SeldaniaSshServerKeyExchangeExceptionStatus);
-            Assert.Equal(2, (int)c_cp.b);
+            Assert.Equal(DisconnectReason.b, error.SeldaniaSshServerKeyExchangeExceptionStatus);
+            Assert.Equal(2, (int)DisconnectReason.b);
         }
 
         [Fact]
         public void ADirectTcpipOpenCarriesItsTargetAndOtherChannelsDoNot()
         {
-            c_if wire = new c_if();
+            SshDataBuffer wire = new SshDataBuffer();
             wire.c_759a07c9("direct-tcpip");
             wire.c_759a07c9(7);
             wire.c_25a5bb06(2097152u);
@@ -95,7 +95,7 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal(14022, open.SeldaniaInt32);
             Assert.Equal(7, open.SeldaniaInt321);
 
-            c_if session = Written(new c_ey("session", 3, 65536u));
+            SshDataBuffer session = Written(new c_ey("session", 3, 65536u));
             Assert.Equal(90, session.c_edb18be4());
             c_ey sessionOpen = new c_ey(session);
             Assert.Null(sessionOpen.SeldaniaString);
@@ -105,7 +105,7 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void MultiplePrecisionIntegersStayPositiveAndMinimal()
         {
-            c_if wire = new c_if();
+            SshDataBuffer wire = new SshDataBuffer();
             wire.c_c5f4a398(new byte[] { 0, 0, 0x80, 1 });
             wire.c_c5f4a398(new byte[] { 0, 0x7f });
             wire.c_c5f4a398(new byte[] { 0 });
@@ -124,14 +124,14 @@ namespace ComponentPro.SftpServer.Tests
 
         private static c_bf Attributes(int version)
         {
-            c_bi flags = c_bi.a | c_bi.b | c_bi.c | c_bi.d | c_bi.f | c_bi.g | c_bi.h | c_bi.j;
-            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, c_bj.a, Written, Written, Written);
+            SftpAttributeFlags flags = SftpAttributeFlags.a | SftpAttributeFlags.b | SftpAttributeFlags.c | SftpAttributeFlags.d | SftpAttributeFlags.f | SftpAttributeFlags.g | SftpAttributeFlags.h | SftpAttributeFlags.j;
+            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, SftpFileType.a, Written, Written, Written);
         }
 
         [Fact]
         public void Version3WritesIdsAndWholeSecondsAndReadsThemBack()
         {
-            c_if wire = new c_if();
+            SshDataBuffer wire = new SshDataBuffer();
             Attributes(3).c_dc0f6ad0(wire);
             c_bf read = new c_bf(wire, 3);
             Assert.Equal(wire.Count, wire.Index);
@@ -140,18 +140,18 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal(0x81a4u, read.get_CproUInt32());
             Assert.Equal(Written.AddTicks(-2500000), read.get_CproDateTimeCproInt64Int32DateTime1());
             // The ACL bit is never written.
-            Assert.Equal((c_bi)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & c_bi.h);
+            Assert.Equal((SftpAttributeFlags)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & SftpAttributeFlags.h);
         }
 
         [Fact]
         public void Version6WritesTheTypeNamesAndSubsecondTimes()
         {
-            c_if wire = new c_if();
+            SshDataBuffer wire = new SshDataBuffer();
             new c_be("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
             Assert.Equal("a.txt", wire.c_c451aec8());
             c_bf read = new c_bf(wire, 6);
             Assert.Equal(wire.Count, wire.Index);
-            Assert.Equal(c_bj.a, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
+            Assert.Equal(SftpFileType.a, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
             Assert.Equal(Written, read.get_CproDateTime());
             Assert.Equal(Written, read.get_CproDateTimeCproInt64Int32DateTime());
         }

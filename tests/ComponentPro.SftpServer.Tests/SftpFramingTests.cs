@@ -26,7 +26,7 @@ namespace ComponentPro.SftpServer.Tests
 
         private static byte[] Request(params object[] fields)
         {
-            c_if body = new c_if();
+            SshDataBuffer body = new SshDataBuffer();
             foreach (object field in fields)
             {
                 if (field is byte)
@@ -36,7 +36,7 @@ namespace ComponentPro.SftpServer.Tests
                 else
                     body.c_759a07c9((string)field);
             }
-            c_if framed = new c_if();
+            SshDataBuffer framed = new SshDataBuffer();
             framed.c_759a07c9(body.Count);
             framed.c_759a07c9(body.c_8a13c405());
             return framed.c_8a13c405();
@@ -70,7 +70,7 @@ namespace ComponentPro.SftpServer.Tests
                     lock (channel.Sent)
                         sent = channel.Sent.ToArray();
                 }
-                c_if replies = new c_if(sent);
+                SshDataBuffer replies = new SshDataBuffer(sent);
                 replies.Count = sent.Length;
                 replies.c_fe98c5a6();
                 Assert.Equal(2, replies.c_edb18be4());

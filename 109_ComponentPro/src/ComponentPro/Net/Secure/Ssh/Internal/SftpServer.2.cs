@@ -9,7 +9,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 	/// </summary>
 	internal partial class SftpServer {
 		/// <summary>One request: its type, its id and the handler; a failure becomes the matching status.</summary>
-		protected override bool c_6de2bede(c_if data) {
+		protected override bool c_6de2bede(SshDataBuffer data) {
 			Packet buffer = new Packet(data.c_2ccbfb2());
 			buffer.Count = buffer.GetBuffer().Length;
 			SftpPacketType type = (SftpPacketType)buffer.c_edb18be4();
@@ -94,12 +94,12 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		/// <summary>What a request's attributes set here: the size and the times (this file system has no permissions).</summary>
 		private static FileSystemInfo ToFileInfo(c_bf header) {
 			FileSystemInfo info = new FileSystemInfo();
-			c_bi flags = header.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int();
-			if ((flags & c_bi.a) != 0) {
+			SftpAttributeFlags flags = header.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int();
+			if ((flags & SftpAttributeFlags.a) != 0) {
 				info.Flags |= FileSystemInfoFlags.Size;
 				info.Length = header.get_CproInt64();
 			}
-			if ((flags & c_bi.d) != 0) {
+			if ((flags & SftpAttributeFlags.d) != 0) {
 				info.Flags |= FileSystemInfoFlags.Times;
 				info.LastAccessTime = header.get_CproDateTimeCproInt64Int32DateTime();
 				info.LastWriteTime = header.get_CproDateTimeCproInt64Int32DateTime1();

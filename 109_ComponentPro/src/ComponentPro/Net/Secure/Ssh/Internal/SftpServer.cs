@@ -369,12 +369,12 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		}
 
 		private c_bf ToFileHeader(FileSystemInfo fileInfo) {
-			c_bi flags = c_bi.a | c_bi.c;
+			SftpAttributeFlags flags = SftpAttributeFlags.a | SftpAttributeFlags.c;
 			// Clients below version 4 only get access time, matching the older attribute layout.
 			if (clientVersion < 4) {
-				flags |= c_bi.d;
+				flags |= SftpAttributeFlags.d;
 			} else {
-				flags |= c_bi.d | c_bi.f | c_bi.g;
+				flags |= SftpAttributeFlags.d | SftpAttributeFlags.f | SftpAttributeFlags.g;
 			}
 			// 0x100 and 0x80 are owner read and write; write is left off for read-only items.
 			// 0x8000 marks a regular file and 0x4000 a directory, which also gets owner execute
@@ -383,23 +383,23 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			if ((fileInfo.Attributes & FileSystemAttributes.ReadOnly) == 0) {
 				permissions |= 0x80;
 			}
-			c_bj fileType;
+			SftpFileType fileType;
 			switch (fileInfo.ItemType) {
 			case FileSystemItemType.File:
 				permissions |= 0x8000;
-				fileType = c_bj.a;
+				fileType = SftpFileType.a;
 				break;
 			case FileSystemItemType.Directory:
 				permissions |= 0x4040;
-				fileType = c_bj.b;
+				fileType = SftpFileType.b;
 				break;
 			case FileSystemItemType.Symlink:
 				permissions = 0x6000;
-				fileType = c_bj.d;
+				fileType = SftpFileType.d;
 				break;
 			default:
 				permissions = 0;
-				fileType = c_bj.e;
+				fileType = SftpFileType.e;
 				break;
 			}
 			DateTime lastAccessTime = fileInfo.LastAccessTime;

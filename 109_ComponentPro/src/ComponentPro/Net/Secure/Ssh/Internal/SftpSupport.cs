@@ -67,7 +67,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     }
 
     /// <summary>A request or reply buffer: the SSH data buffer with the reads the engine names.</summary>
-    internal class Packet : c_if
+    internal class Packet : SshDataBuffer
     {
         public Packet(byte[] buffer) : base(buffer)
         {

@@ -6,17 +6,17 @@ using System.Text;
 /// (Count). Readers take the SSH wire types (RFC 4251 section 5) from Index; writers append them
 /// at Count. Written from its callers in the packets, the transport and the SFTP server.
 /// </summary>
-internal class c_if
+internal class SshDataBuffer
 {
     private byte[] buffer;
     private int index;
     private int count;
 
-    public c_if() : this(new byte[256])
+    public SshDataBuffer() : this(new byte[256])
     {
     }
 
-    public c_if(byte[] buffer)
+    public SshDataBuffer(byte[] buffer)
     {
         if (buffer == null)
             throw new ArgumentNullException("buffer");
@@ -293,16 +293,16 @@ internal class c_if
 /// <summary>
 /// Something that writes itself into an SSH data buffer (the packets).
 /// </summary>
-internal interface c_ih
+internal interface ISshPayload
 {
-    void c_c3343a(c_if storage);
+    void c_c3343a(SshDataBuffer storage);
 }
 
 /// <summary>
 /// The SSH message numbers under their obfuscated member names, in the order of SshMessageType
 /// (c_b.cs), with its values.
 /// </summary>
-internal enum c_co
+internal enum SshMessageType
 {
     a = 1 /* Disconnect */, b = 2 /* Ignore */, c = 3 /* Unimplemented */,
     d = 4 /* Debug */, e = 5 /* ServiceRequest */, f = 6 /* ServiceAccept */,
@@ -326,7 +326,7 @@ internal enum c_co
 /// The disconnect reason a protocol failure (c_ck) carries, under the obfuscated member names, in
 /// the order of DisconnectReason (c_b.cs), with its values.
 /// </summary>
-internal enum c_cp
+internal enum DisconnectReason
 {
     a = 1 /* HostNotAllowedToConnect */, b = 2 /* ProtocolError */,
     c = 3 /* KeyExchangeFailed */, d = 4 /* Reserved */, e = 5 /* MacError */,
@@ -340,7 +340,7 @@ internal enum c_cp
 /// <summary>
 /// The reason a channel open fails (RFC 4254 section 5.1), as ChannelOpenFailurePacket describes them.
 /// </summary>
-internal enum c_cn
+internal enum ChannelOpenFailureReason
 {
     a = 1 /* administratively prohibited */, b = 2 /* connect failed */,
     c = 3 /* unknown channel type */, d = 4 /* resource shortage */
@@ -351,7 +351,7 @@ internal enum c_cn
 /// SftpAttributeFlags (c_b.cs), with its values.
 /// </summary>
 [System.Flags]
-internal enum c_bi : uint
+internal enum SftpAttributeFlags : uint
 {
     a = 1u /* Size */, b = 2u /* UidGid */, c = 4u /* Permissions */, d = 8u /* AccessTime */,
     e = 8u /* AccessModifyTime */, f = 16u /* CreateTime */, g = 32u /* ModifyTime */, h = 64u /* Acl */,
@@ -362,7 +362,7 @@ internal enum c_bi : uint
 /// The SFTP file types under their obfuscated member names, in the order of SftpFileType (c_b.cs),
 /// with its values.
 /// </summary>
-internal enum c_bj : byte
+internal enum SftpFileType : byte
 {
     a = 1 /* Regular */, b = 2 /* Directory */, c = 3 /* Symlink */, d = 4 /* Special */, e = 5 /* Unknown */
 }
