@@ -6,7 +6,7 @@ using System;
 internal class BannerPacket : Packet
 {
     private string message;
-    public BannerPacket(SshDataBuffer data) : base(SshMessageType.bb)
+    public BannerPacket(SshDataBuffer data) : base(SshMessageType.UserAuthBanner)
     {
         try
         {
@@ -16,11 +16,11 @@ internal class BannerPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public BannerPacket(string text) : base(SshMessageType.bb)
+    public BannerPacket(string text) : base(SshMessageType.UserAuthBanner)
     {
         message = text;
     }

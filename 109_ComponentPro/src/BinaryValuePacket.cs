@@ -11,7 +11,7 @@ internal class BinaryValuePacket : Packet
     /// Constructs a new packet holding the given bytes.
     /// </summary>
     /// <param name="bytes">The bytes to send.</param>
-    public BinaryValuePacket(byte[] bytes) : base(SshMessageType.j)
+    public BinaryValuePacket(byte[] bytes) : base(SshMessageType.KexDhReply)
     {
         // The array is kept by reference, not copied.
         value = bytes;
@@ -21,7 +21,7 @@ internal class BinaryValuePacket : Packet
     /// Constructs a new packet from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public BinaryValuePacket(SshDataBuffer data) : base(SshMessageType.j)
+    public BinaryValuePacket(SshDataBuffer data) : base(SshMessageType.KexDhReply)
     {
         try
         {
@@ -30,7 +30,7 @@ internal class BinaryValuePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -11,7 +11,7 @@ internal class ByteStringPacket : Packet
     /// Constructs a new packet from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public ByteStringPacket(SshDataBuffer data) : base(SshMessageType.n)
+    public ByteStringPacket(SshDataBuffer data) : base(SshMessageType.KexDhGexReply)
     {
         try
         {
@@ -20,7 +20,7 @@ internal class ByteStringPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -28,7 +28,7 @@ internal class ByteStringPacket : Packet
     /// Constructs a new packet holding the given bytes.
     /// </summary>
     /// <param name="value">The bytes to send.</param>
-    public ByteStringPacket(byte[] value) : base(SshMessageType.n)
+    public ByteStringPacket(byte[] value) : base(SshMessageType.KexDhGexReply)
     {
         // Holds the caller's array without copying, so later changes to it show in the payload.
         bytes = value;

@@ -10,7 +10,7 @@ internal class ChannelOpenConfirmationPacket : Packet
     private int senderChannel;
     private uint initialWindowSize;
 
-    public ChannelOpenConfirmationPacket(SshDataBuffer data) : base(SshMessageType.bk)
+    public ChannelOpenConfirmationPacket(SshDataBuffer data) : base(SshMessageType.ChannelOpenConfirmation)
     {
         try
         {
@@ -23,11 +23,11 @@ internal class ChannelOpenConfirmationPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(SshMessageType.bk)
+    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(SshMessageType.ChannelOpenConfirmation)
     {
         recipientChannel = recipient;
         senderChannel = sender;

@@ -9,7 +9,7 @@ internal class ChannelOpenFailurePacket : Packet
     private ChannelOpenFailureReason failureCode;
     private string description;
 
-    public ChannelOpenFailurePacket(SshDataBuffer data) : base(SshMessageType.bl)
+    public ChannelOpenFailurePacket(SshDataBuffer data) : base(SshMessageType.ChannelOpenFailure)
     {
         try
         {
@@ -21,11 +21,11 @@ internal class ChannelOpenFailurePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public ChannelOpenFailurePacket(int receiverChannel, ChannelOpenFailureReason code, string errorMessage) : base(SshMessageType.bl)
+    public ChannelOpenFailurePacket(int receiverChannel, ChannelOpenFailureReason code, string errorMessage) : base(SshMessageType.ChannelOpenFailure)
     {
         recipientChannel = receiverChannel;
         failureCode = code;
@@ -38,16 +38,16 @@ internal class ChannelOpenFailurePacket : Packet
         ChannelOpenFailureReason code = failureCode;
         switch (code)
         {
-            case ChannelOpenFailureReason.a:
+            case ChannelOpenFailureReason.AdministrativelyProhibited:
                 text += " Administratively prohibited.";
                 break;
-            case ChannelOpenFailureReason.b:
+            case ChannelOpenFailureReason.ConnectFailed:
                 text += " Connect failed.";
                 break;
-            case ChannelOpenFailureReason.c:
+            case ChannelOpenFailureReason.UnknownChannelType:
                 text += " Unknown channel type.";
                 break;
-            case ChannelOpenFailureReason.d:
+            case ChannelOpenFailureReason.ResourceShortage:
                 text += " Resource shortage.";
                 break;
             default:

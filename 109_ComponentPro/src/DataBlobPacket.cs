@@ -8,7 +8,7 @@ internal class DataBlobPacket : c_fc
     private byte[] blob;
 
 
-    public DataBlobPacket(SshDataBuffer data) : base(data, SshMessageType.i)
+    public DataBlobPacket(SshDataBuffer data) : base(data, SshMessageType.KexDhInit)
     {
     }
 
@@ -24,7 +24,7 @@ internal class DataBlobPacket : c_fc
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
         // Runs outside the try, so base parse errors are not wrapped here.
         base.c_4a9bcaae(data);

@@ -9,7 +9,7 @@ internal class DebugPacket : Packet
     private readonly bool alwaysDisplay;
     private readonly string message;
 
-    public DebugPacket(SshDataBuffer data) : base(SshMessageType.d)
+    public DebugPacket(SshDataBuffer data) : base(SshMessageType.Debug)
     {
         try
         {
@@ -20,11 +20,11 @@ internal class DebugPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public DebugPacket(bool alwaysDisplay, string message) : base(SshMessageType.d)
+    public DebugPacket(bool alwaysDisplay, string message) : base(SshMessageType.Debug)
     {
         this.alwaysDisplay = alwaysDisplay;
         this.message = message;

@@ -12,7 +12,7 @@ internal class DhGroupExchangeRequestPacket : Packet
     /// <summary>
     /// Constructs a new request that only carries the preferred group size.
     /// </summary>
-    public DhGroupExchangeRequestPacket(int preferred) : base(SshMessageType.i)
+    public DhGroupExchangeRequestPacket(int preferred) : base(SshMessageType.KexDhInit)
     {
         preferredSize = preferred;
         // The legacy request carries only the preferred size, so the bounds are derived. Example:
@@ -31,9 +31,9 @@ internal class DhGroupExchangeRequestPacket : Packet
     {
         try
         {
-            // Type SshMessageType.i is the old single-value form; any other type reads minimum, preferred
+            // Type SshMessageType.KexDhInit is the old single-value form; any other type reads minimum, preferred
             // and maximum in that order.
-            if (PacketType == SshMessageType.i)
+            if (PacketType == SshMessageType.KexDhInit)
             {
                 preferredSize = data.c_fe98c5a6();
                 minimumSize = Math.Min(512, preferredSize);
@@ -48,7 +48,7 @@ internal class DhGroupExchangeRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -56,18 +56,18 @@ internal class DhGroupExchangeRequestPacket : Packet
     {
         // The old form writes only the preferred size; the derived bounds stay local and must not
         // go on the wire.
-        if (PacketType != SshMessageType.i)
+        if (PacketType != SshMessageType.KexDhInit)
         {
             data.c_759a07c9(minimumSize);
         }
         data.c_759a07c9(preferredSize);
-        if (PacketType != SshMessageType.i)
+        if (PacketType != SshMessageType.KexDhInit)
         {
             data.c_759a07c9(maximumSize);
         }
     }
 
-    public bool IsOldRequest { get { return PacketType == SshMessageType.i; } }
+    public bool IsOldRequest { get { return PacketType == SshMessageType.KexDhInit; } }
 
 
     public int MinimumSize { get { return minimumSize; } }

@@ -9,7 +9,7 @@ internal class GlobalRequestPacket : Packet
     private bool wantReply;
     private byte[] requestData;
 
-    public GlobalRequestPacket(SshDataBuffer data) : base(SshMessageType.bg)
+    public GlobalRequestPacket(SshDataBuffer data) : base(SshMessageType.GlobalRequest)
     {
         try
         {
@@ -21,7 +21,7 @@ internal class GlobalRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -10,7 +10,7 @@ internal class IgnorePacket : Packet
     /// Constructs a new Ignore object from queued data.
     /// </summary>
     /// <param name="source">The data to construct the object from.</param>
-    public IgnorePacket(SshDataBuffer source) : base(SshMessageType.b)
+    public IgnorePacket(SshDataBuffer source) : base(SshMessageType.Ignore)
     {
         try
         {
@@ -18,16 +18,16 @@ internal class IgnorePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public IgnorePacket(byte[] bytes) : base(SshMessageType.b)
+    public IgnorePacket(byte[] bytes) : base(SshMessageType.Ignore)
     {
         data = bytes;
     }
 
-    public IgnorePacket(string text) : base(SshMessageType.b)
+    public IgnorePacket(string text) : base(SshMessageType.Ignore)
     {
         data = System.Text.Encoding.UTF8.GetBytes(text);
     }

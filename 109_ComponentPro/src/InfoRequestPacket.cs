@@ -12,7 +12,7 @@ internal class InfoRequestPacket : Packet
     private string instruction;
     private string[] prompts;
 
-    public InfoRequestPacket(SshDataBuffer data) : base(SshMessageType.bc)
+    public InfoRequestPacket(SshDataBuffer data) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         try
         {
@@ -39,11 +39,11 @@ internal class InfoRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(SshMessageType.bc)
+    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         this.name = name;
         this.instruction = instruction;
@@ -54,7 +54,7 @@ internal class InfoRequestPacket : Packet
         // index.
         if (this.prompts.Length != this.echos.Length)
         {
-            throw new c_ck(false, DisconnectReason.k, "Number of prompts and echos mismatch.");
+            throw new c_ck(false, DisconnectReason.ByApplication, "Number of prompts and echos mismatch.");
         }
     }
 

@@ -7,11 +7,11 @@ using System.Collections.Generic;
 internal class InfoResponsePacket : Packet
 {
     private string[] responses;
-    protected InfoResponsePacket() : base(SshMessageType.bf)
+    protected InfoResponsePacket() : base(SshMessageType.UserAuthInfoResponse)
     {
     }
 
-    public InfoResponsePacket(SshDataBuffer data) : base(SshMessageType.bf)
+    public InfoResponsePacket(SshDataBuffer data) : base(SshMessageType.UserAuthInfoResponse)
     {
         try
         {
@@ -31,11 +31,11 @@ internal class InfoResponsePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public InfoResponsePacket(params string[] values) : base(SshMessageType.bf)
+    public InfoResponsePacket(params string[] values) : base(SshMessageType.UserAuthInfoResponse)
     {
         responses = values;
     }

@@ -18,7 +18,7 @@ internal class KexInitPacket : Packet
     private readonly byte[] cookie;
     private readonly bool firstKexPacketFollows;
     
-    public KexInitPacket(SshDataBuffer data) : base(SshMessageType.g)
+    public KexInitPacket(SshDataBuffer data) : base(SshMessageType.KexInit)
     {
         try
         {
@@ -44,7 +44,7 @@ internal class KexInitPacket : Packet
         {
             // Any read failure, including truncated data, is rethrown as a single parse error with
             // the original as inner exception.
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -56,7 +56,7 @@ internal class KexInitPacket : Packet
     /// <param name="serverMACAlgorithms">Servers MAC algorithms, in order of preference.</param>
     /// <param name="serverCompressionAlgorithms">Servers compression algorithms, in order of preference.</param>
     /// </summary>
-    public KexInitPacket(string[] serverKeyExchangeAlgorithms, string[] serverPublicKeyAlgorithms, string[] serverEncryptionAlgorithms, string[] serverMACAlgorithms, string[] serverCompressionAlgorithms) : base(SshMessageType.g)
+    public KexInitPacket(string[] serverKeyExchangeAlgorithms, string[] serverPublicKeyAlgorithms, string[] serverEncryptionAlgorithms, string[] serverMACAlgorithms, string[] serverCompressionAlgorithms) : base(SshMessageType.KexInit)
     {
         // A fresh random cookie for every outgoing packet, so two key exchanges never hash
         // identical init messages.

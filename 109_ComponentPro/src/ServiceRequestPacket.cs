@@ -12,7 +12,7 @@ internal class ServiceRequestPacket : Packet
     /// Constructs a new ServiceRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public ServiceRequestPacket(SshDataBuffer data) : base(SshMessageType.e)
+    public ServiceRequestPacket(SshDataBuffer data) : base(SshMessageType.ServiceRequest)
     {
         try
         {
@@ -22,7 +22,7 @@ internal class ServiceRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -30,7 +30,7 @@ internal class ServiceRequestPacket : Packet
     /// Constructs a new ServiceRequest object.
     /// </summary>
     /// <param name="service">The service to request.</param>
-    public ServiceRequestPacket(string service) : base(SshMessageType.e)
+    public ServiceRequestPacket(string service) : base(SshMessageType.ServiceRequest)
     {
         // A null name is passed straight to the writer as is.
         serviceName = service;

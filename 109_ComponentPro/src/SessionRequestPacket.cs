@@ -16,7 +16,7 @@ internal class SessionRequestPacket : c_cm
     /// Constructs a new SessionRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public SessionRequestPacket(SshDataBuffer data) : base(SshMessageType.br)
+    public SessionRequestPacket(SshDataBuffer data) : base(SshMessageType.ChannelRequest)
     {
         try
         {
@@ -59,11 +59,11 @@ internal class SessionRequestPacket : c_cm
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public SessionRequestPacket(string request, string command) : base(SshMessageType.br)
+    public SessionRequestPacket(string request, string command) : base(SshMessageType.ChannelRequest)
     {
         requestType = request;
         this.command = command;
@@ -71,7 +71,7 @@ internal class SessionRequestPacket : c_cm
         wantReply = true;
     }
 
-    public SessionRequestPacket(string request, int status) : base(SshMessageType.br)
+    public SessionRequestPacket(string request, int status) : base(SshMessageType.ChannelRequest)
     {
         requestType = request;
         wantReply = false;

@@ -299,42 +299,41 @@ internal interface ISshPayload
 }
 
 /// <summary>
-/// The SSH message numbers under their obfuscated member names, in the order of SshMessageType
-/// (c_b.cs), with its values.
+/// The SSH message numbers, with the names and values of SshMessageType (c_b.cs).
 /// </summary>
 internal enum SshMessageType
 {
-    a = 1 /* Disconnect */, b = 2 /* Ignore */, c = 3 /* Unimplemented */,
-    d = 4 /* Debug */, e = 5 /* ServiceRequest */, f = 6 /* ServiceAccept */,
-    g = 20 /* KexInit */, h = 21 /* NewKeys */, i = 30 /* KexDhInit */,
-    j = 31 /* KexDhReply */, k = 30 /* KexDhGexRequestOld */, l = 31 /* KexDhGexGroup */,
-    m = 32 /* KexDhGexInit */, n = 33 /* KexDhGexReply */, o = 34 /* KexDhGexRequest */,
-    p = 30 /* KexEcdhInit */, q = 31 /* KexEcdhReply */, r = 30 /* KexGssInit */,
-    s = 31 /* KexGssContinue */, t = 32 /* KexGssComplete */, u = 33 /* KexGssHostKey */,
-    v = 34 /* KexGssError */, w = 40 /* KexGssGroupRequest */, x = 41 /* KexGssGroup */,
-    y = 50 /* UserAuthRequest */, z = 51 /* UserAuthFailure */, ba = 52 /* UserAuthSuccess */,
-    bb = 53 /* UserAuthBanner */, bc = 60 /* UserAuthPublicKeyOk */,
-    bd = 60 /* UserAuthPasswordChangeRequest */, be = 60 /* UserAuthInfoRequest */,
-    bf = 61 /* UserAuthInfoResponse */, bg = 80 /* GlobalRequest */, bh = 81 /* RequestSuccess */,
-    bi = 82 /* RequestFailure */, bj = 90 /* ChannelOpen */, bk = 91 /* ChannelOpenConfirmation */,
-    bl = 92 /* ChannelOpenFailure */, bm = 93 /* ChannelWindowAdjust */, bn = 94 /* ChannelData */,
-    bo = 95 /* ChannelExtendedData */, bp = 96 /* ChannelEof */, bq = 97 /* ChannelClose */,
-    br = 98 /* ChannelRequest */, bs = 99 /* ChannelSuccess */, bt = 100 /* ChannelFailure */
+    Disconnect = 1, Ignore = 2, Unimplemented = 3,
+    Debug = 4, ServiceRequest = 5, ServiceAccept = 6,
+    KexInit = 20, NewKeys = 21, KexDhInit = 30,
+    KexDhReply = 31, KexDhGexRequestOld = 30, KexDhGexGroup = 31,
+    KexDhGexInit = 32, KexDhGexReply = 33, KexDhGexRequest = 34,
+    KexEcdhInit = 30, KexEcdhReply = 31, KexGssInit = 30,
+    KexGssContinue = 31, KexGssComplete = 32, KexGssHostKey = 33,
+    KexGssError = 34, KexGssGroupRequest = 40, KexGssGroup = 41,
+    UserAuthRequest = 50, UserAuthFailure = 51, UserAuthSuccess = 52,
+    UserAuthBanner = 53, UserAuthPublicKeyOk = 60,
+    UserAuthPasswordChangeRequest = 60, UserAuthInfoRequest = 60,
+    UserAuthInfoResponse = 61, GlobalRequest = 80, RequestSuccess = 81,
+    RequestFailure = 82, ChannelOpen = 90, ChannelOpenConfirmation = 91,
+    ChannelOpenFailure = 92, ChannelWindowAdjust = 93, ChannelData = 94,
+    ChannelExtendedData = 95, ChannelEof = 96, ChannelClose = 97,
+    ChannelRequest = 98, ChannelSuccess = 99, ChannelFailure = 100
 }
 
 /// <summary>
-/// The disconnect reason a protocol failure (c_ck) carries, under the obfuscated member names, in
-/// the order of DisconnectReason (c_b.cs), with its values.
+/// The disconnect reason a protocol failure (c_ck) carries, with the names and values of
+/// DisconnectReason (c_b.cs).
 /// </summary>
 internal enum DisconnectReason
 {
-    a = 1 /* HostNotAllowedToConnect */, b = 2 /* ProtocolError */,
-    c = 3 /* KeyExchangeFailed */, d = 4 /* Reserved */, e = 5 /* MacError */,
-    f = 6 /* CompressionError */, g = 7 /* ServiceNotAvailable */,
-    h = 8 /* ProtocolVersionNotSupported */, i = 9 /* HostKeyNotVerifiable */,
-    j = 10 /* ConnectionLost */, k = 11 /* ByApplication */,
-    l = 12 /* TooManyConnections */, m = 13 /* AuthCancelledByUser */,
-    n = 14 /* NoMoreAuthMethodsAvailable */, o = 15 /* IllegalUserName */
+    HostNotAllowedToConnect = 1, ProtocolError = 2,
+    KeyExchangeFailed = 3, Reserved = 4, MacError = 5,
+    CompressionError = 6, ServiceNotAvailable = 7,
+    ProtocolVersionNotSupported = 8, HostKeyNotVerifiable = 9,
+    ConnectionLost = 10, ByApplication = 11,
+    TooManyConnections = 12, AuthCancelledByUser = 13,
+    NoMoreAuthMethodsAvailable = 14, IllegalUserName = 15
 }
 
 /// <summary>
@@ -342,27 +341,25 @@ internal enum DisconnectReason
 /// </summary>
 internal enum ChannelOpenFailureReason
 {
-    a = 1 /* administratively prohibited */, b = 2 /* connect failed */,
-    c = 3 /* unknown channel type */, d = 4 /* resource shortage */
+    AdministrativelyProhibited = 1, ConnectFailed = 2,
+    UnknownChannelType = 3, ResourceShortage = 4
 }
 
 /// <summary>
-/// The SFTP attribute flags under their obfuscated member names, in the order of
-/// SftpAttributeFlags (c_b.cs), with its values.
+/// The SFTP attribute flags, with the names and values of SftpAttributeFlags (c_b.cs).
 /// </summary>
 [System.Flags]
 internal enum SftpAttributeFlags : uint
 {
-    a = 1u /* Size */, b = 2u /* UidGid */, c = 4u /* Permissions */, d = 8u /* AccessTime */,
-    e = 8u /* AccessModifyTime */, f = 16u /* CreateTime */, g = 32u /* ModifyTime */, h = 64u /* Acl */,
-    i = 128u /* OwnerGroup */, j = 256u /* SubsecondTimes */, k = 2147483648u /* Extended */
+    Size = 1u, UidGid = 2u, Permissions = 4u, AccessTime = 8u,
+    AccessModifyTime = 8u, CreateTime = 16u, ModifyTime = 32u, Acl = 64u,
+    OwnerGroup = 128u, SubsecondTimes = 256u, Extended = 2147483648u
 }
 
 /// <summary>
-/// The SFTP file types under their obfuscated member names, in the order of SftpFileType (c_b.cs),
-/// with its values.
+/// The SFTP file types, with the names and values of SftpFileType (c_b.cs).
 /// </summary>
 internal enum SftpFileType : byte
 {
-    a = 1 /* Regular */, b = 2 /* Directory */, c = 3 /* Symlink */, d = 4 /* Special */, e = 5 /* Unknown */
+    Regular = 1, Directory = 2, Symlink = 3, Special = 4, Unknown = 5
 }

@@ -6,7 +6,7 @@ using System;
 internal class UnimplementedPacket : Packet
 {
     private readonly uint sequenceNumber;
-    public UnimplementedPacket(SshDataBuffer data) : base(SshMessageType.c)
+    public UnimplementedPacket(SshDataBuffer data) : base(SshMessageType.Unimplemented)
     {
         try
         {
@@ -16,11 +16,11 @@ internal class UnimplementedPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public UnimplementedPacket(uint number) : base(SshMessageType.c)
+    public UnimplementedPacket(uint number) : base(SshMessageType.Unimplemented)
     {
         sequenceNumber = number;
     }

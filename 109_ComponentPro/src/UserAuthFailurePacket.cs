@@ -12,7 +12,7 @@ internal class UserAuthFailurePacket : Packet
     /// Constructs a new failure object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public UserAuthFailurePacket(SshDataBuffer data) : base(SshMessageType.z)
+    public UserAuthFailurePacket(SshDataBuffer data) : base(SshMessageType.UserAuthFailure)
     {
         try
         {
@@ -21,7 +21,7 @@ internal class UserAuthFailurePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -30,7 +30,7 @@ internal class UserAuthFailurePacket : Packet
     /// </summary>
     /// <param name="partial">True if the previous step succeeded partially.</param>
     /// <param name="methods">The authentication methods that may continue.</param>
-    public UserAuthFailurePacket(bool partial, params string[] methods) : base(SshMessageType.z)
+    public UserAuthFailurePacket(bool partial, params string[] methods) : base(SshMessageType.UserAuthFailure)
     {
         // A params call with an explicit null would otherwise store null and fail at write time,
         // so it becomes an empty list.

@@ -20,7 +20,7 @@ internal class UserAuthRequestPacket : Packet
     /// Constructs a new UserAuthRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public UserAuthRequestPacket(SshDataBuffer data) : base(SshMessageType.y)
+    public UserAuthRequestPacket(SshDataBuffer data) : base(SshMessageType.UserAuthRequest)
     {
         try
         {
@@ -72,18 +72,18 @@ internal class UserAuthRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public UserAuthRequestPacket(string username, string servicename) : base(SshMessageType.y)
+    public UserAuthRequestPacket(string username, string servicename) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
         methodName = "none";
     }
 
-    public UserAuthRequestPacket(string username, string servicename, string _password) : base(SshMessageType.y)
+    public UserAuthRequestPacket(string username, string servicename, string _password) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -91,7 +91,7 @@ internal class UserAuthRequestPacket : Packet
         password = _password;
     }
 
-    public UserAuthRequestPacket(string username, string servicename, byte[] _oid) : base(SshMessageType.y)
+    public UserAuthRequestPacket(string username, string servicename, byte[] _oid) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -99,7 +99,7 @@ internal class UserAuthRequestPacket : Packet
         oid = _oid;
     }
 
-    public UserAuthRequestPacket(string username, string servicename, string[] _responses) : base(SshMessageType.y)
+    public UserAuthRequestPacket(string username, string servicename, string[] _responses) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -107,7 +107,7 @@ internal class UserAuthRequestPacket : Packet
         responses = _responses;
     }
 
-    public UserAuthRequestPacket(string username, string servicename, string algorithm, byte[] certificate, byte[] _signature) : base(SshMessageType.y)
+    public UserAuthRequestPacket(string username, string servicename, string algorithm, byte[] certificate, byte[] _signature) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;

@@ -31,11 +31,11 @@ internal class c_bf
         {
             fileType = (SftpFileType)packet.c_edb18be4();
         }
-        if ((flags & SftpAttributeFlags.a) != 0)
+        if ((flags & SftpAttributeFlags.Size) != 0)
         {
             size = packet.c_1446a7e1();
         }
-        if ((flags & SftpAttributeFlags.b) != 0)
+        if ((flags & SftpAttributeFlags.UidGid) != 0)
         {
             // Below version 4 the owner and group are numeric ids; from version 4 they are
             // strings.
@@ -50,7 +50,7 @@ internal class c_bf
                 group = packet.c_c451aec8();
             }
         }
-        if ((flags & SftpAttributeFlags.c) != 0)
+        if ((flags & SftpAttributeFlags.Permissions) != 0)
         {
             permissions = packet.c_69beebce();
         }
@@ -58,7 +58,7 @@ internal class c_bf
         // no creation time and no nanoseconds.
         if (version < 4)
         {
-            if ((flags & SftpAttributeFlags.d) != 0)
+            if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 accessSeconds = packet.c_69beebce();
                 writeSeconds = packet.c_69beebce();
@@ -66,35 +66,35 @@ internal class c_bf
         }
         else
         {
-            if ((flags & SftpAttributeFlags.d) != 0)
+            if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 // 64-bit seconds are clamped to Int64.MaxValue so the cast to long cannot turn
                 // negative.
                 accessSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
-                if ((flags & SftpAttributeFlags.j) != 0)
+                if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     // Nanoseconds are clamped to 999999999 so a bad value cannot carry into a
                     // whole second.
                     accessNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
                 }
             }
-            if ((flags & SftpAttributeFlags.f) != 0)
+            if ((flags & SftpAttributeFlags.CreateTime) != 0)
             {
                 creationSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
-                if ((flags & SftpAttributeFlags.j) != 0)
+                if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     creationNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
                 }
             }
-            if ((flags & SftpAttributeFlags.g) != 0)
+            if ((flags & SftpAttributeFlags.ModifyTime) != 0)
             {
                 writeSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
-                if ((flags & SftpAttributeFlags.j) != 0)
+                if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     writeNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
                 }
             }
-            if ((flags & SftpAttributeFlags.h) != 0)
+            if ((flags & SftpAttributeFlags.Acl) != 0)
             {
                 // This field is read and dropped so the reader stays aligned with the data that
                 // follows.
@@ -128,11 +128,11 @@ internal class c_bf
         {
             packet.c_22057165((byte)fileType);
         }
-        if ((flags & SftpAttributeFlags.a) != 0)
+        if ((flags & SftpAttributeFlags.Size) != 0)
         {
             packet.c_67bba44d(size);
         }
-        if ((flags & SftpAttributeFlags.b) != 0)
+        if ((flags & SftpAttributeFlags.UidGid) != 0)
         {
             if (version < 4)
             {
@@ -145,13 +145,13 @@ internal class c_bf
                 packet.c_759a07c9(group);
             }
         }
-        if ((flags & SftpAttributeFlags.c) != 0)
+        if ((flags & SftpAttributeFlags.Permissions) != 0)
         {
             packet.c_25a5bb06(permissions);
         }
         if (version < 4)
         {
-            if ((flags & SftpAttributeFlags.d) != 0)
+            if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 // 32-bit times are clamped to 0..4294967295; a time before the epoch writes 0.
                 packet.c_25a5bb06((uint)Math.Min(4294967295L, Math.Max(0L, accessSeconds)));
@@ -160,27 +160,27 @@ internal class c_bf
         }
         else
         {
-            if ((flags & SftpAttributeFlags.d) != 0)
+            if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 // Negative seconds are written as 0 so the unsigned cast does not wrap.
                 packet.c_dea90227((ulong)Math.Max(0L, accessSeconds));
-                if ((flags & SftpAttributeFlags.j) != 0)
+                if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     packet.c_759a07c9(accessNanoseconds);
                 }
             }
-            if ((flags & SftpAttributeFlags.f) != 0)
+            if ((flags & SftpAttributeFlags.CreateTime) != 0)
             {
                 packet.c_dea90227((ulong)Math.Max(0L, creationSeconds));
-                if ((flags & SftpAttributeFlags.j) != 0)
+                if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     packet.c_759a07c9(creationNanoseconds);
                 }
             }
-            if ((flags & SftpAttributeFlags.g) != 0)
+            if ((flags & SftpAttributeFlags.ModifyTime) != 0)
             {
                 packet.c_dea90227((ulong)Math.Max(0L, writeSeconds));
-                if ((flags & SftpAttributeFlags.j) != 0)
+                if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     packet.c_759a07c9(writeNanoseconds);
                 }

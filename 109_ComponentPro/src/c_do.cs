@@ -9,7 +9,7 @@ class c_do : c_cq
     private byte[] hostKey;
     private byte[] serverValue;
     private byte[] signature;
-    public c_do(SshDataBuffer reader) : base(SshMessageType.j)
+    public c_do(SshDataBuffer reader) : base(SshMessageType.KexDhReply)
     {
         try
         {
@@ -19,12 +19,12 @@ class c_do : c_cq
         }
         catch (Exception exception)
         {
-            // Any read failure is turned into a c_ck exception with DisconnectReason.b, so a short or
+            // Any read failure is turned into a c_ck exception with DisconnectReason.ProtocolError, so a short or
             // malformed packet never escapes as a raw exception.
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
-    public c_do(byte[] hostKey, byte[] serverValue, byte[] signature) : base(SshMessageType.j)
+    public c_do(byte[] hostKey, byte[] serverValue, byte[] signature) : base(SshMessageType.KexDhReply)
     {
         this.hostKey = hostKey;
         this.serverValue = serverValue;

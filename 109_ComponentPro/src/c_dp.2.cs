@@ -17,7 +17,7 @@ partial class c_dp
         if (ey == "curve25519")
         {
             if (clientValue.Length != 32)
-                throw new c_ck(true, DisconnectReason.c, "Invalid curve25519 public value.");
+                throw new c_ck(true, DisconnectReason.KeyExchangeFailed, "Invalid curve25519 public value.");
             X25519PrivateKeyParameters key = new X25519PrivateKeyParameters(new SecureRandom());
             serverValue = key.GeneratePublicKey().GetEncoded();
             X25519Agreement agreement = new X25519Agreement();

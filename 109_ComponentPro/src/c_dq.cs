@@ -6,7 +6,7 @@ using System;
 class c_dq : c_cq
 {
     private byte[] clientValue;
-    public c_dq(SshDataBuffer reader) : base(SshMessageType.i)
+    public c_dq(SshDataBuffer reader) : base(SshMessageType.KexDhInit)
     {
         try
         {
@@ -14,10 +14,10 @@ class c_dq : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
-    public c_dq(byte[] clientValue) : base(SshMessageType.i)
+    public c_dq(byte[] clientValue) : base(SshMessageType.KexDhInit)
     {
         this.clientValue = clientValue;
     }

@@ -34,7 +34,7 @@ internal partial class c_en
     BigInteger g = new BigInteger(1, groupParameters.G);
     BigInteger e = new BigInteger(1, request.SeldaniaByte__);
     if (e.CompareTo(BigInteger.One) <= 0 || e.CompareTo(p.Subtract(BigInteger.One)) >= 0) {
-      throw new c_ck(true, DisconnectReason.c, "Invalid Diffie-Hellman value.");
+      throw new c_ck(true, DisconnectReason.KeyExchangeFailed, "Invalid Diffie-Hellman value.");
     }
     BigInteger y = new BigInteger(512, new SecureRandom()).Add(BigInteger.Two);
     clientValue = e.ToByteArrayUnsigned();

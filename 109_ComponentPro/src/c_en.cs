@@ -36,14 +36,14 @@ internal partial class c_en : c_ci
     if (exchangeStep != 0 || !isGroupExchange) {
       c_fc request;
       if (isGroupExchange) {
-        if (packetType != SshMessageType.m) {
-          throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
+        if (packetType != SshMessageType.KexDhGexInit) {
+          throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
         }
         request = new c_ht(packet);
       }
       else {
-        if (packetType != SshMessageType.i) {
-          throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
+        if (packetType != SshMessageType.KexDhInit) {
+          throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
         }
         request = new c_hu(packet);
       }
@@ -67,15 +67,15 @@ internal partial class c_en : c_ci
       return false;
     }
     switch (packetType) {
-    case SshMessageType.w:
-      replyType = SshMessageType.x;
+    case SshMessageType.KexGssGroupRequest:
+      replyType = SshMessageType.KexGssGroup;
       break;
-    case SshMessageType.i:
-    case SshMessageType.o:
-      replyType = SshMessageType.j;
+    case SshMessageType.KexDhInit:
+    case SshMessageType.KexDhGexRequest:
+      replyType = SshMessageType.KexDhReply;
       break;
     default:
-      throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
+      throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
     }
     // The request records minimum, preferred and maximum sizes, plus a flag for the older
     // single-size form.
@@ -106,7 +106,7 @@ internal partial class c_en : c_ci
     }
 
     // Reached when no size matched or the provider returned no group.
-    throw new c_ck(true, DisconnectReason.b, "Requested key size is not supported.");
+    throw new c_ck(true, DisconnectReason.ProtocolError, "Requested key size is not supported.");
   }
 
   /// <summary>

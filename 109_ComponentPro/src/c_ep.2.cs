@@ -48,7 +48,7 @@ internal abstract partial class c_ep
     {
         if (error != null || received <= 0)
         {
-            c_8615a04f(error != null ? (Exception)error : new c_ck(false, DisconnectReason.j, "Connection closed by the client."));
+            c_8615a04f(error != null ? (Exception)error : new c_ck(false, DisconnectReason.ConnectionLost, "Connection closed by the client."));
             return;
         }
         receiveBuffer.Count = count + received;
@@ -84,7 +84,7 @@ internal abstract partial class c_ep
                 if (!line.StartsWith("SSH-", StringComparison.Ordinal))
                     continue;
                 if (!line.StartsWith("SSH-2.0-", StringComparison.Ordinal) && !line.StartsWith("SSH-1.99-", StringComparison.Ordinal))
-                    throw new c_ck(true, DisconnectReason.h, "Protocol version not supported.");
+                    throw new c_ck(true, DisconnectReason.ProtocolVersionNotSupported, "Protocol version not supported.");
                 clientVersion = Encoding.ASCII.GetBytes(line);
                 sessionState = c_b.c;
                 c_443e120f();
@@ -101,7 +101,7 @@ internal abstract partial class c_ep
                 inboundCipher.Transform(data, start, blockSize);
                 pendingLength = (data[start] << 24) | (data[start + 1] << 16) | (data[start + 2] << 8) | data[start + 3];
                 if (pendingLength < 5 || pendingLength > 256 * 1024 || (pendingLength + 4) % blockSize != 0)
-                    throw new c_ck(true, DisconnectReason.b, "Invalid packet length.");
+                    throw new c_ck(true, DisconnectReason.ProtocolError, "Invalid packet length.");
             }
             int macLength = inboundCipher.MacLength;
             int total = 4 + pendingLength + macLength;
@@ -116,13 +116,13 @@ internal abstract partial class c_ep
                 byte[] mac = inboundCipher.ComputeMac(inboundSequence, data, start, 4 + pendingLength);
                 for (int i = 0; i < macLength; i++)
                     if (mac[i] != data[start + 4 + pendingLength + i])
-                        throw new c_ck(true, DisconnectReason.e, "Invalid message authentication code.");
+                        throw new c_ck(true, DisconnectReason.MacError, "Invalid message authentication code.");
             }
             inboundSequence++;
             int payloadLength = pendingLength - data[start + 4] - 1;
             pendingLength = 0;
             if (payloadLength < 1)
-                throw new c_ck(true, DisconnectReason.b, "Invalid packet padding.");
+                throw new c_ck(true, DisconnectReason.ProtocolError, "Invalid packet padding.");
             if (!c_eb44c84b(total, payloadLength))
                 return;
         }
@@ -136,7 +136,7 @@ internal abstract partial class c_ep
         lock (sendBuffer)
         {
             if (connectionState == c_bx.a)
-                throw new c_ck(false, DisconnectReason.j, "The connection is closed.");
+                throw new c_ck(false, DisconnectReason.ConnectionLost, "The connection is closed.");
             sendBuffer.c_61854da3();
             sendBuffer.c_25a5bb06(0);
             sendBuffer.c_22057165(0);
@@ -199,29 +199,29 @@ internal abstract partial class c_ep
     {
         switch (packetType)
         {
-            case SshMessageType.a:
+            case SshMessageType.Disconnect:
                 c_8db45fd5();
                 return false;
-            case SshMessageType.b:
-            case SshMessageType.c:
-            case SshMessageType.d:
+            case SshMessageType.Ignore:
+            case SshMessageType.Unimplemented:
+            case SshMessageType.Debug:
                 return true;
-            case SshMessageType.e:
+            case SshMessageType.ServiceRequest:
             {
                 ServiceRequestPacket request = new ServiceRequestPacket(payload);
                 if (request.ServiceName != "ssh-userauth" || authentication != null || service != null || sessionId == null)
-                    throw new c_ck(true, DisconnectReason.g, "Service not available.");
+                    throw new c_ck(true, DisconnectReason.ServiceNotAvailable, "Service not available.");
                 authentication = c_30403a3b();
                 c_1623a361(new c_fb(request.ServiceName));
                 return true;
             }
-            case SshMessageType.g:
+            case SshMessageType.KexInit:
                 clientKexInit = new c_fe(payload);
                 c_6b69949f();
                 return true;
-            case SshMessageType.h:
+            case SshMessageType.NewKeys:
                 if (pendingInboundCipher == null)
-                    throw new c_ck(true, DisconnectReason.b, "Unexpected NEWKEYS.");
+                    throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected NEWKEYS.");
                 inboundCipher = pendingInboundCipher;
                 pendingInboundCipher = null;
                 keyExchange = null;
@@ -293,9 +293,9 @@ internal abstract partial class c_ep
             return;
         c_ck sshError = error as c_ck;
         EventHandler<c_y<Exception>> handler = errorHandlers;
-        if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.j))
+        if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.ConnectionLost))
             handler(this, new c_y<Exception>(error));
-        if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.j)
+        if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.ConnectionLost)
             c_9fb1492b(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
         else
             c_8db45fd5();
@@ -305,8 +305,8 @@ internal abstract partial class c_ep
     private void c_6fa6ab78(object state)
     {
         if (maxSessionDuration > 0 && DateTime.UtcNow - startTime > TimeSpan.FromSeconds(maxSessionDuration))
-            c_9fb1492b("Session time limit reached.", DisconnectReason.k);
+            c_9fb1492b("Session time limit reached.", DisconnectReason.ByApplication);
         else if (maxSessionTransferredBytes > 0 && transferredBytes > maxSessionTransferredBytes)
-            c_9fb1492b("Session transfer limit reached.", DisconnectReason.k);
+            c_9fb1492b("Session transfer limit reached.", DisconnectReason.ByApplication);
     }
 }

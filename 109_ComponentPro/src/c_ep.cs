@@ -116,7 +116,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
         payload = decompressor.c_42a86d73(receiveBuffer);
       }
       catch (Exception ex) {
-        throw new c_ck(true, DisconnectReason.f, "Error while decompressing data packet.", ex);
+        throw new c_ck(true, DisconnectReason.CompressionError, "Error while decompressing data packet.", ex);
       }
     }
     else {
@@ -125,11 +125,11 @@ internal abstract partial class c_ep : IDisposable, c_ce
     // Reads the type byte from the decompressed payload.
     SshMessageType packetType = (SshMessageType) payload.c_edb18be4();
     switch (packetType) {
-    case SshMessageType.a:
+    case SshMessageType.Disconnect:
       connectionState = c_bx.f;
       sessionState = c_ep.c_b.e;
       break;
-    case SshMessageType.b:
+    case SshMessageType.Ignore:
       break;
     }
     // The type's tens digit picks the handler: 0-29 transport, 30-49 key exchange, 50-79
@@ -151,7 +151,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       case 4:
         if (keyExchange == null)
         {
-          throw new c_ck(true, DisconnectReason.b, "No negotiation in progress.");
+          throw new c_ck(true, DisconnectReason.ProtocolError, "No negotiation in progress.");
         }
         keyExchange.c_b414ef95(packetType, payload);
         result = true;
@@ -161,12 +161,12 @@ internal abstract partial class c_ep : IDisposable, c_ce
       case 7:
         if (authentication == null)
         {
-          throw new c_ck(true, DisconnectReason.b, "No authentication in progress.");
+          throw new c_ck(true, DisconnectReason.ProtocolError, "No authentication in progress.");
         }
         // Authentication packets are refused while a key exchange is running.
         if (keyExchange != null)
         {
-          throw new c_ck(true, DisconnectReason.b, "Authentication protocol packet received while negotiation was in progress.");
+          throw new c_ck(true, DisconnectReason.ProtocolError, "Authentication protocol packet received while negotiation was in progress.");
         }
         if (!authentication.c_6de2bede(packetType, payload))
         {
@@ -177,7 +177,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       default:
         if (service == null)
         {
-          throw new c_ck(true, DisconnectReason.b, "No service started yet.");
+          throw new c_ck(true, DisconnectReason.ProtocolError, "No service started yet.");
         }
         service.c_d8a04641(packetType, payload);
         result = true;
@@ -191,7 +191,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       // Errors that are not the library's own type are wrapped with a false first flag.
       if (sshError == null)
       {
-        throw new c_ck(false, DisconnectReason.b, message, ex);
+        throw new c_ck(false, DisconnectReason.ProtocolError, message, ex);
       }
       // Errors whose flag is set are rethrown through the copy constructor; others get the packet
       // name added to the message.
@@ -263,63 +263,63 @@ internal abstract partial class c_ep : IDisposable, c_ce
   private static string c_3f6357c3(SshMessageType packetType)
   {
     switch (packetType) {
-    case SshMessageType.a:
+    case SshMessageType.Disconnect:
       return "SSH_MSG_DISCONNECT";
-    case SshMessageType.b:
+    case SshMessageType.Ignore:
       return "SSH_MSG_IGNORE";
-    case SshMessageType.c:
+    case SshMessageType.Unimplemented:
       return "SSH_MSG_UNIMPLEMENTED";
-    case SshMessageType.d:
+    case SshMessageType.Debug:
       return "SSH_MSG_DEBUG";
-    case SshMessageType.e:
+    case SshMessageType.ServiceRequest:
       return "SSH_MSG_SERVICE_REQUEST";
-    case SshMessageType.f:
+    case SshMessageType.ServiceAccept:
       return "SSH_MSG_SERVICE_ACCEPT";
-    case SshMessageType.g:
+    case SshMessageType.KexInit:
       return "SSH_MSG_KEXINIT";
-    case SshMessageType.h:
+    case SshMessageType.NewKeys:
       return "SSH_MSG_NEWKEYS";
-    case SshMessageType.i:
+    case SshMessageType.KexDhInit:
       return "SSH_MSG_KEXDH_INIT";
-    case SshMessageType.j:
+    case SshMessageType.KexDhReply:
       return "SSH_MSG_KEXDH_REPLY";
-    case SshMessageType.y:
+    case SshMessageType.UserAuthRequest:
       return "SSH_MSG_USERAUTH_REQUEST";
-    case SshMessageType.z:
+    case SshMessageType.UserAuthFailure:
       return "SSH_MSG_USERAUTH_FAILURE";
-    case SshMessageType.ba:
+    case SshMessageType.UserAuthSuccess:
       return "SSH_MSG_USERAUTH_SUCCESS";
-    case SshMessageType.bb:
+    case SshMessageType.UserAuthBanner:
       return "SSH_MSG_USERAUTH_BANNER";
-    case SshMessageType.bf:
+    case SshMessageType.UserAuthInfoResponse:
       return "SSH_MSG_USERAUTH_INFO_RESPONSE";
-    case SshMessageType.bg:
+    case SshMessageType.GlobalRequest:
       return "SSH_MSG_GLOBAL_REQUEST";
-    case SshMessageType.bh:
+    case SshMessageType.RequestSuccess:
       return "SSH_MSG_REQUEST_SUCCESS";
-    case SshMessageType.bi:
+    case SshMessageType.RequestFailure:
       return "SSH_MSG_REQUEST_FAILURE";
-    case SshMessageType.bj:
+    case SshMessageType.ChannelOpen:
       return "SSH_MSG_CHANNEL_OPEN";
-    case SshMessageType.bk:
+    case SshMessageType.ChannelOpenConfirmation:
       return "SSH_MSG_CHANNEL_OPEN_CONFIRMATION";
-    case SshMessageType.bl:
+    case SshMessageType.ChannelOpenFailure:
       return "SSH_MSG_CHANNEL_OPEN_FAILURE";
-    case SshMessageType.bm:
+    case SshMessageType.ChannelWindowAdjust:
       return "SSH_MSG_CHANNEL_WINDOW_ADJUST";
-    case SshMessageType.bn:
+    case SshMessageType.ChannelData:
       return "SSH_MSG_CHANNEL_DATA";
-    case SshMessageType.bo:
+    case SshMessageType.ChannelExtendedData:
       return "SSH_MSG_CHANNEL_EXTENDED_DATA";
-    case SshMessageType.bp:
+    case SshMessageType.ChannelEof:
       return "SSH_MSG_CHANNEL_EOF";
-    case SshMessageType.bq:
+    case SshMessageType.ChannelClose:
       return "SSH_MSG_CHANNEL_CLOSE";
-    case SshMessageType.br:
+    case SshMessageType.ChannelRequest:
       return "SSH_MSG_CHANNEL_REQUEST";
-    case SshMessageType.bs:
+    case SshMessageType.ChannelSuccess:
       return "SSH_MSG_CHANNEL_SUCCESS";
-    case SshMessageType.bt:
+    case SshMessageType.ChannelFailure:
       return "SSH_MSG_CHANNEL_FAILURE";
     }
     return "SSH_MSG_PACKET" + (int) packetType;
@@ -364,7 +364,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       if (ex as SocketException != null) {
         throw;
       }
-      throw new c_ck(false, DisconnectReason.k, "Session initialization failure.", ex);
+      throw new c_ck(false, DisconnectReason.ByApplication, "Session initialization failure.", ex);
     }
   }
 
@@ -372,7 +372,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
   {
     object obj = syncRoot;
     lock (obj) {
-      c_9fb1492b("Session closed.", DisconnectReason.k);
+      c_9fb1492b("Session closed.", DisconnectReason.ByApplication);
     }
   }
 

@@ -47,7 +47,7 @@ internal partial class c_eq
       // The signature covers the session id and the request itself (RFC 4252 section 7).
       SshDataBuffer signed = new SshDataBuffer();
       signed.c_daf67898(session.get_CproByte__());
-      signed.c_22057165((byte)SshMessageType.y);
+      signed.c_22057165((byte)SshMessageType.UserAuthRequest);
       signed.c_759a07c9(userName);
       signed.c_759a07c9(serviceName);
       signed.c_759a07c9("publickey");

@@ -27,7 +27,7 @@ internal partial class c_eq : c_bu
       remainingAttempts = 32767;
     }
     if (authenticator == null) {
-      throw new c_ck(true, DisconnectReason.k, "Authentication is not possible.");
+      throw new c_ck(true, DisconnectReason.ByApplication, "Authentication is not possible.");
     }
   }
 
@@ -53,7 +53,7 @@ internal partial class c_eq : c_bu
   {
     remainingAttempts--;
     if (remainingAttempts <= 0) {
-      throw new c_ck(true, true, DisconnectReason.k, "Too many authentication attempts.");
+      throw new c_ck(true, true, DisconnectReason.ByApplication, "Too many authentication attempts.");
     }
     c_7db6ba55();
   }
@@ -61,13 +61,13 @@ internal partial class c_eq : c_bu
   public override bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet)
   {
     c_ft request;
-    if (packetType != SshMessageType.y) {
+    if (packetType != SshMessageType.UserAuthRequest) {
       // Keyboard-interactive responses are accepted only once an interactive exchange has started.
-      if (packetType == SshMessageType.bf && interactiveHandler != null) {
+      if (packetType == SshMessageType.UserAuthInfoResponse && interactiveHandler != null) {
         c_fo response = new c_fo(packet);
         return c_6f46cecf(response);
       }
-      throw new c_ck(true, DisconnectReason.b, "Unexpected packet.");
+      throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet.");
     }
     request = new c_ft(packet);
     return c_61514218(request);

@@ -4,7 +4,7 @@
 internal class c_et : c_cq
 {
     // Methods
-    public c_et() : base(SshMessageType.ba)
+    public c_et() : base(SshMessageType.UserAuthSuccess)
     {
     }
 

@@ -4,10 +4,10 @@
 internal class c_eu : c_cq 
 {
     // Methods
-    public c_eu() : base(SshMessageType.h)
+    public c_eu() : base(SshMessageType.NewKeys)
     {
     }
-    public c_eu(SshDataBuffer reader) : base(SshMessageType.h)
+    public c_eu(SshDataBuffer reader) : base(SshMessageType.NewKeys)
     {
     }
 

@@ -10,7 +10,7 @@ internal class c_ev : c_cq
     private byte[] optionalData;
 
     // Methods
-    public c_ev(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.m)
+    public c_ev(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.KexDhGexInit)
     {
         this.firstData = firstData;
         this.secondData = secondData;

@@ -7,7 +7,7 @@ internal class c_ew : c_cm
     private readonly uint bytesToAdd;
 
     // Methods
-    public c_ew(uint bytesToAdd) : base(SshMessageType.bm)
+    public c_ew(uint bytesToAdd) : base(SshMessageType.ChannelWindowAdjust)
     {
         this.bytesToAdd = bytesToAdd;
     }

@@ -4,7 +4,7 @@
 internal class c_ex : c_cq 
 {
     // Methods
-    public c_ex() : base(SshMessageType.bi)
+    public c_ex() : base(SshMessageType.RequestFailure)
     {
     }
 

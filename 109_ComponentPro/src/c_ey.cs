@@ -15,7 +15,7 @@ internal class c_ey : c_cq
     private string channelType;
 
     // Methods
-    public c_ey(SshDataBuffer reader) : base(SshMessageType.bj)
+    public c_ey(SshDataBuffer reader) : base(SshMessageType.ChannelOpen)
     {
         try
         {
@@ -33,11 +33,11 @@ internal class c_ey : c_cq
         {
             // Any read failure, including a short packet, becomes a protocol error whose first
             // flag is false.
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_ey(string channelType, int senderChannel, uint initialWindowSize) : base(SshMessageType.bj)
+    public c_ey(string channelType, int senderChannel, uint initialWindowSize) : base(SshMessageType.ChannelOpen)
     {
         this.channelType = channelType;
         this.senderChannel = senderChannel;

@@ -9,7 +9,7 @@ internal class c_ez : c_cq
     private readonly string description;
 
     // Methods
-    public c_ez(DisconnectReason reason, string description) : base(SshMessageType.a)
+    public c_ez(DisconnectReason reason, string description) : base(SshMessageType.Disconnect)
     {
         this.reasonCode = (int)reason;
         this.description = description;

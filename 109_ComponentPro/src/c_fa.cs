@@ -9,7 +9,7 @@ internal class c_fa : c_cq
     private int minorCode;
     private string message;
 
-    public c_fa(SshDataBuffer reader) : base(SshMessageType.o)
+    public c_fa(SshDataBuffer reader) : base(SshMessageType.KexDhGexRequest)
     {
         try
         {
@@ -21,11 +21,11 @@ internal class c_fa : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fa(int majorCode, int minorCode, string message) : base(SshMessageType.o)
+    public c_fa(int majorCode, int minorCode, string message) : base(SshMessageType.KexDhGexRequest)
     {
         this.majorCode = majorCode;
         this.minorCode = minorCode;

@@ -7,7 +7,7 @@ internal class c_fb : c_cq
 {
     // Fields
     private readonly string name;
-    public c_fb(SshDataBuffer reader) : base(SshMessageType.f)
+    public c_fb(SshDataBuffer reader) : base(SshMessageType.ServiceAccept)
     {
         try
         {
@@ -15,11 +15,11 @@ internal class c_fb : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fb(string name) : base(SshMessageType.f)
+    public c_fb(string name) : base(SshMessageType.ServiceAccept)
     {
         this.name = name;
     }

@@ -11,7 +11,7 @@ internal class c_fd : c_cq
     private byte[] data;
     
     // Methods
-    public c_fd(SshDataBuffer reader) : base(SshMessageType.bc)
+    public c_fd(SshDataBuffer reader) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         try
         {
@@ -20,11 +20,11 @@ internal class c_fd : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fd(string name, byte[] data) : base(SshMessageType.bc)
+    public c_fd(string name, byte[] data) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         this.name = name;
         this.data = data;

@@ -20,7 +20,7 @@ internal partial class c_hp
             {
                 if ((this.a & (c_bv.b | c_bv.d | c_bv.f)) != 0)
                 {
-                    throw new c_ck(false, DisconnectReason.k, "The channel is closed.");
+                    throw new c_ck(false, DisconnectReason.ByApplication, "The channel is closed.");
                 }
                 if (this.ti <= 0)
                 {
@@ -62,7 +62,7 @@ internal partial class c_hp
         handler.c_97690b88(this, command);
         if (wantReply)
         {
-            this.c_fcf073ff(SshMessageType.bs);
+            this.c_fcf073ff(SshMessageType.ChannelSuccess);
         }
         return this.c_c9f94837(handler);
     }
@@ -76,7 +76,7 @@ internal partial class c_hp
             this.dataOffset = offset;
             this.dataLength = length;
             this.dataTypeCode = typeCode;
-            this.PacketType = typeCode == -1 ? SshMessageType.bn : SshMessageType.bo;
+            this.PacketType = typeCode == -1 ? SshMessageType.ChannelData : SshMessageType.ChannelExtendedData;
         }
     }
 }
@@ -94,7 +94,7 @@ internal class c_fu : c_cm
     private readonly int second;
     private readonly int? exitStatus;
 
-    public c_fu(SshDataBuffer reader) : base(SshMessageType.br)
+    public c_fu(SshDataBuffer reader) : base(SshMessageType.ChannelRequest)
     {
         try
         {
@@ -119,17 +119,17 @@ internal class c_fu : c_cm
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fu(string requestType, int exitStatus) : base(SshMessageType.br)
+    public c_fu(string requestType, int exitStatus) : base(SshMessageType.ChannelRequest)
     {
         this.requestType = requestType;
         this.exitStatus = exitStatus;
     }
 
-    public c_fu(string requestType, string command) : base(SshMessageType.br)
+    public c_fu(string requestType, string command) : base(SshMessageType.ChannelRequest)
     {
         this.requestType = requestType;
         this.text = command;

@@ -157,7 +157,7 @@ internal partial class c_hp : c_cf, c_eo
                 {
                     this.c_fce173ff(new c_fu("exit-status", exitStatus.Value));
                 }
-                this.c_fcf073ff(SshMessageType.bq);
+                this.c_fcf073ff(SshMessageType.ChannelClose);
             }
         }
     }
@@ -166,12 +166,12 @@ internal partial class c_hp : c_cf, c_eo
     {
         if ((this.a & c_bv.b) == c_bv.b)
         {
-            throw new c_ck(true, DisconnectReason.k, "Received packet in an unsuitable channel state.");
+            throw new c_ck(true, DisconnectReason.ByApplication, "Received packet in an unsuitable channel state.");
         }
         
         switch (packetType)
         {
-            case SshMessageType.bm:
+            case SshMessageType.ChannelWindowAdjust:
                 {
                     uint bytesToAdd = reader.c_69beebce();
                     this.ti += bytesToAdd;
@@ -179,17 +179,17 @@ internal partial class c_hp : c_cf, c_eo
                     // detected instead of wrapping.
                     if (this.ti > 4294967295L)
                     {
-                        throw new c_ck(true, DisconnectReason.b, "Remote window size overflow.");
+                        throw new c_ck(true, DisconnectReason.ProtocolError, "Remote window size overflow.");
                     }
                 }
                 return;
 
-            case SshMessageType.bn:
-            case SshMessageType.bo:
+            case SshMessageType.ChannelData:
+            case SshMessageType.ChannelExtendedData:
                 {
                     // Extended data carries a type code before the length, and this code skips the
                     // type code.
-                    if (packetType == SshMessageType.bo)
+                    if (packetType == SshMessageType.ChannelExtendedData)
                     {
                         reader.c_fe98c5a6();
                     }
@@ -205,13 +205,13 @@ internal partial class c_hp : c_cf, c_eo
                         // EOF.
                         if ((this.a & (c_bv.a | c_bv.e)) != c_bv.a)
                         {
-                            throw new c_ck(true, DisconnectReason.b, "Received data in an unsuitable channel state.");
+                            throw new c_ck(true, DisconnectReason.ProtocolError, "Received data in an unsuitable channel state.");
                         }
                         // The peer must not send more than the window we advertised. Each accepted
                         // payload shrinks the local window.
                         if (length > this.tg)
                         {
-                            throw new c_ck(true, DisconnectReason.b, "Received too much data, exceeding the local window size.");
+                            throw new c_ck(true, DisconnectReason.ProtocolError, "Received too much data, exceeding the local window size.");
                         }
                         this.tg -= length;
                         this.b += length;
@@ -221,12 +221,12 @@ internal partial class c_hp : c_cf, c_eo
                 }
                 return;
 
-            case SshMessageType.bp:
+            case SshMessageType.ChannelEof:
                 lock (this.te)
                 {
                     if ((this.a & c_bv.e) == c_bv.e)
                     {
-                        throw new c_ck(true, DisconnectReason.b, "Received EOF in an unsuitable channel state.");
+                        throw new c_ck(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
                     c_bv a = this.a;
                     c_bv iflag = c_bv.e;
@@ -242,12 +242,12 @@ internal partial class c_hp : c_cf, c_eo
                 this.sz.c_8db45fd9();
                 return;
 
-            case SshMessageType.bq:
+            case SshMessageType.ChannelClose:
                 lock (this.te)
                 {
                     if ((this.a & c_bv.f) == c_bv.f)
                     {
-                        throw new c_ck(true, DisconnectReason.b, "Received EOF in an unsuitable channel state.");
+                        throw new c_ck(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
                     c_bv a = this.a;
                     c_bv iflag = c_bv.f;
@@ -260,7 +260,7 @@ internal partial class c_hp : c_cf, c_eo
                 this.sz.c_8db45fd8();
                 return;
 
-            case SshMessageType.br:
+            case SshMessageType.ChannelRequest:
                 {
                     c_fu request = new c_fu(reader);
                     string requestType = request.SeldaniaString;
@@ -297,7 +297,7 @@ internal partial class c_hp : c_cf, c_eo
                             this.sx = request.SeldaniaInt321;
                             if (request.SeldaniaBoolean)
                             {
-                                this.c_fcf073ff(SshMessageType.bs);
+                                this.c_fcf073ff(SshMessageType.ChannelSuccess);
                             }
                             return;
                         }
@@ -312,7 +312,7 @@ internal partial class c_hp : c_cf, c_eo
                         }
                         if (request.SeldaniaBoolean)
                         {
-                            this.c_fcf073ff(SshMessageType.bs);
+                            this.c_fcf073ff(SshMessageType.ChannelSuccess);
                         }
                         return;
                     }
@@ -320,13 +320,13 @@ internal partial class c_hp : c_cf, c_eo
                     // reply.
                     if (request.SeldaniaBoolean)
                     {
-                        this.c_fcf073ff(SshMessageType.bt);
+                        this.c_fcf073ff(SshMessageType.ChannelFailure);
                     }
                     return;
                 }
 
-            case SshMessageType.bs:
-            case SshMessageType.bt:
+            case SshMessageType.ChannelSuccess:
+            case SshMessageType.ChannelFailure:
                 {
                     // Each reply must match a request we sent, in order. A reply with no matching
                     // request leaves pending as a, which is rejected.
@@ -340,9 +340,9 @@ internal partial class c_hp : c_cf, c_eo
                     }
                     if (pending != c_a.b)
                     {
-                        throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
+                        throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     }
-                    if (packetType == SshMessageType.bs)
+                    if (packetType == SshMessageType.ChannelSuccess)
                     {
                         lock (this.te)
                         {
@@ -361,7 +361,7 @@ internal partial class c_hp : c_cf, c_eo
                 }
 
             default:
-                throw new c_ck(true, DisconnectReason.b, "Unknown packet received.");
+                throw new c_ck(true, DisconnectReason.ProtocolError, "Unknown packet received.");
         }
     }
 
@@ -398,7 +398,7 @@ internal partial class c_hp : c_cf, c_eo
                 c_bv a = this.a;
                 c_bv iflag = c_bv.c;
                 this.a = a | iflag;
-                this.c_fcf073ff(SshMessageType.bp);
+                this.c_fcf073ff(SshMessageType.ChannelEof);
             }
         }
     }
@@ -409,11 +409,11 @@ internal partial class c_hp : c_cf, c_eo
         {
             if (this.a != 0)
             {
-                throw new c_ck(true, DisconnectReason.k, "Subsystem cannot be requested in the current state.");
+                throw new c_ck(true, DisconnectReason.ByApplication, "Subsystem cannot be requested in the current state.");
             }
             if (this.sz != null)
             {
-                throw new c_ck(true, DisconnectReason.k, "Subsystem was already requested.");
+                throw new c_ck(true, DisconnectReason.ByApplication, "Subsystem was already requested.");
             }
             this.sz = subsystem;
         }

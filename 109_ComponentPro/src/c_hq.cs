@@ -26,7 +26,7 @@ internal class c_hq : c_er
         // A refusal at this point fails the open at once. Otherwise OnTunnelStarted replies later.
         if (!this.c_e5f89991(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<c_ch>(state.OnTunnelStarted)))
         {
-            this.SendOpenFailure(state.request, ChannelOpenFailureReason.a, "Unable to start tunnel.");
+            this.SendOpenFailure(state.request, ChannelOpenFailureReason.AdministrativelyProhibited, "Unable to start tunnel.");
         }
     }
 
@@ -42,7 +42,7 @@ internal class c_hq : c_er
     {
         switch (packetType)
         {
-            case SshMessageType.bg:
+            case SshMessageType.GlobalRequest:
                 {
                     c_fl request = new c_fl(reader);
                     // A global request is answered only when a reply is wanted, and the answer is
@@ -54,13 +54,13 @@ internal class c_hq : c_er
                     }
                     return;
                 }
-            case SshMessageType.bh:
-            case SshMessageType.bi:
-            case SshMessageType.bk:
-            case SshMessageType.bl:
-                throw new c_ck(true, DisconnectReason.b, "Unexpected packet received.");
+            case SshMessageType.RequestSuccess:
+            case SshMessageType.RequestFailure:
+            case SshMessageType.ChannelOpenConfirmation:
+            case SshMessageType.ChannelOpenFailure:
+                throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
-            case SshMessageType.bj:
+            case SshMessageType.ChannelOpen:
                 {
                     c_ey openRequest = new c_ey(reader);
                     string channelType = openRequest.Name;
@@ -74,17 +74,17 @@ internal class c_hq : c_er
                         this.OpenDirectTcpIp(openRequest);
                         return;
                     }
-                    this.SendOpenFailure(openRequest, ChannelOpenFailureReason.c, "Unsupported channel type.");
+                    this.SendOpenFailure(openRequest, ChannelOpenFailureReason.UnknownChannelType, "Unsupported channel type.");
                     return;
                 }
-            case SshMessageType.bm:
-            case SshMessageType.bn:
-            case SshMessageType.bo:
-            case SshMessageType.bp:
-            case SshMessageType.bq:
-            case SshMessageType.br:
-            case SshMessageType.bs:
-            case SshMessageType.bt:
+            case SshMessageType.ChannelWindowAdjust:
+            case SshMessageType.ChannelData:
+            case SshMessageType.ChannelExtendedData:
+            case SshMessageType.ChannelEof:
+            case SshMessageType.ChannelClose:
+            case SshMessageType.ChannelRequest:
+            case SshMessageType.ChannelSuccess:
+            case SshMessageType.ChannelFailure:
                 {
                     int channelNumber;
                     try
@@ -95,20 +95,20 @@ internal class c_hq : c_er
                     }
                     catch (Exception exception)
                     {
-                        throw new c_ck(false, DisconnectReason.b, "Error while parsing packet.", exception);
+                        throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
                     }
                     c_hp channel = this.c_ce5b48fb(channelNumber);
                     channel.c_3d04769e(packetType, reader);
                     // The channel is released only after the channel itself has processed the
                     // close.
-                    if (packetType == SshMessageType.bq)
+                    if (packetType == SshMessageType.ChannelClose)
                     {
                         this.c_b44b1892(channelNumber);
                     }
                     return;
                 }
             default:
-                throw new c_ck(true, DisconnectReason.b, "Unknown packet received.");
+                throw new c_ck(true, DisconnectReason.ProtocolError, "Unknown packet received.");
         }
     }
 
@@ -149,7 +149,7 @@ internal class c_hq : c_er
         {
             if (subsystem == null)
             {
-                this.owner.SendOpenFailure(this.request, ChannelOpenFailureReason.b, "Unable to start tunnel.");
+                this.owner.SendOpenFailure(this.request, ChannelOpenFailureReason.ConnectFailed, "Unable to start tunnel.");
             }
             else
             {

@@ -4,11 +4,11 @@
 internal class c_ht : c_fc 
 {
     // Methods
-    public c_ht(SshDataBuffer reader) : base(reader, SshMessageType.m)
+    public c_ht(SshDataBuffer reader) : base(reader, SshMessageType.KexDhGexInit)
     {
     }
 
-    public c_ht(byte[] data) : base(data, SshMessageType.m)
+    public c_ht(byte[] data) : base(data, SshMessageType.KexDhGexInit)
     {
     }
 }

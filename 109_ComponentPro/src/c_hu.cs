@@ -4,11 +4,11 @@
 internal class c_hu : c_fc 
 {
     // Methods
-    public c_hu(SshDataBuffer reader) : base(reader, SshMessageType.i)
+    public c_hu(SshDataBuffer reader) : base(reader, SshMessageType.KexDhInit)
     {
     }
 
-    public c_hu(byte[] data) : base(data, SshMessageType.i)
+    public c_hu(byte[] data) : base(data, SshMessageType.KexDhInit)
     {
     }
 }

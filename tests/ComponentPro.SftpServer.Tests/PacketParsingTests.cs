@@ -74,8 +74,8 @@ namespace ComponentPro.SftpServer.Tests
             wire.c_edb18be4();
             wire.Count -= 3;
             c_ck error = Assert.Throws<c_ck>(() => new UserAuthRequestPacket(wire));
-            Assert.Equal(DisconnectReason.b, error.SeldaniaSshServerKeyExchangeExceptionStatus);
-            Assert.Equal(2, (int)DisconnectReason.b);
+            Assert.Equal(DisconnectReason.ProtocolError, error.SeldaniaSshServerKeyExchangeExceptionStatus);
+            Assert.Equal(2, (int)DisconnectReason.ProtocolError);
         }
 
         [Fact]
@@ -124,8 +124,8 @@ namespace ComponentPro.SftpServer.Tests
 
         private static c_bf Attributes(int version)
         {
-            SftpAttributeFlags flags = SftpAttributeFlags.a | SftpAttributeFlags.b | SftpAttributeFlags.c | SftpAttributeFlags.d | SftpAttributeFlags.f | SftpAttributeFlags.g | SftpAttributeFlags.h | SftpAttributeFlags.j;
-            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, SftpFileType.a, Written, Written, Written);
+            SftpAttributeFlags flags = SftpAttributeFlags.Size | SftpAttributeFlags.UidGid | SftpAttributeFlags.Permissions | SftpAttributeFlags.AccessTime | SftpAttributeFlags.CreateTime | SftpAttributeFlags.ModifyTime | SftpAttributeFlags.Acl | SftpAttributeFlags.SubsecondTimes;
+            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, SftpFileType.Regular, Written, Written, Written);
         }
 
         [Fact]
@@ -140,7 +140,7 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal(0x81a4u, read.get_CproUInt32());
             Assert.Equal(Written.AddTicks(-2500000), read.get_CproDateTimeCproInt64Int32DateTime1());
             // The ACL bit is never written.
-            Assert.Equal((SftpAttributeFlags)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & SftpAttributeFlags.h);
+            Assert.Equal((SftpAttributeFlags)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & SftpAttributeFlags.Acl);
         }
 
         [Fact]
@@ -151,7 +151,7 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal("a.txt", wire.c_c451aec8());
             c_bf read = new c_bf(wire, 6);
             Assert.Equal(wire.Count, wire.Index);
-            Assert.Equal(SftpFileType.a, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
+            Assert.Equal(SftpFileType.Regular, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
             Assert.Equal(Written, read.get_CproDateTime());
             Assert.Equal(Written, read.get_CproDateTimeCproInt64Int32DateTime());
         }

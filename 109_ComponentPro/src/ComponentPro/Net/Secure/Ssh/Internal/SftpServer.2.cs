@@ -95,11 +95,11 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		private static FileSystemInfo ToFileInfo(c_bf header) {
 			FileSystemInfo info = new FileSystemInfo();
 			SftpAttributeFlags flags = header.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int();
-			if ((flags & SftpAttributeFlags.a) != 0) {
+			if ((flags & SftpAttributeFlags.Size) != 0) {
 				info.Flags |= FileSystemInfoFlags.Size;
 				info.Length = header.get_CproInt64();
 			}
-			if ((flags & SftpAttributeFlags.d) != 0) {
+			if ((flags & SftpAttributeFlags.AccessTime) != 0) {
 				info.Flags |= FileSystemInfoFlags.Times;
 				info.LastAccessTime = header.get_CproDateTimeCproInt64Int32DateTime();
 				info.LastWriteTime = header.get_CproDateTimeCproInt64Int32DateTime1();

@@ -369,12 +369,12 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		}
 
 		private c_bf ToFileHeader(FileSystemInfo fileInfo) {
-			SftpAttributeFlags flags = SftpAttributeFlags.a | SftpAttributeFlags.c;
+			SftpAttributeFlags flags = SftpAttributeFlags.Size | SftpAttributeFlags.Permissions;
 			// Clients below version 4 only get access time, matching the older attribute layout.
 			if (clientVersion < 4) {
-				flags |= SftpAttributeFlags.d;
+				flags |= SftpAttributeFlags.AccessTime;
 			} else {
-				flags |= SftpAttributeFlags.d | SftpAttributeFlags.f | SftpAttributeFlags.g;
+				flags |= SftpAttributeFlags.AccessTime | SftpAttributeFlags.CreateTime | SftpAttributeFlags.ModifyTime;
 			}
 			// 0x100 and 0x80 are owner read and write; write is left off for read-only items.
 			// 0x8000 marks a regular file and 0x4000 a directory, which also gets owner execute
@@ -387,19 +387,19 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			switch (fileInfo.ItemType) {
 			case FileSystemItemType.File:
 				permissions |= 0x8000;
-				fileType = SftpFileType.a;
+				fileType = SftpFileType.Regular;
 				break;
 			case FileSystemItemType.Directory:
 				permissions |= 0x4040;
-				fileType = SftpFileType.b;
+				fileType = SftpFileType.Directory;
 				break;
 			case FileSystemItemType.Symlink:
 				permissions = 0x6000;
-				fileType = SftpFileType.d;
+				fileType = SftpFileType.Special;
 				break;
 			default:
 				permissions = 0;
-				fileType = SftpFileType.e;
+				fileType = SftpFileType.Unknown;
 				break;
 			}
 			DateTime lastAccessTime = fileInfo.LastAccessTime;
