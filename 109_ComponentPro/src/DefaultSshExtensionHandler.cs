@@ -9,7 +9,7 @@ using ComponentPro.Net.Servers;
 /// Default SSH service handler: only the "ssh-connection" service is accepted, and user lookup is
 /// passed on to the server core.
 /// </summary>
-sealed class DefaultSshExtensionHandler : c_bz
+sealed class DefaultSshExtensionHandler : IAuthenticator
 {
     private readonly SshServerCore m_Server;
     private readonly ServerSession m_Session;
@@ -29,13 +29,13 @@ sealed class DefaultSshExtensionHandler : c_bz
         return serviceName == "ssh-connection";
     }
 
-    bool c_bz.c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName)
+    bool IAuthenticator.c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName)
     {
         // Always false, so this check never grants access on its own.
         return false;
     }
 
-    bool c_bz.c_67fb114b(string serviceName, string userName)
+    bool IAuthenticator.c_67fb114b(string serviceName, string userName)
     {
         return IsConnectionProtocol(serviceName);
     }
@@ -43,7 +43,7 @@ sealed class DefaultSshExtensionHandler : c_bz
     /// <summary>
     /// Always null, so this route never produces a user handler.
     /// </summary>
-    c_cb c_bz.c_f53f9c4d(string serviceName, string userName, EndPoint endPoint)
+    IUserSession IAuthenticator.c_f53f9c4d(string serviceName, string userName, EndPoint endPoint)
     {
         return null;
     }
@@ -51,12 +51,12 @@ sealed class DefaultSshExtensionHandler : c_bz
     /// <summary>
     /// Always null, so there is never a result object for this route.
     /// </summary>
-    c_cd c_bz.c_c0db6906(string serviceName, string userName, EndPoint endPoint)
+    IKeyboardInteractiveHandler IAuthenticator.c_c0db6906(string serviceName, string userName, EndPoint endPoint)
     {
         return null;
     }
 
-    c_cb c_bz.c_f602893b(string serviceName, string userName, EndPoint endPoint,
+    IUserSession IAuthenticator.c_f602893b(string serviceName, string userName, EndPoint endPoint,
         SecureShellPublicKey publicKey)
     {
         // Other services get null, the same result as a failed sign-in.
@@ -65,10 +65,10 @@ sealed class DefaultSshExtensionHandler : c_bz
         // The public key is passed and the password is null; a null user means the key was not
         // accepted.
         var user = m_Server.c_314659fa(m_Session, userName, null, publicKey);
-        return user == null ? null : (c_cb)new UserChannelHandler(m_CustomExtension, m_Session, user);
+        return user == null ? null : (IUserSession)new UserChannelHandler(m_CustomExtension, m_Session, user);
     }
 
-    bool c_bz.c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey)
+    bool IAuthenticator.c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey)
     {
         return IsConnectionProtocol(serviceName);
     }
@@ -76,15 +76,15 @@ sealed class DefaultSshExtensionHandler : c_bz
     /// <summary>
     /// Password sign-in; it mirrors the key path but passes the password and a null key.
     /// </summary>
-    c_cb c_bz.c_f080c371(string serviceName, string userName, EndPoint endPoint, string password)
+    IUserSession IAuthenticator.c_f080c371(string serviceName, string userName, EndPoint endPoint, string password)
     {
         if (!IsConnectionProtocol(serviceName))
             return null;
         var user = m_Server.c_314659fa(m_Session, userName, password, null);
-        return user == null ? null : (c_cb)new UserChannelHandler(m_CustomExtension, m_Session, user);
+        return user == null ? null : (IUserSession)new UserChannelHandler(m_CustomExtension, m_Session, user);
     }
 
-    string[] c_bz.c_7b4d9b64(string serviceName, string userName, EndPoint endPoint)
+    string[] IAuthenticator.c_7b4d9b64(string serviceName, string userName, EndPoint endPoint)
     {
         // Unknown services get an empty list instead of null.
         if (!IsConnectionProtocol(serviceName))
@@ -124,7 +124,7 @@ sealed class DefaultSshExtensionHandler : c_bz
         return methods.ToArray();
     }
 
-    internal sealed class UserChannelHandler : c_cb
+    internal sealed class UserChannelHandler : IUserSession
     {
         private readonly ServerModuleHost m_CustomExtension;
         private readonly ServerSession m_Session;
@@ -137,17 +137,17 @@ sealed class DefaultSshExtensionHandler : c_bz
             m_User = user;
         }
 
-        object c_cb.c_4e057005()
+        object IUserSession.c_4e057005()
         {
             return m_User;
         }
 
-        bool c_cb.c_e5f89991(string host, int port, Action<c_ch> callback)
+        bool IUserSession.c_e5f89991(string host, int port, Action<IChannelHandler> callback)
         {
             return m_CustomExtension.c_923279ab(m_User, m_Session, host, port, callback);
         }
 
-        c_ch c_cb.c_b0620b57(string name, string data, out string message)
+        IChannelHandler IUserSession.c_b0620b57(string name, string data, out string message)
         {
             // The data argument is not passed on; only the name reaches the host.
             return m_CustomExtension.c_41976a95(m_User, m_Session, name, out message);

@@ -567,7 +567,7 @@ internal abstract partial class ShellProcess : IShellProcess, IShellConsole
 	private readonly StringBuilder lineBuffer = new StringBuilder();
 	private readonly ManualResetEvent exitedEvent;
 	private readonly IShellManager shellManager;
-	private readonly c_cf session;
+	private readonly IChannel session;
 	private readonly IFileServer fileServer;
 	private int historyIndex = -1;
 	private readonly List<string> history = new List<string>();

@@ -27,7 +27,7 @@ internal interface IShellManager
     IServerOperationCore OperationCore { get; }
     string CurrentDirectory { get; set; }
     Dictionary<string, string> EnvironmentVariables { get; }
-    c_cf Session { get; }
+    IChannel Session { get; }
     IFileServer FileServer { get; }
     ShellConsoleProcessor ConsoleProcessor { get; }
     bool IsInteractive { get; }
@@ -89,7 +89,7 @@ internal interface IFileServer
     string GetMessage(ShellMessage message, string defaultText);
     string GetMessage(c_bk message, string defaultText);
     IServerOperationCore GetFileSystem();
-    void HandleException(c_cf session, Exception exception);
+    void HandleException(IChannel session, Exception exception);
     bool TryExecuteCommand(IShellManager session, IShellConsole output, string commandName, ShellCommandLine command, out int exitCode, out IShellProcess process);
 }
 
@@ -496,7 +496,7 @@ namespace ComponentPro.Net.Servers
             return fileSystem;
         }
 
-        public void HandleException(c_cf channel, Exception exception)
+        public void HandleException(IChannel channel, Exception exception)
         {
             if (server != null)
                 server.OnErrorOccurred(session, typeof(Core.ShellModule), exception);

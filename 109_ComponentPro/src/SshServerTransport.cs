@@ -6,19 +6,19 @@ using System.Text;
 using ComponentPro.Net;
 
 // The transport's small types that 109 names and no part defines, written from their callers in c_ep, c_hn, c_cj,
-// c_en, c_dp, c_eq, c_er, c_hq and c_hp (their readable twins are the interfaces of c_b.cs: IClientConnection = c_ce,
-// IChannelInfo = c_eo, IChannel = c_cf, IChannelHandler = c_ch, IServerConfiguration = c_by, IAlgorithmProvider = c_cg,
-// IAuthenticator = c_bz, IUserSession = c_cb, IKeyboardInteractiveHandler = c_cd, ICompressor = c_ca). The cipher, MAC
+// c_en, c_dp, c_eq, c_er, c_hq and c_hp (their readable twins are the interfaces of c_b.cs: IClientConnection = IClientConnection,
+// IChannelInfo = IChannelInfo, IChannel = IChannel, IChannelHandler = IChannelHandler, IServerConfiguration = IServerConfiguration, IAlgorithmProvider = IAlgorithmProvider,
+// IAuthenticator = IAuthenticator, IUserSession = IUserSession, IKeyboardInteractiveHandler = IKeyboardInteractiveHandler, ICompressor = ICompressor). The cipher, MAC
 // and key math is the Network unit's SSH client core (SshCtrCipher, SshDirection, SecureShellPrivateKey).
 
 /// <summary>Which side of the connection this is.</summary>
-internal enum c_bw
+internal enum ConnectionSide
 {
     a /* client */, b /* server */
 }
 
 /// <summary>The connection's state: a closed, b connected, f disconnect received.</summary>
-internal enum c_bx
+internal enum SessionStatus
 {
     a, b, c, d, e, f
 }
@@ -31,11 +31,11 @@ internal enum c_bv
 }
 
 /// <summary>Event data carrying one value.</summary>
-internal class c_y<T> : EventArgs
+internal class ValueEventArgs<T> : EventArgs
 {
     private readonly T value;
 
-    public c_y(T value)
+    public ValueEventArgs(T value)
     {
         this.value = value;
     }
@@ -44,23 +44,23 @@ internal class c_y<T> : EventArgs
 }
 
 /// <summary>A client connection as the server sees it (IClientConnection).</summary>
-internal interface c_ce : IDisposable
+internal interface IClientConnection : IDisposable
 {
     void c_8db45fd7();
     int Index { get; }
     string SeldaniaString { get; }
     DateTime SeldaniaDateTime { get; }
-    c_bx SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get; }
+    SessionStatus SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get; }
     object SeldaniaObject { get; }
-    c_eo[] c_894cd6ee();
-    c_bx CproCproEnumctorSocketTypeInt32Int32 { get; }
+    IChannelInfo[] c_894cd6ee();
+    SessionStatus CproCproEnumctorSocketTypeInt32Int32 { get; }
     DateTime CproDateTime { get; }
     object CproObject { get; }
     EndPoint EndPoint { get; }
 }
 
 /// <summary>A channel as the handlers use it (IChannel).</summary>
-internal interface c_cf
+internal interface IChannel
 {
     string ClientName { get; }
     bool SeldaniaBoolean { get; }
@@ -73,18 +73,18 @@ internal interface c_cf
 }
 
 /// <summary>A channel with its statistics (IChannelInfo).</summary>
-internal interface c_eo : c_cf
+internal interface IChannelInfo : IChannel
 {
     DateTime SeldaniaDateTime { get; }
     long SeldaniaInt64 { get; }
     long SeldaniaInt641 { get; }
     string SeldaniaString { get; }
-    c_ch Manager { get; }
-    void c_cc4ade4c(c_ch subsystem, string command);
+    IChannelHandler Manager { get; }
+    void c_cc4ade4c(IChannelHandler subsystem, string command);
 }
 
 /// <summary>What runs on a channel: shell, exec, subsystem or tunnel (IChannelHandler).</summary>
-internal interface c_ch
+internal interface IChannelHandler
 {
     int SeldaniaInt32 { get; }
     string Name { get; }
@@ -92,49 +92,49 @@ internal interface c_ch
     void c_8db45fd7();
     void c_8db45fd8();
     void c_8db45fd9();
-    void c_97690b88(c_cf channel, string command);
+    void c_97690b88(IChannel channel, string command);
     void c_31c59141(byte[] buffer, int offset, int count);
 }
 
 /// <summary>A logged-in user's session (IUserSession).</summary>
-internal interface c_cb
+internal interface IUserSession
 {
     object c_4e057005();
-    bool c_e5f89991(string host, int port, Action<c_ch> callback);
-    c_ch c_b0620b57(string name, string data, out string message);
+    bool c_e5f89991(string host, int port, Action<IChannelHandler> callback);
+    IChannelHandler c_b0620b57(string name, string data, out string message);
 }
 
 /// <summary>A keyboard-interactive exchange (IKeyboardInteractiveHandler).</summary>
-internal interface c_cd
+internal interface IKeyboardInteractiveHandler
 {
-    c_cb c_cd7bf0b7();
+    IUserSession c_cd7bf0b7();
     void c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes);
     bool c_3159bcff(string[] responses);
     void c_8db45fd6();
 }
 
 /// <summary>Decides who may log in and how (IAuthenticator).</summary>
-internal interface c_bz
+internal interface IAuthenticator
 {
     bool c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName);
     bool c_67fb114b(string serviceName, string userName);
-    c_cb c_f53f9c4d(string serviceName, string userName, EndPoint endPoint);
-    c_cd c_c0db6906(string serviceName, string userName, EndPoint endPoint);
-    c_cb c_f602893b(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
+    IUserSession c_f53f9c4d(string serviceName, string userName, EndPoint endPoint);
+    IKeyboardInteractiveHandler c_c0db6906(string serviceName, string userName, EndPoint endPoint);
+    IUserSession c_f602893b(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
     bool c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
-    c_cb c_f080c371(string serviceName, string userName, EndPoint endPoint, string password);
+    IUserSession c_f080c371(string serviceName, string userName, EndPoint endPoint, string password);
     string[] c_7b4d9b64(string serviceName, string userName, EndPoint endPoint);
 }
 
 /// <summary>The server's configuration for one connection (IServerConfiguration).</summary>
-internal interface c_by
+internal interface IServerConfiguration
 {
-    c_bz c_3bce2c74(c_hn connection);
-    c_cg c_3abd82e1();
+    IAuthenticator c_3bce2c74(c_hn connection);
+    IAlgorithmProvider c_3abd82e1();
 }
 
 /// <summary>The algorithms and host keys the server offers (IAlgorithmProvider).</summary>
-internal interface c_cg
+internal interface IAlgorithmProvider
 {
     int[] c_51f2aa72();
     string[] c_e51aaf36();
@@ -142,12 +142,12 @@ internal interface c_cg
     string[] c_f3111a35();
     string[] c_f3111a36();
     string[] c_f3111a3b();
-    c_t c_93c756d2(string hostKeyAlgorithm);
+    HostKey c_93c756d2(string hostKeyAlgorithm);
     bool c_5fafbec2(int keySize, out DiffieHellmanParameters parameters);
 }
 
 /// <summary>A compressor for packet payloads (ICompressor).</summary>
-internal interface c_ca
+internal interface ICompressor
 {
     SshDataBuffer c_42a86d73(SshDataBuffer source);
 }
@@ -160,40 +160,40 @@ internal struct DiffieHellmanParameters
 }
 
 /// <summary>The session's crypto context; the transport creates it before any key exists.</summary>
-internal class c_fw
+internal class CryptoContext
 {
     private readonly object state;
 
-    public c_fw(object state)
+    public CryptoContext(object state)
     {
         this.state = state;
     }
 }
 
 /// <summary>A running service: "ssh-connection" (c_hq).</summary>
-internal abstract class c_bt
+internal abstract class SshService
 {
-    public abstract c_eo[] c_894cd6ee();
+    public abstract IChannelInfo[] c_894cd6ee();
     public abstract string CproString { get; }
     protected internal abstract void c_f04f311c(c_ep owner);
     protected internal abstract void c_d8a04641(SshMessageType packetType, SshDataBuffer reader);
 }
 
 /// <summary>The running user authentication (c_eq).</summary>
-internal abstract class c_bu
+internal abstract class AuthSubsystemBase
 {
     public abstract bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet);
-    public abstract c_bt c_91993f62();
+    public abstract SshService c_91993f62();
     public abstract string CproString { get; }
 }
 
 /// <summary>A host key: its public blob and its signature of the exchange hash, for one host key algorithm.</summary>
-internal class c_t
+internal class HostKey
 {
     private readonly SecureShellPrivateKey key;
     private readonly string algorithm;
 
-    public c_t(SecureShellPrivateKey key, string algorithm)
+    public HostKey(SecureShellPrivateKey key, string algorithm)
     {
         this.key = key;
         this.algorithm = algorithm;
@@ -230,11 +230,11 @@ internal sealed class SshExchangeHash
 }
 
 /// <summary>The socket of one connection.</summary>
-internal class c_eb
+internal class ConnectionSocket
 {
     private readonly Socket socket;
 
-    public c_eb(Socket socket)
+    public ConnectionSocket(Socket socket)
     {
         this.socket = socket;
     }
@@ -301,17 +301,17 @@ internal class c_eb
 /// <summary>
 /// The inbound packet cipher and MAC: none until the first NEWKEYS, then aes-ctr with an hmac-sha2 or hmac-sha1.
 /// </summary>
-internal class c_ej : c_go
+internal class IncomingPacketCipher : PacketCipherBase
 {
     private readonly SshCtrCipher cipher;
     private readonly HMAC mac;
     private readonly int blockSize = 8;
 
-    public c_ej()
+    public IncomingPacketCipher()
     {
     }
 
-    public c_ej(string cipherName, byte[] key, byte[] iv, string macName, byte[] macKey)
+    public IncomingPacketCipher(string cipherName, byte[] key, byte[] iv, string macName, byte[] macKey)
     {
         cipher = new SshCtrCipher(SshDirection.Truncate(key, SshDirection.CipherKeySize(cipherName)), SshDirection.Truncate(iv, 16));
         mac = SshDirection.CreateMac(macName, macKey);
@@ -341,19 +341,19 @@ internal class c_ej : c_go
     }
 }
 
-/// <summary>A packet cipher (c_ej, c_ek).</summary>
-internal abstract class c_go
+/// <summary>A packet cipher (IncomingPacketCipher, OutgoingPacketCipher).</summary>
+internal abstract class PacketCipherBase
 {
 }
 
-/// <summary>The outbound packet cipher and MAC (the same transforms as c_ej).</summary>
-internal class c_ek : c_ej
+/// <summary>The outbound packet cipher and MAC (the same transforms as IncomingPacketCipher).</summary>
+internal class OutgoingPacketCipher : IncomingPacketCipher
 {
-    public c_ek()
+    public OutgoingPacketCipher()
     {
     }
 
-    public c_ek(string cipherName, byte[] key, byte[] iv, string macName, byte[] macKey)
+    public OutgoingPacketCipher(string cipherName, byte[] key, byte[] iv, string macName, byte[] macKey)
         : base(cipherName, key, iv, macName, macKey)
     {
     }
@@ -491,11 +491,11 @@ internal class c_fo : InfoResponsePacket
 /// <summary>
 /// Makes a value the thread's current one (the session handlers run under) until disposed (ServerSession.Attach).
 /// </summary>
-internal sealed class c_d<T> : System.IDisposable where T : class
+internal sealed class ThreadLocalSwitcher<T> : System.IDisposable where T : class
 {
     private readonly System.Threading.ThreadLocal<T> slot;
 
-    public c_d(T value, System.Threading.ThreadLocal<T> slot)
+    public ThreadLocalSwitcher(T value, System.Threading.ThreadLocal<T> slot)
     {
         this.slot = slot;
         slot.Value = value;

@@ -29,8 +29,8 @@ internal partial class c_cj
     clientKexInitPayload = clientKexInit.Payload;
     serverKexInitPayload = serverKexInit.Payload;
     keyExchange.c_SetHashInputs(clientVersion, serverVersion, clientKexInitPayload, serverKexInitPayload, new SshExchangeHash(keyExchangeAlgorithm));
-    serverToClientCipher = new c_ek();
-    clientToServerCipher = new c_ej();
+    serverToClientCipher = new OutgoingPacketCipher();
+    clientToServerCipher = new IncomingPacketCipher();
     hashName = keyExchangeAlgorithm;
     this.clientCipher = clientCipher;
     this.serverCipher = serverCipher;
@@ -56,8 +56,8 @@ internal partial class c_cj
       sessionId = session.get_CproByte__() ?? exchangeHash;
     }
     state = 2;
-    c_ej inbound = new c_ej(clientCipher, c_Key('C'), c_Key('A'), macAlgorithm, c_Key('E'));
-    c_ek outbound = new c_ek(serverCipher, c_Key('D'), c_Key('B'), serverToClientMac, c_Key('F'));
+    IncomingPacketCipher inbound = new IncomingPacketCipher(clientCipher, c_Key('C'), c_Key('A'), macAlgorithm, c_Key('E'));
+    OutgoingPacketCipher outbound = new OutgoingPacketCipher(serverCipher, c_Key('D'), c_Key('B'), serverToClientMac, c_Key('F'));
     clientToServerCipher = inbound;
     serverToClientCipher = outbound;
     session.c_SetCiphers(inbound, outbound, sessionId);

@@ -3,7 +3,7 @@ using ComponentPro.Security.Cryptography;
 
 internal partial class c_cj
 {
-  private c_go clientToServerCipher;
+  private PacketCipherBase clientToServerCipher;
   private string hostKeyAlgorithm;
   private byte[] exchangeHash;
   private byte[] clientKexInitPayload;
@@ -12,7 +12,7 @@ internal partial class c_cj
   private c_ci keyExchange;
   private string keyExchangeAlgorithm;
   private string clientToServerCompression;
-  private c_go serverToClientCipher;
+  private PacketCipherBase serverToClientCipher;
   private string serverToClientCompression;
   private bool firstPacketFollows;
   private byte[] sessionId;
@@ -21,11 +21,11 @@ internal partial class c_cj
   private ICryptoTransform decryptor;
   private int ivLength;
   private string macAlgorithm;
-  private readonly c_cg algorithmProvider;
-  private readonly c_bw kind;
+  private readonly IAlgorithmProvider algorithmProvider;
+  private readonly ConnectionSide kind;
   private readonly c_ep session;
 
-  public c_cj(c_cg provider, c_ep owner, c_bw sessionKind)
+  public c_cj(IAlgorithmProvider provider, c_ep owner, ConnectionSide sessionKind)
   : base()
   {
     algorithmProvider = provider;

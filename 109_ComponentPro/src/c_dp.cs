@@ -1,13 +1,13 @@
 partial class c_dp : c_ci
 {
-    private readonly c_cg a;
+    private readonly IAlgorithmProvider a;
     private readonly int eu;
     protected readonly c_hn ev;
-    protected readonly c_t ew;
+    protected readonly HostKey ew;
     private byte[] ex;
     private byte[] b;
     private readonly string ey;
-    public c_dp(c_hn session, c_cg group, c_t hostKey, string name, int size)
+    public c_dp(c_hn session, IAlgorithmProvider group, HostKey hostKey, string name, int size)
     {
         ev = session;
         a = group;

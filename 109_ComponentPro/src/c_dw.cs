@@ -11,7 +11,7 @@ using ComponentPro.Net.Servers.Core;
 /// algorithms of its SecureShellConfig and the server's host keys, and authenticates through
 /// DefaultSshExtensionHandler. Channels ask it for a module's subsystem by name.
 /// </summary>
-internal class c_dw : ServerModuleHost, c_by, c_cg
+internal class c_dw : ServerModuleHost, IServerConfiguration, IAlgorithmProvider
 {
     private readonly SshServerCore server;
     private readonly Dictionary<c_hn, ServerSession> sessions = new Dictionary<c_hn, ServerSession>();
@@ -148,7 +148,7 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
     private class ForwardedSocket : SshSubsystem
     {
         private readonly Socket socket;
-        private c_cf channel;
+        private IChannel channel;
 
         public ForwardedSocket(Socket socket)
         {
@@ -163,7 +163,7 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
         {
         }
 
-        public void c_97690b88(c_cf channel, string command)
+        public void c_97690b88(IChannel channel, string command)
         {
             this.channel = channel;
         }
@@ -225,7 +225,7 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
         }
     }
 
-    c_bz c_by.c_3bce2c74(c_hn connection)
+    IAuthenticator IServerConfiguration.c_3bce2c74(c_hn connection)
     {
         ServerSession session;
         lock (sessions)
@@ -233,29 +233,29 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
         return new DefaultSshExtensionHandler(server, this, session);
     }
 
-    c_cg c_by.c_3abd82e1()
+    IAlgorithmProvider IServerConfiguration.c_3abd82e1()
     {
         return this;
     }
 
     /// <summary>The group sizes of 2048 bits and more that the cache has a group for.</summary>
-    int[] c_cg.c_51f2aa72()
+    int[] IAlgorithmProvider.c_51f2aa72()
     {
         DiffieHellmanParameters parameters;
         return Array.FindAll(parametersCache.GetSupportedKeySizes(2048), size => parametersCache.TryGetDiffieHellmanParameters(size, out parameters));
     }
 
     /// <summary>The configured key exchanges, and the group exchange when the cache has a group.</summary>
-    string[] c_cg.c_e51aaf36()
+    string[] IAlgorithmProvider.c_e51aaf36()
     {
         List<string> names = new List<string>(secureShellConfig.KeyExchangeAlgorithms);
-        if (((c_cg)this).c_51f2aa72().Length > 0)
+        if (((IAlgorithmProvider)this).c_51f2aa72().Length > 0)
             names.Add("diffie-hellman-group-exchange-sha256");
         return names.ToArray();
     }
 
     /// <summary>The host key algorithms of the server's keys (an RSA key signs with rsa-sha2-256).</summary>
-    string[] c_cg.c_f3111a38()
+    string[] IAlgorithmProvider.c_f3111a38()
     {
         List<string> names = new List<string>();
         foreach (SecureShellPrivateKey key in server.HostKeyStorage)
@@ -264,30 +264,30 @@ internal class c_dw : ServerModuleHost, c_by, c_cg
     }
 
     /// <summary>The configured ciphers that the packet cipher runs (aes-ctr).</summary>
-    string[] c_cg.c_f3111a35()
+    string[] IAlgorithmProvider.c_f3111a35()
     {
         return Array.FindAll(secureShellConfig.EncryptionAlgorithms, name => name.EndsWith("-ctr", StringComparison.Ordinal));
     }
 
-    string[] c_cg.c_f3111a36()
+    string[] IAlgorithmProvider.c_f3111a36()
     {
         return secureShellConfig.MacAlgorithms;
     }
 
-    string[] c_cg.c_f3111a3b()
+    string[] IAlgorithmProvider.c_f3111a3b()
     {
         return new[] { "none" };
     }
 
-    c_t c_cg.c_93c756d2(string hostKeyAlgorithm)
+    HostKey IAlgorithmProvider.c_93c756d2(string hostKeyAlgorithm)
     {
         foreach (SecureShellPrivateKey key in server.HostKeyStorage)
             if (key.KeyAlgorithm == hostKeyAlgorithm || (key.KeyAlgorithm == "ssh-rsa" && hostKeyAlgorithm == "rsa-sha2-256"))
-                return new c_t(key, hostKeyAlgorithm);
+                return new HostKey(key, hostKeyAlgorithm);
         return null;
     }
 
-    bool c_cg.c_5fafbec2(int keySize, out DiffieHellmanParameters parameters)
+    bool IAlgorithmProvider.c_5fafbec2(int keySize, out DiffieHellmanParameters parameters)
     {
         return parametersCache.TryGetDiffieHellmanParameters(keySize, out parameters);
     }

@@ -7,7 +7,7 @@ using System.Threading;
 /// </summary>
 internal abstract partial class c_eg
 {
-    void c_ch.c_31c59141(byte[] buffer, int offset, int count)
+    void IChannelHandler.c_31c59141(byte[] buffer, int offset, int count)
     {
         lock (receiveLock)
         {

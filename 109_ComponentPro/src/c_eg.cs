@@ -7,7 +7,7 @@ using System.Threading;
 /// Channel that buffers incoming data in a 128 KB buffer and hands complete chunks to c_6de2bede
 /// one by one.
 /// </summary>
-internal abstract partial class c_eg : c_ch
+internal abstract partial class c_eg : IChannelHandler
 {
     private readonly SshDataBuffer receiveBuffer;
     private bool sending;
@@ -16,7 +16,7 @@ internal abstract partial class c_eg : c_ch
     private int bufferedLength;
     private readonly string name;
     private readonly byte[] lengthBuffer;
-    private c_cf session;
+    private IChannel session;
     private volatile bool closed;
     private volatile bool processing;
     private int receivedCount;
@@ -65,7 +65,7 @@ internal abstract partial class c_eg : c_ch
             }
         }
     }
-    protected virtual void c_c7ac52f6(c_cf session)
+    protected virtual void c_c7ac52f6(IChannel session)
     {
     }
     private void ProcessReceived(object state)
@@ -137,23 +137,23 @@ internal abstract partial class c_eg : c_ch
     protected virtual void c_41e9f7c6(Exception e)
     {
     }
-    void c_ch.c_cfbb6ac(string terminalType, int width, int height)
+    void IChannelHandler.c_cfbb6ac(string terminalType, int width, int height)
     {
     }
-    void c_ch.c_8db45fd7()
+    void IChannelHandler.c_8db45fd7()
     {
         c_c7ac52f6(session);
         started = true;
     }
-    void c_ch.c_8db45fd9()
+    void IChannelHandler.c_8db45fd9()
     {
         CloseAll();
     }
-    void c_ch.c_8db45fd8()
+    void IChannelHandler.c_8db45fd8()
     {
         CloseAll();
     }
-    void c_ch.c_97690b88(c_cf session, string encoding)
+    void IChannelHandler.c_97690b88(IChannel session, string encoding)
     {
         this.session = session;
     }
@@ -170,7 +170,7 @@ internal abstract partial class c_eg : c_ch
     {
         return started;
     }
-    int c_ch.SeldaniaInt32
+    int IChannelHandler.SeldaniaInt32
     {
         get
         {
@@ -179,7 +179,7 @@ internal abstract partial class c_eg : c_ch
             return ( 0x20000 - bufferedLength);
         }
     }
-    string c_ch.Name
+    string IChannelHandler.Name
     {
         get
         {

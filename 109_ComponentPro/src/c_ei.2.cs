@@ -10,7 +10,7 @@ using System.IO;
 /// </summary>
 internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
 {
-    void c_ch.c_97690b88(c_cf channel, string command)
+    void IChannelHandler.c_97690b88(IChannel channel, string command)
     {
         session = channel;
         inputPipe = new c_ds(0x20000);
@@ -25,7 +25,7 @@ internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
         shellProcess = new VirtualShell(this, command);
     }
 
-    void c_ch.c_31c59141(byte[] buffer, int offset, int count)
+    void IChannelHandler.c_31c59141(byte[] buffer, int offset, int count)
     {
         lock (inputWriter)
         {

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 #pragma warning disable 1591
-internal partial class c_ei : IShellManager, c_ch
+internal partial class c_ei : IShellManager, IChannelHandler
 {
-    private c_cf session;
+    private IChannel session;
     private string currentDirectory;
     private Thread errorThread;
     private int terminalWidth;
@@ -170,19 +170,19 @@ internal partial class c_ei : IShellManager, c_ch
         // In SCP mode (a user with a home folder) every command is taken; otherwise only exit.
         return ((ShellType.Scp == shellType) || "exit".Equals(command));
     }
-    void c_ch.c_cfbb6ac(string terminalType, int width, int height)
+    void IChannelHandler.c_cfbb6ac(string terminalType, int width, int height)
     {
         this.terminalType = terminalType;
         terminalWidth = width;
         terminalHeight = height;
         UpdateTerminal();
     }
-    void c_ch.c_8db45fd7()
+    void IChannelHandler.c_8db45fd7()
     {
         shellProcess.Closed += OnShellClosed;
         shellProcess.Start();
     }
-    void c_ch.c_8db45fd9()
+    void IChannelHandler.c_8db45fd9()
     {
         // Locks on the input stream so inputClosed and aborted are changed together with other
         // users of that lock.
@@ -192,7 +192,7 @@ internal partial class c_ei : IShellManager, c_ch
         }
         inputWriter.Close();
     }
-    void c_ch.c_8db45fd8()
+    void IChannelHandler.c_8db45fd8()
     {
         lock (inputWriter)
         {
@@ -242,7 +242,7 @@ internal partial class c_ei : IShellManager, c_ch
             return environment;
         }
     }
-    c_cf IShellManager.Session
+    IChannel IShellManager.Session
     {
         get
         {
@@ -256,7 +256,7 @@ internal partial class c_ei : IShellManager, c_ch
             return fileServer;
         }
     }
-    int c_ch.SeldaniaInt32
+    int IChannelHandler.SeldaniaInt32
     {
         get
         {
@@ -290,7 +290,7 @@ internal partial class c_ei : IShellManager, c_ch
             environment["PWD"] = value;
         }
     }
-    string c_ch.Name
+    string IChannelHandler.Name
     {
         get
         {

@@ -7,7 +7,7 @@ using BigInteger = Org.BouncyCastle.Math.BigInteger;
 /// </summary>
 internal partial class c_en
 {
-  public c_en(c_hn session, c_cg provider, c_t hostKey, int group)
+  public c_en(c_hn session, IAlgorithmProvider provider, HostKey hostKey, int group)
   : base()
   {
     isGroupExchange = false;

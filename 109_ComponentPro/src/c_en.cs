@@ -2,12 +2,12 @@ using ComponentPro.Security.Cryptography;
 
 internal partial class c_en : c_ci
 {
-  protected readonly c_t ox;
+  protected readonly HostKey ox;
   private int exchangeStep;
   private c_ff groupRequest;
   private byte[] sharedSecret;
   private byte[] exchangeHash;
-  private readonly c_cg algorithmProvider;
+  private readonly IAlgorithmProvider algorithmProvider;
   protected readonly c_hn pc;
   private readonly bool isGroupExchange;
   private DiffieHellmanParameters groupParameters;
@@ -16,7 +16,7 @@ internal partial class c_en : c_ci
   /// The constructor always sets group-exchange mode, so the first packet handled must be a group
   /// request.
   /// </summary>
-  public c_en(c_hn session, c_cg provider, c_t hostKey)
+  public c_en(c_hn session, IAlgorithmProvider provider, HostKey hostKey)
   : base()
   {
     isGroupExchange = true;

@@ -10,7 +10,7 @@ using System.Text;
 internal abstract partial class c_ep
 {
     private const string ServerVersion = "SSH-2.0-ComponentPro.SftpServer";
-    private c_ej pendingInboundCipher;
+    private IncomingPacketCipher pendingInboundCipher;
 
     /// <summary>The client's version text (the channels give it as ClientName).</summary>
     public string SeldaniaString
@@ -19,11 +19,11 @@ internal abstract partial class c_ep
     }
 
     // The names ServerSession reads the connection by.
-    DateTime c_ce.SeldaniaDateTime { get { return startTime; } }
+    DateTime IClientConnection.SeldaniaDateTime { get { return startTime; } }
 
-    c_bx c_ce.SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get { return connectionState; } }
+    SessionStatus IClientConnection.SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get { return connectionState; } }
 
-    object c_ce.SeldaniaObject { get { return ((c_ce)this).CproObject; } }
+    object IClientConnection.SeldaniaObject { get { return ((IClientConnection)this).CproObject; } }
 
     /// <summary>Starts the session: sends this side's version line (the reading starts in c_8db45fd4).</summary>
     private void c_19c8bdf7()
@@ -135,7 +135,7 @@ internal abstract partial class c_ep
     {
         lock (sendBuffer)
         {
-            if (connectionState == c_bx.a)
+            if (connectionState == SessionStatus.a)
                 throw new c_ck(false, DisconnectReason.ConnectionLost, "The connection is closed.");
             sendBuffer.c_61854da3();
             sendBuffer.c_25a5bb06(0);
@@ -164,7 +164,7 @@ internal abstract partial class c_ep
     }
 
     /// <summary>Installs the keys of a finished exchange for the sending side now, and for the receiving side at the client's NEWKEYS.</summary>
-    internal void c_SetCiphers(c_ej inbound, c_ek outbound, byte[] exchangeSessionId)
+    internal void c_SetCiphers(IncomingPacketCipher inbound, OutgoingPacketCipher outbound, byte[] exchangeSessionId)
     {
         bool first = sessionId == null;
         if (first)
@@ -248,7 +248,7 @@ internal abstract partial class c_ep
     /// <summary>Sends a disconnect with the reason and closes the connection.</summary>
     private void c_9fb1492b(string message, DisconnectReason reason)
     {
-        if (connectionState == c_bx.a)
+        if (connectionState == SessionStatus.a)
             return;
         try
         {
@@ -268,7 +268,7 @@ internal abstract partial class c_ep
             if (sessionState == c_b.f)
                 return;
             sessionState = c_b.f;
-            connectionState = c_bx.a;
+            connectionState = SessionStatus.a;
         }
         timer.Dispose();
         try
@@ -278,7 +278,7 @@ internal abstract partial class c_ep
         catch (ObjectDisposedException)
         {
         }
-        foreach (c_eo channel in ((c_ce)this).c_894cd6ee())
+        foreach (IChannelInfo channel in ((IClientConnection)this).c_894cd6ee())
             if (channel != null)
                 ((c_hp)channel).c_fcde73ff();
         EventHandler handler = firstEventHandlers;
@@ -292,9 +292,9 @@ internal abstract partial class c_ep
         if (sessionState == c_b.f)
             return;
         c_ck sshError = error as c_ck;
-        EventHandler<c_y<Exception>> handler = errorHandlers;
+        EventHandler<ValueEventArgs<Exception>> handler = errorHandlers;
         if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.ConnectionLost))
-            handler(this, new c_y<Exception>(error));
+            handler(this, new ValueEventArgs<Exception>(error));
         if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.ConnectionLost)
             c_9fb1492b(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
         else

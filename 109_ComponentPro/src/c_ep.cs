@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using ComponentPro.Diagnostics;
 using System.Net;
 
-internal abstract partial class c_ep : IDisposable, c_ce
+internal abstract partial class c_ep : IDisposable, IClientConnection
 {
   private EventHandler firstEventHandlers;
   private EventHandler secondEventHandlers;
@@ -21,32 +21,32 @@ internal abstract partial class c_ep : IDisposable, c_ce
   private byte[] serverVersion;
   private byte[] clientVersion;
   private string versionText;
-  private c_ca decompressor;
-  private c_ca compressor;
+  private ICompressor decompressor;
+  private ICompressor compressor;
   private int settingA;
   private int settingB;
   private int settingC;
-  private c_bu authentication;
-  private c_bt service;
+  private AuthSubsystemBase authentication;
+  private SshService service;
   private c_ep.c_b sessionState;
   private c_cj keyExchange;
   private Thread processingThread;
   private long transferredBytes;
-  private readonly c_eb connection;
+  private readonly ConnectionSocket connection;
   private string sessionName;
   private readonly object syncRoot;
   private readonly SshDataBuffer receiveBuffer;
-  private c_ej inboundCipher;
-  private readonly c_bw kind;
-  private c_bx connectionState;
-  private c_ek outboundCipher;
+  private IncomingPacketCipher inboundCipher;
+  private readonly ConnectionSide kind;
+  private SessionStatus connectionState;
+  private OutgoingPacketCipher outboundCipher;
   private readonly DateTime startTime;
   private readonly EndPoint localEndPoint;
   private readonly int option;
-  private readonly c_fw cryptoContext;
+  private readonly CryptoContext cryptoContext;
   private readonly System.Threading.Timer timer;
   private readonly Type sessionType;
-  private EventHandler<c_y<Exception>> errorHandlers;
+  private EventHandler<ValueEventArgs<Exception>> errorHandlers;
   private object userState;
 
   internal object qv;
@@ -57,25 +57,25 @@ internal abstract partial class c_ep : IDisposable, c_ce
 
   private long maxSessionTransferredBytes;
 
-  internal abstract c_bu c_30403a3b();
+  internal abstract AuthSubsystemBase c_30403a3b();
 
   internal abstract c_ci c_3a86a53b(string p0, string p1);
 
   internal abstract c_cj c_b8af92ce();
 
-  internal c_ep(Socket socket, Type type, int optionValue, int sessionIndex, c_bw sessionKind)
+  internal c_ep(Socket socket, Type type, int optionValue, int sessionIndex, ConnectionSide sessionKind)
   {
     if (socket == null) {
       throw new ArgumentNullException("socket");
     }
-    if (sessionKind != c_bw.b && sessionKind != c_bw.a) {
+    if (sessionKind != ConnectionSide.b && sessionKind != ConnectionSide.a) {
       throw new ArgumentOutOfRangeException("kind");
     }
     syncRoot = new object();
     // Stored in UTC so the start time can be compared across time zones.
     startTime = DateTime.Now.ToUniversalTime();
     lastActivityTicks = Environment.TickCount;
-    connection = new c_eb(socket);
+    connection = new ConnectionSocket(socket);
     sessionType = type;
     option = optionValue;
     kind = sessionKind;
@@ -83,13 +83,13 @@ internal abstract partial class c_ep : IDisposable, c_ce
     remoteEndPoint = connection.CproEndPointgetRemoteEndPoint;
     index = sessionIndex;
     receiveBuffer = new SshDataBuffer();
-    inboundCipher = new c_ej();
+    inboundCipher = new IncomingPacketCipher();
     sendBuffer = new SshDataBuffer();
-    outboundCipher = new c_ek();
-    cryptoContext = new c_fw(null);
+    outboundCipher = new OutgoingPacketCipher();
+    cryptoContext = new CryptoContext(null);
     // The timer is created stopped (due time -1) and only armed once the session starts.
     timer = new System.Threading.Timer(new TimerCallback(c_6fa6ab78), null, -1, 60000);
-    connectionState = c_bx.b;
+    connectionState = SessionStatus.b;
   }
 
   private void c_6b69949f()
@@ -126,7 +126,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
     SshMessageType packetType = (SshMessageType) payload.c_edb18be4();
     switch (packetType) {
     case SshMessageType.Disconnect:
-      connectionState = c_bx.f;
+      connectionState = SessionStatus.f;
       sessionState = c_ep.c_b.e;
       break;
     case SshMessageType.Ignore:
@@ -330,7 +330,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
     // Held under the lock so the state changes and socket close do not interleave with other
     // locked operations; an already-disposed connection is ignored.
     lock (syncRoot) {
-      connectionState = c_bx.a;
+      connectionState = SessionStatus.a;
       sessionState = c_ep.c_b.f;
       try {
         connection.c_c52b12b6();
@@ -357,7 +357,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
       c_87410bd4(1);
     }
     catch (Exception ex) {
-      connectionState = c_bx.a;
+      connectionState = SessionStatus.a;
       sessionState = c_ep.c_b.f;
       connection.c_c52b12b6();
       timer.Dispose();
@@ -376,11 +376,11 @@ internal abstract partial class c_ep : IDisposable, c_ce
     }
   }
 
-  c_eo[] c_ce.c_894cd6ee()
+  IChannelInfo[] IClientConnection.c_894cd6ee()
   {
     // Before a service is running there are no channels, so an empty array is returned.
     if (service == null) {
-      return new c_eo[0];
+      return new IChannelInfo[0];
     }
     return service.c_894cd6ee();
   }
@@ -400,13 +400,13 @@ internal abstract partial class c_ep : IDisposable, c_ce
     return sessionId;
   }
 
-  c_bx c_ce.CproCproEnumctorSocketTypeInt32Int32 {
+  SessionStatus IClientConnection.CproCproEnumctorSocketTypeInt32Int32 {
     get {
       return connectionState;
     }
   }
 
-  DateTime c_ce.CproDateTime {
+  DateTime IClientConnection.CproDateTime {
     get {
       return startTime;
     }
@@ -442,7 +442,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
     settingC = value;
   }
 
-  object c_ce.CproObject {
+  object IClientConnection.CproObject {
     get {
       c_hq connectionService = service as c_hq;
       if (connectionService == null) {
@@ -462,7 +462,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
     }
   }
   
-  internal c_eb get_CproReceiveOp()
+  internal ConnectionSocket get_CproReceiveOp()
   {
     return connection;
   }
@@ -483,7 +483,7 @@ internal abstract partial class c_ep : IDisposable, c_ce
     versionText = value;
   }
 
-  EndPoint c_ce.EndPoint {
+  EndPoint IClientConnection.EndPoint {
     get {
       return remoteEndPoint;
     }
@@ -559,25 +559,25 @@ internal abstract partial class c_ep : IDisposable, c_ce
     } while (current != original);
   }
   
-  public void add_OnError(EventHandler<c_y<Exception>> value)
+  public void add_OnError(EventHandler<ValueEventArgs<Exception>> value)
   {
-    EventHandler<c_y<Exception>> current = errorHandlers;
-    EventHandler<c_y<Exception>> original;
+    EventHandler<ValueEventArgs<Exception>> current = errorHandlers;
+    EventHandler<ValueEventArgs<Exception>> original;
     do {
       original = current;
-      EventHandler<c_y<Exception>> combined = (EventHandler<c_y<Exception>>)Delegate.Combine(original, value);
-      current = System.Threading.Interlocked.CompareExchange<EventHandler<c_y<Exception>>>(ref errorHandlers, combined, original);
+      EventHandler<ValueEventArgs<Exception>> combined = (EventHandler<ValueEventArgs<Exception>>)Delegate.Combine(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs<Exception>>>(ref errorHandlers, combined, original);
     } while (current != original);
   }
   
-  public void remove_OnError(EventHandler<c_y<Exception>> value)
+  public void remove_OnError(EventHandler<ValueEventArgs<Exception>> value)
   {
-    EventHandler<c_y<Exception>> current = errorHandlers;
-    EventHandler<c_y<Exception>> original;
+    EventHandler<ValueEventArgs<Exception>> current = errorHandlers;
+    EventHandler<ValueEventArgs<Exception>> original;
     do {
       original = current;
-      EventHandler<c_y<Exception>> remaining = (EventHandler<c_y<Exception>>)Delegate.Remove(original, value);
-      current = System.Threading.Interlocked.CompareExchange<EventHandler<c_y<Exception>>>(ref errorHandlers, remaining, original);
+      EventHandler<ValueEventArgs<Exception>> remaining = (EventHandler<ValueEventArgs<Exception>>)Delegate.Remove(original, value);
+      current = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs<Exception>>>(ref errorHandlers, remaining, original);
     } while (current != original);
   }
 

@@ -10,7 +10,7 @@ internal partial class c_eq
 {
   private bool c_61514218(c_ft request)
   {
-    EndPoint endPoint = ((c_ce)session).EndPoint;
+    EndPoint endPoint = ((IClientConnection)session).EndPoint;
     if (allowedMethods == null || request.UserName != userName || request.ServiceName != serviceName) {
       userName = request.UserName;
       serviceName = request.ServiceName;
@@ -20,7 +20,7 @@ internal partial class c_eq
       bannerSent = true;
       session.c_1623a361(new BannerPacket(bannerText));
     }
-    c_cb result = null;
+    IUserSession result = null;
     string method = request.MethodName;
     bool allowed = Array.IndexOf(allowedMethods, method) >= 0;
     switch (method) {
@@ -74,8 +74,8 @@ internal partial class c_eq
 
   private bool c_6f46cecf(c_fo response)
   {
-    c_cd handler = interactiveHandler;
-    c_cb result = null;
+    IKeyboardInteractiveHandler handler = interactiveHandler;
+    IUserSession result = null;
     if (handler.c_3159bcff(response.Responses)) {
       result = handler.c_cd7bf0b7();
     }
@@ -87,7 +87,7 @@ internal partial class c_eq
   }
 
   /// <summary>A user sends the success and ends the authentication (false); no user counts as a failed attempt.</summary>
-  private bool c_Finish(c_cb result)
+  private bool c_Finish(IUserSession result)
   {
     if (result == null) {
       c_62aaa59e();

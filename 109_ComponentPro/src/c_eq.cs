@@ -1,21 +1,21 @@
 using System;
 using System.Net;
 
-internal partial class c_eq : c_bu
+internal partial class c_eq : AuthSubsystemBase
 {
-  private c_cd interactiveHandler;
+  private IKeyboardInteractiveHandler interactiveHandler;
   private string[] allowedMethods;
   private bool bannerSent;
   private string serviceName;
-  private c_cb user;
+  private IUserSession user;
   private string userName;
   private string bannerText;
   private readonly c_hn session;
-  private readonly c_bz authenticator;
+  private readonly IAuthenticator authenticator;
   private int remainingAttempts;
   private readonly c_cl settings;
 
-  public c_eq(c_hn owner, c_by provider, c_cl options)
+  public c_eq(c_hn owner, IServerConfiguration provider, c_cl options)
   : base()
   {
     session = owner;
@@ -73,7 +73,7 @@ internal partial class c_eq : c_bu
     return c_61514218(request);
   }
 
-  public override c_bt c_91993f62()
+  public override SshService c_91993f62()
   {
     return session.c_ebd598fc(serviceName, user);
   }
@@ -103,16 +103,16 @@ internal partial class c_eq : c_bu
   /// Runs password login as a keyboard-interactive exchange with a single hidden "Password: "
   /// prompt.
   /// </summary>
-  private class PasswordPromptHandler : c_cd
+  private class PasswordPromptHandler : IKeyboardInteractiveHandler
   {
     private readonly string serviceName;
-    private c_cb user;
+    private IUserSession user;
     private bool prompted;
-    private readonly c_bz authenticator;
+    private readonly IAuthenticator authenticator;
     private readonly EndPoint remoteEndPoint;
     private readonly string userName;
 
-    public PasswordPromptHandler(c_bz passwordAuthenticator, string name, string service, EndPoint endPoint)
+    public PasswordPromptHandler(IAuthenticator passwordAuthenticator, string name, string service, EndPoint endPoint)
     : base()
     {
       authenticator = passwordAuthenticator;
@@ -121,12 +121,12 @@ internal partial class c_eq : c_bu
       remoteEndPoint = endPoint;
     }
 
-    c_cb c_cd.c_cd7bf0b7()
+    IUserSession IKeyboardInteractiveHandler.c_cd7bf0b7()
     {
       return user;
     }
 
-    void c_cd.c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes)
+    void IKeyboardInteractiveHandler.c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes)
     {
       // The prompt is sent only once; later calls return all nulls.
       if (prompted) {
@@ -148,7 +148,7 @@ internal partial class c_eq : c_bu
       echoes = echoFlags;
     }
 
-    bool c_cd.c_3159bcff(string[] responses)
+    bool IKeyboardInteractiveHandler.c_3159bcff(string[] responses)
     {
       // Answers are accepted only when there is exactly one response and no user has logged in
       // yet. A null result from the authenticator counts as failure.
@@ -160,7 +160,7 @@ internal partial class c_eq : c_bu
       return false;
     }
 
-    void c_cd.c_8db45fd6()
+    void IKeyboardInteractiveHandler.c_8db45fd6()
     {
       user = null;
     }

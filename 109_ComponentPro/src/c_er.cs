@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 
-internal abstract class c_er : c_bt
+internal abstract class c_er : SshService
 {
   private int nextChannelId;
   private c_ep session;
   private readonly object syncRoot;
   private readonly Dictionary<int, c_hp> channels;
-  private readonly c_cb account;
+  private readonly IUserSession account;
 
-  public c_er(c_cb user)
+  public c_er(IUserSession user)
   : base()
   {
     syncRoot = new object();
@@ -17,12 +17,12 @@ internal abstract class c_er : c_bt
     account = user;
   }
 
-  public override c_eo[] c_894cd6ee()
+  public override IChannelInfo[] c_894cd6ee()
   {
-    List<c_eo> result = new List<c_eo>();
+    List<IChannelInfo> result = new List<IChannelInfo>();
     object obj = syncRoot;
     lock (obj) {
-      foreach (c_eo channel in channels.Values)
+      foreach (IChannelInfo channel in channels.Values)
       {
         result.Add(channel);
       }
@@ -100,12 +100,12 @@ internal abstract class c_er : c_bt
     session = owner;
   }
 
-  internal bool c_e5f89991(string name, int value, Action<c_ch> callback)
+  internal bool c_e5f89991(string name, int value, Action<IChannelHandler> callback)
   {
     return account.c_e5f89991(name, value, callback);
   }
 
-  internal c_ch c_3636bef(string name, string argument, out string error)
+  internal IChannelHandler c_3636bef(string name, string argument, out string error)
   {
     return account.c_b0620b57(name, argument, out error);
   }

@@ -9,10 +9,10 @@ internal class c_hn : c_ep
 {
     private string banner;
     private int maxAuthenticationAttempts;
-    private readonly c_by provider;
+    private readonly IServerConfiguration provider;
     private c_cl gssContext;
 
-    internal c_hn(Socket socket, Type sessionType, int number1, int number2, c_by provider) : base(socket, sessionType, number1, number2, c_bw.b)
+    internal c_hn(Socket socket, Type sessionType, int number1, int number2, IServerConfiguration provider) : base(socket, sessionType, number1, number2, ConnectionSide.b)
     {
         if (socket == null)
         {
@@ -26,7 +26,7 @@ internal class c_hn : c_ep
         this.provider = provider;
     }
 
-    internal override c_bu c_30403a3b()
+    internal override AuthSubsystemBase c_30403a3b()
     {
         // The GSS context handed over here is the one set by the most recent key-exchange choice,
         // so key exchange must run before this call.
@@ -35,7 +35,7 @@ internal class c_hn : c_ep
         return authentication;
     }
 
-    internal c_bt c_ebd598fc(string serviceName, c_cb context)
+    internal SshService c_ebd598fc(string serviceName, IUserSession context)
     {
         // Any other service name is rejected with an exception rather than a null result.
         if (serviceName != "ssh-connection")
@@ -47,8 +47,8 @@ internal class c_hn : c_ep
 
     internal override c_ci c_3a86a53b(string algorithm, string hostKeyAlgorithm)
     {
-        c_cg keyStore = this.provider.c_3abd82e1();
-        c_t hostKey = keyStore.c_93c756d2(hostKeyAlgorithm);
+        IAlgorithmProvider keyStore = this.provider.c_3abd82e1();
+        HostKey hostKey = keyStore.c_93c756d2(hostKeyAlgorithm);
         if (hostKey == null)
         {
             throw new c_ck(false, DisconnectReason.ByApplication, "Server key not found.");
@@ -137,7 +137,7 @@ internal class c_hn : c_ep
 
     internal override c_cj c_b8af92ce()
     {
-        return new c_cj(this.provider.c_3abd82e1(), this, c_bw.b);
+        return new c_cj(this.provider.c_3abd82e1(), this, ConnectionSide.b);
     }
 
     public string Banner

@@ -11,7 +11,7 @@ internal class c_ho : c_en
     private byte[] thirdBuffer;
     private SspiAuthentication sspi;
 
-    public c_ho(c_hn server, c_cl gssContext, c_cg keyStore, c_t hostKey) : base(server, keyStore, hostKey)
+    public c_ho(c_hn server, c_cl gssContext, IAlgorithmProvider keyStore, HostKey hostKey) : base(server, keyStore, hostKey)
     {
         this.sspi = gssContext.c_8e3c2174();
     }
@@ -19,7 +19,7 @@ internal class c_ho : c_en
     /// <summary>
     /// The group argument selects a fixed group, as in the base class.
     /// </summary>
-    public c_ho(c_hn server, c_cl gssContext, c_cg keyStore, c_t hostKey, int group) : base(server, keyStore, hostKey, group)
+    public c_ho(c_hn server, c_cl gssContext, IAlgorithmProvider keyStore, HostKey hostKey, int group) : base(server, keyStore, hostKey, group)
     {
         this.sspi = gssContext.c_8e3c2174();
     }

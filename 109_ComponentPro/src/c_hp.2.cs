@@ -53,7 +53,7 @@ internal partial class c_hp
         }
         string name = subsystemName ?? (command != null ? "exec" : "shell");
         string error;
-        c_ch handler = this.ta.c_3636bef(name, command, out error);
+        IChannelHandler handler = this.ta.c_3636bef(name, command, out error);
         if (handler == null)
         {
             return false;

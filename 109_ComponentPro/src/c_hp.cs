@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal partial class c_hp : c_cf, c_eo 
+internal partial class c_hp : IChannel, IChannelInfo 
 {
     /// <summary>
     /// Channel state flags, guarded by te. Different members set distinct bits: a marks started, b
@@ -14,7 +14,7 @@ internal partial class c_hp : c_cf, c_eo
     private string sw;
     private int sx;
     private int sy;
-    private c_ch sz;
+    private IChannelHandler sz;
     private readonly c_er ta;
     private readonly DateTime tb;
     private readonly c_b tc;
@@ -109,7 +109,7 @@ internal partial class c_hp : c_cf, c_eo
         this.sz.c_8db45fd8();
     }
 
-    internal bool c_c9f94837(c_ch subsystem)
+    internal bool c_c9f94837(IChannelHandler subsystem)
     {
         if (subsystem == null)
         {
@@ -403,7 +403,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    void c_eo.c_cc4ade4c(c_ch subsystem, string command)
+    void IChannelInfo.c_cc4ade4c(IChannelHandler subsystem, string command)
     {
         lock (this.te)
         {
@@ -451,7 +451,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    string c_cf.ClientName
+    string IChannel.ClientName
     {
         get
         {
@@ -459,7 +459,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    bool c_cf.SeldaniaBoolean
+    bool IChannel.SeldaniaBoolean
     {
         get
         {
@@ -467,7 +467,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    DateTime c_eo.SeldaniaDateTime
+    DateTime IChannelInfo.SeldaniaDateTime
     {
         get
         {
@@ -475,7 +475,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    int c_cf.SeldaniaInt321
+    int IChannel.SeldaniaInt321
     {
         get
         {
@@ -500,7 +500,7 @@ internal partial class c_hp : c_cf, c_eo
     }
 
 
-    long c_eo.SeldaniaInt64
+    long IChannelInfo.SeldaniaInt64
     {
         get
         {
@@ -508,7 +508,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    long c_eo.SeldaniaInt641
+    long IChannelInfo.SeldaniaInt641
     {
         get
         {
@@ -516,7 +516,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    string c_eo.SeldaniaString
+    string IChannelInfo.SeldaniaString
     {
         get
         {
@@ -528,7 +528,7 @@ internal partial class c_hp : c_cf, c_eo
         }
     }
 
-    c_ch c_eo.Manager
+    IChannelHandler IChannelInfo.Manager
     {
         get
         {

@@ -8,7 +8,7 @@ internal class c_hq : c_er
 {
     private c_ep session;
 
-    public c_hq(c_cb settings) : base(settings)
+    public c_hq(IUserSession settings) : base(settings)
     {
     }
 
@@ -24,7 +24,7 @@ internal class c_hq : c_er
         state.request = request;
         state.owner = this;
         // A refusal at this point fails the open at once. Otherwise OnTunnelStarted replies later.
-        if (!this.c_e5f89991(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<c_ch>(state.OnTunnelStarted)))
+        if (!this.c_e5f89991(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<IChannelHandler>(state.OnTunnelStarted)))
         {
             this.SendOpenFailure(state.request, ChannelOpenFailureReason.AdministrativelyProhibited, "Unable to start tunnel.");
         }
@@ -145,7 +145,7 @@ internal class c_hq : c_er
         public c_hq owner;
         public c_ey request;
 
-        public void OnTunnelStarted(c_ch subsystem)
+        public void OnTunnelStarted(IChannelHandler subsystem)
         {
             if (subsystem == null)
             {

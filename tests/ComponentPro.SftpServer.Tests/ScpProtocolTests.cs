@@ -16,7 +16,7 @@ namespace ComponentPro.SftpServer.Tests
         private readonly string folder = Path.Combine(Path.GetTempPath(), "scpprotocol-" + Guid.NewGuid().ToString("N"));
         private readonly string root;
 
-        private class Channel : c_cf
+        private class Channel : IChannel
         {
             public readonly MemoryStream Sent = new MemoryStream();
             public readonly ManualResetEvent Closed = new ManualResetEvent(false);
@@ -46,7 +46,7 @@ namespace ComponentPro.SftpServer.Tests
         private string Run(string command, string input, int expectedExitStatus = 0)
         {
             FileServerUser user = new FileServerUser("test", "secret", root);
-            c_ch handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
+            IChannelHandler handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
             Channel channel = new Channel();
             handler.c_cfbb6ac(null, 0, 0);
             handler.c_97690b88(channel, command);

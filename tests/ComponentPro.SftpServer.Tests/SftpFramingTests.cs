@@ -11,7 +11,7 @@ namespace ComponentPro.SftpServer.Tests
     // answers them in order; a path above the virtual root stays at the root.
     public class SftpFramingTests
     {
-        private class Channel : c_cf
+        private class Channel : IChannel
         {
             public readonly MemoryStream Sent = new MemoryStream();
             public string ClientName { get { return "SSH-2.0-Test"; } }
@@ -49,7 +49,7 @@ namespace ComponentPro.SftpServer.Tests
             Directory.CreateDirectory(root);
             try
             {
-                c_ch engine = new ComponentPro.Net.Secure.Ssh.Internal.SftpServer(
+                IChannelHandler engine = new ComponentPro.Net.Secure.Ssh.Internal.SftpServer(
                     new SecureShellParameters("test", System.Text.Encoding.UTF8, null), new FilesystemHandler(root, null, null, null));
                 Channel channel = new Channel();
                 engine.c_97690b88(channel, null);

@@ -18,7 +18,7 @@ namespace ComponentPro.SftpServer.Tests
             public IServerOperationCore OperationCore { get { return null; } }
             public string CurrentDirectory { get; set; }
             public Dictionary<string, string> EnvironmentVariables { get { return null; } }
-            public c_cf Session { get { return null; } }
+            public IChannel Session { get { return null; } }
             public IFileServer FileServer { get { return null; } }
             public ShellConsoleProcessor ConsoleProcessor { get { return null; } }
             public bool IsInteractive { get { return true; } }

@@ -14,9 +14,9 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         private static readonly ThreadLocal<ServerSession> ts_ActiveSession = new ThreadLocal<ServerSession>();
         private object m_Context;
-        private readonly c_ce m_Connection;
+        private readonly IClientConnection m_Connection;
 
-        internal ServerSession(c_ce connection)
+        internal ServerSession(IClientConnection connection)
         {
             m_Connection = connection;
         }
@@ -49,7 +49,7 @@ namespace ComponentPro.Net.Servers
             // Returns a disposable that clears the slot only when this call filled it; on re-entry
             // it returns null, so the outer scope keeps ownership. A using statement accepts the
             // null.
-            return (ts_ActiveSession.Value == null) ? new c_d<ServerSession>(this, ts_ActiveSession) : null;
+            return (ts_ActiveSession.Value == null) ? new ThreadLocalSwitcher<ServerSession>(this, ts_ActiveSession) : null;
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace ComponentPro.Net.Servers
             internal set { m_Context = value; }
         }
 
-        internal c_ce SeldaniaISftpAuthEventInfo
+        internal IClientConnection SeldaniaISftpAuthEventInfo
         {
             get { return m_Connection; }
         }

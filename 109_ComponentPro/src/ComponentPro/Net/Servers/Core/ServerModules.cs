@@ -55,7 +55,7 @@ namespace ComponentPro.Net.Servers.Core
     }
 
     /// <summary>What runs on a channel for a module.</summary>
-    internal interface SshSubsystem : c_ch
+    internal interface SshSubsystem : IChannelHandler
     {
     }
 

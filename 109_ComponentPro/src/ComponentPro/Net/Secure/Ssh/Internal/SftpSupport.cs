@@ -102,9 +102,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     /// <summary>The channel an SFTP session runs on.</summary>
     internal class SftpChannel
     {
-        private readonly c_cf channel;
+        private readonly IChannel channel;
 
-        public SftpChannel(c_cf channel)
+        public SftpChannel(IChannel channel)
         {
             this.channel = channel;
         }
@@ -508,7 +508,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         {
         }
 
-        protected override void c_c7ac52f6(c_cf session)
+        protected override void c_c7ac52f6(IChannel session)
         {
             OnOperationCompleted(new SftpChannel(session));
         }
