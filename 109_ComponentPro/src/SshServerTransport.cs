@@ -6,21 +6,19 @@ using System.Text;
 using ComponentPro.Net;
 
 // The transport's small types that 109 names and no part defines, written from their callers in c_ep, c_hn, c_cj,
-// c_en, c_dp, c_eq, c_er, c_hq and c_hp (their readable twins are the interfaces of c_b.cs: IClientConnection = IClientConnection,
-// IChannelInfo = IChannelInfo, IChannel = IChannel, IChannelHandler = IChannelHandler, IServerConfiguration = IServerConfiguration, IAlgorithmProvider = IAlgorithmProvider,
-// IAuthenticator = IAuthenticator, IUserSession = IUserSession, IKeyboardInteractiveHandler = IKeyboardInteractiveHandler, ICompressor = ICompressor). The cipher, MAC
+// c_en, c_dp, c_eq, c_er, c_hq and c_hp; the interfaces take the names of their readable twins in c_b.cs. The cipher, MAC
 // and key math is the Network unit's SSH client core (SshCtrCipher, SshDirection, SecureShellPrivateKey).
 
 /// <summary>Which side of the connection this is.</summary>
 internal enum ConnectionSide
 {
-    a /* client */, b /* server */
+    Client, Server
 }
 
-/// <summary>The connection's state: a closed, b connected, f disconnect received.</summary>
+/// <summary>The connection's state, in the numbers of ServerEnums.SessionState.</summary>
 internal enum SessionStatus
 {
-    a, b, c, d, e, f
+    Closed, Initializing, KeyExchange, Authentication, Running, Closing
 }
 
 /// <summary>Channel state flags (see c_hp).</summary>
@@ -43,7 +41,7 @@ internal class ValueEventArgs<T> : EventArgs
     public T Value { get { return value; } }
 }
 
-/// <summary>A client connection as the server sees it (IClientConnection).</summary>
+/// <summary>A client connection as the server sees it.</summary>
 internal interface IClientConnection : IDisposable
 {
     void c_8db45fd7();
@@ -59,7 +57,7 @@ internal interface IClientConnection : IDisposable
     EndPoint EndPoint { get; }
 }
 
-/// <summary>A channel as the handlers use it (IChannel).</summary>
+/// <summary>A channel as the handlers use it.</summary>
 internal interface IChannel
 {
     string ClientName { get; }
@@ -72,7 +70,7 @@ internal interface IChannel
     void c_8db45fd6();
 }
 
-/// <summary>A channel with its statistics (IChannelInfo).</summary>
+/// <summary>A channel with its statistics.</summary>
 internal interface IChannelInfo : IChannel
 {
     DateTime SeldaniaDateTime { get; }
@@ -83,7 +81,7 @@ internal interface IChannelInfo : IChannel
     void c_cc4ade4c(IChannelHandler subsystem, string command);
 }
 
-/// <summary>What runs on a channel: shell, exec, subsystem or tunnel (IChannelHandler).</summary>
+/// <summary>What runs on a channel: shell, exec, subsystem or tunnel.</summary>
 internal interface IChannelHandler
 {
     int SeldaniaInt32 { get; }
@@ -96,7 +94,7 @@ internal interface IChannelHandler
     void c_31c59141(byte[] buffer, int offset, int count);
 }
 
-/// <summary>A logged-in user's session (IUserSession).</summary>
+/// <summary>A logged-in user's session.</summary>
 internal interface IUserSession
 {
     object c_4e057005();
@@ -104,7 +102,7 @@ internal interface IUserSession
     IChannelHandler c_b0620b57(string name, string data, out string message);
 }
 
-/// <summary>A keyboard-interactive exchange (IKeyboardInteractiveHandler).</summary>
+/// <summary>A keyboard-interactive exchange.</summary>
 internal interface IKeyboardInteractiveHandler
 {
     IUserSession c_cd7bf0b7();
@@ -113,7 +111,7 @@ internal interface IKeyboardInteractiveHandler
     void c_8db45fd6();
 }
 
-/// <summary>Decides who may log in and how (IAuthenticator).</summary>
+/// <summary>Decides who may log in and how.</summary>
 internal interface IAuthenticator
 {
     bool c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName);
@@ -126,14 +124,14 @@ internal interface IAuthenticator
     string[] c_7b4d9b64(string serviceName, string userName, EndPoint endPoint);
 }
 
-/// <summary>The server's configuration for one connection (IServerConfiguration).</summary>
+/// <summary>The server's configuration for one connection.</summary>
 internal interface IServerConfiguration
 {
     IAuthenticator c_3bce2c74(c_hn connection);
     IAlgorithmProvider c_3abd82e1();
 }
 
-/// <summary>The algorithms and host keys the server offers (IAlgorithmProvider).</summary>
+/// <summary>The algorithms and host keys the server offers.</summary>
 internal interface IAlgorithmProvider
 {
     int[] c_51f2aa72();
@@ -146,7 +144,7 @@ internal interface IAlgorithmProvider
     bool c_5fafbec2(int keySize, out DiffieHellmanParameters parameters);
 }
 
-/// <summary>A compressor for packet payloads (ICompressor).</summary>
+/// <summary>A compressor for packet payloads.</summary>
 internal interface ICompressor
 {
     SshDataBuffer c_42a86d73(SshDataBuffer source);

@@ -135,7 +135,7 @@ internal abstract partial class c_ep
     {
         lock (sendBuffer)
         {
-            if (connectionState == SessionStatus.a)
+            if (connectionState == SessionStatus.Closed)
                 throw new c_ck(false, DisconnectReason.ConnectionLost, "The connection is closed.");
             sendBuffer.c_61854da3();
             sendBuffer.c_25a5bb06(0);
@@ -248,7 +248,7 @@ internal abstract partial class c_ep
     /// <summary>Sends a disconnect with the reason and closes the connection.</summary>
     private void c_9fb1492b(string message, DisconnectReason reason)
     {
-        if (connectionState == SessionStatus.a)
+        if (connectionState == SessionStatus.Closed)
             return;
         try
         {
@@ -268,7 +268,7 @@ internal abstract partial class c_ep
             if (sessionState == c_b.f)
                 return;
             sessionState = c_b.f;
-            connectionState = SessionStatus.a;
+            connectionState = SessionStatus.Closed;
         }
         timer.Dispose();
         try

@@ -68,7 +68,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     if (socket == null) {
       throw new ArgumentNullException("socket");
     }
-    if (sessionKind != ConnectionSide.b && sessionKind != ConnectionSide.a) {
+    if (sessionKind != ConnectionSide.Server && sessionKind != ConnectionSide.Client) {
       throw new ArgumentOutOfRangeException("kind");
     }
     syncRoot = new object();
@@ -89,7 +89,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     cryptoContext = new CryptoContext(null);
     // The timer is created stopped (due time -1) and only armed once the session starts.
     timer = new System.Threading.Timer(new TimerCallback(c_6fa6ab78), null, -1, 60000);
-    connectionState = SessionStatus.b;
+    connectionState = SessionStatus.Initializing;
   }
 
   private void c_6b69949f()
@@ -126,7 +126,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     SshMessageType packetType = (SshMessageType) payload.c_edb18be4();
     switch (packetType) {
     case SshMessageType.Disconnect:
-      connectionState = SessionStatus.f;
+      connectionState = SessionStatus.Closing;
       sessionState = c_ep.c_b.e;
       break;
     case SshMessageType.Ignore:
@@ -330,7 +330,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     // Held under the lock so the state changes and socket close do not interleave with other
     // locked operations; an already-disposed connection is ignored.
     lock (syncRoot) {
-      connectionState = SessionStatus.a;
+      connectionState = SessionStatus.Closed;
       sessionState = c_ep.c_b.f;
       try {
         connection.c_c52b12b6();
@@ -357,7 +357,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
       c_87410bd4(1);
     }
     catch (Exception ex) {
-      connectionState = SessionStatus.a;
+      connectionState = SessionStatus.Closed;
       sessionState = c_ep.c_b.f;
       connection.c_c52b12b6();
       timer.Dispose();

@@ -12,7 +12,7 @@ internal class c_hn : c_ep
     private readonly IServerConfiguration provider;
     private c_cl gssContext;
 
-    internal c_hn(Socket socket, Type sessionType, int number1, int number2, IServerConfiguration provider) : base(socket, sessionType, number1, number2, ConnectionSide.b)
+    internal c_hn(Socket socket, Type sessionType, int number1, int number2, IServerConfiguration provider) : base(socket, sessionType, number1, number2, ConnectionSide.Server)
     {
         if (socket == null)
         {
@@ -137,7 +137,7 @@ internal class c_hn : c_ep
 
     internal override c_cj c_b8af92ce()
     {
-        return new c_cj(this.provider.c_3abd82e1(), this, ConnectionSide.b);
+        return new c_cj(this.provider.c_3abd82e1(), this, ConnectionSide.Server);
     }
 
     public string Banner
