@@ -23,7 +23,7 @@ internal class ChannelOpenConfirmationPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Packet carrying a binary string ahead of the base packet data.
 /// </summary>
-internal class DataBlobPacket : c_fc
+internal class DataBlobPacket : KexValuePacket
 {
     private byte[] blob;
 
@@ -24,7 +24,7 @@ internal class DataBlobPacket : c_fc
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
         // Runs outside the try, so base parse errors are not wrapped here.
         base.c_4a9bcaae(data);

@@ -39,7 +39,7 @@ internal class InfoRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -54,7 +54,7 @@ internal class InfoRequestPacket : Packet
         // index.
         if (this.prompts.Length != this.echos.Length)
         {
-            throw new c_ck(false, DisconnectReason.ByApplication, "Number of prompts and echos mismatch.");
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "Number of prompts and echos mismatch.");
         }
     }
 

@@ -44,7 +44,7 @@ internal class KexInitPacket : Packet
         {
             // Any read failure, including truncated data, is rethrown as a single parse error with
             // the original as inner exception.
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Session request.
 /// </summary>
-internal class SessionRequestPacket : c_cm
+internal class SessionRequestPacket : PacketData
 {
     private int rows;
     private string requestType;
@@ -59,7 +59,7 @@ internal class SessionRequestPacket : c_cm
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -322,7 +322,7 @@ internal enum SshMessageType
 }
 
 /// <summary>
-/// The disconnect reason a protocol failure (c_ck) carries, with the names and values of
+/// The disconnect reason a protocol failure (SshServerKeyExchangeException) carries, with the names and values of
 /// DisconnectReason (c_b.cs).
 /// </summary>
 internal enum DisconnectReason

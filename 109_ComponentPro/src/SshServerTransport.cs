@@ -358,20 +358,20 @@ internal class OutgoingPacketCipher : IncomingPacketCipher
 }
 
 /// <summary>KexInitPacket under its obfuscated name, keeping the payload as received or sent for the exchange hash.</summary>
-internal class c_fe : KexInitPacket
+internal class KexInitPayloadPacket : KexInitPacket
 {
     private readonly byte[] payload;
 
-    public c_fe(SshDataBuffer data) : this(Copy(data), data)
+    public KexInitPayloadPacket(SshDataBuffer data) : this(Copy(data), data)
     {
     }
 
-    private c_fe(byte[] payload, SshDataBuffer data) : base(data)
+    private KexInitPayloadPacket(byte[] payload, SshDataBuffer data) : base(data)
     {
         this.payload = payload;
     }
 
-    public c_fe(string[] keyExchange, string[] hostKeys, string[] ciphers, string[] macs, string[] compressions)
+    public KexInitPayloadPacket(string[] keyExchange, string[] hostKeys, string[] ciphers, string[] macs, string[] compressions)
         : base(keyExchange, hostKeys, ciphers, macs, compressions)
     {
         SshDataBuffer buffer = new SshDataBuffer();

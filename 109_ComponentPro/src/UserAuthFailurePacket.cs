@@ -21,7 +21,7 @@ internal class UserAuthFailurePacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -8,7 +8,7 @@ internal partial class c_cj
 {
   private string serverToClientMac;
 
-  public void c_6f825aca(byte[] clientVersion, byte[] serverVersion, c_fe clientKexInit, c_fe serverKexInit)
+  public void c_6f825aca(byte[] clientVersion, byte[] serverVersion, KexInitPayloadPacket clientKexInit, KexInitPayloadPacket serverKexInit)
   {
     keyExchangeAlgorithm = serverKexInit.FindKeyExchangeAlgorithm(clientKexInit);
     hostKeyAlgorithm = serverKexInit.FindServerHostKeyAlgorithm(clientKexInit);
@@ -20,11 +20,11 @@ internal partial class c_cj
     serverToClientCompression = serverKexInit.FindCompressionAlgorithmServerToClient(clientKexInit);
     if (keyExchangeAlgorithm == null || hostKeyAlgorithm == null || clientCipher == null || serverCipher == null
       || macAlgorithm == null || serverToClientMac == null || clientToServerCompression == null || serverToClientCompression == null) {
-      throw new c_ck(true, DisconnectReason.KeyExchangeFailed, "No common key exchange, host key, cipher, MAC or compression algorithm.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "No common key exchange, host key, cipher, MAC or compression algorithm.");
     }
     keyExchange = session.c_3a86a53b(keyExchangeAlgorithm, hostKeyAlgorithm);
     if (keyExchange == null) {
-      throw new c_ck(true, DisconnectReason.KeyExchangeFailed, "Key exchange algorithm not supported.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "Key exchange algorithm not supported.");
     }
     clientKexInitPayload = clientKexInit.Payload;
     serverKexInitPayload = serverKexInit.Payload;
@@ -45,7 +45,7 @@ internal partial class c_cj
   public void c_b414ef95(SshMessageType packetType, SshDataBuffer payload)
   {
     if (keyExchange == null || state != 1) {
-      throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected key exchange packet.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected key exchange packet.");
     }
     if (keyExchange.c_6de2bede(packetType, payload)) {
       return;

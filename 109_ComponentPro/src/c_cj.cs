@@ -36,14 +36,14 @@ internal partial class c_cj
   /// Builds this side's key-exchange init message from the provider's lists of key-exchange, host
   /// key, cipher, MAC and compression algorithms.
   /// </summary>
-  public c_fe c_9e8610()
+  public KexInitPayloadPacket c_9e8610()
   {
     string[] keyExchangeAlgorithms = algorithmProvider.c_e51aaf36();
     string[] hostKeyAlgorithms = algorithmProvider.c_f3111a38();
     string[] ciphers = algorithmProvider.c_f3111a35();
     string[] macs = algorithmProvider.c_f3111a36();
     string[] compressions = algorithmProvider.c_f3111a3b();
-    return new c_fe(keyExchangeAlgorithms, hostKeyAlgorithms, ciphers, macs, compressions);
+    return new KexInitPayloadPacket(keyExchangeAlgorithms, hostKeyAlgorithms, ciphers, macs, compressions);
   }
   
   public byte[] get_CproByte__()

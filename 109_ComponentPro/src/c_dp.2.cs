@@ -11,13 +11,13 @@ using BigInteger = Org.BouncyCastle.Math.BigInteger;
 /// </summary>
 partial class c_dp
 {
-    private void c_94ca7e2e(c_dq request, out byte[] clientValue, out byte[] serverValue)
+    private void c_94ca7e2e(KexBlobPacket request, out byte[] clientValue, out byte[] serverValue)
     {
         clientValue = request.c_4011c6b4();
         if (ey == "curve25519")
         {
             if (clientValue.Length != 32)
-                throw new c_ck(true, DisconnectReason.KeyExchangeFailed, "Invalid curve25519 public value.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "Invalid curve25519 public value.");
             X25519PrivateKeyParameters key = new X25519PrivateKeyParameters(new SecureRandom());
             serverValue = key.GeneratePublicKey().GetEncoded();
             X25519Agreement agreement = new X25519Agreement();

@@ -19,7 +19,7 @@ partial class c_dp : c_ci
     {
         // The request is parsed before any server value exists; a bad packet throws here and
         // nothing is sent.
-        c_dq request = new c_dq(reader);
+        KexBlobPacket request = new KexBlobPacket(reader);
         byte[] clientValue;
         byte[] serverValue;
         c_94ca7e2e(request, out clientValue, out serverValue);
@@ -27,7 +27,7 @@ partial class c_dp : c_ci
         // The exchange hash must be computed before signing, since signing reads CproByte__1.
         c_8e75031e(hostKeyData, clientValue, serverValue);
         byte[] signature = ew.c_253bf99f(CproByte__1);
-        c_do reply = new c_do(hostKeyData, serverValue, signature);
+        KexBlobReplyPacket reply = new KexBlobReplyPacket(hostKeyData, serverValue, signature);
         ev.c_1623a361(reply);
         // Returns false after the reply is sent.
         return false;

@@ -23,7 +23,7 @@ internal abstract partial class c_eg
                         packetOffset = 0;
                         if (packetLength <= 0 || packetLength > 0x20000)
                         {
-                            throw new c_ck(true, DisconnectReason.ProtocolError, "Invalid subsystem packet length.");
+                            throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Invalid subsystem packet length.");
                         }
                     }
                     continue;

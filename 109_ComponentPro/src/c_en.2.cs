@@ -28,13 +28,13 @@ internal partial class c_en
   }
 
   /// <summary>Takes the client's e, makes the server's f = g^y mod p and the shared secret K = e^y mod p.</summary>
-  private void c_711f72f5(c_fc request, out byte[] clientValue, out byte[] serverValue)
+  private void c_711f72f5(KexValuePacket request, out byte[] clientValue, out byte[] serverValue)
   {
     BigInteger p = new BigInteger(1, groupParameters.P);
     BigInteger g = new BigInteger(1, groupParameters.G);
     BigInteger e = new BigInteger(1, request.SeldaniaByte__);
     if (e.CompareTo(BigInteger.One) <= 0 || e.CompareTo(p.Subtract(BigInteger.One)) >= 0) {
-      throw new c_ck(true, DisconnectReason.KeyExchangeFailed, "Invalid Diffie-Hellman value.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "Invalid Diffie-Hellman value.");
     }
     BigInteger y = new BigInteger(512, new SecureRandom()).Add(BigInteger.Two);
     clientValue = e.ToByteArrayUnsigned();

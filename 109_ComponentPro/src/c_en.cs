@@ -34,18 +34,18 @@ internal partial class c_en : c_ci
     // Step 0 in group mode reads the size request; any later packet, or any packet in fixed-group
     // mode, is the client's public value.
     if (exchangeStep != 0 || !isGroupExchange) {
-      c_fc request;
+      KexValuePacket request;
       if (isGroupExchange) {
         if (packetType != SshMessageType.KexDhGexInit) {
-          throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
+          throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
         }
-        request = new c_ht(packet);
+        request = new GroupExchangeInitPacket(packet);
       }
       else {
         if (packetType != SshMessageType.KexDhInit) {
-          throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
+          throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
         }
-        request = new c_hu(packet);
+        request = new KexDhInitPacket(packet);
       }
       byte[] clientValue;
       byte[] serverValue;
@@ -58,10 +58,10 @@ internal partial class c_en : c_ci
       byte[] signature = ox.c_253bf99f(CproByte__1);
       c_fn reply;
       if (isGroupExchange) {
-        reply = new c_hr(hostKeyBlob, serverValue, signature);
+        reply = new GroupExchangeReplyPacket(hostKeyBlob, serverValue, signature);
       }
       else {
-        reply = new c_hs(hostKeyBlob, serverValue, signature);
+        reply = new KexDhReplyPacket(hostKeyBlob, serverValue, signature);
       }
       pc.c_1623a361(reply);
       return false;
@@ -75,7 +75,7 @@ internal partial class c_en : c_ci
       replyType = SshMessageType.KexDhReply;
       break;
     default:
-      throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
     }
     // The request records minimum, preferred and maximum sizes, plus a flag for the older
     // single-size form.
@@ -106,7 +106,7 @@ internal partial class c_en : c_ci
     }
 
     // Reached when no size matched or the provider returned no group.
-    throw new c_ck(true, DisconnectReason.ProtocolError, "Requested key size is not supported.");
+    throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Requested key size is not supported.");
   }
 
   /// <summary>

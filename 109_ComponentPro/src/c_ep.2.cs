@@ -48,7 +48,7 @@ internal abstract partial class c_ep
     {
         if (error != null || received <= 0)
         {
-            c_8615a04f(error != null ? (Exception)error : new c_ck(false, DisconnectReason.ConnectionLost, "Connection closed by the client."));
+            c_8615a04f(error != null ? (Exception)error : new SshServerKeyExchangeException(false, DisconnectReason.ConnectionLost, "Connection closed by the client."));
             return;
         }
         receiveBuffer.Count = count + received;
@@ -84,7 +84,7 @@ internal abstract partial class c_ep
                 if (!line.StartsWith("SSH-", StringComparison.Ordinal))
                     continue;
                 if (!line.StartsWith("SSH-2.0-", StringComparison.Ordinal) && !line.StartsWith("SSH-1.99-", StringComparison.Ordinal))
-                    throw new c_ck(true, DisconnectReason.ProtocolVersionNotSupported, "Protocol version not supported.");
+                    throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolVersionNotSupported, "Protocol version not supported.");
                 clientVersion = Encoding.ASCII.GetBytes(line);
                 sessionState = c_b.c;
                 c_443e120f();
@@ -101,7 +101,7 @@ internal abstract partial class c_ep
                 inboundCipher.Transform(data, start, blockSize);
                 pendingLength = (data[start] << 24) | (data[start + 1] << 16) | (data[start + 2] << 8) | data[start + 3];
                 if (pendingLength < 5 || pendingLength > 256 * 1024 || (pendingLength + 4) % blockSize != 0)
-                    throw new c_ck(true, DisconnectReason.ProtocolError, "Invalid packet length.");
+                    throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Invalid packet length.");
             }
             int macLength = inboundCipher.MacLength;
             int total = 4 + pendingLength + macLength;
@@ -116,13 +116,13 @@ internal abstract partial class c_ep
                 byte[] mac = inboundCipher.ComputeMac(inboundSequence, data, start, 4 + pendingLength);
                 for (int i = 0; i < macLength; i++)
                     if (mac[i] != data[start + 4 + pendingLength + i])
-                        throw new c_ck(true, DisconnectReason.MacError, "Invalid message authentication code.");
+                        throw new SshServerKeyExchangeException(true, DisconnectReason.MacError, "Invalid message authentication code.");
             }
             inboundSequence++;
             int payloadLength = pendingLength - data[start + 4] - 1;
             pendingLength = 0;
             if (payloadLength < 1)
-                throw new c_ck(true, DisconnectReason.ProtocolError, "Invalid packet padding.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Invalid packet padding.");
             if (!c_eb44c84b(total, payloadLength))
                 return;
         }
@@ -136,7 +136,7 @@ internal abstract partial class c_ep
         lock (sendBuffer)
         {
             if (connectionState == SessionStatus.Closed)
-                throw new c_ck(false, DisconnectReason.ConnectionLost, "The connection is closed.");
+                throw new SshServerKeyExchangeException(false, DisconnectReason.ConnectionLost, "The connection is closed.");
             sendBuffer.c_61854da3();
             sendBuffer.c_25a5bb06(0);
             sendBuffer.c_22057165(0);
@@ -171,7 +171,7 @@ internal abstract partial class c_ep
             sessionId = exchangeSessionId;
         lock (sendBuffer)
         {
-            c_1623a361(new c_eu());
+            c_1623a361(new NewKeysPacket());
             outboundCipher = outbound;
             // A client that asks for it (ext-info-c) learns the signature algorithms the logins accept (RFC 8308);
             // without it a current OpenSSH signs RSA keys only with SHA-1, which it no longer allows.
@@ -210,18 +210,18 @@ internal abstract partial class c_ep
             {
                 ServiceRequestPacket request = new ServiceRequestPacket(payload);
                 if (request.ServiceName != "ssh-userauth" || authentication != null || service != null || sessionId == null)
-                    throw new c_ck(true, DisconnectReason.ServiceNotAvailable, "Service not available.");
+                    throw new SshServerKeyExchangeException(true, DisconnectReason.ServiceNotAvailable, "Service not available.");
                 authentication = c_30403a3b();
-                c_1623a361(new c_fb(request.ServiceName));
+                c_1623a361(new ServiceAcceptPacket(request.ServiceName));
                 return true;
             }
             case SshMessageType.KexInit:
-                clientKexInit = new c_fe(payload);
+                clientKexInit = new KexInitPayloadPacket(payload);
                 c_6b69949f();
                 return true;
             case SshMessageType.NewKeys:
                 if (pendingInboundCipher == null)
-                    throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected NEWKEYS.");
+                    throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected NEWKEYS.");
                 inboundCipher = pendingInboundCipher;
                 pendingInboundCipher = null;
                 keyExchange = null;
@@ -252,7 +252,7 @@ internal abstract partial class c_ep
             return;
         try
         {
-            c_1623a361(new c_ez(reason, message));
+            c_1623a361(new DisconnectPacket(reason, message));
         }
         catch (Exception)
         {
@@ -291,7 +291,7 @@ internal abstract partial class c_ep
     {
         if (sessionState == c_b.f)
             return;
-        c_ck sshError = error as c_ck;
+        SshServerKeyExchangeException sshError = error as SshServerKeyExchangeException;
         EventHandler<ValueEventArgs<Exception>> handler = errorHandlers;
         if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.ConnectionLost))
             handler(this, new ValueEventArgs<Exception>(error));

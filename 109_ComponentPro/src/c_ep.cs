@@ -13,11 +13,11 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
   private readonly int index;
   private int lastActivityTicks;
   private bool booleanOption;
-  private c_fe serverKexInit;
+  private KexInitPayloadPacket serverKexInit;
   private byte[] sessionId;
   private int inboundSequence;
   private int outboundSequence;
-  private c_fe clientKexInit;
+  private KexInitPayloadPacket clientKexInit;
   private byte[] serverVersion;
   private byte[] clientVersion;
   private string versionText;
@@ -116,7 +116,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
         payload = decompressor.c_42a86d73(receiveBuffer);
       }
       catch (Exception ex) {
-        throw new c_ck(true, DisconnectReason.CompressionError, "Error while decompressing data packet.", ex);
+        throw new SshServerKeyExchangeException(true, DisconnectReason.CompressionError, "Error while decompressing data packet.", ex);
       }
     }
     else {
@@ -151,7 +151,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
       case 4:
         if (keyExchange == null)
         {
-          throw new c_ck(true, DisconnectReason.ProtocolError, "No negotiation in progress.");
+          throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "No negotiation in progress.");
         }
         keyExchange.c_b414ef95(packetType, payload);
         result = true;
@@ -161,12 +161,12 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
       case 7:
         if (authentication == null)
         {
-          throw new c_ck(true, DisconnectReason.ProtocolError, "No authentication in progress.");
+          throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "No authentication in progress.");
         }
         // Authentication packets are refused while a key exchange is running.
         if (keyExchange != null)
         {
-          throw new c_ck(true, DisconnectReason.ProtocolError, "Authentication protocol packet received while negotiation was in progress.");
+          throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Authentication protocol packet received while negotiation was in progress.");
         }
         if (!authentication.c_6de2bede(packetType, payload))
         {
@@ -177,7 +177,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
       default:
         if (service == null)
         {
-          throw new c_ck(true, DisconnectReason.ProtocolError, "No service started yet.");
+          throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "No service started yet.");
         }
         service.c_d8a04641(packetType, payload);
         result = true;
@@ -187,19 +187,19 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     catch (Exception ex)
     {
       string message = string.Format("Error while processing packet {0}.", c_3f6357c3(packetType));
-      c_ck sshError = ex as c_ck;
+      SshServerKeyExchangeException sshError = ex as SshServerKeyExchangeException;
       // Errors that are not the library's own type are wrapped with a false first flag.
       if (sshError == null)
       {
-        throw new c_ck(false, DisconnectReason.ProtocolError, message, ex);
+        throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, message, ex);
       }
       // Errors whose flag is set are rethrown through the copy constructor; others get the packet
       // name added to the message.
       if (sshError.get_CproBoolean())
       {
-        throw new c_ck(sshError);
+        throw new SshServerKeyExchangeException(sshError);
       }
-      throw new c_ck(false, sshError.get_CproSshServerKeyExchangeExceptionStatus(), message + " " + sshError.Message, sshError);
+      throw new SshServerKeyExchangeException(false, sshError.get_CproSshServerKeyExchangeExceptionStatus(), message + " " + sshError.Message, sshError);
     }
     finally
     {
@@ -364,7 +364,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
       if (ex as SocketException != null) {
         throw;
       }
-      throw new c_ck(false, DisconnectReason.ByApplication, "Session initialization failure.", ex);
+      throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "Session initialization failure.", ex);
     }
   }
 

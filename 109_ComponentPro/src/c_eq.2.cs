@@ -39,7 +39,7 @@ internal partial class c_eq
       SecureShellPublicKey key = new SecureShellPublicKey(request.PublicKey);
       if (request.Signature == null) {
         if (authenticator.c_44eadc0f(serviceName, userName, endPoint, key)) {
-          session.c_1623a361(new c_fd(request.PublicKeyAlgorithm, request.PublicKey));
+          session.c_1623a361(new PublicKeyOkPacket(request.PublicKeyAlgorithm, request.PublicKey));
           return true;
         }
         break;
@@ -94,7 +94,7 @@ internal partial class c_eq
       return true;
     }
     user = result;
-    session.c_1623a361(new c_et());
+    session.c_1623a361(new UserAuthSuccessPacket());
     return false;
   }
 }

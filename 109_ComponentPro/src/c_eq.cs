@@ -27,7 +27,7 @@ internal partial class c_eq : AuthSubsystemBase
       remainingAttempts = 32767;
     }
     if (authenticator == null) {
-      throw new c_ck(true, DisconnectReason.ByApplication, "Authentication is not possible.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Authentication is not possible.");
     }
   }
 
@@ -53,7 +53,7 @@ internal partial class c_eq : AuthSubsystemBase
   {
     remainingAttempts--;
     if (remainingAttempts <= 0) {
-      throw new c_ck(true, true, DisconnectReason.ByApplication, "Too many authentication attempts.");
+      throw new SshServerKeyExchangeException(true, true, DisconnectReason.ByApplication, "Too many authentication attempts.");
     }
     c_7db6ba55();
   }
@@ -67,7 +67,7 @@ internal partial class c_eq : AuthSubsystemBase
         c_fo response = new c_fo(packet);
         return c_6f46cecf(response);
       }
-      throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet.");
+      throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet.");
     }
     request = new c_ft(packet);
     return c_61514218(request);

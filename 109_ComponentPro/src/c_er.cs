@@ -60,7 +60,7 @@ internal abstract class c_er : SshService
       // Releasing an unknown id is a protocol error.
       if (!channels.ContainsKey(id))
       {
-        throw new c_ck(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", id));
+        throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", id));
       }
       channels.Remove(id);
     }
@@ -83,7 +83,7 @@ internal abstract class c_er : SshService
       c_hp channel;
       // A reserved id whose channel has not been set yet returns null rather than throwing.
       if (!channels.TryGetValue(id, out channel)) {
-        throw new c_ck(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", id));
+        throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", id));
       }
       result = channel;
     }

@@ -40,7 +40,7 @@ internal class c_hn : c_ep
         // Any other service name is rejected with an exception rather than a null result.
         if (serviceName != "ssh-connection")
         {
-            throw new c_ck(true, DisconnectReason.ServiceNotAvailable, "Service not supported by the server.");
+            throw new SshServerKeyExchangeException(true, DisconnectReason.ServiceNotAvailable, "Service not supported by the server.");
         }
         return new c_hq(context);
     }
@@ -51,7 +51,7 @@ internal class c_hn : c_ep
         HostKey hostKey = keyStore.c_93c756d2(hostKeyAlgorithm);
         if (hostKey == null)
         {
-            throw new c_ck(false, DisconnectReason.ByApplication, "Server key not found.");
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "Server key not found.");
         }
         // The GSS context is rebuilt on every key-exchange selection and cleared for non-GSS
         // methods, so a re-exchange never reuses a stale context.

@@ -20,7 +20,7 @@ internal partial class c_hp
             {
                 if ((this.a & (c_bv.b | c_bv.d | c_bv.f)) != 0)
                 {
-                    throw new c_ck(false, DisconnectReason.ByApplication, "The channel is closed.");
+                    throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "The channel is closed.");
                 }
                 if (this.ti <= 0)
                 {
@@ -85,7 +85,7 @@ internal partial class c_hp
 /// A channel request (RFC 4254): its type and want-reply flag, then pty-req's terminal and size, window-change's
 /// size, exec's command, subsystem's name, or exit-status's code.
 /// </summary>
-internal class c_fu : c_cm
+internal class ChannelRequestData : PacketData
 {
     private readonly string requestType;
     private readonly bool wantReply;
@@ -94,7 +94,7 @@ internal class c_fu : c_cm
     private readonly int second;
     private readonly int? exitStatus;
 
-    public c_fu(SshDataBuffer reader) : base(SshMessageType.ChannelRequest)
+    public ChannelRequestData(SshDataBuffer reader) : base(SshMessageType.ChannelRequest)
     {
         try
         {
@@ -119,17 +119,17 @@ internal class c_fu : c_cm
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fu(string requestType, int exitStatus) : base(SshMessageType.ChannelRequest)
+    public ChannelRequestData(string requestType, int exitStatus) : base(SshMessageType.ChannelRequest)
     {
         this.requestType = requestType;
         this.exitStatus = exitStatus;
     }
 
-    public c_fu(string requestType, string command) : base(SshMessageType.ChannelRequest)
+    public ChannelRequestData(string requestType, string command) : base(SshMessageType.ChannelRequest)
     {
         this.requestType = requestType;
         this.text = command;

@@ -31,7 +31,7 @@ internal partial class c_hp : IChannel, IChannelInfo
     /// <summary>
     /// Which packet supplies each ID and window size depends on which side opened the channel.
     /// </summary>
-    internal c_hp(c_ep session, c_er manager, c_ey openRequest, c_fm confirmation, bool isInitiator)
+    internal c_hp(c_ep session, c_er manager, ChannelOpenPacket openRequest, c_fm confirmation, bool isInitiator)
     {
         this.te = new object();
         this.tb = DateTime.Now.ToUniversalTime();
@@ -82,7 +82,7 @@ internal partial class c_hp : IChannel, IChannelInfo
         }
     }
 
-    private void c_fce173ff(c_cm message)
+    private void c_fce173ff(PacketData message)
     {
         lock (this.tc)
         {
@@ -155,7 +155,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                 this.a = a | iflag;
                 if (exitStatus.HasValue)
                 {
-                    this.c_fce173ff(new c_fu("exit-status", exitStatus.Value));
+                    this.c_fce173ff(new ChannelRequestData("exit-status", exitStatus.Value));
                 }
                 this.c_fcf073ff(SshMessageType.ChannelClose);
             }
@@ -166,7 +166,7 @@ internal partial class c_hp : IChannel, IChannelInfo
     {
         if ((this.a & c_bv.b) == c_bv.b)
         {
-            throw new c_ck(true, DisconnectReason.ByApplication, "Received packet in an unsuitable channel state.");
+            throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Received packet in an unsuitable channel state.");
         }
         
         switch (packetType)
@@ -179,7 +179,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                     // detected instead of wrapping.
                     if (this.ti > 4294967295L)
                     {
-                        throw new c_ck(true, DisconnectReason.ProtocolError, "Remote window size overflow.");
+                        throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Remote window size overflow.");
                     }
                 }
                 return;
@@ -205,13 +205,13 @@ internal partial class c_hp : IChannel, IChannelInfo
                         // EOF.
                         if ((this.a & (c_bv.a | c_bv.e)) != c_bv.a)
                         {
-                            throw new c_ck(true, DisconnectReason.ProtocolError, "Received data in an unsuitable channel state.");
+                            throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received data in an unsuitable channel state.");
                         }
                         // The peer must not send more than the window we advertised. Each accepted
                         // payload shrinks the local window.
                         if (length > this.tg)
                         {
-                            throw new c_ck(true, DisconnectReason.ProtocolError, "Received too much data, exceeding the local window size.");
+                            throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received too much data, exceeding the local window size.");
                         }
                         this.tg -= length;
                         this.b += length;
@@ -226,7 +226,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                 {
                     if ((this.a & c_bv.e) == c_bv.e)
                     {
-                        throw new c_ck(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
+                        throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
                     c_bv a = this.a;
                     c_bv iflag = c_bv.e;
@@ -247,7 +247,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                 {
                     if ((this.a & c_bv.f) == c_bv.f)
                     {
-                        throw new c_ck(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
+                        throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
                     c_bv a = this.a;
                     c_bv iflag = c_bv.f;
@@ -262,7 +262,7 @@ internal partial class c_hp : IChannel, IChannelInfo
 
             case SshMessageType.ChannelRequest:
                 {
-                    c_fu request = new c_fu(reader);
+                    ChannelRequestData request = new ChannelRequestData(reader);
                     string requestType = request.SeldaniaString;
                     if (requestType == "shell")
                     {
@@ -340,7 +340,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                     }
                     if (pending != c_a.b)
                     {
-                        throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
+                        throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     }
                     if (packetType == SshMessageType.ChannelSuccess)
                     {
@@ -361,7 +361,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                 }
 
             default:
-                throw new c_ck(true, DisconnectReason.ProtocolError, "Unknown packet received.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unknown packet received.");
         }
     }
 
@@ -383,7 +383,7 @@ internal partial class c_hp : IChannel, IChannelInfo
             }
             if (windowAdjustment > 0)
             {
-                this.c_fce173ff(new c_ew(windowAdjustment));
+                this.c_fce173ff(new WindowAdjustData(windowAdjustment));
             }
         }
     }
@@ -409,11 +409,11 @@ internal partial class c_hp : IChannel, IChannelInfo
         {
             if (this.a != 0)
             {
-                throw new c_ck(true, DisconnectReason.ByApplication, "Subsystem cannot be requested in the current state.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Subsystem cannot be requested in the current state.");
             }
             if (this.sz != null)
             {
-                throw new c_ck(true, DisconnectReason.ByApplication, "Subsystem was already requested.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Subsystem was already requested.");
             }
             this.sz = subsystem;
         }
@@ -443,7 +443,7 @@ internal partial class c_hp : IChannel, IChannelInfo
         }
         lock (this.te)
         {
-            c_fu request = new c_fu(name, command);
+            ChannelRequestData request = new ChannelRequestData(name, command);
             this.c_fce173ff(request);
             // The expected reply is queued under the same lock as the send, so the order of
             // replies matches the order of requests.
@@ -536,9 +536,9 @@ internal partial class c_hp : IChannel, IChannelInfo
         }
     }
 
-    private partial class c_b : c_cq
+    private partial class c_b : SshPacket
     {
-        private c_cm message;
+        private PacketData message;
         private int dataOffset;
         private int dataLength;
         private int dataTypeCode;
@@ -556,7 +556,7 @@ internal partial class c_hp : IChannel, IChannelInfo
         /// <summary>
         /// Setting a message clears any raw data, so exactly one payload is written.
         /// </summary>
-        public void c_7215d3fa(c_cm message)
+        public void c_7215d3fa(PacketData message)
         {
             this.message = message;
             this.data = null;
@@ -600,7 +600,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                 {
                     return true;
                 }
-                c_fu request = this.message as c_fu;
+                ChannelRequestData request = this.message as ChannelRequestData;
                 return ((request == null) || request.SeldaniaBoolean);
             }
         }

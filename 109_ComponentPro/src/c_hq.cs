@@ -12,13 +12,13 @@ internal class c_hq : c_er
     {
     }
 
-    private void SendOpenFailure(c_ey request, ChannelOpenFailureReason reason, string description)
+    private void SendOpenFailure(ChannelOpenPacket request, ChannelOpenFailureReason reason, string description)
     {
         c_fs failure = new c_fs(request.SeldaniaInt321, reason, description);
         this.session.c_1623a361(failure);
     }
 
-    private void OpenDirectTcpIp(c_ey request)
+    private void OpenDirectTcpIp(ChannelOpenPacket request)
     {
         TunnelRequest state = new TunnelRequest();
         state.request = request;
@@ -49,7 +49,7 @@ internal class c_hq : c_er
                     // always the same packet.
                     if (request.SeldaniaBoolean)
                     {
-                        c_ex reply = new c_ex();
+                        RequestFailurePacket reply = new RequestFailurePacket();
                         this.session.c_1623a361(reply);
                     }
                     return;
@@ -58,11 +58,11 @@ internal class c_hq : c_er
             case SshMessageType.RequestFailure:
             case SshMessageType.ChannelOpenConfirmation:
             case SshMessageType.ChannelOpenFailure:
-                throw new c_ck(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
             case SshMessageType.ChannelOpen:
                 {
-                    c_ey openRequest = new c_ey(reader);
+                    ChannelOpenPacket openRequest = new ChannelOpenPacket(reader);
                     string channelType = openRequest.Name;
                     if (channelType == "session")
                     {
@@ -95,7 +95,7 @@ internal class c_hq : c_er
                     }
                     catch (Exception exception)
                     {
-                        throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+                        throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
                     }
                     c_hp channel = this.c_ce5b48fb(channelNumber);
                     channel.c_3d04769e(packetType, reader);
@@ -108,11 +108,11 @@ internal class c_hq : c_er
                     return;
                 }
             default:
-                throw new c_ck(true, DisconnectReason.ProtocolError, "Unknown packet received.");
+                throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unknown packet received.");
         }
     }
 
-    private c_hp OpenSessionChannel(c_ey openRequest)
+    private c_hp OpenSessionChannel(ChannelOpenPacket openRequest)
     {
         // If the channel number is reserved but then fails to be registered or confirmed, the
         // finally block releases it so it does not leak.
@@ -143,7 +143,7 @@ internal class c_hq : c_er
     private sealed class TunnelRequest
     {
         public c_hq owner;
-        public c_ey request;
+        public ChannelOpenPacket request;
 
         public void OnTunnelStarted(IChannelHandler subsystem)
         {

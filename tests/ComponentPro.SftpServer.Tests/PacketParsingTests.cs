@@ -73,7 +73,7 @@ namespace ComponentPro.SftpServer.Tests
             SshDataBuffer wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
             wire.c_edb18be4();
             wire.Count -= 3;
-            c_ck error = Assert.Throws<c_ck>(() => new UserAuthRequestPacket(wire));
+            SshServerKeyExchangeException error = Assert.Throws<SshServerKeyExchangeException>(() => new UserAuthRequestPacket(wire));
             Assert.Equal(DisconnectReason.ProtocolError, error.SeldaniaSshServerKeyExchangeExceptionStatus);
             Assert.Equal(2, (int)DisconnectReason.ProtocolError);
         }
@@ -90,14 +90,14 @@ namespace ComponentPro.SftpServer.Tests
             wire.c_759a07c9(14022);
             wire.c_759a07c9("127.0.0.1");
             wire.c_759a07c9(50000);
-            c_ey open = new c_ey(wire);
+            ChannelOpenPacket open = new ChannelOpenPacket(wire);
             Assert.Equal("127.0.0.1", open.SeldaniaString);
             Assert.Equal(14022, open.SeldaniaInt32);
             Assert.Equal(7, open.SeldaniaInt321);
 
-            SshDataBuffer session = Written(new c_ey("session", 3, 65536u));
+            SshDataBuffer session = Written(new ChannelOpenPacket("session", 3, 65536u));
             Assert.Equal(90, session.c_edb18be4());
-            c_ey sessionOpen = new c_ey(session);
+            ChannelOpenPacket sessionOpen = new ChannelOpenPacket(session);
             Assert.Null(sessionOpen.SeldaniaString);
             Assert.Equal(3, sessionOpen.SeldaniaInt321);
         }

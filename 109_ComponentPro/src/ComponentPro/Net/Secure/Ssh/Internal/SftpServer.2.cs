@@ -51,7 +51,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.NoSuchFile, ex.Message);
 			} catch (IOException ex) {
 				SendStatus(requestId, SftpStatus.Failure, ex.Message);
-			} catch (c_ck) {
+			} catch (SshServerKeyExchangeException) {
 				SendStatus(requestId, SftpStatus.BadMessage, "Badly formed packet received.");
 			}
 			return true;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Disconnect message. It is never ignorable, so it must always be delivered.
 /// </summary>
-internal class c_ez : c_cq 
+internal class DisconnectPacket : SshPacket 
 {
     // Fields
     private readonly string languageTag;
@@ -9,7 +9,7 @@ internal class c_ez : c_cq
     private readonly string description;
 
     // Methods
-    public c_ez(DisconnectReason reason, string description) : base(SshMessageType.Disconnect)
+    public DisconnectPacket(DisconnectReason reason, string description) : base(SshMessageType.Disconnect)
     {
         this.reasonCode = (int)reason;
         this.description = description;

@@ -3,10 +3,10 @@ using System;
 /// <summary>
 /// Key-exchange request that carries only the client value.
 /// </summary>
-class c_dq : c_cq
+class KexBlobPacket : SshPacket
 {
     private byte[] clientValue;
-    public c_dq(SshDataBuffer reader) : base(SshMessageType.KexDhInit)
+    public KexBlobPacket(SshDataBuffer reader) : base(SshMessageType.KexDhInit)
     {
         try
         {
@@ -14,10 +14,10 @@ class c_dq : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
-    public c_dq(byte[] clientValue) : base(SshMessageType.KexDhInit)
+    public KexBlobPacket(byte[] clientValue) : base(SshMessageType.KexDhInit)
     {
         this.clientValue = clientValue;
     }

@@ -3,20 +3,20 @@ using System;
 /// <summary>
 /// Base class for messages whose whole payload is one byte field.
 /// </summary>
-internal abstract class c_fc : c_cq 
+internal abstract class KexValuePacket : SshPacket 
 {
     // Fields
     private byte[] data;
 
     // Methods
-    public c_fc(SshDataBuffer reader, SshMessageType packetType) : base(packetType)
+    public KexValuePacket(SshDataBuffer reader, SshMessageType packetType) : base(packetType)
     {
         // This calls a virtual method from the constructor, so an override runs before the
         // subclass fields are initialised.
         this.c_4a9bcaae(reader);
     }
 
-    public c_fc(byte[] data, SshMessageType packetType) : base(packetType)
+    public KexValuePacket(byte[] data, SshMessageType packetType) : base(packetType)
     {
         this.data = data;
     }
@@ -29,7 +29,7 @@ internal abstract class c_fc : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 

@@ -1,10 +1,10 @@
 /// <summary>
 /// Global request reply with no payload.
 /// </summary>
-internal class c_ex : c_cq 
+internal class RequestFailurePacket : SshPacket 
 {
     // Methods
-    public c_ex() : base(SshMessageType.RequestFailure)
+    public RequestFailurePacket() : base(SshMessageType.RequestFailure)
     {
     }
 

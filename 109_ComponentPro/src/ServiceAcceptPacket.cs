@@ -3,11 +3,11 @@ using System;
 /// <summary>
 /// Message carrying one name string. A parse failure becomes a protocol error.
 /// </summary>
-internal class c_fb : c_cq
+internal class ServiceAcceptPacket : SshPacket
 {
     // Fields
     private readonly string name;
-    public c_fb(SshDataBuffer reader) : base(SshMessageType.ServiceAccept)
+    public ServiceAcceptPacket(SshDataBuffer reader) : base(SshMessageType.ServiceAccept)
     {
         try
         {
@@ -15,11 +15,11 @@ internal class c_fb : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fb(string name) : base(SshMessageType.ServiceAccept)
+    public ServiceAcceptPacket(string name) : base(SshMessageType.ServiceAccept)
     {
         this.name = name;
     }

@@ -1,13 +1,13 @@
 /// <summary>
 /// Window adjustment message. The increment is written as an unsigned 32-bit value.
 /// </summary>
-internal class c_ew : c_cm 
+internal class WindowAdjustData : PacketData 
 {
     // Fields
     private readonly uint bytesToAdd;
 
     // Methods
-    public c_ew(uint bytesToAdd) : base(SshMessageType.ChannelWindowAdjust)
+    public WindowAdjustData(uint bytesToAdd) : base(SshMessageType.ChannelWindowAdjust)
     {
         this.bytesToAdd = bytesToAdd;
     }

@@ -4,33 +4,33 @@ using System;
 /// Protocol failure carrying a disconnect status and two flags that the connection handler reads to
 /// decide how to react.
 /// </summary>
-internal class c_ck : Exception 
+internal class SshServerKeyExchangeException : Exception 
 {
     private readonly bool secondaryFlag;
     private readonly bool primaryFlag;
     private readonly DisconnectReason status;
 
     // Methods
-    public c_ck(c_ck other) : this(other.primaryFlag, other.status, other.Message, other)
+    public SshServerKeyExchangeException(SshServerKeyExchangeException other) : this(other.primaryFlag, other.status, other.Message, other)
     {
         // The copy constructor keeps both flags, the status, and the original as the inner
         // exception.
         this.secondaryFlag = other.SeldaniaBoolean1;
     }
 
-    public c_ck(bool primaryFlag, DisconnectReason status, string message) : this(primaryFlag, status, message, null)
+    public SshServerKeyExchangeException(bool primaryFlag, DisconnectReason status, string message) : this(primaryFlag, status, message, null)
     {
     }
 
     /// <summary>
     /// This overload is the only one that sets secondaryFlag; the other overloads leave it false.
     /// </summary>
-    public c_ck(bool primaryFlag, bool secondaryFlag, DisconnectReason status, string message) : this(primaryFlag, status, message, null)
+    public SshServerKeyExchangeException(bool primaryFlag, bool secondaryFlag, DisconnectReason status, string message) : this(primaryFlag, status, message, null)
     {
         this.secondaryFlag = secondaryFlag;
     }
 
-    public c_ck(bool primaryFlag, DisconnectReason status, string message, Exception innerException) : base(message, innerException)
+    public SshServerKeyExchangeException(bool primaryFlag, DisconnectReason status, string message, Exception innerException) : base(message, innerException)
     {
         this.primaryFlag = primaryFlag;
         this.status = status;

@@ -4,14 +4,14 @@ using System;
 /// Message with a name and a byte field. The reader and writer use different byte methods, so the
 /// two directions may encode differently.
 /// </summary>
-internal class c_fd : c_cq
+internal class PublicKeyOkPacket : SshPacket
 {
     // Fields
     private string name;
     private byte[] data;
     
     // Methods
-    public c_fd(SshDataBuffer reader) : base(SshMessageType.UserAuthPublicKeyOk)
+    public PublicKeyOkPacket(SshDataBuffer reader) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         try
         {
@@ -20,11 +20,11 @@ internal class c_fd : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fd(string name, byte[] data) : base(SshMessageType.UserAuthPublicKeyOk)
+    public PublicKeyOkPacket(string name, byte[] data) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         this.name = name;
         this.data = data;

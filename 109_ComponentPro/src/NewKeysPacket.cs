@@ -1,13 +1,13 @@
 /// <summary>
 /// Packet with no payload. The reader constructor consumes nothing from the reader.
 /// </summary>
-internal class c_eu : c_cq 
+internal class NewKeysPacket : SshPacket 
 {
     // Methods
-    public c_eu() : base(SshMessageType.NewKeys)
+    public NewKeysPacket() : base(SshMessageType.NewKeys)
     {
     }
-    public c_eu(SshDataBuffer reader) : base(SshMessageType.NewKeys)
+    public NewKeysPacket(SshDataBuffer reader) : base(SshMessageType.NewKeys)
     {
     }
 

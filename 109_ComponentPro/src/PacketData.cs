@@ -1,12 +1,12 @@
 /// <summary>
 /// Base for channel messages. The packet type is fixed at construction.
 /// </summary>
-internal abstract class c_cm 
+internal abstract class PacketData 
 {
     private readonly SshMessageType packetType;
 
     public abstract void c_4a9bcaae(SshDataBuffer writer);
-    public c_cm(SshMessageType packetType)
+    public PacketData(SshMessageType packetType)
     {
         this.packetType = packetType;
     }

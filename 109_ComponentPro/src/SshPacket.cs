@@ -2,9 +2,9 @@
 /// Packet under its obfuscated name: the packets that write their payload in c_759a07c9 derive
 /// from it, and it hands Packet's WritePayload on to that method.
 /// </summary>
-internal abstract class c_cq : Packet
+internal abstract class SshPacket : Packet
 {
-    protected c_cq(SshMessageType packetType) : base(packetType)
+    protected SshPacket(SshMessageType packetType) : base(packetType)
     {
     }
 

@@ -2,7 +2,7 @@
 /// Writes two byte fields, then a flag that says whether a third field follows. A null optionalData
 /// writes false and nothing more.
 /// </summary>
-internal class c_ev : c_cq 
+internal class KexGssCompletePacket : SshPacket 
 {
     // Fields
     private byte[] firstData;
@@ -10,7 +10,7 @@ internal class c_ev : c_cq
     private byte[] optionalData;
 
     // Methods
-    public c_ev(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.KexDhGexInit)
+    public KexGssCompletePacket(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.KexDhGexInit)
     {
         this.firstData = firstData;
         this.secondData = secondData;

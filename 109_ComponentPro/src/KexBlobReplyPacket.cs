@@ -4,12 +4,12 @@ using System;
 /// Key-exchange reply holding the host key, the server value and the signature, read and written in
 /// that order.
 /// </summary>
-class c_do : c_cq
+class KexBlobReplyPacket : SshPacket
 {
     private byte[] hostKey;
     private byte[] serverValue;
     private byte[] signature;
-    public c_do(SshDataBuffer reader) : base(SshMessageType.KexDhReply)
+    public KexBlobReplyPacket(SshDataBuffer reader) : base(SshMessageType.KexDhReply)
     {
         try
         {
@@ -19,12 +19,12 @@ class c_do : c_cq
         }
         catch (Exception exception)
         {
-            // Any read failure is turned into a c_ck exception with DisconnectReason.ProtocolError, so a short or
+            // Any read failure is turned into a SshServerKeyExchangeException exception with DisconnectReason.ProtocolError, so a short or
             // malformed packet never escapes as a raw exception.
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
-    public c_do(byte[] hostKey, byte[] serverValue, byte[] signature) : base(SshMessageType.KexDhReply)
+    public KexBlobReplyPacket(byte[] hostKey, byte[] serverValue, byte[] signature) : base(SshMessageType.KexDhReply)
     {
         this.hostKey = hostKey;
         this.serverValue = serverValue;

@@ -1,10 +1,10 @@
 /// <summary>
 /// Message made up of a packet type only, with no payload fields.
 /// </summary>
-internal class c_et : c_cq
+internal class UserAuthSuccessPacket : SshPacket
 {
     // Methods
-    public c_et() : base(SshMessageType.UserAuthSuccess)
+    public UserAuthSuccessPacket() : base(SshMessageType.UserAuthSuccess)
     {
     }
 

@@ -4,7 +4,7 @@ using System;
 /// Channel open request. The target host and port are read only for the direct-tcpip type; for
 /// other types they stay null and 0.
 /// </summary>
-internal class c_ey : c_cq 
+internal class ChannelOpenPacket : SshPacket 
 {
     // Fields
     private int targetPort;
@@ -15,7 +15,7 @@ internal class c_ey : c_cq
     private string channelType;
 
     // Methods
-    public c_ey(SshDataBuffer reader) : base(SshMessageType.ChannelOpen)
+    public ChannelOpenPacket(SshDataBuffer reader) : base(SshMessageType.ChannelOpen)
     {
         try
         {
@@ -33,11 +33,11 @@ internal class c_ey : c_cq
         {
             // Any read failure, including a short packet, becomes a protocol error whose first
             // flag is false.
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_ey(string channelType, int senderChannel, uint initialWindowSize) : base(SshMessageType.ChannelOpen)
+    public ChannelOpenPacket(string channelType, int senderChannel, uint initialWindowSize) : base(SshMessageType.ChannelOpen)
     {
         this.channelType = channelType;
         this.senderChannel = senderChannel;

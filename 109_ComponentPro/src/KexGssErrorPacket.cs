@@ -3,13 +3,13 @@ using System;
 /// <summary>
 /// Error message made of two codes, a text and a trailing string that is read and discarded.
 /// </summary>
-internal class c_fa : c_cq 
+internal class KexGssErrorPacket : SshPacket 
 {
     private int majorCode;
     private int minorCode;
     private string message;
 
-    public c_fa(SshDataBuffer reader) : base(SshMessageType.KexDhGexRequest)
+    public KexGssErrorPacket(SshDataBuffer reader) : base(SshMessageType.KexDhGexRequest)
     {
         try
         {
@@ -21,11 +21,11 @@ internal class c_fa : c_cq
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public c_fa(int majorCode, int minorCode, string message) : base(SshMessageType.KexDhGexRequest)
+    public KexGssErrorPacket(int majorCode, int minorCode, string message) : base(SshMessageType.KexDhGexRequest)
     {
         this.majorCode = majorCode;
         this.minorCode = minorCode;

@@ -1,0 +1,13 @@
+/// <summary>
+/// Message with three byte payloads and a fixed packet type; its encoding is defined by c_fn.
+/// </summary>
+internal class GroupExchangeReplyPacket : c_fn 
+{
+    public GroupExchangeReplyPacket(SshDataBuffer reader) : base(reader, SshMessageType.KexDhGexReply)
+    {
+    }
+
+    public GroupExchangeReplyPacket(byte[] data1, byte[] data2, byte[] data3) : base(data1, data2, data3, SshMessageType.KexDhGexReply)
+    {
+    }
+}
