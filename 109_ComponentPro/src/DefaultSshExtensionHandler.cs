@@ -93,7 +93,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
         var methods = new List<string>();
         // When the host supplies no SSH configuration, every method is permitted and only the
         // user's own authentication type limits the list.
-        var shellConfig = m_CustomExtension as c_dw;
+        var shellConfig = m_CustomExtension as SshModuleHost;
         SecureShellAuthenticationMethod allowedSshMethods;
         if (shellConfig != null)
         {

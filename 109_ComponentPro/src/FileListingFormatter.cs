@@ -9,14 +9,14 @@ using System.Text;
 /// </summary>
 internal static class FileListingFormatter
 {
-	public static string FormatListingLine(c_j item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
+	public static string FormatListingLine(ListingEntry item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
 	{
 		StringBuilder builder = new StringBuilder();
 		AppendListingLine(builder, item, now, adjustDaylightSaving, owner, detailLevel);
 		return builder.ToString();
 	}
 
-	public static void AppendListingLine(StringBuilder builder, c_j item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
+	public static void AppendListingLine(StringBuilder builder, ListingEntry item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
 	{
 		// Detail level 0 gives the name alone, 1 adds ls -l style columns, and 2 or more prints
 		// the full timestamp with its UTC offset.
@@ -25,14 +25,14 @@ internal static class FileListingFormatter
 			int linkCount = 1;
 			switch(item.get_ItemType())
 			{
-				case c_l.a:
+				case ListingEntryType.a:
 					builder.Append("-rw------- ");
 					break;
-				case c_l.b:
+				case ListingEntryType.b:
 					builder.Append("drwx------ ");
 					linkCount = 2;
 					break;
-				case c_l.c:
+				case ListingEntryType.c:
 					builder.Append("b--------- ");
 					break;
 				default:

@@ -27,7 +27,7 @@ internal partial class NullFileSystem : IServerOperationCore
     {
         // Reports '/' in all three separator roles, so paths still parse even though no operation
         // succeeds.
-        return new c_i('/', '/', '/', true, new char[0]);
+        return new PathRules('/', '/', '/', true, new char[0]);
     }
 
     void IServerOperationCore.DeleteDirectory(string path)

@@ -1,8 +1,8 @@
 // The shell's scheme (ShellProcess, ScpCommand, ShellConsoleProcessor, VirtualShell, SshConsoleCommand, 107's
-// FileCommandProcess, the channel handler c_ei) names these types and no part defines them; written from those
+// FileCommandProcess, the channel handler ShellChannelHandler) names these types and no part defines them; written from those
 // callers, with only the members they call. The same things stand in the SFTP engine's support under other names:
 // an entry (FileItem = FileSystemInfo), its type and attributes, the open modes, and the user's file system
-// (IServerOperationCore is implemented by the engine's FilesystemHandler, rooted in the user's folder by c_p and put
+// (IServerOperationCore is implemented by the engine's FilesystemHandler, rooted in the user's folder by RootedPath and put
 // to PathAccessAuthorization first). The command line is ShellCommandLine under the names its callers use.
 global using FileItem = ComponentPro.Net.Secure.Ssh.Internal.FileSystemInfo;
 global using FileItemType = ComponentPro.Net.Secure.Ssh.Internal.FileSystemItemType;
@@ -21,7 +21,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using ComponentPro.Net.Servers;
 
-/// <summary>What a shell process runs in: the channel's streams, environment, directory and file system (c_ei).</summary>
+/// <summary>What a shell process runs in: the channel's streams, environment, directory and file system (ShellChannelHandler).</summary>
 internal interface IShellManager
 {
     IServerOperationCore OperationCore { get; }
@@ -73,8 +73,8 @@ internal enum ShellMessage
     Welcome
 }
 
-/// <summary>The environment values c_ei asks the file server for: a SHELL, b HOSTNAME, c OSTYPE, d OSVERSION.</summary>
-internal enum c_bk
+/// <summary>The environment values ShellChannelHandler asks the file server for: a SHELL, b HOSTNAME, c OSTYPE, d OSVERSION.</summary>
+internal enum ShellEnvironmentValue
 {
     a, b, c, d
 }
@@ -87,13 +87,13 @@ internal interface IFileServer
     Encoding GetEncoding();
     string GetHomeDirectory();
     string GetMessage(ShellMessage message, string defaultText);
-    string GetMessage(c_bk message, string defaultText);
+    string GetMessage(ShellEnvironmentValue message, string defaultText);
     IServerOperationCore GetFileSystem();
     void HandleException(IChannel session, Exception exception);
     bool TryExecuteCommand(IShellManager session, IShellConsole output, string commandName, ShellCommandLine command, out int exitCode, out IShellProcess process);
 }
 
-/// <summary>A file system's path rules: its separators, invalid characters and the joining of paths (c_i).</summary>
+/// <summary>A file system's path rules: its separators, invalid characters and the joining of paths (PathRules).</summary>
 internal interface IPathProvider
 {
     char DirectorySeparatorChar { get; }
@@ -158,7 +158,7 @@ internal partial class NullFileSystem
 /// full, the reader (CproStream1) while it is empty; closing the writer ends the reader after what is buffered, and
 /// c_7330527 releases both ends. CproInt32 is the free space (the channel's receive window for the input pipe).
 /// </summary>
-internal class c_ds
+internal class BytePipe
 {
     private readonly byte[] buffer;
     private readonly object sync = new object();
@@ -167,7 +167,7 @@ internal class c_ds
     private bool writerClosed;
     private bool shut;
 
-    public c_ds(int capacity)
+    public BytePipe(int capacity)
     {
         buffer = new byte[capacity];
         CproStream = new PipeStream(this, true);
@@ -250,10 +250,10 @@ internal class c_ds
 
     private class PipeStream : Stream
     {
-        private readonly c_ds pipe;
+        private readonly BytePipe pipe;
         private readonly bool writer;
 
-        public PipeStream(c_ds pipe, bool writer)
+        public PipeStream(BytePipe pipe, bool writer)
         {
             this.pipe = pipe;
             this.writer = writer;
@@ -296,7 +296,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     /// <summary>The user's file system as the shell and SCP use it; each failure becomes a ServerException.</summary>
     internal partial class FilesystemHandler : IServerOperationCore
     {
-        private static readonly c_i Virtual = new c_i('/', '/', ':', true, new[] { '\0' });
+        private static readonly PathRules Virtual = new PathRules('/', '/', ':', true, new[] { '\0' });
 
         private static T Run<T>(Func<T> operation)
         {
@@ -476,16 +476,16 @@ namespace ComponentPro.Net.Servers
             return text ?? defaultText;
         }
 
-        public string GetMessage(c_bk message, string defaultText)
+        public string GetMessage(ShellEnvironmentValue message, string defaultText)
         {
             string text = null;
             if (server != null)
             {
                 switch (message)
                 {
-                    case c_bk.b: text = server.Config.ShellHostName; break;
-                    case c_bk.c: text = server.Config.ShellSystemType; break;
-                    case c_bk.d: text = server.Config.ShellSystemVersion; break;
+                    case ShellEnvironmentValue.b: text = server.Config.ShellHostName; break;
+                    case ShellEnvironmentValue.c: text = server.Config.ShellSystemType; break;
+                    case ShellEnvironmentValue.d: text = server.Config.ShellSystemVersion; break;
                 }
             }
             return text ?? defaultText;

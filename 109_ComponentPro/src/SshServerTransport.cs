@@ -5,8 +5,8 @@ using System.Security.Cryptography;
 using System.Text;
 using ComponentPro.Net;
 
-// The transport's small types that 109 names and no part defines, written from their callers in c_ep, c_hn, c_cj,
-// c_en, c_dp, c_eq, c_er, c_hq and c_hp; the interfaces take the names of their readable twins in c_b.cs. The cipher, MAC
+// The transport's small types that 109 names and no part defines, written from their callers in SshTransport, ServerTransport, KeyExchangeNegotiator,
+// DiffieHellmanKeyExchange, EcdhKeyExchange, ServerAuthentication, ChannelServiceBase, ConnectionService and SshChannel; the interfaces take the names of their readable twins in c_b.cs. The cipher, MAC
 // and key math is the Network unit's SSH client core (SshCtrCipher, SshDirection, SecureShellPrivateKey).
 
 /// <summary>Which side of the connection this is.</summary>
@@ -21,9 +21,9 @@ internal enum SessionStatus
     Closed, Initializing, KeyExchange, Authentication, Running, Closing
 }
 
-/// <summary>Channel state flags (see c_hp).</summary>
+/// <summary>Channel state flags (see SshChannel).</summary>
 [Flags]
-internal enum c_bv
+internal enum ChannelFlags
 {
     a = 1, b = 2, c = 4, d = 8, e = 16, f = 32
 }
@@ -127,7 +127,7 @@ internal interface IAuthenticator
 /// <summary>The server's configuration for one connection.</summary>
 internal interface IServerConfiguration
 {
-    IAuthenticator c_3bce2c74(c_hn connection);
+    IAuthenticator c_3bce2c74(ServerTransport connection);
     IAlgorithmProvider c_3abd82e1();
 }
 
@@ -168,16 +168,16 @@ internal class CryptoContext
     }
 }
 
-/// <summary>A running service: "ssh-connection" (c_hq).</summary>
+/// <summary>A running service: "ssh-connection" (ConnectionService).</summary>
 internal abstract class SshService
 {
     public abstract IChannelInfo[] c_894cd6ee();
     public abstract string CproString { get; }
-    protected internal abstract void c_f04f311c(c_ep owner);
+    protected internal abstract void c_f04f311c(SshTransport owner);
     protected internal abstract void c_d8a04641(SshMessageType packetType, SshDataBuffer reader);
 }
 
-/// <summary>The running user authentication (c_eq).</summary>
+/// <summary>The running user authentication (ServerAuthentication).</summary>
 internal abstract class AuthSubsystemBase
 {
     public abstract bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet);

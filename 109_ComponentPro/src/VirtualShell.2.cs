@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The command loop of VirtualShell (c_ei starts it for a shell request, and with the command of an exec request):
+/// The command loop of VirtualShell (ShellChannelHandler starts it for a shell request, and with the command of an exec request):
 /// the welcome text and a prompt on a terminal, then one command a line until "exit" or the end of input. A command
 /// goes to the ShellCommand event first, then to the shell's own echo, env and cd, to scp (ScpCommand) and to the
 /// file commands (FileCommandProcess: ls, dir, rm, mv, cp, mkdir, rmdir, passwd).

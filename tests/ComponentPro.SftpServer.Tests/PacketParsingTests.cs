@@ -122,10 +122,10 @@ namespace ComponentPro.SftpServer.Tests
     {
         private static readonly DateTime Written = new DateTime(2020, 3, 19, 10, 20, 30, DateTimeKind.Utc).AddTicks(2500000);
 
-        private static c_bf Attributes(int version)
+        private static SftpFileAttributes Attributes(int version)
         {
             SftpAttributeFlags flags = SftpAttributeFlags.Size | SftpAttributeFlags.UidGid | SftpAttributeFlags.Permissions | SftpAttributeFlags.AccessTime | SftpAttributeFlags.CreateTime | SftpAttributeFlags.ModifyTime | SftpAttributeFlags.Acl | SftpAttributeFlags.SubsecondTimes;
-            return new c_bf(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, SftpFileType.Regular, Written, Written, Written);
+            return new SftpFileAttributes(version, flags, 1234, 1000, 100, "owner", "group", 0x81a4u, SftpFileType.Regular, Written, Written, Written);
         }
 
         [Fact]
@@ -133,7 +133,7 @@ namespace ComponentPro.SftpServer.Tests
         {
             SshDataBuffer wire = new SshDataBuffer();
             Attributes(3).c_dc0f6ad0(wire);
-            c_bf read = new c_bf(wire, 3);
+            SftpFileAttributes read = new SftpFileAttributes(wire, 3);
             Assert.Equal(wire.Count, wire.Index);
             Assert.Equal(1234, read.get_CproInt64());
             Assert.Equal(1000, read.get_CproInt322());
@@ -147,9 +147,9 @@ namespace ComponentPro.SftpServer.Tests
         public void Version6WritesTheTypeNamesAndSubsecondTimes()
         {
             SshDataBuffer wire = new SshDataBuffer();
-            new c_be("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
+            new SftpNameEntry("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
             Assert.Equal("a.txt", wire.c_c451aec8());
-            c_bf read = new c_bf(wire, 6);
+            SftpFileAttributes read = new SftpFileAttributes(wire, 6);
             Assert.Equal(wire.Count, wire.Index);
             Assert.Equal(SftpFileType.Regular, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
             Assert.Equal(Written, read.get_CproDateTime());

@@ -7,11 +7,11 @@ namespace ComponentPro.SftpServer.Tests
     // A user's paths stand under the user's root folder and never leave it.
     public class PathRootingTests
     {
-        private static readonly c_i Local = new c_i(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, false, Path.GetInvalidPathChars());
+        private static readonly PathRules Local = new PathRules(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, false, Path.GetInvalidPathChars());
 
         private static string Physical(string path, string root)
         {
-            return new c_p(path, root, Local).CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
+            return new RootedPath(path, root, Local).CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
         }
 
         [Fact]
@@ -44,7 +44,7 @@ namespace ComponentPro.SftpServer.Tests
         public void APathAccessCheckGrantsOnlyOperationsAllowedAndNoneDenied()
         {
             Func<ComponentPro.Net.Servers.FileSystemOperation, ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs> request = operations =>
-                new ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs(null, null, new c_p("/a", "/tmp", Local), operations,
+                new ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs(null, null, new RootedPath("/a", "/tmp", Local), operations,
                     ComponentPro.Net.Servers.FileServerAction.OpenFile);
             var readWrite = request(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Write);
             Assert.True(readWrite.SeldaniaBoolean);

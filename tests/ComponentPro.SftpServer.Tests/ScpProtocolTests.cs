@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ComponentPro.SftpServer.Tests
 {
-    // The rules the legacy SCP and shell jobs rest on, through the shell channel handler c_ei as an exec or shell
+    // The rules the legacy SCP and shell jobs rest on, through the shell channel handler ShellChannelHandler as an exec or shell
     // request starts it: the SCP line protocol of ScpCommand (T, C, D and E lines, the status bytes and messages
     // of its errors) and the rooting of scp's and the shell's paths in the user's folder.
     public class ScpProtocolTests : IDisposable
@@ -46,7 +46,7 @@ namespace ComponentPro.SftpServer.Tests
         private string Run(string command, string input, int expectedExitStatus = 0)
         {
             FileServerUser user = new FileServerUser("test", "secret", root);
-            IChannelHandler handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
+            IChannelHandler handler = new ShellChannelHandler(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
             Channel channel = new Channel();
             handler.c_cfbb6ac(null, 0, 0);
             handler.c_97690b88(channel, command);

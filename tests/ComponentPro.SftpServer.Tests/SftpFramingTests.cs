@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ComponentPro.SftpServer.Tests
 {
-    // The SFTP engine reads its requests from channel data however the client splits it (c_eg's framing) and
+    // The SFTP engine reads its requests from channel data however the client splits it (PacketChannelHandler's framing) and
     // answers them in order; a path above the virtual root stays at the root.
     public class SftpFramingTests
     {

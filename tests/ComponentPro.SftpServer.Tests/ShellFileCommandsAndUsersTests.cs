@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ComponentPro.SftpServer.Tests
 {
-    // The shell's file commands (107's FileCommandProcess) as an ssh shell request runs them through c_ei, and the
+    // The shell's file commands (107's FileCommandProcess) as an ssh shell request runs them through ShellChannelHandler, and the
     // server's user list as a program reads it.
     public class ShellFileCommandsAndUsersTests : IDisposable
     {
@@ -46,7 +46,7 @@ namespace ComponentPro.SftpServer.Tests
         private string Shell(string input)
         {
             FileServerUser user = new FileServerUser("test", "secret", root);
-            IChannelHandler handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
+            IChannelHandler handler = new ShellChannelHandler(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
             Channel channel = new Channel();
             handler.c_cfbb6ac(null, 0, 0);
             handler.c_97690b88(channel, null);

@@ -5,7 +5,7 @@ namespace ComponentPro.Net.Servers
     /// </summary>
     public partial class FileServerUser
     {
-        internal void SetFileSystem(c_cr fileSystem, string physicalRootPath)
+        internal void SetFileSystem(IUserFileSystem fileSystem, string physicalRootPath)
         {
             lock (m_Reserved)
             {
@@ -23,7 +23,7 @@ namespace ComponentPro.Net.Servers
 }
 
 /// <summary>A user's file system (its members belong to the SFTP engine, which is not built).</summary>
-internal interface c_cr
+internal interface IUserFileSystem
 {
 }
 

@@ -15,7 +15,7 @@ namespace ComponentPro.Net.Servers
         /// Null means no file system of the user's own; GetFileSystem then asks the server for the
         /// host file system instead.
         /// </summary>
-        private c_cr m_FileSystem;
+        private IUserFileSystem m_FileSystem;
         /// <summary>
         /// Lock object guarding m_FileSystem and m_PhysicalRootPath, so the two are always read
         /// together as one consistent pair.
@@ -136,11 +136,11 @@ namespace ComponentPro.Net.Servers
         }
 
 #if SFTP_FILESYSTEM // the per-user file system (UserFileSystem) is not built; see README
-        internal c_cr GetFileSystem(SftpSshServer server, ServerSession session,
+        internal IUserFileSystem GetFileSystem(SftpSshServer server, ServerSession session,
             c_bm outputPipeline)
         {
             // Synchronize access to file system because another thread may be altering it.
-            c_cr fileSystem;
+            IUserFileSystem fileSystem;
             string physicalRootPath;
             // Both fields are copied under the lock, so the rest of the method works on one
             // consistent pair without holding the lock.

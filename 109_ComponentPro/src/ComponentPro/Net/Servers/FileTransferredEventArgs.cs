@@ -14,10 +14,10 @@ namespace ComponentPro.Net.Servers
         /// Keeps the path object itself, not a string; FullPath and Path read two different forms
         /// of it on demand.
         /// </summary>
-        private readonly c_p m_FilePath;
+        private readonly RootedPath m_FilePath;
         private readonly ServerSession m_ServerSession;
 
-        internal FileTransferredEventArgs(ServerSession session, FileServerUser user, c_p filePath, long bytesTransferred)
+        internal FileTransferredEventArgs(ServerSession session, FileServerUser user, RootedPath filePath, long bytesTransferred)
         {
             m_ServerSession = session;
             m_User = user;

@@ -14,11 +14,11 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         private bool m_Accept;
 		private readonly FileSystemOperation m_RequestedOperations;
-		private readonly c_p m_Path;
+		private readonly RootedPath m_Path;
         private readonly ServerSession m_ServerSession;
 
         internal PathAccessAuthorizationEventArgs(ServerSession session,
-            FileServerUser user, c_p path, FileSystemOperation requestedOperations,
+            FileServerUser user, RootedPath path, FileSystemOperation requestedOperations,
             FileServerAction action)
 		{
             m_ServerSession = session;

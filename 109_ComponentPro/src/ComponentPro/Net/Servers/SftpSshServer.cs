@@ -77,7 +77,7 @@ namespace ComponentPro.Net.Servers
 			DiffieHellmanParametersCache parametersCache = config.DiffieHellmanParametersCache;
 			foreach(ServerModuleHost host in ServerModuleHosts)
 			{
-				c_dw sshHost = host as c_dw;
+				SshModuleHost sshHost = host as SshModuleHost;
 				if(sshHost != null)
 				{
 					sshHost.SecureShellConfig = secureShellConfig;
@@ -90,7 +90,7 @@ namespace ComponentPro.Net.Servers
 		/// Access is allowed when no handler is attached; otherwise the result comes from the event
 		/// args after the handler has run.
 		/// </summary>
-		internal virtual bool OnPathAccessAuthorization(ServerSession session, FileServerUser user, c_p path, FileSystemOperation operation, FileServerAction action)
+		internal virtual bool OnPathAccessAuthorization(ServerSession session, FileServerUser user, RootedPath path, FileSystemOperation operation, FileServerAction action)
 		{
 			// Reads the handler into a local first so a concurrent unsubscribe cannot leave it
 			// null between the check and the call.
@@ -109,7 +109,7 @@ namespace ComponentPro.Net.Servers
 			return true;
 		}
 
-		internal virtual void OnFileDownloaded(ServerSession session, FileServerUser user, c_p path, long bytesTransferred)
+		internal virtual void OnFileDownloaded(ServerSession session, FileServerUser user, RootedPath path, long bytesTransferred)
 		{
 			EventHandler<FileTransferredEventArgs> handler = FileDownloaded;
 			if(handler != null)
@@ -122,7 +122,7 @@ namespace ComponentPro.Net.Servers
 			}
 		}
 
-		internal virtual void OnFileUploaded(ServerSession session, FileServerUser user, c_p path, long bytesTransferred)
+		internal virtual void OnFileUploaded(ServerSession session, FileServerUser user, RootedPath path, long bytesTransferred)
 		{
 			EventHandler<FileTransferredEventArgs> handler = FileUploaded;
 			if(handler != null)
@@ -165,7 +165,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		internal override void c_253c745d(ServerModuleHost host)
 		{
-			c_dw sshHost = host as c_dw;
+			SshModuleHost sshHost = host as SshModuleHost;
 			if(sshHost == null)
 				return;
 			sshHost.SecureShellConfig = config.SecureShellConfig;

@@ -1,4 +1,4 @@
-// Stand-in: Windows SSPI (Kerberos) for the gss-* key exchanges of c_ho, which call only its constructor. SSPI does
+// Stand-in: Windows SSPI (Kerberos) for the gss-* key exchanges of GssKeyExchange, which call only its constructor. SSPI does
 // not exist here and the server offers no gss-* method, so this holds the context's settings and does nothing else.
 namespace ComponentPro.Security.Authentication
 {

@@ -93,7 +93,7 @@ namespace ComponentPro.Net.Servers.Core
             return CreateSubsystem(null, null, user, out errorMessage);
         }
 
-        /// <summary>109's shell channel handler (c_ei) over the user's home folder; a user without one gets no shell.</summary>
+        /// <summary>109's shell channel handler (ShellChannelHandler) over the user's home folder; a user without one gets no shell.</summary>
         internal override SshSubsystem CreateSubsystem(SshServerCore server, ServerSession session, ServerUser user, out string errorMessage)
         {
             FileServerUser fileUser = user as FileServerUser;
@@ -105,7 +105,7 @@ namespace ComponentPro.Net.Servers.Core
             errorMessage = null;
             SftpSshServer sftpServer = server as SftpSshServer;
             IServerOperationCore fileSystem = new ComponentPro.Net.Secure.Ssh.Internal.FilesystemHandler(fileUser.PhysicalRootPath, sftpServer, session, fileUser);
-            return new c_ei(new ShellFileServer(sftpServer, session, fileUser, fileSystem), fileUser.SeldaniaShellType);
+            return new ShellChannelHandler(new ShellFileServer(sftpServer, session, fileUser, fileSystem), fileUser.SeldaniaShellType);
         }
     }
 

@@ -42,7 +42,7 @@ namespace ComponentPro.Net.Servers.Core
                 Listener listener;
                 if (!listeners.TryGetValue(endPoint, out listener))
                 {
-                    c_dw host = new c_dw(this);
+                    SshModuleHost host = new SshModuleHost(this);
                     listener = new Listener(endPoint, host);
                     listeners.Add(endPoint, listener);
                     moduleHosts.Add(host);
@@ -109,7 +109,7 @@ namespace ComponentPro.Net.Servers.Core
                 hosts = new List<ServerModuleHost>(moduleHosts);
             }
             foreach (ServerModuleHost host in hosts)
-                ((c_dw)host).CloseAllSessions();
+                ((SshModuleHost)host).CloseAllSessions();
         }
 
         public void Dispose()
@@ -164,10 +164,10 @@ namespace ComponentPro.Net.Servers.Core
         private class Listener
         {
             private readonly IPEndPoint endPoint;
-            public readonly c_dw Host;
+            public readonly SshModuleHost Host;
             private Socket socket;
 
-            public Listener(IPEndPoint endPoint, c_dw host)
+            public Listener(IPEndPoint endPoint, SshModuleHost host)
             {
                 this.endPoint = endPoint;
                 Host = host;

@@ -92,7 +92,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		}
 
 		/// <summary>What a request's attributes set here: the size and the times (this file system has no permissions).</summary>
-		private static FileSystemInfo ToFileInfo(c_bf header) {
+		private static FileSystemInfo ToFileInfo(SftpFileAttributes header) {
 			FileSystemInfo info = new FileSystemInfo();
 			SftpAttributeFlags flags = header.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int();
 			if ((flags & SftpAttributeFlags.Size) != 0) {

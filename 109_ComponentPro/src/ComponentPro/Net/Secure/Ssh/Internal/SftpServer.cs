@@ -193,14 +193,14 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.NoSuchFile, "File not found.");
 				return;
 			}
-			c_bf header = ToFileHeader(fileInfo);
+			SftpFileAttributes header = ToFileHeader(fileInfo);
 			SendMessage(requestId, new SftpAttributesMessage(header));
 		}
 
 		private void HandleFSetStat(Packet buffer, int requestId) {
 			FileBase file;
 			if (GetFileBase(buffer, requestId, out file) != null) {
-				c_bf header = new c_bf(buffer, clientVersion);
+				SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 				FileSystemInfo fileInfo = ToFileInfo(header);
 				file.SetFileInfo(fileInfo);
 				OnCompleted(requestId);
@@ -255,7 +255,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				return;
 			}
 			DateTime now = DateTime.Now;
-			List<c_be> list = new List<c_be>();
+			List<SftpNameEntry> list = new List<SftpNameEntry>();
 			SftpNameMessage packet2 = new SftpNameMessage(list);
 			int num = 0;
 			// Stops after 65 entries or once the summed entry lengths reach 16384, keeping one
@@ -265,7 +265,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				if (fileSystemInfo == null) {
 					break;
 				}
-				c_be sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
+				SftpNameEntry sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
 				list.Add(sshPathEntry);
 				num += sshPathEntry.get_CproInt32();
 			}
@@ -283,7 +283,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			text = ToFullPath(text);
 			switch (commandType) {
 			case SftpPacketType.SSH_FXP_SETSTAT: {
-					c_bf header = new c_bf(buffer, clientVersion);
+					SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 					FileSystemInfo fileSystemInfo = ToFileInfo(header);
 					filesystemHandler.SetFileInfo(text, fileSystemInfo);
 					break;
@@ -292,7 +292,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				filesystemHandler.DeleteFile(text);
 				break;
 			case SftpPacketType.SSH_FXP_MKDIR: {
-					c_bf header = new c_bf(buffer, clientVersion);
+					SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 					FileSystemInfo fileSystemInfo = ToFileInfo(header);
 					// A mkdir that asks for permissions is refused rather than silently creating
 					// the folder without them.
@@ -309,7 +309,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			case SftpPacketType.SSH_FXP_REALPATH:
 				// Replies with the resolved full path and returns before the generic success
 				// status.
-				SendMessage(requestId, new SftpNameMessage(new c_be(clientVersion, text)));
+				SendMessage(requestId, new SftpNameMessage(new SftpNameEntry(clientVersion, text)));
 				return;
 			case SftpPacketType.SSH_FXP_RENAME: {
 					string newPath = ReadString(buffer);
@@ -347,7 +347,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.Failure, "Unsupported file open mode.");
 				return;
 			}
-			c_bf header = new c_bf(buffer, clientVersion);
+			SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 			FileOpenMode fileMode = ToFileOpenMode(openFlags);
 			if (fileMode == 0) {
 				SendStatus(requestId, SftpStatus.Failure, "Invalid file open mode.");
@@ -368,7 +368,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			SendHandle(requestId, openHandleInfo.Handle);
 		}
 
-		private c_bf ToFileHeader(FileSystemInfo fileInfo) {
+		private SftpFileAttributes ToFileHeader(FileSystemInfo fileInfo) {
 			SftpAttributeFlags flags = SftpAttributeFlags.Size | SftpAttributeFlags.Permissions;
 			// Clients below version 4 only get access time, matching the older attribute layout.
 			if (clientVersion < 4) {
@@ -405,10 +405,10 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			DateTime lastAccessTime = fileInfo.LastAccessTime;
 			DateTime lastWriteTime = fileInfo.LastWriteTime;
 			DateTime creationTime = fileInfo.CreationTime;
-			return new c_bf(clientVersion, flags, fileInfo.Length, 0, 0, null, null, permissions, fileType, creationTime, lastAccessTime, lastWriteTime);
+			return new SftpFileAttributes(clientVersion, flags, fileInfo.Length, 0, 0, null, null, permissions, fileType, creationTime, lastAccessTime, lastWriteTime);
 		}
 
-		private c_be GetSshPathEntry(FileSystemInfo fileInfo, DateTime now) {
+		private SftpNameEntry GetSshPathEntry(FileSystemInfo fileInfo, DateTime now) {
 			string longName;
 			// Only clients below version 4 receive a long listing line; newer ones build it from
 			// the attributes.
@@ -417,7 +417,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			} else {
 				longName = null;
 			}
-			return new c_be(fileInfo.Name, longName, ToFileHeader(fileInfo));
+			return new SftpNameEntry(fileInfo.Name, longName, ToFileHeader(fileInfo));
 		}
 
 		/// <summary>

@@ -6,8 +6,8 @@ using System.Threading;
 using ComponentPro.Net.Servers;
 
 // The types the SFTP engine (SftpServer.cs) names in its own scheme and no part defines, written from its calls: the
-// subsystem base over the framed channel handler c_eg, the buffer it reads requests from and writes replies into,
-// the replies, and the user's file system on this machine, rooted in the user's folder through c_p.
+// subsystem base over the framed channel handler PacketChannelHandler, the buffer it reads requests from and writes replies into,
+// the replies, and the user's file system on this machine, rooted in the user's folder through RootedPath.
 namespace ComponentPro.Net.Secure.Ssh.Internal
 {
     /// <summary>The SFTP packet types (the SSH_FXP_ names of the SFTP drafts).</summary>
@@ -172,9 +172,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
     internal class SftpAttributesMessage : SftpMessage
     {
-        private readonly c_bf attributes;
+        private readonly SftpFileAttributes attributes;
 
-        public SftpAttributesMessage(c_bf attributes) : base(SftpPacketType.SSH_FXP_ATTRS)
+        public SftpAttributesMessage(SftpFileAttributes attributes) : base(SftpPacketType.SSH_FXP_ATTRS)
         {
             this.attributes = attributes;
         }
@@ -187,21 +187,21 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
     internal class SftpNameMessage : SftpMessage
     {
-        private readonly List<c_be> entries;
+        private readonly List<SftpNameEntry> entries;
 
-        public SftpNameMessage(List<c_be> entries) : base(SftpPacketType.SSH_FXP_NAME)
+        public SftpNameMessage(List<SftpNameEntry> entries) : base(SftpPacketType.SSH_FXP_NAME)
         {
             this.entries = entries;
         }
 
-        public SftpNameMessage(c_be entry) : this(new List<c_be> { entry })
+        public SftpNameMessage(SftpNameEntry entry) : this(new List<SftpNameEntry> { entry })
         {
         }
 
         public override void Serialize(Packet packet)
         {
             packet.c_759a07c9(entries.Count);
-            foreach (c_be entry in entries)
+            foreach (SftpNameEntry entry in entries)
                 entry.c_71d81278(packet);
         }
     }
@@ -254,8 +254,8 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         }
     }
 
-    /// <summary>An entry of the file system (the listing formatter reads it as c_j).</summary>
-    internal class FileSystemInfo : c_j
+    /// <summary>An entry of the file system (the listing formatter reads it as ListingEntry).</summary>
+    internal class FileSystemInfo : ListingEntry
     {
         public string Name;
         public long Length;
@@ -281,9 +281,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
             return result;
         }
 
-        internal override c_l get_ItemType()
+        internal override ListingEntryType get_ItemType()
         {
-            return ItemType == FileSystemItemType.Directory ? c_l.b : ItemType == FileSystemItemType.Symlink ? c_l.c : c_l.a;
+            return ItemType == FileSystemItemType.Directory ? ListingEntryType.b : ItemType == FileSystemItemType.Symlink ? ListingEntryType.c : ListingEntryType.a;
         }
 
         internal override DateTime get_SeldaniaDateTime1() { return LastWriteTime; }
@@ -370,10 +370,10 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         }
     }
 
-    /// <summary>Joins a virtual path to the current one, "." and ".." resolved, never above "/" (c_i's rule).</summary>
+    /// <summary>Joins a virtual path to the current one, "." and ".." resolved, never above "/" (PathRules's rule).</summary>
     internal class SafePathResolver
     {
-        private static readonly c_i Virtual = new c_i('/', '/', ':', true, new[] { '\0' });
+        private static readonly PathRules Virtual = new PathRules('/', '/', ':', true, new[] { '\0' });
 
         public string Combine(string basePath, string path)
         {
@@ -384,12 +384,12 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     }
 
     /// <summary>
-    /// The user's file system on this machine: a virtual path is rooted in the user's folder (c_p refuses a path
+    /// The user's file system on this machine: a virtual path is rooted in the user's folder (RootedPath refuses a path
     /// that leaves it), and each operation is put to the server's PathAccessAuthorization event first.
     /// </summary>
     internal partial class FilesystemHandler
     {
-        private static readonly c_i Local = new c_i(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, true, Path.GetInvalidPathChars());
+        private static readonly PathRules Local = new PathRules(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, true, Path.GetInvalidPathChars());
         private readonly string rootPath;
         private readonly SftpSshServer server;
         private readonly ServerSession session;
@@ -410,7 +410,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         private string Map(string path, FileSystemOperation operation, FileServerAction action)
         {
-            c_p rooted = new c_p(path, rootPath, Local);
+            RootedPath rooted = new RootedPath(path, rootPath, Local);
             if (server != null && !server.OnPathAccessAuthorization(session, user, rooted, operation, action))
                 throw new UnauthorizedAccessException("Access denied.");
             return rooted.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
@@ -488,7 +488,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
                 : mode == FileOpenMode.OpenOrCreate ? FileMode.OpenOrCreate : mode == FileOpenMode.Truncate ? FileMode.Truncate : FileMode.Open;
             FileAccess fileAccess = access == FileAccessMode.Read ? FileAccess.Read : access == FileAccessMode.Write ? FileAccess.Write : FileAccess.ReadWrite;
             FileStream stream = new FileStream(local, fileMode, fileAccess, FileShare.ReadWrite);
-            c_p rooted = new c_p(path, rootPath, Local);
+            RootedPath rooted = new RootedPath(path, rootPath, Local);
             return new FileWrapper(stream, delegate(long bytes, bool uploaded)
             {
                 if (server == null)
@@ -501,8 +501,8 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         }
     }
 
-    /// <summary>The SFTP subsystem base: the framed channel handler c_eg under the engine's names.</summary>
-    internal abstract class LegacySshSubsystem : c_eg, ComponentPro.Net.Servers.Core.SshSubsystem
+    /// <summary>The SFTP subsystem base: the framed channel handler PacketChannelHandler under the engine's names.</summary>
+    internal abstract class LegacySshSubsystem : PacketChannelHandler, ComponentPro.Net.Servers.Core.SshSubsystem
     {
         protected LegacySshSubsystem(string name) : base(name)
         {
@@ -532,16 +532,16 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 }
 
 /// <summary>An entry as the listing formatter (FileListingFormatter) reads it.</summary>
-internal abstract class c_j
+internal abstract class ListingEntry
 {
-    internal abstract c_l get_ItemType();
+    internal abstract ListingEntryType get_ItemType();
     internal abstract DateTime get_SeldaniaDateTime1();
     internal abstract long get_SeldaniaInt64();
     internal abstract string get_SeldaniaString1();
 }
 
 /// <summary>The kind of a listed entry: a file, b directory, c link.</summary>
-internal enum c_l
+internal enum ListingEntryType
 {
     a, b, c
 }

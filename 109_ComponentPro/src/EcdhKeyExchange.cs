@@ -1,13 +1,13 @@
-partial class c_dp : c_ci
+partial class EcdhKeyExchange : KeyExchange
 {
     private readonly IAlgorithmProvider a;
     private readonly int eu;
-    protected readonly c_hn ev;
+    protected readonly ServerTransport ev;
     protected readonly HostKey ew;
     private byte[] ex;
     private byte[] b;
     private readonly string ey;
-    public c_dp(c_hn session, IAlgorithmProvider group, HostKey hostKey, string name, int size)
+    public EcdhKeyExchange(ServerTransport session, IAlgorithmProvider group, HostKey hostKey, string name, int size)
     {
         ev = session;
         a = group;

@@ -7,20 +7,20 @@ using ComponentPro.Net.Servers.Core;
 
 /// <summary>
 /// The SSH module host under its obfuscated name (its readable twin SshModuleHost is written against transport
-/// interfaces no part holds): it takes the sockets of its ports as server connections (c_hn), gives them the
+/// interfaces no part holds): it takes the sockets of its ports as server connections (ServerTransport), gives them the
 /// algorithms of its SecureShellConfig and the server's host keys, and authenticates through
 /// DefaultSshExtensionHandler. Channels ask it for a module's subsystem by name.
 /// </summary>
-internal class c_dw : ServerModuleHost, IServerConfiguration, IAlgorithmProvider
+internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorithmProvider
 {
     private readonly SshServerCore server;
-    private readonly Dictionary<c_hn, ServerSession> sessions = new Dictionary<c_hn, ServerSession>();
+    private readonly Dictionary<ServerTransport, ServerSession> sessions = new Dictionary<ServerTransport, ServerSession>();
     private readonly Dictionary<string, SshSubsystemModule> subsystems = new Dictionary<string, SshSubsystemModule>();
     private SecureShellConfig secureShellConfig = new SecureShellConfig();
     private DiffieHellmanParametersCache parametersCache = new DiffieHellmanParametersCache();
     private int nextIndex;
 
-    public c_dw(SshServerCore server) : base(server)
+    public SshModuleHost(SshServerCore server) : base(server)
     {
         this.server = server;
     }
@@ -63,7 +63,7 @@ internal class c_dw : ServerModuleHost, IServerConfiguration, IAlgorithmProvider
             socket.Close();
             return;
         }
-        c_hn connection = new c_hn(socket, server.GetType(), 0, System.Threading.Interlocked.Increment(ref nextIndex), this);
+        ServerTransport connection = new ServerTransport(socket, server.GetType(), 0, System.Threading.Interlocked.Increment(ref nextIndex), this);
         connection.MaxAuthenticationAttempts = server.Config.MaxAuthenticationAttempts;
         connection.Banner = server.Config.Banner;
         ServerSession session = new ServerSession(connection);
@@ -225,7 +225,7 @@ internal class c_dw : ServerModuleHost, IServerConfiguration, IAlgorithmProvider
         }
     }
 
-    IAuthenticator IServerConfiguration.c_3bce2c74(c_hn connection)
+    IAuthenticator IServerConfiguration.c_3bce2c74(ServerTransport connection)
     {
         ServerSession session;
         lock (sessions)

@@ -7,7 +7,7 @@ using System.Threading;
 /// Channel that buffers incoming data in a 128 KB buffer and hands complete chunks to c_6de2bede
 /// one by one.
 /// </summary>
-internal abstract partial class c_eg : IChannelHandler
+internal abstract partial class PacketChannelHandler : IChannelHandler
 {
     private readonly SshDataBuffer receiveBuffer;
     private bool sending;
@@ -26,7 +26,7 @@ internal abstract partial class c_eg : IChannelHandler
     private readonly object receiveLock;
     private readonly object sendLock;
     protected abstract bool c_6de2bede(SshDataBuffer p0);
-    public c_eg(string name)
+    public PacketChannelHandler(string name)
     {
         this.name = name;
         lengthBuffer = new byte[4];
@@ -193,7 +193,7 @@ internal abstract partial class c_eg : IChannelHandler
     {
         public int remaining;
         public int written;
-        public c_eg owner;
+        public PacketChannelHandler owner;
         public byte[] buffer;
         public Action<Exception> callback;
         public ArraySegment<byte> segment;
@@ -265,7 +265,7 @@ internal abstract partial class c_eg : IChannelHandler
                         Thread.Sleep(1);
                     }
                 }
-                callback(new c_bp("Timed out while sending data."));
+                callback(new SendTimeoutException("Timed out while sending data."));
             }
             catch (Exception exception)
             {

@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using ComponentPro.Diagnostics;
 using System.Net;
 
-internal abstract partial class c_ep : IDisposable, IClientConnection
+internal abstract partial class SshTransport : IDisposable, IClientConnection
 {
   private EventHandler firstEventHandlers;
   private EventHandler secondEventHandlers;
@@ -28,8 +28,8 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
   private int settingC;
   private AuthSubsystemBase authentication;
   private SshService service;
-  private c_ep.c_b sessionState;
-  private c_cj keyExchange;
+  private SshTransport.c_b sessionState;
+  private KeyExchangeNegotiator keyExchange;
   private Thread processingThread;
   private long transferredBytes;
   private readonly ConnectionSocket connection;
@@ -59,11 +59,11 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
 
   internal abstract AuthSubsystemBase c_30403a3b();
 
-  internal abstract c_ci c_3a86a53b(string p0, string p1);
+  internal abstract KeyExchange c_3a86a53b(string p0, string p1);
 
-  internal abstract c_cj c_b8af92ce();
+  internal abstract KeyExchangeNegotiator c_b8af92ce();
 
-  internal c_ep(Socket socket, Type type, int optionValue, int sessionIndex, ConnectionSide sessionKind)
+  internal SshTransport(Socket socket, Type type, int optionValue, int sessionIndex, ConnectionSide sessionKind)
   {
     if (socket == null) {
       throw new ArgumentNullException("socket");
@@ -127,7 +127,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     switch (packetType) {
     case SshMessageType.Disconnect:
       connectionState = SessionStatus.Closing;
-      sessionState = c_ep.c_b.e;
+      sessionState = SshTransport.c_b.e;
       break;
     case SshMessageType.Ignore:
       break;
@@ -331,7 +331,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     // locked operations; an already-disposed connection is ignored.
     lock (syncRoot) {
       connectionState = SessionStatus.Closed;
-      sessionState = c_ep.c_b.f;
+      sessionState = SshTransport.c_b.f;
       try {
         connection.c_c52b12b6();
       }
@@ -345,20 +345,20 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
     object obj = syncRoot;
     lock (obj) {
       // Only the first call may start the session. The start itself runs outside the lock.
-      if (sessionState != c_ep.c_b.a) {
+      if (sessionState != SshTransport.c_b.a) {
         throw new InvalidOperationException("Session has already been started.");
       }
     }
     try {
       c_19c8bdf7();
-      sessionState = c_ep.c_b.b;
+      sessionState = SshTransport.c_b.b;
       // Arms the timer to fire every 60 seconds.
       timer.Change(60000, 60000);
       c_87410bd4(1);
     }
     catch (Exception ex) {
       connectionState = SessionStatus.Closed;
-      sessionState = c_ep.c_b.f;
+      sessionState = SshTransport.c_b.f;
       connection.c_c52b12b6();
       timer.Dispose();
       if (ex as SocketException != null) {
@@ -444,7 +444,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
 
   object IClientConnection.CproObject {
     get {
-      c_hq connectionService = service as c_hq;
+      ConnectionService connectionService = service as ConnectionService;
       if (connectionService == null) {
         return null;
       }
@@ -584,7 +584,7 @@ internal abstract partial class c_ep : IDisposable, IClientConnection
   private sealed class ReceiveContext
   {
     public int required;
-    public c_ep owner;
+    public SshTransport owner;
     public int count;
     public int index;
 

@@ -3,10 +3,10 @@ using System.Net;
 using ComponentPro.Net;
 
 /// <summary>
-/// The request handlers of c_eq (RFC 4252): none, password, public key (query and signed request) and
+/// The request handlers of ServerAuthentication (RFC 4252): none, password, public key (query and signed request) and
 /// keyboard-interactive; a success sends USERAUTH_SUCCESS and ends the authentication.
 /// </summary>
-internal partial class c_eq
+internal partial class ServerAuthentication
 {
   private bool c_61514218(c_ft request)
   {

@@ -4,7 +4,7 @@ using System;
 /// File attributes for one item; which fields appear on the wire is set by the flag bits and the
 /// protocol version.
 /// </summary>
-internal class c_bf
+internal class SftpFileAttributes
 {
     private readonly int gid;
     private readonly int accessNanoseconds;
@@ -21,7 +21,7 @@ internal class c_bf
     private readonly long size;
     private readonly string owner;
     private readonly uint permissions;
-    public c_bf(SshDataBuffer packet, int protocolVersion)
+    public SftpFileAttributes(SshDataBuffer packet, int protocolVersion)
     {
         version = protocolVersion;
         // Read order must match the write order in c_dc0f6ad0 field for field, or every later
@@ -102,7 +102,7 @@ internal class c_bf
             }
         }
     }
-    public c_bf(int protocolVersion, SftpAttributeFlags flags, long size, int uid, int gid, string owner, string group, uint permissions, SftpFileType fileType, DateTime creationTime, DateTime lastAccessTime, DateTime lastWriteTime)
+    public SftpFileAttributes(int protocolVersion, SftpAttributeFlags flags, long size, int uid, int gid, string owner, string group, uint permissions, SftpFileType fileType, DateTime creationTime, DateTime lastAccessTime, DateTime lastWriteTime)
     {
         version = protocolVersion;
         // The mask clears bit 0x40 and the top bit, so those flags are never encoded.
@@ -114,12 +114,12 @@ internal class c_bf
         this.uid = uid;
         this.gid = gid;
         this.permissions = permissions;
-        creationSeconds = c_v.c_5706cd0c(creationTime);
-        creationNanoseconds = c_v.c_de9fcc10(creationTime);
-        accessSeconds = c_v.c_5706cd0c(lastAccessTime);
-        accessNanoseconds = c_v.c_de9fcc10(lastAccessTime);
-        writeSeconds = c_v.c_5706cd0c(lastWriteTime);
-        writeNanoseconds = c_v.c_de9fcc10(lastWriteTime);
+        creationSeconds = SftpTimeConverter.c_5706cd0c(creationTime);
+        creationNanoseconds = SftpTimeConverter.c_de9fcc10(creationTime);
+        accessSeconds = SftpTimeConverter.c_5706cd0c(lastAccessTime);
+        accessNanoseconds = SftpTimeConverter.c_de9fcc10(lastAccessTime);
+        writeSeconds = SftpTimeConverter.c_5706cd0c(lastWriteTime);
+        writeNanoseconds = SftpTimeConverter.c_de9fcc10(lastWriteTime);
     }
     public void c_dc0f6ad0(SshDataBuffer packet)
     {
@@ -200,17 +200,17 @@ internal class c_bf
     [System.Runtime.CompilerServices.SpecialName]
     public DateTime get_CproDateTime()
     {
-        return c_v.c_1af7db8(creationSeconds, creationNanoseconds);
+        return SftpTimeConverter.c_1af7db8(creationSeconds, creationNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public DateTime get_CproDateTimeCproInt64Int32DateTime()
     {
-        return c_v.c_1af7db8(accessSeconds, accessNanoseconds);
+        return SftpTimeConverter.c_1af7db8(accessSeconds, accessNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public DateTime get_CproDateTimeCproInt64Int32DateTime1()
     {
-        return c_v.c_1af7db8(writeSeconds, writeNanoseconds);
+        return SftpTimeConverter.c_1af7db8(writeSeconds, writeNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public int get_CproInt32()

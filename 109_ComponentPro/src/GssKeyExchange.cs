@@ -4,14 +4,14 @@ using ComponentPro.Security.Authentication;
 /// GSS-authenticated variant of the Diffie-Hellman exchange. It shares the SSPI object owned by the
 /// context, so gssContext must not be null.
 /// </summary>
-internal class c_ho : c_en
+internal class GssKeyExchange : DiffieHellmanKeyExchange
 {
     private byte[] firstBuffer;
     private byte[] secondBuffer;
     private byte[] thirdBuffer;
     private SspiAuthentication sspi;
 
-    public c_ho(c_hn server, c_cl gssContext, IAlgorithmProvider keyStore, HostKey hostKey) : base(server, keyStore, hostKey)
+    public GssKeyExchange(ServerTransport server, SspiContext gssContext, IAlgorithmProvider keyStore, HostKey hostKey) : base(server, keyStore, hostKey)
     {
         this.sspi = gssContext.c_8e3c2174();
     }
@@ -19,7 +19,7 @@ internal class c_ho : c_en
     /// <summary>
     /// The group argument selects a fixed group, as in the base class.
     /// </summary>
-    public c_ho(c_hn server, c_cl gssContext, IAlgorithmProvider keyStore, HostKey hostKey, int group) : base(server, keyStore, hostKey, group)
+    public GssKeyExchange(ServerTransport server, SspiContext gssContext, IAlgorithmProvider keyStore, HostKey hostKey, int group) : base(server, keyStore, hostKey, group)
     {
         this.sspi = gssContext.c_8e3c2174();
     }

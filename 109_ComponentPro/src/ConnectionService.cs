@@ -4,11 +4,11 @@ using System;
 /// Connection service: routes global and channel packets and opens session and direct-tcpip
 /// channels.
 /// </summary>
-internal class c_hq : c_er 
+internal class ConnectionService : ChannelServiceBase 
 {
-    private c_ep session;
+    private SshTransport session;
 
-    public c_hq(IUserSession settings) : base(settings)
+    public ConnectionService(IUserSession settings) : base(settings)
     {
     }
 
@@ -30,7 +30,7 @@ internal class c_hq : c_er
         }
     }
 
-    protected internal override void c_f04f311c(c_ep session)
+    protected internal override void c_f04f311c(SshTransport session)
     {
         base.c_f04f311c(session);
         // The session is stored after the base class has registered it. SendOpenFailure depends on
@@ -97,7 +97,7 @@ internal class c_hq : c_er
                     {
                         throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
                     }
-                    c_hp channel = this.c_ce5b48fb(channelNumber);
+                    SshChannel channel = this.c_ce5b48fb(channelNumber);
                     channel.c_3d04769e(packetType, reader);
                     // The channel is released only after the channel itself has processed the
                     // close.
@@ -112,19 +112,19 @@ internal class c_hq : c_er
         }
     }
 
-    private c_hp OpenSessionChannel(ChannelOpenPacket openRequest)
+    private SshChannel OpenSessionChannel(ChannelOpenPacket openRequest)
     {
         // If the channel number is reserved but then fails to be registered or confirmed, the
         // finally block releases it so it does not leak.
         int channelNumber = this.c_767fc5ee();
         bool flag = false;
-        c_hp result;
+        SshChannel result;
         try
         {
             // The confirmation carries the peer's sender ID as the recipient and our new number.
             // It advertises an initial window of 0, and the subsystem opens it later.
             c_fm confirmation = new c_fm(openRequest.SeldaniaInt321, channelNumber, 0);
-            c_hp channel = new c_hp(this.session, this, openRequest, confirmation, false);
+            SshChannel channel = new SshChannel(this.session, this, openRequest, confirmation, false);
             this.c_3426bcdb(channelNumber, channel);
             this.session.c_1623a361(confirmation);
             flag = true;
@@ -142,7 +142,7 @@ internal class c_hq : c_er
 
     private sealed class TunnelRequest
     {
-        public c_hq owner;
+        public ConnectionService owner;
         public ChannelOpenPacket request;
 
         public void OnTunnelStarted(IChannelHandler subsystem)
@@ -155,7 +155,7 @@ internal class c_hq : c_er
             {
                 // A successful tunnel uses the same channel setup as a session channel and then
                 // starts the subsystem on it.
-                c_hp channel = this.owner.OpenSessionChannel(this.request);
+                SshChannel channel = this.owner.OpenSessionChannel(this.request);
                 subsystem.c_97690b88(channel, null);
                 channel.c_c9f94837(subsystem);
             }

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 /// <summary>
 /// Path rules of one file system (its separators, volume separator, case rule and invalid
 /// characters), and the joining of a virtual path to the current directory that the shell's cd
-/// uses. Written from its callers: the file systems create it, c_p and VirtualShell read it.
+/// uses. Written from its callers: the file systems create it, RootedPath and VirtualShell read it.
 /// </summary>
-internal class c_i : IPathProvider
+internal class PathRules : IPathProvider
 {
     private readonly char directorySeparatorChar;
     private readonly char altDirectorySeparatorChar;
@@ -14,7 +14,7 @@ internal class c_i : IPathProvider
     private readonly bool caseSensitive;
     private readonly char[] invalidPathChars;
 
-    public c_i(char directorySeparatorChar, char altDirectorySeparatorChar, char volumeSeparatorChar, bool caseSensitive, char[] invalidPathChars)
+    public PathRules(char directorySeparatorChar, char altDirectorySeparatorChar, char volumeSeparatorChar, bool caseSensitive, char[] invalidPathChars)
     {
         this.directorySeparatorChar = directorySeparatorChar;
         this.altDirectorySeparatorChar = altDirectorySeparatorChar;

@@ -2,7 +2,7 @@
 /// Common base for key-exchange methods; the four byte fields are the first inputs to the exchange
 /// hash.
 /// </summary>
-internal abstract class c_ci
+internal abstract class KeyExchange
 {
   protected byte[] pf;
   protected byte[] pg;

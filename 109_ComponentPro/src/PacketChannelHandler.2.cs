@@ -2,10 +2,10 @@ using System;
 using System.Threading;
 
 /// <summary>
-/// The other half of c_eg: incoming channel data is split into the length-prefixed packets of the subsystem (SFTP)
+/// The other half of PacketChannelHandler: incoming channel data is split into the length-prefixed packets of the subsystem (SFTP)
 /// and handed on in order; sends are queued and written one after another.
 /// </summary>
-internal abstract partial class c_eg
+internal abstract partial class PacketChannelHandler
 {
     void IChannelHandler.c_31c59141(byte[] buffer, int offset, int count)
     {
@@ -73,9 +73,9 @@ internal abstract partial class c_eg
 }
 
 /// <summary>A subsystem send that did not finish in time.</summary>
-internal class c_bp : Exception
+internal class SendTimeoutException : Exception
 {
-    public c_bp(string message) : base(message)
+    public SendTimeoutException(string message) : base(message)
     {
     }
 }

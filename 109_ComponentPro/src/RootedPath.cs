@@ -1,13 +1,13 @@
 using System;
 using System.IO;
 
-struct c_p
+struct RootedPath
 {
     private readonly string path;
     private readonly string rootPath;
-    private readonly c_i separators;
+    private readonly PathRules separators;
     private string fullPath;
-    public c_p(string path, string rootPath, c_i separators)
+    public RootedPath(string path, string rootPath, PathRules separators)
     {
         this.path = path;
         this.rootPath = rootPath;

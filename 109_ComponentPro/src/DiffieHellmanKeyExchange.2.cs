@@ -3,11 +3,11 @@ using Org.BouncyCastle.Security;
 using BigInteger = Org.BouncyCastle.Math.BigInteger;
 
 /// <summary>
-/// The fixed-group constructor and the Diffie-Hellman step of c_en (RFC 4253 section 8, RFC 4419, RFC 3526 groups).
+/// The fixed-group constructor and the Diffie-Hellman step of DiffieHellmanKeyExchange (RFC 4253 section 8, RFC 4419, RFC 3526 groups).
 /// </summary>
-internal partial class c_en
+internal partial class DiffieHellmanKeyExchange
 {
-  public c_en(c_hn session, IAlgorithmProvider provider, HostKey hostKey, int group)
+  public DiffieHellmanKeyExchange(ServerTransport session, IAlgorithmProvider provider, HostKey hostKey, int group)
   : base()
   {
     isGroupExchange = false;

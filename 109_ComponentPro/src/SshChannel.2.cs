@@ -2,9 +2,9 @@ using System;
 using System.Threading;
 
 /// <summary>
-/// The data send and the start of a shell, exec or subsystem of c_hp (RFC 4254 sections 5.2 and 6.5).
+/// The data send and the start of a shell, exec or subsystem of SshChannel (RFC 4254 sections 5.2 and 6.5).
 /// </summary>
-internal partial class c_hp
+internal partial class SshChannel
 {
     /// <summary>
     /// Sends data in packets no larger than the peer's maximum packet size and its window, waiting for window
@@ -18,7 +18,7 @@ internal partial class c_hp
             int chunk;
             lock (this.te)
             {
-                if ((this.a & (c_bv.b | c_bv.d | c_bv.f)) != 0)
+                if ((this.a & (ChannelFlags.b | ChannelFlags.d | ChannelFlags.f)) != 0)
                 {
                     throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "The channel is closed.");
                 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 #pragma warning disable 1591
-internal partial class c_ei : IShellManager, IChannelHandler
+internal partial class ShellChannelHandler : IShellManager, IChannelHandler
 {
     private IChannel session;
     private string currentDirectory;
@@ -12,13 +12,13 @@ internal partial class c_ei : IShellManager, IChannelHandler
     private int terminalWidth;
     private ShellConsoleProcessor consoleProcessor;
     private IShellProcess runningProcess;
-    private c_ds inputPipe;
+    private BytePipe inputPipe;
     private int? exitCode;
     private bool aborted;
     private Thread outputThread;
-    private c_ds outputPipe;
+    private BytePipe outputPipe;
     private int senderCount;
-    private c_ds errorPipe;
+    private BytePipe errorPipe;
     private Stream inputStream;
     private IShellProcess shellProcess;
     private Stream inputWriter;
@@ -30,7 +30,7 @@ internal partial class c_ei : IShellManager, IChannelHandler
     private readonly ShellType shellType;
     private readonly object syncRoot;
     private string terminalType;
-    public c_ei(IFileServer fileSystemObject, ShellType type)
+    public ShellChannelHandler(IFileServer fileSystemObject, ShellType type)
     {
         syncRoot = new object();
         environment = new Dictionary<string, string>();
@@ -46,19 +46,19 @@ internal partial class c_ei : IShellManager, IChannelHandler
         // HOME keeps the configured directory even when it is missing and PWD falls back to the
         // root.
         environment["HOME"] = currentDirectory;
-        c_j item = operations.GetItem(currentDirectory);
-        // If the home path is not found or is not of item type c_l.b, the shell starts in the root
+        ListingEntry item = operations.GetItem(currentDirectory);
+        // If the home path is not found or is not of item type ListingEntryType.b, the shell starts in the root
         // directory.
-        if (((item == null) || (item.get_ItemType() != c_l.b)))
+        if (((item == null) || (item.get_ItemType() != ListingEntryType.b)))
         {
             currentDirectory = "/";
         }
         environment["USER"] = fileServer.User;
-        environment["SHELL"] = fileServer.GetMessage(c_bk.a, "bash");
-        environment["HOSTNAME"] = fileServer.GetMessage(c_bk.b, "localhost");
+        environment["SHELL"] = fileServer.GetMessage(ShellEnvironmentValue.a, "bash");
+        environment["HOSTNAME"] = fileServer.GetMessage(ShellEnvironmentValue.b, "localhost");
         environment["PWD"] = currentDirectory;
-        environment["OSTYPE"] = fileServer.GetMessage(c_bk.c, "ComponentPro Virtual Shell");
-        environment["OSVERSION"] = fileServer.GetMessage(c_bk.d, "1.0");
+        environment["OSTYPE"] = fileServer.GetMessage(ShellEnvironmentValue.c, "ComponentPro Virtual Shell");
+        environment["OSVERSION"] = fileServer.GetMessage(ShellEnvironmentValue.d, "1.0");
     }
     private void SendError()
     {
@@ -132,7 +132,7 @@ internal partial class c_ei : IShellManager, IChannelHandler
             if ((null == outputPipe))
             {
                 senderCount++;
-                outputPipe = new c_ds(16384);
+                outputPipe = new BytePipe(16384);
                 Thread thread = null;
                 if (null == thread)
                 {
@@ -152,7 +152,7 @@ internal partial class c_ei : IShellManager, IChannelHandler
             if ((null == errorPipe))
             {
                 senderCount++;
-                errorPipe = new c_ds(16384);
+                errorPipe = new BytePipe(16384);
                 Thread thread = null;
                 if (null == thread)
                 {

@@ -2,18 +2,18 @@ using System;
 using System.IO;
 
 /// <summary>
-/// The other half of c_ei, the shell channel handler: a shell or exec request starts the virtual shell (with the
+/// The other half of ShellChannelHandler, the shell channel handler: a shell or exec request starts the virtual shell (with the
 /// exec's command), channel data goes into the input pipe, and each output pipe has a sender thread that hands what
 /// the process writes to the channel (the output as data, the error stream, descriptor 2, as extended data of type 1,
 /// SSH_EXTENDED_DATA_STDERR);
 /// the last sender to finish after the process has closed sends its exit status.
 /// </summary>
-internal partial class c_ei : ComponentPro.Net.Servers.Core.SshSubsystem
+internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSubsystem
 {
     void IChannelHandler.c_97690b88(IChannel channel, string command)
     {
         session = channel;
-        inputPipe = new c_ds(0x20000);
+        inputPipe = new BytePipe(0x20000);
         inputPipe.DataRead += OnInputRead;
         inputStream = inputPipe.CproStream1;
         inputWriter = inputPipe.CproStream;

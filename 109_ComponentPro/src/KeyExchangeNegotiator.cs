@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using ComponentPro.Security.Cryptography;
 
-internal partial class c_cj
+internal partial class KeyExchangeNegotiator
 {
   private PacketCipherBase clientToServerCipher;
   private string hostKeyAlgorithm;
@@ -9,7 +9,7 @@ internal partial class c_cj
   private byte[] clientKexInitPayload;
   private byte[] serverKexInitPayload;
   private byte[] sharedSecret;
-  private c_ci keyExchange;
+  private KeyExchange keyExchange;
   private string keyExchangeAlgorithm;
   private string clientToServerCompression;
   private PacketCipherBase serverToClientCipher;
@@ -23,9 +23,9 @@ internal partial class c_cj
   private string macAlgorithm;
   private readonly IAlgorithmProvider algorithmProvider;
   private readonly ConnectionSide kind;
-  private readonly c_ep session;
+  private readonly SshTransport session;
 
-  public c_cj(IAlgorithmProvider provider, c_ep owner, ConnectionSide sessionKind)
+  public KeyExchangeNegotiator(IAlgorithmProvider provider, SshTransport owner, ConnectionSide sessionKind)
   : base()
   {
     algorithmProvider = provider;

@@ -2,30 +2,30 @@
 /// One listing entry: name, long name and attributes, written in the layout of the protocol version
 /// it holds.
 /// </summary>
-internal class c_be
+internal class SftpNameEntry
 {
     private readonly string longName;
     private readonly int version;
-    private readonly c_bf attributes;
+    private readonly SftpFileAttributes attributes;
     private readonly string name;
     /// <summary>
     /// Leaves attributes null, so encoding writes an empty attribute block instead.
     /// </summary>
-    public c_be(int protocolVersion, string longName)
+    public SftpNameEntry(int protocolVersion, string longName)
     {
         version = protocolVersion;
         name = longName;
         this.longName = longName;
     }
-    public c_be(SshDataBuffer packet, int protocolVersion)
+    public SftpNameEntry(SshDataBuffer packet, int protocolVersion)
     {
         version = protocolVersion;
         name = packet.c_5592fd22();
         longName = protocolVersion < 4 ? packet.c_5592fd22() : name;
         // Attributes follow the strings on the wire, so they must be decoded last.
-        attributes = new c_bf(packet, protocolVersion);
+        attributes = new SftpFileAttributes(packet, protocolVersion);
     }
-    public c_be(string name, string longName, c_bf attributes)
+    public SftpNameEntry(string name, string longName, SftpFileAttributes attributes)
     {
         // The entry takes its protocol version from the attributes, so both always encode for the
         // same version.
@@ -50,7 +50,7 @@ internal class c_be
         else
         {
             // Empty attribute block: zero flags, and from version 4 also a file type byte,
-            // matching what c_bf writes.
+            // matching what SftpFileAttributes writes.
             packet.c_25a5bb06(0u);
             if (version >= 4)
             {

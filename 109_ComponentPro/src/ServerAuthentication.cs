@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-internal partial class c_eq : AuthSubsystemBase
+internal partial class ServerAuthentication : AuthSubsystemBase
 {
   private IKeyboardInteractiveHandler interactiveHandler;
   private string[] allowedMethods;
@@ -10,12 +10,12 @@ internal partial class c_eq : AuthSubsystemBase
   private IUserSession user;
   private string userName;
   private string bannerText;
-  private readonly c_hn session;
+  private readonly ServerTransport session;
   private readonly IAuthenticator authenticator;
   private int remainingAttempts;
-  private readonly c_cl settings;
+  private readonly SspiContext settings;
 
-  public c_eq(c_hn owner, IServerConfiguration provider, c_cl options)
+  public ServerAuthentication(ServerTransport owner, IServerConfiguration provider, SspiContext options)
   : base()
   {
     session = owner;

@@ -3,11 +3,11 @@ using ComponentPro.Security.Authentication;
 /// <summary>
 /// Wraps one SSPI context that requires mutual authentication against the given target name.
 /// </summary>
-internal class c_cl 
+internal class SspiContext 
 {
     private SspiAuthentication authentication;
 
-    public c_cl(string package, string targetName)
+    public SspiContext(string package, string targetName)
     {
         this.authentication = new SspiAuthentication(package, SspiTargetDataRepresentation.Native, targetName, SspiContextRequirement.MutualAuthentication, null, null, null);
     }

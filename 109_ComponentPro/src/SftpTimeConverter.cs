@@ -1,5 +1,5 @@
 using System;
-static class c_v
+static class SftpTimeConverter
 {
     public static int c_de9fcc10(DateTime time)
     {

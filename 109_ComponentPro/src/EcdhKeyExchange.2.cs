@@ -7,9 +7,9 @@ using Org.BouncyCastle.Security;
 using BigInteger = Org.BouncyCastle.Math.BigInteger;
 
 /// <summary>
-/// The elliptic-curve step of c_dp: ECDH on the named NIST curve (RFC 5656) or X25519 (RFC 8731).
+/// The elliptic-curve step of EcdhKeyExchange: ECDH on the named NIST curve (RFC 5656) or X25519 (RFC 8731).
 /// </summary>
-partial class c_dp
+partial class EcdhKeyExchange
 {
     private void c_94ca7e2e(KexBlobPacket request, out byte[] clientValue, out byte[] serverValue)
     {

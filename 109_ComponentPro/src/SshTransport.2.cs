@@ -3,11 +3,11 @@ using System.Net.Sockets;
 using System.Text;
 
 /// <summary>
-/// The other half of the transport (RFC 4253), written from the calls of c_ep.cs and its subclasses: version
+/// The other half of the transport (RFC 4253), written from the calls of SshTransport.cs and its subclasses: version
 /// exchange, packet framing with decryption and MAC check, sending, the transport messages, the service request,
 /// key switching, disconnect and errors.
 /// </summary>
-internal abstract partial class c_ep
+internal abstract partial class SshTransport
 {
     private const string ServerVersion = "SSH-2.0-ComponentPro.SftpServer";
     private IncomingPacketCipher pendingInboundCipher;
@@ -280,7 +280,7 @@ internal abstract partial class c_ep
         }
         foreach (IChannelInfo channel in ((IClientConnection)this).c_894cd6ee())
             if (channel != null)
-                ((c_hp)channel).c_fcde73ff();
+                ((SshChannel)channel).c_fcde73ff();
         EventHandler handler = firstEventHandlers;
         if (handler != null)
             handler(this, EventArgs.Empty);

@@ -1,24 +1,24 @@
 using System;
 using System.Collections.Generic;
 
-internal partial class c_hp : IChannel, IChannelInfo 
+internal partial class SshChannel : IChannel, IChannelInfo 
 {
     /// <summary>
     /// Channel state flags, guarded by te. Different members set distinct bits: a marks started, b
     /// marks closing, c marks EOF sent, d marks close sent, e marks EOF received and f marks close
     /// received.
     /// </summary>
-    private c_bv a;
+    private ChannelFlags a;
     private long sv;
     private long b;
     private string sw;
     private int sx;
     private int sy;
     private IChannelHandler sz;
-    private readonly c_er ta;
+    private readonly ChannelServiceBase ta;
     private readonly DateTime tb;
     private readonly c_b tc;
-    private readonly c_ep td;
+    private readonly SshTransport td;
     private readonly object te;
     private readonly Queue<c_a> tf;
     private readonly int c;
@@ -31,7 +31,7 @@ internal partial class c_hp : IChannel, IChannelInfo
     /// <summary>
     /// Which packet supplies each ID and window size depends on which side opened the channel.
     /// </summary>
-    internal c_hp(c_ep session, c_er manager, ChannelOpenPacket openRequest, c_fm confirmation, bool isInitiator)
+    internal SshChannel(SshTransport session, ChannelServiceBase manager, ChannelOpenPacket openRequest, c_fm confirmation, bool isInitiator)
     {
         this.te = new object();
         this.tb = DateTime.Now.ToUniversalTime();
@@ -96,8 +96,8 @@ internal partial class c_hp : IChannel, IChannelInfo
     {
         lock (this.te)
         {
-            c_bv a = this.a;
-            c_bv iflag = c_bv.b;
+            ChannelFlags a = this.a;
+            ChannelFlags iflag = ChannelFlags.b;
             // The closing flag is set under the lock, but the subsystem is notified outside it so
             // that a callback cannot deadlock on te.
             this.a = a | iflag;
@@ -133,8 +133,8 @@ internal partial class c_hp : IChannel, IChannelInfo
         this.sz = subsystem;
         lock (this.te)
         {
-            c_bv a = this.a;
-            c_bv iflag = c_bv.a;
+            ChannelFlags a = this.a;
+            ChannelFlags iflag = ChannelFlags.a;
             this.a = a | iflag;
             this.sz.c_8db45fd7();
             this.c_8db45fd4();
@@ -148,10 +148,10 @@ internal partial class c_hp : IChannel, IChannelInfo
         {
             // Close is sent at most once, and never after local closing has begun. The exit status
             // goes out before the close packet.
-            if ((this.a & c_bv.d) != c_bv.d && (this.a & c_bv.b) != c_bv.b)
+            if ((this.a & ChannelFlags.d) != ChannelFlags.d && (this.a & ChannelFlags.b) != ChannelFlags.b)
             {
-                c_bv a = this.a;
-                c_bv iflag = c_bv.d;
+                ChannelFlags a = this.a;
+                ChannelFlags iflag = ChannelFlags.d;
                 this.a = a | iflag;
                 if (exitStatus.HasValue)
                 {
@@ -164,7 +164,7 @@ internal partial class c_hp : IChannel, IChannelInfo
 
     internal void c_3d04769e(SshMessageType packetType, SshDataBuffer reader)
     {
-        if ((this.a & c_bv.b) == c_bv.b)
+        if ((this.a & ChannelFlags.b) == ChannelFlags.b)
         {
             throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Received packet in an unsuitable channel state.");
         }
@@ -203,7 +203,7 @@ internal partial class c_hp : IChannel, IChannelInfo
                     {
                         // Data is accepted only on a started channel that has not yet received
                         // EOF.
-                        if ((this.a & (c_bv.a | c_bv.e)) != c_bv.a)
+                        if ((this.a & (ChannelFlags.a | ChannelFlags.e)) != ChannelFlags.a)
                         {
                             throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received data in an unsuitable channel state.");
                         }
@@ -224,12 +224,12 @@ internal partial class c_hp : IChannel, IChannelInfo
             case SshMessageType.ChannelEof:
                 lock (this.te)
                 {
-                    if ((this.a & c_bv.e) == c_bv.e)
+                    if ((this.a & ChannelFlags.e) == ChannelFlags.e)
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
-                    c_bv a = this.a;
-                    c_bv iflag = c_bv.e;
+                    ChannelFlags a = this.a;
+                    ChannelFlags iflag = ChannelFlags.e;
                     this.a = a | iflag;
                     if (this.sz == null)
                     {
@@ -245,12 +245,12 @@ internal partial class c_hp : IChannel, IChannelInfo
             case SshMessageType.ChannelClose:
                 lock (this.te)
                 {
-                    if ((this.a & c_bv.f) == c_bv.f)
+                    if ((this.a & ChannelFlags.f) == ChannelFlags.f)
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
-                    c_bv a = this.a;
-                    c_bv iflag = c_bv.f;
+                    ChannelFlags a = this.a;
+                    ChannelFlags iflag = ChannelFlags.f;
                     this.a = a | iflag;
                     if (this.sz == null)
                     {
@@ -346,8 +346,8 @@ internal partial class c_hp : IChannel, IChannelInfo
                     {
                         lock (this.te)
                         {
-                            c_bv a = this.a;
-                            c_bv iflag = c_bv.a;
+                            ChannelFlags a = this.a;
+                            ChannelFlags iflag = ChannelFlags.a;
                             this.a = a | iflag;
                         }
                         // A success reply starts the subsystem and opens the window. A failure
@@ -393,10 +393,10 @@ internal partial class c_hp : IChannel, IChannelInfo
         lock (this.te)
         {
             // EOF is sent at most once, and never after closing has begun.
-            if ((this.a & c_bv.c) != c_bv.c && (this.a & c_bv.b) != c_bv.b)
+            if ((this.a & ChannelFlags.c) != ChannelFlags.c && (this.a & ChannelFlags.b) != ChannelFlags.b)
             {
-                c_bv a = this.a;
-                c_bv iflag = c_bv.c;
+                ChannelFlags a = this.a;
+                ChannelFlags iflag = ChannelFlags.c;
                 this.a = a | iflag;
                 this.c_fcf073ff(SshMessageType.ChannelEof);
             }
@@ -463,7 +463,7 @@ internal partial class c_hp : IChannel, IChannelInfo
     {
         get
         {
-            return (this.a & c_bv.f) == c_bv.f;
+            return (this.a & ChannelFlags.f) == ChannelFlags.f;
         }
     }
 

@@ -4,7 +4,7 @@ using System;
 /// The negotiation half of the key exchange (RFC 4253 sections 7 and 7.2): the algorithms are picked from both
 /// KEXINIT messages in the client's order, the method runs, and its shared secret and hash give the keys.
 /// </summary>
-internal partial class c_cj
+internal partial class KeyExchangeNegotiator
 {
   private string serverToClientMac;
 

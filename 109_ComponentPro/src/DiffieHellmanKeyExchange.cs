@@ -1,6 +1,6 @@
 using ComponentPro.Security.Cryptography;
 
-internal partial class c_en : c_ci
+internal partial class DiffieHellmanKeyExchange : KeyExchange
 {
   protected readonly HostKey ox;
   private int exchangeStep;
@@ -8,7 +8,7 @@ internal partial class c_en : c_ci
   private byte[] sharedSecret;
   private byte[] exchangeHash;
   private readonly IAlgorithmProvider algorithmProvider;
-  protected readonly c_hn pc;
+  protected readonly ServerTransport pc;
   private readonly bool isGroupExchange;
   private DiffieHellmanParameters groupParameters;
 
@@ -16,7 +16,7 @@ internal partial class c_en : c_ci
   /// The constructor always sets group-exchange mode, so the first packet handled must be a group
   /// request.
   /// </summary>
-  public c_en(c_hn session, IAlgorithmProvider provider, HostKey hostKey)
+  public DiffieHellmanKeyExchange(ServerTransport session, IAlgorithmProvider provider, HostKey hostKey)
   : base()
   {
     isGroupExchange = true;

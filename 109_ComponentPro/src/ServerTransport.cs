@@ -5,14 +5,14 @@ using System.Net.Sockets;
 /// Server-side connection: picks the key-exchange implementation, supplies the authentication
 /// handler with the banner and GSS context, and accepts only the "ssh-connection" service.
 /// </summary>
-internal class c_hn : c_ep 
+internal class ServerTransport : SshTransport 
 {
     private string banner;
     private int maxAuthenticationAttempts;
     private readonly IServerConfiguration provider;
-    private c_cl gssContext;
+    private SspiContext gssContext;
 
-    internal c_hn(Socket socket, Type sessionType, int number1, int number2, IServerConfiguration provider) : base(socket, sessionType, number1, number2, ConnectionSide.Server)
+    internal ServerTransport(Socket socket, Type sessionType, int number1, int number2, IServerConfiguration provider) : base(socket, sessionType, number1, number2, ConnectionSide.Server)
     {
         if (socket == null)
         {
@@ -30,7 +30,7 @@ internal class c_hn : c_ep
     {
         // The GSS context handed over here is the one set by the most recent key-exchange choice,
         // so key exchange must run before this call.
-        c_eq authentication = new c_eq(this, this.provider, this.gssContext);
+        ServerAuthentication authentication = new ServerAuthentication(this, this.provider, this.gssContext);
         authentication.c_d835aea1(this.banner);
         return authentication;
     }
@@ -42,10 +42,10 @@ internal class c_hn : c_ep
         {
             throw new SshServerKeyExchangeException(true, DisconnectReason.ServiceNotAvailable, "Service not supported by the server.");
         }
-        return new c_hq(context);
+        return new ConnectionService(context);
     }
 
-    internal override c_ci c_3a86a53b(string algorithm, string hostKeyAlgorithm)
+    internal override KeyExchange c_3a86a53b(string algorithm, string hostKeyAlgorithm)
     {
         IAlgorithmProvider keyStore = this.provider.c_3abd82e1();
         HostKey hostKey = keyStore.c_93c756d2(hostKeyAlgorithm);
@@ -57,7 +57,7 @@ internal class c_hn : c_ep
         // methods, so a re-exchange never reuses a stale context.
         if (algorithm.StartsWith("gss-", StringComparison.Ordinal))
         {
-            this.gssContext = new c_cl("Kerberos", "host/sshhost.corp.example");
+            this.gssContext = new SspiContext("Kerberos", "host/sshhost.corp.example");
         }
         else
         {
@@ -69,75 +69,75 @@ internal class c_hn : c_ep
             case "ecdh-sha2-nistp256":
                 // The last argument is the curve field size in bits. For example, P-521 uses 0x209
                 // = 521.
-                return new c_dp(this, keyStore, hostKey, "1.2.840.10045.3.1.7", 0x100);
+                return new EcdhKeyExchange(this, keyStore, hostKey, "1.2.840.10045.3.1.7", 0x100);
 
             case "ecdh-sha2-nistp384":
-                return new c_dp(this, keyStore, hostKey, "1.3.132.0.34", 0x180);
+                return new EcdhKeyExchange(this, keyStore, hostKey, "1.3.132.0.34", 0x180);
 
             case "ecdh-sha2-nistp521":
-                return new c_dp(this, keyStore, hostKey, "1.3.132.0.35", 0x209);
+                return new EcdhKeyExchange(this, keyStore, hostKey, "1.3.132.0.35", 0x209);
 
             case "curve25519-sha256":
             case "curve25519-sha256@libssh.org":
-                return new c_dp(this, keyStore, hostKey, "curve25519", 0x100);
+                return new EcdhKeyExchange(this, keyStore, hostKey, "curve25519", 0x100);
 
             // Group-exchange methods use the constructor without a group number, so the group is
             // negotiated rather than fixed.
             case "diffie-hellman-group-exchange-sha256":
             case "diffie-hellman-group-exchange-sha1":
-                return new c_en(this, keyStore, hostKey);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey);
 
             case "diffie-hellman-group1-sha1":
-                return new c_en(this, keyStore, hostKey, 2);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey, 2);
 
             case "diffie-hellman-group14-sha256":
             case "diffie-hellman-group14-sha1":
-                return new c_en(this, keyStore, hostKey, 14);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey, 14);
 
             case "diffie-hellman-group15-sha512":
-                return new c_en(this, keyStore, hostKey, 15);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey, 15);
 
             case "diffie-hellman-group16-sha512":
                 // 0x10, 0x11 and 0x12 are groups 16, 17 and 18 written in hex.
-                return new c_en(this, keyStore, hostKey, 0x10);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey, 0x10);
 
             case "diffie-hellman-group17-sha512":
-                return new c_en(this, keyStore, hostKey, 0x11);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey, 0x11);
 
             case "diffie-hellman-group18-sha512":
-                return new c_en(this, keyStore, hostKey, 0x12);
+                return new DiffieHellmanKeyExchange(this, keyStore, hostKey, 0x12);
 
             // The name suffix after the hash must match the advertised GSS mechanism string
             // exactly, because the switch compares strings ordinally.
             case "gss-gex-sha256-toWM5Slw5Ew8Mqkay+al2g==":
             case "gss-gex-sha1-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey);
 
             case "gss-group1-sha1-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey, 2);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey, 2);
 
             case "gss-group14-sha256-toWM5Slw5Ew8Mqkay+al2g==":
             case "gss-group14-sha1-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey, 14);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey, 14);
 
             case "gss-group15-sha512-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey, 15);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey, 15);
 
             case "gss-group16-sha512-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey, 0x10);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey, 0x10);
 
             case "gss-group17-sha512-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey, 0x11);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey, 0x11);
 
             case "gss-group18-sha512-toWM5Slw5Ew8Mqkay+al2g==":
-                return new c_ho(this, this.gssContext, keyStore, hostKey, 0x12);
+                return new GssKeyExchange(this, this.gssContext, keyStore, hostKey, 0x12);
         }
         return null;
     }
 
-    internal override c_cj c_b8af92ce()
+    internal override KeyExchangeNegotiator c_b8af92ce()
     {
-        return new c_cj(this.provider.c_3abd82e1(), this, ConnectionSide.Server);
+        return new KeyExchangeNegotiator(this.provider.c_3abd82e1(), this, ConnectionSide.Server);
     }
 
     public string Banner

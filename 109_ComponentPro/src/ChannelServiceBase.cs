@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 
-internal abstract class c_er : SshService
+internal abstract class ChannelServiceBase : SshService
 {
   private int nextChannelId;
-  private c_ep session;
+  private SshTransport session;
   private readonly object syncRoot;
-  private readonly Dictionary<int, c_hp> channels;
+  private readonly Dictionary<int, SshChannel> channels;
   private readonly IUserSession account;
 
-  public c_er(IUserSession user)
+  public ChannelServiceBase(IUserSession user)
   : base()
   {
     syncRoot = new object();
-    channels = new Dictionary<int, c_hp>();
+    channels = new Dictionary<int, SshChannel>();
     account = user;
   }
 
@@ -66,7 +66,7 @@ internal abstract class c_er : SshService
     }
   }
 
-  internal void c_3426bcdb(int id, c_hp channel)
+  internal void c_3426bcdb(int id, SshChannel channel)
   {
     object obj = syncRoot;
     lock (obj)
@@ -75,12 +75,12 @@ internal abstract class c_er : SshService
     }
   }
 
-  internal c_hp c_ce5b48fb(int id)
+  internal SshChannel c_ce5b48fb(int id)
   {
-    c_hp result;
+    SshChannel result;
     object obj = syncRoot;
     lock (obj) {
-      c_hp channel;
+      SshChannel channel;
       // A reserved id whose channel has not been set yet returns null rather than throwing.
       if (!channels.TryGetValue(id, out channel)) {
         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", id));
@@ -95,7 +95,7 @@ internal abstract class c_er : SshService
     return account.c_4e057005();
   }
   
-  protected internal override void c_f04f311c(c_ep owner)
+  protected internal override void c_f04f311c(SshTransport owner)
   {
     session = owner;
   }
