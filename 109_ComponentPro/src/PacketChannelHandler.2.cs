@@ -61,7 +61,7 @@ internal abstract partial class PacketChannelHandler
             }
             sending = true;
         }
-        c_a sender = new c_a();
+        Sender sender = new Sender();
         sender.owner = this;
         sender.segment = segment;
         sender.callback = callback;

@@ -189,7 +189,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     /// <summary>
     /// Sends one buffer, then any queued ones, in a loop that retries partial writes.
     /// </summary>
-    private sealed class c_a
+    private sealed class Sender
     {
         public int remaining;
         public int written;

@@ -67,7 +67,7 @@ internal partial class SshChannel
         return this.c_c9f94837(handler);
     }
 
-    private partial class c_b
+    private partial class ChannelPacket
     {
         public void c_SetData(int typeCode, byte[] buffer, int offset, int length)
         {

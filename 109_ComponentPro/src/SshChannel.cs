@@ -17,10 +17,10 @@ internal partial class SshChannel : IChannel, IChannelInfo
     private IChannelHandler sz;
     private readonly ChannelServiceBase ta;
     private readonly DateTime tb;
-    private readonly c_b tc;
+    private readonly ChannelPacket tc;
     private readonly SshTransport td;
     private readonly object te;
-    private readonly Queue<c_a> tf;
+    private readonly Queue<PendingReply> tf;
     private readonly int c;
     private readonly int d;
     private long tg;
@@ -55,10 +55,10 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
         // A single reusable outgoing packet that is always addressed to the remote channel ID d.
         // Sends lock on it so they do not overwrite each other.
-        this.tc = new c_b(this.d);
+        this.tc = new ChannelPacket(this.d);
         this.td = session;
         this.ta = manager;
-        this.tf = new Queue<c_a>();
+        this.tf = new Queue<PendingReply>();
     }
 
     private void c_1e3dc25d(byte[] buffer, int offset, int count)
@@ -329,8 +329,8 @@ internal partial class SshChannel : IChannel, IChannelInfo
             case SshMessageType.ChannelFailure:
                 {
                     // Each reply must match a request we sent, in order. A reply with no matching
-                    // request leaves pending as a, which is rejected.
-                    c_a pending = c_a.a;
+                    // request leaves pending as None, which is rejected.
+                    PendingReply pending = PendingReply.None;
                     lock (this.te)
                     {
                         if (this.tf.Count > 0)
@@ -338,7 +338,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                             pending = this.tf.Dequeue();
                         }
                     }
-                    if (pending != c_a.b)
+                    if (pending != PendingReply.Request)
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     }
@@ -447,7 +447,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
             this.c_fce173ff(request);
             // The expected reply is queued under the same lock as the send, so the order of
             // replies matches the order of requests.
-            this.tf.Enqueue(c_a.b);
+            this.tf.Enqueue(PendingReply.Request);
         }
     }
 
@@ -536,7 +536,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    private partial class c_b : SshPacket
+    private partial class ChannelPacket : SshPacket
     {
         private PacketData message;
         private int dataOffset;
@@ -548,7 +548,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         /// <summary>
         /// The packet type is a placeholder until one of the setters assigns the real type.
         /// </summary>
-        public c_b(int recipientChannel) : base(default(SshMessageType))
+        public ChannelPacket(int recipientChannel) : base(default(SshMessageType))
         {
             this.recipientChannel = recipientChannel;
         }
@@ -606,9 +606,9 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    private enum c_a
+    private enum PendingReply
     {
-        a,
-        b
+        None,
+        Request
     }
 }

@@ -66,7 +66,7 @@ internal abstract partial class SshTransport
     /// </summary>
     private void c_4a40e231()
     {
-        while (sessionState != c_b.f)
+        while (sessionState != TransportState.f)
         {
             byte[] data = receiveBuffer.c_c8421f94();
             int start = receiveBuffer.Index;
@@ -86,7 +86,7 @@ internal abstract partial class SshTransport
                 if (!line.StartsWith("SSH-2.0-", StringComparison.Ordinal) && !line.StartsWith("SSH-1.99-", StringComparison.Ordinal))
                     throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolVersionNotSupported, "Protocol version not supported.");
                 clientVersion = Encoding.ASCII.GetBytes(line);
-                sessionState = c_b.c;
+                sessionState = TransportState.c;
                 c_443e120f();
                 continue;
             }
@@ -265,9 +265,9 @@ internal abstract partial class SshTransport
     {
         lock (syncRoot)
         {
-            if (sessionState == c_b.f)
+            if (sessionState == TransportState.f)
                 return;
-            sessionState = c_b.f;
+            sessionState = TransportState.f;
             connectionState = SessionStatus.Closed;
         }
         timer.Dispose();
@@ -289,7 +289,7 @@ internal abstract partial class SshTransport
     /// <summary>A failure while reading or handling: the client is told the reason, the error raised, the connection closed.</summary>
     private void c_8615a04f(Exception error)
     {
-        if (sessionState == c_b.f)
+        if (sessionState == TransportState.f)
             return;
         SshServerKeyExchangeException sshError = error as SshServerKeyExchangeException;
         EventHandler<ValueEventArgs<Exception>> handler = errorHandlers;

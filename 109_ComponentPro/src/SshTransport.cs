@@ -28,7 +28,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
   private int settingC;
   private AuthSubsystemBase authentication;
   private SshService service;
-  private SshTransport.c_b sessionState;
+  private SshTransport.TransportState sessionState;
   private KeyExchangeNegotiator keyExchange;
   private Thread processingThread;
   private long transferredBytes;
@@ -127,7 +127,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     switch (packetType) {
     case SshMessageType.Disconnect:
       connectionState = SessionStatus.Closing;
-      sessionState = SshTransport.c_b.e;
+      sessionState = SshTransport.TransportState.e;
       break;
     case SshMessageType.Ignore:
       break;
@@ -331,7 +331,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     // locked operations; an already-disposed connection is ignored.
     lock (syncRoot) {
       connectionState = SessionStatus.Closed;
-      sessionState = SshTransport.c_b.f;
+      sessionState = SshTransport.TransportState.f;
       try {
         connection.c_c52b12b6();
       }
@@ -345,20 +345,20 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     object obj = syncRoot;
     lock (obj) {
       // Only the first call may start the session. The start itself runs outside the lock.
-      if (sessionState != SshTransport.c_b.a) {
+      if (sessionState != SshTransport.TransportState.a) {
         throw new InvalidOperationException("Session has already been started.");
       }
     }
     try {
       c_19c8bdf7();
-      sessionState = SshTransport.c_b.b;
+      sessionState = SshTransport.TransportState.b;
       // Arms the timer to fire every 60 seconds.
       timer.Change(60000, 60000);
       c_87410bd4(1);
     }
     catch (Exception ex) {
       connectionState = SessionStatus.Closed;
-      sessionState = SshTransport.c_b.f;
+      sessionState = SshTransport.TransportState.f;
       connection.c_c52b12b6();
       timer.Dispose();
       if (ex as SocketException != null) {
@@ -597,7 +597,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
   }
 
-  internal enum c_b {
+  internal enum TransportState {
     a,
 
     b,
