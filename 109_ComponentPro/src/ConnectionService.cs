@@ -14,7 +14,7 @@ internal class ConnectionService : ChannelServiceBase
 
     private void SendOpenFailure(ChannelOpenPacket request, ChannelOpenFailureReason reason, string description)
     {
-        c_fs failure = new c_fs(request.SeldaniaInt321, reason, description);
+        ChannelOpenFailurePacket failure = new ChannelOpenFailurePacket(request.SeldaniaInt321, reason, description);
         this.session.c_1623a361(failure);
     }
 
@@ -44,10 +44,10 @@ internal class ConnectionService : ChannelServiceBase
         {
             case SshMessageType.GlobalRequest:
                 {
-                    c_fl request = new c_fl(reader);
+                    GlobalRequestPacket request = new GlobalRequestPacket(reader);
                     // A global request is answered only when a reply is wanted, and the answer is
                     // always the same packet.
-                    if (request.SeldaniaBoolean)
+                    if (request.WantReply)
                     {
                         RequestFailurePacket reply = new RequestFailurePacket();
                         this.session.c_1623a361(reply);
@@ -123,7 +123,7 @@ internal class ConnectionService : ChannelServiceBase
         {
             // The confirmation carries the peer's sender ID as the recipient and our new number.
             // It advertises an initial window of 0, and the subsystem opens it later.
-            c_fm confirmation = new c_fm(openRequest.SeldaniaInt321, channelNumber, 0);
+            ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(openRequest.SeldaniaInt321, channelNumber, 0);
             SshChannel channel = new SshChannel(this.session, this, openRequest, confirmation, false);
             this.c_3426bcdb(channelNumber, channel);
             this.session.c_1623a361(confirmation);

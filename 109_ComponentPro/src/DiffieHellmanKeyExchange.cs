@@ -4,7 +4,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
 {
   protected readonly HostKey ox;
   private int exchangeStep;
-  private c_ff groupRequest;
+  private DhGroupExchangeRequestPacket groupRequest;
   private byte[] sharedSecret;
   private byte[] exchangeHash;
   private readonly IAlgorithmProvider algorithmProvider;
@@ -56,7 +56,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       // The exchange hash must be computed before signing, since the signature covers it.
       c_8e75031e(hostKeyBlob, clientValue, serverValue);
       byte[] signature = ox.c_253bf99f(CproByte__1);
-      c_fn reply;
+      KeyExchangeReplyPacket reply;
       if (isGroupExchange) {
         reply = new GroupExchangeReplyPacket(hostKeyBlob, serverValue, signature);
       }
@@ -79,16 +79,16 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     }
     // The request records minimum, preferred and maximum sizes, plus a flag for the older
     // single-size form.
-    groupRequest = new c_ff(packet, packetType);
+    groupRequest = new DhGroupExchangeRequestPacket(packet, packetType);
     supportedSizes = algorithmProvider.c_51f2aa72();
-    preferredSize = groupRequest.get_CproInt322();
+    preferredSize = groupRequest.PreferredSize;
     selectedSize = 0;
     // Keeps the last supported size inside the client's range and stops at the first one at or
     // above the preferred size. With sizes {1024, 2048, 4096}, range 1024..8192 and preferred
     // 2048, the result is 2048.
     for (int index = 0; index < supportedSizes.Length; index++) {
       int size = supportedSizes[index];
-      if (groupRequest.get_CproInt32() <= size && size <= groupRequest.get_CproInt321()) {
+      if (groupRequest.MinimumSize <= size && size <= groupRequest.MaximumSize) {
         selectedSize = size;
         if (selectedSize >= preferredSize) {
           break;
@@ -98,7 +98,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     // A zero size means nothing fitted the range; the provider may still have no group for a size
     // that did fit.
     if (selectedSize != 0 && algorithmProvider.c_5fafbec2(selectedSize, out groupParameters)) {
-      c_fv groupMessage = new c_fv(groupParameters.P, groupParameters.G, replyType);
+      DiffieHellmanGroupPacket groupMessage = new DiffieHellmanGroupPacket(groupParameters.P, groupParameters.G, replyType);
       pc.c_1623a361(groupMessage);
       // Advancing the step sends the next packet down the public-value path.
       exchangeStep++;
@@ -124,12 +124,12 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     if (isGroupExchange) {
       // In the single-size form only the preferred size is hashed; minimum and maximum are left
       // out.
-      if (!groupRequest.get_CproBoolean()) {
-        buffer.c_759a07c9(groupRequest.get_CproInt32());
+      if (!groupRequest.IsOldRequest) {
+        buffer.c_759a07c9(groupRequest.MinimumSize);
       }
-      buffer.c_759a07c9(groupRequest.get_CproInt322());
-      if (!groupRequest.get_CproBoolean()) {
-        buffer.c_759a07c9(groupRequest.get_CproInt321());
+      buffer.c_759a07c9(groupRequest.PreferredSize);
+      if (!groupRequest.IsOldRequest) {
+        buffer.c_759a07c9(groupRequest.MaximumSize);
       }
       buffer.c_c5f4a398(groupParameters.P);
       buffer.c_c5f4a398(groupParameters.G);

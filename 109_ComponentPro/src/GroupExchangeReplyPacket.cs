@@ -1,7 +1,7 @@
 /// <summary>
-/// Message with three byte payloads and a fixed packet type; its encoding is defined by c_fn.
+/// Message with three byte payloads and a fixed packet type; its encoding is defined by KeyExchangeReplyPacket.
 /// </summary>
-internal class GroupExchangeReplyPacket : c_fn 
+internal class GroupExchangeReplyPacket : KeyExchangeReplyPacket 
 {
     public GroupExchangeReplyPacket(SshDataBuffer reader) : base(reader, SshMessageType.KexDhGexReply)
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// Three-payload message that is identical in structure to GroupExchangeReplyPacket but has a different packet type.
 /// </summary>
-internal class KexDhReplyPacket : c_fn 
+internal class KexDhReplyPacket : KeyExchangeReplyPacket 
 {
     // Methods
     public KexDhReplyPacket(SshDataBuffer reader) : base(reader, SshMessageType.KexDhReply)

@@ -8,7 +8,7 @@ using ComponentPro.Net;
 /// </summary>
 internal partial class ServerAuthentication
 {
-  private bool c_61514218(c_ft request)
+  private bool c_61514218(UserAuthRequestPacket request)
   {
     EndPoint endPoint = ((IClientConnection)session).EndPoint;
     if (allowedMethods == null || request.UserName != userName || request.ServiceName != serviceName) {
@@ -72,7 +72,7 @@ internal partial class ServerAuthentication
     return c_Finish(result);
   }
 
-  private bool c_6f46cecf(c_fo response)
+  private bool c_6f46cecf(InfoResponsePacket response)
   {
     IKeyboardInteractiveHandler handler = interactiveHandler;
     IUserSession result = null;

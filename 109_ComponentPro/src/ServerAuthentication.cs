@@ -60,16 +60,16 @@ internal partial class ServerAuthentication : AuthSubsystemBase
 
   public override bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet)
   {
-    c_ft request;
+    UserAuthRequestPacket request;
     if (packetType != SshMessageType.UserAuthRequest) {
       // Keyboard-interactive responses are accepted only once an interactive exchange has started.
       if (packetType == SshMessageType.UserAuthInfoResponse && interactiveHandler != null) {
-        c_fo response = new c_fo(packet);
+        InfoResponsePacket response = new InfoResponsePacket(packet);
         return c_6f46cecf(response);
       }
       throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet.");
     }
-    request = new c_ft(packet);
+    request = new UserAuthRequestPacket(packet);
     return c_61514218(request);
   }
 
@@ -80,7 +80,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
 
   private void c_7db6ba55()
   {
-    session.c_1623a361(new c_fq(false, allowedMethods));
+    session.c_1623a361(new UserAuthFailurePacket(false, allowedMethods));
   }
 
   private void c_6e457583()
@@ -90,7 +90,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
     string[] prompts;
     bool[] echoes;
     interactiveHandler.c_8ba2188b(out name, out instruction, out prompts, out echoes);
-    session.c_1623a361(new c_fr(name, instruction, prompts, echoes));
+    session.c_1623a361(new InfoRequestPacket(name, instruction, prompts, echoes));
   }
 
   public override string CproString {

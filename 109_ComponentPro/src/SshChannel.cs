@@ -31,26 +31,26 @@ internal partial class SshChannel : IChannel, IChannelInfo
     /// <summary>
     /// Which packet supplies each ID and window size depends on which side opened the channel.
     /// </summary>
-    internal SshChannel(SshTransport session, ChannelServiceBase manager, ChannelOpenPacket openRequest, c_fm confirmation, bool isInitiator)
+    internal SshChannel(SshTransport session, ChannelServiceBase manager, ChannelOpenPacket openRequest, ChannelOpenConfirmationPacket confirmation, bool isInitiator)
     {
         this.te = new object();
         this.tb = DateTime.Now.ToUniversalTime();
         if (isInitiator)
         {
-            this.d = confirmation.SeldaniaInt321;
-            this.ti = confirmation.SeldaniaUInt32;
+            this.d = confirmation.SenderChannel;
+            this.ti = confirmation.InitialWindowSize;
             this.c = openRequest.SeldaniaInt321;
             this.tg = openRequest.SeldaniaUInt32;
             // The peer's maximum packet size is clamped to the range 256 to 32768. For example,
             // 0x10 becomes 0x100, and 0x100000 becomes 0x8000.
-            this.th = Math.Min(0x8000u, Math.Max(confirmation.SeldaniaUInt321, 0x100u));
+            this.th = Math.Min(0x8000u, Math.Max(confirmation.MaximumPacketSize, 0x100u));
         }
         else
         {
             this.d = openRequest.SeldaniaInt321;
             this.ti = openRequest.SeldaniaUInt32;
-            this.c = confirmation.SeldaniaInt321;
-            this.tg = confirmation.SeldaniaUInt32;
+            this.c = confirmation.SenderChannel;
+            this.tg = confirmation.InitialWindowSize;
             this.th = Math.Min(0x8000u, Math.Max(openRequest.SeldaniaUInt321, 0x100u));
         }
         // A single reusable outgoing packet that is always addressed to the remote channel ID d.
