@@ -10,7 +10,7 @@ internal class KexGssCompletePacket : SshPacket
     private byte[] optionalData;
 
     // Methods
-    public KexGssCompletePacket(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.KexDhGexInit)
+    public KexGssCompletePacket(byte[] firstData, byte[] secondData, byte[] optionalData) : base(SshMessageType.KexGssComplete)
     {
         this.firstData = firstData;
         this.secondData = secondData;

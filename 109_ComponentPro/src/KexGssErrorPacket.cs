@@ -9,7 +9,7 @@ internal class KexGssErrorPacket : SshPacket
     private int minorCode;
     private string message;
 
-    public KexGssErrorPacket(SshDataBuffer reader) : base(SshMessageType.KexDhGexRequest)
+    public KexGssErrorPacket(SshDataBuffer reader) : base(SshMessageType.KexGssError)
     {
         try
         {
@@ -25,7 +25,7 @@ internal class KexGssErrorPacket : SshPacket
         }
     }
 
-    public KexGssErrorPacket(int majorCode, int minorCode, string message) : base(SshMessageType.KexDhGexRequest)
+    public KexGssErrorPacket(int majorCode, int minorCode, string message) : base(SshMessageType.KexGssError)
     {
         this.majorCode = majorCode;
         this.minorCode = minorCode;
