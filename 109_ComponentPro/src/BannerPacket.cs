@@ -10,9 +10,9 @@ internal class BannerPacket : Packet
     {
         try
         {
-            message = data.c_c451aec8();
+            message = data.ReadString();
             // Reads and drops the language tag.
-            data.c_c451aec8();
+            data.ReadString();
         }
         catch (Exception exception)
         {

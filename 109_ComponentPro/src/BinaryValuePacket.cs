@@ -26,7 +26,7 @@ internal class BinaryValuePacket : Packet
         try
         {
             // Reads a length-prefixed byte string.
-            value = data.c_c3ea32ad();
+            value = data.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -36,7 +36,7 @@ internal class BinaryValuePacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_daf67898(value);
+        data.WriteBinary(value);
     }
 
     /// <summary>

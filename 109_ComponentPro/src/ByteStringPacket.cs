@@ -16,7 +16,7 @@ internal class ByteStringPacket : Packet
         try
         {
             // Reads one length-prefixed byte string; a parse failure becomes a protocol error.
-            bytes = data.c_c3ea32ad();
+            bytes = data.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -36,7 +36,7 @@ internal class ByteStringPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_daf67898(bytes);
+        data.WriteBinary(bytes);
     }
 
     public byte[] Bytes { get { return bytes; } }

@@ -41,8 +41,8 @@ internal class ChannelOpenConfirmationPacket : Packet
         // Order is recipient, sender, window, maximum packet size; it must match the parse order.
         data.c_759a07c9(recipientChannel);
         data.c_759a07c9(senderChannel);
-        data.c_25a5bb06(initialWindowSize);
-        data.c_25a5bb06(maximumPacketSize);
+        data.WriteUInt32(initialWindowSize);
+        data.WriteUInt32(maximumPacketSize);
     }
 
     public int RecipientChannel { get { return recipientChannel; } }

@@ -15,9 +15,9 @@ internal class ChannelOpenFailurePacket : Packet
         {
             recipientChannel = data.c_fe98c5a6();
             failureCode = (ChannelOpenFailureReason)data.c_fe98c5a6();
-            description = data.c_c451aec8();
+            description = data.ReadString();
             // Reads and drops the language tag.
-            data.c_c451aec8();
+            data.ReadString();
         }
         catch (Exception exception)
         {

@@ -19,13 +19,13 @@ internal class ChannelOpenPacket : SshPacket
     {
         try
         {
-            this.channelType = reader.c_c451aec8();
+            this.channelType = reader.ReadString();
             this.senderChannel = reader.c_fe98c5a6();
             this.initialWindowSize = reader.c_69beebce();
             this.maximumPacketSize = reader.c_69beebce();
             if (this.channelType == "direct-tcpip")
             {
-                this.targetHost = reader.c_c451aec8();
+                this.targetHost = reader.ReadString();
                 this.targetPort = reader.c_fe98c5a6();
             }
         }
@@ -53,8 +53,8 @@ internal class ChannelOpenPacket : SshPacket
     {
         writer.c_759a07c9(this.channelType);
         writer.c_759a07c9(this.senderChannel);
-        writer.c_25a5bb06(this.initialWindowSize);
-        writer.c_25a5bb06(this.maximumPacketSize);
+        writer.WriteUInt32(this.initialWindowSize);
+        writer.WriteUInt32(this.maximumPacketSize);
     }
 
     public int SeldaniaInt32

@@ -20,7 +20,7 @@ internal class DataBlobPacket : KexValuePacket
     {
         try
         {
-            blob = data.c_c3ea32ad();
+            blob = data.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -32,7 +32,7 @@ internal class DataBlobPacket : KexValuePacket
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_daf67898(blob);
+        data.WriteBinary(blob);
         base.WritePayload(data);
     }
 

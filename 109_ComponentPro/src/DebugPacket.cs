@@ -14,9 +14,9 @@ internal class DebugPacket : Packet
         try
         {
             // Field order is flag, message, language tag; it must match WritePayload.
-            alwaysDisplay = data.c_c30cebec();
-            message = data.c_c451aec8();
-            languageTag = data.c_c451aec8();
+            alwaysDisplay = data.ReadBoolean();
+            message = data.ReadString();
+            languageTag = data.ReadString();
         }
         catch (Exception exception)
         {

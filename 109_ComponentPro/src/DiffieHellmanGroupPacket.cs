@@ -18,8 +18,8 @@ internal class DiffieHellmanGroupPacket : Packet
         try
         {
             // Modulus p comes before generator g; both are multiple-precision numbers.
-            modulus = data.c_19bbef13();
-            generator = data.c_19bbef13();
+            modulus = data.ReadMpint();
+            generator = data.ReadMpint();
         }
         catch (Exception exception)
         {
@@ -35,8 +35,8 @@ internal class DiffieHellmanGroupPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_c5f4a398(modulus);
-        data.c_c5f4a398(generator);
+        data.WriteMpint(modulus);
+        data.WriteMpint(generator);
     }
 
     /// <summary>

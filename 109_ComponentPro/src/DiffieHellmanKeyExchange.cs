@@ -116,11 +116,11 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
   protected void c_8e75031e(byte[] hostKeyBlob, byte[] clientValue, byte[] serverValue)
   {
     SshDataBuffer buffer = new SshDataBuffer();
-    buffer.c_daf67898(pf);
-    buffer.c_daf67898(pg);
-    buffer.c_daf67898(ph);
-    buffer.c_daf67898(d);
-    buffer.c_daf67898(hostKeyBlob);
+    buffer.WriteBinary(pf);
+    buffer.WriteBinary(pg);
+    buffer.WriteBinary(ph);
+    buffer.WriteBinary(d);
+    buffer.WriteBinary(hostKeyBlob);
     if (isGroupExchange) {
       // In the single-size form only the preferred size is hashed; minimum and maximum are left
       // out.
@@ -131,13 +131,13 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       if (!groupRequest.IsOldRequest) {
         buffer.c_759a07c9(groupRequest.MaximumSize);
       }
-      buffer.c_c5f4a398(groupParameters.P);
-      buffer.c_c5f4a398(groupParameters.G);
+      buffer.WriteMpint(groupParameters.P);
+      buffer.WriteMpint(groupParameters.G);
     }
-    buffer.c_c5f4a398(clientValue);
-    buffer.c_c5f4a398(serverValue);
-    buffer.c_c5f4a398(sharedSecret);
-    exchangeHash = pi.c_9231fe04(buffer.c_8a13c405());
+    buffer.WriteMpint(clientValue);
+    buffer.WriteMpint(serverValue);
+    buffer.WriteMpint(sharedSecret);
+    exchangeHash = pi.c_9231fe04(buffer.GetUnreadBytes());
   }
   public override byte[] CproByte__ {
     get {

@@ -37,16 +37,16 @@ partial class EcdhKeyExchange : KeyExchange
         SshDataBuffer writer = new SshDataBuffer();
         // The hash input order is fixed and must be the same on both sides; changing it breaks the
         // signature check.
-        writer.c_daf67898(pf);
-        writer.c_daf67898(pg);
-        writer.c_daf67898(ph);
-        writer.c_daf67898(d);
-        writer.c_daf67898(hostKeyData);
-        writer.c_daf67898(clientValue);
-        writer.c_daf67898(serverValue);
+        writer.WriteBinary(pf);
+        writer.WriteBinary(pg);
+        writer.WriteBinary(ph);
+        writer.WriteBinary(d);
+        writer.WriteBinary(hostKeyData);
+        writer.WriteBinary(clientValue);
+        writer.WriteBinary(serverValue);
         // ex is written with a different writer call from the byte-string fields above it.
-        writer.c_c5f4a398(ex);
-        b = pi.c_9231fe04(writer.c_8a13c405());
+        writer.WriteMpint(ex);
+        b = pi.c_9231fe04(writer.GetUnreadBytes());
     }
     public override byte[] CproByte__
     {

@@ -13,11 +13,11 @@ internal class GlobalRequestPacket : Packet
     {
         try
         {
-            requestName = data.c_c451aec8();
-            wantReply = data.c_c30cebec();
+            requestName = data.ReadString();
+            wantReply = data.ReadBoolean();
             // Everything after the reply flag is taken as raw request data, so request-specific
             // fields are not parsed here.
-            requestData = data.c_2ccbfb2();
+            requestData = data.ReadRemaining();
         }
         catch (Exception exception)
         {

@@ -14,7 +14,7 @@ internal class IgnorePacket : Packet
     {
         try
         {
-            data = source.c_c3ea32ad();
+            data = source.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -37,7 +37,7 @@ internal class IgnorePacket : Packet
         // A null payload writes a 32-bit zero, which on the wire equals an empty byte string.
         if (data != null)
         {
-            target.c_daf67898(data);
+            target.WriteBinary(data);
         }
         else
         {

@@ -16,9 +16,9 @@ internal class InfoRequestPacket : Packet
     {
         try
         {
-            name = data.c_c451aec8();
-            instruction = data.c_c451aec8();
-            languageTag = data.c_c451aec8();
+            name = data.ReadString();
+            instruction = data.ReadString();
+            languageTag = data.ReadString();
             // A negative count means a value above int.MaxValue and is rejected before the loop.
             int num = data.c_fe98c5a6();
             if (num < 0)
@@ -31,8 +31,8 @@ internal class InfoRequestPacket : Packet
             {
                 // Each prompt is immediately followed by its echo flag, so both lists grow
                 // together and stay the same length.
-                promptList.Add(data.c_c451aec8());
-                echoList.Add(data.c_c30cebec());
+                promptList.Add(data.ReadString());
+                echoList.Add(data.ReadBoolean());
             }
             prompts = promptList.ToArray();
             echos = echoList.ToArray();
@@ -65,7 +65,7 @@ internal class InfoRequestPacket : Packet
         // The stored language tag is not written; an empty one is always sent.
         data.c_759a07c9("");
         int num = prompts.Length;
-        data.c_25a5bb06((uint)num);
+        data.WriteUInt32((uint)num);
         for (int i = 0; i < num; i++)
         {
             string prompt = prompts[i];

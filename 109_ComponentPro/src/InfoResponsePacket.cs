@@ -25,7 +25,7 @@ internal class InfoResponsePacket : Packet
             List<string> values = new List<string>();
             for (int i = 0; i < num; i++)
             {
-                values.Add(data.c_c451aec8());
+                values.Add(data.ReadString());
             }
             responses = values.ToArray();
         }
@@ -43,7 +43,7 @@ internal class InfoResponsePacket : Packet
     protected override void WritePayload(SshDataBuffer data)
     {
         // The count is written unsigned; a null array throws here.
-        data.c_25a5bb06((uint)responses.Length);
+        data.WriteUInt32((uint)responses.Length);
         for (int i = 0; i < responses.Length; i++)
         {
             data.c_759a07c9(responses[i]);

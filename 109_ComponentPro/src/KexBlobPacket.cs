@@ -10,7 +10,7 @@ class KexBlobPacket : SshPacket
     {
         try
         {
-            clientValue = reader.c_c3ea32ad();
+            clientValue = reader.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -27,6 +27,6 @@ class KexBlobPacket : SshPacket
     }
     protected override void c_759a07c9(SshDataBuffer writer)
     {
-        writer.c_daf67898(clientValue);
+        writer.WriteBinary(clientValue);
     }
 }

@@ -13,9 +13,9 @@ class KexBlobReplyPacket : SshPacket
     {
         try
         {
-            hostKey = reader.c_c3ea32ad();
-            serverValue = reader.c_c3ea32ad();
-            signature = reader.c_c3ea32ad();
+            hostKey = reader.ReadBinary();
+            serverValue = reader.ReadBinary();
+            signature = reader.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -44,8 +44,8 @@ class KexBlobReplyPacket : SshPacket
     }
     protected override void c_759a07c9(SshDataBuffer writer)
     {
-        writer.c_daf67898(hostKey);
-        writer.c_daf67898(serverValue);
-        writer.c_daf67898(signature);
+        writer.WriteBinary(hostKey);
+        writer.WriteBinary(serverValue);
+        writer.WriteBinary(signature);
     }
 }

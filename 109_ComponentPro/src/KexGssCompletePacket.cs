@@ -21,12 +21,12 @@ internal class KexGssCompletePacket : SshPacket
     {
         // The first field uses a different writer method from the other two, so their encodings
         // may differ.
-        writer.c_c5f4a398(this.firstData);
-        writer.c_daf67898(this.secondData);
+        writer.WriteMpint(this.firstData);
+        writer.WriteBinary(this.secondData);
         if (this.optionalData != null)
         {
             writer.c_759a07c9(true);
-            writer.c_daf67898(this.optionalData);
+            writer.WriteBinary(this.optionalData);
         }
         else
         {

@@ -15,9 +15,9 @@ internal class KexGssErrorPacket : SshPacket
         {
             this.majorCode = reader.c_fe98c5a6();
             this.minorCode = reader.c_fe98c5a6();
-            this.message = reader.c_c451aec8();
+            this.message = reader.ReadString();
             // The trailing string is read only to keep the reader position correct.
-            reader.c_c451aec8();
+            reader.ReadString();
         }
         catch (Exception exception)
         {

@@ -24,20 +24,20 @@ internal class KexInitPacket : Packet
         {
             // Reads the 16-byte random cookie first; the field order here must match WritePayload
             // and the SSH key exchange init layout, or the negotiated lists shift by one.
-            cookie = data.c_506ccabb(16);
-            keyExchangeAlgorithms = data.c_c422aec8();
-            serverHostKeyAlgorithms = data.c_c422aec8();
-            encryptionAlgorithmsClientToServer = data.c_c422aec8();
-            encryptionAlgorithmsServerToClient = data.c_c422aec8();
-            macAlgorithmsClientToServer = data.c_c422aec8();
-            macAlgorithmsServerToClient = data.c_c422aec8();
-            compressionAlgorithmsClientToServer = data.c_c422aec8();
-            compressionAlgorithmsServerToClient = data.c_c422aec8();
-            languagesClientToServer = data.c_c422aec8();
-            languagesServerToClient = data.c_c422aec8();
+            cookie = data.ReadBytes(16);
+            keyExchangeAlgorithms = data.ReadNameList();
+            serverHostKeyAlgorithms = data.ReadNameList();
+            encryptionAlgorithmsClientToServer = data.ReadNameList();
+            encryptionAlgorithmsServerToClient = data.ReadNameList();
+            macAlgorithmsClientToServer = data.ReadNameList();
+            macAlgorithmsServerToClient = data.ReadNameList();
+            compressionAlgorithmsClientToServer = data.ReadNameList();
+            compressionAlgorithmsServerToClient = data.ReadNameList();
+            languagesClientToServer = data.ReadNameList();
+            languagesServerToClient = data.ReadNameList();
             // After the ten name lists comes the flag saying a guessed key exchange packet
             // follows, then a reserved 32-bit field that is read and discarded.
-            firstKexPacketFollows = data.c_c30cebec();
+            firstKexPacketFollows = data.ReadBoolean();
             data.c_69beebce();
         }
         catch (Exception exception)
@@ -171,16 +171,16 @@ internal class KexInitPacket : Packet
     protected override void WritePayload(SshDataBuffer s)
     {
         s.c_759a07c9(cookie, 0, cookie.Length);
-        s.c_d8d233f5(keyExchangeAlgorithms);
-        s.c_d8d233f5(serverHostKeyAlgorithms);
-        s.c_d8d233f5(encryptionAlgorithmsClientToServer);
-        s.c_d8d233f5(encryptionAlgorithmsServerToClient);
-        s.c_d8d233f5(macAlgorithmsClientToServer);
-        s.c_d8d233f5(macAlgorithmsServerToClient);
-        s.c_d8d233f5(compressionAlgorithmsClientToServer);
-        s.c_d8d233f5(compressionAlgorithmsServerToClient);
-        s.c_d8d233f5(languagesClientToServer);
-        s.c_d8d233f5(languagesServerToClient);
+        s.WriteNameList(keyExchangeAlgorithms);
+        s.WriteNameList(serverHostKeyAlgorithms);
+        s.WriteNameList(encryptionAlgorithmsClientToServer);
+        s.WriteNameList(encryptionAlgorithmsServerToClient);
+        s.WriteNameList(macAlgorithmsClientToServer);
+        s.WriteNameList(macAlgorithmsServerToClient);
+        s.WriteNameList(compressionAlgorithmsClientToServer);
+        s.WriteNameList(compressionAlgorithmsServerToClient);
+        s.WriteNameList(languagesClientToServer);
+        s.WriteNameList(languagesServerToClient);
         // For packets built locally this flag is always false, since only the parsing constructor
         // sets it.
         s.c_759a07c9(firstKexPacketFollows);

@@ -25,7 +25,7 @@ internal abstract class KexValuePacket : SshPacket
     {
         try
         {
-            this.data = reader.c_19bbef13();
+            this.data = reader.ReadMpint();
         }
         catch (Exception exception)
         {
@@ -35,7 +35,7 @@ internal abstract class KexValuePacket : SshPacket
 
     protected override void c_759a07c9(SshDataBuffer writer)
     {
-        writer.c_c5f4a398(this.data);
+        writer.WriteMpint(this.data);
     }
 
     public byte[] SeldaniaByte__

@@ -68,17 +68,17 @@ internal partial class KeyExchangeNegotiator
   {
     SshExchangeHash hash = new SshExchangeHash(hashName);
     SshDataBuffer input = new SshDataBuffer();
-    input.c_c5f4a398(sharedSecret);
+    input.WriteMpint(sharedSecret);
     input.c_759a07c9(exchangeHash);
-    input.c_22057165((byte)letter);
+    input.WriteByte((byte)letter);
     input.c_759a07c9(sessionId);
-    byte[] key = hash.c_9231fe04(input.c_8a13c405());
+    byte[] key = hash.c_9231fe04(input.GetUnreadBytes());
     while (key.Length < 64) {
       input = new SshDataBuffer();
-      input.c_c5f4a398(sharedSecret);
+      input.WriteMpint(sharedSecret);
       input.c_759a07c9(exchangeHash);
       input.c_759a07c9(key);
-      byte[] more = hash.c_9231fe04(input.c_8a13c405());
+      byte[] more = hash.c_9231fe04(input.GetUnreadBytes());
       byte[] longer = new byte[key.Length + more.Length];
       Buffer.BlockCopy(key, 0, longer, 0, key.Length);
       Buffer.BlockCopy(more, 0, longer, key.Length, more.Length);

@@ -14,11 +14,11 @@ internal abstract class KeyExchangeReplyPacket : Packet
     {
         try
         {
-            hostKey = data.c_c3ea32ad();
+            hostKey = data.ReadBinary();
             // The public value is read with a different reader than the host key and signature, as
             // a multiple-precision number rather than a plain string.
-            publicValue = data.c_19bbef13();
-            signature = data.c_c3ea32ad();
+            publicValue = data.ReadMpint();
+            signature = data.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -35,10 +35,10 @@ internal abstract class KeyExchangeReplyPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_daf67898(hostKey);
+        data.WriteBinary(hostKey);
         // Written with the matching number writer, so the round trip keeps the same encoding.
-        data.c_c5f4a398(publicValue);
-        data.c_daf67898(signature);
+        data.WriteMpint(publicValue);
+        data.WriteBinary(signature);
     }
 
     public byte[] HostKey { get { return hostKey; } }

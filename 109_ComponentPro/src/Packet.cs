@@ -11,7 +11,7 @@ internal abstract class Packet : ISshPayload
     void ISshPayload.c_c3343a(SshDataBuffer storage)
     {
         // The message code goes out as the single first byte, then the subclass payload.
-        storage.c_22057165((byte)messageCode);
+        storage.WriteByte((byte)messageCode);
         WritePayload(storage);
     }
 

@@ -29,7 +29,7 @@ internal abstract partial class PacketChannelHandler
                     continue;
                 }
                 int take = Math.Min(packetLength - packetOffset, count);
-                receiveBuffer.c_4a30b7(bufferedLength + take);
+                receiveBuffer.EnsureCapacity(bufferedLength + take);
                 Buffer.BlockCopy(buffer, offset, receiveBuffer.c_c8421f94(), bufferedLength, take);
                 bufferedLength += take;
                 packetOffset += take;

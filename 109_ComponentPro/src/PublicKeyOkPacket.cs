@@ -15,8 +15,8 @@ internal class PublicKeyOkPacket : SshPacket
     {
         try
         {
-            this.name = reader.c_c451aec8();
-            this.data = reader.c_c3ea32ad();
+            this.name = reader.ReadString();
+            this.data = reader.ReadBinary();
         }
         catch (Exception exception)
         {
@@ -33,6 +33,6 @@ internal class PublicKeyOkPacket : SshPacket
     protected override void c_759a07c9(SshDataBuffer writer)
     {
         writer.c_759a07c9(this.name);
-        writer.c_daf67898(this.data);
+        writer.WriteBinary(this.data);
     }
 }

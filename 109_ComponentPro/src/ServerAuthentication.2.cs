@@ -46,15 +46,15 @@ internal partial class ServerAuthentication
       }
       // The signature covers the session id and the request itself (RFC 4252 section 7).
       SshDataBuffer signed = new SshDataBuffer();
-      signed.c_daf67898(session.get_CproByte__());
-      signed.c_22057165((byte)SshMessageType.UserAuthRequest);
+      signed.WriteBinary(session.get_CproByte__());
+      signed.WriteByte((byte)SshMessageType.UserAuthRequest);
       signed.c_759a07c9(userName);
       signed.c_759a07c9(serviceName);
       signed.c_759a07c9("publickey");
       signed.c_759a07c9(true);
       signed.c_759a07c9(request.PublicKeyAlgorithm);
-      signed.c_daf67898(request.PublicKey);
-      if (SshHostKey.Verify(request.PublicKeyAlgorithm, request.PublicKey, request.Signature, signed.c_8a13c405())) {
+      signed.WriteBinary(request.PublicKey);
+      if (SshHostKey.Verify(request.PublicKeyAlgorithm, request.PublicKey, request.Signature, signed.GetUnreadBytes())) {
         result = authenticator.c_f602893b(serviceName, userName, endPoint, key);
       }
       break;

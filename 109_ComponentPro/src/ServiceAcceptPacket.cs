@@ -11,7 +11,7 @@ internal class ServiceAcceptPacket : SshPacket
     {
         try
         {
-            this.name = reader.c_c451aec8();
+            this.name = reader.ReadString();
         }
         catch (Exception exception)
         {

@@ -18,7 +18,7 @@ internal class ServiceRequestPacket : Packet
         {
             // The service name is the only field; reading past the end raises the wrapped parse
             // error.
-            serviceName = data.c_c451aec8();
+            serviceName = data.ReadString();
         }
         catch (Exception exception)
         {

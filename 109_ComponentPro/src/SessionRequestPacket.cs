@@ -20,8 +20,8 @@ internal class SessionRequestPacket : PacketData
     {
         try
         {
-            requestType = data.c_c451aec8();
-            wantReply = data.c_c30cebec();
+            requestType = data.ReadString();
+            wantReply = data.ReadBoolean();
             // Request-specific fields follow the type and reply flag; "shell" and unknown types
             // read nothing more.
             string request = this.requestType;
@@ -45,14 +45,14 @@ internal class SessionRequestPacket : PacketData
                         else
                         {
                             // For "pty-req" the terminal type is stored in command.
-                            command = data.c_c451aec8();
+                            command = data.ReadString();
                             columns = data.c_fe98c5a6();
                             rows = data.c_fe98c5a6();
                         }
                     }
                     else
                     {
-                        command = data.c_c451aec8();
+                        command = data.ReadString();
                     }
                 }
             }

@@ -29,7 +29,7 @@ internal class SftpFileAttributes
         flags = (SftpAttributeFlags)packet.c_69beebce();
         if (version >= 4)
         {
-            fileType = (SftpFileType)packet.c_edb18be4();
+            fileType = (SftpFileType)packet.ReadByte();
         }
         if ((flags & SftpAttributeFlags.Size) != 0)
         {
@@ -46,8 +46,8 @@ internal class SftpFileAttributes
             }
             else
             {
-                owner = packet.c_c451aec8();
-                group = packet.c_c451aec8();
+                owner = packet.ReadString();
+                group = packet.ReadString();
             }
         }
         if ((flags & SftpAttributeFlags.Permissions) != 0)
@@ -70,7 +70,7 @@ internal class SftpFileAttributes
             {
                 // 64-bit seconds are clamped to Int64.MaxValue so the cast to long cannot turn
                 // negative.
-                accessSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
+                accessSeconds = (long)Math.Min(packet.ReadUInt64(), (ulong)Int64.MaxValue);
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     // Nanoseconds are clamped to 999999999 so a bad value cannot carry into a
@@ -80,7 +80,7 @@ internal class SftpFileAttributes
             }
             if ((flags & SftpAttributeFlags.CreateTime) != 0)
             {
-                creationSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
+                creationSeconds = (long)Math.Min(packet.ReadUInt64(), (ulong)Int64.MaxValue);
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     creationNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
@@ -88,7 +88,7 @@ internal class SftpFileAttributes
             }
             if ((flags & SftpAttributeFlags.ModifyTime) != 0)
             {
-                writeSeconds = (long)Math.Min(packet.c_174a8dfd(), (ulong)Int64.MaxValue);
+                writeSeconds = (long)Math.Min(packet.ReadUInt64(), (ulong)Int64.MaxValue);
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     writeNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
@@ -98,7 +98,7 @@ internal class SftpFileAttributes
             {
                 // This field is read and dropped so the reader stays aligned with the data that
                 // follows.
-                packet.c_c3ea32ad();
+                packet.ReadBinary();
             }
         }
     }
@@ -123,14 +123,14 @@ internal class SftpFileAttributes
     }
     public void c_dc0f6ad0(SshDataBuffer packet)
     {
-        packet.c_25a5bb06((uint)flags);
+        packet.WriteUInt32((uint)flags);
         if (version >= 4)
         {
-            packet.c_22057165((byte)fileType);
+            packet.WriteByte((byte)fileType);
         }
         if ((flags & SftpAttributeFlags.Size) != 0)
         {
-            packet.c_67bba44d(size);
+            packet.WriteInt64(size);
         }
         if ((flags & SftpAttributeFlags.UidGid) != 0)
         {
@@ -147,15 +147,15 @@ internal class SftpFileAttributes
         }
         if ((flags & SftpAttributeFlags.Permissions) != 0)
         {
-            packet.c_25a5bb06(permissions);
+            packet.WriteUInt32(permissions);
         }
         if (version < 4)
         {
             if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 // 32-bit times are clamped to 0..4294967295; a time before the epoch writes 0.
-                packet.c_25a5bb06((uint)Math.Min(4294967295L, Math.Max(0L, accessSeconds)));
-                packet.c_25a5bb06((uint)Math.Min(4294967295L, Math.Max(0L, writeSeconds)));
+                packet.WriteUInt32((uint)Math.Min(4294967295L, Math.Max(0L, accessSeconds)));
+                packet.WriteUInt32((uint)Math.Min(4294967295L, Math.Max(0L, writeSeconds)));
             }
         }
         else
@@ -163,7 +163,7 @@ internal class SftpFileAttributes
             if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 // Negative seconds are written as 0 so the unsigned cast does not wrap.
-                packet.c_dea90227((ulong)Math.Max(0L, accessSeconds));
+                packet.WriteUInt64((ulong)Math.Max(0L, accessSeconds));
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     packet.c_759a07c9(accessNanoseconds);
@@ -171,7 +171,7 @@ internal class SftpFileAttributes
             }
             if ((flags & SftpAttributeFlags.CreateTime) != 0)
             {
-                packet.c_dea90227((ulong)Math.Max(0L, creationSeconds));
+                packet.WriteUInt64((ulong)Math.Max(0L, creationSeconds));
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     packet.c_759a07c9(creationNanoseconds);
@@ -179,7 +179,7 @@ internal class SftpFileAttributes
             }
             if ((flags & SftpAttributeFlags.ModifyTime) != 0)
             {
-                packet.c_dea90227((ulong)Math.Max(0L, writeSeconds));
+                packet.WriteUInt64((ulong)Math.Max(0L, writeSeconds));
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
                     packet.c_759a07c9(writeNanoseconds);

@@ -20,8 +20,8 @@ internal class SftpNameEntry
     public SftpNameEntry(SshDataBuffer packet, int protocolVersion)
     {
         version = protocolVersion;
-        name = packet.c_5592fd22();
-        longName = protocolVersion < 4 ? packet.c_5592fd22() : name;
+        name = packet.ReadFileName();
+        longName = protocolVersion < 4 ? packet.ReadFileName() : name;
         // Attributes follow the strings on the wire, so they must be decoded last.
         attributes = new SftpFileAttributes(packet, protocolVersion);
     }
@@ -51,10 +51,10 @@ internal class SftpNameEntry
         {
             // Empty attribute block: zero flags, and from version 4 also a file type byte,
             // matching what SftpFileAttributes writes.
-            packet.c_25a5bb06(0u);
+            packet.WriteUInt32(0u);
             if (version >= 4)
             {
-                packet.c_22057165((byte)5);
+                packet.WriteByte((byte)5);
             }
         }
     }

@@ -98,12 +98,12 @@ internal class ChannelRequestData : PacketData
     {
         try
         {
-            requestType = reader.c_c451aec8();
-            wantReply = reader.c_c30cebec();
+            requestType = reader.ReadString();
+            wantReply = reader.ReadBoolean();
             switch (requestType)
             {
                 case "pty-req":
-                    text = reader.c_c451aec8();
+                    text = reader.ReadString();
                     first = reader.c_fe98c5a6();
                     second = reader.c_fe98c5a6();
                     break;
@@ -113,7 +113,7 @@ internal class ChannelRequestData : PacketData
                     break;
                 case "exec":
                 case "subsystem":
-                    text = reader.c_c451aec8();
+                    text = reader.ReadString();
                     break;
             }
         }

@@ -217,7 +217,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         this.b += length;
                     }
                     this.c_1e3dc25d(reader.c_c8421f94(), reader.Index, length);
-                    reader.c_7c5bfb5(length);
+                    reader.Skip(length);
                 }
                 return;
 
@@ -584,7 +584,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                 {
                     writer.c_759a07c9(this.dataTypeCode);
                 }
-                writer.c_91e432cf(this.data, this.dataOffset, this.dataLength);
+                writer.WriteBinary(this.data, this.dataOffset, this.dataLength);
             }
         }
 

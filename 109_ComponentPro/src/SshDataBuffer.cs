@@ -43,7 +43,7 @@ internal class SshDataBuffer
         {
             if (value < 0)
                 throw new ArgumentOutOfRangeException("value");
-            c_4a30b7(value);
+            EnsureCapacity(value);
             count = value;
             if (index > count)
                 index = count;
@@ -57,7 +57,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>A copy of the unread data.</summary>
-    public byte[] c_8a13c405()
+    public byte[] GetUnreadBytes()
     {
         byte[] data = new byte[count - index];
         Buffer.BlockCopy(buffer, index, data, 0, data.Length);
@@ -65,7 +65,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>Makes the array at least this many bytes long.</summary>
-    public void c_4a30b7(int capacity)
+    public void EnsureCapacity(int capacity)
     {
         if (buffer.Length >= capacity)
             return;
@@ -76,7 +76,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>Empties the buffer.</summary>
-    public void c_61854da3()
+    public void Clear()
     {
         index = 0;
         count = 0;
@@ -93,7 +93,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>Skips this many unread bytes.</summary>
-    public void c_7c5bfb5(int length)
+    public void Skip(int length)
     {
         Need(length);
         index += length;
@@ -105,15 +105,15 @@ internal class SshDataBuffer
             throw new IndexOutOfRangeException("Not enough data in the packet.");
     }
 
-    public byte c_edb18be4()
+    public byte ReadByte()
     {
         Need(1);
         return buffer[index++];
     }
 
-    public bool c_c30cebec()
+    public bool ReadBoolean()
     {
-        return c_edb18be4() != 0;
+        return ReadByte() != 0;
     }
 
     public uint c_69beebce()
@@ -129,7 +129,7 @@ internal class SshDataBuffer
         return (int)c_69beebce();
     }
 
-    public ulong c_174a8dfd()
+    public ulong ReadUInt64()
     {
         ulong high = c_69beebce();
         return high << 32 | c_69beebce();
@@ -137,11 +137,11 @@ internal class SshDataBuffer
 
     public long c_1446a7e1()
     {
-        return (long)c_174a8dfd();
+        return (long)ReadUInt64();
     }
 
     /// <summary>Reads this many raw bytes.</summary>
-    public byte[] c_506ccabb(int length)
+    public byte[] ReadBytes(int length)
     {
         Need(length);
         byte[] data = new byte[length];
@@ -151,51 +151,51 @@ internal class SshDataBuffer
     }
 
     /// <summary>Reads a string (uint32 length and bytes) as bytes.</summary>
-    public byte[] c_c3ea32ad()
+    public byte[] ReadBinary()
     {
         uint length = c_69beebce();
         if (length > int.MaxValue)
             throw new IndexOutOfRangeException("Not enough data in the packet.");
-        return c_506ccabb((int)length);
+        return ReadBytes((int)length);
     }
 
     /// <summary>Reads a string as UTF-8 text.</summary>
-    public string c_c451aec8()
+    public string ReadString()
     {
-        return Encoding.UTF8.GetString(c_c3ea32ad());
+        return Encoding.UTF8.GetString(ReadBinary());
     }
 
     /// <summary>Reads an SFTP file name (UTF-8 text).</summary>
-    public string c_5592fd22()
+    public string ReadFileName()
     {
-        return c_c451aec8();
+        return ReadString();
     }
 
     /// <summary>Reads a name-list (comma-separated names).</summary>
-    public string[] c_c422aec8()
+    public string[] ReadNameList()
     {
-        string text = c_c451aec8();
+        string text = ReadString();
         return text.Length == 0 ? new string[0] : text.Split(',');
     }
 
     /// <summary>Reads an mpint as it stands on the wire (two's complement, big-endian).</summary>
-    public byte[] c_19bbef13()
+    public byte[] ReadMpint()
     {
-        return c_c3ea32ad();
+        return ReadBinary();
     }
 
     /// <summary>Reads all the unread bytes.</summary>
-    public byte[] c_2ccbfb2()
+    public byte[] ReadRemaining()
     {
-        return c_506ccabb(count - index);
+        return ReadBytes(count - index);
     }
 
     private void Grow(int length)
     {
-        c_4a30b7(count + length);
+        EnsureCapacity(count + length);
     }
 
-    public void c_22057165(byte value)
+    public void WriteByte(byte value)
     {
         Grow(1);
         buffer[count++] = value;
@@ -203,10 +203,10 @@ internal class SshDataBuffer
 
     public void c_759a07c9(bool value)
     {
-        c_22057165(value ? (byte)1 : (byte)0);
+        WriteByte(value ? (byte)1 : (byte)0);
     }
 
-    public void c_25a5bb06(uint value)
+    public void WriteUInt32(uint value)
     {
         Grow(4);
         buffer[count] = (byte)(value >> 24);
@@ -218,18 +218,18 @@ internal class SshDataBuffer
 
     public void c_759a07c9(int value)
     {
-        c_25a5bb06((uint)value);
+        WriteUInt32((uint)value);
     }
 
-    public void c_dea90227(ulong value)
+    public void WriteUInt64(ulong value)
     {
-        c_25a5bb06((uint)(value >> 32));
-        c_25a5bb06((uint)value);
+        WriteUInt32((uint)(value >> 32));
+        WriteUInt32((uint)value);
     }
 
-    public void c_67bba44d(long value)
+    public void WriteInt64(long value)
     {
-        c_dea90227((ulong)value);
+        WriteUInt64((ulong)value);
     }
 
     /// <summary>Appends raw bytes.</summary>
@@ -248,44 +248,44 @@ internal class SshDataBuffer
     }
 
     /// <summary>Writes a string (uint32 length and bytes) from part of an array.</summary>
-    public void c_91e432cf(byte[] data, int offset, int length)
+    public void WriteBinary(byte[] data, int offset, int length)
     {
-        c_25a5bb06((uint)length);
+        WriteUInt32((uint)length);
         c_759a07c9(data, offset, length);
     }
 
     /// <summary>Writes bytes as a string (null as an empty one).</summary>
-    public void c_daf67898(byte[] data)
+    public void WriteBinary(byte[] data)
     {
         if (data == null)
             data = new byte[0];
-        c_91e432cf(data, 0, data.Length);
+        WriteBinary(data, 0, data.Length);
     }
 
     /// <summary>Writes text as a UTF-8 string (null as an empty one).</summary>
     public void c_759a07c9(string value)
     {
-        c_daf67898(Encoding.UTF8.GetBytes(value ?? string.Empty));
+        WriteBinary(Encoding.UTF8.GetBytes(value ?? string.Empty));
     }
 
     /// <summary>Writes a name-list.</summary>
-    public void c_d8d233f5(string[] names)
+    public void WriteNameList(string[] names)
     {
         c_759a07c9(names == null ? string.Empty : string.Join(",", names));
     }
 
     /// <summary>Writes an mpint from big-endian bytes: leading zeros dropped, a zero byte put
     /// before a set high bit so that the number stays positive.</summary>
-    public void c_c5f4a398(byte[] value)
+    public void WriteMpint(byte[] value)
     {
         int start = 0;
         while (start < value.Length && value[start] == 0)
             start++;
         int length = value.Length - start;
         bool pad = length > 0 && (value[start] & 0x80) != 0;
-        c_25a5bb06((uint)(length + (pad ? 1 : 0)));
+        WriteUInt32((uint)(length + (pad ? 1 : 0)));
         if (pad)
-            c_22057165(0);
+            WriteByte(0);
         c_759a07c9(value, start, length);
     }
 }

@@ -376,7 +376,7 @@ internal class KexInitPayloadPacket : KexInitPacket
     {
         SshDataBuffer buffer = new SshDataBuffer();
         ((ISshPayload)this).c_c3343a(buffer);
-        payload = buffer.c_8a13c405();
+        payload = buffer.GetUnreadBytes();
     }
 
     /// <summary>The message (type byte and payload) as it went over the wire.</summary>

@@ -137,9 +137,9 @@ internal abstract partial class SshTransport
         {
             if (connectionState == SessionStatus.Closed)
                 throw new SshServerKeyExchangeException(false, DisconnectReason.ConnectionLost, "The connection is closed.");
-            sendBuffer.c_61854da3();
-            sendBuffer.c_25a5bb06(0);
-            sendBuffer.c_22057165(0);
+            sendBuffer.Clear();
+            sendBuffer.WriteUInt32(0);
+            sendBuffer.WriteByte(0);
             packet.c_c3343a(sendBuffer);
             int blockSize = outboundCipher.BlockSize;
             int padding = blockSize - (sendBuffer.Count % blockSize);
@@ -187,7 +187,7 @@ internal abstract partial class SshTransport
     {
         void ISshPayload.c_c3343a(SshDataBuffer storage)
         {
-            storage.c_22057165(7);
+            storage.WriteByte(7);
             storage.c_759a07c9(1);
             storage.c_759a07c9("server-sig-algs");
             storage.c_759a07c9("ssh-ed25519,ecdsa-sha2-nistp256,rsa-sha2-256,rsa-sha2-512");

@@ -108,7 +108,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     int savedCount = receiveBuffer.Count;
     int savedIndex = receiveBuffer.Index + offset;
     // Skips the 5-byte header of packet length plus padding length.
-    receiveBuffer.c_7c5bfb5(5);
+    receiveBuffer.Skip(5);
     receiveBuffer.Count = receiveBuffer.Index + length;
     SshDataBuffer payload;
     if (decompressor != null) {
@@ -123,7 +123,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
       payload = receiveBuffer;
     }
     // Reads the type byte from the decompressed payload.
-    SshMessageType packetType = (SshMessageType) payload.c_edb18be4();
+    SshMessageType packetType = (SshMessageType) payload.ReadByte();
     switch (packetType) {
     case SshMessageType.Disconnect:
       connectionState = SessionStatus.Closing;
@@ -229,7 +229,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     // they dropped from the front, so the buffer is not compacted on every read.
     if (context.index > 0) {
       if (context.count == context.index) {
-        receiveBuffer.c_61854da3();
+        receiveBuffer.Clear();
         context.count = 0;
         context.index = 0;
       }
@@ -241,7 +241,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
     // Makes room for the required bytes past the read position before the socket writes after the
     // current count.
-    receiveBuffer.c_4a30b7(context.index + context.required);
+    receiveBuffer.EnsureCapacity(context.index + context.required);
     byte[] data = receiveBuffer.c_c8421f94();
     connection.c_bcaef5eb(data, context.count, data.Length - context.count, new Action<SocketException, int>(context.OnReceived));
   }

@@ -28,7 +28,7 @@ internal class UnimplementedPacket : Packet
     protected override void WritePayload(SshDataBuffer data)
     {
         // Written unsigned to match the read side.
-        data.c_25a5bb06(sequenceNumber);
+        data.WriteUInt32(sequenceNumber);
     }
 
     public uint SequenceNumber { get { return sequenceNumber; } }

@@ -16,8 +16,8 @@ internal class UserAuthFailurePacket : Packet
     {
         try
         {
-            authentications = data.c_c422aec8();
-            partialSuccess = data.c_c30cebec();
+            authentications = data.ReadNameList();
+            partialSuccess = data.ReadBoolean();
         }
         catch (Exception exception)
         {
@@ -48,7 +48,7 @@ internal class UserAuthFailurePacket : Packet
     protected override void WritePayload(SshDataBuffer data)
     {
         // The list of methods that may continue comes first, then the partial-success flag.
-        data.c_d8d233f5(authentications);
+        data.WriteNameList(authentications);
         data.c_759a07c9(partialSuccess);
     }
 

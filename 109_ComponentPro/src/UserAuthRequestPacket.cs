@@ -24,9 +24,9 @@ internal class UserAuthRequestPacket : Packet
     {
         try
         {
-            userName = data.c_c451aec8();
-            serviceName = data.c_c451aec8();
-            methodName = data.c_c451aec8();
+            userName = data.ReadString();
+            serviceName = data.ReadString();
+            methodName = data.ReadString();
             // Method-specific fields follow the common header. Unknown methods and "none" read
             // nothing more, and "keyboard-interactive" is not parsed here.
             string method = this.methodName;
@@ -40,19 +40,19 @@ internal class UserAuthRequestPacket : Packet
                         {
                             if (method == "gssapi-keyex")
                             {
-                                oid = data.c_c3ea32ad();
+                                oid = data.ReadBinary();
                             }
                         }
                         else
                         {
                             // The flag comes before the algorithm and key and says whether a
                             // signature follows; without it the request is only a query.
-                            bool hasSignature = data.c_c30cebec();
-                            publicKeyAlgorithm = data.c_c451aec8();
-                            publicKey = data.c_c3ea32ad();
+                            bool hasSignature = data.ReadBoolean();
+                            publicKeyAlgorithm = data.ReadString();
+                            publicKey = data.ReadBinary();
                             if (hasSignature)
                             {
-                                signature = data.c_c3ea32ad();
+                                signature = data.ReadBinary();
                             }
                         }
                     }
@@ -60,11 +60,11 @@ internal class UserAuthRequestPacket : Packet
                     {
                         // When the flag is set a new password follows the old one, as in a
                         // password change request.
-                        bool passwordChanged = data.c_c30cebec();
-                        password = data.c_c451aec8();
+                        bool passwordChanged = data.ReadBoolean();
+                        password = data.ReadString();
                         if (passwordChanged)
                         {
-                            newPassword = data.c_c451aec8();
+                            newPassword = data.ReadString();
                         }
                     }
                 }
@@ -135,13 +135,13 @@ internal class UserAuthRequestPacket : Packet
                         data.c_759a07c9(methodName);
                         // Empty language tag, then the responses as a name list.
                         data.c_759a07c9("");
-                        data.c_d8d233f5(responses);
+                        data.WriteNameList(responses);
                         return;
                     }
                     if (method == "gssapi-keyex")
                     {
                         data.c_759a07c9(methodName);
-                        data.c_daf67898(oid);
+                        data.WriteBinary(oid);
                         return;
                     }
                 }
@@ -152,10 +152,10 @@ internal class UserAuthRequestPacket : Packet
                     // and the trailing field always agree.
                     data.c_759a07c9(signature != null);
                     data.c_759a07c9(publicKeyAlgorithm);
-                    data.c_daf67898(publicKey);
+                    data.WriteBinary(publicKey);
                     if (signature != null)
                     {
-                        data.c_daf67898(signature);
+                        data.WriteBinary(signature);
                         return;
                     }
                     return;

@@ -14,6 +14,6 @@ internal class WindowAdjustData : PacketData
 
     public override void c_4a9bcaae(SshDataBuffer writer)
     {
-        writer.c_25a5bb06(this.bytesToAdd);
+        writer.WriteUInt32(this.bytesToAdd);
     }
 }

@@ -20,7 +20,7 @@ namespace ComponentPro.SftpServer.Tests
                 new[] { "diffie-hellman-group14-sha1", "diffie-hellman-group14-sha256" },
                 new[] { "ssh-rsa" }, new[] { "aes128-ctr", "aes256-ctr" }, new[] { "hmac-sha2-256" }, new[] { "none" });
             SshDataBuffer wire = Written(server);
-            Assert.Equal(20, wire.c_edb18be4());
+            Assert.Equal(20, wire.ReadByte());
             KexInitPacket parsed = new KexInitPacket(wire);
             Assert.Equal(wire.Count, wire.Index);
             Assert.Equal("diffie-hellman-group14-sha1", parsed.PreferredKeyExchange);
@@ -47,7 +47,7 @@ namespace ComponentPro.SftpServer.Tests
         public void UserAuthRequestsReadPasswordAndPublicKeyFields()
         {
             SshDataBuffer wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
-            wire.c_edb18be4();
+            wire.ReadByte();
             UserAuthRequestPacket password = new UserAuthRequestPacket(wire);
             Assert.Equal("test", password.UserName);
             Assert.Equal("ssh-connection", password.ServiceName);
@@ -57,13 +57,13 @@ namespace ComponentPro.SftpServer.Tests
 
             // A public key query carries no signature; the signed request does.
             SshDataBuffer query = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1, 2, 3 }, null));
-            query.c_edb18be4();
+            query.ReadByte();
             UserAuthRequestPacket key = new UserAuthRequestPacket(query);
             Assert.Equal("publickey", key.MethodName);
             Assert.Equal(new byte[] { 1, 2, 3 }, key.PublicKey);
             Assert.Null(key.Signature);
             SshDataBuffer signed = Written(new UserAuthRequestPacket("test", "ssh-connection", "ssh-rsa", new byte[] { 1 }, new byte[] { 9, 9 }));
-            signed.c_edb18be4();
+            signed.ReadByte();
             Assert.Equal(new byte[] { 9, 9 }, new UserAuthRequestPacket(signed).Signature);
         }
 
@@ -71,7 +71,7 @@ namespace ComponentPro.SftpServer.Tests
         public void ATruncatedPacketIsAProtocolError()
         {
             SshDataBuffer wire = Written(new UserAuthRequestPacket("test", "ssh-connection", "secret"));
-            wire.c_edb18be4();
+            wire.ReadByte();
             wire.Count -= 3;
             SshServerKeyExchangeException error = Assert.Throws<SshServerKeyExchangeException>(() => new UserAuthRequestPacket(wire));
             Assert.Equal(DisconnectReason.ProtocolError, error.SeldaniaSshServerKeyExchangeExceptionStatus);
@@ -84,8 +84,8 @@ namespace ComponentPro.SftpServer.Tests
             SshDataBuffer wire = new SshDataBuffer();
             wire.c_759a07c9("direct-tcpip");
             wire.c_759a07c9(7);
-            wire.c_25a5bb06(2097152u);
-            wire.c_25a5bb06(32768u);
+            wire.WriteUInt32(2097152u);
+            wire.WriteUInt32(32768u);
             wire.c_759a07c9("127.0.0.1");
             wire.c_759a07c9(14022);
             wire.c_759a07c9("127.0.0.1");
@@ -96,7 +96,7 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal(7, open.SeldaniaInt321);
 
             SshDataBuffer session = Written(new ChannelOpenPacket("session", 3, 65536u));
-            Assert.Equal(90, session.c_edb18be4());
+            Assert.Equal(90, session.ReadByte());
             ChannelOpenPacket sessionOpen = new ChannelOpenPacket(session);
             Assert.Null(sessionOpen.SeldaniaString);
             Assert.Equal(3, sessionOpen.SeldaniaInt321);
@@ -106,11 +106,11 @@ namespace ComponentPro.SftpServer.Tests
         public void MultiplePrecisionIntegersStayPositiveAndMinimal()
         {
             SshDataBuffer wire = new SshDataBuffer();
-            wire.c_c5f4a398(new byte[] { 0, 0, 0x80, 1 });
-            wire.c_c5f4a398(new byte[] { 0, 0x7f });
-            wire.c_c5f4a398(new byte[] { 0 });
-            Assert.Equal(new byte[] { 0, 0, 0, 3, 0, 0x80, 1, 0, 0, 0, 1, 0x7f, 0, 0, 0, 0 }, wire.c_8a13c405());
-            Assert.Equal(new byte[] { 0, 0x80, 1 }, wire.c_19bbef13());
+            wire.WriteMpint(new byte[] { 0, 0, 0x80, 1 });
+            wire.WriteMpint(new byte[] { 0, 0x7f });
+            wire.WriteMpint(new byte[] { 0 });
+            Assert.Equal(new byte[] { 0, 0, 0, 3, 0, 0x80, 1, 0, 0, 0, 1, 0x7f, 0, 0, 0, 0 }, wire.GetUnreadBytes());
+            Assert.Equal(new byte[] { 0, 0x80, 1 }, wire.ReadMpint());
         }
     }
 }
@@ -148,7 +148,7 @@ namespace ComponentPro.SftpServer.Tests
         {
             SshDataBuffer wire = new SshDataBuffer();
             new SftpNameEntry("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
-            Assert.Equal("a.txt", wire.c_c451aec8());
+            Assert.Equal("a.txt", wire.ReadString());
             SftpFileAttributes read = new SftpFileAttributes(wire, 6);
             Assert.Equal(wire.Count, wire.Index);
             Assert.Equal(SftpFileType.Regular, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());

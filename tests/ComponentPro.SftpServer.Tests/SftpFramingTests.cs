@@ -30,7 +30,7 @@ namespace ComponentPro.SftpServer.Tests
             foreach (object field in fields)
             {
                 if (field is byte)
-                    body.c_22057165((byte)field);
+                    body.WriteByte((byte)field);
                 else if (field is int)
                     body.c_759a07c9((int)field);
                 else
@@ -38,8 +38,8 @@ namespace ComponentPro.SftpServer.Tests
             }
             SshDataBuffer framed = new SshDataBuffer();
             framed.c_759a07c9(body.Count);
-            framed.c_759a07c9(body.c_8a13c405());
-            return framed.c_8a13c405();
+            framed.c_759a07c9(body.GetUnreadBytes());
+            return framed.GetUnreadBytes();
         }
 
         [Fact]
@@ -73,13 +73,13 @@ namespace ComponentPro.SftpServer.Tests
                 SshDataBuffer replies = new SshDataBuffer(sent);
                 replies.Count = sent.Length;
                 replies.c_fe98c5a6();
-                Assert.Equal(2, replies.c_edb18be4());
+                Assert.Equal(2, replies.ReadByte());
                 Assert.Equal(3, replies.c_fe98c5a6());
                 replies.c_fe98c5a6();
-                Assert.Equal(104, replies.c_edb18be4());
+                Assert.Equal(104, replies.ReadByte());
                 Assert.Equal(7, replies.c_fe98c5a6());
                 Assert.Equal(1, replies.c_fe98c5a6());
-                Assert.Equal("/a/b", replies.c_c451aec8());
+                Assert.Equal("/a/b", replies.ReadString());
             }
             finally
             {

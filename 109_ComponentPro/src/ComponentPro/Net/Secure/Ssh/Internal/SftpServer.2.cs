@@ -10,9 +10,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 	internal partial class SftpServer {
 		/// <summary>One request: its type, its id and the handler; a failure becomes the matching status.</summary>
 		protected override bool c_6de2bede(SshDataBuffer data) {
-			Packet buffer = new Packet(data.c_2ccbfb2());
+			Packet buffer = new Packet(data.ReadRemaining());
 			buffer.Count = buffer.GetBuffer().Length;
-			SftpPacketType type = (SftpPacketType)buffer.c_edb18be4();
+			SftpPacketType type = (SftpPacketType)buffer.ReadByte();
 			if (type == SftpPacketType.SSH_FXP_INIT) {
 				clientVersion = Math.Min(buffer.ReadInt32(), 3);
 				SendMessage(null, new SftpVersionMessage(clientVersion));
@@ -80,7 +80,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		}
 
 		private string ReadString(Packet buffer) {
-			return versionSpecificEncoding.GetString(buffer.c_c3ea32ad());
+			return versionSpecificEncoding.GetString(buffer.ReadBinary());
 		}
 
 		private void OnCompleted(int requestId) {

@@ -79,7 +79,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         public int ReadInt32() { return c_fe98c5a6(); }
         public uint ReadUInt32() { return c_69beebce(); }
         public long ReadInt64() { return c_1446a7e1(); }
-        public void Add(byte value) { c_22057165(value); }
+        public void Add(byte value) { WriteByte(value); }
         public void Add(int value) { c_759a07c9(value); }
     }
 
@@ -235,7 +235,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_91e432cf(data, 0, count);
+            packet.WriteBinary(data, 0, count);
         }
     }
 
