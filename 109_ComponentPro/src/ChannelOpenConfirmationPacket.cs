@@ -16,10 +16,10 @@ internal class ChannelOpenConfirmationPacket : Packet
         {
             // Channel numbers are read signed, while window and maximum packet size are read
             // unsigned.
-            recipientChannel = data.c_fe98c5a6();
-            senderChannel = data.c_fe98c5a6();
-            initialWindowSize = data.c_69beebce();
-            maximumPacketSize = data.c_69beebce();
+            recipientChannel = data.ReadInt32();
+            senderChannel = data.ReadInt32();
+            initialWindowSize = data.ReadUInt32();
+            maximumPacketSize = data.ReadUInt32();
         }
         catch (Exception exception)
         {

@@ -13,8 +13,8 @@ internal class ChannelOpenFailurePacket : Packet
     {
         try
         {
-            recipientChannel = data.c_fe98c5a6();
-            failureCode = (ChannelOpenFailureReason)data.c_fe98c5a6();
+            recipientChannel = data.ReadInt32();
+            failureCode = (ChannelOpenFailureReason)data.ReadInt32();
             description = data.ReadString();
             // Reads and drops the language tag.
             data.ReadString();

@@ -20,13 +20,13 @@ internal class ChannelOpenPacket : SshPacket
         try
         {
             this.channelType = reader.ReadString();
-            this.senderChannel = reader.c_fe98c5a6();
-            this.initialWindowSize = reader.c_69beebce();
-            this.maximumPacketSize = reader.c_69beebce();
+            this.senderChannel = reader.ReadInt32();
+            this.initialWindowSize = reader.ReadUInt32();
+            this.maximumPacketSize = reader.ReadUInt32();
             if (this.channelType == "direct-tcpip")
             {
                 this.targetHost = reader.ReadString();
-                this.targetPort = reader.c_fe98c5a6();
+                this.targetPort = reader.ReadInt32();
             }
         }
         catch (Exception exception)

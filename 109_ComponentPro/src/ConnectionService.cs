@@ -91,7 +91,7 @@ internal class ConnectionService : ChannelServiceBase
                     {
                         // The recipient channel number always comes first. A parse failure here is
                         // raised as a protocol error.
-                        channelNumber = reader.c_fe98c5a6();
+                        channelNumber = reader.ReadInt32();
                     }
                     catch (Exception exception)
                     {

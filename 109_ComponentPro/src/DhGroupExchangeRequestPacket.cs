@@ -35,15 +35,15 @@ internal class DhGroupExchangeRequestPacket : Packet
             // and maximum in that order.
             if (PacketType == SshMessageType.KexDhInit)
             {
-                preferredSize = data.c_fe98c5a6();
+                preferredSize = data.ReadInt32();
                 minimumSize = Math.Min(512, preferredSize);
                 maximumSize = Math.Max(2048, preferredSize);
             }
             else
             {
-                minimumSize = data.c_fe98c5a6();
-                preferredSize = data.c_fe98c5a6();
-                maximumSize = data.c_fe98c5a6();
+                minimumSize = data.ReadInt32();
+                preferredSize = data.ReadInt32();
+                maximumSize = data.ReadInt32();
             }
         }
         catch (Exception exception)

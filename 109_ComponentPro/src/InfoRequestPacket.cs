@@ -20,7 +20,7 @@ internal class InfoRequestPacket : Packet
             instruction = data.ReadString();
             languageTag = data.ReadString();
             // A negative count means a value above int.MaxValue and is rejected before the loop.
-            int num = data.c_fe98c5a6();
+            int num = data.ReadInt32();
             if (num < 0)
             {
                 throw new OverflowException();

@@ -17,7 +17,7 @@ internal class InfoResponsePacket : Packet
         {
             // The count is read signed; a negative value means the peer sent a count above
             // int.MaxValue, which is rejected instead of looping.
-            int num = data.c_fe98c5a6();
+            int num = data.ReadInt32();
             if (num < 0)
             {
                 throw new OverflowException();

@@ -13,8 +13,8 @@ internal class KexGssErrorPacket : SshPacket
     {
         try
         {
-            this.majorCode = reader.c_fe98c5a6();
-            this.minorCode = reader.c_fe98c5a6();
+            this.majorCode = reader.ReadInt32();
+            this.minorCode = reader.ReadInt32();
             this.message = reader.ReadString();
             // The trailing string is read only to keep the reader position correct.
             reader.ReadString();

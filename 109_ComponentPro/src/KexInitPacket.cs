@@ -38,7 +38,7 @@ internal class KexInitPacket : Packet
             // After the ten name lists comes the flag saying a guessed key exchange packet
             // follows, then a reserved 32-bit field that is read and discarded.
             firstKexPacketFollows = data.ReadBoolean();
-            data.c_69beebce();
+            data.ReadUInt32();
         }
         catch (Exception exception)
         {

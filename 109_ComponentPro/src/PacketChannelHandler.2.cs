@@ -30,7 +30,7 @@ internal abstract partial class PacketChannelHandler
                 }
                 int take = Math.Min(packetLength - packetOffset, count);
                 receiveBuffer.EnsureCapacity(bufferedLength + take);
-                Buffer.BlockCopy(buffer, offset, receiveBuffer.c_c8421f94(), bufferedLength, take);
+                Buffer.BlockCopy(buffer, offset, receiveBuffer.GetBuffer(), bufferedLength, take);
                 bufferedLength += take;
                 packetOffset += take;
                 offset += take;

@@ -96,7 +96,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
                 }
                 lock (receiveLock)
                 {
-                    byte[] array = receiveBuffer.c_c8421f94();
+                    byte[] array = receiveBuffer.GetBuffer();
                     // While more chunks are queued and less than 64 KB is used, the data is not
                     // compacted, to save copies.
                     if ((pendingLengths.Count > 0) && (consumed < 65536))

@@ -35,19 +35,19 @@ internal class SessionRequestPacket : PacketData
                         {
                             if (request == "window-change")
                             {
-                                columns = data.c_fe98c5a6();
-                                rows = data.c_fe98c5a6();
+                                columns = data.ReadInt32();
+                                rows = data.ReadInt32();
                                 // The pixel width and height are read and dropped.
-                                data.c_fe98c5a6();
-                                data.c_fe98c5a6();
+                                data.ReadInt32();
+                                data.ReadInt32();
                             }
                         }
                         else
                         {
                             // For "pty-req" the terminal type is stored in command.
                             command = data.ReadString();
-                            columns = data.c_fe98c5a6();
-                            rows = data.c_fe98c5a6();
+                            columns = data.ReadInt32();
+                            rows = data.ReadInt32();
                         }
                     }
                     else

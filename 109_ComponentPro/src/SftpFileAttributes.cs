@@ -26,14 +26,14 @@ internal class SftpFileAttributes
         version = protocolVersion;
         // Read order must match the write order in c_dc0f6ad0 field for field, or every later
         // field is misread.
-        flags = (SftpAttributeFlags)packet.c_69beebce();
+        flags = (SftpAttributeFlags)packet.ReadUInt32();
         if (version >= 4)
         {
             fileType = (SftpFileType)packet.ReadByte();
         }
         if ((flags & SftpAttributeFlags.Size) != 0)
         {
-            size = packet.c_1446a7e1();
+            size = packet.ReadInt64();
         }
         if ((flags & SftpAttributeFlags.UidGid) != 0)
         {
@@ -41,8 +41,8 @@ internal class SftpFileAttributes
             // strings.
             if (version < 4)
             {
-                uid = packet.c_fe98c5a6();
-                gid = packet.c_fe98c5a6();
+                uid = packet.ReadInt32();
+                gid = packet.ReadInt32();
             }
             else
             {
@@ -52,7 +52,7 @@ internal class SftpFileAttributes
         }
         if ((flags & SftpAttributeFlags.Permissions) != 0)
         {
-            permissions = packet.c_69beebce();
+            permissions = packet.ReadUInt32();
         }
         // Below version 4 access and write times are paired under one flag as 32-bit seconds, with
         // no creation time and no nanoseconds.
@@ -60,8 +60,8 @@ internal class SftpFileAttributes
         {
             if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
-                accessSeconds = packet.c_69beebce();
-                writeSeconds = packet.c_69beebce();
+                accessSeconds = packet.ReadUInt32();
+                writeSeconds = packet.ReadUInt32();
             }
         }
         else
@@ -75,7 +75,7 @@ internal class SftpFileAttributes
                 {
                     // Nanoseconds are clamped to 999999999 so a bad value cannot carry into a
                     // whole second.
-                    accessNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
+                    accessNanoseconds = (int)Math.Min(packet.ReadUInt32(), 999999999);
                 }
             }
             if ((flags & SftpAttributeFlags.CreateTime) != 0)
@@ -83,7 +83,7 @@ internal class SftpFileAttributes
                 creationSeconds = (long)Math.Min(packet.ReadUInt64(), (ulong)Int64.MaxValue);
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
-                    creationNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
+                    creationNanoseconds = (int)Math.Min(packet.ReadUInt32(), 999999999);
                 }
             }
             if ((flags & SftpAttributeFlags.ModifyTime) != 0)
@@ -91,7 +91,7 @@ internal class SftpFileAttributes
                 writeSeconds = (long)Math.Min(packet.ReadUInt64(), (ulong)Int64.MaxValue);
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
-                    writeNanoseconds = (int)Math.Min(packet.c_69beebce(), 999999999);
+                    writeNanoseconds = (int)Math.Min(packet.ReadUInt32(), 999999999);
                 }
             }
             if ((flags & SftpAttributeFlags.Acl) != 0)

@@ -104,12 +104,12 @@ internal class ChannelRequestData : PacketData
             {
                 case "pty-req":
                     text = reader.ReadString();
-                    first = reader.c_fe98c5a6();
-                    second = reader.c_fe98c5a6();
+                    first = reader.ReadInt32();
+                    second = reader.ReadInt32();
                     break;
                 case "window-change":
-                    first = reader.c_fe98c5a6();
-                    second = reader.c_fe98c5a6();
+                    first = reader.ReadInt32();
+                    second = reader.ReadInt32();
                     break;
                 case "exec":
                 case "subsystem":

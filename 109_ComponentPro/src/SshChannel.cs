@@ -173,7 +173,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         {
             case SshMessageType.ChannelWindowAdjust:
                 {
-                    uint bytesToAdd = reader.c_69beebce();
+                    uint bytesToAdd = reader.ReadUInt32();
                     this.ti += bytesToAdd;
                     // The sum is kept in a long so that overflow beyond the 32-bit window limit is
                     // detected instead of wrapping.
@@ -191,9 +191,9 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     // type code.
                     if (packetType == SshMessageType.ChannelExtendedData)
                     {
-                        reader.c_fe98c5a6();
+                        reader.ReadInt32();
                     }
-                    int length = reader.c_fe98c5a6();
+                    int length = reader.ReadInt32();
                     // Zero-length data is ignored without checking state or window.
                     if (length == 0)
                     {
@@ -216,7 +216,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         this.tg -= length;
                         this.b += length;
                     }
-                    this.c_1e3dc25d(reader.c_c8421f94(), reader.Index, length);
+                    this.c_1e3dc25d(reader.GetBuffer(), reader.Index, length);
                     reader.Skip(length);
                 }
                 return;

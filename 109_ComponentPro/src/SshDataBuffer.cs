@@ -51,7 +51,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>The underlying array (its data runs from 0 to Count).</summary>
-    public byte[] c_c8421f94()
+    public byte[] GetBuffer()
     {
         return buffer;
     }
@@ -83,7 +83,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>Drops this many bytes from the front; the positions move with the data.</summary>
-    public void c_767fc5ee(int length)
+    public void DiscardFront(int length)
     {
         if (length < 0 || length > count)
             throw new ArgumentOutOfRangeException("length");
@@ -116,7 +116,7 @@ internal class SshDataBuffer
         return ReadByte() != 0;
     }
 
-    public uint c_69beebce()
+    public uint ReadUInt32()
     {
         Need(4);
         uint value = (uint)(buffer[index] << 24 | buffer[index + 1] << 16 | buffer[index + 2] << 8 | buffer[index + 3]);
@@ -124,18 +124,18 @@ internal class SshDataBuffer
         return value;
     }
 
-    public int c_fe98c5a6()
+    public int ReadInt32()
     {
-        return (int)c_69beebce();
+        return (int)ReadUInt32();
     }
 
     public ulong ReadUInt64()
     {
-        ulong high = c_69beebce();
-        return high << 32 | c_69beebce();
+        ulong high = ReadUInt32();
+        return high << 32 | ReadUInt32();
     }
 
-    public long c_1446a7e1()
+    public long ReadInt64()
     {
         return (long)ReadUInt64();
     }
@@ -153,7 +153,7 @@ internal class SshDataBuffer
     /// <summary>Reads a string (uint32 length and bytes) as bytes.</summary>
     public byte[] ReadBinary()
     {
-        uint length = c_69beebce();
+        uint length = ReadUInt32();
         if (length > int.MaxValue)
             throw new IndexOutOfRangeException("Not enough data in the packet.");
         return ReadBytes((int)length);

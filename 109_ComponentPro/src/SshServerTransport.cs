@@ -385,7 +385,7 @@ internal class KexInitPayloadPacket : KexInitPacket
     private static byte[] Copy(SshDataBuffer data)
     {
         byte[] result = new byte[data.Count - data.Index + 1];
-        Buffer.BlockCopy(data.c_c8421f94(), data.Index - 1, result, 0, result.Length);
+        Buffer.BlockCopy(data.GetBuffer(), data.Index - 1, result, 0, result.Length);
         return result;
     }
 }

@@ -68,7 +68,7 @@ internal abstract partial class SshTransport
     {
         while (sessionState != TransportState.f)
         {
-            byte[] data = receiveBuffer.c_c8421f94();
+            byte[] data = receiveBuffer.GetBuffer();
             int start = receiveBuffer.Index;
             int available = receiveBuffer.Count - start;
             if (clientVersion == null)
@@ -146,7 +146,7 @@ internal abstract partial class SshTransport
             if (padding < 4)
                 padding += blockSize;
             sendBuffer.c_759a07c9(ComponentPro.Security.Cryptography.SecuritySettings.GetRandomBytes(padding));
-            byte[] data = sendBuffer.c_c8421f94();
+            byte[] data = sendBuffer.GetBuffer();
             int length = sendBuffer.Count;
             int packetLength = length - 4;
             data[0] = (byte)(packetLength >> 24);
@@ -158,7 +158,7 @@ internal abstract partial class SshTransport
             outboundSequence++;
             outboundCipher.Transform(data, 0, length);
             sendBuffer.c_759a07c9(mac);
-            connection.Send(sendBuffer.c_c8421f94(), 0, sendBuffer.Count);
+            connection.Send(sendBuffer.GetBuffer(), 0, sendBuffer.Count);
             transferredBytes += sendBuffer.Count;
         }
     }

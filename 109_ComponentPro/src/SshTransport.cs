@@ -234,7 +234,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
         context.index = 0;
       }
       else if (context.index > 36000) {
-        receiveBuffer.c_767fc5ee(context.index);
+        receiveBuffer.DiscardFront(context.index);
         context.count = receiveBuffer.Count;
         context.index = 0;
       }
@@ -242,7 +242,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     // Makes room for the required bytes past the read position before the socket writes after the
     // current count.
     receiveBuffer.EnsureCapacity(context.index + context.required);
-    byte[] data = receiveBuffer.c_c8421f94();
+    byte[] data = receiveBuffer.GetBuffer();
     connection.c_bcaef5eb(data, context.count, data.Length - context.count, new Action<SocketException, int>(context.OnReceived));
   }
 

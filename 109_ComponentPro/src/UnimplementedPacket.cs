@@ -12,7 +12,7 @@ internal class UnimplementedPacket : Packet
         {
             // Holds the sequence number of the packet the peer did not implement, read as an
             // unsigned 32-bit value.
-            sequenceNumber = data.c_69beebce();
+            sequenceNumber = data.ReadUInt32();
         }
         catch (Exception exception)
         {

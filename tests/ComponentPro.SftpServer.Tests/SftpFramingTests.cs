@@ -72,13 +72,13 @@ namespace ComponentPro.SftpServer.Tests
                 }
                 SshDataBuffer replies = new SshDataBuffer(sent);
                 replies.Count = sent.Length;
-                replies.c_fe98c5a6();
+                replies.ReadInt32();
                 Assert.Equal(2, replies.ReadByte());
-                Assert.Equal(3, replies.c_fe98c5a6());
-                replies.c_fe98c5a6();
+                Assert.Equal(3, replies.ReadInt32());
+                replies.ReadInt32();
                 Assert.Equal(104, replies.ReadByte());
-                Assert.Equal(7, replies.c_fe98c5a6());
-                Assert.Equal(1, replies.c_fe98c5a6());
+                Assert.Equal(7, replies.ReadInt32());
+                Assert.Equal(1, replies.ReadInt32());
                 Assert.Equal("/a/b", replies.ReadString());
             }
             finally

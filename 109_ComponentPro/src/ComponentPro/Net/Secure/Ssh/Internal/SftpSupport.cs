@@ -66,7 +66,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         None = 0, Size = 1, Permissions = 2, Times = 4
     }
 
-    /// <summary>A request or reply buffer: the SSH data buffer with the reads the engine names.</summary>
+    /// <summary>A request or reply buffer: the SSH data buffer with the text encoding and the adds the engine names.</summary>
     internal class Packet : SshDataBuffer
     {
         public Packet(byte[] buffer) : base(buffer)
@@ -75,10 +75,6 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public Encoding Encoding { get; set; }
 
-        public byte[] GetBuffer() { return c_c8421f94(); }
-        public int ReadInt32() { return c_fe98c5a6(); }
-        public uint ReadUInt32() { return c_69beebce(); }
-        public long ReadInt64() { return c_1446a7e1(); }
         public void Add(byte value) { WriteByte(value); }
         public void Add(int value) { c_759a07c9(value); }
     }
