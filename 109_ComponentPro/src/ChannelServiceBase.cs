@@ -17,7 +17,7 @@ internal abstract class ChannelServiceBase : SshService
     account = user;
   }
 
-  public override IChannelInfo[] c_894cd6ee()
+  public override IChannelInfo[] GetChannels()
   {
     List<IChannelInfo> result = new List<IChannelInfo>();
     object obj = syncRoot;
@@ -90,24 +90,24 @@ internal abstract class ChannelServiceBase : SshService
     return result;
   }
 
-  internal object c_4e057005()
+  internal object GetUserContext()
   {
-    return account.c_4e057005();
+    return account.GetUserContext();
   }
   
-  protected internal override void c_f04f311c(SshTransport owner)
+  protected internal override void Attach(SshTransport owner)
   {
     session = owner;
   }
 
-  internal bool c_e5f89991(string name, int value, Action<IChannelHandler> callback)
+  internal bool TryOpenForwarding(string name, int value, Action<IChannelHandler> callback)
   {
-    return account.c_e5f89991(name, value, callback);
+    return account.TryOpenForwarding(name, value, callback);
   }
 
   internal IChannelHandler c_3636bef(string name, string argument, out string error)
   {
-    return account.c_b0620b57(name, argument, out error);
+    return account.OpenSubsystem(name, argument, out error);
   }
 
   public override string CproString {

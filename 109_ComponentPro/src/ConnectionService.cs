@@ -15,7 +15,7 @@ internal class ConnectionService : ChannelServiceBase
     private void SendOpenFailure(ChannelOpenPacket request, ChannelOpenFailureReason reason, string description)
     {
         ChannelOpenFailurePacket failure = new ChannelOpenFailurePacket(request.SeldaniaInt321, reason, description);
-        this.session.c_1623a361(failure);
+        this.session.SendPacket(failure);
     }
 
     private void OpenDirectTcpIp(ChannelOpenPacket request)
@@ -24,21 +24,21 @@ internal class ConnectionService : ChannelServiceBase
         state.request = request;
         state.owner = this;
         // A refusal at this point fails the open at once. Otherwise OnTunnelStarted replies later.
-        if (!this.c_e5f89991(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<IChannelHandler>(state.OnTunnelStarted)))
+        if (!this.TryOpenForwarding(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<IChannelHandler>(state.OnTunnelStarted)))
         {
             this.SendOpenFailure(state.request, ChannelOpenFailureReason.AdministrativelyProhibited, "Unable to start tunnel.");
         }
     }
 
-    protected internal override void c_f04f311c(SshTransport session)
+    protected internal override void Attach(SshTransport session)
     {
-        base.c_f04f311c(session);
+        base.Attach(session);
         // The session is stored after the base class has registered it. SendOpenFailure depends on
         // this field.
         this.session = session;
     }
 
-    protected internal override void c_d8a04641(SshMessageType packetType, SshDataBuffer reader)
+    protected internal override void HandleMessage(SshMessageType packetType, SshDataBuffer reader)
     {
         switch (packetType)
         {
@@ -50,7 +50,7 @@ internal class ConnectionService : ChannelServiceBase
                     if (request.WantReply)
                     {
                         RequestFailurePacket reply = new RequestFailurePacket();
-                        this.session.c_1623a361(reply);
+                        this.session.SendPacket(reply);
                     }
                     return;
                 }
@@ -126,7 +126,7 @@ internal class ConnectionService : ChannelServiceBase
             ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(openRequest.SeldaniaInt321, channelNumber, 0);
             SshChannel channel = new SshChannel(this.session, this, openRequest, confirmation, false);
             this.c_3426bcdb(channelNumber, channel);
-            this.session.c_1623a361(confirmation);
+            this.session.SendPacket(confirmation);
             flag = true;
             result = channel;
         }
@@ -156,7 +156,7 @@ internal class ConnectionService : ChannelServiceBase
                 // A successful tunnel uses the same channel setup as a session channel and then
                 // starts the subsystem on it.
                 SshChannel channel = this.owner.OpenSessionChannel(this.request);
-                subsystem.c_97690b88(channel, null);
+                subsystem.Initialize(channel, null);
                 channel.c_c9f94837(subsystem);
             }
         }

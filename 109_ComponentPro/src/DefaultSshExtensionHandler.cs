@@ -29,13 +29,13 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
         return serviceName == "ssh-connection";
     }
 
-    bool IAuthenticator.c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName)
+    bool IAuthenticator.Authorize(string serviceName, EndPoint endPoint, string userName, string hostName)
     {
         // Always false, so this check never grants access on its own.
         return false;
     }
 
-    bool IAuthenticator.c_67fb114b(string serviceName, string userName)
+    bool IAuthenticator.IsMethodAllowed(string serviceName, string userName)
     {
         return IsConnectionProtocol(serviceName);
     }
@@ -43,7 +43,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
     /// <summary>
     /// Always null, so this route never produces a user handler.
     /// </summary>
-    IUserSession IAuthenticator.c_f53f9c4d(string serviceName, string userName, EndPoint endPoint)
+    IUserSession IAuthenticator.AuthenticateNone(string serviceName, string userName, EndPoint endPoint)
     {
         return null;
     }
@@ -51,12 +51,12 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
     /// <summary>
     /// Always null, so there is never a result object for this route.
     /// </summary>
-    IKeyboardInteractiveHandler IAuthenticator.c_c0db6906(string serviceName, string userName, EndPoint endPoint)
+    IKeyboardInteractiveHandler IAuthenticator.BeginKeyboardInteractive(string serviceName, string userName, EndPoint endPoint)
     {
         return null;
     }
 
-    IUserSession IAuthenticator.c_f602893b(string serviceName, string userName, EndPoint endPoint,
+    IUserSession IAuthenticator.AuthenticatePublicKey(string serviceName, string userName, EndPoint endPoint,
         SecureShellPublicKey publicKey)
     {
         // Other services get null, the same result as a failed sign-in.
@@ -68,7 +68,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
         return user == null ? null : (IUserSession)new UserChannelHandler(m_CustomExtension, m_Session, user);
     }
 
-    bool IAuthenticator.c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey)
+    bool IAuthenticator.IsPublicKeyAccepted(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey)
     {
         return IsConnectionProtocol(serviceName);
     }
@@ -76,7 +76,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
     /// <summary>
     /// Password sign-in; it mirrors the key path but passes the password and a null key.
     /// </summary>
-    IUserSession IAuthenticator.c_f080c371(string serviceName, string userName, EndPoint endPoint, string password)
+    IUserSession IAuthenticator.AuthenticatePassword(string serviceName, string userName, EndPoint endPoint, string password)
     {
         if (!IsConnectionProtocol(serviceName))
             return null;
@@ -84,7 +84,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
         return user == null ? null : (IUserSession)new UserChannelHandler(m_CustomExtension, m_Session, user);
     }
 
-    string[] IAuthenticator.c_7b4d9b64(string serviceName, string userName, EndPoint endPoint)
+    string[] IAuthenticator.GetAuthenticationMethods(string serviceName, string userName, EndPoint endPoint)
     {
         // Unknown services get an empty list instead of null.
         if (!IsConnectionProtocol(serviceName))
@@ -137,17 +137,17 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
             m_User = user;
         }
 
-        object IUserSession.c_4e057005()
+        object IUserSession.GetUserContext()
         {
             return m_User;
         }
 
-        bool IUserSession.c_e5f89991(string host, int port, Action<IChannelHandler> callback)
+        bool IUserSession.TryOpenForwarding(string host, int port, Action<IChannelHandler> callback)
         {
             return m_CustomExtension.c_923279ab(m_User, m_Session, host, port, callback);
         }
 
-        IChannelHandler IUserSession.c_b0620b57(string name, string data, out string message)
+        IChannelHandler IUserSession.OpenSubsystem(string name, string data, out string message)
         {
             // The data argument is not passed on; only the name reaches the host.
             return m_CustomExtension.c_41976a95(m_User, m_Session, name, out message);

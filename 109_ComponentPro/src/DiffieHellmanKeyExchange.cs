@@ -25,7 +25,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     ox = hostKey;
   }
 
-  public override bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet)
+  public override bool HandlePacket(SshMessageType packetType, SshDataBuffer packet)
   {
     SshMessageType replyType;
     int[] supportedSizes;
@@ -63,7 +63,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       else {
         reply = new KexDhReplyPacket(hostKeyBlob, serverValue, signature);
       }
-      pc.c_1623a361(reply);
+      pc.SendPacket(reply);
       return false;
     }
     switch (packetType) {
@@ -80,7 +80,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     // The request records minimum, preferred and maximum sizes, plus a flag for the older
     // single-size form.
     groupRequest = new DhGroupExchangeRequestPacket(packet, packetType);
-    supportedSizes = algorithmProvider.c_51f2aa72();
+    supportedSizes = algorithmProvider.GetGroupExchangeSizes();
     preferredSize = groupRequest.PreferredSize;
     selectedSize = 0;
     // Keeps the last supported size inside the client's range and stops at the first one at or
@@ -97,9 +97,9 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     }
     // A zero size means nothing fitted the range; the provider may still have no group for a size
     // that did fit.
-    if (selectedSize != 0 && algorithmProvider.c_5fafbec2(selectedSize, out groupParameters)) {
+    if (selectedSize != 0 && algorithmProvider.TryGetDiffieHellmanGroup(selectedSize, out groupParameters)) {
       DiffieHellmanGroupPacket groupMessage = new DiffieHellmanGroupPacket(groupParameters.P, groupParameters.G, replyType);
-      pc.c_1623a361(groupMessage);
+      pc.SendPacket(groupMessage);
       // Advancing the step sends the next packet down the public-value path.
       exchangeStep++;
       return true;
@@ -137,7 +137,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     buffer.WriteMpint(clientValue);
     buffer.WriteMpint(serverValue);
     buffer.WriteMpint(sharedSecret);
-    exchangeHash = pi.c_9231fe04(buffer.GetUnreadBytes());
+    exchangeHash = pi.ComputeHash(buffer.GetUnreadBytes());
   }
   public override byte[] CproByte__ {
     get {

@@ -15,7 +15,7 @@ partial class EcdhKeyExchange : KeyExchange
         ey = name;
         eu = size;
     }
-    public override bool c_6de2bede(SshMessageType messageType, SshDataBuffer reader)
+    public override bool HandlePacket(SshMessageType messageType, SshDataBuffer reader)
     {
         // The request is parsed before any server value exists; a bad packet throws here and
         // nothing is sent.
@@ -28,7 +28,7 @@ partial class EcdhKeyExchange : KeyExchange
         c_8e75031e(hostKeyData, clientValue, serverValue);
         byte[] signature = ew.c_253bf99f(CproByte__1);
         KexBlobReplyPacket reply = new KexBlobReplyPacket(hostKeyData, serverValue, signature);
-        ev.c_1623a361(reply);
+        ev.SendPacket(reply);
         // Returns false after the reply is sent.
         return false;
     }
@@ -46,7 +46,7 @@ partial class EcdhKeyExchange : KeyExchange
         writer.WriteBinary(serverValue);
         // ex is written with a different writer call from the byte-string fields above it.
         writer.WriteMpint(ex);
-        b = pi.c_9231fe04(writer.GetUnreadBytes());
+        b = pi.ComputeHash(writer.GetUnreadBytes());
     }
     public override byte[] CproByte__
     {

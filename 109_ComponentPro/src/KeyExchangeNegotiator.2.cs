@@ -47,7 +47,7 @@ internal partial class KeyExchangeNegotiator
     if (keyExchange == null || state != 1) {
       throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected key exchange packet.");
     }
-    if (keyExchange.c_6de2bede(packetType, payload)) {
+    if (keyExchange.HandlePacket(packetType, payload)) {
       return;
     }
     sharedSecret = keyExchange.CproByte__;
@@ -72,13 +72,13 @@ internal partial class KeyExchangeNegotiator
     input.c_759a07c9(exchangeHash);
     input.WriteByte((byte)letter);
     input.c_759a07c9(sessionId);
-    byte[] key = hash.c_9231fe04(input.GetUnreadBytes());
+    byte[] key = hash.ComputeHash(input.GetUnreadBytes());
     while (key.Length < 64) {
       input = new SshDataBuffer();
       input.WriteMpint(sharedSecret);
       input.c_759a07c9(exchangeHash);
       input.c_759a07c9(key);
-      byte[] more = hash.c_9231fe04(input.GetUnreadBytes());
+      byte[] more = hash.ComputeHash(input.GetUnreadBytes());
       byte[] longer = new byte[key.Length + more.Length];
       Buffer.BlockCopy(key, 0, longer, 0, key.Length);
       Buffer.BlockCopy(more, 0, longer, key.Length, more.Length);

@@ -38,11 +38,11 @@ internal partial class KeyExchangeNegotiator
   /// </summary>
   public KexInitPayloadPacket c_9e8610()
   {
-    string[] keyExchangeAlgorithms = algorithmProvider.c_e51aaf36();
-    string[] hostKeyAlgorithms = algorithmProvider.c_f3111a38();
-    string[] ciphers = algorithmProvider.c_f3111a35();
-    string[] macs = algorithmProvider.c_f3111a36();
-    string[] compressions = algorithmProvider.c_f3111a3b();
+    string[] keyExchangeAlgorithms = algorithmProvider.GetKeyExchangeAlgorithms();
+    string[] hostKeyAlgorithms = algorithmProvider.GetHostKeyAlgorithms();
+    string[] ciphers = algorithmProvider.GetEncryptionAlgorithms();
+    string[] macs = algorithmProvider.GetMacAlgorithms();
+    string[] compressions = algorithmProvider.GetCompressionAlgorithms();
     return new KexInitPayloadPacket(keyExchangeAlgorithms, hostKeyAlgorithms, ciphers, macs, compressions);
   }
   

@@ -7,7 +7,7 @@ using System.Threading;
 /// </summary>
 internal abstract partial class PacketChannelHandler
 {
-    void IChannelHandler.c_31c59141(byte[] buffer, int offset, int count)
+    void IChannelHandler.OnData(byte[] buffer, int offset, int count)
     {
         lock (receiveLock)
         {

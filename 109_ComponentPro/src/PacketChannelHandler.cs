@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Threading;
 
 /// <summary>
-/// Channel that buffers incoming data in a 128 KB buffer and hands complete chunks to c_6de2bede
+/// Channel that buffers incoming data in a 128 KB buffer and hands complete chunks to HandlePacket
 /// one by one.
 /// </summary>
 internal abstract partial class PacketChannelHandler : IChannelHandler
@@ -25,7 +25,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     private readonly Queue<int> pendingLengths;
     private readonly object receiveLock;
     private readonly object sendLock;
-    protected abstract bool c_6de2bede(SshDataBuffer p0);
+    protected abstract bool HandlePacket(SshDataBuffer p0);
     public PacketChannelHandler(string name)
     {
         this.name = name;
@@ -56,7 +56,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
                 closed = true;
                 try
                 {
-                    session.c_fb56414b(exitStatus);
+                    session.Exit(exitStatus);
                 }
                 catch (Exception ex)
                 {
@@ -87,7 +87,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
                 // Limits the buffer view to one queued chunk so the handler cannot read into the
                 // next one.
                 receiveBuffer.Count = receiveBuffer.Index + length;
-                bool handled = c_6de2bede(receiveBuffer);
+                bool handled = HandlePacket(receiveBuffer);
                 int consumed = receiveBuffer.Index = receiveBuffer.Count;
                 // A false return from the handler ends processing and closes the session.
                 if (!handled)
@@ -137,7 +137,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     protected virtual void c_41e9f7c6(Exception e)
     {
     }
-    void IChannelHandler.c_cfbb6ac(string terminalType, int width, int height)
+    void IChannelHandler.SetTerminal(string terminalType, int width, int height)
     {
     }
     void IChannelHandler.c_8db45fd7()
@@ -153,7 +153,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     {
         CloseAll();
     }
-    void IChannelHandler.c_97690b88(IChannel session, string encoding)
+    void IChannelHandler.Initialize(IChannel session, string encoding)
     {
         this.session = session;
     }
@@ -217,7 +217,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
                         {
                             // The session may accept fewer bytes than offered; the rest is retried
                             // after a 1 ms sleep.
-                            written = owner.session.c_88c2cb15(buffer, offset, remaining);
+                            written = owner.session.Send(buffer, offset, remaining);
                             offset += written;
                             remaining -= written;
                             if (remaining == 0)

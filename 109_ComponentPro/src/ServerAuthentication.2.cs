@@ -14,22 +14,22 @@ internal partial class ServerAuthentication
     if (allowedMethods == null || request.UserName != userName || request.ServiceName != serviceName) {
       userName = request.UserName;
       serviceName = request.ServiceName;
-      allowedMethods = authenticator.c_7b4d9b64(serviceName, userName, endPoint);
+      allowedMethods = authenticator.GetAuthenticationMethods(serviceName, userName, endPoint);
     }
     if (!bannerSent && bannerText != null) {
       bannerSent = true;
-      session.c_1623a361(new BannerPacket(bannerText));
+      session.SendPacket(new BannerPacket(bannerText));
     }
     IUserSession result = null;
     string method = request.MethodName;
     bool allowed = Array.IndexOf(allowedMethods, method) >= 0;
     switch (method) {
     case "none":
-      result = authenticator.c_f53f9c4d(serviceName, userName, endPoint);
+      result = authenticator.AuthenticateNone(serviceName, userName, endPoint);
       break;
     case "password":
       if (allowed && request.NewPassword == null) {
-        result = authenticator.c_f080c371(serviceName, userName, endPoint, request.Password);
+        result = authenticator.AuthenticatePassword(serviceName, userName, endPoint, request.Password);
       }
       break;
     case "publickey":
@@ -38,8 +38,8 @@ internal partial class ServerAuthentication
       }
       SecureShellPublicKey key = new SecureShellPublicKey(request.PublicKey);
       if (request.Signature == null) {
-        if (authenticator.c_44eadc0f(serviceName, userName, endPoint, key)) {
-          session.c_1623a361(new PublicKeyOkPacket(request.PublicKeyAlgorithm, request.PublicKey));
+        if (authenticator.IsPublicKeyAccepted(serviceName, userName, endPoint, key)) {
+          session.SendPacket(new PublicKeyOkPacket(request.PublicKeyAlgorithm, request.PublicKey));
           return true;
         }
         break;
@@ -55,11 +55,11 @@ internal partial class ServerAuthentication
       signed.c_759a07c9(request.PublicKeyAlgorithm);
       signed.WriteBinary(request.PublicKey);
       if (SshHostKey.Verify(request.PublicKeyAlgorithm, request.PublicKey, request.Signature, signed.GetUnreadBytes())) {
-        result = authenticator.c_f602893b(serviceName, userName, endPoint, key);
+        result = authenticator.AuthenticatePublicKey(serviceName, userName, endPoint, key);
       }
       break;
     case "keyboard-interactive":
-      interactiveHandler = authenticator.c_c0db6906(serviceName, userName, endPoint);
+      interactiveHandler = authenticator.BeginKeyboardInteractive(serviceName, userName, endPoint);
       if (interactiveHandler == null && allowed) {
         interactiveHandler = new PasswordPromptHandler(authenticator, userName, serviceName, endPoint);
       }
@@ -76,8 +76,8 @@ internal partial class ServerAuthentication
   {
     IKeyboardInteractiveHandler handler = interactiveHandler;
     IUserSession result = null;
-    if (handler.c_3159bcff(response.Responses)) {
-      result = handler.c_cd7bf0b7();
+    if (handler.SubmitResponses(response.Responses)) {
+      result = handler.GetUserSession();
     }
     interactiveHandler = null;
     if (result == null) {
@@ -94,7 +94,7 @@ internal partial class ServerAuthentication
       return true;
     }
     user = result;
-    session.c_1623a361(new UserAuthSuccessPacket());
+    session.SendPacket(new UserAuthSuccessPacket());
     return false;
   }
 }

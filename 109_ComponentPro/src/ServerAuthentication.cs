@@ -19,7 +19,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
   : base()
   {
     session = owner;
-    authenticator = provider.c_3bce2c74(owner);
+    authenticator = provider.CreateAuthenticator(owner);
     settings = options;
     remainingAttempts = owner.MaxAuthenticationAttempts;
     // Zero or a negative setting means no real limit, so 32767 is used.
@@ -58,7 +58,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
     c_7db6ba55();
   }
 
-  public override bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet)
+  public override bool HandlePacket(SshMessageType packetType, SshDataBuffer packet)
   {
     UserAuthRequestPacket request;
     if (packetType != SshMessageType.UserAuthRequest) {
@@ -73,14 +73,14 @@ internal partial class ServerAuthentication : AuthSubsystemBase
     return c_61514218(request);
   }
 
-  public override SshService c_91993f62()
+  public override SshService CreateService()
   {
     return session.c_ebd598fc(serviceName, user);
   }
 
   private void c_7db6ba55()
   {
-    session.c_1623a361(new UserAuthFailurePacket(false, allowedMethods));
+    session.SendPacket(new UserAuthFailurePacket(false, allowedMethods));
   }
 
   private void c_6e457583()
@@ -89,8 +89,8 @@ internal partial class ServerAuthentication : AuthSubsystemBase
     string instruction;
     string[] prompts;
     bool[] echoes;
-    interactiveHandler.c_8ba2188b(out name, out instruction, out prompts, out echoes);
-    session.c_1623a361(new InfoRequestPacket(name, instruction, prompts, echoes));
+    interactiveHandler.GetPrompts(out name, out instruction, out prompts, out echoes);
+    session.SendPacket(new InfoRequestPacket(name, instruction, prompts, echoes));
   }
 
   public override string CproString {
@@ -121,12 +121,12 @@ internal partial class ServerAuthentication : AuthSubsystemBase
       remoteEndPoint = endPoint;
     }
 
-    IUserSession IKeyboardInteractiveHandler.c_cd7bf0b7()
+    IUserSession IKeyboardInteractiveHandler.GetUserSession()
     {
       return user;
     }
 
-    void IKeyboardInteractiveHandler.c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes)
+    void IKeyboardInteractiveHandler.GetPrompts(out string name, out string instruction, out string[] prompts, out bool[] echoes)
     {
       // The prompt is sent only once; later calls return all nulls.
       if (prompted) {
@@ -148,13 +148,13 @@ internal partial class ServerAuthentication : AuthSubsystemBase
       echoes = echoFlags;
     }
 
-    bool IKeyboardInteractiveHandler.c_3159bcff(string[] responses)
+    bool IKeyboardInteractiveHandler.SubmitResponses(string[] responses)
     {
       // Answers are accepted only when there is exactly one response and no user has logged in
       // yet. A null result from the authenticator counts as failure.
       if (responses.Length == 1 && user == null) {
         string password = responses[0];
-        user = authenticator.c_f080c371(serviceName, userName, remoteEndPoint, password);
+        user = authenticator.AuthenticatePassword(serviceName, userName, remoteEndPoint, password);
         return user != null;
       }
       return false;

@@ -47,8 +47,8 @@ internal class ServerTransport : SshTransport
 
     internal override KeyExchange c_3a86a53b(string algorithm, string hostKeyAlgorithm)
     {
-        IAlgorithmProvider keyStore = this.provider.c_3abd82e1();
-        HostKey hostKey = keyStore.c_93c756d2(hostKeyAlgorithm);
+        IAlgorithmProvider keyStore = this.provider.GetAlgorithms();
+        HostKey hostKey = keyStore.GetHostKey(hostKeyAlgorithm);
         if (hostKey == null)
         {
             throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "Server key not found.");
@@ -137,7 +137,7 @@ internal class ServerTransport : SshTransport
 
     internal override KeyExchangeNegotiator c_b8af92ce()
     {
-        return new KeyExchangeNegotiator(this.provider.c_3abd82e1(), this, ConnectionSide.Server);
+        return new KeyExchangeNegotiator(this.provider.GetAlgorithms(), this, ConnectionSide.Server);
     }
 
     public string Banner

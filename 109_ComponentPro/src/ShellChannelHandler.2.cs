@@ -10,7 +10,7 @@ using System.IO;
 /// </summary>
 internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSubsystem
 {
-    void IChannelHandler.c_97690b88(IChannel channel, string command)
+    void IChannelHandler.Initialize(IChannel channel, string command)
     {
         session = channel;
         inputPipe = new BytePipe(0x20000);
@@ -25,7 +25,7 @@ internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSu
         shellProcess = new VirtualShell(this, command);
     }
 
-    void IChannelHandler.c_31c59141(byte[] buffer, int offset, int count)
+    void IChannelHandler.OnData(byte[] buffer, int offset, int count)
     {
         lock (inputWriter)
         {
@@ -50,9 +50,9 @@ internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSu
             while ((count = source.Read(buffer, 0, buffer.Length)) > 0)
             {
                 if (descriptor.HasValue)
-                    session.c_dac03bca(1, buffer, 0, count);
+                    session.SendExtended(1, buffer, 0, count);
                 else
-                    session.c_88c2cb15(buffer, 0, count);
+                    session.Send(buffer, 0, count);
             }
         }
         catch (Exception)
@@ -66,6 +66,6 @@ internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSu
             status = senderCount == 0 ? exitCode : null;
         }
         if (status.HasValue)
-            session.c_fb56414b(status);
+            session.Exit(status);
     }
 }

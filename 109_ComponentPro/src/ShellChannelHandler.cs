@@ -88,7 +88,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         }
         if (flag)
         {
-            session.c_fb56414b(shellProcess.ExitCode);
+            session.Exit(shellProcess.ExitCode);
         }
     }
     private void UpdateTerminal()
@@ -170,7 +170,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         // In SCP mode (a user with a home folder) every command is taken; otherwise only exit.
         return ((ShellType.Scp == shellType) || "exit".Equals(command));
     }
-    void IChannelHandler.c_cfbb6ac(string terminalType, int width, int height)
+    void IChannelHandler.SetTerminal(string terminalType, int width, int height)
     {
         this.terminalType = terminalType;
         terminalWidth = width;

@@ -10,7 +10,7 @@ internal partial class SshChannel
     /// Sends data in packets no larger than the peer's maximum packet size and its window, waiting for window
     /// adjustments; a data type of -1 is ordinary data, any other extended data of that type.
     /// </summary>
-    public int c_dac03bca(int dataType, byte[] buffer, int offset, int count)
+    public int SendExtended(int dataType, byte[] buffer, int offset, int count)
     {
         int sent = 0;
         while (sent < count)
@@ -34,7 +34,7 @@ internal partial class SshChannel
             lock (this.tc)
             {
                 this.tc.c_SetData(dataType, buffer, offset + sent, chunk);
-                this.td.c_1623a361(this.tc);
+                this.td.SendPacket(this.tc);
             }
             sent += chunk;
         }
@@ -58,8 +58,8 @@ internal partial class SshChannel
         {
             return false;
         }
-        handler.c_cfbb6ac(this.sw, this.sy, this.sx);
-        handler.c_97690b88(this, command);
+        handler.SetTerminal(this.sw, this.sy, this.sx);
+        handler.Initialize(this, command);
         if (wantReply)
         {
             this.c_fcf073ff(SshMessageType.ChannelSuccess);

@@ -63,14 +63,14 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     private void c_1e3dc25d(byte[] buffer, int offset, int count)
     {
-        this.sz.c_31c59141(buffer, offset, count);
+        this.sz.OnData(buffer, offset, count);
         // After data is handed to the subsystem, the window may need to be replenished.
         this.c_8db45fd4();
     }
 
-    public int c_88c2cb15(byte[] buffer, int offset, int count)
+    public int Send(byte[] buffer, int offset, int count)
     {
-        return this.c_dac03bca(-1, buffer, offset, count);
+        return this.SendExtended(-1, buffer, offset, count);
     }
 
     private void c_fcf073ff(SshMessageType packetType)
@@ -78,7 +78,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         lock (this.tc)
         {
             this.tc.c_c47f5f60(packetType);
-            this.td.c_1623a361(this.tc);
+            this.td.SendPacket(this.tc);
         }
     }
 
@@ -87,7 +87,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         lock (this.tc)
         {
             this.tc.c_7215d3fa(message);
-            this.td.c_1623a361(this.tc);
+            this.td.SendPacket(this.tc);
         }
     }
 
@@ -142,7 +142,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         return true;
     }
 
-    public void c_fb56414b(int? exitStatus)
+    public void Exit(int? exitStatus)
     {
         lock (this.te)
         {
@@ -235,7 +235,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     {
                         // With no subsystem attached, a received EOF closes the channel
                         // immediately.
-                        this.c_fb56414b(null);
+                        this.Exit(null);
                         return;
                     }
                 }
@@ -308,7 +308,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         this.sx = request.SeldaniaInt321;
                         if (this.sz != null)
                         {
-                            this.sz.c_cfbb6ac(this.sw, this.sy, this.sx);
+                            this.sz.SetTerminal(this.sw, this.sy, this.sx);
                         }
                         if (request.SeldaniaBoolean)
                         {
@@ -403,7 +403,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    void IChannelInfo.c_cc4ade4c(IChannelHandler subsystem, string command)
+    void IChannelInfo.RequestSubsystem(IChannelHandler subsystem, string command)
     {
         lock (this.te)
         {
@@ -417,7 +417,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
             }
             this.sz = subsystem;
         }
-        this.sz.c_cfbb6ac(this.sw, this.sy, this.sx);
+        this.sz.SetTerminal(this.sw, this.sy, this.sx);
         string name = subsystem.Name;
         string subsystemName = name;
         // A null, exec or shell name becomes an exec request when there is a command and a shell
@@ -425,7 +425,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         // subsystem.
         if ((subsystemName == null) || (subsystemName == "exec") || (subsystemName == "shell"))
         {
-            this.sz.c_97690b88(this, command);
+            this.sz.Initialize(this, command);
             if (command != null)
             {
                 name = "exec";
@@ -437,7 +437,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
         else
         {
-            this.sz.c_97690b88(this, null);
+            this.sz.Initialize(this, null);
             command = subsystem.Name;
             name = "subsystem";
         }

@@ -159,11 +159,11 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
 
         public string Name { get { return "direct-tcpip"; } }
 
-        public void c_cfbb6ac(string terminalType, int width, int height)
+        public void SetTerminal(string terminalType, int width, int height)
         {
         }
 
-        public void c_97690b88(IChannel channel, string command)
+        public void Initialize(IChannel channel, string command)
         {
             this.channel = channel;
         }
@@ -178,7 +178,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
                 {
                     int count;
                     while ((count = socket.Receive(buffer)) > 0)
-                        channel.c_88c2cb15(buffer, 0, count);
+                        channel.Send(buffer, 0, count);
                     channel.c_8db45fd6();
                 }
                 catch (Exception)
@@ -186,7 +186,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
                 }
                 try
                 {
-                    channel.c_fb56414b(null);
+                    channel.Exit(null);
                 }
                 catch (Exception)
                 {
@@ -194,7 +194,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
             }) { IsBackground = true }.Start();
         }
 
-        public void c_31c59141(byte[] buffer, int offset, int count)
+        public void OnData(byte[] buffer, int offset, int count)
         {
             socket.Send(buffer, offset, count, SocketFlags.None);
         }
@@ -217,7 +217,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
             socket.Close();
             try
             {
-                channel.c_fb56414b(null);
+                channel.Exit(null);
             }
             catch (Exception)
             {
@@ -225,7 +225,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         }
     }
 
-    IAuthenticator IServerConfiguration.c_3bce2c74(ServerTransport connection)
+    IAuthenticator IServerConfiguration.CreateAuthenticator(ServerTransport connection)
     {
         ServerSession session;
         lock (sessions)
@@ -233,29 +233,29 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         return new DefaultSshExtensionHandler(server, this, session);
     }
 
-    IAlgorithmProvider IServerConfiguration.c_3abd82e1()
+    IAlgorithmProvider IServerConfiguration.GetAlgorithms()
     {
         return this;
     }
 
     /// <summary>The group sizes of 2048 bits and more that the cache has a group for.</summary>
-    int[] IAlgorithmProvider.c_51f2aa72()
+    int[] IAlgorithmProvider.GetGroupExchangeSizes()
     {
         DiffieHellmanParameters parameters;
         return Array.FindAll(parametersCache.GetSupportedKeySizes(2048), size => parametersCache.TryGetDiffieHellmanParameters(size, out parameters));
     }
 
     /// <summary>The configured key exchanges, and the group exchange when the cache has a group.</summary>
-    string[] IAlgorithmProvider.c_e51aaf36()
+    string[] IAlgorithmProvider.GetKeyExchangeAlgorithms()
     {
         List<string> names = new List<string>(secureShellConfig.KeyExchangeAlgorithms);
-        if (((IAlgorithmProvider)this).c_51f2aa72().Length > 0)
+        if (((IAlgorithmProvider)this).GetGroupExchangeSizes().Length > 0)
             names.Add("diffie-hellman-group-exchange-sha256");
         return names.ToArray();
     }
 
     /// <summary>The host key algorithms of the server's keys (an RSA key signs with rsa-sha2-256).</summary>
-    string[] IAlgorithmProvider.c_f3111a38()
+    string[] IAlgorithmProvider.GetHostKeyAlgorithms()
     {
         List<string> names = new List<string>();
         foreach (SecureShellPrivateKey key in server.HostKeyStorage)
@@ -264,22 +264,22 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
     }
 
     /// <summary>The configured ciphers that the packet cipher runs (aes-ctr).</summary>
-    string[] IAlgorithmProvider.c_f3111a35()
+    string[] IAlgorithmProvider.GetEncryptionAlgorithms()
     {
         return Array.FindAll(secureShellConfig.EncryptionAlgorithms, name => name.EndsWith("-ctr", StringComparison.Ordinal));
     }
 
-    string[] IAlgorithmProvider.c_f3111a36()
+    string[] IAlgorithmProvider.GetMacAlgorithms()
     {
         return secureShellConfig.MacAlgorithms;
     }
 
-    string[] IAlgorithmProvider.c_f3111a3b()
+    string[] IAlgorithmProvider.GetCompressionAlgorithms()
     {
         return new[] { "none" };
     }
 
-    HostKey IAlgorithmProvider.c_93c756d2(string hostKeyAlgorithm)
+    HostKey IAlgorithmProvider.GetHostKey(string hostKeyAlgorithm)
     {
         foreach (SecureShellPrivateKey key in server.HostKeyStorage)
             if (key.KeyAlgorithm == hostKeyAlgorithm || (key.KeyAlgorithm == "ssh-rsa" && hostKeyAlgorithm == "rsa-sha2-256"))
@@ -287,7 +287,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         return null;
     }
 
-    bool IAlgorithmProvider.c_5fafbec2(int keySize, out DiffieHellmanParameters parameters)
+    bool IAlgorithmProvider.TryGetDiffieHellmanGroup(int keySize, out DiffieHellmanParameters parameters)
     {
         return parametersCache.TryGetDiffieHellmanParameters(keySize, out parameters);
     }

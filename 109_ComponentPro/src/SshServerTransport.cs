@@ -50,7 +50,7 @@ internal interface IClientConnection : IDisposable
     DateTime SeldaniaDateTime { get; }
     SessionStatus SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get; }
     object SeldaniaObject { get; }
-    IChannelInfo[] c_894cd6ee();
+    IChannelInfo[] GetChannels();
     SessionStatus CproCproEnumctorSocketTypeInt32Int32 { get; }
     DateTime CproDateTime { get; }
     object CproObject { get; }
@@ -63,9 +63,9 @@ internal interface IChannel
     string ClientName { get; }
     bool SeldaniaBoolean { get; }
     int SeldaniaInt321 { get; }
-    int c_88c2cb15(byte[] buffer, int offset, int count);
-    int c_dac03bca(int dataType, byte[] buffer, int offset, int count);
-    void c_fb56414b(int? exitStatus);
+    int Send(byte[] buffer, int offset, int count);
+    int SendExtended(int dataType, byte[] buffer, int offset, int count);
+    void Exit(int? exitStatus);
     void c_8db45fd4();
     void c_8db45fd6();
 }
@@ -78,7 +78,7 @@ internal interface IChannelInfo : IChannel
     long SeldaniaInt641 { get; }
     string SeldaniaString { get; }
     IChannelHandler Manager { get; }
-    void c_cc4ade4c(IChannelHandler subsystem, string command);
+    void RequestSubsystem(IChannelHandler subsystem, string command);
 }
 
 /// <summary>What runs on a channel: shell, exec, subsystem or tunnel.</summary>
@@ -86,68 +86,68 @@ internal interface IChannelHandler
 {
     int SeldaniaInt32 { get; }
     string Name { get; }
-    void c_cfbb6ac(string terminalType, int width, int height);
+    void SetTerminal(string terminalType, int width, int height);
     void c_8db45fd7();
     void c_8db45fd8();
     void c_8db45fd9();
-    void c_97690b88(IChannel channel, string command);
-    void c_31c59141(byte[] buffer, int offset, int count);
+    void Initialize(IChannel channel, string command);
+    void OnData(byte[] buffer, int offset, int count);
 }
 
 /// <summary>A logged-in user's session.</summary>
 internal interface IUserSession
 {
-    object c_4e057005();
-    bool c_e5f89991(string host, int port, Action<IChannelHandler> callback);
-    IChannelHandler c_b0620b57(string name, string data, out string message);
+    object GetUserContext();
+    bool TryOpenForwarding(string host, int port, Action<IChannelHandler> callback);
+    IChannelHandler OpenSubsystem(string name, string data, out string message);
 }
 
 /// <summary>A keyboard-interactive exchange.</summary>
 internal interface IKeyboardInteractiveHandler
 {
-    IUserSession c_cd7bf0b7();
-    void c_8ba2188b(out string name, out string instruction, out string[] prompts, out bool[] echoes);
-    bool c_3159bcff(string[] responses);
+    IUserSession GetUserSession();
+    void GetPrompts(out string name, out string instruction, out string[] prompts, out bool[] echoes);
+    bool SubmitResponses(string[] responses);
     void c_8db45fd6();
 }
 
 /// <summary>Decides who may log in and how.</summary>
 internal interface IAuthenticator
 {
-    bool c_6d86317c(string serviceName, EndPoint endPoint, string userName, string hostName);
-    bool c_67fb114b(string serviceName, string userName);
-    IUserSession c_f53f9c4d(string serviceName, string userName, EndPoint endPoint);
-    IKeyboardInteractiveHandler c_c0db6906(string serviceName, string userName, EndPoint endPoint);
-    IUserSession c_f602893b(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
-    bool c_44eadc0f(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
-    IUserSession c_f080c371(string serviceName, string userName, EndPoint endPoint, string password);
-    string[] c_7b4d9b64(string serviceName, string userName, EndPoint endPoint);
+    bool Authorize(string serviceName, EndPoint endPoint, string userName, string hostName);
+    bool IsMethodAllowed(string serviceName, string userName);
+    IUserSession AuthenticateNone(string serviceName, string userName, EndPoint endPoint);
+    IKeyboardInteractiveHandler BeginKeyboardInteractive(string serviceName, string userName, EndPoint endPoint);
+    IUserSession AuthenticatePublicKey(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
+    bool IsPublicKeyAccepted(string serviceName, string userName, EndPoint endPoint, SecureShellPublicKey publicKey);
+    IUserSession AuthenticatePassword(string serviceName, string userName, EndPoint endPoint, string password);
+    string[] GetAuthenticationMethods(string serviceName, string userName, EndPoint endPoint);
 }
 
 /// <summary>The server's configuration for one connection.</summary>
 internal interface IServerConfiguration
 {
-    IAuthenticator c_3bce2c74(ServerTransport connection);
-    IAlgorithmProvider c_3abd82e1();
+    IAuthenticator CreateAuthenticator(ServerTransport connection);
+    IAlgorithmProvider GetAlgorithms();
 }
 
 /// <summary>The algorithms and host keys the server offers.</summary>
 internal interface IAlgorithmProvider
 {
-    int[] c_51f2aa72();
-    string[] c_e51aaf36();
-    string[] c_f3111a38();
-    string[] c_f3111a35();
-    string[] c_f3111a36();
-    string[] c_f3111a3b();
-    HostKey c_93c756d2(string hostKeyAlgorithm);
-    bool c_5fafbec2(int keySize, out DiffieHellmanParameters parameters);
+    int[] GetGroupExchangeSizes();
+    string[] GetKeyExchangeAlgorithms();
+    string[] GetHostKeyAlgorithms();
+    string[] GetEncryptionAlgorithms();
+    string[] GetMacAlgorithms();
+    string[] GetCompressionAlgorithms();
+    HostKey GetHostKey(string hostKeyAlgorithm);
+    bool TryGetDiffieHellmanGroup(int keySize, out DiffieHellmanParameters parameters);
 }
 
 /// <summary>A compressor for packet payloads.</summary>
 internal interface ICompressor
 {
-    SshDataBuffer c_42a86d73(SshDataBuffer source);
+    SshDataBuffer Decompress(SshDataBuffer source);
 }
 
 /// <summary>A Diffie-Hellman group: prime and generator, big-endian.</summary>
@@ -171,17 +171,17 @@ internal class CryptoContext
 /// <summary>A running service: "ssh-connection" (ConnectionService).</summary>
 internal abstract class SshService
 {
-    public abstract IChannelInfo[] c_894cd6ee();
+    public abstract IChannelInfo[] GetChannels();
     public abstract string CproString { get; }
-    protected internal abstract void c_f04f311c(SshTransport owner);
-    protected internal abstract void c_d8a04641(SshMessageType packetType, SshDataBuffer reader);
+    protected internal abstract void Attach(SshTransport owner);
+    protected internal abstract void HandleMessage(SshMessageType packetType, SshDataBuffer reader);
 }
 
 /// <summary>The running user authentication (ServerAuthentication).</summary>
 internal abstract class AuthSubsystemBase
 {
-    public abstract bool c_6de2bede(SshMessageType packetType, SshDataBuffer packet);
-    public abstract SshService c_91993f62();
+    public abstract bool HandlePacket(SshMessageType packetType, SshDataBuffer packet);
+    public abstract SshService CreateService();
     public abstract string CproString { get; }
 }
 
@@ -220,7 +220,7 @@ internal sealed class SshExchangeHash
             || keyExchangeAlgorithm.Contains("sha1-") ? "SHA1" : "SHA256";
     }
 
-    public byte[] c_9231fe04(byte[] data)
+    public byte[] ComputeHash(byte[] data)
     {
         using (HashAlgorithm hash = HashAlgorithm.Create(name))
             return hash.ComputeHash(data);
@@ -242,7 +242,7 @@ internal class ConnectionSocket
     public EndPoint CproEndPointgetRemoteEndPoint { get { return socket.RemoteEndPoint; } }
 
     /// <summary>Receives what arrives into buffer[offset..] and calls back with the count (0 at the end).</summary>
-    public void c_bcaef5eb(byte[] buffer, int offset, int count, Action<SocketException, int> callback)
+    public void Receive(byte[] buffer, int offset, int count, Action<SocketException, int> callback)
     {
         try
         {
@@ -280,7 +280,7 @@ internal class ConnectionSocket
         }
     }
 
-    public void c_c52b12b6()
+    public void Close()
     {
         try
         {

@@ -40,7 +40,7 @@ internal abstract partial class SshTransport
             return;
         keyExchange = c_b8af92ce();
         serverKexInit = keyExchange.c_9e8610();
-        c_1623a361(serverKexInit);
+        SendPacket(serverKexInit);
     }
 
     /// <summary>A receive has completed: counts the bytes and processes what is there, or reads on.</summary>
@@ -131,7 +131,7 @@ internal abstract partial class SshTransport
     private int pendingLength;
 
     /// <summary>Sends one packet: padding, MAC and encryption, under the send lock (RFC 4253 section 6).</summary>
-    public void c_1623a361(ISshPayload packet)
+    public void SendPacket(ISshPayload packet)
     {
         lock (sendBuffer)
         {
@@ -171,13 +171,13 @@ internal abstract partial class SshTransport
             sessionId = exchangeSessionId;
         lock (sendBuffer)
         {
-            c_1623a361(new NewKeysPacket());
+            SendPacket(new NewKeysPacket());
             outboundCipher = outbound;
             // A client that asks for it (ext-info-c) learns the signature algorithms the logins accept (RFC 8308);
             // without it a current OpenSSH signs RSA keys only with SHA-1, which it no longer allows.
             string[] extInfo = { "ext-info-c" };
             if (first && new KexInitPacket(extInfo, extInfo, extInfo, extInfo, extInfo).FindKeyExchangeAlgorithm(clientKexInit) != null)
-                c_1623a361(new ExtInfoPacket());
+                SendPacket(new ExtInfoPacket());
         }
         pendingInboundCipher = inbound;
     }
@@ -212,7 +212,7 @@ internal abstract partial class SshTransport
                 if (request.ServiceName != "ssh-userauth" || authentication != null || service != null || sessionId == null)
                     throw new SshServerKeyExchangeException(true, DisconnectReason.ServiceNotAvailable, "Service not available.");
                 authentication = c_30403a3b();
-                c_1623a361(new ServiceAcceptPacket(request.ServiceName));
+                SendPacket(new ServiceAcceptPacket(request.ServiceName));
                 return true;
             }
             case SshMessageType.KexInit:
@@ -229,7 +229,7 @@ internal abstract partial class SshTransport
                 clientKexInit = null;
                 return true;
         }
-        c_1623a361(new UnimplementedPacket((uint)(inboundSequence - 1)));
+        SendPacket(new UnimplementedPacket((uint)(inboundSequence - 1)));
         return true;
     }
 
@@ -237,9 +237,9 @@ internal abstract partial class SshTransport
     private void c_faf43d9c()
     {
         sessionName = authentication.CproString;
-        service = authentication.c_91993f62();
+        service = authentication.CreateService();
         authentication = null;
-        service.c_f04f311c(this);
+        service.Attach(this);
         EventHandler handler = secondEventHandlers;
         if (handler != null)
             handler(this, EventArgs.Empty);
@@ -252,7 +252,7 @@ internal abstract partial class SshTransport
             return;
         try
         {
-            c_1623a361(new DisconnectPacket(reason, message));
+            SendPacket(new DisconnectPacket(reason, message));
         }
         catch (Exception)
         {
@@ -273,12 +273,12 @@ internal abstract partial class SshTransport
         timer.Dispose();
         try
         {
-            connection.c_c52b12b6();
+            connection.Close();
         }
         catch (ObjectDisposedException)
         {
         }
-        foreach (IChannelInfo channel in ((IClientConnection)this).c_894cd6ee())
+        foreach (IChannelInfo channel in ((IClientConnection)this).GetChannels())
             if (channel != null)
                 ((SshChannel)channel).c_fcde73ff();
         EventHandler handler = firstEventHandlers;

@@ -113,7 +113,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     SshDataBuffer payload;
     if (decompressor != null) {
       try {
-        payload = decompressor.c_42a86d73(receiveBuffer);
+        payload = decompressor.Decompress(receiveBuffer);
       }
       catch (Exception ex) {
         throw new SshServerKeyExchangeException(true, DisconnectReason.CompressionError, "Error while decompressing data packet.", ex);
@@ -168,7 +168,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
         {
           throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Authentication protocol packet received while negotiation was in progress.");
         }
-        if (!authentication.c_6de2bede(packetType, payload))
+        if (!authentication.HandlePacket(packetType, payload))
         {
           c_faf43d9c();
         }
@@ -179,7 +179,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
         {
           throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "No service started yet.");
         }
-        service.c_d8a04641(packetType, payload);
+        service.HandleMessage(packetType, payload);
         result = true;
         break;
       }
@@ -243,7 +243,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     // current count.
     receiveBuffer.EnsureCapacity(context.index + context.required);
     byte[] data = receiveBuffer.GetBuffer();
-    connection.c_bcaef5eb(data, context.count, data.Length - context.count, new Action<SocketException, int>(context.OnReceived));
+    connection.Receive(data, context.count, data.Length - context.count, new Action<SocketException, int>(context.OnReceived));
   }
 
   private void c_8a2bc5db(object state)
@@ -333,7 +333,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
       connectionState = SessionStatus.Closed;
       sessionState = SshTransport.TransportState.f;
       try {
-        connection.c_c52b12b6();
+        connection.Close();
       }
       catch (ObjectDisposedException) {
       }
@@ -359,7 +359,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     catch (Exception ex) {
       connectionState = SessionStatus.Closed;
       sessionState = SshTransport.TransportState.f;
-      connection.c_c52b12b6();
+      connection.Close();
       timer.Dispose();
       if (ex as SocketException != null) {
         throw;
@@ -376,13 +376,13 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
   }
 
-  IChannelInfo[] IClientConnection.c_894cd6ee()
+  IChannelInfo[] IClientConnection.GetChannels()
   {
     // Before a service is running there are no channels, so an empty array is returned.
     if (service == null) {
       return new IChannelInfo[0];
     }
-    return service.c_894cd6ee();
+    return service.GetChannels();
   }
   
   public bool get_CproBoolean1()
@@ -448,7 +448,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
       if (connectionService == null) {
         return null;
       }
-      return connectionService.c_4e057005();
+      return connectionService.GetUserContext();
     }
   }
 

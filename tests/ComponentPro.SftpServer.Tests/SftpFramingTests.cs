@@ -17,9 +17,9 @@ namespace ComponentPro.SftpServer.Tests
             public string ClientName { get { return "SSH-2.0-Test"; } }
             public bool SeldaniaBoolean { get { return false; } }
             public int SeldaniaInt321 { get { return 0; } }
-            public int c_88c2cb15(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
-            public int c_dac03bca(int dataType, byte[] buffer, int offset, int count) { return c_88c2cb15(buffer, offset, count); }
-            public void c_fb56414b(int? exitStatus) { }
+            public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
+            public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
+            public void Exit(int? exitStatus) { }
             public void c_8db45fd4() { }
             public void c_8db45fd6() { }
         }
@@ -52,7 +52,7 @@ namespace ComponentPro.SftpServer.Tests
                 IChannelHandler engine = new ComponentPro.Net.Secure.Ssh.Internal.SftpServer(
                     new SecureShellParameters("test", System.Text.Encoding.UTF8, null), new FilesystemHandler(root, null, null, null));
                 Channel channel = new Channel();
-                engine.c_97690b88(channel, null);
+                engine.Initialize(channel, null);
                 engine.c_8db45fd7();
                 byte[] init = Request((byte)1, 3);
                 byte[] realpath = Request((byte)16, 7, "../../a/./b");
@@ -60,8 +60,8 @@ namespace ComponentPro.SftpServer.Tests
                 Buffer.BlockCopy(init, 0, data, 0, init.Length);
                 Buffer.BlockCopy(realpath, 0, data, init.Length, realpath.Length);
                 // The INIT is split inside its length; its tail and the whole REALPATH come in one chunk.
-                engine.c_31c59141(data, 0, 2);
-                engine.c_31c59141(data, 2, data.Length - 2);
+                engine.OnData(data, 0, 2);
+                engine.OnData(data, 2, data.Length - 2);
 
                 byte[] sent = null;
                 for (int i = 0; i < 100 && (sent == null || sent.Length < 30); i++)

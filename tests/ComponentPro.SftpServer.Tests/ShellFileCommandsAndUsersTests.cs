@@ -24,9 +24,9 @@ namespace ComponentPro.SftpServer.Tests
             public string ClientName { get { return "SSH-2.0-Test"; } }
             public bool SeldaniaBoolean { get { return false; } }
             public int SeldaniaInt321 { get { return 0; } }
-            public int c_88c2cb15(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
-            public int c_dac03bca(int dataType, byte[] buffer, int offset, int count) { return c_88c2cb15(buffer, offset, count); }
-            public void c_fb56414b(int? exitStatus) { Closed.Set(); }
+            public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
+            public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
+            public void Exit(int? exitStatus) { Closed.Set(); }
             public void c_8db45fd4() { }
             public void c_8db45fd6() { }
         }
@@ -48,11 +48,11 @@ namespace ComponentPro.SftpServer.Tests
             FileServerUser user = new FileServerUser("test", "secret", root);
             IChannelHandler handler = new ShellChannelHandler(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
             Channel channel = new Channel();
-            handler.c_cfbb6ac(null, 0, 0);
-            handler.c_97690b88(channel, null);
+            handler.SetTerminal(null, 0, 0);
+            handler.Initialize(channel, null);
             handler.c_8db45fd7();
             byte[] data = Encoding.UTF8.GetBytes(input);
-            handler.c_31c59141(data, 0, data.Length);
+            handler.OnData(data, 0, data.Length);
             handler.c_8db45fd9();
             Assert.True(channel.Closed.WaitOne(10000), "the shell did not end");
             lock (channel.Sent)

@@ -11,7 +11,7 @@ namespace ComponentPro.Net.Servers
     {
         /// <summary>
         /// The base collection is built on the given dictionary; entries are turned into
-        /// FileServerUser objects through c_f486be72.
+        /// FileServerUser objects through CreateUserProxy.
         /// </summary>
         internal UserList(IDictionary<string, ServerUser> dictionary) : base(dictionary)
         {
@@ -107,7 +107,7 @@ namespace ComponentPro.Net.Servers
         /// Entries from the shared dictionary may be plain ServerUser objects; this wraps them, so
         /// a wrapped plain user has no file system.
         /// </summary>
-        internal override FileServerUser c_f486be72(ServerUser user)
+        internal override FileServerUser CreateUserProxy(ServerUser user)
         {
             return FileServerUser.Wrap(user);
         }

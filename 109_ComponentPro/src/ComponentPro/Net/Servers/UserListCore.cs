@@ -26,7 +26,7 @@ namespace ComponentPro.Net.Servers
 			return value;
         }
 
-        internal override ServerUser c_f486be72(ServerUser user)
+        internal override ServerUser CreateUserProxy(ServerUser user)
         {
             // No wrapping is needed here; stored users are returned as they are.
             return user;

@@ -120,7 +120,7 @@ namespace ComponentPro.Net.Servers.Core
 				{
 					// A new proxy is built on every access, so repeated lookups may return
 					// different objects.
-					userProxy = this.c_f486be72(user);
+					userProxy = this.CreateUserProxy(user);
 				}
 
 				return userProxy;
@@ -132,7 +132,7 @@ namespace ComponentPro.Net.Servers.Core
 			get { return false; }
         }
 
-		internal abstract T c_f486be72(ServerUser user);
+		internal abstract T CreateUserProxy(ServerUser user);
 
         private class Enumerator : IEnumerator<T>
         {
@@ -166,7 +166,7 @@ namespace ComponentPro.Net.Servers.Core
                 {
                     var current = enumerator.Current as T;
                     if (current == null)
-                        current = list.c_f486be72(enumerator.Current);
+                        current = list.CreateUserProxy(enumerator.Current);
                     return current;
                 }
             }

@@ -9,7 +9,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 	/// </summary>
 	internal partial class SftpServer {
 		/// <summary>One request: its type, its id and the handler; a failure becomes the matching status.</summary>
-		protected override bool c_6de2bede(SshDataBuffer data) {
+		protected override bool HandlePacket(SshDataBuffer data) {
 			Packet buffer = new Packet(data.ReadRemaining());
 			buffer.Count = buffer.GetBuffer().Length;
 			SftpPacketType type = (SftpPacketType)buffer.ReadByte();
