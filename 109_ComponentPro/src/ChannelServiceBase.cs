@@ -32,7 +32,7 @@ internal abstract class ChannelServiceBase : SshService
 
   /// <summary>
   /// Reserves the next free channel id with a null placeholder. The id is filled in later by
-  /// c_3426bcdb, and ids already in use are skipped.
+  /// SetChannel, and ids already in use are skipped.
   /// </summary>
   internal int c_767fc5ee()
   {
@@ -52,7 +52,7 @@ internal abstract class ChannelServiceBase : SshService
     return result;
   }
 
-  internal void c_b44b1892(int id)
+  internal void ReleaseChannelId(int id)
   {
     object obj = syncRoot;
     lock (obj)
@@ -66,7 +66,7 @@ internal abstract class ChannelServiceBase : SshService
     }
   }
 
-  internal void c_3426bcdb(int id, SshChannel channel)
+  internal void SetChannel(int id, SshChannel channel)
   {
     object obj = syncRoot;
     lock (obj)
@@ -75,7 +75,7 @@ internal abstract class ChannelServiceBase : SshService
     }
   }
 
-  internal SshChannel c_ce5b48fb(int id)
+  internal SshChannel GetChannel(int id)
   {
     SshChannel result;
     object obj = syncRoot;
@@ -105,7 +105,7 @@ internal abstract class ChannelServiceBase : SshService
     return account.TryOpenForwarding(name, value, callback);
   }
 
-  internal IChannelHandler c_3636bef(string name, string argument, out string error)
+  internal IChannelHandler OpenSubsystem(string name, string argument, out string error)
   {
     return account.OpenSubsystem(name, argument, out error);
   }

@@ -97,13 +97,13 @@ internal class ConnectionService : ChannelServiceBase
                     {
                         throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
                     }
-                    SshChannel channel = this.c_ce5b48fb(channelNumber);
-                    channel.c_3d04769e(packetType, reader);
+                    SshChannel channel = this.GetChannel(channelNumber);
+                    channel.HandlePacket(packetType, reader);
                     // The channel is released only after the channel itself has processed the
                     // close.
                     if (packetType == SshMessageType.ChannelClose)
                     {
-                        this.c_b44b1892(channelNumber);
+                        this.ReleaseChannelId(channelNumber);
                     }
                     return;
                 }
@@ -125,7 +125,7 @@ internal class ConnectionService : ChannelServiceBase
             // It advertises an initial window of 0, and the subsystem opens it later.
             ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(openRequest.SeldaniaInt321, channelNumber, 0);
             SshChannel channel = new SshChannel(this.session, this, openRequest, confirmation, false);
-            this.c_3426bcdb(channelNumber, channel);
+            this.SetChannel(channelNumber, channel);
             this.session.SendPacket(confirmation);
             flag = true;
             result = channel;
@@ -134,7 +134,7 @@ internal class ConnectionService : ChannelServiceBase
         {
             if (!flag)
             {
-                this.c_b44b1892(channelNumber);
+                this.ReleaseChannelId(channelNumber);
             }
         }
         return result;
@@ -157,7 +157,7 @@ internal class ConnectionService : ChannelServiceBase
                 // starts the subsystem on it.
                 SshChannel channel = this.owner.OpenSessionChannel(this.request);
                 subsystem.Initialize(channel, null);
-                channel.c_c9f94837(subsystem);
+                channel.StartHandler(subsystem);
             }
         }
     }

@@ -64,7 +64,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
             return null;
         // The public key is passed and the password is null; a null user means the key was not
         // accepted.
-        var user = m_Server.c_314659fa(m_Session, userName, null, publicKey);
+        var user = m_Server.AuthenticateUser(m_Session, userName, null, publicKey);
         return user == null ? null : (IUserSession)new UserChannelHandler(m_CustomExtension, m_Session, user);
     }
 
@@ -80,7 +80,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
     {
         if (!IsConnectionProtocol(serviceName))
             return null;
-        var user = m_Server.c_314659fa(m_Session, userName, password, null);
+        var user = m_Server.AuthenticateUser(m_Session, userName, password, null);
         return user == null ? null : (IUserSession)new UserChannelHandler(m_CustomExtension, m_Session, user);
     }
 
@@ -89,7 +89,7 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
         // Unknown services get an empty list instead of null.
         if (!IsConnectionProtocol(serviceName))
             return new string[0];
-        var authenticationType = m_Server.c_6df4237d(m_Session, userName);
+        var authenticationType = m_Server.PreAuthenticate(m_Session, userName);
         var methods = new List<string>();
         // When the host supplies no SSH configuration, every method is permitted and only the
         // user's own authentication type limits the list.
@@ -144,13 +144,13 @@ sealed class DefaultSshExtensionHandler : IAuthenticator
 
         bool IUserSession.TryOpenForwarding(string host, int port, Action<IChannelHandler> callback)
         {
-            return m_CustomExtension.c_923279ab(m_User, m_Session, host, port, callback);
+            return m_CustomExtension.TryOpenForwarding(m_User, m_Session, host, port, callback);
         }
 
         IChannelHandler IUserSession.OpenSubsystem(string name, string data, out string message)
         {
             // The data argument is not passed on; only the name reaches the host.
-            return m_CustomExtension.c_41976a95(m_User, m_Session, name, out message);
+            return m_CustomExtension.OpenSubsystem(m_User, m_Session, name, out message);
         }
     }
 }

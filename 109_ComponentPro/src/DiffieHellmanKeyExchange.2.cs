@@ -28,7 +28,7 @@ internal partial class DiffieHellmanKeyExchange
   }
 
   /// <summary>Takes the client's e, makes the server's f = g^y mod p and the shared secret K = e^y mod p.</summary>
-  private void c_711f72f5(KexValuePacket request, out byte[] clientValue, out byte[] serverValue)
+  private void ComputeSharedSecret(KexValuePacket request, out byte[] clientValue, out byte[] serverValue)
   {
     BigInteger p = new BigInteger(1, groupParameters.P);
     BigInteger g = new BigInteger(1, groupParameters.G);

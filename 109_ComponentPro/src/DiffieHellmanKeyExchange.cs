@@ -51,10 +51,10 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       byte[] serverValue;
       // Produces the client and server public values and fills sharedSecret, which the hash below
       // needs.
-      c_711f72f5(request, out clientValue, out serverValue);
+      ComputeSharedSecret(request, out clientValue, out serverValue);
       byte[] hostKeyBlob = ox.c_253bf99f();
       // The exchange hash must be computed before signing, since the signature covers it.
-      c_8e75031e(hostKeyBlob, clientValue, serverValue);
+      ComputeExchangeHash(hostKeyBlob, clientValue, serverValue);
       byte[] signature = ox.c_253bf99f(CproByte__1);
       KeyExchangeReplyPacket reply;
       if (isGroupExchange) {
@@ -113,7 +113,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
   /// The order of the hashed fields is fixed; both sides must hash the same sequence or the
   /// signature check fails.
   /// </summary>
-  protected void c_8e75031e(byte[] hostKeyBlob, byte[] clientValue, byte[] serverValue)
+  protected void ComputeExchangeHash(byte[] hostKeyBlob, byte[] clientValue, byte[] serverValue)
   {
     SshDataBuffer buffer = new SshDataBuffer();
     buffer.WriteBinary(pf);

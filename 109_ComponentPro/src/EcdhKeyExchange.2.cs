@@ -11,9 +11,9 @@ using BigInteger = Org.BouncyCastle.Math.BigInteger;
 /// </summary>
 partial class EcdhKeyExchange
 {
-    private void c_94ca7e2e(KexBlobPacket request, out byte[] clientValue, out byte[] serverValue)
+    private void ComputeSharedSecret(KexBlobPacket request, out byte[] clientValue, out byte[] serverValue)
     {
-        clientValue = request.c_4011c6b4();
+        clientValue = request.GetValue();
         if (ey == "curve25519")
         {
             if (clientValue.Length != 32)

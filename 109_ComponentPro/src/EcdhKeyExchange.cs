@@ -22,17 +22,17 @@ partial class EcdhKeyExchange : KeyExchange
         KexBlobPacket request = new KexBlobPacket(reader);
         byte[] clientValue;
         byte[] serverValue;
-        c_94ca7e2e(request, out clientValue, out serverValue);
+        ComputeSharedSecret(request, out clientValue, out serverValue);
         byte[] hostKeyData = ew.c_253bf99f();
         // The exchange hash must be computed before signing, since signing reads CproByte__1.
-        c_8e75031e(hostKeyData, clientValue, serverValue);
+        ComputeExchangeHash(hostKeyData, clientValue, serverValue);
         byte[] signature = ew.c_253bf99f(CproByte__1);
         KexBlobReplyPacket reply = new KexBlobReplyPacket(hostKeyData, serverValue, signature);
         ev.SendPacket(reply);
         // Returns false after the reply is sent.
         return false;
     }
-    protected void c_8e75031e(byte[] hostKeyData, byte[] clientValue, byte[] serverValue)
+    protected void ComputeExchangeHash(byte[] hostKeyData, byte[] clientValue, byte[] serverValue)
     {
         SshDataBuffer writer = new SshDataBuffer();
         // The hash input order is fixed and must be the same on both sides; changing it breaks the

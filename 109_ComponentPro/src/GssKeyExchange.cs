@@ -13,7 +13,7 @@ internal class GssKeyExchange : DiffieHellmanKeyExchange
 
     public GssKeyExchange(ServerTransport server, SspiContext gssContext, IAlgorithmProvider keyStore, HostKey hostKey) : base(server, keyStore, hostKey)
     {
-        this.sspi = gssContext.c_8e3c2174();
+        this.sspi = gssContext.GetAuthentication();
     }
 
     /// <summary>
@@ -21,6 +21,6 @@ internal class GssKeyExchange : DiffieHellmanKeyExchange
     /// </summary>
     public GssKeyExchange(ServerTransport server, SspiContext gssContext, IAlgorithmProvider keyStore, HostKey hostKey, int group) : base(server, keyStore, hostKey, group)
     {
-        this.sspi = gssContext.c_8e3c2174();
+        this.sspi = gssContext.GetAuthentication();
     }
 }

@@ -21,7 +21,7 @@ class KexBlobPacket : SshPacket
     {
         this.clientValue = clientValue;
     }
-    public byte[] c_4011c6b4()
+    public byte[] GetValue()
     {
         return clientValue;
     }

@@ -30,15 +30,15 @@ class KexBlobReplyPacket : SshPacket
         this.serverValue = serverValue;
         this.signature = signature;
     }
-    public byte[] c_4011c6b4()
+    public byte[] GetValue()
     {
         return serverValue;
     }
-    public byte[] c_de65b08a()
+    public byte[] GetSignature()
     {
         return signature;
     }
-    public byte[] c_3bbe3bef()
+    public byte[] GetHostKey()
     {
         return hostKey;
     }

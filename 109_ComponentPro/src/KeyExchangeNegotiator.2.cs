@@ -8,7 +8,7 @@ internal partial class KeyExchangeNegotiator
 {
   private string serverToClientMac;
 
-  public void c_6f825aca(byte[] clientVersion, byte[] serverVersion, KexInitPayloadPacket clientKexInit, KexInitPayloadPacket serverKexInit)
+  public void Negotiate(byte[] clientVersion, byte[] serverVersion, KexInitPayloadPacket clientKexInit, KexInitPayloadPacket serverKexInit)
   {
     keyExchangeAlgorithm = serverKexInit.FindKeyExchangeAlgorithm(clientKexInit);
     hostKeyAlgorithm = serverKexInit.FindServerHostKeyAlgorithm(clientKexInit);
@@ -22,7 +22,7 @@ internal partial class KeyExchangeNegotiator
       || macAlgorithm == null || serverToClientMac == null || clientToServerCompression == null || serverToClientCompression == null) {
       throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "No common key exchange, host key, cipher, MAC or compression algorithm.");
     }
-    keyExchange = session.c_3a86a53b(keyExchangeAlgorithm, hostKeyAlgorithm);
+    keyExchange = session.CreateKeyExchange(keyExchangeAlgorithm, hostKeyAlgorithm);
     if (keyExchange == null) {
       throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "Key exchange algorithm not supported.");
     }
@@ -42,7 +42,7 @@ internal partial class KeyExchangeNegotiator
   private string serverCipher;
 
   /// <summary>Hands a key-exchange packet to the method; when it is done the keys are made and switched.</summary>
-  public void c_b414ef95(SshMessageType packetType, SshDataBuffer payload)
+  public void HandlePacket(SshMessageType packetType, SshDataBuffer payload)
   {
     if (keyExchange == null || state != 1) {
       throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected key exchange packet.");

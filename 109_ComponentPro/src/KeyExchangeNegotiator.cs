@@ -36,7 +36,7 @@ internal partial class KeyExchangeNegotiator
   /// Builds this side's key-exchange init message from the provider's lists of key-exchange, host
   /// key, cipher, MAC and compression algorithms.
   /// </summary>
-  public KexInitPayloadPacket c_9e8610()
+  public KexInitPayloadPacket CreateKexInit()
   {
     string[] keyExchangeAlgorithms = algorithmProvider.GetKeyExchangeAlgorithms();
     string[] hostKeyAlgorithms = algorithmProvider.GetHostKeyAlgorithms();

@@ -68,7 +68,7 @@ internal abstract partial class PacketChannelHandler
         sender.buffer = segment.Array;
         sender.offset = segment.Offset;
         sender.remaining = segment.Count;
-        ThreadPool.QueueUserWorkItem(delegate { sender.c_77ee8279(); });
+        ThreadPool.QueueUserWorkItem(delegate { sender.Run(); });
     }
 }
 

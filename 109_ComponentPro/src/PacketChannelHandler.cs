@@ -40,7 +40,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     private void CloseAll()
     {
         CloseSession(0);
-        c_8db453da();
+        OnChannelClosed();
     }
     /// <summary>
     /// Runs at most once: closed is set under sendLock, so a second call, or a sender waiting on
@@ -60,12 +60,12 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
                 }
                 catch (Exception ex)
                 {
-                    c_41e9f7c6(ex);
+                    OnChannelError(ex);
                 }
             }
         }
     }
-    protected virtual void c_c7ac52f6(IChannel session)
+    protected virtual void OnChannelStarted(IChannel session)
     {
     }
     private void ProcessReceived(object state)
@@ -126,7 +126,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
         }
         catch (Exception ex)
         {
-            c_41e9f7c6(ex);
+            OnChannelError(ex);
             lock (receiveLock)
             {
                 processing = false;
@@ -134,7 +134,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
             CloseSession(null);
         }
     }
-    protected virtual void c_41e9f7c6(Exception e)
+    protected virtual void OnChannelError(Exception e)
     {
     }
     void IChannelHandler.SetTerminal(string terminalType, int width, int height)
@@ -142,7 +142,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     }
     void IChannelHandler.c_8db45fd7()
     {
-        c_c7ac52f6(session);
+        OnChannelStarted(session);
         started = true;
     }
     void IChannelHandler.c_8db45fd9()
@@ -157,7 +157,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     {
         this.session = session;
     }
-    protected virtual void c_8db453da()
+    protected virtual void OnChannelClosed()
     {
     }
     [System.Runtime.CompilerServices.SpecialName]
@@ -199,7 +199,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
         public ArraySegment<byte> segment;
         public bool done;
         public int offset;
-        public void c_77ee8279()
+        public void Run()
         {
             Tuple<ArraySegment<byte>, Action<Exception>> nextBuffer = null;
             try

@@ -35,13 +35,13 @@ internal class PathRules : IPathProvider
 
     public char[] GetInvalidPathChars() { return invalidPathChars; }
 
-    public string Combine(string currentDirectory, string path) { return c_41794192(currentDirectory, path); }
+    public string Combine(string currentDirectory, string path) { return CombinePath(currentDirectory, path); }
 
     /// <summary>
     /// Joins a virtual path ('/'-separated) to the current directory: an absolute path replaces
     /// it, "." is dropped and ".." goes one level up, never above "/". The result is absolute.
     /// </summary>
-    public string c_41794192(string currentDirectory, string path)
+    public string CombinePath(string currentDirectory, string path)
     {
         List<string> parts = new List<string>();
         string full = path.StartsWith("/", StringComparison.Ordinal) ? path : (currentDirectory ?? "/") + "/" + path;

@@ -8,7 +8,7 @@ using ComponentPro.Net;
 /// </summary>
 internal partial class ServerAuthentication
 {
-  private bool c_61514218(UserAuthRequestPacket request)
+  private bool HandleRequest(UserAuthRequestPacket request)
   {
     EndPoint endPoint = ((IClientConnection)session).EndPoint;
     if (allowedMethods == null || request.UserName != userName || request.ServiceName != serviceName) {
@@ -64,7 +64,7 @@ internal partial class ServerAuthentication
         interactiveHandler = new PasswordPromptHandler(authenticator, userName, serviceName, endPoint);
       }
       if (interactiveHandler != null) {
-        c_6e457583();
+        SendInfoRequest();
         return true;
       }
       break;
@@ -72,7 +72,7 @@ internal partial class ServerAuthentication
     return c_Finish(result);
   }
 
-  private bool c_6f46cecf(InfoResponsePacket response)
+  private bool HandleInfoResponse(InfoResponsePacket response)
   {
     IKeyboardInteractiveHandler handler = interactiveHandler;
     IUserSession result = null;
@@ -90,7 +90,7 @@ internal partial class ServerAuthentication
   private bool c_Finish(IUserSession result)
   {
     if (result == null) {
-      c_62aaa59e();
+      CountFailure();
       return true;
     }
     user = result;

@@ -31,7 +31,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
     }
   }
 
-  public void c_d835aea1(string banner)
+  public void SetBanner(string banner)
   {
     if (banner != null) {
       // Carriage returns are removed and whitespace trimmed; an empty result means no banner, and
@@ -49,13 +49,13 @@ internal partial class ServerAuthentication : AuthSubsystemBase
   /// Each failure uses up one attempt. Reaching zero ends the session; otherwise the client gets
   /// the failure list again.
   /// </summary>
-  private void c_62aaa59e()
+  private void CountFailure()
   {
     remainingAttempts--;
     if (remainingAttempts <= 0) {
       throw new SshServerKeyExchangeException(true, true, DisconnectReason.ByApplication, "Too many authentication attempts.");
     }
-    c_7db6ba55();
+    SendFailure();
   }
 
   public override bool HandlePacket(SshMessageType packetType, SshDataBuffer packet)
@@ -65,25 +65,25 @@ internal partial class ServerAuthentication : AuthSubsystemBase
       // Keyboard-interactive responses are accepted only once an interactive exchange has started.
       if (packetType == SshMessageType.UserAuthInfoResponse && interactiveHandler != null) {
         InfoResponsePacket response = new InfoResponsePacket(packet);
-        return c_6f46cecf(response);
+        return HandleInfoResponse(response);
       }
       throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Unexpected packet.");
     }
     request = new UserAuthRequestPacket(packet);
-    return c_61514218(request);
+    return HandleRequest(request);
   }
 
   public override SshService CreateService()
   {
-    return session.c_ebd598fc(serviceName, user);
+    return session.CreateService(serviceName, user);
   }
 
-  private void c_7db6ba55()
+  private void SendFailure()
   {
     session.SendPacket(new UserAuthFailurePacket(false, allowedMethods));
   }
 
-  private void c_6e457583()
+  private void SendInfoRequest()
   {
     string name;
     string instruction;

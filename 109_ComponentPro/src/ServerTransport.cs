@@ -26,16 +26,16 @@ internal class ServerTransport : SshTransport
         this.provider = provider;
     }
 
-    internal override AuthSubsystemBase c_30403a3b()
+    internal override AuthSubsystemBase CreateAuthentication()
     {
         // The GSS context handed over here is the one set by the most recent key-exchange choice,
         // so key exchange must run before this call.
         ServerAuthentication authentication = new ServerAuthentication(this, this.provider, this.gssContext);
-        authentication.c_d835aea1(this.banner);
+        authentication.SetBanner(this.banner);
         return authentication;
     }
 
-    internal SshService c_ebd598fc(string serviceName, IUserSession context)
+    internal SshService CreateService(string serviceName, IUserSession context)
     {
         // Any other service name is rejected with an exception rather than a null result.
         if (serviceName != "ssh-connection")
@@ -45,7 +45,7 @@ internal class ServerTransport : SshTransport
         return new ConnectionService(context);
     }
 
-    internal override KeyExchange c_3a86a53b(string algorithm, string hostKeyAlgorithm)
+    internal override KeyExchange CreateKeyExchange(string algorithm, string hostKeyAlgorithm)
     {
         IAlgorithmProvider keyStore = this.provider.GetAlgorithms();
         HostKey hostKey = keyStore.GetHostKey(hostKeyAlgorithm);
@@ -135,7 +135,7 @@ internal class ServerTransport : SshTransport
         return null;
     }
 
-    internal override KeyExchangeNegotiator c_b8af92ce()
+    internal override KeyExchangeNegotiator CreateNegotiator()
     {
         return new KeyExchangeNegotiator(this.provider.GetAlgorithms(), this, ConnectionSide.Server);
     }

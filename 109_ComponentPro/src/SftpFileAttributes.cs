@@ -24,7 +24,7 @@ internal class SftpFileAttributes
     public SftpFileAttributes(SshDataBuffer packet, int protocolVersion)
     {
         version = protocolVersion;
-        // Read order must match the write order in c_dc0f6ad0 field for field, or every later
+        // Read order must match the write order in WriteTo field for field, or every later
         // field is misread.
         flags = (SftpAttributeFlags)packet.ReadUInt32();
         if (version >= 4)
@@ -114,14 +114,14 @@ internal class SftpFileAttributes
         this.uid = uid;
         this.gid = gid;
         this.permissions = permissions;
-        creationSeconds = SftpTimeConverter.c_5706cd0c(creationTime);
-        creationNanoseconds = SftpTimeConverter.c_de9fcc10(creationTime);
-        accessSeconds = SftpTimeConverter.c_5706cd0c(lastAccessTime);
-        accessNanoseconds = SftpTimeConverter.c_de9fcc10(lastAccessTime);
-        writeSeconds = SftpTimeConverter.c_5706cd0c(lastWriteTime);
-        writeNanoseconds = SftpTimeConverter.c_de9fcc10(lastWriteTime);
+        creationSeconds = SftpTimeConverter.ToUnixTime(creationTime);
+        creationNanoseconds = SftpTimeConverter.GetNanoseconds(creationTime);
+        accessSeconds = SftpTimeConverter.ToUnixTime(lastAccessTime);
+        accessNanoseconds = SftpTimeConverter.GetNanoseconds(lastAccessTime);
+        writeSeconds = SftpTimeConverter.ToUnixTime(lastWriteTime);
+        writeNanoseconds = SftpTimeConverter.GetNanoseconds(lastWriteTime);
     }
-    public void c_dc0f6ad0(SshDataBuffer packet)
+    public void WriteTo(SshDataBuffer packet)
     {
         packet.WriteUInt32((uint)flags);
         if (version >= 4)
@@ -200,17 +200,17 @@ internal class SftpFileAttributes
     [System.Runtime.CompilerServices.SpecialName]
     public DateTime get_CproDateTime()
     {
-        return SftpTimeConverter.c_1af7db8(creationSeconds, creationNanoseconds);
+        return SftpTimeConverter.FromUnixTime(creationSeconds, creationNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public DateTime get_CproDateTimeCproInt64Int32DateTime()
     {
-        return SftpTimeConverter.c_1af7db8(accessSeconds, accessNanoseconds);
+        return SftpTimeConverter.FromUnixTime(accessSeconds, accessNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public DateTime get_CproDateTimeCproInt64Int32DateTime1()
     {
-        return SftpTimeConverter.c_1af7db8(writeSeconds, writeNanoseconds);
+        return SftpTimeConverter.FromUnixTime(writeSeconds, writeNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public int get_CproInt32()

@@ -34,7 +34,7 @@ internal class SftpNameEntry
         this.longName = longName;
         this.attributes = attributes;
     }
-    public void c_71d81278(SshDataBuffer packet)
+    public void WriteTo(SshDataBuffer packet)
     {
         packet.c_759a07c9(name);
         // The long name exists on the wire only below version 4; from version 4 it is never
@@ -45,7 +45,7 @@ internal class SftpNameEntry
         }
         if (attributes != null)
         {
-            attributes.c_dc0f6ad0(packet);
+            attributes.WriteTo(packet);
         }
         else
         {

@@ -1,13 +1,13 @@
 using System;
 static class SftpTimeConverter
 {
-    public static int c_de9fcc10(DateTime time)
+    public static int GetNanoseconds(DateTime time)
     {
         // Example: a fraction of 0.25 s is 2,500,000 ticks, which gives 250,000,000 ns.
         long remainder = time.Ticks % 10000000L;
         return (int)remainder * 100;
     }
-    public static DateTime c_1af7db8(long seconds, int nanoseconds)
+    public static DateTime FromUnixTime(long seconds, int nanoseconds)
     {
         seconds = Math.Max(seconds, 0L);
         // The clamp keeps the result in [1970, 3000-01-01]; 62135596800 is the number of seconds
@@ -19,7 +19,7 @@ static class SftpTimeConverter
         ticks += nanoseconds / 100;
         return new DateTime(ticks, DateTimeKind.Utc);
     }
-    public static long c_5706cd0c(DateTime time)
+    public static long ToUnixTime(DateTime time)
     {
         long seconds = time.Ticks;
         // Times before the epoch clamp to 0 rather than going negative.
@@ -35,7 +35,7 @@ static class SftpTimeConverter
         }
         return seconds;
     }
-    public static bool c_3542d14b(string text, out DateTime time)
+    public static bool TryParseUnixTime(string text, out DateTime time)
     {
         uint seconds;
         if (!uint.TryParse(text, out seconds))
@@ -45,7 +45,7 @@ static class SftpTimeConverter
             time = new DateTime(62135596800L, DateTimeKind.Utc);
             return false;
         }
-        time = c_1af7db8(seconds, 0);
+        time = FromUnixTime(seconds, 0);
         return true;
     }
 }

@@ -41,7 +41,7 @@ internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSu
     }
 
     /// <summary>Sends what the process writes into one pipe: as data when descriptor is null, else as the error stream.</summary>
-    private void c_7185702c(int? descriptor, Stream source)
+    private void SendOutput(int? descriptor, Stream source)
     {
         byte[] buffer = new byte[16384];
         try

@@ -62,7 +62,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
     }
     private void SendError()
     {
-        c_7185702c(2, errorPipe.CproStream1);
+        SendOutput(2, errorPipe.CproStream1);
     }
     private void OnInputRead(object sender, EventArgs e)
     {
@@ -210,16 +210,16 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         // are stopped by the second call below.
         bool flag = shellProcess.WaitForExit(1000);
         // Pipes are shut after the wait so senders blocked on reads are released.
-        inputPipe.c_7330527();
+        inputPipe.Abort();
         lock (syncRoot)
         {
             if (null != outputPipe)
             {
-                outputPipe.c_7330527();
+                outputPipe.Abort();
             }
             if (null != errorPipe)
             {
-                errorPipe.c_7330527();
+                errorPipe.Abort();
             }
         }
         if (!flag)
@@ -233,7 +233,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
     }
     private void SendOutput()
     {
-        c_7185702c(default(int?), outputPipe.CproStream1);
+        SendOutput(default(int?), outputPipe.CproStream1);
     }
     Dictionary<string, string> IShellManager.EnvironmentVariables
     {

@@ -156,7 +156,7 @@ internal partial class NullFileSystem
 /// <summary>
 /// A one-way byte pipe between a shell process and the channel: the writer (CproStream) blocks while the buffer is
 /// full, the reader (CproStream1) while it is empty; closing the writer ends the reader after what is buffered, and
-/// c_7330527 releases both ends. CproInt32 is the free space (the channel's receive window for the input pipe).
+/// Abort releases both ends. CproInt32 is the free space (the channel's receive window for the input pipe).
 /// </summary>
 internal class BytePipe
 {
@@ -186,7 +186,7 @@ internal class BytePipe
         get { lock (sync) return buffer.Length - count; }
     }
 
-    public void c_7330527()
+    public void Abort()
     {
         lock (sync)
         {

@@ -45,7 +45,7 @@ internal partial class SshChannel
     /// Asks the user's session for the handler of a shell (no names), an exec (a command) or a subsystem (its name),
     /// answers the request and starts the handler. False when there is none.
     /// </summary>
-    private bool c_61860889(string subsystemName, string command, bool wantReply)
+    private bool TryStartSession(string subsystemName, string command, bool wantReply)
     {
         if (this.sz != null)
         {
@@ -53,7 +53,7 @@ internal partial class SshChannel
         }
         string name = subsystemName ?? (command != null ? "exec" : "shell");
         string error;
-        IChannelHandler handler = this.ta.c_3636bef(name, command, out error);
+        IChannelHandler handler = this.ta.OpenSubsystem(name, command, out error);
         if (handler == null)
         {
             return false;
@@ -62,9 +62,9 @@ internal partial class SshChannel
         handler.Initialize(this, command);
         if (wantReply)
         {
-            this.c_fcf073ff(SshMessageType.ChannelSuccess);
+            this.SendMessage(SshMessageType.ChannelSuccess);
         }
-        return this.c_c9f94837(handler);
+        return this.StartHandler(handler);
     }
 
     private partial class ChannelPacket

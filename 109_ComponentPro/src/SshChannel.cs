@@ -61,7 +61,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         this.tf = new Queue<PendingReply>();
     }
 
-    private void c_1e3dc25d(byte[] buffer, int offset, int count)
+    private void DeliverData(byte[] buffer, int offset, int count)
     {
         this.sz.OnData(buffer, offset, count);
         // After data is handed to the subsystem, the window may need to be replenished.
@@ -73,26 +73,26 @@ internal partial class SshChannel : IChannel, IChannelInfo
         return this.SendExtended(-1, buffer, offset, count);
     }
 
-    private void c_fcf073ff(SshMessageType packetType)
+    private void SendMessage(SshMessageType packetType)
     {
         lock (this.tc)
         {
-            this.tc.c_c47f5f60(packetType);
+            this.tc.SetPacketType(packetType);
             this.td.SendPacket(this.tc);
         }
     }
 
-    private void c_fce173ff(PacketData message)
+    private void SendMessage(PacketData message)
     {
         lock (this.tc)
         {
-            this.tc.c_7215d3fa(message);
+            this.tc.SetMessage(message);
             this.td.SendPacket(this.tc);
         }
     }
 
 
-    internal void c_fcde73ff()
+    internal void Terminate()
     {
         lock (this.te)
         {
@@ -109,7 +109,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         this.sz.c_8db45fd8();
     }
 
-    internal bool c_c9f94837(IChannelHandler subsystem)
+    internal bool StartHandler(IChannelHandler subsystem)
     {
         if (subsystem == null)
         {
@@ -155,14 +155,14 @@ internal partial class SshChannel : IChannel, IChannelInfo
                 this.a = a | iflag;
                 if (exitStatus.HasValue)
                 {
-                    this.c_fce173ff(new ChannelRequestData("exit-status", exitStatus.Value));
+                    this.SendMessage(new ChannelRequestData("exit-status", exitStatus.Value));
                 }
-                this.c_fcf073ff(SshMessageType.ChannelClose);
+                this.SendMessage(SshMessageType.ChannelClose);
             }
         }
     }
 
-    internal void c_3d04769e(SshMessageType packetType, SshDataBuffer reader)
+    internal void HandlePacket(SshMessageType packetType, SshDataBuffer reader)
     {
         if ((this.a & ChannelFlags.b) == ChannelFlags.b)
         {
@@ -216,7 +216,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         this.tg -= length;
                         this.b += length;
                     }
-                    this.c_1e3dc25d(reader.GetBuffer(), reader.Index, length);
+                    this.DeliverData(reader.GetBuffer(), reader.Index, length);
                     reader.Skip(length);
                 }
                 return;
@@ -266,21 +266,21 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     string requestType = request.SeldaniaString;
                     if (requestType == "shell")
                     {
-                        if (this.c_61860889(null, null, request.SeldaniaBoolean))
+                        if (this.TryStartSession(null, null, request.SeldaniaBoolean))
                         {
                             return;
                         }
                     }
                     else if (requestType == "exec")
                     {
-                        if (this.c_61860889(null, request.SeldaniaString1, request.SeldaniaBoolean))
+                        if (this.TryStartSession(null, request.SeldaniaString1, request.SeldaniaBoolean))
                         {
                             return;
                         }
                     }
                     else if (requestType == "subsystem")
                     {
-                        if (this.c_61860889(request.SeldaniaString1, null, request.SeldaniaBoolean))
+                        if (this.TryStartSession(request.SeldaniaString1, null, request.SeldaniaBoolean))
                         {
                             return;
                         }
@@ -297,7 +297,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                             this.sx = request.SeldaniaInt321;
                             if (request.SeldaniaBoolean)
                             {
-                                this.c_fcf073ff(SshMessageType.ChannelSuccess);
+                                this.SendMessage(SshMessageType.ChannelSuccess);
                             }
                             return;
                         }
@@ -312,7 +312,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         }
                         if (request.SeldaniaBoolean)
                         {
-                            this.c_fcf073ff(SshMessageType.ChannelSuccess);
+                            this.SendMessage(SshMessageType.ChannelSuccess);
                         }
                         return;
                     }
@@ -320,7 +320,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     // reply.
                     if (request.SeldaniaBoolean)
                     {
-                        this.c_fcf073ff(SshMessageType.ChannelFailure);
+                        this.SendMessage(SshMessageType.ChannelFailure);
                     }
                     return;
                 }
@@ -383,7 +383,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
             }
             if (windowAdjustment > 0)
             {
-                this.c_fce173ff(new WindowAdjustData(windowAdjustment));
+                this.SendMessage(new WindowAdjustData(windowAdjustment));
             }
         }
     }
@@ -398,7 +398,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                 ChannelFlags a = this.a;
                 ChannelFlags iflag = ChannelFlags.c;
                 this.a = a | iflag;
-                this.c_fcf073ff(SshMessageType.ChannelEof);
+                this.SendMessage(SshMessageType.ChannelEof);
             }
         }
     }
@@ -444,7 +444,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         lock (this.te)
         {
             ChannelRequestData request = new ChannelRequestData(name, command);
-            this.c_fce173ff(request);
+            this.SendMessage(request);
             // The expected reply is queued under the same lock as the send, so the order of
             // replies matches the order of requests.
             this.tf.Enqueue(PendingReply.Request);
@@ -556,14 +556,14 @@ internal partial class SshChannel : IChannel, IChannelInfo
         /// <summary>
         /// Setting a message clears any raw data, so exactly one payload is written.
         /// </summary>
-        public void c_7215d3fa(PacketData message)
+        public void SetMessage(PacketData message)
         {
             this.message = message;
             this.data = null;
             this.PacketType = message.SeldaniaSftpAuthPacketType;
         }
 
-        public void c_c47f5f60(SshMessageType packetType)
+        public void SetPacketType(SshMessageType packetType)
         {
             this.message = null;
             this.data = null;

@@ -26,7 +26,7 @@ internal abstract partial class SshTransport
     object IClientConnection.SeldaniaObject { get { return ((IClientConnection)this).CproObject; } }
 
     /// <summary>Starts the session: sends this side's version line (the reading starts in c_8db45fd4).</summary>
-    private void c_19c8bdf7()
+    private void SendVersion()
     {
         serverVersion = Encoding.ASCII.GetBytes(ServerVersion);
         byte[] line = Encoding.ASCII.GetBytes(ServerVersion + "\r\n");
@@ -34,37 +34,37 @@ internal abstract partial class SshTransport
     }
 
     /// <summary>Sends this side's KEXINIT once per exchange and gets the key exchange ready.</summary>
-    private void c_443e120f()
+    private void SendKexInit()
     {
         if (keyExchange != null && serverKexInit != null)
             return;
-        keyExchange = c_b8af92ce();
-        serverKexInit = keyExchange.c_9e8610();
+        keyExchange = CreateNegotiator();
+        serverKexInit = keyExchange.CreateKexInit();
         SendPacket(serverKexInit);
     }
 
     /// <summary>A receive has completed: counts the bytes and processes what is there, or reads on.</summary>
-    private void c_7add7be1(int index, int count, int required, int received, SocketException error)
+    private void OnReceived(int index, int count, int required, int received, SocketException error)
     {
         if (error != null || received <= 0)
         {
-            c_8615a04f(error != null ? (Exception)error : new SshServerKeyExchangeException(false, DisconnectReason.ConnectionLost, "Connection closed by the client."));
+            Fail(error != null ? (Exception)error : new SshServerKeyExchangeException(false, DisconnectReason.ConnectionLost, "Connection closed by the client."));
             return;
         }
         receiveBuffer.Count = count + received;
         receiveBuffer.Index = index;
         transferredBytes += received;
         if (receiveBuffer.Count - index >= required)
-            c_8a2bc5db(null);
+            ProcessOnThreadPool(null);
         else
-            c_87410bd4(required);
+            ReceiveAtLeast(required);
     }
 
     /// <summary>
     /// Processes the version line and then each whole packet in the receive buffer: the first block is decrypted
     /// for the length, then the rest, and the MAC is checked before the packet is handled.
     /// </summary>
-    private void c_4a40e231()
+    private void ProcessReceived()
     {
         while (sessionState != TransportState.f)
         {
@@ -76,7 +76,7 @@ internal abstract partial class SshTransport
                 int end = Array.IndexOf(data, (byte)'\n', start, available);
                 if (end < 0)
                 {
-                    c_87410bd4(available + 1);
+                    ReceiveAtLeast(available + 1);
                     return;
                 }
                 string line = Encoding.ASCII.GetString(data, start, end - start).TrimEnd('\r');
@@ -87,13 +87,13 @@ internal abstract partial class SshTransport
                     throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolVersionNotSupported, "Protocol version not supported.");
                 clientVersion = Encoding.ASCII.GetBytes(line);
                 sessionState = TransportState.c;
-                c_443e120f();
+                SendKexInit();
                 continue;
             }
             int blockSize = inboundCipher.BlockSize;
             if (available < blockSize)
             {
-                c_87410bd4(blockSize);
+                ReceiveAtLeast(blockSize);
                 return;
             }
             if (pendingLength == 0)
@@ -107,7 +107,7 @@ internal abstract partial class SshTransport
             int total = 4 + pendingLength + macLength;
             if (available < total)
             {
-                c_87410bd4(total);
+                ReceiveAtLeast(total);
                 return;
             }
             inboundCipher.Transform(data, start + blockSize, 4 + pendingLength - blockSize);
@@ -123,7 +123,7 @@ internal abstract partial class SshTransport
             pendingLength = 0;
             if (payloadLength < 1)
                 throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Invalid packet padding.");
-            if (!c_eb44c84b(total, payloadLength))
+            if (!ProcessPacket(total, payloadLength))
                 return;
         }
     }
@@ -195,7 +195,7 @@ internal abstract partial class SshTransport
     }
 
     /// <summary>The transport layer messages (types 1-29).</summary>
-    private bool c_591e2fec(SshMessageType packetType, SshDataBuffer payload)
+    private bool HandleTransportMessage(SshMessageType packetType, SshDataBuffer payload)
     {
         switch (packetType)
         {
@@ -211,13 +211,13 @@ internal abstract partial class SshTransport
                 ServiceRequestPacket request = new ServiceRequestPacket(payload);
                 if (request.ServiceName != "ssh-userauth" || authentication != null || service != null || sessionId == null)
                     throw new SshServerKeyExchangeException(true, DisconnectReason.ServiceNotAvailable, "Service not available.");
-                authentication = c_30403a3b();
+                authentication = CreateAuthentication();
                 SendPacket(new ServiceAcceptPacket(request.ServiceName));
                 return true;
             }
             case SshMessageType.KexInit:
                 clientKexInit = new KexInitPayloadPacket(payload);
-                c_6b69949f();
+                BeginKeyExchange();
                 return true;
             case SshMessageType.NewKeys:
                 if (pendingInboundCipher == null)
@@ -234,7 +234,7 @@ internal abstract partial class SshTransport
     }
 
     /// <summary>Authentication has succeeded: the requested service starts.</summary>
-    private void c_faf43d9c()
+    private void StartService()
     {
         sessionName = authentication.CproString;
         service = authentication.CreateService();
@@ -246,7 +246,7 @@ internal abstract partial class SshTransport
     }
 
     /// <summary>Sends a disconnect with the reason and closes the connection.</summary>
-    private void c_9fb1492b(string message, DisconnectReason reason)
+    private void Disconnect(string message, DisconnectReason reason)
     {
         if (connectionState == SessionStatus.Closed)
             return;
@@ -280,14 +280,14 @@ internal abstract partial class SshTransport
         }
         foreach (IChannelInfo channel in ((IClientConnection)this).GetChannels())
             if (channel != null)
-                ((SshChannel)channel).c_fcde73ff();
+                ((SshChannel)channel).Terminate();
         EventHandler handler = firstEventHandlers;
         if (handler != null)
             handler(this, EventArgs.Empty);
     }
 
     /// <summary>A failure while reading or handling: the client is told the reason, the error raised, the connection closed.</summary>
-    private void c_8615a04f(Exception error)
+    private void Fail(Exception error)
     {
         if (sessionState == TransportState.f)
             return;
@@ -296,17 +296,17 @@ internal abstract partial class SshTransport
         if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.ConnectionLost))
             handler(this, new ValueEventArgs<Exception>(error));
         if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.ConnectionLost)
-            c_9fb1492b(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
+            Disconnect(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
         else
             c_8db45fd5();
     }
 
     /// <summary>Every 60 seconds: ends sessions past their allowed duration or transfer.</summary>
-    private void c_6fa6ab78(object state)
+    private void CheckLimits(object state)
     {
         if (maxSessionDuration > 0 && DateTime.UtcNow - startTime > TimeSpan.FromSeconds(maxSessionDuration))
-            c_9fb1492b("Session time limit reached.", DisconnectReason.ByApplication);
+            Disconnect("Session time limit reached.", DisconnectReason.ByApplication);
         else if (maxSessionTransferredBytes > 0 && transferredBytes > maxSessionTransferredBytes)
-            c_9fb1492b("Session transfer limit reached.", DisconnectReason.ByApplication);
+            Disconnect("Session transfer limit reached.", DisconnectReason.ByApplication);
     }
 }

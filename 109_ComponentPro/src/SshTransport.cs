@@ -57,11 +57,11 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
 
   private long maxSessionTransferredBytes;
 
-  internal abstract AuthSubsystemBase c_30403a3b();
+  internal abstract AuthSubsystemBase CreateAuthentication();
 
-  internal abstract KeyExchange c_3a86a53b(string p0, string p1);
+  internal abstract KeyExchange CreateKeyExchange(string p0, string p1);
 
-  internal abstract KeyExchangeNegotiator c_b8af92ce();
+  internal abstract KeyExchangeNegotiator CreateNegotiator();
 
   internal SshTransport(Socket socket, Type type, int optionValue, int sessionIndex, ConnectionSide sessionKind)
   {
@@ -88,21 +88,21 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     outboundCipher = new OutgoingPacketCipher();
     cryptoContext = new CryptoContext(null);
     // The timer is created stopped (due time -1) and only armed once the session starts.
-    timer = new System.Threading.Timer(new TimerCallback(c_6fa6ab78), null, -1, 60000);
+    timer = new System.Threading.Timer(new TimerCallback(CheckLimits), null, -1, 60000);
     connectionState = SessionStatus.Initializing;
   }
 
-  private void c_6b69949f()
+  private void BeginKeyExchange()
   {
-    c_443e120f();
-    keyExchange.c_6f825aca(clientVersion, serverVersion, clientKexInit, serverKexInit);
+    SendKexInit();
+    keyExchange.Negotiate(clientVersion, serverVersion, clientKexInit, serverKexInit);
   }
 
   /// <summary>
   /// Processes one packet already in receiveBuffer. The Count and Index values saved here are
   /// restored in finally, so the buffer position is correct whether handling succeeds or throws.
   /// </summary>
-  private bool c_eb44c84b(int offset, int length)
+  private bool ProcessPacket(int offset, int length)
   {
     lastActivityTicks = Environment.TickCount;
     int savedCount = receiveBuffer.Count;
@@ -145,7 +145,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
       case 0:
       case 1:
       case 2:
-        result = c_591e2fec(packetType, payload);
+        result = HandleTransportMessage(packetType, payload);
         break;
       case 3:
       case 4:
@@ -153,7 +153,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
         {
           throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "No negotiation in progress.");
         }
-        keyExchange.c_b414ef95(packetType, payload);
+        keyExchange.HandlePacket(packetType, payload);
         result = true;
         break;
       case 5:
@@ -170,7 +170,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
         }
         if (!authentication.HandlePacket(packetType, payload))
         {
-          c_faf43d9c();
+          StartService();
         }
         result = true;
         break;
@@ -186,7 +186,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
     catch (Exception ex)
     {
-      string message = string.Format("Error while processing packet {0}.", c_3f6357c3(packetType));
+      string message = string.Format("Error while processing packet {0}.", GetPacketName(packetType));
       SshServerKeyExchangeException sshError = ex as SshServerKeyExchangeException;
       // Errors that are not the library's own type are wrapped with a false first flag.
       if (sshError == null)
@@ -214,7 +214,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
   /// Starts an asynchronous read until at least `required` unread bytes are buffered. If enough
   /// bytes are already there, processing moves to the thread pool.
   /// </summary>
-  private void c_87410bd4(int required)
+  private void ReceiveAtLeast(int required)
   {
     ReceiveContext context = new ReceiveContext();
     context.required = required;
@@ -222,7 +222,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     context.count = receiveBuffer.Count;
     context.index = receiveBuffer.Index;
     if (context.count - context.index >= context.required) {
-      ThreadPool.QueueUserWorkItem(new WaitCallback(c_8a2bc5db));
+      ThreadPool.QueueUserWorkItem(new WaitCallback(ProcessOnThreadPool));
       return;
     }
     // A fully read buffer is reset. Otherwise, only when more than 36000 bytes have been read are
@@ -246,13 +246,13 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     connection.Receive(data, context.count, data.Length - context.count, new Action<SocketException, int>(context.OnReceived));
   }
 
-  private void c_8a2bc5db(object state)
+  private void ProcessOnThreadPool(object state)
   {
     try {
-      c_4a40e231();
+      ProcessReceived();
     }
     catch (Exception ex) {
-      c_8615a04f(ex);
+      Fail(ex);
     }
   }
 
@@ -260,7 +260,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
   /// Turns a packet type into a readable name for error messages; types not listed become
   /// "SSH_MSG_PACKET" plus the number.
   /// </summary>
-  private static string c_3f6357c3(SshMessageType packetType)
+  private static string GetPacketName(SshMessageType packetType)
   {
     switch (packetType) {
     case SshMessageType.Disconnect:
@@ -350,11 +350,11 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
       }
     }
     try {
-      c_19c8bdf7();
+      SendVersion();
       sessionState = SshTransport.TransportState.b;
       // Arms the timer to fire every 60 seconds.
       timer.Change(60000, 60000);
-      c_87410bd4(1);
+      ReceiveAtLeast(1);
     }
     catch (Exception ex) {
       connectionState = SessionStatus.Closed;
@@ -372,7 +372,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
   {
     object obj = syncRoot;
     lock (obj) {
-      c_9fb1492b("Session closed.", DisconnectReason.ByApplication);
+      Disconnect("Session closed.", DisconnectReason.ByApplication);
     }
   }
 
@@ -593,7 +593,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     /// </summary>
     public void OnReceived(SocketException error, int received)
     {
-      owner.c_7add7be1(index, count, required, received, error);
+      owner.OnReceived(index, count, required, received, error);
     }
   }
 

@@ -12,7 +12,7 @@ internal class SspiContext
         this.authentication = new SspiAuthentication(package, SspiTargetDataRepresentation.Native, targetName, SspiContextRequirement.MutualAuthentication, null, null, null);
     }
 
-    public SspiAuthentication c_8e3c2174()
+    public SspiAuthentication GetAuthentication()
     {
         return this.authentication;
     }

@@ -132,7 +132,7 @@ namespace ComponentPro.SftpServer.Tests
         public void Version3WritesIdsAndWholeSecondsAndReadsThemBack()
         {
             SshDataBuffer wire = new SshDataBuffer();
-            Attributes(3).c_dc0f6ad0(wire);
+            Attributes(3).WriteTo(wire);
             SftpFileAttributes read = new SftpFileAttributes(wire, 3);
             Assert.Equal(wire.Count, wire.Index);
             Assert.Equal(1234, read.get_CproInt64());
@@ -147,7 +147,7 @@ namespace ComponentPro.SftpServer.Tests
         public void Version6WritesTheTypeNamesAndSubsecondTimes()
         {
             SshDataBuffer wire = new SshDataBuffer();
-            new SftpNameEntry("a.txt", "-rw-r--r-- a.txt", Attributes(6)).c_71d81278(wire);
+            new SftpNameEntry("a.txt", "-rw-r--r-- a.txt", Attributes(6)).WriteTo(wire);
             Assert.Equal("a.txt", wire.ReadString());
             SftpFileAttributes read = new SftpFileAttributes(wire, 6);
             Assert.Equal(wire.Count, wire.Index);

@@ -35,9 +35,9 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void TheShellsCurrentDirectoryStopsAtTheVirtualRoot()
         {
-            Assert.Equal("/home/docs", Local.c_41794192("/home", "docs/./"));
-            Assert.Equal("/", Local.c_41794192("/home", "../../.."));
-            Assert.Equal("/etc", Local.c_41794192("/home/docs", "/tmp/../etc"));
+            Assert.Equal("/home/docs", Local.CombinePath("/home", "docs/./"));
+            Assert.Equal("/", Local.CombinePath("/home", "../../.."));
+            Assert.Equal("/etc", Local.CombinePath("/home/docs", "/tmp/../etc"));
         }
 
         [Fact]

@@ -163,7 +163,7 @@ namespace ComponentPro.Net.Servers
 		/// Called for each host as it is added, so new SSH hosts get the same config that
 		/// ApplyConfig sets on existing ones.
 		/// </summary>
-		internal override void c_253c745d(ServerModuleHost host)
+		internal override void OnHostAdded(ServerModuleHost host)
 		{
 			SshModuleHost sshHost = host as SshModuleHost;
 			if(sshHost == null)

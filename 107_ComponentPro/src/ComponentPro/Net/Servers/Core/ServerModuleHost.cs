@@ -37,12 +37,12 @@ namespace ComponentPro.Net.Servers.Core
 		internal abstract bool StartSubsystemAsync(ServerUser user, ServerSession session, string requestPath, int channelId, System.Action<SshSubsystem> callback);
 
 		// The names DefaultSshExtensionHandler (109) calls them by.
-		internal bool c_923279ab(ServerUser user, ServerSession session, string host, int port, System.Action<IChannelHandler> callback)
+		internal bool TryOpenForwarding(ServerUser user, ServerSession session, string host, int port, System.Action<IChannelHandler> callback)
 		{
 			return StartSubsystemAsync(user, session, host, port, subsystem => callback(subsystem));
 		}
 
-		internal IChannelHandler c_41976a95(ServerUser user, ServerSession session, string name, out string errorMessage)
+		internal IChannelHandler OpenSubsystem(ServerUser user, ServerSession session, string name, out string errorMessage)
 		{
 			return ResolveRequest(user, session, name, out errorMessage);
 		}

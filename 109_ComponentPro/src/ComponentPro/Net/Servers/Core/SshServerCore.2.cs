@@ -47,7 +47,7 @@ namespace ComponentPro.Net.Servers.Core
                     listeners.Add(endPoint, listener);
                     moduleHosts.Add(host);
                     RegisterModuleHost(host);
-                    c_253c745d(host);
+                    OnHostAdded(host);
                     if (isRunning)
                         listener.Start();
                 }
@@ -124,7 +124,7 @@ namespace ComponentPro.Net.Servers.Core
         /// A login: the Authentication event decides where a handler is attached, else the user's password is
         /// checked (a key is then refused). Null for a refused login.
         /// </summary>
-        internal ServerUser c_314659fa(ServerSession session, string userName, string password, SecureShellPublicKey key)
+        internal ServerUser AuthenticateUser(ServerSession session, string userName, string password, SecureShellPublicKey key)
         {
             ServerUser user;
             usersMap.TryGetValue(userName, out user);
@@ -142,7 +142,7 @@ namespace ComponentPro.Net.Servers.Core
         }
 
         /// <summary>The methods offered to a user name (after the PreAuthentication event).</summary>
-        internal AuthenticationMethods c_6df4237d(ServerSession session, string userName)
+        internal AuthenticationMethods PreAuthenticate(ServerSession session, string userName)
         {
             return OnPreAuthentication(session, userName);
         }
@@ -156,7 +156,7 @@ namespace ComponentPro.Net.Servers.Core
         }
 
         /// <summary>Called for each new module host, before it serves.</summary>
-        internal virtual void c_253c745d(ServerModuleHost host)
+        internal virtual void OnHostAdded(ServerModuleHost host)
         {
         }
 

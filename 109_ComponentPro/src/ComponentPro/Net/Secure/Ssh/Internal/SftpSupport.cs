@@ -177,7 +177,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            attributes.c_dc0f6ad0(packet);
+            attributes.WriteTo(packet);
         }
     }
 
@@ -198,7 +198,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         {
             packet.c_759a07c9(entries.Count);
             foreach (SftpNameEntry entry in entries)
-                entry.c_71d81278(packet);
+                entry.WriteTo(packet);
         }
     }
 
@@ -375,7 +375,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         {
             if (path.IndexOf('\0') >= 0)
                 throw new ArgumentException("Invalid path.");
-            return Virtual.c_41794192(basePath, path);
+            return Virtual.CombinePath(basePath, path);
         }
     }
 
@@ -504,17 +504,17 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         {
         }
 
-        protected override void c_c7ac52f6(IChannel session)
+        protected override void OnChannelStarted(IChannel session)
         {
             OnOperationCompleted(new SftpChannel(session));
         }
 
-        protected override void c_41e9f7c6(Exception e)
+        protected override void OnChannelError(Exception e)
         {
             OnExceptionOccurred(e);
         }
 
-        protected override void c_8db453da()
+        protected override void OnChannelClosed()
         {
             OnClosed();
         }
