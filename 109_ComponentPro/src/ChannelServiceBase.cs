@@ -34,7 +34,7 @@ internal abstract class ChannelServiceBase : SshService
   /// Reserves the next free channel id with a null placeholder. The id is filled in later by
   /// SetChannel, and ids already in use are skipped.
   /// </summary>
-  internal int c_767fc5ee()
+  internal int ReserveChannelId()
   {
     int result = 0;
     object obj = syncRoot;

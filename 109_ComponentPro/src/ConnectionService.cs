@@ -116,7 +116,7 @@ internal class ConnectionService : ChannelServiceBase
     {
         // If the channel number is reserved but then fails to be registered or confirmed, the
         // finally block releases it so it does not leak.
-        int channelNumber = this.c_767fc5ee();
+        int channelNumber = this.ReserveChannelId();
         bool flag = false;
         SshChannel result;
         try

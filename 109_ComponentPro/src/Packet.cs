@@ -8,7 +8,7 @@ internal abstract class Packet : ISshPayload
         messageCode = theMessageCode;
     }
 
-    void ISshPayload.c_c3343a(SshDataBuffer storage)
+    void ISshPayload.WriteTo(SshDataBuffer storage)
     {
         // The message code goes out as the single first byte, then the subclass payload.
         storage.WriteByte((byte)messageCode);

@@ -295,7 +295,7 @@ internal class SshDataBuffer
 /// </summary>
 internal interface ISshPayload
 {
-    void c_c3343a(SshDataBuffer storage);
+    void WriteTo(SshDataBuffer storage);
 }
 
 /// <summary>

@@ -375,7 +375,7 @@ internal class KexInitPayloadPacket : KexInitPacket
         : base(keyExchange, hostKeys, ciphers, macs, compressions)
     {
         SshDataBuffer buffer = new SshDataBuffer();
-        ((ISshPayload)this).c_c3343a(buffer);
+        ((ISshPayload)this).WriteTo(buffer);
         payload = buffer.GetUnreadBytes();
     }
 

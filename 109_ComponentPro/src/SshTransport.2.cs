@@ -140,7 +140,7 @@ internal abstract partial class SshTransport
             sendBuffer.Clear();
             sendBuffer.WriteUInt32(0);
             sendBuffer.WriteByte(0);
-            packet.c_c3343a(sendBuffer);
+            packet.WriteTo(sendBuffer);
             int blockSize = outboundCipher.BlockSize;
             int padding = blockSize - (sendBuffer.Count % blockSize);
             if (padding < 4)
@@ -185,7 +185,7 @@ internal abstract partial class SshTransport
     /// <summary>SSH_MSG_EXT_INFO with server-sig-algs.</summary>
     private class ExtInfoPacket : ISshPayload
     {
-        void ISshPayload.c_c3343a(SshDataBuffer storage)
+        void ISshPayload.WriteTo(SshDataBuffer storage)
         {
             storage.WriteByte(7);
             storage.c_759a07c9(1);
@@ -200,7 +200,7 @@ internal abstract partial class SshTransport
         switch (packetType)
         {
             case SshMessageType.Disconnect:
-                c_8db45fd5();
+                Shutdown();
                 return false;
             case SshMessageType.Ignore:
             case SshMessageType.Unimplemented:
@@ -257,11 +257,11 @@ internal abstract partial class SshTransport
         catch (Exception)
         {
         }
-        c_8db45fd5();
+        Shutdown();
     }
 
     /// <summary>Closes the connection once, then its channels (ending their shells and subsystems), and tells the listeners.</summary>
-    private void c_8db45fd5()
+    private void Shutdown()
     {
         lock (syncRoot)
         {
@@ -298,7 +298,7 @@ internal abstract partial class SshTransport
         if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.ConnectionLost)
             Disconnect(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
         else
-            c_8db45fd5();
+            Shutdown();
     }
 
     /// <summary>Every 60 seconds: ends sessions past their allowed duration or transfer.</summary>

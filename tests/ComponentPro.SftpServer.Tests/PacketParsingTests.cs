@@ -9,7 +9,7 @@ namespace ComponentPro.SftpServer.Tests
         private static SshDataBuffer Written(ISshPayload packet)
         {
             SshDataBuffer buffer = new SshDataBuffer();
-            packet.c_c3343a(buffer);
+            packet.WriteTo(buffer);
             return buffer;
         }
 
