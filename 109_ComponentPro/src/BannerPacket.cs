@@ -27,9 +27,9 @@ internal class BannerPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(message);
+        data.Write(message);
         // Always sends an empty language tag.
-        data.c_759a07c9("");
+        data.Write("");
     }
 
     public string Message { get { return message; } }

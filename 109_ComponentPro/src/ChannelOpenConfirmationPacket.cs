@@ -39,8 +39,8 @@ internal class ChannelOpenConfirmationPacket : Packet
     protected override void WritePayload(SshDataBuffer data)
     {
         // Order is recipient, sender, window, maximum packet size; it must match the parse order.
-        data.c_759a07c9(recipientChannel);
-        data.c_759a07c9(senderChannel);
+        data.Write(recipientChannel);
+        data.Write(senderChannel);
         data.WriteUInt32(initialWindowSize);
         data.WriteUInt32(maximumPacketSize);
     }

@@ -69,10 +69,10 @@ internal class ChannelOpenFailurePacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(recipientChannel);
-        data.c_759a07c9((int)failureCode);
-        data.c_759a07c9(description);
-        data.c_759a07c9("");
+        data.Write(recipientChannel);
+        data.Write((int)failureCode);
+        data.Write(description);
+        data.Write("");
     }
 
     public ChannelOpenFailureReason FailureCode { get { return failureCode; } }

@@ -49,10 +49,10 @@ internal class ChannelOpenPacket : SshPacket
     /// <summary>
     /// The target host and port are never written, so only the common open fields are serialised.
     /// </summary>
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
-        writer.c_759a07c9(this.channelType);
-        writer.c_759a07c9(this.senderChannel);
+        writer.Write(this.channelType);
+        writer.Write(this.senderChannel);
         writer.WriteUInt32(this.initialWindowSize);
         writer.WriteUInt32(this.maximumPacketSize);
     }

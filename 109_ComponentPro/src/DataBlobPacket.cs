@@ -16,7 +16,7 @@ internal class DataBlobPacket : KexValuePacket
     /// The blob precedes the base data on the wire, so it is read before the base parse and written
     /// before the base payload.
     /// </summary>
-    protected override void c_4a9bcaae(SshDataBuffer data)
+    protected override void ReadPayload(SshDataBuffer data)
     {
         try
         {
@@ -27,7 +27,7 @@ internal class DataBlobPacket : KexValuePacket
             throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
         // Runs outside the try, so base parse errors are not wrapped here.
-        base.c_4a9bcaae(data);
+        base.ReadPayload(data);
     }
 
     protected override void WritePayload(SshDataBuffer data)

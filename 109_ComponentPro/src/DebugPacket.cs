@@ -34,8 +34,8 @@ internal class DebugPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(alwaysDisplay);
-        data.c_759a07c9(message);
-        data.c_759a07c9(languageTag);
+        data.Write(alwaysDisplay);
+        data.Write(message);
+        data.Write(languageTag);
     }
 }

@@ -58,12 +58,12 @@ internal class DhGroupExchangeRequestPacket : Packet
         // go on the wire.
         if (PacketType != SshMessageType.KexDhInit)
         {
-            data.c_759a07c9(minimumSize);
+            data.Write(minimumSize);
         }
-        data.c_759a07c9(preferredSize);
+        data.Write(preferredSize);
         if (PacketType != SshMessageType.KexDhInit)
         {
-            data.c_759a07c9(maximumSize);
+            data.Write(maximumSize);
         }
     }
 

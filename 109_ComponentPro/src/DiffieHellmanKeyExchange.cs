@@ -52,10 +52,10 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       // Produces the client and server public values and fills sharedSecret, which the hash below
       // needs.
       ComputeSharedSecret(request, out clientValue, out serverValue);
-      byte[] hostKeyBlob = ox.c_253bf99f();
+      byte[] hostKeyBlob = ox.GetPublicKeyBlob();
       // The exchange hash must be computed before signing, since the signature covers it.
       ComputeExchangeHash(hostKeyBlob, clientValue, serverValue);
-      byte[] signature = ox.c_253bf99f(CproByte__1);
+      byte[] signature = ox.Sign(CproByte__1);
       KeyExchangeReplyPacket reply;
       if (isGroupExchange) {
         reply = new GroupExchangeReplyPacket(hostKeyBlob, serverValue, signature);
@@ -125,11 +125,11 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       // In the single-size form only the preferred size is hashed; minimum and maximum are left
       // out.
       if (!groupRequest.IsOldRequest) {
-        buffer.c_759a07c9(groupRequest.MinimumSize);
+        buffer.Write(groupRequest.MinimumSize);
       }
-      buffer.c_759a07c9(groupRequest.PreferredSize);
+      buffer.Write(groupRequest.PreferredSize);
       if (!groupRequest.IsOldRequest) {
-        buffer.c_759a07c9(groupRequest.MaximumSize);
+        buffer.Write(groupRequest.MaximumSize);
       }
       buffer.WriteMpint(groupParameters.P);
       buffer.WriteMpint(groupParameters.G);

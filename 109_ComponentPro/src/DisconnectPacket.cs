@@ -17,11 +17,11 @@ internal class DisconnectPacket : SshPacket
         this.languageTag = "";
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
-        writer.c_759a07c9(this.reasonCode);
-        writer.c_759a07c9(this.description);
-        writer.c_759a07c9(this.languageTag);
+        writer.Write(this.reasonCode);
+        writer.Write(this.description);
+        writer.Write(this.languageTag);
     }
 
     public int SeldaniaInt32

@@ -23,10 +23,10 @@ partial class EcdhKeyExchange : KeyExchange
         byte[] clientValue;
         byte[] serverValue;
         ComputeSharedSecret(request, out clientValue, out serverValue);
-        byte[] hostKeyData = ew.c_253bf99f();
+        byte[] hostKeyData = ew.GetPublicKeyBlob();
         // The exchange hash must be computed before signing, since signing reads CproByte__1.
         ComputeExchangeHash(hostKeyData, clientValue, serverValue);
-        byte[] signature = ew.c_253bf99f(CproByte__1);
+        byte[] signature = ew.Sign(CproByte__1);
         KexBlobReplyPacket reply = new KexBlobReplyPacket(hostKeyData, serverValue, signature);
         ev.SendPacket(reply);
         // Returns false after the reply is sent.

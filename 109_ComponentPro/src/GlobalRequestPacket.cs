@@ -27,9 +27,9 @@ internal class GlobalRequestPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(requestName);
-        data.c_759a07c9(wantReply);
-        data.c_759a07c9(requestData);
+        data.Write(requestName);
+        data.Write(wantReply);
+        data.Write(requestData);
     }
 
     public bool WantReply { get { return wantReply; } }

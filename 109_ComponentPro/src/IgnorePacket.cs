@@ -41,7 +41,7 @@ internal class IgnorePacket : Packet
         }
         else
         {
-            target.c_759a07c9(0);
+            target.Write(0);
         }
     }
 }

@@ -60,10 +60,10 @@ internal class InfoRequestPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(name);
-        data.c_759a07c9(instruction);
+        data.Write(name);
+        data.Write(instruction);
         // The stored language tag is not written; an empty one is always sent.
-        data.c_759a07c9("");
+        data.Write("");
         int num = prompts.Length;
         data.WriteUInt32((uint)num);
         for (int i = 0; i < num; i++)
@@ -74,8 +74,8 @@ internal class InfoRequestPacket : Packet
             {
                 prompt = "";
             }
-            data.c_759a07c9(prompt);
-            data.c_759a07c9(echos[i]);
+            data.Write(prompt);
+            data.Write(echos[i]);
         }
     }
 

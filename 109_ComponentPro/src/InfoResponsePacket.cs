@@ -46,7 +46,7 @@ internal class InfoResponsePacket : Packet
         data.WriteUInt32((uint)responses.Length);
         for (int i = 0; i < responses.Length; i++)
         {
-            data.c_759a07c9(responses[i]);
+            data.Write(responses[i]);
         }
     }
 

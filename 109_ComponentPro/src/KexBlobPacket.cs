@@ -25,7 +25,7 @@ class KexBlobPacket : SshPacket
     {
         return clientValue;
     }
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
         writer.WriteBinary(clientValue);
     }

@@ -42,7 +42,7 @@ class KexBlobReplyPacket : SshPacket
     {
         return hostKey;
     }
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
         writer.WriteBinary(hostKey);
         writer.WriteBinary(serverValue);

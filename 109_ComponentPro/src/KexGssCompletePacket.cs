@@ -17,7 +17,7 @@ internal class KexGssCompletePacket : SshPacket
         this.optionalData = optionalData;
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
         // The first field uses a different writer method from the other two, so their encodings
         // may differ.
@@ -25,12 +25,12 @@ internal class KexGssCompletePacket : SshPacket
         writer.WriteBinary(this.secondData);
         if (this.optionalData != null)
         {
-            writer.c_759a07c9(true);
+            writer.Write(true);
             writer.WriteBinary(this.optionalData);
         }
         else
         {
-            writer.c_759a07c9(false);
+            writer.Write(false);
         }
     }
 

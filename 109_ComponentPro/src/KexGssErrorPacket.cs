@@ -41,13 +41,13 @@ internal class KexGssErrorPacket : SshPacket
         return (obj2 + "(" + this.majorCode + "." + this.minorCode + ").");
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
-        writer.c_759a07c9(this.majorCode);
-        writer.c_759a07c9(this.minorCode);
-        writer.c_759a07c9(this.message);
+        writer.Write(this.majorCode);
+        writer.Write(this.minorCode);
+        writer.Write(this.message);
         // An empty trailing string is always written.
-        writer.c_759a07c9("");
+        writer.Write("");
     }
 
     public int SeldaniaInt32

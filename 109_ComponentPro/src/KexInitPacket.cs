@@ -170,7 +170,7 @@ internal class KexInitPacket : Packet
 
     protected override void WritePayload(SshDataBuffer s)
     {
-        s.c_759a07c9(cookie, 0, cookie.Length);
+        s.Write(cookie, 0, cookie.Length);
         s.WriteNameList(keyExchangeAlgorithms);
         s.WriteNameList(serverHostKeyAlgorithms);
         s.WriteNameList(encryptionAlgorithmsClientToServer);
@@ -183,9 +183,9 @@ internal class KexInitPacket : Packet
         s.WriteNameList(languagesServerToClient);
         // For packets built locally this flag is always false, since only the parsing constructor
         // sets it.
-        s.c_759a07c9(firstKexPacketFollows);
+        s.Write(firstKexPacketFollows);
         // Reserved field, always zero.
-        s.c_759a07c9(0);
+        s.Write(0);
     }
 
     public bool FirstKexPacketFollows { get { return firstKexPacketFollows; } }

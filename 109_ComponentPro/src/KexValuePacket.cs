@@ -13,7 +13,7 @@ internal abstract class KexValuePacket : SshPacket
     {
         // This calls a virtual method from the constructor, so an override runs before the
         // subclass fields are initialised.
-        this.c_4a9bcaae(reader);
+        this.ReadPayload(reader);
     }
 
     public KexValuePacket(byte[] data, SshMessageType packetType) : base(packetType)
@@ -21,7 +21,7 @@ internal abstract class KexValuePacket : SshPacket
         this.data = data;
     }
 
-    protected virtual void c_4a9bcaae(SshDataBuffer reader)
+    protected virtual void ReadPayload(SshDataBuffer reader)
     {
         try
         {
@@ -33,7 +33,7 @@ internal abstract class KexValuePacket : SshPacket
         }
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
         writer.WriteMpint(this.data);
     }

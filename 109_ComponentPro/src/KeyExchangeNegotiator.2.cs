@@ -69,15 +69,15 @@ internal partial class KeyExchangeNegotiator
     SshExchangeHash hash = new SshExchangeHash(hashName);
     SshDataBuffer input = new SshDataBuffer();
     input.WriteMpint(sharedSecret);
-    input.c_759a07c9(exchangeHash);
+    input.Write(exchangeHash);
     input.WriteByte((byte)letter);
-    input.c_759a07c9(sessionId);
+    input.Write(sessionId);
     byte[] key = hash.ComputeHash(input.GetUnreadBytes());
     while (key.Length < 64) {
       input = new SshDataBuffer();
       input.WriteMpint(sharedSecret);
-      input.c_759a07c9(exchangeHash);
-      input.c_759a07c9(key);
+      input.Write(exchangeHash);
+      input.Write(key);
       byte[] more = hash.ComputeHash(input.GetUnreadBytes());
       byte[] longer = new byte[key.Length + more.Length];
       Buffer.BlockCopy(key, 0, longer, 0, key.Length);

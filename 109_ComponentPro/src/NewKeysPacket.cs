@@ -11,7 +11,7 @@ internal class NewKeysPacket : SshPacket
     {
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
     }
 }

@@ -118,7 +118,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
                     receiveBuffer.Count = 0;
                     lock (sendLock)
                     {
-                        session.c_8db45fd4();
+                        session.AdjustWindow();
                     }
                 }
             }
@@ -140,16 +140,16 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     void IChannelHandler.SetTerminal(string terminalType, int width, int height)
     {
     }
-    void IChannelHandler.c_8db45fd7()
+    void IChannelHandler.Start()
     {
         OnChannelStarted(session);
         started = true;
     }
-    void IChannelHandler.c_8db45fd9()
+    void IChannelHandler.OnEof()
     {
         CloseAll();
     }
-    void IChannelHandler.c_8db45fd8()
+    void IChannelHandler.OnClose()
     {
         CloseAll();
     }

@@ -5,7 +5,7 @@ internal abstract class PacketData
 {
     private readonly SshMessageType packetType;
 
-    public abstract void c_4a9bcaae(SshDataBuffer writer);
+    public abstract void WriteTo(SshDataBuffer writer);
     public PacketData(SshMessageType packetType)
     {
         this.packetType = packetType;

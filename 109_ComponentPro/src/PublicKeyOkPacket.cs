@@ -30,9 +30,9 @@ internal class PublicKeyOkPacket : SshPacket
         this.data = data;
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
-        writer.c_759a07c9(this.name);
+        writer.Write(this.name);
         writer.WriteBinary(this.data);
     }
 }

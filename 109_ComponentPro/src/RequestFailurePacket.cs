@@ -8,7 +8,7 @@ internal class RequestFailurePacket : SshPacket
     {
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
     }
 }

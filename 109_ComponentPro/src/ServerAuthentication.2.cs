@@ -48,11 +48,11 @@ internal partial class ServerAuthentication
       SshDataBuffer signed = new SshDataBuffer();
       signed.WriteBinary(session.get_CproByte__());
       signed.WriteByte((byte)SshMessageType.UserAuthRequest);
-      signed.c_759a07c9(userName);
-      signed.c_759a07c9(serviceName);
-      signed.c_759a07c9("publickey");
-      signed.c_759a07c9(true);
-      signed.c_759a07c9(request.PublicKeyAlgorithm);
+      signed.Write(userName);
+      signed.Write(serviceName);
+      signed.Write("publickey");
+      signed.Write(true);
+      signed.Write(request.PublicKeyAlgorithm);
       signed.WriteBinary(request.PublicKey);
       if (SshHostKey.Verify(request.PublicKeyAlgorithm, request.PublicKey, request.Signature, signed.GetUnreadBytes())) {
         result = authenticator.AuthenticatePublicKey(serviceName, userName, endPoint, key);
@@ -81,7 +81,7 @@ internal partial class ServerAuthentication
     }
     interactiveHandler = null;
     if (result == null) {
-      handler.c_8db45fd6();
+      handler.Abort();
     }
     return c_Finish(result);
   }

@@ -160,7 +160,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
       return false;
     }
 
-    void IKeyboardInteractiveHandler.c_8db45fd6()
+    void IKeyboardInteractiveHandler.Abort()
     {
       user = null;
     }

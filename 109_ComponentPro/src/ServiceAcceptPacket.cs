@@ -24,9 +24,9 @@ internal class ServiceAcceptPacket : SshPacket
         this.name = name;
     }
 
-    protected override void c_759a07c9(SshDataBuffer writer)
+    protected override void WriteFields(SshDataBuffer writer)
     {
-        writer.c_759a07c9(this.name);
+        writer.Write(this.name);
     }
     public string SeldaniaString
     {

@@ -38,7 +38,7 @@ internal class ServiceRequestPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(serviceName);
+        data.Write(serviceName);
     }
 
     public string ServiceName { get { return serviceName; } }

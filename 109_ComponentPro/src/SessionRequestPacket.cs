@@ -78,19 +78,19 @@ internal class SessionRequestPacket : PacketData
         exitStatus = new Nullable<int>(status);
     }
 
-    public override void c_4a9bcaae(SshDataBuffer data)
+    public override void WriteTo(SshDataBuffer data)
     {
-        data.c_759a07c9(requestType);
-        data.c_759a07c9(wantReply);
+        data.Write(requestType);
+        data.Write(wantReply);
         // Optional fields are written only when set, so a request gets either a command, an exit
         // status, or neither.
         if (command != null)
         {
-            data.c_759a07c9(command);
+            data.Write(command);
         }
         if (exitStatus.HasValue)
         {
-            data.c_759a07c9(exitStatus.Value);
+            data.Write(exitStatus.Value);
         }
     }
 

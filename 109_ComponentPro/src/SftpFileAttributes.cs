@@ -136,13 +136,13 @@ internal class SftpFileAttributes
         {
             if (version < 4)
             {
-                packet.c_759a07c9(uid);
-                packet.c_759a07c9(gid);
+                packet.Write(uid);
+                packet.Write(gid);
             }
             else
             {
-                packet.c_759a07c9(owner);
-                packet.c_759a07c9(group);
+                packet.Write(owner);
+                packet.Write(group);
             }
         }
         if ((flags & SftpAttributeFlags.Permissions) != 0)
@@ -166,7 +166,7 @@ internal class SftpFileAttributes
                 packet.WriteUInt64((ulong)Math.Max(0L, accessSeconds));
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
-                    packet.c_759a07c9(accessNanoseconds);
+                    packet.Write(accessNanoseconds);
                 }
             }
             if ((flags & SftpAttributeFlags.CreateTime) != 0)
@@ -174,7 +174,7 @@ internal class SftpFileAttributes
                 packet.WriteUInt64((ulong)Math.Max(0L, creationSeconds));
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
-                    packet.c_759a07c9(creationNanoseconds);
+                    packet.Write(creationNanoseconds);
                 }
             }
             if ((flags & SftpAttributeFlags.ModifyTime) != 0)
@@ -182,7 +182,7 @@ internal class SftpFileAttributes
                 packet.WriteUInt64((ulong)Math.Max(0L, writeSeconds));
                 if ((flags & SftpAttributeFlags.SubsecondTimes) != 0)
                 {
-                    packet.c_759a07c9(writeNanoseconds);
+                    packet.Write(writeNanoseconds);
                 }
             }
         }

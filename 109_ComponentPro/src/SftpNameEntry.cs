@@ -36,12 +36,12 @@ internal class SftpNameEntry
     }
     public void WriteTo(SshDataBuffer packet)
     {
-        packet.c_759a07c9(name);
+        packet.Write(name);
         // The long name exists on the wire only below version 4; from version 4 it is never
         // written.
         if (version < 4)
         {
-            packet.c_759a07c9(longName);
+            packet.Write(longName);
         }
         if (attributes != null)
         {

@@ -66,7 +66,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
     }
     private void OnInputRead(object sender, EventArgs e)
     {
-        session.c_8db45fd4();
+        session.AdjustWindow();
     }
     private void OnShellClosed(object sender, EventArgs e)
     {
@@ -177,12 +177,12 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         terminalHeight = height;
         UpdateTerminal();
     }
-    void IChannelHandler.c_8db45fd7()
+    void IChannelHandler.Start()
     {
         shellProcess.Closed += OnShellClosed;
         shellProcess.Start();
     }
-    void IChannelHandler.c_8db45fd9()
+    void IChannelHandler.OnEof()
     {
         // Locks on the input stream so inputClosed and aborted are changed together with other
         // users of that lock.
@@ -192,7 +192,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         }
         inputWriter.Close();
     }
-    void IChannelHandler.c_8db45fd8()
+    void IChannelHandler.OnClose()
     {
         lock (inputWriter)
         {

@@ -136,17 +136,17 @@ internal class ChannelRequestData : PacketData
         this.wantReply = true;
     }
 
-    public override void c_4a9bcaae(SshDataBuffer writer)
+    public override void WriteTo(SshDataBuffer writer)
     {
-        writer.c_759a07c9(requestType);
-        writer.c_759a07c9(wantReply);
+        writer.Write(requestType);
+        writer.Write(wantReply);
         if (exitStatus.HasValue)
         {
-            writer.c_759a07c9(exitStatus.Value);
+            writer.Write(exitStatus.Value);
         }
         else if (text != null)
         {
-            writer.c_759a07c9(text);
+            writer.Write(text);
         }
     }
 

@@ -65,7 +65,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         this.sz.OnData(buffer, offset, count);
         // After data is handed to the subsystem, the window may need to be replenished.
-        this.c_8db45fd4();
+        this.AdjustWindow();
     }
 
     public int Send(byte[] buffer, int offset, int count)
@@ -106,7 +106,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                 return;
             }
         }
-        this.sz.c_8db45fd8();
+        this.sz.OnClose();
     }
 
     internal bool StartHandler(IChannelHandler subsystem)
@@ -136,8 +136,8 @@ internal partial class SshChannel : IChannel, IChannelInfo
             ChannelFlags a = this.a;
             ChannelFlags iflag = ChannelFlags.a;
             this.a = a | iflag;
-            this.sz.c_8db45fd7();
-            this.c_8db45fd4();
+            this.sz.Start();
+            this.AdjustWindow();
         }
         return true;
     }
@@ -239,7 +239,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         return;
                     }
                 }
-                this.sz.c_8db45fd9();
+                this.sz.OnEof();
                 return;
 
             case SshMessageType.ChannelClose:
@@ -257,7 +257,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         return;
                     }
                 }
-                this.sz.c_8db45fd8();
+                this.sz.OnClose();
                 return;
 
             case SshMessageType.ChannelRequest:
@@ -352,11 +352,11 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         }
                         // A success reply starts the subsystem and opens the window. A failure
                         // reply closes it.
-                        this.sz.c_8db45fd7();
-                        this.c_8db45fd4();
+                        this.sz.Start();
+                        this.AdjustWindow();
                         return;
                     }
-                    this.sz.c_8db45fd8();
+                    this.sz.OnClose();
                     return;
                 }
 
@@ -370,7 +370,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     /// with a size of 65536 and tg at 30000, the adjustment is 35536. This avoids sending many tiny
     /// adjustments.
     /// </summary>
-    public void c_8db45fd4()
+    public void AdjustWindow()
     {
         lock (this.te)
         {
@@ -388,7 +388,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    public void c_8db45fd6()
+    public void SendEof()
     {
         lock (this.te)
         {
@@ -570,19 +570,19 @@ internal partial class SshChannel : IChannel, IChannelInfo
             this.PacketType = packetType;
         }
 
-        protected override void c_759a07c9(SshDataBuffer writer)
+        protected override void WriteFields(SshDataBuffer writer)
         {
-            writer.c_759a07c9(this.recipientChannel);
+            writer.Write(this.recipientChannel);
             if (this.message != null)
             {
-                this.message.c_4a9bcaae(writer);
+                this.message.WriteTo(writer);
             }
             else if (this.data != null)
             {
                 // A data type code of -1 means ordinary data, so no type code is written.
                 if (this.dataTypeCode != -1)
                 {
-                    writer.c_759a07c9(this.dataTypeCode);
+                    writer.Write(this.dataTypeCode);
                 }
                 writer.WriteBinary(this.data, this.dataOffset, this.dataLength);
             }

@@ -201,7 +201,7 @@ internal class SshDataBuffer
         buffer[count++] = value;
     }
 
-    public void c_759a07c9(bool value)
+    public void Write(bool value)
     {
         WriteByte(value ? (byte)1 : (byte)0);
     }
@@ -216,7 +216,7 @@ internal class SshDataBuffer
         count += 4;
     }
 
-    public void c_759a07c9(int value)
+    public void Write(int value)
     {
         WriteUInt32((uint)value);
     }
@@ -233,7 +233,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>Appends raw bytes.</summary>
-    public void c_759a07c9(byte[] data, int offset, int length)
+    public void Write(byte[] data, int offset, int length)
     {
         Grow(length);
         Buffer.BlockCopy(data, offset, buffer, count, length);
@@ -241,17 +241,17 @@ internal class SshDataBuffer
     }
 
     /// <summary>Appends raw bytes (nothing for null).</summary>
-    public void c_759a07c9(byte[] data)
+    public void Write(byte[] data)
     {
         if (data != null)
-            c_759a07c9(data, 0, data.Length);
+            Write(data, 0, data.Length);
     }
 
     /// <summary>Writes a string (uint32 length and bytes) from part of an array.</summary>
     public void WriteBinary(byte[] data, int offset, int length)
     {
         WriteUInt32((uint)length);
-        c_759a07c9(data, offset, length);
+        Write(data, offset, length);
     }
 
     /// <summary>Writes bytes as a string (null as an empty one).</summary>
@@ -263,7 +263,7 @@ internal class SshDataBuffer
     }
 
     /// <summary>Writes text as a UTF-8 string (null as an empty one).</summary>
-    public void c_759a07c9(string value)
+    public void Write(string value)
     {
         WriteBinary(Encoding.UTF8.GetBytes(value ?? string.Empty));
     }
@@ -271,7 +271,7 @@ internal class SshDataBuffer
     /// <summary>Writes a name-list.</summary>
     public void WriteNameList(string[] names)
     {
-        c_759a07c9(names == null ? string.Empty : string.Join(",", names));
+        Write(names == null ? string.Empty : string.Join(",", names));
     }
 
     /// <summary>Writes an mpint from big-endian bytes: leading zeros dropped, a zero byte put
@@ -286,7 +286,7 @@ internal class SshDataBuffer
         WriteUInt32((uint)(length + (pad ? 1 : 0)));
         if (pad)
             WriteByte(0);
-        c_759a07c9(value, start, length);
+        Write(value, start, length);
     }
 }
 

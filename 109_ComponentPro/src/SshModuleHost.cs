@@ -78,7 +78,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         });
         try
         {
-            connection.c_8db45fd4();
+            connection.Start();
         }
         catch (Exception)
         {
@@ -169,7 +169,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         }
 
         /// <summary>Opened: the socket's data is read and sent on the channel until it ends.</summary>
-        public void c_8db45fd7()
+        public void Start()
         {
             new System.Threading.Thread(delegate()
             {
@@ -179,7 +179,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
                     int count;
                     while ((count = socket.Receive(buffer)) > 0)
                         channel.Send(buffer, 0, count);
-                    channel.c_8db45fd6();
+                    channel.SendEof();
                 }
                 catch (Exception)
                 {
@@ -200,7 +200,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         }
 
         /// <summary>The client's EOF: nothing more goes to the socket.</summary>
-        public void c_8db45fd9()
+        public void OnEof()
         {
             try
             {
@@ -212,7 +212,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
         }
 
         /// <summary>Closed: the socket closes and the channel's close is answered.</summary>
-        public void c_8db45fd8()
+        public void OnClose()
         {
             socket.Close();
             try

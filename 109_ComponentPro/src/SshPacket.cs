@@ -1,5 +1,5 @@
 /// <summary>
-/// Packet under its obfuscated name: the packets that write their payload in c_759a07c9 derive
+/// Packet under its obfuscated name: the packets that write their payload in WriteFields derive
 /// from it, and it hands Packet's WritePayload on to that method.
 /// </summary>
 internal abstract class SshPacket : Packet
@@ -10,8 +10,8 @@ internal abstract class SshPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        c_759a07c9(data);
+        WriteFields(data);
     }
 
-    protected abstract void c_759a07c9(SshDataBuffer writer);
+    protected abstract void WriteFields(SshDataBuffer writer);
 }

@@ -44,7 +44,7 @@ internal class ValueEventArgs<T> : EventArgs
 /// <summary>A client connection as the server sees it.</summary>
 internal interface IClientConnection : IDisposable
 {
-    void c_8db45fd7();
+    void Close();
     int Index { get; }
     string SeldaniaString { get; }
     DateTime SeldaniaDateTime { get; }
@@ -66,8 +66,8 @@ internal interface IChannel
     int Send(byte[] buffer, int offset, int count);
     int SendExtended(int dataType, byte[] buffer, int offset, int count);
     void Exit(int? exitStatus);
-    void c_8db45fd4();
-    void c_8db45fd6();
+    void AdjustWindow();
+    void SendEof();
 }
 
 /// <summary>A channel with its statistics.</summary>
@@ -87,9 +87,9 @@ internal interface IChannelHandler
     int SeldaniaInt32 { get; }
     string Name { get; }
     void SetTerminal(string terminalType, int width, int height);
-    void c_8db45fd7();
-    void c_8db45fd8();
-    void c_8db45fd9();
+    void Start();
+    void OnClose();
+    void OnEof();
     void Initialize(IChannel channel, string command);
     void OnData(byte[] buffer, int offset, int count);
 }
@@ -108,7 +108,7 @@ internal interface IKeyboardInteractiveHandler
     IUserSession GetUserSession();
     void GetPrompts(out string name, out string instruction, out string[] prompts, out bool[] echoes);
     bool SubmitResponses(string[] responses);
-    void c_8db45fd6();
+    void Abort();
 }
 
 /// <summary>Decides who may log in and how.</summary>
@@ -197,12 +197,12 @@ internal class HostKey
         this.algorithm = algorithm;
     }
 
-    public byte[] c_253bf99f()
+    public byte[] GetPublicKeyBlob()
     {
         return key.GetPublicKeyBlob();
     }
 
-    public byte[] c_253bf99f(byte[] data)
+    public byte[] Sign(byte[] data)
     {
         return key.Sign(data);
     }

@@ -25,7 +25,7 @@ internal abstract partial class SshTransport
 
     object IClientConnection.SeldaniaObject { get { return ((IClientConnection)this).CproObject; } }
 
-    /// <summary>Starts the session: sends this side's version line (the reading starts in c_8db45fd4).</summary>
+    /// <summary>Starts the session: sends this side's version line (the reading starts in Start).</summary>
     private void SendVersion()
     {
         serverVersion = Encoding.ASCII.GetBytes(ServerVersion);
@@ -145,7 +145,7 @@ internal abstract partial class SshTransport
             int padding = blockSize - (sendBuffer.Count % blockSize);
             if (padding < 4)
                 padding += blockSize;
-            sendBuffer.c_759a07c9(ComponentPro.Security.Cryptography.SecuritySettings.GetRandomBytes(padding));
+            sendBuffer.Write(ComponentPro.Security.Cryptography.SecuritySettings.GetRandomBytes(padding));
             byte[] data = sendBuffer.GetBuffer();
             int length = sendBuffer.Count;
             int packetLength = length - 4;
@@ -157,7 +157,7 @@ internal abstract partial class SshTransport
             byte[] mac = outboundCipher.ComputeMac(outboundSequence, data, 0, length);
             outboundSequence++;
             outboundCipher.Transform(data, 0, length);
-            sendBuffer.c_759a07c9(mac);
+            sendBuffer.Write(mac);
             connection.Send(sendBuffer.GetBuffer(), 0, sendBuffer.Count);
             transferredBytes += sendBuffer.Count;
         }
@@ -188,9 +188,9 @@ internal abstract partial class SshTransport
         void ISshPayload.WriteTo(SshDataBuffer storage)
         {
             storage.WriteByte(7);
-            storage.c_759a07c9(1);
-            storage.c_759a07c9("server-sig-algs");
-            storage.c_759a07c9("ssh-ed25519,ecdsa-sha2-nistp256,rsa-sha2-256,rsa-sha2-512");
+            storage.Write(1);
+            storage.Write("server-sig-algs");
+            storage.Write("ssh-ed25519,ecdsa-sha2-nistp256,rsa-sha2-256,rsa-sha2-512");
         }
     }
 

@@ -340,7 +340,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
   }
 
-  public void c_8db45fd4()
+  public void Start()
   {
     object obj = syncRoot;
     lock (obj) {
@@ -368,7 +368,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
   }
 
-  public void c_8db45fd7()
+  public void Close()
   {
     object obj = syncRoot;
     lock (obj) {

@@ -49,7 +49,7 @@ internal class UserAuthFailurePacket : Packet
     {
         // The list of methods that may continue comes first, then the partial-success flag.
         data.WriteNameList(authentications);
-        data.c_759a07c9(partialSuccess);
+        data.Write(partialSuccess);
     }
 
     /// <summary>

@@ -120,8 +120,8 @@ internal class UserAuthRequestPacket : Packet
 
     protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(userName);
-        data.c_759a07c9(serviceName);
+        data.Write(userName);
+        data.Write(serviceName);
         string method;
         // A null or unrecognised method name falls through to the end and is sent as "none".
         if ((method = methodName) != null)
@@ -132,26 +132,26 @@ internal class UserAuthRequestPacket : Packet
                 {
                     if (method == "keyboard-interactive")
                     {
-                        data.c_759a07c9(methodName);
+                        data.Write(methodName);
                         // Empty language tag, then the responses as a name list.
-                        data.c_759a07c9("");
+                        data.Write("");
                         data.WriteNameList(responses);
                         return;
                     }
                     if (method == "gssapi-keyex")
                     {
-                        data.c_759a07c9(methodName);
+                        data.Write(methodName);
                         data.WriteBinary(oid);
                         return;
                     }
                 }
                 else
                 {
-                    data.c_759a07c9(methodName);
+                    data.Write(methodName);
                     // The signature flag is derived from whether a signature exists, so the flag
                     // and the trailing field always agree.
-                    data.c_759a07c9(signature != null);
-                    data.c_759a07c9(publicKeyAlgorithm);
+                    data.Write(signature != null);
+                    data.Write(publicKeyAlgorithm);
                     data.WriteBinary(publicKey);
                     if (signature != null)
                     {
@@ -163,20 +163,20 @@ internal class UserAuthRequestPacket : Packet
             }
             else
             {
-                data.c_759a07c9(methodName);
+                data.Write(methodName);
                 // newPassword is only set by parsing, so locally built requests always send the
                 // flag as false.
-                data.c_759a07c9(newPassword != null);
-                data.c_759a07c9(password);
+                data.Write(newPassword != null);
+                data.Write(password);
                 if (newPassword != null)
                 {
-                    data.c_759a07c9(newPassword);
+                    data.Write(newPassword);
                     return;
                 }
                 return;
             }
         }
-        data.c_759a07c9("none");
+        data.Write("none");
     }
 
     public byte[] PublicKey { get { return publicKey; } }

@@ -12,7 +12,7 @@ internal class WindowAdjustData : PacketData
         this.bytesToAdd = bytesToAdd;
     }
 
-    public override void c_4a9bcaae(SshDataBuffer writer)
+    public override void WriteTo(SshDataBuffer writer)
     {
         writer.WriteUInt32(this.bytesToAdd);
     }

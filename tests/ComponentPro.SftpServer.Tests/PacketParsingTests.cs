@@ -27,13 +27,13 @@ namespace ComponentPro.SftpServer.Tests
 
             // A client's list: its first choice that the server holds wins, whatever the server's order.
             SshDataBuffer client = new SshDataBuffer();
-            client.c_759a07c9(new byte[16]);
+            client.Write(new byte[16]);
             foreach (string list in new[] { "curve25519-sha256,diffie-hellman-group14-sha256,diffie-hellman-group14-sha1",
                 "rsa-sha2-512,ssh-rsa", "aes256-ctr,aes128-ctr", "aes256-ctr,aes128-ctr", "hmac-sha1", "hmac-sha2-256",
                 "none,zlib", "none,zlib", "", "" })
-                client.c_759a07c9(list);
-            client.c_759a07c9(true);
-            client.c_759a07c9(0);
+                client.Write(list);
+            client.Write(true);
+            client.Write(0);
             KexInitPacket clientInit = new KexInitPacket(client);
             Assert.True(clientInit.FirstKexPacketFollows);
             Assert.Equal("diffie-hellman-group14-sha256", server.FindKeyExchangeAlgorithm(clientInit));
@@ -82,14 +82,14 @@ namespace ComponentPro.SftpServer.Tests
         public void ADirectTcpipOpenCarriesItsTargetAndOtherChannelsDoNot()
         {
             SshDataBuffer wire = new SshDataBuffer();
-            wire.c_759a07c9("direct-tcpip");
-            wire.c_759a07c9(7);
+            wire.Write("direct-tcpip");
+            wire.Write(7);
             wire.WriteUInt32(2097152u);
             wire.WriteUInt32(32768u);
-            wire.c_759a07c9("127.0.0.1");
-            wire.c_759a07c9(14022);
-            wire.c_759a07c9("127.0.0.1");
-            wire.c_759a07c9(50000);
+            wire.Write("127.0.0.1");
+            wire.Write(14022);
+            wire.Write("127.0.0.1");
+            wire.Write(50000);
             ChannelOpenPacket open = new ChannelOpenPacket(wire);
             Assert.Equal("127.0.0.1", open.SeldaniaString);
             Assert.Equal(14022, open.SeldaniaInt32);

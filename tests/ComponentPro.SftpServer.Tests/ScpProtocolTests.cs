@@ -27,8 +27,8 @@ namespace ComponentPro.SftpServer.Tests
             public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
             public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
             public void Exit(int? exitStatus) { ExitStatus = exitStatus; Closed.Set(); }
-            public void c_8db45fd4() { }
-            public void c_8db45fd6() { }
+            public void AdjustWindow() { }
+            public void SendEof() { }
         }
 
         public ScpProtocolTests()
@@ -50,10 +50,10 @@ namespace ComponentPro.SftpServer.Tests
             Channel channel = new Channel();
             handler.SetTerminal(null, 0, 0);
             handler.Initialize(channel, command);
-            handler.c_8db45fd7();
+            handler.Start();
             byte[] data = Encoding.GetEncoding("iso-8859-1").GetBytes(input);
             handler.OnData(data, 0, data.Length);
-            handler.c_8db45fd9();
+            handler.OnEof();
             Assert.True(channel.Closed.WaitOne(10000), "the command did not end");
             Assert.Equal(expectedExitStatus, channel.ExitStatus);
             lock (channel.Sent)

@@ -20,8 +20,8 @@ namespace ComponentPro.SftpServer.Tests
             public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
             public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
             public void Exit(int? exitStatus) { }
-            public void c_8db45fd4() { }
-            public void c_8db45fd6() { }
+            public void AdjustWindow() { }
+            public void SendEof() { }
         }
 
         private static byte[] Request(params object[] fields)
@@ -32,13 +32,13 @@ namespace ComponentPro.SftpServer.Tests
                 if (field is byte)
                     body.WriteByte((byte)field);
                 else if (field is int)
-                    body.c_759a07c9((int)field);
+                    body.Write((int)field);
                 else
-                    body.c_759a07c9((string)field);
+                    body.Write((string)field);
             }
             SshDataBuffer framed = new SshDataBuffer();
-            framed.c_759a07c9(body.Count);
-            framed.c_759a07c9(body.GetUnreadBytes());
+            framed.Write(body.Count);
+            framed.Write(body.GetUnreadBytes());
             return framed.GetUnreadBytes();
         }
 
@@ -53,7 +53,7 @@ namespace ComponentPro.SftpServer.Tests
                     new SecureShellParameters("test", System.Text.Encoding.UTF8, null), new FilesystemHandler(root, null, null, null));
                 Channel channel = new Channel();
                 engine.Initialize(channel, null);
-                engine.c_8db45fd7();
+                engine.Start();
                 byte[] init = Request((byte)1, 3);
                 byte[] realpath = Request((byte)16, 7, "../../a/./b");
                 byte[] data = new byte[init.Length + realpath.Length];

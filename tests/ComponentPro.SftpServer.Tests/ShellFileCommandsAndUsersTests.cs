@@ -27,8 +27,8 @@ namespace ComponentPro.SftpServer.Tests
             public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
             public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
             public void Exit(int? exitStatus) { Closed.Set(); }
-            public void c_8db45fd4() { }
-            public void c_8db45fd6() { }
+            public void AdjustWindow() { }
+            public void SendEof() { }
         }
 
         public ShellFileCommandsAndUsersTests()
@@ -50,10 +50,10 @@ namespace ComponentPro.SftpServer.Tests
             Channel channel = new Channel();
             handler.SetTerminal(null, 0, 0);
             handler.Initialize(channel, null);
-            handler.c_8db45fd7();
+            handler.Start();
             byte[] data = Encoding.UTF8.GetBytes(input);
             handler.OnData(data, 0, data.Length);
-            handler.c_8db45fd9();
+            handler.OnEof();
             Assert.True(channel.Closed.WaitOne(10000), "the shell did not end");
             lock (channel.Sent)
                 return Encoding.UTF8.GetString(channel.Sent.ToArray());

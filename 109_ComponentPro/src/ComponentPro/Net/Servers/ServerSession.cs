@@ -35,7 +35,7 @@ namespace ComponentPro.Net.Servers
         public void Close()
         {
             // Asks the connection to close, unlike DestructorClose, which disposes it directly.
-            m_Connection.c_8db45fd7();
+            m_Connection.Close();
         }
 
         internal void DestructorClose()

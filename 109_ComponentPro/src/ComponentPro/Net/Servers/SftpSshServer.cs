@@ -98,7 +98,7 @@ namespace ComponentPro.Net.Servers
 			if(handler != null)
 			{
 				PathAccessAuthorizationEventArgs e = new PathAccessAuthorizationEventArgs(session, user, path, operation, action);
-				// Every handler here runs inside the scope session.c_b38af0e8 returns, which is
+				// Every handler here runs inside the scope session.Attach returns, which is
 				// disposed when the handler returns or throws.
 				using(session.Attach())
 				{

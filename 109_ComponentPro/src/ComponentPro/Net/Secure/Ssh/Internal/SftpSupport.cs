@@ -76,7 +76,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         public Encoding Encoding { get; set; }
 
         public void Add(byte value) { WriteByte(value); }
-        public void Add(int value) { c_759a07c9(value); }
+        public void Add(int value) { Write(value); }
     }
 
     /// <summary>Hands out reply buffers of the given size.</summary>
@@ -160,9 +160,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9((int)status);
-            packet.c_759a07c9(message);
-            packet.c_759a07c9("en");
+            packet.Write((int)status);
+            packet.Write(message);
+            packet.Write("en");
         }
     }
 
@@ -196,7 +196,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9(entries.Count);
+            packet.Write(entries.Count);
             foreach (SftpNameEntry entry in entries)
                 entry.WriteTo(packet);
         }
@@ -213,8 +213,8 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9(4);
-            packet.c_759a07c9(handle);
+            packet.Write(4);
+            packet.Write(handle);
         }
     }
 
@@ -246,7 +246,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9(version);
+            packet.Write(version);
         }
     }
 
