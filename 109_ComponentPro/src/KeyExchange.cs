@@ -13,7 +13,7 @@ internal abstract class KeyExchange
   /// <summary>
   /// Sets the first inputs of the exchange hash: both versions and both KEXINIT messages, and its hash.
   /// </summary>
-  internal void c_SetHashInputs(byte[] clientVersion, byte[] serverVersion, byte[] clientKexInit, byte[] serverKexInit, SshExchangeHash hash)
+  internal void SetHashInputs(byte[] clientVersion, byte[] serverVersion, byte[] clientKexInit, byte[] serverKexInit, SshExchangeHash hash)
   {
     pf = clientVersion;
     pg = serverVersion;

@@ -28,7 +28,7 @@ internal partial class KeyExchangeNegotiator
     }
     clientKexInitPayload = clientKexInit.Payload;
     serverKexInitPayload = serverKexInit.Payload;
-    keyExchange.c_SetHashInputs(clientVersion, serverVersion, clientKexInitPayload, serverKexInitPayload, new SshExchangeHash(keyExchangeAlgorithm));
+    keyExchange.SetHashInputs(clientVersion, serverVersion, clientKexInitPayload, serverKexInitPayload, new SshExchangeHash(keyExchangeAlgorithm));
     serverToClientCipher = new OutgoingPacketCipher();
     clientToServerCipher = new IncomingPacketCipher();
     hashName = keyExchangeAlgorithm;
@@ -56,15 +56,15 @@ internal partial class KeyExchangeNegotiator
       sessionId = session.get_CproByte__() ?? exchangeHash;
     }
     state = 2;
-    IncomingPacketCipher inbound = new IncomingPacketCipher(clientCipher, c_Key('C'), c_Key('A'), macAlgorithm, c_Key('E'));
-    OutgoingPacketCipher outbound = new OutgoingPacketCipher(serverCipher, c_Key('D'), c_Key('B'), serverToClientMac, c_Key('F'));
+    IncomingPacketCipher inbound = new IncomingPacketCipher(clientCipher, DeriveKey('C'), DeriveKey('A'), macAlgorithm, DeriveKey('E'));
+    OutgoingPacketCipher outbound = new OutgoingPacketCipher(serverCipher, DeriveKey('D'), DeriveKey('B'), serverToClientMac, DeriveKey('F'));
     clientToServerCipher = inbound;
     serverToClientCipher = outbound;
-    session.c_SetCiphers(inbound, outbound, sessionId);
+    session.SetCiphers(inbound, outbound, sessionId);
   }
 
   /// <summary>One key (RFC 4253 section 7.2): HASH(K || H || letter || session_id), extended to 64 bytes.</summary>
-  private byte[] c_Key(char letter)
+  private byte[] DeriveKey(char letter)
   {
     SshExchangeHash hash = new SshExchangeHash(hashName);
     SshDataBuffer input = new SshDataBuffer();

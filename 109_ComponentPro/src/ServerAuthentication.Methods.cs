@@ -69,7 +69,7 @@ internal partial class ServerAuthentication
       }
       break;
     }
-    return c_Finish(result);
+    return Finish(result);
   }
 
   private bool HandleInfoResponse(InfoResponsePacket response)
@@ -83,11 +83,11 @@ internal partial class ServerAuthentication
     if (result == null) {
       handler.Abort();
     }
-    return c_Finish(result);
+    return Finish(result);
   }
 
   /// <summary>A user sends the success and ends the authentication (false); no user counts as a failed attempt.</summary>
-  private bool c_Finish(IUserSession result)
+  private bool Finish(IUserSession result)
   {
     if (result == null) {
       CountFailure();

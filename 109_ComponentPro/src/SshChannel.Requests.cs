@@ -33,7 +33,7 @@ internal partial class SshChannel
             }
             lock (this.tc)
             {
-                this.tc.c_SetData(dataType, buffer, offset + sent, chunk);
+                this.tc.SetData(dataType, buffer, offset + sent, chunk);
                 this.td.SendPacket(this.tc);
             }
             sent += chunk;
@@ -69,7 +69,7 @@ internal partial class SshChannel
 
     private partial class ChannelPacket
     {
-        public void c_SetData(int typeCode, byte[] buffer, int offset, int length)
+        public void SetData(int typeCode, byte[] buffer, int offset, int length)
         {
             this.message = null;
             this.data = buffer;

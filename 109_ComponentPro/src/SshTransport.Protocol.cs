@@ -164,7 +164,7 @@ internal abstract partial class SshTransport
     }
 
     /// <summary>Installs the keys of a finished exchange for the sending side now, and for the receiving side at the client's NEWKEYS.</summary>
-    internal void c_SetCiphers(IncomingPacketCipher inbound, OutgoingPacketCipher outbound, byte[] exchangeSessionId)
+    internal void SetCiphers(IncomingPacketCipher inbound, OutgoingPacketCipher outbound, byte[] exchangeSessionId)
     {
         bool first = sessionId == null;
         if (first)
