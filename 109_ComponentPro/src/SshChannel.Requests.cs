@@ -16,25 +16,25 @@ internal partial class SshChannel
         while (sent < count)
         {
             int chunk;
-            lock (this.te)
+            lock (this.syncRoot)
             {
-                if ((this.a & (ChannelFlags.b | ChannelFlags.d | ChannelFlags.f)) != 0)
+                if ((this.state & (ChannelFlags.Closing | ChannelFlags.CloseSent | ChannelFlags.CloseReceived)) != 0)
                 {
                     throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "The channel is closed.");
                 }
-                if (this.ti <= 0)
+                if (this.remoteWindow <= 0)
                 {
-                    Monitor.Wait(this.te, 50);
+                    Monitor.Wait(this.syncRoot, 50);
                     continue;
                 }
-                chunk = (int)Math.Min(Math.Min(count - sent, this.ti), this.th - 64);
-                this.ti -= chunk;
-                this.sv += chunk;
+                chunk = (int)Math.Min(Math.Min(count - sent, this.remoteWindow), this.remoteMaxPacketSize - 64);
+                this.remoteWindow -= chunk;
+                this.bytesSent += chunk;
             }
-            lock (this.tc)
+            lock (this.outgoingPacket)
             {
-                this.tc.SetData(dataType, buffer, offset + sent, chunk);
-                this.td.SendPacket(this.tc);
+                this.outgoingPacket.SetData(dataType, buffer, offset + sent, chunk);
+                this.session.SendPacket(this.outgoingPacket);
             }
             sent += chunk;
         }
@@ -47,18 +47,18 @@ internal partial class SshChannel
     /// </summary>
     private bool TryStartSession(string subsystemName, string command, bool wantReply)
     {
-        if (this.sz != null)
+        if (this.channelHandler != null)
         {
             return false;
         }
         string name = subsystemName ?? (command != null ? "exec" : "shell");
         string error;
-        IChannelHandler handler = this.ta.OpenSubsystem(name, command, out error);
+        IChannelHandler handler = this.manager.OpenSubsystem(name, command, out error);
         if (handler == null)
         {
             return false;
         }
-        handler.SetTerminal(this.sw, this.sy, this.sx);
+        handler.SetTerminal(this.terminalType, this.terminalWidth, this.terminalHeight);
         handler.Initialize(this, command);
         if (wantReply)
         {

@@ -4,28 +4,26 @@ using System.Collections.Generic;
 internal partial class SshChannel : IChannel, IChannelInfo 
 {
     /// <summary>
-    /// Channel state flags, guarded by te. Different members set distinct bits: a marks started, b
-    /// marks closing, c marks EOF sent, d marks close sent, e marks EOF received and f marks close
-    /// received.
+    /// Channel state flags, guarded by syncRoot. Different members set distinct bits.
     /// </summary>
-    private ChannelFlags a;
-    private long sv;
-    private long b;
-    private string sw;
-    private int sx;
-    private int sy;
-    private IChannelHandler sz;
-    private readonly ChannelServiceBase ta;
-    private readonly DateTime tb;
-    private readonly ChannelPacket tc;
-    private readonly SshTransport td;
-    private readonly object te;
-    private readonly Queue<PendingReply> tf;
-    private readonly int c;
-    private readonly int d;
-    private long tg;
-    private readonly uint th;
-    private long ti;
+    private ChannelFlags state;
+    private long bytesSent;
+    private long bytesReceived;
+    private string terminalType;
+    private int terminalHeight;
+    private int terminalWidth;
+    private IChannelHandler channelHandler;
+    private readonly ChannelServiceBase manager;
+    private readonly DateTime createdTime;
+    private readonly ChannelPacket outgoingPacket;
+    private readonly SshTransport session;
+    private readonly object syncRoot;
+    private readonly Queue<PendingReply> pendingReplies;
+    private readonly int localChannel;
+    private readonly int remoteChannel;
+    private long localWindow;
+    private readonly uint remoteMaxPacketSize;
+    private long remoteWindow;
 
 
     /// <summary>
@@ -33,37 +31,37 @@ internal partial class SshChannel : IChannel, IChannelInfo
     /// </summary>
     internal SshChannel(SshTransport session, ChannelServiceBase manager, ChannelOpenPacket openRequest, ChannelOpenConfirmationPacket confirmation, bool isInitiator)
     {
-        this.te = new object();
-        this.tb = DateTime.Now.ToUniversalTime();
+        this.syncRoot = new object();
+        this.createdTime = DateTime.Now.ToUniversalTime();
         if (isInitiator)
         {
-            this.d = confirmation.SenderChannel;
-            this.ti = confirmation.InitialWindowSize;
-            this.c = openRequest.SeldaniaInt321;
-            this.tg = openRequest.SeldaniaUInt32;
+            this.remoteChannel = confirmation.SenderChannel;
+            this.remoteWindow = confirmation.InitialWindowSize;
+            this.localChannel = openRequest.SeldaniaInt321;
+            this.localWindow = openRequest.SeldaniaUInt32;
             // The peer's maximum packet size is clamped to the range 256 to 32768. For example,
             // 0x10 becomes 0x100, and 0x100000 becomes 0x8000.
-            this.th = Math.Min(0x8000u, Math.Max(confirmation.MaximumPacketSize, 0x100u));
+            this.remoteMaxPacketSize = Math.Min(0x8000u, Math.Max(confirmation.MaximumPacketSize, 0x100u));
         }
         else
         {
-            this.d = openRequest.SeldaniaInt321;
-            this.ti = openRequest.SeldaniaUInt32;
-            this.c = confirmation.SenderChannel;
-            this.tg = confirmation.InitialWindowSize;
-            this.th = Math.Min(0x8000u, Math.Max(openRequest.SeldaniaUInt321, 0x100u));
+            this.remoteChannel = openRequest.SeldaniaInt321;
+            this.remoteWindow = openRequest.SeldaniaUInt32;
+            this.localChannel = confirmation.SenderChannel;
+            this.localWindow = confirmation.InitialWindowSize;
+            this.remoteMaxPacketSize = Math.Min(0x8000u, Math.Max(openRequest.SeldaniaUInt321, 0x100u));
         }
-        // A single reusable outgoing packet that is always addressed to the remote channel ID d.
+        // A single reusable outgoing packet that is always addressed to the remote channel ID.
         // Sends lock on it so they do not overwrite each other.
-        this.tc = new ChannelPacket(this.d);
-        this.td = session;
-        this.ta = manager;
-        this.tf = new Queue<PendingReply>();
+        this.outgoingPacket = new ChannelPacket(this.remoteChannel);
+        this.session = session;
+        this.manager = manager;
+        this.pendingReplies = new Queue<PendingReply>();
     }
 
     private void DeliverData(byte[] buffer, int offset, int count)
     {
-        this.sz.OnData(buffer, offset, count);
+        this.channelHandler.OnData(buffer, offset, count);
         // After data is handed to the subsystem, the window may need to be replenished.
         this.AdjustWindow();
     }
@@ -75,38 +73,38 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     private void SendMessage(SshMessageType packetType)
     {
-        lock (this.tc)
+        lock (this.outgoingPacket)
         {
-            this.tc.SetPacketType(packetType);
-            this.td.SendPacket(this.tc);
+            this.outgoingPacket.SetPacketType(packetType);
+            this.session.SendPacket(this.outgoingPacket);
         }
     }
 
     private void SendMessage(PacketData message)
     {
-        lock (this.tc)
+        lock (this.outgoingPacket)
         {
-            this.tc.SetMessage(message);
-            this.td.SendPacket(this.tc);
+            this.outgoingPacket.SetMessage(message);
+            this.session.SendPacket(this.outgoingPacket);
         }
     }
 
 
     internal void Terminate()
     {
-        lock (this.te)
+        lock (this.syncRoot)
         {
-            ChannelFlags a = this.a;
-            ChannelFlags iflag = ChannelFlags.b;
+            ChannelFlags a = this.state;
+            ChannelFlags iflag = ChannelFlags.Closing;
             // The closing flag is set under the lock, but the subsystem is notified outside it so
             // that a callback cannot deadlock on te.
-            this.a = a | iflag;
-            if (this.sz == null)
+            this.state = a | iflag;
+            if (this.channelHandler == null)
             {
                 return;
             }
         }
-        this.sz.OnClose();
+        this.channelHandler.OnClose();
     }
 
     internal bool StartHandler(IChannelHandler subsystem)
@@ -115,28 +113,28 @@ internal partial class SshChannel : IChannel, IChannelInfo
         {
             throw new ArgumentNullException("subsystem");
         }
-        lock (this.te)
+        lock (this.syncRoot)
         {
             // The subsystem can attach only to a channel with no state flags set and no subsystem
             // already attached.
-            if (this.a != 0)
+            if (this.state != 0)
             {
                 return false;
             }
-            if (this.sz != null)
+            if (this.channelHandler != null)
             {
                 return false;
             }
         }
-        // sz is assigned outside the lock, so two concurrent callers could both pass the checks
+        // channelHandler is assigned outside the lock, so two concurrent callers could both pass the checks
         // above.
-        this.sz = subsystem;
-        lock (this.te)
+        this.channelHandler = subsystem;
+        lock (this.syncRoot)
         {
-            ChannelFlags a = this.a;
-            ChannelFlags iflag = ChannelFlags.a;
-            this.a = a | iflag;
-            this.sz.Start();
+            ChannelFlags a = this.state;
+            ChannelFlags iflag = ChannelFlags.Started;
+            this.state = a | iflag;
+            this.channelHandler.Start();
             this.AdjustWindow();
         }
         return true;
@@ -144,15 +142,15 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     public void Exit(int? exitStatus)
     {
-        lock (this.te)
+        lock (this.syncRoot)
         {
             // Close is sent at most once, and never after local closing has begun. The exit status
             // goes out before the close packet.
-            if ((this.a & ChannelFlags.d) != ChannelFlags.d && (this.a & ChannelFlags.b) != ChannelFlags.b)
+            if ((this.state & ChannelFlags.CloseSent) != ChannelFlags.CloseSent && (this.state & ChannelFlags.Closing) != ChannelFlags.Closing)
             {
-                ChannelFlags a = this.a;
-                ChannelFlags iflag = ChannelFlags.d;
-                this.a = a | iflag;
+                ChannelFlags a = this.state;
+                ChannelFlags iflag = ChannelFlags.CloseSent;
+                this.state = a | iflag;
                 if (exitStatus.HasValue)
                 {
                     this.SendMessage(new ChannelRequestData("exit-status", exitStatus.Value));
@@ -164,7 +162,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     internal void HandlePacket(SshMessageType packetType, SshDataBuffer reader)
     {
-        if ((this.a & ChannelFlags.b) == ChannelFlags.b)
+        if ((this.state & ChannelFlags.Closing) == ChannelFlags.Closing)
         {
             throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Received packet in an unsuitable channel state.");
         }
@@ -174,10 +172,10 @@ internal partial class SshChannel : IChannel, IChannelInfo
             case SshMessageType.ChannelWindowAdjust:
                 {
                     uint bytesToAdd = reader.ReadUInt32();
-                    this.ti += bytesToAdd;
+                    this.remoteWindow += bytesToAdd;
                     // The sum is kept in a long so that overflow beyond the 32-bit window limit is
                     // detected instead of wrapping.
-                    if (this.ti > 4294967295L)
+                    if (this.remoteWindow > 4294967295L)
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Remote window size overflow.");
                     }
@@ -199,22 +197,22 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     {
                         return;
                     }
-                    lock (this.te)
+                    lock (this.syncRoot)
                     {
                         // Data is accepted only on a started channel that has not yet received
                         // EOF.
-                        if ((this.a & (ChannelFlags.a | ChannelFlags.e)) != ChannelFlags.a)
+                        if ((this.state & (ChannelFlags.Started | ChannelFlags.EofReceived)) != ChannelFlags.Started)
                         {
                             throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received data in an unsuitable channel state.");
                         }
                         // The peer must not send more than the window we advertised. Each accepted
                         // payload shrinks the local window.
-                        if (length > this.tg)
+                        if (length > this.localWindow)
                         {
                             throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received too much data, exceeding the local window size.");
                         }
-                        this.tg -= length;
-                        this.b += length;
+                        this.localWindow -= length;
+                        this.bytesReceived += length;
                     }
                     this.DeliverData(reader.GetBuffer(), reader.Index, length);
                     reader.Skip(length);
@@ -222,16 +220,16 @@ internal partial class SshChannel : IChannel, IChannelInfo
                 return;
 
             case SshMessageType.ChannelEof:
-                lock (this.te)
+                lock (this.syncRoot)
                 {
-                    if ((this.a & ChannelFlags.e) == ChannelFlags.e)
+                    if ((this.state & ChannelFlags.EofReceived) == ChannelFlags.EofReceived)
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
-                    ChannelFlags a = this.a;
-                    ChannelFlags iflag = ChannelFlags.e;
-                    this.a = a | iflag;
-                    if (this.sz == null)
+                    ChannelFlags a = this.state;
+                    ChannelFlags iflag = ChannelFlags.EofReceived;
+                    this.state = a | iflag;
+                    if (this.channelHandler == null)
                     {
                         // With no subsystem attached, a received EOF closes the channel
                         // immediately.
@@ -239,25 +237,25 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         return;
                     }
                 }
-                this.sz.OnEof();
+                this.channelHandler.OnEof();
                 return;
 
             case SshMessageType.ChannelClose:
-                lock (this.te)
+                lock (this.syncRoot)
                 {
-                    if ((this.a & ChannelFlags.f) == ChannelFlags.f)
+                    if ((this.state & ChannelFlags.CloseReceived) == ChannelFlags.CloseReceived)
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
-                    ChannelFlags a = this.a;
-                    ChannelFlags iflag = ChannelFlags.f;
-                    this.a = a | iflag;
-                    if (this.sz == null)
+                    ChannelFlags a = this.state;
+                    ChannelFlags iflag = ChannelFlags.CloseReceived;
+                    this.state = a | iflag;
+                    if (this.channelHandler == null)
                     {
                         return;
                     }
                 }
-                this.sz.OnClose();
+                this.channelHandler.OnClose();
                 return;
 
             case SshMessageType.ChannelRequest:
@@ -290,11 +288,11 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         // A terminal request is accepted only before a subsystem is attached, and
                         // its values are stored for later use. Note that sy holds the first number
                         // and sx the second.
-                        if (this.sz == null)
+                        if (this.channelHandler == null)
                         {
-                            this.sw = request.SeldaniaString1;
-                            this.sy = request.SeldaniaInt32;
-                            this.sx = request.SeldaniaInt321;
+                            this.terminalType = request.SeldaniaString1;
+                            this.terminalWidth = request.SeldaniaInt32;
+                            this.terminalHeight = request.SeldaniaInt321;
                             if (request.SeldaniaBoolean)
                             {
                                 this.SendMessage(SshMessageType.ChannelSuccess);
@@ -302,13 +300,13 @@ internal partial class SshChannel : IChannel, IChannelInfo
                             return;
                         }
                     }
-                    else if (requestType == "window-change" && this.sw != null)
+                    else if (requestType == "window-change" && this.terminalType != null)
                     {
-                        this.sy = request.SeldaniaInt32;
-                        this.sx = request.SeldaniaInt321;
-                        if (this.sz != null)
+                        this.terminalWidth = request.SeldaniaInt32;
+                        this.terminalHeight = request.SeldaniaInt321;
+                        if (this.channelHandler != null)
                         {
-                            this.sz.SetTerminal(this.sw, this.sy, this.sx);
+                            this.channelHandler.SetTerminal(this.terminalType, this.terminalWidth, this.terminalHeight);
                         }
                         if (request.SeldaniaBoolean)
                         {
@@ -331,11 +329,11 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     // Each reply must match a request we sent, in order. A reply with no matching
                     // request leaves pending as None, which is rejected.
                     PendingReply pending = PendingReply.None;
-                    lock (this.te)
+                    lock (this.syncRoot)
                     {
-                        if (this.tf.Count > 0)
+                        if (this.pendingReplies.Count > 0)
                         {
-                            pending = this.tf.Dequeue();
+                            pending = this.pendingReplies.Dequeue();
                         }
                     }
                     if (pending != PendingReply.Request)
@@ -344,19 +342,19 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     }
                     if (packetType == SshMessageType.ChannelSuccess)
                     {
-                        lock (this.te)
+                        lock (this.syncRoot)
                         {
-                            ChannelFlags a = this.a;
-                            ChannelFlags iflag = ChannelFlags.a;
-                            this.a = a | iflag;
+                            ChannelFlags a = this.state;
+                            ChannelFlags iflag = ChannelFlags.Started;
+                            this.state = a | iflag;
                         }
                         // A success reply starts the subsystem and opens the window. A failure
                         // reply closes it.
-                        this.sz.Start();
+                        this.channelHandler.Start();
                         this.AdjustWindow();
                         return;
                     }
-                    this.sz.OnClose();
+                    this.channelHandler.OnClose();
                     return;
                 }
 
@@ -372,14 +370,14 @@ internal partial class SshChannel : IChannel, IChannelInfo
     /// </summary>
     public void AdjustWindow()
     {
-        lock (this.te)
+        lock (this.syncRoot)
         {
             uint windowAdjustment = 0;
-            int windowSize = this.sz.SeldaniaInt32;
-            if ((windowSize >= this.tg) && (this.tg < (windowSize / 2)))
+            int windowSize = this.channelHandler.SeldaniaInt32;
+            if ((windowSize >= this.localWindow) && (this.localWindow < (windowSize / 2)))
             {
-                windowAdjustment = (uint)(windowSize - this.tg);
-                this.tg = windowSize;
+                windowAdjustment = (uint)(windowSize - this.localWindow);
+                this.localWindow = windowSize;
             }
             if (windowAdjustment > 0)
             {
@@ -390,14 +388,14 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     public void SendEof()
     {
-        lock (this.te)
+        lock (this.syncRoot)
         {
             // EOF is sent at most once, and never after closing has begun.
-            if ((this.a & ChannelFlags.c) != ChannelFlags.c && (this.a & ChannelFlags.b) != ChannelFlags.b)
+            if ((this.state & ChannelFlags.EofSent) != ChannelFlags.EofSent && (this.state & ChannelFlags.Closing) != ChannelFlags.Closing)
             {
-                ChannelFlags a = this.a;
-                ChannelFlags iflag = ChannelFlags.c;
-                this.a = a | iflag;
+                ChannelFlags a = this.state;
+                ChannelFlags iflag = ChannelFlags.EofSent;
+                this.state = a | iflag;
                 this.SendMessage(SshMessageType.ChannelEof);
             }
         }
@@ -405,19 +403,19 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     void IChannelInfo.RequestSubsystem(IChannelHandler subsystem, string command)
     {
-        lock (this.te)
+        lock (this.syncRoot)
         {
-            if (this.a != 0)
+            if (this.state != 0)
             {
                 throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Subsystem cannot be requested in the current state.");
             }
-            if (this.sz != null)
+            if (this.channelHandler != null)
             {
                 throw new SshServerKeyExchangeException(true, DisconnectReason.ByApplication, "Subsystem was already requested.");
             }
-            this.sz = subsystem;
+            this.channelHandler = subsystem;
         }
-        this.sz.SetTerminal(this.sw, this.sy, this.sx);
+        this.channelHandler.SetTerminal(this.terminalType, this.terminalWidth, this.terminalHeight);
         string name = subsystem.Name;
         string subsystemName = name;
         // A null, exec or shell name becomes an exec request when there is a command and a shell
@@ -425,7 +423,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         // subsystem.
         if ((subsystemName == null) || (subsystemName == "exec") || (subsystemName == "shell"))
         {
-            this.sz.Initialize(this, command);
+            this.channelHandler.Initialize(this, command);
             if (command != null)
             {
                 name = "exec";
@@ -437,17 +435,17 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
         else
         {
-            this.sz.Initialize(this, null);
+            this.channelHandler.Initialize(this, null);
             command = subsystem.Name;
             name = "subsystem";
         }
-        lock (this.te)
+        lock (this.syncRoot)
         {
             ChannelRequestData request = new ChannelRequestData(name, command);
             this.SendMessage(request);
             // The expected reply is queued under the same lock as the send, so the order of
             // replies matches the order of requests.
-            this.tf.Enqueue(PendingReply.Request);
+            this.pendingReplies.Enqueue(PendingReply.Request);
         }
     }
 
@@ -455,7 +453,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.td.SeldaniaString;
+            return this.session.SeldaniaString;
         }
     }
 
@@ -463,7 +461,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return (this.a & ChannelFlags.f) == ChannelFlags.f;
+            return (this.state & ChannelFlags.CloseReceived) == ChannelFlags.CloseReceived;
         }
     }
 
@@ -471,7 +469,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.tb;
+            return this.createdTime;
         }
     }
 
@@ -479,7 +477,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.c;
+            return this.localChannel;
         }
     }
 
@@ -487,7 +485,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.c;
+            return this.localChannel;
         }
     }
 
@@ -495,7 +493,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.d;
+            return this.remoteChannel;
         }
     }
 
@@ -504,7 +502,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.b;
+            return this.bytesReceived;
         }
     }
 
@@ -512,7 +510,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.sv;
+            return this.bytesSent;
         }
     }
 
@@ -520,11 +518,11 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            if (this.sz == null)
+            if (this.channelHandler == null)
             {
                 return "none";
             }
-            return this.sz.Name;
+            return this.channelHandler.Name;
         }
     }
 
@@ -532,7 +530,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.sz;
+            return this.channelHandler;
         }
     }
 

@@ -25,7 +25,7 @@ internal enum SessionStatus
 [Flags]
 internal enum ChannelFlags
 {
-    a = 1, b = 2, c = 4, d = 8, e = 16, f = 32
+    Started = 1, Closing = 2, EofSent = 4, CloseSent = 8, EofReceived = 16, CloseReceived = 32
 }
 
 /// <summary>Event data carrying one value.</summary>
