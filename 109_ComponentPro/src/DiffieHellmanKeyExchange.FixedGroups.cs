@@ -11,9 +11,9 @@ internal partial class DiffieHellmanKeyExchange
   : base()
   {
     isGroupExchange = false;
-    pc = session;
+    this.session = session;
     algorithmProvider = provider;
-    ox = hostKey;
+    this.hostKey = hostKey;
     Org.BouncyCastle.Crypto.Parameters.DHParameters parameters;
     switch (group) {
     case 2: parameters = DHStandardGroups.rfc2409_1024; break;

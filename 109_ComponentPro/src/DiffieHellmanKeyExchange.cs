@@ -2,13 +2,13 @@ using ComponentPro.Security.Cryptography;
 
 internal partial class DiffieHellmanKeyExchange : KeyExchange
 {
-  protected readonly HostKey ox;
+  protected readonly HostKey hostKey;
   private int exchangeStep;
   private DhGroupExchangeRequestPacket groupRequest;
   private byte[] sharedSecret;
   private byte[] exchangeHash;
   private readonly IAlgorithmProvider algorithmProvider;
-  protected readonly ServerTransport pc;
+  protected readonly ServerTransport session;
   private readonly bool isGroupExchange;
   private DiffieHellmanParameters groupParameters;
 
@@ -20,9 +20,9 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
   : base()
   {
     isGroupExchange = true;
-    pc = session;
+    this.session = session;
     algorithmProvider = provider;
-    ox = hostKey;
+    this.hostKey = hostKey;
   }
 
   public override bool HandlePacket(SshMessageType packetType, SshDataBuffer packet)
@@ -52,10 +52,10 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       // Produces the client and server public values and fills sharedSecret, which the hash below
       // needs.
       ComputeSharedSecret(request, out clientValue, out serverValue);
-      byte[] hostKeyBlob = ox.GetPublicKeyBlob();
+      byte[] hostKeyBlob = hostKey.GetPublicKeyBlob();
       // The exchange hash must be computed before signing, since the signature covers it.
       ComputeExchangeHash(hostKeyBlob, clientValue, serverValue);
-      byte[] signature = ox.Sign(CproByte__1);
+      byte[] signature = hostKey.Sign(ExchangeHash);
       KeyExchangeReplyPacket reply;
       if (isGroupExchange) {
         reply = new GroupExchangeReplyPacket(hostKeyBlob, serverValue, signature);
@@ -63,7 +63,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
       else {
         reply = new KexDhReplyPacket(hostKeyBlob, serverValue, signature);
       }
-      pc.SendPacket(reply);
+      session.SendPacket(reply);
       return false;
     }
     switch (packetType) {
@@ -99,7 +99,7 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     // that did fit.
     if (selectedSize != 0 && algorithmProvider.TryGetDiffieHellmanGroup(selectedSize, out groupParameters)) {
       DiffieHellmanGroupPacket groupMessage = new DiffieHellmanGroupPacket(groupParameters.P, groupParameters.G, replyType);
-      pc.SendPacket(groupMessage);
+      session.SendPacket(groupMessage);
       // Advancing the step sends the next packet down the public-value path.
       exchangeStep++;
       return true;
@@ -116,10 +116,10 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
   protected void ComputeExchangeHash(byte[] hostKeyBlob, byte[] clientValue, byte[] serverValue)
   {
     SshDataBuffer buffer = new SshDataBuffer();
-    buffer.WriteBinary(pf);
-    buffer.WriteBinary(pg);
-    buffer.WriteBinary(ph);
-    buffer.WriteBinary(d);
+    buffer.WriteBinary(clientVersion);
+    buffer.WriteBinary(serverVersion);
+    buffer.WriteBinary(clientKexInit);
+    buffer.WriteBinary(serverKexInit);
     buffer.WriteBinary(hostKeyBlob);
     if (isGroupExchange) {
       // In the single-size form only the preferred size is hashed; minimum and maximum are left
@@ -137,15 +137,15 @@ internal partial class DiffieHellmanKeyExchange : KeyExchange
     buffer.WriteMpint(clientValue);
     buffer.WriteMpint(serverValue);
     buffer.WriteMpint(sharedSecret);
-    exchangeHash = pi.ComputeHash(buffer.GetUnreadBytes());
+    exchangeHash = hash.ComputeHash(buffer.GetUnreadBytes());
   }
-  public override byte[] CproByte__ {
+  public override byte[] SharedSecret {
     get {
       return sharedSecret;
     }
   }
 
-  public override byte[] CproByte__1 {
+  public override byte[] ExchangeHash {
     get {
       return exchangeHash;
     }

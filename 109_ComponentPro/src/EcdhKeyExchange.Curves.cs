@@ -14,7 +14,7 @@ partial class EcdhKeyExchange
     private void ComputeSharedSecret(KexBlobPacket request, out byte[] clientValue, out byte[] serverValue)
     {
         clientValue = request.GetValue();
-        if (ey == "curve25519")
+        if (curveName == "curve25519")
         {
             if (clientValue.Length != 32)
                 throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "Invalid curve25519 public value.");
@@ -24,15 +24,15 @@ partial class EcdhKeyExchange
             agreement.Init(key);
             byte[] secret = new byte[agreement.AgreementSize];
             agreement.CalculateAgreement(new X25519PublicKeyParameters(clientValue, 0), secret, 0);
-            ex = secret;
+            sharedSecret = secret;
             return;
         }
-        X9ECParameters curve = ECNamedCurveTable.GetByOid(new DerObjectIdentifier(ey));
+        X9ECParameters curve = ECNamedCurveTable.GetByOid(new DerObjectIdentifier(curveName));
         ECDomainParameters domain = new ECDomainParameters(curve.Curve, curve.G, curve.N, curve.H);
-        BigInteger d = new BigInteger(eu, new SecureRandom()).Mod(curve.N.Subtract(BigInteger.One)).Add(BigInteger.One);
+        BigInteger d = new BigInteger(keySize, new SecureRandom()).Mod(curve.N.Subtract(BigInteger.One)).Add(BigInteger.One);
         serverValue = curve.G.Multiply(d).Normalize().GetEncoded(false);
         ECDHBasicAgreement ecdh = new ECDHBasicAgreement();
         ecdh.Init(new ECPrivateKeyParameters(d, domain));
-        ex = ecdh.CalculateAgreement(new ECPublicKeyParameters(curve.Curve.DecodePoint(clientValue), domain)).ToByteArrayUnsigned();
+        sharedSecret = ecdh.CalculateAgreement(new ECPublicKeyParameters(curve.Curve.DecodePoint(clientValue), domain)).ToByteArrayUnsigned();
     }
 }

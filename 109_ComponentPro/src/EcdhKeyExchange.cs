@@ -1,19 +1,19 @@
 partial class EcdhKeyExchange : KeyExchange
 {
-    private readonly IAlgorithmProvider a;
-    private readonly int eu;
-    protected readonly ServerTransport ev;
-    protected readonly HostKey ew;
-    private byte[] ex;
-    private byte[] b;
-    private readonly string ey;
+    private readonly IAlgorithmProvider provider;
+    private readonly int keySize;
+    protected readonly ServerTransport session;
+    protected readonly HostKey hostKey;
+    private byte[] sharedSecret;
+    private byte[] exchangeHash;
+    private readonly string curveName;
     public EcdhKeyExchange(ServerTransport session, IAlgorithmProvider group, HostKey hostKey, string name, int size)
     {
-        ev = session;
-        a = group;
-        ew = hostKey;
-        ey = name;
-        eu = size;
+        this.session = session;
+        provider = group;
+        this.hostKey = hostKey;
+        curveName = name;
+        keySize = size;
     }
     public override bool HandlePacket(SshMessageType messageType, SshDataBuffer reader)
     {
@@ -23,12 +23,12 @@ partial class EcdhKeyExchange : KeyExchange
         byte[] clientValue;
         byte[] serverValue;
         ComputeSharedSecret(request, out clientValue, out serverValue);
-        byte[] hostKeyData = ew.GetPublicKeyBlob();
-        // The exchange hash must be computed before signing, since signing reads CproByte__1.
+        byte[] hostKeyData = hostKey.GetPublicKeyBlob();
+        // The exchange hash must be computed before signing, since signing reads ExchangeHash.
         ComputeExchangeHash(hostKeyData, clientValue, serverValue);
-        byte[] signature = ew.Sign(CproByte__1);
+        byte[] signature = hostKey.Sign(ExchangeHash);
         KexBlobReplyPacket reply = new KexBlobReplyPacket(hostKeyData, serverValue, signature);
-        ev.SendPacket(reply);
+        session.SendPacket(reply);
         // Returns false after the reply is sent.
         return false;
     }
@@ -37,29 +37,29 @@ partial class EcdhKeyExchange : KeyExchange
         SshDataBuffer writer = new SshDataBuffer();
         // The hash input order is fixed and must be the same on both sides; changing it breaks the
         // signature check.
-        writer.WriteBinary(pf);
-        writer.WriteBinary(pg);
-        writer.WriteBinary(ph);
-        writer.WriteBinary(d);
+        writer.WriteBinary(clientVersion);
+        writer.WriteBinary(serverVersion);
+        writer.WriteBinary(clientKexInit);
+        writer.WriteBinary(serverKexInit);
         writer.WriteBinary(hostKeyData);
         writer.WriteBinary(clientValue);
         writer.WriteBinary(serverValue);
-        // ex is written with a different writer call from the byte-string fields above it.
-        writer.WriteMpint(ex);
-        b = pi.ComputeHash(writer.GetUnreadBytes());
+        // The shared secret is written with a different writer call from the byte-string fields above it.
+        writer.WriteMpint(sharedSecret);
+        exchangeHash = hash.ComputeHash(writer.GetUnreadBytes());
     }
-    public override byte[] CproByte__
+    public override byte[] SharedSecret
     {
         get
         {
-            return ex;
+            return sharedSecret;
         }
     }
-    public override byte[] CproByte__1
+    public override byte[] ExchangeHash
     {
         get
         {
-            return b;
+            return exchangeHash;
         }
     }
 }

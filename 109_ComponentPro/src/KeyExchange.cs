@@ -4,22 +4,22 @@
 /// </summary>
 internal abstract class KeyExchange
 {
-  protected byte[] pf;
-  protected byte[] pg;
-  protected byte[] ph;
-  protected byte[] d;
-  protected SshExchangeHash pi;
+  protected byte[] clientVersion;
+  protected byte[] serverVersion;
+  protected byte[] clientKexInit;
+  protected byte[] serverKexInit;
+  protected SshExchangeHash hash;
 
   /// <summary>
   /// Sets the first inputs of the exchange hash: both versions and both KEXINIT messages, and its hash.
   /// </summary>
   internal void SetHashInputs(byte[] clientVersion, byte[] serverVersion, byte[] clientKexInit, byte[] serverKexInit, SshExchangeHash hash)
   {
-    pf = clientVersion;
-    pg = serverVersion;
-    ph = clientKexInit;
-    d = serverKexInit;
-    pi = hash;
+    this.clientVersion = clientVersion;
+    this.serverVersion = serverVersion;
+    this.clientKexInit = clientKexInit;
+    this.serverKexInit = serverKexInit;
+    this.hash = hash;
   }
 
   /// <summary>
@@ -27,11 +27,11 @@ internal abstract class KeyExchange
   /// </summary>
   public abstract bool HandlePacket(SshMessageType p0, SshDataBuffer p1);
 
-  public abstract byte[] CproByte__ {
+  public abstract byte[] SharedSecret {
     get;
   }
 
-  public abstract byte[] CproByte__1 {
+  public abstract byte[] ExchangeHash {
     get;
   }
 }

@@ -50,10 +50,10 @@ internal partial class KeyExchangeNegotiator
     if (keyExchange.HandlePacket(packetType, payload)) {
       return;
     }
-    sharedSecret = keyExchange.CproByte__;
-    exchangeHash = keyExchange.CproByte__1;
+    sharedSecret = keyExchange.SharedSecret;
+    exchangeHash = keyExchange.ExchangeHash;
     if (sessionId == null) {
-      sessionId = session.get_CproByte__() ?? exchangeHash;
+      sessionId = session.GetSessionId() ?? exchangeHash;
     }
     state = 2;
     IncomingPacketCipher inbound = new IncomingPacketCipher(clientCipher, DeriveKey('C'), DeriveKey('A'), macAlgorithm, DeriveKey('E'));

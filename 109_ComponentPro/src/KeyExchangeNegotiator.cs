@@ -46,7 +46,7 @@ internal partial class KeyExchangeNegotiator
     return new KexInitPayloadPacket(keyExchangeAlgorithms, hostKeyAlgorithms, ciphers, macs, compressions);
   }
   
-  public byte[] get_CproByte__()
+  public byte[] GetSessionId()
   {
     return sessionId;
   }

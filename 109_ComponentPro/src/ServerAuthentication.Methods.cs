@@ -46,7 +46,7 @@ internal partial class ServerAuthentication
       }
       // The signature covers the session id and the request itself (RFC 4252 section 7).
       SshDataBuffer signed = new SshDataBuffer();
-      signed.WriteBinary(session.get_CproByte__());
+      signed.WriteBinary(session.GetSessionId());
       signed.WriteByte((byte)SshMessageType.UserAuthRequest);
       signed.Write(userName);
       signed.Write(serviceName);

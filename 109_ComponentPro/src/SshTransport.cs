@@ -395,7 +395,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     booleanOption = value;
   }
   
-  public byte[] get_CproByte__()
+  public byte[] GetSessionId()
   {
     return sessionId;
   }
