@@ -57,7 +57,7 @@ internal class ChannelOpenPacket : SshPacket
         writer.WriteUInt32(this.maximumPacketSize);
     }
 
-    public int SeldaniaInt32
+    public int TargetPort
     {
         get
         {
@@ -65,7 +65,7 @@ internal class ChannelOpenPacket : SshPacket
         }
     }
 
-    public int SeldaniaInt321
+    public int SenderChannel
     {
         get
         {
@@ -73,7 +73,7 @@ internal class ChannelOpenPacket : SshPacket
         }
     }
 
-    public string SeldaniaString
+    public string TargetHost
     {
         get
         {
@@ -81,7 +81,7 @@ internal class ChannelOpenPacket : SshPacket
         }
     }
 
-    public uint SeldaniaUInt32
+    public uint InitialWindowSize
     {
         get
         {
@@ -89,7 +89,7 @@ internal class ChannelOpenPacket : SshPacket
         }
     }
 
-    public uint SeldaniaUInt321
+    public uint MaximumPacketSize
     {
         get
         {

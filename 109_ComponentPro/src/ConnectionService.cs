@@ -14,7 +14,7 @@ internal class ConnectionService : ChannelServiceBase
 
     private void SendOpenFailure(ChannelOpenPacket request, ChannelOpenFailureReason reason, string description)
     {
-        ChannelOpenFailurePacket failure = new ChannelOpenFailurePacket(request.SeldaniaInt321, reason, description);
+        ChannelOpenFailurePacket failure = new ChannelOpenFailurePacket(request.SenderChannel, reason, description);
         this.session.SendPacket(failure);
     }
 
@@ -24,7 +24,7 @@ internal class ConnectionService : ChannelServiceBase
         state.request = request;
         state.owner = this;
         // A refusal at this point fails the open at once. Otherwise OnTunnelStarted replies later.
-        if (!this.TryOpenForwarding(state.request.SeldaniaString, state.request.SeldaniaInt32, new Action<IChannelHandler>(state.OnTunnelStarted)))
+        if (!this.TryOpenForwarding(state.request.TargetHost, state.request.TargetPort, new Action<IChannelHandler>(state.OnTunnelStarted)))
         {
             this.SendOpenFailure(state.request, ChannelOpenFailureReason.AdministrativelyProhibited, "Unable to start tunnel.");
         }
@@ -123,7 +123,7 @@ internal class ConnectionService : ChannelServiceBase
         {
             // The confirmation carries the peer's sender ID as the recipient and our new number.
             // It advertises an initial window of 0, and the subsystem opens it later.
-            ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(openRequest.SeldaniaInt321, channelNumber, 0);
+            ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(openRequest.SenderChannel, channelNumber, 0);
             SshChannel channel = new SshChannel(this.session, this, openRequest, confirmation, false);
             this.SetChannel(channelNumber, channel);
             this.session.SendPacket(confirmation);

@@ -24,7 +24,7 @@ internal class DisconnectPacket : SshPacket
         writer.Write(this.languageTag);
     }
 
-    public int SeldaniaInt32
+    public int ReasonCode
     {
         get
         {
@@ -32,7 +32,7 @@ internal class DisconnectPacket : SshPacket
         }
     }
 
-    public string SeldaniaString
+    public string Description
     {
         get
         {

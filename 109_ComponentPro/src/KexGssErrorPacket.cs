@@ -50,7 +50,7 @@ internal class KexGssErrorPacket : SshPacket
         writer.Write("");
     }
 
-    public int SeldaniaInt32
+    public int MajorCode
     {
         get
         {
@@ -58,7 +58,7 @@ internal class KexGssErrorPacket : SshPacket
         }
     }
 
-    public int SeldaniaInt321
+    public int MinorCode
     {
         get
         {
@@ -66,7 +66,7 @@ internal class KexGssErrorPacket : SshPacket
         }
     }
 
-    public string SeldaniaString
+    public string Message
     {
         get
         {

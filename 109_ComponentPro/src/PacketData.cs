@@ -11,7 +11,7 @@ internal abstract class PacketData
         this.packetType = packetType;
     }
 
-    public SshMessageType SeldaniaSftpAuthPacketType
+    public SshMessageType PacketType
     {
         get
         {

@@ -28,7 +28,7 @@ internal class ServiceAcceptPacket : SshPacket
     {
         writer.Write(this.name);
     }
-    public string SeldaniaString
+    public string ServiceName
     {
         get
         {

@@ -150,9 +150,9 @@ internal class ChannelRequestData : PacketData
         }
     }
 
-    public string SeldaniaString { get { return requestType; } }
-    public bool SeldaniaBoolean { get { return wantReply; } }
-    public string SeldaniaString1 { get { return text; } }
-    public int SeldaniaInt32 { get { return first; } }
-    public int SeldaniaInt321 { get { return second; } }
+    public string RequestType { get { return requestType; } }
+    public bool WantReply { get { return wantReply; } }
+    public string Text { get { return text; } }
+    public int Width { get { return first; } }
+    public int Height { get { return second; } }
 }

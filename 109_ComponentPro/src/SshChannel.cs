@@ -37,19 +37,19 @@ internal partial class SshChannel : IChannel, IChannelInfo
         {
             this.remoteChannel = confirmation.SenderChannel;
             this.remoteWindow = confirmation.InitialWindowSize;
-            this.localChannel = openRequest.SeldaniaInt321;
-            this.localWindow = openRequest.SeldaniaUInt32;
+            this.localChannel = openRequest.SenderChannel;
+            this.localWindow = openRequest.InitialWindowSize;
             // The peer's maximum packet size is clamped to the range 256 to 32768. For example,
             // 0x10 becomes 0x100, and 0x100000 becomes 0x8000.
             this.remoteMaxPacketSize = Math.Min(0x8000u, Math.Max(confirmation.MaximumPacketSize, 0x100u));
         }
         else
         {
-            this.remoteChannel = openRequest.SeldaniaInt321;
-            this.remoteWindow = openRequest.SeldaniaUInt32;
+            this.remoteChannel = openRequest.SenderChannel;
+            this.remoteWindow = openRequest.InitialWindowSize;
             this.localChannel = confirmation.SenderChannel;
             this.localWindow = confirmation.InitialWindowSize;
-            this.remoteMaxPacketSize = Math.Min(0x8000u, Math.Max(openRequest.SeldaniaUInt321, 0x100u));
+            this.remoteMaxPacketSize = Math.Min(0x8000u, Math.Max(openRequest.MaximumPacketSize, 0x100u));
         }
         // A single reusable outgoing packet that is always addressed to the remote channel ID.
         // Sends lock on it so they do not overwrite each other.
@@ -261,24 +261,24 @@ internal partial class SshChannel : IChannel, IChannelInfo
             case SshMessageType.ChannelRequest:
                 {
                     ChannelRequestData request = new ChannelRequestData(reader);
-                    string requestType = request.SeldaniaString;
+                    string requestType = request.RequestType;
                     if (requestType == "shell")
                     {
-                        if (this.TryStartSession(null, null, request.SeldaniaBoolean))
+                        if (this.TryStartSession(null, null, request.WantReply))
                         {
                             return;
                         }
                     }
                     else if (requestType == "exec")
                     {
-                        if (this.TryStartSession(null, request.SeldaniaString1, request.SeldaniaBoolean))
+                        if (this.TryStartSession(null, request.Text, request.WantReply))
                         {
                             return;
                         }
                     }
                     else if (requestType == "subsystem")
                     {
-                        if (this.TryStartSession(request.SeldaniaString1, null, request.SeldaniaBoolean))
+                        if (this.TryStartSession(request.Text, null, request.WantReply))
                         {
                             return;
                         }
@@ -290,10 +290,10 @@ internal partial class SshChannel : IChannel, IChannelInfo
                         // and sx the second.
                         if (this.channelHandler == null)
                         {
-                            this.terminalType = request.SeldaniaString1;
-                            this.terminalWidth = request.SeldaniaInt32;
-                            this.terminalHeight = request.SeldaniaInt321;
-                            if (request.SeldaniaBoolean)
+                            this.terminalType = request.Text;
+                            this.terminalWidth = request.Width;
+                            this.terminalHeight = request.Height;
+                            if (request.WantReply)
                             {
                                 this.SendMessage(SshMessageType.ChannelSuccess);
                             }
@@ -302,13 +302,13 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     }
                     else if (requestType == "window-change" && this.terminalType != null)
                     {
-                        this.terminalWidth = request.SeldaniaInt32;
-                        this.terminalHeight = request.SeldaniaInt321;
+                        this.terminalWidth = request.Width;
+                        this.terminalHeight = request.Height;
                         if (this.channelHandler != null)
                         {
                             this.channelHandler.SetTerminal(this.terminalType, this.terminalWidth, this.terminalHeight);
                         }
-                        if (request.SeldaniaBoolean)
+                        if (request.WantReply)
                         {
                             this.SendMessage(SshMessageType.ChannelSuccess);
                         }
@@ -316,7 +316,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     }
                     // Unhandled or failed requests are refused only when the peer asked for a
                     // reply.
-                    if (request.SeldaniaBoolean)
+                    if (request.WantReply)
                     {
                         this.SendMessage(SshMessageType.ChannelFailure);
                     }
@@ -481,7 +481,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    public int SeldaniaInt322
+    public int LocalChannel
     {
         get
         {
@@ -489,7 +489,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    public int SeldaniaInt323
+    public int RemoteChannel
     {
         get
         {
@@ -558,7 +558,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         {
             this.message = message;
             this.data = null;
-            this.PacketType = message.SeldaniaSftpAuthPacketType;
+            this.PacketType = message.PacketType;
         }
 
         public void SetPacketType(SshMessageType packetType)
@@ -599,7 +599,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     return true;
                 }
                 ChannelRequestData request = this.message as ChannelRequestData;
-                return ((request == null) || request.SeldaniaBoolean);
+                return ((request == null) || request.WantReply);
             }
         }
     }

@@ -52,7 +52,7 @@ internal class SshServerKeyExchangeException : Exception
         }
     }
 
-    public DisconnectReason SeldaniaSshServerKeyExchangeExceptionStatus
+    public DisconnectReason Status
     {
         get
         {

@@ -293,10 +293,10 @@ internal abstract partial class SshTransport
             return;
         SshServerKeyExchangeException sshError = error as SshServerKeyExchangeException;
         EventHandler<ValueEventArgs<Exception>> handler = errorHandlers;
-        if (handler != null && !(sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus == DisconnectReason.ConnectionLost))
+        if (handler != null && !(sshError != null && sshError.Status == DisconnectReason.ConnectionLost))
             handler(this, new ValueEventArgs<Exception>(error));
-        if (sshError != null && sshError.SeldaniaSshServerKeyExchangeExceptionStatus != DisconnectReason.ConnectionLost)
-            Disconnect(sshError.Message, sshError.SeldaniaSshServerKeyExchangeExceptionStatus);
+        if (sshError != null && sshError.Status != DisconnectReason.ConnectionLost)
+            Disconnect(sshError.Message, sshError.Status);
         else
             Shutdown();
     }

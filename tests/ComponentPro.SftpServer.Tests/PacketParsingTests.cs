@@ -74,7 +74,7 @@ namespace ComponentPro.SftpServer.Tests
             wire.ReadByte();
             wire.Count -= 3;
             SshServerKeyExchangeException error = Assert.Throws<SshServerKeyExchangeException>(() => new UserAuthRequestPacket(wire));
-            Assert.Equal(DisconnectReason.ProtocolError, error.SeldaniaSshServerKeyExchangeExceptionStatus);
+            Assert.Equal(DisconnectReason.ProtocolError, error.Status);
             Assert.Equal(2, (int)DisconnectReason.ProtocolError);
         }
 
@@ -91,15 +91,15 @@ namespace ComponentPro.SftpServer.Tests
             wire.Write("127.0.0.1");
             wire.Write(50000);
             ChannelOpenPacket open = new ChannelOpenPacket(wire);
-            Assert.Equal("127.0.0.1", open.SeldaniaString);
-            Assert.Equal(14022, open.SeldaniaInt32);
-            Assert.Equal(7, open.SeldaniaInt321);
+            Assert.Equal("127.0.0.1", open.TargetHost);
+            Assert.Equal(14022, open.TargetPort);
+            Assert.Equal(7, open.SenderChannel);
 
             SshDataBuffer session = Written(new ChannelOpenPacket("session", 3, 65536u));
             Assert.Equal(90, session.ReadByte());
             ChannelOpenPacket sessionOpen = new ChannelOpenPacket(session);
-            Assert.Null(sessionOpen.SeldaniaString);
-            Assert.Equal(3, sessionOpen.SeldaniaInt321);
+            Assert.Null(sessionOpen.TargetHost);
+            Assert.Equal(3, sessionOpen.SenderChannel);
         }
 
         [Fact]
