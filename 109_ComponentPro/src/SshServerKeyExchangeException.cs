@@ -60,8 +60,7 @@ internal class SshServerKeyExchangeException : Exception
         }
     }
 
-    // The transport (SshTransport) reads the flag and the status under these names.
+    // The transport (SshTransport) reads the flag under this name.
     public bool get_CproBoolean() { return primaryFlag; }
 
-    public DisconnectReason get_CproSshServerKeyExchangeExceptionStatus() { return status; }
 }

@@ -199,7 +199,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
       {
         throw new SshServerKeyExchangeException(sshError);
       }
-      throw new SshServerKeyExchangeException(false, sshError.get_CproSshServerKeyExchangeExceptionStatus(), message + " " + sshError.Message, sshError);
+      throw new SshServerKeyExchangeException(false, sshError.Status, message + " " + sshError.Message, sshError);
     }
     finally
     {
