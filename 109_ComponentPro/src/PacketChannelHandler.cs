@@ -170,7 +170,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     {
         return started;
     }
-    int IChannelHandler.SeldaniaInt32
+    int IChannelHandler.WindowSize
     {
         get
         {

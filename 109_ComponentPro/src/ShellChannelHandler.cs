@@ -256,7 +256,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
             return fileServer;
         }
     }
-    int IChannelHandler.SeldaniaInt32
+    int IChannelHandler.WindowSize
     {
         get
         {

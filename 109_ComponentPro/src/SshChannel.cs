@@ -373,7 +373,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         lock (this.syncRoot)
         {
             uint windowAdjustment = 0;
-            int windowSize = this.channelHandler.SeldaniaInt32;
+            int windowSize = this.channelHandler.WindowSize;
             if ((windowSize >= this.localWindow) && (this.localWindow < (windowSize / 2)))
             {
                 windowAdjustment = (uint)(windowSize - this.localWindow);
@@ -453,11 +453,11 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         get
         {
-            return this.session.SeldaniaString;
+            return this.session.ClientVersion;
         }
     }
 
-    bool IChannel.SeldaniaBoolean
+    bool IChannel.IsClosed
     {
         get
         {
@@ -465,7 +465,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    DateTime IChannelInfo.SeldaniaDateTime
+    DateTime IChannelInfo.CreatedTime
     {
         get
         {
@@ -473,7 +473,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    int IChannel.SeldaniaInt321
+    int IChannel.ChannelId
     {
         get
         {
@@ -498,7 +498,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
     }
 
 
-    long IChannelInfo.SeldaniaInt64
+    long IChannelInfo.BytesReceived
     {
         get
         {
@@ -506,7 +506,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    long IChannelInfo.SeldaniaInt641
+    long IChannelInfo.BytesSent
     {
         get
         {
@@ -514,7 +514,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         }
     }
 
-    string IChannelInfo.SeldaniaString
+    string IChannelInfo.HandlerName
     {
         get
         {

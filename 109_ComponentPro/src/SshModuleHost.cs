@@ -155,7 +155,7 @@ internal class SshModuleHost : ServerModuleHost, IServerConfiguration, IAlgorith
             this.socket = socket;
         }
 
-        public int SeldaniaInt32 { get { return 65536; } }
+        public int WindowSize { get { return 65536; } }
 
         public string Name { get { return "direct-tcpip"; } }
 

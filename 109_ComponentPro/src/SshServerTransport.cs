@@ -46,14 +46,11 @@ internal interface IClientConnection : IDisposable
 {
     void Close();
     int Index { get; }
-    string SeldaniaString { get; }
-    DateTime SeldaniaDateTime { get; }
-    SessionStatus SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get; }
-    object SeldaniaObject { get; }
+    string ClientVersion { get; }
     IChannelInfo[] GetChannels();
-    SessionStatus CproCproEnumctorSocketTypeInt32Int32 { get; }
-    DateTime CproDateTime { get; }
-    object CproObject { get; }
+    SessionStatus State { get; }
+    DateTime ConnectedTime { get; }
+    object UserContext { get; }
     EndPoint EndPoint { get; }
 }
 
@@ -61,8 +58,8 @@ internal interface IClientConnection : IDisposable
 internal interface IChannel
 {
     string ClientName { get; }
-    bool SeldaniaBoolean { get; }
-    int SeldaniaInt321 { get; }
+    bool IsClosed { get; }
+    int ChannelId { get; }
     int Send(byte[] buffer, int offset, int count);
     int SendExtended(int dataType, byte[] buffer, int offset, int count);
     void Exit(int? exitStatus);
@@ -73,10 +70,10 @@ internal interface IChannel
 /// <summary>A channel with its statistics.</summary>
 internal interface IChannelInfo : IChannel
 {
-    DateTime SeldaniaDateTime { get; }
-    long SeldaniaInt64 { get; }
-    long SeldaniaInt641 { get; }
-    string SeldaniaString { get; }
+    DateTime CreatedTime { get; }
+    long BytesReceived { get; }
+    long BytesSent { get; }
+    string HandlerName { get; }
     IChannelHandler Manager { get; }
     void RequestSubsystem(IChannelHandler subsystem, string command);
 }
@@ -84,7 +81,7 @@ internal interface IChannelInfo : IChannel
 /// <summary>What runs on a channel: shell, exec, subsystem or tunnel.</summary>
 internal interface IChannelHandler
 {
-    int SeldaniaInt32 { get; }
+    int WindowSize { get; }
     string Name { get; }
     void SetTerminal(string terminalType, int width, int height);
     void Start();

@@ -13,17 +13,10 @@ internal abstract partial class SshTransport
     private IncomingPacketCipher pendingInboundCipher;
 
     /// <summary>The client's version text (the channels give it as ClientName).</summary>
-    public string SeldaniaString
+    public string ClientVersion
     {
         get { return clientVersion == null ? null : Encoding.ASCII.GetString(clientVersion); }
     }
-
-    // The names ServerSession reads the connection by.
-    DateTime IClientConnection.SeldaniaDateTime { get { return startTime; } }
-
-    SessionStatus IClientConnection.SeldaniaSeldaniaEnumctorSocketTypeInt32Int32 { get { return connectionState; } }
-
-    object IClientConnection.SeldaniaObject { get { return ((IClientConnection)this).CproObject; } }
 
     /// <summary>Starts the session: sends this side's version line (the reading starts in Start).</summary>
     private void SendVersion()

@@ -400,13 +400,13 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     return sessionId;
   }
 
-  SessionStatus IClientConnection.CproCproEnumctorSocketTypeInt32Int32 {
+  SessionStatus IClientConnection.State {
     get {
       return connectionState;
     }
   }
 
-  DateTime IClientConnection.CproDateTime {
+  DateTime IClientConnection.ConnectedTime {
     get {
       return startTime;
     }
@@ -442,7 +442,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     settingC = value;
   }
 
-  object IClientConnection.CproObject {
+  object IClientConnection.UserContext {
     get {
       ConnectionService connectionService = service as ConnectionService;
       if (connectionService == null) {

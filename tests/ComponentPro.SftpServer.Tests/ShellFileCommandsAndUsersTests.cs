@@ -22,8 +22,8 @@ namespace ComponentPro.SftpServer.Tests
             public readonly MemoryStream Sent = new MemoryStream();
             public readonly ManualResetEvent Closed = new ManualResetEvent(false);
             public string ClientName { get { return "SSH-2.0-Test"; } }
-            public bool SeldaniaBoolean { get { return false; } }
-            public int SeldaniaInt321 { get { return 0; } }
+            public bool IsClosed { get { return false; } }
+            public int ChannelId { get { return 0; } }
             public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
             public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
             public void Exit(int? exitStatus) { Closed.Set(); }

@@ -89,7 +89,7 @@ namespace ComponentPro.Net.Servers
 
         internal string SeldaniaString
         {
-            get { return m_Connection.SeldaniaString; }
+            get { return m_Connection.ClientVersion; }
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace ComponentPro.Net.Servers
         public TimeSpan Duration
         {
             // Counted from the connection's creation time, in UTC.
-            get { return (DateTime.UtcNow - m_Connection.SeldaniaDateTime); }
+            get { return (DateTime.UtcNow - m_Connection.ConnectedTime); }
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public SessionState State
         {
-            get { return (SessionState)m_Connection.SeldaniaSeldaniaEnumctorSocketTypeInt32Int32; }
+            get { return (SessionState)m_Connection.State; }
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace ComponentPro.Net.Servers
         public ServerUser User
         {
             // Null until the connection has a ServerUser attached, that is, before sign-in.
-            get { return (m_Connection.SeldaniaObject as ServerUser); }
+            get { return (m_Connection.UserContext as ServerUser); }
         }
 
         /// <summary>
