@@ -110,7 +110,7 @@ internal abstract class ChannelServiceBase : SshService
     return account.OpenSubsystem(name, argument, out error);
   }
 
-  public override string CproString {
+  public override string Name {
     get {
       return "ssh-connection";
     }

@@ -32,7 +32,7 @@ internal partial class DiffieHellmanKeyExchange
   {
     BigInteger p = new BigInteger(1, groupParameters.P);
     BigInteger g = new BigInteger(1, groupParameters.G);
-    BigInteger e = new BigInteger(1, request.SeldaniaByte__);
+    BigInteger e = new BigInteger(1, request.Value);
     if (e.CompareTo(BigInteger.One) <= 0 || e.CompareTo(p.Subtract(BigInteger.One)) >= 0) {
       throw new SshServerKeyExchangeException(true, DisconnectReason.KeyExchangeFailed, "Invalid Diffie-Hellman value.");
     }

@@ -40,9 +40,9 @@ internal static class FileListingFormatter
 					break;
 			}
 			builder.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} ", linkCount, owner, "users");
-			builder.Append(item.get_SeldaniaInt64().ToString().PadLeft(10));
+			builder.Append(item.GetLength().ToString().PadLeft(10));
 			builder.Append(" ");
-			DateTime modified = item.get_SeldaniaDateTime1();
+			DateTime modified = item.GetLastWriteTime();
 			DateTime localModified = modified.ToLocalTime();
 			// With DST adjustment on, an hour is taken off times that fall in daylight saving
 			// time.
@@ -62,9 +62,9 @@ internal static class FileListingFormatter
 			else 
 				builder.AppendFormat(CultureInfo.InvariantCulture, "{0:MMM dd  yyyy} ", localModified);
 		}
-		for(int index = 0;index < item.get_SeldaniaString1().Length;index++)
+		for(int index = 0;index < item.GetName().Length;index++)
 		{
-			char ch = item.get_SeldaniaString1()[index];
+			char ch = item.GetName()[index];
 			// C0 and C1 control characters print as '?', a no-break space prints as a space, and a
 			// soft hyphen is dropped.
 			if(ch < ' ' || ch >= 127 && ch < 160)

@@ -38,7 +38,7 @@ internal abstract class KexValuePacket : SshPacket
         writer.WriteMpint(this.data);
     }
 
-    public byte[] SeldaniaByte__
+    public byte[] Value
     {
         get
         {

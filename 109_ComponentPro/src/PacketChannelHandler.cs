@@ -161,12 +161,12 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     {
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public bool get_CproBoolean1()
+    public bool IsClosed()
     {
         return closed;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public bool get_CproBoolean2()
+    public bool IsStarted()
     {
         return started;
     }

@@ -14,7 +14,7 @@ struct RootedPath
         this.separators = separators;
         fullPath = null;
     }
-    public string CproString
+    public string VirtualPath
     {
         get
         {
@@ -25,7 +25,7 @@ struct RootedPath
     /// The full path is resolved once and cached; a path that leaves the root throws every time it
     /// is read, since nothing is cached in that case.
     /// </summary>
-    public string CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace
+    public string FullPath
     {
         get
         {

@@ -93,7 +93,7 @@ internal partial class ServerAuthentication : AuthSubsystemBase
     session.SendPacket(new InfoRequestPacket(name, instruction, prompts, echoes));
   }
 
-  public override string CproString {
+  public override string Name {
     get {
       return userName;
     }

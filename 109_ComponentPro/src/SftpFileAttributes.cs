@@ -188,57 +188,57 @@ internal class SftpFileAttributes
         }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public SftpAttributeFlags get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int()
+    public SftpAttributeFlags GetFlags()
     {
         return flags;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public SftpFileType get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate()
+    public SftpFileType GetFileType()
     {
         return fileType;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public DateTime get_CproDateTime()
+    public DateTime GetCreationTime()
     {
         return SftpTimeConverter.FromUnixTime(creationSeconds, creationNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public DateTime get_CproDateTimeCproInt64Int32DateTime()
+    public DateTime GetLastAccessTime()
     {
         return SftpTimeConverter.FromUnixTime(accessSeconds, accessNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public DateTime get_CproDateTimeCproInt64Int32DateTime1()
+    public DateTime GetLastWriteTime()
     {
         return SftpTimeConverter.FromUnixTime(writeSeconds, writeNanoseconds);
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public int get_CproInt32()
+    public int GetVersion()
     {
         return version;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public int get_CproInt321()
+    public int GetEstimatedLength()
     {
         return 48;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public int get_CproInt322()
+    public int GetUid()
     {
         return uid;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public int get_CproInt323()
+    public int GetGid()
     {
         return gid;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public long get_CproInt64()
+    public long GetSize()
     {
         return size;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public uint get_CproUInt32()
+    public uint GetPermissions()
     {
         return permissions;
     }

@@ -29,7 +29,7 @@ internal class SftpNameEntry
     {
         // The entry takes its protocol version from the attributes, so both always encode for the
         // same version.
-        version = attributes.get_CproInt32();
+        version = attributes.GetVersion();
         this.name = name;
         this.longName = longName;
         this.attributes = attributes;
@@ -59,11 +59,11 @@ internal class SftpNameEntry
         }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public int get_CproInt32()
+    public int GetEstimatedLength()
     {
         // Size estimate in characters plus a fixed 48 for attributes; it throws if attributes are
         // null.
-        int length = name.Length + attributes.get_CproInt321();
+        int length = name.Length + attributes.GetEstimatedLength();
         if (version < 4)
         {
             length += longName.Length;

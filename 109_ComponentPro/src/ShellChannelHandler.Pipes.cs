@@ -15,8 +15,8 @@ internal partial class ShellChannelHandler : ComponentPro.Net.Servers.Core.SshSu
         session = channel;
         inputPipe = new BytePipe(0x20000);
         inputPipe.DataRead += OnInputRead;
-        inputStream = inputPipe.CproStream1;
-        inputWriter = inputPipe.CproStream;
+        inputStream = inputPipe.ReadEnd;
+        inputWriter = inputPipe.WriteEnd;
         if (terminalType != null)
         {
             consoleProcessor = new ShellConsoleProcessor(this);

@@ -62,7 +62,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
     }
     private void SendError()
     {
-        SendOutput(2, errorPipe.CproStream1);
+        SendOutput(2, errorPipe.ReadEnd);
     }
     private void OnInputRead(object sender, EventArgs e)
     {
@@ -75,11 +75,11 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         {
             if ((null != outputPipe))
             {
-                outputPipe.CproStream.Close();
+                outputPipe.WriteEnd.Close();
             }
             if ((null != errorPipe))
             {
-                errorPipe.CproStream.Close();
+                errorPipe.WriteEnd.Close();
             }
             exitCode = shellProcess.ExitCode;
             // The exit status is sent here only when no output senders were created; otherwise it
@@ -142,7 +142,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
                 outputThread.Name = (Thread.CurrentThread.Name + ".OutputSender");
                 outputThread.Start();
             }
-            return outputPipe.CproStream;
+            return outputPipe.WriteEnd;
         }
     }
     Stream IShellManager.GetErrorStream()
@@ -162,7 +162,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
                 errorThread.Name = (Thread.CurrentThread.Name + ".ErrorSender");
                 errorThread.Start();
             }
-            return errorPipe.CproStream;
+            return errorPipe.WriteEnd;
         }
     }
     bool IShellManager.IsCommandSupported(string command)
@@ -233,7 +233,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
     }
     private void SendOutput()
     {
-        SendOutput(default(int?), outputPipe.CproStream1);
+        SendOutput(default(int?), outputPipe.ReadEnd);
     }
     Dictionary<string, string> IShellManager.EnvironmentVariables
     {
@@ -260,7 +260,7 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
     {
         get
         {
-            return inputPipe.CproInt32;
+            return inputPipe.FreeSpace;
         }
     }
     IServerOperationCore IShellManager.OperationCore

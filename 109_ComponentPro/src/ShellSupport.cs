@@ -154,9 +154,9 @@ internal partial class NullFileSystem
 }
 
 /// <summary>
-/// A one-way byte pipe between a shell process and the channel: the writer (CproStream) blocks while the buffer is
-/// full, the reader (CproStream1) while it is empty; closing the writer ends the reader after what is buffered, and
-/// Abort releases both ends. CproInt32 is the free space (the channel's receive window for the input pipe).
+/// A one-way byte pipe between a shell process and the channel: the writer (WriteEnd) blocks while the buffer is
+/// full, the reader (ReadEnd) while it is empty; closing the writer ends the reader after what is buffered, and
+/// Abort releases both ends. FreeSpace is the free space (the channel's receive window for the input pipe).
 /// </summary>
 internal class BytePipe
 {
@@ -170,18 +170,18 @@ internal class BytePipe
     public BytePipe(int capacity)
     {
         buffer = new byte[capacity];
-        CproStream = new PipeStream(this, true);
-        CproStream1 = new PipeStream(this, false);
+        WriteEnd = new PipeStream(this, true);
+        ReadEnd = new PipeStream(this, false);
     }
 
     /// <summary>Raised after the reader has taken data.</summary>
     public event EventHandler DataRead;
 
-    public Stream CproStream { get; private set; }
+    public Stream WriteEnd { get; private set; }
 
-    public Stream CproStream1 { get; private set; }
+    public Stream ReadEnd { get; private set; }
 
-    public int CproInt32
+    public int FreeSpace
     {
         get { lock (sync) return buffer.Length - count; }
     }
@@ -468,7 +468,7 @@ namespace ComponentPro.Net.Servers
                     case ShellMessage.Welcome:
                     case ShellMessage.InteractiveWelcome:
                         // Without ForceShellWelcomeMessage an SCP shell (a user with a folder) shows none ("").
-                        text = server.Config.ForceShellWelcomeMessage || user.SeldaniaShellType != ShellType.Scp
+                        text = server.Config.ForceShellWelcomeMessage || user.EffectiveShellType != ShellType.Scp
                             ? server.Config.ShellWelcomeMessage : string.Empty;
                         break;
                 }

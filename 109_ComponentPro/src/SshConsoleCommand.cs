@@ -65,17 +65,17 @@ internal class SshConsoleCommand: ShellProcess
 		SetExitCode(exitCode);
 	}
 
-	public Stream SeldaniaStream
+	public Stream InputStream
 	{
 		get { return ReadStream; }
 	}
 
-	public Stream SeldaniaStreamgetSeldaniaStream
+	public Stream ConsoleStream
 	{
 		get { return BaseStream; }
 	}
 
-	public Stream SeldaniaStreamgetWriteStream
+	public Stream OutputStream
 	{
 		get { return WriteStream; }
 	}

@@ -169,7 +169,7 @@ internal class CryptoContext
 internal abstract class SshService
 {
     public abstract IChannelInfo[] GetChannels();
-    public abstract string CproString { get; }
+    public abstract string Name { get; }
     protected internal abstract void Attach(SshTransport owner);
     protected internal abstract void HandleMessage(SshMessageType packetType, SshDataBuffer reader);
 }
@@ -179,7 +179,7 @@ internal abstract class AuthSubsystemBase
 {
     public abstract bool HandlePacket(SshMessageType packetType, SshDataBuffer packet);
     public abstract SshService CreateService();
-    public abstract string CproString { get; }
+    public abstract string Name { get; }
 }
 
 /// <summary>A host key: its public blob and its signature of the exchange hash, for one host key algorithm.</summary>
@@ -234,9 +234,9 @@ internal class ConnectionSocket
         this.socket = socket;
     }
 
-    public EndPoint CproEndPoint { get { return socket.LocalEndPoint; } }
+    public EndPoint LocalEndPoint { get { return socket.LocalEndPoint; } }
 
-    public EndPoint CproEndPointgetRemoteEndPoint { get { return socket.RemoteEndPoint; } }
+    public EndPoint RemoteEndPoint { get { return socket.RemoteEndPoint; } }
 
     /// <summary>Receives what arrives into buffer[offset..] and calls back with the count (0 at the end).</summary>
     public void Receive(byte[] buffer, int offset, int count, Action<SocketException, int> callback)

@@ -229,7 +229,7 @@ internal abstract partial class SshTransport
     /// <summary>Authentication has succeeded: the requested service starts.</summary>
     private void StartService()
     {
-        sessionName = authentication.CproString;
+        sessionName = authentication.Name;
         service = authentication.CreateService();
         authentication = null;
         service.Attach(this);

@@ -79,8 +79,8 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     sessionType = type;
     option = optionValue;
     kind = sessionKind;
-    localEndPoint = connection.CproEndPoint;
-    remoteEndPoint = connection.CproEndPointgetRemoteEndPoint;
+    localEndPoint = connection.LocalEndPoint;
+    remoteEndPoint = connection.RemoteEndPoint;
     index = sessionIndex;
     receiveBuffer = new SshDataBuffer();
     inboundCipher = new IncomingPacketCipher();
@@ -452,7 +452,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
   }
 
-  public object CproObject2 {
+  public object UserState {
     get {
       return userState;
     }
@@ -462,12 +462,12 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
     }
   }
   
-  internal ConnectionSocket get_CproReceiveOp()
+  internal ConnectionSocket GetConnection()
   {
     return connection;
   }
 
-  public string CproString {
+  public string UserName {
     get {
       return sessionName;
     }

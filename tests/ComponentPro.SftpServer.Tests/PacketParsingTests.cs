@@ -135,12 +135,12 @@ namespace ComponentPro.SftpServer.Tests
             Attributes(3).WriteTo(wire);
             SftpFileAttributes read = new SftpFileAttributes(wire, 3);
             Assert.Equal(wire.Count, wire.Index);
-            Assert.Equal(1234, read.get_CproInt64());
-            Assert.Equal(1000, read.get_CproInt322());
-            Assert.Equal(0x81a4u, read.get_CproUInt32());
-            Assert.Equal(Written.AddTicks(-2500000), read.get_CproDateTimeCproInt64Int32DateTime1());
+            Assert.Equal(1234, read.GetSize());
+            Assert.Equal(1000, read.GetUid());
+            Assert.Equal(0x81a4u, read.GetPermissions());
+            Assert.Equal(Written.AddTicks(-2500000), read.GetLastWriteTime());
             // The ACL bit is never written.
-            Assert.Equal((SftpAttributeFlags)0, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int() & SftpAttributeFlags.Acl);
+            Assert.Equal((SftpAttributeFlags)0, read.GetFlags() & SftpAttributeFlags.Acl);
         }
 
         [Fact]
@@ -151,9 +151,9 @@ namespace ComponentPro.SftpServer.Tests
             Assert.Equal("a.txt", wire.ReadString());
             SftpFileAttributes read = new SftpFileAttributes(wire, 6);
             Assert.Equal(wire.Count, wire.Index);
-            Assert.Equal(SftpFileType.Regular, read.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32DateTimeDateTimeDate());
-            Assert.Equal(Written, read.get_CproDateTime());
-            Assert.Equal(Written, read.get_CproDateTimeCproInt64Int32DateTime());
+            Assert.Equal(SftpFileType.Regular, read.GetFileType());
+            Assert.Equal(Written, read.GetCreationTime());
+            Assert.Equal(Written, read.GetLastAccessTime());
         }
     }
 }

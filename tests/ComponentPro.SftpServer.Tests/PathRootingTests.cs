@@ -11,7 +11,7 @@ namespace ComponentPro.SftpServer.Tests
 
         private static string Physical(string path, string root)
         {
-            return new RootedPath(path, root, Local).CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
+            return new RootedPath(path, root, Local).FullPath;
         }
 
         [Fact]
@@ -47,14 +47,14 @@ namespace ComponentPro.SftpServer.Tests
                 new ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs(null, null, new RootedPath("/a", "/tmp", Local), operations,
                     ComponentPro.Net.Servers.FileServerAction.OpenFile);
             var readWrite = request(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Write);
-            Assert.True(readWrite.SeldaniaBoolean);
+            Assert.True(readWrite.IsAllowed);
             readWrite.Allow(ComponentPro.Net.Servers.FileSystemOperation.Read);
-            Assert.False(readWrite.SeldaniaBoolean);
+            Assert.False(readWrite.IsAllowed);
             var read = request(ComponentPro.Net.Servers.FileSystemOperation.Read);
             read.Deny(ComponentPro.Net.Servers.FileSystemOperation.Write);
-            Assert.True(read.SeldaniaBoolean);
+            Assert.True(read.IsAllowed);
             read.Deny(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Delete);
-            Assert.False(read.SeldaniaBoolean);
+            Assert.False(read.IsAllowed);
         }
     }
 }

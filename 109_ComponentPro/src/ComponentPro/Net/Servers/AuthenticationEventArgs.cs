@@ -25,7 +25,7 @@ namespace ComponentPro.Net.Servers
 			this.userName = userName;
 			this.session = session;
 			clientEndPoint = session.ClientEndPoint;
-			clientSoftwareIdentifier = session.SeldaniaString;
+			clientSoftwareIdentifier = session.ClientVersion;
 			this.users = users;
 		}
 

@@ -227,7 +227,7 @@ namespace ComponentPro.Net.Servers
         /// The shell type actually used: without a physical root it is always Empty, and with a
         /// root, Default is promoted to Scp.
         /// </summary>
-        internal ShellType SeldaniaShellType
+        internal ShellType EffectiveShellType
         {
             get
             {

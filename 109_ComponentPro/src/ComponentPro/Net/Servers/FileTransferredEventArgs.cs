@@ -44,7 +44,7 @@ namespace ComponentPro.Net.Servers
         public string FullPath
         {
             // The host form of the path, computed from the stored path on every read.
-            get { return m_FilePath.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace; }
+            get { return m_FilePath.FullPath; }
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace ComponentPro.Net.Servers
         public string Path
         {
             // The virtual path as the client sees it, with no physical root added.
-            get { return m_FilePath.CproString; }
+            get { return m_FilePath.VirtualPath; }
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace ComponentPro.Net.Servers
 		/// (<see cref="SftpSshServer.PathAccessAuthorization"/>) can allow by calling
 		/// the <see cref="Allow()"/> method.
 		/// </summary>
-		internal bool SeldaniaBoolean
+		internal bool IsAllowed
 		{
 			// The final decision; only the last Allow or Deny call counts.
 			get { return m_Accept; }
@@ -95,7 +95,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		public string FullPath
 		{
-			get { return m_Path.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace; }
+			get { return m_Path.FullPath; }
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		public string Path
 		{
-			get { return m_Path.CproString; }
+			get { return m_Path.VirtualPath; }
 		}
 
 		/// <summary>

@@ -82,12 +82,12 @@ namespace ComponentPro.Net.Servers
             internal set { m_Context = value; }
         }
 
-        internal IClientConnection SeldaniaISftpAuthEventInfo
+        internal IClientConnection Connection
         {
             get { return m_Connection; }
         }
 
-        internal string SeldaniaString
+        internal string ClientVersion
         {
             get { return m_Connection.ClientVersion; }
         }

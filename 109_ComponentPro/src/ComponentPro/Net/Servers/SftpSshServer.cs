@@ -104,7 +104,7 @@ namespace ComponentPro.Net.Servers
 				{
 					handler(this, e);
 				}
-				return e.SeldaniaBoolean;
+				return e.IsAllowed;
 			}
 			return true;
 		}

@@ -37,7 +37,7 @@ namespace ComponentPro.Net.Servers
         public System.IO.Stream GetErrorStream()
         {
             // A separate stream for error output, so it stays apart from standard output.
-            return m_Console.SeldaniaStreamgetSeldaniaStream;
+            return m_Console.ConsoleStream;
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public System.IO.Stream GetInputStream()
         {
-            return m_Console.SeldaniaStream;
+            return m_Console.InputStream;
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public System.IO.Stream GetOutputStream()
         {
-            return m_Console.SeldaniaStreamgetWriteStream;
+            return m_Console.OutputStream;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace ComponentPro.Net.Servers
         /// <exception cref="InvalidOperationException">This collection is read-only while the server is running.</exception>
         public FileServerUser Add(string userName, string password)
         {
-            // Adds a user with no physical root, so per SeldaniaShellType the effective shell is
+            // Adds a user with no physical root, so per EffectiveShellType the effective shell is
             // Empty and GetFileSystem returns null.
             return Add(userName, password, (string)null, (string)null);
         }
@@ -60,7 +60,7 @@ namespace ComponentPro.Net.Servers
         /// <exception cref="InvalidOperationException">This collection is read-only while the server is running.</exception>
         public FileServerUser Add(string userName, string password, ShellType shellType)
         {
-            // No root path: the chosen shell type is still checked, but SeldaniaShellType reports
+            // No root path: the chosen shell type is still checked, but EffectiveShellType reports
             // Empty for this user.
             return Add(userName, password, null, null, shellType);
         }

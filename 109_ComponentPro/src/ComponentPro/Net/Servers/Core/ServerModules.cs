@@ -105,7 +105,7 @@ namespace ComponentPro.Net.Servers.Core
             errorMessage = null;
             SftpSshServer sftpServer = server as SftpSshServer;
             IServerOperationCore fileSystem = new ComponentPro.Net.Secure.Ssh.Internal.FilesystemHandler(fileUser.PhysicalRootPath, sftpServer, session, fileUser);
-            return new ShellChannelHandler(new ShellFileServer(sftpServer, session, fileUser, fileSystem), fileUser.SeldaniaShellType);
+            return new ShellChannelHandler(new ShellFileServer(sftpServer, session, fileUser, fileSystem), fileUser.EffectiveShellType);
         }
     }
 

@@ -94,15 +94,15 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 		/// <summary>What a request's attributes set here: the size and the times (this file system has no permissions).</summary>
 		private static FileSystemInfo ToFileInfo(SftpFileAttributes header) {
 			FileSystemInfo info = new FileSystemInfo();
-			SftpAttributeFlags flags = header.get_CproCproEnumctorInt32Int64Int32Int32StringStringUInt32CproEnumctorInt32Int();
+			SftpAttributeFlags flags = header.GetFlags();
 			if ((flags & SftpAttributeFlags.Size) != 0) {
 				info.Flags |= FileSystemInfoFlags.Size;
-				info.Length = header.get_CproInt64();
+				info.Length = header.GetSize();
 			}
 			if ((flags & SftpAttributeFlags.AccessTime) != 0) {
 				info.Flags |= FileSystemInfoFlags.Times;
-				info.LastAccessTime = header.get_CproDateTimeCproInt64Int32DateTime();
-				info.LastWriteTime = header.get_CproDateTimeCproInt64Int32DateTime1();
+				info.LastAccessTime = header.GetLastAccessTime();
+				info.LastWriteTime = header.GetLastWriteTime();
 			}
 			return info;
 		}

@@ -267,7 +267,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				}
 				SftpNameEntry sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
 				list.Add(sshPathEntry);
-				num += sshPathEntry.get_CproInt32();
+				num += sshPathEntry.GetEstimatedLength();
 			}
 			// An empty batch means the directory is exhausted; the client stops asking on
 			// EndOfFile.

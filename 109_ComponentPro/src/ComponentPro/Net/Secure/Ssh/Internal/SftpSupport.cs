@@ -282,9 +282,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
             return ItemType == FileSystemItemType.Directory ? ListingEntryType.b : ItemType == FileSystemItemType.Symlink ? ListingEntryType.c : ListingEntryType.a;
         }
 
-        internal override DateTime get_SeldaniaDateTime1() { return LastWriteTime; }
-        internal override long get_SeldaniaInt64() { return Length; }
-        internal override string get_SeldaniaString1() { return Name; }
+        internal override DateTime GetLastWriteTime() { return LastWriteTime; }
+        internal override long GetLength() { return Length; }
+        internal override string GetName() { return Name; }
     }
 
     /// <summary>An open file or directory handle.</summary>
@@ -409,7 +409,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
             RootedPath rooted = new RootedPath(path, rootPath, Local);
             if (server != null && !server.OnPathAccessAuthorization(session, user, rooted, operation, action))
                 throw new UnauthorizedAccessException("Access denied.");
-            return rooted.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
+            return rooted.FullPath;
         }
 
         public FileSystemInfo GetFileInfo(string path)
@@ -531,9 +531,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 internal abstract class ListingEntry
 {
     internal abstract ListingEntryType get_ItemType();
-    internal abstract DateTime get_SeldaniaDateTime1();
-    internal abstract long get_SeldaniaInt64();
-    internal abstract string get_SeldaniaString1();
+    internal abstract DateTime GetLastWriteTime();
+    internal abstract long GetLength();
+    internal abstract string GetName();
 }
 
 /// <summary>The kind of a listed entry: a file, b directory, c link.</summary>
