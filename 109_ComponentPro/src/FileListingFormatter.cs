@@ -25,14 +25,14 @@ internal static class FileListingFormatter
 			int linkCount = 1;
 			switch(item.get_ItemType())
 			{
-				case ListingEntryType.a:
+				case ListingEntryType.File:
 					builder.Append("-rw------- ");
 					break;
-				case ListingEntryType.b:
+				case ListingEntryType.Directory:
 					builder.Append("drwx------ ");
 					linkCount = 2;
 					break;
-				case ListingEntryType.c:
+				case ListingEntryType.Link:
 					builder.Append("b--------- ");
 					break;
 				default:

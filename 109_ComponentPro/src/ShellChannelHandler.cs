@@ -47,18 +47,18 @@ internal partial class ShellChannelHandler : IShellManager, IChannelHandler
         // root.
         environment["HOME"] = currentDirectory;
         ListingEntry item = operations.GetItem(currentDirectory);
-        // If the home path is not found or is not of item type ListingEntryType.b, the shell starts in the root
+        // If the home path is not found or is not of item type ListingEntryType.Directory, the shell starts in the root
         // directory.
-        if (((item == null) || (item.get_ItemType() != ListingEntryType.b)))
+        if (((item == null) || (item.get_ItemType() != ListingEntryType.Directory)))
         {
             currentDirectory = "/";
         }
         environment["USER"] = fileServer.User;
-        environment["SHELL"] = fileServer.GetMessage(ShellEnvironmentValue.a, "bash");
-        environment["HOSTNAME"] = fileServer.GetMessage(ShellEnvironmentValue.b, "localhost");
+        environment["SHELL"] = fileServer.GetMessage(ShellEnvironmentValue.Shell, "bash");
+        environment["HOSTNAME"] = fileServer.GetMessage(ShellEnvironmentValue.HostName, "localhost");
         environment["PWD"] = currentDirectory;
-        environment["OSTYPE"] = fileServer.GetMessage(ShellEnvironmentValue.c, "ComponentPro Virtual Shell");
-        environment["OSVERSION"] = fileServer.GetMessage(ShellEnvironmentValue.d, "1.0");
+        environment["OSTYPE"] = fileServer.GetMessage(ShellEnvironmentValue.OsType, "ComponentPro Virtual Shell");
+        environment["OSVERSION"] = fileServer.GetMessage(ShellEnvironmentValue.OsVersion, "1.0");
     }
     private void SendError()
     {

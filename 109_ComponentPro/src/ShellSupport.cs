@@ -73,10 +73,10 @@ internal enum ShellMessage
     Welcome
 }
 
-/// <summary>The environment values ShellChannelHandler asks the file server for: a SHELL, b HOSTNAME, c OSTYPE, d OSVERSION.</summary>
+/// <summary>The environment values ShellChannelHandler asks the file server for: SHELL, HOSTNAME, OSTYPE, OSVERSION.</summary>
 internal enum ShellEnvironmentValue
 {
-    a, b, c, d
+    Shell, HostName, OsType, OsVersion
 }
 
 /// <summary>The server side of a shell: the user, texts, encoding, home folder, file system, errors, host commands.</summary>
@@ -483,9 +483,9 @@ namespace ComponentPro.Net.Servers
             {
                 switch (message)
                 {
-                    case ShellEnvironmentValue.b: text = server.Config.ShellHostName; break;
-                    case ShellEnvironmentValue.c: text = server.Config.ShellSystemType; break;
-                    case ShellEnvironmentValue.d: text = server.Config.ShellSystemVersion; break;
+                    case ShellEnvironmentValue.HostName: text = server.Config.ShellHostName; break;
+                    case ShellEnvironmentValue.OsType: text = server.Config.ShellSystemType; break;
+                    case ShellEnvironmentValue.OsVersion: text = server.Config.ShellSystemVersion; break;
                 }
             }
             return text ?? defaultText;

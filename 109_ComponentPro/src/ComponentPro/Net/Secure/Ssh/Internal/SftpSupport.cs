@@ -279,7 +279,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         internal override ListingEntryType get_ItemType()
         {
-            return ItemType == FileSystemItemType.Directory ? ListingEntryType.b : ItemType == FileSystemItemType.Symlink ? ListingEntryType.c : ListingEntryType.a;
+            return ItemType == FileSystemItemType.Directory ? ListingEntryType.Directory : ItemType == FileSystemItemType.Symlink ? ListingEntryType.Link : ListingEntryType.File;
         }
 
         internal override DateTime GetLastWriteTime() { return LastWriteTime; }
@@ -536,8 +536,8 @@ internal abstract class ListingEntry
     internal abstract string GetName();
 }
 
-/// <summary>The kind of a listed entry: a file, b directory, c link.</summary>
+/// <summary>The kind of a listed entry.</summary>
 internal enum ListingEntryType
 {
-    a, b, c
+    File, Directory, Link
 }
