@@ -94,11 +94,9 @@ internal partial class SshChannel : IChannel, IChannelInfo
     {
         lock (this.syncRoot)
         {
-            ChannelFlags a = this.state;
-            ChannelFlags iflag = ChannelFlags.Closing;
             // The closing flag is set under the lock, but the subsystem is notified outside it so
-            // that a callback cannot deadlock on te.
-            this.state = a | iflag;
+            // that a callback cannot deadlock on syncRoot.
+            this.state |= ChannelFlags.Closing;
             if (this.channelHandler == null)
             {
                 return;
@@ -131,9 +129,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
         this.channelHandler = subsystem;
         lock (this.syncRoot)
         {
-            ChannelFlags a = this.state;
-            ChannelFlags iflag = ChannelFlags.Started;
-            this.state = a | iflag;
+            this.state |= ChannelFlags.Started;
             this.channelHandler.Start();
             this.AdjustWindow();
         }
@@ -148,9 +144,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
             // goes out before the close packet.
             if ((this.state & ChannelFlags.CloseSent) != ChannelFlags.CloseSent && (this.state & ChannelFlags.Closing) != ChannelFlags.Closing)
             {
-                ChannelFlags a = this.state;
-                ChannelFlags iflag = ChannelFlags.CloseSent;
-                this.state = a | iflag;
+                this.state |= ChannelFlags.CloseSent;
                 if (exitStatus.HasValue)
                 {
                     this.SendMessage(new ChannelRequestData("exit-status", exitStatus.Value));
@@ -226,9 +220,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
-                    ChannelFlags a = this.state;
-                    ChannelFlags iflag = ChannelFlags.EofReceived;
-                    this.state = a | iflag;
+                    this.state |= ChannelFlags.EofReceived;
                     if (this.channelHandler == null)
                     {
                         // With no subsystem attached, a received EOF closes the channel
@@ -247,9 +239,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     {
                         throw new SshServerKeyExchangeException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
                     }
-                    ChannelFlags a = this.state;
-                    ChannelFlags iflag = ChannelFlags.CloseReceived;
-                    this.state = a | iflag;
+                    this.state |= ChannelFlags.CloseReceived;
                     if (this.channelHandler == null)
                     {
                         return;
@@ -286,8 +276,8 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     else if (requestType == "pty-req")
                     {
                         // A terminal request is accepted only before a subsystem is attached, and
-                        // its values are stored for later use. Note that sy holds the first number
-                        // and sx the second.
+                        // its values are stored for later use. Note that terminalWidth holds the first number
+                        // and terminalHeight the second.
                         if (this.channelHandler == null)
                         {
                             this.terminalType = request.Text;
@@ -344,9 +334,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
                     {
                         lock (this.syncRoot)
                         {
-                            ChannelFlags a = this.state;
-                            ChannelFlags iflag = ChannelFlags.Started;
-                            this.state = a | iflag;
+                            this.state |= ChannelFlags.Started;
                         }
                         // A success reply starts the subsystem and opens the window. A failure
                         // reply closes it.
@@ -365,7 +353,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
 
     /// <summary>
     /// The window is refilled only after it falls below half of the subsystem size. For example,
-    /// with a size of 65536 and tg at 30000, the adjustment is 35536. This avoids sending many tiny
+    /// with a size of 65536 and localWindow at 30000, the adjustment is 35536. This avoids sending many tiny
     /// adjustments.
     /// </summary>
     public void AdjustWindow()
@@ -393,9 +381,7 @@ internal partial class SshChannel : IChannel, IChannelInfo
             // EOF is sent at most once, and never after closing has begun.
             if ((this.state & ChannelFlags.EofSent) != ChannelFlags.EofSent && (this.state & ChannelFlags.Closing) != ChannelFlags.Closing)
             {
-                ChannelFlags a = this.state;
-                ChannelFlags iflag = ChannelFlags.EofSent;
-                this.state = a | iflag;
+                this.state |= ChannelFlags.EofSent;
                 this.SendMessage(SshMessageType.ChannelEof);
             }
         }
