@@ -25,7 +25,7 @@ internal abstract class KeyExchange
   /// <summary>
   /// Handles one key-exchange packet.
   /// </summary>
-  public abstract bool HandlePacket(SshMessageType p0, SshDataBuffer p1);
+  public abstract bool HandlePacket(SshMessageType packetType, SshDataBuffer packet);
 
   public abstract byte[] SharedSecret {
     get;

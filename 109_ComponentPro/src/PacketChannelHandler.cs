@@ -25,7 +25,7 @@ internal abstract partial class PacketChannelHandler : IChannelHandler
     private readonly Queue<int> pendingLengths;
     private readonly object receiveLock;
     private readonly object sendLock;
-    protected abstract bool HandlePacket(SshDataBuffer p0);
+    protected abstract bool HandlePacket(SshDataBuffer data);
     public PacketChannelHandler(string name)
     {
         this.name = name;

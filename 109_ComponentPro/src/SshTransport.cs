@@ -59,7 +59,7 @@ internal abstract partial class SshTransport : IDisposable, IClientConnection
 
   internal abstract AuthSubsystemBase CreateAuthentication();
 
-  internal abstract KeyExchange CreateKeyExchange(string p0, string p1);
+  internal abstract KeyExchange CreateKeyExchange(string algorithm, string hostKeyAlgorithm);
 
   internal abstract KeyExchangeNegotiator CreateNegotiator();
 
