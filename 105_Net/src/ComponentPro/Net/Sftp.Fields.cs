@@ -5,7 +5,7 @@ using ComponentPro.IO;
 
 namespace ComponentPro.Net
 {
-	// Sftp.2-7.cs and ComponentPro.Net.SftpNetClient.cs name the client's fields by short names that no file declares;
+	// The given Sftp pieces and ComponentPro.Net.SftpNetClient.cs name the client's fields by short names that no file declares;
 	// Sftp.cs declares the same fields under readable names. Where a readable twin stands, the short name is a
 	// property over it, so that both halves read and write one value; the others are declared here with the types
 	// their uses demand.

@@ -191,6 +191,6 @@ internal enum c_c : uint
 /// <summary>SFTP v4+ file types (SSH_FILEXFER_TYPE_*).</summary>
 internal enum c_bb : byte { a = 1, b = 2, c = 3, d = 4, e = 5 }
 
-// Sftp.7.cs names these namespaces; nothing it calls stands in them.
+// Sftp.FileSystem.cs names these namespaces; nothing it calls stands in them.
 namespace ComponentPro.Resources { }
 namespace ComponentPro.Globalization { }

@@ -19,7 +19,7 @@ namespace ComponentPro.Net
 
 	// The members of Sftp that its other files call and no file holds, written from their callers: the trace calls,
 	// the state checks, connect, authenticate and shutdown, the low-level operations the FileSystem overrides run,
-	// and the callback forms of the Task-based methods, which run through the async dispatcher of Sftp.6.cs.
+	// and the callback forms of the Task-based methods, which run through the async dispatcher of Sftp.AsyncMethods.cs.
 	public partial class Sftp
 	{
 		#region Trace
@@ -667,7 +667,7 @@ namespace ComponentPro.Net
 
 		#region Callback forms of the Task-based methods
 
-		/// <summary>The operations the async dispatcher (ExecuteAsyncMethod in Sftp.6.cs) runs.</summary>
+		/// <summary>The operations the async dispatcher (ExecuteAsyncMethod in Sftp.AsyncMethods.cs) runs.</summary>
 		internal enum AsyncMethod
 		{
 			ListDirectory, GetCurrentDirectory, ChangePassword, Authenticate, Connect, Disconnect, ReuseConnection,
