@@ -4,7 +4,7 @@ using System.Text;
 using ComponentPro.Net.Terminal;
 
 // Written from its callers (TerminalScript's ScriptEventValidator and WaitforScript, Terminal.cs and
-// Terminal.2.cs): the screen the script events are evaluated on. No part holds it. It keeps a grid of
+// Terminal.WaitforScript.cs): the screen the script events are evaluated on. No part holds it. It keeps a grid of
 // TerminalCell and feeds it through a VT100/xterm escape-sequence parser: cursor moves, erase, character
 // insert/delete/erase, SGR
 // colours and attributes, scroll region, cursor visibility, save/restore cursor.
