@@ -8,7 +8,7 @@ internal static class EnumText
     /// </summary>
     public static string GetProtocolText(c_bl value)
     {
-        if (value == c_bl.a)
+        if (value == c_bl.Ymodem)
             return "Ymodem";
         throw new ArgumentOutOfRangeException("value", value, "Argument is out of range of valid values.");
     }

@@ -51,7 +51,7 @@ using System.IO;
 
 		StreamOwner = false;
 		OutputStream = target;
-        Action = c_cb.b;
+        Action = c_cb.Continue;
 	}
 
 	/// <summary>
@@ -65,7 +65,7 @@ using System.IO;
 			OutputStream.Close();
 
 		OutputStream = null;
-        Action = c_cb.a;
+        Action = c_cb.Cancel;
 	}
 
 	public byte[] ToArray()

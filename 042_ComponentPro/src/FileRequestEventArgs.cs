@@ -148,7 +148,7 @@ internal class FileRequestEventArgs : EventArgs
 		FileName = null;
 		Length = null;
 		LastWriteTime = null;
-		Action = c_cc.c;
+		Action = c_cc.Finish;
 	}
 
 	public void Next(Stream source, string fileName, long? length, DateTime? lastWriteTime)
@@ -190,7 +190,7 @@ internal class FileRequestEventArgs : EventArgs
 		FileName = fileName;
 		Length = length;
 		LastWriteTime = lastWriteTime;
-		Action = c_cc.b;
+		Action = c_cc.Continue;
 	}
 
 	public void Abort()
@@ -200,6 +200,6 @@ internal class FileRequestEventArgs : EventArgs
 			InputStream.Close();
 		}
 		InputStream = null;
-		Action = c_cc.a;
+		Action = c_cc.Cancel;
 	}
 }

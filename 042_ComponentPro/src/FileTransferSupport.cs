@@ -47,28 +47,28 @@ internal interface c_y
 {
     void c_560c3b52();
 
-    IDisposable c_459dd83f(bool checkConnection = true);
+    IDisposable AcquireDataLock(bool checkConnection = true);
 }
 
-/// <summary>The transfer protocols (EnumText names them): a is YMODEM.</summary>
+/// <summary>The transfer protocols (EnumText names them).</summary>
 internal enum c_bl
 {
-    a,
+    Ymodem,
 }
 
-/// <summary>A sender's handler answer to a request (FileRequestEventArgs): a cancels, b sends the file given with Next, c sends none (Finish), which ends the batch.</summary>
+/// <summary>A sender's handler answer to a request (FileRequestEventArgs): Continue sends the file given with Next, Finish sends none, which ends the batch.</summary>
 internal enum c_cc
 {
-    a,
-    b,
-    c,
+    Cancel,
+    Continue,
+    Finish,
 }
 
-/// <summary>A receiver's handler answer (FileReceiveReport): a, the default of a new file, cancels; b takes the file into the accepted stream, or goes on.</summary>
+/// <summary>A receiver's handler answer (FileReceiveReport): Cancel is the default of a new file; Continue takes the file into the accepted stream, or goes on.</summary>
 internal enum c_cb
 {
-    a,
-    b,
+    Cancel,
+    Continue,
 }
 
 /// <summary>Writes packets and control bytes to the output and keeps the time of the last send (the resend timers count from it).</summary>
@@ -103,7 +103,7 @@ internal class c_bt
     }
 
     /// <summary>Cancels the transfer: a run of CAN bytes, then as many backspaces to erase them on a terminal (YmodemPacket.CheckCancel drops those).</summary>
-    public void c_31c59141()
+    public void Cancel()
     {
         byte[] cancel = new byte[16];
         for (int i = 0; i < cancel.Length; i++)
@@ -115,7 +115,7 @@ internal class c_bt
 internal partial class YmodemReceiver
 {
     /// <summary>Writes the padding (SUB) the previous block held back, now that another block shows it was data.</summary>
-    private void c_759a07c9()
+    private void WritePadding()
     {
         byte[] padding = new byte[pendingLength];
         for (int i = 0; i < padding.Length; i++)

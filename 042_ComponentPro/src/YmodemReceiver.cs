@@ -116,12 +116,12 @@ internal partial class YmodemReceiver : YmodemTransfer
 
     protected override void OnCancelled()
     {
-        Raise(CreateEvent(FileTransferState.Canceled, null, c_cb.b));
+        Raise(CreateEvent(FileTransferState.Canceled, null, c_cb.Continue));
     }
 
     protected override void OnFailed(Exception error)
     {
-        Raise(CreateEvent(FileTransferState.Failed, null, c_cb.b));
+        Raise(CreateEvent(FileTransferState.Failed, null, c_cb.Continue));
     }
 
     /// <summary>
@@ -234,7 +234,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                         if (fileLength.HasValue && pendingLength > 0 && fileBytes < fileLength.Value)
                         {
                             pendingLength = (int)Math.Min(pendingLength, fileLength.Value - fileBytes);
-                            c_759a07c9();
+                            WritePadding();
                             fileBytes += pendingLength;
                             totalBytes += pendingLength;
                         }
@@ -244,14 +244,14 @@ internal partial class YmodemReceiver : YmodemTransfer
                             SendAck();
                         // The file is counted and its stream closed before the event is raised, so
                         // the handler sees the final totals.
-                        FileReceiveReport transferred = CreateEvent(FileTransferState.Completed, null, c_cb.b);
+                        FileReceiveReport transferred = CreateEvent(FileTransferState.Completed, null, c_cb.Continue);
                         Raise(transferred);
                         switch (transferred.Action)
                         {
-                            case c_cb.a:
+                            case c_cb.Cancel:
                                 cancelRequested = true;
                                 return 1;
-                            case c_cb.b:
+                            case c_cb.Continue:
                                 if (cancelRequested)
                                     return 1;
                                 if (headerReceived)
@@ -276,7 +276,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                         // reach the stream in the order they were received.
                         if (pendingLength > 0)
                         {
-                            c_759a07c9();
+                            WritePadding();
                             fileBytes += pendingLength;
                             totalBytes += pendingLength;
                         }
@@ -288,14 +288,14 @@ internal partial class YmodemReceiver : YmodemTransfer
                         // pending.
                         pendingLength = packet.DataLength - written;
                         packet.Consume();
-                        FileReceiveReport block = CreateEvent(FileTransferState.Receiving, null, c_cb.b);
+                        FileReceiveReport block = CreateEvent(FileTransferState.Receiving, null, c_cb.Continue);
                         Raise(block);
                         switch (block.Action)
                         {
-                            case c_cb.a:
+                            case c_cb.Cancel:
                                 cancelRequested = true;
                                 return 1;
-                            case c_cb.b:
+                            case c_cb.Continue:
                                 return 1;
                         }
                         throw new InvalidOperationException("Invalid action.");
@@ -380,13 +380,13 @@ internal partial class YmodemReceiver : YmodemTransfer
                             int count = packet.SkipPackets(reader);
                             trace(TraceEventType.Transfer, string.Format("Put back {0} byte(s).", count));
                             state = TransferState.Finished;
-                            Raise(CreateEvent(FileTransferState.Ready, null, c_cb.b));
+                            Raise(CreateEvent(FileTransferState.Ready, null, c_cb.Continue));
                             return 1;
                         }
                     }
                     if (cancelRequested)
                         return 1;
-                    FileReceiveReport newFile = CreateEvent(FileTransferState.Requested, packet, c_cb.a);
+                    FileReceiveReport newFile = CreateEvent(FileTransferState.Requested, packet, c_cb.Cancel);
                     try
                     {
                         Raise(newFile);
@@ -408,10 +408,10 @@ internal partial class YmodemReceiver : YmodemTransfer
                         return 1;
                     switch (newFile.Action)
                     {
-                        case c_cb.a:
+                        case c_cb.Cancel:
                             cancelRequested = true;
                             return 1;
-                        case c_cb.b:
+                        case c_cb.Continue:
                             stream = newFile.OutputStream;
                             ownsStream = newFile.StreamOwner;
                             SendAck();
@@ -436,6 +436,6 @@ internal partial class YmodemReceiver : YmodemTransfer
     protected override void SendCancel()
     {
         if (!cancelledByPeer)
-            writer.c_31c59141();
+            writer.Cancel();
     }
 }

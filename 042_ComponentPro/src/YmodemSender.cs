@@ -76,7 +76,7 @@ internal class YmodemSender : YmodemTransfer
 
     protected override void OnCancelled()
     {
-        Raise(CreateEvent(FileTransferState.Canceled, c_cc.b));
+        Raise(CreateEvent(FileTransferState.Canceled, c_cc.Continue));
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ internal class YmodemSender : YmodemTransfer
 
     protected override void OnFailed(Exception error)
     {
-        Raise(CreateEvent(FileTransferState.Failed, c_cc.b));
+        Raise(CreateEvent(FileTransferState.Failed, c_cc.Continue));
     }
 
     /// <summary>
@@ -134,12 +134,12 @@ internal class YmodemSender : YmodemTransfer
                  buffer[0] == 1 ||
                  buffer[0] == 7 ||
                  buffer[0] == 255 ||
-                  connectionType == c_ca.c &&
+                  connectionType == c_ca.Telnet &&
                   buffer[0] == 242))
         {
             --length;
             int offset = 1;
-            if (connectionType == c_ca.c)
+            if (connectionType == c_ca.Telnet)
             {
                 for (; length > 0 && offset < buffer.Length; ++offset, --length)
                     if (buffer[offset] != 242)
@@ -258,13 +258,13 @@ internal class YmodemSender : YmodemTransfer
                         CloseStream();
                     packet.Send(writer);
                     state = TransferState.DataAck;
-                    FileRequestEventArgs block = CreateEvent(FileTransferState.Receiving, c_cc.b);
+                    FileRequestEventArgs block = CreateEvent(FileTransferState.Receiving, c_cc.Continue);
                     Raise(block);
                     switch (block.Action)
                     {
-                        case c_cc.b:
+                        case c_cc.Continue:
                             return 1;
-                        case c_cc.a:
+                        case c_cc.Cancel:
                             cancelRequested = true;
                             return 1;
                         default:
@@ -296,7 +296,7 @@ internal class YmodemSender : YmodemTransfer
                     bool skip = true;
                     if (!cancelRequested)
                     {
-                        newFile = CreateEvent(FileTransferState.Requested, c_cc.a);
+                        newFile = CreateEvent(FileTransferState.Requested, c_cc.Cancel);
                         try
                         {
                             Raise(newFile);
@@ -311,14 +311,14 @@ internal class YmodemSender : YmodemTransfer
                         }
                         switch (newFile.Action)
                         {
-                            case c_cc.a:
+                            case c_cc.Cancel:
                                 cancelRequested = true;
                                 skip = true;
                                 break;
-                            case c_cc.b:
+                            case c_cc.Continue:
                                 skip = false;
                                 break;
-                            case c_cc.c:
+                            case c_cc.Finish:
                                 skip = true;
                                 break;
                             default:
@@ -409,13 +409,13 @@ internal class YmodemSender : YmodemTransfer
                     state = TransferState.Start;
                     if (cancelRequested)
                         return 1;
-                    FileRequestEventArgs transferred = CreateEvent(FileTransferState.Completed, c_cc.b);
+                    FileRequestEventArgs transferred = CreateEvent(FileTransferState.Completed, c_cc.Continue);
                     Raise(transferred);
                     switch (transferred.Action)
                     {
-                        case c_cc.b:
+                        case c_cc.Continue:
                             return 1;
-                        case c_cc.a:
+                        case c_cc.Cancel:
                             cancelRequested = true;
                             return 1;
                         default:
@@ -431,7 +431,7 @@ internal class YmodemSender : YmodemTransfer
                         {
                             state = TransferState.Finished;
                             if (!cancelRequested)
-                                Raise(CreateEvent(FileTransferState.Ready, c_cc.c));
+                                Raise(CreateEvent(FileTransferState.Ready, c_cc.Finish));
                         }
                         return -1;
                     }
@@ -443,7 +443,7 @@ internal class YmodemSender : YmodemTransfer
                         {
                             state = TransferState.Finished;
                             if (!cancelRequested)
-                                Raise(CreateEvent(FileTransferState.Ready, c_cc.c));
+                                Raise(CreateEvent(FileTransferState.Ready, c_cc.Finish));
                         }
                         else
                             state = TransferState.DataRequest;
@@ -483,7 +483,7 @@ internal class YmodemSender : YmodemTransfer
             {
                 if (Environment.TickCount - lastActivity > 5500)
                 {
-                    writer.c_31c59141();
+                    writer.Cancel();
                     return;
                 }
             }

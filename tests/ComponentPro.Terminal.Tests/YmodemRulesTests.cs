@@ -292,7 +292,7 @@ namespace ComponentPro.Terminal.Tests
 
         void c_y.c_560c3b52() { }
 
-        IDisposable c_y.c_459dd83f(bool checkConnection) { return new MemoryStream(); }
+        IDisposable c_y.AcquireDataLock(bool checkConnection) { return new MemoryStream(); }
 
         void c_h.c_31c59141(byte[] data, int offset, int dataLength)
         {
@@ -327,6 +327,6 @@ namespace ComponentPro.Terminal.Tests
 
         bool c_k.ForceTelnetSendEscapeCr { get; set; }
 
-        public c_ca SeldaniaTerminalPutBackMode { get { return c_ca.a; } }
+        public c_ca SeldaniaTerminalPutBackMode { get { return c_ca.None; } }
     }
 }

@@ -214,7 +214,7 @@ public class FileTransfers
 
 	public FileReceiver StartReceiver()
 	{
-		return CreateReceiver(c_bl.a);
+		return CreateReceiver(c_bl.Ymodem);
 	}
 
 	private FileReceiver CreateReceiver(c_bl protocol)
@@ -223,7 +223,7 @@ public class FileTransfers
 		{
 		default:
 			throw new ArgumentOutOfRangeException("protocol", (object)protocol, "Argument is out of range of valid values.");
-		case c_bl.a:
+		case c_bl.Ymodem:
 		{
 			if (get_IsFinished())
 			{
@@ -233,7 +233,7 @@ public class FileTransfers
 			// The lock is acquired before the pending-input check. If any step after this fails,
 			// the lock is released in the catch block, and otherwise ownership passes to the
 			// transfer object.
-			IDisposable lockHandle = ((c_y)terminal.ShellObject).c_459dd83f(true);
+			IDisposable lockHandle = ((c_y)terminal.ShellObject).AcquireDataLock(true);
 			try
 			{
 				// Data left unread would be mixed into the transfer stream, so the transfer is
@@ -259,7 +259,7 @@ public class FileTransfers
 
 	public FileSender StartSender()
 	{
-		return CreateSender(c_bl.a);
+		return CreateSender(c_bl.Ymodem);
 	}
 
 	internal FileSender CreateSender(c_bl protocol)
@@ -269,7 +269,7 @@ public class FileTransfers
 			throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still in progress.");
 		}
 		((c_y)terminal.ShellObject).c_560c3b52();
-		IDisposable lockHandle = ((c_y)terminal.ShellObject).c_459dd83f(true);
+		IDisposable lockHandle = ((c_y)terminal.ShellObject).AcquireDataLock(true);
 		try
 		{
 			if (input.Available > 0)

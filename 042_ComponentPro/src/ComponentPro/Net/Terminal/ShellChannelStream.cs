@@ -466,9 +466,9 @@ namespace ComponentPro.Net.Terminal
 /// </summary>
 internal enum c_ca
 {
-	a,
+	None,
 	// Telnet: the YMODEM sender skips the Telnet DM (242) bytes a server sends before the last answer
-	c,
+	Telnet,
 }
 
 namespace ComponentPro.Net.Terminal

@@ -37,7 +37,7 @@ namespace ComponentPro.Net.Terminal
 				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot send data because the underlying channel is not connected.");
 		}
 
-		IDisposable c_y.c_459dd83f(bool checkConnection)
+		IDisposable c_y.AcquireDataLock(bool checkConnection)
 		{
 			if (checkConnection && !shell.IsConnected)
 				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The underlying channel is not connected.");

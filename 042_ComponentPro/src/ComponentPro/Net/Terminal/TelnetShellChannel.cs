@@ -424,7 +424,7 @@ namespace ComponentPro.Net.Terminal
 
         internal override c_ca SeldaniaTerminalPutBackMode
         {
-            get { return c_ca.c; }
+            get { return c_ca.Telnet; }
         }
 
         private bool IsCrNulRequired()

@@ -382,7 +382,7 @@ namespace ComponentPro.Net.Terminal
 		{
 			get
 			{
-				return c_ca.a;
+				return c_ca.None;
 			}
 		}
 		/// <summary>
