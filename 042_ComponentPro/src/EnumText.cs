@@ -6,9 +6,9 @@ internal static class EnumText
     /// <summary>
     /// Only the YMODEM value has a text. Any other value throws.
     /// </summary>
-    public static string GetProtocolText(c_bl value)
+    public static string GetProtocolText(TransferProtocol value)
     {
-        if (value == c_bl.Ymodem)
+        if (value == TransferProtocol.Ymodem)
             return "Ymodem";
         throw new ArgumentOutOfRangeException("value", value, "Argument is out of range of valid values.");
     }

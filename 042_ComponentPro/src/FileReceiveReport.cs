@@ -8,7 +8,7 @@ using System.IO;
 /// </summary>
 [Serializable] internal class FileReceiveReport : EventArgs
 {
-	private c_cb action;
+	private FileReceiveAction action;
 	private long fileBytes;
 	private string fileName;
 	private YmodemPacket eventArgsEnumerator;
@@ -19,7 +19,7 @@ using System.IO;
 	private bool streamOwner;
 	private bool waitForExecution;
 
-	public FileReceiveReport(FileTransferState state, YmodemPacket enumerator, string fileName, long? length, DateTime? lastWriteTime, c_cb action, long fileBytes, long sendBytes, int sendMiss)
+	public FileReceiveReport(FileTransferState state, YmodemPacket enumerator, string fileName, long? length, DateTime? lastWriteTime, FileReceiveAction action, long fileBytes, long sendBytes, int sendMiss)
 	{
         this.eventArgsEnumerator = enumerator;
 		State = state;
@@ -51,7 +51,7 @@ using System.IO;
 
 		StreamOwner = false;
 		OutputStream = target;
-        Action = c_cb.Continue;
+        Action = FileReceiveAction.Continue;
 	}
 
 	/// <summary>
@@ -65,7 +65,7 @@ using System.IO;
 			OutputStream.Close();
 
 		OutputStream = null;
-        Action = c_cb.Cancel;
+        Action = FileReceiveAction.Cancel;
 	}
 
 	public byte[] ToArray()
@@ -80,7 +80,7 @@ using System.IO;
 	/// <summary>
 	/// Gets the transfer action of this instance.
 	/// </summary>
-	public c_cb Action
+	public FileReceiveAction Action
 	{
 		get { return this.action; }
 		private set { this.action = value; }

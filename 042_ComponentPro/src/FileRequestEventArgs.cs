@@ -5,7 +5,7 @@ using System.IO;
 [Serializable]
 internal class FileRequestEventArgs : EventArgs
 {
-	private c_cc action;
+	private FileRequestAction action;
 
 	private long fileBytes;
 
@@ -21,7 +21,7 @@ internal class FileRequestEventArgs : EventArgs
 
 	private bool streamOwner;
 
-	public c_cc Action
+	public FileRequestAction Action
 	{
 		get
 		{
@@ -120,7 +120,7 @@ internal class FileRequestEventArgs : EventArgs
 	/// <summary>
 	/// totalBytes and fileCount are accepted but not stored.
 	/// </summary>
-	internal FileRequestEventArgs(FileTransferState state, string fileName, long? length, DateTime? lastWriteTime, c_cc action, long fileBytes, long totalBytes, int fileCount)
+	internal FileRequestEventArgs(FileTransferState state, string fileName, long? length, DateTime? lastWriteTime, FileRequestAction action, long fileBytes, long totalBytes, int fileCount)
 	{
 		State = state;
 		FileName = fileName;
@@ -148,7 +148,7 @@ internal class FileRequestEventArgs : EventArgs
 		FileName = null;
 		Length = null;
 		LastWriteTime = null;
-		Action = c_cc.Finish;
+		Action = FileRequestAction.Finish;
 	}
 
 	public void Next(Stream source, string fileName, long? length, DateTime? lastWriteTime)
@@ -190,7 +190,7 @@ internal class FileRequestEventArgs : EventArgs
 		FileName = fileName;
 		Length = length;
 		LastWriteTime = lastWriteTime;
-		Action = c_cc.Continue;
+		Action = FileRequestAction.Continue;
 	}
 
 	public void Abort()
@@ -200,6 +200,6 @@ internal class FileRequestEventArgs : EventArgs
 			InputStream.Close();
 		}
 		InputStream = null;
-		Action = c_cc.Cancel;
+		Action = FileRequestAction.Cancel;
 	}
 }

@@ -6,58 +6,58 @@ using ComponentPro.Net.Terminal;
 
 // Written from the callers of 042's YMODEM generation that FileTransfers, FileSender and FileReceiver create
 // (YmodemTransfer, YmodemSender, YmodemReceiver, YmodemPacket, FileRequestEventArgs, FileReceiveReport, EnumText):
-// the terminal's data receiver as they use it (c_h output, declared in TerminalScreenInternals.cs; c_i input, c_j channel, c_k reporter), the shell object
-// that guards it (c_y), the writer of control bytes and packets (c_bt), the answers of the handlers (c_cc, c_cb),
-// the protocol (c_bl), the padding the receiver writes and the packet's buffer and data blocks.
+// the terminal's data receiver as they use it (c_h output, declared in TerminalScreenInternals.cs; ITransferInput input, ITransferChannel channel, ITransferReporter reporter), the shell object
+// that guards it (ITransferShell), the writer of control bytes and packets (TransferWriter), the answers of the handlers (FileRequestAction, FileReceiveAction),
+// the protocol (TransferProtocol), the padding the receiver writes and the packet's buffer and data blocks.
 
 /// <summary>The terminal's input: raw bytes from the remote side, with bytes read too far put back.</summary>
-internal interface c_i
+internal interface ITransferInput
 {
     /// <summary>Bytes put back and not read yet.</summary>
     int Available { get; }
 
     /// <summary>Positive when data can be read, 0 when none came within the microseconds, negative when closed.</summary>
-    int c_47a4a80e(int microSeconds);
+    int Poll(int microSeconds);
 
     /// <summary>Reads the bytes received (put back ones first).</summary>
-    int c_210d955d(byte[] buffer, int offset, int count);
+    int Read(byte[] buffer, int offset, int count);
 
     /// <summary>Puts bytes back to be read again (by the terminal once the transfer ends).</summary>
-    void c_29a694b6(byte[] buffer, int offset, int count);
+    void PutBack(byte[] buffer, int offset, int count);
 }
 
 /// <summary>The channel under a transfer; IsClosed set while a sender runs makes a Telnet channel send CR as CR NUL.</summary>
-internal interface c_j
+internal interface ITransferChannel
 {
     bool IsClosed { get; set; }
 
-    c_ca SeldaniaTerminalPutBackMode { get; }
+    PutBackMode SeldaniaTerminalPutBackMode { get; }
 }
 
 /// <summary>The channel as a transfer reports to it.</summary>
-internal interface c_k
+internal interface ITransferReporter
 {
     bool ForceTelnetSendEscapeCr { get; set; }
 
-    c_ca SeldaniaTerminalPutBackMode { get; }
+    PutBackMode SeldaniaTerminalPutBackMode { get; }
 }
 
 /// <summary>The terminal's shell object (ITerminal.ShellObject): checks that it can send, and holds its data for a transfer.</summary>
-internal interface c_y
+internal interface ITransferShell
 {
-    void c_560c3b52();
+    void EnsureCanSend();
 
     IDisposable AcquireDataLock(bool checkConnection = true);
 }
 
 /// <summary>The transfer protocols (EnumText names them).</summary>
-internal enum c_bl
+internal enum TransferProtocol
 {
     Ymodem,
 }
 
 /// <summary>A sender's handler answer to a request (FileRequestEventArgs): Continue sends the file given with Next, Finish sends none, which ends the batch.</summary>
-internal enum c_cc
+internal enum FileRequestAction
 {
     Cancel,
     Continue,
@@ -65,21 +65,21 @@ internal enum c_cc
 }
 
 /// <summary>A receiver's handler answer (FileReceiveReport): Cancel is the default of a new file; Continue takes the file into the accepted stream, or goes on.</summary>
-internal enum c_cb
+internal enum FileReceiveAction
 {
     Cancel,
     Continue,
 }
 
 /// <summary>Writes packets and control bytes to the output and keeps the time of the last send (the resend timers count from it).</summary>
-internal class c_bt
+internal class TransferWriter
 {
     private const byte Can = 24;
     private const byte Backspace = 8;
     private readonly c_h output;
     private int lastSend;
 
-    public c_bt(c_h output)
+    public TransferWriter(c_h output)
     {
         this.output = output;
         lastSend = Environment.TickCount;
@@ -97,7 +97,7 @@ internal class c_bt
     }
 
     /// <summary>Sends one control byte (ACK, NAK, or the request 'C'/'G').</summary>
-    public void c_f4e5f69f(byte value)
+    public void WriteControl(byte value)
     {
         Write(new byte[] { value }, 0, 1);
     }

@@ -44,7 +44,7 @@ internal partial class YmodemReceiver : YmodemTransfer
     /// A request byte of 71 asks for streaming transfer with no per-block ACK, and 67 asks for
     /// acknowledged blocks. It is also kept as the first byte for the first header read.
     /// </summary>
-    public YmodemReceiver(c_ca connectionType, c_h output, c_i input, ISeldaniaITransferReportReceiver handler, Action<TraceEventType, string> trace, bool streaming, bool useResendTimer)
+    public YmodemReceiver(PutBackMode connectionType, c_h output, ITransferInput input, ISeldaniaITransferReportReceiver handler, Action<TraceEventType, string> trace, bool streaming, bool useResendTimer)
         : base(connectionType, output, input, trace, useResendTimer)
     {
         this.handler = handler;
@@ -70,7 +70,7 @@ internal partial class YmodemReceiver : YmodemTransfer
             packet.Consume();
         if (streaming && !packet.FirstErm)
             return;
-        writer.c_f4e5f69f(6);
+        writer.WriteControl(6);
     }
 
     /// <summary>
@@ -85,11 +85,11 @@ internal partial class YmodemReceiver : YmodemTransfer
         if (useResendTimer)
         {
             int left = resendTimeout - (Environment.TickCount - writer.LastSend);
-            wait = remaining > 0 && left > 0 ? c_c.c_502a2dba(100, remaining, left) * 1000 : 1;
+            wait = remaining > 0 && left > 0 ? MathUtil.Min(100, remaining, left) * 1000 : 1;
         }
         else
             wait = remaining <= 0 ? 1 : Math.Min(100, remaining) * 1000;
-        int result = reader.c_47a4a80e(wait);
+        int result = reader.Poll(wait);
         if (result < 0)
         {
             state = TransferState.Finished;
@@ -103,7 +103,7 @@ internal partial class YmodemReceiver : YmodemTransfer
         return result;
     }
 
-    private FileReceiveReport CreateEvent(FileTransferState type, YmodemPacket source, c_cb action)
+    private FileReceiveReport CreateEvent(FileTransferState type, YmodemPacket source, FileReceiveAction action)
     {
         return new FileReceiveReport(type, source, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
     }
@@ -111,17 +111,17 @@ internal partial class YmodemReceiver : YmodemTransfer
     private void SendNak()
     {
         packet.Consume();
-        writer.c_f4e5f69f(21);
+        writer.WriteControl(21);
     }
 
     protected override void OnCancelled()
     {
-        Raise(CreateEvent(FileTransferState.Canceled, null, c_cb.Continue));
+        Raise(CreateEvent(FileTransferState.Canceled, null, FileReceiveAction.Continue));
     }
 
     protected override void OnFailed(Exception error)
     {
-        Raise(CreateEvent(FileTransferState.Failed, null, c_cb.Continue));
+        Raise(CreateEvent(FileTransferState.Failed, null, FileReceiveAction.Continue));
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ internal partial class YmodemReceiver : YmodemTransfer
             {
                 if (!failed && packet.LastIdKOP)
                     return true;
-                if (packet.ExceedLen || reader.c_47a4a80e(1) > 0)
+                if (packet.ExceedLen || reader.Poll(1) > 0)
                 {
                     packet.Consume();
                     continue;
@@ -188,7 +188,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                         if (startAttempts > 10)
                             throw new TerminalException(TerminalExceptionStatus.ProcessingError, string.Format("Sender didn’t start to send the file after {0} attempts.", 10));
                     }
-                    writer.c_f4e5f69f(requestByte);
+                    writer.WriteControl(requestByte);
                     state = TransferState.Header;
                     continue;
                 case TransferState.Data:
@@ -244,14 +244,14 @@ internal partial class YmodemReceiver : YmodemTransfer
                             SendAck();
                         // The file is counted and its stream closed before the event is raised, so
                         // the handler sees the final totals.
-                        FileReceiveReport transferred = CreateEvent(FileTransferState.Completed, null, c_cb.Continue);
+                        FileReceiveReport transferred = CreateEvent(FileTransferState.Completed, null, FileReceiveAction.Continue);
                         Raise(transferred);
                         switch (transferred.Action)
                         {
-                            case c_cb.Cancel:
+                            case FileReceiveAction.Cancel:
                                 cancelRequested = true;
                                 return 1;
-                            case c_cb.Continue:
+                            case FileReceiveAction.Continue:
                                 if (cancelRequested)
                                     return 1;
                                 if (headerReceived)
@@ -288,14 +288,14 @@ internal partial class YmodemReceiver : YmodemTransfer
                         // pending.
                         pendingLength = packet.DataLength - written;
                         packet.Consume();
-                        FileReceiveReport block = CreateEvent(FileTransferState.Receiving, null, c_cb.Continue);
+                        FileReceiveReport block = CreateEvent(FileTransferState.Receiving, null, FileReceiveAction.Continue);
                         Raise(block);
                         switch (block.Action)
                         {
-                            case c_cb.Cancel:
+                            case FileReceiveAction.Cancel:
                                 cancelRequested = true;
                                 return 1;
-                            case c_cb.Continue:
+                            case FileReceiveAction.Continue:
                                 return 1;
                         }
                         throw new InvalidOperationException("Invalid action.");
@@ -306,7 +306,7 @@ internal partial class YmodemReceiver : YmodemTransfer
                     {
                         SendAck();
                         if (fileBytes == 0)
-                            writer.c_f4e5f69f(requestByte);
+                            writer.WriteControl(requestByte);
                         return 1;
                     }
                     // Block 0 after an end-of-file packet is the next file's header, which arrived
@@ -380,13 +380,13 @@ internal partial class YmodemReceiver : YmodemTransfer
                             int count = packet.SkipPackets(reader);
                             trace(TraceEventType.Transfer, string.Format("Put back {0} byte(s).", count));
                             state = TransferState.Finished;
-                            Raise(CreateEvent(FileTransferState.Ready, null, c_cb.Continue));
+                            Raise(CreateEvent(FileTransferState.Ready, null, FileReceiveAction.Continue));
                             return 1;
                         }
                     }
                     if (cancelRequested)
                         return 1;
-                    FileReceiveReport newFile = CreateEvent(FileTransferState.Requested, packet, c_cb.Cancel);
+                    FileReceiveReport newFile = CreateEvent(FileTransferState.Requested, packet, FileReceiveAction.Cancel);
                     try
                     {
                         Raise(newFile);
@@ -408,17 +408,17 @@ internal partial class YmodemReceiver : YmodemTransfer
                         return 1;
                     switch (newFile.Action)
                     {
-                        case c_cb.Cancel:
+                        case FileReceiveAction.Cancel:
                             cancelRequested = true;
                             return 1;
-                        case c_cb.Continue:
+                        case FileReceiveAction.Continue:
                             stream = newFile.OutputStream;
                             ownsStream = newFile.StreamOwner;
                             SendAck();
                             // Data blocks are numbered from 1. The request byte after the ACK asks
                             // for the first data block, as the protocol requires.
                             expectedBlock = 1;
-                            writer.c_f4e5f69f(requestByte);
+                            writer.WriteControl(requestByte);
                             state = TransferState.Data;
                             return 1;
                         default:

@@ -38,7 +38,7 @@ internal class YmodemSender : YmodemTransfer
 
     private DateTime? lastWriteTime;
 
-    public YmodemSender(c_ca connectionType, c_h output, c_i input, ISeldaniaITransferReportSender handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
+    public YmodemSender(PutBackMode connectionType, c_h output, ITransferInput input, ISeldaniaITransferReportSender handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
         : base(connectionType, output, input, trace, useResendTimer)
     {
         this.handler = handler;
@@ -69,14 +69,14 @@ internal class YmodemSender : YmodemTransfer
         }
     }
 
-    private FileRequestEventArgs CreateEvent(FileTransferState type, c_cc action)
+    private FileRequestEventArgs CreateEvent(FileTransferState type, FileRequestAction action)
     {
         return new FileRequestEventArgs(type, fileName, fileLength, lastWriteTime, action, fileBytes, totalBytes, fileCount);
     }
 
     protected override void OnCancelled()
     {
-        Raise(CreateEvent(FileTransferState.Canceled, c_cc.Continue));
+        Raise(CreateEvent(FileTransferState.Canceled, FileRequestAction.Continue));
     }
 
     /// <summary>
@@ -90,11 +90,11 @@ internal class YmodemSender : YmodemTransfer
         if (useResendTimer)
         {
             int left = 9000 - (Environment.TickCount - writer.LastSend);
-            wait = remaining > 0 && left > 0 ? c_c.c_502a2dba(100, remaining, left) * 1000 : 1;
+            wait = remaining > 0 && left > 0 ? MathUtil.Min(100, remaining, left) * 1000 : 1;
         }
         else
             wait = remaining <= 0 ? 1 : Math.Min(100, remaining) * 1000;
-        int result = reader.c_47a4a80e(wait);
+        int result = reader.Poll(wait);
         if (result < 0)
         {
             state = TransferState.Finished;
@@ -108,7 +108,7 @@ internal class YmodemSender : YmodemTransfer
 
     protected override void OnFailed(Exception error)
     {
-        Raise(CreateEvent(FileTransferState.Failed, c_cc.Continue));
+        Raise(CreateEvent(FileTransferState.Failed, FileRequestAction.Continue));
     }
 
     /// <summary>
@@ -134,19 +134,19 @@ internal class YmodemSender : YmodemTransfer
                  buffer[0] == 1 ||
                  buffer[0] == 7 ||
                  buffer[0] == 255 ||
-                  connectionType == c_ca.Telnet &&
+                  connectionType == PutBackMode.Telnet &&
                   buffer[0] == 242))
         {
             --length;
             int offset = 1;
-            if (connectionType == c_ca.Telnet)
+            if (connectionType == PutBackMode.Telnet)
             {
                 for (; length > 0 && offset < buffer.Length; ++offset, --length)
                     if (buffer[offset] != 242)
                         break;
             }
             if (length > 0)
-                reader.c_29a694b6(buffer, offset, length);
+                reader.PutBack(buffer, offset, length);
             return 1;
         }
         if (buffer[length - 1] == 6)
@@ -186,13 +186,13 @@ internal class YmodemSender : YmodemTransfer
             } while (available == 0 && remaining > 0 && !resend);
             if (available == 0)
                 return 0;
-            bufferLength = reader.c_210d955d(buffer, 0, buffer.Length);
+            bufferLength = reader.Read(buffer, 0, buffer.Length);
             CheckCancel(bufferLength);
         }
         else
         {
             resend = false;
-            int available = reader.c_47a4a80e(1);
+            int available = reader.Poll(1);
             if (available < 0)
             {
                 state = TransferState.Finished;
@@ -203,7 +203,7 @@ internal class YmodemSender : YmodemTransfer
             if (bufferLength < buffer.Length)
             {
                 int read;
-                if ((read = reader.c_210d955d(buffer, bufferLength, buffer.Length - bufferLength)) > 0)
+                if ((read = reader.Read(buffer, bufferLength, buffer.Length - bufferLength)) > 0)
                 {
                     bufferLength += read;
                     CheckCancel(read);
@@ -214,10 +214,10 @@ internal class YmodemSender : YmodemTransfer
             return 0;
         while (bufferLength == buffer.Length)
         {
-            int more = reader.c_47a4a80e(1);
+            int more = reader.Poll(1);
             if (more <= 0) break;
             System.Buffer.BlockCopy(buffer, buffer.Length - 2, buffer, 0, 2);
-            int read = reader.c_210d955d(buffer, 2, buffer.Length - 2);
+            int read = reader.Read(buffer, 2, buffer.Length - 2);
             if (read > 0)
             {
                 bufferLength = 2 + read;
@@ -258,13 +258,13 @@ internal class YmodemSender : YmodemTransfer
                         CloseStream();
                     packet.Send(writer);
                     state = TransferState.DataAck;
-                    FileRequestEventArgs block = CreateEvent(FileTransferState.Receiving, c_cc.Continue);
+                    FileRequestEventArgs block = CreateEvent(FileTransferState.Receiving, FileRequestAction.Continue);
                     Raise(block);
                     switch (block.Action)
                     {
-                        case c_cc.Continue:
+                        case FileRequestAction.Continue:
                             return 1;
-                        case c_cc.Cancel:
+                        case FileRequestAction.Cancel:
                             cancelRequested = true;
                             return 1;
                         default:
@@ -296,7 +296,7 @@ internal class YmodemSender : YmodemTransfer
                     bool skip = true;
                     if (!cancelRequested)
                     {
-                        newFile = CreateEvent(FileTransferState.Requested, c_cc.Cancel);
+                        newFile = CreateEvent(FileTransferState.Requested, FileRequestAction.Cancel);
                         try
                         {
                             Raise(newFile);
@@ -311,14 +311,14 @@ internal class YmodemSender : YmodemTransfer
                         }
                         switch (newFile.Action)
                         {
-                            case c_cc.Cancel:
+                            case FileRequestAction.Cancel:
                                 cancelRequested = true;
                                 skip = true;
                                 break;
-                            case c_cc.Continue:
+                            case FileRequestAction.Continue:
                                 skip = false;
                                 break;
-                            case c_cc.Finish:
+                            case FileRequestAction.Finish:
                                 skip = true;
                                 break;
                             default:
@@ -409,13 +409,13 @@ internal class YmodemSender : YmodemTransfer
                     state = TransferState.Start;
                     if (cancelRequested)
                         return 1;
-                    FileRequestEventArgs transferred = CreateEvent(FileTransferState.Completed, c_cc.Continue);
+                    FileRequestEventArgs transferred = CreateEvent(FileTransferState.Completed, FileRequestAction.Continue);
                     Raise(transferred);
                     switch (transferred.Action)
                     {
-                        case c_cc.Continue:
+                        case FileRequestAction.Continue:
                             return 1;
-                        case c_cc.Cancel:
+                        case FileRequestAction.Cancel:
                             cancelRequested = true;
                             return 1;
                         default:
@@ -431,7 +431,7 @@ internal class YmodemSender : YmodemTransfer
                         {
                             state = TransferState.Finished;
                             if (!cancelRequested)
-                                Raise(CreateEvent(FileTransferState.Ready, c_cc.Finish));
+                                Raise(CreateEvent(FileTransferState.Ready, FileRequestAction.Finish));
                         }
                         return -1;
                     }
@@ -443,7 +443,7 @@ internal class YmodemSender : YmodemTransfer
                         {
                             state = TransferState.Finished;
                             if (!cancelRequested)
-                                Raise(CreateEvent(FileTransferState.Ready, c_cc.Finish));
+                                Raise(CreateEvent(FileTransferState.Ready, FileRequestAction.Finish));
                         }
                         else
                             state = TransferState.DataRequest;

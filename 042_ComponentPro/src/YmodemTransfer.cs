@@ -26,13 +26,13 @@ internal abstract class YmodemTransfer : ISeldaniaIFileTransferProtocol
 
     protected readonly bool useResendTimer;
 
-    protected readonly c_bt writer;
+    protected readonly TransferWriter writer;
 
     protected readonly YmodemPacket packet;
 
-    protected readonly c_ca connectionType;
+    protected readonly PutBackMode connectionType;
 
-    protected readonly c_i reader;
+    protected readonly ITransferInput reader;
 
     protected bool ownsStream;
 
@@ -48,12 +48,12 @@ internal abstract class YmodemTransfer : ISeldaniaIFileTransferProtocol
 
     protected bool cancelledByPeer;
 
-    public YmodemTransfer(c_ca connectionType, c_h output, c_i input, Action<TraceEventType, string> trace, bool useResendTimer)
+    public YmodemTransfer(PutBackMode connectionType, c_h output, ITransferInput input, Action<TraceEventType, string> trace, bool useResendTimer)
     {
         syncRoot = new object();
         packet = new YmodemPacket();
         this.connectionType = connectionType;
-        writer = new c_bt(output);
+        writer = new TransferWriter(output);
         reader = input;
         this.useResendTimer = useResendTimer;
         this.trace = trace;

@@ -198,7 +198,7 @@ namespace ComponentPro.Terminal.Tests
                 TerminalException busy = Assert.Throws<TerminalException>(() => transfers.StartSender());
                 Assert.Contains("another file transfer is still in progress", busy.Message);
             }
-            ((c_i)peer).c_29a694b6(new byte[] { 1 }, 0, 1);
+            ((ITransferInput)peer).PutBack(new byte[] { 1 }, 0, 1);
             TerminalException unread = Assert.Throws<TerminalException>(() => transfers.StartReceiver());
             Assert.Contains("processed all incoming data", unread.Message);
             peer = new ScriptedPeer(null);
@@ -255,7 +255,7 @@ namespace ComponentPro.Terminal.Tests
     }
 
     // A peer that answers what the transfer writes with what the script gives (queued as the transfer's input).
-    internal sealed class ScriptedPeer : ITerminal, c_y, c_h, c_i, c_j, c_k
+    internal sealed class ScriptedPeer : ITerminal, ITransferShell, c_h, ITransferInput, ITransferChannel, ITransferReporter
     {
         private readonly List<byte> input = new List<byte>();
         private readonly Func<byte[], byte[]> answer;
@@ -290,9 +290,9 @@ namespace ComponentPro.Terminal.Tests
 
         bool c_h.IsConnected { get { return true; } }
 
-        void c_y.c_560c3b52() { }
+        void ITransferShell.EnsureCanSend() { }
 
-        IDisposable c_y.AcquireDataLock(bool checkConnection) { return new MemoryStream(); }
+        IDisposable ITransferShell.AcquireDataLock(bool checkConnection) { return new MemoryStream(); }
 
         void c_h.c_31c59141(byte[] data, int offset, int dataLength)
         {
@@ -304,11 +304,11 @@ namespace ComponentPro.Terminal.Tests
                 input.AddRange(reply);
         }
 
-        int c_i.Available { get { return putBack; } }
+        int ITransferInput.Available { get { return putBack; } }
 
-        int c_i.c_47a4a80e(int microSeconds) { return input.Count > 0 ? 1 : Ended ? -1 : 0; }
+        int ITransferInput.Poll(int microSeconds) { return input.Count > 0 ? 1 : Ended ? -1 : 0; }
 
-        int c_i.c_210d955d(byte[] buffer, int offset, int count)
+        int ITransferInput.Read(byte[] buffer, int offset, int count)
         {
             count = Math.Min(count, input.Count);
             input.CopyTo(0, buffer, offset, count);
@@ -317,16 +317,16 @@ namespace ComponentPro.Terminal.Tests
             return count;
         }
 
-        void c_i.c_29a694b6(byte[] buffer, int offset, int count)
+        void ITransferInput.PutBack(byte[] buffer, int offset, int count)
         {
             input.InsertRange(0, buffer.Skip(offset).Take(count));
             putBack += count;
         }
 
-        bool c_j.IsClosed { get; set; }
+        bool ITransferChannel.IsClosed { get; set; }
 
-        bool c_k.ForceTelnetSendEscapeCr { get; set; }
+        bool ITransferReporter.ForceTelnetSendEscapeCr { get; set; }
 
-        public c_ca SeldaniaTerminalPutBackMode { get { return c_ca.None; } }
+        public PutBackMode SeldaniaTerminalPutBackMode { get { return PutBackMode.None; } }
     }
 }

@@ -29,7 +29,7 @@ namespace ComponentPro.Net.Terminal
 		private FileTransferState receiverState;
 
 		internal FileReceiver(FileTransfers server, c_h sender,
-			c_i receiver, IDisposable currentOperation)
+			ITransferInput receiver, IDisposable currentOperation)
 		{
 			seldaniaFileTransfers = server;
 			seldaniaCurrentOperation = currentOperation;

@@ -31,11 +31,11 @@ public class FileTransfers
 
 	private FileTransferBlockSize blockSize;
 
-	private readonly c_j channel;
+	private readonly ITransferChannel channel;
 
 	private bool enableStreaming;
 
-	private readonly c_i input;
+	private readonly ITransferInput input;
 
 	private ISeldaniaIFileTransferProgressChangedNotifiable currentTransfer;
 
@@ -47,7 +47,7 @@ public class FileTransfers
 
 	private int lastActivity;
 
-	private readonly c_k reporter;
+	private readonly ITransferReporter reporter;
 
 	public FileTransferBlockSize BlockSize
 	{
@@ -131,19 +131,19 @@ public class FileTransfers
 		}
 	}
 
-	internal c_j SeldaniaIFileTransferChannel => channel;
+	internal ITransferChannel SeldaniaIFileTransferChannel => channel;
 
 	internal bool HasTransferProgressChanged => transferProgressChanged != null;
 
-	internal c_k TransReporter => reporter;
+	internal ITransferReporter TransReporter => reporter;
 
 	// The terminals create their transfers with one data receiver as output, input and channel; it reports too.
-	internal FileTransfers(ITerminal terminal, c_h output, c_i input, c_j channel)
-		: this(terminal, output, input, channel, (c_k)channel)
+	internal FileTransfers(ITerminal terminal, c_h output, ITransferInput input, ITransferChannel channel)
+		: this(terminal, output, input, channel, (ITransferReporter)channel)
 	{
 	}
 
-	internal FileTransfers(ITerminal terminal, c_h output, c_i input, c_j channel, c_k reporter)
+	internal FileTransfers(ITerminal terminal, c_h output, ITransferInput input, ITransferChannel channel, ITransferReporter reporter)
 	{
 		this.terminal = terminal;
 		this.output = output;
@@ -214,26 +214,26 @@ public class FileTransfers
 
 	public FileReceiver StartReceiver()
 	{
-		return CreateReceiver(c_bl.Ymodem);
+		return CreateReceiver(TransferProtocol.Ymodem);
 	}
 
-	private FileReceiver CreateReceiver(c_bl protocol)
+	private FileReceiver CreateReceiver(TransferProtocol protocol)
 	{
 		switch (protocol)
 		{
 		default:
 			throw new ArgumentOutOfRangeException("protocol", (object)protocol, "Argument is out of range of valid values.");
-		case c_bl.Ymodem:
+		case TransferProtocol.Ymodem:
 		{
 			if (get_IsFinished())
 			{
 				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still in progress.");
 			}
-			((c_y)terminal.ShellObject).c_560c3b52();
+			((ITransferShell)terminal.ShellObject).EnsureCanSend();
 			// The lock is acquired before the pending-input check. If any step after this fails,
 			// the lock is released in the catch block, and otherwise ownership passes to the
 			// transfer object.
-			IDisposable lockHandle = ((c_y)terminal.ShellObject).AcquireDataLock(true);
+			IDisposable lockHandle = ((ITransferShell)terminal.ShellObject).AcquireDataLock(true);
 			try
 			{
 				// Data left unread would be mixed into the transfer stream, so the transfer is
@@ -259,17 +259,17 @@ public class FileTransfers
 
 	public FileSender StartSender()
 	{
-		return CreateSender(c_bl.Ymodem);
+		return CreateSender(TransferProtocol.Ymodem);
 	}
 
-	internal FileSender CreateSender(c_bl protocol)
+	internal FileSender CreateSender(TransferProtocol protocol)
 	{
 		if (get_IsFinished())
 		{
 			throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still in progress.");
 		}
-		((c_y)terminal.ShellObject).c_560c3b52();
-		IDisposable lockHandle = ((c_y)terminal.ShellObject).AcquireDataLock(true);
+		((ITransferShell)terminal.ShellObject).EnsureCanSend();
+		IDisposable lockHandle = ((ITransferShell)terminal.ShellObject).AcquireDataLock(true);
 		try
 		{
 			if (input.Available > 0)

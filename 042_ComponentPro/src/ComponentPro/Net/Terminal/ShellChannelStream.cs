@@ -464,7 +464,7 @@ namespace ComponentPro.Net.Terminal
 /// <summary>
 /// How a channel hands back data it has read ahead (ShellChannel.SeldaniaTerminalPutBackMode); no part defines it.
 /// </summary>
-internal enum c_ca
+internal enum PutBackMode
 {
 	None,
 	// Telnet: the YMODEM sender skips the Telnet DM (242) bytes a server sends before the last answer

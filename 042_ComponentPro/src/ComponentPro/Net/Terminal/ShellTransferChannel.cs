@@ -7,7 +7,7 @@ using System.Threading;
 // the guard a transfer holds while it runs.
 namespace ComponentPro.Net.Terminal
 {
-	internal sealed class ShellTransferChannel : ITerminal, c_y, c_h, c_i, c_j, c_k
+	internal sealed class ShellTransferChannel : ITerminal, ITransferShell, c_h, ITransferInput, ITransferChannel, ITransferReporter
 	{
 		private readonly TerminalShell shell;
 		private readonly ShellChannelStream stream;
@@ -31,13 +31,13 @@ namespace ComponentPro.Net.Terminal
 
 		System.IO.TextWriter ITerminal.Recorder { get; set; }
 
-		void c_y.c_560c3b52()
+		void ITransferShell.EnsureCanSend()
 		{
 			if (!shell.IsConnected)
 				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot send data because the underlying channel is not connected.");
 		}
 
-		IDisposable c_y.AcquireDataLock(bool checkConnection)
+		IDisposable ITransferShell.AcquireDataLock(bool checkConnection)
 		{
 			if (checkConnection && !shell.IsConnected)
 				throw new TerminalException(TerminalExceptionStatus.OperationFailure, "The underlying channel is not connected.");
@@ -76,38 +76,38 @@ namespace ComponentPro.Net.Terminal
 			get { return shell.IsConnected; }
 		}
 
-		int c_i.Available
+		int ITransferInput.Available
 		{
 			get { return stream.PutBackLength; }
 		}
 
-		int c_i.c_47a4a80e(int microSeconds)
+		int ITransferInput.Poll(int microSeconds)
 		{
 			return stream.Poll(microSeconds);
 		}
 
-		int c_i.c_210d955d(byte[] buffer, int offset, int count)
+		int ITransferInput.Read(byte[] buffer, int offset, int count)
 		{
 			return stream.ReceiveRaw(buffer, offset, count);
 		}
 
-		void c_i.c_29a694b6(byte[] buffer, int offset, int count)
+		void ITransferInput.PutBack(byte[] buffer, int offset, int count)
 		{
 			stream.PutBack(buffer, offset, count);
 		}
 
-		bool c_j.IsClosed
+		bool ITransferChannel.IsClosed
 		{
 			get { return stream.Channel.SeldaniaBoolean1; }
 			set { stream.Channel.SeldaniaBoolean1 = value; }
 		}
 
-		public c_ca SeldaniaTerminalPutBackMode
+		public PutBackMode SeldaniaTerminalPutBackMode
 		{
 			get { return stream.Channel.SeldaniaTerminalPutBackMode; }
 		}
 
-		bool c_k.ForceTelnetSendEscapeCr
+		bool ITransferReporter.ForceTelnetSendEscapeCr
 		{
 			get { return stream.Channel.ForceTelnetSendEscapeCr; }
 			set { stream.Channel.ForceTelnetSendEscapeCr = value; }

@@ -422,9 +422,9 @@ namespace ComponentPro.Net.Terminal
             offset++;
         }
 
-        internal override c_ca SeldaniaTerminalPutBackMode
+        internal override PutBackMode SeldaniaTerminalPutBackMode
         {
-            get { return c_ca.Telnet; }
+            get { return PutBackMode.Telnet; }
         }
 
         private bool IsCrNulRequired()

@@ -206,7 +206,7 @@ namespace ComponentPro.Net.Terminal
             this.DataLength = -1;
             this.Id = -1;
         }
-        public int SkipPackets(c_i reader)
+        public int SkipPackets(ITransferInput reader)
         {
             bool error;
             // Reads and throws away valid blocks until one is incomplete or bad, then returns the
@@ -215,17 +215,17 @@ namespace ComponentPro.Net.Terminal
                 this.Consume();
             }
             if (this.length > 0) {
-                reader.c_29a694b6(this.buffer, 0, this.length);
+                reader.PutBack(this.buffer, 0, this.length);
             }
             return this.length;
         }
-        public bool Receive(c_i reader, byte? skipByte, out bool error)
+        public bool Receive(ITransferInput reader, byte? skipByte, out bool error)
         {
             error = false;
             // Reads at most what fits in the free buffer space, and only when data arrives within
             // the wait.
-            if (this.buffer.Length - this.length > 0 && reader.c_47a4a80e(1) > 0) {
-                this.length += reader.c_210d955d(this.buffer, this.length, this.buffer.Length - this.length);
+            if (this.buffer.Length - this.length > 0 && reader.Poll(1) > 0) {
+                this.length += reader.Read(this.buffer, this.length, this.buffer.Length - this.length);
             }
             if (this.length == 0) {
                 return false;
@@ -293,7 +293,7 @@ namespace ComponentPro.Net.Terminal
             }
             return -1;
         }
-        public void Send(c_bt writer)
+        public void Send(TransferWriter writer)
         {
             writer.Write(this.buffer, 0, this.length);
         }

@@ -18,13 +18,13 @@ using System.Security.Cryptography;
 #pragma warning disable 0168 // catch variable is never used.
 #pragma warning disable 0219 // variable assigned but never used.
 
-internal static class c_c
+internal static class MathUtil
 {
 	/// <summary>
 	/// Returns the smallest argument by CompareTo. At least one argument is required; an empty
 	/// array throws IndexOutOfRangeException. On ties the first is kept.
 	/// </summary>
-	public static T c_502a2dba<T>(params T[] arg0) where T : IComparable
+	public static T Min<T>(params T[] arg0) where T : IComparable
 	{
 		T minimum = arg0[0];
 		for (int index = 1; index < arg0.Length; index++)
@@ -378,11 +378,11 @@ namespace ComponentPro.Net.Terminal
 				_seldaniaBoolean1 = value;
 			}
 		}
-		internal virtual c_ca SeldaniaTerminalPutBackMode
+		internal virtual PutBackMode SeldaniaTerminalPutBackMode
 		{
 			get
 			{
-				return c_ca.None;
+				return PutBackMode.None;
 			}
 		}
 		/// <summary>
