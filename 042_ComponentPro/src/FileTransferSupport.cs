@@ -6,7 +6,7 @@ using ComponentPro.Net.Terminal;
 
 // Written from the callers of 042's YMODEM generation that FileTransfers, FileSender and FileReceiver create
 // (YmodemTransfer, YmodemSender, YmodemReceiver, YmodemPacket, FileRequestEventArgs, FileReceiveReport, EnumText):
-// the terminal's data receiver as they use it (c_h output, declared in TerminalScreenInternals.cs; ITransferInput input, ITransferChannel channel, ITransferReporter reporter), the shell object
+// the terminal's data receiver as they use it (IOutputChannel output, declared in TerminalScreenInternals.cs; ITransferInput input, ITransferChannel channel, ITransferReporter reporter), the shell object
 // that guards it (ITransferShell), the writer of control bytes and packets (TransferWriter), the answers of the handlers (FileRequestAction, FileReceiveAction),
 // the protocol (TransferProtocol), the padding the receiver writes and the packet's buffer and data blocks.
 
@@ -76,10 +76,10 @@ internal class TransferWriter
 {
     private const byte Can = 24;
     private const byte Backspace = 8;
-    private readonly c_h output;
+    private readonly IOutputChannel output;
     private int lastSend;
 
-    public TransferWriter(c_h output)
+    public TransferWriter(IOutputChannel output)
     {
         this.output = output;
         lastSend = Environment.TickCount;
@@ -92,7 +92,7 @@ internal class TransferWriter
 
     public void Write(byte[] data, int offset, int count)
     {
-        output.c_31c59141(data, offset, count);
+        output.Send(data, offset, count);
         lastSend = Environment.TickCount;
     }
 

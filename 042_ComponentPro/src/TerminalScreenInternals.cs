@@ -100,16 +100,16 @@ internal interface c_dl : c_ch
 }
 
 /// <summary>The channel a parser answers on and transfers send over (TerminalScreen's DummyChannel, DataReciever).</summary>
-internal interface c_h
+internal interface IOutputChannel
 {
 	/// <summary>Flushes what was sent.</summary>
-	void c_8db45fd6();
+	void Flush();
 	/// <summary>Sends text.</summary>
-	void c_31c59141(string text);
+	void Send(string text);
 	/// <summary>Sends bytes.</summary>
-	void c_31c59141(byte[] buffer, int offset, int count);
+	void Send(byte[] buffer, int offset, int count);
 	/// <summary>Sends a break of the given length.</summary>
-	void c_cfba6c0(int breakLength);
+	void SendBreak(int breakLength);
 	bool IsBound { get; }
 	bool IsConnected { get; }
 }
@@ -128,9 +128,9 @@ internal interface c_p
 internal class c_cr : c_p
 {
 	private readonly c_cn host;
-	private readonly c_h channel;
+	private readonly IOutputChannel channel;
 
-	public c_cr(c_cn host, c_h channel)
+	public c_cr(c_cn host, IOutputChannel channel)
 	{
 		this.host = host;
 		this.channel = channel;

@@ -44,7 +44,7 @@ internal partial class YmodemReceiver : YmodemTransfer
     /// A request byte of 71 asks for streaming transfer with no per-block ACK, and 67 asks for
     /// acknowledged blocks. It is also kept as the first byte for the first header read.
     /// </summary>
-    public YmodemReceiver(PutBackMode connectionType, c_h output, ITransferInput input, ISeldaniaITransferReportReceiver handler, Action<TraceEventType, string> trace, bool streaming, bool useResendTimer)
+    public YmodemReceiver(PutBackMode connectionType, IOutputChannel output, ITransferInput input, ISeldaniaITransferReportReceiver handler, Action<TraceEventType, string> trace, bool streaming, bool useResendTimer)
         : base(connectionType, output, input, trace, useResendTimer)
     {
         this.handler = handler;

@@ -38,7 +38,7 @@ internal class YmodemSender : YmodemTransfer
 
     private DateTime? lastWriteTime;
 
-    public YmodemSender(PutBackMode connectionType, c_h output, ITransferInput input, ISeldaniaITransferReportSender handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
+    public YmodemSender(PutBackMode connectionType, IOutputChannel output, ITransferInput input, ISeldaniaITransferReportSender handler, Action<TraceEventType, string> trace, bool largeBlocks, bool useResendTimer)
         : base(connectionType, output, input, trace, useResendTimer)
     {
         this.handler = handler;

@@ -48,7 +48,7 @@ internal abstract class YmodemTransfer : ISeldaniaIFileTransferProtocol
 
     protected bool cancelledByPeer;
 
-    public YmodemTransfer(PutBackMode connectionType, c_h output, ITransferInput input, Action<TraceEventType, string> trace, bool useResendTimer)
+    public YmodemTransfer(PutBackMode connectionType, IOutputChannel output, ITransferInput input, Action<TraceEventType, string> trace, bool useResendTimer)
     {
         syncRoot = new object();
         packet = new YmodemPacket();

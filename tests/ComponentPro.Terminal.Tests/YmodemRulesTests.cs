@@ -255,7 +255,7 @@ namespace ComponentPro.Terminal.Tests
     }
 
     // A peer that answers what the transfer writes with what the script gives (queued as the transfer's input).
-    internal sealed class ScriptedPeer : ITerminal, ITransferShell, c_h, ITransferInput, ITransferChannel, ITransferReporter
+    internal sealed class ScriptedPeer : ITerminal, ITransferShell, IOutputChannel, ITransferInput, ITransferChannel, ITransferReporter
     {
         private readonly List<byte> input = new List<byte>();
         private readonly Func<byte[], byte[]> answer;
@@ -280,21 +280,21 @@ namespace ComponentPro.Terminal.Tests
 
         TextWriter ITerminal.Recorder { get; set; }
 
-        void c_h.c_8db45fd6() { }
+        void IOutputChannel.Flush() { }
 
-        void c_h.c_31c59141(string text) { }
+        void IOutputChannel.Send(string text) { }
 
-        void c_h.c_cfba6c0(int breakLength) { }
+        void IOutputChannel.SendBreak(int breakLength) { }
 
-        bool c_h.IsBound { get { return true; } }
+        bool IOutputChannel.IsBound { get { return true; } }
 
-        bool c_h.IsConnected { get { return true; } }
+        bool IOutputChannel.IsConnected { get { return true; } }
 
         void ITransferShell.EnsureCanSend() { }
 
         IDisposable ITransferShell.AcquireDataLock(bool checkConnection) { return new MemoryStream(); }
 
-        void c_h.c_31c59141(byte[] data, int offset, int dataLength)
+        void IOutputChannel.Send(byte[] data, int offset, int dataLength)
         {
             byte[] sent = new byte[dataLength];
             Buffer.BlockCopy(data, offset, sent, 0, dataLength);

@@ -594,27 +594,27 @@ namespace ComponentPro.Net.Terminal
 		/// Every send and flush member is a no-op. It reports itself bound and connected, so the
 		/// parser never sees a closed channel.
 		/// </summary>
-		private class DummyChannel : c_h
+		private class DummyChannel : IOutputChannel
 		{
-			void c_h.c_8db45fd6()
+			void IOutputChannel.Flush()
 			{
 			}
 
-			void c_h.c_31c59141(string text)
+			void IOutputChannel.Send(string text)
 			{
 			}
 
-			void c_h.c_31c59141(byte[] buffer, int offset, int count)
+			void IOutputChannel.Send(byte[] buffer, int offset, int count)
 			{
 			}
 
-			void c_h.c_cfba6c0(int count)
+			void IOutputChannel.SendBreak(int count)
 			{
 			}
 
-			bool c_h.IsBound { get { return true; } }
+			bool IOutputChannel.IsBound { get { return true; } }
 
-			bool c_h.IsConnected { get { return true; } }
+			bool IOutputChannel.IsConnected { get { return true; } }
 		}
 	}
 

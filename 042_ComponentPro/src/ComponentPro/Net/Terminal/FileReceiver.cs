@@ -28,7 +28,7 @@ namespace ComponentPro.Net.Terminal
 		private Stream destination;
 		private FileTransferState receiverState;
 
-		internal FileReceiver(FileTransfers server, c_h sender,
+		internal FileReceiver(FileTransfers server, IOutputChannel sender,
 			ITransferInput receiver, IDisposable currentOperation)
 		{
 			seldaniaFileTransfers = server;

@@ -31,7 +31,7 @@ namespace ComponentPro.Net.Terminal
 		private readonly FileTransfers seldaniaFileTransfers;
 		private FileTransferState senderState;
 
-		internal FileSender(FileTransfers client, c_h sender, ITransferInput receiver, IDisposable currentOperation)
+		internal FileSender(FileTransfers client, IOutputChannel sender, ITransferInput receiver, IDisposable currentOperation)
 		{
 			seldaniaFileTransfers = client;
 			seldaniaCurrentOperation = currentOperation;

@@ -41,7 +41,7 @@ public class FileTransfers
 
 	private readonly ITerminal terminal;
 
-	private readonly c_h output;
+	private readonly IOutputChannel output;
 
 	private int timeout;
 
@@ -138,12 +138,12 @@ public class FileTransfers
 	internal ITransferReporter TransReporter => reporter;
 
 	// The terminals create their transfers with one data receiver as output, input and channel; it reports too.
-	internal FileTransfers(ITerminal terminal, c_h output, ITransferInput input, ITransferChannel channel)
+	internal FileTransfers(ITerminal terminal, IOutputChannel output, ITransferInput input, ITransferChannel channel)
 		: this(terminal, output, input, channel, (ITransferReporter)channel)
 	{
 	}
 
-	internal FileTransfers(ITerminal terminal, c_h output, ITransferInput input, ITransferChannel channel, ITransferReporter reporter)
+	internal FileTransfers(ITerminal terminal, IOutputChannel output, ITransferInput input, ITransferChannel channel, ITransferReporter reporter)
 	{
 		this.terminal = terminal;
 		this.output = output;

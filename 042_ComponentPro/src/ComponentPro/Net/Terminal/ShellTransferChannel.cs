@@ -7,7 +7,7 @@ using System.Threading;
 // the guard a transfer holds while it runs.
 namespace ComponentPro.Net.Terminal
 {
-	internal sealed class ShellTransferChannel : ITerminal, ITransferShell, c_h, ITransferInput, ITransferChannel, ITransferReporter
+	internal sealed class ShellTransferChannel : ITerminal, ITransferShell, IOutputChannel, ITransferInput, ITransferChannel, ITransferReporter
 	{
 		private readonly TerminalShell shell;
 		private readonly ShellChannelStream stream;
@@ -47,31 +47,31 @@ namespace ComponentPro.Net.Terminal
 			return new FileTransfers.DisposableAction(() => dataLock.Release());
 		}
 
-		void c_h.c_8db45fd6()
+		void IOutputChannel.Flush()
 		{
 		}
 
-		void c_h.c_31c59141(string text)
+		void IOutputChannel.Send(string text)
 		{
 			stream.Write(text);
 		}
 
-		void c_h.c_31c59141(byte[] data, int offset, int dataLength)
+		void IOutputChannel.Send(byte[] data, int offset, int dataLength)
 		{
 			stream.SendRaw(data, offset, dataLength);
 		}
 
-		void c_h.c_cfba6c0(int breakLength)
+		void IOutputChannel.SendBreak(int breakLength)
 		{
 			stream.SendBreak(breakLength);
 		}
 
-		bool c_h.IsBound
+		bool IOutputChannel.IsBound
 		{
 			get { return true; }
 		}
 
-		bool c_h.IsConnected
+		bool IOutputChannel.IsConnected
 		{
 			get { return shell.IsConnected; }
 		}

@@ -117,8 +117,8 @@ namespace ComponentPro.Net.Terminal
 		public static TerminalPalette CreateDefault() { return new TerminalPalette(); }
 	}
 
-	/// <summary>Reads and writes the text of the channel a terminal is bound to; the channel (c_h) its transfers and parser answer on.</summary>
-	internal class DataReciever : c_h
+	/// <summary>Reads and writes the text of the channel a terminal is bound to; the channel (IOutputChannel) its transfers and parser answer on.</summary>
+	internal class DataReciever : IOutputChannel
 	{
 		private readonly object syncRoot = new object();
 		private readonly TerminalCharset charset = new TerminalCharset();
@@ -216,15 +216,15 @@ namespace ComponentPro.Net.Terminal
 			if (c != null) c.SetTerminalSize(columns, rows);
 		}
 
-		void c_h.c_8db45fd6() { }
+		void IOutputChannel.Flush() { }
 
-		void c_h.c_31c59141(string text) { Write(text); }
+		void IOutputChannel.Send(string text) { Write(text); }
 
-		void c_h.c_31c59141(byte[] buffer, int offset, int count) { Send(buffer, offset, count); }
+		void IOutputChannel.Send(byte[] buffer, int offset, int count) { Send(buffer, offset, count); }
 
-		void c_h.c_cfba6c0(int breakLength) { SendBreak(breakLength); }
+		void IOutputChannel.SendBreak(int breakLength) { SendBreak(breakLength); }
 
-		bool c_h.IsConnected { get { ShellChannel c = channel; return c != null && c.Connected; } }
+		bool IOutputChannel.IsConnected { get { ShellChannel c = channel; return c != null && c.Connected; } }
 
 		public int ExitCode { get { ShellChannel c = channel; return c == null ? 0 : c.ExitCode; } }
 
