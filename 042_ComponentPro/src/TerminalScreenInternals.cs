@@ -1,38 +1,38 @@
 using System;
 using ComponentPro.Net.Terminal;
 
-// Written from their callers (global_header.cs's c_cn, the batching host in front of a screen, and
+// Written from their callers (global_header.cs's BatchingScreenHost, the batching host in front of a screen, and
 // ComponentPro.Terminal.cs's TerminalScreen): the screen, window, processor and channel types that no part holds.
-// Screen (VirtualTerminalScreen.cs) is the screen; c_cr hands each character to the host.
+// Screen (VirtualTerminalScreen.cs) is the screen; HostCharacterParser hands each character to the host.
 
-/// <summary>Screen clear modes: the screen (a), or the screen and its history (b).</summary>
-internal enum c_l { a, b }
+/// <summary>Screen clear modes: the screen, or the screen and its history.</summary>
+internal enum ScreenClearMode { Screen, ScreenAndHistory }
 
 /// <summary>Cursor mode of the screen.</summary>
-internal enum c_bb { a, b }
+internal enum ScreenCursorMode { a, b }
 
 /// <summary>Character set state of the screen.</summary>
-internal enum c_cf { a, b }
+internal enum CharacterSetState { a, b }
 
-/// <summary>Blink state of the pen: off (a), on (b).</summary>
-internal enum c_n { a, b }
+/// <summary>Blink state of the pen.</summary>
+internal enum BlinkState { Off, On }
 
-/// <summary>Intensity of the pen: normal (a), bold (b), faint (c).</summary>
-internal enum c_o { a, b, c }
+/// <summary>Intensity of the pen.</summary>
+internal enum PenIntensity { Normal, Bold, Faint }
 
-/// <summary>Mouse tracking of the screen: off (a), on (b).</summary>
-internal enum c_bg { a, b }
+/// <summary>Mouse tracking of the screen.</summary>
+internal enum MouseTrackingState { Off, On }
 
 /// <summary>The operations a parser drives on a screen or its host.</summary>
-internal interface c_b
+internal interface IScreenTarget
 {
-	void c_6de1c541(ServerInstructionReceivedEventArgs e);
-	void c_4451e7fe(int columns, int rows);
-	void c_92be8792(c_cf state, bool value);
-	c_cf FontState { get; }
-	c_o Intensity { get; set; }
+	void OnServerInstruction(ServerInstructionReceivedEventArgs e);
+	void SetSize(int columns, int rows);
+	void SetCharacterSet(CharacterSetState state, bool value);
+	CharacterSetState FontState { get; }
+	PenIntensity Intensity { get; set; }
 	bool Italic { get; set; }
-	c_bg MouseTracking { get; set; }
+	MouseTrackingState MouseTracking { get; set; }
 	int RealCursorLeft { get; }
 	int BackgroundColor { get; set; }
 	int ForegroundColor { get; set; }
@@ -42,48 +42,48 @@ internal interface c_b
 }
 
 /// <summary>The window a screen reports to.</summary>
-internal interface c_f
+internal interface IScreenWindow
 {
 	void c_60e2f633(ref int columns, ref int rows, bool query, out CursorStyle style);
 	/// <summary>Bell.</summary>
-	void c_fbac9ee1();
+	void Bell();
 	/// <summary>Mouse tracking changed.</summary>
-	void c_9c016122();
-	void c_3e89be2b(ServerInstructionReceivedEventArgs e);
+	void OnMouseTrackingChanged();
+	void OnServerInstructionReceived(ServerInstructionReceivedEventArgs e);
 	/// <summary>Redraw requested.</summary>
-	void c_ee83232e();
+	void RequestRedraw();
 }
 
 /// <summary>A screen of cells with history.</summary>
-internal interface c_ch : c_b
+internal interface ICellScreen : IScreenTarget
 {
 	object SyncRoot { get; }
-	c_f Window { get; set; }
+	IScreenWindow Window { get; set; }
 	event EventHandler Resizing;
 	event EventHandler Resized;
 	/// <summary>Clears the screen (and history).</summary>
-	void c_87db2(c_l mode);
+	void Clear(ScreenClearMode mode);
 	/// <summary>Erases a rectangle (left, top, width, height).</summary>
-	void c_c45edcc6(int left, int top, int width, int height);
-	void c_f3a4e41a(c_bb mode);
+	void EraseArea(int left, int top, int width, int height);
+	void SetCursorMode(ScreenCursorMode mode);
 	/// <summary>Writes text through the parser.</summary>
-	void c_759a07c9(string text);
+	void WriteText(string text);
 	/// <summary>Saves the cursor.</summary>
-	void c_2a3cb9c1();
+	void SaveCursor();
 	/// <summary>Restores the cursor.</summary>
-	void c_db9d262();
+	void RestoreCursor();
 	/// <summary>Moves an area (left, top, width, height) to (left, top); the source is blanked.</summary>
-	void c_f76d07ab(int left, int top, int width, int height, int targetLeft, int targetTop);
+	void MoveArea(int left, int top, int width, int height, int targetLeft, int targetTop);
 	/// <summary>Bell.</summary>
-	void c_b5679179();
+	void Bell();
 	/// <summary>Sets the cursor position (column, row).</summary>
-	void c_3d6a2e13(int column, int row);
+	void SetCursorPosition(int column, int row);
 	/// <summary>Resets the screen.</summary>
-	void c_4595ad50();
+	void Reset();
 	/// <summary>History line (0 = the latest).</summary>
-	TerminalCell[] c_789b42c1(int historyRow);
-	void c_92be8792(int historyRow, TerminalCell[] cells);
-	c_n SeldaniaConsoleBlink { get; set; }
+	TerminalCell[] GetHistoryLine(int historyRow);
+	void SetHistoryLine(int historyRow, TerminalCell[] cells);
+	BlinkState SeldaniaConsoleBlink { get; set; }
 	int CursorTop { get; }
 	bool CursorVisible { get; set; }
 	int Height { get; }
@@ -93,10 +93,10 @@ internal interface c_ch : c_b
 }
 
 /// <summary>A screen that can be redrawn.</summary>
-internal interface c_dl : c_ch
+internal interface IRedrawableScreen : ICellScreen
 {
 	/// <summary>Invalidates the screen.</summary>
-	void c_61854da3();
+	void Invalidate();
 }
 
 /// <summary>The channel a parser answers on and transfers send over (TerminalScreen's DummyChannel, DataReciever).</summary>
@@ -115,30 +115,30 @@ internal interface IOutputChannel
 }
 
 /// <summary>A parser fed one character at a time.</summary>
-internal interface c_p
+internal interface ICharacterParser
 {
-	void c_d0bd94b1(char value);
+	void Process(char value);
 	TerminalSettings Options { get; set; }
 }
 
 /// <summary>
-/// Hands each character to the host (c_cn), whose screen runs it through the VT parser (TerminalScript.Console):
+/// Hands each character to the host (BatchingScreenHost), whose screen runs it through the VT parser (TerminalScript.Console):
 /// one parser for the terminal's data and for text written through TerminalScreen.
 /// </summary>
-internal class c_cr : c_p
+internal class HostCharacterParser : ICharacterParser
 {
-	private readonly c_cn host;
+	private readonly BatchingScreenHost host;
 	private readonly IOutputChannel channel;
 
-	public c_cr(c_cn host, IOutputChannel channel)
+	public HostCharacterParser(BatchingScreenHost host, IOutputChannel channel)
 	{
 		this.host = host;
 		this.channel = channel;
 	}
 
-	public void c_d0bd94b1(char value)
+	public void Process(char value)
 	{
-		host.c_759a07c9(value);
+		host.WriteChar(value);
 	}
 
 	public TerminalSettings Options { get; set; }

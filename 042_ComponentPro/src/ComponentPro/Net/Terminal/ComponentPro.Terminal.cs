@@ -176,22 +176,22 @@ namespace ComponentPro.Net.Terminal
 
 	public class TerminalScreen
 	{
-	private readonly c_cn host;
-	private readonly c_ch terminal;
-	private readonly c_p processor;
+	private readonly BatchingScreenHost host;
+	private readonly ICellScreen terminal;
+	private readonly ICharacterParser processor;
 
 	internal void Invalidate()
 	{
-		((c_dl) terminal).c_61854da3();
+		((IRedrawableScreen) terminal).Invalidate();
 	}
 
-	internal TerminalScreen(c_dl terminal, c_cn host)
+	internal TerminalScreen(IRedrawableScreen terminal, BatchingScreenHost host)
 	{
 		this.terminal = terminal;
 		this.host = host;
 		// The parser is given a channel that discards everything, so any reply the parser produces
 		// while handling written text is dropped.
-		processor = new c_cr(this.host, new TerminalScreen.DummyChannel());
+		processor = new HostCharacterParser(this.host, new TerminalScreen.DummyChannel());
 	}
 
 	/// <summary>
@@ -243,8 +243,8 @@ namespace ComponentPro.Net.Terminal
 
 	public void Clear()
 	{
-		host.c_87db2(c_l.a);
-		host.c_edca73bd();
+		host.Clear(ScreenClearMode.Screen);
+		host.RedrawIfRequested();
 	}
 
 	/// <summary>
@@ -253,9 +253,9 @@ namespace ComponentPro.Net.Terminal
 	/// </summary>
 	public void Clear(bool clearHistory)
 	{
-		var mode = clearHistory ? c_l.b : c_l.a;
-		host.c_87db2(mode);
-		host.c_edca73bd();
+		var mode = clearHistory ? ScreenClearMode.ScreenAndHistory : ScreenClearMode.Screen;
+		host.Clear(mode);
+		host.RedrawIfRequested();
 	}
 
 	/// <summary>
@@ -264,7 +264,7 @@ namespace ComponentPro.Net.Terminal
 	/// </summary>
 	private TerminalCell GetHistoryCell(int column, int historyRow)
 	{
-		var cells = terminal.c_789b42c1(historyRow);
+		var cells = terminal.GetHistoryLine(historyRow);
 		if (column < cells.Length)
 		{
 			return cells[column];
@@ -284,7 +284,7 @@ namespace ComponentPro.Net.Terminal
 	/// </summary>
 	private void SetHistoryCell(int column, int historyRow, TerminalCell cell)
 	{
-		var cells = terminal.c_789b42c1(historyRow);
+		var cells = terminal.GetHistoryLine(historyRow);
 		if (column < cells.Length)
 		{
 			cells[column] = cell;
@@ -303,7 +303,7 @@ namespace ComponentPro.Net.Terminal
 		extended[column] = cell;
 		// The array was replaced rather than resized in place, so it must be stored back. Without
 		// this call the write would be lost.
-		terminal.c_92be8792(historyRow, extended);
+		terminal.SetHistoryLine(historyRow, extended);
 	}
 
 	/// <summary>
@@ -351,7 +351,7 @@ namespace ComponentPro.Net.Terminal
 			TerminalCell[] historyCells = null;
 			if (line < 0)
 			{
-				historyCells = terminal.c_789b42c1(-line - 1);
+				historyCells = terminal.GetHistoryLine(-line - 1);
 			}
 			// The builder is reused for every row and has to be emptied before each one.
 			sb.Length = 0;
@@ -432,10 +432,10 @@ namespace ComponentPro.Net.Terminal
 	{
 		CheckArea(sourceLeft, sourceTop, sourceWidth, sourceHeight);
 		CheckArea(targetLeft, targetTop, sourceWidth, sourceHeight);
-		host.c_f76d07ab(sourceLeft, sourceTop, sourceWidth, sourceHeight, targetLeft, targetTop);
+		host.MoveArea(sourceLeft, sourceTop, sourceWidth, sourceHeight, targetLeft, targetTop);
 		// This runs after every change made through the host, the same as after Clear and
 		// SetCursorPosition. A new host operation should keep that order.
-		host.c_edca73bd();
+		host.RedrawIfRequested();
 	}
 
 	/// <summary>
@@ -469,8 +469,8 @@ namespace ComponentPro.Net.Terminal
 	public void SetCursorPosition(int column, int row)
 	{
 		CheckPosition(column, row);
-		host.c_3d6a2e13(column, row);
-		host.c_edca73bd();
+		host.SetCursorPosition(column, row);
+		host.RedrawIfRequested();
 	}
 
 	internal void SetParserState(TerminalSettings options)
@@ -511,9 +511,9 @@ namespace ComponentPro.Net.Terminal
 	{
 		for (var i = 0;i < sb.Length;i++)
 		{
-			processor.c_d0bd94b1(sb[i]);
+			processor.Process(sb[i]);
 		}
-		host.c_75173379();
+		host.FlushAndRedraw();
 	}
 
 	public void Write(object value)
@@ -584,9 +584,9 @@ namespace ComponentPro.Net.Terminal
 	/// Reads the position from the host and then makes the same host call that follows every screen
 	/// change.
 	/// </summary>
-	public int CursorLeft { get { var posX = host.CursorLeft;host.c_edca73bd();return posX; } }
+	public int CursorLeft { get { var posX = host.CursorLeft;host.RedrawIfRequested();return posX; } }
 
-	public int CursorTop { get { var posY = host.CursorTop;host.c_edca73bd();return posY; } }
+	public int CursorTop { get { var posY = host.CursorTop;host.RedrawIfRequested();return posY; } }
 
 	public int Rows { get { return terminal.Height; } }
 

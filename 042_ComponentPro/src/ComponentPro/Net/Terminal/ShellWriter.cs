@@ -32,7 +32,7 @@ namespace ComponentPro.Net.Terminal
 			this.parent = parent;
 			this.screen = screen;
 			script = new TerminalScript(Poll, Read, screen.Console);
-			encoder = new ShellEncoder(new c_cn(screen));
+			encoder = new ShellEncoder(new BatchingScreenHost(screen));
 			screen.Resized += (sender, e) => receiver.SetTerminalSize(screen.Columns, screen.Rows);
 			HoldReceivedData = true;
 			TrimResponse = true;
@@ -144,13 +144,13 @@ namespace ComponentPro.Net.Terminal
 		}
 
 		/// <summary>
-		/// The wait loop writes to the screen's parser directly; the host in front of the screen (c_cn, which
+		/// The wait loop writes to the screen's parser directly; the host in front of the screen (BatchingScreenHost, which
 		/// TerminalScreen reads the cursor from) takes the cursor's new place, and the screen is redrawn.
 		/// </summary>
 		private void Written()
 		{
-			encoder.SubstituteCharacters.c_3d6a2e13(screen.CursorLeft, screen.CursorTop);
-			screen.c_61854da3();
+			encoder.SubstituteCharacters.SetCursorPosition(screen.CursorLeft, screen.CursorTop);
+			screen.Invalidate();
 		}
 
 		/// <summary>Waits for data: positive when it came, 0 on timeout, negative when the channel closed.</summary>
@@ -340,18 +340,18 @@ namespace ComponentPro.Net.Terminal
 		#endregion
 	}
 
-	/// <summary>The writer's key encoder and the host (c_cn) text for the screen is written through.</summary>
+	/// <summary>The writer's key encoder and the host (BatchingScreenHost) text for the screen is written through.</summary>
 	internal class ShellEncoder
 	{
-		private readonly c_cn host;
+		private readonly BatchingScreenHost host;
 		private readonly KeyEncoder keys = new VtKeyEncoder();
 
-		public ShellEncoder(c_cn host) { this.host = host; }
+		public ShellEncoder(BatchingScreenHost host) { this.host = host; }
 
-		public c_cn SubstituteCharacters { get { return host; } }
+		public BatchingScreenHost SubstituteCharacters { get { return host; } }
 
 		/// <summary>The same host (TerminalControl's name).</summary>
-		public c_cn Sender { get { return host; } }
+		public BatchingScreenHost Sender { get { return host; } }
 
 		public KeyEncoder Keys { get { return keys; } }
 	}

@@ -223,7 +223,7 @@ namespace ComponentPro.Net.Terminal
 
 		public int NormalCursorColor { get { return NormalCursorColorIndex; } set { NormalCursorColorIndex = value; } }
 
-		public bool MouseTrackingEnabled { get { return MouseTracking != c_bg.a; } }
+		public bool MouseTrackingEnabled { get { return MouseTracking != MouseTrackingState.Off; } }
 
 		public MouseTrackingMode MouseTrackingMode
 		{

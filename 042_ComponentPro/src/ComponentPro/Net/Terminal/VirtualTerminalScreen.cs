@@ -5,22 +5,22 @@ using System.IO;
 using System.Text;
 using ComponentPro.Net;
 
-// Written from its callers (VirtualTerminal, TerminalScreen through c_dl/c_ch, the host c_cn, and TerminalControl's
+// Written from its callers (VirtualTerminal, TerminalScreen through IRedrawableScreen/ICellScreen, the host BatchingScreenHost, and TerminalControl's
 // EmulatorCore): the terminal's screen. Its cells, cursor and history are those of the one VT100/xterm parser,
 // TerminalScript.Console; it adds the palette, the screen size, and saving the screen as text, ANSI, HTML or an image.
 namespace ComponentPro.Net.Terminal
 {
-	internal class Screen : c_dl, IDisposable
+	internal class Screen : IRedrawableScreen, IDisposable
 	{
 		private readonly object syncRoot = new object();
 		private readonly TerminalScript.Console console;
 		private readonly IParserStateParent parent;
 		private TerminalPalette palette;
 		private Interop.IScreen targetScreen;
-		private c_f window = new NullWindow();
-		private c_cf fontState;
-		private c_bg mouseTracking;
-		private c_bb cursorMode;
+		private IScreenWindow window = new NullWindow();
+		private CharacterSetState fontState;
+		private MouseTrackingState mouseTracking;
+		private ScreenCursorMode cursorMode;
 
 		public Screen(TerminalPalette palette, object graphics, IParserStateParent parent, int columns, int rows, TerminalFont font)
 		{
@@ -61,7 +61,7 @@ namespace ComponentPro.Net.Terminal
 		public int LineHistoryLength { get { return console.History.Count; } }
 		public int HistoryLength { get { return console.History.Count; } }
 
-		public TerminalPalette Palette { get { return palette; } set { palette = value; c_61854da3(); } }
+		public TerminalPalette Palette { get { return palette; } set { palette = value; Invalidate(); } }
 
 		public int NormalCursorColorIndex { get; set; }
 
@@ -79,7 +79,7 @@ namespace ComponentPro.Net.Terminal
 			{
 				foreach (char ch in text) console.Write(ch);
 			}
-			c_61854da3();
+			Invalidate();
 		}
 
 		public void SetScreenSize(int columns, int rows)
@@ -94,9 +94,9 @@ namespace ComponentPro.Net.Terminal
 		/// <summary>Raised when the cells changed and the screen needs a redraw.</summary>
 		public event EventHandler Invalidated;
 
-		public void c_61854da3()
+		public void Invalidate()
 		{
-			window.c_ee83232e();
+			window.RequestRedraw();
 			if (Invalidated != null) Invalidated(this, EventArgs.Empty);
 		}
 
@@ -281,37 +281,37 @@ namespace ComponentPro.Net.Terminal
 
 		#endregion
 
-		#region c_ch (the screen behind the host c_cn and TerminalScreen)
+		#region ICellScreen (the screen behind the host BatchingScreenHost and TerminalScreen)
 
-		public c_f Window { get { return window; } set { window = value; } }
+		public IScreenWindow Window { get { return window; } set { window = value; } }
 
 		public int RealCursorLeft { get { return console.CursorLeft; } }
 
-		public void c_87db2(c_l mode)
+		public void Clear(ScreenClearMode mode)
 		{
 			lock (syncRoot)
 			{
 				console.Clear();
-				if (mode == c_l.b) console.History.Clear();
+				if (mode == ScreenClearMode.ScreenAndHistory) console.History.Clear();
 			}
-			c_61854da3();
+			Invalidate();
 		}
 
-		public void c_c45edcc6(int left, int top, int width, int height)
+		public void EraseArea(int left, int top, int width, int height)
 		{
 			lock (syncRoot) Blank(left, top, width, height);
-			c_61854da3();
+			Invalidate();
 		}
 
-		public void c_f3a4e41a(c_bb mode) { cursorMode = mode; }
+		public void SetCursorMode(ScreenCursorMode mode) { cursorMode = mode; }
 
-		public void c_759a07c9(string text) { Write(text); }
+		public void WriteText(string text) { Write(text); }
 
-		public void c_2a3cb9c1() { console.SaveCursor(); }
+		public void SaveCursor() { console.SaveCursor(); }
 
-		public void c_db9d262() { console.RestoreCursor(); }
+		public void RestoreCursor() { console.RestoreCursor(); }
 
-		public void c_f76d07ab(int left, int top, int width, int height, int targetLeft, int targetTop)
+		public void MoveArea(int left, int top, int width, int height, int targetLeft, int targetTop)
 		{
 			lock (syncRoot)
 			{
@@ -320,7 +320,7 @@ namespace ComponentPro.Net.Terminal
 				Blank(left, top, width, height);
 				for (int r = 0; r < height; r++) Array.Copy(area, r * width, console.Cells, (targetTop + r) * Columns + targetLeft, width);
 			}
-			c_61854da3();
+			Invalidate();
 		}
 
 		private void Blank(int left, int top, int width, int height)
@@ -330,48 +330,48 @@ namespace ComponentPro.Net.Terminal
 				for (int c = left; c < left + width; c++) console.Cells[r * Columns + c] = blank;
 		}
 
-		public void c_b5679179() { window.c_fbac9ee1(); }
+		public void Bell() { window.Bell(); }
 
-		public void c_3d6a2e13(int column, int row) { lock (syncRoot) console.MoveTo(row, column); }
+		public void SetCursorPosition(int column, int row) { lock (syncRoot) console.MoveTo(row, column); }
 
-		public void c_4595ad50()
+		public void Reset()
 		{
 			lock (syncRoot) console.Write('\x1b');
 			lock (syncRoot) console.Write('c');
-			c_61854da3();
+			Invalidate();
 		}
 
-		public TerminalCell[] c_789b42c1(int historyRow)
+		public TerminalCell[] GetHistoryLine(int historyRow)
 		{
 			return console.History[console.History.Count - 1 - historyRow];
 		}
 
-		public void c_92be8792(int historyRow, TerminalCell[] cells)
+		public void SetHistoryLine(int historyRow, TerminalCell[] cells)
 		{
 			console.History[console.History.Count - 1 - historyRow] = cells;
 		}
 
-		public c_n SeldaniaConsoleBlink
+		public BlinkState SeldaniaConsoleBlink
 		{
-			get { return console.Pen.Blink ? c_n.b : c_n.a; }
-			set { TerminalCell pen = console.Pen; pen.Blink = value == c_n.b; console.Pen = pen; }
+			get { return console.Pen.Blink ? BlinkState.On : BlinkState.Off; }
+			set { TerminalCell pen = console.Pen; pen.Blink = value == BlinkState.On; console.Pen = pen; }
 		}
 
-		void c_b.c_6de1c541(ServerInstructionReceivedEventArgs e)
+		void IScreenTarget.OnServerInstruction(ServerInstructionReceivedEventArgs e)
 		{
 			if (parent != null) parent.ServerInstructionReceived(e);
 		}
 
-		void c_b.c_4451e7fe(int columns, int rows) { SetScreenSize(columns, rows); }
+		void IScreenTarget.SetSize(int columns, int rows) { SetScreenSize(columns, rows); }
 
-		void c_b.c_92be8792(c_cf state, bool value) { fontState = value ? state : c_cf.a; }
+		void IScreenTarget.SetCharacterSet(CharacterSetState state, bool value) { fontState = value ? state : CharacterSetState.a; }
 
-		public c_cf FontState { get { return fontState; } }
+		public CharacterSetState FontState { get { return fontState; } }
 
-		public c_o Intensity
+		public PenIntensity Intensity
 		{
-			get { return console.Pen.Bold ? c_o.b : c_o.a; }
-			set { TerminalCell pen = console.Pen; pen.Bold = value == c_o.b; console.Pen = pen; }
+			get { return console.Pen.Bold ? PenIntensity.Bold : PenIntensity.Normal; }
+			set { TerminalCell pen = console.Pen; pen.Bold = value == PenIntensity.Bold; console.Pen = pen; }
 		}
 
 		public bool Italic
@@ -380,16 +380,16 @@ namespace ComponentPro.Net.Terminal
 			set { TerminalCell pen = console.Pen; pen.Italic = value; console.Pen = pen; }
 		}
 
-		/// <summary>On (b) when the server asked for mouse reports (xterm's modes 1000, 1002, 1003) or it was set.</summary>
-		public c_bg MouseTracking { get { return console.MouseTracking != 0 ? c_bg.b : mouseTracking; } set { mouseTracking = value; } }
+		/// <summary>On when the server asked for mouse reports (xterm's modes 1000, 1002, 1003) or it was set.</summary>
+		public MouseTrackingState MouseTracking { get { return console.MouseTracking != 0 ? MouseTrackingState.On : mouseTracking; } set { mouseTracking = value; } }
 
-		int c_b.BackgroundColor
+		int IScreenTarget.BackgroundColor
 		{
 			get { return console.Pen.BackColor; }
 			set { TerminalCell pen = console.Pen; pen.BackColor = value; console.Pen = pen; }
 		}
 
-		int c_b.ForegroundColor
+		int IScreenTarget.ForegroundColor
 		{
 			get { return console.Pen.ForeColor; }
 			set { TerminalCell pen = console.Pen; pen.ForeColor = value; console.Pen = pen; }
@@ -405,13 +405,13 @@ namespace ComponentPro.Net.Terminal
 		}
 
 		/// <summary>The window of a screen no control shows.</summary>
-		private class NullWindow : c_f
+		private class NullWindow : IScreenWindow
 		{
 			public void c_60e2f633(ref int columns, ref int rows, bool query, out CursorStyle style) { style = CursorStyle.Block; }
-			public void c_fbac9ee1() { }
-			public void c_9c016122() { }
-			public void c_3e89be2b(ServerInstructionReceivedEventArgs e) { }
-			public void c_ee83232e() { }
+			public void Bell() { }
+			public void OnMouseTrackingChanged() { }
+			public void OnServerInstructionReceived(ServerInstructionReceivedEventArgs e) { }
+			public void RequestRedraw() { }
 		}
 
 		#endregion

@@ -853,25 +853,25 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
-// The screen model and its GDI drawing surface (c_cn, c_g) are built with the terminal controls.
+// The screen model and its GDI drawing surface (BatchingScreenHost, c_g) are built with the terminal controls.
 #if TERMINAL_SCREEN
 /// <summary>
 /// Wraps a screen and buffers printable characters in _pending so they are written to the screen in
 /// batches. It sets itself as the screen's window; calls it does not handle go on to the previous
 /// window.
 /// </summary>
-internal class c_cn : c_b, c_f
+internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 {
 	private StringBuilder _pending;
 	private bool _carriageReturnPending;
-	private readonly c_ch _screen;
+	private readonly ICellScreen _screen;
 	private readonly object _syncRoot;
 	private bool _redrawRequested;
 	private object _redrawLock;
 	private int _cursorLeft;
-	private readonly c_f _window;
+	private readonly IScreenWindow _window;
 
-	public c_cn(c_ch screen)
+	public BatchingScreenHost(ICellScreen screen)
 	{
 		this._screen = screen;
 		this._syncRoot = this._screen.SyncRoot;
@@ -898,7 +898,7 @@ internal class c_cn : c_b, c_f
 	/// Screen operations flush pending text first so earlier characters are written before the
 	/// change, keeping output in order.
 	/// </summary>
-	public void c_87db2(c_l val1)
+	public void Clear(ScreenClearMode val1)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -907,7 +907,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_87db2(val1);
+			this._screen.Clear(val1);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -918,7 +918,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public void c_c45edcc6(int val1, int val2, int val3, int val4)
+	public void EraseArea(int val1, int val2, int val3, int val4)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -927,7 +927,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_c45edcc6(val1, val2, val3, val4);
+			this._screen.EraseArea(val1, val2, val3, val4);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -943,9 +943,9 @@ internal class c_cn : c_b, c_f
 	}
 	public void c_7c71ac0c()
 	{
-		this._window.c_fbac9ee1();
+		this._window.Bell();
 	}
-	public void c_f3a4e41a(c_bb val1)
+	public void SetCursorMode(ScreenCursorMode val1)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -954,7 +954,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_f3a4e41a(val1);
+			this._screen.SetCursorMode(val1);
 			OnCaretMoved();
 		}
 		finally
@@ -964,17 +964,17 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public void c_75173379()
+	public void FlushAndRedraw()
 	{
 		FlushPending();
-		c_edca73bd();
+		RedrawIfRequested();
 	}
 	/// <summary>
 	/// Checks without the lock first so the common no-redraw case costs nothing. The flag is then
 	/// read and cleared under _redrawLock, and the previous window is called outside the lock, so a
 	/// request cannot be lost or run twice.
 	/// </summary>
-	public void c_edca73bd()
+	public void RedrawIfRequested()
 	{
 		if (!this._redrawRequested)
 		{
@@ -997,7 +997,7 @@ internal class c_cn : c_b, c_f
 		}
 		if (requested)
 		{
-			this._window.c_ee83232e();
+			this._window.RequestRedraw();
 		}
 	}
 	/// <summary>
@@ -1013,7 +1013,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			if (this._pending.Length > 0)
 			{
-				this._screen.c_759a07c9(this._pending.ToString());
+				this._screen.WriteText(this._pending.ToString());
 				this._pending.Length = 0;
 				this._cursorLeft = this._screen.RealCursorLeft;
 			}
@@ -1047,15 +1047,15 @@ internal class c_cn : c_b, c_f
 		}
 		return false;
 	}
-	public void c_c2c3dffd()
+	public void SaveCursor()
 	{
-		this._screen.c_2a3cb9c1();
+		this._screen.SaveCursor();
 	}
-	public void c_4e28dffd()
+	public void RestoreCursor()
 	{
-		this._screen.c_db9d262();
+		this._screen.RestoreCursor();
 	}
-	public void c_f76d07ab(int val1, int val2, int val3, int val4, int val5, int val6)
+	public void MoveArea(int val1, int val2, int val3, int val4, int val5, int val6)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1064,7 +1064,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_f76d07ab(val1, val2, val3, val4, val5, val6);
+			this._screen.MoveArea(val1, val2, val3, val4, val5, val6);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -1076,37 +1076,37 @@ internal class c_cn : c_b, c_f
 		}
 	}
 
-	void c_b.c_6de1c541(ServerInstructionReceivedEventArgs val1)
+	void IScreenTarget.OnServerInstruction(ServerInstructionReceivedEventArgs val1)
 	{
-		this._window.c_3e89be2b(val1);
+		this._window.OnServerInstructionReceived(val1);
 	}
 
-	void c_b.c_4451e7fe(int val1, int val2)
+	void IScreenTarget.SetSize(int val1, int val2)
 	{
-		this._screen.c_4451e7fe(val1, val2);
+		this._screen.SetSize(val1, val2);
 	}
 
-	void c_f.c_60e2f633(ref int val1, ref int val2, bool val3, out CursorStyle val4)
+	void IScreenWindow.c_60e2f633(ref int val1, ref int val2, bool val3, out CursorStyle val4)
 	{
 		this._window.c_60e2f633(ref val1, ref val2, val3, out val4);
 	}
 
-	void c_f.c_fbac9ee1()
+	void IScreenWindow.Bell()
 	{
 	}
 
-	void c_f.c_9c016122()
+	void IScreenWindow.OnMouseTrackingChanged()
 	{
 	}
 
-	void c_f.c_3e89be2b(ServerInstructionReceivedEventArgs val1)
+	void IScreenWindow.OnServerInstructionReceived(ServerInstructionReceivedEventArgs val1)
 	{
 	}
 
 	/// <summary>
-	/// Only records the request; the redraw happens in c_edca73bd.
+	/// Only records the request; the redraw happens in RedrawIfRequested.
 	/// </summary>
-	void c_f.c_ee83232e()
+	void IScreenWindow.RequestRedraw()
 	{
 		var redrawLock = this._redrawLock;
 		bool lockTaken = false;
@@ -1138,11 +1138,11 @@ internal class c_cn : c_b, c_f
 		FlushPending();
 		OnBeforeChange();
 	}
-	public void c_b5679179()
+	public void Bell()
 	{
-		this._screen.c_b5679179();
+		this._screen.Bell();
 	}
-	public void c_3d6a2e13(int val1, int val2)
+	public void SetCursorPosition(int val1, int val2)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1151,7 +1151,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_3d6a2e13(val1, val2);
+			this._screen.SetCursorPosition(val1, val2);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1163,11 +1163,11 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public void c_4595ad50()
+	public void Reset()
 	{
-		this._screen.c_4595ad50();
+		this._screen.Reset();
 	}
-	public void c_92be8792(c_cf val1, bool val2)
+	public void SetCharacterSet(CharacterSetState val1, bool val2)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1176,7 +1176,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			((c_b)this._screen).c_92be8792(val1, val2);
+			((IScreenTarget)this._screen).SetCharacterSet(val1, val2);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1199,7 +1199,7 @@ internal class c_cn : c_b, c_f
 	/// character after a CR, or when the tracked column reaches the width. A lone CR only sets a
 	/// flag so that CR LF is written in one batch.
 	/// </summary>
-	public virtual void c_759a07c9(char val1)
+	public virtual void WriteChar(char val1)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1254,7 +1254,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public c_n SeldaniaConsoleBlink
+	public BlinkState SeldaniaConsoleBlink
 	{
 		get
 		{
@@ -1350,7 +1350,7 @@ internal class c_cn : c_b, c_f
 			this._screen.CursorVisible = value;
 		}
 	}
-	c_cf c_b.FontState
+	CharacterSetState IScreenTarget.FontState
 	{
 		get
 		{
@@ -1364,7 +1364,7 @@ internal class c_cn : c_b, c_f
 			return this._screen.Height;
 		}
 	}
-	c_o c_b.Intensity
+	PenIntensity IScreenTarget.Intensity
 	{
 		get
 		{
@@ -1389,7 +1389,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	bool c_b.Italic
+	bool IScreenTarget.Italic
 	{
 		get
 		{
@@ -1414,7 +1414,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	c_bg c_b.MouseTracking
+	MouseTrackingState IScreenTarget.MouseTracking
 	{
 		get
 		{
@@ -1427,10 +1427,10 @@ internal class c_cn : c_b, c_f
 				return;
 			}
 			this._screen.MouseTracking = value;
-			this._window.c_9c016122();
+			this._window.OnMouseTrackingChanged();
 		}
 	}
-	int c_b.RealCursorLeft
+	int IScreenTarget.RealCursorLeft
 	{
 		get
 		{
@@ -1457,7 +1457,7 @@ internal class c_cn : c_b, c_f
 			return cursorLeft;
 		}
 	}
-	int c_b.BackgroundColor
+	int IScreenTarget.BackgroundColor
 	{
 		get
 		{
@@ -1482,11 +1482,11 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	int c_b.ForegroundColor
+	int IScreenTarget.ForegroundColor
 	{
 		get
 		{
-			return ((c_b)this._screen).ForegroundColor;
+			return ((IScreenTarget)this._screen).ForegroundColor;
 		}
 		set
 		{
@@ -1497,7 +1497,7 @@ internal class c_cn : c_b, c_f
 			{
 				Monitor.Enter(syncRoot, ref lockTaken);
 				FlushPending();
-				((c_b)this._screen).ForegroundColor = value;
+				((IScreenTarget)this._screen).ForegroundColor = value;
 			}
 			finally
 			{
@@ -1507,21 +1507,21 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	int c_b.ScrollAreaBottom
+	int IScreenTarget.ScrollAreaBottom
 	{
 		get
 		{
 			return this._screen.ScrollAreaBottom;
 		}
 	}
-	int c_b.ScrollAreaTop
+	int IScreenTarget.ScrollAreaTop
 	{
 		get
 		{
 			return this._screen.ScrollAreaTop;
 		}
 	}
-	ConsoleUnderline c_b.Underline
+	ConsoleUnderline IScreenTarget.Underline
 	{
 		get
 		{
