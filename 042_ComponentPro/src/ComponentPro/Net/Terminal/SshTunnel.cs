@@ -6,8 +6,8 @@ using ComponentPro.Diagnostics;
 using ComponentPro.Net;
 
 // Written from the fields and callers of SshTunnel (global_header.cs) and TerminalShellPortForward: the tunnel's
-// start and close, its handler c_id (a direct-tcpip channel and a TerminalShellPortForward for each accepted
-// connection), the listener on the local end point (SecureShellForwardingHandle), the trace they report to (c_je),
+// start and close, its handler TunnelHandler (a direct-tcpip channel and a TerminalShellPortForward for each accepted
+// connection), the listener on the local end point (SecureShellForwardingHandle), the trace they report to (ITunnelOwner),
 // and the SshClient members they call.
 namespace ComponentPro.Net.Terminal
 {
@@ -31,8 +31,8 @@ namespace ComponentPro.Net.Terminal
             _connection = client.TunnelConnection;
             _host = host;
             _port = port;
-            _handler = new c_id(this, client, _connection, host, port);
-            _forwardingHandle = new SecureShellForwardingHandle(localEndPoint, _handler.c_3fd2a1b0, this);
+            _handler = new TunnelHandler(this, client, _connection, host, port);
+            _forwardingHandle = new SecureShellForwardingHandle(localEndPoint, _handler.OnAccepted, this);
             _localEndPoint = _forwardingHandle.LocalEndPoint;
         }
 
@@ -43,7 +43,7 @@ namespace ComponentPro.Net.Terminal
         }
 
         /// <summary>Stops listening; with closing, also ends the forwarded connections.</summary>
-        private void c_cfa1c227(bool closing)
+        private void Shutdown(bool closing)
         {
             if (_closed)
                 return;
@@ -53,7 +53,7 @@ namespace ComponentPro.Net.Terminal
                 _handler.Close();
         }
 
-        private void c_aaa2aaab(TraceEventType level, string message, Exception error)
+        private void Trace(TraceEventType level, string message, Exception error)
         {
             _client.TraceEvent(level, 0, "{0}: {1}", message, error);
         }
@@ -79,22 +79,22 @@ namespace ComponentPro.Net.Terminal
     }
 
     /// <summary>Where a tunnel's parts report errors.</summary>
-    internal interface c_je
+    internal interface ITunnelOwner
     {
-        void c_aaa2aaab(TraceEventType level, string message, Exception error);
+        void Trace(TraceEventType level, string message, Exception error);
     }
 
     /// <summary>Opens a direct-tcpip channel for each accepted connection and relays it (TerminalShellPortForward).</summary>
-    internal sealed class c_id
+    internal sealed class TunnelHandler
     {
-        private readonly c_je owner;
+        private readonly ITunnelOwner owner;
         private readonly SshClient client;
         private readonly SecureShellConnection connection;
         private readonly string host;
         private readonly int port;
         private readonly List<TerminalShellPortForward> forwards = new List<TerminalShellPortForward>();
 
-        public c_id(c_je owner, SshClient client, SecureShellConnection connection, string host, int port)
+        public TunnelHandler(ITunnelOwner owner, SshClient client, SecureShellConnection connection, string host, int port)
         {
             this.owner = owner;
             this.client = client;
@@ -104,7 +104,7 @@ namespace ComponentPro.Net.Terminal
         }
 
         /// <summary>An accepted local connection.</summary>
-        public void c_3fd2a1b0(Socket socket)
+        public void OnAccepted(Socket socket)
         {
             try
             {
@@ -116,7 +116,7 @@ namespace ComponentPro.Net.Terminal
             }
             catch (Exception error)
             {
-                owner.c_aaa2aaab(TraceEventType.Error, "Error while opening the forwarded channel", error);
+                owner.Trace(TraceEventType.Error, "Error while opening the forwarded channel", error);
                 socket.Close();
             }
         }
@@ -142,9 +142,9 @@ namespace ComponentPro.Net.Terminal
     {
         private readonly TcpListener listener;
         private readonly Action<Socket> accepted;
-        private readonly c_je owner;
+        private readonly ITunnelOwner owner;
 
-        public SecureShellForwardingHandle(IPEndPoint localEndPoint, Action<Socket> accepted, c_je owner)
+        public SecureShellForwardingHandle(IPEndPoint localEndPoint, Action<Socket> accepted, ITunnelOwner owner)
         {
             this.accepted = accepted;
             this.owner = owner;
@@ -173,7 +173,7 @@ namespace ComponentPro.Net.Terminal
             catch (Exception error)
             {
                 // the listener was stopped
-                owner.c_aaa2aaab(TraceEventType.Verbose, "Listening ended", error);
+                owner.Trace(TraceEventType.Verbose, "Listening ended", error);
                 return;
             }
             accepted(socket);

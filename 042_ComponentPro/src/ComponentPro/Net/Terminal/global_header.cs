@@ -421,7 +421,7 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
-// The SSH tunnel: SshTunnel is built (TERMINAL_SSH; its constructor, handler c_id and listener are written in
+// The SSH tunnel: SshTunnel is built (TERMINAL_SSH; its constructor, handler TunnelHandler and listener are written in
 // SshTunnel.cs); c_e, an older copy of the relay TerminalShellPortForward on channel states and client members the
 // SSH core has not (Connected channels, IsAlive), is not.
 #if TERMINAL_SSH
@@ -430,29 +430,29 @@ namespace ComponentPro.Net.Terminal
 	/// <summary>
 	/// Represents a Secure Shell port forwarding manager.
 	/// </summary>
-	public partial class SshTunnel : IDisposable, c_je
+	public partial class SshTunnel : IDisposable, ITunnelOwner
 	{
 		/// <summary>
 		/// Shut downs port forwarding over the specified local port.
 		/// </summary>
 		public void Close()
 		{
-			c_cfa1c227(true);
+			Shutdown(true);
 		}
 		private void HandleError(Exception error)
 		{
-			c_aaa2aaab(TraceEventType.Error, "Error while closing socket due to timeout", error);
+			Trace(TraceEventType.Error, "Error while closing socket due to timeout", error);
 		}
-		void c_je.c_aaa2aaab(TraceEventType b, string c, Exception d)
+		void ITunnelOwner.Trace(TraceEventType level, string message, Exception error)
 		{
-			c_aaa2aaab(b, c, d);
+			Trace(level, message, error);
 		}
 		/// <summary>
 		/// Disposal passes false to the shared close routine, while Close passes true.
 		/// </summary>
 		void IDisposable.Dispose()
 		{
-			c_cfa1c227(false);
+			Shutdown(false);
 		}
 		private readonly SshClient _client;
 		private bool _closed;
@@ -461,7 +461,7 @@ namespace ComponentPro.Net.Terminal
 		private readonly string _host;
 		private readonly int _port;
 		private readonly SecureShellConnection _connection;
-		private readonly c_id _handler;
+		private readonly TunnelHandler _handler;
 	}
 }
 #endif
