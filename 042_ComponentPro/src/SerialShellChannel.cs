@@ -13,7 +13,7 @@ internal partial class SerialShellChannel : ShellChannel
 	private readonly int id;
 	private readonly ShellChannelOptions options;
 	private readonly System.IO.Ports.SerialPort port;
-	private readonly SerialPortChannel se;
+	private readonly SerialPortChannel portChannel;
 	private ManagedMemoryStream receiveMemory;
 
 	private static int GId;
@@ -21,21 +21,21 @@ internal partial class SerialShellChannel : ShellChannel
 	/// <summary>
 	/// A width or height of -1 falls back to 80 by 24 in the private constructor.
 	/// </summary>
-	internal SerialShellChannel(SerialPortChannel se) : this(se, ShellChannelOptions.Shell | ShellChannelOptions.Terminal, -1, -1)
+	internal SerialShellChannel(SerialPortChannel portChannel) : this(portChannel, ShellChannelOptions.Shell | ShellChannelOptions.Terminal, -1, -1)
 	{ }
 
-	internal SerialShellChannel(SerialPortChannel se, int width, int height) : this(se, ShellChannelOptions.Shell | ShellChannelOptions.Terminal, width, height)
+	internal SerialShellChannel(SerialPortChannel portChannel, int width, int height) : this(portChannel, ShellChannelOptions.Shell | ShellChannelOptions.Terminal, width, height)
 	{ }
 
-	private SerialShellChannel(SerialPortChannel se, ShellChannelOptions options, int width, int height)
+	private SerialShellChannel(SerialPortChannel portChannel, ShellChannelOptions options, int width, int height)
 	{
 		// Gives each channel a distinct number, even when channels are created on several threads.
 		id = Interlocked.Increment(ref GId);
-		this.se = se;
+		this.portChannel = portChannel;
 		this.options = options;
 		this.width = width >= 0 ? width : 80;
 		this.height = height >= 0 ? height : 24;
-		port = se.Port;
+		port = portChannel.Port;
 		receiveMemory = new ManagedMemoryStream();
 		buffer = new byte[4096];
 		
