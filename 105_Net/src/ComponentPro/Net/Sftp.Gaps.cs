@@ -181,16 +181,6 @@ namespace ComponentPro.Net
 	}
 }
 
-/// <summary>SFTP attribute flags (SSH_FILEXFER_ATTR_*) under their obfuscated names.</summary>
-[Flags]
-internal enum c_c : uint
-{
-	a = 0, b = 1, c = 2, d = 4, e = 8, f = 8, g = 16, h = 32, i = 64, j = 128, k = 256, l = 0x80000000,
-}
-
-/// <summary>SFTP v4+ file types (SSH_FILEXFER_TYPE_*).</summary>
-internal enum c_bb : byte { a = 1, b = 2, c = 3, d = 4, e = 5 }
-
 // Sftp.FileSystem.cs names these namespaces; nothing it calls stands in them.
 namespace ComponentPro.Resources { }
 namespace ComponentPro.Globalization { }

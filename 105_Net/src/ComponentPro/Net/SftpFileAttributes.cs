@@ -16,7 +16,7 @@ namespace ComponentPro.Net
 		internal bool hasAccessed;
 		private uint created;
 		internal bool hasCreated;
-		private c_c flags;
+		private SftpAttributeFlags flags;
 		private uint groupId;
 		private string group;
 		private uint modified;
@@ -51,7 +51,7 @@ namespace ComponentPro.Net
 			uint flags = buffer.c_b35243b2();
 			// Only the flag bits inside this mask are kept; any other bits sent by the server are
 			// dropped.
-			this.flags = (c_c)(flags & 0x800001ff);
+			this.flags = (SftpAttributeFlags)(flags & 0x800001ff);
 
 			// Version 4 and later send a type byte before the size. It is turned into file-type
 			// bits plus default permission bits, which a later permission field may replace.
@@ -75,14 +75,14 @@ namespace ComponentPro.Net
 				this.permissions |= 0x180;
 			}
 
-			if ((this.flags & c_c.b) == c_c.b)
+			if ((this.flags & SftpAttributeFlags.Size) == SftpAttributeFlags.Size)
 			{
 				this.size = buffer.c_22cbce63();
 			}
 
 			if (version >= 4)
 			{
-				if ((this.flags & c_c.j) == c_c.j)
+				if ((this.flags & SftpAttributeFlags.OwnerGroup) == SftpAttributeFlags.OwnerGroup)
 				{
 					this.user = buffer.c_faf71511();
 					this.group = buffer.c_faf71511();
@@ -90,14 +90,14 @@ namespace ComponentPro.Net
 			}
 			else
 			{
-				if ((this.flags & c_c.c) == c_c.c)
+				if ((this.flags & SftpAttributeFlags.UidGid) == SftpAttributeFlags.UidGid)
 				{
 					this.userId = buffer.c_b35243b2();
 					this.groupId = buffer.c_b35243b2();
 				}
 			}
 
-			if ((this.flags & c_c.d) == c_c.d)
+			if ((this.flags & SftpAttributeFlags.Permissions) == SftpAttributeFlags.Permissions)
 			{
 				uint permissions = buffer.c_b35243b2();
 				// Permissions without file-type bits are merged, so the type taken from the type
@@ -114,7 +114,7 @@ namespace ComponentPro.Net
 
 			if (version >= 4)
 			{
-				if ((this.flags & c_c.e) == c_c.e)
+				if ((this.flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
 					long permissions = buffer.c_22cbce63();
 					// 64-bit times are clamped into the unsigned 32-bit range, so a negative time
@@ -124,31 +124,31 @@ namespace ComponentPro.Net
 
 					// When flag k is set, each time is followed by an extra 32-bit value. It is
 					// read and dropped only to keep the buffer position right.
-					if ((this.flags & c_c.k) == c_c.k)
+					if ((this.flags & SftpAttributeFlags.SubsecondTimes) == SftpAttributeFlags.SubsecondTimes)
 					{
 						buffer.c_b35243b2();
 					}
 				}
 
-				if ((this.flags & c_c.g) == c_c.g)
+				if ((this.flags & SftpAttributeFlags.CreateTime) == SftpAttributeFlags.CreateTime)
 				{
 					long permissions = buffer.c_22cbce63();
 					this.created = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
 					this.hasCreated = true;
 
-					if ((this.flags & c_c.k) == c_c.k)
+					if ((this.flags & SftpAttributeFlags.SubsecondTimes) == SftpAttributeFlags.SubsecondTimes)
 					{
 						buffer.c_b35243b2();
 					}
 				}
 
-				if ((this.flags & c_c.h) == c_c.h)
+				if ((this.flags & SftpAttributeFlags.ModifyTime) == SftpAttributeFlags.ModifyTime)
 				{
 					long permissions = buffer.c_22cbce63();
 					this.modified = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
 					this.hasModified = true;
 
-					if ((this.flags & c_c.k) == c_c.k)
+					if ((this.flags & SftpAttributeFlags.SubsecondTimes) == SftpAttributeFlags.SubsecondTimes)
 					{
 						buffer.c_b35243b2();
 					}
@@ -158,7 +158,7 @@ namespace ComponentPro.Net
 			{
 				// Before version 4, flag e carries the access and modify times together, always as
 				// a pair.
-				if ((this.flags & c_c.e) == c_c.e)
+				if ((this.flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
 					this.accessed = buffer.c_b35243b2();
 					this.hasAccessed = true;
@@ -168,14 +168,14 @@ namespace ComponentPro.Net
 			}
 
 			// This field is read and discarded only to advance the buffer.
-			if ((this.flags & c_c.i) == c_c.i)
+			if ((this.flags & SftpAttributeFlags.Acl) == SftpAttributeFlags.Acl)
 			{
 				buffer.c_5193cead();
 			}
 
 			// A count followed by that many pairs of values, all skipped. A count of 0 reads
 			// nothing more.
-			if ((this.flags & c_c.l) == c_c.l)
+			if ((this.flags & SftpAttributeFlags.Extended) == SftpAttributeFlags.Extended)
 			{
 				uint count = buffer.c_b35243b2();
 				for (int n = 0; n < count; n++)
@@ -272,7 +272,7 @@ namespace ComponentPro.Net
 
 			this.userId = (uint)userId;
 			this.groupId = (uint)groupId;
-			this.flags |= c_c.c;
+			this.flags |= SftpAttributeFlags.UidGid;
 		}
 
 		/// <summary>
@@ -291,7 +291,7 @@ namespace ComponentPro.Net
 
 			this.user = user;
 			this.group = group;
-			this.flags |= c_c.j;
+			this.flags |= SftpAttributeFlags.OwnerGroup;
 		}
 
 		/// <summary>
@@ -317,35 +317,35 @@ namespace ComponentPro.Net
 		internal void c_759a07c9(c_ig writer, SftpVersionResponse context)
 		{
 			int version = context.Version;
-			c_c flags = this.flags;
+			SftpAttributeFlags flags = this.flags;
 
 			if (version >= 4)
 			{
 				// Version 4 keeps access and modify times apart. Flag e always becomes the modify
 				// flag, and the access flag is kept for every brand except WsFtp.
-				if ((flags & c_c.e) == c_c.e)
+				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
-					flags &= ~c_c.e;
-					flags |= c_c.h;
+					flags &= ~SftpAttributeFlags.AccessModifyTime;
+					flags |= SftpAttributeFlags.ModifyTime;
 
 					if (context.Brand != SftpServerBrand.WsFtp)
 					{
-						flags |= c_c.e;
+						flags |= SftpAttributeFlags.AccessModifyTime;
 					}
 				}
 
 				// Version 4 sends owner names, so the numeric-ID flag becomes the name flag. Any
 				// name that is unset is written as its ID in decimal text.
-				if ((flags & c_c.c) == c_c.c)
+				if ((flags & SftpAttributeFlags.UidGid) == SftpAttributeFlags.UidGid)
 				{
-					flags &= ~c_c.c;
-					flags |= c_c.j;
+					flags &= ~SftpAttributeFlags.UidGid;
+					flags |= SftpAttributeFlags.OwnerGroup;
 				}
 			}
 			else
 			{
 				// Creation time is not sent before version 4.
-				flags &= ~c_c.g;
+				flags &= ~SftpAttributeFlags.CreateTime;
 			}
 
 			// The flag word is masked before it is written, so set flags outside the mask are not
@@ -354,35 +354,35 @@ namespace ComponentPro.Net
 
 			if (version >= 4)
 			{
-				c_bb type;
-				// The type byte comes from the file-type bits. Any other type maps to c_bb.e.
+				SftpAttributeType type;
+				// The type byte comes from the file-type bits. Any other type maps to SftpAttributeType.Unknown.
 				SftpFileType fileType = (SftpFileType)(int)(this.permissions & FileTypeMask);
 				switch (fileType)
 				{
 					case SftpFileType.RegularFile:
-						type = c_bb.a;
+						type = SftpAttributeType.Regular;
 						break;
 					case SftpFileType.Directory:
-						type = c_bb.b;
+						type = SftpAttributeType.Directory;
 						break;
 					case SftpFileType.Symlink:
-						type = c_bb.c;
+						type = SftpAttributeType.Symlink;
 						break;
 					default:
-						type = c_bb.e;
+						type = SftpAttributeType.Unknown;
 						break;
 				}
 				c_ij.c_759a07c9(writer, (byte)type);
 			}
 
-			if ((flags & c_c.b) == c_c.b)
+			if ((flags & SftpAttributeFlags.Size) == SftpAttributeFlags.Size)
 			{
 				c_ij.c_759a07c9(writer, this.size);
 			}
 
 			if (version >= 4)
 			{
-				if ((flags & c_c.j) == c_c.j)
+				if ((flags & SftpAttributeFlags.OwnerGroup) == SftpAttributeFlags.OwnerGroup)
 				{
 					if (this.user != null)
 					{
@@ -403,38 +403,38 @@ namespace ComponentPro.Net
 					}
 				}
 			}
-			else if ((flags & c_c.c) == c_c.c)
+			else if ((flags & SftpAttributeFlags.UidGid) == SftpAttributeFlags.UidGid)
 			{
 				c_ij.c_759a07c9(writer, this.userId);
 				c_ij.c_759a07c9(writer, this.groupId);
 			}
 
-			if ((flags & c_c.d) == c_c.d)
+			if ((flags & SftpAttributeFlags.Permissions) == SftpAttributeFlags.Permissions)
 			{
 				c_ij.c_759a07c9(writer, this.permissions);
 			}
 
 			if (version >= 4)
 			{
-				if ((flags & c_c.e) == c_c.e)
+				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
 					// Version 4 writes each time as a 64-bit value.
 					c_ij.c_759a07c9(writer, (long)this.accessed);
 				}
 
-				if ((flags & c_c.g) == c_c.g)
+				if ((flags & SftpAttributeFlags.CreateTime) == SftpAttributeFlags.CreateTime)
 				{
 					c_ij.c_759a07c9(writer, (long)this.created);
 				}
 
-				if ((flags & c_c.h) == c_c.h)
+				if ((flags & SftpAttributeFlags.ModifyTime) == SftpAttributeFlags.ModifyTime)
 				{
 					c_ij.c_759a07c9(writer, (long)this.modified);
 				}
 			}
 			else
 			{
-				if ((flags & c_c.e) == c_c.e)
+				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
 					c_ij.c_759a07c9(writer, this.accessed);
 					c_ij.c_759a07c9(writer, this.modified);
@@ -475,11 +475,11 @@ namespace ComponentPro.Net
 
 				this.created = ToUnixTime(value);
 				this.hasCreated = true;
-				this.flags |= c_c.g;
+				this.flags |= SftpAttributeFlags.CreateTime;
 			}
 		}
 
-		internal c_c Flags
+		internal SftpAttributeFlags Flags
 		{
 			get
 			{
@@ -550,7 +550,7 @@ namespace ComponentPro.Net
 				this.hasModified = true;
 				this.accessed = ToUnixTime(value);
 				this.hasAccessed = true;
-				this.flags |= c_c.e;
+				this.flags |= SftpAttributeFlags.AccessModifyTime;
 			}
 		}
 
@@ -565,7 +565,7 @@ namespace ComponentPro.Net
 			{
 				// Replaces all stored bits, including the file-type bits.
 				this.permissions = (uint)value;
-				this.flags |= c_c.d;
+				this.flags |= SftpAttributeFlags.Permissions;
 			}
 		}
 
@@ -590,7 +590,7 @@ namespace ComponentPro.Net
 			set
 			{
 				this.size = value;
-				this.flags |= c_c.b;
+				this.flags |= SftpAttributeFlags.Size;
 			}
 		}
 
