@@ -99,14 +99,9 @@ internal class c_ik
 		return encoding.GetString(b, 0, b.Length);
 	}
 
-	// the obfuscated names the attribute and listing readers call
-	public uint c_b35243b2() { return ReadUInt32(); }
-	public byte c_858535f1() { return ReadByte(); }
-	public long c_22cbce63() { return (long)ReadUInt64(); }
-	public string c_faf71511() { return ReadString(); }
-	public byte[] c_58f9da8d() { return data; }
-	public byte[] c_5193cead(int count) { return ReadBytes(count); }
-	public byte[] c_5193cead() { return ReadBinary(); }
+	// the forms the attribute and listing readers call
+	public long ReadInt64() { return (long)ReadUInt64(); }
+	public byte[] GetBuffer() { return data; }
 }
 
 internal class SftpPacketReader : c_ik
@@ -122,20 +117,20 @@ internal class FxpDecoder : SftpPacketReader
 /// <summary>An SFTP packet: its type byte and the static writers of the SSH data types.</summary>
 internal abstract class c_ij
 {
-	protected internal byte a;
+	protected internal byte packetType;
 
-	public byte PktType { get { return a; } }
+	public byte PktType { get { return packetType; } }
 
-	public static void c_759a07c9(c_ig writer, byte value) { writer.WriteRaw(new[] { value }, 0, 1); }
-	public static void c_759a07c9(c_ig writer, uint value) { writer.WriteUInt32(value); }
-	public static void c_759a07c9(c_ig writer, long value) { writer.WriteUInt64((ulong)value); }
-	public static void c_759a07c9(c_ig writer, string value)
+	public static void Write(c_ig writer, byte value) { writer.WriteRaw(new[] { value }, 0, 1); }
+	public static void Write(c_ig writer, uint value) { writer.WriteUInt32(value); }
+	public static void Write(c_ig writer, long value) { writer.WriteUInt64((ulong)value); }
+	public static void Write(c_ig writer, string value)
 	{
 		byte[] b = writer.Encoding.GetBytes(value ?? "");
-		c_759a07c9(writer, b, 0, b.Length, false);
+		Write(writer, b, 0, b.Length, false);
 	}
 	/// <summary>Writes a byte range; raw leaves out the uint32 length before it.</summary>
-	public static void c_759a07c9(c_ig writer, byte[] value, int offset, int count, bool raw)
+	public static void Write(c_ig writer, byte[] value, int offset, int count, bool raw)
 	{
 		if (!raw)
 			writer.WriteUInt32((uint)count);
@@ -145,14 +140,9 @@ internal abstract class c_ij
 
 internal abstract class SftpPacket : c_ij
 {
-	protected SftpPacket(byte type) { a = type; }
+	protected SftpPacket(byte type) { packetType = type; }
 
-	public static void Write(c_ig writer, byte value) { c_759a07c9(writer, value); }
-	public static void Write(c_ig writer, uint value) { c_759a07c9(writer, value); }
-	public static void Write(c_ig writer, long value) { c_759a07c9(writer, value); }
-	public static void Write(c_ig writer, string value) { c_759a07c9(writer, value); }
-	public static void Write(c_ig writer, byte[] value, bool raw) { c_759a07c9(writer, value, 0, value.Length, raw); }
-	public static void Write(c_ig writer, byte[] value, int offset, int count, bool raw) { c_759a07c9(writer, value, offset, count, raw); }
+	public static void Write(c_ig writer, byte[] value, bool raw) { Write(writer, value, 0, value.Length, raw); }
 
 	public static string ToHexString(byte[] data)
 	{

@@ -40,7 +40,7 @@ namespace ComponentPro.Sftp.Tests
             Assert.Equal(new DateTime(1970, 1, 1).AddSeconds(mtime).ToLocalTime(), attributes.LastWriteTime);
             Assert.Equal(0x81A4u, attributes.RawPermissions);
             byte[] version = { 2, 0, 0, 0, 3 };
-            byte[] written = Packet(w => attributes.c_759a07c9(w, new SftpVersionResponse(version, 0, 5, Encoding.UTF8)));
+            byte[] written = Packet(w => attributes.Write(w, new SftpVersionResponse(version, 0, 5, Encoding.UTF8)));
             Assert.Equal(data, written);
         }
 

@@ -176,7 +176,7 @@ namespace ComponentPro.Net
 		{
 			if (fileClose != null)
 				fileClose(this);
-			c_759a07c9(encoder, encoder.Version ?? Version3);
+			Write(encoder, encoder.Version ?? Version3);
 		}
 	}
 }

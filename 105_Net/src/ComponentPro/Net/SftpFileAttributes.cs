@@ -48,7 +48,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		internal SftpFileAttributes(c_ik buffer, int version)
 		{
-			uint flags = buffer.c_b35243b2();
+			uint flags = buffer.ReadUInt32();
 			// Only the flag bits inside this mask are kept; any other bits sent by the server are
 			// dropped.
 			this.flags = (SftpAttributeFlags)(flags & 0x800001ff);
@@ -57,7 +57,7 @@ namespace ComponentPro.Net
 			// bits plus default permission bits, which a later permission field may replace.
 			if (version >= 4)
 			{
-				int type = buffer.c_858535f1();
+				int type = buffer.ReadByte();
 				switch (type)
 				{
 					case 0x1:
@@ -77,29 +77,29 @@ namespace ComponentPro.Net
 
 			if ((this.flags & SftpAttributeFlags.Size) == SftpAttributeFlags.Size)
 			{
-				this.size = buffer.c_22cbce63();
+				this.size = buffer.ReadInt64();
 			}
 
 			if (version >= 4)
 			{
 				if ((this.flags & SftpAttributeFlags.OwnerGroup) == SftpAttributeFlags.OwnerGroup)
 				{
-					this.user = buffer.c_faf71511();
-					this.group = buffer.c_faf71511();
+					this.user = buffer.ReadString();
+					this.group = buffer.ReadString();
 				}
 			}
 			else
 			{
 				if ((this.flags & SftpAttributeFlags.UidGid) == SftpAttributeFlags.UidGid)
 				{
-					this.userId = buffer.c_b35243b2();
-					this.groupId = buffer.c_b35243b2();
+					this.userId = buffer.ReadUInt32();
+					this.groupId = buffer.ReadUInt32();
 				}
 			}
 
 			if ((this.flags & SftpAttributeFlags.Permissions) == SftpAttributeFlags.Permissions)
 			{
-				uint permissions = buffer.c_b35243b2();
+				uint permissions = buffer.ReadUInt32();
 				// Permissions without file-type bits are merged, so the type taken from the type
 				// byte survives. Permissions that carry type bits replace everything.
 				if ((permissions & FileTypeMask) == 0)
@@ -116,7 +116,7 @@ namespace ComponentPro.Net
 			{
 				if ((this.flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
-					long permissions = buffer.c_22cbce63();
+					long permissions = buffer.ReadInt64();
 					// 64-bit times are clamped into the unsigned 32-bit range, so a negative time
 					// becomes 0.
 					this.accessed = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
@@ -126,31 +126,31 @@ namespace ComponentPro.Net
 					// read and dropped only to keep the buffer position right.
 					if ((this.flags & SftpAttributeFlags.SubsecondTimes) == SftpAttributeFlags.SubsecondTimes)
 					{
-						buffer.c_b35243b2();
+						buffer.ReadUInt32();
 					}
 				}
 
 				if ((this.flags & SftpAttributeFlags.CreateTime) == SftpAttributeFlags.CreateTime)
 				{
-					long permissions = buffer.c_22cbce63();
+					long permissions = buffer.ReadInt64();
 					this.created = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
 					this.hasCreated = true;
 
 					if ((this.flags & SftpAttributeFlags.SubsecondTimes) == SftpAttributeFlags.SubsecondTimes)
 					{
-						buffer.c_b35243b2();
+						buffer.ReadUInt32();
 					}
 				}
 
 				if ((this.flags & SftpAttributeFlags.ModifyTime) == SftpAttributeFlags.ModifyTime)
 				{
-					long permissions = buffer.c_22cbce63();
+					long permissions = buffer.ReadInt64();
 					this.modified = (uint)Math.Max(0, Math.Min(0xffffffff, permissions));
 					this.hasModified = true;
 
 					if ((this.flags & SftpAttributeFlags.SubsecondTimes) == SftpAttributeFlags.SubsecondTimes)
 					{
-						buffer.c_b35243b2();
+						buffer.ReadUInt32();
 					}
 				}
 			}
@@ -160,9 +160,9 @@ namespace ComponentPro.Net
 				// a pair.
 				if ((this.flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
-					this.accessed = buffer.c_b35243b2();
+					this.accessed = buffer.ReadUInt32();
 					this.hasAccessed = true;
-					this.modified = buffer.c_b35243b2();
+					this.modified = buffer.ReadUInt32();
 					this.hasModified = true;
 				}
 			}
@@ -170,18 +170,18 @@ namespace ComponentPro.Net
 			// This field is read and discarded only to advance the buffer.
 			if ((this.flags & SftpAttributeFlags.Acl) == SftpAttributeFlags.Acl)
 			{
-				buffer.c_5193cead();
+				buffer.ReadBinary();
 			}
 
 			// A count followed by that many pairs of values, all skipped. A count of 0 reads
 			// nothing more.
 			if ((this.flags & SftpAttributeFlags.Extended) == SftpAttributeFlags.Extended)
 			{
-				uint count = buffer.c_b35243b2();
+				uint count = buffer.ReadUInt32();
 				for (int n = 0; n < count; n++)
 				{
-					buffer.c_5193cead();
-					buffer.c_5193cead();
+					buffer.ReadBinary();
+					buffer.ReadBinary();
 				}
 			}
 		}
@@ -314,7 +314,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		/// <param name="writer">Packet that object must be written to.</param>
 		/// <param name="context"></param>
-		internal void c_759a07c9(c_ig writer, SftpVersionResponse context)
+		internal void Write(c_ig writer, SftpVersionResponse context)
 		{
 			int version = context.Version;
 			SftpAttributeFlags flags = this.flags;
@@ -350,7 +350,7 @@ namespace ComponentPro.Net
 
 			// The flag word is masked before it is written, so set flags outside the mask are not
 			// announced.
-			c_ij.c_759a07c9(writer, ((uint)flags & 0xbf));
+			c_ij.Write(writer, ((uint)flags & 0xbf));
 
 			if (version >= 4)
 			{
@@ -372,12 +372,12 @@ namespace ComponentPro.Net
 						type = SftpAttributeType.Unknown;
 						break;
 				}
-				c_ij.c_759a07c9(writer, (byte)type);
+				c_ij.Write(writer, (byte)type);
 			}
 
 			if ((flags & SftpAttributeFlags.Size) == SftpAttributeFlags.Size)
 			{
-				c_ij.c_759a07c9(writer, this.size);
+				c_ij.Write(writer, this.size);
 			}
 
 			if (version >= 4)
@@ -386,32 +386,32 @@ namespace ComponentPro.Net
 				{
 					if (this.user != null)
 					{
-						c_ij.c_759a07c9(writer, this.user);
+						c_ij.Write(writer, this.user);
 					}
 					else
 					{
-						c_ij.c_759a07c9(writer, this.userId.ToString());
+						c_ij.Write(writer, this.userId.ToString());
 					}
 
 					if (this.group != null)
 					{
-						c_ij.c_759a07c9(writer, this.group);
+						c_ij.Write(writer, this.group);
 					}
 					else
 					{
-						c_ij.c_759a07c9(writer, this.groupId.ToString());
+						c_ij.Write(writer, this.groupId.ToString());
 					}
 				}
 			}
 			else if ((flags & SftpAttributeFlags.UidGid) == SftpAttributeFlags.UidGid)
 			{
-				c_ij.c_759a07c9(writer, this.userId);
-				c_ij.c_759a07c9(writer, this.groupId);
+				c_ij.Write(writer, this.userId);
+				c_ij.Write(writer, this.groupId);
 			}
 
 			if ((flags & SftpAttributeFlags.Permissions) == SftpAttributeFlags.Permissions)
 			{
-				c_ij.c_759a07c9(writer, this.permissions);
+				c_ij.Write(writer, this.permissions);
 			}
 
 			if (version >= 4)
@@ -419,25 +419,25 @@ namespace ComponentPro.Net
 				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
 					// Version 4 writes each time as a 64-bit value.
-					c_ij.c_759a07c9(writer, (long)this.accessed);
+					c_ij.Write(writer, (long)this.accessed);
 				}
 
 				if ((flags & SftpAttributeFlags.CreateTime) == SftpAttributeFlags.CreateTime)
 				{
-					c_ij.c_759a07c9(writer, (long)this.created);
+					c_ij.Write(writer, (long)this.created);
 				}
 
 				if ((flags & SftpAttributeFlags.ModifyTime) == SftpAttributeFlags.ModifyTime)
 				{
-					c_ij.c_759a07c9(writer, (long)this.modified);
+					c_ij.Write(writer, (long)this.modified);
 				}
 			}
 			else
 			{
 				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
-					c_ij.c_759a07c9(writer, this.accessed);
-					c_ij.c_759a07c9(writer, this.modified);
+					c_ij.Write(writer, this.accessed);
+					c_ij.Write(writer, this.modified);
 				}
 			}
 		}

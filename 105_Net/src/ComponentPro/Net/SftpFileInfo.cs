@@ -122,8 +122,8 @@ namespace ComponentPro.Net
     /// </summary>
     private static string ReadLongNameWithWorkaround(c_ik packet)
     {
-      uint length = packet.c_b35243b2();
-      byte[] data = packet.c_58f9da8d();
+      uint length = packet.ReadUInt32();
+      byte[] data = packet.GetBuffer();
       int index = packet.Position;
       int remaining = packet.Remaining;
 
@@ -173,7 +173,7 @@ namespace ComponentPro.Net
 
       // Bytes are consumed only here, counted from the original position.
       int filenameLength = index - packet.Position;
-      byte[] filenameData = packet.c_5193cead(filenameLength);
+      byte[] filenameData = packet.ReadBytes(filenameLength);
       return Encoding.UTF8.GetString(filenameData, 0, filenameData.Length);
     }
 
@@ -198,12 +198,12 @@ namespace ComponentPro.Net
     /// </summary>
     internal SftpFileInfo(Sftp fileSystem, string path, c_ik packet, int version, bool supportsShortFileNames)
     {
-      string filename = packet.c_faf71511();
+      string filename = packet.ReadString();
       if (version < 4)
       {
         if (!supportsShortFileNames)
         {
-          this.rawPath = packet.c_faf71511();
+          this.rawPath = packet.ReadString();
         }
         else
         {

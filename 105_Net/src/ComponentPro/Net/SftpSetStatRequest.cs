@@ -37,7 +37,7 @@ namespace ComponentPro.Net
       SftpPacket.Write(writer, this.path);
       // The attributes come last and are written in a version-dependent format. A null attributes
       // or version will fail at this call.
-      this.attributes.c_759a07c9(writer, this.version);
+      this.attributes.Write(writer, this.version);
     }
 
   }
