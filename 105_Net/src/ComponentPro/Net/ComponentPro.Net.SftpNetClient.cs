@@ -290,31 +290,31 @@ namespace ComponentPro.Net
 
         private void ConnectSync(SecureShellConnection secureShellConnection, AsyncOperation asyncOp)
         {
-            lock (ds)
+            lock (_lockObj)
             {
                 try
                 {
                     // Checked inside the lock so that a Dispose racing with Connect cannot slip in
                     // between the state test and the assignment of the connection fields.
-                    if (cf == RemoteFileSystemState.Disposed)
+                    if (_state == RemoteFileSystemState.Disposed)
                         throw new ObjectDisposedException(a);
 
                     // A connection is refused if any trace of an earlier one remains: either flag
                     // set, or a protocol or socket object still present. Reconnecting requires a
                     // full disconnect first.
-                    if (db || dc || cz != null || dr != null)
+                    if (_connected || dc || _shellChannel != null || _MainChannel != null)
                         throw new InvalidOperationException("Already connected to the server.");
 
-                    dp = secureShellConnection;
+                    _driver = secureShellConnection;
                     dk = false;
-                    db = true;
-                    c = secureShellConnection.ServerName;
-                    cj = secureShellConnection.ServerPort;
-                    ck = secureShellConnection.UserName;
+                    _connected = true;
+                    _ServerName = secureShellConnection.ServerName;
+                    _ServerPort = secureShellConnection.ServerPort;
+                    _UserName = secureShellConnection.UserName;
 
                     // The server brand must be known before OpenSftpSession, because later path
                     // handling and attribute lookups branch on dm.
-                    dm = IdentifyServerSynchronously(dp.ServerIdentification);
+                    _serverBrand = IdentifyServerSynchronously(_driver.ServerIdentification);
 
                     OpenSftpSession(asyncOp);
                 }
@@ -343,26 +343,26 @@ namespace ComponentPro.Net
 
         private void ConnectSync(ISocket socket, AsyncOperation asyncOp)
         {
-            lock (ds)
+            lock (_lockObj)
             {
-                if (cf == RemoteFileSystemState.Disposed)
+                if (_state == RemoteFileSystemState.Disposed)
                     throw new ObjectDisposedException(a);
 
-                if (!db && !dc)
+                if (!_connected && !dc)
                 {
                     try
                     {
-                        dr = socket;
-                        db = true;
-                        dh = new SftpServerSession(this, df, SftpServerBrand.Unknown);
-                        dh.Timeout = g;
+                        _MainChannel = socket;
+                        _connected = true;
+                        dh = new SftpServerSession(this, _Encoding, SftpServerBrand.Unknown);
+                        dh.Timeout = _timeout;
 
                         RemoteServerOs serverOperatingSystem =
-                            dh.ConnectSync(dr, asyncOp);
+                            dh.ConnectSync(_MainChannel, asyncOp);
                         // Only an unset OS value is replaced by the one the server reports, so a
                         // value already stored is kept.
-                        if (dn == RemoteServerOs.None)
-                            dn = serverOperatingSystem;
+                        if (_serverOs == RemoteServerOs.None)
+                            _serverOs = serverOperatingSystem;
 
                         // Runs after the protocol connect because it queries the server for the
                         // home directory through dh.
@@ -389,7 +389,7 @@ namespace ComponentPro.Net
         {
             try
             {
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckStateAndSocket();
 
@@ -401,7 +401,7 @@ namespace ComponentPro.Net
                         // This server gets paths without a trailing slash, and an all-slash path
                         // collapses to "/" rather than an empty string. Other servers get a
                         // trailing slash appended, for example "/home/user" becomes "/home/user/".
-                        if (dm == SftpServerBrand.WsFtp)
+                        if (_serverBrand == SftpServerBrand.WsFtp)
                         {
                             directoryPath = directoryPath.TrimEnd('/');
                             if (directoryPath.Length == 0)
@@ -416,15 +416,15 @@ namespace ComponentPro.Net
                         directoryPath = ResolveRemotePath(directoryPath, asyncOp);
                         SftpFileInfo info = dh.GetAttributes(directoryPath, true,
                                                              false, true, SftpRequestFlag.Normal, out SftpStatusResponse status,
-                                                             dn, null, asyncOp);
+                                                             _serverOs, null, asyncOp);
                         // A null result means the stat request failed. For the brands listed, stat
                         // may fail on directories that exist, so the workaround checks existence
                         // by opening the directory instead, unless the option disables it.
                         if (info == null)
                         {
-                            if ((dm == SftpServerBrand.GlobalScapeOld ||
-                                 dm == SftpServerBrand.AxwaySecureTransport) &&
-                                !du.DisableFxpStatWorkaround)
+                            if ((_serverBrand == SftpServerBrand.GlobalScapeOld ||
+                                 _serverBrand == SftpServerBrand.AxwaySecureTransport) &&
+                                !_Config.DisableFxpStatWorkaround)
                             {
                                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                                            "Applying SSH_FXP_STAT problem workaround.");
@@ -477,7 +477,7 @@ namespace ComponentPro.Net
         /// </summary>
         private void CheckStateAndSocket()
         {
-            if (cf == RemoteFileSystemState.Disposed)
+            if (_state == RemoteFileSystemState.Disposed)
                 throw new ObjectDisposedException(a);
 
             if (dh == null)
@@ -486,10 +486,10 @@ namespace ComponentPro.Net
 
         private void CheckStateAndReady()
         {
-            if (cf == RemoteFileSystemState.Disposed)
+            if (_state == RemoteFileSystemState.Disposed)
                 throw new ObjectDisposedException(a);
 
-            if (!db)
+            if (!_connected)
                 throw new InvalidOperationException("Not connected to the server.");
         }
 
@@ -505,7 +505,7 @@ namespace ComponentPro.Net
                 SftpServerSession protocol;
                 // Only the protocol reference and the path are captured under the lock. The server
                 // calls run outside it, so a slow request does not block other callers of ds.
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckStateAndSocket();
 
@@ -546,7 +546,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession protocol;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckStateAndSocket();
 
@@ -583,7 +583,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession protocol;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckStateAndSocket();
 
@@ -670,7 +670,7 @@ namespace ComponentPro.Net
         private void CommandConnect(AsyncOperation asyncOp)
         {
             dd = "/";
-            switch (dm)
+            switch (_serverBrand)
             {
                 case SftpServerBrand.BitVise5:
                 case SftpServerBrand.Cerberus:
@@ -714,8 +714,8 @@ namespace ComponentPro.Net
             if (info != null)
                 return info.IsDirectory;
 
-            if (dm == SftpServerBrand.AxwaySecureTransport &&
-                !du.DisableFxpStatWorkaround)
+            if (_serverBrand == SftpServerBrand.AxwaySecureTransport &&
+                !_Config.DisableFxpStatWorkaround)
             {
                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                            "Applying SSH_FXP_STAT problem workaround.");
@@ -740,7 +740,7 @@ namespace ComponentPro.Net
         /// </summary>
         private void RefreshCacheSync(AsyncOperation asyncOp)
         {
-            lock (ds)
+            lock (_lockObj)
                 RaiseThreadedAsyncOperationCompleted(asyncOp, true);
         }
 

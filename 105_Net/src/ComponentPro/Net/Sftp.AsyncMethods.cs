@@ -190,7 +190,7 @@ namespace ComponentPro.Net
         {
             get
             {
-                lock (ds)
+                lock (_lockObj)
                 {
                     if (dg == null) dg = new WebProxyEx();
                     return dg as WebProxyEx;
@@ -199,7 +199,7 @@ namespace ComponentPro.Net
             set
             {
                 if (value == null) throw new ArgumentNullException(nameof(value));
-                lock (ds)
+                lock (_lockObj)
                 {
                     dg = value;
                 }
@@ -231,7 +231,7 @@ namespace ComponentPro.Net
                     client.AuthenticateSync((string)args[0], (string)args[1], (SecureShellPrivateKey)args[2], (KeyboardInteractiveAuthenticationEventHandler)args[3], asyncOp);
                     return null;
                 case AsyncMethod.Connect:
-                    client.ConnectSync((string)args[0], (int)args[1], client.du, asyncOp);
+                    client.ConnectSync((string)args[0], (int)args[1], client._Config, asyncOp);
                     return null;
                 case AsyncMethod.Disconnect:
                     client.DisconnectSync(asyncOp);

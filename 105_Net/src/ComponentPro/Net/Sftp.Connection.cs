@@ -29,7 +29,7 @@ namespace ComponentPro.Net
 			{
 				SftpServerSession tempChannel;
 
-				lock (ds)
+				lock (_lockObj)
 				{
 					FsCheckReady();
 
@@ -65,11 +65,11 @@ namespace ComponentPro.Net
 		/// </summary>
 		void SetState(RemoteFileSystemState value, AsyncOperation asyncOp)
 		{
-			if (cf == value)
+			if (_state == value)
 				return;
 			
-			RemoteFileSystemState oldState = cf;
-			cf = value;
+			RemoteFileSystemState oldState = _state;
+			_state = value;
 
 			OnStateChanged(new RemoteFileSystemStateChangedEventArgs(oldState, value, asyncOp));			
 		}
@@ -80,13 +80,13 @@ namespace ComponentPro.Net
 			{				
 				// For these server brands the session channel is not shut down before the
 				// connection is closed; every other brand gets an explicit channel shutdown first.
-				if (dm != SftpServerBrand.Tectica &&
-					dm != SftpServerBrand.CproField17 &&
-					dm != SftpServerBrand.Titan)
+				if (_serverBrand != SftpServerBrand.Tectica &&
+					_serverBrand != SftpServerBrand.CproField17 &&
+					_serverBrand != SftpServerBrand.Titan)
 				{
 					try
 					{
-						cz?.Shutdown();
+						_shellChannel?.Shutdown();
 					}
 					catch (SecureShellException ex)
 					{
@@ -100,14 +100,14 @@ namespace ComponentPro.Net
 				// false the connection is left open for whoever else holds it.
 				if (dk)
 				{
-					if (dp != null)
+					if (_driver != null)
 					{
 						// Disconnect is sent only on a normal shutdown; after a failure the
 						// connection is disposed without a disconnect message.
 						if (normalShutdown)
-							dp.Disconnect();
+							_driver.Disconnect();
 
-						dp.Dispose();
+						_driver.Dispose();
 					}
 				}
 			}
@@ -124,19 +124,19 @@ namespace ComponentPro.Net
 
 			// Sockets are closed outside the try block so they are released even when the channel
 			// or session teardown throws.
-			ISocket tempInnerSocket = dr;
+			ISocket tempInnerSocket = _MainChannel;
 			if (tempInnerSocket != null)
 				tempInnerSocket.Close();
 
-			db = false;
+			_connected = false;
 
-			ISocket tempControlSocket = dq;
+			ISocket tempControlSocket = _ShellChannel;
 			if (tempControlSocket != null)
 				tempControlSocket.Close();
 
 			// Dispose puts the state to ShuttingDown first, so a shutdown during disposal does not
 			// set the state back to Loaded and raise a state change.
-			if (cf != RemoteFileSystemState.Closing)
+			if (_state != RemoteFileSystemState.Closing)
 				SetState(RemoteFileSystemState.Disconnected, asyncOp);
 
 			FsClearOperationState();
@@ -150,16 +150,16 @@ namespace ComponentPro.Net
 		{
 			int windowSize = 0x20000;
 			
-			cz = dp.OpenChannel(SecureShellChannelType.Session, windowSize);
+			_shellChannel = _driver.OpenChannel(SecureShellChannelType.Session, windowSize);
 			try
 			{
-				string command = du.CustomCommand;
+				string command = _Config.CustomCommand;
 				// A null or empty custom command asks for the "sftp" subsystem; any other value is
 				// run as an exec command in its place.
 				if (string.IsNullOrEmpty(command))
-					cz.RequestSubsystem("sftp");
+					_shellChannel.RequestSubsystem("sftp");
 				else
-					cz.RequestExec(command);
+					_shellChannel.RequestExec(command);
 			}
 			catch (SecureShellException ex)
 			{
@@ -173,17 +173,17 @@ namespace ComponentPro.Net
 
 			// The read and write speed limits are set on the stream before SFTP initialization, so
 			// the handshake traffic is throttled as well.
-			da = new ThrottledSecureShellChannel(cz);
+			da = new ThrottledSecureShellChannel(_shellChannel);
 			da.MaximumReadKilobytesPerSecond = e;
 			da.MaximumWriteKilobytesPerSecond = f;
 
-			dh = new SftpServerSession(this, df, dm);
-			dh.Timeout = g;
+			dh = new SftpServerSession(this, _Encoding, _serverBrand);
+			dh.Timeout = _timeout;
 
 			RemoteServerOs os;
 			// Brands known to run on Windows pass that as a hint to Initialize; the OS that
 			// Initialize returns is used instead of the hint.
-			switch (dm)
+			switch (_serverBrand)
 			{
 				case SftpServerBrand.GlobalScapeOld:
 				case SftpServerBrand.WeOnlyDo1:
@@ -204,8 +204,8 @@ namespace ComponentPro.Net
 			os = dh.Initialize(da, os, asyncOp);
 			// A detected OS is stored only while dn is still Unknown, so a value already in dn is
 			// never overwritten.
-			if (dn == RemoteServerOs.Unknown)
-				dn = os;
+			if (_serverOs == RemoteServerOs.Unknown)
+				_serverOs = os;
 
 			FsCompleteConnect(asyncOp);
 		}
@@ -216,13 +216,13 @@ namespace ComponentPro.Net
 
 			// When FixBrokenRealPath is set, the server's REALPATH is never asked and the path is
 			// always resolved locally.
-			if (!du.FixBrokenRealPath)
+			if (!_Config.FixBrokenRealPath)
 			{
 				outPath = dh.RealPath(path, false, asyncOp);
 				if (outPath == null)
 				{
 					// No REALPATH functionality. Or, there is a bug in server.
-					switch (dm)
+					switch (_serverBrand)
 					{
 						case SftpServerBrand.WsFtp:
 						case SftpServerBrand.CoreFTP:
@@ -372,18 +372,18 @@ namespace ComponentPro.Net
 		{
 			// The state is set directly instead of through SetState, so disposal raises no
 			// StateChanged event.
-			lock (ds)
+			lock (_lockObj)
 			{
-				if (cf != RemoteFileSystemState.Closing)
-					cf = RemoteFileSystemState.Closing;
+				if (_state != RemoteFileSystemState.Closing)
+					_state = RemoteFileSystemState.Closing;
 			}
 
 			// The shared connection is disposed only when disposing is true and dk is set; a
 			// reused connection is left alone.
 			if (disposing && dk)
 			{
-				if (dp != null)
-					dp.Dispose();
+				if (_driver != null)
+					_driver.Dispose();
 			}
 
 			FsClearOperationState();
@@ -462,7 +462,7 @@ namespace ComponentPro.Net
 		{
 			// These overloads pass du directly and skip CheckServerAndPort, so validation of the
 			// name and port is left to the four-argument CommonConnect.
-			CommonConnect(serverName, DefaultPort, du);
+			CommonConnect(serverName, DefaultPort, _Config);
 		}
 
 		/// <summary>
@@ -472,7 +472,7 @@ namespace ComponentPro.Net
 		/// <param name="serverPort">The server port to establish connection to.</param>
 		public void Connect(string serverName, int serverPort)
 		{
-			CommonConnect(serverName, serverPort, du);
+			CommonConnect(serverName, serverPort, _Config);
 		}
 
 		/// <summary>
@@ -495,11 +495,11 @@ namespace ComponentPro.Net
 		{
 			SecureShellConnection tempConnection;
 			
-			lock (ds)
+			lock (_lockObj)
 			{
 				FsCheckConnection();
 
-				tempConnection = dp;
+				tempConnection = _driver;
 			}
 
 			// dp is captured under the lock so a concurrent disconnect cannot clear it between the
@@ -519,7 +519,7 @@ namespace ComponentPro.Net
 			// dp is read without taking the lock, unlike FsKeepAlive.
 			FsCheckConnection();
 
-			return dp.ChangePassword(userName, oldPassword, newPassword);
+			return _driver.ChangePassword(userName, oldPassword, newPassword);
 		}
 
 		/// <summary>
@@ -773,7 +773,7 @@ namespace ComponentPro.Net
 		{
 			// A connect still in progress cannot be cancelled as an operation, so the connection
 			// is dropped before the base cancellation runs.
-			if (cf == RemoteFileSystemState.Connecting)
+			if (_state == RemoteFileSystemState.Connecting)
 				Disconnect();
 
 			return base.Cancel(userState);
@@ -804,7 +804,7 @@ namespace ComponentPro.Net
 		{
 			// Throws NullReferenceException when not connected, unlike HostKey and Connection,
 			// which check for null under the lock.
-			get => dp.ServerIdentification;
+			get => _driver.ServerIdentification;
 		}
 
 		/// <summary>
@@ -812,7 +812,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		public SftpServerBrand ServerBrand
 		{
-			get => dm;
+			get => _serverBrand;
 		}
 
 		/// <summary>
@@ -822,12 +822,12 @@ namespace ComponentPro.Net
 		{
 			get
 			{
-				lock (ds)
+				lock (_lockObj)
 				{
-					if (dp == null)
+					if (_driver == null)
 						throw new InvalidOperationException("Not connected to the server.");
 
-					return dp.Fingerprint.ToString();
+					return _driver.Fingerprint.ToString();
 				}
 			}
 		}
@@ -840,12 +840,12 @@ namespace ComponentPro.Net
 		{
 			get
 			{
-				lock (ds)
+				lock (_lockObj)
 				{
-					if (dp == null)
+					if (_driver == null)
 						throw new InvalidOperationException("Not connected to the server.");
 
-					return dp;
+					return _driver;
 				}
 			}
 			set
@@ -872,23 +872,23 @@ namespace ComponentPro.Net
 			// lost without a lock.
 			add
 			{
-				ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> observed = dv, expected;
+				ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> observed = _changePasswordCompleted, expected;
 				do
 				{
 					expected = observed;
 					ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> combined = (ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult>)Delegate.Combine(expected, value);
-					observed = Interlocked.CompareExchange(ref dv, combined, expected);
+					observed = Interlocked.CompareExchange(ref _changePasswordCompleted, combined, expected);
 				}
 				while (!ReferenceEquals(observed, expected));
 			}
 			remove
 			{
-				ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> observed = dv, expected;
+				ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> observed = _changePasswordCompleted, expected;
 				do
 				{
 					expected = observed;
 					ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> reduced = (ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult>)Delegate.Remove(expected, value);
-					observed = Interlocked.CompareExchange(ref dv, reduced, expected);
+					observed = Interlocked.CompareExchange(ref _changePasswordCompleted, reduced, expected);
 				}
 				while (!ReferenceEquals(observed, expected));
 			}
@@ -904,7 +904,7 @@ namespace ComponentPro.Net
 		{
 			// The delegate is copied to a local first, so a handler removed at the same time
 			// cannot make the invocation hit null.
-			ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> handler = dv;
+			ExtendedAsyncCompletedEventHandler<SecureShellChangePasswordResult> handler = _changePasswordCompleted;
 			if (handler != null)
 				handler(sender, e);
 		}
@@ -929,23 +929,23 @@ namespace ComponentPro.Net
 		{
 			add
 			{
-				AsyncCompletedEventHandler observed = dw, expected;
+				AsyncCompletedEventHandler observed = _authenticateCompleted, expected;
 				do
 				{
 					expected = observed;
 					AsyncCompletedEventHandler combined = (AsyncCompletedEventHandler)Delegate.Combine(expected, value);
-					observed = Interlocked.CompareExchange(ref dw, combined, expected);
+					observed = Interlocked.CompareExchange(ref _authenticateCompleted, combined, expected);
 				}
 				while (!ReferenceEquals(observed, expected));
 			}
 			remove
 			{
-				AsyncCompletedEventHandler observed = dw, expected;
+				AsyncCompletedEventHandler observed = _authenticateCompleted, expected;
 				do
 				{
 					expected = observed;
 					AsyncCompletedEventHandler reduced = (AsyncCompletedEventHandler)Delegate.Remove(expected, value);
-					observed = Interlocked.CompareExchange(ref dw, reduced, expected);
+					observed = Interlocked.CompareExchange(ref _authenticateCompleted, reduced, expected);
 				}
 				while (!ReferenceEquals(observed, expected));
 			}
@@ -959,7 +959,7 @@ namespace ComponentPro.Net
 		[Browsable(false)]
 		protected virtual void OnAuthenticateCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			AsyncCompletedEventHandler handler = dw;
+			AsyncCompletedEventHandler handler = _authenticateCompleted;
 			if (handler != null)
 				handler(sender, e);
 		}
@@ -1070,23 +1070,23 @@ namespace ComponentPro.Net
 		{
 			add
 			{
-				AsyncCompletedEventHandler observed = dx, expected;
+				AsyncCompletedEventHandler observed = _connectCompleted, expected;
 				do
 				{
 					expected = observed;
 					AsyncCompletedEventHandler combined = (AsyncCompletedEventHandler)Delegate.Combine(expected, value);
-					observed = Interlocked.CompareExchange(ref dx, combined, expected);
+					observed = Interlocked.CompareExchange(ref _connectCompleted, combined, expected);
 				}
 				while (!ReferenceEquals(observed, expected));
 			}
 			remove
 			{
-				AsyncCompletedEventHandler observed = dx, expected;
+				AsyncCompletedEventHandler observed = _connectCompleted, expected;
 				do
 				{
 					expected = observed;
 					AsyncCompletedEventHandler reduced = (AsyncCompletedEventHandler)Delegate.Remove(expected, value);
-					observed = Interlocked.CompareExchange(ref dx, reduced, expected);
+					observed = Interlocked.CompareExchange(ref _connectCompleted, reduced, expected);
 				}
 				while (!ReferenceEquals(observed, expected));
 			}
@@ -1100,7 +1100,7 @@ namespace ComponentPro.Net
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		protected virtual void OnConnectCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			AsyncCompletedEventHandler handler = dx;
+			AsyncCompletedEventHandler handler = _connectCompleted;
 			if (handler != null)
 				handler(sender, e);
 		}

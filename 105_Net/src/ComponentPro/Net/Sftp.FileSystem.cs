@@ -44,23 +44,23 @@ namespace ComponentPro.Net
             // still holds the value read earlier; otherwise the loop retries with the newer list,
             // so a concurrent add is never lost.
             add {
-                EventHandler<SftpListItemReceivedEventArgs> d1 = el;
+                EventHandler<SftpListItemReceivedEventArgs> d1 = _listItemReceived;
                 EventHandler<SftpListItemReceivedEventArgs> d2;
                 do {
                     d2 = d1;
                     EventHandler<SftpListItemReceivedEventArgs> d3 = (EventHandler<SftpListItemReceivedEventArgs>) System.Delegate.Combine (d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange (ref el , d3 , d2 );
+                    d1 = System.Threading.Interlocked.CompareExchange (ref _listItemReceived , d3 , d2 );
                 } while (d1 != d2);
             }
             // Removing a handler uses the same compare-and-swap retry loop, so a removal that
             // races with another subscription is not lost.
             remove {
-                EventHandler<SftpListItemReceivedEventArgs> d1 = el;
+                EventHandler<SftpListItemReceivedEventArgs> d1 = _listItemReceived;
                 EventHandler<SftpListItemReceivedEventArgs> d2;
                 do {
                     d2 = d1;
                     EventHandler<SftpListItemReceivedEventArgs> d3 = (EventHandler<SftpListItemReceivedEventArgs>) System.Delegate.Remove (d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange (ref el , d3 , d2);
+                    d1 = System.Threading.Interlocked.CompareExchange (ref _listItemReceived , d3 , d2);
                 } while (d1 != d2);
             }
         }
@@ -90,7 +90,7 @@ namespace ComponentPro.Net
             get {
                 // Only a Windows server uses the default separators; every other server OS,
                 // including Other, uses Unix separators.
-                if (dn == RemoteServerOs.Windows)
+                if (_serverOs == RemoteServerOs.Windows)
                     return FileSystemPath.DefaultDirectorySeparators;
                 else
                     return FileSystemPath.UnixDirectorySeparators;
@@ -267,7 +267,7 @@ namespace ComponentPro.Net
         /// </summary>
         public override FileSystemFeatures FileSystemFeatures {
             get {
-                return eo;
+                return _fileSystemFeatures;
             }
         }
 
@@ -283,42 +283,42 @@ namespace ComponentPro.Net
 
             copy.en = en;
             copy.em = em;
-            copy.ck = ck;
-            copy.c = c;
-            copy.cj = cj;
-            copy.du = du.Clone ();
+            copy._UserName = _UserName;
+            copy._ServerName = _ServerName;
+            copy._ServerPort = _ServerPort;
+            copy._Config = _Config.Clone ();
 
-            copy.cm = cm;
+            copy._AsciiFileSearchConditions = _AsciiFileSearchConditions;
 
-            copy.cn = cn;
+            copy._FailureMaxRetires = _FailureMaxRetires;
 
-            copy.co = co;
+            copy._FailureDelay = _FailureDelay;
 
-            copy.df = df;
-            copy.dn = dn;
-            copy.g = g;
+            copy._Encoding = _Encoding;
+            copy._serverOs = _serverOs;
+            copy._timeout = _timeout;
             copy.e = e;
             copy.f = f;
-            copy.du = du;
+            copy._Config = _Config;
             copy.dg = dg;
-            copy.dt = dt;
+            copy._tranferType = _tranferType;
 
-            copy.df = df;
-            copy.dn = dn;
-            copy.g = g;
+            copy._Encoding = _Encoding;
+            copy._serverOs = _serverOs;
+            copy._timeout = _timeout;
             copy.e = e;
             copy.f = f;
-            copy.du = du;
+            copy._Config = _Config;
 
-            copy.ec = ec;
+            copy._socketFactory = _socketFactory;
 
 
-            copy.ed = ed;
-            copy.ea = ea;
-            copy.eb = eb;
-            copy.ee = ee;
-            copy.el = el;
-            copy.ef = ef;
+            copy._globalCommandTimeoutMs = _globalCommandTimeoutMs;
+            copy._LingerTime = _LingerTime;
+            copy._useEventSelect = _useEventSelect;
+            copy._disabledConnectionCheck = _disabledConnectionCheck;
+            copy._listItemReceived = _listItemReceived;
+            copy._reconnect = _reconnect;
 
             return copy;
         }
@@ -353,14 +353,14 @@ namespace ComponentPro.Net
         /// </summary>
         public SftpConfig Config {
             get {
-                return du;
+                return _Config;
             }
 
             set {
                 // A null config is rejected, so the getter never returns null after a set.
                 if (value == null)
                     throw new ArgumentNullException ("value");
-                du = value;
+                _Config = value;
             }
         }
 
@@ -384,7 +384,7 @@ namespace ComponentPro.Net
 
                 // The lock keeps the stored limit and the live stream's limit in step while other
                 // threads change them. A limit set before the stream exists is only stored here.
-                lock (ds) {
+                lock (_lockObj) {
                     e = value;
 
                     if (da != null) {
@@ -412,7 +412,7 @@ namespace ComponentPro.Net
 
                 // This works the same as the download limit: the value is always stored, and it is
                 // pushed to the live stream only when one exists.
-                lock (ds) {
+                lock (_lockObj) {
                     f = value;
 
                     if (da != null) {
@@ -430,7 +430,7 @@ namespace ComponentPro.Net
         /// </summary>
         public Encoding Encoding {
             get {
-                return df;
+                return _Encoding;
             }
 
             set {
@@ -439,15 +439,15 @@ namespace ComponentPro.Net
 
                 // Connection objects are updated only when the encoding actually changes. Those
                 // not yet created get nothing here.
-                if (df != value) {
-                    df = value;
+                if (_Encoding != value) {
+                    _Encoding = value;
 
                     if (dh != null) {
                         dh.Encoding = value;
                     }
 
-                    if (dp != null)
-                        dp.Encoding = value;
+                    if (_driver != null)
+                        _driver.Encoding = value;
                 }
             }
         }
@@ -461,7 +461,7 @@ namespace ComponentPro.Net
         /// </summary>
         public RemoteFileSystemState State {
             get {
-                return cf;
+                return _state;
             }
 
         }
@@ -475,7 +475,7 @@ namespace ComponentPro.Net
         /// </summary>
         public RemoteServerOs ServerOs {
             get {
-                return dn;
+                return _serverOs;
             }
 
             set {
@@ -484,7 +484,7 @@ namespace ComponentPro.Net
                 if (value < RemoteServerOs.Unix || value > RemoteServerOs.Other)
                     throw new ArgumentOutOfRangeException ("value", value, "Argument is out of range of valid values.");
 
-                dn = value;
+                _serverOs = value;
             }
         }
 
@@ -497,14 +497,14 @@ namespace ComponentPro.Net
         /// </summary>
         public FileTransferType TransferType {
             get {
-                return dt;
+                return _tranferType;
             }
 
             set {
                 // The range check depends on Binary and Ascii being the bounds of the enum.
                 if (value < FileTransferType.Binary || value > FileTransferType.Ascii)
                     throw new ArgumentOutOfRangeException ("value", value, "Argument is out of range of valid values.");
-                dt = value;
+                _tranferType = value;
             }
         }
         #endregion
@@ -517,7 +517,7 @@ namespace ComponentPro.Net
         public int Timeout {
             get {
                 // Int32.MaxValue is the internal form of no limit and is shown to callers as -1.
-                return (g == Int32.MaxValue) ? -1 : g;
+                return (_timeout == Int32.MaxValue) ? -1 : _timeout;
             }
 
             // -1 and 0 both mean no limit and are stored as Int32.MaxValue, which the getter
@@ -533,18 +533,18 @@ namespace ComponentPro.Net
 
                 // The new value is pushed to each live connection object under the same lock, so
                 // later requests use the new timeout.
-                lock (ds) {
-                    g = value;
+                lock (_lockObj) {
+                    _timeout = value;
 
-                    if (dp != null)
-                        dp.Timeout = value;
+                    if (_driver != null)
+                        _driver.Timeout = value;
 
                     if (dh != null) {
                         dh.Timeout = value;
                     }
 
-                    if (dr != null)
-                        dr.Timeout = value;
+                    if (_MainChannel != null)
+                        _MainChannel.Timeout = value;
                 }
             }
         }
@@ -570,7 +570,7 @@ namespace ComponentPro.Net
         {
             string home_dir;
 
-            lock (ds) {
+            lock (_lockObj) {
                 // The server OS and home directory are determined under the lock, so concurrent
                 // callers do not query them twice.
                 CheckAndGetServerOs ();
@@ -1087,7 +1087,7 @@ namespace ComponentPro.Net
             LogMessage (ComponentPro.Diagnostics.TraceEventType.Verbose, 0,
             "This is a temp file was uploaded by the UltimateSftp component\r\n" +
             "The file is used to compute the time difference between this server and a client PC and should be deleted within seconds.\r\n" +
-            "The user who uploaded it was {0} at {1} (client time).", new object[] { this.ck, DateTime.Now.ToLongTimeString () });
+            "The user who uploaded it was {0} at {1} (client time).", new object[] { this._UserName, DateTime.Now.ToLongTimeString () });
             outFile.Close ();
 
             bool oldPreserveRemoteFileDateTime = RestoreFileProperties;

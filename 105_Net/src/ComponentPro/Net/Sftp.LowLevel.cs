@@ -26,9 +26,9 @@ namespace ComponentPro.Net
         {
             // The disposed check and the session check run under the lock. The probes below work
             // on local copies of the fields and run outside the lock.
-            lock (ds)
+            lock (_lockObj)
             {
-                if (cf == RemoteFileSystemState.Disposed)
+                if (_state == RemoteFileSystemState.Disposed)
                 {
                     throw new ObjectDisposedException(a);
                 }
@@ -36,7 +36,7 @@ namespace ComponentPro.Net
             }
             try
             {
-                ISocket socket = dr;
+                ISocket socket = _MainChannel;
                 // A socket that is present but no longer Available counts as closed. A null socket
                 // skips this check and the others still run.
                 if (socket != null && SocketHelper.GetState(socket) != SocketState.Available)
@@ -45,7 +45,7 @@ namespace ComponentPro.Net
                     ResetSession(null, false);
                     return new SocketException((int)SocketError.ConnectionReset);
                 }
-                SecureShellChannel channel = cz;
+                SecureShellChannel channel = _shellChannel;
                 if (channel != null)
                 {
                     if (channel.State == SecureShellChannelState.Transmit)
@@ -86,8 +86,8 @@ namespace ComponentPro.Net
                         di = 0;
                         dj = null;
                     }
-                    else if (Environment.TickCount - dj.Value > g
-                        && g > 0)
+                    else if (Environment.TickCount - dj.Value > _timeout
+                        && _timeout > 0)
                     {
                         // A timeout value of zero or less turns this off, and the pending request
                         // is then kept waiting without limit.
@@ -96,7 +96,7 @@ namespace ComponentPro.Net
                         return new SocketException((int)SocketError.ConnectionReset);
                     }
                 }
-                SecureShellConnection connection = dp;
+                SecureShellConnection connection = _driver;
                 if (connection != null)
                 {
                     // A keep-alive goes out at most every 10000 ms. If none has been recorded yet,
@@ -156,7 +156,7 @@ namespace ComponentPro.Net
                 SftpServerSession transport;
                 // The lock is held only to check the connection and capture the transport and
                 // absolute path. All network calls happen outside it.
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -165,9 +165,9 @@ namespace ComponentPro.Net
                 }
 
                 int maxRequestCount;
-                if (du.EnableSimultaneousTransferBlocks)
+                if (_Config.EnableSimultaneousTransferBlocks)
                 {
-                    maxRequestCount = du.DownloadBlocks;
+                    maxRequestCount = _Config.DownloadBlocks;
                 }
                 else
                 {
@@ -179,8 +179,8 @@ namespace ComponentPro.Net
 
                 // CRLF conversion applies only to text-mode transfers from a Unix server. The
                 // output wrapper does the conversion.
-                bool normalizeCRLF = dt == FileTransferType.Ascii
-                    && dn == RemoteServerOs.Unix;
+                bool normalizeCRLF = _tranferType == FileTransferType.Ascii
+                    && _serverOs == RemoteServerOs.Unix;
 
                 SshFileOutputStream streamWrapper = new SshFileOutputStream(stream, normalizeCRLF);
                 Queue requestQueue = new Queue();
@@ -192,7 +192,7 @@ namespace ComponentPro.Net
                 int lastProgressReport = Environment.TickCount;
                 SshFileHandleOpenFlags openFlags = SshFileHandleOpenFlags.Read;
 
-                if (du.DownloadInReadWriteMode)
+                if (_Config.DownloadInReadWriteMode)
                 {
                     openFlags |= SshFileHandleOpenFlags.ReadWrite;
                 }
@@ -219,7 +219,7 @@ namespace ComponentPro.Net
                         }
 
                         // Read configured number of blocks.
-                        int bufferSize = du.DownloadBlockSize;
+                        int bufferSize = _Config.DownloadBlockSize;
                         if (e > 0)
                         {
                             if (e < 1024)
@@ -460,7 +460,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -491,7 +491,7 @@ namespace ComponentPro.Net
             {
                 SftpServerSession transport;
                 string absolutePath;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -499,14 +499,14 @@ namespace ComponentPro.Net
                 }
                 // The small known attributes are left out only for WeOnlyDo1, and only when
                 // extended data is not requested.
-                bool sendSmallKnownAttributes = includeExtended || dm != SftpServerBrand.WeOnlyDo1;
+                bool sendSmallKnownAttributes = includeExtended || _serverBrand != SftpServerBrand.WeOnlyDo1;
                 SftpFileArguments attributesToSend = SftpFileArguments.FileFgAttributesBits
                     | SftpFileArguments.FileFgDirectory
                     | SftpFileArguments.FileFgFile
                     | SftpFileArguments.FileFgLink
                     | SftpFileArguments.FileFgSizeKnown
                     | SftpFileArguments.FileFgStatExistsResolved;
-                if (dm == SftpServerBrand.ModSftp)
+                if (_serverBrand == SftpServerBrand.ModSftp)
                 {
                     // ModSftp is never sent the exists-resolved flag.
                     attributesToSend &= ~SftpFileArguments.FileFgStatExistsResolved;
@@ -516,12 +516,12 @@ namespace ComponentPro.Net
                     followLinks, includeExtended, sendSmallKnownAttributes,
                     attributesToSend,
                     out status,
-                    dn, resolveLink ? absolutePath : null, asyncOp);
+                    _serverOs, resolveLink ? absolutePath : null, asyncOp);
                 // A null result is passed through to the caller unchanged. Server-specific
                 // settings are applied only to a real result.
                 if (fileInfo != null)
                 {
-                    fileInfo.c_c3455f5c(dm, du.TreatUnknownItemsAsFiles);
+                    fileInfo.c_c3455f5c(_serverBrand, _Config.TreatUnknownItemsAsFiles);
                 }
                 return fileInfo;
             }
@@ -545,7 +545,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -607,9 +607,9 @@ namespace ComponentPro.Net
             Stream stream = OpenFileStream(path, flags, asyncOp);
             if (forceNewFile)
             {
-                if (dm != SftpServerBrand.BitVise34
-                    && dm != SftpServerBrand.GlobalScapeOld
-                    && dm != SftpServerBrand.GlobalScapeNew)
+                if (_serverBrand != SftpServerBrand.BitVise34
+                    && _serverBrand != SftpServerBrand.GlobalScapeOld
+                    && _serverBrand != SftpServerBrand.GlobalScapeNew)
                 {
                     try
                     {
@@ -655,16 +655,16 @@ namespace ComponentPro.Net
         /// </summary>
         private void ResetFields()
         {
-            lock (ds)
+            lock (_lockObj)
             {
-                dp = null;
+                _driver = null;
                 dk = false;
 
-                dq = null;
-                dr = null;
-                db = false;
+                _ShellChannel = null;
+                _MainChannel = null;
+                _connected = false;
 
-                cz = null;
+                _shellChannel = null;
                 da = null;
 
                 dh = null;
@@ -672,16 +672,16 @@ namespace ComponentPro.Net
                 dl = null;
 
                 dd = null;
-                dm = SftpServerBrand.Unknown;
+                _serverBrand = SftpServerBrand.Unknown;
 
                 dj = null;
                 di = 0;
                 de = null;
 
-                c = null;
-                cj = 0;
-                ck = null;
-                dn = RemoteServerOs.Unknown;
+                _ServerName = null;
+                _ServerPort = 0;
+                _UserName = null;
+                _serverOs = RemoteServerOs.Unknown;
             }
         }
 
@@ -697,10 +697,10 @@ namespace ComponentPro.Net
         private void KeepAliveLowLevel()
         {
             SecureShellConnection connection;
-            lock (ds)
+            lock (_lockObj)
             {
                 CheckSession();
-                connection = dp;
+                connection = _driver;
             }
             if (connection != null)
             {
@@ -716,19 +716,19 @@ namespace ComponentPro.Net
         {
             en = new object[] { credentials };
 
-            lock (ds)
+            lock (_lockObj)
             {
                 try
                 {
-                    if (cf == RemoteFileSystemState.Disposed)
+                    if (_state == RemoteFileSystemState.Disposed)
                     {
                         throw new ObjectDisposedException(a);
                     }
-                    else if (dc || dp == null)
+                    else if (dc || _driver == null)
                     {
                         throw new InvalidOperationException("Not connected to the server.");
                     }
-                    else if (cz != null || dr != null)
+                    else if (_shellChannel != null || _MainChannel != null)
                     {
                         throw new InvalidOperationException("Already authenticated to the server.");
                     }
@@ -750,12 +750,12 @@ namespace ComponentPro.Net
                         }
                     }
 
-                    dp.Options = du.GetSecureShellConnectionOptions();
+                    _driver.Options = _Config.GetSecureShellConnectionOptions();
                     // This overload passes an empty user name and no password, key or
                     // keyboard-interactive handler.
-                    dp.Authenticate("", null, null, false, null, asyncOp);
+                    _driver.Authenticate("", null, null, false, null, asyncOp);
 
-                    ck = dp.UserName;
+                    _UserName = _driver.UserName;
                     CheckLowLevelCompatibility(asyncOp);
                 }
                 catch (SocketException ex)
@@ -795,23 +795,23 @@ namespace ComponentPro.Net
         {
             en = new object[] { userName, password, key, keyboardInteractive };
 
-            lock (ds)
+            lock (_lockObj)
             {
                 try
                 {
                     // Unlike the GSSAPI overload, this one has no disposed check of its own.
-                    if (dc || dp == null)
+                    if (dc || _driver == null)
                     {
                         throw new InvalidOperationException("Not connected to the server.");
                     }
-                    else if (cz != null || dr != null)
+                    else if (_shellChannel != null || _MainChannel != null)
                     {
                         throw new InvalidOperationException("Already authenticated to the server.");
                     }
 
-                    dp.Options = du.GetSecureShellConnectionOptions();
-                    dp.Authenticate(userName, password, key, false, keyboardInteractive, asyncOp);
-                    ck = dp.UserName;
+                    _driver.Options = _Config.GetSecureShellConnectionOptions();
+                    _driver.Authenticate(userName, password, key, false, keyboardInteractive, asyncOp);
+                    _UserName = _driver.UserName;
                     CheckLowLevelCompatibility(asyncOp);
                 }
                 catch (SocketException ex)
@@ -848,7 +848,7 @@ namespace ComponentPro.Net
             SearchCondition searchCondition, out SshFileHandle directoryHandle, AsyncOperation asyncOp)
         {
             SftpStatusResponse status;
-            if (dm == SftpServerBrand.WsFtp && du.FixWsRealPath)
+            if (_serverBrand == SftpServerBrand.WsFtp && _Config.FixWsRealPath)
             {
                 // With this option set, WS_FTP servers have the path canonicalised first. If that
                 // returns null, the original path is kept.
@@ -868,7 +868,7 @@ namespace ComponentPro.Net
             if (searchCondition == null)
             {
                 SftpStatusResponse fileStatus;
-                SftpFileInfo fileInfo = transport.GetRawInfo(canonicalPath, true, false, false, SftpFileArguments.FileFgFileKnown, out fileStatus, dn, null, asyncOp);
+                SftpFileInfo fileInfo = transport.GetRawInfo(canonicalPath, true, false, false, SftpFileArguments.FileFgFileKnown, out fileStatus, _serverOs, null, asyncOp);
                 if (fileInfo != null && fileInfo.IsFile)
                 {
                     return fileInfo;
@@ -883,7 +883,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -895,7 +895,7 @@ namespace ComponentPro.Net
                 bool autoSplit = false;
                 if ((openFlags & SshFileHandleOpenFlags.EnableSftpV5OpenParameters) != 0)
                 {
-                    switch (dm)
+                    switch (_serverBrand)
                     {
                         case SftpServerBrand.BitVise34:
                         case SftpServerBrand.GlobalScapeOld:
@@ -910,7 +910,7 @@ namespace ComponentPro.Net
                     }
                 }
                 int packetSize;
-                switch (dm)
+                switch (_serverBrand)
                 {
                     case SftpServerBrand.GlobalScapeOld:
                     case SftpServerBrand.GlobalScapeNew:
@@ -957,7 +957,7 @@ namespace ComponentPro.Net
             {
                 TraceLog(TraceEventType.Error, 0, x.ToString());
             }
-            if (cf == RemoteFileSystemState.Disposed && !(x is ObjectDisposedException))
+            if (_state == RemoteFileSystemState.Disposed && !(x is ObjectDisposedException))
             {
                 throw new SftpException("Sftp object was disposed while an operation was in progress.",
                     x, SftpExceptionStatus.OperationFailed);
@@ -1024,23 +1024,23 @@ namespace ComponentPro.Net
             long position = entry.DestinationOffset;
             // An upload from offset 0 or less truncates the target, unless that is disabled in
             // config. A resume at a positive offset keeps the existing data.
-            SshFileHandleOpenFlags flags = (position <= 0 && !du.DisablePutFileZeroOffsetTruncate)
+            SshFileHandleOpenFlags flags = (position <= 0 && !_Config.DisablePutFileZeroOffsetTruncate)
                                                ? SshFileHandleOpenFlags.Truncate
                                                : 0;
             FileTransferType? originalTransferType = null;
             // Files that match the text-mode conditions are sent as Ascii. The previous mode is
             // restored in the outer finally, even if the upload fails.
-            if (this.cm != null && SearchCondition.MatchesOneCondition(
-                entry.DestinationFileInfo, this.cm))
+            if (this._AsciiFileSearchConditions != null && SearchCondition.MatchesOneCondition(
+                entry.DestinationFileInfo, this._AsciiFileSearchConditions))
             {
-                originalTransferType = dt;
-                dt = FileTransferType.Ascii;
+                originalTransferType = _tranferType;
+                _tranferType = FileTransferType.Ascii;
             }
 
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -1053,7 +1053,7 @@ namespace ComponentPro.Net
                 // A resume, or a GlobalScapeOld server, first tries to open the file without
                 // creating it. If that open returns no handle, the file is opened with CreateNew.
                 if ((flags & SshFileHandleOpenFlags.Truncate) == 0 && position > 0
-                    || dm == SftpServerBrand.GlobalScapeOld)
+                    || _serverBrand == SftpServerBrand.GlobalScapeOld)
                 {
                     fileHandle = transport.OpenFile(path, flags, false, asyncOp);
                 }
@@ -1065,9 +1065,9 @@ namespace ComponentPro.Net
 
                 // Prepare parameters of transmission.
                 int maxRequestCount;
-                if (du.EnableSimultaneousTransferBlocks)
+                if (_Config.EnableSimultaneousTransferBlocks)
                 {
-                    maxRequestCount = du.UploadBlocks;
+                    maxRequestCount = _Config.UploadBlocks;
                 }
                 else
                 {
@@ -1079,14 +1079,14 @@ namespace ComponentPro.Net
                 Queue requestQueue = new Queue();
                 int packageCounter;
 
-                if (du.UseSmallPackets)
+                if (_Config.UseSmallPackets)
                 {
                     // Small-packet mode sends blocks of 4096 bytes.
                     packageCounter = 4096;
                 }
                 else
                 {
-                    packageCounter = du.UploadBlockSize;
+                    packageCounter = _Config.UploadBlockSize;
                 }
 
                 try
@@ -1098,7 +1098,7 @@ namespace ComponentPro.Net
                         0, 0, entry));
                     int lastProgressReport = Environment.TickCount;
                     // The SHA-1 hash is only written to the log. It does not affect the transfer.
-                    HashTransform hashAlgorithm = du.LogChecksums
+                    HashTransform hashAlgorithm = _Config.LogChecksums
                         ? new HashProvider(HashingAlgorithmId.SHA1).CreateTransform() : null;
 
                     // One spare byte leaves room for a held-back CR at index 0 in front of a full
@@ -1188,7 +1188,7 @@ namespace ComponentPro.Net
                         }
 
                         // Remove line ending of Windows in Ascii mode.
-                        if (dt == FileTransferType.Ascii && dn == RemoteServerOs.Unix)
+                        if (_tranferType == FileTransferType.Ascii && _serverOs == RemoteServerOs.Unix)
                         {
                             // Each CRLF becomes LF by shifting the rest of the block left one
                             // byte. For example, "a\r\nb" (4 bytes) becomes "a\nb" (3 bytes).
@@ -1295,7 +1295,7 @@ namespace ComponentPro.Net
             {
                 if (originalTransferType.HasValue)
                 {
-                    dt = originalTransferType.Value;
+                    _tranferType = originalTransferType.Value;
                 }
             }
         }
@@ -1307,7 +1307,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -1336,7 +1336,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -1344,7 +1344,7 @@ namespace ComponentPro.Net
                     newPath = GetAbsolutePath(newPath);
                 }
                 // Whether the POSIX rename form is used comes from config.
-                transport.Rename(oldPath, newPath, du.EnablePosixRename, asyncOp);
+                transport.Rename(oldPath, newPath, _Config.EnablePosixRename, asyncOp);
             }
             catch (SocketException ex)
             {
@@ -1366,7 +1366,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;
@@ -1411,7 +1411,7 @@ namespace ComponentPro.Net
             try
             {
                 SftpServerSession transport;
-                lock (ds)
+                lock (_lockObj)
                 {
                     CheckConnected();
                     transport = dh;

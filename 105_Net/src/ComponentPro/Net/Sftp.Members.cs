@@ -145,21 +145,21 @@ namespace ComponentPro.Net
 
 		protected virtual void OnReconnectionErrorChecking(ReconnectionErrorCheckingEventArgs e)
 		{
-			EventHandler<ReconnectionErrorCheckingEventArgs> handler = cq;
+			EventHandler<ReconnectionErrorCheckingEventArgs> handler = _reconnectionErrorChecking;
 			if (handler != null)
 				handler(this, e);
 		}
 
 		protected virtual void OnReconnecting(ReconnectingEventArgs e)
 		{
-			EventHandler<ReconnectingEventArgs> handler = cr;
+			EventHandler<ReconnectingEventArgs> handler = _reconnecting;
 			if (handler != null)
 				handler(this, e);
 		}
 
 		protected virtual void OnReconnected(ReconnectedEventArgs e)
 		{
-			EventHandler<ReconnectedEventArgs> handler = cs;
+			EventHandler<ReconnectedEventArgs> handler = _reconnected;
 			if (handler != null)
 				handler(this, e);
 		}
@@ -172,9 +172,9 @@ namespace ComponentPro.Net
 		void Initialize()
 		{
 			ComponentPro.Licensing.Sftp.UltimateLicenseManager.VerifyLicense();
-			du = new SftpConfig();
-			g = _globalCommandTimeoutMs;
-			cf = RemoteFileSystemState.Disconnected;
+			_Config = new SftpConfig();
+			_timeout = _globalCommandTimeoutMs;
+			_state = RemoteFileSystemState.Disconnected;
 		}
 
 		/// <summary>Connects the SSH transport and negotiates the session; authentication is a separate step.</summary>
@@ -182,18 +182,18 @@ namespace ComponentPro.Net
 		{
 			em = new object[] { serverNameOrIp, serverPort, config };
 			SecureShellConnection connection;
-			lock (ds)
+			lock (_lockObj)
 			{
-				if (cf == RemoteFileSystemState.Disposed)
+				if (_state == RemoteFileSystemState.Disposed)
 					throw new ObjectDisposedException(a);
-				if (db || dp != null)
+				if (_connected || _driver != null)
 					throw new InvalidOperationException("Already connected to the server.");
 				SetState(RemoteFileSystemState.Connecting, asyncOp);
 			}
 			try
 			{
 				connection = new SecureShellConnection(serverNameOrIp, serverPort, dg);
-				connection.Timeout = g;
+				connection.Timeout = _timeout;
 				if (config != null)
 					connection.Parameters = config;
 				// The connection's events go to this client's handlers; one that nobody handles stays unset, so that the
@@ -223,14 +223,14 @@ namespace ComponentPro.Net
 				SetState(RemoteFileSystemState.Disconnected, asyncOp);
 				throw;
 			}
-			lock (ds)
+			lock (_lockObj)
 			{
-				dp = connection;
+				_driver = connection;
 				dk = true;
-				db = true;
-				c = serverNameOrIp;
-				cj = serverPort;
-				dm = IdentifyServerSynchronously(connection.ServerIdentification);
+				_connected = true;
+				_ServerName = serverNameOrIp;
+				_ServerPort = serverPort;
+				_serverBrand = IdentifyServerSynchronously(connection.ServerIdentification);
 			}
 			SetState(RemoteFileSystemState.Connected, asyncOp);
 		}
@@ -422,7 +422,7 @@ namespace ComponentPro.Net
 		void DeleteFileLowLevel(string path, ProgressFileItem item, AsyncOperation asyncOp)
 		{
 			SftpServerSession transport;
-			lock (ds)
+			lock (_lockObj)
 			{
 				CheckConnected();
 				transport = dh;
@@ -483,9 +483,9 @@ namespace ComponentPro.Net
 			foreach (SftpFileInfo item in ReadDirectoryItems(path, searchCondition, asyncOp))
 			{
 				// A server that repeats an item in its listing has it listed once when SkipDuplicateItems is on.
-				if (du.SkipDuplicateItems && !names.Add(item.Name))
+				if (_Config.SkipDuplicateItems && !names.Add(item.Name))
 					continue;
-				EventHandler<SftpListItemReceivedEventArgs> handler = el;
+				EventHandler<SftpListItemReceivedEventArgs> handler = _listItemReceived;
 				if (handler != null)
 				{
 					// A handler may leave the item out (Skip) or abort the listing (Cancel).
@@ -531,7 +531,7 @@ namespace ComponentPro.Net
 			{
 				SftpServerSession transport;
 				string canonicalPath;
-				lock (ds)
+				lock (_lockObj)
 				{
 					CheckConnected();
 					transport = dh;
@@ -552,7 +552,7 @@ namespace ComponentPro.Net
 					{
 						foreach (SftpFileInfo item in batch)
 						{
-							item.c_c3455f5c(dm, du.TreatUnknownItemsAsFiles);
+							item.c_c3455f5c(_serverBrand, _Config.TreatUnknownItemsAsFiles);
 							items.Add(item);
 						}
 					}

@@ -22,24 +22,24 @@ namespace ComponentPro.Net
             add
             {
                 EventHandler<ReconnectionErrorCheckingEventArgs> handler2;
-                EventHandler<ReconnectionErrorCheckingEventArgs> current = this.cq;
+                EventHandler<ReconnectionErrorCheckingEventArgs> current = this._reconnectionErrorChecking;
                 do
                 {
                     handler2 = current;
                     EventHandler<ReconnectionErrorCheckingEventArgs> handler3 = (EventHandler<ReconnectionErrorCheckingEventArgs>)Delegate.Combine(handler2, value);
-                    current = Interlocked.CompareExchange<EventHandler<ReconnectionErrorCheckingEventArgs>>(ref this.cq, handler3, handler2);
+                    current = Interlocked.CompareExchange<EventHandler<ReconnectionErrorCheckingEventArgs>>(ref this._reconnectionErrorChecking, handler3, handler2);
                 }
                 while (current != handler2);
             }
             remove
             {
                 EventHandler<ReconnectionErrorCheckingEventArgs> handler2;
-                EventHandler<ReconnectionErrorCheckingEventArgs> current = this.cq;
+                EventHandler<ReconnectionErrorCheckingEventArgs> current = this._reconnectionErrorChecking;
                 do
                 {
                     handler2 = current;
                     EventHandler<ReconnectionErrorCheckingEventArgs> handler3 = (EventHandler<ReconnectionErrorCheckingEventArgs>)Delegate.Remove(handler2, value);
-                    current = Interlocked.CompareExchange<EventHandler<ReconnectionErrorCheckingEventArgs>>(ref this.cq, handler3, handler2);
+                    current = Interlocked.CompareExchange<EventHandler<ReconnectionErrorCheckingEventArgs>>(ref this._reconnectionErrorChecking, handler3, handler2);
                 }
                 while (current != handler2);
             }
@@ -50,24 +50,24 @@ namespace ComponentPro.Net
             add
             {
                 EventHandler<ReconnectingEventArgs> handler2;
-                EventHandler<ReconnectingEventArgs> current = this.cr;
+                EventHandler<ReconnectingEventArgs> current = this._reconnecting;
                 do
                 {
                     handler2 = current;
                     EventHandler<ReconnectingEventArgs> handler3 = (EventHandler<ReconnectingEventArgs>)Delegate.Combine(handler2, value);
-                    current = Interlocked.CompareExchange<EventHandler<ReconnectingEventArgs>>(ref this.cr, handler3, handler2);
+                    current = Interlocked.CompareExchange<EventHandler<ReconnectingEventArgs>>(ref this._reconnecting, handler3, handler2);
                 }
                 while (current != handler2);
             }
             remove
             {
                 EventHandler<ReconnectingEventArgs> handler2;
-                EventHandler<ReconnectingEventArgs> current = this.cr;
+                EventHandler<ReconnectingEventArgs> current = this._reconnecting;
                 do
                 {
                     handler2 = current;
                     EventHandler<ReconnectingEventArgs> handler3 = (EventHandler<ReconnectingEventArgs>)Delegate.Remove(handler2, value);
-                    current = Interlocked.CompareExchange<EventHandler<ReconnectingEventArgs>>(ref this.cr, handler3, handler2);
+                    current = Interlocked.CompareExchange<EventHandler<ReconnectingEventArgs>>(ref this._reconnecting, handler3, handler2);
                 }
                 while (current != handler2);
             }
@@ -78,24 +78,24 @@ namespace ComponentPro.Net
             add
             {
                 EventHandler<ReconnectedEventArgs> handler2;
-                EventHandler<ReconnectedEventArgs> current = this.cs;
+                EventHandler<ReconnectedEventArgs> current = this._reconnected;
                 do
                 {
                     handler2 = current;
                     EventHandler<ReconnectedEventArgs> handler3 = (EventHandler<ReconnectedEventArgs>)Delegate.Combine(handler2, value);
-                    current = Interlocked.CompareExchange<EventHandler<ReconnectedEventArgs>>(ref this.cs, handler3, handler2);
+                    current = Interlocked.CompareExchange<EventHandler<ReconnectedEventArgs>>(ref this._reconnected, handler3, handler2);
                 }
                 while (current != handler2);
             }
             remove
             {
                 EventHandler<ReconnectedEventArgs> handler2;
-                EventHandler<ReconnectedEventArgs> current = this.cs;
+                EventHandler<ReconnectedEventArgs> current = this._reconnected;
                 do
                 {
                     handler2 = current;
                     EventHandler<ReconnectedEventArgs> handler3 = (EventHandler<ReconnectedEventArgs>)Delegate.Remove(handler2, value);
-                    current = Interlocked.CompareExchange<EventHandler<ReconnectedEventArgs>>(ref this.cs, handler3, handler2);
+                    current = Interlocked.CompareExchange<EventHandler<ReconnectedEventArgs>>(ref this._reconnected, handler3, handler2);
                 }
                 while (current != handler2);
             }

@@ -515,8 +515,8 @@ namespace ComponentPro.Net
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public event ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> UploadCompleted
         {
-            add { cx += value; }
-            remove { cx -= value; }
+            add { _uploadCompleted += value; }
+            remove { _uploadCompleted -= value; }
         }
 
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -524,7 +524,7 @@ namespace ComponentPro.Net
         {
             // The local copy keeps the null test and the call on the same delegate even if
             // handlers are removed concurrently.
-            ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = cx;
+            ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = _uploadCompleted;
             if (handler != null) handler(sender, e);
         }
 
