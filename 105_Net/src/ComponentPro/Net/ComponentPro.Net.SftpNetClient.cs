@@ -30,9 +30,9 @@ namespace ComponentPro.Net
             add
             {
                 // The subscription is added lock-free. The combined delegate is swapped in only if
-                // cy has not changed since it was read, and otherwise the loop retries with the
+                // _downloadCompleted has not changed since it was read, and otherwise the loop retries with the
                 // newer value.
-                ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = cy;
+                ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = _downloadCompleted;
                 ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> value2;
                 do
                 {
@@ -40,14 +40,14 @@ namespace ComponentPro.Net
                     ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> newEvent =
                         (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)
                         Delegate.Combine(value2, value);
-                    handler = Interlocked.CompareExchange(ref cy, newEvent, value2);
+                    handler = Interlocked.CompareExchange(ref _downloadCompleted, newEvent, value2);
                 } while (handler != value2);
             }
             remove
             {
                 // Removal uses the same compare-and-swap retry as add, so a concurrent add or
                 // remove is never lost.
-                ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = cy;
+                ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = _downloadCompleted;
                 ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> value2;
                 do
                 {
@@ -55,7 +55,7 @@ namespace ComponentPro.Net
                     ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> newEvent =
                         (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)
                         Delegate.Remove(value2, value);
-                    handler = Interlocked.CompareExchange(ref cy, newEvent, value2);
+                    handler = Interlocked.CompareExchange(ref _downloadCompleted, newEvent, value2);
                 } while (handler != value2);
             }
         }
@@ -68,7 +68,7 @@ namespace ComponentPro.Net
         {
             // The delegate is copied to a local first, so an unsubscribe between the null check
             // and the call cannot cause a NullReferenceException.
-            ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = cy;
+            ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = _downloadCompleted;
             if (handler != null)
                 handler(sender, e);
         }
@@ -297,23 +297,23 @@ namespace ComponentPro.Net
                     // Checked inside the lock so that a Dispose racing with Connect cannot slip in
                     // between the state test and the assignment of the connection fields.
                     if (_state == RemoteFileSystemState.Disposed)
-                        throw new ObjectDisposedException(a);
+                        throw new ObjectDisposedException(objectName);
 
                     // A connection is refused if any trace of an earlier one remains: either flag
                     // set, or a protocol or socket object still present. Reconnecting requires a
                     // full disconnect first.
-                    if (_connected || dc || _shellChannel != null || _MainChannel != null)
+                    if (_connected || hasAuthentication || _shellChannel != null || _MainChannel != null)
                         throw new InvalidOperationException("Already connected to the server.");
 
                     _driver = secureShellConnection;
-                    dk = false;
+                    ownsConnection = false;
                     _connected = true;
                     _ServerName = secureShellConnection.ServerName;
                     _ServerPort = secureShellConnection.ServerPort;
                     _UserName = secureShellConnection.UserName;
 
                     // The server brand must be known before OpenSftpSession, because later path
-                    // handling and attribute lookups branch on dm.
+                    // handling and attribute lookups branch on _serverBrand.
                     _serverBrand = IdentifyServerSynchronously(_driver.ServerIdentification);
 
                     OpenSftpSession(asyncOp);
@@ -346,26 +346,26 @@ namespace ComponentPro.Net
             lock (_lockObj)
             {
                 if (_state == RemoteFileSystemState.Disposed)
-                    throw new ObjectDisposedException(a);
+                    throw new ObjectDisposedException(objectName);
 
-                if (!_connected && !dc)
+                if (!_connected && !hasAuthentication)
                 {
                     try
                     {
                         _MainChannel = socket;
                         _connected = true;
-                        dh = new SftpServerSession(this, _Encoding, SftpServerBrand.Unknown);
-                        dh.Timeout = _timeout;
+                        sftpSession = new SftpServerSession(this, _Encoding, SftpServerBrand.Unknown);
+                        sftpSession.Timeout = _timeout;
 
                         RemoteServerOs serverOperatingSystem =
-                            dh.ConnectSync(_MainChannel, asyncOp);
+                            sftpSession.ConnectSync(_MainChannel, asyncOp);
                         // Only an unset OS value is replaced by the one the server reports, so a
                         // value already stored is kept.
                         if (_serverOs == RemoteServerOs.None)
                             _serverOs = serverOperatingSystem;
 
                         // Runs after the protocol connect because it queries the server for the
-                        // home directory through dh.
+                        // home directory through sftpSession.
                         CommandConnect(asyncOp);
                     }
                     catch (SocketException ex)
@@ -393,7 +393,7 @@ namespace ComponentPro.Net
                 {
                     CheckStateAndSocket();
 
-                    // A path of exactly "." means the current directory and leaves dl unchanged
+                    // A path of exactly "." means the current directory and leaves currentDirectory unchanged
                     // without a server round trip.
                     if (directoryPath.Length != 1 || directoryPath[0] != '.')
                     {
@@ -414,7 +414,7 @@ namespace ComponentPro.Net
                         }
 
                         directoryPath = ResolveRemotePath(directoryPath, asyncOp);
-                        SftpFileInfo info = dh.GetAttributes(directoryPath, true,
+                        SftpFileInfo info = sftpSession.GetAttributes(directoryPath, true,
                                                              false, true, SftpRequestFlag.Normal, out SftpStatusResponse status,
                                                              _serverOs, null, asyncOp);
                         // A null result means the stat request failed. For the brands listed, stat
@@ -428,7 +428,7 @@ namespace ComponentPro.Net
                             {
                                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                                            "Applying SSH_FXP_STAT problem workaround.");
-                                SshFileHandle handle = dh.OpenDirectory(directoryPath, false, out SftpStatusResponse openStatus, asyncOp);
+                                SshFileHandle handle = sftpSession.OpenDirectory(directoryPath, false, out SftpStatusResponse openStatus, asyncOp);
                                 // The thrown status comes from the original stat request, not from
                                 // the open attempt.
                                 if (handle == null)
@@ -436,7 +436,7 @@ namespace ComponentPro.Net
 
                                 // The handle is opened only to prove the directory exists, so it
                                 // is closed right away.
-                                dh.CloseDirectory(handle, false, asyncOp);
+                                sftpSession.CloseDirectory(handle, false, asyncOp);
                             }
                             else
                             {
@@ -452,7 +452,7 @@ namespace ComponentPro.Net
 
                         // The working directory is updated only after the server has confirmed the
                         // path, so any failure leaves the previous directory in place.
-                        dl = directoryPath;
+                        currentDirectory = directoryPath;
                     }
                 }
             }
@@ -478,23 +478,23 @@ namespace ComponentPro.Net
         private void CheckStateAndSocket()
         {
             if (_state == RemoteFileSystemState.Disposed)
-                throw new ObjectDisposedException(a);
+                throw new ObjectDisposedException(objectName);
 
-            if (dh == null)
+            if (sftpSession == null)
                 throw new InvalidOperationException("Not authenticated to the server.");
         }
 
         private void CheckStateAndReady()
         {
             if (_state == RemoteFileSystemState.Disposed)
-                throw new ObjectDisposedException(a);
+                throw new ObjectDisposedException(objectName);
 
             if (!_connected)
                 throw new InvalidOperationException("Not connected to the server.");
         }
 
         /// <summary>
-        /// Relative paths are joined to the working directory dl with exactly one "/" between them.
+        /// Relative paths are joined to the working directory currentDirectory with exactly one "/" between them.
         /// The directory is created on the server and then resolved.
         /// </summary>
         internal string ResolveRemotePath(string remotePath, ProgressFileItem progressFileItem, AsyncOperation asyncOp)
@@ -504,18 +504,18 @@ namespace ComponentPro.Net
             {
                 SftpServerSession protocol;
                 // Only the protocol reference and the path are captured under the lock. The server
-                // calls run outside it, so a slow request does not block other callers of ds.
+                // calls run outside it, so a slow request does not block other callers of _lockObj.
                 lock (_lockObj)
                 {
                     CheckStateAndSocket();
 
-                    protocol = dh;
+                    protocol = sftpSession;
                     if (!remotePath.StartsWith("/", StringComparison.Ordinal))
                     {
-                        if (dl.EndsWith("/", StringComparison.Ordinal))
-                            remotePath = dl + remotePath;
+                        if (currentDirectory.EndsWith("/", StringComparison.Ordinal))
+                            remotePath = currentDirectory + remotePath;
                         else
-                            remotePath = dl + "/" + remotePath;
+                            remotePath = currentDirectory + "/" + remotePath;
                     }
                 }
 
@@ -550,13 +550,13 @@ namespace ComponentPro.Net
                 {
                     CheckStateAndSocket();
 
-                    protocol = dh;
+                    protocol = sftpSession;
                     fromPath = GetAbsolutePath(fromPath);
                     toPath = GetAbsolutePath(toPath);
                 }
 
                 // The request uses the protocol reference captured under the lock, not a fresh
-                // read of dh.
+                // read of sftpSession.
                 protocol.CreateSymlink(fromPath, toPath, asyncOp);
             }
             catch (SocketException ex)
@@ -587,7 +587,7 @@ namespace ComponentPro.Net
                 {
                     CheckStateAndSocket();
 
-                    protocol = dh;
+                    protocol = sftpSession;
                     remotePath = GetAbsolutePath(remotePath);
                 }
 
@@ -669,7 +669,7 @@ namespace ComponentPro.Net
         /// </summary>
         private void CommandConnect(AsyncOperation asyncOp)
         {
-            dd = "/";
+            homeDirectory = "/";
             switch (_serverBrand)
             {
                 case SftpServerBrand.BitVise5:
@@ -678,7 +678,7 @@ namespace ComponentPro.Net
                 default:
                     // The home directory comes from resolving "." on the server. A null reply
                     // means the server gave no answer, so the root default stays.
-                    string remoteDir = dh.GetRelativePath(".", true, asyncOp);
+                    string remoteDir = sftpSession.GetRelativePath(".", true, asyncOp);
                     if (remoteDir == null)
                     {
                         WriteTrace(TraceEventType.Information, TraceEventId.General,
@@ -692,12 +692,12 @@ namespace ComponentPro.Net
                         // "/", it trims to empty and the root default is kept.
                         remoteDir = remoteDir.TrimEnd('/');
                         if (remoteDir.Length > 0)
-                            dd = remoteDir;
+                            homeDirectory = remoteDir;
                     }
                     break;
             }
             // The working directory starts at the home directory after every connect.
-            dl = dd;
+            currentDirectory = homeDirectory;
         }
 
         #region DirectoryExists, FileExists
@@ -720,12 +720,12 @@ namespace ComponentPro.Net
                 WriteTrace(TraceEventType.Verbose, TraceEventId.General,
                            "Applying SSH_FXP_STAT problem workaround.");
 
-                SshFileHandle handle = dh.OpenDirectory(remotePath, false, out SftpStatusResponse status, asyncOp);
+                SshFileHandle handle = sftpSession.OpenDirectory(remotePath, false, out SftpStatusResponse status, asyncOp);
                 // A successful open counts as proof that the directory exists, and the handle is
                 // closed before returning.
                 if (handle != null)
                 {
-                    dh.CloseDirectory(handle, false, asyncOp);
+                    sftpSession.CloseDirectory(handle, false, asyncOp);
                     return true;
                 }
             }
@@ -736,7 +736,7 @@ namespace ComponentPro.Net
 
         /// <summary>
         /// Nothing is refreshed here. The lock only serialises completion of the async operation
-        /// with other operations on ds.
+        /// with other operations on _lockObj.
         /// </summary>
         private void RefreshCacheSync(AsyncOperation asyncOp)
         {

@@ -192,8 +192,8 @@ namespace ComponentPro.Net
             {
                 lock (_lockObj)
                 {
-                    if (dg == null) dg = new WebProxyEx();
-                    return dg as WebProxyEx;
+                    if (proxy == null) proxy = new WebProxyEx();
+                    return proxy as WebProxyEx;
                 }
             }
             set
@@ -201,7 +201,7 @@ namespace ComponentPro.Net
                 if (value == null) throw new ArgumentNullException(nameof(value));
                 lock (_lockObj)
                 {
-                    dg = value;
+                    proxy = value;
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace ComponentPro.Net
 
         protected internal override void EnsureFileSystem(FileSystem fileSystem, object[] conn, object[] authn)
         {
-            eg = FileSystem.ConnectAndAuthenticate(this, conn, authn);
+            fileSystemEnsured = FileSystem.ConnectAndAuthenticate(this, conn, authn);
         }
 
         private static object ExecuteAsyncMethod(object instance, AsyncOperation asyncOp, int methodId, params object[] args)

@@ -33,7 +33,7 @@ namespace ComponentPro.Net
 				{
 					FsCheckReady();
 
-					tempChannel = dh;
+					tempChannel = sftpSession;
 
 					fileName = GetAbsolutePath(fileName);
 				}
@@ -96,9 +96,9 @@ namespace ComponentPro.Net
 					}
 				}
 
-				// The SSH connection is disconnected and disposed only when dk is set; when dk is
+				// The SSH connection is disconnected and disposed only when ownsConnection is set; when ownsConnection is
 				// false the connection is left open for whoever else holds it.
-				if (dk)
+				if (ownsConnection)
 				{
 					if (_driver != null)
 					{
@@ -173,12 +173,12 @@ namespace ComponentPro.Net
 
 			// The read and write speed limits are set on the stream before SFTP initialization, so
 			// the handshake traffic is throttled as well.
-			da = new ThrottledSecureShellChannel(_shellChannel);
-			da.MaximumReadKilobytesPerSecond = e;
-			da.MaximumWriteKilobytesPerSecond = f;
+			throttledChannel = new ThrottledSecureShellChannel(_shellChannel);
+			throttledChannel.MaximumReadKilobytesPerSecond = maxDownloadSpeed;
+			throttledChannel.MaximumWriteKilobytesPerSecond = maxUploadSpeed;
 
-			dh = new SftpServerSession(this, _Encoding, _serverBrand);
-			dh.Timeout = _timeout;
+			sftpSession = new SftpServerSession(this, _Encoding, _serverBrand);
+			sftpSession.Timeout = _timeout;
 
 			RemoteServerOs os;
 			// Brands known to run on Windows pass that as a hint to Initialize; the OS that
@@ -201,8 +201,8 @@ namespace ComponentPro.Net
 					break;
 			}
 
-			os = dh.Initialize(da, os, asyncOp);
-			// A detected OS is stored only while dn is still Unknown, so a value already in dn is
+			os = sftpSession.Initialize(throttledChannel, os, asyncOp);
+			// A detected OS is stored only while _serverOs is still Unknown, so a value already in _serverOs is
 			// never overwritten.
 			if (_serverOs == RemoteServerOs.Unknown)
 				_serverOs = os;
@@ -218,7 +218,7 @@ namespace ComponentPro.Net
 			// always resolved locally.
 			if (!_Config.FixBrokenRealPath)
 			{
-				outPath = dh.RealPath(path, false, asyncOp);
+				outPath = sftpSession.RealPath(path, false, asyncOp);
 				if (outPath == null)
 				{
 					// No REALPATH functionality. Or, there is a bug in server.
@@ -260,7 +260,7 @@ namespace ComponentPro.Net
 		internal string GetFullRemotePath(string path, string desiredDirectory, bool returnDesired)
 		{
 			if (path.IndexOfAny(DirectorySeparators) < 0)
-				path = dl;
+				path = currentDirectory;
 			
 			return GetFullPathSync(path, desiredDirectory, returnDesired);
 		}
@@ -352,7 +352,7 @@ namespace ComponentPro.Net
 
 		protected internal override string GetCurrentDirectorySync(AsyncOperation asyncOp)
 		{
-			return dl;
+			return currentDirectory;
 		}
 
 		/// <summary>
@@ -378,9 +378,9 @@ namespace ComponentPro.Net
 					_state = RemoteFileSystemState.Closing;
 			}
 
-			// The shared connection is disposed only when disposing is true and dk is set; a
+			// The shared connection is disposed only when disposing is true and ownsConnection is set; a
 			// reused connection is left alone.
-			if (disposing && dk)
+			if (disposing && ownsConnection)
 			{
 				if (_driver != null)
 					_driver.Dispose();
@@ -460,7 +460,7 @@ namespace ComponentPro.Net
 		/// <param name="serverName">The server name or IP to establish connection to.</param>
 		public void Connect(string serverName)
 		{
-			// These overloads pass du directly and skip CheckServerAndPort, so validation of the
+			// These overloads pass _Config directly and skip CheckServerAndPort, so validation of the
 			// name and port is left to the four-argument CommonConnect.
 			CommonConnect(serverName, DefaultPort, _Config);
 		}
@@ -502,7 +502,7 @@ namespace ComponentPro.Net
 				tempConnection = _driver;
 			}
 
-			// dp is captured under the lock so a concurrent disconnect cannot clear it between the
+			// _driver is captured under the lock so a concurrent disconnect cannot clear it between the
 			// check and the call.
 			if (tempConnection != null)
 				tempConnection.KeepAlive();
@@ -516,7 +516,7 @@ namespace ComponentPro.Net
 		/// <param name="newPassword">The new password.</param>
 		public SecureShellChangePasswordResult ChangePassword(string userName, string oldPassword, string newPassword)
 		{
-			// dp is read without taking the lock, unlike FsKeepAlive.
+			// _driver is read without taking the lock, unlike FsKeepAlive.
 			FsCheckConnection();
 
 			return _driver.ChangePassword(userName, oldPassword, newPassword);

@@ -71,12 +71,12 @@ namespace ComponentPro.Net
 
         object[] IRemoteFileSystem.GetConnectionParameters ()
         {
-            return em;
+            return connectArgs;
         }
 
         object[] IRemoteFileSystem.GetAuthenticationParameters ()
         {
-            return en;
+            return authArgs;
         }
 
         #endregion
@@ -281,8 +281,8 @@ namespace ComponentPro.Net
 
             CopyMembersToAnotherSystem (copy);
 
-            copy.en = en;
-            copy.em = em;
+            copy.authArgs = authArgs;
+            copy.connectArgs = connectArgs;
             copy._UserName = _UserName;
             copy._ServerName = _ServerName;
             copy._ServerPort = _ServerPort;
@@ -297,17 +297,17 @@ namespace ComponentPro.Net
             copy._Encoding = _Encoding;
             copy._serverOs = _serverOs;
             copy._timeout = _timeout;
-            copy.e = e;
-            copy.f = f;
+            copy.maxDownloadSpeed = maxDownloadSpeed;
+            copy.maxUploadSpeed = maxUploadSpeed;
             copy._Config = _Config;
-            copy.dg = dg;
+            copy.proxy = proxy;
             copy._tranferType = _tranferType;
 
             copy._Encoding = _Encoding;
             copy._serverOs = _serverOs;
             copy._timeout = _timeout;
-            copy.e = e;
-            copy.f = f;
+            copy.maxDownloadSpeed = maxDownloadSpeed;
+            copy.maxUploadSpeed = maxUploadSpeed;
             copy._Config = _Config;
 
             copy._socketFactory = _socketFactory;
@@ -374,7 +374,7 @@ namespace ComponentPro.Net
         /// </summary>
         public int MaxDownloadSpeed {
             get {
-                return e;
+                return maxDownloadSpeed;
             }
 
             set {
@@ -385,11 +385,11 @@ namespace ComponentPro.Net
                 // The lock keeps the stored limit and the live stream's limit in step while other
                 // threads change them. A limit set before the stream exists is only stored here.
                 lock (_lockObj) {
-                    e = value;
+                    maxDownloadSpeed = value;
 
-                    if (da != null) {
+                    if (throttledChannel != null) {
 
-                        da.MaximumReadKilobytesPerSecond = e;
+                        throttledChannel.MaximumReadKilobytesPerSecond = maxDownloadSpeed;
                     }
                 }
             }
@@ -403,7 +403,7 @@ namespace ComponentPro.Net
         /// </summary>
         public int MaxUploadSpeed {
             get {
-                return f;
+                return maxUploadSpeed;
             }
 
             set {
@@ -413,10 +413,10 @@ namespace ComponentPro.Net
                 // This works the same as the download limit: the value is always stored, and it is
                 // pushed to the live stream only when one exists.
                 lock (_lockObj) {
-                    f = value;
+                    maxUploadSpeed = value;
 
-                    if (da != null) {
-                        this.da.MaximumWriteKilobytesPerSecond = f;
+                    if (throttledChannel != null) {
+                        this.throttledChannel.MaximumWriteKilobytesPerSecond = maxUploadSpeed;
                     }
                 }
             }
@@ -442,8 +442,8 @@ namespace ComponentPro.Net
                 if (_Encoding != value) {
                     _Encoding = value;
 
-                    if (dh != null) {
-                        dh.Encoding = value;
+                    if (sftpSession != null) {
+                        sftpSession.Encoding = value;
                     }
 
                     if (_driver != null)
@@ -539,8 +539,8 @@ namespace ComponentPro.Net
                     if (_driver != null)
                         _driver.Timeout = value;
 
-                    if (dh != null) {
-                        dh.Timeout = value;
+                    if (sftpSession != null) {
+                        sftpSession.Timeout = value;
                     }
 
                     if (_MainChannel != null)
@@ -575,7 +575,7 @@ namespace ComponentPro.Net
                 // callers do not query them twice.
                 CheckAndGetServerOs ();
 
-                home_dir = dl;
+                home_dir = currentDirectory;
             }
             return home_dir;
         }
@@ -901,7 +901,7 @@ namespace ComponentPro.Net
         public override String GetCurrentDirectory ()
         {
             // This returns the cached directory and does not ask the server.
-            return dl;
+            return currentDirectory;
         }
         #endregion
 
@@ -1200,7 +1200,7 @@ namespace ComponentPro.Net
             // Adding a handler uses the same lock-free compare-and-swap loop as ListItemReceived.
             add {
                 ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>
-                    h1 = ep;
+                    h1 = _setMultipleFilesAttributesCompleted;
                 ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>
                     h2;
                 do {
@@ -1210,13 +1210,13 @@ namespace ComponentPro.Net
                              System.Delegate.Combine (h2, value);
                     h1 =
                     System.Threading.Interlocked.CompareExchange (
-                        ref ep, h3, h2);
+                        ref _setMultipleFilesAttributesCompleted, h3, h2);
                 } while (h1 != h2);
             }
             // Removing a handler uses the same compare-and-swap loop as adding.
             remove {
                 ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>
-                    h1 = ep;
+                    h1 = _setMultipleFilesAttributesCompleted;
                 ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>
                     h2;
                 do {
@@ -1226,7 +1226,7 @@ namespace ComponentPro.Net
                              System.Delegate.Remove (h2, value);
                     h1 =
                         System.Threading.Interlocked
-                            .CompareExchange (ref ep, h3, h2);
+                            .CompareExchange (ref _setMultipleFilesAttributesCompleted, h3, h2);
                 } while (h1 != h2);
             }
         }
@@ -1248,7 +1248,7 @@ namespace ComponentPro.Net
         {
             // The handler is copied to a local first, so a concurrent unsubscribe cannot turn it
             // null between the check and the call.
-            ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> h = ep;
+            ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> h = _setMultipleFilesAttributesCompleted;
 
             if (h != null) {
                 h (sender, e);

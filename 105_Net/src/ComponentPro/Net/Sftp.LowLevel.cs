@@ -30,7 +30,7 @@ namespace ComponentPro.Net
             {
                 if (_state == RemoteFileSystemState.Disposed)
                 {
-                    throw new ObjectDisposedException(a);
+                    throw new ObjectDisposedException(objectName);
                 }
                 CheckSession();
             }
@@ -63,10 +63,10 @@ namespace ComponentPro.Net
                         return new SocketException((int)SocketError.ConnectionReset);
                     }
                 }
-                SftpServerSession transport = dh;
+                SftpServerSession transport = sftpSession;
                 if (transport != null)
                 {
-                    if (!dj.HasValue)
+                    if (!keepAliveRequestSent.HasValue)
                     {
                         // After 120000 ms (2 minutes) with no response from the server, one global
                         // request that wants a reply is sent. Only one is outstanding at a time;
@@ -74,19 +74,19 @@ namespace ComponentPro.Net
                         // stays correct across its wraparound for spans under about 24.8 days.
                         if (Environment.TickCount - transport.LastResponse > 120000)
                         {
-                            di = transport.SendGlobalRequestWantReply();
+                            keepAliveRequestId = transport.SendGlobalRequestWantReply();
                             // Sending the request also resets the keep-alive timer checked below,
                             // so no keep-alive follows in the same call.
-                            dj = de = Environment.TickCount;
+                            keepAliveRequestSent = lastKeepAliveSent = Environment.TickCount;
                         }
                     }
-                    else if (transport.HandleGlobalResponse(di))
+                    else if (transport.HandleGlobalResponse(keepAliveRequestId))
                     {
                         // The reply arrived, so the next silence check starts fresh.
-                        di = 0;
-                        dj = null;
+                        keepAliveRequestId = 0;
+                        keepAliveRequestSent = null;
                     }
-                    else if (Environment.TickCount - dj.Value > _timeout
+                    else if (Environment.TickCount - keepAliveRequestSent.Value > _timeout
                         && _timeout > 0)
                     {
                         // A timeout value of zero or less turns this off, and the pending request
@@ -102,10 +102,10 @@ namespace ComponentPro.Net
                     // A keep-alive goes out at most every 10000 ms. If none has been recorded yet,
                     // the elapsed time is taken as int.MaxValue, so the first call always sends
                     // one.
-                    if ((de.HasValue ? Environment.TickCount - de.Value : int.MaxValue) > 10000)
+                    if ((lastKeepAliveSent.HasValue ? Environment.TickCount - lastKeepAliveSent.Value : int.MaxValue) > 10000)
                     {
                         connection.KeepAlive();
-                        de = Environment.TickCount;
+                        lastKeepAliveSent = Environment.TickCount;
                     }
                 }
                 return null;
@@ -159,7 +159,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     CheckAsync(asyncOp);
                     path = GetAbsolutePath(path);
                 }
@@ -220,15 +220,15 @@ namespace ComponentPro.Net
 
                         // Read configured number of blocks.
                         int bufferSize = _Config.DownloadBlockSize;
-                        if (e > 0)
+                        if (maxDownloadSpeed > 0)
                         {
-                            if (e < 1024)
+                            if (maxDownloadSpeed < 1024)
                             {
                                 // A value of e between 1 and 1023 caps the block at e*256 bytes.
                                 // For example, e = 100 caps it at 25600 bytes. Values of 1024 and
                                 // over, or zero and under, leave the configured block size
                                 // unchanged.
-                                bufferSize = Math.Min(bufferSize, e * 256);
+                                bufferSize = Math.Min(bufferSize, maxDownloadSpeed * 256);
                             }
                         }
                         int blockSize;
@@ -463,7 +463,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     path = GetAbsolutePath(path);
                 }
 
@@ -494,7 +494,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     absolutePath = ResolvePath(null, path, true);
                 }
                 // The small known attributes are left out only for WeOnlyDo1, and only when
@@ -548,7 +548,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     path = GetAbsolutePath(path);
                 }
 
@@ -658,25 +658,25 @@ namespace ComponentPro.Net
             lock (_lockObj)
             {
                 _driver = null;
-                dk = false;
+                ownsConnection = false;
 
                 _ShellChannel = null;
                 _MainChannel = null;
                 _connected = false;
 
                 _shellChannel = null;
-                da = null;
+                throttledChannel = null;
 
-                dh = null;
-                dc = false;
-                dl = null;
+                sftpSession = null;
+                hasAuthentication = false;
+                currentDirectory = null;
 
-                dd = null;
+                homeDirectory = null;
                 _serverBrand = SftpServerBrand.Unknown;
 
-                dj = null;
-                di = 0;
-                de = null;
+                keepAliveRequestSent = null;
+                keepAliveRequestId = 0;
+                lastKeepAliveSent = null;
 
                 _ServerName = null;
                 _ServerPort = 0;
@@ -714,7 +714,7 @@ namespace ComponentPro.Net
         /// </summary>
         private void AuthenticateImpl(SecureShellGssApiCredentials credentials, AsyncOperation asyncOp)
         {
-            en = new object[] { credentials };
+            authArgs = new object[] { credentials };
 
             lock (_lockObj)
             {
@@ -722,9 +722,9 @@ namespace ComponentPro.Net
                 {
                     if (_state == RemoteFileSystemState.Disposed)
                     {
-                        throw new ObjectDisposedException(a);
+                        throw new ObjectDisposedException(objectName);
                     }
-                    else if (dc || _driver == null)
+                    else if (hasAuthentication || _driver == null)
                     {
                         throw new InvalidOperationException("Not connected to the server.");
                     }
@@ -793,14 +793,14 @@ namespace ComponentPro.Net
             SecureShellPrivateKey key, KeyboardInteractiveAuthenticationEventHandler keyboardInteractive,
             AsyncOperation asyncOp)
         {
-            en = new object[] { userName, password, key, keyboardInteractive };
+            authArgs = new object[] { userName, password, key, keyboardInteractive };
 
             lock (_lockObj)
             {
                 try
                 {
                     // Unlike the GSSAPI overload, this one has no disposed check of its own.
-                    if (dc || _driver == null)
+                    if (hasAuthentication || _driver == null)
                     {
                         throw new InvalidOperationException("Not connected to the server.");
                     }
@@ -886,7 +886,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     path = GetAbsolutePath(path);
                 }
 
@@ -1043,7 +1043,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     path = GetAbsolutePath(entry.DestinationFileInfo.FullName);
                 }
 
@@ -1112,11 +1112,11 @@ namespace ComponentPro.Net
                         int bufferSize = packageCounter;
                         // Same cap as for downloads: f between 1 and 1023 limits the block to
                         // f*256 bytes.
-                        if (f > 0)
+                        if (maxUploadSpeed > 0)
                         {
-                            if (f < 1024)
+                            if (maxUploadSpeed < 1024)
                             {
-                                bufferSize = Math.Min(bufferSize, f * 256);
+                                bufferSize = Math.Min(bufferSize, maxUploadSpeed * 256);
                             }
                         }
                         int blockSize = bufferSize;
@@ -1310,7 +1310,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     remotePath = GetAbsolutePath(remotePath);
                 }
                 transport.DeleteDirectory(remotePath, asyncOp);
@@ -1339,7 +1339,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     oldPath = GetAbsolutePath(oldPath);
                     newPath = GetAbsolutePath(newPath);
                 }
@@ -1369,7 +1369,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     remotePath = GetAbsolutePath(remotePath);
                 }
 
@@ -1414,7 +1414,7 @@ namespace ComponentPro.Net
                 lock (_lockObj)
                 {
                     CheckConnected();
-                    transport = dh;
+                    transport = sftpSession;
                     path = GetAbsolutePath(path);
                 }
                 transport.SetInfo(path, attributes, asyncOp);

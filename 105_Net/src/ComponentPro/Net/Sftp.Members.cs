@@ -180,19 +180,19 @@ namespace ComponentPro.Net
 		/// <summary>Connects the SSH transport and negotiates the session; authentication is a separate step.</summary>
 		void CommonConnect(string serverNameOrIp, int serverPort, SecureShellConfig config, AsyncOperation asyncOp)
 		{
-			em = new object[] { serverNameOrIp, serverPort, config };
+			connectArgs = new object[] { serverNameOrIp, serverPort, config };
 			SecureShellConnection connection;
 			lock (_lockObj)
 			{
 				if (_state == RemoteFileSystemState.Disposed)
-					throw new ObjectDisposedException(a);
+					throw new ObjectDisposedException(objectName);
 				if (_connected || _driver != null)
 					throw new InvalidOperationException("Already connected to the server.");
 				SetState(RemoteFileSystemState.Connecting, asyncOp);
 			}
 			try
 			{
-				connection = new SecureShellConnection(serverNameOrIp, serverPort, dg);
+				connection = new SecureShellConnection(serverNameOrIp, serverPort, proxy);
 				connection.Timeout = _timeout;
 				if (config != null)
 					connection.Parameters = config;
@@ -226,7 +226,7 @@ namespace ComponentPro.Net
 			lock (_lockObj)
 			{
 				_driver = connection;
-				dk = true;
+				ownsConnection = true;
 				_connected = true;
 				_ServerName = serverNameOrIp;
 				_ServerPort = serverPort;
@@ -264,7 +264,7 @@ namespace ComponentPro.Net
 		void OpenSftpSession(AsyncOperation asyncOp)
 		{
 			CommonConnect(asyncOp);
-			dc = true;
+			hasAuthentication = true;
 		}
 
 		/// <summary>The SFTP session is open: the home folder becomes the current one.</summary>
@@ -349,7 +349,7 @@ namespace ComponentPro.Net
 				path = ".";
 			if (!path.StartsWith("/", StringComparison.Ordinal))
 			{
-				string dir = basePath ?? dl ?? "/";
+				string dir = basePath ?? currentDirectory ?? "/";
 				path = dir.EndsWith("/", StringComparison.Ordinal) ? dir + path : dir + "/" + path;
 			}
 			List<string> parts = new List<string>();
@@ -425,7 +425,7 @@ namespace ComponentPro.Net
 			lock (_lockObj)
 			{
 				CheckConnected();
-				transport = dh;
+				transport = sftpSession;
 				path = GetAbsolutePath(path);
 			}
 			transport.DeleteFile(path, asyncOp);
@@ -534,7 +534,7 @@ namespace ComponentPro.Net
 				lock (_lockObj)
 				{
 					CheckConnected();
-					transport = dh;
+					transport = sftpSession;
 					canonicalPath = ResolvePath(null, path ?? ".", false);
 				}
 				List<SftpFileInfo> items = new List<SftpFileInfo>();

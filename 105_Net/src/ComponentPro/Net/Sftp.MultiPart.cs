@@ -54,7 +54,7 @@ namespace ComponentPro.Net
 					if (transfer.useMultipleConnections && index > 0)
 					{
 						client = (Sftp)transfer.owner.Clone();
-						client.EnsureFileSystem(transfer.owner, transfer.owner.em, transfer.owner.en);
+						client.EnsureFileSystem(transfer.owner, transfer.owner.connectArgs, transfer.owner.authArgs);
 						client.SetCurrentDirectorySync(transfer.currentDirectory, null);
 					}
 					using (Stream remote = client.GetDownloadStreamSync(RemotePath, SeekOrigin.Begin, remoteOffset, null))

@@ -114,7 +114,7 @@ namespace ComponentPro.Net
         {
             get
             {
-                return this.cp;
+                return this.encounteredFatalError;
             }
         }
 
@@ -181,7 +181,7 @@ namespace ComponentPro.Net
             int retryCount = 1;
             // The current directory is captured before reconnecting, because a new session would
             // otherwise start in the server's default directory.
-            string text = this.dl;
+            string text = this.currentDirectory;
             while (true)
             {
                 ReconnectingEventArgs e = new ReconnectingEventArgs(asyncOp, ex, retryCount, false, 0);
@@ -196,9 +196,9 @@ namespace ComponentPro.Net
                 this.WriteTrace(TraceEventType.Error, TraceCategory.General, "Connection to the server has been lost");
                 int startTickCount = Environment.TickCount;
                 // The wait applies only when less than ReconnectionFailureDelay milliseconds have
-                // passed since the tick count stored in d. Environment.TickCount wraps around, and
+                // passed since the tick count stored in lastReconnectionTick. Environment.TickCount wraps around, and
                 // the subtraction stays correct across the wrap.
-                if (startTickCount - this.d <= this.ReconnectionFailureDelay)
+                if (startTickCount - this.lastReconnectionTick <= this.ReconnectionFailureDelay)
                 {
                     this.WriteTrace(TraceEventType.Information, TraceCategory.General, $"Waiting for {this.ReconnectionFailureDelay / 1000f} seconds to reconnect...");
                     int num;
@@ -239,7 +239,7 @@ namespace ComponentPro.Net
                     {
                         // Setting this flag is what EncounteredFatalError reports: reconnection
                         // was given up after an error.
-                        this.cp = true;
+                        this.encounteredFatalError = true;
                         this.WriteTrace(TraceEventType.Error, TraceCategory.General, "Reconnection fails. Error: " + exception2.Message);
                         throw;
                     }
@@ -835,24 +835,24 @@ namespace ComponentPro.Net
             add
             {
                 ExtendedAsyncCompletedEventHandler<long> handler2;
-                ExtendedAsyncCompletedEventHandler<long> current = this.ct;
+                ExtendedAsyncCompletedEventHandler<long> current = this._resumeUploadFileCompleted;
                 do
                 {
                     handler2 = current;
                     ExtendedAsyncCompletedEventHandler<long> handler3 = (ExtendedAsyncCompletedEventHandler<long>)Delegate.Combine(handler2, value);
-                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this.ct, handler3, handler2);
+                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this._resumeUploadFileCompleted, handler3, handler2);
                 }
                 while (current != handler2);
             }
             remove
             {
                 ExtendedAsyncCompletedEventHandler<long> handler2;
-                ExtendedAsyncCompletedEventHandler<long> current = this.ct;
+                ExtendedAsyncCompletedEventHandler<long> current = this._resumeUploadFileCompleted;
                 do
                 {
                     handler2 = current;
                     ExtendedAsyncCompletedEventHandler<long> handler3 = (ExtendedAsyncCompletedEventHandler<long>)Delegate.Remove(handler2, value);
-                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this.ct, handler3, handler2);
+                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this._resumeUploadFileCompleted, handler3, handler2);
                 }
                 while (current != handler2);
             }
@@ -861,7 +861,7 @@ namespace ComponentPro.Net
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         protected virtual void OnResumeUploadFileCompleted(object sender, ExtendedAsyncCompletedEventArgs<long> e)
         {
-            ExtendedAsyncCompletedEventHandler<long> handler = this.ct;
+            ExtendedAsyncCompletedEventHandler<long> handler = this._resumeUploadFileCompleted;
             if (handler != null)
             {
                 handler(sender, e);
@@ -884,24 +884,24 @@ namespace ComponentPro.Net
             add
             {
                 ExtendedAsyncCompletedEventHandler<long> handler2;
-                ExtendedAsyncCompletedEventHandler<long> current = this.cu;
+                ExtendedAsyncCompletedEventHandler<long> current = this._resumeDownloadFileCompleted;
                 do
                 {
                     handler2 = current;
                     ExtendedAsyncCompletedEventHandler<long> handler3 = (ExtendedAsyncCompletedEventHandler<long>)Delegate.Combine(handler2, value);
-                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this.cu, handler3, handler2);
+                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this._resumeDownloadFileCompleted, handler3, handler2);
                 }
                 while (current != handler2);
             }
             remove
             {
                 ExtendedAsyncCompletedEventHandler<long> handler2;
-                ExtendedAsyncCompletedEventHandler<long> current = this.cu;
+                ExtendedAsyncCompletedEventHandler<long> current = this._resumeDownloadFileCompleted;
                 do
                 {
                     handler2 = current;
                     ExtendedAsyncCompletedEventHandler<long> handler3 = (ExtendedAsyncCompletedEventHandler<long>)Delegate.Remove(handler2, value);
-                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this.cu, handler3, handler2);
+                    current = Interlocked.CompareExchange<ExtendedAsyncCompletedEventHandler<long>>(ref this._resumeDownloadFileCompleted, handler3, handler2);
                 }
                 while (current != handler2);
             }
@@ -910,7 +910,7 @@ namespace ComponentPro.Net
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         protected virtual void OnResumeDownloadFileCompleted(object sender, ExtendedAsyncCompletedEventArgs<long> e)
         {
-            ExtendedAsyncCompletedEventHandler<long> handler = this.cu;
+            ExtendedAsyncCompletedEventHandler<long> handler = this._resumeDownloadFileCompleted;
             if (handler != null)
             {
                 handler(sender, e);

@@ -27,8 +27,8 @@ namespace ComponentPro.Net
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public event ExtendedAsyncCompletedEventHandler<long> UploadFileCompleted
         {
-            add { cv += value; }
-            remove { cv -= value; }
+            add { _uploadFileCompleted += value; }
+            remove { _uploadFileCompleted -= value; }
         }
 
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -37,7 +37,7 @@ namespace ComponentPro.Net
             // Copying the delegate to a local first means a handler removed on another thread
             // between the null test and the call cannot make the call throw
             // NullReferenceException.
-            ExtendedAsyncCompletedEventHandler<long> handler = cv;
+            ExtendedAsyncCompletedEventHandler<long> handler = _uploadFileCompleted;
             if (handler != null) handler(sender, e);
         }
 
@@ -95,8 +95,8 @@ namespace ComponentPro.Net
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public event ExtendedAsyncCompletedEventHandler<long> DownloadFileCompleted
         {
-            add { cw += value; }
-            remove { cw -= value; }
+            add { _downloadFileCompleted += value; }
+            remove { _downloadFileCompleted -= value; }
         }
 
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -104,7 +104,7 @@ namespace ComponentPro.Net
         {
             // The local copy keeps the null test and the call on the same delegate even if
             // handlers are removed concurrently.
-            ExtendedAsyncCompletedEventHandler<long> handler = cw;
+            ExtendedAsyncCompletedEventHandler<long> handler = _downloadFileCompleted;
             if (handler != null) handler(sender, e);
         }
 

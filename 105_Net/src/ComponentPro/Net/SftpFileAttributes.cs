@@ -255,7 +255,7 @@ namespace ComponentPro.Net
 		}
 
 		/// <summary>
-		/// Negative IDs are rejected because they are stored unsigned. Setting flag c makes the IDs
+		/// Negative IDs are rejected because they are stored unsigned. Setting flag UidGid makes the IDs
 		/// get written.
 		/// </summary>
 		public void SetUserAndGroup(int userId, int groupId)
