@@ -4,11 +4,11 @@ using System.Text;
 using ComponentPro.Net;
 
 // The SFTP wire-message family (draft-ietf-secsh-filexfer): one writer, one reader and one packet base, which the
-// part's packet classes reach under the three names they were written with (c_ig/c_ik/c_ij, FxpEncoder/FxpDecoder/
+// part's packet classes reach under the three names they were written with (SftpDataWriter/SftpDataReader/SftpPacketBase, FxpEncoder/FxpDecoder/
 // FxpSftpPacket, SftpPacketWriter/SftpPacketReader/SftpPacket). Written from their callers.
 
 /// <summary>Writes SSH data types (RFC 4251) big-endian into a growing buffer.</summary>
-internal class c_ig
+internal class SftpDataWriter
 {
 	private readonly MemoryStream buffer = new MemoryStream();
 
@@ -33,19 +33,19 @@ internal class c_ig
 	public byte[] ToArray() { return buffer.ToArray(); }
 }
 
-internal class FxpEncoder : c_ig { }
+internal class FxpEncoder : SftpDataWriter { }
 
 internal class SftpPacketWriter : FxpEncoder { }
 
 /// <summary>Reads SSH data types (RFC 4251) from a part of an array.</summary>
-internal class c_ik
+internal class SftpDataReader
 {
 	private readonly byte[] data;
 	private readonly int end;
 	private readonly Encoding encoding;
 	private int position;
 
-	public c_ik(byte[] data, int offset, int length, Encoding encoding)
+	public SftpDataReader(byte[] data, int offset, int length, Encoding encoding)
 	{
 		this.data = data;
 		this.position = offset;
@@ -104,7 +104,7 @@ internal class c_ik
 	public byte[] GetBuffer() { return data; }
 }
 
-internal class SftpPacketReader : c_ik
+internal class SftpPacketReader : SftpDataReader
 {
 	public SftpPacketReader(byte[] data, int offset, int length, Encoding encoding) : base(data, offset, length, encoding) { }
 }
@@ -115,22 +115,22 @@ internal class FxpDecoder : SftpPacketReader
 }
 
 /// <summary>An SFTP packet: its type byte and the static writers of the SSH data types.</summary>
-internal abstract class c_ij
+internal abstract class SftpPacketBase
 {
 	protected internal byte packetType;
 
 	public byte PktType { get { return packetType; } }
 
-	public static void Write(c_ig writer, byte value) { writer.WriteRaw(new[] { value }, 0, 1); }
-	public static void Write(c_ig writer, uint value) { writer.WriteUInt32(value); }
-	public static void Write(c_ig writer, long value) { writer.WriteUInt64((ulong)value); }
-	public static void Write(c_ig writer, string value)
+	public static void Write(SftpDataWriter writer, byte value) { writer.WriteRaw(new[] { value }, 0, 1); }
+	public static void Write(SftpDataWriter writer, uint value) { writer.WriteUInt32(value); }
+	public static void Write(SftpDataWriter writer, long value) { writer.WriteUInt64((ulong)value); }
+	public static void Write(SftpDataWriter writer, string value)
 	{
 		byte[] b = writer.Encoding.GetBytes(value ?? "");
 		Write(writer, b, 0, b.Length, false);
 	}
 	/// <summary>Writes a byte range; raw leaves out the uint32 length before it.</summary>
-	public static void Write(c_ig writer, byte[] value, int offset, int count, bool raw)
+	public static void Write(SftpDataWriter writer, byte[] value, int offset, int count, bool raw)
 	{
 		if (!raw)
 			writer.WriteUInt32((uint)count);
@@ -138,11 +138,11 @@ internal abstract class c_ij
 	}
 }
 
-internal abstract class SftpPacket : c_ij
+internal abstract class SftpPacket : SftpPacketBase
 {
 	protected SftpPacket(byte type) { packetType = type; }
 
-	public static void Write(c_ig writer, byte[] value, bool raw) { Write(writer, value, 0, value.Length, raw); }
+	public static void Write(SftpDataWriter writer, byte[] value, bool raw) { Write(writer, value, 0, value.Length, raw); }
 
 	public static string ToHexString(byte[] data)
 	{
@@ -170,11 +170,11 @@ internal abstract class FxpSftpPacket : SftpPacket
 
 	protected FxpSftpPacket(FxpType type) : base((byte)type) { }
 
-	public static void EncodeByte(c_ig encoder, byte value) { Write(encoder, value); }
-	public static void EncodeUInt32(c_ig encoder, uint value) { Write(encoder, value); }
-	public static void EncodeUInt64(c_ig encoder, long value) { Write(encoder, value); }
-	public static void EncodeString(c_ig encoder, string value) { Write(encoder, value); }
-	public static void EncodeBytes(c_ig encoder, byte[] value, bool raw) { Write(encoder, value, raw); }
+	public static void EncodeByte(SftpDataWriter encoder, byte value) { Write(encoder, value); }
+	public static void EncodeUInt32(SftpDataWriter encoder, uint value) { Write(encoder, value); }
+	public static void EncodeUInt64(SftpDataWriter encoder, long value) { Write(encoder, value); }
+	public static void EncodeString(SftpDataWriter encoder, string value) { Write(encoder, value); }
+	public static void EncodeBytes(SftpDataWriter encoder, byte[] value, bool raw) { Write(encoder, value, raw); }
 
 	public static string HexTable(byte[] data) { return ToHexString(data); }
 

@@ -69,7 +69,7 @@ namespace ComponentPro.Sftp.Tests
             Assert.True(name.Items[0].IsFile);
             Assert.Equal(42, name.Items[0].Length);
             Assert.True(name.Items[1].IsDirectory);
-            Assert.StartsWith("drwxr-xr-x", name.Items[1].c_db2ad44(DateTime.Now));
+            Assert.StartsWith("drwxr-xr-x", name.Items[1].GetListingLine(DateTime.Now));
         }
 
         [Fact]

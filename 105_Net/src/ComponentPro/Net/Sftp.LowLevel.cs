@@ -521,7 +521,7 @@ namespace ComponentPro.Net
                 // settings are applied only to a real result.
                 if (fileInfo != null)
                 {
-                    fileInfo.c_c3455f5c(_serverBrand, _Config.TreatUnknownItemsAsFiles);
+                    fileInfo.ApplyServerSettings(_serverBrand, _Config.TreatUnknownItemsAsFiles);
                 }
                 return fileInfo;
             }

@@ -489,7 +489,7 @@ namespace ComponentPro.Net
 				if (handler != null)
 				{
 					// A handler may leave the item out (Skip) or abort the listing (Cancel).
-					SftpListItemReceivedEventArgs e = new SftpListItemReceivedEventArgs(item.c_db2ad44(DateTime.Now), item, asyncOp);
+					SftpListItemReceivedEventArgs e = new SftpListItemReceivedEventArgs(item.GetListingLine(DateTime.Now), item, asyncOp);
 					handler(this, e);
 					if (e.Aborted)
 						throw new FileSystemOperationCanceledException("The operation was canceled.", item);
@@ -521,7 +521,7 @@ namespace ComponentPro.Net
 		{
 			List<string> lines = new List<string>();
 			foreach (SftpFileInfo item in ReadDirectoryItems(path, searchCondition, asyncOp))
-				lines.Add(item.c_db2ad44(DateTime.Now));
+				lines.Add(item.GetListingLine(DateTime.Now));
 			return lines.ToArray();
 		}
 
@@ -552,7 +552,7 @@ namespace ComponentPro.Net
 					{
 						foreach (SftpFileInfo item in batch)
 						{
-							item.c_c3455f5c(_serverBrand, _Config.TreatUnknownItemsAsFiles);
+							item.ApplyServerSettings(_serverBrand, _Config.TreatUnknownItemsAsFiles);
 							items.Add(item);
 						}
 					}

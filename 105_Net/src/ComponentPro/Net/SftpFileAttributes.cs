@@ -46,7 +46,7 @@ namespace ComponentPro.Net
 		/// Reads attributes in wire order. Each field is read only when its flag is set, so the
 		/// read order must match the packet layout or every later field shifts.
 		/// </summary>
-		internal SftpFileAttributes(c_ik buffer, int version)
+		internal SftpFileAttributes(SftpDataReader buffer, int version)
 		{
 			uint flags = buffer.ReadUInt32();
 			// Only the flag bits inside this mask are kept; any other bits sent by the server are
@@ -231,7 +231,7 @@ namespace ComponentPro.Net
 		/// offset and the offset at each stored time. For example, now at UTC+2 and a stored time
 		/// at UTC+1 adds 3600 seconds. Each time is read before its field changes.
 		/// </summary>
-		internal void c_33696baf()
+		internal void ShiftTimesToLocalOffset()
 		{
 			DateTime lastWriteTime = LastWriteTime;
 			DateTime now = DateTime.Now;
@@ -246,7 +246,7 @@ namespace ComponentPro.Net
 		/// <summary>
 		/// Treats an entry with no file-type bits as a regular file.
 		/// </summary>
-		internal void c_17f84a4b()
+		internal void TypelessToRegularFile()
 		{
 			if ((this.permissions & FileTypeMask) == 0)
 			{
@@ -314,7 +314,7 @@ namespace ComponentPro.Net
 		/// </summary>
 		/// <param name="writer">Packet that object must be written to.</param>
 		/// <param name="context"></param>
-		internal void Write(c_ig writer, SftpVersionResponse context)
+		internal void Write(SftpDataWriter writer, SftpVersionResponse context)
 		{
 			int version = context.Version;
 			SftpAttributeFlags flags = this.flags;
@@ -350,7 +350,7 @@ namespace ComponentPro.Net
 
 			// The flag word is masked before it is written, so set flags outside the mask are not
 			// announced.
-			c_ij.Write(writer, ((uint)flags & 0xbf));
+			SftpPacketBase.Write(writer, ((uint)flags & 0xbf));
 
 			if (version >= 4)
 			{
@@ -372,12 +372,12 @@ namespace ComponentPro.Net
 						type = SftpAttributeType.Unknown;
 						break;
 				}
-				c_ij.Write(writer, (byte)type);
+				SftpPacketBase.Write(writer, (byte)type);
 			}
 
 			if ((flags & SftpAttributeFlags.Size) == SftpAttributeFlags.Size)
 			{
-				c_ij.Write(writer, this.size);
+				SftpPacketBase.Write(writer, this.size);
 			}
 
 			if (version >= 4)
@@ -386,32 +386,32 @@ namespace ComponentPro.Net
 				{
 					if (this.user != null)
 					{
-						c_ij.Write(writer, this.user);
+						SftpPacketBase.Write(writer, this.user);
 					}
 					else
 					{
-						c_ij.Write(writer, this.userId.ToString());
+						SftpPacketBase.Write(writer, this.userId.ToString());
 					}
 
 					if (this.group != null)
 					{
-						c_ij.Write(writer, this.group);
+						SftpPacketBase.Write(writer, this.group);
 					}
 					else
 					{
-						c_ij.Write(writer, this.groupId.ToString());
+						SftpPacketBase.Write(writer, this.groupId.ToString());
 					}
 				}
 			}
 			else if ((flags & SftpAttributeFlags.UidGid) == SftpAttributeFlags.UidGid)
 			{
-				c_ij.Write(writer, this.userId);
-				c_ij.Write(writer, this.groupId);
+				SftpPacketBase.Write(writer, this.userId);
+				SftpPacketBase.Write(writer, this.groupId);
 			}
 
 			if ((flags & SftpAttributeFlags.Permissions) == SftpAttributeFlags.Permissions)
 			{
-				c_ij.Write(writer, this.permissions);
+				SftpPacketBase.Write(writer, this.permissions);
 			}
 
 			if (version >= 4)
@@ -419,25 +419,25 @@ namespace ComponentPro.Net
 				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
 					// Version 4 writes each time as a 64-bit value.
-					c_ij.Write(writer, (long)this.accessed);
+					SftpPacketBase.Write(writer, (long)this.accessed);
 				}
 
 				if ((flags & SftpAttributeFlags.CreateTime) == SftpAttributeFlags.CreateTime)
 				{
-					c_ij.Write(writer, (long)this.created);
+					SftpPacketBase.Write(writer, (long)this.created);
 				}
 
 				if ((flags & SftpAttributeFlags.ModifyTime) == SftpAttributeFlags.ModifyTime)
 				{
-					c_ij.Write(writer, (long)this.modified);
+					SftpPacketBase.Write(writer, (long)this.modified);
 				}
 			}
 			else
 			{
 				if ((flags & SftpAttributeFlags.AccessModifyTime) == SftpAttributeFlags.AccessModifyTime)
 				{
-					c_ij.Write(writer, this.accessed);
-					c_ij.Write(writer, this.modified);
+					SftpPacketBase.Write(writer, this.accessed);
+					SftpPacketBase.Write(writer, this.modified);
 				}
 			}
 		}

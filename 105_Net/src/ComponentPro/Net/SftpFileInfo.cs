@@ -32,23 +32,23 @@ namespace ComponentPro.Net
     /// Adjusts attributes for server quirks. Type-less entries become regular files for the listed
     /// brands, or when implementsSleep is set. The WeOnlyDo brands also get their times shifted.
     /// </summary>
-    internal void c_c3455f5c(SftpServerBrand brand, bool implementsSleep)
+    internal void ApplyServerSettings(SftpServerBrand brand, bool implementsSleep)
     {
       if (implementsSleep || brand == SftpServerBrand.WeOnlyDo1 || brand == SftpServerBrand.WeOnlyDo2 || brand == SftpServerBrand.CoreFTP || brand == SftpServerBrand.PSFTPd)
       {
-        this.data.c_17f84a4b();
+        this.data.TypelessToRegularFile();
       }
 
       if (brand == SftpServerBrand.WeOnlyDo1 || brand == SftpServerBrand.WeOnlyDo2)
       {
-        this.data.c_33696baf();
+        this.data.ShiftTimesToLocalOffset();
       }
     }
 
     /// <summary>
     /// Builds a Unix-style listing line only when the server sent none; a raw line always wins.
     /// </summary>
-    internal string c_db2ad44(DateTime now)
+    internal string GetListingLine(DateTime now)
     {
       if (this.rawPath != null)
       {
@@ -120,7 +120,7 @@ namespace ComponentPro.Net
     /// Reads a long name whose length prefix counts characters, not bytes. For example, a length of
     /// 2 over "é" (2 bytes) and "a" consumes 3 bytes.
     /// </summary>
-    private static string ReadLongNameWithWorkaround(c_ik packet)
+    private static string ReadLongNameWithWorkaround(SftpDataReader packet)
     {
       uint length = packet.ReadUInt32();
       byte[] data = packet.GetBuffer();
@@ -196,7 +196,7 @@ namespace ComponentPro.Net
     /// Reads the name, then the long listing line for version 3 and earlier, then the attributes.
     /// This order matches the packet layout.
     /// </summary>
-    internal SftpFileInfo(Sftp fileSystem, string path, c_ik packet, int version, bool supportsShortFileNames)
+    internal SftpFileInfo(Sftp fileSystem, string path, SftpDataReader packet, int version, bool supportsShortFileNames)
     {
       string filename = packet.ReadString();
       if (version < 4)
@@ -472,7 +472,7 @@ namespace ComponentPro.Net
         else
         {
           // Without a raw line from the server, the line is built using the current time.
-          return this.c_db2ad44(DateTime.Now);
+          return this.GetListingLine(DateTime.Now);
         }
       }
       internal set
