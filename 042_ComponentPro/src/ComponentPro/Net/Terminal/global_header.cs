@@ -198,7 +198,7 @@ namespace ComponentPro.Net.Terminal
 		/// Turns the boolean settings into SshOptions flags. RaiseEventsFromCurrentThread and
 		/// SecureShellConfig are not part of the result.
 		/// </summary>
-		internal SshOptions c_fa184885()
+		internal SshOptions ToSshOptions()
 		{
 			SshOptions options = 0;
 			if (WaitForServerWelcomeMessage)
