@@ -1176,7 +1176,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			((IScreenTarget)this._screen).SetCharacterSet(val1, val2);
+			this._screen.SetCharacterSet(val1, val2);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1486,7 +1486,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	{
 		get
 		{
-			return ((IScreenTarget)this._screen).ForegroundColor;
+			return this._screen.ForegroundColor;
 		}
 		set
 		{
@@ -1497,7 +1497,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			{
 				Monitor.Enter(syncRoot, ref lockTaken);
 				FlushPending();
-				((IScreenTarget)this._screen).ForegroundColor = value;
+				this._screen.ForegroundColor = value;
 			}
 			finally
 			{
