@@ -898,7 +898,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	/// Screen operations flush pending text first so earlier characters are written before the
 	/// change, keeping output in order.
 	/// </summary>
-	public void Clear(ScreenClearMode val1)
+	public void Clear(ScreenClearMode mode)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -907,7 +907,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.Clear(val1);
+			this._screen.Clear(mode);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -918,7 +918,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			}
 		}
 	}
-	public void EraseArea(int val1, int val2, int val3, int val4)
+	public void EraseArea(int left, int top, int width, int height)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -927,7 +927,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.EraseArea(val1, val2, val3, val4);
+			this._screen.EraseArea(left, top, width, height);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -945,7 +945,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	{
 		this._window.Bell();
 	}
-	public void SetCursorMode(ScreenCursorMode val1)
+	public void SetCursorMode(ScreenCursorMode mode)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -954,7 +954,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.SetCursorMode(val1);
+			this._screen.SetCursorMode(mode);
 			OnCaretMoved();
 		}
 		finally
@@ -1055,7 +1055,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	{
 		this._screen.RestoreCursor();
 	}
-	public void MoveArea(int val1, int val2, int val3, int val4, int val5, int val6)
+	public void MoveArea(int left, int top, int width, int height, int targetLeft, int targetTop)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1064,7 +1064,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.MoveArea(val1, val2, val3, val4, val5, val6);
+			this._screen.MoveArea(left, top, width, height, targetLeft, targetTop);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -1076,19 +1076,19 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 		}
 	}
 
-	void IScreenTarget.OnServerInstruction(ServerInstructionReceivedEventArgs val1)
+	void IScreenTarget.OnServerInstruction(ServerInstructionReceivedEventArgs e)
 	{
-		this._window.OnServerInstructionReceived(val1);
+		this._window.OnServerInstructionReceived(e);
 	}
 
-	void IScreenTarget.SetSize(int val1, int val2)
+	void IScreenTarget.SetSize(int columns, int rows)
 	{
-		this._screen.SetSize(val1, val2);
+		this._screen.SetSize(columns, rows);
 	}
 
-	void IScreenWindow.c_60e2f633(ref int val1, ref int val2, bool val3, out CursorStyle val4)
+	void IScreenWindow.c_60e2f633(ref int columns, ref int rows, bool query, out CursorStyle style)
 	{
-		this._window.c_60e2f633(ref val1, ref val2, val3, out val4);
+		this._window.c_60e2f633(ref columns, ref rows, query, out style);
 	}
 
 	void IScreenWindow.Bell()
@@ -1099,7 +1099,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	{
 	}
 
-	void IScreenWindow.OnServerInstructionReceived(ServerInstructionReceivedEventArgs val1)
+	void IScreenWindow.OnServerInstructionReceived(ServerInstructionReceivedEventArgs e)
 	{
 	}
 
@@ -1142,7 +1142,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	{
 		this._screen.Bell();
 	}
-	public void SetCursorPosition(int val1, int val2)
+	public void SetCursorPosition(int column, int row)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1151,7 +1151,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.SetCursorPosition(val1, val2);
+			this._screen.SetCursorPosition(column, row);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1167,7 +1167,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	{
 		this._screen.Reset();
 	}
-	public void SetCharacterSet(CharacterSetState val1, bool val2)
+	public void SetCharacterSet(CharacterSetState state, bool value)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1176,7 +1176,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.SetCharacterSet(val1, val2);
+			this._screen.SetCharacterSet(state, value);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1199,7 +1199,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 	/// character after a CR, or when the tracked column reaches the width. A lone CR only sets a
 	/// flag so that CR LF is written in one batch.
 	/// </summary>
-	public virtual void WriteChar(char val1)
+	public virtual void WriteChar(char value)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1207,10 +1207,10 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 		{
 			Monitor.Enter(syncRoot, ref lockTaken);
 			OnBeforeChange();
-			this._pending.Append(val1);
-			if (IsControlCharacter(val1))
+			this._pending.Append(value);
+			if (IsControlCharacter(value))
 			{
-				if (val1 == (char)13) {
+				if (value == (char)13) {
 					this._carriageReturnPending = true;
 				} else
 				{
@@ -1223,7 +1223,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 				OnDisplayUpdated();
 			} else
 			{
-				OnDataComing(val1);
+				OnDataComing(value);
 				// _cursorLeft tracks the column locally without asking the screen. With width 80
 				// and the cursor at 79, one more character makes it 80 and forces a flush, after
 				// which the column is re-read from the screen.
@@ -1235,7 +1235,7 @@ internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 				}
 			}
 			OnCaretMoved();
-			switch (val1)
+			switch (value)
 			{
 				case (char)10:
 					OnLineFeed();
