@@ -1,4 +1,4 @@
-// Written for the preset shape outlines the renderer's dispatcher (WordPdfRenderer.9.cs) names and no file draws.
+// Written for the preset shape outlines the renderer's dispatcher (WordPdfRenderer.FontsAndShapePaths.cs) names and no file draws.
 // No reader of the Word unit produces these shapes (the DrawingML shape model of ShapeModel.cs is filled by none),
 // so each is the plain stand-in: the shape's box as a rectangle outline. The name each case calls is kept; the
 // shape it draws for is the dispatcher's case, given beside it.
