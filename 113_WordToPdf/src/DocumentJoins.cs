@@ -63,7 +63,7 @@ namespace ComponentPro.Word
     public partial class TableOfContent
     {
         /// <summary>Reads the levels and styles from the field's switches.</summary>
-        internal void c_5d7f3c61()
+        internal void ReadSwitches()
         {
             AnalyzeSwitches();
         }

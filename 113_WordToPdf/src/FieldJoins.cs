@@ -50,7 +50,7 @@ namespace ComponentPro.Word
 
         /// <summary>The first text of the field's result, whose format the result is drawn in; the field itself
         /// when its result holds none.</summary>
-        internal TextRange c_bb12f845()
+        internal TextRange GetFirstResultRange()
         {
             foreach (ParagraphItem item in Range)
             {
@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The bookmark a REF or PAGEREF field points at (its first argument); false when it names none.</summary>
-        internal bool c_4375d980(ref string bookmarkName)
+        internal bool TryGetBookmarkName(ref string bookmarkName)
         {
             string value = FieldValue;
             if (string.IsNullOrEmpty(value))

@@ -97,7 +97,7 @@ internal interface TextSegmentWidget : LayoutElement
 internal interface StringWidget : TextSegmentWidget
 {
     /// <summary>The size of a piece of the text in the element's font.</summary>
-    SizeF c_b2d7632(string text);
+    SizeF MeasureText(string text);
 }
 
 /// <summary>A font as the layout keeps it; the renderer asks it for the System.Drawing font.</summary>
@@ -389,7 +389,7 @@ internal class FormattedTextWidget : LayoutWidgetBase
     }
 
     /// <summary>The paragraph the text stands in.</summary>
-    internal Paragraph c_7d73367a()
+    internal Paragraph GetOwnerParagraph()
     {
         return paragraph;
     }
@@ -419,13 +419,13 @@ internal class WidgetList : List<LayoutWidget>
 internal class DocumentContext
 {
     /// <summary>The font's line spacing.</summary>
-    internal double c_8e029546(Font font)
+    internal double GetLineSpacing(Font font)
     {
         return font.GetHeight(72f);
     }
 
     /// <summary>The font's cell height (ascent and descent).</summary>
-    internal double c_b9cc64d2(Font font)
+    internal double GetCellHeight(Font font)
     {
         FontFamily family = font.FontFamily;
         int cell = family.GetCellAscent(font.Style) + family.GetCellDescent(font.Style);
@@ -444,13 +444,13 @@ internal class MatrixBuilder
     internal Matrix Matrix = new Matrix();
 
     /// <summary>Scales by x and y after what the matrix does.</summary>
-    internal void c_2d7cad2d(float x, float y)
+    internal void Scale(float x, float y)
     {
         Matrix.Scale(x, y, MatrixOrder.Append);
     }
 
     /// <summary>Applies the other matrix after what this one does.</summary>
-    internal void c_dd8b2baa(MatrixBuilder other)
+    internal void Multiply(MatrixBuilder other)
     {
         Matrix.Multiply(other.Matrix, MatrixOrder.Append);
     }
@@ -774,7 +774,7 @@ internal class LayoutContext
                 if (field != null && field.FieldType == FieldType.FieldPage)
                 {
                     string number = page.Number.ToString();
-                    SizeF measured = layouter.MeasureText(field.c_bb12f845(), number);
+                    SizeF measured = layouter.MeasureText(field.GetFirstResultRange(), number);
                     LayoutWidget numberWidget = new LayoutWidget(field, new RectangleF(x, 0f, measured.Width, measured.Height));
                     numberWidget.TextTag = number;
                     line.Add(numberWidget);

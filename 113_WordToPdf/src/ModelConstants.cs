@@ -28,7 +28,7 @@ namespace ComponentPro.Word
 
         /// <summary>True for a light colour, on which automatic text is black (white on a dark one): its
         /// brightness (0.299 R + 0.587 G + 0.114 B) is at least half.</summary>
-        internal static bool c_f0e188a9(Color color)
+        internal static bool IsLightColor(Color color)
         {
             return color.R * 299 + color.G * 587 + color.B * 114 >= 128000;
         }

@@ -21,7 +21,7 @@ namespace ComponentPro.Word
     {
         /// <summary>How the text wraps around the item: inline for an item of the text; a floating picture's,
         /// text box's, shape's or chart's own wrapping.</summary>
-        internal virtual TextWrappingStyle c_5b3103f5()
+        internal virtual TextWrappingStyle GetTextWrappingStyle()
         {
             return TextWrappingStyle.Inline;
         }
@@ -29,7 +29,7 @@ namespace ComponentPro.Word
 
     public partial class Picture
     {
-        internal override TextWrappingStyle c_5b3103f5()
+        internal override TextWrappingStyle GetTextWrappingStyle()
         {
             return TextWrappingStyle;
         }
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
 
     public partial class TextBox
     {
-        internal override TextWrappingStyle c_5b3103f5()
+        internal override TextWrappingStyle GetTextWrappingStyle()
         {
             return TextBoxFormat.TextWrappingStyle;
         }
@@ -59,7 +59,7 @@ namespace ComponentPro.Word
 
         /// <summary>The size of a piece of the range's text in its font (the renderer asks it character by character:
         /// one measuring layouter serves each thread).</summary>
-        SizeF StringWidget.c_b2d7632(string text)
+        SizeF StringWidget.MeasureText(string text)
         {
             if (measuringLayouter == null)
                 measuringLayouter = new ParagraphLayouter();

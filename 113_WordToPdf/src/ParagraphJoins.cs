@@ -18,7 +18,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Whether the widget holds the whole paragraph with its after spacing at its bottom.</summary>
-        internal bool c_3aca61cc(LayoutWidget widget)
+        internal bool HasAfterSpacing(LayoutWidget widget)
         {
             float after = ParagraphFormat.AfterSpacing;
             return widget != null && widget.Widget == (LayoutElement)this && after > 0f && widget.Bounds.Height >= after;
@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         /// <summary>Whether the paragraph and a neighbour are drawn in one border box: the neighbour has the same
         /// borders (style, width, colour, space of each side) and the same indents. <paramref name="left"/> is
         /// where this paragraph's border box starts; the neighbour's starts there when its indents are the same.</summary>
-        internal bool c_201b6367(Paragraph other, float left)
+        internal bool SharesBorderBox(Paragraph other, float left)
         {
             if (other == null)
                 return false;
@@ -52,9 +52,9 @@ namespace ComponentPro.Word
 
         /// <summary>Whether the paragraph's first item floats: the layout puts it first among its line's widgets,
         /// though it takes no place in the line, so the line's text starts at the second.</summary>
-        internal bool c_3ce6c05d()
+        internal bool StartsWithFloatingItem()
         {
-            return ChildEntities.Count > 1 && ChildEntities[0].c_ee78d91d(false);
+            return ChildEntities.Count > 1 && ChildEntities[0].IsFloating(false);
         }
     }
 
@@ -62,9 +62,9 @@ namespace ComponentPro.Word
     {
         /// <summary>Whether the item floats apart from the text line. With <paramref name="wrappedOnly"/>, only an
         /// item the text wraps around counts (not one in front of or behind the text).</summary>
-        internal bool c_ee78d91d(bool wrappedOnly)
+        internal bool IsFloating(bool wrappedOnly)
         {
-            TextWrappingStyle wrapping = c_5b3103f5();
+            TextWrappingStyle wrapping = GetTextWrappingStyle();
             if (wrapping == TextWrappingStyle.Inline)
                 return false;
             return !wrappedOnly || (wrapping != TextWrappingStyle.InFrontOfText && wrapping != TextWrappingStyle.Behind);

@@ -104,7 +104,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The dash pattern of a border style; a compound style sets the outline's compound line.</summary>
-        internal LineDashing c_1a7ca2ff(BorderStyle style, ref TextBoxLineStyle lineStyle)
+        internal LineDashing GetLineDashing(BorderStyle style, ref TextBoxLineStyle lineStyle)
         {
             switch (style)
             {

@@ -519,7 +519,7 @@ namespace ComponentPro.Word
         /// <summary>The text colour the shape's style gives.</summary>
         internal Color FontRefColor;
 
-        internal override TextWrappingStyle c_5b3103f5()
+        internal override TextWrappingStyle GetTextWrappingStyle()
         {
             return WrapFormat.TextWrappingStyle;
         }
@@ -555,13 +555,13 @@ namespace ComponentPro.Word
         internal WrapFormat WrapFormat = new WrapFormat();
         internal ChartImageSource MsChart = new ChartImageSource();
 
-        internal override TextWrappingStyle c_5b3103f5()
+        internal override TextWrappingStyle GetTextWrappingStyle()
         {
             return WrapFormat.TextWrappingStyle;
         }
 
         /// <summary>Readies the chart's image source for drawing: its size.</summary>
-        internal void c_129ab074()
+        internal void PrepareImageSource()
         {
             MsChart.Width = Width;
             MsChart.Height = Height;

@@ -111,7 +111,7 @@ internal partial class WordPdfRenderer : RendererBase
             // The bottom margin is added only when the next paragraph continues the same border
             // and this is not the last item on the page. needBorder then stops the bottom margin
             // being added again further down.
-            if (p_paragraph.c_201b6367(borderPara, paragraphLayoutInfo.Margins.Left + (paragraphLayoutInfo.FirstLineIndent > 0 ? 0 : paragraphLayoutInfo.FirstLineIndent)) && !p_boundsOfParagraph.IsLastItemInPage)
+            if (p_paragraph.SharesBorderBox(borderPara, paragraphLayoutInfo.Margins.Left + (paragraphLayoutInfo.FirstLineIndent > 0 ? 0 : paragraphLayoutInfo.FirstLineIndent)) && !p_boundsOfParagraph.IsLastItemInPage)
             {
                 if (!p_useRuleForBorder || isBottomMostBorder)
                 {
@@ -192,7 +192,7 @@ internal partial class WordPdfRenderer : RendererBase
         {
             Section section = node as Section;
             float pageWidth = section.PageSetup.ClientWidth;
-            float sectionBgAreaLeft = PageHelper.c_db86aa2(section);
+            float sectionBgAreaLeft = PageHelper.GetBackgroundLeft(section);
 
             if (section.Columns.Count > 1)
             {

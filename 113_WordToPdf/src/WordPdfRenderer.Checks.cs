@@ -57,7 +57,7 @@ internal partial class WordPdfRenderer : RendererBase
 			if (paragraph.IsInCell)
 			{
 				ComponentPro.Word.CellFormat cellFormat = (paragraph.OwnerBase as ComponentPro.Word.TableCell).CellFormat;
-				if (!cellFormat.BackColor.IsEmpty && !ComponentPro.Word.WordColor.c_f0e188a9(cellFormat.BackColor))
+				if (!cellFormat.BackColor.IsEmpty && !ComponentPro.Word.WordColor.IsLightColor(cellFormat.BackColor))
 				{
 					textColor = System.Drawing.Color.White;
 				}
@@ -84,9 +84,9 @@ internal partial class WordPdfRenderer : RendererBase
 						color = BlendColors(color, backColor, amount);
 					}
 					// White text is chosen only when the resulting shading (a blended percent
-					// texture, or the solid pattern colour) is not judged light by c_f0e188a9; any
+					// texture, or the solid pattern colour) is not judged light by IsLightColor; any
 					// other texture falls back to black.
-					if (((!color.IsEmpty && textureStyle.ToString().Contains("Percent")) || textureStyle == ComponentPro.Word.TextureStyle.TextureSolid) && !ComponentPro.Word.WordColor.c_f0e188a9(color))
+					if (((!color.IsEmpty && textureStyle.ToString().Contains("Percent")) || textureStyle == ComponentPro.Word.TextureStyle.TextureSolid) && !ComponentPro.Word.WordColor.IsLightColor(color))
 					{
 						textColor = System.Drawing.Color.White;
 					}
@@ -96,11 +96,11 @@ internal partial class WordPdfRenderer : RendererBase
 					}
 				}
 			}
-			if (owner is ComponentPro.Word.TextBox && (owner as ComponentPro.Word.TextBox).TextBoxFormat != null && !(owner as ComponentPro.Word.TextBox).TextBoxFormat.FillColor.IsEmpty && !ComponentPro.Word.WordColor.c_f0e188a9((owner as ComponentPro.Word.TextBox).TextBoxFormat.FillColor))
+			if (owner is ComponentPro.Word.TextBox && (owner as ComponentPro.Word.TextBox).TextBoxFormat != null && !(owner as ComponentPro.Word.TextBox).TextBoxFormat.FillColor.IsEmpty && !ComponentPro.Word.WordColor.IsLightColor((owner as ComponentPro.Word.TextBox).TextBoxFormat.FillColor))
 			{
 				textColor = System.Drawing.Color.White;
 			}
-			if (!paragraph.ParagraphFormat.BackColor.IsEmpty && !ComponentPro.Word.WordColor.c_f0e188a9(paragraph.ParagraphFormat.BackColor))
+			if (!paragraph.ParagraphFormat.BackColor.IsEmpty && !ComponentPro.Word.WordColor.IsLightColor(paragraph.ParagraphFormat.BackColor))
 			{
 				textColor = System.Drawing.Color.White;
 			}
@@ -108,7 +108,7 @@ internal partial class WordPdfRenderer : RendererBase
 			// can turn the text back to black even over a dark cell or paragraph.
 			if (!characterFormat.TextBackgroundColor.IsEmpty)
 			{
-				if (ComponentPro.Word.WordColor.c_f0e188a9(characterFormat.TextBackgroundColor))
+				if (ComponentPro.Word.WordColor.IsLightColor(characterFormat.TextBackgroundColor))
 				{
 					textColor = System.Drawing.Color.Black;
 				}
@@ -339,7 +339,7 @@ internal partial class WordPdfRenderer : RendererBase
 		for (int i = 0; i < ((System.Collections.Generic.List<LayoutWidget>)widget.ChildWidgets).Count; i++)
 		{
 			LayoutWidget child = ((System.Collections.Generic.List<LayoutWidget>)widget.ChildWidgets)[i];
-			if (child.Widget is ComponentPro.Word.TextRange || child.Widget is SplitTextWidget || ((child.Widget is ComponentPro.Word.Picture || child.Widget is ComponentPro.Word.Shape || child.Widget is ComponentPro.Word.TextBox) && (child.Widget as ComponentPro.Word.ParagraphItem).c_5b3103f5() == ComponentPro.Word.TextWrappingStyle.Inline))
+			if (child.Widget is ComponentPro.Word.TextRange || child.Widget is SplitTextWidget || ((child.Widget is ComponentPro.Word.Picture || child.Widget is ComponentPro.Word.Shape || child.Widget is ComponentPro.Word.TextBox) && (child.Widget as ComponentPro.Word.ParagraphItem).GetTextWrappingStyle() == ComponentPro.Word.TextWrappingStyle.Inline))
 			{
 				return (child.Bounds.Height != 0f) ? (child.Bounds.Bottom - offset) : child.Bounds.Y;
 			}
@@ -355,10 +355,10 @@ internal partial class WordPdfRenderer : RendererBase
 		bool hasAfterSpacing = false;
 		ComponentPro.Word.Paragraph paragraph = widget.Widget as ComponentPro.Word.Paragraph;
 		// In cells whose row height is not exact, the paragraph's after spacing is excluded from
-		// the bottom when c_3aca61cc reports it applies to this widget.
+		// the bottom when HasAfterSpacing reports it applies to this widget.
 		if (paragraph != null && paragraph.IsInCell && !(((paragraph.OwnerTextBody as ComponentPro.Word.TableCell).Owner as ComponentPro.Word.TableRow).m_layoutInfo as RowLayoutInfo).IsExactlyRowHeight)
 		{
-			hasAfterSpacing = (widget.Widget as ComponentPro.Word.Paragraph).c_3aca61cc(widget);
+			hasAfterSpacing = (widget.Widget as ComponentPro.Word.Paragraph).HasAfterSpacing(widget);
 		}
 		if (hasAfterSpacing)
 		{

@@ -283,7 +283,7 @@ internal partial class WordPdfRenderer : RendererBase
 	{
         if (g.Document.ChartToImageConverter != null)
         {
-			g.c_129ab074();
+			g.PrepareImageSource();
 			
             DrawChart(g, @as);
         }
@@ -305,18 +305,18 @@ internal partial class WordPdfRenderer : RendererBase
 		{
 			case FieldType.FieldNumPages:
 				
-				CurrentTextRange = g.c_bb12f845();
+				CurrentTextRange = g.GetFirstResultRange();
 				DrawTextRun(g.FieldResult, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				return;
 			case FieldType.FieldPage:
 				
-				CurrentTextRange = g.c_bb12f845();
+				CurrentTextRange = g.GetFirstResultRange();
 				DrawTextRun(@as.TextTag, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
 				return;
 			case FieldType.FieldRef:
 			case FieldType.FieldPageRef:
 				string ca = null;
-				if (g.c_4375d980(ref ca))
+				if (g.TryGetBookmarkName(ref ca))
 				{
 					set_CurrentRefField(g);
 					set_CurrentBookmarkName(ca);
@@ -331,7 +331,7 @@ internal partial class WordPdfRenderer : RendererBase
 					{
 						AdjustLineBaseline(EquationFields[cb].LayouttedEQField, @as.Bounds.X, @as.Bounds.Y);
 
-						CurrentTextRange = g.c_bb12f845();
+						CurrentTextRange = g.GetFirstResultRange();
 						DrawEquationFields(EquationFields[cb].LayouttedEQField, CurrentTextRange.CharacterFormat);
 						return;
 					}
@@ -505,7 +505,7 @@ internal partial class WordPdfRenderer : RendererBase
         }
         // The run width is the measured leader text plus the widget's extra width.
         RectangleF cf = new RectangleF(by, ca, MeasureText(cd, g.CharacterFormat.Font, cc).Width + @as.SubWidth, cb);
-        DrawTextRun(cd, g.CharacterFormat, g.c_7d73367a().ParagraphFormat, cf, @as.Bounds.Width, @as);
+        DrawTextRun(cd, g.CharacterFormat, g.GetOwnerParagraph().ParagraphFormat, cf, @as.Bounds.Width, @as);
     }
 	
 	private void DrawEquationNodes(LayoutElement2 g, CharacterFormat @as, StringAlignment by)

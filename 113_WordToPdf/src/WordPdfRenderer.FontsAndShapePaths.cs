@@ -820,7 +820,7 @@ internal partial class WordPdfRenderer : RendererBase {
         System.Single right = 0;
         for (System.Int32 i = 0; i < widget.ChildWidgets.Count; i++) {
             ComponentPro.Word.ParagraphItem item = widget.ChildWidgets[i].Widget as ComponentPro.Word.ParagraphItem;
-            if (item != null && !item.c_ee78d91d(false)) {
+            if (item != null && !item.IsFloating(false)) {
                 if (left > widget.ChildWidgets[i].Bounds.X) {
                     System.Drawing.RectangleF childBounds = widget.ChildWidgets[i].Bounds;
                     left = childBounds.X;

@@ -47,7 +47,7 @@ internal partial class WordPdfRenderer
 
     /// <summary>The line segment an arrowhead sits on: from the line's second point to the tip for the head at its
     /// beginning (ComputeShapeRotation turns that one round), from the last point but one to the tip at its end.</summary>
-    private void c_54cdee1b(bool isBegin, PointF tip, PointF[] linePoints, ref PointF start, ref PointF end)
+    private void GetArrowheadSegment(bool isBegin, PointF tip, PointF[] linePoints, ref PointF start, ref PointF end)
     {
         end = tip;
         if (linePoints == null || linePoints.Length < 2)
@@ -70,7 +70,7 @@ internal partial class WordPdfRenderer
 internal static class PageHelper
 {
     /// <summary>Where a section's background area starts: its left margin.</summary>
-    internal static float c_db86aa2(Section section)
+    internal static float GetBackgroundLeft(Section section)
     {
         return section.PageSetup.Margins.Left;
     }

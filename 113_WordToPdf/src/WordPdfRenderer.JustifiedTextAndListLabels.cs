@@ -504,19 +504,19 @@ internal partial class WordPdfRenderer : RendererBase
   if (((global::System.Collections.Generic.List<LayoutWidget>)((global::System.Collections.Generic.List<LayoutWidget>)widget.ChildWidgets)[0].ChildWidgets).Count > 0)
   {
    int index = 0;
-   if (paragraph.c_3ce6c05d())
+   if (paragraph.StartsWithFloatingItem())
    {
     index = 1;
    }
    LayoutElement firstElement = ((global::System.Collections.Generic.List<LayoutWidget>)((global::System.Collections.Generic.List<LayoutWidget>)widget.ChildWidgets)[0].ChildWidgets)[index].Widget;
    // When the first item is not text or an inline object, the label lines up with the first item
    // that is.
-   if (!((firstElement is global::ComponentPro.Word.TextRange) || (firstElement is SplitTextWidget) || ((((firstElement is global::ComponentPro.Word.Picture) || (firstElement is global::ComponentPro.Word.Shape) || (firstElement is global::ComponentPro.Word.TextBox) || (firstElement is global::ComponentPro.Word.Chart)) && ((firstElement as global::ComponentPro.Word.ParagraphItem).c_5b3103f5() == global::ComponentPro.Word.TextWrappingStyle.Inline)))))
+   if (!((firstElement is global::ComponentPro.Word.TextRange) || (firstElement is SplitTextWidget) || ((((firstElement is global::ComponentPro.Word.Picture) || (firstElement is global::ComponentPro.Word.Shape) || (firstElement is global::ComponentPro.Word.TextBox) || (firstElement is global::ComponentPro.Word.Chart)) && ((firstElement as global::ComponentPro.Word.ParagraphItem).GetTextWrappingStyle() == global::ComponentPro.Word.TextWrappingStyle.Inline)))))
    {
     for (index = 1; index < ((global::System.Collections.Generic.List<LayoutWidget>)((global::System.Collections.Generic.List<LayoutWidget>)widget.ChildWidgets)[0].ChildWidgets).Count; index++)
     {
      LayoutElement element = ((global::System.Collections.Generic.List<LayoutWidget>)((global::System.Collections.Generic.List<LayoutWidget>)widget.ChildWidgets)[0].ChildWidgets)[index].Widget;
-     if ((element is global::ComponentPro.Word.TextRange) || (element is SplitTextWidget) || ((((element is global::ComponentPro.Word.Picture) || (element is global::ComponentPro.Word.Shape) || (element is global::ComponentPro.Word.TextBox) || (element is global::ComponentPro.Word.Chart)) && ((element as global::ComponentPro.Word.ParagraphItem).c_5b3103f5() == global::ComponentPro.Word.TextWrappingStyle.Inline))))
+     if ((element is global::ComponentPro.Word.TextRange) || (element is SplitTextWidget) || ((((element is global::ComponentPro.Word.Picture) || (element is global::ComponentPro.Word.Shape) || (element is global::ComponentPro.Word.TextBox) || (element is global::ComponentPro.Word.Chart)) && ((element as global::ComponentPro.Word.ParagraphItem).GetTextWrappingStyle() == global::ComponentPro.Word.TextWrappingStyle.Inline))))
      {
       float elementX;
       if (!(paragraph.ParagraphFormat.Bidi))

@@ -473,7 +473,7 @@ internal partial class WordPdfRenderer : RendererBase
 					// Borders are joined only when the neighbouring paragraph has borders and is
 					// on the same page; the first or last item on a page is treated as a separate
 					// box.
-					needBottomBorder = paragraph.c_201b6367(nextNode as Paragraph, lLayoutParagraph.Margins.Left + leftIndent);
+					needBottomBorder = paragraph.SharesBorderBox(nextNode as Paragraph, lLayoutParagraph.Margins.Left + leftIndent);
 				}
 			}
 
@@ -485,7 +485,7 @@ internal partial class WordPdfRenderer : RendererBase
 				preBorders = preParagraphFormat.Borders;
 				if (!preBorders.NoBorder)
 				{
-					needTopBorder = paragraph.c_201b6367(preNode as Paragraph,
+					needTopBorder = paragraph.SharesBorderBox(preNode as Paragraph,
 						lLayoutParagraph.Margins.Left + leftIndent);
 				}
 			}

@@ -193,9 +193,9 @@ internal partial class WordPdfRenderer : RendererBase
         if (foreColor.IsEmpty)
         {
             if (style == TextureStyle.TextureSolid)
-                foreColor = WordColor.c_f0e188a9(foreColor) ? Color.White : Color.Black;
+                foreColor = WordColor.IsLightColor(foreColor) ? Color.White : Color.Black;
             else
-                foreColor = WordColor.c_f0e188a9(backColor) ? Color.Black : Color.White;
+                foreColor = WordColor.IsLightColor(backColor) ? Color.Black : Color.White;
         }
 
         if (style == TextureStyle.TextureSolid)
@@ -399,7 +399,7 @@ shape.FlipHorizantal)
     private void FillArrowheadCorners(Shape shape, PointF[] linePoints, ref PointF[] arrow, float angle, float length, bool isBegin)
     {
         PointF start = default, end = default;
-        c_54cdee1b(isBegin, arrow[0], linePoints, ref start, ref end);
+        GetArrowheadSegment(isBegin, arrow[0], linePoints, ref start, ref end);
         double rotation = ComputeShapeRotation(shape, start, end, isBegin);
         float x = 0, y = 0;
         // Corners 1 and 3 sit length away from the line end, on either side of the shaft at ±angle
@@ -449,7 +449,7 @@ shape.FlipHorizantal)
 
     internal float GetFontHeight(Font font)
     {
-        return (float)get_FontMetric().c_8e029546(font);
+        return (float)get_FontMetric().GetLineSpacing(font);
     }
 
     internal float GetEquationFieldOffset(Field field)

@@ -642,7 +642,7 @@ internal partial class WordPdfRenderer : RendererBase  {
         TextBoxLineStyle lineStyle = TextBoxLineStyle.Simple;
         // The call maps the border style to a dash pattern, and that pattern is applied to the
         // given pen.
-        LineDashing lineDash = obj.c_1a7ca2ff((BorderStyle)(int)borderStyle.BorderLineStyle, ref lineStyle);
+        LineDashing lineDash = obj.GetLineDashing((BorderStyle)(int)borderStyle.BorderLineStyle, ref lineStyle);
         return ApplyDashStyle(lineDash, pdfBorder);
     }
 
@@ -741,7 +741,7 @@ internal partial class WordPdfRenderer : RendererBase  {
 
             int currentIndex = 0;
             while ((currentIndex = FindWordBreakIndex(text, startIndex)) > -1) {
-                SizeF currWidth = strWidget.c_b2d7632(text.Substring(startIndex, currentIndex));
+                SizeF currWidth = strWidget.MeasureText(text.Substring(startIndex, currentIndex));
                 // When the next word would overflow the offset, startIndex is reset to 0. The
                 // index passed on then becomes -1, and FindLineBreakIndex decides the break from
                 // the start of the text.

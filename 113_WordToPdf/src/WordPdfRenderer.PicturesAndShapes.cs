@@ -110,7 +110,7 @@ internal partial class WordPdfRenderer : RendererBase
 				spacing = GetVerticalOffset(bounds, true) * 2f;
 				if (spacing > 0f)
 				{
-					spacing += (float)get_FontMetric().c_b9cc64d2(((ParagraphItem)picture).OwnerParagraph.BreakCharacterFormat.Font);
+					spacing += (float)get_FontMetric().GetCellHeight(((ParagraphItem)picture).OwnerParagraph.BreakCharacterFormat.Font);
 				}
 			}
 			float width = bounds.Width;

@@ -286,7 +286,7 @@ internal partial class WordPdfRenderer : RendererBase
 
             foreach (TableOfContent tmpToc in para.Document.TOC.Values)
             {
-                tmpToc.c_5d7f3c61();
+                tmpToc.ReadSwitches();
 
                 // The level is the 1-based position of the entry in TOCLevels, counted in
                 // enumeration order, not the dictionary key.

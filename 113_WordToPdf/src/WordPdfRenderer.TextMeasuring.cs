@@ -775,9 +775,9 @@ internal partial class WordPdfRenderer : RendererBase
         source.Matrix = matrix;
         // Scaling by (scale, -scale), applying the matrix, then flipping y again maps between the
         // top-down page and PDF's bottom-up coordinates.
-        result.c_2d7cad2d(scale, -scale);
-        result.c_dd8b2baa(source);
-        result.c_2d7cad2d(1f, -1f);
+        result.Scale(scale, -scale);
+        result.Multiply(source);
+        result.Scale(1f, -1f);
         return result;
     }
 

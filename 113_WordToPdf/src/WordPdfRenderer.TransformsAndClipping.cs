@@ -701,7 +701,7 @@ internal partial class WordPdfRenderer : RendererBase
             {
                 // Measures growing prefixes. At the first prefix wider than currLineWidth, the
                 // character before the overflowing one becomes the break.
-                gdiSize = textFragment.c_b2d7632(line.Substring(0, i + 1));
+                gdiSize = textFragment.MeasureText(line.Substring(0, i + 1));
                 if (gdiSize.Width > currLineWidth)
                 {
                     length = i - 1;
@@ -745,7 +745,7 @@ internal partial class WordPdfRenderer : RendererBase
         }
         else if (strArr.Length >= 1)
         {
-            gdiSize = textFragment.c_b2d7632(strArr[0]);
+            gdiSize = textFragment.MeasureText(strArr[0]);
             // If the first word alone is wider than the page and no next line is expected, the
             // break is discarded, and the fallback below keeps the whole line.
             if (gdiSize.Width > pageWidth)

@@ -637,8 +637,8 @@ internal partial class WordPdfRenderer : RendererBase
                             cb.ChildWidgets[cd].IsLastLine = true;
                         }
                         int ce = 0;
-                        // The first item is skipped when the paragraph reports c_3ce6c05d as true.
-                        if (ca != null && ca.c_3ce6c05d() == true)
+                        // The first item is skipped when the paragraph reports StartsWithFloatingItem as true.
+                        if (ca != null && ca.StartsWithFloatingItem() == true)
                             ce = 1;
                         // Example: Width 120 with 4 spaces of 2.5 extra each becomes 120 - 10 =
                         // 110.
@@ -649,9 +649,9 @@ internal partial class WordPdfRenderer : RendererBase
                             LayoutWidget ch = cb.ChildWidgets[cf];
                             // Only inline items, or items that are not floating-capable objects,
                             // are repositioned. Floating shapes keep their own X.
-                            if (!(cg.Widget is TextBox) && !(cg.Widget is Picture) && !(cg.Widget is Chart) && !(cg.Widget is ComponentPro.Word.Shape) || (cg.Widget as ParagraphItem).c_5b3103f5() == TextWrappingStyle.Inline)
+                            if (!(cg.Widget is TextBox) && !(cg.Widget is Picture) && !(cg.Widget is Chart) && !(cg.Widget is ComponentPro.Word.Shape) || (cg.Widget as ParagraphItem).GetTextWrappingStyle() == TextWrappingStyle.Inline)
                             {
-                                if (!(ch.Widget is TextBox) && !(ch.Widget is Picture) && !(ch.Widget is Chart) && !(ch.Widget is ComponentPro.Word.Shape) || (ch.Widget as ParagraphItem).c_5b3103f5() == TextWrappingStyle.Inline)
+                                if (!(ch.Widget is TextBox) && !(ch.Widget is Picture) && !(ch.Widget is Chart) && !(ch.Widget is ComponentPro.Word.Shape) || (ch.Widget as ParagraphItem).GetTextWrappingStyle() == TextWrappingStyle.Inline)
                                 {
                                     System.Drawing.RectangleF cn = ch.Bounds;
                                     // The spacing is removed only when SubWidth is non-zero.
