@@ -110,11 +110,6 @@ internal class LayoutFont
         this.font = font;
     }
 
-    internal Font c_2016456a()
-    {
-        return font;
-    }
-
     internal Font ToFont()
     {
         return font;

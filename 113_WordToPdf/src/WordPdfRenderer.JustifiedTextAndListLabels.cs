@@ -20,7 +20,7 @@ internal partial class WordPdfRenderer : RendererBase
   }
   float leadingOffset = 0;
   string[] words = text.Split(' ');
-  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null && ((LayoutElement)CurrentTextRange).LayoutInfo.Font != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.c_2016456a() : CreateRunFont(charFormat, text);
+  global::System.Drawing.Font font = (CurrentTextRange != null && ((LayoutElement)CurrentTextRange).LayoutInfo != null && ((LayoutElement)CurrentTextRange).LayoutInfo.Font != null) ? ((LayoutElement)CurrentTextRange).LayoutInfo.Font.ToFont() : CreateRunFont(charFormat, text);
   global::System.Drawing.StringFormat stringFormat = new global::System.Drawing.StringFormat(get_StringFormt());
   if (charFormat.Bidi)
   {
@@ -440,7 +440,7 @@ internal partial class WordPdfRenderer : RendererBase
   float listOffset = -(global::System.Math.Abs(layoutInfo.ListTab));
   global::System.Drawing.SizeF labelSize = new global::System.Drawing.SizeF();
   bool isPictureBullet = false;
-  global::System.Drawing.Font listFont = layoutInfo.ListFont.c_2016456a();
+  global::System.Drawing.Font listFont = layoutInfo.ListFont.ToFont();
   global::ComponentPro.Word.ListLevel listLevel = listFormat.CurrentListLevel;
   if (layoutInfo.CurrentListType == global::ComponentPro.Word.ListType.Bulleted && listLevel.PicBullet != null)
   { 
@@ -572,7 +572,7 @@ internal partial class WordPdfRenderer : RendererBase
   string leaderText = GetTabLeaderText(layoutInfo);
   if (leaderText != string.Empty)
   {
-   float leaderWidth = MeasureText(leaderText, layoutInfo.ListFont.c_2016456a(), null, layoutInfo.CharacterFormat, true, false).Width;
+   float leaderWidth = MeasureText(leaderText, layoutInfo.ListFont.ToFont(), null, layoutInfo.CharacterFormat, true, false).Width;
    // The leader fills whatever part of the list tab the label does not use. The used width is
    // first rounded up to whole leader characters. For example, ListTab 36, usedWidth 20 and
    // leaderWidth 3 give ceil(6.67) = 7, which is 21 used, so fillWidth is 15 and five leader
@@ -581,7 +581,7 @@ internal partial class WordPdfRenderer : RendererBase
    string leader = string.Empty;
    for (int count = (int)global::System.Math.Floor(fillWidth / leaderWidth), i = 0; i < count; ++i)
     leader += leaderText;
-   global::System.Drawing.SizeF leaderSize = MeasureText(leader, layoutInfo.ListFont.c_2016456a(), null, layoutInfo.CharacterFormat, true, false);
+   global::System.Drawing.SizeF leaderSize = MeasureText(leader, layoutInfo.ListFont.ToFont(), null, layoutInfo.CharacterFormat, true, false);
    // The leader ends at startX, so it is drawn starting fillWidth to the left of that point. A
    // null widget is passed here.
    DrawTextRun(leader, layoutInfo.CharacterFormat, paragraph.ParagraphFormat, new global::System.Drawing.RectangleF(startX - fillWidth, y, leaderSize.Width, leaderSize.Height), leaderSize.Width, null);

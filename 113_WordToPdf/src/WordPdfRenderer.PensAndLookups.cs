@@ -242,7 +242,7 @@ internal partial class WordPdfRenderer : RendererBase  {
         // For example, ListTab 18 gives -18; a right-aligned value 6 wide then gives -24.
         float tab = -Math.Abs(format.ListTab);
         SizeF size = new SizeF();
-        Font font = format.ListFont.c_2016456a();
+        Font font = format.ListFont.ToFont();
         ListLevel level = format2.CurrentListLevel;
         if (format.CurrentListType == ListType.Bulleted && null != level.PicBullet) {
             // Picture bullets return the picture width as a positive value and skip the alignment

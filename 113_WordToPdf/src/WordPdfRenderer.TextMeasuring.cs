@@ -597,7 +597,7 @@ internal partial class WordPdfRenderer : RendererBase
         {
             characterFormat = paragraph.BreakCharacterFormat;
         }
-        Font font = (textRange.m_layoutInfo != null && textRange.m_layoutInfo.Font != null) ? textRange.m_layoutInfo.Font.c_2016456a() : this.GetRunFont(textRange, characterFormat, text);
+        Font font = (textRange.m_layoutInfo != null && textRange.m_layoutInfo.Font != null) ? textRange.m_layoutInfo.Font.ToFont() : this.GetRunFont(textRange, characterFormat, text);
         StringFormat format = new StringFormat(this.get_StringFormt());
         if (characterFormat.Bidi)
         {

@@ -313,17 +313,17 @@ internal partial class WordPdfRenderer : RendererBase
         TextRange textRange = new TextRange(trange.Document);
         textRange.ApplyCharacterFormat(format);
         if (format.Font.Underline || format.Font.Strikeout)
-            FillSpaceLeader(trange.m_layoutInfo.Font.c_2016456a(), widget, tempFormat, ref text);
+            FillSpaceLeader(trange.m_layoutInfo.Font.ToFont(), widget, tempFormat, ref text);
         switch (layoutInfo.CurrTabLeader)
         {
             case TabLeaderKind.Dotted:
-                FillDotLeader(trange.m_layoutInfo.Font.c_2016456a(), widget, format, tempFormat, ref text);
+                FillDotLeader(trange.m_layoutInfo.Font.ToFont(), widget, format, tempFormat, ref text);
                 break;
             case TabLeaderKind.Hyphenated:
-                FillDashLeader(trange.m_layoutInfo.Font.c_2016456a(), widget, format, tempFormat, ref text);
+                FillDashLeader(trange.m_layoutInfo.Font.ToFont(), widget, format, tempFormat, ref text);
                 break;
             case TabLeaderKind.Single:
-                FillUnderscoreLeader(trange.m_layoutInfo.Font.c_2016456a(), widget, format, tempFormat, ref text);
+                FillUnderscoreLeader(trange.m_layoutInfo.Font.ToFont(), widget, format, tempFormat, ref text);
                 break;
         }
     }
@@ -786,18 +786,18 @@ internal partial class WordPdfRenderer : RendererBase
         if (textRange.CharacterFormat != null)
         {
             if (textRange.CharacterFormat.Font.Underline || textRange.CharacterFormat.Font.Strikeout)
-                FillSpaceLeader(textRange.m_layoutInfo.Font.c_2016456a(), widget, tempFormat, ref text);
+                FillSpaceLeader(textRange.m_layoutInfo.Font.ToFont(), widget, tempFormat, ref text);
         }
         switch (layoutInfo.CurrTabLeader)
         {
             case TabLeaderKind.Dotted:
-                FillDotLeader(textRange.m_layoutInfo.Font.c_2016456a(), widget, textRange.CharacterFormat, tempFormat, ref text);
+                FillDotLeader(textRange.m_layoutInfo.Font.ToFont(), widget, textRange.CharacterFormat, tempFormat, ref text);
                 break;
             case TabLeaderKind.Hyphenated:
-                FillDashLeader(textRange.m_layoutInfo.Font.c_2016456a(), widget, textRange.CharacterFormat, tempFormat, ref text);
+                FillDashLeader(textRange.m_layoutInfo.Font.ToFont(), widget, textRange.CharacterFormat, tempFormat, ref text);
                 break;
             case TabLeaderKind.Single:
-                FillUnderscoreLeader(textRange.m_layoutInfo.Font.c_2016456a(), widget, textRange.CharacterFormat, tempFormat, ref text);
+                FillUnderscoreLeader(textRange.m_layoutInfo.Font.ToFont(), widget, textRange.CharacterFormat, tempFormat, ref text);
                 break;
         }
     }
