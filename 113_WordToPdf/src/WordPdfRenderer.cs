@@ -96,18 +96,18 @@ internal partial class WordPdfRenderer : RendererBase
     /// A null PDF graphics throws an exception, and both surfaces are given the same page unit so
     /// that coordinates agree.
     /// </summary>
-    internal WordPdfRenderer(CPPDFGraphics.PdfGraphics g, System.Drawing.Graphics @as, GraphicsUnit by)
+    internal WordPdfRenderer(CPPDFGraphics.PdfGraphics pdf, System.Drawing.Graphics drawingGraphics, GraphicsUnit pageUnit)
         : this()
     {
-        if (g == null)
+        if (pdf == null)
         {
             throw new System.ArgumentException("Graphics");
         }
-        pdfGraphics = g;
-        pdfGraphics.PageUnit = by;
+        pdfGraphics = pdf;
+        pdfGraphics.PageUnit = pageUnit;
 
-        graphics = @as;
-        graphics.PageUnit = by;
+        graphics = drawingGraphics;
+        graphics.PageUnit = pageUnit;
     }
     #endregion
 
@@ -116,91 +116,91 @@ internal partial class WordPdfRenderer : RendererBase
     /// Records a link from the current bookmark name to the first bookmark with the same name. If
     /// no bookmark matches, the target bounds and page number stay at their defaults.
     /// </summary>
-    private void RecordBookmarkHyperlink(System.Drawing.RectangleF g)
+    private void RecordBookmarkHyperlink(System.Drawing.RectangleF sourceBounds)
     {
-        Dictionary<string, RendererBase.BookmarkTarget> @as = new Dictionary<string, RendererBase.BookmarkTarget>();
-        RendererBase.BookmarkTarget by = new RendererBase.BookmarkTarget();
-        by.HyperlinkValue = this.get_CurrentBookmarkName();
-        by.SourceBounds = g;
-        by.SourcePageNumber = RendererBase.PageNumber;
-        foreach (Bookmark ca in get_Bookmarks())
+        Dictionary<string, RendererBase.BookmarkTarget> link = new Dictionary<string, RendererBase.BookmarkTarget>();
+        RendererBase.BookmarkTarget target = new RendererBase.BookmarkTarget();
+        target.HyperlinkValue = this.get_CurrentBookmarkName();
+        target.SourceBounds = sourceBounds;
+        target.SourcePageNumber = RendererBase.PageNumber;
+        foreach (Bookmark bookmark in get_Bookmarks())
         {
-            if (ca.get_BookmarkName() == this.get_CurrentBookmarkName())
+            if (bookmark.get_BookmarkName() == this.get_CurrentBookmarkName())
             {
-                by.TargetBounds = ca.get_Bounds();
-                by.TargetPageNumber = ca.get_PageNumber();
+                target.TargetBounds = bookmark.get_Bounds();
+                target.TargetPageNumber = bookmark.get_PageNumber();
                 break;
             }
         }
         // A one-entry dictionary is used per link so that duplicate names can appear in separate
         // entries without Add throwing.
-        @as.Add(by.HyperlinkValue, by);
-        get_BookmarkHyperlinksList().Add(@as);
+        link.Add(target.HyperlinkValue, target);
+        get_BookmarkHyperlinksList().Add(link);
     }
 
     /// <summary>
     /// Points 1 to 3 form the arrowhead triangle. It is added to the path and also filled directly
     /// in the pen's colour.
     /// </summary>
-    private void FillArrowHead(System.Drawing.PointF[] g, ref CPPDFGraphics.PdfPath @as, CPPDFGraphics.PdfPen by)
+    private void FillArrowHead(System.Drawing.PointF[] points, ref CPPDFGraphics.PdfPath path, CPPDFGraphics.PdfPen pen)
     {
-        System.Drawing.PointF[] ca;
-        ca = new System.Drawing.PointF[] { g[1], g[2], g[3] };
-        @as.AddPolygon(ca);
-        @as.CloseFigure();
-        this.get_Graphics().FillPolygon(new SolidBrush(Color.FromArgb(by.Color.R, by.Color.G, by.Color.B)), ca);
+        System.Drawing.PointF[] head;
+        head = new System.Drawing.PointF[] { points[1], points[2], points[3] };
+        path.AddPolygon(head);
+        path.CloseFigure();
+        this.get_Graphics().FillPolygon(new SolidBrush(Color.FromArgb(pen.Color.R, pen.Color.G, pen.Color.B)), head);
     }
 
     /// <summary>
     /// Local references are appended as a fragment to file and URL links but not to email links.
     /// Bookmark links go to the bookmark list instead of the external hyperlink list.
     /// </summary>
-    private void RegisterHyperlink(Hyperlink g, System.Drawing.RectangleF @as)
+    private void RegisterHyperlink(Hyperlink hyperlink, System.Drawing.RectangleF bounds)
     {
-        string by = "";
-        string ca = string.Empty;
-        if (g.c_NKL.IsLocal && g.c_NKL.c_S7W != null && g.c_NKL.c_S7W != string.Empty)
+        string target = "";
+        string fragment = string.Empty;
+        if (hyperlink.c_NKL.IsLocal && hyperlink.c_NKL.c_S7W != null && hyperlink.c_NKL.c_S7W != string.Empty)
         {
-            ca = "#" + g.c_NKL.c_S7W;
+            fragment = "#" + hyperlink.c_NKL.c_S7W;
         }
-        Dictionary<string, RendererBase.BookmarkTarget> cb;
-        RendererBase.BookmarkTarget cc;
-        switch (g.Type)
+        Dictionary<string, RendererBase.BookmarkTarget> bookmarkLink;
+        RendererBase.BookmarkTarget bookmarkTarget;
+        switch (hyperlink.Type)
         {
             case HyperlinkType.File:
-                by = g.FilePath + ca;
+                target = hyperlink.FilePath + fragment;
                 break;
             case HyperlinkType.WebLink:
-                by = g.Uri + ca;
+                target = hyperlink.Uri + fragment;
                 break;
             case HyperlinkType.Email:
-                by = g.Uri;
+                target = hyperlink.Uri;
                 break;
             case HyperlinkType.Bookmark:
-                cb = new Dictionary<string, RendererBase.BookmarkTarget>();
-                cc = new RendererBase.BookmarkTarget();
+                bookmarkLink = new Dictionary<string, RendererBase.BookmarkTarget>();
+                bookmarkTarget = new RendererBase.BookmarkTarget();
                 // Quotes are stripped so that the value matches the bookmark name.
-                cc.HyperlinkValue = g.c_NKL.FieldValue.Replace("\"", string.Empty);
+                bookmarkTarget.HyperlinkValue = hyperlink.c_NKL.FieldValue.Replace("\"", string.Empty);
 
                 // TOC bookmark links use the TOC entry's saved bounds instead of the run's bounds.
                 // The check is case-insensitive.
-                if (g.BookmarkName.ToLower().StartsWith("_toc"))
+                if (hyperlink.BookmarkName.ToLower().StartsWith("_toc"))
                 {
-                    cc.SourceBounds = TocSourceBounds;
+                    bookmarkTarget.SourceBounds = TocSourceBounds;
                 }
                 else
                 {
-                    cc.SourceBounds = @as;
+                    bookmarkTarget.SourceBounds = bounds;
                 }
-                cc.SourcePageNumber = RendererBase.PageNumber;
-                cb.Add(cc.HyperlinkValue, cc);
-                get_BookmarkHyperlinksList().Add(cb);
+                bookmarkTarget.SourcePageNumber = RendererBase.PageNumber;
+                bookmarkLink.Add(bookmarkTarget.HyperlinkValue, bookmarkTarget);
+                get_BookmarkHyperlinksList().Add(bookmarkLink);
                 return;
         }
 
-        Dictionary<string, System.Drawing.RectangleF> cd = new Dictionary<string, System.Drawing.RectangleF>();
-        cd.Add(by, @as);
-        hyperlinks.Add(cd);
+        Dictionary<string, System.Drawing.RectangleF> link = new Dictionary<string, System.Drawing.RectangleF>();
+        link.Add(target, bounds);
+        hyperlinks.Add(link);
         return;
     }
 
@@ -209,47 +209,47 @@ internal partial class WordPdfRenderer : RendererBase
     /// following siblings. It stops after the first sibling that is not a paragraph or whose break
     /// mark is visible, and that sibling's bottom is still included.
     /// </summary>
-    private void ExtendBoundsOverHiddenParagraphs(LayoutWidget g, ref System.Drawing.RectangleF @as)
+    private void ExtendBoundsOverHiddenParagraphs(LayoutWidget widget, ref System.Drawing.RectangleF bounds)
     {
-        while (!(g.Owner.Widget is Section)
-            && !(g.Widget is ContainerWidget && (g.Widget as ContainerWidget).RealWidgetContainer is Section))
+        while (!(widget.Owner.Widget is Section)
+            && !(widget.Widget is ContainerWidget && (widget.Widget as ContainerWidget).RealWidgetContainer is Section))
         {
-            g = g.Owner;
+            widget = widget.Owner;
         }
 
-        int by = (g.Owner.ChildWidgets).IndexOf(g);
-        for (int ca = by + 1; ca < ((List<LayoutWidget>)g.Owner.ChildWidgets).Count; ca++)
+        int index = (widget.Owner.ChildWidgets).IndexOf(widget);
+        for (int i = index + 1; i < ((List<LayoutWidget>)widget.Owner.ChildWidgets).Count; i++)
         {
             // The height is extended before the checks, so the stopping sibling's bottom is
             // included in the bounds.
-            @as.Height += (((List<LayoutWidget>)g.Owner.ChildWidgets)[ca].Bounds.Bottom - @as.Bottom);
-            if (!(((List<LayoutWidget>)g.Owner.ChildWidgets)[ca].Widget is Paragraph))
+            bounds.Height += (((List<LayoutWidget>)widget.Owner.ChildWidgets)[i].Bounds.Bottom - bounds.Bottom);
+            if (!(((List<LayoutWidget>)widget.Owner.ChildWidgets)[i].Widget is Paragraph))
             {
                 return;
             }
-            if (!(((List<LayoutWidget>)g.Owner.ChildWidgets)[ca].Widget as Paragraph).BreakCharacterFormat.Hidden)
+            if (!(((List<LayoutWidget>)widget.Owner.ChildWidgets)[i].Widget as Paragraph).BreakCharacterFormat.Hidden)
             {
                 return;
             }
         }
     }
 
-    private void AddBottomBorderLines(System.Drawing.PointF[] g, ref CPPDFGraphics.PdfPath @as)
+    private void AddBottomBorderLines(System.Drawing.PointF[] points, ref CPPDFGraphics.PdfPath path)
     {
-        @as.AddLine(g[1], g[2]);
-        @as.AddLine(g[2], g[3]);
+        path.AddLine(points[1], points[2]);
+        path.AddLine(points[2], points[3]);
     }
 
     /// <summary>
     /// Shifts the line by the gap between the given position and the minimum top so that its
     /// content starts at that position. A zero gap is skipped.
     /// </summary>
-    private void AdjustLineBaseline(LayoutElement2 g, float @as, float by)
+    private void AdjustLineBaseline(LayoutElement2 line, float x, float top)
     {
-        float ca = by - this.GetMinTop(g, by);
-        if (ca != 0f)
+        float offset = top - this.GetMinTop(line, top);
+        if (offset != 0f)
         {
-            this.OffsetLayout(g, @as, ca);
+            this.OffsetLayout(line, x, offset);
         }
     }
 
@@ -257,41 +257,41 @@ internal partial class WordPdfRenderer : RendererBase
     /// Axis-aligned bounds of the first four points. Example: (0,5), (10,0), (12,8), (2,13) gives X
     /// 0, Y 0, width 12 and height 13.
     /// </summary>
-    private System.Drawing.RectangleF GetBoundingRectangle(System.Drawing.PointF[] g)
+    private System.Drawing.RectangleF GetBoundingRectangle(System.Drawing.PointF[] points)
     {
-        float @as = g[0].X;
-        for (int by = 0; by < 4; by++)
+        float left = points[0].X;
+        for (int i = 0; i < 4; i++)
         {
-            if (g[by].X < @as)
+            if (points[i].X < left)
             {
-                @as = g[by].X;
+                left = points[i].X;
             }
         }
-        float ca = g[3].X;
-        for (int cb = 0; cb < 4; cb++)
+        float right = points[3].X;
+        for (int j = 0; j < 4; j++)
         {
-            if (g[cb].X > ca)
+            if (points[j].X > right)
             {
-                ca = g[cb].X;
+                right = points[j].X;
             }
         }
-        float cc = g[0].Y;
-        for (int cd = 0; cd < 4; cd++)
+        float top = points[0].Y;
+        for (int k = 0; k < 4; k++)
         {
-            if (g[cd].Y < cc)
+            if (points[k].Y < top)
             {
-                cc = g[cd].Y;
+                top = points[k].Y;
             }
         }
-        float ce = g[3].Y;
-        for (int cf = 0; cf < 4; cf++)
+        float bottom = points[3].Y;
+        for (int l = 0; l < 4; l++)
         {
-            if (g[cf].Y > ce)
+            if (points[l].Y > bottom)
             {
-                ce = g[cf].Y;
+                bottom = points[l].Y;
             }
         }
-        return new System.Drawing.RectangleF(@as, cc, ca - @as, ce - cc);
+        return new System.Drawing.RectangleF(left, top, right - left, bottom - top);
     }
 
     /// <summary>
@@ -299,25 +299,25 @@ internal partial class WordPdfRenderer : RendererBase
     /// negative one, keeping alpha. Example: R = 100 with ratio 0.2 gives (155*0.2)+100 = 131, and
     /// with ratio -0.2 gives 100*0.8 = 80.
     /// </summary>
-    private Color ShadeColor(Color g, float @as)
+    private Color ShadeColor(Color color, float ratio)
     {
-        float by = (float)g.R;
-        float ca = (float)g.G;
-        float cb = (float)g.B;
-        if (@as < 0f)
+        float red = (float)color.R;
+        float green = (float)color.G;
+        float blue = (float)color.B;
+        if (ratio < 0f)
         {
-            @as = 1f + @as;
-            by *= @as;
-            ca *= @as;
-            cb *= @as;
+            ratio = 1f + ratio;
+            red *= ratio;
+            green *= ratio;
+            blue *= ratio;
         }
         else
         {
-            by = (255f - by) * @as + by;
-            ca = (255f - ca) * @as + ca;
-            cb = (255f - cb) * @as + cb;
+            red = (255f - red) * ratio + red;
+            green = (255f - green) * ratio + green;
+            blue = (255f - blue) * ratio + blue;
         }
-        return Color.FromArgb((int)g.A, (int)by, (int)ca, (int)cb);
+        return Color.FromArgb((int)color.A, (int)red, (int)green, (int)blue);
     }
     #endregion
 
@@ -360,29 +360,29 @@ internal partial class WordPdfRenderer : RendererBase
     /// Picks point 1 as the start when the flag is set, and point 0 otherwise. The end is always
     /// the given point.
     /// </summary>
-    private void GetLineEndPoints(bool g, System.Drawing.PointF @as, System.Drawing.PointF[] by, ref System.Drawing.PointF ca, ref System.Drawing.PointF cb)
+    private void GetLineEndPoints(bool useSecondPoint, System.Drawing.PointF tip, System.Drawing.PointF[] points, ref System.Drawing.PointF start, ref System.Drawing.PointF end)
     {
-        if (g)
+        if (useSecondPoint)
         {
-            ca = new System.Drawing.PointF(by[1].X, by[1].Y);
-            cb = @as;
+            start = new System.Drawing.PointF(points[1].X, points[1].Y);
+            end = tip;
             return;
         }
-        ca = new System.Drawing.PointF(by[0].X, by[0].Y);
-        cb = @as;
+        start = new System.Drawing.PointF(points[0].X, points[0].Y);
+        end = tip;
     }
 
     /// <summary>
     /// After the current field end is reached, the bookmark name and the ref field are cleared so
     /// that later runs are no longer linked.
     /// </summary>
-    internal void FinishBookmarkNode(Node g, LayoutWidget @as)
+    internal void FinishBookmarkNode(Node node, LayoutWidget widget)
     {
         if (this.get_CurrentBookmarkName() != null && this.get_CurrentBookmarkName() != null)
         {
-            this.RecordBookmarkHyperlink(@as.Bounds);
-            if (g.NextSibling is FieldMark && (g.NextSibling as FieldMark).Type == FieldMarkType.FieldEnd
-                && (g.NextSibling as FieldMark) == this.get_CurrentRefField().FieldEnd)
+            this.RecordBookmarkHyperlink(widget.Bounds);
+            if (node.NextSibling is FieldMark && (node.NextSibling as FieldMark).Type == FieldMarkType.FieldEnd
+                && (node.NextSibling as FieldMark) == this.get_CurrentRefField().FieldEnd)
             {
                 this.set_CurrentBookmarkName(null);
                 this.set_CurrentRefField(null);
@@ -394,95 +394,95 @@ internal partial class WordPdfRenderer : RendererBase
     /// If creating the font with the requested style throws, the font is retried with every style
     /// the family reports as available added to that style.
     /// </summary>
-    private System.Drawing.Font CreateFontSafe(string g, float @as, FontStyle by)
+    private System.Drawing.Font CreateFontSafe(string familyName, float size, FontStyle style)
     {
-        FontFamily cb;
+        FontFamily family;
 
         try
         {
-            return new System.Drawing.Font(g, @as, by);
+            return new System.Drawing.Font(familyName, size, style);
         }
         catch
         {
-            cb = new FontFamily(g);
-            if (cb.IsStyleAvailable(FontStyle.Bold))
+            family = new FontFamily(familyName);
+            if (family.IsStyleAvailable(FontStyle.Bold))
             {
-                by |= FontStyle.Bold;
+                style |= FontStyle.Bold;
             }
-            if (cb.IsStyleAvailable(FontStyle.Italic))
+            if (family.IsStyleAvailable(FontStyle.Italic))
             {
-                by |= FontStyle.Italic;
+                style |= FontStyle.Italic;
             }
-            if (cb.IsStyleAvailable(FontStyle.Underline))
+            if (family.IsStyleAvailable(FontStyle.Underline))
             {
-                by |= FontStyle.Underline;
+                style |= FontStyle.Underline;
             }
-            if (cb.IsStyleAvailable(FontStyle.Strikeout))
+            if (family.IsStyleAvailable(FontStyle.Strikeout))
             {
-                by |= FontStyle.Strikeout;
+                style |= FontStyle.Strikeout;
             }
-            return new System.Drawing.Font(g, @as, by);
+            return new System.Drawing.Font(familyName, size, style);
         }
     }
 
-    private CPPDFGraphics.PdfPen CreateShapePen(ComponentPro.Word.InlineShapeObject g)
+    private CPPDFGraphics.PdfPen CreateShapePen(ComponentPro.Word.InlineShapeObject shape)
     {
-        System.Drawing.Color @as = this.GetShapeLineColor(g);
-        CPPDFGraphics.PdfPen by = new CPPDFGraphics.PdfPen(new CPPDFGraphics.PdfColor(@as));
-        by = this.ApplyCompoundStyle(g, by);
-        by.LineJoin = this.NormalizeLineJoin((CPPDFGraphics.PdfLineJoin)(int)g.c_J0W.GetPropertyValue(470));
-        by.LineCap = this.NormalizeLineCap((CPPDFGraphics.PdfLineCap)(int)g.c_J0W.GetPropertyValue(471));
-        return by;
+        System.Drawing.Color color = this.GetShapeLineColor(shape);
+        CPPDFGraphics.PdfPen pen = new CPPDFGraphics.PdfPen(new CPPDFGraphics.PdfColor(color));
+        pen = this.ApplyCompoundStyle(shape, pen);
+        pen.LineJoin = this.NormalizeLineJoin((CPPDFGraphics.PdfLineJoin)(int)shape.c_J0W.GetPropertyValue(470));
+        pen.LineCap = this.NormalizeLineCap((CPPDFGraphics.PdfLineCap)(int)shape.c_J0W.GetPropertyValue(471));
+        return pen;
     }
 
-    private void ApplyFillRectangleOffsets(Picture g, ref System.Drawing.RectangleF @as, ref System.Drawing.SizeF by)
+    private void ApplyFillRectangleOffsets(Picture picture, ref System.Drawing.RectangleF bounds, ref System.Drawing.SizeF size)
     {
-        FillOffsets ca = g.FillRectangle;
+        FillOffsets offsets = picture.FillRectangle;
         // Visible fraction of the image height after the top and bottom offsets, which are
         // percentages. Example: height 200 with offsets -10 and -10 gives 200 - 200*(-20)/100 =
         // 240.
-        float cb = by.Height - by.Height * (ca.TopOffset + ca.BottomOffset) / 100f;
-        float cc = by.Width - by.Width * (ca.LeftOffset + ca.RightOffset) / 100f;
+        float visibleHeight = size.Height - size.Height * (offsets.TopOffset + offsets.BottomOffset) / 100f;
+        float visibleWidth = size.Width - size.Width * (offsets.LeftOffset + offsets.RightOffset) / 100f;
         // Scale factor in percent that turns the visible size back into the nominal size. With
         // height 200 and a visible height of 240 this is 200*100/240, about 83.3.
-        float cd = by.Height * 100f / cb;
-        float ce = by.Width * 100f / cc;
-        float cf = ce * by.Width / 100f;
-        float cg = cd * by.Height / 100f;
+        float heightScale = size.Height * 100f / visibleHeight;
+        float widthScale = size.Width * 100f / visibleWidth;
+        float scaledWidth = widthScale * size.Width / 100f;
+        float scaledHeight = heightScale * size.Height / 100f;
         // When both horizontal offsets are negative, the width shrinks to the scaled size and X
         // moves by the left offset's share of the freed space. Example: offsets -10 and -30 put a
         // quarter of the gap on the left.
-        if (ca.LeftOffset < 0f && ca.RightOffset < 0f)
+        if (offsets.LeftOffset < 0f && offsets.RightOffset < 0f)
         {
-            @as.X += ca.LeftOffset / (ca.LeftOffset + ca.RightOffset) * (by.Width - cf);
-            by.Width = cf;
+            bounds.X += offsets.LeftOffset / (offsets.LeftOffset + offsets.RightOffset) * (size.Width - scaledWidth);
+            size.Width = scaledWidth;
         }
-        else if (ca.LeftOffset < 0f)
+        else if (offsets.LeftOffset < 0f)
         {
-            @as.X -= ca.LeftOffset * by.Width / 100f;
-            by.Width += ca.LeftOffset * by.Width / 100f;
+            bounds.X -= offsets.LeftOffset * size.Width / 100f;
+            size.Width += offsets.LeftOffset * size.Width / 100f;
         }
-        else if (ca.RightOffset < 0f)
+        else if (offsets.RightOffset < 0f)
         {
-            by.Width += ca.RightOffset * by.Width / 100f;
+            size.Width += offsets.RightOffset * size.Width / 100f;
         }
         // Vertical handling mirrors the horizontal case. It returns early because only one of the
         // three branches may apply.
-        if (ca.TopOffset < 0f && ca.BottomOffset < 0f)
+        if (offsets.TopOffset < 0f && offsets.BottomOffset < 0f)
         {
-            @as.Y += ca.TopOffset / (ca.TopOffset + ca.BottomOffset) * (by.Height - cg);
-            by.Height = cg;
+            bounds.Y += offsets.TopOffset / (offsets.TopOffset + offsets.BottomOffset) * (size.Height - scaledHeight);
+            size.Height = scaledHeight;
             return;
         }
-        if (ca.TopOffset < 0f)
+        if (offsets.TopOffset < 0f)
         {
-            @as.Y -= ca.TopOffset * by.Height / 100f;
-            by.Height += ca.TopOffset * by.Height / 100f;
+            bounds.Y -= offsets.TopOffset * size.Height / 100f;
+            size.Height += offsets.TopOffset * size.Height / 100f;
             return;
         }
-        if (ca.BottomOffset < 0f)
+        if (offsets.BottomOffset < 0f)
         {
-            by.Height += ca.BottomOffset * by.Height / 100f;
+            size.Height += offsets.BottomOffset * size.Height / 100f;
         }
     }
 
@@ -491,40 +491,40 @@ internal partial class WordPdfRenderer : RendererBase
     /// crop rectangle inside the image. Negative offsets count as zero here because they are
     /// handled as a destination offset instead.
     /// </summary>
-    private System.Drawing.RectangleF ComputeFillBounds(Picture g)
+    private System.Drawing.RectangleF ComputeFillBounds(Picture picture)
     {
-        System.Drawing.RectangleF @as;
-        @as = new System.Drawing.RectangleF();
-        float by = 0f;
-        float ca = 0f;
-        FillOffsets cb = g.FillRectangle;
-        if (cb.LeftOffset > 0f)
+        System.Drawing.RectangleF crop;
+        crop = new System.Drawing.RectangleF();
+        float right = 0f;
+        float bottom = 0f;
+        FillOffsets offsets = picture.FillRectangle;
+        if (offsets.LeftOffset > 0f)
         {
-            @as.X = cb.LeftOffset * (float)g.Image.Width / 100f;
+            crop.X = offsets.LeftOffset * (float)picture.Image.Width / 100f;
         }
-        if (cb.TopOffset > 0f)
+        if (offsets.TopOffset > 0f)
         {
-            @as.Y = cb.TopOffset * (float)g.Image.Height / 100f;
+            crop.Y = offsets.TopOffset * (float)picture.Image.Height / 100f;
         }
-        if (cb.RightOffset > 0f)
+        if (offsets.RightOffset > 0f)
         {
-            by = cb.RightOffset * (float)g.Image.Width / 100f;
+            right = offsets.RightOffset * (float)picture.Image.Width / 100f;
         }
-        if (cb.BottomOffset > 0f)
+        if (offsets.BottomOffset > 0f)
         {
-            ca = cb.BottomOffset * (float)g.Image.Height / 100f;
+            bottom = offsets.BottomOffset * (float)picture.Image.Height / 100f;
         }
         // Example: a 400 px wide image with left offset 10 and right offset 25 gives X = 40 and
         // Width = 400 - (40 + 100) = 260.
-        @as.Width = (float)g.Image.Width - (@as.X + by);
-        @as.Height = (float)g.Image.Height - (@as.Y + ca);
-        return @as;
+        crop.Width = (float)picture.Image.Width - (crop.X + right);
+        crop.Height = (float)picture.Image.Height - (crop.Y + bottom);
+        return crop;
     }
 
-    private double DegreesToRadians(double g)
+    private double DegreesToRadians(double degrees)
     {
         // Pi divided by 180.
-        return g * 0.017453292519;
+        return degrees * 0.017453292519;
     }
 
     /// <summary>
@@ -532,82 +532,82 @@ internal partial class WordPdfRenderer : RendererBase
     /// content unless the header has a wrapping object, then each page widget with its behind-text
     /// shapes, footnotes and endnotes, and its overlapped shapes.
     /// </summary>
-    internal void Draw(LayoutContext g)
+    internal void Draw(LayoutContext page)
     {
         // The left margin is used normally. With mirror margins, even-numbered pages use the right
         // margin instead.
-        this.Scale = g.Setup.Margins.Left;
-        if (g.DocSection.Document.c_Q5W.c_YJY && g.Number % 2 == 0)
+        this.Scale = page.Setup.Margins.Left;
+        if (page.DocSection.Document.c_Q5W.c_YJY && page.Number % 2 == 0)
         {
-            this.Scale = g.Setup.Margins.Right;
+            this.Scale = page.Setup.Margins.Right;
         }
-        this.get_PDFGraphics().WordPageBounds = new System.Drawing.RectangleF(0f, 0f, (int)g.Setup.PageSize.Width, (float)((int)g.Setup.PageSize.Height));
-        bool @as = false;
-        if (g.PageWidgets.Count != 0)
+        this.get_PDFGraphics().WordPageBounds = new System.Drawing.RectangleF(0f, 0f, (int)page.Setup.PageSize.Width, (float)((int)page.Setup.PageSize.Height));
+        bool watermarkDeferred = false;
+        if (page.PageWidgets.Count != 0)
         {
-            if (g.DocSection.Document.Background.Type == BackgroundType.PicType && g.BackgroundImage != null)
+            if (page.DocSection.Document.Background.Type == BackgroundType.PicType && page.BackgroundImage != null)
             {
-                this.DrawPageImage(g.BackgroundImage, g.Setup);
+                this.DrawPageImage(page.BackgroundImage, page.Setup);
             }
-            if (g.DocSection.Document.Background.Type == BackgroundType.ColorType)
+            if (page.DocSection.Document.Background.Type == BackgroundType.ColorType)
             {
-                this.FillRectangle(g.BackgroundColor, (int)g.Setup.PageSize.Width, (int)g.Setup.PageSize.Height);
+                this.FillRectangle(page.BackgroundColor, (int)page.Setup.PageSize.Width, (int)page.Setup.PageSize.Height);
             }
             // The first page widget is cast as a header or footer, so this assumes PageWidgets[0]
             // is one whenever the list is not empty.
-            if (((g.PageWidgets)[0].Widget as HeaderFooter).WriteWatermark && !this.IsBlankWatermark(g.DocSection.Document.Watermark))
+            if (((page.PageWidgets)[0].Widget as HeaderFooter).WriteWatermark && !this.IsBlankWatermark(page.DocSection.Document.Watermark))
             {
                 // An OrderIndex of int.MaxValue skips the wrap check, so the watermark is drawn
                 // before the content.
-                if (g.DocSection.Document.Watermark != null && g.DocSection.Document.Watermark.OrderIndex != 2147483647)
+                if (page.DocSection.Document.Watermark != null && page.DocSection.Document.Watermark.OrderIndex != 2147483647)
                 {
-                    @as = this.HeaderHasWrappingObject(g);
+                    watermarkDeferred = this.HeaderHasWrappingObject(page);
                 }
-                if (!@as)
+                if (!watermarkDeferred)
                 {
                     // The watermark rectangle spans from widget 2's top to widget 1's top across
                     // the client width. This relies on the fixed order of page widgets.
-                    this.DrawWatermark(g.DocSection.Document.Watermark, g.Setup, new System.Drawing.RectangleF(g.PageWidgets[2].Bounds.X, g.PageWidgets[2].Bounds.Y, g.Setup.ClientWidth, g.PageWidgets[1].Bounds.Y - g.PageWidgets[2].Bounds.Y));
+                    this.DrawWatermark(page.DocSection.Document.Watermark, page.Setup, new System.Drawing.RectangleF(page.PageWidgets[2].Bounds.X, page.PageWidgets[2].Bounds.Y, page.Setup.ClientWidth, page.PageWidgets[1].Bounds.Y - page.PageWidgets[2].Bounds.Y));
                 }
             }
         }
-        bool by = true;
-        for (int ca = 0; ca < g.PageWidgets.Count; ca++)
+        bool firstWidget = true;
+        for (int i = 0; i < page.PageWidgets.Count; i++)
         {
-            LayoutWidget cb = g.PageWidgets[ca];
-            bool cc = !(cb.Widget is HeaderFooter);
+            LayoutWidget pageWidget = page.PageWidgets[i];
+            bool isBody = !(pageWidget.Widget is HeaderFooter);
             // The behind-text shapes that belong to the header and footer are resolved once,
             // before the first page widget is drawn.
-            if ((g.NumberOfBehindWidgetsInHeader > 0 || g.NumberOfBehindWidgetsInFooter > 0) && by)
+            if ((page.NumberOfBehindWidgetsInHeader > 0 || page.NumberOfBehindWidgetsInFooter > 0) && firstWidget)
             {
-                by = false;
-                int cd = g.NumberOfBehindWidgetsInHeader + g.NumberOfBehindWidgetsInFooter;
-                this.ResolveOverlaps(g.BehindWidgets, cb.Widget, cd, cc);
+                firstWidget = false;
+                int behindCount = page.NumberOfBehindWidgetsInHeader + page.NumberOfBehindWidgetsInFooter;
+                this.ResolveOverlaps(page.BehindWidgets, pageWidget.Widget, behindCount, isBody);
             }
-            else if (!(cb.Widget is HeaderFooter) && g.BehindWidgets.Count > 0)
+            else if (!(pageWidget.Widget is HeaderFooter) && page.BehindWidgets.Count > 0)
             {
-                this.ResolveOverlaps(g.BehindWidgets, cb.Widget, g.BehindWidgets.Count, true);
+                this.ResolveOverlaps(page.BehindWidgets, pageWidget.Widget, page.BehindWidgets.Count, true);
             }
-            if (!(cb.Widget is HeaderFooter))
+            if (!(pageWidget.Widget is HeaderFooter))
             {
-                for (int ce = 0; ce < g.FootnoteWidgets.Count; ce++)
+                for (int j = 0; j < page.FootnoteWidgets.Count; j++)
                 {
-                    this.Draw(g.FootnoteWidgets[ce], true);
+                    this.Draw(page.FootnoteWidgets[j], true);
                 }
-                for (int cf = 0; cf < g.EndnoteWidgets.Count; cf++)
+                for (int k = 0; k < page.EndnoteWidgets.Count; k++)
                 {
-                    this.Draw(g.EndnoteWidgets[cf], true);
+                    this.Draw(page.EndnoteWidgets[k], true);
                 }
             }
-            this.Draw(cb, cc);
-            this.FlushOverlappedShapes(cc);
+            this.Draw(pageWidget, isBody);
+            this.FlushOverlappedShapes(isBody);
             // A watermark deferred because of a wrapping header object is drawn after widget 1, so
             // it lands above that content.
-            if (ca == 1)
+            if (i == 1)
             {
-                if (@as)
+                if (watermarkDeferred)
                 {
-                    this.DrawWatermark(g.DocSection.Document.Watermark, g.Setup, new System.Drawing.RectangleF(g.PageWidgets[2].Bounds.X, g.PageWidgets[2].Bounds.Y, g.Setup.ClientWidth, g.PageWidgets[1].Bounds.Y - g.PageWidgets[2].Bounds.Y));
+                    this.DrawWatermark(page.DocSection.Document.Watermark, page.Setup, new System.Drawing.RectangleF(page.PageWidgets[2].Bounds.X, page.PageWidgets[2].Bounds.Y, page.Setup.ClientWidth, page.PageWidgets[1].Bounds.Y - page.PageWidgets[2].Bounds.Y));
                 }
             }
         }
@@ -618,45 +618,45 @@ internal partial class WordPdfRenderer : RendererBase
     /// the last line, the justification word spacing is removed, and each item is packed against
     /// the previous one. Distributed alignment is excluded.
     /// </summary>
-    internal void Draw(ContainerWidget g, LayoutWidget @as)
+    internal void Draw(ContainerWidget container, LayoutWidget widget)
     {
-        if (@as.ChildWidgets.Count > 0)
+        if (widget.ChildWidgets.Count > 0)
         {
-            LayoutWidget by = @as.ChildWidgets[0];
-            if (by.Widget is ContainerWidget && (by.ChildWidgets).Count > 0)
+            LayoutWidget firstChild = widget.ChildWidgets[0];
+            if (firstChild.Widget is ContainerWidget && (firstChild.ChildWidgets).Count > 0)
             {
-                Paragraph ca = ((by.Widget as ContainerWidget).RealWidgetContainer as Paragraph);
-                LayoutWidget cb = by.ChildWidgets[by.ChildWidgets.Count - 1];
-                int cc = cb.ChildWidgets.Count;
-                if (cc > 0 && cb.ChildWidgets[0].HorizontalAlign != HorizontalAlignment2.Distribute)
+                Paragraph paragraph = ((firstChild.Widget as ContainerWidget).RealWidgetContainer as Paragraph);
+                LayoutWidget lastLine = firstChild.ChildWidgets[firstChild.ChildWidgets.Count - 1];
+                int count = lastLine.ChildWidgets.Count;
+                if (count > 0 && lastLine.ChildWidgets[0].HorizontalAlign != HorizontalAlignment2.Distribute)
                 {
-                    if (cb.ChildWidgets[cc - 1].Widget is SplitTextWidget || cb.ChildWidgets[cc - 1].Widget is TextRange)
+                    if (lastLine.ChildWidgets[count - 1].Widget is SplitTextWidget || lastLine.ChildWidgets[count - 1].Widget is TextRange)
                     {
-                        for (int cd = 0; cd < cb.ChildWidgets.Count; cd++)
+                        for (int i = 0; i < lastLine.ChildWidgets.Count; i++)
                         {
-                            cb.ChildWidgets[cd].IsLastLine = true;
+                            lastLine.ChildWidgets[i].IsLastLine = true;
                         }
-                        int ce = 0;
+                        int first = 0;
                         // The first item is skipped when the paragraph reports StartsWithFloatingItem as true.
-                        if (ca != null && ca.StartsWithFloatingItem() == true)
-                            ce = 1;
+                        if (paragraph != null && paragraph.StartsWithFloatingItem() == true)
+                            first = 1;
                         // Example: Width 120 with 4 spaces of 2.5 extra each becomes 120 - 10 =
                         // 110.
-                        cb.ChildWidgets[ce].Bounds = new System.Drawing.RectangleF(cb.ChildWidgets[ce].Bounds.X, cb.ChildWidgets[ce].Bounds.Y, cb.ChildWidgets[ce].Bounds.Width - Convert.ToSingle(cb.ChildWidgets[ce].Spaces * cb.ChildWidgets[ce].WordSpace), cb.ChildWidgets[ce].Bounds.Height);
-                        for (int cf = ce + 1; cf < cb.ChildWidgets.Count; cf++)
+                        lastLine.ChildWidgets[first].Bounds = new System.Drawing.RectangleF(lastLine.ChildWidgets[first].Bounds.X, lastLine.ChildWidgets[first].Bounds.Y, lastLine.ChildWidgets[first].Bounds.Width - Convert.ToSingle(lastLine.ChildWidgets[first].Spaces * lastLine.ChildWidgets[first].WordSpace), lastLine.ChildWidgets[first].Bounds.Height);
+                        for (int j = first + 1; j < lastLine.ChildWidgets.Count; j++)
                         {
-                            LayoutWidget cg = cb.ChildWidgets[cf - 1];
-                            LayoutWidget ch = cb.ChildWidgets[cf];
+                            LayoutWidget previous = lastLine.ChildWidgets[j - 1];
+                            LayoutWidget current = lastLine.ChildWidgets[j];
                             // Only inline items, or items that are not floating-capable objects,
                             // are repositioned. Floating shapes keep their own X.
-                            if (!(cg.Widget is TextBox) && !(cg.Widget is Picture) && !(cg.Widget is Chart) && !(cg.Widget is ComponentPro.Word.Shape) || (cg.Widget as ParagraphItem).GetTextWrappingStyle() == TextWrappingStyle.Inline)
+                            if (!(previous.Widget is TextBox) && !(previous.Widget is Picture) && !(previous.Widget is Chart) && !(previous.Widget is ComponentPro.Word.Shape) || (previous.Widget as ParagraphItem).GetTextWrappingStyle() == TextWrappingStyle.Inline)
                             {
-                                if (!(ch.Widget is TextBox) && !(ch.Widget is Picture) && !(ch.Widget is Chart) && !(ch.Widget is ComponentPro.Word.Shape) || (ch.Widget as ParagraphItem).GetTextWrappingStyle() == TextWrappingStyle.Inline)
+                                if (!(current.Widget is TextBox) && !(current.Widget is Picture) && !(current.Widget is Chart) && !(current.Widget is ComponentPro.Word.Shape) || (current.Widget as ParagraphItem).GetTextWrappingStyle() == TextWrappingStyle.Inline)
                                 {
-                                    System.Drawing.RectangleF cn = ch.Bounds;
+                                    System.Drawing.RectangleF bounds = current.Bounds;
                                     // The spacing is removed only when SubWidth is non-zero.
-                                    float ci = cn.Width - ((ch.SubWidth != 0f) ? Convert.ToSingle(ch.Spaces * ch.WordSpace) : 0f);
-                                    ch.Bounds = new System.Drawing.RectangleF(cg.Bounds.X + cg.Bounds.Width, ch.Bounds.Y, ci, ch.Bounds.Height);
+                                    float width = bounds.Width - ((current.SubWidth != 0f) ? Convert.ToSingle(current.Spaces * current.WordSpace) : 0f);
+                                    current.Bounds = new System.Drawing.RectangleF(previous.Bounds.X + previous.Bounds.Width, current.Bounds.Y, width, current.Bounds.Height);
                                 }
                             }
                         }
@@ -664,115 +664,115 @@ internal partial class WordPdfRenderer : RendererBase
                 }
             }
         }
-        this.Draw(g.RealWidgetContainer, @as);
+        this.Draw(container.RealWidgetContainer, widget);
         return;
     }
 
-    internal void Draw(RenderContainer g, LayoutWidget @as)
+    internal void Draw(RenderContainer container, LayoutWidget widget)
     {
-        this.Render(g, @as);
+        this.Render(container, widget);
     }
 
     /// <summary>
     /// Dispatches to the typed Draw overload by node type. Unhandled nodes and other elements fall
     /// back to the generic Render.
     /// </summary>
-    internal void Draw(LayoutElement g, LayoutWidget @as)
+    internal void Draw(LayoutElement element, LayoutWidget widget)
     {
-        if (g is ComponentPro.Word.Node)
+        if (element is ComponentPro.Word.Node)
         {
-            NodeType by = (g as ComponentPro.Word.Node).NodeType;
-            switch (by)
+            NodeType nodeType = (element as ComponentPro.Word.Node).NodeType;
+            switch (nodeType)
             {
                 case ComponentPro.Word.NodeType.Paragraph:
-                    this.Draw(g as Paragraph, @as);
+                    this.Draw(element as Paragraph, widget);
                     return;
                 case ComponentPro.Word.NodeType.BlockContentControl:
-                    this.Draw(g as BlockContentControl, @as);
+                    this.Draw(element as BlockContentControl, widget);
                     return;
                 case ComponentPro.Word.NodeType.InlineContentControl:
-                    this.Draw(g as InlineContentControl, @as);
+                    this.Draw(element as InlineContentControl, widget);
                     return;
                 default:
-                    switch (by)
+                    switch (nodeType)
                     {
                         case ComponentPro.Word.NodeType.Table:
-                            this.Draw(g as Table, @as);
+                            this.Draw(element as Table, widget);
                             return;
                         case ComponentPro.Word.NodeType.TableRow:
-                            this.Draw(g as TableRow, @as);
+                            this.Draw(element as TableRow, widget);
                             return;
                         case ComponentPro.Word.NodeType.TableCell:
-                            this.Draw(g as TableCell, @as);
+                            this.Draw(element as TableCell, widget);
                             return;
                         case ComponentPro.Word.NodeType.TextRange:
-                            this.Draw(g as TextRange, @as);
+                            this.Draw(element as TextRange, widget);
                             return;
                         case ComponentPro.Word.NodeType.Picture:
-                            this.Draw(g as Picture, @as);
+                            this.Draw(element as Picture, widget);
                             return;
                         case ComponentPro.Word.NodeType.Field:
-                            this.Draw(g as Field, @as);
+                            this.Draw(element as Field, widget);
                             return;
                         case ComponentPro.Word.NodeType.DropDown:
-                            this.Draw(g as DropDown, @as);
+                            this.Draw(element as DropDown, widget);
                             return;
                         case ComponentPro.Word.NodeType.CheckBox:
-                            this.Draw(g as CheckBox, @as);
+                            this.Draw(element as CheckBox, widget);
                             return;
                         case ComponentPro.Word.NodeType.Bookmark:
-                            this.Draw(g as BookmarkStart, @as);
+                            this.Draw(element as BookmarkStart, widget);
                             return;
                         case ComponentPro.Word.NodeType.Ole:
-                            this.Draw(g as WordOleObject, @as);
+                            this.Draw(element as WordOleObject, widget);
                             return;
                         case ComponentPro.Word.NodeType.Shape:
-                            this.Draw(g as ComponentPro.Word.Shape, @as);
+                            this.Draw(element as ComponentPro.Word.Shape, widget);
                             return;
                         case ComponentPro.Word.NodeType.GroupShape:
-                            this.Draw(g as FormattedTextWidget, @as);
+                            this.Draw(element as FormattedTextWidget, widget);
                             return;
                         case ComponentPro.Word.NodeType.TextBox:
-                            this.Draw(g as TextBox, @as);
+                            this.Draw(element as TextBox, widget);
                             return;
                         case ComponentPro.Word.NodeType.Footnote:
-                            this.Render(g as Footnote, @as);
+                            this.Render(element as Footnote, widget);
                             return;
                         case ComponentPro.Word.NodeType.Symbol:
-                            this.Draw(g as Symbol, @as);
+                            this.Draw(element as Symbol, widget);
                             return;
                         case ComponentPro.Word.NodeType.Chart:
-                            this.Draw(g as Chart, @as);
+                            this.Draw(element as Chart, widget);
                             return;
                     }
-                    this.Render(@as);
+                    this.Render(widget);
                     return;
             }
         }
         else
         {
-            if (g is ContainerWidget)
+            if (element is ContainerWidget)
             {
-                this.Draw(g as ContainerWidget, @as);
+                this.Draw(element as ContainerWidget, widget);
                 return;
             }
-            if (g is SplitTextWidget)
+            if (element is SplitTextWidget)
             {
-                this.Draw(g as SplitTextWidget, @as);
+                this.Draw(element as SplitTextWidget, widget);
                 return;
             }
-            if (g is PageLayoutItem)
+            if (element is PageLayoutItem)
             {
-                this.Draw(g as PageLayoutItem, @as);
+                this.Draw(element as PageLayoutItem, widget);
                 return;
             }
-            if (g is FloatingWidget)
+            if (element is FloatingWidget)
             {
-                this.Draw(g as FloatingWidget, @as);
+                this.Draw(element as FloatingWidget, widget);
                 return;
             }
         }
-        this.Render(@as);
+        this.Render(widget);
         return;
     }
 
@@ -780,11 +780,11 @@ internal partial class WordPdfRenderer : RendererBase
     /// Names starting with an underscore, such as hidden and TOC bookmarks, are never recorded as
     /// link targets.
     /// </summary>
-    internal void Draw(BookmarkStart g, LayoutWidget @as)
+    internal void Draw(BookmarkStart bookmark, LayoutWidget widget)
     {
-        if (!g.Name.StartsWith("_"))
+        if (!bookmark.Name.StartsWith("_"))
         {
-            get_Bookmarks().Add(new Bookmark(g.Name, RendererBase.PageNumber, @as.Bounds));
+            get_Bookmarks().Add(new Bookmark(bookmark.Name, RendererBase.PageNumber, widget.Bounds));
         }
     }
     #endregion
