@@ -16,149 +16,149 @@ internal partial class WordPdfRenderer : RendererBase
 {
 	#region implementation of draw methods
 
-	internal void Draw(LayoutWidget g, bool @as)
+	internal void Draw(LayoutWidget widget, bool resetDrawState)
 	{
 		#region Common Code
 
 		
-		Draw(g.Widget, g);
+		Draw(widget.Widget, widget);
 
-		Node by = g.Widget is ParagraphItem ? g.Widget as Node : g.Widget is SplitTextWidget ? (g.Widget as SplitTextWidget).RealStringWidget as Node : null;
-		if (by != null)
+		Node node = widget.Widget is ParagraphItem ? widget.Widget as Node : widget.Widget is SplitTextWidget ? (widget.Widget as SplitTextWidget).RealStringWidget as Node : null;
+		if (node != null)
 		{
-			ResolveBookmarkHyperlinks(by, g);
-			FinishBookmarkNode(by, g);
+			ResolveBookmarkHyperlinks(node, widget);
+			FinishBookmarkNode(node, widget);
 		}
 
-		for (int ca = 0, cb = g.ChildWidgets.Count; ca < cb; ca++)
+		for (int i = 0, count = widget.ChildWidgets.Count; i < count; i++)
 		{
 
-			LayoutWidget cc = g.ChildWidgets[ca];
-			Node cd = GetOwnerNode(cc);
-			Paragraph ce = FindDirectParagraph(cc);
-			TableCell cf = GetTableCell(cc);
+			LayoutWidget child = widget.ChildWidgets[i];
+			Node ownerNode = GetOwnerNode(child);
+			Paragraph paragraph = FindDirectParagraph(child);
+			TableCell cell = GetTableCell(child);
 
 			#region overlap shape
 
 			// These shapes are taken out of the normal child pass and collected by z-order so they
 			// can be drawn together with the body text they overlap.
-			if (ShouldSkipBehindTextWidget(cc))
+			if (ShouldSkipBehindTextWidget(child))
 			{
 				// If this is a warp (square, tight or through) shape which is overlapped with other body text, will draw it when draw body text.
-				int ch = GetZOrderIndex(cc.Widget);
+				int zOrder = GetZOrderIndex(child.Widget);
 				// Only the first widget per z-order index is kept; later widgets with the same
 				// index are still removed from this list but are not queued.
-				if (!get_OverLappedShapeWidgets().ContainsKey(ch))
+				if (!get_OverLappedShapeWidgets().ContainsKey(zOrder))
 				{
-					get_OverLappedShapeWidgets().Add(ch, cc);
+					get_OverLappedShapeWidgets().Add(zOrder, child);
 				}
 
 				// Removing the current child shifts later children down, so the index and the
 				// cached count are both decremented to keep the next child from being skipped.
-				g.ChildWidgets.RemoveAt(ca);
+				widget.ChildWidgets.RemoveAt(i);
 
-				ca--;
-				cb--;
+				i--;
+				count--;
 			}
-			else if (cc.IsAlreadyRendered(cc.Widget))
+			else if (child.IsAlreadyRendered(child.Widget))
 			{
 				// Widgets already drawn are dropped so they are not drawn twice; their draw state
 				// is reset only when the caller passes the flag.
-				g.ChildWidgets.RemoveAt(ca);
-				if (@as)
+				widget.ChildWidgets.RemoveAt(i);
+				if (resetDrawState)
 				{
-					cc.ResetDrawState();
+					child.ResetDrawState();
 				}
 
-				ca--;
-				cb--;
+				i--;
+				count--;
 			}
 				#endregion
-			else if (cd is TableRow)
+			else if (ownerNode is TableRow)
 			{
-				Draw(cc, @as);
+				Draw(child, resetDrawState);
 
-				RectangleF ci = RectangleF.Empty;
+				RectangleF clip = RectangleF.Empty;
 				if (BoundsStack != null && BoundsStack.Count > 0)
 				{
-					ci = BoundsStack.Peek();
+					clip = BoundsStack.Peek();
 				}
 				else
 				{
-					ci = GetFrameBounds(cc);
+					clip = GetFrameBounds(child);
 				}
 
-				ClipToRectangle(ci);
+				ClipToRectangle(clip);
 
-				if (cf != null)
+				if (cell != null)
 				{
-					DrawCellBorders(cf, cc);
+					DrawCellBorders(cell, child);
 				}
 
 				// The graphics state is saved only when a clip rectangle was found, either from
 				// the bounds stack or from the frame.
-				if (ci != RectangleF.Empty)
+				if (clip != RectangleF.Empty)
 					SaveGraphicsState();
 			}
-			else if (cf != null && cd is TableCell)
+			else if (cell != null && ownerNode is TableCell)
 			{
-				System.Drawing.RectangleF cj;
-				if (cf.m_layoutInfo.IsVerticalText)
+				System.Drawing.RectangleF cellClip;
+				if (cell.m_layoutInfo.IsVerticalText)
 				{
-                    PaddingMargins ck = (cc.Widget.LayoutInfo as CellLayoutInfo).Margins;
-					RectangleF cl = cc.Bounds;
+                    PaddingMargins margins = (child.Widget.LayoutInfo as CellLayoutInfo).Margins;
+					RectangleF cellBounds = child.Bounds;
 					// Vertical cells grow by their top and bottom margins and shift left by the
 					// bottom margin. With X=100, width 50, top 2 and bottom 3, the clip becomes
 					// X=97 and width 55.
-					cj = new RectangleF(cl.X - ck.Bottom, cc.Bounds.Y, cc.Bounds.Width + ck.Top + ck.Bottom, cc.Bounds.Height);
+					cellClip = new RectangleF(cellBounds.X - margins.Bottom, child.Bounds.Y, child.Bounds.Width + margins.Top + margins.Bottom, child.Bounds.Height);
 				}
 				else
 				{
-					System.Drawing.RectangleF cl1 = cc.Bounds;
+					System.Drawing.RectangleF cellBounds = child.Bounds;
 					// Horizontal cells grow by their left and right margins. With X=100, width 50,
 					// left 5 and right 5, the clip becomes X=95 and width 60.
-					cj = new RectangleF(cl1.X - (cc.Widget.LayoutInfo as CellLayoutInfo).Margins.Left, cc.Bounds.Y, cc.Bounds.Width + (cc.Widget.LayoutInfo as CellLayoutInfo).Margins.Left + (cc.Widget.LayoutInfo as CellLayoutInfo).Margins.Right, cc.Bounds.Height);
+					cellClip = new RectangleF(cellBounds.X - (child.Widget.LayoutInfo as CellLayoutInfo).Margins.Left, child.Bounds.Y, child.Bounds.Width + (child.Widget.LayoutInfo as CellLayoutInfo).Margins.Left + (child.Widget.LayoutInfo as CellLayoutInfo).Margins.Right, child.Bounds.Height);
 				}
 
-				bool cm = (cd as LayoutElement).LayoutInfo.IsVerticalText;
+				bool isVerticalText = (ownerNode as LayoutElement).LayoutInfo.IsVerticalText;
 
-				cj = ClipRectangleByStack(cj, cm);
+				cellClip = ClipRectangleByStack(cellClip, isVerticalText);
                 // A zero-size rectangle after clipping means the cell lies outside the current
                 // clip, so it is not drawn. Push and pop stay paired around the draw.
-                if (cj.Width != 0 && cj.Height != 0)
+                if (cellClip.Width != 0 && cellClip.Height != 0)
                 {
-                    BoundsStack.Push(cj);
-                    Draw(cc, @as);
+                    BoundsStack.Push(cellClip);
+                    Draw(child, resetDrawState);
                    	BoundsStack.Pop();
                 }
 			}
-			else if (cc != null && ce != null && !ce.IsInCell && ce.ParagraphFormat.IsFrame && !(cd is Paragraph))
+			else if (child != null && paragraph != null && !paragraph.IsInCell && paragraph.ParagraphFormat.IsFrame && !(ownerNode is Paragraph))
 			{
-				RectangleF cn = cc.Bounds;
+				RectangleF frameBounds = child.Bounds;
 
-				ParagraphFormat co = ce.ParagraphFormat;
-				ParagraphLayoutInfo cr = cc.Widget.LayoutInfo as ParagraphLayoutInfo;
+				ParagraphFormat format = paragraph.ParagraphFormat;
+				ParagraphLayoutInfo layoutInfo = child.Widget.LayoutInfo as ParagraphLayoutInfo;
 
 
 
-				if (!cn.IsEmpty)
+				if (!frameBounds.IsEmpty)
 				{
-					if (co.FrameHeight != 0f || co.FrameWidth != 0f)
+					if (format.FrameHeight != 0f || format.FrameWidth != 0f)
 					{
-						if (cr != null)
+						if (layoutInfo != null)
 						{
-							RectangleF cq = g.CalculateFrameBounds(cn, co, cr);
-							RectangleF cp = ClipRectangleByStack(cq, false);
-							cp = SnapToGrid(cp, cp.Width, 0);
+							RectangleF frame = widget.CalculateFrameBounds(frameBounds, format, layoutInfo);
+							RectangleF clip = ClipRectangleByStack(frame, false);
+							clip = SnapToGrid(clip, clip.Width, 0);
 
 						    // A frame clipped to zero width is skipped entirely and not drawn
 						    // unclipped.
-						    if (cp.Width == 0)
+						    if (clip.Width == 0)
 						    {
                                 continue;
 						    }
-							BoundsStack.Push(cp);
-							Draw(cc, @as);
+							BoundsStack.Push(clip);
+							Draw(child, resetDrawState);
 							BoundsStack.Pop();
 							continue;
 						}
@@ -166,173 +166,173 @@ internal partial class WordPdfRenderer : RendererBase
 				}
 				// Frames without a size or layout info, or with empty bounds, are drawn without a
 				// clip of their own.
-				Draw(cc, @as);
+				Draw(child, resetDrawState);
 			}
 				#region PAGE NUMBER
 
-			else if (cc != null)
+			else if (child != null)
 			{
 				// An underlined text range that is not the last item of its paragraph is merged
 				// with the following runs, so the whole span is drawn in a single pass.
-				if (cc.Widget is TextRange && ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph != null && (cc.Widget as TextRange).c_WMW() != ((ParagraphItem)(object)(cc.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(cc))
+				if (child.Widget is TextRange && ((ParagraphItem)(object)(child.Widget as TextRange)).OwnerParagraph != null && (child.Widget as TextRange).c_WMW() != ((ParagraphItem)(object)(child.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(child))
 				{
-					int ci = ca;
-					float cj = 0f;
+					int next = i;
+					float extraWidth = 0f;
 
-					string cl = JoinFollowingTextRuns(g, cc.Widget as TextRange, ref ci, ref cj);
+					string text = JoinFollowingTextRuns(widget, child.Widget as TextRange, ref next, ref extraWidth);
 
-					TextRange cm = cc.Widget as TextRange;
-					if (cl != cm.Text)
+					TextRange range = child.Widget as TextRange;
+					if (text != range.Text)
 					{
 						// Redraws the layouted string.
-						string cn = cm.Text;
-						(cc.Widget as TextRange).Text = cl;
+						string oldText = range.Text;
+						(child.Widget as TextRange).Text = text;
 
-						System.Drawing.RectangleF cp = cc.Bounds;
-						cc.Bounds = new RectangleF(cc.Bounds.X, cc.Bounds.Y, cc.Bounds.Width + cj, cc.Bounds.Height);
+						System.Drawing.RectangleF oldBounds = child.Bounds;
+						child.Bounds = new RectangleF(child.Bounds.X, child.Bounds.Y, child.Bounds.Width + extraWidth, child.Bounds.Height);
 
-						Draw(cc, @as);
+						Draw(child, resetDrawState);
 
-						cc.Bounds = cp;
+						child.Bounds = oldBounds;
 
-						(cc.Widget as TextRange).Text = cn;
+						(child.Widget as TextRange).Text = oldText;
 						// Moves the loop past the runs that were already drawn as part of the
 						// joined text.
-						ca = ci;
+						i = next;
 					}
 					else
-						Draw(cc, @as);
+						Draw(child, resetDrawState);
 				}
 				else
-					Draw(cc, @as);
+					Draw(child, resetDrawState);
 			}
 			#endregion
 		}
 
 		// Pops the clip pushed by the TextBox or Shape overload, which is called at the top of
 		// this method. This keeps the children of that box inside its bounds.
-		if (g.Widget is TextBox || g.Widget is Shape)
+		if (widget.Widget is TextBox || widget.Widget is Shape)
 			BoundsStack.Pop();
 
 		#endregion
 	}
 
-	private void Draw(Paragraph g, LayoutWidget @as)
+	private void Draw(Paragraph paragraph, LayoutWidget widget)
 	{
-    	Render(@as);
+    	Render(widget);
 		
 		// The paragraph is fully rendered when its first child is the paragraph itself.
-		bool by = @as.ChildWidgets.Count > 0 && @as.ChildWidgets[0].Widget == g;
-		if (@as.Widget is ContainerWidget && (@as.Widget as ContainerWidget).RealWidgetContainer is Paragraph)
+		bool drawWhole = widget.ChildWidgets.Count > 0 && widget.ChildWidgets[0].Widget == paragraph;
+		if (widget.Widget is ContainerWidget && (widget.Widget as ContainerWidget).RealWidgetContainer is Paragraph)
 		{
-			Paragraph ca = (@as.Widget as ContainerWidget).RealWidgetContainer as Paragraph;
-			int cb = ca.ChildEntities.Count;
+			Paragraph container = (widget.Widget as ContainerWidget).RealWidgetContainer as Paragraph;
+			int count = container.ChildEntities.Count;
             
 			// Index of the entity just before the items held by this split container. With 5
 			// entities and 2 items, it checks index 2 for a page or column break.
-			int cd1 = cb - 1 - (@as.Widget as ContainerWidget).Count;   
-			if (!g.IsInCell && cb > (@as.Widget as ContainerWidget).Count && cd1 >= 0 && cd1 < cb && ca.ChildEntities[cd1] is Break)
+			int index = count - 1 - (widget.Widget as ContainerWidget).Count;   
+			if (!paragraph.IsInCell && count > (widget.Widget as ContainerWidget).Count && index >= 0 && index < count && container.ChildEntities[index] is Break)
 			{
-				Node ce = ca.ChildEntities[cd1];
-				Break cf = ce as Break;
-				if (cf.BreakType == BreakType.PageBreak || cf.BreakType == BreakType.ColumnBreak)
+				Node node = container.ChildEntities[index];
+				Break breakItem = node as Break;
+				if (breakItem.BreakType == BreakType.PageBreak || breakItem.BreakType == BreakType.ColumnBreak)
 				{
 					// The flag makes a paragraph split by a break render its full content only
 					// once.
-					if (!g.SplitWidgetContainerDrawn)
+					if (!paragraph.SplitWidgetContainerDrawn)
 					{
-						by = true;
-						g.SplitWidgetContainerDrawn = true;
+						drawWhole = true;
+						paragraph.SplitWidgetContainerDrawn = true;
 					}
 				}
 			}
 
 		}
 
-		if (by)
+		if (drawWhole)
 		{
-			RenderParagraph(g, @as);
+			RenderParagraph(paragraph, widget);
 			return;
 		}
 
 		// Shading is drawn only when there is a texture or a non-empty back color.
-		if (HasIntersectingBounds(@as, false))
+		if (HasIntersectingBounds(widget, false))
 		{
-			ParagraphFormat cg = g.ParagraphFormat;
-			bool ch = cg.BackColor.IsEmpty;
+			ParagraphFormat format = paragraph.ParagraphFormat;
+			bool noBackColor = format.BackColor.IsEmpty;
 
-			if (cg.TextureStyle != TextureStyle.None || !ch)
-				DrawParagraphShading(g, @as);
+			if (format.TextureStyle != TextureStyle.None || !noBackColor)
+				DrawParagraphShading(paragraph, widget);
 		}
 	}
 	
-	private void Draw(BlockContentControl g, LayoutWidget @as)
+	private void Draw(BlockContentControl control, LayoutWidget widget)
 	{
 	}
 	
-	private void Draw(InlineContentControl g, LayoutWidget @as)
+	private void Draw(InlineContentControl control, LayoutWidget widget)
 	{
 	}
 	
-	private void Draw(FormattedTextWidget g, LayoutWidget @as)
+	private void Draw(FormattedTextWidget text, LayoutWidget widget)
 	{
-		DrawFormattedText(g, @as);
+		DrawFormattedText(text, widget);
 	}
 	
-	internal void Draw(Chart g, LayoutWidget @as)
+	internal void Draw(Chart chart, LayoutWidget widget)
 	{
-        if (g.Document.ChartToImageConverter != null)
+        if (chart.Document.ChartToImageConverter != null)
         {
-			g.PrepareImageSource();
+			chart.PrepareImageSource();
 			
-            DrawChart(g, @as);
+            DrawChart(chart, widget);
         }
 	}
 	
-	internal void Draw(CheckBox g, LayoutWidget @as)
+	internal void Draw(CheckBox checkBox, LayoutWidget widget)
 	{
-		DrawCheckBox(g, @as);
+		DrawCheckBox(checkBox, widget);
 	}
 	
-	internal void Draw(DropDown g, LayoutWidget @as)
+	internal void Draw(DropDown dropDown, LayoutWidget widget)
 	{
-		DrawTextRun(g.DropDownValue, g.CharacterFormat, null, @as.Bounds, @as.Bounds.Width, @as);
+		DrawTextRun(dropDown.DropDownValue, dropDown.CharacterFormat, null, widget.Bounds, widget.Bounds.Width, widget);
 	}
 	
-	private void Draw(Field g, LayoutWidget @as)
+	private void Draw(Field field, LayoutWidget widget)
 	{
-		switch (g.FieldType)
+		switch (field.FieldType)
 		{
 			case FieldType.FieldNumPages:
 				
-				CurrentTextRange = g.GetFirstResultRange();
-				DrawTextRun(g.FieldResult, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				CurrentTextRange = field.GetFirstResultRange();
+				DrawTextRun(field.FieldResult, CurrentTextRange.CharacterFormat, field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 				return;
 			case FieldType.FieldPage:
 				
-				CurrentTextRange = g.GetFirstResultRange();
-				DrawTextRun(@as.TextTag, CurrentTextRange.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				CurrentTextRange = field.GetFirstResultRange();
+				DrawTextRun(widget.TextTag, CurrentTextRange.CharacterFormat, field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 				return;
 			case FieldType.FieldRef:
 			case FieldType.FieldPageRef:
-				string ca = null;
-				if (g.TryGetBookmarkName(ref ca))
+				string bookmarkName = null;
+				if (field.TryGetBookmarkName(ref bookmarkName))
 				{
-					set_CurrentRefField(g);
-					set_CurrentBookmarkName(ca);
+					set_CurrentRefField(field);
+					set_CurrentBookmarkName(bookmarkName);
 				}
 				return;
 			case FieldType.FieldEquation:
 				// Only the equation whose entity matches is drawn. If nothing matches, nothing is
 				// drawn.
-				for (int cb = 0; cb < EquationFields.Count; cb++)
+				for (int i = 0; i < EquationFields.Count; i++)
 				{
-					if (EquationFields[cb].EQFieldEntity == g)
+					if (EquationFields[i].EQFieldEntity == field)
 					{
-						AdjustLineBaseline(EquationFields[cb].LayouttedEQField, @as.Bounds.X, @as.Bounds.Y);
+						AdjustLineBaseline(EquationFields[i].LayouttedEQField, widget.Bounds.X, widget.Bounds.Y);
 
-						CurrentTextRange = g.GetFirstResultRange();
-						DrawEquationFields(EquationFields[cb].LayouttedEQField, CurrentTextRange.CharacterFormat);
+						CurrentTextRange = field.GetFirstResultRange();
+						DrawEquationFields(EquationFields[i].LayouttedEQField, CurrentTextRange.CharacterFormat);
 						return;
 					}
 				}
@@ -341,343 +341,343 @@ internal partial class WordPdfRenderer : RendererBase
 				
 				// The variable value is stored in the widget's text tag, so later reads see the
 				// resolved text.
-				@as.TextTag = g.Document.Variables[g.FieldValue];
+				widget.TextTag = field.Document.Variables[field.FieldValue];
 				
-				DrawTextRun(@as.TextTag, g.CharacterFormat, g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+				DrawTextRun(widget.TextTag, field.CharacterFormat, field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 				return;
 			case FieldType.FieldHyperlink:
-				CurrentHyperlink = new Hyperlink(g);
+				CurrentHyperlink = new Hyperlink(field);
 				return;
 			
 			case FieldType.FieldFieldEmpty:
-				if (g.FieldEnd == null)
+				if (field.FieldEnd == null)
 				{
-					CurrentTextRange = g;
-					DrawTextRun(g.FieldPattern, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+					CurrentTextRange = field;
+					DrawTextRun(field.FieldPattern, field.c_YZ2(), field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 				}
 				return;
 		}
 
 		// Fields not handled above, and with an empty range, show their field code instead.
-		if (g != null && g.FieldType != FieldType.FieldHyperlink && g.Range.Count == 0)
+		if (field != null && field.FieldType != FieldType.FieldHyperlink && field.Range.Count == 0)
 		{
-			CurrentTextRange = g;
-			DrawTextRun(g.FieldPattern, g.c_YZ2(), g.OwnerParagraph.ParagraphFormat, @as.Bounds, @as.Bounds.Width, @as);
+			CurrentTextRange = field;
+			DrawTextRun(field.FieldPattern, field.c_YZ2(), field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 		}
 	}
 	
-	internal void Draw(WordOleObject g, LayoutWidget @as)
+	internal void Draw(WordOleObject oleObject, LayoutWidget widget)
     {
-        if (g != null && g.OlePicture != null)
+        if (oleObject != null && oleObject.OlePicture != null)
         {
-			DrawPicture(g.OlePicture, @as);
+			DrawPicture(oleObject.OlePicture, widget);
         }
 	}
 	
-	internal void Draw(ComponentPro.Word.Picture g, LayoutWidget @as)
+	internal void Draw(ComponentPro.Word.Picture picture, LayoutWidget widget)
 	{
-		DrawPicture(g, @as);
+		DrawPicture(picture, widget);
 	}
 	
-	internal void Draw(Symbol g, LayoutWidget @as)
+	internal void Draw(Symbol symbol, LayoutWidget widget)
 	{
-		DrawSymbol(g, @as);
+		DrawSymbol(symbol, widget);
 	}
 	
-	private void Draw(Table g, LayoutWidget @as)
+	private void Draw(Table table, LayoutWidget widget)
 	{
-		DrawTable(g, @as);
+		DrawTable(table, widget);
 	}
 	
-	private void Draw(TableCell g, LayoutWidget @as)
+	private void Draw(TableCell cell, LayoutWidget widget)
 	{
-		DrawTableCell(g, @as);
+		DrawTableCell(cell, widget);
 	}
 	
-	private void Draw(TableRow g, LayoutWidget @as)
+	private void Draw(TableRow row, LayoutWidget widget)
 	{
-		DrawTableRow(g, @as);
+		DrawTableRow(row, widget);
 	}
 	
-	internal void Draw(TextBox g, LayoutWidget @as)
+	internal void Draw(TextBox textBox, LayoutWidget widget)
 	{
 
 	    // The internal top and bottom margins are removed before clipping.
-	    RectangleF by = @as.Bounds;
+	    RectangleF clip = widget.Bounds;
 
-		by.Y += g.TextBoxFormat.InternalMargin.Top;
-        by.Height -= g.TextBoxFormat.InternalMargin.Top + g.TextBoxFormat.InternalMargin.Bottom;
+		clip.Y += textBox.TextBoxFormat.InternalMargin.Top;
+        clip.Height -= textBox.TextBoxFormat.InternalMargin.Top + textBox.TextBoxFormat.InternalMargin.Bottom;
 
-		if (g.TextBoxFormat.TextDirection != TextDirection.Horizontal)
+		if (textBox.TextBoxFormat.TextDirection != TextDirection.Horizontal)
 		{
             // Width and height are swapped without a temporary for rotated text. With W=10 and
             // H=4, the steps give 14, then H=10, then W=4.
-            RectangleF ca = by;
-			ca.Width += ca.Height;
-			ca.Height = ca.Width - ca.Height;
-			ca.Width -= ca.Height;
-			by = ca;
+            RectangleF rotated = clip;
+			rotated.Width += rotated.Height;
+			rotated.Height = rotated.Width - rotated.Height;
+			rotated.Width -= rotated.Height;
+			clip = rotated;
 		}
 		
-		by = ClipRectangleByStack(by, false);
+		clip = ClipRectangleByStack(clip, false);
 
 		// This push is popped by the caller once the children have been drawn.
-		BoundsStack.Push(by);
+		BoundsStack.Push(clip);
 			
-		DrawTextBox(g, @as);
+		DrawTextBox(textBox, widget);
 	}
 
-	internal void Draw(ComponentPro.Word.TextFormField g, LayoutWidget @as)
+	internal void Draw(ComponentPro.Word.TextFormField formField, LayoutWidget widget)
 	{
 
 	}
 
-    internal void Draw(FloatingWidget g, LayoutWidget @as)
+    internal void Draw(FloatingWidget floating, LayoutWidget widget)
     {
      
     }
-	internal void Draw(Shape g, LayoutWidget @as)
+	internal void Draw(Shape shape, LayoutWidget widget)
 	{
-		RectangleF by = ClipRectangleByStack(@as.Bounds, false);
+		RectangleF clip = ClipRectangleByStack(widget.Bounds, false);
 
-		if ((g as LayoutElement).LayoutInfo.IsVerticalText)
+		if ((shape as LayoutElement).LayoutInfo.IsVerticalText)
 		{
-            RectangleF ca = by;
-			ca.Width += ca.Height;
-			ca.Height = ca.Width - ca.Height;
-			ca.Width -= ca.Height;
-			by = ca;
+            RectangleF rotated = clip;
+			rotated.Width += rotated.Height;
+			rotated.Height = rotated.Width - rotated.Height;
+			rotated.Width -= rotated.Height;
+			clip = rotated;
 		}
 			
 		// As for text boxes, the caller pops this clip after the shape's children.
-		BoundsStack.Push(by);
+		BoundsStack.Push(clip);
 			
-		DrawShape(g, @as);
+		DrawShape(shape, widget);
 	}
 
-    internal void Draw(SplitTextWidget g, LayoutWidget @as)
+    internal void Draw(SplitTextWidget split, LayoutWidget widget)
     {
-        Draw(g.RealStringWidget, @as, g.SplittedText);
-        Render(@as);
+        Draw(split.RealStringWidget, widget, split.SplittedText);
+        Render(widget);
     }
 
-    internal void Draw(TextRange g, LayoutWidget @as)
+    internal void Draw(TextRange range, LayoutWidget widget)
     {
         // A text tag set on the widget, such as a page number, takes precedence over the stored
         // text.
-        string by = @as.TextTag != null ? @as.TextTag : g.Text;
+        string text = widget.TextTag != null ? widget.TextTag : range.Text;
        
-        Draw(g as TextSegmentWidget, @as, by);
+        Draw(range as TextSegmentWidget, widget, text);
     }
     
-    public void Draw(TextSegmentWidget g, LayoutWidget @as, string by)
+    public void Draw(TextSegmentWidget segment, LayoutWidget widget, string text)
     {
-        DrawTextRange(g as TextRange, @as, by);
-        Render(@as);
+        DrawTextRange(segment as TextRange, widget, text);
+        Render(widget);
     }
 
-    internal void DrawFormattedText(FormattedTextWidget g, LayoutWidget @as)
+    internal void DrawFormattedText(FormattedTextWidget text, LayoutWidget widget)
     {
-        RectangleF cg = @as.Bounds;
-        float by = cg.Left;
-        RectangleF ch = @as.Bounds;
-        float ca = ch.Top;
-        RectangleF ci = @as.Bounds;
-        float cb = ci.Height;
+        RectangleF leftBounds = widget.Bounds;
+        float left = leftBounds.Left;
+        RectangleF topBounds = widget.Bounds;
+        float top = topBounds.Top;
+        RectangleF heightBounds = widget.Bounds;
+        float height = heightBounds.Height;
 
-        StringFormat cc = new StringFormat(get_StringFormt());
+        StringFormat format = new StringFormat(get_StringFormt());
 
-        if (g.CharacterFormat.Bidi)
+        if (text.CharacterFormat.Bidi)
         {
-            cc.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
+            format.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
         }
         else
         {
-            cc.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
+            format.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
         }
 
-        string cd = string.Empty;
+        string leaderText = string.Empty;
 
-        ParagraphLayoutInfo2 ce = g.m_layoutInfo as ParagraphLayoutInfo2;
-        if (ce != null && g.Alignment != TextAlignment.Left)
+        ParagraphLayoutInfo2 layoutInfo = text.m_layoutInfo as ParagraphLayoutInfo2;
+        if (layoutInfo != null && text.Alignment != TextAlignment.Left)
         {
-            DrawWidgetTabLeader(g, @as, ref cd);
+            DrawWidgetTabLeader(text, widget, ref leaderText);
         }
         // The run width is the measured leader text plus the widget's extra width.
-        RectangleF cf = new RectangleF(by, ca, MeasureText(cd, g.CharacterFormat.Font, cc).Width + @as.SubWidth, cb);
-        DrawTextRun(cd, g.CharacterFormat, g.GetOwnerParagraph().ParagraphFormat, cf, @as.Bounds.Width, @as);
+        RectangleF bounds = new RectangleF(left, top, MeasureText(leaderText, text.CharacterFormat.Font, format).Width + widget.SubWidth, height);
+        DrawTextRun(leaderText, text.CharacterFormat, text.GetOwnerParagraph().ParagraphFormat, bounds, widget.Bounds.Width, widget);
     }
 	
-	private void DrawEquationNodes(LayoutElement2 g, CharacterFormat @as, StringAlignment by)
+	private void DrawEquationNodes(LayoutElement2 element, CharacterFormat format, StringAlignment alignment)
 	{
-		Color ca = GetAutomaticTextColor(@as);
-		CreateBrush(ca);
+		Color color = GetAutomaticTextColor(format);
+		CreateBrush(color);
 		
-		StringFormat cb = new StringFormat(get_StringFormt());
-		cb.Alignment = by;
+		StringFormat stringFormat = new StringFormat(get_StringFormt());
+		stringFormat.Alignment = alignment;
 		
-		cb.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
+		stringFormat.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
 		
-		for (int cc = 0; cc < g.ChildEQFileds.Count; cc++)
+		for (int i = 0; i < element.ChildEQFileds.Count; i++)
 		{
-			if (g.ChildEQFileds[cc] is BoxElement)
+			if (element.ChildEQFileds[i] is BoxElement)
 			{
-				BoxElement cd = g.ChildEQFileds[cc] as BoxElement;
+				BoxElement box = element.ChildEQFileds[i] as BoxElement;
 				
-				Font ce = cd.Font != null ? cd.Font : @as.Font;
-				PdfFont cf = new PdfTrueTypeFont(ce, get_EmbedFonts());
+				Font font = box.Font != null ? box.Font : format.Font;
+				PdfFont pdfFont = new PdfTrueTypeFont(font, get_EmbedFonts());
 
 
-				PdfStringFormat cg = get_PDFGraphics().ConvertStringFormat(cb);
+				PdfStringFormat pdfFormat = get_PDFGraphics().ConvertStringFormat(stringFormat);
 				
-				PdfBrush ch = new PdfSolidBrush(ca);
-				get_PDFGraphics().DrawString(cd.Text, cf, ch, cd.Bounds, cg);
+				PdfBrush brush = new PdfSolidBrush(color);
+				get_PDFGraphics().DrawString(box.Text, pdfFont, brush, box.Bounds, pdfFormat);
 			}
-			else if (g.ChildEQFileds[cc] is EquationLine)
+			else if (element.ChildEQFileds[i] is EquationLine)
 			{
-				EquationLine ci = g.ChildEQFileds[cc] as EquationLine;
+				EquationLine line = element.ChildEQFileds[i] as EquationLine;
 
-				PdfPen cj = new PdfPen(new PdfColor(Color.Black), 0.5f);
-				get_PDFGraphics().DrawLine(cj, ci.Point1, ci.Point2);
+				PdfPen pen = new PdfPen(new PdfColor(Color.Black), 0.5f);
+				get_PDFGraphics().DrawLine(pen, line.Point1, line.Point2);
 			}
-			else if (g.ChildEQFileds[cc] != null)
+			else if (element.ChildEQFileds[i] != null)
 			{
 				// Nested elements are drawn recursively with the same format and alignment.
-				DrawEquationNodes(g.ChildEQFileds[cc], @as, by);
+				DrawEquationNodes(element.ChildEQFileds[i], format, alignment);
 			}
 		}
 	}
 
 
-	private void DrawArrowheads(Shape g, PdfPen @as, RectangleF by, ref bool ca, ref PdfPath cb, PointF[] cc)
+	private void DrawArrowheads(Shape shape, PdfPen pen, RectangleF bounds, ref bool drawn, ref PdfPath path, PointF[] points)
 	{
 		// The flag is cleared first, and the helpers may set it. End arrowheads are handled before
 		// begin arrowheads, and both share the same path and point.
-		ca = false;
-		PointF cd = new PointF(0, 0);
-		switch (g.LineFormat.EndArrowheadStyle)
+		drawn = false;
+		PointF lastPoint = new PointF(0, 0);
+		switch (shape.LineFormat.EndArrowheadStyle)
 		{
 			case ArrowheadStyle.Closed:
-				DrawPolylineStart(g, @as, by, cc, ref cd, ref ca, ref cb);
+				DrawPolylineStart(shape, pen, bounds, points, ref lastPoint, ref drawn, ref path);
 				break;
 			case ArrowheadStyle.Diamond:
-				drawLineForShape(g, @as, by, cc, ref cd, ref ca, ref cb);
+				drawLineForShape(shape, pen, bounds, points, ref lastPoint, ref drawn, ref path);
 				break;
 		}
 
-		switch (g.LineFormat.BeginArrowheadStyle)
+		switch (shape.LineFormat.BeginArrowheadStyle)
 		{
 			case ArrowheadStyle.Closed:
-				DrawPolylineEnd(g, @as, by, cc, ref cd, ref ca, ref cb);
+				DrawPolylineEnd(shape, pen, bounds, points, ref lastPoint, ref drawn, ref path);
 				break;
 			case ArrowheadStyle.Diamond:
-				DrawOpenShapeStartSegment(g, @as, by, cc, ref cd, ref ca, ref cb);
+				DrawOpenShapeStartSegment(shape, pen, bounds, points, ref lastPoint, ref drawn, ref path);
 				break;
 		}
 	}
 	
-	internal void FillRectangle(Color g, int @as, int by)
+	internal void FillRectangle(Color color, int width, int height)
 	{
-		System.Drawing.Rectangle rect = new Rectangle(0, 0, @as, by);
-		PdfSolidBrush brush = CreateSolidBrush(g);
+		System.Drawing.Rectangle rect = new Rectangle(0, 0, width, height);
+		PdfSolidBrush brush = CreateSolidBrush(color);
 	    get_PDFGraphics().DrawRectangle(brush, rect);
 	}
 
-    internal void DrawPageImage(System.Drawing.Image g, PageSetup @as)
+    internal void DrawPageImage(System.Drawing.Image image, PageSetup pageSetup)
     {
-        PdfImage by = LoadPdfImage(g);
-        get_PDFGraphics().DrawImage(by, 0, 0, @as.PageSize.Width, @as.PageSize.Height);
+        PdfImage pdfImage = LoadPdfImage(image);
+        get_PDFGraphics().DrawImage(pdfImage, 0, 0, pageSetup.PageSize.Width, pageSetup.PageSize.Height);
     }
 
-    private void DrawTabLeaders(Paragraph g, LayoutWidget @as)
+    private void DrawTabLeaders(Paragraph paragraph, LayoutWidget widget)
     {
-        TabCollection by = g.ParagraphFormat.Tabs;
-        for (int ca = 0; ca < by.Count; ca++)
+        TabCollection tabs = paragraph.ParagraphFormat.Tabs;
+        for (int i = 0; i < tabs.Count; i++)
         {
-            if (by[ca].Justification == TabJustification.Bar)
+            if (tabs[i].Justification == TabJustification.Bar)
             {
-                PointF cb = new PointF(by[ca].Position + @as.Bounds.X, @as.Bounds.Y);
+                PointF start = new PointF(tabs[i].Position + widget.Bounds.X, widget.Bounds.Y);
                 // The bar line extends down through the paragraph's after-spacing.
-                PointF cc = new PointF(by[ca].Position + @as.Bounds.X, @as.Bounds.Bottom + g.ParagraphFormat.AfterSpacing);
-                PdfColor cd = new PdfColor(Color.Black);
-                PdfPen ce = new PdfPen(cd);
-                get_PDFGraphics().DrawLine(ce, cb, cc);
+                PointF end = new PointF(tabs[i].Position + widget.Bounds.X, widget.Bounds.Bottom + paragraph.ParagraphFormat.AfterSpacing);
+                PdfColor color = new PdfColor(Color.Black);
+                PdfPen pen = new PdfPen(color);
+                get_PDFGraphics().DrawLine(pen, start, end);
             }
         }
     }
 
 
-    internal void ResolveOverlaps(WidgetList g, LayoutElement @as, int by, bool ca)
+    internal void ResolveOverlaps(WidgetList widgets, LayoutElement element, int count, bool resetDrawState)
     {
-        Dictionary<int, LayoutWidget> cb=new Dictionary<int, LayoutWidget>();
-        int cc;
+        Dictionary<int, LayoutWidget> byZOrder=new Dictionary<int, LayoutWidget>();
+        int i;
         // Only the first given number of widgets are considered. On a duplicate z-order index, the
         // first widget is kept.
-        for (cc = 0; cc < by; cc++)
+        for (i = 0; i < count; i++)
         {
-        	int cd = GetZOrderIndex(g[cc].Widget);
+        	int zOrder = GetZOrderIndex(widgets[i].Widget);
         
-            if (!cb.ContainsKey(cd))
+            if (!byZOrder.ContainsKey(zOrder))
             {
-                cb.Add(cd, g[cc]);
+                byZOrder.Add(zOrder, widgets[i]);
             }
         }
 
-        List<int> ce = new List<int>(cb.Keys);
+        List<int> orders = new List<int>(byZOrder.Keys);
 
         // Ascending order draws the lowest z-order first, so higher objects end up on top.
-        ce.Sort();
+        orders.Sort();
 
-        foreach (int cf in ce)
+        foreach (int order in orders)
         {
             // assigns the character format of shape to parent
-            CurrentParagraph = FindWidgetParagraph(cb[cf]);
-            Draw(cb[cf], ca);
+            CurrentParagraph = FindWidgetParagraph(byZOrder[order]);
+            Draw(byZOrder[order], resetDrawState);
             // Each widget is removed after drawing so the normal pass does not draw it again.
-            g.Remove(cb[cf]);
+            widgets.Remove(byZOrder[order]);
         }
 
-        cb.Clear();
-        ce.Clear();
+        byZOrder.Clear();
+        orders.Clear();
         NestingDepth = 1;
     }
 	
 #region Draw Border
 	
-	private void DrawBorderLine(Border g, PointF @as, PointF by)
+	private void DrawBorderLine(Border border, PointF start, PointF end)
 	{
 	    // Borders with style value 255 are never drawn.
-	    if (g.BorderLineStyle == (BorderStyle)255)
+	    if (border.BorderLineStyle == (BorderStyle)255)
     		return;
     
     		// A None style is drawn only when the border is not flagged as having a None style.
-    		if (g.BorderLineStyle == BorderStyle.None && !g.HasNoneStyle || g.BorderLineStyle != BorderStyle.None)
+    		if (border.BorderLineStyle == BorderStyle.None && !border.HasNoneStyle || border.BorderLineStyle != BorderStyle.None)
     		{
-    			PdfPen ca = CreateBorderPen(g, false);
-    			get_PDFGraphics().DrawLine(ca, @as, by);
+    			PdfPen pen = CreateBorderPen(border, false);
+    			get_PDFGraphics().DrawLine(pen, start, end);
 			}
 	}
 	
-	private void DrawCellBorderLine(CellLayoutInfo.BorderDescriptor g, PointF @as, PointF by)
+	private void DrawCellBorderLine(CellLayoutInfo.BorderDescriptor border, PointF start, PointF end)
 	{
-		PdfPen ca = CreateBorderPen(g.BorderLineStyle, g.RenderingLineWidth, g.BorderColor);
-		get_PDFGraphics().DrawLine(ca, @as, by);
+		PdfPen pen = CreateBorderPen(border.BorderLineStyle, border.RenderingLineWidth, border.BorderColor);
+		get_PDFGraphics().DrawLine(pen, start, end);
 	}
 
-	private void DrawBorderJoin(List<Border> g, RectangleF @as, Borders by, Border ca, bool cb, float cc, float cd, float ce)
+	private void DrawBorderJoin(List<Border> drawnBorders, RectangleF bounds, Borders borders, Border border, bool hasBottomBorder, float leftOffset, float bottomOffset, float rightOffset)
 	{
-		bool cf = false;
-		bool cg = false;
+		bool joinsLeft = false;
+		bool joinsRight = false;
 		// Joins are applied only where the adjacent border has the same style and the same width.
-		if (g.Contains(by.Left))
-			cf = ca.BorderLineStyle == by.Left.BorderLineStyle && cc == cd;
-		if (g.Contains(by.Right))
-			cg = ca.BorderLineStyle == by.Right.BorderLineStyle && ce == cd;
+		if (drawnBorders.Contains(borders.Left))
+			joinsLeft = border.BorderLineStyle == borders.Left.BorderLineStyle && leftOffset == bottomOffset;
+		if (drawnBorders.Contains(borders.Right))
+			joinsRight = border.BorderLineStyle == borders.Right.BorderLineStyle && rightOffset == bottomOffset;
 		// When the flag is set, the line sits two widths above the bottom instead of one.
-		if (cb)
-			DrawBorderLineStyled(ca, new PointF(@as.Left - cc, @as.Bottom - cd * 2), new PointF(@as.Right + ce, @as.Bottom - cd * 2), cf, cg);
+		if (hasBottomBorder)
+			DrawBorderLineStyled(border, new PointF(bounds.Left - leftOffset, bounds.Bottom - bottomOffset * 2), new PointF(bounds.Right + rightOffset, bounds.Bottom - bottomOffset * 2), joinsLeft, joinsRight);
 		else
-			DrawBorderSegment(ca, new PointF(@as.Left - cc, @as.Bottom - cd), new PointF(@as.Right + ce, @as.Bottom - cd));
+			DrawBorderSegment(border, new PointF(bounds.Left - leftOffset, bounds.Bottom - bottomOffset), new PointF(bounds.Right + rightOffset, bounds.Bottom - bottomOffset));
 	}
 #endregion
 

@@ -3,8 +3,8 @@
 // widget's overload, and its children are drawn by the caller's pass over the widget's children.
 internal partial class WordPdfRenderer : RendererBase
 {
-    internal void Draw(PageLayoutItem g, LayoutWidget @as)
+    internal void Draw(PageLayoutItem item, LayoutWidget widget)
     {
-        Render(@as);
+        Render(widget);
     }
 }
