@@ -478,12 +478,9 @@ internal partial class WordPdfRenderer : RendererBase
 
     internal void DrawFormattedText(FormattedTextWidget text, LayoutWidget widget)
     {
-        RectangleF leftBounds = widget.Bounds;
-        float left = leftBounds.Left;
-        RectangleF topBounds = widget.Bounds;
-        float top = topBounds.Top;
-        RectangleF heightBounds = widget.Bounds;
-        float height = heightBounds.Height;
+        float left = widget.Bounds.Left;
+        float top = widget.Bounds.Top;
+        float height = widget.Bounds.Height;
 
         StringFormat format = new StringFormat(get_StringFormt());
 
