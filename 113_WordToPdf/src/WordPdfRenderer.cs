@@ -268,27 +268,27 @@ internal partial class WordPdfRenderer : RendererBase
             }
         }
         float right = points[3].X;
-        for (int j = 0; j < 4; j++)
+        for (int i = 0; i < 4; i++)
         {
-            if (points[j].X > right)
+            if (points[i].X > right)
             {
-                right = points[j].X;
+                right = points[i].X;
             }
         }
         float top = points[0].Y;
-        for (int k = 0; k < 4; k++)
+        for (int i = 0; i < 4; i++)
         {
-            if (points[k].Y < top)
+            if (points[i].Y < top)
             {
-                top = points[k].Y;
+                top = points[i].Y;
             }
         }
         float bottom = points[3].Y;
-        for (int l = 0; l < 4; l++)
+        for (int i = 0; i < 4; i++)
         {
-            if (points[l].Y > bottom)
+            if (points[i].Y > bottom)
             {
-                bottom = points[l].Y;
+                bottom = points[i].Y;
             }
         }
         return new System.Drawing.RectangleF(left, top, right - left, bottom - top);
