@@ -445,7 +445,7 @@ partial class AutoShapePaths
 	{
 		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DoubleWave);
 		PdfPath pdfPath = new PdfPath();
-		PointF[] array = new PointF[4]
+		PointF[] first = new PointF[4]
 		{
 			new PointF(this.bounds.X + (float)gdList["x2"], this.bounds.Y + (float)gdList["y1"]),
 			new PointF(this.bounds.X + (float)gdList["x3"], this.bounds.Y + (float)gdList["y2"]),
@@ -454,26 +454,26 @@ partial class AutoShapePaths
 		};
 		// The top edge is two cubic Bezier segments; the second one starts at the end point of the
 		// first, so the wave stays continuous.
-		pdfPath.AddBezier(array[0], array[1], array[2], array[3]);
-		PointF[] array2 = new PointF[4]
+		pdfPath.AddBezier(first[0], first[1], first[2], first[3]);
+		PointF[] second = new PointF[4]
 		{
 			new PointF(),
 			new PointF(this.bounds.X + (float)gdList["x6"], this.bounds.Y + (float)gdList["y2"]),
 			new PointF(this.bounds.X + (float)gdList["x7"], this.bounds.Y + (float)gdList["y3"]),
 			new PointF(this.bounds.X + (float)gdList["x8"], this.bounds.Y + (float)gdList["y1"])
 		};
-		pdfPath.AddBezier(array[3], array2[1], array2[2], array2[3]);
+		pdfPath.AddBezier(first[3], second[1], second[2], second[3]);
 		// The bottom edge reuses both arrays, running from x15 back toward x9 so the wave is
 		// traced right to left before the figure is closed.
-		array[0] = new PointF(this.bounds.X + (float)gdList["x15"], this.bounds.Y + (float)gdList["y4"]);
-		array[1] = new PointF(this.bounds.X + (float)gdList["x14"], this.bounds.Y + (float)gdList["y6"]);
-		array[2] = new PointF(this.bounds.X + (float)gdList["x13"], this.bounds.Y + (float)gdList["y5"]);
-		array[3] = new PointF(this.bounds.X + (float)gdList["x12"], this.bounds.Y + (float)gdList["y4"]);
-		pdfPath.AddBezier(array[0], array[1], array[2], array[3]);
-		array2[1] = new PointF(this.bounds.X + (float)gdList["x11"], this.bounds.Y + (float)gdList["y6"]);
-		array2[2] = new PointF(this.bounds.X + (float)gdList["x10"], this.bounds.Y + (float)gdList["y5"]);
-		array2[3] = new PointF(this.bounds.X + (float)gdList["x9"], this.bounds.Y + (float)gdList["y4"]);
-		pdfPath.AddBezier(array[3], array2[1], array2[2], array2[3]);
+		first[0] = new PointF(this.bounds.X + (float)gdList["x15"], this.bounds.Y + (float)gdList["y4"]);
+		first[1] = new PointF(this.bounds.X + (float)gdList["x14"], this.bounds.Y + (float)gdList["y6"]);
+		first[2] = new PointF(this.bounds.X + (float)gdList["x13"], this.bounds.Y + (float)gdList["y5"]);
+		first[3] = new PointF(this.bounds.X + (float)gdList["x12"], this.bounds.Y + (float)gdList["y4"]);
+		pdfPath.AddBezier(first[0], first[1], first[2], first[3]);
+		second[1] = new PointF(this.bounds.X + (float)gdList["x11"], this.bounds.Y + (float)gdList["y6"]);
+		second[2] = new PointF(this.bounds.X + (float)gdList["x10"], this.bounds.Y + (float)gdList["y5"]);
+		second[3] = new PointF(this.bounds.X + (float)gdList["x9"], this.bounds.Y + (float)gdList["y4"]);
+		pdfPath.AddBezier(first[3], second[1], second[2], second[3]);
 		// Closing the figure draws the straight sides that join the right end of the top wave to
 		// the bottom wave and its left end back to the start.
 		pdfPath.CloseFigure();

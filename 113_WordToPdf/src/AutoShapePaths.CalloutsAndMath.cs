@@ -10,15 +10,15 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.LineCallout1);
       PdfPath pdfPath = new PdfPath();
-      // num is the more negative of x1 and x2 when either is below zero, and 0 otherwise. For
-      // example, x1 = -20 and x2 = 30 give num = -20.
-      float num = dictionary["x1"] < dictionary["x2"] ? (dictionary["x1"] < 0.0 ? dictionary["x1"] : 0.0f) : (dictionary["x2"] < 0.0 ? dictionary["x2"] : 0.0f);
+      // leaderOffset is the more negative of x1 and x2 when either is below zero, and 0 otherwise. For
+      // example, x1 = -20 and x2 = 30 give leaderOffset = -20.
+      float leaderOffset = dictionary["x1"] < dictionary["x2"] ? (dictionary["x1"] < 0.0 ? dictionary["x1"] : 0.0f) : (dictionary["x2"] < 0.0 ? dictionary["x2"] : 0.0f);
       RectangleF rectangleF = this.bounds;
       // A negative leader start would fall left of the shape, so the whole frame moves right by
-      // -num. The leader origin then lands on the original left edge. With num = -20 the rectangle
-      // starts at bounds.X + 20. When num is 0 the bounds are used unchanged.
-      if ((double) num < 0.0)
-        rectangleF = new RectangleF(this.bounds.X - num, this.bounds.Y, this.bounds.Width, this.bounds.Height);
+      // -leaderOffset. The leader origin then lands on the original left edge. With leaderOffset = -20 the rectangle
+      // starts at bounds.X + 20. When leaderOffset is 0 the bounds are used unchanged.
+      if ((double) leaderOffset < 0.0)
+        rectangleF = new RectangleF(this.bounds.X - leaderOffset, this.bounds.Y, this.bounds.Width, this.bounds.Height);
       pdfPath.AddLines(new PointF[4]
       {
         new PointF(rectangleF.X, rectangleF.Y),
@@ -366,14 +366,14 @@ internal partial class AutoShapePaths
       // The ellipse is twice the bounds width, so its left half, from 90 to 270 degrees, spans
       // exactly the bounds and forms the outer curve of the crescent.
       pdfPath.AddArc(this.bounds.X, this.bounds.Y, this.bounds.Width * 2f, this.bounds.Height, 90f, 180f);
-      float num = dictionary["stAng1"];
+      float startAngle = dictionary["stAng1"];
       // A start angle below 180 is moved by half a turn so the inner arc runs on the same side as
       // the outer left half.
-      if ((double) num < 180.0)
-        num += 180f;
+      if ((double) startAngle < 180.0)
+        startAngle += 180f;
       // The inner ellipse is 2*g18w wide and 2*dy1 tall and is centred vertically on the bounds.
       // The sweep is reduced modulo 360 so that a full-turn value draws no extra loop.
-      pdfPath.AddArc(this.bounds.X + dictionary["g0w"], this.bounds.Y + this.bounds.Height / 2f - dictionary["dy1"], dictionary["g18w"] * 2f, dictionary["dy1"] * 2f, num, dictionary["swAng1"] % 360f);
+      pdfPath.AddArc(this.bounds.X + dictionary["g0w"], this.bounds.Y + this.bounds.Height / 2f - dictionary["dy1"], dictionary["g18w"] * 2f, dictionary["dy1"] * 2f, startAngle, dictionary["swAng1"] % 360f);
       pdfPath.CloseFigure();
       return pdfPath;
     }
@@ -614,14 +614,14 @@ internal partial class AutoShapePaths
     {
       Dictionary<string, float> dictionary = this.GetGuides(AutoShapeType.Plaque);
       PdfPath pdfPath = new PdfPath();
-      float num = dictionary["x1"] * 2f;
+      float diameter = dictionary["x1"] * 2f;
       // Each corner arc is centred on a bounds corner with radius x1 and sweeps -90 degrees. This
       // cuts a concave quarter circle into each corner. The order is top-left, top-right,
       // bottom-right, bottom-left, and consecutive arcs are joined by straight edges.
-      pdfPath.AddArc(this.bounds.X - dictionary["x1"], this.bounds.Y - dictionary["x1"], num, num, 90f, -90f);
-      pdfPath.AddArc(this.bounds.Right - dictionary["x1"], this.bounds.Y - dictionary["x1"], num, num, 180f, -90f);
-      pdfPath.AddArc(this.bounds.Right - dictionary["x1"], this.bounds.Bottom - dictionary["x1"], num, num, 270f, -90f);
-      pdfPath.AddArc(this.bounds.X - dictionary["x1"], this.bounds.Bottom - dictionary["x1"], num, num, 0.0f, -90f);
+      pdfPath.AddArc(this.bounds.X - dictionary["x1"], this.bounds.Y - dictionary["x1"], diameter, diameter, 90f, -90f);
+      pdfPath.AddArc(this.bounds.Right - dictionary["x1"], this.bounds.Y - dictionary["x1"], diameter, diameter, 180f, -90f);
+      pdfPath.AddArc(this.bounds.Right - dictionary["x1"], this.bounds.Bottom - dictionary["x1"], diameter, diameter, 270f, -90f);
+      pdfPath.AddArc(this.bounds.X - dictionary["x1"], this.bounds.Bottom - dictionary["x1"], diameter, diameter, 0.0f, -90f);
       pdfPath.CloseFigure();
       return pdfPath;
     }

@@ -62,7 +62,7 @@ internal partial class AutoShapePaths
         PointF[] pointArray = new PointF[6];
         // The arc is drawn in a square box from the top-left of bounds. A box 2*x1 wide gives a
         // corner radius of x1. For example, x1 = 10 gives a 20 by 20 box and a radius of 10.
-        float num = s_AdjustmentMap["x1"] * 2;
+        float diameter = s_AdjustmentMap["x1"] * 2;
         // The arc ends here, at (X + x1, Y), so the first straight edge starts exactly where the
         // curve stops.
         pointArray[0] = new PointF(bounds.X + s_AdjustmentMap["x1"], bounds.Y);
@@ -78,7 +78,7 @@ internal partial class AutoShapePaths
         // A start angle of 180 degrees with a 90 degree sweep runs clockwise in y-down
         // coordinates, from the left-middle of the arc box to its top-middle. That is the top-left
         // quarter of the circle.
-        path.AddArc(bounds.X, bounds.Y, num, num, 180, 90);
+        path.AddArc(bounds.X, bounds.Y, diameter, diameter, 180, 90);
         // AddLine continues the current figure, so the segment from the arc's end to point 0 is
         // joined in and not left as a gap.
         path.AddLine(pointArray);
