@@ -505,10 +505,10 @@ internal partial class WordPdfRenderer : RendererBase
     }
 
     /// <summary>
-    /// The sizing helpers declare their parameters as B, D, C, so the caller's C receives the fixed
-    /// value (for example 37) and the caller's D receives the factor-scaled one.
+    /// The sizing helpers set the length, the angle (a fixed value, for example 37) and the offset
+    /// (scaled by the factor).
     /// </summary>
-    private void GetArrowheadDimensions(Shape shape, float factor, ref float B, ref float C, ref float D, bool isBegin)
+    private void GetArrowheadDimensions(Shape shape, float factor, ref float length, ref float angle, ref float offset, bool isBegin)
     {
 
         
@@ -517,143 +517,144 @@ internal partial class WordPdfRenderer : RendererBase
         {
             endArrow = shape.LineFormat.BeginArrowheadWidth;
         }
-        // Any width other than Narrow, Medium or Wide leaves B, C and D as the caller passed them.
+        // Any width other than Narrow, Medium or Wide leaves the length, angle and offset as the caller
+        // passed them.
         switch (endArrow)
         {
             case ArrowheadWidth.Narrow:
-                ArrowheadLength ae = GetArrowheadLength(shape, isBegin);
-                GetSmallArrowheadSizes(ae, factor, ref B, ref C, ref D);
+                ArrowheadLength narrowLength = GetArrowheadLength(shape, isBegin);
+                GetSmallArrowheadSizes(narrowLength, factor, ref length, ref angle, ref offset);
                 break;
             case ArrowheadWidth.Medium:
-                ArrowheadLength af = GetArrowheadLength(shape, isBegin);
-                GetMediumArrowheadSizes(af, factor, ref B, ref C, ref D);
+                ArrowheadLength mediumLength = GetArrowheadLength(shape, isBegin);
+                GetMediumArrowheadSizes(mediumLength, factor, ref length, ref angle, ref offset);
                 break;
             case ArrowheadWidth.Wide:
-                ArrowheadLength ag = GetArrowheadLength(shape, isBegin);
-                GetLargeArrowheadSizes(ag, factor, ref B, ref C, ref D);
+                ArrowheadLength wideLength = GetArrowheadLength(shape, isBegin);
+                GetLargeArrowheadSizes(wideLength, factor, ref length, ref angle, ref offset);
                 break;
         }
     }
 
     /// <summary>
-    /// For factors up to 1, B is a fixed minimum; above 1 it scales with the factor. Only the long
-    /// variant rounds B to a whole number.
+    /// For factors up to 1, the length is a fixed minimum; above 1 it scales with the factor. Only the
+    /// long variant rounds the length to a whole number.
     /// </summary>
-    private void GetMediumArrowheadSizes(ArrowheadLength awidth, float factor, ref float B, ref float D, ref float C)
+    private void GetMediumArrowheadSizes(ArrowheadLength arrowLength, float factor, ref float length, ref float angle, ref float offset)
     {
-        switch (awidth)
+        switch (arrowLength)
         {
             case ArrowheadLength.Short:
                 if (factor <= 1)
                 {
-                    B = 3.5f;
+                    length = 3.5f;
                 }
                 else
-                    B = factor * 0.845f;
-                D = 37;
-                C = factor * 0.83f;
+                    length = factor * 0.845f;
+                angle = 37;
+                offset = factor * 0.83f;
                 break;
             case ArrowheadLength.Medium:
                 if (factor <= 1)
                 {
-                    B = 5;
+                    length = 5;
                 }
                 else
-                    B = factor * 1.50f;
-                D = 26.50f;
-                C = factor * 1.15f;
+                    length = factor * 1.50f;
+                angle = 26.50f;
+                offset = factor * 1.15f;
                 break;
             case ArrowheadLength.Long:
                 if (factor <= 1)
                 {
-                    B = 8;
+                    length = 8;
                 }
                 else
-                    B = (float)Math.Round(factor * 2.87f);
-                D = 16.65f;
-                C = factor * 1.75f;
+                    length = (float)Math.Round(factor * 2.87f);
+                angle = 16.65f;
+                offset = factor * 1.75f;
                 break;
         }
 
     }
 
     /// <summary>
-    /// Same scheme as the medium sizes: a fixed B for factors up to 1, and rounding only for the
+    /// Same scheme as the medium sizes: a fixed length for factors up to 1, and rounding only for the
     /// medium and long lengths.
     /// </summary>
-    private void GetSmallArrowheadSizes(ArrowheadLength length, float factor, ref float B, ref float D, ref float C)
+    private void GetSmallArrowheadSizes(ArrowheadLength arrowLength, float factor, ref float length, ref float angle, ref float offset)
     {
-        switch (length)
+        switch (arrowLength)
         {
             case ArrowheadLength.Short:
                 if (factor <= 1)
                 {
-                    B = 2.7f;
+                    length = 2.7f;
                 }
                 else
-                    B = factor * 0.37f;
-                D = 26;
-                C = factor * 1.15f;
+                    length = factor * 0.37f;
+                angle = 26;
+                offset = factor * 1.15f;
                 break;
             case ArrowheadLength.Medium:
                 if (factor <= 1)
                 {
-                    B = 4.2f;
+                    length = 4.2f;
                 }
                 else
-                    B = (float)Math.Round(factor * 0.97f);
-                D = 18.50f;
-                C = factor * 1.59f;
+                    length = (float)Math.Round(factor * 0.97f);
+                angle = 18.50f;
+                offset = factor * 1.59f;
                 break;
             case ArrowheadLength.Long:
                 if (factor <= 1)
                 {
-                    B = 9f;
+                    length = 9f;
                 }
                 else
-                    B = (float)Math.Round(factor * 2.05f);
-                D = 11.30f;
-                C = factor * 2.52f;
+                    length = (float)Math.Round(factor * 2.05f);
+                angle = 11.30f;
+                offset = factor * 2.52f;
                 break;
         }
     }
 
     /// <summary>
-    /// Same scheme for wide arrowheads; only the long length rounds B.
+    /// Same scheme for wide arrowheads; only the long variant rounds the length.
     /// </summary>
-    private void GetLargeArrowheadSizes(ArrowheadLength awidth, float factor, ref float B, ref float D, ref float C)
+    private void GetLargeArrowheadSizes(ArrowheadLength arrowLength, float factor, ref float length, ref float angle, ref float offset)
     {
-        switch (awidth)
+        switch (arrowLength)
         {
             case ArrowheadLength.Short:
                 if (factor <= 1)
                 {
-                    B = 4.5f;
+                    length = 4.5f;
                 }
                 else
-                    B = factor * 1.36f;
-                D = 51.50f;
-                C = factor * 0.65f;
+                    length = factor * 1.36f;
+                angle = 51.50f;
+                offset = factor * 0.65f;
                 break;
             case ArrowheadLength.Medium:
                 if (factor <= 1)
                 {
-                    B = 6.2f;
+                    length = 6.2f;
                 }
                 else
-                    B = factor * 2.24f;
-                D = 39.7f;
-                C = factor * 0.78f;
+                    length = factor * 2.24f;
+                angle = 39.7f;
+                offset = factor * 0.78f;
                 break;
             case ArrowheadLength.Long:
                 if (factor <= 1)
                 {
-                    B = 9.45f;
+                    length = 9.45f;
                 }
                 else
-                    B = (float)Math.Round(factor * 3.78f);
-                D = 26.55f;
-                C = factor * 1.13f;
+                    length = (float)Math.Round(factor * 3.78f);
+                angle = 26.55f;
+                offset = factor * 1.13f;
                 break;
         }
     }
