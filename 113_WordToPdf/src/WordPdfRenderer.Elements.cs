@@ -174,7 +174,7 @@ internal partial class WordPdfRenderer : RendererBase
 			{
 				// An underlined text range that is not the last item of its paragraph is merged
 				// with the following runs, so the whole span is drawn in a single pass.
-				if (child.Widget is TextRange && ((ParagraphItem)(object)(child.Widget as TextRange)).OwnerParagraph != null && (child.Widget as TextRange).c_WMW() != ((ParagraphItem)(object)(child.Widget as TextRange)).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(child))
+				if (child.Widget is TextRange && (child.Widget as TextRange).OwnerParagraph != null && (child.Widget as TextRange).c_WMW() != (child.Widget as TextRange).OwnerParagraph.Items.Count - 1 && ShouldUnderlineWidget(child))
 				{
 					int next = i;
 					float extraWidth = 0f;

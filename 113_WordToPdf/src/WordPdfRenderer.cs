@@ -218,16 +218,16 @@ internal partial class WordPdfRenderer : RendererBase
         }
 
         int index = (widget.Owner.ChildWidgets).IndexOf(widget);
-        for (int i = index + 1; i < ((List<LayoutWidget>)widget.Owner.ChildWidgets).Count; i++)
+        for (int i = index + 1; i < widget.Owner.ChildWidgets.Count; i++)
         {
             // The height is extended before the checks, so the stopping sibling's bottom is
             // included in the bounds.
-            bounds.Height += (((List<LayoutWidget>)widget.Owner.ChildWidgets)[i].Bounds.Bottom - bounds.Bottom);
-            if (!(((List<LayoutWidget>)widget.Owner.ChildWidgets)[i].Widget is Paragraph))
+            bounds.Height += (widget.Owner.ChildWidgets[i].Bounds.Bottom - bounds.Bottom);
+            if (!(widget.Owner.ChildWidgets[i].Widget is Paragraph))
             {
                 return;
             }
-            if (!(((List<LayoutWidget>)widget.Owner.ChildWidgets)[i].Widget as Paragraph).BreakCharacterFormat.Hidden)
+            if (!(widget.Owner.ChildWidgets[i].Widget as Paragraph).BreakCharacterFormat.Hidden)
             {
                 return;
             }
@@ -301,9 +301,9 @@ internal partial class WordPdfRenderer : RendererBase
     /// </summary>
     private Color ShadeColor(Color color, float ratio)
     {
-        float red = (float)color.R;
-        float green = (float)color.G;
-        float blue = (float)color.B;
+        float red = color.R;
+        float green = color.G;
+        float blue = color.B;
         if (ratio < 0f)
         {
             ratio = 1f + ratio;
@@ -317,7 +317,7 @@ internal partial class WordPdfRenderer : RendererBase
             green = (255f - green) * ratio + green;
             blue = (255f - blue) * ratio + blue;
         }
-        return Color.FromArgb((int)color.A, (int)red, (int)green, (int)blue);
+        return Color.FromArgb(color.A, (int)red, (int)green, (int)blue);
     }
     #endregion
 
@@ -500,24 +500,24 @@ internal partial class WordPdfRenderer : RendererBase
         FillOffsets offsets = picture.FillRectangle;
         if (offsets.LeftOffset > 0f)
         {
-            crop.X = offsets.LeftOffset * (float)picture.Image.Width / 100f;
+            crop.X = offsets.LeftOffset * picture.Image.Width / 100f;
         }
         if (offsets.TopOffset > 0f)
         {
-            crop.Y = offsets.TopOffset * (float)picture.Image.Height / 100f;
+            crop.Y = offsets.TopOffset * picture.Image.Height / 100f;
         }
         if (offsets.RightOffset > 0f)
         {
-            right = offsets.RightOffset * (float)picture.Image.Width / 100f;
+            right = offsets.RightOffset * picture.Image.Width / 100f;
         }
         if (offsets.BottomOffset > 0f)
         {
-            bottom = offsets.BottomOffset * (float)picture.Image.Height / 100f;
+            bottom = offsets.BottomOffset * picture.Image.Height / 100f;
         }
         // Example: a 400 px wide image with left offset 10 and right offset 25 gives X = 40 and
         // Width = 400 - (40 + 100) = 260.
-        crop.Width = (float)picture.Image.Width - (crop.X + right);
-        crop.Height = (float)picture.Image.Height - (crop.Y + bottom);
+        crop.Width = picture.Image.Width - (crop.X + right);
+        crop.Height = picture.Image.Height - (crop.Y + bottom);
         return crop;
     }
 
@@ -541,7 +541,7 @@ internal partial class WordPdfRenderer : RendererBase
         {
             this.Scale = page.Setup.Margins.Right;
         }
-        this.get_PDFGraphics().WordPageBounds = new System.Drawing.RectangleF(0f, 0f, (int)page.Setup.PageSize.Width, (float)((int)page.Setup.PageSize.Height));
+        this.get_PDFGraphics().WordPageBounds = new System.Drawing.RectangleF(0f, 0f, (int)page.Setup.PageSize.Width, (int)page.Setup.PageSize.Height);
         bool watermarkDeferred = false;
         if (page.PageWidgets.Count != 0)
         {
