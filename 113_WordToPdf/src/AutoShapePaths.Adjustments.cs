@@ -324,7 +324,7 @@ partial class AutoShapePaths
 		// and 10800000 becomes 180.
 		return f / 60000f;
 	}
-	internal PdfPath CreateQuadrilateralPath()
+	internal PdfPath GetDiagonalStripePath()
 	{
 		// Every coordinate read from the guide list is an offset relative to the top left of the
 		// bounds, so each one is added to bounds.X or bounds.Y.
@@ -404,7 +404,7 @@ partial class AutoShapePaths
 		pdfPath.CloseFigure();
 		return pdfPath;
 	}
-	internal PdfPath CreateDoubleArcPath()
+	internal PdfPath GetDoubleBracePath()
 	{
 		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DoubleBrace);
 		PdfPath pdfPath = new PdfPath();
@@ -427,7 +427,7 @@ partial class AutoShapePaths
 		// only.
 		return pdfPath;
 	}
-	internal PdfPath CreateLeftBracketPath()
+	internal PdfPath GetDoubleBracketPath()
 	{
 		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DoubleBracket);
 		PdfPath pdfPath = new PdfPath();
@@ -479,7 +479,7 @@ partial class AutoShapePaths
 		pdfPath.CloseFigure();
 		return pdfPath;
 	}
-	internal PdfPath CreateCalloutArrowPath()
+	internal PdfPath GetDownArrowCalloutPath()
 	{
 		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DownArrowCallout);
 		PdfPath pdfPath = new PdfPath();
@@ -502,7 +502,7 @@ partial class AutoShapePaths
 		pdfPath.CloseFigure();
 		return pdfPath;
 	}
-	internal PdfPath CreateUpArrowPath()
+	internal PdfPath GetDownArrowPath()
 	{
 		Dictionary<string, float> gdList = GetGuides(AutoShapeType.DownArrow);
 		PdfPath pdfPath = new PdfPath();

@@ -18,7 +18,7 @@ internal partial class AutoShapePaths
     /// Each shape asks for its own guide table; every key read below must be present in it, or the
     /// Dictionary indexer throws KeyNotFoundException.
     /// </summary>
-    internal PdfPath BuildWavePath()
+    internal PdfPath GetCurvedDownRibbonPath()
     {
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
@@ -90,7 +90,7 @@ internal partial class AutoShapePaths
         return pdfPath;
     }
 
-    internal PdfPath BuildArcedLinePath()
+    internal PdfPath GetCurvedLeftArrowPath()
     {
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
@@ -129,7 +129,7 @@ internal partial class AutoShapePaths
         }
         return pdfPath;
     }
-    internal PdfPath BuildScrollPath()
+    internal PdfPath GetCurvedRightArrowPath()
     {
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
@@ -165,7 +165,7 @@ internal partial class AutoShapePaths
         }
         return pdfPath;
     }
-    internal PdfPath BuildRibbonPath()
+    internal PdfPath GetCurvedUpArrowPath()
     {
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();
@@ -217,7 +217,7 @@ internal partial class AutoShapePaths
         return pdfPath;
     }
 
-    internal PdfPath BuildDoubleWavePath()
+    internal PdfPath GetCurvedUpRibbonPath()
     {
         ComponentPro.Pdf.Graphics.PdfPath pdfPath = new ComponentPro.Pdf.Graphics.PdfPath();
         var list = new Dictionary<string, float>();

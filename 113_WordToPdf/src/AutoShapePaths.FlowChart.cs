@@ -166,7 +166,7 @@ partial class AutoShapePaths
         return path;
     }
 
-    internal my.PdfPath RoundedRectanglePath()
+    internal my.PdfPath GetFlowChartAlternateProcessPath()
     {
         GetGuides(AutoShapeType.FlowChartAlternateProcess);
         my.PdfPath path = new my.PdfPath();
@@ -439,7 +439,7 @@ partial class AutoShapePaths
         return path;
     }
 
-    internal my.PdfPath CrossedRoundRectPath()
+    internal my.PdfPath GetFlowChartOrPath()
     {
         my.PdfPath path = new my.PdfPath();
 
@@ -552,7 +552,7 @@ partial class AutoShapePaths
         return path;
     }
 
-    internal my.PdfPath CrossedRoundedSquarePath()
+    internal my.PdfPath GetFlowChartSummingJunctionPath()
     {
         my.PdfPath path = new my.PdfPath();
         Dictionary<string, float> adjVal = GetGuides(AutoShapeType.FlowChartSummingJunction);

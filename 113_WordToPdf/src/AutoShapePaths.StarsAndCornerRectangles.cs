@@ -55,7 +55,7 @@ internal partial class AutoShapePaths
     /// This builds a rectangle with a rounded top-left corner, a cut top-right corner and square
     /// bottom corners.
     /// </summary>
-    internal PdfPath BuildRoundCornerRectangle()
+    internal PdfPath GetSnipRoundRectanglePath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipRoundRectangle);
         PdfPath path = new PdfPath();
@@ -92,7 +92,7 @@ internal partial class AutoShapePaths
     /// This builds a rectangle with its top-right and bottom-left corners cut off. The eight points
     /// run clockwise from the top edge.
     /// </summary>
-    internal PdfPath BuildOctagonShape()
+    internal PdfPath GetSnipDiagonalCornerRectanglePath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipDiagCornerRectangle);
         PdfPath path1 = new PdfPath();
@@ -119,7 +119,7 @@ internal partial class AutoShapePaths
     /// This builds a rectangle with both top corners cut by tx1 and both bottom corners cut using
     /// by1, bx1 and bx2. The points run clockwise from the top edge.
     /// </summary>
-    internal PdfPath BuildTopBottomSnipRectangle()
+    internal PdfPath GetSnipSameSideCornerRectanglePath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipSameSideCornerRectangle);
         PdfPath path1 = new PdfPath();
@@ -144,7 +144,7 @@ internal partial class AutoShapePaths
     /// This builds a pentagon from a rectangle with only its top-right corner cut. The other three
     /// corners are the bounds' own corners.
     /// </summary>
-    internal PdfPath BuildSnipCornerPentagon()
+    internal PdfPath GetSnipSingleCornerRectanglePath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SnipSingleCornerRectangle);
         PdfPath path1 = new PdfPath();
@@ -168,7 +168,7 @@ internal partial class AutoShapePaths
     /// which gives a 10-pointed star. The outline runs clockwise in y-down coordinates from the
     /// upper-left tip.
     /// </summary>
-    internal PdfPath BuildStar20Burst()
+    internal PdfPath GetStar10PointPath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.TenPointStar);
         PdfPath path1 = new PdfPath();
@@ -208,7 +208,7 @@ internal partial class AutoShapePaths
     /// The outline runs clockwise from the left edge's midpoint, so the four axis tips touch the
     /// centres of the bounds' edges.
     /// </summary>
-    internal PdfPath BuildStar24Burst()
+    internal PdfPath GetStar12PointPath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.TwelvePointStar);
         PdfPath path1 = new PdfPath();
@@ -252,7 +252,7 @@ internal partial class AutoShapePaths
     /// outline runs clockwise from the left edge's midpoint, and the top, right and bottom tips sit
     /// at indexes 8, 16 and 24.
     /// </summary>
-    internal PdfPath BuildStar32Burst()
+    internal PdfPath GetStar16PointPath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.SixteenPointStar);
         PdfPath path1 = new PdfPath();
@@ -302,7 +302,7 @@ internal partial class AutoShapePaths
     /// The outline starts at the left edge's midpoint, and the top, right and bottom tips sit at
     /// indexes 12, 24 and 36.
     /// </summary>
-    internal PdfPath BuildStar48Burst()
+    internal PdfPath GetStar24PointPath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.TwentyFourPointStar);
         PdfPath path1 = new PdfPath();
@@ -369,7 +369,7 @@ internal partial class AutoShapePaths
     /// outline starts at the left edge's midpoint, and the top, right and bottom tips sit at
     /// indexes 16, 32 and 48.
     /// </summary>
-    internal PdfPath BuildStar64Burst()
+    internal PdfPath GetStar32PointPath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.ThirtyTwoPointStar);
         PdfPath path1 = new PdfPath();
@@ -477,7 +477,7 @@ internal partial class AutoShapePaths
     /// outline starts at the upper-left tip, and only the top tip is fixed, at the centre of the
     /// top edge.
     /// </summary>
-    internal PdfPath BuildStar10Burst()
+    internal PdfPath GetStar5PointPath()
     {
         Dictionary<string, float> s_AdjustmentMap = GetGuides(AutoShapeType.FivePointStar);
         PdfPath path1 = new PdfPath();

@@ -44,7 +44,7 @@ internal partial class AutoShapePaths {
         return paths;
     }
 
-    internal PdfPath CreateBracePath() {
+    internal PdfPath GetBentArrowPath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.BentArrow);
         PdfPath path = new PdfPath();
         PointF[] points = new PointF[6];
@@ -94,7 +94,7 @@ internal partial class AutoShapePaths {
         return path;
     }
 
-    internal PdfPath CreateNotchedPolygonPath() {
+    internal PdfPath GetBentUpArrowPath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.BentUpArrow);
         PdfPath path = new PdfPath();
         path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y2"]), new PointF(bounds.X + guides["x2"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x1"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x3"], bounds.Y), new PointF(bounds.Right, bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Y + guides["y1"]), new PointF(bounds.X + guides["x4"], bounds.Bottom), new PointF(bounds.X, bounds.Bottom) });
@@ -102,7 +102,7 @@ internal partial class AutoShapePaths {
         return path;
     }
 
-    internal PdfPath CreateFramePath() {
+    internal PdfPath GetBevelPath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.Bevel);
         PdfPath path = new PdfPath();
         path.AddLines(new PointF[] { new PointF(bounds.X, bounds.Y), new PointF(bounds.Right, bounds.Y), new PointF(bounds.Right, bounds.Bottom), new PointF(bounds.Left, bounds.Bottom) });
@@ -124,11 +124,11 @@ internal partial class AutoShapePaths {
         return path;
     }
 
-    internal PdfPath CreateCornerRoundedPath() {
+    internal PdfPath GetBlockArcPath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.BlockArc);
         PdfPath path = new PdfPath();
         RectangleF rect = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height);
-        // Both inner radii get the same zero guard as in CreateBracePath, so the inner arc never
+        // Both inner radii get the same zero guard as in GetBentArrowPath, so the inner arc never
         // gets a rectangle with no width or height.
         if (guides["iwd2"] == 0f) {
             guides["iwd2"] = 1f;
@@ -147,7 +147,7 @@ internal partial class AutoShapePaths {
         return path;
     }
 
-    internal PdfPath CreateScrollEndsPath() {
+    internal PdfPath GetCanPath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.Can);
         PdfPath path = new PdfPath();
         // The top ellipse is drawn in two halves, so its back edge stays visible. Its height is
@@ -172,7 +172,7 @@ internal partial class AutoShapePaths {
         return path;
     }
 
-    internal PdfPath CreateArcPath() {
+    internal PdfPath GetChordPath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.Chord);
         PdfPath path = new PdfPath();
         path.AddArc(bounds.X, bounds.Y, bounds.Width, bounds.Height, guides["stAng"], guides["swAng"]);
@@ -291,7 +291,7 @@ internal partial class AutoShapePaths {
         return path;
     }
 
-    internal PdfPath CreateFoldedCornerPath2() {
+    internal PdfPath GetCubePath() {
         Dictionary<string, float> guides = GetGuides(AutoShapeType.Cube);
         PdfPath path = new PdfPath();
         // The outer outline cuts the top-left corner by y1 on both axes and the bottom-right

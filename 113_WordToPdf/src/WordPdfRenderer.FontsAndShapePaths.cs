@@ -236,13 +236,13 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreatePentagonPath();
 
             case ComponentPro.Word.AutoShapeType.Can:
-                return shapePaths.CreateScrollEndsPath();
+                return shapePaths.GetCanPath();
 
             case ComponentPro.Word.AutoShapeType.Cube:
-                return shapePaths.CreateFoldedCornerPath2();
+                return shapePaths.GetCubePath();
 
             case ComponentPro.Word.AutoShapeType.Bevel:
-                return shapePaths.CreateFramePath();
+                return shapePaths.GetBevelPath();
 
             case ComponentPro.Word.AutoShapeType.FoldedCorner:
                 return shapePaths.AutoShape_FoldedCorner();
@@ -282,7 +282,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.GetNoSymbolPath();
 
             case ComponentPro.Word.AutoShapeType.BlockArc:
-                return shapePaths.CreateCornerRoundedPath();
+                return shapePaths.GetBlockArcPath();
 
             case ComponentPro.Word.AutoShapeType.Heart:
                 return shapePaths.CreateHeartPath();
@@ -320,10 +320,10 @@ internal partial class WordPdfRenderer : RendererBase {
             }
 
             case ComponentPro.Word.AutoShapeType.DoubleBracket:
-                return shapePaths.CreateLeftBracketPath();
+                return shapePaths.GetDoubleBracketPath();
 
             case ComponentPro.Word.AutoShapeType.DoubleBrace:
-                return shapePaths.CreateDoubleArcPath();
+                return shapePaths.GetDoubleBracePath();
 
             case ComponentPro.Word.AutoShapeType.Plaque:
                 return shapePaths.GetPlaquePath();
@@ -350,7 +350,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateSevenPointPath();
 
             case ComponentPro.Word.AutoShapeType.DownArrow:
-                return shapePaths.CreateUpArrowPath();
+                return shapePaths.GetDownArrowPath();
 
             case ComponentPro.Word.AutoShapeType.LeftRightArrow:
                 return shapePaths.AutoShape_LeftRightArrow();
@@ -365,7 +365,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.AutoShape_LeftRightUpArrow();
 
             case ComponentPro.Word.AutoShapeType.BentArrow:
-                return shapePaths.CreateBracePath();
+                return shapePaths.GetBentArrowPath();
 
             case ComponentPro.Word.AutoShapeType.UTurnArrow:
                 return shapePaths.CreateBorderedFramePath();
@@ -374,16 +374,16 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.AutoShape_LeftUpArrow();
 
             case ComponentPro.Word.AutoShapeType.BentUpArrow:
-                return shapePaths.CreateNotchedPolygonPath();
+                return shapePaths.GetBentUpArrowPath();
 
             case ComponentPro.Word.AutoShapeType.CurvedRightArrow:
-                return shapePaths.BuildScrollPath();
+                return shapePaths.GetCurvedRightArrowPath();
 
             case ComponentPro.Word.AutoShapeType.CurvedLeftArrow:
-                return shapePaths.BuildArcedLinePath();
+                return shapePaths.GetCurvedLeftArrowPath();
 
             case ComponentPro.Word.AutoShapeType.CurvedUpArrow:
-                return shapePaths.BuildRibbonPath();
+                return shapePaths.GetCurvedUpArrowPath();
 
             case ComponentPro.Word.AutoShapeType.CurvedDownArrow:
                 return shapePaths.CreateWavyEdgePath();
@@ -410,7 +410,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateElevenPointPath();
 
             case ComponentPro.Word.AutoShapeType.DownArrowCallout:
-                return shapePaths.CreateCalloutArrowPath();
+                return shapePaths.GetDownArrowCalloutPath();
 
             case ComponentPro.Word.AutoShapeType.LeftRightArrowCallout:
                 return shapePaths.CreateLeftRightArrowCalloutPath();
@@ -422,7 +422,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateCurvedRibbonPath();
 
             case ComponentPro.Word.AutoShapeType.FlowChartAlternateProcess:
-                return shapePaths.RoundedRectanglePath();
+                return shapePaths.GetFlowChartAlternateProcessPath();
 
             case ComponentPro.Word.AutoShapeType.FlowChartPredefinedProcess:
                 return shapePaths.CreatePredefinedProcessPath();
@@ -461,10 +461,10 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.ScalloppedRingPath();
 
             case ComponentPro.Word.AutoShapeType.FlowChartSummingJunction:
-                return shapePaths.CrossedRoundedSquarePath();
+                return shapePaths.GetFlowChartSummingJunctionPath();
 
             case ComponentPro.Word.AutoShapeType.FlowChartOr:
-                return shapePaths.CrossedRoundRectPath();
+                return shapePaths.GetFlowChartOrPath();
 
             case ComponentPro.Word.AutoShapeType.FlowChartCollate:
                 return shapePaths.ZigzagBowtiePath();
@@ -506,19 +506,19 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.BuildDiamondShape();
 
             case ComponentPro.Word.AutoShapeType.Star5Point:
-                return shapePaths.BuildStar10Burst();
+                return shapePaths.GetStar5PointPath();
 
             case ComponentPro.Word.AutoShapeType.Star8Point:
                 return shapePaths.CreateSixteenPointPath();
 
             case ComponentPro.Word.AutoShapeType.Star16Point:
-                return shapePaths.BuildStar32Burst();
+                return shapePaths.GetStar16PointPath();
 
             case ComponentPro.Word.AutoShapeType.Star24Point:
-                return shapePaths.BuildStar48Burst();
+                return shapePaths.GetStar24PointPath();
 
             case ComponentPro.Word.AutoShapeType.Star32Point:
-                return shapePaths.BuildStar64Burst();
+                return shapePaths.GetStar32PointPath();
 
             case ComponentPro.Word.AutoShapeType.UpRibbon:
                 return shapePaths.CreateScrollPath();
@@ -527,10 +527,10 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateDownRibbonPath();
 
             case ComponentPro.Word.AutoShapeType.CurvedUpRibbon:
-                return shapePaths.BuildDoubleWavePath();
+                return shapePaths.GetCurvedUpRibbonPath();
 
             case ComponentPro.Word.AutoShapeType.CurvedDownRibbon:
-                return shapePaths.BuildWavePath();
+                return shapePaths.GetCurvedDownRibbonPath();
 
             case ComponentPro.Word.AutoShapeType.VerticalScroll:
                 return shapePaths.BuildVerticalScrollPath();
@@ -598,7 +598,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.GetLineCallout4AccentBarPath();
 
             case ComponentPro.Word.AutoShapeType.DiagonalStripe:
-                return shapePaths.CreateQuadrilateralPath();
+                return shapePaths.GetDiagonalStripePath();
 
             case ComponentPro.Word.AutoShapeType.Pie:
                 return shapePaths.GetPiePath();
@@ -619,10 +619,10 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateFourteenPointPath();
 
             case ComponentPro.Word.AutoShapeType.Star10Point:
-                return shapePaths.BuildStar20Burst();
+                return shapePaths.GetStar10PointPath();
 
             case ComponentPro.Word.AutoShapeType.Star12Point:
-                return shapePaths.BuildStar24Burst();
+                return shapePaths.GetStar12PointPath();
 
             case ComponentPro.Word.AutoShapeType.RoundSingleCornerRectangle:
                 return shapePaths.CreateSnipTopRectPath();
@@ -634,16 +634,16 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateRoundedSidePath();
 
             case ComponentPro.Word.AutoShapeType.SnipAndRoundSingleCornerRectangle:
-                return shapePaths.BuildRoundCornerRectangle();
+                return shapePaths.GetSnipRoundRectanglePath();
 
             case ComponentPro.Word.AutoShapeType.SnipSingleCornerRectangle:
-                return shapePaths.BuildSnipCornerPentagon();
+                return shapePaths.GetSnipSingleCornerRectanglePath();
 
             case ComponentPro.Word.AutoShapeType.SnipSameSideCornerRectangle:
-                return shapePaths.BuildTopBottomSnipRectangle();
+                return shapePaths.GetSnipSameSideCornerRectanglePath();
 
             case ComponentPro.Word.AutoShapeType.SnipDiagonalCornerRectangle:
-                return shapePaths.BuildOctagonShape();
+                return shapePaths.GetSnipDiagonalCornerRectanglePath();
 
             case ComponentPro.Word.AutoShapeType.Frame:
                 return shapePaths.AutoShape_Frame();
@@ -655,7 +655,7 @@ internal partial class WordPdfRenderer : RendererBase {
                 return shapePaths.CreateCurvedCornerPath();
 
             case ComponentPro.Word.AutoShapeType.Chord:
-                return shapePaths.CreateArcPath();
+                return shapePaths.GetChordPath();
 
             case ComponentPro.Word.AutoShapeType.Corner:
                 return shapePaths.GetCornerPath();
