@@ -1,742 +1,309 @@
 using System;
-
 using System.Text.RegularExpressions;
-using System.Security;
-using System.Runtime.Serialization;
-
+using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace ComponentPro.IO
 {
-	/// <summary>
-	/// A typed list of file objects (<see cref="FileInfoBase"/>).
-	/// </summary>
-	[Serializable()]
-	public class FileInfoCollection<TFileInfo> : FileInfoCollection, IList<TFileInfo>, ISerializable where TFileInfo : FileInfoBase
-	{
+    /// <summary>
+    /// Represents a collection of <see cref="FileInfoBase"/> objects that is containable by
+    /// other objects. The collection allows access to the contained objects by 
+    /// index or by casting the collection to an array. 
+    /// </summary>
+    /// <seealso cref="FileInfoBase"/>
+    /// <seealso cref="FileSystem.GetChildrenSync(string, bool, SearchConditionFileTypes, SearchCondition, FileFoundDelegate, AsyncOperation)"/> 
+    /// <seealso cref="FileSystem.GetChildrenSync(string, bool, SearchConditionFileTypes, SearchCondition[], FileFoundDelegate, AsyncOperation, bool)"/> 
+    /// <seealso cref="FileSystem.GetChildrenSync(string[], bool, SearchConditionFileTypes, SearchCondition, FileFoundDelegate, AsyncOperation, bool)"/> 
+    /// <seealso cref="FileSystem.StartGetChildren(string, bool, SearchConditionFileTypes, SearchCondition, FileFoundDelegate, AsyncCallback, bool)"/>
+    /// <seealso cref="FileSystem.StartGetChildren(string, bool, SearchConditionFileTypes, SearchCondition[], FileFoundDelegate, AsyncCallback, bool)"/>
+    /// <seealso cref="FileSystem.StartGetChildren(string[], bool, SearchConditionFileTypes, SearchCondition, FileFoundDelegate, AsyncCallback, bool)"/>
+    /// <seealso cref="FileInfoCollection"/> 
+    public abstract class FileInfoCollection : IList<FileInfoBase>
+    {
+        /// <summary>
+		/// Gets or sets the unfiltered number of file or directories in the collection. 
+		/// This property is used when iterating while the collection is being populated  
+		/// and matches are found based on a filter. You can call this property 
+		/// while collection is being populated or when the collection is being filtered.
+		/// </summary>
+		public abstract int UnfilteredCount { get; set; }
 
 		/// <summary>
-		/// The name index keeps only the first item of each name, while the list may hold several
-		/// items with the same name.
+		/// Add a <see cref="FileSystemInfoBase"/> object to the collection. 
 		/// </summary>
-		private readonly Hashtable itemHashtable;
-		private readonly ArrayList itemList;
+		/// <param name="item">The <see cref="FileInfoBase"/> to add. </param>
+		public abstract void Add(FileInfoBase item);
+
+        /// <summary>
+		/// Clears all files in the collection. 
+		/// </summary>
+		public abstract void Clear();
 
 		/// <summary>
-		/// Unfiltered count.
+        /// Indicates whether the <see cref="FileInfoCollection"/> contains a specific 
+        /// value. We do strong checking (object by object), so if an identical object is 
+        /// found but in a different collection, we return false. 
 		/// </summary>
-		private int unfilteredCount;
-
+		/// <param name="item">The <see cref="FileInfoBase"/>  to locate in the <see cref="FileInfoCollection"/>. </param>
+		/// <returns>True if the <see cref="FileInfoBase"/> is found in the <see cref="FileInfoCollection"/>, otherwise, false. </returns>
+		/// <seealso cref="global::ComponentPro.IO.FileInfoCollection.Contains(String)"/>
+		public abstract bool Contains(FileInfoBase item);
 
 		/// <summary>
-		/// Shared by all instances and created lazily without a lock, so concurrent first use may
-		/// build it more than once; the extra instances are harmless.
+		/// Indicates whether the <see cref="FileInfoCollection"/> contains a <see cref="FileInfoBase"/>
+        /// with the specified <see cref="FileInfoBase.Name"/>.
+		/// If there exists one or more objects having the specified name, true is returned. 
 		/// </summary>
-		private static FileInfoComparer filenameComparer;
-
+		/// <param name="name">name of the file to locate. </param>
+		/// <returns>True if there exists a <see cref="FileInfoBase"/> object having the specified name; 
+		/// otherwise, false. </returns>
+		/// <seealso cref="global::ComponentPro.IO.FileInfoCollection.Contains(FileInfoBase)"/>
+		public abstract bool Contains(string name);
 
 		/// <summary>
-		/// Creates a <see cref="FileInfoCollection{TFileInfo}"/> instance.
+		/// Copies the entire collection to a one-dimensional <see cref="FileInfoBase"/> array, starting 
+		/// at the specified array index.
 		/// </summary>
-		public FileInfoCollection()
-		{
-			this.itemHashtable = new Hashtable();
-			this.itemList = new ArrayList();
-		}
-
-		/// <summary>
-		/// Creates a <see cref="FileInfoCollection{TFileInfo}"/> instance from the specified array and hashtable of entries.
-		/// </summary>
-		private FileInfoCollection(ArrayList list, Hashtable map)
-		{
-			this.itemHashtable = new Hashtable();
-			this.itemList = new ArrayList();
-
-			// These replace the empty instances created just above, so the clone uses the passed
-			// copies directly.
-			this.itemHashtable = map;
-			this.itemList = list;
-		}
-
-		/// <summary>
-		/// Initializes a new instance of the <see cref="FileInfoCollection{TFileInfo}"/> class with serialized data.
-		/// </summary>
-		/// <param name="info">The object that holds the serialized object data.</param>
-		/// <param name="context">The contextual information about the source or destination.</param>
-		public FileInfoCollection(SerializationInfo info, StreamingContext context)
-		{
-			this.itemHashtable = new Hashtable();
-			this.itemList = new ArrayList();
-
-
-			this.itemHashtable = new Hashtable();
-			// Only the list is serialized; the name index is rebuilt below, keeping the first item
-			// found for each duplicated name.
-			this.itemList = (ArrayList)info.GetValue("itemList", typeof(ArrayList));
-
-			for (int i = 0; i < this.itemList.Count; i++)
-			{
-				TFileInfo item = (TFileInfo)this.itemList[i];
-				
-				string name = item.Name;
-
-				if (!this.itemHashtable.Contains(name))
-					this.itemHashtable.Add(name, item);
-			}
-		}
-
-
-		#region ISerializable Members
-
-		/// <summary>
-		/// See <see cref="ISerializable.GetObjectData"/>.
-		/// </summary>
-		[SecurityCritical]
-		public void GetObjectData(SerializationInfo info, StreamingContext context)
-		{
-			info.AddValue("itemList", this.itemList);
-		}
-
-		#endregion
-
-
-		/// <summary>
-		/// Returns a copy of the current instance.
-		/// </summary>
-		public FileInfoCollection<TFileInfo> Clone()
-		{
-			// Shallow copy: both collections are new, but the file objects are shared with this
-			// instance.
-			return new FileInfoCollection<TFileInfo>(
-				(ArrayList)this.itemList.Clone(),
-				(Hashtable)this.itemHashtable.Clone()
-			);
-		}
-
-
-		#region Typed overloads
-
-		internal override IEnumerator GetEnumeratorInternal()
-		{
-			return this.itemList.GetEnumerator();
-		}
-
-		/// <summary>
-		/// Returns a strongly typed enumerator of the collection.
-		/// </summary>
-		public new IEnumerator<TFileInfo> GetEnumerator()
-		{
-			// Typed view over the same list; changing the collection while enumerating invalidates
-			// it as ArrayList does.
-			return EnumeratorHelper.Cast<TFileInfo>(this.itemList.GetEnumerator());
-		}
-
-		/// <summary>
-		/// See <see cref="FileInfoCollection.GetEnumerator(int,int)"/>.
-		/// </summary>
-		public new IEnumerator GetEnumerator(int index, int count)
-		{
-			return this.itemList.GetEnumerator(index, count);
-		}
-
-		/// <summary>
-		/// Gets an object that can be used to synchronize access to the collection.
-		/// </summary>
-		public new virtual object SyncRoot
-		{
-			get
-			{
-				return this.itemList;
-			}
-		}
-
-		/// <summary>
-		/// Inserts a file item to the existing list.
-		/// </summary>
-		/// <param name="item">The item to add.</param>
-		/// <exception cref="ArgumentNullException">item</exception>
-		public override void Add(FileInfoBase item)
-		{
-			lock (this.itemList)
-			{
-				if (item == null)
-					throw new ArgumentNullException("item");
-
-				// Duplicate names are allowed in the list; a later duplicate is reached only by
-				// index, and lookup by name returns the first one.
-				this.itemList.Add(item);
-
-				string name = item.Name;
-
-				if (!this.itemHashtable.Contains(name))
-					this.itemHashtable.Add(name, item);
-			}
-		}
-
-		/// <summary>
-		/// Inserts a file item to the existing list.
-		/// </summary>
-		/// <param name="item">The item to add.</param>
-		/// <exception cref="ArgumentNullException">item</exception>
-		public void Add(TFileInfo item)
-		{
-			lock (this.itemList)
-			{
-				if (item == null)
-					throw new ArgumentNullException("item");
-
-				this.itemList.Add(item);
-
-				string name = item.Name;
-
-				if (!this.itemHashtable.Contains(name))
-					this.itemHashtable.Add(name, item);
-			}
-		}
-
-		/// <summary>
-		/// See <see cref="FileInfoCollection.AddRange(FileInfoCollection)"/>.
-		/// </summary>
-		/// <param name="c">The file info collection to append to the end of the current list.</param>
-		/// <exception cref="ArgumentNullException">item</exception>
-		public override void AddRange(FileInfoCollection c)
-		{
-			lock (this.itemList)
-			{
-				if (c == null)
-					throw new ArgumentNullException("c");
-
-				// Each item is indexed by name the same way Add does.
-				for (int i = 0; i < c.Count; i++)
-				{
-					FileInfoBase fi = c.GetInternal(i);
-					this.itemList.Add(fi);
-					AddToIndex(fi);
-				}
-			}
-		}
-
-		/// <summary>
-		/// See <see cref="FileInfoCollection.AddRange(IEnumerable{FileInfoBase})"/>.
-		/// </summary>
-		/// <param name="c">The file info collection to append to the end of the current list.</param>
-		/// <exception cref="ArgumentNullException">item</exception>
-		public override void AddRange(IEnumerable<FileInfoBase> c)
-		{
-			lock (this.itemList)
-			{
-				if (c == null)
-					throw new ArgumentNullException("c");
-
-				foreach (FileInfoBase fi in c)
-				{
-					this.itemList.Add(fi);
-					AddToIndex(fi);
-				}
-			}
-		}
-
-		/// <summary>
-		/// See <see cref="FileInfoCollection.AddRange(IEnumerable{FileInfoBase})"/>.
-		/// </summary>
-		/// <param name="c">The file info collection to append to the end of the current list.</param>
-		/// <exception cref="ArgumentNullException">item</exception>
-		public void AddRange(IEnumerable<TFileInfo> c)
-		{
-			lock (this.itemList)
-			{
-				if (c == null)
-					throw new ArgumentNullException("c");
-
-				foreach (TFileInfo fi in c)
-				{
-					this.itemList.Add(fi);
-					AddToIndex(fi);
-				}
-			}
-		}
-
-		private void AddToIndex(FileInfoBase item)
-		{
-			if (item != null && !this.itemHashtable.Contains(item.Name))
-				this.itemHashtable.Add(item.Name, item);
-		}
-
-		/// <summary>
-		/// Removes the specified item from the list.
-		/// </summary>
-		internal override bool RemoveInternal(FileInfoBase item)
-		{
-			lock (this.itemList)
-			{
-				if (item == null)
-					throw new ArgumentNullException("item");
-
-				// Removing by object drops the name key even if the index points to a different
-				// item of the same name.
-				if (!this.itemList.Contains(item))
-					return false;
-
-				this.itemHashtable.Remove(item.Name);
-				this.itemList.Remove(item);
-
-				return true;
-			}
-		}
-
-
-		/// <summary>
-		/// Removes the specified file item from the list.
-		/// </summary>
-		public bool Remove(TFileInfo item)
-		{
-			return RemoveInternal(item);
-		}
-
-		/// <summary>
-		/// Removes the specified file from the list.
-		/// </summary>
-		/// <param name="name">The name of the file to remove.</param>
-		/// <returns>True if the entry has been found and removed.</returns>
-		public bool Remove(string name)
-		{
-			lock (this.itemList)
-			{
-				if (name == null)
-					throw new ArgumentNullException("name");
-
-				TFileInfo item = (TFileInfo)this.itemHashtable[name];
-				if (item == null)
-					return false;
-
-				// ArrayList.Remove removes the first equal item only; other items with this name
-				// stay in the list.
-				this.itemList.Remove(item);
-				this.itemHashtable.Remove(name);
-
-				return true;
-			}
-		}
-
-		/// <summary>
-		/// Removes the file at the specified index.
-		/// </summary>
-		public override void RemoveAt(int index)
-		{
-			lock (this.itemList)
-			{
-				if (index < 0 || index >= Count)
-					throw new ArgumentOutOfRangeException("index", index, "Argument is out of range of valid values.");
-
-				// Removes by value, so if the same object occurs earlier in the list, that earlier
-				// occurrence is removed rather than the one at this index.
-				Remove((TFileInfo)this.itemList[index]);
-			}
-		}
-
-		/// <summary>
-		/// Gets the number of file entries contained in the <see cref="FileInfoCollection{TFileInfo}"/>.
-		/// </summary>
-		public override int Count
-		{
-			get { return this.itemList.Count; }
-		}
-
-		/// <summary>
-		/// Sets the entry at the specified index.
-		/// 0-based.
-		/// </summary>
-		internal override void SetInternal(int index, FileInfoBase value)
-		{
-			// Setting by index has no lock, unlike Add and Remove.
-			if (value == null)
-				throw new ArgumentNullException("value");
-
-			string name = value.Name;
-
-			// Rejects any name already indexed, including the name of the item being replaced; the
-			// old item's name key is dropped when it points to the old item.
-			if (this.itemHashtable.ContainsKey(name))
-				throw new ArgumentException(string.Format("FileInfoCollection already contains file '{0}'.", name));
-
-			FileInfoBase old = (FileInfoBase)this.itemList[index];
-			if (old != null && this.itemHashtable[old.Name] == old)
-				this.itemHashtable.Remove(old.Name);
-			this.itemList[index] = value;
-			this.itemHashtable[name] = value;
-		}
-
-		/// <summary>
-		/// Gets an entry at the specified index.
-		/// 0-based.
-		/// </summary>
-		internal override FileInfoBase GetInternal(int index)
-		{
-			return (FileInfoBase)this.itemList[index];
-		}
-
-		/// <summary>
-		/// Gets a file item with the specified name.
-		/// </summary>
-		internal override FileInfoBase GetInternal(string name)
-		{
-			// Returns null when the name is unknown; Hashtable keys compare names with exact,
-			// case-sensitive ordinal comparison.
-			return (FileInfoBase)this.itemHashtable[name];
-		}
-
-		/// <summary>
-		/// Gets or sets the file item at the specified index.
-		/// 0-based.
-		/// </summary>
-		public new TFileInfo this[int index]
-		{
-			get
-			{
-				return (TFileInfo)(this.itemList[index]);
-			}
-			set
-			{
-				this.SetInternal(index, value);
-			}
-		}
-
-		/// <summary>
-		/// Gets the file item with the specified name.
-		/// </summary>
-		public new TFileInfo this[string name]
-		{
-			get
-			{
-				return (TFileInfo)(this.itemHashtable[name]);
-			}
-		}
-
-		#endregion
-
-
-		/// <summary>
-		/// Sums the lengths of all files in this set.
-		/// </summary>
-		public long GetTotalSize()
-		{
-			lock (this.itemList)
-			{
-				long totalSize = 0;
-
-				for (int i = 0; i < this.itemList.Count; i++)
-				{
-					TFileInfo item = (TFileInfo)this.itemList[i];
-
-					// Only entries that are files count, so folder lengths never add to the total;
-					// an empty collection gives 0.
-					if (item.IsFile)
-						totalSize += item.Length;
-				}
-
-				return totalSize;
-			}
-		}
-
-		/// <summary>
-		/// See <see cref="IFileInfoCollection.Filter(Regex)"/>.
-		/// </summary>
-		/// <param name="regExp">Regular expression.</param>
-		/// <returns>Array of maching files.</returns>
-		public override string[] Filter(Regex regExp)
-		{
-			if (regExp == null)
-				throw new ArgumentNullException("regExp"); 
-
-			ArrayList matchingNames = new ArrayList();
-
-			lock (this.itemList)
-			{
-				for (int i = 0; i < this.itemList.Count; i++)
-				{
-					TFileInfo item = (TFileInfo)this.itemList[i];
-					string name = item.Name;
-
-					// The regex is matched against the whole name; a partial match counts unless
-					// the pattern is anchored.
-					if (regExp.Match(name).Success)
-						matchingNames.Add(name);
-				}
-			}
-			// Duplicate names appear once per item holding them, in list order.
-			return (string[])matchingNames.ToArray(typeof(string));
-		}
-
-		/// <summary>
-		/// See <see cref="IFileInfoCollection.Filter(string,bool)"/>.
-		/// </summary>
-		/// <param name="searchPattern">Mask.</param>
-		/// <param name="caseSensitive">Tells whether mask is case sensitive.</param>
-		/// <returns>Array of maching files.</returns>
-		public override string[] Filter(string searchPattern, bool caseSensitive)
-		{
-			if (searchPattern == null)
-				throw new ArgumentNullException("searchPattern");
-
-			if (searchPattern.Length == 0)
-				throw new ArgumentException(
-					string.Format("Argument cannot be empty."),
-					"searchPattern");
-
-			// Rejects characters the path helper treats as invalid before building the mask regex.
-			if (searchPattern.IndexOfAny(FileSystemPath.invalidPathChars) >= 0)
-				throw new ArgumentException("Illegal characters in mask.", "searchPattern");
-
-			Regex regExp = FileSystemPath.MaskToRegex(searchPattern, caseSensitive);
-			return this.Filter(regExp);
-
-		}
-
-		/// <summary>
-		/// Filters the set.
-		/// </summary>
-		/// <param name="searchPattern">Patterns is in the form of a wild card file notation.</param>
-		/// <returns>Array of matching files.</returns>
-		public override string[] Filter(string searchPattern)
-		{
-			// Defaults to case-insensitive matching.
-			return Filter(searchPattern, false);
-		}
-
-
-
-		/// <summary>
-		/// Filters the set.
-		/// </summary>
-		/// <returns>Array of matching items.</returns>
-		public TFileInfo[] Filter(SearchCondition searchConditions)
-		{
-			List<TFileInfo> result = new List<TFileInfo>();
-
-			for (int i = 0; i < this.itemList.Count; i++)
-			{
-				TFileInfo file = (TFileInfo)this.itemList[i];
-
-				// A null condition matches every item, returning a full copy in list order.
-				if (searchConditions == null || searchConditions.Matches(file))
-					result.Add(file);
-			}
-
-			return result.ToArray();
-		}
-
-
-		#region Implementation of the IList interface.
-
-		/// <summary>
-		/// Copies the collection items to the specified array, starting at the specified index.
-		/// </summary>
-		public void CopyTo(Array array, int index)
-		{
-			this.itemList.CopyTo(array, index);
-		}
-
-
-
-		/// <summary>
-		/// Copies the collection items to the specified array, starting at the specified index.
-		/// </summary>
-		public void CopyTo(TFileInfo[] array, int index)
-		{
-			this.itemList.CopyTo(array, index);
-		}
-
-		/// <summary>
-		/// Copies a range of elements from the collection to a compatible one-dimensional array.
-		/// </summary>
-		/// <param name="array">The one-dimensional System.Array that is the destination of the elements copied
-		/// from the current System.Collections.ArrayList.  The array must have zero-based indexing.</param>
+		/// <param name="array">The one-dimensional <see cref="Array"/> that is the destination of the <see cref="FileInfoBase"/> objects copied from the collection.</param>
 		/// <param name="index">The zero-based index in array at which copying begins.</param>
-		public override void CopyTo(FileInfoBase[] array, int index)
-		{
-			this.itemList.CopyTo(array, index);
-		}
+		public abstract void CopyTo(FileInfoBase[] array, int index);
 
 		/// <summary>
-		/// Gets the index of the specified item in the collection.
+		/// Gets the number of files in the collection. Note that you should call the 
+		/// <b>UnfilteredCount</b> property if you are iterating through a collection
+		/// that is being populated. 
 		/// </summary>
-		public override int IndexOf(FileInfoBase item)
-		{
-			return this.itemList.IndexOf(item);
-		}
+		/// <seealso cref="global::ComponentPro.IO.FileInfoCollection.UnfilteredCount"/> 
+		public abstract int Count { get; }
+
+        /// <summary>
+        /// Subclasses supply the storage. The public IList members below only forward to these
+        /// internal hooks.
+        /// </summary>
+        internal abstract bool RemoveInternal(FileInfoBase item);
+
+        internal abstract IEnumerator GetEnumeratorInternal();
+
+        internal abstract void SetInternal(int index, FileInfoBase value);
+
+        internal abstract FileInfoBase GetInternal(int index);
+
+        internal abstract FileInfoBase GetInternal(string name);
+
+        /// <summary>
+        /// Searches for the specified <see cref="FileInfoBase"/> and returns the zero-based index 
+        /// of the first occurrence within the entire <see cref="FileInfoBase"/>.
+        /// </summary>
+        /// <param name="item">The <see cref="FileInfoBase"/> object to locate in the <see cref="FileInfoCollection"/>. We do strong checking (object by object), so if an identical object is 
+        /// found but in a different collection, the method returns -1.</param>
+        /// <returns>The zero-based index of the first occurrence of value within the entire <see cref="FileInfoCollection"/>, if found; otherwise, –1.</returns>
+        /// <seealso cref="IsSameAs(FileInfoBase)"/>
+        public abstract int IndexOf(FileInfoBase item);
 
 		/// <summary>
-		/// Gets the index of the specified item in the collection.
+		/// Inserts a <see cref="FileSystemInfoBase"/> in the collection at the specified index.
 		/// </summary>
-		public int IndexOf(TFileInfo item)
-		{
-			return this.itemList.IndexOf(item);
-		}
+		/// <param name="index">The zero-based index at which value should be inserted.</param>
+		/// <param name="item">The <see cref="FileInfoBase"/> object to insert.</param>
+		public abstract void Insert(int index, FileInfoBase item);
 
+        /// <summary>
+        /// Removes a <see cref="FileInfoBase"/> object at the specified index. If the index is 
+        /// out of range, an exception is thrown, if the collection is read only, 
+        /// an exception is thrown. The matched <see cref="FileInfoBase"/> at the specified
+        /// index is removed (case sensitive, strong checking).
+        /// </summary>
+        /// <param name="index">An index to a <see cref="FileInfoBase"/> to remove from
+        /// the collection. The index is zero based.</param>
+        public abstract void RemoveAt(int index);
 
+        /// <summary>
+        /// Adds a collection of <see cref="FileInfoBase"/> objects to the current collection. 
+        /// </summary>
+        /// <param name="c">A collection of <see cref="FileInfoBase"/> objects. </param>
+        public abstract void AddRange(FileInfoCollection c);
+
+        /// <summary>
+        /// Adds a collection of <see cref="FileInfoBase"/> objects to the current collection. 
+        /// </summary>
+        /// <param name="c">A collection of <see cref="FileInfoBase"/> objects. This parameter cannot be null.</param>
+        /// <example>
+        /// <para>
+        /// The following example iterates through the current collection, adding every jpg file found 
+        /// recursively within the current folder path.
+        /// </para>
+        /// <code>
+        /// FileInfoCollection results = _currentFileSystem.GetChildrenSync(path, null);
+        /// FileInfoCollection additionalResults = _currentFileSystem.GetChildrenSync(path, 
+        /// true, SearchConditionFileTypes.FileOrSymlink, "*.jpg", null, null);
+        /// results.AddRange(additionalResults);
+        /// </code>
+        /// </example>
+        /// <seealso cref="AddRange(FileInfoCollection)"/>
+        public abstract void AddRange(IEnumerable<FileInfoBase> c);
+
+        /// <summary>
+        /// Sorts the <see cref="FileInfoCollection"/>. The default implementation sorts the 
+        /// collection by the path in ascending order. 
+        /// </summary>
+        public abstract void Sort();
+
+        /// <summary>
+        /// Sorts the elements in the <see cref="FileInfoCollection"/>  using the specified 
+        /// <see cref="System.Collections.IComparer "/>. 
+        /// </summary>
+        /// <param name="comparer">The <see cref="System.Collections.IComparer "/> to use when comparing elements.-or- null to use the <see cref="System.IComparable.CompareTo"/>
+        ///  implementation of each element.</param>
+        /// <exception cref="System.InvalidOperationException "><see cref="System.IComparable.CompareTo"/> has no default implementation for comparing two <see cref="System.String"/> objects.</exception>
+        public abstract void Sort(IComparer comparer);
+
+        /// <summary>
+        /// Sorts the elements in a range of elements in the <see cref="FileInfoCollection"/>  using 
+        /// the specified comparer.
+        /// </summary>
+        /// <param name="index">The zero-based starting index of the range to sort.</param>
+        /// <param name="count">The length of the range to sort.</param>
+        /// <param name="comparer">The <see cref="System.Collections.IComparer "/> implementation to use when comparing elements,-or- null 
+        /// to use the <see cref="System.IComparable.CompareTo"/>  implementation of each element.</param>
+        /// <exception cref="System.ArgumentOutOfRangeException ">index is less than zero. -–or- count is less than zero.</exception>
+        /// <exception cref="System.ArgumentException "> index and count do not denote a valid range of elements in the <see cref="FileInfoCollection"/>.</exception>
+        /// <exception cref="System.InvalidOperationException "><see cref="comparer"/> is null, and the default comparer  <see cref="System.IComparable.CompareTo"/>
+        ///  cannot find an implementation of the <see cref="System.IComparable"/>  generic interface or the <see cref="System.IComparable"/> interface
+        ///  for type <see cref="System.String"/>.</exception>
+        public abstract void Sort(int index, int count, IComparer comparer);
 
 		/// <summary>
-		/// Inserts an item to the collection at the specified index.
-		/// </summary>
-		public override void Insert(int index, FileInfoBase item)
-		{
-			if (item == null)
-				throw new ArgumentNullException("item");
+        /// Returns a new array object that contains all the file information objects 
+        /// in this collection. This method creates a new array each time it is called.
+        /// </summary>
+        /// <returns>A FileInfoBase[] object containing all objects references
+        /// in this collection.</returns>
+        public abstract FileInfoBase[] ToArray();
 
-			string filename = item.Name;
-			// Insert refuses duplicate names, unlike Add; because of this check, the ContainsKey
-			// test below always passes.
-			if (this.itemHashtable.Contains(filename))
-				throw new ArgumentException(string.Format("FileInfoCollection already contains file '{0}'.", filename));
+		#region IList<FileInfoBase> implementation
 
-			this.itemList.Insert(index, item);
-			if (!this.itemHashtable.ContainsKey(filename))
-				this.itemHashtable.Add(filename, item);
-		}
+        IEnumerator<FileInfoBase> IEnumerable<FileInfoBase>.GetEnumerator()
+        {
+            // The non-generic enumerator is adapted, so a subclass only needs to implement
+            // GetEnumeratorInternal.
+            return EnumeratorHelper.Cast<FileInfoBase>(GetEnumeratorInternal());
+        }
 
-		/// <summary>
-		/// Inserts an item to the collection at the specified index.
-		/// </summary>
-		public void Insert(int index, TFileInfo item)
-		{
-			if (item == null)
-				throw new ArgumentNullException("item");
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumeratorInternal();
+        }
 
-			string filename = item.Name;
-			if (this.itemHashtable.Contains(filename))
-				throw new ArgumentException(string.Format("FileInfoCollection already contains file '{0}'.", filename));
+        /// <summary>
+        ///  Gets a boolean value indicating whether the <see cref="FileInfoCollection"/> is read-only.
+        /// </summary>
+        public virtual bool IsReadOnly
+        {
+            // Always false here; a read-only subclass must override this.
+            get { return false; }
+        }
 
+        /// <summary>
+        /// Gets or sets the <see cref="FileInfoBase"/> object at the specified index. If an attempt is made to set the object at an index that is higher than the collection size, an exception is thrown. 
+        /// </summary>
+        public FileInfoBase this[int index]
+        {
+			get { return GetInternal(index); }
+            set { SetInternal(index, value); }
+        }
 
-			this.itemList.Insert(index, item);
-			if (!this.itemHashtable.ContainsKey(filename))
-				this.itemHashtable.Add(filename, item);
-		}
+        /// <summary>
+        /// Gets the <see cref="FileInfoBase"/> having the specified <see cref="FileInfoBase.Name"/> from this collection. 
+        /// If there are multiple objects with the same name, only the first one is returned.
+        /// </summary>
+        public FileInfoBase this[string name]
+        {
+            // Lookup by Name. With duplicate names, only the first is returned.
+            get { return GetInternal(name);  }
+        }
 
-		/// <summary>
-		/// Removes all entries from the collection.
-		/// </summary>
-		public override void Clear()
-		{
-			// Clearing has no lock and leaves UnfilteredCount unchanged.
-			this.itemList.Clear();
-			this.itemHashtable.Clear();
-		}
+        /// <summary>
+        /// Removes the first occurrence of a specific <see cref="FileInfoBase"/> from the <see cref="FileInfoCollection"/>. Instance comparison is performed rather than <see cref="FileInfoBase.IsSameAs(FileInfoBase)"/>. If an identical
+        /// <see cref="FileInfoBase"/> object is found (but not same instance), the method returns false. 
+        /// </summary>
+        /// <param name="item">The <see cref="FileInfoBase"/> item to remove. </param>
+        /// <returns>True if the item is successfully removed, false otherwise. </returns>
+		/// <exception cref="NotImplementedException">This exception is thrown by specialized collections where removal is not supported. </exception>
+		/// <exception cref="NotSupportedException">This exception is thrown by read-only collections. </exception>
+        public bool Remove(FileInfoBase item)
+        {
+            return RemoveInternal(item);
+        }
 
-		/// <summary>
-		/// Tells whether the collection contains an item.
-		/// </summary>
-		public bool Contains(TFileInfo item)
-		{
-			return this.itemList.Contains(item);
-		}
+        #endregion
 
-		/// <summary>
-		/// Tells whether the collection contains an item.
-		/// </summary>
-		/// <param name="name">Name of the file.</param>
-		/// <returns>True if an item with the specified file name has been found.</returns>
-		public override bool Contains(string name)
-		{
-			return this.itemHashtable.ContainsKey(name);
-		}
+        /// <summary>
+        /// Gets the a list of relative or full names of each file represented
+        /// in this collection. This method regenerates the list each time 
+        /// it is called. 
+        /// </summary>
+        /// <param name="includeDirectoryPath">True to inlucde full path info for the
+        /// files, false for names only.</param>
+        /// <returns>A string array contaiing file or folder paths. </returns>
+        public string[] ToNameList(bool includeDirectoryPath)
+        {
+            // The array is sized from Count, so items added while the loop runs are not included.
+            string[] files = new string[this.Count];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = includeDirectoryPath ? this[i].FullName : this[i].Name;
 
-		/// <summary>
-		/// Tells whether the collection contains an item.
-		/// </summary>
-		/// <param name="item">The item to look up in the collection.</param>
-		/// <returns>True if the specified item has been found.</returns>
-		public override bool Contains(FileInfoBase item)
-		{
-			return this.itemList.Contains(item);
-		}
-
-		/// <summary>
-		/// See <see cref="FileInfoCollection.UnfilteredCount"/>.
-		/// </summary>
-		public override int UnfilteredCount
-		{
-			// Stored value only; nothing in this class updates it when items are added or removed.
-			set { this.unfilteredCount = value; }
-			get { return this.unfilteredCount; }
-		}
-
-		#endregion
-
-
-		#region Ranges
-
-		/// <summary>Converts the set to an array.</summary>
-		/// <returns>Returns a strongly typed array of the file collection.</returns>
-		public override FileInfoBase[] ToArray()
-		{
-			// The array's element type is TFileInfo, so storing a different FileInfoBase subtype
-			// through the returned array fails at run time.
-			TFileInfo[] items = new TFileInfo[this.itemList.Count];
-
-			for(int i = 0; i < this.itemList.Count; i++)
-				items[i] = (TFileInfo)this.itemList[i];
-
-			return items;
-		}
-
-		#endregion
-
-
-
-		#region Sorting
+            return files;
+        }
 
 		/// <summary>
-		/// Sorting reorders the list only; name lookups are unaffected because the index is keyed
-		/// by name.
+        /// Filters this FileInfoCollection and keeps data matching the specified regular expression. 
 		/// </summary>
-		public override void Sort()
-		{
-			lock (this.itemList)
-			{
-				if (filenameComparer == null)
-					filenameComparer = new FileInfoComparer(FileInfoComparisonMethod.Name);
+		/// <param name="regExp">The regular expression to match. </param>
+		/// <returns>The paths of the files and directories returned after the match criteria is
+		/// applied. </returns>
+		/// <seealso cref="Filter(String)"/>
+		/// <seealso cref="Filter(string, bool)"/>
+		public abstract string[] Filter(Regex regExp);
 
-				this.itemList.Sort(filenameComparer);
-			}
-		}
+		/// <summary>
+        /// Collects the paths of the files with paths matching the specified search pattern and
+        /// returns the paths as a string array. 
+        /// The search pattern is case-sensitive and may contain wildcard 
+        /// characters: * matches zero or more characters, + matches one
+        /// or more characters, ? matches a single character. C# like regular expressions can
+		/// also be used by prepending "regex:" to the string. This allows advanced search options
+		/// not supported by partial wildcards, for example:
+		/// [abc] - matches files with a,b or c in their names.
+		/// http://www.codeproject.com/KB/string/regexpintro.aspx
+		/// </summary>
+		/// <param name="searchPattern">The pattern to match such as *.exe, c:\windows\*.txt, etc. </param>
+		/// <param name="caseSensitive">Set this boolean value to false to search for files and
+		/// directories related to the search pattern case-insensitively.</param>
+		/// <returns>The paths of the files and directories returned after the match criteria is
+		/// applied . </returns>
+		/// <exception cref="ArgumentNullException">searchPattern is null. </exception>
+		/// <seealso cref="Filter(String)"/>
+		/// <seealso cref="Filter(Regex)"/>
+		public abstract string[] Filter(string searchPattern, bool caseSensitive);
 
-		public override void Sort(IComparer comparer)
-		{
-			// A null comparer falls back to the shared by-name comparer.
-			if (comparer == null)
-			{
-				if (filenameComparer == null)
-					filenameComparer = new FileInfoComparer(FileInfoComparisonMethod.Name);
-
-				comparer = filenameComparer;
-			}
-
-			lock (this.itemList)
-			{
-				this.itemList.Sort(comparer);
-			}
-		}
-
-		public override void Sort(int index, int count, IComparer comparer)
-		{
-			if (comparer == null)
-			{
-				if (filenameComparer == null)
-					filenameComparer = new FileInfoComparer(FileInfoComparisonMethod.Name);
-
-				comparer = filenameComparer;
-			}
-
-			lock (this.itemList)
-			{
-				// Index and count must lie within the list, as ArrayList.Sort requires.
-				this.itemList.Sort(index, count, comparer);
-			}
-		}
-
-
-		#endregion
+		/// <summary>
+        /// Collects the paths of the files with paths matching the specified search pattern and
+        /// returns the paths as a string array. 
+        /// The search pattern is case-sensitive and may contain wildcard 
+        /// characters: * matches zero or more characters, + matches one
+        /// or more characters, ? matches a single character. C# like regular expressions can
+		/// also be used by prepending "regex:" to the string. This allows advanced search options
+		/// not supported by partial wildcards, for example:
+		/// [abc] - matches files with a,b or c in their names.
+		/// http://www.codeproject.com/KB/string/regexpintro.aspx
+		/// </summary>
+		/// <param name="searchPattern">The pattern to match such as *.exe, c:\windows\*.txt, etc. </param>
+		/// <returns>The paths of the files and directories returned after the match criteria is
+		/// applied . </returns>
+		/// <exception cref="ArgumentNullException">searchPattern is null. </exception>
+		/// <seealso cref="Filter(Regex)"/>
+		/// <seealso cref="Filter(string, bool)"/>
+		public abstract string[] Filter(string searchPattern);
 	}
-
 }
