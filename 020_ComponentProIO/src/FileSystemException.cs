@@ -1,125 +1,155 @@
 using System;
-
-
 using System.Runtime.Serialization;
+using System.Security;
 
 namespace ComponentPro.IO
 {
-	#region Public classes
+    /// <summary>
+    /// The exception that is thrown when a file system component fails to perform certain action.
+    /// </summary>
+    /// <remarks>
+    /// There are many reasons that an exception might be thrown. You can check the list of valid
+    /// reasons in <see cref="FileSystemExceptionStatus"/>. If error explanation is <see cref="FileSystemExceptionStatus.UnknownError"/>,
+    /// it means it is not possible to determine the reason. So actually, it is not enough to check the reason to decide
+    /// cause of the exception. The only certain thing is that there is something wrong, maybe you should check the exception message and 
+    /// other class properties.
+    /// </remarks>
+    /// <seealso cref="FileSystemExceptionStatus"/>
+    [Serializable]
+    public class FileSystemException : Exception
+    {
+        private FileInfoBase source;
+        private FileInfoBase destination;
+        /// <summary>
+        /// Defaults to UnknownError when no constructor sets a status.
+        /// </summary>
+        private readonly FileSystemExceptionStatus status = FileSystemExceptionStatus.UnknownError;
+        private bool cancel = false;
 
-	#region class  FileSystemNotSupportedException
+        /// <summary>
+        /// Constructs the exception.
+        /// </summary>
+        /// <param name="message">Text to be delivered with exception.</param>
+        public FileSystemException(string message) : base(message)
+        {
+        }
 
-	/// <summary>
-	/// Thrown when there is an attempt to apply unsupported operation.
-	/// </summary>
-	[Serializable]
-	public class FileSystemNotSupportedException : FileSystemException
-	{
-		#region Internal methods
+        /// <summary>
+        /// Constructs the exception.
+        /// </summary>
+        /// <param name="message">Text to be delivered with exception.</param>
+        /// <param name="status"><see cref="FileSystemExceptionStatus"/> that specifies the cause of the exception.</param>
+        public FileSystemException(string message, FileSystemExceptionStatus status) : base(message)
+        {
+            this.status = status;
+        }
 
-		/// <summary>
-		/// Internal constructors all use the NotSupported status and differ only in which context
-		/// (details, progress item or file) is attached.
-		/// </summary>
-		internal FileSystemNotSupportedException(string operation)
-			: base(
-			string.Format("The '{0}' operation is not supported.", operation),
-			FileSystemExceptionStatus.NotSupported
-		) { }
+        public FileSystemException(string message, Exception innerException, FileSystemExceptionStatus status,
+                   FileInfoBase sourceItem, FileInfoBase destinationItem) : this(message, innerException, status)
+        {
+            source = sourceItem;
+            destination = destinationItem;
+        }
 
-		/// <summary>
-		/// With a null operation only the details text is the message; otherwise the details follow
-		/// the standard sentence after a space.
-		/// </summary>
-		internal FileSystemNotSupportedException(string operation, string details)
-			: base(
-			operation != null 
-				? string.Format("The '{0}' operation is not supported.", operation) + " " + details
-				: details,
-			FileSystemExceptionStatus.NotSupported
-		) { }
+        /// <summary>
+        /// Source and destination come from the progress item; a null item leaves both null.
+        /// </summary>
+        internal FileSystemException(string message, Exception innerException, FileSystemExceptionStatus status, bool cancel, ProgressFileItem progressItem) : 
+            this(message, innerException, status, cancel, progressItem != null ? progressItem.SourceFileInfo : null, progressItem != null ? progressItem.DestinationFileInfo : null)
+        {
+        }
 
-		internal FileSystemNotSupportedException(string operation, ProgressFileItem progressFileItem)
-			: base(
-			string.Format("The '{0}' operation is not supported.", operation),
-			null,
-			FileSystemExceptionStatus.NotSupported,
-			false,
-			progressFileItem
-		) { }
+        internal FileSystemException(string message, Exception innerException, FileSystemExceptionStatus status, bool cancel, FileInfoBase sourceFileInfo, FileInfoBase destinationFileInfo) :
+            this(message, innerException, status, sourceFileInfo, destinationFileInfo)
+        {
+            this.cancel = cancel;
+        }
 
-		internal FileSystemNotSupportedException(string operation, FileInfoBase file)
-			: base(
-			string.Format("The '{0}' operation is not supported.", operation),
-			null,
-			FileSystemExceptionStatus.NotSupported,
-			file,
-			null
-		) { }
-		
-		#endregion
+        /// <summary>
+        /// Constructs the exception.
+        /// </summary>
+        /// <param name="message">Text to be delivered with exception.</param>
+        /// <param name="innerException">Underlying exception to be wrapped.</param>
+        public FileSystemException(string message, Exception innerException)
+            : this(message, innerException, FileSystemExceptionStatus.UnknownError)
+        {
+        }
 
-		/// <summary>
-		/// Initializes a new instance of the <see cref="FileSystemNotSupportedException"/> class with serialized data.
-		/// </summary>
-		protected FileSystemNotSupportedException(SerializationInfo info, StreamingContext context) : base(info, context)
-		{
-		}
-	}
+        internal FileSystemException(string message, Exception innerException, bool cancel) : 
+            this(message, innerException)
+        {
+            this.cancel = cancel;
+        }
+        /// <summary>
+        /// Constructs the exception.
+        /// </summary>
+        /// <param name="message">Text to be delivered with exception.</param>
+        /// <param name="innerException">Underlying exception to be wrapped.</param>
+        /// <param name="status"><see cref="FileSystemExceptionStatus"/> that specifies the cause of the exception.</param>
+        public FileSystemException(string message, Exception innerException, FileSystemExceptionStatus status)
+            : base(message, innerException)
+        {
+            this.status = status;
+        }
 
-	#endregion
+        internal FileSystemException(string message, Exception innerException, FileSystemExceptionStatus status, bool cancel) :
+            this(message, innerException, status)
+        {
+            this.cancel = cancel;
+        }
 
-	#region class FileSystemOperationCanceledException
+        /// <summary>
+        /// Constructs the exception.
+        /// </summary>
+        protected FileSystemException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            if (info == null)
+                throw new ArgumentNullException("info");
+            
+            // Only the status is restored; the source, destination and cancel values are not
+            // serialized and come back with their defaults.
+            status = (FileSystemExceptionStatus) info.GetValue("status", typeof (FileSystemExceptionStatus));
+        }
 
-	/// <summary>
-	/// Thrown when a file system operation has been canceled.
-	/// </summary>
-	[Serializable]
-	public class FileSystemOperationCanceledException : FileSystemException
-	{
-		#region Internal methods
-	
-		/// <summary>
-		/// The true flag marks this as cancellation; unlike the other constructors, the status is
-		/// chosen by the caller here.
-		/// </summary>
-		internal FileSystemOperationCanceledException(string message, FileSystemExceptionStatus examinationStatus,
-			FileInfoBase file) : base(message, null, examinationStatus, true, file, null) { }
+        [SecurityCritical]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            if (info == null)
+                throw new ArgumentNullException("info");
 
-		/// <summary>
-		/// A null progress item is allowed; the source and destination files are then both null.
-		/// </summary>
-		internal FileSystemOperationCanceledException(string message, ProgressFileItem progressFileItem) 
-			: base(
-			message,
-			null,
-			FileSystemExceptionStatus.OperationCanceled,
-			true,
-			progressFileItem != null ? progressFileItem.SourceFileInfo : null,
-			progressFileItem != null ? progressFileItem.DestinationFileInfo : null
-		) { }
-		
-		#endregion
+            base.GetObjectData(info, context);
 
+            // The key "status" has to match the one read by the serialization constructor.
+            info.AddValue("status", status);
+        }
 
-		/// <summary>
-		/// Initializes a new instance of the <see cref="FileSystemOperationCanceledException"/> class with a specified error
-		/// message.
-		/// </summary>
-		public FileSystemOperationCanceledException(string message, FileInfoBase file) : base(message, null,
-			FileSystemExceptionStatus.OperationCanceled, true, file, null)
-		{
-		}
+        /// <summary>
+        /// Gets value indicating whether the transfer session that caused the exception was cancelled during the exception.
+        /// </summary>
+        public bool Cancel
+        {
+            get { return cancel; }
+        }
 
-		/// <summary>
-		/// Initializes a new instance of the <see cref="FileSystemOperationCanceledException"/> class with serialized data.
-		/// </summary>
-		protected FileSystemOperationCanceledException(SerializationInfo info, StreamingContext context) : base(info, context)
-		{
-		}
-	}
+        /// <summary>
+        /// Gets <see cref="FileSystemExceptionStatus"/> that specifies the cause of the exception or <see cref="FileSystemExceptionStatus.UnknownError"/>
+        /// if not specified earlier.
+        /// </summary>
+        public FileSystemExceptionStatus Status
+        {
+            get { return status; }
+        }
 
-	#endregion
+        public FileInfoBase SourceItem
+        {
+            get { return source; }
+            internal set { source = value; }
+        }
 
-	#endregion
+        public FileInfoBase DestinationItem
+        {
+            get { return destination; }
+            internal set { destination = value; }
+        }
+    }
 }
