@@ -8,15 +8,15 @@ using Writer = PdfSharp.Pdf;
 namespace ComponentPro.Pdf
 {
     /// <summary>A PDF object.</summary>
-    internal class c_Z5L
+    internal class PdfObject
     {
         private Writer.PdfItem m_item;
 
-        internal c_Z5L()
+        internal PdfObject()
         {
         }
 
-        internal c_Z5L(Writer.PdfItem item)
+        internal PdfObject(Writer.PdfItem item)
         {
             m_item = item;
         }
@@ -35,41 +35,41 @@ namespace ComponentPro.Pdf
         }
 
         /// <summary>Wraps a PDFsharp item as the model's object of its kind.</summary>
-        internal static c_Z5L Wrap(Writer.PdfItem item)
+        internal static PdfObject Wrap(Writer.PdfItem item)
         {
             if (item == null) { return null; }
-            if (item is Writer.Advanced.PdfReference) { return new c_X5L((Writer.Advanced.PdfReference)item); }
-            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return c_T6L.c_Read(item) ?? new c_Z5L(item); }
-            if (item is Writer.PdfInteger) { return new c_W8L(item); }
-            if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new c_NON((Writer.PdfDictionary)item) : new c_T5L((Writer.PdfDictionary)item); }
-            if (item is Writer.PdfArray) { return new c_E6L((Writer.PdfArray)item); }
-            if (item is Writer.PdfName) { return new c_V5L(((Writer.PdfName)item).Value.Substring(1)); }
-            return new c_Z5L(item);
+            if (item is Writer.Advanced.PdfReference) { return new PdfReferenceHolderObject((Writer.Advanced.PdfReference)item); }
+            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return PdfStringObject.c_Read(item) ?? new PdfObject(item); }
+            if (item is Writer.PdfInteger) { return new PdfIntegerObject(item); }
+            if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new PdfStreamObject((Writer.PdfDictionary)item) : new PdfDictionaryObject((Writer.PdfDictionary)item); }
+            if (item is Writer.PdfArray) { return new PdfArrayObject((Writer.PdfArray)item); }
+            if (item is Writer.PdfName) { return new PdfNameObject(((Writer.PdfName)item).Value.Substring(1)); }
+            return new PdfObject(item);
         }
     }
 
     /// <summary>An object that holds a PDF object (a dictionary) of its own.</summary>
-    internal interface c_S5L
+    internal interface IPdfObjectHolder
     {
-        c_Z5L c_D6L { get; }
+        PdfObject c_D6L { get; }
     }
 
     /// <summary>An indirect reference.</summary>
-    internal class c_T5O : c_Z5L
+    internal class PdfReferenceObject : PdfObject
     {
-        internal c_T5O(Writer.PdfItem item) : base(item) { }
+        internal PdfReferenceObject(Writer.PdfItem item) : base(item) { }
     }
 
     /// <summary>A dictionary; keys are given without their slash.</summary>
-    internal class c_T5L : c_Z5L
+    internal class PdfDictionaryObject : PdfObject
     {
-        internal c_T5L() : this(new Writer.PdfDictionary()) { }
+        internal PdfDictionaryObject() : this(new Writer.PdfDictionary()) { }
 
-        internal c_T5L(Writer.PdfDictionary dictionary) : base(dictionary) { }
+        internal PdfDictionaryObject(Writer.PdfDictionary dictionary) : base(dictionary) { }
 
         internal Writer.PdfDictionary Dictionary { get { return (Writer.PdfDictionary)Item; } }
 
-        internal c_Z5L this[string key]
+        internal PdfObject this[string key]
         {
             get { return Wrap(Dictionary.Elements["/" + key]); }
             set { c_W5L(key, value); }
@@ -78,11 +78,11 @@ namespace ComponentPro.Pdf
         internal bool c_ZD(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
 
         /// <summary>Sets an entry; null removes it.</summary>
-        internal void c_W5L(string key, c_Z5L value)
+        internal void c_W5L(string key, PdfObject value)
         {
             c_NE(key);
             if (value == null) { }
-            else if (Dictionary.Owner == null && value is c_X5L && ((c_X5L)value).c_NeedsOwner)
+            else if (Dictionary.Owner == null && value is PdfReferenceHolderObject && ((PdfReferenceHolderObject)value).c_NeedsOwner)
             {
                 // A new dictionary writes its templates once it is stored in a document.
                 c_Pending[key] = value;
@@ -91,7 +91,7 @@ namespace ComponentPro.Pdf
         }
 
         /// <summary>Sets an entry to the object another holds.</summary>
-        internal void c_W5L(string key, c_S5L value)
+        internal void c_W5L(string key, IPdfObjectHolder value)
         {
             c_W5L(key, value == null ? null : value.c_D6L);
         }
@@ -114,7 +114,7 @@ namespace ComponentPro.Pdf
             {
                 foreach (KeyValuePair<string, object> entry in m_pending)
                 {
-                    Dictionary.Elements["/" + entry.Key] = ((c_Z5L)entry.Value).c_ItemFor(owner);
+                    Dictionary.Elements["/" + entry.Key] = ((PdfObject)entry.Value).c_ItemFor(owner);
                 }
                 m_pending = null;
             }
@@ -132,19 +132,19 @@ namespace ComponentPro.Pdf
             {
                 foreach (KeyValuePair<string, object> entry in m_pending)
                 {
-                    target.Elements["/" + entry.Key] = entry.Value is c_Z5L ? ((c_Z5L)entry.Value).c_ItemFor(writer.Output) : writer.Write(entry.Value);
+                    target.Elements["/" + entry.Key] = entry.Value is PdfObject ? ((PdfObject)entry.Value).c_ItemFor(writer.Output) : writer.Write(entry.Value);
                 }
             }
         }
 
         /// <summary>Sets a string value.</summary>
-        internal void c_ZXH(string key, string text) { c_W5L(key, new c_T6L(text)); }
+        internal void c_ZXH(string key, string text) { c_W5L(key, new PdfStringObject(text)); }
 
         /// <summary>Sets a number value.</summary>
-        internal void c_M8L(string key, int number) { c_W5L(key, new c_W8L(number)); }
+        internal void c_M8L(string key, int number) { c_W5L(key, new PdfIntegerObject(number)); }
 
         /// <summary>Sets a name value.</summary>
-        internal void c_B7L(string key, string name) { c_W5L(key, new c_V5L(name)); }
+        internal void c_B7L(string key, string name) { c_W5L(key, new PdfNameObject(name)); }
 
         internal void c_NE(string key)
         {
@@ -152,90 +152,90 @@ namespace ComponentPro.Pdf
             if (m_pending != null) { m_pending.Remove(key); }
         }
 
-        internal IEnumerable<c_V5L> c_ZSS
+        internal IEnumerable<PdfNameObject> c_ZSS
         {
-            get { foreach (string key in Dictionary.Elements.Keys) { yield return new c_V5L(key.Substring(1)); } }
+            get { foreach (string key in Dictionary.Elements.Keys) { yield return new PdfNameObject(key.Substring(1)); } }
         }
     }
 
     /// <summary>A stream.</summary>
-    internal class c_NON : c_T5L
+    internal class PdfStreamObject : PdfDictionaryObject
     {
-        internal c_NON(Writer.PdfDictionary dictionary) : base(dictionary) { }
+        internal PdfStreamObject(Writer.PdfDictionary dictionary) : base(dictionary) { }
 
         /// <summary>The bytes written to a memory stream.</summary>
         internal static byte[] c_VAN(System.IO.MemoryStream stream) { return stream.ToArray(); }
     }
 
     /// <summary>An integer number.</summary>
-    internal class c_W8L : c_Z5L
+    internal class PdfIntegerObject : PdfObject
     {
-        internal c_W8L(Writer.PdfItem item) : base(item) { }
+        internal PdfIntegerObject(Writer.PdfItem item) : base(item) { }
 
-        internal c_W8L(int value) : base(new Writer.PdfInteger(value)) { }
+        internal PdfIntegerObject(int value) : base(new Writer.PdfInteger(value)) { }
 
         internal int c_N3O { get { return ((Writer.PdfInteger)Item).Value; } }
     }
 
     /// <summary>An array.</summary>
-    internal class c_E6L : c_Z5L
+    internal class PdfArrayObject : PdfObject
     {
-        internal c_E6L() : base(new Writer.PdfArray()) { }
+        internal PdfArrayObject() : base(new Writer.PdfArray()) { }
 
-        internal c_E6L(Writer.PdfArray array) : base(array) { }
+        internal PdfArrayObject(Writer.PdfArray array) : base(array) { }
 
         private Writer.PdfArray.ArrayElements Elements { get { return ((Writer.PdfArray)Item).Elements; } }
 
-        internal void c_WD(c_Z5L value) { Elements.Add(value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+        internal void c_WD(PdfObject value) { Elements.Add(value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
 
-        internal void c_CD(int index, c_Z5L value) { Elements.Insert(index, value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+        internal void c_CD(int index, PdfObject value) { Elements.Insert(index, value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
 
         internal void c_XQB(int index) { Elements.RemoveAt(index); }
 
         internal void c_FE() { Elements.Clear(); }
 
-        internal c_E6L(int[] values) : base(new Writer.PdfArray())
+        internal PdfArrayObject(int[] values) : base(new Writer.PdfArray())
         {
             foreach (int value in values) { ((Writer.PdfArray)Item).Elements.Add(new Writer.PdfInteger(value)); }
         }
 
         internal int c_OE { get { return ((Writer.PdfArray)Item).Elements.Count; } }
 
-        internal c_Z5L this[int index] { get { return Wrap(((Writer.PdfArray)Item).Elements[index]); } }
+        internal PdfObject this[int index] { get { return Wrap(((Writer.PdfArray)Item).Elements[index]); } }
     }
 
     /// <summary>A name; c_OMA is its text without the slash.</summary>
-    internal class c_V5L : c_Z5L
+    internal class PdfNameObject : PdfObject
     {
-        internal c_V5L(string name) : base(new Writer.PdfName("/" + name)) { c_OMA = name; }
+        internal PdfNameObject(string name) : base(new Writer.PdfName("/" + name)) { c_OMA = name; }
 
         internal string c_OMA { get; private set; }
     }
 
     /// <summary>A reference holder: a reference read from the file, a dictionary held directly, or a template
     /// written as a form XObject (an appearance stream) of the document it is stored in.</summary>
-    internal class c_X5L : c_T5O
+    internal class PdfReferenceHolderObject : PdfReferenceObject
     {
         private readonly PdfTemplate m_template;
 
-        internal c_X5L(Writer.Advanced.PdfReference reference) : base(reference) { }
+        internal PdfReferenceHolderObject(Writer.Advanced.PdfReference reference) : base(reference) { }
 
-        private readonly c_T5L m_dictionary;
+        private readonly PdfDictionaryObject m_dictionary;
 
-        internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
+        internal PdfReferenceHolderObject(PdfDictionaryObject dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
 
-        internal c_X5L(c_S5L holder) : this((c_T5L)holder.c_D6L) { }
+        internal PdfReferenceHolderObject(IPdfObjectHolder holder) : this((PdfDictionaryObject)holder.c_D6L) { }
 
         /// <summary>Set when what is held can only be written into a document.</summary>
         internal bool c_NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
 
-        internal c_X5L(PdfTemplate template) : base(null)
+        internal PdfReferenceHolderObject(PdfTemplate template) : base(null)
         {
             m_template = template;
         }
 
         /// <summary>The object held.</summary>
-        internal c_Z5L c_OSN { get { return c_GSN.c_B4O(this); } }
+        internal PdfObject c_OSN { get { return PdfCrossTable.c_B4O(this); } }
 
         internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
         {
@@ -245,25 +245,25 @@ namespace ComponentPro.Pdf
     }
 
     /// <summary>The cross-reference table of a loaded document: resolves references to their objects.</summary>
-    internal class c_GSN
+    internal class PdfCrossTable
     {
-        internal c_GSN(PdfImportedDocument document)
+        internal PdfCrossTable(PdfImportedDocument document)
         {
             Document = document;
         }
 
         internal PdfImportedDocument Document { get; private set; }
 
-        internal c_Z5L c_GSE(c_Z5L value) { return c_B4O(value); }
+        internal PdfObject c_GSE(PdfObject value) { return c_B4O(value); }
 
-        internal static c_Z5L c_B4O(c_Z5L value)
+        internal static PdfObject c_B4O(PdfObject value)
         {
             Writer.Advanced.PdfReference reference = value == null ? null : value.Item as Writer.Advanced.PdfReference;
-            return reference != null ? Wrap(reference.Value) : value is c_T5O ? Wrap(value.Item) : value;
+            return reference != null ? Wrap(reference.Value) : value is PdfReferenceObject ? Wrap(value.Item) : value;
         }
 
-        internal c_T5O c_TUS(c_Z5L value) { return new c_T5O(value.Item); }
+        internal PdfReferenceObject c_TUS(PdfObject value) { return new PdfReferenceObject(value.Item); }
 
-        private static c_Z5L Wrap(Writer.PdfItem item) { return c_Z5L.Wrap(item); }
+        private static PdfObject Wrap(Writer.PdfItem item) { return PdfObject.Wrap(item); }
     }
 }

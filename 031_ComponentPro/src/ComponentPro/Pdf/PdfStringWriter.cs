@@ -3,27 +3,27 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Writer = PdfSharp.Pdf;
 
-// What 031's PDF string (c_T6L) needs to be read from and written into a document held by PDFsharp, written from its
-// callers: the writer it writes itself with (c_HBT), the writable interface (c_FBT), and the encryption hook it
-// asks (PdfDocumentBase.Security, c_B6O, c_T8O). The string writes its own bytes (escaped literal or hex) as a
+// What 031's PDF string (PdfStringObject) needs to be read from and written into a document held by PDFsharp, written from its
+// callers: the writer it writes itself with (PdfObjectWriter), the writable interface (IPdfWritable), and the encryption hook it
+// asks (PdfDocumentBase.Security, PdfEncryptionAlgorithm, PdfWriteState). The string writes its own bytes (escaped literal or hex) as a
 // PDFsharp literal; in an encrypted document the text is handed to PDFsharp as its string, which PDFsharp encrypts
 // when it saves, so no algorithm of this unit encrypts.
 namespace ComponentPro.Pdf
 {
     /// <summary>An object that writes itself.</summary>
-    internal interface c_FBT
+    internal interface IPdfWritable
     {
         bool c_R8O { get; }
 
-        void c_FHA(c_HBT writer);
+        void c_FHA(PdfObjectWriter writer);
     }
 
     /// <summary>The bytes an object writes for a document.</summary>
-    internal class c_HBT
+    internal class PdfObjectWriter
     {
         private readonly MemoryStream m_output = new MemoryStream();
 
-        internal c_HBT(PdfDocumentBase document)
+        internal PdfObjectWriter(PdfDocumentBase document)
         {
             c_WTN = document;
         }
@@ -34,47 +34,47 @@ namespace ComponentPro.Pdf
         internal void c_CHA(byte[] data) { m_output.Write(data, 0, data.Length); }
 
         /// <summary>What was written, one character a byte.</summary>
-        internal string Text { get { return c_T6L.c_LCQ(m_output.ToArray()); } }
+        internal string Text { get { return PdfStringObject.c_LCQ(m_output.ToArray()); } }
     }
 
     /// <summary>A document whose objects are written with its security.</summary>
     public abstract class PdfDocumentBase
     {
-        private readonly c_T8O m_writing = new c_T8O();
+        private readonly PdfWriteState m_writing = new PdfWriteState();
 
         internal Security.PdfDocumentSecurity Security { get; set; }
 
         /// <summary>The state of the write: the number of the object being written.</summary>
-        internal c_T8O c_T8O { get { return m_writing; } }
+        internal PdfWriteState PdfWriteState { get { return m_writing; } }
     }
 
-    internal class c_T8O
+    internal class PdfWriteState
     {
         internal long c_LVN;
     }
 
     /// <summary>An encryption algorithm: encrypts or decrypts the data of an object.</summary>
-    internal abstract class c_B6O
+    internal abstract class PdfEncryptionAlgorithm
     {
         internal abstract byte[] c_MBT(long objectNumber, byte[] data, bool encrypt);
     }
 
-    internal partial class c_T6L
+    internal partial class PdfStringObject
     {
         /// <summary>The literals strings wrote, so a string written is read back as itself.</summary>
-        private static readonly ConditionalWeakTable<Writer.PdfItem, c_T6L> s_written = new ConditionalWeakTable<Writer.PdfItem, c_T6L>();
+        private static readonly ConditionalWeakTable<Writer.PdfItem, PdfStringObject> s_written = new ConditionalWeakTable<Writer.PdfItem, PdfStringObject>();
 
         /// <summary>The string of a PDFsharp string read from a file (or of a literal a string wrote), else null.</summary>
-        internal static c_T6L c_Read(Writer.PdfItem item)
+        internal static PdfStringObject c_Read(Writer.PdfItem item)
         {
-            c_T6L result;
+            PdfStringObject result;
             if (s_written.TryGetValue(item, out result)) { return result; }
             Writer.PdfString text = item as Writer.PdfString;
             if (text == null) { return null; }
             bool wide = false;
             foreach (char c in text.Value) { wide |= c > 255; }
             // A leading byte-order mark makes the string encode itself as UTF-16 again.
-            result = new c_T6L(wide ? "\uFEFF" + text.Value : text.Value);
+            result = new PdfStringObject(wide ? "\uFEFF" + text.Value : text.Value);
             result.Item = item;
             return result;
         }
@@ -85,7 +85,7 @@ namespace ComponentPro.Pdf
             {
                 return new Writer.PdfString(c_OMA, c_ACG(c_OMA) ? Writer.PdfStringEncoding.Unicode : Writer.PdfStringEncoding.PDFDocEncoding);
             }
-            c_HBT writer = new c_HBT(null);
+            PdfObjectWriter writer = new PdfObjectWriter(null);
             c_FHA(writer);
             Writer.PdfLiteral literal = new Writer.PdfLiteral(writer.Text);
             s_written.Add(literal, this);
@@ -99,7 +99,7 @@ namespace ComponentPro.Pdf.Security
     /// <summary>The security of a document: encryption is on when it has an algorithm.</summary>
     internal class PdfDocumentSecurity
     {
-        internal c_B6O c_Y7O { get; set; }
+        internal PdfEncryptionAlgorithm c_Y7O { get; set; }
 
         internal bool c_EMJ { get { return c_Y7O != null; } }
     }

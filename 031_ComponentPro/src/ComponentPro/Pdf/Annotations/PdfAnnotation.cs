@@ -11,10 +11,10 @@ namespace ComponentPro.Pdf.Annotations
     /// A subclass adds its entries to the dictionary in <see cref="Save"/>, which runs when the
     /// document is written.
     /// </summary>
-    public abstract class PdfAnnotation : IPdfPrimitive, c_S5L
+    public abstract class PdfAnnotation : IPdfPrimitive, IPdfObjectHolder
     {
         protected readonly PdfDictionary m_dictionary = new PdfDictionary();
-        private readonly c_T5L m_entries = new c_T5L();
+        private readonly PdfDictionaryObject m_entries = new PdfDictionaryObject();
         private RectangleF m_bounds;
 
         protected PdfAnnotation()
@@ -34,12 +34,12 @@ namespace ComponentPro.Pdf.Annotations
         }
 
         /// <summary>The entries that 031's annotations set on their object model; written with the others.</summary>
-        internal c_T5L c_C6L
+        internal PdfDictionaryObject c_C6L
         {
             get { return m_entries; }
         }
 
-        c_Z5L c_S5L.c_D6L
+        PdfObject IPdfObjectHolder.c_D6L
         {
             get { return m_entries; }
         }

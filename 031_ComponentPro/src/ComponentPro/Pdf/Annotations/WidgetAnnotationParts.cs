@@ -6,11 +6,11 @@ using ComponentPro.Pdf.Graphics;
 namespace ComponentPro.Pdf.Annotations
 {
     /// <summary>The actions of an annotation (its AA dictionary); none is added here, so it stays empty.</summary>
-    public class PdfAnnotationActions : c_S5L
+    public class PdfAnnotationActions : IPdfObjectHolder
     {
-        private readonly c_T5L m_dictionary = new c_T5L();
+        private readonly PdfDictionaryObject m_dictionary = new PdfDictionaryObject();
 
-        c_Z5L c_S5L.c_D6L
+        PdfObject IPdfObjectHolder.c_D6L
         {
             get { return m_dictionary; }
         }
@@ -42,7 +42,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 {
     /// <summary>The default appearance of a field's text (its DA string): 031's DefaultAppearanceInfo under the
     /// widget's name.</summary>
-    internal class c_GHN : ComponentPro.Pdf.Forms.Appearance.DefaultAppearanceInfo
+    internal class WidgetDefaultAppearance : ComponentPro.Pdf.Forms.Appearance.DefaultAppearanceInfo
     {
     }
 

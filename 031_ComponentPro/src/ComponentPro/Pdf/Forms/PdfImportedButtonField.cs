@@ -28,25 +28,25 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private string GetText()
         {
-            c_T5L widget = c_FJP(c_C6L, c_DVN);
+            PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
             // A field with no separate widget is its own widget, so its dictionary is used
             // directly.
             if (widget == null) { widget = c_C6L; }
             string text = null;
             if (widget.c_ZD("MK"))
             {
-                c_T5L characteristics = c_DVN.c_GSE(widget["MK"]) as c_T5L;
+                PdfDictionaryObject characteristics = c_DVN.c_GSE(widget["MK"]) as PdfDictionaryObject;
                 if (characteristics.c_ZD("CA"))
                 {
-                    c_T6L caption = c_DVN.c_GSE(characteristics["CA"]) as c_T6L;
+                    PdfStringObject caption = c_DVN.c_GSE(characteristics["CA"]) as PdfStringObject;
                     text = caption.c_OMA;
                 }
             }
             // Only a missing caption falls through to V; an empty CA string is returned as it is.
             if (text == null)
             {
-                c_T6L fieldValue = c_DVN.c_GSE(c_C6L["V"]) as c_T6L;
-                if (fieldValue == null) { fieldValue = PdfImportedField.c_U8(c_C6L, c_DVN, "V", true) as c_T6L; }
+                PdfStringObject fieldValue = c_DVN.c_GSE(c_C6L["V"]) as PdfStringObject;
+                if (fieldValue == null) { fieldValue = PdfImportedField.c_U8(c_C6L, c_DVN, "V", true) as PdfStringObject; }
                 if (fieldValue != null) { text = fieldValue.c_OMA; }
                 else { text = ""; }
             }
@@ -59,20 +59,20 @@ namespace ComponentPro.Pdf.Forms
         private void SetText(string text)
         {
             string caption = text;
-            c_T5L widget = c_FJP(c_C6L, c_DVN);
+            PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
             if (widget == null) { widget = c_C6L; }
             if (widget.c_ZD("MK"))
             {
-                c_T5L characteristics = c_DVN.c_GSE(widget["MK"]) as c_T5L;
+                PdfDictionaryObject characteristics = c_DVN.c_GSE(widget["MK"]) as PdfDictionaryObject;
                 characteristics.c_ZXH("CA", caption);
                 // The MK entry is written back even when it already existed.
-                widget.c_W5L("MK", new c_X5L(characteristics));
+                widget.c_W5L("MK", new PdfReferenceHolderObject(characteristics));
             }
             else
             {
-                c_T5L newCharacteristics = new c_T5L();
+                PdfDictionaryObject newCharacteristics = new PdfDictionaryObject();
                 newCharacteristics.c_ZXH("CA", caption);
-                widget.c_W5L("MK", new c_X5L(newCharacteristics));
+                widget.c_W5L("MK", new PdfReferenceHolderObject(newCharacteristics));
             }
             // Flags the field as modified so its appearance is rebuilt.
             c_CVS = true;
@@ -85,7 +85,7 @@ namespace ComponentPro.Pdf.Forms
         internal override void c_PYN()
         {
             base.c_PYN();
-            c_E6L kids = c_GVN;
+            PdfArrayObject kids = c_GVN;
             if (kids != null && kids.c_OE > 1)
             {
                 for (int i = 0; i < kids.c_OE; i++)
@@ -104,18 +104,18 @@ namespace ComponentPro.Pdf.Forms
         internal override void c_Q6L()
         {
             base.c_Q6L();
-            c_E6L kids = c_GVN;
+            PdfArrayObject kids = c_GVN;
             if (kids != null)
             {
                 for (int i = 0; i < kids.c_OE; i++)
                 {
-                    c_T5L kidWidget = c_DVN.c_GSE(kids[i]) as c_T5L;
+                    PdfDictionaryObject kidWidget = c_DVN.c_GSE(kids[i]) as PdfDictionaryObject;
                     UpdateAppearance(kidWidget, Items[i]);
                 }
             }
             else
             {
-                c_T5L widget = c_FJP(c_C6L, c_DVN);
+                PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
                 UpdateAppearance(widget, null);
             }
         }
@@ -124,11 +124,11 @@ namespace ComponentPro.Pdf.Forms
         /// Does nothing unless the widget already has an AP dictionary with an N entry; appearances
         /// are only replaced, never created here.
         /// </summary>
-        private void UpdateAppearance(c_T5L widget, PdfImportedFieldItem item)
+        private void UpdateAppearance(PdfDictionaryObject widget, PdfImportedFieldItem item)
         {
             if (widget != null && widget.c_ZD("AP"))
             {
-                c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
+                PdfDictionaryObject appearance = c_DVN.c_GSE(widget["AP"]) as PdfDictionaryObject;
                 if (appearance != null && appearance.c_ZD("N"))
                 {
                     // A null item means the field's own bounds, which is the single-widget case.
@@ -139,8 +139,8 @@ namespace ComponentPro.Pdf.Forms
                     // The down appearance is drawn the same as the normal one, so pressing shows
                     // no visual change.
                     DrawButton(down.Graphics, item);
-                    appearance.c_W5L("N", new c_X5L(normal));
-                    appearance.c_W5L("D", new c_X5L(down));
+                    appearance.c_W5L("N", new PdfReferenceHolderObject(normal));
+                    appearance.c_W5L("D", new PdfReferenceHolderObject(down));
                     widget.c_W5L("AP", appearance);
                 }
             }
@@ -152,14 +152,14 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private void DrawButton(PdfGraphics graphics, PdfImportedFieldItem item)
         {
-            PdfImportedStyledField.c_M0S properties;
+            PdfImportedStyledField.WidgetGraphicsProperties properties;
             GetGraphicsProperties(out properties, item);
             if (!Flatten) { properties.c_OSS.Location = new PointF(0, 0); }
-            c_SDP itemProperties = new c_SDP(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
+            FieldPaintParams itemProperties = new FieldPaintParams(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
             // Centered alignment is applied only when flattening and only after the properties are
             // copied, so it affects the string format passed separately.
             if (Flatten) { properties.c_QGP.Alignment = PdfTextAlignment.Center; }
-            c_RDP.c_NEP(graphics, itemProperties, Text, properties.c_JRG, properties.c_QGP);
+            FieldAppearancePainter.c_NEP(graphics, itemProperties, Text, properties.c_JRG, properties.c_QGP);
         }
 
         /// <summary>
@@ -213,17 +213,17 @@ namespace ComponentPro.Pdf.Forms
 
         #region .ctor
 
-        internal PdfImportedButtonField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedButtonField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable)
         {
             // Builds an item only for kid widgets; a field without kids gets an empty Items
             // collection.
-            c_E6L kids = c_GVN; buttonItems = new PdfImportedButtonItemCollection();
+            PdfArrayObject kids = c_GVN; buttonItems = new PdfImportedButtonItemCollection();
             if (kids != null)
             {
                 for (int i = 0; i < kids.c_OE; i++)
                 {
-                    c_T5L kidWidget = crossTable.c_GSE(kids[i]) as c_T5L;
+                    PdfDictionaryObject kidWidget = crossTable.c_GSE(kids[i]) as PdfDictionaryObject;
                     PdfImportedButtonItem item = new PdfImportedButtonItem(this, i, kidWidget);
                     buttonItems.c_WD(item);
                 }
@@ -239,16 +239,16 @@ namespace ComponentPro.Pdf.Forms
         public void AddPrintAction()
         {
             // Builds a Named action dictionary whose N entry is Print.
-            c_T5L action = new c_T5L();
-            action.c_W5L("N", new c_V5L("Print"));
-            action.c_W5L("S", new c_V5L("Named"));
-            c_E6L kids = c_C6L["Kids"] as c_E6L;
+            PdfDictionaryObject action = new PdfDictionaryObject();
+            action.c_W5L("N", new PdfNameObject("Print"));
+            action.c_W5L("S", new PdfNameObject("Named"));
+            PdfArrayObject kids = c_C6L["Kids"] as PdfArrayObject;
             if (kids != null)
             {
                 // Only the first kid widget receives the action; the rest are untouched. An empty
                 // kid array would fail here.
-                c_X5L firstKid = kids[0] as c_X5L;
-                c_T5L kidDictionary = firstKid.c_OSN as c_T5L;
+                PdfReferenceHolderObject firstKid = kids[0] as PdfReferenceHolderObject;
+                PdfDictionaryObject kidDictionary = firstKid.c_OSN as PdfDictionaryObject;
                 kidDictionary.c_W5L("A", action);
             }
             else { c_C6L.c_W5L("A", action); }

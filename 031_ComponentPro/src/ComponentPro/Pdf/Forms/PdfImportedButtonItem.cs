@@ -13,7 +13,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Adds no behaviour; it only gives button widgets their own type for the typed collection.
         /// </summary>
-        internal PdfImportedButtonItem(PdfImportedStyledField field, int index, c_T5L dictionary) : base(field, index, dictionary) { }//end_ctor
+        internal PdfImportedButtonItem(PdfImportedStyledField field, int index, PdfDictionaryObject dictionary) : base(field, index, dictionary) { }//end_ctor
         #endregion
     }//end_class PdfImportedButtonItem
 }//end_namespace ComponentPro.Pdf.Forms

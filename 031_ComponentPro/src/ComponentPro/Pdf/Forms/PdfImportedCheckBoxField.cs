@@ -50,11 +50,11 @@ namespace ComponentPro.Pdf.Forms
         /// <value>A collection of <see cref="PdfImportedCheckBoxItem"/> that represent check box items.</value>
         public new PdfImportedCheckBoxItemCollection Items { get { return base.Items as PdfImportedCheckBoxItemCollection; } }
 
-        internal PdfImportedCheckBoxField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedCheckBoxField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable, new PdfImportedCheckBoxItemCollection())
         { }
 
-        internal override PdfImportedStateItem c_DVF(int index, c_T5L widget)
+        internal override PdfImportedStateItem c_DVF(int index, PdfDictionaryObject widget)
         {
             PdfImportedCheckBoxItem item = new PdfImportedCheckBoxItem(this, index, widget); return item;
         }
@@ -66,19 +66,19 @@ namespace ComponentPro.Pdf.Forms
         internal override void c_PYN()
         {
             base.c_PYN();
-            c_E6L kids = c_GVN;
+            PdfArrayObject kids = c_GVN;
             if (kids != null)
             {
                 for (int i = 0; i < kids.c_OE; i++)
                 {
                     PdfImportedCheckBoxItem item = Items[i];
-                    c_XDP state = (item.Checked ? c_XDP.c_AEP : c_XDP.c_ZDP);
+                    CheckBoxState state = (item.Checked ? CheckBoxState.c_AEP : CheckBoxState.c_ZDP);
                     c_T0S(item.Page.Graphics, state, item);
                 }
             }
             else
             {
-                c_XDP fieldState = (Checked ? c_XDP.c_AEP : c_XDP.c_ZDP);
+                CheckBoxState fieldState = (Checked ? CheckBoxState.c_AEP : CheckBoxState.c_ZDP);
                 c_T0S(Page.Graphics, fieldState, null);
             }
         }
@@ -89,18 +89,18 @@ namespace ComponentPro.Pdf.Forms
         internal override void c_Q6L()
         {
             base.c_Q6L();
-            c_E6L kids = c_GVN;
+            PdfArrayObject kids = c_GVN;
             if (kids != null)
             {
                 for (int i = 0; i < kids.c_OE; i++)
                 {
-                    c_T5L kidWidget = c_DVN.c_GSE(kids[i]) as c_T5L;
+                    PdfDictionaryObject kidWidget = c_DVN.c_GSE(kids[i]) as PdfDictionaryObject;
                     c_K0S(kidWidget, Items[i]);
                 }
             }
             else
             {
-                c_T5L widget = c_FJP(c_C6L, c_DVN);
+                PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
                 c_K0S(widget, null);
             }
         }

@@ -10,7 +10,7 @@ namespace ComponentPro.Pdf.Forms
     /// </summary>
     public class PdfImportedCheckBoxItem : PdfImportedStateItem
     {
-        internal PdfImportedCheckBoxItem(PdfImportedStyledField field, int index, c_T5L dictionary) : base(field, index, dictionary) { }
+        internal PdfImportedCheckBoxItem(PdfImportedStyledField field, int index, PdfDictionaryObject dictionary) : base(field, index, dictionary) { }
 
         /// <summary>
         /// Private, so the Checked setter in the base class never calls it; that setter always goes
@@ -25,13 +25,13 @@ namespace ComponentPro.Pdf.Forms
                 (c_LAC as PdfImportedCheckBoxField).c_B1S(this, stateName, value);
                 // There is no Yes fallback here, so an empty state name is written as it is.
                 c_LAC.c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new c_V5L(stateName));
+                c_C6L.c_W5L("AS", new PdfNameObject(stateName));
             }
             else
             {
-                c_V5L fieldValue = c_GSN.c_B4O(c_LAC.c_C6L["V"]) as c_V5L;
+                PdfNameObject fieldValue = PdfCrossTable.c_B4O(c_LAC.c_C6L["V"]) as PdfNameObject;
                 if (fieldValue != null && stateName == fieldValue.c_OMA) { c_LAC.c_C6L.c_NE("V"); }
-                c_C6L.c_W5L("AS", new c_V5L("Off"));
+                c_C6L.c_W5L("AS", new PdfNameObject("Off"));
             }
             c_LAC.c_CVS = true;
         }

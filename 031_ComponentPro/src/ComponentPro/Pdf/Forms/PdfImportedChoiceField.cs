@@ -73,7 +73,7 @@ namespace ComponentPro.Pdf.Forms
 
         #region Internal Constructor
 
-        internal PdfImportedChoiceField(c_T5L field, c_GSN owner)
+        internal PdfImportedChoiceField(PdfDictionaryObject field, PdfCrossTable owner)
             : base(field, owner)
         {
         }
@@ -88,13 +88,13 @@ namespace ComponentPro.Pdf.Forms
             System.Collections.Generic.List<int> result = new System.Collections.Generic.List<int>();
             if (c_C6L.c_ZD("I"))
             {
-                c_E6L indices = c_DVN.c_GSE(c_C6L["I"]) as c_E6L;
+                PdfArrayObject indices = c_DVN.c_GSE(c_C6L["I"]) as PdfArrayObject;
 
                 if (indices.c_OE > 0)
                 {
                     for (int i = 0; i < indices.c_OE; i++)
                     {
-                        c_W8L number = c_DVN.c_GSE(indices[i]) as c_W8L;
+                        PdfIntegerObject number = c_DVN.c_GSE(indices[i]) as PdfIntegerObject;
                         result.Add(number.c_N3O);
                     }
                 }
@@ -127,7 +127,7 @@ namespace ComponentPro.Pdf.Forms
             {
                 // "I" must be written before SetSelectedValues runs, so its equality check sees
                 // the new indices and does not call back here.
-                this.c_C6L.c_W5L("I", new c_E6L(indices));
+                this.c_C6L.c_W5L("I", new PdfArrayObject(indices));
                 List<string> selectedValues = new List<string>();
                 foreach (int i in indices)
                 {
@@ -147,15 +147,15 @@ namespace ComponentPro.Pdf.Forms
             // derived from the selected indices.
             if (c_C6L.c_ZD("V"))
             {
-                c_Z5L value = c_DVN.c_GSE(c_C6L["V"]);
-                if (value is c_T6L)
-                    result.Add((value as c_T6L).c_OMA);
+                PdfObject value = c_DVN.c_GSE(c_C6L["V"]);
+                if (value is PdfStringObject)
+                    result.Add((value as PdfStringObject).c_OMA);
                 else
                 {
-                    c_E6L array = value as c_E6L;
+                    PdfArrayObject array = value as PdfArrayObject;
                     for (int i = 0; i < array.c_OE; i++)
                     {
-                        c_T6L str = array[i] as c_T6L;
+                        PdfStringObject str = array[i] as PdfStringObject;
                         result.Add(str.c_OMA);
                     }
                 }
@@ -221,35 +221,35 @@ namespace ComponentPro.Pdf.Forms
 
             if (this.c_C6L.c_ZD("V"))
             {
-                c_Z5L value = c_DVN.c_GSE(this.c_C6L["V"]);
+                PdfObject value = c_DVN.c_GSE(this.c_C6L["V"]);
 
                 // When the stored value is a single string, only the first value is written back.
-                if (value == null || value is c_T6L)
+                if (value == null || value is PdfStringObject)
                 {
                     if (values.Length > 0)
                         this.c_C6L.c_ZXH("V", values[0]);
                     else
-                        this.c_C6L.c_W5L("V", new c_E6L());
+                        this.c_C6L.c_W5L("V", new PdfArrayObject());
                 }
                 else
                 {
-                    c_E6L array = value as c_E6L;
+                    PdfArrayObject array = value as PdfArrayObject;
                     // The existing array is cleared and refilled in place, so its entries match
                     // values in the same order.
                     array.c_FE();
                     foreach (string s in values)
                     {
-                        array.c_WD(new c_T6L(s));
+                        array.c_WD(new PdfStringObject(s));
                     }
                     this.c_C6L.c_W5L("V", array);
                 }
             }
             else
             {
-                c_E6L array = new c_E6L();
+                PdfArrayObject array = new PdfArrayObject();
                 foreach (string s in values)
                 {
-                    array.c_WD(new c_T6L(s));
+                    array.c_WD(new PdfStringObject(s));
                 }
                 c_C6L.c_W5L("V", array);
             }
@@ -265,23 +265,23 @@ namespace ComponentPro.Pdf.Forms
         internal PdfImportedListItemCollection GetItems()
         {
             PdfImportedListItemCollection items = new PdfImportedListItemCollection(this);
-            c_E6L array = PdfImportedField.c_U8(c_C6L, c_DVN, "Opt", true) as c_E6L;
+            PdfArrayObject array = PdfImportedField.c_U8(c_C6L, c_DVN, "Opt", true) as PdfArrayObject;
             for (int i = 0, count = array.c_OE; i < count; i++)
             {
-                c_Z5L o = c_DVN.c_GSE(array[i]);
+                PdfObject o = c_DVN.c_GSE(array[i]);
                 PdfImportedListItem newItem = null;
                 // An option is either a plain string, used as display text with a null export
                 // value, or a two-element array of export value then display text.
-                if (o is c_T6L)
+                if (o is PdfStringObject)
                 {
-                    c_T6L str = o as c_T6L;
+                    PdfStringObject str = o as PdfStringObject;
                     newItem = new PdfImportedListItem(str.c_OMA, null, this, c_DVN);
                 }
                 else
                 {
-                    c_E6L pair = o as c_E6L;
-                    c_T6L exportValue = c_DVN.c_GSE(pair[0]) as c_T6L;
-                    c_T6L displayText = c_DVN.c_GSE(pair[1]) as c_T6L;
+                    PdfArrayObject pair = o as PdfArrayObject;
+                    PdfStringObject exportValue = c_DVN.c_GSE(pair[0]) as PdfStringObject;
+                    PdfStringObject displayText = c_DVN.c_GSE(pair[1]) as PdfStringObject;
                     newItem = new PdfImportedListItem(displayText.c_OMA, exportValue.c_OMA, this, c_DVN);
                 }
                 items.c_T0L(newItem);

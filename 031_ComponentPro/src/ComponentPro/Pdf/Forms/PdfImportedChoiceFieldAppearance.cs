@@ -10,11 +10,11 @@ namespace ComponentPro.Pdf.Forms
         internal override void c_Q6L()
         {
             base.c_Q6L();
-            c_T5L widget = c_FJP(c_C6L, c_DVN);
-            c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
+            PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
+            PdfDictionaryObject appearance = c_DVN.c_GSE(widget["AP"]) as PdfDictionaryObject;
             bool created = appearance == null;
-            if (created) { appearance = new c_T5L(); }
-            PdfImportedStyledField.c_M0S properties;
+            if (created) { appearance = new PdfDictionaryObject(); }
+            PdfImportedStyledField.WidgetGraphicsProperties properties;
             GetGraphicsProperties(out properties, null);
             PdfTemplate normal = new PdfTemplate(properties.c_OSS.Size);
             RectangleF area = new RectangleF(PointF.Empty, properties.c_OSS.Size);
@@ -30,10 +30,10 @@ namespace ComponentPro.Pdf.Forms
                 normal.Graphics.DrawString(item.Text, font, properties.c_PEP, new RectangleF(2, y, area.Width - 4, lineHeight), properties.c_QGP);
                 y += lineHeight;
             }
-            appearance.c_W5L("N", new c_X5L(normal));
+            appearance.c_W5L("N", new PdfReferenceHolderObject(normal));
             // A new appearance dictionary goes into the widget once it holds its /N: stored before, the /N stayed
             // pending in it and was never written.
-            if (created) { widget.c_W5L("AP", new c_X5L(appearance)); }
+            if (created) { widget.c_W5L("AP", new PdfReferenceHolderObject(appearance)); }
         }
     }
 }

@@ -31,7 +31,7 @@ namespace ComponentPro.Pdf.Forms
     }
 
     /// <summary>The states a check box or radio button is drawn in: checked, unchecked, pressed checked, pressed unchecked.</summary>
-    internal enum c_XDP
+    internal enum CheckBoxState
     {
         c_AEP,
         c_ZDP,
@@ -40,25 +40,25 @@ namespace ComponentPro.Pdf.Forms
     }
 
     /// <summary>The drawing modes of a field's graphics.</summary>
-    internal enum c_U0S
+    internal enum FieldGraphicsMode
     {
         c_APB
     }
 
     /// <summary>The drawing properties of a field item: 031's paint parameters (PaintParams) under the fields' name.</summary>
-    internal class c_SDP : PaintParams
+    internal class FieldPaintParams : PaintParams
     {
-        internal c_SDP(RectangleF bounds, PdfBrush backBrush, PdfBrush foreBrush, PdfPen borderPen, PdfBorderStyle style, int borderWidth, PdfBrush shadowBrush, int rotation)
+        internal FieldPaintParams(RectangleF bounds, PdfBrush backBrush, PdfBrush foreBrush, PdfPen borderPen, PdfBorderStyle style, int borderWidth, PdfBrush shadowBrush, int rotation)
             : base(bounds, backBrush, foreBrush, borderPen, style, borderWidth, shadowBrush, rotation)
         {
         }
     }
 
     /// <summary>Draws the fields' appearances.</summary>
-    internal class c_RDP
+    internal class FieldAppearancePainter
     {
         /// <summary>Draws a push button: its background, border and the caption centred.</summary>
-        internal static void c_NEP(PdfGraphics graphics, c_SDP properties, string text, PdfFont font, PdfStringFormat format)
+        internal static void c_NEP(PdfGraphics graphics, FieldPaintParams properties, string text, PdfFont font, PdfStringFormat format)
         {
             RectangleF bounds = properties.Bounds;
             if (properties.BackBrush != null) { graphics.DrawRectangle(properties.BackBrush, bounds); }
@@ -75,18 +75,18 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A field of a loaded PDF's form.</summary>
     public abstract class PdfImportedField
     {
-        private readonly c_T5L m_dictionary;
-        private readonly c_GSN m_crossTable;
+        private readonly PdfDictionaryObject m_dictionary;
+        private readonly PdfCrossTable m_crossTable;
 
-        internal PdfImportedField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
             m_dictionary = dictionary;
             m_crossTable = crossTable;
         }
 
-        internal c_T5L c_C6L { get { return m_dictionary; } }
+        internal PdfDictionaryObject c_C6L { get { return m_dictionary; } }
 
-        internal c_GSN c_DVN { get { return m_crossTable; } }
+        internal PdfCrossTable c_DVN { get { return m_crossTable; } }
 
         /// <summary>The form the field belongs to.</summary>
         internal PdfImportedForm Form { get { return c_DVN.Document.Form; } }
@@ -95,7 +95,7 @@ namespace ComponentPro.Pdf.Forms
         internal bool c_CVS { get; set; }
 
         /// <summary>The field's widget kids, or null when the field is its own widget.</summary>
-        internal c_E6L c_GVN { get { return c_DVN.c_GSE(c_C6L["Kids"]) as c_E6L; } }
+        internal PdfArrayObject c_GVN { get { return c_DVN.c_GSE(c_C6L["Kids"]) as PdfArrayObject; } }
 
         /// <summary>The field flags, inherited from the parents.</summary>
         internal int c_Z8 { get { return ToInt(c_U8(c_C6L, c_DVN, "Ff", true)); } }
@@ -106,7 +106,7 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 string name = null;
-                for (c_T5L node = c_C6L; node != null; node = c_DVN.c_GSE(node["Parent"]) as c_T5L)
+                for (PdfDictionaryObject node = c_C6L; node != null; node = c_DVN.c_GSE(node["Parent"]) as PdfDictionaryObject)
                 {
                     Writer.PdfString part = node.Dictionary.Elements["/T"] as Writer.PdfString;
                     if (part != null) { name = name == null ? part.Value : part.Value + "." + name; }
@@ -130,9 +130,9 @@ namespace ComponentPro.Pdf.Forms
         internal virtual void c_Q6L() { }
 
         /// <summary>Reads a field entry, from the parents too when inherit is set; null when none has it.</summary>
-        internal static c_Z5L c_U8(c_T5L dictionary, c_GSN crossTable, string key, bool inherit)
+        internal static PdfObject c_U8(PdfDictionaryObject dictionary, PdfCrossTable crossTable, string key, bool inherit)
         {
-            for (c_T5L field = dictionary; field != null; field = inherit ? crossTable.c_GSE(field["Parent"]) as c_T5L : null)
+            for (PdfDictionaryObject field = dictionary; field != null; field = inherit ? crossTable.c_GSE(field["Parent"]) as PdfDictionaryObject : null)
             {
                 if (field.c_ZD(key)) { return crossTable.c_GSE(field[key]); }
             }
@@ -140,13 +140,13 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>The field's first widget: its first kid, or the field itself.</summary>
-        internal static c_T5L c_FJP(c_T5L dictionary, c_GSN crossTable)
+        internal static PdfDictionaryObject c_FJP(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
-            c_E6L kids = crossTable.c_GSE(dictionary["Kids"]) as c_E6L;
-            return kids != null && kids.c_OE > 0 ? crossTable.c_GSE(kids[0]) as c_T5L : dictionary;
+            PdfArrayObject kids = crossTable.c_GSE(dictionary["Kids"]) as PdfArrayObject;
+            return kids != null && kids.c_OE > 0 ? crossTable.c_GSE(kids[0]) as PdfDictionaryObject : dictionary;
         }
 
-        internal static int ToInt(c_Z5L value)
+        internal static int ToInt(PdfObject value)
         {
             return value == null ? 0 : value.Item is Writer.PdfInteger ? ((Writer.PdfInteger)value.Item).Value : (int)((Writer.PdfReal)value.Item).Value;
         }
@@ -155,7 +155,7 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A field with widgets drawn on pages: their bounds, border, colours and font.</summary>
     public abstract class PdfImportedStyledField : PdfImportedField
     {
-        internal struct c_M0S
+        internal struct WidgetGraphicsProperties
         {
             internal RectangleF c_OSS;
             internal PdfBrush c_UEP, c_PEP, c_TEP;
@@ -166,7 +166,7 @@ namespace ComponentPro.Pdf.Forms
             internal PdfStringFormat c_QGP;
         }
 
-        internal PdfImportedStyledField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedStyledField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable)
         {
         }
@@ -176,9 +176,9 @@ namespace ComponentPro.Pdf.Forms
 
         internal int c_M1S { get { return DefaultIndex; } }
 
-        private c_T5L Widget
+        private PdfDictionaryObject Widget
         {
-            get { return c_GVN != null ? c_DVN.c_GSE(c_GVN[DefaultIndex]) as c_T5L : c_C6L; }
+            get { return c_GVN != null ? c_DVN.c_GSE(c_GVN[DefaultIndex]) as PdfDictionaryObject : c_C6L; }
         }
 
         /// <summary>The page that holds the widget: the one whose annotations list it.</summary>
@@ -220,7 +220,7 @@ namespace ComponentPro.Pdf.Forms
 
         private Writer.PdfDictionary BorderEntry(string key)
         {
-            c_T5L entry = c_DVN.c_GSE(Widget[key]) as c_T5L;
+            PdfDictionaryObject entry = c_DVN.c_GSE(Widget[key]) as PdfDictionaryObject;
             return entry != null ? entry.Dictionary : new Writer.PdfDictionary();
         }
 
@@ -283,7 +283,7 @@ namespace ComponentPro.Pdf.Forms
         {
             get
             {
-                c_Z5L appearance = c_U8(c_C6L, c_DVN, "DA", true);
+                PdfObject appearance = c_U8(c_C6L, c_DVN, "DA", true);
                 string[] words = appearance == null ? new string[0] : ((Writer.PdfString)appearance.Item).Value.Split(' ');
                 int tf = Array.IndexOf(words, "Tf");
                 float size = tf > 0 ? float.Parse(words[tf - 1], System.Globalization.CultureInfo.InvariantCulture) : 0f;
@@ -291,9 +291,9 @@ namespace ComponentPro.Pdf.Forms
             }
         }
 
-        internal void GetGraphicsProperties(out c_M0S properties, PdfImportedFieldItem item)
+        internal void GetGraphicsProperties(out WidgetGraphicsProperties properties, PdfImportedFieldItem item)
         {
-            properties = new c_M0S();
+            properties = new WidgetGraphicsProperties();
             properties.c_OSS = item == null ? Bounds : item.Bounds;
             properties.c_UEP = item == null ? c_UEP : item.c_UEP;
             properties.c_PEP = item == null ? c_PEP : item.c_PEP;
@@ -315,7 +315,7 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A text box field: its text is the V entry.</summary>
     public class PdfImportedTextBoxField : PdfImportedStyledField
     {
-        internal PdfImportedTextBoxField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedTextBoxField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable)
         {
         }
@@ -325,7 +325,7 @@ namespace ComponentPro.Pdf.Forms
         {
             get
             {
-                c_Z5L value = c_U8(c_C6L, c_DVN, "V", true);
+                PdfObject value = c_U8(c_C6L, c_DVN, "V", true);
                 return value == null ? string.Empty : ((Writer.PdfString)value.Item).Value;
             }
             set
@@ -387,7 +387,7 @@ namespace ComponentPro.Pdf.Forms
         internal PdfImportedForm(PdfImportedDocument document)
         {
             m_document = document;
-            c_GSN crossTable = new c_GSN(document);
+            PdfCrossTable crossTable = new PdfCrossTable(document);
             // PDFsharp reads the fields' fonts as it builds them.
             PdfFontResolver.Register();
             if (document.Output.Internals.Catalog.Elements.ContainsKey("/AcroForm"))
@@ -457,7 +457,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>Adds the terminal fields; the kids of a field that are named are fields themselves.</summary>
-        private void Add(Writer.AcroForms.PdfAcroField.PdfAcroFieldCollection fields, c_GSN crossTable)
+        private void Add(Writer.AcroForms.PdfAcroField.PdfAcroFieldCollection fields, PdfCrossTable crossTable)
         {
             for (int i = 0; i < fields.Count; i++)
             {
@@ -469,8 +469,8 @@ namespace ComponentPro.Pdf.Forms
                 else
                 {
                     // The type may be inherited from a parent, which PDFsharp's own field types do not read.
-                    c_T5L dictionary = new c_T5L(field);
-                    c_V5L type = PdfImportedField.c_U8(dictionary, crossTable, "FT", true) as c_V5L;
+                    PdfDictionaryObject dictionary = new PdfDictionaryObject(field);
+                    PdfNameObject type = PdfImportedField.c_U8(dictionary, crossTable, "FT", true) as PdfNameObject;
                     int flags = PdfImportedField.ToInt(PdfImportedField.c_U8(dictionary, crossTable, "Ff", true));
                     switch (type == null ? null : type.c_OMA)
                     {

@@ -17,7 +17,7 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private PdfImportedStyledField ownerField;
         private int itemIndex;
-        private c_T5L itemDictionary;
+        private PdfDictionaryObject itemDictionary;
         #endregion
 
         #region read-only Properties
@@ -32,8 +32,8 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets PDF cross table instance.
         /// </summary>
-        internal c_GSN c_DVN { get { return c_LAC.c_DVN; } }
-        internal c_T5L c_C6L { get { return itemDictionary; } }
+        internal PdfCrossTable c_DVN { get { return c_LAC.c_DVN; } }
+        internal PdfDictionaryObject c_C6L { get { return itemDictionary; } }
 
         #endregion
 
@@ -246,7 +246,7 @@ namespace ComponentPro.Pdf.Forms
         /// The index must match the widget's position in the kid array, because DefaultIndex
         /// selects widgets by that position.
         /// </summary>
-        internal PdfImportedFieldItem(PdfImportedStyledField field, int index, c_T5L dictionary)
+        internal PdfImportedFieldItem(PdfImportedStyledField field, int index, PdfDictionaryObject dictionary)
         {
             ownerField = field;
             itemIndex = index;

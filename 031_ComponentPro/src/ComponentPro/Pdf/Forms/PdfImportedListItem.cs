@@ -9,7 +9,7 @@ namespace ComponentPro.Pdf.Forms
         private readonly string m_text;
         private readonly string m_exportValue;
 
-        internal PdfImportedListItem(string text, string exportValue, PdfImportedChoiceField field, c_GSN crossTable)
+        internal PdfImportedListItem(string text, string exportValue, PdfImportedChoiceField field, PdfCrossTable crossTable)
         {
             m_text = text;
             m_exportValue = exportValue;

@@ -23,7 +23,7 @@ namespace ComponentPro.Pdf.Forms
         #endregion
 
         #region Abstract Methods
-        internal abstract PdfImportedStateItem c_DVF(int index, c_T5L widget);
+        internal abstract PdfImportedStateItem c_DVF(int index, PdfDictionaryObject widget);
         #endregion
 
         #region Public/Protected Properties
@@ -43,7 +43,7 @@ namespace ComponentPro.Pdf.Forms
         /// Unlike button fields, a state field always has at least one item: when there are no
         /// kids, the field dictionary itself becomes item 0.
         /// </summary>
-        internal PdfImportedStateField(c_T5L dictionary, c_GSN crossTable, PdfImportedStateItemCollection items)
+        internal PdfImportedStateField(PdfDictionaryObject dictionary, PdfCrossTable crossTable, PdfImportedStateItemCollection items)
             : base(dictionary, crossTable)
         {
             #region Input Validation
@@ -51,12 +51,12 @@ namespace ComponentPro.Pdf.Forms
             if (dictionary == null) { throw new ArgumentNullException("dictionary"); }
             if (items == null) { throw new ArgumentNullException("items"); }
             #endregion
-            c_E6L kids = c_GVN; stateItems = items;
+            PdfArrayObject kids = c_GVN; stateItems = items;
             if (kids != null)
             {
                 for (int i = 0; i < kids.c_OE; i++)
                 {
-                    c_T5L kidWidget = crossTable.c_GSE(kids[i]) as c_T5L;
+                    PdfDictionaryObject kidWidget = crossTable.c_GSE(kids[i]) as PdfDictionaryObject;
                     PdfImportedStateItem item = c_DVF(i, kidWidget);
                     stateItems.c_WD(item);
                 }
@@ -75,14 +75,14 @@ namespace ComponentPro.Pdf.Forms
         /// Returns the stored on-state or Off appearance stream for the widget, or null when that
         /// state has no stream. Missing AP or N entries are not handled here.
         /// </summary>
-        private PdfTemplate GetStateTemplate(c_XDP state, PdfImportedStateItem item)
+        private PdfTemplate GetStateTemplate(CheckBoxState state, PdfImportedStateItem item)
         {
-            c_T5L widget = (item != null ? item.c_C6L : c_C6L);
+            PdfDictionaryObject widget = (item != null ? item.c_C6L : c_C6L);
             // Only c_AEP selects the on-state name; every other state draws the Off stream.
-            string stateName = (state == c_XDP.c_AEP ? c_S0S(widget, c_DVN) : "Off");
-            c_T5L appearance = c_GSN.c_B4O(widget["AP"]) as c_T5L;
-            c_T5L normal = c_GSN.c_B4O(appearance["N"]) as c_T5L;
-            c_NON stream = (normal != null ? c_GSN.c_B4O(normal[stateName]) as c_NON : null);
+            string stateName = (state == CheckBoxState.c_AEP ? c_S0S(widget, c_DVN) : "Off");
+            PdfDictionaryObject appearance = PdfCrossTable.c_B4O(widget["AP"]) as PdfDictionaryObject;
+            PdfDictionaryObject normal = PdfCrossTable.c_B4O(appearance["N"]) as PdfDictionaryObject;
+            PdfStreamObject stream = (normal != null ? PdfCrossTable.c_B4O(normal[stateName]) as PdfStreamObject : null);
             PdfTemplate template = null;
             if (stream != null) { template = new PdfTemplate(stream); }
             return template;
@@ -101,12 +101,12 @@ namespace ComponentPro.Pdf.Forms
             {
                 string stateName = c_S0S(c_C6L, c_DVN);
                 c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new c_V5L(stateName));
+                c_C6L.c_W5L("AS", new PdfNameObject(stateName));
             }
             else
             {
                 c_C6L.c_NE("V");
-                c_C6L.c_W5L("AS", new c_V5L("Off"));
+                c_C6L.c_W5L("AS", new PdfNameObject("Off"));
             }
             c_CVS = true;
         }
@@ -115,29 +115,29 @@ namespace ComponentPro.Pdf.Forms
         /// Finds the widget's on-state name: first a non-Off AS, then the first non-Off key of the
         /// normal appearance dictionary. Returns an empty string when neither exists.
         /// </summary>
-        internal static string c_S0S(c_T5L dictionary, c_GSN crossTable)
+        internal static string c_S0S(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
             string stateName = string.Empty;
-            c_V5L name = null;
+            PdfNameObject name = null;
             if (dictionary.c_ZD("AS"))
             {
-                name = crossTable.c_GSE(dictionary["AS"]) as c_V5L;
+                name = crossTable.c_GSE(dictionary["AS"]) as PdfNameObject;
                 // An Off AS is skipped so the on-name can still be found from the appearance keys.
                 if (name != null && name.c_OMA != "Off") { stateName = name.c_OMA; }
             }
             if (stateName == string.Empty && dictionary.c_ZD("AP"))
             {
-                c_T5L appearance = crossTable.c_GSE(dictionary["AP"]) as c_T5L;
+                PdfDictionaryObject appearance = crossTable.c_GSE(dictionary["AP"]) as PdfDictionaryObject;
                 if (appearance.c_ZD("N"))
                 {
-                    c_T5O normalReference = crossTable.c_TUS(appearance["N"]);
-                    c_T5L normal = crossTable.c_GSE(normalReference) as c_T5L; List<object> names = new List<object>();
+                    PdfReferenceObject normalReference = crossTable.c_TUS(appearance["N"]);
+                    PdfDictionaryObject normal = crossTable.c_GSE(normalReference) as PdfDictionaryObject; List<object> names = new List<object>();
                     // Keys are copied into a list first, and the first non-Off key wins, so the
                     // result depends on the dictionary's key order.
-                    foreach (c_V5L key in normal.c_ZSS) { names.Add(key); }
+                    foreach (PdfNameObject key in normal.c_ZSS) { names.Add(key); }
                     for (int i = 0, count = names.Count; i < count; i++)
                     {
-                        name = names[i] as c_V5L;
+                        name = names[i] as PdfNameObject;
                         if (name.c_OMA != "Off") { stateName = name.c_OMA; break; }
                     }
                 }
@@ -173,11 +173,11 @@ namespace ComponentPro.Pdf.Forms
         /// Builds the N and D appearance dictionaries only when they are missing; existing ones are
         /// kept. The pair is keyed as Off plus the widget's on-state name.
         /// </summary>
-        internal void c_K0S(c_T5L widget, PdfImportedCheckBoxItem item)
+        internal void c_K0S(PdfDictionaryObject widget, PdfImportedCheckBoxItem item)
         {
             if (widget != null && widget.c_ZD("AP"))
             {
-                c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
+                PdfDictionaryObject appearance = c_DVN.c_GSE(widget["AP"]) as PdfDictionaryObject;
                 if (appearance != null && appearance.c_ZD("N"))
                 {
                     string stateName = string.Empty;
@@ -191,33 +191,33 @@ namespace ComponentPro.Pdf.Forms
                     }
 
                     RectangleF bounds = (item == null ? Bounds : item.Bounds);
-                    c_Z5L entry = c_GSN.c_B4O(appearance["N"]);
-                    c_T5L normal = entry as c_T5L; PdfTemplate normalOn; PdfTemplate normalOff;
+                    PdfObject entry = PdfCrossTable.c_B4O(appearance["N"]);
+                    PdfDictionaryObject normal = entry as PdfDictionaryObject; PdfTemplate normalOn; PdfTemplate normalOff;
                     if (normal == null)
                     {
-                        normal = new c_T5L();
+                        normal = new PdfDictionaryObject();
                         normalOn = new PdfTemplate(bounds.Size);
                         normalOff = new PdfTemplate(bounds.Size);
-                        c_T0S(normalOn.Graphics, c_XDP.c_AEP, item);
-                        c_T0S(normalOff.Graphics, c_XDP.c_ZDP, item);
-                        normal.c_W5L("Off", new c_X5L(normalOff));
+                        c_T0S(normalOn.Graphics, CheckBoxState.c_AEP, item);
+                        c_T0S(normalOff.Graphics, CheckBoxState.c_ZDP, item);
+                        normal.c_W5L("Off", new PdfReferenceHolderObject(normalOff));
                         // With an empty on-state name, the on appearance is stored under an empty
                         // key.
-                        normal.c_W5L(stateName, new c_X5L(normalOn));
-                        appearance["N"] = new c_X5L(normal);
+                        normal.c_W5L(stateName, new PdfReferenceHolderObject(normalOn));
+                        appearance["N"] = new PdfReferenceHolderObject(normal);
                     }
-                    entry = c_GSN.c_B4O(appearance["D"]);
-                    c_T5L down = entry as c_T5L;
+                    entry = PdfCrossTable.c_B4O(appearance["D"]);
+                    PdfDictionaryObject down = entry as PdfDictionaryObject;
                     if (down == null)
                     {
-                        down = new c_T5L();
+                        down = new PdfDictionaryObject();
                         PdfTemplate downOn = new PdfTemplate(bounds.Size);
                         PdfTemplate downOff = new PdfTemplate(bounds.Size);
-                        c_T0S(downOn.Graphics, c_XDP.c_BEP, item);
-                        c_T0S(downOff.Graphics, c_XDP.c_CEP, item);
-                        down.c_W5L("Off", new c_X5L(downOff));
-                        down.c_W5L(stateName, new c_X5L(downOn));
-                        appearance["D"] = new c_X5L(down);
+                        c_T0S(downOn.Graphics, CheckBoxState.c_BEP, item);
+                        c_T0S(downOff.Graphics, CheckBoxState.c_CEP, item);
+                        down.c_W5L("Off", new PdfReferenceHolderObject(downOff));
+                        down.c_W5L(stateName, new PdfReferenceHolderObject(downOn));
+                        appearance["D"] = new PdfReferenceHolderObject(down);
                     }
                 }
                 // The AP dictionary is written back whenever the widget has one, even when nothing
@@ -230,12 +230,12 @@ namespace ComponentPro.Pdf.Forms
         /// Draws the stored appearance stream for the given state onto the graphics at the item's
         /// or field's location. Nothing is drawn when the state has no stream.
         /// </summary>
-        internal void c_T0S(PdfGraphics graphics, c_XDP state, PdfImportedStateItem item)
+        internal void c_T0S(PdfGraphics graphics, CheckBoxState state, PdfImportedStateItem item)
         {
-            PdfImportedStyledField.c_M0S properties; GetGraphicsProperties(out properties, item);
+            PdfImportedStyledField.WidgetGraphicsProperties properties; GetGraphicsProperties(out properties, item);
             if (!Flatten) { properties.c_OSS.Location = PointF.Empty; }
-            c_SDP itemProperties = new c_SDP(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
-            graphics.c_G1S.c_V0S(c_U0S.c_APB);
+            FieldPaintParams itemProperties = new FieldPaintParams(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
+            graphics.c_G1S.c_V0S(FieldGraphicsMode.c_APB);
             PdfTemplate template = GetStateTemplate(state, item);
             if (template != null)
             {
@@ -268,10 +268,10 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 bool isChecked = false;
-                c_V5L appearanceState = c_GSN.c_B4O(c_C6L["AS"]) as c_V5L;
+                PdfNameObject appearanceState = PdfCrossTable.c_B4O(c_C6L["AS"]) as PdfNameObject;
                 if (appearanceState == null)
                 {
-                    c_V5L fieldValue = PdfImportedField.c_U8(c_LAC.c_C6L, c_LAC.c_DVN, "V", false) as c_V5L;
+                    PdfNameObject fieldValue = PdfImportedField.c_U8(c_LAC.c_C6L, c_LAC.c_DVN, "V", false) as PdfNameObject;
                     if (fieldValue != null) { isChecked = fieldValue.c_OMA == PdfImportedStateField.c_S0S(c_C6L, c_DVN); }
                 }
                 else { isChecked = appearanceState.c_OMA != "Off"; }
@@ -288,7 +288,7 @@ namespace ComponentPro.Pdf.Forms
             }
         }
 
-        internal PdfImportedStateItem(PdfImportedStyledField field, int index, c_T5L dictionary) : base(field, index, dictionary) { }
+        internal PdfImportedStateItem(PdfImportedStyledField field, int index, PdfDictionaryObject dictionary) : base(field, index, dictionary) { }
 
         /// <summary>
         /// Syncs the siblings first, then writes this widget. The on-name falls back to Yes when
@@ -305,16 +305,16 @@ namespace ComponentPro.Pdf.Forms
                 // empty name.
                 if (stateName == null || stateName == string.Empty) { stateName = "Yes"; }
                 c_LAC.c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new c_V5L(stateName));
-                c_C6L.c_W5L("V", new c_V5L(stateName));
+                c_C6L.c_W5L("AS", new PdfNameObject(stateName));
+                c_C6L.c_W5L("V", new PdfNameObject(stateName));
             }
             else
             {
-                c_V5L fieldValue = c_GSN.c_B4O(c_LAC.c_C6L["V"]) as c_V5L;
+                PdfNameObject fieldValue = PdfCrossTable.c_B4O(c_LAC.c_C6L["V"]) as PdfNameObject;
                 // Clears the field V only when it names this widget's state, so a sibling that is
                 // still checked keeps its value.
                 if (fieldValue != null && stateName == fieldValue.c_OMA) { c_LAC.c_C6L.c_NE("V"); }
-                c_C6L.c_W5L("AS", new c_V5L("Off"));
+                c_C6L.c_W5L("AS", new PdfNameObject("Off"));
             }
             c_LAC.c_CVS = true;
         }

@@ -13,11 +13,11 @@ using ComponentPro.Pdf.Graphics;
 namespace ComponentPro.Pdf.Forms
 {
     /// <summary>A field of a form, holding its dictionary.</summary>
-    public abstract class PdfField : c_S5L
+    public abstract class PdfField : IPdfObjectHolder
     {
         internal abstract PdfAnnotation c_Widget { get; }
 
-        c_Z5L c_S5L.c_D6L
+        PdfObject IPdfObjectHolder.c_D6L
         {
             get { return c_Widget.c_C6L; }
         }
@@ -132,7 +132,7 @@ namespace ComponentPro.Pdf.Forms
     }
 
     /// <summary>Draws the default appearance of a signature field: its background and border.</summary>
-    internal class FieldPainter : c_RDP
+    internal class FieldPainter : FieldAppearancePainter
     {
         internal static void DrawSignature(PdfGraphics graphics, PaintParams style)
         {

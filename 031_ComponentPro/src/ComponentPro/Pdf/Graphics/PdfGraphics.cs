@@ -46,7 +46,7 @@ namespace ComponentPro.Pdf.Graphics
             get { return this; }
         }
 
-        internal void c_V0S(Forms.c_U0S mode)
+        internal void c_V0S(Forms.FieldGraphicsMode mode)
         {
         }
 
@@ -387,7 +387,7 @@ namespace ComponentPro.Pdf.Graphics
         }
 
         /// <summary>A stored appearance stream (a form XObject of the document) as a template.</summary>
-        internal PdfTemplate(c_NON stream)
+        internal PdfTemplate(PdfStreamObject stream)
             : this(SizeOf(stream))
         {
             Stream = stream.Dictionary;
@@ -396,7 +396,7 @@ namespace ComponentPro.Pdf.Graphics
         /// <summary>The stored stream this template is, or null.</summary>
         internal PdfSharp.Pdf.PdfDictionary Stream { get; private set; }
 
-        private static SizeF SizeOf(c_NON stream)
+        private static SizeF SizeOf(PdfStreamObject stream)
         {
             PdfSharp.Pdf.PdfRectangle box = stream.Dictionary.Elements.GetRectangle("/BBox");
             return new SizeF((float)box.Width, (float)box.Height);

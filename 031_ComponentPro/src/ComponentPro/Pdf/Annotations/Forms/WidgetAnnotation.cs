@@ -19,7 +19,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		/// </summary>
 		private PdfField _parentField = null;
 		private PdfExtendedAppearance _extendedAppearance = null;
-		private c_GHN _defaultAppearance = null;
+		private WidgetDefaultAppearance _defaultAppearance = null;
 		private WidgetBorder _border = new WidgetBorder();
 		private WidgetAppearanceCharacteristics _appearanceCharacteristics = new WidgetAppearanceCharacteristics();
 		private PdfHighlightMode _highlightMode = PdfHighlightMode.Invert;
@@ -42,7 +42,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				{
 					_parentField = value;
 					if(_parentField != null)
-						c_C6L.c_W5L("Parent",new c_X5L(_parentField));
+						c_C6L.c_W5L("Parent",new PdfReferenceHolderObject(_parentField));
 					else
 						c_C6L.c_NE("Parent");
 				}	
@@ -72,13 +72,13 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		/// Gets the default appearance for text 
 		/// in form field and other free text annotations. 
 		/// </summary>
-		public c_GHN DefaultAppearance
+		public WidgetDefaultAppearance DefaultAppearance
 		{
 			get 
 			{
 				// Once created, Save always writes a DA string from it.
 				if(_defaultAppearance == null)
-					_defaultAppearance = new c_GHN();
+					_defaultAppearance = new WidgetDefaultAppearance();
 				return _defaultAppearance;
 			}
 		}
@@ -132,7 +132,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 					_textAlignment = value;
 					// Stored as the enum's integer value under Q. The unchanged default is never
 					// written.
-					c_C6L.c_W5L("Q",new c_W8L((int)_textAlignment));
+					c_C6L.c_W5L("Q",new PdfIntegerObject((int)_textAlignment));
 				}
 			}
 		}
@@ -199,7 +199,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		{
 			base.Initialize ();
 			AnnotationFlags |= PdfAnnotationFlags.Print;
-			c_C6L.c_W5L("Subtype",new c_V5L("Widget"));
+			c_C6L.c_W5L("Subtype",new PdfNameObject("Widget"));
 			c_C6L.c_W5L("BS",_border);		
 		}		
 
@@ -240,7 +240,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			if(_extendedAppearance!= null)
 			{
 				c_C6L.c_W5L("AP",_extendedAppearance);
-				c_C6L.c_W5L("MK",(c_Z5L)null);
+				c_C6L.c_W5L("MK",(PdfObject)null);
 			}
 			else
 			{
@@ -248,12 +248,12 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_appearance != null && _appearance.c_WEN() != null)
 					c_C6L.c_W5L("AP",_appearance);
 				else
-					c_C6L.c_W5L("AP",(c_Z5L)null);
+					c_C6L.c_W5L("AP",(PdfObject)null);
 				c_C6L.c_W5L("MK",_appearanceCharacteristics);
-				c_C6L.c_W5L("AS",(c_Z5L)null);
+				c_C6L.c_W5L("AS",(PdfObject)null);
 			}
 			if(_defaultAppearance != null)
-				c_C6L.c_W5L("DA",new c_T6L(_defaultAppearance.ToString()));
+				c_C6L.c_W5L("DA",new PdfStringObject(_defaultAppearance.ToString()));
 		}
 		
 		internal PdfAppearance GetAppearance()

@@ -8,12 +8,12 @@ namespace ComponentPro.Pdf.Annotations.Forms
 	/// <summary>
 	/// Represents an MK dictionary for presenting the annotation on the page.
 	/// </summary>
-	internal class WidgetAppearanceCharacteristics:c_S5L
+	internal class WidgetAppearanceCharacteristics:IPdfObjectHolder
 	{
 		private PdfColor _borderColor = new PdfColor(0,0,0);
 		private PdfColor _backgroundColor = new PdfColor(255,255,255);
 		private string _caption = string.Empty;
-		private c_T5L _dictionary = new c_T5L();
+		private PdfDictionaryObject _dictionary = new PdfDictionaryObject();
 
 		/// <summary>
 		/// Gets or sets border color of the widget annotation.
@@ -72,9 +72,9 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
 		}
 		
-		#region c_S5L Members
+		#region IPdfObjectHolder Members
 
-		c_Z5L c_S5L.c_D6L
+		PdfObject IPdfObjectHolder.c_D6L
 		{
 			get { return _dictionary; }
 		}

@@ -9,7 +9,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 	///		Represents a border dictionary for specifying border style 
 	///		and border thickness of the widget anntoation.
 	/// </summary>
-	internal class WidgetBorder:c_S5L
+	internal class WidgetBorder:IPdfObjectHolder
 	{
 		private ComponentPro.Pdf.Forms.PdfBorderStyle _style;
 		/// <summary>
@@ -17,7 +17,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		/// writes it.
 		/// </summary>
 		private int _width = 1;
-		private c_T5L _dictionary = new c_T5L();
+		private PdfDictionaryObject _dictionary = new PdfDictionaryObject();
 		/// <summary>
 		/// Gets or sets border width.
 		/// </summary>
@@ -47,7 +47,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 
 		public WidgetBorder()
 		{
-			_dictionary.c_W5L("Type",new c_V5L("Border"));
+			_dictionary.c_W5L("Type",new PdfNameObject("Border"));
 			_dictionary.c_B7L("S",GetBorderStyleName(_style));
 		}
 
@@ -71,9 +71,9 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			}
 		}
 
-		#region c_S5L Members
+		#region IPdfObjectHolder Members
 
-		c_Z5L c_S5L.c_D6L
+		PdfObject IPdfObjectHolder.c_D6L
 		{
 			get { return _dictionary; }
 		}

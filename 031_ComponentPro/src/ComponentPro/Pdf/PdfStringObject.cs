@@ -9,11 +9,11 @@ namespace ComponentPro.Pdf
     /// parentheses or hexadecimal digits between angle brackets. The bytes are cached in _bytes and
     /// built lazily from _value when first needed.
     /// </summary>
-    internal partial class c_T6L : c_Z5L, c_FBT
+    internal partial class PdfStringObject : PdfObject, IPdfWritable
     {
         #region Internal fields
 
-        internal enum c_VUS
+        internal enum StringEncodingMode
         {
             c_R1,
             c_E7,
@@ -37,7 +37,7 @@ namespace ComponentPro.Pdf
 
         private bool _keepEncoding;
 
-        private c_VUS _encodingMode;
+        private StringEncodingMode _encodingMode;
         private bool _isDecrypted;
         #endregion
 
@@ -57,7 +57,7 @@ namespace ComponentPro.Pdf
                 {
                     _value = value;
                     _bytes = null;
-                    c_WQA = c_T6L.c_VUS.c_R1;
+                    c_WQA = PdfStringObject.StringEncodingMode.c_R1;
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace ComponentPro.Pdf
             }
         }
 
-        internal c_VUS c_WQA
+        internal StringEncodingMode c_WQA
         {
             get
             {
@@ -125,11 +125,11 @@ namespace ComponentPro.Pdf
             }
         }
 
-        public c_T6L()
+        public PdfStringObject()
         {
         }
 
-        public c_T6L(string value)
+        public PdfStringObject(string value)
         {
             if (value == null)
             {
@@ -151,7 +151,7 @@ namespace ComponentPro.Pdf
             }
         }
 
-        public c_T6L(string value, bool isRaw)
+        public PdfStringObject(string value, bool isRaw)
         {
             if (value == null)
             {
@@ -182,7 +182,7 @@ namespace ComponentPro.Pdf
             _isHex = true;
         }
 
-        public c_T6L(byte[] value)
+        public PdfStringObject(byte[] value)
         {
             if (value == null)
             {
@@ -304,7 +304,7 @@ namespace ComponentPro.Pdf
         /// one is a prefix of the other, the shorter one comes first; for example "AB" sorts before
         /// "ABC".
         /// </summary>
-        internal static int c_E4O(c_T6L first, c_T6L second)
+        internal static int c_E4O(PdfStringObject first, PdfStringObject second)
         {
             //compare the raw unencrypted bytes of the strings as raw4 comparison
             byte[] thisBytes = first.c_QVK;
@@ -337,14 +337,14 @@ namespace ComponentPro.Pdf
         /// Explicitly converts a string to a string object
         /// </summary>
         /// <param name="str">The str.</param>
-        public static explicit operator c_T6L(string str)
+        public static explicit operator PdfStringObject(string str)
         {
             if (str == null)
             {
                 throw new ArgumentNullException("str");
             }
 
-            c_T6L result = new c_T6L(str);
+            PdfStringObject result = new PdfStringObject(str);
 
             return result;
         }
@@ -478,7 +478,7 @@ namespace ComponentPro.Pdf
             }
 
             // The document's current object number is passed along with the data to c_MBT.
-            long objNum = document.c_T8O.c_LVN;
+            long objNum = document.PdfWriteState.c_LVN;
             data = security.c_Y7O.c_MBT(objNum, data, true);
             // Escapes the encrypted bytes so the delimiters and backslashes they happen to contain
             // cannot end the literal string early.
@@ -645,7 +645,7 @@ namespace ComponentPro.Pdf
                 }
             }
 
-            byte[] result = c_NON.c_VAN(ms);
+            byte[] result = PdfStreamObject.c_VAN(ms);
             ms.Close();
             return result;
         }
@@ -746,11 +746,11 @@ namespace ComponentPro.Pdf
             //OR they may manually
             //override this behaviour;
 
-            if (c_WQA == c_VUS.c_E7)
+            if (c_WQA == StringEncodingMode.c_E7)
             {
                 isUnicode = false;
             }
-            else if (c_WQA == c_VUS.c_N0L)
+            else if (c_WQA == StringEncodingMode.c_N0L)
             {
                 isUnicode = true;
             }
@@ -766,7 +766,7 @@ namespace ComponentPro.Pdf
             return buffer;
         }
 
-        public void c_FHA(c_HBT writer)
+        public void c_FHA(PdfObjectWriter writer)
         {
             if (writer == null)
             {
@@ -826,12 +826,12 @@ namespace ComponentPro.Pdf
             text = encoding.GetString(encodedBytes, 0, encodedBytes.Length);
         }
 
-        bool c_FBT.c_R8O
+        bool IPdfWritable.c_R8O
         {
             get { throw new Exception("The method or operation is not implemented."); }
         }
 
-        public void c_CEA(c_B6O algorithm, long objectNumber) 
+        public void c_CEA(PdfEncryptionAlgorithm algorithm, long objectNumber) 
         {
             // Decryption happens at most once per instance. A null algorithm leaves the value as
             // it is.
