@@ -28,7 +28,7 @@ namespace ComponentPro.Pdf.Tests
         private static PdfSharp.Pdf.PdfDictionary FieldDictionary(PdfImportedField field)
         {
             const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            object dictionary = typeof(PdfImportedField).GetProperty("c_C6L", flags).GetValue(field);
+            object dictionary = typeof(PdfImportedField).GetProperty("DictionaryObject", flags).GetValue(field);
             return (PdfSharp.Pdf.PdfDictionary)dictionary.GetType().GetProperty("Dictionary", flags).GetValue(dictionary);
         }
 

@@ -211,7 +211,7 @@ namespace ComponentPro.Pdf
             PdfFontResolver.Register();
             if (m_form != null)
             {
-                m_form.c_BeforeSave();
+                m_form.BeforeSave();
             }
             Writer.PdfDocument output = Output;
             PdfPrimitiveWriter writer = new PdfPrimitiveWriter(output,
@@ -241,7 +241,7 @@ namespace ComponentPro.Pdf
             }
             if (m_form != null)
             {
-                m_form.c_AfterWrite();
+                m_form.AfterWrite();
             }
             // The writer's deflate streams lack their end marks (qpdf warns), so nothing is compressed.
             output.Options.NoCompression = true;

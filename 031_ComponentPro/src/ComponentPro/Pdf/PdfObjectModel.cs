@@ -24,12 +24,12 @@ namespace ComponentPro.Pdf
         /// <summary>The PDFsharp item: the one read, or the one this object writes itself as.</summary>
         internal Writer.PdfItem Item
         {
-            get { return m_item ?? (m_item = c_ItemFor(null)); }
+            get { return m_item ?? (m_item = ItemFor(null)); }
             set { m_item = value; }
         }
 
         /// <summary>The item to store in a container of the given document; a read object is stored as it is.</summary>
-        internal virtual Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal virtual Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
             return m_item;
         }
@@ -39,7 +39,7 @@ namespace ComponentPro.Pdf
         {
             if (item == null) { return null; }
             if (item is Writer.Advanced.PdfReference) { return new PdfReferenceHolderObject((Writer.Advanced.PdfReference)item); }
-            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return PdfStringObject.c_Read(item) ?? new PdfObject(item); }
+            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return PdfStringObject.Read(item) ?? new PdfObject(item); }
             if (item is Writer.PdfInteger) { return new PdfIntegerObject(item); }
             if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new PdfStreamObject((Writer.PdfDictionary)item) : new PdfDictionaryObject((Writer.PdfDictionary)item); }
             if (item is Writer.PdfArray) { return new PdfArrayObject((Writer.PdfArray)item); }
@@ -51,7 +51,7 @@ namespace ComponentPro.Pdf
     /// <summary>An object that holds a PDF object (a dictionary) of its own.</summary>
     internal interface IPdfObjectHolder
     {
-        PdfObject c_D6L { get; }
+        PdfObject HeldObject { get; }
     }
 
     /// <summary>An indirect reference.</summary>
@@ -72,57 +72,57 @@ namespace ComponentPro.Pdf
         internal PdfObject this[string key]
         {
             get { return Wrap(Dictionary.Elements["/" + key]); }
-            set { c_W5L(key, value); }
+            set { SetEntry(key, value); }
         }
 
-        internal bool c_ZD(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
+        internal bool ContainsKey(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
 
         /// <summary>Sets an entry; null removes it.</summary>
-        internal void c_W5L(string key, PdfObject value)
+        internal void SetEntry(string key, PdfObject value)
         {
-            c_NE(key);
+            RemoveEntry(key);
             if (value == null) { }
-            else if (Dictionary.Owner == null && value is PdfReferenceHolderObject && ((PdfReferenceHolderObject)value).c_NeedsOwner)
+            else if (Dictionary.Owner == null && value is PdfReferenceHolderObject && ((PdfReferenceHolderObject)value).NeedsOwner)
             {
                 // A new dictionary writes its templates once it is stored in a document.
-                c_Pending[key] = value;
+                Pending[key] = value;
             }
-            else { Dictionary.Elements["/" + key] = value.c_ItemFor(Dictionary.Owner); }
+            else { Dictionary.Elements["/" + key] = value.ItemFor(Dictionary.Owner); }
         }
 
         /// <summary>Sets an entry to the object another holds.</summary>
-        internal void c_W5L(string key, IPdfObjectHolder value)
+        internal void SetEntry(string key, IPdfObjectHolder value)
         {
-            c_W5L(key, value == null ? null : value.c_D6L);
+            SetEntry(key, value == null ? null : value.HeldObject);
         }
 
         /// <summary>Sets an entry to one of the component's PDF objects, written with the document.</summary>
-        internal void c_W5L(string key, IPdfPrimitive value)
+        internal void SetEntry(string key, IPdfPrimitive value)
         {
-            c_NE(key);
-            if (value != null) { c_Pending[key] = value; }
+            RemoveEntry(key);
+            if (value != null) { Pending[key] = value; }
         }
 
         /// <summary>The entries written once the dictionary is stored in a document.</summary>
         private Dictionary<string, object> m_pending;
 
-        private Dictionary<string, object> c_Pending { get { return m_pending ?? (m_pending = new Dictionary<string, object>()); } }
+        private Dictionary<string, object> Pending { get { return m_pending ?? (m_pending = new Dictionary<string, object>()); } }
 
-        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal override Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
             if (owner != null && m_pending != null)
             {
                 foreach (KeyValuePair<string, object> entry in m_pending)
                 {
-                    Dictionary.Elements["/" + entry.Key] = ((PdfObject)entry.Value).c_ItemFor(owner);
+                    Dictionary.Elements["/" + entry.Key] = ((PdfObject)entry.Value).ItemFor(owner);
                 }
                 m_pending = null;
             }
-            return base.c_ItemFor(owner);
+            return base.ItemFor(owner);
         }
 
         /// <summary>Copies the entries into a dictionary being written, the component's objects written by the writer.</summary>
-        internal void c_WriteInto(Writer.PdfDictionary target, PdfPrimitiveWriter writer)
+        internal void WriteInto(Writer.PdfDictionary target, PdfPrimitiveWriter writer)
         {
             foreach (string key in Dictionary.Elements.Keys)
             {
@@ -132,27 +132,27 @@ namespace ComponentPro.Pdf
             {
                 foreach (KeyValuePair<string, object> entry in m_pending)
                 {
-                    target.Elements["/" + entry.Key] = entry.Value is PdfObject ? ((PdfObject)entry.Value).c_ItemFor(writer.Output) : writer.Write(entry.Value);
+                    target.Elements["/" + entry.Key] = entry.Value is PdfObject ? ((PdfObject)entry.Value).ItemFor(writer.Output) : writer.Write(entry.Value);
                 }
             }
         }
 
         /// <summary>Sets a string value.</summary>
-        internal void c_ZXH(string key, string text) { c_W5L(key, new PdfStringObject(text)); }
+        internal void SetString(string key, string text) { SetEntry(key, new PdfStringObject(text)); }
 
         /// <summary>Sets a number value.</summary>
-        internal void c_M8L(string key, int number) { c_W5L(key, new PdfIntegerObject(number)); }
+        internal void SetNumber(string key, int number) { SetEntry(key, new PdfIntegerObject(number)); }
 
         /// <summary>Sets a name value.</summary>
-        internal void c_B7L(string key, string name) { c_W5L(key, new PdfNameObject(name)); }
+        internal void SetName(string key, string name) { SetEntry(key, new PdfNameObject(name)); }
 
-        internal void c_NE(string key)
+        internal void RemoveEntry(string key)
         {
             Dictionary.Elements.Remove("/" + key);
             if (m_pending != null) { m_pending.Remove(key); }
         }
 
-        internal IEnumerable<PdfNameObject> c_ZSS
+        internal IEnumerable<PdfNameObject> Keys
         {
             get { foreach (string key in Dictionary.Elements.Keys) { yield return new PdfNameObject(key.Substring(1)); } }
         }
@@ -164,7 +164,7 @@ namespace ComponentPro.Pdf
         internal PdfStreamObject(Writer.PdfDictionary dictionary) : base(dictionary) { }
 
         /// <summary>The bytes written to a memory stream.</summary>
-        internal static byte[] c_VAN(System.IO.MemoryStream stream) { return stream.ToArray(); }
+        internal static byte[] ToBytes(System.IO.MemoryStream stream) { return stream.ToArray(); }
     }
 
     /// <summary>An integer number.</summary>
@@ -174,7 +174,7 @@ namespace ComponentPro.Pdf
 
         internal PdfIntegerObject(int value) : base(new Writer.PdfInteger(value)) { }
 
-        internal int c_N3O { get { return ((Writer.PdfInteger)Item).Value; } }
+        internal int Value { get { return ((Writer.PdfInteger)Item).Value; } }
     }
 
     /// <summary>An array.</summary>
@@ -186,30 +186,30 @@ namespace ComponentPro.Pdf
 
         private Writer.PdfArray.ArrayElements Elements { get { return ((Writer.PdfArray)Item).Elements; } }
 
-        internal void c_WD(PdfObject value) { Elements.Add(value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+        internal void Add(PdfObject value) { Elements.Add(value.ItemFor(((Writer.PdfArray)Item).Owner)); }
 
-        internal void c_CD(int index, PdfObject value) { Elements.Insert(index, value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+        internal void Insert(int index, PdfObject value) { Elements.Insert(index, value.ItemFor(((Writer.PdfArray)Item).Owner)); }
 
-        internal void c_XQB(int index) { Elements.RemoveAt(index); }
+        internal void RemoveAt(int index) { Elements.RemoveAt(index); }
 
-        internal void c_FE() { Elements.Clear(); }
+        internal void Clear() { Elements.Clear(); }
 
         internal PdfArrayObject(int[] values) : base(new Writer.PdfArray())
         {
             foreach (int value in values) { ((Writer.PdfArray)Item).Elements.Add(new Writer.PdfInteger(value)); }
         }
 
-        internal int c_OE { get { return ((Writer.PdfArray)Item).Elements.Count; } }
+        internal int Count { get { return ((Writer.PdfArray)Item).Elements.Count; } }
 
         internal PdfObject this[int index] { get { return Wrap(((Writer.PdfArray)Item).Elements[index]); } }
     }
 
-    /// <summary>A name; c_OMA is its text without the slash.</summary>
+    /// <summary>A name; Value is its text without the slash.</summary>
     internal class PdfNameObject : PdfObject
     {
-        internal PdfNameObject(string name) : base(new Writer.PdfName("/" + name)) { c_OMA = name; }
+        internal PdfNameObject(string name) : base(new Writer.PdfName("/" + name)) { Value = name; }
 
-        internal string c_OMA { get; private set; }
+        internal string Value { get; private set; }
     }
 
     /// <summary>A reference holder: a reference read from the file, a dictionary held directly, or a template
@@ -224,10 +224,10 @@ namespace ComponentPro.Pdf
 
         internal PdfReferenceHolderObject(PdfDictionaryObject dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
 
-        internal PdfReferenceHolderObject(IPdfObjectHolder holder) : this((PdfDictionaryObject)holder.c_D6L) { }
+        internal PdfReferenceHolderObject(IPdfObjectHolder holder) : this((PdfDictionaryObject)holder.HeldObject) { }
 
         /// <summary>Set when what is held can only be written into a document.</summary>
-        internal bool c_NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
+        internal bool NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
 
         internal PdfReferenceHolderObject(PdfTemplate template) : base(null)
         {
@@ -235,12 +235,12 @@ namespace ComponentPro.Pdf
         }
 
         /// <summary>The object held.</summary>
-        internal PdfObject c_OSN { get { return PdfCrossTable.c_B4O(this); } }
+        internal PdfObject Target { get { return PdfCrossTable.Resolve(this); } }
 
-        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal override Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
-            if (m_dictionary != null) { return m_dictionary.c_ItemFor(owner); }
-            return m_template == null ? base.c_ItemFor(owner) : PdfReferenceHolder.WriteForm(m_template, owner, 1, 1);
+            if (m_dictionary != null) { return m_dictionary.ItemFor(owner); }
+            return m_template == null ? base.ItemFor(owner) : PdfReferenceHolder.WriteForm(m_template, owner, 1, 1);
         }
     }
 
@@ -254,15 +254,15 @@ namespace ComponentPro.Pdf
 
         internal PdfImportedDocument Document { get; private set; }
 
-        internal PdfObject c_GSE(PdfObject value) { return c_B4O(value); }
+        internal PdfObject GetObject(PdfObject value) { return Resolve(value); }
 
-        internal static PdfObject c_B4O(PdfObject value)
+        internal static PdfObject Resolve(PdfObject value)
         {
             Writer.Advanced.PdfReference reference = value == null ? null : value.Item as Writer.Advanced.PdfReference;
             return reference != null ? Wrap(reference.Value) : value is PdfReferenceObject ? Wrap(value.Item) : value;
         }
 
-        internal PdfReferenceObject c_TUS(PdfObject value) { return new PdfReferenceObject(value.Item); }
+        internal PdfReferenceObject ToReference(PdfObject value) { return new PdfReferenceObject(value.Item); }
 
         private static PdfObject Wrap(Writer.PdfItem item) { return PdfObject.Wrap(item); }
     }

@@ -388,15 +388,15 @@ namespace ComponentPro.Pdf
             double height = target.Height.Point;
             foreach (ComponentPro.Pdf.Annotations.PdfAnnotation annotation in page.Annotations)
             {
-                Writer.PdfDictionary dictionary = (Writer.PdfDictionary)Write(annotation.c_SaveDictionary());
+                Writer.PdfDictionary dictionary = (Writer.PdfDictionary)Write(annotation.SaveDictionary());
                 RectangleF bounds = annotation.Bounds;
                 dictionary.Elements["/Rect"] = new Writer.PdfRectangle(new XRect(origin.X + bounds.X,
                     height - origin.Y - bounds.Bottom, bounds.Width, bounds.Height));
                 dictionary.Elements["/P"] = target.Reference;
-                annotation.c_C6L.c_WriteInto(dictionary, this);
+                annotation.DictionaryObject.WriteInto(dictionary, this);
                 Output.Internals.AddObject(dictionary);
                 annotations.Elements.Add(dictionary.Reference);
-                annotation.c_Written = dictionary;
+                annotation.Written = dictionary;
             }
         }
     }

@@ -42,7 +42,7 @@ namespace ComponentPro.Pdf
         #endregion
 
         #region Public properties
-        public string c_OMA
+        public string Value
         {
             get
             {
@@ -115,7 +115,7 @@ namespace ComponentPro.Pdf
             get
             {
                 // The bytes are built only once. Later changes to c_O3T or c_WQA have no effect
-                // until c_OMA is set to a new value, because only that setter clears the cache.
+                // until Value is set to a new value, because only that setter clears the cache.
                 if (_bytes == null)
                 {
                     _bytes = GetBytes();
@@ -389,7 +389,7 @@ namespace ComponentPro.Pdf
             {
                 // A hex string with no cached bytes writes the hex digits of each character's low
                 // byte.
-                data = ToRawBytes(c_OMA);
+                data = ToRawBytes(Value);
             }
             else
             {
@@ -645,7 +645,7 @@ namespace ComponentPro.Pdf
                 }
             }
 
-            byte[] result = PdfStreamObject.c_VAN(ms);
+            byte[] result = PdfStreamObject.ToBytes(ms);
             ms.Close();
             return result;
         }
@@ -783,7 +783,7 @@ namespace ComponentPro.Pdf
             if (!c_G3U)
             {
                 byte[] data = GetBytes();
-                c_OMA = c_WUS(data);
+                Value = c_WUS(data);
                 _isHex = true;
             }
         }
@@ -840,8 +840,8 @@ namespace ComponentPro.Pdf
                 _isDecrypted = true;
                 // Setting the text clears the cached bytes, and the next read of c_QVK rebuilds
                 // them from this text. That way the decryption input matches the current value.
-                c_OMA = c_LCQ(c_QVK);
-                c_OMA = c_LCQ(algorithm.c_MBT(objectNumber, c_QVK, false));
+                Value = c_LCQ(c_QVK);
+                Value = c_LCQ(algorithm.c_MBT(objectNumber, c_QVK, false));
 
                 byte[] uniID = Encoding.Unicode.GetPreamble();
                 string uniIDString = c_LCQ(uniID);
@@ -849,13 +849,13 @@ namespace ComponentPro.Pdf
                 string bigIDString = c_LCQ(bigID);
                 // Only a value that starts with a UTF-16 byte-order mark has escapes removed and
                 // is re-decoded as Unicode. Any other value stays one character per byte.
-                if (c_OMA.Length > 1)
+                if (Value.Length > 1)
                 {
-                    if (c_OMA.Substring(0, 2).Equals(uniIDString))
+                    if (Value.Substring(0, 2).Equals(uniIDString))
                     {
                         Unescape(ref _value, Encoding.Unicode);
                     }
-                    else if (c_OMA.Substring(0, 2).Equals(bigIDString))
+                    else if (Value.Substring(0, 2).Equals(bigIDString))
                     {
                         Unescape(ref _value, Encoding.BigEndianUnicode);
                     }

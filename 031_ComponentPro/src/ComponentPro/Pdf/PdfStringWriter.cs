@@ -65,7 +65,7 @@ namespace ComponentPro.Pdf
         private static readonly ConditionalWeakTable<Writer.PdfItem, PdfStringObject> s_written = new ConditionalWeakTable<Writer.PdfItem, PdfStringObject>();
 
         /// <summary>The string of a PDFsharp string read from a file (or of a literal a string wrote), else null.</summary>
-        internal static PdfStringObject c_Read(Writer.PdfItem item)
+        internal static PdfStringObject Read(Writer.PdfItem item)
         {
             PdfStringObject result;
             if (s_written.TryGetValue(item, out result)) { return result; }
@@ -79,11 +79,11 @@ namespace ComponentPro.Pdf
             return result;
         }
 
-        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal override Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
             if (owner != null && owner.SecuritySettings.IsEncrypted)
             {
-                return new Writer.PdfString(c_OMA, c_ACG(c_OMA) ? Writer.PdfStringEncoding.Unicode : Writer.PdfStringEncoding.PDFDocEncoding);
+                return new Writer.PdfString(Value, c_ACG(Value) ? Writer.PdfStringEncoding.Unicode : Writer.PdfStringEncoding.PDFDocEncoding);
             }
             PdfObjectWriter writer = new PdfObjectWriter(null);
             c_FHA(writer);

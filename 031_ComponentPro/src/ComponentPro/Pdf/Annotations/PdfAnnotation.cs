@@ -34,18 +34,18 @@ namespace ComponentPro.Pdf.Annotations
         }
 
         /// <summary>The entries that 031's annotations set on their object model; written with the others.</summary>
-        internal PdfDictionaryObject c_C6L
+        internal PdfDictionaryObject DictionaryObject
         {
             get { return m_entries; }
         }
 
-        PdfObject IPdfObjectHolder.c_D6L
+        PdfObject IPdfObjectHolder.HeldObject
         {
             get { return m_entries; }
         }
 
         /// <summary>The annotation's dictionary as the document was last written.</summary>
-        internal PdfSharp.Pdf.PdfDictionary c_Written { get; set; }
+        internal PdfSharp.Pdf.PdfDictionary Written { get; set; }
 
         /// <summary>How the annotation is shown and printed (the F entry).</summary>
         public PdfAnnotationFlags AnnotationFlags { get; set; }
@@ -113,7 +113,7 @@ namespace ComponentPro.Pdf.Annotations
         /// <summary>
         /// The annotation's dictionary, filled for writing.
         /// </summary>
-        internal PdfDictionary c_SaveDictionary()
+        internal PdfDictionary SaveDictionary()
         {
             Save();
             return m_dictionary;

@@ -10,7 +10,7 @@ namespace ComponentPro.Pdf.Annotations
     {
         private readonly PdfDictionaryObject m_dictionary = new PdfDictionaryObject();
 
-        PdfObject IPdfObjectHolder.c_D6L
+        PdfObject IPdfObjectHolder.HeldObject
         {
             get { return m_dictionary; }
         }

@@ -28,26 +28,26 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private string GetText()
         {
-            PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
+            PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
             // A field with no separate widget is its own widget, so its dictionary is used
             // directly.
-            if (widget == null) { widget = c_C6L; }
+            if (widget == null) { widget = DictionaryObject; }
             string text = null;
-            if (widget.c_ZD("MK"))
+            if (widget.ContainsKey("MK"))
             {
-                PdfDictionaryObject characteristics = c_DVN.c_GSE(widget["MK"]) as PdfDictionaryObject;
-                if (characteristics.c_ZD("CA"))
+                PdfDictionaryObject characteristics = CrossTable.GetObject(widget["MK"]) as PdfDictionaryObject;
+                if (characteristics.ContainsKey("CA"))
                 {
-                    PdfStringObject caption = c_DVN.c_GSE(characteristics["CA"]) as PdfStringObject;
-                    text = caption.c_OMA;
+                    PdfStringObject caption = CrossTable.GetObject(characteristics["CA"]) as PdfStringObject;
+                    text = caption.Value;
                 }
             }
             // Only a missing caption falls through to V; an empty CA string is returned as it is.
             if (text == null)
             {
-                PdfStringObject fieldValue = c_DVN.c_GSE(c_C6L["V"]) as PdfStringObject;
-                if (fieldValue == null) { fieldValue = PdfImportedField.c_U8(c_C6L, c_DVN, "V", true) as PdfStringObject; }
-                if (fieldValue != null) { text = fieldValue.c_OMA; }
+                PdfStringObject fieldValue = CrossTable.GetObject(DictionaryObject["V"]) as PdfStringObject;
+                if (fieldValue == null) { fieldValue = PdfImportedField.GetFieldEntry(DictionaryObject, CrossTable, "V", true) as PdfStringObject; }
+                if (fieldValue != null) { text = fieldValue.Value; }
                 else { text = ""; }
             }
             return text;
@@ -59,36 +59,36 @@ namespace ComponentPro.Pdf.Forms
         private void SetText(string text)
         {
             string caption = text;
-            PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
-            if (widget == null) { widget = c_C6L; }
-            if (widget.c_ZD("MK"))
+            PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
+            if (widget == null) { widget = DictionaryObject; }
+            if (widget.ContainsKey("MK"))
             {
-                PdfDictionaryObject characteristics = c_DVN.c_GSE(widget["MK"]) as PdfDictionaryObject;
-                characteristics.c_ZXH("CA", caption);
+                PdfDictionaryObject characteristics = CrossTable.GetObject(widget["MK"]) as PdfDictionaryObject;
+                characteristics.SetString("CA", caption);
                 // The MK entry is written back even when it already existed.
-                widget.c_W5L("MK", new PdfReferenceHolderObject(characteristics));
+                widget.SetEntry("MK", new PdfReferenceHolderObject(characteristics));
             }
             else
             {
                 PdfDictionaryObject newCharacteristics = new PdfDictionaryObject();
-                newCharacteristics.c_ZXH("CA", caption);
-                widget.c_W5L("MK", new PdfReferenceHolderObject(newCharacteristics));
+                newCharacteristics.SetString("CA", caption);
+                widget.SetEntry("MK", new PdfReferenceHolderObject(newCharacteristics));
             }
             // Flags the field as modified so its appearance is rebuilt.
-            c_CVS = true;
+            Changed = true;
         }
 
         /// <summary>
         /// Draws the button onto page content. Each widget is drawn on its own page only when there
         /// is more than one kid; a single kid is drawn through the field itself.
         /// </summary>
-        internal override void c_PYN()
+        internal override void DrawOnPage()
         {
-            base.c_PYN();
-            PdfArrayObject kids = c_GVN;
-            if (kids != null && kids.c_OE > 1)
+            base.DrawOnPage();
+            PdfArrayObject kids = Kids;
+            if (kids != null && kids.Count > 1)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
                     // Relies on Items having one entry per kid, in kid order.
                     PdfImportedFieldItem item = Items[i];
@@ -101,21 +101,21 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Regenerates the normal (N) and down (D) appearance streams for every widget.
         /// </summary>
-        internal override void c_Q6L()
+        internal override void CompleteAppearances()
         {
-            base.c_Q6L();
-            PdfArrayObject kids = c_GVN;
+            base.CompleteAppearances();
+            PdfArrayObject kids = Kids;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    PdfDictionaryObject kidWidget = c_DVN.c_GSE(kids[i]) as PdfDictionaryObject;
+                    PdfDictionaryObject kidWidget = CrossTable.GetObject(kids[i]) as PdfDictionaryObject;
                     UpdateAppearance(kidWidget, Items[i]);
                 }
             }
             else
             {
-                PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
+                PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
                 UpdateAppearance(widget, null);
             }
         }
@@ -126,10 +126,10 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private void UpdateAppearance(PdfDictionaryObject widget, PdfImportedFieldItem item)
         {
-            if (widget != null && widget.c_ZD("AP"))
+            if (widget != null && widget.ContainsKey("AP"))
             {
-                PdfDictionaryObject appearance = c_DVN.c_GSE(widget["AP"]) as PdfDictionaryObject;
-                if (appearance != null && appearance.c_ZD("N"))
+                PdfDictionaryObject appearance = CrossTable.GetObject(widget["AP"]) as PdfDictionaryObject;
+                if (appearance != null && appearance.ContainsKey("N"))
                 {
                     // A null item means the field's own bounds, which is the single-widget case.
                     RectangleF bounds = (item == null ? Bounds : item.Bounds);
@@ -139,9 +139,9 @@ namespace ComponentPro.Pdf.Forms
                     // The down appearance is drawn the same as the normal one, so pressing shows
                     // no visual change.
                     DrawButton(down.Graphics, item);
-                    appearance.c_W5L("N", new PdfReferenceHolderObject(normal));
-                    appearance.c_W5L("D", new PdfReferenceHolderObject(down));
-                    widget.c_W5L("AP", appearance);
+                    appearance.SetEntry("N", new PdfReferenceHolderObject(normal));
+                    appearance.SetEntry("D", new PdfReferenceHolderObject(down));
+                    widget.SetEntry("AP", appearance);
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace ComponentPro.Pdf.Forms
             set
             {
                 // Writes are silently ignored when the ReadOnly flag is set.
-                if ((eFieldFlags.ReadOnly & (eFieldFlags)c_Z8) == 0)
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Flags) == 0)
                 {
                     // Marks the whole form as changed before the caption is written.
                     Form.c_V6O = true;
@@ -218,14 +218,14 @@ namespace ComponentPro.Pdf.Forms
         {
             // Builds an item only for kid widgets; a field without kids gets an empty Items
             // collection.
-            PdfArrayObject kids = c_GVN; buttonItems = new PdfImportedButtonItemCollection();
+            PdfArrayObject kids = Kids; buttonItems = new PdfImportedButtonItemCollection();
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    PdfDictionaryObject kidWidget = crossTable.c_GSE(kids[i]) as PdfDictionaryObject;
+                    PdfDictionaryObject kidWidget = crossTable.GetObject(kids[i]) as PdfDictionaryObject;
                     PdfImportedButtonItem item = new PdfImportedButtonItem(this, i, kidWidget);
-                    buttonItems.c_WD(item);
+                    buttonItems.Add(item);
                 }
             }
         }//end_ctor
@@ -240,18 +240,18 @@ namespace ComponentPro.Pdf.Forms
         {
             // Builds a Named action dictionary whose N entry is Print.
             PdfDictionaryObject action = new PdfDictionaryObject();
-            action.c_W5L("N", new PdfNameObject("Print"));
-            action.c_W5L("S", new PdfNameObject("Named"));
-            PdfArrayObject kids = c_C6L["Kids"] as PdfArrayObject;
+            action.SetEntry("N", new PdfNameObject("Print"));
+            action.SetEntry("S", new PdfNameObject("Named"));
+            PdfArrayObject kids = DictionaryObject["Kids"] as PdfArrayObject;
             if (kids != null)
             {
                 // Only the first kid widget receives the action; the rest are untouched. An empty
                 // kid array would fail here.
                 PdfReferenceHolderObject firstKid = kids[0] as PdfReferenceHolderObject;
-                PdfDictionaryObject kidDictionary = firstKid.c_OSN as PdfDictionaryObject;
-                kidDictionary.c_W5L("A", action);
+                PdfDictionaryObject kidDictionary = firstKid.Target as PdfDictionaryObject;
+                kidDictionary.SetEntry("A", action);
             }
-            else { c_C6L.c_W5L("A", action); }
+            else { DictionaryObject.SetEntry("A", action); }
         }
         #endregion
 

@@ -25,7 +25,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Null items are rejected so every entry can be cast and used without null checks.
         /// </summary>
-        internal void c_WD(PdfImportedButtonItem item)
+        internal void Add(PdfImportedButtonItem item)
         {
             if (item == null) { throw new NullReferenceException("item"); }
             List.Add(item);

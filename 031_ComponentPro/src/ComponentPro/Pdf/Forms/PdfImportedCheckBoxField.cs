@@ -34,7 +34,7 @@ namespace ComponentPro.Pdf.Forms
             }
             set
             {
-                if ((eFieldFlags.ReadOnly & (eFieldFlags)c_Z8) == 0)
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Flags) == 0)
                 {
                     // With items present, the item's setter also syncs the siblings; otherwise the
                     // field dictionary is edited directly.
@@ -63,22 +63,22 @@ namespace ComponentPro.Pdf.Forms
         /// Draws each widget's current checked state onto its own page, or the field's single state
         /// when there are no kids.
         /// </summary>
-        internal override void c_PYN()
+        internal override void DrawOnPage()
         {
-            base.c_PYN();
-            PdfArrayObject kids = c_GVN;
+            base.DrawOnPage();
+            PdfArrayObject kids = Kids;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
                     PdfImportedCheckBoxItem item = Items[i];
-                    CheckBoxState state = (item.Checked ? CheckBoxState.c_AEP : CheckBoxState.c_ZDP);
+                    CheckBoxState state = (item.Checked ? CheckBoxState.Checked : CheckBoxState.Unchecked);
                     c_T0S(item.Page.Graphics, state, item);
                 }
             }
             else
             {
-                CheckBoxState fieldState = (Checked ? CheckBoxState.c_AEP : CheckBoxState.c_ZDP);
+                CheckBoxState fieldState = (Checked ? CheckBoxState.Checked : CheckBoxState.Unchecked);
                 c_T0S(Page.Graphics, fieldState, null);
             }
         }
@@ -86,21 +86,21 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Fills in any missing N or D appearances for each kid widget, or for the field's widget.
         /// </summary>
-        internal override void c_Q6L()
+        internal override void CompleteAppearances()
         {
-            base.c_Q6L();
-            PdfArrayObject kids = c_GVN;
+            base.CompleteAppearances();
+            PdfArrayObject kids = Kids;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    PdfDictionaryObject kidWidget = c_DVN.c_GSE(kids[i]) as PdfDictionaryObject;
+                    PdfDictionaryObject kidWidget = CrossTable.GetObject(kids[i]) as PdfDictionaryObject;
                     c_K0S(kidWidget, Items[i]);
                 }
             }
             else
             {
-                PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
+                PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
                 c_K0S(widget, null);
             }
         }

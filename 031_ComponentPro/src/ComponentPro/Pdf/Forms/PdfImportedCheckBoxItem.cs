@@ -19,21 +19,21 @@ namespace ComponentPro.Pdf.Forms
         private void SetChecked(bool value)
         {
             bool isChecked = value;
-            string stateName = PdfImportedStateField.c_S0S(c_C6L, c_DVN);
+            string stateName = PdfImportedStateField.c_S0S(DictionaryObject, CrossTable);
             if (isChecked)
             {
                 (c_LAC as PdfImportedCheckBoxField).c_B1S(this, stateName, value);
                 // There is no Yes fallback here, so an empty state name is written as it is.
-                c_LAC.c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new PdfNameObject(stateName));
+                c_LAC.DictionaryObject.SetName("V", stateName);
+                DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
             }
             else
             {
-                PdfNameObject fieldValue = PdfCrossTable.c_B4O(c_LAC.c_C6L["V"]) as PdfNameObject;
-                if (fieldValue != null && stateName == fieldValue.c_OMA) { c_LAC.c_C6L.c_NE("V"); }
-                c_C6L.c_W5L("AS", new PdfNameObject("Off"));
+                PdfNameObject fieldValue = PdfCrossTable.Resolve(c_LAC.DictionaryObject["V"]) as PdfNameObject;
+                if (fieldValue != null && stateName == fieldValue.Value) { c_LAC.DictionaryObject.RemoveEntry("V"); }
+                DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_LAC.c_CVS = true;
+            c_LAC.Changed = true;
         }
     }//end_class PdfImportedCheckBoxItem
     #endregion

@@ -17,6 +17,6 @@ namespace ComponentPro.Pdf.Forms
         }
 
         internal int c_TJK(PdfImportedCheckBoxItem item) { return base.c_TJK(item); }
-        internal void c_WD(PdfImportedCheckBoxItem item) { base.c_WD(item); }
+        internal void Add(PdfImportedCheckBoxItem item) { base.Add(item); }
     }//end_class PdfImportedCheckBoxItemCollection
 }//end_namespace ComponentPro.Pdf.Forms

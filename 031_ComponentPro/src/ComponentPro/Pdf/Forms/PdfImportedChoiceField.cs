@@ -86,16 +86,16 @@ namespace ComponentPro.Pdf.Forms
         private int[] GetSelectedIndices()
         {
             System.Collections.Generic.List<int> result = new System.Collections.Generic.List<int>();
-            if (c_C6L.c_ZD("I"))
+            if (DictionaryObject.ContainsKey("I"))
             {
-                PdfArrayObject indices = c_DVN.c_GSE(c_C6L["I"]) as PdfArrayObject;
+                PdfArrayObject indices = CrossTable.GetObject(DictionaryObject["I"]) as PdfArrayObject;
 
-                if (indices.c_OE > 0)
+                if (indices.Count > 0)
                 {
-                    for (int i = 0; i < indices.c_OE; i++)
+                    for (int i = 0; i < indices.Count; i++)
                     {
-                        PdfIntegerObject number = c_DVN.c_GSE(indices[i]) as PdfIntegerObject;
-                        result.Add(number.c_N3O);
+                        PdfIntegerObject number = CrossTable.GetObject(indices[i]) as PdfIntegerObject;
+                        result.Add(number.Value);
                     }
                 }
             }
@@ -127,14 +127,14 @@ namespace ComponentPro.Pdf.Forms
             {
                 // "I" must be written before SetSelectedValues runs, so its equality check sees
                 // the new indices and does not call back here.
-                this.c_C6L.c_W5L("I", new PdfArrayObject(indices));
+                this.DictionaryObject.SetEntry("I", new PdfArrayObject(indices));
                 List<string> selectedValues = new List<string>();
                 foreach (int i in indices)
                 {
                     selectedValues.Add(Values[i].Value);
                 }
                 SetSelectedValues(selectedValues.ToArray());
-                this.c_CVS = true;
+                this.Changed = true;
             }
         }
         #endregion
@@ -145,18 +145,18 @@ namespace ComponentPro.Pdf.Forms
             System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
             // "V" may hold a single string or an array of strings. Without it, the values are
             // derived from the selected indices.
-            if (c_C6L.c_ZD("V"))
+            if (DictionaryObject.ContainsKey("V"))
             {
-                PdfObject value = c_DVN.c_GSE(c_C6L["V"]);
+                PdfObject value = CrossTable.GetObject(DictionaryObject["V"]);
                 if (value is PdfStringObject)
-                    result.Add((value as PdfStringObject).c_OMA);
+                    result.Add((value as PdfStringObject).Value);
                 else
                 {
                     PdfArrayObject array = value as PdfArrayObject;
-                    for (int i = 0; i < array.c_OE; i++)
+                    for (int i = 0; i < array.Count; i++)
                     {
                         PdfStringObject str = array[i] as PdfStringObject;
-                        result.Add(str.c_OMA);
+                        result.Add(str.Value);
                     }
                 }
             }
@@ -219,29 +219,29 @@ namespace ComponentPro.Pdf.Forms
             if (!isEqual && indices.Count > 0)
                 SetSelectedIndices(indices.ToArray());
 
-            if (this.c_C6L.c_ZD("V"))
+            if (this.DictionaryObject.ContainsKey("V"))
             {
-                PdfObject value = c_DVN.c_GSE(this.c_C6L["V"]);
+                PdfObject value = CrossTable.GetObject(this.DictionaryObject["V"]);
 
                 // When the stored value is a single string, only the first value is written back.
                 if (value == null || value is PdfStringObject)
                 {
                     if (values.Length > 0)
-                        this.c_C6L.c_ZXH("V", values[0]);
+                        this.DictionaryObject.SetString("V", values[0]);
                     else
-                        this.c_C6L.c_W5L("V", new PdfArrayObject());
+                        this.DictionaryObject.SetEntry("V", new PdfArrayObject());
                 }
                 else
                 {
                     PdfArrayObject array = value as PdfArrayObject;
                     // The existing array is cleared and refilled in place, so its entries match
                     // values in the same order.
-                    array.c_FE();
+                    array.Clear();
                     foreach (string s in values)
                     {
-                        array.c_WD(new PdfStringObject(s));
+                        array.Add(new PdfStringObject(s));
                     }
-                    this.c_C6L.c_W5L("V", array);
+                    this.DictionaryObject.SetEntry("V", array);
                 }
             }
             else
@@ -249,11 +249,11 @@ namespace ComponentPro.Pdf.Forms
                 PdfArrayObject array = new PdfArrayObject();
                 foreach (string s in values)
                 {
-                    array.c_WD(new PdfStringObject(s));
+                    array.Add(new PdfStringObject(s));
                 }
-                c_C6L.c_W5L("V", array);
+                DictionaryObject.SetEntry("V", array);
             }
-            this.c_CVS = true;
+            this.Changed = true;
         }
         #endregion
 
@@ -265,24 +265,24 @@ namespace ComponentPro.Pdf.Forms
         internal PdfImportedListItemCollection GetItems()
         {
             PdfImportedListItemCollection items = new PdfImportedListItemCollection(this);
-            PdfArrayObject array = PdfImportedField.c_U8(c_C6L, c_DVN, "Opt", true) as PdfArrayObject;
-            for (int i = 0, count = array.c_OE; i < count; i++)
+            PdfArrayObject array = PdfImportedField.GetFieldEntry(DictionaryObject, CrossTable, "Opt", true) as PdfArrayObject;
+            for (int i = 0, count = array.Count; i < count; i++)
             {
-                PdfObject o = c_DVN.c_GSE(array[i]);
+                PdfObject o = CrossTable.GetObject(array[i]);
                 PdfImportedListItem newItem = null;
                 // An option is either a plain string, used as display text with a null export
                 // value, or a two-element array of export value then display text.
                 if (o is PdfStringObject)
                 {
                     PdfStringObject str = o as PdfStringObject;
-                    newItem = new PdfImportedListItem(str.c_OMA, null, this, c_DVN);
+                    newItem = new PdfImportedListItem(str.Value, null, this, CrossTable);
                 }
                 else
                 {
                     PdfArrayObject pair = o as PdfArrayObject;
-                    PdfStringObject exportValue = c_DVN.c_GSE(pair[0]) as PdfStringObject;
-                    PdfStringObject displayText = c_DVN.c_GSE(pair[1]) as PdfStringObject;
-                    newItem = new PdfImportedListItem(displayText.c_OMA, exportValue.c_OMA, this, c_DVN);
+                    PdfStringObject exportValue = CrossTable.GetObject(pair[0]) as PdfStringObject;
+                    PdfStringObject displayText = CrossTable.GetObject(pair[1]) as PdfStringObject;
+                    newItem = new PdfImportedListItem(displayText.Value, exportValue.Value, this, CrossTable);
                 }
                 items.c_T0L(newItem);
             }

@@ -7,11 +7,11 @@ namespace ComponentPro.Pdf.Forms
 {
     public partial class PdfImportedChoiceField
     {
-        internal override void c_Q6L()
+        internal override void CompleteAppearances()
         {
-            base.c_Q6L();
-            PdfDictionaryObject widget = c_FJP(c_C6L, c_DVN);
-            PdfDictionaryObject appearance = c_DVN.c_GSE(widget["AP"]) as PdfDictionaryObject;
+            base.CompleteAppearances();
+            PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
+            PdfDictionaryObject appearance = CrossTable.GetObject(widget["AP"]) as PdfDictionaryObject;
             bool created = appearance == null;
             if (created) { appearance = new PdfDictionaryObject(); }
             PdfImportedStyledField.WidgetGraphicsProperties properties;
@@ -23,17 +23,17 @@ namespace ComponentPro.Pdf.Forms
             // A combo box shows its choice in the middle; a list box its chosen options from the top, a line each.
             PdfFont font = properties.c_JRG;
             float lineHeight = font.Size * 1.2f;
-            bool combo = (c_Z8 & (1 << 17)) != 0;
+            bool combo = (Flags & (1 << 17)) != 0;
             float y = combo ? (area.Height - lineHeight) / 2 : 2;
             foreach (PdfImportedListItem item in SelectedItem)
             {
                 normal.Graphics.DrawString(item.Text, font, properties.c_PEP, new RectangleF(2, y, area.Width - 4, lineHeight), properties.c_QGP);
                 y += lineHeight;
             }
-            appearance.c_W5L("N", new PdfReferenceHolderObject(normal));
+            appearance.SetEntry("N", new PdfReferenceHolderObject(normal));
             // A new appearance dictionary goes into the widget once it holds its /N: stored before, the /N stayed
             // pending in it and was never written.
-            if (created) { widget.c_W5L("AP", new PdfReferenceHolderObject(appearance)); }
+            if (created) { widget.SetEntry("AP", new PdfReferenceHolderObject(appearance)); }
         }
     }
 }

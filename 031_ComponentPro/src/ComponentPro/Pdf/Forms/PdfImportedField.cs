@@ -33,10 +33,10 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>The states a check box or radio button is drawn in: checked, unchecked, pressed checked, pressed unchecked.</summary>
     internal enum CheckBoxState
     {
-        c_AEP,
-        c_ZDP,
-        c_BEP,
-        c_CEP
+        Checked,
+        Unchecked,
+        PressedChecked,
+        PressedUnchecked
     }
 
     /// <summary>The drawing modes of a field's graphics.</summary>
@@ -84,21 +84,21 @@ namespace ComponentPro.Pdf.Forms
             m_crossTable = crossTable;
         }
 
-        internal PdfDictionaryObject c_C6L { get { return m_dictionary; } }
+        internal PdfDictionaryObject DictionaryObject { get { return m_dictionary; } }
 
-        internal PdfCrossTable c_DVN { get { return m_crossTable; } }
+        internal PdfCrossTable CrossTable { get { return m_crossTable; } }
 
         /// <summary>The form the field belongs to.</summary>
-        internal PdfImportedForm Form { get { return c_DVN.Document.Form; } }
+        internal PdfImportedForm Form { get { return CrossTable.Document.Form; } }
 
         /// <summary>Set when the field's value was changed.</summary>
-        internal bool c_CVS { get; set; }
+        internal bool Changed { get; set; }
 
         /// <summary>The field's widget kids, or null when the field is its own widget.</summary>
-        internal PdfArrayObject c_GVN { get { return c_DVN.c_GSE(c_C6L["Kids"]) as PdfArrayObject; } }
+        internal PdfArrayObject Kids { get { return CrossTable.GetObject(DictionaryObject["Kids"]) as PdfArrayObject; } }
 
         /// <summary>The field flags, inherited from the parents.</summary>
-        internal int c_Z8 { get { return ToInt(c_U8(c_C6L, c_DVN, "Ff", true)); } }
+        internal int Flags { get { return ToInt(GetFieldEntry(DictionaryObject, CrossTable, "Ff", true)); } }
 
         /// <summary>The fully qualified name: the partial names of the field and its parents, joined by dots.</summary>
         public string Name
@@ -106,7 +106,7 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 string name = null;
-                for (PdfDictionaryObject node = c_C6L; node != null; node = c_DVN.c_GSE(node["Parent"]) as PdfDictionaryObject)
+                for (PdfDictionaryObject node = DictionaryObject; node != null; node = CrossTable.GetObject(node["Parent"]) as PdfDictionaryObject)
                 {
                     Writer.PdfString part = node.Dictionary.Elements["/T"] as Writer.PdfString;
                     if (part != null) { name = name == null ? part.Value : part.Value + "." + name; }
@@ -117,33 +117,33 @@ namespace ComponentPro.Pdf.Forms
 
         public bool ReadOnly
         {
-            get { return (c_Z8 & (int)eFieldFlags.ReadOnly) != 0; }
-            set { c_C6L.Dictionary.Elements.SetInteger("/Ff", value ? c_Z8 | (int)eFieldFlags.ReadOnly : c_Z8 & ~(int)eFieldFlags.ReadOnly); }
+            get { return (Flags & (int)eFieldFlags.ReadOnly) != 0; }
+            set { DictionaryObject.Dictionary.Elements.SetInteger("/Ff", value ? Flags | (int)eFieldFlags.ReadOnly : Flags & ~(int)eFieldFlags.ReadOnly); }
         }
 
         public bool Flatten { get; set; }
 
         /// <summary>Draws the field onto its page (flattening).</summary>
-        internal virtual void c_PYN() { }
+        internal virtual void DrawOnPage() { }
 
         /// <summary>Fills in missing appearances.</summary>
-        internal virtual void c_Q6L() { }
+        internal virtual void CompleteAppearances() { }
 
         /// <summary>Reads a field entry, from the parents too when inherit is set; null when none has it.</summary>
-        internal static PdfObject c_U8(PdfDictionaryObject dictionary, PdfCrossTable crossTable, string key, bool inherit)
+        internal static PdfObject GetFieldEntry(PdfDictionaryObject dictionary, PdfCrossTable crossTable, string key, bool inherit)
         {
-            for (PdfDictionaryObject field = dictionary; field != null; field = inherit ? crossTable.c_GSE(field["Parent"]) as PdfDictionaryObject : null)
+            for (PdfDictionaryObject field = dictionary; field != null; field = inherit ? crossTable.GetObject(field["Parent"]) as PdfDictionaryObject : null)
             {
-                if (field.c_ZD(key)) { return crossTable.c_GSE(field[key]); }
+                if (field.ContainsKey(key)) { return crossTable.GetObject(field[key]); }
             }
             return null;
         }
 
         /// <summary>The field's first widget: its first kid, or the field itself.</summary>
-        internal static PdfDictionaryObject c_FJP(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
+        internal static PdfDictionaryObject FirstWidget(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
-            PdfArrayObject kids = crossTable.c_GSE(dictionary["Kids"]) as PdfArrayObject;
-            return kids != null && kids.c_OE > 0 ? crossTable.c_GSE(kids[0]) as PdfDictionaryObject : dictionary;
+            PdfArrayObject kids = crossTable.GetObject(dictionary["Kids"]) as PdfArrayObject;
+            return kids != null && kids.Count > 0 ? crossTable.GetObject(kids[0]) as PdfDictionaryObject : dictionary;
         }
 
         internal static int ToInt(PdfObject value)
@@ -178,7 +178,7 @@ namespace ComponentPro.Pdf.Forms
 
         private PdfDictionaryObject Widget
         {
-            get { return c_GVN != null ? c_DVN.c_GSE(c_GVN[DefaultIndex]) as PdfDictionaryObject : c_C6L; }
+            get { return Kids != null ? CrossTable.GetObject(Kids[DefaultIndex]) as PdfDictionaryObject : DictionaryObject; }
         }
 
         /// <summary>The page that holds the widget: the one whose annotations list it.</summary>
@@ -187,7 +187,7 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 Writer.PdfDictionary widget = Widget.Dictionary;
-                foreach (PdfImportedPage page in c_DVN.Document.Pages)
+                foreach (PdfImportedPage page in CrossTable.Document.Pages)
                 {
                     Writer.PdfArray annotations = page.Target.Elements.GetArray("/Annots");
                     for (int i = 0; annotations != null && i < annotations.Elements.Count; i++)
@@ -220,7 +220,7 @@ namespace ComponentPro.Pdf.Forms
 
         private Writer.PdfDictionary BorderEntry(string key)
         {
-            PdfDictionaryObject entry = c_DVN.c_GSE(Widget[key]) as PdfDictionaryObject;
+            PdfDictionaryObject entry = CrossTable.GetObject(Widget[key]) as PdfDictionaryObject;
             return entry != null ? entry.Dictionary : new Writer.PdfDictionary();
         }
 
@@ -283,7 +283,7 @@ namespace ComponentPro.Pdf.Forms
         {
             get
             {
-                PdfObject appearance = c_U8(c_C6L, c_DVN, "DA", true);
+                PdfObject appearance = GetFieldEntry(DictionaryObject, CrossTable, "DA", true);
                 string[] words = appearance == null ? new string[0] : ((Writer.PdfString)appearance.Item).Value.Split(' ');
                 int tf = Array.IndexOf(words, "Tf");
                 float size = tf > 0 ? float.Parse(words[tf - 1], System.Globalization.CultureInfo.InvariantCulture) : 0f;
@@ -325,14 +325,14 @@ namespace ComponentPro.Pdf.Forms
         {
             get
             {
-                PdfObject value = c_U8(c_C6L, c_DVN, "V", true);
+                PdfObject value = GetFieldEntry(DictionaryObject, CrossTable, "V", true);
                 return value == null ? string.Empty : ((Writer.PdfString)value.Item).Value;
             }
             set
             {
                 if (!ReadOnly)
                 {
-                    Writer.AcroForms.PdfTextField textField = c_C6L.Dictionary as Writer.AcroForms.PdfTextField;
+                    Writer.AcroForms.PdfTextField textField = DictionaryObject.Dictionary as Writer.AcroForms.PdfTextField;
                     if (textField != null)
                     {
                         textField.Text = value;
@@ -340,10 +340,10 @@ namespace ComponentPro.Pdf.Forms
                     else
                     {
                         // A field whose type is inherited: its value is written, and the reader draws it.
-                        c_C6L.Dictionary.Elements.SetString("/V", value);
-                        c_DVN.Document.Output.AcroForm.Elements.SetBoolean("/NeedAppearances", true);
+                        DictionaryObject.Dictionary.Elements.SetString("/V", value);
+                        CrossTable.Document.Output.AcroForm.Elements.SetBoolean("/NeedAppearances", true);
                     }
-                    c_CVS = true;
+                    Changed = true;
                 }
             }
         }
@@ -413,19 +413,19 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>The fields added to the document's pages, put into the form when it is saved.</summary>
         private readonly System.Collections.Generic.List<PdfSignatureStyledField> m_added = new System.Collections.Generic.List<PdfSignatureStyledField>();
 
-        internal void c_Add(PdfSignatureStyledField field)
+        internal void Add(PdfSignatureStyledField field)
         {
             m_added.Add(field);
         }
 
         /// <summary>Before the document is saved: flattens the fields marked so, and draws the appearances of
         /// the changed ones and of the added ones.</summary>
-        internal void c_BeforeSave()
+        internal void BeforeSave()
         {
             foreach (PdfImportedField field in m_fields)
             {
-                if (field.Flatten) { field.c_PYN(); }
-                else if (field.c_CVS) { field.c_Q6L(); }
+                if (field.Flatten) { field.DrawOnPage(); }
+                else if (field.Changed) { field.CompleteAppearances(); }
             }
             foreach (PdfSignatureStyledField field in m_added)
             {
@@ -434,7 +434,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>Once the pages are written: the added fields (their widgets) go into the form's field list.</summary>
-        internal void c_AfterWrite()
+        internal void AfterWrite()
         {
             Writer.PdfDocument output = m_document.Output;
             Writer.PdfDictionary form = output.Internals.Catalog.Elements.GetDictionary("/AcroForm");
@@ -451,7 +451,7 @@ namespace ComponentPro.Pdf.Forms
                 {
                     form.Elements["/Fields"] = fields = new Writer.PdfArray(output);
                 }
-                fields.Elements.Add(field.c_Widget.c_Written.Reference);
+                fields.Elements.Add(field.Widget.Written.Reference);
             }
             m_added.Clear();
         }
@@ -470,9 +470,9 @@ namespace ComponentPro.Pdf.Forms
                 {
                     // The type may be inherited from a parent, which PDFsharp's own field types do not read.
                     PdfDictionaryObject dictionary = new PdfDictionaryObject(field);
-                    PdfNameObject type = PdfImportedField.c_U8(dictionary, crossTable, "FT", true) as PdfNameObject;
-                    int flags = PdfImportedField.ToInt(PdfImportedField.c_U8(dictionary, crossTable, "Ff", true));
-                    switch (type == null ? null : type.c_OMA)
+                    PdfNameObject type = PdfImportedField.GetFieldEntry(dictionary, crossTable, "FT", true) as PdfNameObject;
+                    int flags = PdfImportedField.ToInt(PdfImportedField.GetFieldEntry(dictionary, crossTable, "Ff", true));
+                    switch (type == null ? null : type.Value)
                     {
                         case "Tx":
                             m_fields.Add(new PdfImportedTextBoxField(dictionary, crossTable));

@@ -32,8 +32,8 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets PDF cross table instance.
         /// </summary>
-        internal PdfCrossTable c_DVN { get { return c_LAC.c_DVN; } }
-        internal PdfDictionaryObject c_C6L { get { return itemDictionary; } }
+        internal PdfCrossTable CrossTable { get { return c_LAC.CrossTable; } }
+        internal PdfDictionaryObject DictionaryObject { get { return itemDictionary; } }
 
         #endregion
 

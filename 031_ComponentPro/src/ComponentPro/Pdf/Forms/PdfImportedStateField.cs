@@ -51,20 +51,20 @@ namespace ComponentPro.Pdf.Forms
             if (dictionary == null) { throw new ArgumentNullException("dictionary"); }
             if (items == null) { throw new ArgumentNullException("items"); }
             #endregion
-            PdfArrayObject kids = c_GVN; stateItems = items;
+            PdfArrayObject kids = Kids; stateItems = items;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    PdfDictionaryObject kidWidget = crossTable.c_GSE(kids[i]) as PdfDictionaryObject;
+                    PdfDictionaryObject kidWidget = crossTable.GetObject(kids[i]) as PdfDictionaryObject;
                     PdfImportedStateItem item = c_DVF(i, kidWidget);
-                    stateItems.c_WD(item);
+                    stateItems.Add(item);
                 }
             }
             else
             {
                 PdfImportedStateItem singleItem = c_DVF(0, dictionary);
-                stateItems.c_WD(singleItem);
+                stateItems.Add(singleItem);
             }
         }//end_ctor
         #endregion
@@ -77,12 +77,12 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private PdfTemplate GetStateTemplate(CheckBoxState state, PdfImportedStateItem item)
         {
-            PdfDictionaryObject widget = (item != null ? item.c_C6L : c_C6L);
-            // Only c_AEP selects the on-state name; every other state draws the Off stream.
-            string stateName = (state == CheckBoxState.c_AEP ? c_S0S(widget, c_DVN) : "Off");
-            PdfDictionaryObject appearance = PdfCrossTable.c_B4O(widget["AP"]) as PdfDictionaryObject;
-            PdfDictionaryObject normal = PdfCrossTable.c_B4O(appearance["N"]) as PdfDictionaryObject;
-            PdfStreamObject stream = (normal != null ? PdfCrossTable.c_B4O(normal[stateName]) as PdfStreamObject : null);
+            PdfDictionaryObject widget = (item != null ? item.DictionaryObject : DictionaryObject);
+            // Only Checked selects the on-state name; every other state draws the Off stream.
+            string stateName = (state == CheckBoxState.Checked ? c_S0S(widget, CrossTable) : "Off");
+            PdfDictionaryObject appearance = PdfCrossTable.Resolve(widget["AP"]) as PdfDictionaryObject;
+            PdfDictionaryObject normal = PdfCrossTable.Resolve(appearance["N"]) as PdfDictionaryObject;
+            PdfStreamObject stream = (normal != null ? PdfCrossTable.Resolve(normal[stateName]) as PdfStreamObject : null);
             PdfTemplate template = null;
             if (stream != null) { template = new PdfTemplate(stream); }
             return template;
@@ -99,16 +99,16 @@ namespace ComponentPro.Pdf.Forms
             bool isChecked = value;
             if (isChecked)
             {
-                string stateName = c_S0S(c_C6L, c_DVN);
-                c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new PdfNameObject(stateName));
+                string stateName = c_S0S(DictionaryObject, CrossTable);
+                DictionaryObject.SetName("V", stateName);
+                DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
             }
             else
             {
-                c_C6L.c_NE("V");
-                c_C6L.c_W5L("AS", new PdfNameObject("Off"));
+                DictionaryObject.RemoveEntry("V");
+                DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_CVS = true;
+            Changed = true;
         }
 
         /// <summary>
@@ -119,26 +119,26 @@ namespace ComponentPro.Pdf.Forms
         {
             string stateName = string.Empty;
             PdfNameObject name = null;
-            if (dictionary.c_ZD("AS"))
+            if (dictionary.ContainsKey("AS"))
             {
-                name = crossTable.c_GSE(dictionary["AS"]) as PdfNameObject;
+                name = crossTable.GetObject(dictionary["AS"]) as PdfNameObject;
                 // An Off AS is skipped so the on-name can still be found from the appearance keys.
-                if (name != null && name.c_OMA != "Off") { stateName = name.c_OMA; }
+                if (name != null && name.Value != "Off") { stateName = name.Value; }
             }
-            if (stateName == string.Empty && dictionary.c_ZD("AP"))
+            if (stateName == string.Empty && dictionary.ContainsKey("AP"))
             {
-                PdfDictionaryObject appearance = crossTable.c_GSE(dictionary["AP"]) as PdfDictionaryObject;
-                if (appearance.c_ZD("N"))
+                PdfDictionaryObject appearance = crossTable.GetObject(dictionary["AP"]) as PdfDictionaryObject;
+                if (appearance.ContainsKey("N"))
                 {
-                    PdfReferenceObject normalReference = crossTable.c_TUS(appearance["N"]);
-                    PdfDictionaryObject normal = crossTable.c_GSE(normalReference) as PdfDictionaryObject; List<object> names = new List<object>();
+                    PdfReferenceObject normalReference = crossTable.ToReference(appearance["N"]);
+                    PdfDictionaryObject normal = crossTable.GetObject(normalReference) as PdfDictionaryObject; List<object> names = new List<object>();
                     // Keys are copied into a list first, and the first non-Off key wins, so the
                     // result depends on the dictionary's key order.
-                    foreach (PdfNameObject key in normal.c_ZSS) { names.Add(key); }
+                    foreach (PdfNameObject key in normal.Keys) { names.Add(key); }
                     for (int i = 0, count = names.Count; i < count; i++)
                     {
                         name = names[i] as PdfNameObject;
-                        if (name.c_OMA != "Off") { stateName = name.c_OMA; break; }
+                        if (name.Value != "Off") { stateName = name.Value; break; }
                     }
                 }
             }
@@ -159,7 +159,7 @@ namespace ComponentPro.Pdf.Forms
                     PdfImportedStateItem item = Items[i];
                     if (item != source)
                     {
-                        bool sameState = (c_S0S(item.c_C6L, c_DVN) == stateName);
+                        bool sameState = (c_S0S(item.DictionaryObject, CrossTable) == stateName);
                         // Sibling setters respect ReadOnly and skip the change when the value is
                         // already equal.
                         item.Checked = !sameState ? false : isChecked;
@@ -175,54 +175,54 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         internal void c_K0S(PdfDictionaryObject widget, PdfImportedCheckBoxItem item)
         {
-            if (widget != null && widget.c_ZD("AP"))
+            if (widget != null && widget.ContainsKey("AP"))
             {
-                PdfDictionaryObject appearance = c_DVN.c_GSE(widget["AP"]) as PdfDictionaryObject;
-                if (appearance != null && appearance.c_ZD("N"))
+                PdfDictionaryObject appearance = CrossTable.GetObject(widget["AP"]) as PdfDictionaryObject;
+                if (appearance != null && appearance.ContainsKey("N"))
                 {
                     string stateName = string.Empty;
                     if (item != null)
                     {
-                        stateName = c_S0S(item.c_C6L, item.c_DVN);
+                        stateName = c_S0S(item.DictionaryObject, item.CrossTable);
                     }
                     else
                     {
-                        stateName = c_S0S(c_C6L, c_DVN);
+                        stateName = c_S0S(DictionaryObject, CrossTable);
                     }
 
                     RectangleF bounds = (item == null ? Bounds : item.Bounds);
-                    PdfObject entry = PdfCrossTable.c_B4O(appearance["N"]);
+                    PdfObject entry = PdfCrossTable.Resolve(appearance["N"]);
                     PdfDictionaryObject normal = entry as PdfDictionaryObject; PdfTemplate normalOn; PdfTemplate normalOff;
                     if (normal == null)
                     {
                         normal = new PdfDictionaryObject();
                         normalOn = new PdfTemplate(bounds.Size);
                         normalOff = new PdfTemplate(bounds.Size);
-                        c_T0S(normalOn.Graphics, CheckBoxState.c_AEP, item);
-                        c_T0S(normalOff.Graphics, CheckBoxState.c_ZDP, item);
-                        normal.c_W5L("Off", new PdfReferenceHolderObject(normalOff));
+                        c_T0S(normalOn.Graphics, CheckBoxState.Checked, item);
+                        c_T0S(normalOff.Graphics, CheckBoxState.Unchecked, item);
+                        normal.SetEntry("Off", new PdfReferenceHolderObject(normalOff));
                         // With an empty on-state name, the on appearance is stored under an empty
                         // key.
-                        normal.c_W5L(stateName, new PdfReferenceHolderObject(normalOn));
+                        normal.SetEntry(stateName, new PdfReferenceHolderObject(normalOn));
                         appearance["N"] = new PdfReferenceHolderObject(normal);
                     }
-                    entry = PdfCrossTable.c_B4O(appearance["D"]);
+                    entry = PdfCrossTable.Resolve(appearance["D"]);
                     PdfDictionaryObject down = entry as PdfDictionaryObject;
                     if (down == null)
                     {
                         down = new PdfDictionaryObject();
                         PdfTemplate downOn = new PdfTemplate(bounds.Size);
                         PdfTemplate downOff = new PdfTemplate(bounds.Size);
-                        c_T0S(downOn.Graphics, CheckBoxState.c_BEP, item);
-                        c_T0S(downOff.Graphics, CheckBoxState.c_CEP, item);
-                        down.c_W5L("Off", new PdfReferenceHolderObject(downOff));
-                        down.c_W5L(stateName, new PdfReferenceHolderObject(downOn));
+                        c_T0S(downOn.Graphics, CheckBoxState.PressedChecked, item);
+                        c_T0S(downOff.Graphics, CheckBoxState.PressedUnchecked, item);
+                        down.SetEntry("Off", new PdfReferenceHolderObject(downOff));
+                        down.SetEntry(stateName, new PdfReferenceHolderObject(downOn));
                         appearance["D"] = new PdfReferenceHolderObject(down);
                     }
                 }
                 // The AP dictionary is written back whenever the widget has one, even when nothing
                 // was created.
-                widget.c_W5L("AP", appearance);
+                widget.SetEntry("AP", appearance);
             }
         }
 
@@ -268,18 +268,18 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 bool isChecked = false;
-                PdfNameObject appearanceState = PdfCrossTable.c_B4O(c_C6L["AS"]) as PdfNameObject;
+                PdfNameObject appearanceState = PdfCrossTable.Resolve(DictionaryObject["AS"]) as PdfNameObject;
                 if (appearanceState == null)
                 {
-                    PdfNameObject fieldValue = PdfImportedField.c_U8(c_LAC.c_C6L, c_LAC.c_DVN, "V", false) as PdfNameObject;
-                    if (fieldValue != null) { isChecked = fieldValue.c_OMA == PdfImportedStateField.c_S0S(c_C6L, c_DVN); }
+                    PdfNameObject fieldValue = PdfImportedField.GetFieldEntry(c_LAC.DictionaryObject, c_LAC.CrossTable, "V", false) as PdfNameObject;
+                    if (fieldValue != null) { isChecked = fieldValue.Value == PdfImportedStateField.c_S0S(DictionaryObject, CrossTable); }
                 }
-                else { isChecked = appearanceState.c_OMA != "Off"; }
+                else { isChecked = appearanceState.Value != "Off"; }
                 return isChecked;
             }
             set
             {
-                if ((eFieldFlags.ReadOnly & (eFieldFlags)Field.c_Z8) == 0)
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Field.Flags) == 0)
                 {
                     // Skips the write when the value is unchanged, which also ends the recursion
                     // from sibling syncing.
@@ -297,26 +297,26 @@ namespace ComponentPro.Pdf.Forms
         private void SetChecked(bool value)
         {
             bool isChecked = value;
-            string stateName = PdfImportedStateField.c_S0S(c_C6L, c_DVN);
+            string stateName = PdfImportedStateField.c_S0S(DictionaryObject, CrossTable);
             (c_LAC as PdfImportedStateField).c_B1S(this, stateName, value);
             if (isChecked)
             {
                 // The fallback only applies to AS and V here; c_B1S has already been given the
                 // empty name.
                 if (stateName == null || stateName == string.Empty) { stateName = "Yes"; }
-                c_LAC.c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new PdfNameObject(stateName));
-                c_C6L.c_W5L("V", new PdfNameObject(stateName));
+                c_LAC.DictionaryObject.SetName("V", stateName);
+                DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
+                DictionaryObject.SetEntry("V", new PdfNameObject(stateName));
             }
             else
             {
-                PdfNameObject fieldValue = PdfCrossTable.c_B4O(c_LAC.c_C6L["V"]) as PdfNameObject;
+                PdfNameObject fieldValue = PdfCrossTable.Resolve(c_LAC.DictionaryObject["V"]) as PdfNameObject;
                 // Clears the field V only when it names this widget's state, so a sibling that is
                 // still checked keeps its value.
-                if (fieldValue != null && stateName == fieldValue.c_OMA) { c_LAC.c_C6L.c_NE("V"); }
-                c_C6L.c_W5L("AS", new PdfNameObject("Off"));
+                if (fieldValue != null && stateName == fieldValue.Value) { c_LAC.DictionaryObject.RemoveEntry("V"); }
+                DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_LAC.c_CVS = true;
+            c_LAC.Changed = true;
         }
     }//end_class PdfImportedStateItem
 
@@ -346,7 +346,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Null items are rejected in the same way as in the button collection.
         /// </summary>
-        internal void c_WD(PdfImportedStateItem item)
+        internal void Add(PdfImportedStateItem item)
         {
             if (item == null) { throw new NullReferenceException("item"); }
             List.Add(item);

@@ -15,11 +15,11 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A field of a form, holding its dictionary.</summary>
     public abstract class PdfField : IPdfObjectHolder
     {
-        internal abstract PdfAnnotation c_Widget { get; }
+        internal abstract PdfAnnotation Widget { get; }
 
-        PdfObject IPdfObjectHolder.c_D6L
+        PdfObject IPdfObjectHolder.HeldObject
         {
-            get { return c_Widget.c_C6L; }
+            get { return Widget.DictionaryObject; }
         }
     }
 
@@ -48,12 +48,12 @@ namespace ComponentPro.Pdf.Forms
             page.Annotations.Add(m_widget);
             if (Form != null)
             {
-                Form.c_Add(this);
+                Form.Add(this);
             }
             Initialize();
         }
 
-        internal override PdfAnnotation c_Widget
+        internal override PdfAnnotation Widget
         {
             get { return m_widget; }
         }

@@ -42,9 +42,9 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				{
 					_parentField = value;
 					if(_parentField != null)
-						c_C6L.c_W5L("Parent",new PdfReferenceHolderObject(_parentField));
+						DictionaryObject.SetEntry("Parent",new PdfReferenceHolderObject(_parentField));
 					else
-						c_C6L.c_NE("Parent");
+						DictionaryObject.RemoveEntry("Parent");
 				}	
 			}
 		}
@@ -114,7 +114,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_highlightMode != value)
 				{
 					_highlightMode = value;
-					c_C6L.c_B7L("H",GetHighlightModeName(_highlightMode));
+					DictionaryObject.SetName("H",GetHighlightModeName(_highlightMode));
 				}
 			}
 		}
@@ -132,7 +132,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 					_textAlignment = value;
 					// Stored as the enum's integer value under Q. The unchanged default is never
 					// written.
-					c_C6L.c_W5L("Q",new PdfIntegerObject((int)_textAlignment));
+					DictionaryObject.SetEntry("Q",new PdfIntegerObject((int)_textAlignment));
 				}
 			}
 		}
@@ -148,7 +148,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_actions == null)
 				{
 					_actions = new PdfAnnotationActions();
-					c_C6L.c_W5L("AA",_actions);
+					DictionaryObject.SetEntry("AA",_actions);
 				}
 				return _actions;
 			}
@@ -190,7 +190,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_appearanceState != value)
 				{
 					_appearanceState = value;
-					c_C6L.c_B7L("AS",value);
+					DictionaryObject.SetName("AS",value);
 				}
 			}
 		}
@@ -199,8 +199,8 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		{
 			base.Initialize ();
 			AnnotationFlags |= PdfAnnotationFlags.Print;
-			c_C6L.c_W5L("Subtype",new PdfNameObject("Widget"));
-			c_C6L.c_W5L("BS",_border);		
+			DictionaryObject.SetEntry("Subtype",new PdfNameObject("Widget"));
+			DictionaryObject.SetEntry("BS",_border);		
 		}		
 
 		private string GetHighlightModeName(PdfHighlightMode mode)
@@ -239,21 +239,21 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			OnBeforeSave(new EventArgs());
 			if(_extendedAppearance!= null)
 			{
-				c_C6L.c_W5L("AP",_extendedAppearance);
-				c_C6L.c_W5L("MK",(PdfObject)null);
+				DictionaryObject.SetEntry("AP",_extendedAppearance);
+				DictionaryObject.SetEntry("MK",(PdfObject)null);
 			}
 			else
 			{
 				// A created appearance whose c_WEN() gives null is written as a null AP.
 				if(_appearance != null && _appearance.c_WEN() != null)
-					c_C6L.c_W5L("AP",_appearance);
+					DictionaryObject.SetEntry("AP",_appearance);
 				else
-					c_C6L.c_W5L("AP",(PdfObject)null);
-				c_C6L.c_W5L("MK",_appearanceCharacteristics);
-				c_C6L.c_W5L("AS",(PdfObject)null);
+					DictionaryObject.SetEntry("AP",(PdfObject)null);
+				DictionaryObject.SetEntry("MK",_appearanceCharacteristics);
+				DictionaryObject.SetEntry("AS",(PdfObject)null);
 			}
 			if(_defaultAppearance != null)
-				c_C6L.c_W5L("DA",new PdfStringObject(_defaultAppearance.ToString()));
+				DictionaryObject.SetEntry("DA",new PdfStringObject(_defaultAppearance.ToString()));
 		}
 		
 		internal PdfAppearance GetAppearance()

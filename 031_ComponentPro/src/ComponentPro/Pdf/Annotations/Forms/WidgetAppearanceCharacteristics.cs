@@ -26,7 +26,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_borderColor != value)
 				{
 					_borderColor = value;
-					_dictionary.c_W5L("BC",_borderColor.c_YEA());
+					_dictionary.SetEntry("BC",_borderColor.c_YEA());
 				}
 			}
 		}
@@ -42,7 +42,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_backgroundColor != value)
 				{
 					_backgroundColor = value;
-					_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
+					_dictionary.SetEntry("BG",_backgroundColor.c_YEA());
 				}
 			}
 		}
@@ -59,7 +59,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_caption != value)
 				{
 					_caption = value;
-					_dictionary.c_ZXH("CA",_caption);
+					_dictionary.SetString("CA",_caption);
 				}
 			}
 		}
@@ -68,13 +68,13 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		{
 			// Setters write only on a change. The default black border and white background are
 			// therefore written here so they are present from the start.
-			_dictionary.c_W5L("BC",_borderColor.c_YEA());
-			_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
+			_dictionary.SetEntry("BC",_borderColor.c_YEA());
+			_dictionary.SetEntry("BG",_backgroundColor.c_YEA());
 		}
 		
 		#region IPdfObjectHolder Members
 
-		PdfObject IPdfObjectHolder.c_D6L
+		PdfObject IPdfObjectHolder.HeldObject
 		{
 			get { return _dictionary; }
 		}

@@ -28,7 +28,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			{ 
 				// Unlike the other widget setters, this writes even when the value is unchanged.
 				_width = value;
-				_dictionary.c_M8L("W",_width);
+				_dictionary.SetNumber("W",_width);
 			}
 		}
 
@@ -41,14 +41,14 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			set
 			{ 
 				_style = value;
-				_dictionary.c_B7L("S",GetBorderStyleName(_style));
+				_dictionary.SetName("S",GetBorderStyleName(_style));
 			}
 		}
 
 		public WidgetBorder()
 		{
-			_dictionary.c_W5L("Type",new PdfNameObject("Border"));
-			_dictionary.c_B7L("S",GetBorderStyleName(_style));
+			_dictionary.SetEntry("Type",new PdfNameObject("Border"));
+			_dictionary.SetName("S",GetBorderStyleName(_style));
 		}
 
 		private string GetBorderStyleName(ComponentPro.Pdf.Forms.PdfBorderStyle style)
@@ -73,7 +73,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 
 		#region IPdfObjectHolder Members
 
-		PdfObject IPdfObjectHolder.c_D6L
+		PdfObject IPdfObjectHolder.HeldObject
 		{
 			get { return _dictionary; }
 		}
