@@ -94,14 +94,14 @@ namespace ComponentPro.Pdf
         /// <summary>
         /// The document the page belongs to.
         /// </summary>
-        internal PdfDocument c_WTN
+        internal PdfDocument Document
         {
             get { return m_section.Document; }
         }
 
         internal PdfDocument OwnerDocument
         {
-            get { return c_WTN; }
+            get { return Document; }
         }
 
         public override SizeF Size

@@ -15,9 +15,9 @@ namespace ComponentPro.Pdf
 
         internal enum StringEncodingMode
         {
-            c_R1,
-            c_E7,
-            c_N0L
+            Auto,
+            Ascii,
+            Unicode
         };
 
         #endregion //Internal fields
@@ -27,8 +27,8 @@ namespace ComponentPro.Pdf
         /// Delimiter pairs: the first character is written before the data and the second after it.
         /// Index 0 and 1 are read directly, so each constant must stay exactly two characters long.
         /// </summary>
-        public const string c_LVU = "()";
-        public const string c_NVU = "<>";
+        public const string LiteralDelimiters = "()";
+        public const string HexDelimiters = "<>";
         private const string HexByteFormat = "{0:X2}";
 
         private bool _isHex;
@@ -50,21 +50,21 @@ namespace ComponentPro.Pdf
             }
             set
             {
-                // Any change clears the cached bytes and resets the encoding mode to c_R1, so the
-                // next read of c_QVK rebuilds the bytes from the new text with automatic
+                // Any change clears the cached bytes and resets the encoding mode to Auto, so the
+                // next read of Bytes rebuilds the bytes from the new text with automatic
                 // detection.
                 if (value != _value)
                 {
                     _value = value;
                     _bytes = null;
-                    c_WQA = PdfStringObject.StringEncodingMode.c_R1;
+                    EncodingMode = PdfStringObject.StringEncodingMode.Auto;
                 }
             }
         }
         #endregion //Public properties
 
         #region Internal properties
-        internal bool c_G3U
+        internal bool IsHex
         {
             get
             {
@@ -72,7 +72,7 @@ namespace ComponentPro.Pdf
             }
         }
 
-        internal bool c_O3T
+        internal bool KeepEncoding
         {
             get
             {
@@ -89,7 +89,7 @@ namespace ComponentPro.Pdf
             }
         }
 
-        internal StringEncodingMode c_WQA
+        internal StringEncodingMode EncodingMode
         {
             get
             {
@@ -102,7 +102,7 @@ namespace ComponentPro.Pdf
         }
         #endregion //Internal properties
 
-        public bool c_ZCT
+        public bool IsDecrypted
         {
             get
             {
@@ -110,11 +110,11 @@ namespace ComponentPro.Pdf
             }
         }
 
-        internal byte[] c_QVK
+        internal byte[] Bytes
         {
             get
             {
-                // The bytes are built only once. Later changes to c_O3T or c_WQA have no effect
+                // The bytes are built only once. Later changes to KeepEncoding or EncodingMode have no effect
                 // until Value is set to a new value, because only that setter clears the cache.
                 if (_bytes == null)
                 {
@@ -162,14 +162,14 @@ namespace ComponentPro.Pdf
             // bytes, and a leading FE FF pair selects big-endian UTF-16 for the text form.
             if (!isRaw && !(value == string.Empty))
             {
-                _bytes = c_B3S(value);
+                _bytes = HexToBytes(value);
                 if (_bytes.Length >= 2 && _bytes[0] == 254 && _bytes[1] == 255)
                 {
                     _value = Encoding.BigEndianUnicode.GetString(_bytes, 2, _bytes.Length - 2);
                 }
                 else
                 {
-                    _value = c_LCQ(_bytes);
+                    _value = FromRawBytes(_bytes);
                 }
             }
             else
@@ -198,7 +198,7 @@ namespace ComponentPro.Pdf
             }
             else
             {
-                _value = c_LCQ(_bytes);
+                _value = FromRawBytes(_bytes);
             }
             _isHex = true;
         }
@@ -207,17 +207,17 @@ namespace ComponentPro.Pdf
         /// Maps each byte to the character with the same code (Latin-1 style), so data round-trips
         /// through ToRawBytes without loss.
         /// </summary>
-        public static string c_LCQ(byte[] data)
+        public static string FromRawBytes(byte[] data)
         {
             if (data == null)
             {
                 throw new ArgumentNullException("stream");
             }
 
-            return c_LCQ(data, data.Length);
+            return FromRawBytes(data, data.Length);
         }
 
-        internal static string c_LCQ(byte[] data, int length)
+        internal static string FromRawBytes(byte[] data, int length)
         {
             if (data == null)
             {
@@ -240,7 +240,7 @@ namespace ComponentPro.Pdf
             return new string(result);
         }
 
-        public static bool c_ACG(string value)
+        public static bool NeedsUnicode(string value)
         {
             if (value == null)
             {
@@ -251,7 +251,7 @@ namespace ComponentPro.Pdf
             return !(Encoding.UTF8.GetByteCount(value) == value.Length);
         }
 
-        public static byte[] c_MCQ(string value, bool addBom)
+        public static byte[] ToUnicodeBytes(string value, bool addBom)
         {
             if (value == null)
             {
@@ -291,7 +291,7 @@ namespace ComponentPro.Pdf
             return result;
         }
 
-        public static string c_G1U(DateTime date)
+        public static string FormatDate(DateTime date)
         {
             // Example: 2 Mar 2010 14:05:09 becomes "D:20100302140509". The time zone is not
             // written. HH uses the 24-hour clock.
@@ -304,11 +304,11 @@ namespace ComponentPro.Pdf
         /// one is a prefix of the other, the shorter one comes first; for example "AB" sorts before
         /// "ABC".
         /// </summary>
-        internal static int c_E4O(PdfStringObject first, PdfStringObject second)
+        internal static int CompareBytes(PdfStringObject first, PdfStringObject second)
         {
             //compare the raw unencrypted bytes of the strings as raw4 comparison
-            byte[] thisBytes = first.c_QVK;
-            byte[] inBytes = second.c_QVK;
+            byte[] thisBytes = first.Bytes;
+            byte[] inBytes = second.Bytes;
 
             int min = Math.Min(thisBytes.Length, inBytes.Length);
 
@@ -349,16 +349,16 @@ namespace ComponentPro.Pdf
             return result;
         }
 
-        internal byte[] c_ZJT(PdfDocumentBase document)
+        internal byte[] EncodeBytes(PdfDocumentBase document)
         {
             byte[] data = null;
             // Literal strings are escaped here only when no encryption is active. With encryption
             // on, escaping happens after the data is encrypted, in EncryptData.
-            if (!c_G3U)
+            if (!IsHex)
             {
                 data = GetBytes();
                 Security.PdfDocumentSecurity security = document == null ? null : document.Security;
-                if (security == null || !security.c_EMJ)
+                if (security == null || !security.IsEncrypted)
                 {
                     StringBuilder sbTemplate = new StringBuilder();
                     // A data buffer that starts with the 10-byte marker "ColorFound" is passed on
@@ -381,7 +381,7 @@ namespace ComponentPro.Pdf
                     }
                     else
                     {
-                        data = c_GZT(data);
+                        data = EscapeBytes(data);
                     }
                 }
             }
@@ -393,12 +393,12 @@ namespace ComponentPro.Pdf
             }
             else
             {
-                data = ToRawBytes(c_WUS(_bytes));
+                data = ToRawBytes(ToHex(_bytes));
             }
 
             System.IO.MemoryStream ms = new System.IO.MemoryStream(data.Length + 2);
 
-            string nums = c_G3U ? c_NVU : c_LVU;
+            string nums = IsHex ? HexDelimiters : LiteralDelimiters;
 
             bool execBrackets = true;
             // Encryption has to run before the hex check and the delimiters. Encrypted output is
@@ -410,9 +410,9 @@ namespace ComponentPro.Pdf
                 if (!(data[i] >= 48 && data[i] <= 57 || (data[i] >= 65 && data[i] <= 70 || data[i] >= 97 && data[i] <= 102)))
                 { execBrackets = false; break; }
             }
-            if (c_G3U && !execBrackets)
+            if (IsHex && !execBrackets)
             {
-                data = ToRawBytes(c_WUS(data));
+                data = ToRawBytes(ToHex(data));
             }
             ms.WriteByte((byte)nums[0]);
             ms.Write(data, 0, data.Length);
@@ -430,7 +430,7 @@ namespace ComponentPro.Pdf
             }
 
             // Keeps only the low 8 bits of each character; for example U+0141 becomes 0x41. Use
-            // c_MCQ for text that needs more than 8 bits.
+            // ToUnicodeBytes for text that needs more than 8 bits.
             byte[] result = new byte[value.Length];
 
             for (int i = 0, len = value.Length; i < len; i++)
@@ -441,7 +441,7 @@ namespace ComponentPro.Pdf
             return result;
         }
 
-        internal static string c_WUS(byte[] data)
+        internal static string ToHex(byte[] data)
         {
             if (data == null)
             {
@@ -472,20 +472,20 @@ namespace ComponentPro.Pdf
 
             // With no document or no active security, the data is returned unchanged and is not
             // escaped. The caller already escaped literal data in this case.
-            if (security == null || !security.c_EMJ)
+            if (security == null || !security.IsEncrypted)
             {
                 return data;
             }
 
-            // The document's current object number is passed along with the data to c_MBT.
-            long objNum = document.PdfWriteState.c_LVN;
-            data = security.c_Y7O.c_MBT(objNum, data, true);
+            // The document's current object number is passed along with the data to Crypt.
+            long objNum = document.PdfWriteState.ObjectNumber;
+            data = security.Algorithm.Crypt(objNum, data, true);
             // Escapes the encrypted bytes so the delimiters and backslashes they happen to contain
             // cannot end the literal string early.
-            return c_GZT(data);
+            return EscapeBytes(data);
         }
 
-        internal static byte[] c_GZT(byte[] data)
+        internal static byte[] EscapeBytes(byte[] data)
         {
             if (data == null)
             {
@@ -657,7 +657,7 @@ namespace ComponentPro.Pdf
         /// </summary>
         /// <param name="value">The value.</param>
         /// <returns>The array of bytes representing this hex string.</returns>
-        public byte[] c_B3S(string value)
+        public byte[] HexToBytes(string value)
         {
             // Only letters and digits are kept, so the delimiters and whitespace are dropped.
             // Letters outside A–F still count as a zero nibble.
@@ -741,16 +741,16 @@ namespace ComponentPro.Pdf
         {
             //if it's not libary user defined
             //don't change encoding
-            bool isUnicode = !c_O3T && c_ACG(_value);
+            bool isUnicode = !KeepEncoding && NeedsUnicode(_value);
 
             //OR they may manually
             //override this behaviour;
 
-            if (c_WQA == StringEncodingMode.c_E7)
+            if (EncodingMode == StringEncodingMode.Ascii)
             {
                 isUnicode = false;
             }
-            else if (c_WQA == StringEncodingMode.c_N0L)
+            else if (EncodingMode == StringEncodingMode.Unicode)
             {
                 isUnicode = true;
             }
@@ -762,28 +762,28 @@ namespace ComponentPro.Pdf
         {
             // When Unicode is used, the byte-order mark is added only when the original encoding
             // is not being kept.
-            byte[] buffer = isUnicode ? c_MCQ(_value, !c_O3T) : ToRawBytes(_value);
+            byte[] buffer = isUnicode ? ToUnicodeBytes(_value, !KeepEncoding) : ToRawBytes(_value);
             return buffer;
         }
 
-        public void c_FHA(PdfObjectWriter writer)
+        public void Write(PdfObjectWriter writer)
         {
             if (writer == null)
             {
                 throw new ArgumentNullException("writer");
             }
 
-            writer.c_CHA(c_ZJT(writer.c_WTN));
+            writer.Write(EncodeBytes(writer.Document));
         }
 
-        internal void c_MKU()
+        internal void ConvertToHex()
         {
             // Converts a literal string to hex in place: the encoded bytes become hex digits
             // stored as the text. Calling it on a hex string does nothing.
-            if (!c_G3U)
+            if (!IsHex)
             {
                 byte[] data = GetBytes();
-                Value = c_WUS(data);
+                Value = ToHex(data);
                 _isHex = true;
             }
         }
@@ -795,7 +795,7 @@ namespace ComponentPro.Pdf
 
         /// <summary>
         /// The 2-byte byte-order mark at the start of the text is skipped. Then each backslash that
-        /// comes before one of the bytes c_GZT escapes is removed, and the rest is decoded with the
+        /// comes before one of the bytes EscapeBytes escapes is removed, and the rest is decoded with the
         /// given encoding. The result no longer includes the mark.
         /// </summary>
         private void Unescape(ref string text, Encoding encoding)
@@ -831,22 +831,22 @@ namespace ComponentPro.Pdf
             get { throw new Exception("The method or operation is not implemented."); }
         }
 
-        public void c_CEA(PdfEncryptionAlgorithm algorithm, long objectNumber) 
+        public void Decrypt(PdfEncryptionAlgorithm algorithm, long objectNumber) 
         {
             // Decryption happens at most once per instance. A null algorithm leaves the value as
             // it is.
             if (algorithm != null && !_isDecrypted)
             {
                 _isDecrypted = true;
-                // Setting the text clears the cached bytes, and the next read of c_QVK rebuilds
+                // Setting the text clears the cached bytes, and the next read of Bytes rebuilds
                 // them from this text. That way the decryption input matches the current value.
-                Value = c_LCQ(c_QVK);
-                Value = c_LCQ(algorithm.c_MBT(objectNumber, c_QVK, false));
+                Value = FromRawBytes(Bytes);
+                Value = FromRawBytes(algorithm.Crypt(objectNumber, Bytes, false));
 
                 byte[] uniID = Encoding.Unicode.GetPreamble();
-                string uniIDString = c_LCQ(uniID);
+                string uniIDString = FromRawBytes(uniID);
                 byte[] bigID = Encoding.BigEndianUnicode.GetPreamble();
-                string bigIDString = c_LCQ(bigID);
+                string bigIDString = FromRawBytes(bigID);
                 // Only a value that starts with a UTF-16 byte-order mark has escapes removed and
                 // is re-decoded as Unicode. Any other value stays one character per byte.
                 if (Value.Length > 1)

@@ -15,7 +15,7 @@ namespace ComponentPro.Pdf
     {
         bool c_R8O { get; }
 
-        void c_FHA(PdfObjectWriter writer);
+        void Write(PdfObjectWriter writer);
     }
 
     /// <summary>The bytes an object writes for a document.</summary>
@@ -25,16 +25,16 @@ namespace ComponentPro.Pdf
 
         internal PdfObjectWriter(PdfDocumentBase document)
         {
-            c_WTN = document;
+            Document = document;
         }
 
         /// <summary>The document written; its security encrypts what is written.</summary>
-        internal PdfDocumentBase c_WTN { get; private set; }
+        internal PdfDocumentBase Document { get; private set; }
 
-        internal void c_CHA(byte[] data) { m_output.Write(data, 0, data.Length); }
+        internal void Write(byte[] data) { m_output.Write(data, 0, data.Length); }
 
         /// <summary>What was written, one character a byte.</summary>
-        internal string Text { get { return PdfStringObject.c_LCQ(m_output.ToArray()); } }
+        internal string Text { get { return PdfStringObject.FromRawBytes(m_output.ToArray()); } }
     }
 
     /// <summary>A document whose objects are written with its security.</summary>
@@ -50,13 +50,13 @@ namespace ComponentPro.Pdf
 
     internal class PdfWriteState
     {
-        internal long c_LVN;
+        internal long ObjectNumber;
     }
 
     /// <summary>An encryption algorithm: encrypts or decrypts the data of an object.</summary>
     internal abstract class PdfEncryptionAlgorithm
     {
-        internal abstract byte[] c_MBT(long objectNumber, byte[] data, bool encrypt);
+        internal abstract byte[] Crypt(long objectNumber, byte[] data, bool encrypt);
     }
 
     internal partial class PdfStringObject
@@ -83,10 +83,10 @@ namespace ComponentPro.Pdf
         {
             if (owner != null && owner.SecuritySettings.IsEncrypted)
             {
-                return new Writer.PdfString(Value, c_ACG(Value) ? Writer.PdfStringEncoding.Unicode : Writer.PdfStringEncoding.PDFDocEncoding);
+                return new Writer.PdfString(Value, NeedsUnicode(Value) ? Writer.PdfStringEncoding.Unicode : Writer.PdfStringEncoding.PDFDocEncoding);
             }
             PdfObjectWriter writer = new PdfObjectWriter(null);
-            c_FHA(writer);
+            Write(writer);
             Writer.PdfLiteral literal = new Writer.PdfLiteral(writer.Text);
             s_written.Add(literal, this);
             return literal;
@@ -99,8 +99,8 @@ namespace ComponentPro.Pdf.Security
     /// <summary>The security of a document: encryption is on when it has an algorithm.</summary>
     internal class PdfDocumentSecurity
     {
-        internal PdfEncryptionAlgorithm c_Y7O { get; set; }
+        internal PdfEncryptionAlgorithm Algorithm { get; set; }
 
-        internal bool c_EMJ { get { return c_Y7O != null; } }
+        internal bool IsEncrypted { get { return Algorithm != null; } }
     }
 }
