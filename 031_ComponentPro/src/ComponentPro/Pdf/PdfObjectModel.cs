@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ComponentPro.Pdf.Graphics;
 using Writer = PdfSharp.Pdf;
 
-// The PDF object model that 031's imported form fields and widget annotations call (c_ names as they spell them),
+// The PDF object model that 031's imported form fields and widget annotations call,
 // written over the objects of PDFsharp: each wraps the PDFsharp item of a loaded document, so edits land in the file
 // that is saved; a new object gives the item it is written as to the document it is stored in.
 namespace ComponentPro.Pdf
