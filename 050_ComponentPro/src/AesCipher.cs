@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 /// <summary>
 /// AES scheme. Keys are derived by PasswordKeyDerivation from the password and salt with 1000 iterations, data is
-/// run through c_fp, and an HMAC-SHA1 over the ciphertext is cut to 10 bytes.
+/// run through WinZipAesTransform, and an HMAC-SHA1 over the ciphertext is cut to 10 bytes.
 /// </summary>
 internal class AesCipher : EntryCipher
 {
@@ -19,7 +19,7 @@ internal class AesCipher : EntryCipher
 
     private HMACSHA1 hmac;
 
-    private c_fp cipher;
+    private WinZipAesTransform cipher;
 
     private ushort keyLength;
 
@@ -78,8 +78,8 @@ internal class AesCipher : EntryCipher
         this.encryptionKey = this.keyDerivation.GetBytes(this.keyLength);
         this.hmacKey = this.keyDerivation.GetBytes(this.keyLength);
         this.hmac = new HMACSHA1(this.hmacKey);
-        this.cipher = new c_fp(this.encryptionKey);
-        this.cipher.Mode = c_u.b;
+        this.cipher = new WinZipAesTransform(this.encryptionKey);
+        this.cipher.Mode = AesTransformMode.b;
         this.passwordVerifier = this.keyDerivation.GetBytes(2);
     }
 

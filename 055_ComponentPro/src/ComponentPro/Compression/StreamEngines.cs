@@ -271,8 +271,8 @@ namespace ComponentPro.Compression
 		private bool initialized = false;
 		private byte level;
 		private InitializationMode mode;
-        private c_ds? decompressor;
-		private c_dt? compressor;
+        private BZip2DecompressionStream? decompressor;
+		private BZip2CompressionStream? compressor;
         private MemoryStream? outputBuffer;
         private MemoryStream? inputBuffer;
         private const int BufferSize = 0x00000800;
@@ -286,11 +286,11 @@ namespace ComponentPro.Compression
             if (engineMode == InitializationMode.a)
             {
                 outputBuffer = new();
-				// The two magic bytes go into the output here, ahead of anything c_dt writes. The
-				// decompression paths skip them before handing data to c_ds.
+				// The two magic bytes go into the output here, ahead of anything BZip2CompressionStream writes. The
+				// decompression paths skip them before handing data to BZip2DecompressionStream.
 				outputBuffer.Write(Encoding.ASCII.GetBytes("BZ"), 0, 2);
 				// The level is scaled by 100, so level 9 passes 900.
-				compressor = new c_dt(outputBuffer, compressionLevel * 100);
+				compressor = new BZip2CompressionStream(outputBuffer, compressionLevel * 100);
             }
             else
                 inputBuffer = new MemoryStream();
@@ -334,7 +334,7 @@ namespace ComponentPro.Compression
                 // must be at least 2.
                 inputBuffer.Write(input, 2, length - 2);
                 inputBuffer.Seek(0,SeekOrigin.Begin);
-                decompressor = new c_ds(inputBuffer);
+                decompressor = new BZip2DecompressionStream(inputBuffer);
             }
             else
             {
@@ -377,7 +377,7 @@ namespace ComponentPro.Compression
 			{
 				inputBuffer.Write(input, 2, length-2);
 				inputBuffer.Seek(0,SeekOrigin.Begin);
-                decompressor = new c_ds(inputBuffer);
+                decompressor = new BZip2DecompressionStream(inputBuffer);
                 consumed += 2;
             }
 			else
@@ -468,7 +468,7 @@ namespace ComponentPro.Compression
 		private InitializationMode mode;
 		private int memorySize;
 		private int modelOrder;
-		private c_dm restorationMethod;
+		private PpmdRestorationMethod restorationMethod;
 		private MemoryStream? inputBuffer;
 
 		public PpmdEngine(InitializationMode engineMode,byte compressionLevel, ProgressFileItem progressItem, bool option ) : base(progressItem, option)
@@ -478,9 +478,9 @@ namespace ComponentPro.Compression
             level = compressionLevel;
             modelOrder = 8;
             memorySize = 50;
-            restorationMethod = c_dm.a;
+            restorationMethod = PpmdRestorationMethod.a;
             if (engineMode == InitializationMode.a)
-                c_di.c_a15dad3c(memorySize);
+                PpmdMemory.Allocate(memorySize);
 		}
 
 		public override bool Compress(uint totalLength, long length, bool isLast, byte[] input, ref long outputLength, ref byte[] output)
@@ -498,19 +498,19 @@ namespace ComponentPro.Compression
 				// order 8, size 50 and a method value of 0, the header is 7 | 49 << 4 = 0x0317.
 				ushort header = (ushort)( (ushort)(modelOrder-1) | (ushort)( (memorySize-1) << 4 ) | (ushort)((ushort)restorationMethod << 12));
 				ms.Write(BitConverter.GetBytes(header),0,2);
-                c_dl.c_4b7be23(restorationMethod, modelOrder);
+                PpmdCoder.StartEncoding(restorationMethod, modelOrder);
 				inputBuffer = new MemoryStream();
 			}
 			inputBuffer.SetLength(0);
 			inputBuffer.Write(input,0,(int)length);
 			inputBuffer.Seek(0,SeekOrigin.Begin);
-			c_dl.c_b698cbcf(ms, inputBuffer, isLast);			
-			// Only the last block gets the closing c_dl.c_1ba3ddd2 call, followed by
-			// c_di.c_b86205dc.
+			PpmdCoder.Encode(ms, inputBuffer, isLast);			
+			// Only the last block gets the closing PpmdCoder.EndEncoding call, followed by
+			// PpmdMemory.Free.
 			if(isLast==true)
 			{
-				c_dl.c_1ba3ddd2(ms);
-				c_di.c_b86205dc();
+				PpmdCoder.EndEncoding(ms);
+				PpmdMemory.Free();
 			}
 			output=ms.ToArray();
             outputLength = ms.Length;
@@ -530,15 +530,15 @@ namespace ComponentPro.Compression
 				inputBuffer.Seek(0,SeekOrigin.Begin);
 				BinaryReader br = new BinaryReader(inputBuffer);
 				ushort header = br.ReadUInt16(); 
-				restorationMethod = (c_dm)( (ushort)(header >> 12));
+				restorationMethod = (PpmdRestorationMethod)( (ushort)(header >> 12));
 				// Shifting left by 4 and casting to ushort drops the method bits, and shifting
 				// right by 8 then leaves bits 4-11. For 0x0317 this gives 0x31 = 49, so the size
 				// is 50.
 				memorySize = ((((ushort)(header << 4)) >> 8) + 1);
 				// Keeps only the low four bits, so 0x0317 gives 7 and the order is 8.
 				modelOrder = ((((ushort)(header << 12)) >> 12) + 1);
-				c_dl.c_df0e48bc(modelOrder, restorationMethod);
-				c_di.c_a15dad3c(memorySize);
+				PpmdCoder.StartDecoding(modelOrder, restorationMethod);
+				PpmdMemory.Allocate(memorySize);
 			}
 			else
 			{
@@ -551,12 +551,12 @@ namespace ComponentPro.Compression
 				inputBuffer.Seek(0,SeekOrigin.Begin);
 			}
 			MemoryStream ms = new MemoryStream();
-			c_dl.c_988fc7cc(ms, inputBuffer, isLast);
+			PpmdCoder.Decode(ms, inputBuffer, isLast);
             byte[] data = ms.ToArray();
             written = data.Length;
             OnDecompressedBufferReadyEvent(data, position, data.Length, out bool spanEx);
             if (isLast == true)
-                c_di.c_b86205dc();
+                PpmdMemory.Free();
 			return true;
 		}
 
@@ -573,11 +573,11 @@ namespace ComponentPro.Compression
 				inputBuffer.Seek(0,SeekOrigin.Begin);
 				BinaryReader br = new BinaryReader(inputBuffer);
 				ushort header = br.ReadUInt16(); 
-				restorationMethod = (c_dm)( (ushort)(header >> 12));
+				restorationMethod = (PpmdRestorationMethod)( (ushort)(header >> 12));
 				memorySize = ((((ushort)(header << 4)) >> 8) + 1);
 				modelOrder = ((((ushort)(header << 12)) >> 12) + 1);
-				c_dl.c_df0e48bc(modelOrder, restorationMethod);
-				c_di.c_a15dad3c(memorySize);
+				PpmdCoder.StartDecoding(modelOrder, restorationMethod);
+				PpmdMemory.Allocate(memorySize);
 			}
 			else
 			{
@@ -590,16 +590,16 @@ namespace ComponentPro.Compression
                 inputBuffer.Seek(0,SeekOrigin.Begin);
 			}
 			MemoryStream ms = new MemoryStream();
-			// The end is found through c_dl.get_EntryPoint() rather than a last-block flag, so
+			// The end is found through PpmdCoder.get_EntryPoint() rather than a last-block flag, so
 			// false is always passed here.
-			c_dl.c_988fc7cc(ms, inputBuffer, false);
+			PpmdCoder.Decode(ms, inputBuffer, false);
 			byte[] data=ms.ToArray();
             written = data.Length;
             OnDecompressedBufferReadyEvent(data, position, data.Length, out bool spanEx);
-            endReached = c_dl.get_EntryPoint() == 0;
+            endReached = PpmdCoder.get_EntryPoint() == 0;
             if (endReached == true)
 			{
-				c_di.c_b86205dc();
+				PpmdMemory.Free();
 				int remaining = (int)inputBuffer.Length-(int)inputBuffer.Position;
                 byte[] bytes = new byte[remaining];
 				Buffer.BlockCopy( inputBuffer.GetBuffer(), (int)inputBuffer.Position, bytes, 0, remaining);

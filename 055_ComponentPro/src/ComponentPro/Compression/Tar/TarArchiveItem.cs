@@ -131,7 +131,7 @@ namespace ComponentPro.Compression
 				return m_headerLength;
 			if (!NeedsLongName)
 				return 512;
-			c_p longLink = new c_p(m_encoding);
+			TarLongNameEntry longLink = new TarLongNameEntry(m_encoding);
 			longLink.FileName = m_name;
 			return 512 + longLink.GetWriteSize();
 		}
@@ -145,7 +145,7 @@ namespace ComponentPro.Compression
 			string name = m_name;
 			if (NeedsLongName)
 			{
-				c_p longLink = new c_p(m_encoding);
+				TarLongNameEntry longLink = new TarLongNameEntry(m_encoding);
 				longLink.FileName = m_name;
 				longLink.WriteEntry(stream);
 				name = name.Substring(0, 100);

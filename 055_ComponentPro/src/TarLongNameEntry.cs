@@ -1,4 +1,4 @@
-internal class c_p
+internal class TarLongNameEntry
 {
     readonly int m_Encoding;
     readonly ComponentPro.Compression.TarArchiveHeaderBase Header;
@@ -8,7 +8,7 @@ internal class c_p
         get { return _FileName; }
         set { _FileName = value; }
     }
-    public c_p(int m_Encoding)
+    public TarLongNameEntry(int m_Encoding)
     {
         this.m_Encoding = m_Encoding;
         Header = new ComponentPro.Compression.TarArchiveHeaderBase(m_Encoding);

@@ -6,12 +6,12 @@ using ICSharpCode.SharpZipLib.BZip2;
 
 namespace ComponentPro.Compression
 {
-	internal class c_dt : Stream
+	internal class BZip2CompressionStream : Stream
 	{
 		private readonly BZip2OutputStream compressor;
 
 		/// <summary>blockSize is in units of 1000 bytes / 100 (the level times 100), as the engine passes it.</summary>
-		public c_dt(Stream output, int blockSize)
+		public BZip2CompressionStream(Stream output, int blockSize)
 		{
 			int level = Math.Max(1, Math.Min(9, blockSize / 100));
 			compressor = new BZip2OutputStream(new SignatureSkippingStream(output, 2), level) { IsStreamOwner = false };

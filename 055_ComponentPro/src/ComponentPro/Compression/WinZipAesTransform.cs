@@ -4,7 +4,7 @@ using System;
 using System.Security.Cryptography;
 
 /// <summary>Chaining modes of the AES transform; b is the WinZip AES counter mode.</summary>
-internal enum c_u
+internal enum AesTransformMode
 {
 	a = 0,
 	b = 1
@@ -14,16 +14,16 @@ internal enum c_u
 /// AES in the WinZip AE-1/AE-2 counter mode: a 16-byte little-endian counter starting at 1 is encrypted and XORed
 /// with the data, so encrypting and decrypting are the same operation.
 /// </summary>
-internal class c_fp
+internal class WinZipAesTransform
 {
 	private readonly ICryptoTransform encryptor;
 	private readonly byte[] counter = new byte[16];
 	private readonly byte[] keyStream = new byte[16];
 	private int keyStreamPosition = 16;
 
-	public c_u Mode;
+	public AesTransformMode Mode;
 
-	public c_fp(byte[] key)
+	public WinZipAesTransform(byte[] key)
 	{
 		Aes aes = Aes.Create();
 		aes.Mode = CipherMode.ECB;
@@ -46,7 +46,7 @@ internal class c_fp
 
 	private void Transform(byte[] input, byte[] output, int count)
 	{
-		if (Mode != c_u.b)
+		if (Mode != AesTransformMode.b)
 			throw new NotSupportedException("Only the WinZip AES counter mode is supported.");
 		for (int i = 0; i < count; i++)
 		{

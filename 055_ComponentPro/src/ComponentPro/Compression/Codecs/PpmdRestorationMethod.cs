@@ -4,7 +4,7 @@ namespace ComponentPro.Compression
 	/// PPMd model restoration method, as stored in the top four bits of the PPMd header: a restarts the model when memory
 	/// runs out, b cuts it off.
 	/// </summary>
-	internal enum c_dm
+	internal enum PpmdRestorationMethod
 	{
 		a = 0,
 		b = 1

@@ -6,14 +6,14 @@ using ICSharpCode.SharpZipLib.BZip2;
 
 namespace ComponentPro.Compression
 {
-	internal class c_ds : Stream
+	internal class BZip2DecompressionStream : Stream
 	{
 		private static readonly byte[] Signature = { (byte)'B', (byte)'Z' };
 		private readonly Stream input;
 		private readonly BZip2InputStream decompressor;
 		private bool streamEndReached;
 
-		public c_ds(Stream input)
+		public BZip2DecompressionStream(Stream input)
 		{
 			this.input = input;
 			decompressor = new BZip2InputStream(new SignaturePrefixStream(input)) { IsStreamOwner = false };

@@ -6,19 +6,19 @@ using SharpCompress.Compressors.PPMd;
 namespace ComponentPro.Compression
 {
 	/// <summary>The model's memory: its size in megabytes, set before a stream is coded.</summary>
-	internal static class c_di
+	internal static class PpmdMemory
 	{
 		internal static int memorySize;
 
 		/// <summary>Allocates the model memory (size in megabytes).</summary>
-		public static void c_a15dad3c(int megabytes) { memorySize = megabytes; }
+		public static void Allocate(int megabytes) { memorySize = megabytes; }
 
 		/// <summary>Frees the model memory.</summary>
-		public static void c_b86205dc() { memorySize = 0; c_dl.Reset(); }
+		public static void Free() { memorySize = 0; PpmdCoder.Reset(); }
 	}
 
 	/// <summary>The PPMd coder. It codes whole streams: input is gathered until the last buffer.</summary>
-	internal static class c_dl
+	internal static class PpmdCoder
 	{
 		private static int modelOrder;
 		private static MemoryStream pending = new MemoryStream();
@@ -27,17 +27,17 @@ namespace ComponentPro.Compression
 		internal static void Reset() { pending = new MemoryStream(); }
 
 		/// <summary>Starts encoding.</summary>
-		public static void c_4b7be23(c_dm restorationMethod, int order) { modelOrder = order; pending = new MemoryStream(); }
+		public static void StartEncoding(PpmdRestorationMethod restorationMethod, int order) { modelOrder = order; pending = new MemoryStream(); }
 
 		/// <summary>Starts decoding.</summary>
-		public static void c_df0e48bc(int order, c_dm restorationMethod) { modelOrder = order; pending = new MemoryStream(); entryPoint = 1; }
+		public static void StartDecoding(int order, PpmdRestorationMethod restorationMethod) { modelOrder = order; pending = new MemoryStream(); entryPoint = 1; }
 
 		/// <summary>Encodes input into output; the stream is coded when the last buffer arrives.</summary>
-		public static void c_b698cbcf(Stream output, Stream input, bool isLast)
+		public static void Encode(Stream output, Stream input, bool isLast)
 		{
 			input.CopyTo(pending);
 			if (!isLast) return;
-			using (var encoder = new PpmdStream(new PpmdProperties(c_di.memorySize << 20, modelOrder), output, true))
+			using (var encoder = new PpmdStream(new PpmdProperties(PpmdMemory.memorySize << 20, modelOrder), output, true))
 			{
 				pending.Position = 0;
 				pending.CopyTo(encoder);
@@ -46,15 +46,15 @@ namespace ComponentPro.Compression
 		}
 
 		/// <summary>Ends encoding (the end mark is written when the stream is closed).</summary>
-		public static void c_1ba3ddd2(Stream output) { }
+		public static void EndEncoding(Stream output) { }
 
 		/// <summary>Decodes input into output; the stream is decoded when the last buffer arrives.</summary>
-		public static void c_988fc7cc(Stream output, Stream input, bool isLast)
+		public static void Decode(Stream output, Stream input, bool isLast)
 		{
 			input.CopyTo(pending);
 			if (!isLast) return;
 			pending.Position = 0;
-			using (var decoder = new PpmdStream(new PpmdProperties(c_di.memorySize << 20, modelOrder), pending, false))
+			using (var decoder = new PpmdStream(new PpmdProperties(PpmdMemory.memorySize << 20, modelOrder), pending, false))
 				decoder.CopyTo(output);
 			pending = new MemoryStream();
 			entryPoint = 0;
