@@ -79,7 +79,7 @@ internal class AesCipher : EntryCipher
         this.hmacKey = this.keyDerivation.GetBytes(this.keyLength);
         this.hmac = new HMACSHA1(this.hmacKey);
         this.cipher = new WinZipAesTransform(this.encryptionKey);
-        this.cipher.Mode = AesTransformMode.b;
+        this.cipher.Mode = AesTransformMode.WinZipCounter;
         this.passwordVerifier = this.keyDerivation.GetBytes(2);
     }
 

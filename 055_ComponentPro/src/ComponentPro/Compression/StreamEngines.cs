@@ -478,7 +478,7 @@ namespace ComponentPro.Compression
             level = compressionLevel;
             modelOrder = 8;
             memorySize = 50;
-            restorationMethod = PpmdRestorationMethod.a;
+            restorationMethod = PpmdRestorationMethod.Restart;
             if (engineMode == InitializationMode.a)
                 PpmdMemory.Allocate(memorySize);
 		}

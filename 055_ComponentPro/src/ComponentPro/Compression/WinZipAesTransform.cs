@@ -3,11 +3,11 @@
 using System;
 using System.Security.Cryptography;
 
-/// <summary>Chaining modes of the AES transform; b is the WinZip AES counter mode.</summary>
+/// <summary>Chaining modes of the AES transform; WinZipCounter is the WinZip AES counter mode.</summary>
 internal enum AesTransformMode
 {
 	a = 0,
-	b = 1
+	WinZipCounter = 1
 }
 
 /// <summary>
@@ -46,7 +46,7 @@ internal class WinZipAesTransform
 
 	private void Transform(byte[] input, byte[] output, int count)
 	{
-		if (Mode != AesTransformMode.b)
+		if (Mode != AesTransformMode.WinZipCounter)
 			throw new NotSupportedException("Only the WinZip AES counter mode is supported.");
 		for (int i = 0; i < count; i++)
 		{
