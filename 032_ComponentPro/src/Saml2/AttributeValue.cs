@@ -198,7 +198,7 @@ namespace ComponentPro.Saml2
                 }
             }
             nilAttr = xmlDocument.CreateAttribute("xsi", "nil", "http://www.w3.org/2001/XMLSchema-instance");
-            nilAttr.Value = SamlUtil.c_eb6b718c(true);
+            nilAttr.Value = SamlUtil.ToXmlBoolean(true);
             xe.SetAttributeNode(nilAttr);
             return xe;
         }

@@ -88,7 +88,7 @@ namespace ComponentPro.Saml2
                 XmlElement xmlElement = this.GetXml();
                 OwnerDocument = xmlElement.OwnerDocument;
             }
-            return new c_n(OwnerDocument);
+            return new AuthnQuerySignedXml(OwnerDocument);
         }
 
         /// <summary>

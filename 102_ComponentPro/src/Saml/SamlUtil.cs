@@ -338,7 +338,7 @@ namespace ComponentPro.Saml
         }
 
         /// <summary>An xs:boolean as its XML text.</summary>
-        internal static string c_eb6b718c(bool value)
+        internal static string ToXmlBoolean(bool value)
         {
             return XmlConvert.ToString(value);
         }

@@ -118,9 +118,9 @@ namespace ComponentPro.Saml
         public XmlSignature6(XmlElement element) : base(element) { }
     }
 
-    internal class c_n : SignedXmlWithIdResolver
+    internal class AuthnQuerySignedXml : SignedXmlWithIdResolver
     {
-        public c_n(XmlDocument document) : base(document) { }
-        public c_n(XmlElement element) : base(element) { }
+        public AuthnQuerySignedXml(XmlDocument document) : base(document) { }
+        public AuthnQuerySignedXml(XmlElement element) : base(element) { }
     }
 }
