@@ -1,26 +1,26 @@
 /// <summary>
 /// The string parts of a string literal; the indexer gives index-based access to the parts.
 /// </summary>
-internal sealed class StringExpression : c_y
+internal sealed class StringExpression : Expression
 {
-  readonly global::System.Collections.Generic.List<c_y> expressions;
-public StringExpression(int pos,int line,int column) : base(pos,line,column,c_o.o)
+  readonly global::System.Collections.Generic.List<Expression> expressions;
+public StringExpression(int pos,int line,int column) : base(pos,line,column,ExpressionKind.o)
  {
-expressions = new global::System.Collections.Generic.List<c_y>();
+expressions = new global::System.Collections.Generic.List<Expression>();
 }
 public int Count
  {
     get { return this.expressions.Count; }
     }
-public void Add(c_y e)
+public void Add(Expression e)
  {
     this.expressions.Add(e);
     }
-public c_y this[int i]
+public Expression this[int i]
  {
     get { return this.expressions[i]; }
     }
-public global::System.Collections.Generic.List<c_y> Exps
+public global::System.Collections.Generic.List<Expression> Exps
  {
     get { return this.expressions; }
     }

@@ -7,14 +7,14 @@ using System.Collections.Generic;
 /// <summary>
 /// Statement with a caller-chosen name and any number of argument expressions.
 /// </summary>
-internal sealed class CustomStatement : c_z
+internal sealed class CustomStatement : TagElement
 {
-  readonly List<c_y> expressions;
-public CustomStatement(int pos,int line,int column,String name,List<c_y> expressions) : base(pos,line,column,c_n.p,name)
+  readonly List<Expression> expressions;
+public CustomStatement(int pos,int line,int column,String name,List<Expression> expressions) : base(pos,line,column,ElementType.p,name)
  {
 this.expressions = expressions;
 }
-public List<c_y> Expressions
+public List<Expression> Expressions
  {
     get { return this.expressions; }
     }

@@ -5,11 +5,11 @@ using System.Collections.Generic;
 /// Expression exp followed by a chain of field references. The list is stored as passed, not
 /// copied.
 /// </summary>
-internal class FieldAccessExpression : c_y
+internal class FieldAccessExpression : Expression
 {
   readonly List<FieldReference> fields;
-  readonly c_y exp;
-public FieldAccessExpression(int pos,int line,int column,c_y exp,List<FieldReference> fields) : base(pos,line,column,c_o.a)
+  readonly Expression exp;
+public FieldAccessExpression(int pos,int line,int column,Expression exp,List<FieldReference> fields) : base(pos,line,column,ExpressionKind.a)
  {
 this.fields = fields;
 this.exp = exp;
@@ -18,7 +18,7 @@ public List<FieldReference> Fields
  {
     get { return this.fields; }
     }
-public c_y Exp
+public Expression Exp
  {
     get { return this.exp; }
     }

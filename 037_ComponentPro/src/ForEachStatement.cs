@@ -6,12 +6,12 @@ using System;
 /// Statement node for a foreach loop. The loop variable, index variable and collection expression
 /// are all fixed at construction.
 /// </summary>
-internal sealed class ForEachStatement : c_z
+internal sealed class ForEachStatement : TagElement
 {
   readonly String varName;
   readonly String indexVarName;
-  readonly c_y colExpression;
-public ForEachStatement(int pos,int line,int column,String varName,String indexVarName,c_y exp) : base(pos,line,column,c_n.f,"foreach")
+  readonly Expression colExpression;
+public ForEachStatement(int pos,int line,int column,String varName,String indexVarName,Expression exp) : base(pos,line,column,ElementType.f,"foreach")
  {
 this.varName = varName;
 this.indexVarName = indexVarName;
@@ -25,7 +25,7 @@ public String IndexVarName
  {
     get { return this.indexVarName; }
     }
-public c_y ColExpression
+public Expression ColExpression
  {
     get { return this.colExpression; }
     }

@@ -6,12 +6,12 @@ using System;
 /// Statement node for a counted loop over the from and to expressions. All three parts are fixed at
 /// construction.
 /// </summary>
-internal sealed class ForStatement : c_z
+internal sealed class ForStatement : TagElement
 {
   readonly String indexVarName;
-  readonly c_y from;
-  readonly c_y to;
-public ForStatement(int pos,int line,int column,String indexVarName,c_y from,c_y to) : base(pos,line,column,c_n.g,"for")
+  readonly Expression from;
+  readonly Expression to;
+public ForStatement(int pos,int line,int column,String indexVarName,Expression from,Expression to) : base(pos,line,column,ElementType.g,"for")
  {
 this.indexVarName = indexVarName;
 this.from = from;
@@ -21,11 +21,11 @@ public String IndexVarName
  {
     get { return this.indexVarName; }
     }
-public c_y From
+public Expression From
  {
     get { return this.from; }
     }
-public c_y To
+public Expression To
  {
     get { return this.to; }
     }

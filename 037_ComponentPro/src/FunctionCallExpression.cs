@@ -8,11 +8,11 @@ using System.Collections.Generic;
 /// Expression node for a call by name. The argument list is stored as passed, so the caller's later
 /// changes show through Args.
 /// </summary>
-internal sealed class FunctionCallExpression : c_y
+internal sealed class FunctionCallExpression : Expression
 {
   readonly String funcName;
-  readonly List<c_y> args;
-public FunctionCallExpression(int pos,int line,int column,String funcName,List<c_y> args) : base(pos,line,column,c_o.c)
+  readonly List<Expression> args;
+public FunctionCallExpression(int pos,int line,int column,String funcName,List<Expression> args) : base(pos,line,column,ExpressionKind.c)
  {
 this.funcName = funcName;
 this.args = args;
@@ -21,7 +21,7 @@ public String FuncName
  {
     get { return this.funcName; }
     }
-public List<c_y> Args
+public List<Expression> Args
  {
     get { return this.args; }
     }

@@ -2,18 +2,18 @@
 /// If node. The condition is fixed, but falseCase and lastIf can still be set after construction.
 /// Both start null, which means no else branch is attached.
 /// </summary>
-internal sealed class IfStatement : c_z
+internal sealed class IfStatement : TagElement
 {
-  readonly c_y condition;
-c_z falseCase;
+  readonly Expression condition;
+TagElement falseCase;
 IfStatement lastIf;
-public IfStatement(int pos,int line,int column,c_y cond) : base(pos,line,column,c_n.c,"if")
+public IfStatement(int pos,int line,int column,Expression cond) : base(pos,line,column,ElementType.c,"if")
  {
 condition = cond;
 falseCase = null;
 lastIf = null;
 }
-public c_z FalseCase
+public TagElement FalseCase
  {
     get { return this.falseCase; }
     set { this.falseCase = value; }
@@ -23,7 +23,7 @@ public IfStatement LastIf
     get { return this.lastIf; }
     set { this.lastIf = value; }
     }
-public c_y Condition
+public Expression Condition
  {
     get { return this.condition; }
     }

@@ -1,10 +1,10 @@
 /// <summary>
 /// Integer constant node. The int value is fixed at construction.
 /// </summary>
-internal sealed class IntegerLiteral : c_y
+internal sealed class IntegerLiteral : Expression
 {
   readonly int value;
-public IntegerLiteral(int pos,int line,int column,int value) : base(pos,line,column,c_o.j)
+public IntegerLiteral(int pos,int line,int column,int value) : base(pos,line,column,ExpressionKind.j)
  {
 this.value = value;
 }

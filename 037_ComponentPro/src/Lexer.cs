@@ -104,7 +104,7 @@ private void NewLine()
     this.currentLine++;
     this.currentColumn = 1;
 }
-private Token CreateToken(c_m tokenType)
+private Token CreateToken(TokenType tokenType)
  {
     var token = this.content.Substring(this.tokenStart,this.position - this.tokenStart);
     // The token's text runs from tokenStart to position, and the recorded location is the end.
@@ -153,7 +153,7 @@ protected Token NextToken()
             // "{#" opens a template body.
             if (cn == '#') { 
                 Advance(2);
-                return CreateToken(c_m.cp);
+                return CreateToken(TokenType.cp);
             }
             if (cn == get_Settings().CommentChar) { 
                 while (true) {
@@ -180,28 +180,28 @@ protected Token NextToken()
             }
             // A plain '{'.
             Advance();
-            return CreateToken(c_m.cn);
+            return CreateToken(TokenType.cn);
             case '}':
             Advance();
-            return CreateToken(c_m.co);
+            return CreateToken(TokenType.co);
             case '(':
             Advance();
-            return CreateToken(c_m.k);
+            return CreateToken(TokenType.k);
             case ')':
             Advance();
-            return CreateToken(c_m.l);
+            return CreateToken(TokenType.l);
             case ':':
             Advance();
-            return CreateToken(c_m.br);
+            return CreateToken(TokenType.br);
             case ';':
             Advance();
-            return CreateToken(c_m.bt);
+            return CreateToken(TokenType.bt);
             case ',':
             Advance();
-            return CreateToken(c_m.p);
+            return CreateToken(TokenType.p);
             // No Advance here, so every later call keeps returning the end token.
             case '\u0000':
-            return CreateToken(c_m.a);
+            return CreateToken(TokenType.a);
             
             case ' ':
             case '\t':
@@ -233,6 +233,6 @@ private Token ReadIdentifier()
         }
         break;
     }
-    return CreateToken(c_m.c);
+    return CreateToken(TokenType.c);
 }
 }

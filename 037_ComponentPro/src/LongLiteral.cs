@@ -1,10 +1,10 @@
 /// <summary>
 /// 64-bit integer constant node, kept apart from IntegerLiteral's int value.
 /// </summary>
-internal sealed class LongLiteral : c_y
+internal sealed class LongLiteral : Expression
 {
   readonly long value;
-public LongLiteral(int pos,int line,int column,long value) : base(pos,line,column,c_o.k)
+public LongLiteral(int pos,int line,int column,long value) : base(pos,line,column,ExpressionKind.k)
  {
 this.value = value;
 }

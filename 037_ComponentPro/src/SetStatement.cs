@@ -1,14 +1,14 @@
 /// <summary>
 /// Set statement node wrapping one expression, fixed at construction.
 /// </summary>
-internal sealed class SetStatement : c_z
+internal sealed class SetStatement : TagElement
 {
-  readonly c_y expression;
-public SetStatement(int pos,int line,int column,c_y expression) : base(pos,line,column,c_n.k,"set")
+  readonly Expression expression;
+public SetStatement(int pos,int line,int column,Expression expression) : base(pos,line,column,ElementType.k,"set")
  {
 this.expression = expression;
 }
-public c_y Expression
+public Expression Expression
  {
     get { return this.expression; }
     }

@@ -5,10 +5,10 @@ using System;
 /// <summary>
 /// String constant node. data holds the literal text as given.
 /// </summary>
-internal sealed class StringLiteral : c_y
+internal sealed class StringLiteral : Expression
 {
   readonly String data;
-public StringLiteral(int pos,int line,int column,String data) : base(pos,line,column,c_o.n)
+public StringLiteral(int pos,int line,int column,String data) : base(pos,line,column,ExpressionKind.n)
  {
 this.data = data;
 }

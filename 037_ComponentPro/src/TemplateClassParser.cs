@@ -28,13 +28,13 @@ private void Advance()
 /// Checks the current token and then always advances, even on a mismatch. The error reports the
 /// checked token, not the new one.
 /// </summary>
-private void Expect(c_m tokenType)
+private void Expect(TokenType tokenType)
  {
     var backupToken = this.currentToken;
     this.currentToken = NextToken();
     if (backupToken.TokenType != tokenType) { 
         throw new TemplateEngineException(backupToken.Position,backupToken.Line,backupToken.Column,TemplateEngineExceptionStatus.TokenExpected, 
-        new Object[]{ backupToken, c_bc.c_a6750b98(get_Settings(),tokenType) + "(" + tokenType + ")" });
+        new Object[]{ backupToken, TemplateParser.c_a6750b98(get_Settings(),tokenType) + "(" + tokenType + ")" });
     }
 }
 /// <summary>
@@ -47,10 +47,10 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
     var templateclasses = new Dictionary<String,TemplateClass>();
     Advance();
     while (true) {
-        if (this.currentToken.TokenType == c_m.a) { 
+        if (this.currentToken.TokenType == TokenType.a) { 
             return templateclasses;
         }
-        if (this.currentToken.TokenType != c_m.c) { 
+        if (this.currentToken.TokenType != TokenType.c) { 
             throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
             new Object[]{ this.currentToken.Data});
         }
@@ -59,12 +59,12 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
             Advance();
             // The name is captured before Expect confirms it is an identifier.
             var @class_name = this.currentToken.Data;
-            Expect(c_m.c);
+            Expect(TokenType.c);
             // ':' starts the list of inherited classes.
-            if (this.currentToken.TokenType == c_m.br) {
+            if (this.currentToken.TokenType == TokenType.br) {
                 Advance();
                 while (true) {
-                    if (this.currentToken.TokenType != c_m.c) { 
+                    if (this.currentToken.TokenType != TokenType.c) { 
                         throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.ExpectingTemplateClassName, 
                         new Object[]{ this.currentToken.Data});
                     }
@@ -85,10 +85,10 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     implemented_templateclasses.Add(this.currentToken.Data,template_class);
                     Advance();
                     // '{' ends the list and stays current for the Expect that follows.
-                    if (this.currentToken.TokenType == c_m.cn) { 
+                    if (this.currentToken.TokenType == TokenType.cn) { 
                         break;
                     }
-                    if (this.currentToken.TokenType == c_m.p) { 
+                    if (this.currentToken.TokenType == TokenType.p) { 
                         Advance();
                         continue 
 ;
@@ -97,40 +97,40 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     new Object[]{ this.currentToken.Data});
                 }
             }
-            Expect(c_m.cn);
+            Expect(TokenType.cn);
             var abstract_templates = new Dictionary<String,Template>();
             var templates = new Dictionary<String,Template>();
             // do-while, so a class body needs at least one template. An empty "{}" fails on
             // Expect.
             do {
                 var template_name = this.currentToken.Data;
-                Expect(c_m.c);
+                Expect(TokenType.c);
                 var template_params = new UltimateStringCollection();
                 // Parameters are identifiers separated by ',' up to ')'. The closing ')' is left
                 // for the Expect below.
-                if (this.currentToken.TokenType != c_m.l) { 
+                if (this.currentToken.TokenType != TokenType.l) { 
                     while (true) {
                         Advance();
-                        if (this.currentToken.TokenType == c_m.l) { 
+                        if (this.currentToken.TokenType == TokenType.l) { 
                             break;
                         }
-                        if (this.currentToken.TokenType != c_m.c) { 
+                        if (this.currentToken.TokenType != TokenType.c) { 
                             throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
                             new Object[]{ this.currentToken.Data});
                         }
                         template_params.Add(this.currentToken.Data);
                         Advance();
-                        if (this.currentToken.TokenType == c_m.l) { 
+                        if (this.currentToken.TokenType == TokenType.l) { 
                             break;
                         }
-                        if (this.currentToken.TokenType != c_m.p) { 
+                        if (this.currentToken.TokenType != TokenType.p) { 
                             throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
                             new Object[]{ this.currentToken.Data});
                         }
                     }
                 }
-                Expect(c_m.l);
-                if (this.currentToken.TokenType == c_m.cp) { 
+                Expect(TokenType.l);
+                if (this.currentToken.TokenType == TokenType.cp) { 
                     // The body ends at the first "#}" after "{#", so bodies cannot nest. Since
                     // position is already at least 2 here, any match is above 0 and -1 means not
                     // found. Example: "{#abc#}" at 0 gives position 2 and match 5, so the source
@@ -138,7 +138,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     var endOfContent = get_Content().IndexOf("#}",get_CurrentPos());
                     if (endOfContent > 0) { 
                         var template_src = get_Content().Substring(get_CurrentPos(),endOfContent - get_CurrentPos());
-                        var parser = new c_bc(get_Settings(),template_name,null,template_params,template_src);
+                        var parser = new TemplateParser(get_Settings(),template_name,null,template_params,template_src);
                         var template = parser.c_8c7bd8b1();
                         // A repeated concrete template name makes Add throw ArgumentException.
                         templates.Add(template_name,template);
@@ -153,7 +153,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                         throw new TemplateEngineException(get_CurrentPos(),get_CurrentLine(),get_CurrentColumn(),TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile, new Object[0]);
                     }
                 }
-                 else if (this.currentToken.TokenType == c_m.bt) { 
+                 else if (this.currentToken.TokenType == TokenType.bt) { 
                     Advance();
                     var template = new Template(template_name,null,template_params);
                     abstract_templates.Add(template_name,template);
@@ -162,7 +162,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.TokenExpected, 
                     new Object[]{ this.currentToken.Data,"{#"});
                 }
-            }            while (this.currentToken.TokenType != c_m.co);
+            }            while (this.currentToken.TokenType != TokenType.co);
             // Consumes the class's closing '}'.
             Advance();
             foreach (var template_class in implemented_templateclasses.Values) {

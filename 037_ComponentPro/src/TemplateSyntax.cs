@@ -1,60 +1,13 @@
-// The syntax-tree, token and parser-base types of the template engine that the parser (c_bc), the
+// The syntax-tree, token and parser-base types of the template engine that the parser (TemplateParser), the
 // template class parser and the runtime (TemplateEngine) use and no file holds. The parser and the
 // class lexer name them by their short obfuscated names, the runtime and the tokenizer by readable
 // ones; the aliases below join each short name to the class or enum that does the job.
-global using c_d = Element;
-global using c_y = Expression;
-global using c_z = TagElement;
-global using c_r = Token;
-global using c_i = Tokenizer;
-global using c_g = TokenizerState;
-global using c_m = TokenType;
-global using c_n = ElementType;
-global using c_o = ExpressionKind;
-global using c_e = BuiltinType;
-global using c_j = AssignmentOperator;
-global using c_k = BinaryOperator;
-global using c_l = UnaryOperator;
-global using c_p = MemberFieldType;
-global using c_q = FieldReference;
 global using TemplateElement = Element;
 global using BuiltInTypeCode = BuiltinType;
 global using ExpressionType = ExpressionKind;
 global using ClassParser = TemplateClassParser;
-global using Parser = ComponentPro.c_bc;
+global using Parser = ComponentPro.TemplateParser;
 global using MemberField = FieldReference;
-global using c_ba = TextElement;
-global using c_bx = IfStatement;
-global using c_cc = SetStatement;
-global using c_bj = IncludeElement;
-global using c_cf = CustomStatement;
-global using c_cg = WhileStatement;
-global using c_br = DoElement;
-global using c_bo = BreakElement;
-global using c_bp = ContinueElement;
-global using c_bu = ForEachStatement;
-global using c_bv = ForStatement;
-global using c_bm = AssignmentExpression;
-global using c_bq = ConditionalExpression;
-global using c_bn = BinaryExpression;
-global using c_bi = UnaryExpression;
-global using c_ch = CastExpression;
-global using c_bh = PostIncrementExpression;
-global using c_bg = PostDecrementExpression;
-global using c_bl = IndexExpression;
-global using c_bk = BuiltInTypeExpression;
-global using c_cb = FieldAccessExpression;
-global using c_ca = IdentifierExpression;
-global using c_bw = FunctionCallExpression;
-global using c_ce = StringExpression;
-global using c_cd = StringLiteral;
-global using c_bd = ArrayExpression;
-global using c_be = CharExpression;
-global using c_by = IntegerLiteral;
-global using c_bz = LongLiteral;
-global using c_bt = FloatExpression;
-global using c_bs = DoubleExpression;
-global using c_bf = ListExpression;
 global using IfElement = IfStatement;
 global using BlockElement = TagElement;
 global using ExpressionStatementElement = SetStatement;

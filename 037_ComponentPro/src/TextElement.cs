@@ -5,10 +5,10 @@ using System;
 /// <summary>
 /// Holds a run of literal template text, stored exactly as given.
 /// </summary>
-internal sealed class TextElement : c_d
+internal sealed class TextElement : Element
 {
   readonly String data;
-public TextElement(int pos,int line,int column,String data) : base(pos,line,column,c_n.a)
+public TextElement(int pos,int line,int column,String data) : base(pos,line,column,ElementType.a)
  {
 this.data = data;
 }

@@ -12,8 +12,8 @@ internal sealed class Token
   readonly int line;
   readonly int column;
   readonly String data;
-  readonly c_m type_;
-public Token(int position,int line,int column,c_m tokenType,String data)
+  readonly TokenType type_;
+public Token(int position,int line,int column,TokenType tokenType,String data)
  {
 this.type_ = tokenType;
 this.data = data;
@@ -37,7 +37,7 @@ public String Data
  {
     get { return this.data; }
     }
-public c_m TokenType
+public TokenType TokenType
  {
     get { return this.type_; }
     }

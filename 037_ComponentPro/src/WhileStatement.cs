@@ -1,11 +1,11 @@
-internal sealed class WhileStatement : c_z
+internal sealed class WhileStatement : TagElement
 {
-  readonly c_y condition;
-public WhileStatement(int pos,int line,int column,c_y cond) : base(pos,line,column,c_n.l,"while")
+  readonly Expression condition;
+public WhileStatement(int pos,int line,int column,Expression cond) : base(pos,line,column,ElementType.l,"while")
  {
 condition = cond;
 }
-public c_y Condition
+public Expression Condition
  {
     get { return this.condition; }
     }

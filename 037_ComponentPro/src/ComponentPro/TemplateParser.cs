@@ -8,7 +8,7 @@ namespace ComponentPro
     /// <summary>
     /// Represents the parser component that parses the tokenizer tokens and produces the parse tree of a template.
     /// </summary>
-    sealed class c_bc : c_i
+    sealed class TemplateParser : Tokenizer
     {
         /// <summary>
         /// Stack holds the templates found in parsed template by order in which they were parsed
@@ -23,17 +23,17 @@ namespace ComponentPro
         /// <summary>
         /// Stack holds the current elements collections by the nesting order
         /// </summary>
-        private readonly System.Collections.Generic.Stack<List<c_d>> elementsStack;
+        private readonly System.Collections.Generic.Stack<List<Element>> elementsStack;
 
         /// <summary>
         /// Represents the current working parse elements collection 
         /// </summary>
-        private List<c_d> currentElements;
+        private List<Element> currentElements;
 
         /// <summary>
         /// Represents the current token
         /// </summary>
-        private c_r currentToken;
+        private Token currentToken;
 
         ///<summary>
         ///Represents the component that parses the tokenizer tokens and produces the parse tree of a template.
@@ -43,14 +43,14 @@ namespace ComponentPro
         ///<param name="templateEngine">Represents the owner template</param>
         ///<param name="preNamespaces">Represents the namespaces used for preconfiguring <see cref="UltimateStringCollection"/></param>
         ///<param name="projectKey">Represents the project key</param>
-        public c_bc(ComponentPro.TemplateEngineSettings settings, string input, ComponentPro.Template templateEngine, ComponentPro.Collections.TemplateEngine.UltimateStringCollection preNamespaces, string projectKey)
+        public TemplateParser(ComponentPro.TemplateEngineSettings settings, string input, ComponentPro.Template templateEngine, ComponentPro.Collections.TemplateEngine.UltimateStringCollection preNamespaces, string projectKey)
             : base(settings, projectKey)
         {
             // The root template owns the first elements collection. Nested statements push further
             // collections on top of it.
             templateStack = new Stack<Template>();
-            currentTemplate = new Template(input, templateEngine, new List<c_d>(), new Dictionary<string,Template>(), preNamespaces);
-            elementsStack = new Stack<List<c_d>>();
+            currentTemplate = new Template(input, templateEngine, new List<Element>(), new Dictionary<string,Template>(), preNamespaces);
+            elementsStack = new Stack<List<Element>>();
             currentElements = currentTemplate.Elements;
         }
 
@@ -58,7 +58,7 @@ namespace ComponentPro
         /// Push the new working parse elements collection into collection stack
         /// </summary>
         /// <param name="newElements">Represents the new working parse elements collection</param>
-        private void PushElements(List<c_d> newElements)
+        private void PushElements(List<Element> newElements)
         {
             elementsStack.Push(currentElements);
             currentElements = newElements;
@@ -68,7 +68,7 @@ namespace ComponentPro
         /// pop the current working parse elements collection and return the parsed element
         /// </summary>
         /// <returns>Latest parsed element</returns>
-        private c_d PopElements()
+        private Element PopElements()
         {
             // Returns null when nothing was pushed or the restored collection is empty. Callers
             // treat null as "no element to continue".
@@ -107,9 +107,9 @@ namespace ComponentPro
         /// Returns the current token and advance to the next token.
         /// </summary>
         /// <returns>Current token</returns>
-        private c_r ReadToken()
+        private Token ReadToken()
         {
-            c_r result = currentToken;
+            Token result = currentToken;
             currentToken = NextToken;
             return result;
         }
@@ -120,234 +120,234 @@ namespace ComponentPro
         /// <param name="settings">TemplateEngineSettings object</param>
         /// <param name="mt">token type id</param>
         /// <returns>The text element for the specified kind.</returns>
-        internal static string c_a6750b98(TemplateEngineSettings settings, c_m mt)
+        internal static string c_a6750b98(TemplateEngineSettings settings, TokenType mt)
         {
             // Maps a token kind to its source text for error messages. Kinds with no fixed text
             // give an empty string.
             switch (mt)
             {
-                case c_m.e:
+                case TokenType.e:
                     {
                         return settings.BeginChar + "%";
                     }
-                case c_m.f:
+                case TokenType.f:
                     {
                         return settings.EndChar.ToString();
                     }
-                case c_m.g:
+                case TokenType.g:
                     {
                         return "/" + settings.EndChar;
                     }
-                case c_m.h:
+                case TokenType.h:
                     {
                         return settings.BeginChar + "$";
                     }
-                case c_m.i:
+                case TokenType.i:
                     {
                         // Both expression delimiters share the same character.
                         return settings.BeginEndExpressionChar.ToString();
                     }
-                case c_m.j:
+                case TokenType.j:
                     {
                         return settings.BeginEndExpressionChar.ToString();
                     }
-                case c_m.k:
+                case TokenType.k:
                     {
                         return "(";
                     }
-                case c_m.l:
+                case TokenType.l:
                     {
                         return ")";
                     }
-                case c_m.m:
+                case TokenType.m:
                     {
                         return "[";
                     }
-                case c_m.n:
+                case TokenType.n:
                     {
                         return "]";
                     }
-                case c_m.o:
+                case TokenType.o:
                     {
                         return ".";
                     }
-                case c_m.p:
+                case TokenType.p:
                     {
                         return ",";
                     }
-                case c_m.q:
+                case TokenType.q:
                     {
                         return "+";
                     }
-                case c_m.r:
+                case TokenType.r:
                     {
                         return "++";
                     }
-                case c_m.s:
+                case TokenType.s:
                     {
                         return "-";
                     }
-                case c_m.t:
+                case TokenType.t:
                     {
                         return "--";
                     }
-                case c_m.u:
+                case TokenType.u:
                     {
                         return "*";
                     }
-                case c_m.v:
+                case TokenType.v:
                     {
                         return "/";
                     }
-                case c_m.w:
+                case TokenType.w:
                     {
                         return "%";
                     }
-                case c_m.x:
+                case TokenType.x:
                     {
                         return "=";
                     }
-                case c_m.y:
+                case TokenType.y:
                     {
                         return "+=";
                     }
-                case c_m.z:
+                case TokenType.z:
                     {
                         return "-=";
                     }
-                case c_m.ba:
+                case TokenType.ba:
                     {
                         return "*=";
                     }
-                case c_m.bb:
+                case TokenType.bb:
                     {
                         return "/=";
                     }
-                case c_m.bc:
+                case TokenType.bc:
                     {
                         return "%=";
                     }
-                case c_m.bd:
+                case TokenType.bd:
                     {
                         return "&=";
                     }
-                case c_m.be:
+                case TokenType.be:
                     {
                         return "|=";
                     }
-                case c_m.bf:
+                case TokenType.bf:
                     {
                         return "^=";
                     }
-                case c_m.bg:
+                case TokenType.bg:
                     {
                         return "<<=";
                     }
-                case c_m.bh:
+                case TokenType.bh:
                     {
                         return ">>=";
                     }
-                case c_m.bk:
+                case TokenType.bk:
                     {
                         return ">";
                     }
-                case c_m.bi:
+                case TokenType.bi:
                     {
                         return "==";
                     }
-                case c_m.bj:
+                case TokenType.bj:
                     {
                         return "!=";
                     }
-                case c_m.bm:
+                case TokenType.bm:
                     {
                         return ">=";
                     }
-                case c_m.bl:
+                case TokenType.bl:
                     {
                         return "<";
                     }
-                case c_m.bn:
+                case TokenType.bn:
                     {
                         return "<=";
                     }
-                case c_m.bo:
+                case TokenType.bo:
                     {
                         return "&&";
                     }
-                case c_m.bp:
+                case TokenType.bp:
                     {
                         return "||";
                     }
-                case c_m.bq:
+                case TokenType.bq:
                     {
                         return "?";
                     }
-                case c_m.br:
+                case TokenType.br:
                     {
                         return ":";
                     }
-                case c_m.bt:
+                case TokenType.bt:
                     {
                         return ";";
                     }
-                case c_m.cb:
+                case TokenType.cb:
                     {
                         return "is";
                     }
-                case c_m.bu:
+                case TokenType.bu:
                     {
                         return "!";
                     }
-                case c_m.ca:
+                case TokenType.ca:
                     {
                         return "~";
                     }
-                case c_m.bv:
+                case TokenType.bv:
                     {
                         return "&";
                     }
-                case c_m.bw:
+                case TokenType.bw:
                     {
                         return "|";
                     }
-                case c_m.bx:
+                case TokenType.bx:
                     {
                         return "^";
                     }
-                case c_m.by:
+                case TokenType.by:
                     {
                         return "<<";
                     }
-                case c_m.bz:
+                case TokenType.bz:
                     {
                         return ">>";
                     }
-                case c_m.cc:
+                case TokenType.cc:
                     {
                         return "#";
                     }
-                case c_m.cl:
+                case TokenType.cl:
                     {
                         return settings.BeginChar.ToString();
                     }
-                case c_m.cm:
+                case TokenType.cm:
                     {
                         return settings.EndChar.ToString();
                     }
-                case c_m.cn:
+                case TokenType.cn:
                     {
                         return settings.BeginChar.ToString();
                     }
-                case c_m.co:
+                case TokenType.co:
                     {
                         return settings.EndChar.ToString();
                     }
-                case c_m.cp:
+                case TokenType.cp:
                     {
                         return settings.BeginChar + "#";
                     }
-                case c_m.cq:
+                case TokenType.cq:
                     {
                         return "#" + settings.EndChar;
                     }
@@ -363,7 +363,7 @@ namespace ComponentPro
         /// </summary>
         /// <param name="kind">Expected token kind</param>
         /// <returns>Current token</returns>
-        private c_r ReadToken(c_m kind)
+        private Token ReadToken(TokenType kind)
         {
             // The token is consumed before the kind is checked. On a mismatch the error reports
             // the offending token and the expected text from c_a6750b98 with the kind name.
@@ -387,42 +387,42 @@ namespace ComponentPro
             {
                 switch (currentToken.TokenType)
                 {
-                    case c_m.a:
+                    case TokenType.a:
                         {
                             return currentTemplate;
                         }
-                    case c_m.e:
+                    case TokenType.e:
                         {
                             ParseStatement();
                             continue;
                         }
-                    case c_m.d:
+                    case TokenType.d:
                         {
-                            var textElement = new c_ba(CurrentPos, CurrentLine, CurrentColumn, currentToken.Data);
+                            var textElement = new TextElement(CurrentPos, CurrentLine, CurrentColumn, currentToken.Data);
                             ReadToken();
                             currentElements.Add(textElement);
                             continue;
                         }
-                    case c_m.h:
+                    case TokenType.h:
                         {
                             // A closing tag. Only a closing "template" tag restores the enclosing
                             // template. Every closing tag pops one elements collection, so tags
                             // must nest exactly like their openers.
-                            ReadToken(c_m.h);
+                            ReadToken(TokenType.h);
                             if (currentToken.Data == "template")
                                 c_2da5ddba();
-                            ReadToken(c_m.c);
-                            ReadToken(c_m.f);
+                            ReadToken(TokenType.c);
+                            ReadToken(TokenType.f);
                             // The returned element is not needed here; the call only restores the
                             // enclosing collection.
                             PopElements();
                             continue;
                         }
-                    case c_m.i:
+                    case TokenType.i:
                         {
-                            ReadToken(c_m.i);
+                            ReadToken(TokenType.i);
                             currentElements.Add(ParseExpression());
-                            ReadToken(c_m.j);
+                            ReadToken(TokenType.j);
                             continue;
                         }
                     default:
@@ -438,34 +438,34 @@ namespace ComponentPro
         /// </summary>
         private void ParseStatement()
         {
-            ReadToken(c_m.e);
-            c_g state;
-            c_r statement;
-            c_r startToken = currentToken;
+            ReadToken(TokenType.e);
+            TokenizerState state;
+            Token statement;
+            Token startToken = currentToken;
             // Saves the tokenizer state before the keyword is read, so the default branch can
             // rewind when the word turns out not to be a statement keyword.
             SaveState(out state);
-            var token = ReadToken(c_m.c);
+            var token = ReadToken(TokenType.c);
             switch (token.Data)
             {
                 case "if":
                     {
-                        c_bx ifElement = new c_bx(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
+                        IfStatement ifElement = new IfStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                         currentElements.Add(ifElement);
                         PushElements(ifElement.InnerElements);
-                        ReadToken(c_m.f);
+                        ReadToken(TokenType.f);
                         break;
                     }
                 case "elseif":
                     {
                         // Pops back to the enclosing collection. The element before this tag there
                         // must be the "if" being continued, otherwise the tag is rejected.
-                        c_bx ifElement = PopElements() as c_bx;
+                        IfStatement ifElement = PopElements() as IfStatement;
 
                         if (ifElement != null)
                         {
 
-                            c_bx elseifElement = new c_bx(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
+                            IfStatement elseifElement = new IfStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
 
                             // LastIf tracks the tail of the elseif chain, so each new branch hangs
                             // off the previous one instead of replacing the first FalseCase.
@@ -475,7 +475,7 @@ namespace ComponentPro
                                 ifElement.LastIf.FalseCase = elseifElement;
 
                             ifElement.LastIf = elseifElement;
-                            ReadToken(c_m.f);
+                            ReadToken(TokenType.f);
                             PushElements(elseifElement.InnerElements);
                             break;
                         }
@@ -485,17 +485,17 @@ namespace ComponentPro
                     {
                         // Same lookup as elseif: the last element of the enclosing collection must
                         // be an if element.
-                        c_bx ifElement = PopElements() as c_bx;
+                        IfStatement ifElement = PopElements() as IfStatement;
                         if (ifElement != null)
                         {
-                            c_z elseElement = new c_z(CurrentPos, CurrentLine, CurrentColumn, c_n.i, "else");
+                            TagElement elseElement = new TagElement(CurrentPos, CurrentLine, CurrentColumn, ElementType.i, "else");
                             // The else branch attaches to the tail of the chain, or directly to
                             // the if when there was no elseif.
                             if (ifElement.LastIf == null)
                                 ifElement.FalseCase = elseElement;
                             else
                                 ifElement.LastIf.FalseCase = elseElement;
-                            ReadToken(c_m.f);
+                            ReadToken(TokenType.f);
                             PushElements(elseElement.InnerElements);
                             break;
                         }
@@ -508,40 +508,40 @@ namespace ComponentPro
                         // Anything else after an expression is a syntax error.
                         do
                         {
-                            var setElement = new c_cc(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
+                            var setElement = new SetStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                             currentElements.Add(setElement);
                             token = ReadToken();
-                            if (token.TokenType == c_m.g)
+                            if (token.TokenType == TokenType.g)
                                 return;
-                            if (token.TokenType != c_m.bt)
+                            if (token.TokenType != TokenType.bt)
                                 throw new TemplateEngineException(token.Position, token.Line, token.Column, TemplateEngineExceptionStatus.TemplateUnexpected, token.Data);
                         }
-                        while (currentToken.TokenType != c_m.g);
+                        while (currentToken.TokenType != TokenType.g);
                         ReadToken();
                         break;
                     }
                 case "usetemplate":
                     {
-                        statement = ReadToken(c_m.c);
-                        c_y arg = ParseExpression();
-                        var result = new c_bj(token.Position, token.Line, token.Column, statement.Data, arg);
+                        statement = ReadToken(TokenType.c);
+                        Expression arg = ParseExpression();
+                        var result = new IncludeElement(token.Position, token.Line, token.Column, statement.Data, arg);
                         currentElements.Add(result);
-                        ReadToken(c_m.g);
+                        ReadToken(TokenType.g);
                         break;
                     }
                 case "rendertemplate":
                     {
-                        statement = ReadToken(c_m.c);
+                        statement = ReadToken(TokenType.c);
                         StringBuilder statementText = new StringBuilder(statement.Data);
 
                         // Builds a dotted or otherwise joined template name. Each separator token
                         // must be followed by an identifier, so "a.b.c" is accepted and "a." is
                         // rejected.
-                        while (currentToken.TokenType == c_m.o || currentToken.TokenType == c_m.bs)
+                        while (currentToken.TokenType == TokenType.o || currentToken.TokenType == TokenType.bs)
                         {
                             statementText.Append(currentToken.Data);
                             ReadToken();
-                            if (currentToken.TokenType == c_m.c)
+                            if (currentToken.TokenType == TokenType.c)
                             {
                                 statementText.Append(currentToken.Data);
                                 ReadToken();
@@ -550,13 +550,13 @@ namespace ComponentPro
                                 throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateIdentifierExpected, currentToken.TokenType.ToString());
                         }
 
-                        List<c_y> arguments = new List<c_y>();
+                        List<Expression> arguments = new List<Expression>();
 
                         // Arguments are whole expressions with no separator token. The list ends
                         // at the closing token, or at end of input, which is also consumed.
                         while (true)
                         {
-                            if (currentToken.TokenType == c_m.g || currentToken.TokenType == c_m.a)
+                            if (currentToken.TokenType == TokenType.g || currentToken.TokenType == TokenType.a)
                             {
                                 ReadToken();
                                 break;
@@ -565,27 +565,27 @@ namespace ComponentPro
                                 arguments.Add(ParseExpression());
                         }
 
-                        var result = new c_cf(statement.Position, statement.Line, statement.Column, statementText.ToString(), arguments);
+                        var result = new CustomStatement(statement.Position, statement.Line, statement.Column, statementText.ToString(), arguments);
                         currentElements.Add(result);
                         break;
                     }
                 case "template":
                     {
-                        var newTemplateToken = ReadToken(c_m.c);
+                        var newTemplateToken = ReadToken(TokenType.c);
                         UltimateStringCollection arguments = new UltimateStringCollection();
 
                         // Optional parameter names, separated by commas, until the closing end
                         // char. "template t a, b" yields the names a and b.
-                        if (currentToken.TokenType != c_m.f)
+                        if (currentToken.TokenType != TokenType.f)
                         {
                             while (true)
                             {
                                 string curAttributeName = currentToken.Data;
-                                ReadToken(c_m.c);
+                                ReadToken(TokenType.c);
                                 arguments.Add(curAttributeName);
-                                if (currentToken.TokenType == c_m.f)
+                                if (currentToken.TokenType == TokenType.f)
                                     break;
-                                else if (currentToken.TokenType == c_m.p)
+                                else if (currentToken.TokenType == TokenType.p)
                                     ReadToken();
                                 else
                                     throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateInvalidName, currentToken.Data);
@@ -594,54 +594,54 @@ namespace ComponentPro
 
                         // The new template is created with currentTemplate as its parent and
                         // registered by name in that parent.
-                        var result = new Template(newTemplateToken.Data, currentTemplate, new List<c_d>(), new Dictionary<string, Template>(), arguments);
+                        var result = new Template(newTemplateToken.Data, currentTemplate, new List<Element>(), new Dictionary<string, Template>(), arguments);
                         currentTemplate.Templates.Add(newTemplateToken.Data, result);
                         // Order matters: the body collection is pushed before the template becomes
                         // current. The closing "template" tag undoes both, template first, then
                         // elements.
                         PushElements(result.Elements);
                         c_b468768b(result);
-                        ReadToken(c_m.f);
+                        ReadToken(TokenType.f);
                         break;
                     }
                 case "while":
                     {
-                        c_cg whileElement = new c_cg(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
+                        WhileStatement whileElement = new WhileStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                         currentElements.Add(whileElement);
                         PushElements(whileElement.InnerElements);
-                        ReadToken(c_m.f);
+                        ReadToken(TokenType.f);
                         break;
                     }
                 case "do":
                     {
-                        c_br doElement = new c_br(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
+                        DoElement doElement = new DoElement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                         currentElements.Add(doElement);
                         PushElements(doElement.InnerElements);
-                        ReadToken(c_m.f);
+                        ReadToken(TokenType.f);
                         break;
                     }
                 case "break":
                     {
-                        currentElements.Add(new c_bo(CurrentPos, CurrentLine, CurrentColumn));
-                        ReadToken(c_m.g);
+                        currentElements.Add(new BreakElement(CurrentPos, CurrentLine, CurrentColumn));
+                        ReadToken(TokenType.g);
                         break;
                     }
                 case "continue":
                     {
-                        currentElements.Add(new c_bp(CurrentPos, CurrentLine, CurrentColumn));
-                        ReadToken(c_m.g);
+                        currentElements.Add(new ContinueElement(CurrentPos, CurrentLine, CurrentColumn));
+                        ReadToken(TokenType.g);
                         break;
                     }
                 case "foreach":
                     {
-                        statement = (ReadToken(c_m.c));
+                        statement = (ReadToken(TokenType.c));
                         string valueName = null;
                         // Optional second loop variable: "foreach k, v in expr". Without the comma
                         // valueName stays null.
-                        if (currentToken.TokenType == c_m.p)
+                        if (currentToken.TokenType == TokenType.p)
                         {
                             ReadToken();
-                            if (currentToken.TokenType == c_m.c)
+                            if (currentToken.TokenType == TokenType.c)
                             {
                                 valueName = currentToken.Data;
                                 ReadToken();
@@ -651,13 +651,13 @@ namespace ComponentPro
                         }
 
                         // "in" must be an identifier token whose text is "in".
-                        if (currentToken.Data == "in" && currentToken.TokenType == c_m.c)
+                        if (currentToken.Data == "in" && currentToken.TokenType == TokenType.c)
                         {
                             ReadToken();
-                            c_bu foreachElement = new c_bu(CurrentPos, CurrentLine, CurrentColumn, statement.Data, valueName, ParseExpression());
+                            ForEachStatement foreachElement = new ForEachStatement(CurrentPos, CurrentLine, CurrentColumn, statement.Data, valueName, ParseExpression());
                             currentElements.Add(foreachElement);
                             PushElements(foreachElement.InnerElements);
-                            ReadToken(c_m.f);
+                            ReadToken(TokenType.f);
 
                         }
                         else
@@ -668,17 +668,17 @@ namespace ComponentPro
                     {
                         // Form is "for name = start to end". "to" is matched by its text, whatever
                         // its token kind.
-                        var nameToken = ReadToken(c_m.c);
-                        ReadToken(c_m.x);
-                        c_y intial = ParseExpression();
+                        var nameToken = ReadToken(TokenType.c);
+                        ReadToken(TokenType.x);
+                        Expression intial = ParseExpression();
                         if (currentToken.Data != "to")
                             throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateInvalidForStatement, currentToken.Data);
                         ReadToken();
-                        c_y end = ParseExpression();
-                        c_bv forElement = new c_bv(CurrentPos, CurrentLine, CurrentColumn, nameToken.Data, intial, end);
+                        Expression end = ParseExpression();
+                        ForStatement forElement = new ForStatement(CurrentPos, CurrentLine, CurrentColumn, nameToken.Data, intial, end);
                         currentElements.Add(forElement);
                         PushElements(forElement.InnerElements);
-                        ReadToken(c_m.f);
+                        ReadToken(TokenType.f);
                         break;
                     }
                 default:
@@ -693,15 +693,15 @@ namespace ComponentPro
                         // the ReadToken below consumes the closer.
                         do
                         {
-                            var result = new c_cc(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
+                            var result = new SetStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                             currentElements.Add(result);
                             token = ReadToken();
-                            if (token.TokenType == c_m.g)
+                            if (token.TokenType == TokenType.g)
                                 return;
-                            if (token.TokenType != c_m.bt)
+                            if (token.TokenType != TokenType.bt)
                                 throw new TemplateEngineException(token.Position, token.Line, token.Column, TemplateEngineExceptionStatus.TemplateUnexpected, token.Data);
                         }
-                        while (currentToken.TokenType != c_m.g);
+                        while (currentToken.TokenType != TokenType.g);
                         ReadToken();
                         break;
                     }
@@ -712,18 +712,18 @@ namespace ComponentPro
         /// Parses comma-separated arguments up to ')' but leaves ')' for the caller. An immediate
         /// ')' gives an empty list. Every argument after the first needs a leading comma.
         /// </summary>
-        private List<c_y> ParseArguments()
+        private List<Expression> ParseArguments()
         {
-            List<c_y> result = new List<c_y>();
+            List<Expression> result = new List<Expression>();
 
             int count = 0;
             while (true)
             {
-                if (currentToken.TokenType == c_m.l)
+                if (currentToken.TokenType == TokenType.l)
                     break;
 
                 if (count > 0)
-                    ReadToken(c_m.p);
+                    ReadToken(TokenType.p);
 
                 result.Add(ParseExpression());
 
@@ -736,7 +736,7 @@ namespace ComponentPro
         /// Parses full expressions, which includes all possible operators 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseExpression()
+        private Expression ParseExpression()
         {
             // Assignment operators have the lowest precedence. Their right side is parsed at
             // logical-or level, so "a = b = c" or "a = b ? c : d" needs parentheses on the right.
@@ -744,71 +744,71 @@ namespace ComponentPro
 
             switch (currentToken.TokenType)
             {
-                case c_m.x:
+                case TokenType.x:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.a);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.a);
                     }
-                case c_m.y:
+                case TokenType.y:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.b);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.b);
                     }
-                case c_m.z:
+                case TokenType.z:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.c);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.c);
                     }
-                case c_m.ba:
+                case TokenType.ba:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.d);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.d);
                     }
-                case c_m.bb:
+                case TokenType.bb:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.e);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.e);
                     }
-                case c_m.bc:
+                case TokenType.bc:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.f);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.f);
                     }
-                case c_m.bd:
+                case TokenType.bd:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.g);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.g);
                     }
-                case c_m.be:
+                case TokenType.be:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.h);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.h);
                     }
-                case c_m.bf:
+                case TokenType.bf:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.i);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.i);
                     }
-                case c_m.bg:
+                case TokenType.bg:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.j);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.j);
                     }
-                case c_m.bh:
+                case TokenType.bh:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new c_bm(left.Position, left.Line, left.Column, left, right, c_j.k);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.k);
                     }
                 default:
                     {
@@ -821,19 +821,19 @@ namespace ComponentPro
         /// Parses conditional expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseConditional()
+        private Expression ParseConditional()
         {
             // Both branches of "?:" are full expressions, so "a ? b : c ? d : e" nests to the
             // right.
             var left = ParseLogicalOr();
 
-            if (currentToken.TokenType == c_m.bq)
+            if (currentToken.TokenType == TokenType.bq)
             {
                 ReadToken();
                 var middle = ParseExpression();
-                ReadToken(c_m.br);
+                ReadToken(TokenType.br);
                 var right = ParseExpression();
-                return new c_bq(left.Position, left.Line, left.Column, left, middle, right);
+                return new ConditionalExpression(left.Position, left.Line, left.Column, left, middle, right);
             }
             return left;
         }
@@ -842,15 +842,15 @@ namespace ComponentPro
         /// Parses logical OR expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseLogicalOr()
+        private Expression ParseLogicalOr()
         {
             var left = ParseLogicalAnd();
 
-            while (currentToken.TokenType == c_m.bp)
+            while (currentToken.TokenType == TokenType.bp)
             {
                 ReadToken();
                 var right = ParseLogicalAnd();
-                left = new c_bn(left.Position, left.Line, left.Column, left, c_k.f, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.f, right);
             }
             return left;
         }
@@ -859,15 +859,15 @@ namespace ComponentPro
         /// Parses logical AND expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseLogicalAnd()
+        private Expression ParseLogicalAnd()
         {
             var left = ParseBitwiseOr();
 
-            while (currentToken.TokenType == c_m.bo)
+            while (currentToken.TokenType == TokenType.bo)
             {
                 ReadToken();
                 var right = ParseBitwiseOr();
-                left = new c_bn(left.Position, left.Line, left.Column, left, c_k.g, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.g, right);
             }
             return left;
         }
@@ -875,15 +875,15 @@ namespace ComponentPro
         /// Parses bitwise OR expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseBitwiseOr()
+        private Expression ParseBitwiseOr()
         {
             var left = ParseBitwiseXor();
 
-            while (currentToken.TokenType == c_m.bw)
+            while (currentToken.TokenType == TokenType.bw)
             {
                 ReadToken();
                 var right = ParseBitwiseXor();
-                left = new c_bn(left.Position, left.Line, left.Column, left, c_k.q, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.q, right);
             }
             return left;
         }
@@ -892,15 +892,15 @@ namespace ComponentPro
         /// Parses bitwise XOR expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseBitwiseXor()
+        private Expression ParseBitwiseXor()
         {
             var left = ParseBitwiseAnd();
 
-            while (currentToken.TokenType == c_m.bx)
+            while (currentToken.TokenType == TokenType.bx)
             {
                 ReadToken();
                 var right = ParseBitwiseAnd();
-                left = new c_bn(left.Position, left.Line, left.Column, left, c_k.r, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.r, right);
             }
             return left;
         }
@@ -910,15 +910,15 @@ namespace ComponentPro
         /// Parses bitwise AND expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseBitwiseAnd()
+        private Expression ParseBitwiseAnd()
         {
             var left = ParseRelational();
 
-            while (currentToken.TokenType == c_m.bv)
+            while (currentToken.TokenType == TokenType.bv)
             {
                 ReadToken();
                 var right = ParseRelational();
-                left = new c_bn(left.Position, left.Line, left.Column, left, c_k.p, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.p, right);
             }
             return left;
         }
@@ -927,7 +927,7 @@ namespace ComponentPro
         /// Parses relational expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseRelational()
+        private Expression ParseRelational()
         {
             // Not a loop: at most one comparison per level, so "a < b < c" stops after "a < b" and
             // leaves "<" unconsumed. '#' is also parsed at this level.
@@ -935,47 +935,47 @@ namespace ComponentPro
 
             switch (currentToken.TokenType)
             {
-                case c_m.bi:
+                case TokenType.bi:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.h, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.h, right);
                     }
-                case c_m.bj:
+                case TokenType.bj:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.i, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.i, right);
                     }
-                case c_m.bk:
+                case TokenType.bk:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.j, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.j, right);
                     }
-                case c_m.bm:
+                case TokenType.bm:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.l, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.l, right);
                     }
-                case c_m.bl:
+                case TokenType.bl:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.k, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.k, right);
                     }
-                case c_m.bn:
+                case TokenType.bn:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.m, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.m, right);
                     }
-                case c_m.cc:
+                case TokenType.cc:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new c_bn(left.Position, left.Line, left.Column, left, c_k.s, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.s, right);
                     }
                 default:
                     {
@@ -988,27 +988,27 @@ namespace ComponentPro
         /// Parses shift expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseShift()
+        private Expression ParseShift()
         {
             var left = ParseAdditive();
 
             // Left-associative: "a << b >> c" becomes "(a << b) >> c".
-            while (currentToken.TokenType == c_m.by || currentToken.TokenType == c_m.bz)
+            while (currentToken.TokenType == TokenType.by || currentToken.TokenType == TokenType.bz)
             {
                 switch (currentToken.TokenType)
                 {
-                    case c_m.bz:
+                    case TokenType.bz:
                         {
                             ReadToken();
                             var right = ParseAdditive();
-                            left = new c_bn(left.Position, left.Line, left.Column, left, c_k.o, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.o, right);
                             break;
                         }
-                    case c_m.by:
+                    case TokenType.by:
                         {
                             ReadToken();
                             var right = ParseAdditive();
-                            left = new c_bn(left.Position, left.Line, left.Column, left, c_k.n, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.n, right);
                             break;
                         }
                 }
@@ -1020,17 +1020,17 @@ namespace ComponentPro
         /// Parses additive expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseAdditive()
+        private Expression ParseAdditive()
         {
             var left = ParseMultiplicative();
 
             // Left-associative: "a - b + c" becomes "(a - b) + c".
-            while (currentToken.TokenType == c_m.q || currentToken.TokenType == c_m.s)
+            while (currentToken.TokenType == TokenType.q || currentToken.TokenType == TokenType.s)
             {
-                var op = currentToken.TokenType == c_m.q ? c_k.a : c_k.b;
+                var op = currentToken.TokenType == TokenType.q ? BinaryOperator.a : BinaryOperator.b;
                 ReadToken();
                 var right = ParseMultiplicative();
-                left = new c_bn(left.Position, left.Line, left.Column, left, op, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, op, right);
             }
             return left;
         }
@@ -1039,34 +1039,34 @@ namespace ComponentPro
         /// Parse multiplicative expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseMultiplicative()
+        private Expression ParseMultiplicative()
         {
             var left = ParseUnary();
 
-            while (currentToken.TokenType == c_m.u || currentToken.TokenType == c_m.v ||
-                currentToken.TokenType == c_m.w)
+            while (currentToken.TokenType == TokenType.u || currentToken.TokenType == TokenType.v ||
+                currentToken.TokenType == TokenType.w)
             {
                 switch (currentToken.TokenType)
                 {
-                    case c_m.u:
+                    case TokenType.u:
                         {
                             ReadToken();
                             var right = ParseUnary();
-                            left = new c_bn(left.Position, left.Line, left.Column, left, c_k.c, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.c, right);
                             break;
                         }
-                    case c_m.v:
+                    case TokenType.v:
                         {
                             ReadToken();
                             var right = ParseUnary();
-                            left = new c_bn(left.Position, left.Line, left.Column, left, c_k.d, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.d, right);
                             break;
                         }
-                    case c_m.w:
+                    case TokenType.w:
                         {
                             ReadToken();
                             var right = ParseUnary();
-                            left = new c_bn(left.Position, left.Line, left.Column, left, c_k.e, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.e, right);
                             break;
                         }
                 }
@@ -1079,68 +1079,68 @@ namespace ComponentPro
         /// Parse unary expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseUnary()
+        private Expression ParseUnary()
         {
             // The operand of a prefix operator is parsed at indexer level. Prefix operators do not
             // stack, and no postfix "++" or "--" applies inside them.
             var tokenType = currentToken.TokenType;
             switch (tokenType)
             {
-                case c_m.q:
+                case TokenType.q:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new c_bi(position, line, column, c_l.a, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.a, result);
                     }
-                case c_m.s:
+                case TokenType.s:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new c_bi(position, line, column, c_l.b, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.b, result);
                     }
-                case c_m.ca:
+                case TokenType.ca:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new c_bi(position, line, column, c_l.c, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.c, result);
                     }
-                case c_m.bu:
+                case TokenType.bu:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new c_bi(position, line, column, c_l.d, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.d, result);
                     }
-                case c_m.r:
+                case TokenType.r:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new c_bi(position, line, column, c_l.e, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.e, result);
                     }
-                case c_m.t:
+                case TokenType.t:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new c_bi(position, line, column, c_l.f, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.f, result);
                     }
-                case c_m.k:
+                case TokenType.k:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
@@ -1209,8 +1209,8 @@ namespace ComponentPro
                         // indexer level.
                         ReadToken();
                         var expr = ParseTypeName();
-                        ReadToken(c_m.l);
-                        var resultx = new c_ch(position, line, column, expr, ParseIndexer());
+                        ReadToken(TokenType.l);
+                        var resultx = new CastExpression(position, line, column, expr, ParseIndexer());
                         return resultx;
                     }
                 default:
@@ -1223,21 +1223,21 @@ namespace ComponentPro
         /// <summary>
         /// At most one postfix "++" or "--" after an indexer-level operand.
         /// </summary>
-        private c_y ParsePostfix()
+        private Expression ParsePostfix()
         {
             var result = ParseIndexer();
 
             switch (currentToken.TokenType)
             {
-                case c_m.r:
+                case TokenType.r:
                     {
                         ReadToken();
-                        return new c_bh(result.Position, result.Line, result.Column, result);
+                        return new PostIncrementExpression(result.Position, result.Line, result.Column, result);
                     }
-                case c_m.t:
+                case TokenType.t:
                     {
                         ReadToken();
-                        return new c_bg(result.Position, result.Line, result.Column, result);
+                        return new PostDecrementExpression(result.Position, result.Line, result.Column, result);
                     }
                 default:
                     {
@@ -1250,18 +1250,18 @@ namespace ComponentPro
         /// Parse array access expressions 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseIndexer()
+        private Expression ParseIndexer()
         {
             // Only one index is taken. The index is a member-access expression, not a full
             // expression, so "a[i + 1]" is not accepted without parentheses.
             var result = ParseMemberAccess();
 
-            if (currentToken.TokenType == c_m.m)
+            if (currentToken.TokenType == TokenType.m)
             {
                 ReadToken();
                 var arrayIndex = ParseMemberAccess();
-                ReadToken(c_m.n);
-                result = new c_bl(result.Position, result.Line, result.Column, result, arrayIndex);
+                ReadToken(TokenType.n);
+                result = new IndexExpression(result.Position, result.Line, result.Column, result, arrayIndex);
             }
             return result;
         }
@@ -1270,9 +1270,9 @@ namespace ComponentPro
         /// Dotted identifiers up to ')', which is left for the caller. A trailing dot such as
         /// "System." is rejected.
         /// </summary>
-        private c_y ParseTypeName()
+        private Expression ParseTypeName()
         {
-            if (currentToken.TokenType == c_m.c)
+            if (currentToken.TokenType == TokenType.c)
             {
                 int position = currentToken.Position;
                 int line = currentToken.Line;
@@ -1280,15 +1280,15 @@ namespace ComponentPro
 
                 var builder = new StringBuilder();
                 bool lastIsDot = false;
-                while (currentToken.TokenType != c_m.l)
+                while (currentToken.TokenType != TokenType.l)
                 {
-                    if (currentToken.TokenType == c_m.o)
+                    if (currentToken.TokenType == TokenType.o)
                     {
                         builder.Append('.');
                         ReadToken();
                         lastIsDot = true;
                     }
-                    else if (currentToken.TokenType == c_m.c)
+                    else if (currentToken.TokenType == TokenType.c)
                     {
                         builder.Append(currentToken.Data);
                         ReadToken();
@@ -1299,35 +1299,35 @@ namespace ComponentPro
                 }
                 if (lastIsDot == true)
                     throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateUnexpected, currentToken.Data);
-                return new c_bk(position, line, column, builder.ToString());
+                return new BuiltInTypeExpression(position, line, column, builder.ToString());
             }
-            throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateExpected, currentToken.TokenType, c_m.c);
+            throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateExpected, currentToken.TokenType, TokenType.c);
         }
 
         /// <summary>
         /// Parse access Memebers (Fields and properties) 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseMemberAccess()
+        private Expression ParseMemberAccess()
         {
             var result = ParseOperand();
 
             // The inner loop consumes every chained member, so this outer loop ends unless a dot
             // follows a call without being joined to it.
-            while (currentToken.TokenType == c_m.o)
+            while (currentToken.TokenType == TokenType.o)
             {
                 var cur = currentToken.TokenType;
                 ReadToken();
-                if (cur == c_m.o)
+                if (cur == TokenType.o)
                 {
-                    var list = new System.Collections.Generic.List<c_q>();
+                    var list = new System.Collections.Generic.List<FieldReference>();
 
                     while (true)
                     {
                         var nameToken = ReadToken();
-                        var member = new c_q();
+                        var member = new FieldReference();
 
-                        if (nameToken.TokenType != c_m.c)
+                        if (nameToken.TokenType != TokenType.c)
                             throw new TemplateEngineException(nameToken.Position, nameToken.Line, nameToken.Column, TemplateEngineExceptionStatus.TemplateInvalidName, nameToken.Data + "(" + nameToken.TokenType + ")");
 
                         member.Name = nameToken.Data;
@@ -1340,7 +1340,7 @@ namespace ComponentPro
                         {
                             // Plain member access. The following token is consumed and the next
                             // name is read on the next pass.
-                            member.Type = c_p.a;
+                            member.Type = MemberFieldType.a;
                             ReadToken();
                             continue;
                         }
@@ -1348,10 +1348,10 @@ namespace ComponentPro
                         {
                             // Method call. Consumes '(' and parses the comma-separated arguments,
                             // then requires ')'. A '.' right after ')' continues the chain.
-                            member.Type = c_p.b;
+                            member.Type = MemberFieldType.b;
                             ReadToken();
                             member.Arguments = ParseArguments();
-                            ReadToken(c_m.l);
+                            ReadToken(TokenType.l);
                             if (Content[CurrentPos - 1] == '.')
                             {
                                 ReadToken();
@@ -1362,7 +1362,7 @@ namespace ComponentPro
                         break;
                     }
 
-                    result = new c_cb(result.Position, result.Line, result.Column, result, list);
+                    result = new FieldAccessExpression(result.Position, result.Line, result.Column, result, list);
                 }
             }
             return result;
@@ -1372,90 +1372,90 @@ namespace ComponentPro
         /// Parse compund operand (strings, lists, dictionaries, arrays) 
         /// </summary>
         /// <returns></returns>
-        private c_y ParseOperand()
+        private Expression ParseOperand()
         {
-            if (currentToken.TokenType == c_m.c)
+            if (currentToken.TokenType == TokenType.c)
             {
                 var nameTocken = ReadToken();
 
                 // Identifier followed by '(' is a function call. Its position is taken after ')',
                 // not from the name token.
-                if (currentToken.TokenType == c_m.k)
+                if (currentToken.TokenType == TokenType.k)
                 {
                     ReadToken();
                     var methodArgs = ParseArguments();
 
-                    ReadToken(c_m.l);
-                    return new c_bw(CurrentPos, CurrentLine, CurrentColumn, nameTocken.Data, methodArgs);
+                    ReadToken(TokenType.l);
+                    return new FunctionCallExpression(CurrentPos, CurrentLine, CurrentColumn, nameTocken.Data, methodArgs);
                 }
-                else if (currentToken.TokenType == c_m.c)
+                else if (currentToken.TokenType == TokenType.c)
                 {
                     var secTocken = currentToken.Data;
 
                     ReadToken();
-                    return new c_ca(nameTocken.Position, nameTocken.Line, nameTocken.Column, secTocken, nameTocken.Data);
+                    return new IdentifierExpression(nameTocken.Position, nameTocken.Line, nameTocken.Column, secTocken, nameTocken.Data);
                 }
-                return new c_ca(nameTocken.Position, nameTocken.Line, nameTocken.Column, nameTocken.Data);
+                return new IdentifierExpression(nameTocken.Position, nameTocken.Line, nameTocken.Column, nameTocken.Data);
             }
-            else if (currentToken.TokenType == c_m.k)
+            else if (currentToken.TokenType == TokenType.k)
             {
                 ReadToken();
                 var inner = ParseExpression();
-                ReadToken(c_m.l);
+                ReadToken(TokenType.l);
                 return inner;
             }
-            else if (currentToken.TokenType == c_m.ci)
+            else if (currentToken.TokenType == TokenType.ci)
             {
                 var openTocken = ReadToken();
-                var concat = new c_ce(openTocken.Position, openTocken.Line, openTocken.Column);
+                var concat = new StringExpression(openTocken.Position, openTocken.Line, openTocken.Column);
 
                 while (true)
                 {
                     var cur = currentToken;
-                    if (cur.TokenType == c_m.cj)
+                    if (cur.TokenType == TokenType.cj)
                     {
                         ReadToken();
                         // A string with only one part is returned unwrapped, not as a
                         // concatenation.
                         return concat.Count == 1 ? concat[0] : concat;
                     }
-                    else if (cur.TokenType == c_m.a)
+                    else if (cur.TokenType == TokenType.a)
                         throw new TemplateEngineException(cur.Position, cur.Line, cur.Column, TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile);
-                    else if (cur.TokenType == c_m.ck)
+                    else if (cur.TokenType == TokenType.ck)
                     {
                         ReadToken();
-                        concat.Add(new c_cd(cur.Position, cur.Line, cur.Column, cur.Data));
+                        concat.Add(new StringLiteral(cur.Position, cur.Line, cur.Column, cur.Data));
                         continue;
                     }
-                    else if (cur.TokenType == c_m.i)
+                    else if (cur.TokenType == TokenType.i)
                     {
                         ReadToken();
                         concat.Add(ParseExpression());
-                        ReadToken(c_m.j);
+                        ReadToken(TokenType.j);
                         continue;
                     }
                     throw new TemplateEngineException(cur.Position, cur.Line, cur.Column, TemplateEngineExceptionStatus.TemplateInvalidCharater, cur.TokenType.ToString());
                 }
             }
-            else if (currentToken.TokenType == c_m.cl)
+            else if (currentToken.TokenType == TokenType.cl)
             {
                 var openTocken = ReadToken();
-                var list = new c_bd(openTocken.Position, openTocken.Line, openTocken.Column);
+                var list = new ArrayExpression(openTocken.Position, openTocken.Line, openTocken.Column);
 
                 // List literal between BeginChar and EndChar. An empty list is allowed, and items
                 // are comma separated.
-                if (currentToken.TokenType != c_m.cm)
+                if (currentToken.TokenType != TokenType.cm)
                 {
                     while (true)
                     {
                         list.Add(ParseExpression());
 
-                        if (currentToken.TokenType == c_m.cm)
+                        if (currentToken.TokenType == TokenType.cm)
                         {
                             ReadToken();
                             break;
                         }
-                        else if (currentToken.TokenType != c_m.p)
+                        else if (currentToken.TokenType != TokenType.p)
                             throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateExpected, currentToken, "," + "(Comma) or " + Settings.EndChar + "(EndArray)");
 
                         ReadToken();
@@ -1465,67 +1465,67 @@ namespace ComponentPro
                     ReadToken();
                 return list;
             }
-            else if (currentToken.TokenType == c_m.ch)
+            else if (currentToken.TokenType == TokenType.ch)
             {
                 // Char literal: the first character of the token text is used. Empty text throws
                 // IndexOutOfRangeException.
                 var result = currentToken.Data[0];
-                var buffer = new c_be(currentToken.Position, currentToken.Line, currentToken.Column, result);
+                var buffer = new CharExpression(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return buffer;
             }
-            else if (currentToken.TokenType == c_m.ce)
+            else if (currentToken.TokenType == TokenType.ce)
             {
                 // Integer literals use the current culture, while float and double below use the
                 // invariant culture. A value out of range throws OverflowException.
                 var result = long.Parse(currentToken.Data);
-                var element = new c_bz(currentToken.Position, currentToken.Line, currentToken.Column, result);
+                var element = new LongLiteral(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == c_m.cd)
+            else if (currentToken.TokenType == TokenType.cd)
             {
                 var result = int.Parse(currentToken.Data);
-                var element = new c_by(currentToken.Position, currentToken.Line, currentToken.Column, result);
+                var element = new IntegerLiteral(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == c_m.cf)
+            else if (currentToken.TokenType == TokenType.cf)
             {
                 var result = float.Parse(currentToken.Data, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                var element = new c_bt(currentToken.Position, currentToken.Line, currentToken.Column, result);
+                var element = new FloatExpression(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == c_m.cg)
+            else if (currentToken.TokenType == TokenType.cg)
             {
                 var result = double.Parse(currentToken.Data, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                var element = new c_bs(currentToken.Position, currentToken.Line, currentToken.Column, result);
+                var element = new DoubleExpression(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == c_m.m)
+            else if (currentToken.TokenType == TokenType.m)
             {
                 var openTocken = ReadToken();
-                var dictionary = new c_bf(openTocken.Position, openTocken.Line, openTocken.Column);
+                var dictionary = new ListExpression(openTocken.Position, openTocken.Line, openTocken.Column);
 
                 // Dictionary literal is a flat comma-separated sequence: key, value, key, value.
                 // "[1, 2, 3]" has an odd count and is rejected. "[]" is empty.
-                if (currentToken.TokenType != c_m.n)
+                if (currentToken.TokenType != TokenType.n)
                 {
                     while (true)
                     {
                         dictionary.Add(ParseExpression());
 
-                        if (currentToken.TokenType == c_m.n)
+                        if (currentToken.TokenType == TokenType.n)
                         {
                             ReadToken();
                             break;
                         }
-                        else if (currentToken.TokenType == c_m.a)
+                        else if (currentToken.TokenType == TokenType.a)
                             throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile);
 
-                        ReadToken(c_m.p);
+                        ReadToken(TokenType.p);
                     }
 
                     // An odd count means a key has no value.
