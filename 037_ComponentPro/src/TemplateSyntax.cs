@@ -1,7 +1,6 @@
 // The syntax-tree, token and parser-base types of the template engine that the parser (TemplateParser), the
-// template class parser and the runtime (TemplateEngine) use and no file holds. The parser and the
-// class lexer name them by their short obfuscated names, the runtime and the tokenizer by readable
-// ones; the aliases below join each short name to the class or enum that does the job.
+// template class parser and the runtime (TemplateEngine) use and no file holds. The runtime names
+// some of them otherwise; the aliases below join each such name to the class or enum that does the job.
 global using TemplateElement = Element;
 global using BuiltInTypeCode = BuiltinType;
 global using ExpressionType = ExpressionKind;
