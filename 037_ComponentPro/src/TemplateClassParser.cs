@@ -34,7 +34,7 @@ private void Expect(TokenType tokenType)
     this.currentToken = NextToken();
     if (backupToken.TokenType != tokenType) { 
         throw new TemplateEngineException(backupToken.Position,backupToken.Line,backupToken.Column,TemplateEngineExceptionStatus.TokenExpected, 
-        new Object[]{ backupToken, TemplateParser.c_a6750b98(get_Settings(),tokenType) + "(" + tokenType + ")" });
+        new Object[]{ backupToken, TemplateParser.GetTokenText(get_Settings(),tokenType) + "(" + tokenType + ")" });
     }
 }
 /// <summary>
@@ -139,7 +139,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     if (endOfContent > 0) { 
                         var template_src = get_Content().Substring(get_CurrentPos(),endOfContent - get_CurrentPos());
                         var parser = new TemplateParser(get_Settings(),template_name,null,template_params,template_src);
-                        var template = parser.c_8c7bd8b1();
+                        var template = parser.Parse();
                         // A repeated concrete template name makes Add throw ArgumentException.
                         templates.Add(template_name,template);
                         set_CurrentLine(get_CurrentLine() + parser.CurrentLine);

@@ -428,7 +428,7 @@ namespace ComponentPro
 		Template LoadTemplateFromString(string name, Template parent, string s)
 		{
 			Parser parser = new Parser(settings, name, parent, new UltimateStringCollection(), s);
-			return parser.c_8c7bd8b1();
+			return parser.Parse();
 		}
 
 		/// <param name="fileName">The name of the file containing a template. See Template Engine Syntax for more information.</param>
@@ -3396,7 +3396,7 @@ namespace ComponentPro
 					Parser parser = new Parser(engine.settings, key, null, new UltimateStringCollection(), content);
 					try
 					{
-						tpl = parser.c_8c7bd8b1();
+						tpl = parser.Parse();
 					}
 					catch(TemplateEngineException ex)
 					{
@@ -3456,7 +3456,7 @@ namespace ComponentPro
 					Parser parser = new Parser(engine.settings, key, null, new UltimateStringCollection(), content);
 					try
 					{
-						tpl = parser.c_8c7bd8b1();
+						tpl = parser.Parse();
 					}
 					catch(TemplateEngineException ex)
 					{

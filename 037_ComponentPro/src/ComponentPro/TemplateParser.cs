@@ -87,7 +87,7 @@ namespace ComponentPro
         /// one current template 
         /// </summary>
         /// <param name="template">new current template</param>
-        public void c_b468768b(Template template)
+        public void PushTemplate(Template template)
         {
             templateStack.Push(currentTemplate);
             currentTemplate = template;
@@ -96,7 +96,7 @@ namespace ComponentPro
         /// <summary>
         /// Pop current template
         /// </summary>
-        public void c_2da5ddba()
+        public void PopTemplate()
         {
             // Stack.Pop throws InvalidOperationException when nothing was pushed, for example a
             // closing template tag with no opener.
@@ -120,7 +120,7 @@ namespace ComponentPro
         /// <param name="settings">TemplateEngineSettings object</param>
         /// <param name="mt">token type id</param>
         /// <returns>The text element for the specified kind.</returns>
-        internal static string c_a6750b98(TemplateEngineSettings settings, TokenType mt)
+        internal static string GetTokenText(TemplateEngineSettings settings, TokenType mt)
         {
             // Maps a token kind to its source text for error messages. Kinds with no fixed text
             // give an empty string.
@@ -366,11 +366,11 @@ namespace ComponentPro
         private Token ReadToken(TokenType kind)
         {
             // The token is consumed before the kind is checked. On a mismatch the error reports
-            // the offending token and the expected text from c_a6750b98 with the kind name.
+            // the offending token and the expected text from GetTokenText with the kind name.
             var result = currentToken;
             currentToken = NextToken;
             if (result.TokenType != kind)
-                throw new TemplateEngineException(result.Position, result.Line, result.Column, TemplateEngineExceptionStatus.TemplateExpected, result, c_a6750b98(Settings, kind) + "(" + kind.ToString() + ")");
+                throw new TemplateEngineException(result.Position, result.Line, result.Column, TemplateEngineExceptionStatus.TemplateExpected, result, GetTokenText(Settings, kind) + "(" + kind.ToString() + ")");
             return result;
         }
 
@@ -378,7 +378,7 @@ namespace ComponentPro
         /// Returns the generated parse tree
         /// </summary>
         /// <returns>Generated parse tree</returns>
-        public Template c_8c7bd8b1()
+        public Template Parse()
         {
             // Primes the one-token lookahead: currentToken is always the next unconsumed token,
             // and NextToken is already one step further.
@@ -410,7 +410,7 @@ namespace ComponentPro
                             // must nest exactly like their openers.
                             ReadToken(TokenType.h);
                             if (currentToken.Data == "template")
-                                c_2da5ddba();
+                                PopTemplate();
                             ReadToken(TokenType.c);
                             ReadToken(TokenType.f);
                             // The returned element is not needed here; the call only restores the
@@ -600,7 +600,7 @@ namespace ComponentPro
                         // current. The closing "template" tag undoes both, template first, then
                         // elements.
                         PushElements(result.Elements);
-                        c_b468768b(result);
+                        PushTemplate(result);
                         ReadToken(TokenType.f);
                         break;
                     }
