@@ -4,7 +4,7 @@
 internal sealed class StringExpression : Expression
 {
   readonly global::System.Collections.Generic.List<Expression> expressions;
-public StringExpression(int pos,int line,int column) : base(pos,line,column,ExpressionKind.o)
+public StringExpression(int pos,int line,int column) : base(pos,line,column,ExpressionKind.String)
  {
 expressions = new global::System.Collections.Generic.List<Expression>();
 }

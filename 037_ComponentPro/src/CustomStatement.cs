@@ -10,7 +10,7 @@ using System.Collections.Generic;
 internal sealed class CustomStatement : TagElement
 {
   readonly List<Expression> expressions;
-public CustomStatement(int pos,int line,int column,String name,List<Expression> expressions) : base(pos,line,column,ElementType.p,name)
+public CustomStatement(int pos,int line,int column,String name,List<Expression> expressions) : base(pos,line,column,ElementType.Custom,name)
  {
 this.expressions = expressions;
 }

@@ -9,7 +9,7 @@ internal class FieldAccessExpression : Expression
 {
   readonly List<FieldReference> fields;
   readonly Expression exp;
-public FieldAccessExpression(int pos,int line,int column,Expression exp,List<FieldReference> fields) : base(pos,line,column,ExpressionKind.a)
+public FieldAccessExpression(int pos,int line,int column,Expression exp,List<FieldReference> fields) : base(pos,line,column,ExpressionKind.MethodOrProperty)
  {
 this.fields = fields;
 this.exp = exp;

@@ -11,7 +11,7 @@ internal sealed class ForEachStatement : TagElement
   readonly String varName;
   readonly String indexVarName;
   readonly Expression colExpression;
-public ForEachStatement(int pos,int line,int column,String varName,String indexVarName,Expression exp) : base(pos,line,column,ElementType.f,"foreach")
+public ForEachStatement(int pos,int line,int column,String varName,String indexVarName,Expression exp) : base(pos,line,column,ElementType.ForEach,"foreach")
  {
 this.varName = varName;
 this.indexVarName = indexVarName;

@@ -11,7 +11,7 @@ internal sealed class ForStatement : TagElement
   readonly String indexVarName;
   readonly Expression from;
   readonly Expression to;
-public ForStatement(int pos,int line,int column,String indexVarName,Expression from,Expression to) : base(pos,line,column,ElementType.g,"for")
+public ForStatement(int pos,int line,int column,String indexVarName,Expression from,Expression to) : base(pos,line,column,ElementType.For,"for")
  {
 this.indexVarName = indexVarName;
 this.from = from;

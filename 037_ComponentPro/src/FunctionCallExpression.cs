@@ -12,7 +12,7 @@ internal sealed class FunctionCallExpression : Expression
 {
   readonly String funcName;
   readonly List<Expression> args;
-public FunctionCallExpression(int pos,int line,int column,String funcName,List<Expression> args) : base(pos,line,column,ExpressionKind.c)
+public FunctionCallExpression(int pos,int line,int column,String funcName,List<Expression> args) : base(pos,line,column,ExpressionKind.FunctionCall)
  {
 this.funcName = funcName;
 this.args = args;

@@ -7,7 +7,7 @@ internal sealed class IfStatement : TagElement
   readonly Expression condition;
 TagElement falseCase;
 IfStatement lastIf;
-public IfStatement(int pos,int line,int column,Expression cond) : base(pos,line,column,ElementType.c,"if")
+public IfStatement(int pos,int line,int column,Expression cond) : base(pos,line,column,ElementType.If,"if")
  {
 condition = cond;
 falseCase = null;

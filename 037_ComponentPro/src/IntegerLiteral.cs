@@ -4,7 +4,7 @@
 internal sealed class IntegerLiteral : Expression
 {
   readonly int value;
-public IntegerLiteral(int pos,int line,int column,int value) : base(pos,line,column,ExpressionKind.j)
+public IntegerLiteral(int pos,int line,int column,int value) : base(pos,line,column,ExpressionKind.Integer)
  {
 this.value = value;
 }

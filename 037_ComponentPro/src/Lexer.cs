@@ -186,22 +186,22 @@ protected Token NextToken()
             return CreateToken(TokenType.co);
             case '(':
             Advance();
-            return CreateToken(TokenType.k);
+            return CreateToken(TokenType.LeftParen);
             case ')':
             Advance();
-            return CreateToken(TokenType.l);
+            return CreateToken(TokenType.RightParen);
             case ':':
             Advance();
-            return CreateToken(TokenType.br);
+            return CreateToken(TokenType.Colon);
             case ';':
             Advance();
-            return CreateToken(TokenType.bt);
+            return CreateToken(TokenType.Semicolon);
             case ',':
             Advance();
-            return CreateToken(TokenType.p);
+            return CreateToken(TokenType.Comma);
             // No Advance here, so every later call keeps returning the end token.
             case '\u0000':
-            return CreateToken(TokenType.a);
+            return CreateToken(TokenType.EndOfContent);
             
             case ' ':
             case '\t':
@@ -233,6 +233,6 @@ private Token ReadIdentifier()
         }
         break;
     }
-    return CreateToken(TokenType.c);
+    return CreateToken(TokenType.Identifier);
 }
 }

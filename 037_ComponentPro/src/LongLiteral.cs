@@ -4,7 +4,7 @@
 internal sealed class LongLiteral : Expression
 {
   readonly long value;
-public LongLiteral(int pos,int line,int column,long value) : base(pos,line,column,ExpressionKind.k)
+public LongLiteral(int pos,int line,int column,long value) : base(pos,line,column,ExpressionKind.Long)
  {
 this.value = value;
 }

@@ -4,7 +4,7 @@
 internal sealed class SetStatement : TagElement
 {
   readonly Expression expression;
-public SetStatement(int pos,int line,int column,Expression expression) : base(pos,line,column,ElementType.k,"set")
+public SetStatement(int pos,int line,int column,Expression expression) : base(pos,line,column,ElementType.Set,"set")
  {
 this.expression = expression;
 }

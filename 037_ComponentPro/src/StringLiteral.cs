@@ -8,7 +8,7 @@ using System;
 internal sealed class StringLiteral : Expression
 {
   readonly String data;
-public StringLiteral(int pos,int line,int column,String data) : base(pos,line,column,ExpressionKind.n)
+public StringLiteral(int pos,int line,int column,String data) : base(pos,line,column,ExpressionKind.RawData)
  {
 this.data = data;
 }

@@ -47,10 +47,10 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
     var templateclasses = new Dictionary<String,TemplateClass>();
     Advance();
     while (true) {
-        if (this.currentToken.TokenType == TokenType.a) { 
+        if (this.currentToken.TokenType == TokenType.EndOfContent) { 
             return templateclasses;
         }
-        if (this.currentToken.TokenType != TokenType.c) { 
+        if (this.currentToken.TokenType != TokenType.Identifier) { 
             throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
             new Object[]{ this.currentToken.Data});
         }
@@ -59,12 +59,12 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
             Advance();
             // The name is captured before Expect confirms it is an identifier.
             var @class_name = this.currentToken.Data;
-            Expect(TokenType.c);
+            Expect(TokenType.Identifier);
             // ':' starts the list of inherited classes.
-            if (this.currentToken.TokenType == TokenType.br) {
+            if (this.currentToken.TokenType == TokenType.Colon) {
                 Advance();
                 while (true) {
-                    if (this.currentToken.TokenType != TokenType.c) { 
+                    if (this.currentToken.TokenType != TokenType.Identifier) { 
                         throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.ExpectingTemplateClassName, 
                         new Object[]{ this.currentToken.Data});
                     }
@@ -88,7 +88,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                     if (this.currentToken.TokenType == TokenType.cn) { 
                         break;
                     }
-                    if (this.currentToken.TokenType == TokenType.p) { 
+                    if (this.currentToken.TokenType == TokenType.Comma) { 
                         Advance();
                         continue 
 ;
@@ -104,32 +104,32 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
             // Expect.
             do {
                 var template_name = this.currentToken.Data;
-                Expect(TokenType.c);
+                Expect(TokenType.Identifier);
                 var template_params = new UltimateStringCollection();
                 // Parameters are identifiers separated by ',' up to ')'. The closing ')' is left
                 // for the Expect below.
-                if (this.currentToken.TokenType != TokenType.l) { 
+                if (this.currentToken.TokenType != TokenType.RightParen) { 
                     while (true) {
                         Advance();
-                        if (this.currentToken.TokenType == TokenType.l) { 
+                        if (this.currentToken.TokenType == TokenType.RightParen) { 
                             break;
                         }
-                        if (this.currentToken.TokenType != TokenType.c) { 
+                        if (this.currentToken.TokenType != TokenType.Identifier) { 
                             throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
                             new Object[]{ this.currentToken.Data});
                         }
                         template_params.Add(this.currentToken.Data);
                         Advance();
-                        if (this.currentToken.TokenType == TokenType.l) { 
+                        if (this.currentToken.TokenType == TokenType.RightParen) { 
                             break;
                         }
-                        if (this.currentToken.TokenType != TokenType.p) { 
+                        if (this.currentToken.TokenType != TokenType.Comma) { 
                             throw new TemplateEngineException(this.currentToken.Position,this.currentToken.Line,this.currentToken.Column,TemplateEngineExceptionStatus.UnexpectedToken, 
                             new Object[]{ this.currentToken.Data});
                         }
                     }
                 }
-                Expect(TokenType.l);
+                Expect(TokenType.RightParen);
                 if (this.currentToken.TokenType == TokenType.cp) { 
                     // The body ends at the first "#}" after "{#", so bodies cannot nest. Since
                     // position is already at least 2 here, any match is above 0 and -1 means not
@@ -153,7 +153,7 @@ public Dictionary<String,TemplateClass> Parse(Dictionary<String,TemplateClass> r
                         throw new TemplateEngineException(get_CurrentPos(),get_CurrentLine(),get_CurrentColumn(),TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile, new Object[0]);
                     }
                 }
-                 else if (this.currentToken.TokenType == TokenType.bt) { 
+                 else if (this.currentToken.TokenType == TokenType.Semicolon) { 
                     Advance();
                     var template = new Template(template_name,null,template_params);
                     abstract_templates.Add(template_name,template);

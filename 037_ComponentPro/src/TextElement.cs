@@ -8,7 +8,7 @@ using System;
 internal sealed class TextElement : Element
 {
   readonly String data;
-public TextElement(int pos,int line,int column,String data) : base(pos,line,column,ElementType.a)
+public TextElement(int pos,int line,int column,String data) : base(pos,line,column,ElementType.Text)
  {
 this.data = data;
 }

@@ -1,7 +1,7 @@
 internal sealed class WhileStatement : TagElement
 {
   readonly Expression condition;
-public WhileStatement(int pos,int line,int column,Expression cond) : base(pos,line,column,ElementType.l,"while")
+public WhileStatement(int pos,int line,int column,Expression cond) : base(pos,line,column,ElementType.While,"while")
  {
 condition = cond;
 }

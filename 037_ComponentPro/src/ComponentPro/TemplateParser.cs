@@ -126,168 +126,168 @@ namespace ComponentPro
             // give an empty string.
             switch (mt)
             {
-                case TokenType.e:
+                case TokenType.TagOpen:
                     {
                         return settings.BeginChar + "%";
                     }
-                case TokenType.f:
+                case TokenType.TagClose:
                     {
                         return settings.EndChar.ToString();
                     }
-                case TokenType.g:
+                case TokenType.SelfClosingTagEnd:
                     {
                         return "/" + settings.EndChar;
                     }
-                case TokenType.h:
+                case TokenType.OutputTagOpen:
                     {
                         return settings.BeginChar + "$";
                     }
-                case TokenType.i:
+                case TokenType.ExpressionBegin:
                     {
                         // Both expression delimiters share the same character.
                         return settings.BeginEndExpressionChar.ToString();
                     }
-                case TokenType.j:
+                case TokenType.ExpressionEnd:
                     {
                         return settings.BeginEndExpressionChar.ToString();
                     }
-                case TokenType.k:
+                case TokenType.LeftParen:
                     {
                         return "(";
                     }
-                case TokenType.l:
+                case TokenType.RightParen:
                     {
                         return ")";
                     }
-                case TokenType.m:
+                case TokenType.LeftBracket:
                     {
                         return "[";
                     }
-                case TokenType.n:
+                case TokenType.RightBracket:
                     {
                         return "]";
                     }
-                case TokenType.o:
+                case TokenType.Dot:
                     {
                         return ".";
                     }
-                case TokenType.p:
+                case TokenType.Comma:
                     {
                         return ",";
                     }
-                case TokenType.q:
+                case TokenType.Plus:
                     {
                         return "+";
                     }
-                case TokenType.r:
+                case TokenType.Increment:
                     {
                         return "++";
                     }
-                case TokenType.s:
+                case TokenType.Minus:
                     {
                         return "-";
                     }
-                case TokenType.t:
+                case TokenType.Decrement:
                     {
                         return "--";
                     }
-                case TokenType.u:
+                case TokenType.Multiply:
                     {
                         return "*";
                     }
-                case TokenType.v:
+                case TokenType.Divide:
                     {
                         return "/";
                     }
-                case TokenType.w:
+                case TokenType.Modulo:
                     {
                         return "%";
                     }
-                case TokenType.x:
+                case TokenType.Assign:
                     {
                         return "=";
                     }
-                case TokenType.y:
+                case TokenType.PlusAssign:
                     {
                         return "+=";
                     }
-                case TokenType.z:
+                case TokenType.MinusAssign:
                     {
                         return "-=";
                     }
-                case TokenType.ba:
+                case TokenType.MultiplyAssign:
                     {
                         return "*=";
                     }
-                case TokenType.bb:
+                case TokenType.DivideAssign:
                     {
                         return "/=";
                     }
-                case TokenType.bc:
+                case TokenType.ModuloAssign:
                     {
                         return "%=";
                     }
-                case TokenType.bd:
+                case TokenType.AndAssign:
                     {
                         return "&=";
                     }
-                case TokenType.be:
+                case TokenType.OrAssign:
                     {
                         return "|=";
                     }
-                case TokenType.bf:
+                case TokenType.XorAssign:
                     {
                         return "^=";
                     }
-                case TokenType.bg:
+                case TokenType.ShiftLeftAssign:
                     {
                         return "<<=";
                     }
-                case TokenType.bh:
+                case TokenType.ShiftRightAssign:
                     {
                         return ">>=";
                     }
-                case TokenType.bk:
+                case TokenType.Greater:
                     {
                         return ">";
                     }
-                case TokenType.bi:
+                case TokenType.Equal:
                     {
                         return "==";
                     }
-                case TokenType.bj:
+                case TokenType.NotEqual:
                     {
                         return "!=";
                     }
-                case TokenType.bm:
+                case TokenType.GreaterOrEqual:
                     {
                         return ">=";
                     }
-                case TokenType.bl:
+                case TokenType.Less:
                     {
                         return "<";
                     }
-                case TokenType.bn:
+                case TokenType.LessOrEqual:
                     {
                         return "<=";
                     }
-                case TokenType.bo:
+                case TokenType.LogicalAnd:
                     {
                         return "&&";
                     }
-                case TokenType.bp:
+                case TokenType.LogicalOr:
                     {
                         return "||";
                     }
-                case TokenType.bq:
+                case TokenType.Question:
                     {
                         return "?";
                     }
-                case TokenType.br:
+                case TokenType.Colon:
                     {
                         return ":";
                     }
-                case TokenType.bt:
+                case TokenType.Semicolon:
                     {
                         return ";";
                     }
@@ -295,43 +295,43 @@ namespace ComponentPro
                     {
                         return "is";
                     }
-                case TokenType.bu:
+                case TokenType.Not:
                     {
                         return "!";
                     }
-                case TokenType.ca:
+                case TokenType.BitwiseNot:
                     {
                         return "~";
                     }
-                case TokenType.bv:
+                case TokenType.BitwiseAnd:
                     {
                         return "&";
                     }
-                case TokenType.bw:
+                case TokenType.BitwiseOr:
                     {
                         return "|";
                     }
-                case TokenType.bx:
+                case TokenType.BitwiseXor:
                     {
                         return "^";
                     }
-                case TokenType.by:
+                case TokenType.ShiftLeft:
                     {
                         return "<<";
                     }
-                case TokenType.bz:
+                case TokenType.ShiftRight:
                     {
                         return ">>";
                     }
-                case TokenType.cc:
+                case TokenType.Hash:
                     {
                         return "#";
                     }
-                case TokenType.cl:
+                case TokenType.ElementBegin:
                     {
                         return settings.BeginChar.ToString();
                     }
-                case TokenType.cm:
+                case TokenType.ElementEnd:
                     {
                         return settings.EndChar.ToString();
                     }
@@ -387,42 +387,42 @@ namespace ComponentPro
             {
                 switch (currentToken.TokenType)
                 {
-                    case TokenType.a:
+                    case TokenType.EndOfContent:
                         {
                             return currentTemplate;
                         }
-                    case TokenType.e:
+                    case TokenType.TagOpen:
                         {
                             ParseStatement();
                             continue;
                         }
-                    case TokenType.d:
+                    case TokenType.Text:
                         {
                             var textElement = new TextElement(CurrentPos, CurrentLine, CurrentColumn, currentToken.Data);
                             ReadToken();
                             currentElements.Add(textElement);
                             continue;
                         }
-                    case TokenType.h:
+                    case TokenType.OutputTagOpen:
                         {
                             // A closing tag. Only a closing "template" tag restores the enclosing
                             // template. Every closing tag pops one elements collection, so tags
                             // must nest exactly like their openers.
-                            ReadToken(TokenType.h);
+                            ReadToken(TokenType.OutputTagOpen);
                             if (currentToken.Data == "template")
                                 PopTemplate();
-                            ReadToken(TokenType.c);
-                            ReadToken(TokenType.f);
+                            ReadToken(TokenType.Identifier);
+                            ReadToken(TokenType.TagClose);
                             // The returned element is not needed here; the call only restores the
                             // enclosing collection.
                             PopElements();
                             continue;
                         }
-                    case TokenType.i:
+                    case TokenType.ExpressionBegin:
                         {
-                            ReadToken(TokenType.i);
+                            ReadToken(TokenType.ExpressionBegin);
                             currentElements.Add(ParseExpression());
-                            ReadToken(TokenType.j);
+                            ReadToken(TokenType.ExpressionEnd);
                             continue;
                         }
                     default:
@@ -438,14 +438,14 @@ namespace ComponentPro
         /// </summary>
         private void ParseStatement()
         {
-            ReadToken(TokenType.e);
+            ReadToken(TokenType.TagOpen);
             TokenizerState state;
             Token statement;
             Token startToken = currentToken;
             // Saves the tokenizer state before the keyword is read, so the default branch can
             // rewind when the word turns out not to be a statement keyword.
             SaveState(out state);
-            var token = ReadToken(TokenType.c);
+            var token = ReadToken(TokenType.Identifier);
             switch (token.Data)
             {
                 case "if":
@@ -453,7 +453,7 @@ namespace ComponentPro
                         IfStatement ifElement = new IfStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                         currentElements.Add(ifElement);
                         PushElements(ifElement.InnerElements);
-                        ReadToken(TokenType.f);
+                        ReadToken(TokenType.TagClose);
                         break;
                     }
                 case "elseif":
@@ -475,7 +475,7 @@ namespace ComponentPro
                                 ifElement.LastIf.FalseCase = elseifElement;
 
                             ifElement.LastIf = elseifElement;
-                            ReadToken(TokenType.f);
+                            ReadToken(TokenType.TagClose);
                             PushElements(elseifElement.InnerElements);
                             break;
                         }
@@ -488,14 +488,14 @@ namespace ComponentPro
                         IfStatement ifElement = PopElements() as IfStatement;
                         if (ifElement != null)
                         {
-                            TagElement elseElement = new TagElement(CurrentPos, CurrentLine, CurrentColumn, ElementType.i, "else");
+                            TagElement elseElement = new TagElement(CurrentPos, CurrentLine, CurrentColumn, ElementType.Block, "else");
                             // The else branch attaches to the tail of the chain, or directly to
                             // the if when there was no elseif.
                             if (ifElement.LastIf == null)
                                 ifElement.FalseCase = elseElement;
                             else
                                 ifElement.LastIf.FalseCase = elseElement;
-                            ReadToken(TokenType.f);
+                            ReadToken(TokenType.TagClose);
                             PushElements(elseElement.InnerElements);
                             break;
                         }
@@ -511,37 +511,37 @@ namespace ComponentPro
                             var setElement = new SetStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                             currentElements.Add(setElement);
                             token = ReadToken();
-                            if (token.TokenType == TokenType.g)
+                            if (token.TokenType == TokenType.SelfClosingTagEnd)
                                 return;
-                            if (token.TokenType != TokenType.bt)
+                            if (token.TokenType != TokenType.Semicolon)
                                 throw new TemplateEngineException(token.Position, token.Line, token.Column, TemplateEngineExceptionStatus.TemplateUnexpected, token.Data);
                         }
-                        while (currentToken.TokenType != TokenType.g);
+                        while (currentToken.TokenType != TokenType.SelfClosingTagEnd);
                         ReadToken();
                         break;
                     }
                 case "usetemplate":
                     {
-                        statement = ReadToken(TokenType.c);
+                        statement = ReadToken(TokenType.Identifier);
                         Expression arg = ParseExpression();
                         var result = new IncludeElement(token.Position, token.Line, token.Column, statement.Data, arg);
                         currentElements.Add(result);
-                        ReadToken(TokenType.g);
+                        ReadToken(TokenType.SelfClosingTagEnd);
                         break;
                     }
                 case "rendertemplate":
                     {
-                        statement = ReadToken(TokenType.c);
+                        statement = ReadToken(TokenType.Identifier);
                         StringBuilder statementText = new StringBuilder(statement.Data);
 
                         // Builds a dotted or otherwise joined template name. Each separator token
                         // must be followed by an identifier, so "a.b.c" is accepted and "a." is
                         // rejected.
-                        while (currentToken.TokenType == TokenType.o || currentToken.TokenType == TokenType.bs)
+                        while (currentToken.TokenType == TokenType.Dot || currentToken.TokenType == TokenType.DoubleColon)
                         {
                             statementText.Append(currentToken.Data);
                             ReadToken();
-                            if (currentToken.TokenType == TokenType.c)
+                            if (currentToken.TokenType == TokenType.Identifier)
                             {
                                 statementText.Append(currentToken.Data);
                                 ReadToken();
@@ -556,7 +556,7 @@ namespace ComponentPro
                         // at the closing token, or at end of input, which is also consumed.
                         while (true)
                         {
-                            if (currentToken.TokenType == TokenType.g || currentToken.TokenType == TokenType.a)
+                            if (currentToken.TokenType == TokenType.SelfClosingTagEnd || currentToken.TokenType == TokenType.EndOfContent)
                             {
                                 ReadToken();
                                 break;
@@ -571,21 +571,21 @@ namespace ComponentPro
                     }
                 case "template":
                     {
-                        var newTemplateToken = ReadToken(TokenType.c);
+                        var newTemplateToken = ReadToken(TokenType.Identifier);
                         UltimateStringCollection arguments = new UltimateStringCollection();
 
                         // Optional parameter names, separated by commas, until the closing end
                         // char. "template t a, b" yields the names a and b.
-                        if (currentToken.TokenType != TokenType.f)
+                        if (currentToken.TokenType != TokenType.TagClose)
                         {
                             while (true)
                             {
                                 string curAttributeName = currentToken.Data;
-                                ReadToken(TokenType.c);
+                                ReadToken(TokenType.Identifier);
                                 arguments.Add(curAttributeName);
-                                if (currentToken.TokenType == TokenType.f)
+                                if (currentToken.TokenType == TokenType.TagClose)
                                     break;
-                                else if (currentToken.TokenType == TokenType.p)
+                                else if (currentToken.TokenType == TokenType.Comma)
                                     ReadToken();
                                 else
                                     throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateInvalidName, currentToken.Data);
@@ -601,7 +601,7 @@ namespace ComponentPro
                         // elements.
                         PushElements(result.Elements);
                         PushTemplate(result);
-                        ReadToken(TokenType.f);
+                        ReadToken(TokenType.TagClose);
                         break;
                     }
                 case "while":
@@ -609,7 +609,7 @@ namespace ComponentPro
                         WhileStatement whileElement = new WhileStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                         currentElements.Add(whileElement);
                         PushElements(whileElement.InnerElements);
-                        ReadToken(TokenType.f);
+                        ReadToken(TokenType.TagClose);
                         break;
                     }
                 case "do":
@@ -617,31 +617,31 @@ namespace ComponentPro
                         DoElement doElement = new DoElement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                         currentElements.Add(doElement);
                         PushElements(doElement.InnerElements);
-                        ReadToken(TokenType.f);
+                        ReadToken(TokenType.TagClose);
                         break;
                     }
                 case "break":
                     {
                         currentElements.Add(new BreakElement(CurrentPos, CurrentLine, CurrentColumn));
-                        ReadToken(TokenType.g);
+                        ReadToken(TokenType.SelfClosingTagEnd);
                         break;
                     }
                 case "continue":
                     {
                         currentElements.Add(new ContinueElement(CurrentPos, CurrentLine, CurrentColumn));
-                        ReadToken(TokenType.g);
+                        ReadToken(TokenType.SelfClosingTagEnd);
                         break;
                     }
                 case "foreach":
                     {
-                        statement = (ReadToken(TokenType.c));
+                        statement = (ReadToken(TokenType.Identifier));
                         string valueName = null;
                         // Optional second loop variable: "foreach k, v in expr". Without the comma
                         // valueName stays null.
-                        if (currentToken.TokenType == TokenType.p)
+                        if (currentToken.TokenType == TokenType.Comma)
                         {
                             ReadToken();
-                            if (currentToken.TokenType == TokenType.c)
+                            if (currentToken.TokenType == TokenType.Identifier)
                             {
                                 valueName = currentToken.Data;
                                 ReadToken();
@@ -651,13 +651,13 @@ namespace ComponentPro
                         }
 
                         // "in" must be an identifier token whose text is "in".
-                        if (currentToken.Data == "in" && currentToken.TokenType == TokenType.c)
+                        if (currentToken.Data == "in" && currentToken.TokenType == TokenType.Identifier)
                         {
                             ReadToken();
                             ForEachStatement foreachElement = new ForEachStatement(CurrentPos, CurrentLine, CurrentColumn, statement.Data, valueName, ParseExpression());
                             currentElements.Add(foreachElement);
                             PushElements(foreachElement.InnerElements);
-                            ReadToken(TokenType.f);
+                            ReadToken(TokenType.TagClose);
 
                         }
                         else
@@ -668,8 +668,8 @@ namespace ComponentPro
                     {
                         // Form is "for name = start to end". "to" is matched by its text, whatever
                         // its token kind.
-                        var nameToken = ReadToken(TokenType.c);
-                        ReadToken(TokenType.x);
+                        var nameToken = ReadToken(TokenType.Identifier);
+                        ReadToken(TokenType.Assign);
                         Expression intial = ParseExpression();
                         if (currentToken.Data != "to")
                             throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateInvalidForStatement, currentToken.Data);
@@ -678,7 +678,7 @@ namespace ComponentPro
                         ForStatement forElement = new ForStatement(CurrentPos, CurrentLine, CurrentColumn, nameToken.Data, intial, end);
                         currentElements.Add(forElement);
                         PushElements(forElement.InnerElements);
-                        ReadToken(TokenType.f);
+                        ReadToken(TokenType.TagClose);
                         break;
                     }
                 default:
@@ -696,12 +696,12 @@ namespace ComponentPro
                             var result = new SetStatement(CurrentPos, CurrentLine, CurrentColumn, ParseExpression());
                             currentElements.Add(result);
                             token = ReadToken();
-                            if (token.TokenType == TokenType.g)
+                            if (token.TokenType == TokenType.SelfClosingTagEnd)
                                 return;
-                            if (token.TokenType != TokenType.bt)
+                            if (token.TokenType != TokenType.Semicolon)
                                 throw new TemplateEngineException(token.Position, token.Line, token.Column, TemplateEngineExceptionStatus.TemplateUnexpected, token.Data);
                         }
-                        while (currentToken.TokenType != TokenType.g);
+                        while (currentToken.TokenType != TokenType.SelfClosingTagEnd);
                         ReadToken();
                         break;
                     }
@@ -719,11 +719,11 @@ namespace ComponentPro
             int count = 0;
             while (true)
             {
-                if (currentToken.TokenType == TokenType.l)
+                if (currentToken.TokenType == TokenType.RightParen)
                     break;
 
                 if (count > 0)
-                    ReadToken(TokenType.p);
+                    ReadToken(TokenType.Comma);
 
                 result.Add(ParseExpression());
 
@@ -744,71 +744,71 @@ namespace ComponentPro
 
             switch (currentToken.TokenType)
             {
-                case TokenType.x:
+                case TokenType.Assign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.a);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.Assign);
                     }
-                case TokenType.y:
+                case TokenType.PlusAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.b);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.AddAssign);
                     }
-                case TokenType.z:
+                case TokenType.MinusAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.c);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.SubtractAssign);
                     }
-                case TokenType.ba:
+                case TokenType.MultiplyAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.d);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.MultiplyAssign);
                     }
-                case TokenType.bb:
+                case TokenType.DivideAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.e);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.DivideAssign);
                     }
-                case TokenType.bc:
+                case TokenType.ModuloAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.f);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.ModuloAssign);
                     }
-                case TokenType.bd:
+                case TokenType.AndAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.g);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.AndAssign);
                     }
-                case TokenType.be:
+                case TokenType.OrAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.h);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.OrAssign);
                     }
-                case TokenType.bf:
+                case TokenType.XorAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.i);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.XorAssign);
                     }
-                case TokenType.bg:
+                case TokenType.ShiftLeftAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.j);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.ShiftLeftAssign);
                     }
-                case TokenType.bh:
+                case TokenType.ShiftRightAssign:
                     {
                         ReadToken();
                         var right = ParseLogicalOr();
-                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.k);
+                        return new AssignmentExpression(left.Position, left.Line, left.Column, left, right, AssignmentOperator.ShiftRightAssign);
                     }
                 default:
                     {
@@ -827,11 +827,11 @@ namespace ComponentPro
             // right.
             var left = ParseLogicalOr();
 
-            if (currentToken.TokenType == TokenType.bq)
+            if (currentToken.TokenType == TokenType.Question)
             {
                 ReadToken();
                 var middle = ParseExpression();
-                ReadToken(TokenType.br);
+                ReadToken(TokenType.Colon);
                 var right = ParseExpression();
                 return new ConditionalExpression(left.Position, left.Line, left.Column, left, middle, right);
             }
@@ -846,11 +846,11 @@ namespace ComponentPro
         {
             var left = ParseLogicalAnd();
 
-            while (currentToken.TokenType == TokenType.bp)
+            while (currentToken.TokenType == TokenType.LogicalOr)
             {
                 ReadToken();
                 var right = ParseLogicalAnd();
-                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.f, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Or, right);
             }
             return left;
         }
@@ -863,11 +863,11 @@ namespace ComponentPro
         {
             var left = ParseBitwiseOr();
 
-            while (currentToken.TokenType == TokenType.bo)
+            while (currentToken.TokenType == TokenType.LogicalAnd)
             {
                 ReadToken();
                 var right = ParseBitwiseOr();
-                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.g, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.And, right);
             }
             return left;
         }
@@ -879,11 +879,11 @@ namespace ComponentPro
         {
             var left = ParseBitwiseXor();
 
-            while (currentToken.TokenType == TokenType.bw)
+            while (currentToken.TokenType == TokenType.BitwiseOr)
             {
                 ReadToken();
                 var right = ParseBitwiseXor();
-                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.q, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.BitwiseOr, right);
             }
             return left;
         }
@@ -896,11 +896,11 @@ namespace ComponentPro
         {
             var left = ParseBitwiseAnd();
 
-            while (currentToken.TokenType == TokenType.bx)
+            while (currentToken.TokenType == TokenType.BitwiseXor)
             {
                 ReadToken();
                 var right = ParseBitwiseAnd();
-                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.r, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.BitwiseXor, right);
             }
             return left;
         }
@@ -914,11 +914,11 @@ namespace ComponentPro
         {
             var left = ParseRelational();
 
-            while (currentToken.TokenType == TokenType.bv)
+            while (currentToken.TokenType == TokenType.BitwiseAnd)
             {
                 ReadToken();
                 var right = ParseRelational();
-                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.p, right);
+                left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.BitwiseAnd, right);
             }
             return left;
         }
@@ -935,47 +935,47 @@ namespace ComponentPro
 
             switch (currentToken.TokenType)
             {
-                case TokenType.bi:
+                case TokenType.Equal:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.h, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Equal, right);
                     }
-                case TokenType.bj:
+                case TokenType.NotEqual:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.i, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.NotEqual, right);
                     }
-                case TokenType.bk:
+                case TokenType.Greater:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.j, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Greater, right);
                     }
-                case TokenType.bm:
+                case TokenType.GreaterOrEqual:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.l, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.GreaterOrEqual, right);
                     }
-                case TokenType.bl:
+                case TokenType.Less:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.k, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Less, right);
                     }
-                case TokenType.bn:
+                case TokenType.LessOrEqual:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.m, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.LessOrEqual, right);
                     }
-                case TokenType.cc:
+                case TokenType.Hash:
                     {
                         ReadToken();
                         var right = ParseShift();
-                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.s, right);
+                        return new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.DivisibleBy, right);
                     }
                 default:
                     {
@@ -993,22 +993,22 @@ namespace ComponentPro
             var left = ParseAdditive();
 
             // Left-associative: "a << b >> c" becomes "(a << b) >> c".
-            while (currentToken.TokenType == TokenType.by || currentToken.TokenType == TokenType.bz)
+            while (currentToken.TokenType == TokenType.ShiftLeft || currentToken.TokenType == TokenType.ShiftRight)
             {
                 switch (currentToken.TokenType)
                 {
-                    case TokenType.bz:
+                    case TokenType.ShiftRight:
                         {
                             ReadToken();
                             var right = ParseAdditive();
-                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.o, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.ShiftRight, right);
                             break;
                         }
-                    case TokenType.by:
+                    case TokenType.ShiftLeft:
                         {
                             ReadToken();
                             var right = ParseAdditive();
-                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.n, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.ShiftLeft, right);
                             break;
                         }
                 }
@@ -1025,9 +1025,9 @@ namespace ComponentPro
             var left = ParseMultiplicative();
 
             // Left-associative: "a - b + c" becomes "(a - b) + c".
-            while (currentToken.TokenType == TokenType.q || currentToken.TokenType == TokenType.s)
+            while (currentToken.TokenType == TokenType.Plus || currentToken.TokenType == TokenType.Minus)
             {
-                var op = currentToken.TokenType == TokenType.q ? BinaryOperator.a : BinaryOperator.b;
+                var op = currentToken.TokenType == TokenType.Plus ? BinaryOperator.Add : BinaryOperator.Subtract;
                 ReadToken();
                 var right = ParseMultiplicative();
                 left = new BinaryExpression(left.Position, left.Line, left.Column, left, op, right);
@@ -1043,30 +1043,30 @@ namespace ComponentPro
         {
             var left = ParseUnary();
 
-            while (currentToken.TokenType == TokenType.u || currentToken.TokenType == TokenType.v ||
-                currentToken.TokenType == TokenType.w)
+            while (currentToken.TokenType == TokenType.Multiply || currentToken.TokenType == TokenType.Divide ||
+                currentToken.TokenType == TokenType.Modulo)
             {
                 switch (currentToken.TokenType)
                 {
-                    case TokenType.u:
+                    case TokenType.Multiply:
                         {
                             ReadToken();
                             var right = ParseUnary();
-                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.c, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Multiply, right);
                             break;
                         }
-                    case TokenType.v:
+                    case TokenType.Divide:
                         {
                             ReadToken();
                             var right = ParseUnary();
-                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.d, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Divide, right);
                             break;
                         }
-                    case TokenType.w:
+                    case TokenType.Modulo:
                         {
                             ReadToken();
                             var right = ParseUnary();
-                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.e, right);
+                            left = new BinaryExpression(left.Position, left.Line, left.Column, left, BinaryOperator.Modulo, right);
                             break;
                         }
                 }
@@ -1086,61 +1086,61 @@ namespace ComponentPro
             var tokenType = currentToken.TokenType;
             switch (tokenType)
             {
-                case TokenType.q:
+                case TokenType.Plus:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new UnaryExpression(position, line, column, UnaryOperator.a, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.Plus, result);
                     }
-                case TokenType.s:
+                case TokenType.Minus:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new UnaryExpression(position, line, column, UnaryOperator.b, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.Minus, result);
                     }
-                case TokenType.ca:
+                case TokenType.BitwiseNot:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new UnaryExpression(position, line, column, UnaryOperator.c, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.BitwiseNot, result);
                     }
-                case TokenType.bu:
+                case TokenType.Not:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new UnaryExpression(position, line, column, UnaryOperator.d, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.Not, result);
                     }
-                case TokenType.r:
+                case TokenType.Increment:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new UnaryExpression(position, line, column, UnaryOperator.e, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.Increment, result);
                     }
-                case TokenType.t:
+                case TokenType.Decrement:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
                         int column = currentToken.Column;
                         ReadToken();
                         var result = ParseIndexer();
-                        return new UnaryExpression(position, line, column, UnaryOperator.f, result);
+                        return new UnaryExpression(position, line, column, UnaryOperator.Decrement, result);
                     }
-                case TokenType.k:
+                case TokenType.LeftParen:
                     {
                         int position = currentToken.Position;
                         int line = currentToken.Line;
@@ -1209,7 +1209,7 @@ namespace ComponentPro
                         // indexer level.
                         ReadToken();
                         var expr = ParseTypeName();
-                        ReadToken(TokenType.l);
+                        ReadToken(TokenType.RightParen);
                         var resultx = new CastExpression(position, line, column, expr, ParseIndexer());
                         return resultx;
                     }
@@ -1229,12 +1229,12 @@ namespace ComponentPro
 
             switch (currentToken.TokenType)
             {
-                case TokenType.r:
+                case TokenType.Increment:
                     {
                         ReadToken();
                         return new PostIncrementExpression(result.Position, result.Line, result.Column, result);
                     }
-                case TokenType.t:
+                case TokenType.Decrement:
                     {
                         ReadToken();
                         return new PostDecrementExpression(result.Position, result.Line, result.Column, result);
@@ -1256,11 +1256,11 @@ namespace ComponentPro
             // expression, so "a[i + 1]" is not accepted without parentheses.
             var result = ParseMemberAccess();
 
-            if (currentToken.TokenType == TokenType.m)
+            if (currentToken.TokenType == TokenType.LeftBracket)
             {
                 ReadToken();
                 var arrayIndex = ParseMemberAccess();
-                ReadToken(TokenType.n);
+                ReadToken(TokenType.RightBracket);
                 result = new IndexExpression(result.Position, result.Line, result.Column, result, arrayIndex);
             }
             return result;
@@ -1272,7 +1272,7 @@ namespace ComponentPro
         /// </summary>
         private Expression ParseTypeName()
         {
-            if (currentToken.TokenType == TokenType.c)
+            if (currentToken.TokenType == TokenType.Identifier)
             {
                 int position = currentToken.Position;
                 int line = currentToken.Line;
@@ -1280,15 +1280,15 @@ namespace ComponentPro
 
                 var builder = new StringBuilder();
                 bool lastIsDot = false;
-                while (currentToken.TokenType != TokenType.l)
+                while (currentToken.TokenType != TokenType.RightParen)
                 {
-                    if (currentToken.TokenType == TokenType.o)
+                    if (currentToken.TokenType == TokenType.Dot)
                     {
                         builder.Append('.');
                         ReadToken();
                         lastIsDot = true;
                     }
-                    else if (currentToken.TokenType == TokenType.c)
+                    else if (currentToken.TokenType == TokenType.Identifier)
                     {
                         builder.Append(currentToken.Data);
                         ReadToken();
@@ -1301,7 +1301,7 @@ namespace ComponentPro
                     throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateUnexpected, currentToken.Data);
                 return new BuiltInTypeExpression(position, line, column, builder.ToString());
             }
-            throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateExpected, currentToken.TokenType, TokenType.c);
+            throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateExpected, currentToken.TokenType, TokenType.Identifier);
         }
 
         /// <summary>
@@ -1314,11 +1314,11 @@ namespace ComponentPro
 
             // The inner loop consumes every chained member, so this outer loop ends unless a dot
             // follows a call without being joined to it.
-            while (currentToken.TokenType == TokenType.o)
+            while (currentToken.TokenType == TokenType.Dot)
             {
                 var cur = currentToken.TokenType;
                 ReadToken();
-                if (cur == TokenType.o)
+                if (cur == TokenType.Dot)
                 {
                     var list = new System.Collections.Generic.List<FieldReference>();
 
@@ -1327,7 +1327,7 @@ namespace ComponentPro
                         var nameToken = ReadToken();
                         var member = new FieldReference();
 
-                        if (nameToken.TokenType != TokenType.c)
+                        if (nameToken.TokenType != TokenType.Identifier)
                             throw new TemplateEngineException(nameToken.Position, nameToken.Line, nameToken.Column, TemplateEngineExceptionStatus.TemplateInvalidName, nameToken.Data + "(" + nameToken.TokenType + ")");
 
                         member.Name = nameToken.Data;
@@ -1340,7 +1340,7 @@ namespace ComponentPro
                         {
                             // Plain member access. The following token is consumed and the next
                             // name is read on the next pass.
-                            member.Type = MemberFieldType.a;
+                            member.Type = MemberFieldType.Property;
                             ReadToken();
                             continue;
                         }
@@ -1348,10 +1348,10 @@ namespace ComponentPro
                         {
                             // Method call. Consumes '(' and parses the comma-separated arguments,
                             // then requires ')'. A '.' right after ')' continues the chain.
-                            member.Type = MemberFieldType.b;
+                            member.Type = MemberFieldType.Method;
                             ReadToken();
                             member.Arguments = ParseArguments();
-                            ReadToken(TokenType.l);
+                            ReadToken(TokenType.RightParen);
                             if (Content[CurrentPos - 1] == '.')
                             {
                                 ReadToken();
@@ -1374,21 +1374,21 @@ namespace ComponentPro
         /// <returns></returns>
         private Expression ParseOperand()
         {
-            if (currentToken.TokenType == TokenType.c)
+            if (currentToken.TokenType == TokenType.Identifier)
             {
                 var nameTocken = ReadToken();
 
                 // Identifier followed by '(' is a function call. Its position is taken after ')',
                 // not from the name token.
-                if (currentToken.TokenType == TokenType.k)
+                if (currentToken.TokenType == TokenType.LeftParen)
                 {
                     ReadToken();
                     var methodArgs = ParseArguments();
 
-                    ReadToken(TokenType.l);
+                    ReadToken(TokenType.RightParen);
                     return new FunctionCallExpression(CurrentPos, CurrentLine, CurrentColumn, nameTocken.Data, methodArgs);
                 }
-                else if (currentToken.TokenType == TokenType.c)
+                else if (currentToken.TokenType == TokenType.Identifier)
                 {
                     var secTocken = currentToken.Data;
 
@@ -1397,14 +1397,14 @@ namespace ComponentPro
                 }
                 return new IdentifierExpression(nameTocken.Position, nameTocken.Line, nameTocken.Column, nameTocken.Data);
             }
-            else if (currentToken.TokenType == TokenType.k)
+            else if (currentToken.TokenType == TokenType.LeftParen)
             {
                 ReadToken();
                 var inner = ParseExpression();
-                ReadToken(TokenType.l);
+                ReadToken(TokenType.RightParen);
                 return inner;
             }
-            else if (currentToken.TokenType == TokenType.ci)
+            else if (currentToken.TokenType == TokenType.StringBegin)
             {
                 var openTocken = ReadToken();
                 var concat = new StringExpression(openTocken.Position, openTocken.Line, openTocken.Column);
@@ -1412,50 +1412,50 @@ namespace ComponentPro
                 while (true)
                 {
                     var cur = currentToken;
-                    if (cur.TokenType == TokenType.cj)
+                    if (cur.TokenType == TokenType.StringEnd)
                     {
                         ReadToken();
                         // A string with only one part is returned unwrapped, not as a
                         // concatenation.
                         return concat.Count == 1 ? concat[0] : concat;
                     }
-                    else if (cur.TokenType == TokenType.a)
+                    else if (cur.TokenType == TokenType.EndOfContent)
                         throw new TemplateEngineException(cur.Position, cur.Line, cur.Column, TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile);
-                    else if (cur.TokenType == TokenType.ck)
+                    else if (cur.TokenType == TokenType.StringText)
                     {
                         ReadToken();
                         concat.Add(new StringLiteral(cur.Position, cur.Line, cur.Column, cur.Data));
                         continue;
                     }
-                    else if (cur.TokenType == TokenType.i)
+                    else if (cur.TokenType == TokenType.ExpressionBegin)
                     {
                         ReadToken();
                         concat.Add(ParseExpression());
-                        ReadToken(TokenType.j);
+                        ReadToken(TokenType.ExpressionEnd);
                         continue;
                     }
                     throw new TemplateEngineException(cur.Position, cur.Line, cur.Column, TemplateEngineExceptionStatus.TemplateInvalidCharater, cur.TokenType.ToString());
                 }
             }
-            else if (currentToken.TokenType == TokenType.cl)
+            else if (currentToken.TokenType == TokenType.ElementBegin)
             {
                 var openTocken = ReadToken();
                 var list = new ArrayExpression(openTocken.Position, openTocken.Line, openTocken.Column);
 
                 // List literal between BeginChar and EndChar. An empty list is allowed, and items
                 // are comma separated.
-                if (currentToken.TokenType != TokenType.cm)
+                if (currentToken.TokenType != TokenType.ElementEnd)
                 {
                     while (true)
                     {
                         list.Add(ParseExpression());
 
-                        if (currentToken.TokenType == TokenType.cm)
+                        if (currentToken.TokenType == TokenType.ElementEnd)
                         {
                             ReadToken();
                             break;
                         }
-                        else if (currentToken.TokenType != TokenType.p)
+                        else if (currentToken.TokenType != TokenType.Comma)
                             throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateExpected, currentToken, "," + "(Comma) or " + Settings.EndChar + "(EndArray)");
 
                         ReadToken();
@@ -1465,7 +1465,7 @@ namespace ComponentPro
                     ReadToken();
                 return list;
             }
-            else if (currentToken.TokenType == TokenType.ch)
+            else if (currentToken.TokenType == TokenType.CharLiteral)
             {
                 // Char literal: the first character of the token text is used. Empty text throws
                 // IndexOutOfRangeException.
@@ -1474,7 +1474,7 @@ namespace ComponentPro
                 ReadToken();
                 return buffer;
             }
-            else if (currentToken.TokenType == TokenType.ce)
+            else if (currentToken.TokenType == TokenType.Long)
             {
                 // Integer literals use the current culture, while float and double below use the
                 // invariant culture. A value out of range throws OverflowException.
@@ -1483,49 +1483,49 @@ namespace ComponentPro
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == TokenType.cd)
+            else if (currentToken.TokenType == TokenType.Integer)
             {
                 var result = int.Parse(currentToken.Data);
                 var element = new IntegerLiteral(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == TokenType.cf)
+            else if (currentToken.TokenType == TokenType.Float)
             {
                 var result = float.Parse(currentToken.Data, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
                 var element = new FloatExpression(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == TokenType.cg)
+            else if (currentToken.TokenType == TokenType.Double)
             {
                 var result = double.Parse(currentToken.Data, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
                 var element = new DoubleExpression(currentToken.Position, currentToken.Line, currentToken.Column, result);
                 ReadToken();
                 return element;
             }
-            else if (currentToken.TokenType == TokenType.m)
+            else if (currentToken.TokenType == TokenType.LeftBracket)
             {
                 var openTocken = ReadToken();
                 var dictionary = new ListExpression(openTocken.Position, openTocken.Line, openTocken.Column);
 
                 // Dictionary literal is a flat comma-separated sequence: key, value, key, value.
                 // "[1, 2, 3]" has an odd count and is rejected. "[]" is empty.
-                if (currentToken.TokenType != TokenType.n)
+                if (currentToken.TokenType != TokenType.RightBracket)
                 {
                     while (true)
                     {
                         dictionary.Add(ParseExpression());
 
-                        if (currentToken.TokenType == TokenType.n)
+                        if (currentToken.TokenType == TokenType.RightBracket)
                         {
                             ReadToken();
                             break;
                         }
-                        else if (currentToken.TokenType == TokenType.a)
+                        else if (currentToken.TokenType == TokenType.EndOfContent)
                             throw new TemplateEngineException(currentToken.Position, currentToken.Line, currentToken.Column, TemplateEngineExceptionStatus.TemplateUnexpectedEndOfFile);
 
-                        ReadToken(TokenType.p);
+                        ReadToken(TokenType.Comma);
                     }
 
                     // An odd count means a key has no value.
