@@ -16,7 +16,7 @@ namespace ComponentPro.IO
                 {
                     if (threadInfo._sourceItemList == null)
                     {
-                        // With no worker list, or when threadInfo.c_BLK is 0, the caller's own
+                        // With no worker list, or when threadInfo.threadId is 0, the caller's own
                         // instance is shared rather than cloned.
                         if (TransferContext.Threads.Count == 0 || threadInfo._threadId == 0)
                         {

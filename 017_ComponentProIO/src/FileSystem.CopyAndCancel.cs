@@ -164,7 +164,7 @@ namespace ComponentPro.IO {
 				#region Perform Transfer
 				try {
 					if (chg > 0) {
-						c_VJM(chg, currentProgressFileItem);
+						ApplyProgressPathChanges(chg, currentProgressFileItem);
 					}
 					// Only the destination name is checked here. A skip chosen in the confirm
 					// event ends the copy with -1, and nothing is counted for it.
@@ -254,8 +254,8 @@ namespace ComponentPro.IO {
 
 					// When neither file system has the flag checked here set to a non-zero value,
 					// the error is recorded and rethrown at once, and the user is not asked.
-					if (sourceSystem == null || sourceSystem.c_L4K == 0) {
-						if (destSystem == null || destSystem.c_L4K == 0) {
+					if (sourceSystem == null || sourceSystem.transferConfirmHandlerCount == 0) {
+						if (destSystem == null || destSystem.transferConfirmHandlerCount == 0) {
 							currentProgressFileItem.Error = ex;
 							currentProgressFileItem.State = TransferState.FileCopyFailed;
 							throw;
@@ -263,7 +263,7 @@ namespace ComponentPro.IO {
 					}
 
 					//Raise confirm event and give user a chance to retry or skip
-					string message = c_WJM(currentProgressFileItem);
+					string message = GetCopyFailedMessage(currentProgressFileItem);
 					TransferConfirmEventArgs confirmArgs = new TransferConfirmEventArgs(asyncOp, message, currentProgressFileItem, sourceSystem, currentProgressFileItem.SourceFileInfo,
 						destSystem, currentProgressFileItem.DestinationFileInfo, TransferConfirmNextActions.Cancel,
 						(((TransferConfirmNextActions.Rename | TransferConfirmNextActions.Retry) | TransferConfirmNextActions.Skip) | TransferConfirmNextActions.Cancel),
@@ -529,7 +529,7 @@ namespace ComponentPro.IO {
 			}
 
 			if (changes > 0) {
-				c_VJM(changes, item);
+				ApplyProgressPathChanges(changes, item);
 			}
 
 			CancelStateInfo cancelInfo = null;
@@ -600,9 +600,9 @@ namespace ComponentPro.IO {
 			dest.ad = ad;
 			dest.ac = ac;
 			dest.ae = ae;
-			dest.c_MMM = c_MMM;
+			dest.fileInfoPartsBeforeTransfer = fileInfoPartsBeforeTransfer;
 			dest._progressUpdateInterval = _progressUpdateInterval;
-			dest.c_L4K = c_L4K;
+			dest.transferConfirmHandlerCount = transferConfirmHandlerCount;
 			dest.abortState = abortState;
 		}
 		#endregion
@@ -615,11 +615,11 @@ namespace ComponentPro.IO {
 		public event EventHandler<TransferConfirmEventArgs> TransferConfirm {
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add {
-				ac += value; c_L4K = ac == null ? 0 : ac.GetInvocationList().Length;
+				ac += value; transferConfirmHandlerCount = ac == null ? 0 : ac.GetInvocationList().Length;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove {
-				ac -= value; c_L4K = ac == null ? 0 : ac.GetInvocationList().Length;
+				ac -= value; transferConfirmHandlerCount = ac == null ? 0 : ac.GetInvocationList().Length;
 			}
 		}
 
@@ -778,10 +778,10 @@ namespace ComponentPro.IO {
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public virtual int ThreadId {
 			get {
-				return c_BLK;
+				return threadId;
 			}
 			internal set {
-				c_BLK = value;
+				threadId = value;
 			}
 		}
 
@@ -851,10 +851,10 @@ namespace ComponentPro.IO {
 		#region InvokeFromCurrentThreads property
 		public bool InvokeFromCurrentThreads {
 			get {
-				return c_L2E;
+				return invokeFromCurrentThreads;
 			}
 			set {
-				c_L2E = value;
+				invokeFromCurrentThreads = value;
 			}
 		}
 		#endregion

@@ -413,10 +413,10 @@ namespace ComponentPro.IO {
 				if (anotherFileSystem == null || (anotherFileSystem.ad == null && anotherFileSystem.ac == null)) {
 					getParts = GetItemInfoParts.None;
 				} else {
-					getParts = c_MMM;
+					getParts = fileInfoPartsBeforeTransfer;
 				}
 			} else {
-				getParts = c_MMM;
+				getParts = fileInfoPartsBeforeTransfer;
 			}
 
 			// When copying out with RestoreFileProperties set, times are always fetched so that
@@ -502,20 +502,20 @@ namespace ComponentPro.IO {
 		[Category("Behavior"), DefaultValue(typeof(TimeSpan), "00:00:00"), Description("This value is used to synchronize the CreationTime and LastWriteTime of files after a transfer. The default value is TimeSpan.Zero.")]
 		public virtual TimeSpan ServerTimeZoneOffset {
 			get {
-				return this.c_MLM;
+				return this.serverTimeZoneOffset;
 			}
 			set {
-				this.c_MLM = value;
+				this.serverTimeZoneOffset = value;
 			}
 		}
 
 		[Category("Behavior"), DefaultValue(false), Description("Indicates whether to restore file properties including LastWriteTime, LastAccessTime, and CreationTime after downloading or uploading if possible.")]
 		public virtual bool RestoreFileProperties {
 			get {
-				return this.c_LLM;
+				return this.restoreFileProperties;
 			}
 			set {
-				this.c_LLM = value;
+				this.restoreFileProperties = value;
 			}
 		}
 
@@ -526,20 +526,20 @@ namespace ComponentPro.IO {
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public virtual GetItemInfoParts FileInfoPartsToGetBeforeTransferring {
 			get {
-				return c_MMM;
+				return fileInfoPartsBeforeTransfer;
 			}
 			set {
-				this.c_MMM = value;
+				this.fileInfoPartsBeforeTransfer = value;
 			}
 		}
 
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public virtual object TraceSource {
 			get {
-				return this.c_O7E;
+				return this.traceSource;
 			}
 			set {
-				this.c_O7E = value;
+				this.traceSource = value;
 			}
 		}
 

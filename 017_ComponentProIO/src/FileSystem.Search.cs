@@ -116,12 +116,12 @@ namespace ComponentPro.IO
                     var srcFileInfo = intent.ProgressItem != null ? intent.ProgressItem.SourceFileInfo : null;
                     var destFileInfo = intent.ProgressItem != null ? intent.ProgressItem.DestinationFileInfo : null;
                     // The retry, skip and rename prompt is offered only when the source or
-                    // destination item's file system has a nonzero c_L4K. Otherwise the error is
+                    // destination item's file system has a nonzero transferConfirmHandlerCount. Otherwise the error is
                     // recorded on the progress item and the original exception is rethrown
                     // unchanged.
-                    if (srcFileInfo == null || srcFileInfo.FileSystem.c_L4K == 0)
+                    if (srcFileInfo == null || srcFileInfo.FileSystem.transferConfirmHandlerCount == 0)
                     {
-                        if (destFileInfo == null || destFileInfo.FileSystem.c_L4K == 0)
+                        if (destFileInfo == null || destFileInfo.FileSystem.transferConfirmHandlerCount == 0)
                         {
                             if (intent.ProgressItem != null)
                             {

@@ -110,8 +110,8 @@ namespace ComponentPro.IO
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual char[] InvalidFileNameChars
         {
-            get { return c_D2K; }
-            set { c_D2K = value; }
+            get { return invalidNameChars; }
+            set { invalidNameChars = value; }
         }
 
         /// <summary>

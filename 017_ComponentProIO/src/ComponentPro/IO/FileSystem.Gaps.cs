@@ -7,9 +7,9 @@ namespace ComponentPro.IO
     public abstract partial class FileSystem
     {
         // The values behind ServerTimeZoneOffset, RestoreFileProperties and TraceSource.
-        private TimeSpan c_MLM;
-        private bool c_LLM;
-        private object c_O7E;
+        private TimeSpan serverTimeZoneOffset;
+        private bool restoreFileProperties;
+        private object traceSource;
 
         /// <summary>
         /// Returns true once the component has been disposed.
@@ -75,7 +75,7 @@ namespace ComponentPro.IO
         /// Applies the path changes a Progress handler made to an item (2: source, 4: destination):
         /// a redirected source is read again so that its length and times are those of the new file.
         /// </summary>
-        private static void c_VJM(int changes, ProgressFileItem item)
+        private static void ApplyProgressPathChanges(int changes, ProgressFileItem item)
         {
             if ((changes & 2) != 0 && item.SourceFileInfo != null && item.SourceFileInfo.FileSystem != null)
             {
@@ -88,7 +88,7 @@ namespace ComponentPro.IO
         /// <summary>
         /// The message of the TransferConfirm event raised when copying a file fails.
         /// </summary>
-        private static string c_WJM(ProgressFileItem item)
+        private static string GetCopyFailedMessage(ProgressFileItem item)
         {
             return string.Format("Unable to copy file '{0}' to '{1}'.",
                 item.SourceFileInfo != null ? item.SourceFileInfo.FullName : null,

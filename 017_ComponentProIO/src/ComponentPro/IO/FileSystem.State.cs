@@ -53,19 +53,19 @@ namespace ComponentPro.IO
         private ExtendedAsyncCompletedEventHandler<FileInfoCollection> w;
 
         /// <summary>The item info parts fetched before a transfer when progress or confirm handlers exist.</summary>
-        private GetItemInfoParts c_MMM = GetItemInfoParts.All;
+        private GetItemInfoParts fileInfoPartsBeforeTransfer = GetItemInfoParts.All;
 
         /// <summary>The number of TransferConfirm handlers; with none, a failed item is not offered for retry.</summary>
-        internal int c_L4K;
+        internal int transferConfirmHandlerCount;
 
         private AbortState abortState;
 
         /// <summary>The cancel requests of the operations running on this file system.</summary>
         private readonly List<CancelStateInfo> cancelInfos = new List<CancelStateInfo>();
 
-        private bool c_L2E;
-        private char[] c_D2K;
-        private int c_BLK;
+        private bool invokeFromCurrentThreads;
+        private char[] invalidNameChars;
+        private int threadId;
         private int loopsTotal;
         private LoopState loopState;
 

@@ -14,7 +14,7 @@ namespace ComponentPro.IO
         /// </summary>
         internal static void ApplyPathChanges(int changes, ProgressFileItem item)
         {
-            c_VJM(changes, item);
+            ApplyProgressPathChanges(changes, item);
         }
     }
 }
