@@ -597,9 +597,9 @@ namespace ComponentPro.IO {
 		protected internal virtual void CopyMembersToAnotherSystem(FileSystem dest) {
 			// Event handlers, the flag that controls confirm prompts on errors and the cancel
 			// state are shared with the new instance.
-			dest.ad = ad;
-			dest.ac = ac;
-			dest.ae = ae;
+			dest.progressHandler = progressHandler;
+			dest.transferConfirmHandler = transferConfirmHandler;
+			dest.threadStateChangedHandler = threadStateChangedHandler;
 			dest.fileInfoPartsBeforeTransfer = fileInfoPartsBeforeTransfer;
 			dest._progressUpdateInterval = _progressUpdateInterval;
 			dest.transferConfirmHandlerCount = transferConfirmHandlerCount;
@@ -615,11 +615,11 @@ namespace ComponentPro.IO {
 		public event EventHandler<TransferConfirmEventArgs> TransferConfirm {
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add {
-				ac += value; transferConfirmHandlerCount = ac == null ? 0 : ac.GetInvocationList().Length;
+				transferConfirmHandler += value; transferConfirmHandlerCount = transferConfirmHandler == null ? 0 : transferConfirmHandler.GetInvocationList().Length;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove {
-				ac -= value; transferConfirmHandlerCount = ac == null ? 0 : ac.GetInvocationList().Length;
+				transferConfirmHandler -= value; transferConfirmHandlerCount = transferConfirmHandler == null ? 0 : transferConfirmHandler.GetInvocationList().Length;
 			}
 		}
 
@@ -628,7 +628,7 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="e">The event arguments containing information of the confirm event and the user's response.</param>
 		protected internal virtual void OnTransferConfirm(TransferConfirmEventArgs e) {
-			if (ac != null) ac(this, e);
+			if (transferConfirmHandler != null) transferConfirmHandler(this, e);
 		}
 
 		#endregion
@@ -793,11 +793,11 @@ namespace ComponentPro.IO {
 		public event EventHandler<FileSystemProgressEventArgs> Progress {
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add {
-				ad += value;
+				progressHandler += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove {
-				ad -= value;
+				progressHandler -= value;
 			}
 		}
 
@@ -817,7 +817,7 @@ namespace ComponentPro.IO {
 					e.CurrentProgressFileItem.Ended = DateTime.Now;
 				}
 			}
-			if (ad != null) ad(this, e);
+			if (progressHandler != null) progressHandler(this, e);
 		}
 		#endregion
 
@@ -829,11 +829,11 @@ namespace ComponentPro.IO {
 		public event EventHandler<TransferThreadStateChangedEventArgs> ThreadStateChanged {
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add {
-				ae += value;
+				threadStateChangedHandler += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove {
-				ae -= value;
+				threadStateChangedHandler -= value;
 			}
 		}
 
@@ -842,8 +842,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		/// <param name="e">The event argument to be used in the event handler.</param>
 		protected internal virtual void OnThreadStateChanged(TransferThreadStateChangedEventArgs e) {
-			if (ae != null) {
-				ae(this, e);
+			if (threadStateChangedHandler != null) {
+				threadStateChangedHandler(this, e);
 			}
 		}
 		#endregion

@@ -41,9 +41,9 @@ namespace ComponentPro.IO {
 			// Synchronized locks this instance, so adding and removing handlers cannot lose a
 			// delegate when several threads subscribe at once.
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { ap = (ExtendedAsyncCompletedEventHandler<string[]>)Delegate.Combine(ap, value); }
+			add { listNameCompletedHandler = (ExtendedAsyncCompletedEventHandler<string[]>)Delegate.Combine(listNameCompletedHandler, value); }
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { ap = (ExtendedAsyncCompletedEventHandler<string[]>)Delegate.Remove(ap, value); }
+			remove { listNameCompletedHandler = (ExtendedAsyncCompletedEventHandler<string[]>)Delegate.Remove(listNameCompletedHandler, value); }
 		}
 
 		/// <devdoc>
@@ -52,7 +52,7 @@ namespace ComponentPro.IO {
 		protected virtual void OnListNameCompleted(object sender, ExtendedAsyncCompletedEventArgs<string[]> e) {
 			// The handler is copied first, so an unsubscribe on another thread between the check
 			// and the call cannot leave a null delegate.
-			ExtendedAsyncCompletedEventHandler<string[]> handler = ap;
+			ExtendedAsyncCompletedEventHandler<string[]> handler = listNameCompletedHandler;
 			if (handler != null) {
 				handler(sender, e);
 			}
@@ -159,9 +159,9 @@ namespace ComponentPro.IO {
 		[Description("Occurs when an asynchronous RenameAsync operation completes.")]
 		public event AsyncCompletedEventHandler RenameCompleted {
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { aq += value; }
+			add { renameCompletedHandler += value; }
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { aq -= value; }
+			remove { renameCompletedHandler -= value; }
 		}
 
 		/// <devdoc>
@@ -170,7 +170,7 @@ namespace ComponentPro.IO {
 		protected virtual void OnRenameCompleted(object sender, AsyncCompletedEventArgs e) {
 			// A local copy guards against the handler being removed between the null check and the
 			// call.
-			AsyncCompletedEventHandler handler = aq;
+			AsyncCompletedEventHandler handler = renameCompletedHandler;
 			if (handler != null) {
 				handler(sender, e);
 			}
@@ -222,9 +222,9 @@ namespace ComponentPro.IO {
 		[Description("Occurs when an asynchronous SetLastWriteTimeAsync operation completes.")]
 		public event AsyncCompletedEventHandler SetLastWriteTimeCompleted {
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { ar += value; }
+			add { setLastWriteTimeCompletedHandler += value; }
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { ar -= value; }
+			remove { setLastWriteTimeCompletedHandler -= value; }
 		}
 
 		/// <devdoc>
@@ -233,7 +233,7 @@ namespace ComponentPro.IO {
 		protected virtual void OnSetLastWriteTimeCompleted(object sender, AsyncCompletedEventArgs e) {
 			// A local copy guards against the handler being removed between the null check and the
 			// call.
-			AsyncCompletedEventHandler handler = ar;
+			AsyncCompletedEventHandler handler = setLastWriteTimeCompletedHandler;
 			if (handler != null) {
 				handler(sender, e);
 			}
@@ -283,9 +283,9 @@ namespace ComponentPro.IO {
 		[Description("Occurs when an asynchronous GetFileChecksumAsync operation completes.")]
 		public event ExtendedAsyncCompletedEventHandler<Checksum> GetFileChecksumCompleted {
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { at = (ExtendedAsyncCompletedEventHandler<Checksum>)Delegate.Combine(at, value); }
+			add { getFileChecksumCompletedHandler = (ExtendedAsyncCompletedEventHandler<Checksum>)Delegate.Combine(getFileChecksumCompletedHandler, value); }
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { at = (ExtendedAsyncCompletedEventHandler<Checksum>)Delegate.Remove(at, value); }
+			remove { getFileChecksumCompletedHandler = (ExtendedAsyncCompletedEventHandler<Checksum>)Delegate.Remove(getFileChecksumCompletedHandler, value); }
 		}
 
 		/// <devdoc>
@@ -294,7 +294,7 @@ namespace ComponentPro.IO {
 		protected virtual void OnGetFileChecksumCompleted(object sender, ExtendedAsyncCompletedEventArgs<Checksum> e) {
 			// A local copy guards against the handler being removed between the null check and the
 			// call.
-			ExtendedAsyncCompletedEventHandler<Checksum> handler = at;
+			ExtendedAsyncCompletedEventHandler<Checksum> handler = getFileChecksumCompletedHandler;
 			if (handler != null) {
 				handler(sender, e);
 			}
@@ -409,8 +409,8 @@ namespace ComponentPro.IO {
 		/// </summary>
 		internal protected virtual GetItemInfoParts GetItemInfoPartsBeforeTransferring(FileSystem anotherFileSystem, bool copyToAnotherFileSystem){
 			GetItemInfoParts getParts;
-			if (ad == null && ac == null) {
-				if (anotherFileSystem == null || (anotherFileSystem.ad == null && anotherFileSystem.ac == null)) {
+			if (progressHandler == null && transferConfirmHandler == null) {
+				if (anotherFileSystem == null || (anotherFileSystem.progressHandler == null && anotherFileSystem.transferConfirmHandler == null)) {
 					getParts = GetItemInfoParts.None;
 				} else {
 					getParts = fileInfoPartsBeforeTransfer;

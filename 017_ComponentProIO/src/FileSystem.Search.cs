@@ -326,9 +326,9 @@ namespace ComponentPro.IO
             // Synchronized accessors lock the instance, so concurrent subscribe and unsubscribe
             // calls do not lose handlers.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { u += value; }
+            add { getDirectorySizeCompletedHandler += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { u -= value; }
+            remove { getDirectorySizeCompletedHandler -= value; }
         }
 
         /// <summary>
@@ -338,7 +338,7 @@ namespace ComponentPro.IO
         {
             // The handler is copied to a local first, so an unsubscribe between the null check and
             // the call cannot cause a null invocation.
-            var del = u;
+            var del = getDirectorySizeCompletedHandler;
             if (null != del)
                 del(sender, e);
         }
@@ -877,9 +877,9 @@ namespace ComponentPro.IO
         public event AsyncCompletedEventHandler QuickSynchronizeCompleted
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { v += value; }
+            add { quickSynchronizeCompletedHandler += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { v -= value; }
+            remove { quickSynchronizeCompletedHandler -= value; }
         }
 
         /// <summary>
@@ -888,7 +888,7 @@ namespace ComponentPro.IO
         protected virtual void OnQuickSynchronizeCompleted(object sender, AsyncCompletedEventArgs e)
         {
             // The local copy keeps the null check and the call on the same delegate instance.
-            var del = v;
+            var del = quickSynchronizeCompletedHandler;
             if (null != del)
                 del(sender, e);
         }
@@ -1115,9 +1115,9 @@ namespace ComponentPro.IO
         public event ExtendedAsyncCompletedEventHandler<FileInfoCollection> SearchCompleted
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { w += value; }
+            add { searchCompletedHandler += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { w -= value; }
+            remove { searchCompletedHandler -= value; }
         }
 
         /// <summary>
@@ -1126,7 +1126,7 @@ namespace ComponentPro.IO
         protected virtual void OnSearchCompleted(object sender, ExtendedAsyncCompletedEventArgs<FileInfoCollection> e)
         {
             // The local copy keeps the null check and the call on the same delegate instance.
-            var del = w;
+            var del = searchCompletedHandler;
             if (null != del)
                 del(sender, e);
         }

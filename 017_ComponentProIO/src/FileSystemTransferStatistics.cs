@@ -426,16 +426,16 @@ namespace ComponentPro.IO
 			// The handler list is changed under a lock on this instance so that concurrent add and
 			// remove calls do not lose handlers.
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { z = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Combine(z, value); }
+			add { moveCompletedHandler = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Combine(moveCompletedHandler, value); }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { z = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Remove(z, value); }
+			remove { moveCompletedHandler = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Remove(moveCompletedHandler, value); }
 		}
 
 		protected virtual void OnMoveFilesCompleted(object sender, ExtendedAsyncCompletedEventArgs<FileSystemTransferStatistics> e)
 		{
 			// The handler is copied to a local first, so a handler removed between the null check
 			// and the call cannot cause a null dereference.
-			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = z;
+			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = moveCompletedHandler;
 			if (handler != null) handler(sender, e);
 		}
 
@@ -558,14 +558,14 @@ namespace ComponentPro.IO
 		public event ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> DeleteDirectoryCompleted
 		{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { aa = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Combine(aa, value); }
+			add { deleteDirectoryCompletedHandler = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Combine(deleteDirectoryCompletedHandler, value); }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { aa = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Remove(aa, value); }
+			remove { deleteDirectoryCompletedHandler = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Remove(deleteDirectoryCompletedHandler, value); }
 		}
 
 		protected virtual void OnDeleteDirectoryCompleted(object sender, ExtendedAsyncCompletedEventArgs<FileSystemTransferStatistics> e)
 		{
-			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = aa;
+			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = deleteDirectoryCompletedHandler;
 			if (handler != null) handler(sender, e);
 		}
 
@@ -613,14 +613,14 @@ namespace ComponentPro.IO
 		public event ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> DeleteCompleted
 		{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { ab = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Combine(ab, value); }
+			add { deleteCompletedHandler = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Combine(deleteCompletedHandler, value); }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { ab = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Remove(ab, value); }
+			remove { deleteCompletedHandler = (ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics>)Delegate.Remove(deleteCompletedHandler, value); }
 		}
 
 		protected virtual void OnDeleteCompleted(object sender, ExtendedAsyncCompletedEventArgs<FileSystemTransferStatistics> e)
 		{
-			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = ab;
+			ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> handler = deleteCompletedHandler;
 			if (handler != null) handler(sender, e);
 		}
 

@@ -41,16 +41,16 @@ namespace ComponentPro.IO
     public abstract partial class FileSystem
     {
         // Handlers of the events declared in the other parts of this class.
-        private EventHandler<TransferConfirmEventArgs> ac;
-        private EventHandler<FileSystemProgressEventArgs> ad;
-        private EventHandler<TransferThreadStateChangedEventArgs> ae;
-        private ExtendedAsyncCompletedEventHandler<string[]> ap;
-        private AsyncCompletedEventHandler aq;
-        private AsyncCompletedEventHandler ar;
-        private ExtendedAsyncCompletedEventHandler<Checksum> at;
-        private ExtendedAsyncCompletedEventHandler<long> u;
-        private AsyncCompletedEventHandler v;
-        private ExtendedAsyncCompletedEventHandler<FileInfoCollection> w;
+        private EventHandler<TransferConfirmEventArgs> transferConfirmHandler;
+        private EventHandler<FileSystemProgressEventArgs> progressHandler;
+        private EventHandler<TransferThreadStateChangedEventArgs> threadStateChangedHandler;
+        private ExtendedAsyncCompletedEventHandler<string[]> listNameCompletedHandler;
+        private AsyncCompletedEventHandler renameCompletedHandler;
+        private AsyncCompletedEventHandler setLastWriteTimeCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<Checksum> getFileChecksumCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<long> getDirectorySizeCompletedHandler;
+        private AsyncCompletedEventHandler quickSynchronizeCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<FileInfoCollection> searchCompletedHandler;
 
         /// <summary>The item info parts fetched before a transfer when progress or confirm handlers exist.</summary>
         private GetItemInfoParts fileInfoPartsBeforeTransfer = GetItemInfoParts.All;

@@ -56,9 +56,9 @@ namespace ComponentPro.IO
     public abstract partial class FileSystem
     {
         // Handlers of MoveCompleted, DeleteDirectoryCompleted and DeleteCompleted.
-        private ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> z;
-        private ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> aa;
-        private ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> ab;
+        private ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> moveCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> deleteDirectoryCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<FileSystemTransferStatistics> deleteCompletedHandler;
 
         /// <summary>
         /// Called on each file system of a transfer once its file list is complete, before the
